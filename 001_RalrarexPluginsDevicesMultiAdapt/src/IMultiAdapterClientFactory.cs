@@ -1,0 +1,11 @@
+using Baumer.MultiAdapter.MultiAdapterClientLibrary;
+
+namespace Ralrarex.Plugins.Devices.MultiAdapter;
+
+public interface IMultiAdapterClientFactory
+{
+	/// <summary>
+	/// Returns a client for the named configuration port.
+	/// </summary>
+	IMultiAdapterClient GetMultiAdapterClient(string configurationPortName);
+}

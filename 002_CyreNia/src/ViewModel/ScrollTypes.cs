@@ -1,0 +1,11 @@
+namespace CyreNia.ViewModel
+{
+    /// <summary>
+    /// Whether a view scrolls.
+    /// </summary>
+    public enum ScrollTypes
+    {
+        None,
+        Scroll,
+    }
+}

@@ -1,0 +1,7 @@
+namespace CyreNia.ViewModel
+{
+    /// <summary>
+    /// Options for a test run.
+    /// </summary>
+    public enum TestRunSettings { Stream, Motor };
+}

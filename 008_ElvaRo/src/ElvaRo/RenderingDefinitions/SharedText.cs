@@ -1,0 +1,7 @@
+namespace ElvaRo.RenderingDefinitions
+{
+	internal static class SharedText
+	{
+		internal static string DefaultText = gtbbp.ljpln(24279);
+	}
+}

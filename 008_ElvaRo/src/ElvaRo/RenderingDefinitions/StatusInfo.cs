@@ -1,0 +1,13 @@
+using ElvaRo.RenderingDefinitions;
+
+
+
+
+
+namespace ElvaRo.RenderingDefinitions
+{
+	internal class StatusInfo
+	{
+		public int Status;
+	}
+}

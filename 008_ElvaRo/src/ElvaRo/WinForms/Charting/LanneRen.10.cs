@@ -1,0 +1,717 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Windows.Forms;
+using ElvaRo.RenderingDefinitions;
+using ElvaRo.RenderingEngine;
+using ElvaRo.WinForms.Charting.Annotations;
+using ElvaRo.WinForms.Charting.Views.View3D;
+
+namespace ElvaRo.WinForms.Charting
+{
+	public sealed partial class LanneRen : UserControl, IChartNode, IChartNodeInt, IDisposable
+	{
+		private void RenderZoomBox3D()
+		{
+			// The zoom box is drawn only while the state counter is non-zero and its fill geometry
+			// exists.
+			if (m_view3D == null || m_view3D.natxl == 0)
+			{
+				return;
+			}
+			if (m_view3D.natxj != null)
+			{
+				RDLight3DList lightList = LanneRen.CreateLightList(m_view3D);
+				m_rd.xwzig(lightList, m_view3D.m_camera.natug);
+				m_rd.xwziu(gtare.oghrl, m_view3D.m_camera.natue);
+				m_rd.xwziu(gtare.oghrm, m_view3D.m_camera.natuh);
+				m_rd.xwziu(gtare.oghrv, SharpDX.Matrix.Identity);
+				m_rd.xwzim(gtaqz.kexwd, true);
+				m_rd.xwzim<gtarb>(gtaqz.kexvw, gtarb.dlhnm);
+				RenderingEngineBase.pogrb material = default(RenderingEngineBase.pogrb);
+				material.cwyhl = this.m_view3D.m_zoomPanOptions.natzj;
+				this.m_rd.xwzih(material);
+				// The fill is drawn only when its colour has some opacity. The outline geometry is
+				// drawn in either case.
+				if (0 < this.m_view3D.m_zoomPanOptions.natzj.A)
+				{
+					this.m_rd.xwzdj(this.m_view3D.natxj);
+				}
+				this.m_rd.xwzdj(this.m_view3D.natxk);
+				this.m_rd.xwzim(gtaqz.kexwd, false);
+				this.m_rd.xwzim(gtaqz.kexxd, ColorRD.Black.ivhfw());
+				this.m_rd.xwzih(this.m_view3D.natyp);
+				this.m_rd.xwzcj();
+				this.m_rd.xwzim<gtarb>(gtaqz.kexvw, gtarb.dlhno);
+			}
+		}
+
+		private void RenderDirectionLine(ColorRD color, SharpDX.Vector3 direction)
+		{
+			// The line runs from the origin for half the view width. For a width of 200 it ends at
+			// direction * 100.
+			float length = (float)(this.m_view3D.m_dimensions.m_dWidth / 2.0);
+			SharpDX.Vector3[] points = new SharpDX.Vector3[]
+			{
+				default(SharpDX.Vector3),
+				direction * length,
+				default(SharpDX.Vector3),
+				direction * length,
+				default(SharpDX.Vector3),
+				direction * length
+			};
+			gtanv line = this.m_rd.xwzgk(points, true, 1f, gtasb.gnode, gtarz.wsovu, 1, gtasa.bvras, color, gtasd.nkutr);
+			this.m_rd.xwzdk(line);
+			// The line buffer is created and released on every call, so nothing is kept between
+			// frames.
+			gtanv.cfduk(line);
+		}
+
+		private void RenderRectangles3D()
+		{
+			int count = 0;
+			List<Rectangle3D> transparentRectangles = new List<Rectangle3D>((this.m_view3D.m_listRectangles != null) ? this.m_view3D.m_listRectangles.Count : 0);
+			List<Rectangle3D> rectangles = new List<Rectangle3D>((this.m_view3D.m_listRectangles != null) ? this.m_view3D.m_listRectangles.Count : 0);
+			List<Rectangle3D> ignoreDepthRectangles = new List<Rectangle3D>();
+			if (this.m_view3D.m_listRectangles != null)
+			{
+				foreach (Rectangle3D rectangle3D in this.m_view3D.m_listRectangles)
+				{
+					if (rectangle3D.m_bVisible)
+					{
+						if (rectangle3D.m_bIgnoreDepth)
+						{
+							ignoreDepthRectangles.Add(rectangle3D);
+						}
+						else if (rectangle3D.m_rectangleFill.m_material.DiffuseColor.A < 255 || rectangle3D.m_rectangleFill.m_iImageAlpha < 255)
+						{
+							transparentRectangles.Add(rectangle3D);
+						}
+						else
+						{
+							rectangles.Add(rectangle3D);
+						}
+						// Invalidated geometry is rebuilt here, during collection, so it is ready
+						// before any draw call.
+						if (rectangle3D.natsc)
+						{
+							rectangle3D?.yyekc(this.m_view3D);
+							rectangle3D.srrpp();
+						}
+						count++;
+					}
+				}
+			}
+			// Nothing visible means the lights and render states are never touched, and the frame
+			// state stays as the caller left it.
+			if (count == 0)
+			{
+				return;
+			}
+			RDLight3DList lightList = LanneRen.CreateLightList(this.m_view3D);
+			this.m_rd.xwzig(lightList, this.m_view3D.m_camera.natug);
+			this.m_rd.xwziu(gtare.oghrl, this.m_view3D.m_camera.natue);
+			this.m_rd.xwziu(gtare.oghrm, this.m_view3D.m_camera.natuh);
+			this.m_rd.xwzim(gtaqz.kexwd, true);
+			this.m_rd.xwzim<gtarb>(gtaqz.kexvw, gtarb.dlhnm);
+			this.m_rd.xwzip(0, RenderingDefinitions.SamplerState.AddressU, gtard.uoavv);
+			this.m_rd.xwzip(0, RenderingDefinitions.SamplerState.AddressV, gtard.uoavv);
+			this.m_rd.xwzip(0, RenderingDefinitions.SamplerState.AddressW, gtard.uoavv);
+			this.m_rd.xwzip(0, RenderingDefinitions.SamplerState.MinFilter, RenderingDefinitions.TextureFilter.Linear);
+			this.m_rd.xwzip(0, RenderingDefinitions.SamplerState.MagFilter, RenderingDefinitions.TextureFilter.Linear);
+			this.m_rd.xwzdr(true);
+			// The comparer returns 1 when the first item is closer to the camera, so Sort puts
+			// items in descending distance and draws the farthest first. Transparent surfaces need
+			// that order to blend over what lies behind them.
+			Comparison<Rectangle3D> comparison = new Comparison<Rectangle3D>(this.CompareRectanglesByDistance);
+			transparentRectangles.Sort(comparison);
+			ignoreDepthRectangles.Sort(comparison);
+			// Appending builds the final draw order: opaque rectangles first, then transparent
+			// ones back to front, then the depth-ignoring ones back to front. Because the
+			// depth-ignoring group is always last, the depth state below changes at most once per
+			// frame.
+			rectangles.AddRange(transparentRectangles);
+			rectangles.AddRange(ignoreDepthRectangles);
+			bool ignoreDepth = false;
+			foreach (Rectangle3D rectangle in rectangles)
+			{
+				// Depth state is only set when it differs from the previous rectangle, so it is
+				// not set again for every item. ignoreDepth starts false, which means an
+				// all-opaque list never touches the state.
+				if (rectangle.m_bIgnoreDepth != ignoreDepth)
+				{
+					ignoreDepth = rectangle.m_bIgnoreDepth;
+					m_rd.xwzim<gtarj>(gtaqz.kexvo, ignoreDepth ? gtarj.Disabled : gtarj.Enabled);
+					if (m_rd.xwzbv())
+					{
+						m_rd.xwzbs();
+					}
+				}
+				rectangle.srrpq(m_view3D);
+				bool stateChanged = false;
+				ibiom(rectangle, ref stateChanged, new gtanv[] { rectangle.natpf }, true);
+				m_rd.xwziu(gtare.oghrv, rectangle.natwi);
+				RectangleFill rectangleFill = rectangle.m_rectangleFill;
+				int alpha = 255;
+				if (rectangleFill.m_bUseImage)
+				{
+					m_rd.xwzim(gtaqz.kexwb, true);
+					m_rd.xwzim<gtarf>(gtaqz.kexzk, gtarf.xwmwv);
+					m_rd.xwzim<gtarf>(gtaqz.kexzl, gtarf.xwmww);
+					m_rd.xwzim<gtarh>(gtaqz.kexzm, gtarh.kmmkt);
+					m_rd.xwzip(0, RenderingDefinitions.SamplerState.MinFilter, RenderingDefinitions.TextureFilter.Linear);
+					m_rd.xwzip(0, RenderingDefinitions.SamplerState.MagFilter, RenderingDefinitions.TextureFilter.Linear);
+					// A texture is created when none exists yet (a negative handle) or when the
+					// engine check on the current handle succeeds. Otherwise the handle cached in
+					// the fill is reused across frames.
+					if (rectangleFill.m_image != null && (rectangleFill.natip < 0 || m_rd.xwzfe(rectangleFill.natip)))
+					{
+						rectangleFill.natip = m_rd.xwzbp(rectangleFill.natiq, rectangleFill.m_iImageAlpha);
+					}
+					m_rd.xwzis(0, rectangleFill.natip);
+					alpha = rectangleFill.m_iImageAlpha;
+				}
+				else
+				{
+					m_rd.xwzis(0, -1);
+				}
+				if (rectangle.IsHighlighted())
+				{
+					RenderingEngineBase.pogrb material = rectangleFill.m_material.natti;
+					ColorRD highlightColor = material.cwyhm;
+					if (rectangle.m_mouseHighlight == Highlight.Blink)
+					{
+						lmtcq++;
+						highlightColor = lmtby;
+					}
+					else if (rectangle.m_mouseHighlight == Highlight.Simple)
+					{
+						highlightColor = gtawl.cwndp(DefaultColors.SimpleHighlightGradient);
+					}
+					RenderingEngineBase.pogrb value = default(RenderingEngineBase.pogrb);
+					value.cwyhk = material.cwyhk;
+					value.cwyhl = material.cwyhl;
+					value.cwyhm = value.cwyhm.ivhfx(highlightColor, 50.0);
+					value.cwyhn = material.cwyhn;
+					value.cwyho = material.cwyho;
+					// An image alpha below 255 overrides the diffuse alpha, so a textured
+					// rectangle blends by its image setting even when highlighted.
+					if (alpha < 255)
+					{
+						value.cwyhl = ColorRD.FromArgb(alpha, value.cwyhl);
+					}
+					m_rd.xwzih(value);
+				}
+				else
+				{
+					ColorRD diffuseColor = rectangleFill.m_material.natti.cwyhl;
+					if (alpha < 255)
+					{
+						// The alpha is forced into the shared material only for this draw call.
+						// The original diffuse colour is saved before and written back after, so
+						// the stored material keeps its own alpha.
+						rectangleFill.m_material.natti.cwyhl = ColorRD.FromArgb(alpha, rectangleFill.m_material.natti.cwyhl);
+					}
+					m_rd.xwzih(rectangleFill.m_material.natti);
+					rectangleFill.m_material.natti.cwyhl = diffuseColor;
+				}
+				m_rd.xwzdj(rectangle.natpf);
+				// Filtering is put back to None after each textured rectangle, so the next
+				// rectangle or pass starts without the Linear filter set above.
+				if (rectangleFill.m_bUseImage)
+				{
+					m_rd.xwzip(0, RenderingDefinitions.SamplerState.MinFilter, RenderingDefinitions.TextureFilter.None);
+					m_rd.xwzip(0, RenderingDefinitions.SamplerState.MagFilter, RenderingDefinitions.TextureFilter.None);
+				}
+				ibion(stateChanged);
+			}
+			// When the last rectangle drawn ignored depth, depth testing is restored here so later
+			// passes are not drawn without it.
+			if (ignoreDepth)
+			{
+				m_rd.xwzim<gtarj>(gtaqz.kexvo, gtarj.techg);
+				if (m_rd.xwzbv())
+				{
+					m_rd.xwzbs();
+				}
+			}
+			m_rd.xwzis(0, -1);
+			m_rd.xwziu(gtare.oghrv, m_mtxIdentity);
+			m_rd.xwzim(gtaqz.kexwd, false);
+			m_rd.xwzim(gtaqz.kexxd, ColorRD.Black.ivhfw());
+			m_rd.xwzih(m_view3D.natyp);
+			m_rd.xwzcj();
+			m_rd.xwzim<gtarb>(gtaqz.kexvw, gtarb.dlhno);
+		}
+
+		/// <summary>
+		/// Builds the engine light list from the enabled lights only and recounts the view's
+		/// enabled-light totals from zero. Any type other than DirectionalLight is counted as a
+		/// point light.
+		/// </summary>
+		internal static RDLight3DList CreateLightList(View3DBase view)
+		{
+			RDLight3DList lightList = new RDLight3DList();
+			view.natiy.m_iEnabledDirectionalLightCount = 0;
+			view.natiy.m_iEnabledPointLightCount = 0;
+			if (view.m_listLights != null)
+			{
+				foreach (Light3D light3D in view.m_listLights)
+				{
+					if (light3D.m_bEnabled)
+					{
+						lightList.Add(new gtatk(light3D.m_bEnabled, (gtasf)light3D.m_type, light3D.natva, light3D.natvb, light3D.natvc, new PointDouble3D(light3D.m_target.X, light3D.m_target.Y, light3D.m_target.Z), light3D.m_bLocationFromCamera, new PointDouble3D(light3D.m_location.X, light3D.m_location.Y, light3D.m_location.Z), light3D.m_dSpotlightDistribution, light3D.m_dSpotlightConeAngle, light3D.m_dAttn0, light3D.m_dAttn1, light3D.m_dAttn2));
+						if (light3D.m_type == LightType.DirectionalLight)
+						{
+							view.natiy.m_iEnabledDirectionalLightCount++;
+						}
+						else
+						{
+							view.natiy.m_iEnabledPointLightCount++;
+						}
+					}
+				}
+			}
+			return lightList;
+		}
+
+		private void RenderPolygons3D()
+		{
+			List<Polygon3D> transparentPolygons = new List<Polygon3D>();
+			List<Polygon3D> opaquePolygons = new List<Polygon3D>();
+			if (this.m_view3D.m_listPolygons != null)
+			{
+				foreach (Polygon3D polygon3D in this.m_view3D.m_listPolygons)
+				{
+					if (polygon3D.m_bVisible)
+					{
+						if (polygon3D.m_material.natti.cwyhl.A < 255)
+						{
+							transparentPolygons.Add(polygon3D);
+						}
+						else
+						{
+							opaquePolygons.Add(polygon3D);
+						}
+					}
+				}
+			}
+			if (transparentPolygons.Count + opaquePolygons.Count < 1)
+			{
+				return;
+			}
+			RDLight3DList lightList = LanneRen.CreateLightList(this.m_view3D);
+			this.m_rd.xwzig(lightList, this.m_view3D.m_camera.natug);
+			this.m_rd.xwziu(gtare.oghrl, this.m_view3D.m_camera.natue);
+			this.m_rd.xwziu(gtare.oghrm, this.m_view3D.m_camera.natuh);
+			this.m_rd.xwzim(gtaqz.kexwd, true);
+			this.m_rd.xwzip(0, RenderingDefinitions.SamplerState.AddressU, gtard.uoavv);
+			this.m_rd.xwzip(0, RenderingDefinitions.SamplerState.AddressV, gtard.uoavv);
+			this.m_rd.xwzip(0, RenderingDefinitions.SamplerState.AddressW, gtard.uoavv);
+			this.m_rd.xwzdr(true);
+			this.m_rd.xwzis(0, -1);
+			// Pass 0 draws the opaque polygons and pass 1 the transparent ones, so transparent
+			// surfaces blend over finished opaque geometry. The transparent list is not sorted by
+			// distance here.
+			for (int pass = 0; pass < 2; pass++)
+			{
+				List<Polygon3D> polygons;
+				if (pass == 0)
+				{
+					polygons = opaquePolygons;
+				}
+				else
+				{
+					polygons = transparentPolygons;
+				}
+				using (List<Polygon3D>.Enumerator enumerator = polygons.GetEnumerator())
+				{
+					while (enumerator.MoveNext())
+					{
+						Polygon3D polygon3D = enumerator.Current;
+						if (polygon3D.natsc)
+						{
+							polygon3D.uyhpc();
+						}
+						// A polygon whose main geometry is still null after the rebuild is skipped
+						// entirely, including its second buffer.
+						if (polygon3D.natpf != null)
+						{
+							bool stateChanged = false;
+							ibiom(polygon3D, ref stateChanged, new gtanv[] { polygon3D.natpf, polygon3D.natwp }, true);
+							polygon3D.uyhpf(this.m_view3D);
+							m_rd.xwziu(gtare.oghrv, polygon3D.natwi);
+							if (polygon3D.IsHighlighted())
+							{
+								RenderingEngineBase.pogrb material = polygon3D.m_material.natti;
+								ColorRD highlightColor = material.cwyhm;
+								if (polygon3D.m_mouseHighlight == Highlight.Blink)
+								{
+									lmtcq++;
+									highlightColor = lmtby;
+								}
+								else if (polygon3D.m_mouseHighlight == Highlight.Simple)
+								{
+									highlightColor = gtawl.cwndp(DefaultColors.SimpleHighlightGradient);
+								}
+								RenderingEngineBase.pogrb value = default(RenderingEngineBase.pogrb);
+								value.cwyhk = material.cwyhk;
+								value.cwyhl = material.cwyhl;
+								value.cwyhm = value.cwyhm.ivhfx(highlightColor, 50.0);
+								value.cwyhn = material.cwyhn;
+								value.cwyho = material.cwyho;
+								m_rd.xwzih(value);
+							}
+							else
+							{
+								m_rd.xwzih(polygon3D.m_material.natti);
+							}
+							// The second buffer is drawn before the main geometry, each with its
+							// own mode on the same state key. The mode is left at dlhno
+							// afterwards.
+							if (polygon3D.natwp != null)
+							{
+								m_rd.xwzim<gtarb>(gtaqz.kexvw, gtarb.dlhnn);
+								m_rd.xwzdj(polygon3D.natwp);
+							}
+							if (polygon3D.natpf != null)
+							{
+								m_rd.xwzim<gtarb>(gtaqz.kexvw, gtarb.dlhno);
+								m_rd.xwzdj(polygon3D.natpf);
+							}
+							ibion(stateChanged);
+						}
+					}
+				}
+			}
+			m_rd.xwziu(gtare.oghrv, m_mtxIdentity);
+			m_rd.xwzim(gtaqz.kexwd, false);
+			m_rd.xwzim(gtaqz.kexxd, ColorRD.Black.ivhfw());
+			m_rd.xwzih(m_view3D.natyp);
+			m_rd.xwzcj();
+		}
+
+		private int ComparePolygonsByDistance(Polygon3D first, Polygon3D second)
+		{
+			// Each centre coordinate is turned into view units with the matching view dimension,
+			// so the distance is measured in the same space as the camera position.
+			float x = first.natwa.cakwa(first.natwt.X, this.m_view3D.m_dimensions.m_dWidth);
+			float y = first.natwb.cakwa(first.natwt.Y, this.m_view3D.m_dimensions.m_dHeight);
+			float z = first.natwc.cakwa(first.natwt.Z, this.m_view3D.m_dimensions.m_dDepth);
+			float x2 = second.natwa.cakwa(second.natwt.X, this.m_view3D.m_dimensions.m_dWidth);
+			float y2 = second.natwb.cakwa(second.natwt.Y, this.m_view3D.m_dimensions.m_dHeight);
+			float z2 = second.natwc.cakwa(second.natwt.Z, this.m_view3D.m_dimensions.m_dDepth);
+			SharpDX.Vector3 firstPosition = new SharpDX.Vector3(x, y, z);
+			SharpDX.Vector3 secondPosition = new SharpDX.Vector3(x2, y2, z2);
+			float firstDistance = SharpDX.Vector3.Distance(this.m_view3D.m_camera.natug, firstPosition);
+			float secondDistance = SharpDX.Vector3.Distance(this.m_view3D.m_camera.natug, secondPosition);
+			if (firstDistance < secondDistance)
+			{
+				return 1;
+			}
+			if (firstDistance == secondDistance)
+			{
+				return 0;
+			}
+			return -1;
+		}
+
+		private int CompareRectanglesByDistance(Rectangle3D first, Rectangle3D second)
+		{
+			float x = first.natwa.cakwa(first.m_center.X, this.m_view3D.m_dimensions.m_dWidth);
+			float y = first.natwb.cakwa(first.m_center.Y, this.m_view3D.m_dimensions.m_dHeight);
+			float z = first.natwc.cakwa(first.m_center.Z, this.m_view3D.m_dimensions.m_dDepth);
+			float x2 = second.natwa.cakwa(second.m_center.X, this.m_view3D.m_dimensions.m_dWidth);
+			float y2 = second.natwb.cakwa(second.m_center.Y, this.m_view3D.m_dimensions.m_dHeight);
+			float z2 = second.natwc.cakwa(second.m_center.Z, this.m_view3D.m_dimensions.m_dDepth);
+			SharpDX.Vector3 firstPosition = new SharpDX.Vector3(x, y, z);
+			SharpDX.Vector3 secondPosition = new SharpDX.Vector3(x2, y2, z2);
+			float firstDistance = SharpDX.Vector3.Distance(this.m_view3D.m_camera.natug, firstPosition);
+			float secondDistance = SharpDX.Vector3.Distance(this.m_view3D.m_camera.natug, secondPosition);
+			if (firstDistance < secondDistance)
+			{
+				return 1;
+			}
+			if (firstDistance == secondDistance)
+			{
+				return 0;
+			}
+			return -1;
+		}
+
+		/// <summary>
+		/// Each light type has its own index counter, so the shader arrays stay packed. For
+		/// example, lights directional, point, directional fill directional slots 0 and 1 and point
+		/// slot 0. A light of any other type is skipped and not counted.
+		/// </summary>
+		internal void SetShaderLights(View3DBase view)
+		{
+			int directionalCount = 0;
+			int pointCount = 0;
+			this.m_iEnabledDirectionalLightCount = 0;
+			this.m_iEnabledPointLightCount = 0;
+			if (view.m_listLights != null)
+			{
+				foreach (Light3D light3D in view.m_listLights)
+				{
+					if (light3D.m_bEnabled)
+					{
+						if (light3D.m_type == LightType.DirectionalLight)
+						{
+							SharpDX.Vector3 location = new SharpDX.Vector3((float)light3D.m_location.X, (float)light3D.m_location.Y, (float)light3D.m_location.Z);
+							if (light3D.m_bLocationFromCamera)
+							{
+								location = view.m_camera.natug;
+							}
+							// The direction runs from the light position (or the camera when
+							// bLocationFromCamera is set) to the target. It is normalized, so
+							// distance does not change the intensity.
+							SharpDX.Vector3 direction = new SharpDX.Vector3((float)light3D.m_target.X - location.X, (float)light3D.m_target.Y - location.Y, (float)light3D.m_target.Z - location.Z);
+							direction.Normalize();
+							m_rd.xwzcf(global::gtbbp.ljpln(83157) + directionalCount.ToString() + global::gtbbp.ljpln(82992), direction);
+							m_rd.xwzcf<SharpDX.Mathematics.Interop.RawColor4>(global::gtbbp.ljpln(82998) + directionalCount.ToString() + global::gtbbp.ljpln(82992), gtatt.asgdw(light3D.natvb));
+							m_rd.xwzcf<SharpDX.Mathematics.Interop.RawColor4>(global::gtbbp.ljpln(82960) + directionalCount.ToString() + global::gtbbp.ljpln(82992), gtatt.asgdw(light3D.natvc));
+							directionalCount++;
+						}
+						if (light3D.m_type == LightType.PointOfLight)
+						{
+							SharpDX.Vector3 value = new SharpDX.Vector3((float)light3D.m_location.m_dX, (float)light3D.m_location.m_dY, (float)light3D.m_location.m_dZ);
+							if (light3D.m_bLocationFromCamera)
+							{
+								value = view.m_camera.natug;
+							}
+							m_rd.xwzcf(global::gtbbp.ljpln(83059) + pointCount.ToString() + global::gtbbp.ljpln(82992), value);
+							m_rd.xwzcf<SharpDX.Mathematics.Interop.RawColor4>(global::gtbbp.ljpln(83047) + pointCount.ToString() + global::gtbbp.ljpln(82992), gtatt.asgdw(light3D.natvb));
+							m_rd.xwzcf<SharpDX.Mathematics.Interop.RawColor4>(global::gtbbp.ljpln(83039) + pointCount.ToString() + global::gtbbp.ljpln(82992), gtatt.asgdw(light3D.natvc));
+							m_rd.xwzcf(global::gtbbp.ljpln(83892) + pointCount.ToString() + global::gtbbp.ljpln(82992), new SharpDX.Vector3((float)light3D.m_dAttn0, (float)light3D.m_dAttn1, (float)light3D.m_dAttn2));
+							pointCount++;
+						}
+					}
+				}
+			}
+			m_rd.xwzcf(global::gtbbp.ljpln(83883), directionalCount);
+			m_rd.xwzcf(global::gtbbp.ljpln(83869), pointCount);
+			// The counts are written before this call so the shader sees the arrays and their
+			// lengths together. The member fields are updated only after the upload.
+			m_rd.xwzbs();
+			this.m_iEnabledDirectionalLightCount = directionalCount;
+			this.m_iEnabledPointLightCount = pointCount;
+		}
+
+		internal void SetShaderSwitch(bool enabled)
+		{
+			if (this.m_rd == null || !this.m_rd.xwzbv())
+			{
+				return;
+			}
+			// The shader flag is the negation of enabled. Nothing is sent when there is no
+			// renderer or the engine check fails.
+			this.m_rd.xwzcf(global::gtbbp.ljpln(83853), !enabled);
+		}
+
+		/// <summary>
+		/// Returns eight corners centred on the origin: four at -depth/2 (top-left, top-right,
+		/// bottom-right, bottom-left), then the same four at +depth/2. With width 10, height 4 and
+		/// depth 6, the first corner is (-5, 2, -3).
+		/// </summary>
+		internal SharpDX.Vector3[] GetBoundingBoxCorners()
+		{
+			return new SharpDX.Vector3[]
+			{
+				new SharpDX.Vector3((float)(-this.lmtbs.m_dimensions.m_dWidth / 2.0), (float)(this.lmtbs.m_dimensions.m_dHeight / 2.0), (float)(-this.lmtbs.m_dimensions.m_dDepth / 2.0)),
+				new SharpDX.Vector3((float)(this.lmtbs.m_dimensions.m_dWidth / 2.0), (float)(this.lmtbs.m_dimensions.m_dHeight / 2.0), (float)(-this.lmtbs.m_dimensions.m_dDepth / 2.0)),
+				new SharpDX.Vector3((float)(this.lmtbs.m_dimensions.m_dWidth / 2.0), (float)(-this.lmtbs.m_dimensions.m_dHeight / 2.0), (float)(-this.lmtbs.m_dimensions.m_dDepth / 2.0)),
+				new SharpDX.Vector3((float)(-this.lmtbs.m_dimensions.m_dWidth / 2.0), (float)(-this.lmtbs.m_dimensions.m_dHeight / 2.0), (float)(-this.lmtbs.m_dimensions.m_dDepth / 2.0)),
+				new SharpDX.Vector3((float)(-this.lmtbs.m_dimensions.m_dWidth / 2.0), (float)(this.lmtbs.m_dimensions.m_dHeight / 2.0), (float)(this.lmtbs.m_dimensions.m_dDepth / 2.0)),
+				new SharpDX.Vector3((float)(this.lmtbs.m_dimensions.m_dWidth / 2.0), (float)(this.lmtbs.m_dimensions.m_dHeight / 2.0), (float)(this.lmtbs.m_dimensions.m_dDepth / 2.0)),
+				new SharpDX.Vector3((float)(this.lmtbs.m_dimensions.m_dWidth / 2.0), (float)(-this.lmtbs.m_dimensions.m_dHeight / 2.0), (float)(this.lmtbs.m_dimensions.m_dDepth / 2.0)),
+				new SharpDX.Vector3((float)(-this.lmtbs.m_dimensions.m_dWidth / 2.0), (float)(-this.lmtbs.m_dimensions.m_dHeight / 2.0), (float)(this.lmtbs.m_dimensions.m_dDepth / 2.0))
+			};
+		}
+
+		[Conditional("DRAW_DEBUG_OBJECTS")]
+		private void DrawDebugObjects()
+		{
+		}
+
+		/// <summary>
+		/// The marker is created, drawn and disposed in the same call, so it always follows the
+		/// current camera target. The cube size is 2 on each axis.
+		/// </summary>
+		private void RenderCameraTarget()
+		{
+			if (this.lmtbs.natyd == null)
+			{
+				this.lmtbs.natyd = this.m_rd.xwzfn(2f, 2f, 2f, new SharpDX.Vector3((float)this.lmtbs.m_camera.m_target.m_dX, (float)this.lmtbs.m_camera.m_target.m_dY, (float)this.lmtbs.m_camera.m_target.m_dZ), ColorRD.Red);
+			}
+			RDLight3DList lightList = LanneRen.CreateLightList(this.lmtbs);
+			this.m_rd.xwzig(lightList, this.lmtbs.m_camera.natug);
+			this.m_rd.xwziu(gtare.oghrl, this.lmtbs.m_camera.natue);
+			this.m_rd.xwziu(gtare.oghrm, this.lmtbs.m_camera.natuh);
+			this.m_rd.xwzdj(this.lmtbs.natyd);
+			this.m_rd.xwzcj();
+			this.lmtbs.natyd.Dispose();
+			this.lmtbs.natyd = null;
+		}
+
+		private void RefreshView3D()
+		{
+			if (m_view3D != null)
+			{
+				m_view3D.dgnex();
+			}
+		}
+
+		private void RenderWalls(bool frontWalls)
+		{
+			if (this.m_view3D.natwz == null || this.m_view3D.natwz.Count < 1)
+			{
+				return;
+			}
+			RDLight3DList lightList = LanneRen.CreateLightList(this.m_view3D);
+			this.m_rd.xwzig(lightList, this.m_view3D.m_camera.natug);
+			this.m_rd.xwzim(gtaqz.kexwd, true);
+			foreach (WallBase wallBase in this.m_view3D.natwz)
+			{
+				if (frontWalls)
+				{
+					// A wall is in front when its squared distance is less than the closest
+					// squared distance of the series bounding box. Fully transparent walls skip
+					// the first loop, but they still reach the second loop below.
+					if (wallBase.natza < this.m_view3D.m_fSeriesBoundingBoxClosestDistanceSq && !wallBase.m_bFullTransparent)
+					{
+						ibipo(wallBase);
+					}
+				}
+				else if (wallBase.natza >= this.m_view3D.m_fSeriesBoundingBoxClosestDistanceSq && !wallBase.m_bFullTransparent)
+				{
+					ibipo(wallBase);
+				}
+			}
+			// The view's default material and the lighting-off state are restored between the two
+			// loops, so the second loop draws without lighting.
+			this.m_rd.xwzih(this.m_view3D.natyp);
+			this.m_rd.xwzim(gtaqz.kexwd, false);
+			this.m_rd.xwzim(gtaqz.kexxd, ColorRD.Black.ivhfw());
+			using (List<WallBase>.Enumerator enumerator = this.m_view3D.natwz.GetEnumerator())
+			{
+				while (enumerator.MoveNext())
+				{
+					WallBase wall = enumerator.Current;
+					if (frontWalls)
+					{
+						if (wall.natza < this.m_view3D.m_fSeriesBoundingBoxClosestDistanceSq)
+						{
+							ibipp(wall);
+						}
+					}
+					else if (wall.natza >= this.m_view3D.m_fSeriesBoundingBoxClosestDistanceSq)
+					{
+						ibipp(wall);
+					}
+				}
+			}
+			this.m_rd.xwzcj();
+		}
+
+		private void RenderAnnotations3D(RectangleRD viewport)
+		{
+			List<Annotation3DBase> annotations = new List<Annotation3DBase>();
+			if (this.lmtbs == this.m_view3D)
+			{
+				int annotationCount = (this.m_view3D.m_listAnnotations != null) ? this.m_view3D.m_listAnnotations.Count : 0;
+				for (int i = 0; i < annotationCount; i++)
+				{
+					if (this.m_view3D.m_listAnnotations[i] != null)
+					{
+						this.m_view3D.m_listAnnotations[i].yyekc(this.m_view3D);
+					}
+					if (this.m_view3D.m_listAnnotations[i].m_bVisible)
+					{
+						annotations.Add(this.m_view3D.m_listAnnotations[i]);
+					}
+				}
+			}
+			else if (this.lmtbs == this.m_viewPie3D)
+			{
+				int annotationCount = (this.m_viewPie3D.m_listAnnotations != null) ? this.m_viewPie3D.m_listAnnotations.Count : 0;
+				for (int j = 0; j < annotationCount; j++)
+				{
+					if (this.m_viewPie3D.m_listAnnotations[j] != null)
+					{
+						this.m_viewPie3D.m_listAnnotations[j].yyekc(this.m_viewPie3D);
+					}
+					if (this.m_viewPie3D.m_listAnnotations[j].m_bVisible)
+					{
+						annotations.Add(this.m_viewPie3D.m_listAnnotations[j]);
+					}
+				}
+			}
+			else
+			{
+				this.ibikr(MessageSeverity.Warning, MessageType.DrawingOfImageFailed, viewport, global::gtbbp.ljpln(83965), null, false, null);
+				return;
+			}
+			View3DBase activeView;
+			if (this.lmtbs != this.m_view3D)
+			{
+				activeView = this.m_viewPie3D;
+			}
+			else
+			{
+				activeView = this.m_view3D;
+			}
+			View3DBase view = activeView;
+			List<gtatd> renderItems = new List<gtatd>();
+			foreach (Annotation3DBase annotation3DBase in annotations)
+			{
+				if (annotation3DBase != null)
+				{
+					annotation3DBase.yyekc(view);
+				}
+				// A selected annotation, or one with the crosshair forced on, has its cached
+				// crosshair cleared so it is rebuilt for this frame.
+				if (annotation3DBase.natjo == UserInteractiveObject.InteractionState.Selected || annotation3DBase.m_eTargetCrosshair == TargetCrossHair.On)
+				{
+					annotation3DBase.navef = null;
+				}
+				if (annotation3DBase.navfi[0])
+				{
+					annotation3DBase.qeljv();
+				}
+				this.m_rd.xwzic(RectangleRD.Empty);
+				if (annotation3DBase.m_eTargetCrosshair != TargetCrossHair.Off && annotation3DBase.m_targetCoordSystem == AnnotationTargetCoordinates.AxisValues)
+				{
+					if (annotation3DBase.navef == null)
+					{
+						annotation3DBase.wpahl();
+					}
+					if (annotation3DBase.m_eTargetCrosshair == TargetCrossHair.On || (annotation3DBase.m_eTargetCrosshair == TargetCrossHair.Auto && ((annotation3DBase.natjs && annotation3DBase.natjo == UserInteractiveObject.InteractionState.IdleOver) || annotation3DBase.natjo == UserInteractiveObject.InteractionState.Drag || annotation3DBase.natjo == UserInteractiveObject.InteractionState.Selected || annotation3DBase.natjo == UserInteractiveObject.InteractionState.Release)))
+					{
+						// The crosshair is drawn inside the view's own rectangle, then the
+						// viewport and camera projection are restored for the annotation drawing
+						// that follows.
+						RectangleRD viewRectangle = view.natog;
+						view.ysdal();
+						this.m_rd.xwzhs(false);
+						this.m_rd.qodnp(view.m_camera.natuo);
+						this.m_rd.xwziu(gtare.oghrv, SharpDX.Matrix.Identity);
+						this.m_rd.xwzim(gtaqz.kexvo, true);
+						this.m_rd.xwzjw(viewRectangle);
+						this.m_rd.xwzdk(annotation3DBase.navef);
+						this.m_rd.xwzjw(viewport);
+						view.ysdal();
+						this.m_rd.qodnp(view.m_camera.natuo);
+						this.m_rd.xwzal();
+					}
+				}
+				this.ibiit(annotation3DBase, renderItems);
+			}
+			// All annotation items are drawn in one batch after the loop and then disposed, so
+			// none of them outlive this frame.
+			this.m_rd.xwzdb(renderItems, false);
+			ExtensionsClass.DisposeAllAndClear<gtatd>(renderItems);
+			this.m_rd.xwzim(gtaqz.kexvo, false);
+		}
+	}
+}

@@ -1,0 +1,921 @@
+using Microsoft.Win32;
+using System;
+using System.Buffers;
+using System.Collections.Generic;
+using System.Diagnostics.CodeAnalysis;
+using System.Diagnostics.Contracts;
+using System.Drawing;
+using System.Drawing.Drawing2D;
+using System.Drawing.Imaging;
+using System.Linq;
+using System.Runtime.Versioning;
+using System.Windows.Forms;
+using System.Xml.Serialization;
+using ElvaRo.WinForms.Charting;
+using ElvaRo.WinForms.Charting.ChartBoxes;
+using ElvaRo.WinForms.Charting.Themes;
+using ElvaRo.WinForms.Charting.Markers;
+using ElvaRo.WinForms.Charting.Titles;
+using ElvaRo.WinForms.Charting.ColorMappers;
+using ElvaRo.WinForms.Charting.Views;
+using ElvaRo.WinForms.Charting.Pies;
+using ElvaRo.WinForms.Charting.Pies.Contributions;
+using ElvaRo.WinForms.Charting.Pies.Legends;
+using ElvaRo.WinForms.Charting.Pies.Titles;
+using ElvaRo.WinForms.Charting.SpiderCharts;
+using ElvaRo.WinForms.Charting.Annotations;
+using ElvaRo.WinForms.Charting.Series2D;
+using ElvaRo.WinForms.Charting.Series3D;
+using ElvaRo.WinForms.Charting.Decorations;
+using ElvaRo.WinForms.Charting.Axes;
+using ElvaRo.WinForms.Charting.ErrorBars;
+using ElvaRo.WinForms.Charting.Highlights;
+using ElvaRo.WinForms.Charting.Legends;
+using ElvaRo.WinForms.Charting.Legends.Symbols;
+using ElvaRo.WinForms.Charting.Views.View3D;
+using ElvaRo.WinForms.Charting.Views.View3D.Lights3D;
+using ElvaRo.WinForms.Charting.Indicators;
+using ElvaRo.WinForms.Charting.PolarGraphs;
+using ElvaRo.WinForms.Charting.Peaks;
+using ElvaRo.WinForms.Charting.CircularGauges;
+using ElvaRo.WinForms.Charting.LinearGauges;
+using ElvaRo.WinForms.Charting.LinearGauges.Markers;
+using ElvaRo.WinForms.Charting.Maps;
+using ElvaRo.WinForms.Utils;
+using ElvaRo.RenderingDefinitions;
+using ElvaRo.RenderingEngine;
+using ElvaRo.RenderingEngine.ObjectRenderings.BitmapOrAnimationData;
+using ElvaRo.RenderingEngine.ObjectRenderings.TextRendering;
+using ElvaRo.RenderingEngine.ObjectRenderings.Markers;
+using ElvaRo.RenderingEngine.ObjectRenderings.AnimationRenderings;
+using ElvaRo.RenderingEngine.ObjectRenderings.CursorHitTests;
+using ElvaRo.RenderingEngine.ObjectRenderings.Highlights;
+using ElvaRo.RenderingEngine.ObjectRenderings.Antialiasings;
+using ElvaRo.RenderingEngine.ObjectRenderings.Series.Trace2Ds;
+using ElvaRo.RenderingEngine.ObjectRenderings.Series.Trace2Ds.Horizontal;
+using ElvaRo.RenderingEngine.ObjectRenderings.Series.Trace2Ds.Vertical;
+using ElvaRo.RenderingEngine.ObjectRenderings.Series.Trace2Ds.Base;
+using ElvaRo.RenderingEngine.ObjectRenderings.Series.Trace2Ds.WCircleSectors;
+using ElvaRo.RenderingEngine.ObjectRenderings.Series.Trace2Ds.WContourGrids;
+using ElvaRo.RenderingEngine.ObjectRenderings.Series.Trace2Ds.WHeatMaps;
+using ElvaRo.RenderingEngine.ObjectRenderings.Series.Trace2Ds.WLinearGauges;
+using ElvaRo.RenderingEngine.ObjectRenderings.Series.Trace2Ds.WMeshs;
+using ElvaRo.RenderingEngine.ObjectRenderings.Series.Trace2Ds.WPolarGraphs;
+using ElvaRo.RenderingEngine.ObjectRenderings.Series.Trace2Ds.WSpiderWeb;
+using ElvaRo.RenderingEngine.ObjectRenderings.Series.Trace3Ds;
+using ElvaRo.RenderingEngine.ObjectRenderings.Series.FillGridObjects;
+using ElvaRo.RenderingEngine.ObjectRenderings.Series.LineObjects;
+using ElvaRo.RenderingEngine.ObjectRenderings.Series.PointLineSeries3Ds;
+using ElvaRo.RenderingEngine.ObjectRenderings.Series.PointObjects;
+using ElvaRo.RenderingEngine.ObjectRenderings.Series.RainbowWires;
+using ElvaRo.RenderingEngine.ObjectRenderings.Series.Reorderables;
+using ElvaRo.RenderingEngine.ObjectRenderings.Series.Texts;
+using ElvaRo.RenderingEngine.ObjectRenderings.Series.TexturedTriangleStrips;
+using ElvaRo.RenderingEngine.ObjectRenderings.Series.TitlesAndLegends;
+using ElvaRo.RenderingEngine.ObjectRenderings.Series.BoxObjects;
+using ElvaRo.RenderingEngine.ObjectRenderings.Series.Candlestick;
+using ElvaRo.RenderingEngine.ObjectRenderings.Series.VectorFields;
+using ElvaRo.RenderingEngine.ObjectRenderings.Series.Ohlc;
+using ElvaRo.RenderingEngine.ObjectRenderings.OutputRectangles;
+using ElvaRo.RenderingEngine.ObjectRenderings.Pies;
+using ElvaRo.RenderingEngine.ObjectRenderings.Lights;
+using ElvaRo.WinForms.Charting.Maps.MapData;
+using ElvaRo.WinForms.Charting.Waterfalls;
+using ElvaRo.RenderingEngine.Utils;
+using ElvaRo.RenderingEngine.Interfaces;
+using ElvaRo.WinForms.Charting.Events;
+using ElvaRo.RenderingEngine.ObjectRenderings.Chordgraphs;
+using ElvaRo.RenderingEngine.ObjectRenderings.Bins;
+using ElvaRo.WinForms.Charting.DataGrid;
+
+namespace ElvaRo.WinForms.Charting;
+
+public sealed partial class LanneRen : UserControl, IChartNode, IChartNodeInt, IDisposable
+{
+        /// <summary>
+        /// Draws one 3D surface series in order: fill, wireframe, contours with labels, then the
+        /// title. Title texts are returned for the caller to draw later.
+        /// </summary>
+        private void ibipv(SurfaceSeries3DBase series, out List<gtatd> titleTexts)
+        {
+            // Always non-null. The list stays empty when the series or its title is hidden.
+            titleTexts = new List<gtatd>();
+            bool directX11 = m_rd.xwzbv();
+            if (series.m_bVisible)
+            {
+                // If any of the three axes is missing, the geometry is marked for rebuilding.
+                if (series.natwa == null || series.natwb == null || series.natwc == null)
+                {
+                    series.natsc = true;
+                }
+                // Rebuild when marked, or when a fill is wanted but no fill object exists yet.
+                // NoFill with a missing fill object does not force a rebuild.
+                if (series.natsc || (series.nauoh == null && series.m_fillStyle != SurfaceFillStyle.NoFill))
+                {
+                    series.yyekc(m_view3D);
+                    series.ycqvi();
+                    // Emptying the cached title size makes the title be measured again after a
+                    // rebuild.
+                    series.m_title.natzp = RectangleRD.Empty;
+                }
+                // The light list is fetched even when lighting is suppressed, because the thin
+                // wireframe path below may still use it.
+                RDLight3DList light3DList = ibios(m_view3D);
+                RenderingEngineBase.pogrb material = series.m_material.natti;
+                bool highlighted = series.IsHighlighted();
+                if (highlighted)
+                {
+                    ColorRD color;
+                    // Blink takes the shared lmtby colour and advances lmtcq on every highlighted
+                    // draw. Any other highlight mode uses the default highlight gradient colour.
+                    if (series.m_mouseHighlight == Highlight.Blink)
+                    {
+                        series.natjj = true;
+                        lmtcq++;
+                        color = lmtby;
+                    }
+                    else
+                    {
+                        series.natjj = true;
+                        color = gtawl.cwndp(DefaultColors.SimpleHighlightGradient);
+                    }
+                    // Only the diffuse colour is tinted for highlighting. Ambient and specular
+                    // stay as the material has them.
+                    material.cwyhm = material.cwyhm.ivhfx(color, 50.0);
+                }
+                else
+                {
+                    // natjj stays true only while the series is highlighted. It is cleared on
+                    // every draw without highlight.
+                    series.natjj = false;
+                }
+                // The view material is the default for every pass. Only the bitmap branch switches
+                // away from it, and it restores it afterwards.
+                m_rd.xwzih(m_view3D.natyp);
+                if (directX11)
+                {
+                    m_rd.xwzcf("AmbientColor", gtatt.asgdw(material.cwyhl));
+                    m_rd.xwzcf("DiffuseColor", gtatt.asgdw(material.cwyhm));
+                    m_rd.xwzcf("SpecularColor", gtatt.asgdw(material.cwyho));
+                    m_rd.xwzcf("SpecularExponent", material.cwyhn);
+                    // These centre the surface on the origin. For example, width 200 gives an
+                    // xOffset of -100, and height and depth follow the same rule.
+                    m_rd.xwzcf("xOffset", (float)(-m_view3D.m_dimensions.m_dWidth / 2.0));
+                    m_rd.xwzcf("yOffset", (float)(-m_view3D.m_dimensions.m_dHeight / 2.0));
+                    m_rd.xwzcf("zOffset", (float)(-m_view3D.m_dimensions.m_dDepth / 2.0));
+                    m_rd.xwzcf("fOldLighting", lmtji ? 1 : 0);
+                    // Starts each series at 0. Branches that need another normals mode set it
+                    // themselves, and the end of the method puts 0 back.
+                    m_rd.xwzcf("CalculateSurfaceNormalsOption", 0);
+                    m_rd.xwzbs();
+                }
+                bool showContours = series.ksoht();
+                bool coloredContours = series.ksohu();
+                bool paletteContours = series.ksohw();
+                // Zone height in world units, which is the axis range scaled to the view height.
+                // For example, with view height 100, m_dFastContourZoneRange 10 and natwb spanning
+                // 0 to 50, the result is 100 * 10 / 50 = 20. The shader branches below then pass
+                // half of it, 10, as SpecularExponent.
+                double fastContourZoneHeight = m_view3D.m_dimensions.m_dHeight * series.m_dFastContourZoneRange / (series.natwb.m_dMaximum - series.natwb.m_dMinimum);
+                ibiqe(series);
+                // With suppressed lighting, a null list is passed in place of the scene lights.
+                if (!series.m_bSuppressLighting)
+                {
+                    m_rd.xwzig(light3DList, m_view3D.m_camera.natug);
+                }
+                else
+                {
+                    m_rd.xwzig(null, m_view3D.m_camera.natug);
+                }
+                m_rd.xwzim(gtaqz.kexwd, val: true);
+                bool switchBlendParamsToDefault = false;
+                // nauoh is passed as a one-element array. ibiom may set
+                // switchBlendParamsToDefault, and that flag later decides whether xwzkd runs.
+                ibiom(series, ref switchBlendParamsToDefault, new gtanv[1] { series.nauoh }, false);
+                // The fill pass also runs for NoFill when contours are shown, so the NoFill branch
+                // below can only be reached with contours on.
+                if (showContours || series.m_fillStyle != SurfaceFillStyle.NoFill)
+                {
+                    if (series.m_fillStyle == SurfaceFillStyle.Bitmap)
+                    {
+                        // Without DirectX 11, or without an image, the Bitmap style draws no fill
+                        // at all. The other fill styles fall back to a plain xwzdj draw of nauoh.
+                        if (series.m_bitmapFill != null && series.m_bitmapFill.m_image != null && directX11)
+                        {
+                            m_rd.xwzbw("LightPointSCe_UVInGrid");
+                            ibipq(series.m_palette);
+                            // In the shader fill branches, SpecularColor and SpecularExponent are
+                            // overwritten with naupd and half the zone height. The material values
+                            // set before are replaced for these passes.
+                            m_rd.xwzcf("SpecularColor", gtatt.asgdw(series.naupd));
+                            m_rd.xwzcf("SpecularExponent", (float)(fastContourZoneHeight / 2.0));
+                            if (!showContours)
+                            {
+                                m_rd.xwzcf("OptionsSCeFC", 16);
+                            }
+                            else if (showContours && !paletteContours)
+                            {
+                                m_rd.xwzcf("OptionsSCeFC", 17);
+                            }
+                            else
+                            {
+                                m_rd.xwzcf("OptionsSCeFC", 18);
+                            }
+                            m_rd.xwzcf("CalculateSurfaceNormalsOption", 1);
+                            m_rd.xwzcf("ColorSaturation", (float)(series.m_dColorSaturation / 100.0));
+                            BitmapFill3D bitmapFill = series.m_bitmapFill;
+                            // A negative natip means no texture has been made yet. The texture is
+                            // also rebuilt whenever xwzfe(natip) returns true, and the new handle
+                            // is kept on the fill.
+                            if (bitmapFill.natip < 0 || m_rd.xwzfe(bitmapFill.natip))
+                            {
+                                bitmapFill.natip = m_rd.xwzbp(bitmapFill.natiq, bitmapFill.m_iImageAlpha);
+                            }
+                            m_rd.xwzby("SpecularTexture", bitmapFill.natip);
+                            m_rd.xwzbs();
+                            // Bitmap fill alone switches to the series material here. It must be
+                            // switched back to the view material afterwards, or later draws keep
+                            // it.
+                            m_rd.xwzih(material);
+                            // All three address modes are set the same way for sampler slot 0,
+                            // which the bitmap texture uses.
+                            m_rd.xwzip(0, SamplerState.AddressU, gtard.uoavw);
+                            m_rd.xwzip(0, SamplerState.AddressV, gtard.uoavw);
+                            m_rd.xwzip(0, SamplerState.AddressW, gtard.uoavw);
+                            // Antialiasing selects linear filtering. Without it, filtering is
+                            // None, so texels show unsmoothed.
+                            if (bitmapFill.m_bAntialias)
+                            {
+                                m_rd.xwzip(0, SamplerState.MinFilter, TextureFilter.Linear);
+                                m_rd.xwzip(0, SamplerState.MagFilter, TextureFilter.Linear);
+                            }
+                            else
+                            {
+                                m_rd.xwzip(0, SamplerState.MinFilter, TextureFilter.None);
+                                m_rd.xwzip(0, SamplerState.MagFilter, TextureFilter.None);
+                            }
+                            m_rd.xwzbq();
+                            m_rd.xwzbr(0);
+                            ibipu(series);
+                            if (!m_rd.xwzdo(series.nauoh))
+                            {
+                                m_rd.xwzdj(series.nauoh);
+                            }
+                            m_rd.xwzbu();
+                            m_rd.xwzbt();
+                            // Unbinds the texture and sampler slot 0, then restores the view
+                            // material, so later passes do not sample this bitmap.
+                            m_rd.xwzby("SpecularTexture", -1);
+                            m_rd.xwzis(0, -1);
+                            m_rd.xwzih(m_view3D.natyp);
+                        }
+                    }
+                    else if (series.m_fillStyle == SurfaceFillStyle.Toned)
+                    {
+                        if (directX11)
+                        {
+                            m_rd.xwzbw("LightPointSCe_UVInGrid");
+                            m_rd.xwzcf("ReflectedVectorInHG", gtatt.asgdw(series.naufy));
+                            m_rd.xwzcf("SpecularColor", gtatt.asgdw(series.naupd));
+                            m_rd.xwzcf("SpecularExponent", (float)(fastContourZoneHeight / 2.0));
+                            ibipq(series.m_palette);
+                            m_rd.xwzcf("ColorSaturation", (float)(series.m_dColorSaturation / 100.0));
+                            // Contours change the option here only when the palette has steps.
+                            // With an empty palette, option 7 is used even if contours were asked
+                            // for.
+                            if (showContours && 0 < series.m_palette.natmd.Count)
+                            {
+                                if (!paletteContours)
+                                {
+                                    m_rd.xwzcf("OptionsSCeFC", 8);
+                                }
+                                else
+                                {
+                                    m_rd.xwzcf("OptionsSCeFC", 9);
+                                }
+                            }
+                            else
+                            {
+                                m_rd.xwzcf("OptionsSCeFC", 7);
+                            }
+                            m_rd.xwzbs();
+                            m_rd.xwzbq();
+                            m_rd.xwzbr(0);
+                            ibipu(series);
+                            if (!m_rd.xwzdo(series.nauoh))
+                            {
+                                m_rd.xwzdj(series.nauoh);
+                            }
+                            m_rd.xwzbu();
+                            m_rd.xwzbt();
+                        }
+                        else if (!m_rd.xwzdo(series.nauoh))
+                        {
+                            m_rd.xwzdj(series.nauoh);
+                        }
+                    }
+                    else if (series.m_fillStyle == SurfaceFillStyle.FromSurfacePoints)
+                    {
+                        if (directX11)
+                        {
+                            m_rd.xwzbw("LightPointSCe_UVInGrid");
+                            ibipq(series.m_palette);
+                            m_rd.xwzcf("SpecularColor", gtatt.asgdw(series.naupd));
+                            m_rd.xwzcf("SpecularExponent", (float)(fastContourZoneHeight / 2.0));
+                            if (showContours)
+                            {
+                                if (!paletteContours)
+                                {
+                                    m_rd.xwzcf("OptionsSCeFC", 5);
+                                }
+                                else
+                                {
+                                    m_rd.xwzcf("OptionsSCeFC", 6);
+                                }
+                            }
+                            else
+                            {
+                                m_rd.xwzcf("OptionsSCeFC", 4);
+                            }
+                            m_rd.xwzcf("ColorSaturation", (float)(series.m_dColorSaturation / 100.0));
+                            m_rd.xwzbs();
+                            m_rd.xwzbq();
+                            m_rd.xwzbr(0);
+                            ibipu(series);
+                            if (!m_rd.xwzdo(series.nauoh))
+                            {
+                                m_rd.xwzdj(series.nauoh);
+                            }
+                            m_rd.xwzbu();
+                            m_rd.xwzbt();
+                        }
+                        else if (!m_rd.xwzdo(series.nauoh))
+                        {
+                            m_rd.xwzdj(series.nauoh);
+                        }
+                    }
+                    else if (series.m_fillStyle == SurfaceFillStyle.PalettedByY)
+                    {
+                        if (directX11)
+                        {
+                            m_rd.xwzbw("LightPointSCe_UVInGrid");
+                            ibipq(series.m_palette);
+                            m_rd.xwzcf("SpecularColor", gtatt.asgdw(series.naupd));
+                            m_rd.xwzcf("SpecularExponent", (float)(fastContourZoneHeight / 2.0));
+                            // With an empty palette, option 1 is used, the same code NoFill uses
+                            // without contours. The palette type is checked only when steps exist.
+                            if (series.m_palette.natmd.Count <= 0)
+                            {
+                                m_rd.xwzcf("OptionsSCeFC", 1);
+                            }
+                            else if (series.m_palette.m_type == SurfacePaletteType.Continuous)
+                            {
+                                if (!showContours)
+                                {
+                                    m_rd.xwzcf("OptionsSCeFC", 10);
+                                }
+                                else if (showContours && !paletteContours)
+                                {
+                                    m_rd.xwzcf("OptionsSCeFC", 11);
+                                }
+                                else
+                                {
+                                    m_rd.xwzcf("OptionsSCeFC", 12);
+                                }
+                            }
+                            else if (!showContours)
+                            {
+                                m_rd.xwzcf("OptionsSCeFC", 13);
+                            }
+                            else if (showContours && !paletteContours)
+                            {
+                                m_rd.xwzcf("OptionsSCeFC", 14);
+                            }
+                            else
+                            {
+                                m_rd.xwzcf("OptionsSCeFC", 15);
+                            }
+                            m_rd.xwzcf("ColorSaturation", (float)(series.m_dColorSaturation / 100.0));
+                            m_rd.xwzbs();
+                            m_rd.xwzbq();
+                            m_rd.xwzbr(0);
+                            ibipu(series);
+                            if (!m_rd.xwzdo(series.nauoh))
+                            {
+                                m_rd.xwzdj(series.nauoh);
+                            }
+                            m_rd.xwzbu();
+                            m_rd.xwzbt();
+                        }
+                        else if (!m_rd.xwzdo(series.nauoh))
+                        {
+                            m_rd.xwzdj(series.nauoh);
+                        }
+                    }
+                    else if (series.m_fillStyle == SurfaceFillStyle.PalettedByValue)
+                    {
+                        if (directX11)
+                        {
+                            m_rd.xwzbw("LightPointSCe_UVInGrid");
+                            ibipq(series.m_palette);
+                            m_rd.xwzcf("SpecularColor", gtatt.asgdw(series.naupd));
+                            m_rd.xwzcf("SpecularExponent", (float)(fastContourZoneHeight / 2.0));
+                            // Same option table as PalettedByY. The only difference is
+                            // CalculateSurfaceNormalsOption 3.
+                            m_rd.xwzcf("CalculateSurfaceNormalsOption", 3);
+                            if (series.m_palette.natmd.Count <= 0)
+                            {
+                                m_rd.xwzcf("OptionsSCeFC", 1);
+                            }
+                            else if (series.m_palette.m_type == SurfacePaletteType.Continuous)
+                            {
+                                if (!showContours)
+                                {
+                                    m_rd.xwzcf("OptionsSCeFC", 10);
+                                }
+                                else if (showContours && !paletteContours)
+                                {
+                                    m_rd.xwzcf("OptionsSCeFC", 11);
+                                }
+                                else
+                                {
+                                    m_rd.xwzcf("OptionsSCeFC", 12);
+                                }
+                            }
+                            else if (!showContours)
+                            {
+                                m_rd.xwzcf("OptionsSCeFC", 13);
+                            }
+                            else if (showContours && !paletteContours)
+                            {
+                                m_rd.xwzcf("OptionsSCeFC", 14);
+                            }
+                            else
+                            {
+                                m_rd.xwzcf("OptionsSCeFC", 15);
+                            }
+                            m_rd.xwzcf("ColorSaturation", (float)(series.m_dColorSaturation / 100.0));
+                            m_rd.xwzbs();
+                            m_rd.xwzbq();
+                            m_rd.xwzbr(0);
+                            ibipu(series);
+                            if (!m_rd.xwzdo(series.nauoh))
+                            {
+                                m_rd.xwzdj(series.nauoh);
+                            }
+                            m_rd.xwzbu();
+                            m_rd.xwzbt();
+                        }
+                        else if (!m_rd.xwzdo(series.nauoh))
+                        {
+                            m_rd.xwzdj(series.nauoh);
+                        }
+                    }
+                    else if (series.m_fillStyle == SurfaceFillStyle.NoFill)
+                    {
+                        if (directX11)
+                        {
+                            m_rd.xwzbw("LightPointSCe_UVInGrid");
+                            ibipq(series.m_palette);
+                            m_rd.xwzcf("SpecularColor", gtatt.asgdw(series.naupd));
+                            m_rd.xwzcf("SpecularExponent", (float)(fastContourZoneHeight / 2.0));
+                            if (!showContours)
+                            {
+                                m_rd.xwzcf("OptionsSCeFC", 1);
+                            }
+                            else if (showContours && !paletteContours)
+                            {
+                                m_rd.xwzcf("OptionsSCeFC", 2);
+                            }
+                            else
+                            {
+                                m_rd.xwzcf("OptionsSCeFC", 3);
+                            }
+                            m_rd.xwzcf("ColorSaturation", (float)(series.m_dColorSaturation / 100.0));
+                            m_rd.xwzbs();
+                            m_rd.xwzbq();
+                            m_rd.xwzbr(0);
+                            ibipu(series);
+                            if (!m_rd.xwzdo(series.nauoh))
+                            {
+                                m_rd.xwzdj(series.nauoh);
+                            }
+                            m_rd.xwzbu();
+                            m_rd.xwzbt();
+                        }
+                        else if (!m_rd.xwzdo(series.nauoh))
+                        {
+                            m_rd.xwzdj(series.nauoh);
+                        }
+                    }
+                }
+                ibion(switchBlendParamsToDefault);
+                // Set again after the fill passes and ibion, before any wireframe pass.
+                m_rd.xwzim(gtaqz.kexwd, val: true);
+                // The four wireframe kinds are exclusive, and the first test that holds wins. In
+                // each, lines wider than 1.0 with ksohs() go through the shader with
+                // WireThickness. All other lines take the plain draw.
+                if (ibiqh(series))
+                {
+                    if (series.m_lineStyleWireframe.m_dWidth > 1.0 && series.ksohs())
+                    {
+                        // A thick wireframe without DirectX 11 is not drawn at all. There is no
+                        // plain-line fallback in this branch.
+                        if (directX11)
+                        {
+                            m_rd.xwzbw("LightPointSCe_UVInGrid");
+                            m_rd.xwzcf("OptionsSCeFC", 19);
+                            m_rd.xwzcf("CalculateSurfaceNormalsOption", 2);
+                            m_rd.xwzcf("WireThickness", (float)series.m_lineStyleWireframe.m_dWidth);
+                            m_rd.xwzcf("WireColor", gtatt.asgdw(series.m_lineStyleWireframe.natja));
+                            // Both camera matrices must be in place before any wire or contour
+                            // draw. Every draw path sets them again rather than relying on an
+                            // earlier pass.
+                            m_rd.xwziu(gtare.oghrl, m_view3D.m_camera.natue);
+                            m_rd.xwziu(gtare.oghrm, m_view3D.m_camera.natuh);
+                            m_rd.xwzbs();
+                            // techf is set only around this draw and replaced by techg straight
+                            // after, so nauov never leaves techf active for later passes.
+                            if (series.nauov)
+                            {
+                                m_rd.xwzim(gtaqz.kexvo, gtarj.techf);
+                            }
+                            ibiqn(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
+                            m_rd.xwzbq();
+                            m_rd.xwzbr(0);
+                            ibipu(series);
+                            if (series.nauot != null)
+                            {
+                                m_rd.xwzdq(series.nauoi, series.nauou);
+                            }
+                            else
+                            {
+                                m_rd.xwzdj(series.nauoi);
+                            }
+                            m_rd.xwzbu();
+                            m_rd.xwzbt();
+                            if (series.nauov)
+                            {
+                                m_rd.xwzim(gtaqz.kexvo, gtarj.techg);
+                            }
+                        }
+                    }
+                    else
+                    {
+                        m_rd.xwziu(gtare.oghrl, m_view3D.m_camera.natue);
+                        m_rd.xwziu(gtare.oghrm, m_view3D.m_camera.natuh);
+                        if (series.nauov)
+                        {
+                            m_rd.xwzim(gtaqz.kexvo, gtarj.techf);
+                        }
+                        ibiqn(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
+                        ibipu(series);
+                        if (series.nauot != null)
+                        {
+                            m_rd.xwzdq(series.nauoi, series.nauou);
+                        }
+                        else
+                        {
+                            m_rd.xwzdj(series.nauoi);
+                        }
+                        if (series.nauov)
+                        {
+                            m_rd.xwzim(gtaqz.kexvo, gtarj.techg);
+                        }
+                    }
+                }
+                else if (ibiqi(series))
+                {
+                    if (series.m_lineStyleWireframe.m_dWidth > 1.0 && series.ksohs())
+                    {
+                        if (directX11)
+                        {
+                            m_rd.xwzbw("LightPointSCe_UVInGrid");
+                            // Unlike option 19 above, no WireColor is set here. The shader keeps
+                            // whatever value was set last.
+                            m_rd.xwzcf("OptionsSCeFC", 20);
+                            m_rd.xwzcf("CalculateSurfaceNormalsOption", 2);
+                            m_rd.xwzcf("WireThickness", (float)series.m_lineStyleWireframe.m_dWidth);
+                            m_rd.xwziu(gtare.oghrl, m_view3D.m_camera.natue);
+                            m_rd.xwziu(gtare.oghrm, m_view3D.m_camera.natuh);
+                            m_rd.xwzbs();
+                            if (series.nauov)
+                            {
+                                m_rd.xwzim(gtaqz.kexvo, gtarj.techf);
+                            }
+                            ibiqn(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
+                            m_rd.xwzbq();
+                            m_rd.xwzbr(0);
+                            ibipu(series);
+                            if (series.nauot != null)
+                            {
+                                m_rd.xwzdq(series.nauoi, series.nauou);
+                            }
+                            else
+                            {
+                                m_rd.xwzdj(series.nauoi);
+                            }
+                            m_rd.xwzbu();
+                            m_rd.xwzbt();
+                            if (series.nauov)
+                            {
+                                m_rd.xwzim(gtaqz.kexvo, gtarj.techg);
+                            }
+                        }
+                    }
+                    else
+                    {
+                        // The thin path for this kind puts the scene lights back unless lighting
+                        // is suppressed. The fill passes may have run with other settings.
+                        if (!series.m_bSuppressLighting)
+                        {
+                            m_rd.xwzig(light3DList, m_view3D.m_camera.natug);
+                        }
+                        m_rd.xwziu(gtare.oghrl, m_view3D.m_camera.natue);
+                        m_rd.xwziu(gtare.oghrm, m_view3D.m_camera.natuh);
+                        if (series.nauov)
+                        {
+                            m_rd.xwzim(gtaqz.kexvo, gtarj.techf);
+                        }
+                        ibiqn(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
+                        ibipu(series);
+                        if (series.nauot != null)
+                        {
+                            m_rd.xwzdq(series.nauoi, series.nauou);
+                        }
+                        else
+                        {
+                            m_rd.xwzdj(series.nauoi);
+                        }
+                        if (series.nauov)
+                        {
+                            m_rd.xwzim(gtaqz.kexvo, gtarj.techg);
+                        }
+                    }
+                }
+                else if (ibiqj(series))
+                {
+                    if (directX11)
+                    {
+                        m_rd.xwzbw("LightPointSCe_UVInGrid");
+                        if (series.m_lineStyleWireframe.m_dWidth > 1.0 && series.ksohs())
+                        {
+                            // Palette-coloured wire uses option 21 for a continuous palette and 22
+                            // for any other type.
+                            if (series.m_palette.m_type == SurfacePaletteType.Continuous)
+                            {
+                                m_rd.xwzcf("OptionsSCeFC", 21);
+                            }
+                            else
+                            {
+                                m_rd.xwzcf("OptionsSCeFC", 22);
+                            }
+                            m_rd.xwzcf("CalculateSurfaceNormalsOption", 2);
+                            m_rd.xwzcf("WireThickness", (float)series.m_lineStyleWireframe.m_dWidth);
+                            m_rd.xwzcf("WireColor", gtatt.asgdw(series.m_lineStyleWireframe.natja));
+                        }
+                        else
+                        {
+                            // Thin palette wire uses the same option codes as the palette fills
+                            // without contours: 10 for continuous, 13 otherwise.
+                            m_rd.xwzcf("ColorSaturation", (float)(series.m_dColorSaturation / 100.0));
+                            m_rd.xwzcf("CalculateSurfaceNormalsOption", 0);
+                            if (series.m_palette.m_type == SurfacePaletteType.Continuous)
+                            {
+                                m_rd.xwzcf("OptionsSCeFC", 10);
+                            }
+                            else
+                            {
+                                m_rd.xwzcf("OptionsSCeFC", 13);
+                            }
+                        }
+                        ibipr(series);
+                        m_rd.xwziu(gtare.oghrl, m_view3D.m_camera.natue);
+                        m_rd.xwziu(gtare.oghrm, m_view3D.m_camera.natuh);
+                        if (series.nauov)
+                        {
+                            m_rd.xwzim(gtaqz.kexvo, gtarj.techf);
+                        }
+                        ibiqn(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
+                        m_rd.xwzbs();
+                        m_rd.xwzbq();
+                        m_rd.xwzbr(0);
+                        ibipu(series);
+                        if (series.nauot != null)
+                        {
+                            m_rd.xwzdq(series.nauoi, series.nauou);
+                        }
+                        else
+                        {
+                            m_rd.xwzdj(series.nauoi);
+                        }
+                        m_rd.xwzbu();
+                        m_rd.xwzbt();
+                        if (series.nauov)
+                        {
+                            m_rd.xwzim(gtaqz.kexvo, gtarj.techg);
+                        }
+                    }
+                    else
+                    {
+                        ibipu(series);
+                        if (series.nauot != null)
+                        {
+                            m_rd.xwzdq(series.nauoi, series.nauou);
+                        }
+                        else
+                        {
+                            m_rd.xwzdj(series.nauoi);
+                        }
+                    }
+                }
+                else if (ibiqk(series))
+                {
+                    if (directX11)
+                    {
+                        m_rd.xwzbw("LightPointSCe_UVInGrid");
+                        if (series.m_lineStyleWireframe.m_dWidth > 1.0 && series.ksohs())
+                        {
+                            if (series.m_palette.m_type == SurfacePaletteType.Continuous)
+                            {
+                                m_rd.xwzcf("OptionsSCeFC", 21);
+                            }
+                            else
+                            {
+                                m_rd.xwzcf("OptionsSCeFC", 22);
+                            }
+                            // Thick lines of this kind use normals option 4. Thin lines use 5 with
+                            // LineOptimization.Simple and 3 otherwise.
+                            m_rd.xwzcf("CalculateSurfaceNormalsOption", 4);
+                            m_rd.xwzcf("WireThickness", (float)series.m_lineStyleWireframe.m_dWidth);
+                            m_rd.xwzcf("WireColor", gtatt.asgdw(series.m_lineStyleWireframe.natja));
+                        }
+                        else
+                        {
+                            m_rd.xwzcf("ColorSaturation", (float)(series.m_dColorSaturation / 100.0));
+                            if (series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.Simple)
+                            {
+                                m_rd.xwzcf("CalculateSurfaceNormalsOption", 5);
+                            }
+                            else
+                            {
+                                m_rd.xwzcf("CalculateSurfaceNormalsOption", 3);
+                            }
+                            if (series.m_palette.m_type == SurfacePaletteType.Continuous)
+                            {
+                                m_rd.xwzcf("OptionsSCeFC", 10);
+                            }
+                            else
+                            {
+                                m_rd.xwzcf("OptionsSCeFC", 13);
+                            }
+                        }
+                        ibipr(series);
+                        m_rd.xwziu(gtare.oghrl, m_view3D.m_camera.natue);
+                        m_rd.xwziu(gtare.oghrm, m_view3D.m_camera.natuh);
+                        if (series.nauov)
+                        {
+                            m_rd.xwzim(gtaqz.kexvo, gtarj.techf);
+                        }
+                        ibiqn(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
+                        m_rd.xwzbs();
+                        m_rd.xwzbq();
+                        m_rd.xwzbr(0);
+                        ibipu(series);
+                        if (series.nauot != null)
+                        {
+                            m_rd.xwzdq(series.nauoi, series.nauou);
+                        }
+                        else
+                        {
+                            m_rd.xwzdj(series.nauoi);
+                        }
+                        m_rd.xwzbu();
+                        m_rd.xwzbt();
+                        if (series.nauov)
+                        {
+                            m_rd.xwzim(gtaqz.kexvo, gtarj.techg);
+                        }
+                    }
+                    else
+                    {
+                        ibiqn(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
+                        ibipu(series);
+                        if (series.nauot != null)
+                        {
+                            m_rd.xwzdq(series.nauoi, series.nauou);
+                        }
+                        else
+                        {
+                            m_rd.xwzdj(series.nauoi);
+                        }
+                    }
+                }
+                // The wireframe paths set ibiqn from the line optimisation. This puts it back to
+                // true for the passes that follow.
+                ibiqn(val: true);
+                if (switchBlendParamsToDefault)
+                {
+                    m_rd.xwzkd();
+                }
+                // Contours draw only when contour objects exist and at least one of the three
+                // contour flags is on.
+                if (series.nauoj != null && (showContours || paletteContours || coloredContours))
+                {
+                    m_rd.xwziu(gtare.oghrl, m_view3D.m_camera.natue);
+                    m_rd.xwziu(gtare.oghrm, m_view3D.m_camera.natuh);
+                    // Contour lines are drawn with ibiqn false, and the flag is set again before
+                    // the next series.
+                    ibiqn(val: false);
+                    ibipu(series);
+                    for (int i = 0; i < series.nauoj.Length; i++)
+                    {
+                        gtanv gObject = series.nauoj[i];
+                        m_rd.xwzdj(gObject);
+                    }
+                    var contourLabelObject = series.nauok;
+                    // With stepColors, contour level j takes the colour of palette step j.
+                    // m_listSteps must then hold an entry for every level j that has label
+                    // transforms, or the index throws.
+                    bool stepColors = paletteContours && coloredContours;
+                    if (!stepColors)
+                    {
+                        // Without step colours, every label uses the single naupd colour, set once
+                        // before the loop.
+                        m_rd.xwzar(contourLabelObject, series.naupd);
+                    }
+                    for (int j = 0; j < series.nauoj.Length; j++)
+                    {
+                        // When nauol is null, every level is skipped and no contour labels are
+                        // drawn, though the contour lines above still are.
+                        if (series.nauol == null)
+                        {
+                            continue;
+                        }
+                        SharpDX.Matrix[] transforms = series.nauol[j];
+                        if (transforms == null || transforms.Length == 0)
+                        {
+                            continue;
+                        }
+                        if (stepColors)
+                        {
+                            PaletteStep step = series.m_palette.m_listSteps[j];
+                            m_rd.xwzar(contourLabelObject, step.natja);
+                        }
+                        for (int k = 0; k < transforms.Length; k++)
+                        {
+                            // Each transform places one copy of the same label object.
+                            m_rd.xwziu(gtare.oghrv, transforms[k]);
+                            m_rd.xwzct(contourLabelObject);
+                        }
+                        // Reset to identity so draws after the labels are not placed with the last
+                        // label transform.
+                        m_rd.xwziu(gtare.oghrv, SharpDX.Matrix.Identity);
+                    }
+                }
+                if (switchBlendParamsToDefault)
+                {
+                    m_rd.xwzkd();
+                }
+                // Same condition as the thin wireframe paths of the first two kinds. xwzcj runs
+                // only after those plain-line draws, not after the shader ones.
+                if ((ibiqh(series) || ibiqi(series)) && (!(series.m_lineStyleWireframe.m_dWidth > 1.0) || !series.ksohs()))
+                {
+                    m_rd.xwzcj();
+                }
+                if (series.m_title.m_bVisible)
+                {
+                    // The title's world offset is projected to screen space and truncated to whole
+                    // pixels.
+                    SharpDX.Vector2 vector = m_view3D.ysdat(new SharpDX.Vector3((float)series.m_title.m_worldOffset.X, (float)series.m_title.m_worldOffset.Y, (float)series.m_title.m_worldOffset.Z), false);
+                    PointInt pointInt = new PointInt((int)vector.X, (int)vector.Y);
+                    // natzp caches the measured title size. It is measured only when empty, for
+                    // example after the rebuild above cleared it.
+                    if (series.m_title.natzp.IsEmpty)
+                    {
+                        series.m_title.natzp = lmtgt(series.m_title.m_strTitleText, series.m_title.natjb);
+                    }
+                    gtatd item = new gtatd(series.m_title, series.m_title, series.m_title.m_strTitleText, new PointFloat(pointInt.X, pointInt.Y), series.m_title.natjb, series.m_title.natja, gtart.dsjjm, gtart.dsjjm, series.m_title.m_dAngle, ref series.m_title.natzp, false);
+                    // The shadow entries are added first and the title entry last, and that order
+                    // is kept in the list.
+                    titleTexts.AddRange(series.m_title.m_shadow.pchmz(item));
+                    titleTexts.Add(item);
+                    // The box is centred on the projected point. For example, point (300, 200)
+                    // with size 80 x 20 gives a box at (260, 190), 80 x 20.
+                    RectangleRD rectangleRD = new RectangleRD(pointInt.X - (float)series.m_title.natzp.Width / 2f, pointInt.Y - (float)series.m_title.natzp.Height / 2f, series.m_title.natzp.Width, series.m_title.natzp.Height);
+                    // Anchor (0.5, 0.5) matches the centred box, so the title angle rotates it
+                    // about the projected point.
+                    ibivo(rectangleRD, new PointFloat(0.5f, 0.5f), series.m_title.m_fill, false, RectangleRD.Empty, series.m_title.m_dAngle, series.m_title.m_border.m_style, (float)series.m_title.m_border.m_dWidth, series.m_title.m_border.natir, series.m_title.m_border.natis, false, false);
+                }
+            }
+            // Runs for invisible series too. It puts the normals option back to 0 and applies it,
+            // so the next series starts from the default.
+            if (m_rd != null && directX11)
+            {
+                m_rd.xwzcf("CalculateSurfaceNormalsOption", 0);
+                m_rd.xwzbs();
+            }
+            m_rd.xwzim(gtaqz.kexvo, val: true);
+            m_rd.xwzim(gtaqz.kexvr, val: true);
+        }
+}

@@ -1,0 +1,749 @@
+using System;
+using System.Collections.Generic;
+using System.Windows.Forms;
+using SharpDX.Mathematics.Interop;
+
+namespace ElvaRo.WinForms.Charting
+{
+	/// <summary>
+	/// Chart control.
+	/// </summary>
+	public sealed partial class LanneRen : UserControl, IChartNode, IChartNodeInt
+	{
+		#region Rendering private methods
+		/// <summary>
+		/// Draws points, then lines, then the title quad. Title text and its shadows are returned
+		/// as geometries for the caller to draw.
+		/// </summary>
+		private void RenderPointLineSeries3D(ElvaRo.WinForms.Charting.Series3D.PointLineSeries3D series, out List<gtatd> geometries, int effectParam, int directionalLightCount, int pointLightCount) //PointLineSeries3D
+		{
+			// Assigned first, so the caller always gets a list, which is empty when the series is
+			// hidden.
+			geometries = new List<gtatd>();
+			if (series.m_bVisible)
+			{
+				if (series.natsc)
+				{
+					if (series != null)
+						series.yyekc(m_view3D);
+					series.illcs();
+					// Clearing the cached title rectangle makes it be measured again at 272 after
+					// the series is rebuilt.
+					series.m_title.natzp = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
+				}
+
+				m_rd.xwziu(gtare.oghrl, m_view3D.m_camera.natue);
+				m_rd.xwziu(gtare.oghrm, m_view3D.m_camera.natuh);
+				m_rd.xwziu(gtare.oghrv, m_mtxIdentity);
+				m_rd.xwzih(m_view3D.natyp);
+				m_rd.xwzim<gtarj>(gtaqz.kexvo, gtarj.techg);
+				m_rd.xwzim<gtarb>(gtaqz.kexvw, gtarb.dlhno);
+				ibiox(false);
+
+				ElvaRo.RenderingDefinitions.ColorRD selectionColor;
+
+				//POINTS
+				if (series.m_bPointsVisible && series.m_pointStyle != null)
+				{
+					bool bShaderMode = m_rd.xwzee() == 9;
+					if (bShaderMode && !m_rd.xwzbv())
+					{
+						m_rd.xwzbx(m_rd.xwzfj(ElvaRo.RenderingDefinitions.EffectFlags.BasicEffect, new int[] { effectParam, directionalLightCount, pointLightCount, 0 }));
+						ibiox(false);
+					}
+
+					bool bSharedMesh2D = series.m_pointStyle.m_shapeType == ShapeType.Shape2D && series.m_pointStyle.m_shape2D != null;
+					var pc_material = series.m_material.natti;
+					// Kept before cwyhm is blended or cleared. The 3D branch writes it back after
+					// the draw.
+					ElvaRo.RenderingDefinitions.ColorRD origPointColor = pc_material.cwyhm;
+					if (series.IsHighlighted())
+					{
+						if (series.m_mouseHighlight == Highlight.Blink)
+						{
+							series.natjj = true;
+							lmtcq++;
+							selectionColor = lmtby;
+						}
+						else if (series.m_mouseHighlight == Highlight.Simple)
+						{
+							series.natjj = true;
+							selectionColor = gtawl.cwndp(DefaultColors.SimpleHighlightGradient);
+						}
+						else
+						{
+							series.natjj = false;
+							selectionColor = pc_material.cwyhm;
+						}
+						// In the fallback branch selectionColor equals cwyhm, so the colour is
+						// blended with itself.
+						pc_material.cwyhm = pc_material.cwyhm.ivhfx(selectionColor, 50.0);
+						// In shader mode the material reaches the effect through
+						// SetPointLineSeries3DShaderParameters instead.
+						if (!bShaderMode)
+							m_rd.xwzih(pc_material);
+					}
+					else
+					{
+						series.natjj = false;
+						// Unhighlighted points get a transparent selection colour, which matches
+						// the zero colour the shader path sends.
+						pc_material.cwyhm = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(0, 0, 0, 0);
+						if (!bShaderMode)
+						{
+							// With individual point colours only cwyho is copied; the rest of
+							// natyr's material is used as it is.
+							if (series.m_bIndividualPointColors && series.m_pointsType != PointsType3D.CompactPoints)
+							{
+								m_view3D.natyr.cwyho = pc_material.cwyho;
+								m_rd.xwzih(m_view3D.natyr);
+							}
+							else
+							{
+								m_rd.xwzih(pc_material);
+							}
+						}
+					}
+
+					// Shared 2D shapes draw with dlhnm culling, and 147 restores dlhno.
+					if (bSharedMesh2D)
+					{
+						m_rd.xwziu(gtare.oghrv, m_mtxIdentity);
+						m_rd.xwzim(gtaqz.kexwd, false);
+						m_rd.xwzim(gtaqz.kexxd, ElvaRo.RenderingDefinitions.ColorRD.Black.ivhfw());
+						if (!series.IsHighlighted())
+							m_rd.xwzih(m_view3D.natyp);
+						if (series.m_pointStyle.m_shape2D.m_enumShape == Shape.Bitmap)
+						{
+							if (series.m_pointStyle.m_shape2D.m_bAntialiasing)
+							{
+								m_rd.xwzip(0, ElvaRo.RenderingDefinitions.SamplerState.MinFilter, ElvaRo.RenderingDefinitions.TextureFilter.Linear);
+								m_rd.xwzip(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, ElvaRo.RenderingDefinitions.TextureFilter.Linear);
+							}
+							else
+							{
+								m_rd.xwzip(0, ElvaRo.RenderingDefinitions.SamplerState.MinFilter, ElvaRo.RenderingDefinitions.TextureFilter.None);
+								m_rd.xwzip(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, ElvaRo.RenderingDefinitions.TextureFilter.None);
+							}
+						}
+						m_rd.xwzim<gtarb>(gtaqz.kexvw, gtarb.dlhnm);
+					}
+					else //3D
+					{
+						m_rd.xwzig(ibios(m_view3D), m_view3D.m_camera.natug);
+						m_rd.xwzim(gtaqz.kexwb, series.naunj);
+						m_rd.xwziu(gtare.oghrv, m_mtxIdentity);
+						m_rd.xwzim<gtarb>(gtaqz.kexvw, gtarb.dlhno);
+					}
+
+					// The kexwd state is on only for 3D point shapes.
+					m_rd.xwzim(gtaqz.kexwd, !bSharedMesh2D);
+
+					if (bShaderMode)
+					{
+						SetPointLineSeries3DShaderParameters(series, effectParam, directionalLightCount, pointLightCount, pc_material);
+						m_rd.xwzbq();
+						m_rd.xwzbr(0);
+					}
+
+					// ibiom stores the previous fill state here, and ibion must get it back after
+					// the draw so the pair stays balanced.
+					bool prevFillState = false;
+					ibiom(series, ref prevFillState, new gtanv[] { series.naunv }, true);
+
+					ibioh(series);
+					m_rd.xwzdj(series.naunv);
+
+					if (bShaderMode)
+					{
+						m_rd.xwzbu();
+						m_rd.xwzbt();
+						m_rd.xwzcf<RawColor4>(gtbbp.ljpln(84350), new RawColor4(0, 0, 0, 0));
+					}
+
+					if (bSharedMesh2D)
+						m_rd.xwzim<gtarb>(gtaqz.kexvw, gtarb.dlhno);
+					else
+					{
+						pc_material.cwyhm = origPointColor;
+						m_rd.xwzim(gtaqz.kexwb, true);
+					}
+
+					// The effect is detached so that the line pass below starts without it.
+					m_rd.xwzbx(null);
+					ibion(prevFillState);
+				}
+				//LINES
+				if (series.m_bLineVisible && series.m_lineStyle != null && series.naucv != null)
+				{
+					bool isSelected = false;
+					selectionColor = series.m_lineStyle.natja;
+					// The cast to object makes this a reference comparison with the selected item.
+					if ((object)series == m_view3D.natom.asmbq || series.IsHighlighted())
+					{
+						if (series.m_mouseHighlight == Highlight.Blink)
+						{
+							lmtcq++;
+							selectionColor = lmtby;
+							isSelected = true;
+						}
+						else if (series.m_mouseHighlight == Highlight.Simple)
+						{
+							selectionColor = selectionColor.ivhfx(gtawl.cwndp(DefaultColors.SimpleHighlightGradient), 50.0);
+							isSelected = true;
+						}
+					}
+
+					var normalColor = series.m_lineStyle.natja;
+					// The line buffer is recoloured only while drawing, and it is reverted after
+					// 201.
+					if (isSelected)
+						m_rd.xwzar(series.naucv, selectionColor);
+
+					m_rd.xwzdr(series.m_lineStyle.m_enumAntiAliasing == LineAntialias.Normal);
+
+					var pc_material = new ElvaRo.RenderingEngine.RenderingEngineBase.pogrb
+					{
+						cwyhk = series.m_material.natti.cwyhk,
+						cwyhl = selectionColor,
+						cwyho = series.m_material.natti.cwyho,
+						cwyhm = series.m_material.natti.cwyhm,
+						cwyhn = series.m_material.natti.cwyhn,
+					};
+
+					bool shading = series.m_lineStyle.m_enumLineOptimization == LineOptimization.NormalWithShading;
+					ibiqn(shading);
+
+					m_rd.xwzih(m_view3D.natyp);
+
+					bool prevFillState = false;
+					ibiom(series, ref prevFillState, new gtanv[] { series.naucv }, true);
+
+					ibioh(series);
+					m_rd.xwzdj(series.naucv);
+
+					if (isSelected)
+					{
+						// Multi-colour lines are freed rather than recoloured, because the single
+						// normalColor cannot bring back per-point colours.
+						if (series.m_bMultiColorLine)
+							series.FreeDrawData();
+						else
+							m_rd.xwzar(series.naucv, normalColor);
+					}
+
+					#region Segmented Lines
+
+					// Segments are drawn only for non-Normal optimisation with a solid pattern and
+					// at least one segment transform.
+					if (series.m_lineStyle.m_enumLineOptimization != LineOptimization.Normal && series.m_lineStyle.m_enumPattern == LinePattern.Solid && series.naunu != null && series.naunu.Length > 0)
+					{
+						if (series.m_bMultiColorLine)
+						{
+							// naunx needs at least as many entries as naunu, and each Index must
+							// lie inside the point array in use.
+							for (int segment = 0; segment < series.naunu.Length; segment++)
+							{
+								m_rd.xwziu(gtare.oghrv, series.naunu[segment]);
+								int pointIndex = series.naunx[segment].Index;
+
+								// A selected line wins over per-point colours. For other point
+								// types cwyhl keeps its last value, which starts as selectionColor
+								// (natja when nothing is selected).
+								if (isSelected)
+									pc_material.cwyhl = selectionColor;
+								else if (series.m_pointsType == PointsType3D.Points)
+									pc_material.cwyhl = gtawl.cwndp(series.m_points[pointIndex].Color);
+								else if (series.m_pointsType == PointsType3D.CompactPointsColor)
+									pc_material.cwyhl = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(series.m_pointsCompactColored[pointIndex].Color);
+
+								m_rd.xwzih(m_view3D.natyp);
+								m_rd.xwzar(series.nauns, pc_material.cwyhl);
+
+								m_rd.xwzct(series.nauns);
+							}
+						}
+						else
+						{
+							// One colour serves all segments, so the buffer is recoloured once
+							// around the loop instead of per segment.
+							if (isSelected)
+								m_rd.xwzar(series.nauns, selectionColor);
+
+							for (int segment = 0; segment < series.naunu.Length; segment++)
+							{
+								m_rd.xwziu(gtare.oghrv, series.naunu[segment]);
+								m_rd.xwzct(series.nauns);
+							}
+
+							if (isSelected)
+								m_rd.xwzar(series.nauns, normalColor);
+						}
+					}
+					#endregion
+
+					if (series.m_lineStyle.m_enumAntiAliasing == LineAntialias.Normal)
+					{
+						m_rd.xwzdr(true);
+					}
+
+					ibion(prevFillState);
+				}
+
+				//RESTORE THE PREVIOUS STATES......
+				m_rd.xwziu(gtare.oghrv, m_mtxIdentity);
+				m_rd.xwzim(gtaqz.kexwd, false);
+				m_rd.xwzim(gtaqz.kexxd, ElvaRo.RenderingDefinitions.ColorRD.Black.ivhfw());
+
+				m_rd.xwzih(m_view3D.natyp);
+
+				if (series.m_title.m_bVisible && !String.IsNullOrEmpty(series.m_title.m_strTitleText))
+				{
+					// The title is anchored at its world offset projected to the screen and
+					// truncated to whole pixels.
+					var tpos = m_view3D.ysdat(new SharpDX.Vector3((float)series.m_title.m_worldOffset.X, (float)series.m_title.m_worldOffset.Y, (float)series.m_title.m_worldOffset.Z), false);
+					var pi = new ElvaRo.RenderingDefinitions.PointInt((int)tpos.X, (int)tpos.Y);
+
+					if (series.m_title.natzp.IsEmpty)
+					{
+						series.m_title.natzp = lmtgt(series.m_title.m_strTitleText, series.m_title.natjb);
+					}
+
+					var title_geom = new gtatd(series.m_title, series.m_title, series.m_title.m_strTitleText,
+						new ElvaRo.RenderingDefinitions.PointFloat(pi.X, pi.Y), series.m_title.natjb, series.m_title.natja,
+						gtart.dsjjm, gtart.dsjjm, series.m_title.m_dAngle, ref series.m_title.natzp, false);
+
+					// Shadow geometries are added before the title, so they come first in the
+					// list.
+					geometries.AddRange(series.m_title.m_shadow.pchmz(title_geom));
+					geometries.Add(title_geom);
+
+					m_rd.xwzim<gtarj>(gtaqz.kexvo, gtarj.techg);
+
+					// The quad is centred on the anchor. A 80 by 20 title at (200, 100) gives the
+					// rectangle (160, 90, 80, 20), rotated about its centre.
+					var quad_rect = new ElvaRo.RenderingDefinitions.RectangleRD(
+						pi.X - (float)series.m_title.natzp.Width / 2.0f,
+						pi.Y - (float)series.m_title.natzp.Height / 2.0f,
+						(float)series.m_title.natzp.Width, (float)series.m_title.natzp.Height);
+					ibivo(quad_rect, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), series.m_title.m_fill,
+						false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, series.m_title.m_dAngle,
+						series.m_title.m_border.m_style, (float)series.m_title.m_border.m_dWidth, series.m_title.m_border.natir, series.m_title.m_border.natis, false, false);
+				}
+				m_rd.xwzcj();
+			} //VISIBLE SERIES
+		}
+
+		//PointLineSeries3D
+		internal void SetPointLineSeries3DShaderParameters(ElvaRo.WinForms.Charting.Series3D.PointLineSeries3D series, int effectParam, int directionalLightCount, int pointLightCount, ElvaRo.RenderingEngine.RenderingEngineBase.pogrb pc_mat)
+		{
+			// If the effect still cannot be created, every parameter below is skipped.
+			if (!m_rd.xwzbv())
+			{
+				m_rd.xwzbx(m_rd.xwzfj(ElvaRo.RenderingDefinitions.EffectFlags.BasicEffect, new int[] { effectParam, directionalLightCount, pointLightCount, 0 }));
+			}
+
+			if (m_rd.xwzbv())
+			{
+				var is2D = series.m_pointStyle.m_shapeType == ShapeType.Shape2D;
+
+				m_rd.xwzbw(gtbbp.ljpln(84328));
+				m_rd.xwzcf(gtbbp.ljpln(84308), m_view3D.m_camera.natuo);
+				m_rd.xwzcf(gtbbp.ljpln(84296), m_view3D.m_camera.natug);
+
+				if (is2D)
+				{
+					if (series.m_pointStyle.m_shape2D.m_enumShape == Shape.Bitmap)
+					{
+						m_rd.xwzcf(gtbbp.ljpln(84148), 16);
+						m_rd.xwzcf(gtbbp.ljpln(84128), 7);
+						m_rd.xwzby(gtbbp.ljpln(84114), series.m_pointStyle.m_shape2D.natip);
+					}
+					else
+					{
+						m_rd.xwzcf(gtbbp.ljpln(84148), 0);
+						m_rd.xwzcf(gtbbp.ljpln(84128), 6);
+					}
+				}
+				else
+				{
+					m_rd.xwzcf(gtbbp.ljpln(84148), 0);
+					m_rd.xwzcf(gtbbp.ljpln(84128), 0);
+					m_rd.xwzcf<RawColor4>(gtbbp.ljpln(84127), new RawColor4(1.0f, 1.0f, 1.0f, 1.0f));
+					m_rd.xwzcf<RawColor4>(gtbbp.ljpln(84104), gtatt.asgdw(pc_mat.cwyho));
+				}
+
+				// Negative half extents, for example a width of 100 gives -50.
+				m_rd.xwzcf(gtbbp.ljpln(84218), (float)-m_view3D.m_dimensions.m_dWidth / 2.0f);
+				m_rd.xwzcf(gtbbp.ljpln(84223), (float)-m_view3D.m_dimensions.m_dHeight / 2.0f);
+				m_rd.xwzcf(gtbbp.ljpln(84192), (float)-m_view3D.m_dimensions.m_dDepth / 2.0f);
+				m_rd.xwzcf(gtbbp.ljpln(84197), (lmtji ? 1 : 0));
+				// Reciprocal of the drawing size, for example 800 by 600 gives 0.00125 by 0.00167.
+				// A zero size gives infinity.
+				m_rd.xwzcf<SharpDX.Vector2>(gtbbp.ljpln(84176), new SharpDX.Vector2(1.0f / lmtct, 1.0f / lmtcs));
+				//selection color
+				if (series.IsHighlighted())
+					m_rd.xwzcf<RawColor4>(gtbbp.ljpln(84181), gtatt.asgdw(pc_mat.cwyhm));
+				else
+					m_rd.xwzcf<RawColor4>(gtbbp.ljpln(84181), new RawColor4(0, 0, 0, 0));
+
+				m_rd.xwzbs();
+
+				ibiow(m_view3D);
+			}
+		}
+
+		/// <summary>
+		/// Bars from all visible series are merged into one list so that depth sorting works across
+		/// series.
+		/// </summary>
+		private void RenderBarSeries3D(List<ElvaRo.WinForms.Charting.Series3D.BarSeries3D> bars) //BarSeries3D
+		{
+			if (m_view3D == null)
+			{
+				ibikr(MessageSeverity.RecoverableError, MessageType.NullReference, m_rd, gtbbp.ljpln(84167), null, false, null);
+				return;
+			}
+
+			List<gtazw> allBars = new List<gtazw>();
+			foreach (var item in bars)
+			{
+				if (item.m_bVisible)
+				{
+					if (item.natsc)
+					{
+						if (item != null)
+							item.yyekc(m_view3D);
+						item.uvkbn();
+					}
+					allBars.AddRange(item.naumx);
+				}
+			}
+
+			foreach (var item in allBars)
+			{
+				// Each bar's dpxlt must be computed from the camera before the sort uses it.
+				item.yxqnp(m_view3D.m_camera.natug);
+			}
+
+			System.Comparison<gtazw> mySC;
+			mySC = new System.Comparison<gtazw>(CompareBarDepth);
+			allBars.Sort(mySC);
+
+			var lightList = ibios(m_view3D);
+			m_rd.xwzig(lightList, m_view3D.m_camera.natug);
+			m_rd.xwziu(gtare.oghrl, m_view3D.m_camera.natue);
+			m_rd.xwziu(gtare.oghrm, m_view3D.m_camera.natuh);
+
+			m_rd.xwzim(gtaqz.kexwd, true);
+
+			m_view3D.ysdal();
+			var lastRect = m_view3D.natog;
+			// The view is set up once here; lastRect is what each bar restores.
+			m_rd.xwzic(lastRect);
+			foreach (var item in allBars)
+			{
+				var series = item.dpxlu;
+
+				// The clip rectangle is set again for every bar, because the label drawing below
+				// switches it to the whole control.
+				m_rd.xwzjw(lastRect);
+
+				m_rd.xwziu(gtare.oghrv, item.dpxlo);
+
+				if (item.dpxlq != null)
+				{
+					m_rd.qodnp(m_view3D.m_camera.natuo);
+
+					var pmat = series.m_material.natti;
+
+					if (series.IsHighlighted())
+					{
+						ElvaRo.RenderingDefinitions.ColorRD highlightColor;
+						if (series.m_mouseHighlight == Highlight.Blink)
+						{
+							series.natjj = true;
+							lmtcq++;
+							highlightColor = lmtby;
+						}
+						else
+						{
+							series.natjj = true;
+							highlightColor = gtawl.cwndp(DefaultColors.SimpleHighlightGradient);
+						}
+						pmat.cwyhm = pmat.cwyhm.ivhfx(highlightColor, 50.0);
+					}
+					else
+					{
+						series.natjj = false;
+					}
+					m_rd.xwzih(pmat);
+
+					m_rd.xwzim<gtarj>(gtaqz.kexvo, gtarj.techg);
+					m_rd.xwzim(gtaqz.kexwd, true);
+
+					bool prevFillState = false;
+					ibiom(series, ref prevFillState, new gtanv[] { item.dpxlq }, true);
+					if (item.dpxlq != null)
+						m_rd.xwzdj(item.dpxlq);
+					ibion(prevFillState);
+
+					m_rd.xwzim(gtaqz.kexwd, false);
+				}
+
+				//VALUE LABLES
+				if (item.dpxlm != null)
+				{
+					m_view3D.ysdal();
+					var coord3d = m_view3D.ysdat(item.dpxlr.Maximum, false);
+					// The shared value-label style takes each bar's text in turn, so afterwards it
+					// holds the last labelled bar's text.
+					series.m_valueLabelStyle.m_strTitleText = item.dpxlm;
+
+					// Text is drawn with Gouraud shading, and flat shading is put back afterwards.
+					if (m_view3D.m_bUseFlatShading)
+						m_rd.xwzim<gtara>(gtaqz.kexvq, gtawl.cwnbp(ShadeMode.Gouraud));
+
+					// Labels are drawn in a lmtct by lmtcs rectangle from the origin; 399 restores
+					// lastRect for the next bar.
+					m_rd.xwzjw(new ElvaRo.RenderingDefinitions.RectangleRD(0, 0, (float)lmtct, (float)lmtcs));
+
+					m_view3D.ysdal();
+
+					m_rd.qodnp(m_view3D.m_camera.natuo);
+					ibiqd(new PointFloat(coord3d.X, coord3d.Y), series.m_valueLabelStyle);
+
+					if (m_view3D.m_bUseFlatShading)
+						m_rd.xwzim<gtara>(gtaqz.kexvq, gtawl.cwnbp(ShadeMode.Flat));
+
+					m_view3D.ysdal();
+					m_rd.qodnp(m_view3D.m_camera.natuo);
+				}
+
+				if (item.dpxln != null && item.dpxln.m_bVisible)
+				{
+					m_view3D.ysdal();
+					var coord3d = m_view3D.ysdat(item.dpxlr.Maximum, false);
+
+					if (m_view3D.m_bUseFlatShading)
+						m_rd.xwzim<gtara>(gtaqz.kexvq, gtawl.cwnbp(ShadeMode.Gouraud));
+
+					m_rd.xwzjw(new ElvaRo.RenderingDefinitions.RectangleRD(0, 0, (float)lmtct, (float)lmtcs));
+
+					m_view3D.ysdal();
+					m_rd.qodnp(m_view3D.m_camera.natuo);
+					ibiqd(new PointFloat(coord3d.X, coord3d.Y), item.dpxln);
+
+					if (m_view3D.m_bUseFlatShading)
+						m_rd.xwzim<gtara>(gtaqz.kexvq, gtawl.cwnbp(ShadeMode.Flat));
+
+					m_view3D.ysdal();
+					m_rd.qodnp(m_view3D.m_camera.natuo);
+				}
+			}
+
+			if (m_view3D.m_bUseFlatShading)
+				m_rd.xwzim<gtara>(gtaqz.kexvq, gtawl.cwnbp(ShadeMode.Gouraud));
+
+			if (m_view3D.m_bUseFlatShading)
+				m_rd.xwzim<gtara>(gtaqz.kexvq, gtawl.cwnbp(ShadeMode.Flat));
+
+			m_rd.xwzim<gtarj>(gtaqz.kexvo, gtarj.techg);
+			m_rd.xwziu(gtare.oghrv, m_mtxIdentity);
+			m_rd.xwzim(gtaqz.kexwd, false);
+			m_rd.xwzim(gtaqz.kexxd, ElvaRo.RenderingDefinitions.ColorRD.Black.ivhfw());
+			m_rd.xwzih(m_view3D.natyp);
+			m_rd.xwzcj();
+		} //BarSeries3D
+
+		//BarSeries3D
+		private int CompareBarDepth(gtazw item1, gtazw item2)
+		{
+			// Sorts descending by dpxlt. Depths 1, 5, 3 draw as 5, 3, 1, which is far to near.
+			if (item1.dpxlt < item2.dpxlt) return 1;
+			else if (item2.dpxlt < item1.dpxlt) return -1;
+			else return 0;
+		}
+
+		//3D Models
+		private void RenderMeshModels(MeshModelRenderingOrder rendOrder) //MeshModelRenderingOrder
+		{
+			var models = m_view3D.dgndc();
+			var renderedCount = 0;
+			foreach (var item in models)
+			{
+				if (item != null && item.m_bVisible && item.m_meshModelRenderingOrder == rendOrder)
+				{
+					// Rebuilt when flagged, or when the mesh or its sclmz is missing.
+					if (item.natsc || item.natwd == null || item.natwd.sclmz == null)
+					{
+						item.yyekc(m_view3D);
+						item.rydhl();
+					}
+					renderedCount++;
+				}
+			}
+
+			if (renderedCount > 0)
+			{
+				var lightList = ibios(m_view3D);
+
+				var bShaderMode = m_rd.xwzee() == 9;
+				if (bShaderMode)
+				{
+					m_rd.xwzbx(m_rd.xwzfj(ElvaRo.RenderingDefinitions.EffectFlags.BasicEffect, new int[] { 0, m_iEnabledDirectionalLightCount, m_iEnabledPointLightCount, 0 }));
+					if (m_rd.xwzbv())
+					{
+						m_rd.xwzbw(gtbbp.ljpln(83992));
+						m_rd.xwzcf(gtbbp.ljpln(83972), 23);
+					}
+				}
+				else
+				{
+					m_rd.xwzbx(null);
+				}
+
+				m_rd.xwzig(lightList, m_view3D.m_camera.natug);
+				m_rd.xwziu(gtare.oghrl, m_view3D.m_camera.natue);
+				m_rd.xwziu(gtare.oghrm, m_view3D.m_camera.natuh);
+
+				m_rd.xwzim<gtarj>(gtaqz.kexvo, gtarj.techg);
+
+				m_rd.xwzip(0, ElvaRo.RenderingDefinitions.SamplerState.BorderColor, 0);
+				m_rd.xwzip(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, ElvaRo.RenderingDefinitions.TextureFilter.Anisotropic);
+				m_rd.xwzip(0, ElvaRo.RenderingDefinitions.SamplerState.MinFilter, ElvaRo.RenderingDefinitions.TextureFilter.Anisotropic);
+				m_rd.xwzip(0, ElvaRo.RenderingDefinitions.SamplerState.MipFilter, ElvaRo.RenderingDefinitions.TextureFilter.None);
+
+				foreach (var item in models)
+				{
+					// natwd is checked again because a rebuild may still leave it null.
+					if (item != null && item.m_bVisible && item.m_meshModelRenderingOrder == rendOrder && item.natwd != null)
+					{
+						ibioh(item);
+
+						var fillColorL = ElvaRo.RenderingDefinitions.ColorRD.White;
+						var fillColorO = ElvaRo.RenderingDefinitions.ColorRD.White;
+						var fillColorM = ElvaRo.RenderingDefinitions.ColorRD.Empty;
+						var wireColorM = ElvaRo.RenderingDefinitions.ColorRD.Empty;
+						var highlightMaterialColor = ElvaRo.RenderingDefinitions.ColorRD.Empty;
+						var highlightColor = ElvaRo.RenderingDefinitions.ColorRD.Empty;
+
+						m_rd.xwzip(0, ElvaRo.RenderingDefinitions.SamplerState.AddressU, (gtard)item.natvw);
+						m_rd.xwzip(0, ElvaRo.RenderingDefinitions.SamplerState.AddressV, (gtard)item.natvw);
+						m_rd.xwzip(0, ElvaRo.RenderingDefinitions.SamplerState.AddressW, (gtard)item.natvw);
+						m_rd.xwzim<Cull>(gtaqz.kexvw, item.m_cull);
+
+						if (item.m_bRenderFill && item.natwd != null)
+						{
+							// These are saved so they can be written back once xwzcu has drawn
+							// with highlightMaterialColor. An Empty value means there is nothing
+							// to write back.
+							fillColorM = item.natwd.sclmt.iljyg.cwyhm;
+							fillColorO = item.natwd.sclmt.iljyg.cwyho;
+							fillColorL = item.natwd.sclmt.iljyg.cwyhl;
+						}
+
+						if (item.m_bRenderWireframe)
+						{
+							item.rydhp();
+							if (item.natwe != null)
+								wireColorM = item.natwe.sclmt.iljyg.cwyhm;
+						}
+
+						if (item.IsHighlighted())
+						{
+							if (item.m_mouseHighlight == Highlight.Blink)
+							{
+								lmtcq++;
+								highlightColor = lmtby;
+							}
+							else
+								highlightColor = gtawl.cwndp(DefaultColors.SimpleHighlightGradient);
+
+							if (item.natwd != null)
+								highlightMaterialColor = item.natwd.sclmt.iljyg.cwyhm.ivhfx(highlightColor, 25.0);
+						}
+						if (bShaderMode)
+						{
+							// Only models with natiq use the effect; the rest draw with it
+							// detached.
+							if (item.natiq != null)
+							{
+								if (!m_rd.xwzbv())
+								{
+									m_rd.xwzbx(m_rd.xwzfj(ElvaRo.RenderingDefinitions.EffectFlags.BasicEffect, new int[] { 0, m_iEnabledDirectionalLightCount, m_iEnabledPointLightCount, 0 }));
+								}
+								if (m_rd.xwzbv())
+								{
+									m_rd.xwzbw(gtbbp.ljpln(83992));
+									m_rd.xwzcf(gtbbp.ljpln(83972), 24);
+									m_rd.xwzcf(gtbbp.ljpln(84080), 9);
+									m_rd.xwzcf(gtbbp.ljpln(84066), 1f);
+									m_rd.xwzcf<RawColor4>(gtbbp.ljpln(84068), gtatt.asgdw(fillColorL));
+									m_rd.xwzcf<RawColor4>(gtbbp.ljpln(84049), gtatt.asgdw(fillColorO));
+									m_rd.xwzcf(gtbbp.ljpln(84035), m_view3D.m_camera.natuo);
+									m_rd.xwzcf(gtbbp.ljpln(84919), m_view3D.m_camera.natug);
+									m_rd.xwzcf(gtbbp.ljpln(84899), (float)-m_view3D.m_dimensions.m_dWidth / 2.0f);
+									m_rd.xwzcf(gtbbp.ljpln(84900), (float)-m_view3D.m_dimensions.m_dHeight / 2.0f);
+									m_rd.xwzcf(gtbbp.ljpln(84905), (float)-m_view3D.m_dimensions.m_dDepth / 2.0f);
+									m_rd.xwzcf(gtbbp.ljpln(84882), (lmtji ? 1 : 0));
+
+									m_rd.xwzbs();
+
+									ibiow(m_view3D);
+								}
+							}
+							else
+							{
+								m_rd.xwzbx(null);
+							}
+						}
+
+						m_rd.xwziu(gtare.oghrv, item.natwi);
+
+						bool prevFillState = false;
+						// Textures come from both the fill chain and the wireframe chain.
+						ibiom(item, ref prevFillState, GetMeshModelTextures(item), true);
+
+						//render the mesh
+						if (item.natwd != null)
+						{
+							m_rd.xwzcu(item.natwd, item.natwe, item.m_bRenderFill, item.m_bRenderWireframe, (gtarb)item.m_cull, gtawl.cwnbp(item.m_shadeMode), highlightMaterialColor);
+							if (!fillColorM.IsEmpty)
+								item.natwd.sclmt.iljyg.cwyhm = fillColorM;
+						}
+						if (!wireColorM.IsEmpty && item.natwe != null)
+							item.natwe.sclmt.iljyg.cwyhm = wireColorM;
+						ibion(prevFillState);
+					}
+				}
+				// Shared states are put back so later passes start from identity, Gouraud shading,
+				// dlhnm culling and no effect.
+				ibioj();
+				m_rd.xwziu(gtare.oghrv, m_mtxIdentity);
+				m_rd.xwzim<gtara>(gtaqz.kexvq, gtawl.cwnbp(ShadeMode.Gouraud));
+				m_rd.xwzim<gtarb>(gtaqz.kexvw, gtarb.dlhnm);
+				m_rd.xwzih(m_view3D.natyp);
+				m_rd.xwzbx(null);
+			}
+		}
+
+		/// <summary>
+		/// Walks the natwd chain, then the natwe chain, through sclna, and skips null textures. A
+		/// null item gives an empty array, and duplicates are kept.
+		/// </summary>
+		private static gtanv[] GetMeshModelTextures(ElvaRo.WinForms.Charting.Views.View3D.MeshModel item)
+		{
+			var texList = new List<gtanv>();
+
+			for (gtaoa mesh = item != null ? item.natwd : null; mesh != null; mesh = mesh.sclna)
+				if (mesh.sclmz != null)
+					texList.Add(mesh.sclmz);
+			for (gtaoa mesh = item != null ? item.natwe : null; mesh != null; mesh = mesh.sclna)
+				if (mesh.sclmz != null)
+					texList.Add(mesh.sclmz);
+			return texList.ToArray();
+		}
+		#endregion
+	}
+}

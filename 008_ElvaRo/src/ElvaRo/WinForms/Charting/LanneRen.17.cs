@@ -1,0 +1,835 @@
+using ElvaRo.RenderingDefinitions;
+using ElvaRo.RenderingEngine;
+using ElvaRo.RenderingEngine.Direct2DGPU;
+using ElvaRo.WinForms.Charting.Animation;
+using ElvaRo.WinForms.Charting.Annotations;
+using ElvaRo.WinForms.Charting.AppearanceStyles;
+using ElvaRo.WinForms.Charting.Axes;
+using ElvaRo.WinForms.Charting.Banner;
+using ElvaRo.WinForms.Charting.ComboBoxBanner;
+using ElvaRo.WinForms.Charting.ComboBoxButton;
+using ElvaRo.WinForms.Charting.Dialogs;
+using ElvaRo.WinForms.Charting.EventMarkers;
+using ElvaRo.WinForms.Charting.Extensions;
+using ElvaRo.WinForms.Charting.Indicators.Axes;
+using ElvaRo.WinForms.Charting.Indicators.Series;
+using ElvaRo.WinForms.Charting.Licensing;
+using ElvaRo.WinForms.Charting.Palettes;
+using ElvaRo.WinForms.Charting.SeriesPolar;
+using ElvaRo.WinForms.Charting.SeriesXY;
+using ElvaRo.WinForms.Charting.ToolTips;
+using ElvaRo.WinForms.Charting.Views.Settings;
+using ElvaRo.WinForms.Charting.Views.ViewBase;
+using ElvaRo.WinForms.Charting.Views.ViewPolar;
+using ElvaRo.WinForms.Charting.Views.ViewRound;
+using ElvaRo.WinForms.Charting.Views.ViewXY;
+using ElvaRo.WinForms.Charting.Zooming;
+using ElvaRo.WinForms.Charting.Zooming.BandTool;
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
+namespace ElvaRo.WinForms.Charting
+{
+    public sealed partial class LanneRen : UserControl
+    {
+        /// <summary>
+        /// Draws each visible polar axis: title, units, scale handles, diameter needle and grid,
+        /// with the texts drawn last.
+        /// </summary>
+        void ibise()
+		{
+			if (this.m_viewPolar.m_listAxesPolar == null || this.m_viewPolar.m_listAxesPolar.Count < 1)
+			{
+				return;
+			}
+			ElvaRo.WinForms.Charting.Views.ViewPolar.ViewPolar view = this.m_viewPolar;
+			ElvaRo.RenderingDefinitions.PointFloat centerPoint = view.niqsc;
+			// natsv is rebuilt on every pass, so it only ever holds texts from the current frame.
+			view.natsv.Clear();
+			int axisIndex = 0;
+			foreach (ElvaRo.WinForms.Charting.Axes.AxisPolar axPolar in view.m_listAxesPolar)
+			{
+				axisIndex += 1;
+				if (!axPolar.m_bVisible)
+				{
+					continue;
+				}
+				{
+					if (axPolar != null)
+					{
+						axPolar.yyekc(view);
+					}
+					List<ElvaRo.RenderingEngine.ICoreText> listTexts = new List<ElvaRo.RenderingEngine.ICoreText>();
+					double dAmplitudeAngleRad = axPolar.m_dAmplitudeAxisRenderedAngleRad;
+					double dAngularAngleRad = axPolar.m_dAngularAxisRenderedAngleRad;
+					if (axPolar.m_title != null && axPolar.m_title.m_bVisible)
+					{
+						// The text size is measured once and cached; an empty rectangle means not
+						// measured yet.
+						if (axPolar.m_title.natzp == ElvaRo.RenderingDefinitions.RectangleRD.Empty)
+						{
+							axPolar.m_title.natzp = this.lmtgt(axPolar.m_title.m_strTitleText, axPolar.m_title.natjb);
+						}
+						ElvaRo.RenderingEngine.ICoreText titleText = this.ibisn(view, axPolar, axPolar.m_title, centerPoint, axPolar.navaf, dAmplitudeAngleRad, axPolar.m_innerCircleRadiusPercentage, ref listTexts);
+						view.natsv.AddRange(listTexts);
+						ElvaRo.RenderingDefinitions.PointFloat titlePos = this.ibimb(titleText, this.lmtgt);
+						ElvaRo.RenderingDefinitions.RectangleRD rectTitle = new RectangleRD(titlePos.X - axPolar.m_title.natzp.Width / 2, titlePos.Y - axPolar.m_title.natzp.Height / 2, axPolar.m_title.natzp.Width, axPolar.m_title.natzp.Height);
+						// The stored hit rectangle is truncated to whole pixels, so 10.7 becomes
+						// 10.
+						axPolar.m_title.natzv = new ElvaRo.RenderingDefinitions.RectangleRD(((int)rectTitle.Left), ((int)rectTitle.Top), ((int)rectTitle.Width), ((int)rectTitle.Height));
+						double dTitleAngle = axPolar.m_title.m_dAngle;
+						// On a reversed axis the title tilt is mirrored so it keeps the same look
+						// against the rotated axis.
+						if (axPolar.m_bReversed)
+						{
+							dTitleAngle = -axPolar.m_title.m_dAngle;
+						}
+						this.ibivo(rectTitle, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), axPolar.m_title.m_fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, ElvaRo.WinForms.Charting.Extensions.Extensions.RadToDeg(dAmplitudeAngleRad) + dTitleAngle, axPolar.m_title.m_border.m_style, (float)axPolar.m_title.m_border.m_dWidth, axPolar.m_title.m_border.natir, axPolar.m_title.m_border.natis, false, false);
+						axPolar.m_title.m_dDrawAngle = dTitleAngle;
+					}
+					if (axPolar.m_units != null && axPolar.m_units.m_bVisible)
+					{
+						if (axPolar.m_units.natzp == ElvaRo.RenderingDefinitions.RectangleRD.Empty)
+						{
+							axPolar.m_units.natzp = this.lmtgt(axPolar.m_units.m_strTitleText, axPolar.m_units.natjb);
+						}
+						ElvaRo.RenderingEngine.ICoreText unitsText = this.ibisn(view, axPolar, axPolar.m_units, centerPoint, axPolar.navaf, dAngularAngleRad, axPolar.m_innerCircleRadiusPercentage, ref listTexts);
+						view.natsv.AddRange(listTexts);
+						ElvaRo.RenderingDefinitions.PointFloat unitsPos = this.ibimb(unitsText, this.lmtgt);
+						ElvaRo.RenderingDefinitions.RectangleRD rectUnits = new RectangleRD(unitsPos.X - axPolar.m_units.natzp.Width / 2, unitsPos.Y - axPolar.m_units.natzp.Height / 2, axPolar.m_units.natzp.Width, axPolar.m_units.natzp.Height);
+						axPolar.m_units.natzv = new ElvaRo.RenderingDefinitions.RectangleRD(((int)rectUnits.Left), ((int)rectUnits.Top), ((int)rectUnits.Width), ((int)rectUnits.Height));
+						double dUnitsAngle = axPolar.m_units.m_dAngle;
+						if (axPolar.m_bReversed)
+						{
+							dUnitsAngle = -axPolar.m_units.m_dAngle;
+						}
+						this.ibivo(rectUnits, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), axPolar.m_units.m_fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, ElvaRo.WinForms.Charting.Extensions.Extensions.RadToDeg(dAngularAngleRad) + dUnitsAngle, axPolar.m_units.m_border.m_style, (float)axPolar.m_units.m_border.m_dWidth, axPolar.m_units.m_border.natir, axPolar.m_units.m_border.natis, false, false);
+						axPolar.m_units.m_dDrawAngle = dUnitsAngle;
+					}
+					// The handle geometry is refreshed only when some form of mouse interaction is
+					// enabled.
+					if (axPolar.nauzy || axPolar.m_bAllowMouseScaling || axPolar.navaq)
+					{
+						axPolar.hfkmr();
+					}
+					if (axPolar.m_bDiamAxisLineVisible)
+					{
+						// Draw axes diameter
+						this.m_rd.xwzdr(axPolar.m_bAntialiasing);
+						if (axPolar.nauzp != null)
+						{
+							this.m_rd.xwzdk(axPolar.nauzp);
+						}
+						if (axPolar.nauzo != null)
+						{
+							this.m_rd.xwzdk(axPolar.nauzo);
+						}
+						if (axPolar.navae != null)
+						{
+							this.m_rd.xwzdk(axPolar.navae);
+						}
+						// Draw diameter needle
+						ElvaRo.RenderingDefinitions.PointFloat origin = new PointFloat(0.5f, 0.5f);
+						ElvaRo.RenderingDefinitions.PointFloat location = new PointFloat(axPolar.navah.X, axPolar.navah.Y);
+						ElvaRo.RenderingDefinitions.SizeFloat size = new SizeFloat(axPolar.navah.Width, axPolar.navah.Height);
+						ElvaRo.RenderingDefinitions.ColorRD color;
+						// The needle is highlighted while it is hovered, or while the mouse is
+						// over it in the uqdye state with scrolling allowed.
+						if (axPolar.m_bUserInteraction && axPolar.m_mouseHighlight != Highlight.None &&
+							(
+							axPolar.nauzv == ElvaRo.WinForms.Charting.Axes.AxisRoundBase.ldoah.ksrvu ||
+							(axPolar.m_mouseOverState == ElvaRo.WinForms.Charting.Axes.AxisRoundBase.ldoai.mqdyn && axPolar.nauzv == ElvaRo.WinForms.Charting.Axes.AxisRoundBase.ldoah.uqdye && axPolar.m_bAllowMouseScrolling)
+							))
+						{
+							if (axPolar.m_mouseHighlight == Highlight.Simple)
+							{
+								color = axPolar.nauyt.ivhfx(ElvaRo.RenderingDefinitions.ColorRD.White, 50);
+							}
+							else
+							{
+								this.lmtcq++;
+								color = axPolar.nauyt.ivhfx(this.lmtby, 50);
+							}
+						}
+						else
+						{
+							color = axPolar.nauyt.ivhfx(ElvaRo.RenderingDefinitions.ColorRD.Black, 50);
+						}
+						this.m_rd.xwzcy(origin, location, size, color, color, ElvaRo.RenderingDefinitions.RectangleShape4.Rectangle, axPolar.AmplitudeAxisRenderedAngle, ElvaRo.RenderingDefinitions.WindowRD2.None, 0, axPolar.nauyt, axPolar.nauyt);
+						if (axPolar.m_bAllowMouseScaling)
+						{
+							// Scale nib for angle range
+							origin = new PointFloat(0.5f, 0.5f);
+							location = new PointFloat(axPolar.navai.Left, axPolar.navai.Top);
+							size = new SizeFloat(axPolar.navai.Size.Width, axPolar.navai.Size.Height);
+
+							// Each nib is highlighted while it is hovered, or while it is under
+							// the mouse in the uqdye state.
+							if (axPolar.m_bUserInteraction &&
+								(
+								axPolar.nauzv == ElvaRo.WinForms.Charting.Axes.AxisRoundBase.ldoah.ksrvw ||
+								(axPolar.m_mouseOverState == ElvaRo.WinForms.Charting.Axes.AxisRoundBase.ldoai.mqdyp && axPolar.nauzv == ElvaRo.WinForms.Charting.Axes.AxisRoundBase.ldoah.uqdye)))
+							{
+								color = axPolar.m_scaleNib.natja.ivhfx(ElvaRo.RenderingDefinitions.ColorRD.White, 50);
+							}
+							else
+							{
+								color = axPolar.m_scaleNib.natja.ivhfx(ElvaRo.RenderingDefinitions.ColorRD.Black, 50);
+							}
+
+							this.m_rd.xwzcy(origin, location, size, color, color, ElvaRo.RenderingDefinitions.RectangleShape4.Rectangle, axPolar.m_dAngleScaleNib, ElvaRo.RenderingDefinitions.WindowRD2.None, 1, axPolar.m_scaleNib.natja, axPolar.m_scaleNib.natja);
+
+							// Scale nib for radial range
+							location = new PointFloat(axPolar.navaj.Left, axPolar.navaj.Top);
+							if (axPolar.m_bUserInteraction &&
+								(
+								axPolar.nauzv == ElvaRo.WinForms.Charting.Axes.AxisRoundBase.ldoah.ksrvx ||
+								(axPolar.m_mouseOverState == ElvaRo.WinForms.Charting.Axes.AxisRoundBase.ldoai.mqdyq && axPolar.nauzv == ElvaRo.WinForms.Charting.Axes.AxisRoundBase.ldoah.uqdye)))
+							{
+								color = axPolar.m_scaleNib.natja.ivhfx(ElvaRo.RenderingDefinitions.ColorRD.White, 50);
+							}
+							else
+							{
+								color = axPolar.m_scaleNib.natja.ivhfx(ElvaRo.RenderingDefinitions.ColorRD.Black, 50);
+							}
+
+							size = new SizeFloat(axPolar.navaj.Size.Width, axPolar.navaj.Size.Height);
+							this.m_rd.xwzcy(origin, location, size, color, color, ElvaRo.RenderingDefinitions.RectangleShape4.Rectangle, axPolar.m_dAngleScaleNib, ElvaRo.RenderingDefinitions.WindowRD2.None, 1, axPolar.m_scaleNib.natja, axPolar.m_scaleNib.natja);
+						}
+					}
+					// Draw conventional grid
+					if (axPolar.nauzq != null && 0 < axPolar.nauzq.Count)
+					{
+						// The grid is drawn after the needle and nibs, and the label texts after
+						// the grid, so the labels stay on top.
+						this.m_rd.xwzdb(axPolar.nauzq, false);
+					}
+					if (0 < listTexts.Count)
+					{
+						this.m_rd.xwzdb(listTexts, false);
+					}
+				}
+			}
+		}
+
+        /// <summary>
+        /// Draws the series and other round items axis by axis; an item is drawn only on the axis
+        /// set in its natkr.
+        /// </summary>
+        void ibisf()
+		{
+			if (this.m_viewPolar == null || this.m_viewPolar.m_listAxesPolar == null)
+			{
+				return;
+			}
+			IList<ElvaRo.WinForms.Charting.Views.ViewRound.RoundItemBase> listRoundItems = this.m_viewPolar.ykdph();
+
+			ElvaRo.WinForms.Charting.Views.ViewRound.RoundItemBase roundItemActive = null;
+			// An active round item forces the animation update for every item below.
+			if (this.m_viewPolar.natom.asmbq is ElvaRo.WinForms.Charting.Views.ViewRound.RoundItemBase)
+			{
+				roundItemActive = (ElvaRo.WinForms.Charting.Views.ViewRound.RoundItemBase)this.m_viewPolar.natom.asmbq;
+			}
+
+			for (int axisIndex = 0; axisIndex < this.m_viewPolar.m_listAxesPolar.Count; axisIndex++)
+			{
+				ElvaRo.WinForms.Charting.Axes.AxisPolar axPolar = this.m_viewPolar.m_listAxesPolar[axisIndex];
+				for (int itemIndex = 0; itemIndex < listRoundItems.Count; itemIndex++)
+				{
+					ElvaRo.WinForms.Charting.Views.ViewRound.RoundItemBase item = listRoundItems[itemIndex];
+
+					if (item != null)
+					{
+						item.yyekc(this.m_viewPolar);
+					}
+					if (!item.m_bVisible || item.natkr != axPolar)
+					{
+						continue;
+					}
+					// Store render need flag
+					bool bItemNeededRedraw = false;
+
+					// Item highlight extra fill color
+					ElvaRo.RenderingDefinitions.ColorRD colorItemHighlight = ElvaRo.RenderingDefinitions.ColorRD.Violet;
+
+					bool bHighlight = item.IsHighlighted();
+					ElvaRo.RenderingDefinitions.ColorRD colorItemHightlightBlink = colorItemHighlight;
+
+					// Series category
+					ElvaRo.WinForms.Charting.SeriesPolar.SeriesBasePolar seriesPolar = item as ElvaRo.WinForms.Charting.SeriesPolar.SeriesBasePolar;
+
+					// The line colour, or the area fill, is overwritten here only for the length
+					// of this draw and restored under the same condition further down. If the two
+					// conditions drift apart, the altered colour stays and is altered again every
+					// frame.
+					if (bHighlight && seriesPolar != null)
+					{
+						bItemNeededRedraw = true;
+
+						colorItemHighlight = seriesPolar.m_lineStyle.natja;
+						if (item.m_mouseHighlight == Highlight.Blink)
+						{
+							this.lmtcq += 1;
+							item.natjj = true;
+							colorItemHightlightBlink = this.lmtby;
+						}
+						else if (item.m_mouseHighlight == Highlight.Simple)
+						{
+							item.natjj = true;
+							colorItemHightlightBlink = ElvaRo.WinForms.Charting.Extensions.Extensions.cwndp(ElvaRo.WinForms.Charting.Support.DefaultColors.SimpleHighlightGradient);
+						}
+						else
+						{
+							item.natjj = false;
+							colorItemHightlightBlink = colorItemHighlight;
+							// Any highlight mode other than Blink or Simple clears bHighlight. The
+							// palette step colours are then left as they are, and the forced
+							// animation update below is not triggered by the highlight.
+							bHighlight = false;
+						}
+						if (item is ElvaRo.WinForms.Charting.SeriesPolar.AreaSeriesPolar)
+						{
+							colorItemHighlight = ((ElvaRo.WinForms.Charting.SeriesPolar.AreaSeriesPolar)item).naumd;
+							// This checks IsHighlighted again rather than bHighlight, so the
+							// override is applied whatever the highlight mode.
+							if (item.IsHighlighted())
+							{
+								((ElvaRo.WinForms.Charting.SeriesPolar.AreaSeriesPolar)item).naumd = colorItemHighlight.ivhfx(colorItemHightlightBlink, 50);
+							}
+						}
+						else
+						{
+							// Blend
+							if (item.IsHighlighted())
+							{
+								seriesPolar.m_lineStyle.natja = colorItemHighlight.ivhfx(colorItemHightlightBlink, 50);
+							}
+						}
+					}
+					else
+					{
+						item.natjj = false;
+					}
+					// A non-series item is always treated as valid; a series is valid only when
+					// nauma is set.
+					bool bSeriesValid = seriesPolar == null || seriesPolar.nauma;
+					// Context item changed?
+					if (item.natsc || !bSeriesValid || roundItemActive != null || bHighlight)
+					{
+						item.ycqvi(0);							// Needed to update possible animation
+					}
+
+					// The clipping set here is cleared at the end of the item under exactly the
+					// same condition; both checks must stay identical or the clip state leaks into
+					// the next item.
+					if (item.ClipInsideGraph || item.m_centerClipping == CenterClipping.InnerCircle)
+					{
+						this.m_viewPolar.ixkxn();
+						ElvaRo.RenderingDefinitions.ColorRD colorScale = lmtfs;
+						var clipArea = this.ViewPolar.ixkxq(axPolar, item.ClipInsideGraph, item.m_centerClipping == CenterClipping.InnerCircle);
+						// The same clip area is used two ways. With ClipInsideGraph drawing is
+						// kept inside it; otherwise the whole lmtkf area is allowed and the area
+						// is cut out, leaving a hole for the inner circle.
+						this.m_rd.xwzau(colorScale, 0);
+
+						if (item.ClipInsideGraph)
+						{
+							// Set clipping
+							this.m_rd.xwzcs(clipArea);
+						}
+						else
+						{
+							// Set clipping
+							this.m_rd.xwzcs(this.lmtkf);
+							// Exclude clipping area
+							this.m_rd.xwzat(clipArea);
+						}
+					}
+					// Turn series antialiasing ON
+					this.m_rd.xwzdr(true);
+					// Palette shading needs at least one step, and for a series also a colour
+					// style other than SeriesColorStyleNone.
+					bool palColorsEnabled = (item.m_palette != null && 0 < item.m_palette.Steps.Count);
+					if (seriesPolar != null)
+					{
+						if (seriesPolar.naulw != null)
+						{
+							this.m_rd.xwzdk(seriesPolar.naulw);
+						}
+						palColorsEnabled &= seriesPolar.ColorStyle != SeriesColorStyle.SeriesColorStyleNone;
+					}
+
+					ElvaRo.WinForms.Charting.SeriesPolar.IntensityGridSeriesPolar iGrid = item as ElvaRo.WinForms.Charting.SeriesPolar.IntensityGridSeriesPolar;
+					if (iGrid != null)
+						iGrid.efars();
+					if (palColorsEnabled)
+                    {
+						this.m_rd.xwzia(true);
+						item.m_palette.sbqrn();
+						// The effect is created with the step count, which must equal the number
+						// of Value…Threshold and Value…Color pairs set below.
+						this.m_rd.xwzbx(m_rd.xwzfj(RenderingDefinitions.EffectFlags.MultiColorLineEffect, new int[] { item.m_palette.natmd.Count }));
+
+						// The heatmap shader is used only on the DX2DGPU driver for intensity
+						// grids; every other case falls back to the PolarPalette effect.
+						if (m_rd.xwzee() == RenderingDefinitions.GraphicsDriverType.DX2DGPU && iGrid != null)
+                        {
+							m_rd.xwzbw("PolarHeatmap");
+							// Style codes are 0 for gradient and 1 otherwise in the heatmap
+							// effect, and 6 and 7 in the palette effect.
+							m_rd.xwzcf("Style", item.m_palette.m_type == PaletteType.Gradient ? 0 : 1);
+							// Left 0, right lmtct, bottom lmtcs and top 0 make Y grow downward, so
+							// shader coordinates match control pixels with the origin at the top
+							// left.
+							m_rd.xwzcf("Matrix", SharpDX.Matrix.OrthoOffCenterLH(0, (float)this.lmtct, (float)this.lmtcs, 0, 0, 1));
+							
+							m_rd.xwzcf("Center", new SharpDX.Vector2(iGrid.naumi.X, iGrid.naumi.Y));
+							m_rd.xwzcf("CenterDiameter", iGrid.naumm);
+							m_rd.xwzcf("ThicknessOuter", iGrid.naumn);
+							m_rd.xwzcf("ColorCount", (float)iGrid.naumk);
+							m_rd.xwzcf("SectorInfo", iGrid.naumo);
+						}
+						else
+                        {
+							m_rd.xwzbw("PolarPalette");
+							m_rd.xwzcf("Style", item.m_palette.m_type == PaletteType.Gradient ? 6 : 7);
+						}
+
+						// One threshold per step, in palette order; the array length equals
+						// natmd.Count, which the loop below relies on.
+						float[] valueThresholds = ibisg(item.m_palette);
+						m_rd.xwzcf("CorrespondingValuesCount", item.m_palette.natmd.Count);
+						for (int step = 0; step < item.m_palette.natmd.Count; step++)
+						{
+							// Parameter names are built from the step index: step 2 sets
+							// "Value2Threshold" and "Value2Color".
+							m_rd.xwzcf("Value" + step + "Threshold", valueThresholds[step]);
+							ElvaRo.RenderingDefinitions.ColorRD col = item.m_palette.natmd[step].natja;
+							// While highlighted, every palette colour is mixed with the highlight
+							// colour at the weight of 50, not only the line colour.
+							if (bHighlight)
+								col = col.ivhfx(colorItemHightlightBlink, 50);
+							m_rd.xwzcf("Value" + step + "Color", ElvaRo.Core.Extensions.CoreExtensions.asgdw(col));
+						}
+
+						m_rd.xwzbs(); // apply
+						m_rd.xwzbq(); // begin rendering batch
+						m_rd.xwzbr(0);
+					}
+					if (seriesPolar != null)
+					{
+						this.m_rd.xwzdr(seriesPolar.m_lineStyle.m_enumAntiAliasing == LineAntialias.Normal);
+					}
+					double dAmplitudeMin, dAmplitudeMax;
+					item.GetMinMaxFromAngleRange(out dAmplitudeMin, out dAmplitudeMax, double.MinValue, double.MaxValue);
+					double pointCenterX, pointCenterY;
+					axPolar.tjbps(out pointCenterX, out pointCenterY);
+					// Each clause only restricts one clipping mode and direction; any other
+					// CenterClipping value passes all four. With InnerCircle and a normal axis,
+					// the item is skipped when its largest amplitude is below the axis minimum;
+					// reversed, when its smallest is above the axis maximum. The comparisons are
+					// negated, so a NaN amplitude counts as in range.
+					bool bInAmplitudeRange = (item.m_centerClipping != CenterClipping.InnerCircle || axPolar.m_bAmplitudeReversed || !(dAmplitudeMax < axPolar.m_dMinAmplitude))
+						&& (item.m_centerClipping != CenterClipping.InnerCircle || !axPolar.m_bAmplitudeReversed || !(dAmplitudeMin > axPolar.m_dMaxAmplitude))
+						&& (item.m_centerClipping != CenterClipping.Center || axPolar.m_bAmplitudeReversed || !(dAmplitudeMax < axPolar.navaf / 2.0 / -pointCenterY + axPolar.m_dMaxAmplitude))
+						&& (item.m_centerClipping != CenterClipping.Center || !axPolar.m_bAmplitudeReversed || !(dAmplitudeMin > axPolar.navaf / 2.0 / pointCenterY + axPolar.m_dMinAmplitude));
+
+                    // naulx is drawn while the palette effect is still active, so it gets the
+                    // palette shading; nauly is drawn after the effect is cleared and does not.
+                    if (seriesPolar != null && seriesPolar.naulx != null && bInAmplitudeRange)
+					{
+						this.m_rd.xwzdk(seriesPolar.naulx);
+					}
+					if (iGrid != null)
+					{
+						this.m_rd.xwzkg(
+							ref iGrid.naumh,
+							iGrid.naumi,
+							(float)iGrid.naumm,
+							iGrid.naumn,
+							(float)iGrid.naumk,
+							iGrid.naumo);
+					}
+					// The batch must end and the effect be cleared before nauly, the title and the
+					// next item are drawn.
+					if (palColorsEnabled)
+					{
+						this.m_rd.xwzia(false);
+						this.m_rd.xwzbu(); // end batch
+						this.m_rd.xwzbt(); // clear effect
+					}
+					if (seriesPolar != null && seriesPolar.nauly != null && bInAmplitudeRange)
+					{
+						this.m_rd.xwzdk(seriesPolar.nauly);
+					}
+					// Turn series antialiasing OFF
+					this.m_rd.xwzdr(false);
+					// Draw title
+					if (item.m_title.m_bVisible && bInAmplitudeRange)
+					{
+						if (item.m_title != null)
+						{
+							item.m_title.yyekc(item);
+						}
+						this.ibiso(axPolar, item);
+					}
+					// Restore old fill color
+					if (bHighlight && seriesPolar != null)
+					{
+						if (item is ElvaRo.WinForms.Charting.SeriesPolar.AreaSeriesPolar)
+						{
+							((ElvaRo.WinForms.Charting.SeriesPolar.AreaSeriesPolar)item).naumd = colorItemHighlight;
+						}
+						else
+						{
+							// Restore
+							seriesPolar.m_lineStyle.natja = colorItemHighlight;
+						}
+					}
+					if (item.ClipInsideGraph || item.m_centerClipping == CenterClipping.InnerCircle)
+					{
+						// Clear clipping
+						this.m_rd.xwzck();
+					}
+					// natsc keeps whether the item was highlighted this frame, so the frame after
+					// a highlight ends still forces one animation update.
+					item.natsc = bItemNeededRedraw;
+				}
+			}
+		}
+
+        /// <summary>
+        /// Returns the upper value of each palette step as float, in step order; a null palette
+        /// gives an empty array.
+        /// </summary>
+        private float[] ibisg(ValueRangePalette palette)
+        {
+			if (palette == null)
+				return new float[0];
+			float[] palams = new float[palette.natmd.Count];
+			for (int i = 0; i < palette.natmd.Count; i++)
+				palams[i] = (float)palette.natmd[i].m_dMaxValue;
+			return palams;
+        }
+
+        /// <summary>
+        /// Draws the sectors in front of or behind the series, chosen by bBehind, and is called
+        /// once for each layer.
+        /// </summary>
+        void ibish(bool bBehind)
+		{
+			if (this.m_viewPolar == null || this.m_viewPolar.m_listAxesPolar == null)
+			{
+				return;
+			}
+			foreach (ElvaRo.WinForms.Charting.Axes.AxisPolar axPolar in this.m_viewPolar.m_listAxesPolar)
+			{
+				// Without a sector list nothing can be drawn for any axis, so the axis loop ends
+				// at once.
+				if (this.m_viewPolar.m_listSectors == null)
+				{
+					break;
+				}
+				foreach (ElvaRo.WinForms.Charting.SeriesPolar.Sector sector in this.m_viewPolar.m_listSectors)
+				{
+					if (sector != null)
+					{
+						sector.yyekc(this.m_viewPolar);
+					}
+					// A sector without an axis gets one from its index; an index out of range
+					// leaves it null and the sector is skipped.
+					if (sector.natkr == null && sector.m_iAssignPolarAxisIndex >= 0 && sector.m_iAssignPolarAxisIndex < this.m_viewPolar.m_listAxesPolar.Count)
+					{
+						sector.natkr = this.m_viewPolar.m_listAxesPolar[sector.m_iAssignPolarAxisIndex];
+					}
+					if (sector.natkr == null || sector.natkr != axPolar || !sector.m_bVisible || sector.m_bIsBehind != bBehind)
+					{
+						continue;
+					}
+					// Store render need flag
+					bool bItemNeededRedraw = false;
+
+					// A sector with a non-zero natjo becomes the active item only when no other
+					// item has that role yet.
+					if (sector.natjo != 0)
+					{
+						if (this.m_viewPolar.natom.asmbq == null)
+						{
+							this.m_viewPolar.natom.asmbq = sector;
+						}
+					}
+					// Item highlight extra fill color
+					if (sector.IsHighlighted())
+					{
+						bItemNeededRedraw = true;
+						if (sector.m_mouseHighlight == Highlight.Blink)
+						{
+							sector.natjj = true;
+							this.lmtcn.natja = sector.Fill.natja.ivhfx(this.lmtcb, 50);
+						}
+						else
+						{
+							sector.natjj = true;
+							this.lmtcn.natja = sector.Fill.natja.ivhfx(ElvaRo.RenderingDefinitions.ColorRD.White, 50);
+						}
+					}
+					else
+					{
+						sector.natjj = false;
+					}
+					// The animation is updated when the sector asked for a redraw last frame, when
+					// natjr is set, or while it is highlighted.
+					if (sector.natsc || sector.natjr || bItemNeededRedraw)
+					{
+						// Update animation
+						sector.tmmte();
+					}
+					// Draw item fill
+					if (sector.naumt != null)
+					{
+						// Render the fill
+						bool bUseFastRectFill = (sector.m_fill.m_enumStyle != ElvaRo.RenderingDefinitions.RectFillStyle.Bitmap && sector.m_fill.m_enumGradientFillType == ElvaRo.RenderingDefinitions.GradientFill.Solid);
+						this.m_rd.xwzdr(true);
+						if (bUseFastRectFill)
+						{
+							if (sector.IsHighlighted())
+							{
+								this.m_rd.xwzaq(sector.naumt, this.lmtcn.natja.Color);
+							}
+							else
+							{
+								this.m_rd.xwzaq(sector.naumt, sector.m_fill.natja.Color);
+							}
+							this.m_rd.xwzdk(sector.naumt);
+						}
+						else
+						{
+							ElvaRo.RenderingDefinitions.ColorRD transperentWindowHolder = this.lmtfs;
+							this.m_rd.xwzau(transperentWindowHolder, 0);
+
+							this.m_rd.xwzcs(sector.naumt);
+							
+							// The fill rectangle is truncated to whole pixels.
+							ElvaRo.RenderingDefinitions.RectangleRD outerRect = new RectangleRD((float)(int)sector.naumq.X, (float)(int)sector.naumq.Y, (float)(int)sector.naumq.Width, (float)(int)sector.naumq.Height);
+							this.ibivn(sector.naumq, sector.m_fill, false, outerRect, false, false);
+							
+							if (sector.IsHighlighted())
+							{
+								// The highlight is painted over the normal fill, not in place of
+								// it.
+								this.ibivn(sector.naumq, this.lmtcn, false, outerRect, false, false);
+							}
+							
+							this.m_rd.xwzck();
+						}
+					}
+					if (sector.naumu != null)
+					{
+						this.m_rd.xwzdr(sector.m_lineStyleBorder.m_enumAntiAliasing == LineAntialias.Normal);
+						bool bClipInside = sector.ClipInsideGraph;
+						if (bClipInside)
+						{
+							// Set clipping
+							this.m_viewPolar.ixkxn();
+							var clipArea = this.ViewPolar.ixkxq(axPolar, true, false);
+							this.m_rd.xwzau(this.lmtfs, 0);
+							this.m_rd.xwzcs(clipArea);
+						}
+
+						this.m_rd.xwzdk(sector.naumu);
+						
+						if (bClipInside)
+						{
+							// Clear clipping
+							this.m_rd.xwzck();
+						}
+						this.m_rd.xwzdr(false);
+					}
+					// Title rendering
+					ElvaRo.WinForms.Charting.Titles.PolarSectorTitle title = sector.m_title;
+					double pointCenterX, pointCenterY;
+					axPolar.tjbps(out pointCenterX, out pointCenterY);
+					float pointRadialBeginX;
+					float pointRadialBeginY;
+					float pointRadialEndX;
+					float pointRadialEndY;
+					//Calculate minimum and maximum radial point from sector start and end angle
+					axPolar.tjbpt(0, sector.m_dMinAmplitude, pointCenterX, pointCenterY, out pointRadialBeginX, out pointRadialBeginY, false);
+					axPolar.tjbpt(0, sector.m_dMaxAmplitude, pointCenterX, pointCenterY, out pointRadialEndX, out pointRadialEndY, false);
+					// The title is hidden when it is clipped to the graph and the mapped start
+					// point, or on a reversed axis the end point, gives a value above 1.0, and
+					// when the amplitude range falls outside the axis under the same center
+					// clipping rules as series.
+					if (title.m_bVisible
+						&& (!sector.ClipInsideGraph || axPolar.m_bAmplitudeReversed || !(axPolar.m_ViewBase.ixkxi(new PointFloat(pointRadialBeginX, pointRadialBeginY), false).goyvj().euoci() > 1.0))
+						&& (!sector.ClipInsideGraph || !axPolar.m_bAmplitudeReversed || !(axPolar.m_ViewBase.ixkxi(new PointFloat(pointRadialEndX, pointRadialEndY), false).goyvj().euoci() > 1.0))
+						&& (sector.CenterClipping != CenterClipping.InnerCircle || axPolar.m_bAmplitudeReversed || !(sector.m_dMaxAmplitude < axPolar.m_dMinAmplitude))
+						&& (sector.CenterClipping != CenterClipping.InnerCircle || !axPolar.m_bAmplitudeReversed || !(sector.m_dMinAmplitude > axPolar.m_dMaxAmplitude))
+						&& (sector.CenterClipping != CenterClipping.Center || axPolar.m_bAmplitudeReversed || !(sector.m_dMaxAmplitude < axPolar.navaf / 2.0 / -pointCenterY + axPolar.m_dMaxAmplitude))
+						&& (sector.CenterClipping != CenterClipping.Center || !axPolar.m_bAmplitudeReversed || !(sector.m_dMinAmplitude > axPolar.navaf / 2.0 / pointCenterY + axPolar.m_dMinAmplitude)))
+					{
+						// This list is the view's shared natsw, not a new one, and is drawn as a
+						// whole.
+						List<ElvaRo.RenderingEngine.ICoreText> listTexts = this.m_viewPolar.natsw;
+
+						ElvaRo.WinForms.Charting.Fonts.FontProperies titleFont = title.natjb;
+						
+						if (title.natzp == ElvaRo.RenderingDefinitions.RectangleRD.Empty)
+						{
+							title.natzp = this.lmtgt(title.m_strTitleText, titleFont);
+						}
+						
+						// When natko is set the title position is taken from the axis on every
+						// draw.
+						if (title.natko)
+						{
+							sector.naumr = axPolar.yqngu(title);
+						}
+						ElvaRo.RenderingEngine.ICoreText textHandle1 = new ElvaRo.WinForms.Charting.Titles.CoreText(sector, title, title.m_strTitleText, sector.naumr, titleFont, title.natja, ElvaRo.RenderingDefinitions.PointFloat.Empty, ElvaRo.RenderingDefinitions.PointFloat.Empty, title.m_dAngle, ref title.natzp, false);
+
+						if (this.m_viewPolar.natom.asmbq == title && title.m_mouseHighlight != Highlight.None)
+						{
+							textHandle1.osoux = this.ibivs(title);
+						}
+						listTexts.AddRange(title.m_shadow.pchmz(textHandle1));
+						listTexts.Add(textHandle1);
+						ElvaRo.RenderingDefinitions.PointFloat titlePos = this.ibimb(textHandle1, this.lmtgt);
+						ElvaRo.RenderingDefinitions.RectangleRD rectTitle = new RectangleRD(titlePos.X - title.natzp.Width / 2f, titlePos.Y - title.natzp.Height / 2f, title.natzp.Width, title.natzp.Height);
+						title.natzv = new ElvaRo.RenderingDefinitions.RectangleRD((int)rectTitle.Left, (int)rectTitle.Top, (int)rectTitle.Width, (int)rectTitle.Height);
+						this.ibivo(rectTitle, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), title.m_fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, title.m_dAngle, title.m_border.m_style, (float)title.m_border.m_dWidth, title.m_border.natir, title.m_border.natis, false, false);
+						// Draw all titles I have generated
+						this.m_rd.xwzdb(listTexts, false);
+					}
+					// Kept so the frame after a highlight ends still updates the animation.
+					sector.natsc = bItemNeededRedraw;
+				}
+			}
+		}
+
+        /// <summary>
+        /// Collects the texts of all event markers across all axes and draws them in one call.
+        /// </summary>
+        void ibisi()
+		{
+			if (this.m_viewPolar.m_listAxesPolar == null)
+			{
+				return;
+			}
+			List<ElvaRo.RenderingEngine.ICoreText> listAllTexts = new List<ElvaRo.RenderingEngine.ICoreText>();
+			for (int iAxIndx = 0; iAxIndx < this.m_viewPolar.m_listAxesPolar.Count; iAxIndx++)
+			{
+				ElvaRo.WinForms.Charting.Axes.AxisPolar axPolar = this.m_viewPolar.m_listAxesPolar[iAxIndx];
+				foreach (ElvaRo.WinForms.Charting.EventMarkers.PolarEventMarker polarEvent in this.m_viewPolar.m_listEventMarkers)
+				{
+					if (polarEvent != null)
+					{
+						polarEvent.yyekc(this.m_viewPolar);
+					}
+					if (polarEvent.natkr != axPolar || !polarEvent.m_bVisible)
+					{
+						continue;
+					}
+					{
+						List<ElvaRo.RenderingEngine.ICoreText> collTempText = new List<ElvaRo.RenderingEngine.ICoreText>();
+						this.ibisj(polarEvent, collTempText);
+						listAllTexts.AddRange(collTempText);
+                    }
+				}
+			}
+			if (0 < listAllTexts.Count)
+			{
+				// Draw all titles I have generated
+				this.m_rd.xwzdb(listAllTexts, false);
+			}
+			// The texts are disposed right after drawing and must not be kept past this method.
+			foreach (ElvaRo.RenderingEngine.ICoreText curText in listAllTexts)
+			{
+				curText.Dispose();
+			}
+		}
+
+        void ibisj(ElvaRo.WinForms.Charting.EventMarkers.PolarEventMarker marker, List<ElvaRo.RenderingEngine.ICoreText> listTexts)
+		{
+			ElvaRo.WinForms.Charting.Axes.AxisPolar axPolar = marker.natkr;
+			if (axPolar != null)
+			{
+				ElvaRo.RenderingDefinitions.PointFloat pointText;
+				double pointCenterX, pointCenterY;
+				axPolar.tjbps(out pointCenterX, out pointCenterY);
+				float pointEventMarkerX, pointEventMarkerY;
+				axPolar.tjbpt(ElvaRo.WinForms.Charting.Extensions.Extensions.RadToDeg(marker.oqqvo), marker.m_dAmplitude, pointCenterX, pointCenterY, out pointEventMarkerX, out pointEventMarkerY, false);
+				pointText.X = pointEventMarkerX;
+				pointText.Y = pointEventMarkerY;
+				// The offset is added after mapping to screen; the graph clip test uses the offset
+				// point, the amplitude tests the raw amplitude.
+				ElvaRo.RenderingDefinitions.PointFloat offExtra = ElvaRo.WinForms.Charting.Extensions.Extensions.cwnao(marker.m_offset);
+				ElvaRo.RenderingDefinitions.PointFloat pointEvent = pointText + offExtra;
+				if ((!marker.ClipInsideGraph || !(axPolar.m_ViewBase.ixkxi(pointEvent, false).goyvj().euoci() > 1.0)) && (marker.m_CenterClipping != CenterClipping.InnerCircle || axPolar.m_bAmplitudeReversed || !(marker.m_dAmplitude < axPolar.m_dMinAmplitude)) && (marker.m_CenterClipping != CenterClipping.InnerCircle || !axPolar.m_bAmplitudeReversed || !(marker.m_dAmplitude > axPolar.m_dMaxAmplitude)) && (marker.m_CenterClipping != CenterClipping.Center || axPolar.m_bAmplitudeReversed || !(marker.m_dAmplitude < axPolar.navaf / 2.0 / -pointCenterY + axPolar.m_dMaxAmplitude)) && (marker.m_CenterClipping != CenterClipping.Center || !axPolar.m_bAmplitudeReversed || !(marker.m_dAmplitude > axPolar.navaf / 2.0 / pointCenterY + axPolar.m_dMinAmplitude)))
+				{
+					this.ibiyt<PointShapeStyle>(pointEvent.X, pointEvent.Y, marker, 0, ref listTexts, false, true, null);
+					// The drawn position is stored in whole pixels.
+					marker.nautr = (int)marker.nauto.X;
+					marker.nauts = (int)marker.nauto.Y;
+				}
+			}
+		}
+
+		void ibisk()
+		{
+			if (this.m_viewPolar.m_listAnnotations == null)
+			{
+				return;
+			}
+			List<ElvaRo.RenderingEngine.ICoreText> textHandles = new List<ElvaRo.RenderingEngine.ICoreText>();
+			foreach (ElvaRo.WinForms.Charting.Annotations.AnnotationBase annotation in this.m_viewPolar.m_listAnnotations)
+			{
+				if (annotation != null)
+				{
+					annotation.yyekc(this.m_viewPolar);
+				}
+				// Annotations with no axis are skipped.
+				if (!annotation.m_bVisible || annotation.natkr == null)
+				{
+					continue;
+				}
+				this.ibisp(annotation, ref textHandles);
+			}
+			// Draw all titles I have generated
+			this.m_rd.xwzdb(textHandles, false);
+		}
+
+        void ibisl(ElvaRo.WinForms.Charting.Views.ViewRound.ViewRoundBase view)
+		{
+			// Zoom rectangles are drawn only in the pikeq state.
+			if (view.cnppr == ElvaRo.WinForms.Charting.Views.View2D.ejycc.pikeq)
+			{
+				ElvaRo.WinForms.Charting.Views.ViewRound.ZoomPanOptionsRound optionsZoomPan = view.ysdbl();
+				if (view.natnz != ElvaRo.RenderingDefinitions.RectangleRD.Empty)
+				{
+					// Fill the rect
+					if (optionsZoomPan.m_zoomRectFill.m_enumStyle != RectFillStyle.NoFill)
+					{
+						this.ibivn(view.natnz, optionsZoomPan.m_zoomRectFill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, false, false);
+					}
+					// Draw a border
+					this.m_rd.xwzdk(view.natob);
+				}
+				// The zoom-out rectangle is shown only when a right-to-left zoom action is set,
+				// and gets both the natob and natoc borders.
+				if (optionsZoomPan.m_rightToLeftZoomAction != ElvaRo.WinForms.Charting.Zooming.RightToLeftZoomAction.None && view.natoa != ElvaRo.RenderingDefinitions.RectangleRD.Empty)
+				{
+					// Fill the rect
+					if (optionsZoomPan.m_zoomOutRectFill.m_enumStyle != RectFillStyle.NoFill)
+					{
+						this.ibivn(view.natoa, optionsZoomPan.m_zoomOutRectFill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, false, false);
+					}
+					// Draw a border
+					this.m_rd.xwzdk(view.natob);
+					this.m_rd.xwzdk(view.natoc);
+				}
+			}
+		}
+    }
+}

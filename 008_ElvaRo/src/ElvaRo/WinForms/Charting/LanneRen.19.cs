@@ -1,0 +1,760 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using System.Windows.Forms;
+using ElvaRo.RenderingDefinitions;
+using ElvaRo.WinForms.Charting.Axes;
+using ElvaRo.WinForms.Charting.Maps;
+using ElvaRo.WinForms.Charting.Views.ViewXY;
+using ElvaRo.WinForms.Charting.SeriesXY;
+namespace ElvaRo.WinForms.Charting
+{
+	/// <summary>
+	/// Chart control.
+	/// </summary>
+	public sealed partial class LanneRen : UserControl, IChartNode, IChartNodeInt, IDisposable
+	{
+		#region Rendering
+
+		/// <summary>
+		/// Main render method for single chart.
+		/// </summary>
+		private void ibitb()
+		{
+			// Renderer state is prepared before any early return, so a frame with no view or no
+			// axes still starts from the same renderer setup.
+			m_rd.xwzal();
+			m_rd.qodpo(m_renderOptions.m_bUseStencilForLineRendering);
+			ibiis();
+			// If no ViewXY, no render at all.
+			if (m_viewXY == null)
+			{
+				return;
+			}
+			// The view is rebound to this chart when it is owned elsewhere, so the layout pass
+			// below reads this control's sizes.
+			if (m_viewXY.OwnerChart != this)
+			{
+				m_viewXY.yyekc(this);
+			}
+			// If there are not axises, no need to render empty graphics area.
+			if (m_viewXY.m_listXAxes == null || m_viewXY.m_listXAxes.Count < 1 ||
+				m_viewXY.m_listYAxes == null || m_viewXY.m_listYAxes.Count < 1)
+			{
+				return;
+			}
+			// These hold the visible axis counts from the previous frame; ibitd resets and
+			// recounts them, so they must be captured first.
+			int previousXAxisCount = lmtlb;
+			int previousYAxisCount = lmtlh;
+			bool anyLogarithmic = false;
+			bool recalculateStuff = false;
+			// AxisY layout.
+			YAxesLayout gridLayout;
+			AxisLayout axisLayout;
+			bool bAutoAdjustMargins;
+			bool wasAutomatic;
+			int maxYAxisCount = ibihg();
+			// ibitd returns recalculateStuff, which goes true when axes, series, visibility or the
+			// data cursor changed since the last frame.
+			ibitd(ref anyLogarithmic, ref recalculateStuff, previousXAxisCount, previousYAxisCount, maxYAxisCount, false, out gridLayout, out axisLayout, out bAutoAdjustMargins, out wasAutomatic);
+			lmtil.twwhz(m_viewXY);
+			// A full margin relayout runs only when something changed under auto margins, when the
+			// auto-margin mode itself toggled, or when the view flagged a change. Otherwise only
+			// the Y axis segment heights are refreshed.
+			if ((recalculateStuff && bAutoAdjustMargins) || wasAutomatic != bAutoAdjustMargins || m_viewXY.natqo || m_viewXY.natqp)
+			{
+				ibite(previousXAxisCount, previousYAxisCount, gridLayout, axisLayout, bAutoAdjustMargins, true);
+			}
+			else
+			{
+				int previousXAxesHeight = lmtkp;
+				ibitc(lmtlf, axisLayout);
+				// The light refresh is expected to leave the X axes height unchanged; a change
+				// here breaks into an attached debugger.
+				if (previousXAxesHeight != lmtkp)
+				{
+					Debugger.Break();
+				}
+			}
+			// Margins are handed to the renderer only after the optional relayout, so the plot
+			// area uses the final values.
+			m_rd.qodov(m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginTop, m_viewXY.m_iMarginRight, m_viewXY.m_iMarginBottom);
+
+			m_viewXY.natrb = m_viewXY.kdayu();
+			// A zero or negative graph area means the margins consume the whole control, and
+			// nothing can be drawn.
+			if (m_viewXY.natrb.Width <= 0f || (m_viewXY.natrb.Height <= 0f))
+			{
+				if (_featureNumbers[1] > 0)
+				{
+					ibiqt(false);
+				}
+				// The graph area is read again because the call above may change the layout.
+				m_viewXY.natrb = m_viewXY.kdayu();
+				// This error condition policy: 
+				// When resized, auto-margin mode has an auto resize feature. This takes precedence over
+				// error message, just render nothing. 
+				// Otherwise, it is an error condition to have too big margins for too small a control. 
+
+				if (!m_viewXY.m_axisLayout.m_bAutoAdjustMargins)
+				{
+					// This is not an error in first cycle
+					if (1 < lmtct && 1 < lmtcs)
+					{
+						ibikr(MessageSeverity.Information, MessageType.InvalidPropertySetting, this, global::gtbbp.ljpln(84727), "", false, null);
+					}
+				}
+				// Every early exit after drawing has begun ends with ibitk.
+				ibitk();
+				// Adjusted margins are too big
+				return;
+			}
+			m_viewXY.natqy = m_viewXY.GetGraphSegmentInfo();
+			// The axis counts are stored for the next frame's comparison. A null list counts as 0.
+			m_viewXY.m_iPreviousTimerRoundYAxisCount = ((m_viewXY.m_listYAxes == null) ? 0 : m_viewXY.m_listYAxes.Count);
+			m_viewXY.m_iPreviousTimerRoundXAxisCount = ((m_viewXY.m_listXAxes == null) ? 0 : m_viewXY.m_listXAxes.Count);
+			// natrc keeps the graph area as computed here; natrb may be changed during drawing and
+			// is restored from bounds near the end of the method.
+			m_viewXY.natrc = m_viewXY.natrb;
+			for (int i = 0; i < m_viewXY.m_listLegendBoxes.Count; i++)
+			{
+				LegendBoxXY obj = m_viewXY.m_listLegendBoxes[i];
+				lmtil.twwik(this, obj, maxYAxisCount);
+				obj.tyfol(maxYAxisCount);
+			}
+			ibivm();
+			RectangleRD bounds = m_viewXY.natrb;
+			m_viewXY.natog = bounds;
+			m_viewXY.myxmr(m_rd, true);
+			// The same check is repeated later for the map. If it is true here, the frame is ended
+			// before any data is drawn.
+			if (ibiuk())
+			{
+				ibitk();
+				return;
+			}
+			bool bAnySeriesType = false;
+			if (m_viewXY.m_listXAxes != null)
+			{
+				foreach (AxisX xAxis in m_viewXY.m_listXAxes)
+				{
+					xAxis.xqrns(m_viewXY, lmtct, lmtcs, lmtkp, lmtkq, lmtkr, lmtks);
+					if (xAxis.navbq.yxkhn != null && 0 < xAxis.navbq.yxkhn.Count)
+					{
+						bAnySeriesType = true;
+					}
+				}
+			}
+			// When no X axis holds any series, the frame ends without drawing grids or data.
+			if (!bAnySeriesType)
+			{
+				// Nothing to draw because of missing required data.
+				ibitk();
+				return;
+			}
+			#region Draw image layers
+
+			if (m_viewXY.m_listImageLayers != null && _featureNumbers[1] > 0)
+			{
+				ibitg(ImageLayerRenderingOrder.BeforeAxisGrid);
+			}
+
+			#endregion
+
+			// This stays true unless a map draws the intensity series before a given layer. In
+			// that case the projections were already made, and ibivk runs per axis instead.
+			bool recalculateRectangleDataProjections = true;
+			if (m_viewXY.m_map != null && _featureNumbers[2] > 0)
+			{
+				if (m_viewXY.m_map.m_mapType != MapXYType.None)
+				{
+					// The map's pending flag is OR-ed, so a request set earlier is kept until a
+					// completed frame clears it.
+					m_viewXY.m_map.naupz |= ibiuk();
+					m_viewXY.m_map.gxphs();
+					ibiut();
+					ibiuu();
+				}
+				m_viewXY.m_map.gxphq(lmtct, lmtcs);
+				ibiul(false);
+				if (m_viewXY.m_map.m_iRenderIntensitySeriesBeforeLayerIndex < 0)
+				{
+					ibivc();
+				}
+				else
+				{
+					recalculateRectangleDataProjections = false;
+					ibivd(true);
+				}
+				ibiul(true);
+				ibium(true);
+			}
+			if (0 < lmtlf.Count)
+			{
+				// The Y axes are relaid out again only when one of the visible axes fails the
+				// check, for example after the map pass.
+				if (!lmtlf.TrueForAll(p.ao.pgspu))
+				{
+					ibitc(lmtlf, axisLayout);
+				}
+			}
+			m_viewXY.m_autoLabelLocator.wuetk();
+			// The data area is clipped for the background, grid and series drawing. The clip is
+			// reset to empty after the series pass.
+			m_rd.xwzic(m_viewXY.natrc);
+
+			#region Draw feature background
+
+			if (m_viewXY.m_listXAxes != null)
+			{
+				foreach (AxisX xAxis in m_viewXY.m_listXAxes)
+				{
+					// The static trigger grids marked as behind are drawn here, before the series.
+					// The same grids in front are drawn in the later loop.
+					if (xAxis.m_enumScrollMode == XAxisScrollMode.Triggering && xAxis.m_triggering.m_staticXGridMajorOptions.m_bVisible)
+					{
+						if (xAxis.m_triggering.m_staticXGridMinorOptions.m_bVisible && xAxis.m_triggering.m_staticXGridMinorOptions.m_bBehind)
+						{
+							ibiwh(xAxis);
+						}
+						if (xAxis.m_triggering.m_staticXGridMajorOptions.m_bBehind)
+						{
+							ibiwi(xAxis);
+						}
+					}
+					if (!recalculateRectangleDataProjections && _featureNumbers[2] > 0)
+					{
+						ibivk(xAxis);
+					}
+				}
+			}
+			bool noScrollingAxis = true;
+			int xAxisCount = ((m_viewXY.m_listXAxes == null) ? 0 : m_viewXY.m_listXAxes.Count);
+			for (int l2 = 0; l2 < xAxisCount; l2++)
+			{
+				if (m_viewXY.m_listXAxes[l2].m_enumScrollMode == XAxisScrollMode.Sweeping)
+				{
+					noScrollingAxis = false;
+				}
+			}
+			// A back-of-series grid is drawn here only when no axis is Sweeping. Otherwise ibiti
+			// draws the grid per axis during the series loop.
+			if (m_viewXY.m_axisLayout.m_gridVisibilityOrder == GridVisibilityOrder.BackOfSeries)
+			{
+				if (noScrollingAxis)
+				{
+					ibits(xAxisCount);
+				}
+				ibivz(false, true, true);
+			}
+
+			#endregion
+
+			#region Draw line / highlight data
+
+			IList<PointLineSeriesBase> lineSeriesList = m_viewXY.GetAllLineSeries();
+			IList<HighLowSeriesBase> highLowSeriesList = m_viewXY.GetAllHighLowSeries();
+			// Blinking or highlighted series release their cached draw data so this frame rebuilds
+			// it in the current highlight state.
+			foreach (PointLineSeriesBase series in lineSeriesList)
+			{
+				if (series.m_mouseHighlight != Highlight.Blink)
+				{
+					continue;
+				}
+				// Free draw data if blinking is ongoing.
+				if (series.natjo != 0 || series.IsHighlighted())
+				{
+					series.FreeDrawData(false);
+				}
+			}
+			foreach (HighLowSeriesBase series in highLowSeriesList)
+			{
+				if ((series.m_mouseHighlight != Highlight.Blink || series.natjo == 0) && !series.IsHighlighted())
+				{
+					continue;
+				}
+				series.FreeDrawData(false);
+			}
+
+			#endregion
+
+			#region AxisRelatedDataAreas
+			// Per-frame hit areas and cursor bounds are cleared, so stale rectangles from the
+			// previous frame are never hit-tested. A cursor rectangle of (-1, -1, 0, 0) marks it
+			// as not yet placed.
+			m_viewXY.natqu.Clear();
+			if (m_viewXY.m_listBands != null)
+			{
+				foreach (Band band in m_viewXY.m_listBands)
+				{
+					band.nauag = true;
+					if (band.natzy != null)
+						band.natzy.Clear();
+					if (band.natzz != null)
+						band.natzz.Clear();
+				}
+			}
+			if (m_viewXY.m_listConstantLineSeries != null)
+			{
+				foreach (ConstantLine constantLine in m_viewXY.m_listConstantLineSeries)
+				{
+					constantLine.nauag = true;
+				}
+			}
+			if (m_viewXY.m_listCursors != null)
+			{
+				foreach (LineSeriesCursor cursor in m_viewXY.m_listCursors)
+				{
+					cursor.natpg = new RectangleRD(-1f, -1f, 0f, 0f);
+				}
+			}
+			#endregion
+
+			ibimy();
+			// The cached resource is created once, from the graph area at that moment, and then
+			// reused across frames.
+			if (lmtke == null)
+			{
+				m_rd.xwzgw(m_viewXY.natrc, 0.0, ColorRD.White, ColorRD.White, ref lmtke);
+			}
+			bool anyXAxisScrollEnabled = false;
+			// These are the same snapshots ibite takes. Here they are refreshed because ibite may
+			// have been skipped.
+			lmtde = lmtkp;
+			lmtdf = lmtkr;
+			#region Draw image layers
+
+			if (m_viewXY.m_listImageLayers != null && _featureNumbers[1] > 0)
+			{
+				ibitg(ImageLayerRenderingOrder.AfterAxisGrid);
+			}
+
+			#endregion
+
+			// anyXAxisScrollEnabled counts any mode other than Off, while bScrollingAxis counts
+			// only Sweeping.
+			for (int l2 = 0; l2 < xAxisCount; l2++)
+			{
+				AxisX xAxis = m_viewXY.m_listXAxes[l2];
+				bool bScrollingAxis = xAxis.m_enumScrollMode == XAxisScrollMode.Sweeping;
+				anyXAxisScrollEnabled |= xAxis.m_enumScrollMode != XAxisScrollMode.Off;
+				ibiti(recalculateRectangleDataProjections, noScrollingAxis, l2, xAxis, bScrollingAxis, false);
+				if (xAxis.m_triggering != null && xAxis.m_triggering.m_staticXGridMajorOptions != null && xAxis.m_triggering.m_staticXGridMajorOptions.m_bVisible)
+				{
+					if (xAxis.m_triggering.m_staticXGridMinorOptions.m_bVisible && !xAxis.m_triggering.m_staticXGridMinorOptions.m_bBehind)
+					{
+						ibiwh(xAxis);
+					}
+					if (!xAxis.m_triggering.m_staticXGridMajorOptions.m_bBehind)
+					{
+						ibiwi(xAxis);
+					}
+				}
+			}
+			// The second myxmr pass runs after the series; the first one ran before the data.
+			m_viewXY.myxmr(m_rd, false);
+			if (m_viewXY.m_axisLayout.m_gridVisibilityOrder == GridVisibilityOrder.FrontOfSeries)
+			{
+				ibits(xAxisCount);
+				ibivz(false, true, true);
+			}
+			// These are drawn after the data and the front grid, so they appear on top of the
+			// series.
+			ibiwj(true);
+			ibivz(true, false, true);
+
+			m_rd.xwzic(RectangleRD.Empty);
+
+			// Per-axis flags are cleared only after ibitk, so they were in effect for the whole
+			// drawing pass.
+			ibitk();
+			if (m_viewXY.m_listXAxes != null)
+			{
+				foreach (AxisX a in m_viewXY.m_listXAxes)
+				{
+					a.navbp = false;
+				}
+			}
+			RectangleRD fullBounds = m_rd.xwzea();
+			// The clip is widened to the full target for the overlays, which may extend beyond the
+			// graph area.
+			m_rd.xwzic(fullBounds);
+			if (_featureNumbers[1] > 0)
+			{
+				ibivq();
+				ibivt(anyXAxisScrollEnabled);
+			}
+
+			if (m_viewXY.cnppr == ElvaRo.WinForms.Charting.Views.View2D.ejycc.pikeq)
+			{
+				// An empty rectangle means no zoom drag is in progress. A fill style of 0 skips
+				// the fill, but the outline is still drawn.
+				if (m_viewXY.natnz != RectangleRD.Empty)
+				{
+					if (m_viewXY.m_zoomPanOptions.m_zoomRectFill.m_enumStyle != 0)
+					{
+						ibivn(m_viewXY.natnz, m_viewXY.m_zoomPanOptions.m_zoomRectFill, true, m_viewXY.natrb, false, false);
+					}
+					m_rd.xwzdk(m_viewXY.natob);
+				}
+				if (m_viewXY.natoa != RectangleRD.Empty && m_viewXY.m_zoomPanOptions.m_rightToLeftZoomAction != RightToLeftZoomAction.Off)
+				{
+					if (m_viewXY.m_zoomPanOptions.m_zoomOutRectFill.m_enumStyle != 0)
+					{
+						ibivn(m_viewXY.natoa, m_viewXY.m_zoomPanOptions.m_zoomOutRectFill, true, m_viewXY.natrb, false, false);
+					}
+					m_rd.xwzdk(m_viewXY.natob);
+					m_rd.xwzdk(m_viewXY.natoc);
+				}
+			}
+			m_viewXY.natrb = bounds;
+			// The redraw-request flags are cleared only when the renderer and all map buffers
+			// exist; otherwise they stay set for the next frame.
+			if (m_rd != null && m_rd.xwzfi() && m_viewXY != null && m_viewXY.m_listYAxes != null && m_viewXY.m_listXAxes != null && m_viewXY.m_map != null && m_viewXY.m_map.natwa != null && m_viewXY.m_map.natwb != null && m_viewXY.m_map.naupq != null)
+			{
+				lmtjv = false;
+				m_viewXY.m_map.naupz = false;
+			}
+			// The segment info is recomputed after drawing, and the final ibiti pass uses it.
+			m_viewXY.natqy = m_viewXY.GetGraphSegmentInfo();
+			if (m_viewXY.m_listXAxes != null)
+			{
+				for (int l2 = 0; l2 < xAxisCount; l2++)
+				{
+					AxisX xAxis = m_viewXY.m_listXAxes[l2];
+					ibiti(recalculateRectangleDataProjections, noScrollingAxis, l2, xAxis, xAxis.m_enumScrollMode == XAxisScrollMode.Sweeping, true);
+				}
+			}
+			if (_featureNumbers[1] > 0)
+			{
+				ibiqt(false);
+			}
+			// The data cursor follows the last stored mouse position and only draws while lmtjb is
+			// set.
+			if (m_rd != null && m_rd.xwzfi() && m_viewXY != null && m_viewXY.m_dataCursor != null && m_viewXY.m_dataCursor.m_bVisible && lmtjb)
+			{
+				PointFloat mousePosition = new PointFloat((float)lmtfd.X, (float)lmtfd.Y);
+				m_viewXY.m_dataCursor.yyekc(m_viewXY);
+				ibind(m_viewXY.m_dataCursor, mousePosition, true);
+			}
+			ibiko(m_viewXY);
+			m_viewXY.m_bResizing = false;
+			m_viewXY.myxmo();
+			lmtbx = false;
+			if (m_viewXY.m_listXAxes != null)
+			{
+				foreach (AxisX axisX in m_viewXY.m_listXAxes)
+				{
+					axisX.nnmds();
+					axisX.natsc = false;
+				}
+			}
+			if (m_viewXY.m_listYAxes != null)
+			{
+				foreach (AxisY axisY in m_viewXY.m_listYAxes)
+				{
+					axisY.nnmds();
+					axisY.natsc = false;
+				}
+			}
+			// The per-frame change flags are cleared last; clearing them earlier would hide
+			// changes from this frame's relayout test.
+			m_viewXY.natqo = false;
+			m_viewXY.natqp = false;
+			m_viewXY.natrz = m_viewXY.natrx;
+			m_viewXY.natry = m_viewXY.natrw;
+			if (axisLayout != null)
+			{
+				// The auto-margin mode is stored so the next frame can detect a toggle
+				// (wasAutomatic compared with bAutoAdjustMargins).
+				axisLayout.natoy = bAutoAdjustMargins;
+			}
+		}
+
+		private void ibitc(AxisYList axes, AxisLayout axisLayout)
+		{
+			foreach (AxisY axisY in axes)
+			{
+				float height = 0f;
+				float top = 0f;
+				// A Y axis with no layout object or a negative size is fully rebuilt before its
+				// segment height is applied.
+				if (axisY.nauya == null || axisY.nauyw < 0f)
+				{
+					axisY.faoyw(true);
+				}
+				axisY.navdt = false;
+				axisY.GetGraphSegmentTopAndHeight(out top, out height);
+				axisY.faoyu(height);
+			}
+		}
+
+		private void ibitd(ref bool anyLogarithmic, ref bool recalculate, int previousXAxisCount, int previousYAxisCount, int maxYAxisCount, bool legendBoxFlag, out YAxesLayout yAxesLayout, out AxisLayout axisLayout, out bool autoAdjustMargins, out bool wasAutoAdjusted)
+		{
+			for (int i = 0; i < m_viewXY.m_listLegendBoxes.Count; i++)
+			{
+				LegendBoxXY obj = m_viewXY.m_listLegendBoxes[i];
+				// Legend boxes are processed first, before the axis counts are reset.
+				ibiqo(obj, m_viewXY, maxYAxisCount, i, legendBoxFlag);
+			}
+			lmtlb = 0;
+			recalculate |= m_viewXY.natqo;
+			axisLayout = m_viewXY.m_axisLayout;
+			yAxesLayout = YAxesLayout.Layered;
+			if (axisLayout != null)
+			{
+				yAxesLayout = axisLayout.m_YAxesLayout;
+			}
+			if (m_viewXY.m_listXAxes != null)
+			{
+				foreach (AxisX axisX in m_viewXY.m_listXAxes)
+				{
+					if (axisX != null)
+					{
+						axisX.yyekc(m_viewXY);
+					}
+					// Only visible axes are counted and can enable the logarithmic check. Hidden
+					// axes still get their cached ranges rebuilt.
+					if (axisX.m_bVisible)
+					{
+						anyLogarithmic |= axisX.m_scaleType == ScaleType.Logarithmic;
+						lmtlb++;
+					}
+					if (axisX.navcc != null)
+					{
+						ExtensionsClass.DisposeAllAndClear(axisX.navcc);
+					}
+					double value;
+					// The cached range list is disposed and then rebuilt over the full double
+					// range.
+					axisX.navcc = axisX.xqrnx(double.MinValue, double.MaxValue, out value, out value, true);
+					if (axisX.navca != null)
+					{
+						axisX.navca.Clear();
+					}
+					if (axisX.navcf != null)
+					{
+						axisX.navcf.Clear();
+					}
+					recalculate |= axisX.nnmdr();
+				}
+				if (lmtlb != previousXAxisCount)
+				{
+					m_viewXY.natqp = true;
+				}
+			}
+			lmtlh = 0;
+			lmtlf.Clear();
+			if (m_viewXY.m_listYAxes != null)
+			{
+				foreach (AxisY axisY in m_viewXY.m_listYAxes)
+				{
+					if (axisY == null)
+					{
+						continue;
+					}
+					axisY.yyekc(m_viewXY);
+					if (!axisY.m_bVisible)
+					{
+						continue;
+					}
+					lmtlf.Add(axisY);
+					anyLogarithmic |= (axisY.m_scaleType == ScaleType.Logarithmic);
+					lmtlh++;
+					recalculate |= (axisY.nnmdr() || (axisY.m_bVisible && axisY.nauya == null));
+					axisY.faozr();
+				}
+				Dictionary<int, List<int>>.KeyCollection layerKeys = null;
+				ibiuh(yAxesLayout, axisLayout, ref layerKeys);
+				if (lmtlh != previousYAxisCount)
+				{
+					m_viewXY.natqp = true;
+				}
+			}
+			// A fixed aspect ratio is switched off whenever any visible axis is logarithmic.
+			if (anyLogarithmic && m_viewXY.m_zoomPanOptions != null && m_viewXY.m_zoomPanOptions.m_aspectRatio != null && m_viewXY.m_zoomPanOptions.m_aspectRatio.m_aspectRatio != 0)
+			{
+				m_viewXY.m_zoomPanOptions.m_aspectRatio.m_aspectRatio = ViewAspectRatio.Off;
+			}
+			int visibleSeriesCount = 0;
+			var seriesList = m_viewXY.GetAll2DSeries();
+			int seriesCount = seriesList.Count;
+			foreach (SeriesBaseXY series in seriesList)
+			{
+				if (series.m_bVisible)
+				{
+					visibleSeriesCount++;
+				}
+				if (series is PointLineSeriesBase)
+				{
+					PointLineSeriesBase obj2 = series as PointLineSeriesBase;
+					obj2.nauik = ((obj2.m_listSeriesEventMarkers != null) ? obj2.m_listSeriesEventMarkers.Count : 0);
+				}
+			}
+			bool seriesChanged = m_viewXY.natpy != seriesCount || m_viewXY.m_iCountVisibleSeries != visibleSeriesCount;
+			m_viewXY.natpy = seriesCount;
+			m_viewXY.m_iCountVisibleSeries = visibleSeriesCount;
+			// Series identity is compared by position. A reorder with equal counts still marks the
+			// series as changed.
+			if (m_viewXY.natrf != null && m_viewXY.natrf.Count == seriesList.Count)
+			{
+				for (int i = 0; i < m_viewXY.natrf.Count; i++)
+				{
+					if (m_viewXY.natrf[i] != seriesList[i])
+					{
+						seriesChanged = true;
+						break;
+					}
+				}
+			}
+			m_viewXY.natrf = seriesList;
+			if (m_viewXY.natok.HasFlag(global::gtawx.ovbef) || seriesChanged)
+			{
+				m_viewXY.ykdpl();
+			}
+			m_viewXY.natpz = ((m_viewXY.m_listAnnotations == null) ? 0 : m_viewXY.m_listAnnotations.Count);
+			m_viewXY.natrl = ((m_viewXY.m_listCursors == null) ? 0 : m_viewXY.m_listCursors.Count);
+			m_viewXY.natrk = ((m_viewXY.m_listChartEventMarkers == null) ? 0 : m_viewXY.m_listChartEventMarkers.Count);
+
+			if (m_title != null && m_title.m_bVisible && !m_title.natko && m_title.natzw.Width < 0f)
+			{
+				m_title.natzw = AxisBase.nnmff(m_title.m_strTitleText, m_title.natjb, m_title.m_dAngle, lmtgt);
+			}
+			bool axesCountChanged = false;
+			int yAxisCount = ((m_viewXY.m_listYAxes == null) ? 0 : m_viewXY.m_listYAxes.Count);
+			if (m_viewXY.natrg != yAxisCount)
+			{
+				m_viewXY.natrg = yAxisCount;
+				axesCountChanged = true;
+				recalculate = true;
+			}
+			int xAxisCount = ((m_viewXY.m_listXAxes == null) ? 0 : m_viewXY.m_listXAxes.Count);
+			if (m_viewXY.natrh != xAxisCount)
+			{
+				m_viewXY.natrh = xAxisCount;
+				axesCountChanged = true;
+				recalculate = true;
+			}
+			if (m_viewXY.nihrx())
+			{
+				axesCountChanged = true;
+				recalculate = true;
+			}
+			if (m_viewXY.natsa != m_viewXY.m_dataCursor.m_bVisible)
+			{
+				m_viewXY.natsa = m_viewXY.m_dataCursor.m_bVisible;
+				axesCountChanged = true;
+				recalculate = true;
+			}
+			if (axesCountChanged)
+			{
+				ibikl(false);
+			}
+			ibitz();
+			autoAdjustMargins = false;
+			wasAutoAdjusted = false;
+			if (axisLayout != null)
+			{
+				axisLayout.yyekc(m_viewXY);
+				autoAdjustMargins = axisLayout.m_bAutoAdjustMargins;
+				wasAutoAdjusted = axisLayout.natoy;
+			}
+			// Count or auto-margin changes against the caller's snapshot also force a relayout.
+			recalculate = recalculate || (previousXAxisCount != lmtlb || previousYAxisCount != lmtlh || wasAutoAdjusted != autoAdjustMargins);
+			if (m_viewXY.m_dataCursor.m_bVisible)
+			{
+				// With the data cursor visible, margins smaller than the cursor's stored needs
+				// force a relayout.
+				recalculate = recalculate || (m_viewXY.natrz < m_viewXY.natrx || m_viewXY.natry < m_viewXY.natrw || m_viewXY.m_iMarginBottom < m_viewXY.natry || m_viewXY.m_iMarginLeft < m_viewXY.natrz);
+			}
+		}
+
+		private void ibite(int previousXAxisCount, int previousYAxisCount, YAxesLayout yAxesLayout, AxisLayout axisLayout, bool autoAdjustMargins, bool marginOption)
+		{
+			int previousMarginLeft = m_viewXY.m_iMarginLeft;
+			int previousMarginRight = m_viewXY.m_iMarginRight;
+			int previousMarginTop = m_viewXY.m_iMarginTop;
+			int previousMarginBottom = m_viewXY.m_iMarginBottom;
+			// The effective margins are reset to the configured ones before the auto layout
+			// recomputes them. The old values are passed to ibitl.
+			m_viewXY.m_iMarginLeft = m_viewXY.m_margins.Left;
+			m_viewXY.m_iMarginRight = m_viewXY.m_margins.Right;
+			m_viewXY.m_iMarginTop = m_viewXY.m_margins.Top;
+			m_viewXY.m_iMarginBottom = m_viewXY.m_margins.Bottom;
+			lmtde = lmtkp;
+			lmtdf = lmtkr;
+			if (0 < m_viewXY.XAxes.Count)
+			{
+				m_viewXY.XAxes[0].xqroi(global::gtbbp.ljpln(84505));
+			}
+			m_viewXY.nihrv(ibitf(), lmtgt, true);
+			if (0 < m_viewXY.XAxes.Count)
+			{
+				m_viewXY.XAxes[0].xqroi(global::gtbbp.ljpln(84598));
+			}
+			m_viewXY.nihrw(lmtgt);
+			m_viewXY.natqy = m_viewXY.GetGraphSegmentInfo();
+			int invalidSegmentIndex = m_viewXY.nihrs();
+			if (invalidSegmentIndex >= 0)
+			{
+				// An invalid segment index reached here aborts the frame with an exception.
+				throw new ChartException(this, MessageType.InvalidSegmentForYAxis, global::gtbbp.ljpln(84590) + invalidSegmentIndex.ToString(), false);
+			}
+			m_viewXY.natqy = m_viewXY.GetGraphSegmentInfo();
+			ibitf();
+			ibitl(previousXAxisCount, previousYAxisCount, previousMarginLeft, previousMarginRight, previousMarginTop, previousMarginBottom, marginOption);
+			// Y axes are sized twice. The second pass uses the height after ibitl changed the
+			// margins.
+			int graphHeight = ibitf();
+			m_viewXY.nihrv(graphHeight, lmtgt, true);
+			ibiud((float)m_viewXY.m_axisLayout.m_dAutoAdjustAxisGap, m_viewXY.m_axisLayout.m_XAxisAutoPlacement, lmtkq, lmtcs - lmtks);
+			if (0 < m_viewXY.XAxes.Count)
+			{
+				m_viewXY.XAxes[0].xqroi(global::gtbbp.ljpln(84569));
+			}
+		}
+
+		/// <summary>
+		/// Graph segment height without X-axes height.
+		/// </summary>
+		internal int ibitf()
+		{
+			// Example: with lmtct 400, lmtkp 30 and lmtkr 20, the graph segment height is 350.
+			return lmtct - lmtkp - lmtkr;
+		}
+
+		#endregion
+
+		#region Image Layer Render
+		private void ibitg(ImageLayerRenderingOrder renderingOrder)
+		{
+			if (m_viewXY.m_listImageLayers != null)
+			{
+				// With z-index enabled, a stably sorted copy is drawn, so layers with equal
+				// indices keep their list order.
+				List<ImageLayer> ilayers = m_viewXY.m_bApplyZIndex ? m_viewXY.m_listImageLayers.OrderBy(i => i.m_iZIndex).ToList() : m_viewXY.m_listImageLayers;
+				foreach (ImageLayer imgLayer in ilayers)
+				{
+					if (imgLayer == null || !imgLayer.m_bVisible || imgLayer.m_renderingOrder != renderingOrder)
+					{
+						continue;
+					}
+					ibith(imgLayer);
+				}
+			}
+		}
+		private void ibith(ImageLayer imageLayer)
+		{
+			imageLayer.rssno(m_rd);
+			// The clip is applied only for the second call, then reset to empty so later drawing
+			// is not clipped.
+			m_rd.xwzic(m_viewXY.natrc);
+			imageLayer.rssnp(m_rd);
+			m_rd.xwzic(RectangleRD.Empty);
+		}
+		#endregion
+	}
+}

@@ -1,0 +1,1023 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+using System.ComponentModel;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+
+using Microsoft.Win32;
+
+using ElvaRo.Licensing;
+using ElvaRo.RenderingDefinitions;
+using ElvaRo.WinForms.Charting.Axes;
+using ElvaRo.WinForms.Charting.Titles;
+using ElvaRo.WinForms.Charting.Views;
+using ElvaRo.WinForms.Charting.Views.View3D;
+using ElvaRo.WinForms.Charting.Views.ViewXY;
+using ElvaRo.WinForms.Charting.Views.ViewPolar;
+using ElvaRo.WinForms.Charting.Views.ViewSmith;
+using ElvaRo.WinForms.Charting.Views.ViewPie3D;
+using ElvaRo.WinForms.Charting.Themes;
+using ElvaRo.WinForms.Charting.Views.ViewRound;
+
+namespace ElvaRo.WinForms.Charting
+{
+	public sealed partial class LanneRen : UserControl, IChartNode, IChartNodeInt
+	{
+        internal static int ibifk() { return lmthd; }
+
+        private void ibifl(int count, bool raiseEvent)
+        {
+            lmthe = count;
+
+            if (raiseEvent)
+            {
+                if (TotalChartCountChanged != null)
+                {
+                    TotalChartCountChangedEventArgs e = new TotalChartCountChangedEventArgs();
+                    e.Count = lmthe;
+                    TotalChartCountChanged.Invoke(this, e);
+                }
+            }
+        }
+
+        private unsafe void ibifm(nint hwnd, IntPtr newDpi, nint suggestedRect, ref bool handled)
+        {
+            const int SWP_NOZORDER = 0x0004;
+            const int SWP_NOACTIVATE = 0x0010;
+            const int SWP_NOOWNERZORDER = 0x0200;
+
+            float oldScale = lmtfy;
+            float oldDpi = lmtgq; // old values
+
+            lmtgq = ibifg(newDpi.ToInt32());
+            ibihp();
+
+            bool useNonDefaultNewWindowSize = false;
+            if (m_chartOptions != null)
+                useNonDefaultNewWindowSize = m_chartOptions.m_bAllowDPIChangeInduceWindowResize;
+
+            // Layout is redone when either the DPI or the derived scale changed. The scale is
+            // compared too, because ibihp can change it even when the DPI stays the same.
+            bool queryResize = (lmtgq != oldDpi) || !(oldScale == lmtfy);
+
+            ibikl(true);
+            ibijn();
+
+            bool invalidate = true;
+            if (queryResize)
+            {
+                OnDPIChanged?.Invoke(this, lmtgq, lmtgq, ref useNonDefaultNewWindowSize);
+
+                // Resizes to the rectangle suggested by the system only when the options or an
+                // OnDPIChanged handler opt in. Handled is set even when the rectangle pointer is
+                // null.
+                if (useNonDefaultNewWindowSize)
+                {
+                    RECT* pRect = (RECT*)suggestedRect;
+
+                    if (pRect != null)
+                    {
+                        // The width and height come from the RECT edges. For example, left 100 and
+                        // right 900 give a width of 800.
+                        ibife(hwnd, 0, pRect->left, pRect->top, pRect->right - pRect->left, pRect->bottom - pRect->top, SWP_NOZORDER | SWP_NOOWNERZORDER | SWP_NOACTIVATE);
+                        invalidate = false; // window position change repaints the window
+                    }
+                    handled = true;
+                }
+            }
+
+            if (invalidate)
+                Invalidate();
+        }
+
+        private void ibifn(RenderingSettings settings)
+        {
+            ibile();
+
+            lmtgw = new CustomMessageOptions();
+            lmtgw.yyekc(this);
+            lmthw = ibihc;
+            CustomWeakEventAggregator.Subscribe(lmthw);
+
+            lmtfw = DpiHelper.yhukm();
+            lmtft = (Environment.OSVersion.Version.Major == 5 && (Environment.OSVersion.Version.Minor == 1 || Environment.OSVersion.Version.Minor == 2));
+
+            // Records this control's index before the count is raised. The event is not raised
+            // here because construction has not finished yet.
+            lmthv = lmthe;
+            ibifl(lmthe + 1, false);
+            lmthd++;
+
+            m_CustomDynamicTheme = new ThemeBasics();
+            m_DynamicTheme = new ThemeBasics();
+
+            ibify(settings);
+
+            Options = new ChartOptions();
+
+            ibinr();
+
+            if (settings != null && settings.ChartMessageDelegate != null)
+                this.ChartMessage += settings.ChartMessageDelegate;
+
+            // Timers are created stopped. Only lmtbl, the effect timer and the ones started later
+            // run right after construction.
+            ibifo(ref lmtdt, ibilj, 500, false);
+
+            ibifo(ref lmtbl, ibilg, 1000, false);
+
+            this.SetStyle(ControlStyles.UserPaint | ControlStyles.Opaque | ControlStyles.AllPaintingInWmPaint, true);
+
+            SystemEvents.SessionSwitch += ibiga;
+            lmtcl = new Stopwatch();
+            lmtcl.Start();
+
+            lmtdg = Environment.ProcessorCount;
+            int iCPUOverride = ibifi();
+            // The worker count is the processor count, lowered by a positive override but never
+            // raised above it.
+            if (iCPUOverride > 0 && iCPUOverride < lmtdg)
+                lmtdg = iCPUOverride;
+
+            ibigv();
+
+            this.BackColor = DefaultColors.Background;
+            this.Dock = DockStyle.None;
+
+            ibifz();
+            m_iColorRenderDeviceClear = DefaultColors.Background.ToArgb();
+
+            lmtco = new ElvaRo.WinForms.Charting.Fill((IChartNode)null);
+
+            ibifr();
+            ibifs();
+            ibift();
+            ibifu();
+            ibifv();
+            // The view selection must follow the creation of all views, because ibign assigns
+            // lmtbs and lmtbt from those fields.
+            ibign(m_chartType);
+
+            // default size
+            this.MinimumSize = new Size(
+                m_viewXY.m_iMarginLeft + m_viewXY.m_iMarginRight,
+                m_viewXY.m_iMarginTop + m_viewXY.m_iMarginBottom);
+
+            ibifw();
+
+            ibila();
+
+            lmtfq = false;
+            if (m_rd != null)
+                m_rd.xwzdr(false);
+
+            ibifx();
+
+            lmtcf = ibihh;
+            lmtdj = ibikf;
+
+            if (lmtcm == null)
+                lmtcm = new Fill((IChartNode)null);
+            lmtcm.m_enumGradientFillType = GradientFill.Solid;
+
+            if (lmtcn == null)
+                lmtcn = new Fill((IChartNode)null);
+            lmtcn.m_enumGradientFillType = GradientFill.Solid;
+
+            MouseEnter += ibijv;
+            MouseLeave += ibijt;
+
+            this.HandleCreated += ibigc;
+
+            ibifo(ref lmtdu, ibike, m_renderOptions != null ? m_renderOptions.m_iUpdateOnResizeTimeInterval : WM_ENABLE, false);
+
+            lmtil = new DebugEvents();
+
+            // The state is set under the same lock as the update counters before the repaint timer
+            // starts.
+            lock (lmtfl)
+                lmtfk = dgjsy.exluz;
+            lmtbl.Start();
+
+            ibiik();
+
+            ibifo(ref m_scalingTimer, ibifq, 35, false);
+
+            lmtkm = new();
+            lmtkn = new Dictionary<int, List<int>>();
+
+            lmthm = new(2);
+        }
+
+        /// <summary>
+        /// Rebuilds the timer. Any previous instance is stopped, unhooked and disposed. The start
+        /// argument is not used, so callers start the timer themselves.
+        /// </summary>
+        void ibifo(ref System.Windows.Forms.Timer timer, Action<object, EventArgs> handler, int interval, bool start = false)
+        {
+            if (timer != null)
+            {
+                timer.Stop();
+                // This unsubscribe builds a new delegate from handler.Invoke, so it may not match
+                // the one that was added earlier.
+                timer.Tick -= (EventHandler)handler.Invoke;
+                timer.Dispose();
+            }
+            timer = new System.Windows.Forms.Timer();
+            timer.Tick += (EventHandler)handler.Invoke;
+            timer.Interval = interval;
+        }
+
+        void ibifp(ref System.Timers.Timer timer, System.Timers.ElapsedEventHandler handler, int interval, bool start = false)
+        {
+            if (timer != null)
+            {
+                timer.Stop();
+                timer.Elapsed -= handler;
+                timer.Dispose();
+            }
+            timer = new System.Timers.Timer();
+            timer.Elapsed += (System.Timers.ElapsedEventHandler)handler.Invoke;
+            timer.Interval = interval;
+        }
+
+        /// <summary>
+        /// Keeps axes attached to the current XY view and pushes any pending scaling continuation
+        /// on visible axes.
+        /// </summary>
+        void ibifq(object sender, EventArgs e)
+        {
+            if (m_viewXY == null)
+                return;
+
+            if (m_viewXY.m_listXAxes != null)
+            {
+                foreach (AxisX axis in m_viewXY.m_listXAxes)
+                {
+                    if (axis.natiw != m_viewXY)
+                        axis.yyekc(m_viewXY);
+                    if (axis.m_bVisible && axis.m_scalingContinuation != ElvaRo.WinForms.Charting.Scaling.ScalingContinuation.None)
+                        axis.hadfm();
+                }
+            }
+
+            if (m_viewXY.m_listYAxes != null)
+            {
+                foreach (AxisY axis in m_viewXY.m_listYAxes)
+                {
+                    if (axis.natiw != m_viewXY)
+                        axis.yyekc(m_viewXY);
+                    if (axis.m_bVisible && axis.m_scalingContinuation != ElvaRo.WinForms.Charting.Scaling.ScalingContinuation.None)
+                        axis.hadfm();
+                }
+            }
+        }
+
+        void ibifr()
+        {
+            if (m_view3D != null)
+                m_view3D.Dispose();
+            m_view3D = new ElvaRo.WinForms.Charting.Views.View3D.View3D(this);
+        }
+        void ibifs()
+        {
+            if (m_viewXY != null)
+                m_viewXY.Dispose();
+            m_viewXY = new ElvaRo.WinForms.Charting.Views.ViewXY.ViewXY(this);
+        }
+        void ibift()
+        {
+            if (m_viewPolar != null)
+                m_viewPolar.Dispose();
+            m_viewPolar = new ElvaRo.WinForms.Charting.Views.ViewPolar.ViewPolar(this);
+        }
+        void ibifu()
+        {
+            if (m_viewSmith != null)
+                m_viewSmith.Dispose();
+            m_viewSmith = new ElvaRo.WinForms.Charting.Views.ViewSmith.ViewSmith(this);
+        }
+        void ibifv()
+        {
+            if (m_viewPie3D != null)
+                m_viewPie3D.Dispose();
+            m_viewPie3D = new ElvaRo.WinForms.Charting.Views.ViewPie3D.ViewPie3D(this);
+        }
+
+        void ibifw()
+        {
+            if (m_title != null)
+                m_title.Dispose();
+
+            m_title = new ElvaRo.WinForms.Charting.Titles.ChartTitle((IChartNode)this);
+            m_title.m_strTitleText = LC_NAME;
+        }
+
+        public void TweakDisablePresent()
+        {
+            m_bTweakPresentsDisabled = true;
+        }
+        public void TweakEnablePresent()
+        {
+            m_bTweakPresentsDisabled = false;
+        }
+
+        void ibifx()
+        {
+            ibifo(ref m_effectControllerTimer, ibigf, WM_ENABLE, false);
+            m_effectControllerTimer.Start();
+        }
+        void ibify(RenderingSettings settings)
+        {
+            m_renderOptions = new ElvaRo.WinForms.Charting.Views.RenderOptionsCommon((IChartNode)this, settings);
+            ibims(m_renderOptions.HeadlessMode);
+        }
+
+        void ibifz()
+        {
+            if (m_fillBackground != null)
+                m_fillBackground.Dispose();
+
+            m_fillBackground = new ElvaRo.WinForms.Charting.Fill((IChartNode)this);
+            ChartTools.whyoj(ref m_fillBackground.m_colorUI, DefaultColors.Background, ref m_fillBackground.natja);
+            ChartTools.whyoj(ref m_fillBackground.m_colorGradientUI, DefaultColors.BackgroundGradient, ref m_fillBackground.natjg);
+            m_fillBackground.m_dGradientDirection = -45;
+            m_fillBackground.m_enumGradientFillType = GradientFill.RadialStretched;
+        }
+
+        /// <summary>
+        /// In headless mode session switches are ignored. Lock, logoff and disconnect stop the
+        /// repaint timer; connect, logon and unlock resume through ibiib.
+        /// </summary>
+        void ibiga(object sender, SessionSwitchEventArgs e)
+        {
+            if (lmtga)
+                return;
+
+            if ((e.Reason == SessionSwitchReason.ConsoleDisconnect ||
+                e.Reason == SessionSwitchReason.RemoteDisconnect ||
+                e.Reason == SessionSwitchReason.SessionLogoff ||
+                e.Reason == SessionSwitchReason.SessionLock))
+            {
+                lmtfr = dgjsz.phltp;
+                lmtdt?.Stop();
+                return;
+            }
+
+            if (e.Reason == SessionSwitchReason.ConsoleConnect ||
+                e.Reason == SessionSwitchReason.RemoteConnect ||
+                e.Reason == SessionSwitchReason.SessionLogon ||
+                e.Reason == SessionSwitchReason.SessionUnlock)
+            {
+                lmtfr = dgjsz.phlto;
+                ibiib();
+            }
+        }
+
+        void ibigb()
+        {
+            if (m_chartType == ActiveView.ViewXY)
+            {
+                if (m_viewXY != null)
+                    m_viewXY.wsnvv();
+            }
+            else if (m_chartType == ActiveView.View3D || m_chartType == ActiveView.ViewPie3D)
+            {
+                if (lmtbs != null)
+                    lmtbs.wsnvv();
+            }
+        }
+
+        void ibigc(object sender, EventArgs e)
+        {
+            // Force full chart update
+            lmtfq = true;
+            this.FullRepaint();
+        }
+
+        public string RTK(string sProvider)
+        {
+            int testBitness = -1;
+            ibigx(out testBitness);
+            // Only proceeds when ibigx reports 0. Any other value returns an empty string, and a
+            // failed request returns a fixed string instead of throwing.
+            if (testBitness != 0)
+            {
+                return "";
+            }
+
+            WebRequest request = WebRequest.Create(SL(3449) + sProvider);
+            request.Timeout = 3500;
+            // Get the response.
+            try
+            {
+                WebResponse response = request.GetResponse();
+                Console.WriteLine(((HttpWebResponse)response).StatusDescription);
+                string responseFromServer = "";
+                using (System.IO.Stream dataStream = response.GetResponseStream())
+                {
+                    //open data stream for the response
+                    StreamReader reader = new StreamReader(dataStream);
+                    responseFromServer = reader.ReadToEnd();
+                }
+                response.Close();
+
+                return responseFromServer;
+            }
+            catch (Exception)
+            {
+                return SL(4031);
+            }
+        }
+
+        public void SetParentWindow(IntPtr hwnd)
+        {
+            ibigd(this.Handle, hwnd);
+            lmtdk = hwnd;
+        }
+        /// <summary>
+        /// Falls back to the handle stored by SetParentWindow when the control has no WinForms
+        /// parent.
+        /// </summary>
+        public IntPtr GetParentWindow()
+		{
+            // Use handle if parent is null
+            if(Parent == null)  
+                return lmtdk;
+            else
+                return Parent.Handle;      
+        }
+        internal void ibige(ElvaRo.RenderingEngine.RenderingEngineBase.pogqz message)
+		{  
+			// map MessageType code to severity and type
+			MessageSeverity eSeverity = MessageSeverity.Information;
+			MessageType eType = MessageType.Unknown;
+			switch(message.gfthl)
+			{
+				case EngineMessageType.RenderDeviceIsLost:
+					eSeverity = MessageSeverity.Warning;
+					eType = MessageType.RenderDeviceIsLost;
+					break;
+				case EngineMessageType.RenderInvalidCall:
+					eSeverity = MessageSeverity.Warning;
+					eType = MessageType.RenderInvalidCall;
+					break;
+				case EngineMessageType.TextureCreateError:
+					eSeverity = MessageSeverity.RecoverableError;
+					eType = MessageType.TextureCreateError;
+                    break;
+				case EngineMessageType.PerformanceWarning:
+					eSeverity = MessageSeverity.Warning;
+					eType = MessageType.PerformanceWarning;
+					break;
+				case EngineMessageType.FrontBufferAvailable:
+					eSeverity = MessageSeverity.Information;
+					eType = MessageType.FrontBufferAvailable;
+					break;
+				case EngineMessageType.FrontBufferNotAvailable:
+					eSeverity = MessageSeverity.Information;
+					eType = MessageType.FrontBufferNotAvailable;
+					break;
+				case EngineMessageType.SharpDXBufferCreationError:
+					eSeverity = MessageSeverity.RecoverableError;
+					eType = MessageType.SharpDXBufferCreationError;
+					break;
+				case EngineMessageType.RequirementsNotMet:
+					eSeverity = MessageSeverity.Warning;
+					eType = MessageType.RequirementsNotMet;
+					break;
+				case EngineMessageType.ResourceHandlingError:
+					eSeverity = MessageSeverity.RecoverableError;
+					eType = MessageType.ResourceHandlingError;
+					break;
+				case EngineMessageType.ImagePresentationTimeout:
+					eSeverity = MessageSeverity.RecoverableError;
+					eType = MessageType.ImagePresentationTimeout;
+					break;
+				case EngineMessageType.RenderingDeviceBlacklisted:
+					eSeverity = MessageSeverity.Warning;
+					eType = MessageType.RenderingDeviceBlacklisted;
+					break;
+				case EngineMessageType.RenderDeviceCreateFailed:
+					eSeverity = MessageSeverity.Warning;
+					eType = MessageType.RenderDeviceCreateFailed;
+					break;
+				case EngineMessageType.ShaderLoadingFailed:
+					eSeverity = MessageSeverity.Information;
+					eType = MessageType.ShaderLoadingFailed;
+					break;
+				case EngineMessageType.MemoryAllocationError:
+					eSeverity = MessageSeverity.RecoverableError;
+					eType = MessageType.MemoryAllocationError;
+					break;
+				case EngineMessageType.InvalidSaveFileFormat:
+					eSeverity = MessageSeverity.Information;
+					eType = MessageType.InvalidSaveFileFormat;
+					break;
+				case EngineMessageType.D3DImageInitFailed:
+					eSeverity = MessageSeverity.Warning;
+					eType = MessageType.D3DImageInitFailed;
+					break;
+				case EngineMessageType.OK:
+					eSeverity = MessageSeverity.Information;
+					eType = MessageType.EngineMessage;
+					break;
+				default:
+					eSeverity = MessageSeverity.Warning;
+					eType = MessageType.EngineMessage;
+					break;
+			}
+
+			ibikr(eSeverity, eType, message.gfthp, message.gfthn, "", false);
+
+            // A front-buffer change forces a full repaint and skips the generic recovery in ibiib.
+            // The state changes only when the engine's xwzeg result matches the event.
+            if (message.gfthl == EngineMessageType.FrontBufferAvailable)
+			{
+				if (m_rd.xwzeg())
+					lmtfr = dgjsz.phltk;
+
+                this.FullRepaint();
+
+                return;
+            }
+			else if (message.gfthl == EngineMessageType.FrontBufferNotAvailable)
+			{
+                if (!m_rd.xwzeg())
+				{
+				    lmtfr = dgjsz.phltp;
+				    if (lmtdt != null)
+					    lmtdt.Stop();
+				}
+                
+                this.FullRepaint();
+				return;
+			}
+            else if (message.gfthl == EngineMessageType.MultisamplingQualityLevels)
+            {
+                this.FullRepaint();
+
+                return;
+            }
+            else if (message.gfthl != EngineMessageType.D3DImageInitFailed &&
+				message.gfthl != EngineMessageType.OK &&
+				message.gfthl != EngineMessageType.ImagePresentationTimeout &&
+				message.gfthl != EngineMessageType.ShaderLoadingFailed)
+			{
+				ibiib();
+			}
+		}
+
+		void ibigf(object sender, EventArgs e)
+		{
+            if (m_bDisposing)
+                    return;
+
+			// Maps the stopwatch to a 0 to 100 phase over a 2000 ms cycle. For example, 2500 ms
+			// gives 500 % 2000 = 500, which is 25. The first half fades start to stop and the
+			// second half fades back, each scaled by 2 to a 0 to 100 blend.
+			double dNormalizedBlinkTimer = 100d*(lmtcl.ElapsedMilliseconds%2000L)/2000d;
+
+			if (dNormalizedBlinkTimer <= 50)
+			{
+				lmtby = ((ElvaRo.RenderingDefinitions.ColorRD)DefaultColors.BlinkGradientStart).ivhfx((ElvaRo.RenderingDefinitions.ColorRD)DefaultColors.BlinkGradientStop, dNormalizedBlinkTimer*2);
+
+				lmtca = ElvaRo.RenderingDefinitions.ColorRD.Black.ivhfx(ElvaRo.RenderingDefinitions.ColorRD.White, dNormalizedBlinkTimer*2);
+				lmtbz = ElvaRo.RenderingDefinitions.ColorRD.Black.ivhfx(ElvaRo.RenderingDefinitions.ColorRD.White, dNormalizedBlinkTimer*2);
+				lmtcc = ElvaRo.RenderingDefinitions.ColorRD.Black.ivhfx(ElvaRo.RenderingDefinitions.ColorRD.White, dNormalizedBlinkTimer*2);
+				lmtcd = ElvaRo.RenderingDefinitions.ColorRD.Black.ivhfx(ElvaRo.RenderingDefinitions.ColorRD.White, dNormalizedBlinkTimer*2);
+				lmtcb = ElvaRo.RenderingDefinitions.ColorRD.Black.ivhfx(ElvaRo.RenderingDefinitions.ColorRD.White, dNormalizedBlinkTimer*2);
+			}
+			else
+			{
+				lmtby = ((ElvaRo.RenderingDefinitions.ColorRD)DefaultColors.BlinkGradientStop).ivhfx((ElvaRo.RenderingDefinitions.ColorRD)DefaultColors.BlinkGradientStart, (dNormalizedBlinkTimer-50)*2);
+
+				lmtca = ElvaRo.RenderingDefinitions.ColorRD.White.ivhfx(ElvaRo.RenderingDefinitions.ColorRD.Black, (dNormalizedBlinkTimer-50)*2);
+				lmtbz = ElvaRo.RenderingDefinitions.ColorRD.White.ivhfx(ElvaRo.RenderingDefinitions.ColorRD.Black, (dNormalizedBlinkTimer-50)*2);
+				lmtcc = ElvaRo.RenderingDefinitions.ColorRD.White.ivhfx(ElvaRo.RenderingDefinitions.ColorRD.Black, (dNormalizedBlinkTimer-50)*2);
+				lmtcd = ElvaRo.RenderingDefinitions.ColorRD.White.ivhfx(ElvaRo.RenderingDefinitions.ColorRD.Black, (dNormalizedBlinkTimer-50)*2);
+				lmtcb = ElvaRo.RenderingDefinitions.ColorRD.White.ivhfx(ElvaRo.RenderingDefinitions.ColorRD.Black, (dNormalizedBlinkTimer-50)*2);
+			}
+
+			// The fade colours get the same alpha applied again after blending, so only the RGB
+			// comes from the black/white interpolation.
+			lmtca = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(SWP_HIDEWINDOW, lmtca);
+			lmtbz = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(SWP_HIDEWINDOW, lmtbz);
+			lmtcc = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(SWP_HIDEWINDOW, lmtcc);
+			lmtcd = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(SWP_HIDEWINDOW, lmtcd);
+			lmtcb = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(SWP_HIDEWINDOW, lmtcb);
+
+			//mouse
+			if (this.Cursor != MouseCursors.Default)
+				lmtlv = (System.Windows.Forms.Cursor)this.Cursor;
+			else
+				lmtlv = null;
+
+            (sender as System.Windows.Forms.Timer).Stop();
+
+			m_effectControllerTimer.Stop();
+
+			// Rendering from the effect tick happens only when no update batch is open.
+			if (lmtfk == dgjsy.exluz)
+                ibiha();
+		}
+
+		internal ElvaRo.RenderingEngine.IRenderingEngine ufqmy { get { return m_rd; } }
+
+		void ibigg(ElvaRo.WinForms.Charting.Fill fill)
+		{
+			if (m_fillBackground != null && m_fillBackground != fill)
+				m_fillBackground.Dispose();
+			m_fillBackground = fill;
+			if (m_fillBackground != null)
+				m_fillBackground.yyekc(this);
+		}
+
+		void ibigh(ElvaRo.WinForms.Charting.Titles.ChartTitle title)
+		{
+			if (m_title != null && m_title != title)
+				m_title.Dispose();
+			m_title = title;
+			if (m_title != null)
+				m_title.yyekc(this);
+				
+			ibigv();
+		}
+
+		void ibigi(ElvaRo.WinForms.Charting.Views.ViewXY.ViewXY view)
+		{
+			// Setting the current view again is a no-op, so it is not disposed while it is still
+			// in use.
+			if (view == m_viewXY)
+				return;
+
+			// The old view is disposed only when it is being replaced by a different instance.
+			// Attach errors are swallowed, but the active view is still reselected.
+			if (m_viewXY != null && m_viewXY != view)
+				m_viewXY.Dispose();
+			m_viewXY = view;
+
+			if (m_viewXY != null)
+			{
+				try
+				{
+					m_viewXY.nihsk();
+					m_viewXY.yyekc(this);
+					ibikl();
+				}
+				catch {}
+
+				ibign(m_chartType);
+			}
+		}
+
+		void ibigj(ElvaRo.WinForms.Charting.Views.ViewPolar.ViewPolar view)
+		{
+			if (m_viewPolar != null && m_viewPolar != view)
+				m_viewPolar.Dispose();
+			m_viewPolar = view;
+			if (m_viewPolar != null)
+			{
+				try
+				{
+					m_viewPolar.nihsk();
+					m_viewPolar.yyekc(this);
+					ibikl();
+				}
+				catch (Exception) {}
+
+				ibign(m_chartType);
+			}
+		}
+
+		void ibigk(ElvaRo.WinForms.Charting.Views.ViewSmith.ViewSmith view)
+		{
+			if (m_viewSmith != null && m_viewSmith != view)
+				m_viewSmith.Dispose();
+			m_viewSmith = view;
+			if (m_viewSmith != null)
+			{
+				try
+				{
+					m_viewSmith.nihsk();
+					m_viewSmith.yyekc(this);
+					ibikl();
+				}
+				catch (Exception) {}
+
+				ibign(m_chartType);
+			}
+		}
+
+		void ibigl(ElvaRo.WinForms.Charting.Views.View3D.View3D view)
+		{
+			if (m_view3D != null && m_view3D != view)
+				m_view3D.Dispose();
+			m_view3D = view;
+			if (m_view3D != null)
+			{
+				try
+				{
+					m_view3D.nihsk();
+					m_view3D.yyekc(this);
+					ibikl();
+				}
+				catch (Exception) {}
+
+				ibign(m_chartType);
+			}
+		}
+
+		void ibigm(ElvaRo.WinForms.Charting.Views.ViewPie3D.ViewPie3D view)
+		{
+			if (m_viewPie3D != null && m_viewPie3D != view)
+				m_viewPie3D.Dispose();
+			m_viewPie3D = view;
+			if (m_viewPie3D != null)
+			{
+				try
+				{
+					m_viewPie3D.nihsk();
+					m_viewPie3D.yyekc(this);
+					ibikl();
+				}
+				catch (Exception) {}
+
+				ibign(m_chartType);
+			}
+		}
+
+        /// <summary>
+        /// Selects the active view inside a batch. The finally block always closes it, so lmtgx
+        /// stays balanced even when an exception is swallowed. XY, polar and Smith keep the 3D view
+        /// in lmtbs and use ibiez; 3D and pie use ibifa.
+        /// </summary>
+        void ibign(ActiveView view)
+		{
+			m_chartType = view;
+			ibigs();
+			try
+			{
+				ibijs();
+				switch (m_chartType)
+				{
+					case ActiveView.View3D:
+						lmtbs = m_view3D;
+						lmtbt = m_view3D;
+						ibifa(this.Handle);
+					break;
+					case ActiveView.ViewPie3D:
+						lmtbs = m_viewPie3D;
+						lmtbt = m_viewPie3D;
+						ibifa(this.Handle);
+					break;
+					case ActiveView.ViewXY:
+						lmtbs = m_view3D;
+						lmtbt = m_viewXY;
+						ibiez(this.Handle, 0);
+					break;
+					case ActiveView.ViewPolar:
+						lmtbs = m_view3D;
+						lmtbt = m_viewPolar;
+						ibiez(this.Handle, 0);
+					break;
+					case ActiveView.ViewSmith:
+						lmtbs = m_view3D;
+						lmtbt = m_viewSmith;
+						ibiez(this.Handle, 0);
+					break;
+					default:
+						lmtbs = m_view3D;
+						lmtbt = null;
+					break;
+				}
+                if (m_rd != null && m_rd is ElvaRo.RenderingEngine.SharpDXRenderDevice)               
+                    ((ElvaRo.RenderingEngine.SharpDXRenderDevice)m_rd).QLAA = (lmtbt is View2D? m_renderOptions.m_LineAAType2D: m_renderOptions.m_LineAAType3D) == LineAntiAliasingType.QLAA;
+
+                ibiik();
+                ibikj();
+                if (lmtlq != null)
+                    m_reGDI.gkgky = !(lmtbt is ElvaRo.WinForms.Charting.Views.ViewRound.ViewRoundBase);
+            }
+			catch (Exception)
+			{
+
+			}
+			finally
+			{
+				ibikl();
+                ibigt();
+			}
+
+        }
+
+		/// <summary>
+		/// A null argument is replaced with new default options, so m_chartOptions is never left
+		/// null.
+		/// </summary>
+		void ibigo(ChartOptions options)
+		{
+			if (m_chartOptions != null && m_chartOptions != options)
+				m_chartOptions.Dispose();
+			m_chartOptions = options;
+			if (m_chartOptions == null)
+				m_chartOptions = new ChartOptions((IChartNode)this);
+			else
+				m_chartOptions.yyekc(this);
+		}
+
+		void ibigp(ElvaRo.WinForms.Charting.Views.RenderOptionsCommon options)
+		{
+			// Reassigning the same instance returns early, so the current options are not
+			// disposed. Null rebuilds the defaults through ibify.
+			if (options == m_renderOptions)
+				return;
+
+			if (m_renderOptions != null)
+				m_renderOptions.Dispose();
+			m_renderOptions = options;
+
+			if (m_renderOptions != null)
+			{
+				if (m_renderOptions.HeadlessMode != lmtga) // should we switch to new system mode (engine and related things should use same mode to avoid artificial problems)
+				    ibims(m_renderOptions.HeadlessMode);
+
+				// Forces the new options to be pushed to the render device again.
+				m_renderOptions.m_bRenderOptionsAlreadySetToDevice = false;
+				m_renderOptions.yyekc(this);
+			}
+			else
+				ibify(null);
+		}
+
+		/// <summary>
+		/// Swaps to the GDI engine when GDI rendering is requested for XY or round views, and keeps
+		/// the previous engine in m_OrgEngine so it can be restored later. The update state is
+		/// preserved across the swap.
+		/// </summary>
+		void ibigq()
+		{
+	        lmtge = false;
+
+			if (lmtbt is ElvaRo.WinForms.Charting.Views.ViewXY.ViewXY || lmtbt is ElvaRo.WinForms.Charting.Views.ViewRound.ViewRoundBase)
+			{
+				if (m_renderOptions.m_renderOptionsViewXY != null)
+					lmtge = (m_renderOptions.m_renderOptionsViewXY.m_bGDIRendering || m_bTriggerGDIRender);
+			}
+
+			if (lmtge && m_rd != m_reGDI && m_rd != null)
+			{
+				dgjsy eOldState = lmtfk;
+                ibiia(ElvaRo.RenderingEngine.CustomRenderTargetType.RenderEngine);
+                ibikl(true);
+
+                m_OrgEngine = m_rd;
+				m_rd = m_reGDI;
+				ibigr();
+
+				lmtfk = eOldState;
+			}
+			else if (!lmtge && m_OrgEngine != null)
+			{
+				// Before returning to the original engine, an image-output target on the GDI
+				// engine is finished through ibihu and reset to RenderEngine.
+				if (m_reGDI.gkglb != ElvaRo.RenderingEngine.CustomRenderTargetType.Unknown)
+				{
+					if (m_reGDI.gkglb == ElvaRo.RenderingEngine.CustomRenderTargetType.ImageOutput)
+						ibihu();
+					m_reGDI.gkglb = ElvaRo.RenderingEngine.CustomRenderTargetType.RenderEngine;
+				}
+                ibiia(ElvaRo.RenderingEngine.CustomRenderTargetType.RenderEngine);
+                ibikl(true);
+
+                m_rd = m_OrgEngine;
+				m_OrgEngine = null;
+
+				ibigr();
+			}
+		}
+
+		/// <summary>
+		/// With no argument, both wrappers are built from the current engine. With an engine
+		/// argument, both wrap the same dyclq. With neither, they are cleared.
+		/// </summary>
+		void ibigr(ElvaRo.RenderingEngine.IRenderingEngine engine = null)
+		{
+			if (engine == null && m_rd != null)
+			{
+				lmtgt = new dgjsu(m_rd.xwzho);
+				lmtgu = new dgjsu(m_rd.xwzhp);
+                return;
+			}
+            
+            if( engine != null)
+            {
+                lmtgt = new dgjsu(engine.dyclq);
+                lmtgu = new dgjsu(engine.dyclq);
+            }
+            else
+            {
+                lmtgt = null;
+                lmtgu = null;
+            }
+		}
+
+		[Category("Chart")]
+		[Description("Version information about the product.")]
+		public string Version
+		{
+			get
+			{
+				string sRelease, sVersion;
+				ChartTools.whyns(this, out sRelease, out sVersion);
+				return string.Format(SLT(3476), sRelease, sVersion);
+			}
+		}
+
+		[Description("Currently active view object.")]
+		public ElvaRo.WinForms.Charting.Views.ViewBase ActiveViewObject { get { return lmtbt; } }
+
+		public int GetBeginUpdateCount() { return lmtgx; }
+		public int GetBeginUpdateCountPublic() { return lmtgv; }
+		public void ResetBeginUpdateCount() { lock (lmtfl) { lmtgx = 0; } }
+		/// <summary>
+		/// The public counter lmtgv is kept apart from the internal lmtgx so that internal batches
+		/// do not count toward the long-batch warning in ibigu.
+		/// </summary>
+		public void BeginUpdate() { ibigs(); lmtgv++; }
+		/// <summary>
+		/// Nesting counter for internal update batches; taken under lmtfl. The first nested call
+		/// moves lmtfk from exluz to exlva so timer-driven rendering is held off until the matching
+		/// ibigt.
+		/// </summary>
+		internal void ibigs() { lock (lmtfl) { if (lmtfk == dgjsy.exluz) { lmtfk = dgjsy.exlva; } ibigu(); lmtgx++; } }
+		public void EndUpdate() { lmtgv--; ibigt(); }
+		/// <summary>
+		/// Closes one ibigs batch. The count drops under the lock and the state only returns to
+		/// exluz if it was exlva. Going below zero throws, and rendering runs only when render is
+		/// true and lmtcq is 0.
+		/// </summary>
+		internal void ibigt(bool render = true) 
+		{ 
+			lock(lmtfl)
+			{
+				lmtgx--;
+
+				if (lmtfk == dgjsy.exlva)
+					lmtfk = dgjsy.exluz;
+			} 
+			ibigu(); 
+			// The counter is checked after the lock is released and after ibigu, so an unbalanced
+			// call has already changed the count and the state when the exception is raised.
+			if (lmtgx < 0)
+			{
+				throw new ChartException(this, MessageType.BeginUpdateEndUpdateCallCountMismatch, SL(4194), true);
+			}
+			else if (lmtcq == 0 && render)
+				ibiha();
+		}
+
+		/// <summary>
+		/// Warns once per open batch when BeginUpdate has been held longer than lmtin milliseconds.
+		/// lmtio stops the warning from repeating until the public count returns to zero and the
+		/// stopwatch restarts.
+		/// </summary>
+		void ibigu()
+		{
+			if (lmtip == null)
+				lmtip = new Stopwatch();
+
+			if (lmtgv == 0)
+			{
+				lmtip.Restart();
+				lmtio = false;
+			}
+			else if (!lmtio)
+			{
+				long lETime = lmtip.ElapsedMilliseconds;
+				if (lETime > lmtin)
+				{
+					ibikr(MessageSeverity.Warning, ElvaRo.WinForms.Charting.MessageType.BeginUpdateEndUpdateCallCountMismatch, this, string.Format(SL(4005), lmtgv, lETime), null);
+					lmtio = true;
+				}
+			}
+		}
+
+        /// <summary>
+        /// Drops the cached font and the title measurements, so both are recalculated on the next
+        /// layout.
+        /// </summary>
+        internal void ibigv()
+        {
+            lmtdw = null; // font, regenerated on demand
+            if (m_title != null)
+            {
+                m_title.natzp = RectangleRD.Empty;  //invalidate title measure
+                m_title.natzw = new SizeFloat(-1, -1);
+            }
+        }
+    }
+}

@@ -1,0 +1,882 @@
+namespace ElvaRo.WinForms.Charting {
+
+	public sealed partial class LanneRen {
+
+		/// <summary>
+		/// Draws every intensity series bound to axisX for pass 0 or 1. Nothing is drawn when this
+		/// feature entry is zero, the renderer or view is missing, the pass is out of range, or no
+		/// series of the axis is visible.
+		/// </summary>
+		private void DrawIntensitySeriesOfAxisX(ElvaRo.WinForms.Charting.Axes.AxisX axisX, double dMin, double dMax, int iPass, double dAuxValue, int iAuxIndex, bool bForceRebuild, bool bFreeDrawData = false) {
+			if (_featureNumbers[1] == 0) {
+				return;
+			}
+
+			if (m_rd == null || m_viewXY == null) {
+				return;
+			}
+
+			if (iPass < 0 || iPass > 1) {
+				return;
+			}
+
+			System.Collections.Generic.IList<ElvaRo.WinForms.Charting.SeriesXY.IntensitySeriesBase>
+				listIntensityGridSeries = m_viewXY.GetIntensitySeriesOfAxisX(axisX);
+			if (listIntensityGridSeries.Count < 1) {
+				return;
+			}
+			bool bAnyVisibleSeries = false;
+			// Because of the break, bFreeDrawData frees the draw data of the first visible series
+			// only.
+			foreach (ElvaRo.WinForms.Charting.SeriesXY.IntensitySeriesBase sIntensityGridSeries in listIntensityGridSeries) {
+				if (sIntensityGridSeries.m_bVisible) {
+					if (bFreeDrawData) {
+						sIntensityGridSeries.FreeDrawData(false);
+						sIntensityGridSeries.whdfa();
+					}
+					bAnyVisibleSeries = true;
+					break;
+				}
+			}
+			if (!bAnyVisibleSeries) {
+				return;
+			}
+			// All visible series share one paletted texture, sized for the largest palette. For
+			// example, palettes with 3, 7 and 5 steps give a texture for 7 steps. A series whose
+			// palette is null or has no steps adds nothing here and is not checked for needing the
+			// texture.
+			int iMaxDataValueCount = 0;
+			bool bIsPalettedTextureNeeded = false;
+			int i;
+			for (i = 0; i < listIntensityGridSeries.Count; i++) {
+				ElvaRo.WinForms.Charting.SeriesXY.IntensitySeriesBase intensityGridSeries = listIntensityGridSeries[i];
+				if (intensityGridSeries.m_bVisible) {
+					ElvaRo.WinForms.Charting.Palettes.ValueRangePalette cValueRangePalette = intensityGridSeries.m_palette;
+
+					if (cValueRangePalette != null && cValueRangePalette.m_listSteps != null) {
+						int iDataValueCount = cValueRangePalette.m_listSteps.Count;
+						if (iDataValueCount >= 1) {
+							if (iDataValueCount > iMaxDataValueCount) {
+								iMaxDataValueCount = iDataValueCount;
+							}
+
+							if (intensityGridSeries != null) {
+								intensityGridSeries.yyekc(m_viewXY);
+							}
+							if (intensityGridSeries.paqcf()) {
+								bIsPalettedTextureNeeded = true;
+							}
+						}
+					}
+				}
+			}
+
+			var oPalettedTexture = bIsPalettedTextureNeeded ? this.m_rd.xwzfj(ElvaRo.RenderingDefinitions.EffectFlags.IntensityEffect2D, new int[] { iMaxDataValueCount }) : null;
+
+			bool bRebuildSurfaceDrawData = false;
+			bool bDrawingSuppressed = false;
+			ElvaRo.RenderingDefinitions.RectangleRD oGraphArea = this.m_rd.xwzea();
+			YAxesLayout oYAxesLayout = YAxesLayout.Layered;
+			if (m_viewXY.m_axisLayout != null) {
+				oYAxesLayout = m_viewXY.m_axisLayout.m_YAxesLayout;
+			}
+			//We must ALWAYS create this mesh, because it is used as STENCIL DATA ALSO.
+			if (lmtke == null) {
+				// Created once and cached in lmtke, then reused in later calls.
+				this.m_rd.xwzgw(m_viewXY.natrc, 0d, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, ref lmtke);
+			}
+			foreach (ElvaRo.WinForms.Charting.SeriesXY.IntensitySeriesBase intensityGridSeries in listIntensityGridSeries) {
+				if (!intensityGridSeries.m_intensityGridIsTooBig) {
+					int yAxesCount = 0;
+					if (m_viewXY.m_listYAxes != null) {
+						yAxesCount = m_viewXY.m_listYAxes.Count;
+					}
+					// A Y axis index past the end of the list falls back to the first Y axis. When
+					// there are no Y axes, the index becomes 0 and the series is skipped further
+					// down, because the count check there still fails.
+					if (yAxesCount <= intensityGridSeries.m_iAssignYAxisIndex) {
+						intensityGridSeries.m_iAssignYAxisIndex = 0;
+					}
+					if (intensityGridSeries.m_iAssignYAxisIndex >= 0 && intensityGridSeries.m_iAssignXAxisIndex >= 0) {
+						intensityGridSeries.opjyy(ref bDrawingSuppressed);
+						if (intensityGridSeries.m_bVisible && !bDrawingSuppressed) {
+							// The paletted texture is bound only for series that need it; a series
+							// for which xwzbv() then fails is skipped. The other series unbind the
+							// texture, and bRebuildSurfaceDrawData stays false for them, so no
+							// effect parameters are set.
+							if (intensityGridSeries.paqcf()) {
+								bRebuildSurfaceDrawData = true;
+								this.m_rd.xwzbx(oPalettedTexture);
+								if (!this.m_rd.xwzbv()) {
+									continue;
+								}
+							}
+							else {
+								bRebuildSurfaceDrawData = false;
+								this.m_rd.xwzbx(null);
+							}
+							// The Y and X axis objects are looked up from their indices once and
+							// then cached on the series. An index outside the axis lists skips the
+							// series.
+							if (intensityGridSeries.natkq == null) {
+								if (intensityGridSeries.m_iAssignYAxisIndex < 0 || yAxesCount <= intensityGridSeries.m_iAssignYAxisIndex) {
+									continue;
+								}
+								intensityGridSeries.natkq = m_viewXY.m_listYAxes[intensityGridSeries.m_iAssignYAxisIndex];
+							}
+							if (intensityGridSeries.natkp == null) {
+								if (intensityGridSeries.m_iAssignXAxisIndex < 0) {
+									continue;
+								}
+								int iXAxesCount = m_viewXY.m_listXAxes != null ? m_viewXY.m_listXAxes.Count : 0;
+								if (iXAxesCount <= intensityGridSeries.m_iAssignXAxisIndex) {
+									continue;
+								}
+								intensityGridSeries.natkp = m_viewXY.m_listXAxes[intensityGridSeries.m_iAssignXAxisIndex];
+							}
+
+							// Axes are resolved and cached for every series, but only series bound
+							// to this X axis are drawn.
+							if (( axisX ) == ( intensityGridSeries.natkp )) {
+								float fTop, fBottom;
+								intensityGridSeries.natkq.GetGraphSegmentTopAndHeight(out fTop, out fBottom);
+								ElvaRo.RenderingDefinitions.RectangleRD oLocalGraphArea = oGraphArea;
+								// Limiting to the Y axis segment applies only in Stacked and
+								// Segmented layouts. Layered layout keeps the whole graph area.
+								// The second output of GetGraphSegmentTopAndHeight is a height and
+								// is used as one here.
+								if (intensityGridSeries.m_bLimitYToStackSegment) {
+									if (( oYAxesLayout == YAxesLayout.Stacked ) ||
+										( oYAxesLayout == YAxesLayout.Segmented )) {
+										oLocalGraphArea = new ElvaRo.RenderingDefinitions.RectangleRD(oGraphArea.Left, fTop, oGraphArea.Width, fBottom);
+										oLocalGraphArea.cqfdg(oGraphArea);
+									}
+								}
+								this.m_rd.xwzic(oLocalGraphArea);
+								m_rd.xwzau(lmtfs, 0);
+
+								// Paired with the call after the series loop, which runs even when
+								// no series was drawn.
+								this.m_rd.xwzim(global::gtaqz.kexvw, global::gtarb.dlhnm);
+
+								// The stencil is invalidated before the masks are applied, so
+								// masks drawn from it below reflect the rebuild.
+								if (intensityGridSeries.naucn[iPass] | bForceRebuild) {
+									intensityGridSeries.InvalidateStencil();
+								}
+
+								// Set when at least one additive stencil polygon was drawn. In
+								// that case the subtractive stencils also draw their hole meshes,
+								// and the full-area mesh lmtke is not drawn again before the clip
+								// areas.
+								bool bDrawedClipEnd = false;
+								if (( intensityGridSeries.m_intensitySeriesStencil != null ) && ( intensityGridSeries.m_intensitySeriesStencil.m_listAdditiveStencilData != null ) && 0 < ( intensityGridSeries.m_intensitySeriesStencil.m_listAdditiveStencilData.Count )) {
+									bDrawedClipEnd = ApplyAdditiveStencils(intensityGridSeries);
+								}
+								if (intensityGridSeries.m_intensitySeriesStencil != null && ( intensityGridSeries.m_intensitySeriesStencil.m_listSubtractiveStencilData != null ) && 0 < intensityGridSeries.m_intensitySeriesStencil.m_listSubtractiveStencilData.Count) {
+									ApplySubtractiveStencils(intensityGridSeries, bDrawedClipEnd);
+								}
+
+								// Without clip areas, naukf is cleared. With clip areas, the mesh
+								// built for them is drawn and released in this same step.
+								if (intensityGridSeries.m_aClipAreas != null && intensityGridSeries.m_aClipAreas.Count > 0) {
+									global::gtanv oMesh = ibitv(intensityGridSeries, dMin, dMax, fTop, fBottom);
+									if (!bDrawedClipEnd) {
+										this.m_rd.xwzcs(lmtke);
+									}
+									this.m_rd.xwzat(oMesh);
+									global::gtanv.cfduk(oMesh);
+								}
+								else {
+									intensityGridSeries.naukf = null;
+								}
+
+								bool bSkipFill = false;
+
+								// A forced rebuild also marks this pass dirty on the series, not
+								// just for this call.
+								if (bForceRebuild) {
+									intensityGridSeries.naucn[iPass] = true;
+								}
+								// Surface data is rebuilt when this pass is marked dirty, or when
+								// the pass has neither of its two kinds of surface data:
+								// naugj/naufz for pass 0, naugk/nauga for pass 1.
+								if (intensityGridSeries.naucn[iPass] ||
+									( ( iPass == 0 ) && ( intensityGridSeries.naugj == null ) && ( intensityGridSeries.naufz == null ) ) ||
+									( ( iPass == 1 ) && ( intensityGridSeries.naugk == null ) && ( intensityGridSeries.nauga == null ) )) {
+									float fSegmentTop, fSegmentHeight;
+									// The Y axis is taken from the list by index here, not from
+									// the cached natkq.
+									m_viewXY.m_listYAxes[intensityGridSeries.m_iAssignYAxisIndex].GetGraphSegmentTopAndHeight(out fSegmentTop, out fSegmentHeight);
+									intensityGridSeries.ycqvi(dMin, dMax, iPass, fSegmentTop, fSegmentHeight);
+								}
+								bool bHasToRelaseMesh = false;
+								ElvaRo.WinForms.Charting.SeriesXY.IntensityGridSeries cIntensityGridSeries = null;
+								if (intensityGridSeries is ElvaRo.WinForms.Charting.SeriesXY.IntensityGridSeries) {
+									cIntensityGridSeries = ( ElvaRo.WinForms.Charting.SeriesXY.IntensityGridSeries )( intensityGridSeries );
+									bHasToRelaseMesh = cIntensityGridSeries.m_bPixelRendering;
+								}
+
+								if (bRebuildSurfaceDrawData) {
+									this.m_rd.xwzbw(global::gtbbp.ljpln(85620));
+									this.m_rd.xwzcf(global::gtbbp.ljpln(85604), global::gtatt.asgdw(intensityGridSeries.naufy));
+									this.m_rd.xwzcf(global::gtbbp.ljpln(85591), global::gtatt.asgdw(intensityGridSeries.m_contourLineStyle.natja));
+									// The shader gets half of the fast contour zone range; a range
+									// of 10 is passed as 5.
+									this.m_rd.xwzcf(global::gtbbp.ljpln(85572), ( float )( intensityGridSeries.m_dFastContourZoneRange / 2.0 ));
+								}
+
+								// Cross triangulation adds a second draw (k = 1). A pixel-rendered
+								// grid series always uses a single draw.
+								int nDrawCount = 1;
+								if (intensityGridSeries.m_bUseCrossTriangulating) {
+									nDrawCount++;
+								}
+								if (intensityGridSeries is ElvaRo.WinForms.Charting.SeriesXY.IntensityGridSeries) {
+									bHasToRelaseMesh = cIntensityGridSeries.m_bPixelRendering;
+									if (bHasToRelaseMesh) {
+										nDrawCount = 1;
+									}
+								}
+
+								bool bAggressiveRectClipping = false;
+								for (int k = 0; k < nDrawCount; k++) {
+									if (bRebuildSurfaceDrawData) {
+										ibiws(intensityGridSeries.m_palette, k == 1);
+									}
+
+									// Stays iyneb when no fill style branch matches.
+									LanneRen.dgjtf oRebuildNeeded = LanneRen.dgjtf.iyneb;
+									// Pixel rendering: Toned and FromSurfacePoints switch to
+									// aggressive rect clipping, and None skips the fill. Paletted
+									// picks its technique from the palette type. naufg and naufh
+									// are uploaded only when no earlier branch cleared
+									// bReconstructMesh.
+									if (bHasToRelaseMesh) {
+										bool bReconstructMesh = true;
+										if (intensityGridSeries.m_fillStyle == IntensityFillStyle.Toned) {
+											bAggressiveRectClipping = true;
+											bReconstructMesh = false;
+										}
+										else
+											if (intensityGridSeries.m_fillStyle == IntensityFillStyle.None) {
+											bSkipFill = true;
+											bReconstructMesh = false;
+										}
+										else
+											if (intensityGridSeries.m_fillStyle == IntensityFillStyle.FromSurfacePoints) {
+											bAggressiveRectClipping = true;
+											bReconstructMesh = false;
+										}
+										else
+											if (intensityGridSeries.m_fillStyle == IntensityFillStyle.Paletted) {
+											if (intensityGridSeries.m_palette.m_type == PaletteType.Steps) {
+												oRebuildNeeded = LanneRen.dgjtf.iyneu;
+											}
+											else {
+												oRebuildNeeded = LanneRen.dgjtf.iynev;
+											}
+										}
+										if (bRebuildSurfaceDrawData) {
+											if (bReconstructMesh) {
+												this.m_rd.xwzcf(global::gtbbp.ljpln(86462), cIntensityGridSeries.naufg);
+												this.m_rd.xwzcf(global::gtbbp.ljpln(86447), cIntensityGridSeries.naufh);
+											}
+										}
+									}
+									else {
+										// Without pixel rendering, the technique depends on fill
+										// style, contour line type and draw index. With fill style
+										// None, the fill pass still runs for the fast zone contour
+										// types, because those zones are drawn by it.
+										if (intensityGridSeries.m_fillStyle == IntensityFillStyle.FromSurfacePoints) {
+											if (k == 0) {
+												oRebuildNeeded = LanneRen.dgjtf.iynef;
+												if (intensityGridSeries.m_contourLineType == ContourLineTypeXY.FastColorZones) {
+													oRebuildNeeded = LanneRen.dgjtf.iyneg;
+												}
+												else
+													if (intensityGridSeries.m_contourLineType == ContourLineTypeXY.FastPalettedZones) {
+													oRebuildNeeded = LanneRen.dgjtf.iyneh;
+												}
+											}
+											else {
+												oRebuildNeeded = LanneRen.dgjtf.iynei;
+												if (intensityGridSeries.m_contourLineType == ContourLineTypeXY.FastColorZones) {
+													oRebuildNeeded = LanneRen.dgjtf.iynej;
+												}
+												else
+													if (intensityGridSeries.m_contourLineType == ContourLineTypeXY.FastPalettedZones) {
+													oRebuildNeeded = LanneRen.dgjtf.iynek;
+												}
+											}
+										}
+										else
+											if (intensityGridSeries.m_fillStyle == IntensityFillStyle.Paletted) {
+											if (intensityGridSeries.m_palette.m_type == PaletteType.Gradient) {
+												oRebuildNeeded = LanneRen.dgjtf.iyner;
+												if (intensityGridSeries.m_contourLineType == ContourLineTypeXY.FastColorZones) {
+													oRebuildNeeded = LanneRen.dgjtf.iynes;
+												}
+												else
+													if (intensityGridSeries.m_contourLineType == ContourLineTypeXY.FastPalettedZones) {
+													oRebuildNeeded = LanneRen.dgjtf.iynet;
+												}
+											}
+											else {
+												oRebuildNeeded = LanneRen.dgjtf.iyneo;
+												if (intensityGridSeries.m_contourLineType == ContourLineTypeXY.FastColorZones) {
+													oRebuildNeeded = LanneRen.dgjtf.iynep;
+												}
+												else
+													if (intensityGridSeries.m_contourLineType == ContourLineTypeXY.FastPalettedZones) {
+													oRebuildNeeded = LanneRen.dgjtf.iyneq;
+												}
+											}
+										}
+										else
+											if (intensityGridSeries.m_fillStyle == IntensityFillStyle.Toned) {
+											oRebuildNeeded = LanneRen.dgjtf.iynel;
+											if (intensityGridSeries.m_contourLineType == ContourLineTypeXY.FastColorZones) {
+												oRebuildNeeded = LanneRen.dgjtf.iynem;
+											}
+											else
+												if (intensityGridSeries.m_contourLineType == ContourLineTypeXY.FastPalettedZones) {
+												oRebuildNeeded = LanneRen.dgjtf.iynen;
+											}
+										}
+										else
+											if (intensityGridSeries.m_fillStyle == IntensityFillStyle.None) {
+											oRebuildNeeded = LanneRen.dgjtf.iynec;
+											bSkipFill = true;
+											if (intensityGridSeries.m_contourLineType == ContourLineTypeXY.FastColorZones) {
+												oRebuildNeeded = LanneRen.dgjtf.iyned;
+												bSkipFill = false;
+											}
+											else
+												if (intensityGridSeries.m_contourLineType == ContourLineTypeXY.FastPalettedZones) {
+												oRebuildNeeded = LanneRen.dgjtf.iynee;
+												bSkipFill = false;
+											}
+										}
+									}
+
+									if (bRebuildSurfaceDrawData) {
+										this.m_rd.xwzcf(global::gtbbp.ljpln(86428), ( int )oRebuildNeeded);
+										this.m_rd.xwzbs();
+									}
+
+									if (!bSkipFill) {
+										// The highlight state is stored on the series before
+										// drawing, and the same value is used for the highlight
+										// draws below.
+										bool bOldHL = intensityGridSeries.IsHighlighted();
+										intensityGridSeries.natjj = bOldHL;
+										if (intensityGridSeries is ElvaRo.WinForms.Charting.SeriesXY.IntensityMeshSeries) {
+											m_rd.xwzdr(true);
+										}
+
+										// bAggressiveRectClipping is declared outside the draw
+										// loop and never reset. Once a highlighted pixel-rendered
+										// series sets it, the remaining draws of this series also
+										// skip the xwzbr(0) / xwzbu pair.
+										if (bOldHL && bHasToRelaseMesh) {
+											bAggressiveRectClipping = true;
+										}
+										if (bRebuildSurfaceDrawData) {
+											this.m_rd.xwzbq();
+											// xwzbr(0) and the xwzbu after the draw must stay
+											// paired under the same condition. Both are left out
+											// when aggressive rect clipping is on.
+											if (!bAggressiveRectClipping) {
+												this.m_rd.xwzbr(0);
+											}
+										}
+										DrawIntensitySurfaceData(intensityGridSeries, iPass, k, bHasToRelaseMesh);
+										if (( bRebuildSurfaceDrawData ) && !( bAggressiveRectClipping )) {
+											this.m_rd.xwzbu();
+										}
+										// A highlighted series is drawn a second time with the
+										// highlight color at 0.5. The technique index is 1
+										// normally; for pixel rendering it is 2 for a gradient
+										// palette and 3 for steps.
+										if (bOldHL) {
+											int iIndex = 1;
+											if (bHasToRelaseMesh) {
+												if (intensityGridSeries.m_palette.m_type == PaletteType.Gradient) {
+													iIndex = 2;
+												}
+												else {
+													iIndex = 3;
+												}
+											}
+											if (intensityGridSeries.m_mouseHighlight == Highlight.Blink) {
+												// lmtcq counts the blink highlight draws.
+												lmtcq++;
+												if (bRebuildSurfaceDrawData) {
+													this.m_rd.xwzcf(global::gtbbp.ljpln(86408), global::gtatt.asgdw(lmtby));
+													this.m_rd.xwzcf(global::gtbbp.ljpln(86517), 0.5f);
+													this.m_rd.xwzbs();
+													this.m_rd.xwzbr(iIndex);
+												}
+												DrawIntensitySurfaceData(intensityGridSeries, iPass, k, bHasToRelaseMesh);
+												if (bRebuildSurfaceDrawData) {
+													this.m_rd.xwzbu();
+												}
+											}
+											else
+												if (intensityGridSeries.m_mouseHighlight == Highlight.Simple) {
+												if (bRebuildSurfaceDrawData) {
+													this.m_rd.xwzcf(global::gtbbp.ljpln(86408), global::gtatt.asgdw(global::gtawl.cwndp(DefaultColors.SimpleHighlightGradient)));
+													this.m_rd.xwzcf(global::gtbbp.ljpln(86517), 0.5f);
+													this.m_rd.xwzbs();
+													this.m_rd.xwzbr(iIndex);
+												}
+												DrawIntensitySurfaceData(intensityGridSeries, iPass, k, bHasToRelaseMesh);
+												if (bRebuildSurfaceDrawData) {
+													this.m_rd.xwzbu();
+												}
+											}
+										}
+										if (bRebuildSurfaceDrawData) {
+											this.m_rd.xwzbt();
+										}
+										// Reset after every fill, whether or not it was turned on
+										// for a mesh series.
+										m_rd.xwzdr(false);
+									}
+								}
+
+								//WIREFRAME
+								int iIndx = 0;
+								// Pass 0 data is kept per index from paqbx(); pass 1 uses single
+								// objects such as nauge, naugi and naugg.
+								if (iPass == 0) {
+									iIndx = intensityGridSeries.paqbx();
+								}
+								if (intensityGridSeries.m_wireframeType == SurfaceWireframeType.Wireframe || intensityGridSeries.m_wireframeType == SurfaceWireframeType.Dots) {
+									if (iPass == 0 && intensityGridSeries.naugd != null && 0 < intensityGridSeries.naugd.Count && 0 < intensityGridSeries.naugd[iIndx].paodn.Count) {
+										this.m_rd.xwzdk(intensityGridSeries.naugd[iIndx].paodn[0]);
+									}
+									if (iPass == 1 && intensityGridSeries.nauge != null) {
+										this.m_rd.xwzdk(intensityGridSeries.nauge);
+									}
+								}
+								else
+									if (intensityGridSeries.m_wireframeType == SurfaceWireframeType.WireframeSourcePointColored || intensityGridSeries.m_wireframeType == SurfaceWireframeType.DotsSourcePointColored) {
+									if (iPass == 0 && intensityGridSeries.naugd != null && intensityGridSeries.naugd != null && 0 < intensityGridSeries.naugd.Count && 0 < intensityGridSeries.naugd[iIndx].paodn.Count) {
+										this.m_rd.xwzdk(intensityGridSeries.naugd[iIndx].paodn[0]);
+									}
+									if (iPass == 1 && intensityGridSeries.nauge != null) {
+										this.m_rd.xwzdk(intensityGridSeries.nauge);
+									}
+								}
+								else
+									if (intensityGridSeries.m_wireframeType == SurfaceWireframeType.WireframePalettedByValue || intensityGridSeries.m_wireframeType == SurfaceWireframeType.DotsPaletted) {
+									// Paletted wireframes need the effect. Without it, the same
+									// wireframe data is drawn without palette coloring.
+									if (this.m_rd.xwzbv()) {
+										this.m_rd.xwzbw(global::gtbbp.ljpln(85620));
+										// Steps and gradient palettes use different technique ids.
+										if (intensityGridSeries.m_palette.m_type == PaletteType.Steps) {
+											this.m_rd.xwzcf(global::gtbbp.ljpln(86428), WM_GETTEXTLENGTH);
+										}
+										else {
+											this.m_rd.xwzcf(global::gtbbp.ljpln(86428), 16);
+										}
+										ibiwt(intensityGridSeries);
+										this.m_rd.xwzbq();
+										this.m_rd.xwzbr(0);
+										if (iPass == 0 && intensityGridSeries.naugd.Count > 0 && intensityGridSeries.naugd != null && 0 < intensityGridSeries.naugd.Count && 0 < intensityGridSeries.naugd[iIndx].paodn.Count) {
+											this.m_rd.xwzdk(intensityGridSeries.naugd[iIndx].paodn[0]);
+										}
+										if (iPass == 1 && intensityGridSeries.nauge != null) {
+											this.m_rd.xwzdk(intensityGridSeries.nauge);
+										}
+										this.m_rd.xwzbu();
+										this.m_rd.xwzbt();
+									}
+									else {
+										if (iPass == 0 && intensityGridSeries.naugd.Count > 0 && intensityGridSeries.naugd != null && 0 < intensityGridSeries.naugd.Count && 0 < intensityGridSeries.naugd[iIndx].paodn.Count) {
+											this.m_rd.xwzdk(intensityGridSeries.naugd[iIndx].paodn[0]);
+										}
+										if (iPass == 1 && intensityGridSeries.nauge != null) {
+											this.m_rd.xwzdk(intensityGridSeries.nauge);
+										}
+									}
+								}
+								if (iPass == 0) {
+									iIndx = intensityGridSeries.paqbx();
+									if (0 < intensityGridSeries.naugf.Count) {
+										m_rd.xwzdr(intensityGridSeries.m_contourLineStyle.m_enumAntiAliasing == LineAntialias.Normal);
+										global::gtanv oClippingRegion = null;
+										int iCount = 0;
+										// With visible labels and no stencil masks, the full-area
+										// mesh is drawn first, so the label rectangles drawn after
+										// it can cut the contour lines.
+										if (intensityGridSeries.m_contourLabelsOptions.m_bVisible && intensityGridSeries.naugz != null) {
+											iCount = intensityGridSeries.naugz.Count;
+											if (( intensityGridSeries.m_intensitySeriesStencil == null ) ||
+												( intensityGridSeries.m_intensitySeriesStencil.m_listAdditiveStencilData == null ) ||
+												( 0 >= intensityGridSeries.m_intensitySeriesStencil.m_listAdditiveStencilData.Count )) {
+												if (( intensityGridSeries.m_intensitySeriesStencil == null ) ||
+													( intensityGridSeries.m_intensitySeriesStencil.m_listSubtractiveStencilData == null ) ||
+													( 0 >= intensityGridSeries.m_intensitySeriesStencil.m_listSubtractiveStencilData.Count )) {
+													this.m_rd.xwzcs(lmtke);
+												}
+											}
+										}
+										for (int i1 = 0; i1 < iCount; i1++) {
+											ElvaRo.RenderingDefinitions.RectangleRD oRect = intensityGridSeries.naugz[i1].osovb;
+											oClippingRegion = m_rd.xwzgy(oRect, intensityGridSeries.naugz[i1].osova, ElvaRo.RenderingDefinitions.ColorRD.White);
+											m_rd.xwzat(oClippingRegion);
+											global::gtanv.cfdum(ref oClippingRegion);
+										}
+										foreach (global::gtanv cList in intensityGridSeries.naugf[iIndx].paodn) {
+											this.m_rd.xwzdk(cList);
+										}
+										m_rd.xwzck();
+										// After the contour lines, the stencil masks are applied
+										// again before the labels are drawn. The flag tells xwzdc
+										// whether a mask is in place.
+										if (intensityGridSeries.m_contourLabelsOptions.m_bVisible && intensityGridSeries.naugz != null) {
+											bool bFirstMaskingHasBeenDone = false;
+											if (( intensityGridSeries.m_intensitySeriesStencil != null ) &&
+											( intensityGridSeries.m_intensitySeriesStencil.m_listAdditiveStencilData != null ) &&
+											( 0 < intensityGridSeries.m_intensitySeriesStencil.m_listAdditiveStencilData.Count )) {
+												bDrawedClipEnd = ApplyAdditiveStencils(intensityGridSeries);
+												bFirstMaskingHasBeenDone = true;
+											}
+											if (( intensityGridSeries.m_intensitySeriesStencil != null ) &&
+												( intensityGridSeries.m_intensitySeriesStencil.m_listSubtractiveStencilData != null ) &&
+												( 0 < intensityGridSeries.m_intensitySeriesStencil.m_listSubtractiveStencilData.Count )) {
+												ApplySubtractiveStencils(intensityGridSeries, bDrawedClipEnd);
+												bFirstMaskingHasBeenDone = true;
+											}
+											if (bFirstMaskingHasBeenDone) {
+												this.m_rd.xwzdc(intensityGridSeries.naugz, true);
+											}
+											else {
+												this.m_rd.xwzdc(intensityGridSeries.naugz, false);
+											}
+										}
+										m_rd.xwzdr(false);
+									}
+								}
+								else
+									if (intensityGridSeries.naugg != null) {
+									m_rd.xwzdr(intensityGridSeries.m_contourLineStyle.m_enumAntiAliasing == LineAntialias.Normal);
+									global::gtanv oClippingRegion = null;
+									int iCount = 0;
+									if (intensityGridSeries.m_contourLabelsOptions.m_bVisible && intensityGridSeries.nauha != null) {
+										iCount = intensityGridSeries.nauha.Count;
+										if (( intensityGridSeries.m_intensitySeriesStencil == null ) ||
+											( intensityGridSeries.m_intensitySeriesStencil.m_listAdditiveStencilData == null ) ||
+											( 0 >= intensityGridSeries.m_intensitySeriesStencil.m_listAdditiveStencilData.Count )) {
+											if (( intensityGridSeries.m_intensitySeriesStencil == null ) ||
+												( intensityGridSeries.m_intensitySeriesStencil.m_listSubtractiveStencilData == null ) ||
+												( 0 >= intensityGridSeries.m_intensitySeriesStencil.m_listSubtractiveStencilData.Count )) {
+												this.m_rd.xwzcs(lmtke);
+											}
+										}
+									}
+									for (int i2 = 0; i2 < iCount; i2++) {
+										ElvaRo.RenderingDefinitions.RectangleRD oRect = intensityGridSeries.nauha[i2].osovb;
+										// Pass 1 clips each label to the middle half of its
+										// rectangle. For example, Y = 100 and Height = 20 become Y
+										// = 105 and Height = 10.
+										oRect.Y = oRect.Y + oRect.Height / 4f;
+										oRect.Height = oRect.Height / 2f;
+										oClippingRegion = m_rd.xwzgy(oRect, intensityGridSeries.nauha[i2].osova, ElvaRo.RenderingDefinitions.ColorRD.White);
+										m_rd.xwzat(oClippingRegion);
+										global::gtanv.cfduk(oClippingRegion);
+									}
+									global::gtanv.cfdum(ref oClippingRegion);
+									foreach (global::gtanv cList in intensityGridSeries.naugg) {
+										this.m_rd.xwzdk(cList);
+									}
+									m_rd.xwzck();
+									if (intensityGridSeries.m_contourLabelsOptions.m_bVisible && intensityGridSeries.nauha != null) {
+										bool bFirstMaskingHasBeenDone = false;
+										if (( intensityGridSeries.m_intensitySeriesStencil != null ) &&
+										( intensityGridSeries.m_intensitySeriesStencil.m_listAdditiveStencilData != null ) &&
+										( 0 < intensityGridSeries.m_intensitySeriesStencil.m_listAdditiveStencilData.Count )) {
+											bDrawedClipEnd = ApplyAdditiveStencils(intensityGridSeries);
+											bFirstMaskingHasBeenDone = true;
+										}
+										if (( intensityGridSeries.m_intensitySeriesStencil != null ) &&
+										( intensityGridSeries.m_intensitySeriesStencil.m_listSubtractiveStencilData != null ) &&
+										( 0 < intensityGridSeries.m_intensitySeriesStencil.m_listSubtractiveStencilData.Count )) {
+											ApplySubtractiveStencils(intensityGridSeries, bDrawedClipEnd);
+											bFirstMaskingHasBeenDone = true;
+										}
+										if (bFirstMaskingHasBeenDone) {
+											this.m_rd.xwzdc(intensityGridSeries.nauha, true);
+										}
+										else {
+											this.m_rd.xwzdc(intensityGridSeries.nauha, false);
+										}
+									}
+									m_rd.xwzdr(false);
+								}
+								if (iPass == 0) {
+									if (0 < intensityGridSeries.naugh[iIndx].paodn.Count) {
+										this.m_rd.xwzdr(true);
+										this.m_rd.xwzdk(intensityGridSeries.naugh[iIndx].paodn[0]);
+										this.m_rd.xwzdr(false);
+									}
+								}
+								else
+										if (intensityGridSeries.naugi != null) {
+									this.m_rd.xwzdr(true);
+									this.m_rd.xwzdk(intensityGridSeries.naugi);
+									this.m_rd.xwzdr(false);
+								}
+								// Closes the drawing of this series before the next one starts.
+								this.m_rd.xwzck();
+							}
+						}
+					}
+				}
+			}
+			// Restores the state set before each series was drawn.
+			m_rd.xwzim(global::gtaqz.kexvw, global::gtarb.dlhno);
+		}
+
+		/// <summary>
+		/// Returns true once any area has a non-empty polygon mesh, even if its meshes only went
+		/// through xwzcs. naurq runs parallel to naurp: each bool array needs at least as many
+		/// entries as its mesh array. When an area ignores holes, every mesh goes through xwzcs and
+		/// the flags are not read.
+		/// </summary>
+		private bool ApplyAdditiveStencils(ElvaRo.WinForms.Charting.SeriesXY.IntensitySeriesBase series) {
+			bool bHasClipped = false;
+			System.Collections.Generic.IList<ElvaRo.WinForms.Charting.Maps.StencilArea>
+				listAdditiveStencilData = series.m_intensitySeriesStencil.m_listAdditiveStencilData;
+			for (int iAreaCount = ( listAdditiveStencilData ).Count, iArea = 0; iArea < iAreaCount; iArea++) {
+				if (listAdditiveStencilData[iArea].naurp != null) {
+					int iPolygonCount = listAdditiveStencilData[iArea].naurp.Count;
+					bool bIgnoreHoles = listAdditiveStencilData[iArea].m_bIgnoreHoles;
+					for (int iPolygon = 0; iPolygon < iPolygonCount; iPolygon++) {
+						global::gtanv[] oMesh = listAdditiveStencilData[iArea].naurp[iPolygon];
+						if (oMesh != null && oMesh.Length != 0) {
+							bHasClipped = true;
+							bool[] oAdd = listAdditiveStencilData[iArea].naurq[iPolygon];
+							int iLen = oMesh.Length;
+							if (bIgnoreHoles) {
+								for (int iMesh = 0; iMesh < iLen; iMesh++) {
+									m_rd.xwzcs(oMesh[iMesh]);
+								}
+							}
+							else {
+								for (int iMesh = 0; iMesh < iLen; iMesh++) {
+									if (oAdd[iMesh])
+										m_rd.xwzat(oMesh[iMesh]);
+									else
+										m_rd.xwzcs(oMesh[iMesh]);
+								}
+							}
+						}
+					}
+				}
+			}
+			return bHasClipped;
+		}
+
+		/// <summary>
+		/// A subtractive area draws nothing when it ignores holes and no additive stencil was
+		/// applied. Without additive stencils, only the meshes flagged in naurq are drawn, through
+		/// xwzcs. With additive stencils, flagged meshes go through xwzcs and the others through
+		/// xwzat.
+		/// </summary>
+		private void ApplySubtractiveStencils(ElvaRo.WinForms.Charting.SeriesXY.IntensitySeriesBase series, bool bAdditiveApplied) {
+			System.Collections.Generic.IList<ElvaRo.WinForms.Charting.Maps.StencilArea>
+				listSubtractiveStencilData = series.m_intensitySeriesStencil.m_listSubtractiveStencilData;
+			for (int iAreaCount = ( listSubtractiveStencilData ).Count, iArea = 0; iArea < iAreaCount; iArea++) {
+				if (listSubtractiveStencilData[iArea].naurp != null) {
+					int iPolygonCount = listSubtractiveStencilData[iArea].naurp.Count;
+					bool bIgnoreHoles = listSubtractiveStencilData[iArea].m_bIgnoreHoles;
+					for (int iPolygon = 0; iPolygon < iPolygonCount; iPolygon++) {
+						global::gtanv[] oMesh = listSubtractiveStencilData[iArea].naurp[iPolygon];
+						if (oMesh != null && oMesh.Length != 0) {
+							bool[] oAdd = listSubtractiveStencilData[iArea].naurq[iPolygon];
+							int iLen = oMesh.Length;
+							if (bIgnoreHoles) {
+								if (bAdditiveApplied) {
+									for (int iMesh = 0; iMesh < iLen; iMesh++) {
+										if (!oAdd[iMesh]) {
+											m_rd.xwzat(oMesh[iMesh]);
+										}
+									}
+								}
+							}
+							else {
+								if (bAdditiveApplied) {
+									for (int iMesh = 0; iMesh < iLen; iMesh++) {
+										if (oAdd[iMesh]) {
+											m_rd.xwzcs(oMesh[iMesh]);
+										}
+										else {
+											m_rd.xwzat(oMesh[iMesh]);
+										}
+									}
+								}
+								else {
+									for (int iMesh = 0; iMesh < iLen; iMesh++) {
+										if (oAdd[iMesh]) {
+											m_rd.xwzcs(oMesh[iMesh]);
+										}
+									}
+								}
+							}
+						}
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// Picks the draw data by pass and draw index: draw index 1 is the cross-triangulated
+		/// second draw. In the second draw of each pass, the index data naugn or naugo is combined
+		/// with the vertex data of the first draw, naugj or naugk. When bPixelRendering is set but
+		/// the series is not an IntensityGridSeries, draw 0 draws nothing.
+		/// </summary>
+		private void DrawIntensitySurfaceData(ElvaRo.WinForms.Charting.SeriesXY.IntensitySeriesBase series, int iPass, int iDrawIndex, bool bPixelRendering) {
+			if (iPass == 0) {
+				if (iDrawIndex == 0) {
+					if (bPixelRendering) {
+						if (series is ElvaRo.WinForms.Charting.SeriesXY.IntensityGridSeries) {
+							ElvaRo.WinForms.Charting.SeriesXY.IntensityGridSeries cIntensityGridSeries = (ElvaRo.WinForms.Charting.SeriesXY.IntensityGridSeries)series;
+							global::gtard oAddressU_old = global::gtard.uoavv;
+							global::gtard oAddressV_old = global::gtard.uoavv;
+							int iBorderColor_old = 0;
+							// Previous sampler states are read only when xwzjd() allows it.
+							// Otherwise they are restored to uoavv and border color 0.
+							if (this.m_rd.xwzjd()) {
+								oAddressU_old = (global::gtard)this.m_rd.xwzej(0, ElvaRo.RenderingDefinitions.SamplerState.AddressU);
+								oAddressV_old = (global::gtard)this.m_rd.xwzej(0, ElvaRo.RenderingDefinitions.SamplerState.AddressV);
+								iBorderColor_old = this.m_rd.xwzej(0, ElvaRo.RenderingDefinitions.SamplerState.BorderColor);
+							}
+							// Both address modes and the border color of sampler 0 are changed
+							// only for the shading draw and restored right after it. Other draws
+							// that use sampler 0 keep their own settings.
+							this.m_rd.xwzip(0, ElvaRo.RenderingDefinitions.SamplerState.AddressU, global::gtard.uoavy);
+							this.m_rd.xwzip(0, ElvaRo.RenderingDefinitions.SamplerState.AddressV, global::gtard.uoavy);
+							this.m_rd.xwzip(0, ElvaRo.RenderingDefinitions.SamplerState.BorderColor, 0);
+							this.m_rd.xwzdk(cIntensityGridSeries.naufc); // Draw shading
+
+							this.m_rd.xwzip(0, ElvaRo.RenderingDefinitions.SamplerState.AddressU, oAddressU_old);
+							this.m_rd.xwzip(0, ElvaRo.RenderingDefinitions.SamplerState.AddressV, oAddressV_old);
+							this.m_rd.xwzip(0, ElvaRo.RenderingDefinitions.SamplerState.BorderColor, iBorderColor_old);
+						}
+					}
+					else {
+						if (series.naugj != null) {
+							this.m_rd.xwzdn(series.naugj, series.naugl, series.m_staticSurfaceDrawDataType, series.naugr);
+						}
+						else {
+							int iIndx = series.paqbx();
+							if (0 < series.naufz[iIndx].paodn.Count) {
+								this.m_rd.xwzdk(series.naufz[iIndx].paodn[0]);
+							}
+						}
+					}
+				}
+				else {
+					if (series.naugn != null) {
+						this.m_rd.xwzdn(series.naugj, series.naugn, series.m_staticSurfaceDrawDataType, series.naugr);
+					}
+					else {
+						int iIndx = series.paqbx();
+						if (series.naugb[iIndx].paodn.Count > 0) {
+							this.m_rd.xwzdk(series.naugb[iIndx].paodn[0]);
+						}
+					}
+				}
+			}
+			else
+				if (iPass == 1) {
+				if (iDrawIndex == 0) {
+					if (bPixelRendering) { // shading
+						if (series is ElvaRo.WinForms.Charting.SeriesXY.IntensityGridSeries) {
+							ElvaRo.WinForms.Charting.SeriesXY.IntensityGridSeries cIntensityGridSeries = (ElvaRo.WinForms.Charting.SeriesXY.IntensityGridSeries)series;
+							global::gtard oAddressU_old = global::gtard.uoavv;
+							global::gtard oAddressV_old = global::gtard.uoavv;
+							int iBorderColor_old = 0;
+							if (this.m_rd.xwzjd()) {
+								oAddressU_old = (global::gtard)this.m_rd.xwzej(0, ElvaRo.RenderingDefinitions.SamplerState.AddressU);
+								oAddressV_old = (global::gtard)this.m_rd.xwzej(0, ElvaRo.RenderingDefinitions.SamplerState.AddressV);
+								iBorderColor_old = this.m_rd.xwzej(0, ElvaRo.RenderingDefinitions.SamplerState.BorderColor);
+							}
+							this.m_rd.xwzip(0, ElvaRo.RenderingDefinitions.SamplerState.AddressU, global::gtard.uoavy);
+							this.m_rd.xwzip(0, ElvaRo.RenderingDefinitions.SamplerState.AddressV, global::gtard.uoavy);
+							this.m_rd.xwzip(0, ElvaRo.RenderingDefinitions.SamplerState.BorderColor, 0);
+							this.m_rd.xwzdk(cIntensityGridSeries.naufd); // Draw shading
+
+							this.m_rd.xwzip(0, ElvaRo.RenderingDefinitions.SamplerState.AddressU, oAddressU_old);
+							this.m_rd.xwzip(0, ElvaRo.RenderingDefinitions.SamplerState.AddressV, oAddressV_old);
+							this.m_rd.xwzip(0, ElvaRo.RenderingDefinitions.SamplerState.BorderColor, iBorderColor_old);
+						}
+					}
+					else {
+						if (series.naugk != null) {
+							this.m_rd.xwzdn(series.naugk, series.naugm, series.m_staticSurfaceDrawDataType, series.naugr);
+						}
+						else {
+							this.m_rd.xwzdk(series.nauga);
+						}
+					}
+				}
+				else {
+					if (series.naugo != null) {
+						this.m_rd.xwzdn(series.naugk, series.naugo, series.m_staticSurfaceDrawDataType, series.naugr);
+					}
+					else {
+						this.m_rd.xwzdk(series.naugc);
+					}
+				}
+			}
+		}
+		/// <summary>
+		/// A null event marker list counts as no visible markers.
+		/// </summary>
+		private bool HasVisibleEventMarkers(ElvaRo.WinForms.Charting.SeriesXY.PointLineSeriesBase series) {
+			int iCount = series.m_listSeriesEventMarkers != null ? series.m_listSeriesEventMarkers.Count : 0;
+			for (int i = 0; i < iCount; i++) {
+				if (series.m_listSeriesEventMarkers[i].m_bVisible) {
+					return true;
+				}
+			}
+			return false;
+		}
+		private void DrawLineSeriesOfAxisX(ElvaRo.WinForms.Charting.Axes.AxisX axisX, double dMin, double dMax, int iPass, double dAuxValue, int iAuxIndex, bool bForceRebuild) {
+			if (m_rd == null) {
+				return;
+			}
+
+			if (iPass < 0 || iPass > 1) {
+				return;
+			}
+			System.Collections.Generic.IList<ElvaRo.WinForms.Charting.SeriesXY.PointLineSeriesBase>
+				listLineSeries = m_viewXY.GetLineSeriesOfAxisX(axisX);
+			System.Collections.Generic.List<ElvaRo.WinForms.Charting.SeriesXY.PointLineSeriesBase>
+				listValidLineSeries = new System.Collections.Generic.List<ElvaRo.WinForms.Charting.SeriesXY.PointLineSeriesBase>();
+			foreach (ElvaRo.WinForms.Charting.SeriesXY.PointLineSeriesBase sLineSeries in listLineSeries) {
+				// && binds tighter than ||: a series that is hidden, or fails mdmei(), is still
+				// passed on when it has visible event markers.
+				if (sLineSeries.m_bVisible && sLineSeries.mdmei() || HasVisibleEventMarkers(sLineSeries)) {
+					listValidLineSeries.Add(sLineSeries);
+				}
+
+				// yyekc runs for every series of the axis, not only for the series passed on.
+				if (sLineSeries != null) {
+					sLineSeries.yyekc(m_viewXY);
+				}
+			}
+			// ibixc is called only when at least one series qualifies.
+			if (0 < listValidLineSeries.Count) {
+				ibixc(listValidLineSeries, iAuxIndex, dAuxValue, iPass, dMin, dMax, bForceRebuild);
+			}
+		}
+	}
+}

@@ -1,0 +1,1139 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.Windows.Forms;
+using System.ComponentModel;
+using System.Reflection;
+using System.Diagnostics;
+
+
+using ElvaRo.WinForms.Charting.Tools;
+using ElvaRo.RenderingEngine;
+using ElvaRo.WinForms.Charting.Views.ViewXY;
+using ElvaRo.WinForms.Charting.SeriesXY;
+using ElvaRo.RenderingDefinitions;
+using ElvaRo.WinForms.Charting.Views.ViewPolar;
+using ElvaRo.WinForms.Charting.ImageManipulation;
+using ElvaRo.WinForms.Charting.Axes;
+using ElvaRo.WinForms.Charting.Axes.ChartTitle;
+using ElvaRo.WinForms.Charting.Fonts;
+using ElvaRo.WinForms.Charting.LTools;
+using ElvaRo.WinForms.Charting.Palettes;
+using ElvaRo.WinForms.Charting.Panels;
+using ElvaRo.WinForms.Charting.Axes.Markers;
+using ElvaRo.WinForms.Charting.Axes.Bands;
+using ElvaRo.WinForms.Charting.Axes.ScrollBar;
+using ElvaRo.WinForms.Charting.Axes.Zooming;
+using ElvaRo.WinForms.Charting.Axes.Ticks;
+using ElvaRo.WinForms.Charting.Axes.Gridlines;
+using ElvaRo.WinForms.Charting.Axes.Bars;
+using ElvaRo.WinForms.Charting.Axes.Annotations;
+using ElvaRo.WinForms.Charting.SeriesXY.FreeformPointLine;
+using ElvaRo.WinForms.Charting.Cursors;
+using ElvaRo.WinForms.Charting.SeriesXY.XLineBase;
+using ElvaRo.WinForms.Charting.Views;
+using ElvaRo.WinForms.Charting.SeriesXY.Bubble;
+using ElvaRo.WinForms.Charting.PointMarkers;
+using ElvaRo.WinForms.Charting.SeriesXY.Bar;
+using ElvaRo.WinForms.Charting.SeriesXY.Line;
+using ElvaRo.WinForms.Charting.SeriesXY.Area;
+using ElvaRo.WinForms.Charting.SeriesXY.Scatter;
+using ElvaRo.WinForms.Charting.SeriesXY.PolarBase;
+using ElvaRo.WinForms.Charting.Series3D.Scatter;
+using ElvaRo.WinForms.Charting.Legends;
+using ElvaRo.RenderingEngine.RenderingEngineD2D;
+using ElvaRo.WinForms.Exporting;
+using ElvaRo.WinForms.Charting.Series3D.Bar;
+using ElvaRo.WinForms.Charting.Views.View3D;
+using ElvaRo.WinForms.Charting.Series3D;
+using ElvaRo.WinForms.Charting.Views.ViewPie3D;
+using ElvaRo.WinForms.Charting.LTools.Collections;
+using ElvaRo.WinForms.Charting.Popups;
+using ElvaRo.WinForms.Charting.Axes.Annotations.Base;
+using ElvaRo.WinForms.Charting.PointMarkers.Base;
+using ElvaRo.WinForms.Charting.Annotations;
+using ElvaRo.WinForms.Charting.EventMarkers;
+using ElvaRo.WinForms.Charting.Views.ViewSmith;
+using ElvaRo.WinForms.Charting.Views.Palettes;
+using ElvaRo.WinForms.Charting.SeriesXY.ColorBands;
+using System.Collections.Concurrent;
+
+
+namespace ElvaRo.WinForms.Charting
+{
+    public sealed partial class LanneRen
+    {
+        public void HighqualityFontConflictCheck()
+        {
+            // The warning fires only when high-quality fonts, a fully transparent background
+            // colour and DirectX 11 all coincide.
+            if (m_renderOptions != null
+                && m_renderOptions.m_fontsQuality == FontsRenderingQuality.High
+                && m_fillBackground != null
+                && m_fillBackground.natja.A == 0
+                && m_iDirectXVersion == 11)
+            {
+                // Reported once per conflicting state; the flag is cleared in the else branch so
+                // the warning can appear again if the conflict returns after being resolved.
+                if (!m_bHighQualityFontBackgroundAlphaInvalidPropMsgGiven)
+                {
+                    ReportMessage(MessageSeverity.Warning, MessageType.InvalidPropertySetting, this, gtbbp.ljpln(44763), string.Empty, false, null);
+                    m_bHighQualityFontBackgroundAlphaInvalidPropMsgGiven = true;
+                }
+            }
+            else
+            {
+                m_bHighQualityFontBackgroundAlphaInvalidPropMsgGiven = false;
+            }
+        }
+
+
+        #region Methods
+
+        /// <summary>
+        /// DPI values are refreshed before the size is stored; the fractional part of each
+        /// dimension is truncated, e.g. 640.9 becomes 640.
+        /// </summary>
+        internal void Set_ChartSize_ProportionsToDataRatio(double width, double height)
+        {
+            SetDpiValues();
+            m_iChartWidth = (int)width;
+            m_iChartHeight = (int)height;
+        }
+        /// <summary>
+        /// When no rendering engine exists yet the new DPI factors cannot be pushed to it, so a
+        /// pending flag is set for them to be applied later.
+        /// </summary>
+        internal void SetDpiValues()
+        {
+            DpiHelper.DpiAware = m_iDpiAwareness;
+            DpiHelper.yhukn();
+            dpi_x = DpiHelper.DpiXFactor;
+            dpi_y = DpiHelper.DpiYFactor;
+            if (m_rd != null)
+            {
+                m_rd.xwzjv(dpi_x, dpi_y, m_iDpiAwareness);
+            }
+            else
+            {
+                m_bDpiUpdatePending = true;
+            }
+        }
+        void UpdateSizes()
+        {
+            m_iChartWidth = (int)BaseControl.Width;
+            m_iChartHeight = (int)BaseControl.Height;
+            m_iChartWidthPx = m_iChartWidth;
+            m_iChartHeightPx = m_iChartHeight;
+            UpdateChartArea();
+        }
+        void UpdateRectangle()
+        {
+            m_rectGraph = new ElvaRo.RenderingDefinitions.RectangleRD(((float)m_viewXY.m_iMarginLeft), ((float)m_viewXY.m_iMarginTop), ((float)(m_iChartWidth - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginLeft)), ((float)(m_iChartHeight - m_viewXY.m_iMarginTop - m_viewXY.m_iMarginBottom)));
+        }
+
+        /// <summary>
+        /// Captures one entry per XY legend box so dragged positions can be restored after the
+        /// control resizes; leaves the saved list null when there is no XY view or legend list,
+        /// which makes the restore a no-op.
+        /// </summary>
+        void SaveLegendBoxDraggingInfoBeforeOnSize()
+        {
+            m_legendBoxDraggingInfos = null;
+
+            if (m_viewXY == null || m_viewXY.m_listLegendBoxes == null) return;
+
+            m_legendBoxDraggingInfos = new global::System.Collections.Generic.List<global::gtays>(m_viewXY.m_listLegendBoxes.Count);
+
+            for (int i = 0; i < m_viewXY.m_listLegendBoxes.Count; i++)
+            {
+                global::ElvaRo.WinForms.Charting.Views.ViewXY.LegendBoxXY legendBoxXY = m_viewXY.m_listLegendBoxes[i];
+                m_legendBoxDraggingInfos.Add(new global::gtays(legendBoxXY));
+            }
+        }
+
+        /// <summary>
+        /// Must run after a matching save; with no saved list it returns immediately.
+        /// </summary>
+        void UpdateLegendBoxDraggingInfoAfterOnSize()
+        {
+            if (m_legendBoxDraggingInfos == null) return;
+
+            if (m_viewXY != null && m_viewXY.m_listLegendBoxes != null)
+            {
+                // Legend boxes may have been added or removed between save and restore, so only
+                // the index range present in both lists is restored, matched by position rather
+                // than identity.
+                int numLegendboxes = Math.Min(m_legendBoxDraggingInfos.Count, m_viewXY.m_listLegendBoxes.Count);
+
+                for (int i = 0; i < numLegendboxes; i++)
+                {
+                    global::ElvaRo.WinForms.Charting.Views.ViewXY.LegendBoxXY legendBoxXY = m_viewXY.m_listLegendBoxes[i];
+                    m_legendBoxDraggingInfos[i].dwixb(legendBoxXY);
+                }
+            }
+
+            // The saved infos are applied once per resize; clearing them stops a later call
+            // without a fresh save from reapplying stale positions.
+            m_legendBoxDraggingInfos = null; //it has served its purpose so nullifying it
+        }
+
+        void SetMarginLeftTopRightBottom()
+        {
+            // The flag is OR-ed so a size change recorded earlier in the same cycle is not lost;
+            // it only becomes true when the pixel size differs from the current chart size before
+            // they are synchronised below.
+            m_bChartSizeChanged |= m_iChartWidthPx != m_iChartWidth || m_iChartHeightPx != m_iChartHeight;
+            m_iChartWidthPx = m_iChartWidth;
+            m_iChartHeightPx = m_iChartHeight;
+
+            // Right and Bottom store the rectangle's edge coordinates, not distances from the
+            // control's edges, so these margins are not the same quantity as the ones
+            // UpdateRectangle reads.
+            m_viewXY.m_iMarginLeft = (int)m_rectGraph.Left;
+            m_viewXY.m_iMarginTop = (int)m_rectGraph.Top;
+            m_viewXY.m_iMarginRight = (int)m_rectGraph.Right;
+            m_viewXY.m_iMarginBottom = (int)m_rectGraph.Bottom;
+            // The overlay transform is reset and its region set to empty so nothing drawn for the
+            // old layout carries over into the new margins.
+            if (m_overlayRenderer != null)
+            {
+                if (m_overlayRenderer.hjsyz != null)
+                {
+                    m_overlayRenderer.hjsyz.ResetTransform();
+                }
+                m_overlayRenderer.dycla(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
+            }
+            UpdateChartArea();
+        }
+
+        /// <summary>
+        /// Draws a gradient fill of rect. With IsDropShadow the shadow brush is built and drawn on
+        /// the overlay renderer and the method returns before the null check on bf, so bf must not
+        /// be null in that mode.
+        /// </summary>
+        internal void DrawGradient(ElvaRo.RenderingDefinitions.RectangleRD rect, ElvaRo.RenderingDefinitions.PointFloat focusPoint, double angle, Fill bf, bool bPeripheralFocus, bool bSizeTariConvert, bool IsDropShadow = false)
+        {
+            if (IsDropShadow)
+            {
+                var center = new ElvaRo.RenderingDefinitions.PointFloat(rect.X + rect.Width / 2f, rect.Y + rect.Height / 2f);
+                var shadowWidth = rect.Width;
+                var shadowHeight = rect.Height;
+
+                var point = focusPoint;
+                // Offset of the focus from the rectangle centre in pixels; focus coordinates are
+                // fractions of the size. E.g. width 100 with focus X 0.3 gives (0.5 - 0.3) * 100 =
+                // 20 px.
+                var p2 = new ElvaRo.RenderingDefinitions.PointFloat((0.5f - focusPoint.X) * shadowWidth, (focusPoint.Y - 0.5f) * shadowHeight);
+                var rotatedVec = MathRoutines.Rotate(new PointFloat(p2.X, p2.Y), -MathRoutines.DegreesAsRadians(-angle));
+                // The rotated offset is truncated to whole pixels; Y is subtracted because the
+                // offset treats up as positive while screen Y grows downward.
+                center.X += (int)rotatedVec.X;
+                center.Y -= (int)rotatedVec.Y;
+
+                var focus = new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f);
+
+                global::gtawc dshadow = null;
+
+                var dir = bf.m_dGradientDirection % 360;
+
+                double teta;
+                teta = (((angle % 360.0) + dir) % 360.0);
+
+                if (bPeripheralFocus)
+                {
+                    // An axis-aligned angle with a centred focus can use the simpler
+                    // rectangle-based brush; any other combination needs the focus-and-centre
+                    // form.
+                    if (angle % 90 == 0 && point.X == 0.5 && point.Y == 0.5)
+                    {
+                        // A Solid fill passes its first colour as both end colours, giving a
+                        // uniform shadow.
+                        dshadow = m_overlayRenderer.dyckt(rect, angle, bf.natja, ((bf.m_enumGradientFillType == GradientFill.Solid) ? bf.natja : bf.natjg), teta);
+                    }
+                    else
+                    {
+                        dshadow = m_overlayRenderer.dycku(focus, center, shadowWidth, shadowHeight, (float)angle, bf.natja, ((bf.m_enumGradientFillType == GradientFill.Solid) ? bf.natja : bf.natjg));
+                    }
+                }
+                else
+                {
+                    dshadow = m_overlayRenderer.dyckt(rect, 0, bf.natja, ((bf.m_enumGradientFillType == GradientFill.Solid) ? bf.natja : bf.natjg), teta);
+                }
+                m_overlayRenderer.dyckj(dshadow, true);
+
+                return;
+            }
+
+
+            if (bf == null) return;
+            if (bf.m_enumStyle == FillStyle.None) return;
+
+
+            float rectW = rect.Width;
+            float rectH = rect.Height;
+
+            ElvaRo.RenderingDefinitions.PointFloat focus1 = focusPoint;
+            ElvaRo.RenderingDefinitions.PointFloat center1;
+            ElvaRo.RenderingDefinitions.PointFloat p21;
+            ElvaRo.RenderingDefinitions.PointFloat[] pointsYxzc;
+
+            ElvaRo.RenderingDefinitions.RectangleRD rectq;
+
+            // The size-conversion pass first renders a mask brush into a separate target, sets
+            // opacity and applies it, and must be closed by the matching call at the end of the
+            // method.
+            if (bSizeTariConvert)
+            {
+                center1 = new global::ElvaRo.RenderingDefinitions.PointFloat(rect.X + rect.Width / 2f, rect.Y + rect.Height / 2f);
+                p21 = new global::ElvaRo.RenderingDefinitions.PointFloat((0.5f - focusPoint.X) * rectW, (focusPoint.Y - 0.5f) * rectH);
+                var rotatedVec = MathRoutines.npnzb(new ElvaRo.RenderingDefinitions.PointFloat(p21.X, p21.Y), MathRoutines.DegreesAsRadians(angle));
+                center1.X += (int)rotatedVec.X;
+                center1.Y -= (int)rotatedVec.Y;
+
+                var focus = new global::ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f);
+
+                if (bPeripheralFocus)
+                {
+                    if ((((angle % 90) == 0) && focus1.X == 0.5) && focus1.Y == 0.5)
+                    {
+                        m_rd.xwzgw(rect, angle, global::ElvaRo.RenderingDefinitions.ColorRD.White, global::ElvaRo.RenderingDefinitions.ColorRD.White, ref bf.natjh);
+                    }
+                    else
+                    {
+                        m_rd.xwzgw(focus, center1, rectW, rectH, (float)angle, global::ElvaRo.RenderingDefinitions.ColorRD.White, global::ElvaRo.RenderingDefinitions.ColorRD.White, ref bf.natjh);
+                    }
+                }
+                else
+                {
+                    // Named maxSize but holds the smaller side, so the radial fill fits inside the
+                    // rectangle.
+                    var maxSize = (rectW < rectH) ? rectW : rectH;
+                    if (bf.m_enumGradientFillType == GradientFill.RadialStretched)
+                    {
+                        // Multiplying by the square root of 2 plus one pixel makes the stretched
+                        // ellipse reach the corners; e.g. 100 becomes about 142.4.
+                        rectW = (float)(rectW * Math.Sqrt(2)) + 1;
+                        rectH = (float)(rectH * Math.Sqrt(2)) + 1;
+                        m_rd.xwzfu(
+                            center1, 0, 2 * Math.PI,
+                            MathRoutines.DegreesAsRadians(angle),
+                            rectW, rectH,
+                            bf.natja, bf.natjg,
+                            maxSize, ref bf.natjh);
+                    }
+                    else
+                    {
+                        pointsYxzc = null;
+                        rectq = new ElvaRo.RenderingDefinitions.RectangleRD();
+
+                        m_rd.xwzfp(
+                            center1, 0, 2 * Math.PI,
+                            0, 0,
+                            maxSize / 2f,
+                            bf.natja, bf.natjg,
+                            maxSize / 2f + 1,
+                            ref pointsYxzc, ref rectq,
+                            ref bf.natjh);
+                    }
+                }
+
+                m_rd.xwzau(m_opacity, 0);
+                m_rd.xwzcs(bf.natjh);
+            }
+
+            var width = rect.Width;
+            var height = rect.Height;
+
+            center1 = new ElvaRo.RenderingDefinitions.PointFloat(rect.X + width / 2f, rect.Y + height / 2f);
+
+            switch (bf.m_enumGradientFillType)
+            {
+                case GradientFill.Linear:
+                case GradientFill.Radial:
+                case GradientFill.RadialStretched:
+                case GradientFill.Cylindrical:
+                    {
+                        var p2 = new ElvaRo.RenderingDefinitions.PointFloat((0.5f - focusPoint.X) * rectW, (focusPoint.Y - 0.5f) * rectH);
+                        var rotatedVec = MathRoutines.npnzb(new ElvaRo.RenderingDefinitions.PointFloat(p2.X, p2.Y), MathRoutines.DegreesAsRadians(angle));
+                        center1.X += (int)rotatedVec.X;
+                        center1.Y -= (int)rotatedVec.Y;
+
+                        // After the centre has been shifted by the focus offset, the brush focus
+                        // is reset to the centre so the offset is not applied twice.
+                        focusPoint.X = 0.5f;
+                        focusPoint.Y = 0.5f;
+
+                        double dir2 = 0;
+                        double teta = 0;
+                        if ((bf.m_enumGradientFillType == GradientFill.Cylindrical)
+                            || (bf.m_enumGradientFillType == GradientFill.Linear))
+                        {
+                            if (bPeripheralFocus || (rect.Width != rect.Height))
+                            {
+                                dir2 = bf.m_dGradientDirection % 360;
+                                teta = (((angle % 360.0) + dir2) % 360.0);
+
+                                var tempWidth = rect.Width;
+                                var tempHeight = rect.Height;
+
+                                rectW = rect.Width;
+                                rectH = rect.Height;
+
+                                // A negative remainder from % is moved into 0..360, e.g. -30
+                                // becomes 330.
+                                if (dir2 < 0)
+                                {
+                                    dir2 += 360;
+                                }
+
+                                // The direction is folded into 0..90; for the 90..180 and 270..360
+                                // quadrants width and height swap so the formula below still uses
+                                // the correct sides.
+                                if (dir2 > 90)
+                                {
+                                    if (dir2 <= 180)
+                                    {
+                                        var pRes = tempHeight;
+                                        tempHeight = tempWidth;
+                                        tempWidth = pRes;
+
+                                        dir2 -= 90;
+                                    }
+                                    else if (dir2 <= 270)
+                                    {
+                                        dir2 -= 180;
+                                    }
+                                    else
+                                    {
+                                        var pRes = tempHeight;
+                                        tempHeight = tempWidth;
+                                        tempWidth = pRes;
+
+                                        dir2 -= 270;
+                                    }
+                                }
+
+                                dir2 = MathRoutines.DegreesAsRadians(dir2);
+
+                                var sinDir = Math.Sin(dir2);
+                                var cosDir = Math.Cos(dir2);
+
+                                // Bounding box of the rotated rectangle so a linear or cylindrical
+                                // gradient covers every corner. E.g. 100 x 50 at 30 degrees:
+                                // ceil(100*0.866 + 50*0.5) = 112 wide and ceil(100*0.5 + 50*0.866)
+                                // = 94 high.
+                                width = (int)Math.Ceiling(tempWidth * cosDir + tempHeight * sinDir);
+                                height = (int)Math.Ceiling(tempWidth * sinDir + tempHeight * cosDir);
+                            }
+                        }
+
+                        if (bf.m_enumGradientFillType == GradientFill.Cylindrical)
+                        {
+                            // The cylindrical brush is given the second colour at both ends and
+                            // the first in the middle.
+                            m_rd.xwzfs(new global::ElvaRo.RenderingDefinitions.PointFloat(focusPoint.X, focusPoint.Y), center1, width, height, (float)teta, bf.natjg, bf.natja, bf.natjg, ref bf.natjf);
+                        }
+                        else if (bf.m_enumGradientFillType == GradientFill.Linear)
+                        {
+                            m_rd.xwzgw(new global::ElvaRo.RenderingDefinitions.PointFloat(focusPoint.X, focusPoint.Y), center1, width, height, (float)teta, bf.natja, bf.natjg, ref bf.natjf);
+                        }
+                        else
+                        {
+                            var maxSize = (rectW < rectH) ? rectW : rectH;
+                            if (bPeripheralFocus)
+                            {
+                                // With peripheral focus the radius uses the diagonal plus 2 px, so
+                                // the radial gradient reaches the corners; e.g. 30 x 40 gives 52.
+                                maxSize = (int)Math.Sqrt(rectW * rectW + rectH * rectH) + 2;
+                            }
+
+                            if (bf.m_enumGradientFillType == GradientFill.RadialStretched)
+                            {
+                                rectW = (int)(rectW * Math.Sqrt(2)) + 1;
+                                rectH = (int)(rectH * Math.Sqrt(2)) + 1;
+                                m_rd.xwzfu(
+                                    center1, 0, 2 * Math.PI,
+                                    MathRoutines.DegreesAsRadians(angle),
+                                    rectW, rectH,
+                                    bf.natja, bf.natjg,
+                                    maxSize, ref bf.natjf);
+                            }
+                            else
+                            {
+                                pointsYxzc = null;
+                                rectq = new global::ElvaRo.RenderingDefinitions.RectangleRD();
+
+                                m_rd.xwzfp(
+                                    center1, 0, 2 * Math.PI,
+                                    0, 0,
+                                    maxSize / 2f,
+                                    bf.natja, bf.natjg,
+                                    maxSize / 2f + 1,
+                                    ref pointsYxzc, ref rectq,
+                                    ref bf.natjf);
+                            }
+                        }
+                        break;
+                    }
+                case GradientFill.Solid:
+                    {
+                        // A Solid fill uses the same colour at both ends; the rectangle form is
+                        // only valid for an axis-aligned angle with a centred focus.
+                        if ((angle % 90) == 0 && focus1.X == 0.5 && focus1.Y == 0.5)
+                        {
+                            m_rd.xwzgw(rect, angle, bf.natja, bf.natja, ref bf.natjf);
+                        }
+                        else
+                        {
+                            m_rd.xwzgw(new global::ElvaRo.RenderingDefinitions.PointFloat(focusPoint.X, focusPoint.Y), center1, rectW, rectH, (float)angle, bf.natja, bf.natja, ref bf.natjf);
+                        }
+                        break;
+                    }
+            }
+
+            if (bf.natjf != null)
+            {
+                m_rd.xwzdk(bf.natjf);
+            }
+
+            // Closes the mask pass opened at the start of the method; both must stay paired.
+            if (bSizeTariConvert)
+            {
+                m_rd.xwzck();
+            }
+        }
+
+        /// <summary>
+        /// Same drawing as the focus-point overload but always centred; bRadial takes the role of
+        /// peripheral focus.
+        /// </summary>
+        internal void DrawGradient(ElvaRo.RenderingDefinitions.RectangleRD rect, double angle, Fill bf, bool bRadial, bool bSizeTariConvert)
+        {
+            if (bf == null) return;
+            if (bf.m_enumStyle == FillStyle.None) return;
+
+            float width;
+            float height;
+
+            double dir;
+            double teta;
+
+            float sizeTariW;
+            float sizeTariH;
+            float rectW = rect.Width;
+            float rectH = rect.Height;
+
+            ElvaRo.RenderingDefinitions.PointFloat focus;
+            ElvaRo.RenderingDefinitions.PointFloat center;
+
+            ElvaRo.RenderingDefinitions.RectangleRD rectq;
+
+            if (bSizeTariConvert)
+            {
+
+                center = new global::ElvaRo.RenderingDefinitions.PointFloat(rect.X + rect.Width / 2f, rect.Y + rect.Height / 2f);
+                focus = new global::ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f);
+
+                if (bRadial)
+                {
+                    if ((angle % 90) == 0)
+                    {
+                        m_rd.xwzgw(rect, angle, global::ElvaRo.RenderingDefinitions.ColorRD.White, global::ElvaRo.RenderingDefinitions.ColorRD.White, ref bf.natjh);
+                    }
+                    else
+                    {
+                        m_rd.xwzgw(focus, center, rectW, rectH, (float)angle, global::ElvaRo.RenderingDefinitions.ColorRD.White, global::ElvaRo.RenderingDefinitions.ColorRD.White, ref bf.natjh);
+                    }
+                }
+                else
+                {
+                    var maxSize = (rectW < rectH) ? rectW : rectH;
+                    if (bf.m_enumGradientFillType == GradientFill.RadialStretched)
+                    {
+                        rectW = (float)(rectW * Math.Sqrt(2)) + 1;
+                        rectH = (float)(rectH * Math.Sqrt(2)) + 1;
+                        m_rd.xwzfu(
+                            center, 0, 2 * Math.PI,
+                            MathRoutines.DegreesAsRadians(angle),
+                            rectW, rectH,
+                            bf.natja, bf.natjg,
+                            maxSize, ref bf.natjh);
+                    }
+                    else
+                    {
+                        ElvaRo.RenderingDefinitions.PointFloat[] pointsYxzc = null;
+                        rectq = new ElvaRo.RenderingDefinitions.RectangleRD();
+
+                        m_rd.xwzfp(
+                            center, 0, 2 * Math.PI,
+                            0, 0,
+                            maxSize / 2f,
+                            bf.natja, bf.natjg,
+                            maxSize / 2f + 1,
+                            ref pointsYxzc, ref rectq,
+                            ref bf.natjh);
+                    }
+                }
+
+                m_rd.xwzau(m_opacity, 0);
+                m_rd.xwzcs(bf.natjh);
+            }
+
+            sizeTariW = rect.Width;
+            sizeTariH = rect.Height;
+            rectW = rect.Width;
+            rectH = rect.Height;
+            width = sizeTariW;
+            height = sizeTariH;
+
+
+            center = new ElvaRo.RenderingDefinitions.PointFloat(rect.X + width / 2f, rect.Y + height / 2f);
+
+            dir = bf.m_dGradientDirection % 360;
+            teta = (((angle % 360.0) + dir) % 360.0);
+
+            // The bounding box is only enlarged for radial mode or non-square rectangles;
+            // otherwise width and height stay the rectangle's size.
+            if (bRadial || rect.Width != rect.Height)
+            {
+                if (dir < 0)
+                {
+                    dir += 360;
+                }
+
+                if (dir > 90)
+                {
+                    if (dir <= 180)
+                    {
+                        var pRes = sizeTariH;
+                        sizeTariH = sizeTariW;
+                        sizeTariW = pRes;
+
+                        dir -= 90;
+                    }
+                    else if (dir <= 270)
+                    {
+                        dir -= 180;
+                    }
+                    else
+                    {
+                        var pRes = sizeTariH;
+                        sizeTariH = sizeTariW;
+                        sizeTariW = pRes;
+
+                        dir -= 270;
+                    }
+                }
+
+                dir = MathRoutines.DegreesAsRadians(dir);
+                var sinDir = Math.Sin(dir);
+                var cosDir = Math.Cos(dir);
+                width = (int)Math.Ceiling(sizeTariW * cosDir + sizeTariH * sinDir);
+                height = (int)Math.Ceiling(sizeTariW * sinDir + sizeTariH * cosDir);
+            }
+            else
+            {
+                dir = MathRoutines.DegreesAsRadians(dir);
+            }
+
+            switch (bf.m_enumGradientFillType)
+            {
+                case GradientFill.Linear:
+                case GradientFill.Radial:
+                case GradientFill.RadialStretched:
+                case GradientFill.Cylindrical:
+                    {
+                        var temp = new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f);
+                        if (bf.m_enumGradientFillType == GradientFill.Cylindrical)
+                        {
+                            m_rd.xwzfs(temp, center, width, height, (float)teta, bf.natjg, bf.natja, bf.natjg, ref bf.natjf);
+                        }
+                        else if (bf.m_enumGradientFillType == GradientFill.Linear)
+                        {
+                            m_rd.xwzgw(temp, center, width, height, (float)teta, bf.natja, bf.natjg, ref bf.natjf);
+                        }
+                        else
+                        {
+                            var maxSize = (rectW < rectH) ? rectW : rectH;
+                            if (bRadial)
+                            {
+                                maxSize = (int)Math.Sqrt(rectW * rectW + rectH * rectH) + 2;
+                            }
+
+                            if (bf.m_enumGradientFillType == GradientFill.RadialStretched)
+                            {
+                                rectW = (int)(rectW * Math.Sqrt(2)) + 1;
+                                rectH = (int)(rectH * Math.Sqrt(2)) + 1;
+                                m_rd.xwzfu(
+                                    center, 0, 2 * Math.PI,
+                                    MathRoutines.DegreesAsRadians(angle),
+                                    rectW, rectH,
+                                    bf.natja, bf.natjg,
+                                    maxSize, ref bf.natjf);
+                            }
+                            else
+                            {
+                                ElvaRo.RenderingDefinitions.PointFloat[] points = null;
+                                rectq = new ElvaRo.RenderingDefinitions.RectangleRD();
+
+                                m_rd.xwzfp(
+                                    center, 0, 2 * Math.PI,
+                                    0, 0,
+                                    maxSize / 2f,
+                                    bf.natja, bf.natjg,
+                                    maxSize / 2f + 1,
+                                    ref points, ref rectq,
+                                    ref bf.natjf);
+                            }
+                        }
+                        break;
+                    }
+                case GradientFill.Solid:
+                    {
+                        if ((angle % 90) == 0)
+                        {
+                            m_rd.xwzgw(rect, angle, bf.natja, bf.natja, ref bf.natjf);
+                        }
+                        else
+                        {
+                            var temp = new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f);
+                            m_rd.xwzgw(temp, center, rectW, rectH, (float)angle, bf.natja, bf.natja, ref bf.natjf);
+                        }
+                        break;
+                    }
+            }
+
+            if (bf.natjf != null)
+            {
+                m_rd.xwzdk(bf.natjf);
+            }
+
+            if (bSizeTariConvert)
+            {
+                m_rd.xwzck();
+            }
+        }
+
+        /// <summary>
+        /// Returns the title colour for known series types, the XY series colour for XY series, and
+        /// defColor for anything else, including null.
+        /// </summary>
+        private ElvaRo.RenderingDefinitions.ColorRD GetSeriesColor(object series, ElvaRo.RenderingDefinitions.ColorRD defColor)
+        {
+            if (series is SeriesBaseXY)
+            {
+                return (series as SeriesBaseXY).whdfd();
+            }
+
+            if (series is BarSeries3D)
+            {
+                return (series as BarSeries3D).m_title.natja;
+            }
+
+            if (series is PointLineSeries3D)
+            {
+                return (series as PointLineSeries3D).m_title.natja;
+            }
+
+            if (series is SurfaceSeries3DBase)
+            {
+                return (series as SurfaceSeries3DBase).m_title.natja;
+            }
+
+            if (series is PersistentSeriesRenderingIntensityLayer)
+            {
+                return (series as PersistentSeriesRenderingIntensityLayer).m_titleItem.natja;
+            }
+
+            return defColor;
+        }
+
+        private void ClearSeriesData()
+        {
+            if (m_viewXY != null)
+                m_viewXY.wsnvw();
+
+            if (m_view3D != null)
+                m_view3D.wsnvw();
+
+            if (m_viewPolar != null)
+                m_viewPolar.wsnvw();
+
+            if (m_viewSmith != null)
+                m_viewSmith.wsnvw();
+        }
+
+        internal void ClearMarkerData()
+        {
+            if (m_view3D != null)
+                m_view3D.wsnvx(false);
+
+            if (m_viewPie3D != null)
+                m_viewPie3D.wsnvp();
+
+            if (m_viewXY != null)
+                m_viewXY.wsnvx(false);
+
+            if (m_viewPolar != null)
+                m_viewPolar.wsnvx(false);
+
+            if (m_viewSmith != null)
+                m_viewSmith.wsnvx(false);
+        }
+
+        /// <summary>
+        /// Frees GPU-bound drawing data in every view. For the two result codes in reinitResources,
+        /// event marker resources are released fully; otherwise they are only reset.
+        /// </summary>
+        internal void Dispose3DSeriesGpuResources(global::gtawy renderResult)
+        {
+            if (m_rd != null)
+            {
+                global::gtawl.cwnas(this, ref m_gpuDisposalState);
+
+                bool reinitResources = (renderResult == global::gtawy.jhwrh || renderResult == global::gtawy.jhwri);
+                if (m_viewXY != null)
+                {
+                    m_viewXY.pjpjq();
+                    m_viewXY.wsnvx(reinitResources);
+                    m_viewXY.nihqy(renderResult);
+                    if (m_viewXY.m_listChartEventMarkers != null)
+                    {
+                        foreach (ChartEventMarker evtMark in m_viewXY.m_listChartEventMarkers)
+                        {
+                            if (reinitResources)
+                            {
+                                global::gtanv.cfdum(ref evtMark.natpf);
+                            }
+                            else
+                            {
+                                if (evtMark.natpf != null)
+                                {
+                                    evtMark.natpf.nsotu();
+                                }
+                            }
+                        }
+                    }
+                }
+                if (m_view3D != null)
+                {
+                    m_view3D.dgndg();
+                    m_view3D.dgnew();
+
+                    if (reinitResources)
+                    {
+                        m_view3D.dgndh();
+                    }
+                }
+                if (m_viewPie3D != null)
+                {
+                    m_viewPie3D.wsnvs();
+                }
+                if (m_viewPolar != null)
+                {
+                    m_viewPolar.pjpjq();
+                    m_viewPolar.wsnvx(reinitResources);
+                }
+                if (m_viewSmith != null)
+                {
+                    m_viewSmith.pjpjq();
+                    m_viewSmith.wsnvx(reinitResources);
+                    m_viewSmith.FreeMarkersDrawData(reinitResources);
+                }
+                if (m_cachedBrush1 != null)
+                {
+                    global::gtanv.cfdum(ref m_cachedBrush1);
+                }
+                if (m_cachedBrush2 != null)
+                {
+                    global::gtanv.cfdum(ref m_cachedBrush2);
+                }
+            }
+
+            // Background fill and resource are freed even when no rendering engine exists.
+            if (m_fillBackground != null)
+            {
+                global::gtanv.cfdum(ref m_fillBackground.natjf);
+                global::gtanv.cfdum(ref m_fillBackground.natjh);
+            }
+
+            if (m_backgroundResource != null)
+            {
+                global::gtanv.cfdum(ref m_backgroundResource);
+            }
+
+        }
+
+        /// <summary>
+        /// Returns early if already disposed or disposing, or when the dispatcher check says so. A
+        /// temporary engine is swapped out so chart resources are freed against the original engine
+        /// before the temporary one is disposed.
+        /// </summary>
+        internal void DisposeAndInvokeDisposal()
+        {
+            if (m_bDisposed) return;
+            if (m_bDisposing) return;
+
+            if (ChartTools.whyos(m_Dispatcher))
+            {
+                return;
+            }
+
+            // When the original engine is the current one, clearing the reference keeps it from
+            // being treated as a separate engine to restore.
+            if (m_OrgEngine == m_rd)
+            {
+                m_OrgEngine = null;
+            }
+
+            if (m_OrgEngine != null)
+            {
+                StopBGRenderingThread(false);
+
+                ElvaRo.RenderingEngine.IRenderingEngine rd = m_rd;
+                m_rd = m_OrgEngine;
+                m_OrgEngine = null;
+
+                DisposeChartResources(null);
+
+                if (rd != null)
+                {
+                    rd.Dispose();
+                }
+            }
+
+            // Under the lock a background thread still in the Invoking state is marked Invoked
+            // before waiting for background rendering to become inactive.
+            lock (bg_lock)
+            {
+                if (thread_state == BGRenderingThreadState.Invoking)
+                {
+                    thread_state = BGRenderingThreadState.Invoked;
+                }
+            }
+
+            WaitForBackgroundRenderingInactive();
+
+            if (disposalState == BGDisposalState.None)
+            {
+                return;
+            }
+
+            // The rest of disposal is posted to the UI thread, and the state is reset so it is
+            // posted only once.
+            this.BeginInvoke(new MethodInvoker(CompleteDisposal));
+            disposalState = BGDisposalState.None;
+        }
+
+        /// <summary>
+        /// Returns false only when there are no handlers or no chart object. With events-after-draw
+        /// enabled the call is queued under a lock; otherwise each handler runs in turn.
+        /// </summary>
+        internal bool RaiseChartEvent(Delegate dels, object[] par)
+        {
+            if (dels == null) return false;
+            if (m_chartObject == null) return false;
+
+            if (m_chartOptions != null
+                 && m_chartOptions.m_bRaiseEventsAfterDraw && m_pendingChartEvents != null)
+            {
+                lock (m_pendingChartEvents)
+                {
+                    m_pendingChartEvents.Enqueue(new global::gtayb(dels, par));
+                }
+            }
+            else
+            {
+                Delegate[] arr = dels.GetInvocationList();
+                int num_dels = 0;
+                if (arr != null)
+                    num_dels = arr.Length;
+                for (int i = 0; i < num_dels; i++)
+                {
+                    try
+                    {
+                        // Handlers are invoked one by one so an exception in one is reported and
+                        // the rest still run; only TargetInvocationException is caught.
+                        MethodInfo method = arr[i].Method;
+                        object target = arr[i].Target;
+                        if (method != null && method.IsStatic)
+                        {
+                            method.Invoke(null, par);
+                        }
+                        else if (method == null || target == null)
+                        {
+                            ReportMessage(MessageSeverity.RecoverableError, MessageType.EventSystemError, gtbbp.ljpln(44641), gtbbp.ljpln(44611), new StackTrace().ToString(), false, null);
+                        }
+                        else
+                        {
+                            method.Invoke(target, par);
+                        }
+                    }
+                    catch (TargetInvocationException)
+                    {
+                        ReportMessage(MessageSeverity.RecoverableError, MessageType.EventSystemError, gtbbp.ljpln(45537), gtbbp.ljpln(45365), new StackTrace().ToString(), false, null);
+                    }
+                }
+
+            }
+            return true;
+        }
+
+        void CreateInitialScene()
+        {
+            if (m_rd == null) return;
+            // Draws one short black line strip of three points.
+            ElvaRo.RenderingDefinitions.PointFloat[] points = new ElvaRo.RenderingDefinitions.PointFloat[3];
+            points[0].X = 200;
+            points[0].Y = 200f;
+            points[1].X = 202;
+            points[1].Y = 200f;
+            points[2].X = 202;
+            points[2].Y = 202;
+            m_rd.xwzcv(points, 1f, global::gtarz.wsovu, 1, global::gtasa.bvras, global::ElvaRo.RenderingDefinitions.ColorRD.Black.ivhfw(), global::gtasd.nkutq);
+        }
+
+        void AddPointValueTipToCollection(string strText)
+        {
+            if (m_pointValueTip == null)
+            {
+                m_pointValueTip = new global::gtbah();
+            }
+            m_pointValueTip.ybddz.m_strText = strText;
+            m_pointValueTip.ybddz.m_pnLocation.m_dX = m_iChartWidth / 2d;
+            m_pointValueTip.ybddz.m_pnLocation.m_dY = m_iChartHeight / 2d;
+            AddLogicalToRenderingList(m_pointValueTip.ybddz);
+        }
+
+        void AddMemoryUsageNoticeToCollection()
+        {
+            if (m_memoryUsageNotice == null)
+            {
+                m_memoryUsageNotice = new global::gtbag(this);
+            }
+
+            m_memoryUsageNotice.ybddz.m_pnLocation.m_dX = m_iChartWidth / 2d;
+            m_memoryUsageNotice.ybddz.m_pnLocation.m_dY = m_iChartHeight / 2d;
+
+            if (IsInDesignMode())
+            {
+                // In design mode both bitmap dimension values of the notice are halved; each call
+                // halves them again.
+                m_memoryUsageNotice.ybddz.m_fill.Bitmap.natin = m_memoryUsageNotice.ybddz.m_fill.Bitmap.natin / 2;
+                m_memoryUsageNotice.ybddz.m_fill.Bitmap.natim = m_memoryUsageNotice.ybddz.m_fill.Bitmap.natim / 2;
+            }
+
+            AddLogicalToRenderingList(m_memoryUsageNotice.ybddz);
+        }
+
+        void AddStatisticsOverlayToCollection(string strTextStatisticsHeader, bool bUsePerfChart)
+        {
+            if (m_statisticsOverlay == null)
+            {
+                m_statisticsOverlay = new global::gtbak(this, strTextStatisticsHeader, bUsePerfChart);
+            }
+
+            // Places the overlay 10 px inside the right and bottom margins, measured to its
+            // centre, then converts the pixels through DIPs scaled by the DPI factor.
+            m_statisticsOverlay.ybddz.m_pnLocation.m_dX = DpiHelper.DpiXFactor * DpiHelper.PxToDip((m_iChartWidth - m_chartObject.m_iMarginRight - m_statisticsOverlay.ybddz.m_size.m_dWidth / 2.0 - 10.0), true);
+            m_statisticsOverlay.ybddz.m_pnLocation.m_dY = DpiHelper.DpiYFactor * DpiHelper.PxToDip((m_iChartHeight - m_chartObject.m_iMarginBottom - m_statisticsOverlay.ybddz.m_size.m_dHeight / 2.0 - 10.0), true);
+
+            AddLogicalToRenderingList(m_statisticsOverlay.ybddz);
+        }
+
+        void AddPrerelease3DSupportNoticeToCollection()
+        {
+            if (m_prerelease3DNotice == null)
+            {
+                m_prerelease3DNotice = new global::gtbaf(this);
+            }
+            m_prerelease3DNotice.ybddz.m_pnLocation.m_dX = m_iChartWidth / 2d;
+            m_prerelease3DNotice.ybddz.m_pnLocation.m_dY = m_iChartHeight / 2d;
+            AddLogicalToRenderingList(m_prerelease3DNotice.ybddz);
+        }
+
+        private void AddLicenseNoticeToCollection()
+        {
+            if (m_licenseNotice == null)
+            {
+                m_licenseNotice = new global::gtbaj(this);
+            }
+            // Anchored so the notice's bottom-right corner meets the chart's bottom-right corner.
+            m_licenseNotice.ybddz.m_pnLocation.m_dX = m_iChartWidth - m_licenseNotice.ybddz.m_size.m_dWidth / 2d;
+            m_licenseNotice.ybddz.m_pnLocation.m_dY = m_iChartHeight - m_licenseNotice.ybddz.m_size.m_dHeight / 2d;
+            AddLogicalToRenderingList(m_licenseNotice.ybddz);
+        }
+
+        private void GetD2DDriverDescription()
+        {
+            RenderDeviceInfo deviceInfo = GetRenderDeviceInfo();
+            m_szRenderDeviceAndD2D10DriverAndDeviceInfo = deviceInfo.Description + gtbbp.ljpln(45423) + deviceInfo.EngineName + gtbbp.ljpln(45399) + deviceInfo.RenderDeviceFeatureLevel.ToString();
+            if (!deviceInfo.D2Dv11Supported)
+            {
+                m_szRenderDeviceAndD2D10DriverAndDeviceInfo += gtbbp.ljpln(45380);
+            }
+        }
+        /// <summary>
+        /// Clears the hint, then sets one when hints are shown: a missing view, no polar axes, no
+        /// XY axes at all, or only one axis kind missing. Each case ends at the first match.
+        /// </summary>
+        internal void UpdateHintAndStatisticsCollection()
+        {
+            #region Statistics
+
+            if (m_chartOptions != null)
+            {
+                m_strHint = "";
+                if (m_chartOptions.m_ShowHints == HintsVisible.Always || (m_chartOptions.m_ShowHints == HintsVisible.DesignTime && IsInDesignMode()))
+                {
+                    if ((object)m_chartObject is ElvaRo.WinForms.Charting.Views.ViewPolar.ViewPolar)
+                    {
+                        if (m_viewPolar == null)
+                        {
+                            m_strHint = gtbbp.ljpln(45244);
+                            return;
+                        }
+                        var viewPolar = (object)m_chartObject as ElvaRo.WinForms.Charting.Views.ViewPolar.ViewPolar;
+                        var numPolarAxes = viewPolar.m_listAxesPolar != null ? viewPolar.m_listAxesPolar.Count : 0;
+                        if (numPolarAxes == 0)
+                        {
+                            m_strHint = gtbbp.ljpln(45231);
+                            return;
+                        }
+                    }
+                    else if ((object)m_chartObject is ElvaRo.WinForms.Charting.Views.ViewXY.ViewXY)
+                    {
+                        if (m_viewXY == null)
+                        {
+                            m_strHint = gtbbp.ljpln(45310);
+                            return;
+                        }
+
+                        var viewXY = (object)m_chartObject as ElvaRo.WinForms.Charting.Views.ViewXY.ViewXY;
+                        var noXAxes = viewXY.m_listXAxes != null ? viewXY.m_listXAxes.Count : 0;
+                        var noYAxes = viewXY.m_listYAxes != null ? viewXY.m_listYAxes.Count : 0;
+
+                        if (noXAxes == 0 || noYAxes == 0)
+                        {
+                            if (noXAxes == 0 && noYAxes == 0)
+                            {
+                                m_strHint = gtbbp.ljpln(45290);
+                                return;
+                            }
+
+                            // When only one axis kind is missing, its name is inserted twice into
+                            // the hint text.
+                            string axType = noXAxes == 0 ? gtbbp.ljpln(45093) : gtbbp.ljpln(45095);
+                            m_strHint = gtbbp.ljpln(45099) + axType + gtbbp.ljpln(45100) + axType + gtbbp.ljpln(45079);
+                        }
+                    }
+                }
+            }
+
+            #endregion Statistics
+        }
+        #endregion Methods
+    }
+}

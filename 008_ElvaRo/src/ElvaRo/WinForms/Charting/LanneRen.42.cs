@@ -1,0 +1,1042 @@
+using System;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.Diagnostics.CodeAnalysis;
+using System.Drawing;
+using System.Runtime.InteropServices;
+using System.Windows.Forms;
+using System.Collections.Generic;
+using System.Runtime.Serialization.Json;
+
+using Microsoft.Win32;
+using System.Xml.Serialization;
+using System.Linq;
+using ElvaRo.RenderingDefinitions;
+
+namespace ElvaRo.WinForms.Charting
+{
+    [DefaultProperty("Background")]
+    [Description("Chart control.")]
+    [ToolboxBitmap(typeof(LanneRen), "LanneRen")]
+    public sealed partial class LanneRen : UserControl, IChartNode, IChartNodeInt, IDisposable
+    {
+        /// <summary>
+        /// Draws one overlay label in this order: the box shadow, the filled and bordered box, then
+        /// the text shadow or outline, then the text. A later step paints over an earlier one, so
+        /// the order must stay. An invisible label is skipped before it is measured, so its stored
+        /// size keeps its old value.
+        /// </summary>
+        private void ibjbv(Charting.OverlayElements.OverlayLabel label)
+        {
+            if (!label.m_bVisible)
+                return;
+
+            RectangleRD LabelSize = MeasureText(label.m_strText, label.m_textStyle.natjb);
+
+            float X = label.m_pnLocation.X;
+            float Y = label.m_pnLocation.Y;
+
+            // The measured size is written back into the label so the rotation helper below, and
+            // later hit tests, use the size of the current text.
+            label.m_size.m_dWidth = LabelSize.Width;
+            label.m_size.m_dHeight = LabelSize.Height;
+
+            float LabelWidth = LabelSize.Width;
+            float LabelHeight = LabelSize.Height;
+
+            // Stays Empty unless the label is limited to the graph margins. The restore at the end
+            // then only sets the clip that was saved here.
+            RectangleRD rdOrigClip = RectangleRD.Empty;
+            if (label.m_bLimitInsideGraphMargins)
+            {
+                // Save the current clip before narrowing it to the graph area. The restore at the
+                // end of the method depends on this value.
+                rdOrigClip = lmtlq.dyckz();
+                lmtlq.dycla(m_viewXY.natrb);
+            }
+
+            PointFloat AnchorPoint = new PointFloat((float)label.m_pnAnchor.m_dX, (float)label.m_pnAnchor.m_dY);
+
+            if (label.m_shadow.m_bVisible)
+            {
+                Charting.Fill ShadowFill = new Charting.Fill((IChartNode)null);
+                ShadowFill.m_pnColor = label.m_shadow.m_pnColor;
+                ShadowFill.m_enumGradientFillType = Charting.GradientFill.Solid;
+
+                // The shadow uses the label rectangle centred on its location and moved by the
+                // shadow offset. With width 80, height 20, location (100, 50) and offset (3, 3),
+                // it starts at (63, 43).
+                RectangleRD LabelRectangle = new RectangleRD((float)(label.m_pnLocation.m_dX - LabelWidth / 2.0 
+                                                                     + label.m_shadow.m_offset.m_iX),
+                                                             (float)(label.m_pnLocation.m_dY - LabelHeight / 2.0 
+                                                                     + label.m_shadow.m_offset.m_iY),
+                                                             LabelWidth, LabelHeight);
+                // The shadow is drawn before the label so the label covers all of it except the
+                // offset edge.
+                ibjbu(LabelRectangle, AnchorPoint, label.m_dAngle, ShadowFill, true);
+
+                // The temporary fill is created for each shadow and disposed here, so each call
+                // leaves no fill behind.
+                ShadowFill.Dispose();
+            }
+
+            RectangleRD rdLabel = new RectangleRD((float)(label.m_pnLocation.m_dX - LabelWidth / 2.0),
+                                                  (float)(label.m_pnLocation.m_dY - LabelHeight / 2.0),
+                                                  LabelWidth, LabelHeight);
+
+            ibjbo(rdLabel, AnchorPoint, label.m_fill, label.m_bLimitInsideGraphMargins, m_viewXY.natrc, label.m_dAngle,
+                     label.m_border.m_style.PixAlign(), (float)label.m_border.m_dWidth, label.m_border.m_pnColor, label.m_border.m_pnColorHighlight);
+
+            //Rotation 
+            global::gtazh.eekcj(new SizeFloat((float)label.m_size.m_dWidth, (float)label.m_size.m_dHeight),
+                               new PointFloat((float)(label.m_pnLocation.m_dX), (float)(label.m_pnLocation.m_dY)),
+                               AnchorPoint, label.m_textStyle.m_enumHorizAlign, label.m_textStyle.m_enumVertAlign,
+                               label.m_dAngle, label.m_textStyle.m_iDistance, out PointFloat pnStartposRot, out PointFloat pnAnchorRot);
+
+            PointFloat pointAnchorRot = new PointFloat(pnAnchorRot.X, pnAnchorRot.Y);
+
+            // Text is only cut at the box edges when the angle is a multiple of 90. At other
+            // angles the rotated rectangle would not match the slanted box. For example, 180 cuts
+            // and 45 does not.
+            bool bCutFlag = label.m_textStyle.m_bCutOnEdges && (label.m_dAngle % 90 == 0);
+
+            if (label.m_textStyle.m_bVisible)
+            {
+                if (bCutFlag)
+                {
+                    RectangleRD rdTextRectRot = m_rd.CalcRectRot(new SizeFloat(LabelWidth, LabelHeight), label.m_dAngle, 
+                                                                 new PointFloat(AnchorPoint.X, AnchorPoint.Y),
+                                                                 new PointFloat((float)label.m_pnLocation.m_dX, (float)label.m_pnLocation.m_dY));
+                    // The rotated rectangle is moved down by half the text height less 2 px, and
+                    // made 4 px taller. This gives 2 px of slack above and below, so glyph edges
+                    // are not cut.
+                    rdTextRectRot.Y += LabelSize.Height / 2.0f - 2.0f;
+                    rdTextRectRot.Height += 4.0f;
+
+                    // When a margin clip is already active, the cut rectangle is intersected with
+                    // it so the text can never spread outside the graph area.
+                    if (label.m_bLimitInsideGraphMargins)
+                    {
+                        lmtlq.dycla(RectangleRD.Intersect(lmtlq.dyckz(), rdTextRectRot));
+                    }
+                    else
+                    {
+                        lmtlq.dycla(rdTextRectRot);
+                    }
+                }
+
+                if (label.m_textStyle.m_shadow.m_style == TextShadowStyle.DropShadow)
+                {
+                    RectangleRD rClipping = new RectangleRD();
+
+                    // The drop shadow adds the shadow offset on top of the normal text offset, so
+                    // it follows the text when either offset changes.
+                    PointFloat pStart = new PointFloat(pnStartposRot.X + label.m_textStyle.m_offset.m_iX + label.m_textStyle.m_shadow.m_offset.m_iX,
+                                                       pnStartposRot.Y + label.m_textStyle.m_offset.m_iY + label.m_textStyle.m_shadow.m_offset.m_iY);
+
+                    lmtlq.dyckx(label.m_strText, pStart, pointAnchorRot, label.m_textStyle.natjb, 
+                                        label.m_textStyle.m_shadow.m_pnColor, label.m_textStyle.m_dAngle + label.m_dAngle,
+                                        ref rClipping);
+                }
+                else if (label.m_textStyle.m_shadow.m_style == TextShadowStyle.HighContrast)
+                {
+                    RectangleRD rClipping = new RectangleRD();
+
+                    // The two arrays list the 8 neighbouring pixel offsets, clockwise from upper
+                    // right. Drawing the text once at each gives a 1 px outline in the far color.
+                    // The two arrays must stay the same length and in matching order.
+                    int[] iOffsetX = new int[] { 1, 1, 1, 0, -1, -1, -1, 0 };
+                    int[] iOffsetY = new int[] { -1, 0, 1, 1, 1, 0, -1, -1 };
+
+                    //Outline text
+                    for (int i = 0; i < 8; i++)
+                    {
+                        PointFloat pStart = new PointFloat(pnStartposRot.X + label.m_textStyle.m_offset.m_iX + iOffsetX[i],
+                                                           pnStartposRot.Y + label.m_textStyle.m_offset.m_iY + iOffsetY[i]);
+
+                        lmtlq.dyckx(label.m_strText, pStart, pointAnchorRot, label.m_textStyle.natjb,
+                                        label.m_textStyle.m_shadow.m_pnColorFar, label.m_textStyle.m_dAngle + label.m_dAngle,
+                                        ref rClipping);
+                    }
+                }
+
+                // The main text is drawn last, over the shadow or outline. Its bounds are stored
+                // in the text style rectangle for later use.
+                lmtlq.dyckx(label.m_strText, new PointFloat(pnStartposRot.X + label.m_textStyle.m_offset.m_iX, pnStartposRot.Y + label.m_textStyle.m_offset.m_iY),
+                                pointAnchorRot, label.m_textStyle.natjb, label.m_textStyle.m_pnColor, label.m_textStyle.m_dAngle + label.m_dAngle, ref label.m_textStyle.m_RectangleRD);
+            }
+
+            // Either flag may have changed the clip, so restore the clip saved above. When only
+            // the cut flag is set, the saved value is Empty.
+            if (label.m_bLimitInsideGraphMargins | bCutFlag) //restore original clipping rectangle
+                lmtlq.dycla(rdOrigClip);
+        }
+
+        /// <summary>
+        /// Draws the intensity series of one X axis into a separate, cleared bitmap, then copies
+        /// the plot area of that bitmap onto the chart graphics. iIntensityPoint must be 0 or 1,
+        /// otherwise nothing is drawn.
+        /// </summary>
+        private void ibjbw(Charting.Axes.AxisX axisX, double dX, double dY, int iIntensityPoint, double dIntensity, int iIValueIndex,
+                                     bool bDrawIntensityMarker)
+        {
+            if (m_rd == null) return;
+            if (m_viewXY == null) return;
+
+            // Any other point index returns here before any renderer state is touched, so nothing
+            // has to be restored.
+            if (iIntensityPoint < 0 || iIntensityPoint > 1) return;
+
+
+            System.Collections.Generic.IList<Charting.SeriesXY.IntensitySeriesBase> _intensitySeriesListOfAxisX = m_viewXY.GetIntensitySeriesOfAxisX(axisX);
+
+            //count visible
+            if (_intensitySeriesListOfAxisX.Count < 1)
+                return;
+
+            bool _atLeastOneVisible = false;
+
+            // Stop at the first visible series. Rendering the off-screen bitmap is only worth
+            // doing when there is something to show.
+            foreach (Charting.SeriesXY.IntensitySeriesBase _intSeries in _intensitySeriesListOfAxisX)
+            {
+                if (_intSeries.m_bVisible)
+                {
+                    _atLeastOneVisible = true;
+                    break;
+                }
+            }
+
+            if (!_atLeastOneVisible) return;
+
+
+            // Save the active bitmap and frame position so the renderer can be put back after the
+            // off-screen pass. The branch at the end of the method depends on these values.
+            Int32 iRenderingBitmapOld = m_rd.xwzei();
+            PointInt iPointOld = m_rd.FramePos(iRenderingBitmapOld);
+
+            int iRenderingBitmap = m_rd.GetBitmapID(width, height);
+
+
+            bool bGL5 = (m_rd is ElvaRo.DirectX.Graphics3D.RenderingGL5);
+
+            if (bGL5)
+                m_rd.CopyBackBufferToDevice(false);
+
+            // Switch to the new bitmap and clear it to fully transparent black. Only pixels drawn
+            // by the series then cover the chart when the bitmap is copied.
+            m_rd.MaskBitmap(0, ref iRenderingBitmap, true);
+            ColorRD colorRd = new ColorRD(0, 0, 0, 0);
+            m_rd.ClearBitmap(colorRd, 0);
+
+            m_rd.xwzic(m_viewXY.natrc);
+            // Drop cached draw data so each series rebuilds it for the new target bitmap.
+            foreach (Charting.SeriesXY.IntensitySeriesBase _intSeries in _intensitySeriesListOfAxisX)
+                _intSeries.FreeDrawData(false);
+
+            int m_iLwidthOld = width;
+            int m_iLhigthOld = height;
+
+            int m_iMarginLeftOld = m_viewXY.m_iMarginLeft;
+            int m_iMarginTopOld = m_viewXY.m_iMarginTop;
+            int m_iMarginRightOld = m_viewXY.m_iMarginRight;
+            int m_iMarginBottomOld = m_viewXY.m_iMarginBottom;
+
+            // The frame margins are saved above and restored after the copy. They must be restored
+            // on every path out of this method.
+            m_rd.SetFrameMargin(m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginTop, m_viewXY.m_iMarginRight, m_viewXY.m_iMarginBottom);
+
+            int _intSeriesCount = _intensitySeriesListOfAxisX.Count;
+            Highlight[] _highlightsOfIntensitySeries = new Highlight[_intSeriesCount];
+
+            // Mouse highlights are cleared while drawing so the off-screen copy shows no
+            // highlight. They are put back right after the draw call, in the same index order.
+            for (int i = 0; i < _intSeriesCount; i++)
+            {
+                Charting.SeriesXY.IntensitySeriesBase _intSeries = _intensitySeriesListOfAxisX[i];
+                _highlightsOfIntensitySeries[i] = _intSeries.m_mouseHighlight;
+                _intSeries.m_mouseHighlight = Highlight.None;
+                // This flag must be cleared too, otherwise a point highlight would stay in the
+                // drawn image.
+                _intSeries.natkq.navdt = false; //add! highlight of point won't be removed otherwise
+            }
+
+            global::gtanv.cfdum(ref lmtke);
+
+            ibiwu(axisX, dX, dY, iIntensityPoint, dIntensity, iIValueIndex, bDrawIntensityMarker, true);
+
+            for (int i = 0; i < _intSeriesCount; i++)
+            {
+                _intensitySeriesListOfAxisX[i].m_mouseHighlight = _highlightsOfIntensitySeries[i];
+            }
+
+            if (bGL5)
+                m_rd.FlipGL5Enabled(true, false);
+
+
+            Bitmap _bmp = global::gtanp.ujcmr(m_rd.xwzan(iRenderingBitmap));
+
+            //need to crop 1px on top and left to make "margins" same as in "normal renderer"
+            RectangleRD rectClip = new RectangleRD((m_viewXY.m_iMarginLeft + 1), (m_viewXY.m_iMarginTop + 1),
+                                                     width - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight - 2,
+                                                     height - m_viewXY.m_iMarginTop - m_viewXY.m_iMarginBottom - 2);
+            RectangleRD rectDest = new RectangleRD((m_viewXY.m_iMarginLeft + 1), (m_viewXY.m_iMarginTop + 1), 
+                                                     m_iLwidthOld - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight - 2,
+                                                     m_iLhigthOld - m_viewXY.m_iMarginTop - m_viewXY.m_iMarginBottom - 2);
+
+            // This renderer mode uses a rectangle 1 px larger on the top and left, and keeps the
+            // destination top on the margin itself.
+            if (lmtlp.botgm == global::gtawv.amoxx)
+            {
+                rectClip = new RectangleRD(m_viewXY.m_iMarginLeft - 1, m_viewXY.m_iMarginTop - 1,
+                    m_iLwidthOld - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight + 1,
+                    m_iLhigthOld - m_viewXY.m_iMarginTop - m_viewXY.m_iMarginBottom + 1);
+
+                rectDest = new RectangleRD(m_viewXY.m_iMarginLeft - 1, m_viewXY.m_iMarginTop,
+                    width - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight,
+                    height - m_viewXY.m_iMarginTop - m_viewXY.m_iMarginBottom);
+            }
+
+            if (lmtlp.botgm == global::gtawv.amoyb)
+            {
+                lmtlq.hjsza.tquij(_bmp, rectDest.GraphicsRect(),
+                                                                     rectClip.GraphicsRect());
+            }
+            else
+            {
+                //drawing destination rectangle refers to submbmp and not actual transparent image, thus we change it to Pixel
+                lmtlq.hjsyz.DrawImage((Image)_bmp, rectDest.GraphicsRect(), rectClip.GraphicsRect(), GraphicsUnit.Pixel);
+            }
+
+            // The bitmap taken from the renderer is only needed for this copy, so it is disposed
+            // here.
+            _bmp.Dispose();
+
+            m_rd.SetFrameMargin(m_iMarginLeftOld, m_iMarginTopOld, m_iMarginRightOld, m_iMarginBottomOld);
+
+
+            // A non-negative old id means a bitmap was active before: switch back to it. Otherwise
+            // the old frame position is set again and a bitmap id is taken for it.
+            if (0 <= iRenderingBitmapOld)
+            {
+                m_rd.MaskBitmap(0, ref iRenderingBitmapOld, bGL5);
+                m_rd.ResetBackground();
+                return;
+            }
+            else
+            {
+                m_rd.SetFramePos(iPointOld.X, iPointOld.Y, false);
+
+                iRenderingBitmapOld = m_rd.GetBitmapID(iPointOld.X, iPointOld.Y);
+                m_rd.MaskBitmap(0, ref iRenderingBitmapOld, bGL5);
+                return;
+            }
+
+        }
+
+        /// <summary>
+        /// Places the chart title. It returns the title centre position and its alignment flags. A
+        /// missing view or title returns a default geometry.
+        /// </summary>
+        private OverlayGeometry ibjbx(Views.ViewBase view)
+        {
+            OverlayGeometry geometry = new OverlayGeometry();
+            
+            if (view == null || m_title == null)
+            {
+                return geometry;
+            }
+
+            geometry.align = Alignment.Center;
+
+            float leftMargin = 0;
+            float rightMargin = 0;
+            float topMargin = 0;
+            float bottomMargin = 0;
+
+            float topPadding = 0;
+            float bottomPadding = 0;
+            float leftPadding = 0;
+            float rightPadding = 0;
+
+            if (view is Charting.Views.ViewXY.ViewXY)
+            {
+                var viewXY = view as Views.ViewXY.ViewXY;
+
+                var marginTop = viewXY.m_iMarginTop;
+                var marginBottom = viewXY.m_iMarginBottom;
+                leftMargin = viewXY.m_iMarginLeft;
+                rightMargin = viewXY.m_iMarginRight;
+
+                // Padding is only added when the axis layout adjusts its margins automatically.
+                // Views other than ViewXY use zero margins and zero padding.
+                topPadding = viewXY.AxisLayout.m_bAutoAdjustMargins ? viewXY.m_iPaddingTop : 0;
+                bottomPadding = viewXY.AxisLayout.m_bAutoAdjustMargins ? viewXY.m_iPaddingBottom : 0;
+                leftPadding = viewXY.AxisLayout.m_bAutoAdjustMargins ? viewXY.m_iPaddingLeft : 0;
+                rightPadding = viewXY.AxisLayout.m_bAutoAdjustMargins ? viewXY.m_iPaddingRight : 0;
+            }
+
+            // Measure the title only when no size is stored yet, including a stored rectangle with
+            // zero height.
+            if (m_title.m_RectangleRD == RectangleRD.Empty || m_title.m_RectangleRD.Height == 0)
+            {
+                m_title.m_RectangleRD = MeasureText(m_title.m_strTitleText, m_title.natjb);
+            }
+
+            var titleHeight = (Int32)m_title.m_RectangleRD.Height;
+            var titleMiddleHeight = (float)titleHeight / 2;
+            var titleY = 0f;
+
+            // These checks rely on the enum order: all top alignments lie between TopLeft and
+            // TopRight, and all bottom ones between BottomLeft and BottomRight.
+            if ((int)m_title.m_enumAlign >= (int)ChartTitleAlignment.TopLeft
+                && (int)m_title.m_enumAlign <= (int)ChartTitleAlignment.TopRight)
+            {
+                // titleY is the vertical centre. With a 20 px title, the top alignments start at
+                // 10 and the bottom ones at height - 10.
+                titleY = titleMiddleHeight;
+            }
+            else if ((int)m_title.m_enumAlign >= (int)ChartTitleAlignment.BottomLeft
+                     && (int)m_title.m_enumAlign <= (int)ChartTitleAlignment.BottomRight)
+            {
+                titleY = this.height - titleMiddleHeight;
+            }
+            else
+            {
+                titleY = this.height / 2f;
+            }
+
+            float titleX = 0;
+            float borderThicknessTotal = 0;
+            BorderType borderType = m_title.m_border.m_style;
+            if (borderType != BorderType.None)
+            {
+                borderThicknessTotal = (float)m_title.m_border.m_dWidth;
+            }
+
+            // From this point borderThicknessTotal is 0, so none of the border terms below move
+            // the title.
+            borderThicknessTotal = 0;
+
+            switch (m_title.m_enumAlign)
+            {
+                case ChartTitleAlignment.TopLeft:
+                    titleX = m_title.m_offset.m_iX + (borderType == BorderType.Outer ? borderThicknessTotal : 0) + leftPadding;
+                    titleY += borderThicknessTotal + m_title.m_offset.m_iY + (borderType == BorderType.Outer ? borderThicknessTotal : 0) + topPadding;
+                    geometry.verticalAlign = Alignment.Far;
+                    break;
+
+                case ChartTitleAlignment.BottomLeft:
+                    titleX = m_title.m_offset.m_iX + (borderType == BorderType.Outer ? borderThicknessTotal : 0) + leftPadding;
+                    titleY += +m_title.m_offset.m_iY - (borderType == BorderType.Outer ? borderThicknessTotal : 0) - bottomPadding;
+                    geometry.verticalAlign = Alignment.Far;
+                    break;
+
+                case ChartTitleAlignment.TopLeftMargin:
+                    titleX = leftMargin + m_title.m_offset.m_iX + (borderType == BorderType.Outer ? borderThicknessTotal : 0);
+                    titleY += borderThicknessTotal + m_title.m_offset.m_iY + (borderType == BorderType.Outer ? borderThicknessTotal : 0) + topPadding;
+                    geometry.verticalAlign = Alignment.Far;
+                    break;
+
+                case ChartTitleAlignment.BottomLeftMargin:
+                    titleX = leftMargin + m_title.m_offset.m_iX + (borderType == BorderType.Outer ? borderThicknessTotal : 0);
+                    titleY += m_title.m_offset.m_iY - (borderType == BorderType.Outer ? borderThicknessTotal : 0) - bottomPadding;
+                    geometry.verticalAlign = Alignment.Far;
+
+                    break;
+
+                case ChartTitleAlignment.TopCenter:
+                    // Centred titles shift by half the difference of the left and right padding.
+                    // With padding 40 and 10, the title moves 15 px to the right of width / 2.
+                    titleX = width / 2f + m_title.m_offset.m_iX + leftPadding / 2 - rightPadding / 2;
+                    titleY += borderThicknessTotal + m_title.m_offset.m_iY + (borderType == BorderType.Outer ? borderThicknessTotal : 0) + topPadding;
+                    geometry.verticalAlign = Alignment.Center;
+                    break;
+
+                case ChartTitleAlignment.BottomCenter:
+                    titleX = width / 2f + m_title.m_offset.m_iX + leftPadding / 2 - rightPadding / 2;
+                    titleY += m_title.m_offset.m_iY - (borderType == BorderType.Outer ? borderThicknessTotal : 0) - bottomPadding;
+                    geometry.verticalAlign = Alignment.Center;
+                    break;
+
+                case ChartTitleAlignment.TopRightMargin:
+                    titleX = width - rightMargin + m_title.m_offset.m_iX - (borderType == BorderType.Outer ? borderThicknessTotal : 0);
+                    titleY += borderThicknessTotal + m_title.m_offset.m_iY + (borderType == BorderType.Outer ? borderThicknessTotal : 0) + topPadding;
+                    geometry.verticalAlign = Alignment.Near;
+                    break;
+
+                case ChartTitleAlignment.BottomRightMargin:
+                    titleX = width - rightMargin + m_title.m_offset.m_iX - (borderType == BorderType.Outer ? borderThicknessTotal : 0);
+                    titleY += m_title.m_offset.m_iY - (borderType == BorderType.Outer ? borderThicknessTotal : 0) - bottomPadding;
+                    geometry.verticalAlign = Alignment.Near;
+                    break;
+
+                case ChartTitleAlignment.TopRight:
+                    titleX = width + m_title.m_offset.m_iX - (borderType == BorderType.Outer ? borderThicknessTotal : 0) - rightPadding;
+                    titleY += borderThicknessTotal + m_title.m_offset.m_iY + (borderType == BorderType.Outer ? borderThicknessTotal : 0) + topPadding;
+                    geometry.verticalAlign = Alignment.Near;
+                    break;
+
+                case ChartTitleAlignment.BottomRight:
+                    titleX = width + m_title.m_offset.m_iX - (borderType == BorderType.Outer ? borderThicknessTotal : 0) - rightPadding;
+                    titleY += m_title.m_offset.m_iY - (borderType == BorderType.Outer ? borderThicknessTotal : 0) - bottomPadding;
+                    geometry.verticalAlign = Alignment.Near;
+                    break;
+
+                case ChartTitleAlignment.LeftCenter:
+                    titleX = m_title.m_offset.m_iX + (borderType == BorderType.Outer ? borderThicknessTotal : 0) + leftPadding;
+                    titleY += m_title.m_offset.m_iY - bottomPadding / 2 + topPadding / 2;
+                    geometry.verticalAlign = Alignment.Far;
+                    break;
+
+                case ChartTitleAlignment.RightCenter:
+                    titleX = this.width + m_title.m_offset.m_iX - (borderType == BorderType.Outer ? borderThicknessTotal : 0) - rightPadding;
+                    titleY += m_title.m_offset.m_iY - bottomPadding / 2 + topPadding / 2;
+                    geometry.verticalAlign = Alignment.Near;
+                    break;
+            }
+
+            geometry.offset.X = (int)titleX;
+            geometry.offset.Y = (int)titleY;
+
+            // With the 3D effect on, the offset and both alignments are replaced by the result of
+            // ibjbl.
+            if (m_title.m_bUse3DEffect)
+            {
+                geometry.offset = ibjbl(m_title, ref geometry.align, ref geometry.verticalAlign);
+            }
+
+            return geometry;
+        }
+
+
+        private void ibjby()
+        {
+
+        }
+        [Conditional("DEBUG_LOG_PIX_ALIGN_OPERATIONS")]
+        private void ibjbz(string text)
+        {
+
+        }
+
+        protected override void OnLoad(EventArgs eventArgs)
+        {
+            base.OnLoad(eventArgs);
+
+            try
+            {
+                // The element size is cached here. The touch handler passes it to the read call
+                // together with the input array.
+                MessageSize = Marshal.SizeOf<global::gtayp>();
+
+                // Graph geometry is computed once at load time, before the active view is set.
+                if (m_viewXY != null)
+                {
+                    m_viewXY.natrb = m_viewXY.kdayu();
+                    m_viewXY.natqy = m_viewXY.GetGraphSegmentInfo();
+                }
+
+                // Errors during setup are ignored, so the control is always marked as loaded.
+                ActiveView = this.m_chartType;
+            }
+            catch (Exception) { }
+            m_bControlLoaded = true;
+        }
+
+        public override void Refresh()
+        {
+            ibiha();
+        }
+
+        protected override void WndProc(ref Message message)
+        {
+            if (message.Msg == WM_NCPAINT)
+            {
+                ibjcl();
+            }
+            else if (message.Msg == WM_DPICHANGED)
+            {
+                bool _handled = false;
+                ibifm(message.HWnd, message.WParam, message.LParam, ref _handled);
+                message.Result = _handled ? new IntPtr(1) : new IntPtr(0);
+            }
+            else if (message.Msg == WM_GESTURE)
+            {
+                // message.LParam contains the IntPtr for the specific gesture
+
+                global::gtayn _info = new global::gtayn() { ietse = (uint)Marshal.SizeOf(typeof(global::gtayn)) };
+
+                // The gesture info is read before the handle is closed. After it is closed, LParam
+                // must not be used again.
+                Boolean _retVal = ibjca(message.LParam, ref _info);
+
+                // message.LParam contains the IntPtr for the specific gesture
+                this.CloseGestureInfoHandle(message.LParam);
+
+                if (!_retVal)
+                {
+                    int _hresult = Marshal.GetLastWin32Error();
+
+                    // A failed read throws, so no gesture with stale data reaches ibjck.
+                    throw new Exception(global::gtbbp.ljpln(89699));
+                }
+                else
+                {
+                    ibjck(_info);
+                }
+
+                return;
+            }
+            else if (message.Msg == WM_GESTURENOTIFY)
+            {
+                // Opt in to every gesture type. The message returns without calling the base
+                // handler.
+                global::gtayo[] _configs = new global::gtayo[] { new global::gtayo() { pnsin = GC_ALLGESTURES } };
+
+                uint _configCount = (uint)_configs.Length;
+
+                Boolean _retVal = ibjcb(message.HWnd, 0, _configCount, _configs, (uint)Marshal.SizeOf(typeof(global::gtayo)));
+                this.CloseGestureInfoHandle(message.LParam);
+
+                if (!_retVal)
+                {
+                    int _hresult = Marshal.GetLastWin32Error();
+                }
+
+                return;
+            }
+            else if (message.Msg == WM_TOUCHDOWN || message.Msg == WM_TOUCHMOVE || message.Msg == WM_TOUCHUP)
+            {
+                // Touch messages are always marked as handled and never reach the base handler.
+                ibjcc(ref message);
+
+                try
+                {
+                    message.Result = new IntPtr(1);
+                }
+                catch (Exception) { }
+
+                return;
+            }
+
+            else if (message.Msg == WM_UNKNOWN1 || message.Msg == WM_UNKNOWN2)
+            {
+                ibjcl();
+            }
+
+            int _msg = message.Msg;
+
+            base.WndProc(ref message);
+        }
+
+        /// <summary>
+        /// Reads the touch inputs for one message and turns them into pinch zoom and pan. The input
+        /// handle is closed on every path, including a failed read. A single input only updates the
+        /// first point.
+        /// </summary>
+        private Boolean ibjcc(ref Message message)
+        {
+            int _inputCount = ibifg(message.WParam.ToInt32());
+            global::gtayp[] _inputs;
+            try
+            {
+                _inputs = new global::gtayp[_inputCount];
+            }
+            catch (Exception)
+            {
+                ibifc(message.LParam);
+                return false;
+            }
+            if (!ibifb(message.LParam, _inputCount, _inputs, MessageSize))
+            {
+                ibifc(message.LParam);
+                return false;
+            }
+
+            ibifc(message.LParam);
+
+            int _msg = message.Msg;
+
+
+            Boolean _isRealTouch = false;
+
+            if (0 < _inputCount)
+            {
+                global::gtayp _input = _inputs[0];
+
+                if (_inputCount == 1) //for single TOUCHINPUT passed by HP device
+                {
+                    // Coordinates arrive scaled by 100. For example, 12345 becomes 123.45.
+                    globalTouchIntPoints[0].X = _input.aocrc / 100.0f;
+                    globalTouchIntPoints[0].Y = _input.aocrd / 100.0f;
+                    globalTouchIntPointsPrev[0] = globalTouchIntPoints[0];
+                    globalTouchIntPointsPrev[1] = globalTouchIntPoints[1];
+                    _isRealTouch = true;
+                }
+
+                // The flags of the first input decide the event: bit 2 means down, bit 4 means up,
+                // bit 1 means move. For a move with two inputs, the second input can turn it into
+                // a down or an up.
+                if ((_input.aocrg & 2) != 0)
+                {
+                    _msg = WM_TOUCHDOWN;
+                }
+                else if ((_input.aocrg & 4) != 0)
+                {
+                    _msg = WM_TOUCHUP;
+                }
+                else if ((_input.aocrg & 1) != 0)
+                {
+                    _msg = WM_TOUCHMOVE;
+                }
+
+                if (_msg == WM_TOUCHMOVE && 1 < _inputCount)
+                {
+                    _input = _inputs[1];
+                    if ((_input.aocrg & 2) != 0)
+                    {
+                        _msg = WM_TOUCHDOWN;
+                    }
+                    else if ((_input.aocrg & 4) != 0)
+                    {
+                        _msg = WM_TOUCHUP;
+                    }
+                }
+            }
+
+            if (_msg == WM_TOUCHDOWN)
+            {
+                // A down from a single input leaves the pinch state as it is. Only a multi-input
+                // down resets the start distance, the start scale and the pan sums.
+                if (!_isRealTouch)
+                {
+                    globalTouchMinDistanceModeSet = true;
+                    globalTouchOngoing = false;
+                    globalTouchMinDistanceModeSet2 = true;
+                    m_fMultiTouchStartingDistance = 0;
+                    m_fMultiTouchStartingZoomScale = 1;
+                    m_fMultiTouch_FirstModValue = 0;
+                    m_fMultiTouch_FirstModValueOldValue = 0;
+                }
+                if (m_chartType == ActiveView.View2D)
+                {
+                    m_viewXY.nihqk();
+                    m_viewXY.ysdbk();
+                }
+
+                ibjcd(_inputs);
+
+
+                m_touchMoveRefreshTimer.Stop();
+                m_touchMoveRefreshTimer.Reset();
+                m_touchMoveRefreshTimer.Start();
+
+
+                //if user has handler
+                if (!_isRealTouch && m_multiTouchStarted != null)
+                {
+                    MultiTouchEventArgs multiTouchStartedEventArgs = new MultiTouchEventArgs();
+                    multiTouchStartedEventArgs.Chart = this;
+                    m_multiTouchStarted(this, multiTouchStartedEventArgs);
+                }
+
+                return !_isRealTouch;
+            }
+            if (_msg == WM_TOUCHUP)
+            {
+                globalTouchOngoing = false;
+                m_touchMoveRefreshTimer.Stop();
+
+                if (!_isRealTouch)
+                {
+                    ibigb();
+                    if (lmtbs != null)
+                        lmtbs.ysdbk();
+
+                    if (m_chartType == ActiveView.View2D)
+                    {
+                        m_viewXY.nihqk();
+                        m_viewXY.ysdbk();
+                    }
+                }
+
+                //if user has handler
+                if (!_isRealTouch && m_multiTouchEnded != null)
+                {
+                    MultiTouchEventArgs multiTouchStartedEventArgs = new MultiTouchEventArgs();
+                    multiTouchStartedEventArgs.Chart = this;
+                    m_multiTouchEnded(this, multiTouchStartedEventArgs);
+                }
+                return !_isRealTouch;
+            }
+            if (_isRealTouch)
+            {
+                return false;
+            }
+
+            int _inputsCnt = 2;
+            bool _dataUpdated = false;
+
+            bool _newFrame = ibjcd(_inputs);
+
+            // Moves are limited to about 60 per second: 1000 / 60 is 16 ms in integer maths. A
+            // skipped move still updates the points in ibjcd.
+            if (m_touchMoveRefreshTimer.ElapsedMilliseconds < 1000 / 60)
+            {
+                return true;
+            }
+
+            if (_newFrame)
+            {
+
+                bool paint_enabled = false;
+
+                Double _angle = MathRoutines.RadiansAsDegrees(MathRoutines.CalcAngleOfLineVectorDouble(
+                                                                    globalTouchIntPoints[0].PointFToPointD(),
+                                                                    globalTouchIntPoints[1].PointFToPointD()));
+
+                // For a NaN angle the points are only taken as the new base, and no zoom or pan
+                // runs.
+                if (double.IsNaN(_angle))
+                {
+                    globalTouchIntPointsPrev[0] = globalTouchIntPoints[0];
+                    globalTouchIntPointsPrev[1] = globalTouchIntPoints[1];
+                    return true;
+                }
+
+                List<Charting.Axes.AxisX> _axesX = new List<Charting.Axes.AxisX>(1);
+                List<Charting.Axes.AxisY> _axesY = new List<Charting.Axes.AxisY>(1);
+
+                bool _zoomPanEnabledAndImplemented = m_chartType == ActiveView.View2D
+                                                    && m_viewXY.m_zoomPanOptions.m_bMultiTouchPanEnabled;
+
+                // The first move of a gesture records the start points and centre. Each later move
+                // compares against these.
+                if (!globalTouchOngoing)
+                {
+                    globalTouchOngoing = true;
+                    globalTouchIntPointsPrev[0] = globalTouchIntPoints[0];
+                    globalTouchIntPointsPrev[1] = globalTouchIntPoints[1];
+                    globalTouchIntPoints_NEW[0] = globalTouchIntPoints[0];
+                    globalTouchIntPoints_NEW[1] = globalTouchIntPoints[1];
+                    globalTouchCenterXPrev = (int)(globalTouchIntPoints[0].X + globalTouchIntPoints[1].X) / 2;
+                    globalTouchCenterYPrev = (int)(globalTouchIntPoints[0].Y + globalTouchIntPoints[1].Y) / 2;
+                    if (_zoomPanEnabledAndImplemented)
+                    {
+                        m_viewXY.nihps(_axesX, _axesY, true, (int)globalTouchCenterXPrev, (int)globalTouchCenterYPrev);
+                    }
+                }
+                else
+                {
+                    if (_zoomPanEnabledAndImplemented)
+                    {
+                        m_viewXY.nihps(_axesX, _axesY);
+                    }
+                }
+
+                globalTouchCenterXNew = (int)(globalTouchIntPoints[0].X + globalTouchIntPoints[1].X) / 2;
+                globalTouchCenterYNew = (int)(globalTouchIntPoints[0].Y + globalTouchIntPoints[1].Y) / 2;
+
+                double _sensitivity = 2;
+                if (m_chartType == ActiveView.View2D)
+                    _sensitivity = m_viewXY.m_zoomPanOptions.m_dMultiTouchSensitivity;
+
+                // Moves smaller than the minimum distance times the sensitivity are ignored. The
+                // previous points are not updated, so small steps add up until they pass the
+                // limit.
+                if (MathRoutines.npnyj(globalTouchIntPoints[0], globalTouchIntPointsPrev[0]) +
+                    MathRoutines.npnyj(globalTouchIntPoints[1], globalTouchIntPointsPrev[1]) <
+                    globalTouchMinDistance * _sensitivity)
+                {
+                    return true;
+                }
+
+                // Pan deltas average the two fingers. X is previous minus current and Y is current
+                // minus previous, so the signs differ.
+                float _forgetMe1 = (globalTouchIntPointsPrev[0].X - globalTouchIntPoints[0].X + globalTouchIntPointsPrev[1].X - globalTouchIntPoints[1].X) / 2.0f;
+                float _forgetMe2 = (globalTouchIntPoints[0].Y - globalTouchIntPointsPrev[0].Y + globalTouchIntPoints[1].Y - globalTouchIntPointsPrev[1].Y) / 2.0f;
+
+                globalTouchIntPointsPrev[0] = globalTouchIntPoints[0];
+                globalTouchIntPointsPrev[1] = globalTouchIntPoints[1];
+                bool _handleZoom = false;
+                bool _handlePan = false;
+                int _mtFrameCountOld = globalTouchFrameCnt;
+
+                if (!ibimr(ref _handleZoom, ref _handlePan))
+                {
+                    return true;
+                }
+
+                uint _flags = 0;
+
+                if (_handleZoom)
+                {
+                    // The frame counter is raised while a zoom frame is handled. It is put back
+                    // afterwards on both paint paths.
+                    lock (m_multiTouchLockObj)
+                    {
+                        globalTouchFrameCnt++;
+                    }
+
+                    float _rate = MathRoutines.npnyj(globalTouchIntPoints_NEW[0],
+                        globalTouchIntPoints_NEW[1]) /
+                        MathRoutines.npnyj(globalTouchIntPoints[0],
+                        globalTouchIntPoints[1]);
+
+                    if (m_chartType == ActiveView.View2D)
+                    {
+                        ibimq(ref paint_enabled, _angle, ref _handlePan);
+                    }
+                    else if (m_chartType == ActiveView.View3D)
+                    {
+                        // The 3D zoom steps by the zoom factor to the power 0.7. Its direction
+                        // comes only from the rate: below 1 zooms with -1.
+                        m_view3D.ysdav(Math.Pow(m_view3D.m_zoomPanOptions.m_dZoomFactor, 0.7), _rate < 1 ? -1 : 1);
+                        paint_enabled = true;
+                    }
+                    else if (m_chartType == ActiveView.ViewPie3D)
+                    {
+                        m_viewPie3D.ysdav(Math.Pow(m_view3D.m_zoomPanOptions.m_dZoomFactor, 0.7), _rate < 1 ? -1 : 1);
+                        paint_enabled = true;
+                    }
+                    else if (m_chartType == ActiveView.ViewPolar || m_chartType == ActiveView.ViewSmith)
+                    {
+                        Charting.Views.ViewRound.ViewRoundBase _view = m_chartType == ActiveView.ViewPolar ?
+                                                                            m_viewPolar : (Charting.Views.ViewRound.ViewRoundBase)m_viewSmith;
+
+                        float _newScale = Single.NaN;
+                        PointInt _newScalingRefferencePoint = new PointInt();
+
+                        PointFloat[] pVector = this.globalTouchIntPoints;
+
+                        if (2 <= pVector.Length)
+                        {
+                            globalTouchIntPoints_NEW[0] = pVector[0];
+                            globalTouchIntPoints_NEW[1] = pVector[1];
+
+                            if (globalTouchMinDistanceModeSet2)
+                            {
+                                globalTouchMinDistanceModeSet2 = false;
+                                // The first pinch frame stores the finger distance and the current
+                                // scale. Later frames scale from them. Starting at 100 px and
+                                // scale 1, a 150 px spread gives scale 1.5.
+                                m_fMultiTouchStartingDistance = (float)Math.Sqrt(pVector[0].MagSquared(
+                                                    pVector[1]));
+                                m_fMultiTouchStartingZoomScale = (float)_view.m_dZoomScale;
+                            }
+                            else
+                            {
+                                float fMultiTouchDistance = (float)Math.Sqrt(pVector[0].MagSquared(
+                                                                pVector[1]));
+
+                                var threshold = 2;
+                                // Distance changes of 2 px or less keep _newScale as NaN, so the
+                                // view is not changed.
+                                if(Math.Abs(fMultiTouchDistance - m_fMultiTouchStartingDistance) > threshold)
+                                {
+                                    _newScalingRefferencePoint = new PointInt((int)((pVector[0].X + pVector[1].X) / 2),
+                                                                            (int)((pVector[0].Y + pVector[1].Y) / 2));
+                                    _newScale = (float)(fMultiTouchDistance / m_fMultiTouchStartingDistance * m_fMultiTouchStartingZoomScale);
+                                }
+                            }
+                        }
+
+                        if (!Single.IsNaN(_newScale) && _view != null)
+                        {
+                            _view.SetZoomScale(_newScalingRefferencePoint, _newScale);
+                            _view.m_lastScaleActionToRecalculateGeometry = Views.View2D.GeometryRecalcActions.ZoomingDone;
+                            paint_enabled = true;
+                        }
+                    }
+                }
+
+                if (_handlePan)
+                {
+                    if (_forgetMe1 != 0 || _forgetMe2 != 0)
+                    {
+                        // translate in x and y-axis
+                        if (m_chartType == ActiveView.View2D)
+                        {
+                            ibimn(_inputsCnt, ref paint_enabled, _forgetMe1, _forgetMe2);
+                        }
+                        else if (m_chartType == ActiveView.View3D || m_chartType == ActiveView.ViewPie3D)
+                        {
+
+                            PointInt pMiddlePoint;
+                            bool bMakeTest = true;
+
+                            double dAvgPointOfPanX = 0;
+                            double dAvgPointOfPanY = 0;
+                            double dWeightnr = 0;
+                            for (int i = 0; i < _inputsCnt; ++i)
+                            {
+                                PointFloat pActualLocation = globalTouchIntPoints[i];
+
+                                dAvgPointOfPanX += pActualLocation.X;
+                                dAvgPointOfPanY += pActualLocation.Y;
+                                dWeightnr += 1;
+                            }
+
+                            // Pan centre is the average of both fingers. bMakeTest is false when
+                            // fewer than two points were used.
+                            pMiddlePoint = new PointInt((int)(dAvgPointOfPanX / dWeightnr), (int)(dAvgPointOfPanY / dWeightnr));
+
+                            if (dWeightnr < 2)
+                                bMakeTest = false;
+
+                            ibimo(ref paint_enabled, pMiddlePoint, bMakeTest);
+
+                        }
+                        else 
+                        {
+                            // Polar and Smith pan add up the deltas over the whole gesture. These
+                            // sums are reset on a multi-input down.
+                            m_fMultiTouch_FirstModValue += _forgetMe1;
+                            m_fMultiTouch_FirstModValueOldValue += _forgetMe2;
+                            ibimp(ref paint_enabled, m_fMultiTouch_FirstModValue, m_fMultiTouch_FirstModValueOldValue);
+                        }
+                    }
+
+                }
+
+                if (paint_enabled)
+                {
+                    // Repaint and notify listeners only when some step changed the view.
+                    ibiku(this, this, _flags, "");
+
+                    lock (m_multiTouchLockObj)
+                    {
+                        globalTouchFrameCnt = _mtFrameCountOld;
+                    }
+
+
+                    //if user has handler
+                    if (m_multiTouchDataUpdated != null)
+                    {
+                        MultiTouchEventArgs multiTouchStartedEventArgs = new MultiTouchEventArgs();
+                        multiTouchStartedEventArgs.Chart = this;
+                        m_multiTouchDataUpdated(this, multiTouchStartedEventArgs);
+                    }
+
+
+                    ibihh();
+                }
+                else
+                {
+                    lock (m_multiTouchLockObj)
+                    {
+                        globalTouchFrameCnt = _mtFrameCountOld;
+                    }
+                }
+
+                // Restart the throttle timer so the next move is measured from this frame.
+                m_touchMoveRefreshTimer.Stop();
+                m_touchMoveRefreshTimer.Reset();
+                m_touchMoveRefreshTimer.Start();
+            }
+            return _dataUpdated;
+        }
+
+    }
+}

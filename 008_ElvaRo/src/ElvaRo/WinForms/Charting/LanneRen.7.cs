@@ -1,0 +1,1116 @@
+using ElvaRo.DirectX.Graphics2D.Collections;
+using ElvaRo.RenderingDefinitions;
+using ElvaRo.WinForms.Charting.Annotations;
+using ElvaRo.WinForms.Charting.Axes;
+using ElvaRo.WinForms.Charting.EventMarkers;
+using ElvaRo.WinForms.Charting.FillPatterns;
+using ElvaRo.WinForms.Charting.Platform.Common.Diagnostics;
+using ElvaRo.WinForms.Charting.Platform.Interop;
+using ElvaRo.WinForms.Charting.ScrollBarOpt;
+using ElvaRo.WinForms.Charting.Series3D;
+using ElvaRo.WinForms.Charting.SeriesPolar;
+using ElvaRo.WinForms.Charting.SeriesRound;
+using ElvaRo.WinForms.Charting.SeriesXY;
+using ElvaRo.WinForms.Charting.SeriesXY.IntensityGridOpt;
+using ElvaRo.WinForms.Charting.SeriesXY.IntensityPalette;
+using ElvaRo.WinForms.Charting.Themes;
+using ElvaRo.WinForms.Charting.Views.View3D;
+using ElvaRo.WinForms.Charting.Views.ViewPie3D;
+using ElvaRo.WinForms.Charting.Views.ViewPolar;
+using ElvaRo.WinForms.Charting.Views.ViewRound;
+using ElvaRo.WinForms.Charting.Views.ViewSmith;
+using ElvaRo.WinForms.Charting.Views.ViewXY;
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+
+namespace ElvaRo.WinForms.Charting
+{
+    /// <summary>
+    /// Chart control.
+    /// </summary>
+    public sealed partial class LanneRen : System.Windows.Forms.UserControl, IChartNode, IChartNodeInt
+    {
+        /// <summary>
+        /// Recolours every view this control currently holds from the given theme. Each view block
+        /// runs only when its view field is non-null. Each collection gets a colour array generated
+        /// for its own count, so the first item of every collection starts at the first generated
+        /// colour.
+        /// </summary>
+        private void ApplyTheme(ThemeBasics theme)
+        {
+            // Returns without changing anything, including m_themeKind, in these cases: the
+            // control is disposing or disposed, no theme is given, or the background fill or its
+            // bitmap fill is missing. The bitmap fill is written below without a further check.
+            if (m_bDisposing || m_bDisposed || theme == null || m_fillBackground == null || m_fillBackground.m_bitmapFill == null)
+            {
+                return;
+            }
+            // The theme's zoom rectangle colour does more than tint the zoom box. It is the mix
+            // target for baseColor and for every multi-colour axis line, so changing it also
+            // shifts axis colours and colours generated from the base.
+            ColorRD zoomRectColor = (ColorRD)ExtensionsClass.ToCurrentPlat(theme.ZoomRectcolor);
+            ColorRD gradientTargetColor = (ColorRD)theme.ColorToGradient;
+            // Reassigned before every use. Each block below regenerates it for the collection it
+            // colours.
+            ColorRD[] colors = null;
+            int alphaLevel = theme.AlphaLevel;
+            ColorRD axisLabelColor = (ColorRD)theme.AxisLabelColor;
+            ColorRD chartTitleColor = (ColorRD)theme.ChartTitleColor;
+            ColorRD legendTextColor = (ColorRD)theme.LegendTextColor;
+            ColorRD markerSingleColor = (ColorRD)theme.MarkerSingleColor;
+            // Base for generated colours when the palette is off. It is an opaque HSV colour from
+            // the theme's master hue, saturation and strength, passed through CalcGradient toward
+            // the zoom rectangle colour with factor 20.0.
+            ColorRD baseColor = (ColorRD)ChartTools.CalcGradient(ChartTools.ColorHSVA(theme.MasterHueDeg, theme.ColorSaturation, theme.ColorStrength, 1.0), (Color)zoomRectColor, 20.0);
+            ColorRD axisTitleColor = (ColorRD)theme.AxisTitleColor;
+            // Forcing white overrides the four label colours read above. In the multi-colour axis
+            // branches below, it also keeps axis labels white instead of letting them follow the
+            // axis line colour.
+            if (theme.ForceLabelsWhite)
+            {
+                axisLabelColor = (ColorRD)CreateColor(byte.MaxValue, byte.MaxValue, byte.MaxValue, 1.0);
+                legendTextColor = (ColorRD)CreateColor(byte.MaxValue, byte.MaxValue, byte.MaxValue, 1.0);
+                chartTitleColor = (ColorRD)CreateColor(byte.MaxValue, byte.MaxValue, byte.MaxValue, 1.0);
+                axisTitleColor = (ColorRD)CreateColor(byte.MaxValue, byte.MaxValue, byte.MaxValue, 1.0);
+            }
+            ColorRD axisColor = (ColorRD)theme.AxisColor;
+            double gradientStrength = theme.GradientStrength;
+            ColorRD backgroundColor = (ColorRD)theme.BackgroundColor;
+            ColorRD backgroundGradientColor = (ColorRD)theme.BackgroundGradientColor;
+            ColorRD graphBackgroundColor = (ColorRD)theme.GraphBackgroundColor;
+            ColorRD graphBackgroundGradientColor = (ColorRD)theme.GraphBackgroundGradientColor;
+            ColorRD borderColor = (ColorRD)theme.BorderColor;
+            // Fixed alpha ladder shared by every axis in every view: major ticks 160, minor ticks
+            // 160 / 2 = 80, major grid 80, minor grid 80 / 2 = 40. Changing majorTickAlpha
+            // rescales all four.
+            int majorTickAlpha = 160;
+            int minorTickAlpha = majorTickAlpha / 2;
+            int majorGridAlpha = minorTickAlpha;
+            int minorGridAlpha = majorGridAlpha / 2;
+            ColorRD annotationBorderColor = (ColorRD)theme.AnnotationBorderColor;
+            ColorRD annotationArrowColor = (ColorRD)WithAlpha(theme.AnnotationBorderColor, 150);
+            // The annotation fill is the border colour with its alpha lowered by 30 and clamped at
+            // zero. Border alpha 255 gives 225, and alpha 20 gives 0. The arrow and the fill
+            // gradient use a fixed 150 whatever the border alpha.
+            ColorRD annotationFillColor = (ColorRD)WithAlpha(theme.AnnotationBorderColor, (theme.AnnotationBorderColor.A - 30 > 0) ? (theme.AnnotationBorderColor.A - 30) : 0);
+            ColorRD annotationFillGradientColor = (ColorRD)WithAlpha(theme.AnnotationBorderColor, 150);
+            ColorRD annotationTextColor = (ColorRD)theme.AnnotationTextColor;
+            // Zoom-in and zoom-out rectangles are coloured the same: line at alpha 150, fill at
+            // alpha 50.
+            ColorRD zoomRectLineColor = (ColorRD)WithAlpha(theme.ZoomRectcolor, 150);
+            ColorRD zoomOutRectLineColor = (ColorRD)WithAlpha(theme.ZoomRectcolor, 150);
+            ColorRD zoomRectFillColor = (ColorRD)WithAlpha(theme.ZoomRectcolor, 50);
+            ColorRD zoomOutRectFillColor = (ColorRD)WithAlpha(theme.ZoomRectcolor, 50);
+            // Each scroll bar colour is one of two theme colours with a fixed alpha. The alphas
+            // run from 100 to 255 on the background side and from 80 to 255 on the front side.
+            ColorRD scrollBackgroundColor = (ColorRD)WithAlpha(theme.ScrollBarBackgroundFillColor, 150);
+            ColorRD scrollBackgroundGradientColor = (ColorRD)WithAlpha(theme.ScrollBarBackgroundFillColor, 100);
+            ColorRD scrollBorderColor1 = (ColorRD)WithAlpha(theme.ScrollBarBackgroundFillColor, byte.MaxValue);
+            ColorRD scrollBorderColor2 = (ColorRD)WithAlpha(theme.ScrollBarBackgroundFillColor, 200);
+            ColorRD buttonBorderColor = (ColorRD)WithAlpha(theme.ScrollBarFrontFillColor, 240);
+            ColorRD buttonColor1 = (ColorRD)WithAlpha(theme.ScrollBarFrontFillColor, 126);
+            ColorRD buttonColor2 = (ColorRD)WithAlpha(theme.ScrollBarFrontFillColor, 100);
+            ColorRD buttonSymbolBorderColor = (ColorRD)WithAlpha(theme.ScrollBarBackgroundFillColor, 230);
+            ColorRD buttonSymbolColor1 = (ColorRD)WithAlpha(theme.ScrollBarBackgroundFillColor, 180);
+            ColorRD buttonSymbolColor2 = (ColorRD)WithAlpha(theme.ScrollBarBackgroundFillColor, 175);
+            ColorRD thumbBorderColor = (ColorRD)WithAlpha(theme.ScrollBarFrontFillColor, byte.MaxValue);
+            ColorRD thumbColor1 = (ColorRD)WithAlpha(theme.ScrollBarFrontFillColor, 80);
+            ColorRD thumbColor2 = (ColorRD)WithAlpha(theme.ScrollBarFrontFillColor, 150);
+            ColorRD sectorSingleColor = (ColorRD)theme.SectorSingleColor;
+            ColorRD legendFillColor = theme.LegendFillColor.ToColorRD();
+            // The legend gradient is darkened toward black by GradientStrength. Border, category,
+            // shadow, value and units colours are the legend fill mixed toward white by fixed
+            // amounts: 80, 40, 40, 60 and 80.
+            ColorRD legendFillGradientColor = theme.LegendFillGradientColor.ToColorRD().MixWith(ColorRD.Black, theme.GradientStrength);
+            ColorRD legendBorderColor = theme.LegendFillColor.ToColorRD().MixWith(ColorRD.White, 80.0);
+            ColorRD legendCategoryColor = theme.LegendFillColor.ToColorRD().MixWith(ColorRD.White, 40.0);
+            // The check box uses a fixed mix of 100.0 toward black rather than GradientStrength.
+            ColorRD legendCheckBoxColor = theme.LegendFillColor.ToColorRD().MixWith(ColorRD.Black, 100.0);
+            // The check mark is white for every theme.
+            ColorRD legendCheckMarkColor = ColorRD.White;
+            ColorRD legendShadowColor = theme.LegendFillColor.ToColorRD().MixWith(ColorRD.White, 40.0);
+            ColorRD legendSeriesValueColor = theme.LegendFillColor.ToColorRD().MixWith(ColorRD.White, 60.0);
+            ColorRD legendUnitsColor = theme.LegendFillColor.ToColorRD().MixWith(ColorRD.White, 80.0);
+            // The title takes chartTitleColor, which may have been forced white above.
+            m_title.m_colorRD = chartTitleColor;
+            // A non-zero DynamicBackgroundImage selects the image and also replaces the layout and
+            // fill style. Zero only clears the image and leaves the previous layout and style in
+            // place.
+            if (theme.DynamicBackgroundImage != 0)
+            {
+                m_fillBackground.m_bitmapFill.Image = GetBackgroundImage(theme.DynamicBackgroundImage);
+                m_fillBackground.m_bitmapFill.m_enumLayout = theme.DynamicBackgroundLayout;
+                m_fillBackground.m_enumStyle = theme.DynamicBackgroundFillStyle;
+            }
+            else
+            {
+                m_fillBackground.m_bitmapFill.Image = null;
+            }
+            m_fillBackground.m_colorRD = backgroundColor;
+            m_fillBackground.m_colorGradientRD = backgroundGradientColor;
+            // The background gradient direction is reset to 45.0 on every theme change.
+            m_fillBackground.m_dGradientDirection = 45.0;
+            if (m_viewXY != null)
+            {
+                ViewXY viewXY = m_viewXY;
+                if (viewXY.m_fillGraph != null)
+                {
+                    ChartTools.AssignColor(ref viewXY.m_fillGraph.m_colorRD, graphBackgroundColor, ref viewXY.m_fillGraph.m_colorUI);
+                    ChartTools.AssignColor(ref viewXY.m_fillGraph.m_colorGradientRD, graphBackgroundGradientColor, ref viewXY.m_fillGraph.m_colorGradientUI);
+                }
+                ChartTools.AssignColor(ref viewXY.m_tbMarginBorder.m_colorRD, borderColor, ref viewXY.m_tbMarginBorder.m_ColorUI);
+                if (viewXY.m_zoomPanOptions != null)
+                {
+                    if (viewXY.m_zoomPanOptions.m_zoomRectLine != null)
+                    {
+                        ChartTools.AssignColor(ref viewXY.m_zoomPanOptions.m_zoomRectLine.m_colorRD, zoomRectLineColor, ref viewXY.m_zoomPanOptions.m_zoomRectLine.m_colorUI);
+                    }
+                    if (viewXY.m_zoomPanOptions.m_zoomRectFill != null)
+                    {
+                        ChartTools.AssignColor(ref viewXY.m_zoomPanOptions.m_zoomRectFill.m_colorRD, zoomRectFillColor, ref viewXY.m_zoomPanOptions.m_zoomRectFill.m_colorUI);
+                    }
+                    if (viewXY.m_zoomPanOptions.m_zoomOutRectLine != null)
+                    {
+                        ChartTools.AssignColor(ref viewXY.m_zoomPanOptions.m_zoomOutRectLine.m_colorRD, zoomOutRectLineColor, ref viewXY.m_zoomPanOptions.m_zoomOutRectLine.m_colorUI);
+                    }
+                    if (viewXY.m_zoomPanOptions.m_zoomOutRectFill != null)
+                    {
+                        ChartTools.AssignColor(ref viewXY.m_zoomPanOptions.m_zoomOutRectFill.m_colorRD, zoomOutRectFillColor, ref viewXY.m_zoomPanOptions.m_zoomOutRectFill.m_colorUI);
+                    }
+                }
+                // Regenerated with this collection's count because the loop indexes colors[i]. An
+                // array left over from a shorter collection would be too small.
+                if (viewXY.m_listXAxes != null)
+                {
+                    if (theme.UsePalette)
+                    {
+                        colors = CreatePaletteColors(theme, viewXY.m_listXAxes.Count).ToTypedArray();
+                    }
+                    else
+                    {
+                        colors = CreateColorsFromBase(theme, viewXY.m_listXAxes.Count, baseColor).ToTypedArray();
+                    }
+                    for (int i = 0; i < viewXY.m_listXAxes.Count; i++)
+                    {
+                        ColorRD lineColor = axisColor;
+                        ColorRD labelColor = axisTitleColor;
+                        ColorRD tickColor = axisColor;
+                        if (theme.MultiColorAxis)
+                        {
+                            // The axis line is the generated colour mixed 50.0 with zoomRectColor.
+                            // The label follows the line unless labels are forced white. The tick
+                            // colour is the label mixed 50.0 with the line, so it mixes the line
+                            // with itself except when labels are forced white.
+                            lineColor = colors[i].MixWith(zoomRectColor, 50.0);
+                            if (!theme.ForceLabelsWhite)
+                            {
+                                labelColor = lineColor;
+                            }
+                            tickColor = labelColor.MixWith(lineColor, 50.0);
+                        }
+                        ChartTools.AssignColor(ref viewXY.m_listXAxes[i].m_labelsFontColorRD, labelColor, ref viewXY.m_listXAxes[i].m_labelsFontColorUI);
+                        ChartTools.AssignColor(ref viewXY.m_listXAxes[i].m_title.m_colorRD, lineColor, ref viewXY.m_listXAxes[i].m_title.m_colorUI);
+                        ChartTools.AssignColor(ref viewXY.m_listXAxes[i].m_axisColorRD, lineColor, ref viewXY.m_listXAxes[i].m_axisColorUI);
+                        // The scale nib is the axis line colour mixed 30.0 toward white.
+                        ChartTools.AssignColor(ref viewXY.m_listXAxes[i].m_scaleNib.m_colorRD, lineColor.MixWith(ColorRD.White, 30.0), ref viewXY.m_listXAxes[i].m_scaleNib.m_colorUI);
+                        ChartTools.AssignColor(ref viewXY.m_listXAxes[i].m_majorTickStyle.m_colorRD, (ColorRD)WithAlpha((Color)tickColor, majorTickAlpha), ref viewXY.m_listXAxes[i].m_majorTickStyle.m_colorUI);
+                        ChartTools.AssignColor(ref viewXY.m_listXAxes[i].m_minorTickStyle.m_colorRD, (ColorRD)WithAlpha((Color)tickColor, minorTickAlpha), ref viewXY.m_listXAxes[i].m_minorTickStyle.m_colorUI);
+                        ChartTools.AssignColor(ref viewXY.m_listXAxes[i].m_majorGrid.m_colorRD, (ColorRD)WithAlpha((Color)tickColor, majorGridAlpha), ref viewXY.m_listXAxes[i].m_majorGrid.m_colorUI);
+                        ChartTools.AssignColor(ref viewXY.m_listXAxes[i].m_minorGrid.m_colorRD, (ColorRD)WithAlpha((Color)tickColor, minorGridAlpha), ref viewXY.m_listXAxes[i].m_minorGrid.m_colorUI);
+                    }
+                }
+                // Y axes get their own array, so the first Y axis takes the same generated colour
+                // as the first X axis.
+                if (viewXY.m_listYAxes != null)
+                {
+                    if (theme.UsePalette)
+                    {
+                        colors = CreatePaletteColors(theme, viewXY.m_listYAxes.Count).ToTypedArray();
+                    }
+                    else
+                    {
+                        colors = CreateColorsFromBase(theme, viewXY.m_listYAxes.Count, baseColor).ToTypedArray();
+                    }
+                    for (int i = 0; i < viewXY.m_listYAxes.Count; i++)
+                    {
+                        ColorRD lineColor = axisColor;
+                        ColorRD labelColor = axisTitleColor;
+                        ColorRD tickColor = axisColor;
+                        if (theme.MultiColorAxis)
+                        {
+                            lineColor = colors[i].MixWith(zoomRectColor, 50.0);
+                            if (!theme.ForceLabelsWhite)
+                            {
+                                labelColor = lineColor;
+                            }
+                            tickColor = labelColor.MixWith(lineColor, 50.0);
+                        }
+                        ChartTools.AssignColor(ref viewXY.m_listYAxes[i].m_labelsFontColorRD, labelColor, ref viewXY.m_listYAxes[i].m_labelsFontColorUI);
+                        ChartTools.AssignColor(ref viewXY.m_listYAxes[i].m_title.m_colorRD, lineColor, ref viewXY.m_listYAxes[i].m_title.m_colorUI);
+                        ChartTools.AssignColor(ref viewXY.m_listYAxes[i].m_axisColorRD, lineColor, ref viewXY.m_listYAxes[i].m_axisColorUI);
+                        ChartTools.AssignColor(ref viewXY.m_listYAxes[i].m_scaleNib.m_colorRD, lineColor.MixWith(ColorRD.White, 30.0), ref viewXY.m_listYAxes[i].m_scaleNib.m_colorUI);
+                        ChartTools.AssignColor(ref viewXY.m_listYAxes[i].m_majorTickStyle.m_colorRD, (ColorRD)WithAlpha((Color)tickColor, majorTickAlpha), ref viewXY.m_listYAxes[i].m_majorTickStyle.m_colorUI);
+                        ChartTools.AssignColor(ref viewXY.m_listYAxes[i].m_minorTickStyle.m_colorRD, (ColorRD)WithAlpha((Color)tickColor, minorTickAlpha), ref viewXY.m_listYAxes[i].m_minorTickStyle.m_colorUI);
+                        ChartTools.AssignColor(ref viewXY.m_listYAxes[i].m_majorGrid.m_colorRD, (ColorRD)WithAlpha((Color)tickColor, majorGridAlpha), ref viewXY.m_listYAxes[i].m_majorGrid.m_colorUI);
+                        ChartTools.AssignColor(ref viewXY.m_listYAxes[i].m_minorGrid.m_colorRD, (ColorRD)WithAlpha((Color)tickColor, minorGridAlpha), ref viewXY.m_listYAxes[i].m_minorGrid.m_colorUI);
+                    }
+                }
+                if (viewXY.m_listAnnotations != null)
+                {
+                    foreach (AnnotationXY annotation in viewXY.m_listAnnotations)
+                    {
+                        ChartTools.AssignColor(ref annotation.m_lineStyleBorder.m_colorRD, annotationBorderColor, ref annotation.m_lineStyleBorder.m_colorUI);
+                        ChartTools.AssignColor(ref annotation.m_lineStyleArrow.m_colorRD, annotationArrowColor, ref annotation.m_lineStyleArrow.m_colorUI);
+                        ChartTools.AssignColor(ref annotation.m_fill.m_colorRD, annotationFillColor, ref annotation.m_fill.m_colorUI);
+                        ChartTools.AssignColor(ref annotation.m_fill.m_colorGradientRD, annotationFillGradientColor, ref annotation.m_fill.m_colorGradientUI);
+                        ChartTools.AssignColor(ref annotation.m_textStyle.m_colorRD, annotationTextColor, ref annotation.m_textStyle.m_colorUI);
+                    }
+                }
+                // Each intensity series gets a new ValueRangePalette built from the theme's
+                // CustomPalette, with every step passed through ClonePaletteStep. No two series
+                // share one ValueRangePalette instance, and none share it with the theme.
+                IList<IntensitySeriesBase> allIntensitySeries = viewXY.GetAllIntensitySeries();
+                for (int i = 0; i < allIntensitySeries.Count; i++)
+                {
+                    // Clear drops any steps the new palette starts with, so it ends up holding
+                    // exactly the theme's steps in the theme's order.
+                    ValueRangePalette palette = new ValueRangePalette();
+                    palette.m_listSteps.Clear();
+                    palette.m_dMinValue = theme.CustomPalette.m_dMinValue;
+                    for (int s = 0; s < theme.CustomPalette.m_listSteps.Count; s++)
+                    {
+                        palette.m_listSteps.Add(ClonePaletteStep(theme.CustomPalette.m_listSteps[s]));
+                    }
+                    allIntensitySeries[i].m_palette = palette;
+                }
+                IList<PointLineSeriesBase> allLineSeries = viewXY.GetAllLineSeries();
+                if (theme.UsePalette)
+                {
+                    colors = CreatePaletteColors(theme, allLineSeries.Count).ToTypedArray();
+                }
+                else
+                {
+                    colors = CreateColorsFromBase(theme, allLineSeries.Count, baseColor).ToTypedArray();
+                }
+                for (int i = 0; i < allLineSeries.Count; i++)
+                {
+                    ValueRangePalette palette = new ValueRangePalette();
+                    palette.m_listSteps.Clear();
+                    palette.m_dMinValue = theme.CustomPalette.MinValue;
+                    for (int s = 0; s < theme.CustomPalette.Steps.Count; s++)
+                    {
+                        palette.m_listSteps.Add(ClonePaletteStep(theme.CustomPalette.m_listSteps[s]));
+                    }
+                    allLineSeries[i].m_palette = palette;
+                    // The line takes the generated colour as is. The point fill is that colour
+                    // mixed toward the theme's gradient target by GradientStrength.
+                    allLineSeries[i].m_lineStyle.SetColor((Color)colors[i]);
+                    ChartTools.AssignColor(ref allLineSeries[i].m_pointStyle.m_color1RD, colors[i].MixWith(gradientTargetColor, gradientStrength), ref allLineSeries[i].m_pointStyle.m_color1UI);
+                    // Only freeform series also get error bar colours, mixed toward white, and
+                    // per-series event marker colours. The marker fill is the point fill colour
+                    // set to alpha 180; the marker border is the same colour without that alpha
+                    // change.
+                    if (allLineSeries[i] is FreeformPointLineSeries)
+                    {
+                        ChartTools.AssignColor(ref (allLineSeries[i] as FreeformPointLineSeries).m_errorBarSettings.m_colorXRD, colors[i].MixWith(ColorRD.White, gradientStrength), ref (allLineSeries[i] as FreeformPointLineSeries).m_errorBarSettings.m_colorXUI);
+                        ChartTools.AssignColor(ref (allLineSeries[i] as FreeformPointLineSeries).m_errorBarSettings.m_colorYRD, colors[i].MixWith(ColorRD.White, gradientStrength), ref (allLineSeries[i] as FreeformPointLineSeries).m_errorBarSettings.m_colorYUI);
+                        ChartTools.AssignColor(ref allLineSeries[i].m_pointStyle.m_color1RD, colors[i].MixWith(gradientTargetColor, gradientStrength), ref allLineSeries[i].m_pointStyle.m_color1UI);
+                        for (int j = 0; j < allLineSeries[i].m_listSeriesEventMarkers.Count; j++)
+                        {
+                            ChartTools.AssignColor(ref allLineSeries[i].m_listSeriesEventMarkers[j].m_symbol.m_color1RD, (ColorRD)WithAlpha((Color)colors[i].MixWith(gradientTargetColor, gradientStrength), 180), ref allLineSeries[i].m_listSeriesEventMarkers[j].m_symbol.m_color1UI);
+                            ChartTools.AssignColor(ref allLineSeries[i].m_listSeriesEventMarkers[j].m_symbol.m_colorBorderRD, colors[i].MixWith(gradientTargetColor, gradientStrength), ref allLineSeries[i].m_listSeriesEventMarkers[j].m_symbol.m_colorBorderUI);
+                        }
+                    }
+                }
+                // Only intensity layers take a palette copy. Other persistent layer types keep
+                // their current colours.
+                List<PersistentSeriesRenderingLayerBase> persistentLayers = viewXY.m_listPersistentLayers;
+                for (int i = 0; i < persistentLayers.Count; i++)
+                {
+                    if (persistentLayers[i] is PersistentSeriesRenderingIntensityLayer)
+                    {
+                        ValueRangePalette palette = new ValueRangePalette();
+                        palette.m_listSteps.Clear();
+                        palette.m_dMinValue = theme.CustomPalette.m_dMinValue;
+                        for (int s = 0; s < theme.CustomPalette.m_listSteps.Count; s++)
+                        {
+                            palette.m_listSteps.Add(ClonePaletteStep(theme.CustomPalette.m_listSteps[s]));
+                        }
+                        (persistentLayers[i] as PersistentSeriesRenderingIntensityLayer).m_palette = palette;
+                    }
+                }
+                IList<PolygonSeries> listPolygonSeries = viewXY.m_listPolygonSeries;
+                if (theme.UsePalette)
+                {
+                    colors = CreatePaletteColors(theme, listPolygonSeries.Count).ToTypedArray();
+                }
+                else
+                {
+                    colors = CreateColorsFromBase(theme, listPolygonSeries.Count, baseColor).ToTypedArray();
+                }
+                for (int i = 0; i < listPolygonSeries.Count; i++)
+                {
+                    // The polygon fill runs from the generated colour to its mix with the gradient
+                    // target, both at the theme alpha level.
+                    ChartTools.AssignColor(ref listPolygonSeries[i].m_fill.m_colorGradientRD, (ColorRD)WithAlpha((Color)colors[i].MixWith(gradientTargetColor, gradientStrength), alphaLevel), ref listPolygonSeries[i].m_fill.m_colorGradientUI);
+                    ChartTools.AssignColor(ref listPolygonSeries[i].m_fill.m_colorRD, (ColorRD)WithAlpha((Color)colors[i], alphaLevel), ref listPolygonSeries[i].m_fill.m_colorUI);
+                }
+                if (theme.UsePalette)
+                {
+                    colors = CreatePaletteColors(theme, viewXY.m_listSampleDataBlockSeries.Count).ToTypedArray();
+                }
+                else
+                {
+                    colors = CreateColorsFromBase(theme, viewXY.m_listSampleDataBlockSeries.Count, baseColor).ToTypedArray();
+                }
+                for (int i = 0; i < viewXY.m_listSampleDataBlockSeries.Count; i++)
+                {
+                    viewXY.m_listSampleDataBlockSeries[i].m_colorRD = (ColorRD)colors[i].ToColor();
+                }
+                IList<LineCollection> allLineCollectionSeries = viewXY.GetAllLineCollectionSeries();
+                if (theme.UsePalette)
+                {
+                    colors = CreatePaletteColors(theme, allLineCollectionSeries.Count).ToTypedArray();
+                }
+                else
+                {
+                    colors = CreateColorsFromBase(theme, allLineCollectionSeries.Count, baseColor).ToTypedArray();
+                }
+                for (int i = 0; i < allLineCollectionSeries.Count; i++)
+                {
+                    allLineCollectionSeries[i].m_lineStyle.SetColor((Color)colors[i]);
+                }
+                IList<DigitalLineSeries> listDigitalLineSeries = viewXY.m_listDigitalLineSeries;
+                if (theme.UsePalette)
+                {
+                    colors = CreatePaletteColors(theme, listDigitalLineSeries.Count).ToTypedArray();
+                }
+                else
+                {
+                    colors = CreateColorsFromBase(theme, listDigitalLineSeries.Count, baseColor).ToTypedArray();
+                }
+                for (int i = 0; i < listDigitalLineSeries.Count; i++)
+                {
+                    ChartTools.AssignColor(ref listDigitalLineSeries[i].m_colorRD, (ColorRD)colors[i].ToColor(), ref listDigitalLineSeries[i].m_colorRef);
+                }
+                IList<LiteFreeformLineSeries> listLiteFreeformLineSeries = viewXY.m_listLiteFreeformLineSeries;
+                if (theme.UsePalette)
+                {
+                    colors = CreatePaletteColors(theme, listLiteFreeformLineSeries.Count).ToTypedArray();
+                }
+                else
+                {
+                    colors = CreateColorsFromBase(theme, listLiteFreeformLineSeries.Count, baseColor).ToTypedArray();
+                }
+                for (int i = 0; i < listLiteFreeformLineSeries.Count; i++)
+                {
+                    ChartTools.AssignColor(ref listLiteFreeformLineSeries[i].m_colorRD, (ColorRD)colors[i].ToColor(), ref listLiteFreeformLineSeries[i].m_colorRef);
+                }
+                IList<LiteLineSeries> listLiteLineSeries = viewXY.m_listLiteLineSeries;
+                if (theme.UsePalette)
+                {
+                    colors = CreatePaletteColors(theme, listLiteLineSeries.Count).ToTypedArray();
+                }
+                else
+                {
+                    colors = CreateColorsFromBase(theme, listLiteLineSeries.Count, baseColor).ToTypedArray();
+                }
+                for (int i = 0; i < listLiteLineSeries.Count; i++)
+                {
+                    ChartTools.AssignColor(ref listLiteLineSeries[i].m_colorRD, (ColorRD)colors[i].ToColor(), ref listLiteLineSeries[i].m_colorRef);
+                }
+                List<Band> bands = viewXY.Bands;
+                if (theme.UsePalette)
+                {
+                    colors = CreatePaletteColors(theme, bands.Count).ToTypedArray();
+                }
+                else
+                {
+                    colors = CreateColorsFromBase(theme, bands.Count, baseColor).ToTypedArray();
+                }
+                for (int i = 0; i < bands.Count; i++)
+                {
+                    // Band fills are mixed toward the gradient target but take no theme alpha
+                    // level, unlike polygon fills.
+                    ChartTools.AssignColor(ref bands[i].m_fill.m_colorRD, colors[i].MixWith(gradientTargetColor, gradientStrength), ref bands[i].m_fill.m_colorUI);
+                }
+                IList<HighLowSeriesBase> allHighLowSeries = viewXY.GetAllHighLowSeries();
+                if (theme.UsePalette)
+                {
+                    colors = CreatePaletteColors(theme, allHighLowSeries.Count).ToTypedArray();
+                }
+                else
+                {
+                    colors = CreateColorsFromBase(theme, allHighLowSeries.Count, baseColor).ToTypedArray();
+                }
+                for (int i = 0; i < allHighLowSeries.Count; i++)
+                {
+                    ValueRangePalette palette = new ValueRangePalette();
+                    palette.m_listSteps.Clear();
+                    palette.m_dMinValue = theme.CustomPalette.m_dMinValue;
+                    for (int s = 0; s < theme.CustomPalette.m_listSteps.Count; s++)
+                    {
+                        palette.m_listSteps.Add(ClonePaletteStep(theme.CustomPalette.m_listSteps[s]));
+                    }
+                    allHighLowSeries[i].m_palette = palette;
+                    allHighLowSeries[i].m_lineStyle.SetColor((Color)colors[i]);
+                    // Area series colour only their high-side points, using the generated colour
+                    // mixed toward white.
+                    if (allHighLowSeries[i] is AreaSeries)
+                    {
+                        ChartTools.AssignColor(ref (allHighLowSeries[i] as AreaSeries).m_pointStyleHigh.m_color1RD, colors[i].MixWith(ColorRD.White, gradientStrength), ref (allHighLowSeries[i] as AreaSeries).m_pointStyleHigh.m_color1UI);
+                    }
+                    // The fill runs from the colour mixed toward black to the colour mixed toward
+                    // white, both at the theme alpha level.
+                    ChartTools.AssignColor(ref allHighLowSeries[i].m_fill.m_colorRD, (ColorRD)WithAlpha((Color)colors[i].MixWith(ColorRD.Black, gradientStrength), alphaLevel), ref allHighLowSeries[i].m_fill.m_colorUI);
+                    ChartTools.AssignColor(ref allHighLowSeries[i].m_fill.m_colorGradientRD, (ColorRD)WithAlpha((Color)colors[i].MixWith(ColorRD.White, gradientStrength), alphaLevel), ref allHighLowSeries[i].m_fill.m_colorGradientUI);
+                    // HighLowSeries also paint the reverse fill and the low line with Invert
+                    // applied to the same colours. This keeps them distinct from the high-side
+                    // fill and line.
+                    if (allHighLowSeries[i] is HighLowSeries)
+                    {
+                        ChartTools.AssignColor(ref allHighLowSeries[i].m_fillReverse.m_colorRD, (ColorRD)WithAlpha(Invert((Color)colors[i].MixWith(ColorRD.Black, gradientStrength)), alphaLevel), ref allHighLowSeries[i].m_fillReverse.m_colorUI);
+                        ChartTools.AssignColor(ref allHighLowSeries[i].m_fillReverse.m_colorGradientRD, (ColorRD)WithAlpha(Invert((Color)colors[i].MixWith(ColorRD.White, gradientStrength)), alphaLevel), ref allHighLowSeries[i].m_fillReverse.m_colorGradientUI);
+                        allHighLowSeries[i].m_lineStyleLow.SetColor(Invert((Color)colors[i]));
+                    }
+                }
+                if (viewXY.m_listBarSeries != null)
+                {
+                    if (theme.UsePalette)
+                    {
+                        colors = CreatePaletteColors(theme, viewXY.m_listBarSeries.Count).ToTypedArray();
+                    }
+                    else
+                    {
+                        colors = CreateColorsFromBase(theme, viewXY.m_listBarSeries.Count, baseColor).ToTypedArray();
+                    }
+                    for (int i = 0; i < viewXY.m_listBarSeries.Count; i++)
+                    {
+                        // Bar fills run from darker to lighter like the high-low fills but without
+                        // the theme alpha level.
+                        ChartTools.AssignColor(ref viewXY.m_listBarSeries[i].m_fill.m_colorRD, colors[i].MixWith(ColorRD.Black, gradientStrength), ref viewXY.m_listBarSeries[i].m_fill.m_colorUI);
+                        ChartTools.AssignColor(ref viewXY.m_listBarSeries[i].m_fill.m_colorGradientRD, colors[i].MixWith(ColorRD.White, gradientStrength), ref viewXY.m_listBarSeries[i].m_fill.m_colorGradientUI);
+                    }
+                }
+                if (viewXY.m_listConstantLineSeries != null)
+                {
+                    if (theme.UsePalette)
+                    {
+                        colors = CreatePaletteColors(theme, viewXY.m_listConstantLineSeries.Count).ToTypedArray();
+                    }
+                    else
+                    {
+                        colors = CreateColorsFromBase(theme, viewXY.m_listConstantLineSeries.Count, baseColor).ToTypedArray();
+                    }
+                    for (int i = 0; i < viewXY.m_listConstantLineSeries.Count; i++)
+                    {
+                        // Constant lines take the generated colour mixed toward black by
+                        // GradientStrength.
+                        ChartTools.AssignColor(ref viewXY.m_listConstantLineSeries[i].m_lineStyle.m_colorRD, colors[i].MixWith(ColorRD.Black, gradientStrength), ref viewXY.m_listConstantLineSeries[i].m_lineStyle.m_colorUI);
+                    }
+                }
+                // Cursors always take CreateCursorColors, whatever UsePalette and MultiColorAxis
+                // say.
+                if (viewXY.m_listCursors != null)
+                {
+                    colors = CreateCursorColors(theme, viewXY.m_listCursors.Count).ToTypedArray();
+                    for (int i = 0; i < viewXY.m_listCursors.Count; i++)
+                    {
+                        ChartTools.AssignColor(ref viewXY.m_listCursors[i].m_lineStyle.m_colorRD, colors[i], ref viewXY.m_listCursors[i].m_lineStyle.m_colorUI);
+                    }
+                }
+                // With MultiColorSeries, chart event markers take cursor colours for both symbol
+                // and label. Otherwise every symbol takes MarkerSingleColor and every label the
+                // axis label colour, which may be forced white. AssignColorUI is given a
+                // System.Drawing Color, hence the casts.
+                if (viewXY.m_listChartEventMarkers != null)
+                {
+                    if (theme.MultiColorSeries)
+                    {
+                        colors = CreateCursorColors(theme, viewXY.m_listChartEventMarkers.Count).ToTypedArray();
+                        for (int i = 0; i < viewXY.m_listChartEventMarkers.Count; i++)
+                        {
+                            ChartTools.AssignColorUI(ref viewXY.m_listChartEventMarkers[i].m_symbol.m_color1UI, (Color)colors[i], ref viewXY.m_listChartEventMarkers[i].m_symbol.m_color1RD);
+                            ChartTools.AssignColorUI(ref viewXY.m_listChartEventMarkers[i].m_label.m_colorUI, (Color)colors[i], ref viewXY.m_listChartEventMarkers[i].m_label.m_colorRD);
+                        }
+                    }
+                    else
+                    {
+                        for (int i = 0; i < viewXY.m_listChartEventMarkers.Count; i++)
+                        {
+                            ChartTools.AssignColorUI(ref viewXY.m_listChartEventMarkers[i].m_symbol.m_color1UI, (Color)markerSingleColor, ref viewXY.m_listChartEventMarkers[i].m_symbol.m_color1RD);
+                            ChartTools.AssignColorUI(ref viewXY.m_listChartEventMarkers[i].m_label.m_colorUI, (Color)axisLabelColor, ref viewXY.m_listChartEventMarkers[i].m_label.m_colorRD);
+                        }
+                    }
+                }
+                if (viewXY.m_listLegendBoxes != null)
+                {
+                    for (int i = 0; i < viewXY.m_listLegendBoxes.Count; i++)
+                    {
+                        // Null entries in the legend list are skipped so they do not stop the rest
+                        // of the theme.
+                        if (viewXY.m_listLegendBoxes[i] != null)
+                        {
+                            ChartTools.AssignColorUI(ref viewXY.m_listLegendBoxes[i].m_fill.m_colorUI, legendFillColor.ToColor(), ref viewXY.m_listLegendBoxes[i].m_fill.m_colorRD);
+                            ChartTools.AssignColorUI(ref viewXY.m_listLegendBoxes[i].m_fill.m_colorGradientUI, legendFillGradientColor.ToColor(), ref viewXY.m_listLegendBoxes[i].m_fill.m_colorGradientRD);
+                            ChartTools.AssignColorUI(ref viewXY.m_listLegendBoxes[i].m_colorBorderUI, legendBorderColor.ToColor(), ref viewXY.m_listLegendBoxes[i].m_colorBorderRD);
+                            ChartTools.AssignColorUI(ref viewXY.m_listLegendBoxes[i].m_colorCategoryUI, legendCategoryColor.ToColor(), ref viewXY.m_listLegendBoxes[i].m_colorCategoryRD);
+                            ChartTools.AssignColorUI(ref viewXY.m_listLegendBoxes[i].m_colorSeriesTitleUI, legendTextColor.ToColor(), ref viewXY.m_listLegendBoxes[i].m_colorSeriesTitleRD);
+                            ChartTools.AssignColorUI(ref viewXY.m_listLegendBoxes[i].m_colorCheckBoxUI, legendCheckBoxColor.ToColor(), ref viewXY.m_listLegendBoxes[i].m_colorCheckBoxRD);
+                            ChartTools.AssignColorUI(ref viewXY.m_listLegendBoxes[i].m_colorCheckMarkUI, legendCheckMarkColor.ToColor(), ref viewXY.m_listLegendBoxes[i].m_colorCheckMarkRD);
+                            ChartTools.AssignColorUI(ref viewXY.m_listLegendBoxes[i].m_shadow.m_colorUI, legendShadowColor.ToColor(), ref viewXY.m_listLegendBoxes[i].m_shadow.m_colorRD);
+                            ChartTools.AssignColorUI(ref viewXY.m_listLegendBoxes[i].m_colorSeriesValueUI, legendSeriesValueColor.ToColor(), ref viewXY.m_listLegendBoxes[i].m_colorSeriesValueRD);
+                            ChartTools.AssignColorUI(ref viewXY.m_listLegendBoxes[i].m_colorUnitsUI, legendUnitsColor.ToColor(), ref viewXY.m_listLegendBoxes[i].m_colorUnitsRD);
+                        }
+                    }
+                }
+                if (viewXY.m_dataCursor != null && viewXY.m_dataCursor.m_results != null)
+                {
+                    viewXY.m_dataCursor.m_results.SetTextColor(theme.DataCursorResultTableTextColor);
+                }
+            }
+            if (m_view3D != null)
+            {
+                View3D view3D = m_view3D;
+                List<Axis3DBase> axes = view3D.GetAxes();
+                if (theme.UsePalette)
+                {
+                    colors = CreatePaletteColors(theme, axes.Count).ToTypedArray();
+                }
+                else
+                {
+                    colors = CreateColorsFromBase(theme, axes.Count, baseColor).ToTypedArray();
+                }
+                for (int i = 0; i < axes.Count; i++)
+                {
+                    ColorRD lineColor = axisColor;
+                    ColorRD labelColor = axisTitleColor;
+                    ColorRD tickColor = axisColor;
+                    // 3D axes follow the same multi-colour rules as the XY axes. The drag nib
+                    // takes the place of the scale nib and is the line colour mixed 30.0 toward
+                    // white.
+                    if (theme.MultiColorAxis)
+                    {
+                        lineColor = colors[i].MixWith(zoomRectColor, 50.0);
+                        if (!theme.ForceLabelsWhite)
+                        {
+                            labelColor = lineColor;
+                        }
+                        tickColor = labelColor.MixWith(lineColor, 50.0);
+                    }
+                    ChartTools.AssignColorUI(ref axes[i].m_axisColorUI, lineColor.ToColor(), ref axes[i].m_axisColorRD);
+                    ChartTools.AssignColorUI(ref axes[i].m_title.m_colorUI, lineColor.ToColor(), ref axes[i].m_title.m_colorRD);
+                    ChartTools.AssignColorUI(ref axes[i].m_majorTickStyle.m_colorUI, WithAlpha((Color)tickColor, majorTickAlpha), ref axes[i].m_majorTickStyle.m_colorRD);
+                    ChartTools.AssignColorUI(ref axes[i].m_minorTickStyle.m_colorUI, WithAlpha((Color)tickColor, minorTickAlpha), ref axes[i].m_minorTickStyle.m_colorRD);
+                    ChartTools.AssignColorUI(ref axes[i].m_labelsFontColorUI, labelColor.ToColor(), ref axes[i].m_labelsFontColorRD);
+                    ChartTools.AssignColorUI(ref axes[i].m_axisDragNib.m_colorUI, lineColor.MixWith(ColorRD.White, 30.0).ToColor(), ref axes[i].m_axisDragNib.m_colorRD);
+                    ChartTools.AssignColorUI(ref axes[i].m_majorGrid.m_colorUI, WithAlpha((Color)tickColor, majorGridAlpha), ref axes[i].m_majorGrid.m_colorRD);
+                    ChartTools.AssignColorUI(ref axes[i].m_minorGrid.m_colorUI, WithAlpha((Color)tickColor, minorGridAlpha), ref axes[i].m_minorGrid.m_colorRD);
+                }
+                // The back wall's current specular power is passed through unchanged. The other
+                // wall material colours and the grid strips come from the theme.
+                ApplyWallColoring(view3D, theme.View3DWallsColoring.Ambient, theme.View3DWallsColoring.Diffuse, theme.View3DWallsColoring.Emissive, theme.View3DWallsColoring.Specular, view3D.m_wallBack.m_material.m_materialRD.SpecularPower, theme.View3DWallsColoring.GridStrip1, theme.View3DWallsColoring.GridStrip2);
+                List<SeriesBase3D> all3DSeries = view3D.GetAll3DSeries();
+                if (theme.UsePalette)
+                {
+                    colors = CreatePaletteColors(theme, all3DSeries.Count).ToTypedArray();
+                }
+                else
+                {
+                    colors = CreateColorsFromBase(theme, all3DSeries.Count, baseColor).ToTypedArray();
+                }
+                // Bar and point-line series read the same colour array through separate counters,
+                // so each kind starts at colors[0]. For series ordered bar, line, bar, surface,
+                // the bars take colors[0] and colors[1], the line takes colors[0] and the surface
+                // takes none. The array is sized by the count of all 3D series, so neither counter
+                // can run past its end.
+                int barIndex = 0;
+                int lineIndex = 0;
+                for (int i = 0; i < all3DSeries.Count; i++)
+                {
+                    if (all3DSeries[i] is BarSeries3D)
+                    {
+                        ChartTools.AssignColorUI(ref (all3DSeries[i] as BarSeries3D).m_material.m_diffuseColorUI, (Color)colors[barIndex], ref (all3DSeries[i] as BarSeries3D).m_material.m_materialRD.DiffuseColor);
+                        barIndex++;
+                        // A series is coloured by the first type test it matches and skips the
+                        // remaining tests.
+                        continue;
+                    }
+                    if (all3DSeries[i] is PointLineSeries3D)
+                    {
+                        ChartTools.AssignColor(ref (all3DSeries[i] as PointLineSeries3D).m_lineStyle.m_colorRD, colors[lineIndex], ref (all3DSeries[i] as PointLineSeries3D).m_lineStyle.m_colorUI);
+                        ChartTools.AssignColorUI(ref (all3DSeries[i] as PointLineSeries3D).m_material.m_diffuseColorUI, (Color)colors[lineIndex], ref (all3DSeries[i] as PointLineSeries3D).m_material.m_materialRD.DiffuseColor);
+                        lineIndex++;
+                        continue;
+                    }
+                    // Surface and waterfall series receive only a palette copy and use no entry of
+                    // colors.
+                    if (all3DSeries[i] is SurfaceGridSeries3D)
+                    {
+                        ValueRangePalette palette = new ValueRangePalette();
+                        palette.m_listSteps.Clear();
+                        palette.m_dMinValue = theme.CustomPalette.m_dMinValue;
+                        for (int s = 0; s < theme.CustomPalette.m_listSteps.Count; s++)
+                        {
+                            palette.m_listSteps.Add(ClonePaletteStep(theme.CustomPalette.m_listSteps[s]));
+                        }
+                        (all3DSeries[i] as SurfaceGridSeries3D).m_palette = palette;
+                        continue;
+                    }
+                    if (all3DSeries[i] is SurfaceMeshSeries3D)
+                    {
+                        ValueRangePalette palette = new ValueRangePalette();
+                        palette.m_listSteps.Clear();
+                        palette.m_dMinValue = theme.CustomPalette.m_dMinValue;
+                        for (int s = 0; s < theme.CustomPalette.m_listSteps.Count; s++)
+                        {
+                            palette.m_listSteps.Add(ClonePaletteStep(theme.CustomPalette.m_listSteps[s]));
+                        }
+                        (all3DSeries[i] as SurfaceMeshSeries3D).m_palette = palette;
+                        continue;
+                    }
+                    if (all3DSeries[i] is WaterfallSeries3D)
+                    {
+                        ValueRangePalette palette = new ValueRangePalette();
+                        palette.m_listSteps.Clear();
+                        palette.m_dMinValue = theme.CustomPalette.m_dMinValue;
+                        for (int s = 0; s < theme.CustomPalette.m_listSteps.Count; s++)
+                        {
+                            palette.m_listSteps.Add(ClonePaletteStep(theme.CustomPalette.m_listSteps[s]));
+                        }
+                        (all3DSeries[i] as WaterfallSeries3D).m_palette = palette;
+                    }
+                }
+                List<Polygon3D> polygons = view3D.Polygons;
+                if (theme.UsePalette)
+                {
+                    colors = CreatePaletteColors(theme, polygons.Count).ToTypedArray();
+                }
+                else
+                {
+                    colors = CreateColorsFromBase(theme, polygons.Count, baseColor).ToTypedArray();
+                }
+                for (int i = 0; i < polygons.Count; i++)
+                {
+                    // 3D polygons, and the rectangles below, carry the theme alpha level in their
+                    // diffuse colour.
+                    ChartTools.AssignColor(ref polygons[i].m_material.m_materialRD.DiffuseColor, (ColorRD)WithAlpha((Color)colors[i], alphaLevel), ref polygons[i].m_material.m_diffuseColorUI);
+                }
+                List<Rectangle3D> rectangles = view3D.Rectangles;
+                if (theme.UsePalette)
+                {
+                    colors = CreatePaletteColors(theme, rectangles.Count).ToTypedArray();
+                }
+                else
+                {
+                    colors = CreateColorsFromBase(theme, rectangles.Count, baseColor).ToTypedArray();
+                }
+                for (int i = 0; i < rectangles.Count; i++)
+                {
+                    ChartTools.AssignColor(ref rectangles[i].m_rectangleFill.m_material.m_materialRD.DiffuseColor, (ColorRD)WithAlpha((Color)colors[i], alphaLevel), ref rectangles[i].m_rectangleFill.m_material.m_diffuseColorUI);
+                }
+                List<Annotation3D> listAnnotations = view3D.m_listAnnotations;
+                for (int i = 0; i < listAnnotations.Count; i++)
+                {
+                    ChartTools.AssignColor(ref listAnnotations[i].m_lineStyleBorder.m_colorRD, annotationBorderColor, ref listAnnotations[i].m_lineStyleBorder.m_colorUI);
+                    ChartTools.AssignColor(ref listAnnotations[i].m_lineStyleArrow.m_colorRD, annotationArrowColor, ref listAnnotations[i].m_lineStyleArrow.m_colorUI);
+                    ChartTools.AssignColor(ref listAnnotations[i].m_fill.m_colorRD, annotationFillColor, ref listAnnotations[i].m_fill.m_colorUI);
+                    ChartTools.AssignColor(ref listAnnotations[i].m_fill.m_colorGradientRD, annotationFillGradientColor, ref listAnnotations[i].m_fill.m_colorGradientUI);
+                    ChartTools.AssignColor(ref listAnnotations[i].m_textStyle.m_colorRD, annotationTextColor, ref listAnnotations[i].m_textStyle.m_colorUI);
+                }
+                ChartTools.AssignColor(ref view3D.m_legendBox3D.m_fill.m_colorRD, legendFillColor, ref view3D.m_legendBox3D.m_fill.m_colorUI);
+                ChartTools.AssignColor(ref view3D.m_legendBox3D.m_fill.m_colorGradientRD, legendFillGradientColor, ref view3D.m_legendBox3D.m_fill.m_colorGradientUI);
+                ChartTools.AssignColor(ref view3D.m_legendBox3D.m_colorBorderRD, legendBorderColor, ref view3D.m_legendBox3D.m_colorBorderUI);
+                ChartTools.AssignColor(ref view3D.m_legendBox3D.m_colorCategoryRD, legendCategoryColor, ref view3D.m_legendBox3D.m_colorCategoryUI);
+                ChartTools.AssignColor(ref view3D.m_legendBox3D.m_colorSeriesTitleRD, legendTextColor, ref view3D.m_legendBox3D.m_colorSeriesTitleUI);
+                ChartTools.AssignColor(ref view3D.m_legendBox3D.m_colorCheckBoxRD, legendCheckBoxColor, ref view3D.m_legendBox3D.m_colorCheckBoxUI);
+                ChartTools.AssignColor(ref view3D.m_legendBox3D.m_colorCheckMarkRD, legendCheckMarkColor, ref view3D.m_legendBox3D.m_colorCheckMarkUI);
+                ChartTools.AssignColor(ref view3D.m_legendBox3D.m_shadow.m_colorRD, legendShadowColor, ref view3D.m_legendBox3D.m_shadow.m_colorUI);
+                ChartTools.AssignColor(ref view3D.m_legendBox3D.m_colorSeriesValueRD, legendSeriesValueColor, ref view3D.m_legendBox3D.m_colorSeriesValueUI);
+                ChartTools.AssignColor(ref view3D.m_legendBox3D.m_colorUnitsRD, legendUnitsColor, ref view3D.m_legendBox3D.m_colorUnitsUI);
+            }
+            if (m_viewPolar != null)
+            {
+                ViewPolar viewPolar = m_viewPolar;
+                if (viewPolar.m_fillGraph != null)
+                {
+                    ChartTools.AssignColor(ref viewPolar.m_fillGraph.m_colorRD, graphBackgroundColor, ref viewPolar.m_fillGraph.m_colorUI);
+                    ChartTools.AssignColor(ref viewPolar.m_fillGraph.m_colorGradientRD, graphBackgroundGradientColor, ref viewPolar.m_fillGraph.m_colorGradientUI);
+                }
+                ZoomPanOptionsRound zoomOptions = viewPolar.GetZoomPanOptions();
+                if (zoomOptions != null)
+                {
+                    if (zoomOptions.m_zoomRectLine != null)
+                    {
+                        ChartTools.AssignColor(ref zoomOptions.m_zoomRectLine.m_colorRD, zoomRectLineColor, ref zoomOptions.m_zoomRectLine.m_colorUI);
+                    }
+                    if (zoomOptions.m_zoomRectFill != null)
+                    {
+                        ChartTools.AssignColor(ref zoomOptions.m_zoomRectFill.m_colorRD, zoomRectFillColor, ref zoomOptions.m_zoomRectFill.m_colorUI);
+                    }
+                    if (zoomOptions.m_zoomOutRectLine != null)
+                    {
+                        ChartTools.AssignColor(ref zoomOptions.m_zoomOutRectLine.m_colorRD, zoomOutRectLineColor, ref zoomOptions.m_zoomOutRectLine.m_colorUI);
+                    }
+                    if (zoomOptions.m_zoomOutRectFill != null)
+                    {
+                        ChartTools.AssignColor(ref zoomOptions.m_zoomOutRectFill.m_colorRD, zoomOutRectFillColor, ref zoomOptions.m_zoomOutRectFill.m_colorUI);
+                    }
+                }
+                // Area and line series each get their own array, so both lists start at the first
+                // generated colour.
+                List<AreaSeriesPolar> listAreaSeriesPolar = viewPolar.m_listAreaSeriesPolar;
+                List<PointLineSeriesPolar> listPolarLineSeries = viewPolar.m_listPolarLineSeries;
+                if (theme.UsePalette)
+                {
+                    colors = CreatePaletteColors(theme, listAreaSeriesPolar.Count).ToTypedArray();
+                }
+                else
+                {
+                    colors = CreateColorsFromBase(theme, listAreaSeriesPolar.Count, baseColor).ToTypedArray();
+                }
+                for (int i = 0; i < listAreaSeriesPolar.Count; i++)
+                {
+                    ValueRangePalette palette = new ValueRangePalette();
+                    palette.m_listSteps.Clear();
+                    palette.m_dMinValue = theme.CustomPalette.m_dMinValue;
+                    for (int s = 0; s < theme.CustomPalette.m_listSteps.Count; s++)
+                    {
+                        palette.m_listSteps.Add(ClonePaletteStep(theme.CustomPalette.m_listSteps[s]));
+                    }
+                    listAreaSeriesPolar[i].m_palette = palette;
+                    // The area fill uses the theme alpha level. The outline is the same colour
+                    // mixed toward white.
+                    ChartTools.AssignColor(ref listAreaSeriesPolar[i].m_fillColorRD, (ColorRD)WithAlpha((Color)colors[i], alphaLevel), ref listAreaSeriesPolar[i].m_fillColorUI);
+                    ChartTools.AssignColor(ref listAreaSeriesPolar[i].m_lineStyle.m_colorRD, colors[i].MixWith(ColorRD.White, gradientStrength), ref listAreaSeriesPolar[i].m_lineStyle.m_colorUI);
+                }
+                if (theme.UsePalette)
+                {
+                    colors = CreatePaletteColors(theme, listPolarLineSeries.Count).ToTypedArray();
+                }
+                else
+                {
+                    colors = CreateColorsFromBase(theme, listPolarLineSeries.Count, baseColor).ToTypedArray();
+                }
+                for (int i = 0; i < listPolarLineSeries.Count; i++)
+                {
+                    ChartTools.AssignColor(ref listPolarLineSeries[i].m_lineStyle.m_colorRD, colors[i], ref listPolarLineSeries[i].m_lineStyle.m_colorUI);
+                    ChartTools.AssignColor(ref listPolarLineSeries[i].m_pointStyle.m_color1RD, colors[i].MixWith(ColorRD.White, gradientStrength), ref listPolarLineSeries[i].m_pointStyle.m_color1UI);
+                    ValueRangePalette palette = new ValueRangePalette();
+                    palette.m_listSteps.Clear();
+                    palette.m_dMinValue = theme.CustomPalette.MinValue;
+                    for (int s = 0; s < theme.CustomPalette.Steps.Count; s++)
+                    {
+                        palette.m_listSteps.Add(ClonePaletteStep(theme.CustomPalette.m_listSteps[s]));
+                    }
+                    listPolarLineSeries[i].m_palette = palette;
+                }
+                List<PolarEventMarker> listEventMarkers = viewPolar.m_listEventMarkers;
+                if (theme.UsePalette)
+                {
+                    colors = CreatePaletteColors(theme, listEventMarkers.Count).ToTypedArray();
+                }
+                else
+                {
+                    colors = CreateColorsFromBase(theme, listEventMarkers.Count, baseColor).ToTypedArray();
+                }
+                // The generated array is read only when MultiColorSeries is set. Otherwise every
+                // symbol takes MarkerSingleColor.
+                for (int i = 0; i < listEventMarkers.Count; i++)
+                {
+                    if (theme.MultiColorSeries)
+                    {
+                        ChartTools.AssignColor(ref listEventMarkers[i].m_symbol.m_color1RD, colors[i], ref listEventMarkers[i].m_symbol.m_color1UI);
+                    }
+                    else
+                    {
+                        ChartTools.AssignColor(ref listEventMarkers[i].m_symbol.m_color1RD, markerSingleColor, ref listEventMarkers[i].m_symbol.m_color1UI);
+                    }
+                }
+                List<Sector> listSectors = viewPolar.m_listSectors;
+                if (theme.UsePalette)
+                {
+                    colors = CreatePaletteColors(theme, listSectors.Count).ToTypedArray();
+                }
+                else
+                {
+                    colors = CreateColorsFromBase(theme, listSectors.Count, baseColor).ToTypedArray();
+                }
+                // Sector fills always carry the theme alpha level. The colour comes from the
+                // generated colour or from SectorSingleColor.
+                for (int i = 0; i < listSectors.Count; i++)
+                {
+                    if (theme.MultiColorSeries)
+                    {
+                        ChartTools.AssignColor(ref listSectors[i].m_fill.m_colorRD, (ColorRD)WithAlpha((Color)colors[i], alphaLevel), ref listSectors[i].m_fill.m_colorUI);
+                    }
+                    else
+                    {
+                        ChartTools.AssignColor(ref listSectors[i].m_fill.m_colorRD, (ColorRD)WithAlpha((Color)sectorSingleColor, alphaLevel), ref listSectors[i].m_fill.m_colorUI);
+                    }
+                }
+                for (int i = 0; i < viewPolar.m_listAnnotations.Count; i++)
+                {
+                    ChartTools.AssignColor(ref viewPolar.m_listAnnotations[i].m_lineStyleBorder.m_colorRD, annotationBorderColor, ref viewPolar.m_listAnnotations[i].m_lineStyleBorder.m_colorUI);
+                    ChartTools.AssignColor(ref viewPolar.m_listAnnotations[i].m_lineStyleArrow.m_colorRD, annotationArrowColor, ref viewPolar.m_listAnnotations[i].m_lineStyleArrow.m_colorUI);
+                    ChartTools.AssignColor(ref viewPolar.m_listAnnotations[i].m_fill.m_colorRD, annotationFillColor, ref viewPolar.m_listAnnotations[i].m_fill.m_colorUI);
+                    ChartTools.AssignColor(ref viewPolar.m_listAnnotations[i].m_fill.m_colorGradientRD, annotationFillGradientColor, ref viewPolar.m_listAnnotations[i].m_fill.m_colorGradientUI);
+                    ChartTools.AssignColor(ref viewPolar.m_listAnnotations[i].m_textStyle.m_colorRD, annotationTextColor, ref viewPolar.m_listAnnotations[i].m_textStyle.m_colorUI);
+                }
+                if (theme.UsePalette)
+                {
+                    colors = CreatePaletteColors(theme, viewPolar.Axes.Count).ToTypedArray();
+                }
+                else
+                {
+                    colors = CreateColorsFromBase(theme, viewPolar.Axes.Count, baseColor).ToTypedArray();
+                }
+                // The loop is bounded by colors.Length, not viewPolar.Axes.Count. It reaches every
+                // axis without overrunning only while the generator returns exactly one colour per
+                // axis.
+                for (int i = 0; i < colors.Length; i++)
+                {
+                    ColorRD lineColor = axisColor;
+                    ColorRD labelColor = axisTitleColor;
+                    ColorRD tickColor = axisColor;
+                    if (theme.MultiColorAxis)
+                    {
+                        lineColor = colors[i].MixWith(zoomRectColor, 50.0);
+                        if (!theme.ForceLabelsWhite)
+                        {
+                            labelColor = lineColor;
+                        }
+                        tickColor = labelColor.MixWith(lineColor, 50.0);
+                    }
+                    ChartTools.AssignColor(ref viewPolar.Axes[i].m_axisColorRD, lineColor, ref viewPolar.Axes[i].m_axisColorUI);
+                    ChartTools.AssignColor(ref viewPolar.Axes[i].m_units.m_colorRD, lineColor, ref viewPolar.Axes[i].m_units.m_colorUI);
+                    // The angular grid uses the major grid alpha, and the angular, major and minor
+                    // grid labels all take the axis label colour.
+                    ChartTools.AssignColor(ref viewPolar.Axes[i].m_gridOptionsAngular.m_colorRD, (ColorRD)WithAlpha((Color)tickColor, majorGridAlpha), ref viewPolar.Axes[i].m_gridOptionsAngular.m_colorUI);
+                    ChartTools.AssignColor(ref viewPolar.Axes[i].m_gridOptionsAngular.m_colLabelColorRD, labelColor, ref viewPolar.Axes[i].m_gridOptionsAngular.m_colLabelColorUI);
+                    ChartTools.AssignColor(ref viewPolar.Axes[i].m_title.m_colorRD, lineColor, ref viewPolar.Axes[i].m_title.m_colorUI);
+                    ChartTools.AssignColor(ref viewPolar.Axes[i].m_scaleNib.m_colorRD, lineColor.MixWith(ColorRD.White, 30.0), ref viewPolar.Axes[i].m_scaleNib.m_colorUI);
+                    ChartTools.AssignColor(ref viewPolar.Axes[i].m_majorGrid.m_colLabelColorRD, labelColor, ref viewPolar.Axes[i].m_majorGrid.m_colLabelColorUI);
+                    ChartTools.AssignColor(ref viewPolar.Axes[i].m_minorGrid.m_colLabelColorRD, labelColor, ref viewPolar.Axes[i].m_minorGrid.m_colLabelColorUI);
+                    ChartTools.AssignColor(ref viewPolar.Axes[i].m_majorTickStyle.m_colorRD, (ColorRD)WithAlpha((Color)tickColor, majorTickAlpha), ref viewPolar.Axes[i].m_majorTickStyle.m_colorUI);
+                    ChartTools.AssignColor(ref viewPolar.Axes[i].m_minorTickStyle.m_colorRD, (ColorRD)WithAlpha((Color)tickColor, minorTickAlpha), ref viewPolar.Axes[i].m_minorTickStyle.m_colorUI);
+                    ChartTools.AssignColor(ref viewPolar.Axes[i].m_majorGrid.m_colorRD, (ColorRD)WithAlpha((Color)tickColor, majorGridAlpha), ref viewPolar.Axes[i].m_majorGrid.m_colorUI);
+                    ChartTools.AssignColor(ref viewPolar.Axes[i].m_minorGrid.m_colorRD, (ColorRD)WithAlpha((Color)tickColor, minorGridAlpha), ref viewPolar.Axes[i].m_minorGrid.m_colorUI);
+                }
+                if (viewPolar.m_legendBox != null)
+                {
+                    ChartTools.AssignColor(ref viewPolar.m_legendBox.m_fill.m_colorRD, legendFillColor, ref viewPolar.m_legendBox.m_fill.m_colorUI);
+                    ChartTools.AssignColor(ref viewPolar.m_legendBox.m_fill.m_colorGradientRD, legendFillGradientColor, ref viewPolar.m_legendBox.m_fill.m_colorGradientUI);
+                    ChartTools.AssignColor(ref viewPolar.m_legendBox.m_colorBorderRD, legendBorderColor, ref viewPolar.m_legendBox.m_colorBorderUI);
+                    ChartTools.AssignColor(ref viewPolar.m_legendBox.m_colorCategoryRD, legendCategoryColor, ref viewPolar.m_legendBox.m_colorCategoryUI);
+                    ChartTools.AssignColor(ref viewPolar.m_legendBox.m_colorSeriesTitleRD, legendTextColor, ref viewPolar.m_legendBox.m_colorSeriesTitleUI);
+                    ChartTools.AssignColor(ref viewPolar.m_legendBox.m_colorCheckBoxRD, legendCheckBoxColor, ref viewPolar.m_legendBox.m_colorCheckBoxUI);
+                    ChartTools.AssignColor(ref viewPolar.m_legendBox.m_colorCheckMarkRD, legendCheckMarkColor, ref viewPolar.m_legendBox.m_colorCheckMarkUI);
+                    ChartTools.AssignColor(ref viewPolar.m_legendBox.m_shadow.m_colorRD, legendShadowColor, ref viewPolar.m_legendBox.m_shadow.m_colorUI);
+                    ChartTools.AssignColor(ref viewPolar.m_legendBox.m_colorSeriesValueRD, legendSeriesValueColor, ref viewPolar.m_legendBox.m_colorSeriesValueUI);
+                    ChartTools.AssignColor(ref viewPolar.m_legendBox.m_colorUnitsRD, legendUnitsColor, ref viewPolar.m_legendBox.m_colorUnitsUI);
+                }
+            }
+            if (m_viewSmith != null)
+            {
+                ViewSmith viewSmith = m_viewSmith;
+                if (viewSmith.m_fillGraph != null)
+                {
+                    ChartTools.AssignColor(ref viewSmith.m_fillGraph.m_colorRD, graphBackgroundColor, ref viewSmith.m_fillGraph.m_colorUI);
+                    ChartTools.AssignColor(ref viewSmith.m_fillGraph.m_colorGradientRD, graphBackgroundGradientColor, ref viewSmith.m_fillGraph.m_colorGradientUI);
+                }
+                ZoomPanOptionsRound zoomOptions = viewSmith.GetZoomPanOptions();
+                if (zoomOptions != null)
+                {
+                    if (zoomOptions.m_zoomRectLine != null)
+                    {
+                        ChartTools.AssignColor(ref zoomOptions.m_zoomRectLine.m_colorRD, zoomRectLineColor, ref zoomOptions.m_zoomRectLine.m_colorUI);
+                    }
+                    if (zoomOptions.m_zoomRectFill != null)
+                    {
+                        ChartTools.AssignColor(ref zoomOptions.m_zoomRectFill.m_colorRD, zoomRectFillColor, ref zoomOptions.m_zoomRectFill.m_colorUI);
+                    }
+                    if (zoomOptions.m_zoomOutRectLine != null)
+                    {
+                        ChartTools.AssignColor(ref zoomOptions.m_zoomOutRectLine.m_colorRD, zoomOutRectLineColor, ref zoomOptions.m_zoomOutRectLine.m_colorUI);
+                    }
+                    if (zoomOptions.m_zoomOutRectFill != null)
+                    {
+                        ChartTools.AssignColor(ref zoomOptions.m_zoomOutRectFill.m_colorRD, zoomOutRectFillColor, ref zoomOptions.m_zoomOutRectFill.m_colorUI);
+                    }
+                }
+                for (int i = 0; i < viewSmith.m_listAnnotations.Count; i++)
+                {
+                    ChartTools.AssignColor(ref viewSmith.m_listAnnotations[i].m_lineStyleBorder.m_colorRD, annotationBorderColor, ref viewSmith.m_listAnnotations[i].m_lineStyleBorder.m_colorUI);
+                    ChartTools.AssignColor(ref viewSmith.m_listAnnotations[i].m_lineStyleArrow.m_colorRD, annotationArrowColor, ref viewSmith.m_listAnnotations[i].m_lineStyleArrow.m_colorUI);
+                    ChartTools.AssignColor(ref viewSmith.m_listAnnotations[i].m_fill.m_colorRD, annotationFillColor, ref viewSmith.m_listAnnotations[i].m_fill.m_colorUI);
+                    ChartTools.AssignColor(ref viewSmith.m_listAnnotations[i].m_fill.m_colorGradientRD, annotationFillGradientColor, ref viewSmith.m_listAnnotations[i].m_fill.m_colorGradientUI);
+                    ChartTools.AssignColor(ref viewSmith.m_listAnnotations[i].m_textStyle.m_colorRD, annotationTextColor, ref viewSmith.m_listAnnotations[i].m_textStyle.m_colorUI);
+                }
+                List<RoundItemBase> list = viewSmith.GetItems();
+                if (theme.UsePalette)
+                {
+                    colors = CreatePaletteColors(theme, list.Count).ToTypedArray();
+                }
+                else
+                {
+                    colors = CreateColorsFromBase(theme, list.Count, baseColor).ToTypedArray();
+                }
+                // Colours are indexed by position in the full item list, so items that are not
+                // SeriesBaseRound still use up a slot. With items [non-series item, series], the
+                // series takes colors[1].
+                for (int i = 0; i < list.Count; i++)
+                {
+                    if (list[i] is SeriesBaseRound seriesBaseRound)
+                    {
+                        ChartTools.AssignColor(ref seriesBaseRound.m_lineStyle.m_colorRD, colors[i], ref seriesBaseRound.m_lineStyle.m_colorUI);
+                        ChartTools.AssignColor(ref seriesBaseRound.m_pointStyle.m_color1RD, colors[i].MixWith(ColorRD.White, 20.0), ref seriesBaseRound.m_pointStyle.m_color1UI);
+                    }
+                }
+                List<SmithEventMarker> smithEventMarkers = viewSmith.m_listEventMarkers;
+                if (theme.UsePalette)
+                {
+                    colors = CreatePaletteColors(theme, smithEventMarkers.Count).ToTypedArray();
+                }
+                else
+                {
+                    colors = CreateColorsFromBase(theme, smithEventMarkers.Count, baseColor).ToTypedArray();
+                }
+                for (int i = 0; i < smithEventMarkers.Count; i++)
+                {
+                    ChartTools.AssignColor(ref smithEventMarkers[i].m_symbol.m_color1RD, colors[i], ref smithEventMarkers[i].m_symbol.m_color1UI);
+                }
+                // The Smith view has a single axis, so one colour is generated and only colors[0]
+                // is read.
+                if (theme.UsePalette)
+                {
+                    colors = CreatePaletteColors(theme, 1).ToTypedArray();
+                }
+                else
+                {
+                    colors = CreateColorsFromBase(theme, 1, baseColor).ToTypedArray();
+                }
+                ColorRD lineColor = axisColor;
+                ColorRD labelColor = axisTitleColor;
+                ColorRD tickColor = axisColor;
+                if (theme.MultiColorAxis)
+                {
+                    lineColor = colors[0].MixWith(zoomRectColor, 50.0);
+                    if (!theme.ForceLabelsWhite)
+                    {
+                        labelColor = lineColor;
+                    }
+                    tickColor = labelColor.MixWith(lineColor, 50.0);
+                }
+                // Real, imaginary and angular grids all use the major grid alpha. The angular
+                // ticks use the major tick alpha.
+                ChartTools.AssignColor(ref viewSmith.m_Axis.m_GridOptionsReal.m_colorRD, (ColorRD)WithAlpha((Color)tickColor, majorGridAlpha), ref viewSmith.m_Axis.m_GridOptionsReal.m_colorUI);
+                ChartTools.AssignColor(ref viewSmith.m_Axis.m_gridOptionsAngular.m_colorRD, (ColorRD)WithAlpha((Color)tickColor, majorGridAlpha), ref viewSmith.m_Axis.m_gridOptionsAngular.m_colorUI);
+                ChartTools.AssignColor(ref viewSmith.m_Axis.m_gridOptionsAngular.m_colLabelColorRD, labelColor, ref viewSmith.m_Axis.m_gridOptionsAngular.m_colLabelColorUI);
+                ChartTools.AssignColor(ref viewSmith.m_Axis.m_AngularTickStyle.m_colorRD, (ColorRD)WithAlpha((Color)tickColor, majorTickAlpha), ref viewSmith.m_Axis.m_AngularTickStyle.m_colorUI);
+                ChartTools.AssignColor(ref viewSmith.m_Axis.m_GridOptionsReal.m_colLabelColorRD, labelColor, ref viewSmith.m_Axis.m_GridOptionsReal.m_colLabelColorUI);
+                ChartTools.AssignColor(ref viewSmith.m_Axis.m_GridOptionsImg.m_colLabelColorRD, labelColor, ref viewSmith.m_Axis.m_GridOptionsImg.m_colLabelColorUI);
+                ChartTools.AssignColor(ref viewSmith.m_Axis.m_GridOptionsImg.m_colorRD, (ColorRD)WithAlpha((Color)tickColor, majorGridAlpha), ref viewSmith.m_Axis.m_GridOptionsImg.m_colorUI);
+                ChartTools.AssignColor(ref viewSmith.m_Axis.m_axisColorRD, lineColor, ref viewSmith.m_Axis.m_axisColorUI);
+                ChartTools.AssignColor(ref viewSmith.m_Axis.m_units.m_colorRD, lineColor, ref viewSmith.m_Axis.m_units.m_colorUI);
+                if (viewSmith.m_legendBox != null)
+                {
+                    ChartTools.AssignColor(ref viewSmith.m_legendBox.m_fill.m_colorRD, legendFillColor, ref viewSmith.m_legendBox.m_fill.m_colorUI);
+                    ChartTools.AssignColor(ref viewSmith.m_legendBox.m_fill.m_colorGradientRD, legendFillGradientColor, ref viewSmith.m_legendBox.m_fill.m_colorGradientUI);
+                    ChartTools.AssignColor(ref viewSmith.m_legendBox.m_colorBorderRD, legendBorderColor, ref viewSmith.m_legendBox.m_colorBorderUI);
+                    ChartTools.AssignColor(ref viewSmith.m_legendBox.m_colorCategoryRD, legendCategoryColor, ref viewSmith.m_legendBox.m_colorCategoryUI);
+                    ChartTools.AssignColor(ref viewSmith.m_legendBox.m_colorSeriesTitleRD, legendTextColor, ref viewSmith.m_legendBox.m_colorSeriesTitleUI);
+                    ChartTools.AssignColor(ref viewSmith.m_legendBox.m_colorCheckBoxRD, legendCheckBoxColor, ref viewSmith.m_legendBox.m_colorCheckBoxUI);
+                    ChartTools.AssignColor(ref viewSmith.m_legendBox.m_colorCheckMarkRD, legendCheckMarkColor, ref viewSmith.m_legendBox.m_colorCheckMarkUI);
+                    ChartTools.AssignColor(ref viewSmith.m_legendBox.m_shadow.m_colorRD, legendShadowColor, ref viewSmith.m_legendBox.m_shadow.m_colorUI);
+                    ChartTools.AssignColor(ref viewSmith.m_legendBox.m_colorSeriesValueRD, legendSeriesValueColor, ref viewSmith.m_legendBox.m_colorSeriesValueUI);
+                    ChartTools.AssignColor(ref viewSmith.m_legendBox.m_colorUnitsRD, legendUnitsColor, ref viewSmith.m_legendBox.m_colorUnitsUI);
+                }
+            }
+            if (m_viewPie3D != null)
+            {
+                ViewPie3D viewPie3D = m_viewPie3D;
+                if (viewPie3D.m_listAnnotations != null)
+                {
+                    foreach (Annotation3DPie annotation in viewPie3D.m_listAnnotations)
+                    {
+                        ChartTools.AssignColor(ref annotation.m_lineStyleBorder.m_colorRD, annotationBorderColor, ref annotation.m_lineStyleBorder.m_colorUI);
+                        ChartTools.AssignColor(ref annotation.m_lineStyleArrow.m_colorRD, annotationArrowColor, ref annotation.m_lineStyleArrow.m_colorUI);
+                        ChartTools.AssignColor(ref annotation.m_fill.m_colorRD, annotationFillColor, ref annotation.m_fill.m_colorUI);
+                        ChartTools.AssignColor(ref annotation.m_fill.m_colorGradientRD, annotationFillGradientColor, ref annotation.m_fill.m_colorGradientUI);
+                        ChartTools.AssignColor(ref annotation.m_textStyle.m_colorRD, annotationTextColor, ref annotation.m_textStyle.m_colorUI);
+                    }
+                }
+                if (viewPie3D.m_listPieItems != null)
+                {
+                    if (theme.UsePalette)
+                    {
+                        colors = CreatePaletteColors(theme, viewPie3D.m_listPieItems.Count).ToTypedArray();
+                    }
+                    else
+                    {
+                        colors = CreateColorsFromBase(theme, viewPie3D.m_listPieItems.Count, baseColor).ToTypedArray();
+                    }
+                    for (int i = 0; i < viewPie3D.m_listPieItems.Count; i++)
+                    {
+                        // Pie slices are filled at the theme alpha level.
+                        ChartTools.AssignColor(ref viewPie3D.m_listPieItems[i].m_colorPieRD, (ColorRD)WithAlpha((Color)colors[i], alphaLevel), ref viewPie3D.m_listPieItems[i].m_colorPieUI);
+                    }
+                }
+                // The 3D pie legend gets no category colour. Its other colours match the legends
+                // of the other views.
+                if (viewPie3D.m_legendBox3DPie != null)
+                {
+                    ChartTools.AssignColor(ref viewPie3D.m_legendBox3DPie.m_fill.m_colorRD, legendFillColor, ref viewPie3D.m_legendBox3DPie.m_fill.m_colorUI);
+                    ChartTools.AssignColor(ref viewPie3D.m_legendBox3DPie.m_fill.m_colorGradientRD, legendFillGradientColor, ref viewPie3D.m_legendBox3DPie.m_fill.m_colorGradientUI);
+                    ChartTools.AssignColor(ref viewPie3D.m_legendBox3DPie.m_colorBorderRD, legendBorderColor, ref viewPie3D.m_legendBox3DPie.m_colorBorderUI);
+                    ChartTools.AssignColor(ref viewPie3D.m_legendBox3DPie.m_colorSeriesTitleRD, legendTextColor, ref viewPie3D.m_legendBox3DPie.m_colorSeriesTitleUI);
+                    ChartTools.AssignColor(ref viewPie3D.m_legendBox3DPie.m_colorCheckBoxRD, legendCheckBoxColor, ref viewPie3D.m_legendBox3DPie.m_colorCheckBoxUI);
+                    ChartTools.AssignColor(ref viewPie3D.m_legendBox3DPie.m_colorCheckMarkRD, legendCheckMarkColor, ref viewPie3D.m_legendBox3DPie.m_colorCheckMarkUI);
+                    ChartTools.AssignColor(ref viewPie3D.m_legendBox3DPie.m_shadow.m_colorRD, legendShadowColor, ref viewPie3D.m_legendBox3DPie.m_shadow.m_colorUI);
+                    ChartTools.AssignColor(ref viewPie3D.m_legendBox3DPie.m_colorSeriesValueRD, legendSeriesValueColor, ref viewPie3D.m_legendBox3DPie.m_colorSeriesValueUI);
+                    ChartTools.AssignColor(ref viewPie3D.m_legendBox3DPie.m_colorUnitsRD, legendUnitsColor, ref viewPie3D.m_legendBox3DPie.m_colorUnitsUI);
+                }
+            }
+            // Horizontal and vertical scroll bars get identical colours. Backgrounds and button
+            // symbols come from the background fill colour; buttons and the thumb come from the
+            // front fill colour.
+            foreach (HorizontalScrollBar scrollBar in m_listHorizontalScrollBars)
+            {
+                ChartTools.AssignColor(ref scrollBar.m_backgroundFill.m_colorRD, scrollBackgroundColor, ref scrollBar.m_backgroundFill.m_colorUI);
+                ChartTools.AssignColor(ref scrollBar.m_backgroundFill.m_colorGradientRD, scrollBackgroundGradientColor, ref scrollBar.m_backgroundFill.m_colorGradientUI);
+                ChartTools.AssignColor(ref scrollBar.m_border.m_color1RD, scrollBorderColor1, ref scrollBar.m_border.m_color1UI);
+                ChartTools.AssignColor(ref scrollBar.m_border.m_color2RD, scrollBorderColor2, ref scrollBar.m_border.m_color2UI);
+                ChartTools.AssignColor(ref scrollBar.m_buttonOptions.m_buttonShape.m_colorBorderRD, buttonBorderColor, ref scrollBar.m_buttonOptions.m_buttonShape.m_colorBorderUI);
+                ChartTools.AssignColor(ref scrollBar.m_buttonOptions.m_buttonShape.m_color1RD, buttonColor1, ref scrollBar.m_buttonOptions.m_buttonShape.m_color1UI);
+                ChartTools.AssignColor(ref scrollBar.m_buttonOptions.m_buttonShape.m_color2RD, buttonColor2, ref scrollBar.m_buttonOptions.m_buttonShape.m_color2UI);
+                ChartTools.AssignColor(ref scrollBar.m_buttonOptions.m_symbol.m_color1RD, buttonSymbolColor1, ref scrollBar.m_buttonOptions.m_symbol.m_color1UI);
+                ChartTools.AssignColor(ref scrollBar.m_buttonOptions.m_symbol.m_color2RD, buttonSymbolColor2, ref scrollBar.m_buttonOptions.m_symbol.m_color2UI);
+                ChartTools.AssignColor(ref scrollBar.m_buttonOptions.m_symbol.m_colorBorderRD, buttonSymbolBorderColor, ref scrollBar.m_buttonOptions.m_symbol.m_colorBorderUI);
+                ChartTools.AssignColor(ref scrollBar.m_scrollThumbOptions.m_buttonShape.m_colorBorderRD, thumbBorderColor, ref scrollBar.m_scrollThumbOptions.m_buttonShape.m_colorBorderUI);
+                ChartTools.AssignColor(ref scrollBar.m_scrollThumbOptions.m_buttonShape.m_color1RD, thumbColor1, ref scrollBar.m_scrollThumbOptions.m_buttonShape.m_color1UI);
+                ChartTools.AssignColor(ref scrollBar.m_scrollThumbOptions.m_buttonShape.m_color2RD, thumbColor2, ref scrollBar.m_scrollThumbOptions.m_buttonShape.m_color2UI);
+            }
+            foreach (VerticalScrollBar scrollBar in m_listVerticalScrollBars)
+            {
+                ChartTools.AssignColor(ref scrollBar.m_backgroundFill.m_colorRD, scrollBackgroundColor, ref scrollBar.m_backgroundFill.m_colorUI);
+                ChartTools.AssignColor(ref scrollBar.m_backgroundFill.m_colorGradientRD, scrollBackgroundGradientColor, ref scrollBar.m_backgroundFill.m_colorGradientUI);
+                ChartTools.AssignColor(ref scrollBar.m_border.m_color1RD, scrollBorderColor1, ref scrollBar.m_border.m_color1UI);
+                ChartTools.AssignColor(ref scrollBar.m_border.m_color2RD, scrollBorderColor2, ref scrollBar.m_border.m_color2UI);
+                ChartTools.AssignColor(ref scrollBar.m_buttonOptions.m_buttonShape.m_colorBorderRD, buttonBorderColor, ref scrollBar.m_buttonOptions.m_buttonShape.m_colorBorderUI);
+                ChartTools.AssignColor(ref scrollBar.m_buttonOptions.m_buttonShape.m_color1RD, buttonColor1, ref scrollBar.m_buttonOptions.m_buttonShape.m_color1UI);
+                ChartTools.AssignColor(ref scrollBar.m_buttonOptions.m_buttonShape.m_color2RD, buttonColor2, ref scrollBar.m_buttonOptions.m_buttonShape.m_color2UI);
+                ChartTools.AssignColor(ref scrollBar.m_buttonOptions.m_symbol.m_color1RD, buttonSymbolColor1, ref scrollBar.m_buttonOptions.m_symbol.m_color1UI);
+                ChartTools.AssignColor(ref scrollBar.m_buttonOptions.m_symbol.m_color2RD, buttonSymbolColor2, ref scrollBar.m_buttonOptions.m_symbol.m_color2UI);
+                ChartTools.AssignColor(ref scrollBar.m_buttonOptions.m_symbol.m_colorBorderRD, buttonSymbolBorderColor, ref scrollBar.m_buttonOptions.m_symbol.m_colorBorderUI);
+                ChartTools.AssignColor(ref scrollBar.m_scrollThumbOptions.m_buttonShape.m_colorBorderRD, thumbBorderColor, ref scrollBar.m_scrollThumbOptions.m_buttonShape.m_colorBorderUI);
+                ChartTools.AssignColor(ref scrollBar.m_scrollThumbOptions.m_buttonShape.m_color1RD, thumbColor1, ref scrollBar.m_scrollThumbOptions.m_buttonShape.m_color1UI);
+                ChartTools.AssignColor(ref scrollBar.m_scrollThumbOptions.m_buttonShape.m_color2RD, thumbColor2, ref scrollBar.m_scrollThumbOptions.m_buttonShape.m_color2UI);
+            }
+            // Recorded last, so it changes only once a theme has been applied in full. The early
+            // return leaves the previous value in place.
+            m_themeKind = theme.ThemeKind;
+        }
+    }
+}

@@ -1,0 +1,886 @@
+#region Using References
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using System.Windows.Forms;
+using ElvaRo.RenderingEngine;
+using ElvaRo.RenderingDefinitions;
+using ElvaRo.WinForms.Charting.Axes;
+using ElvaRo.WinForms.Charting.Maps;
+using ElvaRo.WinForms.Charting.SeriesXY;
+using ElvaRo.WinForms.Charting.Views;
+using ElvaRo.WinForms.Charting.Views.ViewXY;
+
+#endregion
+
+namespace ElvaRo.WinForms.Charting
+{
+    /// <summary>
+    /// Chart control.
+    /// </summary>
+    public sealed partial class LightningChart : UserControl, IChartNode
+    {
+        #region Overloads - ChartTables
+
+        /// <summary>
+        /// Draws the line collections bound to axisX whose behind flag matches. Pass 0 draws from
+        /// base data and pass 1 from marker data; other passes draw nothing.
+        /// </summary>
+        void RenderLineCollections( AxisX axisX, double xMin, double xMax, int renderPass, RectangleRD area, bool behind, bool matchAxisType )
+        {
+            if ( ( m_viewXY.m_listLineCollections != null ? m_viewXY.m_listLineCollections.Count : 0 ) < 1 )
+            { return; }
+#region GeneralVariables
+            bool bDisplaceenGraphData = false;
+            var rectDef_OriginalArea = new RectangleRD( area.X, area.Y, area.Width, area.Height );
+            YAxesLayout enum_yAxisLayout = YAxesLayout.Layered;
+            if ( m_viewXY.m_axisLayout != null )
+            {
+                enum_yAxisLayout = m_viewXY.m_axisLayout.m_YAxesLayout;
+            }
+#endregion
+
+#region Process all series
+            // With z-ordering on, a sorted copy is iterated. OrderBy is stable, so collections
+            // with equal zIndex keep their list order.
+            foreach ( LineCollection lineCollection in m_viewXY.m_bApplyZIndex ? m_viewXY.m_listLineCollections.OrderBy(p => p.zIndex).ToList() : m_viewXY.m_listLineCollections )
+            {
+                // Calling once with behind false and once with behind true draws each visible
+                // series once.
+                if ( lineCollection != null && lineCollection.m_bBehind == behind &&
+                    lineCollection.m_bVisible )
+                {
+                    lineCollection.PrepareYAxisCalcParams( m_viewXY );
+                    #region ***** LineCollection assigned to valid AxisX, AxisY *****
+
+                    // A negative axis index skips the series silently; a non-negative index out of
+                    // range throws.
+                    if ( lineCollection.m_iAssignXAxisIndex >= 0 &&
+                        lineCollection.m_iAssignYAxisIndex >= 0 )
+                    {
+                        if ( m_viewXY.IsValidAssignXAxisIndex( lineCollection ) == false )
+                        {
+                            throw new ChartException( this, MessageType.InvalidAxisIndexForSeries,
+                                                      "INVALID AxisX INDEX FOR SERIES [" +
+                                                      lineCollection.m_iAssignXAxisIndex + "]", false );
+                        }
+                        if ( m_viewXY.IsValidAssignYAxisIndex( lineCollection ) == false )
+                        {
+                            throw new ChartException( this, MessageType.InvalidAxisIndexForSeries,
+                                                      "INVALID AxisY INDEX FOR SERIES [" +
+                                                      lineCollection.m_iAssignYAxisIndex + "]", false );
+                        }
+
+                        // just make sure the target axes have been validated
+                        if ( lineCollection.m_chartPackAxisX == null ||
+                            lineCollection.m_chartPackAxisY == null )
+                        {
+                            lineCollection.PrepareYAxisCalcParams( m_viewXY );
+                        }
+
+                        // Once SetDisplacementGraphDataParams sets the flag, no later series in
+                        // this call is drawn.
+                        if ( lineCollection.m_chartPackAxisX == axisX &&
+                            !bDisplaceenGraphData ) // render for only those series that are listed under the chart pack of specified AxisX
+                        {
+                            #region Chart package valid for this series
+                            var lAxisY = lineCollection.m_chartPackAxisY;
+                            if ( lAxisY != null )
+                            {
+                                lineCollection.SetDisplacementGraphDataParams( ref bDisplaceenGraphData );
+
+                                RectangleRD rectDef = rectDef_OriginalArea;
+                                float fTop;
+                                float fHeight;
+                                lAxisY.GetGraphSegmentTopAndHeight( out fTop, out fHeight );
+                                // Only the Stacked and Segmented layouts confine the viewport to
+                                // the axis segment; Layered uses the whole area.
+                                if ( lineCollection.m_bLimitYToStackSegment )
+                                {
+                                    if ( enum_yAxisLayout == YAxesLayout.Stacked ||
+                                        enum_yAxisLayout == YAxesLayout.Segmented )
+                                    {
+                                        rectDef = new RectangleRD( rectDef_OriginalArea.Left, fTop,
+                                                                    rectDef_OriginalArea.Width, fHeight );
+                                        rectDef.cqfdg( rectDef_OriginalArea );
+                                    }
+                                }
+
+                                m_rd.SetViewport( rectDef );
+
+                                #region Mouse Highlight
+                                if ( lineCollection.IsHighlighted() )
+                                {
+                                    if ( lineCollection.m_mouseHighlight == Highlight.Blink )
+                                    {
+                                        lineCollection.Highlight( renderPass, false );
+                                        lmtcq++;
+                                    }
+                                    lineCollection.m_bHighlighted = true;
+                                }
+                                else
+                                {  // Dim processing needs separate cycle
+                                    lineCollection.m_bHighlighted = false;
+                                }
+                                #endregion
+
+                                ///////////////////////////////////////////////////////////////////
+                                /// #1 - Call methods that perform any pre-series-render RenderData() / do DataManager data processing.
+                                ///////////////////////////////////////////////////////////////////
+
+                                bool preRenderForAxisType = false;
+                                // On pass 0, with axis-type matching on and a non-negative axis
+                                // type index, data is prepared regardless of
+                                // m_bPreRenderDataOn1st.
+                                if ( matchAxisType && renderPass == 0 && 0 <= axisX.m_iAxisTypeIndex )
+                                {
+                                    preRenderForAxisType = true;
+                                }
+
+                                if ( ( renderPass == 0 &&
+                                    lineCollection.m_bPreRenderDataOn1st ) || preRenderForAxisType )
+                                {
+                                    lineCollection.PreRenderData(xMin, xMax, renderPass);
+                                }
+                                else if ( renderPass == 1 &&
+                                    lineCollection.m_bPreRenderDataOn2nd )
+                                {
+                                    lineCollection.PreRenderData(xMin, xMax, renderPass);
+                                }
+
+                                #region Do Windowing
+                                // Despite its name, this flag is true when the series' visible
+                                // data lies wholly outside [xMin, xMax] or, for a segment-limited
+                                // series, wholly outside the Y axis range. A true value skips
+                                // drawing. Without valid statistics the series is always drawn.
+                                bool isSeriesInVisibleRange = false;
+                                if ( lineCollection.m_stat.StatDataValid )
+                                {
+                                    if ( lineCollection.m_stat.VisibleXMax < xMin || lineCollection.m_stat.VisibleXMin > xMax || ( lineCollection.m_bLimitYToStackSegment && ( lineCollection.m_stat.VisibleYMax < lAxisY.m_dMinimum || lineCollection.m_stat.VisibleYMin > lAxisY.m_dMaximum ) ) )
+                                    {
+                                        isSeriesInVisibleRange = true;
+                                    }
+                                }
+                                #endregion
+
+                                if ( !isSeriesInVisibleRange )
+                                {
+                                    global::gtanv dataGraphic = null;
+
+                                    // Pass 0 uses the first base-data entry whose axis-type test
+                                    // passes, or the first entry when matching is off.
+                                    if ( renderPass == 0 && lineCollection.m_bsBAseData != null )
+                                    {
+                                        foreach ( gtayy ccc in lineCollection.m_bsBAseData )
+                                        {
+                                            if ( !matchAxisType || ccc.jdtso( lineCollection.m_chartPackAxisX.m_mode_lastSetAxisType ) )
+                                            {
+                                                dataGraphic = ccc.paodn[ 0 ];
+                                                break;
+                                            }
+                                        }
+                                    }
+                                    else if ( renderPass == 1 && lineCollection.m_bsMarkerData != null )
+                                    {
+                                        dataGraphic = lineCollection.m_bsMarkerData;
+                                    }
+
+                                    if ( dataGraphic != null )
+                                    {
+                                        m_rd.SetEdgeAntialiasingMode( lineCollection.m_lineStyle.m_enumAntiAliasing != SeriesAntialiasing.None );
+
+                                        // Handle CLIP AREA Rendering here
+                                        if ( lineCollection.m_aClipAreas != null )
+                                        {
+                                            m_rd.RenderSurroundingAreaByStencil( lmtfs, 0 );
+                                            m_rd.RenderStencilStamp( lmtke );
+                                            var sClips = HandleClip(lineCollection, xMin, xMax, fTop, fHeight);
+                                            m_rd.RenderStencilStrips( sClips );
+                                            global::gtanv.cfduk( sClips );
+                                        }
+                                        else
+                                        {
+                                            // Drops any stencil kept from an earlier draw when the
+                                            // series has no clip areas.
+                                            lineCollection.m_clipStencil = null;
+                                        }
+
+                                        m_rd.SourceDataRenderFast( dataGraphic );
+
+                                        // Clear clip stencil if it was rendered
+                                        if ( lineCollection.m_aClipAreas != null )
+                                        {
+                                            m_rd.DisableClipping( );
+                                        }
+                                    }
+                                }
+                            }
+                            #endregion
+                        }
+                    }
+                    #endregion
+                }
+            } //Process all series
+
+            #endregion
+        }
+
+        /// <summary>
+        /// Redraws the map background stencils only when requested and then clears the request, so
+        /// repeated calls do the work once.
+        /// </summary>
+        void UpdateMapStencils( )
+        {
+            if ( m_viewXY == null )
+            {
+                lmtjv = true;
+                return;
+            }
+
+            Map map = m_viewXY.m_map;
+            if ( map != null && map.updateStencils_Required )
+            {
+                map.UpdateStencils_DrawMapBGGraphics( );
+                map.updateStencils_Required = false;
+            }
+        }
+
+        void UpdateMapData( )
+        {
+            if ( m_viewXY == null )
+            {
+                lmtjv = true;
+                return;
+            }
+
+            Map map = m_viewXY.m_map;
+            if ( map != null )
+            {
+                map.PrepareForRender( m_viewXY );
+            }
+
+            // PrepareForRender above runs on every call; the rebuild below runs only while lmtjv
+            // is set, which both map methods set when no view exists.
+            if ( map == null || map.m_mapType == Map.Type.None || !lmtjv )
+            { return; }
+
+#region Release previous map resources
+            // Earlier labels and stamps are released before the axis checks, so an early return
+            // below leaves them empty. lmtjw, lmtjx, lmtjy, lmtjz and lmtka are filled together
+            // per label, so one index refers to the same label in each; lmtkc gets entries only
+            // for city labels.
+            m_viewXY.m_aAllMapItems = null;
+            map.GuiSelectedRegions_Border = null;
+
+            lmtjw.DisposeAllAndClear( );
+            lmtjx.Clear( );
+            lmtjy.Clear( );
+            lmtjz.DisposeAllAndClear( );
+            lmtka.Clear( );
+            lmtkb.DisposeAllAndClear( );
+            lmtkc.Clear( );
+#endregion
+            int iCount1 = m_viewXY.m_listXAxes != null ? m_viewXY.m_listXAxes.Count : 0;
+            int iCount2 = m_viewXY.m_listYAxes != null ? m_viewXY.m_listYAxes.Count : 0;
+
+            // Both axis lists must be non-empty and the map's axis indexes below their counts
+            // before the axes are looked up.
+            if ( !( iCount1 > 0 && iCount2 > 0 &&
+                   iCount1 > map.m_iXAxisIndex && iCount2 > map.m_iYAxisIndex ) )
+            { return; }
+
+            map.m_xAxis = m_viewXY.m_listXAxes != null ? m_viewXY.m_listXAxes[ map.m_iXAxisIndex ] : null;
+            map.m_yAxis = m_viewXY.m_listYAxes != null ? m_viewXY.m_listYAxes[ map.m_iYAxisIndex ] : null;
+            var axisY = map.m_yAxis;
+
+            float yPlotAreaTop;
+            float yPlotAreaHeight;
+            axisY.GetGraphSegmentTopAndHeight( out yPlotAreaTop, out yPlotAreaHeight );
+
+            if ( m_viewXY.m_dynamicAspectRatioMode != View2D.ViewMapAspectRatio.Off )
+            {
+                map.HEREupdateStencilMapBG( true );
+            }
+
+            if ( 0 <= map.m_iContentToClipTableInTableManager )
+            {
+                global::gtawl.ReleaseTable( this, ref map.m_iContentToClipTableInTableManager );
+            }
+
+            map.m_dMaxX = map.m_xAxis.m_dMaximum;
+            map.m_dMinX = map.m_xAxis.m_dMinimum;
+            map.m_dMinY = axisY.m_dMinimum;
+            map.m_dMaxY = axisY.m_dMaximum;
+
+            // adjust line primitive threshold values:
+            var axisX = map.m_xAxis;
+            var xMin = axisX.m_dMinimum;
+            var xMax = axisX.m_dMaximum;
+            var yMin = axisY.m_dMinimum;
+            var yMax = axisY.m_dMaximum;
+
+            MapItem[][] geomItems = map.GetVisibleMapItems();
+
+            if (geomItems == null)
+            {
+                return;
+            }
+
+            var lmts = geomItems.Length;
+            m_viewXY.m_aAllMapItems = new MapItem[lmts][];
+            m_viewXY.m_dataLines = new Line[lmts][];
+            var dataCities = new City[lmts][];
+
+            var mapsPopCatCount = map.m_cityOptions.m_listPopulationCategories.Count;
+            var listOfCities = new List<PointFloat>[mapsPopCatCount];
+            for ( int ij = 0; ij < mapsPopCatCount; ij++ )
+            {
+                listOfCities[ ij ] = new List<PointFloat>(200);
+            }
+
+            for ( int i = 0; i < lmts; i++ )
+            {
+                // geomItems and m_mapLayers share the layer index. Hidden or null layers leave
+                // null entries in m_aAllMapItems and m_dataLines.
+                if (geomItems[i] != null && map.m_mapLayers[i].m_bVisible)
+                {
+                    // Starts true and is passed by reference to the region and line passes; in the
+                    // line pass a true value makes line labels be measured again.
+                    bool sourceInvalid = true;
+                    int cntItems = geomItems[i].Length;
+                    var regionsList = new List<Maps.Region>(cntItems);
+                    var citiesList = new List<City>(cntItems);
+                    var linesList = new List<Line>(cntItems);
+                    int j;
+                    MapItem geomItem;
+
+                    for (j = 0; j < cntItems; j++)
+                    {
+                        geomItem = geomItems[i][j];
+                        if (geomItem is Maps.Region)
+                        {
+                            HEREmapMeat98t2( i, map, axisY, yPlotAreaTop, yPlotAreaHeight, xMin, xMax, yMin, yMax, regionsList, ref sourceInvalid, geomItem as Maps.Region );
+                        }
+                        else if (geomItem is City && map.m_cityOptions.m_cityType != CityOptions.CityType.None)
+                        {
+                            citiesList.Add(geomItem as City);
+                        }
+                        else if (geomItem is Line)
+                        {
+                            linesList.Add(geomItem as Line);
+                        }
+                    }
+
+                    // Only region items are stored here; lines go to m_dataLines, and cities go to
+                    // the label and marker lists.
+                    m_viewXY.m_aAllMapItems[ i ] = regionsList.ToArray();
+
+                    m_viewXY.m_dataLines[ i ] = HEREmapMeat98t3( i, map, axisY, yPlotAreaTop, yPlotAreaHeight, xMin, xMax, yMin, yMax, linesList, ref sourceInvalid );
+
+                    #region Cities
+
+                    if ( map.m_cityOptions.m_cityType != CityOptions.CityType.None && 0 < citiesList.Count )
+                    {
+                        var totCities = citiesList.Count;
+
+                        // In major-city mode the loop below stops at the first city under the
+                        // threshold, so it relies on CompareCities placing every such city after
+                        // those at or above it.
+                        citiesList.Sort( map.CompareCities );
+
+                        var mapPoints = new PointFloat[totCities];
+                        for (int ip = 0; ip < totCities; ip++)
+                        {
+                            mapPoints[ ip ] = citiesList[ ip ].Location.ToPointFloat();
+                        }
+
+                        var lf = m_viewXY.MapVisualMeat98t3(mapPoints, yPlotAreaTop, yPlotAreaHeight, xMin, xMax, axisX, axisY);
+                        var popCats = map.m_cityOptions.m_listPopulationCategories;
+
+                        map.data_cities_visible = citiesList.ToArray();
+                        for (int cityIndex = 0; cityIndex < totCities; cityIndex++)
+                        {
+                            var city = citiesList[cityIndex];
+
+                            if (map.m_cityOptions.m_cityType == CityOptions.CityType.Major && city.m_uiPopulation < map.m_cityOptions.m_uiMajorCityPopulation)
+                            {
+                                break;
+                            }
+
+                            MapItemTitle title = null;
+
+                            // Categories are scanned from the last, and the first whose
+                            // MinPopulation is at or below the population wins. With ascending
+                            // minimums 0, 100000 and 1000000, a city of 250000 gets index 1. A
+                            // city matching none gets no title, label or marker.
+                            int categoryIndex = popCats.Count - 1;
+                            for (; 0 <= categoryIndex; categoryIndex--)
+                            {
+                                if (popCats[categoryIndex].MinPopulation <= city.Population)
+                                {
+                                    title = popCats[categoryIndex].m_cityTitle;
+
+                                    title.PrepareForRender(map.m_cityOptions.m_listPopulationCategories[categoryIndex]);
+
+                                    break;
+                                }
+                            }
+
+                            if (title != null && title.m_bVisible)
+                            {
+                                float x, y;
+
+                                x = lf[cityIndex].X;
+                                y = lf[cityIndex].Y;
+
+                                // Bounds are inclusive; a city whose screen point falls outside
+                                // the chart pack area gets neither a label nor a marker.
+                                if (m_viewXY.rectDef_ChartPackArea.Left <= x &&
+                                    x <= m_viewXY.rectDef_ChartPackArea.Right &&
+                                    m_viewXY.rectDef_ChartPackArea.Top <= y &&
+                                    y <= m_viewXY.rectDef_ChartPackArea.Bottom)
+                                {
+                                    var cityLabelStyle = title.m_formatting;
+
+                                    var temp = new MapItemTitleTable(city, title, city.m_strName,
+                                        new PointFloat(x, y), cityLabelStyle, title.m_textColor,
+                                        Placement.NotAvailable, Placement.NotAvailable, title.m_dAngle,
+                                        ref city.cachedTitleSize, false);
+
+                                    // The label size is measured once per city and cached. A drop
+                                    // shadow widens it by the absolute shadow offsets: 40 by 12
+                                    // with offset (-3, 2) becomes 43 by 14. A high-contrast shadow
+                                    // adds 2 to each dimension.
+                                    if (city.hasEmptyTitleSize)
+                                    {
+                                        city.hasEmptyTitleSize = false;
+                                        city.cachedTitleSize = lmtgt(temp.m_fontFormat, temp.m_strText);
+                                        if (title.m_shadow.m_style == TextShadowStyle.DropShadow)
+                                        {
+                                            city.cachedTitleSize.Size = new SizeFloat(city.cachedTitleSize.Width + Math.Abs(title.m_shadow.m_offset.m_iX),
+                                                city.cachedTitleSize.Height + Math.Abs(title.m_shadow.m_offset.m_iY));
+                                        }
+                                        else if (title.m_shadow.m_style == TextShadowStyle.HighContrast)
+                                        {
+                                            city.cachedTitleSize.Size = new SizeFloat(city.cachedTitleSize.Width + 2, city.cachedTitleSize.Height + 2);
+                                        }
+
+                                        temp.m_sizeFloat = city.cachedTitleSize;
+                                    }
+
+                                    city.cachedTitleSize.Location = new PointFloat(0, 0);
+                                    city.cachedTitleSize.cqfdf(x - city.cachedTitleSize.Width / 2, y - city.cachedTitleSize.Height);
+                                    temp.m_ptOrigin.Y -= city.cachedTitleSize.Height / 2;
+
+                                    this.lmtjw.Add(temp);
+                                    this.lmtjx.Add(city.cachedTitleSize);
+                                    this.lmtjy.Add(0);
+                                    this.lmtjz.Add(title.m_shadow);
+                                    this.lmtka.Add(i);
+
+                                    // Marker positions are truncated to whole pixels.
+                                    listOfCities[ categoryIndex ].Add(new PointFloat((int) x, (int) y));
+
+                                    this.lmtkc.Add(title);
+                                }
+                            }
+                        }
+
+                        dataCities[ i ] = citiesList.ToArray();
+                    }
+
+                    #endregion // Cities
+                } // visible map layer
+            } // foreach map layer
+
+
+            // Assigned after all layers, so each population category's point list holds cities
+            // from every layer.
+            if ( map.m_cityOptions.m_cityType != CityOptions.CityType.None )
+            {
+                m_viewXY.m_map.m_aCityPoints = listOfCities;
+
+                for ( int i = 0; i < mapsPopCatCount; i++ )
+                {
+                    var size = m_viewXY.m_map.m_cityOptions.m_listPopulationCategories[ i ].m_pointStyle;
+
+                    // Only categories holding at least one city get a stamp, so an index into
+                    // lmtkb need not equal a category index.
+                    if ( 0 < listOfCities[ i ].Count )
+                    {
+                        global::gtanv cityStamp = null;
+
+                        m_rd.GenerateMarkerStamp
+                            (
+                             ref cityStamp,
+                             listOfCities[ i ].ToArray(),
+                             global::gtawl.ToMarkerShape( size ),
+                             !m_viewXY.m_map.m_bMouseInteraction,
+                             false,
+                             null,
+                             PointColoringTarget.Off
+                            );
+
+                        lmtkb.Add(cityStamp);
+                    }
+                }
+            }
+
+            // lmtct and lmtcs are saved here and restored after the InvalidateStencil calls, so
+            // those calls cannot leave them changed.
+            int tcore = lmtct;
+            int tcore2 = lmtcs;
+
+            if ( m_viewXY.m_listIntensityGridSeries != null && m_viewXY.m_listIntensityGridSeries.Count > 0 )
+            {
+                var count = m_viewXY.m_listIntensityGridSeries.Count;
+                for ( int i = 0; i < count; i++ )
+                {
+                    m_viewXY.m_listIntensityGridSeries[ i ].InvalidateStencil();
+                }
+            }
+
+            if ( m_viewXY.m_listIntensityMeshSeries != null && 0 < m_viewXY.m_listIntensityMeshSeries.Count )
+            {
+                var count = m_viewXY.m_listIntensityMeshSeries.Count;
+                for ( int i = 0; i < count; i++ )
+                {
+                    m_viewXY.m_listIntensityMeshSeries[ i ].InvalidateStencil();
+                }
+            }
+
+            lmtct = tcore;
+            lmtcs = tcore2;
+        }
+
+        /// <summary>
+        /// Projects the visible pieces of each line to screen points, builds or restores their line
+        /// stamps and queues name labels. Returns null for point layers, an empty line list or draw
+        /// style None.
+        /// </summary>
+        Line[] HEREmapMeat98t3( int layerIndex, Map map, AxisY axisY, float plotAreaTop, float plotAreaHeight, double xMin, double xMax, double yMin, double yMax, List<Line> lines, ref bool titleSizeUpdateRequired )
+        {
+            if (lines == null || lines.Count == 0 || map.m_mapLayers[layerIndex] is PointLayer)
+            {
+                return null;
+            }
+
+            var lLayer = map.m_mapLayers[layerIndex] as LineLayer;
+            var arLayer = map.m_mapLayers[layerIndex] as RegionLayer;
+
+            var lAxisX = map.m_xAxis;
+
+            ViewAspectRatio lAspectRatio = m_viewXY.m_zoomPanOptions.m_aspectRatio.m_aspectRatio;
+
+            if ( lLayer.m_lineDrawStyle == Map.DrawStyle.None )
+            {
+                return null;
+            }
+
+            bool dataUpdateRequired = m_viewXY.m_dynamicAspectRatioMode == View2D.ViewMapAspectRatio.Updated || m_viewXY.m_dynamicAspectRatioMode == View2D.ViewMapAspectRatio.Updating || m_viewXY.m_bResizing || m_renderOptions.m_renderOptionsViewXY.m_bGDIRendering || m_bTriggerGDIRender || lAspectRatio == ViewAspectRatio.AutoLatitude || map.dataUpdate_Required;
+
+            // Ratio of data spans over ratio of pixel sides. Example: X span 360 and Y span 180
+            // give 2; an 800 by 800 area gives 1, so the coefficient 2 turns a 45 degree label
+            // into atan(2), about 63.4 degrees. An 800 by 400 area gives coefficient 1 and leaves
+            // angles as they are.
+            var viewVsRectAspectRatio = ( lAxisX.m_dMaximum - lAxisX.m_dMinimum ) / ( axisY.m_dMaximum - axisY.m_dMinimum );
+            var axisAspect = (double) m_viewXY.rectDef_ChartPackArea.Width / (double) m_viewXY.rectDef_ChartPackArea.Height;
+            var manualAnisotropCorrectionCoefficient = viewVsRectAspectRatio / axisAspect;
+
+            var draw_MapMinX = (float) xMin;
+            var draw_MapMaxX = (float) xMax;
+            var draw_MapMinY = (float) yMin;
+            var draw_MapMaxY = (float) yMax;
+
+            for (int lineLayerLinesCount = lines.Count,
+                 count = lineLayerLinesCount, j = 0; j < count; j++)
+            {
+                Line line = lines[j];
+
+                // Stamps are rebuilt when a refresh is forced, when none exist, or when the last
+                // build dropped pieces outside the view, so pieces panned into view later get
+                // drawn.
+                bool hasRenderedStampSourceDataUpdate = dataUpdateRequired || line.m_aRenderedStamps == null ||
+                                                  line.m_HasRenderedStampRawLinesUpdated;
+
+                if ( hasRenderedStampSourceDataUpdate)
+                {
+                    line.m_aRenderedStamps = null;
+                }
+
+                int countRawLineMapPoints = line.m_dataRawLines.Length;
+                var realDataStampsRacksStripMarkerPointsList = new List<PointFloat[]>(countRawLineMapPoints);
+
+                bool hasReducedData = false;
+
+                for ( int rawlineIndex = 0; rawlineIndex < countRawLineMapPoints; rawlineIndex++ )
+                {
+                    gtato textStyle;
+                    ColorRD textColor;
+                    MapItemTitle formatting;
+                    bool titleVisible;
+
+                    if ( hasRenderedStampSourceDataUpdate )
+                    {
+                        var curRawLine = line.m_dataRawLines[ rawlineIndex ];
+
+                        // During a rebuild an empty piece is skipped, and so is its label.
+                        if (curRawLine == null || curRawLine.Length < 1)
+                        {
+                            continue;
+                        }
+
+                        var pntMap = curRawLine[0];
+
+                        // A piece whose first point is inside the view is kept at once. Any other
+                        // piece is kept only if it crosses the view rectangle, and a culled piece
+                        // gets no label either.
+                        if ( draw_MapMinX <= pntMap.X && pntMap.X <= draw_MapMaxX &&
+                            draw_MapMinY <= pntMap.Y && pntMap.Y <= draw_MapMaxY )
+                        {
+                        }
+                        else
+                        {
+                            if (
+                                !isLine_Intersected_By_Stencil_Rect( curRawLine, pntMap, draw_MapMinX, draw_MapMaxY,
+                                                                     draw_MapMaxX, draw_MapMinY ) )
+                            {
+                                hasReducedData = true;
+                                continue;
+                            }
+                        }
+
+                        PointFloat[] pntMapTable = m_viewXY.MapVisualMeat98t3( line.m_dataRawLines[ rawlineIndex ], plotAreaTop, plotAreaHeight, xMin, xMax, lAxisX, axisY );
+                        realDataStampsRacksStripMarkerPointsList.Add( pntMapTable );
+                    }
+
+                    // Identify text label
+                    textStyle = null;
+                    textColor = ColorRD.Black;
+                    formatting = null;
+                    titleVisible = true;
+                    // Only Other, River and Road layers produce labels.
+                    if ( lLayer.m_layerType == MapLayer.LayerType.Other )
+                    {
+                        formatting = map.m_otherOptions.m_itemNameTextStyle;
+                    }
+                    else if ( lLayer.m_layerType == MapLayer.LayerType.River )
+                    {
+                        formatting = map.m_riverOptions.m_itemNameTextStyle;
+                    }
+                    else if ( lLayer.m_layerType == MapLayer.LayerType.Road )
+                    {
+                        formatting = map.m_roadOptions.m_itemNameTextStyle;
+                    }
+                    else
+                    {
+                        continue;
+                    }
+
+                    if (formatting != null)
+                    {
+                        titleVisible = formatting.m_bVisible;
+                        textStyle = formatting.m_formatting;
+                        textColor = formatting.m_textColor;
+                    }
+
+                    if ( titleVisible && line.Name != null && 0 < line.Name.Length )
+                    {
+                        // Label positions and rotations are read at the piece index, so those
+                        // arrays must be as long as m_dataRawLines.
+                        PointFloat[] labelRawRetainedMapP = { line.m_dataLabelPositions[ rawlineIndex ] };
+
+                        var labelRenderedPoints = m_viewXY.MapVisualMeat98t3(
+                            labelRawRetainedMapP,
+                            plotAreaTop, plotAreaHeight, xMin, xMax, lAxisX, axisY);
+
+                        var labelRenderedPoint = labelRenderedPoints[0];
+                        // The label anchor is truncated to whole pixels.
+                        labelRenderedPoint.X = (int)labelRenderedPoint.X;
+                        labelRenderedPoint.Y = (int)labelRenderedPoint.Y;
+
+                        // label rotation
+                        var textRenderedRotation = line.m_dataRotations[rawlineIndex];
+                        // Zero, and angles whose remainder by 180 is ±90, keep their value because
+                        // tangent is undefined there; 90, 270 and -90 pass unchanged. Any other
+                        // angle comes out of Atan in (-90, 90), so 135 with a coefficient of 1
+                        // becomes -45.
+                        if ( textRenderedRotation > 0 && textRenderedRotation % 180 != 90 ||
+                            textRenderedRotation < 0 && textRenderedRotation % -180 != -90 )
+                        {
+                            textRenderedRotation = MathRoutines.RadiansAsDegrees(
+                                Math.Atan(Math.Tan(MathRoutines.DegreesAsRadians(textRenderedRotation)) * manualAnisotropCorrectionCoefficient));
+
+                            // invert transform if axis is reversed
+                            if (map.m_yAxis.m_bReversed)
+                            {
+                                // atan2(-sin, cos) negates the angle, so 30 becomes -30 on a
+                                // reversed Y axis.
+                                double tang = MathRoutines.DegreesAsRadians(textRenderedRotation);
+                                var cos = Math.Cos(tang);
+                                textRenderedRotation = MathRoutines.RadiansAsDegrees(Math.Atan2(-(Math.Sin(tang)), cos));
+                            }
+                        }
+
+                        var temp = new MapItemTitleTable(line, null, line.m_strName, labelRenderedPoint,
+                            textStyle, textColor, Placement.NotAvailable, Placement.NotAvailable, textRenderedRotation,
+                            ref line.cachedTitleSize, false);
+
+                        // ORed into the caller's flag, so once one line needs measuring, every
+                        // later line in this layer is measured and the caller's flag stays set.
+                        titleSizeUpdateRequired |= line.hasEmptyTitleSize;
+                        if (titleSizeUpdateRequired)
+                        {
+                            line.hasEmptyTitleSize = false;
+                            line.cachedTitleSize = lmtgt(temp.m_fontFormat, temp.m_strText);
+                            temp.m_sizeFloat = line.cachedTitleSize;
+                        }
+
+                        // The label rectangle is centred on the anchor and truncated to whole
+                        // pixels.
+                        line.cachedTitleSize.Location = new PointFloat(0, 0);
+                        line.cachedTitleSize.cqfdf((int)(labelRenderedPoint.X - line.cachedTitleSize.Width / 2),
+                                                    (int)(labelRenderedPoint.Y - line.cachedTitleSize.Height / 2));
+
+                        lmtjw.Add(temp);
+                        lmtjx.Add(line.cachedTitleSize);
+                        lmtjy.Add(textRenderedRotation);
+                        lmtjz.Add(formatting.m_shadow);
+                        lmtka.Add(layerIndex);
+                    }
+                }
+
+                // Remembers culling so a partly culled line is rebuilt on the next call.
+                line.m_HasRenderedStampRawLinesUpdated = hasReducedData;
+
+                // Stamps are built only when at least one piece survived culling; otherwise
+                // m_aRenderedStamps stays null, which forces a rebuild on the next call.
+                if (hasRenderedStampSourceDataUpdate && 0 < realDataStampsRacksStripMarkerPointsList.Count)
+                {
+                    line.m_aRenderedStamps = new global::gtanv[realDataStampsRacksStripMarkerPointsList.Count];
+
+                    LineStyle lineFormatting = null;
+                    float lineOriginalWidth;
+                    float lineCalcWidthCalc;
+                    int cntMapLineStrips;
+
+                    // Update width params
+                    switch (lLayer.m_layerType)
+                    {
+                        case MapLayer.LayerType.Lake:
+                            if (arLayer.m_lineDrawStyle == Map.DrawStyle.Options)
+                            {
+                                lineFormatting = map.m_lakeOptions.m_lineStyle;
+                            }
+                            break;
+                        case MapLayer.LayerType.Land:
+                            if (arLayer.m_lineDrawStyle == Map.DrawStyle.Options)
+                            {
+                                lineFormatting = map.m_landOptions.m_lineStyle;
+                            }
+                            break;
+                        case MapLayer.LayerType.River:
+                            if (lLayer.m_lineDrawStyle == Map.DrawStyle.Options)
+                            {
+                                lineFormatting = map.m_riverOptions.m_lineStyle;
+                            }
+                            break;
+                        case MapLayer.LayerType.Road:
+                            if (lLayer.m_lineDrawStyle == Map.DrawStyle.Options)
+                            {
+                                lineFormatting = map.m_roadOptions.m_lineStyle;
+                            }
+                            break;
+                        case MapLayer.LayerType.Other:
+                            if (lLayer != null && lLayer.m_lineDrawStyle == Map.DrawStyle.Options)
+                            {
+                                lineFormatting = map.m_otherOptions.m_lineStyle;
+                            }
+                            else if (arLayer != null && arLayer.m_lineDrawStyle == Map.DrawStyle.Options)
+                            {
+                                lineFormatting = map.m_otherOptions.m_lineStyle;
+                            }
+                            break;
+                        // For layer types not listed, width handling and stamp generation are
+                        // skipped for this line.
+                        default:
+                            continue;
+                    }
+                    var mapLayerWidthCoeff = (float) lLayer.m_dLineWidthCoeff;
+                    if (lLayer.m_bAutoAdjustLineWidth)
+                    {
+                        var diffX = xMax - xMin;
+                        if (diffX < yMax - yMin)
+                        {
+                            diffX = yMax - yMin;
+                        }
+                        // The coefficient is 18 divided by the larger axis span, clamped to [0.5,
+                        // 10]. A span of 36 gives 0.5, a span of 3.6 gives 5, and a span of 1
+                        // gives 18, clamped to 10.
+                        mapLayerWidthCoeff = 18f / (float) diffX;
+                        if (mapLayerWidthCoeff < 0.5f)
+                        {
+                            mapLayerWidthCoeff = 0.5f;
+                        }
+                        else if (10f < mapLayerWidthCoeff)
+                        {
+                            mapLayerWidthCoeff = 10f;
+                        }
+                    }
+                    // The Individual draw style always uses the line's own style and overrides the
+                    // layer options chosen above.
+                    if (lLayer.m_lineDrawStyle == Map.DrawStyle.Individual)
+                    {
+                        lineFormatting = line.m_lineStyle;
+                    }
+                    lineOriginalWidth = (float)lineFormatting.m_dWidth;
+                    // Scaled from the line's own style width even when the layer style supplies
+                    // colour and pattern. A zero width falls back to the coefficient, and the
+                    // result is capped at 10: width 3 with coefficient 5 gives 15, capped to 10.
+                    lineCalcWidthCalc = (float)(line.m_lineStyle.m_dWidth * mapLayerWidthCoeff);
+                    if (lineCalcWidthCalc == 0f)
+                    {
+                        // exception for lines of width 0; use width from map layer
+                        lineCalcWidthCalc = mapLayerWidthCoeff;
+                    }
+                    if (10f < lineCalcWidthCalc)
+                    {
+                        lineCalcWidthCalc = 10f;
+                    }
+                    // The scaled width is written into the shared style only for stamp generation
+                    // and restored afterwards, so the options style keeps its configured width.
+                    lineFormatting.m_dWidth = lineCalcWidthCalc;
+
+                    // Render lines
+                    cntMapLineStrips = realDataStampsRacksStripMarkerPointsList.Count;
+                    for ( int k = 0; k < cntMapLineStrips; k++ )
+                    {
+                        line.m_aRenderedStamps[ k ] = m_rd.GenerateLineStamp( realDataStampsRacksStripMarkerPointsList[ k ],
+                                                                     false,
+                                                                     (float)lineFormatting.m_dWidth,
+                                                                     global::gtawl.ToLinePattern( lineFormatting.m_enumPattern ),
+                                                                     lineFormatting.m_iPatternScale,
+                                                                     (global::gtasa)lineFormatting.m_enumAntiAliasing,
+                                                                     lineFormatting.m_color.ivhfw(),
+                                                                     lineFormatting.m_rawId,
+                                                                     true,
+                                                                     false,
+                                                                     false);
+                    }
+
+                    // Restore line width
+                    lineFormatting.m_dWidth = lineOriginalWidth;
+                }
+                else if (line.m_aRenderedStamps != null)
+                {
+                    // Existing stamps are kept and only their states are restored.
+                    RestoreBackedUpStampStates(line.m_aRenderedStamps, map.updateAfterColorStateChangeStage, map.updateAfterValueStateChangeStage);
+                }
+            }
+
+            return lines.ToArray();
+        }
+#endregion
+    }
+}

@@ -1,0 +1,1316 @@
+using System;
+using System.Collections.Generic;
+using System.Windows.Forms;
+
+namespace ElvaRo.WinForms.Charting
+{
+	public sealed partial class LightningChart : UserControl, IChartNode, IChartNodeInt, IDisposable
+	{
+		/// <summary>
+		/// Renders one horizontal value axis for the given view range [minimum, maximum]. cacheSet
+		/// picks which cached shape set is filled (0 or 1), and segment, when given, limits drawing
+		/// to that segment's bounds. The labels, titleItems and renderedTitles lists are appended
+		/// to here, and the caller draws them later.
+		/// </summary>
+		private void ibiwl(Axes.AxisX axis, int cacheSet, int groupIndex, float graphTop, float graphHeight, int axisIndex, double minimum, double maximum, bool highlightEnabled, bool drawScaleNibs, bool drawAxis, bool drawGrid, bool drawTitles, ref List<gtatd> labels, ref List<gtatd> titleItems, ref List<gtatd> renderedTitles, bool hardwareRendering = true, gtayw segment = null)
+		{
+			var state = new dgjtm();
+			state.pwndr = axis;
+			state.pwnds = minimum;
+			state.pwndt = maximum;
+			state.pwndx = drawAxis;
+			// An invisible axis exits before any state is touched, so its bounds, tick caches and
+			// title rectangles keep the values from the last frame it was drawn in.
+			if (!state.pwndr.m_bVisible)
+			{
+				return;
+			}
+			// This call pairs with the one at the end of the method. Any new early return placed
+			// after this line would skip the closing call.
+			state.pwndr.xqroi(gtbbp.ljpln(85886));
+			if (hardwareRendering)
+			{
+				// The cull mode is set only for the hardware renderer. The software path has no
+				// matching call.
+				m_rd.xwzim<Cull>(gtaqz.kexvw, Cull.CounterClockwise);
+			}
+			Views.ViewXY.AxisLayout axisLayout = m_viewXY.m_axisLayout;
+			XAxisAutoPlacement autoPlacement = XAxisAutoPlacement.Off;
+			if (axisLayout != null)
+			{
+				autoPlacement = axisLayout.m_XAxisAutoPlacement;
+			}
+			// The axis Y position is truncated to a whole pixel. When auto placement is off, a
+			// position of 25 percent on a 400 px graph starting at 40 gives 40 + 100 = 140. When
+			// auto placement is on, the axis always starts at graphTop and its percentage is
+			// ignored.
+			float axisY = (int)(autoPlacement == XAxisAutoPlacement.Off ? graphTop + (float)(state.pwndr.m_dPositionInPercents / 100d * graphHeight) : graphTop);
+			var majorTickLength = 0;
+			var minorTickLength = 0;
+			var labelGap = (int)state.pwndr.m_dLabelTickGap;
+			double[] tickValues = null;
+			bool[] tickGridVisible = null;
+			double[] tickLengths = null;
+			int[] tickColors = null;
+			var customTickMaxLength = 0.0d;
+			// The custom tick list is refreshed here so the xqrnr call just below reads current
+			// values.
+			if (state.pwndr.m_bCustomTicksEnabled && state.pwndr.nauyi)
+			{
+				state.pwndr.nnmev();
+			}
+			if (state.pwndr.m_bCustomTicksEnabled)
+			{
+				tickValues = state.pwndr.xqrnr(state.pwnds, state.pwndt, ref tickGridVisible, ref tickLengths, ref tickColors, drawGrid, state.pwndx, ref customTickMaxLength);
+			}
+			if (state.pwndr.m_majorTickStyle != null)
+			{
+				if (state.pwndr.m_bCustomTicksEnabled)
+				{
+					// With custom ticks, the major tick length comes from the longest custom tick
+					// rather than from the style. A hidden major tick style still forces the
+					// length to 0 just after.
+					majorTickLength = (int)customTickMaxLength;
+				}
+				else
+				{
+					majorTickLength = state.pwndr.m_majorTickStyle.m_iLineLength;
+				}
+				if (!state.pwndr.m_majorTickStyle.m_bVisible)
+				{
+					majorTickLength = 0;
+				}
+			}
+			if (state.pwndr.m_minorTickStyle != null && state.pwndr.m_minorTickStyle.m_bVisible)
+			{
+				minorTickLength = state.pwndr.m_minorTickStyle.m_iLineLength;
+			}
+			var thicknessOffset = 0;
+			// thicknessOffset moves tick origins so that they line up with the axis bar. For a 4
+			// px axis, Top alignment gives -4, Center gives -2, and Bottom gives 0.
+			if (state.pwndr.xqrmt(AlignmentVertical.Top))
+			{
+				thicknessOffset = (int)(-state.pwndr.m_dAxisThickness);
+			}
+			else if (state.pwndr.xqrmt(AlignmentVertical.Center))
+			{
+				thicknessOffset = (int)(-state.pwndr.m_dAxisThickness / 2d);
+			}
+			state.pwndu = ibitf();
+			state.pwndr.navch.X = lmtkp;
+			state.pwndr.navch.Width = state.pwndu;
+			if (state.pwndr.m_bLabelsVisible)
+			{
+				// The label height is measured only when no height is cached yet, that is, when
+				// nauyw is 0 or less. Once measured, it is reused on every later frame.
+				if (state.pwndr.nauyw <= 0f)
+				{
+					state.pwndr.xqrnn(axisLayout, axisIndex, state.pwnds, state.pwndt, lmtgt, state.pwndu);
+				}
+				// The hit and layout band holds the axis thickness, a gap on both sides of the
+				// labels, and the label height. For example, 3 + 2*5 + 12 gives 25 px. It is then
+				// widened so that it is never shorter than either tick.
+				state.pwndr.navch.Height = (int)(state.pwndr.m_dAxisThickness + 2d * state.pwndr.m_dLabelTickGap + state.pwndr.nauyw);
+			}
+			else
+			{
+				state.pwndr.navch.Height = (int)(state.pwndr.m_dAxisThickness + state.pwndr.m_dLabelTickGap);
+			}
+			state.pwndr.navch.Height = Math.Max(state.pwndr.navch.Height, majorTickLength);
+			state.pwndr.navch.Height = Math.Max(state.pwndr.navch.Height, minorTickLength);
+			float majorTickStart = axisY + thicknessOffset;
+			if (state.pwndr.m_majorTickStyle != null)
+			{
+				if (state.pwndr.m_majorTickStyle.m_enumAlignment == Alignment.Center)
+				{
+					// Centered ticks straddle the middle of the axis bar. For a 10 px tick on a 4
+					// px axis at y = 100 with Bottom alignment, this gives 100 - 5 + 0 + 2 = 97.
+					majorTickStart = axisY - majorTickLength / 2 + thicknessOffset + (int)(state.pwndr.m_dAxisThickness / 2d);
+					state.pwndr.navch.Y = (int)majorTickStart;
+				}
+				else if (state.pwndr.m_majorTickStyle.m_enumAlignment == Alignment.Near)
+				{
+					majorTickStart = axisY - majorTickLength + thicknessOffset + (int)state.pwndr.m_dAxisThickness;
+					// Near-aligned ticks end at the far edge of the axis bar, so the band is
+					// placed entirely above axisY.
+					state.pwndr.navch.Y = (int)axisY - state.pwndr.navch.Height;
+				}
+				else
+				{
+					state.pwndr.navch.Y = (int)majorTickStart;
+				}
+			}
+			else
+			{
+				// The band Y is taken from majorTickStart before majorTickStart is changed on the
+				// next line. Swapping these two lines would move the band.
+				state.pwndr.navch.Y = (int)majorTickStart;
+				majorTickStart = axisY - majorTickLength + thicknessOffset;
+			}
+			var majorTickEnd = majorTickStart + majorTickLength;
+			state.pwneb = axisY;
+			// Near labels sit one gap before the tick start, and Far labels sit one gap after the
+			// tick end. Any other value leaves labels on the axis line.
+			if (state.pwndr.m_enumLabelsPos == Alignment.Near)
+			{
+				state.pwneb = majorTickStart - labelGap;
+			}
+			if (state.pwndr.m_enumLabelsPos == Alignment.Far)
+			{
+				state.pwneb = majorTickEnd + labelGap;
+			}
+			float minorTickStart = axisY + thicknessOffset;
+			if (state.pwndr.m_minorTickStyle != null)
+			{
+				if (state.pwndr.m_minorTickStyle.m_enumAlignment == Alignment.Center)
+				{
+					minorTickStart = axisY - minorTickLength / 2 + thicknessOffset + (int)(state.pwndr.m_dAxisThickness / 2d);
+				}
+				else if (state.pwndr.m_minorTickStyle.m_enumAlignment == Alignment.Near)
+				{
+					minorTickStart = axisY - minorTickLength + thicknessOffset + (int)state.pwndr.m_dAxisThickness;
+				}
+			}
+			var minorTickEnd = minorTickStart + minorTickLength;
+			gtayv tickCache;
+			tickCache = state.pwndr.navbq.yxkhp;
+			// Cache set 0 reads from one tick store and cache set 1 from the other. Set 1 is read
+			// only when that store is non-empty. Otherwise tickValues stays null and no ticks are
+			// drawn.
+			if (cacheSet == 0)
+			{
+				if (!state.pwndr.m_bCustomTicksEnabled)
+				{
+					tickValues = state.pwndr.navbq.yxkhn[state.pwndr.navbn].oqoiv;
+				}
+			}
+			else if (!state.pwndr.m_bCustomTicksEnabled && 0 < state.pwndr.navbq.yxkho.Count)
+			{
+				tickValues = state.pwndr.navbq.yxkho[state.pwndr.navbo].oqoiv;
+			}
+			var labelFormat = state.pwndr.navcq;
+			state.pwndz = state.pwndr.navcr;
+			var logarithmic = state.pwndr.m_scaleType == ScaleType.Logarithmic;
+			state.pwndv = lmtkp;
+			state.pwndw = lmtct - lmtkr;
+			// With a segment, the pixel span shrinks to that segment's bounds, and the right edge
+			// is clamped to the plot's right edge. The width is then recomputed from the clamped
+			// ends.
+			if (segment != null)
+			{
+				state.pwndv = (int)segment.oqoit.Left;
+				state.pwndw = (int)(state.pwndw < segment.oqoit.Right ? state.pwndw : segment.oqoit.Right + 0.5f);
+				state.pwndu = (int)(state.pwndw - state.pwndv);
+			}
+			var tickCount = 0;
+			if (tickValues != null)
+			{
+				tickCount = tickValues.Length;
+			}
+			// Each tick takes two points, a start and an end, so the array is twice the tick
+			// count. A tick count of zero skips all tick, label and grid work below.
+			var majorTickPoints = new RenderingDefinitions.PointFloat[tickCount * 2];
+			var reversed = state.pwndr.m_bReversed;
+			RenderingDefinitions.PointFloat[] minorTickPoints = null;
+			if (tickCount >= 1)
+			{
+				var labelState = new dgjtn();
+				labelState.txyvy = new RenderingDefinitions.PointFloat();
+				labelState.txyvz = state.pwndr.nauzl;
+				labelState.txywa = state.pwndr.nauyu;
+				labelState.txywb = RenderingDefinitions.RectangleRD.Empty;
+				labelState.txyvw = 0;
+				labelState.txyvx = 0;
+				var labelCount = 0;
+				// These two checks re-read formats that may have changed during the calls between
+				// their first read and this point.
+				if (labelFormat != state.pwndr.navcq)
+				{
+					labelFormat = state.pwndr.navcq;
+				}
+				if (state.pwndz != state.pwndr.navcr)
+				{
+					state.pwndz = state.pwndr.navcr;
+				}
+				// When no format is set, one is derived from the axis range. Which of the two
+				// format slots gets it depends on nnmeg.
+				if (state.pwndr.nnmeg())
+				{
+					if (string.IsNullOrEmpty(state.pwndz))
+					{
+						string format = "";
+						var factor = 1d;
+						state.pwndr.nnmeq(state.pwndr.nauyq, ref format, ref factor, double.NaN);
+						state.pwndz = format;
+					}
+				}
+				else if (string.IsNullOrEmpty(labelFormat))
+				{
+					string format = "";
+					var factor = 1d;
+					state.pwndr.nnmeq(state.pwndr.nauyq, ref format, ref factor, double.NaN);
+					labelFormat = format;
+				}
+				// labelStep is the stride between labelled ticks when custom ticks are off. For
+				// example, with a step of 3, ticks 0, 3, 6 and so on get labels.
+				var labelStep = ibiwo(state.pwndr, state.pwnds, state.pwndt, labelFormat, state.pwndz, tickValues, tickCount, labelState.txyvz, lmtgt, ref labelState.txyvw, ref labelState.txyvx);
+				// lastLabelEdge holds the pixel edge of the last accepted label, used to reject
+				// overlaps. It starts just outside the first edge, and that edge is the right side
+				// when the axis is reversed.
+				var lastLabelEdge = -state.pwndr.nauxv / 2;
+				if (reversed)
+				{
+					if (segment != null)
+					{
+						lastLabelEdge = (int)(segment.oqoit.Right + state.pwndr.nauxv / 2);
+					}
+					else
+					{
+						lastLabelEdge = lmtct + state.pwndr.nauxv / 2;
+					}
+				}
+				var showAllLabels = state.pwndr.m_bCustomTicksEnabled && !state.pwndr.m_bDivisionReduction;
+				// A 4 px minimum spacing is kept between neighbouring labels.
+				labelState.txyvs = 4;
+				labelState.txyvu = tickCache.vuomg;
+				var pointIndex = 0;
+				// The per-tick cache is rebuilt whenever its count no longer matches the number of
+				// ticks.
+				if (state.pwndr.navca == null || state.pwndr.navca.Count != tickCount)
+				{
+					state.pwndr.xqroh(tickValues, tickCache);
+				}
+				var halfLabelWidth = 0;
+				var checkOverlap = state.pwndr.xqrnc();
+				var labelRect = new RenderingDefinitions.RectangleRD();
+				var lastLabelRect = new RenderingDefinitions.RectangleRD();
+				for (var tickIndex = 0; tickIndex < tickCount; tickIndex++)
+				{
+					var tickValue = tickValues[tickIndex];
+					labelState.txyvt = (float)state.pwndr.xqrnf(state.pwnds, state.pwndr.nnmeo(state.pwnds), state.pwndr.nnmeo(state.pwndt), tickValue, labelState.txyvu, state.pwndu, state.pwndv, state.pwndw);
+					labelState.txyvv = (int)MathRoutines.npnxn(labelState.txyvt);
+					majorTickPoints[pointIndex].X = labelState.txyvv;
+					majorTickPoints[pointIndex].Y = majorTickStart;
+					majorTickPoints[pointIndex + 1].X = labelState.txyvv;
+					// A custom tick shorter than the longest tick is shortened from the end. For
+					// example, an end of 110, a maximum of 10 and a tick of 6 give an end point of
+					// 106.
+					if (state.pwndr.m_bCustomTicksEnabled && tickLengths.Length != 0)
+					{
+						majorTickPoints[pointIndex + 1].Y = majorTickEnd - (majorTickLength - (float)tickLengths[tickIndex]);
+					}
+					else
+					{
+						majorTickPoints[pointIndex + 1].Y = majorTickEnd;
+					}
+					// Ticks outside [minimum, maximum] still get tick points but never get labels
+					// or count toward labelCount.
+					if (state.pwndx && state.pwndr.m_bLabelsVisible && state.pwnds <= tickValue && tickValue <= state.pwndt)
+					{
+						labelCount++;
+						state.pwndy = state.pwndr.nnmez(tickValue, state.pwndz, labelFormat, out var valueFormatted);
+						if (!string.IsNullOrEmpty(state.pwndy))
+						{
+							// The label width is estimated from the character count using a
+							// measured width per character. For example, 6 characters at 40 px per
+							// 5 characters gives 48 px. This avoids measuring text for every tick.
+							if (0 < labelState.txyvw)
+							{
+								state.pwnea = (int)((float)state.pwndy.Length * (float)labelState.txyvx / labelState.txyvw);
+							}
+							else
+							{
+								state.pwnea = 0;
+							}
+							if (state.pwnea > 0)
+							{
+								halfLabelWidth = state.pwnea / 2;
+								var drawLabel = false;
+								if (state.pwndr.m_bCustomTicksEnabled)
+								{
+									// With custom ticks, the first tick is always labelled. Later
+									// ticks are labelled only when they clear the previous label
+									// plus the spacing. The reversed comparisons allow a 1 px
+									// slack.
+									if (showAllLabels || tickIndex == 0)
+									{
+										drawLabel = true;
+									}
+									else if (reversed)
+									{
+										if (labelState.txyvv + halfLabelWidth + labelState.txyvs < lastLabelEdge + 1)
+										{
+											drawLabel = true;
+										}
+									}
+									else if (lastLabelEdge - 1 < labelState.txyvv - halfLabelWidth - labelState.txyvs)
+									{
+										drawLabel = true;
+									}
+									if (drawLabel)
+									{
+										if (reversed)
+										{
+											lastLabelEdge = labelState.txyvv - halfLabelWidth;
+										}
+										else
+										{
+											lastLabelEdge = labelState.txyvv + halfLabelWidth;
+										}
+									}
+								}
+								else if (showAllLabels || tickIndex % labelStep == 0 || tickIndex == tickCount - 1 && labelStep == 1)
+								{
+									if (showAllLabels)
+									{
+										drawLabel = true;
+										if (state.pwndr.m_bReversed)
+										{
+											lastLabelEdge = labelState.txyvv - halfLabelWidth;
+										}
+										else
+										{
+											lastLabelEdge = labelState.txyvv + halfLabelWidth;
+										}
+									}
+									else if (state.pwndr.m_bReversed)
+									{
+										if (labelState.txyvv + halfLabelWidth + labelState.txyvs < lastLabelEdge)
+										{
+											drawLabel = true;
+											lastLabelEdge = labelState.txyvv - halfLabelWidth;
+										}
+									}
+									else if (lastLabelEdge < labelState.txyvv - halfLabelWidth - labelState.txyvs)
+									{
+										drawLabel = true;
+										lastLabelEdge = labelState.txyvv + halfLabelWidth;
+									}
+								}
+								// A label is emitted only if its tick lies within the visible
+								// span, allowing 1 px of slack on each side.
+								if (drawLabel && state.pwndv <= labelState.txyvv + 1 && labelState.txyvv - 1 <= state.pwndw)
+								{
+									labelState.txyvy.X = labelState.txyvv;
+									labelState.txyvy.Y = MathRoutines.RoundToInt(state.pwneb);
+									if (state.pwndr.m_bLabelsVisible)
+									{
+										// Labels that intersect a rectangle already claimed by
+										// another axis are dropped.
+										if (checkOverlap)
+										{
+											var textSize = lmtgt.Invoke(state.pwndy, labelState.txyvz);
+											labelRect = new RenderingDefinitions.RectangleRD(labelState.txyvy, textSize.Size);
+											foreach (var occupied in state.pwndr.navcf)
+											{
+												if (occupied.cqfdc(labelRect))
+												{
+													drawLabel = false;
+													break;
+												}
+											}
+										}
+										if (drawLabel)
+										{
+											labels.Add(new gtatd(state.pwndr.m_majorTickStyle, state.pwndr.m_title, state.pwndy, labelState.txyvy, labelState.txyvz, labelState.txywa, gtart.dsjjm, (gtart)state.pwndr.m_enumLabelsPos, state.pwndr.m_dLabelsAngle, ref labelState.txywb, false));
+											lastLabelRect = labelRect;
+										}
+									}
+								}
+							}
+						}
+					}
+					pointIndex += 2;
+				}
+				// Only the last accepted label rectangle is recorded for overlap checks on later
+				// axes.
+				if (checkOverlap && 0f < lastLabelRect.Width)
+				{
+					state.pwndr.navcf.Add(lastLabelRect);
+				}
+				// A threshold of -1 disables the limit. Otherwise, end-point labels appear only
+				// while fewer than threshold regular labels were produced.
+				var endPointLabelsAllowed = state.pwndr.m_iEndPointMajorTickThreshold > -1 ? labelCount < state.pwndr.m_iEndPointMajorTickThreshold : true;
+				if (state.pwndx && state.pwndr.m_bLabelsVisible && state.pwndr.m_bEndPointLabelsVisible & endPointLabelsAllowed)
+				{
+					// End-point labels fill the gap when the range extends past the first or last
+					// tick, or when no tick got a label.
+					if (labelCount == 0 || state.pwnds < tickValues[0])
+					{
+						var firstIndex = labels.Count > 0 ? 0 : -1;
+						var firstLabel = firstIndex >= 0 ? labels[firstIndex] : null;
+						labelState.rpicx(state.pwnds, firstLabel, firstIndex, labelState.rpicv, ref labels, ref state);
+					}
+					if (labelCount == 0 || state.pwndt > tickValues[tickValues.Length - 1])
+					{
+						var lastIndex = labels.Count - 1;
+						var lastLabel = lastIndex >= 0 ? labels[lastIndex] : null;
+						labelState.rpicx(state.pwndt, lastLabel, lastIndex, labelState.rpicw, ref labels, ref state);
+					}
+				}
+				double[] minorTickValues = null;
+				if (state.pwndr.m_minorGrid != null && state.pwndr.m_minorGrid.m_bVisible
+					|| state.pwndr.m_minorTickStyle != null && state.pwndr.m_minorTickStyle.m_bVisible)
+				{
+					if (tickCount > 0)
+					{
+						if (logarithmic)
+						{
+							minorTickPoints = ibiyx(majorTickPoints, tickValues, true, state.pwndr.m_iMinorDivCount, (float)minorTickStart, (float)minorTickEnd, state.pwndv, state.pwndw, reversed, state.pwndr.m_dLogBase, state.pwndr, out minorTickValues);
+						}
+						else
+						{
+							minorTickPoints = ibiyw(tickValues, state.pwndr, state.pwnds, state.pwndt, labelState.txyvu, state.pwndu, (float)minorTickStart, (float)minorTickEnd, state.pwndv, state.pwndw);
+						}
+					}
+				}
+				// On a logarithmic axis with few labels, minor ticks can also carry value labels.
+				if (state.pwndx && logarithmic && minorTickPoints != null && minorTickPoints.Length != 0 && labels.Count <= state.pwndr.m_iEndPointMajorTickThreshold && state.pwndr.m_bEndPointLabelsVisible)
+				{
+					labelState.txyvy.Y = state.pwneb;
+					ibiwk(state.pwndz, labelState.txyvy, labelState.txyvz, labelState.txywa, labelState.txywb, 2, majorTickPoints, minorTickPoints, minorTickValues, labels, state.pwndr, state.pwndr.m_title, gtart.dsjjm, (gtart)state.pwndr.m_enumLabelsPos);
+				}
+				var majorPointCount = majorTickPoints.Length;
+				if (axisLayout != null && axisIndex == axisLayout.m_iXGridAxisIndex && drawGrid)
+				{
+					if (axisLayout.m_axisGridStrips == XYAxisGridStrips.Both || axisLayout.m_axisGridStrips == XYAxisGridStrips.X)
+					{
+						if (state.pwndr.m_bCustomTicksEnabled)
+						{
+							// Custom tick strips pair consecutive ticks, 0 with 1, 2 with 3, and
+							// so on. The loop index moves twice per pass, so an odd final tick
+							// gets no strip. A pair with only one end among the ticks in view is
+							// extended to the axis minimum or maximum.
+							var customTickCount = state.pwndr.nauyg.Count;
+							if (customTickCount > 1)
+							{
+								lmtkg.Clear();
+								for (var customTickIndex = 0; customTickIndex < customTickCount; customTickIndex++)
+								{
+									var startTick = state.pwndr.nauyg[customTickIndex];
+									var startX = MathRoutines.RoundToInt((float)state.pwndr.xqrnf(state.pwnds, state.pwndr.nnmeo(state.pwnds), state.pwndr.nnmeo(state.pwndt), startTick.m_dValue, labelState.txyvu, state.pwndu, state.pwndv, state.pwndw));
+									customTickIndex++;
+									if (customTickIndex < customTickCount)
+									{
+										var endTick = state.pwndr.nauyg[customTickIndex];
+										var endX = MathRoutines.RoundToInt((float)state.pwndr.xqrnf(state.pwnds, state.pwndr.nnmeo(state.pwnds), state.pwndr.nnmeo(state.pwndt), endTick.m_dValue, labelState.txyvu, state.pwndu, state.pwndv, state.pwndw));
+										var stripStart = 0f;
+										var stripEnd = 0f;
+										var addStrip = false;
+										if (gtawl.cwnar(tickValues, startTick.m_dValue) && gtawl.cwnar(tickValues, endTick.m_dValue))
+										{
+											stripStart = startX;
+											stripEnd = endX;
+											addStrip = true;
+										}
+										else if (gtawl.cwnar(tickValues, startTick.m_dValue) && !gtawl.cwnar(tickValues, endTick.m_dValue))
+										{
+											stripStart = startX;
+											stripEnd = MathRoutines.RoundToInt((float)state.pwndr.xqrnf(state.pwnds, state.pwndr.nnmeo(state.pwnds), state.pwndr.nnmeo(state.pwndt), state.pwndr.m_dMaximum, labelState.txyvu, state.pwndu, state.pwndv, state.pwndw));
+											addStrip = true;
+										}
+										else if (!gtawl.cwnar(tickValues, startTick.m_dValue) && gtawl.cwnar(tickValues, endTick.m_dValue))
+										{
+											stripStart = MathRoutines.RoundToInt((float)state.pwndr.xqrnf(state.pwnds, state.pwndr.nnmeo(state.pwnds), state.pwndr.nnmeo(state.pwndt), state.pwndr.m_dMinimum, labelState.txyvu, state.pwndu, state.pwndv, state.pwndw));
+											stripEnd = endX;
+											addStrip = true;
+										}
+										if (addStrip)
+										{
+											var strip = new RenderingDefinitions.RectangleRD();
+											strip.Y = lmtkq;
+											strip.Height = lmtcs - lmtks - lmtkq;
+											strip.Width = Math.Abs(stripStart - stripEnd);
+											strip.X = Math.Min(stripStart, stripEnd);
+											lmtkg.Add(strip);
+										}
+									}
+								}
+							}
+						}
+						else if (2 < majorPointCount)
+						{
+							var valueIndex = 0;
+							var valueCount = tickValues.Length;
+							// navcs anchors which strips are shaded so the pattern does not swap
+							// while scrolling. It is seeded from the first non-zero tick value
+							// that the whyn check does not reject.
+							while ((ChartTools.whynn(state.pwndr.navcs) || state.pwndr.navcs == 0d)
+								&& valueIndex < valueCount)
+							{
+								state.pwndr.navcs = tickValues[valueIndex++];
+							}
+							// Strips span two tick intervals. If the first tick is more than an
+							// eighth of that period away from the anchor's phase, the pattern
+							// starts one tick later. For example, with ticks 0, 10, 20 and an
+							// anchor of 10, the period is 20, the phase difference is 10, and 10
+							// is more than 2.5, so the pattern starts one tick later.
+							var stripPeriod = (tickValues[1] - tickValues[0]) * 2;
+							var firstPoint = 0;
+							if (stripPeriod / 8d <
+								Math.Abs(Math.Abs(tickValues[0] % stripPeriod) -
+										 Math.Abs(state.pwndr.navcs % stripPeriod)))
+							{
+								state.pwndr.navcs = tickValues[1];
+								firstPoint = 2;
+							}
+							else
+							{
+								state.pwndr.navcs = tickValues[0];
+							}
+							var strip = new RenderingDefinitions.RectangleRD();
+							strip.Y = lmtkq;
+							strip.Height = lmtcs - lmtks - lmtkq;
+							var pointPos = firstPoint;
+							lmtkg.Clear();
+							var left = (int)state.pwndv;
+							var right = (int)state.pwndw;
+							var pointCount = majorTickPoints.Length;
+							strip.X = majorTickPoints[2].X;
+							var tickSpacing = Math.Abs(majorTickPoints[0].X - majorTickPoints[2].X);
+							var direction = reversed ? -1f : 1f;
+							// This loop steps four points, which is two ticks, per strip. Once it
+							// runs past the last tick, the strips are extrapolated using the tick
+							// spacing so that the visible span stays covered.
+							for (; left <= strip.X + strip.Width &&
+								   (right >= strip.X && pointPos <= pointCount + 2); pointPos += 4)
+							{
+								var stripStartX = 0f;
+								var stripEndX = 0f;
+								stripEndX = pointPos < pointCount ? majorTickPoints[pointPos].X : strip.X + (strip.Width + 2f * tickSpacing) * direction;
+								stripStartX = pointPos < 2 || pointPos > pointCount ? stripEndX - tickSpacing * direction : majorTickPoints[pointPos - 2].X;
+								strip.Width = Math.Abs(stripEndX - stripStartX);
+								strip.X = Math.Min(stripStartX, stripEndX);
+								lmtkg.Add(strip);
+							}
+						}
+						if (0 < lmtkg.Count)
+						{
+							if (hardwareRendering)
+							{
+								// The clip area is restricted to the segment or plot area for the
+								// strips and then restored.
+								var previousClip = m_rd.xwzea();
+								if (segment != null)
+								{
+									m_rd.xwzic(segment.oqoit);
+								}
+								else
+								{
+									m_rd.xwzic(new RenderingDefinitions.RectangleRD(lmtkp, lmtkq, state.pwndu, lmtcs - lmtkq - lmtks));
+								}
+								var stripShape = m_rd.xwzha(lmtkg.ToArray(), state.pwndr.navcu, state.pwndr.navcu, gtars.bouhj, 0f, state.pwndr.navcu);
+								m_rd.xwzdk(stripShape);
+								m_rd.xwzic(previousClip);
+								gtanv.cfduk(stripShape);
+							}
+							else
+							{
+								var previousClip = lmtlq.dyckz();
+								if (segment != null)
+								{
+									lmtlq.dycla(segment.oqoit);
+								}
+								else
+								{
+									lmtlq.dycla(new RenderingDefinitions.RectangleRD(lmtkp, lmtkq, state.pwndu, lmtcs - lmtkq - lmtks));
+								}
+								var stripShape = lmtlq.dyclj(lmtkg.ToArray(), state.pwndr.navcu, state.pwndr.navcu, gtars.bouhj, 0f, state.pwndr.navcu);
+								lmtlq.dyckj(stripShape, true);
+								lmtlq.dycla(previousClip);
+								gtanv.cfduk(stripShape);
+							}
+						}
+					}
+				}
+				if (drawGrid)
+				{
+					if (state.pwndr.m_minorGrid != null && state.pwndr.m_minorGrid.m_bVisible && !state.pwndr.m_bCustomTicksEnabled)
+					{
+						var minorGridPoints = ibiwd(minorTickPoints, state.pwndv, state.pwndw);
+						// Hardware grid shapes are cached per cache set and built only when null.
+						// The set-0 cache is released first when xqrnb reports it is stale.
+						if (cacheSet == 0)
+						{
+							if (state.pwndr.xqrnb(cacheSet))
+							{
+								gtanv.cfdum(ref state.pwndr.navbf);
+							}
+							if (hardwareRendering)
+							{
+								if (state.pwndr.navbf == null)
+								{
+									m_rd.xwzge(ref state.pwndr.navbf, ibiyz(minorGridPoints, true, state.pwndr.m_minorGrid),
+										true, 1f, gtawl.cwndw(state.pwndr.m_minorGrid.m_enumPattern), state.pwndr.m_minorGrid.m_iPatternScale,
+										gtasa.bvras, state.pwndr.m_minorGrid.natja.ivhfw(),
+										gtasd.nkutq, true, false, true);
+								}
+								if (segment != null)
+								{
+									var clipShape = m_rd.xwzgy(segment.oqoit, 0d, RenderingDefinitions.ColorRD.White);
+									m_rd.xwzcs(clipShape);
+									gtanv.cfdum(ref clipShape);
+								}
+								m_rd.xwzdk(state.pwndr.navbf);
+							}
+							else
+							{
+								var gridShape = lmtlq.dycko(ibiyz(minorGridPoints, true, state.pwndr.m_minorGrid),
+									true, 1f, gtawl.cwndv(state.pwndr.m_minorGrid.m_enumPattern), state.pwndr.m_minorGrid.m_iPatternScale, gtasa.bvras,
+									state.pwndr.m_minorGrid.natja.ivhfw(), gtasd.nkutq, true, false);
+								if (segment != null)
+								{
+									var clipShape = lmtlq.dyckt(segment.oqoit, 0d, RenderingDefinitions.ColorRD.White, RenderingDefinitions.ColorRD.White, 0d);
+									lmtlq.dycka(clipShape);
+									lmtlq.dycke();
+									clipShape.Dispose();
+								}
+								lmtlq.dyckj(gridShape, true);
+								gridShape.Dispose();
+							}
+						}
+						else if (cacheSet == 1)
+						{
+							if (hardwareRendering)
+							{
+								if (state.pwndr.navbh == null)
+								{
+									m_rd.xwzge(ref state.pwndr.navbh, ibiyz(minorGridPoints, true, state.pwndr.m_minorGrid), true, 1f, gtawl.cwndw(state.pwndr.m_minorGrid.m_enumPattern), state.pwndr.m_minorGrid.m_iPatternScale,
+										gtasa.bvras, state.pwndr.m_minorGrid.natja.ivhfw(), gtasd.nkutq, true, false, true);
+								}
+								m_rd.xwzdk(state.pwndr.navbh);
+							}
+							else
+							{
+								var gridShape = lmtlq.dycko(ibiyz(minorGridPoints, true, state.pwndr.m_minorGrid),
+									true, 1f, gtawl.cwndv(state.pwndr.m_minorGrid.m_enumPattern), state.pwndr.m_minorGrid.m_iPatternScale, gtasa.bvras,
+									state.pwndr.m_minorGrid.natja.ivhfw(), gtasd.nkutq, true, false);
+								lmtlq.dyckj(gridShape, true);
+								gridShape.Dispose();
+							}
+						}
+						if (segment != null)
+						{
+							if (hardwareRendering)
+							{
+								m_rd.xwzck();
+							}
+							else
+							{
+								lmtlq.dyckg();
+							}
+						}
+					}
+					if (state.pwndr.m_majorGrid != null && state.pwndr.m_majorGrid.m_bVisible)
+					{
+						// The major grid span is widened by half a pixel on each side so lines at
+						// the exact ends are kept.
+						var majorGridPoints = ibiwd(majorTickPoints, state.pwndv - 0.5f, state.pwndw + 0.5f);
+						if (cacheSet == 0)
+						{
+							if (hardwareRendering)
+							{
+								if (state.pwndr.navbg == null)
+								{
+									var gridColor = state.pwndr.m_majorGrid.natja.ivhfw();
+									if (state.pwndr.m_bCustomTicksEnabled)
+									{
+										int[] lineColors = null;
+										if (segment != null)
+										{
+											lineColors = state.pwndr.hadfu(majorGridPoints, tickColors, tickGridVisible, lmtcs, (int)segment.oqoit.Width, state.pwndr.m_majorGrid);
+										}
+										else
+										{
+											lineColors = state.pwndr.hadfu(majorGridPoints, tickColors, tickGridVisible, lmtcs, lmtct, state.pwndr.m_majorGrid);
+										}
+										m_rd.xwzge(ref state.pwndr.navbg,
+											ibiyz(majorGridPoints, true, state.pwndr.m_majorGrid), true, 1f, gtawl.cwndw(state.pwndr.m_majorGrid.m_enumPattern), state.pwndr.m_majorGrid.m_iPatternScale,
+											gtasa.bvras,
+											gridColor, gtasd.nkutq, true, false, lineColors, true);
+									}
+									else
+									{
+										m_rd.xwzge(ref state.pwndr.navbg,
+											ibiyz(majorGridPoints, true, state.pwndr.m_majorGrid), true, 1f, gtawl.cwndw(state.pwndr.m_majorGrid.m_enumPattern), state.pwndr.m_majorGrid.m_iPatternScale,
+											gtasa.bvras,
+											gridColor, gtasd.nkutq, true, false, true);
+									}
+								}
+								if (segment != null)
+								{
+									var clipShape = m_rd.xwzgy(segment.oqoit, 0d, RenderingDefinitions.ColorRD.White);
+									m_rd.xwzcs(clipShape);
+									gtanv.cfdum(ref clipShape);
+								}
+								m_rd.xwzdk(state.pwndr.navbg);
+								if (segment != null)
+								{
+									m_rd.xwzck();
+								}
+							}
+							else
+							{
+								var gridLineStyle = new LineStyle(null);
+								gridLineStyle.m_enumAntiAliasing = LineAntialias.None;
+								gridLineStyle.natja = state.pwndr.m_majorGrid.natja;
+								gridLineStyle.m_enumPattern = state.pwndr.m_majorGrid.m_enumPattern;
+								gridLineStyle.m_iPatternScale = state.pwndr.m_majorGrid.m_iPatternScale;
+								gridLineStyle.m_dWidth = 1d;
+								gtawc gridShape;
+								if (state.pwndr.m_bCustomTicksEnabled)
+								{
+									var lineColors = state.pwndr.hadfu(majorTickPoints, tickColors, tickGridVisible, lmtcs, lmtct, state.pwndr.m_majorGrid);
+									gridShape = lmtlq.dyckq(ibjbm(majorGridPoints, true), true, gridLineStyle, false, lineColors);
+								}
+								else
+								{
+									gridShape = lmtlq.dyckn(ibjbm(majorGridPoints, true), true, gridLineStyle, false);
+								}
+								if (segment != null)
+								{
+									var clipShape = lmtlq.dyckt(segment.oqoit, 0d, RenderingDefinitions.ColorRD.White, RenderingDefinitions.ColorRD.White, 0d);
+									lmtlq.dyckd();
+									lmtlq.dycka(clipShape);
+									lmtlq.dycke();
+									clipShape.Dispose();
+								}
+								lmtlq.dyckj(gridShape, true);
+								if (segment != null)
+								{
+									lmtlq.dyckg();
+								}
+								gridLineStyle.Dispose();
+							}
+						}
+						else if (cacheSet == 1)
+						{
+							if (hardwareRendering)
+							{
+								if (state.pwndr.navbi == null)
+								{
+									m_rd.xwzge(ref state.pwndr.navbi, ibiyz(majorGridPoints, true, state.pwndr.m_majorGrid),
+										true, 1f, gtawl.cwndw(state.pwndr.m_majorGrid.m_enumPattern), state.pwndr.m_majorGrid.m_iPatternScale, gtasa.bvras,
+										state.pwndr.m_majorGrid.natja.ivhfw(), gtasd.nkutq, true, false, true);
+								}
+								if (segment != null)
+								{
+									var clipShape = m_rd.xwzgy(segment.oqoit, 0d, RenderingDefinitions.ColorRD.White);
+									m_rd.xwzcs(clipShape);
+									gtanv.cfdum(ref clipShape);
+								}
+								m_rd.xwzdk(state.pwndr.navbi);
+								if (segment != null)
+								{
+									m_rd.xwzck();
+								}
+							}
+							else
+							{
+								var gridShape = lmtlq.dycko(ibiyz(majorGridPoints, true, state.pwndr.m_majorGrid),
+									true, 1f, gtawl.cwndw(state.pwndr.m_majorGrid.m_enumPattern), state.pwndr.m_majorGrid.m_iPatternScale, gtasa.bvras,
+									state.pwndr.m_majorGrid.natja.ivhfw(), gtasd.nkutq, true, false);
+								if (segment != null)
+								{
+									gtanv clipShape = null;
+									lmtlq.dycks(segment.oqoit, 0d, RenderingDefinitions.ColorRD.White, RenderingDefinitions.ColorRD.White, ref clipShape);
+									lmtlq.dycka((object)clipShape as gtawc);
+								}
+								lmtlq.dyckj(gridShape, true);
+								if (segment != null)
+								{
+									lmtlq.dyckg();
+								}
+							}
+						}
+					}
+				}
+				labelState.txyvv = (int)state.pwndv;
+			}
+			if (state.pwndx)
+			{
+				var axisRect = new RenderingDefinitions.RectangleRD();
+				var nibY = 0f;
+				if (state.pwndr.xqrmt(AlignmentVertical.Bottom))
+				{
+					axisRect.Y = axisY;
+					nibY = axisRect.Y;
+				}
+				else if (state.pwndr.xqrmt(AlignmentVertical.Center))
+				{
+					axisRect.Y = axisY - (float)state.pwndr.m_dAxisThickness / 2;
+					nibY = axisY - (float)state.pwndr.m_scaleNib.m_size.Height / 2;
+				}
+				else if (state.pwndr.xqrmt(AlignmentVertical.Top))
+				{
+					axisRect.Y = axisY - (float)state.pwndr.m_dAxisThickness;
+					nibY = axisY - (float)state.pwndr.m_scaleNib.m_size.Height;
+				}
+				axisRect.Width = state.pwndu;
+				axisRect.Height = (float)state.pwndr.m_dAxisThickness;
+				if (segment != null)
+				{
+					axisRect.X = segment.oqoit.Left;
+					if (state.pwndw < axisRect.Right)
+					{
+						axisRect.Width = state.pwndw - axisRect.Left;
+					}
+					var clipRect = segment.oqoit;
+					clipRect.Y = 0f;
+					clipRect.Height = lmtcs;
+					if (hardwareRendering)
+					{
+						var clipShape = m_rd.xwzgy(clipRect, 0d, RenderingDefinitions.ColorRD.White);
+						m_rd.xwzcs(clipShape);
+						gtanv.cfdum(ref clipShape);
+					}
+					else
+					{
+						var clipShape = lmtlq.dyckt(clipRect, 0d, RenderingDefinitions.ColorRD.White, RenderingDefinitions.ColorRD.White, 0d);
+						lmtlq.dycka(clipShape);
+						lmtlq.dycke();
+						clipShape.Dispose();
+					}
+				}
+				else
+				{
+					axisRect.X = lmtkp;
+				}
+				state.pwndr.navah = axisRect;
+				if (hardwareRendering)
+				{
+					m_rd.xwzcw(axisRect, state.pwndr.nauyt);
+				}
+				else
+				{
+					lmtlq.dyclb(axisRect, state.pwndr.nauyt);
+				}
+				if (((state.pwndr.nauxu == Axes.AxisXYBase.besig.bqsrc || state.pwndr.navcg == Axes.AxisXYBase.besie.ymjjd) && state.pwndr.m_bAllowMouseScrolling) && highlightEnabled)
+				{
+					if (state.pwndr.m_mouseHighlight == Highlight.Simple)
+					{
+						if (hardwareRendering)
+						{
+							m_rd.xwzcw(new RenderingDefinitions.RectangleRD(axisRect.X + 1, axisRect.Y + 1, axisRect.Width - 2, axisRect.Height - 2),
+								state.pwndr.nauyt.ivhfx(RenderingDefinitions.ColorRD.White, 50d));
+						}
+					}
+					else if (state.pwndr.m_mouseHighlight == Highlight.Blink)
+					{
+						if (hardwareRendering)
+						{
+							lmtcq++;
+							m_rd.xwzcw(new RenderingDefinitions.RectangleRD(axisRect.X + 1, axisRect.Y + 1, axisRect.Width - 2, axisRect.Height - 2),
+								state.pwndr.nauyt.ivhfx(lmtby, 50d));
+						}
+					}
+				}
+				if (minorTickPoints != null && minorTickPoints.Length != 0 && state.pwndr.m_minorTickStyle != null
+					&& state.pwndr.m_minorTickStyle.m_bVisible && !state.pwndr.m_bCustomTicksEnabled)
+				{
+					if (hardwareRendering)
+					{
+						List<gtanv> minorTickCache;
+						if (cacheSet == 0)
+						{
+							minorTickCache = state.pwndr.navbb;
+						}
+						else
+						{
+							minorTickCache = state.pwndr.navbd;
+						}
+						// The per-axis tick caches are padded with nulls so that axisIndex can be
+						// used as an index.
+						while (minorTickCache.Count - 1 < axisIndex)
+						{
+							minorTickCache.Add(null);
+						}
+						// A segmented axis rebuilds its minor tick shape on every call, because
+						// the clipped points differ from one segment to the next.
+						if (minorTickCache[axisIndex] == null || segment != null)
+						{
+							var points = ibiwd(minorTickPoints, state.pwndv, state.pwndw);
+							if (minorTickCache[axisIndex] != null)
+							{
+								gtanv.cfduk(minorTickCache[axisIndex]);
+							}
+							minorTickCache[axisIndex] = m_rd.xwzge(points, true, 1f, gtarz.wsovu, 1, gtasa.bvras,
+								state.pwndr.m_minorTickStyle.natja.ivhfw(), gtasd.nkutq, true, false, true);
+						}
+						m_rd.xwzdk(minorTickCache[axisIndex]);
+					}
+					else
+					{
+						var points = ibiwd(minorTickPoints, state.pwndv, state.pwndw);
+						var shape = lmtlq.dycko(points, true, 1f, gtarz.wsovu, 1, gtasa.bvras,
+							state.pwndr.m_minorTickStyle.natja.ivhfw(), gtasd.nkutq, true, false);
+						lmtlq.dyckj(shape, true);
+						if (shape != null)
+						{
+							shape.Dispose();
+						}
+					}
+				}
+				if (majorTickPoints != null && majorTickPoints.Length != 0 && state.pwndr.m_majorTickStyle != null && state.pwndr.m_majorTickStyle.m_bVisible)
+				{
+					if (hardwareRendering)
+					{
+						List<gtanv> majorTickCache;
+						gtanv customTickShape = null;
+						if (cacheSet == 0)
+						{
+							majorTickCache = state.pwndr.navbc;
+						}
+						else
+						{
+							majorTickCache = state.pwndr.navbe;
+						}
+						while (majorTickCache.Count - 1 < axisIndex)
+						{
+							majorTickCache.Add(null);
+						}
+						if (majorTickCache[axisIndex] == null)
+						{
+							var points = ibiwd(majorTickPoints, state.pwndv, state.pwndw);
+							if (state.pwndr.m_bCustomTicksEnabled)
+							{
+								// Custom-coloured major ticks are built into a temporary shape
+								// that is released after drawing, not stored in the cache.
+								m_rd.xwzge(ref customTickShape, points, true, 1f, gtarz.wsovu, 1, gtasa.bvras, 0, gtasd.nkutq, true, false,
+									tickColors, true);
+							}
+							else
+							{
+								majorTickCache[axisIndex] = m_rd.xwzge(points, true, 1f, gtarz.wsovu, 1, gtasa.bvras,
+									state.pwndr.m_majorTickStyle.natja.ivhfw(), gtasd.nkutq, true, false, true);
+							}
+						}
+						if (state.pwndr.m_bCustomTicksEnabled)
+						{
+							m_rd.xwzdk(customTickShape);
+							gtawl.cwnai(customTickShape);
+						}
+						else
+						{
+							m_rd.xwzdk(majorTickCache[axisIndex]);
+							gtanv.cfduk(majorTickCache);
+						}
+					}
+					else
+					{
+						var tickLineStyle = new LineStyle(null);
+						tickLineStyle.m_enumAntiAliasing = LineAntialias.None;
+						tickLineStyle.natja = state.pwndr.m_majorTickStyle.natja;
+						tickLineStyle.m_enumPattern = LinePattern.Solid;
+						tickLineStyle.m_iPatternScale = 1;
+						tickLineStyle.m_dWidth = 1;
+						gtawc tickShape = null;
+						var points = ibiwd(majorTickPoints, lmtkp, lmtct - lmtkr);
+						if (state.pwndr.m_bCustomTicksEnabled)
+						{
+							lmtlq.dyckp(points, true, 1f, gtarz.wsovu, 1, gtasa.bvras, 0, gtasd.nkutq, true, false, tickColors,
+								ref tickShape);
+						}
+						else
+						{
+							tickShape = lmtlq.dycko(points, true, 1f, gtarz.wsovu, 1, gtasa.bvras,
+								state.pwndr.m_majorTickStyle.natja.ivhfw(), gtasd.nkutq, true, false);
+						}
+						lmtlq.dyckj(tickShape, true);
+						tickLineStyle.Dispose();
+						if (tickShape != null)
+						{
+							tickShape.Dispose();
+						}
+					}
+				}
+				if (segment != null)
+				{
+					if (hardwareRendering)
+					{
+						m_rd.xwzck();
+					}
+					else
+					{
+						lmtlq.dyckg();
+					}
+				}
+				var range = state.pwndr.m_dMaximum - state.pwndr.m_dMinimum;
+				// A range end counts as reached when the view bound equals the limit or the limit
+				// shifted by one whole range.
+				var atMinimum = state.pwnds == state.pwndr.m_dMinimum || state.pwnds == state.pwndr.m_dMinimum + range;
+				var atMaximum = state.pwndt == state.pwndr.m_dMaximum || state.pwndt == state.pwndr.m_dMaximum + range;
+				if (drawScaleNibs && (atMinimum || atMaximum))
+				{
+					var startNib = new RenderingDefinitions.RectangleRD(axisRect.X, nibY, (float)state.pwndr.m_scaleNib.m_size.Width, (float)state.pwndr.m_scaleNib.m_size.Height);
+					var endNib = new RenderingDefinitions.RectangleRD(axisRect.X + axisRect.Width - (float)state.pwndr.m_scaleNib.m_size.Width, nibY, (float)state.pwndr.m_scaleNib.m_size.Width, (float)state.pwndr.m_scaleNib.m_size.Height);
+					// On a reversed axis, the maximum marker sits at the left end and the minimum
+					// marker at the right end.
+					if (reversed)
+					{
+						if (atMaximum)
+						{
+							state.pwndr.navaj = startNib;
+						}
+						if (atMinimum)
+						{
+							state.pwndr.navai = endNib;
+						}
+					}
+					else
+					{
+						if (atMaximum)
+						{
+							state.pwndr.navaj = endNib;
+						}
+						if (atMinimum)
+						{
+							state.pwndr.navai = startNib;
+						}
+					}
+					var nibColor = state.pwndr.m_scaleNib.natja.ivhfx(RenderingDefinitions.ColorRD.Black, 50d);
+					if (atMaximum)
+					{
+						if (hardwareRendering)
+						{
+							m_rd.xwzcw(state.pwndr.navaj, state.pwndr.m_scaleNib.natja);
+						}
+						else
+						{
+							lmtlq.dyclb(state.pwndr.navaj, state.pwndr.m_scaleNib.natja);
+						}
+						if (state.pwndr.nauxu == Axes.AxisXYBase.besig.bqsre || state.pwndr.navcg == Axes.AxisXYBase.besie.ymjjf)
+						{
+							if (state.pwndr.m_mouseHighlight == Highlight.Simple)
+							{
+								nibColor = state.pwndr.m_scaleNib.natja.ivhfx(RenderingDefinitions.ColorRD.White, 50d);
+							}
+							else if (state.pwndr.m_mouseHighlight == Highlight.Blink)
+							{
+								lmtcq++;
+								nibColor = state.pwndr.m_scaleNib.natja.ivhfx(lmtby, 50d);
+							}
+						}
+						if (hardwareRendering)
+						{
+							m_rd.xwzcw(new RenderingDefinitions.RectangleRD(state.pwndr.navaj.X + 1, state.pwndr.navaj.Y + 1, state.pwndr.navaj.Width - 2, state.pwndr.navaj.Height - 2), nibColor);
+						}
+						else
+						{
+							lmtlq.dyclb(new RenderingDefinitions.RectangleRD(state.pwndr.navaj.X + 1, state.pwndr.navaj.Y + 1, state.pwndr.navaj.Width - 2, state.pwndr.navaj.Height - 2), nibColor);
+						}
+					}
+					if (atMinimum)
+					{
+						if (hardwareRendering)
+						{
+							m_rd.xwzcw(state.pwndr.navai, state.pwndr.m_scaleNib.natja);
+						}
+						else
+						{
+							lmtlq.dyclb(state.pwndr.navai, state.pwndr.m_scaleNib.natja);
+						}
+						if (state.pwndr.nauxu == Axes.AxisXYBase.besig.bqsrd || state.pwndr.navcg == Axes.AxisXYBase.besie.ymjje)
+						{
+							if (state.pwndr.m_mouseHighlight == Highlight.Simple)
+							{
+								nibColor = state.pwndr.m_scaleNib.natja.ivhfx(RenderingDefinitions.ColorRD.White, 50d);
+							}
+							else if (state.pwndr.m_mouseHighlight == Highlight.Blink)
+							{
+								lmtcq++;
+								nibColor = state.pwndr.m_scaleNib.natja.ivhfx(lmtby, 50d);
+							}
+						}
+						if (hardwareRendering)
+						{
+							m_rd.xwzcw(new RenderingDefinitions.RectangleRD(state.pwndr.navai.X + 1, state.pwndr.navai.Y + 1, state.pwndr.navai.Width - 2, state.pwndr.navai.Height - 2), nibColor);
+						}
+						else
+						{
+							lmtlq.dyclb(new RenderingDefinitions.RectangleRD(state.pwndr.navai.X + 1, state.pwndr.navai.Y + 1, state.pwndr.navai.Width - 2, state.pwndr.navai.Height - 2), nibColor);
+						}
+					}
+				}
+				// Scale-break marks are drawn only on segmented axes with a valid break index. The
+				// Line_and_break style is not drawn here.
+				if (state.pwndr.xqrnb(cacheSet) && segment != null && 0 <= segment.oqois)
+				{
+					var scaleBreak = state.pwndr.navcc[segment.oqois];
+					if (scaleBreak.m_style != Axes.ScaleBreakStyle.Line_and_break)
+					{
+						if (hardwareRendering)
+						{
+							ibiwn(state.pwndr, segment, scaleBreak);
+						}
+						else
+						{
+							ibjbd(state.pwndr, segment, scaleBreak);
+						}
+					}
+				}
+			}
+			if (drawTitles)
+			{
+				var titleY = axisY;
+				var autoPlaceTitles = false;
+				if (axisLayout != null)
+				{
+					autoPlaceTitles = axisLayout.m_bXAxisTitleAutoplacement;
+				}
+				if (state.pwndr.m_title != null && state.pwndr.m_title.m_bVisible)
+				{
+					state.pwndr.m_title.natzv = RenderingDefinitions.RectangleRD.Empty;
+					var savedDistance = state.pwndr.m_title.m_iDistanceFromAxis;
+					if (autoPlaceTitles)
+					{
+						var onTop = false;
+						// With alternating placement, the axis index parity decides whether this
+						// axis sits on top.
+						if (axisLayout.m_XAxisAutoPlacement == XAxisAutoPlacement.AllTop
+							|| (axisLayout.m_XAxisAutoPlacement == XAxisAutoPlacement.TopThenBottom && axisIndex % 2 == 0)
+							|| (axisLayout.m_XAxisAutoPlacement == XAxisAutoPlacement.BottomThenTop && axisIndex % 2 == 1))
+						{
+							onTop = true;
+						}
+						var majorExtent = ibiwm(state.pwndr, state.pwndr.m_majorTickStyle, onTop, true);
+						var minorExtent = ibiwm(state.pwndr, state.pwndr.m_minorTickStyle, onTop, false);
+						// The title offset clears the largest of the axis thickness, the major
+						// tick, and the minor tick plus 2, then adds the title spacing, the label
+						// gap and the label height when labels are shown.
+						var offset = (int)(Math.Max(Math.Max(state.pwndr.m_dAxisThickness, (double)majorExtent), (double)minorExtent + 2) + state.pwndr.navbx);
+						var tickExtent = offset;
+						offset += (int)state.pwndr.m_dLabelTickGap;
+						var baseY = titleY;
+						if (state.pwndr.m_bLabelsVisible)
+						{
+							offset += (int)state.pwndr.nauyw;
+						}
+						if (state.pwndr.m_title.m_enumVertAlign == XAxisTitleAlignmentVertical.Top)
+						{
+							titleY += offset;
+						}
+						else if (state.pwndr.m_title.m_enumVertAlign == XAxisTitleAlignmentVertical.Bottom)
+						{
+							titleY -= offset;
+						}
+						// The user distance is zeroed so that only the computed offset applies. It
+						// is restored after the title item is built.
+						state.pwndr.m_title.m_iDistanceFromAxis = 0;
+						if (onTop)
+						{
+							if (tickExtent < minorExtent)
+							{
+								titleY = baseY - minorExtent - state.pwndr.navbx;
+							}
+						}
+						if (hardwareRendering == false)
+						{
+							// The software renderer shifts the title 2 px farther from the axis.
+							titleY += onTop ? -2 : 2;
+						}
+					}
+					// The title text size is measured once and reused until it is cleared back to
+					// Empty.
+					if (state.pwndr.m_title.natzp == RenderingDefinitions.RectangleRD.Empty)
+					{
+						state.pwndr.m_title.natzp = lmtgt(state.pwndr.m_title.m_strTitleText, state.pwndr.m_title.natjb);
+					}
+					gtatd titleItem;
+					titleItem = ibiwp(state.pwndr, state.pwndr.m_title, titleY, ref titleItems, hardwareRendering, false);
+					if (hardwareRendering)
+					{
+						renderedTitles.Add(titleItem);
+					}
+					state.pwndr.m_title.m_iDistanceFromAxis = savedDistance;
+					if (m_viewXY.natom.asmbq == state.pwndr.m_title && state.pwndr.m_title.m_mouseHighlight != Highlight.None)
+					{
+						titleItem.osoux = ibivs(state.pwndr.m_title);
+					}
+
+					var titleCenter = ibimb(titleItem, lmtgt);
+					var titleRect = new RenderingDefinitions.RectangleRD(titleCenter.X - state.pwndr.m_title.natzp.Width / 2, titleCenter.Y - state.pwndr.m_title.natzp.Height / 2, state.pwndr.m_title.natzp.Width, state.pwndr.m_title.natzp.Height);
+					// The title's hit rectangle is stored in whole pixels.
+					state.pwndr.m_title.natzv = new RenderingDefinitions.RectangleRD((int)titleRect.Left, (int)titleRect.Top, (int)titleRect.Width, (int)titleRect.Height);
+
+					if (hardwareRendering)
+					{
+						ibivo(titleRect, new RenderingDefinitions.PointFloat(0.5f, 0.5f), state.pwndr.m_title.m_fill, false,
+							RenderingDefinitions.RectangleRD.Empty, state.pwndr.m_title.m_dAngle, state.pwndr.m_title.m_border.m_style,
+							(float)state.pwndr.m_title.m_border.m_dWidth, state.pwndr.m_title.m_border.natir, state.pwndr.m_title.m_border.natis, false, false);
+					}
+					else
+					{
+						ibjbo(titleRect, new RenderingDefinitions.PointFloat(0.5f, 0.5f), state.pwndr.m_title.m_fill, false,
+							RenderingDefinitions.RectangleRD.Empty, state.pwndr.m_title.m_dAngle, gtawl.cwnea(state.pwndr.m_title.m_border.m_style),
+							(float)state.pwndr.m_title.m_border.m_dWidth, state.pwndr.m_title.m_border.natir, state.pwndr.m_title.m_border.natis);
+					}
+				}
+				if (state.pwndr.m_units != null && state.pwndr.m_units.m_bVisible)
+				{
+					state.pwndr.m_units.natzv = RenderingDefinitions.RectangleRD.Empty;
+					titleY = axisY;
+					var savedDistance = state.pwndr.m_units.m_iDistanceFromAxis;
+					if (autoPlaceTitles)
+					{
+						// The units offset uses only the axis thickness, the major tick, the gap
+						// and the units spacing. Unlike the title offset, it does not include the
+						// minor tick extent.
+						var offset = (int)(Math.Max((int)state.pwndr.m_dAxisThickness, majorTickLength) + state.pwndr.m_dLabelTickGap + state.pwndr.navby);
+						if (state.pwndr.m_bLabelsVisible)
+						{
+							offset += (int)state.pwndr.nauyw;
+						}
+						if (state.pwndr.m_units.m_enumVertAlign == XAxisTitleAlignmentVertical.Top)
+						{
+							titleY += offset;
+						}
+						else if (state.pwndr.m_units.m_enumVertAlign == XAxisTitleAlignmentVertical.Bottom)
+						{
+							titleY -= offset;
+						}
+						state.pwndr.m_units.m_iDistanceFromAxis = 0;
+					}
+					if (state.pwndr.m_units.natzp == RenderingDefinitions.RectangleRD.Empty)
+					{
+						state.pwndr.m_units.natzp = lmtgt(state.pwndr.m_units.m_strTitleText, state.pwndr.m_units.natjb);
+					}
+					gtatd unitsItem;
+					unitsItem = ibiwp(state.pwndr, state.pwndr.m_units, titleY, ref titleItems, hardwareRendering, true);
+					if (hardwareRendering)
+					{
+						renderedTitles.Add(unitsItem);
+					}
+					state.pwndr.m_units.m_iDistanceFromAxis = savedDistance;
+
+					if (hardwareRendering && m_viewXY.natom.asmbq == state.pwndr.m_units 
+						&& state.pwndr.m_units.m_mouseHighlight != Highlight.None)
+					{
+						unitsItem.osoux = ibivs(state.pwndr.m_units);
+					}
+					var unitsCenter = ibimb(unitsItem, lmtgt);
+					var unitsRect = new RenderingDefinitions.RectangleRD(unitsCenter.X - state.pwndr.m_units.natzp.Width / 2, unitsCenter.Y -
+						state.pwndr.m_units.natzp.Height / 2, state.pwndr.m_units.natzp.Width, state.pwndr.m_units.natzp.Height);
+
+					state.pwndr.m_units.natzv = new RenderingDefinitions.RectangleRD((int)unitsRect.Left, (int)unitsRect.Top, (int)unitsRect.Width, (int)unitsRect.Height);
+					if (hardwareRendering)
+					{
+						ibivo(unitsRect, new RenderingDefinitions.PointFloat(0.5f, 0.5f), state.pwndr.m_units.m_fill,
+							false, RenderingDefinitions.RectangleRD.Empty, state.pwndr.m_units.m_dAngle,
+							state.pwndr.m_units.m_border.m_style, (float)state.pwndr.m_units.m_border.m_dWidth,
+							state.pwndr.m_units.m_border.natir, state.pwndr.m_units.m_border.natis, false, false);
+					}
+					else
+					{
+						ibjbo(unitsRect, new RenderingDefinitions.PointFloat(0.5f, 0.5f), state.pwndr.m_units.m_fill,
+							false, RenderingDefinitions.RectangleRD.Empty, state.pwndr.m_units.m_dAngle,
+							gtawl.cwnea(state.pwndr.m_units.m_border.m_style), (float)state.pwndr.m_units.m_border.m_dWidth,
+							state.pwndr.m_units.m_border.natir, state.pwndr.m_units.m_border.natis);
+					}
+				}
+			}
+			// This closes the pairing started at the top of the method.
+			state.pwndr.xqroi(gtbbp.ljpln(85842));
+		}
+	}
+}

@@ -1,0 +1,923 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.Windows.Forms;
+using System.Resources;
+
+using ElvaRo;
+using ElvaRo.WinForms.Charting;
+using ElvaRo.WinForms.Charting.ChartAxis;
+using ElvaRo.WinForms.Charting.Legend;
+using ElvaRo.WinForms.Charting.SeriesXY;
+using ElvaRo.WinForms.Charting.SeriesXY.ToSingleSeries;
+using ElvaRo.WinForms.Charting.Palettes;
+using ElvaRo.WinForms.Charting.ImageProcessing;
+using ElvaRo.RenderingDefinitions;
+using ElvaRo.RenderingEngine;
+using ElvaRo.TextureCache;
+using ElvaRo.Data;
+using ElvaRo.RenderingResources;
+using System.Xml.Serialization;
+
+#region for Sharepoint compatibility
+using ElvaRo.WinForms.Charting.Linear;
+using ElvaRo.WinForms.Charting.Ternary;
+using ElvaRo.WinForms.Charting.Polar;
+using ElvaRo.WinForms.Charting.PolarMappingFunctions;
+#endregion for Sharepoint compatibility
+
+using ElvaRo.WinForms.Charting.Views.ViewXY;
+using ElvaRo.WinForms.Charting.Views.ViewLinear;
+using ElvaRo.WinForms.Charting.Views.ViewPolar;
+using ElvaRo.WinForms.Charting.Views.ViewTernary;
+using ElvaRo.WinForms.Charting.Views.View3D;
+using ElvaRo.WinForms.Charting.Views.ViewRadar;
+using ElvaRo.WinForms.Charting.Views.ViewBarChart;
+using ElvaRo.WinForms.Charting.Views.ViewGanttChart;
+
+namespace ElvaRo.WinForms.Charting
+{
+	/// <summary>
+	/// Chart control.
+	/// </summary>
+	public sealed partial class LightningChart : UserControl, IChartNode
+	{
+		private void RenderChartEventMarkers(ElvaRo.WinForms.Charting.Axes.AxisX xAxis, double minimum, double maximum, int renderPass, global::gtayw segment = null)
+		{
+			if (m_viewXY.m_listChartEventMarkers == null || m_viewXY.m_listChartEventMarkers.Count < 1)
+				return;
+			float x, y;
+			double scrollPosition = xAxis.m_dScrollPos;
+
+
+			// Each list collects label items drawn under one viewport: unclipped markers,
+			// graph-clipped markers with the extended viewport, and X-range-clipped markers with
+			// the original viewport. Each list is drawn after the loop with the same viewport its
+			// shapes used.
+			List<gtatd> slowLabels = new List<gtatd>();
+			List<gtatd> slowPoints = new List<gtatd>();
+			List<gtatd> fastItems = new List<gtatd>(9);
+
+			RectangleRD originalVP = m_rd.xwzea();
+			RectangleRD extendedVP = ElvaRo.RenderingDefinitions.RectangleRD.cqfde(m_viewXY.natrc, originalVP);
+
+			if (m_viewXY.m_listChartEventMarkers != null)
+			{
+				foreach (ElvaRo.WinForms.Charting.EventMarkers.ChartEventMarker item in m_viewXY.m_listChartEventMarkers)
+				{
+					// A chart marker bound to the X axis gets its axis resolved here on first use.
+					if (item.natkp == null && item.m_bBindToXAxis)
+						item.yyekc(m_viewXY);
+					if (item.m_bVisible == false)
+						continue;
+
+					if (item.m_bBindToXAxis)
+					{
+						// Each call renders only markers bound to this X axis that pass the xqrog
+						// test, so with several X axes every marker is drawn once.
+						if ((object)item.natkp != (object)xAxis || ElvaRo.WinForms.Charting.Axes.AxisX.xqrog(xAxis, 0, item.m_dXValue, item.m_bClipInsideXRange) == false)
+							continue;
+						x = xAxis.xqrng(item.m_dXValue, minimum, maximum);
+					}
+					else
+					{
+						x = 0;
+					}
+
+					switch (item.m_enumVertPosition)
+					{
+						case ChartEventMarkerVerticalPosition.Top:
+							y = 0;
+							break;
+						case ChartEventMarkerVerticalPosition.GraphTop:
+							y = m_viewXY.m_iMarginTop;
+							break;
+						case ChartEventMarkerVerticalPosition.GraphCenter:
+							// GraphCenter is midway between the top margin and the graph bottom.
+							// For example, height 600, top margin 30 and bottom margin 50 give
+							// (600 - 50 + 30) / 2 = 290.
+							y = (lmtcs - m_viewXY.m_iMarginBottom + m_viewXY.m_iMarginTop) / 2f;
+							break;
+						case ChartEventMarkerVerticalPosition.GraphBottom:
+							y = lmtcs - m_viewXY.m_iMarginBottom;
+							break;
+						case ChartEventMarkerVerticalPosition.Bottom:
+							y = lmtcs;
+							break;
+						default:
+							y = (lmtcs - m_viewXY.m_iMarginBottom + m_viewXY.m_iMarginTop) / 2f;
+							break;
+					}
+
+					// In this branch natkn and the stored offsets give the position. In the other
+					// branch the current screen point is converted back to axis values and stored
+					// in natkn. The offset is subtracted here because it is added back once below.
+					if (item.natko)
+					{
+						if (item.m_bBindToXAxis)
+						{
+							x = (float)xAxis.xqrne(item.natkn.m_X, false, null) - item.m_offset.m_iX;
+						}
+						else
+						{
+							x = item.natkb + item.natkd - item.m_offset.m_iX + item.natzm;
+						}
+						y = item.natkc + item.natke - item.m_offset.m_iY + item.natzn;
+					}
+					else
+					{
+						double valueConverted;
+						double valueConvertedTwo;
+
+						ElvaRo.WinForms.Charting.Axes.AxisX xax = xAxis;
+						ElvaRo.WinForms.Charting.Axes.AxisY yax = item.natkq;
+
+						// A missing axis falls back to the first axis in the view's list.
+						if (xax == null)
+							xax = m_viewXY.m_listXAxes != null ? m_viewXY.m_listXAxes[0] : null;
+						if (yax == null)
+							yax = m_viewXY.m_listYAxes != null ? m_viewXY.m_listYAxes[0] : null;
+
+						xax.xqrnh((int)x + item.natzm, out valueConverted, item.m_bClipInsideGraph);
+						yax.faoyy(y, out valueConvertedTwo);
+						item.natkn = new PointDouble2D(valueConverted, valueConvertedTwo);
+					}
+					x += item.m_offset.m_iX;
+					y += item.m_offset.m_iY;
+
+					if (item.m_bClipInsideGraph)
+					{
+						if (xAxis.ScrollMode == XAxisScrollMode.Sweeping)
+						{
+							double gap = (double)xAxis.SweepingGap / 100.0;
+							// For example, minimum 0, maximum 100 and a SweepingGap of 10 give 100
+							// * 0.9 = 90. The marker shows only while the scroll position lies in
+							// [XValue, XValue + 90].
+							double sweepFullRange = (Math.Abs(maximum) - Math.Abs(minimum)) * (1 - gap);
+							double markerX = item.m_dXValue;
+							double markerMax = markerX + sweepFullRange;
+							if (scrollPosition >= markerX && scrollPosition <= markerMax)
+							{
+								m_rd.xwzic(extendedVP);
+								RenderMarkerShape(x, y, item, renderPass, ref slowPoints, item.m_bClipInsideXRange || item.m_bClipInsideGraph, false, segment);
+								m_rd.xwzic(originalVP);
+
+							}
+						}
+						else
+						{
+							m_rd.xwzic(extendedVP);
+							RenderMarkerShape(x, y, item, renderPass, ref slowPoints, item.m_bClipInsideXRange || item.m_bClipInsideGraph, false, segment);
+							m_rd.xwzic(originalVP);
+						}
+					}
+
+
+					else if (item.m_bClipInsideXRange == false)
+					{
+						m_rd.xwzic(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
+						RenderMarkerShape(x, y, item, renderPass, ref slowLabels, item.m_bClipInsideXRange || item.m_bClipInsideGraph, false, segment);
+						m_rd.xwzic(originalVP);
+					}
+					else
+					{
+						m_rd.xwzic(originalVP);
+						RenderMarkerShape(x, y, item, renderPass, ref fastItems, item.m_bClipInsideXRange || item.m_bClipInsideGraph, false, segment);
+					}
+
+					//eventmarkers
+					if (renderPass == 0)
+					{
+						item.nautr = (int)item.nauto.X;
+						item.nauts = (int)item.nauto.Y;
+					}
+					else
+					{
+						item.nautr = (int)item.nautp.X;
+						item.nauts = (int)item.nautp.Y;
+					}
+				}
+			}
+			// Label items are drawn only after all shapes, then disposed because each frame
+			// creates them anew.
+			if (0 < slowLabels.Count)
+			{
+				m_rd.xwzic(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
+				m_rd.xwzdb(slowLabels, false);
+				m_rd.xwzic(originalVP);
+				foreach (var dispItem in slowLabels)
+					dispItem.Dispose();
+			}
+			if (0 < fastItems.Count)
+			{
+				m_rd.xwzic(originalVP);
+				m_rd.xwzdb(fastItems, false);
+				foreach (var dispItem in fastItems)
+					dispItem.Dispose();
+			}
+			if (0 < slowPoints.Count)
+			{
+				m_rd.xwzic(extendedVP);
+				m_rd.xwzdb(slowPoints, false);
+				m_rd.xwzic(originalVP);
+				foreach (var dispItem in slowPoints)
+					dispItem.Dispose();
+			}
+		}
+
+		private void RenderSeriesEventMarkers(double minimum, double maximum, ElvaRo.WinForms.Charting.SeriesXY.SeriesBaseXY series, int renderPass, int index)
+		{
+
+			//just in case
+			if (!series.opjyo(m_viewXY))
+				series.yyekc(m_viewXY);
+
+			// Invalid axis indices stop rendering with an exception rather than drawing against
+			// wrong axes.
+			if (!m_viewXY.nihrq(series))
+				throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, gtbbp.ljpln(87895), false);
+			if (!m_viewXY.nihrr(series))
+				throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, gtbbp.ljpln(87709), false);
+
+			if (series.natkq == null || series.natkp == null)
+				return;
+
+			float yPosition, height;
+			series.natkq.GetGraphSegmentTopAndHeight(out yPosition, out height);
+
+			bool hovering = false;
+			bool problemFound = false;
+
+			List<gtatd> slowItems = new List<gtatd>();
+			List<gtatd> fastItems = new List<gtatd>();
+
+			IList<ElvaRo.WinForms.Charting.EventMarkers.SeriesEventMarker> markers = new List<ElvaRo.WinForms.Charting.EventMarkers.SeriesEventMarker>();
+			LightningChart.dgjti ratioValue = null;
+			bool useIndexRange = false;
+
+			// The marker list and ratio source depend on the series type. Series types not listed
+			// keep the empty list and draw nothing.
+			if (series is ElvaRo.WinForms.Charting.SeriesXY.PointLineSeriesBase)
+			{
+				ElvaRo.WinForms.Charting.SeriesXY.PointLineSeriesBase buffer = series as ElvaRo.WinForms.Charting.SeriesXY.PointLineSeriesBase;
+				if (buffer.m_listSeriesEventMarkers != null)
+					markers = buffer.m_listSeriesEventMarkers;
+
+				if (series is ElvaRo.WinForms.Charting.SeriesXY.HighLowSeriesBase)
+				{
+					ElvaRo.WinForms.Charting.SeriesXY.HighLowSeriesBase buffer2 = series as ElvaRo.WinForms.Charting.SeriesXY.HighLowSeriesBase;
+					ratioValue = new LightningChart.dgjti(buffer2.atntf);
+				}
+				else if (series is ElvaRo.WinForms.Charting.SeriesXY.ProgressiveSingleLineSeriesBase)
+				{
+					ElvaRo.WinForms.Charting.SeriesXY.ProgressiveSingleLineSeriesBase buffer2 = series as ElvaRo.WinForms.Charting.SeriesXY.ProgressiveSingleLineSeriesBase;
+					ratioValue = new LightningChart.dgjti(buffer2.qglmd);
+				}
+				
+				useIndexRange = buffer.nauco;
+			}
+			else if (series is ElvaRo.WinForms.Charting.SeriesXY.BlockSeriesBase)
+			{
+				ElvaRo.WinForms.Charting.SeriesXY.BlockSeriesBase buffer = series as ElvaRo.WinForms.Charting.SeriesXY.BlockSeriesBase;
+				if (buffer.m_listSeriesEventMarkers != null)
+					markers = buffer.m_listSeriesEventMarkers;
+				if (buffer is ElvaRo.WinForms.Charting.SeriesXY.SampleDataBlockSeries || buffer is ElvaRo.WinForms.Charting.SeriesXY.LiteLineSeries)
+				{
+					ratioValue = new LightningChart.dgjti(buffer.inhwc);
+				}
+				else if (buffer is ElvaRo.WinForms.Charting.SeriesXY.LiteFreeformLineSeries)
+				{
+					ratioValue = new LightningChart.dgjti(buffer.inhwc);
+				}
+				else if (buffer is ElvaRo.WinForms.Charting.SeriesXY.DigitalLineSeries)
+				{
+					ratioValue = null;
+				}
+				useIndexRange = buffer.nauco;
+			}
+			else if (series is ElvaRo.WinForms.Charting.SeriesXY.StockSeries)
+			{
+				ElvaRo.WinForms.Charting.SeriesXY.StockSeries buffer = series as ElvaRo.WinForms.Charting.SeriesXY.StockSeries;
+				if (buffer.m_listSeriesEventMarkers != null)
+					markers = buffer.m_listSeriesEventMarkers;
+				ratioValue = new LightningChart.dgjti(buffer.evlxd);
+
+			}
+
+			// markers defaults to an empty list, so it never needs a null check here.
+			if (markers.Count > 0)
+
+			{
+				RectangleRD OriginalArea = m_rd.xwzea();
+				int graphWidth = ibitf();
+				float clipX = lmtkp;
+				float clipY = lmtct - lmtkr;
+				ElvaRo.WinForms.Charting.Axes.AxisX clipAroundThis = null;
+
+				double min = 0;
+				double max = 0;
+				double markerAreaX = 0;
+
+				// clipAroundThis is still null and series.natkp was checked above, so ibinc always
+				// runs here. It supplies the clip values, range and marker area shared by every
+				// marker.
+				if ((object)series.natkp != (object)clipAroundThis)
+				{
+					ibinc(series, minimum, maximum, renderPass, ref graphWidth, ref clipX, ref clipY, out clipAroundThis, ref min, ref max, out markerAreaX);
+				}
+
+				foreach (ElvaRo.WinForms.Charting.EventMarkers.SeriesEventMarker markerRender in markers)
+				{
+					if (markerRender == null)
+						continue;
+
+					bool poorDrawingTwo = false;
+					markerRender.yyekc(series);
+
+					float x, y, yTwo;
+					// kyphc decides whether the marker is shown and computes its position. When
+					// poorDrawingTwo is set, the shape is drawn a second time at yTwo in the same
+					// column.
+					if (markerRender.kyphc(ratioValue, m_viewXY, series, clipAroundThis, minimum, maximum, renderPass, index, graphWidth, clipX, clipY, height, yPosition, markerAreaX, min, max, useIndexRange, ref hovering, ref problemFound, out poorDrawingTwo, out x, out y, out yTwo))
+					{
+						if (markerRender.m_bClipInsideGraph == false)
+						{
+							m_rd.xwzic(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
+							RenderMarkerShape(x, y, markerRender, renderPass, ref slowItems, markerRender.m_bClipInsideGraph, false, null);
+							if (poorDrawingTwo)
+								RenderMarkerShape(x, yTwo, markerRender, renderPass, ref slowItems, markerRender.m_bClipInsideGraph, false, null);
+						}
+						else
+						{
+							m_rd.xwzic(OriginalArea);
+							RenderMarkerShape(x, y, markerRender, renderPass, ref fastItems, markerRender.m_bClipInsideGraph, false, null);
+							if (poorDrawingTwo)
+								RenderMarkerShape(x, yTwo, markerRender, renderPass, ref fastItems, markerRender.m_bClipInsideGraph, false, null);
+						}
+
+						//eventmarkers
+						if (renderPass == 0)
+						{
+							markerRender.nautr = (int)markerRender.nauto.X;
+							markerRender.nauts = (int)markerRender.nauto.Y;
+						}
+						else
+						{
+							markerRender.nautr = (int)markerRender.nautp.X;
+							markerRender.nauts = (int)markerRender.nautp.Y;
+						}
+					}
+				}
+				if (0 < slowItems.Count)
+				{
+					m_rd.xwzic(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
+					m_rd.xwzdb(slowItems, false);
+					foreach (var dispItem in slowItems)
+						dispItem.Dispose();
+				}
+
+				if (0 < fastItems.Count)
+				{
+					m_rd.xwzic(OriginalArea);
+					m_rd.xwzdb(fastItems, false);
+					foreach (var dispItem in fastItems)
+						dispItem.Dispose();
+				}
+
+				m_rd.xwzic(OriginalArea);
+
+				// Hover and tracking problems are collected over all markers and reported at most
+				// once per call.
+				if (hovering)
+					ibikr(MessageSeverity.Information, MessageType.InvalidSeriesResolverDataWithSeriesEventMarker, this, gtbbp.ljpln(87755), "", false, null);
+				if (problemFound)
+					ibikr(MessageSeverity.Information, MessageType.SeriesIsNotTrackable, this, gtbbp.ljpln(88532), "", false, null);
+				
+			}
+		}
+
+		/// <summary>
+		/// Renders the shape of one marker and adds its label and the label's shadow to the item list
+		/// </summary>
+		/// <param name="x">x coordinate</param>
+		/// <param name="y">y coordinate</param>
+		/// <param name="marker">event marker</param>
+		/// <param name="items">label item list to be added to</param>
+		private void RenderMarkerShape<f>(float x, float y, ElvaRo.WinForms.Charting.EventMarkers.EventMarkerCommonBase<f> marker, int renderPass, ref List<gtatd> items, bool clipToGraph, bool labelFlag, global::gtayw segment = null) where f: ChartNode
+		{
+			if (ChartTools.whyno(x) || ChartTools.whyno(y))
+				return;
+
+			// Prepare shape and render it.
+
+			global::gtayz style = marker.srxrz;
+			float lineWidth = (float)style.ifild;
+			m_rd.xwzdr(style.ifilc);
+			Shape shape = style.ifikw;
+			int offsetY, offsetX;
+			float margin;
+			ElvaRo.RenderingDefinitions.RectangleRD bounds;
+			// With clipToGraph, the shape is drawn only when its horizontal extent touches the
+			// graph area between the margins. For example, width 10 and a left margin of 50 need x
+			// >= 45. The bounds and label below are still prepared either way.
+			if (clipToGraph == false || x + style.ifiki / 2 >= m_viewXY.m_iMarginLeft && x - style.ifiki / 2 <= lmtct - m_viewXY.m_iMarginRight)
+			{
+				if (shape == Shape.Bitmap)
+				{
+					if (marker.srxsa < 0 || m_rd.xwzfe(marker.srxsa))
+					{
+						if (style.ifikx != null)
+							marker.srxsa = m_rd.xwzbp(style.ifikx, style.ifiky);
+					}
+				}
+
+				int pixelX = MathRoutines.RoundToInt(x);
+				int pixelY = MathRoutines.RoundToInt(y);
+				
+				if (marker.IsHighlighted())
+				{
+					ColorRD savedColor1 = style.ifikk;
+					ColorRD savedColor2 = style.ifikl;
+					ColorRD savedColor3 = style.ifikm;
+					ColorRD savedColor4 = style.ifiku;
+					ColorRD savedColor5 = style.ifikz;
+					// Blink counts each highlighted draw in lmtcq and blends with lmtby instead of
+					// the default highlight gradient.
+					ColorRD highlightColor = gtawl.cwndp(DefaultColors.SimpleHighlightGradient);
+					if (marker.m_mouseHighlight == Highlight.Blink)
+					{
+						lmtcq++;
+						highlightColor = lmtby;
+					}
+					style.ifikk = style.ifikk.ivhfx(highlightColor, 50);
+					style.ifikl = style.ifikl.ivhfx(highlightColor, 50);
+					style.ifikm = style.ifikm.ivhfx(highlightColor, 50);
+					style.ifiku = style.ifiku.ivhfx(highlightColor, 50);
+					style.ifikz = style.ifikz.ivhfx(highlightColor, 50);
+					global::gtatn shapeData = gtawl.cwnck(style, (global::gtarw)shape, marker.srxsa);
+					m_rd.xwzes(ref marker.natpf, pixelX, pixelY, shapeData);
+					marker.nautu = pixelX;
+					marker.nautv = pixelY;
+					if (marker is ElvaRo.WinForms.Charting.EventMarkers.SeriesEventMarker)
+						RenderSeriesMarkerLine((ElvaRo.WinForms.Charting.EventMarkers.SeriesEventMarker)(object)marker, style, marker.natkq, pixelX);
+					if (marker.natpf != null)
+					{
+						if (shape == Shape.Bitmap)
+						{
+							m_rd.xwzip(0, ElvaRo.RenderingDefinitions.SamplerState.MinFilter, ElvaRo.RenderingDefinitions.TextureFilter.Linear);
+							m_rd.xwzip(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, ElvaRo.RenderingDefinitions.TextureFilter.Linear);
+							m_rd.xwzip(0, ElvaRo.RenderingDefinitions.SamplerState.MipFilter, ElvaRo.RenderingDefinitions.TextureFilter.None);
+						}
+						m_rd.xwzdk(marker.natpf);
+					}
+					// Restore the five colors and rebuild natpf with them, so that the cached
+					// shape does not keep the highlight blend into later frames where the marker
+					// is not highlighted.
+					style.ifikk = savedColor1;
+					style.ifikl = savedColor2;
+					style.ifikm = savedColor3;
+					style.ifiku = savedColor4;
+					style.ifikz = savedColor5;
+					shapeData.wrnwx = savedColor1.ivhfw();
+					shapeData.wrnwy = savedColor2.ivhfw();
+					shapeData.wrnwz = savedColor3.ivhfw();
+					shapeData.wrnxd = savedColor4.ivhfw();
+					shapeData.wrnxf = savedColor5.ivhfw();
+					m_rd.xwzes(ref marker.natpf, pixelX, pixelY, shapeData);
+				}
+				else
+				{
+					// Vertices are rebuilt only when nothing is cached, when the cache is flagged
+					// by wscaf, or when the marker moved to another pixel.
+					if (marker.natpf == null || marker.natpf.wscaf || marker.nautu != pixelX || marker.nautv != pixelY)
+					{
+						// update the vertices for the shape
+						global::gtatn shapeData = gtawl.cwnck(style, (global::gtarw)shape, marker.srxsa);
+						// Reuse the previous anchor only when the shape data matches the cached
+						// nautt and the old position lies within ±10,000,000 pixels. Otherwise the
+						// shape is anchored at the new pixel.
+						if (shapeData.ylmtl(marker.nautt) && marker.natpf != null && marker.nautv > -10000000 && marker.nautv < 10000000 && marker.nautu > -10000000 && marker.nautu < 10000000)
+						{
+							shapeData.wrnxp = true;
+							shapeData.wrnxh.X = marker.nautu;
+							shapeData.wrnxh.Y = marker.nautv;
+						}
+						else
+						{
+							shapeData.wrnxh.X = pixelX;
+							shapeData.wrnxh.Y = pixelY;
+						}
+
+						m_rd.xwzes(ref marker.natpf, pixelX, pixelY, shapeData);
+						marker.nautu = pixelX;
+						marker.nautv = pixelY;
+						marker.nautt = shapeData;
+						marker.nautt.wrnxh.X = pixelX;
+						marker.nautt.wrnxh.Y = pixelY;
+					}
+
+					if (marker is ElvaRo.WinForms.Charting.EventMarkers.SeriesEventMarker)
+						RenderSeriesMarkerLine((ElvaRo.WinForms.Charting.EventMarkers.SeriesEventMarker)(object)marker, style, marker.natkq, pixelX);
+
+					// render the shape
+					if (marker.natpf != null)
+					{
+						if (shape == Shape.Bitmap)
+						{
+							m_rd.xwzip(0, ElvaRo.RenderingDefinitions.SamplerState.MinFilter, ElvaRo.RenderingDefinitions.TextureFilter.Linear);
+							m_rd.xwzip(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, ElvaRo.RenderingDefinitions.TextureFilter.Linear);
+							m_rd.xwzip(0, ElvaRo.RenderingDefinitions.SamplerState.MipFilter, ElvaRo.RenderingDefinitions.TextureFilter.None);
+						}
+						m_rd.xwzdk(marker.natpf);
+						if (shape == Shape.Bitmap)
+						{
+							m_rd.xwzis(0, -1);
+						}
+					}
+				}
+			}
+
+			// Prepare label and shadow and render them.
+			offsetY = -(int)(style.ifikj / 2);
+			offsetX = (int)(style.ifiki / 2 + lineWidth / 2);
+			margin = (float)style.ifikt;
+			if (shape == Shape.Flag || shape == Shape.FlagLightning)
+			{
+				bounds = new ElvaRo.RenderingDefinitions.RectangleRD(
+					(float)(x + offsetX - style.ifiki / 2 - margin),
+					(float)(y + offsetY - style.ifikj / 2 - margin),
+					(float)(style.ifiki + 2 * margin),
+					(float)(style.ifikj + 2 * margin)
+					);
+			}
+			else
+			{
+				bounds = new ElvaRo.RenderingDefinitions.RectangleRD(
+					(float)(x - style.ifiki / 2 - margin),
+					(float)(y - style.ifikj / 2 - margin),
+					(float)(style.ifiki + 2 * margin),
+					(float)(style.ifikj + 2 * margin)
+					);
+			}
+
+			// Pass 1 stores the bounds in nautp and every other pass stores them in nauto. These
+			// are the fields read back into nautr/nauts after the call.
+			if (renderPass == 1)
+			{
+				marker.nautp = bounds;
+			}
+			else
+			{
+				bool clipInsideXRange = true;
+				if (marker is ElvaRo.WinForms.Charting.EventMarkers.ChartEventMarker)
+					clipInsideXRange = (marker as ElvaRo.WinForms.Charting.EventMarkers.ChartEventMarker).m_bClipInsideXRange;
+
+				// Series markers count as clipped to the X range here. With a segment, nauto is
+				// updated only when cqfdc accepts the bounds against the segment rectangle, and
+				// otherwise keeps its previous value.
+				if (segment != null & clipInsideXRange == true)
+				{
+					if (bounds.cqfdc(segment.oqoit))
+						marker.nauto = bounds;
+				}
+				else
+				{
+					marker.nauto = bounds;
+				}
+			}
+
+			if (marker.m_label != null && marker.m_label.m_bVisible)
+			{
+
+				ElvaRo.WinForms.Charting.Alignment vertAlignment = Alignment.Center;
+				ElvaRo.WinForms.Charting.Alignment horizAlignment = Alignment.Near;
+				float labelX = x;
+				float labelY = y;
+				float distance = marker.m_label.m_iDistance;
+
+				if (marker.m_label.m_enumVertAlign == AlignmentVertical.Bottom)
+				{
+					vertAlignment = Alignment.Far;
+					// For example, y = 100, height 10 and distance 5 put the label at y 110,
+					// aligned from its far edge.
+					labelY = (int)(y + style.ifikj / 2 + distance);
+				}
+				else if (marker.m_label.m_enumVertAlign == AlignmentVertical.Center)
+				{
+					vertAlignment = Alignment.Center;
+				}
+				else if (marker.m_label.m_enumVertAlign == AlignmentVertical.Top)
+				{
+					vertAlignment = Alignment.Near;
+					labelY = (int)(y - style.ifikj / 2 - distance);
+				}
+
+				if (marker.m_label.m_enumHorizAlign == AlignmentHorizontal.Left)
+				{
+					horizAlignment = Alignment.Near;
+					labelX = (int)(x - style.ifiki / 2 - distance);
+				}
+				else if (marker.m_label.m_enumHorizAlign == AlignmentHorizontal.Center)
+				{
+					horizAlignment = Alignment.Center;
+				}
+				else if (marker.m_label.m_enumHorizAlign == AlignmentHorizontal.Right)
+				{
+					horizAlignment = Alignment.Far;
+					labelX = (int)(x + style.ifiki / 2 + distance);
+				}
+
+				// Flag labels are shifted by the same offsets as the flag bounds, so they follow
+				// the flag rather than the anchor point.
+				if (shape == Shape.Flag || shape == Shape.FlagLightning)
+				{
+					offsetY = -(int)(style.ifikj / 2);
+					offsetX = (int)(style.ifiki / 2 + lineWidth / 2);
+					labelY += offsetY;
+					labelX += offsetX;
+				}
+
+				gtatd labelItem = new gtatd(
+					marker,
+					null,
+					marker.m_label.m_strTitleText,
+					new ElvaRo.RenderingDefinitions.PointFloat(labelX, labelY),
+					marker.m_label.natjb,
+					marker.m_label.natja,
+					(global::gtart)horizAlignment,
+					(global::gtart)vertAlignment,
+					marker.m_label.m_dAngle,
+					ref marker.m_label.natzp, false
+					);
+
+				// Shadow items are added ahead of the label item in the list.
+				if (marker.m_label.m_shadow != null)
+				{
+					items.AddRange(marker.m_label.m_shadow.pchmz(labelItem));
+				}
+				items.Add(labelItem);
+
+				// The label size is measured only while the cached rectangle is still empty.
+				if (marker.m_label.natzp == ElvaRo.RenderingDefinitions.RectangleRD.Empty)
+				{
+					marker.m_label.natzp = lmtgt(marker.m_label.m_strTitleText, marker.m_label.natjb);
+				}
+
+				labelItem.osovb = marker.m_label.natzp;
+
+				var pointVals = ibimb(labelItem, lmtgt);
+
+				// The border rectangle is centered on the point that ibimb returns.
+				ElvaRo.RenderingDefinitions.RectangleRD rekt = new RectangleRD(pointVals.X - marker.m_label.natzp.Width / 2, pointVals.Y - marker.m_label.natzp.Height / 2, marker.m_label.natzp.Width, marker.m_label.natzp.Height);
+
+				ibivo(
+					rekt,
+					new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f),
+					marker.m_label.m_fill,
+					false,
+					ElvaRo.RenderingDefinitions.RectangleRD.Empty,
+					marker.m_label.m_dAngle,
+					marker.m_label.m_border.m_style,
+					(float)marker.m_label.m_border.m_dWidth,
+					marker.m_label.m_border.natir,
+					marker.m_label.m_border.natis,
+					labelFlag, false
+				);
+
+				marker.m_label.natzv.X = (int)rekt.X;
+				marker.m_label.natzv.Y = (int)rekt.Y;
+				marker.m_label.natzv.Width = (int)rekt.Width;
+				marker.m_label.natzv.Height = (int)rekt.Height;
+
+			}
+		}
+
+		private void RenderSeriesMarkerLine(ElvaRo.WinForms.Charting.EventMarkers.SeriesEventMarker marker, global::gtayz style, ElvaRo.WinForms.Charting.Axes.AxisY yAxis, int x)
+		{
+			// sqdeb stays -1000 when no line is drawn and holds the pixel column when one is.
+			marker.sqdeb = -1000;
+			if (yAxis != null && marker.kypgx())
+			{
+				marker.sqdeb = x;
+				float top, height;
+				int[] indices;
+				var hLinVertices = ibina(style, yAxis, x, out top, out height, out indices);
+				// A single index uses the scalar overload and anything else passes the whole index
+				// array.
+				if (indices != null && indices.Length == 1)
+				{
+					m_rd.xwzge(ref marker.sqddz, hLinVertices, true, 1.0f, gtarz.wsovu, 1, gtasa.bvras, indices[0], gtasd.nkutr, false, false, true);
+				}
+				else
+				{
+					m_rd.xwzge(ref marker.sqddz, hLinVertices, true, 1.0f, gtarz.wsovu, 1, gtasa.bvras, 0, gtasd.nkutr, false, false, indices, true);
+				}
+
+
+				RectangleRD originalVP = m_rd.xwzea();
+				// The line viewport spans the graph width from lmtkp + 1 unless the marker's X
+				// axis has a segment, whose horizontal extent then replaces it. The previous
+				// viewport is restored after drawing.
+				RectangleRD viewportHorizontal = new ElvaRo.RenderingDefinitions.RectangleRD((float)(lmtkp + 1), top, (float)(ibitf()), height);
+				
+				if (marker.natkp != null && marker.natkp.navbu != null)
+				{
+					global::gtayw gs = marker.natkp.navbu;
+
+					viewportHorizontal.X = gs.oqoit.Left;
+					viewportHorizontal.Width = gs.oqoit.Width;
+				}
+				m_rd.xwzic(viewportHorizontal);
+				m_rd.xwzdk(marker.sqddz);
+				m_rd.xwzic(originalVP);
+			}
+		}
+
+		private void TruncateTextToFit(ref string text, global::gtato font, LightningChart.dgjsu measureText, ref ElvaRo.RenderingDefinitions.RectangleRD area, int margin)
+		{
+			if (text != null)
+			{
+				// Text of one character or empty becomes only the suffix string. Null text is left
+				// unchanged.
+				int length = text.Length - 1;
+
+
+
+				if (0 < length)
+				{
+					string truncated = text;
+					ElvaRo.RenderingDefinitions.RectangleRD size = measureText(truncated, font);
+					// Characters are dropped until the text plus suffix fits within area.X +
+					// area.Width - margin. The first candidate is already two characters shorter;
+					// for example, "Marker" first becomes "Mark" plus the suffix. If nothing fits,
+					// only the suffix remains.
+					while (area.Width + area.X - margin < size.Width && 0 < length)
+					{
+						length--;
+						if (0 < length)
+						{
+							truncated = text.Substring(0, length) + gtbbp.ljpln(88358);
+							size = measureText(truncated, font);
+						}
+						else
+						{
+							truncated = gtbbp.ljpln(88358);
+							break;
+						}
+					}
+
+					text = truncated;
+				}
+				else
+				{
+					text = gtbbp.ljpln(88358);
+				}
+			}
+		}
+
+		private ElvaRo.RenderingDefinitions.PointFloat[] CreateMinorTickPoints(double[] majorValues, ElvaRo.WinForms.Charting.Axes.AxisXYBase axis, double position, double reserved, double minimum, double maximum, float lineStart, float lineEnd, float rangeStart, float rangeEnd)
+		{
+			ElvaRo.WinForms.Charting.Axes.AxisX axx = axis as ElvaRo.WinForms.Charting.Axes.AxisX;
+			ElvaRo.WinForms.Charting.Axes.AxisY axy = axis as ElvaRo.WinForms.Charting.Axes.AxisY;
+			bool reversed = axis.m_bReversed;
+			float originalStart = rangeStart;
+			float originalEnd = rangeEnd;
+			// The range bounds are swapped only for the inside-range tests. The mapping calls
+			// still receive the original start and end.
+			if (reversed)
+			{
+				float swapfs = rangeStart;
+				rangeStart = rangeEnd;
+				rangeEnd = swapfs;
+			}
+			int minorCount = axis.m_iMinorDivCount;
+			int majorCount = majorValues.Length;
+			// With no major values there is nothing to subdivide, so null is returned rather than
+			// an empty array.
+			if (majorCount == 0)
+				return null;
+			// Capacity assumes minorCount ticks per division plus minorCount on each outer side,
+			// with two points per tick. For example, 3 majors and 5 divisions give 20 ticks and 40
+			// points. At most 16 ticks are used, so the array is trimmed at the end.
+			int maxTicks = (majorCount - 1) * minorCount + 2 * minorCount;
+			ElvaRo.RenderingDefinitions.PointFloat[] points = new ElvaRo.RenderingDefinitions.PointFloat[2 * (maxTicks)];
+			int count = 0;
+			double start = majorValues[0];
+			double end = start + axis.m_dMajorDivMagnitude;
+			if (1 < majorCount)
+			{
+				end = majorValues[1];
+			}
+			// For example, majors 0 and 10 with 5 minor divisions give a step of 2 and inner ticks
+			// at 2, 4, 6 and 8. A minorCount of 1 or less yields no ticks.
+			double step = (end - start) / minorCount;
+
+			// minors within range
+			for (int i = 0; i < majorCount - 1; i++)
+			{
+				start = majorValues[i];
+				end = majorValues[i + 1];
+				step = (end - start) / minorCount;
+				for (int k = 1; k < minorCount; k++)
+				{
+					double minorStep = start + step * k;
+					if (axx != null)
+					{
+						// Positions are rounded to whole pixels.
+						float x = MathRoutines.RoundToInt((float)axx.xqrnf(position, 0, 0, minorStep, minimum, maximum, originalStart, originalEnd));
+						points[count].X = x;
+						points[count].Y = lineStart;
+						points[count + 1].X = x;
+						points[count + 1].Y = lineEnd;
+					}
+					else
+					{
+						float y = MathRoutines.RoundToInt(axy.faozf(minorStep));
+						points[count].X = lineStart;
+						points[count].Y = y;
+						points[count + 1].X = lineEnd;
+						points[count + 1].Y = y;
+					}
+					count += 2;
+				}
+			}
+			// minor before first major
+			start = majorValues[0];
+			end = start + axis.m_dMajorDivMagnitude;
+			if (1 < majorCount)
+			{
+				end = majorValues[1];
+			}
+			step = (end - start) / minorCount;
+			for (int i = 1; i < minorCount; i++)
+			{
+				double minorStep = start - step * i;
+				if (axx != null)
+				{
+					float x = MathRoutines.RoundToInt((float)axx.xqrnf(position, 0, 0, minorStep, minimum, maximum, originalStart, originalEnd));
+					// Keep only ticks inside the range, flipping the test when the axis is
+					// reversed.
+					if (rangeStart <= x && reversed == false || reversed && x <= rangeStart)
+					{
+						points[count].X = x;
+						points[count].Y = lineStart;
+						points[count + 1].X = x;
+						points[count + 1].Y = lineEnd;
+						count += 2;
+					}
+				}
+				else
+				{
+					float y = MathRoutines.RoundToInt(axy.faozf(minorStep));
+					if (y <= rangeEnd && reversed == false || reversed && y >= rangeEnd)
+					{
+						points[count].X = lineStart;
+						points[count].Y = y;
+						points[count + 1].X = lineEnd;
+						points[count + 1].Y = y;
+						count += 2;
+					}
+				}
+			}
+
+			// minor after last major
+			double last = majorValues[majorCount - 1];
+			for (int i = 1; i < minorCount; i++)
+			{
+				// Ticks after the last major reuse the step of the first division, not the last.
+				double minorStep = last + step * i;
+				if (axx != null)
+				{
+					float x = MathRoutines.RoundToInt((float)axx.xqrnf(position, 0, 0, minorStep, minimum, maximum, originalStart, originalEnd));
+					if (x <= rangeEnd && reversed == false || rangeEnd <= x && reversed)
+					{
+						points[count].X = x;
+						points[count].Y = lineStart;
+						points[count + 1].X = x;
+						points[count + 1].Y = lineEnd;
+						count += 2;
+					}
+				}
+				else
+				{
+					float y = MathRoutines.RoundToInt(axy.faozf(minorStep));
+					if (rangeStart <= y && reversed == false || y <= rangeStart && reversed)
+					{
+						points[count].X = lineStart;
+						points[count].Y = y;
+						points[count + 1].X = lineEnd;
+						points[count + 1].Y = y;
+						count += 2;
+					}
+				}
+			}
+
+			// Trim the array to the points actually written.
+			if (count < maxTicks * 2)
+				Array.Resize(ref points, count);
+
+			return points;
+		}
+	}
+}

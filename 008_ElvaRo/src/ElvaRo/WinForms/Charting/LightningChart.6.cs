@@ -1,0 +1,152 @@
+using System;
+using System.Collections.Generic;
+using System.Windows.Forms;
+using System.Drawing.Drawing2D;
+
+namespace ElvaRo.WinForms.Charting
+{
+	public sealed partial class LightningChart : UserControl, IChartNode, IChartNodeInt, IDisposable
+	{
+        /// <summary>
+        /// Gathers the drawing lists of every visible 3D axis into one list, ordered as: each
+        /// axis's list2 entries, then its text lists and axis item, then its crosshair text and
+        /// crosshair item. The result is never null. It is empty when no axis is visible.
+        /// </summary>
+        private void ibipe(out System.Collections.Generic.List<global::gtatd> dxsxw)
+        {
+            m_rd.xwzcj();
+            m_rd.xwziu(global::gtare.oghrl, lmtbs.m_camera.natue);
+            m_rd.xwziu(global::gtare.oghrm, lmtbs.m_camera.natuh);
+            // The same setting is switched to dlhno at the end of the method, so everything
+            // between runs with dlhnm.
+            m_rd.xwzim<global::gtarb>(global::gtaqz.kexvw, global::gtarb.dlhnm);
+            m_rd.xwzih(lmtbs.natyp);
+            System.Collections.Generic.List<global::gtatd> list1, list2, list3, list4;
+            System.Collections.Generic.List<global::gtatd> textLists, crosshairTextLists;
+            global::gtatd slAxis, slCrosshair;
+            list1 = new System.Collections.Generic.List<global::gtatd>();
+            list2 = new System.Collections.Generic.List<global::gtatd>();
+            list3 = new System.Collections.Generic.List<global::gtatd>();
+            list4 = new System.Collections.Generic.List<global::gtatd>();
+            slAxis = null;
+            textLists = null;
+            slCrosshair = null;
+            crosshairTextLists = null;
+            // Axes are visited in a fixed order: X, then Y, then Z, with primary before secondary.
+            // Within each group of the result, entries keep this order.
+            if (m_view3D.m_XAxisPrimary3D.m_bVisible)
+            {
+                ibipi(m_view3D.m_XAxisPrimary3D, out list2, out slAxis, out textLists, out slCrosshair, out crosshairTextLists);
+                // ibipi may leave any of its outputs null, so each one is checked before it is
+                // merged.
+                if (list2 != null)
+                    list1.AddRange(list2);
+
+                // An axis's text lists go in ahead of its own slAxis entry.
+                if (textLists != null)
+                    list3.AddRange(textLists);
+                if (slAxis != null)
+                    list3.Add(slAxis);
+
+                // Crosshair text lists go in ahead of the crosshair item, mirroring the axis text
+                // order.
+                if (crosshairTextLists != null)
+                    list4.AddRange(crosshairTextLists);
+                if (slCrosshair != null)
+                    list4.Add(slCrosshair);
+            }
+            if (m_view3D.m_XAxisSecondary3D.m_bVisible)
+            {
+                ibipi(m_view3D.m_XAxisSecondary3D, out list2, out slAxis, out textLists, out slCrosshair, out crosshairTextLists);
+                if (list2 != null)
+                    list1.AddRange(list2);
+
+                if (textLists != null)
+                    list3.AddRange(textLists);
+                if (slAxis != null)
+                    list3.Add(slAxis);
+
+                if (crosshairTextLists != null)
+                    list4.AddRange(crosshairTextLists);
+                if (slCrosshair != null)
+                    list4.Add(slCrosshair);
+            }
+            if (m_view3D.m_YAxisPrimary3D.m_bVisible)
+            {
+                ibipi(m_view3D.m_YAxisPrimary3D, out list2, out slAxis, out textLists, out slCrosshair, out crosshairTextLists);
+                if (list2 != null)
+                    list1.AddRange(list2);
+
+                if (textLists != null)
+                    list3.AddRange(textLists);
+                if (slAxis != null)
+                    list3.Add(slAxis);
+
+                if (crosshairTextLists != null)
+                    list4.AddRange(crosshairTextLists);
+                if (slCrosshair != null)
+                    list4.Add(slCrosshair);
+            }
+            if (m_view3D.m_YAxisSecondary3D.m_bVisible)
+            {
+                ibipi(m_view3D.m_YAxisSecondary3D, out list2, out slAxis, out textLists, out slCrosshair, out crosshairTextLists);
+                if (list2 != null)
+                    list1.AddRange(list2);
+
+                if (textLists != null)
+                    list3.AddRange(textLists);
+                if (slAxis != null)
+                    list3.Add(slAxis);
+
+                if (crosshairTextLists != null)
+                    list4.AddRange(crosshairTextLists);
+                if (slCrosshair != null)
+                    list4.Add(slCrosshair);
+            }
+            if (m_view3D.m_ZAxisPrimary3D.m_bVisible)
+            {
+                ibipi(m_view3D.m_ZAxisPrimary3D, out list2, out slAxis, out textLists, out slCrosshair, out crosshairTextLists);
+                if (list2 != null)
+                    list1.AddRange(list2);
+
+                if (textLists != null)
+                    list3.AddRange(textLists);
+                if (slAxis != null)
+                    list3.Add(slAxis);
+
+                if (crosshairTextLists != null)
+                    list4.AddRange(crosshairTextLists);
+                if (slCrosshair != null)
+                    list4.Add(slCrosshair);
+            }
+            if (m_view3D.m_ZAxisSecondary3D.m_bVisible)
+            {
+                ibipi(m_view3D.m_ZAxisSecondary3D, out list2, out slAxis, out textLists, out slCrosshair, out crosshairTextLists);
+                if (list2 != null)
+                    list1.AddRange(list2);
+
+                if (textLists != null)
+                    list3.AddRange(textLists);
+                if (slAxis != null)
+                    list3.Add(slAxis);
+
+                if (crosshairTextLists != null)
+                    list4.AddRange(crosshairTextLists);
+                if (slCrosshair != null)
+                    list4.Add(slCrosshair);
+            }
+
+            // list3 and list4 are appended only after all six axes are done. So every axis's list2
+            // entries come before any text, and all crosshair entries come last. Swapping these
+            // two calls changes the final order.
+            if (list3 != null)
+                list1.AddRange(list3);
+            if (list4 != null)
+                list1.AddRange(list4);
+
+            dxsxw = list1;
+
+            m_rd.xwzim<global::gtarb>(global::gtaqz.kexvw, global::gtarb.dlhno);
+        }
+	}
+}

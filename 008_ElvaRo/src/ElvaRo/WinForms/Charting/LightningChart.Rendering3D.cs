@@ -1,0 +1,827 @@
+using System;
+using System.Collections.Generic;
+
+namespace ElvaRo.WinForms.Charting
+{
+    public sealed partial class LightningChart : System.Windows.Forms.UserControl, IChartNode, IChartNodeInt, IDisposable
+    {
+        /// <summary>
+        /// Registers or replaces the clip box for one owner. Argument order per axis does not
+        /// matter: x1 = 5 and x2 = -3 store -3..5. A null owner is ignored. Storing a box triggers
+        /// a refresh through ibikp.
+        /// </summary>
+        internal void SetSectionClipBounds3D(object owner, float x1, float x2, float y1, float y2, float z1, float z2)
+        {
+            if (owner == null)
+            {
+                return;
+            }
+
+            if (lmtjj == null)
+            {
+                lmtjj = new Dictionary<object, LightningChart.dgjtc>();
+            }
+
+            LightningChart.dgjtc bounds = new LightningChart.dgjtc();
+            bounds.dpulu = Math.Min(x1, x2);
+            bounds.dpulv = Math.Max(x1, x2);
+            bounds.dpulw = Math.Min(y1, y2);
+            bounds.dpulx = Math.Max(y1, y2);
+            bounds.dpuly = Math.Min(z1, z2);
+            bounds.dpulz = Math.Max(z1, z2);
+            lmtjj[owner] = bounds;
+
+            ibikp(this);
+        }
+
+        internal bool TryGetSectionClipBounds3D(object owner, out LightningChart.dgjtc bounds)
+        {
+            bounds = null;
+            if (owner == null || lmtjj == null)
+            {
+                return false;
+            }
+            return lmtjj.TryGetValue(owner, out bounds);
+        }
+
+        internal bool TryGetEffectiveClipBounds3D(object owner, out float minX, out float maxX, out float minY, out float maxY, out float minZ, out float maxZ)
+        {
+            minX = 0f;
+            maxX = 0f;
+            minY = 0f;
+            maxY = 0f;
+            minZ = 0f;
+            maxZ = 0f;
+
+            LightningChart.dgjtc bounds;
+            if (!TryGetSectionClipBounds3D(owner, out bounds))
+            {
+                return false;
+            }
+
+            // dpult selects bounds given as axis values (dpuma..dpumf). These are converted
+            // through the owner's axes on every call, so they follow later axis range changes.
+            // Otherwise the stored world coordinates are used as they are.
+            if (bounds.dpult)
+            {
+                if (!TryGetAxisValueClipBounds3D(owner, bounds, out minX, out maxX, out minY, out maxY, out minZ, out maxZ))
+                {
+                    return false;
+                }
+            }
+            else
+            {
+                minX = bounds.dpulu;
+                maxX = bounds.dpulv;
+                minY = bounds.dpulw;
+                maxY = bounds.dpulx;
+                minZ = bounds.dpuly;
+                maxZ = bounds.dpulz;
+            }
+
+            // When drawing is clipped to the axis range, the per-owner box is also cut to the view
+            // box, centred on the origin with half the view's width, height and depth. lmtji is
+            // refreshed on each full render, so this uses the last frame's setting.
+            if (lmtji)
+            {
+                float halfWidth = (float)(m_view3D.m_dimensions.m_dWidth / 2d);
+                float halfHeight = (float)(m_view3D.m_dimensions.m_dHeight / 2d);
+                float halfDepth = (float)(m_view3D.m_dimensions.m_dDepth / 2d);
+
+                minX = Math.Max(minX, -halfWidth);
+                maxX = Math.Min(maxX, halfWidth);
+                minY = Math.Max(minY, -halfHeight);
+                maxY = Math.Min(maxY, halfHeight);
+                minZ = Math.Max(minZ, -halfDepth);
+                maxZ = Math.Min(maxZ, halfDepth);
+            }
+
+            return true;
+        }
+
+        private bool TryGetAxisValueClipBounds3D(object owner, LightningChart.dgjtc bounds, out float minX, out float maxX, out float minY, out float maxY, out float minZ, out float maxZ)
+        {
+            minX = 0f;
+            maxX = 0f;
+            minY = 0f;
+            maxY = 0f;
+            minZ = 0f;
+            maxZ = 0f;
+
+            ElvaRo.WinForms.Charting.Axes.Axis3DBase xAxis;
+            ElvaRo.WinForms.Charting.Axes.Axis3DBase yAxis;
+            ElvaRo.WinForms.Charting.Axes.Axis3DBase zAxis;
+
+            // Only point-line series and mesh models carry their own axis bindings. For any other
+            // owner with axis-value bounds, the method reports no bounds.
+            ElvaRo.WinForms.Charting.Series3D.PointLineSeries3D series = owner as ElvaRo.WinForms.Charting.Series3D.PointLineSeries3D;
+            if (series != null)
+            {
+                if (!ibins(series))
+                {
+                    return false;
+                }
+                xAxis = series.natwa;
+                yAxis = series.natwb;
+                zAxis = series.natwc;
+            }
+            else
+            {
+                ElvaRo.WinForms.Charting.Views.View3D.MeshModel model = owner as ElvaRo.WinForms.Charting.Views.View3D.MeshModel;
+                if (!ibint(model))
+                {
+                    return false;
+                }
+                xAxis = model.natwa;
+                yAxis = model.natwb;
+                zAxis = model.natwc;
+            }
+
+            double width = m_view3D.m_dimensions.m_dWidth;
+            double height = m_view3D.m_dimensions.m_dHeight;
+            double depth = m_view3D.m_dimensions.m_dDepth;
+
+            float x1 = xAxis.cakwa(bounds.dpuma, width);
+            float x2 = xAxis.cakwa(bounds.dpumb, width);
+            float y1 = yAxis.cakwa(bounds.dpumc, height);
+            float y2 = yAxis.cakwa(bounds.dpumd, height);
+            float z1 = zAxis.cakwa(bounds.dpume, depth);
+            float z2 = zAxis.cakwa(bounds.dpumf, depth);
+
+            // Min and max are taken again after conversion because an axis can map a larger value
+            // to a smaller coordinate.
+            minX = Math.Min(x1, x2);
+            maxX = Math.Max(x1, x2);
+            minY = Math.Min(y1, y2);
+            maxY = Math.Max(y1, y2);
+            minZ = Math.Min(z1, z2);
+            maxZ = Math.Max(z1, z2);
+            return true;
+        }
+
+        internal bool IsInsideSectionClipBounds3D(object owner, SharpDX.Vector3 point)
+        {
+            float minX, maxX, minY, maxY, minZ, maxZ;
+            if (!TryGetEffectiveClipBounds3D(owner, out minX, out maxX, out minY, out maxY, out minZ, out maxZ))
+            {
+                // Owners without registered bounds, or whose axis bounds cannot be resolved, count
+                // as inside, so unclipped objects are never filtered.
+                return true;
+            }
+
+            // The tolerance scales with the box size so float rounding at the faces does not
+            // reject boundary points. A span of 200 gives 200 * 1e-6 = 0.0002. A span of 5 gives
+            // 5e-6, which is raised to the 1e-05 floor.
+            float largestSpan = Math.Max(Math.Max(Math.Abs(maxX - minX), Math.Abs(maxY - minY)), Math.Abs(maxZ - minZ));
+            float tolerance = Math.Max(1e-05f, largestSpan * 1e-06f);
+
+            bool insideX = minX - tolerance <= point.X && point.X <= maxX + tolerance;
+            bool insideY = minY - tolerance <= point.Y && point.Y <= maxY + tolerance;
+            bool insideZ = minZ - tolerance <= point.Z && point.Z <= maxZ + tolerance;
+            return insideX && insideY && insideZ;
+        }
+
+        /// <summary>
+        /// Refreshes only when an entry was actually removed, so removing an unknown owner costs
+        /// nothing.
+        /// </summary>
+        internal void RemoveSectionClipBounds3D(object owner)
+        {
+            if (owner == null || lmtjj == null)
+            {
+                return;
+            }
+
+            if (lmtjj.Remove(owner))
+            {
+                ibikp(this);
+            }
+        }
+
+        /// <summary>
+        /// An empty or never-created map returns without a refresh.
+        /// </summary>
+        public void ClearAllSectionClipBounds3D()
+        {
+            if (lmtjj == null || lmtjj.Count == 0)
+            {
+                return;
+            }
+
+            lmtjj.Clear();
+            ibikp(this);
+        }
+
+        /// <summary>
+        /// An owner with a box gets its own planes. Every other owner falls back to the view box or
+        /// to no clipping, so no owner inherits the planes of the one drawn before it.
+        /// </summary>
+        private void ApplySectionClipPlanes3D(object owner)
+        {
+            float minX, maxX, minY, maxY, minZ, maxZ;
+            if (TryGetEffectiveClipBounds3D(owner, out minX, out maxX, out minY, out maxY, out minZ, out maxZ))
+            {
+                SetClipPlanes3D(minX, maxX, minY, maxY, minZ, maxZ);
+            }
+            else
+            {
+                ApplyDefaultClipPlanes3D();
+            }
+        }
+
+        /// <summary>
+        /// Each plane (a, b, c, d) keeps points where a*x + b*y + c*z + d &gt;= 0. For example,
+        /// (-1, 0, 0, maxX) keeps x &lt;= maxX and (1, 0, 0, -minX) keeps x &gt;= minX. Slots 0–5
+        /// hold the X, Z and Y pairs.
+        /// </summary>
+        private void SetClipPlanes3D(float minX, float maxX, float minY, float maxY, float minZ, float maxZ)
+        {
+            m_rd.xwzib(0, new SharpDX.Mathematics.Interop.RawVector4(-1f, 0f, 0f, maxX));
+            m_rd.xwzib(1, new SharpDX.Mathematics.Interop.RawVector4(1f, 0f, 0f, -minX));
+            m_rd.xwzib(2, new SharpDX.Mathematics.Interop.RawVector4(0f, 0f, -1f, maxZ));
+            m_rd.xwzib(3, new SharpDX.Mathematics.Interop.RawVector4(0f, 0f, 1f, -minZ));
+            m_rd.xwzib(4, new SharpDX.Mathematics.Interop.RawVector4(0f, -1f, 0f, maxY));
+            m_rd.xwzib(5, new SharpDX.Mathematics.Interop.RawVector4(0f, 1f, 0f, -minY));
+            // 63 sets bits 0 to 5, which enables exactly the six planes written above. Writing 0
+            // elsewhere disables all of them.
+            m_rd.xwzim(global::gtaqz.kexxn, 63);
+        }
+
+        private void ApplyDefaultClipPlanes3D()
+        {
+            if (!lmtji)
+            {
+                m_rd.xwzim(global::gtaqz.kexxn, 0);
+                return;
+            }
+
+            float halfWidth = (float)(m_view3D.m_dimensions.m_dWidth / 2d);
+            float halfHeight = (float)(m_view3D.m_dimensions.m_dHeight / 2d);
+            float halfDepth = (float)(m_view3D.m_dimensions.m_dDepth / 2d);
+            SetClipPlanes3D(-halfWidth, halfWidth, -halfHeight, halfHeight, -halfDepth, halfDepth);
+        }
+
+        /// <summary>
+        /// Redraws from what the last RenderView3D stored: viewport, outer viewport, series and
+        /// overlay primitives. Series primitives are disposed and the list is cleared after
+        /// drawing, so a second cached redraw shows no series until a full render refills them.
+        /// Overlay primitives stay.
+        /// </summary>
+        private void RenderCachedView3D()
+        {
+            m_view3D.myxmr(m_rd, false);
+            m_view3D.ysdal();
+
+            m_rd.xwzic(lmtjk);
+            if (lmtjm != null)
+            {
+                m_rd.xwzdb(lmtjm, false);
+            }
+            m_rd.xwzdb(lmtjn, false);
+            ExtensionsClass.DisposeAllAndClear<global::gtatd>(lmtjm);
+
+            m_view3D.ysdal();
+            m_rd.xwzic(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
+            ibipd(lmtjl);
+            m_view3D.ysdal();
+
+            if (_featureNumbers[3] > 0)
+            {
+                ibiqp(m_view3D.m_legendBox3D, m_view3D, 0, false);
+            }
+
+            if (m_rd != null && m_rd.xwzfi() && m_view3D != null && lmtjb)
+            {
+                ElvaRo.RenderingDefinitions.PointFloat cursorPoint = new ElvaRo.RenderingDefinitions.PointFloat((float)lmtfd.X, (float)lmtfd.Y);
+                ibind(m_view3D.m_dataCursor, cursorPoint, false);
+            }
+        }
+
+        /// <summary>
+        /// The cached lists are cleared first, so an early return below leaves nothing stale for
+        /// RenderCachedView3D.
+        /// </summary>
+        private void RenderView3D()
+        {
+            if (lmtjm != null)
+            {
+                lmtjm.Clear();
+            }
+            if (lmtjn != null)
+            {
+                lmtjn.Clear();
+            }
+
+            if (m_rd == null
+                || m_view3D == null
+                || m_view3D.m_dimensions == null
+                || m_view3D.m_camera == null
+                || m_view3D.m_zoomPanOptions == null
+                || m_view3D.m_orientationArrowsOptions == null
+                || m_view3D.XAxisPrimary3D == null
+                || m_view3D.YAxisPrimary3D == null
+                || m_view3D.ZAxisPrimary3D == null
+                || _featureNumbers == null)
+            {
+                return;
+            }
+
+            m_rd.xwzal();
+            ibipt();
+
+            // Checked again because the calls just above can change the renderer, view or camera.
+            if (m_rd == null || m_view3D == null || m_view3D.m_camera == null)
+            {
+                return;
+            }
+
+            m_view3D.yyekc(this);
+
+            if (m_view3D.natok.HasFlag(global::gtawx.ovbef))
+            {
+                m_view3D.ykdpl();
+                m_view3D.natok &= ~global::gtawx.ovbef;
+            }
+
+            int legendOffset = ibihg();
+            ibiqo(m_view3D.m_legendBox3D, m_view3D, legendOffset, 0, false);
+            m_view3D.myxne(m_title, m_view3D.m_legendBox3D, ref lmtkp, ref lmtkq, ref lmtkr, ref lmtks);
+            lmtil.twwik(this, m_view3D.m_legendBox3D, legendOffset);
+
+            m_rd.xwzim<global::gtarj>(global::gtaqz.kexvo, global::gtarj.techf);
+            m_rd.xwzim<global::gtara>(global::gtaqz.kexvq, global::gtawl.cwnbp(ShadeMode.Gouraud));
+
+            ElvaRo.RenderingDefinitions.RectangleRD previousViewport = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
+            m_rd.xwzic(previousViewport);
+            ibiis();
+            m_rd.qodov(m_view3D.m_iMarginLeft, m_view3D.m_iMarginTop, m_view3D.m_iMarginRight, m_view3D.m_iMarginBottom);
+            m_rd.xwzim<global::gtarj>(global::gtaqz.kexvo, global::gtarj.techg);
+
+            ElvaRo.RenderingDefinitions.RectangleRD viewRect = m_view3D.natog;
+            previousViewport = m_rd.xwzjw(viewRect);
+            m_rd.xwzic(viewRect);
+            m_view3D.ysdal();
+
+            m_view3D.m_camera.kaymj();
+            m_rd.xwzhs(m_view3D.m_bUseFlatShading);
+            m_rd.qodnp(m_view3D.m_camera.natuo);
+            m_rd.xwzdr(true);
+
+            int surfaceGridCount = m_view3D.m_listSurfaceGridSeries3D != null ? m_view3D.m_listSurfaceGridSeries3D.Count : 0;
+            int surfaceMeshCount = m_view3D.m_listSurfaceMeshSeries3D != null ? m_view3D.m_listSurfaceMeshSeries3D.Count : 0;
+            int waterfallCount = m_view3D.m_listWaterfallSeries3D != null ? m_view3D.m_listWaterfallSeries3D.Count : 0;
+            // Surface, mesh and waterfall series, and compact-color point series, need the
+            // palette/light shader. Otherwise the fixed pipeline is used, selected by passing a
+            // null effect.
+            bool useShaderEffect = surfaceGridCount > 0 || surfaceMeshCount > 0 || waterfallCount > 0;
+
+            if (m_view3D.m_listPointLineSeries3D != null && m_view3D.m_listPointLineSeries3D.Count > 0)
+            {
+                foreach (ElvaRo.WinForms.Charting.Series3D.PointLineSeries3D series in m_view3D.m_listPointLineSeries3D)
+                {
+                    if (series.natiw == null || series.natiy == null)
+                    {
+                        series.yyekc(m_view3D);
+                    }
+
+                    if (series.m_pointsType == PointsType3D.CompactPointsColor)
+                    {
+                        useShaderEffect = true;
+                        break;
+                    }
+                }
+            }
+
+            List<ElvaRo.WinForms.Charting.Series3D.SurfaceSeries3DBase> surfaces = m_view3D.GetAll3DSurfaceSeries();
+            int maxPaletteSteps = 0;
+            foreach (ElvaRo.WinForms.Charting.Series3D.SurfaceSeries3DBase surface in surfaces)
+            {
+                // Palette step count is the number of steps plus one, or 1 without a step list.
+                // With no surfaces the maximum stays 0.
+                int steps = surface.m_palette.m_listSteps != null ? surface.m_palette.m_listSteps.Count + 1 : 1;
+                if (steps > maxPaletteSteps)
+                {
+                    maxPaletteSteps = steps;
+                }
+            }
+
+            int directionalLightCount = 0;
+            int spotLightCount = 0;
+            int pointLightCount = 0;
+            if (m_view3D.m_listLights != null)
+            {
+                foreach (ElvaRo.WinForms.Charting.Views.View3D.Light3D light in m_view3D.m_listLights)
+                {
+                    if (!light.m_bEnabled)
+                    {
+                        continue;
+                    }
+
+                    if (light != null)
+                    {
+                        light.yyekc(m_view3D);
+                    }
+
+                    if (light.m_type == LightType.Directional)
+                    {
+                        directionalLightCount++;
+                    }
+                    else if (light.m_type == LightType.PointOfLight)
+                    {
+                        pointLightCount++;
+                    }
+                }
+            }
+
+            // Read once per frame. GetEffectiveClipBounds3D and ApplyDefaultClipPlanes3D use this
+            // value until the next full render.
+            lmtji = m_view3D.m_bClipDrawingOnAxesRange;
+
+            PointDouble3D fitMin, fitMax;
+            // Auto-fit changes the axis ranges before any geometry is built, so this frame already
+            // uses the fitted ranges.
+            if (m_view3D.m_zoomPanOptions.m_bAutoFit && m_view3D.m_zoomPanOptions.GetAutoFitRange(out fitMin, out fitMax))
+            {
+                m_view3D.XAxisPrimary3D.SetRange(fitMin.X, fitMax.X);
+                m_view3D.YAxisPrimary3D.SetRange(fitMin.Y, fitMax.Y);
+                m_view3D.ZAxisPrimary3D.SetRange(fitMin.Z, fitMax.Z);
+            }
+
+            if (useShaderEffect)
+            {
+                int[] effectParameters = new int[] { maxPaletteSteps, directionalLightCount, pointLightCount, spotLightCount };
+                m_rd.xwzbx(m_rd.xwzfj(ElvaRo.RenderingDefinitions.EffectFlags.BasicEffect, effectParameters));
+
+                if (m_rd.xwzbv())
+                {
+                    m_rd.xwzbw(global::gtbbp.ljpln(83294));
+                    m_rd.xwzcf(global::gtbbp.ljpln(83274), m_view3D.m_camera.natuo);
+                    m_rd.xwzcf(global::gtbbp.ljpln(83134), m_view3D.m_camera.natug);
+                    m_rd.xwzcf(global::gtbbp.ljpln(83114), 0);
+                    m_rd.xwzcf(global::gtbbp.ljpln(83094), (float)(-m_view3D.m_dimensions.m_dWidth / 2d));
+                    m_rd.xwzcf(global::gtbbp.ljpln(83099), (float)(-m_view3D.m_dimensions.m_dHeight / 2d));
+                    m_rd.xwzcf(global::gtbbp.ljpln(83100), (float)(-m_view3D.m_dimensions.m_dDepth / 2d));
+                    m_rd.xwzcf(global::gtbbp.ljpln(83073), lmtji ? 1 : 0);
+                    m_rd.xwzbs();
+                    ibiow(m_view3D);
+                }
+            }
+            else
+            {
+                m_rd.xwzbx(null);
+            }
+
+            m_rd.xwzim<global::gtarh>(global::gtaqz.kexyd, global::gtarh.kmmkt);
+            m_rd.xwzim<global::gtarh>(global::gtaqz.kexzm, global::gtarh.kmmkt);
+            m_rd.xwzim<global::gtarf>(global::gtaqz.kexvu, global::gtarf.xwmws);
+            m_rd.xwzim<global::gtarf>(global::gtaqz.kexzk, global::gtarf.xwmws);
+            m_rd.xwzim<global::gtarf>(global::gtaqz.kexvv, global::gtarf.xwmww);
+            m_rd.xwzim<global::gtarf>(global::gtaqz.kexzl, global::gtarf.xwmww);
+            m_rd.xwzim(global::gtaqz.kexwb, true);
+            m_rd.xwziu(global::gtare.oghrl, m_view3D.m_camera.natue);
+            m_rd.xwziu(global::gtare.oghrm, m_view3D.m_camera.natuh);
+
+            ibipb();
+
+            List<global::gtatd> overlayPrimitives;
+            ibipe(out overlayPrimitives);
+
+            m_rd.xwzim<global::gtarf>(global::gtaqz.kexvu, global::gtarf.xwmwv);
+            m_rd.xwzim<global::gtarf>(global::gtaqz.kexvv, global::gtarf.xwmww);
+
+            if (m_view3D.kpbty)
+            {
+                UpdateWallOrdering3D();
+            }
+
+            m_rd.xwzim(global::gtaqz.kexxc, true);
+            ibipc(false);
+
+            // Walls and overlays are drawn before clipping starts. From here, series and models
+            // are clipped to the view box when axis-range clipping is on.
+            if (lmtji)
+            {
+                float halfWidth = (float)(m_view3D.m_dimensions.m_dWidth / 2d);
+                float halfHeight = (float)(m_view3D.m_dimensions.m_dHeight / 2d);
+                float halfDepth = (float)(m_view3D.m_dimensions.m_dDepth / 2d);
+                SetClipPlanes3D(-halfWidth, halfWidth, -halfHeight, halfHeight, -halfDepth, halfDepth);
+            }
+            else
+            {
+                m_rd.xwzim(global::gtaqz.kexxn, 0);
+            }
+
+            List<global::gtatd> seriesPrimitives = null;
+            m_rd.xwzim(global::gtaqz.kexxc, true);
+            ibipt();
+
+            if (_featureNumbers[3] > 0)
+            {
+                ibiqa(MeshModelRenderingOrder.BeforeSeries);
+                seriesPrimitives = new List<global::gtatd>();
+                ibips(out seriesPrimitives, maxPaletteSteps, directionalLightCount, pointLightCount);
+                ibiqa(MeshModelRenderingOrder.AfterSeries);
+                m_rd.xwzim<global::gtarj>(global::gtaqz.kexvo, global::gtarj.techg);
+            }
+
+            if (m_rd.xwzbv())
+            {
+                m_rd.xwzcf<SharpDX.Mathematics.Interop.RawColor4>(global::gtbbp.ljpln(83084), new SharpDX.Mathematics.Interop.RawColor4(1f, 1f, 1f, 1f));
+                m_rd.xwzcf<SharpDX.Mathematics.Interop.RawColor4>(global::gtbbp.ljpln(83193), new SharpDX.Mathematics.Interop.RawColor4(0f, 0f, 0f, 1f));
+                m_rd.xwzcf<SharpDX.Mathematics.Interop.RawColor4>(global::gtbbp.ljpln(83179), new SharpDX.Mathematics.Interop.RawColor4(1f, 1f, 1f, 1f));
+                m_rd.xwzbs();
+            }
+
+            m_rd.xwzjw(viewRect);
+            m_rd.xwzic(viewRect);
+            m_view3D.ysdal();
+            m_rd.qodnp(m_view3D.m_camera.natuo);
+
+            if (_featureNumbers[3] > 0)
+            {
+                m_rd.xwzim(global::gtaqz.kexxc, true);
+                ibior();
+                ibiot();
+            }
+
+            // Clipping is turned off again before the second wall pass and everything after it, so
+            // those are never cut by the series box.
+            if (lmtji)
+            {
+                m_rd.xwzim(global::gtaqz.kexxn, 0);
+            }
+
+            m_rd.xwzim(global::gtaqz.kexxc, true);
+            ibipc(true);
+
+            if (_featureNumbers[3] > 0)
+            {
+                ibiop();
+            }
+
+            m_rd.xwzim<global::gtarj>(global::gtaqz.kexvo, global::gtarj.techf);
+            m_rd.xwzjw(previousViewport);
+            m_rd.xwzic(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
+
+            if (m_view3D.m_orientationArrowsOptions.m_bArrowVisible)
+            {
+                RenderOrientationArrows3D();
+            }
+
+            m_rd.xwzjw(viewRect);
+            m_rd.xwzic(viewRect);
+            m_view3D.ysdal();
+            m_rd.xwzim<global::gtarb>(global::gtaqz.kexvw, global::gtarb.dlhno);
+
+            if (_featureNumbers[16] > 0)
+            {
+                ibipn();
+            }
+
+            m_rd.xwzjw(previousViewport);
+
+            // Stored for RenderCachedView3D, which replays this frame without rebuilding it.
+            lmtjk = viewRect;
+            lmtjl = previousViewport;
+            lmtjm = seriesPrimitives;
+            lmtjn = overlayPrimitives;
+
+            ibipt();
+            m_rd.xwzim(global::gtaqz.kexvo, false);
+            m_rd.xwzal();
+
+            // When lmtcr is not set, the stored frame is drawn straight away through the cached
+            // path. The cached series primitives are released in that draw.
+            if (!lmtcr)
+            {
+                RenderCachedView3D();
+            }
+
+            if (m_rd != null && m_rd.xwzfi() && m_view3D != null && lmtjb)
+            {
+                ElvaRo.RenderingDefinitions.PointFloat cursorPoint = new ElvaRo.RenderingDefinitions.PointFloat((float)lmtfd.X, (float)lmtfd.Y);
+                m_view3D.m_dataCursor.hmhmx(0, directionalLightCount, pointLightCount);
+                ibind(m_view3D.m_dataCursor, cursorPoint, false);
+            }
+
+            m_view3D.ysdal();
+            m_view3D.myxmo();
+            ibiko(m_view3D);
+        }
+
+        /// <summary>
+        /// Records the closest squared distance from the camera to any bounding-box corner, then
+        /// orders the visible walls against it. kpbty is cleared, so the ordering is recomputed
+        /// only when that flag is set again.
+        /// </summary>
+        private void UpdateWallOrdering3D()
+        {
+            m_view3D.m_fSeriesBoundingBoxClosestDistanceSq = float.MaxValue;
+
+            SharpDX.Vector3[] corners = ibioy();
+            for (int index = 0; index < corners.Length; index++)
+            {
+                float distanceSq = SharpDX.Vector3.DistanceSquared(corners[index], m_view3D.m_camera.natug);
+                if (distanceSq < m_view3D.m_fSeriesBoundingBoxClosestDistanceSq)
+                {
+                    m_view3D.m_fSeriesBoundingBoxClosestDistanceSq = distanceSq;
+                }
+            }
+
+            List<ElvaRo.WinForms.Charting.Views.View3D.WallBase> walls = new List<ElvaRo.WinForms.Charting.Views.View3D.WallBase>();
+            AddVisibleWall3D(walls, m_view3D.m_wallBack);
+            AddVisibleWall3D(walls, m_view3D.m_wallFront);
+            AddVisibleWall3D(walls, m_view3D.m_wallBottom);
+            AddVisibleWall3D(walls, m_view3D.m_wallTop);
+            AddVisibleWall3D(walls, m_view3D.m_wallLeft);
+            AddVisibleWall3D(walls, m_view3D.m_wallRight);
+
+            m_view3D.natwz = ibipl(walls, m_view3D.m_fSeriesBoundingBoxClosestDistanceSq);
+            m_view3D.kpbty = false;
+        }
+
+        /// <summary>
+        /// Hidden or null walls are left out of ordering and drawing. Visible walls are prepared
+        /// first, then natsc triggers an extra update.
+        /// </summary>
+        private void AddVisibleWall3D(List<ElvaRo.WinForms.Charting.Views.View3D.WallBase> walls, ElvaRo.WinForms.Charting.Views.View3D.WallBase wall)
+        {
+            if (wall == null || !wall.m_bVisible)
+            {
+                return;
+            }
+
+            wall.yyekc(m_view3D);
+            walls.Add(wall);
+            if (wall.natsc)
+            {
+                wall.ymfrl();
+            }
+        }
+
+        /// <summary>
+        /// Per-item transparency setup. ShaderApproximation only raises the caller's flag, and the
+        /// caller must pass that flag on to FinishTransparency3D. OrderingTriangles re-sorts the
+        /// primitives against the camera position only while natwy is set. The flag is then
+        /// cleared, so later frames reuse the last order until natwy is set again. Null entries in
+        /// the primitive array are skipped.
+        /// </summary>
+        private void PrepareTransparency3D(ElvaRo.WinForms.Charting.Views.View3D.TransparencyRenderItem item, ref bool useShaderApproximation, global::gtanv[] primitives, bool applySettings = true)
+        {
+            switch (item.m_transparencyRenderMode)
+            {
+                case TransparencyRenderMode.ShaderApproximation:
+                    useShaderApproximation = true;
+                    break;
+
+                case TransparencyRenderMode.OrderingTriangles:
+                    // Sorting every primitive is costly, so it runs once per request rather than
+                    // every frame. A camera move does not re-sort unless natwy is set again.
+                    if (item.natwy)
+                    {
+                        foreach (global::gtanv primitive in primitives)
+                        {
+                            if (primitive != null)
+                            {
+                                m_rd.xwzka(primitive, m_view3D.m_camera.natug);
+                            }
+                        }
+                        item.natwy = false;
+                    }
+                    break;
+
+                case TransparencyRenderMode.Unordered:
+                    break;
+            }
+
+            if (applySettings)
+            {
+                ibipu(item);
+            }
+        }
+
+        /// <summary>
+        /// Pairs with PrepareTransparency3D. It does nothing unless some item asked for the shader
+        /// approximation.
+        /// </summary>
+        private void FinishTransparency3D(bool useShaderApproximation)
+        {
+            if (useShaderApproximation)
+            {
+                m_rd.xwzkd();
+            }
+        }
+
+        /// <summary>
+        /// Draws the three axis arrows in a screen corner with their own camera matrices. It swaps
+        /// the view and view-projection for the arrow ones and puts both back at the end. Any early
+        /// return added here would leave the chart camera replaced.
+        /// </summary>
+        private void RenderOrientationArrows3D()
+        {
+            m_rd.xwziu(global::gtare.oghrl, m_view3D.m_camera.natue);
+            SharpDX.Matrix savedView = m_view3D.m_camera.natuh;
+            m_rd.xwziu(global::gtare.oghrm, m_view3D.m_camera.natui);
+
+            SharpDX.Matrix savedViewProjection = m_view3D.m_camera.natuo;
+            m_view3D.m_camera.natuo = m_view3D.m_camera.natuj;
+
+            float arrowLength = (float)m_view3D.m_orientationArrowsOptions.m_dArrowLength;
+            float unit = 10f;
+
+            // The arrow origin sits arrowLength plus 10 pixels in from the left and bottom
+            // margins. lmtcs is the viewport height used in Unproject, so Y is measured from the
+            // top. For example, with arrowLength 50, margin left 20 and height 400 with margin
+            // bottom 30, the origin is (80, 310).
+            SharpDX.Vector2 screenOrigin = new SharpDX.Vector2(
+                arrowLength + unit + m_view3D.m_iMarginLeft,
+                lmtcs - arrowLength - unit - m_view3D.m_iMarginBottom);
+            SharpDX.Vector3 nearPoint = new SharpDX.Vector3(screenOrigin.X, screenOrigin.Y, 0f);
+            SharpDX.Vector3 farPoint = new SharpDX.Vector3(screenOrigin.X, screenOrigin.Y, 1f);
+
+            // A ray is cast from the near plane (depth 0) to the far plane (depth 1) through that
+            // pixel. The origin is placed 100 world units along it, so it always lies in front of
+            // the camera.
+            SharpDX.Vector3 nearWorld = SharpDX.Vector3.Unproject(nearPoint, 0f, 0f, lmtct, lmtcs, 0f, 1f, m_view3D.m_camera.natuo);
+            SharpDX.Vector3 direction = SharpDX.Vector3.Unproject(farPoint, 0f, 0f, lmtct, lmtcs, 0f, 1f, m_view3D.m_camera.natuo) - nearWorld;
+            direction.Normalize();
+            SharpDX.Vector3 origin = nearWorld + direction * 100f;
+
+            ElvaRo.RenderingDefinitions.RDLight3DList lights = ibios(lmtbs);
+            m_rd.xwzig(lights, lmtbs.m_camera.natug);
+            ibiqn(false);
+            m_rd.xwzim(global::gtaqz.kexvo, true);
+
+            float halfUnit = unit / 2f;
+            // Each axis gets a 10-unit world segment centred on the origin, projected to screen.
+            // The longest projected segment sets the pixels per world unit, so the arrows keep
+            // their on-screen size whatever the camera does.
+            SharpDX.Vector2 xStart = lmtbs.ysdau(new SharpDX.Vector3(origin.X - halfUnit, origin.Y, origin.Z), false);
+            SharpDX.Vector2 xEnd = lmtbs.ysdau(new SharpDX.Vector3(origin.X + halfUnit, origin.Y, origin.Z), false);
+            SharpDX.Vector2 yStart = lmtbs.ysdau(new SharpDX.Vector3(origin.X, origin.Y - halfUnit, origin.Z), false);
+            SharpDX.Vector2 yEnd = lmtbs.ysdau(new SharpDX.Vector3(origin.X, origin.Y + halfUnit, origin.Z), false);
+            SharpDX.Vector2 zStart = lmtbs.ysdau(new SharpDX.Vector3(origin.X, origin.Y, origin.Z - halfUnit), false);
+            SharpDX.Vector2 zEnd = lmtbs.ysdau(new SharpDX.Vector3(origin.X, origin.Y, origin.Z + halfUnit), false);
+
+            double xLengthSq = (xEnd.X - xStart.X) * (xEnd.X - xStart.X) + (xEnd.Y - xStart.Y) * (xEnd.Y - xStart.Y);
+            double yLengthSq = (yEnd.X - yStart.X) * (yEnd.X - yStart.X) + (yEnd.Y - yStart.Y) * (yEnd.Y - yStart.Y);
+            double zLengthSq = (zEnd.X - zStart.X) * (zEnd.X - zStart.X) + (zEnd.Y - zStart.Y) * (zEnd.Y - zStart.Y);
+
+            double longestProjection = Math.Sqrt(Math.Max(Math.Max(xLengthSq, yLengthSq), zLengthSq));
+
+            // World length is chosen so the longest arrow spans about arrowLength pixels. For
+            // example, arrowLength 50 with a longest projection of 25 pixels per 10 units gives 50
+            // * 10 / 25 = 20 world units. A zero projection would divide by zero.
+            float worldLength = arrowLength * unit / (float)longestProjection;
+            float worldWidth = (float)m_view3D.m_orientationArrowsOptions.m_dArrowWidth * unit / (float)longestProjection;
+
+            SharpDX.Vector3[] xLine = new SharpDX.Vector3[] { origin, origin + new SharpDX.Vector3(worldLength, 0f, 0f) };
+            SharpDX.Vector3[] yLine = new SharpDX.Vector3[] { origin, origin + new SharpDX.Vector3(0f, worldLength, 0f) };
+            SharpDX.Vector3[] zLine = new SharpDX.Vector3[] { origin, origin + new SharpDX.Vector3(0f, 0f, worldLength) };
+
+            global::gtanv xShaft = m_rd.xwzgk(xLine, true, worldWidth, global::gtasb.gnodf, global::gtarz.wsovu, 1, global::gtasa.bvras, m_view3D.m_orientationArrowsOptions.natwl, global::gtasd.nkutr);
+            global::gtanv yShaft = m_rd.xwzgk(yLine, true, worldWidth, global::gtasb.gnodf, global::gtarz.wsovu, 1, global::gtasa.bvras, m_view3D.m_orientationArrowsOptions.natwm, global::gtasd.nkutr);
+            global::gtanv zShaft = m_rd.xwzgk(zLine, true, worldWidth, global::gtasb.gnodf, global::gtarz.wsovu, 1, global::gtasa.bvras, m_view3D.m_orientationArrowsOptions.natwn, global::gtasd.nkutr);
+
+            // Heads are three times the shaft width in radius and one fifth of the shaft length,
+            // so they scale with the arrows.
+            float headRadius = worldWidth * 3f;
+            float headLength = worldLength / 5f;
+
+            // The Y head uses no rotation, so the cone's default axis is +Y. Rotating by -π/2
+            // about Z turns it to +X, and then it is moved to the shaft tip.
+            SharpDX.Matrix headTransform = SharpDX.Matrix.RotationZ(-1.5707964f) * SharpDX.Matrix.Translation(xLine[1]);
+            global::gtanv xHead = m_rd.xwzfr(headRadius, headLength, 20, headTransform, m_view3D.m_orientationArrowsOptions.natwl);
+
+            headTransform = SharpDX.Matrix.Translation(yLine[1]);
+            global::gtanv yHead = m_rd.xwzfr(headRadius, headLength, 20, headTransform, m_view3D.m_orientationArrowsOptions.natwm);
+
+            // Rotating by +π/2 about X turns the cone's +Y axis to +Z.
+            headTransform = SharpDX.Matrix.RotationX(1.5707964f) * SharpDX.Matrix.Translation(zLine[1]);
+            global::gtanv zHead = m_rd.xwzfr(headRadius, headLength, 20, headTransform, m_view3D.m_orientationArrowsOptions.natwn);
+
+            m_rd.xwzdj(xShaft);
+            m_rd.xwzdj(yShaft);
+            m_rd.xwzdj(zShaft);
+            m_rd.xwzdj(xHead);
+            m_rd.xwzdj(yHead);
+            m_rd.xwzdj(zHead);
+
+            // Primitives are rebuilt every frame and released right after drawing, so none outlive
+            // this call.
+            global::gtanv.cfdum(ref xShaft);
+            global::gtanv.cfdum(ref yShaft);
+            global::gtanv.cfdum(ref zShaft);
+            global::gtanv.cfdum(ref xHead);
+            global::gtanv.cfdum(ref yHead);
+            global::gtanv.cfdum(ref zHead);
+
+            m_rd.xwzcj();
+            // Restores the chart view and view-projection saved above. Later passes depend on
+            // them.
+            m_rd.xwziu(global::gtare.oghrm, savedView);
+            m_view3D.m_camera.natuo = savedViewProjection;
+            m_rd.xwzim(global::gtaqz.kexvo, false);
+        }
+    }
+}

@@ -1,0 +1,201 @@
+namespace ElvaRo.WinForms.Charting
+{
+    using ElvaRo.WinForms.Charting.EventArguments;
+    using ElvaRo.WinForms.Charting.Titles;
+    using System;
+    using System.ComponentModel;
+    using System.Drawing;
+    using System.Runtime.Serialization;
+    using ElvaRo.RenderingDefinitions;
+
+    /// <summary>
+    /// Turns one text stack item into extra items drawn behind it: either a single offset copy or a
+    /// one-pixel outline.
+    /// </summary>
+    [Serializable]
+    [TypeConverter(typeof(ExpandableObjectConverter))]
+    [Description("TextShadow class shows a shadow behind it's master text.")]
+    public class TextShadow : ChartNode
+    {
+        internal PointIntXY m_offset;
+        internal TextShadowStyle m_style = TextShadowStyle.DropShadow;
+        internal Color m_colorUI;
+        internal Color m_contrastColorUI;
+        /// <summary>
+        /// The rendering colours are not serialized. OnDeserialized rebuilds them from the
+        /// serialized Color values.
+        /// </summary>
+        [NonSerialized]
+        internal ColorRD m_color = ColorRD.FromArgb(160, ColorRD.Black);
+        [NonSerialized]
+        internal ColorRD m_contrastColor = ColorRD.FromArgb(100, ColorRD.White);
+
+        public TextShadow():this(null)
+        {
+
+        }
+        public TextShadow(IChartNode owner) : base(owner)
+        {
+            CreateDefaultOffset();
+            // The UI colours start as conversions of the default rendering colours, so both pairs
+            // agree from construction on.
+            m_colorUI = global::gtawl.cwndq(m_color);
+            m_contrastColorUI = global::gtawl.cwndq(m_contrastColor);
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                if (m_offset != null) m_offset.Dispose();
+            }
+            m_offset = null;
+            base.Dispose(disposing);
+        }
+
+        /// <summary>
+        /// The default offset is one pixel right and one pixel down. Any previous offset is
+        /// disposed first.
+        /// </summary>
+        private void CreateDefaultOffset()
+        {
+            if (m_offset != null) m_offset.Dispose();
+            m_offset = new PointIntXY((IChartNode)this, 1, 1);
+        }
+
+        private void SetOffset(PointIntXY offset)
+        {
+            // The old offset is disposed only when a different instance replaces it, so assigning
+            // the current offset again keeps it usable.
+            if ((m_offset != null) && (!ReferenceEquals(m_offset, offset))) {
+                m_offset.Dispose();
+            }
+            m_offset = offset;
+            if (m_offset != null)
+            {
+                m_offset.yyekc(this);
+            }
+            else if (dwjyh)
+            {
+                // Reached only for a null offset while dwjyh holds. Otherwise the offset stays
+                // null.
+                CreateDefaultOffset();
+            }
+        }        
+        /// <summary>
+        /// The Color and ColorRD forms are always updated together, so the getters and the drawing
+        /// use the same colour.
+        /// </summary>
+        private void SetDropColor(Color color)
+        {
+            m_colorUI = color;
+            m_color = global::gtawl.cwndp(m_colorUI);
+        }
+        private void SetContrastColor(Color color)
+        {
+            m_contrastColorUI = color;
+            m_contrastColor = global::gtawl.cwndp(m_contrastColorUI);
+        }
+        /// <summary>
+        /// DropShadow yields one copy moved by DropOffset in the drop colour. HighContrast yields
+        /// eight copies in the contrast colour, each shifted by one pixel to a surrounding
+        /// position, e.g. (X+1, Y-1). Any other style yields an empty array.
+        /// </summary>
+        internal global::gtatd[] CreateShadowStackItems(global::gtatd item)
+        {
+            global::gtatd[] stackItems;
+            if (m_style == TextShadowStyle.DropShadow)
+            {
+                stackItems = new global::gtatd[1];
+                stackItems[0] = new global::gtatd(item, item.osovd as TitleBase, item.osouu, new PointFloat(item.osouv.X + m_offset.m_iX, item.osouv.Y + m_offset.m_iY), item.osouw, m_color, item.osouy, item.osouz, item.osova, ref item.osovb, false);
+            }
+            else if (m_style == TextShadowStyle.HighContrast)
+            {
+                stackItems = new global::gtatd[8];
+                stackItems[0] = new global::gtatd(item, item.osovd as TitleBase, item.osouu, new PointFloat(item.osouv.X + 1, item.osouv.Y + 1), item.osouw, m_contrastColor, item.osouy, item.osouz, item.osova, ref item.osovb, false);
+                stackItems[1] = new global::gtatd(item, item.osovd as TitleBase, item.osouu, new PointFloat(item.osouv.X - 1, item.osouv.Y + 1), item.osouw, m_contrastColor, item.osouy, item.osouz, item.osova, ref item.osovb, false);
+                stackItems[2] = new global::gtatd(item, item.osovd as TitleBase, item.osouu, new PointFloat(item.osouv.X + 1, item.osouv.Y - 1), item.osouw, m_contrastColor, item.osouy, item.osouz, item.osova, ref item.osovb, false);
+                stackItems[3] = new global::gtatd(item, item.osovd as TitleBase, item.osouu, new PointFloat(item.osouv.X - 1, item.osouv.Y - 1), item.osouw, m_contrastColor, item.osouy, item.osouz, item.osova, ref item.osovb, false);
+                stackItems[4] = new global::gtatd(item, item.osovd as TitleBase, item.osouu, new PointFloat(item.osouv.X + 1, item.osouv.Y), item.osouw, m_contrastColor, item.osouy, item.osouz, item.osova, ref item.osovb, false);
+                stackItems[5] = new global::gtatd(item, item.osovd as TitleBase, item.osouu, new PointFloat(item.osouv.X - 1, item.osouv.Y), item.osouw, m_contrastColor, item.osouy, item.osouz, item.osova, ref item.osovb, false);
+                stackItems[6] = new global::gtatd(item, item.osovd as TitleBase, item.osouu, new PointFloat(item.osouv.X, item.osouv.Y + 1), item.osouw, m_contrastColor, item.osouy, item.osouz, item.osova, ref item.osovb, false);
+                stackItems[7] = new global::gtatd(item, item.osovd as TitleBase, item.osouu, new PointFloat(item.osouv.X, item.osouv.Y - 1), item.osouw, m_contrastColor, item.osouy, item.osouz, item.osova, ref item.osovb, false);
+            }
+            else
+            {
+                stackItems = new global::gtatd[0];
+            }
+            return stackItems;
+        }
+
+        [OnDeserialized]
+        private void OnDeserialized(StreamingContext context)
+        {
+            SetDropColor(m_colorUI);
+            SetContrastColor(m_contrastColorUI);
+        }
+
+        /// <summary>
+        /// The offset node goes along with this shadow. The result is true if either call reports a
+        /// change.
+        /// </summary>
+        internal override bool yyekc(IChartNodeInt parent)
+        {
+            bool baseChanged = base.yyekc(parent);
+            if (m_offset != null) baseChanged |= m_offset.yyekc(this);
+            return baseChanged;
+        }
+
+        public override string ToString()
+        {
+            return "";
+        }
+
+        [Description("Drop shadow color.")]
+        public Color DropColor
+        {
+            get => (m_colorUI);
+
+            set
+            {
+                // Each setter stores the new value before calling yyekb, so whatever that call
+                // triggers reads the new value.
+                SetDropColor(value);
+                yyekb(this, this, 0, "");
+            }
+        }
+        [Description("High-contrast shadow color.")]
+        public Color ContrastColor
+        {
+            get => (m_contrastColorUI);
+
+            set
+            {
+                SetContrastColor(value);
+                yyekb(this, this, 0, "");
+            }
+        }
+        [Description("Text shadow style")]
+        public TextShadowStyle Style
+        {
+            get => (m_style);
+
+            set
+            {
+                m_style = value;
+                yyekb(this, this, 0, "");
+            }
+        }
+        [Description("Drop-shadow offset from the object.")]
+        public PointIntXY DropOffset
+        {
+            get => (m_offset);
+
+            set
+            {
+                SetOffset(value);
+                yyekb(this, this, 0, "");
+            }
+        }
+    }
+}

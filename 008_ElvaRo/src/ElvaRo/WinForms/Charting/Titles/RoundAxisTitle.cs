@@ -1,0 +1,139 @@
+using System;
+using System.ComponentModel;
+
+using ElvaRo.WinForms.Charting;
+using ElvaRo.WinForms.Charting.Axes;
+using ElvaRo.WinForms.Charting.Colorings;
+using ElvaRo.WinForms.Charting.ViewPie3D;
+using ElvaRo.WinForms.Charting.ViewPolar;
+using ElvaRo.WinForms.Charting.ViewXY;
+using ElvaRo.WinForms.Charting.ViewXY3D;
+using ElvaRo.WinForms.Customizing;
+using ElvaRo.RenderingDefinitions;
+
+
+namespace ElvaRo.WinForms.Charting.Titles
+{
+	/// <summary>
+	/// Round axes title.
+	/// </summary>
+	[Serializable] 
+	[TypeConverter(typeof(ExpandableObjectConverter))]
+	[Description("Round axes title.")]
+	public class RoundAxisTitle : BorderedFilledTitle
+	{
+		#region Internal variables
+		/// <summary>
+		/// By default the title sits halfway along the axis (50 %) with no extra pixel offset.
+		/// </summary>
+		[NonSerialized] const int m_iRadialOffsetPercentageDefault = 50;
+		[NonSerialized] const int m_iRadialOffsetPixelsDefault = 0;
+		internal int m_iRadialOffsetPixels = m_iRadialOffsetPixelsDefault;
+		internal double m_dDrawAngle = 0.0;
+		#endregion
+		
+		
+		#region Internal variables - types
+
+
+		internal AlignmentVertical m_enumVertAlign = AlignmentVertical.Center;
+		internal int m_iDistanceFromAxis = 40;
+		internal int m_iRadialOffsetPercentage = m_iRadialOffsetPercentageDefault;
+
+		#endregion
+
+
+		#region Constructors
+
+		/// <summary>Creates new title instance and places it into NULL owner.</summary>
+		public RoundAxisTitle()
+		{
+		}
+
+		/// <summary>Creates new title instance.</summary>
+		public RoundAxisTitle(IChartNode owner) : base(owner)
+		{
+		}
+
+		internal RoundAxisTitle(IChartNode owner, ElvaRo.WinForms.Charting.SerializationOptions serializationMode) : base(owner, serializationMode)
+		{
+		}
+
+		#endregion
+	
+	
+		#region Base class overrides and basic functions - Predicates
+
+		/// <summary>
+		/// Hit test. DIP input is converted to pixels first. For a rotated title, the point is
+		/// rotated by the draw angle about the working-rectangle centre and then tested against the
+		/// unrotated rectangle, edges included. An empty rectangle never reports a hit.
+		/// </summary>
+		public override bool IsPositionOver(int x, int y, bool useDIP = false)
+		{
+			if (useDIP)
+				UserInteractiveObject.DIPToPixels(ref x, ref y);
+
+			if (m_dDrawAngle != 0.0)
+			{
+				// Centre example: Left=10 and Right=30 give 20.
+				float fCenterX = (this.m_rectWorkingRect.Left + this.m_rectWorkingRect.Right)/2;
+				float fCenterY = (this.m_rectWorkingRect.Top + this.m_rectWorkingRect.Bottom)/2;
+				PointFloat newPoint = MathRoutines.RotatePoint(new PointFloat((float)x-fCenterX, (float)y-fCenterY), MathRoutines.DegreesAsRadians(m_dDrawAngle));
+				x = (int)(newPoint.X + fCenterX);
+				y = (int)(newPoint.Y + fCenterY);
+			}
+			if (m_rectWorkingRect != RectangleRD.Empty && this.m_rectWorkingRect.Left <= x && x <= this.m_rectWorkingRect.Right && this.m_rectWorkingRect.Top <= y && y <= this.m_rectWorkingRect.Bottom)
+			{	
+				return true;
+			}
+			return false;
+		}
+
+		#endregion
+
+	
+		#region Misc
+
+		public override string ToString()
+		{
+			return "";
+		}
+
+		#endregion
+
+
+		#region Public properties
+
+		[Description("Vertical alignment.")]
+		public AlignmentVertical VerticalAlign
+		{ 
+			get { return m_enumVertAlign; }
+			set { this.m_enumVertAlign = value; this.RaiseChanged(this, this, 0U, ""); }
+		}
+
+		[Description("Title distance from axis line.")]
+		public int DistanceToAxis
+		{ 
+			get { return m_iDistanceFromAxis; }
+			set { this.m_iDistanceFromAxis = value; this.RaiseChanged(this, this, 0U, ""); }
+		}
+
+		[Description("Radial offset of title as percentage. 0 = axis begin, 100 = axis end.")]
+		public int RadialOffsetPercentage
+		{ 
+			get { return m_iRadialOffsetPercentage; }
+			set { this.m_iRadialOffsetPercentage = value; this.RaiseChanged(this, this, 0U, ""); }
+		}
+
+		[Description("Radial offset of title as percentage. 0 = axis begin, 100 = axis end.")]
+		public int RadialOffsetPixels
+		{ 
+			get { return m_iRadialOffsetPixels; }
+			set { this.m_iRadialOffsetPixels = value; this.RaiseChanged(this, this, 0U, ""); }
+		}
+
+		#endregion
+
+	} 
+}

@@ -1,0 +1,134 @@
+using System;
+using System.ComponentModel;
+using ElvaRo.WinForms.Charting;
+using ElvaRo.WinForms.Charting.ViewXY;
+using ElvaRo.WinForms.Customizing;
+
+namespace ElvaRo.WinForms.Charting.Titles
+{
+	/// <summary>
+	/// Series3DBar title.
+	/// </summary>
+	[Serializable]
+	[TypeConverter(typeof(ExpandableObjectConverter))]
+	[Description("Series3DBar title.")]
+	public class SeriesTitle3DBar : SeriesTitle3DBase
+	{
+		#region Constructors
+        
+        /// <summary>Creates new title instance and places it into NULL owner.</summary>
+		public SeriesTitle3DBar()
+                : this(null)
+        {
+        }
+
+        
+        /// <summary>Creates new title instance.</summary>
+		public SeriesTitle3DBar(IChartNode owner)
+                : this(owner, SerializationOptions.SERIALIZATIONMODEV5)
+        {
+        }
+        
+        
+        /// <summary>
+        /// The public constructors use mode V5.
+        /// </summary>
+        internal SeriesTitle3DBar(IChartNode owner, SerializationOptions serializationMode)
+                : base(owner, serializationMode)
+        {
+            LocalObjectConstructor();
+        }
+
+		#endregion
+
+
+		#region Internal variables
+		internal PointDoubleXYZ m_worldOffset = null;
+		#endregion
+		
+		
+		#region Internal variables - types
+		#endregion
+
+
+		#region Private methods
+
+		/// <summary>Common initialization.</summary>
+		private void LocalObjectConstructor() //will be called after Public constructor
+		{
+			// Creates a (0,0,0) offset at construction time.
+			CreateWorldOffset();
+		}
+		#endregion
+
+
+		#region Base class overrides and basic functions - Initialize, Dispose
+        
+        /// <summary>
+        /// Disposes the offset only when disposing is true; the field is always cleared.
+        /// </summary>
+        protected override void Dispose(bool disposing)
+		{
+			if (disposing && m_worldOffset != null) 
+				m_worldOffset.Dispose();
+			m_worldOffset = null;
+
+			base.Dispose(disposing);
+		}
+		
+
+		private void CreateWorldOffset()     //create offset point
+		{
+			if (m_worldOffset != null) 
+				m_worldOffset.Dispose();
+			m_worldOffset = new PointDoubleXYZ(this, 0.0, 0.0, 0.0);
+		}
+		#endregion
+
+
+		#region Private methods
+		/// <summary>
+		/// Re-assigning the same instance keeps it alive. Null is replaced by a (0,0,0) offset only
+		/// after initialization.
+		/// </summary>
+		private void _SetOffset3D(PointDoubleXYZ value)
+		{
+			if (m_worldOffset != null && m_worldOffset != value) 
+				m_worldOffset.Dispose();
+			m_worldOffset = value;
+			if (m_worldOffset != null) 
+				m_worldOffset.SetOwner(this);
+			else if (m_bInitialized)
+				CreateWorldOffset();
+		}
+		#endregion
+
+
+		#region Base class overrides and basic functions - Misc 
+		
+		/// <summary>
+		/// A missing offset is created here at (0,0,0), and the call then always reports true.
+		/// </summary>
+		internal override bool SetOwner(IChartNodeInt owner)
+		{	
+			bool bRes = base.SetOwner(owner);
+			if (m_worldOffset == null)
+			{
+				m_worldOffset = new PointDoubleXYZ(this, 0.0, 0.0, 0.0);
+				bRes = true;
+			}
+			else
+				bRes |= m_worldOffset.SetOwner(this);
+
+			return bRes;
+		}
+		#endregion
+
+
+		#region Public properties
+		
+		[Description("Offset as world values.")]
+		public PointDoubleXYZ WorldOffset { get { return m_worldOffset; } set { this._SetOffset3D(value); this.RaiseChanged(this, this, 0U, ""); } }
+		#endregion
+	}
+}

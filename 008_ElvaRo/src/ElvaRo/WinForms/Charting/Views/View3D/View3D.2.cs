@@ -1,0 +1,1131 @@
+using ElvaRo.WinForms.Charting;
+using SharpDX;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
+using System.Threading.Tasks;
+using ElvaRo.WinForms.Charting.Series3D;
+using ElvaRo.WinForms.Charting.Axes;
+using ElvaRo.WinForms.Charting.Annotations;
+using ElvaRo.RenderingDefinitions;
+using ElvaRo.WinForms.Charting.Views;
+using ElvaRo.WinForms.Charting.Views.View3D;
+using ElvaRo.WinForms.Charting.Dashings;
+
+
+namespace ElvaRo.WinForms.Charting.Views.View3D {
+    public partial class View3D : View3DBase {
+
+
+        #region Override methods
+
+        /// <summary>
+        /// Starts from the base view's corner points and appends every visible piece of the scene,
+        /// so the automatic margin calculation sees everything that can reach the screen edge.
+        /// </summary>
+        internal override List<SharpDX.Vector3> GetCornerPointsForCalculatingAutomaticMarginPixels()
+         {
+            List<SharpDX.Vector3> preMarginCornerPoints = base.GetCornerPointsForCalculatingAutomaticMarginPixels();
+
+
+
+
+            /// ALL AXES
+
+
+            foreach (Axis3DBase axis3D in GetAxes())
+             {
+                if (axis3D.Visible)
+                {
+                    // Only visible axes add corners. A hidden axis never widens the margins.
+                    foreach (SharpDX.Vector3 point in axis3D.m_axisDrawData.GetCorners())
+                    {
+                        preMarginCornerPoints.Add(point);
+                    }
+                }
+            }
+
+
+            /// ALL WALLS
+
+
+            foreach ( WallBase w in this.GetWalls() ) {
+
+                if ( w.m_bVisible ) {
+
+                    w.GetCornerPointsForCalculatingAutomaticMarginPixels( ref preMarginCornerPoints );
+                }
+            }
+
+
+
+
+            /// FRAME BOX
+
+
+            if(m_frameBoxInt.m_style == FrameBox.FrameBoxStyle.AllEdges) {
+
+                // With FrameBoxStyle.AllEdges, the frame box corners cover the full width, height
+                // and depth box at the default origin.
+                SizeFloat3D sizeF = new SizeFloat3D( ( float )m_dimensions.m_dWidth, ( float )m_dimensions.m_dHeight, ( float )m_dimensions.m_dDepth );
+                cubemodel frameBox = new cubemodel( default(PointFloat3D), sizeF );
+                for(int i = 0; i < frameBox.Points.Length; i++) {
+
+                    preMarginCornerPoints.Add( new Vector3( frameBox.Points[ i ].X, frameBox.Points[ i ].Y, frameBox.Points[ i ].Z ) );
+                }
+            }
+            
+
+
+
+
+            /// ALL SERIES & CUSTOM OBJECTS
+            foreach ( SeriesBase3D series3D in GetAll3DSeries() ) {
+
+                // When drawing is clipped to the axis range, series, rectangles, polygons, mesh
+                // models and volume models add no corners. Their geometry cannot extend past the
+                // axis-bounded box.
+                if ( series3D.m_bVisible && ! m_bClipDrawingOnAxesRange ) {
+
+
+
+                    // Point-line series are routed to their own corner collection. Every other
+                    // series type uses the base implementation.
+                    if ( series3D is PointLineSeries3D) {
+
+                        ( series3D as PointLineSeries3D ).GetCornerPointsForCalculatingAutomaticMarginPixels( ref preMarginCornerPoints );
+                    }
+
+                    else {
+
+                        series3D.GetCornerPointsForCalculatingAutomaticMarginPixels( ref preMarginCornerPoints );
+                    }
+                }
+            }
+
+
+
+            /// RECTANGLE
+            if ( m_listRectangles != null ) {
+
+                foreach ( Rectangle3D rectangle3D in m_listRectangles ) {
+
+                    if ( rectangle3D.m_bVisible && ! m_bClipDrawingOnAxesRange ) {
+
+                        rectangle3D.GetCornerPointsForCalculatingAutomaticMarginPixels( ref preMarginCornerPoints );
+                    }
+                }
+            }
+
+
+            /// POLYGON
+            if ( m_listPolygons != null ) {
+
+                foreach ( Polygon3D polygon3D in m_listPolygons ) {
+
+                    if ( polygon3D.m_bVisible && ! m_bClipDrawingOnAxesRange ) {
+
+                        polygon3D.GetCornerPointsForCalculatingAutomaticMarginPixels( ref preMarginCornerPoints );
+                    }
+                }
+            }
+
+            /// MESH MODEL
+        
+            if ( m_listMeshModels != null ) {
+
+                foreach ( MeshModel obj3D in m_listMeshModels ) {
+
+                    if ( obj3D.m_bVisible && ! m_bClipDrawingOnAxesRange ) {
+
+                        obj3D.GetCornerPointsForCalculatingAutomaticMarginPixels(ref preMarginCornerPoints);
+                    }
+                }
+            }
+
+            /// VOLUME MODEL
+
+            if (m_listVolumeModels != null)
+            {
+
+                foreach (VolumeModel obj3D in m_listVolumeModels)
+                {
+
+                    if (obj3D.m_bVisible && !m_bClipDrawingOnAxesRange)
+                    {
+
+                        obj3D.GetCornerPointsForCalculatingAutomaticMarginPixels(ref preMarginCornerPoints);
+                    }
+                }
+            }
+
+
+
+            return preMarginCornerPoints;
+
+        }
+
+        /// <summary>
+        /// Always returns six entries in a fixed order: X primary, X secondary, Y primary, Y
+        /// secondary, Z primary, Z secondary.
+        /// </summary>
+        public List<Axis3DBase> GetAxes() {
+
+            return new List<Axis3DBase> {
+
+                       ( Axis3DBase ) m_XAxisPrimary3D
+                     , ( Axis3DBase ) m_XAxisSecondary3D
+
+                     , ( Axis3DBase ) m_YAxisPrimary3D
+                      , ( Axis3DBase ) m_YAxisSecondary3D
+
+                     , ( Axis3DBase ) m_ZAxisPrimary3D
+                     , ( Axis3DBase ) m_ZAxisSecondary3D
+
+            };
+        
+        }
+
+
+
+        internal List<UserInteractiveObject> GetUserInteractableObjects() {
+
+            List<UserInteractiveObject> objects = new List<UserInteractiveObject>();
+
+            if ( m_listPolygons != null ) {
+
+                foreach ( Polygon3D polygon in m_listPolygons ) {
+
+                    objects.Add( ( UserInteractiveObject ) polygon );
+                }
+            }
+
+            if ( m_listRectangles != null ) {
+
+                foreach ( Rectangle3D rect in m_listRectangles ) {
+
+                    objects.Add( ( UserInteractiveObject ) rect );
+                }
+            }
+
+            if ( m_listMeshModels != null ) {
+
+                foreach ( MeshModel obj in m_listMeshModels ) {
+
+                    objects.Add( ( UserInteractiveObject ) obj );
+                }
+            }
+
+            return objects;
+
+        }
+
+        /// <summary>
+        /// The order here is the depth rendering order. First come surfaces set to
+        /// BeforePointLineSeries, then waterfall series, then point-line series, then surfaces set
+        /// to AfterPointLineSeries, and bar series last. Reordering these calls changes which
+        /// series draws over which.
+        /// </summary>
+        internal enumerator<SeriesBase3D> Get3DSeriesOfDepthRenderOrder() {
+
+
+            enumerator<SeriesBase3D> series3DWithSwappedRenderingPositions = new enumerator<SeriesBase3D>();
+
+
+            // The helper may return null when a list is missing or nothing matches. enumerator.Add
+            // is expected to accept that.
+            series3DWithSwappedRenderingPositions.Add(dateSurfaceGridSeriesList3D(m_listSurfaceGridSeries3D, SurfaceRenderingOrder.BeforePointLineSeries));
+
+            series3DWithSwappedRenderingPositions.Add(dateSurfaceGridSeriesList3D(m_listSurfaceMeshSeries3D, SurfaceRenderingOrder.BeforePointLineSeries));
+
+            series3DWithSwappedRenderingPositions.Add(m_listWaterfallSeries3D);
+
+            series3DWithSwappedRenderingPositions.Add(m_listPointLineSeries3D);
+
+            series3DWithSwappedRenderingPositions.Add(dateSurfaceGridSeriesList3D(m_listSurfaceGridSeries3D, SurfaceRenderingOrder.AfterPointLineSeries));
+
+            series3DWithSwappedRenderingPositions.Add(dateSurfaceGridSeriesList3D(m_listSurfaceMeshSeries3D, SurfaceRenderingOrder.AfterPointLineSeries));
+
+            series3DWithSwappedRenderingPositions.Add(m_listBarSeries3D);
+
+
+            return series3DWithSwappedRenderingPositions;
+        
+        }
+
+        /// <summary>
+        /// Filters surfaces by their rendering order. Returns null, never an empty list, when the
+        /// input is null or nothing matches.
+        /// </summary>
+        private static List<SeriesBase3D> dateSurfaceGridSeriesList3D<T>(IEnumerable<T> listSurface3DBase, SurfaceRenderingOrder renderingOrder) where T : SurfaceSeries3DBase {
+
+            if ( listSurface3DBase == null ) {
+
+                return null;
+            }
+
+            List<SeriesBase3D> list = null;
+
+            foreach ( T series3D in listSurface3DBase ) {
+
+                if ( series3D.m_renderingOrder == renderingOrder ) {
+
+                    if ( list == null ) {
+
+                        list = new List<SeriesBase3D>();
+                    }
+
+                    list.Add( ( SeriesBase3D ) series3D );
+                }
+            }
+
+            return list;
+        
+        }
+
+        /// <summary>
+        /// Flattens the depth-ordered enumerator into a list, so callers that iterate all series
+        /// see them in the same order they render. The enumerator is disposed after copying.
+        /// </summary>
+        public List<SeriesBase3D> GetAll3DSeries() {
+            using (enumerator<SeriesBase3D> enu = Get3DSeriesOfDepthRenderOrder()) {
+                List<SeriesBase3D> list = new List<SeriesBase3D>();
+                list.AddRange(enu);
+                return list;
+            }
+        }
+
+   
+        /// <summary>
+        /// Despite the wide name, this returns only point-line and bar series. Waterfall series are
+        /// left out as well as surfaces.
+        /// </summary>
+        public List<SeriesBase3D> GetAllBut3DSurfaceSeries() {
+
+            List<SeriesBase3D> refs = new List<SeriesBase3D>();
+
+            if ( m_listPointLineSeries3D != null ) {
+
+                foreach ( PointLineSeries3D series3D in m_listPointLineSeries3D ) {
+
+                    refs.Add( ( SeriesBase3D ) series3D );
+                }
+            }
+
+            if ( m_listBarSeries3D != null ) {
+
+                foreach ( BarSeries3D series3D in m_listBarSeries3D ) {
+
+                    refs.Add( ( SeriesBase3D ) series3D );
+                }
+            }
+
+            return refs;
+        }
+
+        internal override ZoomPanOptions3DBase GetZoomPanOptionsBase() {
+
+            return m_zoomPanOptions;
+        }
+        [Description( "Camera viewpoint has changed." )]
+        public event CameraViewChangedHandler CameraViewChanged {
+            add {
+                natub += value;
+            }
+            remove {
+                natub -= value;
+            }
+        }
+        [Description( "Dimensions have changed." )]
+        public event DimensionsChangedHandler DimensionsChanged {
+
+            add {
+                natuc += value;
+            }
+            remove {
+                natuc -= value;
+            }
+        }
+
+        /// <summary>
+        /// Waterfall series are returned together with grid and mesh surfaces because all of them
+        /// derive from SurfaceSeries3DBase.
+        /// </summary>
+        public List<SurfaceSeries3DBase> GetAll3DSurfaceSeries() {
+
+            List<SurfaceSeries3DBase> list = new List<SurfaceSeries3DBase>();
+
+            if ( m_listWaterfallSeries3D != null ) {
+
+                foreach ( WaterfallSeries3D series3D in m_listWaterfallSeries3D ) {
+
+                    list.Add( ( SurfaceSeries3DBase ) series3D );
+                }
+            }
+
+            if ( m_listSurfaceGridSeries3D != null ) {
+
+                foreach ( SurfaceGridSeries3D series3D in m_listSurfaceGridSeries3D ) {
+
+                    list.Add( ( SurfaceSeries3DBase ) series3D );
+                }
+            }
+
+            if ( m_listSurfaceMeshSeries3D != null ) {
+
+                foreach ( SurfaceMeshSeries3D series3D in m_listSurfaceMeshSeries3D ) {
+
+                    list.Add( ( SurfaceSeries3DBase ) series3D );
+                }
+            }
+
+            return list;
+        }
+        internal List<BarSeries3D> GetAllBarSeries3D() {
+
+            List<BarSeries3D> list = new List<BarSeries3D>();
+
+            if ( m_listBarSeries3D != null ) {
+
+                foreach ( BarSeries3D series3D in m_listBarSeries3D ) {
+
+                    list.Add( series3D );
+                }
+            }
+
+            return list;
+        }
+        internal List<MeshModel> GetAllMeshModels()
+        {
+
+            List<MeshModel> list = new List<MeshModel>();
+
+            if (m_listMeshModels != null)
+            {
+
+                foreach (MeshModel series3D in m_listMeshModels)
+                {
+
+                    list.Add(series3D);
+                }
+            }
+
+            return list;
+        }
+
+        internal List<VolumeModel> GetAllVolumeModels()
+        {
+
+            List<VolumeModel> list = new List<VolumeModel>();
+
+            if (m_listVolumeModels != null)
+            {
+
+                foreach (VolumeModel series3D in m_listVolumeModels)
+                {
+
+                    list.Add(series3D);
+                }
+            }
+
+            return list;
+        }
+
+
+
+        /// <summary>
+        /// The screen-size handling runs only when the view is attached to a chart, since it
+        /// depends on m_chart.
+        /// </summary>
+        protected override void HandleMarginsChanged() {
+
+            base.HandleMarginsChanged();
+
+            if ( m_chart != null ) {
+
+                this.HandleScreenSizeChanged();
+            }
+        }
+
+        /// <summary>
+        /// Series draw data is always freed. The bitmapOnly flag limits only the bitmap release
+        /// that follows.
+        /// </summary>
+        internal override void FreeObjectsInternalDrawData(bool bitmapOnly = false) {
+
+            foreach ( SeriesBase3D series3D in GetAll3DSeries() )
+                series3D.FreeDrawData();
+
+            FreeObjectsInternalBitmap( bitmapOnly ? eFreeDrawDataRange.BITMAP : eFreeDrawDataRange.ALL );
+        }
+
+        internal void FreeAllBarSeriesDrawData() {
+
+            List<BarSeries3D> series3D = GetAllBarSeries3D();
+
+            foreach ( BarSeries3D series3D2 in series3D ) {
+
+                series3D2.FreeDrawData();
+            }
+
+        }
+
+        internal void FreeAllMeshModelBuffers()
+        {
+
+            if (m_listMeshModels != null)
+            {
+
+                foreach (MeshModel obj in m_listMeshModels)
+                {
+
+                    obj.FreeBuffers();
+                }
+            }
+
+        }
+
+        internal void FreeAllVolumeModelBuffers()
+        {
+
+            if (m_listVolumeModels != null)
+            {
+
+                foreach (VolumeModel obj in m_listVolumeModels)
+                {
+
+                    obj.FreeBuffers();
+                }
+            }
+
+        }
+
+        internal void FreeAllMeshModelsData()
+        {
+
+            if (m_listMeshModels != null)
+            {
+
+                foreach (MeshModel obj in m_listMeshModels)
+                {
+
+                    obj.FreeData();
+                }
+            }
+
+        }
+
+        internal void FreeAllVolumeModelsData()
+        {
+
+            if (m_listVolumeModels != null)
+            {
+
+                foreach (VolumeModel obj in m_listVolumeModels)
+                {
+
+                    obj.FreeData();
+                }
+            }
+
+        }
+
+        /// <summary>
+        /// Each object uses an ordered triangle list only when its transparency mode is
+        /// OrderingTriangles. This is recomputed for series, meshes, polygons, rectangles and
+        /// volume models.
+        /// </summary>
+        internal void ValidateSeriesZAndTransparencyOrder() {
+
+            List<SeriesBase3D> series3DList = GetAll3DSeries();
+
+            if (series3DList != null)
+            {
+
+                foreach (SeriesBase3D obj in series3DList)
+                {
+
+                    obj.m_bUseOrderedList = obj.m_transparencyRenderMode == TransparencyRenderMode.OrderingTriangles;
+                }
+            }
+
+            if (m_listMeshModels != null)
+            {
+
+                foreach (MeshModel obj in m_listMeshModels)
+                {
+
+                    obj.m_bUseOrderedList = obj.m_transparencyRenderMode == TransparencyRenderMode.OrderingTriangles;
+                }
+            }
+
+            if (m_listPolygons != null)
+            {
+                foreach (Polygon3D polygon in m_listPolygons)
+                {
+                    polygon.m_bUseOrderedList = polygon.m_transparencyRenderMode == TransparencyRenderMode.OrderingTriangles;
+                }
+            }
+
+            if (m_listRectangles != null)
+            {
+                foreach (Rectangle3D rect in m_listRectangles)
+                {
+                    rect.m_bUseOrderedList = rect.m_transparencyRenderMode == TransparencyRenderMode.OrderingTriangles;
+                }
+            }
+
+            if (m_listVolumeModels != null)
+            {
+                foreach (VolumeModel obj in m_listVolumeModels)
+                {
+                    obj.m_bUseOrderedList = obj.m_transparencyRenderMode == TransparencyRenderMode.OrderingTriangles;
+                }
+            }
+
+        }
+
+        internal override void FreezeAll() {
+
+            foreach ( SeriesBase3D series3D in GetAll3DSeries() ) {
+
+                series3D.IncludeTimesFreezed();
+            }
+        }
+
+        internal void FreeAllPolygonObjectsData() {
+
+            if ( m_listPolygons != null ) {
+
+                foreach ( Polygon3D polygon in m_listPolygons ) {
+
+                    polygon.FreeDrawData2();
+                }
+            }
+        }
+        internal void FreeAllRectangleObjectsData() {
+
+            if ( m_listRectangles != null ) {
+
+                foreach ( Rectangle3D rect in m_listRectangles ) {
+
+                    rect.FreeDrawData();
+                }
+            }
+        }
+
+        /// <summary>
+        /// The point-line and bar lists are null-checked, but the surface and waterfall lists are
+        /// iterated directly. Those lists must be non-null here.
+        /// </summary>
+        internal override List<SeriesBase3D> GetAllAutoFitEnabledSeries() {
+
+            List<SeriesBase3D> refs = new List<SeriesBase3D>( 10 );
+
+            if ( m_listPointLineSeries3D != null ) {
+
+                foreach ( PointLineSeries3D series in m_listPointLineSeries3D ) {
+
+                    if ( series.m_bIncludeInAutoFit ) {
+
+                        refs.Add( ( SeriesBase3D ) series );
+                    }
+                }
+            }
+
+            if ( m_listBarSeries3D != null ) {
+
+                foreach ( BarSeries3D series in m_listBarSeries3D ) {
+
+                    if ( series.m_bIncludeInAutoFit ) {
+
+                        refs.Add( ( SeriesBase3D ) series );
+                    }
+                }
+            }
+
+
+            foreach ( SurfaceGridSeries3D series in m_listSurfaceGridSeries3D ) {
+
+                if ( series.m_bIncludeInAutoFit ) {
+
+                    refs.Add( ( SeriesBase3D ) series );
+                }
+            }
+
+            foreach ( SurfaceMeshSeries3D series in m_listSurfaceMeshSeries3D ) {
+
+                if ( series.m_bIncludeInAutoFit ) {
+
+                    refs.Add( ( SeriesBase3D ) series );
+                }
+            }
+
+            foreach ( WaterfallSeries3D series in m_listWaterfallSeries3D ) {
+
+                if ( series.m_bIncludeInAutoFit ) {
+
+                    refs.Add( ( SeriesBase3D ) series );
+                }
+            }
+
+            return refs;
+        }
+
+        /// <summary>
+        /// The base bitmaps are freed first. Then annotations release draw data of the same range.
+        /// </summary>
+        internal override void FreeObjectsInternalBitmap(eFreeDrawDataRange freeMode = eFreeDrawDataRange.ALL) {
+
+            base.FreeObjectsInternalBitmap(freeMode);
+
+            if ( m_listAnnotations != null ) {
+
+                foreach ( Annotation3D annotation in m_listAnnotations ) {
+
+                    annotation.FreeDrawData(freeMode);
+                }
+            }
+        }
+
+        private void FreeAllPointLinedData() {
+
+            if (m_listPointLineSeries3D != null)
+            {
+                foreach (PointLineSeries3D lineSeries in m_listPointLineSeries3D)
+                {
+                    lineSeries.FreeDrawData();
+                }
+            }
+        }
+
+              #endregion  Override methods
+
+              #region Axis3D
+
+        /// <summary>
+        /// Gets a list of series which are set to follow a 3D View axis.
+        /// </summary>
+        /// <param name="axis">The axis of which assigned series should be returned</param>
+        /// <returns>List of SeriesBase3D objects.</returns>
+        public List<SeriesBase3D> Get3DSeriesOfAxis( Axis3DBase axis ) {
+            // For each series kind, axis calculation data is validated first. A series still
+            // missing an axis is marked as changed, and the series is then included if any of its
+            // three axes is the given one.
+            List<SeriesBase3D> refs = new List<SeriesBase3D>();
+
+            if (m_listSurfaceGridSeries3D != null)
+            {
+                foreach (SurfaceGridSeries3D series in m_listSurfaceGridSeries3D)
+                {
+                    if (series != null) series.ValidateAssignedAxesCalculationData(this);
+                    if (series.m_assignedAxisX == null || series.m_assignedAxisY == null || series.m_assignedAxisZ == null)
+                    {
+                        series.MarkDataAsChanged_AssignedAxis();
+                    }
+
+                    if (series.m_assignedAxisX == axis || series.m_assignedAxisY == axis || series.m_assignedAxisZ == axis)
+                    {
+                        refs.Add((SeriesBase3D)series);
+                    }
+                }
+            }
+
+
+            if(m_listSurfaceMeshSeries3D != null){
+                foreach (SurfaceMeshSeries3D series in m_listSurfaceMeshSeries3D) {
+
+                    if ( series != null ) series.ValidateAssignedAxesCalculationData( this );
+                    if ( series.m_assignedAxisX == null || series.m_assignedAxisY == null || series.m_assignedAxisZ == null ) {
+
+                        series.MarkDataAsChanged_AssignedAxis();
+                    }
+
+                    if(series.m_assignedAxisX == axis || series.m_assignedAxisY == axis || series.m_assignedAxisZ == axis ) {
+
+                        refs.Add( ( SeriesBase3D ) series );
+                    }
+                }
+            }
+            
+           
+
+            
+            if(m_listWaterfallSeries3D != null){
+                foreach (WaterfallSeries3D series in m_listWaterfallSeries3D) {
+
+                    if ( series != null ) series.ValidateAssignedAxesCalculationData( this );
+                    if ( series.m_assignedAxisX == null || series.m_assignedAxisY == null || series.m_assignedAxisZ == null ) {
+
+                        series.MarkDataAsChanged_AssignedAxis();
+                    }
+
+                    if(series.m_assignedAxisX == axis || series.m_assignedAxisY == axis || series.m_assignedAxisZ == axis ) {
+
+                        refs.Add( ( SeriesBase3D ) series );
+                    }
+                }
+            }
+
+            if(m_listPointLineSeries3D != null){
+                foreach (PointLineSeries3D series in m_listPointLineSeries3D) {
+
+                    if ( series != null ) series.ValidateAssignedAxesCalculationData( this );
+                    if ( series.m_assignedAxisX == null || series.m_assignedAxisY == null || series.m_assignedAxisZ == null ) {
+
+                        series.MarkDataAsChanged_AssignedAxis();
+                    }
+
+                    if(series.m_assignedAxisX == axis || series.m_assignedAxisY == axis || series.m_assignedAxisZ == axis) {
+
+                        refs.Add( ( SeriesBase3D ) series );
+                    }
+                }
+            }
+            
+
+            if ( m_listBarSeries3D != null ) {
+
+                foreach ( BarSeries3D series in m_listBarSeries3D ) {
+                    
+                    if ( series != null ) series.ValidateAssignedAxesCalculationData( this );
+                    if ( series.m_assignedAxisX == null || series.m_assignedAxisY == null || series.m_assignedAxisZ == null ) {
+
+                        series.MarkDataAsChanged_AssignedAxis();
+                    }
+
+                    if(series.m_assignedAxisX == axis || series.m_assignedAxisY == axis || series.m_assignedAxisZ == axis ) {
+
+                        refs.Add( ( SeriesBase3D ) series );
+                    }
+                }
+            }
+
+            return refs;
+        }
+
+        /// <summary>
+        /// Frees draw data of series and annotations bound to the axis. For annotations, only the
+        /// bitmap range is freed.
+        /// </summary>
+        private void InvalidateSeriesForAxis( Axis3DBase axis ) {
+
+            foreach ( SeriesBase3D series in Get3DSeriesOfAxis( axis ) ) {
+
+                if ( series != null ) {
+
+                    if ( series.m_assignedAxisX == null || series.m_assignedAxisY == null || series.m_assignedAxisZ == null ) {
+
+                        series.ValidateAssignedAxesCalculationData( this );
+                    }
+
+                    if ( series.m_assignedAxisX == axis || series.m_assignedAxisY == axis || series.m_assignedAxisZ == axis ) {
+
+                        series.FreeDrawData();
+                    }
+
+                    // A change on the Y axis also invalidates a surface's post-map array, since
+                    // that data depends on Y mapping.
+                    if( (series as SurfaceSeries3DBase) != null && axis.m_dimension == AxisDimension3D.Y) {
+
+                        (series as SurfaceSeries3DBase).BY_MakeSurfacePostMapArrayInvalid();
+                    }
+
+                }
+            }
+
+            // Annotations are iterated without a null check on the list, so m_listAnnotations must
+            // exist when this runs.
+            foreach ( Annotation3D annotation in m_listAnnotations ) {
+
+                if ( annotation != null ) {
+
+                    if ( annotation.m_assignedAxisX == null || annotation.m_assignedAxisY == null || annotation.m_assignedAxisZ == null ) {
+
+                        annotation.ValidateAssignedAxesCalculationData( this );
+                    }
+
+                    if ( annotation.m_assignedAxisX == axis || annotation.m_assignedAxisY == axis || annotation.m_assignedAxisZ == axis ) {
+
+                        annotation.FreeDrawData( ElvaRo.RenderingDefinitions.eFreeDrawDataRange.BITMAP );
+                    }
+                }
+            }
+        }
+
+        private void InvalidateGridWallsForAxis( Axis3DBase axis ) {
+
+            foreach ( WallBase wall in axis.GetGridWalls() ) {
+
+                wall.InvalidateBuffer();
+            }
+        }
+
+        #endregion Axis3D
+
+
+
+        #region Point converions
+
+
+        internal Vector3 Point3DToCoordW( double xValue, double yValue, double zValue, SeriesBase3D series ) {
+
+            // When axes are missing, the series is marked as changed. If they are still null
+            // afterwards, the origin is returned instead of throwing.
+            if ( series.m_assignedAxisX == null || series.m_assignedAxisY == null || series.m_assignedAxisZ == null ) {
+
+                series.MarkDataAsChanged_AssignedAxis();
+            }
+
+            if ( series.m_assignedAxisX == null || series.m_assignedAxisY == null || series.m_assignedAxisZ == null ) {
+
+                return new Vector3( 0,0,0 );
+            }
+
+                return this.Point3DToCoordW( xValue, yValue, zValue, series.m_assignedAxisX, series.m_assignedAxisY, series.m_assignedAxisZ );
+
+        }
+
+        /// <summary>
+        /// Unlike the internal overload, this one does not guard against missing axes after marking
+        /// the series. A series with no assigned axes fails on dereference.
+        /// </summary>
+        public PointDouble3D ConvertSeriesValueTo3DWorldCoord(SeriesBase3D series, double x, double y, double z) {
+
+            if ( series.m_assignedAxisX == null || series.m_assignedAxisY == null || series.m_assignedAxisZ == null ) {
+
+                series.MarkDataAsChanged_AssignedAxis();
+            }
+
+            double num = series.m_assignedAxisX.mapValueToCoord(x, m_dimensions.m_dWidth);
+            double num2 = series.m_assignedAxisY.mapValueToCoord(y, m_dimensions.m_dHeight);
+            double num3 = series.m_assignedAxisZ.mapValueToCoord(z, m_dimensions.m_dDepth);
+            return new PointDouble3D(num, num2, num3);
+        }
+
+        /// <summary>
+        /// A polygon with any missing axis yields PointDouble3D.NULL, which callers must test for.
+        /// </summary>
+        internal PointDouble3D Point3DToCoordW(Polygon3D polygon, PointDouble3D point3D) {
+
+            if ( polygon.m_assignedAxisX == null || polygon.m_assignedAxisY == null || polygon.m_assignedAxisZ == null ) {
+
+                return PointDouble3D.NULL;
+            }
+
+            double num = polygon.m_assignedAxisX.mapValueToCoord( point3D.X, m_dimensions.m_dWidth );
+            double num2 = polygon.m_assignedAxisY.mapValueToCoord( point3D.Y, m_dimensions.m_dHeight );
+            double num3 = polygon.m_assignedAxisZ.mapValueToCoord( point3D.Z, m_dimensions.m_dDepth );
+            return new PointDouble3D( num, num2, num3 );
+        }
+
+        /// <summary>
+        /// The axes' float results are placed directly into the vector. Width, height and depth
+        /// come from the current view dimensions.
+        /// </summary>
+        internal Vector3 Point3DToCoordW(AxisX3D xAxis, AxisY3D yAxis, AxisZ3D zAxis, double x, double y, double z) {
+            
+            float num = xAxis.mapValueToCoord(x, m_dimensions.m_dWidth);
+            float num2 = yAxis.mapValueToCoord(y, m_dimensions.m_dHeight);
+            float num3 = zAxis.mapValueToCoord(z, m_dimensions.m_dDepth);
+
+            return new Vector3 (num, num2, num3);
+        }
+
+        internal Vector3 Point3DToCoordW(AxisX3D xAxis, AxisY3D yAxis, AxisZ3D zAxis, PointDouble3D point) {
+
+            float num = xAxis.mapValueToCoord(point.X, m_dimensions.m_dWidth);
+            float num2 = yAxis.mapValueToCoord(point.Y, m_dimensions.m_dHeight);
+            float num3 = zAxis.mapValueToCoord(point.Z, m_dimensions.m_dDepth);
+
+            return new Vector3(num, num2, num3);
+        }
+
+        /// <summary>
+        /// Converts series points to real world coordinates in 3D View.
+        /// </summary>
+        /// <param name="series">Used axes to convert points are taken from the series.</param>
+        /// <param name="points">Points to convert.</param>
+        /// <returns>Collection of points in 3D World coordinates corresponding the index of parameter points.</returns>
+        public CoordXYZ[] ConvertSeriesPointsTo3DWorldCoords( SeriesBase3D series, SeriesPointCompact3D[] points ) {
+
+            return FillPoints( series, points );
+        }
+
+        /// <summary>
+        /// Converts series points to real world coordinates in 3D View.
+        /// </summary>
+        /// <param name="series">Used axes to convert points are taken from the series.</param>
+        /// <param name="points">Points to convert.</param>
+        /// <returns>Collection of points in 3D World coordinates corresponding the index of parameter points.</returns>
+        public CoordXYZ[] ConvertSeriesPointsTo3DWorldCoords( SeriesBase3D series, SeriesPointCompactColored3D[] points ) {
+
+            return FillPoints( series, points );
+        }
+
+        /// <summary>
+        /// Converts series points to real world coordinates in 3D View.
+        /// </summary>
+        /// <param name="series">Used axes to convert points are taken from the series.</param>
+        /// <param name="points">Points to convert.</param>
+        /// <returns>Collection of points in 3D World coordinates corresponding the index of parameter points.</returns>
+        public CoordXYZ[] ConvertSeriesPointsTo3DWorldCoords( SeriesBase3D series, SeriesPoint3D[] points ) {
+
+            return FillPoints( series, points );
+        }
+
+
+        private CoordXYZ[] FillPoints<T>(SeriesBase3D chartSeries, T[] points) {
+
+            // A null or empty input array returns null, not an empty array. Callers must check for
+            // null.
+            int length = points != null ? points.Length : 0;
+            if (length <= 0 || points == null)
+            {
+                return null;
+            }
+
+            // Assigned axes are only marked as changed here. Afterwards they are cast and
+            // dereferenced without a further null check.
+            if ( chartSeries.m_assignedAxisX == null || chartSeries.m_assignedAxisY == null || chartSeries.m_assignedAxisZ == null ) {
+
+                chartSeries.MarkDataAsChanged_AssignedAxis();
+            }
+
+            CoordXYZ[] coords = new CoordXYZ[length];
+            AxisX3D axisX = (AxisX3D)chartSeries.m_assignedAxisX;
+            AxisY3D axisY = (AxisY3D)chartSeries.m_assignedAxisY;
+            AxisZ3D axisZ = (AxisZ3D)chartSeries.m_assignedAxisZ;
+            double width = base.m_dimensions.m_dWidth;
+            double height = base.m_dimensions.m_dHeight;
+            double depth = base.m_dimensions.m_dDepth;
+            double xMin = axisX.m_dMinimum;
+            double dMaximum = axisX.m_dMaximum;
+            double yMin = axisY.m_dMinimum;
+            double num3 = axisY.m_dMaximum;
+            double zMin = axisZ.m_dMinimum;
+            double num4 = axisZ.m_dMaximum;
+            // A zero axis range leaves the scale at 0, so every point lands at the axis origin and
+            // no division by zero happens. Example: min 5, max 5 gives scale 0.
+            double xScale = 0.0;
+            if (dMaximum - xMin != 0.0)
+            {
+                xScale = width / (dMaximum - xMin);
+            }
+
+            double yScale = 0.0;
+            if (num3 - yMin != 0.0)
+            {
+                yScale = height / (num3 - yMin);
+            }
+
+            double zScale = 0.0;
+            if (num4 - zMin != 0.0)
+            {
+                zScale = depth / (num4 - zMin);
+            }
+
+            // Reversal flags are read into locals, but the mapping below does not use them.
+            bool xReversed = axisX.m_bReversed;
+            bool yReversed = axisY.m_bReversed;
+            bool zReversed = axisZ.m_bReversed;
+            bool xLinear = axisX.m_scaleType == ScaleType.Linear;
+            bool yLinear = axisY.m_scaleType == ScaleType.Linear;
+            bool zLinear = axisZ.m_scaleType == ScaleType.Linear;
+
+            SeriesPoint3D[] seriesPoints = null;
+            SeriesPointCompact3D[] compactPoints = null;
+            SeriesPointCompactColored3D[] coloredPoints = null;
+
+            // Exactly one of the three typed arrays is non-null. An element type that is none of
+            // these leaves all three null, and every slot of coords stays default.
+            if ((object)points is SeriesPoint3D[])
+            {
+                seriesPoints = (object)points as SeriesPoint3D[];
+            }
+            else if ((object)points is SeriesPointCompact3D[])
+            {
+                compactPoints = (object)points as SeriesPointCompact3D[];
+
+            }
+            else if ((object)points is SeriesPointCompactColored3D[])
+            {
+                coloredPoints = (object)points as SeriesPointCompactColored3D[];
+
+            }
+
+            bool usesDataBreaking = false;
+            bool dataBreakingEnabled = false;
+            double dataBreakingValue = 0;
+
+            // Data-breaking settings are read only for point-line series and only when the series
+            // reports that it uses data breaking. Otherwise the enabled flag stays false.
+            if (chartSeries is PointLineSeries3D)
+            {
+                PointLineSeries3D series = (chartSeries as PointLineSeries3D);
+                usesDataBreaking = series.pointLineDataUsesDataBreaking();
+                if (usesDataBreaking)
+                {
+                    dataBreakingEnabled = series.m_dataBreaking.Enabled;
+                    dataBreakingValue = series.m_dataBreaking.m_dValue;
+                }
+            }
+
+            // Converts every point on the parallel-loop options held by BitmapProcDC. Each index
+            // writes only its own slot in coords, so the iterations share no mutable state. The
+            // output keeps the input order, so coords[i] always belongs to points[i].
+            Parallel.For(0, length, BitmapProcDC.ParallelOptions, index => {
+                Vector3 position = default(Vector3);
+                if ( seriesPoints != null ) {
+                    var point = seriesPoints[index];
+                    double x = point.X;
+                    double y = point.Y;
+                    double z = point.Z;
+                    // The first and last points (index 0 and Length-1) always use the offset form
+                    // scale*(v-min), plus half the width on a non-linear axis. Interior points on
+                    // a non-linear axis use scale*FastLog10(v)+width/2 instead. Example on a
+                    // linear X axis with min 0, max 10 and width 200: scale is 20, so x = 5 maps
+                    // to 100 at any index.
+                    position.X = (float)(index == 0 || index == seriesPoints.Length - 1 ? (xScale * (x - xMin)) + (xLinear ? 0.0 : (width / 2.0)) : (xLinear ? (xScale * (x - xMin)) : ((xScale * ArithmeticExtension.FastLog10(x)) + (width / 2.0))));
+                    position.Y = (float)(index == 0 || index == seriesPoints.Length - 1 ? (yScale * (y - yMin)) + (yLinear ? 0.0 : (height / 2.0)) : (yLinear ? (yScale * (y - yMin)) : ((yScale * ArithmeticExtension.FastLog10(y)) + (height / 2.0))));
+                    position.Z = (float)(index == 0 || index == seriesPoints.Length - 1 ? (zScale * (z - zMin)) + (zLinear ? 0.0 : (depth / 2.0)) : (zLinear ? (zScale * (z - zMin)) : ((zScale * ArithmeticExtension.FastLog10(z)) + (depth / 2.0))));
+                    coords[index] = new CoordXYZ(position.X, position.Y, position.Z, point);
+                } else if ( compactPoints != null ) {
+                    var point = compactPoints[index];
+                    double x = point.X;
+                    double y = point.Y;
+                    double z = point.Z;
+                    // Same mapping as for SeriesPoint3D. The compact point carries no extra data,
+                    // so a new SeriesPoint3D is built from its X, Y and Z for the result.
+                    position.X = (float)(index == 0 || index == compactPoints.Length - 1 ? (xScale * (x - xMin)) + (xLinear ? 0.0 : (width / 2.0)) : (xLinear ? (xScale * (x - xMin)) : ((xScale * ArithmeticExtension.FastLog10(x)) + (width / 2.0))));
+                    position.Y = (float)(index == 0 || index == compactPoints.Length - 1 ? (yScale * (y - yMin)) + (yLinear ? 0.0 : (height / 2.0)) : (yLinear ? (yScale * (y - yMin)) : ((yScale * ArithmeticExtension.FastLog10(y)) + (height / 2.0))));
+                    position.Z = (float)(index == 0 || index == compactPoints.Length - 1 ? (zScale * (z - zMin)) + (zLinear ? 0.0 : (depth / 2.0)) : (zLinear ? (zScale * (z - zMin)) : ((zScale * ArithmeticExtension.FastLog10(z)) + (depth / 2.0))));
+                    coords[index] = new CoordXYZ(position.X, position.Y, position.Z, new SeriesPoint3D(point.X, point.Y, point.Z));
+                } else if ( coloredPoints != null ) {
+                    var point = coloredPoints[index];
+                    double x = point.X;
+                    double y = point.Y;
+                    double z = point.Z;
+                    // Same mapping again. The colored point keeps its RGBA through the editable
+                    // point that is created next.
+                    position.X = (float)(index == 0 || index == coloredPoints.Length - 1 ? (xScale * (x - xMin)) + (xLinear ? 0.0 : (width / 2.0)) : (xLinear ? (xScale * (x - xMin)) : ((xScale * ArithmeticExtension.FastLog10(x)) + (width / 2.0))));
+                    position.Y = (float)(index == 0 || index == coloredPoints.Length - 1 ? (yScale * (y - yMin)) + (yLinear ? 0.0 : (height / 2.0)) : (yLinear ? (yScale * (y - yMin)) : ((yScale * ArithmeticExtension.FastLog10(y)) + (height / 2.0))));
+                    position.Z = (float)(index == 0 || index == coloredPoints.Length - 1 ? (zScale * (z - zMin)) + (zLinear ? 0.0 : (depth / 2.0)) : (zLinear ? (zScale * (z - zMin)) : ((zScale * ArithmeticExtension.FastLog10(z)) + (depth / 2.0))));
+                    EditableSeriesPoint3D editablePoint = EditableSeriesPoint3D.Create(new ColorRGBA(point.R, point.G, point.B, point.A), point.X, point.Y, point.Z);
+                    // Runs only when data breaking is enabled. If the series uses data breaking, a
+                    // Y value not below the break value becomes NaN in the stored point. Otherwise
+                    // a Y value not above it becomes NaN. The world position computed above is
+                    // left unchanged; only the Y carried with the point changes.
+                    if (dataBreakingEnabled) editablePoint.Y = usesDataBreaking ? (double)(!(y < dataBreakingValue) && dataBreakingEnabled ? double.NaN : y) : (double)(!(y > dataBreakingValue) && dataBreakingEnabled ? double.NaN : y);
+                    coords[index] = new CoordXYZ(position.X, position.Y, position.Z, editablePoint);
+                }
+            });
+
+            return coords;
+        }
+
+        #endregion
+
+
+    }
+}

@@ -1,0 +1,1170 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using ElvaRo.WinForms.Charting.Series3D;
+using ElvaRo.WinForms.Charting.Views.View3D;
+using SharpDX;
+using Point = System.Drawing.Point;
+
+using ElvaRo.RenderingDefinitions;
+
+namespace ElvaRo.WinForms.Charting.Views.View3D
+{
+  using System;
+
+  using System.Collections.Generic;
+    using System.Linq;
+  using System.Threading;
+  using System.Threading.Tasks;
+    using Annotations;
+    using Axes;
+  using ElvaRo.RenderingDefinitions;
+    using Series3D;
+    using SharpDX;
+    using Titles;
+
+using SCG = System.Collections.Generic;
+
+    public partial class View3D : View3DBase
+    {
+      #region Public methods
+
+    /// <summary>
+    /// Converts 3D World Coordinate values of the point to SeriesValue.
+    /// </summary>
+    /// <param name="series">Target series.</param>
+    /// <param name="x">Target series x-coordinate.</param>
+    /// <param name="y">Target series y-coordinate.</param>
+    /// <param name="z">Target series z-coordinate.</param>
+    /// <returns>The converted point.</returns>
+    public PointDouble3D Convert3DWorldCoordToSeriesValue(SeriesBase3D series, double x, double y, double z)
+    {
+      // Axes are bound lazily. whdei is expected to fill natwa, natwb and natwc before they are
+      // read.
+      if (series.natwa == null || series.natwb == null || series.natwc == null)
+      {
+        series.whdei();
+      }
+
+      return new PointDouble3D(series.natwa.cakvy(x, this.m_dimensions.m_dWidth), series.natwb.cakvy(y, this.m_dimensions.m_dHeight),
+        series.natwc.cakvy(z, this.m_dimensions.m_dDepth));
+    }
+
+    /// <summary>
+    /// Converts a 3D point from 3D world coordinates to orthogonal coordinates.
+    /// </summary>
+    /// <param name="axisX">X-axis.</param>
+    /// <param name="axisY">Y-axis.</param>
+    /// <param name="axisZ">Z-axis.</param>
+    /// <param name="coord">Point to be converted.</param>
+    /// <returns>The converted point.</returns>
+    internal PointDouble3D dgndu(AxisX3D axisX, AxisY3D axisY, AxisZ3D axisZ, Vector3 coord)
+    {
+      return new PointDouble3D(axisX.cakvy(coord.X, this.m_dimensions.m_dWidth), axisY.cakvy(coord.Y, this.m_dimensions.m_dHeight),
+        axisZ.cakvy(coord.Z, this.m_dimensions.m_dDepth));
+    }
+
+    /// <summary>
+    /// Converts series value ranges of a series to 3D World ranges.
+    /// </summary>
+    /// <param name="series">The series.</param>
+    /// <param name="xValueRange">X-coordinate value range.</param>
+    /// <param name="yValueRange">Y-coordinate value range.</param>
+    /// <param name="zValueRange">Z-coordinate value range.</param>
+    /// <returns>New screen coordinates 3D world ranges.</returns>
+    public PointDouble3D ConvertSeriesValueRangesTo3DWorldRanges(SeriesBase3D series, double xValueRange, double yValueRange,
+                                double zValueRange)
+    {
+      if (series.natwa.m_scaleType == ScaleType.Logarithmic ||
+          series.natwb.m_scaleType == ScaleType.Logarithmic ||
+          series.natwc.m_scaleType == ScaleType.Logarithmic)
+      {
+        // The range is measured as the span between -range/2 and +range/2, which needs negative
+        // values that a logarithmic axis cannot map.
+        throw new Exception("Target series' axises' scale type has to be linear.");
+      }
+
+      PointDouble3D min = this.ConvertSeriesValueTo3DWorldCoord(series, -xValueRange / 2, -yValueRange / 2, -zValueRange / 2);
+      PointDouble3D max = this.ConvertSeriesValueTo3DWorldCoord(series, xValueRange / 2, yValueRange / 2, zValueRange / 2);
+      // Abs keeps the result positive on reversed axes, where max maps below min. For example, a
+      // linear X axis of 0..100 over width 200 and xValueRange 10 gives X = 20.
+      return new PointDouble3D(Math.Abs(min.X - max.X), Math.Abs(min.Y - max.Y), Math.Abs(min.Z - max.Z));
+    }
+
+    /// <summary>
+    /// Converts a point of a series to screen coordinate.
+    /// </summary>
+    /// <param name="series">Target series.</param>
+    /// <param name="x">X-axis value.</param>
+    /// <param name="y">Y-axis value.</param>
+    /// <param name="z">Z-axis value.</param>
+    /// <returns>New screen coordinate.</returns>
+    public PointInt ConvertSeriesValueToScreenCoord(SeriesBase3D series, double x, double y, double z)
+    {
+      if (series.natwa == null || series.natwb == null || series.natwc == null)
+      {
+        series.whdei();
+      }
+
+      RectangleRD r = this.natog;
+      float width = r.Width;
+      float height = r.Height;
+      var vectorTransformed = Vector3.TransformCoordinate(new Vector3(series.natwa.cakwa(x, this.m_dimensions.m_dWidth),
+                                        series.natwb.cakwa(y, this.m_dimensions.m_dHeight), series.natwc.cakwa(z, this.m_dimensions.m_dDepth)),
+        this.m_camera.natuo);
+      // Maps normalized device coordinates in -1..1 to pixels. Y is flipped because screen Y grows
+      // downward. For example, with width 800 and left margin 20, X = 0 gives 420 and X = 1 gives
+      // 820. This offsets by the margins, while dgndv offsets by the rectangle's Left and Top.
+      return new PointInt(MathRoutines.RoundToInt(width / 2 * vectorTransformed.X + width / 2 + this.m_iMarginLeft),
+        MathRoutines.RoundToInt(height / 2 + this.m_iMarginTop - vectorTransformed.Y * (height / 2)));
+    }
+
+    /// <summary>
+    /// Converts a point from 3D World Coordinate to screen coordinate.
+    /// </summary>
+    /// <param name="axisBinding">Axis binding.</param>
+    /// <param name="x">OCS - x-axis coordinate.</param>
+    /// <param name="y">OCS - y-axis coordinate.</param>
+    /// <param name="z">OCS - z-axis coordinate.</param>
+    /// <returns>The converted point.</returns>
+    internal PointInt dgndv(Axis3DBinding axisBinding, double x, double y, double z)
+    {
+      AxisX3D axisX;
+      AxisY3D axisY;
+      AxisZ3D axisZ;
+      if (axisBinding == Axis3DBinding.Primary)
+      {
+        axisX = this.m_XAxisPrimary3D;
+        axisY = this.m_YAxisPrimary3D;
+        axisZ = this.m_ZAxisPrimary3D;
+      }
+      else
+      {
+        axisX = this.m_XAxisSecondary3D;
+        axisY = this.m_YAxisSecondary3D;
+        axisZ = this.m_ZAxisSecondary3D;
+      }
+
+      RectangleRD r = this.natog;
+      float width = r.Width;
+      float height = r.Height;
+      float left = r.Left;
+      float top = r.Top;
+      var vectorTransformed = Vector3.TransformCoordinate(new Vector3(axisX.cakwa(x, this.m_dimensions.m_dWidth), 
+        axisY.cakwa(y, this.m_dimensions.m_dHeight), axisZ.cakwa(z, this.m_dimensions.m_dDepth)), this.m_camera.natuo);
+      // The same mapping as ConvertSeriesValueToScreenCoord, but offset by the model rectangle's
+      // Left and Top instead of the margins.
+      return new PointInt(MathRoutines.RoundToInt(width / 2 * vectorTransformed.X + width / 2 + left),
+        MathRoutines.RoundToInt(height / 2 + top - vectorTransformed.Y * (height / 2)));
+    }
+
+    /// <summary>
+    /// Converts a collection of points from 3D World Coordinates to screen coordinates.
+    /// </summary>
+    /// <param name="series">Target series.</param>
+    /// <param name="points">Points.</param>
+    /// <returns>Converted points.</returns>
+    internal PointInt[] dgndw<TPoint>(SeriesBase3D series, IList<TPoint> points)
+    {
+      aebqk<TPoint> b = new aebqk<TPoint>();
+      // Null or empty input gives null, not an empty array. Callers must check for null.
+      if (points == null || points.Count < 1)
+      {
+        return null;
+      }
+
+      b.tibwj = null;
+      b.tibwk = null;
+      b.tibwm = null;
+      b.tibwl = null;
+                
+      // Exactly one of the typed lists is set. The worker delegate uses the non-null one to read
+      // coordinates without boxing. A list of any other type leaves all four null.
+      if(points as IList<SeriesPoint3D> != null)
+      {
+        b.tibwj = points as IList<SeriesPoint3D>;                
+      }
+      else if(points as IList<PointLineSeries3D.ycncm> != null)
+      {
+        b.tibwk = points as IList<PointLineSeries3D.ycncm>;                
+      }
+      else if(points as IList<SeriesPointCompact3D> != null)
+      {
+        b.tibwm = points as IList<SeriesPointCompact3D>;                
+      }
+      else if(points as IList<SeriesPointCompactColored3D> != null)
+      {
+        b.tibwl = points as IList<SeriesPointCompactColored3D>;                
+      }
+        
+      int pointCount = points.Count;
+      b.tibwq = new PointInt[pointCount];
+
+      RectangleRD b3dModelRectangle = this.natog;
+      b.tibxj = b3dModelRectangle.Width;
+      b.tibxl = b3dModelRectangle.Height;
+      b.tibxk = b3dModelRectangle.Left;
+      b.tibxm = b3dModelRectangle.Top;
+
+      b.tibww = (AxisX3D)series.natwa;
+      AxisY3D b1 = (AxisY3D)series.natwb;
+      b.tibxh = (AxisZ3D)series.natwc;
+      b.tibwt = this.m_dimensions.m_dWidth;
+      b.tibwz = this.m_dimensions.m_dHeight;
+      b.tibxe = this.m_dimensions.m_dDepth;
+      b.tibwu = b.tibww.m_dMinimum;
+      double maximum = b.tibww.m_dMaximum;
+      b.tibxa = b1.m_dMinimum;
+      double maximum1 = b1.m_dMaximum;
+      b.tibxf = b.tibxh.m_dMinimum;
+      double maximum2 = b.tibxh.m_dMaximum;
+      // A zero-length axis range leaves the scale at 0, which avoids a division by zero. Every
+      // point then lands on the axis minimum edge.
+      b.tibwv = 0;
+      if (maximum - b.tibwu != 0)
+      {
+        b.tibwv = b.tibwt / (maximum - b.tibwu);
+      }
+
+      b.tibxb = 0;
+      if (maximum1 - b.tibxa != 0)
+      {
+        b.tibxb = b.tibwz / (maximum1 - b.tibxa);
+      }
+
+      b.tibxg = 0;
+      if (maximum2 - b.tibxf != 0)
+      {
+        b.tibxg = b.tibxe / (maximum2 - b.tibxf);
+      }
+
+      b.tibws = b.tibww.m_bReversed;
+      b.tibwy = b1.m_bReversed;
+      b.tibxd = b.tibxh.m_bReversed;
+      b.tibwr = b.tibww.m_scaleType == ScaleType.Linear;
+      b.tibwx = b1.m_scaleType == ScaleType.Linear;
+      b.tibxc = b.tibxh.m_scaleType == ScaleType.Linear;
+      b.tibwn = false;
+      b.tibwo = false;
+      b.tibwp = 0d;
+      // Data-break values are read only for a point-line series that reports breaking as active.
+      // Other series keep the defaults false and 0.
+      if (series as PointLineSeries3D != null)
+      {
+        PointLineSeries3D l = series as PointLineSeries3D;
+        b.tibwn = l.illcq();
+        if (b.tibwn)
+        {
+          b.tibwo = l.m_dataBreaking.natje;
+          b.tibwp = l.m_dataBreaking.m_dValue;
+        }
+
+      }
+
+      b.tibxi = this.m_camera.natuo;
+      // Every per-point input is copied into b before the loop starts. Each iteration writes only
+      // its own index of tibwq, so iterations do not share writable state.
+      Parallel.For(0, pointCount, global::gtami.bsasj, b.kheak);
+
+      return b.tibwq;
+    }
+
+    /// <summary>
+    /// Converts a collection of points from 3D World Coordinates to screen coordinates.
+    /// </summary>
+    /// <param name="series">Target series.</param>
+    /// <param name="points">Points.</param>
+    /// <returns>Converted points.</returns>
+    public PointInt[] ConvertSeriesPointsToScreenCoords(SeriesBase3D series, SeriesPointCompact3D[] points)
+    {
+      return this.dgndw<SeriesPointCompact3D>(series, points);
+    }
+
+    /// <summary>
+    /// Converts a collection of points from 3D World Coordinates to screen coordinates.
+    /// </summary>
+    /// <param name="series">Target series.</param>
+    /// <param name="points">Points.</param>
+    /// <returns>Converted points.</returns>
+    public PointInt[] ConvertSeriesPointsToScreenCoords(SeriesBase3D series, SeriesPointCompactColored3D[] points)
+    {
+      return this.dgndw<SeriesPointCompactColored3D>(series, points);
+    }
+
+    /// <summary>
+    /// Converts a collection of points from 3D World Coordinates to screen coordinates.
+    /// </summary>
+    /// <param name="series">Target series.</param>
+    /// <param name="points">Points.</param>
+    /// <returns>Converted points.</returns>
+    public PointInt[] ConvertSeriesPointsToScreenCoords(SeriesBase3D series, SeriesPoint3D[] points)
+    {
+      return this.dgndw<SeriesPoint3D>(series, points);
+    }
+
+    /// <summary>
+    /// Converts a collection of points from 3D World Coordinates to screen coordinates.
+    /// </summary>
+    /// <param name="series">Target series.</param>
+    /// <param name="points">Points.</param>
+    /// <returns>Converted points.</returns>
+    internal PointInt[] dgndx(SeriesBase3D series, List<PointLineSeries3D.ycncm> points)
+    {
+      return this.dgndw<PointLineSeries3D.ycncm>(series, points);
+    }
+
+    /// <summary>
+    /// Converts a collection of 3D World Coordinates to screen coordinates.
+    /// </summary>
+    /// <param name="coordsW">3D World Coordinates.</param>
+    /// <returns>Converted points.</returns>
+    public PointInt[] Convert3DWorldCoordsToScreenCoords(CoordXYZ[] coordsW)
+    {
+      aebql c = new aebql();
+      c.fkfpo = coordsW;
+      // Null input gives null. An empty array gives an empty result, because Parallel.For with a
+      // count of 0 runs no iterations.
+      if (c.fkfpo == null)
+      {
+        return null;
+      }
+
+      int coordsCount = c.fkfpo.Length;
+      c.fkfps = new PointInt[coordsCount];
+
+      RectangleRD b3dModelRectangle = this.natog;
+      c.fkfpq = b3dModelRectangle.Width;
+      c.fkfpt = b3dModelRectangle.Height;
+      c.fkfpr = b3dModelRectangle.Left;
+      c.fkfpu = b3dModelRectangle.Top;
+      c.fkfpp = this.m_camera.natuo;
+      Parallel.For(0, coordsCount, global::gtami.bsasj, c.cdfic);
+
+      return c.fkfps;
+    }
+
+    /// <summary>
+    /// Converts 3D World Coordinates to screen coordinates.
+    /// </summary>
+    /// <param name="points">Points to be converted.</param>
+    /// <returns>Converted points.</returns>
+    internal PointWithIndex[] dgndy(PointFloat3DWithIndex[] points)
+    {
+      aebqm b = new aebqm();
+      b.hyyuj = points;
+      // Null input gives null. An empty array gives an empty result.
+      if (b.hyyuj == null)
+      {
+        return null;
+      }
+
+      int pointCount = b.hyyuj.Length;
+      b.hyyun = new PointWithIndex[pointCount];
+
+      RectangleRD b3dModelRectangle = this.natog;
+      b.hyyul = b3dModelRectangle.Width;
+      b.hyyuo = b3dModelRectangle.Height;
+      b.hyyum = b3dModelRectangle.Left;
+      b.hyyup = b3dModelRectangle.Top;
+      b.hyyuk = this.m_camera.natuo;
+      Parallel.For(0, pointCount, global::gtami.bsasj,
+      b.imqoz);
+      return b.hyyun;
+    }
+
+    /// <summary>
+    /// Waits until all the given events are set.
+    /// </summary>
+    /// <param name="events">Array of events.</param>
+    private void dgndz(object events)
+    {
+      // WaitAll accepts at most 64 handles. With more than one handle it throws on an STA thread,
+      // so this must run on an MTA or thread-pool thread.
+      WaitHandle[] waitHandles = events as ManualResetEvent[];
+      WaitHandle.WaitAll(waitHandles);
+    }
+
+    /// <summary>
+    /// Converts Surface points to screen space matrix of floats.
+    /// </summary>
+    /// <param name="points">Points.</param>
+    /// <param name="series">Series.</param>
+    /// <returns>Converted float matrix.</returns>
+    internal float[,] dgnea(SurfacePoint[,] points, SeriesBase3D series)
+    {
+      // Returns null while natiw is unset. Callers must treat null as "nothing to draw yet".
+      if (this.natiw == null)
+      {
+        return null;
+      }
+
+      aebqn b = new aebqn();
+      b.xywln = points;
+      b.xywlw = b.xywln.GetLength(0);
+      b.xywlv = b.xywln.GetLength(1);
+      b.xywlt = (AxisY3D)series.natwb;
+      b.xywlu = this.m_dimensions.m_dHeight;
+      b.xywlr = b.xywlt.m_dMinimum;
+      // Only the Y axis is mapped here. A zero Y range gives scale 0, which avoids a division by
+      // zero.
+      b.xywls = (b.xywlt.m_dMaximum - b.xywlt.m_dMinimum) != 0 ? this.m_dimensions.m_dHeight / (b.xywlt.m_dMaximum - b.xywlt.m_dMinimum) : 0;
+      b.xywlp = b.xywlt.m_scaleType == ScaleType.Linear;
+      b.xywlo = new float[b.xywlw, b.xywlv];
+
+      // A reversed axis is handled by negating both the height and the scale, so the mapping
+      // mirrors around the center. xywlq is taken after the negation and so carries the sign.
+      if (b.xywlt.m_bReversed)
+      {
+        b.xywlu = -b.xywlu;
+        b.xywls = -b.xywls;
+      }
+
+      b.xywlq = b.xywlu / 2;
+      // The loop runs over whichever dimension is not larger. mebtn loops over dimension 0 and
+      // mebto over dimension 1.
+      if(b.xywlw <= b.xywlv)
+      {
+            Parallel.For(0, b.xywlw, global::gtami.bsasj, b.mebtn);
+      }
+      else
+      {
+            Parallel.For(0, b.xywlv, global::gtami.bsasj, b.mebto);
+      }
+
+      return b.xywlo;
+    }
+
+    /// <summary>
+    /// Converts Surface points to screen space vector matrix.
+    /// </summary>
+    /// <param name="points">Points.</param>
+    /// <param name="series">Series.</param>
+    /// <returns>Converted point array.</returns>
+    internal Vector3[][] dgneb(SurfacePoint[,] points, SeriesBase3D series)
+    {
+      // Returns null while natiw is unset.
+      if (this.natiw == null)
+      {
+        return null;
+      }
+
+      if (series.natwa == null || series.natwb == null || series.natwc == null)
+      {
+        series.whdei();
+      }
+
+      aebqo b = new aebqo();
+      b.alhxk = points;
+      b.alhxw = series.natwa;
+      b.alhxy = series.natwb;
+      b.alhya = series.natwc;
+      b.alhxn = 0;
+      b.alhxq = 0;
+      b.alhxt = 0;
+      if (b.alhxw.m_dMaximum - b.alhxw.m_dMinimum != 0)
+      {
+        b.alhxn = this.m_dimensions.m_dWidth / (b.alhxw.m_dMaximum - b.alhxw.m_dMinimum);
+      }
+
+      if (b.alhxy.m_dMaximum - b.alhxy.m_dMinimum != 0)
+      {
+        b.alhxq = this.m_dimensions.m_dHeight / (b.alhxy.m_dMaximum - b.alhxy.m_dMinimum);
+      }
+
+      if (b.alhya.m_dMaximum - b.alhya.m_dMinimum != 0)
+      {
+        b.alhxt = this.m_dimensions.m_dDepth / (b.alhya.m_dMaximum - b.alhya.m_dMinimum);
+      }
+
+      int xTicks = b.alhxk.GetLength(0);
+      b.alhxj = b.alhxk.GetLength(1);
+      bool bXReversed = b.alhxw.m_bReversed;
+      bool bYReversed = b.alhxy.m_bReversed;
+      bool bZReversed = b.alhya.m_bReversed;
+      b.alhxv = b.alhxw.m_scaleType == ScaleType.Linear;
+      b.alhxx = b.alhxy.m_scaleType == ScaleType.Linear;
+      b.alhxz = b.alhya.m_scaleType == ScaleType.Linear;
+      b.alhxl = this.m_dimensions.m_dWidth;
+      b.alhxo = this.m_dimensions.m_dHeight;
+      b.alhxr = this.m_dimensions.m_dDepth;
+      b.alhxm = b.alhxw.m_dMinimum;
+      b.alhxp = b.alhxy.m_dMinimum;
+      b.alhxs = b.alhya.m_dMinimum;
+      b.alhxu = new SharpDX.Vector3[xTicks][];
+      // As in dgnea, reversing negates both the extent and the scale of that axis.
+      if (bXReversed)
+      {
+        b.alhxl = -b.alhxl;
+        b.alhxn = -b.alhxn;
+      }
+
+      if (bYReversed)
+      {
+        b.alhxo = -b.alhxo;
+        b.alhxq = -b.alhxq;
+      }
+
+      if (bZReversed)
+      {
+        b.alhxr = -b.alhxr;
+        b.alhxt = -b.alhxt;
+      }
+
+      // The all-linear case uses kcljf. Any logarithmic axis sends every row through kcljg. The
+      // result has one array per dimension-0 index.
+      if (b.alhxv & b.alhxx & b.alhxz)
+      {
+        Parallel.For(0, xTicks, global::gtami.bsasj, b.kcljf);
+      }
+      else
+      {
+        Parallel.For(0, xTicks, global::gtami.bsasj, b.kcljg);
+      }
+
+      return b.alhxu;
+    }
+
+    /// <summary>
+    /// Moves a screen space point to the other screen space position
+    /// </summary>
+    /// <param name="axisBinding">View3DAxisBinding</param>
+    /// <param name="startPoint"> Start point in 3D world coordinates</param>
+    /// <param name="destinationScreenCoordinate">Destination point in screen coordinates</param>
+    /// <param name="dimension">MovementDimension</param>
+    /// <param name="useDIP">If false, screen coordinates are in device pixel's</param>
+    /// <returns>New point position in 3D world coordinates</returns>
+    public PointDouble3D MovePoint(Axis3DBinding axisBinding, PointDouble3D startPoint, PointFloatXY destinationScreenCoordinate, MovementDimension dimension, bool useDIP = true)
+    {
+      AxisX3D axisX;
+      AxisY3D axisY;
+      AxisZ3D axisZ;
+      if (axisBinding == Axis3DBinding.Primary) {
+        axisX = this.m_XAxisPrimary3D;
+        axisY = this.m_YAxisPrimary3D;
+        axisZ = this.m_ZAxisPrimary3D;
+      } else {
+        axisX = this.m_XAxisSecondary3D;
+        axisY = this.m_YAxisSecondary3D;
+        axisZ = this.m_ZAxisSecondary3D;
+      }
+
+      // The drag anchor is rebuilt only when the start point differs from the cached natxr. Across
+      // moves of one drag the same start point is passed, so the plane and the grab offset in
+      // natxs stay fixed. wsnvw and dgneh reset natxr to double.MinValue, which forces a rebuild
+      // after axis, wall or camera changes.
+      if (startPoint.X != this.natxr.X || startPoint.Y != this.natxr.Y || startPoint.Z != this.natxr.Z)
+      {
+        float startX = axisX.cakwa(startPoint.X, this.m_dimensions.m_dWidth);
+        float startY = axisY.cakwa(startPoint.Y, this.m_dimensions.m_dHeight);
+        float startZ = axisZ.cakwa(startPoint.Z, this.m_dimensions.m_dDepth);
+        Vector3 start = new Vector3(startX, startY, startZ);
+        PointInt iniScreenPoint = this.dgndv(axisBinding, startPoint.X, startPoint.Y, startPoint.Z);
+        this.natxu = this.ysdax(new Vector2(iniScreenPoint.X, iniScreenPoint.Y));
+        this.natxv = Vector3.Distance(start, this.m_camera.natug);
+        // The plane passes through the start point with its normal along the camera-to-point line,
+        // so it faces the camera. This is the plane used for single-axis and all-axis moves.
+        Vector3 normal = start - (this.m_camera.natug);
+        this.natxt = new Plane(start, normal);
+        // natxs keeps the axis values of the point under the cursor, not of the start point. Later
+        // moves add only the difference from natxs, so the offset between cursor and point stays
+        // the same while dragging.
+        bool hit = this.natxt.Intersects(ref this.natxu, out this.natxw);
+        if (hit) {
+          this.natxs.X = axisX.cakvy(this.natxw.X, this.m_dimensions.m_dWidth);
+          this.natxs.Y = axisY.cakvy(this.natxw.Y, this.m_dimensions.m_dHeight);
+          this.natxs.Z = axisZ.cakvy(this.natxw.Z, this.m_dimensions.m_dDepth);
+          this.natxr.X = startPoint.X;
+          this.natxr.Y = startPoint.Y;
+          this.natxr.Z = startPoint.Z;
+        }
+      }
+
+      float finalX = (float) destinationScreenCoordinate.X;
+      float finalY = (float) destinationScreenCoordinate.Y;
+      // Only the destination is converted from DIPs. The start point is projected through dgndv,
+      // which already yields device pixels. The default of true here differs from
+      // IsPositionOverGraphArea, whose default is false.
+      if (useDIP) {
+        finalX = DpiHelper.DipToPx(finalX, true);
+        finalY = DpiHelper.DipToPx(finalY, true);
+      }
+
+      Ray ray = this.ysdax(new Vector2(finalX, finalY));
+      // The NaN values are never returned. Every path below overwrites them with the start point
+      // or the moved point.
+      PointDouble3D pointNew = new PointDouble3D(double.NaN, double.NaN, double.NaN);
+      // With exactly two axes chosen, the ray is cut with an axis-aligned plane through the grab
+      // hit point natxw, so the third axis cannot change. With one axis or all three, the
+      // camera-facing plane is used.
+      Plane plane = this.natxt;
+      if (dimension.HasFlag(MovementDimension.X) && dimension.HasFlag(MovementDimension.Y) && !dimension.HasFlag(MovementDimension.Z)) {
+        plane = new Plane(this.natxw, new Vector3(0, 0, 1));
+      }
+      else if (dimension.HasFlag(MovementDimension.X) && !dimension.HasFlag(MovementDimension.Y) && dimension.HasFlag(MovementDimension.Z)) {
+        plane = new Plane(this.natxw, new Vector3(0, 1, 0));
+      }
+      else if (!dimension.HasFlag(MovementDimension.X) && dimension.HasFlag(MovementDimension.Y) && dimension.HasFlag(MovementDimension.Z)) {
+        plane = new Plane(this.natxw, new Vector3(1, 0, 0));
+      }
+      
+      Vector3 newCoordinates;
+      bool datachanged = plane.Intersects(ref ray, out newCoordinates);
+      if (datachanged) {
+        // With all three axes, the hit is pushed along the camera ray until its distance from the
+        // camera equals natxv, the distance of the start point. For example, with natxv 10 and a
+        // hit 8 away, the point moves 2 units further from the camera.
+        if (dimension.HasFlag(MovementDimension.X) && dimension.HasFlag(MovementDimension.Y) && dimension.HasFlag(MovementDimension.Z)) {
+          float length = Vector3.Distance(newCoordinates, this.m_camera.natug);
+          Vector3 dir = newCoordinates - (this.m_camera.natug);
+          dir.Normalize();
+          newCoordinates += dir * (this.natxv - length);
+        }
+
+        pointNew.X = startPoint.X;
+        pointNew.Y = startPoint.Y;
+        pointNew.Z = startPoint.Z;
+        if (dimension.HasFlag(MovementDimension.X)) {
+          pointNew.X += axisX.cakvy(newCoordinates.X, this.m_dimensions.m_dWidth) - this.natxs.X;
+        }
+
+        if (dimension.HasFlag(MovementDimension.Y)) {
+          pointNew.Y += axisY.cakvy(newCoordinates.Y, this.m_dimensions.m_dHeight) - this.natxs.Y;
+        }
+
+        if (dimension.HasFlag(MovementDimension.Z)) {
+          pointNew.Z += axisZ.cakvy(newCoordinates.Z, this.m_dimensions.m_dDepth) - this.natxs.Z;
+        }
+
+        // If a NaN or infinite value comes out, for example from a logarithmic axis given a
+        // non-positive world value, the start point is returned unchanged.
+        if (double.IsNaN(pointNew.X) || double.IsNaN(pointNew.Y) || double.IsNaN(pointNew.Z) || double.IsInfinity(pointNew.X) || double.IsInfinity(pointNew.Y) || double.IsInfinity(pointNew.Z))
+        {
+          pointNew.X = startPoint.X;
+          pointNew.Y = startPoint.Y;
+          pointNew.Z = startPoint.Z;
+        }
+      }
+      else
+      {
+        pointNew.X = startPoint.X;
+        pointNew.Y = startPoint.Y;
+        pointNew.Z = startPoint.Z;
+      }
+
+      return pointNew;
+    }
+    #endregion
+
+    #region Internal methods
+
+    /// <summary>
+    /// Handles property changed event.
+    /// </summary>
+    /// <param name="sender">Sender.</param>
+    /// <param name="changedProperty">Changed property.</param>
+    /// <param name="propertyFlags">Property flags.</param>
+    /// <param name="callerPropertyName">Name of property that called this method.</param>
+    internal override void yyekb(object sender, object changedProperty, uint propertyFlags, string callerPropertyName)
+    {
+      bool canResetDataCursor = false;
+      if (sender is Axis3DBase)
+      {
+        // Flag bits 2048 or 128 from an axis clear the polygon, mesh and volume caches bound to
+        // that axis. All other axis changes still reach dgndo and allow a cursor reset.
+        if ((propertyFlags & 2048U) == 2048 || (propertyFlags & 128U) == 128)
+        {
+          this.dgndn((Axis3DBase) sender);
+          this.dgned((Axis3DBase) sender);
+          this.dgnee((Axis3DBase) sender);
+          this.dgnef((Axis3DBase) sender);
+        }
+
+        this.dgndo((Axis3DBase) sender);
+        canResetDataCursor = true;
+      }
+
+      if (sender is SeriesBase3D)
+      {
+        // Flag bit 32 from a series discards that series' cached draw data.
+        if ((propertyFlags & 32U) == 32)
+        {
+          // Free draw datas
+          ((SeriesBase3D) sender).FreeDrawData();
+        }
+      }
+
+      if (changedProperty is WallBase)
+      {
+        this.dgneh();
+        // kpbty is set again on camera and dimension changes below, so all three cases mark the
+        // view for redraw.
+        this.kpbty = true;
+      }
+
+      if (changedProperty is SeriesTitle3D || changedProperty is LegendBox3D)
+      {
+        if (this.m_legendBox3D != null && this.m_legendBox3D.m_bVisible)
+        {
+          this.myxnl();
+        }
+      }
+
+      if (sender is Camera3D)
+      {
+        this.wsnvw();
+        // Camera changes clear axis and wall caches, because both depend on the view matrix.
+        this.ysdbm(global::gtawy.jhwrk);
+        this.dgneh();
+        canResetDataCursor = true;
+        if (((ChildPropertyChangedFlags) propertyFlags).HasFlag(ChildPropertyChangedFlags.View3DRotationAndOrZoomChanged))
+        {
+          // Add event trigger when the view is rotated and/or zoomed
+          this.dgndj();
+        }
+      }
+
+      if (changedProperty is BarViewOptions3D)
+      {
+        this.wsnvx(false);
+      }
+
+      if (changedProperty == this.m_dimensions)
+      {
+        // A change in dimensions alters every world-to-value scale. Axis, wall and series caches
+        // are cleared, surface series are told through fllkt, and point-line series are flagged
+        // through naunz.
+        this.wsnvw();
+        this.dgneh();
+        this.wsnvx(false);
+        this.dgndf();
+        this.ysdbm(global::gtawy.jhwrk);
+        this.dgndk();
+        this.dgndl();
+        foreach (SeriesBase3D s in this.GetAll3DSeries())
+        {
+          if (s is SurfaceSeries3DBase)
+          {
+            ((SurfaceSeries3DBase) s).fllkt();
+          }
+          else if (s is PointLineSeries3D)
+          {
+            (s as PointLineSeries3D).naunz = true;
+          }
+        }
+
+        canResetDataCursor = true;
+      }
+
+      if (sender is Annotation3D)
+      {
+        Annotation3D annot = (Annotation3D) sender;
+        // Flag bit 8192 routes the annotation to myxnd. Any other annotation change only frees its
+        // cached objects.
+        if ((propertyFlags & 8192U) == 8192)
+        {
+          this.myxnd(annot, callerPropertyName, this);
+        }
+        else
+        {
+          // Free cached control/paint objects
+          annot.FreeDrawData(global::gtawy.jhwrg);
+        }
+      }
+
+      if (this.m_legendBox3D != null && this.m_legendBox3D.m_bVisible)
+      {
+        if (this.dgnes()) // Legend needs recalculation
+        {
+          this.myxnl();
+        }
+      }
+
+      // Flag bit 16 forces the legend to be rebuilt even when it is hidden or dgnes reports no
+      // need.
+      if ((propertyFlags & 16U) == 16)
+      {
+        this.myxnl();
+      }
+
+      if (sender is Camera3D)
+      {
+        // natyd is cleared after the cache work above. The natub handler receives camera, view and
+        // natiw, and is invoked through natiy only when a handler is set.
+        this.natyd = null;
+        this.kpbty = true;
+        if (this.natub != null)
+        {
+          this.natiy.ibiic(this.natub, new object[] {this.m_camera, this, this.natiw});
+        }
+      }
+
+      if (changedProperty == this.m_dimensions)
+      {
+        this.natyd = null;
+        this.kpbty = true;
+        if (this.natuc != null)
+        {
+          // The natuc handler receives width, height and depth followed by the view and natiw.
+          this.natiy.ibiic(this.natuc,
+            new object[] {this.m_dimensions.m_dWidth, this.m_dimensions.m_dHeight, this.m_dimensions.m_dDepth, this, this.natiw});
+        }
+      }
+
+      if (canResetDataCursor && this.m_listPointLineSeries3D != null)
+      {
+        // DataCursor position may need refresh due to camera or view size change: update all cursors to make sure they display correct values
+        foreach (PointLineSeries3D l in this.m_listPointLineSeries3D)
+        {
+          l.naunz = true;
+        }
+      }
+
+      // The view passes itself as sender, not the original sender, so the base sees every change
+      // as coming from the view.
+      base.yyekb(this, changedProperty, propertyFlags, callerPropertyName);
+    }
+
+    /// <summary>
+    /// Assigns the control.
+    /// </summary>
+    /// <param name="control">The control.</param>
+    internal void dgnec(global::gtawy control)
+    {
+      // The control is assigned before freeing, because FreeDrawData passes natol to ysdbm and to
+      // the data cursor.
+      this.natol = control;
+      this.FreeDrawData();
+    }
+
+    /// <summary>
+    /// Frees all the drawing resources used by the view.
+    /// </summary>
+    internal override void FreeDrawData()
+    {
+      if (this.m_legendBox3D != null)
+      {
+        this.m_legendBox3D.FreeDrawData();
+      }
+      // Free draw data of 3D Axes.
+      this.wsnvw();
+      // Free draw data of walls.
+      this.dgneh();
+      this.myxnl();
+      this.ykdpl();
+
+      this.dgndf();
+      this.wsnvx(false);
+      this.dgndk();
+      this.dgndl();
+      this.ysdbm(natol);
+      
+      // Free ping pong background image
+      if (this.natxx != null)
+      {
+        this.natxx.FreeDrawData();
+      }
+
+      // Free previously allocated bitmap or RenderTarget
+      if (this.natxj != null)
+      {
+        // Each field is set to null after Dispose, so a later call to FreeDrawData skips it.
+        this.natxj.Dispose();
+        this.natxj = null;
+      }
+
+      if (this.natxk != null)
+      {
+        this.natxk.Dispose();
+        this.natxk = null;
+      }
+
+      if (this.m_dataCursor != null)
+      {
+        this.m_dataCursor.FreeDrawData(this.natol);
+      }
+      
+      // The base runs last, after every resource owned by this view has been released.
+      base.FreeDrawData();
+    }
+
+    #region Axis-specific caches
+
+    /// <summary>
+    /// Frees polygon cache when parent axis changes.
+    /// </summary>
+    /// <param name="axis">Axis.</param>
+    private void dgned(Axis3DBase axis)
+    {
+      if (this.m_listPolygons != null)
+      {
+        foreach (Polygon3D p in this.m_listPolygons)
+        {
+          if (p != null)
+          {
+            // Items not yet bound to axes are bound first. Otherwise the reference comparison
+            // below could never match. Null entries are skipped.
+            if (p.natwa == null || p.natwb == null || p.natwc == null)
+            {
+              p.yyekc(this);
+            }
+
+            if (p.natwa == axis || p.natwb == axis || p.natwc == axis)
+            {
+              p.uyhpb();
+            }
+          }
+        }
+      }
+    }
+
+    /// <summary>
+    /// Frees mesh model cache when parent axis changes.
+    /// </summary>
+    /// <param name="axis">Axis.</param>
+    private void dgnee(Axis3DBase axis)
+    {
+      if (this.m_listMeshModels != null)
+      {
+        foreach (MeshModel m in this.m_listMeshModels)
+        {
+          if (m != null)
+          {
+            // Items not yet bound to axes are bound first so the comparison can match.
+            if (m.natwa == null || m.natwb == null || m.natwc == null)
+            {
+              m.yyekc(this);
+            }
+
+            if (m.natwa == axis || m.natwb == axis || m.natwc == axis)
+            {
+              m.rydhk();
+            }
+          }
+        }
+      }
+    }
+
+    /// <summary>
+    /// Frees volume model data when parent axis changes.
+    /// </summary>
+    /// <param name="axis">Axis.</param>
+    private void dgnef(Axis3DBase axis)
+    {
+      if (this.m_listVolumeModels != null)
+      {
+        foreach (VolumeModel v in this.m_listVolumeModels)
+        {
+          if (v != null)
+          {
+            // Items not yet bound to axes are bound first so the comparison can match.
+            if (v.natwa == null || v.natwb == null || v.natwc == null)
+            {
+              v.yyekc(this);
+            }
+
+            if (v.natwa == axis || v.natwb == axis || v.natwc == axis)
+            {
+              v.sppld();
+            }
+          }
+        }
+      }
+    }
+
+    #endregion // Axis-specific caches
+
+    /// <summary>
+    /// Frees axis cache.
+    /// </summary>
+    internal override void wsnvw()
+    {
+      // Free 3D axes' draw data.
+      this.dgneg(this.m_XAxisPrimary3D);
+      // Null axes are skipped by dgneg, so unset secondary axes are allowed.
+      this.dgneg(this.m_XAxisSecondary3D);
+      this.dgneg(this.m_YAxisPrimary3D);
+      this.dgneg(this.m_YAxisSecondary3D);
+      this.dgneg(this.m_ZAxisPrimary3D);
+      this.dgneg(this.m_ZAxisSecondary3D);
+
+      // Reset data cursor camera control values.
+      this.natxr = new PointDouble3D(double.MinValue, double.MinValue, double.MinValue);
+    }
+
+    private void dgneg(Axis3DBase axis)
+    {
+      if (axis != null)
+      {
+        axis.FreeDrawData();
+      }
+    }
+
+    /// <summary>
+    /// Clears 3D planes.
+    /// </summary>
+    internal void dgneh()
+    {
+      // Back wall.
+      if (this.m_wallBack != null)
+      {
+        this.m_wallBack.ymfrk();
+      }
+
+      // Front wall.
+      if (this.m_wallFront != null)
+      {
+        this.m_wallFront.ymfrk();
+      }
+
+      // Left wall.
+      if (this.m_wallLeft != null)
+      {
+        this.m_wallLeft.ymfrk();
+      }
+
+      // Right wall.
+      if (this.m_wallRight != null)
+      {
+        this.m_wallRight.ymfrk();
+      }
+
+      // Top wall.
+      if (this.m_wallTop != null)
+      {
+        this.m_wallTop.ymfrk();
+      }
+
+      // Bottom wall.
+      if (this.m_wallBottom != null)
+      {
+        this.m_wallBottom.ymfrk();
+      }
+
+      // Reset data cursor camera control values.
+      this.natxr = new PointDouble3D(double.MinValue, double.MinValue, double.MinValue);
+    }
+
+    /// <summary>
+    /// Returns a list of walls of the view.
+    /// </summary>
+    /// <returns>List of existing walls.</returns>
+    public SCG.List<WallBase> GetWalls()
+    {
+      // A new list is built on each call, in the order back, front, bottom, top, left, right.
+      // Missing walls are left out, so the list can be empty.
+      SCG.List<WallBase> listWalls = new SCG.List<WallBase>();
+      if (m_wallBack != null) {
+        listWalls.Add(m_wallBack);
+      }
+      
+      if (m_wallFront != null) {
+        listWalls.Add(m_wallFront);
+      }
+      
+      if (m_wallBottom != null) {
+        listWalls.Add(m_wallBottom);
+      }
+
+      if (m_wallTop != null) {
+        listWalls.Add(m_wallTop);
+      }
+
+      if (m_wallLeft != null) {
+        listWalls.Add(m_wallLeft);
+      }
+
+      if (m_wallRight != null) {
+        listWalls.Add(m_wallRight);
+      }
+
+      return listWalls;
+    }
+
+    #endregion
+
+    /// <summary>
+    /// Finds out if the given position is over graph area
+    /// Position must be given as CONTROL COORDINATES.
+    /// </summary>
+    /// <param name="x">X-coordinate.</param>
+    /// <param name="y">Y-coordinate.</param>
+    /// <param name="useDIP">True if input coordinates are in device independent pixels; otherwise false.</param>
+    /// <returns>True - position is over graph area; False - is not over graph area.</returns>
+    [System.ComponentModel.Description("Finds out if the given position is over graph area")]
+    public bool IsPositionOverGraphArea(int x, int y, bool useDIP = false)
+    {
+      if (useDIP) {
+        // Converts the DIP input to device pixels in place before the test.
+        UserInteractiveObject.brtpk(ref x, ref y);
+      }
+
+      return this.PositionOverGraph(new CoordXY(x, y));
+    }
+
+    /// <summary>
+    /// Finds out if the given position is over graph area.
+    /// Position must be given as CONTROL COORDINATES.
+    /// </summary>
+    /// <param name="coord">X and Y coordinates.</param>
+    /// <returns>True - position is over graph area; False - is not over graph area.</returns>
+    protected override bool PositionOverGraph(CoordXY coord)
+    {
+      // The rest of the test works in device pixels. The margin check assumes lmtct and lmtcs are
+      // on the same scale as the margins.
+      PointInt coordCI = global::gtawl.cwncf(new Double2(coord.X, coord.Y), global::gtaww.rcjfg);
+      int x = coordCI.X;
+      int y = coordCI.Y;
+
+      // Can't compare directly to 3D model rectangle because rotated 3D model is often larger.
+      if (this.m_iMarginLeft > x || x > this.natiy.lmtct - this.m_iMarginRight 
+                                 || this.m_iMarginTop > y || y > this.natiy.lmtcs - this.m_iMarginBottom)
+      {
+        return false;
+      }else
+      {
+        // Calculate 3D ray that originates from the camera position and the mouse cursor position.
+        Ray r = this.ysdax(new Vector2(x, y));
+
+        // Check ray intersection with X=0 plane.
+        Vector3 p;
+        // Box half-extents. For example, width 100 accepts X in -50..50 on each center plane.
+        float wHalf = (float) (this.m_dimensions.m_dWidth / 2);
+        float hHalf = (float) (this.m_dimensions.m_dHeight / 2);
+        float dHalf = (float) (this.m_dimensions.m_dDepth / 2);
+        if (this.dgnet(ref r, out p) &&
+            -wHalf <= p.X && p.X <= wHalf &&
+            -hHalf <= p.Y && p.Y <= hHalf)
+        {
+          return true;
+        }
+        else
+        {
+          // Check ray intersection with Y=0 plane.
+          if (this.dgneu(ref r, out p) &&
+              -wHalf <= p.X && p.X <= wHalf &&
+              -dHalf <= p.Z && p.Z <= dHalf)
+          {
+            return true;
+          }
+          else
+          {
+            // Check ray intersection with Z=0 plane.
+            if (this.dgnev(ref r, out p) &&
+                -hHalf <= p.Y && p.Y <= hHalf &&
+                -dHalf <= p.Z && p.Z <= dHalf)
+            {
+              return true;
+            }
+            else
+            {
+              return false;
+            }
+          }
+        }
+      }
+    }
+  }
+}

@@ -1,0 +1,827 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Drawing2D;
+using System.Drawing.Imaging;
+using SharpDX;
+using ElvaRo.RenderingEngine;
+using ElvaRo.RenderingDefinitions;
+using System.Windows.Forms;
+using ElvaRo.WinForms.Charting.Series;
+using ElvaRo.WinForms.Charting.SeriesXY;
+using ElvaRo.WinForms.Charting.Series3D;
+using ElvaRo.WinForms.Charting.Events;
+using ElvaRo.WinForms.Charting.Annotations;
+using ElvaRo.WinForms.Charting.CustomTick;
+using ElvaRo.WinForms.Charting.Axes;
+using ElvaRo.WinForms.Charting.SeriesPoints;
+using ElvaRo.WinForms.Charting.Colorings;
+using ElvaRo.WinForms.Charting.Legend;
+using System.Reflection;
+
+namespace ElvaRo.WinForms.Charting.Views.View3D
+{
+    public partial class View3D : View3DBase
+    {
+
+        #region - 3D -  MouseAction methods -
+
+        internal override void MouseAction(SharpDX.Vector3 pvMouseDiff, int x, int y)
+        {
+            // Any zoom area left from a previous rectangle drag is cleared, because a pan never
+            // shows one.
+            natxl = ZoomAreaState.None;
+
+            SharpDX.Vector3 pvTargetPositionOriginalMove;
+            SharpDX.Vector3 pvMoveAffection;
+
+            UserInteractiveDeviceButtonAction3D deviceButtonAction = m_deviceButtonActionCurrentMouse;
+            switch (deviceButtonAction)
+            {
+                case UserInteractiveDeviceButtonAction3D.Pan:
+                    // Pan moves the camera target to the cached drag-start target plus the whole
+                    // mouse delta, not the last frame's target. Repeated events for one drag
+                    // therefore do not add up.
+                    pvTargetPositionOriginalMove = m_pvCameraPositionTargetCache + pvMouseDiff;
+                    m_camera.m_target.SetValues(pvTargetPositionOriginalMove.X, pvTargetPositionOriginalMove.Y, pvTargetPositionOriginalMove.Z);
+                    break;
+                case UserInteractiveDeviceButtonAction3D.PanPrimaryXZ:
+                    #region PanPrimaryXZ
+
+                    // If the ray misses the pan plane (parallel or pointing away), the move is
+                    // ignored and both ranges keep their current values.
+                    if (!RayZoomPlaneIntersectionY3D(ref m_rayMouse, out pvMoveAffection))
+                        break;
+
+                    if (m_XAxisPrimary3D.m_scaleType == ScaleType.Linear)
+                    {
+                        double start = m_XAxisPrimary3D.GetValue(natxp.X, m_dimensions.m_dWidth);
+                        double current = m_XAxisPrimary3D.GetValue(pvMoveAffection.X, m_dimensions.m_dWidth);
+                        double diff = start - current;
+                        // Shifting both stored drag-start ends by the same diff keeps the range
+                        // width fixed. For example, a value of 10 under the press point and 12
+                        // under the current hit give diff -2, so a start range of 0..100 becomes
+                        // -2..98. Because the start range is the base, each move sets an absolute
+                        // offset and errors do not add up.
+                        m_XAxisPrimary3D.SetRange(m_rangePanOrZoomStartAMin + diff, m_rangePanOrZoomStartAMax + diff);
+                    }
+                    else
+                    {
+                        // On a logarithmic scale, equal value steps are not equal distances. So
+                        // both drag-start ends are moved in position space by the raw mouse delta
+                        // and then mapped back to values. This keeps the visible span constant on
+                        // screen instead of in value.
+                        double width = m_dimensions.m_dWidth;
+                        double start = m_XAxisPrimary3D.GetValue(m_XAxisPrimary3D.GetPosition(m_rangePanOrZoomStartAMin, width) + pvMouseDiff.X, width);
+                        double end = m_XAxisPrimary3D.GetValue(m_XAxisPrimary3D.GetPosition(m_rangePanOrZoomStartAMax, width) + pvMouseDiff.X, width);
+                        // A log axis cannot show zero or negatives, so the lower end is held at
+                        // m_dZeroLogClamp. An infinite result from mapping far off the axis is
+                        // held there too.
+                        if (double.IsInfinity(start) || start < m_XAxisPrimary3D.m_dZeroLogClamp)
+                        {
+                            start = m_XAxisPrimary3D.m_dZeroLogClamp;
+                        }
+                        // An overflowing upper end is capped at double.MaxValue so SetRange never
+                        // receives infinity.
+                        if (double.IsInfinity(end))
+                        {
+                            end = double.MaxValue;
+                        }
+                        m_XAxisPrimary3D.SetRange(start, end);
+                    }
+
+                    if (m_ZAxisPrimary3D.m_scaleType == ScaleType.Linear)
+                    {
+                        double start = m_ZAxisPrimary3D.GetValue(natxp.Z, m_dimensions.m_dDepth);
+                        double current = m_ZAxisPrimary3D.GetValue(pvMoveAffection.Z, m_dimensions.m_dDepth);
+                        double diff = start - current;
+                        m_ZAxisPrimary3D.SetRange(m_rangePanOrZoomStartBMin + diff, m_rangePanOrZoomStartBMax + diff);
+                    }
+                    else
+                    {
+                        double depth = m_dimensions.m_dDepth;
+                        double start = m_ZAxisPrimary3D.GetValue(m_ZAxisPrimary3D.GetPosition(m_rangePanOrZoomStartBMin, depth) + pvMouseDiff.Z, depth);
+                        double end = m_ZAxisPrimary3D.GetValue(m_ZAxisPrimary3D.GetPosition(m_rangePanOrZoomStartBMax, depth) + pvMouseDiff.Z, depth);
+                        if (double.IsInfinity(start) || start < m_ZAxisPrimary3D.m_dZeroLogClamp)
+                        {
+                            start = m_ZAxisPrimary3D.m_dZeroLogClamp;
+                        }
+                        if (double.IsInfinity(end))
+                        {
+                            end = double.MaxValue;
+                        }
+                        m_ZAxisPrimary3D.SetRange(start, end);
+                    }
+                    #endregion
+                    break;
+                case UserInteractiveDeviceButtonAction3D.PanPrimaryXY:
+                    #region PanPrimaryXY
+
+                    if (!RayZoomPlaneIntersectionZ3D(ref m_rayMouse, out pvMoveAffection))
+                        break;
+
+                    if (m_XAxisPrimary3D.m_scaleType == ScaleType.Linear)
+                    {
+                        double start = m_XAxisPrimary3D.GetValue(natxp.X, m_dimensions.m_dWidth);
+                        double current = m_XAxisPrimary3D.GetValue(pvMoveAffection.X, m_dimensions.m_dWidth);
+                        double diff = start - current;
+                        m_XAxisPrimary3D.SetRange(m_rangePanOrZoomStartAMin + diff, m_rangePanOrZoomStartAMax + diff);
+                    }
+                    else
+                    {
+                        double width = m_dimensions.m_dWidth;
+                        double start = m_XAxisPrimary3D.GetValue(m_XAxisPrimary3D.GetPosition(m_rangePanOrZoomStartAMin, width) + pvMouseDiff.X, width);
+                        double end = m_XAxisPrimary3D.GetValue(m_XAxisPrimary3D.GetPosition(m_rangePanOrZoomStartAMax, width) + pvMouseDiff.X, width);
+                        if (double.IsInfinity(start) || start < m_XAxisPrimary3D.m_dZeroLogClamp)
+                        {
+                            start = m_XAxisPrimary3D.m_dZeroLogClamp;
+                        }
+                        if (double.IsInfinity(end))
+                        {
+                            end = double.MaxValue;
+                        }
+                        m_XAxisPrimary3D.SetRange(start, end);
+                    }
+
+                    if (m_YAxisPrimary3D.m_scaleType == ScaleType.Linear)
+                    {
+                        double start = m_YAxisPrimary3D.GetValue(natxp.Y, m_dimensions.m_dHeight);
+                        double current = m_YAxisPrimary3D.GetValue(pvMoveAffection.Y, m_dimensions.m_dHeight);
+                        double diff = start - current;
+                        m_YAxisPrimary3D.SetRange(m_rangePanOrZoomStartBMin + diff, m_rangePanOrZoomStartBMax + diff);
+                    }
+                    else
+                    {
+                        double height = m_dimensions.m_dHeight;
+                        double start = m_YAxisPrimary3D.GetValue(m_YAxisPrimary3D.GetPosition(m_rangePanOrZoomStartBMin, height) + pvMouseDiff.Y, height);
+                        double end = m_YAxisPrimary3D.GetValue(m_YAxisPrimary3D.GetPosition(m_rangePanOrZoomStartBMax, height) + pvMouseDiff.Y, height);
+                        if (double.IsInfinity(start) || start < m_YAxisPrimary3D.m_dZeroLogClamp)
+                        {
+                            start = m_YAxisPrimary3D.m_dZeroLogClamp;
+                        }
+                        if (double.IsInfinity(end))
+                        {
+                            end = double.MaxValue;
+                        }
+                        m_YAxisPrimary3D.SetRange(start, end);
+                    }
+                    #endregion Pan XY
+                    break;
+                case UserInteractiveDeviceButtonAction3D.PanPrimaryYZ:
+                    #region PanPrimaryYZ
+
+                    SharpDX.Vector3 pvDiff;
+                    if (RayZoomPlaneIntersectionX3D(ref m_rayMouse, out pvDiff))
+                    {
+                        if (m_YAxisPrimary3D.m_scaleType == ScaleType.Linear)
+                        {
+                            double start = m_YAxisPrimary3D.GetValue(natxp.Y, m_dimensions.m_dHeight);
+                            double current = m_YAxisPrimary3D.GetValue(pvDiff.Y, m_dimensions.m_dHeight);
+                            double diff = start - current;
+                            // In this plane, A holds the Y range and B holds the Z range. In the
+                            // XZ and XY cases, A is always X and B is the second axis of the
+                            // plane. Swapping them would pan one axis by the other's start range.
+                            m_YAxisPrimary3D.SetRange(m_rangePanOrZoomStartAMin + diff, m_rangePanOrZoomStartAMax + diff);
+                        }
+                        else
+                        {
+                            double height = m_dimensions.m_dHeight;
+                            double start = m_YAxisPrimary3D.GetValue(m_YAxisPrimary3D.GetPosition(m_rangePanOrZoomStartAMin, height) + pvMouseDiff.Y, height);
+                            double end = m_YAxisPrimary3D.GetValue(m_YAxisPrimary3D.GetPosition(m_rangePanOrZoomStartAMax, height) + pvMouseDiff.Y, height);
+                            if (double.IsInfinity(start) || start < m_YAxisPrimary3D.m_dZeroLogClamp)
+                            {
+                                start = m_YAxisPrimary3D.m_dZeroLogClamp;
+                            }
+                            if (double.IsInfinity(end))
+                            {
+                                end = double.MaxValue;
+                            }
+                            m_YAxisPrimary3D.SetRange(start, end);
+                        }
+
+                        if (m_ZAxisPrimary3D.m_scaleType == ScaleType.Linear)
+                        {
+                            double start = m_ZAxisPrimary3D.GetValue(natxp.Z, m_dimensions.m_dDepth);
+                            double current = m_ZAxisPrimary3D.GetValue(pvDiff.Z, m_dimensions.m_dDepth);
+                            double diff = start - current;
+                            m_ZAxisPrimary3D.SetRange(m_rangePanOrZoomStartBMin + diff, m_rangePanOrZoomStartBMax + diff);
+                        }
+                        else
+                        {
+                            double depth = m_dimensions.m_dDepth;
+                            double start = m_ZAxisPrimary3D.GetValue(m_ZAxisPrimary3D.GetPosition(m_rangePanOrZoomStartBMin, depth) + pvMouseDiff.Z, depth);
+                            double end = m_ZAxisPrimary3D.GetValue(m_ZAxisPrimary3D.GetPosition(m_rangePanOrZoomStartBMax, depth) + pvMouseDiff.Z, depth);
+                            if (double.IsInfinity(start) || start < m_ZAxisPrimary3D.m_dZeroLogClamp)
+                            {
+                                start = m_ZAxisPrimary3D.m_dZeroLogClamp;
+                            }
+                            if (double.IsInfinity(end))
+                            {
+                                end = double.MaxValue;
+                            }
+                            m_ZAxisPrimary3D.SetRange(start, end);
+                        }
+                    }
+                    #endregion
+                    break;
+            }
+        }
+        #endregion
+
+        #region - Zoom -
+
+        internal override void ZoomAction(int x, int y)
+        {
+            natxl = ZoomAreaState.None;
+
+            // A right-to-left drag is rejected before the threshold test when that direction is
+            // switched off. natxl then stays None and no area is drawn.
+            if ((x < m_pnMouseDownCoord.X) && m_zoomPanOptions.m_rightToLeftZoomAction == RightToLeftZoomAction3D.Off)
+                return;
+            
+            // The graph box is centred on the origin and spans ±half its width, height and depth.
+            // Every clamp and full-span edge below uses these half sizes.
+            float halfWidth = (float)(m_dimensions.m_dWidth / 2);
+            float halfHeight = (float)(m_dimensions.m_dHeight / 2);
+            float pos = (float)(m_dimensions.m_dDepth / 2);
+
+            RectangleZoomDirection3D zoomDir= RectangleZoomDirection3D.Both;
+
+            if (m_zoomPanOptions != null && m_zoomPanOptions.m_rectangleZoomingThreshold != null)
+            {
+                int xDiff = Math.Abs(m_pnMouseDownCoord.X - x);
+                int y_diff = Math.Abs(m_pnMouseDownCoord.Y - y);
+
+                // Both deltas must reach their threshold. A drag that is tall but only 2 px wide,
+                // for example, draws nothing.
+                if (xDiff < m_zoomPanOptions.m_rectangleZoomingThreshold.m_iX
+                    || y_diff < m_zoomPanOptions.m_rectangleZoomingThreshold.m_iY)
+                {
+                    return;
+                }
+            }
+
+            if (m_deviceButtonActionCurrentMouse == UserInteractiveDeviceButtonAction3D.ZoomXY)
+            {
+                #region ZoomXY
+                SharpDX.Vector3 pvTarget;
+                if (!RayZoomPlaneIntersectionZ3D(ref m_rayMouse, out pvTarget))
+                    return;
+                
+                // A rectangle in the XY plane covers the whole depth, from the back face to the
+                // front face.
+                natxm.Z = -pos;
+                natxn.Z = pos;
+
+                if (m_zoomPanOptions.m_bLimitZoomInsideGraph)
+                {
+                    if (pvTarget.X < -halfWidth) pvTarget.X = -halfWidth;
+                    if (halfWidth < pvTarget.X) pvTarget.X = halfWidth;
+                    if (pvTarget.Y < -halfHeight) pvTarget.Y = -halfHeight;
+                    if (halfHeight < pvTarget.Y) pvTarget.Y = halfHeight;
+                }
+                // Corners are ordered so that natxm.X is never greater than natxn.X. Y travels
+                // with its X and is not sorted separately.
+                if (natxp.X < pvTarget.X)
+                {
+                    natxm.X = natxp.X;
+                    natxm.Y = natxp.Y;
+                    natxn.X = pvTarget.X;
+                    natxn.Y = pvTarget.Y;
+                }
+                else
+                {
+                    natxm.X = pvTarget.X;
+                    natxm.Y = pvTarget.Y;
+                    natxn.X = natxp.X;
+                    natxn.Y = natxp.Y;
+                }
+                
+                #endregion zoomXY 
+            }
+            else if (m_deviceButtonActionCurrentMouse == UserInteractiveDeviceButtonAction3D.ZoomXZ)
+            {
+                zoomDir = RectangleZoomDirection3D.Y;
+                #region ZoomXZ
+                SharpDX.Vector3 pvTarget;
+                if (!RayZoomPlaneIntersectionY3D(ref m_rayMouse, out pvTarget))
+                    return;
+                
+                if (m_zoomPanOptions.m_bLimitZoomInsideGraph)
+                {
+                    if (pvTarget.X < -halfWidth) pvTarget.X = -halfWidth;
+                    if (halfWidth < pvTarget.X) pvTarget.X = halfWidth;
+                    if (pvTarget.Z < -pos) pvTarget.Z = -pos;
+                    if (pos < pvTarget.Z) pvTarget.Z = pos;
+                }
+
+                // Here natxm takes the top and natxn the bottom. This is the reverse of the ZoomZ
+                // case, which sets natxm.Y to -halfHeight.
+                natxm.Y = halfHeight;
+                natxn.Y = -halfHeight;
+
+                if (natxp.X < pvTarget.X)
+                {
+                    natxm.X = natxp.X;
+                    natxm.Z = natxp.Z;
+                    natxn.X = pvTarget.X;
+                    natxn.Z = pvTarget.Z;
+                }
+                else
+                {
+                    natxm.X = pvTarget.X;
+                    natxm.Z = pvTarget.Z;
+                    natxn.X = natxp.X;
+                    natxn.Z = natxp.Z;
+                }
+                #endregion zoomXZ
+            }
+            else if (m_deviceButtonActionCurrentMouse == UserInteractiveDeviceButtonAction3D.ZoomYZ)
+            {
+                zoomDir = RectangleZoomDirection3D.X;
+                #region ZoomYZ
+                SharpDX.Vector3 pvTarget;
+                if (!RayZoomPlaneIntersectionX3D(ref m_rayMouse, out pvTarget))
+                    return;
+
+                if (m_zoomPanOptions.m_bLimitZoomInsideGraph)
+                {
+                    if (pvTarget.Y < -halfHeight) pvTarget.Y = -halfHeight;
+                    if (halfHeight < pvTarget.Y) pvTarget.Y = halfHeight;
+                    if (pvTarget.Z < -pos) pvTarget.Z = -pos;
+                    if (pos < pvTarget.Z) pvTarget.Z = pos;
+                }
+
+                natxm.X = -halfWidth;
+                natxn.X = halfWidth;
+
+                // Unlike the other planes, this branch puts the larger Y in natxm, so natxm.Y is
+                // never less than natxn.Y.
+                if (natxp.Y < pvTarget.Y)
+                {
+                    natxm.Y = pvTarget.Y;
+                    natxm.Z = pvTarget.Z;
+                    natxn.Y = natxp.Y;
+                    natxn.Z = natxp.Z;
+                }
+                else
+                {
+                    natxm.Y = natxp.Y;
+                    natxm.Z = natxp.Z;
+                    natxn.Y = pvTarget.Y;
+                    natxn.Z = pvTarget.Z;
+                }
+                #endregion zoomYZ
+            }
+            else if (m_deviceButtonActionCurrentMouse == UserInteractiveDeviceButtonAction3D.ZoomX)
+            {
+                SharpDX.Vector3 pvTarget;
+                // A single-axis zoom needs the plane chosen for the drag in natxq. With any other
+                // value, nothing is hit-tested or drawn, and natxl stays None.
+                if (natxq == UserInteractiveDeviceButtonAction3D.ZoomXZ)
+                {
+                    zoomDir = RectangleZoomDirection3D.Y;
+                    #region ZoomX XZ
+                    if (!RayZoomPlaneIntersectionY3D(ref m_rayMouse, out pvTarget))
+                        return;
+                    #endregion ZoomX XZ
+                }
+                else if (natxq == UserInteractiveDeviceButtonAction3D.ZoomXY)
+                {
+                    zoomDir = RectangleZoomDirection3D.Both;
+                    #region ZoomX XY
+                    if (!RayZoomPlaneIntersectionZ3D(ref m_rayMouse, out pvTarget))
+                        return;
+                    #endregion ZoomX XY
+                }
+                else
+                {
+                    return;
+                }
+
+                if (m_zoomPanOptions.m_bLimitZoomInsideGraph)
+                {
+                    if (pvTarget.X < -halfWidth) pvTarget.X = -halfWidth;
+                    if (halfWidth < pvTarget.X) pvTarget.X = halfWidth;
+                }
+                // Only X comes from the hit point. The other two axes are set to the full box, so
+                // the area is a slab across the graph.
+                if (natxp.X < pvTarget.X)
+                {
+                    natxm.X = natxp.X;
+                    natxn.X = pvTarget.X;
+                }
+                else
+                {
+                    natxm.X = pvTarget.X;
+                    natxn.X = natxp.X;
+                }
+                natxm.Y = halfHeight;
+                natxm.Z = -pos;
+                natxn.Y = -halfHeight;
+                natxn.Z = pos;
+            }
+            else if (m_deviceButtonActionCurrentMouse == UserInteractiveDeviceButtonAction3D.ZoomY)
+            {
+                SharpDX.Vector3 pvTarget;
+                if (natxq == UserInteractiveDeviceButtonAction3D.ZoomXY)
+                {
+                    zoomDir = RectangleZoomDirection3D.Both;
+                    #region ZoomY XY
+                    if (!RayZoomPlaneIntersectionZ3D(ref m_rayMouse, out pvTarget))
+                        return;
+                    
+                    #endregion ZoomY XY
+                }
+                else if (natxq == UserInteractiveDeviceButtonAction3D.ZoomYZ)
+                {
+                    zoomDir = RectangleZoomDirection3D.X;
+                    #region ZoomY YZ
+                    if (!RayZoomPlaneIntersectionX3D(ref m_rayMouse, out pvTarget))
+                        return;
+
+                    #endregion ZoomY YZ
+                }
+                else
+                {
+                    return;
+                }
+
+                if (m_zoomPanOptions.m_bLimitZoomInsideGraph)
+                {
+                    if (pvTarget.Y < -halfHeight) pvTarget.Y = -halfHeight;
+                    if (halfHeight < pvTarget.Y) pvTarget.Y = halfHeight;
+                }
+                // Only Y comes from the hit point, and natxm.Y holds the lower value. X and Z span
+                // the full box.
+                if (natxp.Y < pvTarget.Y)
+                {
+                    natxm.Y = natxp.Y;
+                    natxn.Y = pvTarget.Y;
+                }
+                else
+                {
+                    natxm.Y = pvTarget.Y;
+                    natxn.Y = natxp.Y;
+                }
+                natxm.X = -halfWidth;
+                natxm.Z = -pos;
+                natxn.X = halfWidth;
+                natxn.Z = pos;
+            }
+            else if (m_deviceButtonActionCurrentMouse == UserInteractiveDeviceButtonAction3D.ZoomZ)
+            {
+                SharpDX.Vector3 pvTarget;
+                if (natxq == UserInteractiveDeviceButtonAction3D.ZoomXZ)
+                {
+                    zoomDir = RectangleZoomDirection3D.Y;
+                    #region ZoomZ XZ
+                    if (!RayZoomPlaneIntersectionY3D(ref m_rayMouse, out pvTarget))
+                        return;
+
+                    #endregion ZoomZ XZ
+                }
+                else if (natxq == UserInteractiveDeviceButtonAction3D.ZoomYZ)
+                {
+                    zoomDir = RectangleZoomDirection3D.X;
+                    #region ZoomZ YZ
+                    if (!RayZoomPlaneIntersectionX3D(ref m_rayMouse, out pvTarget))
+                        return;
+
+                    #endregion ZoomZ YZ
+                }
+                else
+                {
+                    return;
+                }
+
+                if (m_zoomPanOptions.m_bLimitZoomInsideGraph)
+                {
+                    if (pvTarget.Z < -pos) pvTarget.Z = -pos;
+                    if (pos < pvTarget.Z) pvTarget.Z = pos;
+                }
+                // Only Z comes from the hit point, and natxm.Z holds the nearer-to-back value. X
+                // and Y span the full box.
+                if (natxp.Z < pvTarget.Z)
+                {
+                    natxm.Z = natxp.Z;
+                    natxn.Z = pvTarget.Z;
+                }
+                else
+                {
+                    natxm.Z = pvTarget.Z;
+                    natxn.Z = natxp.Z;
+                }
+                natxm.X = -halfWidth;
+                natxm.Y = -halfHeight;
+                natxn.X = halfWidth;
+                natxn.Y = halfHeight;
+            }
+
+            // An area becomes ZoomOut only for a right-to-left drag with ZoomOut selected. Every
+            // other direction and setting that reaches this point draws a ZoomIn area.
+            if ((x < m_pnMouseDownCoord.X)
+                && m_zoomPanOptions.m_rightToLeftZoomAction == RightToLeftZoomAction3D.ZoomOut)
+            {
+                natxl = ZoomAreaState.ZoomOut;
+            }
+            else
+            {
+                natxl = ZoomAreaState.ZoomIn;
+            }
+
+            //draw zoom area borders
+            
+            if (natxl == ZoomAreaState.ZoomIn)
+            {
+                m_lcIntObj.m_rd.DrawZoomArea(ref natxj, ref natxk, natxl,
+                    m_zoomPanOptions.m_bDrawFrontCrossWhenZoomingOut, natxm, natxn, 
+                    m_zoomPanOptions.m_zoomAreaColor.ToColorRD(), m_zoomPanOptions.m_lineStyleEdgeZoomIn.m_enumPattern,
+                    m_zoomPanOptions.m_lineStyleEdgeZoomIn.m_iPatternScale, 
+                    m_zoomPanOptions.m_lineStyleEdgeZoomIn.m_enumAntiAliasing, 
+                    m_zoomPanOptions.m_lineStyleEdgeZoomIn.m_fWidth, zoomDir);
+            }
+            else
+            {
+                m_lcIntObj.m_rd.DrawZoomArea(ref natxj, ref natxk, natxl,
+                    m_zoomPanOptions.m_bDrawFrontCrossWhenZoomingOut, natxm, natxn,
+                    m_zoomPanOptions.m_zoomAreaColor.ToColorRD(), m_zoomPanOptions.m_lineStyleEdgeZoomOut.m_enumPattern,
+                    m_zoomPanOptions.m_lineStyleEdgeZoomOut.m_iPatternScale,
+                    m_zoomPanOptions.m_lineStyleEdgeZoomOut.m_enumAntiAliasing, 
+                    m_zoomPanOptions.m_lineStyleEdgeZoomOut.m_fWidth, zoomDir);
+            }
+        }
+
+        private bool RayZoomPlaneIntersectionZ3D(ref SharpDX.Ray ray, out SharpDX.Vector3 output)
+        {
+            // The hit plane starts as the back face (z = -depth/2, normal -Z). If the reversed
+            // direction of natxo is more than 90° from that normal, the opposite face is used
+            // instead, so the plane picked always faces the same way as the reversed direction.
+            SharpDX.Plane intersectionPlane = new SharpDX.Plane(new SharpDX.Vector3(0,0, (float)(-m_dimensions.m_dDepth/2)), new SharpDX.Vector3( 0, 0, -1));
+
+            double dOldA = Misc.VectorMath.VectorMath.VectorAngleRadians(-natxo.Direction, intersectionPlane.Normal);
+            if (dOldA > Math.PI / 2)
+            {
+                intersectionPlane = new SharpDX.Plane(new SharpDX.Vector3(0, 0, (float)(m_dimensions.m_dDepth / 2)), new SharpDX.Vector3(0, 0, 1));
+            }
+            // Plane.Intersects returns false when the ray is parallel to the plane or points away
+            // from it. Callers treat false as "no update".
+            return intersectionPlane.Intersects(ref ray, out output);
+        }
+
+        private bool RayZoomPlaneIntersectionY3D(ref SharpDX.Ray ray, out SharpDX.Vector3 output)
+        {
+            // This works the same as the Z test, but starts from the top face (y = +height/2,
+            // normal +Y).
+            SharpDX.Plane intersectionPlane = new SharpDX.Plane(new SharpDX.Vector3(0, (float)(m_dimensions.m_dHeight / 2), 0), new SharpDX.Vector3(0, 1, 0));
+
+            double dOldA = Misc.VectorMath.VectorMath.VectorAngleRadians(-natxo.Direction, intersectionPlane.Normal);
+            if (dOldA > Math.PI / 2)
+            {
+                intersectionPlane = new SharpDX.Plane(new SharpDX.Vector3(0, (float)(-m_dimensions.m_dHeight / 2), 0), new SharpDX.Vector3(0, -1, 0));
+            }
+            return intersectionPlane.Intersects(ref ray, out output);
+        }
+
+        private bool RayZoomPlaneIntersectionX3D(ref SharpDX.Ray ray, out SharpDX.Vector3 output)
+        {
+            // This starts from the left face (x = -width/2, normal -X). The Z part of the point
+            // has no effect on a plane whose normal lies along X.
+            SharpDX.Plane intersectionPlane = new SharpDX.Plane(new SharpDX.Vector3((float)(-m_dimensions.m_dWidth / 2), 0, (float)(-m_dimensions.m_dDepth / 2)), new SharpDX.Vector3(-1, 0, 0));
+
+            double dOldA = Misc.VectorMath.VectorMath.VectorAngleRadians(-natxo.Direction, intersectionPlane.Normal);
+            if (dOldA > Math.PI / 2)
+            {
+                intersectionPlane = new SharpDX.Plane(new SharpDX.Vector3((float)(m_dimensions.m_dWidth / 2), 0, (float)(-m_dimensions.m_dDepth / 2)), new SharpDX.Vector3(1, 0, 0));
+            }
+            return intersectionPlane.Intersects(ref ray, out output);
+        }
+        #endregion
+
+        #region - Fill Updates -
+
+        /// <summary>
+        /// Refreshes cached fill and palette colours on axis titles, annotations, rectangles,
+        /// surfaces and mesh models.
+        /// </summary>
+        internal void GetFrameGraphicStructures()
+        {
+            List<Axis3DBase> axisesToRecalculateGeometry = new List<Axis3DBase>();
+            // Secondary axes may be null, so every entry is null-checked in the loop below.
+            axisesToRecalculateGeometry.Add(m_XAxisPrimary3D);
+            axisesToRecalculateGeometry.Add(m_XAxisSecondary3D);
+            axisesToRecalculateGeometry.Add(m_YAxisPrimary3D);
+            axisesToRecalculateGeometry.Add(m_YAxisSecondary3D);
+            axisesToRecalculateGeometry.Add(m_ZAxisPrimary3D);
+            axisesToRecalculateGeometry.Add(m_ZAxisSecondary3D);
+            
+            foreach (Axis3DBase axis in axisesToRecalculateGeometry)
+            {
+                if (axis != null && axis.m_title != null && axis.m_title.m_fill != null)
+                {
+                    if (axis.m_title.m_fill.m_bitmapFill != null)
+                    {
+                        // A bitmap fill's texture source is refreshed before the fill is reset by
+                        // SetWhite.
+                        axis.m_title.m_fill.m_bitmapFill.SetTextureSourceData();
+                    }
+                    axis.m_title.m_fill.SetWhite();
+                }
+            }
+
+            if (m_listAnnotations != null)
+            {
+                foreach (Annotation3D annotation in m_listAnnotations)
+                {
+                    if (annotation.m_fill != null)
+                    {
+                        if (annotation.m_fill.m_bitmapFill != null)
+                        {
+                            annotation.m_fill.m_bitmapFill.SetTextureSourceData();
+                        }
+                        annotation.m_fill.SetWhite();
+                    }
+                }
+            }
+
+            if (m_listRectangles != null)
+            {
+                foreach (Rectangle3D rectangle3D in m_listRectangles)
+                {
+                    if (rectangle3D.m_rectangleFill != null)
+                    {
+                        rectangle3D.m_rectangleFill.UpdateFillColors();
+                    }
+                }
+            }
+
+            if (m_listSurfaceGridSeries3D != null)
+            {
+                foreach (SurfaceGridSeries3D series in m_listSurfaceGridSeries3D)
+                {
+                    if (series.m_bitmapFill != null) series.m_bitmapFill.SetPaletteColors();
+                }
+            }
+
+            if (m_listSurfaceMeshSeries3D != null)
+            {
+                foreach (SurfaceMeshSeries3D series in m_listSurfaceMeshSeries3D)
+                {
+                    if (series.m_bitmapFill != null) series.m_bitmapFill.SetPaletteColors();
+                }
+            }
+
+            // Mesh model material colours are updated only when mesh model rendering is in use.
+            if (MeshModelHelper.IsUseMeshModelRendering(m_lcIntObj, false) &&
+                m_listMeshModels != null)
+            {
+                foreach (MeshModel meshModel in m_listMeshModels)
+                {
+                    if (meshModel.m_meshModelRS != null)
+                    {
+                        meshModel.m_meshModelRS.m_meshModel.UpdateMaterialColors();
+                    }
+                }
+            }
+        }
+
+        #endregion
+
+        #region - Graphics Draw - 
+
+        internal void DrawGraphic()
+        {
+            // A missing chart object or rendering engine skips the frame quietly. A missing natxx
+            // instead throws, because there is nothing to draw.
+            if (m_lcIntObj == null)
+                return;
+
+
+            if (natxx == null)
+                throw new Exception("Missing LanneRen 3D regular graphics!");
+
+            RenderingEngine.IRenderingEngine rd = m_lcIntObj.m_rd;
+            if (rd == null)
+                return;
+
+            rd.SetClearColor();
+            // Culling is off so that back faces are drawn as well.
+            rd.SetRenderState(RenderStateKey.CullMode, CullingMode.None);
+            rd.SetLighting(m_lighting);
+            rd.SetDepthBufferRenderRS(true);
+            rd.SetRenderState(RenderStateKey.TextureAddressU, TextureAddressMode.Clamp);
+            rd.SetRenderState(RenderStateKey.TextureAddressV, TextureAddressMode.Clamp);
+            // Textures in the scene are filtered linearly, while overlays use point filtering.
+            rd.SetRenderState(RenderStateKey.TextureMinFilter, TextureFilter.Linear);
+            rd.SetRenderState(RenderStateKey.TextureMagFilter, TextureFilter.Linear);
+            rd.SetRenderState(RenderStateKey.OverlayMinFilter, TextureFilter.Point);
+            rd.SetRenderState(RenderStateKey.OverlayMagFilter, TextureFilter.Point);
+            rd.SetRenderState(RenderStateKey.FogEnabled, false);
+            rd.SetRenderState(RenderStateKey.StencilEnabled, false);
+
+            // Transparency is switched on only for natxx.Draw and switched off again afterwards.
+            m_lcIntObj.EnableTransparency(true);
+            natxx.Draw(rd);
+            m_lcIntObj.EnableTransparency(false);
+        }
+        #endregion
+
+        #region - Update Control Methods -
+
+        internal override void ChartLocationResize(int width, int height)
+        {
+            // The base resize runs first, then the dimensions are rebuilt, and only then are the
+            // camera distance, field of view and graphic sizes updated.
+            base.ChartLocationResize(width, height);
+            DrawDimensions();
+
+            UpdateCameraDefaultDistance(false);
+            UpdateCameraFov();
+            DrawGraphicResize();
+            DrawGraphicFrameSize();
+        }
+
+        internal FrameBox FrameBoxGraphic3D
+        {
+            get
+            {
+                return m_frameBoxInt;
+            }
+
+            private set
+            {
+                // An unchanged value returns early, so natxx is not touched needlessly.
+                if (value == m_frameBoxInt)
+                {
+                    // no change
+                    return;
+                }
+                m_frameBoxInt = value;
+                // natxx is kept in step with the cached frame box. Assigning a new value requires
+                // natxx to be non-null.
+                natxx.m_frameBoxGraphic3D = value;
+            }
+        }
+
+        /// <summary>
+        /// Builds a 12-edge wireframe of a box from eight corners, drawn as 1 px tubes in the given
+        /// view back colour.
+        /// </summary>
+        internal RenderingGroup3D UpdateGraphics2DView3D(Graphic3D2DViewPosition position,int intViewBackColor)
+        {
+
+            ColorRD bgColor = ColorRD.FromArgb(intViewBackColor);
+
+            PointFloat3D[] corners = position.Corners;
+            // The array is fixed at eight, so Corners may hold at most eight points. Any missing
+            // corners stay at the origin.
+            SharpDX.Vector3[] cornerVertices = new SharpDX.Vector3[8];
+            for (int i = 0; i < corners.Length; i++)
+            {
+                PointFloat3D corner = corners[i];
+                cornerVertices[i] = new SharpDX.Vector3(corner.X, corner.Y, corner.Z);
+            }
+
+            // Vertices come in pairs, one edge per pair. Corners 0–3 and 4–7 each form a closed
+            // face ring, and the last four pairs join each corner i to i+4.
+            SharpDX.Vector3[] vertices = new SharpDX.Vector3[]
+            {
+                cornerVertices[0], cornerVertices[1],
+                cornerVertices[1], cornerVertices[2],
+                cornerVertices[2], cornerVertices[3],
+                cornerVertices[3], cornerVertices[0],
+                cornerVertices[4], cornerVertices[5],
+                cornerVertices[5], cornerVertices[6],
+                cornerVertices[6], cornerVertices[7],
+                cornerVertices[7], cornerVertices[4],
+                cornerVertices[0], cornerVertices[4],
+                cornerVertices[1], cornerVertices[5],
+                cornerVertices[2], cornerVertices[6],
+                cornerVertices[3], cornerVertices[7]
+            };
+
+            return m_lcIntObj.m_rd.GenerateTubes(vertices, true,
+                1f, EnumGraphic3DSurfaceShape.Custom, EnumLineStyle.StipplePattern1, 1,
+                EnumAntiAliasing.MaximumQuality, bgColor, EnumMeshType.Normal);
+        }
+
+        #endregion
+
+        protected override void SortingDirty()
+        {
+            // Depth sorting of natxx is invalidated before the base marks sorting as dirty.
+            if (natxx != null)
+            {
+                natxx.InvalidateSorting();
+            }
+            base.SortingDirty();
+        }
+
+        #region - ToString -
+        public override string ToString()
+        {
+            return "3D view";
+        }
+        #endregion
+    }
+}

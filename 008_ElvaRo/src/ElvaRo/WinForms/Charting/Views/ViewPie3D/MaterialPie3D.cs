@@ -1,0 +1,185 @@
+using System;
+using System.Drawing;
+using ElvaRo.RenderingDefinitions;
+using System.Runtime.Serialization;
+
+namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
+{
+    /// <summary>
+    /// MaterialPie3D class
+    /// </summary>
+    [Serializable]
+    [System.ComponentModel.TypeConverter(typeof(System.ComponentModel.ExpandableObjectConverter))]
+    [System.ComponentModel.Description("Material for 3D pie objects.")]
+    public class MaterialPie3D : ChartNode
+    {
+        /// <summary>
+        /// Internal memory structure.
+        /// </summary>
+        [NonSerialized]
+        internal ElvaRo.RenderingEngine.RenderingEngineBase.PieMaterialData mt_rcpie3d;
+
+        #region public properties
+
+        // Ambient color
+        private ColorRD m_ambientColor;
+        /// <summary>
+        /// Ambient color.
+        /// </summary>
+        [System.ComponentModel.Description("Ambient color.")]
+        public System.Drawing.Color AmbientColor
+        {
+            // The colour is stored as ColorRD and converted on every read.
+            get { return Conv.ColorConv.ColorRD_to_Color(m_ambientColor); }
+            // The Set helper updates both the field and the render-side copy before listeners are
+            // notified with change flag 0.
+            set { SetAmbientColor(Conv.ColorConv.Color_to_ColorRD(value)); PropertiesChanged(this, this, 0); }
+        }
+
+        // Emissive color
+        private ColorRD m_emissiveColor;
+        /// <summary>
+        /// Emissive color.
+        /// </summary>
+        [System.ComponentModel.Description("Emissive color.")]
+        public System.Drawing.Color EmissiveColor
+        {
+            get { return Conv.ColorConv.ColorRD_to_Color(m_emissiveColor); }
+            set { SetEmissiveColor(Conv.ColorConv.Color_to_ColorRD(value)); PropertiesChanged(this, this, 0); }
+        }
+
+        // Specular color
+        private ColorRD m_specularColor;
+        /// <summary>
+        /// Specular color.
+        /// </summary>
+        [System.ComponentModel.Description("Specular color.")]
+        public System.Drawing.Color SpecularColor
+        {
+            get { return Conv.ColorConv.ColorRD_to_Color(m_specularColor); }
+            set { SetSpecularColor(Conv.ColorConv.Color_to_ColorRD(value)); PropertiesChanged(this, this, 0); }
+        }
+
+        // Specular power
+        private double m_power = 5;
+        /// <summary>
+        /// Specular power.
+        /// </summary>
+        [System.ComponentModel.Description("Specular power.")]
+        public double SpecularPower
+        {
+            get { return m_power; }
+            // The render copy is a float, so precision is lost; for example 5.1 is stored as
+            // 5.0999999.
+            set { m_power = value; mt_rcpie3d.fSpecularPower = (float)m_power; PropertiesChanged(this, this, 0); }
+        }
+
+        #endregion public properties
+
+        /// <summary>
+        /// Constructor
+        /// </summary>
+        public MaterialPie3D(IChartNode owner)
+            : base(owner)
+        {
+            Init_ChartPie3DMaterial();
+        }
+
+        /// <summary>
+        /// Constructor
+        /// </summary>
+        public MaterialPie3D()
+        {
+            Init_ChartPie3DMaterial();
+        }
+
+        /// <summary>
+        /// Dispose
+        /// </summary>
+        protected override void Dispose(bool disposing)
+        {
+            base.Dispose(disposing);
+        }
+
+        /// <summary>
+        /// Initializes class instance.
+        /// </summary>
+        private void Init_ChartPie3DMaterial()
+        {
+            // Diffuse is always white here, because no property of this class changes it.
+            mt_rcpie3d.colorDiffuse = ColorRD.White;
+
+            // Each value is written both to its field and to mt_rcpie3d, so the two copies start
+            // out equal.
+            m_ambientColor = ColorRD.Black;
+            mt_rcpie3d.colorAmbient = m_ambientColor;
+
+            m_emissiveColor = ColorRD.Black;
+            mt_rcpie3d.colorEmissive = m_emissiveColor;
+
+            m_specularColor = ColorRD.LightGray;
+            mt_rcpie3d.colorSpecular = m_specularColor;
+
+            m_power = 5f;
+            mt_rcpie3d.fSpecularPower = (float)m_power;
+        }
+
+        /// <summary>
+        /// Sets ambient color.
+        /// </summary>
+        private void SetAmbientColor(ColorRD colorRD)
+        {
+            // The field and mt_rcpie3d must be updated together, because rendering reads only
+            // mt_rcpie3d.
+            m_ambientColor = colorRD;
+            mt_rcpie3d.colorAmbient = m_ambientColor;
+        }
+
+        /// <summary>
+        /// Sets emissive color.
+        /// </summary>
+        private void SetEmissiveColor(ColorRD colorRD)
+        {
+            m_emissiveColor = colorRD;
+            mt_rcpie3d.colorEmissive = m_emissiveColor;
+        }
+
+        /// <summary>
+        /// Sets specular color.
+        /// </summary>
+        private void SetSpecularColor(ColorRD colorRD)
+        {
+            m_specularColor = colorRD;
+            mt_rcpie3d.colorSpecular = m_specularColor;
+        }
+
+        /// <summary>
+        /// Restores the material defaults after deserialization.
+        /// </summary>
+        [OnDeserialized]
+        private void Init_OnDeserialized(StreamingContext sc)
+        {
+            // Init the diffuse
+            mt_rcpie3d.colorDiffuse = ColorRD.White;
+            // mt_rcpie3d is not serialized, so it is rebuilt here. Every material value, including
+            // any serialized colour or power, is set back to the defaults used in
+            // Init_ChartPie3DMaterial.
+            mt_rcpie3d.colorAmbient = m_ambientColor = ColorRD.Black;
+            mt_rcpie3d.colorEmissive = m_emissiveColor = ColorRD.Black;
+            mt_rcpie3d.colorSpecular = m_specularColor = ColorRD.LightGray;
+            m_power = 5f;
+            mt_rcpie3d.fSpecularPower = (float)m_power;
+        }
+
+        //----------------------------------------------------------------------------
+        /// <summary>
+        /// Converts the object to its string representation.
+        /// </summary>
+        /// <returns>The object's string representation.</returns>
+        //----------------------------------------------------------------------------
+        public override string ToString()
+        {
+            return "";
+        }
+    }
+}

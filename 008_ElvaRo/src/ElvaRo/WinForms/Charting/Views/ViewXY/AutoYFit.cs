@@ -1,0 +1,1080 @@
+using System;
+using System.ComponentModel;
+using System.Windows.Forms;
+using System.Drawing;
+using System.Drawing.Design;
+using System.ComponentModel.Design;
+using System.Xml.Serialization;
+using System.Runtime.Serialization;
+using System.Collections.Generic;
+using ElvaRo.WinForms.Charting;
+using ElvaRo.WinForms.Charting.Views.ViewXY;
+using ElvaRo.Rendering3D;
+using ElvaRo.WinForms.Charting.SeriesXY;
+
+namespace ElvaRo.WinForms.Charting.Views.ViewXY
+{
+#region Math
+
+#region AutoYFit
+
+/// <summary>
+/// Auto Y scale fit options class.
+/// </summary>
+[Description("Auto Y scale fit options class.")]
+[Serializable]
+[TypeConverter(typeof(ExpandableObjectConverter))]
+public class AutoYFit: ChartNode
+{
+	public AutoYFit()
+	{
+		f_Init();
+	}
+	/// <summary>
+	/// Constructor.
+	/// </summary>
+	[Description("Constructor.")]
+	public AutoYFit( IChartNode owner ): base( owner )
+	{
+		f_Init();
+	}
+	/// <summary>
+	/// The null check keeps a second timer from being created if this runs again.
+	/// </summary>
+	private void f_Init()
+	{
+		if (a_pTimerAutoYFit == null)
+		{
+			a_pTimerAutoYFit = new Timer();
+			a_pTimerAutoYFit.Tick += new EventHandler( f_TimerAutoYFit );
+		}
+	}
+	
+	/// <summary>
+	/// Stops and unhooks the timer before disposing it, so no tick fires into a disposed node. The
+	/// timer reference and the enabled flag are cleared even when not disposing.
+	/// </summary>
+	protected override void Dispose( bool disposing )
+	{
+		if (disposing)
+		{
+			if (a_pTimerAutoYFit != null)
+			{
+				a_pTimerAutoYFit.Stop();
+				a_pTimerAutoYFit.Tick -= new EventHandler( f_TimerAutoYFit );
+				a_pTimerAutoYFit.Dispose();
+			}
+		}
+		m_bEnabled = false;
+		a_pTimerAutoYFit = null;
+		base.Dispose ( disposing );
+	}
+
+	/// <summary>
+	/// Each tick only raises an AutoYFit change notification; the fitting itself happens in whoever
+	/// handles that change.
+	/// </summary>
+	private void f_TimerAutoYFit( object sender, EventArgs e )
+	{
+		NotifyChanges( this, this, StdChanges.AutoYFit, "" );
+	}
+
+	/// <summary>
+	/// Timer is not serialized, so a new one is created and wired after deserialization. Its
+	/// interval and running state are not restored here, so setting Enabled again restarts it.
+	/// </summary>
+	[System.Runtime.Serialization.OnDeserialized()]
+	private void f_RecoverTransientStateAutoYFit(System.Runtime.Serialization.StreamingContext sc)
+	{
+		a_pTimerAutoYFit = new Timer();
+		a_pTimerAutoYFit.Tick += new EventHandler( f_TimerAutoYFit );
+	}
+
+	internal bool		m_bEnabled = false;
+				internal bool		m_bTargetAllYAxes = true;
+				internal double		m_dMarginPercent = 5.0;
+				internal uint		m_uiUpdateIntervalMs = 100;
+				internal bool		m_bThorough = true;
+	[NonSerialized()]
+	internal Timer		a_pTimerAutoYFit = null;
+	public override string ToString()
+	{
+		return "";
+	}
+	
+
+	/// <summary>
+	/// Is automatic Y fitting enabled.
+	/// </summary>
+	[Description("Is automatic Y fitting enabled.")]
+	public bool Enabled
+	{
+		get
+		{
+			return m_bEnabled;
+		}
+		set
+		{
+			m_bEnabled = value;
+			// The interval is reapplied on every enable and disable. The cast from uint wraps to a
+			// negative int above int.MaxValue, and a zero interval is rejected by the WinForms
+			// timer.
+			a_pTimerAutoYFit.Interval = (int)m_uiUpdateIntervalMs;
+			if (m_bEnabled)
+			{
+				a_pTimerAutoYFit.Start();
+			}
+			else
+			{
+				a_pTimerAutoYFit.Stop();
+			}
+		}
+	}
+	/// <summary>
+	/// If this is set, auto Y fit is done for all Y axes. If this is not set, auto Y fit targets only Y axes having AllowAutoYFit true.
+	/// </summary>
+	[Description("If this is set, auto Y fit is done for all Y axes. If this is not set, auto Y fit targets only Y axes having AllowAutoYFit true.")]
+	public bool TargetAllYAxes
+	{
+		get
+		{
+			return m_bTargetAllYAxes;
+		}
+		set
+		{
+			m_bTargetAllYAxes = value;
+		}
+	}
+	/// <summary>
+	/// Margin in percents of min...max range.
+	/// </summary>
+	[Description("Margin in percents of min...max range.")]
+	public double MarginPercents
+	{
+		get
+		{
+			return m_dMarginPercent;
+		}
+		set
+		{
+			// Margin is clamped to 0..50 percent of the min..max range.
+			if (value < 0)
+			{
+				value = 0;
+			}
+			if (value > 50)
+			{
+				value = 50;
+			}
+			m_dMarginPercent = value;
+		}
+	}
+	/// <summary>
+	/// Auto Y scale update interval in milliseconds.
+	/// </summary>
+	[Description("Auto Y scale update interval in milliseconds.")]
+	public uint UpdateInterval
+	{
+		get
+		{
+			return m_uiUpdateIntervalMs;
+		}
+		set
+		{
+			m_uiUpdateIntervalMs = value;
+			// Changing the interval takes effect on a running timer right away.
+			a_pTimerAutoYFit.Interval = (int)m_uiUpdateIntervalMs;
+		}
+	}
+	/// <summary>
+	/// By using thorough detect method, all series point in visible X range are searched.
+	/// </summary>
+	[Description("By using thorough detect method, all series point in visible X range are searched.")]
+	public bool Thorough
+	{
+		get
+		{
+			return m_bThorough;
+		}
+		set
+		{
+			m_bThorough = value;
+		}
+	}
+}
+
+#endregion
+
+#region AxisLayout
+
+/// <summary>
+/// Axis layout.
+/// </summary>
+[Description("Axis layout.")]
+[Serializable]
+[TypeConverter(typeof(ExpandableObjectConverter))]
+public class AxisLayout: ChartNode, IChartNodeInt, IChartNode
+{
+	public AxisLayout()
+	{
+		a_Init();
+	}
+	public AxisLayout( ViewXY owner ):base( owner )
+	{
+		a_Init();
+	}
+
+	/// <summary>
+	/// The list always starts with one segment, so segmented layout has something to lay out by
+	/// default.
+	/// </summary>
+	private void a_Init()
+	{
+		m_listYAxisSegments.Add( new YAxisSegment( this ) );
+	}
+
+	protected override void Dispose( bool disposing )
+	{
+		if( disposing )
+		{
+			if (m_listYAxisSegments != null)
+			{
+				m_listYAxisSegments.DisposeAllAndClear<YAxisSegment>();
+			}
+		}
+		base.Dispose ( disposing );
+	}
+
+	public override string ToString()
+	{
+		return "";
+	}
+
+	[System.Runtime.Serialization.OnDeserialized()]
+	private void FamilyIndependentDeserializationInit( System.Runtime.Serialization.StreamingContext context )
+	{
+		a_rectPrev = new RenderingDefinitions.RectangleRD();
+		a_rectPrevLayout = new RenderingDefinitions.RectangleRD();
+	}
+
+	/// <summary>
+	/// Records the paddings only when the value really changes and the chart is online. Turning it
+	/// on copies the current padding into the view's padding fields; turning it off zeroes them.
+	/// The flag is stored even when the chart is offline.
+	/// </summary>
+	private void SetAutoAdjustMarginsAndPaddings( bool value )
+	{
+		if( ChartTools.IsOnline( Chart, false ) )
+		{ // This removes the current margins plus paddings.
+			if( m_bAutoAdjustMargins != value )
+			{
+				Chart.LicenseOk( false );
+				if( value )
+				{
+					Chart.m_viewXY.m_iPaddingLeft = Chart.m_viewXY.m_Padding.Left; // Less paddings.
+					Chart.m_viewXY.m_iPaddingRight = Chart.m_viewXY.m_Padding.Right; // Less paddings.
+					Chart.m_viewXY.m_iPaddingTop = Chart.m_viewXY.m_Padding.Top; // Less paddings.
+					Chart.m_viewXY.m_iPaddingBottom = Chart.m_viewXY.m_Padding.Bottom; // Less paddings.
+				}
+				else
+				{
+					Chart.m_viewXY.m_iPaddingLeft = 0; // More paddings - reset.
+					Chart.m_viewXY.m_iPaddingRight = 0; // More paddings - reset.
+					Chart.m_viewXY.m_iPaddingTop = 0; // More paddings - reset.
+					Chart.m_viewXY.m_iPaddingBottom = 0; // More paddings - reset.
+				}
+			}
+		}
+		m_bAutoAdjustMargins = value;
+	}
+
+#region Members
+
+	internal			bool						m_bXAxisTitleAutoplacement = true;
+	internal			bool						m_bYAxisTitleAutoplacement = true;
+	internal			bool						m_bAutoAdjustMargins = true;
+	internal			double						m_dAutoAdjustAxisGap = 5.0;
+	internal			YAxisAutoPlacement			m_YAxisAutoPlacement = YAxisAutoPlacement.AllLeft;
+	internal			XAxisAutoPlacement			m_XAxisAutoPlacement = XAxisAutoPlacement.AllBottom;
+	internal			YAxesLayout					m_YAxesLayout = YAxesLayout.Layered;
+	internal			int							m_iSegmentsGap = 20;
+	internal			bool						m_bAutoShrinkSegmentsGap = true;
+	internal			int							m_iYGridAxisIndex;
+	internal			int							m_iXGridAxisIndex;
+	internal			XYAxisGridStrips			m_axisGridStrips = null;
+	internal			GridVisibilityOrder			m_gridVisibilityOrder;
+	[NonSerialized]		internal bool				m_bSegmentsYAxesAdjusted = true;
+	internal			YAxisSegmentList			m_listYAxisSegments = new YAxisSegmentList();
+	[NonSerialized]		internal RenderingDefinitions.RectangleRD	a_rectPrev;
+	[NonSerialized]		internal RenderingDefinitions.RectangleRD	a_rectPrevLayout;
+
+#endregion
+
+#region Methods
+
+	/// <summary>
+	/// Segmented layout is usable only when it is selected and at least one segment exists.
+	/// </summary>
+	internal bool SegmentedYAxesOk()
+	{
+		return (m_YAxesLayout == YAxesLayout.Segmented) && (m_listYAxisSegments != null) && (m_listYAxisSegments.Count > 0);
+	}
+
+	/// <summary>
+	/// Returns true is layout has changed (Y axis visibility, Chart.PlotArea).
+	/// </summary>
+	internal bool f_SegmentedYAxesLayout( ViewXY v )
+	{
+		if (v == null)
+		{
+			return false;
+		}
+		if (Chart == null)
+		{
+			Init( v );
+		}
+		if ( Chart == null )
+		{
+			return false;
+		}
+		// The last segment is handled apart from the loop below, so the loop runs only to
+		// iMaxIdx-1.
+		int iMaxIdx = m_listYAxisSegments.Count - 1;
+		if (iMaxIdx < 0)
+		{
+			return false;
+		}
+		// Calculate sum of all segment heights.
+		double dSumSegmentHeights = 0;
+		int iSegmentDenominatorSum = 0;
+		for (int t = 0; t <= iMaxIdx; t++)
+		{
+			double d = m_listYAxisSegments[t].m_dHeight;
+			dSumSegmentHeights += d;
+			if (d > 0)
+			{
+				iSegmentDenominatorSum ++;
+			}
+		}
+		// Calculate amount of pixel remaining for segments - a free area.
+		double iPlotAreaHeightForSegments = Chart.a_iMaxY - v.m_iMarginTop - v.m_iMarginBottom - (iSegmentDenominatorSum - 1) * m_iSegmentsGap;
+		// Omit extra axis parts (AutoSizeMargins).
+		if ((v.m_bAutoSizeMargins) && (Chart.a_autoSizeMargins.m_aAutoSize != null))
+		{
+			for (int i = 0; i <= iMaxIdx; i++)
+			{
+				iPlotAreaHeightForSegments -= Chart.a_autoSizeMargins.m_aAutoSize[ i ];
+				iPlotAreaHeightForSegments -= Chart.a_autoSizeMargins.m_aAutoSize2[ i ];
+			}
+		}
+		// special cases
+		int iGapForRecalculate = m_iSegmentsGap;
+		// Free height at or below the last index means fewer pixels than segment boundaries, so
+		// the gaps are dropped and the full height between the view margins is used again. The
+		// auto-size deductions are not made again in this case.
+		if (iPlotAreaHeightForSegments <= iMaxIdx)
+		{ // Too much segment gaps for the free pixel amount.
+			iGapForRecalculate = 0;
+			iPlotAreaHeightForSegments = Chart.a_iMaxY - v.m_iMarginTop - v.m_iMarginBottom;
+			Chart.f_AddMessage( MessageSeverity.Information, MessageType.InvalidPropertySetting, this, language.LOCCHART_MSG_TOOMUCH_YAXES_GAP, null, false, null );
+		}
+		// Init.
+		int y = v.m_iMarginTop;
+		bool bAnyChanges = false;
+		float fRoundingError = 0f;
+		for (int t = 0; t < iMaxIdx; t++)
+		{
+			// Segment position top margin.
+			if ((v.m_bAutoSizeMargins) && (Chart.a_autoSizeMargins.m_aAutoSize != null))
+			{ // AutoSizeMargins.
+				y += (int)Chart.a_autoSizeMargins.m_aAutoSize[ t ];
+			}
+			bAnyChanges |= (m_listYAxisSegments[ t ].t_iSegmentTop != y);
+			m_listYAxisSegments[ t ].t_iSegmentTop = y;
+			// Segment height.
+			// Fix rounding errors!
+			float fHeight = (float)((m_listYAxisSegments[ t ].m_dHeight / dSumSegmentHeights) * iPlotAreaHeightForSegments);
+			int height = (int)fHeight;
+			fRoundingError += fHeight - height;
+			if (1 <= fRoundingError)
+			{
+				fRoundingError -= 1;
+				height ++;
+			}
+			bAnyChanges |= (m_listYAxisSegments[ t ].t_iSegmentHeight != height);
+			m_listYAxisSegments[ t ].t_iSegmentHeight = height;
+			// Add height and gap
+			if (0 < m_listYAxisSegments[ t ].t_iSegmentHeight)
+			{
+				y += m_listYAxisSegments[ t ].t_iSegmentHeight;
+				y += iGapForRecalculate;
+			}
+			// Segment position bottom margin.
+			if ((v.m_bAutoSizeMargins) && (Chart.a_autoSizeMargins.m_aAutoSize2 != null))
+			{ // AutoSizeMargins.
+				y += (int)Chart.a_autoSizeMargins.m_aAutoSize2[ t ];
+			}
+		}
+		// Last segment.
+		// Position.
+		if ((v.m_bAutoSizeMargins) && (Chart.a_autoSizeMargins.m_aAutoSize != null))
+		{
+			y += (int)Chart.a_autoSizeMargins.m_aAutoSize[ iMaxIdx ];
+		}
+		bAnyChanges |= (m_listYAxisSegments[ iMaxIdx ].t_iSegmentTop != y);
+		m_listYAxisSegments[ iMaxIdx ].t_iSegmentTop = y;
+		// Size.
+		int height2 = m_listYAxisSegments[ iMaxIdx ].Height > 0 ? Chart.a_iMaxY - v.m_iMarginBottom - y : 0;
+		if ((v.m_bAutoSizeMargins) && (Chart.a_autoSizeMargins.m_aAutoSize2 != null))
+		{
+			height2 -= (int)Chart.a_autoSizeMargins.m_aAutoSize2[ iMaxIdx ];
+		}
+		bAnyChanges |= (m_listYAxisSegments[ iMaxIdx ].t_iSegmentHeight != height2);
+		m_listYAxisSegments[ iMaxIdx ].t_iSegmentHeight = height2;
+		if (m_listYAxisSegments[ iMaxIdx ].t_iSegmentHeight < 0)
+		{
+			m_listYAxisSegments[ iMaxIdx ].t_iSegmentHeight = 0;
+		}
+		// Done.
+		return bAnyChanges;
+	}
+
+	/// <summary>
+	/// Initializes the base node first, then each segment with this layout as owner. Null entries
+	/// are skipped.
+	/// </summary>
+	internal override bool Init( IChartNodeInt param )
+	{
+		bool bAnyChanges = base.Init( param );
+		if (m_listYAxisSegments != null)
+		{
+			foreach( YAxisSegment axisSegment in m_listYAxisSegments )
+			{
+				if (axisSegment != null)
+				{
+					bAnyChanges |= axisSegment.Init( this );
+				}
+			}
+		}
+		return bAnyChanges;
+	}
+
+#endregion
+
+#region Properties
+
+/// <summary>
+/// Place X-axis title automatically. If enabled overwrites X-axis' Title and Units two properties: VerticalAlign and DistanceToAxis.
+/// </summary>
+[Description("Place X-axis title automatically. If enabled overwrites X-axis' Title and Units two properties: VerticalAlign and DistanceToAxis.")]
+public bool XAxisTitleAutoPlacement
+{
+    get { return m_bXAxisTitleAutoplacement; }
+    set 
+	{ 
+		m_bXAxisTitleAutoplacement = value;
+		NotifyChanges( this, this, StdChanges.Structural, "" );
+	}
+}
+
+/// <summary>
+/// Place Y-axis title automatically. If enabled overwrites Y-axis' Title and Units two properties: HorizontalAlign and DistanceToAxis.
+/// </summary>
+[Description("Place Y-axis title automatically. If enabled overwrites Y-axis' Title and Units two properties: HorizontalAlign and DistanceToAxis.")]
+public bool YAxisTitleAutoPlacement
+{
+    get { return m_bYAxisTitleAutoplacement; }
+    set 
+	{ 
+		m_bYAxisTitleAutoplacement = value;
+		NotifyChanges( this, this, StdChanges.Structural, "" );
+	}
+}
+
+/// <summary>
+/// Calculate margins automatically.
+/// </summary>
+[Description("Calculate margins automatically.")]
+public bool AutoAdjustMargins
+{
+    get { return m_bAutoAdjustMargins; }
+    set
+    {
+		SetAutoAdjustMarginsAndPaddings( value );
+		NotifyChanges( this, this, StdChanges.Structural, "" );
+    }
+}
+
+/// <summary>
+/// Add/remove extra axis gap between XAxes [PX], if XAxisAutoPlacement is not 'Off'.
+/// </summary>
+[Description("Add/remove extra axis gap between XAxes [PX], if XAxisAutoPlacement is not 'Off'.")]
+public double AutoAdjustAxisGap
+{
+    get { return m_dAutoAdjustAxisGap; }
+    set
+    {
+		m_dAutoAdjustAxisGap = value;
+		NotifyChanges( this, this, StdChanges.Structural, "" );
+    }
+}
+
+/// <summary>
+/// Y-axes auto placement.
+/// </summary>
+[Description("Y-axes auto placement.")]
+public YAxisAutoPlacement YAxisAutoPlacement
+{
+	get
+	{
+		return m_YAxisAutoPlacement;
+	}
+	set
+	{
+		m_YAxisAutoPlacement = value;
+		NotifyChanges( this, this, StdChanges.Structural, "" );
+	}
+}
+/// <summary>
+/// X-axes auto placement.
+/// </summary>
+[Description("X-axes auto placement.")]
+public XAxisAutoPlacement XAxisAutoPlacement
+{
+	get
+	{
+		return m_XAxisAutoPlacement;
+	}
+	set
+	{
+		m_XAxisAutoPlacement = value;
+		NotifyChanges( this, this, StdChanges.Structural, "" );
+	}
+}
+/// <summary>
+/// Y-Axes layout.
+/// </summary>
+[Description("Y-Axes layout.")]
+public YAxesLayout YAxesLayout
+{
+	get
+	{
+		return m_YAxesLayout;
+	}
+	set
+	{
+		m_YAxesLayout = value;
+		// Stacked and segmented layouts need a free aspect ratio. With any other zoom aspect mode,
+		// a warning is logged and the layout falls back to Layered without notifying changes.
+		if ((m_YAxesLayout == YAxesLayout.Stacked) || (m_YAxesLayout == YAxesLayout.Segmented))
+		{
+			if (ChartTools.IsOnline( Chart, false ) && (Chart.m_viewXY != null))
+			{
+				if (Chart.m_viewXY.m_zoomPanOptions != null && Chart.m_viewXY.m_zoomPanOptions.m_aspectRatio != null && Chart.m_viewXY.m_zoomPanOptions.m_aspectRatio.m_aspectRatio != RectangleAspectRatioMode.Free)
+				{
+					Chart.f_AddMessage( MessageSeverity.Warning, MessageType.InvalidPropertySetting, this, language.LOCCHART_MSG_AXISLAYOUT_NEED_FREE_ASPECT_RATIO + Chart.m_viewXY.m_zoomPanOptions.m_aspectRatio.m_aspectRatio.ToString() + language.LOCCHART_MSG_AXISLAYOUT_NEED_FREE_ASPECT_RATIO2, "", false, null );
+					m_YAxesLayout = YAxesLayout.Layered;
+					return;
+				}
+			}
+		}
+		if ((ChartTools.IsOnline( Chart, false )) && (Chart.m_viewXY != null))
+		{
+			Chart.m_viewXY.f_SetStackBarMaxSize();
+			Chart.m_viewXY.AdjustXAxisScroll( false );
+		}
+		NotifyChanges( this, this, StdChanges.Version, "" );
+	}
+}
+/// <summary>
+/// Vertical gap between graph segments, when stacked or segmented view is used.
+/// </summary>
+[Description("Vertical gap between graph segments, when stacked or segmented view is used.")]
+public int SegmentsGap
+{
+	get
+	{
+		return m_iSegmentsGap;
+	}
+	set
+	{
+		m_iSegmentsGap = value;
+		// The gap is clamped to 0..200 pixels.
+		if (m_iSegmentsGap < 0)
+		{
+			m_iSegmentsGap = 0;
+		}
+		else if (m_iSegmentsGap > 200)
+		{
+			m_iSegmentsGap = 200;
+		}
+		if ((ChartTools.IsOnline( Chart, false )) && (Chart.m_viewXY != null))
+		{
+			Chart.m_viewXY.AdjustXAxisScroll( false );
+			Chart.m_viewXY.f_SetStackBarMaxSize();
+		}
+		NotifyChanges( this, this, StdChanges.Version, "" );
+	}
+}
+/// <summary>
+/// Automatically shrink segments gap so that all segments can fit in graph.
+/// </summary>
+[Description("Automatically shrink segments gap so that all segments can fit in graph.")]
+[Obsolete("This property is read-only and will be removed on next release. Currently all Segments are fitted in graph making this useless property.")]
+public bool AutoShrinkSegmentsGap
+{
+	get
+	{
+		return m_bAutoShrinkSegmentsGap;
+	}
+}
+
+/// <summary>
+/// Grid visibility order. Note each axis has individual controls for major and minor grid visibility, color, line style etc. 
+/// </summary>
+[Description("Grid visibility order. Note each axis has individual controls for major and minor grid visibility, color, line style etc. ")]
+public GridVisibilityOrder GridVisibilityOrder
+{
+	get
+	{
+		return m_gridVisibilityOrder;
+	}
+	set
+	{
+		m_gridVisibilityOrder = value;
+		NotifyChanges( this, this, StdChanges.Version, "" );
+	}
+}
+
+/// <summary>
+/// Y-grid strip fill axis index.
+/// </summary>
+[Description("Y-grid strip fill axis index.")]
+public int YGridStripAxisIndexLayered
+{
+	get
+	{
+		return m_iYGridAxisIndex;
+	}
+	set
+	{
+		m_iYGridAxisIndex = value;
+		if( ChartTools.IsOnline( Chart, false ) && (Chart.m_viewXY != null))
+		{
+			Chart.m_viewXY.f_SetStackBarMaxSize();
+		}
+		NotifyChanges( this, this, StdChanges.Version, "" );
+	}
+}
+
+/// <summary>
+/// X-grid strip fill axis index.
+/// </summary>
+[Description("X-grid strip fill axis index.")]
+public int XGridStripAxisIndex
+{
+	get
+	{
+		return m_iXGridAxisIndex;
+	}
+	set
+	{
+		m_iXGridAxisIndex = value;
+		if( ChartTools.IsOnline( Chart, false ) && (Chart.m_viewXY != null))
+		{
+			Chart.m_viewXY.f_SetStackBarMaxSize();
+		}
+		NotifyChanges( this, this, StdChanges.Version, "" );
+	}
+}
+/// <summary>
+/// Axis grid strips.
+/// </summary>
+[Description("Axis grid strips.")]
+public XYAxisGridStrips AxisGridStrips
+{
+	get
+	{
+		return m_axisGridStrips;
+	}
+	set
+	{
+		m_axisGridStrips = value;
+		if( ChartTools.IsOnline( Chart, false ) && (Chart.m_viewXY != null))
+		{
+			Chart.m_viewXY.f_SetStackBarMaxSize();
+		}
+		NotifyChanges( this, this, StdChanges.Version, "" );
+	}
+}
+
+public YAxisSegmentList			Segments
+{
+	get
+	{
+		return m_listYAxisSegments;
+	}
+	set
+	{
+		m_listYAxisSegments = value;
+		NotifyChanges( this, this, StdChanges.Version, "" );
+	}
+}
+
+#endregion Properties
+}
+
+#endregion
+
+#region BarViewOptions
+
+/// <summary>
+/// Bar view options.
+/// </summary>
+[Description("Bar view options.")]
+[Serializable]
+[TypeConverter( typeof( System.ComponentModel.ExpandableObjectConverter ) )]
+public class BarViewOptions: ChartNode
+{
+	public BarViewOptions()
+	{
+	}
+	public BarViewOptions( IChartNode owner ): base( owner )
+	{
+	}
+	protected override void Dispose( bool disposing )
+	{
+		base.Dispose ( disposing );
+	}
+	public override string ToString()
+	{
+		return "";
+	}
+	
+	internal					BarsGrouping	m_enumGrouping;
+	internal					BarsStacking	m_enumStacking;
+	internal					double			m_dStackSum = 100.0;
+	internal					int				m_iBarSpacing;
+	internal					bool			m_bBaseLevelKeepAxisAtMinimum;
+
+#region Properties
+
+	/// <summary>
+	/// Orientation of the bars.
+	/// </summary>
+	[Description("Orientation of the bars.")]
+	public BarsOrientation Orientation
+	{
+		get
+		{
+			return m_orientation;
+		}
+		set
+		{
+			m_orientation = value;
+			NotifyChanges( this, this, StdChanges.Version, "" );
+		}
+	}
+	internal BarsOrientation m_orientation = BarsOrientation.Vertical;
+
+	/// <summary>
+	/// Grouping of the bars.
+	/// </summary>
+	[Description("Grouping of the bars.")]
+	public BarsGrouping Grouping
+	{
+		get
+		{
+			return m_enumGrouping;
+		}
+		set
+		{
+			m_enumGrouping = value;
+			NotifyChanges( this, this, StdChanges.Version, "" );
+		}
+	}
+	/// <summary>
+	/// Stacking of bars of different series, that have same index or X value.
+	/// </summary>
+	[Description("Stacking of bars of different series, that have same index or X value.")]
+	public BarsStacking Stacking
+	{
+		get
+		{
+			return m_enumStacking;
+		}
+		set
+		{
+			m_enumStacking = value;
+			NotifyChanges( this, this, StdChanges.Version, "" );
+		}
+	}
+	/// <summary>
+	/// Stack sum.
+	/// </summary>
+	[Description("Stack sum.")]
+	public double StackSum
+	{
+		get
+		{
+			return m_dStackSum;
+		}
+		set
+		{
+			// Negative stack sums are stored as zero.
+			if (value < 0)
+			{
+				value = 0;
+			}
+			m_dStackSum = value;
+			NotifyChanges( this, this, StdChanges.Version, "" );
+		}
+	}
+
+	/// <summary>
+	/// Space between bars in same group, in pixels.
+	/// </summary>
+	[Description("Space between bars in same group, in pixels.")]
+	public int BarSpacing
+	{
+		get
+		{
+			return m_iBarSpacing;
+		}
+		set
+		{
+			m_iBarSpacing = value;
+			NotifyChanges( this, this, StdChanges.Version, "" );
+		}
+	}
+
+	/// <summary>
+	/// Keep base level in axis minimum.
+	/// </summary>
+	[Description("Keep base level in axis minimum.")]
+	public bool KeepBaseLevelAtAxisMinimum
+	{
+		get
+		{
+			return m_bBaseLevelKeepAxisAtMinimum;
+		}
+		set
+		{
+			m_bBaseLevelKeepAxisAtMinimum = value;
+			NotifyChanges( this, this, StdChanges.Version, "" );
+		}
+	}
+
+	/// <summary>
+	/// Distance from bar edge to graph edge in pixels.
+	/// </summary>
+	[Description("Distance from bar edge to graph edge in pixels.")]
+	public int IndexGroupingFitSideMargins
+	{
+		get
+		{
+			return m_iIndexGroupFitSideMargins;
+		}
+		set
+		{
+			m_iIndexGroupFitSideMargins = value;
+			NotifyChanges( this, this, StdChanges.Version, "" );
+		}
+	}
+	internal int m_iIndexGroupFitSideMargins = 10;
+	/// <summary>
+	/// Distance from bar group to bar group in pixels.
+	/// </summary>
+	[Description("Distance from bar group to bar group in pixels.")]
+	public int IndexGroupingFitGroupDistance
+	{
+		get
+		{
+			return m_iIndexGroupingFitGroupDistance;
+		}
+		set
+		{
+			m_iIndexGroupingFitGroupDistance = value;
+			NotifyChanges( this, this, StdChanges.Version, "" );
+		}
+	}
+	internal int m_iIndexGroupingFitGroupDistance = 10;
+#endregion
+}
+
+#endregion
+
+#region ErrorBarSettings
+
+/// <summary>
+/// Error bar settings.
+/// </summary>
+[Description("Error bar settings.")]
+[Serializable]
+[TypeConverter( typeof( System.ComponentModel.ExpandableObjectConverter ) )]
+public class ErrorBarSettings: ChartNode
+{
+	public ErrorBarSettings():this( null )
+	{
+	}
+	public ErrorBarSettings( IChartNode owner ): base( owner )
+	{
+		// The UI colors are derived from the render colors set by the field initializers.
+		// Deserialization goes the other way and rebuilds the non-serialized render colors from
+		// the stored UI colors.
+		m_colorXUI = ChartTools.ColorRDtoColor( a_clrXErrorBarColor );
+		m_colorYUI = ChartTools.ColorRDtoColor( a_clrYErrorBarColor );
+	}
+	protected override void Dispose( bool disposing )
+	{
+		base.Dispose ( disposing );
+	}
+	[System.Runtime.Serialization.OnDeserialized()]
+	private void FamilyIndependentDeserializationInit( System.Runtime.Serialization.StreamingContext context )
+	{
+		a_clrXErrorBarColor = ChartTools.ColorToColorRD( m_colorXUI );
+		a_clrYErrorBarColor = ChartTools.ColorToColorRD( m_colorYUI );
+	}
+
+
+	internal	int				m_iXThickness = 2;
+	internal	int				m_iYThickness = 2;
+	internal	int				m_iEndLength = 10;
+	internal	bool			m_bShowXError;
+	internal	bool			m_bShowYError;
+	[NonSerialized]
+	internal	RenderingDefinitions.ColorRD		a_clrXErrorBarColor = ChartTools.ColorToColorRD( DefaultColors.ErrorBars );
+	[NonSerialized]
+	internal	RenderingDefinitions.ColorRD		a_clrYErrorBarColor = ChartTools.ColorToColorRD( DefaultColors.ErrorBars );
+	internal	System.Drawing.Color	m_colorXUI; // UI
+	internal	System.Drawing.Color	m_colorYUI; // UI
+
+	public override string ToString()
+	{
+		return "";
+	}
+
+#region Properties
+
+	/// <summary>
+	/// Show X error.
+	/// </summary>
+	[Description("Show X error.")]
+	public bool ShowXError
+	{
+		get
+		{
+			return m_bShowXError;
+		}
+		set
+		{
+			m_bShowXError = value;
+			NotifyChanges( this, this, StdChanges.Version, "" );
+		}
+	}
+	/// <summary>
+	/// Show Y error.
+	/// </summary>
+	[Description("Show Y error.")]
+	public bool ShowYError
+	{
+		get
+		{
+			return m_bShowYError;
+		}
+		set
+		{
+			m_bShowYError = value;
+			NotifyChanges( this, this, StdChanges.Version, "" );
+		}
+	}
+	/// <summary>
+	/// X color
+	/// </summary>
+	[Description("X color")]
+	public System.Drawing.Color XColor
+	{
+		get
+		{
+			return m_colorXUI;
+		}
+		set
+		{
+			ChartTools.CalcColor( ref m_colorXUI, value, ref a_clrXErrorBarColor );
+			NotifyChanges( this, this, StdChanges.Version, "" );
+		}
+	}
+	/// <summary>
+	/// Y color
+	/// </summary>
+	[Description("Y color")]
+	public System.Drawing.Color YColor
+	{
+		get
+		{
+			// Read back from the render color rather than the stored UI color, unlike XColor.
+			return ChartTools.ColorRDtoColor( a_clrYErrorBarColor );
+		}
+		set
+		{
+			ChartTools.CalcColor( ref m_colorYUI, value, ref a_clrYErrorBarColor );
+			NotifyChanges( this, this, StdChanges.Version, "" );
+		}
+	}
+	/// <summary>
+	/// X thickness
+	/// </summary>
+	[Description("X thickness")]
+	public int XThickness
+	{
+		get
+		{
+			return m_iXThickness;
+		}
+		set
+		{
+			// Thickness below 1 is raised to 1.
+			m_iXThickness = 1 < value ? value : 1;
+			NotifyChanges( this, this, StdChanges.Version, "" );
+		}
+	}
+	/// <summary>
+	/// Y thickness
+	/// </summary>
+	[Description("Y thickness")]
+	public int YThickness
+	{
+		get
+		{
+			return m_iYThickness;
+		}
+		set
+		{
+			m_iYThickness = 1 < value ? value : 1;
+			NotifyChanges( this, this, StdChanges.Version, "" );
+		}
+	}
+	/// <summary>
+	/// End length
+	/// </summary>
+	[Description("End length")]
+	public int EndLength
+	{
+		get
+		{
+			return m_iEndLength;
+		}
+		set
+		{
+			// End length below 1 is raised to 1.
+			m_iEndLength = 1 < value ? value : 1;
+			NotifyChanges( this, this, StdChanges.Version, "" );
+		}
+	}
+#endregion
+}
+
+#endregion
+
+#endregion
+}

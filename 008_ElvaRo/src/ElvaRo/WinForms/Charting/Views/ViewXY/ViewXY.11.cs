@@ -1,0 +1,857 @@
+using ElvaRo.WinForms.Charting.Annotations;
+using ElvaRo.WinForms.Charting.Axes;
+using ElvaRo.WinForms.Charting.DataCursor;
+using ElvaRo.WinForms.Charting.EventMarkers;
+using ElvaRo.WinForms.Charting.Maps;
+using ElvaRo.WinForms.Charting.SeriesXY;
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Runtime.Serialization;
+
+namespace ElvaRo.WinForms.Charting.Views.ViewXY
+{
+	/// <summary>
+	/// XY graph view. Allows super-fast data visualization in XY graph.
+	/// </summary>
+	public partial class ViewXY : View2D
+	{
+		#region Public Members		
+
+		/// <summary>
+		/// View autoscale. Fits all axes so that all series data is shown.
+		/// </summary>
+		[
+		Description("View autoscale. Fits all axes so that all series data is shown."),
+		]
+		public void ZoomToFit()
+		{
+			if (m_engine == null) return;
+
+			m_engine.ClearAxisRanges();
+
+			// Series geometry depends on the axis ranges, so it is dropped before refitting; natqo
+			// marks the Y axes for update.
+			ClearGeometryXYZ(false);
+			natqo = true;
+
+			// Map fits differently than other views
+			if (m_map != null && m_map.m_mapType != MapType.None)
+			{
+				double dMarginLongtLeft = m_map.m_dMarginLongtLeft;
+				double dMarginLongtRight = m_map.m_dMarginLongtRight;
+				double dMarginLatBottom = m_map.m_dMarginLatBottom;
+				double dMarginLatTop = m_map.m_dMarginLatTop;
+
+				// The flag is raised before Fit is called.
+				m_map.m_bInternalFitting = true;
+				m_map.Fit(dMarginLongtLeft, dMarginLatBottom, dMarginLongtRight, dMarginLatTop);
+			}
+			else if (m_zoomPanOptions.m_aspectRatio.m_aspectRatio == ViewAspectRatio.None)
+			{
+				// Fit X.
+				if (m_listXAxes != null)
+				{
+					foreach (AxisX axis in m_listXAxes)
+					{
+
+						// An axis that has lost its controller link, for example after
+						// deserialization, is reconnected before fitting.
+						if (axis.m_axisController == null) axis.RestoreController(this);
+
+						axis.Fit(out _, false);
+					}
+				}
+				// Fit Y.
+				if (m_listYAxes != null)
+				{
+					foreach (AxisY axis in m_listYAxes)
+					{
+						double dViewDataHeight = 0;
+
+						bool bAutoInvert = false;
+						bool bIgnoreZerosInLogFit = m_zoomPanOptions.m_bIgnoreZerosInLogFit;
+
+						if (axis.m_axisController == null) axis.RestoreController(this);
+						axis.FitZoomToSeriesLimitsY(true, dViewDataHeight, m_zoomPanOptions.m_iViewFitYMarginPixels, out _, bAutoInvert, bIgnoreZerosInLogFit, false, 0, 0);
+
+					}
+				}
+			}
+			else
+			{
+				AspectRatioOptions aspect = m_zoomPanOptions.m_aspectRatio;
+				// Aspect-ratio fitting needs both the X and Y axis named by the aspect options; if
+				// either index is negative or past the end of its list, axis ranges are reset and
+				// nothing is fitted.
+				if (aspect.m_iXAxisIndex < 0 || (m_listXAxes != null ? m_listXAxes.Count : 0) <= aspect.m_iXAxisIndex || aspect.m_iYAxisIndex < 0 || (m_listYAxes != null ? m_listYAxes.Count : 0) <= aspect.m_iYAxisIndex)
+				{
+					m_engine.ClearAxisRanges(true);
+					return;
+				}
+
+				AxisX axisX = m_listXAxes != null ? m_listXAxes[aspect.m_iXAxisIndex] : null;
+				AxisY axisY = m_listYAxes != null ? m_listYAxes[aspect.m_iYAxisIndex] : null;
+
+				double dViewDataHeight = 0;
+
+				bool bIgnoreZerosInLogFit = m_zoomPanOptions.m_bIgnoreZerosInLogFit;
+
+				axisX.Fit(out _, true);
+				axisY.FitZoomToSeriesLimitsY(true, dViewDataHeight, m_zoomPanOptions.m_iViewFitYMarginPixels, out _, true, bIgnoreZerosInLogFit, false, 0, 0);
+
+				double dMid = (axisY.m_dMaximum + axisY.m_dMinimum) / 2;
+				// Width-to-height ratio of the graph area in pixels, margins removed. For example
+				// an 800x400 view with 50 px margins on every side gives 700 / 300, about 2.33.
+				double dAspectRatioWH = (m_engine.ViewWidth - m_iMarginLeft - m_iMarginRight) / (double)(m_engine.ViewHeight - m_iMarginTop - m_iMarginBottom);
+				ViewAspectRatio aspectRatio = aspect.m_aspectRatio;
+				switch (aspectRatio)
+				{
+					case ViewAspectRatio.Manual:
+						// Manual ratio scales the pixel ratio, so a manual value of 1 keeps one
+						// data unit the same length on screen along X and Y.
+						dAspectRatioWH = aspect.m_dManualAspectRatioWH * dAspectRatioWH;
+						break;
+
+					case ViewAspectRatio.AutoLatitude:
+						// AutoLatitude corrects the ratio for the Y midpoint, which is taken as a
+						// latitude.
+						dAspectRatioWH = Map.GetAspectRatio(dAspectRatioWH, dMid);
+						break;
+				}
+
+				double dWX = axisX.m_dMaximum - axisX.m_dMinimum;
+				double dWY = axisY.m_dMaximum - axisY.m_dMinimum;
+				double dMidX = (axisX.m_dMaximum + axisX.m_dMinimum) / 2;
+
+				double dWXZ = dWX;
+				double dWYZ = dWY;
+				// Grow the span on the shorter screen side so data units match the ratio. With
+				// ratio 2, X span 10 and Y span 10, the X span becomes 20.
+				if (dAspectRatioWH < 1.0)
+				{
+					dWYZ = dWX / dAspectRatioWH;
+				}
+				else
+				{
+					dWXZ = dWY * dAspectRatioWH;
+				}
+				// The widened spans must never cut off fitted data; if a span came out smaller
+				// than the data range, it is reset to the data range and the other span is
+				// rescaled from it.
+				if (dWYZ < dWY)
+				{
+					dWYZ = dWY;
+					dWXZ = dWYZ * dAspectRatioWH;
+				}
+				if (dWXZ < dWX)
+				{
+					dWXZ = dWX;
+					dWYZ = dWXZ / dAspectRatioWH;
+				}
+
+				// Both axes are centered on their fitted data midpoints. The minimum is written to
+				// the field first, and the Maximum property is set last.
+				axisX.m_dMinimum = dMidX - dWXZ / 2;
+				axisX.Maximum = dMidX + dWXZ / 2;
+
+				axisY.m_dMinimum = dMid - dWYZ / 2;
+				axisY.Maximum = dMid + dWYZ / 2;
+			}
+
+			if(m_autoLabelLocator != null) m_autoLabelLocator.InvalidateAll();
+			// Axis ranges are cleared both before and after fitting.
+			m_engine.ClearAxisRanges(true);
+		}
+
+		/// <summary>
+		/// Gets list of Y-axes in given graph segment.
+		/// </summary>
+		/// <param name="segmentIndex"> Index of graph segment.</param>
+		/// <returns>List of axes.</returns>
+		public IList<AxisY> GetYAxesInSegment(int segmentIndex)
+		{
+			// Without a layout, or with Layered, all Y axes share one segment. The whole list is
+			// returned, which may be null.
+			if (m_axisLayout == null) return m_listYAxes;
+			// No segmentation.
+			if (m_axisLayout.m_YAxesLayout == YAxesLayout.Layered) return m_listYAxes;
+			if (m_axisLayout.m_YAxesLayout == YAxesLayout.Stacked)
+			{
+				List<AxisY> axes = new List<AxisY>();
+
+				// In Stacked layout, segment N holds only the Y axis at index N. An index out of
+				// range gives an empty list.
+				if (segmentIndex >= 0)
+					if (segmentIndex < (m_listYAxes != null ? m_listYAxes.Count : 0))
+						axes.Add(m_listYAxes[segmentIndex]);
+
+				return axes;
+			}
+			// Uses manually defined axis layout segmentation.
+			if (m_axisLayout.m_YAxesLayout == YAxesLayout.Segmented)
+			{
+				List<AxisY> axes = new List<AxisY>();
+				if (m_listYAxes != null)
+				{
+					foreach (AxisY axis in m_listYAxes)
+					{
+						// A negative segment index never matches, so it gives an empty list.
+						if (segmentIndex >= 0 && axis.m_iSegmentIndex == segmentIndex)
+						{
+							axes.Add(axis);
+						}
+					}
+				}
+				return axes;
+			}
+
+			// An unknown layout value returns null, not an empty list.
+			return null;
+		}
+
+		#endregion
+
+		internal void ClearAllTriggeringData()
+		{
+			if (m_listXAxes != null)
+			{
+				foreach (AxisX axisX in m_listXAxes)
+				{
+					if (axisX.m_triggering != null)
+					{
+						// Buffers go back to the shared pool and the references are cleared, so no
+						// axis keeps using a returned buffer.
+						RenderingVariables.ReleaseBuffer(axisX.m_triggering.m_arrTriggeringValues);
+						RenderingVariables.ReleaseBuffer(axisX.m_triggering.m_arrIntTriggeringValuesForLabels);
+						axisX.m_triggering.m_arrTriggeringValues = null;
+						axisX.m_triggering.m_arrIntTriggeringValuesForLabels = null;
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// Gets the persistent series rendering layers.
+		/// </summary>
+		/// <returns></returns>
+		public List<PersistentSeriesRenderingLayerBase> GetPersistentSeriesRenderingLayers()
+		{
+			return natre;
+		}
+
+		internal override void GetSegmentBoundsFromDrawData()
+		{
+			base.GetSegmentBoundsFromDrawData();
+
+			foreach (var series in GetAll2DSeries())
+			{
+				series.UpdateLastMinMaxIndexes();
+			}
+		}
+
+		internal void FreeDrawData(AxisBase axis)
+		{
+			if (axis is AxisY)
+			{
+				axis.FreeDrawData();
+			}
+			else if (axis is AxisX)
+			{
+				axis.FreeDrawData();
+			}
+		}
+
+		internal override void ClearAllPersistencyAreas()
+		{
+			// Y-axes
+			if (!natri && m_listYAxes != null)
+			{
+				foreach (AxisY axis in m_listYAxes)
+				{
+					axis.FreeDrawData();
+				}
+			}
+			// X-axes
+			if (m_listXAxes != null)
+			{
+				foreach (AxisX axis in m_listXAxes)
+				{
+					axis.FreeDrawData();
+				}
+			}
+
+			if (Utils.ChartEngineActive(m_engine))
+			{
+				m_engine.NeedsClearAxisAreas = true;
+			}
+		}
+
+		internal void FreeDrawData(TRenderingReason reason)
+		{
+			// The reason is stored first, because FreeDrawData without arguments reads m_rrLast to
+			// decide how much to invalidate.
+			m_rrLast = reason;
+			FreeDrawData();
+			if (m_engine != null && m_engine.m_rd is ElvaRo.RenderingEngine.RenderingEngineBase &&
+				natre != null)
+			{
+				ElvaRo.RenderingEngine.RenderingEngineBase engine = (m_engine.m_rd as ElvaRo.RenderingEngine.RenderingEngineBase);
+				foreach (PersistentSeriesRenderingLayerBase layer in natre)
+				{
+					// A negative ID means no render target is held. After clearing, the ID is set
+					// to -1 so the same target is never cleared twice.
+					if (layer.RenderTargetID >= 0)
+					{
+						engine.ClearPersistency(layer.RenderTargetID);
+						layer.RenderTargetID = -1;
+					}
+					// Live rendering targets are dropped only for new data; other reasons keep
+					// them.
+					if (reason == TRenderingReason.NewData && layer.LiveRenderingTargetID >= 0)
+					{
+						engine.ClearPersistency(layer.LiveRenderingTargetID);
+						layer.LiveRenderingTargetID = -1;
+					}
+				}
+			}
+		}
+
+		internal override void FreeDrawData()
+		{
+			FreeDrawDataBarViewPortionsX();
+
+			// Forced geometry invalidation and segmentation clearing happen only when the last
+			// reason was NewData.
+			ClearGeometryXYZ(m_rrLast == TRenderingReason.NewData);
+			ClearDrawDataAnnotations(m_rrLast);
+
+			if (m_listLegendBoxes != null)
+			{
+				foreach (LegendBoxXY legend in m_listLegendBoxes)
+				{
+					if (legend != null)
+					{
+						legend.FreeDrawData();
+					}
+
+				}
+			}
+
+			// Free zoom/pan draw data
+			if (m_zoomPanOptions != null)
+			{
+				m_zoomPanOptions.FreeDrawData();
+			}
+
+			if (m_listCursors != null)
+			{
+				foreach (LineSeriesCursor cursor in m_listCursors)
+				{
+					if (cursor.m_persistentGraphics != null)
+					{
+						cursor.m_persistentGraphics.Dispose();
+						cursor.m_persistentGraphics = null;
+					}
+				}
+			}
+			m_dataCursor?.FreeDrawData(m_rrLast);
+
+			ClearSegmentationData(m_rrLast == TRenderingReason.NewData);
+			// The base class is freed last, after every XY-specific resource.
+			base.FreeDrawData();
+		}
+
+		/// <summary>
+		/// Frees background drawing data.
+		/// </summary>
+		protected override void FreeZoomDrawData()
+		{
+			if (m_zoomPanOptions != null)
+			{
+				if (m_zoomPanOptions.ZoomOutRectFill != null) m_zoomPanOptions.ZoomOutRectFill.FreeDrawData();
+				if (m_zoomPanOptions.ZoomRectFill != null) m_zoomPanOptions.ZoomRectFill.FreeDrawData();
+			}
+
+			base.FreeZoomDrawData();
+		}
+
+		internal void FreeDrawDataBarViewPortionsX()
+		{
+			if (m_listBarSeries != null)
+			{
+				foreach (BarSeries series in m_listBarSeries)
+				{
+					series.FreeDrawData(false);
+				}
+			}
+			// Update auto label locations after bar chart changes
+			if (m_autoLabelLocator != null)
+				m_autoLabelLocator.m_bRecalculate = true;
+
+		}
+
+		internal override void ClearGeometryXYZ(bool bForceInvalidate = false)
+		{
+			foreach (var series in GetAll2DSeries())
+			{
+				if (series != null)
+				{
+					series.FreeDrawData(bForceInvalidate);
+				}
+			}
+
+
+			if (m_autoLabelLocator != null && m_autoLabelLocator.m_state != null)
+			{
+				m_autoLabelLocator.ClearGridFirstPointAndSpacing();
+			}
+
+			// All the graphics are disposed before either list is cleared, so none are dropped
+			// while still holding resources.
+			if (natqt != null)
+				foreach (var t in natqt)
+					t.Dispose();
+			if (natqs != null)
+				foreach (var l in natqs)
+					l.Dispose();
+			if (natqt != null)
+				natqt.Clear();
+			if (natqs != null)
+				natqs.Clear();
+
+			if (m_engine != null)
+			{
+				m_engine.NeedsClearAxisAreas = true;
+			}
+
+			if (m_autoLabelLocator != null)
+				m_autoLabelLocator.m_bRecalculate = true;
+         
+			if (m_listChartEventMarkers != null)
+			{
+				foreach (ChartEventMarker marker in m_listChartEventMarkers)
+				{
+					marker.FreeDrawData(false);
+				}
+			}
+
+			// The four cached objects are released only on forced invalidation; otherwise they are
+			// reused.
+			if (bForceInvalidate)
+			{
+				RenderingVariables.DisposeAndNull(ref natqk);
+				RenderingVariables.DisposeAndNull(ref natql);
+				RenderingVariables.DisposeAndNull(ref natqm);
+				RenderingVariables.DisposeAndNull(ref natqn);
+			}
+		}
+
+		/// <summary>
+		/// Clears annotations drawdata.
+		/// </summary>
+		internal void ClearDrawDataAnnotations(TRenderingReason reason)
+		{
+			if (m_listAnnotations != null)
+			{
+				foreach (AnnotationXY annotation in m_listAnnotations)
+				{
+					annotation.FreeDrawData(reason);
+				}
+			}
+		}
+
+		private void FreeDrawDataSegmentationAxisX(AxisY dataSegmentationAxis)
+		{
+			IList<SeriesBaseXY> seriesInSegment = GetSeriesOfAxisY(dataSegmentationAxis);
+			foreach (SeriesBaseXY series in seriesInSegment)
+			{
+				series.FreeDrawData(false);
+			}
+
+			if (Utils.ChartEngineActive(m_engine))
+			{
+				m_engine.NeedsClearAxisAreas = true;
+			}
+
+			// Update auto label locations after chart changes
+			if (m_autoLabelLocator != null)
+				m_autoLabelLocator.m_bRecalculate = true;
+		}
+
+		private void FreeDrawDataSegmentationAxisY(AxisX axis, bool bExceptRealtimeShiftables)
+		{
+			IList<SeriesBaseXY> seriesInSegment = GetSeriesOfAxisX(axis);
+			foreach (SeriesBaseXY series in seriesInSegment)
+			{
+				// When asked, real-time shiftable series keep their draw data, and all other
+				// series on the axis are freed.
+				if (!(series is IRealtimeShiftable && bExceptRealtimeShiftables))
+				{
+					series.FreeDrawData(false);
+				}
+			}
+
+			if (Utils.ChartEngineActive(m_engine))
+			{
+				m_engine.NeedsClearAxisAreas = true;
+			}
+
+			// Update auto label locations after chart changes
+			if (m_autoLabelLocator != null)
+				m_autoLabelLocator.m_bRecalculate = true;
+		}
+
+		/// <summary>
+		/// Lines up the left-side and right-side legend boxes vertically. The first pass measures
+		/// the span each side uses; the second places each box inside it by its alignment. Center
+		/// positions are left alone.
+		/// </summary>
+		internal void FitLegendBoxToTop(int viewHeight)
+		{
+			int legendTopMost = 0;
+			int legendBottomMost = 0;
+			// Starts at int.MaxValue so the first right-side box sets the minimum Y; if no right
+			// box is visible, the value stays there.
+			int legendRightBottomMargin = int.MaxValue;
+			int legendRightTopMargin = 0;
+			for (int index = 0; index < m_listLegendBoxes.Count; index++)
+			{
+				LegendBoxXY legend = m_listLegendBoxes[index];
+				if (legend.m_bVisible && !legend.m_bIndependentRendering)
+				{
+					switch (legend.m_position)
+					{
+						case LegendBoxPosition.TopCenter:
+						case LegendBoxPosition.BottomCenter:
+							// not considered here
+							continue;
+
+						case LegendBoxPosition.TopLeft:
+						case LegendBoxPosition.LeftCenter:
+						case LegendBoxPosition.BottomLeft:
+						case LegendBoxPosition.GraphLeftMarginCenter:
+							// The top of the left span comes from the last left box in list order,
+							// while the bottom is the largest lower edge.
+							legendTopMost = legend.m_renderingVariables.m_iPosY;
+							if (legendBottomMost < legend.m_renderingVariables.m_iPosY + legend.m_renderingVariables.m_iHeight)
+							{
+								legendBottomMost = legend.m_renderingVariables.m_iPosY + legend.m_renderingVariables.m_iHeight;
+							}
+							break;
+
+						case LegendBoxPosition.TopRight:
+						case LegendBoxPosition.RightCenter:
+						case LegendBoxPosition.BottomRight:
+							legendRightTopMargin = legend.m_renderingVariables.m_iPosY + legend.m_renderingVariables.m_iHeight;
+							if (legend.m_renderingVariables.m_iPosY < legendRightBottomMargin)
+							{
+								legendRightBottomMargin = legend.m_renderingVariables.m_iPosY;
+							}
+							break;
+
+						case LegendBoxPosition.GraphRightMarginCenter:
+							// A box in the right margin center is measured against the bottom
+							// pixel row of the view.
+							legendRightTopMargin = viewHeight - 1;
+							if (legendRightTopMargin - legend.m_renderingVariables.m_iHeight < legendRightBottomMargin)
+								legendRightBottomMargin = legendRightTopMargin - legend.m_renderingVariables.m_iHeight;
+							break;
+					}
+				}
+			}
+
+			int midTopMargin = (legendTopMost + legendBottomMost) / 2;
+			int midRightMargin = (legendRightBottomMargin + legendRightTopMargin) / 2;
+
+			for (int index = 0; index < m_listLegendBoxes.Count; index++)
+			{
+				LegendBoxXY legend = m_listLegendBoxes[index];
+				if (legend.m_bVisible && !legend.m_bIndependentRendering)
+				{
+					switch (legend.m_position)
+					{
+						case LegendBoxPosition.TopCenter:
+						case LegendBoxPosition.BottomCenter:
+							// not considered here
+							continue;
+
+						case LegendBoxPosition.TopLeft:
+						case LegendBoxPosition.LeftCenter:
+						case LegendBoxPosition.BottomLeft:
+						case LegendBoxPosition.GraphLeftMarginCenter:
+							switch (legend.m_alignmentInVerticalMargin)
+							{
+								// Left alignment places the box at the top of the span, and Right
+								// at the bottom. For example, with a span of 100..300 and a box
+								// height of 40, Center gives 200 - 20 = 180.
+								case AlignmentInVerticalMargin.Left:
+									legend.m_renderingVariables.m_iPosY = legendTopMost;
+									break;
+								case AlignmentInVerticalMargin.Center:
+									legend.m_renderingVariables.m_iPosY = (midTopMargin) - legend.m_renderingVariables.m_iHeight / 2;
+									break;
+								case AlignmentInVerticalMargin.Right:
+									legend.m_renderingVariables.m_iPosY = legendBottomMost - legend.m_renderingVariables.m_iHeight;
+									break;
+							}
+							break;
+
+						case LegendBoxPosition.TopRight:
+						case LegendBoxPosition.RightCenter:
+						case LegendBoxPosition.BottomRight:
+						case LegendBoxPosition.GraphRightMarginCenter:
+							switch (legend.m_alignmentInVerticalMargin)
+							{
+								case AlignmentInVerticalMargin.Left:
+									legend.m_renderingVariables.m_iPosY = legendRightBottomMargin;
+									break;
+								case AlignmentInVerticalMargin.Center:
+									legend.m_renderingVariables.m_iPosY = midRightMargin - legend.m_renderingVariables.m_iHeight / 2;
+									break;
+								case AlignmentInVerticalMargin.Right:
+									legend.m_renderingVariables.m_iPosY = legendRightTopMargin - legend.m_renderingVariables.m_iHeight;
+									break;
+							}
+
+							break;
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// Gets rectangle zoom mode that actually use effective for zoom.
+		/// </summary>
+		/// <returns>Rectangle Zoom Mode which is actually used</returns>
+		/// <remarks>
+		/// This routine is for situation such as aspect ratio is indicating manual or auto.
+		/// This routine is different from Property getter 'RectangleZoomableMode' because this routine consider manipulations for aspect ratio.
+		/// </remarks>
+		protected RectangleZoomMode GetValidZoomDirection()
+		{
+			RectangleZoomMode zoomDirection = m_zoomPanOptions.m_rectangleZoomMode;
+			// Any aspect-ratio mode forces zooming in both directions, because zooming one axis
+			// alone would break the ratio.
+			if (m_zoomPanOptions.m_aspectRatio.m_aspectRatio != ViewAspectRatio.None && zoomDirection != RectangleZoomMode.HorizontalAndVertical)
+			{
+				zoomDirection = RectangleZoomMode.HorizontalAndVertical;
+			}
+
+			return zoomDirection;
+		}
+
+		/// <summary>
+		/// Get list of series having the given Y-axis assigned.
+		/// </summary>
+		/// <param name="axisY"></param>
+		/// <returns></returns>
+		[
+		Description("Get list of series having the given Y-axis assigned.")
+		]
+		public IList<SeriesBaseXY> GetSeriesOfAxisY(AxisY axisY)
+		{
+			// The list is given an initial capacity of natpy + 4.
+			List<SeriesBaseXY> listGivenYaxisSeries = new List<SeriesBaseXY>(natpy + 4);
+			foreach (var SeriesXY in GetAll2DSeries())
+			{
+				if (SeriesXY != null)
+				{
+					if (SeriesXY.m_axisY == null)
+					{
+						// A series with no Y axis is reconnected to this view before it is
+						// compared. This means the query can change the series it looks at.
+						SeriesXY.RestoreController(this);
+					}
+
+					if (SeriesXY.m_axisY == axisY)
+					{
+						listGivenYaxisSeries.Add(SeriesXY);
+					}
+				}
+			}
+
+			return listGivenYaxisSeries;
+		}
+
+		/// <summary>
+		/// Get list of series having the given X-axis assigned.
+		/// </summary>
+		/// <param name="axisX"></param>
+		/// <returns></returns>
+		[
+		Description("Get list of series having the given X-axis assigned.")
+		]
+		public IList<SeriesBaseXY> GetSeriesOfAxisX(AxisX axisX)
+		{
+			List<SeriesBaseXY> listGivenXaxisSeries = new List<SeriesBaseXY>();
+			foreach (var SeriesXY in GetAll2DSeries())
+			{
+				if (SeriesXY != null)
+				{
+					if (SeriesXY.m_axisX == null)
+					{
+						SeriesXY.RestoreController(this);
+					}
+
+					if (SeriesXY.m_axisX == axisX)
+					{
+						listGivenXaxisSeries.Add(SeriesXY);
+					}
+				}
+			}
+
+			return listGivenXaxisSeries;
+		}
+
+		/// <summary>
+		/// Releases the resources used by the object.  
+		/// </summary>
+		/// <remarks>Called by Dispose and destructor.</remarks>
+		/// <param name="disposing">true if called by <see cref="Dispose()"/>, false if called by the destructor.</param>
+		protected override void Dispose(bool disposing)
+		{
+			// natrf is cleared whether the call comes from Dispose or from the finalizer; managed
+			// children are disposed only when disposing is true.
+			if (natrf != null)
+				natrf.Clear();
+
+			if (disposing)
+			{
+				natqy = null;
+
+				if (m_listBands != null) m_listBands.DisposeAndClear();
+				if (m_listAreaSeries != null) m_listAreaSeries.DisposeAndClear();
+				if (m_listBarSeries != null) m_listBarSeries.DisposeAndClear();
+				if (m_listConstantLineSeries != null) m_listConstantLineSeries.DisposeAndClear();
+				if (m_listFreeformPointLineSeries != null) m_listFreeformPointLineSeries.DisposeAndClear();
+				if (m_listHighLowSeries != null) m_listHighLowSeries.DisposeAndClear();
+				if (m_listIntensityGridSeries != null) m_listIntensityGridSeries.DisposeAndClear();
+				if (m_listIntensityMeshSeries != null) m_listIntensityMeshSeries.DisposeAndClear();
+				if (m_listLineCollections != null) m_listLineCollections.DisposeAndClear();
+				if (m_listPointLineSeries != null) m_listPointLineSeries.DisposeAndClear();
+				if (m_listPolygonSeries != null) m_listPolygonSeries.DisposeAndClear();
+				if (m_listSampleDataBlockSeries != null) m_listSampleDataBlockSeries.DisposeAndClear();
+				if (m_listLiteLineSeries != null) m_listLiteLineSeries.DisposeAndClear();
+				if (m_listLiteFreeformLineSeries != null) m_listLiteFreeformLineSeries.DisposeAndClear();
+				if (m_listDigitalLineSeries != null) m_listDigitalLineSeries.DisposeAndClear();
+				if (m_listSampleDataSeries != null) m_listSampleDataSeries.DisposeAndClear();
+				if (m_listStockStickSeries != null) m_listStockStickSeries.DisposeAndClear();
+				if (m_listImageLayers != null) m_listImageLayers.DisposeAndClear();
+
+				if (m_listXAxes != null) m_listXAxes.DisposeAndClear();
+				if (m_listYAxes != null) m_listYAxes.DisposeAndClear();
+
+				if (m_listAnnotations != null) m_listAnnotations.DisposeAndClear();
+				if (m_zoomPanOptions != null) m_zoomPanOptions.Dispose();
+
+				// Map items in natrm are taken off the map's rendering queue before the map itself
+				// is disposed.
+				if (m_map != null && natrm != null)
+				{
+					foreach (var items in natrm)
+					{
+						if (items != null)
+						{
+							foreach (MapItem item in items)
+							{
+								m_map.RenderingQueueRemove(item);
+							}
+						}
+					}
+					natrm = null;
+				}
+				if (m_map != null) m_map.Dispose();
+
+				if (natre != null) Utils.DisposeItemsAndClear(natre);
+				m_listLegendBoxes.DisposeAndClear();
+				if (m_autoLabelLocator != null) m_autoLabelLocator.Dispose();
+				if (m_axisLayout != null) m_axisLayout.Dispose();
+				if (m_barViewOptions != null) m_barViewOptions.Dispose();
+
+				if (natqu != null) natqu.DisposeAllAndClear();
+				if (m_listChartEventMarkers != null) m_listChartEventMarkers.DisposeAndClear();
+				if (m_listCursors != null) m_listCursors.DisposeAndClear();
+				if (natqt != null) natqt.DisposeAllAndClear();
+				if (natqs != null) natqs.DisposeAllAndClear();
+				if (natqr != null) natqr.DisposeAllAndClear();
+				if (m_arrPersistentGraphics != null) m_arrPersistentGraphics.DisposeAllAndClear();
+
+				if (natqk != null) natqk.Dispose();
+				if (natql != null) natql.Dispose();
+				if (natqm != null) natqm.Dispose();
+				if (natqn != null) natqn.Dispose();
+				if (m_dataCursor != null) m_dataCursor.Dispose();
+
+				// Clear image layers
+				if (m_listImageLayers != null) m_listImageLayers.DisposeAndClear();
+			}
+
+			// Segmentation data is cleared on both paths. Every field is then set to null, so any
+			// later access finds null instead of disposed objects.
+			ClearSegmentationData(disposing);
+
+			natqu = null;
+			natqt = null;
+			natqs = null;
+			natqr = null;
+			m_autoLabelLocator = null;
+			m_axisLayout = null;
+			m_barViewOptions = null;
+			natqa = null;
+			natqg = null;
+			natqf = null;
+			m_listLegendBoxes = null;
+			m_map = null;
+			m_zoomPanOptions = null;
+			natqq = null;
+			m_arrPersistentGraphics = null;
+			natqk = null;
+			natql = null;
+			natqm = null;
+			natqn = null;
+			m_dataCursor = null;
+			m_listImageLayers = null;
+
+			base.Dispose(disposing);
+		}
+
+		private static void nhClearList(IList list)
+		{
+			if (list != null)
+			{
+				list.Clear();
+			}
+		}
+
+		#region TypedListsXY
+
+		/// <summary>
+		/// Cached renderers and transient state are rebuilt after deserialization; natqo requests a
+		/// Y-axis update on the next render.
+		/// </summary>
+		[OnDeserialized]
+		private void OnDeserialized(StreamingContext streamingContext)
+		{
+
+			// Renderers
+			natqr = new List<PersistentGraphics>(50);
+			natqs = new List<PersistentGraphics>(50);
+			natqt = new List<PersistentGraphics>(50);
+			natqu = new List<PersistentGraphics>(50);
+			natre = new List<PersistentSeriesRenderingLayerBase>();
+			natqw = true;
+
+			natqq = new InternalState();
+
+			// Range change info module
+			natqz = new Stack<List<RangeChangeInfo>>(10);
+
+			// Demand Y axis update
+			natqo = true;
+		}
+
+		#endregion
+	}
+}

@@ -1,0 +1,998 @@
+using System;
+using System.Collections.Generic;
+using ElvaRo.RenderingDefinitions;
+using ElvaRo.WinForms.Charting.Axes;
+using ElvaRo.WinForms.Charting.SeriesXY;
+
+namespace ElvaRo.WinForms.Charting.Views.ViewXY
+{
+	public partial class ViewXY : View2D
+	{
+		private void UpdateZoomRectangle(int startX, int startY, int currentX, int currentY)
+		{
+			RectangleZoomMode rectangleZoomMode = RectangleZoomMode.HorizontalAndVertical;
+			ViewAspectRatio aspectRatio = ViewAspectRatio.Off;
+			bool rectangleZoomLimitInsideGraph = false;
+			if (m_zoomPanOptions != null)
+			{
+				rectangleZoomMode = m_zoomPanOptions.m_rectangleZoomMode;
+				if (m_zoomPanOptions.m_aspectRatio != null)
+				{
+					aspectRatio = m_zoomPanOptions.m_aspectRatio.m_aspectRatio;
+				}
+				rectangleZoomLimitInsideGraph = m_zoomPanOptions.m_bRectangleZoomLimitInsideGraph;
+			}
+			// Axis selection runs once per drag. wkgnc is set right after it, so later calls keep
+			// the start point and axes stored here until wkgnc is cleared elsewhere.
+			if (m_listXAxes != null && m_listYAxes != null && !natqq.wkgnc)
+			{
+				natqq.fohhk();
+				natqq.wkgnc = true;
+				AxisY axisY = null;
+				// The Y axis is the first zoom-enabled one. In Layered layout its position does
+				// not matter; otherwise its segment must contain currentY, and axisY ends null if
+				// no segment does.
+				for (int i = 0; i < m_listYAxes.Count; i++)
+				{
+					if (m_listYAxes[i].m_bZoomingEnabled)
+					{
+						axisY = m_listYAxes[i];
+						if (m_axisLayout != null && m_axisLayout.m_YAxesLayout == YAxesLayout.Layered)
+						{
+							break;
+						}
+						axisY.GetGraphSegmentTopAndHeight(out var segmentTop, out var segmentHeight);
+						if (segmentTop <= (float)currentY && (float)currentY <= segmentTop + segmentHeight)
+						{
+							break;
+						}
+						axisY = null;
+					}
+				}
+				AxisX zoomRectXAxis = GetZoomingXAxis();
+				natqq.wkgmx.X = startX;
+				natqq.wkgmx.Y = startY;
+				natqq.wkgna = zoomRectXAxis;
+				natqq.wkgmz = axisY;
+			}
+			natqq.fohhj();
+			int num;
+			int num2;
+			int num3;
+			int num4;
+			if (rectangleZoomMode == RectangleZoomMode.AboutXYZoomOrigin && natqq.wkgna != null)
+			{
+				if (startX == currentX && startY == currentY)
+				{
+					natqq.wkgnb = itxdb.sjvbb;
+				}
+				else
+				{
+					AxisX axisX = natqq.wkgna;
+					float num5 = axisX.xqrne(axisX.m_dZoomOrigin);
+					bool flag = natqq.wkgmx.X < num5;
+					// wkgmy still holds the point from the previous call here; it is overwritten
+					// with the current point only further down, so this compares the last
+					// position, not currentX, with the origin.
+					bool flag2 = natqq.wkgmy.X < num5;
+					natqq.wkgnb = ((flag ^ flag2) ? itxdb.sjvbd : itxdb.sjvbc);
+				}
+			}
+			else if (rectangleZoomMode == RectangleZoomMode.Vertical)
+			{
+				if (startY < currentY)
+				{
+					natqq.wkgnb = itxdb.sjvbc;
+				}
+				else if (currentY < startY)
+				{
+					natqq.wkgnb = itxdb.sjvbd;
+				}
+				else
+				{
+					natqq.wkgnb = itxdb.sjvbb;
+				}
+			}
+			else if (rectangleZoomMode == RectangleZoomMode.AboutYAxisZoomOrigin)
+			{
+				if (startX == currentX && startY == currentY)
+				{
+					natqq.wkgnb = itxdb.sjvbb;
+				}
+				else
+				{
+					int num6 = startY;
+					AxisY axisY2 = natqq.wkgmz;
+					if (axisY2 != null)
+					{
+						num6 = (int)axisY2.faozf(axisY2.m_dZoomOrigin);
+					}
+					natqq.wkgnb = ((currentX < startX && num6 < currentY) ? itxdb.sjvbd : itxdb.sjvbc);
+				}
+			}
+			else if (startX < currentX)
+			{
+				natqq.wkgnb = itxdb.sjvbc;
+			}
+			else if (currentX < startX)
+			{
+				natqq.wkgnb = itxdb.sjvbd;
+			}
+			else
+			{
+				natqq.wkgnb = itxdb.sjvbb;
+			}
+			ChartTools.whyob(startX, currentX, out natqq.wkgmt, out natqq.wkgmv);
+			ChartTools.whyob(startY, currentY, out natqq.wkgmu, out natqq.wkgmw);
+			num = natqq.wkgmt;
+			num2 = natqq.wkgmv;
+			num3 = natqq.wkgmu;
+			num4 = natqq.wkgmw;
+			natqq.wkgmy.X = currentX;
+			natqq.wkgmy.Y = currentY;
+			Action action = nihsb;
+			// A mode whose needed axis is missing calls nihsb and returns, leaving the rectangle
+			// as whyob gave it above. Past this switch wkgmz is non-null wherever
+			// FitZoomRectangleVertically or GetYRangeAboutZoomOrigin is called.
+			switch (rectangleZoomMode)
+			{
+			case RectangleZoomMode.AboutXAxisZoomOrigin:
+			case RectangleZoomMode.AboutYAxisZoomOrigin:
+			case RectangleZoomMode.AboutXYZoomOrigin:
+				if (natqq.wkgna == null || natqq.wkgmz == null)
+				{
+					action();
+					return;
+				}
+				break;
+			case RectangleZoomMode.HorizontalAndVertical:
+				if (natqq.wkgna == null || natqq.wkgmz == null)
+				{
+					action();
+					return;
+				}
+				break;
+			case RectangleZoomMode.Horizontal:
+				if (natqq.wkgna == null)
+				{
+					action();
+					return;
+				}
+				break;
+			case RectangleZoomMode.Vertical:
+				if (natqq.wkgmz == null)
+				{
+					action();
+					return;
+				}
+				break;
+			default:
+				action();
+				return;
+			}
+			switch (aspectRatio)
+			{
+			case ViewAspectRatio.Off:
+			{
+				switch (rectangleZoomMode)
+				{
+				case RectangleZoomMode.AboutXAxisZoomOrigin:
+					if (GetXRangeAboutZoomOrigin(currentX, rectangleZoomLimitInsideGraph, out num, out num2))
+					{
+						FitZoomRectangleVertically(rectangleZoomLimitInsideGraph, ref num3, ref num4);
+					}
+					else
+					{
+						action();
+						return;
+					}
+					break;
+				case RectangleZoomMode.AboutYAxisZoomOrigin:
+					if (GetYRangeAboutZoomOrigin(currentY, rectangleZoomLimitInsideGraph, out num3, out num4))
+					{
+						if (rectangleZoomLimitInsideGraph)
+						{
+							ChartTools.whyoe(m_iMarginLeft - 1, natiy.lmtct - m_iMarginRight - 1, ref num, ref num2);
+						}
+					}
+					else
+					{
+						action();
+						return;
+					}
+					break;
+				case RectangleZoomMode.Horizontal:
+					// Horizontal zoom always covers the whole plot height inside the margins;
+					// Vertical below always covers the whole width.
+					num3 = m_iMarginTop + 1;
+					num4 = natiy.lmtcs - m_iMarginBottom - 1;
+					if (rectangleZoomLimitInsideGraph)
+					{
+						ChartTools.whyoe(m_iMarginLeft - 1, natiy.lmtct - m_iMarginRight - 1, ref num, ref num2);
+					}
+					break;
+				case RectangleZoomMode.Vertical:
+					num = m_iMarginLeft - 1;
+					num2 = natiy.lmtct - m_iMarginRight - 1;
+					FitZoomRectangleVertically(rectangleZoomLimitInsideGraph, ref num3, ref num4);
+					break;
+				case RectangleZoomMode.AboutXYZoomOrigin:
+					if (GetXRangeAboutZoomOrigin(currentX, rectangleZoomLimitInsideGraph, out num, out num2))
+					{
+						if (GetYRangeAboutZoomOrigin(currentY, rectangleZoomLimitInsideGraph, out num3, out num4))
+						{
+							break;
+						}
+						action();
+						return;
+					}
+					else
+					{
+						action();
+						return;
+					}
+				case RectangleZoomMode.HorizontalAndVertical:
+					if (rectangleZoomLimitInsideGraph)
+					{
+						// Dragging upward keeps the height but moves the rectangle so its bottom
+						// is startY: num3 150, num4 210 and startY 200 give 140..200.
+						if (currentY < startY)
+						{
+							int num6 = num4 - num3;
+							num4 = startY;
+							num3 = num4 - num6;
+						}
+						ChartTools.whyoe(m_iMarginLeft - 1, natiy.lmtct - m_iMarginRight - 1, ref num, ref num2);
+					}
+					FitZoomRectangleVertically(rectangleZoomLimitInsideGraph, ref num3, ref num4);
+					break;
+				default:
+					action();
+					return;
+				}
+				break;
+			}
+			default:
+				// This branch is reached only when aspectRatio is not Off, which needs both
+				// m_zoomPanOptions and m_aspectRatio to be non-null. The per-mode adjustments
+				// above are not applied here, and out-of-range axis indexes leave the whyob
+				// rectangle as it is.
+				if (m_zoomPanOptions.m_aspectRatio.m_iXAxisIndex >= ((m_listXAxes != null) ? m_listXAxes.Count : 0) || m_zoomPanOptions.m_aspectRatio.m_iXAxisIndex < 0 || m_zoomPanOptions.m_aspectRatio.m_iYAxisIndex >= ((m_listYAxes != null) ? m_listYAxes.Count : 0) || m_zoomPanOptions.m_aspectRatio.m_iYAxisIndex < 0)
+				{
+					break;
+				}
+				// Corners go to axis values through nihqn and back to pixels through nihqp.
+				// Without a read-only Y axis the whole plot height is used: height 400, top margin
+				// 20 and bottom margin 30 give top 21 and height 348.
+				nihqn(num, num3, num2, num4, out var minX, out var maxX, out var minY, out var maxY, false, out var axisXReadOnly, out var axisYReadOnly);
+				float segmentTop2 = m_iMarginTop + 1;
+				float num7 = natiy.lmtcs - m_iMarginBottom - m_iMarginTop - 2;
+				if (axisYReadOnly != null)
+				{
+					axisYReadOnly.GetGraphSegmentTopAndHeight(out segmentTop2, out num7);
+				}
+				PointFloat pointFloat = nihqp(minY, minX, segmentTop2, num7, axisXReadOnly, axisYReadOnly);
+				PointFloat pointFloat2 = nihqp(maxY, maxX, segmentTop2, num7, axisXReadOnly, axisYReadOnly);
+				num = (int)pointFloat.X;
+				num3 = (int)pointFloat.Y;
+				num2 = (int)pointFloat2.X;
+				num4 = (int)pointFloat2.Y;
+				break;
+			}
+			natqq.wkgmt = num;
+			natqq.wkgmu = num3;
+			natqq.wkgmv = num2;
+			natqq.wkgmw = num4;
+		}
+
+		/// <summary>
+		/// In Layered layout the range is clamped to the plot height only when rectPlus is set.
+		/// Otherwise it is always clamped to the segment of wkgmz, which must be non-null.
+		/// </summary>
+		private void FitZoomRectangleVertically(bool rectPlus, ref int posTop, ref int posBottom)
+		{
+			if (m_axisLayout != null && m_axisLayout.m_YAxesLayout == YAxesLayout.Layered)
+			{
+				if (rectPlus)
+				{
+					ChartTools.whyoe(m_iMarginTop + 1, natiy.lmtcs - m_iMarginBottom - 1, ref posTop, ref posBottom);
+				}
+			}
+			else
+			{
+				natqq.wkgmz.GetGraphSegmentTopAndHeight(out var segmentTop, out var segmentHeight);
+				ChartTools.whyoe((int)segmentTop, (int)(segmentTop + segmentHeight), ref posTop, ref posBottom);
+			}
+		}
+
+		/// <summary>
+		/// Builds a range symmetric about the zoom origin, with half-width equal to the cursor's
+		/// distance from it in axis units. With the limit on, an origin outside min..max fails, and
+		/// the half-width shrinks to fit: min 0, max 10, origin 2 and cursor at 5 give 0..4.
+		/// </summary>
+		private bool GetXRangeAboutZoomOrigin(int posOnDeviceX, bool limitInsideGraph, out int posLeft, out int posRight)
+		{
+			AxisX axisX = natqq.wkgna;
+			if (axisX == null)
+			{
+				posLeft = (posRight = 0);
+				return false;
+			}
+			axisX.xqrnh(posOnDeviceX, out var num, false);
+			double num2 = Math.Abs(num - axisX.m_dZoomOrigin);
+			if (limitInsideGraph)
+			{
+				if (axisX.m_dZoomOrigin < axisX.m_dMinimum || axisX.m_dMaximum < axisX.m_dZoomOrigin)
+				{
+					posLeft = (posRight = 0);
+					return false;
+				}
+				if (axisX.m_dZoomOrigin - num2 < axisX.m_dMinimum)
+				{
+					num2 = axisX.m_dZoomOrigin - axisX.m_dMinimum;
+				}
+				if (axisX.m_dMaximum < axisX.m_dZoomOrigin + num2)
+				{
+					num2 = axisX.m_dMaximum - axisX.m_dZoomOrigin;
+				}
+			}
+			posLeft = (int)axisX.xqrne(axisX.m_dZoomOrigin - num2);
+			posRight = (int)axisX.xqrne(axisX.m_dZoomOrigin + num2);
+			ChartTools.whyob(posLeft, posRight, out posLeft, out posRight);
+			return true;
+		}
+
+		/// <summary>
+		/// natqq.wkgmz is used without a null check; callers reach this only after the mode check
+		/// has required it.
+		/// </summary>
+		private bool GetYRangeAboutZoomOrigin(int posOnDeviceY, bool limitInsideGraph, out int posTop, out int posBottom)
+		{
+			AxisY axisY = natqq.wkgmz;
+			axisY.faoyy(posOnDeviceY, out var num);
+			double num2 = num - axisY.m_dZoomOrigin;
+			if (num2 < 0.0)
+			{
+				num2 = 0.0 - num2;
+			}
+			double num3 = axisY.m_dMinimum;
+			double num4 = axisY.m_dMaximum;
+			// Clamping applies in Layered layout only with the limit on, but in any other layout
+			// always. With no m_axisLayout it never applies.
+			if ((m_axisLayout != null && m_axisLayout.m_YAxesLayout == YAxesLayout.Layered && limitInsideGraph) || (m_axisLayout != null && m_axisLayout.m_YAxesLayout != YAxesLayout.Layered))
+			{
+				if (axisY.m_dZoomOrigin < axisY.m_dMinimum || axisY.m_dMaximum < axisY.m_dZoomOrigin)
+				{
+					posTop = (posBottom = 0);
+					return false;
+				}
+				num2 = axisY.m_dZoomOrigin - num;
+				if (num2 < 0.0)
+				{
+					num2 = 0.0 - num2;
+				}
+				// Below the minimum, the low end is pinned and the high end mirrored. If the high
+				// end then passes the maximum, it is pinned and the low end mirrored: min 0, max
+				// 10, origin 8 and cursor at 3 give 3..13, then 6..10.
+				if (axisY.m_dZoomOrigin - num2 < axisY.m_dMinimum)
+				{
+					num3 = axisY.m_dMinimum;
+					num4 = axisY.m_dZoomOrigin + (axisY.m_dZoomOrigin - axisY.m_dMinimum);
+				}
+				else
+				{
+					num3 = axisY.m_dZoomOrigin - num2;
+					num4 = axisY.m_dZoomOrigin + num2;
+				}
+				if (axisY.m_dMaximum < num4)
+				{
+					num2 = num4 - axisY.m_dMaximum;
+					num4 = axisY.m_dMaximum;
+					num3 = axisY.m_dZoomOrigin - (num4 - axisY.m_dZoomOrigin);
+				}
+			}
+			else
+			{
+				num3 = axisY.m_dZoomOrigin - num2;
+				num4 = axisY.m_dZoomOrigin + num2;
+			}
+			posTop = (int)axisY.faozf(num3);
+			posBottom = (int)axisY.faozf(num4);
+			ChartTools.whyob(posTop, posBottom, out posTop, out posBottom);
+			return true;
+		}
+
+		/// <summary>
+		/// Widens or heightens the rectangle to the plot area's width-to-height ratio. A plot of
+		/// 800 by 400 gives ratio 2, so a 100 by 80 drag becomes 160 by 80. With the limit on, an
+		/// oversize result is scaled down with the ratio kept, and an edge past the plot is pinned
+		/// and the other dimension recomputed from it.
+		/// </summary>
+		private void ApplyAspectRatioToZoomRectangle(int posOnDeviceX, int posOnDeviceY, int posOnDeviceX2, int posOnDeviceY2, ref int posOnDeviceXNew, ref int posOnDeviceX2New, ref int posOnDeviceYNew, ref int posOnDeviceY2New)
+		{
+			if (m_zoomPanOptions != null && m_zoomPanOptions.m_aspectRatio != null && m_zoomPanOptions.m_aspectRatio.m_aspectRatio != ViewAspectRatio.Off)
+			{
+				double num = natiy.lmtct - m_iMarginLeft - m_iMarginRight - 2;
+				double num2 = natiy.lmtcs - m_iMarginTop - m_iMarginBottom - 2;
+				// Both indexes must lie within the axis lists.
+				AxisX axis = m_listXAxes[m_zoomPanOptions.m_aspectRatio.m_iXAxisIndex];
+				AxisY axis2 = m_listYAxes[m_zoomPanOptions.m_aspectRatio.m_iYAxisIndex];
+				double num3 = num / num2;
+				double num4 = posOnDeviceX2New - posOnDeviceXNew;
+				double num5 = posOnDeviceY2New - posOnDeviceYNew;
+				if (num4 < num5 * num3)
+				{
+					num4 = num5 * num3;
+				}
+				else
+				{
+					num5 = num4 / num3;
+				}
+				if (m_zoomPanOptions.m_bRectangleZoomLimitInsideGraph)
+				{
+					if (num < num4)
+					{
+						double num6 = num / num4;
+						num4 = num;
+						num5 *= num6;
+					}
+					if (num2 < num5)
+					{
+						double num7 = num2 / num5;
+						num5 = num2;
+						num4 *= num7;
+					}
+				}
+				// About the origin, the rectangle is centred on the start point; otherwise one
+				// corner stays at the start point and it grows toward the drag.
+				if (m_zoomPanOptions.m_bRectangleZoomAboutOrigin)
+				{
+					posOnDeviceXNew = posOnDeviceX - (int)(num4 / 2.0);
+					posOnDeviceX2New = posOnDeviceXNew + (int)num4;
+					posOnDeviceYNew = posOnDeviceY - (int)(num5 / 2.0);
+					posOnDeviceY2New = posOnDeviceYNew + (int)num5;
+				}
+				else
+				{
+					if (posOnDeviceX < posOnDeviceX2)
+					{
+						posOnDeviceXNew = posOnDeviceX;
+						posOnDeviceX2New = posOnDeviceXNew + (int)num4;
+					}
+					else
+					{
+						posOnDeviceXNew = posOnDeviceX - (int)num4;
+						posOnDeviceX2New = posOnDeviceX;
+					}
+					if (posOnDeviceY < posOnDeviceY2)
+					{
+						posOnDeviceYNew = posOnDeviceY;
+						posOnDeviceY2New = posOnDeviceYNew + (int)num5;
+					}
+					else
+					{
+						posOnDeviceY2New = posOnDeviceY;
+						posOnDeviceYNew = posOnDeviceY2New - (int)num5;
+					}
+				}
+				if (!m_zoomPanOptions.m_bRectangleZoomLimitInsideGraph)
+				{
+					return;
+				}
+				if (this.ZoomPanOptions.m_bRectangleZoomAboutOrigin)
+				{
+					if (posOnDeviceXNew < m_iMarginLeft - 1)
+					{
+						posOnDeviceXNew = m_iMarginLeft - 1;
+						int num8 = posOnDeviceX - posOnDeviceXNew;
+						posOnDeviceX2New = posOnDeviceX + num8;
+						int num9 = (int)((double)num8 / num3);
+						posOnDeviceYNew = posOnDeviceY - num9;
+						posOnDeviceY2New = posOnDeviceY + num9;
+					}
+					if (natiy.lmtct - m_iMarginRight - 1 < posOnDeviceX2New)
+					{
+						posOnDeviceX2New = natiy.lmtct - m_iMarginRight - 1;
+						int num10 = posOnDeviceX2New - posOnDeviceX;
+						posOnDeviceXNew = posOnDeviceX - num10;
+						int num11 = (int)((double)num10 / num3);
+						posOnDeviceYNew = posOnDeviceY - num11;
+						posOnDeviceY2New = posOnDeviceY + num11;
+					}
+					if (posOnDeviceYNew < m_iMarginTop + 1)
+					{
+						posOnDeviceYNew = m_iMarginTop + 1;
+						int num12 = posOnDeviceY - posOnDeviceYNew;
+						posOnDeviceY2New = posOnDeviceY + num12;
+						int num13 = (int)((double)num12 * num3);
+						posOnDeviceXNew = posOnDeviceX - num13;
+						posOnDeviceX2New = posOnDeviceX + num13;
+					}
+					if (natiy.lmtcs - m_iMarginBottom - 1 < posOnDeviceY2New)
+					{
+						posOnDeviceY2New = natiy.lmtcs - m_iMarginBottom - 1;
+						int num14 = posOnDeviceY2New - posOnDeviceY;
+						posOnDeviceYNew = posOnDeviceY - num14;
+						int num15 = (int)((double)num14 * num3);
+						posOnDeviceXNew = posOnDeviceX - num15;
+						posOnDeviceX2New = posOnDeviceX + num15;
+					}
+					return;
+				}
+				if (posOnDeviceXNew < m_iMarginLeft - 1)
+				{
+					posOnDeviceXNew = m_iMarginLeft - 1;
+					posOnDeviceX2New = posOnDeviceX;
+					num4 = posOnDeviceX2New - posOnDeviceXNew;
+					if (posOnDeviceY2 < posOnDeviceY)
+					{
+						posOnDeviceY2New = posOnDeviceY;
+						posOnDeviceYNew = posOnDeviceY2New - (int)(num4 / num3);
+						num5 = posOnDeviceY2New - posOnDeviceYNew;
+					}
+					else
+					{
+						posOnDeviceYNew = posOnDeviceY;
+						posOnDeviceY2New = posOnDeviceYNew + (int)(num4 / num3);
+						num5 = posOnDeviceY2New - posOnDeviceYNew;
+					}
+				}
+				if (posOnDeviceYNew < m_iMarginTop + 1)
+				{
+					posOnDeviceYNew = m_iMarginTop + 1;
+					if (posOnDeviceY2 < posOnDeviceY)
+					{
+						posOnDeviceY2New = posOnDeviceY;
+					}
+					else
+					{
+						posOnDeviceY2New = posOnDeviceY2;
+					}
+					num5 = posOnDeviceY2New - posOnDeviceYNew;
+					if (posOnDeviceX2 < posOnDeviceX)
+					{
+						posOnDeviceX2New = posOnDeviceX;
+						posOnDeviceXNew = posOnDeviceX2New - (int)(num5 * num3);
+						num4 = posOnDeviceX2New - posOnDeviceXNew;
+					}
+					else
+					{
+						posOnDeviceXNew = posOnDeviceX;
+						posOnDeviceX2New = posOnDeviceXNew + (int)(num5 * num3);
+						num4 = posOnDeviceX2New - posOnDeviceXNew;
+					}
+				}
+				if (natiy.lmtct - m_iMarginRight - 1 < posOnDeviceX2New)
+				{
+					posOnDeviceX2New = natiy.lmtct - m_iMarginRight - 1;
+					posOnDeviceXNew = posOnDeviceX;
+					num4 = posOnDeviceX2New - posOnDeviceXNew;
+					if (posOnDeviceY2 < posOnDeviceY)
+					{
+						posOnDeviceY2New = posOnDeviceY;
+						posOnDeviceYNew = (int)(posOnDeviceY2New - num4 / num3);
+					}
+					else
+					{
+						posOnDeviceYNew = posOnDeviceY;
+						posOnDeviceY2New = (int)(posOnDeviceYNew + num4 / num3);
+					}
+					num5 = posOnDeviceY2New - posOnDeviceYNew;
+				}
+				if (natiy.lmtcs - m_iMarginBottom - 1 < posOnDeviceY2New)
+				{
+					posOnDeviceY2New = natiy.lmtcs - m_iMarginBottom - 1;
+					if (posOnDeviceY < posOnDeviceY2)
+					{
+						posOnDeviceYNew = posOnDeviceY;
+					}
+					else
+					{
+						posOnDeviceYNew = posOnDeviceY2;
+					}
+					num5 = posOnDeviceY2New - posOnDeviceYNew;
+					if (posOnDeviceX < posOnDeviceX2)
+					{
+						posOnDeviceXNew = posOnDeviceX;
+						posOnDeviceX2New = (int)(posOnDeviceXNew + num5 * num3);
+					}
+					else
+					{
+						posOnDeviceX2New = posOnDeviceX;
+						posOnDeviceXNew = (int)(posOnDeviceX2New - num5 * num3);
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// Returns true only in HorizontalAndVertical and Horizontal modes, when the drag ends at
+		/// or left of its start. segmentBottom holds the left X limit and num2 the right one.
+		/// </summary>
+		protected bool CalculateMinMaxCoordinatesFromUserInteractiveDeviceLocation(int startX, int stopX, int startY, int stopY, out int minX, out int maxX, out int minY, out int maxY)
+		{
+			bool result = false;
+			int segmentTop = m_iMarginTop + 1;
+			int num = natiy.lmtcs - m_iMarginBottom - 1;
+			int segmentBottom = m_iMarginLeft + 1;
+			int num2 = natiy.lmtct - m_iMarginRight - 1;
+			AxisY axisY = null;
+			if (m_zoomPanOptions.m_rectangleZoomMode == RectangleZoomMode.HorizontalAndVertical)
+			{
+				ChartTools.whyob(startX, stopX, out minX, out maxX);
+				result = stopX <= startX;
+				ChartTools.whyob(startY, stopY, out minY, out maxY);
+				axisY = GetZoomingYAxisAt(startY);
+			}
+			else if (m_zoomPanOptions.m_rectangleZoomMode == RectangleZoomMode.Horizontal)
+			{
+				ChartTools.whyob(startX, stopX, out minX, out maxX);
+				result = stopX <= startX;
+				minY = m_iMarginTop;
+				maxY = natiy.lmtcs - m_iMarginBottom - 1;
+			}
+			else if (m_zoomPanOptions.m_rectangleZoomMode == RectangleZoomMode.Vertical)
+			{
+				ChartTools.whyob(startY, stopY, out minY, out maxY);
+				axisY = GetZoomingYAxisAt(startY);
+				if (axisY == null)
+				{
+					// Without a zoom-enabled Y axis under the start point, the vertical range
+					// collapses to zero height.
+					maxY = minY;
+				}
+				minX = m_iMarginLeft;
+				maxX = natiy.lmtct - m_iMarginRight - 1;
+			}
+			else if (m_zoomPanOptions.m_rectangleZoomMode == RectangleZoomMode.AboutXYZoomOrigin)
+			{
+				MirrorXAboutZoomOrigin(startX, stopX, out minX, out maxX);
+				MirrorYAboutZoomOrigin(startY, stopY, out minY, out maxY, out axisY);
+			}
+			else if (m_zoomPanOptions.m_rectangleZoomMode == RectangleZoomMode.AboutXAxisZoomOrigin)
+			{
+				MirrorXAboutZoomOrigin(startX, stopX, out minX, out maxX);
+				ChartTools.whyob(startY, stopY, out minY, out maxY);
+			}
+			else if (m_zoomPanOptions.m_rectangleZoomMode == RectangleZoomMode.AboutYAxisZoomOrigin)
+			{
+				MirrorYAboutZoomOrigin(startY, stopY, out minY, out maxY, out axisY);
+				ChartTools.whyob(startX, stopX, out minX, out maxX);
+			}
+			else
+			{
+				ChartTools.whyob(startX, stopX, out minX, out maxX);
+				ChartTools.whyob(startY, stopY, out minY, out maxY);
+			}
+			// In non-Layered layout the Y range is kept inside the segment of the Y axis found at
+			// the start point.
+			if (m_axisLayout.m_YAxesLayout != YAxesLayout.Layered && axisY != null)
+			{
+				axisY.GetGraphSegmentTopAndHeight(out var segmentTop2, out var segmentHeight);
+				if (minY < segmentTop2)
+				{
+					minY = (int)segmentTop2;
+				}
+				if (segmentTop2 + segmentHeight < (float)maxY)
+				{
+					maxY = (int)(segmentTop2 + segmentHeight);
+				}
+			}
+			if (m_zoomPanOptions.m_bRectangleZoomLimitInsideGraph)
+			{
+				if (minX < segmentBottom)
+				{
+					minX = segmentBottom;
+				}
+				if (num2 < maxX)
+				{
+					maxX = num2;
+				}
+				if (minY < segmentTop)
+				{
+					minY = segmentTop;
+				}
+				if (num < maxY)
+				{
+					maxY = num;
+				}
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// When an axis exists, only the stop point and its mirror across the origin pixel are
+		/// used, and posOnDeviceX is ignored: origin at 300 and stop at 250 give 250..350.
+		/// </summary>
+		private void MirrorXAboutZoomOrigin(int posOnDeviceX, int posOnDeviceX2, out int newPosOnDeviceX, out int newPosOnDeviceX2)
+		{
+			AxisX axisX = GetZoomingXAxis();
+			if (axisX != null)
+			{
+				int num = (int)axisX.ValueToCoord(axisX.m_dZoomOrigin, true);
+				newPosOnDeviceX = posOnDeviceX2;
+				int num2 = num - newPosOnDeviceX;
+				newPosOnDeviceX2 = num + num2;
+				if (newPosOnDeviceX2 < newPosOnDeviceX)
+				{
+					int num3 = newPosOnDeviceX2;
+					newPosOnDeviceX2 = newPosOnDeviceX;
+					newPosOnDeviceX = num3;
+				}
+			}
+			else
+			{
+				ChartTools.whyob(posOnDeviceX, posOnDeviceX2, out newPosOnDeviceX, out newPosOnDeviceX2);
+			}
+		}
+
+		/// <summary>
+		/// Works like MirrorXAboutZoomOrigin, using the Y axis found at the start point, which is
+		/// returned for segment clamping.
+		/// </summary>
+		private void MirrorYAboutZoomOrigin(int posOnDeviceY, int posOnDeviceY2, out int newPosOnDeviceY, out int newPosOnDeviceY2, out AxisY axisYFirst)
+		{
+			axisYFirst = GetZoomingYAxisAt(posOnDeviceY);
+			if (axisYFirst != null)
+			{
+				int num = (int)axisYFirst.faozf(axisYFirst.m_dZoomOrigin);
+				newPosOnDeviceY = posOnDeviceY2;
+				int num2 = num - newPosOnDeviceY;
+				newPosOnDeviceY2 = num + num2;
+				if (newPosOnDeviceY2 < newPosOnDeviceY)
+				{
+					int num3 = newPosOnDeviceY2;
+					newPosOnDeviceY2 = newPosOnDeviceY;
+					newPosOnDeviceY = num3;
+				}
+			}
+			else
+			{
+				ChartTools.whyob(posOnDeviceY, posOnDeviceY2, out newPosOnDeviceY, out newPosOnDeviceY2);
+			}
+		}
+
+		/// <summary>
+		/// Returns the first zoom-enabled visible X axis, else the first zoom-enabled hidden one,
+		/// else null.
+		/// </summary>
+		private AxisX GetZoomingXAxis()
+		{
+			AxisX axisX = null;
+			if (m_listXAxes != null)
+			{
+				foreach (AxisX listXAxis in m_listXAxes)
+				{
+					if (!listXAxis.m_bZoomingEnabled)
+					{
+						continue;
+					}
+					if (listXAxis.m_bVisible)
+					{
+						axisX = listXAxis;
+						break;
+					}
+					if (axisX == null)
+					{
+						axisX = listXAxis;
+					}
+				}
+			}
+			return axisX;
+		}
+
+		/// <summary>
+		/// In Layered layout this picks like GetZoomingXAxis. Otherwise only a zoom-enabled axis
+		/// whose segment holds the position, ends inclusive, qualifies, with no hidden fallback.
+		/// </summary>
+		private AxisY GetZoomingYAxisAt(int posOnDeviceY)
+		{
+			AxisY axisY = null;
+			if (m_listYAxes != null)
+			{
+				float segmentTop;
+				float segmentHeight;
+				foreach (AxisY listYAxis in m_listYAxes)
+				{
+					if (!listYAxis.m_bZoomingEnabled)
+					{
+						continue;
+					}
+					if (m_axisLayout.m_YAxesLayout == YAxesLayout.Layered)
+					{
+						if (listYAxis.m_bVisible)
+						{
+							return listYAxis;
+						}
+						if (axisY == null)
+						{
+							axisY = listYAxis;
+						}
+					}
+					else
+					{
+						listYAxis.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
+						if (segmentTop <= (float)posOnDeviceY && (float)posOnDeviceY <= segmentTop + segmentHeight)
+						{
+							return listYAxis;
+						}
+					}
+				}
+			}
+			return axisY;
+		}
+
+		/// <summary>
+		/// pos is an X and pos2 a Y pixel. Each is pinned one pixel inside the margins, and the
+		/// flags tell which edge was hit: width 500 and right margin 20 turn pos 600 into 479 with
+		/// over_right set.
+		/// </summary>
+		private void ClampToGraphArea(ref int pos, ref int pos2, out bool over_left, out bool over_right, out bool over_top, out bool over_bottom)
+		{
+			over_left = (over_right = (over_top = (over_bottom = false)));
+			if (pos < m_iMarginLeft + 1)
+			{
+				pos = m_iMarginLeft + 1;
+				over_left = true;
+			}
+			if (pos2 < m_iMarginTop + 1)
+			{
+				pos2 = m_iMarginTop + 1;
+				over_top = true;
+			}
+			int num = natiy.lmtct - m_iMarginRight;
+			int num2 = natiy.lmtcs - m_iMarginBottom;
+			if (num - 1 < pos)
+			{
+				pos = num - 1;
+				over_right = true;
+			}
+			if (num2 - 1 < pos2)
+			{
+				pos2 = num2 - 1;
+				over_bottom = true;
+			}
+		}
+
+		/// <summary>
+		/// The band takes over natom.asmbq only if nothing is active, the band is resizing or nauab
+		/// is set. The series it replaces is added to dragReceivers first, so it is set idle below.
+		/// </summary>
+		private void ActivateBandInteraction(List<SeriesBaseXY> dragReceivers, Band band, SeriesBaseXY dataPoinSel, UserInteractiveObject.InteractionState seriesSelState)
+		{
+			if (natom.asmbq == null || band.natjo == UserInteractiveObject.InteractionState.Resize || band.nauab)
+			{
+				if (natom.asmbq != band && natom.asmbq is SeriesBaseXY && !dragReceivers.Contains(natom.asmbq as SeriesBaseXY))
+				{
+					dragReceivers.Add(natom.asmbq as SeriesBaseXY);
+				}
+				natom.asmbq = band;
+			}
+			// Every receiver except naton goes idle, and any bands among them have nauab cleared.
+			foreach (SeriesBaseXY item in dragReceivers)
+			{
+				if ((object)item != naton)
+				{
+					SetInteractiveObjectToIdle(item);
+					if (item is Band)
+					{
+						(item as Band).nauab = false;
+					}
+				}
+			}
+			// dataPoinSel goes idle unless it is the band or naton; if its natjq is still not Idle
+			// afterwards, it takes seriesSelState.
+			if ((object)dataPoinSel != band && (object)dataPoinSel != naton)
+			{
+				SetInteractiveObjectToIdle(dataPoinSel);
+				if (dataPoinSel.natjq != UserInteractiveObject.InteractionState.Idle)
+				{
+					dataPoinSel.natjq = seriesSelState;
+				}
+			}
+		}
+
+		/// <summary>
+		/// Returns true when some Y axis is active or a dragged series can be dropped on one, and
+		/// returns false at once without natiy.
+		/// </summary>
+		private bool HandleYAxesUserInteraction(UserInteractiveDeviceEventArgs deviceState, UserInteractiveDeviceEventType eventType, bool tracking)
+		{
+			if (natiy == null)
+			{
+				return false;
+			}
+			bool flag = false;
+			bool flag2 = false;
+			bool flag3 = false;
+			if (m_listYAxes != null)
+			{
+				foreach (AxisY listYAxis in m_listYAxes)
+				{
+					// An axis is skipped only when it is naton and idle.
+					if (naton != (object)listYAxis || listYAxis.natjo != UserInteractiveObject.InteractionState.Idle)
+					{
+						listYAxis.yqngs(deviceState, eventType, gtaws.apoit, true, tracking, false);
+						if (natom.asmbq is SeriesBaseXY)
+						{
+							SeriesBaseXY seriesBaseXY = natom.asmbq as SeriesBaseXY;
+							if (seriesBaseXY.natjo == UserInteractiveObject.InteractionState.Drag)
+							{
+								if (listYAxis.m_bAllowSeriesDragDrop && listYAxis.navcg == Axes.AxisXYBase.besie.ymjjd && listYAxis != seriesBaseXY.natkq)
+								{
+									flag2 = true;
+								}
+								else
+								{
+									flag3 = true;
+								}
+							}
+						}
+						if (listYAxis.natjo != UserInteractiveObject.InteractionState.Idle)
+						{
+							// With several active axes, the last one in the list ends up in
+							// natom.asmbq.
+							natom.asmbq = listYAxis;
+							flag = true;
+							if (listYAxis.nauxu != 0 || listYAxis.natjo == UserInteractiveObject.InteractionState.Drag)
+							{
+								if (m_map != null)
+								{
+									m_map.naupz = true;
+								}
+							}
+						}
+					}
+				}
+			}
+			// One axis that accepts the dragged series is enough for the hand cursor, even if
+			// others refuse it.
+			if (flag2)
+			{
+				SetChartCursor(MouseCursors.Hand);
+				flag = true;
+			}
+			else if (flag3)
+			{
+				Double2 lmtfd = natiy.lmtfd;
+				int num = (int)lmtfd.X;
+				int num2 = (int)lmtfd.Y;
+				if (natom.asmbq is ConstantLine)
+				{
+					if (natiy.IsPositionOver(num, num2))
+					{
+						SetChartCursor(MouseCursors.HSplit);
+					}
+				}
+				else if (natom.asmbq is Band)
+				{
+					if (natiy.IsPositionOver(num, num2))
+					{
+						(natom.asmbq as Band).SetProperCursor();
+					}
+				}
+				else if (natom.asmbq is UserInteractiveObject)
+				{
+					UserInteractiveObject userInteractiveObject = natom.asmbq as UserInteractiveObject;
+					// The No cursor is set only during a drag and only when it is not already
+					// shown; a series gets it only if its dragging is disabled.
+					if (userInteractiveObject.natjo == UserInteractiveObject.InteractionState.Drag && natiy.Cursor != MouseCursors.No)
+					{
+						if (userInteractiveObject is SeriesBaseXY)
+						{
+							if ((userInteractiveObject as SeriesBaseXY).m_bDisableDragging)
+							{
+								SetChartCursor(MouseCursors.No);
+							}
+						}
+						else
+						{
+							SetChartCursor(MouseCursors.No);
+						}
+					}
+				}
+			}
+			return flag;
+		}
+	}
+}

@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace DataViewer
+{
+    public partial class MainWindow : Window
+    {
+    }
+}

@@ -1,0 +1,324 @@
+using System;
+using System.Drawing;
+using System.ComponentModel;
+using System.Xml.Serialization;
+using System.Runtime.Serialization;
+
+using ElvaRo.WinForms.Charting;
+using ElvaRo.WinForms.Charting.TypeConverters;
+
+namespace ElvaRo.WinForms.Charting.Annotations
+{
+	/// <summary>
+	/// Annotation text style.
+	/// </summary>
+	[
+	Serializable,	
+	TypeConverter(typeof(GeneralTypeConverter))
+	,
+	DescriptionAttribute("Annotation text style.")
+	]
+	public class AnnotationTextStyle : ChartNode
+	{
+		#region Class public
+
+		internal TextShadow m_shadow;
+		private Font m_ifontRef = null;
+		internal Color m_colorUI;
+		
+		internal bool m_bVisible = true;
+		internal Font FontReference
+		{set{m_ifontRef = value;}get{return m_ifontRef;}}
+		internal AlignmentVertical m_enumVertAlign = AlignmentVertical.Center;
+		internal AlignmentHorizontal m_enumHorizAlign = AlignmentHorizontal.Center;
+		internal AlignmentHorizontal m_textAlignmentMultiLine = AlignmentHorizontal.Left;
+
+		[
+		DescriptionAttribute("Defines if text is visible or not.")
+		,
+		DefaultValue(true)
+		]
+		public bool Visible
+		{
+			set
+			{
+				m_bVisible = value;
+				PropertiesChanged(this, this, 0, "");
+			}
+			get { return m_bVisible; }
+		}
+
+		
+		[
+		DescriptionAttribute("Title font.")
+		]
+		public Font Font
+		{
+			set
+			{
+				// The GDI font is rebuilt before the managed Font is swapped. A null value leaves
+				// the default font set by SetIfontArrow in place.
+				SetIfontArrow(Funcs.MyFontToIfont(value));
+				if(value != null)
+				{
+					if(m_ifontRef != null)
+					{
+						// The old Font is disposed before the new one is kept, since this style
+						// owns the Font it holds.
+						m_ifontRef.Dispose();
+					}
+					m_ifontRef = value;
+				}
+				PropertiesChanged(this, this, 0, "");
+			}
+			get
+			{
+				return m_ifontRef;
+			}
+		}
+
+		[
+		DescriptionAttribute("Vertical alignment.")
+		,
+		DefaultValue(AlignmentVertical.Center)
+		]
+		public AlignmentVertical VerticalAlign
+		{
+			set
+			{
+				m_enumVertAlign = value;
+				PropertiesChanged(this, this, 0, "");
+			}
+			get { return m_enumVertAlign; }
+		}
+
+		[
+		DescriptionAttribute("Horizontal alignment.")
+		,
+		DefaultValue(AlignmentHorizontal.Center)
+		]
+		public AlignmentHorizontal HorizAlign
+		{
+			set
+			{
+				m_enumHorizAlign = value;
+				PropertiesChanged(this, this, 0, "");
+			}
+			get { return m_enumHorizAlign; }
+		}
+
+		[
+		DescriptionAttribute("Color.")
+		,
+		DefaultValue(typeof(Color), "Black")
+		]
+		public Color Color
+		{
+			set
+			{
+				SetColorUI(value);
+				PropertiesChanged(this, this, 0, "");
+			}
+			get { return m_colorUI; }
+		}
+
+		[
+		DescriptionAttribute("Shadow below the text.")
+		]
+		public TextShadow Shadow
+		{
+			set
+			{
+				SetShadow(value);
+				PropertiesChanged(this, this, 0, "");
+			}
+			get { return m_shadow; }
+		}
+
+		[
+		DescriptionAttribute("Multi-line text horizontal alignment.")
+		,
+		DefaultValue(AlignmentHorizontal.Left)
+		]
+		public AlignmentHorizontal MultiLineTextHorizontalAlign
+		{
+			set
+			{
+				m_textAlignmentMultiLine = value;
+				PropertiesChanged(this, this, 0, "");
+			}
+			get { return m_textAlignmentMultiLine; }
+		}
+
+		#endregion
+
+		#region Class internal
+		[NonSerialized]
+		internal ElvaRo.WinForms.Charting.GDI32Fonts.IFont m_iFont = null;
+		[NonSerialized] internal ElvaRo.RenderingDefinitions.ColorRD m_colorRD;
+		[NonSerialized] internal GDI32Fonts.PrivateFontCollectionWrapper m_fontCollection = GDI32Fonts.PrivateFontCollectionWrapper.instance;
+		#endregion
+
+		#region Constructors
+
+		/// <summary>
+		/// Creates a new instance of <see cref="AnnotationTextStyle"/>.
+		/// </summary>
+		public AnnotationTextStyle() : this(null){}
+		public AnnotationTextStyle(AnnotationBase owner) : this(owner, GDI32Fonts.PrivateFontCollectionWrapper.instance){}
+		internal AnnotationTextStyle(AnnotationBase owner, GDI32Fonts.PrivateFontCollectionWrapper pfcw) : base(owner)
+		{
+			// The font collection must be assigned before Initialize, because SetDefaultFont
+			// creates the font from it.
+			m_fontCollection = pfcw;
+			Initialize();
+		}
+
+		#endregion
+
+		/// <summary>
+		/// Initialize.
+		/// </summary>
+		private void Initialize()
+		{
+			SetDefaultFont();
+			CreateTextShadow();
+			// The UI colour and the rendering colour are always set together, through SetColorUI.
+			SetColorUI(Funcs.RDColorToMyColor(ElvaRo.RenderingDefinitions.ColorRD.Black));
+		}
+
+		/// <summary>
+		/// Dispose.
+		/// </summary>
+		/// <param name="disposing">Disposing.</param>
+		protected override void Dispose(bool disposing)
+		{
+			if(disposing)
+			{
+				if(FontReference != null)
+				{
+					FontReference.Dispose();
+				}
+				if(m_shadow != null)
+				{
+					m_shadow.Dispose();
+				}
+			}
+			FontReference = null;
+			m_iFont = null;
+			m_shadow = null;
+
+			base.Dispose (disposing);
+		}
+
+
+		#region Private methods
+		private void SetDefaultFont()
+		{
+			m_iFont = GDI32Fonts.WinGdiFontFactory.Create(m_fontCollection);
+			if(FontReference != null)
+			{
+				FontReference.Dispose();
+			}
+			// FontReference is built from the new GDI font, so both describe the same font.
+			FontReference = Funcs.IfontToMyFont(m_iFont, this);
+		}
+
+		private void CreateTextShadow()
+		{
+			if(m_shadow != null)
+			{
+				m_shadow.Dispose();
+			}
+			m_shadow = new TextShadow(this);
+		}
+
+		private void SetColorUI(Color k)
+		{
+			m_colorUI = k;
+			// The rendering colour is derived from the UI colour; it is not serialized and is
+			// rebuilt after deserialization.
+			m_colorRD = Funcs.MyColorToRDColor(m_colorUI);
+		}
+
+		private void SetIfontArrow(GDI32Fonts.IFont newArrow)
+		{
+			m_iFont = newArrow;
+			// The current reference is disposed but not cleared here; the Font setter replaces it
+			// right after when the value is not null.
+			if(FontReference != null)
+			{
+				FontReference.Dispose();
+			}
+			if(m_iFont == null)
+			{
+				SetDefaultFont();
+			}
+		}
+
+		private void SetShadow(TextShadow shadow)
+		{
+			// Reassigning the shadow already held must not dispose it.
+			if(m_shadow != null && m_shadow != shadow)
+			{
+				m_shadow.Dispose();
+			}
+			m_shadow = shadow;
+			if(m_shadow != null)
+			{
+				m_shadow.ViewsInitialize(this);
+			}
+			else
+			{
+				CreateTextShadow();	
+			}
+		}
+
+		#endregion
+
+		#region On deserialized
+		/// <summary>
+		/// Non-serialized rendering fields are rebuilt from the serialized colour and font after
+		/// load.
+		/// </summary>
+		[OnDeserialized]
+		protected void OnDeserialized(StreamingContext context)
+		{
+			//Set color object:
+			m_colorRD = Funcs.MyColorToRDColor(m_colorUI);
+			//Set font:
+			m_iFont = Funcs.MyFontToIfont(FontReference);
+		}
+		#endregion
+
+		#region internal virtual method overrides
+
+		///<summary>
+		/// Initialize when annotation is moving from one view to another.
+		///</summary>
+		internal override bool ViewsInitialize(IChartNodeInt owner)
+		{
+			bool Changed = base.ViewsInitialize(owner);
+
+			if(m_shadow != null)
+			{
+				Changed |= m_shadow.ViewsInitialize(this);
+			}
+
+			return Changed;
+		}
+
+		#endregion
+
+		#region Misc
+		/// <summary>
+		/// Default ToString method.
+		/// </summary>
+		/// <returns>String.</returns>
+		public override string ToString()
+		{
+			return "";
+		}
+		#endregion
+	}
+}

@@ -1,0 +1,1833 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Drawing;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+using ElvaRo.RenderingDefinitions;
+using ElvaRo.WinForms.Charting;
+using ElvaRo.WinForms.Charting.Extensions;
+using ElvaRo.WinForms.Charting.SeriesXY;
+using ElvaRo.WinForms.Charting.Views;
+using ElvaRo.WinForms.Charting.Views.View3D;
+using ChartButtonState = ElvaRo.WinForms.Charting.ButtonState;
+using ChartPointDouble2D = ElvaRo.WinForms.Charting.PointDouble2D;
+using ChartPointFloat = ElvaRo.WinForms.Charting.PointFloat;
+using ChartPointFloat3D = ElvaRo.WinForms.Charting.PointFloat3D;
+using ChartSizeFloat = ElvaRo.WinForms.Charting.SizeFloat;
+using InputKey = System.Windows.Input.Key;
+using InputModifierKeys = System.Windows.Input.ModifierKeys;
+using PointDouble2D = ElvaRo.RenderingDefinitions.PointDouble2D;
+using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
+using PointFloat3D = ElvaRo.RenderingDefinitions.PointFloat3D;
+using SizeFloat = ElvaRo.RenderingDefinitions.SizeFloat;
+using Vector2 = SharpDX.Vector2;
+using Vector3 = SharpDX.Vector3;
+using Vector4 = SharpDX.Vector4;
+
+internal static class ConversionExtensions
+{
+	[DebuggerStepThrough]
+	internal static ColorRD AsColorRD(this ColorRD color)
+	{
+		return color;
+	}
+
+	[DebuggerStepThrough]
+	internal static PointFloat CoordToPointFloat(this CoordXY coord)
+	{
+		return new PointFloat((float)coord.X, (float)coord.Y);
+	}
+
+	[DebuggerStepThrough]
+	internal static PointFloat PointDoubleToPointFloat(this PointDouble point)
+	{
+		return new PointFloat((float)point.X, (float)point.Y);
+	}
+
+	[DebuggerStepThrough]
+	internal static ChartPointFloat PointDoubleToChartPointFloat(this PointDouble point)
+	{
+		return new ChartPointFloat((float)point.X, (float)point.Y);
+	}
+
+	[DebuggerStepThrough]
+	internal static ChartPointFloat ToChartPointFloat(this PointFloat point)
+	{
+		return new ChartPointFloat(point.X, point.Y);
+	}
+
+	[DebuggerStepThrough]
+	internal static PointFloat ToPointFloat(this ChartPointFloat point)
+	{
+		return new PointFloat(point.X, point.Y);
+	}
+
+	/// <summary>
+	/// The flag passed to PxToDip is true for the X axis and false for Y.
+	/// </summary>
+	[DebuggerStepThrough]
+	internal static PointFloat PointPxToDip(this PointFloat point)
+	{
+		return new PointFloat(point.X.PxToDip(true), point.Y.PxToDip(false));
+	}
+
+	[DebuggerStepThrough]
+	internal static PointFloat PointDipToPx(this PointFloat point)
+	{
+		return new PointFloat(point.X.DipToPx(true), point.Y.DipToPx(false));
+	}
+
+	[DebuggerStepThrough]
+	internal static ChartSizeFloat ToChartSizeFloat(this SizeFloat size)
+	{
+		return new ChartSizeFloat(size.Width, size.Height);
+	}
+
+	/// <summary>
+	/// Corners run top-left, top-right, bottom-right, bottom-left. The closed form repeats the
+	/// first corner so it can be drawn as a polyline.
+	/// </summary>
+	[DebuggerStepThrough]
+	internal static PointFloat[] GetCorners(this RectangleRD rect, bool closed = false)
+	{
+		PointFloat[] array = new PointFloat[closed ? 5 : 4];
+		array[0] = new PointFloat(rect.Left, rect.Top);
+		array[1] = new PointFloat(rect.Right, rect.Top);
+		array[2] = new PointFloat(rect.Right, rect.Bottom);
+		array[3] = new PointFloat(rect.Left, rect.Bottom);
+		if (closed)
+		{
+			array[4] = array[0];
+		}
+		return array;
+	}
+
+	[DebuggerStepThrough]
+	internal static PointFloat GetTopLeft(this RectangleRD rect)
+	{
+		return new PointFloat(rect.X, rect.Y);
+	}
+
+	[DebuggerStepThrough]
+	internal static PointFloat GetTopRight(this RectangleRD rect)
+	{
+		return new PointFloat(rect.Right, rect.Top);
+	}
+
+	[DebuggerStepThrough]
+	internal static PointFloat GetBottomRight(this RectangleRD rect)
+	{
+		return new PointFloat(rect.Right, rect.Bottom);
+	}
+
+	[DebuggerStepThrough]
+	internal static PointFloat GetBottomLeft(this RectangleRD rect)
+	{
+		return new PointFloat(rect.X, rect.Bottom);
+	}
+
+	[DebuggerStepThrough]
+	internal static PointFloat GetMinPoint(this RectangleXYF rect)
+	{
+		return new PointFloat(rect.X, rect.Y);
+	}
+
+	[DebuggerStepThrough]
+	internal static PointFloat GetMaxPoint(this RectangleXYF rect)
+	{
+		return new PointFloat(rect.X + rect.Width, rect.Y + rect.Height);
+	}
+
+	/// <summary>
+	/// Returns the squared distance without taking a square root, which is enough for comparing
+	/// distances and cheaper.
+	/// </summary>
+	[DebuggerStepThrough]
+	internal static double SquaredDistanceTo(this ChartPointFloat point, PointFloat other)
+	{
+		return Math.Pow(other.X - point.X, 2.0) + Math.Pow(other.Y - point.Y, 2.0);
+	}
+
+	/// <summary>
+	/// The arithmetic runs in float and is only widened to double afterwards.
+	/// </summary>
+	[DebuggerStepThrough]
+	internal static double SquaredDistance(this PointFloat point, PointFloat other)
+	{
+		return (other.X - point.X) * (other.X - point.X) + (other.Y - point.Y) * (other.Y - point.Y);
+	}
+
+	/// <summary>
+	/// Shrinks each side by the margin. Example: X 0, width 10 and margin 2 give X 2 and width 6.
+	/// </summary>
+	[DebuggerStepThrough]
+	internal static RectangleRD Deflate(this RectangleRD rect, double margin)
+	{
+		float num = (float)Math.Max(margin, margin - (double)(rect.Width / 2f));
+		float num2 = (float)Math.Max(margin, margin - (double)(rect.Height / 2f));
+		return new RectangleRD(rect.X + num, rect.Y + num2, rect.Width - 2f * num, rect.Height - 2f * num2);
+	}
+
+	[DebuggerStepThrough]
+	internal static RectangleRD DeflateXY(this RectangleRD rect, PointFloat margin)
+	{
+		float num = (float)Math.Max(margin.X, margin.X - rect.Width / 2f);
+		float num2 = (float)Math.Max(margin.Y, margin.Y - rect.Height / 2f);
+		return new RectangleRD(rect.X + num, rect.Y + num2, rect.Width - 2f * num, rect.Height - 2f * num2);
+	}
+
+	/// <summary>
+	/// Works on a copy of the struct, so callers must use the returned value. Example: a 10x4
+	/// rectangle centred at (5, 5) gets X 0 and Y 3.
+	/// </summary>
+	[DebuggerStepThrough]
+	internal static RectangleRD CenterAt(this RectangleRD rect, PointFloat center)
+	{
+		PointFloat pointFloat = center - rect.GetSize() / 2f;
+		rect.X = pointFloat.X;
+		rect.Y = pointFloat.Y;
+		return rect;
+	}
+
+	[DebuggerStepThrough]
+	internal static ChartPointFloat ConvertToChartPointFloat(this PointFloat point)
+	{
+		return new ChartPointFloat(point.X, point.Y);
+	}
+
+	[DebuggerStepThrough]
+	internal static PointFloat ConvertToPointFloat(this ChartPointFloat point)
+	{
+		return new PointFloat(point.X, point.Y);
+	}
+
+	[DebuggerStepThrough]
+	internal static PointFloat ToRenderPoint(this PointDouble point)
+	{
+		return new PointFloat((float)point.X, (float)point.Y);
+	}
+
+	[DebuggerStepThrough]
+	internal static ChartPointFloat AsChartPointFloat(this PointFloat point)
+	{
+		return point.ConvertToChartPointFloat();
+	}
+
+	[DebuggerStepThrough]
+	internal static PointFloat AsPointFloat(this ChartPointFloat point)
+	{
+		return point.ConvertToPointFloat();
+	}
+
+	[DebuggerStepThrough]
+	internal static PointFloat[] ToPointFloatArray(this ChartPointFloat[] points)
+	{
+		PointFloat[] array = new PointFloat[points.Length];
+		for (int i = 0; i < points.Length; i++)
+		{
+			array[i] = points[i].AsPointFloat();
+		}
+		return array;
+	}
+
+	[DebuggerStepThrough]
+	internal static PointFloat[] ArrayToPointFloats(this Array points)
+	{
+		PointFloat[] array = new PointFloat[points.Length];
+		for (int i = 0; i < points.Length; i++)
+		{
+			array[i] = ((ChartPointFloat)points.GetValue(i)).AsPointFloat();
+		}
+		return array;
+	}
+
+	[DebuggerStepThrough]
+	internal static PointDouble2D GetLocationDouble(this RectangleRDD rect)
+	{
+		return new PointDouble2D(rect.X, rect.Y);
+	}
+
+	[DebuggerStepThrough]
+	internal static PointDouble2D GetBottomRightDouble(this RectangleRDD rect)
+	{
+		return new PointDouble2D(rect.Right, rect.Bottom);
+	}
+
+	[DebuggerStepThrough]
+	internal static PointDouble2D GetMinPointDouble(this RectangleXYF rect)
+	{
+		return new PointDouble2D(rect.X, rect.Y);
+	}
+
+	[DebuggerStepThrough]
+	internal static PointDouble2D GetMaxPointDouble(this RectangleXYF rect)
+	{
+		return new PointDouble2D(rect.X + rect.Width, rect.Y + rect.Height);
+	}
+
+	[DebuggerStepThrough]
+	internal static PointDouble2D GetSizeDouble(this RectangleRDD rect)
+	{
+		return new PointDouble2D(rect.Width, rect.Height);
+	}
+
+	[DebuggerStepThrough]
+	internal static PointDouble2D GetSizeAsDouble(this RectangleXYF rect)
+	{
+		return new PointDouble2D(rect.Width, rect.Height);
+	}
+
+	[DebuggerStepThrough]
+	internal static PointDouble2D GetHalfSizeDouble(this RectangleRDD rect)
+	{
+		return new PointDouble2D(rect.Width / 2.0, rect.Height / 2.0);
+	}
+
+	[DebuggerStepThrough]
+	internal static PointDouble2D GetCenterDouble(this RectangleRDD rect)
+	{
+		return new PointDouble2D(rect.Width / 2.0 + rect.Left, rect.Height / 2.0 + rect.Top);
+	}
+
+	[DebuggerStepThrough]
+	internal static RectangleRD Normalized(this RectangleRD rect)
+	{
+		MathRoutines.kjldl(ref rect);
+		return rect;
+	}
+
+	[DebuggerStepThrough]
+	internal static PointFloat GetSize(this RectangleRD rect)
+	{
+		return new PointFloat(rect.Width, rect.Height);
+	}
+
+	[DebuggerStepThrough]
+	internal static PointFloat GetSizeFloat(this RectangleXYF rect)
+	{
+		return new PointFloat(rect.Width, rect.Height);
+	}
+
+	[DebuggerStepThrough]
+	internal static PointFloat GetHalfSize(this RectangleRD rect)
+	{
+		return new PointFloat(rect.Width / 2f, rect.Height / 2f);
+	}
+
+	[DebuggerStepThrough]
+	internal static PointFloat GetCenter(this RectangleRD rect)
+	{
+		return new PointFloat(rect.Width / 2f + rect.Left, rect.Height / 2f + rect.Top);
+	}
+
+	[DebuggerStepThrough]
+	internal static double SquaredDistanceDouble(this PointDouble2D point, PointDouble2D other)
+	{
+		return (other.X - point.X) * (other.X - point.X) + (other.Y - point.Y) * (other.Y - point.Y);
+	}
+
+	[DebuggerStepThrough]
+	internal static RectangleRDD DeflateDouble(this RectangleRDD rect, double margin)
+	{
+		double num = Math.Max(margin, margin - rect.Width / 2.0);
+		double num2 = Math.Max(margin, margin - rect.Height / 2.0);
+		return new RectangleRDD(rect.X + num, rect.Y + num2, rect.Width - 2.0 * num, rect.Height - 2.0 * num2);
+	}
+
+	[DebuggerStepThrough]
+	internal static RectangleRDD DeflateXYDouble(this RectangleRDD rect, PointDouble2D margin)
+	{
+		double num = Math.Max(margin.X, margin.X - rect.Width / 2.0);
+		double num2 = Math.Max(margin.Y, margin.Y - rect.Height / 2.0);
+		return new RectangleRDD(rect.X + num, rect.Y + num2, rect.Width - 2.0 * num, rect.Height - 2.0 * num2);
+	}
+
+	/// <summary>
+	/// Double counterpart of CenterAt. The result must likewise be taken from the return value.
+	/// </summary>
+	[DebuggerStepThrough]
+	internal static RectangleRDD CenterAtDouble(this RectangleRDD rect, PointDouble2D center)
+	{
+		PointDouble2D pointDouble2D = center - rect.GetSizeDouble() / 2.0;
+		rect.X = pointDouble2D.X;
+		rect.Y = pointDouble2D.Y;
+		return rect;
+	}
+
+	[DebuggerStepThrough]
+	internal static ChartPointDouble2D ToChartPointDouble2D(this PointDouble2D point)
+	{
+		return new ChartPointDouble2D(point.X, point.Y);
+	}
+
+	[DebuggerStepThrough]
+	internal static PointDouble2D ToPointDouble2D(this ChartPointDouble2D point)
+	{
+		return new PointDouble2D(point.X, point.Y);
+	}
+
+	[DebuggerStepThrough]
+	internal static ChartPointDouble2D AsChartPointDouble2D(this PointDouble2D point)
+	{
+		return point.ToChartPointDouble2D();
+	}
+
+	[DebuggerStepThrough]
+	internal static PointDouble2D AsPointDouble2D(this ChartPointDouble2D point)
+	{
+		return point.ToPointDouble2D();
+	}
+
+	[DebuggerStepThrough]
+	internal static List<BlockSeriesBase> ToBlockSeriesList(this List<SampleDataBlockSeries> seriesList)
+	{
+		List<BlockSeriesBase> list = new List<BlockSeriesBase>(seriesList.Count);
+		foreach (SampleDataBlockSeries item in seriesList)
+		{
+			list.Add(item);
+		}
+		return list;
+	}
+
+	[DebuggerStepThrough]
+	internal static List<BlockSeriesBase> ToBlockSeriesList(this List<LiteLineSeries> seriesList)
+	{
+		List<BlockSeriesBase> list = new List<BlockSeriesBase>(seriesList.Count);
+		foreach (LiteLineSeries item in seriesList)
+		{
+			list.Add(item);
+		}
+		return list;
+	}
+
+	[DebuggerStepThrough]
+	internal static List<BlockSeriesBase> ToBlockSeriesList(this List<LiteFreeformLineSeries> seriesList)
+	{
+		List<BlockSeriesBase> list = new List<BlockSeriesBase>(seriesList.Count);
+		foreach (LiteFreeformLineSeries item in seriesList)
+		{
+			list.Add(item);
+		}
+		return list;
+	}
+
+	[DebuggerStepThrough]
+	internal static List<BlockSeriesBase> ToBlockSeriesList(this List<DigitalLineSeries> seriesList)
+	{
+		List<BlockSeriesBase> list = new List<BlockSeriesBase>(seriesList.Count);
+		foreach (DigitalLineSeries item in seriesList)
+		{
+			list.Add(item);
+		}
+		return list;
+	}
+
+	/// <summary>
+	/// Enumerates the live list. A Dispose that changes this list makes the enumerator throw
+	/// InvalidOperationException. Null items are skipped.
+	/// </summary>
+	[DebuggerStepThrough]
+	internal static void DisposeAndClear<T>(this List<T> items) where T : IDisposable
+	{
+		if (items == null)
+		{
+			return;
+		}
+		foreach (IDisposable item in items)
+		{
+			item?.Dispose();
+		}
+		items.Clear();
+	}
+
+	/// <summary>
+	/// Disposes a snapshot of the list, so Dispose handlers that add to or remove from the list do
+	/// not break the loop. The list is cleared afterwards.
+	/// </summary>
+	[DebuggerStepThrough]
+	internal static void DisposeCopyAndClear<T>(this List<T> items) where T : IDisposable
+	{
+		if (items != null)
+		{
+			ConversionExtensions.DisposeAll(items.ToArray());
+			items.Clear();
+		}
+	}
+
+	[DebuggerStepThrough]
+	internal static void DisposeAll<T>(this IEnumerable<T> items) where T : IDisposable
+	{
+		if (items == null)
+		{
+			return;
+		}
+		foreach (IDisposable item in items)
+		{
+			item?.Dispose();
+		}
+	}
+
+	/// <summary>
+	/// Example: center (5, 5) and size 4 give a rectangle at (3, 3) with size 4x4.
+	/// </summary>
+	[DebuggerStepThrough]
+	internal static RectangleRD SquareAround(this PointFloat center, float size)
+	{
+		float num = size / 2f;
+		return new RectangleRD(center.X - num, center.Y - num, size, size);
+	}
+
+	[DebuggerStepThrough]
+	internal static List<PointFloat> IntersectionsAtAngle(this RectangleRD rect, PointFloat point, double angle)
+	{
+		return MathRoutines.kjlcj(point, angle, rect);
+	}
+
+	[DebuggerStepThrough]
+	internal static List<PointFloat> IntersectionsInRange(this RectangleRD rect, PointFloat point, double angle, double first, double second)
+	{
+		return MathRoutines.kjlci(point, angle, rect, first, second);
+	}
+
+	[DebuggerStepThrough]
+	internal static List<PointFloat> IntersectionsWithLine(this RectangleRD rect, PointFloat start, PointFloat end)
+	{
+		return MathRoutines.kjlch(rect, start, end);
+	}
+
+	/// <summary>
+	/// With an empty list, the target itself is returned. On ties, the earliest point wins because
+	/// only a strictly smaller distance replaces the current best.
+	/// </summary>
+	[DebuggerStepThrough]
+	internal static PointFloat Nearest(this List<PointFloat> points, PointFloat target)
+	{
+		int count = points.Count;
+		PointFloat result = target;
+		if (count > 0)
+		{
+			result = points[0];
+			double num = target.dwlms(result);
+			for (int i = 1; i < count; i++)
+			{
+				double num2 = target.dwlms(points[i]);
+				if (num2 < num)
+				{
+					num = num2;
+					result = points[i];
+				}
+			}
+		}
+		return result;
+	}
+
+	[DebuggerStepThrough]
+	internal static Vector3 NormalizedVector3(this Vector3 vector)
+	{
+		vector.Normalize();
+		return vector;
+	}
+
+	[DebuggerStepThrough]
+	internal static Vector4 NormalizedVector4(this Vector4 vector)
+	{
+		vector.Normalize();
+		return vector;
+	}
+
+	[DebuggerStepThrough]
+	internal static Vector3 ToNormalizedVector3(this Vector4 vector)
+	{
+		Vector3 result = (Vector3)vector;
+		result.Normalize();
+		return result;
+	}
+
+	[DebuggerStepThrough]
+	internal static double AngleDegreesTo(this Vector3 vector, Vector3 other)
+	{
+		return vector.AngleRadiansTo(other).RadToDeg();
+	}
+
+	[DebuggerStepThrough]
+	internal static double AngleRadiansTo(this Vector3 vector, Vector3 other)
+	{
+		return MathRoutines.kjldu(vector, other);
+	}
+
+	[DebuggerStepThrough]
+	internal static bool MatchesDirection(this Vector3 vector, Vector3 other)
+	{
+		return MathRoutines.kjldv(vector, other);
+	}
+
+	[DebuggerStepThrough]
+	internal static Vector3 CombineWith(this Vector3 vector, Vector3 other)
+	{
+		return MathRoutines.kjldp(vector, other);
+	}
+
+	/// <summary>
+	/// Only checks for null. The second parameter is ignored.
+	/// </summary>
+	[DebuggerStepThrough]
+	internal static bool IsAvailable(this LanneRen chart, bool unused = false)
+	{
+		return chart != null;
+	}
+
+	[DebuggerStepThrough]
+	internal static void DisposeIfNotNull(this IDisposable disposable)
+	{
+		disposable?.Dispose();
+	}
+
+	[DebuggerStepThrough]
+	internal static tcwte ToRenderLinePattern(this LinePattern pattern)
+	{
+		return (tcwte)pattern;
+	}
+
+	[DebuggerStepThrough]
+	internal static LinePattern ToLinePattern(this tcwte pattern)
+	{
+		return (LinePattern)pattern;
+	}
+
+	/// <summary>
+	/// pipvd gives 0 and every other value gives 1.
+	/// </summary>
+	[DebuggerStepThrough]
+	internal static int ToIndex(this tcxat value)
+	{
+		if (value == tcxat.pipvd)
+		{
+			return 0;
+		}
+		return 1;
+	}
+
+	/// <summary>
+	/// Compares against numeric zero, unlike ToIndex, which compares against pipvd.
+	/// </summary>
+	[DebuggerStepThrough]
+	internal static int ToNonZeroFlag(this tcxat value)
+	{
+		if (value != 0)
+		{
+			return 1;
+		}
+		return 0;
+	}
+
+	/// <summary>
+	/// pipvd becomes pipvc. Every other value becomes pipvd.
+	/// </summary>
+	[DebuggerStepThrough]
+	internal static tcxat Toggle(this tcxat value)
+	{
+		if (value == tcxat.pipvd)
+		{
+			return tcxat.pipvc;
+		}
+		return tcxat.pipvd;
+	}
+
+	[DebuggerStepThrough]
+	internal static PointFloat PointIntXYToPointFloat(this PointIntXY point)
+	{
+		return new PointFloat(point.X, point.Y);
+	}
+
+	/// <summary>
+	/// Only adjusts the counter on a non-null chart. Calls must be paired with DecrementCounter to
+	/// keep the count balanced.
+	/// </summary>
+	[DebuggerStepThrough]
+	internal static void IncrementCounter(this LanneRen chart)
+	{
+		if (chart != null)
+		{
+			++chart.oapfx;
+		}
+	}
+
+	[DebuggerStepThrough]
+	internal static void DecrementCounter(this LanneRen chart)
+	{
+		if (chart != null)
+		{
+			--chart.oapfx;
+		}
+	}
+
+	/// <summary>
+	/// Uses Equals rather than CompareTo. A null value throws.
+	/// </summary>
+	[DebuggerStepThrough]
+	internal static bool ContainsValue<T>(this T[] items, T value) where T : IComparable
+	{
+		foreach (T other in items)
+		{
+			if (value.Equals(other))
+			{
+				return true;
+			}
+		}
+		return false;
+	}
+
+	/// <summary>
+	/// A negative handle means nothing is held, so nothing is released. The handle is always reset
+	/// to -1, which makes a second call do nothing.
+	/// </summary>
+	[DebuggerStepThrough]
+	internal static void ReleaseResource(this LanneRen chart, ref int handle)
+	{
+		if (0 <= handle && chart != null && chart.m_rd != null)
+		{
+			chart.m_rd.mcrii(handle);
+		}
+		handle = -1;
+	}
+
+	/// <summary>
+	/// Compares every pair, which costs O(n²). Calling Equals on a null reference item throws.
+	/// </summary>
+	[DebuggerStepThrough]
+	internal static bool HasDuplicates<T>(this List<T> items)
+	{
+		for (int i = 0; i < items.Count - 1; i++)
+		{
+			for (int j = i + 1; j < items.Count; j++)
+			{
+				if (items[i].Equals(items[j]))
+				{
+					return true;
+				}
+			}
+		}
+		return false;
+	}
+
+	/// <summary>
+	/// DotsPaletted maps to DotsPalettedByValue. Unknown values give None.
+	/// </summary>
+	[DebuggerStepThrough]
+	internal static SurfaceWireframeType3D ToWireframeType3D(this SurfaceWireframeType wireframeType)
+	{
+		return wireframeType switch
+		{
+			SurfaceWireframeType.Dots => SurfaceWireframeType3D.Dots, 
+			SurfaceWireframeType.DotsPaletted => SurfaceWireframeType3D.DotsPalettedByValue, 
+			SurfaceWireframeType.DotsSourcePointColored => SurfaceWireframeType3D.DotsSourcePointColored, 
+			SurfaceWireframeType.None => SurfaceWireframeType3D.None, 
+			SurfaceWireframeType.Wireframe => SurfaceWireframeType3D.Wireframe, 
+			SurfaceWireframeType.WireframePalettedByValue => SurfaceWireframeType3D.WireframePalettedByValue, 
+			SurfaceWireframeType.WireframeSourcePointColored => SurfaceWireframeType3D.WireframeSourcePointColored, 
+			_ => SurfaceWireframeType3D.None, 
+		};
+	}
+
+	[DebuggerStepThrough]
+	internal static PointFloat VectorToPointFloat(this Vector2 vector)
+	{
+		return new PointFloat(vector.X, vector.Y);
+	}
+
+	/// <summary>
+	/// Center gives 0.5 and Near gives 1.0. Far, and any other value, gives 0.
+	/// </summary>
+	[DebuggerStepThrough]
+	internal static double ToFactor(this Alignment alignment)
+	{
+		return alignment switch
+		{
+			Alignment.Center => 0.5, 
+			Alignment.Near => 1.0, 
+			_ => 0.0, 
+		};
+	}
+
+	[DebuggerStepThrough]
+	internal static double ToFactor(this YAxisTitleAlignmentHorizontal alignment)
+	{
+		return alignment.ToAlignment().ToFactor();
+	}
+
+	[DebuggerStepThrough]
+	internal static double ToFactor(this AlignmentHorizontal alignment)
+	{
+		return alignment.ToAlignment().ToFactor();
+	}
+
+	/// <summary>
+	/// Plain numeric cast, so it relies on both enums sharing the same underlying values.
+	/// ToTitleAlignment is the reverse cast.
+	/// </summary>
+	[DebuggerStepThrough]
+	internal static Alignment ToAlignment(this YAxisTitleAlignmentHorizontal alignment)
+	{
+		return (Alignment)alignment;
+	}
+
+	/// <summary>
+	/// Left maps to Near and Right maps to Far. An unknown value stops in an attached debugger and
+	/// is then passed through as a numeric cast.
+	/// </summary>
+	[DebuggerStepThrough]
+	internal static Alignment ToAlignment(this AlignmentHorizontal alignment)
+	{
+		return alignment switch
+		{
+			AlignmentHorizontal.Left => Alignment.Near, 
+			AlignmentHorizontal.Center => Alignment.Center, 
+			AlignmentHorizontal.Right => Alignment.Far, 
+			_ => ((Func<Alignment>)delegate
+			{
+				Debugger.Break();
+				return (Alignment)alignment;
+			})(), 
+		};
+	}
+
+	/// <summary>
+	/// The vertical mapping runs opposite to screen order: Top maps to Far and Bottom maps to Near.
+	/// </summary>
+	[DebuggerStepThrough]
+	internal static Alignment ToAlignment(this AlignmentVertical alignment)
+	{
+		return alignment switch
+		{
+			AlignmentVertical.Top => Alignment.Far, 
+			AlignmentVertical.Center => Alignment.Center, 
+			AlignmentVertical.Bottom => Alignment.Near, 
+			_ => ((Func<Alignment>)delegate
+			{
+				Debugger.Break();
+				return (Alignment)alignment;
+			})(), 
+		};
+	}
+
+	[DebuggerStepThrough]
+	internal static YAxisTitleAlignmentHorizontal ToTitleAlignment(this Alignment alignment)
+	{
+		return (YAxisTitleAlignmentHorizontal)alignment;
+	}
+
+	/// <summary>
+	/// One full turn is 2π radians, so π gives 0.5.
+	/// </summary>
+	[DebuggerStepThrough]
+	internal static double ToFullTurns(this double radians)
+	{
+		return radians / 6.2831853071795862;
+	}
+
+	/// <summary>
+	/// Entries that are null or not IDisposable are skipped.
+	/// </summary>
+	[DebuggerStepThrough]
+	internal static void DisposeItems(this object[] items)
+	{
+		if (items == null)
+		{
+			return;
+		}
+		for (int i = 0; i < items.Length; i++)
+		{
+			object obj = items[i];
+			if (obj is IDisposable)
+			{
+				(obj as IDisposable).Dispose();
+			}
+		}
+	}
+
+	[DebuggerStepThrough]
+	internal static void FreeAllDrawData<T>(this IList<T> items) where T : IDDContainer
+	{
+		if (items == null)
+		{
+			return;
+		}
+		foreach (T item in items)
+		{
+			((IDDContainer)item).FreeDrawData();
+		}
+	}
+
+	[DebuggerStepThrough]
+	internal static bool SamePosition(this SeriesPoint point, SeriesPoint other)
+	{
+		if (point.X == other.X)
+		{
+			return point.Y == other.Y;
+		}
+		return false;
+	}
+
+	[DebuggerStepThrough]
+	internal static bool SamePoint(this ChartPointDouble2D point, ChartPointDouble2D other)
+	{
+		if (point.X == other.X)
+		{
+			return point.Y == other.Y;
+		}
+		return false;
+	}
+
+	[DebuggerStepThrough]
+	internal static double SeriesSquaredDistance(this SeriesPoint point, SeriesPoint other)
+	{
+		return Math.Pow(point.X - other.X, 2.0) + Math.Pow(point.Y - other.Y, 2.0);
+	}
+
+	[DebuggerStepThrough]
+	internal static double ChartSquaredDistance(this ChartPointDouble2D point, ChartPointDouble2D other)
+	{
+		return Math.Pow(point.X - other.X, 2.0) + Math.Pow(point.Y - other.Y, 2.0);
+	}
+
+	/// <summary>
+	/// A null list gives an empty array, not null. The dynamic cast binds at run time, so
+	/// user-defined conversions to T are applied as well as plain unboxing.
+	/// </summary>
+	[DebuggerStepThrough]
+	internal static T[] ToTypedArray<T>(this IList list)
+	{
+		if (list == null)
+		{
+			return new T[0];
+		}
+		int count = list.Count;
+		T[] result = new T[count];
+		// Above one million elements the copy runs in parallel. Each index is written by exactly
+		// one iteration, so the result array needs no locking.
+		if (count <= 1000000)
+		{
+			for (int i = 0; i < count; i++)
+			{
+				result[i] = (T)(dynamic)list[i];
+			}
+		}
+		else
+		{
+			Parallel.For(0, count, tcwnw.ctisa, i =>
+			{
+				result[i] = (T)(dynamic)list[i];
+			});
+		}
+		return result;
+	}
+
+	/// <summary>
+	/// Automatic, Direct3DD9 and None accept any device type except None. The other listed types
+	/// accept only themselves.
+	/// </summary>
+	[DebuggerStepThrough]
+	internal static bool IsCompatibleWith(this RendererDeviceType deviceType, RendererDeviceType other)
+	{
+		switch (deviceType)
+		{
+		case RendererDeviceType.Automatic:
+		case RendererDeviceType.Direct3DD9:
+		case RendererDeviceType.None:
+			return other != RendererDeviceType.None;
+		case RendererDeviceType.Custom:
+		case RendererDeviceType.Direct2D1:
+		case RendererDeviceType.Direct3D11:
+		case RendererDeviceType.Direct3D11_1:
+		case RendererDeviceType.OpenGL2:
+			return other == deviceType;
+		default:
+			// Any device type not listed above throws.
+			throw new ArgumentException(tcxcn.pwimw(2796));
+		}
+	}
+
+	/// <summary>
+	/// A null list gives an empty array, not null.
+	/// </summary>
+	[DebuggerStepThrough]
+	internal static EngineWarning[] ToWarningArray(this List<EngineWarning> warnings)
+	{
+		if (warnings == null)
+		{
+			return new EngineWarning[0];
+		}
+		int count = warnings.Count;
+		EngineWarning[] array = new EngineWarning[count];
+		for (int i = 0; i < count; i++)
+		{
+			array[i] = warnings[i];
+		}
+		return array;
+	}
+
+	/// <summary>
+	/// The font-quality cast relies on both enums sharing the same underlying values.
+	/// </summary>
+	[DebuggerStepThrough]
+	internal static tcwtz ToRenderOptions(this RenderOptionsCommon options)
+	{
+		return new tcwtz
+		{
+			xofsb = options.AntiAliasLevel,
+			xofsl = options.m_bD2DEnabled,
+			xofsj = (tcwsh)options.m_fontsQuality,
+			xofsd = options.m_bForceDeviceCreateOnResize,
+			xofsk = options.m_gpuPreference,
+			xofsm = options.HeadlessMode,
+			xofsc = options.m_bVSync
+		};
+	}
+
+	/// <summary>
+	/// Every value other than Flat, including unknown ones, gets the Gouraud result.
+	/// </summary>
+	[DebuggerStepThrough]
+	internal static tcwsf ToRenderShadeMode(this ShadeMode shadeMode)
+	{
+		switch (shadeMode)
+		{
+		case ShadeMode.Flat:
+			return tcwsf.mwtll;
+		case ShadeMode.Gouraud:
+		default:
+			return tcwsf.mwtlm;
+		}
+	}
+
+	[DebuggerStepThrough]
+	internal static PointFloat3D ToPointFloat3D(this PointFloat3DWithIndex point)
+	{
+		return new PointFloat3D(point.X, point.Y, point.Z);
+	}
+
+	[DebuggerStepThrough]
+	internal static PointFloat3D VectorToPointFloat3D(this Vector3 vector)
+	{
+		return new PointFloat3D(vector.X, vector.Y, vector.Z);
+	}
+
+	[DebuggerStepThrough]
+	internal static PointFloat3D PointDouble3DToPointFloat3D(this PointDouble3D point)
+	{
+		return new PointFloat3D((float)point.X, (float)point.Y, (float)point.Z);
+	}
+
+	[DebuggerStepThrough]
+	internal static PointFloat3D CoordToPointFloat3D(this CoordXYZ coord)
+	{
+		return new PointFloat3D(coord.X, coord.Y, coord.Z);
+	}
+
+	[DebuggerStepThrough]
+	internal static Vector3 ToVector3(this PointFloat3D point)
+	{
+		return new Vector3(point.X, point.Y, point.Z);
+	}
+
+	[DebuggerStepThrough]
+	internal static Vector2 ToVector2(this PointFloat point)
+	{
+		return new Vector2(point.X, point.Y);
+	}
+
+	/// <summary>
+	/// The two flags are copied separately because the constructor does not take them.
+	/// </summary>
+	[DebuggerStepThrough]
+	internal static tcwut CloneFontInfo(this tcwut font)
+	{
+		return new tcwut(font.lckis, font.lckit, font.lckiu, font.lckiv, font.lckiy)
+		{
+			lckix = font.lckix,
+			lckiw = font.lckiw
+		};
+	}
+
+	[DebuggerStepThrough]
+	internal static bool MatchesFontInfo(this tcwut font, tcwut other)
+	{
+		if (font == null && other == null)
+		{
+			return true;
+		}
+		if (font == null && other != null)
+		{
+			return true;
+		}
+		if (font != null && other == null)
+		{
+			return true;
+		}
+		return string.Equals(font.lckis, other.lckis) && font.lckiy == other.lckiy && font.lckit == other.lckit && font.lckix == other.lckix && other.lckiu == font.lckiu && other.lckiw == font.lckiw && other.lckiv == font.lckiv;
+	}
+
+	[DebuggerStepThrough]
+	internal static PointIntXY ToPointIntXY(this PointFloatXY point)
+	{
+		return new PointIntXY((int)point.X, (int)point.Y);
+	}
+
+	[DebuggerStepThrough]
+	internal static PointIntXY CoordToPointIntXY(this CoordXY coord)
+	{
+		return new PointIntXY((int)coord.X, (int)coord.Y);
+	}
+
+	[DebuggerStepThrough]
+	internal static Vector3 FloatXYZToVector3(this PointFloatXYZ point)
+	{
+		return new Vector3(point.m_fX, point.m_fY, point.m_fZ);
+	}
+
+	[DebuggerStepThrough]
+	internal static Vector3 DoubleXYZToVector3(this PointDoubleXYZ point)
+	{
+		return new Vector3((float)point.m_dX, (float)point.m_dY, (float)point.m_dZ);
+	}
+
+	[DebuggerStepThrough]
+	internal static Vector2 PointIntToVector2(this PointInt point)
+	{
+		return new Vector2(point.X, point.Y);
+	}
+
+	[DebuggerStepThrough]
+	internal static Double2 PointIntToDouble2(this PointInt point)
+	{
+		return new Double2(point.X, point.Y);
+	}
+
+	/// <summary>
+	/// The default rounding truncates toward zero. jqcpg uses Math.Round, which rounds halves to
+	/// even, so 2.5 gives 2 and 3.5 gives 4. Any other value throws.
+	/// </summary>
+	[DebuggerStepThrough]
+	internal static PointInt ToPointInt(this Double2 value, tcwxz rounding)
+	{
+		if (rounding == default(tcwxz))
+		{
+			return new PointInt((int)value.X, (int)value.Y);
+		}
+		if (rounding == tcwxz.jqcpg)
+		{
+			return new PointInt((int)Math.Round(value.X), (int)Math.Round(value.Y));
+		}
+		throw new NotImplementedException(tcxcn.pwimw(2934));
+	}
+
+	[DebuggerStepThrough]
+	internal static Vector2 Double2ToVector2(this Double2 value)
+	{
+		return new Vector2((float)value.X, (float)value.Y);
+	}
+
+	[DebuggerStepThrough]
+	internal static tcwus ToRenderPointStyle(this PointShapeStyle shapeStyle)
+	{
+		tcwus style = new tcwus
+		{
+			nqmda = (float)shapeStyle.m_dAngle,
+			nqmcq = shapeStyle.m_bAntialiasing,
+			nqmdc = (float)shapeStyle.m_dBodyThickness,
+			nqmcy = (float)shapeStyle.m_dBorderWidth,
+			nqmct = shapeStyle.nvjel.vhurj(),
+			nqmcu = shapeStyle.nvjem.vhurj(),
+			nqmcv = shapeStyle.nvjgf.vhurj(),
+			nqmdb = shapeStyle.nvjgg.vhurj(),
+			nqmcz = shapeStyle.nvjge.vhurj(),
+			nqmcx = (tcwsx)shapeStyle.m_enumLinearGradientDirection,
+			nqmcw = (tcwta)shapeStyle.m_enumGradientFill,
+			nqmcs = (float)shapeStyle.m_dHeight,
+			nqmco = (tcwtb)shapeStyle.m_enumShape,
+			nqmcp = shapeStyle.nvjej,
+			nqmcr = (float)shapeStyle.m_dWidth
+		};
+		// When the style asks for the image size and an image index is set (a negative index means
+		// none), the image dimensions replace the configured width and height.
+		if (shapeStyle.m_bUseImageSize && style.nqmcp >= 0)
+		{
+			style.nqmcr = shapeStyle.nvjgh;
+			style.nqmcs = shapeStyle.nvjgi;
+		}
+		return style;
+	}
+
+	/// <summary>
+	/// Without a 2D shape, every 2D field stays at its default. A null size leaves the 3D size at
+	/// its default.
+	/// </summary>
+	[DebuggerStepThrough]
+	internal static tcwus PointStyle3DToRenderStyle(this PointStyle3D pointStyle)
+	{
+		tcwus style = default(tcwus);
+		if (pointStyle.m_shape2D != null)
+		{
+			style = pointStyle.m_shape2D.ToRenderPointStyle();
+		}
+		style.nqmdh = pointStyle.m_iDetailLevel;
+		style.nqmdf = (tcwsv)pointStyle.m_shape;
+		style.nqmde = (tcwtc)pointStyle.m_shapeType;
+		if (pointStyle.m_size != null)
+		{
+			style.nqmdg = new SizeFloat3D((float)pointStyle.m_size.m_dWidth, (float)pointStyle.m_size.m_dHeight, (float)pointStyle.m_size.m_dDepth);
+		}
+		style.nqmdi = pointStyle.m_rotation.m_dX;
+		style.nqmdj = pointStyle.m_rotation.m_dY;
+		style.nqmdk = pointStyle.m_rotation.m_dZ;
+		return style;
+	}
+
+	/// <summary>
+	/// The shape type is always ssmaj here. Only the 3D fields are filled.
+	/// </summary>
+	[DebuggerStepThrough]
+	internal static tcwus BasicStyle3DToRenderStyle(this PointStyleBasic3D pointStyle)
+	{
+		tcwus style = default(tcwus);
+		style.nqmdh = pointStyle.m_iDetailLevel;
+		style.nqmdf = (tcwsv)pointStyle.m_shape;
+		style.nqmde = tcwtc.ssmaj;
+		if (pointStyle.m_size != null)
+		{
+			style.nqmdg = new SizeFloat3D((float)pointStyle.m_size.m_dWidth, (float)pointStyle.m_size.m_dHeight, (float)pointStyle.m_size.m_dDepth);
+		}
+		style.nqmdi = pointStyle.m_rotation.m_dX;
+		style.nqmdj = pointStyle.m_rotation.m_dY;
+		style.nqmdk = pointStyle.m_rotation.m_dZ;
+		return style;
+	}
+
+	[DebuggerStepThrough]
+	internal static tcwus ShapeDataToRenderStyle(this tcxae shapeData, tcwtb shape, int imageIndex)
+	{
+		return new tcwus
+		{
+			nqmda = (float)shapeData.qmguu,
+			nqmcq = shapeData.qmgvg,
+			nqmdc = (float)shapeData.qmgvh,
+			nqmcy = (float)shapeData.qmgux,
+			nqmct = shapeData.qmguo.vhurj(),
+			nqmcu = shapeData.qmgup.vhurj(),
+			nqmcv = shapeData.qmguq.vhurj(),
+			nqmdb = shapeData.qmgvd.vhurj(),
+			nqmcz = shapeData.qmguy.vhurj(),
+			nqmcx = (tcwsx)shapeData.qmguv,
+			nqmcw = (tcwta)shapeData.qmguw,
+			nqmcs = (float)shapeData.qmgun,
+			nqmco = shape,
+			nqmcp = imageIndex,
+			nqmcr = (float)shapeData.qmgum
+		};
+	}
+
+	/// <summary>
+	/// True only when all four sides are zero.
+	/// </summary>
+	[DebuggerStepThrough]
+	internal static bool IsZeroPadding(Padding padding)
+	{
+		if (padding.Left == 0 && padding.Right == 0 && padding.Top == 0)
+		{
+			return padding.Bottom == 0;
+		}
+		return false;
+	}
+
+	[DebuggerStepThrough]
+	internal static Vector3 ChartPointToVector3(this ChartPointFloat3D point)
+	{
+		return new Vector3(point.X, point.Y, point.Z);
+	}
+
+	[DebuggerStepThrough]
+	internal static PointFloat GetTotalPadding(this Padding padding)
+	{
+		return new PointFloat((float)padding.Left + (float)padding.Right, (float)padding.Top + (float)padding.Bottom);
+	}
+
+	/// <summary>
+	/// A zero height gives infinity, or NaN when the width is also zero, because this is float
+	/// division.
+	/// </summary>
+	[DebuggerStepThrough]
+	internal static float GetAspectRatio(this RectangleRD rect)
+	{
+		return rect.Width / rect.Height;
+	}
+
+	/// <summary>
+	/// The Graph positions map to the corresponding Segment positions. Unknown values give Manual.
+	/// </summary>
+	[DebuggerStepThrough]
+	internal static LegendBoxPositionXY ToLegendBoxPositionXY(this LegendBoxPosition position)
+	{
+		return position switch
+		{
+			LegendBoxPosition.BottomCenter => LegendBoxPositionXY.BottomCenter, 
+			LegendBoxPosition.BottomLeft => LegendBoxPositionXY.BottomLeft, 
+			LegendBoxPosition.BottomRight => LegendBoxPositionXY.BottomRight, 
+			LegendBoxPosition.GraphBottomCenter => LegendBoxPositionXY.SegmentBottomCenter, 
+			LegendBoxPosition.GraphBottomLeft => LegendBoxPositionXY.SegmentBottomLeft, 
+			LegendBoxPosition.GraphBottomRight => LegendBoxPositionXY.SegmentBottomRight, 
+			LegendBoxPosition.GraphLeftMarginCenter => LegendBoxPositionXY.SegmentLeftMarginCenter, 
+			LegendBoxPosition.GraphRightMarginCenter => LegendBoxPositionXY.SegmentRightMarginCenter, 
+			LegendBoxPosition.GraphTopCenter => LegendBoxPositionXY.SegmentTopCenter, 
+			LegendBoxPosition.GraphTopLeft => LegendBoxPositionXY.SegmentTopLeft, 
+			LegendBoxPosition.GraphTopRight => LegendBoxPositionXY.SegmentTopRight, 
+			LegendBoxPosition.LeftCenter => LegendBoxPositionXY.LeftCenter, 
+			LegendBoxPosition.Manual => LegendBoxPositionXY.Manual, 
+			LegendBoxPosition.RightCenter => LegendBoxPositionXY.RightCenter, 
+			LegendBoxPosition.TopCenter => LegendBoxPositionXY.TopCenter, 
+			LegendBoxPosition.TopLeft => LegendBoxPositionXY.TopLeft, 
+			LegendBoxPosition.TopRight => LegendBoxPositionXY.TopRight, 
+			_ => LegendBoxPositionXY.Manual, 
+		};
+	}
+
+	/// <summary>
+	/// Emf and Svg stop in an attached debugger. Emf then gets the same value as Wmf, and Svg the
+	/// same value as Png. Unknown formats fall back to the Bmp value.
+	/// </summary>
+	[DebuggerStepThrough]
+	internal static tcwtv ToRenderImageFormat(this TargetImageFormat format)
+	{
+		return format switch
+		{
+			TargetImageFormat.Bmp => tcwtv.owlsx, 
+			TargetImageFormat.Gif => tcwtv.owlsy, 
+			TargetImageFormat.Jpg => tcwtv.owlsz, 
+			TargetImageFormat.Png => tcwtv.owlta, 
+			TargetImageFormat.Tif => tcwtv.owltb, 
+			TargetImageFormat.Emf => ((Func<tcwtv>)delegate
+			{
+				Debugger.Break();
+				return tcwtv.owltc;
+			})(), 
+			TargetImageFormat.Svg => ((Func<tcwtv>)delegate
+			{
+				Debugger.Break();
+				return tcwtv.owlta;
+			})(), 
+			TargetImageFormat.Wmf => tcwtv.owltc, 
+			_ => tcwtv.owlsx, 
+		};
+	}
+
+	[DebuggerStepThrough]
+	internal static tcxae ToShapeData(this PointShapeStyle shapeStyle)
+	{
+		tcxae shapeData = new tcxae();
+		shapeStyle.CopyToShapeData(ref shapeData);
+		return shapeData;
+	}
+
+	/// <summary>
+	/// A null target is replaced with a new instance, which is handed back through the ref.
+	/// </summary>
+	[DebuggerStepThrough]
+	internal static void CopyToShapeData(this PointShapeStyle shapeStyle, ref tcxae shapeData)
+	{
+		if (shapeData == null)
+		{
+			shapeData = new tcxae();
+		}
+		shapeData.qmgvg = shapeStyle.m_bAntialiasing;
+		shapeData.qmgvb = shapeStyle.nvjek;
+		shapeData.qmgvc = shapeStyle.m_iBitmapAlphaLevel;
+		shapeData.qmgvf = shapeStyle.m_bUseImageSize;
+		shapeData.qmguo = shapeStyle.nvjel;
+		shapeData.qmgur = shapeStyle.m_color1UI;
+		shapeData.qmgup = shapeStyle.nvjem;
+		shapeData.qmgus = shapeStyle.m_color2UI;
+		shapeData.qmguq = shapeStyle.nvjgf;
+		shapeData.qmgut = shapeStyle.m_color3UI;
+		shapeData.qmgvd = shapeStyle.nvjgg;
+		shapeData.qmgve = shapeStyle.m_colorBitmapImageTintUI;
+		shapeData.qmguy = shapeStyle.nvjge;
+		shapeData.qmguz = shapeStyle.m_colorBorderUI;
+		shapeData.qmguw = shapeStyle.m_enumGradientFill;
+		shapeData.qmguv = shapeStyle.m_enumLinearGradientDirection;
+		shapeData.qmgva = shapeStyle.m_enumShape;
+		shapeData.qmguu = shapeStyle.m_dAngle;
+		shapeData.qmgvh = shapeStyle.m_dBodyThickness;
+		shapeData.qmgux = shapeStyle.m_dBorderWidth;
+		shapeData.qmgun = shapeStyle.m_dHeight;
+		shapeData.qmgum = shapeStyle.m_dWidth;
+		shapeData.qmgvi = shapeStyle.nvjgh;
+		shapeData.qmgvj = shapeStyle.nvjgi;
+	}
+
+	/// <summary>
+	/// Packs exactly four entries, lowest byte first. Example: {1, 2, 3, 4} gives 0x04030201.
+	/// Entries are not masked, so each must already be in 0..255 or it spills into the neighbouring
+	/// byte. An entry of 128 or more in the last slot makes the result negative.
+	/// </summary>
+	[DebuggerStepThrough]
+	internal static int PackBytes(this int[] bytes)
+	{
+		if (bytes.Length != 4)
+		{
+			// Any length other than four throws, rather than packing part of the array.
+			throw new ArgumentException(tcxcn.pwimw(2970));
+		}
+		return bytes[0] | (bytes[1] << 8) | (bytes[2] << 16) | (bytes[3] << 24);
+	}
+
+	/// <summary>
+	/// Inverse of PackBytes. Each element is masked to 0..255, so a negative value still unpacks
+	/// its top byte correctly despite the arithmetic shift.
+	/// </summary>
+	[DebuggerStepThrough]
+	internal static int[] UnpackBytes(this int value)
+	{
+		return new int[4]
+		{
+			(byte)(value & 0xFF),
+			(byte)((value >> 8) & 0xFF),
+			(byte)((value >> 16) & 0xFF),
+			(byte)((value >> 24) & 0xFF)
+		};
+	}
+
+	/// <summary>
+	/// Blends each of the four bytes on its own, with percent on a 0..100 scale. Example: a
+	/// from-byte of 10, a to-byte of 110 and percent 50 give 10 + (int)(50 * 100 / 100) = 60. The
+	/// cast truncates toward zero. Keep percent within 0..100 so that each byte stays within
+	/// 0..255, because PackBytes does not mask its inputs.
+	/// </summary>
+	[DebuggerStepThrough]
+	internal static int BlendBytes(this int from, int to, double percent)
+	{
+		int[] array = from.UnpackBytes();
+		int[] array2 = to.UnpackBytes();
+		for (int i = 0; i < 4; i++)
+		{
+			array2[i] = array[i] + (int)(percent * (double)(array2[i] - array[i]) / 100.0);
+		}
+		return array2.PackBytes();
+	}
+
+	/// <summary>
+	/// Unknown values fall back to OK.
+	/// </summary>
+	[DebuggerStepThrough]
+	internal static MessageBoxButtons ToMessageBoxButtons(this tcwyf buttons)
+	{
+		return buttons switch
+		{
+			tcwyf.esfbo => MessageBoxButtons.OK, 
+			tcwyf.esfbp => MessageBoxButtons.OKCancel, 
+			tcwyf.esfbq => MessageBoxButtons.AbortRetryIgnore, 
+			tcwyf.esfbr => MessageBoxButtons.YesNoCancel, 
+			tcwyf.esfbs => MessageBoxButtons.YesNo, 
+			tcwyf.esfbt => MessageBoxButtons.RetryCancel, 
+			_ => MessageBoxButtons.OK, 
+		};
+	}
+
+	/// <summary>
+	/// Unknown values fall back to None.
+	/// </summary>
+	[DebuggerStepThrough]
+	internal static MessageBoxIcon ToMessageBoxIcon(this tcwyg icon)
+	{
+		return icon switch
+		{
+			tcwyg.wamzb => MessageBoxIcon.Asterisk, 
+			tcwyg.wamyv => MessageBoxIcon.Hand, 
+			tcwyg.wamyz => MessageBoxIcon.Exclamation, 
+			tcwyg.wamyu => MessageBoxIcon.None, 
+			tcwyg.wamyy => MessageBoxIcon.Question, 
+			_ => MessageBoxIcon.None, 
+		};
+	}
+
+	/// <summary>
+	/// Unknown results map to the same value as None.
+	/// </summary>
+	[DebuggerStepThrough]
+	internal static tcwyh ToDialogAnswer(this DialogResult result)
+	{
+		return result switch
+		{
+			DialogResult.Abort => tcwyh.rfamz, 
+			DialogResult.Cancel => tcwyh.rfamy, 
+			DialogResult.Ignore => tcwyh.rfanb, 
+			DialogResult.No => tcwyh.rfand, 
+			DialogResult.None => tcwyh.rfamw, 
+			DialogResult.OK => tcwyh.rfamx, 
+			DialogResult.Retry => tcwyh.rfana, 
+			DialogResult.Yes => tcwyh.rfanc, 
+			_ => tcwyh.rfamw, 
+		};
+	}
+
+	/// <summary>
+	/// Each modifier present adds its own flag, so combinations are kept. With no modifiers the
+	/// result is the empty value.
+	/// </summary>
+	[DebuggerStepThrough]
+	internal static tcwxw ToModifierFlags(this InputModifierKeys modifiers)
+	{
+		tcwxw flags = tcwxw.rbjmn;
+		if (modifiers.HasFlag(InputModifierKeys.Alt))
+		{
+			flags |= tcwxw.rbjmo;
+		}
+		if (modifiers.HasFlag(InputModifierKeys.Control))
+		{
+			flags |= tcwxw.rbjmp;
+		}
+		if (modifiers.HasFlag(InputModifierKeys.Shift))
+		{
+			flags |= tcwxw.rbjmq;
+		}
+		if (modifiers.HasFlag(InputModifierKeys.Windows))
+		{
+			flags |= tcwxw.rbjmr;
+		}
+		return flags;
+	}
+
+	/// <summary>
+	/// Left and right Alt, Ctrl and Shift each map to the same chart key. Keys not listed give the
+	/// default value.
+	/// </summary>
+	[DebuggerStepThrough]
+	internal static tcwyc ToChartKey(this InputKey key)
+	{
+		switch (key)
+		{
+		case InputKey.G:
+			return tcwyc.bdpxv;
+		case InputKey.X:
+			return tcwyc.bdpxw;
+		case InputKey.Y:
+			return tcwyc.bdpxx;
+		case InputKey.Left:
+			return tcwyc.bdpxy;
+		case InputKey.Right:
+			return tcwyc.bdpxz;
+		case InputKey.PageDown:
+			return tcwyc.bdpyc;
+		case InputKey.PageUp:
+			return tcwyc.bdpyd;
+		case InputKey.Up:
+			return tcwyc.bdpya;
+		case InputKey.Down:
+			return tcwyc.bdpyb;
+		case InputKey.LeftAlt:
+			return tcwyc.bdpyg;
+		case InputKey.LeftCtrl:
+			return tcwyc.bdpyh;
+		case InputKey.LeftShift:
+			return tcwyc.bdpyi;
+		case InputKey.RightAlt:
+			return tcwyc.bdpyg;
+		case InputKey.RightCtrl:
+			return tcwyc.bdpyh;
+		case InputKey.RightShift:
+			return tcwyc.bdpyi;
+		case InputKey.F1:
+			return tcwyc.bdpyp;
+		case InputKey.F2:
+			return tcwyc.bdpyq;
+		case InputKey.F3:
+			return tcwyc.bdpyr;
+		case InputKey.F4:
+			return tcwyc.bdpys;
+		case InputKey.F5:
+			return tcwyc.bdpyt;
+		case InputKey.F6:
+			return tcwyc.bdpyu;
+		case InputKey.F7:
+			return tcwyc.bdpyv;
+		case InputKey.F8:
+			return tcwyc.bdpyw;
+		case InputKey.F9:
+			return tcwyc.bdpyx;
+		case InputKey.F10:
+			return tcwyc.bdpyy;
+		case InputKey.F11:
+			return tcwyc.bdpyz;
+		case InputKey.F12:
+			return tcwyc.bdpza;
+		case InputKey.System:
+			return tcwyc.bdpyf;
+		default:
+			return tcwyc.bdpxu;
+		}
+	}
+
+	/// <summary>
+	/// The image must be a Bitmap. Any other Image subclass throws InvalidCastException at the
+	/// cast.
+	/// </summary>
+	[DebuggerStepThrough]
+	internal static tcwtx ToRenderImage(this Image image)
+	{
+		return new tcwow((Bitmap)image);
+	}
+
+	/// <summary>
+	/// The int casts truncate toward zero, so -0.5 becomes 0 and 2.9 becomes 2.
+	/// </summary>
+	[DebuggerStepThrough]
+	internal static Rectangle ToRectangle(this RectangleRD rect)
+	{
+		return new Rectangle((int)rect.X, (int)rect.Y, (int)rect.Width, (int)rect.Height);
+	}
+
+	[DebuggerStepThrough]
+	internal static RectangleRD ToRectangleRD(this RectangleF rect)
+	{
+		return new RectangleRD(rect.X, rect.Y, rect.Width, rect.Height);
+	}
+
+	/// <summary>
+	/// Maps each toolkit button flag to its own bit: Left 1, Right 2, Middle 4, XButton1 8,
+	/// XButton2 16. Combinations are preserved, for example Left|Right gives 3.
+	/// </summary>
+	[DebuggerStepThrough]
+	internal static UserInteractiveDeviceButton ToDeviceButton(this MouseButtons buttons)
+	{
+		bool left = (buttons & MouseButtons.Left) == MouseButtons.Left;
+		bool right = (buttons & MouseButtons.Right) == MouseButtons.Right;
+		bool middle = (buttons & MouseButtons.Middle) == MouseButtons.Middle;
+		bool xButton1 = (buttons & MouseButtons.XButton1) == MouseButtons.XButton1;
+		bool xButton2 = (buttons & MouseButtons.XButton2) == MouseButtons.XButton2;
+		return (UserInteractiveDeviceButton)((left ? 1 : 0) | (right ? 2 : 0) | (middle ? 4 : 0) | (xButton1 ? 8 : 0) | (xButton2 ? 16 : 0));
+	}
+
+	[DebuggerStepThrough]
+	internal static CoordXY ToCoordXY(this Point point)
+	{
+		return new CoordXY(point.X, point.Y);
+	}
+
+	/// <summary>
+	/// Every event type other than ButtonUp is reported with the ButtonDown state, including moves
+	/// and wheel events. The original toolkit arguments are kept on the result.
+	/// </summary>
+	[DebuggerStepThrough]
+	internal static UserInteractiveDeviceEventArgs ToDeviceEventArgs(this MouseEventArgs args, Control control, UserInteractiveDeviceEventType eventType)
+	{
+		return new UserInteractiveDeviceEventArgs(new ChartButtonState(args.Button.ToDeviceButton(), (eventType == UserInteractiveDeviceEventType.ButtonUp) ? UserInteractiveDeviceButtonState.ButtonUp : UserInteractiveDeviceButtonState.ButtonDown), args.Location.ToCoordXY(), args.Delta, eventType)
+		{
+			ulfsx = args
+		};
+	}
+
+	[DebuggerStepThrough]
+	internal static Bitmap ToBitmap(this tcwtx image)
+	{
+		return tcwow.ahnxt(image);
+	}
+
+	/// <summary>
+	/// A null font gives null. Italic and bold are reduced to one value each, and the font's pixel
+	/// height is stored alongside its size.
+	/// </summary>
+	[DebuggerStepThrough]
+	internal static tcwut ToFontInfo(this Font font)
+	{
+		if (font == null)
+		{
+			return null;
+		}
+		return new tcwut(font.FontFamily.Name, font.Size, font.Italic ? tcwuu.ywjxn : tcwuu.ywjxl, font.Bold ? tcwuv.ctnuk : tcwuv.ctnuj, font.Height);
+	}
+
+	/// <summary>
+	/// Both italic-like values map to Italic. Underline and strikeout flags are then added on top.
+	/// </summary>
+	[DebuggerStepThrough]
+	internal static FontStyle ToFontStyle(this tcwut font)
+	{
+		FontStyle fontStyle = font.lckiu switch
+		{
+			tcwuu.ywjxn => FontStyle.Italic, 
+			tcwuu.ywjxl => FontStyle.Regular, 
+			tcwuu.ywjxm => FontStyle.Italic, 
+			_ => FontStyle.Regular, 
+		};
+		if (font.lckix)
+		{
+			fontStyle |= FontStyle.Underline;
+		}
+		if (font.lckiw)
+		{
+			fontStyle |= FontStyle.Strikeout;
+		}
+		if (font.lckiv == tcwuv.ctnun || font.lckiv == tcwuv.ctnul || font.lckiv == tcwuv.ctnul)
+		{
+			fontStyle |= FontStyle.Bold;
+		}
+		return fontStyle;
+	}
+
+	/// <summary>
+	/// The stored size is treated as points. The owner parameter is not used.
+	/// </summary>
+	[DebuggerStepThrough]
+	internal static Font ToFont(this tcwut font, IChartNodeInt owner = null)
+	{
+		if (font == null)
+		{
+			return null;
+		}
+		return new Font(font.lckis, font.lckit, font.ToFontStyle(), GraphicsUnit.Point);
+	}
+
+	[DebuggerStepThrough]
+	internal static Font ToDrawingFont(this tcwut font)
+	{
+		if (font == null)
+		{
+			return null;
+		}
+		return new Font(font.lckis, font.lckit, font.ToFontStyle(), GraphicsUnit.Point);
+	}
+
+	/// <summary>
+	/// Only the modifier bits are read, so the key code carried in the same value is ignored.
+	/// </summary>
+	[DebuggerStepThrough]
+	internal static tcwxw KeysToModifierFlags(this Keys keys)
+	{
+		if (keys == Keys.None)
+		{
+			return tcwxw.rbjmn;
+		}
+		tcwxw flags = tcwxw.rbjmn;
+		if (keys.HasFlag(Keys.Alt))
+		{
+			flags |= tcwxw.rbjmo;
+		}
+		if (keys.HasFlag(Keys.Control))
+		{
+			flags |= tcwxw.rbjmp;
+		}
+		if (keys.HasFlag(Keys.Shift))
+		{
+			flags |= tcwxw.rbjmq;
+		}
+		if (keys.HasFlag(Keys.LWin) || keys.HasFlag(Keys.RWin))
+		{
+			flags |= tcwxw.rbjmr;
+		}
+		return flags;
+	}
+
+	/// <summary>
+	/// Both Shift and ShiftKey give the same chart key. Keys not listed give the default value.
+	/// </summary>
+	[DebuggerStepThrough]
+	internal static tcwyc ToChartKey(this Keys keys)
+	{
+		switch (keys)
+		{
+		case Keys.G:
+			return tcwyc.bdpxv;
+		case Keys.X:
+			return tcwyc.bdpxw;
+		case Keys.Y:
+			return tcwyc.bdpxx;
+		case Keys.Left:
+			return tcwyc.bdpxy;
+		case Keys.Right:
+			return tcwyc.bdpxz;
+		case Keys.PageDown:
+			return tcwyc.bdpyc;
+		case Keys.PageUp:
+			return tcwyc.bdpyd;
+		case Keys.Up:
+			return tcwyc.bdpya;
+		case Keys.Down:
+			return tcwyc.bdpyb;
+		case Keys.Tab:
+			return tcwyc.bdpye;
+		case Keys.F1:
+			return tcwyc.bdpyp;
+		case Keys.F2:
+			return tcwyc.bdpyq;
+		case Keys.F3:
+			return tcwyc.bdpyr;
+		case Keys.F4:
+			return tcwyc.bdpys;
+		case Keys.F5:
+			return tcwyc.bdpyt;
+		case Keys.F6:
+			return tcwyc.bdpyu;
+		case Keys.F7:
+			return tcwyc.bdpyv;
+		case Keys.F8:
+			return tcwyc.bdpyw;
+		case Keys.F9:
+			return tcwyc.bdpyx;
+		case Keys.F10:
+			return tcwyc.bdpyy;
+		case Keys.F11:
+			return tcwyc.bdpyz;
+		case Keys.F12:
+			return tcwyc.bdpza;
+		case Keys.Oemplus:
+			return tcwyc.bdpzb;
+		case Keys.Shift:
+			return tcwyc.bdpyi;
+		case Keys.ShiftKey:
+			return tcwyc.bdpyi;
+		default:
+			return tcwyc.bdpxu;
+		}
+	}
+
+	[DebuggerStepThrough]
+	internal static ColorRD ToColorRD(this Color color)
+	{
+		return new ColorRD(color.A, color.R, color.G, color.B);
+	}
+
+	/// <summary>
+	/// Round-trips through text, so it relies on ColorRD.ToString producing a string that
+	/// ColorConverter can parse. It creates a converter on every call.
+	/// </summary>
+	[DebuggerStepThrough]
+	internal static Color ToColor(this ColorRD color)
+	{
+		ColorConverter colorConverter = new ColorConverter();
+		return (Color)colorConverter.ConvertFrom(color.ToString());
+	}
+
+	[DebuggerStepThrough]
+	internal static Color ToDrawingColor(this ColorRD color)
+	{
+		return color.ToColor();
+	}
+
+	[DebuggerStepThrough]
+	internal static RectangleF ToRectangleF(this RectangleRD rect)
+	{
+		return new RectangleF(rect.X, rect.Y, rect.Width, rect.Height);
+	}
+
+	[DebuggerStepThrough]
+	internal static RectangleRD RectangleToRectangleRD(this Rectangle rect)
+	{
+		return new RectangleRD(rect.X, rect.Y, rect.Width, rect.Height);
+	}
+
+	[DebuggerStepThrough]
+	internal static Rectangle AsRectangle(this Rectangle rect)
+	{
+		return rect;
+	}
+}

@@ -1,0 +1,487 @@
+using System;
+using System.Diagnostics;
+using System.ComponentModel;
+using System.Drawing.Design;
+using System.Runtime.CompilerServices;
+
+using ElvaRo.WinForms.Charting.Axes;
+using ElvaRo.WinForms.Charting.Views.ViewXY;
+using ElvaRo.RenderingDefinitions;
+using lcXY = ElvaRo.WinForms.Charting.Views.ViewXY;
+
+namespace ElvaRo.WinForms.Charting.SeriesXY
+{
+    /// <summary>
+    /// Typed base class for block series.
+    /// </summary>
+    [Serializable]
+    [Description("Typed base class for block series.")]
+    public abstract class BlockSeriesBase<BLOCKDATATYPE> : BlockSeriesBase
+    {
+        [NonSerialized]
+        internal BLOCKDATATYPE[] lockedBlocks;
+        /////////////////////////////////////////////////////////////////////////////////////////////////////////////////
+        // Constructors and destructors
+#pragma warning disable 1591
+        public BlockSeriesBase() { }
+        public BlockSeriesBase(ViewXY owner, AxisX axisX, AxisY axisY) : base(owner, axisX, axisY) { }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                FreeDrawData(true);
+            }
+
+            lockedBlocks = null;
+
+            base.Dispose(disposing);
+        }
+
+        /// <summary>
+        /// The ring starts with ciSampleBlocksInitCount empty slots, and the begin-index array is
+        /// kept the same length as the block array.
+        /// </summary>
+        protected override void Construct()
+        {
+            base.Construct();
+
+            lockedBlocks = new BLOCKDATATYPE[ciSampleBlocksInitCount];
+            m_ptaBlockBeginPointIndexes = new int[ciSampleBlocksInitCount];
+            m_ixBlockCount = lockedBlocks.GetLength(0);
+        }
+        /////////////////////////////////////////////////////////////////////////////////////////////////////////////////
+        // Methods
+
+        #region blocks grouping to super-blocks and back
+        /// <summary>Sets lockedBlocks array.</summary>
+        internal void SetLockedBlocks(BLOCKDATATYPE[] newLockedBlocks, bool disposeStatistics = false)
+        {
+            // Free previous block data.
+            FreeBlockDrawData(disposeStatistics);
+
+            lockedBlocks = newLockedBlocks;
+
+            RefreshBlockIndices();
+            // The next free slot follows the last filled slot, which holds only when the filled
+            // blocks are packed from slot zero.
+            m_ixNextBlock = m_ixBlockDataCount;
+            m_ixBlockCount = newLockedBlocks != null ? newLockedBlocks.GetLength(0) : 0;
+        }
+
+        /// <summary>
+        /// Recomputes the running point offsets and the count of non-null blocks by scanning from
+        /// slot zero, so it assumes the blocks are stored without wrap-around.
+        /// </summary>
+        private void RefreshBlockIndices()
+        {
+
+            m_ptStoredSampleCount = 0;
+            m_ixBlockDataCount = 0;
+
+            if (lockedBlocks != null)
+            {
+
+                // The index array is reallocated only when its length no longer matches the block
+                // array.
+                if (m_ptaBlockBeginPointIndexes == null || m_ptaBlockBeginPointIndexes.Length != lockedBlocks.GetLength(0))
+                {
+                    m_ptaBlockBeginPointIndexes = new int[lockedBlocks.GetLength(0)];
+                }
+
+                for (int i = 0; i < lockedBlocks.GetLength(0); i++)
+                {
+                    // Null slots are skipped and get no begin index.
+                    if (lockedBlocks[i] != null)
+                    {
+                        m_ptaBlockBeginPointIndexes[i] = m_ptStoredSampleCount;
+                        m_ptStoredSampleCount += PointCount(i);
+                        m_ixBlockDataCount++;
+                    }
+                }
+            }
+        }
+        #endregion
+
+        #region SetCachedXRange
+        internal void SetCachedXRange(ElvaRo.WinForms.Charting.Axes.AxisX x, double inclusion)
+        {
+        }
+        #endregion
+
+        [MethodImpl(MethodImplOptions.AggressiveInlining)]
+        internal virtual int GetPointCount(BLOCKDATATYPE block)
+        {
+            throw new NotImplementedException("Incorrect/Unknown block data type");
+        }
+        internal override void DisposeDataStatistics()
+        {
+            if (m_dataStatistics != null)
+            {
+                m_dataStatistics.Dispose();
+                m_dataStatistics = null;
+            }
+        }
+
+        internal override void FreeDrawData(bool disposeStatistics = false)
+        {
+            base.FreeDrawData(disposeStatistics);
+
+            m_valueRectangle.Reset();
+        }
+
+        /// <summary>
+        /// Only XMax is updated, from the last sample. The pending-invalidation flag is cleared
+        /// during the lookup and then restored.
+        /// </summary>
+        internal virtual void UpdateValueRectangles()
+        {
+            if (lockedBlocks != null)
+            {
+                PointDouble2D prevPt;
+                bool bValueRectInvalidationNeeded = this.m_bValueRectInvalidationNeeded;
+                this.m_bValueRectInvalidationNeeded = false;
+                if (this.TryGetPoint((GetSampleDataCount() - 1), out prevPt))
+                {
+                    m_valueRectangle.XMax = prevPt.X;
+                }
+                this.m_bValueRectInvalidationNeeded = bValueRectInvalidationNeeded;
+            }
+        }
+
+        internal virtual int TryNearestIndexSpecific(double valueX)
+        {
+            throw new NotImplementedException();
+        }
+
+        internal virtual void RemoveAndShiftBlocks(int ixRun2Block, int removedPtCount)
+        {
+            // Update cyclic indexes of all pointing indexes.
+            int ixSrc = ixRun2Block;
+            // The first live block's begin index becomes the new zero, so every live begin index
+            // is rebased by subtracting it; for example begins 300, 500, 800 become 0, 200, 500.
+            int ixDst = m_ptaBlockBeginPointIndexes[ixSrc];
+            for (int i = 0; i < m_ixBlockDataCount; i++)
+            {
+                // The walk wraps at m_ixBlockCount because live blocks form one cyclic run
+                // starting at ixRun2Block.
+                m_ptaBlockBeginPointIndexes[ixSrc++] -= ixDst;
+                if (m_ixBlockCount <= ixSrc)
+                {
+                    ixSrc = 0;
+                }
+            }
+            // Slots after the live run are marked -1, continuing the same wrapped walk past the
+            // last live block.
+            for (int i = m_ixBlockDataCount; i < m_ixBlockCount; i++)
+            {
+                m_ptaBlockBeginPointIndexes[ixSrc++] = -1;
+                if (m_ixBlockCount <= ixSrc)
+                {
+                    ixSrc = 0;
+                }
+            }
+
+            // The new head is the first block still holding data; the secondary block cursor and
+            // the lookup cache are moved to it as well.
+            m_ixBlock = ixRun2Block;
+            m_ixBlock2 = m_ixBlock;
+            m_ptStoredSampleCount -= removedPtCount;
+            m_bHasTakenBlocksData = true;
+            m_valueRectangle.PointCount = m_ptStoredSampleCount;
+            // The secondary pointer is a point index and shifts down by the removed count; a
+            // result below zero means its point was removed.
+            m_ixPointer2 -= removedPtCount;
+            if (m_ixPointer2 < 0)
+            {
+                // Takes an invalid value.
+                m_ixPointer2 = -1;
+            }
+            // The sample counters are adjusted only when every node is visible.
+            if (m_bAllNodesVisible)
+            {
+                m_dpiRuntimeSamples -= removedPtCount;
+                m_dpiTotalSamples -= removedPtCount;
+            }
+            m_ptiBlockCacheIx = m_ixBlock;
+            // The cache is reseeded from the head block, whose begin index is now zero.
+            m_ptiBlockCacheValue = m_ptaBlockBeginPointIndexes[m_ptiBlockCacheIx];
+        }
+
+        [MethodImpl(MethodImplOptions.AggressiveInlining)]
+        internal int AddBlock(BLOCKDATATYPE block, bool invalidate)
+        {
+            if (mIsDisposed)
+            {
+                throw new ObjectDisposedException("BlockXYSeries", "Series has been diposed.");
+            }
+            // A null or empty block changes nothing and returns the current total sample count.
+            if (block == null || GetPointCount(block) == 0)
+            {
+                return m_ptStoredSampleCount;
+            }
+
+            lock (this.m_syncRoot)
+            {
+                // Appending while the value rectangle awaits recalculation throws instead of
+                // mixing stale and new ranges.
+                if (this.m_bValueRectInvalidationNeeded)
+                {
+                    throw new Exception("Adding blocks is prohibited when value rectangle is invalidated! Call RefreshGraph() first!" + " " + this.m_debugStr);
+                }
+                this.DebugSetStr("BlockSeriesBase.AddBlock", true);
+                // The count is raised first so that the test below detects a full ring before
+                // anything is written.
+                m_ixBlockDataCount++;
+                int ixDst = m_ixBlockCount;
+                bool resized = false;
+                // Growth adds ciSampleBlocksInitCount slots. Blocks that had wrapped to slots 0 to
+                // m_ixBlock-1 are moved after the old end, keeping the run contiguous in ring
+                // order. For example, with capacity 4, head 2 and blocks in 2,3,0,1, the new
+                // capacity is 8 and slots 0 and 1 move to 4 and 5.
+                if (m_ixBlockCount < m_ixBlockDataCount)
+                {
+                    // Grow the ring and move the wrapped head blocks after the old end.
+                    resized = true;
+                    m_ixBlockCount += ciSampleBlocksInitCount;
+                    Array.Resize<BLOCKDATATYPE>(ref lockedBlocks, m_ixBlockCount);
+                    Array.Resize<int>(ref m_ptaBlockBeginPointIndexes, m_ixBlockCount);
+                    for (int i = 0; i <= m_ixBlock - 1; i++)
+                    {
+                        if (m_ixBlockCount <= ixDst)
+                        {
+                            ixDst = 0;
+                        }
+                        // A target slot that already holds data would mean the run overlaps
+                        // itself, so the code throws.
+                        if (lockedBlocks[ixDst] != null)
+                        {
+                            throw new Exception("Block buffer is in an inconsistent state.");
+                        }
+                        // The copy stops at the first empty slot, where the wrapped part ends.
+                        if (lockedBlocks[i] == null)
+                        {
+                            break;
+                        }
+                        lockedBlocks[ixDst] = lockedBlocks[i];
+                        m_ptaBlockBeginPointIndexes[ixDst] = m_ptaBlockBeginPointIndexes[i];
+                        ixDst++;
+                        lockedBlocks[i] = default(BLOCKDATATYPE);
+                        m_ptaBlockBeginPointIndexes[i] = -1;
+                    }
+                    // Indexes that pointed into the moved wrapped part are shifted by the old
+                    // capacity, m_ixBlockCount - ciSampleBlocksInitCount, and wrapped back into
+                    // range.
+                    if (m_ixNextBlock <= m_ixBlock)
+                    {
+                        m_ixNextBlock += m_ixBlockCount - ciSampleBlocksInitCount;
+                        if (m_ixBlockCount <= m_ixNextBlock)
+                        {
+                            m_ixNextBlock %= m_ixBlockCount;
+                        }
+                    }
+                    if (m_ptiBlockCacheIx < m_ixBlock)
+                    {
+                        m_ptiBlockCacheIx += m_ixBlockCount - ciSampleBlocksInitCount;
+                        if (m_ixBlockCount <= m_ptiBlockCacheIx)
+                        {
+                            m_ptiBlockCacheIx %= m_ixBlockCount;
+                        }
+                    }
+                    if (m_ixBlock2 < m_ixBlock && ciSampleBlocksInitCount < m_ixBlockCount - ciSampleBlocksInitCount)
+                    {
+                        m_ixBlock2 += m_ixBlockCount - ciSampleBlocksInitCount;
+                        if (m_ixBlockCount <= m_ixBlock2)
+                        {
+                            m_ixBlock2 %= m_ixBlockCount;
+                        }
+                    }
+                }
+                // The write slot wraps to 0 when it reaches capacity.
+                if (m_ixNextBlock == m_ixBlockCount)
+                {
+                    m_ixNextBlock = 0;
+                }
+                // An occupied write slot returns -1 without storing the block. By that point
+                // m_ixBlockDataCount has already been raised.
+                if (lockedBlocks[m_ixNextBlock] != null)
+                {
+                    return -1;
+                }
+                lockedBlocks[m_ixNextBlock] = block;
+                // A new block begins at the current total sample count, so begin indexes rise
+                // along the run.
+                m_ptaBlockBeginPointIndexes[m_ixNextBlock++] = m_ptStoredSampleCount;
+                if (m_ixNextBlock == m_ixBlock && m_ixBlockDataCount < m_ixBlockCount)
+                {
+                    Console.WriteLine($"{DateTime.Now} BlockSeriesBase.AddBlock: resized = {resized}, next block = {m_ixNextBlock}, first block = {m_ixBlock}, blocks with data = {m_ixBlockDataCount}, block capacity = {m_ixBlockCount}");
+                }
+                m_ptStoredSampleCount += GetPointCount(block);
+                UpdateValueRectangles();
+                // Both stored ranges and the data are marked stale so the next render recomputes
+                // them.
+                m_baRangeInvalidated[0] = true;
+                m_baRangeInvalidated[1] = true;
+                m_bDataInvalidated = true;
+                // Deferred invalidation is recorded only while the owner is alive and updates are
+                // not suspended.
+                if (global::ChartHelper.IsAlive(m_owner, false) && m_owner.m_iUpdateSuspendCount == 0)
+                {
+                    m_bDeferredInvalidation = !invalidate;
+                }
+                this.DebugSetStr("BlockSeriesBase.AddBlock", false);
+                m_valueRectangle.Reset();
+            }
+            if (invalidate)
+            {
+                SeriesInvalidated(this, this, 0u, "");
+            }
+            return m_ptStoredSampleCount;
+        }
+
+        [Conditional("DEBUG")]
+        private void DebugCheckBlockRuns()
+        {
+            bool inRun = lockedBlocks[0] != null;
+            int runEdges = 0;
+            // Counts transitions between filled and empty slots; more than two would mean the data
+            // is not one cyclic run.
+            for (int i = 1; i < m_ixBlockCount; i++)
+            {
+                if (lockedBlocks[i] != null)
+                {
+                    if (!inRun)
+                    {
+                        runEdges++;
+                        inRun = true;
+                    }
+                }
+                else if (inRun)
+                {
+                    runEdges++;
+                    inRun = false;
+                }
+            }
+            if (2 < runEdges)
+            {
+                System.Diagnostics.Debugger.Break();
+            }
+        }
+
+        [Conditional("DEBUG")]
+        private void DebugCheckBlockCount()
+        {
+            int count = 0;
+            for (int i = 0; i < m_ixBlockCount; i++)
+            {
+                if (lockedBlocks[i] != null)
+                {
+                    count++;
+                }
+            }
+            if (count != m_ixBlockDataCount)
+            {
+                System.Diagnostics.Debugger.Break();
+            }
+        }
+
+        /// <summary>
+        /// Drops whole blocks from the head until removeCount points are covered. A block larger
+        /// than the remaining count stays in place, so fewer points than requested may be removed.
+        /// </summary>
+        internal void RemoveFromHead(double removeX, int removeCount, bool invalidate = true)
+        {
+            if (removeCount < 1)
+            {
+                return;
+            }
+            if (mIsDisposed)
+            {
+                throw new ObjectDisposedException("BlockXYSeries", "Series has been diposed.");
+            }
+
+            lock (this.m_syncRoot)
+            {
+                if (this.m_bValueRectInvalidationNeeded)
+                {
+                    throw new Exception("Removing blocks is prohibited when value rectangle is invalidated! Call RefreshGraph() first!" + " " + this.m_debugStr);
+                }
+                this.DebugSetStr("BlockSeriesBase.RemoveFromHead", true);
+                if (removeCount > 0)
+                {
+                    int ixRunBlock = m_ixBlock;
+                    int iRemovePoints = 0;
+                    int blockCount = m_ixBlockDataCount;
+                    double pointX;
+                    // The loop walks forward from the head and wraps at capacity.
+                    while (0 < removeCount)
+                    {
+                        if (this.lockedBlocks[ixRunBlock] != null)
+                        {
+                            int blockPoints = PointCount(ixRunBlock);
+                            // Only whole blocks are removed.
+                            if (blockPoints > removeCount)
+                            {
+                                break;
+                            }
+                            this.lockedBlocks[ixRunBlock] = default(BLOCKDATATYPE);
+                            this.m_ptaBlockBeginPointIndexes[ixRunBlock] = -1;
+                            this.m_ixBlockDataCount--;
+                            iRemovePoints += blockPoints;
+                            removeCount -= blockPoints;
+                            ixRunBlock++;
+                            if (ixRunBlock == m_ixBlockCount)
+                            {
+                                ixRunBlock = 0;
+                            }
+                        }
+                        else
+                        {
+                            // Reaching an empty slot clears everything: all stored points count as
+                            // removed, and removeX is kept as the largest removed X.
+                            this.m_ixBlockDataCount = 0;
+                            ixRunBlock = 0;
+                            this.m_ixNextBlock = 0;
+                            iRemovePoints = this.m_ptStoredSampleCount;
+                            this.m_ixPointer2 = -1;
+                            this.m_maxRemovedX = removeX;
+                            break;
+                        }
+
+                        // Coming back around to the head means every block was removed.
+                        if (ixRunBlock == this.m_ixBlock)
+                        {
+                            // Removed all.
+                            break;
+                        }
+                    }
+
+                    // If no block was removed, the indexes are left unchanged.
+                    if (blockCount == m_ixBlockDataCount)
+                    {
+                        this.DebugSetStr("BlockSeriesBase.RemoveFromHead", false);
+                        return;
+                    }
+
+                    RemoveAndShiftBlocks(ixRunBlock, iRemovePoints);
+                    // The secondary pointer is cleared when its point can no longer be read after
+                    // the shift.
+                    if (0 <= m_ixPointer2 && !TryGetPointX(m_ixPointer2, ref m_ptiBlockCacheIx, ref m_ptiBlockCacheValue, out pointX))
+                    {
+                        m_ixPointer2 = -1;
+                    }
+                }
+                this.DebugSetStr("BlockSeriesBase.RemoveFromHead", false);
+            }
+        }
+
+        public int ActualPointCount()
+        {
+            if (mIsDisposed)
+            {
+                throw new ObjectDisposedException("BlockXYSeries", "Series has been diposed.");
+            }
+            return m_ptStoredSampleCount;
+        }
+    }
+}

@@ -1,0 +1,193 @@
+using System;
+using System.ComponentModel;
+using System.Drawing;
+using ElvaRo.RenderingDefinitions;
+using ElvaRo.WinForms.Charting.AxisDrawingData;
+using ElvaRo.WinForms.Charting.Axes;
+using ElvaRo.WinForms.Charting.ChartDrawingData;
+using ElvaRo.WinForms.Charting.Collections;
+using ElvaRo.WinForms.Charting.Events;
+using ElvaRo.WinForms.Charting.ModuleDrawingData;
+using ElvaRo.WinForms.Charting.PlotModules;
+using ElvaRo.WinForms.Charting.SeriesDrawingData;
+using ElvaRo.WinForms.Charting.SeriesFormats;
+using ElvaRo.WinForms.Charting.TypeConverters;
+using System.Runtime.Serialization;
+
+namespace ElvaRo.WinForms.Charting.Titles
+{
+	/// <summary>
+	/// LegendBox item title.
+	/// </summary>
+	[TypeConverter(typeof(GeneralTypeConverter))]
+	[DescriptionAttribute("LegendBox item title.")]
+	[Serializable]
+	public class LegendBoxItemTitle : ChartNode
+	{
+		/// <summary>
+		/// Owns its text, color and font. It also keeps a hidden BorderedFilledTitle copy so
+		/// drawing can reuse existing title code.
+		/// </summary>
+		internal string m_strTitleText = "Title";		
+		[NonSerialized]
+		internal BorderedFilledTitle nvjtw; //used to utilize already existing functionality
+		
+		[NonSerialized]
+		internal ColorRD nvjes = ColorRD.White; //text color in RD form
+		internal Color m_colorUI; //color in System.Drawing form
+
+		[NonSerialized]
+		internal RectangleRD nvjtv = RectangleRD.Empty; //this is set when calculated
+		[NonSerialized]
+		internal ChartTextItem nvjet; //font in rendering form		
+		internal Font m_fontRef; //font in System.Drawing form
+
+
+		public LegendBoxItemTitle() : this(null)
+		{}
+
+		public LegendBoxItemTitle(IChartNode owner) : base(owner)
+		{Construct();}
+		
+		
+		protected override void Dispose(bool disposing)
+		{
+			if(disposing)
+			{
+				if(m_fontRef != null)
+				{					
+					m_fontRef.Dispose();
+				}
+				if(nvjtw != null)
+				{
+					nvjtw.Dispose();
+				}
+			}
+			m_fontRef = null;
+			nvjet = null;
+			nvjtw = null;
+			base.Dispose(disposing);
+		}
+	
+		protected virtual void Construct()
+		{
+			CreateFont();
+			m_colorUI = ChartTools.hqdsy(nvjes);
+
+			// The mirror title copies text, font and color. Every setter must update it as well,
+			// or drawing will use stale values.
+			nvjtw = new BorderedFilledTitle(this);
+			//set same parameters for the BorderedFilledTitle
+			nvjtw.m_strTitleText = m_strTitleText;
+			nvjtw.nvjet = nvjet;
+			
+			// The cast to object forces a reference null check, avoiding any overloaded equality.
+			if((object)nvjtw.m_fontRef != null)
+				nvjtw.m_fontRef.Dispose();
+
+			nvjtw.m_fontRef = ChartTools.hqdst(nvjet, nvjtw);
+
+			ChartTools.cyjfg(ref nvjtw.nvjes, nvjes, ref nvjtw.m_colorUI);
+		}
+
+		protected virtual void CreateFont()
+		{
+			nvjet = m_owner.Interface.FontCollection.bnqlm(ChartFontCollection.ChartFontUsage.LegendBoxItemTitle);
+
+			if(m_fontRef != null)
+				m_fontRef.Dispose();
+			m_fontRef = ChartTools.hqdst(nvjet, this);
+		}
+		
+		//NOTE: DO NOT CALL m_colorUI = value in PROPETIES!!!
+
+		private void SetColor(Color value)
+		{
+			m_colorUI = value;
+			nvjes = ChartTools.hqdsx(m_colorUI);
+		}
+
+		internal override bool ysrit(IChartNodeInt o)
+		{
+			bool bUpdate = base.ysrit(o);
+			// A null rendering font means Construct has not run for this instance, so everything
+			// is rebuilt and an update is reported.
+			if(nvjet == null)
+			{
+				Construct();
+				bUpdate = true;
+			}
+			return bUpdate;
+		}
+
+		// object uses deserialization - to be able to create UI items
+	    [System.Runtime.Serialization.OnDeserialized]
+	    protected void OnDeserialized(System.Runtime.Serialization.StreamingContext context)
+	    {
+		    // Both rendering forms are rebuilt from the serialized System.Drawing color and font.
+		    SetColor(m_colorUI);
+		    nvjet = ChartTools.hqdsr(m_fontRef);
+	    }
+
+		/// <summary>
+		/// Title font.
+		/// </summary>
+		[DescriptionAttribute("Title font.")]
+		public Font Font
+		{
+			get {return m_fontRef;}
+			set
+			{
+				// A previous font is disposed unless the same one is assigned again. The assigned
+				// font is then owned here.
+				if((object)m_fontRef != null && (object)m_fontRef != (object)value)
+				{
+					m_fontRef.Dispose();
+				}
+				m_fontRef = value;
+				nvjet = ChartTools.hqdsr(m_fontRef);
+				// If the font cannot be converted, it falls back to the default legend font.
+				if(nvjet == null)
+				{
+					 CreateFont();
+				}//extra copies, yes but saves some time when drawing
+				nvjtw.nvjet = nvjet;
+				nvjtv = RectangleRD.Empty;//force a recalc
+				// 0x10000 differs from the plain 0 redraw flag used elsewhere; the text setter
+				// sends 0x10010.
+				ysris(this, this, 0x10000, "");
+			}
+		}
+		/// <summary>
+		/// Color.
+		/// </summary>
+		[DescriptionAttribute("Color.")]
+		[DefaultValue(typeof(Color), "White")]
+		public Color Color
+		{
+			get {return ChartTools.hqdsy(nvjes);}
+			set
+			{
+				SetColor(value); 
+				nvjtw.nvjes = nvjes; //extra copies, yes but saves some time when drawing                
+				ysris(this, this, 0, "");
+			}
+		}
+		/// <summary>
+		/// Title text.
+		/// </summary>
+		[DescriptionAttribute("Title text.")]
+		[DefaultValue("Title")]
+		public string Text
+		{
+			get {return m_strTitleText;}
+			set
+			{
+				m_strTitleText = value;	//extra copies, yes but saves some time when drawing
+				nvjtw.m_strTitleText = m_strTitleText;
+				nvjtv = RectangleRD.Empty;//force a recalc
+				ysris(this, this, 0x10010, "");
+			}
+		}
+	}
+}

@@ -1,0 +1,2152 @@
+using System;
+using System.Runtime.Serialization;
+using System.ComponentModel;
+using System.Collections.Generic;
+using ElvaRo.WinForms.Charting;
+using ElvaRo.WinForms.Charting.Axes;
+using ElvaRo.WinForms.Charting.Views;
+using ElvaRo.WinForms.Charting.SeriesXY;
+using ElvaRo.WinForms.Charting.Series3D;
+using ElvaRo.WinForms.Charting.SeriesPolar;
+using ElvaRo.RenderingEngine;
+using ElvaRo.RenderingDefinitions;
+
+namespace ElvaRo.WinForms.Charting.Views
+{
+    /// <summary>
+    /// LegendBox shows the series names and line/point styles in a box.
+    /// </summary>
+    [Serializable, TypeConverter(typeof(TypeConverters.GeneralTypeConverter))]
+    [Description("LegendBox shows the series names and line/point styles in a box.")]
+    public class LegendBoxBase : DraggableObject
+    {
+        #region --- Internal Variables ---
+        internal LegendBoxPosition m_position = LegendBoxPosition.BottomRight;
+        internal PointIntXY m_offset;
+        internal LegendBoxLayout m_layout;
+        internal bool m_bShowCheckboxes = true;
+        internal bool m_bUseSeriesTitlesColors = false;
+        internal Fill m_fill;
+        internal Shadow m_shadow;
+        internal int m_iBorderWidth = 1;
+        internal bool m_bMoveFromSeriesTitle = true;
+        internal bool m_bShowIcons = true;
+        internal bool m_bHighlightSeriesWhenMouseOverTitle = true;
+        internal HorizontalScrollBar m_horizontalScrollBar;
+        internal VerticalScrollBar m_verticalScrollBar;
+        internal LegendBoxScrollBarVisibility m_scrollBarVisibility = LegendBoxScrollBarVisibility.Both;
+        internal bool m_bAllowMouseResize = true;
+        internal bool m_bAutoSize = true;
+        [NonSerialized]
+        internal ElvaRo.RenderingDefinitions.ColorRD nvjhm = ElvaRo.RenderingDefinitions.ColorRD.Yellow;
+        internal int m_iHeight = 0;
+        internal int m_iWidth = 0;
+        [NonSerialized]
+        internal ElvaRo.RenderingDefinitions.ColorRD nvjge = global::tcwxo.hqdsx(Charting.DefaultColors.LegendBoxBorder);
+        [NonSerialized]
+        internal ElvaRo.RenderingDefinitions.ColorRD nvjhn = global::tcwxo.hqdsx(Charting.DefaultColors.LegendBoxCheckBox);
+        [NonSerialized]
+        internal ElvaRo.RenderingDefinitions.ColorRD nvjho = global::tcwxo.hqdsx(Charting.DefaultColors.LegendBoxCheckMark);
+        [NonSerialized]
+        internal ElvaRo.RenderingDefinitions.ColorRD nvjhp = global::tcwxo.hqdsx(Charting.DefaultColors.LegendBoxText);
+        [NonSerialized]
+        internal ElvaRo.RenderingDefinitions.ColorRD nvjhq = global::tcwxo.hqdsx(Charting.DefaultColors.LegendBoxText);
+        [NonSerialized]
+        internal ElvaRo.RenderingDefinitions.ColorRD nvjhr = global::tcwxo.hqdsx(Charting.DefaultColors.LegendBoxText);
+        internal System.Drawing.Color m_colorHighlightSeriesTitleUI;
+        internal System.Drawing.Color m_colorBorderUI;
+        internal System.Drawing.Color m_colorCheckBoxUI;
+        internal System.Drawing.Color m_colorCheckMarkUI;
+        internal System.Drawing.Color m_colorSeriesTitleUI;
+        internal System.Drawing.Color m_colorSeriesValueUI;
+        internal System.Drawing.Color m_colorUnitsUI;
+        internal int m_iLegendBoxCheckBoxSizeBase = 15;
+        [NonSerialized]
+        internal int nvjht = 3;
+        [NonSerialized]
+        internal int nvjhu = 20;
+        [NonSerialized]
+        internal int nvjhv = 20;
+        [NonSerialized]
+        internal ElvaRo.RenderingDefinitions.RectangleRD nvjhs;
+        [NonSerialized]
+        internal object nvjhw;
+        [NonSerialized]
+        internal object nvjhx;
+        [NonSerialized]
+        internal RectangleXY nvjhy;
+        [NonSerialized]
+        internal int nvjhz;
+        [NonSerialized]
+        internal int nvjia;
+        [NonSerialized]
+        internal int nvjib;
+        [NonSerialized]
+        internal int nvjic;
+        [NonSerialized]
+        internal bool nvjid = false;
+        [NonSerialized]
+        internal bool nvjie = false;
+        [NonSerialized]
+        internal pegdv nvjif = pegdv.None;
+        [NonSerialized]
+        private int m_iResizeLastX;
+        [NonSerialized]
+        private int m_iResizeLastY;
+        [NonSerialized]
+        internal int nvjij = 15;
+        [NonSerialized]
+        internal bool nvjii = false;
+        [NonSerialized]
+        internal global::tcwut nvjip;
+        internal System.Drawing.Font m_fontSeriesTitleRef;
+        [NonSerialized]
+        internal global::tcwut nvjiq;
+        internal System.Drawing.Font m_fontValueTextRef;
+        [NonSerialized]
+        internal global::tcwut nvjir;
+        internal System.Drawing.Font m_fontUnitsTextRef;
+        #endregion --- Internal Variables ---
+
+        #region --- Public Events ---
+        [Description("The delegate to use for handlers that receive the CheckBoxStateChanged event.")]
+        public delegate void CheckBoxStateChangedHandler(object sender, CheckBoxStateChangedEventArgs e); 
+        [NonSerialized]
+        private CheckBoxStateChangedHandler m_checkBoxStateChanged;
+        [Description("Occurs when the state of a series title check box has changed.")]
+        public virtual event CheckBoxStateChangedHandler CheckBoxStateChanged
+        {
+            add
+            {
+                CheckBoxStateChangedHandler h;
+                do
+                {
+                    h = m_checkBoxStateChanged;
+                    CheckBoxStateChangedHandler h2 = (CheckBoxStateChangedHandler)Delegate.Combine(h, value);
+                    if (System.Threading.Interlocked.CompareExchange(ref m_checkBoxStateChanged, h2, h) == h)
+                    {
+                        break;
+                    }
+                }
+                while (true);
+            }
+            remove
+            {
+                CheckBoxStateChangedHandler h;
+                do
+                {
+                    h = m_checkBoxStateChanged;
+                    CheckBoxStateChangedHandler h2 = (CheckBoxStateChangedHandler)Delegate.Remove(h, value);
+                    if (System.Threading.Interlocked.CompareExchange(ref m_checkBoxStateChanged, h2, h) == h)
+                    {
+                        break;
+                    }
+                }
+                while (true);
+            }
+        }
+        [NonSerialized]
+        private SeriesTitleUserActionEventHandler m_seriesTitleMouseDown;
+        [NonSerialized]
+        private SeriesTitleUserActionEventHandler m_seriesTitleMouseUp;
+        [NonSerialized]
+        private SeriesTitleUserActionEventHandler m_seriesTitleMouseClick;
+        [NonSerialized]
+        private SeriesTitleUserActionEventHandler m_seriesTitleMouseDoubleClick;
+        [Description("The delegate to use for handlers that receive the SeriesTitleMouseAction event.")]
+        public delegate void SeriesTitleUserActionEventHandler(object sender, SeriesTitleUserActionEventArgs e); 
+        [Description("Occurs when a user interactive device is pressed down on a series title.")]
+        public virtual event SeriesTitleUserActionEventHandler SeriesTitleMouseDown
+        {
+            add
+            {
+                SeriesTitleUserActionEventHandler h;
+                do
+                {
+                    h = m_seriesTitleMouseDown;
+                    SeriesTitleUserActionEventHandler h2 = (SeriesTitleUserActionEventHandler)Delegate.Combine(h, value);
+                    if (System.Threading.Interlocked.CompareExchange(ref m_seriesTitleMouseDown, h2, h) == h)
+                    {
+                        break;
+                    }
+                }
+                while (true);
+            }
+            remove
+            {
+                SeriesTitleUserActionEventHandler h;
+                do
+                {
+                    h = m_seriesTitleMouseDown;
+                    SeriesTitleUserActionEventHandler h2 = (SeriesTitleUserActionEventHandler)Delegate.Remove(h, value);
+                    if (System.Threading.Interlocked.CompareExchange(ref m_seriesTitleMouseDown, h2, h) == h)
+                    {
+                        break;
+                    }
+                }
+                while (true);
+            }
+        }
+        [Description("Occurs when a user interactive device button is released over a series title.")]
+        public virtual event SeriesTitleUserActionEventHandler SeriesTitleMouseUp
+        {
+            add
+            {
+                SeriesTitleUserActionEventHandler h;
+                do
+                {
+                    h = m_seriesTitleMouseUp;
+                    SeriesTitleUserActionEventHandler h2 = (SeriesTitleUserActionEventHandler)Delegate.Combine(h, value);
+                    if (System.Threading.Interlocked.CompareExchange(ref m_seriesTitleMouseUp, h2, h) == h)
+                    {
+                        break;
+                    }
+                }
+                while (true);
+            }
+            remove
+            {
+                SeriesTitleUserActionEventHandler h;
+                do
+                {
+                    h = m_seriesTitleMouseUp;
+                    SeriesTitleUserActionEventHandler h2 = (SeriesTitleUserActionEventHandler)Delegate.Remove(h, value);
+                    if (System.Threading.Interlocked.CompareExchange(ref m_seriesTitleMouseUp, h2, h) == h)
+                    {
+                        break;
+                    }
+                }
+                while (true);
+            }
+        }
+        [Description("Occurs when a user interactive device button is clicked on a series title.")]
+        public virtual event SeriesTitleUserActionEventHandler SeriesTitleMouseClick
+        {
+            add
+            {
+                SeriesTitleUserActionEventHandler h;
+                do
+                {
+                    h = m_seriesTitleMouseClick;
+                    SeriesTitleUserActionEventHandler h2 = (SeriesTitleUserActionEventHandler)Delegate.Combine(h, value);
+                    if (System.Threading.Interlocked.CompareExchange(ref m_seriesTitleMouseClick, h2, h) == h)
+                    {
+                        break;
+                    }
+                }
+                while (true);
+            }
+            remove
+            {
+                SeriesTitleUserActionEventHandler h;
+                do
+                {
+                    h = m_seriesTitleMouseClick;
+                    SeriesTitleUserActionEventHandler h2 = (SeriesTitleUserActionEventHandler)Delegate.Remove(h, value);
+                    if (System.Threading.Interlocked.CompareExchange(ref m_seriesTitleMouseClick, h2, h) == h)
+                    {
+                        break;
+                    }
+                }
+                while (true);
+            }
+        }
+        [Description("Occurs when a mouse button is double-clicked on a series title.")]
+        public virtual event SeriesTitleUserActionEventHandler SeriesTitleMouseDoubleClick
+        {
+            add
+            {
+                SeriesTitleUserActionEventHandler h;
+                do
+                {
+                    h = m_seriesTitleMouseDoubleClick;
+                    SeriesTitleUserActionEventHandler h2 = (SeriesTitleUserActionEventHandler)Delegate.Combine(h, value);
+                    if (System.Threading.Interlocked.CompareExchange(ref m_seriesTitleMouseDoubleClick, h2, h) == h)
+                    {
+                        break;
+                    }
+                }
+                while (true);
+            }
+            remove
+            {
+                SeriesTitleUserActionEventHandler h;
+                do
+                {
+                    h = m_seriesTitleMouseDoubleClick;
+                    SeriesTitleUserActionEventHandler h2 = (SeriesTitleUserActionEventHandler)Delegate.Remove(h, value);
+                    if (System.Threading.Interlocked.CompareExchange(ref m_seriesTitleMouseDoubleClick, h2, h) == h)
+                    {
+                        break;
+                    }
+                }
+                while (true);
+            }
+        }
+        #endregion --- Public Events ---
+
+        #region --- Constructor ---
+
+        internal LegendBoxBase() : this(null)
+        {
+        }
+
+        public LegendBoxBase(IChartNode owner) : base(owner)
+        {
+            // The working checkbox size starts at the base size. The CheckBoxSize setter then
+            // keeps the two equal.
+            nvjij = m_iLegendBoxCheckBoxSizeBase;
+            Init();
+        }
+
+        #endregion --- Constructor ---
+
+        #region --- Init ---
+
+        private void Init()
+        {
+            CreateSeriesTitleFont();
+            CreateUnitsFont();
+            CreateValueLabelFont();
+            CreateFill();
+            CreateShadow();
+            CreateOffset();
+
+            // Scroll bars exist only when AutoSize is off. In the default auto-size state this
+            // creates none.
+            if (!m_bAutoSize)
+            {
+                clpmg();
+            }
+
+            // The UI colour fields are derived from the render colours set where they are
+            // declared, so both sets start equal.
+            m_colorHighlightSeriesTitleUI = global::tcwxo.hqdsy(nvjhm);
+            m_colorBorderUI = global::tcwxo.hqdsy(nvjge);
+            m_colorCheckBoxUI = global::tcwxo.hqdsy(nvjhn);
+            m_colorCheckMarkUI = global::tcwxo.hqdsy(nvjho);
+            m_colorSeriesTitleUI = global::tcwxo.hqdsy(nvjhp);
+            m_colorSeriesValueUI = global::tcwxo.hqdsy(nvjhq);
+            m_colorUnitsUI = global::tcwxo.hqdsy(nvjhr);
+        }
+
+        /// <summary>
+        /// Builds both scroll bars again from scratch: flat solid buttons, an 8 px thick bar and a
+        /// 6 px thumb, with border colour and fill gradient colour. Called when AutoSize turns off.
+        /// </summary>
+        internal void clpmg()
+        {
+            // Old bars are disposed first, so calling this again does not leak the previous pair.
+            DisposeScrollBars();
+
+            m_horizontalScrollBar = new HorizontalScrollBar();
+            m_horizontalScrollBar.m_size.Height = 8;
+            m_horizontalScrollBar.m_border.m_style = BorderType.Outer;
+            ChartTools.cyjfg(ref m_horizontalScrollBar.m_border.nvjel, nvjge,
+            ref m_horizontalScrollBar.m_border.m_color1UI);
+            ChartTools.cyjfg(ref m_horizontalScrollBar.m_border.nvjem, nvjge,
+            ref m_horizontalScrollBar.m_border.m_color2UI);
+            m_horizontalScrollBar.m_border.m_dWidth = 1;
+            m_horizontalScrollBar.m_buttonOptions.m_buttonShape.m_dBorderWidth = 0;
+            m_horizontalScrollBar.m_buttonOptions.m_buttonShape.m_enumGradientFill
+            = GradientFillPoint.Solid;
+            ChartTools.cyjfg(
+                ref m_horizontalScrollBar.m_buttonOptions.m_buttonShape.nvjel, nvjge,
+                ref m_horizontalScrollBar.m_buttonOptions.m_buttonShape.m_color1UI);
+            m_horizontalScrollBar.m_buttonOptions.m_symbol.m_dWidth = 6;
+            m_horizontalScrollBar.m_buttonOptions.m_symbol.m_dHeight = 6;
+            m_horizontalScrollBar.m_buttonOptions.m_symbol.m_enumGradientFill
+            = GradientFillPoint.Solid;
+            ChartTools.cyjfg(
+                ref m_horizontalScrollBar.m_buttonOptions.m_symbol.nvjel, m_fill.nvjew,
+                ref m_horizontalScrollBar.m_buttonOptions.m_symbol.m_color1UI);
+            m_horizontalScrollBar.m_scrollThumbOptions.m_bAutoSize = false;
+            m_horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_dBorderWidth
+            = 0;
+            m_horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_enumGradientFill
+            = GradientFillPoint.Solid;
+            ChartTools.cyjfg(
+                ref m_horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.nvjel,
+                nvjge, ref
+                m_horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1UI);
+            m_horizontalScrollBar.m_scrollThumbOptions.m_dHeight = 6;
+            m_horizontalScrollBar.m_backgroundFill.m_enumGradientFillType =
+            GradientFill.Solid;
+            ChartTools.cyjfg(
+                ref m_horizontalScrollBar.m_backgroundFill.nvjes,
+                ElvaRo.RenderingDefinitions.ColorRD.Transparent,
+                ref m_horizontalScrollBar.m_backgroundFill.m_colorUI);
+            // LargeChange is one more than Maximum. The draw code then finds LargeChange above the
+            // range and hides the thumb until something sets other values.
+            m_horizontalScrollBar.m_dLargeChange = m_horizontalScrollBar.m_dMaximum +
+            1;
+            // The new bar gets this box as owner so its changes are passed up to this box.
+            m_horizontalScrollBar.ysrit(this);
+
+            m_verticalScrollBar = new VerticalScrollBar();
+            m_verticalScrollBar.m_size.Width = 8;
+            m_verticalScrollBar.m_border.m_style = BorderType.Outer;
+            ChartTools.cyjfg(ref m_verticalScrollBar.m_border.nvjel, nvjge, ref
+            m_verticalScrollBar.m_border.m_color1UI);
+            ChartTools.cyjfg(ref m_verticalScrollBar.m_border.nvjem, nvjge, ref
+            m_verticalScrollBar.m_border.m_color2UI);
+            m_verticalScrollBar.m_border.m_dWidth = 1;
+            m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_dBorderWidth = 0;
+            m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_enumGradientFill =
+            GradientFillPoint.Solid;
+            ChartTools.cyjfg(
+                ref m_verticalScrollBar.m_buttonOptions.m_buttonShape.nvjel, nvjge,
+                ref m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1UI);
+            m_verticalScrollBar.m_buttonOptions.m_symbol.m_dWidth = 6;
+            m_verticalScrollBar.m_buttonOptions.m_symbol.m_dHeight = 6;
+            m_verticalScrollBar.m_buttonOptions.m_symbol.m_enumGradientFill =
+            GradientFillPoint.Solid;
+            ChartTools.cyjfg(
+                ref m_verticalScrollBar.m_buttonOptions.m_symbol.nvjel, m_fill.nvjew,
+                ref m_verticalScrollBar.m_buttonOptions.m_symbol.m_color1UI);
+            m_verticalScrollBar.m_scrollThumbOptions.m_bAutoSize = false;
+            m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_dBorderWidth =
+            0;
+            m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_enumGradientFill =
+            GradientFillPoint.Solid;
+            ChartTools.cyjfg(
+                ref m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.nvjel,
+                nvjge, ref
+                m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1UI);
+            m_verticalScrollBar.m_scrollThumbOptions.m_dHeight = 6;
+            m_verticalScrollBar.m_backgroundFill.m_enumGradientFillType =
+            GradientFill.Solid;
+            ChartTools.cyjfg(
+                ref m_verticalScrollBar.m_backgroundFill.nvjes,
+                ElvaRo.RenderingDefinitions.ColorRD.Transparent,
+                ref m_verticalScrollBar.m_backgroundFill.m_colorUI);
+            m_verticalScrollBar.m_dLargeChange = m_verticalScrollBar.m_dMaximum + 1;
+            m_verticalScrollBar.ysrit(this);
+        }
+
+        private void DisposeScrollBars()
+        {
+            if (m_horizontalScrollBar != null)
+            {
+                m_horizontalScrollBar.Dispose();
+                m_horizontalScrollBar = null;
+            }
+            if (m_verticalScrollBar != null)
+            {
+                m_verticalScrollBar.Dispose();
+                m_verticalScrollBar = null;
+            }
+        }
+
+        /// <summary>
+        /// Re-applies border colour and fill gradient colour to bars that already exist, without
+        /// building them again. A null bar is skipped.
+        /// </summary>
+        internal void clpmi()
+        {
+            if (m_horizontalScrollBar != null)
+            {
+                ChartTools.cyjfg(ref m_horizontalScrollBar.m_border.nvjel, nvjge, ref
+                m_horizontalScrollBar.m_border.m_color1UI);
+                ChartTools.cyjfg(ref m_horizontalScrollBar.m_border.nvjem, nvjge, ref
+                m_horizontalScrollBar.m_border.m_color2UI);
+                ChartTools.cyjfg(
+                    ref
+                    m_horizontalScrollBar.m_buttonOptions.m_buttonShape.nvjel,
+                    nvjge,
+                    ref
+                    m_horizontalScrollBar.m_buttonOptions.m_buttonShape.m_color1UI);
+                ChartTools.cyjfg(
+                    ref m_horizontalScrollBar.m_buttonOptions.m_symbol.nvjel,
+                    m_fill.nvjew,
+                    ref
+                    m_horizontalScrollBar.m_buttonOptions.m_symbol.m_color1UI);
+                ChartTools.cyjfg(
+                    ref
+                    m_horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.nvjel,
+                    nvjge,
+                    ref
+                    m_horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1UI);
+            }
+            if (m_verticalScrollBar != null)
+            {
+                ChartTools.cyjfg(ref m_verticalScrollBar.m_border.nvjel, nvjge, ref
+                m_verticalScrollBar.m_border.m_color1UI);
+                ChartTools.cyjfg(ref m_verticalScrollBar.m_border.nvjem, nvjge, ref
+                m_verticalScrollBar.m_border.m_color2UI);
+                ChartTools.cyjfg(ref m_verticalScrollBar.m_buttonOptions.m_buttonShape.nvjel,
+                nvjge,
+                ref m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1UI);
+                ChartTools.cyjfg(
+                    ref m_verticalScrollBar.m_buttonOptions.m_symbol.nvjel,
+                    m_fill.nvjew,
+                    ref
+                    m_verticalScrollBar.m_buttonOptions.m_symbol.m_color1UI);
+                ChartTools.cyjfg(
+                    ref
+                    m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.nvjel,
+                    nvjge,
+                    ref
+                    m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1UI);
+            }
+        }
+
+        private void CreateFill()
+        {
+            if (m_fill != null)
+            {
+                m_fill.Dispose();
+            }
+            m_fill = new Fill(this);
+            ChartTools.cyjff(ref m_fill.m_colorUI, Charting.DefaultColors.LegendBox,
+            ref m_fill.nvjes);
+            ChartTools.cyjff(ref m_fill.m_colorGradientUI,
+            Charting.DefaultColors.LegendBoxGradient, ref m_fill.nvjew);
+        }
+
+        private void CreateShadow()
+        {
+            if (m_shadow != null)
+            {
+                m_shadow.Dispose();
+            }
+            m_shadow = new Shadow(this);
+            ChartTools.cyjff(ref m_shadow.m_colorUI, Charting.DefaultColors.LegendBoxShadow, ref m_shadow.nvjes);
+            m_shadow.m_offset.m_iX = 2;
+            m_shadow.m_offset.m_iY = 2;
+            m_shadow.m_bVisible = true;
+        }
+
+        protected virtual void CreateOffset()
+        {
+            if (m_offset != null)
+            {
+                m_offset.Dispose();
+            }
+            m_offset = new PointIntXY(this, 0, 0);
+        }
+
+        /// <summary>
+        /// Swaps in a new font. The old one is disposed only when it is a different object, so
+        /// assigning the same font again does not dispose the font in use. A null value is stored
+        /// as is.
+        /// </summary>
+        internal void clpml(System.Drawing.Font font, ref System.Drawing.Font fontRef, ref
+        global::tcwut fontDefinition)
+        {
+            if (fontRef != null && fontRef != font)
+            {
+                fontRef.Dispose();
+            }
+            fontRef = font;
+            fontDefinition = global::tcwxo.hqdsr(fontRef);
+        }
+
+        internal virtual bool wkqjl()
+        {
+            return false;
+        }
+
+        #endregion --- Init ---
+
+        #region --- Dispose ---
+
+        /// <summary>
+        /// Child objects are disposed only on an explicit dispose. References are dropped in both
+        /// cases.
+        /// </summary>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                if (m_fill != null)
+                {
+                    m_fill.Dispose();
+                }
+                if (m_offset != null)
+                {
+                    m_offset.Dispose();
+                }
+                if (m_shadow != null)
+                {
+                    m_shadow.Dispose();
+                }
+                if (m_horizontalScrollBar != null)
+                {
+                    m_horizontalScrollBar.Dispose();
+                }
+                if (m_verticalScrollBar != null)
+                {
+                    m_verticalScrollBar.Dispose();
+                }
+            }
+
+            m_offset = null;
+            m_shadow = null;
+            m_fill = null;
+            nvjip = null;
+            nvjir = null;
+            nvjiq = null;
+            m_horizontalScrollBar = null;
+            m_verticalScrollBar = null;
+            base.Dispose(disposing);
+        }
+
+        #endregion --- Dispose ---
+
+        internal void clpmm()
+        {
+            if (nvjep is ViewBase)
+            {
+                (nvjep as ViewBase).sdrmf();
+            }
+        }
+
+        internal virtual void FreeDrawData()
+        {
+            if (m_fill != null)
+            {
+                m_fill.twymq();
+            }
+        }
+
+        #region --- Property set methods ---
+
+        /// <summary>
+        /// Setting the current offset again does nothing. Otherwise the old one is disposed. Null
+        /// puts back a fresh (0, 0) offset, so Offset is never left null.
+        /// </summary>
+        private void SetOffset(PointIntXY offset)
+        {
+            if (m_offset == offset)
+            {
+                return;
+            }
+            if (m_offset != null)
+            {
+                m_offset.Dispose();
+            }
+            m_offset = offset;
+            if (m_offset != null)
+            {
+                m_offset.ysrit(this);
+            }
+            else
+            {
+                CreateOffset();
+            }
+        }
+
+        /// <summary>
+        /// Same rule as SetOffset: assigning the same fill does nothing, the old one is disposed
+        /// and null puts back a default fill.
+        /// </summary>
+        private void SetFill(Fill fill)
+        {
+            if (fill == m_fill)
+            {
+                return;
+            }
+            if (m_fill != null)
+            {
+                m_fill.Dispose();
+            }
+            m_fill = fill;
+            if (m_fill != null)
+            {
+                m_fill.ysrit(this);
+            }
+            else
+            {
+                CreateFill();
+            }
+        }
+
+        /// <summary>
+        /// Unlike fill and offset, the old shadow is not disposed here and there is no same-object
+        /// check.
+        /// </summary>
+        private void SetShadow(Shadow shadow)
+        {
+            m_shadow = shadow;
+            if (m_shadow != null)
+            {
+                m_shadow.ysrit(this);
+            }
+            else
+            {
+                CreateShadow();
+            }
+        }
+        #endregion
+
+        public override void SetProperCursor()
+        {
+            if (nvjif == pegdv.None)
+            {
+                base.SetProperCursor();
+                return;
+            }
+            // Resize cursors show only in these states. During a drag or other states the cursor
+            // is reset to Default.
+            if (nvjff == InteractionState.IdleOver || nvjff == InteractionState.Resize ||
+            nvjff == InteractionState.Selecting || nvjff == InteractionState.Release ||
+            nvjff == InteractionState.Selected)
+            {
+                switch (nvjif)
+                {
+                    case pegdv.Bottom:
+                        SetChartCursor(MouseCursors.SizeNS);
+                        return;
+                    case pegdv.BottomLeft:
+                        SetChartCursor(MouseCursors.SizeNESW);
+                        return;
+                    case pegdv.BottomRight:
+                        SetChartCursor(MouseCursors.SizeNWSE);
+                        return;
+                    case pegdv.Left:
+                        SetChartCursor(MouseCursors.SizeWE);
+                        return;
+                    case pegdv.Right:
+                        SetChartCursor(MouseCursors.SizeWE);
+                        return;
+                    case pegdv.Top:
+                        SetChartCursor(MouseCursors.SizeNS);
+                        return;
+                    case pegdv.TopLeft:
+                        SetChartCursor(MouseCursors.SizeNWSE);
+                        return;
+                    case pegdv.TopRight:
+                        SetChartCursor(MouseCursors.SizeNESW);
+                        return;
+                    default:
+                        return;
+                }
+            }
+            SetChartCursor(MouseCursors.Default);
+        }
+
+        [Description("Is legend box visible."), DefaultValue(true)]
+        public bool Visible
+        {
+            get
+            {
+                return m_bVisible;
+            }
+            set
+            {
+                m_bVisible = value;
+                ysris(this, this, 16, "");
+            }
+        }
+        [Description("Offset from location calculated by Position property.")]
+        public PointIntXY Offset
+        {
+            get
+            {
+                return m_offset;
+            }
+            set
+            {
+                SetOffset(value);
+                ysris(this, this, 16, "");
+            }
+        }
+        [Description("LegendBox Layout."), DefaultValue(LegendBoxLayout.Horizontal)]
+        public LegendBoxLayout Layout
+        {
+            get
+            {
+                return m_layout;
+            }
+            set
+            {
+                // A manually sized box cannot use the span layouts. Row span becomes Horizontal
+                // and column span becomes Vertical. An unchanged value then returns early without
+                // notifying.
+                if (!m_bAutoSize)
+                {
+                    if (value == LegendBoxLayout.HorizontalRowSpan)
+                    {
+                        value = LegendBoxLayout.Horizontal;
+                    }
+                    else if (value == LegendBoxLayout.VerticalColumnSpan)
+                    {
+                        value = LegendBoxLayout.Vertical;
+                    }
+                    if (value == m_layout)
+                    {
+                        return;
+                    }
+                }
+                m_layout = value;
+                ysris(this, this, 16, "");
+            }
+        }
+        [Description("Show checkboxes for selecting visibility of series."), DefaultValue(true)]
+        public bool ShowCheckboxes
+        {
+            get
+            {
+                return m_bShowCheckboxes;
+            }
+            set
+            {
+                m_bShowCheckboxes = value;
+                ysris(this, this, 16, "");
+            }
+        }
+        [Description("Checkbox color.")]
+        public System.Drawing.Color CheckBoxColor
+        {
+            get
+            {
+                return m_colorCheckBoxUI;
+            }
+            set
+            {
+                ChartTools.cyjff(ref m_colorCheckBoxUI, value, ref nvjhn);
+                ysris(this, this, 16, "");
+            }
+        }
+        [Description("Checkbox mark color."), DefaultValue(typeof(System.Drawing.Color), "Khaki")]
+        public System.Drawing.Color CheckMarkColor
+        {
+            get
+            {
+                return m_colorCheckMarkUI;
+            }
+            set
+            {
+                ChartTools.cyjff(ref m_colorCheckMarkUI, value, ref nvjho);
+                ysris(this, this, 16, "");
+            }
+        }
+        [Description("Series title font.")]
+        public System.Drawing.Font SeriesTitleFont
+        {
+            get
+            {
+                return m_fontSeriesTitleRef;
+            }
+            set
+            {
+                clpml(value, ref m_fontSeriesTitleRef, ref nvjip);
+                ysris(this, this, 16, "");
+            }
+        }
+        private void CreateSeriesTitleFont()
+        {
+            nvjip = global::tcwys.bnqlm(global::tcwyr.hjsxh);
+            m_fontSeriesTitleRef = global::tcwxo.hqdst(nvjip, this);
+        }
+        [Description("Series title color."), DefaultValue(typeof(System.Drawing.Color), "White")]
+        public System.Drawing.Color SeriesTitleColor
+        {
+            get
+            {
+                return m_colorSeriesTitleUI;
+            }
+            set
+            {
+                ChartTools.cyjff(ref m_colorSeriesTitleUI, value, ref nvjhp);
+                ysris(this, this, 16, "");
+            }
+        }
+        [Description("Series value label font.")]
+        public System.Drawing.Font ValueLabelFont
+        {
+            get
+            {
+                return m_fontValueTextRef;
+            }
+            set
+            {
+                clpml(value, ref m_fontValueTextRef, ref nvjiq);
+                ysris(this, this, 16, "");
+            }
+        }
+        private void CreateUnitsFont()
+        {
+            nvjir = global::tcwys.bnqlm(global::tcwyr.hjsxi);
+            m_fontUnitsTextRef = global::tcwxo.hqdst(nvjir, this);
+        }
+        [Description("Series value label color."), DefaultValue(typeof(System.Drawing.Color), "White")]
+        public System.Drawing.Color ValueLabelColor
+        {
+            get
+            {
+                return m_colorSeriesValueUI;
+            }
+            set
+            {
+                ChartTools.cyjff(ref m_colorSeriesValueUI, value, ref nvjhq);
+                ysris(this, this, 16, "");
+            }
+        }
+        [Description("Units text font.")]
+        public System.Drawing.Font UnitsFont
+        {
+            get
+            {
+                return m_fontUnitsTextRef;
+            }
+            set
+            {
+                clpml(value, ref m_fontUnitsTextRef, ref nvjir);
+                ysris(this, this, 16, "");
+            }
+        }
+        private void CreateValueLabelFont()
+        {
+            nvjiq = global::tcwys.bnqlm(global::tcwyr.hjsxj);
+            m_fontValueTextRef = global::tcwxo.hqdst(nvjiq, this);
+        }
+        [Description("Units text color."), DefaultValue(typeof(System.Drawing.Color), "White")]
+        public System.Drawing.Color UnitsColor
+        {
+            get
+            {
+                return m_colorUnitsUI;
+            }
+            set
+            {
+                ChartTools.cyjff(ref m_colorUnitsUI, value, ref nvjhr);
+                ysris(this, this, 16, "");
+            }
+        }
+        [Description("Use series title color."), DefaultValue(false)]
+        public bool UseSeriesTitlesColors
+        {
+            get
+            {
+                return m_bUseSeriesTitlesColors;
+            }
+            set
+            {
+                m_bUseSeriesTitlesColors = value;
+                ysris(this, this, 16, "");
+            }
+        }
+        [Description("Fill.")]
+        public Fill Fill
+        {
+            get
+            {
+                return m_fill;
+            }
+            set
+            {
+                SetFill(value);
+                // Fill changes pass extra change flags to the owner, unlike the other setters
+                // which pass 16 or 0.
+                ysris(this, this, (uint)(64 + 16 + 16), "");
+            }
+        }
+        [Description("Shadow beneath the LegendBox.")]
+        public Shadow Shadow
+        {
+            get
+            {
+                return m_shadow;
+            }
+            set
+            {
+                SetShadow(value);
+                ysris(this, this, 16, "");
+            }
+        }
+        [Description("Border width."), DefaultValue(1)]
+        public int BorderWidth
+        {
+            get
+            {
+                return m_iBorderWidth;
+            }
+            set
+            {
+                if (value < 0)
+                {
+                    value = 0;
+                }
+                m_iBorderWidth = value;
+                ysris(this, this, 16, "");
+            }
+        }
+        [Description("Border color.")]
+        public System.Drawing.Color BorderColor
+        {
+            get
+            {
+                return m_colorBorderUI;
+            }
+            set
+            {
+                ChartTools.cyjff(ref m_colorBorderUI, value, ref nvjge);
+                ysris(this, this, 16, "");
+            }
+        }
+        [Description("Allow LegendBox moving from series title, which prevents sending messages from the series title clicks."), DefaultValue(true)]
+        public bool MoveFromSeriesTitle
+        {
+            get
+            {
+                return m_bMoveFromSeriesTitle;
+            }
+            set
+            {
+                m_bMoveFromSeriesTitle = value;
+            }
+        }
+        [Description("Highlight series, if user interactive device is over it or title on legend box."), DefaultValue(true)]
+        public bool HighlightSeriesOnTitle
+        {
+            get
+            {
+                return m_bHighlightSeriesWhenMouseOverTitle;
+            }
+            set
+            {
+                m_bHighlightSeriesWhenMouseOverTitle = value;
+                ysris(this, this, 0, "");
+            }
+        }
+        [Description("Highlighted series title color on legend box."), DefaultValue(typeof(System.Drawing.Color), "Yellow")]
+        public System.Drawing.Color HighlightSeriesTitleColor
+        {
+            get
+            {
+                return m_colorHighlightSeriesTitleUI;
+            }
+            set
+            {
+                ChartTools.cyjff(ref m_colorHighlightSeriesTitleUI, value,
+                ref nvjhm);
+                ysris(this, this, 0, "");
+            }
+        }
+        [Description("Show icons."), DefaultValue(true)]
+        public bool ShowIcons
+        {
+            get
+            {
+                return m_bShowIcons;
+            }
+            set
+            {
+                m_bShowIcons = value;
+                ysris(this, this, 0, "");
+            }
+        }
+        [Description("Allow resize by user interactive device."), DefaultValue(true)]
+        public bool AllowResize
+        {
+            get
+            {
+                return m_bAllowMouseResize;
+            }
+            set
+            {
+                m_bAllowMouseResize = value;
+                ysris(this, this, 0, "");
+            }
+        }
+        [Description("Automatic sizing based on contents."), DefaultValue(true)]
+        public bool AutoSize
+        {
+            get
+            {
+                return m_bAutoSize;
+            }
+            set
+            {
+                // Turning AutoSize off creates scroll bars and drops span layouts, the same rule
+                // the Layout setter keeps. Turning it on disposes the bars.
+                m_bAutoSize = value;
+                if (!value)
+                {
+                    clpmg();
+                    if (m_layout == LegendBoxLayout.HorizontalRowSpan)
+                    {
+                        m_layout = LegendBoxLayout.Horizontal;
+                    }
+                    else if (m_layout == LegendBoxLayout.VerticalColumnSpan)
+                    {
+                        m_layout = LegendBoxLayout.Vertical;
+                    }
+                }
+                else
+                {
+                    DisposeScrollBars();
+                }
+                ysris(this, this, 0, "");
+            }
+        }
+        [Description("Height. Applies when AutoSize is not used."), DefaultValue(0)]
+        public int Height
+        {
+            get
+            {
+                return m_iHeight;
+            }
+            // Setting a size turns AutoSize off and builds scroll bars. Unlike the AutoSize
+            // setter, the span layout is not changed here.
+            set
+            {
+                m_iHeight = value;
+                nvjie = true;
+                if (m_bAutoSize)
+                {
+                    m_bAutoSize = false;
+                    clpmg();
+                }
+                ysris(this, this, 0, "");
+            }
+        }
+        [Description("Width. Applies when AutoSize is not used."), DefaultValue(0)]
+        public int Width
+        {
+            get
+            {
+                return m_iWidth;
+            }
+            set
+            {
+                m_iWidth = value;
+                nvjid = true;
+                if (m_bAutoSize)
+                {
+                    m_bAutoSize = false;
+                    clpmg();
+                }
+                ysris(this, this, 0, "");
+            }
+        }
+        [Description("Legend box scroll bar visibility setting."), DefaultValue(LegendBoxScrollBarVisibility.Both)]
+        public LegendBoxScrollBarVisibility ScrollBarVisibility
+        {
+            get
+            {
+                return m_scrollBarVisibility;
+            }
+            set
+            {
+                m_scrollBarVisibility = value;
+                ysris(this, this, 0, "");
+            }
+        }
+        [Description("LegendBox checkbox size in DPI."), DefaultValue(15)]
+        public int CheckBoxSize
+        {
+            get
+            {
+                return m_iLegendBoxCheckBoxSizeBase;
+            }
+            set
+            {
+                // Negative sizes become 0. The base and working size always get the same value.
+                if (value < 0)
+                {
+                    nvjij = m_iLegendBoxCheckBoxSizeBase = 0;
+                }
+                else
+                {
+                    nvjij = m_iLegendBoxCheckBoxSizeBase = value;
+                }
+
+                ysris(this, this, 0, "");
+            }
+        }
+
+        /// <summary>
+        /// Raises CheckBoxStateChanged for the item in nvjhw. IsChecked is its visibility, except
+        /// for pie slices where it is the explode state. An unknown type reports false.
+        /// </summary>
+        internal bool clpmq()
+        {
+            bool isChecked = false;
+            if (nvjhw is SeriesBaseXY)
+            {
+                isChecked = (nvjhw as SeriesBaseXY).m_bVisible;
+            }
+            else if (nvjhw is Series3D.SeriesBase3D)
+            {
+                isChecked = (nvjhw as Series3D.SeriesBase3D).m_bVisible;
+            }
+            else if (nvjhw is SeriesPolar.SeriesBasePolar)
+            {
+                isChecked = (nvjhw as SeriesPolar.SeriesBasePolar).m_bVisible;
+            }
+            else if (nvjhw is Sector)
+            {
+                isChecked = (nvjhw as Sector).m_bVisible;
+            }
+            else if (nvjhw is ViewPie3D.PieSlice)
+            {
+                isChecked = (nvjhw as ViewPie3D.PieSlice).m_bExplode;
+            }
+            ElvaRo.WinForms.Charting.CheckBoxStateChangedEventArgs args =
+            new CheckBoxStateChangedEventArgs();
+            args.IsChecked = isChecked;
+            args.Series = nvjhw as UserInteractiveObject;
+            // The returned value comes from the owner's dispatch of the handler list, which may be
+            // null when no one has subscribed.
+            return nvjeq.qbtua(m_checkBoxStateChanged, new object[] { this, args });
+        }
+
+        internal bool clpmr(UserInteractiveDeviceEventType eventType)
+        {
+            // Wheel and move events never raise series title events.
+            if (eventType == UserInteractiveDeviceEventType.WheelScrolled || eventType ==
+            UserInteractiveDeviceEventType.Moved)
+            {
+                return false;
+            }
+            SeriesTitleUserActionEventArgs args = new SeriesTitleUserActionEventArgs();
+            args.UserEventArguments = nvjfj;
+            args.Series = nvjhx as UserInteractiveObject;
+            if (eventType == UserInteractiveDeviceEventType.ButtonDown)
+            {
+                return nvjeq.qbtua(m_seriesTitleMouseDown, new object[] { this, args });
+            }
+            else if (eventType == UserInteractiveDeviceEventType.ButtonClicked)
+            {
+                return nvjeq.qbtua(m_seriesTitleMouseClick, new object[] { this, args });
+            }
+            else if (eventType == UserInteractiveDeviceEventType.ButtonUp)
+            {
+                return nvjeq.qbtua(m_seriesTitleMouseUp, new object[] { this, args });
+            }
+            else if (eventType == UserInteractiveDeviceEventType.ButtonDoubleClicked)
+            {
+                return nvjeq.qbtua(m_seriesTitleMouseDoubleClick, new object[] { this, args });
+            }
+            // Event types not mapped above are ignored and return false.
+            return false;
+        }
+
+        internal static readonly int MinWidth = 50;
+        internal static readonly int MinHeight = 25;
+        /// <summary>
+        /// System sizing border width times the border multiplier, read once per process. The
+        /// vertical margin uses the same value.
+        /// </summary>
+        private static int OutsidePixelMarginHorizontal = System.Windows.Forms.SystemInformation.SizingBorderWidth
+        * System.Windows.Forms.SystemInformation.BorderMultiplierFactor;
+        private static int OutsidePixelMarginVertical = OutsidePixelMarginHorizontal;
+
+        public override bool IsPositionOver(int x, int y, bool useDIP = false)
+        {
+            if (useDIP)
+            {
+                UserInteractiveObject.eimbi(ref x, ref y);
+            }
+            // The hit area goes past the rendered rectangle by the system sizing-border margin on
+            // every side, so a press just outside the border still reaches the box and can start a
+            // resize.
+            return (x >= nvjhs.X - OutsidePixelMarginHorizontal &&
+            x <= nvjhs.Right + OutsidePixelMarginHorizontal &&
+            y >= nvjhs.Y - OutsidePixelMarginVertical &&
+            y <= nvjhs.Bottom + OutsidePixelMarginVertical);
+        }
+
+        internal enum pegdv
+        {
+            None = 0,
+            Left = 1,
+            Top = 2,
+            Right = 3,
+            Bottom = 4,
+            TopLeft = 5,
+            TopRight = 6,
+            BottomLeft = 7,
+            BottomRight = 8,
+        }
+
+        protected override void SetItemDragStartPosition()
+        {
+            nvjfm = (int)nvjhs.Location.X;
+            nvjfn = (int)nvjhs.Location.Y;
+            nvjfo = 0;
+            nvjfp = 0;
+        }
+
+        /// <summary>
+        /// Records the drop point as axis values so it can be kept when the axes change. XY uses
+        /// the first axes when none is set, and polar converts through the polar axis.
+        /// </summary>
+        protected override void SetItemDragPosition(int x, int y, bool FinalPosition)
+        {
+            double dAxisX, dAxisY;
+            dAxisX = x;
+            dAxisY = y;
+            // The flag set here makes later property changes take the position from Offset again.
+            nvjfy = true;
+            if (global::tcwxo.hqdps(nvjeq, false))
+            {
+                AxisX axisX = nvjfz;
+                AxisY axisY = nvjga;
+                if (nvjeq.m_chartType == ActiveView.ViewXY)
+                {
+                    ViewXY.ViewXY viewXY = nvjeq.m_viewXY;
+                    if (axisX == null)
+                    {
+                        // Only a null list is guarded. An empty axis list would throw here.
+                        axisX = viewXY.m_listXAxes != null ? viewXY.m_listXAxes[0] : null;
+                    }
+                    if (axisY == null)
+                    {
+                        axisY = viewXY.m_listYAxes != null ? viewXY.m_listYAxes[0] : null;
+                    }
+                }
+                else if (nvjeq.m_chartType == ActiveView.ViewPolar)
+                {
+                    AxisPolar axisPolar = nvjgb;
+                    if (axisPolar == null)
+                    {
+                        axisPolar = nvjeq.m_viewPolar.m_listAxesPolar[0];
+                    }
+                    axisPolar.bdgig(x, y, axisPolar.nvksv / 2, out dAxisX, out dAxisY, false);
+                }
+                // When both XY axes exist, the point comes from the rectangle's top-left, not from
+                // (x, y).
+                if (axisX != null && axisY != null)
+                {
+                    axisX.CoordToValue((int)nvjhs.X, out dAxisX, false, true);
+                    axisY.CoordToValue((int)nvjhs.Y, out dAxisY, true);
+                }
+            }
+            nvjfx = new ElvaRo.RenderingDefinitions.PointDouble2D(dAxisX, dAxisY);
+            nvjia = (int)nvjhs.X;
+            nvjhz = (int)nvjhs.Y;
+        }
+
+        internal void clpms(int x, int y, int width, int height)
+        {
+            nvjhy.X = x;
+            nvjhy.Y = y;
+            nvjhy.Width = width;
+            nvjhy.Height = height;
+        }
+
+        public RectangleXY GetRenderedRect()
+        {
+            return nvjhy;
+        }
+
+        [OnDeserialized]
+        private void OnDeserialized(StreamingContext context)
+        {
+            // Font definitions and render colours are not serialized, so they are rebuilt here
+            // from the serialized Font and Color fields.
+            nvjip = global::tcwxo.hqdsr(m_fontSeriesTitleRef);
+            nvjir = global::tcwxo.hqdsr(m_fontUnitsTextRef);
+            nvjiq = global::tcwxo.hqdsr(m_fontValueTextRef);
+            nvjif = pegdv.None;
+            nvjhu = 20;
+            nvjhv = 20;
+            nvjht = 3;
+            // The checkbox size base goes back to 15 after load, whatever value was saved.
+            m_iLegendBoxCheckBoxSizeBase = 15;
+            // The rendered rectangle is cleared. Hit tests use an empty rectangle until the next
+            // layout.
+            nvjhs = default(ElvaRo.RenderingDefinitions.RectangleRD);
+            nvjhm = global::tcwxo.hqdsx(m_colorHighlightSeriesTitleUI);
+            nvjge = global::tcwxo.hqdsx(m_colorBorderUI);
+            nvjhn = global::tcwxo.hqdsx(m_colorCheckBoxUI);
+            nvjho = global::tcwxo.hqdsx(m_colorCheckMarkUI);
+            nvjhp = global::tcwxo.hqdsx(m_colorSeriesTitleUI);
+            nvjhq = global::tcwxo.hqdsx(m_colorSeriesValueUI);
+            nvjhr = global::tcwxo.hqdsx(m_colorUnitsUI);
+        }
+
+        public enum LegendBoxScrollBarVisibility
+        {
+            None,
+            Horizontal,
+            Vertical,
+            Both,
+        }
+
+        /// <summary>
+        /// Before notifying, scroll bar colours are kept in line with the box and the drag position
+        /// is updated. The base call always happens.
+        /// </summary>
+        internal override void ysris(object sender, object source, uint changeFlags, string
+        propertyName)
+        {
+            if (nvjep != null)
+            {
+                if (!m_bAutoSize)
+                {
+                    // When sized by hand, scroll bar colours copy the border colour and the
+                    // gradient fill colour. They are copied again only when either differs from
+                    // what the bars hold now. This needs both scroll bars to exist whenever
+                    // AutoSize is off.
+                    if (m_fill.nvjew !=
+                    m_horizontalScrollBar.m_buttonOptions.m_symbol.nvjel || nvjge
+                    != m_horizontalScrollBar.m_border.nvjel)
+                    {
+                        clpmi();
+                    }
+                }
+                // After a drag has set a position, the stored position is reset from Offset each
+                // time a property changes.
+                if (nvjfy)
+                {
+                    nvjia = m_offset.X;
+                    nvjhz = m_offset.Y;
+                }
+            }
+
+            base.ysris(this, source, changeFlags, propertyName);
+        }
+
+        internal override bool ysrit(IChartNodeInt owner)
+        {
+            bool changed = base.ysrit(owner);
+
+            // A missing fill means Init has not run for this instance, as after deserialization,
+            // so everything is built again. Otherwise each child is given this box as its owner
+            // again.
+            if (m_fill == null)
+            {
+                Init();
+                changed = true;
+            }
+            else
+            {
+                changed |= m_fill.ysrit(this);
+            }
+            if (m_shadow != null)
+            {
+                changed |= m_shadow.ysrit(this);
+            }
+            if (m_offset != null)
+            {
+                changed |= m_offset.ysrit(this);
+            }
+            if (m_horizontalScrollBar != null)
+            {
+                changed |= m_horizontalScrollBar.ysrit(this);
+            }
+            if (m_verticalScrollBar != null)
+            {
+                changed |= m_verticalScrollBar.ysrit(this);
+            }
+            return changed;
+        }
+
+        public override string ToString()
+        {
+            return "";
+        }
+
+        internal bool clpmu(int x, int y)
+        {
+            // True when (x, y) falls in the horizontal scroll bar strip along the bottom, inside
+            // the border. The strip width is the bar width stored at the end of the last
+            // horizontal draw.
+            if (m_horizontalScrollBar != null && x >= nvjhs.X + m_iBorderWidth &&
+            x <= nvjhs.X + m_iBorderWidth + m_horizontalScrollBar.m_size.Width && y
+            >= nvjhs.Y + nvjhs.Height - m_iBorderWidth - m_horizontalScrollBar.m_size.Height
+            && y <= nvjhs.Y + nvjhs.Height - m_iBorderWidth)
+            {
+                return true;
+            }
+            return false;
+        }
+
+        internal override bool ycjuo(UserInteractiveDeviceEventArgs eventArgs,
+        UserInteractiveDeviceEventType eventType, global::tcwxv deviceState, bool firstOption, bool secondOption,
+        bool onEdge)
+        {
+            bool changed = false;
+            // Edge detection runs only in these states and is skipped while resizing, so the edge
+            // picked at press time stays fixed for the whole resize.
+            if (nvjff == InteractionState.IdleOver || nvjff == InteractionState.Selecting ||
+            nvjff == InteractionState.Release || nvjff == InteractionState.Selected)
+            {
+                pegdv edge = pegdv.None;
+                if (m_bAllowMouseResize)
+                {
+                    // With a zero border width no edge is ever detected, so AllowResize has no
+                    // effect.
+                    if (m_iBorderWidth > 0)
+                    {
+                        int mouseX = 0, mouseY = 0;
+                        if (nvjeq != null)
+                        {
+                            ElvaRo.RenderingDefinitions.Double2 position = nvjeq.oapef;
+                            mouseX = (int)position.X;
+                            mouseY = (int)position.Y;
+                        }
+                        int scrollBarHeight = (int)(m_horizontalScrollBar != null ?
+                        m_horizontalScrollBar.nvjgu.Height : 0);
+                        int scrollBarWidth = (int)(m_verticalScrollBar != null ? m_verticalScrollBar.nvjgu.Width :
+                        0);
+                        // Bottom-right corner is tested first and widened inward by the scroll bar
+                        // size, so a press over the corner where both scroll bars meet starts a
+                        // diagonal resize instead of scrolling. Once it matches, the top/bottom
+                        // checks below are skipped.
+                        if (nvjhs.Right - scrollBarWidth - m_iBorderWidth <= mouseX && mouseX <= nvjhs.Right +
+                        OutsidePixelMarginHorizontal && nvjhs.Bottom - scrollBarHeight - m_iBorderWidth <= mouseY &&
+                        mouseY <= nvjhs.Bottom + OutsidePixelMarginVertical)
+                        {
+                            edge = pegdv.BottomRight;
+                        }
+                        else if (nvjhs.X - OutsidePixelMarginHorizontal <= mouseX && mouseX <= nvjhs.X +
+                        m_iBorderWidth)
+                        {
+                            edge = pegdv.Left;
+                        }
+                        else if (nvjhs.Right - m_iBorderWidth <= mouseX && mouseX <= nvjhs.Right +
+                        OutsidePixelMarginHorizontal)
+                        {
+                            edge = pegdv.Right;
+                        }
+                        // Left/Right found above are combined with a top or bottom band into a
+                        // corner. A Right edge inside the bottom band becomes BottomRight here
+                        // too, which covers the strip the first test left out when no scroll bar
+                        // widened it.
+                        if (edge != pegdv.BottomRight)
+                        {
+                            if (nvjhs.Y - OutsidePixelMarginVertical <= mouseY && mouseY <= nvjhs.Y +
+                            m_iBorderWidth)
+                            {
+                                if (edge == pegdv.Left)
+                                {
+                                    edge = pegdv.TopLeft;
+                                }
+                                else if (edge == pegdv.Right)
+                                {
+                                    edge = pegdv.TopRight;
+                                }
+                                else
+                                {
+                                    edge = pegdv.Top;
+                                }
+                            }
+                            else if (nvjhs.Bottom - m_iBorderWidth <= mouseY && mouseY <= nvjhs.Bottom +
+                            OutsidePixelMarginVertical)
+                            {
+                                if (edge == pegdv.Left)
+                                {
+                                    edge = pegdv.BottomLeft;
+                                }
+                                else if (edge == pegdv.Right)
+                                {
+                                    edge = pegdv.BottomRight;
+                                }
+                                else
+                                {
+                                    edge = pegdv.Bottom;
+                                }
+                            }
+                        }
+
+                        // The last pointer position is stored only when an edge is hit, so the
+                        // first Resize step measures its delta from where the press began.
+                        if (edge != pegdv.None)
+                        {
+                            m_iResizeLastX = mouseX;
+                            m_iResizeLastY = mouseY;
+                        }
+                    }
+                }
+                // Written on every idle, hover or select pass, so leaving the edge bands sets it
+                // back to None and SetProperCursor falls back to the base cursor.
+                nvjif = edge;
+            }
+            else if (nvjff == InteractionState.Resize)
+            {
+                ElvaRo.RenderingDefinitions.Double2 position = nvjeq.oapef;
+                int mouseX = (int)position.X;
+                int mouseY = (int)position.Y;
+                // Deltas are from the previous event, not from the press, so each step adds only
+                // the new movement. Example: last 100, now 104 gives deltaX 4. Left edge then adds
+                // 4 to nvjia and takes 4 off the width, keeping the right side still.
+                int deltaX = mouseX - m_iResizeLastX;
+                int deltaY = mouseY - m_iResizeLastY;
+                if (nvjif == pegdv.Left)
+                {
+                    nvjia += deltaX;
+                    // Width and height are not clamped here. MinWidth and MinHeight are declared
+                    // below but are not read in this method.
+                    m_iWidth -= deltaX;
+                }
+                else if (nvjif == pegdv.Right)
+                {
+                    m_iWidth += deltaX;
+                }
+                else if (nvjif == pegdv.Top)
+                {
+                    // Top-side resizes move the origin down by the delta and shrink the height by
+                    // the same amount, so the bottom edge stays where it is.
+                    m_iHeight -= deltaY;
+                    nvjhz += deltaY;
+                }
+                else if (nvjif == pegdv.Bottom)
+                {
+                    m_iHeight += deltaY;
+                }
+                else if (nvjif == pegdv.TopLeft)
+                {
+                    m_iHeight -= deltaY;
+                    nvjia += deltaX;
+                    nvjhz += deltaY;
+                    m_iWidth -= deltaX;
+                }
+                else if (nvjif == pegdv.TopRight)
+                {
+                    m_iHeight -= deltaY;
+                    nvjhz += deltaY;
+                    m_iWidth += deltaX;
+                }
+                else if (nvjif == pegdv.BottomLeft)
+                {
+                    m_iHeight += deltaY;
+                    nvjia += deltaX;
+                    m_iWidth -= deltaX;
+                }
+                else if (nvjif == pegdv.BottomRight)
+                {
+                    m_iHeight += deltaY;
+                    m_iWidth += deltaX;
+                }
+
+                // Stored after applying the delta so the next event measures only its own
+                // movement.
+                m_iResizeLastX = mouseX;
+                m_iResizeLastY = mouseY;
+                changed = true;
+                clpmm();
+            }
+            else
+            {
+                // A drag counts as a change so both scroll bars are refreshed below while the box
+                // moves.
+                if (nvjff == InteractionState.Drag)
+                {
+                    changed = true;
+                }
+                // Any state other than hover, select or resize clears the edge, so a later resize
+                // cannot reuse a stale edge.
+                nvjif = pegdv.None;
+            }
+
+            if (m_horizontalScrollBar != null)
+            {
+                if (changed)
+                {
+                    m_horizontalScrollBar.enlvp();
+                }
+            }
+
+            if (m_verticalScrollBar != null)
+            {
+                if (changed)
+                {
+                    m_verticalScrollBar.enlvp();
+                }
+            }
+
+            // The onEdge flag passed to the base is true whenever an edge is set.
+            return base.ycjuo(eventArgs, eventType, deviceState, firstOption, secondOption, (uint)nvjif != 0);
+        }
+
+        /// <summary>
+        /// Title highlighting is shown only while hovering or selected, and only when highlighting
+        /// is enabled.
+        /// </summary>
+        protected internal virtual bool LegendBoxTitleStateUpdateEnabled()
+        {
+            return m_bHighlightSeriesWhenMouseOverTitle && (nvjff ==
+            InteractionState.IdleOver || nvjff == InteractionState.Selected);
+        }
+
+        /// <summary>
+        /// Draws the horizontal bar along the bottom inside the border. It is refreshed even when
+        /// hidden, and the draw stops when visibility is None or Vertical.
+        /// </summary>
+        internal void clpmv(IRenderingEngine engine)
+        {
+            if (m_horizontalScrollBar == null)
+            {
+                return;
+            }
+            m_horizontalScrollBar.enlvp();
+            if (m_scrollBarVisibility == LegendBoxScrollBarVisibility.None ||
+            m_scrollBarVisibility == LegendBoxScrollBarVisibility.Vertical)
+            {
+                return;
+            }
+            HorizontalScrollBar scrollBar = m_horizontalScrollBar;
+            int left = (int)(nvjhs.X + m_iBorderWidth + (int)m_horizontalScrollBar.m_border.m_dWidth);
+            int width;
+            int height = (int)m_horizontalScrollBar.m_size.m_dHeight;
+            int top = (int)(nvjhs.Y + nvjhs.Height - m_iBorderWidth - height - (int)m_horizontalScrollBar.m_border.m_dWidth);
+            if (m_scrollBarVisibility == LegendBoxScrollBarVisibility.Horizontal)
+            {
+                width = (int)(nvjhs.Width - m_iBorderWidth * 2 - (int)m_horizontalScrollBar.m_border.m_dWidth * 2);
+            }
+            else
+            {
+                // With both bars shown, the horizontal bar gives up one bar thickness and two more
+                // border widths to leave room for the corner. Example: 200 wide, border 1, bar 8,
+                // bar border 1 gives 200 − 2 − 8 − 4 = 186.
+                width = (int)(nvjhs.Width - m_iBorderWidth * 2 - m_horizontalScrollBar.m_size.Height - (int)m_horizontalScrollBar.m_border.m_dWidth * 4);
+            }
+            bool thumbVisible = true;
+            int thumbX = 0;
+            int thumbY = 0;
+            int thumbWidth = 0;
+            int thumbLength = 0;
+            int thumbHeight = 0;
+            int buttonWidth = (int)scrollBar.m_buttonOptions.m_dWidth;
+            int buttonHeight = (int)scrollBar.m_buttonOptions.m_dHeight;
+            int buttonY = top + (height - buttonHeight) / 2;
+            if (scrollBar.m_buttonOptions.m_bAutoSize)
+            {
+                buttonWidth = height;
+                buttonHeight = buttonWidth;
+                buttonY = top;
+            }
+            scrollBar.m_buttonOptions.m_buttonShape.m_dWidth = buttonWidth - 2 * scrollBar.m_buttonOptions.m_buttonShape.m_dBorderWidth;
+            scrollBar.m_buttonOptions.m_buttonShape.m_dHeight = buttonHeight - 2 * scrollBar.m_buttonOptions.m_buttonShape.m_dBorderWidth;
+            // The track is the length between the two end buttons. With buttons auto-sized to the
+            // 8 px height and width 186, track = 186 − 16 = 170.
+            int track = width - buttonWidth * 2;
+            ElvaRo.RenderingDefinitions.RectangleRD rect;
+            ElvaRo.RenderingDefinitions.PointFloat center;
+            bool oval;
+            // The thumb is hidden when one page covers the whole range. This is always true for
+            // new bars, where LargeChange is Maximum + 1.
+            if (scrollBar.m_dLargeChange > scrollBar.m_dMaximum - scrollBar.m_dMinimum)
+            {
+                thumbVisible = false;
+            }
+            else
+            {
+                // Thumb length is in proportion to the page share of the range, rounded. Example:
+                // track 170, page 20, range 100 gives 34. The drawn width is then at least 10 px.
+                thumbLength = (int)((long)track * scrollBar.m_dLargeChange / (scrollBar.m_dMaximum - scrollBar.m_dMinimum) + .5);
+                if (thumbLength < 1)
+                {
+                    thumbLength = 1;
+                }
+                thumbWidth = thumbLength;
+                if (thumbWidth < 10)
+                {
+                    thumbWidth = 10;
+                }
+                int thumbBorder = (int)scrollBar.m_scrollThumbOptions.m_buttonShape.m_dBorderWidth;
+                // The offset is clamped so the thumb never runs past the far button. The
+                // minimum-width rule can make the computed end go past the track.
+                int thumbOffset = (int)((scrollBar.m_dValue - scrollBar.m_dMinimum) * (long)track /
+                (scrollBar.m_dMaximum - scrollBar.m_dMinimum));
+                if (thumbOffset > track - thumbWidth)
+                {
+                    thumbOffset = track - thumbWidth;
+                }
+                thumbX = left + buttonWidth + thumbOffset;
+                thumbHeight = (int)scrollBar.m_scrollThumbOptions.m_dHeight;
+                if (scrollBar.m_scrollThumbOptions.m_bAutoSize)
+                {
+                    thumbHeight = height;
+                }
+                scrollBar.m_scrollThumbOptions.m_buttonShape.m_dWidth = thumbWidth - 2 * thumbBorder;
+                scrollBar.m_scrollThumbOptions.m_buttonShape.m_dHeight = thumbHeight - 2 * thumbBorder;
+                thumbY = top + (height - thumbHeight) / 2;
+            }
+            scrollBar.nvjgu = new ElvaRo.RenderingDefinitions.RectangleRD(left, top, width, height);
+            // Button shapes are cached and rebuilt only when cleared. Colours are swapped only for
+            // the drawn button and then put back, so the shared style is unchanged.
+            if (scrollBar.nvjgo == null || scrollBar.nvjgp == null)
+            {
+                ElvaRo.RenderingDefinitions.ColorRD color1 = scrollBar.m_buttonOptions.m_buttonShape.nvjel;
+                ElvaRo.RenderingDefinitions.ColorRD color2 = scrollBar.m_buttonOptions.m_buttonShape.nvjem;
+                if (scrollBar.nvjgn == ScrollBarBase.vdeoz.xlacq && scrollBar.nvjgm ==
+                ScrollBarBase.vdeoy.cahmw)
+                {
+                    scrollBar.m_buttonOptions.m_buttonShape.nvjel = color2;
+                    scrollBar.m_buttonOptions.m_buttonShape.nvjem = color1;
+                }
+                engine.mcrnb(ref scrollBar.nvjgo, new[]
+                {
+                new ElvaRo.RenderingDefinitions.PointFloat(left + buttonWidth / 2f, buttonY + buttonHeight / 2f)
+                }, global::tcwxo.hqdrq(scrollBar.m_buttonOptions.m_buttonShape), false, false,
+                null, PointColoringTarget.Off);
+                scrollBar.m_buttonOptions.m_buttonShape.nvjel = color1;
+                scrollBar.m_buttonOptions.m_buttonShape.nvjem = color2;
+                if (scrollBar.nvjgn == ScrollBarBase.vdeoz.xlacr && scrollBar.nvjgm ==
+                ScrollBarBase.vdeoy.cahmx)
+                {
+                    scrollBar.m_buttonOptions.m_buttonShape.nvjel = color2;
+                    scrollBar.m_buttonOptions.m_buttonShape.nvjem = color1;
+                }
+                engine.mcrnb(ref scrollBar.nvjgp, new[]
+                {
+                new ElvaRo.RenderingDefinitions.PointFloat((float)left + (float)width - buttonWidth / 2f, buttonY + buttonHeight / 2f)
+                }, global::tcwxo.hqdrq(scrollBar.m_buttonOptions.m_buttonShape), false, false,
+                null, PointColoringTarget.Off);
+                scrollBar.m_buttonOptions.m_buttonShape.nvjel = color1;
+                scrollBar.m_buttonOptions.m_buttonShape.nvjem = color2;
+            }
+            if (scrollBar.nvjgq == null || scrollBar.nvjgr == null)
+            {
+                float angle = (float)scrollBar.m_buttonOptions.m_symbol.m_dAngle;
+                // The left symbol is turned 180° so both arrows point outward. The angle is put
+                // back right after, and a pressed button's symbol is shifted by 1 px.
+                scrollBar.m_buttonOptions.m_symbol.m_dAngle += 180;
+                int pressOffsetX = 0;
+                int pressOffsetY = 0;
+                if (scrollBar.nvjgn == ScrollBarBase.vdeoz.xlacq)
+                {
+                    pressOffsetX = 1;
+                    pressOffsetY = 1;
+                }
+                if (scrollBar.m_buttonOptions.m_symbol.m_enumShape == Shape.Bitmap)
+                {
+                    if (scrollBar.m_buttonOptions.m_symbol.nvjej < 0 ||
+                    engine.mcrla(scrollBar.m_buttonOptions.m_symbol.nvjej))
+                    {
+                        scrollBar.m_buttonOptions.m_symbol.nvjej =
+                        engine.mcrhi(scrollBar.m_buttonOptions.m_symbol.nvjek,
+                        scrollBar.m_buttonOptions.m_symbol.m_iBitmapAlphaLevel);
+                    }
+                }
+                engine.mcrnb(ref scrollBar.nvjgq, new[]
+                {
+                new ElvaRo.RenderingDefinitions.PointFloat(left + buttonWidth / 2f + pressOffsetX, buttonY + buttonHeight / 2f + pressOffsetY)
+                }, global::tcwxo.hqdrq(scrollBar.m_buttonOptions.m_symbol), false, false, null,
+                PointColoringTarget.Off);
+                scrollBar.m_buttonOptions.m_symbol.m_dAngle = angle;
+                pressOffsetX = 0;
+                pressOffsetY = 0;
+                if (scrollBar.nvjgn == ScrollBarBase.vdeoz.xlacr)
+                {
+                    pressOffsetX = 1;
+                    pressOffsetY = 1;
+                }
+                engine.mcrnb(ref scrollBar.nvjgr, new[]
+                {
+                new ElvaRo.RenderingDefinitions.PointFloat((float)left + (float)width - buttonWidth / 2f + pressOffsetX, buttonY + buttonHeight / 2f + pressOffsetY)
+                }, global::tcwxo.hqdrq(scrollBar.m_buttonOptions.m_symbol), false, false, null,
+                PointColoringTarget.Off);
+            }
+            if (scrollBar.nvjgs == null)
+            {
+                ElvaRo.RenderingDefinitions.ColorRD thumbColor1 = scrollBar.m_scrollThumbOptions.m_buttonShape.nvjel;
+                ElvaRo.RenderingDefinitions.ColorRD thumbColor2 = scrollBar.m_scrollThumbOptions.m_buttonShape.nvjem;
+                bool thumbPressed = scrollBar.nvjgn == ScrollBarBase.vdeoz.xlacs ||
+                (scrollBar.nvjff == InteractionState.Selecting &&
+                scrollBar.nvjgm == ScrollBarBase.vdeoy.cahmy);
+                if (thumbPressed)
+                {
+                    scrollBar.m_scrollThumbOptions.m_buttonShape.nvjel = thumbColor2;
+                    scrollBar.m_scrollThumbOptions.m_buttonShape.nvjem = thumbColor1;
+                }
+                engine.mcrnb(ref scrollBar.nvjgs, new[]
+                {
+                new ElvaRo.RenderingDefinitions.PointFloat(thumbX + thumbWidth / 2, thumbY + thumbHeight / 2)
+                }, global::tcwxo.hqdrq(scrollBar.m_scrollThumbOptions.m_buttonShape), false, false,
+                null, PointColoringTarget.Off);
+                if (thumbPressed)
+                {
+                    scrollBar.m_scrollThumbOptions.m_buttonShape.nvjel = thumbColor1;
+                    scrollBar.m_scrollThumbOptions.m_buttonShape.nvjem = thumbColor2;
+                }
+            }
+            center = new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f);
+            rect = new ElvaRo.RenderingDefinitions.RectangleRD(left, top, width, height);
+            nvjeq.qbuej(rect, center, scrollBar.m_backgroundFill, false,
+            ElvaRo.RenderingDefinitions.RectangleRD.Empty, 0, scrollBar.m_border.m_style,
+            (float)scrollBar.m_border.m_dWidth, scrollBar.m_border.nvjel, scrollBar.m_border.nvjem, false);
+            oval = false;
+            if (scrollBar.m_buttonOptions.m_style == ScrollButtonStyle.Oval)
+            {
+                oval = true;
+            }
+            // Oval buttons use the engine state for both shapes and symbols. Other styles switch
+            // it on only for the symbols. It is always turned off again before the thumb.
+            if (oval)
+            {
+                engine.mcrjl(true);
+            }
+            engine.mcrje(scrollBar.nvjgo);
+            engine.mcrje(scrollBar.nvjgp);
+            if (!oval)
+            {
+                engine.mcrjl(true);
+            }
+            engine.mcrje(scrollBar.nvjgq);
+            engine.mcrje(scrollBar.nvjgr);
+            engine.mcrjl(false);
+            if (thumbVisible)
+            {
+                if (scrollBar.m_scrollThumbOptions.m_style == ScrollButtonStyle.Oval)
+                {
+                    engine.mcrjl(true);
+                }
+                engine.mcrje(scrollBar.nvjgs);
+                if (scrollBar.m_scrollThumbOptions.m_style == ScrollButtonStyle.Oval)
+                {
+                    engine.mcrjl(false);
+                }
+            }
+            // The computed width is stored back so the hit test in clpmu uses the drawn size.
+            m_horizontalScrollBar.m_size.Width = width;
+        }
+
+        /// <summary>
+        /// Vertical version of clpmv along the right edge. It leaves room for the corner when both
+        /// bars show and stores the drawn height back afterwards.
+        /// </summary>
+        internal void clpmw(IRenderingEngine engine)
+        {
+            if (m_verticalScrollBar == null)
+            {
+                return;
+            }
+            m_verticalScrollBar.enlvp();
+            if (m_scrollBarVisibility == LegendBoxScrollBarVisibility.None ||
+            m_scrollBarVisibility == LegendBoxScrollBarVisibility.Horizontal)
+            {
+                return;
+            }
+            int left = (int)(nvjhs.X + nvjhs.Width - m_iBorderWidth - m_verticalScrollBar.m_size.m_dWidth - (int)m_verticalScrollBar.m_border.m_dWidth);
+            int top = (int)(nvjhs.Y + m_iBorderWidth + (int)m_verticalScrollBar.m_border.m_dWidth);
+            int width = (int)m_verticalScrollBar.m_size.m_dWidth;
+            int height;
+            if (m_scrollBarVisibility == LegendBoxScrollBarVisibility.Vertical)
+            {
+                height = (int)(nvjhs.Height - m_iBorderWidth * 2 - (int)m_verticalScrollBar.m_border.m_dWidth * 2);
+            }
+            else
+            {
+                height = (int)(nvjhs.Height - m_iBorderWidth * 2 - m_verticalScrollBar.m_size.Width - (int)m_verticalScrollBar.m_border.m_dWidth * 4);
+            }
+            bool thumbVisible = true;
+            int thumbY = 0;
+            int thumbX = 0;
+            int thumbLength = 0;
+            int thumbWidth = 0;
+            int buttonWidth = (int)m_verticalScrollBar.m_buttonOptions.m_dWidth;
+            int buttonHeight = (int)m_verticalScrollBar.m_buttonOptions.m_dHeight;
+            int bottomButtonY = top + height - buttonHeight;
+            int topButtonY = top;
+            if (m_verticalScrollBar.m_buttonOptions.m_bAutoSize)
+            {
+                buttonWidth = width;
+                buttonHeight = buttonWidth;
+                bottomButtonY = top + height - buttonHeight;
+            }
+            m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_dWidth = buttonWidth - 2 * m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_dBorderWidth;
+            m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_dHeight = buttonHeight - 2 * m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_dBorderWidth;
+            ElvaRo.RenderingDefinitions.PointFloat center;
+            ElvaRo.RenderingDefinitions.RectangleRD rect;
+            bool oval;
+            if (m_verticalScrollBar.m_dLargeChange > m_verticalScrollBar.m_dMaximum - m_verticalScrollBar.m_dMinimum)
+            {
+                thumbVisible = false;
+            }
+            else
+            {
+                int track = height - buttonHeight * 2;
+                int rawLength = (int)((long)track * m_verticalScrollBar.m_dLargeChange / (m_verticalScrollBar.m_dMaximum - m_verticalScrollBar.m_dMinimum) + .5);
+                if (rawLength < 1)
+                {
+                    rawLength = 1;
+                }
+                // The thumb length has a 10 px minimum, just as the horizontal thumb width does.
+                if (rawLength < 10)
+                {
+                    thumbLength = 10;
+                }
+                else
+                {
+                    thumbLength = rawLength;
+                }
+                int thumbOffset = (int)((m_verticalScrollBar.m_dValue - m_verticalScrollBar.m_dMinimum) * (long)track / (m_verticalScrollBar.m_dMaximum - m_verticalScrollBar.m_dMinimum));
+                if (thumbOffset > track - thumbLength)
+                {
+                    thumbOffset = track - thumbLength;
+                }
+                thumbY = top + thumbOffset + buttonHeight;
+                if (m_verticalScrollBar.m_scrollThumbOptions.m_bAutoSize)
+                {
+                    thumbWidth = width;
+                }
+                else
+                {
+                    thumbWidth = (int)m_verticalScrollBar.m_scrollThumbOptions.m_dHeight;
+                }
+                int thumbBorder = (int)m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_dBorderWidth;
+                m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_dWidth = thumbWidth - 2 * thumbBorder;
+                m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_dHeight = thumbLength - 2 * thumbBorder;
+                thumbX = left;
+            }
+            m_verticalScrollBar.nvjgu = new ElvaRo.RenderingDefinitions.RectangleRD(left, top, width, height);
+            // The outline is drawn only when the flag is set. It is built once and grown by half
+            // the line width, and by the border width for Outer borders.
+            if (m_verticalScrollBar.nvjgl)
+            {
+                if (m_verticalScrollBar.nvjgt == null)
+                {
+                    float halfLine = (float)(m_verticalScrollBar.m_lineStyle.m_dWidth / 2);
+                    float borderOffset = 0;
+                    if (m_verticalScrollBar.m_border.m_style == BorderType.Outer)
+                    {
+                        halfLine += (float)m_verticalScrollBar.m_border.m_dWidth;
+                        borderOffset = (float)m_verticalScrollBar.m_border.m_dWidth;
+                    }
+                    global::tcwpc.fdmrp(m_verticalScrollBar.nvjgt);
+                    m_verticalScrollBar.nvjgt = engine.mcrlk(new ElvaRo.RenderingDefinitions.RectangleRD(left - halfLine, top - halfLine, (float)(width + 2.0 * borderOffset + m_verticalScrollBar.m_lineStyle.m_dWidth), (float)(height + 2.0 * borderOffset + m_verticalScrollBar.m_lineStyle.m_dWidth)), true, (float)m_verticalScrollBar.m_lineStyle.m_dWidth, (global::tcwte)m_verticalScrollBar.m_lineStyle.m_enumPattern, m_verticalScrollBar.m_lineStyle.m_iPatternScale, (global::tcwtf)m_verticalScrollBar.m_lineStyle.m_enumAntiAliasing, m_verticalScrollBar.m_lineStyle.nvjes.vhurj(), m_verticalScrollBar.m_lineStyle.nvjfe);
+                }
+            }
+            if (m_verticalScrollBar.nvjgo == null || m_verticalScrollBar.nvjgp == null)
+            {
+                ElvaRo.RenderingDefinitions.ColorRD color1 = m_verticalScrollBar.m_buttonOptions.m_buttonShape.nvjel;
+                ElvaRo.RenderingDefinitions.ColorRD color2 = m_verticalScrollBar.m_buttonOptions.m_buttonShape.nvjem;
+                if (m_verticalScrollBar.nvjgn == ScrollBarBase.vdeoz.xlacq && m_verticalScrollBar.nvjgm ==
+                ScrollBarBase.vdeoy.cahmw)
+                {
+                    m_verticalScrollBar.m_buttonOptions.m_buttonShape.nvjel = color2;
+                    m_verticalScrollBar.m_buttonOptions.m_buttonShape.nvjem = color1;
+                }
+                engine.mcrnb(ref m_verticalScrollBar.nvjgo, new[]
+                {
+                new ElvaRo.RenderingDefinitions.PointFloat(left + width / 2f, topButtonY + buttonHeight / 2f)
+                }, global::tcwxo.hqdrq(m_verticalScrollBar.m_buttonOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
+                m_verticalScrollBar.m_buttonOptions.m_buttonShape.nvjel = color1;
+                m_verticalScrollBar.m_buttonOptions.m_buttonShape.nvjem = color2;
+                if (m_verticalScrollBar.nvjgn == ScrollBarBase.vdeoz.xlacr && m_verticalScrollBar.nvjgm ==
+                ScrollBarBase.vdeoy.cahmx)
+                {
+                    m_verticalScrollBar.m_buttonOptions.m_buttonShape.nvjel = color2;
+                    m_verticalScrollBar.m_buttonOptions.m_buttonShape.nvjem = color1;
+                }
+                engine.mcrnb(ref m_verticalScrollBar.nvjgp, new[]
+                {
+                new ElvaRo.RenderingDefinitions.PointFloat(left + width / 2f, bottomButtonY + buttonHeight / 2f)
+                }, global::tcwxo.hqdrq(m_verticalScrollBar.m_buttonOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
+                m_verticalScrollBar.m_buttonOptions.m_buttonShape.nvjel = color1;
+                m_verticalScrollBar.m_buttonOptions.m_buttonShape.nvjem = color2;
+            }
+            if (m_verticalScrollBar.nvjgq == null || m_verticalScrollBar.nvjgr == null)
+            {
+                float angle = (float)m_verticalScrollBar.m_buttonOptions.m_symbol.m_dAngle;
+                m_verticalScrollBar.m_buttonOptions.m_symbol.m_dAngle += 180;
+                int pressOffsetX = 0;
+                int pressOffsetY = 0;
+                if (m_verticalScrollBar.nvjgn == ScrollBarBase.vdeoz.xlacq)
+                {
+                    pressOffsetX = 1;
+                    pressOffsetY = 1;
+                }
+                if (m_verticalScrollBar.m_buttonOptions.m_symbol.m_enumShape == Shape.Bitmap)
+                {
+                    if (m_verticalScrollBar.m_buttonOptions.m_symbol.nvjej < 0 || engine.mcrla(m_verticalScrollBar.m_buttonOptions.m_symbol.nvjej))
+                    {
+                        m_verticalScrollBar.m_buttonOptions.m_symbol.nvjej = engine.mcrhi(m_verticalScrollBar.m_buttonOptions.m_symbol.nvjek, m_verticalScrollBar.m_buttonOptions.m_symbol.m_iBitmapAlphaLevel);
+                    }
+                }
+                engine.mcrnb(ref m_verticalScrollBar.nvjgq, new[]
+                {
+                new ElvaRo.RenderingDefinitions.PointFloat(left + width / 2f + pressOffsetX, topButtonY + buttonHeight / 2f + pressOffsetY)
+                }, global::tcwxo.hqdrq(m_verticalScrollBar.m_buttonOptions.m_symbol), false, false, null, PointColoringTarget.Off);
+                m_verticalScrollBar.m_buttonOptions.m_symbol.m_dAngle = angle;
+                pressOffsetX = 0;
+                pressOffsetY = 0;
+                if (m_verticalScrollBar.nvjgn == ScrollBarBase.vdeoz.xlacr)
+                {
+                    pressOffsetX = 1;
+                    pressOffsetY = 1;
+                }
+                engine.mcrnb(ref m_verticalScrollBar.nvjgr, new[]
+                {
+                new ElvaRo.RenderingDefinitions.PointFloat(left + width / 2f + pressOffsetX, bottomButtonY + buttonHeight / 2f + pressOffsetY)
+                }, global::tcwxo.hqdrq(m_verticalScrollBar.m_buttonOptions.m_symbol), false, false, null, PointColoringTarget.Off);
+            }
+            if (m_verticalScrollBar.nvjgs == null)
+            {
+                ElvaRo.RenderingDefinitions.ColorRD thumbColor1 = m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.nvjel;
+                ElvaRo.RenderingDefinitions.ColorRD thumbColor2 = m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.nvjem;
+                bool thumbPressed = m_verticalScrollBar.nvjgn == ScrollBarBase.vdeoz.xlacs || m_verticalScrollBar.nvjff == InteractionState.Selecting && m_verticalScrollBar.nvjgm == ScrollBarBase.vdeoy.cahmy;
+                if (thumbPressed)
+                {
+                    m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.nvjel = thumbColor2;
+                    m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.nvjem = thumbColor1;
+                }
+                engine.mcrnb(ref m_verticalScrollBar.nvjgs, new[]
+                {
+                new ElvaRo.RenderingDefinitions.PointFloat(thumbX + width / 2f, thumbY + thumbLength / 2)
+                }, global::tcwxo.hqdrq(m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
+                if (thumbPressed)
+                {
+                    m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.nvjel = thumbColor1;
+                    m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.nvjem = thumbColor2;
+                }
+            }
+            if (m_verticalScrollBar.nvjgl)
+            {
+                engine.mcrje(m_verticalScrollBar.nvjgt);
+            }
+            center = new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f);
+            rect = new ElvaRo.RenderingDefinitions.RectangleRD(left, top, width, height);
+            nvjeq.qbuej(rect, center, m_verticalScrollBar.m_backgroundFill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, 0, m_verticalScrollBar.m_border.m_style, (float)m_verticalScrollBar.m_border.m_dWidth, m_verticalScrollBar.m_border.nvjel, m_verticalScrollBar.m_border.nvjem, false);
+            oval = false;
+            if (m_verticalScrollBar.m_buttonOptions.m_style == ScrollButtonStyle.Oval)
+            {
+                oval = true;
+            }
+            if (oval)
+            {
+                engine.mcrjl(true);
+            }
+            engine.mcrje(m_verticalScrollBar.nvjgo);
+            engine.mcrje(m_verticalScrollBar.nvjgp);
+            if (!oval)
+            {
+                engine.mcrjl(true);
+            }
+            engine.mcrje(m_verticalScrollBar.nvjgq);
+            engine.mcrje(m_verticalScrollBar.nvjgr);
+            engine.mcrjl(false);
+            if (thumbVisible)
+            {
+                if (m_verticalScrollBar.m_scrollThumbOptions.m_style == ScrollButtonStyle.Oval)
+                {
+                    engine.mcrjl(true);
+                }
+                engine.mcrje(m_verticalScrollBar.nvjgs);
+                if (m_verticalScrollBar.m_scrollThumbOptions.m_style == ScrollButtonStyle.Oval)
+                {
+                    engine.mcrjl(false);
+                }
+            }
+            m_verticalScrollBar.m_size.Height = height;
+        }
+
+        internal virtual void wugeu(LegendBoxPosition position)
+        {
+            m_position = position;
+        }
+
+        internal static ElvaRo.RenderingDefinitions.ColorRD
+        clpmx(ElvaRo.RenderingDefinitions.ColorRD color)
+        {
+            // Returns a highlight colour mixed 50 with white when no channel is full, and with
+            // black when any channel is 255, so it stays different from the base.
+            byte red = color.R, green = color.G, blue = color.B;
+            if (red != 255 && green != 255 && blue != 255)
+            {
+                return color.vhurk(ElvaRo.RenderingDefinitions.ColorRD.White,
+                50);
+            }
+            return color.vhurk(ElvaRo.RenderingDefinitions.ColorRD.Black,
+            50);
+        }
+    }
+}

@@ -1,0 +1,345 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Runtime.Serialization;
+using ElvaRo.WinForms.Charting.Axes;
+using ElvaRo.WinForms.Charting.SeriesXY;
+namespace ElvaRo.WinForms.Charting.Views.ViewXY
+{
+    [Serializable]
+    public class PersistentSeriesRenderingIntensityLayer : PersistentSeriesRenderingLayerBase
+    {
+        internal ValueRangePalette m_palette;
+        [OnDeserialized]
+        protected void OnDeserialized(StreamingContext context)
+        {
+            // Texture and buffer handles from an earlier session are meaningless here. The value
+            // -1 marks them as not allocated, so they are created again, and the pixel array is
+            // marked dirty so it is rebuilt.
+            m_iPixelBufferIndexInternal = -1;
+            m_iIntensityPixelBufferIndex = -1;
+            m_bPixelArrayDirty = true;
+        }
+        [NonSerialized]
+        internal int m_iPixelBufferIndexInternal = -1;
+        [NonSerialized] 
+        internal int m_iIntensityPixelBufferIndex = -1;
+        [NonSerialized] 
+        internal bool m_bPixelArrayDirty = true;
+        internal ElvaRo.WinForms.Charting.Titles.LegendBoxItemTitle m_titleItem = null;
+        internal bool m_bUseEncodeEffect=true;
+        internal bool m_bUseDecodeEffect = true;
+        internal bool m_bUseBeginSceneEndScene = true;
+        /// <summary>
+        /// The default format and unit strings come from shared helpers, so their values are not
+        /// fixed in this file.
+        /// </summary>
+        internal string m_strLegendBoxValuesFormat = ElvaRo.Licensing.Strings.BuildCoordinateFormatString();
+        internal string m_strUnitsText = ElvaRo.Licensing.Strings.BuildUnitString("L2");
+        internal AxisValueType m_valueType = AxisValueType.Number;
+        internal bool m_bShowTextInLegendBox = true;
+        internal double m_dNewTraceIntensity = 5.0;
+        internal double m_dHistoryIntensityFactor = 0.9;
+     
+        public PersistentSeriesRenderingIntensityLayer(ViewXY ownerView, ElvaRo.WinForms.Charting.Axes.AxisX xAxis)
+            : base(ownerView, xAxis)
+        {
+            DoConstruct();
+        }
+
+        private void DoConstruct()
+        {
+            // The layer texture is cleared to fully transparent black.
+            m_cTextureBGColor = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(0, 0, 0, 0);
+
+            CreatePalette();
+            // CreatePalette clears the dirty flag, so it is set here to force the first use to
+            // rebuild from the new palette.
+            m_palette.SetDirty();
+            ConstructTitleMember();
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                if (m_palette != null)
+                {
+                    m_palette.Dispose();
+                }
+                if (m_titleItem != null)
+                {
+                    m_titleItem.Dispose();
+                }
+            }
+            m_palette = null;
+            m_titleItem = null;
+            base.Dispose(disposing);
+        }
+
+        private void SetValueRangePalette(ValueRangePalette palette)
+        {
+            // The old palette is disposed only if it has steps and its steps differ from the new
+            // one's. A palette with identical steps is taken over without being disposed.
+            if (m_palette != null && HasChanged(palette) && (m_palette.m_listSteps.Count > 0))
+            {
+                m_palette.Dispose();
+            }
+            m_palette = palette;
+            if (m_palette != null)
+            {
+                m_palette.SetParent(this);
+            }
+            else
+            {
+                CreatePalette();
+            }
+            m_palette.SetDirty();
+        }
+
+        /// <summary>
+        /// Returns true when newPalette is null, when either step list is null, when the counts
+        /// differ, or when any step differs by reference. It returns false only for equal-length
+        /// lists holding the same step objects.
+        /// </summary>
+        bool HasChanged(ValueRangePalette newPalette)
+        {
+            // m_palette is read without a null check, so this requires a current palette.
+            if (newPalette != null && (newPalette.m_listSteps != null) && (m_palette.m_listSteps != null))
+            {
+                if (m_palette.m_listSteps.Count == newPalette.m_listSteps.Count)
+                {
+                    for (int i = 0; i < m_palette.m_listSteps.Count; i++)
+                    {
+                        if (m_palette.m_listSteps[i] != newPalette.m_listSteps[i])
+                        {
+                            return true;
+                        }
+                    }
+                    return false;
+                }
+                return true;
+            }
+            return true;
+
+        }
+
+        private void SetTitle(ElvaRo.WinForms.Charting.Titles.LegendBoxItemTitle legendBoxItemTitle)
+        {
+            if (m_titleItem != null && m_titleItem != legendBoxItemTitle)
+            {
+                m_titleItem.Dispose();
+            }
+            // A null title is replaced by a new default title, so Title is never left null.
+            if ((m_titleItem = legendBoxItemTitle) == null) // Reconstruct
+            {
+                ConstructTitleMember();
+            }
+            else
+            {
+                m_titleItem.SetParent(this);
+            }
+        }
+
+        /// <summary>
+        /// Clears layer.
+        /// </summary>
+        public void Clear()
+        {
+            if (m_ownerView != null && Tools.IsOk(m_ownerView.m_owner, false) && m_ownerView.m_owner.m_rd != null)
+            {
+                LanneRen chart = m_ownerView.m_owner;
+                ElvaRo.RenderingEngine.IRenderingEngine rd = chart.m_rd;
+                // Engines that can redirect output clear the texture in place and then restore the
+                // previous destination. Other engines drop the texture instead.
+                if (rd.SupportsSetOutputDestination())
+                {
+                    int oldDestination = rd.GetCurrentOutputDestination();
+                    if (m_iTexture < 0)
+                    {
+                        // The texture is created on demand at the chart's render-target size.
+                        m_iTexture = rd.GetTexture(chart.RenderTargetWidth, chart.RenderTargetHeight);
+                    }
+                    rd.SetOutputDestinationTexture(0, ref m_iTexture, false);
+                    rd.ClearBackdrop(m_cTextureBGColor, 1.0f, 0);
+                    rd.SetOutputDestinationTexture(0, ref oldDestination, true);////set old rendering destination
+                }
+                else
+                {
+                    Tools.DestroyTexture(m_owner, ref m_iTexture);
+                }
+            }
+            if (m_bPixelArrayDirty)
+            {
+                Refresh();
+            }
+        }
+
+
+        /// <summary>
+        /// Renders one series.
+        /// </summary>
+        /// <param name="seriesList"></param>
+        /// <returns></returns>
+        public PersistentRenderingResult RenderSeries(List<PointLineSeriesBase> seriesList)
+        {
+            PersistentRenderingResult prrCombined = PersistentRenderingResult.Ok;
+            foreach (PointLineSeriesBase currentSeries in seriesList)
+            {
+                // Each series goes through on its own. The returned result is the last non-Ok one,
+                // or Ok if every series succeeded.
+                PersistentRenderingResult prr = RenderSingleSeries(new List<PointLineSeriesBase>() { currentSeries });
+                if (prr != PersistentRenderingResult.Ok)
+                {
+                    prrCombined = prr;
+                }
+            }
+            return prrCombined;
+        }
+
+        /// <summary>
+        /// Creates palette.
+        /// </summary>
+        protected virtual void CreatePalette()
+        {
+            if (m_palette != null)
+            {
+                m_palette.Dispose();
+            }
+            m_palette = new ValueRangePalette(this);
+            // The palette is built with its dirty flag cleared, so adding the default steps does
+            // not mark it dirty.
+            m_palette.ClearDirty();
+            m_palette.m_dMinValue = 0.0;
+            // The default steps are transparent at 0, blue at 30, yellow at 60 and red at 100,
+            // with a minimum value of 0.
+            m_palette.m_listSteps.Add(new PaletteStep(m_palette, Tools.FromRenderColor(ElvaRo.RenderingDefinitions.ColorRD.FromArgb(0, 0, 0, 0)), 0.0));
+            m_palette.m_listSteps.Add(new PaletteStep(m_palette, Tools.FromRenderColor(ElvaRo.RenderingDefinitions.ColorRD.FromArgb(255 /*alpha*/, 0 /*R*/, 0 /*G*/, 255 /*B*/)), 30.0));
+            m_palette.m_listSteps.Add(new PaletteStep(m_palette, Tools.FromRenderColor(ElvaRo.RenderingDefinitions.ColorRD.FromArgb(255 /*alpha*/, 255 /*R*/, 255 /*G*/, 0 /*B*/)), 60.0));
+            m_palette.m_listSteps.Add(new PaletteStep(m_palette, Tools.FromRenderColor(ElvaRo.RenderingDefinitions.ColorRD.FromArgb(255 /*alpha*/, 255 /*R*/, 0 /*G*/, 0 /*B*/)), 100.0));
+            m_palette.SetParent(this);
+        }
+
+        void ConstructTitleMember()
+        {
+            m_titleItem = new ElvaRo.WinForms.Charting.Titles.LegendBoxItemTitle(this);
+        }
+
+        internal override void DisposeGfxStuffInternalIO()
+        {
+            base.DisposeGfxStuffInternalIO();
+            if (0 <= m_iIntensityPixelBufferIndex)
+            {
+                Tools.DestroyTexture(m_owner, ref m_iIntensityPixelBufferIndex);
+            }
+            if (0 <= m_iPixelBufferIndexInternal)
+            {
+                Tools.DestroyTexture(m_owner, ref m_iPixelBufferIndexInternal);
+            }
+        }
+
+        /// <summary>
+        /// This does not call the base SetParent and always returns false. It only makes sure a
+        /// title exists.
+        /// </summary>
+        internal override bool SetParent(IChartNodeInt parent)
+        {
+            if (m_titleItem == null)
+            {
+                ConstructTitleMember();
+            }
+            return false;
+        }
+
+        internal override void ValueModified(object targetObject, object sourceObject, uint modificationType, string propertyModified)
+        {
+            // Bit 4096 marks the palette dirty. Bits 32 and 64 are always added before the change
+            // is passed on to the owner view.
+            if ((modificationType & 4096u) == 4096u)
+            {
+                m_palette.SetDirty();
+            }
+            modificationType |= 32u;
+            modificationType |= 64u;
+            if (m_ownerView != null)
+            {
+                m_ownerView.ValueModified(this, sourceObject, modificationType, propertyModified);
+            }
+        }
+
+
+        /// <summary>
+        /// Color palette for value information.
+        /// </summary>
+        [System.ComponentModel.Description("Color palette for value information.")]
+        public ValueRangePalette ValueRangePalette { get { return m_palette; } set { SetValueRangePalette(value); ValueModified(this, this, 32u, ""); } }
+
+        /// <summary>
+        /// LegendBox value format. 
+        /// </summary>
+        [System.ComponentModel.Description("LegendBox value format.")]
+        public string LegendBoxValueFormat { get { return m_strLegendBoxValuesFormat; } set { m_strLegendBoxValuesFormat = value; ValueModified(this, this, 0, ""); } }
+
+        /// <summary>
+        /// Units text.
+        /// </summary>
+        [System.ComponentModel.Description("Units text.")]
+        public string UnitsText { get { return m_strUnitsText; } set { m_strUnitsText = value; ValueModified(this, this, 0, ""); } }
+
+        /// <summary>
+        /// Value type: time, numeric or coordinates. Affects legend box value formatting.
+        /// </summary>
+        [System.ComponentModel.DefaultValue(typeof(AxisValueType), "Number")]
+        [System.ComponentModel.Description("Value type: time, numeric or coordinates. Affects legend box value formatting.")]
+        public AxisValueType LegendBoxValueType { get { return m_valueType; } set { m_valueType = value; ValueModified(this, this, 0, ""); } }
+
+        /// <summary>
+        /// Layer title.
+        /// </summary>
+        [System.ComponentModel.Description("Layer title.")]
+        public ElvaRo.WinForms.Charting.Titles.LegendBoxItemTitle Title { get { return m_titleItem; } set { SetTitle(value); ValueModified(this, this, 16u, ""); } }
+
+        /// <summary>
+        /// Show text in legend box.
+        /// </summary>
+        [System.ComponentModel.Description("Show text in legend box.")]
+        public bool ShowTextInLegendBox { get { return m_bShowTextInLegendBox; } set { m_bShowTextInLegendBox = value; ValueModified(this, this, 0, ""); } }
+        /// <summary>
+        /// New trace intensity.
+        /// </summary>
+        [System.ComponentModel.Description("New trace intensity.")]
+        public double NewTraceIntensity
+        {
+            get { return m_dNewTraceIntensity; }
+            set
+            {
+                // A negative intensity is clamped to 0. Unlike the other setters, this one does
+                // not raise ValueModified.
+                if (value < 0.0)
+                {
+                    value = 0.0;
+                }
+                m_dNewTraceIntensity = value;
+            }
+        }
+
+        /// <summary>
+        /// Current layer data intensity factor.
+        /// </summary>
+        [System.ComponentModel.Description("Current layer data intensity factor.")]
+        public double HistoryIntensityFactor
+        {
+            get { return m_dHistoryIntensityFactor; }
+            set
+            {
+                // A negative factor is clamped to 0. No upper limit is applied, and no
+                // ValueModified is raised.
+                if (value < 0.0)
+                {
+                    value = 0.0;
+                }
+                m_dHistoryIntensityFactor = value;
+            }
+        }
+    }
+}

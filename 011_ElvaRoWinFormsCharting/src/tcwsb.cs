@@ -1,0 +1,7 @@
+using System;
+
+    internal class tcwsb : Attribute {
+        public int dhwhj;
+        public int dhwhk=1;
+        public tcwsb(int id) { this.dhwhj = id; }
+    }

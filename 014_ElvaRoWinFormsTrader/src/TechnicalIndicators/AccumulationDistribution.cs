@@ -1,0 +1,321 @@
+using System;
+using System.ComponentModel;
+using System.Drawing;
+using ElvaRo.WinForms.Charting.Axes;
+using ElvaRo.WinForms.Charting.SeriesXY;
+using ElvaRo.WinForms.Trader.Routines;
+namespace ElvaRo.WinForms.Trader.TechnicalIndicators
+{
+    /// <summary>
+    /// Indicator drawn on its own chart segment as a single line, with a value-label tool that
+    /// shows the latest value.
+    /// </summary>
+    public class AccumulationDistribution : SegmentIndicator, xwjxf
+    {
+        #region Public properties
+
+        [Description("Gets or sets the color of the Accumulation/Distribution line.")]
+        public Color LineColor
+        {
+            get
+            {
+                return ohhrc;
+            }
+            set
+            {
+                ohhrc = value;
+                //	update appearance if constructed
+                if (ohhqx != null)
+                {
+                    // The change runs through qcipl after the backing field is stored, so the line
+                    // and the value tool pick up the new color together.
+                    qcipl(new System.Action(() =>
+                    {
+                        ChartRoutines.UpdateLineAndPointStyle(ohhqx, LineWidth, value);
+                        ohhqz.oterp(value);
+                        Update(IndicatorUpdateFlags.Appearance);
+                    }));
+                }
+            }
+        }
+
+        [Description("Gets or sets the width of the Accumulation/Distribution line.")]
+        [DefaultValue(2d)]
+        public double LineWidth
+        {
+            get
+            {
+                return ohhrd;
+            }
+            set
+            {
+                ohhrd = value;
+
+                //	update appearance if constructed
+                if (ohhqx != null)
+                {
+                    qcipl(new System.Action(() =>
+                    {
+                        ChartRoutines.UpdateLineAndPointStyle(ohhqx, value, LineColor);
+                        Update(IndicatorUpdateFlags.Appearance);
+                    }));
+                }
+            }
+        }
+
+        [Description("Indicator is clipped outside the segment it belongs to.")]
+        [DefaultValue(true)]
+        public bool LimitYToStackSegment
+        {
+            get
+            {
+                return ohhre;
+            }
+            set
+            {
+                ohhre = value;
+                //	update appearance if constructed
+                if (ohhqx != null)
+                {
+                    qcipl(new System.Action(() =>
+                    {
+                        ohhqx.LimitYToStackSegment = value;
+                        ohhqz.oterq(value);
+                        Update(IndicatorUpdateFlags.Appearance);
+                    }));
+                }
+            }
+        }
+        #endregion
+
+        /// <summary>
+        /// Setting LineColor here finds no series yet, so it only stores the field;
+        /// CreateChartObjects applies it later.
+        /// </summary>
+        public AccumulationDistribution()
+            : base(null, null)
+        {
+            Title = xwjxh.xbuyj(14471);
+            LineColor = Definitions.AppearanceSettings.IndicatorOrange;
+        }
+
+        #region Protected methods
+
+        /// <summary>
+        /// The series is added to the view before LimitYToStackSegment and the style are applied,
+        /// and the tool gets the same color and clip flag so both stay in step with the properties.
+        /// </summary>
+        private void CreateChartObjects()
+        {
+            ohhqx = new PointLineSeries(_view, ohhqy, ohiev);
+            ohhqx.LineStyle.Width = LineWidth;
+            ohhqx.Title.Text = Title;
+            ohhqx.Tag = this;
+
+            _view.PointLineSeries.Add(ohhqx);
+
+            ohhqx.LimitYToStackSegment = LimitYToStackSegment;
+            ChartRoutines.UpdateLineAndPointStyle(ohhqx, LineWidth, LineColor);
+
+            //  axis
+            ohiev.Title.Text = Title;
+            ohiev.AutoFormatLabels = false;
+            // Handler is detached in yxhaj; leaving it attached would keep this indicator
+            // reachable from the axis.
+            ohiev.RangeChanged += ObjectAxis_RangeChanged;
+
+            //  tools
+            ohhqz = new xwjxb(_owner, ohhqy, ohiev);
+            ohhqz.oterp(LineColor);
+            ohhqz.oterq(LimitYToStackSegment);
+            _owner.edvwn.Add(ohhqz);
+            _objectsConstructed = true;
+        }
+
+        internal override void yxhai(TradingChart chart)
+        {
+            base.yxhai(chart);
+            // The X axis must be taken from the owner before CreateChartObjects, which passes it
+            // to both the series and the tool.
+            ohhqy = _owner.edvvj;
+            CreateChartObjects();
+        }
+
+        internal override void yxhaj()
+        {
+            // The series is removed from the view before it is disposed, so the view never holds a
+            // disposed series.
+            ohiev.RangeChanged -= ObjectAxis_RangeChanged;
+            if (ohhqx != null)
+            {
+                _view.PointLineSeries.Remove(ohhqx);
+                ohhqx.Dispose();
+            }
+            ohhqz.oterl();
+            base.yxhaj();
+        }
+        #endregion
+
+        #region Internal overridden methods
+
+        internal override string yxhak(SeriesBaseXY series)
+        {
+            return Title;
+        }
+
+        internal override int yxhal(SeriesBaseXY series = null)
+        {
+            // Number of leading bars with no output, as set by jfmxz.
+            return ohhra;
+        }
+
+        public override double[][] GetIndicatorValues()
+        {
+            return new[] { ohhqx.GetYValues() };
+        }
+        #endregion
+
+        /// <summary>
+        /// When the computed label format differs, this render is cancelled and the format is
+        /// changed, so labels are never drawn once with the stale format.
+        /// </summary>
+        void ObjectAxis_RangeChanged(object sender, RangeChangedEventArgs e)
+        {
+            string labelsFormat = ChartRoutines.kddxl(e.Axis);
+            if (e.Axis.GetLabelsFormat() != labelsFormat)
+            {
+                e.CancelRendering = true;
+                e.Axis.LabelsNumberFormat = labelsFormat;
+            }
+        }
+
+        #region Internal methods
+
+        /// <summary>
+        /// Recalculates and returns an accumulation/distribution data array.
+        /// </summary>
+        internal double[] jfmxz(double[] closeValues, double[] highValues, double[] lowValues, double[] volumeValues)
+        {
+            // Close values are the default input; a source indicator or a source field replaces
+            // them.
+            double[] sourceValues = closeValues;
+            // Count is taken from the close array, not from the replacement source, so ohhra is
+            // measured against the bar count.
+            var count = sourceValues.Length;
+            _offset = 0;
+            // calculate accumulation/distribution
+            double[] accumulationDistribution;
+            if (_sourceIndicator != null)
+            {
+                // Source indicator is specified. Use the needed data series from this indicator
+                var indicatorValues = _sourceIndicator.GetIndicatorValues();
+
+                // An index outside the source indicator's arrays falls back to the first array;
+                // for example, index 3 with 2 arrays becomes 0.
+                if (_sourceIndex < 0 || _sourceIndex + 1 > indicatorValues.Length)
+                {
+                    _sourceIndex = 0;
+                }
+                sourceValues = indicatorValues[_sourceIndex];
+                // The source indicator's offset is carried over so this line stays aligned with
+                // the source it was computed from.
+                _offset = _sourceIndicator._offset;
+            }
+            else if (_sourceField.HasValue)
+            {
+                // Source indicator isn't specified. Use ohlc data and source field, if specified
+                var data = _owner.GetCurrentData();
+                switch (_sourceField)
+                {
+                    case OhlcField.Open:
+                        sourceValues = OhlcDataRoutines.GetOpenValuesFromOhlcData(data);
+                        break;
+                    case OhlcField.High:
+                        sourceValues = OhlcDataRoutines.GetHighValuesFromOhlcData(data);
+                        break;
+                    case OhlcField.Low:
+                        sourceValues = OhlcDataRoutines.GetLowValuesFromOhlcData(data);
+                        break;
+                    case OhlcField.Close:
+                        sourceValues = OhlcDataRoutines.GetCloseValuesFromOhlcData(data);
+                        break;
+                    case OhlcField.Volume:
+                        sourceValues = OhlcDataRoutines.GetVolumeValuesFromOhlcData(data);
+                        break;
+                    case OhlcField.OpenInterest:
+                        sourceValues = OhlcDataRoutines.GetOpenInterestValuesFromOhlcData(data);
+                        break;
+                }
+            }
+            accumulationDistribution = TechnicalAnalysisRoutines.CalculateAccumulationDistribution(sourceValues, highValues, lowValues, volumeValues);
+
+            // check operation result
+            if (accumulationDistribution != null)
+            {
+                // calculate platform valid values offset
+                ohhra = count - accumulationDistribution.Length;
+
+            }
+            else
+            {
+                // A null result means no values, so there is no shift.
+                ohhra = 0;
+            }
+            return accumulationDistribution;
+        }
+
+        /// <summary>
+        /// Updates Accumulation/Distribution line.
+        /// </summary>
+        internal void jfmya(double[] timeValues, double[] values)
+        {
+            ohhqx.Clear();
+            if (timeValues != null && values != null)
+            {
+                // generate time values
+                var xValues = new double[values.Length];
+                for (var i = 0; i < values.Length; i++)
+                {
+                    // Each point is shifted by the leading bars with no output plus the source
+                    // offset; with ohhra 5 and _offset 2, value 0 sits at timeValues[0] + 7.
+                    xValues[i] = timeValues[i] + ohhra + _offset;
+                }
+                // show data
+                ohhqx.AddPoints(xValues, values, false);
+                // An empty non-null array throws here, since the last element is read without a
+                // length check.
+                ohhqz.otero(values[values.Length - 1]);
+            }
+            else
+            {
+                // double.MaxValue is the value given to the tool when there is no data.
+                ohhqz.otero(double.MaxValue);
+            }
+            // Every indicator on the owner is notified, so indicators using this one as a source
+            // can recompute.
+            foreach (var indicator in _owner.Indicators)
+            {
+                indicator.qcipm(this);
+            }
+            ajwep();
+        }
+
+        internal override void yxham(ValueLabelType labelType)
+        {
+            ohhqz.otern(labelType);
+        }
+        #endregion
+
+        #region Private fields
+
+        internal PointLineSeries ohhqx;
+        internal AxisX ohhqy;
+        internal xwjxb ohhqz;
+        internal int ohhra;
+        const string IndicatorName = "A/D";
+        internal Color ohhrc = Definitions.AppearanceSettings.IndicatorOrange;
+        internal double ohhrd = 2;
+        internal bool ohhre = true;
+        #endregion
+    }
+}

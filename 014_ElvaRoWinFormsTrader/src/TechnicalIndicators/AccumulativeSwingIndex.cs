@@ -1,0 +1,369 @@
+using System;
+using System.ComponentModel;
+using System.Drawing;
+using ElvaRo.WinForms.Charting.Axes;
+using ElvaRo.WinForms.Charting.SeriesXY;
+using ElvaRo.WinForms.Trader.Routines;
+namespace ElvaRo.WinForms.Trader.TechnicalIndicators
+{
+    /// <summary>
+    /// Accumulative swing index
+    /// </summary>
+    public class AccumulativeSwingIndex : SegmentIndicator, xwjxf
+    {
+        #region Public properties
+        public AccumulativeSwingIndex()
+            : base(null, null)
+        {
+            Title = xwjxh.xbuyj(14336);
+            // The series does not exist yet here, so this only stores the color.
+            LineColor = Definitions.AppearanceSettings.IndicatorOrange;
+        }
+
+        [Description("Gets or sets the maximum price change in one direction.")]
+        [DefaultValue(10000d)]
+        public double LimitMoveValue
+        {
+            get
+            {
+                return ohhri;
+            }
+            set
+            {
+                ohhri = value;
+
+                //	update data if constructed
+                if (ohhrf != null)
+                {
+                    // The limit move is an input to the calculation, so a change needs a data
+                    // update, not just an appearance update.
+                    qcipl(new System.Action(() =>
+                    {
+                        Update(IndicatorUpdateFlags.Data);
+                    }));
+                }
+            }
+        }
+
+        [Description("Gets or sets the color of the Accumulative Swing Index line.")]
+        public Color LineColor
+        {
+            get
+            {
+                return ohhrc;
+            }
+            set
+            {
+                ohhrc = value;
+                //	update appearance if constructed
+                if (ohhrf != null)
+                {
+                    qcipl(new System.Action(() =>
+                    {
+                        ChartRoutines.UpdateLineAndPointStyle(ohhrf, LineWidth, value);
+                        ohhqz.oterp(value);
+                        Update(IndicatorUpdateFlags.Appearance);
+                    }));
+                }
+            }
+        }
+
+        [Description("Gets or sets the width of the Accumulative Swing Index line.")]
+        [DefaultValue(2d)]
+        public double LineWidth
+        {
+            get
+            {
+                return ohhrd;
+            }
+            set
+            {
+                ohhrd = value;
+
+                //	update appearance if constructed
+                if (ohhrf != null)
+                {
+                    qcipl(new System.Action(() =>
+                    {
+                        ChartRoutines.UpdateLineAndPointStyle(ohhrf, value, LineColor);
+                        Update(IndicatorUpdateFlags.Appearance);
+                    }));
+                }
+            }
+        }
+
+        [Description("Shows the Swing Index together with the Accumulative Swing Index.")]
+        [DefaultValue(true)]
+        public bool ShowSwingIndex
+        {
+            get { return ohhrj; }
+            set
+            {
+                ohhrj = value;
+                //	update appearance if constructed
+                if (ohhrg != null)
+                {
+                    qcipl(new System.Action(() =>
+                    {
+                        if (value)
+                        {
+                            // The height stored at the last hide is restored; ohhrh starts at 1.0
+                            // so showing before any hide gives height 1.
+                            ohhrg.SegmentHeight = ohhrh;
+                            ohhrg.ohidk.Visible = true;
+                            ohhrg.ohiey.Visible = true;
+                        }
+                        else
+                        {
+                            // The current height is saved before it is set to 0, so showing again
+                            // restores what the user had.
+                            ohhrh = ohhrg.SegmentHeight;
+                            ohhrg.SegmentHeight = 0;
+                            ohhrg.ohidk.Visible = false;
+                            ohhrg.ohiey.Visible = false;
+                        }
+                        // The sub-indicator's value tool is switched along with its segment.
+                        ohhrg.ohhqz.oters(value);
+                        Update(IndicatorUpdateFlags.Appearance);
+                    }));
+                }
+            }
+        }
+
+        [Description("Indicator is clipped outside the segment it belongs to.")]
+        [DefaultValue(true)]
+        public bool LimitYToStackSegment
+        {
+            get
+            {
+                return ohhre;
+            }
+            set
+            {
+                ohhre = value;
+                //	update appearance if constructed
+                if (ohhrf != null)
+                {
+                    qcipl(new System.Action(() =>
+                    {
+                        ohhrf.LimitYToStackSegment = value;
+                        ohhqz.oterq(value);
+                        Update(IndicatorUpdateFlags.Appearance);
+                    }));
+                }
+            }
+        }
+        #endregion
+
+        #region Protected methods
+
+        /// <summary>
+        /// Order follows AccumulationDistribution: the series is added, then styled; the SwingIndex
+        /// is added to the owner's indicators so it gets its own segment and data updates.
+        /// </summary>
+        private void CreateChartObjects()
+        {
+            //	chart objects
+            ohhrf = new PointLineSeries(_view, ohhqy, ohiev);
+            ohhrf.LineStyle.Width = LineWidth;
+            ohhrf.Title.Text = Title;
+            ohhrf.Tag = this;
+
+            _view.PointLineSeries.Add(ohhrf);
+
+            ohhrf.LimitYToStackSegment = LimitYToStackSegment;
+            ChartRoutines.UpdateLineAndPointStyle(ohhrf, LineWidth, LineColor);
+
+            //  axis
+            ohiev.Title.Text = Title;
+
+            //	sub-indicator
+            ohhrg = new SwingIndex();
+            // Added to the owner, so yxhaj must remove and dispose it through the owner.
+            _owner.Indicators.Add(ohhrg);
+            //  tools
+            ohhqz = new xwjxb(_owner, ohhqy, ohiev);
+            ohhqz.oterp(LineColor);
+            ohhqz.oterq(LimitYToStackSegment);
+            _owner.edvwn.Add(ohhqz);
+            _objectsConstructed = true;
+        }
+
+        internal override void yxhai(TradingChart chart)
+        {
+            base.yxhai(chart);
+            ohhqy = _owner.edvvj;
+            CreateChartObjects();
+        }
+
+        internal override void yxhaj()
+        {
+            if (ohhrf != null)
+            {
+                _view.PointLineSeries.Remove(ohhrf);
+                ohhrf.Dispose();
+            }
+            if (ohhrg != null)
+            {
+                // The sub-indicator is removed through the owner that holds it, along with this
+                // indicator.
+                _owner.RemoveAndDisposeIndicator(ohhrg);
+            }
+            ohhqz.oterl();
+            base.yxhaj();
+        }
+        #endregion
+
+        #region Internal overridden methods
+
+        internal override string yxhak(SeriesBaseXY series)
+        {
+            return Title;
+        }
+
+        internal override int yxhal(SeriesBaseXY series = null)
+        {
+            return ohhra;
+        }
+
+        public override double[][] GetIndicatorValues()
+        {
+            return new[]
+                   {
+                       ohhrf.GetYValues(),
+                   };
+        }
+        #endregion
+
+        #region Internal methods
+
+        /// <summary>
+        /// Recalculates and returns an Accumulative Swing Index data array.
+        /// </summary>
+        internal double[] clgqa(double[] openValues, double[] highValues, double[] lowValues, double[] closeValues)
+        {
+            double[] sourceValues = closeValues;
+            // Count comes from the close array even when a source replaces it, so ohhra is
+            // relative to the bar count.
+            var count = sourceValues.Length;
+
+            _offset = 0;
+            // calculate accumulative swing index
+            double[] accumulativeSwingIndex;
+            if (_sourceIndicator != null)
+            {
+                // Source indicator is specified. Use the needed data series from this indicator
+                var indicatorValues = _sourceIndicator.GetIndicatorValues();
+
+                // An out-of-range index falls back to the first array of the source indicator.
+                if (_sourceIndex < 0 || _sourceIndex + 1 > indicatorValues.Length)
+                {
+                    _sourceIndex = 0;
+                }
+                sourceValues = indicatorValues[_sourceIndex];
+                _offset = _sourceIndicator._offset;
+            }
+            else if (_sourceField.HasValue)
+            {
+                // Source indicator isn't specified. Use ohlc data and source field, if specified
+                var data = _owner.GetCurrentData();
+                switch (_sourceField)
+                {
+                    case OhlcField.Open:
+                        sourceValues = OhlcDataRoutines.GetOpenValuesFromOhlcData(data);
+                        break;
+                    case OhlcField.High:
+                        sourceValues = OhlcDataRoutines.GetHighValuesFromOhlcData(data);
+                        break;
+                    case OhlcField.Low:
+                        sourceValues = OhlcDataRoutines.GetLowValuesFromOhlcData(data);
+                        break;
+                    case OhlcField.Close:
+                        sourceValues = OhlcDataRoutines.GetCloseValuesFromOhlcData(data);
+                        break;
+                    case OhlcField.Volume:
+                        sourceValues = OhlcDataRoutines.GetVolumeValuesFromOhlcData(data);
+                        break;
+                    case OhlcField.OpenInterest:
+                        sourceValues = OhlcDataRoutines.GetOpenInterestValuesFromOhlcData(data);
+                        break;
+                }
+            }
+            // The source values replace the close input only; open, high and low always come from
+            // the arguments.
+            accumulativeSwingIndex = TechnicalAnalysisRoutines.CalculateAccumulativeSwingIndex(openValues, highValues, lowValues, sourceValues, LimitMoveValue);
+
+            // check operation result
+            if (accumulativeSwingIndex != null)
+            {
+                // calculate platform valid values offset
+                ohhra = count - accumulativeSwingIndex.Length;
+
+            }
+            else
+            {
+                ohhra = 0;
+            }
+            return accumulativeSwingIndex;
+        }
+
+        /// <summary>
+        /// Updates Accumulative Swing Index line.
+        /// </summary>
+        internal void clgqb(double[] timeValues, double[] values)
+        {
+            ohhrf.Clear();
+            if (timeValues != null && values != null)
+            {
+                // generate time values
+                var xValues = new double[values.Length];
+                for (var i = 0; i < values.Length; i++)
+                {
+                    // The x-shift is ohhra plus the source offset, which aligns each value with
+                    // the bar it belongs to.
+                    xValues[i] = timeValues[i] + ohhra + _offset;
+                }
+                // show data
+                ohhrf.AddPoints(xValues, values, false);
+                // Throws on an empty non-null array, since the last element is read without a
+                // length check.
+                ohhqz.otero(values[values.Length - 1]);
+            }
+            else
+            {
+                ohhqz.otero(double.MaxValue);
+            }
+            // Dependants are notified after the points are replaced, so they read the new values.
+            foreach (var indicator in _owner.Indicators)
+            {
+                indicator.qcipm(this);
+            }
+            ajwep();
+        }
+
+        internal override void yxham(ValueLabelType labelType)
+        {
+            ohhqz.otern(labelType);
+        }
+        #endregion
+
+        #region Private fields
+
+        internal PointLineSeries ohhrf;
+        internal AxisX ohhqy;
+        internal xwjxb ohhqz;
+        internal int ohhra;
+        private const string IndicatorName = "Accumulative Swing Index";
+        /// <summary>
+        /// Saved segment height of the swing index, restored when ShowSwingIndex turns true again.
+        /// </summary>
+        internal double ohhrh = 1.0;
+        internal double ohhri = 10000;
+        internal Color ohhrc = Definitions.AppearanceSettings.IndicatorOrange;
+        internal double ohhrd = 2.0;
+        internal SwingIndex ohhrg = null;
+        internal bool ohhrj = true;
+        internal bool ohhre = true;
+        #endregion
+    }
+}

@@ -1,0 +1,509 @@
+using ElvaRo.WinForms.Charting;
+using ElvaRo.WinForms.Charting.Axes;
+using ElvaRo.WinForms.Charting.SeriesXY;
+using ElvaRo.WinForms.Trader;
+using ElvaRo.WinForms.Trader.Routines;
+using ElvaRo.WinForms.Trader.TechnicalIndicators;
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using Definitions = ElvaRo.WinForms.Trader.Definitions;
+
+namespace ElvaRo.WinForms.Trader.TechnicalIndicators
+{
+	/// <summary>
+	/// Intraday momentum indicator drawn on a fixed 0–100 scale, with the line colored by a
+	/// three-step palette split at LowThreshold and HighThreshold.
+	/// </summary>
+	public class IntradayMomentumIndex : SegmentIndicator, IIndicatorValueLabel
+	{
+		private const int DefaultPeriodCount = 14;
+		internal int ohhra;
+		private AxisX _axisX;
+		internal PointLineSeries ohhwz;
+		private ConstantLine _topLine;
+		private ConstantLine _bottomLine;
+		internal xwjxb ohhqz;
+		
+		private const double DefaultHighThreshold = 70d;
+		
+		private const double DefaultLowThreshold = 30d;
+		private const string ShortName = "IMI";
+		internal int ohhrp = 14;
+		internal double ohhxe = 70d;
+		internal double ohhxf = 30d;
+		internal double ohhrd = 2.0;
+		internal Color ohhxg = Definitions.AppearanceSettings.IndicatorPale;
+		internal Color ohhxh = Definitions.AppearanceSettings.LowerLine;
+		internal Color ohhxi = Definitions.AppearanceSettings.UpperLine;
+		internal bool ohhre = true;
+		public IntradayMomentumIndex()
+            : base(null, null)
+		{
+			Title = xwjxh.xbuyj(12796);
+			Color = Definitions.AppearanceSettings.IndicatorPale;
+			HighColor = Definitions.AppearanceSettings.LowerLine;
+			LowColor = Definitions.AppearanceSettings.UpperLine;
+		}
+		
+		private void CreateObjects()
+		{
+			ohhwz = new PointLineSeries(_view, _axisX, ohiev);
+			ohhwz.Tag = this;
+			ohhwz.Title.Text = Title;
+			ohhwz.Highlight = Highlight.Off;
+			ohhwz.IncludeInAutoFit = false;
+			ohhwz.UsePalette = true;
+			ohhwz.AllowUserInteraction = false;
+			ohhwz.LineStyle.Width = (float)LineWidth;
+			ohhwz.ValueRangePalette = bhofe();
+			// NaN values break the line instead of being joined across.
+			ohhwz.DataBreaking.Value = double.NaN;
+			ohhwz.DataBreaking.Enabled = true;
+			ohiev.PaletteSeries = ohhwz;
+			ohiev.UsePalette = true;
+			// The 0 and 100 lines are transparent but take part in autofit, so the fitted range
+			// always spans 0 to 100.
+			_topLine = new ConstantLine(_view, _axisX, ohiev);
+			_topLine.Tag = this;
+			_topLine.Value = 100.0;
+			_view.ConstantLines.Add(_topLine);
+			_bottomLine = new ConstantLine(_view, _axisX, ohiev);
+			_bottomLine.Tag = this;
+			_bottomLine.Value = 0.0;
+			_view.ConstantLines.Add(_bottomLine);
+			foreach (ConstantLine current in _view.ConstantLines)
+			{
+				// The view's constant lines can belong to other indicators, so only lines tagged
+				// with this one are restyled.
+				if ((object)current.Tag == this)
+				{
+					current.IncludeInAutoFit = true;
+					current.AllowUserInteraction = false;
+					current.LineStyle.Width = 1.0;
+					current.LineStyle.Color = Color.Transparent;
+				}
+			}
+			// The series, both bounding lines and the value label must share one clipping setting.
+			// The LimitYToStackSegment setter keeps them in step afterwards.
+			bool limitY = LimitYToStackSegment;
+			_bottomLine.LimitYToStackSegment = limitY;
+			_topLine.LimitYToStackSegment = limitY;
+			ohhwz.LimitYToStackSegment = limitY;
+			bhofh();
+			ohiev.CustomTicksEnabled = true;
+			ohiev.SetRange(0.0, 100.0);
+			ohiev.Title.Text = Title;
+			_view.PointLineSeries.Add(ohhwz);
+			ChartRoutines.UpdateLineAndPointStyle(ohhwz, LineWidth, Color);
+			bhofh();
+			ohhqz = new xwjxb(_owner, _axisX, ohiev);
+			ohhqz.oterp(Color);
+			ohhqz.oterq(LimitYToStackSegment);
+			_owner.edvwn.Add(ohhqz);
+			_objectsConstructed = true;
+		}
+		
+		internal override void yxhai(TradingChart chart)
+		{
+			base.yxhai(chart);
+			_axisX = _owner.edvvj;
+			CreateObjects();
+		}
+		
+		internal override void yxhaj()
+		{
+			// The objects are detached from the view before they are disposed, so the view never
+			// holds disposed objects.
+			_view.ConstantLines.Remove(_topLine);
+			_view.ConstantLines.Remove(_bottomLine);
+			_view.PointLineSeries.Remove(ohhwz);
+			ohhwz.Dispose();
+			_topLine.Dispose();
+			_bottomLine.Dispose();
+			ohhqz.oterl();
+			base.yxhaj();
+		}
+		
+		internal override string yxhak(SeriesBaseXY series)
+		{
+			return Title;
+		}
+		
+		/// <summary>
+		/// Builds three steps in a fixed order: LowColor up to LowThreshold, Color up to
+		/// HighThreshold, and HighColor up to 100. bhofh updates them by index, so this order must
+		/// not change.
+		/// </summary>
+		internal ValueRangePalette bhofe()
+		{
+			ValueRangePalette valueRangePalette = new ValueRangePalette(ohhwz);
+			ChartRoutines.DisposeAllAndClear(valueRangePalette.Steps);
+			valueRangePalette.Steps.Add(new PaletteStep(valueRangePalette, LowColor, LowThreshold));
+			valueRangePalette.Steps.Add(new PaletteStep(valueRangePalette, Color, HighThreshold));
+			valueRangePalette.Steps.Add(new PaletteStep(valueRangePalette, HighColor, 100.0));
+			valueRangePalette.MinValue = 0.0;
+			valueRangePalette.Type = PaletteType.Uniform;
+			return valueRangePalette;
+		}
+		
+		internal double[] bhoff(double[] openValues, double[] closeValues)
+		{
+			// Without a source indicator or a source field, closing prices are used against the
+			// opening prices.
+			double[] sourceValues = closeValues;
+			int dataLength = sourceValues.Length;
+			_offset = 0;
+			if (_sourceIndicator != null)
+			{
+				double[][] indicatorValues = _sourceIndicator.GetIndicatorValues();
+				// A source index outside the source indicator's value arrays falls back to its
+				// first array.
+				if (_sourceIndex < 0 || _sourceIndex + 1 > indicatorValues.Length)
+				{
+					_sourceIndex = 0;
+				}
+				sourceValues = indicatorValues[_sourceIndex];
+				// Takes over the source indicator's offset, so a chained result lines up with the
+				// bars it came from.
+				_offset = _sourceIndicator._offset;
+			}
+			else
+			{
+				if (_sourceField.HasValue)
+				{
+					OhlcData[] currentData = _owner.GetCurrentData();
+					OhlcField? sourceField = _sourceField;
+					if (sourceField.HasValue)
+					{
+						switch (sourceField.GetValueOrDefault())
+						{
+						case OhlcField.Open:
+							sourceValues = OhlcDataRoutines.GetOpenValuesFromOhlcData(currentData);
+							break;
+						case OhlcField.High:
+							sourceValues = OhlcDataRoutines.GetHighValuesFromOhlcData(currentData);
+							break;
+						case OhlcField.Low:
+							sourceValues = OhlcDataRoutines.GetLowValuesFromOhlcData(currentData);
+							break;
+						case OhlcField.Close:
+							sourceValues = OhlcDataRoutines.GetCloseValuesFromOhlcData(currentData);
+							break;
+						case OhlcField.Volume:
+							sourceValues = OhlcDataRoutines.GetVolumeValuesFromOhlcData(currentData);
+							break;
+						case OhlcField.OpenInterest:
+							sourceValues = OhlcDataRoutines.GetOpenInterestValuesFromOhlcData(currentData);
+							break;
+						}
+					}
+				}
+			}
+			// The result may be null or shorter than the input; the shortfall becomes the leading
+			// bar count.
+			double[] result = TechnicalAnalysisRoutines.CalculateIntradayMomentumIndex(openValues, sourceValues, PeriodCount);
+			if (result != null)
+			{
+				// Counts the leading bars that get no value, measured against the close series
+				// length. For example, 100 closes and 87 results give 13.
+				ohhra = dataLength - result.Length;
+			}
+			else
+			{
+				ohhra = 0;
+			}
+			return result;
+		}
+		
+		internal override int yxhal(SeriesBaseXY series = null)
+		{
+			return ohhra;
+		}
+		
+		public override double[][] GetIndicatorValues()
+		{
+			return new double[][]
+			{
+				ohhwz.GetYValues()
+			};
+		}
+		
+		internal Color bhofg(double value)
+		{
+			Color result;
+			ohhwz.ValueRangePalette.GetColorByValue(value, out result);
+			return result;
+		}
+		
+		internal void bhofh()
+		{
+			// Relies on the three steps that bhofe created, in that order.
+			ohhwz.ValueRangePalette.Steps[0].Color = LowColor;
+			ohhwz.ValueRangePalette.Steps[0].MaxValue = LowThreshold;
+			ohhwz.ValueRangePalette.Steps[1].Color = Color;
+			ohhwz.ValueRangePalette.Steps[2].Color = HighColor;
+			ohhwz.ValueRangePalette.Steps[1].MaxValue = HighThreshold;
+			// The old ticks are disposed and rebuilt. The two middle ticks follow the current
+			// thresholds and their colors.
+			ChartRoutines.DisposeAllAndClear(ohiev.CustomTicks);
+			ohiev.CustomTicks.Add(new CustomAxisTick(ohiev, 0.0, xwjxh.xbuyj(12477), 8, true, ohiev.MajorDivTickStyle.Color, CustomTickStyle.TickAndGrid));
+			ohiev.CustomTicks.Add(new CustomAxisTick(ohiev, LowThreshold, LowThreshold.ToString(xwjxh.xbuyj(12477)), 8, true, LowColor, CustomTickStyle.TickAndGrid));
+			ohiev.CustomTicks.Add(new CustomAxisTick(ohiev, HighThreshold, HighThreshold.ToString(xwjxh.xbuyj(12477)), 8, true, HighColor, CustomTickStyle.TickAndGrid));
+			ohiev.CustomTicks.Add(new CustomAxisTick(ohiev, 100.0, xwjxh.xbuyj(12483), 8, true, ohiev.MajorDivTickStyle.Color, CustomTickStyle.TickAndGrid));
+			ohiev.InvalidateCustomTicks();
+		}
+		
+		internal void bhofi(double[] xValues, double[] yValues)
+		{
+			ohhwz.Clear();
+			if (xValues != null && yValues != null)
+			{
+				double[] array = new double[yValues.Length];
+				for (int i = 0; i < yValues.Length; i++)
+				{
+					// Shifts each point right by the leading bars without a value and by the
+					// source offset. For example, x 0 with 13 missing bars and an offset of 5 is
+					// drawn at 18.
+					array[i] = xValues[i] + (double)ohhra + (double)_offset;
+				}
+				ohhwz.AddPoints(array, yValues, false);
+				// The label shows the newest value, which is the last element.
+				ohhqz.otero(yValues[yValues.Length - 1]);
+			}
+			else
+			{
+				// With no data, the label is given double.MaxValue instead of a real reading.
+				ohhqz.otero(double.MaxValue);
+			}
+			// Every indicator is told this one changed, since another indicator may use this one
+			// as its source.
+			foreach (Indicator current in _owner.Indicators)
+			{
+				current.qcipm(this);
+			}
+			// Resets the axis to 0–100 after the points change, so the scale stays fixed whatever
+			// the data holds.
+			ohiev.SetRange(0.0, 100.0);
+		}
+		
+		internal override void yxham(ValueLabelType labelType)
+		{
+			ohhqz.otern(labelType);
+		}
+		
+[System.ComponentModel.Description("The number of time periods used in IMI calculations, set to 14 periods by default.")]
+[System.ComponentModel.DefaultValue(14)]
+		public int PeriodCount
+		{
+			get
+			{
+				return ohhrp;
+			}
+			set
+			{
+				// A period count below 1 is raised to 1.
+				if (value < 1)
+				{
+					value = 1;
+				}
+				ohhrp = value;
+				if (ohhwz != null)
+				{
+					// Data is recalculated only after the series exists, that is, once the
+					// indicator is attached to a chart.
+					Update(IndicatorUpdateFlags.Data);
+				}
+			}
+		}
+		
+[System.ComponentModel.Description("High threshold level, 70 percent by default")]
+[System.ComponentModel.DefaultValue(70d)]
+		public double HighThreshold
+		{
+			get
+			{
+				return ohhxe;
+			}
+			set
+			{
+				// Clamped to 0–100. Nothing keeps it above LowThreshold.
+				if (value < 0.0)
+				{
+					value = 0.0;
+				}
+				if (value > 100.0)
+				{
+					value = 100.0;
+				}
+				ohhxe = value;
+				if (ohhwz != null)
+				{
+					qcipl(new Action(OnHighThresholdChanged));
+				}
+			}
+		}
+		
+[System.ComponentModel.Description("Low threshold level, 30 percent by default")]
+[System.ComponentModel.DefaultValue(30d)]
+		public double LowThreshold
+		{
+			get
+			{
+				return ohhxf;
+			}
+			set
+			{
+				// Clamped to 0–100. Nothing keeps it below HighThreshold.
+				if (value < 0.0)
+				{
+					value = 0.0;
+				}
+				if (value > 100.0)
+				{
+					value = 100.0;
+				}
+				ohhxf = value;
+				if (ohhwz != null)
+				{
+					qcipl(new Action(OnLowThresholdChanged));
+				}
+			}
+		}
+		
+[System.ComponentModel.Description("Gets or sets the width of the IMI lines.")]
+[System.ComponentModel.DefaultValue(typeof(double), "2")]
+		public double LineWidth
+		{
+			get
+			{
+				return ohhrd;
+			}
+			set
+			{
+				double val = value;
+				this.ohhrd = val;
+				if (ohhwz != null)
+				{
+					// The value is captured now, so the queued action applies the width that was
+					// set.
+					this.qcipl(new Action(()=>
+					{
+						ChartRoutines.UpdateLineAndPointStyle(this.ohhwz, val, this.Color);
+						this.Update(IndicatorUpdateFlags.Appearance);
+					}));
+				}
+			}
+		}
+		
+[System.ComponentModel.Description("Indicator color between the threshold levels")]
+		public Color Color
+		{
+			get
+			{
+				return ohhxg;
+			}
+			set
+			{
+				Color val = value;
+				this.ohhxg = val;
+				if (ohhwz != null)
+				{
+					// Changing the middle color also affects the palette step, the axis ticks and
+					// the label, so all of them are refreshed.
+					this.qcipl(new Action(()=>
+					{
+						ChartRoutines.UpdateLineAndPointStyle(this.ohhwz, this.LineWidth, val);
+						this.bhofh();
+						this.ohhqz.oterp(val);
+						this.Update(IndicatorUpdateFlags.Appearance);
+					}));
+				}
+			}
+		}
+		
+[System.ComponentModel.Description("Get or set the color of the indicator above HighThreshold level.")]
+		public Color HighColor
+		{
+			get
+			{
+				return ohhxh;
+			}
+			set
+			{
+				ohhxh = value;
+				if (ohhwz != null)
+				{
+					qcipl(new Action(OnHighColorChanged));
+				}
+			}
+		}
+		
+[System.ComponentModel.Description("Get or set the color of the indicator below LowThreshold level.")]
+		public Color LowColor
+		{
+			get
+			{
+				return ohhxi;
+			}
+			set
+			{
+				ohhxi = value;
+				if (ohhwz != null)
+				{
+					qcipl(new Action(OnLowColorChanged));
+				}
+			}
+		}
+		
+[System.ComponentModel.Description("Indicator is clipped outside the segment it belongs to.")]
+[System.ComponentModel.DefaultValue(true)]
+		public bool LimitYToStackSegment
+		{
+			get
+			{
+				return ohhre;
+			}
+			set
+			{
+				bool val = value;
+				this.ohhre = val;
+				if (ohhwz != null)
+				{
+					this.qcipl(new Action(()=>
+					{
+						this.ohhwz.LimitYToStackSegment = val;
+						this._topLine.LimitYToStackSegment = val;
+						this._bottomLine.LimitYToStackSegment = val;
+						this.ohhqz.oterq(val);
+						this.Update(IndicatorUpdateFlags.Appearance);
+					}));
+				}
+			}
+		}
+		
+		private void OnHighThresholdChanged()
+		{
+			bhofh();
+			Update(IndicatorUpdateFlags.Appearance);
+		}
+		
+		private void OnLowThresholdChanged()
+		{
+			bhofh();
+			Update(IndicatorUpdateFlags.Appearance);
+		}
+		
+		private void OnHighColorChanged()
+		{
+			bhofh();
+			Update(IndicatorUpdateFlags.Appearance);
+		}
+		
+		private void OnLowColorChanged()
+		{
+			bhofh();
+			Update(IndicatorUpdateFlags.Appearance);
+		}
+	}
+}

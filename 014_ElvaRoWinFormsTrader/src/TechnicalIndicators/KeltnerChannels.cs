@@ -1,0 +1,632 @@
+using System;
+using System.Windows.Forms;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using ElvaRo.WinForms.Charting;
+using ElvaRo.WinForms.Charting.SeriesXY;
+using ElvaRo.WinForms.Charting.Axes;
+
+using ElvaRo.WinForms.Trader.Routines;
+
+namespace ElvaRo.WinForms.Trader.TechnicalIndicators
+{
+    /// <summary>
+    /// Keltner Channels are a volatility-based chart indicator composed of three lines: An exponential moving average in the middle, and two outer bands used as the channel.
+    /// The outer ranges can be a multiple of the average true range (ATR), or volatility.
+    /// If prices move above or below the channel, it indicates a possible reversal. The breakouts can  signal the beginning of a new trend.
+    /// </summary>
+    public class KeltnerChannels : Indicator
+    {
+        internal HighLowSeries ohhsr;
+        internal PointLineSeries ohhup;
+        internal xwjxb ohhsv;
+        internal xwjxb ohhuq;
+        internal xwjxb ohhsw;
+
+        const double DefaultMultiplier = 2;
+        const double DefaultLineWidth = 1.5;
+
+        internal int ohhra = 0;
+
+        protected AxisX _xAxis = null;
+        protected AxisY _yAxis = null;
+
+
+
+        /// <summary>
+        /// The number of time periods used to calculate the Exponential Moving Average (EMA), set to 20 periods by default.
+        /// </summary>
+        [Description("The number of time periods used to calculate the Exponential Moving Average (EMA), set to 20 periods by default.")]
+        [DefaultValue(typeof(int), "20")]
+        public int PeriodCountEMA
+        {
+            get
+            {
+                return ohhxk;
+            }
+            set
+            {
+                // Periods below 1 are clamped to 1 rather than rejected.
+                if (value < 1)
+                {
+                    value = 1;
+                }
+                ohhxk = value;
+                // Setters only store the value until the series exist. A recalculation is
+                // triggered only once they do.
+                if (ohhsr != null && ohhup != null)
+                {
+                    Update(IndicatorUpdateFlags.Data);
+                }
+            }
+        }
+
+        internal int ohhxk = 20;
+
+
+        /// <summary>
+        /// The number of time periods used to calculate the Average True Range (ATR), set to 10 periods by default.
+        /// </summary>
+        [Description("The number of time periods used to calculate the Average True Range (ATR), set to 10 periods by default.")]
+        [DefaultValue(typeof(int), "10")]
+        public int PeriodCountATR
+        {
+            get
+            {
+                return ohhxl;
+            }
+            set
+            {
+                if (value < 1)
+                {
+                    value = 1;
+                }
+                ohhxl = value;
+                if (ohhsr != null && ohhup != null)
+                {
+                    Update(IndicatorUpdateFlags.Data);
+                }
+            }
+        }
+
+        internal int ohhxl = 10;
+
+
+        /// <summary>
+        /// Multiplier for the Average True Range (ATR).
+        /// </summary>
+        [Description("Multiplier for the Average True Range (ATR).")]
+        [DefaultValue(DefaultMultiplier)]
+        public double Multiplier
+        {
+            get
+            {
+                return ohhxm;
+            }
+            set
+            {
+                // The multiplier is not range-checked. Zero collapses the bands onto the middle
+                // line, and a negative value swaps the upper and lower bands.
+                ohhxm = value;
+                if (ohhsr != null && ohhup != null)
+                {
+                    Update(IndicatorUpdateFlags.Data);
+                }
+            }
+        }
+
+        internal double ohhxm = DefaultMultiplier;
+
+
+        /// <summary>
+        /// Gets or sets whether the channel area is colored.
+        /// </summary>
+        [Description("Gets or sets whether the channel area is colored.")]
+        [DefaultValue(false)]
+        public bool FillEnabled
+        {
+            get
+            {
+                return ohhur;
+            }
+            set
+            {
+                ohhur = value;
+
+                if (ohhsr != null)
+                {
+                    // Appearance changes are passed through qcipl rather than applied directly.
+                    qcipl(() =>
+                    {
+                        if (value == false)
+                        {
+                            ohhsr.Fill.Style = RectFillStyle.None;
+                            ohhsr.ReverseFill.Style = RectFillStyle.None;
+                        }
+                        else
+                        {
+                            ohhsr.Fill.Style = RectFillStyle.ColorOnly;
+                            ohhsr.ReverseFill.Style = RectFillStyle.ColorOnly;
+                        }
+                        Update(IndicatorUpdateFlags.Appearance);
+                    });
+
+                }
+            }
+        }
+
+        internal bool ohhur;
+
+
+        /// <summary>
+        /// The color of the channel area. Has effect only if FillEnabled is set true.
+        /// </summary>
+        [Description("The color of the channel area. Has effect only if FillEnabled is set true.")]
+        public Color FillColor
+        {
+            get
+            {
+                return ohhsy;
+            }
+            set
+            {
+                ohhsy = value;
+
+                if (ohhsr != null)
+                {
+                    qcipl(() =>
+                    {
+                        ohhsr.Fill.Color = value;
+                        ohhsr.ReverseFill.Color = value;
+                        Update(IndicatorUpdateFlags.Appearance);
+                    });
+                }
+            }
+        }
+
+        internal Color ohhsy = Definitions.AppearanceSettings.BollingerBandFillColor;
+
+
+        /// <summary>
+        /// Gets or sets the color for all the indicator lines.
+        /// </summary>
+        [Description("Gets or sets the color for all the indicator lines.")]
+        public Color LineColor
+        {
+            get
+            {
+                return ohhrc;
+            }
+            set
+            {
+                ohhrc = value;
+
+                if (ohhup != null && ohhsr != null)
+                {
+                    qcipl(() =>
+                    {
+                        ohhsr.LineStyleHigh.Color = value;
+                        ohhsr.LineStyleLow.Color = value;
+                        // The middle line takes width and colour together, so the width is passed
+                        // back in unchanged here.
+                        ohhup.UpdateLineAndPointStyle(LineWidth, value);
+                        ohhsv.oterp(value);
+                        ohhuq.oterp(value);
+                        ohhsw.oterp(value);
+                        Update(IndicatorUpdateFlags.Appearance);
+                    });
+                }
+            }
+        }
+
+        internal System.Drawing.Color ohhrc = Definitions.AppearanceSettings.BollingerBandLineColor;
+
+
+        /// <summary>
+        /// Gets or sets the width of all the indicator lines.
+        /// </summary>
+        [Description("Gets or sets the width of all the indicator lines.")]
+        [DefaultValue(DefaultLineWidth)]
+        public double LineWidth
+        {
+            get
+            {
+                return ohhrd;
+            }
+            set
+            {
+                ohhrd = value;
+
+                if (ohhsr != null && ohhup != null)
+                {
+                    qcipl(() =>
+                    {
+                        ohhsr.LineStyleHigh.Width = value;
+                        ohhsr.LineStyleLow.Width = value;
+                        ohhup.UpdateLineAndPointStyle(value, LineColor);
+                        Update(IndicatorUpdateFlags.Appearance);
+                    });
+                }
+            }
+        }
+
+        internal double ohhrd = DefaultLineWidth;
+
+
+        /// <summary>
+        /// Allow Data Cursor to track this indicator.
+        /// </summary>
+        [Description("Allow Data Cursor to track this indicator.")]
+        [DefaultValue(true)]
+        public bool TrackIndicator
+        {
+            get
+            {
+                return ohhui;
+            }
+            set
+            {
+                ohhui = value;
+
+                if (ohhsr != null && ohhup != null)
+                {
+                    qcipl(() =>
+                    {
+                        ohhup.CursorTrackEnabled = value;
+                        Update(IndicatorUpdateFlags.Appearance);
+                    });
+                }
+            }
+        }
+
+        internal bool ohhui = true;
+
+
+        /// <summary>
+        /// Keltner Channels are clipped outside the main segment, and not shown on segment indicators.
+        /// </summary>
+        [Description("Keltner Channels are clipped outside the main segment, and not shown on segment indicators.")]
+        [DefaultValue(true)]
+        public bool LimitYToStackSegment
+        {
+            get
+            {
+                return ohhre;
+            }
+            set
+            {
+                ohhre = value;
+
+                if (ohhsr != null && ohhup != null)
+                {
+                    qcipl(() =>
+                    {
+                        // The stack-segment limit is applied to both series and all three labels
+                        // so they clip consistently.
+                        ohhsr.LimitYToStackSegment = value;
+                        ohhup.LimitYToStackSegment = value;
+                        ohhsv.oterq(value);
+                        ohhuq.oterq(value);
+                        ohhsw.oterq(value);
+                        Update(IndicatorUpdateFlags.Appearance);
+                    });
+                }
+            }
+        }
+
+        internal bool ohhre;
+
+
+
+        /// <summary>
+        /// A constructor
+        /// </summary>
+        public KeltnerChannels()
+            : base(null, null)
+        {
+            // These assignments run before the series exist, so only the stored fields change
+            // here. CreateSeries later applies them.
+            this.LineColor = Definitions.AppearanceSettings.BollingerBandLineColor;
+            this.FillColor = Definitions.AppearanceSettings.BollingerBandFillColor;
+
+            this.Title = "Keltner Channels";
+        }
+
+
+        /// <summary>
+        /// Resolves the axes before CreateSeries, because the series constructors take them.
+        /// </summary>
+        internal override void yxhai(TradingChart chart)
+        {
+            base.yxhai(chart);
+
+            _xAxis = _owner.edvvj;
+            _yAxis = _owner.cjunq(this);
+
+            CreateSeries();
+        }
+
+        /// <summary>
+        /// Builds the series and labels in a fixed order. ohhsr is the band area with its upper and
+        /// lower lines. ohhup is the middle line. ohhsv, ohhuq and ohhsw carry the upper, middle
+        /// and lower value labels, matching the values they receive in tjsnv. Property setters skip
+        /// their series updates while ohhsr or ohhup is null, so every current property value is
+        /// copied in here.
+        /// </summary>
+        private void CreateSeries()
+        {
+            this.ohhsr = new HighLowSeries(_view, _xAxis, _yAxis);
+            this.ohhsr.Tag = this;
+            // Only the band series takes mouse input, so right-click removal works on the channel
+            // and not on the middle line.
+            this.ohhsr.AllowUserInteraction = true;
+            this.ohhsr.MouseDown += OnSeriesMouseDown;
+            this.ohhsr.Highlight = Highlight.None;
+            // Cursor tracking is turned on only for the middle line, through TrackIndicator.
+            this.ohhsr.CursorTrackEnabled = false;
+            this.ohhsr.Fill.Color = this.FillColor;
+            // Both Fill and ReverseFill are set, so the area is coloured even where the high and
+            // low values cross.
+            this.ohhsr.Fill.GradientFill = Charting.GradientFill.Solid;
+            this.ohhsr.Fill.Style = (this.FillEnabled) ? RectFillStyle.ColorOnly : RectFillStyle.None;
+            this.ohhsr.ReverseFill.Color = this.FillColor;
+            this.ohhsr.ReverseFill.GradientFill = Charting.GradientFill.Solid;
+            this.ohhsr.ReverseFill.Style = (this.FillEnabled) ? RectFillStyle.ColorOnly : RectFillStyle.None;
+            this.ohhsr.LineStyleHigh.Color = this.LineColor;
+            this.ohhsr.LineStyleHigh.Width = this.LineWidth;
+            this.ohhsr.LineStyleLow.Color = this.LineColor;
+            this.ohhsr.LineStyleLow.Width = this.LineWidth;
+            _view.HighLowSeries.Add(this.ohhsr);
+
+            this.ohhup = new PointLineSeries(_view, _xAxis, _yAxis);
+            this.ohhup.Tag = this;
+            this.ohhup.AllowUserInteraction = false;
+            this.ohhup.CursorTrackEnabled = TrackIndicator;
+            _view.PointLineSeries.Add(this.ohhup);
+            ohhup.UpdateLineAndPointStyle(this.LineWidth, this.LineColor);
+
+            this.ohhsr.LimitYToStackSegment = this.ohhup.LimitYToStackSegment = this.LimitYToStackSegment;
+
+            ohhsv = new xwjxb(_owner, _xAxis, _yAxis);
+            ohhsv.oterp(LineColor);
+            ohhsv.oterq(LimitYToStackSegment);
+            _owner.edvwn.Add(ohhsv);
+
+            ohhuq = new xwjxb(_owner, _xAxis, _yAxis);
+            ohhuq.oterp(LineColor);
+            ohhuq.oterq(LimitYToStackSegment);
+            _owner.edvwn.Add(ohhuq);
+
+            ohhsw = new xwjxb(_owner, _xAxis, _yAxis);
+            ohhsw.oterp(LineColor);
+            ohhsw.oterq(LimitYToStackSegment);
+            _owner.edvwn.Add(ohhsw);
+
+            // Marks construction as complete for the base class.
+            this._objectsConstructed = true;
+        }
+
+
+        /// <summary>
+        /// A right-click asks for confirmation and then removes the indicator from the chart.
+        /// </summary>
+        private void OnSeriesMouseDown(object sender, MouseEventArgs e)
+        {
+            if (e.Button == MouseButtons.Right)
+            {
+                if (MessageBox.Show(xwjxh.xbuyj(12363) + Title + xwjxh.xbuyj(13248), Title, MessageBoxButtons.YesNo) == DialogResult.Yes)
+                {
+                    yxhaj();
+                }
+            }
+        }
+
+
+
+        internal override int yxhan()
+        {
+            return _view.YAxes.FindIndex(IsOwnYAxis);
+        }
+
+        private bool IsOwnYAxis(AxisY axis)
+        {
+            return axis == _yAxis;
+        }
+
+        internal override String yxhak(SeriesBaseXY series)
+        {
+            return xwjxh.xbuyj(13260);
+        }
+
+        internal override int yxhal(SeriesBaseXY series = null)
+        {
+            return ohhra;
+        }
+
+        /// <summary>
+        /// Returns three arrays in a fixed order: middle, upper, lower. Indicators that take this
+        /// one as a source select among them by index, so the order must not change.
+        /// </summary>
+        public override double[][] GetIndicatorValues()
+        {
+            double[] yhighs = new double[ohhsr.PointCount];
+            double[] ylows = new double[ohhsr.PointCount];
+            for (var i = 0; i < ohhsr.PointCount; i++)
+            {
+                yhighs[i] = ohhsr.Points[i].YHigh;
+                ylows[i] = ohhsr.Points[i].YLow;
+            }
+
+            return new double[][] { ohhup.GetYValues(), yhighs, ylows };
+        }
+
+        /// <summary>
+        /// Removes both series from the view and disposes them before the base removal runs.
+        /// Callers must not touch ohhsr or ohhup afterwards.
+        /// </summary>
+        internal override void yxhaj()
+        {
+            _view.HighLowSeries.Remove(this.ohhsr);
+            this.ohhsr.Dispose();
+
+            _view.PointLineSeries.Remove(ohhup);
+            ohhup.Dispose();
+
+            ohhsv.oterl();
+            ohhuq.oterl();
+            ohhsw.oterl();
+
+            base.yxhaj();
+        }
+
+        /// <summary>
+        /// Computes the middle, upper and lower bands. The high and low arrays always come from the
+        /// caller, but the centre values may be replaced by a source indicator's output or an OHLC
+        /// field. The warm-up count stored in ohhra is measured against closeValues.Length, taken
+        /// before that replacement.
+        /// </summary>
+        internal void tjsnu(double[] closeValues, double[] highValues, double[] lowValues, out double[] middleBand, out double[] upperBand, out double[] lowerBand)
+        {
+            var values = closeValues;
+
+            var count = values.Length;
+
+            // Axis assignments and _offset are reset to the main segment first, so an indicator
+            // that was switched away from a segment source does not keep the old axis index.
+            this.ohhup.AssignYAxisIndex = 0;
+            this.ohhsr.AssignYAxisIndex = 0;
+
+            ohhuq.oterm(0);
+            ohhsv.oterm(0);
+            ohhsw.oterm(0);
+
+            _offset = 0;
+
+            if (_sourceIndicator != null)
+            {
+                var indValues = _sourceIndicator.GetIndicatorValues();
+                // An out-of-range _sourceIndex is reset to 0 rather than throwing, so the first
+                // output array of the source is used.
+                if (_sourceIndex < 0 || _sourceIndex + 1 > indValues.Length)
+                {
+                    _sourceIndex = 0;
+                }
+                values = indValues[_sourceIndex];
+
+
+                // When the source lives in its own segment, all series and labels move to that
+                // segment's Y axis so the bands share its scale.
+                if (_sourceIndicator is SegmentIndicator)
+                {
+                    this.ohhup.AssignYAxisIndex = _sourceIndicator.yxhan();
+                    this.ohhsr.AssignYAxisIndex = _sourceIndicator.yxhan();
+
+                    ohhuq.oterm(_sourceIndicator.yxhan());
+                    ohhsv.oterm(_sourceIndicator.yxhan());
+                    ohhsw.oterm(_sourceIndicator.yxhan());
+                }
+
+                // The source's own offset is inherited so that these bands line up in X with the
+                // source's shifted points.
+                _offset = _sourceIndicator._offset;
+            }
+            else if (_sourceField != null)
+            {
+                var ohlcData = _owner.GetCurrentData();
+                switch (_sourceField)
+                {
+                    case OhlcField.Open:
+                        values = ohlcData.GetOpenValuesFromOhlcData();
+                        break;
+                    case OhlcField.High:
+                        values = ohlcData.GetHighValuesFromOhlcData();
+                        break;
+                    case OhlcField.Low:
+                        values = ohlcData.GetLowValuesFromOhlcData();
+                        break;
+                    case OhlcField.Close:
+                        values = ohlcData.GetCloseValuesFromOhlcData();
+                        break;
+                    case OhlcField.Volume:
+                        values = ohlcData.GetVolumeValuesFromOhlcData();
+                        break;
+                    case OhlcField.OpenInterest:
+                        values = ohlcData.GetOpenInterestValuesFromOhlcData();
+                        break;
+                    // An unlisted field leaves values as closeValues.
+                    default:
+                        break;
+                }
+            }
+
+            TechnicalAnalysisRoutines.CalculateKeltnerChannels(values, highValues, lowValues, PeriodCountEMA, PeriodCountATR, Multiplier, out middleBand, out upperBand, out lowerBand);
+
+            // If the routine returns no middle band, the shift is 0.
+            if (middleBand != null)
+                ohhra = count - middleBand.Length;
+            else
+                ohhra = 0;
+        }
+
+        /// <summary>
+        /// Writes the computed bands into the series. The three arrays are indexed together with
+        /// the same index, so upper and lower must be at least as long as middle. Each X is shifted
+        /// right by ohhra, the warm-up count, plus _offset. For example, 100 source points with 80
+        /// middle values gives ohhra 20, so the first band point is drawn at xValues[0] + 20.
+        /// </summary>
+        internal void tjsnv(double[] xValues, double[] middleValues, double[] upperValues, double[] lowerValues)
+        {
+            this.ohhsr.Clear();
+            this.ohhup.Clear();
+
+            if (xValues != null && middleValues != null && upperValues != null && lowerValues != null)
+            {
+                double[] shiftedX = new double[middleValues.Length];
+                for (int i = 0; i < middleValues.Length; i++)
+                {
+                    shiftedX[i] = xValues[i] + ohhra + _offset;
+                }
+
+                this.ohhup.AddPoints(shiftedX, middleValues, false);
+                var points = new HighLowSeriesPoint[upperValues.Length];
+                for (int i = 0; i < upperValues.Length; i++)
+                {
+                    points[i].X = shiftedX[i];
+                    points[i].YHigh = upperValues[i];
+                    points[i].YLow = lowerValues[i];
+                }
+                this.ohhsr.Points = points;
+
+                // Each value label shows the last element of its band, so the arrays must be
+                // non-empty here or indexing at Length - 1 fails.
+                ohhsv.otero(upperValues[upperValues.Length - 1]);
+                ohhuq.otero(middleValues[middleValues.Length - 1]);
+                ohhsw.otero(lowerValues[lowerValues.Length - 1]);
+            }
+            else
+            {
+                // When any input array is null, Double.MaxValue is passed to the labels in place
+                // of a value, and the series stay cleared.
+                ohhsv.otero(Double.MaxValue);
+                ohhuq.otero(Double.MaxValue);
+                ohhsw.otero(Double.MaxValue);
+            }
+
+            // Other indicators are notified after this one is redrawn, so any indicator that uses
+            // this one as its source can recompute from the new values.
+            foreach (var indicator in _owner.Indicators)
+            {
+                indicator.qcipm(this);
+            }
+        }
+
+        internal override void yxham(ValueLabelType labelType)
+        {
+            ohhsv.otern(labelType);
+            ohhuq.otern(labelType);
+            ohhsw.otern(labelType);
+        }
+
+    }
+}

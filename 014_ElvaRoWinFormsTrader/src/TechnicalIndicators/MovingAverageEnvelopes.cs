@@ -1,0 +1,593 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Windows.Forms;
+using System.Drawing;
+
+using ElvaRo.WinForms.Charting;
+using ElvaRo.WinForms.Charting.Axes;
+using ElvaRo.WinForms.Charting.Geometry;
+using ElvaRo.WinForms.Charting.ImageOutput;
+using ElvaRo.WinForms.Charting.SeriesXY;
+using ElvaRo.WinForms.Charting.Titles;
+
+using ElvaRo.WinForms.Trader.Routines;
+using ElvaRo.WinForms.Trader.Definitions;
+
+namespace ElvaRo.WinForms.Trader.TechnicalIndicators
+{
+    /// <summary>
+    /// Base class for Moving Average Envelopes technical indicators derived from an Indicator class.
+    /// </summary>
+    public class MovingAverageEnvelopes : Indicator
+    {
+        #region member declarations
+        internal HighLowSeries _bandSeries; // area between the bands
+        internal PointLineSeries _averageSeries;
+        internal Crosshair _upperCrosshair;
+        internal Crosshair _averageCrosshair;
+        internal Crosshair _lowerCrosshair;
+        internal int _phaseShift; // phase shift
+        protected AxisX _xAxis;
+        protected AxisY _yAxis;
+        #endregion
+
+        #region defaults
+        internal MovingAverageType _movingAverageType = MovingAverageType.SimpleMovingAverage;
+        internal int _periodCount = 10;
+        internal double _percentage = 5;
+        internal Color _fillColor = AppearanceSettings.BollingerBandFillColor;
+        internal Color _lineColor = AppearanceSettings.BollingerBandLineColor;
+        internal double _lineWidth = 1.5;
+        internal bool _fillEnabled = false;
+        internal bool _trackIndicator = true;
+        internal bool _limitYToStackSegment = true;
+        private const MovingAverageType DEFAULT_MOVINGAVERAGETYPE = MovingAverageType.SimpleMovingAverage;
+        private const double DEFAULT_BANDDIVERGENCE = 5;
+        private const double DEFAULT_LINEWIDTH = 1.5;
+        #endregion
+        #region constructor
+        /// <summary>
+        /// Initializes a new instance of the MovingAverageEnvelopes class with its default settings.
+        /// </summary>
+        public MovingAverageEnvelopes() :
+            base(null, null) 
+        {
+            //The static fields AppearanceSettings.BollingerBandLineColor and Definitions.AppearanceSettings.BollingerBandFillColor are not applied to default values; 
+    //same values is used because the same color can be used for multiple properties
+            LineColor = AppearanceSettings.BollingerBandLineColor;
+            FillColor = AppearanceSettings.BollingerBandFillColor;
+            Title = "Moving Average Envelope";
+        }
+        #endregion
+        #region methods
+        /// <summary>
+        /// Initializes indicator to its default values
+        /// </summary>
+        /// <param name="owner">TradingChart object that owns this indicator.</param>
+        internal override void InitializeIndicator(TradingChart owner)
+        {
+            base.InitializeIndicator(owner);
+            _xAxis = _owner.MainXAxis;
+            _yAxis = _owner.GetIndicatorYAxis(this);
+
+            CreateSeries();
+        }
+
+        private void CreateSeries()
+        {
+            _bandSeries = new HighLowSeries(_view, _xAxis, _yAxis);
+            _bandSeries.Tag = this;
+            _bandSeries.AllowUserInteraction = true;
+            _bandSeries.Highlight = Highlight.None;
+            _bandSeries.CursorTrackEnabled = false;
+
+            _bandSeries.Fill.Color = FillColor;
+            _bandSeries.Fill.GradientFill = GradientFill.Solid;
+            _bandSeries.Fill.Style = FillEnabled ? RectFillStyle.ColorOnly : RectFillStyle.None;
+            _bandSeries.ReverseFill.Color = FillColor;
+            _bandSeries.ReverseFill.GradientFill = GradientFill.Solid;
+            _bandSeries.ReverseFill.Style = FillEnabled ? RectFillStyle.ColorOnly : RectFillStyle.None;
+
+            _bandSeries.LineStyleHigh.Color = LineColor;
+            _bandSeries.LineStyleHigh.Width = LineWidth;
+            _bandSeries.LineStyleLow.Color = LineColor;
+            _bandSeries.LineStyleLow.Width = LineWidth;
+
+            _bandSeries.MouseDown += new MouseEventHandler(BandSeries_MouseDown);
+
+            _view.HighLowSeries.Add(_bandSeries);
+
+            _averageSeries = new PointLineSeries(_view, _xAxis, _yAxis);
+            _averageSeries.Tag = this;
+            _averageSeries.AllowUserInteraction = false;
+            _averageSeries.CursorTrackEnabled = TrackIndicator;
+            _view.PointLineSeries.Add(_averageSeries);
+
+            ChartRoutines.UpdateLineAndPointStyle(_averageSeries, LineWidth, LineColor);
+
+            // Band and average series share one clipping setting so the lines and the filled area
+            // between them are always cut at the same segment edge.
+            _bandSeries.LimitYToStackSegment = _averageSeries.LimitYToStackSegment = LimitYToStackSegment;
+
+            _upperCrosshair = new Crosshair(_owner, _xAxis, _yAxis);
+            _upperCrosshair.SetLineColor(LineColor);
+            _upperCrosshair.SetLimitYToStackSegmentTo(this.LimitYToStackSegment);
+            _owner._crosshairs.Add(_upperCrosshair);
+
+            _averageCrosshair = new Crosshair(_owner, _xAxis, _yAxis);
+            _averageCrosshair.SetLineColor(LineColor);
+            _averageCrosshair.SetLimitYToStackSegmentTo(this.LimitYToStackSegment);
+            _owner._crosshairs.Add(_averageCrosshair);
+
+            _lowerCrosshair = new Crosshair(_owner, _xAxis, _yAxis);
+            _lowerCrosshair.SetLineColor(LineColor);
+            _lowerCrosshair.SetLimitYToStackSegmentTo(this.LimitYToStackSegment);
+			_owner._crosshairs.Add(_lowerCrosshair);
+
+            _objectsConstructed = true;
+        }
+
+        private void BandSeries_MouseDown(object sender, MouseEventArgs e)
+        {
+            // A right click asks for confirmation before removing the indicator; any other button
+            // does nothing.
+            if (e.Button == MouseButtons.Right && MessageBox.Show("Are you sure you want to remove \"" + Title + "\" indicator from the chart?", Title, MessageBoxButtons.YesNo) == DialogResult.Yes)
+            {
+                RemoveFromChart();
+            }
+        }
+
+        /// <summary>
+        /// Returns the vertical axis to where the indicator is assigned ( 0 for default axis )
+        /// </summary>
+        /// <returns></returns>
+        internal override int GetVerticalAxisIndex()
+        {
+            // This returns -1 if the indicator's Y axis is no longer in the view.
+            return _view.YAxes.FindIndex(IsIndicatorYAxis);
+        }
+
+        /// <summary>
+        /// Returns string value associated with the tick of the given series
+        /// </summary>
+        /// <param name="series">Series to use</param>
+        internal override string GetTickText(SeriesBaseXY series)
+        {
+            return this.MovingAverageType.ToString() + " ";
+        }
+
+        /// <summary>
+        /// Returns the origin of indicator series values in relation to the original series values of a TradingChart
+        /// </summary>
+        /// <returns></returns>
+        internal override int GetValueOrigin(SeriesBaseXY series = null)
+        {
+            return _phaseShift;
+        }
+
+        /// <summary>
+        /// Gets the Indicator values calculated based on data from the TradingChart.
+        /// </summary>
+        /// <returns>The indicator values in a two-dimensional array.</returns>
+        public override double[][] GetIndicatorValues()
+        {
+            // The upper and lower bands are read back from the band series points, so the returned
+            // arrays reflect what is currently drawn.
+            double[] upperMAs = new double[_bandSeries.PointCount];
+            double[] lowerMAs = new double[_bandSeries.PointCount];
+            for (int i = 0; i < _bandSeries.PointCount; i++)
+            {
+                upperMAs[i] = _bandSeries.Points[i].YHigh;
+                lowerMAs[i] = _bandSeries.Points[i].YLow;
+            }
+
+            // The order of the output arrays is average, upper, lower. A consumer's source index
+            // selects from this order.
+            return new double[][] { _averageSeries.GetYValues(), upperMAs, lowerMAs };
+        }
+
+        internal override void RemoveFromChart()
+        {
+            // Series are removed from the view before they are disposed, so the view never holds a
+            // disposed series.
+            _view.HighLowSeries.Remove(_bandSeries);
+            _bandSeries.Dispose();
+
+            _view.PointLineSeries.Remove(_averageSeries);
+            _averageSeries.Dispose();
+
+            _upperCrosshair.RemoveCrosshair();
+            _averageCrosshair.RemoveCrosshair();
+            _lowerCrosshair.RemoveCrosshair();
+
+            base.RemoveFromChart();
+        }
+
+        internal void CalculateValues(double[] values, out double[] averages, out double[] upperBand, out double[] lowerBand)
+        {
+            double[] ys = values;
+            int n = values.Length;
+            // Axis assignments and the offset are reset on each calculation, so a former
+            // segment-indicator source does not leave the series on its pane.
+            _averageSeries.AssignYAxisIndex = 0;
+            _bandSeries.AssignYAxisIndex = 0;
+            _averageCrosshair.AssignVerticalAxisOfView(0);
+            _upperCrosshair.AssignVerticalAxisOfView(0);
+            _lowerCrosshair.AssignVerticalAxisOfView(0);
+            _offset = 0;
+
+            if (_sourceIndicator != null)
+            {
+                double[][] sourceValues = _sourceIndicator.GetIndicatorValues();
+
+                // An out-of-range source index falls back to the first output array of the source
+                // indicator.
+                if (_sourceIndex < 0 || _sourceIndex + 1 > sourceValues.Length)
+                {
+                    _sourceIndex = 0;
+                }
+
+                ys = sourceValues[_sourceIndex];
+
+                // When the source is a segment indicator, the envelopes move to that indicator's
+                // vertical axis, along with all three crosshairs.
+                if (_sourceIndicator is SegmentIndicator)
+                {
+                    _averageSeries.AssignYAxisIndex = _sourceIndicator.GetVerticalAxisIndex();
+                    _bandSeries.AssignYAxisIndex = _sourceIndicator.GetVerticalAxisIndex();
+                    _averageCrosshair.AssignVerticalAxisOfView(_sourceIndicator.GetVerticalAxisIndex());
+                    _upperCrosshair.AssignVerticalAxisOfView(_sourceIndicator.GetVerticalAxisIndex());
+                    _lowerCrosshair.AssignVerticalAxisOfView(_sourceIndicator.GetVerticalAxisIndex());
+
+                }
+                // The source's own x offset is inherited, so the envelopes line up with the
+                // source's shifted values.
+                _offset = _sourceIndicator._offset;
+            }
+            else if (_sourceField != null)
+            {
+                OhlcData[] data = _owner.GetCurrentData();
+                // An OhlcField value that is not listed leaves ys as the passed-in values.
+                switch (_sourceField)
+                {
+                    case OhlcField.Open:
+                        ys = OhlcDataRoutines.GetOpenValuesFromOhlcData(data);
+                        break;
+                    case OhlcField.High:
+                        ys = OhlcDataRoutines.GetHighValuesFromOhlcData(data);
+                        break;
+                    case OhlcField.Low:
+                        ys = OhlcDataRoutines.GetLowValuesFromOhlcData(data);
+                        break;
+                    case OhlcField.Close:
+                        ys = OhlcDataRoutines.GetCloseValuesFromOhlcData(data);
+                        break;
+                    case OhlcField.Volume:
+                        ys = OhlcDataRoutines.GetVolumeValuesFromOhlcData(data);
+                        break;
+                    case OhlcField.OpenInterest:
+                        ys = OhlcDataRoutines.GetOpenInterestValuesFromOhlcData(data);
+                        break;
+                }
+            }
+            TechnicalAnalysisRoutines.CalculateMovingAverageEnvelopes(ys, PeriodCount, Percentage, this.MovingAverageType, out averages, out upperBand, out lowerBand);
+
+            if (averages != null)
+            {
+                // Phase shift is the number of leading input points with no envelope value. For
+                // example, 100 inputs giving 91 averages make a shift of 9, so the first average
+                // is drawn at the tenth bar. It is measured against the length of the passed
+                // values, not against the source indicator or field actually used.
+                _phaseShift = n - averages.Length;
+            }
+            else
+            {
+                _phaseShift = 0;
+            }
+        }
+
+        internal void UpdateSeries(double[] xValues, double[] averages, double[] upperBand, double[] lowerBand)
+        {
+            _bandSeries.Clear();
+            _averageSeries.Clear();
+            if (xValues != null && averages != null && upperBand != null && lowerBand != null)
+            {
+                double[] xs = new double[averages.Length];
+                for (int i = 0; i < averages.Length; i++)
+                {
+                    // Each result point is moved right by the phase shift plus the source's
+                    // offset. With a shift of 9 and an offset of 0, result 0 sits at the x of
+                    // input 9. This reads xValues up to averages.Length - 1, so xValues must hold
+                    // at least that many entries.
+                    xs[i] = xValues[i] + _phaseShift + _offset;
+                }
+                _averageSeries.AddPoints(xs, averages, false);
+                HighLowSeriesPoint[] bandValues = new HighLowSeriesPoint[upperBand.Length];
+                for (int i = 0; i < upperBand.Length; i++)
+                {
+                    // The band points reuse the shifted x positions of the average line, so
+                    // upperBand and lowerBand must not be longer than averages.
+                    bandValues[i].X = xs[i];
+                    bandValues[i].YHigh = upperBand[i];
+                    bandValues[i].YLow = lowerBand[i];
+                }
+                _bandSeries.Points = bandValues;
+
+                // Value labels show the most recent value of each line. An empty result array
+                // would throw here.
+                _upperCrosshair.SetValue(upperBand[upperBand.Length - 1]);
+                _averageCrosshair.SetValue(averages[averages.Length - 1]);
+                _lowerCrosshair.SetValue(lowerBand[lowerBand.Length - 1]);
+            }
+            else
+            {
+                // double.MaxValue is passed when there is nothing to show, so the labels get no
+                // real value.
+                _upperCrosshair.SetValue(double.MaxValue);
+                _averageCrosshair.SetValue(double.MaxValue);
+                _lowerCrosshair.SetValue(double.MaxValue);
+            }
+            // Every indicator on the chart is told about this update, so indicators that use this
+            // one as their source can recalculate after it.
+            foreach (Indicator indicator in _owner.Indicators)
+            {
+                indicator.SourceIndicatorUpdated(this);
+            }
+        }
+
+        internal override void SetValueLabelType(ValueLabelType labelType)
+        {
+            _upperCrosshair.SetValueLabelDisplayType(labelType);
+            _averageCrosshair.SetValueLabelDisplayType(labelType);
+            _lowerCrosshair.SetValueLabelDisplayType(labelType);
+        }
+        #endregion
+
+        #region properties
+        /// <summary>
+        /// The moving average type used to calculate the envelopes.
+        /// </summary>
+        [Description("The moving average type used to calculate the envelopes.")]
+        [DefaultValue(DEFAULT_MOVINGAVERAGETYPE)]
+        public MovingAverageType MovingAverageType
+        {
+            get { return _movingAverageType; }
+            set
+            {
+                _movingAverageType = value;
+                // Before InitializeIndicator has created the series, setters only store the value;
+                // it is applied when the series are built.
+                if (_bandSeries != null && _averageSeries != null)
+                {
+                    Update(IndicatorUpdateFlags.Data);
+                }
+            }
+        }
+        /// <summary>
+        /// The number of time periods used to calculate the moving average, set to 10 periods by default.
+        /// </summary>
+        [Description("The number of time periods used to calculate the moving average, set to 10 periods by default.")]
+        [DefaultValue(typeof(int), "10")]
+        public int PeriodCount
+        {
+            get
+            {
+                return _periodCount;
+            }
+            set
+            {
+                // Periods below 1 are raised to 1.
+                if (value < 1) value = 1;
+                _periodCount = value;
+                if (_bandSeries != null && _averageSeries != null)
+                {
+                    this.Update(IndicatorUpdateFlags.Data);
+                }
+            }
+        }
+        /// <summary>
+        /// Percentage of the moving average line to position the upper and lower bands, default value 5.
+        /// </summary>
+        [Description("Percentage of the moving average line to position the upper and lower bands, default value 5.")]
+        [DefaultValue(DEFAULT_BANDDIVERGENCE)]
+        public double Percentage
+        {
+            get
+            {
+                return _percentage;
+            }
+            set
+            {
+                _percentage = value;
+
+                if (_bandSeries != null && _averageSeries != null)
+                {
+                    this.Update(IndicatorUpdateFlags.Data);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets whether the channel area is colored.
+        /// </summary>
+        [Description("Gets or sets whether the channel area is colored.")]
+        [DefaultValue(false)]
+        public bool FillEnabled
+        {
+            get { return _fillEnabled; }
+            set
+            {
+                _fillEnabled = value;
+                if (_bandSeries != null)
+                {
+                    // Appearance changes run through InvokeIfRequired, so chart objects are
+                    // touched on the thread that owns them.
+                    Action del = delegate
+                    {
+                        if (value)
+                        {
+                            _bandSeries.Fill.Style = RectFillStyle.ColorOnly;
+                            _bandSeries.ReverseFill.Style = RectFillStyle.ColorOnly;
+                        }
+                        else
+                        {
+                            _bandSeries.Fill.Style = RectFillStyle.None;
+                            _bandSeries.ReverseFill.Style = RectFillStyle.None;
+                        }
+                        this.Update(IndicatorUpdateFlags.Appearance);
+                    };
+                    InvokeIfRequired(del);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The color of the channel area. Has effect only if FillEnabled is set true.
+        /// </summary>
+        [Description("The color of the channel area. Has effect only if FillEnabled is set true.")]
+        public Color FillColor
+        {
+            get
+            {
+                return _fillColor;
+            }
+            set
+            {
+                _fillColor = value;
+                if (_bandSeries != null)
+                {
+                    Action del = delegate
+                    {
+                        _bandSeries.Fill.Color = value;
+                        _bandSeries.ReverseFill.Color = value;
+                        this.Update(IndicatorUpdateFlags.Appearance);
+                    };
+                    InvokeIfRequired(del);
+                }
+            }
+        }
+
+
+        /// <summary>
+        /// Gets or sets the color for all the indicator lines.
+        /// </summary>
+        [Description("Gets or sets the color for all the indicator lines.")]
+        public Color LineColor
+        {
+            get
+            {
+                return _lineColor;
+            }
+            set
+            {
+                _lineColor = value;
+                if (_averageSeries != null && _bandSeries != null)
+                {
+                    Action del = delegate
+                    {
+                        _bandSeries.LineStyleHigh.Color = value;
+                        _bandSeries.LineStyleLow.Color = value;
+                        ChartRoutines.UpdateLineAndPointStyle(_averageSeries, this.LineWidth, value);
+                        _upperCrosshair.SetLineColor(value);
+                        _averageCrosshair.SetLineColor(value);
+                        _lowerCrosshair.SetLineColor(value);
+                        this.Update(IndicatorUpdateFlags.Appearance);
+                    };
+                    InvokeIfRequired(del);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the width of all the indicator lines.
+        /// </summary>
+        [Description("Gets or sets the width of all the indicator lines.")]
+        [DefaultValue(DEFAULT_LINEWIDTH)]
+        public double LineWidth
+        {
+            get
+            {
+                return _lineWidth;
+            }
+            set
+            {
+                _lineWidth = value;
+                if (_bandSeries != null && _averageSeries != null)
+                {
+                    Action del = delegate
+                    {
+                        _bandSeries.LineStyleHigh.Width = value;
+                        _bandSeries.LineStyleLow.Width = value;
+                        ChartRoutines.UpdateLineAndPointStyle(_averageSeries, value, this.LineColor);
+                        this.Update(IndicatorUpdateFlags.Appearance);
+                    };
+                    InvokeIfRequired(del);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Allow Data Cursor to track this indicator.
+        /// </summary>
+        [Description("Allow Data Cursor to track this indicator.")]
+        [DefaultValue(true)]
+        public bool TrackIndicator
+        {
+            get
+            {
+                return _trackIndicator;
+            }
+            set
+            {
+                _trackIndicator = value;
+                if (_bandSeries != null && _averageSeries != null)
+                {
+                    Action del = delegate
+                    {
+                        _averageSeries.CursorTrackEnabled = value;
+                        this.Update(IndicatorUpdateFlags.Appearance);
+                    };
+                    InvokeIfRequired(del);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Moving Average Envelopes are clipped outside the main segment, and not shown on segment indicators.
+        /// </summary>
+        [Description("Moving Average Envelopes are clipped outside the main segment, and not shown on segment indicators.")]
+        [DefaultValue(true)]
+        public bool LimitYToStackSegment
+        {
+            get
+            {
+                return _limitYToStackSegment;
+            }
+            set
+            {
+                _limitYToStackSegment = value;
+                if (_bandSeries != null && _averageSeries != null)
+                {
+                    Action del = delegate
+                    {
+                        _bandSeries.LimitYToStackSegment = value;
+                        _averageSeries.LimitYToStackSegment = value;
+                        _upperCrosshair.SetLimitYToStackSegmentTo(value);
+                        _averageCrosshair.SetLimitYToStackSegmentTo(value);
+                        _lowerCrosshair.SetLimitYToStackSegmentTo(value);
+                        this.Update(IndicatorUpdateFlags.Appearance);
+                    };
+                    InvokeIfRequired(del);
+                }
+            }
+        }
+
+        #endregion
+
+        private bool IsIndicatorYAxis(AxisY axis)
+        {
+            return axis == _yAxis;
+        }
+    }
+}

@@ -1,0 +1,423 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.Windows.Forms;
+using ElvaRo.WinForms.Charting;
+using ElvaRo.WinForms.Charting.SeriesXY;
+using ElvaRo.WinForms.Charting.Axes;
+using ElvaRo.WinForms.Trader;
+using ElvaRo.WinForms.Trader.Routines;
+
+namespace ElvaRo.WinForms.Trader.TechnicalIndicators
+{
+    /// <summary>
+    /// Class for Prime Number Bands impelmentation on chart.
+    /// </summary>
+    public class PrimeNumberBands : Indicator
+    {
+        internal HighLowSeries _series;
+        internal IndicatorPointer _pointerHigh;
+        internal IndicatorPointer _pointerLow;
+        private const double DefaultLineWidth = 1.5;
+        internal int _offsetResults;
+        protected AxisX _xAxis;
+        protected AxisY _yAxis;
+        internal bool _fillEnabled;
+        internal Color _fillColor = AppearanceSettings.BollingerBandFillColor;
+        internal Color _lineColor = AppearanceSettings.MacdHistogramPositiveWeak;
+        internal double _lineWidth = DefaultLineWidth;
+        internal bool _trackCursor = true;
+        internal bool _limitYToStackSegment;
+
+        /// <summary>
+        /// Constructor.
+        /// </summary>
+        public PrimeNumberBands() : base(null, null)
+        {
+            LineColor = AppearanceSettings.MacdHistogramPositiveWeak;
+            FillColor = AppearanceSettings.BollingerBandFillColor;
+            Title = "Prime Number Bands";
+        }
+
+
+        /// <summary>
+        /// The X axis follows the main segment. The Y axis comes from the owner, so the bands sit
+        /// on the axis it picks for this indicator.
+        /// </summary>
+        internal override void _CreateIndicatorObject(TradingChart owner)
+        {
+            base._CreateIndicatorObject(owner);
+            _xAxis = _owner._mainSegment;
+            _yAxis = _owner._MasterYAxisForIndicator(this);
+            CreateObjects();
+        }
+
+
+        private void CreateObjects()
+        {
+            _series = new HighLowSeries(_view, _xAxis, _yAxis);
+            _series.Tag = this;
+            _series.AllowUserInteraction = true;
+            _series.Highlight = Highlight.None;
+            _series.CursorTrackEnabled = TrackIndicator;
+            _series.Fill.Color = FillColor;
+            _series.Fill.GradientFill = GradientFill.Solid;
+            // Fill and ReverseFill both get the same color and style. This colors the band
+            // whichever of YHigh or YLow is larger at each point.
+            _series.Fill.Style = FillEnabled ? RectFillStyle.ColorOnly : RectFillStyle.None;
+            _series.ReverseFill.Color = FillColor;
+            _series.ReverseFill.GradientFill = GradientFill.Solid;
+            _series.ReverseFill.Style = FillEnabled ? RectFillStyle.ColorOnly : RectFillStyle.None;
+            _series.LineStyleHigh.Color = LineColor;
+            _series.LineStyleHigh.Width = LineWidth;
+            _series.LineStyleLow.Color = LineColor;
+            _series.LineStyleLow.Width = LineWidth;
+            _series.LimitYToStackSegment = LimitYToStackSegment;
+            // The handler is attached without a matching detach in _RemoveIndicatorObject.
+            _series.MouseDown += _serie_MouseDown;
+            _view.HighLowSeries.Add(_series);
+
+            _pointerHigh = new IndicatorPointer(_owner, _xAxis, _yAxis);
+            _pointerHigh.SetPointerColor(LineColor);
+            _pointerHigh.SetLimitYToStackSegment(LimitYToStackSegment);
+            _owner._pointers.Add(_pointerHigh);
+            _pointerLow = new IndicatorPointer(_owner, _xAxis, _yAxis);
+            _pointerLow.SetPointerColor(LineColor);
+            _pointerLow.SetLimitYToStackSegment(LimitYToStackSegment);
+            _owner._pointers.Add(_pointerLow);
+
+            _objectsConstructed = true;
+        }
+
+
+        /// <summary>
+        /// A right click asks for confirmation, then removes the indicator and all its chart
+        /// objects.
+        /// </summary>
+        private void _serie_MouseDown(object sender, MouseEventArgs e)
+        {
+
+            if (e.Button == MouseButtons.Right)
+            {
+                if (MessageBox.Show(
+                        "Remove " + Title + " from the chart?",
+                        Title, MessageBoxButtons.YesNo) == DialogResult.Yes)
+                {
+                    _RemoveIndicatorObject();
+                    return;
+                }
+            }
+
+        }
+
+
+        /// <summary>
+        /// Returns -1 when the Y axis is not in the view's axis list.
+        /// </summary>
+        internal override int _GetYAxisIndex()
+        {
+            return _view.YAxes.FindIndex(_YAxisMatchesThis);
+        }
+        internal override string _GetPrefix(SeriesXY ser)
+        {
+            return "PNB";
+        }
+        internal override int _GetOffset(SeriesXY ser = null)
+        {
+            return _offsetResults;
+        }
+        /// <summary>
+        /// Index 0 holds the top band and index 1 the bottom band. Indicators that use this one as
+        /// a source pick their series by _sourceIndex.
+        /// </summary>
+        public override double[][] GetIndicatorValues()
+        {
+            double[] top = new double[_series.PointCount];
+            double[] bottom = new double[_series.PointCount];
+            for (int i = 0; i < _series.PointCount; i++)
+            {
+                top[i] = _series.Points[i].YHigh;
+                bottom[i] = _series.Points[i].YLow;
+            }
+
+            return new[] { top, bottom };
+        }
+        internal override void _RemoveIndicatorObject()
+        {
+            // Remove from charting control
+            _view.HighLowSeries.Remove(_series);
+            _series.Dispose();
+
+            _pointerHigh.DisposeObject();
+            _pointerLow.DisposeObject();
+            base._RemoveIndicatorObject();
+        }
+
+        /// <summary>
+        /// The results come back through offsets and yValues; _WriteToChart is given the top and
+        /// bottom series. The band is shifted by _offsetResults against the length of inputArray.
+        /// </summary>
+        internal void _CalculatePrimeNumberBands(double[] inputArray, out double[] offsets, out double[] yValues)
+        {
+            // Object sets the array and field parameters
+            double[] array = inputArray;
+            int originalLength = array.Length;
+            // The axis assignment is reset to 0 on every run, and only a SegmentIndicator source
+            // moves it. Switching back to a price source returns the bands to the first Y axis.
+            _series.AssignYAxisIndex = 0;
+            _pointerHigh.SetPointerMasterYAxisIndex(0);
+            _pointerLow.SetPointerMasterYAxisIndex(0);
+            _offset = 0;
+            if (_sourceIndicator != null)
+            {
+                // Object has a source indicator. Check that the source index is valid.
+                double[][] sourceValues = _sourceIndicator.GetIndicatorValues();
+                if (_sourceIndex < 0 || _sourceIndex + 1 > sourceValues.Length) _sourceIndex = 0;
+
+                array = sourceValues[_sourceIndex];
+
+                // A segment indicator's values are on its own scale, so the bands and pointers
+                // move to that indicator's Y axis.
+                if (_sourceIndicator is SegmentIndicator)
+                {
+                    // Source indicator is a SegmentIndicator -> MasterYAxis will be used
+                    _series.AssignYAxisIndex = _sourceIndicator._GetYAxisIndex();
+                    _pointerHigh.SetPointerMasterYAxisIndex(_sourceIndicator._GetYAxisIndex());
+                    _pointerLow.SetPointerMasterYAxisIndex(_sourceIndicator._GetYAxisIndex());
+                }
+                _offset = _sourceIndicator._offset;
+            }
+            else if (_sourceField != null)
+            {
+                // Object gets values from data.
+                OhlcData[] currentData = _owner.GetCurrentData();
+                switch (_sourceField)
+                {
+                    case OhlcField.Open: array = OhlcDataRoutines.GetOpenValuesFromOhlcData(currentData); break;
+                    case OhlcField.High: array = OhlcDataRoutines.GetHighValuesFromOhlcData(currentData); break;
+                    case OhlcField.Low: array = OhlcDataRoutines.GetLowValuesFromOhlcData(currentData); break;
+                    case OhlcField.Close: array = OhlcDataRoutines.GetCloseValuesFromOhlcData(currentData); break;
+                    case OhlcField.Volume: array = OhlcDataRoutines.GetVolumeValuesFromOhlcData(currentData); break;
+                    case OhlcField.OpenInterest: array = OhlcDataRoutines.GetOpenInterestValuesFromOhlcData(currentData); break;
+                }
+            }
+
+            // Do calculations
+            TechnicalAnalysisRoutines.CalculatePrimeNumberBands(array, out offsets, out yValues);
+
+
+            // Get offset
+            if (offsets != null)
+            {
+                // For example, 50 input points and 48 offsets give _offsetResults = 2.
+                _offsetResults = originalLength - offsets.Length;
+            }
+            else
+            {
+                _offsetResults = 0;
+            }
+        }
+
+
+        internal void _WriteToChart(double[] offsets, double[] yValuesTop, double[] yValuesBottom)
+        {
+            // Delete previous data
+            _series.Clear();
+
+            // All three arrays are needed. yValuesBottom is indexed with yValuesTop's length, so
+            // the two must be the same length.
+            if (offsets != null && yValuesTop != null && yValuesBottom != null)
+            {
+                // Calculate offsets to match base data
+                double[] offs = new double[yValuesTop.Length];
+                // Same shift as in the PVT indicator: this indicator's warm-up plus the source
+                // indicator's offset.
+                for (int i = 0; i < yValuesTop.Length; i++) offs[i] = offsets[i] + _offsetResults + _offset;
+
+                // Create points array for HighLowSeries series
+                var points = new HighLowSeriesPoint[yValuesTop.Length];
+                // HighLowSeriesPoint is filled in place inside the array, so each element's fields
+                // are set directly.
+                for (int i = 0; i < yValuesTop.Length; i++)
+                {
+                    points[i].X = offs[i];
+                    points[i].YHigh = yValuesTop[i];
+                    points[i].YLow = yValuesBottom[i];
+                }
+
+                // The whole array is assigned in one step rather than adding points one at a time.
+                _series.Points = points;
+
+
+                // Each pointer shows the last value of its band. An empty, non-null array would
+                // throw here.
+                _pointerHigh.Update(yValuesTop[yValuesTop.Length - 1]);
+                _pointerLow.Update(yValuesBottom[yValuesBottom.Length - 1]);
+            }
+            else
+            {
+                _pointerHigh.Update(double.MaxValue);
+                _pointerLow.Update(double.MaxValue);
+            }
+
+            foreach (Indicator ind in _owner.Indicators)
+            {
+                ind._UpdateFromSource(this);
+            }
+        }
+
+
+        internal override void _SetPointerMode(ValueLabelType type)
+        {
+            _pointerHigh.SetPointerMode(type);
+            _pointerLow.SetPointerMode(type);
+        }
+
+
+        /// <summary>
+        /// Gets or sets whether the band area is colored.
+        /// </summary>
+        [Description("Gets or sets whether the band area is colored.")]
+        [DefaultValue(false)]
+        public bool FillEnabled
+        {
+            get { return _fillEnabled; }
+            set
+            {
+                _fillEnabled = value;
+                if (_series != null)
+                    _ControlPaintRequest(() =>
+                    {
+                        // A disabled fill sets both fill styles to None; the stored FillColor is
+                        // kept, so turning fill back on restores the color.
+                        if (value == false)
+                        {
+                            _series.Fill.Style = RectFillStyle.None;
+                            _series.ReverseFill.Style = RectFillStyle.None;
+                        }
+                        else
+                        {
+                            _series.Fill.Style = RectFillStyle.ColorOnly;
+                            _series.ReverseFill.Style = RectFillStyle.ColorOnly;
+                        }
+                        Update(IndicatorUpdateFlags.Appearance);
+                    });
+            }
+        }
+
+        /// <summary>
+        /// The color of the band area. Has effect only if FillEnabled is set true.
+        /// </summary>
+        [Description("The color of the band area. Has effect only if FillEnabled is set true.")]
+        public Color FillColor
+        {
+            get { return _fillColor; }
+            set
+            {
+                _fillColor = value;
+                if (_series != null)
+                    _ControlPaintRequest(() =>
+                    {
+                        // ReverseFill is set too, so the band keeps one color where high and low
+                        // cross.
+                        _series.Fill.Color = value;
+                        _series.ReverseFill.Color = value;
+                        Update(IndicatorUpdateFlags.Appearance);
+                    });
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the color for all the indicator lines.
+        /// </summary>
+        [Description("Gets or sets the color for all the indicator lines.")]
+        public Color LineColor
+        {
+            get { return _lineColor; }
+            set
+            {
+                _lineColor = value;
+                if (_series != null)
+                    _ControlPaintRequest(() =>
+                    {
+                        _series.LineStyleHigh.Color = value;
+                        _series.LineStyleLow.Color = value;
+                        _pointerHigh.SetPointerColor(value);
+                        _pointerLow.SetPointerColor(value);
+                        Update(IndicatorUpdateFlags.Appearance);
+                    });
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the width of all the indicator lines.
+        /// </summary>
+        [Description("Gets or sets the width of all the indicator lines.")]
+        [DefaultValue(DefaultLineWidth)]
+        public double LineWidth
+        {
+            get { return _lineWidth; }
+            set
+            {
+                _lineWidth = value;
+                if (_series != null)
+                    _ControlPaintRequest(() =>
+                    {
+                        _series.LineStyleHigh.Width = value;
+                        _series.LineStyleLow.Width = value;
+                        Update(IndicatorUpdateFlags.Appearance);
+                    });
+            }
+        }
+
+        /// <summary>
+        /// Allow Data Cursor to track this indicator.
+        /// </summary>
+        [Description("Allow Data Cursor to track this indicator.")]
+        [DefaultValue(true)]
+        public bool TrackIndicator
+        {
+            get { return _trackCursor; }
+            set
+            {
+                _trackCursor = value;
+                if (_series != null)
+                    _ControlPaintRequest(() =>
+                    {
+                        _series.CursorTrackEnabled = value;
+                        Update(IndicatorUpdateFlags.Appearance);
+                    });
+            }
+        }
+
+        /// <summary>
+        /// Prime Number Bands are clipped outside the main segment, and not shown on segment indicators.
+        /// </summary>
+        [Description("Prime Number Bands are clipped outside the main segment, and not shown on segment indicators.")]
+        [DefaultValue(true)]
+        public bool LimitYToStackSegment
+        {
+            get { return _limitYToStackSegment; }
+            set
+            {
+                _limitYToStackSegment = value;
+                if (_series != null)
+                    _ControlPaintRequest(() =>
+                    {
+                        _series.LimitYToStackSegment = value;
+                        _pointerHigh.SetLimitYToStackSegment(value);
+                        _pointerLow.SetLimitYToStackSegment(value);
+                        Update(IndicatorUpdateFlags.Appearance);
+                    });
+            }
+        }
+        /// <summary>
+        /// Used by FindIndex in _GetYAxisIndex to match axes by reference.
+        /// </summary>
+        private bool _YAxisMatchesThis(AxisY ax)
+        {
+            return ax == _yAxis;
+        }
+    }
+}

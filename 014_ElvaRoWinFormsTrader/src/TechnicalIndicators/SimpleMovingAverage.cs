@@ -1,0 +1,109 @@
+using System;
+using ElvaRo.WinForms.Trader.Routines;
+
+namespace ElvaRo.WinForms.Trader.TechnicalIndicators
+{
+    /// <summary>
+    /// Simple moving average indicator, drawn as line above the main data
+    /// </summary>
+    public class SimpleMovingAverage : MovingAverage
+    {
+        /// <summary>
+        /// SimpleMovingAverage constructor
+        /// </summary>
+        public SimpleMovingAverage() : base(null, null, null, null)
+        {
+            Title = Definitions.SimpleMovingAverage;
+            Color = Definitions.AppearanceSettings.MovingAverageYellow;
+        }
+
+        private void CreateSeriesObjects()
+        {
+            ohhqz = new xwjxb(_owner, _xAxis, _yAxis);
+            ohhqz.oterp(Color);
+            ohhqz.oterq(LimitYToStackSegment);
+            _owner.edvwn.Add(ohhqz);
+            _objectsConstructed = true;
+        }
+
+        internal override void yxhai(TradingChart ehdmg)
+        {
+            base.yxhai(ehdmg);
+            CreateSeriesObjects();
+        }
+
+        internal override double[] xohih(double[] ehdmg, int ehdmh)
+        {
+            //Get sourcevalues
+            int valuesCount = ehdmg.Length;
+
+            // Starts from the main Y axis and zero offset each time, so a source that changed
+            // since the last run does not leave old settings behind.
+            ohidz.AssignYAxisIndex = 0;
+            ohhqz.oterm(0);
+            _offset = 0;
+            if (_sourceIndicator != null)
+            {
+                double[][] sourceValues = _sourceIndicator.GetIndicatorValues();
+                // An index outside the source's value arrays falls back to the first array.
+                if (_sourceIndex < 0 || _sourceIndex + 1 > sourceValues.Length)
+                {
+                    _sourceIndex = 0;
+                }
+                ehdmg = sourceValues[_sourceIndex];
+                // A source in its own segment moves this average onto that segment's Y axis so
+                // both share a scale.
+                if (_sourceIndicator is SegmentIndicator)
+                {
+                    ohidz.AssignYAxisIndex = _sourceIndicator.yxhan();
+                    ohhqz.oterm(_sourceIndicator.yxhan());
+                }
+                _offset = _sourceIndicator._offset;
+            }
+            else if (_sourceField != null)
+            {
+                // The field-specific extract replaces the passed-in values; if the field matches
+                // no case, the values passed in are used.
+                OhlcData[] data = _owner.GetCurrentData();
+                switch (_sourceField)
+                {
+                    case OhlcField.Open:
+                        ehdmg = OhlcDataRoutines.GetOpenValuesFromOhlcData(data); break;
+                    case OhlcField.High:
+                        ehdmg = OhlcDataRoutines.GetHighValuesFromOhlcData(data); break;
+                    case OhlcField.Low:
+                        ehdmg = OhlcDataRoutines.GetLowValuesFromOhlcData(data); break;
+                    case OhlcField.Close:
+                        ehdmg = OhlcDataRoutines.GetCloseValuesFromOhlcData(data); break;
+                    case OhlcField.Volume:
+                        ehdmg = OhlcDataRoutines.GetVolumeValuesFromOhlcData(data); break;
+                    case OhlcField.OpenInterest:
+                        ehdmg = OhlcDataRoutines.GetOpenInterestValuesFromOhlcData(data); break;
+                }
+            }
+            //Calculate indicator values
+            double[] result = TechnicalAnalysisRoutines.CalculateSimpleMovingAverage(ehdmg, ehdmh);
+            if (result != null)
+            {
+                // The shift equals the input length minus the result length. valuesCount is taken
+                // from the array passed in, before any source replaced it. Example: 100 values and
+                // a 20-period result of 81 give 19.
+                ohhra = valuesCount - result.Length;
+            }
+            else
+            {
+                ohhra = 0;
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// Gets all values which are returned by this indicator
+        /// </summary>
+        /// <returns>Array of all values</returns>
+        public override double[][] GetIndicatorValues()
+        {
+            return new double[][] { ohidz.GetYValues() };
+        }
+    }
+}

@@ -1,0 +1,501 @@
+using static ElvaRo.WinForms.Trader.LocalizationMessages;
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Text;
+
+using ElvaRo.WinForms.Charting;
+using ElvaRo.WinForms.Charting.Axes;
+using ElvaRo.WinForms.Charting.SeriesXY;
+using ElvaRo.WinForms.Charting.Tools;
+using ElvaRo.WinForms.Charting.Views.ViewXY;
+using System.Windows.Forms;
+
+using ElvaRo.DirectX.Direct3D9;
+using ElvaRo.DirectX.Graphic2D;
+using ElvaRo.WinForms.Trader.TradingDataCursors;
+using ElvaRo.WinForms.Trader.TradingDrawingTools;
+using System.Linq;
+using ElvaRo.WinForms.Trader.TechnicalIndicators;
+using ElvaRo.WinForms.Trader.Methods;
+using ElvaRo.WinForms.Trader.Localization;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace ElvaRo.WinForms.Trader
+{
+    public partial class TradingChart : DataAwareControl
+    {
+        #region Helper Functions 
+
+        private System.Collections.Generic.List<AxisBase> getAllAxesFromChart()
+        {
+            // X axes come before Y axes in the returned list.
+            System.Collections.Generic.List<AxisBase> lstAxes = new System.Collections.Generic.List<AxisBase>();
+            lstAxes.AddRange(edvvi.XAxes);
+            lstAxes.AddRange(edvvi.YAxes);
+            return lstAxes;
+        }
+        #endregion
+
+        /// <summary>
+        /// Sets the body color of the upward moving candlesticks/OHLCs or the body color of upward moving stock at area charts (Mountain/Candlestick/Line)
+        /// </summary>
+        public void SetPositiveBodyColor(Color color)
+        {
+            edvvm.FillUp.Color = color;
+        }
+
+        /// <summary>
+        /// Sets the wick color of the upward moving candlesticks/OHLCs or the wick color of upward moving stock at area charts (Mountain/Candlestick/Line)
+        /// </summary>
+        public void SetPositiveWickColor(Color color)
+        {
+            edvvm.ColorStickUp = color;
+        }
+
+        /// <summary>
+        /// Sets the body color of the downward moving candlesticks/OHLCs or the body color of downward moving stock at area charts (Mountain/Candlestick/Line)
+        /// </summary>
+        public void SetNegativeBodyColor(Color color)
+        {
+            edvvm.FillDown.Color = color;
+        }
+
+        /// <summary>
+        /// Sets the wick color of the downward moving candlesticks/OHLCs or the wick color of downward moving stock at area charts (Mountain/Candlestick/Line)
+        /// </summary>
+        public void SetNegativeWickColor(Color color)
+        {
+            edvvm.ColorStickDown = color;
+        }
+
+        /// <summary>
+        /// Sets line color of the Line Chart and color of the lines on Area charts (Mountain/Candlestick/Line)
+        /// </summary>
+        public void SetLineColor(Color color)
+        {
+            edvvo.LineStyle.Color = color;
+            edvvo.PointStyle.Color1 = color;
+            edvvn.LineStyleHigh.Color = color;
+            edvvn.PointStyleHigh.Color1 = color;
+            // The area fill uses the line colour at alpha 100 of 255, so the series beneath stays
+            // visible.
+            edvvn.Fill.Color = Color.FromArgb(100, color);
+        }
+
+        #region Internal Members
+
+        internal void setChartType(PriceChartType priceChartType)
+        {
+            // Does nothing once the chart has been disposed.
+            if (edvvh == null)
+                return;
+
+            edvvh.BeginUpdate();
+            // All three series are hidden first so only the ones picked below remain visible; an
+            // unknown type leaves all hidden and the title set to candlestick.
+            edvvo.Visible = false;
+            edvvn.Visible = false;
+            edvvm.Visible = false;
+
+            String chartTypeStr = Translation.CandlestickChart;
+            if (priceChartType == PriceChartType.Candlestick)
+            {
+                edvvm.Visible = true;
+                edvvm.Style = StockStyle.CandleStick;
+            }
+            else if (priceChartType == PriceChartType.Bars)
+            {
+                edvvm.Visible = true;
+                edvvm.Style = StockStyle.Bars;
+                chartTypeStr = Translation.BarChart;
+            }
+            else if (priceChartType == PriceChartType.Line)
+            {
+                edvvo.Visible = true;
+                chartTypeStr = Translation.LineChart;
+            }
+            else if (priceChartType == PriceChartType.Mountain)
+            {
+                edvvn.Visible = true;
+                // Mountain shows the area series together with the line series drawn over it.
+                edvvo.Visible = true;
+                chartTypeStr = Translation.MountainChart;
+            }
+
+            if (edvvs != null)
+            {
+                // Data is reset so the newly visible series gets filled.
+                setData(edvvs, true, false);
+            }
+
+            if (_dataCursor != null)
+                _dataCursor.shtuz(this.PointToClient(MousePosition));
+
+            edvvh.EndUpdate();
+
+            //Select the corresponding chart-type menu item
+            foreach (var item in ChartTypeMenu.DropDownItems)
+            {
+                // Clears every check so only the item whose text matches the chosen type stays
+                // checked.
+                if ((item as ToolStripMenuItem).Checked)
+                    (item as ToolStripMenuItem).Checked = false;
+
+                if ((item as ToolStripMenuItem).ToString() == chartTypeStr)
+                {
+                    (item as ToolStripMenuItem).Checked = true;
+                }
+            }
+
+            AppearanceSettings appearanceSettings = Definitions.AppearanceSettings;
+
+            // The renderer is rebuilt with the current type index so the menu highlight follows
+            // the selection.
+            ChartTypeMenuStrip.Renderer = new MenuStripCustomRenderer(
+                    (int)_priceChartType,
+                    appearanceSettings.MenuSelectionBorder,
+                    appearanceSettings.MenuBorder,
+                    appearanceSettings.MenuSelection,
+                     appearanceSettings.MenuForeground,
+                    appearanceSettings.MenuBackground,
+                    appearanceSettings.AxisLabelsColor);
+        }
+
+        internal void setAxisType(AxisType axisType)
+        {
+            BeginUpdate();
+            if (axisType == AxisType.Linear)
+            {
+                edvvk.ScaleType = ScaleType.Linear;
+                // Linear and logarithmic both show absolute values; only percentage switches the Y
+                // axis to relative values.
+                changeYAxisValueType(false);
+            }
+            else if (axisType == AxisType.Percentage)
+            {
+                edvvk.ScaleType = ScaleType.Linear;
+                changeYAxisValueType(true);
+            }
+            else if (axisType == AxisType.Logarithmic)
+            {
+                edvvk.ScaleType = ScaleType.Logarithmic;
+                changeYAxisValueType(false);
+            }
+            EndUpdate();
+        }
+
+        internal void setDataFromMethod(
+            string symbol,
+            DateTime start,
+            DateTime end)
+        {
+            // Shows a loading title until onStockDataReceived handles the result.
+            showErrorTitle(Translation.LoadingData);
+
+            getDataFromIEX(symbol,
+                start,
+                end,
+                new Action<OhlcData[], int, string>(onStockDataReceived));
+        }
+
+        private void setStockData(string symbol, OhlcData[] data, DateTime start, DateTime end)
+        {
+            // Both an empty symbol and the no-data marker reload the given data and redraw the
+            // stored range; any other symbol is shown as an error title.
+            if (symbol == "" || symbol == Translation.NoData)
+            {
+                if (symbol == Translation.NoData)
+                    showErrorTitle(symbol);
+
+                edvvw = data;
+                // Redraws only the samples between edvwh and edvwi, not the whole set just stored.
+                setData(takeElemsBetweenDates(edvwh, edvwi, null), false, true);
+                return;
+            }
+
+            showErrorTitle(symbol);
+        }
+
+        /// <summary>
+        /// Returns the relative change of stock price for the given symbol from the start of its presented data to its end.
+        /// </summary>
+        /// <param name="symbol">The symbol of the stock for which the performance should be returned.</param>
+        internal double[] GetStockPerformance(string symbol)
+        {
+            double[] returnData = null;
+            string errorMessage = "";
+            bool complete = true;
+
+            showErrorTitle(Translation.LoadingData);
+            getDataFromIEX(symbol,
+                edvwh,
+                edvwi,
+                (_, type, message) =>
+                {
+                    // Only a non-empty message replaces the error text, so a call with no message
+                    // ends with the title set to an empty string.
+                    if (!string.IsNullOrEmpty(message))
+                        errorMessage = message;
+
+                    // The flag is cleared whatever the result type, so the wait below ends on both
+                    // success and failure.
+                    complete = false;
+                });
+
+            //Wait until complete
+            while (complete)
+            {
+                System.Threading.Thread.Sleep(10);
+            }
+
+            showErrorTitle(errorMessage);
+            return returnData;
+        }
+
+        /// <summary>
+        /// Sets the Rest API key needed to fetch end-of-day data from the IEX Cloud API.
+        /// </summary>
+        /// <param name="restApiKey">The API key used for IEX Cloud services.</param>
+        public void SetRestApiKey(string restApiKey)
+        {
+            Definitions.wrddx = restApiKey;
+        }
+
+        private void processPriceData(OhlcData[] data)
+        {
+            int dataSize = data.Length;
+            edvvu = new DateTime[dataSize];
+            edvvt = new OhlcData[dataSize];
+            edvvv = new double[dataSize];
+
+            // Each index writes only its own slot in the three arrays, so the parallel loop needs
+            // no locking.
+            Parallel.For(0, dataSize, i =>
+            {
+                edvvu[i] = data[i].DateTime;
+                edvvt[i] = data[i];
+                // The open price of each sample is kept as the single value for that time.
+                edvvv[i] = data[i].Open;
+            });
+        }
+
+        //Update the timeperiod to show
+        private void updateTimePeriod(object sender, EventArgs e)
+        {
+            DateTime today = DateTime.Now;
+            TimeSpan ts = TimeSpan.Zero;
+            string symbol = Symbol;
+
+            if (sender == edvxg)
+                ts = TimeSpan.FromDays(50 * 365);
+            else if (sender == edvxf)
+                ts = TimeSpan.FromDays(20 * 365);
+            else if (sender == edvxe)
+                ts = TimeSpan.FromDays(10 * 365);
+            else if (sender == edvxd)
+                ts = TimeSpan.FromDays(5 * 365);
+            else if (sender == edvxc)
+                ts = TimeSpan.FromDays(3 * 365);
+            else if (sender == edvxb)
+                ts = TimeSpan.FromDays(365);
+            else if (sender == edvxa)
+                ts = TimeSpan.FromDays(90);
+            else if (sender == edvwz)
+                ts = TimeSpan.FromDays(30);
+            else if (sender == edvwy)
+                ts = TimeSpan.FromDays(10);
+            else if (sender == edvwx)
+                ts = TimeSpan.FromDays(5);
+            else if (sender == edvww)
+                ts = TimeSpan.FromDays(1);
+            else if (sender == edvwv)
+                ts = TimeSpan.FromHours(12);
+            else if (sender == edvwu)
+                ts = TimeSpan.FromHours(3);
+            else if (sender == edvwt)
+                ts = TimeSpan.FromHours(1);
+            else if (sender == edvws)
+                ts = TimeSpan.FromMinutes(10);
+            else if (sender == edvwr)
+                ts = TimeSpan.FromMinutes(1);
+
+            if (AutoClearDrawingTools == ClearDrawingTools.EnabledForTimeRange)
+            {
+                // Drawing tools survive only when the same range button is clicked again while it
+                // is already active; any other button clears them.
+                if (edvwq != (ToggleButton)sender || !edvwq.uuupy)
+                {
+                    DisposeAllDrawingTools();
+                }
+            }
+
+            if (edvxk)
+            {
+                // Bounds are checked before edvwh and edvwi are overwritten, so the check sees the
+                // old range.
+                bool rangeOutOfBounds = checkTimeRangesBounds(today - ts, today);
+                edvwh = today - ts;
+                edvwi = today;
+
+                // A fresh fetch is made when edvxl is set or the new range falls outside the
+                // loaded data; otherwise the loaded data is filtered locally.
+                if (edvxl || rangeOutOfBounds)
+                {
+                    setDataFromMethod(symbol, today - ts, today);
+                }
+                else
+                {
+                    setData(takeElemsBetweenDates(edvwh, edvwi, null), false, true);
+                }
+            }
+            else if (edvvw != null && edvvw.Length > 0)
+            {
+                // The window is measured back from the last loaded sample, not from now, so older
+                // data still fills the chosen span. For example, with 30 days and a last sample on
+                // day 100, samples after day 70 are kept.
+                DateTime lastTime = edvvw[edvvw.Length - 1].DateTime - ts;
+                List<OhlcData> newData = new List<OhlcData>();
+                foreach (OhlcData dat in edvvw)
+                {
+                    if (dat.DateTime > lastTime)
+                        newData.Add(dat);
+                }
+
+                // The newest sample is always later than lastTime, so newData holds at least one
+                // item here.
+                edvwh = newData[0].DateTime;
+                edvwi = newData[newData.Count - 1].DateTime;
+
+                setData(newData.ToArray(), false, true);
+            }
+            else
+            {
+                // With no loaded data only the range is recorded; nothing is redrawn.
+                edvwh = today - ts;
+                edvwi = today;
+            }
+
+            // Every range button is reset first, so only the sender ends up bold and marked
+            // active.
+            foreach (ToggleButton button in GetAllRangeButtons())
+            {
+                button.uuupy = false;
+                button.Font = new Font(button.Font, FontStyle.Regular);
+                button.BackColor = edvwm[(int)edvwf].MenuBackground;
+            }
+
+            edvwq = (ToggleButton)sender;
+
+            edvwq.Font = new Font(edvwq.Font, FontStyle.Bold);
+            edvwq.uuupy = true;
+            edvwq.BackColor = ChartTools.CalcGradient(
+                    edvwm[(int)edvwf].MenuForeground,
+                    edvwm[(int)edvwf].MenuBackground,
+                    80);
+
+            // Shows the chosen range's text on the range menu button.
+            TimeRangeButton.sqent = (sender as ToggleButton).TrueText;
+        }
+        #endregion
+
+        #region Public Members
+
+        public LightningChart GetInternalChart() => edvvh;
+
+        internal void UnlockService(string code)
+        {
+            var auxKey = edvvh.RTK(code);
+            // An empty result from RTK means the code was rejected; the stored service key is left
+            // unchanged.
+            if (auxKey == "")
+            {
+                showErrorTitle(Translation.InvalidCode);
+                return;
+            }
+            // This marker string is checked before the length test; without that order it would be
+            // shifted and stored as a key like any other string over five characters.
+            if (auxKey == "GENERATE_PASSWORD")
+            {
+                showErrorTitle(Translation.GenerateSerial);
+                return;
+            }
+
+            byte[] result = new byte[0];
+
+            // A key of five characters or fewer leaves the result empty, so the stored service key
+            // becomes an empty string.
+            if (auxKey.Length > 5)
+            {
+                int index = 0;
+                byte[] byteArray = Encoding.ASCII.GetBytes(auxKey);
+                result = new byte[byteArray.Length];
+                foreach (byte b in byteArray)
+                {
+                    //This way there isn't an OverflowException error
+                    result[index] = (byte)(b - 2) < 0 ? (byte)((byte)(b - 2) + 127) : (byte)(b - 2);
+                    index++;
+                }
+            }
+
+            Definitions.wrddx = Encoding.ASCII.GetString(result);
+        }
+
+        /// <summary>
+        /// Release memory resources taken by the control
+        /// </summary>
+        public void Dispose()
+        {
+            DisposeAllDrawingTools();
+            List<Indicator> indicatorList = new List<Indicator>();
+            // Indicators are copied to a separate list first, because removing them while looping
+            // over edvxw would change the collection being enumerated.
+            foreach (var indicator in edvxw)
+            {
+                indicatorList.Add(indicator);
+            }
+            foreach (var indicator in indicatorList)
+            {
+                RemoveAndDisposeIndicator(indicator);
+            }
+            // The chart is detached from its parent before disposal and then set to null, which
+            // makes setChartType return early afterwards.
+            edvvh.Parent = null;
+            edvvh.Dispose();
+            edvvh = null;
+        }
+
+        #region Indicators
+
+        public void RemoveAndDisposeIndicator(Indicator indicator)
+        {
+            edvvh.BeginUpdate();
+
+            // Removal is skipped when the list is empty.
+            if (edvxw.Count > 0)
+            {
+                edvxw.Remove(indicator);
+            }
+            edvvh.EndUpdate();
+        }
+
+        private Indicator GetIndicator(string indicatorId)
+        {
+            // Returns null both when there is no indicator list and when no ID matches.
+            if (edvxw == null)
+                return null;
+
+            foreach (var indicator in edvxw)
+            {
+                if (indicator.ID == indicatorId)
+                    return indicator;
+            }
+            return null;
+        }
+
+        #endregion
+
+        #endregion
+    }
+}

@@ -1,0 +1,570 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Drawing;
+using System.Linq;
+using System.Net;
+using System.Windows.Forms;
+using ElvaRo.Licensing;
+using ElvaRo.WinForms.Charting;
+using ElvaRo.WinForms.Charting.Annotations;
+using ElvaRo.WinForms.Charting.Axes;
+using ElvaRo.WinForms.Charting.SeriesXY;
+using ElvaRo.WinForms.Charting.Views.ViewXY;
+using ElvaRo.WinForms.Trader.Routines;
+using EventHandler = System.EventHandler;
+
+namespace ElvaRo.WinForms.Trader
+{
+    public partial class TradingChart : DataAwareControl
+    {
+        #region Initializations
+        #region Initialization
+
+        public TradingChart()
+        {
+            #region property defaults
+
+            PackedItemWidth = 1;
+            ViewXYStyle = 1;
+            LastOpenDate = new DateTime(1970, 1, 1);
+            Appearance = Appearance.Dark;
+            LimitLastValuationTime = new DateTime(0);
+            MinDate = new DateTime(1970, 1, 1);
+            MaxDate = new DateTime(1970, 1, 2);
+            backgroundColor = Color.Gray;
+            SymbolSearch = new SymbolSearch();
+
+            historicalTab = true;
+            lh = new LicenseHandler();
+            _Limiter = 4;
+
+
+            #region available tool list
+            // Texts must equal the menu item texts exactly, because DemoMenues compares them with
+            // Contains.
+            BasicIndicator = new string[] {
+                "Accumulative Swing Index (ASI)",
+                "Accumulation/Distribution Line (ADL)",
+                "AccDist Oscillator",
+                "Alpha Trend",
+                "Average True Range (ATR)",
+                "Awesome Oscillator",
+
+                "Bollinger Bands",
+                "Chande Momentum Oscillator (CMO)",
+                "Chande Price Band",
+                "Chande Recency Volatility (CRV)",
+                "Central Moving Average",
+                "Central Moving Average Band",
+
+                "Detrended Price Oscillator (DPO)",
+                "Directional Movement Index (DMX)",
+                "Envelope (ENV)",
+                "Fisher's Inverse Transform (FIT)",
+                "Historic Volatility (HVT)",
+                "High Low Differential",
+
+                "Kase Stop (KST)",
+                "Keltner Channels (KLT)",
+                "Moving Average Band",
+                "Money Flow Index (MFI)"
+            };
+
+
+
+            // Same exact-text rule as the indicator list, checked against the items under
+            // ToolMenu.
+            BasicDrawingTools = new string[] {
+                "Arrow",
+                "Arrow Line",
+                "Arrow Mark",
+                "Cross",
+                "Elliott Wave - Five Waves Down (OPTION)",
+                "Elliott Wave - Five Waves Up (OPTION)",
+                "Elliott Wave - Three Waves Down (OPTION)",
+                "Elliott Wave - Three Waves Up (OPTION)",
+                "Fibo Fan Up (OPTION)",
+                "Fibo Fan Down (OPTION)",
+                "Horizontal Line",
+                "Text",
+                "Vertical Line"
+            };
+
+
+            BasicBoth = new string[] {
+                "Accumulative Swing Index (ASI)",
+                "Accumulation/Distribution Line (ADL)",
+                "Arrow Line",
+                "Arrow Mark",
+                "Accumulation/Distribution Line (ADL)",
+                "Band",
+                "AccDist Oscillator",
+                "Alpha Trend",
+                "Average True Range (ATR)",
+                "Chande Recency Volatility (CRV)",
+                "Bollinger Bands",
+                "Chande Momentum Oscillator (CMO)",
+                "Chande Price Band",
+                "Chande Recency Volatility (CRV)",
+                "Central Moving Average",
+                "Central Moving Average Band",
+                "Continous Contract",
+                "Cross",
+                "Detrended Price Oscillator (DPO)",
+                "Keltner Channels (KLT)",
+                "Elliott Wave - Five Waves Down (OPTION)",
+                "Elliott Wave - Five Waves Up (OPTION)",
+                "Elliott Wave - Three Waves Down (OPTION)",
+                "Arrow Line",
+                "Fibo Fan Up (OPTION)",
+                "Cross",
+                "Envelope (ENV)",
+                "Fisher's Inverse Transform (FIT)",
+                "Horizontal Line",
+                "Historic Volatility (HVT)",
+                "High Low Differential",
+                "Kase Stop (KST)",
+                "Keltner Channels (KLT)",
+                "Moving Average Band",
+                "Vertical Line"
+            };
+            #endregion available tool list
+
+            // Starting min at MaxValue and max at MinValue means any first real value replaces
+            // both.
+            currentMin = double.MaxValue;
+            currentMax = double.MinValue;
+
+
+            _chartName = "TRADING CHART";
+            _showToolbar = true;
+            _showWeekNumbers = true;
+            _showTimeLabels = true;
+            _showSegmentSplitters = true;
+            _showLatestValueLabels = true;
+            _showErrorMessages = true;
+            _axisOnright = true;
+
+            _zoomPanLeftButtonAction = ZoomPanMouseButtonAction.Zoom;
+            _zoomPanRightButtonAction = ZoomPanMouseButtonAction.Pan;
+            _zoomingEnabled = true;
+
+            _symbol = "MSFT";
+            _dataProvider = DataProvider.AlphaVantage;
+            _logarithmicBase = 10.0;
+            _limitOhlcDataToStackSegment = true;
+            _trackOhlcData = true;
+
+            // Called before the security info and the chart are created.
+            SetSecret();
+            _securityInfo = new SecurityInfo
+            {
+                Symbol = "MSFT",
+                Name = "MICROSOFT CORP",
+                ExchangeShort = "MSFT",
+                ExchangeLong = "NASDAQ Stock Exchange",
+                Currency = "USD",
+                Price = 0.0,
+                Region = "MICROSOFT CORP",
+                TimeZone = "",
+                Type = ""
+            };
+            CreateDataCursors();
+
+            _axisValueBackgrounds = new List<TradingChartAxisValueBackground>();
+            _indicatorSeries = new List<ElvaRo.WinForms.Trader.TechnicalIndicators.Indicator>();
+            _indicatorsLoadingIndexMap = new List<bool>();
+
+            // The chart is created and docked in mainPanel even under RevokeFreeze, though nothing
+            // is built on it then.
+            chart = new LightningChart();
+            chart.Parent = mainPanel;
+            chart.Dock = DockStyle.Fill;
+            // The licence level must be known before the rest of the setup, because it decides
+            // whether the chart is built at all.
+            CheckLimitations();
+            // Under RevokeFreeze none of the series, axes, menus or event handlers are created, so
+            // later code cannot assume those fields are set.
+            if (level == RestrictionLevel.RevokeFreeze)
+            {
+
+            }
+            else
+            {
+                #region Disable
+                SymbolSearch.Parent = mainPanel;
+                SymbolSearch.Location = new Point(40, 2);
+                SymbolSearch.Visible = false;
+                #endregion
+                #region Contextmenus
+                IndicatorMenu.DropDown.MaximumSize = new Size(IndicatorMenu.DropDown.Width, 300);
+
+
+                IndicatorMenuStrip.Renderer = new RendererBaseTrading(0, Color.Black, Color.Black, Color.White, Color.White, Color.Black, Color.Black);
+                ToolMenuStrip.Renderer = new RendererBaseTrading(0, Color.Black, Color.Black, Color.White, Color.White, Color.Black, Color.Black);
+                ChartTypeMenuStrip.Renderer = new RendererBaseTrading(0, Color.Black, Color.Black, Color.White, Color.White, Color.Black, Color.Black);
+                ColorMenuStrip.Renderer = new RendererBaseTrading(0, Color.Black, Color.Black, Color.White, Color.White, Color.Black, Color.Black);
+                InitializeMenus();
+
+
+                #endregion
+                chart.BeginUpdate();
+                _view = chart.ViewXY;
+
+
+                _view.AxisLayout.YAxesLayout = YAxesLayout.StackedWithoutSplitters;
+                _view.AxisLayout.YAxisTitleAutoPlacement = false;
+                _view.AxisLayout.YAxisAutoPlacement = YAxisAutoPlacement.BothSidesAlternately;
+
+                // Start from an empty segment list so the price segment below is always index 0.
+                while (_view.AxisLayout.Segments.Count > 0)
+                {
+#pragma warning disable CS0619 // Type or member is obsolete
+                    _view.AxisLayout.Segments.RemoveAndDispose(0);
+#pragma warning restore CS0619 // Type or member is obsolete
+                }
+                // Height is a relative weight against the other stacked segments, so 3 gives the
+                // price pane three times the share of a segment with height 1.
+                YAxisSegment segmentP = new YAxisSegment(_view.AxisLayout)
+                {
+                    Height = 3
+                };
+                _view.AxisLayout.Segments.Add(segmentP);
+                // The view's built-in first Y axis becomes the price axis, kept in segment 0 with
+                // the new segment.
+                _yFirstAxis = _view.YAxes[0];
+                _yFirstAxis.SegmentIndex = 0;
+                _yFirstAxis.MajorDivTickStyle.LineLength = 8;
+                _yFirstAxis.Units.Visible = true;
+                _yFirstAxis.Units.Text = "";
+                _yFirstAxis.Units.DistanceToAxis = 55;
+                _yFirstAxis.Units.HorizontalAlign = YAxisTitleAlignmentHorizontal.Right;
+                _yFirstAxis.Title.Text = "PRICE";
+                _yFirstAxis.MouseDoubleClick += yFirsAxis_MouseDoubleClick;
+                _yFirstAxis.RangeChanged += yFirstAxis_RangeChanged;
+                _yFirstAxis.Title.VerticalAlign = YAxisTitleAlignmentVertical.Center;
+                _yFirstAxis.Title.HorizontalAlign = YAxisTitleAlignmentHorizontal.Left;
+                _yFirstAxis.Title.Angle = 0;
+                _yFirstAxis.Title.DistanceToAxis = Definitions.YAxisTitleDistanceToAxis;
+                _yFirstAxis.Title.AllowUserInteraction = false;
+
+                // This second axis has no labels, ticks, grid or colour and cannot be scaled; its
+                // 40-pixel thickness only reserves space beside the price axis.
+                _ySecondAxis = new AxisY(_view);
+                _ySecondAxis.SegmentIndex = 0;
+                _ySecondAxis.MajorDivTickStyle.Visible = false;
+                _ySecondAxis.MinorDivTickStyle.Visible = false;
+                _ySecondAxis.Title.Visible = false;
+                _ySecondAxis.AllowUserInteraction = false;
+                _ySecondAxis.AllowScaling = false;
+                _ySecondAxis.AxisColor = Color.Transparent;
+                _ySecondAxis.AxisThickness = 40;
+                _ySecondAxis.LabelsVisible = false;
+                _ySecondAxis.MajorGrid.Visible = false;
+                _ySecondAxis.MinorGrid.Visible = false;
+                _view.YAxes.Add(_ySecondAxis);
+
+                _view.LegendBoxes[0].Visible = false;
+
+                _xAxis = _view.XAxes[0];
+                _xAxis.ValueType = AxisValueType.DateTime;
+                _xAxis.AxisThickness = 56;
+                _xAxis.AxisColor = Color.Transparent;
+                _xAxis.MouseDoubleClick += xAxis_MouseDoubleClick;
+                _xAxis.CustomTicksEnabled = true;
+                _xAxis.AllowScaling = false;
+                _xAxis.Highlight = Highlight.None;
+
+
+                // The top X axis is also invisible and reserves 15 pixels. Its range-change
+                // handler is attached here, the bottom axis's only after the series exist.
+                _xTopAxis = new AxisX(_view);
+                _xTopAxis.AxisColor = Color.Transparent;
+                _xTopAxis.AxisThickness = 15;
+                _xTopAxis.MajorGrid.Visible = false;
+                _xTopAxis.MinorGrid.Visible = false;
+                _xTopAxis.MajorDivTickStyle.Visible = false;
+                _xTopAxis.MinorDivTickStyle.Visible = false;
+                _xTopAxis.LabelsVisible = false;
+                _xTopAxis.MouseDoubleClick += _xTopAxis_MouseDoubleClick;
+                _xTopAxis.RangeChanged += _xTopAxis_RangeChanged;
+                _xTopAxis.AllowScaling = false;
+                _xTopAxis.Highlight = Highlight.None;
+                _view.XAxes.Add(_xTopAxis);
+                //Stock series (for ohlc data)
+                _stockSeries = new StockSeries(_view, _xAxis, _yFirstAxis);
+                _stockSeries.Highlight = Highlight.None;
+                _stockSeries.FillUp.GradientFill = GradientFill.Solid;
+                _stockSeries.FillDown.GradientFill = GradientFill.Solid;
+
+                // Price series keep their Y values inside the price segment when
+                // LimitOhlcDataToStackSegment is set.
+                _stockSeries.LimitYToStackSegment = LimitOhlcDataToStackSegment;
+                _stockSeries.ItemWidth = PackedItemWidth;
+                _stockSeries.Behind = true;
+                // Fixed packing is used when data packing is on, dynamic otherwise.
+                _stockSeries.Packing = _dataPacking ? StockSeriesPacking.Fixed : StockSeriesPacking.Dynamic;
+                _view.StockSeries.Add(_stockSeries);
+
+
+
+                _highLowSeries = new HighLowSeries(_view, _xAxis, _yFirstAxis);
+                _highLowSeries.Highlight = Highlight.None;
+                // The high-low series is left out of auto fit and cursor tracking, so only the
+                // stock and line series drive the Y range and the cursor.
+                _highLowSeries.IncludeInAutoFit = false;
+                _highLowSeries.CursorTrackEnabled = false;
+                _highLowSeries.LimitYToStackSegment = LimitOhlcDataToStackSegment;
+                _highLowSeries.ShowInLegendBox = false;
+                _highLowSeries.AllowUserInteraction = false;
+                _view.HighLowSeries.Add(_highLowSeries);
+
+                _pointLineSeries = new PointLineSeries(_view, _xAxis, _yFirstAxis);
+                _pointLineSeries.Highlight = Highlight.None;
+                _pointLineSeries.LimitYToStackSegment = LimitOhlcDataToStackSegment;
+                _pointLineSeries.LineStyle.Width = 2;
+                ChartRoutines.UpdateLineAndPointStyle(_pointLineSeries, _pointLineSeries.LineStyle.Width, _pointLineSeries.LineStyle.Color); //default line style
+                _view.PointLineSeries.Add(_pointLineSeries);
+
+                // Chart type is set only after all three price series exist, so candlesticks is
+                // the starting style.
+                SetChartType(PriceChartType.CandleSticks); //default chart style
+
+                //current crosshair axis value background.
+                _priceAxisValueBackground = new TradingChartAxisValueBackground(this, _xAxis, _yFirstAxis);
+                // MaxValue marks the background as having no value yet, until the crosshair moves.
+                _priceAxisValueBackground.SetValue(double.MaxValue);
+                _axisValueBackgrounds.Add(_priceAxisValueBackground);
+
+                // The built-in cursor is hidden because the chart draws its own data cursor.
+                _view.DataCursor.Visible = false;
+                _dataCursor = new TradingDataCursors.DataCursor(this, _view, DataCursorValueChanged, DataCursorVisibleChanged);
+                _dataCursor._trackOhlc = TrackOhlcData;
+
+
+                _loadingAnnotation = new AnnotationXY(_view, _xAxis, _yFirstAxis);
+                _loadingAnnotation.BorderVisible = false;
+                _loadingAnnotation.Fill.Style = RectFillStyle.None;
+                _loadingAnnotation.Shadow.Visible = false;
+                _loadingAnnotation.Style = AnnotationStyle.None;
+                _loadingAnnotation.Highlight = Highlight.None;
+                _loadingAnnotation.AllowAnchorAdjust = false;
+                _loadingAnnotation.AllowTargetMove = false;
+                _loadingAnnotation.AllowRotate = false;
+                _loadingAnnotation.AllowDragging = false;
+                _loadingAnnotation.AllowResize = false;
+                _loadingAnnotation.ClipInsideGraph = false;
+                // Both loading annotations are placed in axis values, so they follow the data when
+                // zooming or panning.
+                _loadingAnnotation.LocationCoordinateSystem = CoordinateSystem.AxisValues;
+
+                _loadingAnnotation.Sizing = AnnotationXYSizing.TextSize;
+                _loadingAnnotation.SizeScreenCoords.SetValues(30, 30);
+
+                _loadingAnnotation.TextStyle.Font = new Font(_loadingAnnotation.TextStyle.Font.Name, 14);
+                _loadingAnnotation.Text = "LOADING...";
+                _loadingAnnotation.MouseClick += Loading_OnMouseClick;
+                _view.Annotations.Add(_loadingAnnotation);
+
+
+                LoadingAnnotation2 = new AnnotationXY(_view, _xAxis, _yFirstAxis);
+                LoadingAnnotation2.BorderVisible = false;
+                LoadingAnnotation2.Fill.Style = RectFillStyle.None;
+                LoadingAnnotation2.Shadow.Visible = false;
+                LoadingAnnotation2.Style = AnnotationStyle.None;
+                LoadingAnnotation2.LocationCoordinateSystem = CoordinateSystem.AxisValues;
+                LoadingAnnotation2.Highlight = Highlight.None;
+                LoadingAnnotation2.MouseClick += LoadingAnnotation_OnMouseClick;
+                LoadingAnnotation2.AllowAnchorAdjust = false;
+                LoadingAnnotation2.AllowTargetMove = false;
+                LoadingAnnotation2.AllowRotate = false;
+                LoadingAnnotation2.AllowDragging = false;
+                LoadingAnnotation2.AllowResize = false;
+                LoadingAnnotation2.ClipInsideGraph = false;
+                // The anchor is 0 horizontally and 0.5 vertically, so the text is positioned by
+                // its left edge at mid height. The text starts empty.
+                LoadingAnnotation2.Anchor.SetValues(0, .5);
+                LoadingAnnotation2.TextStyle.Font = new Font(LoadingAnnotation2.TextStyle.Font.Name, 17);
+                LoadingAnnotation2.Text = "";
+                _view.Annotations.Add(LoadingAnnotation2);
+                // With TopOnly placement both X axes stack at the top; titles are hidden on all of
+                // them.
+                _view.AxisLayout.XAxisAutoPlacement = XAxisAutoPlacement.TopOnly;
+                foreach (AxisX axis in _view.XAxes)
+                {
+                    axis.Title.Visible = false;
+                }
+
+                chart.Options.ShowHints = HintsVisible.False;
+                chart.Title.Align = ChartTitleAlignment.HorizontalGraphsCenter;
+                chart.Title.AllowDragging = false;
+                chart.Title.Visible = true;
+
+                _view.ZoomPanOptions.WheelZooming = WheelZooming.XAxis;
+
+                // The button actions are taken from the fields before the zoom check, which then
+                // turns off only the buttons set to Zoom; a Pan button stays active.
+                _view.ZoomPanOptions.DevicePrimaryButtonAction = _zoomPanLeftButtonAction;
+                _view.ZoomPanOptions.DeviceSecondaryButtonAction = _zoomPanRightButtonAction;
+
+                if (_zoomingEnabled == false)
+                {
+                    _view.ZoomPanOptions.WheelZooming = WheelZooming.None;
+                    if (_zoomPanLeftButtonAction == ZoomPanMouseButtonAction.Zoom)
+                    {
+                        _view.ZoomPanOptions.DevicePrimaryButtonAction = UserInteractiveDeviceButtonAction.None;
+                    }
+                    if (_zoomPanRightButtonAction == ZoomPanMouseButtonAction.Zoom)
+                    {
+                        _view.ZoomPanOptions.DeviceSecondaryButtonAction = UserInteractiveDeviceButtonAction.None;
+                    }
+                }
+
+                // Attached after the initial setup so the range changes made while building do not
+                // reach the handler.
+                _xAxis.RangeChanged += _xAxis_RangeChanged;
+
+                chart.MouseDown += PointPosition;
+                chart.MouseUp += ChartControl_MouseUp;
+                chart.ChartMessage += ChartMessageRecieved;
+
+                // Blocking follows the main block flag from the start.
+                _blockAllDataUpdates = _mainBlockAllDataUpdates;
+
+                _observableIndicators = new ObservableCollection<ElvaRo.WinForms.Trader.TechnicalIndicators.Indicator>();
+
+                _drawingTools = new ObservableCollection<ElvaRo.WinForms.Trader.DrawingTools.DrawingTool>();
+                _heatmaps = new ObservableCollection<ElvaRo.WinForms.Trader.SpecialCharts.Heatmap>();
+                // Handlers go on after the collections are created and while they are empty, so
+                // nothing is added before they listen.
+                _observableIndicators.CollectionChanged += _indicators_CollectionChanged;
+                _drawingTools.CollectionChanged += _drawingTools_CollectionChanged;
+                _heatmaps.CollectionChanged += _heapmaps_CollectionChanged;
+
+                // The Blue appearance applied here replaces the Dark default set at the top, and
+                // runs before ThemeColorChanged is hooked, so that handler does not fire for it.
+                SetAppearance(Appearance.Blue);
+                chart.ThemeColorChanged += Chart_ThemeColorChanged;
+                chart.BeforeRendering += _chart_BeforeRendering;
+                chart.AfterRendering += _chart_AfterRendering;
+
+                _view.MarginsChanged += _view_MarginsChanged;
+
+                // Closes the BeginUpdate above; everything between is applied in one refresh.
+                chart.EndUpdate();
+
+                // Symbol search events are wired after EndUpdate, but the search box stays hidden
+                // until shown.
+                SymbolSearch.OnSymbolSelected += symbolSearch_OnSymbolSelected;
+                SymbolSearch.OnSearchFailed += symbolSearch_OnSearchFailed;
+                SymbolSearch.textBox.LostFocus += new EventHandler(textBox_LostFocus);
+                this.chart.SizeChanged += ControlWasResized;
+
+                chart.MouseMove += new MouseEventHandler(chart_MouseMove);
+                chart.PreviewKeyDown += Chart_KeyDown;
+
+                chart.Options.ShowDebugData = false;
+
+                // This sets the protocol for the whole process, not only this control, and affects
+                // every later web request, including those to the data provider.
+                ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
+            #endregion
+            }
+        }
+
+        /// <summary>
+        /// Restrict disables every indicator and drawing-tool item whose text is not in the basic
+        /// lists; RevokeFreeze disables all of them. Matching is by exact menu text, so a renamed
+        /// item falls out of the basic set.
+        /// </summary>
+        internal void DemoMenues(RestrictionLevel rlevel)
+        {
+            if (rlevel == RestrictionLevel.Restrict)
+            {
+                foreach (var r1 in IndicatorMenu.DropDownItems)
+                {
+                    // Indicator items sit one level down, under category submenus, so every
+                    // top-level entry must be a ToolStripDropDownItem or the cast throws.
+                    foreach (ToolStripDropDownItem r2 in ((ToolStripDropDownItem)r1).DropDownItems)
+                    {
+                        if (!BasicIndicator.Contains(r2.Text)) { r2.Enabled = false; }
+                    }
+                }
+                // Drawing tools sit directly under ToolMenu, so they are matched without the extra
+                // level.
+                foreach (ToolStripDropDownItem r3 in ToolMenu.DropDownItems)
+                {
+                    if (!BasicDrawingTools.Contains(r3.Text)) { r3.Enabled = false; }
+                }
+
+            }
+            else if (rlevel == RestrictionLevel.RevokeFreeze)
+            {
+
+                foreach (var r4 in IndicatorMenu.DropDownItems)
+                {
+                    foreach (var r5 in ((ToolStripDropDownItem)r4).DropDownItems)
+                    {
+                        ((ToolStripDropDownItem)r5).Enabled = false;
+                    }
+                }
+                foreach (var r6 in ToolMenu.DropDownItems)
+                {
+                    ((ToolStripDropDownItem)r6).Enabled = false;
+                }
+            }
+        }
+        #endregion
+        #region Fields
+        private void CheckLimitations()
+        {
+            _licenseInfo = lh.GetLicenseInfo();
+            // The licence file's feature lists are used only when they exist and no deployment key
+            // is set; otherwise the deployment key is validated and the level comes from the
+            // returned restriction tags.
+            if (_licenseInfo.featureLists == null || strDeploymentKey != string.Empty)
+            {
+                byte[] mpData = null;
+                int minutesLeft;
+                DateTime timeStarted;
+                byte[] restrictionTags = null;
+                LicenseChecker.Validate(this.GetType(), new LicenseInstance(this, strDeploymentKey, false), mpData,
+                    out minutesLeft, out timeStarted, ref restrictionTags, null, false);
+                level = GetLicenseLevel(restrictionTags);
+            }
+            else
+            {
+                level = GetLicenseLevel(_licenseInfo);
+            }
+            // Runs for every level, but only Restrict and RevokeFreeze change the menus;
+            // NoLimitation leaves every item enabled.
+            DemoMenues(level);
+
+        }
+        #endregion
+        #region Methods
+        /// <summary>
+        /// Maps the restriction tags to a level. The array must hold at least 23 entries or
+        /// indexing throws.
+        /// </summary>
+        private RestrictionLevel GetLicenseLevel(byte[] restrictionTags)
+        {
+            RestrictionLevel rlevel = RestrictionLevel.NoLimitation;
+            // Both tests need tag 22 set, and the first branch is checked first, so tags 21 and 20
+            // both set still yield RevokeFreeze. Anything else, including tag 22 alone, leaves
+            // NoLimitation.
+            if ((restrictionTags[22] == 1) && (restrictionTags[21] == 1))
+            {
+                rlevel = RestrictionLevel.RevokeFreeze;
+            }
+            else if ((restrictionTags[22] == 1) && (restrictionTags[20] == 1))
+            {
+                rlevel = RestrictionLevel.Restrict;
+            }
+            return rlevel;
+        }
+        #endregion
+        #endregion
+    }
+}

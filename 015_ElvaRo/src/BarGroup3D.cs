@@ -1,0 +1,16 @@
+using ElvaRo.WPF.Charting;
+using ElvaRo.WPF.Charting.SeriesXY;
+using ElvaRo.WPF.Charting.SeriesXY.Algorithms;
+using System.Collections.Generic;
+using System.Windows.Media.Media3D;
+
+/// <summary>
+/// Values starts empty; Location, Width and Depth start at 0.
+/// </summary>
+internal class BarGroup3D
+{
+	internal double Location;
+	internal double Width;
+	internal double Depth;
+	internal List<BarSeriesValue3D> Values = new List<BarSeriesValue3D>();
+}

@@ -1,0 +1,15 @@
+using ElvaRo.WPF.Charting;
+
+ 
+class ChartNodeMarkerData : ChartNodeRenderData
+{
+  internal PointDouble3D m_position;
+
+  /// <summary>
+  /// Adds nothing to the base disposal.
+  /// </summary>
+  protected override void Dispose(bool disposing)
+  {
+    base.Dispose(disposing);
+  }
+}

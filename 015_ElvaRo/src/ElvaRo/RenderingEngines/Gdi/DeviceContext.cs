@@ -1,0 +1,21 @@
+namespace ElvaRo.RenderingEngines.Gdi {
+	/// <summary>
+	/// m_filename is only set by the second constructor and stays null otherwise.
+	/// </summary>
+	internal class DeviceContext {
+		internal Common.InternalEnums.Destination m_destination;
+		internal WPF.Charting.LanneRen m_chart;
+		internal string m_filename;
+
+		public DeviceContext(WPF.Charting.LanneRen parent, Common.InternalEnums.Destination destination) {
+			m_destination = destination;
+			m_chart = parent;
+		}
+
+		public DeviceContext(WPF.Charting.LanneRen parent, Common.InternalEnums.Destination destination, string fileName) {
+			m_destination = destination;
+			m_chart = parent;
+			m_filename = fileName;
+		}
+	}
+}

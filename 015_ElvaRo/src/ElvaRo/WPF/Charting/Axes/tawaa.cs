@@ -1,0 +1,31 @@
+using ElvaRo.WPF.Charting.Primitives;
+using System.Windows.Threading;
+
+namespace ElvaRo.WPF.Charting.Axes
+{
+    /// <summary>
+    /// Holds a chart, a source object and optional text together; the two-argument constructor
+    /// leaves rbhkg null.
+    /// </summary>
+    internal class tawaa
+    {
+        internal tawau rbhkf;
+
+        internal LightningChart rbemg;
+
+        internal string rbhkg;
+
+        public tawaa(LightningChart chart, tawau source)
+        {
+            this.rbhkf = source;
+            this.rbemg = chart;
+        }
+
+        public tawaa(LightningChart chart, tawau source, string text)
+        {
+            this.rbhkf = source;
+            this.rbemg = chart;
+            this.rbhkg = text;
+        }
+    }
+}

@@ -1,0 +1,561 @@
+using System;
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Threading;
+using LanneRen.DirectX;
+using LanneRen.DirectX.Common;
+using WindowsColor = System.Windows.Media.Color;
+
+namespace ElvaRo.WPF.Charting
+{
+	public sealed partial class LanneRen : ContentControl, global::System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, global::System.IDisposable
+	{
+		/// <summary>
+		/// Nothing is drawn without a renderer, a pie legend box, or when that box is hidden; rbhnn
+		/// is not touched on these early returns.
+		/// </summary>
+		private void RenderPie3DLegendBox(tawdr layout)
+		{
+			if (m_rd == null || m_viewPie3D.m_legendBox3DPie == null || !m_viewPie3D.m_legendBox3DPie.m_bVisible)
+			{
+				return;
+			}
+			// rbhnn is set false for the whole legend and set back to true at the end, so the
+			// legend draws with the other setting from the rest of the chart.
+			m_rd.rbhnn(newVal: false);
+			global::ElvaRo.WPF.Charting.Views.LegendBoxBase legendBox = m_viewPie3D.m_legendBox3DPie;
+			if (legendBox != null)
+			{
+				legendBox.rbrjb(m_viewPie3D);
+			}
+			// The legend box frame is drawn before any item, so checkboxes, icons and texts land
+			// on top of it.
+			rbjkf(legendBox, layout.rbklp, layout.rbkwo, layout.rbkwp, layout.rbkwq, layout.rbkwr, false);
+			int itemCount = ((m_viewPie3D.m_listPieItems != null) ? m_viewPie3D.m_listPieItems.Count : 0);
+			for (int i = 0; i < itemCount; i++)
+			{
+				global::ElvaRo.WPF.Charting.Views.ViewPie3D.PieSlice pieSlice = m_viewPie3D.m_listPieItems[i];
+				int sliceIndex = 0;
+				List<tawda> entries = new List<tawda>();
+				List<global::ElvaRo.WPF.Charting.Views.ViewPie3D.PieSlice> slices = new List<global::ElvaRo.WPF.Charting.Views.ViewPie3D.PieSlice>();
+				int entryIndex = 0;
+				// Only slices with m_bShowInLegendBox get a place. Entries and slices are filled
+				// in step, so both lists always have the same count and one index serves both.
+				if (m_viewPie3D.m_listPieItems != null)
+				{
+					foreach (global::ElvaRo.WPF.Charting.Views.ViewPie3D.PieSlice item in m_viewPie3D.m_listPieItems)
+					{
+						global::ElvaRo.WPF.Charting.Titles.SeriesTitle3DBase title = item.m_title;
+						if (item.m_bShowInLegendBox)
+						{
+							entries.Add(new tawda(title.m_strTitleText, global::ElvaRo.RenderingDefinitions.RectangleRD.Empty, bUnit: false));
+							slices.Add(item);
+						}
+					}
+				}
+				// Item texts are gathered here and drawn in one batch after all items, so they can
+				// share a single clip rectangle.
+				List<tavxd> texts = new List<tavxd>();
+				PointInt position = default(PointInt);
+				// Horizontal layouts fill each pass of the outer loop (over rbkws) across rbkwu
+				// slots. When the slices run out, the inner loop breaks and every later outer pass
+				// breaks at once too.
+				if (legendBox.m_layout == LegendBoxLayout.Horizontal || legendBox.m_layout == LegendBoxLayout.HorizontalRowSpan)
+				{
+					int scrollX = ((legendBox.m_horizontalScrollBar != null) ? ((int)legendBox.m_horizontalScrollBar.Value) : 0);
+					int scrollY = ((legendBox.m_verticalScrollBar != null) ? ((int)legendBox.m_verticalScrollBar.Value) : 0);
+					for (int j = 0; j < layout.rbkws; j++)
+					{
+						for (int k = 0; k < layout.rbkwu; k++)
+						{
+							// This stops at the last shown slice, so a grid with more slots than
+							// slices leaves the rest empty and slices[sliceIndex] never goes out
+							// of range.
+							if (entryIndex >= entries.Count)
+							{
+								break;
+							}
+							global::ElvaRo.RenderingDefinitions.ColorRD itemColor = legendBox.rbliu;
+							// By default all items share the box's text colour. With
+							// m_bUseSeriesTitlesColors each item takes its own slice title colour.
+							if (legendBox.m_bUseSeriesTitlesColors)
+							{
+								itemColor = slices[sliceIndex].m_title.m_color;
+							}
+							rbjji(legendBox, layout.rbklp, layout.rbkwo, layout.rbkwr, scrollX, scrollY, j, k, layout.rbkwt, layout.rbkwv, layout.rbkww, bNaN: false, bValue: false, out var textX, out var textY, out var checkBoxX, out var checkBoxY, out var iconX, out var iconY, out _, out _, ref position);
+							RenderPieSliceLegendItem(slices[sliceIndex], iconX, iconY, layout.rbkxp, layout.rbkxq, checkBoxX, checkBoxY, legendBox.rbljo, legendBox.rbljq, textX, textY, itemColor, ref texts);
+							sliceIndex++;
+							entryIndex++;
+						}
+					}
+					global::ElvaRo.RenderingDefinitions.RectangleRD clipRect = rbjze(legendBox, avwyv: false);
+					// The texts are drawn only when the clip area has positive size. With a
+					// zero-width or zero-height legend area the gathered texts are dropped.
+					if (clipRect.Height > 0f && clipRect.Width > 0f)
+					{
+						// The previous clip is saved and put back so the legend clip does not leak
+						// into later drawing.
+						global::ElvaRo.RenderingDefinitions.RectangleRD previousClip = m_rd.rbhmu();
+						m_rd.rbhmv(clipRect);
+						m_rd.rbhmr(texts, bGlowingText: false);
+						m_rd.rbhmv(previousClip);
+					}
+				}
+				else if (legendBox.m_layout == LegendBoxLayout.Vertical || legendBox.m_layout == LegendBoxLayout.VerticalColumnSpan)
+				{
+					int scrollX = ((legendBox.m_horizontalScrollBar != null) ? ((int)legendBox.m_horizontalScrollBar.Value) : 0);
+					int scrollY = ((legendBox.m_verticalScrollBar != null) ? ((int)legendBox.m_verticalScrollBar.Value) : 0);
+					// Vertical layouts swap the loops: the outer loop runs over rbkwu and the
+					// inner over rbkws. rbjjj gets (m, l) so items fill down a column before
+					// moving to the next.
+					for (int l = 0; l < layout.rbkwu; l++)
+					{
+						for (int m = 0; m < layout.rbkws; m++)
+						{
+							if (entryIndex >= entries.Count)
+							{
+								break;
+							}
+							global::ElvaRo.RenderingDefinitions.ColorRD itemColor = legendBox.rbliu;
+							if (legendBox.m_bUseSeriesTitlesColors)
+							{
+								itemColor = slices[sliceIndex].m_title.m_color;
+							}
+							rbjjj(legendBox, layout.rbklp, layout.rbkwo, layout.rbkwr, scrollX, scrollY, m, l, layout.rbkwt, layout.rbkwv, layout.rbkww, bNaN: false, bValue: false, out var textX, out var textY, out var checkBoxX, out var checkBoxY, out var iconX, out var iconY, out _, out _, ref position);
+							RenderPieSliceLegendItem(slices[sliceIndex], iconX, iconY, layout.rbkxp, layout.rbkxq, checkBoxX, checkBoxY, legendBox.rbljo, legendBox.rbljq, textX, textY, itemColor, ref texts);
+							sliceIndex++;
+							entryIndex++;
+						}
+					}
+					global::ElvaRo.RenderingDefinitions.RectangleRD clipRect = rbjze(legendBox, avwyv: false);
+					if (clipRect.Height > 0f && clipRect.Width > 0f)
+					{
+						global::ElvaRo.RenderingDefinitions.RectangleRD previousClip = m_rd.rbhmu();
+						m_rd.rbhmv(clipRect);
+						m_rd.rbhmr(texts, bGlowingText: false);
+						m_rd.rbhmv(previousClip);
+					}
+				}
+			}
+			// Clearing the clip here means later drawing is not cut to a clip set during the
+			// legend.
+			m_rd.rbhmv(global::ElvaRo.RenderingDefinitions.RectangleRD.Empty);
+			m_rd.rbhnn(newVal: true);
+		}
+
+		/// <summary>
+		/// Draws one slice's checkbox and icon and queues its title text. It records the checkbox
+		/// and text rectangles on slice.rbmdn, or Empty when they are clipped away, so no stale
+		/// rectangle from an earlier frame stays behind.
+		/// </summary>
+		private void RenderPieSliceLegendItem(global::ElvaRo.WPF.Charting.Views.ViewPie3D.PieSlice slice, int iconX, int iconY, int iconWidth, int iconHeight, int checkBoxX, int checkBoxY, int checkBoxSize, tavxo font, int textX, int textY, global::ElvaRo.RenderingDefinitions.ColorRD color, ref List<tavxd> texts)
+		{
+			if (m_viewPie3D.m_legendBox3DPie.m_bShowCheckboxes)
+			{
+				global::ElvaRo.RenderingDefinitions.RectangleRD checkBoxRect = new global::ElvaRo.RenderingDefinitions.RectangleRD(checkBoxX, checkBoxY, checkBoxSize, checkBoxSize);
+				// rbjzd may shrink the rectangle by ref. The stored rectangle is the visible part,
+				// not the full checkbox.
+				if (rbjzd(m_viewPie3D.m_legendBox3DPie, ref checkBoxRect, false))
+				{
+					slice.rbmdn.rblmk = checkBoxRect;
+					global::ElvaRo.RenderingDefinitions.RectangleRD previousClip = m_rd.rbhmu();
+					m_rd.rbhmv(checkBoxRect);
+					// The checked state shown is the slice's m_bExplode flag.
+					m_rd.rbhnc(checkBoxX, checkBoxY, checkBoxSize, m_viewPie3D.m_legendBox3DPie.rbliy, slice.m_bExplode, m_viewPie3D.m_legendBox3DPie.rblis, m_viewPie3D.m_legendBox3DPie.rblit, m_viewPie3D.m_legendBox3DPie.m_checkMarkStyle);
+					m_rd.rbhmv(previousClip);
+				}
+				else
+				{
+					slice.rbmdn.rblmk = global::ElvaRo.RenderingDefinitions.RectangleRD.Empty;
+				}
+			}
+			if (m_viewPie3D.m_legendBox3DPie.m_bShowIcons)
+			{
+				// The icon shape is built once and cached in slice.rbmjt. It keeps the position
+				// from its first build, so later calls reuse that shape as it is.
+				if (slice.rbmjt == null && m_viewPie3D.m_legendBox3DPie.m_bShowIcons)
+				{
+					m_rd.rbhmq(new global::ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), new global::ElvaRo.RenderingDefinitions.PointFloat(iconX + iconWidth / 2, iconY), iconWidth, iconHeight, 0f, slice.rbmjq, slice.rbmjq, ref slice.rbmjt);
+				}
+				// The icon is centred on iconY. For example, iconY 20 and height 10 give a box
+				// from 15 to 25.
+				global::ElvaRo.RenderingDefinitions.RectangleRD iconRect = new global::ElvaRo.RenderingDefinitions.RectangleRD(iconX, iconY - iconHeight / 2, iconWidth, iconHeight);
+				if (rbjzd(m_viewPie3D.m_legendBox3DPie, ref iconRect, false))
+				{
+					m_rd.rbhme(slice.rbmjt);
+				}
+			}
+			global::ElvaRo.RenderingDefinitions.RectangleRD textBounds = global::ElvaRo.RenderingDefinitions.RectangleRD.Empty;
+			// The highlight colour replaces the item colour while the mouse is over the slice
+			// title (if the box allows it) or while the slice is highlighted.
+			if (slice.rbkpi == UserInteractiveObject.InteractionState.IdleOver && m_viewPie3D.m_legendBox3DPie.m_bHighlightSeriesWhenMouseOverTitle || slice.IsHighlighted())
+			{
+				color = m_viewPie3D.m_legendBox3DPie.rblir;
+			}
+			string text = slice.m_title.m_strTitleText;
+			global::ElvaRo.RenderingDefinitions.RectangleRD textSize = rbjbe(text, font);
+			global::ElvaRo.RenderingDefinitions.RectangleRD textRect = new global::ElvaRo.RenderingDefinitions.RectangleRD(textX, textY, textSize.Width, textSize.Height);
+			if (rbjzd(m_viewPie3D.m_legendBox3DPie, ref textRect, false))
+			{
+				// If clipping made the rectangle narrower than the measured text, the text is
+				// shortened to fit the remaining width.
+				if (textRect.Width < textSize.Width)
+				{
+					rbjzb(ref text, font, rbjbe, ref textRect, textX);
+				}
+				texts.Add(new tavxd(slice.m_title, slice.m_title, text, new global::ElvaRo.RenderingDefinitions.PointFloat(textX, textY + textSize.Y / 2f), font, color, tavvt.rbgfo, tavvt.rbgsk, 0.0, ref textBounds));
+				slice.rbmdn.rblml = textRect;
+				// The text is anchored at its vertical centre, so the stored rectangle moves up by
+				// half its height. For example, textY 40 and height 16 give top 32.
+				slice.rbmdn.rblml.Y -= textSize.Height / 2f;
+			}
+			else
+			{
+				slice.rbmdn.rblml = global::ElvaRo.RenderingDefinitions.RectangleRD.Empty;
+			}
+		}
+
+		private void RenderViewPolar()
+		{
+			// rbrcc runs even when there is no polar view.
+			m_rd.rbrcc();
+			if (m_viewPolar == null)
+			{
+				return;
+			}
+			m_viewPolar.rbrjb(this);
+			m_viewPolar.rbmer();
+			if (((global::System.Enum)m_viewPolar.rbloj).HasFlag((global::System.Enum)global::tawaw.rbhwj))
+			{
+				m_viewPolar.rbrjr();
+			}
+			// Anti-aliasing is on only for levels above 1; levels 0 and 1 both turn it off.
+			m_rd.rbhnn(1u < m_renderOptions.m_uiAntiAliasLevel);
+			if (m_viewPolar.rbmuv())
+			{
+				m_viewPolar.rbrjq();
+			}
+			try
+			{
+				m_viewPolar.rbmee.Clear();
+				rbjlb();
+				global::tawds layoutInfo = m_viewPolar.rbmip(rbjaj, rbjbe);
+				m_rd.rbrii(m_viewPolar.m_iMarginLeft, m_viewPolar.m_iMarginTop, m_viewPolar.m_iMarginRight, m_viewPolar.m_iMarginBottom);
+				UpdateRoundViewCache();
+				global::ElvaRo.RenderingDefinitions.RectangleRD savedRect = m_viewPolar.rbmew();
+				rbjsu(m_viewPolar);
+				// This call draws the grids that are not FrontOfSeries, before the series. The
+				// call after the series draws the FrontOfSeries ones, so the order decides which
+				// grids cover the data.
+				RenderPolarAxisGrids(bAbovePlotArea: true);
+				// The axis grids switch rbhnn per axis, so the view-wide setting is applied again
+				// before the series.
+				m_rd.rbhnn(1u < m_renderOptions.m_uiAntiAliasLevel);
+				rbjso(true);
+				rbjsm();
+				rbjst(m_viewPolar);
+				rbjso(false);
+				RenderPolarAxisGrids(bAbovePlotArea: false);
+				RenderPolarAxes();
+				rbjsp();
+				// This restores the rectangle saved before the series and axes were drawn.
+				m_viewPolar.rbmew(savedRect);
+				m_viewPolar.rblot(m_rd, false);
+				rbjsr();
+				rbjss(layoutInfo);
+				// The data cursor is drawn last, over everything else, and only when the renderer
+				// check, the cursor's visibility and rbjdj all hold.
+				if (m_rd != null && m_rd.rbqxi() && m_viewPolar != null && m_viewPolar.m_dataCursor != null && m_viewPolar.m_dataCursor.m_bVisible && rbjdj)
+				{
+					global::ElvaRo.RenderingDefinitions.PointFloat cursorPosition = new global::ElvaRo.RenderingDefinitions.PointFloat((float)rbizo.X, (float)rbizo.Y);
+					m_viewPolar.m_dataCursor.rbrjb(m_viewPolar);
+					rbjpq(m_viewPolar.m_dataCursor, cursorPosition, false);
+				}
+				m_viewPolar.rbfis();
+			}
+			catch (global::System.Exception ex)
+			{
+				rbikp(MessageSeverity.Warning, MessageType.DrawingOfImageFailed, this, ex.ToString(), ex.StackTrace, bIsException: false, ex);
+			}
+			// This runs whether or not drawing failed, so anti-aliasing never stays on for the
+			// next drawing pass.
+			m_rd.rbhnn(newVal: false);
+			m_viewPolar.rbloq();
+			rbjne(m_viewPolar);
+		}
+
+		/// <summary>
+		/// The value is copied only when rbiwd is a round view. Otherwise rbjdw keeps its old
+		/// value.
+		/// </summary>
+		private void UpdateRoundViewCache()
+		{
+			if (!(rbiwd is global::ElvaRo.WPF.Charting.Views.ViewRound.ViewRoundBase))
+			{
+				return;
+			}
+			rbjdw = m_viewPolar.rbmfb;
+		}
+
+		private void RenderCachedShape(global::ElvaRo.RenderingDefinitions.PointFloat position, float width, double firstValue, double secondValue)
+		{
+			// The shape is rebuilt only when the position, width or either value differs from the
+			// cached ones, using exact equality. Any tiny float change forces a rebuild.
+			if (rbjdx == null || rbjdy != position || rbjdz != width || rbjea != firstValue || rbjeb != secondValue)
+			{
+				global::ElvaRo.RenderingDefinitions.PointFloat[] points = null;
+				global::ElvaRo.RenderingDefinitions.RectangleRD bounds = default(global::ElvaRo.RenderingDefinitions.RectangleRD);
+				m_rd.rbrak(position, firstValue, secondValue, 0.0, 0.0, width, global::ElvaRo.RenderingDefinitions.ColorRD.White, global::ElvaRo.RenderingDefinitions.ColorRD.White, width, ref points, ref bounds, ref rbjdx);
+				rbjdy = position;
+				rbjdz = width;
+				rbjea = firstValue;
+				rbjeb = secondValue;
+			}
+			if (rbjdx != null)
+			{
+				m_rd.rbhmh(rbjad, 0);
+				m_rd.rbhmg(rbjdx);
+			}
+		}
+
+		private void RenderPolarAxisGrids(bool bAbovePlotArea)
+		{
+			if (m_viewPolar == null || m_viewPolar.m_listAxesPolar == null)
+			{
+				return;
+			}
+			for (int i = 0; i < m_viewPolar.m_listAxesPolar.Count; i++)
+			{
+				global::ElvaRo.WPF.Charting.Axes.AxisPolar axisPolar = m_viewPolar.m_listAxesPolar[i];
+				// An axis is skipped when hidden, or when its FrontOfSeries setting matches
+				// bAbovePlotArea. So true draws the behind-series grids and false draws the front
+				// ones.
+				if (!axisPolar.m_bVisible || axisPolar.GridVisibilityOrder == GridVisibilityOrder.FrontOfSeries == bAbovePlotArea)
+				{
+					continue;
+				}
+				if (axisPolar.rbqey)
+				{
+					axisPolar.rbqdx();
+				}
+				axisPolar.rbqft(false);
+				// Each axis applies its own anti-aliasing flag for its grid shapes.
+				m_rd.rbhnn(axisPolar.m_bAntialiasing);
+				if (axisPolar.m_gridOptionsAngular != null && axisPolar.m_gridOptionsAngular.m_bVisible && axisPolar.rbqfa != null)
+				{
+					m_rd.rbhme(axisPolar.rbqfa);
+				}
+				if (axisPolar.m_bAngularAxisCircleVisible && axisPolar.rbqfc != null)
+				{
+					m_rd.rbhme(axisPolar.rbqfc);
+				}
+				if (axisPolar.rblgw != null)
+				{
+					tawbn[] shapes = axisPolar.rblgw;
+					foreach (tawbn shape in shapes)
+					{
+						m_rd.rbhme(shape);
+					}
+				}
+				if (axisPolar.rblgv != null)
+				{
+					tawbn[] shapes = axisPolar.rblgv;
+					foreach (tawbn shape in shapes)
+					{
+						m_rd.rbhme(shape);
+					}
+				}
+				if (axisPolar.rbqfb != null)
+				{
+					m_rd.rbhme(axisPolar.rbqfb);
+				}
+				if (axisPolar.rbqff != null)
+				{
+					// Grid texts are drawn after all grid shapes of the axis, so they sit on top
+					// of them.
+					m_rd.rbhmr(axisPolar.rbqff, false);
+				}
+			}
+		}
+
+		private void RenderPolarAxes()
+		{
+			if (m_viewPolar.m_listAxesPolar == null || m_viewPolar.m_listAxesPolar.Count < 1)
+			{
+				return;
+			}
+			global::ElvaRo.WPF.Charting.Views.ViewPolar.ViewPolar view = this.m_viewPolar;
+			global::ElvaRo.RenderingDefinitions.PointFloat center = view.rbmfa;
+			// rbmed is cleared each pass and then refilled with the title and unit texts of the
+			// visible axes.
+			view.rbmed.Clear();
+			int axisNumber = 0;
+			foreach (global::ElvaRo.WPF.Charting.Axes.AxisPolar axis in view.m_listAxesPolar)
+			{
+				axisNumber++;
+				if (!axis.m_bVisible)
+				{
+					continue;
+				}
+				if (axis != null)
+				{
+					axis.rbrjb(view);
+				}
+				List<tavxd> texts = new List<tavxd>();
+				double dAmplitudeAxisRenderedAngleRad = axis.m_dAmplitudeAxisRenderedAngleRad;
+				double dAngularAxisRenderedAngleRad = axis.m_dAngularAxisRenderedAngleRad;
+				if (axis.m_title != null && axis.m_title.m_bVisible)
+				{
+					// The title size is measured only while the cached size is Empty, so a text or
+					// font change needs the cache to be reset.
+					if (axis.m_title.rbgwz == global::ElvaRo.RenderingDefinitions.RectangleRD.Empty)
+					{
+						axis.m_title.rbgwz = rbjbe(axis.m_title.m_strTitleText, axis.m_title.rbgjr);
+					}
+					tavxd titleText = rbjsv(view, axis, axis.m_title, center, axis.rbqfe, dAmplitudeAxisRenderedAngleRad, axis.m_innerCircleRadiusPercentage, ref texts);
+					view.rbmed.AddRange(texts);
+					global::ElvaRo.RenderingDefinitions.PointFloat titleCenter = rbjol(titleText, rbjbe);
+					// The box is centred on the text's anchor point. rbnbe keeps it with each edge
+					// truncated to an integer.
+					global::ElvaRo.RenderingDefinitions.RectangleRD titleRect = new global::ElvaRo.RenderingDefinitions.RectangleRD(titleCenter.X - axis.m_title.rbgwz.Width / 2f, titleCenter.Y - axis.m_title.rbgwz.Height / 2f, axis.m_title.rbgwz.Width, axis.m_title.rbgwz.Height);
+					axis.m_title.rbnbe = new global::ElvaRo.RenderingDefinitions.RectangleRD((int)titleRect.Left, (int)titleRect.Top, (int)titleRect.Width, (int)titleRect.Height);
+					double titleAngle = axis.m_title.m_dAngle;
+					// A reversed axis mirrors the title angle. The drawn angle adds the axis angle
+					// in degrees: m_dAngle 10, reversed, axis at pi/2 gives -10 + 90 = 80.
+					if (axis.m_bReversed)
+					{
+						titleAngle = 0.0 - axis.m_title.m_dAngle;
+					}
+					rbjvw(titleRect, new global::ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), axis.m_title.m_fill, bGradientRotation: false, global::ElvaRo.RenderingDefinitions.RectangleRD.Empty, titleAngle + Extensions.Extensions.RadToDeg(dAmplitudeAxisRenderedAngleRad), axis.m_title.m_border.m_style, (float)axis.m_title.m_border.m_dWidth, axis.m_title.m_border.m_color1, axis.m_title.m_border.m_color2, bOscillate: false);
+					axis.m_title.m_dDrawAngle = titleAngle;
+				}
+				if (axis.m_units != null && axis.m_units.m_bVisible)
+				{
+					if (axis.m_units.rbgwz == global::ElvaRo.RenderingDefinitions.RectangleRD.Empty)
+					{
+						axis.m_units.rbgwz = rbjbe(axis.m_units.m_strTitleText, axis.m_units.rbgjr);
+					}
+					// The units are placed with the angular axis angle, while the title uses the
+					// amplitude axis angle.
+					tavxd unitsText = rbjsv(view, axis, axis.m_units, center, axis.rbqfe, dAngularAxisRenderedAngleRad, axis.m_innerCircleRadiusPercentage, ref texts);
+					view.rbmed.AddRange(texts);
+					global::ElvaRo.RenderingDefinitions.PointFloat unitsCenter = rbjol(unitsText, rbjbe);
+					global::ElvaRo.RenderingDefinitions.RectangleRD unitsRect = new global::ElvaRo.RenderingDefinitions.RectangleRD(unitsCenter.X - axis.m_units.rbgwz.Width / 2f, unitsCenter.Y - axis.m_units.rbgwz.Height / 2f, axis.m_units.rbgwz.Width, axis.m_units.rbgwz.Height);
+					axis.m_units.rbnbe = new global::ElvaRo.RenderingDefinitions.RectangleRD((int)unitsRect.Left, (int)unitsRect.Top, (int)unitsRect.Width, (int)unitsRect.Height);
+					double unitsAngle = axis.m_units.m_dAngle;
+					if (axis.m_bReversed)
+					{
+						unitsAngle = 0.0 - axis.m_units.m_dAngle;
+					}
+					rbjvw(unitsRect, new global::ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), axis.m_units.m_fill, bGradientRotation: false, global::ElvaRo.RenderingDefinitions.RectangleRD.Empty, unitsAngle + Extensions.Extensions.RadToDeg(dAngularAxisRenderedAngleRad), axis.m_units.m_border.m_style, (float)axis.m_units.m_border.m_dWidth, axis.m_units.m_border.m_color1, axis.m_units.m_border.m_color2, bOscillate: false);
+					axis.m_units.m_dDrawAngle = unitsAngle;
+				}
+				if (axis.rbqex || axis.m_bAllowMouseScaling)
+				{
+					axis.rbrng();
+				}
+				if (axis.m_bDiamAxisLineVisible)
+				{
+					m_rd.rbhnn(axis.m_bAntialiasing);
+					if (axis.rbqed != null)
+					{
+						m_rd.rbhme(axis.rbqed);
+					}
+					if (axis.rbqec != null)
+					{
+						m_rd.rbhme(axis.rbqec);
+					}
+					if (axis.rbqfd != null)
+					{
+						m_rd.rbhme(axis.rbqfd);
+					}
+					global::ElvaRo.RenderingDefinitions.PointFloat origin = new global::ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f);
+					global::ElvaRo.RenderingDefinitions.PointFloat amplitudeAxisThicknessPadding = new global::ElvaRo.RenderingDefinitions.PointFloat(axis.rbqfg.X, axis.rbqfg.Y);
+					global::ElvaRo.RenderingDefinitions.SizeFloat amplitudeAxisThicknessSize = new global::ElvaRo.RenderingDefinitions.SizeFloat(axis.rbqfg.Width, axis.rbqfg.Height);
+					global::ElvaRo.RenderingDefinitions.ColorRD axisColor;
+					// The White argument is used while the axis is the active element, or while
+					// hovered and rbldj is rblde with scrolling allowed. Otherwise Black is used,
+					// and it is also used when interaction or highlighting is off.
+					if (axis.m_bUserInteraction && axis.m_mouseHighlight != Highlight.Off)
+					{
+						if (axis.rbldj == global::ElvaRo.WPF.Charting.Axes.AxisRoundBase.ifbvz.rbqge || (axis.m_mouseOverState == global::ElvaRo.WPF.Charting.Axes.AxisRoundBase.ifbwa.rbqah && axis.rbldj == global::ElvaRo.WPF.Charting.Axes.AxisRoundBase.ifbvz.rblde && axis.m_bAllowMouseScrolling))
+						{
+							if (axis.m_mouseHighlight == Highlight.Simple)
+							{
+								axisColor = axis.rbqbp.rbhbi(global::ElvaRo.RenderingDefinitions.ColorRD.White, 50.0);
+							}
+							else
+							{
+								rbixa++;
+								axisColor = axis.rbqbp.rbhbi(rbiwi, 50.0);
+							}
+						}
+						else
+						{
+							axisColor = axis.rbqbp.rbhbi(global::ElvaRo.RenderingDefinitions.ColorRD.Black, 50.0);
+						}
+					}
+					else
+					{
+						axisColor = axis.rbqbp.rbhbi(global::ElvaRo.RenderingDefinitions.ColorRD.Black, 50.0);
+					}
+					m_rd.rbrbd(origin, amplitudeAxisThicknessPadding, amplitudeAxisThicknessSize, axisColor, axisColor, tavvs.rbfla, axis.AmplitudeAxisRenderedAngle, tavwe.rbgtw, 0f, axis.rbqbp, axis.rbqbp);
+					// Two scale nibs are drawn at rbqfh and rbqfi with the same m_dAngleScaleNib
+					// angle. Each one takes the White argument only for its own mouse state.
+					if (axis.m_bAllowMouseScaling)
+					{
+						origin = new global::ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f);
+						amplitudeAxisThicknessPadding = new global::ElvaRo.RenderingDefinitions.PointFloat(axis.rbqfh.Left, axis.rbqfh.Top);
+						amplitudeAxisThicknessSize = new global::ElvaRo.RenderingDefinitions.SizeFloat(axis.rbqfh.Size.Width, axis.rbqfh.Size.Height);
+						if (axis.m_bUserInteraction)
+						{
+							if (axis.rbldj == global::ElvaRo.WPF.Charting.Axes.AxisRoundBase.ifbvz.rbqgg || (axis.m_mouseOverState == global::ElvaRo.WPF.Charting.Axes.AxisRoundBase.ifbwa.rbqgj && axis.rbldj == global::ElvaRo.WPF.Charting.Axes.AxisRoundBase.ifbvz.rblde))
+							{
+								axisColor = axis.m_scaleNib.m_color.rbhbi(global::ElvaRo.RenderingDefinitions.ColorRD.White, 50.0);
+							}
+							else
+							{
+								axisColor = axis.m_scaleNib.m_color.rbhbi(global::ElvaRo.RenderingDefinitions.ColorRD.Black, 50.0);
+							}
+						}
+						else
+						{
+							axisColor = axis.m_scaleNib.m_color.rbhbi(global::ElvaRo.RenderingDefinitions.ColorRD.Black, 50.0);
+						}
+						m_rd.rbrbd(origin, amplitudeAxisThicknessPadding, amplitudeAxisThicknessSize, axisColor, axisColor, tavvs.rbfla, axis.m_dAngleScaleNib, tavwe.rbgtw, 1f, axis.m_scaleNib.m_color, axis.m_scaleNib.m_color);
+						amplitudeAxisThicknessPadding = new global::ElvaRo.RenderingDefinitions.PointFloat(axis.rbqfi.Left, axis.rbqfi.Top);
+						if (axis.m_bUserInteraction)
+						{
+							if (axis.rbldj == global::ElvaRo.WPF.Charting.Axes.AxisRoundBase.ifbvz.rbqgh || (axis.m_mouseOverState == global::ElvaRo.WPF.Charting.Axes.AxisRoundBase.ifbwa.rbqgk && axis.rbldj == global::ElvaRo.WPF.Charting.Axes.AxisRoundBase.ifbvz.rblde))
+							{
+								axisColor = axis.m_scaleNib.m_color.rbhbi(global::ElvaRo.RenderingDefinitions.ColorRD.White, 50.0);
+							}
+							else
+							{
+								axisColor = axis.m_scaleNib.m_color.rbhbi(global::ElvaRo.RenderingDefinitions.ColorRD.Black, 50.0);
+							}
+						}
+						else
+						{
+							axisColor = axis.m_scaleNib.m_color.rbhbi(global::ElvaRo.RenderingDefinitions.ColorRD.Black, 50.0);
+						}
+						amplitudeAxisThicknessSize = new global::ElvaRo.RenderingDefinitions.SizeFloat(axis.rbqfi.Size.Width, axis.rbqfi.Size.Height);
+						m_rd.rbrbd(origin, amplitudeAxisThicknessPadding, amplitudeAxisThicknessSize, axisColor, axisColor, tavvs.rbfla, axis.m_dAngleScaleNib, tavwe.rbgtw, 1f, axis.m_scaleNib.m_color, axis.m_scaleNib.m_color);
+					}
+				}
+				// Tick texts and then title and unit texts are drawn after the axis lines and
+				// nibs, so they stay readable above them.
+				if (axis.rbqee != null && 0 < axis.rbqee.Count)
+				{
+					m_rd.rbhmr(axis.rbqee, false);
+				}
+				if (0 < texts.Count)
+				{
+					m_rd.rbhmr(texts, false);
+				}
+			}
+		}
+	}
+}

@@ -1,0 +1,843 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using System.Security.Permissions;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Interop;
+using System.Windows.Media;
+using System.Windows.Resources;
+using ElvaRo.CommonHelpers.General.Common;
+using ElvaRo.CommonHelpers.Web;
+using ElvaRo.RenderingDefinitions;
+using ElvaRo.RenderingEngine;
+using ElvaRo.RenderingEngine.DX10_10;
+using ElvaRo.WPF.Charting.Annotations;
+using ElvaRo.WPF.Charting.Containers;
+using ElvaRo.WPF.Charting.Editors;
+using ElvaRo.WPF.Charting.Editors.AxisEditor;
+using ElvaRo.WPF.Charting.Editors.PlotEditor;
+using ElvaRo.WPF.Charting.Editors.PlotEditor.PointB;
+using ElvaRo.WPF.Charting.EventArguments;
+using ElvaRo.WPF.Charting.Indicators;
+using ElvaRo.WPF.Charting.Legend;
+using ElvaRo.WPF.Charting.Series3D;
+using ElvaRo.WPF.Charting.SeriesGeneric;
+using ElvaRo.WPF.Charting.Titles;
+using ElvaRo.WPF.Charting.Toolbar;
+using ElvaRo.WPF.Charting.Views.Diagrams;
+using ElvaRo.WPF.Charting.Views.PolygonPlotting;
+using ElvaRo.WPF.Charting.Views.SmithChart;
+using ElvaRo.WPF.Charting.Views.View3D;
+using ElvaRo.WPF.Charting.Views.ViewXY;
+using SharpDX;
+using Matrix = SharpDX.Matrix;
+
+namespace ElvaRo.WPF.Charting
+{
+	public sealed partial class LanneRen : System.Windows.Controls.ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, System.IDisposable
+	{
+		/// <summary>
+		/// Draws one 3D surface series: rebuild if needed, highlight, lighting, fill, wireframe,
+		/// contours, then title labels. Nothing is drawn when the series is hidden.
+		/// </summary>
+		private void rbjrl(ElvaRo.WPF.Charting.Series3D.SurfaceSeries3DBase series, out System.Collections.Generic.List<global::tavxd> titleLabels)
+		{
+			// Created before the visibility check, so callers always get a list, empty for a
+			// hidden series.
+			titleLabels = new System.Collections.Generic.List<global::tavxd>();
+			bool shadersEnabled = m_rd.rbrdr();
+			if (series.m_bVisible)
+			{
+				// Any of these three being null forces the rebuild below through rbmdm.
+				if ((object)series.rbmou == null)
+				{
+					series.rbmdm = true;
+				}
+				if ((object)series.rbmov == null)
+				{
+					series.rbmdm = true;
+				}
+				if ((object)series.rbmow == null)
+				{
+					series.rbmdm = true;
+				}
+				// Rebuild also when a fill is requested but the fill buffer rbofg does not exist
+				// yet.
+				if (series.rbmdm || (series.rbofg == null && series.m_fillStyle != SurfaceFillStyle.None))
+				{
+					if ((object)series != null)
+					{
+						series.rbrjb(m_view3D);
+					}
+					series.rbmkd();
+					// Clearing the title rectangle makes the title be measured again further down
+					// after every rebuild.
+					series.m_title.rbgwz = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
+				}
+				RDLight3DList lights = rbjqd(m_view3D);
+				ElvaRo.RenderingEngine.RenderingEngineBase.jjbmh material = series.m_material.rbmjf;
+				if (series.IsHighlighted())
+				{
+					ElvaRo.RenderingDefinitions.ColorRD vAppColor;
+					if (series.m_mouseHighlight == Highlight.Blink)
+					{
+						series.rbivr = true;
+						// Counted once for each blinking series drawn.
+						rbixa++;
+						vAppColor = rbiwi;
+					}
+					else
+					{
+						series.rbivr = true;
+						vAppColor = tawak.ToColorRD(DefaultColors.rbipu);
+					}
+					// The highlight color is mixed into this material property with an amount of
+					// 50.0.
+					material.rbihq = material.rbihq.rbhbi(vAppColor, 50.0);
+				}
+				else
+				{
+					series.rbivr = false;
+				}
+				m_rd.rbmko(m_view3D.rbmxs);
+				if (shadersEnabled)
+				{
+					m_rd.rbqye(tawgm.rbqwg(52812), tavxs.rbhdc(material.rbgzr));
+					m_rd.rbqye(tawgm.rbqwg(52849), tavxs.rbhdc(material.rbihq));
+					m_rd.rbqye(tawgm.rbqwg(52839), tavxs.rbhdc(material.rbgzs));
+					m_rd.rbqye(tawgm.rbqwg(52757), material.rbihr);
+					// Negative half extents of the scene box. Example: width 200 gives -100.
+					m_rd.rbqye(tawgm.rbqwg(52763), (float)((0.0 - m_view3D.m_dimensions.m_dWidth) / 2.0));
+					m_rd.rbqye(tawgm.rbqwg(52736), (float)((0.0 - m_view3D.m_dimensions.m_dHeight) / 2.0));
+					m_rd.rbqye(tawgm.rbqwg(51671), (float)((0.0 - m_view3D.m_dimensions.m_dDepth) / 2.0));
+					m_rd.rbqye(tawgm.rbqwg(51676), rbjdq ? 1 : 0);
+					// The branches below set this value from 0 to 5 as needed. It is set back to 0
+					// at the end so the next series starts from 0.
+					m_rd.rbqye(tawgm.rbqwg(51655), 0);
+					m_rd.rbqyf();
+				}
+				bool drawContours = series.rbrml();
+				bool paletteContours = series.rbrmm();
+				bool vApproximate = series.rbrmo();
+				// Scales the fast contour zone from value units to scene height. Example: height
+				// 100, zone range 2, rbmov span 50 gives 4, and half of it (2) goes to the shader.
+				// Equal minimum and maximum make this an infinite or NaN double rather than
+				// throwing.
+				double vValueRange = m_view3D.m_dimensions.m_dHeight * series.m_dFastContourZoneRange / (series.rbmov.m_dMaximum - series.rbmov.m_dMinimum);
+				rbjrt(series);
+				// With suppressed lighting, null is passed instead of the light list.
+				if (!series.m_bSuppressLighting)
+				{
+					m_rd.rbrbr(lights, m_view3D.m_camera.rbmlk);
+				}
+				else
+				{
+					m_rd.rbrbr(null, m_view3D.m_camera.rbmlk);
+				}
+				m_rd.rbhnr(tavuz.rbglw, true);
+				bool vInSeries = false;
+				// rbjpx sets vInSeries; rbjpy and rbreh below depend on it.
+				rbjpx(series, ref vInSeries, new tawbn[1] { series.rbofg }, false);
+				// The None branch below is therefore reached only when contours are drawn.
+				if (drawContours || series.m_fillStyle != SurfaceFillStyle.None)
+				{
+					if (series.m_fillStyle == SurfaceFillStyle.Bitmap)
+					{
+						// Unlike the other fill styles, a bitmap fill has no fallback: without an
+						// image or without shaders, no fill is drawn.
+						if ((series.m_bitmapFill != null) && (series.m_bitmapFill.m_image != null) && shadersEnabled)
+						{
+							m_rd.rbqyd(tawgm.rbqwg(51701));
+							rbjrg(series.m_palette);
+							m_rd.rbqye(tawgm.rbqwg(51606), tavxs.rbhdc(series.rbogc));
+							m_rd.rbqye(tawgm.rbqwg(51591), (float)(vValueRange / 2.0));
+							if (!drawContours)
+							{
+								m_rd.rbqye(tawgm.rbqwg(51641), 16);
+							}
+							else if (drawContours && !vApproximate)
+							{
+								m_rd.rbqye(tawgm.rbqwg(51641), 17);
+							}
+							else
+							{
+								m_rd.rbqye(tawgm.rbqwg(51641), FeatureNumberNoDebugOrDesignerLimitation);
+							}
+							m_rd.rbqye(tawgm.rbqwg(51655), 1);
+							m_rd.rbqye(tawgm.rbqwg(51629), (float)(series.m_dColorSaturation / 100.0));
+							BitmapFill3D bitmapFill = series.m_bitmapFill;
+							// A negative handle means no texture yet. The new handle is stored on
+							// the fill so later frames reuse it.
+							if ((bitmapFill.rbfbk < 0) || m_rd.rbfzx(bitmapFill.rbfbk))
+							{
+								bitmapFill.rbfbk = m_rd.rbesd(bitmapFill.rbikd, bitmapFill.m_iImageAlpha);
+							}
+							// Bound only for this draw and unbound with -1 afterwards, so other
+							// fill styles never sample this image.
+							m_rd.rbeqw(tawgm.rbqwg(51551), bitmapFill.rbfbk);
+							m_rd.rbqyf();
+							// The series material replaces the view material for the textured
+							// draw; the view material is restored after it.
+							m_rd.rbmko(material);
+							m_rd.rbqxo(0, ElvaRo.RenderingDefinitions.SamplerState.AddressU, tavvd.rbgpm);
+							m_rd.rbqxo(0, ElvaRo.RenderingDefinitions.SamplerState.AddressV, tavvd.rbgpm);
+							m_rd.rbqxo(0, ElvaRo.RenderingDefinitions.SamplerState.AddressW, tavvd.rbgpm);
+							if (bitmapFill.m_bAntialias)
+							{
+								m_rd.rbqxo(0, ElvaRo.RenderingDefinitions.SamplerState.MinFilter, ElvaRo.RenderingDefinitions.TextureFilter.Linear);
+								m_rd.rbqxo(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, ElvaRo.RenderingDefinitions.TextureFilter.Linear);
+							}
+							else
+							{
+								m_rd.rbqxo(0, ElvaRo.RenderingDefinitions.SamplerState.MinFilter, ElvaRo.RenderingDefinitions.TextureFilter.None);
+								m_rd.rbqxo(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, ElvaRo.RenderingDefinitions.TextureFilter.None);
+							}
+							// rbqxz and rbqyb(0) open the draw, and rbqyc and rbqya close it in
+							// reverse order; each shader branch keeps this pairing.
+							m_rd.rbqxz();
+							m_rd.rbqyb(0);
+							rbjrk(series);
+							// rbrap is the fallback, used only when rbrbi returns false for the
+							// buffer.
+							if (!m_rd.rbrbi(series.rbofg))
+							{
+								m_rd.rbrap(series.rbofg);
+							}
+							m_rd.rbqyc();
+							m_rd.rbqya();
+							m_rd.rbeqw(tawgm.rbqwg(51551), -1);
+							m_rd.rbqyl(0, -1);
+							m_rd.rbmko(m_view3D.rbmxs);
+						}
+					}
+					else if (series.m_fillStyle == SurfaceFillStyle.Toned)
+					{
+						if (shadersEnabled)
+						{
+							m_rd.rbqyd(tawgm.rbqwg(51701));
+							m_rd.rbqye(tawgm.rbqwg(50980), tavxs.rbhdc(series.rbnnx));
+							m_rd.rbqye(tawgm.rbqwg(51606), tavxs.rbhdc(series.rbogc));
+							m_rd.rbqye(tawgm.rbqwg(51591), (float)(vValueRange / 2.0));
+							rbjrg(series.m_palette);
+							m_rd.rbqye(tawgm.rbqwg(51629), (float)(series.m_dColorSaturation / 100.0));
+							// Toned fill draws contour lines only when the palette has steps. With
+							// an empty palette, mode 7 is used even when contours are requested.
+							if (drawContours && 0 < series.m_palette.rblhf.Count)
+							{
+								if (!vApproximate)
+								{
+									m_rd.rbqye(tawgm.rbqwg(51641), 8);
+								}
+								else
+								{
+									m_rd.rbqye(tawgm.rbqwg(51641), 9);
+								}
+							}
+							else
+							{
+								m_rd.rbqye(tawgm.rbqwg(51641), 7);
+							}
+							m_rd.rbqyf();
+							m_rd.rbqxz();
+							m_rd.rbqyb(0);
+							rbjrk(series);
+							if (!m_rd.rbrbi(series.rbofg))
+							{
+								m_rd.rbrap(series.rbofg);
+							}
+							m_rd.rbqyc();
+							m_rd.rbqya();
+						}
+						else if (!m_rd.rbrbi(series.rbofg))
+						{
+							m_rd.rbrap(series.rbofg);
+						}
+					}
+					else if (series.m_fillStyle == SurfaceFillStyle.FromSurfacePoints)
+					{
+						if (shadersEnabled)
+						{
+							m_rd.rbqyd(tawgm.rbqwg(51701));
+							rbjrg(series.m_palette);
+							m_rd.rbqye(tawgm.rbqwg(51606), tavxs.rbhdc(series.rbogc));
+							m_rd.rbqye(tawgm.rbqwg(51591), (float)(vValueRange / 2.0));
+							if (drawContours)
+							{
+								if (!vApproximate)
+								{
+									m_rd.rbqye(tawgm.rbqwg(51641), 5);
+								}
+								else
+								{
+									m_rd.rbqye(tawgm.rbqwg(51641), 6);
+								}
+							}
+							else
+							{
+								m_rd.rbqye(tawgm.rbqwg(51641), 4);
+							}
+							m_rd.rbqye(tawgm.rbqwg(51629), (float)(series.m_dColorSaturation / 100.0));
+							m_rd.rbqyf();
+							m_rd.rbqxz();
+							m_rd.rbqyb(0);
+							rbjrk(series);
+							if (!m_rd.rbrbi(series.rbofg))
+							{
+								m_rd.rbrap(series.rbofg);
+							}
+							m_rd.rbqyc();
+							m_rd.rbqya();
+						}
+						else if (!m_rd.rbrbi(series.rbofg))
+						{
+							m_rd.rbrap(series.rbofg);
+						}
+					}
+					else if (series.m_fillStyle == SurfaceFillStyle.PalettedByY)
+					{
+						if (shadersEnabled)
+						{
+							m_rd.rbqyd(tawgm.rbqwg(51701));
+							rbjrg(series.m_palette);
+							m_rd.rbqye(tawgm.rbqwg(51606), tavxs.rbhdc(series.rbogc));
+							m_rd.rbqye(tawgm.rbqwg(51591), (float)(vValueRange / 2.0));
+							// An empty palette falls back to mode 1, the same mode as no fill
+							// without contours.
+							if (0 >= series.m_palette.rblhf.Count)
+							{
+								m_rd.rbqye(tawgm.rbqwg(51641), 1);
+							}
+							else if (series.m_palette.m_type == SurfaceColorPaletteType.Color)
+							{
+								if (!drawContours)
+								{
+									m_rd.rbqye(tawgm.rbqwg(51641), 10);
+								}
+								else if (drawContours && !vApproximate)
+								{
+									m_rd.rbqye(tawgm.rbqwg(51641), FeatureNumberViewPie3D);
+								}
+								else
+								{
+									m_rd.rbqye(tawgm.rbqwg(51641), FeatureNumberViewSmith);
+								}
+							}
+							else if (!drawContours)
+							{
+								m_rd.rbqye(tawgm.rbqwg(51641), 13);
+							}
+							else if (drawContours && !vApproximate)
+							{
+								m_rd.rbqye(tawgm.rbqwg(51641), WM_GETTEXT);
+							}
+							else
+							{
+								m_rd.rbqye(tawgm.rbqwg(51641), WM_PAINT);
+							}
+							m_rd.rbqye(tawgm.rbqwg(51629), (float)(series.m_dColorSaturation / 100.0));
+							m_rd.rbqyf();
+							m_rd.rbqxz();
+							m_rd.rbqyb(0);
+							rbjrk(series);
+							if (!m_rd.rbrbi(series.rbofg))
+							{
+								m_rd.rbrap(series.rbofg);
+							}
+							m_rd.rbqyc();
+							m_rd.rbqya();
+						}
+						else if (!m_rd.rbrbi(series.rbofg))
+						{
+							m_rd.rbrap(series.rbofg);
+						}
+					}
+					else if (series.m_fillStyle == SurfaceFillStyle.PalettedByValue)
+					{
+						if (shadersEnabled)
+						{
+							m_rd.rbqyd(tawgm.rbqwg(51701));
+							rbjrg(series.m_palette);
+							m_rd.rbqye(tawgm.rbqwg(51606), tavxs.rbhdc(series.rbogc));
+							m_rd.rbqye(tawgm.rbqwg(51591), (float)(vValueRange / 2.0));
+							// PalettedByValue differs from PalettedByY only in this value of 3.
+							m_rd.rbqye(tawgm.rbqwg(51655), 3);
+							if (0 >= series.m_palette.rblhf.Count)
+							{
+								m_rd.rbqye(tawgm.rbqwg(51641), 1);
+							}
+							else if (series.m_palette.m_type == SurfaceColorPaletteType.Color)
+							{
+								if (!drawContours)
+								{
+									m_rd.rbqye(tawgm.rbqwg(51641), 10);
+								}
+								else if (drawContours && !vApproximate)
+								{
+									m_rd.rbqye(tawgm.rbqwg(51641), FeatureNumberViewPie3D);
+								}
+								else
+								{
+									m_rd.rbqye(tawgm.rbqwg(51641), FeatureNumberViewSmith);
+								}
+							}
+							else if (!drawContours)
+							{
+								m_rd.rbqye(tawgm.rbqwg(51641), 13);
+							}
+							else if (drawContours && !vApproximate)
+							{
+								m_rd.rbqye(tawgm.rbqwg(51641), WM_GETTEXT);
+							}
+							else
+							{
+								m_rd.rbqye(tawgm.rbqwg(51641), WM_PAINT);
+							}
+							m_rd.rbqye(tawgm.rbqwg(51629), (float)(series.m_dColorSaturation / 100.0));
+							m_rd.rbqyf();
+							m_rd.rbqxz();
+							m_rd.rbqyb(0);
+							rbjrk(series);
+							if (!m_rd.rbrbi(series.rbofg))
+							{
+								m_rd.rbrap(series.rbofg);
+							}
+							m_rd.rbqyc();
+							m_rd.rbqya();
+						}
+						else if (!m_rd.rbrbi(series.rbofg))
+						{
+							m_rd.rbrap(series.rbofg);
+						}
+					}
+					else if (series.m_fillStyle == SurfaceFillStyle.None)
+					{
+						if (shadersEnabled)
+						{
+							m_rd.rbqyd(tawgm.rbqwg(51701));
+							rbjrg(series.m_palette);
+							m_rd.rbqye(tawgm.rbqwg(51606), tavxs.rbhdc(series.rbogc));
+							m_rd.rbqye(tawgm.rbqwg(51591), (float)(vValueRange / 2.0));
+							if (!drawContours)
+							{
+								m_rd.rbqye(tawgm.rbqwg(51641), 1);
+							}
+							else if (drawContours && !vApproximate)
+							{
+								m_rd.rbqye(tawgm.rbqwg(51641), 2);
+							}
+							else
+							{
+								m_rd.rbqye(tawgm.rbqwg(51641), 3);
+							}
+							m_rd.rbqye(tawgm.rbqwg(51629), (float)(series.m_dColorSaturation / 100.0));
+							m_rd.rbqyf();
+							m_rd.rbqxz();
+							m_rd.rbqyb(0);
+							rbjrk(series);
+							if (!m_rd.rbrbi(series.rbofg))
+							{
+								m_rd.rbrap(series.rbofg);
+							}
+							m_rd.rbqyc();
+							m_rd.rbqya();
+						}
+						else if (!m_rd.rbrbi(series.rbofg))
+						{
+							m_rd.rbrap(series.rbofg);
+						}
+					}
+				}
+				// Closes what rbjpx opened, using the same flag.
+				rbjpy(vInSeries);
+				m_rd.rbhnr(tavuz.rbglw, true);
+				// Only the first of these four wireframe checks that holds is drawn.
+				if (rbjrw(series))
+				{
+					// Lines wider than 1.0 need the shader path. Without shaders, nothing is drawn
+					// for this wireframe.
+					if (series.m_lineStyleWireframe.m_dWidth > 1.0 && series.rbrmk())
+					{
+						if (shadersEnabled)
+						{
+							m_rd.rbqyd(tawgm.rbqwg(51701));
+							m_rd.rbqye(tawgm.rbqwg(51641), 19);
+							m_rd.rbqye(tawgm.rbqwg(51655), 2);
+							m_rd.rbqye(tawgm.rbqwg(49915), (float)series.m_lineStyleWireframe.m_dWidth);
+							m_rd.rbqye(tawgm.rbqwg(49750), tavxs.rbhdc(series.m_lineStyleWireframe.m_color));
+							m_rd.rbqyg(tavve.rbgpq, m_view3D.m_camera.rbmli);
+							m_rd.rbqyg(tavve.rbgpr, m_view3D.m_camera.rbmll);
+							m_rd.rbqyf();
+							// rbofu switches this state to rbgqw only for the wireframe draw and
+							// back to rbgqx right after it.
+							if (series.rbofu)
+							{
+								m_rd.rbhnr(tavuz.rbglh, tavvj.rbgqw);
+							}
+							rbjsc(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
+							m_rd.rbqxz();
+							m_rd.rbqyb(0);
+							rbjrk(series);
+							// When rbofs exists, rbrbj draws rbofh with rboft; otherwise the whole
+							// rbofh buffer goes through rbrap.
+							if (series.rbofs != null)
+							{
+								m_rd.rbrbj(series.rbofh, series.rboft);
+							}
+							else
+							{
+								m_rd.rbrap(series.rbofh);
+							}
+							m_rd.rbqyc();
+							m_rd.rbqya();
+							if (series.rbofu)
+							{
+								m_rd.rbhnr(tavuz.rbglh, tavvj.rbgqx);
+							}
+						}
+					}
+					else
+					{
+						m_rd.rbqyg(tavve.rbgpq, m_view3D.m_camera.rbmli);
+						m_rd.rbqyg(tavve.rbgpr, m_view3D.m_camera.rbmll);
+						if (series.rbofu)
+						{
+							m_rd.rbhnr(tavuz.rbglh, tavvj.rbgqw);
+						}
+						rbjsc(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
+						rbjrk(series);
+						if (series.rbofs != null)
+						{
+							m_rd.rbrbj(series.rbofh, series.rboft);
+						}
+						else
+						{
+							m_rd.rbrap(series.rbofh);
+						}
+						if (series.rbofu)
+						{
+							m_rd.rbhnr(tavuz.rbglh, tavvj.rbgqx);
+						}
+					}
+				}
+				else if (rbjrx(series))
+				{
+					if (series.m_lineStyleWireframe.m_dWidth > 1.0 && series.rbrmk())
+					{
+						if (shadersEnabled)
+						{
+							m_rd.rbqyd(tawgm.rbqwg(51701));
+							m_rd.rbqye(tawgm.rbqwg(51641), 20);
+							m_rd.rbqye(tawgm.rbqwg(51655), 2);
+							m_rd.rbqye(tawgm.rbqwg(49915), (float)series.m_lineStyleWireframe.m_dWidth);
+							m_rd.rbqyg(tavve.rbgpq, m_view3D.m_camera.rbmli);
+							m_rd.rbqyg(tavve.rbgpr, m_view3D.m_camera.rbmll);
+							m_rd.rbqyf();
+							if (series.rbofu)
+							{
+								m_rd.rbhnr(tavuz.rbglh, tavvj.rbgqw);
+							}
+							rbjsc(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
+							m_rd.rbqxz();
+							m_rd.rbqyb(0);
+							rbjrk(series);
+							if (series.rbofs != null)
+							{
+								m_rd.rbrbj(series.rbofh, series.rboft);
+							}
+							else
+							{
+								m_rd.rbrap(series.rbofh);
+							}
+							m_rd.rbqyc();
+							m_rd.rbqya();
+							if (series.rbofu)
+							{
+								m_rd.rbhnr(tavuz.rbglh, tavvj.rbgqx);
+							}
+						}
+					}
+					else
+					{
+						if (!series.m_bSuppressLighting)
+						{
+							m_rd.rbrbr(lights, m_view3D.m_camera.rbmlk);
+						}
+						m_rd.rbqyg(tavve.rbgpq, m_view3D.m_camera.rbmli);
+						m_rd.rbqyg(tavve.rbgpr, m_view3D.m_camera.rbmll);
+						if (series.rbofu)
+						{
+							m_rd.rbhnr(tavuz.rbglh, tavvj.rbgqw);
+						}
+						rbjsc(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
+						rbjrk(series);
+						if (series.rbofs != null)
+						{
+							m_rd.rbrbj(series.rbofh, series.rboft);
+						}
+						else
+						{
+							m_rd.rbrap(series.rbofh);
+						}
+						if (series.rbofu)
+						{
+							m_rd.rbhnr(tavuz.rbglh, tavvj.rbgqx);
+						}
+					}
+				}
+				else if (rbjry(series))
+				{
+					if (shadersEnabled)
+					{
+						m_rd.rbqyd(tawgm.rbqwg(51701));
+						if (series.m_lineStyleWireframe.m_dWidth > 1.0 && series.rbrmk())
+						{
+							if (series.m_palette.m_type == SurfaceColorPaletteType.Color)
+							{
+								m_rd.rbqye(tawgm.rbqwg(51641), FeatureNumberTraderPro);
+							}
+							else
+							{
+								m_rd.rbqye(tawgm.rbqwg(51641), 22);
+							}
+							m_rd.rbqye(tawgm.rbqwg(51655), 2);
+							m_rd.rbqye(tawgm.rbqwg(49915), (float)series.m_lineStyleWireframe.m_dWidth);
+							m_rd.rbqye(tawgm.rbqwg(49750), tavxs.rbhdc(series.m_lineStyleWireframe.m_color));
+						}
+						else
+						{
+							m_rd.rbqye(tawgm.rbqwg(51629), (float)(series.m_dColorSaturation / 100.0));
+							m_rd.rbqye(tawgm.rbqwg(51655), 0);
+							if (series.m_palette.m_type == SurfaceColorPaletteType.Color)
+							{
+								m_rd.rbqye(tawgm.rbqwg(51641), 10);
+							}
+							else
+							{
+								m_rd.rbqye(tawgm.rbqwg(51641), 13);
+							}
+						}
+						rbjrh(series);
+						m_rd.rbqyg(tavve.rbgpq, m_view3D.m_camera.rbmli);
+						m_rd.rbqyg(tavve.rbgpr, m_view3D.m_camera.rbmll);
+						if (series.rbofu)
+						{
+							m_rd.rbhnr(tavuz.rbglh, tavvj.rbgqw);
+						}
+						rbjsc(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
+						m_rd.rbqyf();
+						m_rd.rbqxz();
+						m_rd.rbqyb(0);
+						rbjrk(series);
+						if (series.rbofs != null)
+						{
+							m_rd.rbrbj(series.rbofh, series.rboft);
+						}
+						else
+						{
+							m_rd.rbrap(series.rbofh);
+						}
+						m_rd.rbqyc();
+						m_rd.rbqya();
+						if (series.rbofu)
+						{
+							m_rd.rbhnr(tavuz.rbglh, tavvj.rbgqx);
+						}
+					}
+					else
+					{
+						rbjrk(series);
+						if (series.rbofs != null)
+						{
+							m_rd.rbrbj(series.rbofh, series.rboft);
+						}
+						else
+						{
+							m_rd.rbrap(series.rbofh);
+						}
+					}
+				}
+				else if (rbjrz(series))
+				{
+					if (shadersEnabled)
+					{
+						m_rd.rbqyd(tawgm.rbqwg(51701));
+						if (series.m_lineStyleWireframe.m_dWidth > 1.0 && series.rbrmk())
+						{
+							if (series.m_palette.m_type == SurfaceColorPaletteType.Color)
+							{
+								m_rd.rbqye(tawgm.rbqwg(51641), FeatureNumberTraderPro);
+							}
+							else
+							{
+								m_rd.rbqye(tawgm.rbqwg(51641), 22);
+							}
+							m_rd.rbqye(tawgm.rbqwg(51655), 4);
+							m_rd.rbqye(tawgm.rbqwg(49915), (float)series.m_lineStyleWireframe.m_dWidth);
+							m_rd.rbqye(tawgm.rbqwg(49750), tavxs.rbhdc(series.m_lineStyleWireframe.m_color));
+						}
+						else
+						{
+							m_rd.rbqye(tawgm.rbqwg(51629), (float)(series.m_dColorSaturation / 100.0));
+							if (series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.Off)
+							{
+								m_rd.rbqye(tawgm.rbqwg(51655), 5);
+							}
+							else
+							{
+								m_rd.rbqye(tawgm.rbqwg(51655), 3);
+							}
+							if (series.m_palette.m_type == SurfaceColorPaletteType.Color)
+							{
+								m_rd.rbqye(tawgm.rbqwg(51641), 10);
+							}
+							else
+							{
+								m_rd.rbqye(tawgm.rbqwg(51641), 13);
+							}
+						}
+						rbjrh(series);
+						m_rd.rbqyg(tavve.rbgpq, m_view3D.m_camera.rbmli);
+						m_rd.rbqyg(tavve.rbgpr, m_view3D.m_camera.rbmll);
+						if (series.rbofu)
+						{
+							m_rd.rbhnr(tavuz.rbglh, tavvj.rbgqw);
+						}
+						rbjsc(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
+						m_rd.rbqyf();
+						m_rd.rbqxz();
+						m_rd.rbqyb(0);
+						rbjrk(series);
+						if (series.rbofs != null)
+						{
+							m_rd.rbrbj(series.rbofh, series.rboft);
+						}
+						else
+						{
+							m_rd.rbrap(series.rbofh);
+						}
+						m_rd.rbqyc();
+						m_rd.rbqya();
+						if (series.rbofu)
+						{
+							m_rd.rbhnr(tavuz.rbglh, tavvj.rbgqx);
+						}
+					}
+					else
+					{
+						rbjsc(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
+						rbjrk(series);
+						if (series.rbofs != null)
+						{
+							m_rd.rbrbj(series.rbofh, series.rboft);
+						}
+						else
+						{
+							m_rd.rbrap(series.rbofh);
+						}
+					}
+				}
+				// Restores the rbjsc setting after the wireframe branches changed it.
+				rbjsc(true);
+				if (vInSeries)
+				{
+					m_rd.rbreh();
+				}
+				// Contour meshes are drawn only if they exist and at least one contour mode is on.
+				if (series.rbofi != null && (drawContours | vApproximate | paletteContours))
+				{
+					m_rd.rbqyg(tavve.rbgpq, m_view3D.m_camera.rbmli);
+					m_rd.rbqyg(tavve.rbgpr, m_view3D.m_camera.rbmll);
+					rbjsc(false);
+					rbjrk(series);
+					for (int i = 0; i < series.rbofi.Length; i++)
+					{
+						tawbn deviceBundle = series.rbofi[i];
+						m_rd.rbrap(deviceBundle);
+					}
+					object contourMesh = series.rbofj;
+					// With both approximate and palette contours, each contour group takes its own
+					// palette step color below; otherwise one color is set here for every group.
+					if (!(vApproximate && paletteContours))
+					{
+						m_rd.rbesi(contourMesh, series.rbogc);
+					}
+					for (int j = 0; j < series.rbofi.Length; j++)
+					{
+						// A null rbofk skips every group, leaving only the rbofi bundles drawn
+						// above.
+						if (series.rbofk == null)
+						{
+							continue;
+						}
+						Matrix[] matrices = series.rbofk[j];
+						if (matrices == null || matrices.Length == 0)
+						{
+							continue;
+						}
+						if (vApproximate && paletteContours)
+						{
+							// Step j is paired with contour group j, so in this mode m_listSteps
+							// needs at least as many entries as rbofi.
+							PaletteStep paletteStep = series.m_palette.m_listSteps[j];
+							m_rd.rbesi(contourMesh, paletteStep.m_color);
+						}
+						for (int k = 0; k < matrices.Length; k++)
+						{
+							// Each matrix places the one contour mesh for a single draw.
+							m_rd.rbqyg(tavve.rbgqa, matrices[k]);
+							m_rd.rbhqe(contourMesh);
+						}
+						// Reset to identity after each group so later draws are not moved by the
+						// last contour transform.
+						m_rd.rbqyg(tavve.rbgqa, Matrix.Identity);
+					}
+				}
+				if (vInSeries)
+				{
+					m_rd.rbreh();
+				}
+				// Only wireframes drawn on the thin-line path of rbjrw or rbjrx get rbrbs; wide
+				// shader-drawn lines skip it.
+				if (rbjrw(series) || rbjrx(series))
+				{
+					if (!(series.m_lineStyleWireframe.m_dWidth > 1.0) || !series.rbrmk())
+					{
+						m_rd.rbrbs();
+					}
+				}
+				if (series.m_title.m_bVisible)
+				{
+					// Projects the title's world offset to screen coordinates; the pixel point
+					// truncates toward zero.
+					Vector2 titleScreenPoint = m_view3D.rbmxz(new Vector3((float)series.m_title.m_worldOffset.X, (float)series.m_title.m_worldOffset.Y, (float)series.m_title.m_worldOffset.Z), false);
+					PointInt titlePoint = new PointInt((int)titleScreenPoint.X, (int)titleScreenPoint.Y);
+					// The measured size is cached in rbgwz and reused until the next rebuild
+					// clears it.
+					if (series.m_title.rbgwz.IsEmpty)
+					{
+						series.m_title.rbgwz = rbjbe(series.m_title.m_strTitleText, series.m_title.rbgjr);
+					}
+					tavxd titleLabel = new tavxd(series.m_title, series.m_title, series.m_title.m_strTitleText, new ElvaRo.RenderingDefinitions.PointFloat(titlePoint.X, titlePoint.Y), series.m_title.rbgjr, series.m_title.m_color, tavvt.rbgsk, tavvt.rbgsk, series.m_title.m_dAngle, ref series.m_title.rbgwz);
+					// Shadow labels go into the list ahead of the title label.
+					titleLabels.AddRange(series.m_title.m_shadow.rblgf(titleLabel));
+					titleLabels.Add(titleLabel);
+					// Centres the title rectangle on the projected point. Example: point (300,
+					// 200) and size 80x20 give (260, 190, 80, 20).
+					ElvaRo.RenderingDefinitions.RectangleRD vRect = new ElvaRo.RenderingDefinitions.RectangleRD((float)titlePoint.X - (float)series.m_title.rbgwz.Width / 2f, (float)titlePoint.Y - (float)series.m_title.rbgwz.Height / 2f, series.m_title.rbgwz.Width, series.m_title.rbgwz.Height);
+					rbjvw(vRect, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), series.m_title.m_fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, series.m_title.m_dAngle, series.m_title.m_border.m_style, (float)series.m_title.m_border.m_dWidth, series.m_title.m_border.m_color1, series.m_title.m_border.m_color2, false);
+				}
+			}
+			// Runs for hidden series too, so this value is always 0 when the method returns.
+			if ((m_rd != null) && shadersEnabled)
+			{
+				m_rd.rbqye(tawgm.rbqwg(51655), 0);
+				m_rd.rbqyf();
+			}
+			// Both states are left true on return, whatever the branches above set.
+			m_rd.rbhnr(tavuz.rbglh, true);
+			m_rd.rbhnr(tavuz.rbglk, true);
+		}
+	}
+}

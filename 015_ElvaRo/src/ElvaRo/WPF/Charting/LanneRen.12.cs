@@ -1,0 +1,710 @@
+using ElvaRo.RenderingDefinitions;
+using ElvaRo.RenderingEngine;
+using ElvaRo.WPF.Charting.Axes;
+using ElvaRo.WPF.Charting.Buttons;
+using ElvaRo.WPF.Charting.ColorPalettes;
+using ElvaRo.WPF.Charting.Cursors;
+using ElvaRo.WPF.Charting.DataModels;
+using ElvaRo.WPF.Charting.Events;
+using ElvaRo.WPF.Charting.Events.ChartEvents;
+using ElvaRo.WPF.Charting.Legends;
+using ElvaRo.WPF.Charting.Legends.AxisValueLegends;
+using ElvaRo.WPF.Charting.Legends.MarkedLegends;
+using ElvaRo.WPF.Charting.Series;
+using ElvaRo.WPF.Charting.Series3D;
+using ElvaRo.WPF.Charting.SpecialZoomers;
+using ElvaRo.WPF.Charting.Tools;
+using ElvaRo.WPF.Charting.Views;
+using ElvaRo.WPF.Charting.Views.View3D;
+using System;
+using System.Collections.Generic;
+using System.Security.Permissions;
+using System.Windows;
+using System.Windows.Controls;
+
+
+namespace ElvaRo.WPF.Charting {
+    /// <summary>Chart control.</summary>
+    public sealed partial class LanneRen : ContentControl, IChartNodeInt, IWeakEventListener, IChartNode, IDisposable {
+
+        /// <summary>
+        /// Renders a 3D point line series.
+        /// </summary >
+        private void rbjrm(ElvaRo.WPF.Charting.Series3D.PointLineSeries3D series, out List<global::tavxd> titleDrawInfos, int shaderVariant, int directionalLightCount, int pointLightCount) {
+            // The list is always assigned, so an invisible series gives the caller an empty list.
+            titleDrawInfos = new List<global::tavxd>();
+            if (series.m_bVisible) {
+                // A flagged series is rebuilt before any drawing, so the buffers, joint matrices
+                // and title size used below belong to the current data.
+                if (series.rbmdm) {
+                    series?.rbrjb(this.m_view3D);
+                    series.rbmkd();
+                    series.m_title.rbgwz = RectangleRD.Empty;
+                }
+                // set camera matrices
+                m_rd.rbqyg(global::tavve.rbgpq, m_view3D.m_camera.rbmli);
+                m_rd.rbqyg(global::tavve.rbgpr, m_view3D.m_camera.rbmll);
+                m_rd.rbmko(m_view3D.rbmxs);
+                // set culling
+                m_rd.rbhnr(global::tavuz.rbglh, global::tavvj.rbgqx);
+                m_rd.rbhnr(global::tavuz.rbglp, global::tavvb.rbgph);
+                rbjqi(false);
+
+                // draw points of the series
+                if (series.m_bPointsVisible && series.m_pointStyle != null) {
+                    // if the used effect is PointSprites the shader constants needs to set first.
+                    bool isPointSprite = m_rd.rbqxh() == (int)global::tavum.PointSprites;
+                    // The effect is built with the same shaderVariant and light counts that rbjrn
+                    // uses, so these arguments must stay in step.
+                    if (isPointSprite && !m_rd.rbrdr()) {
+                        m_rd.rbqxw(m_rd.rbqxy(ElvaRo.RenderingDefinitions.EffectFlags.BasicEffect, new int[] { shaderVariant, directionalLightCount, pointLightCount, 0 }));
+                        rbjqi(false);
+                    }
+                    bool sprite2DEnabled = series.m_pointStyle.m_shapeType == ShapeType.Shape2D && series.m_pointStyle.m_shape2D != null;
+                    ElvaRo.RenderingEngine.RenderingEngineBase.jjbmh material = series.m_material.rbmjf;
+                    RenderingDefinitions.ColorRD origAmbientColor = material.rbihq;
+
+                    // update material in case of highlighting
+                    RenderingDefinitions.ColorRD highlightColor;
+
+                    if (series.IsHighlighted()) {
+                        if (series.m_mouseHighlight == Highlight.Blink) {
+                            series.rbivr = true;
+                            rbixa++;
+                            highlightColor = rbiwi;
+                        }
+                        else if (series.m_mouseHighlight == Highlight.Simple) {
+                            series.rbivr = true;
+                            highlightColor = DefaultColors.rbipu.ToColorRD();
+                        }
+                        else {
+                            series.rbivr = false;
+                            highlightColor = material.rbihq;
+                        }
+                        // The highlight color is mixed in with factor 50. Mesh models use 25.
+                        material.rbihq = material.rbihq.rbhbi(highlightColor, 50);
+
+                        // apply the highlight color to the material immediately if we don't support shader info
+                        // as per point sprite
+                        if (!isPointSprite) {
+                            m_rd.rbmko(material);
+                        }
+                    }
+                    else {
+                        series.rbivr = false;
+                        // Not highlighted: rbihq becomes transparent black. rbjrn sends the same
+                        // transparent black to the shader for non-highlighted series.
+                        material.rbihq = RenderingDefinitions.ColorRD.FromArgb(0, 0, 0, 0);
+                        if (!isPointSprite) {
+                            // Individually colored points, other than CompactPoints, draw with the
+                            // shared rbmxu material. Only rbgzs is taken from the series material.
+                            if (series.m_bIndividualPointColors && series.m_pointsType != PointsType3D.CompactPoints) {
+                                // set material color for drawing shapes
+                                this.m_view3D.rbmxu.rbgzs = material.rbgzs;
+                                m_rd.rbmko(m_view3D.rbmxu);
+                            }
+                            else {
+                                m_rd.rbmko(material);
+                            }
+                        }
+                    }
+
+                    // set vertex shader only in case of 2D shape point
+                    if (sprite2DEnabled) {
+                        m_rd.rbqyg(global::tavve.rbgqa, m_mtxIdentity);
+                        m_rd.rbhnr(global::tavuz.rbglw, false);
+                        m_rd.rbhnr(global::tavuz.rbehs, RenderingDefinitions.ColorRD.Black.rbhbh());
+
+                        // A highlighted 2D-shape series keeps the blended material set above.
+                        // Otherwise the default rbmxs material replaces it.
+                        if (!series.IsHighlighted()) {
+                            m_rd.rbmko(m_view3D.rbmxs);
+                        }
+                        if (series.m_pointStyle.m_shape2D.m_enumShape == Shape.Bitmap) {
+                            if (series.m_pointStyle.m_shape2D.m_bAntialiasing) {
+                                m_rd.rbqxo(
+                                    0,
+                                    ElvaRo.RenderingDefinitions.SamplerState.MinFilter,
+                                    ElvaRo.RenderingDefinitions.TextureFilter.Linear);
+                                m_rd.rbqxo(
+                                    0,
+                                    ElvaRo.RenderingDefinitions.SamplerState.MagFilter,
+                                    ElvaRo.RenderingDefinitions.TextureFilter.Linear);
+                            }
+                            else {
+                                m_rd.rbqxo(
+                                    0,
+                                    ElvaRo.RenderingDefinitions.SamplerState.MinFilter,
+                                    ElvaRo.RenderingDefinitions.TextureFilter.None);
+                                m_rd.rbqxo(
+                                    0,
+                                    ElvaRo.RenderingDefinitions.SamplerState.MagFilter,
+                                    ElvaRo.RenderingDefinitions.TextureFilter.None);
+                            }
+                        }
+                        m_rd.rbhnr<global::tavvb>(global::tavuz.rbglp, global::tavvb.rbfla);
+                    }
+                    else {
+                        m_rd.rbrbr(rbjqd(m_view3D), m_view3D.m_camera.rbmlk);
+                        m_rd.rbhnr(global::tavuz.rbglu, series.rbocv);
+                        // remove transformation matrix
+                        m_rd.rbqyg(global::tavve.rbgqa, m_mtxIdentity);
+                        m_rd.rbhnr<global::tavvb>(global::tavuz.rbglp, global::tavvb.rbgph);
+                    }
+                    // 2D shapes keep rbglw off, and 3D shapes turn it on.
+                    m_rd.rbhnr<bool>(global::tavuz.rbglw, !sprite2DEnabled);
+
+                    // draw points
+                    if (isPointSprite) {
+                        // update shader constants
+                        rbjrn(series, shaderVariant, directionalLightCount, pointLightCount, material);
+                        m_rd.rbqxz();
+                        m_rd.rbqyb(0);
+                    }
+                    bool hastranspcolor = false;
+                    // rbjpx and rbjpy must bracket the draw and receive the same hastranspcolor
+                    // flag.
+                    this.rbjpx(series, ref hastranspcolor, new global::tawbn[] { series.rbodf }, true);
+                    m_rd.rbrap(series.rbodf);
+                    if (isPointSprite) {
+                        // After the sprite pass, a color constant is left at transparent black.
+                        m_rd.rbqyc();
+                        m_rd.rbqya();
+                        m_rd.rbqye(
+                            global::tawgm.rbqwg(55763),
+                            new SharpDX.Mathematics.Interop.RawColor4(0, 0, 0, 0));
+                    }
+
+                    // set default shading
+                    if (sprite2DEnabled) {
+                        m_rd.rbhnr(global::tavuz.rbglp, global::tavvb.rbgph);
+                    }
+                    else {
+                        material.rbihq = origAmbientColor;
+                        m_rd.rbhnr(global::tavuz.rbglu, true);
+                    }
+
+                    // The effect is cleared so that the line and joints below are drawn without
+                    // it.
+                    m_rd.rbqxw(null);
+
+                    rbjpy(hastranspcolor);
+                }
+
+                // draw line of line series
+                if (series.m_bLineVisible && series.m_lineStyle != null && series.rbnfn != null) {
+                    bool effectenabled = false;
+                    RenderingDefinitions.ColorRD highlightColor = series.m_lineStyle.m_color;
+
+                    if (series == m_view3D.rblol.rbgkq || series.IsHighlighted()) {
+                        // enable highlight style
+                        if (series.m_mouseHighlight == Highlight.Blink) {
+                            rbixa++;
+                            highlightColor = rbiwi;
+                            effectenabled = true;
+                        }
+                        else if (series.m_mouseHighlight == Highlight.Simple) {
+                            highlightColor = highlightColor.rbhbi(DefaultColors.rbipu.ToColorRD(), 50);
+                            effectenabled = true;
+                        }
+                    }
+
+                    // rbesi recolors the line buffer in place, so the original color is kept to
+                    // restore it after a highlighted draw.
+                    RenderingDefinitions.ColorRD previousColor = series.m_lineStyle.m_color;
+                    if (effectenabled) {
+                        m_rd.rbesi(series.rbnfn, highlightColor);
+                    }
+
+                    m_rd.rbhnn((series.m_lineStyle.m_enumAntiAliasing == LineAntialias.Normal));
+                    // This copy of the series material only has its color rbgzr changed, which is
+                    // what the per-joint loop below uses.
+                    ElvaRo.RenderingEngine.RenderingEngineBase.jjbmh selectionMaterial = new ElvaRo.RenderingEngine.RenderingEngineBase.jjbmh();
+                    selectionMaterial.rbgzq = series.m_material.rbmjf.rbgzq;
+                    selectionMaterial.rbgzr = highlightColor;
+                    selectionMaterial.rbgzs = series.m_material.rbmjf.rbgzs;
+                    selectionMaterial.rbihq = series.m_material.rbmjf.rbihq;
+                    selectionMaterial.rbihr = series.m_material.rbmjf.rbihr;
+
+                    // set shading mode
+                    bool shaded = series.m_lineStyle.m_enumLineOptimization == LineOptimization.NormalWithShading;
+                    rbjsc(shaded);
+                    m_rd.rbmko(m_view3D.rbmxs);
+
+                    bool hastranspcolor = false;
+                    rbjpx(series, ref hastranspcolor, new global::tawbn[] { series.rbnfn }, true);
+
+                    m_rd.rbrap(series.rbnfn);
+
+                    if (effectenabled) {
+                        // A multi-color line cannot be restored with one color, so its draw data
+                        // is freed and rebuilt with the per-point colors.
+                        if (series.m_bMultiColorLine) {
+                            series.FreeDrawData(); // protect: change color
+                        }
+                        else {
+                            m_rd.rbesi(series.rbnfn, previousColor);
+                        }
+                    }
+
+                    // draw line joints
+                    if (series.m_lineStyle.m_enumLineOptimization != LineOptimization.Normal
+                        && series.m_lineStyle.m_enumPattern == LinePattern.Solid
+                        && series.rbode != null && series.rbode.Length > 0) {
+                        if (series.m_bMultiColorLine) {
+                            for (int n = 0; n < series.rbode.Length; n++) {
+                                m_rd.rbqyg(global::tavve.rbgqa, series.rbode[n]);
+                                // rbodh[n].Index maps joint n to its point, so rbodh must hold at
+                                // least as many entries as rbode.
+                                int actualPointIndex = series.rbodh[n].Index;
+                                if (effectenabled) {
+                                    selectionMaterial.rbgzr = highlightColor;
+                                }
+                                else if (series.m_pointsType == PointsType3D.Points) {
+                                    selectionMaterial.rbgzr = series.m_points[actualPointIndex].Color.ToColorRD();
+                                }
+                                else if (series.m_pointsType == PointsType3D.CompactPointsColor) {
+                                    selectionMaterial.rbgzr = RenderingDefinitions.ColorRD.FromArgb(series.m_pointsCompactColored[actualPointIndex].Color);
+                                }
+
+                                m_rd.rbmko(m_view3D.rbmxs);
+                                m_rd.rbesi(series.rbodc, selectionMaterial.rbgzr);
+                                m_rd.rbhqe(series.rbodc);
+                            }
+                        }
+                        else {
+                            // With a single-color line, the joint mesh is recolored once before
+                            // the loop and restored after it.
+                            if (effectenabled) {
+                                m_rd.rbesi(series.rbodc, highlightColor);
+                            }
+                            for (int n = 0; n < series.rbode.Length; n++) {
+                                m_rd.rbqyg(global::tavve.rbgqa, series.rbode[n]);
+                                m_rd.rbhqe(series.rbodc);
+                            }
+                            if (effectenabled) {
+                                m_rd.rbesi(series.rbodc, previousColor);
+                            }
+                        }
+                    }
+                    // After a line drawn with antialiasing Off, antialiasing is switched back on.
+                    if (series.m_lineStyle.m_enumAntiAliasing == LineAntialias.Off) {
+                        m_rd.rbhnn(true);
+                    }
+
+                    this.rbjpy(hastranspcolor);
+                }
+
+                // restore matrix
+                m_rd.rbqyg(global::tavve.rbgqa, m_mtxIdentity);
+                m_rd.rbhnr(global::tavuz.rbglw, false);
+                m_rd.rbhnr(global::tavuz.rbehs, RenderingDefinitions.ColorRD.Black.rbhbh());
+
+                m_rd.rbmko(m_view3D.rbmxs);
+
+                // draw titles
+                if (series.m_title.m_bVisible && !string.IsNullOrEmpty(series.m_title.m_strTitleText)) {
+                    SharpDX.Vector2 v2position = m_view3D.rbmxz(new SharpDX.Vector3(
+                        (float)series.m_title.m_worldOffset.X,
+                        (float)series.m_title.m_worldOffset.Y,
+                        (float)series.m_title.m_worldOffset.Z),
+                        false);
+                    // The projected position is truncated to whole pixels.
+                    PointInt screenpos = new PointInt((int)v2position.X, (int)v2position.Y);
+                    // The measured size is cached in rbgwz and passed by reference. It is measured
+                    // only when empty.
+                    if (series.m_title.rbgwz.IsEmpty) {
+                        series.m_title.rbgwz = this.rbjbe(series.m_title.m_strTitleText, series.m_title.rbgjr);
+                    }
+
+                    global::tavxd drawinfo = new global::tavxd(series.m_title, series.m_title, series.m_title.m_strTitleText,
+                        new PointFloat(screenpos.X, screenpos.Y), series.m_title.rbgjr, series.m_title.m_color,
+                        global::tavvt.rbgsk, global::tavvt.rbgsk, series.m_title.m_dAngle,
+                        ref series.m_title.rbgwz);
+
+                    // first, all drop shadow, then the actual object
+                    titleDrawInfos.AddRange(series.m_title.m_shadow.rblgf(drawinfo));
+
+                    titleDrawInfos.Add(drawinfo);
+
+                    m_rd.rbhnr<global::tavvj>(global::tavuz.rbglh, global::tavvj.rbgqx);
+
+                    // set title area and draw
+                    RectangleRD corners = new RectangleRD(
+                                screenpos.X - series.m_title.rbgwz.Width / 2,
+                                screenpos.Y - series.m_title.rbgwz.Height / 2,
+                                series.m_title.rbgwz.Width,
+                                series.m_title.rbgwz.Height);
+                    // The title rectangle is centered on the projected point. For example, an 80
+                    // by 20 title at (200, 100) gives the rectangle (160, 90, 80, 20).
+                    rbjvw(corners, new PointFloat(0.5f, 0.5f),
+                        series.m_title.m_fill, false,
+                        RectangleRD.Empty, series.m_title.m_dAngle, series.m_title.m_border.m_style, (float)series.m_title.m_border.m_dWidth,
+                        series.m_title.m_border.m_color1, series.m_title.m_border.m_color2, false);
+                }
+
+                m_rd.rbrbs();
+            }
+        }
+        internal void rbjrn(ElvaRo.WPF.Charting.Series3D.PointLineSeries3D series, int shaderVariant, int directionalLightCount, int pointLightCount, ElvaRo.RenderingEngine.RenderingEngineBase.jjbmh material) {
+            // The effect is built on demand. If it is still unavailable, no constants are set.
+            if (!m_rd.rbrdr()) {
+                m_rd.rbqxw(m_rd.rbqxy(ElvaRo.RenderingDefinitions.EffectFlags.BasicEffect, new int[] { shaderVariant, directionalLightCount, pointLightCount, 0 }));
+            }
+            if (m_rd.rbrdr()) {
+                // Unlike the caller, this does not test m_shape2D for null, so a Shape2D point
+                // style must carry one here.
+                bool sprite2DEnabled = series.m_pointStyle.m_shapeType == ShapeType.Shape2D;
+                m_rd.rbqyd(global::tawgm.rbqwg(54085));
+                m_rd.rbqye(global::tawgm.rbqwg(54129), m_view3D.m_camera.rbmls);
+                m_rd.rbqye(global::tawgm.rbqwg(54125), m_view3D.m_camera.rbmlk);
+                if (sprite2DEnabled) {
+                    if (series.m_pointStyle.m_shape2D.m_enumShape == Shape.Bitmap) {
+                        m_rd.rbqye(global::tawgm.rbqwg(54033), 16);
+                        m_rd.rbqye(global::tawgm.rbqwg(54021), 7);
+                        m_rd.rbeqw(global::tawgm.rbqwg(54069), series.m_pointStyle.m_shape2D.rbfbk);
+                    }
+                    else {
+                        m_rd.rbqye(global::tawgm.rbqwg(54033), 0);
+                        m_rd.rbqye(global::tawgm.rbqwg(54021), 6);
+                    }
+                }
+                else {
+                    m_rd.rbqye(global::tawgm.rbqwg(54033), 0);
+                    m_rd.rbqye(global::tawgm.rbqwg(54021), 0);
+                    m_rd.rbqye(global::tawgm.rbqwg(54058),
+                        new SharpDX.Mathematics.Interop.RawColor4(1, 1, 1, 1));
+                    m_rd.rbqye(global::tawgm.rbqwg(53979),
+                        material.rbgzs.rbhdc());
+                }
+                // The offsets are negative half extents of the view. For example, a width of 100
+                // gives -50.
+                m_rd.rbqye(global::tawgm.rbqwg(53857), (float)-m_view3D.m_dimensions.m_dWidth / 2);
+                m_rd.rbqye(global::tawgm.rbqwg(53784), (float)-m_view3D.m_dimensions.m_dHeight / 2);
+                m_rd.rbqye(global::tawgm.rbqwg(53816), (float)-m_view3D.m_dimensions.m_dDepth / 2);
+                m_rd.rbqye(global::tawgm.rbqwg(53797), this.rbjdq ? 1 : 0);
+                // These are reciprocals of the render-area size, the same rbixd and rbixc used for
+                // the full viewport. For example, 800 by 600 gives 0.00125 and about 0.00167. A
+                // zero size gives infinity.
+                m_rd.rbqye(global::tawgm.rbqwg(53711), new SharpDX.Vector2(1 / (float)rbixd, 1 / (float)rbixc));
+                if (series.IsHighlighted()) {
+                    m_rd.rbqye(global::tawgm.rbqwg(53748),
+                        material.rbihq.rbhdc());
+                }
+                else {
+                    m_rd.rbqye(global::tawgm.rbqwg(53748),
+                        new SharpDX.Mathematics.Interop.RawColor4(0, 0, 0, 0));
+                }
+
+                // The constants are committed with rbqyf before rbjqh runs.
+                m_rd.rbqyf();
+                rbjqh(m_view3D);
+            }
+        }
+
+        /// <summary>
+        /// Renders 3D bar series.
+        /// </summary >
+        private void rbjro(List<ElvaRo.WPF.Charting.Series3D.BarSeries3D> barSeriesList) {
+            // Without a 3D view, a recoverable error is reported and nothing is drawn.
+            if (m_view3D == null) {
+                rbikp(MessageSeverity.RecoverableError, MessageType.NullReference, m_rd, global::tawgm.rbqwg(53732), null, false, null);
+                return;
+            }
+            // Bars from all visible series go into one list and are sorted together, so bars of
+            // different series interleave by depth instead of being drawn series by series.
+            List<global::taweu> bars = new List<global::taweu>();
+            foreach (ElvaRo.WPF.Charting.Series3D.BarSeries3D barSeries in barSeriesList) {
+                if (barSeries.m_bVisible) {
+                    if (barSeries.rbmdm) {
+                        barSeries?.rbrjb(m_view3D);
+                        barSeries.rbmkd();
+                    }
+                    bars.AddRange(barSeries.rbocb);
+                }
+            }
+            // Each bar's depth rbmjn is worked out from the current camera matrix here. This has
+            // to happen before the sort, or the sort would order the bars by stale depths.
+            foreach (global::taweu bar in bars) {
+                bar.rbmjp(m_view3D.m_camera.rbmlk);
+            }
+            Comparison<global::taweu> comparison = new Comparison<global::taweu>(this.CompareBarsByDepth);
+            // Farthest bars come first, so nearer bars are drawn over the ones behind them.
+            bars.Sort(comparison);
+            ElvaRo.RenderingEngine.RDLight3DList rdLights = this.rbjqd(this.m_view3D);
+            m_rd.rbrbr(rdLights, m_view3D.m_camera.rbmlk);
+            m_rd.rbqyg(global::tavve.rbgpq, m_view3D.m_camera.rbmli);
+            m_rd.rbqyg(global::tavve.rbgpr, m_view3D.m_camera.rbmll);
+            m_rd.rbhnr(global::tavuz.rbglw, true);
+            m_view3D.rblpu();
+            ElvaRo.RenderingDefinitions.RectangleRD viewport = m_view3D.rblof;
+            m_rd.rbhmv(viewport);
+            foreach (global::taweu bar in bars) {
+                ElvaRo.WPF.Charting.Series3D.BarSeries3D series = bar.rbkzw;
+                // set for each bargeometry
+                m_rd.rbrdv(viewport);
+                m_rd.rbqyg(global::tavve.rbgqa, bar.rbmkx);
+
+                // render bar
+                if (bar.rbmjj != null) {
+                    m_rd.rbrfj(m_view3D.m_camera.rbmls);
+                    ElvaRo.RenderingEngine.RenderingEngineBase.jjbmh material = series.m_material.rbmjf;
+                    // update material in case of highlighting
+                    if (bar.rbkzw.IsHighlighted()) {
+                        RenderingDefinitions.ColorRD highlightColor;
+                        if (bar.rbkzw.m_mouseHighlight == Highlight.Blink) {
+                            series.rbivr = true;
+                            this.rbixa++;
+                            highlightColor = this.rbiwi;
+                        }
+                        else {
+                            series.rbivr = true;
+                            highlightColor = DefaultColors.rbipu.ToColorRD();
+                        }
+
+                        material.rbihq = material.rbihq.rbhbi(highlightColor, 50);
+                    }
+                    else {
+                        series.rbivr = false;
+                    }
+                    m_rd.rbmko(material);
+                    m_rd.rbhnr(global::tavuz.rbglh, global::tavvj.rbgqx);
+                    m_rd.rbhnr(global::tavuz.rbglw, true);
+
+                    bool hastranspcolor = false;
+                    rbjpx(series, ref hastranspcolor, new global::tawbn[] { bar.rbmjj }, true);
+
+                    if (bar.rbmjj != null) {
+                        m_rd.rbrap(bar.rbmjj);
+                    }
+
+                    rbjpy(hastranspcolor);
+                    m_rd.rbhnr(global::tavuz.rbglw, false);
+                }
+                if (bar.rbmkv != null) {
+                    m_view3D.rblpu();
+                    // The label is anchored at the screen projection of rbmkz.Maximum.
+                    SharpDX.Vector2 vector = m_view3D.rbmxz(bar.rbmkz.Maximum, false);
+                    // Every bar of a series shares the one m_valueLabelStyle, so its text is
+                    // overwritten for each bar just before drawing.
+                    series.m_valueLabelStyle.m_strTitleText = bar.rbmkv;
+                    // Under flat shading, the shade mode is switched to Gouraud only while the
+                    // label draws and is set back to Flat afterwards.
+                    if (m_view3D.m_bUseFlatShading) {
+                        m_rd.rbhnr(global::tavuz.rbglj, global::tawak.rbhtu(ShadeMode.Gouraud));
+                    }
+
+                    m_rd.rbrdv(new ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, (float)rbixd, (float)rbixc));
+                    m_view3D.rblpu();
+                    m_rd.rbrfj(m_view3D.m_camera.rbmls);
+                    rbjrs(new PointFloat(vector.X, vector.Y), series.m_valueLabelStyle);
+                    if (m_view3D.m_bUseFlatShading) {
+                        m_rd.rbhnr(global::tavuz.rbglj, global::tawak.rbhtu(ShadeMode.Flat));
+                    }
+                    m_view3D.rblpu();
+                    m_rd.rbrfj(m_view3D.m_camera.rbmls);
+                }
+                if (bar.rbmkw != null && bar.rbmkw.m_bVisible) {
+                    m_view3D.rblpu();
+                    SharpDX.Vector2 vector2 = m_view3D.rbmxz(bar.rbmkz.Maximum, false);
+                    if (m_view3D.m_bUseFlatShading) {
+                        m_rd.rbhnr(global::tavuz.rbglj, global::tawak.rbhtu(ShadeMode.Gouraud));
+                    }
+                    m_rd.rbrdv(new ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, (float)rbixd, (float)rbixc));
+                    m_view3D.rblpu();
+                    m_rd.rbrfj(m_view3D.m_camera.rbmls);
+                    rbjrs(new PointFloat(vector2.X, vector2.Y), bar.rbmkw);
+                    if (m_view3D.m_bUseFlatShading) {
+                        m_rd.rbhnr(global::tavuz.rbglj, global::tawak.rbhtu(ShadeMode.Flat));
+                    }
+                    m_view3D.rblpu();
+                    m_rd.rbrfj(m_view3D.m_camera.rbmls);
+                }
+            }
+            if (m_view3D.m_bUseFlatShading) {
+                m_rd.rbhnr(global::tavuz.rbglj, global::tawak.rbhtu(ShadeMode.Gouraud));
+            }
+            if (m_view3D.m_bUseFlatShading) {
+                m_rd.rbhnr(global::tavuz.rbglj, global::tawak.rbhtu(ShadeMode.Flat));
+            }
+            m_rd.rbhnr(global::tavuz.rbglh, global::tavvj.rbgqx);
+            m_rd.rbqyg(global::tavve.rbgqa, m_mtxIdentity);
+            m_rd.rbhnr(global::tavuz.rbglw, false);
+            m_rd.rbhnr(global::tavuz.rbehs, RenderingDefinitions.ColorRD.Black.rbhbh());
+            m_rd.rbmko(m_view3D.rbmxs);
+            m_rd.rbrbs();
+        }
+
+        /// <summary>
+        /// Sorts bars so that the farthest one comes first.
+        /// </summary >
+        private int CompareBarsByDepth(global::taweu first, global::taweu second) {
+            // The larger rbmjn sorts first. For example, depths 5 and 2 put the bar at 5 ahead of
+            // the bar at 2. Equal depths return 0, and List.Sort is not stable, so tied bars may
+            // be drawn in any order.
+            if (first.rbmjn < second.rbmjn) {
+                return 1;
+            }
+            else if (second.rbmjn < first.rbmjn) {
+                return -1;
+            }
+            return 0;
+        }
+        private void rbjrq(MeshModelRenderingOrder renderingOrder) {
+            List<MeshModel> models = m_view3D.rbmtk();
+            int count = 0;
+            foreach (MeshModel model in models) {
+                // The first pass skips null entries, rebuilds stale or incomplete models, and
+                // counts the ones to draw for this rendering order.
+                if (model == null || !model.m_bVisible || model.m_meshModelRenderingOrder != renderingOrder) {
+                    continue;
+                }
+                if (model.rbmdm || model.rbmox == null || model.rbmox.rbgjc == null) {
+                    model.rbrjb(m_view3D);
+                    model.rbmkd();
+                }
+                count++;
+            }
+            // With no matching model, no render state is changed.
+            if (count > 0) {
+                RDLight3DList lights = this.rbjqd(m_view3D);
+                // enable render effect
+                bool isplotareaeffectenabled = m_rd.rbqxh() == (int)global::tavum.PointSprites;
+                if (isplotareaeffectenabled) {
+                    m_rd.rbqxw(m_rd.rbqxy(ElvaRo.RenderingDefinitions.EffectFlags.BasicEffect, new int[] { 0, m_iEnabledDirectionalLightCount, m_iEnabledPointLightCount, 0 }));
+                    if (m_rd.rbrdr()) {
+                        m_rd.rbqyd(global::tawgm.rbqwg(53404));
+                        // Textured models later set this constant to 0x18 and add more.
+                        m_rd.rbqye(global::tawgm.rbqwg(53389), 0x17);
+                    }
+                }
+                else {
+                    m_rd.rbqxw(null);
+                }
+
+                m_rd.rbrbr(lights, m_view3D.m_camera.rbmlk);
+
+                m_rd.rbqyg(global::tavve.rbgpq, m_view3D.m_camera.rbmli);
+                m_rd.rbqyg(global::tavve.rbgpr, m_view3D.m_camera.rbmll);
+                m_rd.rbhnr(global::tavuz.rbglh, global::tavvj.rbgqx);
+
+                // border color for clamp mode
+                m_rd.rbqxo(0, ElvaRo.RenderingDefinitions.SamplerState.BorderColor, 0);
+                m_rd.rbqxo(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, ElvaRo.RenderingDefinitions.TextureFilter.Anisotropic);
+                m_rd.rbqxo(0, ElvaRo.RenderingDefinitions.SamplerState.MinFilter, ElvaRo.RenderingDefinitions.TextureFilter.Anisotropic);
+                m_rd.rbqxo(0, ElvaRo.RenderingDefinitions.SamplerState.MipFilter, ElvaRo.RenderingDefinitions.TextureFilter.None);
+
+                foreach (MeshModel model in models) {
+                    if (!model.m_bVisible || model.m_meshModelRenderingOrder != renderingOrder || model.rbmox == null) {
+                        continue;
+                    }
+                    // set material
+                    RenderingDefinitions.ColorRD origcolor
+                        = RenderingDefinitions.ColorRD.White,
+                        origambcolor = RenderingDefinitions.ColorRD.White,
+                        wireframetemp = RenderingDefinitions.ColorRD.Empty,
+                        selectioncolor = RenderingDefinitions.ColorRD.Empty,
+                        highlighttempcolor = RenderingDefinitions.ColorRD.Empty;
+
+                    RenderingDefinitions.ColorRD highlightColor;
+
+                    m_rd.rbqxo(0, ElvaRo.RenderingDefinitions.SamplerState.AddressU, (global::tavvd)model.rbmor);
+                    m_rd.rbqxo(0, ElvaRo.RenderingDefinitions.SamplerState.AddressV, (global::tavvd)model.rbmor);
+                    m_rd.rbqxo(0, ElvaRo.RenderingDefinitions.SamplerState.AddressW, (global::tavvd)model.rbmor);
+
+                    // restore culling
+                    m_rd.rbhnr<Cull>(global::tavuz.rbglp, model.m_cull);
+                    // get material colors
+                    if (model.m_bRenderFill && model.rbmox != null) {
+                        highlighttempcolor = model.rbmox.rbibe.rbiay.rbihq;
+                        origambcolor = model.rbmox.rbibe.rbiay.rbgzs;
+                        origcolor = model.rbmox.rbibe.rbiay.rbgzr;
+                    }
+                    // get wireframe ambient color
+                    if (model.m_bRenderWireframe) {
+                        // rbmpo runs before rbmoy is read.
+                        model.rbmpo();
+                        if (model.rbmoy != null) {
+                            wireframetemp = model.rbmoy.rbibe.rbiay.rbihq;
+                        }
+                    }
+
+                    if (model.IsHighlighted()) {
+                        highlightColor = DefaultColors.rbipu.ToColorRD();
+                        if (model.m_mouseHighlight == Highlight.Blink) {
+                            rbixa++;
+                            highlightColor = rbiwi;
+                        }
+                        if (model.rbmox != null) {
+                            selectioncolor = model.rbmox.rbibe.rbiay.rbihq.rbhbi(highlightColor, 25);
+                        }
+                    }
+                    // update effect constants for textured models
+                    if (isplotareaeffectenabled) {
+                        if (model.rbikd != null) {
+                            if (!m_rd.rbrdr()) {
+                                m_rd.rbqxw(m_rd.rbqxy(ElvaRo.RenderingDefinitions.EffectFlags.BasicEffect, new int[] { 0, m_iEnabledDirectionalLightCount, m_iEnabledPointLightCount, 0 }));
+                            }
+                            if (m_rd.rbrdr()) {
+                                m_rd.rbqyd(global::tawgm.rbqwg(53404));
+                                m_rd.rbqye(global::tawgm.rbqwg(53389), 0x18);
+                                m_rd.rbqye(global::tawgm.rbqwg(53369), 9);
+                                m_rd.rbqye(global::tawgm.rbqwg(77788), 1f);
+                                m_rd.rbqye(global::tawgm.rbqwg(77786),
+                                origcolor.rbhdc());
+                                m_rd.rbqye(global::tawgm.rbqwg(77775),
+                                    origambcolor.rbhdc());
+                                m_rd.rbqye(global::tawgm.rbqwg(77821), m_view3D.m_camera.rbmls);
+                                m_rd.rbqye(global::tawgm.rbqwg(77801), m_view3D.m_camera.rbmlk);
+                                // These are negative half extents, as in rbjrn.
+                                m_rd.rbqye(global::tawgm.rbqwg(77720), (float)-m_view3D.m_dimensions.m_dWidth / 2);
+                                m_rd.rbqye(global::tawgm.rbqwg(77701), (float)-m_view3D.m_dimensions.m_dHeight / 2);
+                                m_rd.rbqye(global::tawgm.rbqwg(77698), (float)-m_view3D.m_dimensions.m_dDepth / 2);
+                                m_rd.rbqye(global::tawgm.rbqwg(77711), this.rbjdq ? 1 : 0);
+                                m_rd.rbqyf();
+                                rbjqh(m_view3D);
+                            }
+                        }
+                        else {
+                            m_rd.rbqxw(null);
+                        }
+                    }
+
+                    m_rd.rbqyg(global::tavve.rbgqa, model.rbemh);
+                    bool hasTransparentColor = false;
+                    // The transparency check covers both fill and wireframe data, passing null for
+                    // whichever is absent.
+                    this.rbjpx(model, ref hasTransparentColor, new global::tawbn[] { model.rbmox != null ? model.rbmox.rbgjc : null, model.rbmoy != null ? model.rbmoy.rbgjc : null }, true);
+
+                    // fill
+                    if (model.rbmox != null) {
+                        // selectioncolor stays Empty unless the model is highlighted.
+                        m_rd.rbqzx(
+                            model.rbmox,
+                            model.rbmoy,
+                            model.m_bRenderFill,
+                            model.m_bRenderWireframe,
+                            (global::tavvb)model.m_cull,
+                            model.m_shadeMode.rbhtu(),
+                            selectioncolor);
+
+                        if (!highlighttempcolor.IsEmpty) {
+                            model.rbmox.rbibe.rbiay.rbihq = highlighttempcolor;
+                        }
+                    }
+
+                    if (!wireframetemp.IsEmpty && model.rbmoy != null) {
+                        model.rbmoy.rbibe.rbiay.rbihq = wireframetemp;
+                    }
+                    this.rbjpy(hasTransparentColor);
+                }
+                // Shared render states are reset once after all models, not after each one.
+                m_rd.rbqyg(global::tavve.rbgqa, m_mtxIdentity);
+                m_rd.rbhnr(global::tavuz.rbglp, global::tavvb.rbfla);
+                m_rd.rbhnr(global::tavuz.rbglj, global::tawak.rbhtu(ShadeMode.Gouraud));
+                m_rd.rbmko(m_view3D.rbmxs);
+                m_rd.rbqxw(null);
+            }
+        }
+    }
+}

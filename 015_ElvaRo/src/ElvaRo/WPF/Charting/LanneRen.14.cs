@@ -1,0 +1,590 @@
+using System;
+using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Ink;
+using System.Windows.Media;
+using System.Windows.Threading;
+using System.Windows.Markup;
+using System.Windows.Media.Media3D;
+
+using ElvaRo.WPF.Charting.Axes;
+using ElvaRo.WPF.Charting;
+using ElvaRo.WPF.Charting.Views;
+using ElvaRo.WPF.Charting.Views.ViewRound;
+using ElvaRo.WPF.Charting.SeriesRound;
+using ElvaRo.WPF.Charting.SeriesPolar;
+using ElvaRo.WPF.Charting.Titles;
+using ElvaRo.WPF.Charting.Annotations;
+using ElvaRo.RenderingEngine;
+using ElvaRo.RenderingDefinitions;
+
+namespace ElvaRo.WPF.Charting
+{
+	#region LanneRen control
+	/// <summary>
+	/// The LanneRen control
+	/// </summary>
+	public sealed partial class LanneRen : System.Windows.Controls.ContentControl,IWeakEventListener,IChartNode,IChartNodeInt, IDisposable
+	{
+        #region Private methods of render
+        private void DrawLegendBoxItem(LegendBoxBase legendBox, Object series, String itemName, ElvaRo.RenderingDefinitions.ColorRD color, global::tavxo font, Int32 checkBoxX, Int32 checkBoxY, Int32 checkBoxSize, Int32 iconX, Int32 iconY, Int32 iconWidth, Int32 iconHeight, Int32 textX, Int32 textY, Boolean drawCheckBox, ref List<global::tavxd> allElements)
+        {
+        	ViewRoundBase viewRound = null;
+        	// Legend items here belong only to round views; for any other view nothing is drawn.
+        	if (!(rbiwd is ViewRoundBase))
+        	{
+        		return;
+        	}
+        	viewRound = rbiwd as ViewRoundBase;
+        	ElvaRo.RenderingDefinitions.RectangleRD textSize, textRect;
+        	if (viewRound.m_legendBox.m_bShowIcons)
+            {
+                Boolean scrolled = false;
+                if (legendBox.m_horizontalScrollBar != null && legendBox.m_horizontalScrollBar.rbksc != 0)
+                {
+                    scrolled = true;
+                }
+                if (legendBox.m_verticalScrollBar != null && legendBox.m_verticalScrollBar.rbksc != 0)
+                {
+        		    scrolled = true;
+                }
+                if (series is SeriesBaseRound)
+                {
+                    SeriesBaseRound roundSeries = series as SeriesBaseRound;
+                    if (series is AreaSeriesPolar)
+                    {
+                        // Cached icon objects are rebuilt when missing, when the legend box flag
+                        // forces it, or when either scroll bar is away from zero, because the
+                        // cached geometry was built at the unscrolled position.
+                        if (roundSeries.rboau == null || viewRound.m_legendBox.rbkqd || scrolled)
+                        {
+                            m_rd.rbhmq(new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), new ElvaRo.RenderingDefinitions.PointFloat(iconX + iconWidth / 2, iconY), iconWidth, iconHeight, 0f, (series as AreaSeriesPolar).rbobc, (series as AreaSeriesPolar).rbobc, ref roundSeries.rboau);
+        		        }
+        		        // Icons are centred vertically on the item row, so the box starts half an
+        		        // icon height above the row's Y; with iconY 20 and height 12 the box spans
+        		        // 14 to 26.
+        		        ElvaRo.RenderingDefinitions.RectangleRD areaRect = new ElvaRo.RenderingDefinitions.RectangleRD(iconX, iconY - iconHeight / 2, iconWidth, iconHeight);
+                        // The box is clipped to the legend area; nothing is drawn when it falls
+                        // fully outside.
+                        if (rbjzd(legendBox, ref areaRect, false))
+                        {
+                            // The current viewport is saved and restored around each icon so later
+                            // drawing is not confined to the icon box.
+                            ElvaRo.RenderingDefinitions.RectangleRD renderingViewport = m_rd.rbhmu();
+                            m_rd.rbhmv(areaRect);
+                            m_rd.rbhme(roundSeries.rboau);
+                            m_rd.rbhmv(renderingViewport);
+        		        }
+        		    }
+        		    if (roundSeries.m_bLineVisible)
+                    {
+        		        if (roundSeries.rbnek == null || viewRound.m_legendBox.rbkqd || scrolled)
+                        {
+        		            // The old line object is released before a new one is assigned to the
+        		            // same field, so the cached line is replaced rather than stacked.
+        		            global::tawbn.rbiae(ref roundSeries.rbnek);
+        		            roundSeries.rbnek = m_rd.rbhnl(iconWidth, new ElvaRo.RenderingDefinitions.PointFloat[]{new ElvaRo.RenderingDefinitions.PointFloat(iconX, iconY), new ElvaRo.RenderingDefinitions.PointFloat(iconX + iconWidth, iconY)}, false, (float)roundSeries.m_lineStyle.m_dWidth, global::tawak.rbhvb(roundSeries.m_lineStyle.m_enumPattern), (global::tavwa)roundSeries.m_lineStyle.m_enumAntiAliasing, roundSeries.m_lineStyle.m_color.rbhbh(), global::tavwd.rbgtu, true, false);
+        		        }
+        		        ElvaRo.RenderingDefinitions.RectangleRD lineRect = new ElvaRo.RenderingDefinitions.RectangleRD(iconX, iconY - iconHeight / 2, iconWidth, iconHeight);
+        		        if (rbjzd(legendBox, ref lineRect, false))
+                        {
+        		            ElvaRo.RenderingDefinitions.RectangleRD renderingViewport = m_rd.rbhmu();
+        		            m_rd.rbhmv(lineRect);
+        		            m_rd.rbhme(roundSeries.rbnek);
+        		            m_rd.rbhmv(renderingViewport);
+        		        }
+        		    }
+        		    if (roundSeries.m_bPointsVisible)
+        		    {
+                        if (roundSeries.m_pointStyle.m_enumShape == Shape.Bitmap)
+                        {
+                            if (roundSeries.m_pointStyle.rbfbk < 0 || m_rd.rbfzx(roundSeries.m_pointStyle.rbfbk))
+                            {
+                                roundSeries.m_pointStyle.rbfbk = m_rd.rbesd(roundSeries.m_pointStyle.rbikd, roundSeries.m_pointStyle.m_iBitmapAlphaLevel);
+                            }
+                        }
+                        ElvaRo.RenderingDefinitions.RectangleRD pointRect;
+        		        if (roundSeries.rbnum == null || viewRound.m_legendBox.rbkqd || scrolled)
+                        {
+        		            float pointWidth = (float)roundSeries.m_pointStyle.m_dWidth;
+        		            float pointHeight = (float)roundSeries.m_pointStyle.m_dHeight;
+        		            // The point style is temporarily resized to two thirds of the icon box
+        		            // so the marker fits the legend icon; for a 30 by 15 icon the marker
+        		            // is 20 by 10. The user's size is put back right after, so the series
+        		            // itself keeps its own marker size.
+        		            roundSeries.m_pointStyle.m_dWidth = 2d * iconWidth / 3d;
+        		            roundSeries.m_pointStyle.m_dHeight = 2d * iconHeight / 3d;
+        		            m_rd.rbhmy(ref roundSeries.rbnum, new ElvaRo.RenderingDefinitions.PointFloat[]{new ElvaRo.RenderingDefinitions.PointFloat(iconX + iconWidth / 2, iconY)}, global::tawak.rbhub(roundSeries.m_pointStyle), !roundSeries.m_bUserInteraction, false, null, PointColoringTarget.Off);
+        		            roundSeries.m_pointStyle.m_dWidth = pointWidth;
+        		            roundSeries.m_pointStyle.m_dHeight = pointHeight;
+        		        }
+        		        pointRect = new ElvaRo.RenderingDefinitions.RectangleRD(iconX, iconY - iconHeight / 2, iconWidth, iconHeight);
+        		        if (rbjzd(legendBox, ref pointRect, false))
+                        {
+        		            ElvaRo.RenderingDefinitions.RectangleRD renderingViewport = m_rd.rbhmu();
+        		            m_rd.rbhmv(pointRect);
+        		            // Antialiasing is switched on just for the marker and off again
+        		            // afterwards, so the point icon is smoothed regardless of the
+        		            // surrounding state.
+        		            m_rd.rbhnn(true);
+        		            m_rd.rbhme(roundSeries.rbnum);
+        		            m_rd.rbhnn(false);
+        		            m_rd.rbhmv(renderingViewport);
+        		        }
+        		    }
+                }
+                else if (series is Sector)
+                {
+                    Sector sector = series as Sector;
+                    if (sector.m_fillLegendIcon == null || viewRound.m_legendBox.rbkqd || scrolled)
+                    {
+                        // The previous icon fill is disposed before it is replaced so each sector
+                        // holds only one legend icon fill at a time.
+                        if (sector.m_fillLegendIcon != null)
+                        {
+                            sector.m_fillLegendIcon.Dispose();
+                        }
+                        sector.m_fillLegendIcon = Fill.rbikj(sector.m_fill, true);
+                        if (sector.m_fillLegendIcon.m_enumStyle == RectFillStyle.Bitmap)
+                        {
+                            // A bitmap fill is forced to stretch so the whole image fits the small
+                            // icon box instead of tiling or clipping.
+                            sector.m_fillLegendIcon.m_bitmapFill.m_enumLayout = BitmapFillLayout.Stretch;
+                        }
+                    }
+                    ElvaRo.RenderingDefinitions.RectangleRD sectorRect = new ElvaRo.RenderingDefinitions.RectangleRD(iconX, iconY - iconHeight / 2, iconWidth, iconHeight);
+                    if (rbjzd(legendBox, ref sectorRect, false))
+                    {
+                        // The sector fill is inset by 3 pixels on each side, so a 30 wide icon
+                        // draws a 24 wide fill, while the clip box stays the full icon rectangle.
+                        rbjvv(new ElvaRo.RenderingDefinitions.RectangleRD(iconX + 3, (int)sectorRect.Y, iconWidth - 6, iconHeight), sector.m_fillLegendIcon, true, sectorRect);
+                    }
+                }
+            }
+            if (series is SeriesBaseRound)
+            {
+                SeriesBaseRound roundSeries = series as SeriesBaseRound;
+                // The highlight colour is used when the item is hovered and hover highlighting is
+                // on, or when the item is highlighted by other means.
+                if (roundSeries.rbkpi == UserInteractiveObject.InteractionState.IdleOver && legendBox.m_bHighlightSeriesWhenMouseOverTitle || roundSeries.IsHighlighted())
+                {
+                    color = legendBox.rblir;
+                }
+            }
+            else if (series is Sector)
+            {
+                Sector sector = series as Sector;
+                if (sector.rbkpi == UserInteractiveObject.InteractionState.IdleOver && legendBox.m_bHighlightSeriesWhenMouseOverTitle || sector.IsHighlighted())
+                {
+                    color = legendBox.rblir;
+                }
+            }
+            textSize = rbjbe.Invoke(itemName, font);
+            textRect = new ElvaRo.RenderingDefinitions.RectangleRD(textX, textY, textSize.Width, textSize.Height);
+            if (rbjzd(legendBox, ref textRect, false))
+            {
+                // Text wider than the space left after clipping is shortened to fit.
+                if (textRect.Width < textSize.Width)
+                {
+                    rbjzb(ref itemName, font, rbjbe, ref textRect, textX);
+                }
+                // The stored text rectangle is kept for hit testing on the legend; it is cleared
+                // to empty below when the text is not shown, so an item scrolled out of view
+                // cannot be clicked.
+                if (series is SeriesBaseRound)
+                {
+                    (series as SeriesBaseRound).rbmdn.rblml = new ElvaRo.RenderingDefinitions.RectangleRD((int)textRect.X, (int)textRect.Y - textSize.Height / 2f, (int)textRect.Width, (int)textRect.Height);
+                }
+                else if (series is Sector)
+                {
+                    (series as Sector).rbmdn.rblml = new ElvaRo.RenderingDefinitions.RectangleRD((int)textRect.X, (int)textRect.Y - textSize.Height / 2f, (int)textRect.Width, (int)textRect.Height);
+                }
+                allElements.Add(new global::tavxd(legendBox, null, itemName, new ElvaRo.RenderingDefinitions.PointFloat(textX, textY + textSize.Y / 2f), font, color, global::tavvt.rbgfo, global::tavvt.rbgsk, 0d, ref textRect));
+        	}
+        	else if (series is SeriesBaseRound)
+            {
+        	    (series as SeriesBaseRound).rbmdn.rblml = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
+        	}
+        	else if (series is Sector)
+            {
+        	    (series as Sector).rbmdn.rblml = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
+        	}
+        	if (drawCheckBox)
+            {
+        		Boolean visible = false;
+        		if (series is SeriesBaseRound)
+                {
+        		    visible = (series as SeriesBaseRound).m_bVisible;
+        		    (series as SeriesBaseRound).rbmdn.rblmk = new ElvaRo.RenderingDefinitions.RectangleRD(checkBoxX, checkBoxY, checkBoxSize, checkBoxSize);
+        		}
+        		else if (series is Sector)
+                {
+        		    visible = (series as Sector).m_bVisible;
+        		    (series as Sector).rbmdn.rblmk = new ElvaRo.RenderingDefinitions.RectangleRD(checkBoxX, checkBoxY, checkBoxSize, checkBoxSize);
+        		}
+        		ElvaRo.RenderingDefinitions.RectangleRD position = new ElvaRo.RenderingDefinitions.RectangleRD(checkBoxX, checkBoxY, checkBoxSize, checkBoxSize);
+        		if (rbjzd(legendBox, ref position, false))
+                {
+        		    ElvaRo.RenderingDefinitions.RectangleRD renderingViewport = m_rd.rbhmu();
+        		    m_rd.rbhmv(position);
+        		    m_rd.rbhnc(checkBoxX, checkBoxY, checkBoxSize, legendBox.rbliy, visible, viewRound.m_legendBox.rblis, viewRound.m_legendBox.rblit, viewRound.m_legendBox.m_checkMarkStyle);
+        		    m_rd.rbhmv(renderingViewport);
+        		}
+        	}
+        }
+
+        private void DrawRoundItemTitle(AxisRoundBase axis, RoundItemBase item)
+        {
+        	PointFloat point = item.rbmdo;
+        	// A NaN coordinate is the only value not equal to itself, so this returns when the
+        	// anchor point holds NaN and no position can be computed.
+        	if (item.rbmdo != item.rbmdo)
+            {
+        		return;
+        	}
+        	RoundSeriesTitle roundSeriesTitle = item.m_title;
+        	ViewRoundBase view = axis.m_ViewBase;
+        	List<global::tavxd> seriesTitleElements = new List<global::tavxd>();
+        	// Text size is measured once and cached; an empty rectangle marks it as not yet
+        	// measured.
+        	if (roundSeriesTitle.rbgwz == ElvaRo.RenderingDefinitions.RectangleRD.Empty)
+            {
+        	    roundSeriesTitle.rbgwz = rbjbe.Invoke(roundSeriesTitle.m_strTitleText, roundSeriesTitle.rbgjr);
+        	}
+        	ElvaRo.RenderingDefinitions.PointFloat position = new ElvaRo.RenderingDefinitions.PointFloat(point.X + roundSeriesTitle.m_pointOffset.m_iX, point.Y + roundSeriesTitle.m_pointOffset.m_iY);
+        	global::tavvt alignHorizontal = global::tavvt.rbgsk;
+        	global::tavvt alignVertical = global::tavvt.rbgsk;
+        	// When the flag is set the axis supplies the title position and the item anchor plus
+        	// offset is ignored.
+        	if (roundSeriesTitle.rbkqd)
+            {
+        	    position = axis.rbrnh(roundSeriesTitle);
+        	}
+        	global::tavxd titleElement = new global::tavxd(roundSeriesTitle, roundSeriesTitle, roundSeriesTitle.m_strTitleText, position, roundSeriesTitle.rbgjr, roundSeriesTitle.m_color, alignHorizontal, alignVertical, roundSeriesTitle.m_dAngle, ref roundSeriesTitle.rbgwz);
+        	if (view.rblol.rbgkq == roundSeriesTitle && roundSeriesTitle.m_mouseHighlight != 0)
+            {
+        	    titleElement.m_color = rbjwa(roundSeriesTitle);
+        	}
+        	// Shadow elements are added before the title itself so the text is drawn on top of its
+        	// shadow.
+        	seriesTitleElements.AddRange(roundSeriesTitle.m_shadow.rblgf(titleElement));
+        	seriesTitleElements.Add(titleElement);
+        	ElvaRo.RenderingDefinitions.PointFloat center = rbjol(titleElement, rbjbe);
+        	ElvaRo.RenderingDefinitions.RectangleRD rCenter = new ElvaRo.RenderingDefinitions.RectangleRD(center.X - roundSeriesTitle.rbgwz.Width / 2f, center.Y - roundSeriesTitle.rbgwz.Height / 2f, roundSeriesTitle.rbgwz.Width, roundSeriesTitle.rbgwz.Height);
+        	// The title box is stored as whole pixels, truncated toward zero.
+        	roundSeriesTitle.rbnbe = new ElvaRo.RenderingDefinitions.RectangleRD((int)rCenter.Left, (int)rCenter.Top, (int)rCenter.Width, (int)rCenter.Height);
+        	rbjvw(rCenter, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), roundSeriesTitle.m_fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, roundSeriesTitle.m_dAngle, roundSeriesTitle.m_border.m_style, (float)roundSeriesTitle.m_border.m_dWidth, roundSeriesTitle.m_border.m_color1, roundSeriesTitle.m_border.m_color2, false);
+        	view.rbmee.AddRange(seriesTitleElements);
+        	m_rd.rbhmr(seriesTitleElements, false);
+        }
+
+        private void DrawAnnotation(AnnotationBase annotation, ref List<global::tavxd> allElements)
+        {
+        	if (!annotation.m_bVisible)
+        	{
+        		return;
+        	}
+        	// The annotation is laid out again only when the first flag is set, before it is
+        	// drawn.
+        	if (annotation.rbqqp[0])
+        	{
+        		annotation.rbmkd(-1d, -1d, 0);
+        	}
+        	// An empty viewport is set so a clip rectangle left by earlier drawing does not cut
+        	// the annotation.
+        	m_rd.rbhmv(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
+        	rbjlc(annotation, allElements);
+        }
+
+        private void RenderViewSmith()
+        {
+            m_rd.rbrcc();
+            if (m_viewSmith == null)
+            {
+                return;
+            }
+            m_viewSmith.rbrjb(this);
+            m_viewSmith.rbmer();
+            if (m_viewSmith.rbloj.HasFlag(global::tawaw.rbhwj))
+            {
+                m_viewSmith.rbrjr();
+            }
+            // Antialiasing is on only when the level is above 1, and it is switched off after the
+            // try block even if drawing failed.
+            m_rd.rbhnn(1u < m_renderOptions.m_uiAntiAliasLevel);
+            if (m_viewSmith.rbmuv())
+            {
+                m_viewSmith.rbrjq();
+            }
+            // Drawing errors are reported as a warning instead of thrown, and the cleanup after
+            // the try block still runs.
+            try
+            {
+                global::tawdo saveViewMatrix;
+                ElvaRo.RenderingDefinitions.RectangleRD viewBounds;
+                if (rbjap)
+                {
+                    ElvaRo.RenderingDefinitions.RectangleRD sizeRemained = new ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, m_viewSmith.rblpc.X, m_viewSmith.rblpc.Y);
+                    m_rd.rbhmv(sizeRemained);
+                }
+                rbjlb();
+                // The returned view matrix is kept and handed back near the end of the try block.
+                saveViewMatrix = m_viewSmith.rbmip(rbjaj, rbjbe);
+                m_rd.rbrii(m_viewSmith.m_iMarginLeft, m_viewSmith.m_iMarginTop, m_viewSmith.m_iMarginRight, m_viewSmith.m_iMarginBottom);
+                CacheViewSmithValue();
+                viewBounds = m_viewSmith.rbmew();
+                rbjsu(m_viewSmith);
+                // The grid is drawn twice, before and after the series steps; DrawViewSmithGrid
+                // draws it only in the pass that matches the grid's order setting.
+                DrawViewSmithGrid(true);
+                rbjtf();
+                rbjtg();
+                DrawViewSmithGrid(false);
+                rbjst(m_viewSmith);
+                DrawViewSmithAxis();
+                rbjth();
+                // The view bounds read before the series steps are restored, so steps between them
+                // can change the bounds only temporarily.
+                m_viewSmith.rbmew(viewBounds);
+                m_viewSmith.rblot(m_rd, false);
+                rbjtj();
+                rbjtk(saveViewMatrix);
+                // The data cursor is drawn last so it lies over everything else.
+                if (m_rd != null && m_rd.rbqxi() && m_viewSmith != null && m_viewSmith.m_dataCursor != null && m_viewSmith.m_dataCursor.m_bVisible && rbjdj)
+                {
+                    ElvaRo.RenderingDefinitions.PointFloat cursorPosition = new ElvaRo.RenderingDefinitions.PointFloat((float)rbizo.X, (float)rbizo.Y);
+                    m_viewSmith.m_dataCursor.rbrjb(m_viewSmith);
+                    rbjpq(m_viewSmith.m_dataCursor, cursorPosition, false);
+                }
+                m_viewSmith.rbfis();
+            }
+            catch (Exception e)
+            {
+                rbikp(MessageSeverity.Warning, MessageType.DrawingOfImageFailed, this, e.ToString(), e.StackTrace, false, e);
+            }
+            m_rd.rbhnn(false);
+
+            m_viewSmith.rbloq();
+            rbjne(m_viewSmith);
+        }
+
+        private void DrawViewSmithGuides()
+        {
+        	Thickness dOffsets = m_viewSmith.Margins;
+        	// The guide area is the view size minus the margins; for a 400 by 300 view with
+        	// margins of 20 on every side it is a 360 by 260 box from (20, 20).
+        	ElvaRo.RenderingDefinitions.RectangleRD area = new ElvaRo.RenderingDefinitions.RectangleRD((float)dOffsets.Left, (float)dOffsets.Top, (float)(m_viewSmith.rblpc.X - dOffsets.Right - dOffsets.Left), (float)(m_viewSmith.rblpc.Y - dOffsets.Bottom - dOffsets.Top));
+        	// The first two lines cross at the centre of the area; the other four outline its
+        	// edges.
+        	float x = area.Width / 2f + area.Left, y = area.Height / 2f + area.Top;
+        	DrawGuideLine(new ElvaRo.RenderingDefinitions.PointFloat(x, area.Top), new ElvaRo.RenderingDefinitions.PointFloat(x, area.Bottom), ElvaRo.RenderingDefinitions.ColorRD.Red);
+        	DrawGuideLine(new ElvaRo.RenderingDefinitions.PointFloat(area.Left, y), new ElvaRo.RenderingDefinitions.PointFloat(area.Right, y), ElvaRo.RenderingDefinitions.ColorRD.Red);
+        	DrawGuideLine(new ElvaRo.RenderingDefinitions.PointFloat(area.Left, area.Top), new ElvaRo.RenderingDefinitions.PointFloat(area.Left, area.Bottom), ElvaRo.RenderingDefinitions.ColorRD.Red);
+        	DrawGuideLine(new ElvaRo.RenderingDefinitions.PointFloat(area.Left, area.Top), new ElvaRo.RenderingDefinitions.PointFloat(area.Right, area.Top), ElvaRo.RenderingDefinitions.ColorRD.Red);
+        	DrawGuideLine(new ElvaRo.RenderingDefinitions.PointFloat(area.Left, area.Bottom), new ElvaRo.RenderingDefinitions.PointFloat(area.Right, area.Bottom), ElvaRo.RenderingDefinitions.ColorRD.Red);
+        	DrawGuideLine(new ElvaRo.RenderingDefinitions.PointFloat(area.Right, area.Top), new ElvaRo.RenderingDefinitions.PointFloat(area.Right, area.Bottom), ElvaRo.RenderingDefinitions.ColorRD.Red);
+        	if (ViewSmith.rbmea != null)
+            {
+        	    foreach (global::tawbn element in ViewSmith.rbmea)
+        	    {
+        	        m_rd.rbhme(element);
+        	    }
+        	}
+        }
+
+        private void CacheViewSmithValue()
+        {
+        	rbjec = m_viewSmith.rbmdr;
+        }
+
+        private void DrawViewSmithGrid(Boolean behindSeries)
+        {
+        	AxisSmith axisSmith = m_viewSmith.Axis;
+        	if (!axisSmith.m_bVisible)
+            {
+        		return;
+        	}
+        	// True only in the pass that matches the grid order: behind the series in the first
+        	// pass, in front in the second.
+        	Boolean drawNow = behindSeries == (axisSmith.GridVisibilityOrder == GridVisibilityOrder.BehindSeries);
+        	// Grid data is rebuilt when the flag is set, even in the pass that does not draw, so
+        	// it is ready for the drawing pass.
+        	if (axisSmith.rbqia)
+            {
+        	    axisSmith.rbqdx();
+        	}
+        	if (!drawNow)
+            {
+        	    return;
+        	}
+        	m_rd.rbhnn(axisSmith.m_bAntialiasing);
+        	if (axisSmith.rbqhg != null)
+            {
+        	    foreach (global::tawbn gridElement in axisSmith.rbqhg)
+        	    {
+        	        m_rd.rbhme(gridElement);
+        	    }
+        	}
+        	if (axisSmith.rbqhh != null)
+            {
+        	    foreach (global::tawbn gridElement in axisSmith.rbqhh)
+                {
+        	        m_rd.rbhme(gridElement);
+                }
+        	}
+        	m_rd.rbhme(axisSmith.rbqhe);
+        	m_rd.rbhme(axisSmith.rbqhf);
+        	if (axisSmith.rbqfc != null)
+            {
+        	    m_rd.rbhme(axisSmith.rbqfc);
+        	}
+        	if (axisSmith.m_gridOptionsAngular != null && axisSmith.m_gridOptionsAngular.m_bVisible && axisSmith.rbqfa != null)
+            {
+        	    m_rd.rbhme(axisSmith.rbqfa);
+        	}
+        	if (axisSmith.rbqfb != null)
+            {
+        	    m_rd.rbhme(axisSmith.rbqfb);
+        	}
+        	if (axisSmith.rbqff != null)
+            {
+        	    m_rd.rbhmr(axisSmith.rbqff, false);
+        	}
+        }
+
+        internal void DrawGuideLine(ElvaRo.RenderingDefinitions.PointFloat from, ElvaRo.RenderingDefinitions.PointFloat to, ElvaRo.RenderingDefinitions.ColorRD color)
+        {
+            ElvaRo.RenderingDefinitions.PointFloat[] points = new ElvaRo.RenderingDefinitions.PointFloat[]{from, to};
+            // The line object is created, drawn and disposed at once, so no guide line is kept
+            // between frames.
+            global::tawbn line = m_rd.rbqyq(points, false, 5f, global::tavvz.rbgsl, 1, global::tavwa.rbejn, color.rbhbh(), global::tavwd.rbgtu, false, false, true);
+            m_rd.rbhme(line);
+            line.Dispose();
+        }
+
+        private void DrawViewSmithAxis()
+        {
+            ElvaRo.WPF.Charting.Views.ViewSmith.ViewSmith view = m_viewSmith;
+            AxisSmith axis = view.Axis;
+            if (axis == null)
+            {
+                return;
+            }
+            // For a hidden axis the list is cleared so no stale entries remain from an earlier
+            // frame.
+            if (!axis.Visible)
+            {
+                axis.rbqhi.Clear();
+                return;
+            }
+            ElvaRo.RenderingDefinitions.PointFloat center = view.rbmfa;
+            Double radius = view.rbmfb;
+            // Rotation and start angle are always zero here, so titles and units are drawn at
+            // their own set angle.
+            Double rotation = 0d;
+            Double startAngle = rotation;
+            if (axis != null)
+            {
+                axis.rbrjb(view);
+            }
+            view.rbmed.Clear();
+            List<global::tavxd> titleElements = new List<global::tavxd>();
+            Double angle = startAngle + rotation;
+            if (axis.m_title != null && axis.m_title.m_bVisible)
+            {
+                if (axis.m_title.rbgwz == ElvaRo.RenderingDefinitions.RectangleRD.Empty)
+                {
+                    axis.m_title.rbgwz = rbjbe.Invoke(axis.m_title.m_strTitleText, axis.m_title.rbgjr);
+                }
+                global::tavxd titleElement = rbjsv(view, axis, axis.m_title, center, radius, angle, 0d, ref titleElements);
+                view.rbmed.AddRange(titleElements);
+                ElvaRo.RenderingDefinitions.PointFloat titlePosition = rbjol(titleElement, rbjbe);
+                ElvaRo.RenderingDefinitions.RectangleRD titleRect = new ElvaRo.RenderingDefinitions.RectangleRD(titlePosition.X - axis.m_title.rbgwz.Width / 2f, titlePosition.Y - axis.m_title.rbgwz.Height / 2f, axis.m_title.rbgwz.Width, axis.m_title.rbgwz.Height);
+                axis.m_title.rbnbe = new ElvaRo.RenderingDefinitions.RectangleRD((int)titleRect.Left, (int)titleRect.Top, (int)titleRect.Width, (int)titleRect.Height);
+                Double titleAngle = axis.m_title.m_dAngle;
+                // The angle is stored in degrees, so the radian axis angle is converted before it
+                // is added.
+                titleAngle += MathRoutines.RadiansAsDegrees(angle);
+                rbjvw(titleRect, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), axis.m_title.m_fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, titleAngle, axis.m_title.m_border.m_style, (float)axis.m_title.m_border.m_dWidth, axis.m_title.m_border.m_color1, axis.m_title.m_border.m_color2, false);
+                axis.m_title.m_dDrawAngle = titleAngle;
+            }
+            if (axis.m_units != null && axis.m_units.m_bVisible)
+            {
+                if (axis.m_units.rbgwz == ElvaRo.RenderingDefinitions.RectangleRD.Empty)
+                {
+                    axis.m_units.rbgwz = rbjbe.Invoke(axis.m_units.m_strTitleText, axis.m_units.rbgjr);
+                }
+                global::tavxd unitsElement = rbjsv(view, axis, axis.m_units, center, radius, angle, 0d, ref titleElements);
+                // The same list already holds the title elements when the title is visible, so
+                // they are added to the view a second time here.
+                view.rbmed.AddRange(titleElements);
+                ElvaRo.RenderingDefinitions.PointFloat unitsPosition = rbjol(unitsElement, rbjbe);
+                ElvaRo.RenderingDefinitions.RectangleRD unitsRect = new ElvaRo.RenderingDefinitions.RectangleRD(unitsPosition.X - axis.m_units.rbgwz.Width / 2f, unitsPosition.Y - axis.m_units.rbgwz.Height / 2f, axis.m_units.rbgwz.Width, axis.m_units.rbgwz.Height);
+                axis.m_units.rbnbe = new ElvaRo.RenderingDefinitions.RectangleRD((int)unitsRect.Left, (int)unitsRect.Top, (int)unitsRect.Width, (int)unitsRect.Height);
+                Double unitsAngle = axis.m_units.m_dAngle + MathRoutines.RadiansAsDegrees(angle);
+                rbjvw(unitsRect, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), axis.m_units.m_fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, unitsAngle, axis.m_units.m_border.m_style, (float)axis.m_units.m_border.m_dWidth, axis.m_units.m_border.m_color1, axis.m_units.m_border.m_color2, false);
+                axis.m_units.m_dDrawAngle = unitsAngle;
+            }
+            if (axis.rbqex)
+            {
+                axis.rbrng();
+            }
+            m_rd.rbhnn(axis.m_bAntialiasing);
+            if (axis.m_bDiamAxisLineVisible)
+            {
+                if (axis.rbqfd != null)
+                {
+                    m_rd.rbhme(axis.rbqfd);
+                }
+                ElvaRo.RenderingDefinitions.PointFloat origin = new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f);
+                ElvaRo.RenderingDefinitions.PointFloat position = new ElvaRo.RenderingDefinitions.PointFloat(axis.rbqfg.X, axis.rbqfg.Y);
+                ElvaRo.RenderingDefinitions.SizeFloat size = new ElvaRo.RenderingDefinitions.SizeFloat(axis.rbqfg.Width, axis.rbqfg.Height);
+                ElvaRo.RenderingDefinitions.ColorRD nibColor = axis.rbqbp;
+                // The amplitude handle is lightened by 50 percent toward white when hovered or
+                // being dragged with highlighting on, and darkened toward black otherwise.
+                if (axis.m_bUserInteraction && axis.m_mouseHighlight != 0 && (axis.rbldj == AxisRoundBase.ifbvz.rbqge || axis.m_mouseOverState == AxisRoundBase.ifbwa.rbqah && axis.rbldj == 0 && axis.m_bAllowMouseScaling))
+                {
+                    if (axis.m_mouseHighlight == Highlight.Simple)
+                    {
+                        nibColor = axis.rbqbp.rbhbi(ElvaRo.RenderingDefinitions.ColorRD.White, 50d);
+                    }
+                    else if (axis.m_mouseHighlight == Highlight.Blink)
+                    {
+                        // Each blink frame advances the counter that drives the blinking colour.
+                        rbixa++;
+                        nibColor = axis.rbqbp.rbhbi(rbiwi, 50d);
+                    }
+                }
+                else
+                {
+                    nibColor = axis.rbqbp.rbhbi(ElvaRo.RenderingDefinitions.ColorRD.Black, 50d);
+                }
+                m_rd.rbrbd(origin, position, size, nibColor, nibColor, global::tavvs.rbfla, axis.AmplitudeAxisRenderedAngle, global::tavwe.rbgtw, 0f, axis.rbqbp, axis.rbqbp);
+                // The scale handle is drawn only when mouse scaling is allowed, and only when the
+                // diameter axis line is visible.
+                if (axis.m_bAllowMouseScaling)
+                {
+                    position = new ElvaRo.RenderingDefinitions.PointFloat(axis.rbqfi.Left, axis.rbqfi.Top);
+                    origin = new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f);
+                    if (axis.m_bUserInteraction && (axis.rbldj == AxisRoundBase.ifbvz.rbqgh || axis.m_mouseOverState == AxisRoundBase.ifbwa.rbqgk && axis.rbldj == 0))
+                    {
+                        nibColor = axis.m_scaleNib.m_color.rbhbi(ElvaRo.RenderingDefinitions.ColorRD.White, 50d);
+                    }
+                    else
+                    {
+                        nibColor = axis.m_scaleNib.m_color.rbhbi(ElvaRo.RenderingDefinitions.ColorRD.Black, 50d);
+                    }
+                    size = new ElvaRo.RenderingDefinitions.SizeFloat(axis.rbqfi.Size.Width, axis.rbqfi.Size.Height);
+                    m_rd.rbrbd(origin, position, size, nibColor, nibColor, global::tavvs.rbfla, axis.m_dAngleScaleNib, global::tavwe.rbgtw, 1f, axis.m_scaleNib.m_color, axis.m_scaleNib.m_color);
+                }
+            }
+            // Titles and units are drawn last so they sit above the diameter line and handles.
+            if (0 < titleElements.Count)
+            {
+                m_rd.rbhmr(titleElements, false);
+            }
+        }
+        #endregion
+    }
+	#endregion
+}

@@ -1,0 +1,900 @@
+namespace ElvaRo.WPF.Charting
+{
+  using System;
+  using System.Collections.Generic;
+  using System.Linq;
+  using System.Text;
+  using System.Threading.Tasks;
+  using System.Windows;
+  using System.Windows.Controls;
+
+  using ElvaRo.RenderingDefinitions;
+  using ElvaRo.WPF.Charting.Annotations;
+  using ElvaRo.WPF.Charting.Axes;
+  using ElvaRo.WPF.Charting.SeriesXY;
+  using ElvaRo.WPF.Charting.Views.ViewXY;
+
+  public sealed partial class LanneRen : ContentControl, IChartNode, IChartNodeInt, IWeakEventListener
+  {	
+    private void rbjtx(int dir, int phase, bool renderExtras, bool axisAlreadyRendered, int xAxisIndex, double yMinView, double yMaxView, double viewValue, RectangleRD renderRect, AxisX xAxis, int rangeIndex)
+    {
+      // The offset and both margins are saved here and written back on every exit, including the
+      // early return for a too-narrow rectangle, so drawing for one axis range leaves no margin
+      // changes behind for the next.
+      int savedOffset = this.rbixd;
+      int savedMarginLeft = this.rbjex;
+      int savedMarginRight = this.rbjez;
+      bool axisFlag = xAxis.rbqjp(dir);
+      tawdw rangeInfo = LanneRen.rbjty(dir, xAxis, rangeIndex);
+      if (!axisAlreadyRendered)
+      {
+        // Axis drawing is skipped when the caller has already drawn this axis, so a second call
+        // for the same range does not draw it twice.
+        this.rbjwm(xAxis, dir, phase, yMinView, yMaxView, xAxisIndex, rangeInfo);
+        // Drawing after this point is clipped to the render rectangle.
+        this.m_rd.rbhmv(renderRect);
+      }
+      // The first annotation pass draws annotations marked to render behind the axes and behind
+      // series; the second pass draws those behind series but not behind the axes.
+      this.rbjtt(xAxis, yMinView, yMaxView, dir, phase, renderRect, true, true, rangeInfo);
+      // A render rectangle under one pixel wide has no room for series; only the first annotation
+      // pass above runs, then the saved margins are restored and the method returns.
+      if (renderRect.Width < 1f)
+      {
+        this.rbixd = savedOffset;
+        this.rbjex = savedMarginLeft;
+        this.rbjez = savedMarginRight;
+        this.m_viewXY.m_iMarginLeft = this.rbjex;
+        this.m_viewXY.m_iMarginRight = this.rbjez;
+        return;
+      }
+      this.rbjtt(xAxis, yMinView, yMaxView, dir, phase, renderRect, false, true, rangeInfo);
+      // Everything inside this block runs only when feature slot 8 is enabled; with it off, only
+      // the annotation passes and the optional slot 9 step run.
+      if (this._featureNumbers[8] > 0)
+      {
+        this.rbjxf(xAxis, yMinView, yMaxView, dir, viewValue, phase, axisFlag);
+        this.rbjxi(xAxis, yMinView, yMaxView, dir, viewValue, phase);
+        this.m_rd.rbhmv(renderRect);
+        this.rbjzl(xAxis, yMinView, yMaxView, true, dir);
+        this.m_rd.rbhmv(renderRect);
+        this.rbjuz(xAxis, tawaq.rbhvm, yMinView, yMaxView, dir, renderRect, axisFlag);
+        this.rbjyg(true, xAxis, tawaq.rbhvm, yMinView, yMaxView, dir, renderRect, rangeIndex);
+        this.rbjyf(xAxis, tawaq.rbhvm, dir, renderRect);
+        this.rbjvb(xAxis, yMinView, yMaxView, dir, renderRect, true, axisFlag);
+        // This step is limited to direction 0 or phases other than 2; the same rule guards the
+        // later clip reset and the step before the stock stick series.
+        if (dir != 1 && phase != 2)
+        {
+          this.rbjys(xAxis, renderRect, axisFlag, rangeInfo);
+        }
+      }
+      this.m_rd.rbhmv(renderRect);
+      if (renderExtras)
+      {
+        if (this._featureNumbers[8] > 0)
+        {
+          this.rbjxa(xAxis, yMinView, yMaxView, dir, viewValue, phase, axisFlag, false);
+        }
+        if (this._featureNumbers[9] > 0)
+        {
+          this.rbjvs(xAxis);
+        }
+        if (dir != 1 && phase != 2)
+        {
+          this.m_rd.rbhmv(renderRect);
+        }
+      }
+      // The message stays empty unless stock stick series exist while feature slot 22 is off, so
+      // the report at the end fires at most once per call even though both stock passes may set
+      // it.
+      string message = "";
+      if (this._featureNumbers[8] > 0)
+      {
+        if (dir != 1 && phase != 2)
+        {
+          this.rbjxw(xAxis);
+        }
+        this.rbjzo(xAxis, yMinView, yMaxView, dir, viewValue, phase);
+        if (this.m_viewXY.m_listStockStickSeries.Count > 0)
+        {
+          if (this._featureNumbers[22] > 0)
+          {
+            this.rbjyc(xAxis, yMinView, yMaxView, dir, viewValue, phase, true);
+          }
+          else
+          {
+            message = tawgm.rbqwg(75775);
+          }
+        }
+        this.rbjxg(xAxis, yMinView, yMaxView, dir, phase);
+        // When z-index ordering is on, each series list is sorted by z-index into a new list
+        // before drawing; the stored list order is left unchanged.
+        if (this.m_viewXY.m_bApplyZIndex)
+        {
+          // Each block series kind uses its own geometry cache, passed by reference so the draw
+          // call can replace it.
+          this.rbjtz((from x in this.m_viewXY.m_listSampleDataBlockSeries
+                      orderby x.m_iZIndex
+                      select x).ToList<SampleDataBlockSeries>().ConvertAll<BlockSeriesBase>((SampleDataBlockSeries x) => x), ref this.m_viewXY.rblty, xAxis, yMinView, yMaxView, dir, phase);
+          this.rbjtz((from x in this.m_viewXY.m_listLiteLineSeries
+                      orderby x.m_iZIndex
+                      select x).ToList<LiteLineSeries>().ConvertAll<BlockSeriesBase>((LiteLineSeries x) => x), ref this.m_viewXY.rbltz, xAxis, yMinView, yMaxView, dir, phase);
+          this.rbjtz((from x in this.m_viewXY.m_listLiteFreeformLineSeries
+                      orderby x.m_iZIndex
+                      select x).ToList<LiteFreeformLineSeries>().ConvertAll<BlockSeriesBase>((LiteFreeformLineSeries x) => x), ref this.m_viewXY.rblua, xAxis, yMinView, yMaxView, dir, phase);
+        }
+        else
+        {
+          this.rbjtz(this.m_viewXY.m_listSampleDataBlockSeries.ConvertAll<BlockSeriesBase>((SampleDataBlockSeries x) => x), ref this.m_viewXY.rblty, xAxis, yMinView, yMaxView, dir, phase);
+          this.rbjtz(this.m_viewXY.m_listLiteLineSeries.ConvertAll<BlockSeriesBase>((LiteLineSeries x) => x), ref this.m_viewXY.rbltz, xAxis, yMinView, yMaxView, dir, phase);
+          this.rbjtz(this.m_viewXY.m_listLiteFreeformLineSeries.ConvertAll<BlockSeriesBase>((LiteFreeformLineSeries x) => x), ref this.m_viewXY.rblua, xAxis, yMinView, yMaxView, dir, phase);
+        }
+        // Digital line series are drawn after the block series, so they appear on top of them.
+        this.rbjub(xAxis, yMinView, yMaxView, dir, phase, false);
+        if (this.m_viewXY.m_listStockStickSeries.Count > 0)
+        {
+          if (this._featureNumbers[22] > 0)
+          {
+            this.rbjyc(xAxis, yMinView, yMaxView, dir, viewValue, phase, false);
+          }
+          else
+          {
+            message = tawgm.rbqwg(75775);
+          }
+        }
+        this.rbjvb(xAxis, yMinView, yMaxView, dir, renderRect, false, axisFlag);
+        this.rbjyf(xAxis, tawaq.rbhvn, dir, renderRect);
+        // This rectangle spans from the top of the control down to the stored offset, across the
+        // render rectangle's width; the next two steps are clipped to it and not to the series
+        // area.
+        RectangleRD topRect = new RectangleRD(renderRect.X, 0f, renderRect.Width, (float)this.rbixc);
+        this.m_rd.rbhmv(renderRect);
+        this.rbjyg(true, xAxis, tawaq.rbhvn, yMinView, yMaxView, dir, renderRect, rangeIndex);
+        this.rbjuz(xAxis, tawaq.rbhvn, yMinView, yMaxView, dir, renderRect, axisFlag);
+        // Each layer in the view's layer list is drawn in list order, clipped to the render
+        // rectangle.
+        foreach (tavxd layer in this.m_viewXY.rbluf)
+        {
+          this.rbjva(renderRect, layer);
+        }
+        this.m_rd.rbhmv(topRect);
+        this.rbjyv(xAxis, yMinView, yMaxView, dir, rangeInfo);
+        this.m_rd.rbhmv(topRect);
+        this.rbjzl(xAxis, yMinView, yMaxView, false, dir);
+        // The last annotation pass draws annotations marked to render behind the axes but not
+        // behind series, so they sit above the series.
+        this.rbjtt(xAxis, yMinView, yMaxView, dir, phase, renderRect, true, false, rangeInfo);
+      }
+      if (message != "")
+      {
+        StringBuilder builder = new StringBuilder();
+        builder.Append(message);
+        this.rbjkn(builder.ToString());
+      }
+      // An empty rectangle clears the clip before the margins are restored.
+      this.m_rd.rbhmv(RectangleRD.Empty);
+      this.rbixd = savedOffset;
+      this.rbjex = savedMarginLeft;
+      this.rbjez = savedMarginRight;
+      this.m_viewXY.m_iMarginLeft = this.rbjex;
+      this.m_viewXY.m_iMarginRight = this.rbjez;
+    }
+
+    /// <summary>
+    /// Picks the axis range for this direction: direction 0 reads the first range list and any
+    /// other value reads the second. A negative index gives null. The result is also stored on the
+    /// axis, and another axis field is reset from the range container first.
+    /// </summary>
+    private static tawdw rbjty(int dir, AxisX xAxis, int rangeIndex)
+    {
+      tawdw range = null;
+      xAxis.rbqiu = xAxis.rbqir.rbkzg;
+      if (0 <= rangeIndex)
+      {
+        if (dir == 0)
+        {
+          range = xAxis.rbqir.rbkze[rangeIndex];
+        }
+        else
+        {
+          range = xAxis.rbqir.rbkzf[rangeIndex];
+        }
+      }
+      xAxis.rbqiv = range;
+      return range;
+    }
+
+    /// <summary>
+    /// Draws one kind of block series for the given X axis. Per-series data is prepared into arrays
+    /// indexed by position in the list, serially or in parallel, then uploaded and drawn series by
+    /// series or in one batch, depending on the render flag returned by the view.
+    /// </summary>
+    private void rbjtz(List<BlockSeriesBase> seriesList, ref tawbn geometry, AxisX xAxis, double yMinView, double yMaxView, int dir, int phase)
+    {
+      #region ClosureFields
+      var aa_List = seriesList;
+      var aa_EventData = xAxis;
+      var aa_dYMinView = yMinView;
+      var aa_dYMaxView = yMaxView;
+      var aa_iDir = dir;
+      var aa_iPhase = phase;
+      var aa_This = this;
+      #endregion ClosureFields
+      // This count only decides whether the call returns early; afterward the full list length is
+      // used, so array slots line up with list positions even for series on other axes.
+      int bb_Count = 0;
+      for (int bc_i = 0; bc_i < aa_List.Count; bc_i++)
+      {
+        if (ReferenceEquals(aa_List[bc_i].rbkqe, aa_EventData))
+        {
+          bb_Count++;
+        }
+      }
+      if (bb_Count == 0)
+      {
+        return;
+      }
+      bb_Count = aa_List.Count;
+      bool render = false;
+      long processedDataPointsCount;
+      // The view decides whether drawing goes ahead and, through its out values, whether series
+      // are drawn one by one or together, and how many data points were processed.
+      if (!m_viewXY.rblyo(aa_dYMinView, aa_dYMaxView, m_rd, aa_iDir, aa_iPhase, aa_List, out render,
+        out processedDataPointsCount))
+        return;
+
+      // The Y rendering rectangle starts from the current range rectangle and is then combined
+      // with the axis rectangle for this direction.
+      var yAxisRenderingInfo = aa_EventData.rbqiv.rbkzt;
+      if (aa_iDir == 0)
+      {
+        yAxisRenderingInfo.rbgwu(aa_EventData.rbqim);
+      }
+      else
+      {
+        yAxisRenderingInfo.rbgwu(aa_EventData.rbqin);
+      }
+
+      var yAxesLayout = YAxesLayout.Layered;
+      if (m_viewXY.m_axisLayout != null)
+      {
+        yAxesLayout = m_viewXY.m_axisLayout.m_YAxesLayout;
+      }
+
+      float f_int = this.rbjtp();
+      bool b_Reversed = aa_EventData.m_bReversed;
+      aa_This.m_rd.rbhnn(true);
+      // The shared batch buffer is reused across calls and is rebuilt only when its first
+      // dimension differs from the list length.
+      if (aa_This.rbjft == null || aa_This.rbjft.rbgyf.GetLength(0) != bb_Count)
+      {
+        aa_This.rbjft = new tavxg(bb_Count);
+      }
+      aa_This.rbjft.rbgys = m_viewXY.m_bUseMultithreadingForBlockSeries;
+      ColorRD[] a_Colors = new ColorRD[bb_Count];
+      float[][] bb_fpsSegments = new float[bb_Count][];
+      double[][,] bb_lfpsYCoords = new double[bb_Count][,];
+      float[][][] bb_fpsSegmentsGroupToGPU = new float[bb_Count][][];
+      float[][][,] bb_fpsSegmentsGroupToGPUWithMinMaxWithThresholdData = new float[bb_Count][][,];
+      double[][][,] bb_lfpsXYWithMinMaxLines = new double[bb_Count][][,];
+      // Y data stacking turns on when the average number of points per series exceeds twice the
+      // value from the helper. For example, a value of 500 with 3000 points over 2 series gives
+      // 1500 > 1000, so stacking is on.
+      bool bApplyYDataStack = f_int * 2 < processedDataPointsCount / bb_Count;
+      // Parallel preparation is worth it only with more than one series. Each iteration writes
+      // only its own index into the shared arrays, so no locking is needed.
+      if (m_viewXY.m_bUseMultithreadingForBlockSeries && 1 < bb_Count)
+      {
+        Parallel.For(0, bb_Count, tavrp.rbegm,
+          bc_i =>
+        {
+          if (ReferenceEquals(aa_List[bc_i].rbkqe, aa_EventData))
+          {
+            aa_List[bc_i].rbnsq(aa_dYMinView, aa_dYMaxView, aa_iDir, aa_iPhase,
+              ref a_Colors, ref bb_fpsSegments, ref bb_lfpsYCoords,
+              ref bb_fpsSegmentsGroupToGPU, ref bb_fpsSegmentsGroupToGPUWithMinMaxWithThresholdData,
+              ref bb_lfpsXYWithMinMaxLines, f_int, b_Reversed, aa_This.rbjft, false, bc_i, bApplyYDataStack);
+          }
+          else
+          {
+            // Series on other axes still get a four-element segment array so that the upload below
+            // finds a non-null entry at every index.
+            bb_fpsSegments[bc_i] = new float[4];
+          }
+        }
+          );
+      }
+      else
+      {
+        for (int bc_i = 0; bc_i < bb_Count; bc_i++)
+        {
+          if (ReferenceEquals(aa_List[bc_i].rbkqe, aa_EventData))
+            aa_List[bc_i].rbnsq(aa_dYMinView, aa_dYMaxView, aa_iDir, aa_iPhase,
+              ref a_Colors, ref bb_fpsSegments, ref bb_lfpsYCoords,
+              ref bb_fpsSegmentsGroupToGPU, ref bb_fpsSegmentsGroupToGPUWithMinMaxWithThresholdData,
+              ref bb_lfpsXYWithMinMaxLines, f_int, b_Reversed, aa_This.rbjft, false, bc_i, bApplyYDataStack);
+          else
+            bb_fpsSegments[bc_i] = new float[4];
+        }
+      }
+      m_rd.rbrdx(a_Colors, bb_fpsSegments);
+      m_rd.rbrdy(ref geometry, bb_lfpsYCoords, bb_fpsSegmentsGroupToGPU,
+        bb_lfpsXYWithMinMaxLines, rbjft);
+      for (int bc_i = 0; bc_i < bb_Count; bc_i++)
+      {
+        BlockSeriesBase a_Series = aa_List[bc_i];
+        bool is_Visible = a_Series.rbjxe(aa_dYMinView, aa_dYMaxView);
+        // In batch mode the rectangle entry is cleared first, so series skipped below are left
+        // with an empty rectangle and do not draw.
+        if (!render)
+          aa_This.rbjft.rbgyl[bc_i] = RectangleRD.Empty;
+        if (a_Series.m_bVisible)
+          if (a_Series.m_iAssignXAxisIndex >= 0)
+            if (a_Series.m_iAssignYAxisIndex >= 0)
+              if (a_Series.rbncy >= 2 || is_Visible)
+              {
+                AxisY bb_yAxis = a_Series.rbkqf;
+                if (bb_yAxis != null)
+                  if (a_Series.rbkqe != null)
+                    if (ReferenceEquals(a_Series.rbkqe, aa_EventData))
+                    {
+                      aa_This.rbjft.rbgyt[bc_i] = is_Visible;
+                      // This indexes the range list with the axis's current range index before
+                      // checking that index; the check below only decides whether the Y rectangle
+                      // is combined in.
+                      tawdw dataRange_ = aa_EventData.rbqir.rbkze[aa_EventData.rbqio];
+                      RectangleRD bb_xYRenderingRectCopy = dataRange_.rbkzt;
+
+                      int ci = aa_EventData.rbqir.rbkze.Count;
+                      if (0 <= aa_EventData.rbqio && aa_EventData.rbqio < ci)
+                      {
+                        bb_xYRenderingRectCopy.rbgwu(yAxisRenderingInfo);
+                      }
+
+                      if (1 < a_Series.rbncy)
+                      {
+                        float rangeTop;
+                        float rangeHeight;
+                        bb_yAxis.GetGraphSegmentTopAndHeight(out rangeTop, out rangeHeight);
+                        var xRenderingRect = this.rbjua(aa_EventData, aa_iDir, yAxisRenderingInfo,
+                          yAxesLayout, a_Series, dataRange_, ci, rangeTop, rangeHeight
+                          );
+                        // A series whose clip rectangle has no width is skipped, so it gets no
+                        // line width and no axis highlight.
+                        if (xRenderingRect.Width <= 0f)
+                          continue;
+                        aa_This.rbjft.rbgyl[bc_i] = xRenderingRect;
+
+                        #region CalculateStencilMask
+                        if (render)
+                        {
+                          m_rd.rbhmv(xRenderingRect);
+                        }
+                        #endregion CalculateStencilMask
+
+                        #region CalculateClipAreaGeometry
+                        tawbn pg_Geo = null;
+                        // Clip-area geometry is applied through a stencil. In immediate mode it is
+                        // released right after use; in batch mode it is kept in the batch buffer.
+                        if (a_Series.m_aClipAreas != null)
+                        {
+                          pg_Geo = rbjue(a_Series, aa_dYMinView, aa_dYMaxView, rangeTop, rangeHeight);
+                          if (render)
+                          {
+                            m_rd.rbhmh(rbjad, 0);
+                            m_rd.rbhmg(rbjem);
+                            m_rd.rbhnq(pg_Geo);
+                            tawbn.rbiae(ref pg_Geo);
+                          }
+                        }
+                        else
+                        {
+                          // Without clip areas, the cached clip geometry on the series is cleared.
+                          a_Series.rbnxj = null;
+                        }
+                        #endregion CalculateClipAreaGeometry
+
+                        #region RenderingOfSeries
+                        float lineWidth = (float)a_Series.m_dLineWidth;
+                        // Highlighted series are drawn 2 pixels wider; for example, a 1.5 line
+                        // width becomes 3.5.
+                        if (a_Series.IsHighlighted())
+                        {
+                          lineWidth += 2f;
+                        }
+                        aa_This.rbjft.rbejy[bc_i] = lineWidth;
+                        if (render)
+                        {
+                          m_rd.rbrdz(geometry, rbjft, bc_i);
+                        }
+                        else
+                        {
+                          aa_This.rbjft.rbgyl[bc_i] = xRenderingRect;
+                          aa_This.rbjft.rbgym[bc_i] = pg_Geo;
+                          aa_This.rbjft.rbgyq = aa_This.rbjem;
+                          aa_This.rbjft.rbgyr = aa_This.rbjad;
+                        }
+                        // The clip-area state set above is cleared after the series is drawn, but
+                        // only when clip areas were set.
+                        if (render && a_Series.m_aClipAreas != null)
+                        {
+                          m_rd.rbhmk();
+                        }
+                        #endregion RenderingOfSeries
+                      }
+
+                      #region AxisHighlighting
+                      if (render)
+                      {
+                        rbjyw(aa_dYMinView, aa_dYMaxView, a_Series, aa_iDir, aa_iPhase);
+                      }
+                      #endregion AxisHighlighting
+                    }
+              }
+      }
+
+      // In batch mode every series collected above is drawn in a single call; index -1 marks the
+      // whole batch.
+      if (!render)
+      {
+        m_rd.rbrdz(geometry, rbjft, -1);
+      }
+      m_rd.rbhmv(RectangleRD.Empty);
+      m_rd.rbhnn(false);
+      // The cull mode is put back to counter-clockwise after drawing.
+      m_rd.rbhnr<Cull>(tavuz.rbglp, Cull.CounterClockwise);
+    }
+    
+    /// <summary>
+    /// Works out the clip rectangle for one series. With Y clipped to the segment in a stacked or
+    /// segmented layout, the rectangle is narrowed to the Y axis segment's top and height. The X
+    /// extent comes from the view rectangle, or from the range rectangle when the border draws
+    /// behind series. In direction 0, a valid range index further combines the result with the
+    /// range rectangle.
+    /// </summary>
+    private RectangleRD rbjua(AxisX aa_EventData, int aa_iDir, RectangleRD bb_xYRenderingRectCopy, YAxesLayout aa_YAxesLayout, BlockSeriesBase aa_Series, tawdw aa_xRenderingInformation, int aa_xAxisIndexCount, float aa_RangeTop, float aa_RangeHeight)
+    {
+      var xRenderingRect = bb_xYRenderingRectCopy;
+      if (aa_Series.m_eLimitYToSegment == LimitYToSegment.Clip || aa_Series.m_bLimitYToStackSegment)
+      {
+        if ((aa_YAxesLayout == YAxesLayout.Stacked) || (aa_YAxesLayout == YAxesLayout.Segmented))
+        {
+          RectangleRD segmentRect;
+          if (!m_viewXY.Border.m_RenderBehindSeries)
+            segmentRect = new RectangleRD(m_viewXY.rblup.Left, aa_RangeTop, m_viewXY.rblup.Width, aa_RangeHeight);
+          else
+            segmentRect = new RectangleRD(aa_xRenderingInformation.rbkzt.X, aa_RangeTop, aa_xRenderingInformation.rbkzt.Width, aa_RangeHeight);
+          segmentRect.rbgwu(bb_xYRenderingRectCopy);
+          xRenderingRect = segmentRect;
+        }
+      }
+      if (aa_iDir == 0)
+      {
+        if (0 <= aa_EventData.rbqio)
+        {
+          if (aa_EventData.rbqio < aa_xAxisIndexCount)
+          {
+            RectangleRD a_XYRendRect = aa_xRenderingInformation.rbkzt;
+            a_XYRendRect.rbgwu(xRenderingRect);
+            xRenderingRect = a_XYRendRect;
+          }
+        }
+      }
+
+      return xRenderingRect;
+    }
+    
+    /// <summary>
+    /// Draws digital line series on the given X axis, either to the main renderer or, for
+    /// selection, to the selection renderer; the two paths use different clip-geometry builders and
+    /// stencil values.
+    /// </summary>
+    private void rbjub(AxisX aa_EventData, double aa_dYMinView, double aa_dYMaxView, int aa_iDir, int aa_iPhase, bool aa_IsSelection = false)
+    {
+      if (m_viewXY.m_listDigitalLineSeries == null)
+        return;
+      int bb_Count = 0;
+      for (int bc_i = 0; bc_i < m_viewXY.m_listDigitalLineSeries.Count; bc_i++)
+      {
+        if (ReferenceEquals(m_viewXY.m_listDigitalLineSeries[bc_i].rbkqe, aa_EventData))
+        {
+          bb_Count++;
+        }
+      }
+      if (bb_Count == 0)
+      {
+        return;
+      }
+      bool render = false;
+      long processedDataPointsCount;
+      if (!m_viewXY.rblyo(aa_dYMinView, aa_dYMaxView, aa_IsSelection ? (IDisposable)rbjfx : m_rd, aa_iDir, aa_iPhase, m_viewXY.m_listDigitalLineSeries.ConvertAll<BlockSeriesBase>((DigitalLineSeries x) => x), out render,
+          out processedDataPointsCount))
+        return;
+
+      var yAxisRenderingInfo = aa_EventData.rbqiv.rbkzt;
+      if (aa_iDir == 0)
+      {
+        yAxisRenderingInfo.rbgwu(aa_EventData.rbqim);
+      }
+      else
+      {
+        yAxisRenderingInfo.rbgwu(aa_EventData.rbqin);
+      }
+
+      var yAxesLayout = YAxesLayout.Layered;
+      if (m_viewXY.m_axisLayout != null)
+      {
+        yAxesLayout = m_viewXY.m_axisLayout.m_YAxesLayout;
+      }
+
+      #region CalculateDataOfSeries
+      if (aa_IsSelection)
+      {
+        rbjfx.rbhnn(true);
+      }
+      else
+      {
+        m_rd.rbhnn(true);
+      }
+
+      // The preparation loop covers the whole list, and each series is filtered by the same
+      // conditions that the drawing loop checks.
+      bb_Count = m_viewXY.m_listDigitalLineSeries.Count;
+
+      if (m_viewXY.m_bUseMultithreadingForBlockSeries && 0 < bb_Count)
+      {
+        Parallel.For(0, bb_Count, tavrp.rbegm,
+          bc_i =>
+            {
+              DigitalLineSeries aa_Series = m_viewXY.m_listDigitalLineSeries[bc_i];
+              if (
+                  aa_Series.m_bVisible
+                  && (aa_Series.m_iAssignXAxisIndex >= 0)
+                  && (aa_Series.m_iAssignYAxisIndex >= 0)
+                  && (aa_Series.rbkqf != null)
+                  && (aa_Series.rbkqe != null)
+                && ReferenceEquals(aa_Series.rbkqe, aa_EventData)
+                )
+              {
+                aa_Series.rbnsq(aa_dYMinView, aa_dYMaxView, aa_iDir, aa_iPhase);
+              }
+            }
+          );
+      }
+      else
+      {
+        for (int bc_i = 0; bc_i < bb_Count; bc_i++)
+        {
+          DigitalLineSeries aa_Series = m_viewXY.m_listDigitalLineSeries[bc_i];
+          if (
+              aa_Series.m_bVisible
+              && (aa_Series.m_iAssignXAxisIndex >= 0)
+              && (aa_Series.m_iAssignYAxisIndex >= 0)
+              && (aa_Series.rbkqf != null)
+              && (aa_Series.rbkqe != null)
+            && ReferenceEquals(aa_Series.rbkqe, aa_EventData)
+            )
+          {
+            aa_Series.rbnsq(aa_dYMinView, aa_dYMaxView, aa_iDir, aa_iPhase);
+          }
+        }
+      }
+      if (!aa_IsSelection)
+      {
+        m_rd.rbrfl();
+      }
+      #endregion CalculateDataOfSeries
+
+      #region RenderingOfSeries
+      List<double[,]> bb_fpsYCoordsSegments = new List<double[,]>(bb_Count);
+      List<ColorRD> colors = new List<ColorRD>(bb_Count);
+      List<double[]> a_parameters = new List<double[]>(bb_Count);
+      List<tavwm[]> segmentInfos = new List<tavwm[]>(bb_Count);
+      List<RectangleRD> xRenderingRects = new List<RectangleRD>(bb_Count);
+      List<tawbn> pg_Geos = new List<tawbn>(bb_Count);
+      // Rasterizing applies only to selection, when the selection renderer's mode is not the given
+      // one; it decides whether the clip is set before or after the clip-area step.
+      bool rasterize = aa_IsSelection && (rbjfw.rbhkf != tawau.rbhwf);
+      // The position counter counts every series in drawing order, including skipped ones, and is
+      // passed to the immediate draw calls.
+      int si = -1;
+      foreach (DigitalLineSeries aa_Series in
+        m_viewXY.m_bApplyZIndex ?
+          (from x in m_viewXY.m_listDigitalLineSeries orderby x.m_iZIndex select x).ToList() : m_viewXY.m_listDigitalLineSeries
+          )
+      {
+        si++;
+        if (aa_Series.m_bVisible)
+          if (aa_Series.m_iAssignXAxisIndex >= 0)
+            if (aa_Series.m_iAssignYAxisIndex >= 0)
+            {
+              AxisY bb_yAxis = aa_Series.rbkqf;
+              if (bb_yAxis != null)
+                if (aa_Series.rbkqe != null)
+                  if (ReferenceEquals(aa_Series.rbkqe, aa_EventData))
+                  {
+                    var isVisible = aa_Series.rbjxe(aa_dYMinView, aa_dYMaxView);
+                    // A digital series passes when it has at least one point, or when the helper
+                    // reports it visible in the Y view range.
+                    if ((1 <= aa_Series.rbndn) || isVisible)
+                    {
+                      #region xSegmentAndRepeat
+                      tawdw dataRange_ = aa_EventData.rbqir.rbkze[aa_EventData.rbqio];
+                      RectangleRD xYRenderingRectCopy_ = dataRange_.rbkzt;
+
+                      int subSegmentCount = aa_EventData.rbqir.rbkze.Count;
+                      if (0 <= aa_EventData.rbqio && aa_EventData.rbqio < subSegmentCount)
+                      {
+                        xYRenderingRectCopy_.rbgwu(yAxisRenderingInfo);
+                      }
+
+                      float rangeTop;
+                      float rangeHeight;
+                      bb_yAxis.GetGraphSegmentTopAndHeight(out rangeTop, out rangeHeight);
+                      var xRenderingRect = this.rbjua(aa_EventData, aa_iDir, yAxisRenderingInfo,
+                        yAxesLayout, aa_Series, dataRange_, subSegmentCount, rangeTop, rangeHeight
+                        );
+                      if (xRenderingRect.Width <= 0f)
+                        continue;
+
+                      if (render)
+                      {
+                        if (!aa_IsSelection)
+                          m_rd.rbhmv(xRenderingRect);
+                        else
+                          rbjfx.rbhmv(xRenderingRect);
+                      }
+                      else
+                        xRenderingRects.Add(xRenderingRect);
+
+                      #endregion xSegmentAndRepeat
+                      if (render & rasterize)
+                      {
+                        rbjfx.rbhmv(xRenderingRect);
+                      }
+
+                      #region CalculateClipAreaGeometry
+                      tawbn pg_Geo = null;
+                      if (aa_Series.m_aClipAreas != null)
+                      {
+                        if (aa_IsSelection)
+                          pg_Geo = rbkbj(aa_Series, aa_dYMinView, aa_dYMaxView, rangeTop, rangeHeight);
+                        else
+                          pg_Geo = rbjue(aa_Series, aa_dYMinView, aa_dYMaxView, rangeTop, rangeHeight);
+
+                        if (render)
+                        {
+                          if (!aa_IsSelection)
+                          {
+                            m_rd.rbhmh(rbjad, 0);
+                            m_rd.rbhmg(rbjem);
+                            m_rd.rbhnq(pg_Geo);
+                          }
+                          else
+                          {
+                            rbjfx.rbhmh(rbjad);
+                            rbjfx.rbhmg(rbjfz);
+                            // The selection renderer needs the clip geometry as the derived type;
+                            // the cast gives null if it is another type.
+                            var clipGeometry = pg_Geo as tawab;
+                            rbjfx.rbhmj(clipGeometry);
+                            rbjfx.rbhmi();
+                            object geometryObject = pg_Geo;
+                            tawbn.rbiae(ref geometryObject);
+                          }
+                          tawbn.rbiae(ref pg_Geo);
+                        }
+                        else
+                          pg_Geos.Add(pg_Geo);
+                      }
+                      else
+                      {
+                        aa_Series.rbnxj = null;
+                        // A null is added so that the geometry list stays aligned with the other
+                        // batch lists.
+                        pg_Geos.Add(null);
+                      }
+
+                      #endregion CalculateClipAreaGeometry
+
+                      if (render & !rasterize)
+                      {
+                        rbjfx.rbhmv(xRenderingRect);
+                      }
+
+                      ColorRD colorToUse = aa_Series.m_color;
+                      double lineWidthToUse = aa_Series.m_dLineWidth;
+
+                      if (aa_Series.IsHighlighted())
+                      {
+                        if (aa_Series.m_mouseHighlight == ElvaRo.WPF.Charting.Highlight.Blink)
+                        {
+                          // Blink highlight flags the series and raises a shared counter, then
+                          // draws with the control's blink colour in place of the series highlight
+                          // colour.
+                          aa_Series.rbivr = true;
+                          rbixa++;
+                          colorToUse = this.rbiwn;
+                        }
+                        else
+                        {
+                          colorToUse = aa_Series.rbnjt;
+                        }
+                        lineWidthToUse = lineWidthToUse + 2;
+                      }
+
+                      // The order of these nine values is the order the renderer reads them; the
+                      // fourth is the Y axis minimum minus the series offset.
+                      double[] a_parameter = new double[]{
+                            aa_dYMinView,
+                            aa_Series.rbned,
+                            aa_Series.rbndt,
+                            aa_Series.rbkqf.m_dMinimum - aa_Series.m_dOffset,
+                            aa_Series.rbnee,
+                            aa_Series.rbndu,
+                            aa_Series.rbncx,
+                            aa_Series.rbndn,
+                            lineWidthToUse
+                          };
+                      bb_fpsYCoordsSegments.Add(aa_Series.rbndj);
+                      a_parameters.Add(a_parameter);
+                      segmentInfos.Add(aa_Series.rbnrq);
+                      colors.Add(colorToUse);
+
+                      if (render)
+                      {
+                        if (aa_IsSelection)
+                        {
+                          rbjfx.rbhnt(bb_fpsYCoordsSegments, colors, a_parameters, segmentInfos, xRenderingRects, pg_Geos, rbjad, rbjfz,
+                                    ref m_viewXY.rblub,
+                                    rasterize, si
+                                    );
+                          rbjfx.rbhmv(yAxisRenderingInfo);
+                          rbjfx.rbhnn(false);
+                          if (aa_Series.m_aClipAreas != null)
+                            rbjfx.rbhmk();
+                        }
+                        else
+                        {
+                          m_rd.rbrfm(bb_fpsYCoordsSegments, colors, a_parameters, segmentInfos, xRenderingRects, pg_Geos, rbjad, rbjem,
+                            ref m_viewXY.rblub,
+                            si
+                            );
+                          m_rd.rbhmv(yAxisRenderingInfo);
+                          m_rd.rbhnn(false);
+                          if (aa_Series.m_aClipAreas != null)
+                            m_rd.rbhmk();
+                        }
+
+                        #region AxisHighlighting
+                        rbjyw(aa_dYMinView, aa_dYMaxView, aa_Series, aa_iDir, aa_iPhase);
+                        #endregion AxisHighlighting
+
+                        // In immediate mode the lists hold only the series just drawn and are
+                        // emptied, so the next series starts with empty lists.
+                        bb_fpsYCoordsSegments.Clear();
+                        colors.Clear();
+                        a_parameters.Clear();
+                        segmentInfos.Clear();
+                        xRenderingRects.Clear();
+                        pg_Geos.Clear();
+                      }
+                    }
+                  }
+            }
+      }
+
+      if (!render)
+      {
+        if (aa_IsSelection)
+        {
+          rbjfx.rbhnt(bb_fpsYCoordsSegments, colors, a_parameters, segmentInfos, xRenderingRects, pg_Geos, rbjad, rbjfz,
+                    ref m_viewXY.rblub,
+                    rasterize, -1
+                    );
+        }
+        else
+        {
+          m_rd.rbrfm(bb_fpsYCoordsSegments, colors, a_parameters, segmentInfos, xRenderingRects, pg_Geos, rbjad, rbjem,
+            ref m_viewXY.rblub,
+            -1
+            );
+        }
+      }
+      #endregion RenderingOfSeries
+
+      if (aa_IsSelection)
+      {
+        rbjfx.rbhmv(RectangleRD.Empty);
+        rbjfx.rbhnn(false);
+      }
+      else
+      {
+        m_rd.rbhmv(RectangleRD.Empty);
+        m_rd.rbhnn(false);
+        m_rd.rbhnr<Cull>(tavuz.rbglp, Cull.CounterClockwise);
+      }
+    }
+    
+    /// <summary>
+    /// Draws each X axis once per range in its first range list, with direction 0 and phase 1,
+    /// clipped to the axis's grid segment when that index is valid.
+    /// </summary>
+    private void rbjuc(int xAxisCount)
+    {
+      for (int axisIndex = 0; axisIndex < xAxisCount; axisIndex++)
+      {
+        AxisX xAxis = this.m_viewXY.m_listXAxes[axisIndex];
+        int segmentIndex = xAxis.m_iGridSegmentIndex;
+        bool clipSet = false;
+        if (segmentIndex >= 0 && segmentIndex < this.m_viewXY.rblum.SegmentCount)
+        {
+          xAxis.rbqim = this.rbjud(xAxis);
+          RectangleRD segmentRect = new RectangleRD(xAxis.rbqim.Left, this.m_viewXY.rblum.SegmentTops[segmentIndex], xAxis.rbqim.Width, this.m_viewXY.rblum.SegmentBottoms[segmentIndex] - this.m_viewXY.rblum.SegmentTops[segmentIndex]);
+          this.m_rd.rbhmv(segmentRect);
+          clipSet = true;
+        }
+        // A non-null list always passes the count check, so an empty list draws nothing, while a
+        // null list falls back to drawing once over the axis minimum and maximum.
+        if (xAxis.rbqir.rbkze != null && 0 <= xAxis.rbqir.rbkze.Count)
+        {
+          for (int rangeIndex = 0; rangeIndex < xAxis.rbqir.rbkze.Count; rangeIndex++)
+          {
+            xAxis.rbqio = rangeIndex;
+            this.rbjwm(xAxis, 0, 1, xAxis.rbqir.rbkze[rangeIndex].rbgqo, xAxis.rbqir.rbkze[rangeIndex].rbgqp, axisIndex, xAxis.rbqir.rbkze[rangeIndex]);
+          }
+        }
+        else
+        {
+          xAxis.rbqio = 0;
+          this.rbjwm(xAxis, 0, 1, xAxis.m_dMinimum, xAxis.m_dMaximum, axisIndex, null);
+        }
+        if (clipSet)
+        {
+          this.m_rd.rbhmv(RectangleRD.Empty);
+        }
+      }
+    }
+    
+    private RectangleRD rbjud(AxisX xAxis)
+    {
+      return this.m_viewXY.rblup;
+    }
+    
+    /// <summary>
+    /// Refreshes every annotation, then draws those on this axis that match both behind flags. The
+    /// grouped-layer list is cleared on each call, while the other annotation list only grows and
+    /// never holds duplicates.
+    /// </summary>
+    private void rbjtt(AxisX xAxis, double yMinView, double yMaxView, int dir, int phase, RectangleRD renderRect, bool renderBehindAxes, bool behind, tawdw rangeInfo = null)
+    {
+      this.rbjeu.Clear();
+      foreach (AnnotationXY annotationXY in this.m_viewXY.m_listAnnotations)
+      {
+        // The refresh is skipped for a null entry, but the visibility check just below still reads
+        // that entry.
+        if (annotationXY != null)
+        {
+          annotationXY.rbrjb(this.m_viewXY);
+        }
+        if (annotationXY.m_bVisible && ReferenceEquals(annotationXY.rbkqe, xAxis) && annotationXY.m_bBehind == behind && annotationXY.m_bRenderBehindAxes == renderBehindAxes)
+        {
+          annotationXY.rbqsb.Clear();
+          if (rbjyl(yMinView, yMaxView, dir, phase, renderRect, annotationXY, rangeInfo) != RectangleRD.Empty)
+          {
+            if (annotationXY.m_bLayerGrouping)
+            {
+              this.rbjeu.AddRange(annotationXY.rbqsb);
+            }
+            if (!this.rbjel.Contains(annotationXY))
+            {
+              this.rbjel.Add(annotationXY);
+            }
+          }
+        }
+      }
+      this.m_rd.rbhmr(this.rbjeu, false);
+    }
+  }
+}

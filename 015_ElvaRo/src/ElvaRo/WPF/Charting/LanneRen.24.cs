@@ -1,0 +1,768 @@
+using ElvaRo.RenderingDefinitions;
+using ElvaRo.WPF.Charting.SeriesXY;
+using ElvaRo.WPF.Charting.Views.ViewXY;
+using SharpDX;
+using System;
+using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace ElvaRo.WPF.Charting
+{
+    public sealed partial class LanneRen : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
+    {
+        /// <summary>
+        /// Draws the legend entry for one series: a type-specific icon when the legend shows icons,
+        /// the title text queued into items, and, if requested, the visibility checkbox. The title
+        /// and checkbox hit rectangles are written back to the series, and are reset to empty when
+        /// the clipped area leaves nothing to show.
+        /// </summary>
+        private void rbjzf(Views.LegendBoxBase legendBox, SeriesBaseXY series, string title, ColorRD color, global::tavxo titleFont, int checkBoxX, int checkBoxY, int checkBoxSize, int iconX, int iconY, int iconWidth, int iconHeight, int titleX, int titleY, int reserved, bool showCheckBox, ref List<global::tavxd> items)
+        {
+            if (legendBox.m_bShowIcons)
+            {
+                bool recreate = false;
+
+                // Recreate icon if scrollbars are used
+                if (legendBox.m_horizontalScrollBar != null && legendBox.m_horizontalScrollBar.rbksc != ActivationState.Disabled) recreate = true;
+                if (legendBox.m_verticalScrollBar != null && legendBox.m_verticalScrollBar.rbksc != ActivationState.Disabled) recreate = true;
+
+                if (series is PointLineSeriesBase && !(series is AreaSeries)
+                    && !(series is HighLowSeries))
+                {
+                    PointLineSeriesBase pointLineSeries = series as PointLineSeriesBase;
+                    if (pointLineSeries.m_bLineVisible)
+                    {
+                        // The cached icon geometry is rebuilt when none exists, when the legend
+                        // sets rbkqd, or when either scrollbar is active, since the icon position
+                        // then changes with scrolling. Otherwise the cached geometry is reused.
+                        if (pointLineSeries.rbnek == null || legendBox.rbkqd || recreate)
+                        {
+                            // The previous geometry is released before it is replaced so that it
+                            // is not leaked.
+                            global::tawbn.rbiae(ref pointLineSeries.rbnek);
+
+                            pointLineSeries.rbnek = m_rd.rbhnl((int)iconWidth, new PointFloat[] { new PointFloat((float)iconX, (float)iconY), new PointFloat((float)(iconX + iconWidth), (float)iconY) },
+                                false, (float)pointLineSeries.m_lineStyle.m_dWidth, global::tawak.rbhvb(pointLineSeries.m_lineStyle.m_enumPattern), (global::tavwa)pointLineSeries.m_lineStyle.m_enumAntiAliasing,
+                                 pointLineSeries.m_lineStyle.m_color.rbhbh(), global::tavwd.rbgtu, true, false);                        
+                        }
+                        RectangleRD lineClip = rbjze(legendBox, false);
+                        if (lineClip.Width > 0 && lineClip.Height > 0)
+                        {
+                            // Each cached icon is drawn inside the legend clip, and the caller's
+                            // clip is restored afterwards so drawing that follows is not affected.
+                            // Nothing is drawn when the clip is empty.
+                            RectangleRD previousClip = m_rd.rbhmu();
+                            m_rd.rbhmv(lineClip);
+                            m_rd.rbhme(pointLineSeries.rbnek);
+                            m_rd.rbhmv(previousClip);
+                        }
+                    }
+                    if (pointLineSeries.m_bPointsVisible)
+                    {
+                        // Bitmap markers need a live bitmap handle. It is recreated when it is
+                        // negative or when rbfzx reports it as gone.
+                        if (pointLineSeries.m_pointStyle.m_enumShape == Shape.Bitmap)
+                        {
+                            // bitmap has been disposed
+                            if (pointLineSeries.m_pointStyle.rbkrd < 0 || m_rd.rbfzx(pointLineSeries.m_pointStyle.rbkrd))
+                            {
+                                pointLineSeries.m_pointStyle.rbkrd = m_rd.rbesd(pointLineSeries.m_pointStyle.rbikd, pointLineSeries.m_pointStyle.m_iBitmapAlphaLevel);
+                            }
+                        }
+                        if (pointLineSeries.rbnum == null || legendBox.rbkqd || recreate)
+                        {
+                            // The point style belongs to the series and is shared with the plot,
+                            // so width, height and border width are shrunk only while the icon
+                            // geometry is built and are restored once rbhmy returns.
+                            float savedWidth = (float)pointLineSeries.m_pointStyle.m_dWidth;
+                            float savedHeight = (float)pointLineSeries.m_pointStyle.m_dHeight;
+                            float savedBorderWidth = (float)pointLineSeries.m_pointStyle.m_dBorderWidth;
+                            // Keeps the marker's aspect ratio while fitting it into half the icon
+                            // box. For example, with a 10x20 marker (ratio 0.5) and a 30x16 icon,
+                            // the result is 7.5 wide and 8 high; with a 20x10 marker, it is 15
+                            // wide and 7.5 high. A zero saved height makes the ratio infinite or
+                            // NaN.
+                            float aspectRatio = savedWidth / savedHeight;
+                            if (aspectRatio < 1f)
+                            {
+                                pointLineSeries.m_pointStyle.m_dWidth = 0.5f * iconWidth * aspectRatio;
+                                pointLineSeries.m_pointStyle.m_dHeight = 0.5f * iconHeight;
+                            }
+                            else
+                            {
+                                pointLineSeries.m_pointStyle.m_dWidth = 0.5f * iconWidth;
+                                pointLineSeries.m_pointStyle.m_dHeight = 0.5f * iconHeight / aspectRatio;
+                            }
+                            // Any visible border is drawn at 2 pixels in the icon whatever its
+                            // width in the chart, and a zero border stays zero.
+                            if (0 < pointLineSeries.m_pointStyle.m_dBorderWidth)
+                            {
+                                pointLineSeries.m_pointStyle.m_dBorderWidth = 2f;
+                            }
+                            int pointX = iconX;
+                            int pointY = iconY;
+
+                            // Flag shapes are moved by a quarter of the icon height rotated by the
+                            // flag angle, so the flag is shifted back toward the icon centre. At
+                            // an angle of 0 this moves the point down by iconHeight/4, for example
+                            // 4 pixels for a 16-pixel icon.
+                            if (pointLineSeries.m_pointStyle.m_enumShape == Shape.Flag
+                                || pointLineSeries.m_pointStyle.m_enumShape == Shape.FlagLightning)
+                            {
+                                float angle = (float)MathRoutines.DegreesAsRadians(pointLineSeries.m_pointStyle.m_dAngle);
+                                Vector2 offset = new Vector2(0f, (float)iconHeight);
+                                Vector4 rotated = Vector2.Transform(offset, Matrix.RotationZ(angle));
+                                offset.X = rotated.X / 4f;
+                                offset.Y = rotated.Y / 4f;
+                                pointX -= (int)offset.X;
+                                pointY += (int)offset.Y;                                
+                            }
+
+                            // This repeats the bitmap reload for a handle that is still negative
+                            // just before the geometry is built.
+                            if (pointLineSeries.m_pointStyle.m_enumShape == Shape.Bitmap && pointLineSeries.m_pointStyle.rbkrd < 0)
+                            {
+                                pointLineSeries.m_pointStyle.rbkrd = m_rd.rbesd(pointLineSeries.m_pointStyle.rbikd, pointLineSeries.m_pointStyle.m_iBitmapAlphaLevel);
+                            }
+                            // The marker is placed at the horizontal centre of the icon on the
+                            // icon's middle row.
+                            m_rd.rbhmy(ref pointLineSeries.rbnum, new PointFloat[] { new PointFloat((float)(pointX + iconWidth / 2), (float)pointY) }, global::tawak.rbhub(pointLineSeries.m_pointStyle),
+                                true, false, null, PointColoringTarget.Off);                            
+                            pointLineSeries.m_pointStyle.m_dWidth = savedWidth;
+                            pointLineSeries.m_pointStyle.m_dHeight = savedHeight;
+                            pointLineSeries.m_pointStyle.m_dBorderWidth = savedBorderWidth;
+                        }
+                        RectangleRD pointClip = rbjze(legendBox, false);
+                        if (pointClip.Width > 0 && pointClip.Height > 0)
+                        {
+                            RectangleRD previousClip = m_rd.rbhmu();
+                            // Points are always drawn anti-aliased in the icon, and the renderer's
+                            // previous setting is put back afterwards.
+                            bool previousAntiAliasing = m_rd.rbhnm();
+                            m_rd.rbhnn(true);
+                            m_rd.rbhmv(pointClip);
+                            m_rd.rbhme(pointLineSeries.rbnum);
+                            m_rd.rbhmv(previousClip);
+                            m_rd.rbhnn(previousAntiAliasing);
+                        }                        
+                    }
+                }
+                else if (series is BlockSeriesBase)
+                {
+                    BlockSeriesBase blockSeries = series as BlockSeriesBase;
+                    if (blockSeries.m_bVisible)
+                    {
+                        if (blockSeries.rbnek == null || legendBox.rbkqd || recreate)
+                        {
+                            global::tawbn.rbiae(ref blockSeries.rbnek);
+
+                            blockSeries.rbnek = m_rd.rbhnl((int)iconWidth, new PointFloat[] { new PointFloat((float)iconX, (float)iconY), new PointFloat((float)(iconX + iconWidth), (float)iconY) },
+                                false, (float)blockSeries.m_dLineWidth, global::tavvz.rbgsl, global::tavwa.rbejn, blockSeries.m_color.rbhbh(), global::tavwd.rbgtu, 
+                                true, false);
+                        }
+                        RectangleRD blockClip = rbjze(legendBox, false);
+                        if (blockClip.Width > 0 && blockClip.Height > 0)
+                        {
+                            RectangleRD previousClip = m_rd.rbhmu();
+                            m_rd.rbhmv(blockClip);
+                            m_rd.rbhme(blockSeries.rbnek);
+                            m_rd.rbhmv(previousClip);
+                        }
+                    }
+                }
+                else if (series is LineCollection)
+                {
+                    LineCollection lineCollection = series as LineCollection;
+                    if (lineCollection.rbnga == null || legendBox.rbkqd || recreate)
+                    {
+                        // The collection's drawing direction is set to rbgtu while the horizontal
+                        // icon line is built, then restored so the series itself still uses its
+                        // own direction.
+                        global::tavwd savedDirection = lineCollection.m_lineStyle.rbkpg;
+                        lineCollection.m_lineStyle.rbkpg = global::tavwd.rbgtu;                        
+                        global::tawbn.rbgkz(lineCollection.rbnga);
+
+                        lineCollection.rbnga = m_rd.rbhnl((int)iconWidth, new PointFloat[] { new PointFloat((float)iconX, (float)iconY), new PointFloat((float)(iconX + iconWidth), (float)iconY) },
+                            false, (float)lineCollection.m_lineStyle.m_dWidth, global::tawak.rbhvb(lineCollection.m_lineStyle.m_enumPattern), (global::tavwa)lineCollection.m_lineStyle.m_enumAntiAliasing,
+                            lineCollection.m_lineStyle.m_color.rbhbh(), lineCollection.m_lineStyle.rbkpg, true, false);
+
+                        lineCollection.m_lineStyle.rbkpg = savedDirection;                        
+                    }
+                    RectangleRD collectionClip = rbjze(legendBox, false);
+                    if (collectionClip.Width > 0 && collectionClip.Height > 0)
+                    {
+                        RectangleRD previousClip = m_rd.rbhmu();
+                        m_rd.rbhmv(collectionClip);
+                        m_rd.rbhme(lineCollection.rbnga);
+                        m_rd.rbhmv(previousClip);
+                    }
+                }
+                else if (series is ConstantLine)
+                {
+                    ConstantLine constantLine = series as ConstantLine;
+                    if (constantLine.rbnek == null || legendBox.rbkqd || recreate)
+                    {
+                        global::tavwd savedDirection = constantLine.m_lineStyle.rbkpg;
+                        float savedWidth = (float)constantLine.m_lineStyle.m_dWidth;
+                        // Constant lines are drawn a quarter of the icon height thick, for example
+                        // 4 pixels for a 16-pixel icon. The real width and direction are restored
+                        // after the build.
+                        constantLine.m_lineStyle.m_dWidth = iconHeight / 4;
+                        constantLine.m_lineStyle.rbkpg = global::tavwd.rbgtu;                        
+                        global::tawbn.rbiae(ref constantLine.rbnek);
+
+                        constantLine.rbnek = m_rd.rbhnl(iconWidth, new PointFloat[] { new PointFloat((float)iconX, (float)iconY), new PointFloat((float)(iconX + iconWidth), (float)iconY) },
+                            false, (float)constantLine.m_lineStyle.m_dWidth, global::tawak.rbhvb(constantLine.m_lineStyle.m_enumPattern), (global::tavwa)constantLine.m_lineStyle.m_enumAntiAliasing,
+                            constantLine.m_lineStyle.m_color.rbhbh(), constantLine.m_lineStyle.rbkpg, true, false);
+
+                        constantLine.m_lineStyle.rbkpg = savedDirection;
+                        constantLine.m_lineStyle.m_dWidth = savedWidth;
+                    }
+                    RectangleRD constantLineClip = rbjze(legendBox, false);
+                    if (constantLineClip.Width > 0 && constantLineClip.Height > 0)
+                    {
+                        RectangleRD previousClip = m_rd.rbhmu();
+                        m_rd.rbhmv(constantLineClip);
+                        m_rd.rbhme(constantLine.rbnek);
+                        m_rd.rbhmv(previousClip);
+                    }
+                }
+                else if (series is BarSeries)
+                {
+                    BarSeries barSeries = series as BarSeries;
+
+                    // The bar icon uses its own copy of the series fill, refreshed only when none
+                    // exists or when rbkqd is set, unlike the line icons, whose rebuild is also
+                    // triggered by the scrollbars. The previous copy and its bitmap fill are
+                    // disposed before they are replaced.
+                    if (barSeries.m_fillLegendIcon == null || legendBox.rbkqd)
+                    {
+                        if (barSeries.m_fillLegendIcon != null) barSeries.m_fillLegendIcon.Dispose();
+
+                        barSeries.m_fillLegendIcon = new Fill(barSeries);
+                        if (barSeries.m_fillLegendIcon.m_bitmapFill != null) barSeries.m_fillLegendIcon.m_bitmapFill.Dispose();
+                        barSeries.m_fillLegendIcon.m_bitmapFill = BitmapFill.rbikj(barSeries.m_fill.m_bitmapFill, true);
+
+                        barSeries.m_fillLegendIcon.m_bitmapSmoothingFilter = barSeries.m_fill.m_bitmapSmoothingFilter;
+                        barSeries.m_fillLegendIcon.m_color = barSeries.m_fill.m_color;
+
+                        barSeries.m_fillLegendIcon.rbive = barSeries.m_fill.rbive;
+                        barSeries.m_fillLegendIcon.m_dGradientDirection = barSeries.m_fill.m_dGradientDirection;
+                        barSeries.m_fillLegendIcon.m_enumGradientFillType = barSeries.m_fill.m_enumGradientFillType;
+
+                        barSeries.m_fillLegendIcon.m_enumStyle = barSeries.m_fill.m_enumStyle;
+                        // Bitmap fills are stretched so the whole image fits the small icon.
+                        if (barSeries.m_fillLegendIcon.m_enumStyle == RectFillStyle.Bitmap)
+                        {
+                            barSeries.m_fillLegendIcon.m_bitmapFill.m_enumLayout = BitmapFillLayout.Stretch;
+                        }
+                    }
+
+                    RectangleRD iconRect = new RectangleRD(iconX, iconY - iconHeight / 2, iconWidth, iconHeight);
+                    if (rbjzd(legendBox, ref iconRect, false))
+                    {
+                        rbjvv(new RectangleRD(iconX + 3, checkBoxY, iconWidth - 6, checkBoxSize), barSeries.m_fillLegendIcon, true, iconRect);
+
+                        // A 2-pixel black baseline is drawn along the bottom for vertical bars, or
+                        // along the left edge for horizontal bars.
+                        if (m_viewXY.BarViewOptions.Orientation == BarsOrientation.Vertical)
+                        {
+                            RectangleRD previousClip = m_rd.rbhmu();
+                            RectangleRD legendClip = rbjze(legendBox, false);
+                            m_rd.rbhmv(legendClip);
+                            m_rd.rbhmw(new RectangleRD(iconX, checkBoxY + checkBoxSize - 2, iconWidth, 2), ColorRD.Black);
+                            m_rd.rbhmv(previousClip);
+                        }
+                        else
+                        {
+                            RectangleRD previousClip = m_rd.rbhmu();
+                            RectangleRD legendClip = rbjze(legendBox, false);
+                            m_rd.rbhmv(legendClip);
+                            m_rd.rbhmw(new RectangleRD(iconX + 1, checkBoxY - (iconWidth - checkBoxSize) / 2, 2, iconWidth), ColorRD.Black);
+                            m_rd.rbhmv(previousClip);
+                        }
+                    }
+                }
+                else if (series is Band)
+                {
+                    Band band = series as Band;
+
+                    // The band icon fill is copied once and never refreshed here.
+                    if (band.m_fillLegendIcon == null)
+                    {
+                        band.m_fillLegendIcon = Fill.rbikj(band.m_fill, true);
+                        if (band.m_fillLegendIcon.m_enumStyle == RectFillStyle.Bitmap)
+                        {
+                            band.m_fillLegendIcon.m_bitmapFill.m_enumLayout = BitmapFillLayout.Stretch;
+                        }
+                    }
+
+                    RectangleRD iconRect = new RectangleRD(iconX, iconY - iconHeight / 2, iconWidth, iconHeight);
+                    if (rbjzd(legendBox, ref iconRect, false))
+                    {
+                        rbjvv(new RectangleRD(iconX + 3, checkBoxY, iconWidth - 6, checkBoxSize), band.m_fillLegendIcon, true, iconRect);
+                    }
+                }
+                else if (series is StockSeries)
+                {
+                    StockSeries stockSeries = series as StockSeries;
+
+                    // The up and down fills are copied once each and stretched when they are
+                    // bitmaps.
+                    if (stockSeries.rbnyu == null)
+                    {
+                        stockSeries.rbnyu = Fill.rbikj(stockSeries.m_fillUp, true);
+                        if (stockSeries.rbnyu.m_enumStyle == RectFillStyle.Bitmap)
+                            stockSeries.rbnyu.m_bitmapFill.m_enumLayout = BitmapFillLayout.Stretch;
+                    }
+
+                    if (stockSeries.rbnyv == null)
+                    {
+                        stockSeries.rbnyv = Fill.rbikj(stockSeries.m_fillDown, true);
+                        if (stockSeries.rbnyv.m_enumStyle == RectFillStyle.Bitmap)
+                            stockSeries.rbnyv.m_bitmapFill.m_enumLayout = BitmapFillLayout.Stretch;
+                    }
+
+                    RectangleRD iconRect = new RectangleRD(iconX, iconY - iconHeight / 2, iconWidth, iconHeight);
+                    if (rbjzd(legendBox, ref iconRect, false))
+                    {
+                        // Two candles share the icon width, each about half of it less a 2-pixel
+                        // gap. For example, a 30-pixel icon gives two bodies 14 pixels wide.
+                        int bodyWidth = (iconWidth - 2) / 2;
+                        if ((StockStyle.CandleStick == stockSeries.m_style) || (stockSeries.m_style == StockStyle.OptimizedCandleStick))
+                        {
+                            RectangleRD stickRect = new RectangleRD(iconX + iconWidth / 4 - stockSeries.m_iStickWidth / 2 - 1, checkBoxY - 2, stockSeries.m_iStickWidth, iconHeight - 1);
+                            if (rbjzd(legendBox, ref stickRect, false))
+                            {
+                                m_rd.rbhmw(stickRect, stockSeries.rbnyq);
+                            }
+                            rbjvv(new RectangleRD(iconX, iconY - iconHeight / 3 - 1, bodyWidth, 3 * iconHeight / 4), stockSeries.rbnyu, true, iconRect);
+
+                            stickRect = new RectangleRD(iconX + iconWidth - iconWidth / 4 - stockSeries.m_iStickWidth / 2 - 1, checkBoxY - 2, stockSeries.m_iStickWidth, iconHeight - 1);
+                            if (rbjzd(legendBox, ref stickRect, false))
+                            {
+                                m_rd.rbhmw(stickRect, stockSeries.rbnyr);
+                            }
+                            rbjvv(new RectangleRD(iconX + iconWidth / 2, iconY - iconHeight / 3 - 1, bodyWidth, 3 * iconHeight / 4), stockSeries.rbnyv, true, iconRect);
+                        }
+                        else
+                        {
+                            // Styles other than candlesticks draw OHLC bars: a stick with open and
+                            // close ticks. The tick geometry is temporary and is released right
+                            // after it is drawn.
+                            int stickX = iconX + iconWidth / 4 - 2;
+                            RectangleRD stickRect = new RectangleRD(stickX, checkBoxY - 2, 2, iconHeight - 1);
+                            if (rbjzd(legendBox, ref stickRect, false))
+                            {
+                                m_rd.rbhmw(stickRect, stockSeries.rbnyq);
+                            }
+                            global::tawbn ticks = m_rd.rbqyq(new PointFloat[] { new PointFloat(stickX - 3, checkBoxY + iconHeight - 6), new PointFloat(stickX, checkBoxY + iconHeight - 6),
+                                new PointFloat(stickX+1, checkBoxY +  9), new PointFloat(stickX + 5, checkBoxY + 9)}, true, 2, global::tavvz.rbgsl, 1, global::tavwa.rbfla,
+                                stockSeries.rbnyq.rbhbh(), global::tavwd.rbgtt, false, false, true);
+                            RectangleRD previousClip = m_rd.rbhmu();
+                            m_rd.rbhmv(iconRect);
+                            m_rd.rbhme(ticks);
+                            global::tawbn.rbgkz(ticks);
+                            m_rd.rbhmv(previousClip);
+
+                            stickX = iconX + iconWidth - iconWidth / 4 - 2;
+                            stickRect = new RectangleRD(stickX, checkBoxY - 2, 2, iconHeight - 1);
+                            if (rbjzd(legendBox, ref stickRect, false))
+                            {
+                                m_rd.rbhmw(stickRect, stockSeries.rbnyr);
+                            }
+                            ticks = m_rd.rbqyq(new PointFloat[] { new PointFloat(stickX - 3, checkBoxY + 3), new PointFloat(stickX, checkBoxY + 3),
+                                new PointFloat(stickX+1, checkBoxY +  iconHeight - 6), new PointFloat(stickX + 5, checkBoxY + iconHeight - 6)}, true, 2, global::tavvz.rbgsl, 1, 
+                                global::tavwa.rbfla, stockSeries.rbnyr.rbhbh(), global::tavwd.rbgtt, false, false, true);
+                            previousClip = m_rd.rbhmu();
+                            m_rd.rbhmv(iconRect);
+                            m_rd.rbhme(ticks);
+                            global::tawbn.rbgkz(ticks);
+                            m_rd.rbhmv(previousClip);
+                        }
+                    }
+                }
+                else if (series is HighLowSeriesBase)
+                {
+                    HighLowSeriesBase highLowSeries = series as HighLowSeriesBase;
+                    int left = iconX;
+                    int centerX = left + iconWidth / 2;
+                    int right = left + iconWidth;
+                    int top = iconY - iconHeight / 2;
+                    int upperQuarter = top + iconHeight / 4;
+                    int centerY = top + iconHeight / 2;
+                    int bottom = top + iconHeight;
+                    int lowerQuarter = bottom - iconHeight / 4;
+
+                    // The clip is 2 pixels larger than the icon so lines on the right and bottom
+                    // edges are not cut off.
+                    RectangleRD iconRect = new RectangleRD(left, top, iconWidth + 2, iconHeight + 2);
+
+                    if (rbjzd(legendBox, ref iconRect, false))
+                    {
+                        RectangleRD previousClip = m_rd.rbhmu();
+                        m_rd.rbhmv(iconRect);
+
+                        // This is a triangle list of four triangles whose top outline differs
+                        // between HighLowSeries and other high-low types.
+                        PointFloat[] areaPoints = new PointFloat[0];
+                        if (series is HighLowSeries)
+                        {
+                            areaPoints = new PointFloat[] { new PointFloat(left, upperQuarter), new PointFloat(left, bottom), new PointFloat(centerX, lowerQuarter), new PointFloat(left, upperQuarter), new PointFloat(centerX, lowerQuarter), new PointFloat(centerX, top),
+                            new PointFloat(centerX, lowerQuarter), new PointFloat(right, centerY), new PointFloat(centerX, top), new PointFloat(centerX, lowerQuarter), new PointFloat(right, lowerQuarter), new PointFloat(right, centerY) };
+                        }
+                        else
+                        {
+                            areaPoints = new PointFloat[] { new PointFloat(left, upperQuarter), new PointFloat(left, bottom), new PointFloat(centerX, bottom), new PointFloat(left, upperQuarter), new PointFloat(centerX, bottom), new PointFloat(centerX, top),
+                            new PointFloat(centerX, bottom), new PointFloat(right, bottom), new PointFloat(centerX, top), new PointFloat(centerX, top), new PointFloat(right, bottom), new PointFloat(right, centerY) };
+                        }
+                        int pointCount = areaPoints.Length;
+                        ColorRD[] areaColors = new ColorRD[pointCount];
+                        for (int i = 0; i < pointCount; i++)
+                        {
+                            const float percentScale = 100f;
+                            // The gradient position is the percentage of height measured from the
+                            // bottom. For example, a point at the top of a 16-pixel icon gives
+                            // 100, and one at the bottom gives 0. Without the float conversion,
+                            // the integer division would round down to 0.
+                            double percent = percentScale * ((bottom - areaPoints[i].Y) / iconHeight);
+                            areaColors[i] = highLowSeries.m_fill.m_color.rbhbi(highLowSeries.m_fill.rbive, percent);
+                        }
+                        bool previousAntiAliasing = m_rd.rbhnm();
+                        m_rd.rbhnn(true);
+
+                        global::tawbn area = null;
+
+                        m_rd.rbhnb(ref area, areaPoints, areaColors, false);
+                        m_rd.rbhme(area);
+                        global::tawbn.rbgkz(area);
+
+                        // The low line is drawn only for HighLowSeries, and both line widths are
+                        // capped at 2 pixels while the icon is built.
+                        if (highLowSeries.m_bLineVisibleLow && series is HighLowSeries)
+                        {
+                            if (highLowSeries.rbnki == null || legendBox.rbkqd || recreate)
+                            {
+                                global::tavwd savedDirection = highLowSeries.m_lineStyleLow.rbkpg;
+                                highLowSeries.m_lineStyleLow.rbkpg = global::tavwd.rbgtu;
+                                float savedWidth = (float)highLowSeries.m_lineStyleLow.m_dWidth;
+                                if (savedWidth > 2)
+                                {
+                                    highLowSeries.m_lineStyleLow.m_dWidth = 2;
+                                }
+                                global::tawbn.rbgkz(highLowSeries.rbnki);
+                                highLowSeries.rbnki = m_rd.rbqyq(new PointFloat[] { new PointFloat(left, bottom), new PointFloat(centerX, lowerQuarter), new PointFloat(right, lowerQuarter) }, false, (float)highLowSeries.m_lineStyleLow.m_dWidth,
+                                    global::tawak.rbhvb(highLowSeries.m_lineStyleLow.m_enumPattern), highLowSeries.m_lineStyleLow.m_iPatternScale, (global::tavwa)highLowSeries.m_lineStyleLow.m_enumAntiAliasing,
+                                    highLowSeries.m_lineStyleLow.m_color.rbhbh(), highLowSeries.m_lineStyleLow.rbkpg, true, false, true);                                    
+                                highLowSeries.m_lineStyleLow.rbkpg = savedDirection;
+                                highLowSeries.m_lineStyleLow.m_dWidth = savedWidth;
+                            }
+                            m_rd.rbhme(highLowSeries.rbnki);
+                        }
+                        if (highLowSeries.m_bLineVisible)
+                        {
+                            if (highLowSeries.rbnek == null || legendBox.rbkqd || recreate)
+                            {
+                                global::tavwd savedDirection = highLowSeries.m_lineStyle.rbkpg;
+                                float savedWidth = (float)highLowSeries.m_lineStyle.m_dWidth;
+                                if (2 < savedWidth)
+                                {
+                                    highLowSeries.m_lineStyle.m_dWidth = 2;
+                                }
+                                highLowSeries.m_lineStyle.rbkpg = global::tavwd.rbgtu;
+                                global::tawbn.rbgkz(highLowSeries.rbnek);
+                                highLowSeries.rbnek = m_rd.rbqyq(new PointFloat[] { new PointFloat(left, upperQuarter), new PointFloat(centerX, top), new PointFloat(right, centerY) }, false, (float)highLowSeries.m_lineStyle.m_dWidth,
+                                    global::tawak.rbhvb(highLowSeries.m_lineStyle.m_enumPattern), highLowSeries.m_lineStyle.m_iPatternScale, (global::tavwa)highLowSeries.m_lineStyle.m_enumAntiAliasing,
+                                    highLowSeries.m_lineStyle.m_color.rbhbh(), highLowSeries.m_lineStyle.rbkpg, true, false, true);                                    
+                                highLowSeries.m_lineStyle.rbkpg = savedDirection;
+                                highLowSeries.m_lineStyle.m_dWidth = savedWidth;
+                            }
+                            m_rd.rbhme(highLowSeries.rbnek);
+                        }
+                        // High and low markers are sized from a quarter of the icon width, so they
+                        // are smaller than the marker used for point-line series.
+                        float halfIconWidth = (float)(((float)iconWidth) / 2);
+                        if (highLowSeries.m_bPointsVisibleLow)
+                        {
+                            if (highLowSeries.m_pointStyleLow.m_enumShape == Shape.Bitmap)
+                            {
+                                // bitmap has been disposed
+                                if (highLowSeries.m_pointStyleLow.rbfbk < 0 || m_rd.rbfzx(highLowSeries.m_pointStyleLow.rbfbk))
+                                {
+                                    highLowSeries.m_pointStyleLow.rbfbk = m_rd.rbesd(highLowSeries.m_pointStyleLow.rbikd, highLowSeries.m_pointStyleLow.m_iBitmapAlphaLevel);
+                                }
+                            }
+                            if (highLowSeries.rbnkj == null || legendBox.rbkqd || recreate)
+                            {
+                                float savedWidth = (float)highLowSeries.m_pointStyleLow.m_dWidth;
+                                float savedHeight = (float)highLowSeries.m_pointStyleLow.m_dHeight;
+                                float savedBorderWidth = (float)highLowSeries.m_pointStyleLow.m_dBorderWidth;
+                                float aspectRatio = savedWidth / savedHeight;
+                                if (aspectRatio < 1)
+                                {
+                                    highLowSeries.m_pointStyleLow.m_dWidth = 0.5f * halfIconWidth * aspectRatio;
+                                    highLowSeries.m_pointStyleLow.m_dHeight = 0.5f * halfIconWidth;
+                                }
+                                else
+                                {
+                                    highLowSeries.m_pointStyleLow.m_dWidth = 0.5f * halfIconWidth;
+                                    highLowSeries.m_pointStyleLow.m_dHeight = 0.5f * halfIconWidth / aspectRatio;
+                                }
+                                if (0 < highLowSeries.m_pointStyleLow.m_dBorderWidth)
+                                {
+                                    highLowSeries.m_pointStyleLow.m_dBorderWidth = 2f;
+                                }
+
+                                int pointX = iconX;
+                                int pointY = iconY;
+
+                                if (highLowSeries.m_pointStyleLow.m_enumShape == Shape.Flag
+                                    || highLowSeries.m_pointStyleLow.m_enumShape == Shape.FlagLightning)
+                                {
+                                    float angle = (float)MathRoutines.DegreesAsRadians(highLowSeries.m_pointStyleLow.m_dAngle);
+                                    Vector2 offset = new Vector2(0f, (float)iconHeight);
+                                    Vector4 rotated = Vector2.Transform(offset, Matrix.RotationZ(angle));
+                                    offset.X = rotated.X / 4f;
+                                    offset.Y = rotated.Y / 4f;
+                                    pointX -= (int)offset.X;
+                                    // The low flag is lifted an extra 4 pixels.
+                                    pointY += (int)offset.Y - 4;                                        
+                                }
+
+                                if (highLowSeries.m_pointStyleLow.m_enumShape == Shape.Bitmap && highLowSeries.m_pointStyleLow.rbfbk < 0)
+                                {
+                                    highLowSeries.m_pointStyleLow.rbfbk = m_rd.rbesd(highLowSeries.m_pointStyleLow.rbikd, highLowSeries.m_pointStyleLow.m_iBitmapAlphaLevel);
+                                }
+                                // The low marker sits half the icon height below the middle, and
+                                // the high marker sits half the icon height above it.
+                                m_rd.rbhmy(ref highLowSeries.rbnkj, new PointFloat[] { new PointFloat(pointX + iconWidth / 2, pointY + iconHeight / 2) },
+                                    global::tawak.rbhub(highLowSeries.m_pointStyleLow),
+                                true, false, null, PointColoringTarget.Off);                                    
+                                highLowSeries.m_pointStyleLow.m_dWidth = savedWidth;
+                                highLowSeries.m_pointStyleLow.m_dHeight = savedHeight;
+                                highLowSeries.m_pointStyleLow.m_dBorderWidth = savedBorderWidth;
+                            }
+                            m_rd.rbhme(highLowSeries.rbnkj);
+                        }
+                        if (highLowSeries.m_bPointsVisibleHigh)
+                        {
+                            if (highLowSeries.m_pointStyleHigh.m_enumShape == Shape.Bitmap)
+                            {
+                                // bitmap has been disposed
+                                if (highLowSeries.m_pointStyleHigh.rbfbk < 0 || m_rd.rbfzx(highLowSeries.m_pointStyleHigh.rbfbk))
+                                {
+                                    highLowSeries.m_pointStyleHigh.rbfbk = m_rd.rbesd(highLowSeries.m_pointStyleHigh.rbikd, highLowSeries.m_pointStyleHigh.m_iBitmapAlphaLevel);
+                                }
+                            }
+                            if (highLowSeries.rbnum == null || legendBox.rbkqd || recreate)
+                            {
+                                float savedWidth = (float)highLowSeries.m_pointStyleHigh.m_dWidth;
+                                float savedHeight = (float)highLowSeries.m_pointStyleHigh.m_dHeight;
+                                float savedBorderWidth = (float)highLowSeries.m_pointStyleHigh.m_dBorderWidth;
+                                float aspectRatio = savedWidth / savedHeight;
+                                if (aspectRatio < 1)
+                                {
+                                    highLowSeries.m_pointStyleHigh.m_dWidth = 0.5f * halfIconWidth * aspectRatio;
+                                    highLowSeries.m_pointStyleHigh.m_dHeight = 0.5f * halfIconWidth;
+                                }
+                                else
+                                {
+                                    highLowSeries.m_pointStyleHigh.m_dWidth = 0.5f * halfIconWidth;
+                                    highLowSeries.m_pointStyleHigh.m_dHeight = 0.5f * halfIconWidth / aspectRatio;
+                                }
+                                if (0 < highLowSeries.m_pointStyleHigh.m_dBorderWidth)
+                                {
+                                    highLowSeries.m_pointStyleHigh.m_dBorderWidth = 2f;
+                                }
+
+                                int pointX = iconX;
+                                int pointY = iconY;
+
+                                if (highLowSeries.m_pointStyleHigh.m_enumShape == Shape.Flag
+                                    || highLowSeries.m_pointStyleHigh.m_enumShape == Shape.FlagLightning)
+                                {
+                                    float angle = (float)MathRoutines.DegreesAsRadians(highLowSeries.m_pointStyleHigh.m_dAngle);
+                                    Vector2 offset = new Vector2(0f, (float)iconHeight);
+                                    Vector4 rotated = Vector2.Transform(offset, Matrix.RotationZ(angle));
+                                    offset.X = rotated.X / 4f;
+                                    offset.Y = rotated.Y / 4f;
+                                    pointX -= (int)offset.X;
+                                    pointY += (int)offset.Y;
+                                }
+
+                                if (highLowSeries.m_pointStyleHigh.m_enumShape == Shape.Bitmap && highLowSeries.m_pointStyleHigh.rbfbk < 0)
+                                {
+                                    highLowSeries.m_pointStyleHigh.rbfbk = m_rd.rbesd(highLowSeries.m_pointStyleHigh.rbikd, highLowSeries.m_pointStyleHigh.m_iBitmapAlphaLevel);
+                                }
+                                m_rd.rbhmy(ref highLowSeries.rbnum, new PointFloat[] { new PointFloat(pointX + iconWidth / 2, pointY - iconHeight / 2) }, 
+                                    global::tawak.rbhub(highLowSeries.m_pointStyleHigh),
+                                true, false, null, PointColoringTarget.Off);                                    
+                                highLowSeries.m_pointStyleHigh.m_dWidth = savedWidth;
+                                highLowSeries.m_pointStyleHigh.m_dHeight = savedHeight;
+                                highLowSeries.m_pointStyleHigh.m_dBorderWidth = savedBorderWidth;
+                            }
+                            m_rd.rbhme(highLowSeries.rbnum);
+                        }
+                        m_rd.rbhnn(previousAntiAliasing);
+                        m_rd.rbhmv(previousClip);
+                    }
+                }
+                else if (series is PolygonSeries)
+                {
+                    PolygonSeries polygonSeries = series as PolygonSeries;
+                    int left = iconX;
+                    int centerX = left + iconWidth / 2;
+                    int right = left + iconWidth;
+                    int top = iconY - iconHeight / 2;
+                    int upperQuarter = top + iconHeight / 4;
+                    int centerY = top + iconHeight / 2;
+                    int bottom = top + iconHeight;
+                    int lowerQuarter = bottom - iconHeight / 4;
+
+                    RectangleRD iconRect = new RectangleRD(left, top, iconWidth + 2, iconHeight + 2);
+
+                    if (rbjzd(legendBox, ref iconRect, false))
+                    {
+                        RectangleRD previousClip = m_rd.rbhmu();
+                        m_rd.rbhmv(iconRect);
+
+                        PointFloat[] areaPoints = new PointFloat[] { new PointFloat(left, upperQuarter), new PointFloat(left, bottom), new PointFloat(centerX, bottom), new PointFloat(left, upperQuarter), new PointFloat(centerX, bottom), new PointFloat(centerX, top),
+                            new PointFloat(centerX, bottom), new PointFloat(right, centerY), new PointFloat(centerX, top), new PointFloat(centerX, bottom), new PointFloat(right, lowerQuarter), new PointFloat(right, centerY) };
+                        int pointCount = areaPoints.Length;
+                        ColorRD[] areaColors = new ColorRD[pointCount];
+                        for (int i = 0; i < pointCount; i++)
+                        {
+                            const float percentScale = 100f;
+                            double percent = percentScale * ((bottom - areaPoints[i].Y) / iconHeight);
+                            areaColors[i] = polygonSeries.m_fill.m_color.rbhbi(polygonSeries.m_fill.rbive, percent);
+                        }
+                        bool previousAntiAliasing = m_rd.rbhnm();
+                        m_rd.rbhnn(true);
+
+                        global::tawbn area = null;
+
+                        m_rd.rbhnb(ref area, areaPoints, areaColors, false);
+                        m_rd.rbhme(area);
+                        global::tawbn.rbgkz(area);
+
+                        if (polygonSeries.m_bBorderVisible)
+                        {
+                            // The border is rebuilt only when none exists or when rbkqd is set; an
+                            // active scrollbar does not trigger it. The outline closes by
+                            // returning to its first point.
+                            if (polygonSeries.rbnqw == null || legendBox.rbkqd)
+                            {
+                                global::tawbn.rbgkz(polygonSeries.rbnqw);
+                                {
+                                    global::tavwd savedDirection = polygonSeries.m_lineStyle.rbkpg;
+                                    polygonSeries.m_lineStyle.rbkpg = global::tavwd.rbgtu;
+                                    float savedWidth = (float)polygonSeries.m_lineStyle.m_dWidth;
+                                    if (savedWidth > 2)
+                                    {
+                                        polygonSeries.m_lineStyle.m_dWidth = 2;
+                                    }
+                                    polygonSeries.rbnqw = m_rd.rbqyq(new PointFloat[] { new PointFloat(left, bottom), new PointFloat(left, upperQuarter), new PointFloat(centerX, top), new PointFloat(right, centerY), new PointFloat(right, lowerQuarter), new PointFloat(centerX, bottom), new PointFloat(left, bottom) }, false, (float)polygonSeries.m_lineStyle.m_dWidth,
+                                        global::tawak.rbhvb(polygonSeries.m_lineStyle.m_enumPattern), polygonSeries.m_lineStyle.m_iPatternScale, (global::tavwa)polygonSeries.m_lineStyle.m_enumAntiAliasing,
+                                        polygonSeries.m_lineStyle.m_color.rbhbh(), polygonSeries.m_lineStyle.rbkpg, true, false, true);                                    
+                                    polygonSeries.m_lineStyle.rbkpg = savedDirection;
+                                    polygonSeries.m_lineStyle.m_dWidth = savedWidth;
+                                }
+                            }
+                            // In both branches anti-aliasing is turned on only when the line style
+                            // asks for it; the caller's setting is restored after the block.
+                            if (polygonSeries.m_lineStyle.m_enumAntiAliasing == LineAntialias.None)
+                            {
+                                m_rd.rbhme(polygonSeries.rbnqw);
+                            }
+                            else
+                            {
+                                m_rd.rbhnn(true);
+                                m_rd.rbhme(polygonSeries.rbnqw);
+                            }
+                        }
+                        m_rd.rbhnn(previousAntiAliasing);
+                        m_rd.rbhmv(previousClip);
+                    }
+                }
+                else if (series is ImageLayer)
+                {
+                    ImageLayer imageLayer = series as ImageLayer;
+                    // The image layer builds its own icon points and colours, and they are cached
+                    // until rbkqd is set.
+                    if (imageLayer.rbnga == null || legendBox.rbkqd)
+                    {
+                        imageLayer.rbngk(iconX, iconY, iconWidth, iconHeight, out var imagePoints, out var imageColors);
+                        m_rd.rbhnb(ref imageLayer.rbnga, imagePoints, imageColors, false);
+                    }
+
+                    RectangleRD iconRect = new RectangleRD((float)iconX, (float)(iconY - iconHeight / 2), (float)(iconWidth + 2), (float)(iconHeight + 2));
+                    if (rbjzd(legendBox, ref iconRect, false))
+                    {
+                        RectangleRD previousClip = m_rd.rbhmu();
+                        m_rd.rbhmv(iconRect);                        
+
+                        bool previousAntiAliasing = m_rd.rbhnm();
+                        m_rd.rbhnn(true);
+                        m_rd.rbhme(imageLayer.rbnga);
+                        m_rd.rbhnn(previousAntiAliasing);
+
+                        m_rd.rbhmv(previousClip);
+                    }
+                }
+            }
+
+            RectangleRD itemBounds = RectangleRD.Empty;
+            LegendBoxXY legendBoxXY = legendBox as LegendBoxXY;
+
+            // The title takes the legend's highlight colour when the pointer is over it and
+            // highlighting is enabled, or when the series is highlighted. The cast assumes an XY
+            // legend box, since a null result would fail here.
+            if (series.rbkpi == UserInteractiveObject.InteractionState.IdleOver && legendBoxXY.m_bHighlightSeriesWhenMouseOverTitle
+                || series.IsHighlighted())
+            {
+                color = legendBoxXY.rblir;
+            }
+
+            RectangleRD titleSize = rbjbe(title, titleFont);
+            RectangleRD titleRect = new RectangleRD(titleX, titleY, titleSize.Width, titleSize.Height);
+            if (rbjzd(legendBox, ref titleRect, false))
+            {
+                // A title clipped narrower than its measured width is shortened to fit.
+                if (titleRect.Width < titleSize.Width)
+                {
+                    rbjzb(ref title, titleFont, rbjbe, ref titleRect, titleX);
+                }
+                items.Add(new global::tavxd(legendBox, null, title, new PointFloat(titleX, titleY + titleSize.Y / 2), titleFont, color, global::tavvt.rbgfo,
+                    global::tavvt.rbgsk, 0, ref itemBounds));
+
+                // The stored hit rectangle is shifted up by half the title height because the
+                // title is anchored at its vertical centre.
+                series.rbmdn.rblml = new RectangleRD((int)titleRect.X, (int)titleRect.Y - titleSize.Height / 2, (int)titleRect.Width, (int)titleRect.Height);
+            }
+            else
+            {
+                series.rbmdn.rblml = RectangleRD.Empty;
+            }
+
+            // box
+            if (showCheckBox)
+            {
+                RectangleRD checkBoxRect = new RectangleRD(checkBoxX, checkBoxY, checkBoxSize, checkBoxSize);
+                if (rbjzd(legendBox, ref checkBoxRect, false))
+                {
+                    RectangleRD previousClip = m_rd.rbhmu();
+                    m_rd.rbhmv(checkBoxRect);                    
+                    m_rd.rbhnc(checkBoxX, checkBoxY, checkBoxSize, legendBox.rbliy, series.m_bVisible, legendBox.rblis, legendBox.rblit, legendBox.m_checkMarkStyle);
+                    m_rd.rbhmv(previousClip);
+
+                    series.rbmdn.rblmk = new RectangleRD((int)checkBoxRect.X, (int)checkBoxRect.Y, (int)checkBoxRect.Width, (int)checkBoxRect.Height);
+                }
+                else
+                {
+                    series.rbmdn.rblmk = RectangleRD.Empty;
+                }
+            }
+        }
+    }
+}

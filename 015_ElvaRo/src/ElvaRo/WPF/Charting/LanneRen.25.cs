@@ -1,0 +1,758 @@
+using System;
+using System.Collections.Generic;
+using System.Windows.Controls;
+using ElvaRo.RenderingDefinitions;
+using ElvaRo.WPF.Charting.Axes;
+using ElvaRo.WPF.Charting.Maps;
+
+namespace ElvaRo.WPF.Charting
+{
+
+	public sealed partial class LanneRen : ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
+	{
+
+		/// <summary>
+		/// Renders the map layers whose position in the drawing order is within the given range.
+		/// </summary>
+		private void rbkac(Map map, int firstLayer, int lastLayer)
+		{
+			if (lastLayer < firstLayer || m_viewXY == null)
+			{
+				return;
+			}
+			if (m_viewXY.rbluz == null)
+			{
+				return;
+			}
+
+			//
+			// render map regions / lines
+			//
+
+			this.rbjfx.rbhmv(this.m_viewXY.rblup);
+
+			int len = map.rborv.Length;
+
+			List<int> priorities = new List<int>(len);
+			for (int i = 0; i < len; ++i)
+			{
+				// assert that this layer is not null..
+				if (map.rborv[i] != null)
+				{
+					priorities.Add(map.rborv[i].m_iPriority);
+				}
+			}
+			//
+			int j = len - 1;
+			// Null layers get no slot; their entries stay 0 at the front, so positions below the
+			// null-layer count point at layer 0.
+			int[] indexes = new int[len];
+			// Orders layer indexes by m_iPriority: each pass takes the smallest remaining priority
+			// and writes its layers from the end of indexes, so the lowest priority lands last and
+			// position 0 holds the highest. Equal priorities keep array order in reverse.
+			// Priorities are rebuilt each pass from values above the current minimum, so the loop
+			// ends once every non-null layer is placed.
+			while (0 < priorities.Count)
+			{
+				int min = int.MaxValue;
+				for (int i = 0; i < priorities.Count; ++i)
+				{
+					if (priorities[i] < min)
+					{
+						min = priorities[i];
+					}
+				}
+				priorities.Clear();
+				for (int i = 0; i < map.rborv.Length; ++i)
+				{
+					// assert that this layer is not null..
+					if (map.rborv[i] != null)
+					{
+						int current = map.rborv[i].m_iPriority;
+						if (current == min)
+						{
+							indexes[j--] = i;
+						}
+						else if (min < current)
+						{
+							priorities.Add(current);
+						}
+					}
+				}
+			}
+
+			// firstLayer and lastLayer are positions in the drawing order, not indexes into rborv;
+			// each must be below rborv.Length.
+			for (int i = firstLayer; i <= lastLayer; ++i)
+			{
+				int fillLayer = indexes[i];
+
+				// assert that this layer is not null..
+				if (map.rborv[fillLayer] != null && map.rborv[fillLayer].m_bVisible)
+				{
+
+					MapLayer mapLayer = map.rborv[fillLayer];
+					bool fillVisible = false, lineVisible = false;
+					LineStyle lineStyle = null;
+
+					switch (mapLayer.m_layerType)
+					{
+						case MapLayer.LayerType.Lake:
+							fillVisible = map.m_lakeOptions.m_bFillVisible;
+							lineVisible = map.m_lakeOptions.m_bShowLine;
+							lineStyle = map.m_lakeOptions.m_lineStyle;
+							break;
+						case MapLayer.LayerType.Land:
+							fillVisible = map.m_landOptions.m_bFillVisible;
+							lineVisible = map.m_landOptions.m_bShowLine;
+							lineStyle = map.m_landOptions.m_lineStyle;
+							break;
+						case MapLayer.LayerType.River:
+							lineVisible = (((mapLayer as LineLayer).m_lineDrawStyle) != 0);
+							lineStyle = map.m_riverOptions.m_lineStyle;
+							break;
+						case MapLayer.LayerType.Road:
+							lineVisible = (((mapLayer as LineLayer).m_lineDrawStyle) != 0);
+							lineStyle = map.m_roadOptions.m_lineStyle;
+							break;
+						case MapLayer.LayerType.Other:
+							fillVisible = map.m_otherOptions.m_bFillVisible;
+							lineVisible = map.m_otherOptions.m_bShowLine;
+							lineStyle = map.m_otherOptions.m_lineStyle;
+							break;
+					}
+					// An Individual draw style overrides the options chosen above: the outline is
+					// always drawn, and for line layers each line's own style is used.
+					if (mapLayer is RegionLayer)
+					{
+						if ((mapLayer as RegionLayer).m_lineDrawStyle == Map.DrawStyle.Individual)
+						{
+							lineStyle = null;
+							lineVisible = true;
+						}
+					}
+					else if (mapLayer is LineLayer)
+					{
+						if ((mapLayer as LineLayer).m_lineDrawStyle == Map.DrawStyle.Individual)
+						{
+							lineStyle = null;
+							lineVisible = true;
+						}
+					}
+
+					MapItem[] layerItems = m_viewXY.rbluz[fillLayer];
+					// Only the first item is checked; a layer whose first item is a Region is
+					// treated as all regions, and as casts any other item to null.
+					if (layerItems != null && 0 < layerItems.Length && layerItems[0] is Region)
+					{
+						int count = layerItems.Length;
+						for (int j2 = 0; j2 < count; ++j2)
+						{
+							this.rbkad(map, mapLayer, fillVisible, lineVisible, false, layerItems[j2] as Region);
+						}
+					}
+					else if (lineVisible && m_viewXY.rblva != null && m_viewXY.rblva[fillLayer] != null)
+					{
+						//
+						// draw line geometry..
+						Line[] lines = m_viewXY.rblva[fillLayer];
+						LineLayer lineLayer = mapLayer as LineLayer;
+						if (lines != null)
+						{
+							int j3 = lines.Length;
+							for (int j4 = 0; j4 < j3; ++j4)
+							{
+								Line line = lines[j4];
+								//
+								if (lineLayer.m_lineDrawStyle == Map.DrawStyle.Individual)
+								{
+									lineStyle = line.m_lineStyle;
+								}
+
+								float lineMult = (float)lineLayer.m_dLineWidthCoeff;
+								// Line width scales with the larger axis span, clamped to 0.5..10.
+								// For example, a span of 36 gives 18 / 36 = 0.5, and a span of 1.8
+								// gives 10.
+								if (lineLayer.m_bAutoAdjustLineWidth)
+								{
+									double xdiff = map.rbmov.m_dMaximum - map.rbmov.m_dMinimum;
+									double ydiff = map.rbmou.m_dMaximum - map.rbmou.m_dMinimum;
+									double dist = ydiff;
+									if (dist < xdiff)
+									{
+										dist = xdiff;
+									}
+									//
+									lineMult = 18f / (float)dist;
+									if (lineMult < 0.5f)
+									{
+										lineMult = 0.5f;
+									}
+									else if (10f < lineMult)
+									{
+										lineMult = 10f;
+									}
+								}
+
+								float orgw = (float)lineStyle.m_dWidth;
+								float mw = (float)(line.m_lineStyle.m_dWidth * (double)lineMult);
+								// A zero width becomes the multiplier itself, so a line never
+								// draws at width zero.
+								mw = (mw == 0f ? lineMult : mw);
+								if (10f < mw)
+									mw = 10f;
+								// The shared style's width is changed only while this line is
+								// drawn and is restored after its parts, so other users of the
+								// style keep their width.
+								lineStyle.m_dWidth = mw;
+								float top = 0, height = 0;
+								map.rbmov.GetGraphSegmentTopAndHeight(out top, out height);
+								int j5 = line.rboro.Length;
+								for (int k = 0; k < j5; ++k)
+								{
+									PointFloat[] pointFloats = this.m_viewXY.rblxy(line.rboro[k], top,
+										height, map.rbmou.m_dMinimum, map.rbmou.m_dMaximum, map.rbmou, map.rbmov);
+									rbjfx.rbhme(rbjfx.rbhmo(pointFloats, false, lineStyle, true), true);
+								}
+								lineStyle.m_dWidth = orgw;
+							}
+						}
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// Renders a map region's fill and outline.
+		/// </summary>
+		private void rbkad(Map map, MapLayer layer, bool fillVisible, bool lineVisible, bool unused, Region region)
+		{
+			if (region.rboxs == null || region.rboxs.Count == 0) {
+				return;
+			}
+			this.rbjfx.rbhmv(this.m_viewXY.rblup);
+			
+			float top = 0, height = 0;
+			map.rbmov.GetGraphSegmentTopAndHeight(out top, out height);
+			
+			//
+			// Area painting 
+			//
+			if (fillVisible)
+			{
+				ElvaRo.WPF.Charting.Fill fill = null;
+
+				switch (layer.m_layerType)
+				{
+					case MapLayer.LayerType.Lake:
+						if ((layer as RegionLayer).m_drawStyleRegion == Map.DrawStyle.Options)
+						{
+							fill = map.m_lakeOptions.m_fill;
+						}
+						break;
+					case MapLayer.LayerType.Land:
+						if ((layer as RegionLayer).m_drawStyleRegion == Map.DrawStyle.Options)
+						{
+							fill = map.m_landOptions.m_fill;
+						}
+						break;
+					case MapLayer.LayerType.Other:
+						if ((layer as RegionLayer).m_drawStyleRegion == Map.DrawStyle.Options)
+						{
+							fill = map.m_otherOptions.m_fill;
+						}
+						break;
+				}
+				if (fill == null)
+				{
+					fill = (ElvaRo.WPF.Charting.Fill)region.m_fillArea;
+				}
+
+				rbjfx.rbhmh();
+
+				// The four white rectangles cover the paper outside the graph margins (top,
+				// bottom, left and right strips), each one pixel into the margin, so a fill cannot
+				// spill past the graph area.
+				float left = -rbixx.Left;
+				float left2 = -rbixx.Top;
+				float paperWidth = rbixd;
+				float paperHeight = rbixc;
+
+				// When printing, the strips span the printer paper, with width and height swapped
+				// for landscape; on screen they start at the view's margins.
+				if (this.rbiwt != null)
+				{
+					paperWidth = this.rbiwt.PaperSize.Width;
+					paperHeight = this.rbiwt.PaperSize.Height;
+					if (this.rbiwt.Landscape)
+					{
+						float rw = paperWidth;
+						paperWidth = paperHeight;
+						paperHeight = rw;
+					}
+				}
+				else
+				{
+					left = this.m_viewXY.m_iMarginLeft;
+					left2 = this.m_viewXY.m_iMarginTop;
+				}
+
+				RectangleRD top2 = new RectangleRD(left, left2, paperWidth,
+					-left2 + this.m_viewXY.m_iMarginTop + 1f);
+				RectangleRD top3 = new RectangleRD(left,
+					rbixc - this.m_viewXY.m_iMarginBottom - 1, paperWidth, paperHeight + left2 -
+					m_viewXY.m_iMarginBottom + 1f);
+				RectangleRD top4 = new RectangleRD(left, left2,
+					-left + this.m_viewXY.m_iMarginLeft + 1f, paperHeight);
+				RectangleRD top5 = new RectangleRD
+					(rbixd - this.m_viewXY.m_iMarginRight - 1,
+						left2, paperWidth + left -
+						this.m_viewXY.m_iMarginRight + 1f, paperHeight);
+				List<tawab> list = new List<tawab>();
+				list.Add(this.rbjfx.rbhmq(top2, 0.0,
+					ColorRD.White, ColorRD.White, 0.0));
+				list.Add(this.rbjfx.rbhmq(top3, 0.0,
+					ColorRD.White, ColorRD.White, 0.0));
+				list.Add(this.rbjfx.rbhmq(top4, 0.0,
+					ColorRD.White, ColorRD.White, 0.0));
+				list.Add(this.rbjfx.rbhmq(top5, 0.0,
+					ColorRD.White, ColorRD.White, 0.0));
+
+
+				Fill fill2 = new Fill((IChartNode)null);
+				fill2.m_color = ColorRD.White;
+				fill2.m_enumStyle = RectFillStyle.ColorOnly;
+				int count = region.rboxs.Count;
+				tawab element = null;
+				
+				List<tawab> fillSurface = new List<tawab>(count);
+				for (int iFill = 0; iFill < count; ++iFill)
+				{
+					element = this.rbkbm(region.rboxs[iFill], fill2);
+					if (rbjfw.rbhkf == tawau.rbhwf)
+					{
+						fillSurface.Add(element);
+					}
+					// Shapes flagged in rboxq are added to the list of exclusion shapes; the rest
+					// are added to the drawing directly.
+					if (!region.rboxq[iFill])
+					{
+						this.rbjfx.rbhmf(element);
+					}
+					else
+					{
+						list.Add(element);
+					}
+				}
+				// In the rbhwf mode, each shape is filled with a solid brush in the region's own
+				// fill color; the fill chosen from the layer options is not applied there.
+				if (rbjfw.rbhkf == tawau.rbhwf)
+				{
+					this.rbjfx.rbhmi();
+					System.Drawing.Brush gdiBrush = new System.Drawing.SolidBrush(tawak.rbhux(region.m_fillArea.m_color));
+					foreach (var surface in fillSurface)
+					{
+						surface.rbhkm = gdiBrush;
+						rbjfx.rbhme(surface, true);
+					}
+				}
+
+				else
+				{
+					int j2 = list.Count;
+					for (int j3 = 0; j3 < j2; ++j3)
+					{
+						this.rbjfx.rbhmj(list[j3]);
+					}
+					this.rbjfx.rbhmi();
+					RectangleRD j4 = new RectangleRD((float)region.DrawMinX, (float)region.DrawMinY,
+						(float)(region.DrawMaxX - region.DrawMinX), (float)(region.DrawMaxY - region.DrawMinY));
+					// The fill is painted over the region's bounding box only when the box has a
+					// positive size.
+					if (0f < j4.Width && 0f < j4.Height)
+					{
+						this.rbkby(j4, fill, false);
+						rbjfx.rbhmh();
+					}
+				}
+				fill2.Dispose();
+
+				rbjfx.rbhmv(m_viewXY.rblup);
+			}
+
+			//
+			// Line painting 
+			//
+			bool flag = false;
+			LineStyle lineStyle2 = null;
+			this.rbjvh(map, region, layer, ref flag, ref lineStyle2);
+			if (!flag)
+			{
+				return;
+			}
+
+			// Outlines are drawn only for region layers; line features are drawn in rbkac.
+			if (!(layer is RegionLayer))
+			{
+				return;
+			}
+			int col = region.rboxs.Count;
+			for (int i = 0; i < col; ++i)
+			{
+				RegionShape boxes = region.rboxs[i];
+				var outline = rbjfx.rbhmo(boxes, false, lineStyle2, true);
+					rbjfx.rbhme(outline, true);
+			}
+		}
+
+
+		private void rbkae(AxisX axis)
+		{
+			Map map = this.m_viewXY.m_map;
+			// For world maps, or when only lines are optimized, cities are drawn here only if an
+			// intensity series layer index is set.
+			if (map.m_mapType == Map.MapType.World || map.m_drawOptimization == Map.DrawOptimization.Lines)
+			{
+				if (map.m_iRenderIntensitySeriesBeforeLayerIndex == -1)
+				{
+					return;
+				}
+			}
+			if (map.rbmou == axis)
+			{
+				this.rbkaf(map);
+			}
+		}
+
+
+		private void rbkaf(Map map)
+		{
+			rbjfx.rbhmv(this.m_viewXY.rblup);
+			int categoryCount = this.m_viewXY.m_map.m_cityOptions.m_listPopulationCategories.Count;
+			// Without city point data, no category points are drawn.
+			if (null == this.m_viewXY.m_map.rbosg)
+			{
+				categoryCount = 0;
+			}
+			for (int category = 0; category < categoryCount; category = category + 1)
+			{
+				global::tawab points = rbjfx.rbhmy(this.m_viewXY.m_map.rbosg[category].ToArray(),
+					global::tawak.rbhug(this.m_viewXY.m_map.m_cityOptions.m_listPopulationCategories[category].m_pointStyle),
+					PointColoringTarget.Off, null);
+				rbjfx.rbhme(points, true);
+			}
+
+			int labelCount = rbjee.Count;
+
+			if (!map.m_bOverlapLabels)
+			{
+				// Label placement is recomputed only while rbjed is set; otherwise the last
+				// accepted labels and shadows are drawn again.
+				if (this.rbjed)
+				{
+					map.rbosq = new List<global::tavxd>(labelCount);
+					// Capacity reserves up to eight shadow items per label.
+					map.rbosr = new List<global::tavxd>(labelCount * 8);
+					List<RectangleRD> list = new List<RectangleRD>(labelCount);
+					List<double> list2 = new List<double>(labelCount);
+					int index = 0;
+					for (int j = 0; j < labelCount; j++)
+					{
+						global::tavxd item = this.rbjee[j];
+						RectangleRD item2 = this.rbjef[j];
+						double item3 = this.rbjeg[j];
+						bool flag = false;
+
+						// Greedy placement: a label is skipped if it clashes with any label
+						// already accepted, so earlier labels in rbjee win.
+						for (int k = 0; k < index; k++)
+						{
+							RectangleRD placedRect = list[k];
+							double placedValue = list2[k];
+							if (MathRoutines.rbler(placedRect, placedValue, item2, item3))
+							{
+								flag = true;
+								break;
+							}
+						}
+
+						if (flag)
+						{
+							continue;
+						}
+
+						map.rbosq.Add(item);
+						list.Add(item2);
+						list2.Add(item3);
+						map.rbosr.AddRange(this.rbjeh[j].rblgf(item));
+						index++;
+					}
+				}
+
+				if (map.rbosr != null)
+				{
+					if (map.rbosr.Count > 0)
+					{
+						// Shadows are drawn before their labels so the labels stay on top.
+						rbjfx.rbhmr(map.rbosr);
+					}
+					rbjfx.rbhmr(map.rbosq);
+				}
+			}
+			else
+			{
+				List<global::tavxd> shadowLabels =
+					new List<global::tavxd>(labelCount * 8);
+				for (int i = 0; i < labelCount; i = i + 1)
+				{
+					global::tavxd label =
+						this.rbjee[i];
+					shadowLabels.AddRange(this.rbjeh[i].rblgf(label));
+				}
+
+				if (0 < shadowLabels.Count)
+				{
+					rbjfx.rbhmr(shadowLabels);
+				}
+				rbjfx.rbhmr(this.rbjee);
+			}
+		}
+
+
+		private void rbkag(bool renderOption)
+		{
+			if (this.m_viewXY == null)
+			{
+				this.rbjed = true;
+				return;
+			}
+			if (this.rbjfx == null || this.rbjfx.rbhlj == null)
+			{
+				this.rbjed = true;
+				return;
+			}
+			if (this.m_viewXY.m_listXAxes == null)
+			{
+				this.rbjed = true;
+				return;
+			}
+			if (this.m_viewXY.m_listYAxes == null)
+			{
+				this.rbjed = true;
+				return;
+			}
+			Map map = this.m_viewXY.m_map;
+			if (map == null)
+			{
+				this.rbjed = true;
+				return;
+			}
+			// World maps skip the layer pass entirely.
+			if (map.m_mapType == Map.MapType.World)
+			{
+				return;
+			}
+			bool flag = false;
+			// If layers are missing, one rebuild through rbjvd is tried before giving up; flag
+			// keeps the rebuild from running a second time further down.
+			if (map.rborv == null)
+			{
+				this.rbjed = true;
+				flag = true;
+				this.rbjvd();
+			}
+			if (map.rborv == null)
+			{
+				this.rbjed = true;
+				return;
+			}
+			if (map.rbmou == null)
+			{
+				this.rbjed = true;
+				return;
+			}
+			if (map.rbmov == null)
+			{
+				this.rbjed = true;
+				return;
+			}
+			if (!flag)
+			{
+				this.rbjed = true;
+				this.rbjvd();
+			}
+
+			// Layers before this position in the drawing order are drawn under the axes and
+			// series; the remaining layers are drawn after them.
+			int layerIndex = map.m_iRenderIntensitySeriesBeforeLayerIndex;
+			bool flag2 = map.m_mapType != Map.MapType.World && map.rborv != null;
+			if (flag2)
+			{
+				rbjfx.rbhmv(this.m_viewXY.rblup);
+				this.rbkac(map, 0, layerIndex - 1);
+				this.rbjfx.rbhmv(this.m_viewXY.rblup);
+				int width = rbixd;
+				int height = rbixc;
+				// rbjvd may change the size fields, so they are saved, the layout is rebuilt, and
+				// then the sizes and graph segment info are recomputed from the saved values.
+				this.rbixe = rbixd;
+				this.rbixf = rbixc;
+
+				this.m_viewXY.rbluo = m_viewXY.rblnt();
+				this.m_viewXY.rblum = m_viewXY.GetGraphSegmentInfo();
+				rbjed = true;
+				rbjvd();
+
+				rbixd = width;
+				rbixc = height;
+				this.rbixe = rbixd;
+				this.rbixf = rbixc;
+
+				this.m_viewXY.rbluo = m_viewXY.rblnt();
+				this.m_viewXY.rblum = m_viewXY.GetGraphSegmentInfo();
+			}
+
+			//
+			// Render axis..
+			if (this.m_viewXY.m_listXAxes != null)
+			{
+				foreach (AxisX current in this.m_viewXY.m_listXAxes)
+				{
+					if (current.m_enumScrollMode == XAxisScrollMode.Sweeping)
+					{
+						int pass = 1;
+						double range = current.m_dMaximum - current.m_dMinimum;
+						double gap = current.m_dSweepingGapPercents * range / 100.0;
+						// A sweeping axis needs a second pass once the scroll position has entered
+						// the gap before the maximum.
+						if (current.m_dScrollPos > current.m_dMaximum - gap)
+						{
+							pass = 2;
+						}
+						if (pass == 1)
+						{
+							current.rbqim = this.m_viewXY.rblup;
+							rbjfx.rbhmv(current.rbqim);
+							this.rbkcx(current, current.m_dMinimum, current.m_dMaximum, 0, current.m_dMinimum, pass, renderOption);
+							this.rbjfx.rbhmv(this.rbjgb);
+						}
+						else
+						{
+							// Pass 2 draws the new sweep from its start coordinate to the right
+							// margin, then the old part of the sweep shifted by one range into the
+							// clip between the left edge and the scroll position.
+							double sweepStart = current.m_dScrollPos - range + gap;
+							current.rbqim.X = (float)MathRoutines.RoundToInt(current.ValueToCoord(sweepStart,
+								true));
+							current.rbqim.Y = this.m_viewXY.rblup.Y;
+							current.rbqim.Height = this.m_viewXY.rblup.Height;
+							current.rbqim.Width = this.rbixd - this.m_viewXY.m_iMarginRight - current.rbqim.X - 1f;
+							if (current.rbqim.Width > 0f)
+							{
+								this.rbjfx.rbhmv(current.rbqim);
+								this.rbkcx(current, current.m_dMinimum, current.m_dMaximum, 0, sweepStart, pass, renderOption);
+								current.rbqim.Y = 0f;
+								current.rbqim.Height = (float)this.rbixc;
+								current.rbqim.Width = (float)this.rbixd - current.rbqim.X;
+								this.rbjfx.rbhmv(this.rbjgb);
+							}
+
+							RectangleRD graphRect = this.m_viewXY.rblup;
+							current.rbqin.X = graphRect.X;
+							current.rbqin.Y = graphRect.Y;
+							current.rbqin.Height = graphRect.Height;
+							int scrollCoord = MathRoutines.RoundToInt(current.ValueToCoord(current.m_dScrollPos -
+								range, true));
+							int gapWidth = MathRoutines.RoundToInt((float)(this.rbixd - this.m_viewXY.m_iMarginLeft -
+								this.m_viewXY.m_iMarginRight) * current.m_dSweepingGapPercents / 100.0);
+							// If the gap would run past the right margin, the old part's clip
+							// start moves right by the overflow so the gap stays visible.
+							if (scrollCoord + gapWidth > this.rbixd - this.m_viewXY.m_iMarginRight)
+							{
+								current.rbqin.X = current.rbqin.X + ((float)(scrollCoord + gapWidth) - (this.rbixd -
+									this.m_viewXY.m_iMarginRight));
+							}
+							current.rbqin.Width = scrollCoord - current.rbqin.X;
+							if (current.rbqin.Width > 0f)
+							{
+								this.rbjfx.rbhmv(current.rbqin);
+								this.rbkcx(current, current.m_dMinimum + range, current.m_dMaximum + range, 1,
+									current.m_dMinimum + range, pass, renderOption);
+								current.rbqin.Height = this.rbixc;
+								this.rbjfx.rbhmv(this.rbjgb);
+							}
+						}
+					}
+					else
+					{
+						current.rbqim = this.m_viewXY.rblup;
+						rbjfx.rbhmv(current.rbqim);
+						this.rbkcx(current, current.m_dMinimum, current.m_dMaximum, 0, current.m_dMinimum, 1, renderOption);
+						this.rbjfx.rbhmv(this.rbjgb);
+					}
+				}
+			}
+
+			// When no layers were drawn before the axes, none are drawn after them either.
+			if (!flag2)
+			{
+				return;
+			}
+			rbjfx.rbhmv(this.m_viewXY.rblup);
+			rbjed = true;
+			this.rbjvd();
+			this.rbkac(map, layerIndex, map.rborv.Length - 1);
+		}
+
+
+		private void rbkah()
+		{
+			if (this.m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement && 0 < m_viewXY.m_autoLabelLocator.rblpv.Count)
+			{
+				// Errors from automatic placement are ignored so that drawing goes on; the titles
+				// are still drawn with whatever locations were set.
+				try
+				{
+					this.m_viewXY.m_autoLabelLocator.CalculateLocations();
+				}
+				catch (Exception)
+				{
+				}
+				// The caller's clip is restored after the titles are drawn inside the graph
+				// rectangle.
+				RectangleRD currentClip = rbjfx.rbhmu();
+				rbjfx.rbhmv(this.m_viewXY.rblup);
+				this.m_viewXY.m_autoLabelLocator.rblre();
+				rbjfx.rbhmv(currentClip);
+			}
+		}
+
+
+		private void rbkai(Views.ViewBase view)
+		{
+			if (this.m_title == null || !this.m_title.m_bVisible)
+			{
+				return;
+			}
+			rbjfx.rbhmv(this.rbjgb);
+			this.rbiyg = this.rbkcy(view);
+			List<global::tavxd> list = new List<global::tavxd>();
+			// The title rectangle is replaced by the measured text size while drawing and restored
+			// at the end, so the stored value is unchanged after the call.
+			RectangleRD top = this.m_title.rbgwz;
+			this.m_title.rbgwz = this.rbjbe(this.m_title.m_strTitleText, this.m_title.rbgjr);
+			global::tavxd titleText = new global::tavxd
+				(this.m_title, this.m_title, this.m_title.m_strTitleText, this.rbiyg.rbhvx, this.m_title.rbgjr, this.m_title.m_color, (global::tavvt)this.rbiyg.rbkvr, (global::tavvt)this.rbiyg.rbkvq, this.m_title.m_dAngle, ref this.m_title.rbgwz);
+			titleText.rbgxg = this.m_title.rbgwz;
+			PointFloat top2 = this.rbjol(titleText, this.rbjbe);
+			// The background box is centered on the computed title position.
+			RectangleRD top3 = new RectangleRD(top2.X - this.m_title.rbgwz.Width / 2f, top2.Y - this.m_title.rbgwz.Height / 2f, this.m_title.rbgwz.Width, this.m_title.rbgwz.Height);
+			this.rbkbs(top3, new PointFloat(0.5f, 0.5f), this.m_title.m_fill, false, RectangleRD.Empty, this.m_title.m_dAngle, this.m_title.m_border.m_style, (float)this.m_title.m_border.m_dWidth, this.m_title.m_border.m_color1, this.m_title.m_border.m_color2);
+			list.AddRange(this.m_title.m_shadow.rblgf(titleText));
+			list.Add(titleText);
+			rbjfx.rbhmr(list);
+			this.m_title.rbgwz = top;
+			this.rbiyg = null;
+		}
+	}
+}

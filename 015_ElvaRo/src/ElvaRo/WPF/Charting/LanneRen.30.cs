@@ -1,0 +1,444 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Markup;
+
+using System.Windows.Threading;
+
+using ElvaRo.WPF.Charting.Views.ViewXY;
+using ElvaRo.WPF.Charting.Axes;
+using ElvaRo.WPF.Charting.SeriesXY;
+
+using ElvaRo.RenderingDefinitions;
+using System.Windows.Automation.Peers;
+using System.Windows.Media.Media3D;
+
+namespace ElvaRo.WPF.Charting
+{
+	/// <summary>
+	/// LanneRen control.
+	/// </summary>
+    public sealed partial class LanneRen : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
+	{
+        private void rbkcb(int index)
+        {
+            // The checkbox size is rescaled on every call, even when the box is hidden, so it
+            // always matches the current scale factor.
+            LegendBoxXY legendBox = m_viewXY.m_listLegendBoxes[index];
+            legendBox.rbljo = (int)(legendBox.m_iLegendBoxCheckBoxSizeBase * this.rbjaj);
+
+            // Draw legend box only if it is visible.
+            if (!legendBox.m_bVisible) return;
+
+            // Calculate position and size of legend box
+            this.rbjjf(legendBox);
+
+            int boxX = legendBox.rblrr.rbklp;
+            int boxY = legendBox.rblrr.rbkwo;
+
+            // If legend box is positioned differently than default, apply offset.
+            if (!legendBox.rbkqd)
+            {
+                if (legendBox.m_offset != null)
+                {
+                    boxX += legendBox.m_offset.X;
+                    boxY += legendBox.m_offset.Y;
+                }
+            }
+
+            // Set border variable.
+            int border = legendBox.m_iBorderWidth + legendBox.rblrr.rbkwr;
+
+            // Render legend box.
+            this.rbjkf(legendBox, boxX, boxY, legendBox.rblrr.rbkwp,
+                legendBox.rblrr.rbkwq, border, true);
+
+            bool advanceSeries = false;
+            // Content is built only if this box has ordinary series or intensity series. When both
+            // lists are empty or null, only the empty frame is drawn.
+            if ((legendBox.rblrr.rbkxs != null && legendBox.rblrr.rbkxs.Count > 0) ||
+                (legendBox.rblrr.rbkxt != null && legendBox.rblrr.rbkxt.Count > 0))
+            {
+                // Check whether no ordinary series of this legend box is shown.
+                bool noSeriesShown = true;
+                if (legendBox.rblrr.rbkxs != null)
+                {
+                    foreach (SeriesBaseXY series in legendBox.rblrr.rbkxs)
+                    {
+                        if ((!(series is IntensitySeriesBase) && series.m_bShowInLegendBox) && series.m_iLegendBoxIndex == index)
+                        {
+                            noSeriesShown = false;
+                            break;
+                        }
+                    }
+                }
+                List<tawda> texts = new List<tawda>();
+                List<object> items = new List<object>();
+                string text;
+
+                text = "";
+
+                if (legendBox.m_enumCategorization == LegendBoxCategorization.SeriesType)
+                    rbjzc(ref legendBox.rblrr, texts, items, index);
+                // Render series in order of y axes.
+                else if (legendBox.m_enumCategorization == LegendBoxCategorization.YAxes)
+                {
+                    if (m_viewXY.m_listYAxes != null)
+                    {
+                        // The z-index setting is switched off while series are gathered per axis
+                        // and restored after the axis loop. Code between these two points must not
+                        // return early, or the setting stays off.
+                        bool applyZIndex = m_viewXY.m_bApplyZIndex;
+                        m_viewXY.m_bApplyZIndex = false;
+                        int axisIndex = 0;
+                        // The index counts axes in list order and is compared with each series'
+                        // assigned axis index, so it must advance once per axis.
+                        foreach (AxisY axis in m_viewXY.m_listYAxes)
+                        {
+                            // Add the axis title if any series of this legend box is assigned to this axis.
+                            foreach (SeriesBaseXY series in legendBox.rblrr.rbkxs
+                                .Where(s => s.m_bVisible && s.m_bShowInLegendBox)
+                                .OrderBy(s => s.m_iAssignYAxisIndex))
+                            {
+                                if (series.m_iLegendBoxIndex == index && axisIndex == series.m_iAssignYAxisIndex)
+                                {
+                                    // Titles go into texts but not into items. The two lists can
+                                    // therefore have different lengths, and the drawing loops keep
+                                    // separate indexes for them.
+                                    texts.Add(new tawda(axis.m_title.m_strTitleText, RectangleRD.Empty, true));
+                                    break;
+                                }
+                            }
+                            // Sort Series by YAxisIndex
+                            foreach (SeriesBaseXY series in m_viewXY.GetSeriesOfAxisY(axis)
+                                .Where(s => s.m_iLegendBoxIndex == index)
+                                .OrderBy(s => s.m_iAssignYAxisIndex))
+                            {
+                                if (series.rbrjy(out text))
+                                {
+                                    texts.Add(new tawda(text, RectangleRD.Empty, false));
+                                    items.Add(series);
+                                }
+                            }
+                            axisIndex++;
+                        }
+                        m_viewXY.m_bApplyZIndex = applyZIndex;
+                    }
+                    // Intensity layers are appended after all axes, so they always come last in
+                    // this mode.
+                    foreach (PersistentSeriesRenderingLayerBase layerBase in m_viewXY.rblur)
+                    {
+                        if (layerBase is PersistentSeriesRenderingIntensityLayer)
+                        {
+                            PersistentSeriesRenderingIntensityLayer layer = layerBase as PersistentSeriesRenderingIntensityLayer;
+                            if (layer.m_bShowTextInLegendBox)
+                            {
+                                texts.Add(new tawda((layer.m_titleItem.m_strTitleText), RectangleRD.Empty, false));
+                                items.Add(layerBase);
+                            }
+                        }
+                    }
+                }
+                // Render series in index order.
+                else
+                {
+                    // Sort series by Index.
+                    foreach (SeriesBaseXY series in legendBox.rblrr.rbkxs
+                        .OrderBy(s => s.Index))
+                    {
+                        if (series.rbrjy(out text))
+                        {
+                            texts.Add(new tawda(text, RectangleRD.Empty, false));
+                            items.Add(series);
+                        }
+                    }
+                    // Add persistent intensity layers.
+                    foreach (PersistentSeriesRenderingLayerBase layerBase in m_viewXY.rblur)
+                    {
+                        if (layerBase is PersistentSeriesRenderingIntensityLayer)
+                        {
+                            PersistentSeriesRenderingIntensityLayer layer = layerBase as PersistentSeriesRenderingIntensityLayer;
+                            if (layer.m_bShowTextInLegendBox)
+                            {
+                                texts.Add(new tawda((layer.m_titleItem.m_strTitleText), RectangleRD.Empty, false));
+                                items.Add(layerBase);
+                            }
+                        }
+                    }
+                }
+
+                // Render legend box content.
+                int textIndex = 0; // Calculates text index
+                // This index moves only when an entry that owns an item is drawn. textIndex moves
+                // for every entry, titles included.
+                int seriesIndex = 0; // Calculates series index
+                bool hasIntensitySeries = legendBox.rblrr.rbkxt != null && legendBox.rblrr.rbkxt.Count > 0;
+                // The scale is drawn only when intensity series exist and the scale is enabled.
+                // Either condition alone is not enough.
+                bool showIntensityScale = hasIntensitySeries && legendBox.m_legendBoxIntensityScale.m_bVisible;
+
+                // Iterate thru all series and draw legends
+                if (legendBox.m_layout == LegendBoxLayout.Vertical || legendBox.m_layout == LegendBoxLayout.HorizontalRowSpan)
+                {
+                    // With no scroll bar, the offset is 0. A fractional scroll value is truncated
+                    // toward zero.
+                    int scrollX = legendBox.m_horizontalScrollBar != null ? (int)legendBox.m_horizontalScrollBar.Value : 0;
+                    int scrollY = legendBox.m_verticalScrollBar != null ? (int)legendBox.m_verticalScrollBar.Value : 0;
+                    List<tavxd> textItems = new List<tavxd>();
+                    for (int row = 0; row < legendBox.rblrr.rbkws; row++)
+                    {
+                        for (int column = 0; column < legendBox.rblrr.rbkwu; column++)
+                        {
+                            // This break leaves only the inner loop. Later outer passes hit it
+                            // again immediately, so running out of entries ends the drawing.
+                            if (textIndex >= texts.Count || seriesIndex >= items.Count) break;
+
+                            // Legend box item is a title
+                            if (texts[textIndex].rbkur)
+                                rbjju(legendBox, boxX, boxY, column, row, legendBox.rblrr.rbkwv, legendBox.rblrr.rbkwt, scrollX, scrollY, border,
+                                    legendBox.rblrr.rbkxi, legendBox.rblrq, texts, textIndex, out advanceSeries, textItems);
+                            else
+                            {
+                                // The title helper sets advanceSeries through its out parameter.
+                                // Setting it here ensures every non-title entry consumes one item.
+                                advanceSeries = true;
+                                // General color, used only if the chart is not displaying series colors
+                                ColorRD color = legendBox.rbliu;
+
+                                object item = items[seriesIndex];
+
+                                // Get series text item color
+                                if (legendBox.m_bUseSeriesTitlesColors)
+                                {
+                                    // The item's own color replaces the general color only for
+                                    // series and intensity layers. Other item types keep the
+                                    // general color.
+                                    if (item is SeriesBaseXY)
+                                        color = (item as SeriesBaseXY).rbrkp();
+                                    else if (item is PersistentSeriesRenderingIntensityLayer)
+                                        color = (item as PersistentSeriesRenderingIntensityLayer).m_titleItem.m_color;
+                                }
+                                int textX, textY;
+                                int checkBoxX, checkBoxY, iconX, iconY, scaleX, scaleY;
+                                this.rbjji(legendBox, boxX, boxY, border,
+                                    scrollX, scrollY, row, column,
+                                    legendBox.rblrr.rbkwt, legendBox.rblrr.rbkwv, legendBox.rblrr.rbkww, showIntensityScale, hasIntensitySeries,
+                                    out textX, out textY,
+                                    out checkBoxX, out checkBoxY, out iconX, out iconY, out scaleX, out scaleY, ref legendBox.rblrr.rbkxm);
+                                // Render LegendItem
+                                if (item is IntensityGridSeries || item is IntensityMeshSeries)
+                                {
+                                    IntensitySeriesBase intensitySeries = item as IntensitySeriesBase;
+                                    rbjjl(scaleX, scaleY, checkBoxX, checkBoxY, intensitySeries,
+                                        legendBox.rblrr.rbkxj, intensitySeries.m_bVisible, intensitySeries.m_bShowInLegendBox,
+                                        intensitySeries.m_contourLineStyle.m_dWidth, intensitySeries.rbnnx, IntensityMeshSeries.rbnmw(intensitySeries),
+                                        intensitySeries.m_title, intensitySeries.m_palette, intensitySeries.m_strUnitsText, 4, legendBox.rblrr.rbkwx, ref legendBox.rblrr.rbkxm, ref legendBox.rblrr.rbkxn, ref legendBox.rblrr.rbkxo, texts, textItems, legendBox, false);
+                                }
+                                else if (item is PersistentSeriesRenderingIntensityLayer)
+                                {
+                                    PersistentSeriesRenderingIntensityLayer layer = item as PersistentSeriesRenderingIntensityLayer;
+                                    // Layers have no visible flag, contour width or wireframe
+                                    // color here. They always pass visible, width 0, white and
+                                    // PalettedByY.
+                                    rbjjl(scaleX, scaleY, checkBoxX, checkBoxY, layer,
+                                    legendBox.rblrr.rbkxj, true, layer.m_bShowTextInLegendBox,
+                                    0.0, ColorRD.White,
+                                    SurfaceFillStyle.PalettedByY, layer.m_titleItem.rbnaw, layer.m_palette, layer.m_strUnitsText, 4,
+                                    legendBox.rblrr.rbkwx, ref legendBox.rblrr.rbkxm, ref legendBox.rblrr.rbkxn, ref legendBox.rblrr.rbkxo, texts, textItems, legendBox, false);
+                                }
+                                else
+                                    rbkcv(legendBox, item as SeriesBaseXY, texts[textIndex].rbgwy, color, legendBox.rblrr.rbkxj, checkBoxX, checkBoxY,
+                                    legendBox.rbljo, iconX, iconY, legendBox.rbliz, legendBox.rblja, textX, textY, legendBox.rblrr.rbkwt, legendBox.m_bShowCheckboxes, ref textItems);
+                            }
+                            if (advanceSeries)
+                                seriesIndex++;
+                            textIndex++;
+                        }
+                    }
+
+                    // Draw all texts on rendering host
+                    RectangleRD clipRect = rbjze(legendBox, true);
+                    // An empty clip rectangle skips drawing entirely. The text items are still
+                    // disposed below in either case.
+                    if (clipRect.Height > 0 && clipRect.Width > 0)
+                    {
+                        // The previous clip is restored so that later drawing is not limited to
+                        // this legend box.
+                        RectangleRD previousClip = rbjfx.rbhmu();
+                        rbjfx.rbhmv(clipRect);
+                        rbjfx.rbhmr(textItems);
+                        rbjfx.rbhmv(previousClip);
+                    }
+                    // Text items are disposed on every pass, so none can be reused across frames.
+                    ExtensionsClass.DisposeAllAndClear<tavxd>(textItems);
+                }
+                // Horizontal alignment
+                else
+                {
+                    int scrollX = legendBox.m_horizontalScrollBar != null ? (int)legendBox.m_horizontalScrollBar.Value : 0;
+                    int scrollY = legendBox.m_verticalScrollBar != null ? (int)legendBox.m_verticalScrollBar.Value : 0;
+                    List<tavxd> textItems = new List<tavxd>();
+                    for (int column = 0; column < legendBox.rblrr.rbkwu; column++)
+                    {
+                        for (int row = 0; row < legendBox.rblrr.rbkws; row++)
+                        {
+                            if (textIndex >= texts.Count || seriesIndex >= items.Count) break;
+
+                            // Legend Box Item is a Title
+                            if (texts[textIndex].rbgwy != null && texts[textIndex].rbgwy.Length > 0 && texts[textIndex].rbkur)
+                            {
+                                // A title does not own an item, so the item index must stay put
+                                // while the text index moves on.
+                                advanceSeries = false;
+
+                                string titleText = "";
+                                if (texts[textIndex].rbgwy != null)
+                                    titleText = texts[textIndex].rbgwy ?? "";
+
+                                // Cells are laid out from the box corner past the border, then
+                                // shifted back by the scroll amount. For example, boxX 100, border
+                                // 3, column 1, cell width 80 and scrollX 10 give 173. The +1 on Y
+                                // lines titles up with the +1 applied to item text below.
+                                int titleX = boxX + border + column * legendBox.rblrr.rbkwv - scrollX;
+                                int titleY = boxY + border + row * legendBox.rblrr.rbkwt - scrollY + 1;
+                                RectangleRD textSize = rbjbe.Invoke(titleText, legendBox.rblrr.rbkxi);
+                                RectangleRD titleRect = new RectangleRD((float)titleX, (float)titleY, textSize.Width, textSize.Height);
+
+                                // The title is emitted only when rbjzd accepts the rectangle. When
+                                // rbjzd narrows it below the measured width, the text is shortened
+                                // to fit.
+                                if (rbjzd(legendBox, ref titleRect, false))
+                                {
+                                    if (titleRect.Width < textSize.Width)
+                                        rbjzb(ref titleText, legendBox.rblrr.rbkxi, rbjbe, ref titleRect, titleX);
+                                    tavxd titleItem = new tavxd(legendBox, null, titleText, new PointFloat(titleX, titleY), legendBox.rblrr.rbkxi, legendBox.rblrq, tavvt.rbgfo, tavvt.rbgfo, 0.0, ref texts[textIndex].rbgwz);
+                                    // The measured size is stored on the item even when the text
+                                    // was shortened.
+                                    titleItem.rbgxg = textSize;
+                                    textItems.Add(titleItem);
+                                }
+                            }
+                            else
+                            {
+                                object item = items[seriesIndex];
+                                advanceSeries = true;
+                                // General color, used only if the chart is not displaying series colors
+                                ColorRD color = legendBox.rbliu;
+
+                                // Get series text item color
+                                if (legendBox.m_bUseSeriesTitlesColors && item is SeriesBaseXY)
+                                    color = (item as SeriesBaseXY).rbrkp();
+                                int textX, textY;
+                                int checkBoxX, checkBoxY, iconX, iconY, scaleX, scaleY;
+                                this.rbjjj(legendBox, boxX, boxY, border,
+                                    scrollX, scrollY, row, column,
+                                    legendBox.rblrr.rbkwt, legendBox.rblrr.rbkwv, legendBox.rblrr.rbkww, showIntensityScale, noSeriesShown,
+                                    out textX, out textY,
+                                    out checkBoxX, out checkBoxY, out iconX, out iconY, out scaleX, out scaleY, ref legendBox.rblrr.rbkxm);
+
+                                // Item text is moved down one pixel to match the +1 offset of
+                                // titles in this layout.
+                                textY += 1;
+                                if (item is IntensityGridSeries || item is IntensityMeshSeries)
+                                {
+                                    IntensitySeriesBase intensitySeries = item as IntensitySeriesBase;
+
+                                    rbkck(scaleX, scaleY, intensitySeries, legendBox.rblrr.rbkxj, legendBox.rblrr.rbkwz, false, checkBoxX, checkBoxY, intensitySeries.m_bVisible, intensitySeries.m_bShowInLegendBox,
+                                        intensitySeries.m_contourLineStyle.m_dWidth, intensitySeries.rbnnx, IntensityMeshSeries.rbnmw(intensitySeries), intensitySeries.m_title, intensitySeries.m_palette, intensitySeries.m_strUnitsText, 4,
+                                        legendBox.rblrr.rbkwx, ref legendBox.rblrr.rbkxm, ref legendBox.rblrr.rbkxn, ref legendBox.rblrr.rbkxo, texts, textItems, legendBox);
+
+                                }
+                                else if (item is PersistentSeriesRenderingIntensityLayer)
+                                {
+                                    PersistentSeriesRenderingIntensityLayer layer = item as PersistentSeriesRenderingIntensityLayer;
+                                    rbkck(scaleX, scaleY, layer, legendBox.rblrr.rbkxj, legendBox.rblrr.rbkwz, false, checkBoxX, checkBoxY, true, layer.m_bShowTextInLegendBox,
+                                        0.0, ColorRD.White,
+                                        SurfaceFillStyle.PalettedByY, layer.m_titleItem.rbnaw, layer.m_palette, layer.m_strUnitsText, 4,
+                                        legendBox.rblrr.rbkwx, ref legendBox.rblrr.rbkxm, ref legendBox.rblrr.rbkxn, ref legendBox.rblrr.rbkxo, texts, textItems, legendBox);
+
+                                }
+                                else
+                                    rbkcv(legendBox, item as SeriesBaseXY, texts[textIndex].rbgwy, color, legendBox.rblrr.rbkxj, checkBoxX, checkBoxY,
+                                    legendBox.rbljo, iconX, iconY, legendBox.rbliz, legendBox.rblja, textX, textY, legendBox.rblrr.rbkwt, legendBox.m_bShowCheckboxes, ref textItems);
+                            }
+                            if (advanceSeries) seriesIndex++;
+
+                            textIndex++;
+                        }
+                    }
+                    // Draw all texts on rendering host
+                    {
+                        RectangleRD clipRect = rbjze(legendBox, true);
+                        if (clipRect.Height > 0 && clipRect.Width > 0)
+                        {
+                            RectangleRD previousClip = rbjfx.rbhmu();
+                            rbjfx.rbhmv(clipRect);
+                            rbjfx.rbhmr(textItems);
+                            rbjfx.rbhmv(previousClip);
+                        }
+                        ExtensionsClass.DisposeAllAndClear<tavxd>(textItems);
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// This draws a filled rectangle with an inner border and an optional shadow. It then sets
+        /// the rendering clip to the rectangle and leaves it set; the previous clip is not
+        /// restored.
+        /// </summary>
+        internal void rbkcc(int x, int y, int width, int height, int margin, ref RectangleRD bounds,
+            Shadow shadow, int borderWidth, ColorRD borderColor, Fill fill)
+        {
+            // The view's current area is saved, truncated to whole pixels, and restored after
+            // drawing.
+            var previousArea = new RectangleRD(
+                (float)((int)this.m_viewXY.rblup.X),
+                (float)((int)this.m_viewXY.rblup.Y),
+                (float)((int)this.m_viewXY.rblup.Width),
+                (float)((int)this.m_viewXY.rblup.Height));
+            // The temporary area covers the rectangle plus the margin on each side, grown by the
+            // shadow offset. A negative offset also moves the origin. For example, x 10, width
+            // 100, margin 2 and shadow X -3 give width 107, origin 7, and a left edge of 5.
+            int areaWidth = width + margin * 2;
+            int areaHeight = height + margin * 2;
+            int areaX = x;
+            int areaY = y;
+            if (shadow.m_bVisible)
+            {
+                areaWidth += Math.Abs(shadow.m_offset.m_iX);
+                areaHeight += Math.Abs(shadow.m_offset.m_iY);
+                if (shadow.m_offset.m_iX < 0)
+                    areaX += shadow.m_offset.m_iX;
+                if (shadow.m_offset.m_iY < 0)
+                    areaY += shadow.m_offset.m_iY;
+            }
+            this.m_viewXY.rblup = new RectangleRD((float)(areaX - margin), (float)(areaY - margin), (float)areaWidth, (float)areaHeight);
+            if (shadow.m_bVisible)
+            {
+                // A solid fill is built from the shadow color and disposed right after use, so it
+                // does not outlive this call.
+                Fill shadowFill = new Fill((IChartNode)null);
+                shadowFill.m_color = shadow.m_color;
+                shadowFill.m_enumStyle = RectFillStyle.ColorOnly;
+                shadowFill.m_enumGradientFillType = GradientFill.Solid;
+                this.rbkby(new RectangleRD((float)(x + shadow.m_offset.m_iX),
+                    (float)(y + shadow.m_offset.m_iY),
+                    (float)width,
+                    (float)height), shadowFill, true);
+                shadowFill.Dispose();
+            }
+            // The center at (0.5, 0.5) places any gradient's focus in the middle of the rectangle.
+            var center = new PointFloat(0.5f, 0.50f);
+            RectangleRD rect = new RectangleRD((float)x, (float)y, (float)width, (float)height);
+            this.rbkbs(rect, center, fill, true,
+                RectangleRD.Empty, 0,
+                BorderType.Inner, borderWidth, borderColor, borderColor);
+            this.m_viewXY.rblup = previousArea;
+            bounds = new RectangleRD((float)x, (float)y, (float)width, (float)height);
+            this.rbjfx.rbhmv(bounds);
+        }
+    }
+}

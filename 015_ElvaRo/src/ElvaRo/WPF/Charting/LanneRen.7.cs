@@ -1,0 +1,1152 @@
+using ElvaRo.RenderingDefinitions;
+using ElvaRo.WPF.Charting.Annotations;
+using ElvaRo.WPF.Charting.Axes;
+using ElvaRo.WPF.Charting.EventMarkers;
+using ElvaRo.WPF.Charting.Series3D;
+using ElvaRo.WPF.Charting.SeriesPolar;
+using ElvaRo.WPF.Charting.SeriesRound;
+using ElvaRo.WPF.Charting.SeriesXY;
+using ElvaRo.WPF.Charting.Views.View3D;
+using ElvaRo.WPF.Charting.Views.ViewPie3D;
+using ElvaRo.WPF.Charting.Views.ViewPolar;
+using ElvaRo.WPF.Charting.Views.ViewRound;
+using ElvaRo.WPF.Charting.Views.ViewSmith;
+using ElvaRo.WPF.Charting.Views.ViewXY;
+using System;
+using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media;
+
+namespace ElvaRo.WPF.Charting {
+    
+    /// <summary>
+    /// Chart control.
+    /// </summary>
+    public sealed partial class LanneRen : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, System.IDisposable {
+
+        /// <summary>
+        /// Pushes one theme's colours into the background, each view that exists, its series, axes,
+        /// legends and annotations, and the scroll bars. Views that are null are skipped. Every
+        /// per-family colour array is sized to that family's current count, so series added
+        /// afterwards keep their own colours until the theme is applied again.
+        /// </summary>
+        private void ApplyThemeBasics(ThemeBasics theme) {
+            // The zoom rectangle colour goes through the platform conversion once here. It is
+            // later used for the single-hue base and for blending per-axis colours.
+            ColorRD zoomRect = (ColorRD) ExtensionsClass.ToCurrentPlat(theme.ZoomRectcolor);
+            ColorRD col2Gradient = (ColorRD) theme.ColorToGradient;
+            ColorRD[] alphad = null;
+            int alpha = theme.AlphaLevel;
+            ColorRD axisLabelsColor = (ColorRD) theme.AxisLabelColor;
+            ColorRD chartTitleColor = (ColorRD) theme.ChartTitleColor;
+            ColorRD legendTextColor = (ColorRD) theme.LegendTextColor;
+            ColorRD pointColor = (ColorRD) theme.MarkerSingleColor;
+            // A theme colour is built from the master hue, saturation and strength, then passed
+            // through CalcGradient with the zoom rectangle colour and 20. The result is the base
+            // that every single-hue colour set below is spread from when UseMultiColorPalette is
+            // off.
+            ColorRD rect = (ColorRD) ChartTools.CalcGradient(ChartTools.ColorHSVA(theme.MasterHueDeg, theme.ColorSaturation, theme.ColorStrength, 1), (Color) zoomRect, 20);
+            ColorRD axisTitleColor0 = (ColorRD) theme.AxisTitleColor;
+            // ForceLabelsWhite overrides the label, legend text, chart title and axis title
+            // colours after they are read from the theme. It also keeps the axis titles from
+            // taking the per-axis colour in the multi-colour axis branches further down.
+            if (theme.ForceLabelsWhite) {
+                axisLabelsColor = (ColorRD) ColorRGBA(255, 255, 255, 1);
+                legendTextColor = (ColorRD) ColorRGBA(255, 255, 255, 1);
+                chartTitleColor = (ColorRD) ColorRGBA(255, 255, 255, 1);
+                axisTitleColor0 = (ColorRD) ColorRGBA(255, 255, 255, 1);
+            }
+            ColorRD col1 = (ColorRD)theme.AxisColor;
+            double grStrength = theme.GradientStrength;
+            ColorRD backColor = (ColorRD) theme.BackgroundColor;
+            ColorRD bgClrGrad = (ColorRD) theme.BackgroundGradientColor;
+            ColorRD colorViewBackgroundColor = (ColorRD) theme.GraphBackgroundColor;
+            ColorRD colorViewBackgroundGradientColor = (ColorRD) theme.GraphBackgroundGradientColor;
+            ColorRD colorViewBorderColor = (ColorRD) theme.BorderColor;
+            // These values set the opacity ladder for every view: major ticks 160, minor ticks 80,
+            // major grid 80, minor grid 40. Changing alphaMajorTicks rescales all four, because
+            // each later value is half of, or equal to, an earlier one.
+            int alphaMajorTicks = 160;
+            int alphaMinorTicks = alphaMajorTicks / 2;
+            int alphaMajorGrid = alphaMinorTicks;
+            int alphaMinorGrid = alphaMajorGrid / 2;
+            // Both grid-named colours and the annotation colours are derived from
+            // AnnotationBorderColor, not from the axis colour. The axes build their grid colours
+            // separately from axisColor.
+            ColorRD colorViewMajorGrid = (ColorRD) theme.AnnotationBorderColor;
+            ColorRD colorViewMinorGrid = (ColorRD) SetAlpha((Color) theme.AnnotationBorderColor, 150);
+            // The annotation fill is 30 alpha steps more transparent than the theme's annotation
+            // border colour, clamped at 0. For example, A = 200 gives 170, and A = 20 gives 0
+            // rather than a negative value that SetAlpha would have to deal with.
+            ColorRD colorAnnotationBorderColor = (ColorRD) SetAlpha((Color) theme.AnnotationBorderColor, theme.AnnotationBorderColor.A - 30 > 0 ? theme.AnnotationBorderColor.A - 30 : 0);
+            ColorRD colorAnnotationBackgroundColor = (ColorRD) SetAlpha((Color) theme.AnnotationBorderColor, 150);
+            ColorRD colorAnnotationTextColor = (ColorRD) theme.AnnotationTextColor;
+            // Zoom and zoom-out rectangles share the same colours: lines at alpha 150 and fills at
+            // alpha 50, all from the theme zoom rectangle colour.
+            ColorRD colorZoomRectLineColor = (ColorRD) SetAlpha((Color) theme.ZoomRectcolor, 150);
+            ColorRD colorZoomOutRectLineColor = (ColorRD) SetAlpha((Color) theme.ZoomRectcolor, 150);
+            ColorRD colorZoomRectFillColor = (ColorRD) SetAlpha((Color) theme.ZoomRectcolor, 50);
+            ColorRD colorZoomOutRectFillColor = (ColorRD) SetAlpha((Color) theme.ZoomRectcolor, 50);
+            // Every scroll bar colour is an alpha variant of either the scroll bar background or
+            // the scroll bar front fill colour. Only the alpha differs between the shades.
+            ColorRD allAxisBorderColor = (ColorRD) SetAlpha((Color) theme.ScrollBarBackgroundFillColor, 150);
+            ColorRD tickFillColors0 = (ColorRD) SetAlpha((Color) theme.ScrollBarBackgroundFillColor, 100);
+            ColorRD tickLineColors0 = (ColorRD) SetAlpha((Color) theme.ScrollBarBackgroundFillColor, 255);
+            ColorRD nibFillColors0 = (ColorRD) SetAlpha((Color) theme.ScrollBarBackgroundFillColor, 200);
+            ColorRD negativeTickFillColors0 = (ColorRD) SetAlpha((Color) theme.ScrollBarFrontFillColor, 240);
+            ColorRD negativeTickLineColors0 = (ColorRD) SetAlpha((Color) theme.ScrollBarFrontFillColor, WM_DISPLAYCHANGE);
+            ColorRD negativeTickShadowColors0 = (ColorRD) SetAlpha((Color) theme.ScrollBarFrontFillColor, 100);
+            ColorRD nibGripMarkerColors0 = (ColorRD) SetAlpha((Color) theme.ScrollBarBackgroundFillColor, 230);
+            ColorRD nibBorderColor = (ColorRD) SetAlpha((Color) theme.ScrollBarBackgroundFillColor, 180);
+            ColorRD nibFillColor = (ColorRD) SetAlpha((Color) theme.ScrollBarBackgroundFillColor, 175);
+            ColorRD scrollBarNibGripMarkerDarkColor = (ColorRD) SetAlpha((Color) theme.ScrollBarFrontFillColor, 255);
+            ColorRD scrollBarNibGripMarkerColor = (ColorRD) SetAlpha((Color) theme.ScrollBarFrontFillColor, 80);
+            ColorRD scrollBarNibGripMarkerLightColor = (ColorRD) SetAlpha((Color) theme.ScrollBarFrontFillColor, 150);
+            ColorRD colorPolarSectorColor = (ColorRD) theme.SectorSingleColor;
+            ColorRD colorDataCursorResultTableFirstColumnFill = ColorConversions.ToColorRD(theme.LegendFillColor);
+            // Only the legend gradient end is darkened by GradientStrength. The other legend
+            // shades use fixed blend amounts, so they do not follow that setting.
+            ColorRD colorDataCursorResultTableFirstColumnFillGrad = ColorConversions.ToColorRD(theme.LegendFillGradientColor).BlendWith(ColorRD.Black, theme.GradientStrength);
+            ColorRD colorDataCursorResultTableSecondColumnFill = ColorConversions.ToColorRD(theme.LegendFillColor).BlendWith(ColorRD.White, 80);
+            ColorRD colorDataCursorResultTableSecondColumnFillGrad = ColorConversions.ToColorRD(theme.LegendFillColor).BlendWith(ColorRD.White, 40);
+            ColorRD colorDataCursorResultTableSecondColumnCheckBoxFill = ColorConversions.ToColorRD(theme.LegendFillColor).BlendWith(ColorRD.Black, 100);
+            ColorRD colorDataCursorResultTableSecondColumnCheckBoxCHeckMarkFill = ColorRD.White;
+            ColorRD colorDataCursorResultTableThirdColumnFill = ColorConversions.ToColorRD(theme.LegendFillColor).BlendWith(ColorRD.White, 40);
+            ColorRD colorDataCursorResultTableThirdColumnFillGrad = ColorConversions.ToColorRD(theme.LegendFillColor).BlendWith(ColorRD.White, 60);
+            ColorRD colorDataCursorResultTableFourthColumnFill = ColorConversions.ToColorRD(theme.LegendFillColor).BlendWith(ColorRD.White, 80);
+
+            m_title.m_color = chartTitleColor;
+            // A non-zero background image choice loads the image and sets its layout and fill
+            // style. Zero clears the image but leaves the previous layout and style values in
+            // place.
+            if ((int) theme.DynamicBackgroundImage != 0) {
+                m_fillBackground.m_bitmapFill.Image = GetBackgroundImage(theme.DynamicBackgroundImage);
+                m_fillBackground.m_bitmapFill.m_enumLayout = theme.DynamicBackgroundLayout;
+                m_fillBackground.m_enumStyle = theme.DynamicBackgroundFillStyle;
+            }
+            else {
+                m_fillBackground.m_bitmapFill.Image = null;
+            }
+            m_fillBackground.m_color = backColor;
+            m_fillBackground.m_fillColorGradient = bgClrGrad;
+            // The outer background gradient angle is fixed at 45 for every theme.
+            m_fillBackground.m_dGradientDirection = 45;
+            // Each view section runs only when that view exists, so a chart that shows only one
+            // view has its other views left unthemed.
+            if (m_viewXY != null) {
+                ViewXY viewXY = m_viewXY;
+                if (viewXY.m_fillGraph != null) {
+                    // AssignColor takes the render field first and its UI mirror last, so both
+                    // copies are written together.
+                    ChartTools.AssignColor(ref viewXY.m_fillGraph.m_color, colorViewBackgroundColor, ref viewXY.m_fillGraph.m_colorUI);
+                    ChartTools.AssignColor(ref viewXY.m_fillGraph.m_fillColorGradient, colorViewBackgroundGradientColor, ref viewXY.m_fillGraph.m_colorGradientUI);
+                }
+                ChartTools.AssignColor(ref viewXY.m_tbMarginBorder.m_Color, colorViewBorderColor, ref viewXY.m_tbMarginBorder.m_ColorUI);
+                if (viewXY.m_zoomPanOptions != null) {
+                    if (viewXY.m_zoomPanOptions.m_zoomRectLine != null) {
+                        ChartTools.AssignColor(ref viewXY.m_zoomPanOptions.m_zoomRectLine.m_color, colorZoomRectLineColor, ref viewXY.m_zoomPanOptions.m_zoomRectLine.m_colorUI);
+                    }
+                    if (viewXY.m_zoomPanOptions.m_zoomRectFill != null) {
+                        ChartTools.AssignColor(ref viewXY.m_zoomPanOptions.m_zoomRectFill.m_color, colorZoomRectFillColor, ref viewXY.m_zoomPanOptions.m_zoomRectFill.m_colorUI);
+                    }
+                    if (viewXY.m_zoomPanOptions.m_zoomOutRectLine != null) {
+                        ChartTools.AssignColor(ref viewXY.m_zoomPanOptions.m_zoomOutRectLine.m_color, colorZoomOutRectLineColor, ref viewXY.m_zoomPanOptions.m_zoomOutRectLine.m_colorUI);
+                    }
+                    if (viewXY.m_zoomPanOptions.m_zoomOutRectFill != null) {
+                        ChartTools.AssignColor(ref viewXY.m_zoomPanOptions.m_zoomOutRectFill.m_color, colorZoomOutRectFillColor, ref viewXY.m_zoomPanOptions.m_zoomOutRectFill.m_colorUI);
+                    }
+                }
+                IList<IntensitySeriesBase> allIntensitySeries = viewXY.GetAllIntensitySeries();
+                for (int i = 0; i < allIntensitySeries.Count; i++) {
+                    // Each intensity series gets its own new palette with every step copied, so a
+                    // later edit to one series' palette does not reach the theme or the other
+                    // series.
+                    ValueRangePalette valueRangePalette2 = new ValueRangePalette();
+                    // A newly built palette may hold default steps, so it is cleared before the
+                    // theme steps are copied in.
+                    valueRangePalette2.m_listSteps.Clear();
+                    valueRangePalette2.m_dMinValue = theme.CustomPalette.m_dMinValue;
+                    // Steps keep the theme order. An empty theme palette leaves the series with a
+                    // palette that has only a minimum value and no steps.
+                    for (int j = 0; j < theme.CustomPalette.m_listSteps.Count; j++) {
+                        valueRangePalette2.m_listSteps.Add(CopyPaletteStep(theme.CustomPalette.m_listSteps[j]));
+                    }
+                    allIntensitySeries[i].m_palette = valueRangePalette2;
+                }
+                IList<PointLineSeriesBase> allLineSeries = viewXY.GetAllLineSeries();
+                // The colour array is rebuilt for every series family, sized to that family's
+                // count, so index i is always in range for the loop that follows. Families are
+                // coloured independently, so the first line series and the first polygon series
+                // share colour 0.
+                if (theme.UseMultiColorPalette) {
+                    alphad = ColorConversions.ToArray<ColorRD>(CreateMultiColors(theme, allLineSeries.Count));
+                } else {
+                    alphad = ColorConversions.ToArray<ColorRD>(CreateHueColors(theme, allLineSeries.Count, rect));
+                }
+                for (int i = 0; i < allLineSeries.Count; i++) {
+                    // Line series also get a private palette copy, for value-based colouring, in
+                    // addition to their fixed line colour.
+                    ValueRangePalette valueRangePalette3 = new ValueRangePalette();
+                    valueRangePalette3.m_listSteps.Clear();
+                    // MinValue and Steps are read through properties here, while the copy loop
+                    // indexes m_listSteps. The loop relies on Steps.Count matching
+                    // m_listSteps.Count.
+                    valueRangePalette3.m_dMinValue = theme.CustomPalette.MinValue;
+                    for (int j = 0; j < theme.CustomPalette.Steps.Count; j++) {
+                        valueRangePalette3.m_listSteps.Add(CopyPaletteStep(theme.CustomPalette.m_listSteps[j]));
+                    }
+                    allLineSeries[i].m_palette = valueRangePalette3;
+                    // The line takes the plain generated colour. The point marker is blended
+                    // toward the theme gradient colour by GradientStrength, so markers stand apart
+                    // from their line.
+                    allLineSeries[i].m_lineStyle.SetColor((Color) alphad[i]);
+                    ChartTools.AssignColor(ref allLineSeries[i].m_pointStyle.m_color1, alphad[i].BlendWith(col2Gradient, grStrength), ref allLineSeries[i].m_pointStyle.m_color1UI);
+                    // Only freeform point-line series carry error bars and per-series event
+                    // markers. Other point-line series receive just the line, palette and point
+                    // colours.
+                    if (allLineSeries[i] is FreeformPointLineSeries) {
+                        ChartTools.AssignColor(ref (allLineSeries[i] as FreeformPointLineSeries).m_errorBarSettings.m_colorX, alphad[i].BlendWith(ColorRD.White, grStrength), ref (allLineSeries[i] as FreeformPointLineSeries).m_errorBarSettings.m_colorXUI);
+                        ChartTools.AssignColor(ref (allLineSeries[i] as FreeformPointLineSeries).m_errorBarSettings.m_colorY, alphad[i].BlendWith(ColorRD.White, grStrength), ref (allLineSeries[i] as FreeformPointLineSeries).m_errorBarSettings.m_colorYUI);
+                        ChartTools.AssignColor(ref allLineSeries[i].m_pointStyle.m_color1, alphad[i].BlendWith(col2Gradient, grStrength), ref allLineSeries[i].m_pointStyle.m_color1UI);
+                        for (int j = 0; j < allLineSeries[i].m_listSeriesEventMarkers.Count; j++) {
+                            // Event marker symbols are filled at alpha 180 over the marker colour,
+                            // while their borders stay at full colour, so the border outlines the
+                            // fill.
+                            ChartTools.AssignColor(ref allLineSeries[i].m_listSeriesEventMarkers[j].m_symbol.m_color1, (ColorRD)SetAlpha((Color)alphad[i].BlendWith(col2Gradient, grStrength), 180), ref allLineSeries[i].m_listSeriesEventMarkers[j].m_symbol.m_color1UI);
+                            ChartTools.AssignColor(ref allLineSeries[i].m_listSeriesEventMarkers[j].m_symbol.m_colorBorder, alphad[i].BlendWith(col2Gradient, grStrength), ref allLineSeries[i].m_listSeriesEventMarkers[j].m_symbol.m_colorBorderUI);
+                        }
+                    }
+                }
+                List<PersistentSeriesRenderingLayerBase> allPersistentSeries = viewXY.m_listPersistentLayers;
+                for (int i = 0; i < allPersistentSeries.Count; i++) {
+                    // Only intensity layers have a palette. Other persistent layer types are left
+                    // unchanged.
+                    if (allPersistentSeries[i] is PersistentSeriesRenderingIntensityLayer) {
+                        ValueRangePalette valueRangePalette4 = new ValueRangePalette();
+                        valueRangePalette4.m_listSteps.Clear();
+                        valueRangePalette4.m_dMinValue = theme.CustomPalette.m_dMinValue;
+                        for (int j = 0; j < theme.CustomPalette.m_listSteps.Count; j++) {
+                            valueRangePalette4.m_listSteps.Add(CopyPaletteStep(theme.CustomPalette.m_listSteps[j]));
+                        }
+                        (allPersistentSeries[i] as PersistentSeriesRenderingIntensityLayer).m_palette = valueRangePalette4;
+                    }
+                }
+                IList<PolygonSeries> listPolygonSeries = viewXY.m_listPolygonSeries;
+                if (theme.UseMultiColorPalette) {
+                    alphad = ColorConversions.ToArray<ColorRD>(CreateMultiColors(theme, listPolygonSeries.Count));
+                } else {
+                    alphad = ColorConversions.ToArray<ColorRD>(CreateHueColors(theme, listPolygonSeries.Count, rect));
+                }
+                for (int i = 0; i < listPolygonSeries.Count; i++) {
+                    // Polygon fills use the theme AlphaLevel on both the base and the gradient
+                    // colours. The gradient end is the base colour blended toward the theme
+                    // gradient colour.
+                    ChartTools.AssignColor(ref listPolygonSeries[i].m_fill.m_fillColorGradient, (ColorRD)SetAlpha((Color)alphad[i].BlendWith(col2Gradient, grStrength), alpha), ref listPolygonSeries[i].m_fill.m_colorGradientUI);
+                    ChartTools.AssignColor(ref listPolygonSeries[i].m_fill.m_color, (ColorRD)SetAlpha((Color)alphad[i], alpha), ref listPolygonSeries[i].m_fill.m_colorUI);
+                }
+                if (theme.UseMultiColorPalette) {
+                    alphad = ColorConversions.ToArray<ColorRD>(CreateMultiColors(theme, viewXY.m_listSampleDataBlockSeries.Count));
+                } else {
+                    alphad = ColorConversions.ToArray<ColorRD>(CreateHueColors(theme, viewXY.m_listSampleDataBlockSeries.Count, rect));
+                }
+                for (int i = 0; i < viewXY.m_listSampleDataBlockSeries.Count; i++) {
+                    // The colour is converted to a media colour and back before it is stored on
+                    // the block series. The digital and lite series below make the same round
+                    // trip.
+                    viewXY.m_listSampleDataBlockSeries[i].m_color = (ColorRD)ColorConversions.ToMediaColor(alphad[i]);
+                }
+                IList<LineCollection> allLineCollectionSeries = viewXY.GetAllLineCollectionSeries();
+                if (theme.UseMultiColorPalette) {
+                    alphad = ColorConversions.ToArray<ColorRD>(CreateMultiColors(theme, allLineCollectionSeries.Count));
+                } else {
+                    alphad = ColorConversions.ToArray<ColorRD>(CreateHueColors(theme, allLineCollectionSeries.Count, rect));
+                }
+                for (int i = 0; i < allLineCollectionSeries.Count; i++) {
+                    allLineCollectionSeries[i].m_lineStyle.SetColor((Color) alphad[i]);
+                }
+                IList<DigitalLineSeries> listDigitalLineSeries = viewXY.m_listDigitalLineSeries;
+                if (theme.UseMultiColorPalette) {
+                    alphad = ColorConversions.ToArray<ColorRD>(CreateMultiColors(theme, listDigitalLineSeries.Count));
+                } else {
+                    alphad = ColorConversions.ToArray<ColorRD>(CreateHueColors(theme, listDigitalLineSeries.Count, rect));
+                }
+                for (int i = 0; i < listDigitalLineSeries.Count; i++) {
+                    ChartTools.AssignColor(ref listDigitalLineSeries[i].m_color, (ColorRD)ColorConversions.ToMediaColor(alphad[i]), ref listDigitalLineSeries[i].m_colorRef);
+                }
+                IList<LiteFreeformLineSeries> listLiteFreeformLineSeries = viewXY.m_listLiteFreeformLineSeries;
+                if (theme.UseMultiColorPalette) {
+                    alphad = ColorConversions.ToArray<ColorRD>(CreateMultiColors(theme, listLiteFreeformLineSeries.Count));
+                } else {
+                    alphad = ColorConversions.ToArray<ColorRD>(CreateHueColors(theme, listLiteFreeformLineSeries.Count, rect));
+                }
+                for (int i = 0; i < listLiteFreeformLineSeries.Count; i++) {
+                    ChartTools.AssignColor(ref listLiteFreeformLineSeries[i].m_color, (ColorRD)ColorConversions.ToMediaColor(alphad[i]), ref listLiteFreeformLineSeries[i].m_colorRef);
+                }
+                IList<LiteLineSeries> listLiteLineSeries = viewXY.m_listLiteLineSeries;
+                if (theme.UseMultiColorPalette) {
+                    alphad = ColorConversions.ToArray<ColorRD>(CreateMultiColors(theme, listLiteLineSeries.Count));
+                } else {
+                    alphad = ColorConversions.ToArray<ColorRD>(CreateHueColors(theme, listLiteLineSeries.Count, rect));
+                }
+                for (int i = 0; i < listLiteLineSeries.Count; i++) {
+                    ChartTools.AssignColor(ref listLiteLineSeries[i].m_color, (ColorRD)ColorConversions.ToMediaColor(alphad[i]), ref listLiteLineSeries[i].m_colorRef);
+                }
+                List<Band> bands = viewXY.Bands;
+                if (theme.UseMultiColorPalette) {
+                    alphad = ColorConversions.ToArray<ColorRD>(CreateMultiColors(theme, bands.Count));
+                } else {
+                    alphad = ColorConversions.ToArray<ColorRD>(CreateHueColors(theme, bands.Count, rect));
+                }
+                for (int i = 0; i < bands.Count; i++) {
+                    // Bands take a blended colour at whatever alpha the generated colour has, not
+                    // the theme AlphaLevel that polygons and area fills use.
+                    ChartTools.AssignColor(ref bands[i].m_fill.m_color, alphad[i].BlendWith(col2Gradient, grStrength), ref bands[i].m_fill.m_colorUI);
+                }
+                
+                IList<HighLowSeriesBase> allHighLowSeries = viewXY.GetAllHighLowSeries();
+                if (theme.UseMultiColorPalette) {
+                    alphad = ColorConversions.ToArray<ColorRD>(CreateMultiColors(theme, allHighLowSeries.Count));
+                } else {
+                    alphad = ColorConversions.ToArray<ColorRD>(CreateHueColors(theme, allHighLowSeries.Count, rect));
+                }
+                for (int i = 0; i < allHighLowSeries.Count; i++) {
+                    ValueRangePalette valueRangePalette5 = new ValueRangePalette();
+                    valueRangePalette5.m_listSteps.Clear();
+                    valueRangePalette5.m_dMinValue = theme.CustomPalette.m_dMinValue;
+                    for (int j = 0; j < theme.CustomPalette.m_listSteps.Count; j++) {
+                        valueRangePalette5.m_listSteps.Add(CopyPaletteStep(theme.CustomPalette.m_listSteps[j]));
+                    }
+                    allHighLowSeries[i].m_palette = valueRangePalette5;
+                    allHighLowSeries[i].m_lineStyle.SetColor((Color) alphad[i]);
+                    // Only area series have a separate high-point style; it is tinted toward
+                    // white.
+                    if (allHighLowSeries[i] is AreaSeries) {
+                        ChartTools.AssignColor(ref (allHighLowSeries[i] as AreaSeries).m_pointStyleHigh.m_color1, alphad[i].BlendWith(ColorRD.White, grStrength), ref (allHighLowSeries[i] as AreaSeries).m_pointStyleHigh.m_color1UI);
+                    }
+                    // High-low fills run from a black-blended base to a white-blended gradient
+                    // end, both at AlphaLevel, so GradientStrength sets how strongly the fill
+                    // shades.
+                    ChartTools.AssignColor(ref allHighLowSeries[i].m_fill.m_color, (ColorRD)SetAlpha((Color)alphad[i].BlendWith(ColorRD.Black, grStrength), alpha), ref allHighLowSeries[i].m_fill.m_colorUI);
+                    ChartTools.AssignColor(ref allHighLowSeries[i].m_fill.m_fillColorGradient, (ColorRD)SetAlpha((Color)alphad[i].BlendWith(ColorRD.White, grStrength), alpha), ref allHighLowSeries[i].m_fill.m_colorGradientUI);
+                    // HighLowSeries also has a reverse fill and a low line. These use the inverted
+                    // colours of the forward ones, so the two sides of the band stay
+                    // distinguishable with one generated colour per series.
+                    if (allHighLowSeries[i] is HighLowSeries) {
+                        ChartTools.AssignColor(ref allHighLowSeries[i].m_fillReverse.m_color, (ColorRD) SetAlpha(Invert((Color) alphad[i].BlendWith(ColorRD.Black, grStrength)), alpha), ref allHighLowSeries[i].m_fillReverse.m_colorUI);
+                        ChartTools.AssignColor(ref allHighLowSeries[i].m_fillReverse.m_fillColorGradient, (ColorRD) SetAlpha(Invert((Color) alphad[i].BlendWith(ColorRD.White, grStrength)), alpha), ref allHighLowSeries[i].m_fillReverse.m_colorGradientUI);
+                        allHighLowSeries[i].m_lineStyleLow.SetColor(Invert((Color) alphad[i]));
+                    }
+                }
+                if (viewXY.m_listBarSeries != null) {
+                    if (theme.UseMultiColorPalette) {
+                        alphad = ColorConversions.ToArray<ColorRD>(CreateMultiColors(theme, viewXY.m_listBarSeries.Count));
+                    } else {
+                        alphad = ColorConversions.ToArray<ColorRD>(CreateHueColors(theme, viewXY.m_listBarSeries.Count, rect));
+                    }
+                    for (int i = 0; i < viewXY.m_listBarSeries.Count; i++) {
+                        // Bar fills use the same black-to-white blend pair as high-low fills, but
+                        // at full opacity.
+                        ChartTools.AssignColor(ref viewXY.m_listBarSeries[i].m_fill.m_color, alphad[i].BlendWith(ColorRD.Black, grStrength), ref viewXY.m_listBarSeries[i].m_fill.m_colorUI);
+                        ChartTools.AssignColor(ref viewXY.m_listBarSeries[i].m_fill.m_fillColorGradient, alphad[i].BlendWith(ColorRD.White, grStrength), ref viewXY.m_listBarSeries[i].m_fill.m_colorGradientUI);
+                    }
+                }
+                if (viewXY.m_listConstantLineSeries != null) {
+                    if (theme.UseMultiColorPalette) {
+                        alphad = ColorConversions.ToArray<ColorRD>(CreateMultiColors(theme, viewXY.m_listConstantLineSeries.Count));
+                    } else {
+                        alphad = ColorConversions.ToArray<ColorRD>(CreateHueColors(theme, viewXY.m_listConstantLineSeries.Count, rect));
+                    }
+                    for (int i = 0; i < viewXY.m_listConstantLineSeries.Count; i++) {
+                        ChartTools.AssignColor(ref viewXY.m_listConstantLineSeries[i].m_lineStyle.m_color, alphad[i].BlendWith(ColorRD.Black, grStrength), ref viewXY.m_listConstantLineSeries[i].m_lineStyle.m_colorUI);
+                    }
+                }
+                if (viewXY.m_listCursors != null) {
+                    // Cursors always use the cursor colour set, whatever UseMultiColorPalette
+                    // says.
+                    alphad = ColorConversions.ToArray<ColorRD>(CreateCursorColors(theme, viewXY.m_listCursors.Count));
+                    for (int i = 0; i < viewXY.m_listCursors.Count; i++) {
+                        ChartTools.AssignColor(ref viewXY.m_listCursors[i].m_lineStyle.m_color, alphad[i], ref viewXY.m_listCursors[i].m_lineStyle.m_colorUI);
+                    }
+                }
+                if (viewXY.m_listChartEventMarkers != null) {
+                    // Chart event markers follow MultiColorSeries, not UseMultiColorPalette. When
+                    // it is off, every marker shares the theme's single marker colour and labels
+                    // use the axis label colour.
+                    if (theme.MultiColorSeries) {
+                        alphad = ColorConversions.ToArray<ColorRD>(CreateCursorColors(theme, viewXY.m_listChartEventMarkers.Count));
+                        for (int i = 0; i < viewXY.m_listChartEventMarkers.Count; i++) {
+                            // SetColor takes the UI field first and the render field last, the
+                            // reverse of AssignColor's argument order. Keep each pair matched to
+                            // the helper being called.
+                            ChartTools.SetColor(ref viewXY.m_listChartEventMarkers[i].m_symbol.m_color1UI, (Color) alphad[i], ref viewXY.m_listChartEventMarkers[i].m_symbol.m_color1);
+                            ChartTools.SetColor(ref viewXY.m_listChartEventMarkers[i].m_label.m_colorUI, (Color) alphad[i], ref viewXY.m_listChartEventMarkers[i].m_label.m_color);
+                        }
+                    }
+                    else {
+                        for (int i = 0; i < viewXY.m_listChartEventMarkers.Count; i++) {
+                            ChartTools.SetColor(ref viewXY.m_listChartEventMarkers[i].m_symbol.m_color1UI, (Color) pointColor, ref viewXY.m_listChartEventMarkers[i].m_symbol.m_color1);
+                            ChartTools.SetColor(ref viewXY.m_listChartEventMarkers[i].m_label.m_colorUI, (Color) axisLabelsColor, ref viewXY.m_listChartEventMarkers[i].m_label.m_color);
+                        }
+                    }
+                }
+                if (viewXY.m_listLegendBoxes != null) {
+                    for (int i = 0; i < viewXY.m_listLegendBoxes.Count; i++) {
+                        // Null entries in the legend box list are skipped rather than removed.
+                        if (viewXY.m_listLegendBoxes[i] != null) {
+                            // Legend boxes in every view take their fills from the legend fill
+                            // colour. Blends toward white at 40, 60 and 80 and toward black at 100
+                            // give the border, category, shadow, value, units and check box
+                            // shades. The check mark is always pure white.
+                            ChartTools.SetColor(ref viewXY.m_listLegendBoxes[i].m_fill.m_colorUI, ColorConversions.ToMediaColor(colorDataCursorResultTableFirstColumnFill), ref viewXY.m_listLegendBoxes[i].m_fill.m_color);
+                            ChartTools.SetColor(ref viewXY.m_listLegendBoxes[i].m_fill.m_colorGradientUI, ColorConversions.ToMediaColor(colorDataCursorResultTableFirstColumnFillGrad), ref viewXY.m_listLegendBoxes[i].m_fill.m_fillColorGradient);
+                            ChartTools.SetColor(ref viewXY.m_listLegendBoxes[i].m_colorBorderUI, ColorConversions.ToMediaColor(colorDataCursorResultTableSecondColumnFill), ref viewXY.m_listLegendBoxes[i].m_colorBorder);
+                            ChartTools.SetColor(ref viewXY.m_listLegendBoxes[i].m_colorCategoryUI, ColorConversions.ToMediaColor(colorDataCursorResultTableSecondColumnFillGrad), ref viewXY.m_listLegendBoxes[i].m_colorCategory);
+                            ChartTools.SetColor(ref viewXY.m_listLegendBoxes[i].m_colorSeriesTitleUI, ColorConversions.ToMediaColor(legendTextColor), ref viewXY.m_listLegendBoxes[i].m_colorSeriesTitle);
+                            ChartTools.SetColor(ref viewXY.m_listLegendBoxes[i].m_colorCheckBoxUI, ColorConversions.ToMediaColor(colorDataCursorResultTableSecondColumnCheckBoxFill), ref viewXY.m_listLegendBoxes[i].m_colorCheckBox);
+                            ChartTools.SetColor(ref viewXY.m_listLegendBoxes[i].m_colorCheckMarkUI, ColorConversions.ToMediaColor(colorDataCursorResultTableSecondColumnCheckBoxCHeckMarkFill), ref viewXY.m_listLegendBoxes[i].m_colorCheckMark);
+                            ChartTools.SetColor(ref viewXY.m_listLegendBoxes[i].m_shadow.m_colorUI, ColorConversions.ToMediaColor(colorDataCursorResultTableThirdColumnFill), ref viewXY.m_listLegendBoxes[i].m_shadow.m_color);
+                            ChartTools.SetColor(ref viewXY.m_listLegendBoxes[i].m_colorSeriesValueUI, ColorConversions.ToMediaColor(colorDataCursorResultTableThirdColumnFillGrad), ref viewXY.m_listLegendBoxes[i].m_colorSeriesValue);
+                            ChartTools.SetColor(ref viewXY.m_listLegendBoxes[i].m_colorUnitsUI, ColorConversions.ToMediaColor(colorDataCursorResultTableFourthColumnFill), ref viewXY.m_listLegendBoxes[i].m_colorUnits);
+                        }
+                    }
+                }
+                // The data cursor result table is themed through its own method with only the text
+                // colour, and only when both the cursor and its results exist.
+                if (viewXY.m_dataCursor != null && viewXY.m_dataCursor.m_results != null) {
+                    viewXY.m_dataCursor.m_results.Theme(theme.DataCursorResultTableTextColor);
+                }
+                
+                if (viewXY.m_listAnnotations != null) {
+                    // Annotations in every view reuse the grid-named colours. The border takes the
+                    // annotation border colour as is, the arrow takes it at alpha 150, the fill is
+                    // 30 steps more transparent, and the fill gradient is at alpha 150.
+                    foreach (AnnotationXY annotation in viewXY.m_listAnnotations) {
+                        ChartTools.AssignColor(ref annotation.m_lineStyleBorder.m_color, colorViewMajorGrid,
+                            ref annotation.m_lineStyleBorder.m_colorUI);
+                        ChartTools.AssignColor(ref annotation.m_lineStyleArrow.m_color, colorViewMinorGrid,
+                            ref annotation.m_lineStyleArrow.m_colorUI);
+                        ChartTools.AssignColor(ref annotation.m_fill.m_color, colorAnnotationBorderColor,
+                            ref annotation.m_fill.m_colorUI);
+                        ChartTools.AssignColor(ref annotation.m_fill.m_fillColorGradient, colorAnnotationBackgroundColor,
+                            ref annotation.m_fill.m_colorGradientUI);
+                        ChartTools.AssignColor(ref annotation.m_textStyle.m_color, colorAnnotationTextColor,
+                            ref annotation.m_textStyle.m_colorUI);
+                    }
+                }
+
+                if (viewXY.m_listXAxes != null) {
+                    if (theme.UseMultiColorPalette) {
+                        alphad = ColorConversions.ToArray<ColorRD>(CreateMultiColors(theme, viewXY.m_listXAxes.Count));
+                    } else {
+                        alphad = ColorConversions.ToArray<ColorRD>(CreateHueColors(theme, viewXY.m_listXAxes.Count, rect));
+                    }
+                    for (int i = 0; i < viewXY.m_listXAxes.Count; i++) {
+                        ColorRD axisLabelsColor2 = col1;
+                        ColorRD axisTitleColor2 = axisTitleColor0;
+                        ColorRD axisColor = col1;
+                        
+                        // With MultiColorAxis, each axis takes its own generated colour blended 50
+                        // with the zoom rectangle colour. The title takes that colour too unless
+                        // labels are forced white. Ticks and grids use a 50 blend of title and
+                        // label colours, so when the two are equal they get the label colour
+                        // itself.
+                        if (theme.MultiColorAxis) {
+                            axisLabelsColor2 = alphad[i].BlendWith(zoomRect, 50);
+                            // Skipping this assignment when ForceLabelsWhite is set keeps the
+                            // white title colour chosen at the start of the method.
+                            if (!theme.ForceLabelsWhite) {
+                                axisTitleColor2 = axisLabelsColor2;
+                            }
+                            axisColor = axisTitleColor2.BlendWith(axisLabelsColor2, 50);
+                        }
+                       
+                        // The labels font gets the title colour and the title gets the label
+                        // colour. The 3D, polar and Smith axes below use the same pairing, so
+                        // change all of them together if this mapping changes.
+                        ChartTools.AssignColor(ref viewXY.m_listXAxes[i].m_labelsFontColor, axisTitleColor2, ref viewXY.m_listXAxes[i].m_labelsFontColorUI);
+                        ChartTools.AssignColor(ref viewXY.m_listXAxes[i].m_title.m_color, axisLabelsColor2, ref viewXY.m_listXAxes[i].m_title.m_colorUI);
+                        ChartTools.AssignColor(ref viewXY.m_listXAxes[i].m_axisColor, axisLabelsColor2, ref viewXY.m_listXAxes[i].m_axisColorUI);
+                        ChartTools.AssignColor(ref viewXY.m_listXAxes[i].m_scaleNib.m_color, axisLabelsColor2.BlendWith(ColorRD.White, 30), ref viewXY.m_listXAxes[i].m_scaleNib.m_colorUI);
+                        ChartTools.AssignColor(ref viewXY.m_listXAxes[i].m_majorTickStyle.m_color, ((ColorRD)SetAlpha((Color)axisColor, alphaMajorTicks)), ref viewXY.m_listXAxes[i].m_majorTickStyle.m_colorUI);
+                        ChartTools.AssignColor(ref viewXY.m_listXAxes[i].m_minorTickStyle.m_color, ((ColorRD)SetAlpha((Color)axisColor, alphaMinorTicks)), ref viewXY.m_listXAxes[i].m_minorTickStyle.m_colorUI);
+                        ChartTools.AssignColor(ref viewXY.m_listXAxes[i].m_majorGrid.m_color, ((ColorRD)SetAlpha((Color)axisColor, alphaMajorGrid)), ref viewXY.m_listXAxes[i].m_majorGrid.m_colorUI);
+                        ChartTools.AssignColor(ref viewXY.m_listXAxes[i].m_minorGrid.m_color, ((ColorRD)SetAlpha((Color)axisColor, alphaMinorGrid)), ref viewXY.m_listXAxes[i].m_minorGrid.m_colorUI);
+                    }
+                }
+                if (viewXY.m_listYAxes != null) {
+                    if (theme.UseMultiColorPalette) {
+                        alphad = ColorConversions.ToArray<ColorRD>(CreateMultiColors(theme, viewXY.m_listYAxes.Count));
+                    } else {
+                        alphad = ColorConversions.ToArray<ColorRD>(CreateHueColors(theme, viewXY.m_listYAxes.Count, rect));
+                    }
+                    for (int i = 0; i < viewXY.m_listYAxes.Count; i++) {
+                        ColorRD axisLabelsColor2 = col1;
+                        ColorRD axisTitleColor2 = axisTitleColor0;
+                        ColorRD axisColor = col1;
+                        if (theme.MultiColorAxis) {
+                            axisLabelsColor2 = alphad[i].BlendWith(zoomRect, 50);
+                            if (!theme.ForceLabelsWhite) {
+                                axisTitleColor2 = axisLabelsColor2;
+                            }
+                            axisColor = axisTitleColor2.BlendWith(axisLabelsColor2, 50);
+                        }
+                        ChartTools.AssignColor(ref viewXY.m_listYAxes[i].m_labelsFontColor, axisTitleColor2, ref viewXY.m_listYAxes[i].m_labelsFontColorUI);
+                        ChartTools.AssignColor(ref viewXY.m_listYAxes[i].m_title.m_color, axisLabelsColor2, ref viewXY.m_listYAxes[i].m_title.m_colorUI);
+                        ChartTools.AssignColor(ref viewXY.m_listYAxes[i].m_axisColor, axisLabelsColor2, ref viewXY.m_listYAxes[i].m_axisColorUI);
+                        ChartTools.AssignColor(ref viewXY.m_listYAxes[i].m_scaleNib.m_color, axisLabelsColor2.BlendWith(ColorRD.White, 30), ref viewXY.m_listYAxes[i].m_scaleNib.m_colorUI);
+                        ChartTools.AssignColor(ref viewXY.m_listYAxes[i].m_majorTickStyle.m_color, ((ColorRD)SetAlpha((Color)axisColor, alphaMajorTicks)), ref viewXY.m_listYAxes[i].m_majorTickStyle.m_colorUI);
+                        ChartTools.AssignColor(ref viewXY.m_listYAxes[i].m_minorTickStyle.m_color, ((ColorRD)SetAlpha((Color)axisColor, alphaMinorTicks)), ref viewXY.m_listYAxes[i].m_minorTickStyle.m_colorUI);
+                        ChartTools.AssignColor(ref viewXY.m_listYAxes[i].m_majorGrid.m_color, ((ColorRD)SetAlpha((Color)axisColor, alphaMajorGrid)), ref viewXY.m_listYAxes[i].m_majorGrid.m_colorUI);
+                        ChartTools.AssignColor(ref viewXY.m_listYAxes[i].m_minorGrid.m_color, ((ColorRD)SetAlpha((Color)axisColor, alphaMinorGrid)), ref viewXY.m_listYAxes[i].m_minorGrid.m_colorUI);
+                    }
+                }
+            }
+            if (m_view3D != null) {
+                View3D
+                    view3D =
+                        m_view3D;
+                List<Axis3DBase> axes = view3D.GetAxes();
+                if (theme.UseMultiColorPalette) {
+                    alphad = ColorConversions.ToArray<ColorRD>(CreateMultiColors(theme, axes.Count));
+                } else {
+                    alphad = ColorConversions.ToArray<ColorRD>(CreateHueColors(theme, axes.Count, rect));
+                }
+                for (int i = 0; i < axes.Count; i++) {
+                    ColorRD axisLabelsColor2 = col1;
+                    ColorRD axisTitleColor2 = axisTitleColor0;
+                    ColorRD axisColor = col1;
+                    if (theme.MultiColorAxis) {
+                        axisLabelsColor2 = alphad[i].BlendWith(zoomRect, 50);
+                        if (!theme.ForceLabelsWhite) {
+                            axisTitleColor2 = axisLabelsColor2;
+                        }
+                        axisColor = axisTitleColor2.BlendWith(axisLabelsColor2, 50);
+                    }
+                    // 3D axes apply the same label, title, tick and grid rules as the XY axes.
+                    // Tick and grid colours are passed as media colours with the shared alphas.
+                    ChartTools.SetColor(ref axes[i].m_axisColorUI, ColorConversions.ToMediaColor(axisLabelsColor2),
+                        ref axes[i].m_axisColor);
+                    ChartTools.SetColor(ref axes[i].m_title.m_colorUI, ColorConversions.ToMediaColor(axisLabelsColor2),
+                        ref axes[i].m_title.m_color);
+                    ChartTools.SetColor(ref axes[i].m_majorTickStyle.m_colorUI,
+                        SetAlpha((Color)axisColor, alphaMajorTicks), ref axes[i].m_majorTickStyle.m_color);
+                    ChartTools.SetColor(ref axes[i].m_minorTickStyle.m_colorUI,
+                        SetAlpha((Color)axisColor, alphaMinorTicks), ref axes[i].m_minorTickStyle.m_color);
+                    ChartTools.SetColor(ref axes[i].m_labelsFontColorUI, ColorConversions.ToMediaColor(axisTitleColor2),
+                        ref axes[i].m_labelsFontColor);
+                    ChartTools.SetColor(ref axes[i].m_axisDragNib.m_colorUI,
+                        ColorConversions.ToMediaColor(axisLabelsColor2.BlendWith(ColorRD.White, 30)), ref axes[i].m_axisDragNib.m_color);
+                    ChartTools.SetColor(ref axes[i].m_majorGrid.m_colorUI,
+                        SetAlpha((Color)axisColor, alphaMajorGrid), ref axes[i].m_majorGrid.m_color);
+                    ChartTools.SetColor(ref axes[i].m_minorGrid.m_colorUI,
+                        SetAlpha((Color)axisColor, alphaMinorGrid), ref axes[i].m_minorGrid.m_color);
+                }
+                // The 3D walls take the theme's material colours. The current back wall base
+                // diffuse is passed back in as it is, so that value is kept rather than themed.
+                ApplyWallColors(view3D, theme.View3DWallsColoring.Ambient, theme.View3DWallsColoring.Diffuse,
+                    theme.View3DWallsColoring.Emissive, theme.View3DWallsColoring.Specular,
+                    view3D.m_wallBack.m_material.m_materialColors.BaseDiffuse, theme.View3DWallsColoring.GridStrip1,
+                    theme.View3DWallsColoring.GridStrip2);
+                List<SeriesBase3D> all3DSeries = view3D.GetAll3DSeries();
+                if (theme.UseMultiColorPalette) {
+                    alphad = ColorConversions.ToArray<ColorRD>(CreateMultiColors(theme, all3DSeries.Count));
+                } else {
+                    alphad = ColorConversions.ToArray<ColorRD>(CreateHueColors(theme, all3DSeries.Count, rect));
+                }
+                // Bar and line series keep separate counters into the one colour array, so the
+                // first bar series and the first line series both take colour 0. Surface, mesh and
+                // waterfall series advance neither counter. The array has one entry per 3D series,
+                // and each counter counts only a subset of those series, so neither counter can
+                // run past the end.
+                int columnSeriesColorIndex = 0;
+                int lineSeriesColorIndex = 0;
+                // The loop walks every 3D series, but only bar and line series read a colour
+                // entry; palette-driven series take a copy of the theme palette instead.
+                for (int i = 0; i < all3DSeries.Count; i++) {
+                    if (all3DSeries[i] is BarSeries3D) {
+                        ChartTools.SetColor(ref (all3DSeries[i] as BarSeries3D).m_material.m_diffuseColorUI,
+                            (Color)alphad[columnSeriesColorIndex],
+                            ref (all3DSeries[i] as BarSeries3D).m_material.m_materialColors.Diffuse);
+                        columnSeriesColorIndex++;
+                    } else if (all3DSeries[i] is PointLineSeries3D) {
+                        ChartTools.AssignColor(ref (all3DSeries[i] as PointLineSeries3D).m_lineStyle.m_color,
+                            alphad[lineSeriesColorIndex],
+                            ref (all3DSeries[i] as PointLineSeries3D).m_lineStyle.m_colorUI);
+                        ChartTools.SetColor(
+                            ref (all3DSeries[i] as PointLineSeries3D).m_material.m_diffuseColorUI,
+                            (Color)alphad[lineSeriesColorIndex],
+                            ref (all3DSeries[i] as PointLineSeries3D).m_material.m_materialColors.Diffuse);
+                        lineSeriesColorIndex++;
+                    } else if (all3DSeries[i] is SurfaceGridSeries3D) {
+                        // Palette-driven 3D series get independent palette copies, the same as the
+                        // XY intensity series.
+                        ValueRangePalette valueRangePalette6 = new ValueRangePalette();
+                        valueRangePalette6.m_listSteps.Clear();
+                        valueRangePalette6.m_dMinValue = theme.CustomPalette.m_dMinValue;
+                        for (int j = 0; j < theme.CustomPalette.m_listSteps.Count; j++) {
+                            valueRangePalette6.m_listSteps.Add(CopyPaletteStep(theme.CustomPalette.m_listSteps[j]));
+                        }
+                        (all3DSeries[i] as SurfaceGridSeries3D).m_palette = valueRangePalette6;
+                    } else if (all3DSeries[i] is SurfaceMeshSeries3D) {
+                        ValueRangePalette valueRangePalette7 = new ValueRangePalette();
+                        valueRangePalette7.m_listSteps.Clear();
+                        valueRangePalette7.m_dMinValue = theme.CustomPalette.m_dMinValue;
+                        for (int j = 0; j < theme.CustomPalette.m_listSteps.Count; j++) {
+                            valueRangePalette7.m_listSteps.Add(CopyPaletteStep(theme.CustomPalette.m_listSteps[j]));
+                        }
+                        (all3DSeries[i] as SurfaceMeshSeries3D).m_palette = valueRangePalette7;
+                    } else if (all3DSeries[i] is WaterfallSeries3D) {
+                        ValueRangePalette valueRangePalette8 = new ValueRangePalette();
+                        valueRangePalette8.m_listSteps.Clear();
+                        valueRangePalette8.m_dMinValue = theme.CustomPalette.m_dMinValue;
+                        for (int j = 0; j < theme.CustomPalette.m_listSteps.Count; j++) {
+                            valueRangePalette8.m_listSteps.Add(CopyPaletteStep(theme.CustomPalette.m_listSteps[j]));
+                        }
+                        (all3DSeries[i] as WaterfallSeries3D).m_palette = valueRangePalette8;
+                    }
+                }
+                List<Polygon3D> polygons = view3D.Polygons;
+                if (theme.UseMultiColorPalette) {
+                    alphad = ColorConversions.ToArray<ColorRD>(CreateMultiColors(theme, polygons.Count));
+                } else {
+                    alphad = ColorConversions.ToArray<ColorRD>(CreateHueColors(theme, polygons.Count, rect));
+                }
+                for (int i = 0; i < polygons.Count; i++) {
+                    // 3D polygons and rectangles set only the material diffuse colour, at
+                    // AlphaLevel.
+                    ChartTools.AssignColor(ref polygons[i].m_material.m_materialColors.Diffuse,
+                        (ColorRD)SetAlpha((Color)alphad[i], alpha),
+                        ref polygons[i].m_material.m_diffuseColorUI);
+                }
+                List<Rectangle3D> rectangles = view3D.Rectangles;
+                if (theme.UseMultiColorPalette) {
+                    alphad = ColorConversions.ToArray<ColorRD>(CreateMultiColors(theme, rectangles.Count));
+                } else {
+                    alphad = ColorConversions.ToArray<ColorRD>(CreateHueColors(theme, rectangles.Count, rect));
+                }
+                for (int i = 0; i < rectangles.Count; i++) {
+                    ChartTools.AssignColor(ref rectangles[i].m_rectangleFill.m_material.m_materialColors.Diffuse,
+                        (ColorRD)SetAlpha((Color)alphad[i], alpha),
+                        ref rectangles[i].m_rectangleFill.m_material.m_diffuseColorUI);
+                }
+                // The 3D annotation list is indexed without a null check, unlike the XY and pie
+                // annotation lists.
+                List<Annotation3D> annotations3D = view3D.m_listAnnotations;
+
+
+                for (int i = 0; i < annotations3D.Count; i++) {
+                    ChartTools.AssignColor(ref annotations3D[i].m_lineStyleBorder.m_color, colorViewMajorGrid,
+                        ref annotations3D[i].m_lineStyleBorder.m_colorUI);
+                    ChartTools.AssignColor(ref annotations3D[i].m_lineStyleArrow.m_color, colorViewMinorGrid,
+                        ref annotations3D[i].m_lineStyleArrow.m_colorUI);
+                    ChartTools.AssignColor(ref annotations3D[i].m_fill.m_color, colorAnnotationBorderColor,
+                        ref annotations3D[i].m_fill.m_colorUI);
+                    ChartTools.AssignColor(ref annotations3D[i].m_fill.m_fillColorGradient, colorAnnotationBackgroundColor,
+                        ref annotations3D[i].m_fill.m_colorGradientUI);
+                    ChartTools.AssignColor(ref annotations3D[i].m_textStyle.m_color, colorAnnotationTextColor,
+                        ref annotations3D[i].m_textStyle.m_colorUI);
+                }
+               
+                // The 3D legend box is themed unconditionally, unlike the polar, Smith and pie
+                // legend boxes, which are checked for null first.
+                ChartTools.AssignColor(ref view3D.m_legendBox3D.m_fill.m_color, colorDataCursorResultTableFirstColumnFill,
+                    ref view3D.m_legendBox3D.m_fill.m_colorUI);
+                ChartTools.AssignColor(ref view3D.m_legendBox3D.m_fill.m_fillColorGradient,
+                    colorDataCursorResultTableFirstColumnFillGrad, ref view3D.m_legendBox3D.m_fill.m_colorGradientUI);
+                ChartTools.AssignColor(ref view3D.m_legendBox3D.m_colorBorder, colorDataCursorResultTableSecondColumnFill,
+                    ref view3D.m_legendBox3D.m_colorBorderUI);
+                ChartTools.AssignColor(ref view3D.m_legendBox3D.m_colorCategory,
+                    colorDataCursorResultTableSecondColumnFillGrad, ref view3D.m_legendBox3D.m_colorCategoryUI);
+                ChartTools.AssignColor(ref view3D.m_legendBox3D.m_colorSeriesTitle, legendTextColor,
+                    ref view3D.m_legendBox3D.m_colorSeriesTitleUI);
+                ChartTools.AssignColor(ref view3D.m_legendBox3D.m_colorCheckBox,
+                    colorDataCursorResultTableSecondColumnCheckBoxFill, ref view3D.m_legendBox3D.m_colorCheckBoxUI);
+                ChartTools.AssignColor(ref view3D.m_legendBox3D.m_colorCheckMark,
+                    colorDataCursorResultTableSecondColumnCheckBoxCHeckMarkFill,
+                    ref view3D.m_legendBox3D.m_colorCheckMarkUI);
+                ChartTools.AssignColor(ref view3D.m_legendBox3D.m_shadow.m_color,
+                    colorDataCursorResultTableThirdColumnFill, ref view3D.m_legendBox3D.m_shadow.m_colorUI);
+                ChartTools.AssignColor(ref view3D.m_legendBox3D.m_colorSeriesValue,
+                    colorDataCursorResultTableThirdColumnFillGrad, ref view3D.m_legendBox3D.m_colorSeriesValueUI);
+                ChartTools.AssignColor(ref view3D.m_legendBox3D.m_colorUnits, colorDataCursorResultTableFourthColumnFill,
+                    ref view3D.m_legendBox3D.m_colorUnitsUI);
+            }
+            if (m_viewPolar != null) {
+                ViewPolar
+                    viewPolar =
+                        m_viewPolar;
+                if (viewPolar.m_fillGraph != null) {
+                    ChartTools.AssignColor(ref viewPolar.m_fillGraph.m_color, colorViewBackgroundColor,
+                        ref viewPolar.m_fillGraph.m_colorUI);
+                    ChartTools.AssignColor(ref viewPolar.m_fillGraph.m_fillColorGradient, colorViewBackgroundGradientColor,
+                        ref viewPolar.m_fillGraph.m_colorGradientUI);
+                }
+                // Polar and Smith zoom options come from a getter and may be null. Each rectangle
+                // part is also checked before it is coloured.
+                ZoomPanOptionsRound zoomPanOptionsRound = viewPolar.GetZoomPanOptions();
+                if (zoomPanOptionsRound != null) {
+                    if (zoomPanOptionsRound.m_zoomRectLine != null) {
+                        ChartTools.AssignColor(ref zoomPanOptionsRound.m_zoomRectLine.m_color, colorZoomRectLineColor,
+                            ref zoomPanOptionsRound.m_zoomRectLine.m_colorUI);
+                    }
+                    if (zoomPanOptionsRound.m_zoomRectFill != null) {
+                        ChartTools.AssignColor(ref zoomPanOptionsRound.m_zoomRectFill.m_color, colorZoomRectFillColor,
+                            ref zoomPanOptionsRound.m_zoomRectFill.m_colorUI);
+                    }
+                    if (zoomPanOptionsRound.m_zoomOutRectLine != null) {
+                        ChartTools.AssignColor(ref zoomPanOptionsRound.m_zoomOutRectLine.m_color,
+                            colorZoomOutRectLineColor, ref zoomPanOptionsRound.m_zoomOutRectLine.m_colorUI);
+                    }
+                    if (zoomPanOptionsRound.m_zoomOutRectFill != null) {
+                        ChartTools.AssignColor(ref zoomPanOptionsRound.m_zoomOutRectFill.m_color,
+                            colorZoomOutRectFillColor, ref zoomPanOptionsRound.m_zoomOutRectFill.m_colorUI);
+                    }
+                }
+                List<AreaSeriesPolar> listAreaSeriesPolar = viewPolar.m_listAreaSeriesPolar;
+                List<PointLineSeriesPolar> listPolarLineSeries = viewPolar.m_listPolarLineSeries;
+                if (theme.UseMultiColorPalette) {
+                    alphad = ColorConversions.ToArray<ColorRD>(CreateMultiColors(theme, listAreaSeriesPolar.Count));
+                } else {
+                    alphad = ColorConversions.ToArray<ColorRD>(CreateHueColors(theme, listAreaSeriesPolar.Count, rect));
+                }
+                // Polar area series take a fill at AlphaLevel and an outline blended toward white,
+                // plus their own palette copy.
+                for (int i = 0; i < listAreaSeriesPolar.Count; i++) {
+                    ValueRangePalette valueRangePalette9 = new ValueRangePalette();
+                    valueRangePalette9.m_listSteps.Clear();
+                    valueRangePalette9.m_dMinValue = theme.CustomPalette.m_dMinValue;
+                    for (int j = 0; j < theme.CustomPalette.m_listSteps.Count; j++) {
+                        valueRangePalette9.m_listSteps.Add(CopyPaletteStep(theme.CustomPalette.m_listSteps[j]));
+                    }
+                    listAreaSeriesPolar[i].m_palette = valueRangePalette9;
+                    ChartTools.AssignColor(ref listAreaSeriesPolar[i].m_fillColor,
+                        (ColorRD)SetAlpha((Color)alphad[i], alpha),
+                        ref listAreaSeriesPolar[i].m_fillColorUI);
+                    ChartTools.AssignColor(ref listAreaSeriesPolar[i].m_lineStyle.m_color,
+                        alphad[i].BlendWith(ColorRD.White, grStrength),
+                        ref listAreaSeriesPolar[i].m_lineStyle.m_colorUI);
+                }
+                if (theme.UseMultiColorPalette) {
+                    alphad = ColorConversions.ToArray<ColorRD>(CreateMultiColors(theme, listPolarLineSeries.Count));
+                } else {
+                    alphad = ColorConversions.ToArray<ColorRD>(CreateHueColors(theme, listPolarLineSeries.Count, rect));
+                }
+                for (int i = 0; i < listPolarLineSeries.Count; i++) {
+                    ChartTools.AssignColor(ref listPolarLineSeries[i].m_lineStyle.m_color, alphad[i],
+                        ref listPolarLineSeries[i].m_lineStyle.m_colorUI);
+                    ChartTools.AssignColor(ref listPolarLineSeries[i].m_pointStyle.m_color1,
+                        alphad[i].BlendWith(ColorRD.White, grStrength),
+                        ref listPolarLineSeries[i].m_pointStyle.m_color1UI);
+                    ValueRangePalette valueRangePalette10 = new ValueRangePalette();
+                    valueRangePalette10.m_listSteps.Clear();
+                    valueRangePalette10.m_dMinValue = theme.CustomPalette.MinValue;
+                    for (int j = 0; j < theme.CustomPalette.Steps.Count; j++) {
+                        valueRangePalette10.m_listSteps.Add(CopyPaletteStep(theme.CustomPalette.m_listSteps[j]));
+                    }
+                    listPolarLineSeries[i].m_palette = valueRangePalette10;
+                }
+                List<PolarEventMarker> listEventMarkers = viewPolar.m_listEventMarkers;
+                if (theme.UseMultiColorPalette) {
+                    alphad = ColorConversions.ToArray<ColorRD>(CreateMultiColors(theme, listEventMarkers.Count));
+                } else {
+                    alphad = ColorConversions.ToArray<ColorRD>(CreateHueColors(theme, listEventMarkers.Count, rect));
+                }
+                for (int i = 0; i < listEventMarkers.Count; i++) {
+                    // When MultiColorSeries is off, every polar event marker uses the theme marker
+                    // colour. The colour array is built anyway but is not read in that case.
+                    if (theme.MultiColorSeries) {
+                        ChartTools.AssignColor(ref listEventMarkers[i].m_symbol.m_color1, alphad[i],
+                            ref listEventMarkers[i].m_symbol.m_color1UI);
+                    } else {
+                        ChartTools.AssignColor(ref listEventMarkers[i].m_symbol.m_color1, pointColor,
+                            ref listEventMarkers[i].m_symbol.m_color1UI);
+                    }
+                }
+                List<Sector> listSectors = viewPolar.m_listSectors;
+                if (theme.UseMultiColorPalette) {
+                    alphad = ColorConversions.ToArray<ColorRD>(CreateMultiColors(theme, listSectors.Count));
+                } else {
+                    alphad = ColorConversions.ToArray<ColorRD>(CreateHueColors(theme, listSectors.Count, rect));
+                }
+                for (int i = 0; i < listSectors.Count; i++) {
+                    // When MultiColorSeries is off, sectors share the theme's single sector
+                    // colour. Alpha is always AlphaLevel.
+                    if (theme.MultiColorSeries) {
+                        ChartTools.AssignColor(ref listSectors[i].m_fill.m_color,
+                            (ColorRD)SetAlpha((Color)alphad[i], alpha),
+                            ref listSectors[i].m_fill.m_colorUI);
+                    } else {
+                        ChartTools.AssignColor(ref listSectors[i].m_fill.m_color,
+                            (ColorRD)SetAlpha((Color)colorPolarSectorColor, alpha),
+                            ref listSectors[i].m_fill.m_colorUI);
+                    }
+                }
+                for (int i = 0; i < viewPolar.m_listAnnotations.Count; i++) {
+                    ChartTools.AssignColor(ref viewPolar.m_listAnnotations[i].m_lineStyleBorder.m_color,
+                        colorViewMajorGrid, ref viewPolar.m_listAnnotations[i].m_lineStyleBorder.m_colorUI);
+                    ChartTools.AssignColor(ref viewPolar.m_listAnnotations[i].m_lineStyleArrow.m_color,
+                        colorViewMinorGrid, ref viewPolar.m_listAnnotations[i].m_lineStyleArrow.m_colorUI);
+                    ChartTools.AssignColor(ref viewPolar.m_listAnnotations[i].m_fill.m_color,
+                        colorAnnotationBorderColor, ref viewPolar.m_listAnnotations[i].m_fill.m_colorUI);
+                    ChartTools.AssignColor(ref viewPolar.m_listAnnotations[i].m_fill.m_fillColorGradient,
+                        colorAnnotationBackgroundColor,
+                        ref viewPolar.m_listAnnotations[i].m_fill.m_colorGradientUI);
+                    ChartTools.AssignColor(ref viewPolar.m_listAnnotations[i].m_textStyle.m_color,
+                        colorAnnotationTextColor, ref viewPolar.m_listAnnotations[i].m_textStyle.m_colorUI);
+                }
+                if (theme.UseMultiColorPalette) {
+                    alphad = ColorConversions.ToArray<ColorRD>(CreateMultiColors(theme, viewPolar.Axes.Count));
+                } else {
+                    alphad = ColorConversions.ToArray<ColorRD>(CreateHueColors(theme, viewPolar.Axes.Count, rect));
+                }
+                // The bound is the colour array's length rather than the axis count. Both come
+                // from viewPolar.Axes.Count just above, so they agree.
+                for (int i = 0; i < alphad.Length; i++) {
+                    ColorRD axisLabelsColor2 = col1;
+                    ColorRD axisTitleColor2 = axisTitleColor0;
+                    ColorRD axisColor = col1;
+                    if (theme.MultiColorAxis) {
+                        axisLabelsColor2 = alphad[i].BlendWith(zoomRect, 50);
+                        if (!theme.ForceLabelsWhite) {
+                            axisTitleColor2 = axisLabelsColor2;
+                        }
+                        axisColor = axisTitleColor2.BlendWith(axisLabelsColor2, 50);
+                    }
+
+                    ChartTools.AssignColor(ref viewPolar.Axes[i].m_axisColor, axisLabelsColor2,
+                        ref viewPolar.Axes[i].m_axisColorUI);
+                    ChartTools.AssignColor(ref viewPolar.Axes[i].m_units.m_color, axisLabelsColor2,
+                        ref viewPolar.Axes[i].m_units.m_colorUI);
+                    // The angular grid uses the major grid alpha of 80, and its labels use the
+                    // title colour.
+                    ChartTools.AssignColor(ref viewPolar.Axes[i].m_gridOptionsAngular.m_color,
+                        ((ColorRD)SetAlpha((Color)axisColor, alphaMajorGrid)),
+                        ref viewPolar.Axes[i].m_gridOptionsAngular.m_colorUI);
+                    ChartTools.AssignColor(ref viewPolar.Axes[i].m_gridOptionsAngular.m_labelsColor, axisTitleColor2,
+                        ref viewPolar.Axes[i].m_gridOptionsAngular.m_colLabelColorUI);
+                    
+                    ChartTools.AssignColor(ref viewPolar.Axes[i].m_title.m_color, axisLabelsColor2,
+                        ref viewPolar.Axes[i].m_title.m_colorUI);
+                    ChartTools.AssignColor(ref viewPolar.Axes[i].m_scaleNib.m_color,
+                        axisLabelsColor2.BlendWith(ColorRD.White, 30),
+                        ref viewPolar.Axes[i].m_scaleNib.m_colorUI);
+                    
+                    ChartTools.AssignColor(ref viewPolar.Axes[i].m_majorGrid.m_labelsColor, axisTitleColor2,
+                        ref viewPolar.Axes[i].m_majorGrid.m_colLabelColorUI);
+                    ChartTools.AssignColor(ref viewPolar.Axes[i].m_minorGrid.m_labelsColor, axisTitleColor2,
+                        ref viewPolar.Axes[i].m_minorGrid.m_colLabelColorUI);
+                    ChartTools.AssignColor(ref viewPolar.Axes[i].m_majorTickStyle.m_color,
+                        ((ColorRD)SetAlpha((Color)axisColor, alphaMajorTicks)),
+                        ref viewPolar.Axes[i].m_majorTickStyle.m_colorUI);
+                    ChartTools.AssignColor(ref viewPolar.Axes[i].m_minorTickStyle.m_color,
+                        ((ColorRD)SetAlpha((Color)axisColor, alphaMinorTicks)),
+                        ref viewPolar.Axes[i].m_minorTickStyle.m_colorUI);
+                    ChartTools.AssignColor(ref viewPolar.Axes[i].m_majorGrid.m_color,
+                        ((ColorRD)SetAlpha((Color)axisColor, alphaMajorGrid)),
+                        ref viewPolar.Axes[i].m_majorGrid.m_colorUI);
+                    ChartTools.AssignColor(ref viewPolar.Axes[i].m_minorGrid.m_color,
+                        ((ColorRD)SetAlpha((Color)axisColor, alphaMinorGrid)),
+                        ref viewPolar.Axes[i].m_minorGrid.m_colorUI);
+                }
+                if (viewPolar.m_legendBox != null) {
+                    ChartTools.AssignColor(ref viewPolar.m_legendBox.m_fill.m_color, colorDataCursorResultTableFirstColumnFill,
+                        ref viewPolar.m_legendBox.m_fill.m_colorUI);
+                    ChartTools.AssignColor(ref viewPolar.m_legendBox.m_fill.m_fillColorGradient,
+                        colorDataCursorResultTableFirstColumnFillGrad,
+                        ref viewPolar.m_legendBox.m_fill.m_colorGradientUI);
+                    ChartTools.AssignColor(ref viewPolar.m_legendBox.m_colorBorder,
+                        colorDataCursorResultTableSecondColumnFill, ref viewPolar.m_legendBox.m_colorBorderUI);
+                    ChartTools.AssignColor(ref viewPolar.m_legendBox.m_colorCategory,
+                        colorDataCursorResultTableSecondColumnFillGrad,
+                        ref viewPolar.m_legendBox.m_colorCategoryUI);
+                    ChartTools.AssignColor(ref viewPolar.m_legendBox.m_colorSeriesTitle, legendTextColor,
+                        ref viewPolar.m_legendBox.m_colorSeriesTitleUI);
+                    ChartTools.AssignColor(ref viewPolar.m_legendBox.m_colorCheckBox,
+                        colorDataCursorResultTableSecondColumnCheckBoxFill,
+                        ref viewPolar.m_legendBox.m_colorCheckBoxUI);
+                    ChartTools.AssignColor(ref viewPolar.m_legendBox.m_colorCheckMark,
+                        colorDataCursorResultTableSecondColumnCheckBoxCHeckMarkFill,
+                        ref viewPolar.m_legendBox.m_colorCheckMarkUI);
+                    ChartTools.AssignColor(ref viewPolar.m_legendBox.m_shadow.m_color,
+                        colorDataCursorResultTableThirdColumnFill, ref viewPolar.m_legendBox.m_shadow.m_colorUI);
+                    ChartTools.AssignColor(ref viewPolar.m_legendBox.m_colorSeriesValue,
+                        colorDataCursorResultTableThirdColumnFillGrad,
+                        ref viewPolar.m_legendBox.m_colorSeriesValueUI);
+                    ChartTools.AssignColor(ref viewPolar.m_legendBox.m_colorUnits, colorDataCursorResultTableFourthColumnFill,
+                        ref viewPolar.m_legendBox.m_colorUnitsUI);
+                }
+            }
+            if (m_viewSmith != null) {
+                ViewSmith
+                    viewSmith =
+                        m_viewSmith;
+                if (viewSmith.m_fillGraph != null) {
+                    ChartTools.AssignColor(ref viewSmith.m_fillGraph.m_color, colorViewBackgroundColor,
+                        ref viewSmith.m_fillGraph.m_colorUI);
+                    ChartTools.AssignColor(ref viewSmith.m_fillGraph.m_fillColorGradient, colorViewBackgroundGradientColor,
+                        ref viewSmith.m_fillGraph.m_colorGradientUI);
+                }
+                ZoomPanOptionsRound zoomPanOptionsRound = viewSmith.GetZoomPanOptions();
+                if (zoomPanOptionsRound != null) {
+                    if (zoomPanOptionsRound.m_zoomRectLine != null) {
+                        ChartTools.AssignColor(ref zoomPanOptionsRound.m_zoomRectLine.m_color, colorZoomRectLineColor,
+                            ref zoomPanOptionsRound.m_zoomRectLine.m_colorUI);
+                    }
+                    if (zoomPanOptionsRound.m_zoomRectFill != null) {
+                        ChartTools.AssignColor(ref zoomPanOptionsRound.m_zoomRectFill.m_color, colorZoomRectFillColor,
+                            ref zoomPanOptionsRound.m_zoomRectFill.m_colorUI);
+                    }
+                    if (zoomPanOptionsRound.m_zoomOutRectLine != null) {
+                        ChartTools.AssignColor(ref zoomPanOptionsRound.m_zoomOutRectLine.m_color,
+                            colorZoomOutRectLineColor, ref zoomPanOptionsRound.m_zoomOutRectLine.m_colorUI);
+                    }
+                    if (zoomPanOptionsRound.m_zoomOutRectFill != null) {
+                        ChartTools.AssignColor(ref zoomPanOptionsRound.m_zoomOutRectFill.m_color,
+                            colorZoomOutRectFillColor, ref zoomPanOptionsRound.m_zoomOutRectFill.m_colorUI);
+                    }
+                }
+                for (int i = 0; i < viewSmith.m_listAnnotations.Count; i++) {
+                    ChartTools.AssignColor(ref viewSmith.m_listAnnotations[i].m_lineStyleBorder.m_color,
+                        colorViewMajorGrid, ref viewSmith.m_listAnnotations[i].m_lineStyleBorder.m_colorUI);
+                    ChartTools.AssignColor(ref viewSmith.m_listAnnotations[i].m_lineStyleArrow.m_color,
+                        colorViewMinorGrid, ref viewSmith.m_listAnnotations[i].m_lineStyleArrow.m_colorUI);
+                    ChartTools.AssignColor(ref viewSmith.m_listAnnotations[i].m_fill.m_color,
+                        colorAnnotationBorderColor, ref viewSmith.m_listAnnotations[i].m_fill.m_colorUI);
+                    ChartTools.AssignColor(ref viewSmith.m_listAnnotations[i].m_fill.m_fillColorGradient,
+                        colorAnnotationBackgroundColor,
+                        ref viewSmith.m_listAnnotations[i].m_fill.m_colorGradientUI);
+                    ChartTools.AssignColor(ref viewSmith.m_listAnnotations[i].m_textStyle.m_color,
+                        colorAnnotationTextColor, ref viewSmith.m_listAnnotations[i].m_textStyle.m_colorUI);
+                }
+                // Smith items that are not SeriesBaseRound keep their old colours but still take a
+                // slot in the colour array, so indexes stay aligned with the item list.
+                List<RoundItemBase> seriesList = viewSmith.GetAllItems();
+                if (theme.UseMultiColorPalette) {
+                    alphad = ColorConversions.ToArray<ColorRD>(CreateMultiColors(theme, seriesList.Count));
+                } else {
+                    alphad = ColorConversions.ToArray<ColorRD>(CreateHueColors(theme, seriesList.Count, rect));
+                }
+                for (int i = 0; i < seriesList.Count; i++) {
+                    SeriesBaseRound seriesBaseRound = seriesList[i] as SeriesBaseRound;
+                    if (seriesBaseRound != null) {
+                        ChartTools.AssignColor(ref seriesBaseRound.m_lineStyle.m_color, alphad[i],
+                            ref seriesBaseRound.m_lineStyle.m_colorUI);
+                        // Smith point markers use a fixed 20 blend toward white instead of
+                        // GradientStrength.
+                        ChartTools.AssignColor(ref seriesBaseRound.m_pointStyle.m_color1,
+                            alphad[i].BlendWith(ColorRD.White, 20),
+                            ref seriesBaseRound.m_pointStyle.m_color1UI);
+                    }
+                }
+                List<SmithEventMarker> listEventMarkers = viewSmith.m_listEventMarkers;
+                if (theme.UseMultiColorPalette) {
+                    alphad = ColorConversions.ToArray<ColorRD>(CreateMultiColors(theme, listEventMarkers.Count));
+                } else {
+                    alphad = ColorConversions.ToArray<ColorRD>(CreateHueColors(theme, listEventMarkers.Count, rect));
+                }
+                for (int i = 0; i < listEventMarkers.Count; i++) {
+                    ChartTools.AssignColor(ref listEventMarkers[i].m_symbol.m_color1, alphad[i],
+                        ref listEventMarkers[i].m_symbol.m_color1UI);
+                }
+                // The Smith chart has a single axis, so one colour is generated and index 0 is
+                // always present.
+                if (theme.UseMultiColorPalette) {
+                    alphad = ColorConversions.ToArray<ColorRD>(CreateMultiColors(theme, 1));
+                } else {
+                    alphad = ColorConversions.ToArray<ColorRD>(CreateHueColors(theme, 1, rect));
+                }
+                ColorRD axisLabelsColor2 = col1;
+                ColorRD axisTitleColor2 = axisTitleColor0;
+                ColorRD axisColor = col1;
+                if (theme.MultiColorAxis) {
+                    axisLabelsColor2 = alphad[0].BlendWith(zoomRect, 50);
+                    if (!theme.ForceLabelsWhite) {
+                        axisTitleColor2 = axisLabelsColor2;
+                    }
+                    axisColor = axisTitleColor2.BlendWith(axisLabelsColor2, 50);
+                }
+                // The Smith real, imaginary and angular grids all take the major grid alpha. The
+                // angular ticks take the major tick alpha.
+                ChartTools.AssignColor(ref viewSmith.m_Axis.m_GridOptionsReal.m_color,
+                    (ColorRD)SetAlpha((Color)axisColor, alphaMajorGrid),
+                    ref viewSmith.m_Axis.m_GridOptionsReal.m_colorUI);
+                ChartTools.AssignColor(ref viewSmith.m_Axis.m_gridOptionsAngular.m_color,
+                    (ColorRD)SetAlpha((Color)axisColor, alphaMajorGrid),
+                    ref viewSmith.m_Axis.m_gridOptionsAngular.m_colorUI);
+                ChartTools.AssignColor(ref viewSmith.m_Axis.m_gridOptionsAngular.m_labelsColor, axisTitleColor2,
+                    ref viewSmith.m_Axis.m_gridOptionsAngular.m_colLabelColorUI);
+                ChartTools.AssignColor(ref viewSmith.m_Axis.m_AngularTickStyle.m_color,
+                    (ColorRD)SetAlpha((Color)axisColor, alphaMajorTicks),
+                    ref viewSmith.m_Axis.m_AngularTickStyle.m_colorUI);
+                ChartTools.AssignColor(ref viewSmith.m_Axis.m_GridOptionsReal.m_labelsColor, axisTitleColor2,
+                    ref viewSmith.m_Axis.m_GridOptionsReal.m_colLabelColorUI);
+                ChartTools.AssignColor(ref viewSmith.m_Axis.m_GridOptionsImg.m_labelsColor, axisTitleColor2,
+                    ref viewSmith.m_Axis.m_GridOptionsImg.m_colLabelColorUI);
+                ChartTools.AssignColor(ref viewSmith.m_Axis.m_GridOptionsImg.m_color,
+                    (ColorRD)SetAlpha((Color)axisColor, alphaMajorGrid),
+                    ref viewSmith.m_Axis.m_GridOptionsImg.m_colorUI);
+                ChartTools.AssignColor(ref viewSmith.m_Axis.m_axisColor, axisLabelsColor2, ref viewSmith.m_Axis.m_axisColorUI);
+                ChartTools.AssignColor(ref viewSmith.m_Axis.m_units.m_color, axisLabelsColor2, ref viewSmith.m_Axis.m_units.m_colorUI);
+                if (viewSmith.m_legendBox != null) {
+                    ChartTools.AssignColor(ref viewSmith.m_legendBox.m_fill.m_color, colorDataCursorResultTableFirstColumnFill,
+                        ref viewSmith.m_legendBox.m_fill.m_colorUI);
+                    ChartTools.AssignColor(ref viewSmith.m_legendBox.m_fill.m_fillColorGradient,
+                        colorDataCursorResultTableFirstColumnFillGrad,
+                        ref viewSmith.m_legendBox.m_fill.m_colorGradientUI);
+                    ChartTools.AssignColor(ref viewSmith.m_legendBox.m_colorBorder,
+                        colorDataCursorResultTableSecondColumnFill, ref viewSmith.m_legendBox.m_colorBorderUI);
+                    ChartTools.AssignColor(ref viewSmith.m_legendBox.m_colorCategory,
+                        colorDataCursorResultTableSecondColumnFillGrad,
+                        ref viewSmith.m_legendBox.m_colorCategoryUI);
+                    ChartTools.AssignColor(ref viewSmith.m_legendBox.m_colorSeriesTitle, legendTextColor,
+                        ref viewSmith.m_legendBox.m_colorSeriesTitleUI);
+                    ChartTools.AssignColor(ref viewSmith.m_legendBox.m_colorCheckBox,
+                        colorDataCursorResultTableSecondColumnCheckBoxFill,
+                        ref viewSmith.m_legendBox.m_colorCheckBoxUI);
+                    ChartTools.AssignColor(ref viewSmith.m_legendBox.m_colorCheckMark,
+                        colorDataCursorResultTableSecondColumnCheckBoxCHeckMarkFill,
+                        ref viewSmith.m_legendBox.m_colorCheckMarkUI);
+                    ChartTools.AssignColor(ref viewSmith.m_legendBox.m_shadow.m_color,
+                        colorDataCursorResultTableThirdColumnFill, ref viewSmith.m_legendBox.m_shadow.m_colorUI);
+                    ChartTools.AssignColor(ref viewSmith.m_legendBox.m_colorSeriesValue,
+                        colorDataCursorResultTableThirdColumnFillGrad,
+                        ref viewSmith.m_legendBox.m_colorSeriesValueUI);
+                    ChartTools.AssignColor(ref viewSmith.m_legendBox.m_colorUnits, colorDataCursorResultTableFourthColumnFill,
+                        ref viewSmith.m_legendBox.m_colorUnitsUI);
+                }
+            }
+            if (m_viewPie3D != null) {
+                ViewPie3D
+                    viewPie =
+                        m_viewPie3D;
+                if (viewPie.m_listAnnotations != null) {
+                    foreach (Annotation3DPie annotation in viewPie.m_listAnnotations) {
+                        ChartTools.AssignColor(ref annotation.m_lineStyleBorder.m_color, colorViewMajorGrid,
+                            ref annotation.m_lineStyleBorder.m_colorUI);
+                        ChartTools.AssignColor(ref annotation.m_lineStyleArrow.m_color, colorViewMinorGrid,
+                            ref annotation.m_lineStyleArrow.m_colorUI);
+                        ChartTools.AssignColor(ref annotation.m_fill.m_color, colorAnnotationBorderColor,
+                            ref annotation.m_fill.m_colorUI);
+                        ChartTools.AssignColor(ref annotation.m_fill.m_fillColorGradient, colorAnnotationBackgroundColor,
+                            ref annotation.m_fill.m_colorGradientUI);
+                        ChartTools.AssignColor(ref annotation.m_textStyle.m_color, colorAnnotationTextColor,
+                            ref annotation.m_textStyle.m_colorUI);
+                    }
+                }
+                if (viewPie.m_listPieItems != null) {
+                    if (theme.UseMultiColorPalette) {
+                        alphad = ColorConversions.ToArray<ColorRD>(CreateMultiColors(theme, viewPie.m_listPieItems.Count));
+                    } else {
+                        alphad = ColorConversions.ToArray<ColorRD>(CreateHueColors(theme, viewPie.m_listPieItems.Count, rect));
+                    }
+                    for (int i = 0; i < viewPie.m_listPieItems.Count; i++) {
+                        // Pie slices take AlphaLevel over their generated colour.
+                        ChartTools.AssignColor(ref viewPie.m_listPieItems[i].m_colorPie,
+                            (ColorRD)SetAlpha((Color)alphad[i], alpha),
+                            ref viewPie.m_listPieItems[i].m_colorPieUI);
+                    }
+                }
+                if (viewPie.m_legendBox3DPie != null) {
+                    ChartTools.AssignColor(ref viewPie.m_legendBox3DPie.m_fill.m_color,
+                        colorDataCursorResultTableFirstColumnFill,
+                        ref viewPie.m_legendBox3DPie.m_fill.m_colorUI);
+                    ChartTools.AssignColor(ref viewPie.m_legendBox3DPie.m_fill.m_fillColorGradient,
+                        colorDataCursorResultTableFirstColumnFillGrad,
+                        ref viewPie.m_legendBox3DPie.m_fill.m_colorGradientUI);
+                    ChartTools.AssignColor(ref viewPie.m_legendBox3DPie.m_colorBorder,
+                        colorDataCursorResultTableSecondColumnFill, ref viewPie.m_legendBox3DPie.m_colorBorderUI);
+                    ChartTools.AssignColor(ref viewPie.m_legendBox3DPie.m_colorSeriesTitle, legendTextColor,
+                        ref viewPie.m_legendBox3DPie.m_colorSeriesTitleUI);
+                    ChartTools.AssignColor(ref viewPie.m_legendBox3DPie.m_colorCheckBox,
+                        colorDataCursorResultTableSecondColumnCheckBoxFill,
+                        ref viewPie.m_legendBox3DPie.m_colorCheckBoxUI);
+                    ChartTools.AssignColor(ref viewPie.m_legendBox3DPie.m_colorCheckMark,
+                        colorDataCursorResultTableSecondColumnCheckBoxCHeckMarkFill,
+                        ref viewPie.m_legendBox3DPie.m_colorCheckMarkUI);
+                    ChartTools.AssignColor(ref viewPie.m_legendBox3DPie.m_shadow.m_color,
+                        colorDataCursorResultTableThirdColumnFill,
+                        ref viewPie.m_legendBox3DPie.m_shadow.m_colorUI);
+                    ChartTools.AssignColor(ref viewPie.m_legendBox3DPie.m_colorSeriesValue,
+                        colorDataCursorResultTableThirdColumnFillGrad,
+                        ref viewPie.m_legendBox3DPie.m_colorSeriesValueUI);
+                    ChartTools.AssignColor(ref viewPie.m_legendBox3DPie.m_colorUnits,
+                        colorDataCursorResultTableFourthColumnFill,
+                        ref viewPie.m_legendBox3DPie.m_colorUnitsUI);
+                }
+            }
+            // Horizontal and vertical scroll bars get identical colour assignments, and these
+            // apply whichever views exist.
+            foreach (HorizontalScrollBar horizontalScrollBar in m_listHorizontalScrollBars) {
+                ChartTools.AssignColor(ref horizontalScrollBar.m_backgroundFill.m_color, allAxisBorderColor,
+                    ref horizontalScrollBar.m_backgroundFill.m_colorUI);
+                ChartTools.AssignColor(ref horizontalScrollBar.m_backgroundFill.m_fillColorGradient,
+                    tickFillColors0, ref horizontalScrollBar.m_backgroundFill.m_colorGradientUI);
+                ChartTools.AssignColor(ref horizontalScrollBar.m_border.m_color1, tickLineColors0,
+                    ref horizontalScrollBar.m_border.m_color1UI);
+                ChartTools.AssignColor(ref horizontalScrollBar.m_border.m_color2, nibFillColors0,
+                    ref horizontalScrollBar.m_border.m_color2UI);
+                ChartTools.AssignColor(ref horizontalScrollBar.m_buttonOptions.m_buttonShape.m_colorBorder,
+                    negativeTickFillColors0,
+                    ref horizontalScrollBar.m_buttonOptions.m_buttonShape.m_colorBorderUI);
+                ChartTools.AssignColor(ref horizontalScrollBar.m_buttonOptions.m_buttonShape.m_color1,
+                    negativeTickLineColors0,
+                    ref horizontalScrollBar.m_buttonOptions.m_buttonShape.m_color1UI);
+                ChartTools.AssignColor(ref horizontalScrollBar.m_buttonOptions.m_buttonShape.m_color2,
+                    negativeTickShadowColors0,
+                    ref horizontalScrollBar.m_buttonOptions.m_buttonShape.m_color2UI);
+                ChartTools.AssignColor(ref horizontalScrollBar.m_buttonOptions.m_symbol.m_color1,
+                    nibBorderColor, ref horizontalScrollBar.m_buttonOptions.m_symbol.m_color1UI);
+                ChartTools.AssignColor(ref horizontalScrollBar.m_buttonOptions.m_symbol.m_color2, nibFillColor,
+                    ref horizontalScrollBar.m_buttonOptions.m_symbol.m_color2UI);
+                ChartTools.AssignColor(ref horizontalScrollBar.m_buttonOptions.m_symbol.m_colorBorder,
+                    nibGripMarkerColors0, ref horizontalScrollBar.m_buttonOptions.m_symbol.m_colorBorderUI);
+                ChartTools.AssignColor(ref horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_colorBorder,
+                    scrollBarNibGripMarkerDarkColor,
+                    ref horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_colorBorderUI);
+                ChartTools.AssignColor(ref horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1,
+                    scrollBarNibGripMarkerColor,
+                    ref horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1UI);
+                ChartTools.AssignColor(ref horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color2,
+                    scrollBarNibGripMarkerLightColor,
+                    ref horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color2UI);
+            }
+            foreach (VerticalScrollBar verticalScrollBar in m_listVerticalScrollBars) {
+                ChartTools.AssignColor(ref verticalScrollBar.m_backgroundFill.m_color, allAxisBorderColor,
+                    ref verticalScrollBar.m_backgroundFill.m_colorUI);
+                ChartTools.AssignColor(ref verticalScrollBar.m_backgroundFill.m_fillColorGradient,
+                    tickFillColors0, ref verticalScrollBar.m_backgroundFill.m_colorGradientUI);
+                ChartTools.AssignColor(ref verticalScrollBar.m_border.m_color1, tickLineColors0,
+                    ref verticalScrollBar.m_border.m_color1UI);
+                ChartTools.AssignColor(ref verticalScrollBar.m_border.m_color2, nibFillColors0,
+                    ref verticalScrollBar.m_border.m_color2UI);
+                ChartTools.AssignColor(ref verticalScrollBar.m_buttonOptions.m_buttonShape.m_colorBorder,
+                    negativeTickFillColors0,
+                    ref verticalScrollBar.m_buttonOptions.m_buttonShape.m_colorBorderUI);
+                ChartTools.AssignColor(ref verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1,
+                    negativeTickLineColors0,
+                    ref verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1UI);
+                ChartTools.AssignColor(ref verticalScrollBar.m_buttonOptions.m_buttonShape.m_color2,
+                    negativeTickShadowColors0,
+                    ref verticalScrollBar.m_buttonOptions.m_buttonShape.m_color2UI);
+                ChartTools.AssignColor(ref verticalScrollBar.m_buttonOptions.m_symbol.m_color1,
+                    nibBorderColor, ref verticalScrollBar.m_buttonOptions.m_symbol.m_color1UI);
+                ChartTools.AssignColor(ref verticalScrollBar.m_buttonOptions.m_symbol.m_color2, nibFillColor,
+                    ref verticalScrollBar.m_buttonOptions.m_symbol.m_color2UI);
+                ChartTools.AssignColor(ref verticalScrollBar.m_buttonOptions.m_symbol.m_colorBorder, nibGripMarkerColors0,
+                    ref verticalScrollBar.m_buttonOptions.m_symbol.m_colorBorderUI);
+                ChartTools.AssignColor(ref verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_colorBorder,
+                    scrollBarNibGripMarkerDarkColor,
+                    ref verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_colorBorderUI);
+                ChartTools.AssignColor(ref verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1,
+                    scrollBarNibGripMarkerColor,
+                    ref verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1UI);
+                ChartTools.AssignColor(ref verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color2,
+                    scrollBarNibGripMarkerLightColor,
+                    ref verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color2UI);
+            }
+            // The applied theme id is recorded only after every view has been recoloured.
+            m_appliedThemeId = theme.ThemeId;
+        }
+    }
+}

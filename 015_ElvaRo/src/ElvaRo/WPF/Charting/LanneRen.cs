@@ -1,0 +1,978 @@
+namespace ElvaRo.WPF.Charting
+{
+    using global::System;
+    using global::System.Windows;
+    using global::System.Windows.Controls;
+    using global::System.Windows.Media;
+    using global::System.Runtime.InteropServices;
+    using global::System.ComponentModel;
+    using global::System.Windows.Input;
+
+    public sealed partial class LanneRen : ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, global::System.IDisposable
+    {
+        /// <summary>
+        /// Renders a chart frame, or schedules one when the frame interval has not yet elapsed.
+        /// </summary>
+        internal void UpdateChartNow()
+        {
+            m_bUpdatePending = true;
+            m_bTweakFlag = false;
+            // A held lock means a frame is already under way, so this call only records the
+            // pending update. When the chart is not Running, the lock is released so later calls
+            // are not turned away, and a Null status also recreates the device.
+            if (m_lockRender.IsHeld)
+            {
+                if (m_status != LanneRen.ChartStatus.Running)
+                {
+                    m_lockRender.Exit();
+                    if (m_status == LanneRen.ChartStatus.Null)
+                        RecreateRenderDevice();
+                }
+                return;
+            }
+
+            // Any exception from TryEnter is treated like failing to take the lock.
+            try
+            {
+                bool lockTaken = false;
+                m_lockRender.TryEnter(ref lockTaken);
+                if (!lockTaken)
+                    return;
+            }
+            catch { return; }
+            // A disposed chart draws nothing but still reaches the cleanup below, which releases
+            // the lock.
+            if (m_bDisposed || m_bDisposing)
+            {
+                HandleChartMessage(MessageSeverity.Warning, MessageType.DisposedObjectAction, this, "RNDistatus", new global::System.Diagnostics.StackTrace().ToString(), false, null);
+            }
+            else
+            {
+                ConfigureChartDPIBeforeRenderingIfNeeded();
+
+                // Renders only when the device is usable, no m_chartDrawingAboutToStart handler is
+                // running, and no frame is already rendering. A timer-scheduled frame also blocks
+                // this unless an immediate render was asked for.
+                if (!m_bDeviceLost && m_iNoWaitCount == 0 && (!m_bRenderScheduled || m_bImmediateRender) && m_viewXYRenderState != LanneRen.ViewXYRenderState.Rendering)
+                {
+                    // A false return comes only after RenderFrameLocked has released the lock and
+                    // done its own cleanup, on the capture or failed-immediate-render paths.
+                    if (!RenderFrameLocked())
+                        return;
+                }
+            }
+
+            // Reached after a rendered frame, a skipped one or a disposed chart; it ends the frame
+            // and frees the lock for the next call.
+            m_bWaitingForFrame = false;
+            if (m_viewXYRenderState == LanneRen.ViewXYRenderState.Rendering)
+                m_viewXYRenderState = LanneRen.ViewXYRenderState.Idle;
+            if (m_lockRender.IsHeld)
+                m_lockRender.Exit();
+
+            if (m_chartType == ActiveView.ViewXY)
+                GetFramesPerSecond_PostRender();
+        }
+
+        /// <summary>
+        /// Renders a frame while the render lock is held.
+        /// Returns false when the caller must return without the final cleanup.
+        /// </summary>
+        private bool RenderFrameLocked()
+        {
+            m_swMeasureRenderTime.Restart();
+            if (m_bUpdateRenderOptions || m_status == LanneRen.ChartStatus.Null)
+            {
+                HandleRenderOptionsChange();
+                m_bRenderOptionsChanged = true;
+            }
+
+            if (m_bRenderOptionsChanged)
+            {
+                m_bRenderOptionsChanged = false;
+                DpiHelper.Reset();
+                AdaptChartToDPI();
+                m_bResized = true;
+            }
+            if (m_bGetDPIScaleAgain)
+                this.SetDpi();
+
+            bool bGDIRenderingEnabled = false;
+            if (m_renderOptions != null && m_renderOptions.m_renderOptionsViewXY != null)
+                bGDIRenderingEnabled = m_renderOptions.m_renderOptionsViewXY.m_bGDIRendering;
+
+            int iIdentifyResult;
+            if (IdentifyLicense(out iIdentifyResult))
+            {
+                m_hasIdentifyLicenseWarningEmitted = false;
+            }
+            else
+            {
+                if (!m_hasIdentifyLicenseWarningEmitted)
+                {
+                    m_hasIdentifyLicenseWarningEmitted = true;
+                    m_iIdentifyLicenseWarningTimestamp = GetTickCount();
+                }
+            }
+
+            int status = m_chartState != null ? m_chartState.Status : 0;
+
+            if (m_hasIdentifyLicenseWarningEmitted)
+            {
+                // Within 4000 ms of the first failure, the frame is drawn as status 1 with result
+                // 0. After that, the result becomes WM_PAINT and a warning is raised on every
+                // failing frame.
+                if (4000 < MSOperation(GetTickCount(), m_iIdentifyLicenseWarningTimestamp))
+                {
+                    lock (m_licenseLock)
+                    {
+                        iIdentifyResult = WM_PAINT;
+                        HandleChartMessage(MessageSeverity.Warning, MessageType.LicensingError, "LC1lic", String.Format("LC1lic2 {0}", m_iLicenseCode), "", false, null);
+                    }
+                }
+                else
+                {
+                    status = 1;
+                    iIdentifyResult = 0;
+                }
+            }
+            if (!m_hasIdentifyLicenseFailedPermanently && iIdentifyResult == 0 && m_iLicenseCode != 0)
+            {
+                lock (m_licenseLock)
+                {
+                    iIdentifyResult = WM_PAINT;
+                    HandleChartMessage(MessageSeverity.RecoverableError, MessageType.LicensingError, "LC1lic", String.Format("LC1lic3 {0}", m_iLicenseCode), "", false, null);
+                }
+            }
+            if (m_hasIdentifyLicenseFailedPermanently)
+            {
+                if (MSOperation(GetTickCount(), m_iIdentifyLicenseFailNotificationTimestamp) > 4000)
+                {
+                    lock (m_licenseLock)
+                    {
+                        iIdentifyResult = WM_PAINT;
+                        HandleChartMessage(MessageSeverity.Warning, MessageType.LicensingError, "LC1lic", String.Format("LC1lic2 {0}", m_iLicenseCode), "", false, null);
+                    }
+                }
+                // A FeatureNumberTraderPro result is cleared to 0 during the first 4000 ms after
+                // the failure notification timestamp.
+                if (iIdentifyResult == FeatureNumberTraderPro && MSOperation(GetTickCount(), m_iIdentifyLicenseFailNotificationTimestamp) < 4000)
+                {
+                    iIdentifyResult = 0;
+                }
+            }
+
+            m_swMeasureRenderTime.Stop();
+            m_iTimeToProcessEvents = m_swMeasureRenderTime.ElapsedTicks;
+            m_swMeasureRenderTime.Restart();
+
+            RenderMode eActualRenderMode = m_eRenderMode;
+            // The GDI option overrides the configured render mode.
+            if (bGDIRenderingEnabled)
+                eActualRenderMode = RenderMode.GDIDraw;
+
+            // Black is the clear color unless a background fill supplies one.
+            m_iColorRenderDeviceClear = ElvaRo.RenderingDefinitions.ColorRD.Black.ToColorRD();
+            if (m_fillBackground != null)
+                m_iColorRenderDeviceClear = m_fillBackground.m_color.ToColorRD();
+
+            m_bDrawingContextUsedInRendering = false;
+
+            if (bGDIRenderingEnabled || m_bTriggerGDIRender)
+            {
+                if (m_chartState.Status > 0 && iIdentifyResult <= 2 && m_reView != null)
+                {
+                    if (m_reView.GraphicsContainer == null)
+                        m_reView.RegisterTo(this);
+
+                    if (m_bResized)
+                        ApplyClientAreaSize(m_iClientWidth, m_iClientHeight);
+
+                    Invalidate(true);
+
+                    if (m_chartType == ActiveView.ViewXY && m_viewXY != null)
+                    {
+                        // With no X or Y axis there is nothing to draw. The state is reset, the
+                        // update callback still fires, and the frame ends here.
+                        if (m_viewXY.m_listXAxes == null || m_viewXY.m_listXAxes.Count < 1 || m_viewXY.m_listYAxes == null || m_viewXY.m_listYAxes.Count < 1)
+                        {
+                            m_bTriggerGDIRender = false;
+                            lock (m_renderStateLock)
+                            {
+                                m_viewXYRenderState = LanneRen.ViewXYRenderState.Idle;
+                            }
+                            m_iPendingRenderCount = 0;
+                            if (m_bEnableChartUpdatedCallback && m_outerChartUpdatedChartCallback != null)
+                                m_outerChartUpdatedChartCallback();
+                            return true;
+                        }
+
+                        if (eActualRenderMode == RenderMode.GDIDraw09)
+                        {
+                            PrepareGDISteps();
+                            GDIStepsStart();
+                        }
+
+                        // The renderer is rebuilt only when the render mode or chart index has
+                        // changed, so its state persists between frames.
+                        if (m_viewXYGDIRenderer == null || m_viewXYGDIRenderer.RenderMode != eActualRenderMode || m_viewXYGDIRenderer.ChartIndex != m_iChartIndex)
+                            m_viewXYGDIRenderer = new ViewXYGDIRenderer(this, eActualRenderMode, m_iChartIndex);
+
+                        try
+                        {
+                            RenderViewXYWithGDI(m_viewXYGDIRenderer);
+                        }
+                        catch (Exception ex)
+                        {
+                            ChartException chartException = ex as ChartException;
+                            // Only a CancelSVGRendering ChartException is absorbed; it cancels the
+                            // export and reports progress 0. Any other exception propagates out of
+                            // this method.
+                            if (chartException == null || chartException.ExceptionInfo.ChartMessageInfo.MessageType != MessageType.CancelSVGRendering)
+                                throw;
+
+                            ReportExportProgress(this, this, 0u, "");
+                            ChartTools.CancelExport(m_iChartIndex);
+                            lock (m_renderStateLock)
+                            {
+                                m_viewXYRenderState = LanneRen.ViewXYRenderState.Idle;
+                            }
+                            m_iPendingRenderCount = 0;
+                            return true;
+                        }
+                        finally
+                        {
+                            // Runs on success, cancellation and rethrow alike. In every case the
+                            // GDI steps are closed, the callback fires and the frame is marked
+                            // ready.
+                            if (eActualRenderMode == RenderMode.GDIDraw09)
+                                GDIStepsEnd();
+                            m_bTriggerGDIRender = false;
+                            if (m_bEnableChartUpdatedCallback && m_outerChartUpdatedChartCallback != null)
+                                m_outerChartUpdatedChartCallback();
+                            m_viewXY.m_bGDIFrameReady = true;
+                            InvalidateVisual();
+                        }
+                        // A GDI ViewXY frame ends here and never reaches the Direct3D path below.
+                        m_iPendingRenderCount = 1;
+                        return true;
+                    }
+
+                    if (m_reView is ElvaRo.WPF.Charting.Views.ViewRound.ViewRoundBase)
+                    {
+                        if (eActualRenderMode == RenderMode.GDIDraw09)
+                        {
+                            PrepareGDISteps();
+                            GDIStepsStart();
+                        }
+
+                        if (m_reGDI == null)
+                        {
+                            m_reGDI = new GDIViewRenderingHelper(this, eActualRenderMode, m_iChartIndex);
+                            GraphicsContainer gc = GetGraphicsContainer();
+                            m_reGDI.RegisterTo(this, gc);
+                            // Inside this branch m_reView is always a ViewRoundBase, so this
+                            // assigns false.
+                            m_reGDI.IsFullFrame = !(m_reView is ElvaRo.WPF.Charting.Views.ViewRound.ViewRoundBase);
+                        }
+                        else
+                        {
+                            m_reGDI.ChartToRenderOffscreenIndex = m_iChartIndex;
+                            m_reGDI.ActualRenderMode = eActualRenderMode;
+                        }
+
+                        m_reGDI.WorkingColor = m_iColorRenderDeviceClear;
+                        m_reGDI.Dimensions = new ElvaRo.RenderingDefinitions.PointFloat(m_physicalSize.X, m_physicalSize.Y);
+
+                        if (m_bTriggerGDIRender)
+                            m_reGDI.CheckRenderConstellationChange();
+
+                        // Thrown outside the try below, so it leaves this method.
+                        if (!m_reGDI.OutputAvailable)
+                            throw new ChartException(this, MessageType.RenderDeviceCreateFailed, "RD1", true);
+
+                        // ViewRound falls through to the Direct3D path with the drawing context
+                        // flagged.
+                        m_bDrawingContextUsedInRendering = true;
+                    }
+                    Invalidate(true);
+                }
+            }
+
+            ConfigureChartDPIAfterRenderingIfNeeded();
+            int iStartTick = GetTickCount();
+            bool bRestrictedFrameRate = false;
+
+            lock (m_renderStateLock)
+            {
+                // Waits 10 ms and checks the device. A non-zero code keeps the reset pending and
+                // returns, to be checked again on the next call.
+                if (m_status == LanneRen.ChartStatus.DeviceResetPending)
+                {
+                    ChartTools.Sleep(10);
+                    if (m_rd != null)
+                    {
+                        if (m_rd.CheckDeviceState().Code != 0)
+                            return true;
+                        m_status = LanneRen.ChartStatus.Running;
+                    }
+                }
+                if (m_status == LanneRen.ChartStatus.RecreatePending)
+                {
+                    // Recreation is left to a 500 ms timer, and frames are skipped while the
+                    // status stays RecreatePending.
+                    if (m_deviceRecreateTimer == null)
+                        CreateTimer(ref m_deviceRecreateTimer, new NoArgumentEventHandler(OnDeviceRecreateTimerTick), 500, true);
+                    if (!ChartTools.IsTimerRunning(m_deviceRecreateTimer))
+                        m_deviceRecreateTimer.Start();
+                    m_iPendingRenderCount = 0;
+                    OnFrameSkipped();
+                    return true;
+                }
+
+                int iFrameInterval = 0;
+                FrameWaitMode waitMode = m_frameWaitMode;
+                if (m_renderOptions != null)
+                    iFrameInterval = m_renderOptions.m_iFrameInterval;
+                // Restricted pacing applies only when status is 1, the result is 2 and the
+                // deployment exemption is off.
+                if (status == 1 && iIdentifyResult == 2 && !m_chartState.NoDebugOrDesignerRestrictionWhenDeploymentKeyAndNoDeveloperLicense)
+                {
+                    waitMode = m_restrictedFrameWaitMode;
+                    iFrameInterval = m_iRestrictedFrameInterval;
+                    bRestrictedFrameRate = true;
+                }
+
+                m_iLastError += m_iIndendedNextTick == 0 ? 0 : MSOperation(iStartTick, m_iIndendedNextTick);
+                // The accumulated error is clamped to -500..500 ms so one long stall cannot
+                // shorten the waits of many later frames.
+                m_iLastError = Math.Min(m_iLastError, 500);
+                m_iLastError = Math.Max(m_iLastError, -500);
+                m_iIndendedNextTick = m_iLastRenderTick + iFrameInterval;
+                // Example: last render at tick 1000, interval 16, start at 1010 and accumulated
+                // error 3 give an intended tick of 1016 and a wait of 6 - 3 = 3 ms.
+                int iWait = MSOperation(m_iIndendedNextTick, iStartTick) - m_iLastError;
+                m_iLastFrameTime = 0;
+
+                bool bNoWait = iFrameInterval <= 0 || iWait <= 0;
+                // Only a wait that is positive and no longer than one interval is honoured; a
+                // larger value, or an immediate render, draws at once.
+                if (!bNoWait && !m_bImmediateRender && iWait <= iFrameInterval)
+                {
+                    if (waitMode == FrameWaitMode.Timer)
+                    {
+                        // Timer mode returns and leaves the frame to OnFrameTimerTick.
+                        // m_bRenderScheduled keeps UpdateChartNow from rendering before then
+                        // unless m_bImmediateRender is set.
+                        m_bRenderScheduled = true;
+                        CreateTimer(ref m_frameTimer, new NoArgumentEventHandler(OnFrameTimerTick), iWait, false);
+                        m_frameTimer.Start();
+                        OnFrameSkipped();
+                        return true;
+                    }
+                    if (waitMode == FrameWaitMode.Sleep)
+                        ChartTools.Sleep(iWait);
+                }
+
+                // && binds tighter than ||, so the last term reads (m_rd != null &&
+                // m_rd.IsDisposing) || 0 < m_iNoWaitCount.
+                if (m_viewXYRenderState == LanneRen.ViewXYRenderState.Stopped
+                    || m_viewXYRenderState == LanneRen.ViewXYRenderState.Rendering
+                    || m_viewXYRenderState == LanneRen.ViewXYRenderState.Suspended
+                    || m_status == LanneRen.ChartStatus.Disposed
+                    || m_status == LanneRen.ChartStatus.DeviceLost
+                    || m_renderOptions == null
+                    || m_renderOptions.m_deviceType == RendererDeviceType.None
+                    || (m_rd != null && m_rd.IsDisposing || 0 < m_iNoWaitCount))
+                {
+                    m_iPendingRenderCount = 0;
+                    OnFrameSkipped();
+                    return true;
+                }
+
+                OnFrameStarted();
+                m_viewXYRenderState = LanneRen.ViewXYRenderState.Rendering;
+            }
+
+            // Stays true until Clear opens a scene, so the catch ends rendering only for a scene
+            // that was actually begun.
+            bool bSceneClosed = true;
+            bool ok = true;
+            try
+            {
+                // With no valid device, a new one is requested and this frame is skipped.
+                if (m_rd == null || !m_rd.IsDeviceValid())
+                {
+                    RecreateRenderDevice();
+
+                    lock (m_renderStateLock)
+                    {
+                        m_viewXYRenderState = LanneRen.ViewXYRenderState.Idle;
+                        m_iPendingRenderCount = 0;
+                    }
+                    if (m_bEnableChartUpdatedCallback && m_outerChartUpdatedChartCallback != null)
+                        m_outerChartUpdatedChartCallback();
+                    return true;
+                }
+
+                // Once the device is valid, the recreation timer is no longer needed.
+                if (ChartTools.IsTimerRunning(m_deviceRecreateTimer))
+                    m_deviceRecreateTimer.Stop();
+
+                if (m_presentationTarget == null || !m_rd.CanPresent())
+                {
+                    lock (m_renderStateLock)
+                    {
+                        m_viewXYRenderState = LanneRen.ViewXYRenderState.Idle;
+                    }
+                    m_iPendingRenderCount = 0;
+                    return true;
+                }
+
+                if (m_bResized && !ApplyClientAreaSize(m_iClientWidth, m_iClientHeight))
+                {
+                    lock (m_renderStateLock)
+                    {
+                        m_viewXYRenderState = LanneRen.ViewXYRenderState.Idle;
+                    }
+                    return true;
+                }
+
+                // A size of 1 pixel or less is recomputed once from ActualWidth and ActualHeight.
+                // If it is still too small, the frame is skipped.
+                if (m_iPhysicalWidth <= 1 || m_iPhysicalHeight <= 1)
+                    AdaptChartToDPI((int)ActualWidth, (int)ActualHeight);
+
+                if (m_iPhysicalWidth <= 1 || m_iPhysicalHeight <= 1)
+                {
+                    m_iPendingRenderCount = 0;
+
+                    lock (m_renderStateLock)
+                    {
+                        m_viewXYRenderState = LanneRen.ViewXYRenderState.Idle;
+                    }
+                    return true;
+                }
+
+                m_iClientWidth = m_iPhysicalWidth;
+                m_iClientHeight = m_iPhysicalHeight;
+
+                // Map tiles are updated only for a 2D map, and only when entry 9 of
+                // _featureNumbers is positive.
+                if (m_chartType == ActiveView.ViewXY && m_viewXY != null && m_viewXY.m_map != null && _featureNumbers != null && _featureNumbers[9] > 0 && m_viewXY.m_map.m_mapType == MapType.Map2D)
+                {
+                    UpdateMapTileEngine();
+                    UpdateMapTileSourceSize();
+
+                    m_viewXY.m_map.m_iSceneRenewedFlags |= GetSceneRenewedFlags();
+
+                    bool mapWorkDone = m_viewXY.m_map.UpdateTiles(m_iPhysicalWidth, m_iPhysicalHeight);
+
+                    // Returns before m_iLastRenderTick is set, so frame pacing ignores this call.
+                    if (m_viewXY.m_map.m_bTileUpdateSuspended && m_bImmediateRender)
+                        return true;
+
+                    if (!mapWorkDone && m_bImmediateRender)
+                        ok = false;
+                }
+
+                // Updated only once drawing will go ahead; the next call's intended tick is based
+                // on it.
+                m_iLastRenderTick = iStartTick;
+
+                if (m_clientRectangle == null)
+                    m_rd.CreateRectangle(new ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, (float)m_iPhysicalWidth, (float)m_iPhysicalHeight), 0d, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, ref m_clientRectangle);
+
+                UpdateClientRectangle(m_iPhysicalWidth, m_iPhysicalHeight);
+
+                if (m_chartDrawingAboutToStart != null)
+                {
+                    BeforeRenderingEventArgs ev = new BeforeRenderingEventArgs();
+                    ev.Chart = this;
+                    m_iNoWaitCount++;
+                    try
+                    {
+                        ev.Height = (int)ActualHeight;
+                        ev.Width = (int)ActualWidth;
+                        m_chartDrawingAboutToStart(this, ev);
+                    }
+                    catch { }
+                    m_iNoWaitCount--;
+                }
+
+                if (!m_rd.IsRenderLoopRunning())
+                    MessageInjection.Record(MessageInjection.Spot.RenderLoopCheck);
+
+                if (m_rd.CanPresent())
+                {
+                    m_rd.SetViewport(m_iPhysicalWidth, m_iPhysicalHeight);
+                }
+                else
+                {
+                    lock (m_renderStateLock)
+                    {
+                        m_viewXYRenderState = LanneRen.ViewXYRenderState.Idle;
+                    }
+                    return true;
+                }
+
+                m_rd.SetLinePatternShader(m_renderOptions.m_bUseShaderForLinePattern);
+                m_bState = false;
+                m_rd.SetClearColor();
+                m_rd.SetRenderState(RenderStateType.Lighting, false);
+                m_bFrameInProgress = true;
+                m_rd.Clear(true);
+                bSceneClosed = false;
+                if (m_fillBackground != null)
+                    m_rd.FillBackground(m_fillBackground.m_color, 1f, 0);
+                else
+                    m_rd.FillBackground(ElvaRo.RenderingDefinitions.ColorRD.White, 1f, 0);
+                m_iPendingRenderCount = 0;
+
+                String a1 = null;
+                bool f1 = false;
+                if (status > 0 && _featureNumbers != null && m_chartState != null)
+                {
+                    switch (iIdentifyResult)
+                    {
+                        case 0:
+                        case 2:
+                        case 3:
+                            // Result 0, restricted pacing or the deployment exemption lets the
+                            // enabled views bind their renderers. a1 names the source of the
+                            // restriction, and f1 is passed on to RenderContent.
+                            if (iIdentifyResult == 0 || bRestrictedFrameRate || m_chartState.NoDebugOrDesignerRestrictionWhenDeploymentKeyAndNoDeveloperLicense)
+                            {
+                                f1 = true;
+                                byte[] b1 = _featureNumbers;
+                                // m_view3D is read whatever the chart type, so it must not be null
+                                // here; the same holds for m_viewXY.m_map in the ViewXY branch.
+                                bool b21 = m_view3D.GetAll3DSeries().Count > 0 || m_view3D.Get3DVolumes().Count > 0;
+                                bool b31 = m_view3D.m_listVolumeModels.Count > 0;
+                                if (m_chartType == ActiveView.View3D)
+                                {
+                                    if (b1[10] > 0 || b1[17] > 0)
+                                    {
+                                        m_currentActiveRenderee = m_view3D;
+                                        BindView3DRenderersToDevice();
+                                        m_rd.SetRenderState<ShadeModeRD>(RenderStateType.ShadeMode, RenderConversions.ToShadeModeRD(ShadeMode.Gouraud));
+                                        if (b1[10] < 1)
+                                        {
+                                            if (b21)
+                                                a1 = "Source of restriction: surface series.";
+                                        }
+                                        else if (b1[17] < 1)
+                                        {
+                                            if (b31)
+                                                a1 = "Source of restriction: surface volume model.";
+                                        }
+                                    }
+                                    else
+                                    {
+                                        if (b21 && b31)
+                                            a1 = "Source of restriction: 3D surface items.";
+                                        else if (b21 || b31)
+                                        {
+                                            if (b21)
+                                                a1 = "Source of restriction: 3D surface series.";
+                                            else if (b31)
+                                                a1 = "Source of restriction: surface volume model.";
+                                        }
+                                    }
+                                }
+                                else if (m_chartType == ActiveView.ViewXY)
+                                {
+                                    bool b20 = m_viewXY.GetAll2DSeries().Count > 0;
+                                    bool b30 = m_viewXY.m_map.m_mapType != MapType.Map2D || m_viewXY.m_map.m_listTileLayers.Count > 0;
+
+                                    if (m_viewXY.m_map.m_bChartHasFaultySize)
+                                        m_viewXY.ZoomToFit();
+
+                                    if (b1[8] > 0 || b1[9] > 0)
+                                    {
+                                        BindViewXYRenderersToDevice();
+                                        m_viewXY.m_viewMode = ViewXYMode.None;
+                                        if (b1[8] < 1)
+                                        {
+                                            if (b20)
+                                                a1 += "Source of restriction: transformable chart items.";
+                                        }
+                                        else if (b1[9] < 1)
+                                        {
+                                            if (b30)
+                                                a1 += "Source of restriction: background map.";
+                                        }
+                                    }
+                                    else
+                                    {
+                                        if (b20 && b30)
+                                            a1 = "Source of restriction: flat chart items.";
+                                        else if (b20 || b30)
+                                        {
+                                            if (b20)
+                                                a1 = "Source of restriction: transformable chart items.";
+                                            else if (b30)
+                                                a1 = "Source of restriction: background map.";
+                                        }
+                                    }
+                                }
+                                else if (m_chartType == ActiveView.ViewPolar)
+                                {
+                                    if (b1[13] > 0)
+                                    {
+                                        BindViewPolarRenderersToDevice();
+                                    }
+                                    else
+                                        a1 = "Source of restriction: polar charts.";
+                                }
+                                else if (m_chartType == ActiveView.ViewSmith)
+                                {
+                                    if (b1[FeatureNumberViewSmith] > 0)
+                                    {
+                                        BindViewSmithRenderersToDevice();
+                                    }
+                                    else
+                                        a1 = "Source of restriction: Smith charts.";
+                                }
+                                else if (m_chartType == ActiveView.ViewPie3D)
+                                {
+                                    if (b1[FeatureNumberViewPie3D] > 0)
+                                    {
+                                        m_currentActiveRenderee = m_viewPie3D;
+                                        BindViewPie3DRenderersToDevice();
+                                    }
+                                    else
+                                        a1 = "Source of restriction: Pie 3D.";
+                                }
+                                m_rd.SetRenderState_AntiAliasing(false);
+                            }
+                            break;
+                    }
+                }
+
+                bool bakZoomRectEnabled;
+                bakZoomRectEnabled = m_rd.ZoomRectEnabled;
+                // With m_bTweakFlag set in 3D, the first pass draws nothing and the SSAA pass
+                // below produces the frame.
+                if (!(m_bTweakFlag && m_chartType == ActiveView.View3D))
+                {
+                    m_rd.BeginRendering();
+
+                    RenderContent(f1, status, iIdentifyResult, a1, bRestrictedFrameRate);
+                }
+
+                if (m_iPendingRenderCount == 0)
+                {
+                    m_effectControllerTimer.Stop();
+                }
+                else
+                {
+                    m_effectControllerTimer.Start();
+                }
+                bSceneClosed = true;
+                m_swMeasureRenderTime.Stop();
+                m_iComputeDrawDataTime = m_swMeasureRenderTime.ElapsedTicks;
+                m_swMeasureRenderTime.Restart();
+
+                // Presenting is suppressed when either tweak flag is set.
+                ElvaRo.RenderingDefinitions.RESULT ereo = m_rd.EndRendering(m_bTweakFlag || m_bTweakPresentsDisabled, false);
+                m_swMeasureRenderTime.Stop();
+                m_iMeasurePresentTime = m_swMeasureRenderTime.ElapsedTicks;
+                m_swMeasureRenderTime.Restart();
+                m_lMeasureSecondPresentTime = 0L;
+
+                if (m_bTweakFlag && m_chartType == ActiveView.View3D && ereo == ElvaRo.RenderingDefinitions.RESULT.OK)
+                {
+                    m_rd.Clear(true);
+                    m_rd.SetRenderState_AntiAliasing(1u < m_renderOptions.m_uiAntiAliasLevel);
+                    m_rd.SetScissorRect(new ElvaRo.RenderingDefinitions.RectangleRD((float)m_iShiftX, (float)m_iShiftY, (float)(m_iPhysicalWidth - m_iShiftX - m_iShiftXRight), (float)(m_iPhysicalHeight - m_iShiftY - m_iShiftYTop)));
+                    m_rd.SetRenderState_AntiAliasing(false);
+
+                    ApplyPerformSSAATweak();
+                    RenderContent(f1, status, iIdentifyResult, a1, bRestrictedFrameRate);
+                    ereo = m_rd.EndRendering(m_bTweakPresentsDisabled, false);
+                    m_swMeasureRenderTime.Stop();
+                    m_lMeasureSecondPresentTime = m_swMeasureRenderTime.ElapsedTicks;
+                    m_swMeasureRenderTime.Start();
+                    m_bTweakFlag = false;
+                }
+
+                m_rd.ZoomRectEnabled = bakZoomRectEnabled;
+
+                if (ereo == ElvaRo.RenderingDefinitions.RESULT.DEVICE_LOST)
+                {
+                    m_status = LanneRen.ChartStatus.DeviceLost;
+                    RecreateRenderDevice();
+                }
+                else if (ereo == ElvaRo.RenderingDefinitions.RESULT.DEVICE_HUNG)
+                {
+                    RecreateRenderDevice();
+                }
+                else if (ereo == ElvaRo.RenderingDefinitions.RESULT.DRIVER_INTERNAL_ERROR)
+                {
+                    RecreateRenderDevice();
+                }
+                else if (ereo == ElvaRo.RenderingDefinitions.RESULT.DEVICE_REMOVED)
+                {
+                    m_status = LanneRen.ChartStatus.DeviceReset;
+                    RecreateRenderDevice();
+                }
+                else if (ereo == ElvaRo.RenderingDefinitions.RESULT.DEVICE_NOT_RESET)
+                {
+                    m_status = LanneRen.ChartStatus.DeviceResetPending;
+                }
+                else if (ereo == ElvaRo.RenderingDefinitions.RESULT.TEXTURE_SIZE_LIMITED)
+                {
+                    m_status = LanneRen.ChartStatus.RecreatePending;
+                    OnChartSizeChanged(ActualWidth, ActualHeight, true);
+                    // Set again so that RecreateRenderDevice starts from RecreatePending whatever
+                    // OnChartSizeChanged left.
+                    m_status = LanneRen.ChartStatus.RecreatePending;
+                    RecreateRenderDevice();
+                }
+                else if (ereo == ElvaRo.RenderingDefinitions.RESULT.DEVICE_RESET)
+                {
+                    if (m_rd == null)
+                        m_status = LanneRen.ChartStatus.DeviceReset;
+                    else
+                        m_status = LanneRen.ChartStatus.DeviceLost;
+                    RecreateRenderDevice();
+                }
+                else if (ereo != ElvaRo.RenderingDefinitions.RESULT.OK)
+                {
+                    // Any other result is reported as Unknown by the catch below.
+                    throw new Exception("ERESULT");
+                }
+            }
+            catch (Exception ex)
+            {
+                // Closes an open scene without presenting so the device is not left mid-frame.
+                if (m_rd != null && !bSceneClosed)
+                    m_rd.EndRendering(true, true);
+                if (ex is NullReferenceException)
+                {
+                    // A null reference together with an invalid device is treated as device loss
+                    // and only triggers recreation.
+                    if (m_rd != null && !m_rd.IsDeviceValid())
+                        RecreateRenderDevice();
+                    else
+                        HandleChartMessage(MessageSeverity.RecoverableError, MessageType.NullReference, ex.Source, ex.Message, ex.StackTrace, false, ex);
+                }
+                else if (ex is SharpDX.SharpDXException)
+                {
+                    SharpDX.SharpDXException ex2 = (ex as SharpDX.SharpDXException);
+                    SharpDX.CompilationException ex3 = (ex as SharpDX.CompilationException);
+                    if (ex3 != null)
+                        HandleChartMessage(MessageSeverity.RecoverableError, MessageType.ShaderLoadingFailed, ex3.Source, ex3.Message, ex.StackTrace, false, ex);
+                    else if (ex2 != null && ex2.ResultCode == SharpDX.Result.OutOfMemory)
+                        HandleChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, ex2.Source, ex2.Message, ex.StackTrace, false, ex2);
+                    else
+                        HandleChartMessage(MessageSeverity.RecoverableError, MessageType.EngineReinitialization, ex.Source, "I co, ty nam zrobisz: " + ex.Message, ex.StackTrace, false, ex);
+                    RecreateRenderDevice();
+                }
+                else if (ex is RenderDeviceException)
+                {
+                    HandleChartMessage(MessageSeverity.RecoverableError, MessageType.EngineReinitialization, ex.Source, "I co, ty nam zrobisz: " + ex.Message, ex.StackTrace, false, ex);
+                    RecreateRenderDevice();
+                }
+                else
+                {
+                    HandleChartMessage(MessageSeverity.RecoverableError, MessageType.Unknown, ex.Source, ex.Message, ex.StackTrace, false, ex);
+                }
+            }
+
+            if (m_rd != null)
+            {
+                try
+                {
+                    m_uMemory = m_rd.ComputeMemoryUsage(out m_iAllocCount, out m_iClosingCount, out m_eGraphicsMemoryUsage);
+                    m_swMeasureRenderTime.Stop();
+                    m_iMeasureMemoryTime = m_swMeasureRenderTime.ElapsedTicks;
+                }
+                catch (Exception ex1)
+                {
+                    // After a D3DImageInitFailed message, a failed memory query only resets that
+                    // marker. Otherwise a SharpDXException always recreates the device, and other
+                    // exceptions recreate it unless recreation is already pending.
+                    bool use1 = (m_lastMessageType == MessageType.D3DImageInitFailed);
+                    HandleChartMessage(MessageSeverity.RecoverableError, MessageType.Unknown, ex1.Source, ex1.Message, ex1.StackTrace, false, ex1);
+                    if (use1)
+                        m_lastMessageType = MessageType.Unknown;
+                    else if (ex1 is SharpDX.SharpDXException)
+                        RecreateRenderDevice();
+                    else if (m_status != LanneRen.ChartStatus.RecreatePending)
+                        RecreateRenderDevice();
+                }
+            }
+
+            if (m_queuedEvents != null)
+            {
+                bool useCond = m_queuedEvents.Count != 0;
+                if (useCond)
+                {
+                    bool bAccessFlag = Dispatcher.CheckAccess();
+
+                    while (m_queuedEvents.Count != 0)
+                    {
+                        QueuedChartEvent p01;
+                        lock (m_queuedEvents)
+                            p01 = m_queuedEvents.Dequeue();
+
+                        if (p01.Handler != null)
+                        {
+                            if (bAccessFlag)
+                            {
+                                p01.Handler.DynamicInvoke(p01.Args);
+                            }
+                            else
+                            {
+                                // Off the UI thread, handlers are posted to the dispatcher in
+                                // queue order.
+                                Dispatcher.BeginInvoke(p01.Handler, p01.Args);
+                            }
+
+                            // For cursor events, the new X value is applied to the cursor when it
+                            // differs. Args[1] must be a PositionChangedEventArgs.
+                            if (p01.Args[0] is ElvaRo.WPF.Charting.Views.ViewXY.LineSeriesCursor)
+                            {
+                                ElvaRo.WPF.Charting.Views.ViewXY.PositionChangedEventArgs pc = p01.Args[1] as ElvaRo.WPF.Charting.Views.ViewXY.PositionChangedEventArgs;
+                                if (pc.Cursor.m_dXValue != pc.NewValue)
+                                    pc.Cursor.SetValueInternal(pc.NewValue);
+                            }
+                        }
+                        else
+                        {
+                            HandleChartMessage(MessageSeverity.Warning, MessageType.EventSystemError, this, "LCEVD1", "", false, null);
+                        }
+                    }
+
+                    if (bAccessFlag == false)
+                    {
+                        // The barrier is posted after all handlers, and WPF runs same-priority
+                        // BeginInvoke calls in order, so its signal means every posted handler has
+                        // run. No signal within 10000 ms throws.
+                        LanneRen.DispatcherBarrier barrier = new LanneRen.DispatcherBarrier();
+                        barrier.m_mre = new global::System.Threading.ManualResetEvent(false);
+                        Dispatcher.BeginInvoke((Delegate)new Action(barrier.Signal), new object[0]);
+                        if (!barrier.m_mre.WaitOne(10000))
+                            throw new Exception("Deadlock?");
+                        barrier.m_mre.Dispose();
+                    }
+                }
+            }
+
+            if (m_bTimeredErrorPending)
+            {
+                m_bTimeredErrorPending = false;
+                CreateTimer(ref m_chartCountDownTimeRedErrorTimer, new NoArgumentEventHandler(OnCountDownTimeRedErrorTimerTimerTick), 1000, false);
+                m_chartCountDownTimeRedErrorTimer.Start();
+            }
+
+            lock (m_renderStateLock)
+            {
+                if (m_viewXYRenderState == LanneRen.ViewXYRenderState.Rendering)
+                {
+                    m_viewXYRenderState = LanneRen.ViewXYRenderState.Idle;
+                }
+            }
+
+            if (m_streamOutput != null)
+            {
+                BackupStreamingOutput();
+            }
+            // Released before the drawing-finished event and the callbacks so that a handler
+            // calling UpdateChartNow can take the lock.
+            if (m_lockRender.IsHeld)
+                m_lockRender.Exit();
+            InvokeEventHandler(m_chartDrawingFinished, new object[] { this, new AfterRenderingEventArgs { Chart = this } });
+            m_bTriggerGDIRender = false;
+
+            if (m_bEnableChartUpdatedCallback && m_outerChartUpdatedChartCallback != null)
+                m_outerChartUpdatedChartCallback();
+
+            // This path does the final cleanup of UpdateChartNow itself and returns false so that
+            // cleanup is not repeated.
+            if (m_captureRequest != null)
+            {
+                if (m_lockRender.IsHeld)
+                    m_lockRender.Exit();
+                m_bWaitingForFrame = false;
+
+                if (m_viewXYRenderState == LanneRen.ViewXYRenderState.Rendering)
+                    m_viewXYRenderState = LanneRen.ViewXYRenderState.Idle;
+
+                bool bReportedSuccess = true;
+                if (m_captureRequest.SaveFile)
+                {
+                    if (!m_captureRequest.UseDeviceCapture)
+                    {
+                        m_bResultOfSaveToFileCommand = SaveToFile(m_captureRequest.FileName, m_captureRequest.Format);
+                    }
+                    else if (m_eRenderMode == RenderMode.Direct2DPreliminer)
+                    {
+                        SaveToPngInternal(m_captureRequest.FileName);
+                    }
+                    // Success is judged by the file existing after the save.
+                    bReportedSuccess = global::System.IO.File.Exists(m_captureRequest.FileName);
+                }
+                if (m_viewXY != null && m_viewXY.m_map != null)
+                    m_viewXY.m_map.m_drawOptimization = m_captureRequest.MapDrawOptimization;
+                string c;
+                c = m_captureRequest.FileName;
+                RestoreAfterCapture(m_captureRequest.Width, m_captureRequest.Height, m_captureRequest.RestoreFlag1, m_captureRequest.RestoreFlag2, m_captureRequest.RestoreFlag3);
+
+                // Success is reported only when both the frame and the file check succeeded.
+                m_captureEndEvent?.Invoke(this, new CaptureEventArgs(ok & bReportedSuccess, c, ok ? null : "saving of the file has failed"));
+                return false;
+            }
+            // Asks for another frame because this one did not finish its map work.
+            if (!ok)
+            {
+                m_captureEndEvent?.Invoke(this, new CaptureEventArgs(ok, null, "not ok"));
+                Invalidate(false);
+                InvalidateVisual();
+                return false;
+            }
+
+            ConfigureChartDPIAfterRenderingIfNeeded();
+            if (!m_bPendingMessageSent && m_chartMessage != null)
+                RaiseChartMessage(m_pendingMessageSeverity, m_pendingMessageType, m_pendingMessageType.ToString(), m_pendingMessageSource, m_pendingMessageText, this, m_pendingMessageDetails, m_pendingMessageStackTrace, null);
+            m_bFrameInProgress = false;
+            HighqualityFontConflictCheck();
+            // Frame time in milliseconds, measured from the start tick.
+            m_iLastFrameTime = MSOperation(GetTickCount(), iStartTick);
+            m_iOutputFrameCount++;
+            m_bUpdatePending = false;
+            // Cleared only after a completed frame, so a skipped frame keeps the resize for the
+            // next one.
+            m_bResized = false;
+            return true;
+        }
+
+        /// <summary>
+        /// Milliseconds since system start; the value wraps to negative, which MSOperation allows
+        /// for.
+        /// </summary>
+        private int GetTickCount()
+        {
+            return Environment.TickCount;
+        }
+
+        /// <summary>
+        /// Environment.TickCount wraps from Int32.MaxValue to Int32.MinValue after about 24.9 days.
+        /// Ticks of the same sign use the plain difference. When later has wrapped negative while
+        /// earlier is still positive, the span is later's distance above MinValue plus earlier's
+        /// distance below MaxValue, e.g. later = MinValue + 48 and earlier = MaxValue - 47 give 48
+        /// + 47 = 95.
+        /// </summary>
+        private int MSOperation(int later, int earlier)
+        {
+            if (0 <= later && 0 <= earlier || later <= 0 && earlier <= 0)
+                return later - earlier;
+            if (later < 0)
+                return later - Int32.MinValue + (Int32.MaxValue - earlier);
+            return later - earlier;
+        }
+
+    }
+}

@@ -1,0 +1,694 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using ElvaRo.RenderingDefinitions;
+using ElvaRo.WPF.Charting.Annotations;
+using ElvaRo.WPF.Charting.Axes;
+using ElvaRo.WPF.Charting.EventMarkers;
+using ElvaRo.WPF.Charting.SeriesRound;
+using ElvaRo.WPF.Charting.SeriesSmith;
+using ElvaRo.WPF.Charting.SeriesXY;
+using ElvaRo.WPF.Charting.Views.View2D;
+using ElvaRo.WPF.Charting.Views.ViewRound;
+using ElvaRo.WPF.Charting.Views.ViewXY;
+
+namespace ElvaRo.WPF.Charting
+{
+    public sealed partial class LightningChart : ContentControl, IWeakEventListener, 
+      IChartNode, 
+      IChartNodeInt, 
+      IDisposable
+    {
+        private void rbjtf()
+        {
+            SeriesBaseRound hoveredSeries = null;
+            // Only round series count as hovered. Any other hovered object leaves this null.
+            if (this.m_viewSmith.rblol.rbgkq is SeriesBaseRound)
+                hoveredSeries = (SeriesBaseRound) this.m_viewSmith.rblol.rbgkq;
+            AxisSmith axis = this.m_viewSmith.Axis;
+            // When the axis is hidden, its stored shapes are emptied, so the axis draw pass that
+            // follows has nothing to draw for it.
+            if (!axis.Visible)
+                axis.rbqhi.Clear();
+            foreach (SeriesBaseSmith smithLineSeries in this.m_viewSmith.m_listSmithLineSeries)
+            {
+                // Only visible series bound to this view's axis are drawn. Series attached to
+                // another axis are skipped.
+                if (smithLineSeries.m_bVisible && smithLineSeries.rbkqh == axis)
+                {
+                    if (smithLineSeries != null)
+                        smithLineSeries.rbrjb(this.m_viewSmith);
+                    bool markDirty = false;
+                    ColorRD originalColor = ColorRD.Violet;
+                    bool isHighlighted = smithLineSeries.IsHighlighted();
+                    if (isHighlighted)
+                    {
+                        markDirty = true;
+                        originalColor = smithLineSeries.m_lineStyle.m_color;
+                        ColorRD blendColor;
+                        if (smithLineSeries.m_mouseHighlight == Highlight.Blink)
+                        {
+                            // The counter goes up once per blinking highlighted series per frame,
+                            // not once per frame.
+                            ++this.rbixa;
+                            smithLineSeries.rbivr = true;
+                            blendColor = this.rbiwi;
+                        }
+                        else
+                        {
+                            smithLineSeries.rbivr = true;
+                            blendColor = tawak.ToColorRD(DefaultColors.rbipu);
+                        }
+                        // The highlight colour is a 50/50 blend of the series' own line colour
+                        // with either the blink colour or the default highlight colour. It is
+                        // written into the line style only for this draw and put back after the
+                        // title is drawn, so the stored colour never keeps the blend.
+                        smithLineSeries.m_lineStyle.m_color = originalColor.rbhbi(blendColor, 50.0);
+                    }
+                    else
+                        smithLineSeries.rbivr = false;
+                    // `|` binds tighter than `||`, so the condition reads: dirty, or (some round
+                    // series is hovered, or this one is highlighted). Any hover anywhere forces
+                    // every visible series on this axis to rebuild.
+                    if (smithLineSeries.rbmdm || hoveredSeries != null | isHighlighted)
+                        smithLineSeries.rbmkd(0.0);
+                    // A clip region is pushed only for series that clip to the graph. The matching
+                    // release further down is guarded by the same property, so the push and
+                    // release stay paired.
+                    if (smithLineSeries.ClipInsideGraph)
+                    {
+                        tawbn clipArea = this.ViewSmith.rbmev(axis, true, false);
+                        this.m_rd.rbhmh(this.rbjad, 0);
+                        this.m_rd.rbhmg(clipArea);
+                    }
+                    // Antialiasing follows each series' own line setting while its shapes are
+                    // drawn. It is switched off again right after, so titles and later items draw
+                    // without it.
+                    this.m_rd.rbhnn(smithLineSeries.m_lineStyle.m_enumAntiAliasing == LineAntialias.Normal);
+                    if (smithLineSeries.rboas != null)
+                        this.m_rd.rbhme(smithLineSeries.rboas);
+                    if (smithLineSeries.rboat != null)
+                        this.m_rd.rbhme(smithLineSeries.rboat);
+                    this.m_rd.rbhnn(false);
+                    if (smithLineSeries.m_title.m_bVisible)
+                    {
+                        if (smithLineSeries.m_title != null)
+                            smithLineSeries.m_title.rbrjb(smithLineSeries);
+                        this.rbjsx(axis, smithLineSeries);
+                    }
+                    // Restores the colour saved before blending. This must come after every draw
+                    // call that reads the line style in this pass, including the title.
+                    if (isHighlighted)
+                        smithLineSeries.m_lineStyle.m_color = originalColor;
+                    if (smithLineSeries.ClipInsideGraph)
+                        this.m_rd.rbhmk();
+                    // The dirty flag is set to this frame's highlight state. A series that was
+                    // highlighted last frame therefore rebuilds once more on the frame its
+                    // highlight ends, which redraws it in its plain colour.
+                    smithLineSeries.rbmdm = markDirty;
+                }
+            }
+        }
+
+        private void rbjtg()
+        {
+            AxisSmith axis = this.m_viewSmith.Axis;
+            if (axis.rbqhi != null)
+                this.m_rd.rbhmr(axis.rbqhi, false);
+            if (axis.rbqhj == null)
+                return;
+            this.m_rd.rbhmr(axis.rbqhj, false);
+        }
+
+        private void rbjth()
+        {
+            List<tavxd> allShapes = new List<tavxd>();
+            PointFloat center = new PointFloat(0.5f, 0.5f);
+            if (this.m_viewSmith.rbmfc)
+                this.m_viewSmith.rbrjz();
+            foreach (RoundEventMarkerBase eventMarker in this.m_viewSmith.m_listEventMarkers)
+            {
+                if (eventMarker != null)
+                    eventMarker.rbrjb(this.m_viewSmith);
+                if (eventMarker.m_bVisible)
+                {
+                    List<tavxd> markerShapes = new List<tavxd>();
+                    // A marker that is not a Smith event marker is passed on as null.
+                    this.rbjti(eventMarker as SmithEventMarker, markerShapes, center);
+                    allShapes.AddRange((IEnumerable<tavxd>) markerShapes);
+                }
+            }
+            // The renderer is not called at all when no marker produced shapes.
+            if (allShapes.Count <= 0)
+                return;
+            this.m_rd.rbhmr(allShapes, false);
+        }
+
+        private void rbjti(
+          SmithEventMarker marker,
+          List<tavxd> shapes,
+          PointFloat center)
+        {
+            if (marker.rbfhb)
+                return;
+            PointFloat position = marker.rbpir + tawak.rbhtg(marker.m_offset);
+            // With clipping on, a marker is skipped when the value derived from its offset
+            // position exceeds 1.0. It then adds no shapes, and its stored pixel position is not
+            // updated.
+            if (marker.ClipInsideGraph && (double) this.ViewSmith.rbmeo(position, false).rbhtg().rbgwe() > 1.0)
+                return;
+            this.rbjyx<PointShapeStyle>(position.X, position.Y, marker, 0, ref shapes, false, true, null);
+            // The pixel position is truncated to ints, not rounded. For example, 12.8 is stored as
+            // 12.
+            marker.rbphx = (int) marker.rbphv.X;
+            marker.rbphy = (int) marker.rbphv.Y;
+        }
+
+        private void rbjtj()
+        {
+            if (this.m_viewSmith.m_listAnnotations == null)
+                return;
+            List<tavxd> shapes = new List<tavxd>();
+            foreach (AnnotationBase listAnnotation in this.m_viewSmith.m_listAnnotations)
+            {
+                if (listAnnotation != null)
+                    listAnnotation.rbrjb(this.m_viewSmith);
+                // Annotations without an axis are skipped even when visible.
+                if (listAnnotation.m_bVisible && listAnnotation.rbkqh != null)
+                    this.rbjsy(listAnnotation, ref shapes);
+            }
+            this.m_rd.rbhmr(shapes, false);
+        }
+
+        private void rbjtk(tawdo layout)
+        {
+            // Nothing is drawn, and no clip is changed, when there is no renderer or the legend
+            // box is missing or hidden.
+            if (this.m_rd == null || this.m_viewSmith.m_legendBox == null || !this.m_viewSmith.m_legendBox.m_bVisible)
+                return;
+            // Legend items are drawn without antialiasing.
+            this.m_rd.rbhnn(false);
+            LegendBoxRound legendBox = this.m_viewSmith.m_legendBox;
+            if (legendBox != null)
+                legendBox.rbrjb(this.m_viewSmith);
+            this.rbjkf(legendBox, layout.rbklp, layout.rbkwo, layout.rbkwp, layout.rbkwq, layout.rbkwr, false);
+            int seriesIndex = 0;
+            List<tawda> items = new List<tawda>();
+            List<object> objectList = new List<object>();
+            int itemIndex = 0;
+            List<RoundItemBase> list = this.m_viewSmith.rbrke();
+            if (list.Count > 0)
+            {
+                // Only round series appear in the legend, ordered by their Index rather than by
+                // their list position. The order of items in objectList must match the order of
+                // items in the items list, because both are read by the same counters below.
+                foreach (SeriesBaseRound item in ((IEnumerable<RoundItemBase>) list).Where<RoundItemBase>((Func<RoundItemBase, bool>) (roundItem => roundItem is SeriesBaseRound)).OrderBy<RoundItemBase, int>((Func<RoundItemBase, int>) (roundItem => roundItem.Index)))
+                {
+                    if (item.rbfhb)
+                        return;
+                    items.Add(new tawda(item.m_title.m_strTitleText, RectangleRD.Empty, false));
+                    objectList.Add((object) item);
+                }
+                PointInt legendPosition = new PointInt();
+                if (legendBox.m_layout == LegendBoxLayout.Horizontal || legendBox.m_layout == LegendBoxLayout.HorizontalRowSpan)
+                {
+                    // Scroll offsets are truncated to whole pixels. A missing scroll bar counts as
+                    // zero.
+                    int scrollX = legendBox.m_horizontalScrollBar != null ? (int) legendBox.m_horizontalScrollBar.Value : 0;
+                    int scrollY = legendBox.m_verticalScrollBar != null ? (int) legendBox.m_verticalScrollBar.Value : 0;
+                    List<tavxd> shapes = new List<tavxd>();
+                    // The horizontal layouts fill cells row by row. For example, with 2 rows, 3
+                    // columns and 5 items, row 0 takes items 0–2, row 1 takes items 3–4, and the
+                    // sixth cell is left empty.
+                    for (int row = 0; row < layout.rbkws; ++row)
+                    {
+                        for (int column = 0; column < layout.rbkwu; ++column)
+                        {
+                            if (itemIndex < items.Count)
+                            {
+                                bool flag;
+                                if (items[itemIndex].rbkur)
+                                    this.rbjju(legendBox, layout.rbklp, layout.rbkwo, column, row, layout.rbkwv, layout.rbkwt, scrollX, scrollY, layout.rbkwr, layout.rbkxj, legendBox.rblrq, items, itemIndex, out flag, shapes);
+                                else {
+                                    flag = true;
+                                    ColorRD textColor = legendBox.rbliu;
+                                    if (legendBox.m_bUseSeriesTitlesColors)
+                                    {
+                                        SeriesBaseRound series = objectList[seriesIndex] as SeriesBaseRound;
+                                        if (series != null)
+                                            textColor = series.m_title.m_color;
+                                    }
+                                    int iMinX;
+                                    int iMaxX;
+                                    int iMinY1;
+                                    int iMinY2;
+                                    int iMaxY1;
+                                    int iMaxY2;
+                                    int iUnusedA;
+                                    int iUnusedB;
+                                    this.rbjji(legendBox, layout.rbklp, layout.rbkwo, layout.rbkwr, scrollX, scrollY, row, column, layout.rbkwt, layout.rbkwv, layout.rbkww, false, false, out iMinX, out iMaxX, out iMinY1, out iMinY2, out iMaxY1, out iMaxY2, out iUnusedA, out iUnusedB, ref legendPosition);
+                                    this.rbjsw(legendBox, objectList[seriesIndex], items[itemIndex].rbgwy, textColor, layout.rbkxj, iMinY1, iMinY2, legendBox.rbljo, iMaxY1, iMaxY2, legendBox.rbliz, legendBox.rblja, iMinX, iMaxX, legendBox.m_bShowCheckboxes, ref shapes);
+                                }
+                                // The item index always advances, but the series index advances
+                                // only when the cell consumed a series. This keeps objectList
+                                // aligned with the items that stand for series.
+                                if (flag)
+                                    ++seriesIndex;
+                                ++itemIndex;
+                            }
+                            else
+                                break;
+                        }
+                    }
+                    RectangleRD rect = this.rbjze(legendBox, false);
+                    // Legend shapes are drawn only when the legend rectangle has a positive size.
+                    // The shapes are clipped to that rectangle, and the previous clip is restored
+                    // afterwards.
+                    if ((double) rect.Height > 0.0 && (double) rect.Width > 0.0)
+                    {
+                        RectangleRD rectangleRd = this.m_rd.rbhmu();
+                        this.m_rd.rbhmv(rect);
+                        this.m_rd.rbhmr(shapes, false);
+                        this.m_rd.rbhmv(rectangleRd);
+                    }
+                }
+                else if (legendBox.m_layout == LegendBoxLayout.Vertical || legendBox.m_layout == LegendBoxLayout.VerticalColumnSpan)
+                {
+                    int scrollX = legendBox.m_horizontalScrollBar != null ? (int) legendBox.m_horizontalScrollBar.Value : 0;
+                    int scrollY = legendBox.m_verticalScrollBar != null ? (int) legendBox.m_verticalScrollBar.Value : 0;
+                    List<tavxd> shapes = new List<tavxd>();
+                    // The vertical layouts fill cells column by column. For example, with 2 rows,
+                    // 3 columns and 5 items, column 0 takes items 0–1, column 1 takes items 2–3,
+                    // and column 2 takes item 4.
+                    for (int column = 0; column < layout.rbkwu; ++column)
+                    {
+                        for (int row = 0; row < layout.rbkws; ++row)
+                        {
+                            if (itemIndex < items.Count)
+                            {
+                                bool flag;
+                                if (items[itemIndex].rbkur)
+                                    this.rbjju(legendBox, layout.rbklp, layout.rbkwo, column, row, layout.rbkwv, layout.rbkwt, scrollX, scrollY, layout.rbkwr, layout.rbkxj, legendBox.rblrq, items, itemIndex, out flag, shapes);
+                                else {
+                                    flag = true;
+                                    ColorRD textColor = legendBox.rbliu;
+                                    if (legendBox.m_bUseSeriesTitlesColors)
+                                    {
+                                        SeriesBaseRound series = objectList[seriesIndex] as SeriesBaseRound;
+                                        if (series != null)
+                                            textColor = series.m_title.m_color;
+                                    }
+                                    int iMinX;
+                                    int iMaxX;
+                                    int iMinY1;
+                                    int iMinY2;
+                                    int iMaxY1;
+                                    int iMaxY2;
+                                    int iUnusedA;
+                                    int iUnusedB;
+                                    this.rbjjj(legendBox, layout.rbklp, layout.rbkwo, layout.rbkwr, scrollX, scrollY, row, column, layout.rbkwt, layout.rbkwv, layout.rbkww, false, false, out iMinX, out iMaxX, out iMinY1, out iMinY2, out iMaxY1, out iMaxY2, out iUnusedA, out iUnusedB, ref legendPosition);
+                                    // In the vertical layouts, the computed cell bounds are
+                                    // widened 3 px to the right, and the second Y pair is shifted
+                                    // down 1 px before drawing.
+                                    iMaxX += 3;
+                                    ++iMinY2;
+                                    ++iMaxY2;
+                                    this.rbjsw(legendBox, objectList[seriesIndex], items[itemIndex].rbgwy, textColor, layout.rbkxj, iMinY1, iMinY2, legendBox.rbljo, iMaxY1, iMaxY2, legendBox.rbliz, legendBox.rblja, iMinX, iMaxX, legendBox.m_bShowCheckboxes, ref shapes);
+                                }
+                                if (flag)
+                                    ++seriesIndex;
+                                ++itemIndex;
+                            }
+                            else
+                                break;
+                        }
+                    }
+                    RectangleRD rect = this.rbjze(legendBox, false);
+                    if ((double) rect.Height > 0.0 && (double) rect.Width > 0.0)
+                    {
+                        RectangleRD rectangleRd = this.m_rd.rbhmu();
+                        this.m_rd.rbhmv(rect);
+                        this.m_rd.rbhmr(shapes, false);
+                        this.m_rd.rbhmv(rectangleRd);
+                    }
+                }
+            }
+            // Clears any clip so that later passes start unclipped.
+            this.m_rd.rbhmv(RectangleRD.Empty);
+        }
+
+        private void rbjtl()
+        {
+            // Renderer state is reset, and the step after it runs, before the early returns below,
+            // so they take effect even when the XY view is missing or has no axes.
+            this.m_rd.rbrcc();
+            this.rbjlb();
+            if (this.m_viewXY == null)
+                return;
+            // Re-attaches the view when its owner reference points to a different chart.
+            if (this.m_viewXY.OwnerChart != this)
+                this.m_viewXY.rbrjb(this);
+            // Both axis lists must exist and hold at least one axis. Otherwise nothing in the XY
+            // view is drawn.
+            if (this.m_viewXY.m_listXAxes == null || this.m_viewXY.m_listXAxes.Count < 1 || this.m_viewXY.m_listYAxes == null || this.m_viewXY.m_listYAxes.Count < 1)
+                return;
+            int cachedValueA = this.rbjfj;
+            int cachedValueB = this.rbjfp;
+            bool marginsChanged = false;
+            bool sizeChanged = false;
+            YAxesLayout yAxesLayout;
+            AxisLayout axisLayout;
+            bool autoAdjust;
+            bool previousAutoAdjust;
+            this.rbjtn(ref marginsChanged, ref sizeChanged, cachedValueA, cachedValueB, out yAxesLayout, out axisLayout, out autoAdjust, out previousAutoAdjust);
+            this.rbjct.rbllo(this.m_viewXY, this.rbjbe, this.rbixd, this.rbixc, 5, this.rbjaj);
+            // A full layout pass runs when the size changed with auto-adjusted margins, when
+            // auto-adjust was turned on or off, or when either view flag requests it. Otherwise
+            // only the Y axes are re-measured.
+            if (sizeChanged && autoAdjust || previousAutoAdjust != autoAdjust || this.m_viewXY.rbluc || this.m_viewXY.rblud)
+            {
+                this.rbjto(cachedValueA, cachedValueB, yAxesLayout, axisLayout, autoAdjust, true);
+            }
+            else
+            {
+                int marginBefore = this.rbjex;
+                this.rbjtm(this.rbjfn, axisLayout);
+                // The lighter pass is expected to leave this margin unchanged. If it does change,
+                // execution breaks into an attached debugger.
+                if (marginBefore != this.rbjex)
+                    Debugger.Break();
+            }
+            this.m_rd.rbrii(this.m_viewXY.m_iMarginLeft, this.m_viewXY.m_iMarginTop, this.m_viewXY.m_iMarginRight, this.m_viewXY.m_iMarginBottom);
+            this.m_viewXY.rbluo = this.m_viewXY.rblnt();
+            // A graph area with zero or negative width or height skips all axis and series drawing
+            // and goes straight to the closing step.
+            if ((double) this.m_viewXY.rbluo.Width <= 0.0 || (double) this.m_viewXY.rbluo.Height <= 0.0)
+            {
+                if (this._featureNumbers[8] > (byte) 0)
+                    this.rbjyz();
+                this.m_viewXY.rbluo = this.m_viewXY.rblnt();
+                // The message is raised only when margins are set by hand and the chart is larger
+                // than 1×1. Auto-adjusted margins, and a chart that is not yet sized, stay silent.
+                if (!this.m_viewXY.m_axisLayout.m_bAutoAdjustMargins && 1 < this.rbixd && 1 < this.rbixc)
+                    this.rbikp(MessageSeverity.Information, MessageType.InvalidPropertySetting, (object) this, tawgm.rbqwg(76842), "", false, (object) null);
+                this.rbjtu();
+            }
+            else
+            {
+                this.m_viewXY.rblum = this.m_viewXY.GetGraphSegmentInfo();
+                this.m_viewXY.m_iPreviousTimerRoundYAxisCount = this.m_viewXY.m_listYAxes != null ? this.m_viewXY.m_listYAxes.Count : 0;
+                this.m_viewXY.m_iPreviousTimerRoundXAxisCount = this.m_viewXY.m_listXAxes != null ? this.m_viewXY.m_listXAxes.Count : 0;
+                this.m_viewXY.rblup = this.m_viewXY.rbluo;
+                this.rbjvu();
+                // The graph rectangle is saved here and written back near the end of the frame,
+                // after the zoom rectangles have been drawn.
+                RectangleRD rectangleRd = this.m_viewXY.rbluo;
+                this.m_viewXY.rblof = rectangleRd;
+                this.m_viewXY.rblot(this.m_rd, true);
+                if (this.rbjut())
+                {
+                    this.rbjtu();
+                }
+                else
+                {
+                    // If no X axis produced any entries in its list after being laid out, the
+                    // series, grids and cursors are skipped, and only the closing step runs.
+                    bool hasTicks = false;
+                    if (this.m_viewXY.m_listXAxes != null)
+                    {
+                        foreach (AxisX listXAxis in this.m_viewXY.m_listXAxes)
+                        {
+                            listXAxis.rbqjz(this.m_viewXY, this.rbixd, this.rbixc, this.rbjex, this.rbjey, this.rbjez, this.rbjfa);
+                            if (listXAxis.rbqir.rbkze != null && 0 < listXAxis.rbqir.rbkze.Count)
+                                hasTicks = true;
+                        }
+                    }
+                    if (!hasTicks)
+                    {
+                        this.rbjtu();
+                    }
+                    else
+                    {
+                        if (this.m_viewXY.m_listImageLayers != null && this._featureNumbers[8] > (byte) 0)
+                            this.rbjtq(ImageLayerRenderingOrder.BeforeAxisGrid);
+                        bool renderSeriesNormally = true;
+                        if (this.m_viewXY.m_map != null && this._featureNumbers[9] > (byte) 0)
+                        {
+                            if (this.m_viewXY.m_map.m_mapType != MapType.NoMap)
+                            {
+                                this.m_viewXY.m_map.rbose |= this.rbjut();
+                                this.m_viewXY.m_map.rbouv();
+                                this.rbjvc();
+                                this.rbjvd();
+                            }
+                            this.m_viewXY.m_map.rbout(this.rbixd, this.rbixc);
+                            this.rbjuu(false);
+                            // A negative layer index means intensity series are drawn through the
+                            // normal path. Otherwise they are drawn with the map layers, and the
+                            // normal series drawing is turned off for this frame.
+                            if (this.m_viewXY.m_map.m_iRenderIntensitySeriesBeforeLayerIndex < 0)
+                                this.rbjvk();
+                            else
+                            {
+                                renderSeriesNormally = false;
+                                this.rbjvl(true);
+                            }
+                            this.rbjuu(true);
+                            this.rbjuv(true);
+                        }
+                        // Y axes are laid out again only when at least one is hidden.
+                        if (0 < this.rbjfn.Count && !this.rbjfn.TrueForAll((Predicate<AxisY>) (v => v.m_bVisible)))
+                            this.rbjtm(this.rbjfn, axisLayout);
+                        this.m_viewXY.m_autoLabelLocator.rblqb();
+                        this.m_rd.rbhmv(this.m_viewXY.rblup);
+                        if (this.m_viewXY.m_listXAxes != null)
+                        {
+                            foreach (AxisX listXAxis in this.m_viewXY.m_listXAxes)
+                            {
+                                // Static triggering grids marked "behind" are drawn here, before
+                                // the series. Those not marked "behind" are drawn after each
+                                // axis's series in the loop below.
+                                if (listXAxis.m_enumScrollMode == XAxisScrollMode.Triggering && listXAxis.m_triggering.m_staticXGridMajorOptions.m_bVisible)
+                                {
+                                    if (listXAxis.m_triggering.m_staticXGridMinorOptions.m_bVisible && listXAxis.m_triggering.m_staticXGridMinorOptions.m_bBehind)
+                                        this.rbjwn(listXAxis);
+                                    if (listXAxis.m_triggering.m_staticXGridMajorOptions.m_bBehind)
+                                        this.rbjwo(listXAxis);
+                                }
+                                if (!renderSeriesNormally && this._featureNumbers[9] > (byte) 0)
+                                    this.rbjvs(listXAxis);
+                            }
+                        }
+                        bool noSweeping = true;
+                        // A null X axis list counts as zero axes. The loops below use this count
+                        // and never re-read the list's Count.
+                        int xAxisCount = this.m_viewXY.m_listXAxes?.Count ?? 0;
+                        for (int index = 0; index < xAxisCount; ++index)
+                        {
+                            if (this.m_viewXY.m_listXAxes[index].m_enumScrollMode == XAxisScrollMode.Sweeping)
+                                noSweeping = false;
+                        }
+                        // With FrontMost, the grid pass runs before the series; with FrontOfSeries
+                        // it runs after them. The step just below skips the first call whenever
+                        // any X axis is in sweeping mode.
+                        if (this.m_viewXY.m_axisLayout.m_gridVisibilityOrder == GridVisibilityOrder.FrontMost)
+                        {
+                            if (noSweeping)
+                                this.rbjuc(xAxisCount);
+                            this.rbjwf(false, true, true);
+                        }
+                        IList<PointLineSeriesBase> allLineSeries = this.m_viewXY.GetAllLineSeries();
+                        IList<HighLowSeriesBase> allHighLowSeries = this.m_viewXY.GetAllHighLowSeries();
+                        foreach (PointLineSeriesBase pointLineSeriesBase in (IEnumerable<PointLineSeriesBase>) allLineSeries)
+                        {
+                            // Blinking line series are freed when shown in the legend, or when
+                            // blinking and highlighted.
+                            if (pointLineSeriesBase.m_mouseHighlight == Highlight.Blink && (pointLineSeriesBase.rbkpi != ShowInLegendBox.No || pointLineSeriesBase.IsHighlighted()))
+                                pointLineSeriesBase.FreeDrawData(false);
+                        }
+                        foreach (HighLowSeriesBase highLowSeriesBase in (IEnumerable<HighLowSeriesBase>) allHighLowSeries)
+                        {
+                            // `&&` binds tighter than `||`, so a high-low series is freed whenever
+                            // it is highlighted, or when it is blinking and shown in the legend.
+                            if (highLowSeriesBase.m_mouseHighlight == Highlight.Blink && highLowSeriesBase.rbkpi != ShowInLegendBox.No || highLowSeriesBase.IsHighlighted())
+                                highLowSeriesBase.FreeDrawData(false);
+                        }
+                        this.m_viewXY.rblui.Clear();
+                        if (this.m_viewXY.m_listBands != null)
+                        {
+                            foreach (Band listBand in this.m_viewXY.m_listBands)
+                            {
+                                // Every band and constant line is marked for redraw, and the
+                                // cached shape lists of each band are emptied.
+                                listBand.rbnbs = true;
+                                if (listBand.rbnbk != null)
+                                    listBand.rbnbk.Clear();
+                                if (listBand.rbnbl != null)
+                                    listBand.rbnbl.Clear();
+                            }
+                        }
+                        if (this.m_viewXY.m_listConstantLineSeries != null)
+                        {
+                            foreach (ConstantLine constantLine in this.m_viewXY.m_listConstantLineSeries)
+                                constantLine.rbnbs = true;
+                        }
+                        if (this.m_viewXY.m_listCursors != null)
+                        {
+                            foreach (LineSeriesCursor listCursor in this.m_viewXY.m_listCursors)
+                                listCursor.rblsb = new RectangleRD(-1f, -1f, 0.0f, 0.0f);
+                        }
+                        this.rbjpl();
+                        // The white graph-sized resource is created once and then reused on later
+                        // frames.
+                        if (this.rbjem == null)
+                            this.m_rd.rbhmq(this.m_viewXY.rblup, 0.0, ColorRD.White, ColorRD.White, ref this.rbjem);
+                        bool anyScrolling = false;
+                        this.rbixo = this.rbjex;
+                        this.rbixp = this.rbjez;
+                        if (this.m_viewXY.m_listImageLayers != null && this._featureNumbers[8] > (byte) 0)
+                            this.rbjtq(ImageLayerRenderingOrder.AfterAxisGrid);
+                        for (int index = 0; index < xAxisCount; ++index)
+                        {
+                            AxisX listXAxis = this.m_viewXY.m_listXAxes[index];
+                            bool isSweeping = listXAxis.m_enumScrollMode == XAxisScrollMode.Sweeping;
+                            anyScrolling |= listXAxis.m_enumScrollMode != XAxisScrollMode.None;
+                            // The series step for each X axis runs twice per frame: once here with
+                            // the last argument false, and again after the overlays with it true.
+                            // Both passes use the same axis order.
+                            this.rbjts(renderSeriesNormally, noSweeping, index, listXAxis, isSweeping, false);
+                            if (listXAxis.m_triggering != null && listXAxis.m_triggering.m_staticXGridMajorOptions != null && listXAxis.m_triggering.m_staticXGridMajorOptions.m_bVisible)
+                            {
+                                if (listXAxis.m_triggering.m_staticXGridMinorOptions.m_bVisible && !listXAxis.m_triggering.m_staticXGridMinorOptions.m_bBehind)
+                                    this.rbjwn(listXAxis);
+                                if (!listXAxis.m_triggering.m_staticXGridMajorOptions.m_bBehind)
+                                    this.rbjwo(listXAxis);
+                            }
+                        }
+                        this.m_viewXY.rblot(this.m_rd, false);
+                        if (this.m_viewXY.m_axisLayout.m_gridVisibilityOrder == GridVisibilityOrder.FrontOfSeries)
+                        {
+                            this.rbjuc(xAxisCount);
+                            this.rbjwf(false, true, true);
+                        }
+                        this.rbjwp(true);
+                        this.rbjwf(true, false, true);
+                        this.m_rd.rbhmv(RectangleRD.Empty);
+                        this.rbjtu();
+                        if (this.m_viewXY.m_listXAxes != null)
+                        {
+                            foreach (AxisX listXAxis in this.m_viewXY.m_listXAxes)
+                                listXAxis.rbqiq = false;
+                        }
+                        // Reads back the current clip and sets it again, so the renderer holds it
+                        // explicitly before the overlay passes.
+                        RectangleRD rectangleRd1 = this.m_rd.rbhmu();
+                        this.m_rd.rbhmv(rectangleRd1);
+                        if (this._featureNumbers[8] > (byte) 0)
+                        {
+                            this.rbjvy();
+                            this.rbjwb(anyScrolling);
+                        }
+                        // Zoom and zoom-out rectangles are drawn only in the matching view state.
+                        // The zoom-out rectangle is drawn only if a right-to-left zoom action is
+                        // configured.
+                        if (this.m_viewXY.rblnu == fifsw.rblnw)
+                        {
+                            if (this.m_viewXY.rblno != RectangleRD.Empty)
+                            {
+                                if (this.m_viewXY.m_zoomPanOptions.m_zoomRectFill.m_enumStyle != RectFillStyle.NoFill)
+                                    this.rbjvv(this.m_viewXY.rblno, this.m_viewXY.m_zoomPanOptions.m_zoomRectFill, true, this.m_viewXY.rbluo);
+                                this.m_rd.rbhme(this.m_viewXY.rblnq);
+                            }
+                            if (this.m_viewXY.rblnp != RectangleRD.Empty && this.m_viewXY.m_zoomPanOptions.m_rightToLeftZoomAction != ZoomOutActionX.None)
+                            {
+                                if (this.m_viewXY.m_zoomPanOptions.m_zoomOutRectFill.m_enumStyle != RectFillStyle.NoFill)
+                                    this.rbjvv(this.m_viewXY.rblnp, this.m_viewXY.m_zoomPanOptions.m_zoomOutRectFill, true, this.m_viewXY.rbluo);
+                                this.m_rd.rbhme(this.m_viewXY.rblnq);
+                                this.m_rd.rbhme(this.m_viewXY.rblnr);
+                            }
+                        }
+                        this.m_viewXY.rbluo = rectangleRd;
+                        // The map's redraw flags are cleared only when the renderer check passes
+                        // and every map resource checked here exists. Otherwise the redraw carries
+                        // over to the next frame.
+                        if (this.m_rd != null && this.m_rd.rbqxi() && this.m_viewXY != null && this.m_viewXY.m_listYAxes != null && this.m_viewXY.m_listXAxes != null && this.m_viewXY.m_map != null && this.m_viewXY.m_map.rbmou != null && this.m_viewXY.m_map.rbmov != null && this.m_viewXY.m_map.rborv != null)
+                        {
+                            this.rbjed = false;
+                            this.m_viewXY.m_map.rbose = false;
+                        }
+                        if (this.m_viewXY.m_listXAxes != null)
+                        {
+                            for (int index = 0; index < xAxisCount; ++index)
+                            {
+                                AxisX listXAxis = this.m_viewXY.m_listXAxes[index];
+                                this.rbjts(renderSeriesNormally, noSweeping, index, listXAxis, listXAxis.m_enumScrollMode == XAxisScrollMode.Sweeping, true);
+                            }
+                        }
+                        if (this._featureNumbers[8] > (byte) 0)
+                            this.rbjyz();
+                        // The data cursor follows the last stored mouse position, and is drawn
+                        // only when the renderer check and the chart flag both pass.
+                        if (this.m_rd != null && this.m_rd.rbqxi() && this.m_viewXY != null && this.m_viewXY.m_dataCursor != null && this.m_viewXY.m_dataCursor.m_bVisible && this.rbjdj)
+                        {
+                            PointFloat mouse = new PointFloat((float) this.rbizo.X, (float) this.rbizo.Y);
+                            this.m_viewXY.m_dataCursor.rbrjb(this.m_viewXY);
+                            this.rbjpq(this.m_viewXY.m_dataCursor, mouse, true);
+                        }
+                        this.rbjne(this.m_viewXY);
+                        this.m_viewXY.m_bResizing = false;
+                        this.m_viewXY.rbloq();
+                        this.rbiwh = false;
+                        if (this.m_viewXY.m_listXAxes != null)
+                        {
+                            foreach (AxisX listXAxis in this.m_viewXY.m_listXAxes)
+                            {
+                                listXAxis.rbqcj();
+                                listXAxis.rbmdm = false;
+                            }
+                        }
+                        if (this.m_viewXY.m_listYAxes != null)
+                        {
+                            foreach (AxisY listYAxis in this.m_viewXY.m_listYAxes)
+                            {
+                                listYAxis.rbqcj();
+                                listYAxis.rbmdm = false;
+                            }
+                        }
+                        this.m_viewXY.rbluc = false;
+                        this.m_viewXY.rblud = false;
+                        // The current values become the previous ones, for comparison on the next
+                        // frame.
+                        this.m_viewXY.rblvk = this.m_viewXY.rblvi;
+                        this.m_viewXY.rblvj = this.m_viewXY.rblvh;
+                        // Stores this frame's auto-adjust setting, which the next frame compares
+                        // against to decide whether to run a full layout.
+                        if (axisLayout != null)
+                            axisLayout.rblrm = autoAdjust;
+                    }
+                }
+            }
+        }
+
+        private void rbjtm(AxisYList yAxes, AxisLayout axisLayout)
+        {
+            foreach (AxisY axisY in yAxes)
+            {
+                axisY.rbqof();
+                // An axis with a negative value or a missing reference is rebuilt before it is
+                // measured.
+                if ((double) axisY.rbqbs < 0.0 || axisY.rbqaw == null)
+                    axisY.rbqnv(true);
+                axisY.rbqnm = false;
+                float segmentTop;
+                float segmentHeight;
+                axisY.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
+                // Each Y axis is sized from the height of its own graph segment, not from the
+                // whole graph height.
+                axisY.rbjup(segmentHeight);
+            }
+        }
+    }
+}

@@ -1,0 +1,638 @@
+using System;
+namespace ElvaRo.WPF.Charting
+{
+	public sealed partial class LightningChart : global::System.Windows.Controls.ContentControl, global::System.Windows.IWeakEventListener, global::ElvaRo.WPF.Charting.IChartNode, global::ElvaRo.WPF.Charting.IChartNodeInt, global::System.IDisposable
+	{
+		private void rbjuz(global::ElvaRo.WPF.Charting.Axes.AxisX axisX, global::tawaq layer, double minX, double maxX, int mode, global::ElvaRo.RenderingDefinitions.RectangleRD graphArea, bool segmented)
+		{
+			// The label list is cleared only on the rbgii pass. A later pass on the same frame
+			// adds to it instead of clearing it.
+			if (layer == global::tawaq.rbgii)
+			{
+				this.m_viewXY.rbluf.Clear();
+			}
+			if (((this.m_viewXY.m_listPolygonSeries != null) ? this.m_viewXY.m_listPolygonSeries.Count : 0) < 1)
+			{
+				return;
+			}
+			this.m_rd.rbhmv(graphArea);
+			bool antialias = this.m_rd.rbhnm();
+			global::ElvaRo.RenderingDefinitions.RectangleRD fullArea = new global::ElvaRo.RenderingDefinitions.RectangleRD(graphArea.X, graphArea.Y, graphArea.Width, graphArea.Height);
+			global::ElvaRo.WPF.Charting.YAxesLayout yAxesLayout = global::ElvaRo.WPF.Charting.YAxesLayout.Layered;
+			if (this.m_viewXY.m_axisLayout != null)
+			{
+				yAxesLayout = this.m_viewXY.m_axisLayout.m_YAxesLayout;
+			}
+			this.m_rd.rbhnr(global::tavuz.rbglp, global::tavvb.rbfla);
+			// When z-ordering is on, series are drawn sorted by m_iZIndex ascending, so higher
+			// values paint later and end up on top. OrderBy is stable, so equal indexes keep list
+			// order. The sorted copy is a new list and the stored list is left unchanged.
+			foreach (global::ElvaRo.WPF.Charting.SeriesXY.PolygonSeries series in ((!this.m_viewXY.m_bApplyZIndex) ? this.m_viewXY.m_listPolygonSeries : global::System.Linq.Enumerable.ToList<global::ElvaRo.WPF.Charting.SeriesXY.PolygonSeries>(global::System.Linq.Enumerable.OrderBy<global::ElvaRo.WPF.Charting.SeriesXY.PolygonSeries, int>(this.m_viewXY.m_listPolygonSeries, (global::ElvaRo.WPF.Charting.SeriesXY.PolygonSeries sr) => sr.m_iZIndex))))
+			{
+				if (series.rbflq != 0 && series.m_iAssignXAxisIndex >= 0 && series.m_iAssignYAxisIndex >= 0)
+				{
+					if (!series.rbnxq(this.m_viewXY))
+					{
+						series.rbrjb(this.m_viewXY);
+					}
+					if (!this.m_viewXY.rblyt(series))
+					{
+						throw new global::ElvaRo.WPF.Charting.ChartException(this, global::ElvaRo.WPF.Charting.MessageType.InvalidAxisIndexForSeries, global::tawgm.rbqwg(75146), false);
+					}
+					if (!this.m_viewXY.rblyu(series))
+					{
+						throw new global::ElvaRo.WPF.Charting.ChartException(this, global::ElvaRo.WPF.Charting.MessageType.InvalidAxisIndexForSeries, global::tawgm.rbqwg(75080), false);
+					}
+					if (series.rbkqe != null && series.rbkqf != null)
+					{
+						// On the rbgii pass only series with m_bBehind set are drawn, and on every
+						// other layer only series without it, so each series is drawn once per
+						// frame.
+						if ((layer != global::tawaq.rbgii) ? (!series.m_bBehind) : series.m_bBehind)
+						{
+							// A hidden series still has its title passed to rblrf on the auto
+							// label locator.
+							if (!series.m_bVisible)
+							{
+								this.m_viewXY.m_autoLabelLocator.rblrf(series.m_title);
+							}
+							else
+							{
+								bool skipSeries = false;
+								series.rbnxy(ref skipSeries);
+								if (series.rbkqe == axisX && !skipSeries)
+								{
+									float offset;
+									float size;
+									series.rbkqf.GetGraphSegmentTopAndHeight(out offset, out size);
+									// graphArea is reset to the full area for every series.
+									// Without this, one series clamped to a stack segment would
+									// also shrink the area used by the series after it.
+									graphArea = fullArea;
+									// The segment clamp applies only for Stacked or Segmented Y
+									// layouts. In Layered layout the whole graph area is used even
+									// if m_bLimitYToStackSegment is set.
+									if (series.m_bLimitYToStackSegment && (yAxesLayout == global::ElvaRo.WPF.Charting.YAxesLayout.Stacked || yAxesLayout == global::ElvaRo.WPF.Charting.YAxesLayout.Segmented))
+									{
+										graphArea = new global::ElvaRo.RenderingDefinitions.RectangleRD(fullArea.Left, offset, fullArea.Width, size);
+										graphArea.rbgwu(fullArea);
+									}
+									this.m_rd.rbhmv(graphArea);
+									this.m_rd.rbhnn(series.m_bAntialias);
+									bool blinking = false;
+									if (series.IsHighlighted() && this.rbiwy != null)
+									{
+										if (series.m_mouseHighlight == global::ElvaRo.WPF.Charting.Highlight.Blink)
+										{
+											// In blink mode the highlight brush gets colour rbiwn
+											// and rbixa is incremented once per blinking series
+											// per frame. In other highlight modes it gets the
+											// series' own rbnjt colour.
+											series.rbivr = true;
+											this.rbiwy.m_color = this.rbiwn;
+											this.rbixa++;
+											blinking = true;
+										}
+										else
+										{
+											series.rbivr = true;
+											this.rbiwy.m_color = series.rbnjt;
+										}
+									}
+									else
+									{
+										series.rbivr = false;
+									}
+									// Geometry is rebuilt when blinking, when the series is marked
+									// for update, when the X axis scrolls, or when the cache for
+									// the current mode is empty: mode 0 needs at least one entry
+									// in rbnwi, mode 1 needs rbnwj set.
+									bool recompute = blinking || series.rbkpk || series.rbkqe.m_enumScrollMode != global::ElvaRo.WPF.Charting.Views.ViewXY.ScrollMode.None || (mode == 0 && series.rbnwi.Count < 1) || (mode == 1 && series.rbnwj == null);
+									// With segmented drawing in mode 0 and a non-negative rbqio on
+									// the X axis, the cached geometry is always rebuilt, even if
+									// nothing else asks for it.
+									if (!recompute && segmented && mode == 0 && 0 <= axisX.rbqio)
+									{
+										recompute = true;
+									}
+									if (recompute)
+									{
+										series.rbmkd(offset, size, minX, maxX, mode, graphArea);
+									}
+									if (series.rbnwq)
+									{
+										// In mode 0, index picks the entry drawn from rbnwi,
+										// rbnwm, rbnwk and rbnwo. A negative index skips the fill
+										// and the highlight overlay. The title code further down
+										// still reads rbnwo[index] whenever the title is visible.
+										int index = series.rbnlp();
+										this.m_rd.rbhmh(this.rbjad, 0f);
+										bool highlighted = series.IsHighlighted();
+										global::tawbn clipGeometry;
+										if (series.m_aClipAreas != null)
+										{
+											clipGeometry = this.rbjue(series, minX, maxX, offset, size);
+										}
+										else
+										{
+											series.rbnxj = null;
+											clipGeometry = null;
+										}
+										if (mode == 0)
+										{
+											if (0 <= index)
+											{
+												if (series.rbnwi != null && series.rbnwi.Count > 0 && series.rbnwi[index].rblaf.Count > 0)
+												{
+													this.m_rd.rbhmg(series.rbnwi[index].rblaf[0]);
+												}
+												if (series.rbnwm != null && series.rbnwm.Count > 0 && series.rbnwm[index].rblaf.Count > 0)
+												{
+													this.m_rd.rbhmg(series.rbnwm[index].rblaf[0]);
+												}
+												if (clipGeometry != null)
+												{
+													// The clip geometry is applied after the two rbhmg
+													// calls and before the fill, so it limits both the
+													// fill and the highlight overlay.
+													this.m_rd.rbhnq(clipGeometry);
+												}
+												this.rbjvv(series.rbnwo[index], series.m_fill, false, graphArea);
+												if (highlighted)
+												{
+													this.rbjvv(series.rbnwo[index], this.rbiwy, false, graphArea);
+												}
+											}
+										}
+										else if (series.rbnwj != null)
+										{
+											this.m_rd.rbhmg(series.rbnwj);
+											this.m_rd.rbhmg(series.rbnwn);
+											if (clipGeometry != null)
+											{
+												this.m_rd.rbhnq(clipGeometry);
+											}
+											this.rbjvv(series.rbnwp, series.m_fill, false, graphArea);
+											if (highlighted)
+											{
+												this.rbjvv(series.rbnwp, this.rbiwy, false, graphArea);
+											}
+										}
+										// The clip geometry is released through rbiae with the
+										// variable passed by ref, after both fill paths have used
+										// it.
+										global::tawbn.rbiae(ref clipGeometry);
+										// rbivr is set again here from the highlight state read
+										// before the fill.
+										series.rbivr = highlighted;
+										global::tawbn lineGeometry = null;
+										if (mode == 0 && series.rbnwk != null && series.rbnwk.Count > 0 && series.rbnwk[index].rblaf.Count > 0)
+										{
+											lineGeometry = series.rbnwk[index].rblaf[0];
+										}
+										else if (mode == 1 && series.rbnwl != null)
+										{
+											lineGeometry = series.rbnwl;
+										}
+										if (lineGeometry != null)
+										{
+											// The outline follows the line style's antialiasing
+											// setting, not the series' m_bAntialias used for the
+											// fill.
+											this.m_rd.rbhnn((uint)series.m_lineStyle.m_enumAntiAliasing != 0u);
+											this.m_rd.rbhme(lineGeometry);
+										}
+										this.m_rd.rbhmk();
+										if (series.rbnwq && series.m_title.m_bVisible)
+										{
+											bool autoPlacement = series.m_title.m_bAutoPlacement && this.m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement;
+											global::ElvaRo.WPF.Charting.Titles.PolygonSeriesTitle title = series.m_title;
+											global::ElvaRo.WPF.Charting.Alignment horizAlign = global::ElvaRo.WPF.Charting.Alignment.Center;
+											global::ElvaRo.WPF.Charting.Alignment vertAlign = global::ElvaRo.WPF.Charting.Alignment.Center;
+											global::ElvaRo.RenderingDefinitions.PointFloat titlePosition = new global::ElvaRo.RenderingDefinitions.PointFloat(0f, 0f);
+											// With an Outer border, the Left, Right, Top and
+											// Bottom anchors are moved inward by the border width,
+											// so a 2 px border puts a Left title at bounds.Left +
+											// 2.
+											bool drawAsBorder = title.m_border.m_style == global::ElvaRo.WPF.Charting.BorderType.Outer;
+											float rdWidth = (float)title.m_border.m_dWidth;
+											global::tavxo font = title.rbgjr;
+											// The measured text rectangle is cached in rbgwz and
+											// measured only while it is still Empty, so later
+											// frames reuse that size.
+											if (title.rbgwz == global::ElvaRo.RenderingDefinitions.RectangleRD.Empty)
+											{
+												title.rbgwz = this.rbjbe.Invoke(title.m_strTitleText, font);
+											}
+											float titleX = 0f;
+											float titleY = 0f;
+											global::ElvaRo.RenderingDefinitions.RectangleRD polygonBounds = series.rbnwo[index];
+											if (mode == 1)
+											{
+												polygonBounds = series.rbnwp;
+											}
+											// Horizontal polygon alignment chooses X, and the
+											// vertical polygon alignment further down sets
+											// horizAlign. With Top the text is anchored Far, and
+											// with Bottom it is anchored Near.
+											if (series.m_title.m_enumHorizAlign == global::ElvaRo.WPF.Charting.PolygonTitleAlignmentHorizontal.Left)
+											{
+												titleX = polygonBounds.Left;
+												if (drawAsBorder)
+												{
+													titleX += rdWidth;
+												}
+											}
+											else if (series.m_title.m_enumHorizAlign == global::ElvaRo.WPF.Charting.PolygonTitleAlignmentHorizontal.Right)
+											{
+												titleX = polygonBounds.Left + polygonBounds.Width;
+												if (drawAsBorder)
+												{
+													titleX -= rdWidth;
+												}
+											}
+											else if (series.m_title.m_enumHorizAlign == global::ElvaRo.WPF.Charting.PolygonTitleAlignmentHorizontal.Center)
+											{
+												titleX = polygonBounds.Left + polygonBounds.Width / 2f;
+												vertAlign = global::ElvaRo.WPF.Charting.Alignment.Center;
+											}
+											else if (series.m_title.m_enumHorizAlign == global::ElvaRo.WPF.Charting.PolygonTitleAlignmentHorizontal.CenterOfGravity)
+											{
+												titleX = series.rbnwr.X;
+												vertAlign = global::ElvaRo.WPF.Charting.Alignment.Center;
+											}
+											if (series.m_title.m_enumVertAlign == global::ElvaRo.WPF.Charting.PolygonTitleAlignmentVertical.Top)
+											{
+												titleY = polygonBounds.Top;
+												if (drawAsBorder)
+												{
+													titleY += rdWidth;
+												}
+												// Keeps a Top title inside the stack segment. If the
+												// polygon top is above offset, the title centre
+												// moves to offset plus half the text height, so the
+												// text starts exactly at the segment top.
+												if (series.m_bLimitYToStackSegment && titleY < offset)
+												{
+													titleY = offset + title.rbgwz.Height / 2f;
+												}
+												horizAlign = global::ElvaRo.WPF.Charting.Alignment.Far;
+											}
+											else if (series.m_title.m_enumVertAlign == global::ElvaRo.WPF.Charting.PolygonTitleAlignmentVertical.Bottom)
+											{
+												titleY = polygonBounds.Top + polygonBounds.Height;
+												if (drawAsBorder)
+												{
+													titleY -= rdWidth;
+												}
+												// Same clamp at the bottom. With offset 100, size
+												// 200 and text height 20, a title below 300 is moved
+												// to 290.
+												if (series.m_bLimitYToStackSegment && offset + size < titleY)
+												{
+													titleY = offset + size - title.rbgwz.Height / 2f;
+												}
+												horizAlign = global::ElvaRo.WPF.Charting.Alignment.Near;
+											}
+											else if (series.m_title.m_enumVertAlign == global::ElvaRo.WPF.Charting.PolygonTitleAlignmentVertical.Center)
+											{
+												titleY = polygonBounds.Top + polygonBounds.Height / 2f;
+												// A centred title is clamped on both sides to
+												// [offset + h/2, offset + size - h/2]. If the
+												// segment is shorter than the text, the upper limit
+												// wins only when titleY is not below the lower one.
+												if (series.m_bLimitYToStackSegment)
+												{
+													float halfHeight = title.rbgwz.Height / 2f;
+													if (titleY < offset + halfHeight)
+													{
+														titleY = offset + halfHeight;
+													}
+													else if (offset + size - halfHeight < titleY)
+													{
+														titleY = offset + size - halfHeight;
+													}
+												}
+												horizAlign = global::ElvaRo.WPF.Charting.Alignment.Center;
+											}
+											else if (series.m_title.m_enumVertAlign == global::ElvaRo.WPF.Charting.PolygonTitleAlignmentVertical.CenterOfGravity)
+											{
+												titleY = series.rbnwr.Y;
+												horizAlign = global::ElvaRo.WPF.Charting.Alignment.Center;
+											}
+											// The user offset is added after the segment clamp, so
+											// it can push the title back outside the segment.
+											titleX += (float)title.m_offset.m_iX;
+											titleY += (float)title.m_offset.m_iY;
+											titlePosition = new global::ElvaRo.RenderingDefinitions.PointFloat(titleX, titleY);
+											if (title.rbkqd)
+											{
+												// When rbkqd is set, rbjwx replaces the computed
+												// position and may change both alignments.
+												titlePosition = this.rbjwx(title, ref horizAlign, ref vertAlign);
+											}
+											global::tavxd label = new global::tavxd(series, title, title.m_strTitleText, new global::ElvaRo.RenderingDefinitions.PointFloat(titlePosition.X, titlePosition.Y), font, title.m_color, (global::tavvt)vertAlign, (global::tavvt)horizAlign, title.m_dAngle, ref title.rbgwz);
+											global::ElvaRo.RenderingDefinitions.PointFloat position = this.rbjol(label, this.rbjbe);
+											global::ElvaRo.RenderingDefinitions.RectangleRD titleRect = new global::ElvaRo.RenderingDefinitions.RectangleRD(position.X - title.rbgwz.Width / 2f, position.Y - title.rbgwz.Height / 2f, title.rbgwz.Width, title.rbgwz.Height);
+											// The stored title rectangle is truncated to whole
+											// pixels, toward zero, for example -3.7 becomes -3,
+											// and rbnbg gets a copy of it.
+											title.rbnbe = new global::ElvaRo.RenderingDefinitions.RectangleRD((float)((int)titleRect.Left), (float)((int)titleRect.Top), (float)((int)titleRect.Width), (float)((int)titleRect.Height));
+											title.rbnbg = title.rbnbe;
+											// Titles that take part in auto placement go to the
+											// label locator. Titles positioned by rbjwx or without
+											// auto placement go straight to the drawn label list.
+											if (autoPlacement && !title.rbkqd)
+											{
+												this.m_viewXY.m_autoLabelLocator.rbhzp(new global::tawew(label));
+											}
+											else
+											{
+												this.m_viewXY.rbluf.Add(label);
+											}
+										}
+										else
+										{
+											this.m_viewXY.m_autoLabelLocator.rblrf(series.m_title);
+										}
+									}
+									else
+									{
+										this.m_viewXY.m_autoLabelLocator.rblrf(series.m_title);
+									}
+								}
+							}
+						}
+					}
+				}
+			}
+			// Restores the antialias state read at entry, because each series overrides it.
+			this.m_rd.rbhnn(antialias);
+		}
+		/// <summary>
+		/// Draws one polygon title: the background and border, then any shadow copies, then the
+		/// text. The shadows are added to the list first so the text is drawn over them.
+		/// </summary>
+		private void rbjva(global::ElvaRo.RenderingDefinitions.RectangleRD graphArea, global::tavxd label)
+		{
+			System.Collections.Generic.List<global::tavxd> list = new System.Collections.Generic.List<global::tavxd>(9);
+			// The label's owner is cast with "as", so the label must belong to a PolygonSeries.
+			// Otherwise series is null and reading m_title throws.
+			global::ElvaRo.WPF.Charting.SeriesXY.PolygonSeries series = label.rbgxh as global::ElvaRo.WPF.Charting.SeriesXY.PolygonSeries;
+			global::ElvaRo.RenderingDefinitions.PointFloat position = label.rbgxd;
+			global::ElvaRo.WPF.Charting.Titles.PolygonSeriesTitle title = series.m_title;
+			global::tavvt horizAlign = label.rbgxf;
+			global::tavvt vertAlign = label.rbgxe;
+			global::ElvaRo.RenderingDefinitions.RectangleRD titleRect = title.rbnbe;
+			float x = position.X;
+			float y = position.Y;
+			global::ElvaRo.RenderingDefinitions.RectangleRD previousClip = this.m_rd.rbhmu();
+			global::tavxo font = title.rbgjr;
+			if (series.m_bLimitYToStackSegment)
+			{
+				global::ElvaRo.RenderingDefinitions.RectangleRD segmentRect = default(global::ElvaRo.RenderingDefinitions.RectangleRD);
+				float top = this.m_viewXY.m_iMarginTop;
+				// Fallback when the series has no Y axis: the segment starts at the top margin and
+				// its height is rbixc minus both margins. Note that GetGraphSegmentTopAndHeight
+				// returns a height, not a bottom.
+				float bottom = (float)this.rbixc - top - (float)this.m_viewXY.m_iMarginBottom;
+				if (series.rbkqf != null)
+				{
+					series.rbkqf.GetGraphSegmentTopAndHeight(out top, out bottom);
+				}
+				segmentRect.X = graphArea.X;
+				segmentRect.Y = top;
+				segmentRect.Width = graphArea.Width;
+				segmentRect.Height = bottom;
+				this.m_rd.rbhmv(segmentRect);
+			}
+			else
+			{
+				this.m_rd.rbhmv(graphArea);
+			}
+			this.rbjvw(titleRect, new global::ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), title.m_fill, false, graphArea, title.m_dAngle, title.m_border.m_style, (float)title.m_border.m_dWidth, title.m_border.m_color1, title.m_border.m_color2, false);
+			if (title.m_shadow.m_style == global::ElvaRo.WPF.Charting.TextShadowStyle.DropShadow)
+			{
+				global::ElvaRo.RenderingDefinitions.PointFloat shadowPosition = new global::ElvaRo.RenderingDefinitions.PointFloat(x + (float)title.m_shadow.m_offset.m_iX, y + (float)title.m_shadow.m_offset.m_iY);
+				global::ElvaRo.RenderingDefinitions.RectangleRD shadowSize = default(global::ElvaRo.RenderingDefinitions.RectangleRD);
+				list.Add(new global::tavxd(series, title, title.m_strTitleText, shadowPosition, font, title.m_shadow.m_color, vertAlign, horizAlign, title.m_dAngle, ref shadowSize));
+			}
+			else if (title.m_shadow.m_style == global::ElvaRo.WPF.Charting.TextShadowStyle.HighContrast)
+			{
+				global::ElvaRo.RenderingDefinitions.RectangleRD shadowSize = default(global::ElvaRo.RenderingDefinitions.RectangleRD);
+				// The eight offsets give the eight neighbours one pixel away, clockwise starting
+				// at (1,-1). Drawing the shadow colour at each of them surrounds the text with a
+				// one-pixel outline.
+				int[] offsetsX = new int[]
+				{
+					1,
+					1,
+					1,
+					0,
+					-1,
+					-1,
+					-1,
+					0
+				};
+				int[] offsetsY = new int[]
+				{
+					-1,
+					0,
+					1,
+					1,
+					1,
+					0,
+					-1,
+					-1
+				};
+				for (int i = 0; i < 8; i++)
+				{
+					global::ElvaRo.RenderingDefinitions.PointFloat shadowPosition = new global::ElvaRo.RenderingDefinitions.PointFloat(x + (float)offsetsX[i], y + (float)offsetsY[i]);
+					list.Add(new global::tavxd(series, title, title.m_strTitleText, shadowPosition, font, title.m_shadow.rblgd, vertAlign, horizAlign, title.m_dAngle, ref shadowSize));
+				}
+			}
+			// The highlight colour is used only when the mouse is over this title and the title
+			// has highlighting enabled.
+			if (this.m_viewXY.rblol.rbgkq == title && title.m_mouseHighlight != global::ElvaRo.WPF.Charting.Highlight.None)
+			{
+				label.m_color = this.rbjwa(title);
+			}
+			list.Add(label);
+			this.m_rd.rbhmr(list, false);
+			// The earlier clip is restored only in the stack-segment case. Otherwise the clip set
+			// to graphArea stays in place.
+			if (series.m_bLimitYToStackSegment)
+			{
+				this.m_rd.rbhmv(previousClip);
+			}
+			this.m_viewXY.m_autoLabelLocator.rblqc(list);
+		}
+		/// <summary>
+		/// Draws line collections for one X axis. Only collections whose m_bBehind equals behind
+		/// are drawn, so the renderer calls this once per layer.
+		/// </summary>
+		private void rbjvb(global::ElvaRo.WPF.Charting.Axes.AxisX axisX, double minX, double maxX, int mode, global::ElvaRo.RenderingDefinitions.RectangleRD graphArea, bool behind, bool segmented)
+		{
+			if (((this.m_viewXY.m_listLineCollections != null) ? this.m_viewXY.m_listLineCollections.Count : 0) < 1)
+			{
+				return;
+			}
+			bool skipSeries = false;
+			global::ElvaRo.RenderingDefinitions.RectangleRD fullArea = new global::ElvaRo.RenderingDefinitions.RectangleRD(graphArea.X, graphArea.Y, graphArea.Width, graphArea.Height);
+			global::ElvaRo.WPF.Charting.YAxesLayout yAxesLayout = global::ElvaRo.WPF.Charting.YAxesLayout.Layered;
+			if (this.m_viewXY.m_axisLayout != null)
+			{
+				yAxesLayout = this.m_viewXY.m_axisLayout.m_YAxesLayout;
+			}
+			foreach (global::ElvaRo.WPF.Charting.SeriesXY.LineCollection collection in ((!this.m_viewXY.m_bApplyZIndex) ? this.m_viewXY.m_listLineCollections : global::System.Linq.Enumerable.ToList<global::ElvaRo.WPF.Charting.SeriesXY.LineCollection>(global::System.Linq.Enumerable.OrderBy<global::ElvaRo.WPF.Charting.SeriesXY.LineCollection, int>(this.m_viewXY.m_listLineCollections, (global::ElvaRo.WPF.Charting.SeriesXY.LineCollection sr) => sr.m_iZIndex))))
+			{
+				if (collection != null && collection.m_bBehind == behind && collection.m_bVisible)
+				{
+					// The axes are resolved before the index checks and again if either axis is
+					// still null after them.
+					collection.rbrjb(this.m_viewXY);
+					if (collection.m_iAssignXAxisIndex >= 0 && collection.m_iAssignYAxisIndex >= 0)
+					{
+						if (!this.m_viewXY.rblyt(collection))
+						{
+							throw new global::ElvaRo.WPF.Charting.ChartException(this, global::ElvaRo.WPF.Charting.MessageType.InvalidAxisIndexForSeries, global::tawgm.rbqwg(74194), false);
+						}
+						if (!this.m_viewXY.rblyu(collection))
+						{
+							throw new global::ElvaRo.WPF.Charting.ChartException(this, global::ElvaRo.WPF.Charting.MessageType.InvalidAxisIndexForSeries, global::tawgm.rbqwg(74145), false);
+						}
+						if (collection.rbkqe == null || collection.rbkqf == null)
+						{
+							collection.rbrjb(this.m_viewXY);
+						}
+						// Non-short-circuit OR: the body is skipped if the collection is bound to
+						// another X axis or if an earlier collection set skipSeries. skipSeries is
+						// never reset inside the loop, so once it is set, every collection after
+						// that is skipped too.
+						if (!(collection.rbkqe != axisX | skipSeries))
+						{
+							global::ElvaRo.WPF.Charting.Axes.AxisY axisY = collection.rbkqf;
+							if (axisY != null)
+							{
+								collection.rbnxy(ref skipSeries);
+								graphArea = fullArea;
+								float offset;
+								float size;
+								axisY.GetGraphSegmentTopAndHeight(out offset, out size);
+								if (collection.m_bLimitYToStackSegment && (yAxesLayout == global::ElvaRo.WPF.Charting.YAxesLayout.Stacked || yAxesLayout == global::ElvaRo.WPF.Charting.YAxesLayout.Segmented))
+								{
+									graphArea = new global::ElvaRo.RenderingDefinitions.RectangleRD(fullArea.Left, offset, fullArea.Width, size);
+									graphArea.rbgwu(fullArea);
+								}
+								this.m_rd.rbhmv(graphArea);
+								if (collection.IsHighlighted())
+								{
+									if (collection.m_mouseHighlight == global::ElvaRo.WPF.Charting.Highlight.Blink)
+									{
+										collection.rbivg(mode, false);
+										this.rbixa++;
+									}
+									collection.rbivr = true;
+								}
+								else
+								{
+									collection.rbivr = false;
+								}
+								bool forceUpdate = false;
+								if (segmented && mode == 0 && 0 <= axisX.rbqio)
+								{
+									forceUpdate = true;
+								}
+								// Mode 0 rebuilds when rbnqx is set or when the segmented check
+								// above forces it. Mode 1 rebuilds only when rbnqy is set.
+								if ((mode == 0 && collection.rbnqx) || forceUpdate)
+								{
+									collection.rbmkd(minX, maxX, mode);
+								}
+								else if (mode == 1 && collection.rbnqy)
+								{
+									collection.rbmkd(minX, maxX, mode);
+								}
+								bool outOfView = false;
+								// A collection is skipped when its visible X range lies entirely
+								// outside [minX, maxX]. When it is limited to its stack segment,
+								// it is also skipped if its Y range lies outside the Y axis range.
+								// This test is used only when the stats are valid.
+								if (collection.m_stat.StatDataValid && (collection.m_stat.VisibleXMax < minX || collection.m_stat.VisibleXMin > maxX || (collection.m_bLimitYToStackSegment && (collection.m_stat.VisibleYMax < axisY.m_dMinimum || collection.m_stat.VisibleYMin > axisY.m_dMaximum))))
+								{
+									outOfView = true;
+								}
+								if (!outOfView)
+								{
+									global::tawbn lines = null;
+									if (mode == 0 && collection.rbnqr != null)
+									{
+										foreach (global::tawdy segment in collection.rbnqr)
+										{
+											// In segmented drawing, only the first cached segment
+											// matching the axis value rbqiv is drawn. Otherwise
+											// the first segment is taken.
+											if (!segmented || segment.rbgwp(collection.rbkqe.rbqiv))
+											{
+												lines = segment.rblaf[0];
+												break;
+											}
+										}
+									}
+									else if (mode == 1 && collection.rbnqt != null)
+									{
+										lines = collection.rbnqt;
+									}
+									if (lines != null)
+									{
+										this.m_rd.rbhnn((uint)collection.m_lineStyle.m_enumAntiAliasing != 0u);
+										if (collection.m_aClipAreas != null)
+										{
+											this.m_rd.rbhmh(this.rbjad, 0f);
+											this.m_rd.rbhmg(this.rbjem);
+											global::tawbn clipGeometry = this.rbjue(collection, minX, maxX, offset, size);
+											this.m_rd.rbhnq(clipGeometry);
+											// The clip geometry is released right after it is
+											// applied with rbhnq and before the lines are drawn
+											// with rbhme.
+											global::tawbn.rbgkz(clipGeometry);
+										}
+										else
+										{
+											collection.rbnxj = null;
+										}
+										this.m_rd.rbhme(lines);
+										// rbhmk is called only when the clip branch ran, which
+										// keeps it paired with the rbhmh call made before drawing.
+										if (collection.m_aClipAreas != null)
+										{
+											this.m_rd.rbhmk();
+										}
+									}
+								}
+							}
+						}
+					}
+				}
+			}
+		}
+		private void rbjvc()
+		{
+			// Without an XY view the request is kept in the rbjed flag and nothing is refreshed
+			// now.
+			if (this.m_viewXY == null)
+			{
+				this.rbjed = true;
+				return;
+			}
+			global::ElvaRo.WPF.Charting.Maps.Map map = this.m_viewXY.m_map;
+			if (map != null && map.rbosj)
+			{
+				// The map is refreshed only when rbosj is set, and the flag is cleared afterwards
+				// so the next frame does not refresh it again.
+				map.rboun();
+				map.rbosj = false;
+			}
+		}
+	}
+}

@@ -1,0 +1,1179 @@
+namespace ElvaRo.WPF.Charting
+{
+    using System;
+    using System.Collections.Generic;
+
+    using ElvaRo.WPF.Charting.Maps;
+    using ElvaRo.WPF.Charting.SeriesXY;
+
+    using ElvaRo.RenderingDefinitions;
+    using ElvaRo.RenderingEngine;
+    using ElvaRo.WPF.Charting.Axes;
+    using ElvaRo.WPF.Charting.Tools;
+    using ElvaRo.WPF.Charting.Views.ViewXY;
+
+    using T105 = ImageDataRendering;
+    using T703 = Texture2DDescription;
+    using T705 = TextureAddressMode;
+
+    partial class LightningChart
+    {
+        /// <summary>
+        /// Draws every intensity series bound to axisX into one of two cached draw data sets,
+        /// chosen by targetIndex (0 or 1). It returns without drawing when the feature slot is
+        /// zero, the renderer or the XY view is missing, targetIndex is out of range, or no series
+        /// on this axis is visible. unusedValue and unusedIndex are never read here.
+        /// </summary>
+        private void rbjxa(Axes.AxisX axisX, double rangeMin, double rangeMax, int targetIndex, double unusedValue, int unusedIndex, bool forceUpdate, bool freeDrawData = false)
+        {
+            if (_featureNumbers[8] == 0)
+            {
+                return;
+            }
+
+            if ((m_rd == null) || (m_viewXY == null))
+            {
+                return;
+            }
+
+            // Only 0 and 1 are valid, because each index selects its own set of cached buffers
+            // (rbnoi/rbnny/rbnoc... for 0, rbnoj/rbnnz/rbnod... for 1). Any other value would read
+            // the wrong set.
+            if ((targetIndex < 0) || (targetIndex > 1))
+            {
+                return;
+            }
+
+            IList<IntensitySeriesBase> seriesList = m_viewXY.GetIntensitySeriesOfAxisX(axisX);
+
+            if (seriesList.Count < 1)
+            {
+                return;
+            }
+
+            bool anyVisible = false;
+
+            // The loop stops at the first visible series, so with freeDrawData only that series
+            // has its draw data freed and rbobv called here.
+            foreach (IntensitySeriesBase visibleSeries in seriesList)
+            {
+                if (visibleSeries.m_bVisible)
+                {
+                    if (freeDrawData)
+                    {
+                        visibleSeries.FreeDrawData(false);
+                        visibleSeries.rbobv();
+                    }
+
+                    anyVisible = true;
+                    break;
+                }
+            }
+
+            if (!anyVisible)
+            {
+                return;
+            }
+
+            // maxPaletteSteps is the largest step count among visible series that have a non-empty
+            // palette. The shared effect is sized by it, for example palettes of 3 and 7 steps
+            // give 7.
+            int maxPaletteSteps = 0;
+            bool useEffect = false;
+
+            foreach (IntensitySeriesBase paletteSeries in seriesList)
+            {
+                if (paletteSeries.m_bVisible && (paletteSeries.m_palette != null) && (paletteSeries.m_palette.m_listSteps != null))
+                {
+                    int stepCount = paletteSeries.m_palette.m_listSteps.Count;
+
+                    if (stepCount >= 1)
+                    {
+                        if (stepCount > maxPaletteSteps)
+                        {
+                            maxPaletteSteps = stepCount;
+                        }
+
+                        // rbrjb runs for every visible paletted series before the effect is
+                        // created, and rbnqa decides whether any of them needs the effect at all.
+                        paletteSeries.rbrjb(m_viewXY);
+
+                        if (paletteSeries.rbnqa())
+                        {
+                            useEffect = true;
+                        }
+                    }
+                }
+            }
+
+            // The effect is null when no visible paletted series asked for it. Per-series code
+            // below only binds it when that series' rbnqa returns true.
+            object effect = useEffect ? m_rd.rbqxy(EffectFlags.IntensityEffect2D, new int[] { maxPaletteSteps }) : null;
+            bool skipSeries = false;
+            RectangleRD graphArea = m_rd.rbhmu();
+
+            YAxesLayout yAxesLayout = YAxesLayout.Layered;
+
+            if (m_viewXY.m_axisLayout != null)
+            {
+                yAxesLayout = m_viewXY.m_axisLayout.m_YAxesLayout;
+            }
+
+            // rbjem is created once and reused across calls; it is drawn with rbhmg as the base
+            // mask when no additive stencil filled the stencil.
+            if (rbjem == null)
+            {
+                m_rd.rbhmq(m_viewXY.rblup, 0, ColorRD.White, ColorRD.White, ref rbjem);
+            }
+
+            foreach (IntensitySeriesBase series in seriesList)
+            {
+                if (series.m_intensityGridIsTooBig)
+                {
+                    continue;
+                }
+
+                // With no Y axes, yAxisCount is 0, so the index is reset to 0 here and the series
+                // is then skipped at the rbkqf lookup below.
+                int yAxisCount = m_viewXY.m_listYAxes != null ? m_viewXY.m_listYAxes.Count : 0;
+
+                // An index past the end of the Y axis list falls back to the first axis instead of
+                // failing. Negative indexes are rejected on the next check.
+                if (yAxisCount <= series.m_iAssignYAxisIndex)
+                {
+                    series.m_iAssignYAxisIndex = 0;
+                }
+
+                if ((series.m_iAssignYAxisIndex < 0) || (series.m_iAssignXAxisIndex < 0))
+                {
+                    continue;
+                }
+
+                // rbnxy may set skipSeries. It is passed by ref and never reset in this loop, so
+                // once set it also skips every later series in this call.
+                series.rbnxy(ref skipSeries);
+                if (!series.m_bVisible || skipSeries)
+                {
+                    continue;
+                }
+
+                // useEffect is reassigned per series, so every shader call below follows this
+                // series' choice and not the earlier any-series result.
+                if (series.rbnqa())
+                {
+                    useEffect = true;
+                    m_rd.rbqxw(effect);
+
+                    // Even when the series wants the effect, it is skipped entirely if rbrdr
+                    // reports false after binding it.
+                    if (!m_rd.rbrdr())
+                    {
+                        continue;
+                    }
+                }
+                else
+                {
+                    useEffect = false;
+                    m_rd.rbqxw(null);
+                }
+
+                // The axis references are resolved lazily from the assigned indexes and cached on
+                // the series. An index outside either axis list skips the series for this call.
+                if (series.rbkqf == null)
+                {
+                    if ((series.m_iAssignYAxisIndex < 0) || (yAxisCount <= series.m_iAssignYAxisIndex))
+                    {
+                        continue;
+                    }
+
+                    series.rbkqf = m_viewXY.m_listYAxes[series.m_iAssignYAxisIndex];
+                }
+                if (series.rbkqe == null)
+                {
+                    if (series.m_iAssignXAxisIndex < 0)
+                    {
+                        continue;
+                    }
+
+                    if ((m_viewXY.m_listXAxes != null ? m_viewXY.m_listXAxes.Count : 0) <= series.m_iAssignXAxisIndex)
+                    {
+                        continue;
+                    }
+
+                    series.rbkqe = m_viewXY.m_listXAxes[series.m_iAssignXAxisIndex];
+                }
+                // Only series whose resolved X axis is the one being drawn are rendered. Series on
+                // other X axes are left for their own call.
+                if (axisX != series.rbkqe)
+                {
+                    continue;
+                }
+
+                series.rbkqf.GetGraphSegmentTopAndHeight(out float segmentTop, out float segmentHeight);
+
+                RectangleRD clipRect = graphArea;
+
+                // Limiting Y to the axis segment applies only in Stacked or Segmented layouts. In
+                // Layered layout the clip stays the full graph area.
+                if (series.m_bLimitYToStackSegment)
+                {
+                    if ((yAxesLayout == YAxesLayout.Stacked) || (yAxesLayout == YAxesLayout.Segmented))
+                    {
+                        clipRect = new RectangleRD(graphArea.Left, segmentTop, graphArea.Width, segmentHeight);
+                        // rbgwu is applied against the graph area so the segment rectangle is
+                        // bounded by it.
+                        clipRect.rbgwu(graphArea);
+                    }
+                }
+
+                m_rd.rbhmv(clipRect);
+                m_rd.rbhmh(rbjad, 0.0f);
+
+                m_rd.rbhnr(T105.rbglp, T703.rbfla);
+
+                // A pending rebuild flag for this target, or a forced update, invalidates the
+                // stencil before the stencil masks are redrawn below.
+                if (series.rbnem[targetIndex] | forceUpdate)
+                {
+                    series.InvalidateStencil();
+                }
+
+                bool stencilUsed = false;
+
+                // Additive areas are drawn first so the subtractive pass knows, through
+                // stencilUsed, whether an additive mask already exists.
+                if ((series.m_intensitySeriesStencil != null) && (series.m_intensitySeriesStencil.m_listAdditiveStencilData != null) && (0 < series.m_intensitySeriesStencil.m_listAdditiveStencilData.Count))
+                {
+                    stencilUsed = rbjxb(series);
+                }
+
+                if ((series.m_intensitySeriesStencil != null) && (series.m_intensitySeriesStencil.m_listSubtractiveStencilData != null) && (0 < series.m_intensitySeriesStencil.m_listSubtractiveStencilData.Count))
+                {
+                    rbjxc(series, stencilUsed);
+                }
+
+                // Clip areas are rendered into a temporary target and subtracted with rbhnq. When
+                // no additive stencil was drawn, the base mask rbjem is laid down first so there
+                // is something to subtract from.
+                if ((series.m_aClipAreas != null) && (series.m_aClipAreas.Count > 0))
+                {
+                    RenderTarget clipTarget = this.rbjue(series, rangeMin, rangeMax, segmentTop, segmentHeight);
+
+                    if (!stencilUsed)
+                    {
+                        m_rd.rbhmg(rbjem);
+                    }
+
+                    m_rd.rbhnq(clipTarget);
+                    // The clip target is released right after use; it is rebuilt for each series
+                    // on each call.
+                    RenderTarget.rbgkz(clipTarget);
+                }
+                else
+                {
+                    // With no clip areas, rbnxj is cleared so no earlier clip result lingers.
+                    series.rbnxj = null;
+                }
+
+                bool skipDraw = false;
+                // forceUpdate sets the rebuild flag for this target, so the draw data is rebuilt
+                // in the next block.
+                if (forceUpdate)
+                {
+                    series.rbnem[targetIndex] = true;
+                }
+
+                // && binds tighter than ||. The rebuild runs when the flag is set, or for target 0
+                // when both rbnoi and rbnny are null, or for target 1 when both rbnoj and rbnnz
+                // are null.
+                if (series.rbnem[targetIndex] || ((targetIndex == 0) && (series.rbnoi == null) && (series.rbnny == null) || (targetIndex == 1) && (series.rbnoj == null) && (series.rbnnz == null)))
+                {
+                    float top = 0f;
+                    float height = 0f;
+
+                    // The segment is read again from the axis list by index, not from rbkqf, and
+                    // passed on so the draw data fits the series' Y segment.
+                    m_viewXY.m_listYAxes[series.m_iAssignYAxisIndex].GetGraphSegmentTopAndHeight(out top, out height);
+                    series.rbmkd(rangeMin, rangeMax, targetIndex, top, height);
+                }
+
+                bool pixelRendering = false;
+
+                IntensityGridSeries gridSeries = null;
+
+                if (series is IntensityGridSeries)
+                {
+                    gridSeries = (IntensityGridSeries)series;
+                    pixelRendering = gridSeries.m_bPixelRendering;
+                }
+
+                // Colors and half the fast contour zone range are uploaded before the pass loop;
+                // the render mode is set per pass below. For example, a zone range of 4 uploads 2.
+                if (useEffect)
+                {
+                    m_rd.rbqyd(TopShaderTask.rbqwg(80992));
+                    m_rd.rbqye(TopShaderTask.rbqwg(80912), ColorConversion.rbhdc(series.rbnnx));
+                    m_rd.rbqye(TopShaderTask.rbqwg(80903), ColorConversion.rbhdc(series.m_contourLineStyle.m_color));
+                    m_rd.rbqye(TopShaderTask.rbqwg(80944), (float)(series.m_dFastContourZoneRange / 2));
+                }
+
+                // Cross triangulating adds a second pass (pass 1). Pixel rendering on a grid
+                // series always forces a single pass.
+                int passCount = 1;
+
+                if (series.m_bUseCrossTriangulating)
+                {
+                    ++passCount;
+                }
+
+                if (series is IntensityGridSeries)
+                {
+                    pixelRendering = gridSeries.m_bPixelRendering;
+
+                    if (pixelRendering)
+                    {
+                        passCount = 1;
+                    }
+                }
+
+                // skipDefaultPass is not reset between passes, so once set it stays set for the
+                // rest of this series.
+                bool skipDefaultPass = false;
+
+                for (int pass = 0; pass < passCount; pass++)
+                {
+                    if (useEffect)
+                    {
+                        // The palette is uploaded per pass, and the flag tells rbjwy whether this
+                        // is the second, cross-triangulated pass.
+                        rbjwy(series.m_palette, pass == 1);
+                    }
+
+                    IntensityRenderMode renderMode = IntensityRenderMode.rbkgt;
+
+                    if (pixelRendering)
+                    {
+                        bool setTextures = true;
+
+                        // In pixel rendering, Toned and FromSurfacePoints still draw but skip the
+                        // default shader pass. GridColor does not draw the fill at all.
+                        if (series.m_fillStyle == IntensityFillStyle.Toned)
+                        {
+                            skipDefaultPass = true;
+                            setTextures = false;
+                        }
+                        else if (series.m_fillStyle == IntensityFillStyle.GridColor)
+                        {
+                            skipDraw = true;
+                            setTextures = false;
+                        }
+                        else if (series.m_fillStyle == IntensityFillStyle.FromSurfacePoints)
+                        {
+                            skipDefaultPass = true;
+                            setTextures = false;
+                        }
+                        else if (series.m_fillStyle == IntensityFillStyle.Paletted)
+                        {
+                            if (series.m_palette.m_type == PaletteType.ColorsByIndex)
+                            {
+                                renderMode = IntensityRenderMode.rbkhm;
+                            }
+                            else
+                            {
+                                renderMode = IntensityRenderMode.rbkhn;
+                            }
+                        }
+
+                        // Grid textures are bound only for fill styles that keep the default pass,
+                        // and only when the shader effect is in use.
+                        if (useEffect)
+                        {
+                            if (setTextures)
+                            {
+                                m_rd.rbqye(TopShaderTask.rbqwg(80942), gridSeries.rbnly);
+                                m_rd.rbqye(TopShaderTask.rbqwg(80863), gridSeries.rbnlz);
+                            }
+                        }
+                    }
+                    else if (series.m_fillStyle == IntensityFillStyle.FromSurfacePoints)
+                    {
+                        if (pass == 0)
+                        {
+                            renderMode = IntensityRenderMode.rbkgx;
+
+                            if (series.m_contourLineType == ContourLineTypeXY.FastColorZones)
+                            {
+                                renderMode = IntensityRenderMode.rbkgy;
+                            }
+                            else if (series.m_contourLineType == ContourLineTypeXY.FastPalettedZones)
+                            {
+                                renderMode = IntensityRenderMode.rbkgz;
+                            }
+                        }
+                        else
+                        {
+                            renderMode = IntensityRenderMode.rbkha;
+
+                            if (series.m_contourLineType == ContourLineTypeXY.FastColorZones)
+                            {
+                                renderMode = IntensityRenderMode.rbkhb;
+                            }
+                            else if (series.m_contourLineType == ContourLineTypeXY.FastPalettedZones)
+                            {
+                                renderMode = IntensityRenderMode.rbkhc;
+                            }
+                        }
+                    }
+                    else if (series.m_fillStyle == IntensityFillStyle.Paletted)
+                    {
+                        if (series.m_palette.m_type == PaletteType.Gradient)
+                        {
+                            renderMode = IntensityRenderMode.rbkhj;
+
+                            if (series.m_contourLineType == ContourLineTypeXY.FastColorZones)
+                            {
+                                renderMode = IntensityRenderMode.rbkhk;
+                            }
+                            else if (series.m_contourLineType == ContourLineTypeXY.FastPalettedZones)
+                            {
+                                renderMode = IntensityRenderMode.rbkhl;
+                            }
+                        }
+                        else
+                        {
+                            renderMode = IntensityRenderMode.rbkhg;
+
+                            if (series.m_contourLineType == ContourLineTypeXY.FastColorZones)
+                            {
+                                renderMode = IntensityRenderMode.rbkhh;
+                            }
+                            else if (series.m_contourLineType == ContourLineTypeXY.FastPalettedZones)
+                            {
+                                renderMode = IntensityRenderMode.rbkhi;
+                            }
+                        }
+                    }
+                    else if (series.m_fillStyle == IntensityFillStyle.Toned)
+                    {
+                        renderMode = IntensityRenderMode.rbkhd;
+
+                        if (series.m_contourLineType == ContourLineTypeXY.FastColorZones)
+                        {
+                            renderMode = IntensityRenderMode.rbkhe;
+                        }
+                        else if (series.m_contourLineType == ContourLineTypeXY.FastPalettedZones)
+                        {
+                            renderMode = IntensityRenderMode.rbkhf;
+                        }
+                    }
+                    else if (series.m_fillStyle == IntensityFillStyle.GridColor)
+                    {
+                        // GridColor fill is drawn only when one of the fast zone contour types
+                        // needs it; otherwise skipDraw stays true. skipDraw is never reset inside
+                        // the loop, so it then also holds for later passes.
+                        renderMode = IntensityRenderMode.rbkgu;
+                        skipDraw = true;
+
+                        if (series.m_contourLineType == ContourLineTypeXY.FastColorZones)
+                        {
+                            renderMode = IntensityRenderMode.rbkgv;
+                            skipDraw = false;
+                        }
+                        else if (series.m_contourLineType == ContourLineTypeXY.FastPalettedZones)
+                        {
+                            renderMode = IntensityRenderMode.rbkgw;
+                            skipDraw = false;
+                        }
+                    }
+
+                    // The render mode must be uploaded and committed with rbqyf before the first
+                    // shader pass begins.
+                    if (useEffect)
+                    {
+                        m_rd.rbqye(TopShaderTask.rbqwg(80840), (int)renderMode);
+                        m_rd.rbqyf();
+                    }
+
+                    if (!skipDraw)
+                    {
+                        bool highlighted = series.IsHighlighted();
+                        series.rbivr = highlighted;
+
+                        // Mesh series are always drawn with antialiasing on; it is turned off
+                        // again after the pass.
+                        if (series is IntensityMeshSeries)
+                        {
+                            m_rd.rbhnn(true);
+                        }
+
+                        // A highlighted pixel-rendered series skips the default pass, so only the
+                        // highlight pass below draws it.
+                        if (highlighted & pixelRendering)
+                        {
+                            skipDefaultPass = true;
+                        }
+
+                        if (useEffect)
+                        {
+                            m_rd.rbqxz();
+
+                            // The begin at 446 and end at 517 enclose both the default pass and
+                            // the highlight pass. Each rbqyb pass is closed with rbqyc.
+                            if (!skipDefaultPass)
+                            {
+                                m_rd.rbqyb(0);
+                            }
+                        }
+
+                        rbjxd(series, targetIndex, pass, pixelRendering);
+
+                        if (useEffect && !skipDefaultPass)
+                        {
+                            m_rd.rbqyc();
+                        }
+
+                        if (highlighted)
+                        {
+                            // The highlight shader pass index is 1 for triangle rendering. In
+                            // pixel rendering it is 2 for Gradient palettes and 3 for other
+                            // palette types.
+                            int highlightPass = 1;
+
+                            if (pixelRendering)
+                            {
+                                if (gridSeries.m_palette.m_type == PaletteType.Gradient)
+                                {
+                                    highlightPass = 2;
+                                }
+                                else
+                                {
+                                    highlightPass = 3;
+                                }
+                            }
+
+                            if (series.m_mouseHighlight == Highlight.Blink)
+                            {
+                                // The blink counter advances once for each blink highlight draw,
+                                // so it grows with every pass and every series that draws one.
+                                rbixa++;
+
+                                if (useEffect)
+                                {
+                                    m_rd.rbqye(TopShaderTask.rbqwg(80892), ColorConversion.rbhdc(rbiwi));
+                                    // The highlight color is blended at half strength, 0.5, over
+                                    // the fill drawn just before.
+                                    m_rd.rbqye(TopShaderTask.rbqwg(80865), 0.5f);
+                                    m_rd.rbqyf();
+                                    m_rd.rbqyb(highlightPass);
+                                }
+
+                                rbjxd(series, targetIndex, pass, pixelRendering);
+
+                                if (useEffect)
+                                {
+                                    m_rd.rbqyc();
+                                }
+                            }
+                            else if (series.m_mouseHighlight == Highlight.Simple)
+                            {
+                                if (useEffect)
+                                {
+                                    m_rd.rbqye(TopShaderTask.rbqwg(80892), ColorConversion.rbhdc(DefaultColors.rbipu.ToColorRD()));
+                                    m_rd.rbqye(TopShaderTask.rbqwg(80865), 0.5f);
+                                    m_rd.rbqyf();
+                                    m_rd.rbqyb(highlightPass);
+                                }
+
+                                rbjxd(series, targetIndex, pass, pixelRendering);
+
+                                if (useEffect)
+                                {
+                                    m_rd.rbqyc();
+                                }
+                            }
+                        }
+
+                        if (useEffect)
+                        {
+                            m_rd.rbqya();
+                        }
+
+                        // Antialiasing is switched off after every drawn pass, so nothing set for
+                        // a mesh or a highlight carries into later drawing.
+                        m_rd.rbhnn(false);
+                    }
+                }
+
+                // Only target 0 keeps several draw data slots, chosen by rbnps. Target 1 uses
+                // single buffers.
+                int drawDataIndex = 0;
+
+                if (targetIndex == 0)
+                {
+                    drawDataIndex = series.rbnps();
+                }
+
+                // Plain and source-point-colored wireframes or dots draw the cached buffer with
+                // the current state. The paletted variants below need the shader.
+                if ((series.m_wireframeType == SurfaceWireframeType.Wireframe) || (series.m_wireframeType == SurfaceWireframeType.Dots))
+                {
+                    if ((targetIndex == 0) && (series.rbnoc != null) && (0 < series.rbnoc.Count) && (0 < series.rbnoc[drawDataIndex].rblaf.Count))
+                    {
+                        m_rd.rbhme(series.rbnoc[drawDataIndex].rblaf[0]);
+                    }
+
+                    if ((targetIndex == 1) && (series.rbnod != null))
+                    {
+                        m_rd.rbhme(series.rbnod);
+                    }
+                }
+                else if ((series.m_wireframeType == SurfaceWireframeType.WireframeSourcePointColored) || (series.m_wireframeType == SurfaceWireframeType.DotsSourcePointColored))
+                {
+                    if ((targetIndex == 0) && (series.rbnoc != null) && (series.rbnoc != null) && (0 < series.rbnoc.Count) && (0 < series.rbnoc[drawDataIndex].rblaf.Count))
+                    {
+                        m_rd.rbhme(series.rbnoc[drawDataIndex].rblaf[0]);
+                    }
+
+                    if ((targetIndex == 1) && (series.rbnod != null))
+                    {
+                        m_rd.rbhme(series.rbnod);
+                    }
+                }
+                else if ((series.m_wireframeType == SurfaceWireframeType.WireframePalettedByValue) || (series.m_wireframeType == SurfaceWireframeType.DotsPaletted))
+                {
+                    // Paletted wireframes use shader mode 13 for ColorsByIndex palettes and 16
+                    // otherwise. Without rbrdr they are drawn with no shader set.
+                    if (m_rd.rbrdr())
+                    {
+                        m_rd.rbqyd(TopShaderTask.rbqwg(80992));
+
+                        if (series.m_palette.m_type == PaletteType.ColorsByIndex)
+                        {
+                            m_rd.rbqye(TopShaderTask.rbqwg(80840), 13);
+                        }
+                        else
+                        {
+                            m_rd.rbqye(TopShaderTask.rbqwg(80840), 16);
+                        }
+
+                        rbjwz(series);
+                        m_rd.rbqxz();
+                        m_rd.rbqyb(0);
+
+                        if ((targetIndex == 0) && (series.rbnoc.Count > 0) && (series.rbnoc != null) && (0 < series.rbnoc.Count) && (0 < series.rbnoc[drawDataIndex].rblaf.Count))
+                        {
+                            m_rd.rbhme(series.rbnoc[drawDataIndex].rblaf[0]);
+                        }
+
+                        if ((targetIndex == 1) && (series.rbnod != null))
+                        {
+                            m_rd.rbhme(series.rbnod);
+                        }
+
+                        m_rd.rbqyc();
+                        m_rd.rbqya();
+                    }
+                    else
+                    {
+                        if ((targetIndex == 0) && (series.rbnoc.Count > 0) && (series.rbnoc != null) && (0 < series.rbnoc.Count) && (0 < series.rbnoc[drawDataIndex].rblaf.Count))
+                        {
+                            m_rd.rbhme(series.rbnoc[drawDataIndex].rblaf[0]);
+                        }
+
+                        if ((targetIndex == 1) && (series.rbnod != null))
+                        {
+                            m_rd.rbhme(series.rbnod);
+                        }
+                    }
+                }
+
+                // rbnps is read again because the slot index is used for the contour buffers.
+                if (targetIndex == 0)
+                {
+                    drawDataIndex = series.rbnps();
+
+                    if (0 < series.rbnoe.Count)
+                    {
+                        // Draw countour lines.
+                        m_rd.rbhnn(series.m_contourLineStyle.m_enumAntiAliasing == LineAntialias.Normal);
+
+                        RenderTarget labelMask = null;
+
+                        int labelCount = 0;
+
+                        if (series.m_contourLabelsOptions.m_bVisible && (series.rbnox != null))
+                        {
+                            labelCount = series.rbnox.Count;
+
+                            // The base mask is drawn only when neither an additive nor a
+                            // subtractive stencil already filled the stencil, so the label
+                            // cut-outs have a mask to subtract from.
+                            if ((series.m_intensitySeriesStencil == null) || (series.m_intensitySeriesStencil.m_listAdditiveStencilData == null) || (0 >= series.m_intensitySeriesStencil.m_listAdditiveStencilData.Count))
+                            {
+                                if ((series.m_intensitySeriesStencil == null) || (series.m_intensitySeriesStencil.m_listSubtractiveStencilData == null) || (0 >= series.m_intensitySeriesStencil.m_listSubtractiveStencilData.Count))
+                                {
+                                    m_rd.rbhmg(rbjem);
+                                }
+                            }
+                        }
+
+                        // Each label rectangle, rotated by its angle, is subtracted from the
+                        // stencil, so contour lines leave a gap where the text goes.
+                        for (int labelIndex = 0; labelIndex < labelCount; labelIndex++)
+                        {
+                            RectangleRD labelRect = series.rbnox[labelIndex].rbgxg;
+                            labelMask = m_rd.rbrah(labelRect, series.rbnox[labelIndex].m_dAngle, ColorRD.White);
+                            m_rd.rbhnq(labelMask);
+
+                            RenderTarget.rbiae(ref labelMask);
+                        }
+
+                        foreach (RenderTarget renderTarget in series.rbnoe[drawDataIndex].rblaf)
+                        {
+                            m_rd.rbhme(renderTarget);
+                        }
+
+                        // rbhmk follows the contour lines and comes before the stencils are
+                        // rebuilt for the labels.
+                        m_rd.rbhmk();
+
+                        if (series.m_contourLabelsOptions.m_bVisible && (series.rbnox != null))
+                        {
+                            bool stencilApplied = false;
+
+                            // The stencil masks are redrawn before the labels, and the flag passed
+                            // to rbrbc tells it whether any stencil was applied.
+                            if ((series.m_intensitySeriesStencil != null) && (series.m_intensitySeriesStencil.m_listAdditiveStencilData != null) && (0 < series.m_intensitySeriesStencil.m_listAdditiveStencilData.Count))
+                            {
+                                stencilUsed = rbjxb(series);
+                                stencilApplied = true;
+                            }
+
+                            if ((series.m_intensitySeriesStencil != null) && (series.m_intensitySeriesStencil.m_listSubtractiveStencilData != null) && (0 < series.m_intensitySeriesStencil.m_listSubtractiveStencilData.Count))
+                            {
+                                rbjxc(series, stencilUsed);
+                                stencilApplied = true;
+                            }
+
+                            if (stencilApplied)
+                            {
+                                m_rd.rbrbc(series.rbnox, true);
+                            }
+                            else
+                            {
+                                m_rd.rbrbc(series.rbnox, false);
+                            }
+                        }
+
+                        m_rd.rbhnn(false);
+                    }
+                }
+                else
+                {
+                    if (series.rbnof != null)
+                    {
+                        // Draw countour lines.
+                        m_rd.rbhnn(series.m_contourLineStyle.m_enumAntiAliasing == LineAntialias.Normal);
+
+                        RenderTarget labelMask = null;
+
+                        int labelCount = 0;
+
+                        if (series.m_contourLabelsOptions.m_bVisible && (series.rbnoy != null))
+                        {
+                            labelCount = series.rbnoy.Count;
+
+                            if ((series.m_intensitySeriesStencil == null) || (series.m_intensitySeriesStencil.m_listAdditiveStencilData == null) || (0 >= series.m_intensitySeriesStencil.m_listAdditiveStencilData.Count))
+                            {
+                                if ((series.m_intensitySeriesStencil == null) || (series.m_intensitySeriesStencil.m_listSubtractiveStencilData == null) || (0 >= series.m_intensitySeriesStencil.m_listSubtractiveStencilData.Count))
+                                {
+                                    m_rd.rbhmg(rbjem);
+                                }
+                            }
+                        }
+
+                        for (int labelIndex = 0; labelIndex < labelCount; labelIndex++)
+                        {
+                            RectangleRD labelRect = series.rbnoy[labelIndex].rbgxg;
+                            // For target 1 the label cut-out keeps only the middle half of the
+                            // label's height. For example, Y 10 and height 20 become Y 15 and
+                            // height 10.
+                            labelRect.Y += labelRect.Height / 4;
+                            labelRect.Height = labelRect.Height / 2;
+
+                            labelMask = m_rd.rbrah(labelRect, series.rbnoy[labelIndex].m_dAngle, ColorRD.White);
+                            m_rd.rbhnq(labelMask);
+
+                            // Each label mask is released with rbgkz inside the loop, and the last
+                            // reference is then passed to rbiae after the loop.
+                            RenderTarget.rbgkz(labelMask);
+                        }
+
+                        RenderTarget.rbiae(ref labelMask);
+
+                        foreach (RenderTarget renderTarget in series.rbnof)
+                        {
+                            m_rd.rbhme(renderTarget);
+                        }
+
+                        m_rd.rbhmk();
+
+                        if (series.m_contourLabelsOptions.m_bVisible && (series.rbnoy != null))
+                        {
+                            bool stencilApplied = false;
+
+                            if ((series.m_intensitySeriesStencil != null) && (series.m_intensitySeriesStencil.m_listAdditiveStencilData != null) && (0 < series.m_intensitySeriesStencil.m_listAdditiveStencilData.Count))
+                            {
+                                stencilUsed = rbjxb(series);
+                                stencilApplied = true;
+                            }
+
+                            if ((series.m_intensitySeriesStencil != null) && (series.m_intensitySeriesStencil.m_listSubtractiveStencilData != null) && (0 < series.m_intensitySeriesStencil.m_listSubtractiveStencilData.Count))
+                            {
+                                rbjxc(series, stencilUsed);
+                                stencilApplied = true;
+                            }
+
+                            if (stencilApplied)
+                            {
+                                m_rd.rbrbc(series.rbnoy, true);
+                            }
+                            else
+                            {
+                                m_rd.rbrbc(series.rbnoy, false);
+                            }
+                        }
+
+                        m_rd.rbhnn(false);
+                    }
+                }
+
+                // Grid lines are drawn last for each series, always with antialiasing, after the
+                // contour labels.
+                if (targetIndex == 0)
+                {
+                    if (0 < series.rbnog[drawDataIndex].rblaf.Count)
+                    {
+                        m_rd.rbhnn(true);
+                        m_rd.rbhme(series.rbnog[drawDataIndex].rblaf[0]);
+                        m_rd.rbhnn(false);
+                    }
+                }
+                else
+                {
+                    if (series.rbnoh != null)
+                    {
+                        m_rd.rbhnn(true);
+                        m_rd.rbhme(series.rbnoh);
+                        m_rd.rbhnn(false);
+                    }
+                }
+
+                // rbhmk runs once per drawn series, after its grid lines.
+                m_rd.rbhmk();
+            }
+
+            // After all series, the image data setting that was switched to rbfla at the start of
+            // each series is set to rbgph.
+            m_rd.rbhnr(T105.rbglp, T703.rbgph);
+        }
+
+        /// <summary>
+        /// Draws every additive stencil polygon and returns true if at least one polygon had render
+        /// targets. An empty list or all-null polygons return false.
+        /// </summary>
+        private bool rbjxb(IntensitySeriesBase series)
+        {
+            bool anyDrawn = false;
+
+            IList<StencilArea> stencilAreas = series.m_intensitySeriesStencil.m_listAdditiveStencilData;
+            int areaCount = stencilAreas.Count;
+
+            for (int areaIndex = 0; areaIndex < areaCount; areaIndex++)
+            {
+                if (stencilAreas[areaIndex].rbpae != null)
+                {
+                    int polygonCount = stencilAreas[areaIndex].rbpae.Count;
+                    bool ignoreHoles = stencilAreas[areaIndex].m_bIgnoreHoles;
+
+                    for (int polygonIndex = 0; polygonIndex < polygonCount; polygonIndex++)
+                    {
+                        // rbpaf[polygonIndex] is read in parallel with rbpae[polygonIndex] and
+                        // must hold one flag for each target in the polygon.
+                        RenderTarget[] targets = stencilAreas[areaIndex].rbpae[polygonIndex];
+
+                        if ((targets == null) || (targets.Length == 0))
+                        {
+                            continue;
+                        }
+
+                        anyDrawn = true;
+                        bool[] isHole = stencilAreas[areaIndex].rbpaf[polygonIndex];
+                        int targetCount = targets.Length;
+
+                        // With ignoreHoles every ring is added with rbhmg. Otherwise hole rings
+                        // are subtracted with rbhnq so they stay uncovered.
+                        if (ignoreHoles)
+                        {
+                            for (int i = 0; i < targetCount; i++)
+                            {
+                                m_rd.rbhmg(targets[i]);
+                            }
+                        }
+                        else
+                        {
+                            for (int i = 0; i < targetCount; i++)
+                            {
+                                if (isHole[i])
+                                {
+                                    m_rd.rbhnq(targets[i]);
+                                }
+                                else
+                                {
+                                    m_rd.rbhmg(targets[i]);
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+
+            return anyDrawn;
+        }
+
+        /// <summary>
+        /// Applies the subtractive stencil areas, the inverse of rbjxb: outer rings are subtracted
+        /// with rbhnq and holes are added back with rbhmg.
+        /// </summary>
+        private void rbjxc(IntensitySeriesBase series, bool additiveStencilUsed)
+        {
+            IList<StencilArea> stencilAreas = series.m_intensitySeriesStencil.m_listSubtractiveStencilData;
+            int areaCount = stencilAreas.Count;
+
+            for (int areaIndex = 0; areaIndex < areaCount; areaIndex++)
+            {
+                if (stencilAreas[areaIndex].rbpae != null)
+                {
+                    int polygonCount = stencilAreas[areaIndex].rbpae.Count;
+                    bool ignoreHoles = stencilAreas[areaIndex].m_bIgnoreHoles;
+
+                    for (int polygonIndex = 0; polygonIndex < polygonCount; polygonIndex++)
+                    {
+                        RenderTarget[] targets = stencilAreas[areaIndex].rbpae[polygonIndex];
+
+                        if ((targets == null) || (targets.Length == 0))
+                        {
+                            continue;
+                        }
+
+                        bool[] isHole = stencilAreas[areaIndex].rbpaf[polygonIndex];
+                        int targetCount = targets.Length;
+
+                        // With ignoreHoles and no additive mask nothing is drawn, since there is
+                        // nothing to subtract from. Without ignoreHoles and no additive mask, only
+                        // the holes are added.
+                        if (ignoreHoles)
+                        {
+                            if (additiveStencilUsed)
+                            {
+                                for (int i = 0; i < targetCount; i++)
+                                {
+                                    if (!isHole[i])
+                                    {
+                                        m_rd.rbhnq(targets[i]);
+                                    }
+                                }
+                            }
+                        }
+                        else
+                        {
+                            if (additiveStencilUsed)
+                            {
+                                for (int i = 0; i < targetCount; i++)
+                                {
+                                    if (isHole[i])
+                                    {
+                                        m_rd.rbhmg(targets[i]);
+                                    }
+                                    else
+                                    {
+                                        m_rd.rbhnq(targets[i]);
+                                    }
+                                }
+                            }
+                            else
+                            {
+                                for (int i = 0; i < targetCount; i++)
+                                {
+                                    if (isHole[i])
+                                    {
+                                        m_rd.rbhmg(targets[i]);
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Draws the fill for one pass. Pass 0 uses the primary buffers or the pixel texture; pass
+        /// 1 uses the cross-triangulated buffers.
+        /// </summary>
+        private void rbjxd(IntensitySeriesBase series, int targetIndex, int pass, bool pixelRendering)
+        {
+            if (targetIndex == 0)
+            {
+                if (pass == 0)
+                {
+                    if (pixelRendering)
+                    {
+                        if (series is IntensityGridSeries)
+                        {
+                            IntensityGridSeries gridSeries = (IntensityGridSeries)series;
+
+                            T705 addressU = T705.rbgpl;
+                            T705 addressV = T705.rbgpl;
+                            int borderColor = 0;
+
+                            // The sampler state of slot 0 is saved when rbqxj reports true;
+                            // otherwise it falls back to rbgpl and a zero border color. Either way
+                            // it is restored after the texture draw, so later draws keep their
+                            // addressing.
+                            if (m_rd.rbqxj())
+                            {
+                                addressU = (T705)m_rd.rbqxm(0, SamplerState.AddressU);
+                                addressV = (T705)m_rd.rbqxm(0, SamplerState.AddressV);
+                                borderColor = m_rd.rbqxm(0, SamplerState.BorderColor);
+                            }
+
+                            // The grid texture is drawn with rbgpo addressing and a zero border
+                            // color, then the saved state is put back.
+                            m_rd.rbqxo(0, SamplerState.AddressU, T705.rbgpo);
+                            m_rd.rbqxo(0, SamplerState.AddressV, T705.rbgpo);
+                            m_rd.rbqxo(0, SamplerState.BorderColor, 0);
+
+                            m_rd.rbhme(gridSeries.rbnlu);
+
+                            m_rd.rbqxo(0, SamplerState.AddressU, addressU);
+                            m_rd.rbqxo(0, SamplerState.AddressV, addressV);
+                            m_rd.rbqxo(0, SamplerState.BorderColor, borderColor);
+                        }
+                    }
+                    else
+                    {
+                        // rbrbh is used when the rbnoi buffer exists. Otherwise the cached render
+                        // target of the current slot is drawn, if that slot holds one.
+                        if (series.rbnoi != null)
+                        {
+                            m_rd.rbrbh(series.rbnoi, series.rbnok, series.m_staticSurfaceDrawDataType, series.rbnop);
+                        }
+                        else
+                        {
+                            int drawDataIndex = series.rbnps();
+
+                            if (0 < series.rbnny[drawDataIndex].rblaf.Count)
+                            {
+                                m_rd.rbhme(series.rbnny[drawDataIndex].rblaf[0]);
+                            }
+                        }
+                    }
+                }
+                else
+                {
+                    // In the second pass, rbrbh pairs rbnoi with rbnom as the index data; rbnoi is
+                    // not checked for null here.
+                    if (series.rbnom != null)
+                    {
+                        m_rd.rbrbh(series.rbnoi, series.rbnom, series.m_staticSurfaceDrawDataType, series.rbnop);
+                    }
+                    else
+                    {
+                        int drawDataIndex = series.rbnps();
+
+                        if (series.rbnoa[drawDataIndex].rblaf.Count > 0)
+                        {
+                            m_rd.rbhme(series.rbnoa[drawDataIndex].rblaf[0]);
+                        }
+                    }
+                }
+            }
+            else if (targetIndex == 1)
+            {
+                if (pass == 0)
+                {
+                    if (pixelRendering)
+                    {
+                        if (series is IntensityGridSeries)
+                        {
+                            IntensityGridSeries gridSeries = (IntensityGridSeries)series;
+
+                            T705 addressU = T705.rbgpl;
+                            T705 addressV = T705.rbgpl;
+                            int borderColor = 0;
+
+                            if (m_rd.rbqxj())
+                            {
+                                addressU = (T705)m_rd.rbqxm(0, SamplerState.AddressU);
+                                addressV = (T705)m_rd.rbqxm(0, SamplerState.AddressV);
+                                borderColor = m_rd.rbqxm(0, SamplerState.BorderColor);
+                            }
+
+                            m_rd.rbqxo(0, SamplerState.AddressU, T705.rbgpo);
+                            m_rd.rbqxo(0, SamplerState.AddressV, T705.rbgpo);
+                            m_rd.rbqxo(0, SamplerState.BorderColor, 0);
+
+                            m_rd.rbhme(gridSeries.rbnlv);
+
+                            m_rd.rbqxo(0, SamplerState.AddressU, addressU);
+                            m_rd.rbqxo(0, SamplerState.AddressV, addressV);
+                            m_rd.rbqxo(0, SamplerState.BorderColor, borderColor);
+                        }
+                    }
+                    else
+                    {
+                        if (series.rbnoj != null)
+                        {
+                            m_rd.rbrbh(series.rbnoj, series.rbnol, series.m_staticSurfaceDrawDataType, series.rbnop);
+                        }
+                        else
+                        {
+                            m_rd.rbhme(series.rbnnz);
+                        }
+                    }
+                }
+                else
+                {
+                    if (series.rbnon != null)
+                    {
+                        m_rd.rbrbh(series.rbnoj, series.rbnon, series.m_staticSurfaceDrawDataType, series.rbnop);
+                    }
+                    else
+                    {
+                        m_rd.rbhme(series.rbnob);
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Returns true if the series has at least one visible event marker. A null or empty marker
+        /// list returns false.
+        /// </summary>
+        private bool rbjxe(PointLineSeriesBase series)
+        {
+            int markerCount = series.m_listSeriesEventMarkers != null ? series.m_listSeriesEventMarkers.Count : 0;
+
+            for (int i = 0; i < markerCount; i++)
+            {
+                if (series.m_listSeriesEventMarkers[i].m_bVisible)
+                {
+                    return true;
+                }
+            }
+
+            return false;
+        }
+    }
+}

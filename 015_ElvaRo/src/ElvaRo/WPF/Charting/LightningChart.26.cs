@@ -1,0 +1,912 @@
+using System;							// General .Net Framework features.
+using System.Collections;				// List structures.
+using System.Collections.Generic;
+using System.Drawing;					// Rendering related .Net features.
+using System.Drawing.Text;				// Rendering related .Net features.
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Media;
+using System.Windows.Media.Imaging;    // Bitmaps.
+using System.ComponentModel;			// Component model attributes.
+using System.Reflection;				// General .Net Framework features.
+using System.Runtime.InteropServices;	// DLL imports.
+using System.Runtime.CompilerServices;
+
+namespace ElvaRo.WPF.Charting
+{
+	/// <summary>
+	/// Chart control.
+	/// </summary>
+	public sealed partial class LightningChart : System.Windows.Controls.ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
+	{
+        #region X-axis rendering
+        /// <summary>
+        /// Renders an X-axis area. When sweeping, the area is split into a stationary part and a sweeping part.
+        /// </summary>
+        /// <param name="renderOverlays">Render overlay items of the axis.</param>
+        /// <param name="skipScaleRendering">Skip rendering the axis scale.</param>
+        /// <param name="axisIndex">Index of the axis.</param>
+        /// <param name="axis">X-axis to render.</param>
+        /// <param name="sweeping">Axis is in sweeping mode.</param>
+        /// <param name="annotationsOnly">Render only the annotations.</param>
+        private void rbjzr(bool renderOverlays, bool skipScaleRendering, int axisIndex, ElvaRo.WPF.Charting.Axes.AxisX axis, bool sweeping, bool annotationsOnly = false)
+        {
+            int i = 1;
+            if (sweeping)
+            {
+                // Worked example: with a minimum of 0, a maximum of 100 and a 10 % gap, b is 100
+                // and s is 10. A scroll position of 95 is greater than 90, so the axis is drawn in
+                // two parts.
+                double b = axis.m_dMaximum - axis.m_dMinimum;
+                double s = axis.m_dSweepingGapPercents * b / 100;
+                // When the scroll position has entered the sweeping gap at the right end of the
+                // range, the view has wrapped around, and the axis is drawn in two parts instead
+                // of one.
+                if (axis.m_dScrollPos > axis.m_dMaximum - s)
+                {
+                    i = 2;
+                }
+
+                if (i == 1)
+                {
+                    // In the single-part case the axis area starts as the whole graph area and is
+                    // widened by one pixel on each side when the margin border is drawn, so the
+                    // border stays inside the clip.
+                    axis.rbqim = this.m_viewXY.rblup;
+                    if (this.m_viewXY.m_tbMarginBorder.rbrjl())
+                    {
+                        axis.rbqim.X -= 1;
+                        axis.rbqim.Y -= 1;
+                        axis.rbqim.Width += 2;
+                        axis.rbqim.Height += 2;
+                    }
+                    // A grid segment index outside 0..SegmentCount-1 means the axis is not bound
+                    // to a segment, so the clip falls back to the full axis rectangle.
+                    int c = axis.m_iGridSegmentIndex;
+                    // Check if segmented grid was rendered and axis can be assigned on one segment.
+                    if (c >= 0 && c < this.m_viewXY.rblum.SegmentCount)
+                    {
+                        // Modify available rendering rectangle to fit grid segment area.
+                        var rect = new ElvaRo.RenderingDefinitions.RectangleRD(axis.rbqim.Left, this.m_viewXY.rblum.SegmentTops[c], axis.rbqim.Width, this.m_viewXY.rblum.SegmentBottoms[c] - this.m_viewXY.rblum.SegmentTops[c]);
+                        this.rbjfx.rbhmv(rect);
+                    }
+                    else
+                    {
+                        this.rbjfx.rbhmv(axis.rbqim);
+                    }
+                    if (annotationsOnly)
+                    {
+                        this.rbjzs(axis, 0, 1, axis.rbqir.rbkze, false, false);
+                    }
+                    else
+                    {
+						this.rbjzt(0, 1, renderOverlays, skipScaleRendering, axisIndex, axis, axis.rbqir.rbkze);
+                    }
+                }
+                else
+                {
+                    // This is the value at the left edge of the stationary part. Example: scroll
+                    // 95, b 100, s 10 gives 5.
+                    double scMin = axis.m_dScrollPos - b + s;
+
+                    /* part 1: "sub" lower stationary cache, upper sweeping cache */
+                    axis.rbqim.X = MathRoutines.RoundToInt(axis.ValueToCoord(scMin, false));
+                    axis.rbqim.Y = this.m_viewXY.rblup.Y;
+                    axis.rbqim.Height = this.m_viewXY.rblup.Height;
+                    axis.rbqim.Width = this.rbixd - this.m_viewXY.m_iMarginRight - axis.rbqim.X - 1;
+                    // Check inversion.
+                    if (axis.m_bReversed)
+                    {
+                        int limit = (int)this.m_viewXY.rblup.X;
+                        axis.rbqim.X = limit;
+                        axis.rbqim.Width = MathRoutines.RoundToInt(axis.ValueToCoord(scMin, false)) - limit - 1;
+                    }
+                    axis.rbqim.Y = this.m_viewXY.rblup.Y;
+                    axis.rbqim.Height = this.m_viewXY.rblup.Height;
+
+                    // Only Y, Height and Width grow here. X stays put so part 1 does not move over
+                    // the gap to its left.
+                    if (this.m_viewXY.m_tbMarginBorder.rbrjl())
+                    {
+                        axis.rbqim.Y -= 1;
+                        axis.rbqim.Height += 2;
+                        axis.rbqim.Width += 1;
+                    }
+
+                    /* part 2: "add" lower sweeping cache, upper stationary cache */
+                    var maxRC = this.m_viewXY.rblup;
+
+                    // This is the gap converted to pixels across the width between the margins.
+                    // Example: 1000 px between the margins with a 10 % gap gives 100.
+                    int gapPc = MathRoutines.RoundToInt((this.rbixd - this.m_viewXY.m_iMarginLeft - this.m_viewXY.m_iMarginRight) * axis.m_dSweepingGapPercents / 100);
+
+                    // Check inversion.
+                    if (axis.m_bReversed)
+                    {
+                        // Part 2 is the freshly swept data. Its edge is the coordinate of the
+                        // value one full range behind the scroll position.
+                        int rXmax = MathRoutines.RoundToInt(axis.rblxx(axis.m_dScrollPos - b, false, null));
+
+                        axis.rbqin.X = rXmax;
+                        // If the gap would run past the left edge, part 2 is shortened by the gap
+                        // instead of reaching to rXmax.
+                        if (rXmax - gapPc < maxRC.Left)
+                        {
+                            axis.rbqin.Width = maxRC.Right - maxRC.Left - gapPc;
+                        }
+                        else
+                        {
+                            axis.rbqin.Width = maxRC.Right - rXmax;
+                        }
+                    }
+                    else
+                    {
+                        int rXmax = MathRoutines.RoundToInt(axis.rblxx(axis.m_dScrollPos - b, false, null));
+
+                        axis.rbqin.X = maxRC.X;
+                        // If the gap would run past the right margin, the start of part 2 moves
+                        // right by that overflow. Without this, part 2 would draw over the data
+                        // still visible behind the gap.
+                        if (rXmax + gapPc > this.rbixd - this.m_viewXY.m_iMarginRight)
+                        {
+                            axis.rbqin.X += rXmax + gapPc - (this.rbixd - this.m_viewXY.m_iMarginRight);
+                        }
+                        // The width can come out zero or negative when the sweep edge is at or
+                        // left of the start. The check at line 176 then skips part 2.
+                        axis.rbqin.Width = rXmax - axis.rbqin.X;
+                    }
+                    axis.rbqin.Y = maxRC.Y;
+                    axis.rbqin.Height = maxRC.Height;
+
+                    if (this.m_viewXY.m_tbMarginBorder.rbrjl())
+                    {
+                        axis.rbqin.X -= 1;
+                        axis.rbqin.Y -= 1;
+                        axis.rbqin.Height += 2;
+                        axis.rbqin.Width += 1;
+                    }
+
+                    int c = axis.m_iGridSegmentIndex;
+                    // Check if segmented grid was rendered and axis can be assigned on one segment.
+                    if (c >= 0 && c < this.m_viewXY.rblum.SegmentCount)
+                    {
+                        // Modify available rendering rectangle to fit grid segment area.
+                        var rect = new ElvaRo.RenderingDefinitions.RectangleRD(axis.rbqim.Left, this.m_viewXY.rblum.SegmentTops[c], axis.rbqim.Width, this.m_viewXY.rblum.SegmentBottoms[c] - this.m_viewXY.rblum.SegmentTops[c]);
+                        this.rbjfx.rbhmv(rect);
+                    }
+                    else
+                    {
+                        this.rbjfx.rbhmv(axis.rbqim);
+                    }
+
+                    // The segment index of part 0 is reset before the parts are drawn. The loops
+                    // below set it again for each segment.
+                    axis.rbqio = 0;
+                    // When part 1 has no width, only its annotations are drawn. Otherwise the
+                    // annotations go through the behind-axes flag set to the opposite of
+                    // annotationsOnly.
+                    if (annotationsOnly || axis.rbqim.Width <= 0)
+                    {
+                        this.rbjzs(axis, 0, 2, axis.rbqir.rbkze, false, !annotationsOnly);
+                    }
+                    else
+                    {
+						this.rbjzt(0, 2, renderOverlays, skipScaleRendering, axisIndex, axis, axis.rbqir.rbkze);
+                    }
+
+                    // Part 1 is given back the full control height after drawing, so later users
+                    // of rbqim are not limited to the graph area.
+                    axis.rbqim.Y = 0;
+                    axis.rbqim.Height = this.rbixc;
+                    // Restore canvas.
+                    this.rbjfx.rbhmv(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
+					
+                    // Part 2 is drawn only when it has a positive width, which also keeps its clip
+                    // from being set to an empty or inverted rectangle.
+                    if (axis.rbqin.Width > 0)
+                    {
+                        int c1 = axis.m_iGridSegmentIndex;
+                        // Check if segmented grid was rendered and axis can be assigned on one segment.
+                        if (c1 >= 0 && c1 < this.m_viewXY.rblum.SegmentCount)
+                        {
+                            // Modify available rendering rectangle to fit grid segment area.
+                            var rect = new ElvaRo.RenderingDefinitions.RectangleRD(axis.rbqin.Left, this.m_viewXY.rblum.SegmentTops[c1], axis.rbqin.Width, this.m_viewXY.rblum.SegmentBottoms[c1] - this.m_viewXY.rblum.SegmentTops[c1]);
+                            this.rbjfx.rbhmv(rect);
+                        }
+                        else
+                        {
+                            this.rbjfx.rbhmv(axis.rbqin);
+                        }
+                        if (annotationsOnly || axis.rbqin.Width <= 0)
+                        {
+                            this.rbjzs(axis, 1, 2, axis.rbqir.rbkzf, false, !annotationsOnly);
+                        }
+                        else
+                        {
+							this.rbjzt(1, 2, renderOverlays, skipScaleRendering, axisIndex, axis, axis.rbqir.rbkzf);
+                        }
+                        // Like part 1, part 2 goes back to the full control height once it has
+                        // been drawn.
+                        axis.rbqin.Height = this.rbixc;
+                        // Restore canvas.
+                        this.rbjfx.rbhmv(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
+                    }
+                }
+            }
+            else
+            {
+                // Without sweeping there is one part, whose rectangle comes from rbjud.
+                axis.rbqim = this.rbjud(axis);
+
+                int c = axis.m_iGridSegmentIndex;
+                // Check if segmented grid was rendered and axis can be assigned on one segment.
+                if (c >= 0 && c < this.m_viewXY.rblum.SegmentCount)
+                {
+                    // Modify available rendering rectangle to fit grid segment area.
+                    var rect = new ElvaRo.RenderingDefinitions.RectangleRD(axis.rbqim.Left, this.m_viewXY.rblum.SegmentTops[c], axis.rbqim.Width, this.m_viewXY.rblum.SegmentBottoms[c] - this.m_viewXY.rblum.SegmentTops[c]);
+                    this.rbjfx.rbhmv(rect);
+                }
+                else
+                {
+                    this.rbjfx.rbhmv(axis.rbqim);
+                }
+
+                // Without sweeping, nothing is drawn when the axis has no segments in its first
+                // list.
+                if (axis.rbqir.rbkze != null && 0 < axis.rbqir.rbkze.Count)
+                {
+                    // rbjki and the segment loops overwrite these margins, so they are saved here
+                    // and put back after drawing.
+                    int tmpMarginLeftX = this.rbjex;
+                    int tmpMarginRightX = this.rbjez;
+                    int tmpMarginLeft = this.m_viewXY.m_iMarginLeft;
+                    int tmpMarginRight = this.m_viewXY.m_iMarginRight;
+
+                    this.rbjki();
+
+                    if (annotationsOnly)
+                    {
+                        this.rbjzs(axis, 0, 1, axis.rbqir.rbkze, false, false);
+                    }
+                    else
+                    {
+						this.rbjzt(0, 1, renderOverlays, skipScaleRendering, axisIndex, axis, axis.rbqir.rbkze);
+                    }
+
+                    // Restore the status prior to X-axis segments check.
+                    this.rbjex = tmpMarginLeftX;
+                    this.rbjez = tmpMarginRightX;
+                    this.m_viewXY.m_iMarginLeft = tmpMarginLeft;
+                    this.m_viewXY.m_iMarginRight = tmpMarginRight;
+                }
+            }
+        }
+
+		/// <summary>
+		/// Renders the annotations of an X-axis part, segment by segment.
+		/// </summary>
+		/// <param name="axis">X-axis.</param>
+		/// <param name="part">Part of the axis area, 0 or 1.</param>
+		/// <param name="partCount">Number of parts in the axis area.</param>
+		/// <param name="segments">Segments of the axis part.</param>
+		/// <param name="behind">Render annotations set behind.</param>
+		/// <param name="behindAxes">Render annotations set behind the axes.</param>
+		private void rbjzs(ElvaRo.WPF.Charting.Axes.AxisX axis, int part, int partCount, System.Collections.Generic.List<global::tawdw> segments, bool behind, bool behindAxes)
+		{
+			if (segments != null && 0 < segments.Count)
+			{
+				// The segment loop below changes the margins and the clip, so both are saved here
+				// and restored once all segments are done.
+				int tmpMarginLeftX = this.rbjex;
+				int tmpMarginRightX = this.rbjez;
+				int tmpMarginLeft = this.m_viewXY.m_iMarginLeft;
+				int tmpMarginRight = this.m_viewXY.m_iMarginRight;
+				var bkup = this.rbjfx.rbhmu();
+				// When the split area is active, each segment is clipped to its own X range.
+				// Otherwise the whole part rectangle is used.
+				var isSplitAreaActive = axis.rbqjp(part);
+				// Scan each segment of X-axis in at least given axis.
+				for (int i = 0; i < segments.Count; i++)
+				{
+					global::tawdw seg = segments[i];
+
+					// Set X-axis scroller-margin values to segment bounds.
+					this.rbjex = this.m_viewXY.m_iMarginLeft = (int)seg.rbkzt.Left;
+					this.rbjez = this.m_viewXY.m_iMarginRight = (int)(this.rbixd - seg.rbkzt.Right);
+					
+					ElvaRo.RenderingDefinitions.RectangleRD rect;
+					if(part == 0)
+					{
+						// The segment index is recorded per part (rbqio for part 0, rbqip for part
+						// 1), so the code called below knows which segment is active.
+						axis.rbqio = i;
+						if (isSplitAreaActive)
+						{
+							// Segment X limits
+							rect = new ElvaRo.RenderingDefinitions.RectangleRD((int)seg.rbkzt.X, (int)axis.rbqim.Y, (int)seg.rbkzt.Width, (int)axis.rbqim.Height);
+						}
+						else
+						{
+							// Axis limits
+							rect = axis.rbqim;
+						}
+					}
+					else
+					{
+						axis.rbqip = i;
+						if (isSplitAreaActive)
+						{
+							// Segment X limits
+							rect = new ElvaRo.RenderingDefinitions.RectangleRD((int)seg.rbkzt.X, (int)axis.rbqim.Y, (int)seg.rbkzt.Width, (int)axis.rbqim.Height);
+						}
+						else
+						{
+							// Axis limits
+							rect = axis.rbqin;
+						}
+					}
+					global::tawdw activeSeg = this.rbjty(part, axis, i);
+					var listAnnotations = this.m_viewXY.m_listAnnotations;
+					if (listAnnotations != null)
+					{
+						foreach (ElvaRo.WPF.Charting.Annotations.AnnotationXY annotation in listAnnotations)
+						{
+							// Only visible annotations whose behind flag and behind-axes flag both
+							// match the requested layer are drawn in this pass.
+							if (annotation.m_bVisible == true && annotation.m_bBehind == behind && annotation.m_bRenderBehindAxes == behindAxes)
+							{
+								if (annotation.rbkqe != null)
+								{
+									if (annotation.rbkqe == axis)
+									{
+										this.rbkbb(annotation.rbkqe.m_dMinimum, annotation.rbkqe.m_dMaximum, part, partCount, rect, annotation, activeSeg);
+									}
+								}
+								else
+								{
+									// For compatibility, possible null axis will be rendered only on the first axis.
+									this.rbkbb(this.m_viewXY.m_listXAxes[0].m_dMinimum, this.m_viewXY.m_listXAxes[0].m_dMaximum, part, partCount, rect, annotation, null);
+								}
+							}
+						}
+					}
+				}
+				
+				// Restore the status prior to X-axis segments check.
+				this.rbjex = tmpMarginLeftX;
+				this.rbjez = tmpMarginRightX;
+				this.m_viewXY.m_iMarginLeft = tmpMarginLeft;
+				this.m_viewXY.m_iMarginRight = tmpMarginRight;
+				this.rbjfx.rbhmv(bkup);
+			}
+		}
+
+		/// <summary>
+		/// Renders an X-axis part segment by segment.
+		/// </summary>
+		/// <param name="part">Part of the axis area, 0 or 1.</param>
+		/// <param name="partCount">Number of parts in the axis area.</param>
+		/// <param name="renderOverlays">Render overlay items of the axis.</param>
+		/// <param name="skipScaleRendering">Skip rendering the axis scale.</param>
+		/// <param name="axisIndex">Index of the axis.</param>
+		/// <param name="axis">X-axis.</param>
+		/// <param name="segments">Segments of the axis part.</param>
+		private void rbjzt(int part, int partCount, bool renderOverlays, bool skipScaleRendering, int axisIndex, ElvaRo.WPF.Charting.Axes.AxisX axis, System.Collections.Generic.List<global::tawdw> segments)
+		{
+			if (segments != null && 0 < segments.Count)
+			{
+				int tmpMarginLeftX = this.rbjex;
+				int tmpMarginRightX = this.rbjez;
+				int tmpMarginLeft = this.m_viewXY.m_iMarginLeft;
+				int tmpMarginRight = this.m_viewXY.m_iMarginRight;
+				// rbjki and rblyx run once before the loop, not once per segment.
+				var isSplitAreaActive = axis.rbqjp(part);
+				rbjki();
+				this.m_viewXY.rblyx();
+
+				// Scan each segment of X-axis in at least given axis.
+				for (int i = 0; i < segments.Count; i++)
+				{
+					var seg = segments[i];
+
+					// Set X-axis scroller-margin values to segment bounds.
+					this.rbjex = this.m_viewXY.m_iMarginLeft = (int)seg.rbkzt.Left;
+					this.rbjez = this.m_viewXY.m_iMarginRight = (int)(this.rbixd - seg.rbkzt.Right);
+
+					ElvaRo.RenderingDefinitions.RectangleRD rect;
+					if (part == 0)
+					{
+						axis.rbqio = i;
+						if (isSplitAreaActive)
+						{
+							// Segment X limits
+							rect = new ElvaRo.RenderingDefinitions.RectangleRD((int)seg.rbkzt.X, (int)axis.rbqim.Y, (int)seg.rbkzt.Width, (int)axis.rbqim.Height);
+						}
+						else
+						{
+							// Axis limits
+							rect = axis.rbqim;
+						}
+					}
+					else // part == 1
+					{
+						axis.rbqip = i;
+						if (isSplitAreaActive)
+						{
+							// Segment X limits
+							rect = new ElvaRo.RenderingDefinitions.RectangleRD((int)seg.rbkzt.X, (int)axis.rbqim.Y, (int)seg.rbkzt.Width, (int)axis.rbqim.Height);
+						}
+						else
+						{
+							// Axis limits
+							rect = axis.rbqin;
+						}
+					}
+					
+					// The segment minimum is passed twice, as both the minimum and the origin.
+					this.rbjzu(part, partCount, renderOverlays, skipScaleRendering, axisIndex, seg.rbgqo, seg.rbgqp, seg.rbgqo, rect, axis, i);
+				}
+				
+				// Restore the status prior to X-axis segments check.
+				this.rbjex = tmpMarginLeftX;
+				this.rbjez = tmpMarginRightX;
+				this.m_viewXY.m_iMarginLeft = tmpMarginLeft;
+				this.m_viewXY.m_iMarginRight = tmpMarginRight;
+			}
+		}
+
+		/// <summary>
+		/// Renders one segment of an X-axis part with its annotations, overlays and series.
+		/// </summary>
+		/// <param name="part">Part of the axis area, 0 or 1.</param>
+		/// <param name="partCount">Number of parts in the axis area.</param>
+		/// <param name="renderOverlays">Render overlay items of the axis.</param>
+		/// <param name="skipScaleRendering">Skip rendering the axis scale.</param>
+		/// <param name="axisIndex">Index of the axis.</param>
+		/// <param name="min">Segment minimum.</param>
+		/// <param name="max">Segment maximum.</param>
+		/// <param name="origin">Segment origin value.</param>
+		/// <param name="area">Rendering area of the segment.</param>
+		/// <param name="axis">X-axis.</param>
+		/// <param name="segmentIndex">Index of the segment.</param>
+		private void rbjzu(int part, int partCount, bool renderOverlays, bool skipScaleRendering, int axisIndex, double min, double max, double origin, ElvaRo.RenderingDefinitions.RectangleRD area, ElvaRo.WPF.Charting.Axes.AxisX axis, int segmentIndex)
+		{
+			// These fields are changed while the segment is drawn. They are saved here and
+			// restored on both exit paths.
+			int tmpRbixd = this.rbixd;
+			int tmpRbjex = this.rbjex;
+			int tmpRbjez = this.rbjez;
+			var isSplitAreaActive = axis.rbqjp(part);
+
+            #region Advanced XAxis Features
+
+            var activeSeg = this.rbjty(part, axis, segmentIndex);
+			if (skipScaleRendering == false)
+			{
+				rbkbg(axis, part, partCount, min, max, axisIndex, activeSeg);
+				this.rbjfx.rbhmv(area);
+			}
+
+			// Annotations flagged both behind and behind-axes are drawn before the width check, so
+			// they appear even for a segment too narrow to draw.
+			this.rbjzs(axis, min, max, part, partCount, area, true, true, activeSeg);
+			// A segment under 1 px wide skips the features and series. The margins are restored
+			// from the saved values before returning, as at the normal end.
+			if (area.Width < 1)
+			{
+				//Skip segment if width is zero or negative
+				this.rbixd = tmpRbixd;
+				this.rbjex = tmpRbjex;
+				this.rbjez = tmpRbjez;
+				this.m_viewXY.m_iMarginLeft = this.rbjex;
+				this.m_viewXY.m_iMarginRight = this.rbjez;
+				return;
+			}
+			this.rbjzs(axis, min, max, part, partCount, area, false, true, activeSeg);
+
+            // Feature slot 8 gates all of the grid, band, line and series drawing below.
+            if (this._featureNumbers[8] > 0)
+            {
+                this.rbjfx.rbhmv(area);
+                this.rbkak(axis, min, max, true, part);
+                
+                this.rbjfx.rbhmv(area);
+                this.rbkbi(axis, global::tawaq.rbhvm, min, max, part, area);
+                this.rbjyg(false, axis, global::tawaq.rbhvm, min, max, part, area, segmentIndex);
+                
+                this.rbkba(axis, global::tawaq.rbhvm, part, area);
+
+                this.rbkbl(axis, min, max, part, area, true, isSplitAreaActive);
+
+                // This call runs only when the axis is drawn as a single part, never for either
+                // half of a wrapped sweep.
+                if (part != 1 && partCount != 2)
+                {
+                    this.rbkaw(axis, area, activeSeg);
+                }
+            }
+
+            this.rbjfx.rbhmv(area);
+			if(renderOverlays == true)
+			{
+                if (this._featureNumbers[8] > 0)
+                {
+                    this.rbkcx(axis, min, max, part, origin, partCount, isSplitAreaActive);
+                }
+                if (this._featureNumbers[9] > 0)
+                {
+                    this.rbkae(axis);
+                }
+                if (part != 1 && partCount != 2)
+                {
+                    this.rbjfx.rbhmv(area);
+                }
+			}
+
+            #endregion
+
+            #region Series related methods
+
+            if (this._featureNumbers[8] > 0)
+            {
+                this.rbkat(axis, min, max, part, origin, partCount, false);
+                this.rbkao(axis, min, max, part, origin, partCount, true);
+                this.rbkap(axis, min, max, part, origin, partCount);
+
+                // The three lite series lists are wrapped by tawak.rbhsn before they are drawn, in
+                // this fixed order.
+                this.rbkaq(global::tawak.rbhsn(this.m_viewXY.m_listSampleDataBlockSeries), axis, min, max, part, partCount);
+                this.rbkaq(global::tawak.rbhsn(this.m_viewXY.m_listLiteLineSeries), axis, min, max, part, partCount);
+                this.rbkaq(global::tawak.rbhsn(this.m_viewXY.m_listLiteFreeformLineSeries), axis, min, max, part, partCount);
+                this.rbjub(axis, min, max, part, partCount, true);
+
+                this.rbkao(axis, min, max, part, origin, partCount, false);
+
+                this.rbkbl(axis, min, max, part, area, false, isSplitAreaActive);
+
+                this.rbkba(axis, global::tawaq.rbhvn, part, area);
+
+                // This rectangle covers the segment's X range at full control height. It is used
+                // as the clip after the images, so later items are not cut at the graph edges.
+                var upperRec = new ElvaRo.RenderingDefinitions.RectangleRD(area.X, 0, area.Width, this.rbixc);
+
+                //Set full XAxis Area
+                this.rbjfx.rbhmv(area);
+                this.rbjyg(false, axis, global::tawaq.rbhvn, min, max, part, area, segmentIndex);
+                this.rbkbi(axis, global::tawaq.rbhvn, min, max, part, area);
+                foreach (var imageDesignBackground in this.m_viewXY.rbluf)
+                {
+                    this.rbkbk(area, imageDesignBackground);
+                }
+                //Reset
+                this.rbjfx.rbhmv(upperRec);
+
+                this.rbkal(axis, min, max, part);
+                //Reset
+                this.rbjfx.rbhmv(upperRec);
+
+                this.rbkak(axis, min, max, false, part);
+
+                // Annotations in front of the series, with behind-axes set and behind cleared, are
+                // drawn last.
+                this.rbjzs(axis, min, max, part, partCount, area, true, false, activeSeg);
+            }
+
+            #endregion
+
+            // The clip is cleared before the fields are restored, so the next segment starts
+            // without a clip.
+            this.rbjfx.rbhmv(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
+			this.rbixd = tmpRbixd;
+			this.rbjex = tmpRbjex;
+			this.rbjez = tmpRbjez;
+			this.m_viewXY.m_iMarginLeft = this.rbjex;
+			this.m_viewXY.m_iMarginRight = this.rbjez;
+		}
+
+		/// <summary>
+		/// Renders the scales of the given number of X-axes, segment by segment.
+		/// </summary>
+		/// <param name="axisCount">Number of X-axes to render.</param>
+		private void rbjzv(int axisCount)
+		{
+			for (int i = 0; i < axisCount; i++)
+			{
+				ElvaRo.WPF.Charting.Axes.AxisX a = this.m_viewXY.m_listXAxes[i];
+                var gridSegmentIndex = a.m_iGridSegmentIndex;
+                var doSegmentedXArea = false;
+                this.rbjfx.rbhmv(this.rbjgb);
+                if (gridSegmentIndex >= 0 && gridSegmentIndex < this.m_viewXY.rblum.SegmentCount)
+                {
+                    a.rbqim = this.rbjud(a);
+                    // Modify available rendering rectangle to fit grid segment area.
+                    var rect = new ElvaRo.RenderingDefinitions.RectangleRD(a.rbqim.Left, this.m_viewXY.rblum.SegmentTops[gridSegmentIndex], a.rbqim.Width, this.m_viewXY.rblum.SegmentBottoms[gridSegmentIndex] - this.m_viewXY.rblum.SegmentTops[gridSegmentIndex]);
+                    this.rbjfx.rbhmv(rect);
+                    doSegmentedXArea = true;
+                }
+                // The count test is always true for a list that is not null, so the else branch
+                // runs only when the list is null. It then draws the whole axis range.
+                if (a.rbqir.rbkze != null && 0 <= a.rbqir.rbkze.Count)
+				{
+					for (int j = 0; j < a.rbqir.rbkze.Count; j++)
+					{
+						a.rbqio = j;
+						this.rbkbg(a, 0, 1, a.rbqir.rbkze[j].rbgqo, a.rbqir.rbkze[j].rbgqp, i, a.rbqir.rbkze[j]);
+					}
+				}
+				else 
+				{
+					a.rbqio = 0;
+					this.rbkbg(a, 0, 1, a.m_dMinimum, a.m_dMaximum, i, null);
+				}
+                if (doSegmentedXArea)
+                {
+                    // Restore canvas.
+                    this.rbjfx.rbhmv(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
+                }
+			}
+		}
+
+		/// <summary>
+		/// Switches the rendering to the given graphics.
+		/// </summary>
+		/// <param name="graphics">New graphics.</param>
+		/// <param name="notify">Send the notification before switching.</param>
+		private void rbjzw(global::tawau graphics, bool notify)
+		{
+			if (notify == true)
+			{
+				// The notification goes out before the current graphics is released.
+				this.rbjkx(global::tawgm.rbqwg(78359));
+			}
+
+			this.rbjid(null);
+			// The old graphics is released and the field set to null before the new one is stored
+			// and the view is initialised again. This way nothing keeps drawing to the released
+			// object.
+			this.rbjfx.rbgbz();
+			this.rbjfx = null;
+			this.rbiwq = graphics;
+			this.m_viewXY.rbjki(false);
+			this.rbjif();
+			// A new graphics can measure text differently, so the cached title sizes are reset.
+			this.rbjzy();
+		}
+
+		private ElvaRo.RenderingDefinitions.RectangleRD rbjzx(ElvaRo.RenderingDefinitions.RectangleRD source)
+		{
+			ElvaRo.RenderingDefinitions.RectangleRD rect = source;
+			if (this.rbjah == true)
+			{
+				// When scaling is on, the size is multiplied by the scale factors and truncated.
+				// The position is kept. Example: a width of 101 at 0.5 gives 50.
+				rect.Width = (int)(source.Width * this.rbjaj);
+				rect.Height = (int)(source.Height * this.rbjak);
+			}
+			return rect;
+		}
+
+        /// <summary>
+        /// Renders the annotations assigned to the given X-axis.
+        /// </summary>
+        /// <param name="axis">X-axis.</param>
+        /// <param name="min">Segment minimum.</param>
+        /// <param name="max">Segment maximum.</param>
+        /// <param name="part">Part of the axis area, 0 or 1.</param>
+        /// <param name="partCount">Number of parts in the axis area.</param>
+        /// <param name="area">Rendering area.</param>
+        /// <param name="behindAxes">Render annotations set behind the axes.</param>
+        /// <param name="behind">Render annotations set behind.</param>
+        /// <param name="segment">Active segment.</param>
+        private void rbjzs(ElvaRo.WPF.Charting.Axes.AxisX axis, double min, double max, int part, int partCount, ElvaRo.RenderingDefinitions.RectangleRD area, bool behindAxes, bool behind, global::tawdw segment = null)
+		{
+			var listBackAndFore = new System.Collections.Generic.List<global::tavxd>();
+			var listAnnotations = this.m_viewXY.m_listAnnotations;
+			
+			foreach (ElvaRo.WPF.Charting.Annotations.AnnotationXY annotation in listAnnotations)
+			{
+				// Each annotation gets the view before its flags are tested.
+				if (annotation != null) annotation.rbrjb(this.m_viewXY);
+                if (annotation.m_bVisible == true && annotation.rbkqe == axis && annotation.m_bBehind == behind && annotation.m_bRenderBehindAxes == behindAxes)
+                {
+					annotation.rbqsb.Clear();
+
+					// Only annotations that use layer grouping and actually drew something add
+					// their items to the shared list.
+					if (this.rbkbb(min, max, part, partCount, area, annotation, segment) != ElvaRo.RenderingDefinitions.RectangleRD.Empty && (annotation.m_bLayerGrouping == true))
+					{
+						listBackAndFore.AddRange(annotation.rbqsb);
+					}
+				}
+			}
+			
+			// The grouped back and front items of all annotations are handed over together after
+			// the loop.
+			this.rbjfx.rbhmr(listBackAndFore);
+		}
+
+		/// <summary>
+		/// Resets available title sizes.
+		/// </summary>
+		private void rbjzy()
+		{
+			if (this.m_viewXY != null)
+			{
+				if (this.m_viewXY.m_listXAxes != null)
+				{
+					foreach (ElvaRo.WPF.Charting.Axes.AxisX axis in this.m_viewXY.m_listXAxes)
+					{
+						if (axis.m_bVisible == true)
+						{
+							// A size of -1 by -1 replaces the cached title size. Invisible axes
+							// keep theirs.
+							axis.m_title.rbnbf = new ElvaRo.RenderingDefinitions.SizeFloat(-1, -1);
+						}
+					}
+				}
+				if (this.m_viewXY.m_listYAxes != null)
+				{
+					foreach (ElvaRo.WPF.Charting.Axes.AxisY axis in this.m_viewXY.m_listYAxes)
+					{
+						if (axis.m_bVisible == true)
+						{
+							axis.m_title.rbnbf = new ElvaRo.RenderingDefinitions.SizeFloat(-1, -1);
+						}
+					}
+				}
+			}
+		}
+		#endregion
+
+		#region Drawing methods
+		/// <summary>
+		/// Renders the visible map tile layers.
+		/// </summary>
+		/// <param name="aboveVectorMap">Render the layers set above the vector map.</param>
+		private void rbjzz(bool aboveVectorMap)
+		{
+			if (this.m_viewXY != null && this.m_viewXY.m_map != null && this.m_viewXY.m_map.m_listTileLayers != null)
+			{
+                var bkupClient = this.rbjfx.rbhmu();
+                this.rbjfx.rbhmv(this.m_viewXY.rblup);
+
+                // Store old transform
+                System.Drawing.Drawing2D.Matrix oldTransform;
+                // Which kind of transform is saved depends on the active graphics type, and the
+                // same type decides how it is restored.
+                if (this.rbjfw.rbhkf == global::tawau.rbhwf)
+                {
+                    oldTransform = this.rbjfx.rbhlk.rbhdj;
+                }
+                else
+                {
+                    oldTransform = this.rbjfx.rbhlj.Transform;
+                }
+
+                // The transform is reset, except for the rbhwb graphics type, so the tiles are
+                // drawn without the chart's current transform.
+                if (this.rbjfw.rbhkf != global::tawau.rbhwb)
+                {
+                    if (this.rbjfw.rbhkf == global::tawau.rbhwf)
+                    {
+                        this.rbjfx.rbhlk.rbrge();
+                    }
+                    else
+                    {
+                        this.rbjfx.rbhlj.ResetTransform();
+                    }
+                }
+
+                foreach (var tileLayer in this.m_viewXY.m_map.m_listTileLayers)
+				{
+					if(tileLayer.m_bVisible == true && tileLayer.m_bAboveVectorMap == aboveVectorMap)
+					{
+						tileLayer.rbpga(false);
+					}
+				}
+
+                // Restore transform.
+                if (this.rbjfw.rbhkf == global::tawau.rbhwf)
+                {
+                    this.rbjfx.rbhlk.rbhdj = oldTransform;
+                }
+                else
+                {
+                    this.rbjfx.rbhlj.Transform = oldTransform;
+                }
+                this.rbjfx.rbhmv(bkupClient);
+			}
+		}
+		#endregion
+
+		#region BackgroundMap
+		/// <summary>
+		/// Renders map background (if exists).
+		/// </summary>
+		private void rbkaa()
+		{
+			if (this.m_viewXY == null || this.rbjfx == null)
+			{
+				return;
+			}
+			ElvaRo.WPF.Charting.Maps.Map map = this.m_viewXY.m_map;
+
+			// Checking map not even initialized
+			if (map.rborv == null)
+			{
+				return;
+			}
+
+			//Render the Background for Map
+			this.rbkab(map);
+
+			// Render the chart and its objects.
+			this.rbjfx.rbhmv(this.m_viewXY.rblup);
+			// The map is drawn over the whole index range of rborv, clipped to the graph area.
+			this.rbkac(map, 0, map.rborv.Length - 1);
+
+			// Draw map scale renderable.
+			this.rbkaf(map);
+		}
+
+		/// <summary>
+		/// Renders map background if any.
+		/// </summary>
+		/// <param name="map">Map.</param>
+		private void rbkab(ElvaRo.WPF.Charting.Maps.Map map)
+		{
+			#region drawing background of map
+			ElvaRo.WPF.Charting.Axes.AxisX axis = map.rbmou;
+			// The count is read once before the loop, so the loop runs over the items present when
+			// it started.
+			for (int i = map.m_listBackground.Count, j = 0; j < i; j ++)
+			{
+				ElvaRo.WPF.Charting.Maps.MapBackground mb = map.m_listBackground[j];
+				if (mb != null && mb.m_bVisible == true)
+				{
+					if (mb.m_image != null)
+					{
+						float xMin = axis.ValueToCoord(mb.m_dLongitudeMin, true);
+						float xMax = axis.ValueToCoord(mb.m_dLongitudeMax, true);
+						float yMin = map.rbmov.rblxx(mb.m_dLatitudeMin);
+						float yMax = map.rbmov.rblxx(mb.m_dLatitudeMax);
+
+						// The values are swapped so that yMin is the larger screen coordinate.
+						// This keeps the height below positive whichever way the latitude axis is
+						// oriented.
+						if (yMin < yMax)
+						{
+							var temp = yMin;
+							yMin = yMax;
+							yMax = temp;
+						}
+
+						ElvaRo.RenderingDefinitions.PointFloat angle = new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f);
+						// The image is placed by its centre and its size, both taken from the
+						// corner coordinates.
+						ElvaRo.RenderingDefinitions.PointFloat center = new ElvaRo.RenderingDefinitions.PointFloat((xMin + xMax) / 2, (yMin + yMax) / 2);
+						ElvaRo.RenderingDefinitions.SizeFloat size = new ElvaRo.RenderingDefinitions.SizeFloat(xMax - xMin, yMin - yMax);
+						
+						BitmapFill fill = new BitmapFill(null);
+						System.Drawing.Bitmap originalBitmap = global::tawbh.rbhyo(mb.rbldh);
+						fill.m_enumLayout = BitmapFillLayout.Stretch;
+						fill.rbijz = ElvaRo.RenderingDefinitions.ColorRD.White;
+						global::tavws image = new global::tawbh(originalBitmap, false);
+						fill.rbijy = System.Windows.Media.Imaging.BitmapFrame.Create(new global::tawbe(image).rbhyo(image));
+
+                        // The clip is set to the graph area again for each image, because drawing
+                        // may change it.
+                        this.rbjfx.rbhmv(this.m_viewXY.rblup);
+                        this.rbjfx.rbhnh(angle, center, size, fill, 0, 0);
+                        // Each image builds its own fill, and the fill is disposed right after
+                        // that image is drawn.
+                        fill.Dispose();
+					}
+				}
+			}
+			#endregion
+		}
+		#endregion
+	}
+}

@@ -1,0 +1,790 @@
+using System;
+using System.Collections.Generic;
+
+using System.Drawing;
+
+
+using System.Windows;
+using System.Windows.Controls;
+
+using System.Windows.Media;
+
+using System.Security.Permissions;
+using System.Windows.Threading;
+
+namespace ElvaRo.WPF.Charting
+{
+	public sealed partial class LightningChart : System.Windows.Controls.ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, System.IDisposable
+	{
+		/// <summary>
+		/// Draws the vertical line-series cursors that belong to one X axis, and only those whose
+		/// behind flag matches the requested pass. Each cursor's line, any tracking crosshairs or
+		/// points, and the hit rectangles of its tracking points are rebuilt on every call.
+		/// </summary>
+		private void rbkak(ElvaRo.WPF.Charting.Axes.AxisX xAxis, double coordArgA, double coordArgB, bool behind, int segment)
+		{
+			// A null cursor list counts as empty, so the method returns before anything else is
+			// touched.
+			int cursorCount = ((this.m_viewXY.m_listCursors == null) ? 0 : this.m_viewXY.m_listCursors.Count);
+			if (cursorCount < 1)
+			{
+				return;
+			}
+			// The loop runs from the last cursor to the first, so a cursor added later is drawn
+			// before an earlier one.
+			for (int cursorIndex = cursorCount - 1; cursorIndex >= 0; cursorIndex--)
+			{
+				ElvaRo.WPF.Charting.Views.ViewXY.LineSeriesCursor lineSeriesCursor = this.m_viewXY.m_listCursors[cursorIndex];
+				if (lineSeriesCursor.m_bBehind == behind)
+				{
+					lineSeriesCursor?.rbrjb(this.m_viewXY);
+					// The cursor is bound to an X axis through its assigned index only when it has
+					// none yet and the index is inside the axis list. An out-of-range index leaves
+					// it unbound, and an unbound cursor matches no axis and is not drawn.
+					if (lineSeriesCursor.rbkqe == null && lineSeriesCursor.m_iAssignXAxisIndex >= 0 && lineSeriesCursor.m_iAssignXAxisIndex < ((this.m_viewXY.m_listXAxes != null) ? this.m_viewXY.m_listXAxes.Count : 0))
+					{
+						lineSeriesCursor.rbkqe = this.m_viewXY.m_listXAxes[lineSeriesCursor.m_iAssignXAxisIndex];
+					}
+					// This list is filled only by the tracking code below. It is still used
+					// afterwards to rebuild the hit rectangles, so a hidden or untracked cursor
+					// ends up with an empty hit list.
+					List<ElvaRo.RenderingDefinitions.PointInt> trackPoints = new List<ElvaRo.RenderingDefinitions.PointInt>();
+					if (lineSeriesCursor.Visible && lineSeriesCursor.rbkqe == xAxis)
+					{
+						float cursorCoord = 0f;
+						float xCoord;
+						if (lineSeriesCursor.rbkqd)
+						{
+							xCoord = lineSeriesCursor.rbkqe.rblxx(lineSeriesCursor.m_dXValue, coordArgA, coordArgB);
+						}
+						else
+						{
+							xCoord = xAxis.rblxx(lineSeriesCursor.m_dXValue, coordArgA, coordArgB);
+						}
+						// The coordinate before any scale-break snapping is kept here. The series
+						// solvers below get this value, not the snapped one.
+						cursorCoord = xCoord;
+						// The check passes only when the first conversion flagged the coordinate
+						// and the cursor's axis accepts this segment. The cursor value is then
+						// moved onto the nearer edge of a scale break that contains it. For
+						// example, with a break from 10 to 20 and a value of 12, the break begins
+						// at 10, so the cursor lands there. At an exact tie the end edge wins.
+						if (ChartTools.rbimf(xCoord) && lineSeriesCursor.rbkqe.rbqjp(segment))
+						{
+							ElvaRo.WPF.Charting.Axes.ScaleBreak scaleBreak = lineSeriesCursor.rbkqe.rbqkh(lineSeriesCursor.m_dXValue);
+							if (scaleBreak != null)
+							{
+								if (System.Math.Abs(scaleBreak.m_dBegin - lineSeriesCursor.m_dXValue) < System.Math.Abs(scaleBreak.m_dEnd - lineSeriesCursor.m_dXValue))
+								{
+									xCoord = lineSeriesCursor.rbkqe.rblxx(scaleBreak.m_dBegin, false, null);
+								}
+								else
+								{
+									xCoord = lineSeriesCursor.rbkqe.rblxx(scaleBreak.m_dEnd, false, null);
+								}
+							}
+						}
+						// Everything below runs only when the coordinate is not flagged by the
+						// check. A cursor whose value still cannot be placed draws nothing, and
+						// its hit list is still cleared.
+						if (!ChartTools.rbimf(xCoord))
+						{
+							// The series are searched when the cursor uses a tracking style or
+							// snaps to points. The crosshairs and points are clipped to the graph
+							// area, and the earlier clip is kept so it can be put back.
+							if (lineSeriesCursor.m_enumStyle == CursorStyle.HairCrossTracking || lineSeriesCursor.m_enumStyle == CursorStyle.PointTracking || lineSeriesCursor.m_bSnapToPoints)
+							{
+								IList<ElvaRo.WPF.Charting.SeriesXY.PointLineSeriesBase> allLineSeries = this.m_viewXY.GetAllLineSeries();
+								ElvaRo.RenderingDefinitions.RectangleRD previousClip = this.rbjfx.rbhmu();
+								this.rbjfx.rbhmv(this.m_viewXY.rbluo);
+								bool pointFound = false;
+								double nearestDistance = 0d;
+								double dXValue = lineSeriesCursor.m_dXValue;
+								double nearestValue = 0d;
+								bool anyTracked = false;
+								foreach (ElvaRo.WPF.Charting.SeriesXY.PointLineSeriesBase pointLineSeriesBase in allLineSeries)
+								{
+									// A series takes part only if it is visible, has tracking
+									// enabled and uses this X axis. When the cursor has a
+									// TrackLineSeries filter, the filter must also accept it.
+									if (pointLineSeriesBase.m_bVisible && pointLineSeriesBase.m_bEnableCursorTracking && pointLineSeriesBase.rbkqe == xAxis && ((lineSeriesCursor.TrackLineSeries != null) ? lineSeriesCursor.TrackLineSeries(pointLineSeriesBase as ElvaRo.WPF.Charting.SeriesXY.ITrackable) : true))
+									{
+										float seriesCoord = xCoord;
+										LineSeriesCoordinateSolveResult lineSeriesCoordinateSolveResult = new LineSeriesCoordinateSolveResult
+										{
+											SolveStatus = LineSeriesSolveStatus.NoPointsFound
+										};
+										// A SolveYValue callback replaces the built-in solver. Its
+										// NearestX becomes the series coordinate only when it
+										// reports Found.
+										LineSeriesCoordinateSolveResult? customSolveResult = ((lineSeriesCursor.SolveYValue != null) ? lineSeriesCursor.SolveYValue(pointLineSeriesBase as ElvaRo.WPF.Charting.SeriesXY.ITrackable) : null);
+										if (customSolveResult != null)
+										{
+											lineSeriesCoordinateSolveResult = customSolveResult.GetValueOrDefault();
+											if (lineSeriesCoordinateSolveResult.SolveStatus == LineSeriesSolveStatus.Found)
+											{
+												seriesCoord = lineSeriesCoordinateSolveResult.NearestX;
+											}
+										}
+										else if (!(pointLineSeriesBase is ElvaRo.WPF.Charting.SeriesXY.FreeformPointLineSeries))
+										{
+											if (pointLineSeriesBase is ElvaRo.WPF.Charting.SeriesXY.HighLowSeriesBase)
+											{
+												lineSeriesCoordinateSolveResult = ((ElvaRo.WPF.Charting.SeriesXY.ISingleLineSeriesSolveResultReturningSeries)((pointLineSeriesBase as ElvaRo.WPF.Charting.SeriesXY.HighLowSeriesBase) as object)).SolveYCoordAtXCoord(cursorCoord, false);
+											}
+											else if (pointLineSeriesBase is ElvaRo.WPF.Charting.SeriesXY.ProgressiveSingleLineSeriesBase)
+											{
+												lineSeriesCoordinateSolveResult = ((ElvaRo.WPF.Charting.SeriesXY.ISingleLineSeriesSolveResultReturningSeries)((pointLineSeriesBase as ElvaRo.WPF.Charting.SeriesXY.ProgressiveSingleLineSeriesBase) as object)).SolveYCoordAtXCoord(cursorCoord, false);
+											}
+										}
+										// The nearest-point search state is passed by reference to
+										// the per-series helper, so every series shares one
+										// running nearest distance and value.
+										if (!this.rbjzk(seriesCoord))
+										{
+											anyTracked = true;
+											DigitalLineSeriesCoordinateSolveResult digitalLineSeriesCoordinateSolveResult = new DigitalLineSeriesCoordinateSolveResult
+											{
+												SolveStatus = LineSeriesSolveStatus.NoPointsFound
+											};
+											this.rbjzn(xAxis, coordArgA, coordArgB, lineSeriesCursor, trackPoints, ref pointFound, ref nearestDistance, dXValue, ref nearestValue, pointLineSeriesBase, pointLineSeriesBase.m_lineStyle.m_color, ref seriesCoord, ref lineSeriesCoordinateSolveResult, ref digitalLineSeriesCoordinateSolveResult, true);
+										}
+									}
+								}
+								// Sample-data block series, lite line series and digital line
+								// series are merged into a single list so that one pass searches
+								// them all.
+								global::tawcr blockSeriesList = new global::tawcr(this.m_viewXY.m_listSampleDataBlockSeries);
+								blockSeriesList.rbgql(this.m_viewXY.m_listLiteLineSeries);
+								blockSeriesList.rbgql(this.m_viewXY.m_listDigitalLineSeries);
+								foreach (ElvaRo.WPF.Charting.SeriesXY.BlockSeriesBase blockSeriesBase in blockSeriesList)
+								{
+									this.rbjzm(xAxis, coordArgA, coordArgB, lineSeriesCursor, trackPoints, xCoord, ref pointFound, ref nearestDistance, dXValue, ref nearestValue, blockSeriesBase, false);
+								}
+								// High-low and area series get their own pass. A hair-cross style
+								// draws their horizontal lines here, and a point-tracking style
+								// collects their points.
+								foreach (ElvaRo.WPF.Charting.SeriesXY.HighLowSeriesBase highLowSeriesBase in this.m_viewXY.GetAllHighLowSeries())
+								{
+									if (highLowSeriesBase.m_bVisible && highLowSeriesBase.m_bEnableCursorTracking && highLowSeriesBase.rbkqe == xAxis)
+									{
+										float seriesX = xCoord;
+										ElvaRo.WPF.Charting.SeriesXY.ISingleLineSeriesSolveResultReturningSeries singleLineSeriesSolveResultReturningSeries = highLowSeriesBase;
+										LineSeriesCoordinateSolveResult lineSeriesCoordinateSolveResult = new LineSeriesCoordinateSolveResult
+										{
+											SolveStatus = LineSeriesSolveStatus.NoPointsFound
+										};
+										LineSeriesCoordinateSolveResult? customSolveResult = ((lineSeriesCursor.SolveYValue != null) ? lineSeriesCursor.SolveYValue(highLowSeriesBase) : null);
+										if (customSolveResult != null)
+										{
+											lineSeriesCoordinateSolveResult = customSolveResult.GetValueOrDefault();
+											if (lineSeriesCoordinateSolveResult.SolveStatus == LineSeriesSolveStatus.Found)
+											{
+												seriesX = lineSeriesCoordinateSolveResult.NearestX;
+											}
+										}
+										else
+										{
+											lineSeriesCoordinateSolveResult = singleLineSeriesSolveResultReturningSeries.SolveYCoordAtXCoord(cursorCoord, false);
+										}
+										if (lineSeriesCoordinateSolveResult.SolveStatus == LineSeriesSolveStatus.Found)
+										{
+											bool singlePoint = false;
+											// With snapping on, the crosshair moves to the nearest
+											// data X. Otherwise a result with only one point is
+											// handled as a single point, and its top and bottom
+											// come from the series helper rather than the solve
+											// result.
+											if (lineSeriesCursor.m_bSnapToPoints)
+											{
+												seriesX = (float)lineSeriesCoordinateSolveResult.NearestX;
+											}
+											else if (lineSeriesCoordinateSolveResult.PointCount == 1)
+											{
+												singlePoint = true;
+											}
+											if (!this.rbjzk(seriesX))
+											{
+												anyTracked = true;
+												_ = highLowSeriesBase.rbkqf;
+												float bottomCoord = 0f;
+												float topCoord = 0f;
+												highLowSeriesBase.rbnle(ref seriesX, lineSeriesCoordinateSolveResult, singlePoint, ref bottomCoord, ref topCoord, coordArgA, coordArgB);
+												if (lineSeriesCursor.m_enumStyle == CursorStyle.HairCrossTracking)
+												{
+													// A thin hair-cross is always 1 pixel wide.
+													// Otherwise the width follows the cursor line. The
+													// line is drawn from the left margin across the
+													// whole plot width.
+													float lineWidth = 1f;
+													float lineY = 0f;
+													if (lineSeriesCursor.m_bThinHairCross)
+													{
+														lineWidth = 1f;
+													}
+													else
+													{
+														lineWidth = (float)lineSeriesCursor.m_lineStyle.m_dWidth;
+													}
+													ElvaRo.RenderingDefinitions.ColorRD color;
+													if (lineSeriesCursor.m_bHairCrossColorMixing)
+													{
+														// Colour mixing blends the cursor colour with the
+														// series colour at a factor of 40, so each crosshair
+														// takes on part of the series' colour.
+														color = lineSeriesCursor.m_lineStyle.m_color.rbhbi(highLowSeriesBase.m_lineStyle.m_color, 40d);
+													}
+													else
+													{
+														color = lineSeriesCursor.m_lineStyle.m_color;
+													}
+													if (highLowSeriesBase is ElvaRo.WPF.Charting.SeriesXY.AreaSeries)
+													{
+														// Area series get one horizontal line at the top
+														// edge, raised by half a pixel. A wide line is
+														// raised by a further half of its width so that it
+														// is centred on the edge. For example, with a top of
+														// 100 and a width of 4, the line starts at 97.5. A
+														// single point uses its bottom coordinate instead.
+														if (lineSeriesCursor.m_bThinHairCross)
+														{
+															lineY = lineSeriesCoordinateSolveResult.CoordTop - 0.5f;
+														}
+														else
+														{
+															lineY = lineSeriesCoordinateSolveResult.CoordTop - 0.5f - lineWidth / 2f;
+														}
+														if (singlePoint)
+														{
+															lineY = bottomCoord - 0.5f;
+														}
+														ElvaRo.RenderingDefinitions.RectangleRD horizontalLine = new ElvaRo.RenderingDefinitions.RectangleRD((float)this.m_viewXY.m_iMarginLeft, lineY, (float)(this.rbixd - this.m_viewXY.m_iMarginLeft - this.m_viewXY.m_iMarginRight), lineWidth);
+														this.rbjfx.rbhmw(horizontalLine, color);
+													}
+													else
+													{
+														// Other high-low series get two lines, one at the
+														// high and one at the low. The same rectangle is
+														// reused, with only its Y changed before the second
+														// draw.
+														if (singlePoint)
+														{
+															if (lineSeriesCursor.m_bThinHairCross)
+															{
+																lineY = topCoord;
+															}
+															else
+															{
+																lineY = topCoord - lineWidth / 2f;
+															}
+														}
+														else if (lineSeriesCursor.m_bThinHairCross)
+														{
+															lineY = lineSeriesCoordinateSolveResult.CoordTop;
+														}
+														else
+														{
+															lineY = lineSeriesCoordinateSolveResult.CoordTop - lineWidth / 2f;
+														}
+														ElvaRo.RenderingDefinitions.RectangleRD horizontalLine2 = new ElvaRo.RenderingDefinitions.RectangleRD((float)this.m_viewXY.m_iMarginLeft, lineY, (float)(this.rbixd - this.m_viewXY.m_iMarginLeft - this.m_viewXY.m_iMarginRight), lineWidth);
+														this.rbjfx.rbhmw(horizontalLine2, color);
+														if (singlePoint)
+														{
+															if (lineSeriesCursor.m_bThinHairCross)
+															{
+																lineY = bottomCoord;
+															}
+															else
+															{
+																lineY = bottomCoord - lineWidth / 2f;
+															}
+														}
+														else if (lineSeriesCursor.m_bThinHairCross)
+														{
+															lineY = lineSeriesCoordinateSolveResult.CoordBottom;
+														}
+														else
+														{
+															lineY = lineSeriesCoordinateSolveResult.CoordBottom - lineWidth / 2f;
+														}
+														horizontalLine2.Y = lineY;
+														this.rbjfx.rbhmw(horizontalLine2, color);
+													}
+												}
+												else if (lineSeriesCursor.m_enumStyle == CursorStyle.PointTracking)
+												{
+													// A HighLowSeries adds a point at its low and one at
+													// its high. Other series in this pass add only the
+													// top point. Coordinates are truncated to whole
+													// pixels.
+													float pointY = lineSeriesCoordinateSolveResult.CoordBottom;
+													if (highLowSeriesBase is ElvaRo.WPF.Charting.SeriesXY.HighLowSeries)
+													{
+														if (singlePoint)
+														{
+															pointY = bottomCoord;
+														}
+														trackPoints.Add(new ElvaRo.RenderingDefinitions.PointInt((int)seriesX, (int)pointY));
+													}
+													if (singlePoint)
+													{
+														pointY = topCoord;
+													}
+													else
+													{
+														pointY = lineSeriesCoordinateSolveResult.CoordTop;
+													}
+													trackPoints.Add(new ElvaRo.RenderingDefinitions.PointInt((int)seriesX, (int)pointY));
+												}
+											}
+										}
+									}
+								}
+								// The clip is put back only when something was tracked or the
+								// coordinate passes the check, so in some cases the graph clip
+								// from the search is left active.
+								if (anyTracked || !this.rbjzk(xCoord))
+								{
+									this.rbjfx.rbhmv(previousClip);
+								}
+							}
+							int cursorTop = 0;
+							int cursorHeight = this.rbixc;
+							// A full-height cursor spans the whole control. Otherwise it covers
+							// only the graph area, starting at the top margin.
+							if (!lineSeriesCursor.m_bFullHeight)
+							{
+								cursorTop = this.m_viewXY.m_iMarginTop;
+								cursorHeight = (int)this.m_viewXY.rbluo.Height;
+							}
+							// The line rectangle is centred on the X coordinate and rounded to a
+							// whole pixel. For example, with an X of 100.3 and a width of 3, the
+							// left edge is RoundToInt(99.3), which gives 99. This rectangle is
+							// also stored on the cursor for hit testing.
+							float cursorLeft = MathRoutines.RoundToInt((double)xCoord - lineSeriesCursor.m_lineStyle.m_dWidth / 2.0 + 0.5);
+							lineSeriesCursor.rblsb = new ElvaRo.RenderingDefinitions.RectangleRD(cursorLeft, (float)cursorTop, (float)lineSeriesCursor.m_lineStyle.m_dWidth, (float)cursorHeight);
+							if (lineSeriesCursor.IsHighlighted())
+							{
+								// The result of this call is thrown away, so it changes nothing.
+								ElvaRo.RenderingDefinitions.ColorRD.FromArgb(255, (int)lineSeriesCursor.m_lineStyle.m_color.R, (int)lineSeriesCursor.m_lineStyle.m_color.G, (int)lineSeriesCursor.m_lineStyle.m_color.B);
+								ElvaRo.RenderingDefinitions.ColorRD lineColor = lineSeriesCursor.m_lineStyle.m_color;
+								if (lineSeriesCursor.m_mouseHighlight == Highlight.Simple)
+								{
+									// Simple highlight mixes the line colour 50% toward white
+									// while keeping its alpha. Blink mixes toward the control's
+									// blink colour and steps its blink counter on each draw.
+									lineColor = lineSeriesCursor.m_lineStyle.m_color.rbhbi(ElvaRo.RenderingDefinitions.ColorRD.FromArgb((int)lineSeriesCursor.m_lineStyle.m_color.A, ElvaRo.RenderingDefinitions.ColorRD.White), 50.0);
+								}
+								else if (lineSeriesCursor.m_mouseHighlight == Highlight.Blink)
+								{
+									this.rbixa++;
+									lineColor = lineSeriesCursor.m_lineStyle.m_color.rbhbi(this.rbiwi, 50.0);
+								}
+								// A temporary style copies the cursor's line settings with only
+								// the colour swapped, so the cursor's own style is never changed.
+								// The temporary style is disposed once it has been drawn.
+								LineStyle lineStyle = new LineStyle(null);
+								lineStyle.m_color = lineColor;
+								lineStyle.m_enumAntiAliasing= lineSeriesCursor.m_lineStyle.m_enumAntiAliasing;
+								lineStyle.rbkpg = lineSeriesCursor.m_lineStyle.rbkpg;
+								lineStyle.m_enumPattern = lineSeriesCursor.m_lineStyle.m_enumPattern;
+								lineStyle.m_dWidth = lineSeriesCursor.m_lineStyle.m_dWidth;
+								lineStyle.m_iPatternScale = lineSeriesCursor.m_lineStyle.m_iPatternScale;
+								float lineX = (float)(lineSeriesCursor.rblsb.Left + lineSeriesCursor.m_lineStyle.m_dWidth / 2.0);
+								global::tawab lineGeometry = this.rbjfx.rbhmo(new ElvaRo.RenderingDefinitions.PointFloat[]
+								{
+									new ElvaRo.RenderingDefinitions.PointFloat(lineX, lineSeriesCursor.rblsb.Top),
+									new ElvaRo.RenderingDefinitions.PointFloat(lineX, lineSeriesCursor.rblsb.Bottom)
+								}, true, lineStyle, false);
+								this.rbjfx.rbhme(lineGeometry, true);
+								lineStyle.Dispose();
+								if (lineSeriesCursor.m_enumStyle == CursorStyle.PointTracking)
+								{
+									// While highlighted, the point style's colours are lightened
+									// for the tracking points and then restored, because the
+									// shared style object is changed in place. The fifth colour is
+									// forced to gray and is restored the same way.
+									ElvaRo.RenderingDefinitions.RectangleRD savedClip = this.rbjfx.rbhmu();
+									this.rbjfx.rbhmv(this.m_viewXY.rbluo);
+									ElvaRo.RenderingDefinitions.ColorRD savedColor1 = lineSeriesCursor.m_pointStyle.m_color1;
+									ElvaRo.RenderingDefinitions.ColorRD savedColor2 = lineSeriesCursor.m_pointStyle.m_color2;
+									ElvaRo.RenderingDefinitions.ColorRD savedColor3 = lineSeriesCursor.m_pointStyle.m_color3;
+									ElvaRo.RenderingDefinitions.ColorRD savedColor4 = lineSeriesCursor.m_pointStyle.rbkqy;
+									ElvaRo.RenderingDefinitions.ColorRD savedColor5 = lineSeriesCursor.m_pointStyle.rbkqz;
+									lineSeriesCursor.m_pointStyle.m_color1 = lineSeriesCursor.m_pointStyle.m_color1.rbhbi(ElvaRo.RenderingDefinitions.ColorRD.FromArgb((int)lineSeriesCursor.m_pointStyle.m_color1.A, ElvaRo.RenderingDefinitions.ColorRD.White), 50.0);
+									lineSeriesCursor.m_pointStyle.m_color2 = lineSeriesCursor.m_pointStyle.m_color2.rbhbi(ElvaRo.RenderingDefinitions.ColorRD.FromArgb((int)lineSeriesCursor.m_pointStyle.m_color2.A, ElvaRo.RenderingDefinitions.ColorRD.White), 50.0);
+									lineSeriesCursor.m_pointStyle.m_color3 = lineSeriesCursor.m_pointStyle.m_color3.rbhbi(ElvaRo.RenderingDefinitions.ColorRD.FromArgb((int)lineSeriesCursor.m_pointStyle.m_color3.A, ElvaRo.RenderingDefinitions.ColorRD.White), 50.0);
+									lineSeriesCursor.m_pointStyle.rbkqy = lineSeriesCursor.m_pointStyle.rbkqy.rbhbi(ElvaRo.RenderingDefinitions.ColorRD.FromArgb((int)lineSeriesCursor.m_pointStyle.rbkqy.A, ElvaRo.RenderingDefinitions.ColorRD.White), 50.0);
+									lineSeriesCursor.m_pointStyle.rbkqz = ElvaRo.RenderingDefinitions.ColorRD.Gray;
+									foreach (ElvaRo.RenderingDefinitions.PointInt point in trackPoints)
+									{
+										this.rbjfx.rbhnf(global::tawak.rbhug(lineSeriesCursor.m_pointStyle), point.X, point.Y);
+									}
+									lineSeriesCursor.m_pointStyle.m_color1 = savedColor1;
+									lineSeriesCursor.m_pointStyle.m_color2 = savedColor2;
+									lineSeriesCursor.m_pointStyle.m_color3 = savedColor3;
+									lineSeriesCursor.m_pointStyle.rbkqy = savedColor4;
+									lineSeriesCursor.m_pointStyle.rbkqz = savedColor5;
+									this.rbjfx.rbhmv(savedClip);
+								}
+							}
+							else
+							{
+								float lineX2 = (float)(lineSeriesCursor.rblsb.Left + lineSeriesCursor.m_lineStyle.m_dWidth / 2.0);
+								global::tawab lineGeometry2 = this.rbjfx.rbhmo(new ElvaRo.RenderingDefinitions.PointFloat[]
+								{
+									new ElvaRo.RenderingDefinitions.PointFloat(lineX2, lineSeriesCursor.rblsb.Top),
+									new ElvaRo.RenderingDefinitions.PointFloat(lineX2, lineSeriesCursor.rblsb.Bottom)
+								}, true, lineSeriesCursor.m_lineStyle, false);
+								this.rbjfx.rbhme(lineGeometry2, true);
+								if (lineSeriesCursor.m_enumStyle == CursorStyle.PointTracking)
+								{
+									ElvaRo.RenderingDefinitions.RectangleRD savedClip2 = this.rbjfx.rbhmu();
+									this.rbjfx.rbhmv(this.m_viewXY.rbluo);
+									foreach (ElvaRo.RenderingDefinitions.PointInt point2 in trackPoints)
+									{
+										this.rbjfx.rbhnf(global::tawak.rbhug(lineSeriesCursor.m_pointStyle), point2.X, point2.Y);
+									}
+									this.rbjfx.rbhmv(savedClip2);
+								}
+							}
+						}
+					}
+					// The hit rectangles match the drawn point size, grown by the border width on
+					// each side. For example, with a width of 10 and a border of 1, each rectangle
+					// is 12 wide. Flag shapes are shifted right by half the width plus half the
+					// body thickness, and up by half the height, because a flag is drawn beside
+					// its anchor.
+					lineSeriesCursor.rblsc.Clear();
+					float borderWidth = (float)lineSeriesCursor.m_pointStyle.m_dBorderWidth;
+					foreach (ElvaRo.RenderingDefinitions.PointInt point3 in trackPoints)
+					{
+						ElvaRo.RenderingDefinitions.RectangleRD hitRect;
+						if (lineSeriesCursor.m_pointStyle.m_enumShape == Shape.Flag || lineSeriesCursor.m_pointStyle.m_enumShape == Shape.FlagLightning)
+						{
+							float offsetY = (float)(-(float)((double)lineSeriesCursor.m_pointStyle.m_dHeight / 2.0));
+							float offsetX = (float)((double)lineSeriesCursor.m_pointStyle.m_dWidth / 2.0 + (double)lineSeriesCursor.m_pointStyle.m_dBodyThickness / 2.0);
+							hitRect = new ElvaRo.RenderingDefinitions.RectangleRD((float)((double)point3.X - (double)lineSeriesCursor.m_pointStyle.m_dWidth / 2.0 - (double)borderWidth + (double)offsetX), (float)((double)point3.Y - (double)lineSeriesCursor.m_pointStyle.m_dHeight / 2.0 - (double)borderWidth + (double)offsetY), (float)((double)lineSeriesCursor.m_pointStyle.m_dWidth + 2.0 * (double)borderWidth), (float)((double)lineSeriesCursor.m_pointStyle.m_dHeight + 2.0 * (double)borderWidth));
+						}
+						else
+						{
+							hitRect = new ElvaRo.RenderingDefinitions.RectangleRD((float)((double)point3.X - (double)lineSeriesCursor.m_pointStyle.m_dWidth / 2.0 - (double)borderWidth), (float)((double)point3.Y - (double)lineSeriesCursor.m_pointStyle.m_dHeight / 2.0 - (double)borderWidth), (float)((double)lineSeriesCursor.m_pointStyle.m_dWidth + 2.0 * (double)borderWidth), (float)((double)lineSeriesCursor.m_pointStyle.m_dHeight + 2.0 * (double)borderWidth));
+						}
+						lineSeriesCursor.rblsc.Add(hitRect);
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// Draws the chart event markers for one X axis. Markers are placed and drawn under one of
+		/// three clip modes, and their labels are collected into matching lists. The labels are
+		/// drawn after all markers, so they sit on top of every marker.
+		/// </summary>
+		private void rbkal(ElvaRo.WPF.Charting.Axes.AxisX xAxis, double coordArgA, double coordArgB, int drawPass)
+		{
+			if (this.m_viewXY.m_listChartEventMarkers == null || this.m_viewXY.m_listChartEventMarkers.Count < 1)
+			{
+				return;
+			}
+			List<global::tavxd> unclippedLabels = new List<global::tavxd>();
+			List<global::tavxd> rangeClippedLabels = new List<global::tavxd>(9);
+			List<global::tavxd> graphClippedLabels = new List<global::tavxd>();
+			ElvaRo.RenderingDefinitions.RectangleRD previousClip = this.rbjfx.rbhmu();
+			// The graph clip combines the graph area with the current clip.
+			ElvaRo.RenderingDefinitions.RectangleRD graphClip = ElvaRo.RenderingDefinitions.RectangleRD.rbgwu(this.m_viewXY.rblup, previousClip);
+			if (this.m_viewXY.m_listChartEventMarkers != null)
+			{
+				foreach (ElvaRo.WPF.Charting.EventMarkers.ChartEventMarker chartEventMarker in this.m_viewXY.m_listChartEventMarkers)
+				{
+					// A marker bound to the X axis but not yet given one is attached to the view
+					// first.
+					if (chartEventMarker.rbkqe == null && chartEventMarker.m_bBindToXAxis)
+					{
+						chartEventMarker.rbrjb(this.m_viewXY);
+					}
+					if (chartEventMarker.m_bVisible)
+					{
+						float markerX;
+						if (chartEventMarker.m_bBindToXAxis)
+						{
+							// An axis-bound marker is skipped if it belongs to another axis or
+							// fails the axis range test. Unbound markers start at X 0, so without
+							// an offset they sit at the left edge.
+							if (chartEventMarker.rbkqe != xAxis || !ElvaRo.WPF.Charting.Axes.AxisX.rbqkn(xAxis, 0, chartEventMarker.m_dXValue, chartEventMarker.m_bClipInsideXRange))
+							{
+								continue;
+							}
+							markerX = xAxis.rblxx(chartEventMarker.m_dXValue, coordArgA, coordArgB);
+						}
+						else
+						{
+							markerX = 0f;
+						}
+						float markerY;
+						switch (chartEventMarker.m_enumVertPosition)
+						{
+						case ChartEventMarkerVerticalPosition.Top:
+							markerY = 0f;
+							break;
+						case ChartEventMarkerVerticalPosition.GraphTop:
+							markerY = (float)this.m_viewXY.m_iMarginTop;
+							break;
+						case ChartEventMarkerVerticalPosition.GraphCenter:
+							// GraphCenter is the midpoint between the top margin and the bottom of
+							// the graph. For example, with a height of 400, a top margin of 20 and
+							// a bottom margin of 40, the marker sits at (400 - 40 + 20) / 2, which
+							// is 190. Unknown values also fall back to this midpoint.
+							markerY = (float)(this.rbixc - this.m_viewXY.m_iMarginBottom + this.m_viewXY.m_iMarginTop) / 2f;
+							break;
+						case ChartEventMarkerVerticalPosition.GraphBottom:
+							markerY = (float)(this.rbixc - this.m_viewXY.m_iMarginBottom);
+							break;
+						case ChartEventMarkerVerticalPosition.Bottom:
+							markerY = (float)this.rbixc;
+							break;
+						default:
+							markerY = (float)(this.rbixc - this.m_viewXY.m_iMarginBottom + this.m_viewXY.m_iMarginTop) / 2f;
+							break;
+						}
+						// When this flag is set, the position comes from a data point instead of
+						// the vertical setting. In one render mode both axes always convert the
+						// point, and a missing Y axis falls back to the first Y axis. In other
+						// modes, pixel positions are used where no axis applies. These include the
+						// offset, which is subtracted there because it is added back just below.
+						if (chartEventMarker.rbkqd)
+						{
+							if (this.rbiwq == global::tawau.rbhwb)
+							{
+								ElvaRo.WPF.Charting.Axes.AxisY axisY = chartEventMarker.rbkqf;
+								if (axisY == null)
+								{
+									axisY = this.m_viewXY.m_listYAxes[0];
+								}
+								markerX = xAxis.ValueToCoord(chartEventMarker.rbkqc.m_X, true);
+								markerY = axisY.rblxx(chartEventMarker.rbkqc.m_Y);
+							}
+							else
+							{
+								if (chartEventMarker.m_bBindToXAxis)
+								{
+									markerX = xAxis.ValueToCoord(chartEventMarker.rbkqc.m_X, true);
+								}
+								else
+								{
+									markerX = (float)(chartEventMarker.rbkpp + chartEventMarker.rbkpr - chartEventMarker.m_offset.m_iX + chartEventMarker.rbnat);
+								}
+								ElvaRo.WPF.Charting.Axes.AxisY axisY2 = chartEventMarker.rbkqf;
+								if (axisY2 != null)
+								{
+									markerY = axisY2.rblxx(chartEventMarker.rbkqc.m_Y);
+								}
+								else
+								{
+									markerY = (float)(chartEventMarker.rbkpq + chartEventMarker.rbkps - chartEventMarker.m_offset.m_iY + chartEventMarker.rbnau);
+								}
+							}
+						}
+						markerX += (float)chartEventMarker.m_offset.m_iX;
+						markerY += (float)chartEventMarker.m_offset.m_iY;
+						// The graph clip wins over the range clip. Markers that are not clipped
+						// are drawn with an empty clip rectangle and their labels go into a
+						// separate list. Each branch puts the previous clip back.
+						if (chartEventMarker.m_bClipInsideGraph)
+						{
+							this.rbjfx.rbhmv(graphClip);
+							this.rbkam<PointShapeStyle>(markerX, markerY, chartEventMarker, 0, ref graphClippedLabels, chartEventMarker.m_bClipInsideXRange || chartEventMarker.m_bClipInsideGraph);
+							this.rbjfx.rbhmv(previousClip);
+						}
+						else if (!chartEventMarker.m_bClipInsideXRange)
+						{
+							this.rbjfx.rbhmv(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
+							this.rbkam<PointShapeStyle>(markerX, markerY, chartEventMarker, 0, ref unclippedLabels, chartEventMarker.m_bClipInsideXRange || chartEventMarker.m_bClipInsideGraph);
+							this.rbjfx.rbhmv(previousClip);
+						}
+						else
+						{
+							this.rbjfx.rbhmv(previousClip);
+							this.rbkam<PointShapeStyle>(markerX, markerY, chartEventMarker, 0, ref rangeClippedLabels, chartEventMarker.m_bClipInsideXRange || chartEventMarker.m_bClipInsideGraph);
+						}
+					}
+				}
+			}
+			// The labels are drawn in three groups, each under the same clip its markers used.
+			if (0 < unclippedLabels.Count)
+			{
+				this.rbjfx.rbhmv(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
+				this.rbjfx.rbhmr(unclippedLabels);
+				this.rbjfx.rbhmv(previousClip);
+			}
+			if (0 < rangeClippedLabels.Count)
+			{
+				this.rbjfx.rbhmv(previousClip);
+				this.rbjfx.rbhmr(rangeClippedLabels);
+			}
+			if (0 < graphClippedLabels.Count)
+			{
+				this.rbjfx.rbhmv(graphClip);
+				this.rbjfx.rbhmr(graphClippedLabels);
+				this.rbjfx.rbhmv(previousClip);
+			}
+		}
+		
+		/// <summary>
+		/// Draws one marker at the given point and stores its hit rectangle. It also queues the
+		/// marker's label, and the label's shadow ahead of it, into the given list. A non-finite X
+		/// or Y returns before anything is stored.
+		/// </summary>
+		private void rbkam<TStyle>(float x, float y, ElvaRo.WPF.Charting.EventMarkers.EventMarkerCommonBase<TStyle> marker, int pass, ref List<global::tavxd> labels, bool clipToRange) where TStyle : ChartNode
+		{
+			if (ChartTools.rbimf(x) || ChartTools.rbimf(y))
+			{
+				return;
+			}
+			global::tawdz shapeStyle = marker.rbrpa;
+			float bodyThickness = (float)shapeStyle.rblau;
+			// With range clipping on, the shape is drawn only if some part of its width overlaps
+			// the plot between the margins. The hit rectangle and label are still produced when
+			// the shape is skipped.
+			if (!clipToRange || (double)x + (double)shapeStyle.rblag / 2.0 >= (double)this.m_viewXY.m_iMarginLeft && (double)x - (double)shapeStyle.rblag / 2.0 <= (double)(this.rbixd - this.m_viewXY.m_iMarginRight))
+			{
+				int xPixel = MathRoutines.RoundToInt((double)x);
+				if (shapeStyle.rblap == Shape.Bitmap && shapeStyle.rbkre != null)
+				{
+					// Bitmap shapes are drawn stretched to the shape size, rotated about their
+					// centre, and the temporary fill is disposed afterwards.
+					BitmapFill bitmapFill = new BitmapFill(null);
+					bitmapFill.rbikd = shapeStyle.rbkre;
+					bitmapFill.m_enumLayout = BitmapFillLayout.Stretch;
+					bitmapFill.rbijz = ElvaRo.RenderingDefinitions.ColorRD.White;
+					this.rbjfx.rbhnh(new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), new ElvaRo.RenderingDefinitions.PointFloat(x, y), new ElvaRo.RenderingDefinitions.SizeFloat((float)shapeStyle.rblag, (float)shapeStyle.rblah), bitmapFill, (float)shapeStyle.m_dAngle, 0f);
+					bitmapFill.Dispose();
+				}
+				else if (marker.rbkpi != ChartEventMarkerColorShift.None)
+				{
+					// A colour shift lightens all five shape colours 50% toward a default colour,
+					// or toward the blink colour with the counter stepped. The colours are
+					// restored afterwards because the style object is shared.
+					ElvaRo.RenderingDefinitions.ColorRD savedColor1 = shapeStyle.m_color1;
+					ElvaRo.RenderingDefinitions.ColorRD savedColor2 = shapeStyle.m_color2;
+					ElvaRo.RenderingDefinitions.ColorRD savedColor3 = shapeStyle.m_color3;
+					ElvaRo.RenderingDefinitions.ColorRD savedColor4 = shapeStyle.rbkqy;
+					ElvaRo.RenderingDefinitions.ColorRD savedColor5 = shapeStyle.rbkqz;
+					ElvaRo.RenderingDefinitions.ColorRD white = global::tawak.ToColorRD(DefaultColors.rbipu);
+					if (marker.m_mouseHighlight == Highlight.Blink)
+					{
+						this.rbixa++;
+						white = this.rbiwi;
+					}
+					shapeStyle.m_color1 = shapeStyle.m_color1.rbhbi(white, 50.0);
+					shapeStyle.m_color2 = shapeStyle.m_color2.rbhbi(white, 50.0);
+					shapeStyle.m_color3 = shapeStyle.m_color3.rbhbi(white, 50.0);
+					shapeStyle.rbkqy = shapeStyle.rbkqy.rbhbi(white, 50.0);
+					shapeStyle.rbkqz = shapeStyle.rbkqz.rbhbi(white, 50.0);
+					this.rbjfx.rbhnf(shapeStyle, xPixel, MathRoutines.RoundToInt((double)y));
+					if (marker is ElvaRo.WPF.Charting.EventMarkers.SeriesEventMarker)
+					{
+						this.rbkan(marker as ElvaRo.WPF.Charting.EventMarkers.SeriesEventMarker, shapeStyle, marker.rbkqf, xPixel);
+					}
+					shapeStyle.m_color1 = savedColor1;
+					shapeStyle.m_color2 = savedColor2;
+					shapeStyle.m_color3 = savedColor3;
+					shapeStyle.rbkqy = savedColor4;
+					shapeStyle.rbkqz = savedColor5;
+				}
+				else
+				{
+					this.rbjfx.rbhnf(shapeStyle, xPixel, MathRoutines.RoundToInt((double)y));
+					if (marker is ElvaRo.WPF.Charting.EventMarkers.SeriesEventMarker)
+					{
+						this.rbkan(marker as ElvaRo.WPF.Charting.EventMarkers.SeriesEventMarker, shapeStyle, marker.rbkqf, xPixel);
+					}
+				}
+			}
+			// A flag is anchored at its pole, so its hit rectangle and label are moved by half the
+			// width plus half the body thickness to the right, and by half the height upward.
+			int flagOffsetY = -(int)(shapeStyle.rblah / 2.0);
+			int flagOffsetX = (int)((double)shapeStyle.rblag / 2.0 + (double)bodyThickness / 2.0);
+			float borderWidth = (float)shapeStyle.rblan;
+			ElvaRo.RenderingDefinitions.RectangleRD markerRect;
+			if (shapeStyle.rblap == Shape.Flag || shapeStyle.rblap == Shape.FlagLightning)
+			{
+				markerRect = new ElvaRo.RenderingDefinitions.RectangleRD((float)((double)x + (double)flagOffsetX - (double)shapeStyle.rblag / 2.0 - (double)borderWidth), (float)((double)y + (double)flagOffsetY - (double)shapeStyle.rblah / 2.0 - (double)borderWidth), (float)((double)shapeStyle.rblag + 2.0 * (double)borderWidth), (float)((double)shapeStyle.rblah + 2.0 * (double)borderWidth));
+			}
+			else
+			{
+				markerRect = new ElvaRo.RenderingDefinitions.RectangleRD((float)((double)x - (double)shapeStyle.rblag / 2.0 - (double)borderWidth), (float)((double)y - (double)shapeStyle.rblah / 2.0 - (double)borderWidth), (float)((double)shapeStyle.rblag + 2.0 * (double)borderWidth), (float)((double)shapeStyle.rblah + 2.0 * (double)borderWidth));
+			}
+			// Pass 1 stores the rectangle in a separate slot. All other passes, including the 0
+			// used here, write to the other slot.
+			if (pass == 1)
+			{
+				marker.rbphw = markerRect;
+			}
+			else
+			{
+				marker.rbphv = markerRect;
+			}
+			if (marker.m_label != null && marker.m_label.m_bVisible)
+			{
+				Alignment enumVerticalAlignment = Alignment.Center;
+				Alignment enumHorizontalAlignment = Alignment.Near;
+				float labelX = x;
+				float labelY = y;
+				// Top and bottom alignment move the label beyond the shape edge by the label
+				// distance, and left and right alignment do the same sideways. Center keeps the
+				// marker coordinate. The moved positions are truncated to whole pixels.
+				float labelDistance = marker.m_label.m_iDistance;
+				if (marker.m_label.m_enumVertAlign == AlignmentVertical.Bottom)
+				{
+					enumVerticalAlignment = Alignment.Far;
+					labelY = (float)(int)((double)y + (double)shapeStyle.rblah / 2.0 + (double)labelDistance);
+				}
+				else if (marker.m_label.m_enumVertAlign == AlignmentVertical.Center)
+				{
+					enumVerticalAlignment = Alignment.Center;
+				}
+				else if (marker.m_label.m_enumVertAlign == AlignmentVertical.Top)
+				{
+					enumVerticalAlignment = Alignment.Near;
+					labelY = (float)(int)((double)y - (double)shapeStyle.rblah / 2.0 - (double)labelDistance);
+				}
+				if (marker.m_label.m_enumHorizAlign == AlignmentHorizontal.Left)
+				{
+					enumHorizontalAlignment = Alignment.Near;
+					labelX = (float)(int)((double)x - (double)shapeStyle.rblag / 2.0 - (double)labelDistance);
+				}
+				else if (marker.m_label.m_enumHorizAlign == AlignmentHorizontal.Center)
+				{
+					enumHorizontalAlignment = Alignment.Center;
+				}
+				else if (marker.m_label.m_enumHorizAlign == AlignmentHorizontal.Right)
+				{
+					enumHorizontalAlignment = Alignment.Far;
+					labelX = (float)(int)((double)x + (double)shapeStyle.rblag / 2.0 + (double)labelDistance);
+				}
+				if (shapeStyle.rblap == Shape.Flag || shapeStyle.rblap == Shape.FlagLightning)
+				{
+					flagOffsetY = -(int)(shapeStyle.rblah / 2.0);
+					flagOffsetX = (int)((double)shapeStyle.rblag / 2.0 + (double)bodyThickness / 2.0);
+					labelY += (float)flagOffsetY;
+					labelX += (float)flagOffsetX;
+				}
+				global::tavxd labelItem = new global::tavxd(marker, null, marker.m_label.m_strTitleText, new ElvaRo.RenderingDefinitions.PointFloat(labelX, labelY), marker.m_label.rbgjr, marker.m_label.m_color, (global::tavvt)enumHorizontalAlignment, (global::tavvt)enumVerticalAlignment, marker.m_label.m_dAngle, ref marker.m_label.rbgwz);
+				labelItem.rbgxg = this.rbjbe(marker.m_label.m_strTitleText, marker.m_label.rbgjr);
+				if (marker.m_label.m_shadow != null)
+				{
+					labels.AddRange(marker.m_label.m_shadow.rblgf(labelItem));
+				}
+				labels.Add(labelItem);
+				// The size stored on the label is measured with a font scaled to 90%. That size
+				// then sets the background rectangle centred on the label's anchor.
+				global::tavxo labelFont = new global::tavxo(marker.m_label.rbgjr, marker.m_label.rbgjr.rbegt * 0.9f);
+				marker.m_label.rbgwz = this.rbjbe(marker.m_label.m_strTitleText, labelFont);
+				ElvaRo.RenderingDefinitions.PointFloat labelCenter = this.rbjol(labelItem, this.rbjbe);
+				ElvaRo.RenderingDefinitions.RectangleRD labelRect = new ElvaRo.RenderingDefinitions.RectangleRD((float)((double)labelCenter.X - (double)marker.m_label.rbgwz.Width / 2.0), (float)((double)labelCenter.Y - (double)marker.m_label.rbgwz.Height / 2.0), marker.m_label.rbgwz.Width, marker.m_label.rbgwz.Height);
+				this.rbkbs(labelRect, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), marker.m_label.m_fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, marker.m_label.m_dAngle, marker.m_label.m_border.m_style, (float)marker.m_label.m_border.m_dWidth, marker.m_label.m_border.m_color1, marker.m_label.m_border.m_color2);
+			}
+		}
+    }
+}

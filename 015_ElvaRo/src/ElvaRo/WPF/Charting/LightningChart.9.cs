@@ -1,0 +1,553 @@
+using System;
+using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Controls;
+
+using ElvaRo.RenderingDefinitions;
+using ElvaRo.RenderingEngine;
+using ElvaRo.WPF.Charting.Extensions;
+using ElvaRo.WPF.Charting.Axes;
+using ElvaRo.WPF.Charting.EventMarkers;
+using ElvaRo.WPF.Charting.Titles;
+using ElvaRo.WPF.Charting.Annotations;
+using ElvaRo.WPF.Charting.SeriesPolar;
+using ElvaRo.WPF.Charting.Views.ViewRound;
+
+namespace ElvaRo.WPF.Charting
+{
+    /// <summary>
+    /// Chart control.
+    /// </summary>
+    public sealed partial class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, System.IDisposable
+    {
+        #region Private rendering
+
+        /// <summary>
+        /// Renders all the polar axes, series, instruments and annotations on the view.
+        /// </summary>
+        private void rbjsm()
+        {
+            if (this.m_viewPolar == null || this.m_viewPolar.m_listAxesPolar == null)
+                return;
+
+            List<RoundItemBase> items = this.m_viewPolar.rbmiz();
+            RoundItemBase mouseOverItem = null;
+            if (m_viewPolar.rblol.rbgkq is RoundItemBase)
+                mouseOverItem = (RoundItemBase)m_viewPolar.rblol.rbgkq;
+            for (int axisIndex = 0; axisIndex < this.m_viewPolar.m_listAxesPolar.Count; axisIndex++)
+            {
+                AxisPolar axis = this.m_viewPolar.m_listAxesPolar[axisIndex];
+
+                for (int i = 0; i < items.Count; i++)
+                {
+                    RoundItemBase item = items[i];
+                    if (item != null)
+                        item.rbrjb(this.m_viewPolar);
+                    if (item.m_bVisible && item.rbkqg == axis)
+                    {
+                        bool highlighted = false;
+
+                        ColorRD savedColor = ColorRD.Violet;
+                        bool isHighlighted = item.IsHighlighted();
+                        ColorRD highlightColor = savedColor;
+                        SeriesBasePolar series = item as SeriesBasePolar;
+                        if (isHighlighted && series != null)
+                        {
+                            highlighted = true;
+                            savedColor = series.m_lineStyle.m_color;
+
+                            if (item.m_mouseHighlight == Highlight.Blink)
+                            {
+                                // Advances the blink counter once per blinking series drawn.
+                                this.rbixa++;
+
+                                item.rbivr = true;
+
+                                highlightColor = this.rbiwi;
+                            }
+                            else if (item.m_mouseHighlight == Highlight.Simple)
+                            {
+                                item.rbivr = true;
+                                highlightColor = DefaultColors.rbipu.ToColorRD();
+                            }
+                            else
+                            {
+                                // A highlight mode other than Blink or Simple draws in the normal
+                                // colour and counts as not highlighted for the rest of the frame.
+                                item.rbivr = false;
+
+                                highlightColor = savedColor;
+                                isHighlighted = false;
+                            }
+
+                            // Area series keep their highlight colour in rbobc rather than in the
+                            // line style, so the saved colour is taken from there instead and
+                            // restored from there after drawing.
+                            if (item is AreaSeriesPolar)
+                            {
+                                savedColor = (item as AreaSeriesPolar).rbobc;
+
+                                if (item.IsHighlighted())
+                                    (item as AreaSeriesPolar).rbobc = savedColor.rbhbi(highlightColor, 50.0d);
+                            }
+                            else
+                            {
+                                if (item.IsHighlighted())
+                                    series.m_lineStyle.m_color = savedColor.rbhbi(highlightColor, 50.0d);
+                            }
+                        }
+                        else
+                            item.rbivr = false;
+
+                        bool upToDate = series == null || series.rboav;
+
+                        // Geometry is rebuilt only when the item was highlighted last frame, its
+                        // series is out of date, the mouse is over some round item, or it is
+                        // highlighted now; otherwise the cached geometry is reused.
+                        if (item.rbmdm || !upToDate || mouseOverItem != null || isHighlighted)
+                            item.rbmkd(0.0d);
+
+                        // Is clipping needed
+                        if (item.ClipInsideGraph || item.m_centerClipping == CenterClipping.InnerCircle)
+                        {
+                            this.m_viewPolar.rbmet();
+                            // For InnerCircle clipping the whole area is set as the clip first and
+                            // the inner geometry is then removed from it; with ClipInsideGraph the
+                            // geometry itself becomes the clip.
+                            global::tawbn clipGeometry = ViewPolar.rbmev(axis, item.ClipInsideGraph, item.m_centerClipping == CenterClipping.InnerCircle);
+                            this.m_rd.rbhmh(this.rbjad, 0);
+                            if (item.ClipInsideGraph)
+                                this.m_rd.rbhmg(clipGeometry);
+                            else
+                            {
+                                this.m_rd.rbhmg(this.rbjen);
+                                this.m_rd.rbhnq(clipGeometry);
+                            }
+                        }
+
+                        this.m_rd.rbhnn(true);
+                        // Multicolour drawing needs a palette with at least one step, and for
+                        // series also a non-zero ColorStyle.
+                        bool useMultiColor = item.m_palette != null && item.m_palette.Steps.Count > 0;
+                        if (series != null)
+                        {
+                            if (series.rboar != null)
+                                this.m_rd.rbhme(series.rboar);
+                            useMultiColor &= series.ColorStyle != 0;
+                        }
+
+                        IntensityGridSeriesPolar intensityGrid = item as IntensityGridSeriesPolar;
+                        if (intensityGrid != null)
+                        {
+                            intensityGrid.rbobp();
+                        }
+
+                        if (useMultiColor)
+                        {
+                            this.m_rd.rbrcy(true);
+                            item.m_palette.rblhk();
+                            this.m_rd.rbqxw(this.m_rd.rbqxy(ElvaRo.RenderingDefinitions.EffectFlags.MultiColorLineEffect, new int[] { item.m_palette.rblhf.Count }));
+                            // Only when rbqxh reports 9 is the intensity-grid shader path used;
+                            // otherwise the generic multicolour path is taken even for intensity
+                            // grids.
+                            bool shaderSupported = this.m_rd.rbqxh() == 9;
+                            if (shaderSupported && intensityGrid != null)
+                            {
+                                this.m_rd.rbqyd("rbiwh");
+                                // Gradient palettes pass colour style 0 on this path and 6 on the
+                                // other; stepped palettes pass 1 and 7.
+                                this.m_rd.rbqye("colorStyle", item.m_palette.m_type == PaletteType.Gradient ? 0 : 1);
+
+                                // The orthographic projection spans 0 to rbixd horizontally and
+                                // rbixc to 0 vertically, so the y axis points down as in screen
+                                // space.
+                                this.m_rd.rbqye("rbiwj", global::SharpDX.Matrix.OrthoOffCenterLH(0, this.rbixd, this.rbixc, 0, 0, 1));
+
+                                this.m_rd.rbqye("rbjsl", new global::SharpDX.Vector2(intensityGrid.rbobi.X, intensityGrid.rbobi.Y));
+                                this.m_rd.rbqye("rbixm", intensityGrid.rbobm);
+                                this.m_rd.rbqye("rbixn", intensityGrid.rbobn);
+                                this.m_rd.rbqye("rbixo", (float)intensityGrid.rbobk);
+                                this.m_rd.rbqye("rbixp", intensityGrid.m_fAmplitudeInc);
+                            }
+                            else
+                            {
+                                this.m_rd.rbqyd("rbixq");
+                                this.m_rd.rbqye("colorStyle", item.m_palette.m_type == PaletteType.Gradient ? 6 : 7);
+                            }
+
+                            float[] stepValues = rbjsn(item.m_palette);
+                            this.m_rd.rbqye("rbixs", item.m_palette.rblhf.Count);
+                            // One value and one colour are set per palette step; stepValues has
+                            // the same length as rblhf because both come from the same list.
+                            for (int step = 0; step < item.m_palette.rblhf.Count; step++)
+                            {
+                                this.m_rd.rbqye("rbixt" + step.ToString() + "]", stepValues[step]);
+                                ColorRD col = item.m_palette.rblhf[step].m_color;
+                                // When highlighted, each palette colour is blended 50 percent
+                                // toward the highlight colour, matching the single-colour case.
+                                if (isHighlighted)
+                                {
+                                    col = col.rbhbi(highlightColor, 50.0d);
+                                }
+                                this.m_rd.rbqye("rbixu" + step.ToString() + "]", col.rbhdc());
+                            }
+                            this.m_rd.rbqyf();
+                            this.m_rd.rbqxz();
+
+
+                            this.m_rd.rbqyb(0);
+                        }
+
+                        if (series != null)
+                            this.m_rd.rbhnn(series.m_lineStyle.m_enumAntiAliasing == LineAntialias.Normal);
+                        double dMaxAngleRad, dMinAngleRad;
+                        item.GetMinMaxFromAngleRange(out dMinAngleRad, out dMaxAngleRad, double.MinValue, double.MaxValue);
+                        double dAngleStart, dAngleEnd;
+                        axis.rbqer(out dAngleStart, out dAngleEnd);
+
+
+                        // An item is skipped when its angle-derived range lies wholly outside the
+                        // visible amplitudes; with InnerCircle the test is against the axis min or
+                        // max amplitude, with Center it is shifted by half of rbqfe divided by the
+                        // end angle, mirrored when the amplitude axis is reversed.
+                        bool inRange = !(item.m_centerClipping == CenterClipping.InnerCircle && !axis.m_bAmplitudeReversed && dMaxAngleRad < axis.m_dMinAmplitude) &&
+                         !(item.m_centerClipping == CenterClipping.InnerCircle && axis.m_bAmplitudeReversed && dMinAngleRad > axis.m_dMaxAmplitude) &&
+                         !(item.m_centerClipping == CenterClipping.Center && !axis.m_bAmplitudeReversed && dMaxAngleRad < (axis.rbqfe / 2.0d) / -dAngleEnd + axis.m_dMaxAmplitude) &&
+                         !(item.m_centerClipping == CenterClipping.Center && axis.m_bAmplitudeReversed && dMinAngleRad > (axis.rbqfe / 2.0d) / dAngleEnd + axis.m_dMinAmplitude);
+
+                        if (series != null && series.rboas != null && inRange)
+                            this.m_rd.rbhme(series.rboas);
+
+
+
+                        if (intensityGrid != null)
+                        {
+                            this.m_rd.rbrel(ref intensityGrid.rbobh, intensityGrid.rbobi, (float)intensityGrid.rbobm, intensityGrid.rbobn, (float)intensityGrid.rbobk, intensityGrid.m_fAmplitudeInc);
+                        }
+
+                        // Ends the multicolour state opened above, in the reverse order, before
+                        // any further drawing.
+                        if (useMultiColor)
+                        {
+                            this.m_rd.rbrcy(false);
+                            this.m_rd.rbqyc();
+                            this.m_rd.rbqya();
+                        }
+
+                        if (series != null && series.rboat != null && inRange)
+                            this.m_rd.rbhme(series.rboat);
+
+                        this.m_rd.rbhnn(false);
+                        if (item.m_title.m_bVisible && inRange)
+                        {
+
+                            if (item.m_title != null)
+                                item.m_title.rbrjb(item);
+                            rbjsx(axis, item);
+                        }
+                        // Restores the colour saved before drawing, so the blended highlight
+                        // colour is never left on the series and cannot compound on the next
+                        // frame.
+                        if (isHighlighted && series != null)
+                        {
+                            if (item is AreaSeriesPolar)
+                                (item as AreaSeriesPolar).rbobc = savedColor;
+                            else
+                                series.m_lineStyle.m_color = savedColor;
+                        }
+                        // Pops the clip pushed above under the same condition, so pushes and pops
+                        // stay paired for every item.
+                        if (item.ClipInsideGraph || item.m_centerClipping == CenterClipping.InnerCircle)
+                            this.m_rd.rbhmk();
+
+                        // Remembers this frame's highlight state so the next frame rebuilds
+                        // geometry once more after the highlight ends.
+                        item.rbmdm = highlighted;
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Returns each palette step's maximum value as a float, in step order; a null palette
+        /// gives an empty array.
+        /// </summary>
+        private float[] rbjsn(ValueRangePalette palette)
+        {
+            if (palette == null)
+                return new float[0];
+            float[] values = new float[palette.rblhf.Count];
+
+            for (int i = 0; i < palette.rblhf.Count; i++)
+                values[i] = (float)palette.rblhf[i].m_dMaxValue;
+
+            return values;
+        }
+
+        /// <summary>
+        /// Renders the sectors. Sectors can be rendered both behind the charts or on top of the series.
+        /// </summary>
+        /// <param name="behind">True to render the sectors that are behind the series.</param>
+        private void rbjso(bool behind)
+        {
+            if (this.m_viewPolar == null || this.m_viewPolar.m_listAxesPolar == null)
+                return;
+
+            foreach (AxisPolar axis in this.m_viewPolar.m_listAxesPolar)
+            {
+                if (this.m_viewPolar.m_listSectors != null)
+                {
+                    foreach (Sector sector in this.m_viewPolar.m_listSectors)
+                    {
+                        if (sector != null)
+                            sector.rbrjb(this.m_viewPolar);
+
+
+                        // A sector without an axis is bound lazily to the axis at
+                        // m_iAssignPolarAxisIndex; an index out of range leaves it unbound and
+                        // undrawn.
+                        if (sector.rbkqg == null && 0 <= sector.m_iAssignPolarAxisIndex && sector.m_iAssignPolarAxisIndex < this.m_viewPolar.m_listAxesPolar.Count)
+                            sector.rbkqg = this.m_viewPolar.m_listAxesPolar[sector.m_iAssignPolarAxisIndex];
+
+                        if (sector.rbkqg != null && sector.rbkqg == axis && sector.m_bVisible && sector.m_bIsBehind == behind)
+                        {
+                            bool highlighted = false;
+                            // The first sector that takes pointer input becomes the mouse-over
+                            // object only if nothing else has claimed it this frame.
+                            if (sector.rbkpi != PointerMode.None && this.m_viewPolar.rblol.rbgkq == null)
+                            {
+                                this.m_viewPolar.rblol.rbgkq = sector;
+                            }
+
+                            if (sector.IsHighlighted())
+                            {
+                                highlighted = true;
+                                if (sector.m_mouseHighlight == Highlight.Blink)
+                                {
+                                    sector.rbivr = true;
+                                    this.rbiwx.m_color = sector.Fill.m_color.rbhbi(this.rbiwl, 50.0d);
+                                }
+                                else
+                                {
+                                    sector.rbivr = true;
+                                    this.rbiwx.m_color = sector.Fill.m_color.rbhbi(ColorRD.White, 50.0d);
+                                }
+                            }
+                            else
+                                sector.rbivr = false;
+
+                            // Redraw Sector only when there is a reason
+                            if (sector.rbmdm || sector.rbkpk || highlighted)
+                                sector.rbmkd();
+
+                            if (sector.rbobt != null)
+                            {
+                                // Solid, non-bitmap fills are drawn straight from the geometry;
+                                // other fills are drawn through the geometry as a clip over the
+                                // integer-truncated bounding rectangle.
+                                bool solidFill = sector.m_fill.m_enumStyle != RectFillStyle.Bitmap &&
+                                    sector.m_fill.m_enumGradientFillType == GradientFill.Solid;
+
+                                this.m_rd.rbhnn(true);
+
+                                // Fast render.
+                                if (solidFill)
+                                {
+                                    if (sector.IsHighlighted())
+                                        this.m_rd.rbrbu(sector.rbobt, rbiwx.m_color.Color);
+                                    else
+                                        this.m_rd.rbrbu(sector.rbobt, sector.m_fill.m_color.Color);
+                                    this.m_rd.rbhme(sector.rbobt);
+                                }
+                                else
+                                {
+                                    this.m_rd.rbhmh(rbjad, 0);
+                                    this.m_rd.rbhmg(sector.rbobt);
+                                    RectangleRD rect = new RectangleRD((float)(int)sector.rbobq.X, (float)(int)sector.rbobq.Y, (float)(int)sector.rbobq.Width, (float)(int)sector.rbobq.Height);
+
+                                    rbjvv(sector.rbobq, sector.m_fill, false, rect);
+                                    // The highlight fill is drawn again on top of the normal fill,
+                                    // so the highlight shows over gradients and bitmaps.
+                                    if (sector.IsHighlighted())
+                                        rbjvv(sector.rbobq, rbiwx, false, rect);
+
+                                    this.m_rd.rbhmk();
+                                }
+                            }
+
+                            if (sector.rbobu != null)
+                            {
+                                this.m_rd.rbhnn(sector.m_lineStyleBorder.m_enumAntiAliasing == LineAntialias.Normal);
+                                bool clip = sector.ClipInsideGraph;
+                                if (clip)
+                                {
+                                    this.m_viewPolar.rbmet();
+                                    global::tawbn clipGeometry = ViewPolar.rbmev(axis, true, false);
+                                    this.m_rd.rbhmh(rbjad, 0);
+                                    this.m_rd.rbhmg(clipGeometry);
+                                }
+                                this.m_rd.rbhme(sector.rbobu);
+                                if (clip)
+                                    this.m_rd.rbhmk();
+                                this.m_rd.rbhnn(false);
+                            }
+
+                            #region Title
+
+                            PolarSectorTitle title = sector.m_title;
+
+                            double dAngleStart, dAngleEnd;
+                            axis.rbqer(out dAngleStart, out dAngleEnd);
+                            float f1, f2, f3, f4;
+                            axis.rbqes(0.0d, sector.m_dMinAmplitude, dAngleStart, dAngleEnd, out f1, out f2, false);
+                            axis.rbqes(0.0d, sector.m_dMaxAmplitude, dAngleStart, dAngleEnd, out f3, out f4, false);
+
+
+                            // The title is drawn only when the sector's near edge maps inside the
+                            // unit circle of the view when clipped, and its amplitude range passes
+                            // the same center clipping tests used for series.
+                            bool inRange = !(sector.ClipInsideGraph && !axis.m_bAmplitudeReversed && axis.m_ViewBase.rbmeo(new PointFloat(f1, f2), false).rbhtg().rbgwe() > 1.0d) &&
+                              !(sector.ClipInsideGraph && axis.m_bAmplitudeReversed && axis.m_ViewBase.rbmeo(new PointFloat(f3, f4), false).rbhtg().rbgwe() > 1.0d) &&
+                                !(sector.CenterClipping == CenterClipping.InnerCircle && !axis.m_bAmplitudeReversed && sector.m_dMaxAmplitude < axis.m_dMinAmplitude) &&
+                                !(sector.CenterClipping == CenterClipping.InnerCircle && axis.m_bAmplitudeReversed && sector.m_dMinAmplitude > axis.m_dMaxAmplitude) &&
+                                !(sector.CenterClipping == CenterClipping.Center && !axis.m_bAmplitudeReversed && sector.m_dMaxAmplitude < axis.rbqfe / 2.0d / -dAngleEnd + axis.m_dMaxAmplitude) &&
+                                !(sector.CenterClipping == CenterClipping.Center && axis.m_bAmplitudeReversed && sector.m_dMinAmplitude > axis.rbqfe / 2.0d / dAngleEnd + axis.m_dMinAmplitude);
+
+                            if (title.m_bVisible && inRange)
+                            {
+                                List<global::tavxd> saTextForRender = this.m_viewPolar.rbmee;
+
+                                tavxo font = title.rbgjr;
+
+
+                                // Title text size is measured once and cached until rbgwz is reset
+                                // to empty.
+                                if (title.rbgwz == RectangleRD.Empty)
+                                    title.rbgwz = rbjbe(title.m_strTitleText, font);
+
+                                if (title.rbkqd)
+                                    sector.rbobr = axis.rbrnh(title);
+
+
+                                global::tavxd titleText = new global::tavxd(sector, title, title.m_strTitleText, sector.rbobr, font, title.m_color, tavvt.rbgsk, tavvt.rbgsk, title.m_dAngle, ref title.rbgwz);
+
+                                if (this.m_viewPolar.rblol.rbgkq == title && title.m_mouseHighlight != Highlight.None)
+                                    titleText.m_color = rbjwa(title);
+
+                                // Shadow texts are added before the title text so they are drawn
+                                // beneath it.
+                                saTextForRender.AddRange(title.m_shadow.rblgf(titleText));
+                                saTextForRender.Add(titleText);
+
+
+
+
+                                PointFloat position = rbjol(titleText, this.rbjbe);
+                                RectangleRD titleRect = new RectangleRD(position.X - title.rbgwz.Width / 2.0f, position.Y - title.rbgwz.Height / 2.0f, title.rbgwz.Width, title.rbgwz.Height);
+                                // The stored title bounds are truncated to whole pixels, centered
+                                // on the computed position.
+                                title.rbnbe = new RectangleRD((float)(int)titleRect.Left, (float)(int)titleRect.Top, (float)(int)titleRect.Width, (float)(int)titleRect.Height);
+                                rbjvw(titleRect, new PointFloat(0.5f, 0.5f), title.m_fill, false, RectangleRD.Empty, title.m_dAngle, title.m_border.m_style, (float)title.m_border.m_dWidth, title.m_border.m_color1, title.m_border.m_color2, false);
+
+                                this.m_rd.rbhmr(saTextForRender, false);
+                            }
+                            #endregion
+
+                            #region Clean up
+                            // Keeps this frame's highlight state so the sector is rebuilt once
+                            // more after the highlight ends.
+                            sector.rbmdm = highlighted;
+                            #endregion
+
+                        }
+                    }
+                }
+            }
+        }
+
+        private void rbjsp()
+        {
+            if (this.m_viewPolar.m_listAxesPolar == null)
+                return;
+
+            // Texts of all markers on all axes are collected and drawn in one batch, then
+            // disposed, since they are created per frame.
+            List<global::tavxd> texts = new List<global::tavxd>();
+            for (int axisIndex = 0; axisIndex < this.m_viewPolar.m_listAxesPolar.Count; axisIndex++)
+            {
+                AxisPolar axis = this.m_viewPolar.m_listAxesPolar[axisIndex];
+
+                foreach (PolarEventMarker marker in this.m_viewPolar.m_listEventMarkers)
+                {
+                    if (marker != null)
+                        marker.rbrjb(this.m_viewPolar);
+                    if (marker.rbkqg == axis && marker.m_bVisible)
+                    {
+                        List<global::tavxd> markerTexts = new List<global::tavxd>();
+                        this.rbjsq(marker, markerTexts);
+                        texts.AddRange(markerTexts);
+                    }
+                }
+            }
+            if (texts.Count > 0)
+                this.m_rd.rbhmr(texts, false);
+            foreach (global::tavxd text in texts)
+                text.Dispose();
+        }
+
+        private void rbjsq(ElvaRo.WPF.Charting.EventMarkers.PolarEventMarker marker, List<global::tavxd> texts)
+        {
+            AxisPolar axis = marker.rbkqg;
+            if (axis != null)
+            {
+                PointFloat location;
+                double dAngleStart, dAngleEnd;
+                axis.rbqer(out dAngleStart, out dAngleEnd);
+                float f1, f2;
+                axis.rbqes(marker.m_dAngle.RadToDeg(), marker.m_dAmplitude, dAngleStart, dAngleEnd, out f1, out f2, false);
+                location.X = f1;
+                location.Y = f2;
+                // The marker's pixel offset is added after converting angle and amplitude to
+                // screen coordinates.
+                PointFloat position = location + marker.m_offset.rbhtg();
+
+
+                // When clipped, a marker whose offset position falls outside the unit circle of
+                // the view is hidden; amplitude tests follow the same center clipping rules as
+                // series and sectors.
+                bool visible = !(marker.ClipInsideGraph && axis.m_ViewBase.rbmeo(position, false).rbhtg().rbgwe() > 1.0d) &&
+                    !(marker.m_CenterClipping == CenterClipping.InnerCircle && !axis.m_bAmplitudeReversed && marker.m_dAmplitude < axis.m_dMinAmplitude) &&
+                    !(marker.m_CenterClipping == CenterClipping.InnerCircle && axis.m_bAmplitudeReversed && marker.m_dAmplitude > axis.m_dMaxAmplitude) &&
+                    !(marker.m_CenterClipping == CenterClipping.Center && !axis.m_bAmplitudeReversed && marker.m_dAmplitude < axis.rbqfe / 2.0d / -dAngleEnd + axis.m_dMaxAmplitude) &&
+                    !(marker.m_CenterClipping == CenterClipping.Center && axis.m_bAmplitudeReversed && marker.m_dAmplitude > axis.rbqfe / 2.0d / dAngleEnd + axis.m_dMinAmplitude);
+
+                if (visible)
+                {
+                    this.rbjyx<PointShapeStyle>(position.X, position.Y, marker, 0, ref texts, false, true, null);
+                    // Stores the drawn position truncated to whole pixels.
+                    marker.rbphx = (int)marker.rbphv.X;
+                    marker.rbphy = (int)marker.rbphv.Y;
+                }
+            }
+        }
+
+        private void rbjsr()
+        {
+            if (this.m_viewPolar.m_listAnnotations == null)
+                return;
+
+            List<global::tavxd> texts = new List<global::tavxd>();
+            foreach (AnnotationBase annotation in this.m_viewPolar.m_listAnnotations)
+            {
+                if (annotation != null)
+                    annotation.rbrjb(this.m_viewPolar);
+                // Annotations without an assigned axis are never drawn.
+                if (annotation.m_bVisible && annotation.rbkqg != null)
+                    this.rbjsy(annotation, ref texts);
+            }
+            this.m_rd.rbhmr(texts, false);
+        }
+
+        #endregion
+    }
+}

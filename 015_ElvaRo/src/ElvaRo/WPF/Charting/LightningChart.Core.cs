@@ -1,0 +1,1081 @@
+#pragma warning disable CS1591
+
+using global::System;
+using global::System.Threading;
+using global::System.Threading.Tasks;
+using global::System.Windows;
+using global::System.Windows.Controls;
+using global::System.Windows.Input;
+using global::System.Windows.Media;
+using global::System.Windows.Media.Imaging;
+using global::System.Windows.Shapes;
+using global::System.Windows.Threading;
+using global::System.Xml;
+using global::Microsoft.CSharp;
+using global::Newtonsoft.Json;
+using global::Newtonsoft.Json.Converters;
+
+namespace ElvaRo.WPF.Charting
+{
+    /// <summary>
+    /// Chart control.<br/>
+    /// <see cref="LightningChart"/>
+    /// </summary>
+    unsafe sealed public partial class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
+    {
+        #region Methods (2)
+
+        /// <summary>
+        /// Rebuilds the cached line, point and error-bar draw data of one point-line series for one
+        /// segment (0 primary, 1 secondary) and the visible X range. When the X axis only scrolled,
+        /// cached geometry is moved by a pixel shift instead of being rebuilt. Returns early,
+        /// without touching draw data, when the series check sets rbnuf, when m_rd is null or when
+        /// either axis index is negative.
+        /// </summary>
+        private void rbjxm(global::ElvaRo.WPF.Charting.SeriesXY.PointLineSeriesBase series, int segment, double visibleXMin, double visibleXMax, double auxValue, int pageCount, bool forceUpdate)
+        {
+            // The flag is cleared first because rbnxy only ever sets it through the ref, so a true
+            // value left from an earlier pass would otherwise skip this series for good.
+            series.rbnuf = false;
+            series.rbnxy(ref series.rbnuf);
+            if (series.rbnuf)
+            {
+                return;
+            }
+            if (m_rd == null)
+            {
+                return;
+            }
+            if (series.m_iAssignXAxisIndex < 0 || series.m_iAssignYAxisIndex < 0)
+            {
+                return;
+            }
+            // Axis references are refreshed when they no longer match this view, before the index
+            // checks below rely on them.
+            if (!series.rbnxq(m_viewXY))
+            {
+                series.rbrjb(m_viewXY);
+            }
+            if (!m_viewXY.rblyt(series))
+            {
+                throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, global::tawgm.rbqwg(80468), false);
+            }
+            global::ElvaRo.WPF.Charting.Axes.AxisX xAxis = series.rbkqe;
+            if (xAxis == null || series.m_iAssignXAxisIndex < 0)
+            {
+                return;
+            }
+            if (!m_viewXY.rblyu(series))
+            {
+                throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, global::tawgm.rbqwg(80490), false);
+            }
+            if (series.rbkqf == null || series.m_iAssignYAxisIndex < 0)
+            {
+                return;
+            }
+
+            // A format change recorded on the previous pass (rbikn is set further down) frees all
+            // draw data once, so this pass rebuilds from empty caches.
+            if (series.rbikn)
+            {
+                series.rbikn = false;
+                series.FreeDrawData(false);
+            }
+
+            bool rebuildPrimary = false;
+            bool rebuildSecondary = false;
+            bool shifted = false;
+
+            global::ElvaRo.WPF.Charting.SeriesXY.PointLineSeries pointLineSeries = null;
+            global::ElvaRo.WPF.Charting.SeriesXY.FreeformPointLineSeries freeformSeries = null;
+
+            bool hasErrorBars = false;
+            if (series is global::ElvaRo.WPF.Charting.SeriesXY.PointLineSeries)
+            {
+                pointLineSeries = series as global::ElvaRo.WPF.Charting.SeriesXY.PointLineSeries;
+                hasErrorBars = pointLineSeries.m_errorBarSettings.m_bShowXError || pointLineSeries.m_errorBarSettings.m_bShowYError;
+            }
+            else if (series is global::ElvaRo.WPF.Charting.SeriesXY.FreeformPointLineSeries)
+            {
+                freeformSeries = series as global::ElvaRo.WPF.Charting.SeriesXY.FreeformPointLineSeries;
+                hasErrorBars = freeformSeries.m_errorBarSettings.m_bShowXError || freeformSeries.m_errorBarSettings.m_bShowYError;
+            }
+            // Forcing marks only segment 0 as changed, and only when rbqio is not negative.
+            if (forceUpdate && segment == 0 && 0 <= xAxis.rbqio)
+            {
+                series.m_aHasPointsChangedSinceLastDrawdataUpdate[segment] = true;
+            }
+            if (series.m_aHasPointsChangedSinceLastDrawdataUpdate[segment])
+            {
+                if (segment == 0)
+                {
+                    rebuildPrimary = true;
+                }
+                else
+                {
+                    rebuildSecondary = true;
+                }
+                // The change flag is consumed here, so each data change triggers one rebuild per
+                // segment.
+                series.m_aHasPointsChangedSinceLastDrawdataUpdate[segment] = false;
+            }
+            // Records whether a rebuild was asked for by data changes, before the checks below add
+            // rebuild reasons of their own. A scroll-driven shift is then only added when no data
+            // rebuild was already pending.
+            bool wasRebuildRequested = rebuildPrimary;
+            if (xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling && xAxis.ScrollPosition != 0.0)
+            {
+                m_rd.rbqyz();
+            }
+            int layerIndex = series.rbnlp();
+            // An empty cache for a visible line or point layer always forces a rebuild, even when
+            // no data changed, so nothing visible is left undrawn.
+            if (series.m_bLineVisible && series.rbnug != null && series.rbnug[layerIndex].rblaf.Count == 0 ||
+                series.m_bPointsVisible && series.rbnuk != null && series.rbnuk[layerIndex].rblaf.Count == 0)
+            {
+                rebuildPrimary = true;
+            }
+            // The visible maximum moved since the last build of lines, points or error bars, so
+            // the range has scrolled or swept.
+            if (series.m_bLineVisible && visibleXMax != series.rbntw ||
+                series.m_bPointsVisible && visibleXMax != series.rbntx ||
+                hasErrorBars && pointLineSeries != null && visibleXMax != pointLineSeries.rbntb && series.rbneh < series.rbflq - 1 && xAxis.rbqiq)
+            {
+                if (xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling)
+                {
+                    // rbneo requests one shifted rebuild and is cleared here, so it acts once.
+                    if (series.rbneo)
+                    {
+                        shifted = true;
+                        rebuildPrimary = true;
+                        series.rbneo = false;
+                    }
+                    else if (series.rbneh < series.rbflq - 1 && series.m_bLineVisible ||
+                        series.rbnty < series.rbflq - 1 && series.m_bPointsVisible)
+                    {
+                        if (!wasRebuildRequested)
+                        {
+                            shifted = true;
+                            rebuildPrimary = true;
+                        }
+                    }
+                }
+            }
+
+            // A Y axis that is not in the view's list ends the update without building anything.
+            int yAxisIndex = m_viewXY.m_listYAxes != null ? m_viewXY.m_listYAxes.IndexOf(series.rbkqf) : -1;
+            if (yAxisIndex < 0)
+            {
+                return;
+            }
+
+            YAxesLayout yAxesLayout = YAxesLayout.Layered;
+            if (m_viewXY.m_axisLayout != null)
+            {
+                yAxesLayout = m_viewXY.m_axisLayout.m_YAxesLayout;
+            }
+
+            // In the layered layout all Y axes share one drawing area, so index 0 is used whatever
+            // the axis position in the list.
+            if (yAxesLayout == YAxesLayout.Layered)
+            {
+                yAxisIndex = 0;
+            }
+
+            float shift = 0;
+            double lastValue = 0;
+            // The previous visible minimum is read before the final store at the end of the
+            // method; the shift-only branches measure the scroll from it.
+            double previousXMin = series.m_stat.VisibleXMin;
+            float pixelOffset;
+
+            if (hasErrorBars)
+            {
+                // errorBarMode 1 or 2 tells rbjya that the primary or secondary error-bar cache is
+                // empty. 0 means the cache already holds geometry.
+                int errorBarMode = 0;
+                pointLineSeries = series as global::ElvaRo.WPF.Charting.SeriesXY.PointLineSeries;
+                freeformSeries = series as global::ElvaRo.WPF.Charting.SeriesXY.FreeformPointLineSeries;
+
+                if (segment == 0 & rebuildPrimary || segment == 1 & rebuildSecondary)
+                {
+                    if (pointLineSeries != null)
+                    {
+                        lastValue = pointLineSeries.rbnsz;
+
+                        if (segment == 0)
+                        {
+                            if (pointLineSeries.rbnib.Count == 0)
+                            {
+                                errorBarMode = 1;
+                            }
+                        }
+                        else if (pointLineSeries.rbnic.Count == 0)
+                        {
+                            errorBarMode = 2;
+                        }
+                    }
+                    else if (freeformSeries != null)
+                    {
+                        // Freeform series keep no last value for error bars, so 0.0 is used, which
+                        // still passes the MinValue check below.
+                        lastValue = 0.0;
+
+                        if (segment == 0)
+                        {
+                            if (freeformSeries.rbnib.Count == 0)
+                            {
+                                errorBarMode = 1;
+                            }
+                        }
+                        else if (freeformSeries.rbnic.Count == 0)
+                        {
+                            errorBarMode = 2;
+                        }
+                    }
+
+                    if (xAxis.rbqiq && lastValue != double.MinValue)
+                    {
+                        if (pointLineSeries != null)
+                        {
+                            // Pixel distance between the old and new visible maximum. For example,
+                            // old max mapping to 800 px and new max to 790 px gives an error-bar
+                            // shift of 10 px.
+                            float errorShift = xAxis.rblxx(pointLineSeries.rbntb) - xAxis.rblxx(visibleXMax);
+
+                            // Existing error-bar pieces are merged into one geometry, moved by the
+                            // shift, before new bars are added, so the cache stays a single entry
+                            // plus the new data.
+                            global::tawbn mergedErrorBars = m_rd.rbrao(new global::System.Collections.Generic.List<global::tawbn>(pointLineSeries.rbnib), errorShift);
+                            pointLineSeries.rbnib.Clear();
+                            pointLineSeries.rbnib.Add(mergedErrorBars);
+
+                            global::tawbn mergedErrorCaps = m_rd.rbrao(new global::System.Collections.Generic.List<global::tawbn>(pointLineSeries.rbnid), errorShift);
+                            pointLineSeries.rbnid.Clear();
+                            pointLineSeries.rbnid.Add(mergedErrorCaps);
+                        }
+                        else if (freeformSeries != null)
+                        {
+                            // Freeform error bars are merged but not moved.
+                            float noShift = 0;
+                            global::tawbn mergedFreeformBars = m_rd.rbrao(new global::System.Collections.Generic.List<global::tawbn>(freeformSeries.rbnib), noShift);
+                            freeformSeries.rbnib.Clear();
+                            freeformSeries.rbnib.Add(mergedFreeformBars);
+
+                            global::tawbn mergedFreeformCaps = m_rd.rbrao(new global::System.Collections.Generic.List<global::tawbn>(freeformSeries.rbnid), noShift);
+                            freeformSeries.rbnid.Clear();
+                            freeformSeries.rbnid.Add(mergedFreeformCaps);
+                        }
+                    }
+
+                    rbjya(series, visibleXMin, visibleXMax, segment, auxValue, yAxisIndex, errorBarMode);
+                }
+                else
+                {
+                    // With no rebuild, error bars only follow the scroll. The shift is taken from
+                    // the line's last maximum when the line is visible, otherwise from the points'
+                    // last maximum.
+                    float shiftDelta;
+                    if (series.m_bLineVisible)
+                    {
+                        lastValue = series.rbnuo;
+                        shiftDelta = xAxis.rblxx(series.rbntw) - xAxis.rblxx(visibleXMax);
+                    }
+                    else
+                    {
+                        lastValue = series.rbntv;
+                        shiftDelta = xAxis.rblxx(series.rbntx) - xAxis.rblxx(visibleXMax);
+                    }
+
+                    if (xAxis.rbqiq && lastValue != double.MinValue)
+                    {
+                        if (pointLineSeries != null)
+                        {
+                            global::tawbn shiftedErrorBars = m_rd.rbrao(new global::System.Collections.Generic.List<global::tawbn>(pointLineSeries.rbnib), shiftDelta);
+                            pointLineSeries.rbnib.Clear();
+                            pointLineSeries.rbnib.Add(shiftedErrorBars);
+
+                            global::tawbn shiftedErrorCaps = m_rd.rbrao(new global::System.Collections.Generic.List<global::tawbn>(pointLineSeries.rbnid), shiftDelta);
+                            pointLineSeries.rbnid.Clear();
+                            pointLineSeries.rbnid.Add(shiftedErrorCaps);
+                        }
+                        else if (freeformSeries != null)
+                        {
+                            global::tawbn shiftedFreeformBars = m_rd.rbrao(new global::System.Collections.Generic.List<global::tawbn>(freeformSeries.rbnib), shiftDelta);
+                            freeformSeries.rbnib.Clear();
+                            freeformSeries.rbnib.Add(shiftedFreeformBars);
+
+                            global::tawbn shiftedFreeformCaps = m_rd.rbrao(new global::System.Collections.Generic.List<global::tawbn>(freeformSeries.rbnid), shiftDelta);
+                            freeformSeries.rbnid.Clear();
+                            freeformSeries.rbnid.Add(shiftedFreeformCaps);
+                        }
+                    }
+                }
+
+                if (pointLineSeries != null)
+                {
+                    // The error-bar maximum is stored only for PointLineSeries, because freeform
+                    // series do not track it.
+                    pointLineSeries.rbntb = visibleXMax;
+                }
+            }
+
+            pixelOffset = series.rbnuq;
+            if (series.m_bLineVisible)
+            {
+                global::tawbn.rbiae(ref series.rbnui);
+
+                bool shiftOnly = false;
+
+                lastValue = series.rbnuo;
+                // Line state from before the build is kept so it can be restored if nothing new is
+                // drawn.
+                float previousLineOffset = series.rbnep;
+                int previousLineCount = series.rbneh;
+
+                bool lineChanged = false;
+
+                // rbneh == -2 continues the line even when no earlier line points were counted.
+                bool continueLine = previousLineCount > 0 || series.rbneh == -2;
+                bool specialLine = series.rbnvk();
+                bool freeformOption = series.rbnvi() && series is global::ElvaRo.WPF.Charting.SeriesXY.FreeformPointLineSeries;
+
+                var segmentIndices = (global::System.Collections.Generic.List<int[]>)null;
+
+                if (segment == 0 & rebuildPrimary || segment == 1 & rebuildSecondary)
+                {
+                    // lineMode 1 or 2 tells rbrlv that the primary or secondary line cache is
+                    // empty.
+                    int lineMode = 0;
+                    if (segment == 0)
+                    {
+                        if (series.rbnug[layerIndex].rblaf.Count == 0)
+                        {
+                            lineMode = 1;
+                        }
+                    }
+                    else if (series.rbnuh.Count == 0)
+                    {
+                        lineMode = 2;
+                    }
+                    var lineSegments = series.rbrlv(visibleXMin, visibleXMax, rbixd, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, segment, auxValue, lineMode, pixelOffset, freeformOption, out segmentIndices, true);
+
+                    // The line changes when rbrlv altered the stored line point count. Freeform
+                    // series are always treated as changed.
+                    lineChanged = previousLineCount != series.rbneh || series is global::ElvaRo.WPF.Charting.SeriesXY.FreeformPointLineSeries;
+
+                    if (lineChanged || specialLine && series.rbnvc)
+                    {
+                        if (xAxis.rbqiq && lastValue != double.MinValue &&
+                            xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling)
+                        {
+                            // Shift from the old line offset to the pixel position of the last
+                            // value, so older geometry lines up with the newly built part.
+                            shift = xAxis.rblxx(lastValue) - previousLineOffset;
+                            if (series.m_bScrollModeShiftPixelRounding)
+                            {
+                                shift = rbjxz(series, shift);
+                            }
+                        }
+                    }
+
+                    float lastLineX = series.rbnun;
+
+                    if (lineSegments != null && 0 < lineSegments.Count)
+                    {
+                        bool axisFlag = xAxis.rbqjp(segment);
+                        bool anyDrawn = false;
+                        for (int part = 0; part < lineSegments.Count; part++)
+                        {
+                            ElvaRo.RenderingDefinitions.PointFloat[] points = lineSegments[part];
+                            // A part is drawn when the line changed, or when it is a two-point
+                            // part and the axis flag for this segment is set. Other parts keep the
+                            // old line state.
+                            if (lineChanged || axisFlag && points.Length == 2)
+                            {
+                                if (segment == 0)
+                                {
+                                    if (series.rbnug != null &&
+                                        0 < series.rbnug.Count &&
+                                        0 < series.rbnug[layerIndex].rblaf.Count)
+                                    {
+                                        global::tawbn.rbiae(ref series.rbnui);
+                                    }
+                                }
+                                else if (series.rbnuh != null &&
+                                    0 < series.rbnuh.Count)
+                                {
+                                    global::tawbn.rbiae(ref series.rbnui);
+                                }
+                                if (points != null && 1 < points.Length)
+                                {
+                                    anyDrawn = true;
+                                    if (part == 0)
+                                    {
+                                        // Only the first new part joins geometry already in the
+                                        // cache. Its start X is snapped to the previous end so no
+                                        // seam appears.
+                                        if ((segment == 0 &&
+                                            series.rbnug != null &&
+                                            0 < series.rbnug.Count &&
+                                            0 < series.rbnug[layerIndex].rblaf.Count) ||
+                                            (segment == 1 &&
+                                            series.rbnuh != null &&
+                                            0 < series.rbnuh.Count))
+                                        {
+                                            float offsetX = 0;
+                                            if (xAxis.rbqiq &&
+                                                xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling &&
+                                                lastValue != double.MinValue)
+                                            {
+                                                // Previous end X is moved by the same scroll offset
+                                                // as the cache. With pixel rounding, offset plus
+                                                // sub-pixel remainder is rounded half away from
+                                                // zero, for example -3.6 becomes -4.
+                                                offsetX = xAxis.rblxx(series.rbntw) - xAxis.rblxx(visibleXMax);
+
+                                                if (series.m_bScrollModeShiftPixelRounding)
+                                                {
+                                                    float rounded = offsetX + pixelOffset;
+                                                    if (0f <= rounded)
+                                                    {
+                                                        offsetX = (int)(rounded + 0.5f);
+                                                    }
+                                                    else
+                                                    {
+                                                        offsetX = (int)(rounded - 0.5f);
+                                                    }
+                                                }
+                                            }
+                                            // Snapping applies only when the gap is under one
+                                            // pixel, and never on forced updates or when rbnvc is
+                                            // set.
+                                            if (!series.rbnvc && !forceUpdate &&
+                                                Math.Abs(points[0].X - (lastLineX + offsetX)) < 1)
+                                            {
+                                                points[0].X = lastLineX + offsetX;
+                                            }
+                                        }
+                                    }
+                                    if (part == lineSegments.Count - 1)
+                                    {
+                                        // The last point of the last part is stored as the join
+                                        // point for the next pass.
+                                        series.rbnun = points[points.Length - 1].X;
+                                    }
+
+                                    bool option1 = true;
+                                    bool option2 = true;
+
+                                    int[] breakIndices = null;
+
+                                    if (segmentIndices != null && segmentIndices.Count >= part + 1)
+                                    {
+                                        breakIndices = segmentIndices[part];
+                                    }
+
+                                    // rbnvj may change points and break indices by ref. A non-null
+                                    // result holds break positions.
+                                    int[] breaks = series.rbnvj(ref points, segment, option1, option2, ref breakIndices);
+
+                                    bool directPoints = true;
+
+                                    if (breaks != null)
+                                    {
+                                        // Line breaks with width over 1 turn off direct points, so
+                                        // converted points and breaks are passed to the renderer
+                                        // instead.
+                                        if (series.m_lineStyle.m_dWidth > 1.0)
+                                        {
+                                            directPoints = false;
+                                        }
+
+                                        series.rbnva = breaks;
+                                        series.rbnvb = breakIndices;
+                                    }
+
+                                    float lineWidth = (float)series.m_lineStyle.m_dWidth;
+                                    int lineColor = series.m_lineStyle.rbkpf;
+
+                                    if (series.IsHighlighted())
+                                    {
+                                        if (series.m_mouseHighlight == Highlight.Blink)
+                                        {
+                                            // Blink highlighting advances a counter that is shared
+                                            // with point highlighting.
+                                            rbixa++;
+                                            lineColor = series.m_lineStyle.m_color.rbhbi(rbiwi, 50).rbhbh();
+                                            lineWidth = (float)(series.m_lineStyle.m_dWidth + 2.0);
+                                            series.rbivr = true;
+                                        }
+                                        else if (series.m_mouseHighlight == Highlight.Simple)
+                                        {
+                                            lineColor = series.m_lineStyle.m_color.rbhbi(global::tawak.ToColorRD(DefaultColors.rbipu), 50).rbhbh();
+                                            lineWidth = (float)(series.m_lineStyle.m_dWidth + 2.0);
+                                            series.rbivr = true;
+                                        }
+                                        else
+                                        {
+                                            series.rbivr = false;
+                                        }
+                                    }
+                                    else
+                                    {
+                                        series.rbivr = false;
+                                    }
+
+                                    global::tavwn previousFormat = global::tavwn.rbgun;
+
+                                    if (segment == 0)
+                                    {
+                                        previousFormat = 0 < series.rbnug[layerIndex].rblaf.Count ? m_rd.rbrei(series.rbnug[layerIndex].rblaf[0]) : default(global::tavwn);
+                                    }
+                                    else
+                                    {
+                                        if (series.rbnuh != null &&
+                                            0 < series.rbnuh.Count)
+                                        {
+                                            previousFormat = m_rd.rbrei(series.rbnuh[0]);
+                                        }
+                                    }
+
+                                    // rbqyq returns the format it used. A format that differs from
+                                    // a non-default existing one marks the series so the next pass
+                                    // frees and rebuilds all draw data.
+                                    if (m_rd.rbqyq(previousFormat, ref series.rbnui, directPoints ? points : global::taweh.rblgn(points), specialLine, lineWidth, global::tawak.rbhvb(series.m_lineStyle.m_enumPattern), series.m_lineStyle.m_iPatternScale, (global::tavwa)series.m_lineStyle.m_enumAntiAliasing, lineColor, series.m_lineStyle.rbkpg, !directPoints, continueLine, directPoints ? breaks : global::taweh.rblgq(breaks), series is global::ElvaRo.WPF.Charting.SeriesXY.FreeformPointLineSeries) != previousFormat && previousFormat != default(global::tavwn))
+                                    {
+                                        series.rbikn = true;
+                                    }
+
+                                    if (segment == 0)
+                                    {
+                                        series.rbnug[layerIndex].rblad(series.rbnui);
+                                    }
+                                    else
+                                    {
+                                        series.rbnuh.Add(series.rbnui);
+                                    }
+
+                                    // The geometry now belongs to the layer or secondary list, so
+                                    // the work reference is cleared.
+                                    series.rbnui = null;
+                                }
+                            }
+                            else
+                            {
+                                // Skipped parts restore the pre-build line state so the next shift
+                                // is measured from the same place.
+                                if (xAxis.rbqiq)
+                                {
+                                    series.rbnep = previousLineOffset;
+                                    series.rbneh = previousLineCount;
+                                    series.rbnuo = lastValue;
+                                }
+                            }
+                        }
+                        // When nothing was drawn, the line state is restored and lineChanged
+                        // cleared, unless rbnvc is set, so the cache is not shifted or merged for
+                        // an empty build.
+                        if (!anyDrawn && !series.rbnvc)
+                        {
+                            series.rbneh = previousLineCount;
+                            series.rbnuo = lastValue;
+                            series.rbnep = previousLineOffset;
+                            lineChanged = false;
+                        }
+                    }
+                    else if (!series.rbnvc)
+                    {
+                        series.rbneh = previousLineCount;
+                        series.rbnuo = lastValue;
+                        series.rbnep = previousLineOffset;
+                        lineChanged = false;
+                    }
+                }
+                else
+                {
+                    if (xAxis.rbqiq)
+                    {
+                        if (xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling)
+                        {
+                            // Shift-only path: the pixel distance between the previous and current
+                            // visible minimum. For example, 100 px to 90 px gives 10.
+                            shift = xAxis.rblxx(previousXMin) - xAxis.rblxx(visibleXMin);
+                            if (series.m_bScrollModeShiftPixelRounding)
+                            {
+                                shift = rbjxz(series, shift);
+                            }
+                        }
+                        shifted = true;
+                        shiftOnly = true;
+                    }
+                }
+
+                if (shifted && xAxis.rbqiq &&
+                    xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling &&
+                    lastValue != double.MinValue)
+                {
+                    // The shift is recomputed from the stored line maximum, which replaces any
+                    // value set above, and it also moves the stored offset and, when one geometry
+                    // is cached, the last end X.
+                    shift = xAxis.rblxx(series.rbntw) - xAxis.rblxx(visibleXMax);
+
+                    series.rbnuq = pixelOffset;
+                    if (series.m_bScrollModeShiftPixelRounding)
+                    {
+                        shift = rbjxz(series, shift);
+                    }
+                    series.rbnep += shift;
+
+                    if (series.rbnug[layerIndex].rblaf.Count == 1)
+                    {
+                        series.rbnun += shift;
+                    }
+                }
+
+                if (lineChanged || shifted || specialLine && series.rbnvc)
+                {
+                    if (segment == 0)
+                    {
+                        global::tawbn merged = null;
+
+                        if (xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling)
+                        {
+                            if (shiftOnly)
+                            {
+                                // Shift-only merges the layer moved by the shift. A rebuild merges
+                                // old and new pieces with the shift applied.
+                                merged = m_rd.rbrao(series.rbnug[layerIndex].rblaf, shift);
+                                series.rbnvo(layerIndex, shift);
+                            }
+                            else
+                            {
+                                if (series.m_lineStyle.rbkpg == global::tavwd.rbgtu && series.m_lineStyle.m_dWidth > 1.0)
+                                {
+                                    // Wide lines of this style skip the flag when data breaking is
+                                    // on, so breaks stay separate.
+                                    merged = m_rd.rbers(series.rbnug[layerIndex].rblaf, shift, !series.m_dataBreaking.m_bEnabled);
+                                }
+                                else
+                                {
+                                    merged = m_rd.rbers(series.rbnug[layerIndex].rblaf, shift, true);
+                                }
+                                series.rbnvo(layerIndex, shift);
+                            }
+                            if (merged != null)
+                            {
+                                series.rbnug[layerIndex].rblad(merged);
+                                merged = null;
+                            }
+                        }
+                        else
+                        {
+                            // A sweep cache is only used for solid lines sweeping across more than
+                            // one page.
+                            bool useCache = series.m_lineStyle.m_enumPattern == LinePattern.Solid &&
+                                (xAxis.m_enumScrollMode == XAxisScrollMode.Sweeping && pageCount > 1);
+
+                            global::tawbn firstGeometry = null;
+                            // Several pieces are first merged into one, so the sweep cache copies
+                            // a single geometry.
+                            if (series.rbnug[layerIndex].rblaf.Count > 1)
+                            {
+                                merged = m_rd.rbers(series.rbnug[layerIndex].rblaf, false, true);
+                                series.rbnug[layerIndex].rblaf.Clear();
+                                if (merged != null)
+                                {
+                                    series.rbnug[layerIndex].rblad(merged);
+                                }
+                            }
+                            if (series.rbnug[layerIndex].rblaf.Count > 0)
+                            {
+                                firstGeometry = series.rbnug[layerIndex].rblaf[0];
+                            }
+
+                            // When rbrbf reports the first geometry unsuitable, the cache is
+                            // released and not rebuilt on this pass.
+                            if (useCache && m_rd.rbrbf(firstGeometry))
+                            {
+                                useCache = false;
+                                if (series.rbnut != null)
+                                {
+                                    m_rd.rbesq(ref series.rbnut);
+                                    series.rbnut = null;
+                                }
+                            }
+
+                            if (useCache && series.rbnug[layerIndex].rblaf.Count > 0)
+                            {
+                                series.rbnut = m_rd.rbrbg(series.rbnut, firstGeometry, true, out series.rbnop);
+                            }
+                        }
+                    }
+                    else
+                    {
+                        global::tawbn mergedSecondary = null;
+                        if (xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling)
+                        {
+                            mergedSecondary = m_rd.rbers(series.rbnuh, shift, true);
+                        }
+                        else
+                        {
+                            mergedSecondary = m_rd.rbers(series.rbnuh, false, true);
+                        }
+                        if (mergedSecondary != null)
+                        {
+                            series.rbnuh.Add(mergedSecondary);
+                        }
+                    }
+                }
+
+                series.rbnui = null;
+                // The stored maximum is the base for the next pass's scroll comparison.
+                series.rbntw = visibleXMax;
+            }
+            if (series.m_bPointsVisible)
+            {
+                bool useLotsOfPixels = false;
+                bool shiftPointsOnly = false;
+                int previousPointCount = series.rbnty;
+                lastValue = series.rbntv;
+                float previousPointOffset = series.rbnup;
+                bool pointsChanged = false;
+                bool pointsShifted = false;
+
+                if (segment == 0 & rebuildPrimary || segment == 1 & rebuildSecondary)
+                {
+                    dkamk colorWork = new dkamk();
+                    ElvaRo.RenderingDefinitions.PointFloat[] pointData;
+                    int pointMode = 0;
+                    if (segment == 0)
+                    {
+                        // pointMode 1 or 3 tells rbnlj that the primary or secondary point cache
+                        // is empty.
+                        if (series.rbnuk.Count == 0)
+                        {
+                            pointMode = 1;
+                        }
+                    }
+                    else if (series.rbnul.Count == 0)
+                    {
+                        pointMode = 3;
+                    }
+
+                    pointData = series.rbnlj(visibleXMin, visibleXMax, rbixd, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, segment, auxValue, pointMode, pixelOffset, out colorWork.rbexc);
+                    // The layer index is read again after building points, since that call may
+                    // change it.
+                    layerIndex = series.rbnlp();
+
+                    pointsChanged = !(series.rbnty == previousPointCount);
+                    if (series is global::ElvaRo.WPF.Charting.SeriesXY.FreeformPointLineSeries)
+                    {
+                        pointsChanged = true;
+                    }
+
+                    if (xAxis.m_enumScrollMode == default(XAxisScrollMode))
+                    {
+                        useLotsOfPixels = series.m_pointsOptimization == PointsRenderOptimization.LotsOfPixels;
+                    }
+
+                    if (pointsChanged)
+                    {
+                        // Point data supplies its own shift only when no line is visible,
+                        // otherwise the line's shift is kept.
+                        if (xAxis.rbqiq && lastValue != double.MinValue &&
+                            !series.m_bLineVisible &&
+                            xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling)
+                        {
+                            shift = xAxis.rblxx(lastValue) - previousPointOffset;
+                            if (series.m_bScrollModeShiftPixelRounding)
+                            {
+                                shift = rbjxz(series, shift);
+                            }
+                        }
+
+                        PointColoringTarget coloringTarget = PointColoringTarget.Off;
+                        if (series is global::ElvaRo.WPF.Charting.SeriesXY.IPerPointColoredSeries)
+                        {
+                            coloringTarget = (series as global::ElvaRo.WPF.Charting.SeriesXY.IPerPointColoredSeries).PointColoringTaget;
+                        }
+
+                        if (pointData != null)
+                        {
+                            // A bitmap shape loads its texture when it has none yet or when rbfzx
+                            // reports the held one.
+                            if (series.m_pointStyle.m_enumShape == Shape.Bitmap &&
+                                (series.m_pointStyle.rbfbk < 0 ||
+                                m_rd.rbfzx(series.m_pointStyle.rbfbk)))
+                            {
+                                series.m_pointStyle.rbfbk = m_rd.rbesd(series.m_pointStyle.rbikd, series.m_pointStyle.m_iBitmapAlphaLevel);
+                            }
+
+                            global::tawbn.rbiae(ref series.rbnuj);
+
+                            // Pixel drawing is used for Pixels, and for LotsOfPixels when the X
+                            // axis does not use the default scroll mode. With the default mode,
+                            // LotsOfPixels uses the bitmap path below.
+                            bool drawAsPixels = series.m_pointsOptimization == PointsRenderOptimization.Pixels ||
+                                (series.m_pointsOptimization == PointsRenderOptimization.LotsOfPixels && xAxis.m_enumScrollMode != default(XAxisScrollMode));
+
+                            if (series.IsHighlighted())
+                            {
+                                ElvaRo.RenderingDefinitions.ColorRD color1 = series.m_pointStyle.m_color1;
+                                ElvaRo.RenderingDefinitions.ColorRD color2 = series.m_pointStyle.m_color2;
+                                ElvaRo.RenderingDefinitions.ColorRD color3 = series.m_pointStyle.m_color3;
+
+                                series.rbivr = true;
+
+                                ElvaRo.RenderingDefinitions.ColorRD highlightColor;
+                                if (series.m_mouseHighlight == Highlight.Blink)
+                                {
+                                    rbixa++;
+                                    highlightColor = rbiwi;
+                                }
+                                else
+                                {
+                                    highlightColor = global::tawak.ToColorRD(DefaultColors.rbipu);
+                                }
+
+                                color1 = series.m_pointStyle.m_color1.rbhbi(highlightColor, 50);
+                                color2 = series.m_pointStyle.m_color2.rbhbi(highlightColor, 50);
+                                color3 = series.m_pointStyle.m_color3.rbhbi(highlightColor, 50);
+                                series.m_pointStyle.rbkqz.rbhbi(highlightColor, 50);
+
+                                if (coloringTarget != default(PointColoringTarget))
+                                {
+                                    colorWork.rbkmi = highlightColor.rbhbh();
+
+                                    // Above 100000 per-point colors the blend runs in parallel;
+                                    // smaller arrays are blended in a plain loop.
+                                    if (colorWork.rbexc.Length > 100000)
+                                    {
+                                        System.Threading.Tasks.Parallel.For(0, colorWork.rbexc.Length, global::tavrp.rbegm, colorWork.rbkmj);
+                                    }
+                                    else
+                                    {
+                                        for (int k = 0; k < colorWork.rbexc.Length; k++)
+                                        {
+                                            colorWork.rbexc[k] = global::tawak.rbhuj(colorWork.rbexc[k], colorWork.rbkmi, 50);
+                                        }
+                                    }
+                                }
+
+                                global::tavxn pointStyle = global::tawak.rbhub(series.m_pointStyle);
+                                pointStyle.color1 = color1.rbhbh();
+                                pointStyle.color2 = color2.rbhbh();
+                                pointStyle.color3 = color3.rbhbh();
+
+                                m_rd.rbhmy(ref series.rbnuj, pointData, pointStyle, !series.m_bUserInteraction, drawAsPixels, colorWork.rbexc, coloringTarget);
+                            }
+                            else
+                            {
+                                series.rbivr = false;
+
+                                if (useLotsOfPixels)
+                                {
+                                    ElvaRo.RenderingDefinitions.RectangleRD bounds;
+                                    if (segment == 0)
+                                    {
+                                        bounds = ElvaRo.RenderingDefinitions.RectangleRD.rbgwu(xAxis.rbqim, m_viewXY.rblup);
+                                    }
+                                    else
+                                    {
+                                        bounds = ElvaRo.RenderingDefinitions.RectangleRD.rbgwu(xAxis.rbqin, m_viewXY.rblup);
+                                    }
+                                    // Bounds are widened by one pixel in each direction so points
+                                    // on the far edges still fit.
+                                    bounds.Width += 1;
+                                    bounds.Height += 1;
+                                    series.rbnux = m_rd.rbrhv(pointData, segment, bounds);
+
+                                    global::tawak.rbhtj(this, ref series.rbnur);
+                                    series.rbnur = m_rd.rbesd(series.rbnux, series.m_pointStyle.m_color1, bounds);
+                                    series.rbnuy = (int)bounds.Width;
+                                }
+                                else
+                                {
+                                    m_rd.rbhmy(ref series.rbnuj, pointData, global::tawak.rbhub(series.m_pointStyle), !series.m_bUserInteraction, drawAsPixels, colorWork.rbexc, coloringTarget);
+                                }
+                            }
+                        }
+                    }
+                    else
+                    {
+                        // With an unchanged point count the pre-build point offset is restored.
+                        if (xAxis.rbqiq)
+                        {
+                            series.rbnup = previousPointOffset;
+                        }
+                    }
+                }
+                else
+                {
+                    if (xAxis.rbqiq)
+                    {
+                        if (!series.m_bLineVisible && xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling)
+                        {
+                            // Shift-only points move by the change in visible minimum when no line
+                            // supplies the shift.
+                            shift = xAxis.rblxx(series.m_stat.VisibleXMin) - xAxis.rblxx(visibleXMin);
+                            series.rbnup += shift;
+                            if (series.m_bScrollModeShiftPixelRounding)
+                            {
+                                shift = rbjxz(series, shift);
+                            }
+                            pointsShifted = true;
+                        }
+                        shiftPointsOnly = true;
+                        shifted = true;
+                    }
+                }
+
+                if (shifted && xAxis.rbqiq && !series.m_bLineVisible &&
+                    xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling)
+                {
+                    // The point shift is always rounded here, whatever the rounding setting.
+                    shift = xAxis.rblxx(series.rbntx) - xAxis.rblxx(visibleXMax);
+                    if (pointsShifted)
+                    {
+                        series.rbnuq = pixelOffset;
+                    }
+                    shift = rbjxz(series, shift);
+                }
+
+                // Point geometry is merged only while rbnur is negative, that is, when no
+                // LotsOfPixels bitmap is in use.
+                if (pointsChanged | shifted && 0 > series.rbnur)
+                {
+                    if (segment == 0)
+                    {
+                        global::tawbn mergedPoints = null;
+                        if (series.rbnuj != null)
+                        {
+                            series.rbnuk[layerIndex].rblad(series.rbnuj);
+                        }
+                        if (xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling)
+                        {
+                            if (shiftPointsOnly)
+                            {
+                                mergedPoints = m_rd.rbrao(series.rbnuk[layerIndex].rblaf, shift);
+                            }
+                            else
+                            {
+                                mergedPoints = m_rd.rbers(series.rbnuk[layerIndex].rblaf, shift, true);
+                            }
+                        }
+                        else
+                        {
+                            mergedPoints = m_rd.rbers(series.rbnuk[layerIndex].rblaf, false, true);
+                        }
+                        if (mergedPoints != null)
+                        {
+                            series.rbnuk[layerIndex].rblad(mergedPoints);
+                        }
+                    }
+                    else
+                    {
+                        if (series.rbnuj != null)
+                        {
+                            series.rbnul.Add(series.rbnuj);
+                        }
+                        global::tawbn mergedSecondaryPoints = null;
+                        if (xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling)
+                        {
+                            mergedSecondaryPoints = m_rd.rbers(series.rbnul, shift, true);
+                        }
+                        else
+                        {
+                            mergedSecondaryPoints = m_rd.rbers(series.rbnul, false, true);
+                        }
+                        if (mergedSecondaryPoints != null)
+                        {
+                            series.rbnul.Add(mergedSecondaryPoints);
+                        }
+                    }
+
+                    series.rbnuj = null;
+                }
+
+                series.rbntx = visibleXMax;
+            }
+
+            // Stored last, since the shift steps above compare against the previous value.
+            series.m_stat.VisibleXMin = visibleXMin;
+        }
+
+        /// <summary>
+        /// Checks a stock series before its data is prepared for one segment. Hidden series, series
+        /// on another X axis and series where rbnyt is 0 are skipped, and an invalid axis index
+        /// throws.
+        /// </summary>
+        private void rbjxn(global::ElvaRo.WPF.Charting.SeriesXY.StockSeries series, int segment, global::ElvaRo.WPF.Charting.Axes.AxisX xAxis, double visibleXMin, double visibleXMax, double auxValue, int pageCount)
+        {
+            if (!series.rbnxq(m_viewXY))
+            {
+                series.rbrjb(m_viewXY);
+            }
+
+            // The X axis reference is taken from the view's list when it is missing and the index
+            // is in range.
+            if (series.rbkqe == null && series.m_iAssignXAxisIndex >= 0)
+            {
+                if (series.m_iAssignXAxisIndex < (m_viewXY.m_listXAxes != null ? m_viewXY.m_listXAxes.Count : 0))
+                {
+                    series.rbkqe = m_viewXY.m_listXAxes[series.m_iAssignXAxisIndex];
+                }
+            }
+
+            if (!series.m_bVisible || series.rbkqe != xAxis)
+            {
+                return;
+            }
+            if (series.rbnyt == 0)
+            {
+                return;
+            }
+
+            if (!m_viewXY.rblyt(series))
+            {
+                throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, global::tawgm.rbqwg(80425), false);
+            }
+
+            if (!m_viewXY.rblyu(series))
+            {
+                throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, global::tawgm.rbqwg(80363), false);
+            }
+
+            int yAxisIndex = m_viewXY.m_listYAxes != null ? m_viewXY.m_listYAxes.IndexOf(series.rbkqf) : -1;
+
+            YAxesLayout yAxesLayout = YAxesLayout.Layered;
+
+            if (m_viewXY.m_axisLayout != null)
+            {
+                yAxesLayout = m_viewXY.m_axisLayout.m_YAxesLayout;
+            }
+
+            if (yAxesLayout == YAxesLayout.Layered)
+            {
+                yAxisIndex = 0;
+            }
+
+            if (yAxisIndex < 0)
+            {
+                return;
+            }
+
+            // A set rbnuf flag from an earlier check skips the series before the flag is reset and
+            // checked again.
+            if (!series.m_bVisible || series.rbkqf == null || series.rbnuf)
+            {
+                return;
+            }
+
+            series.rbnuf = false;
+            series.rbnxy(ref series.rbnuf);
+
+            rbjyd(series, visibleXMin, visibleXMax, segment, auxValue);
+        }
+
+        #endregion Methods (2)
+    }
+}

@@ -1,0 +1,1065 @@
+using System;
+using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Controls;
+
+using System.Windows.Media;
+
+using ElvaRo.WPF.Charting.Charts.Histograms;
+using ElvaRo.WPF.Charting.Views;
+using ElvaRo.WPF.Charting.Axes;
+using ElvaRo.WPF.Charting.SeriesXY;
+using ElvaRo.WPF.Charting.Series3D;
+using ElvaRo.WPF.Charting.Digitals;
+using ElvaRo.WPF.Charting.Titles;
+using ElvaRo.WPF.Charting.Views.ViewXY;
+using ElvaRo.WPF.Charting.Views.View3D;
+using ElvaRo.WPF.Charting.Views.ViewPie3D;
+using ElvaRo.WPF.Charting.Templates;
+
+using ElvaRo.RenderingEngine;
+using ElvaRo.RenderingDefinitions;
+
+using SharpDX;
+using TransformType = ElvaRo.RenderingEngine.istatic.TransformType;
+
+namespace ElvaRo.WPF.Charting
+{
+	public sealed partial class LightningChart : ContentControl, System.Windows.IWeakEventListener
+	{
+		#region Render
+
+		/// <summary>
+		/// Returns a tinted copy only when this mesh is the one under the mouse and highlighting is
+		/// on; otherwise the caller's material is returned unchanged, so the shared material is
+		/// never modified here.
+		/// </summary>
+		RenderingEngineBase.jjbmh GetHighlightedMaterial(RenderingEngineBase.jjbmh idrMaterial, MeshModel m)
+		{
+			if (this.m_view3D.rblol.rbgkq == m && m.m_mouseHighlight != Highlight.OFF)
+			{
+				ColorRD colorNew = idrMaterial.rbihq;
+				if (m.m_mouseHighlight == Highlight.Blink)
+				{
+					rbixa++;
+					colorNew = this.rbiwi;
+				}
+				else if (m.m_mouseHighlight == Highlight.Simple)
+				{
+					colorNew = DefaultColors.rbipu.ToColorRD();
+				}
+
+				RenderingEngineBase.jjbmh rem = new RenderingEngineBase.jjbmh();
+				rem.rbgzq = idrMaterial.rbgzq;
+				rem.rbgzr = idrMaterial.rbgzr;
+				// The mix starts from the new material's default color, not from the source
+				// material's color.
+				rem.rbihq = rem.rbihq.rbhbi(colorNew, 50);
+				rem.rbihr = idrMaterial.rbihr;
+				rem.rbgzs = idrMaterial.rbgzs;
+
+				return rem;
+			}
+			return idrMaterial;
+		}
+
+		/// <summary>
+		/// Draws a 3D-view title in 2D screen space centered on posn, caches its measured size on
+		/// first use, and stores the screen rectangle used for tooltip hit testing. Leaves the
+		/// device in 2D transform with the depth buffer on.
+		/// </summary>
+		private void RenderTitle3D(PointFloat posn, SeriesTitle3DBase title)
+		{
+			// Size is measured only while empty, so callers that change the text must reset it
+			// first.
+			if (title.rbgwz == RectangleRD.Empty)
+			{ title.rbgwz = rbjbe(title.m_strTitleText, title.rbgjr); }
+
+			List<RenderingEngineBase.jkwrj> rtd = new List<RenderingEngineBase.jkwrj>();
+
+			// move text onto given position
+			RenderingDefinitions.PointFloat p = new RenderingDefinitions.PointFloat(posn.X, posn.Y);
+			RenderingEngineBase.jkwrj lc = new RenderingEngineBase.jkwrj(title, title, title.m_strTitleText, p, 
+				title.rbgjr, title.m_color, LabelAlignment.Center, LabelAlignment.Center, title.m_dAngle, ref title.rbgwz);
+
+			if (title == rbiwc.rblol.rbgkq && title.m_mouseHighlight != Highlight.OFF)
+			{
+				lc.m_color = this.rbjwa(title);
+			}
+
+			// Shadow labels are added before the label itself so the label is drawn over them.
+			rtd.AddRange(title.m_shadow.rblgf(lc));
+			rtd.Add(lc);
+
+			RenderingDefinitions.PointFloat pf = this.rbjol(lc, rbjbe);
+			RectangleRD rect = new RectangleRD(pf.X - title.rbgwz.Width / 2, pf.Y - title.rbgwz.Height / 2,  title.rbgwz.Width,  title.rbgwz.Height);
+
+			// for tooltip checking
+			title.rbnbe.X = (int)rect.Location.X;
+			title.rbnbe.Y = (int)rect.Location.Y;
+			title.rbnbe.Width = (int)rect.Size.Width;
+			title.rbnbe.Height = (int)rect.Size.Height;
+
+			if (m_rd.rbqxh() == FeatureNumberViewPie3D)
+			{ m_rd.rbrcc(); }
+
+
+			m_rd.rbhnr(RDE.TransformType, TransformType.Normal2D);
+
+
+			this.rbjvw(rect, new RenderingDefinitions.PointFloat(0.5f, 0.5f), title.m_fill, false, RectangleRD.Empty,
+				title.m_dAngle, title.m_border.m_style, (float)title.m_border.m_dWidth,
+				title.m_border.m_color1, title.m_border.m_color2, false);
+			m_rd.rbhmr(rtd, false);
+
+			// The depth buffer is turned back on because 3D rendering continues after the title.
+			m_rd.rbhnr(RDE.ZBufferEnabled, true);
+
+			m_rd.rbqyh(m_view3D.m_bUseFlatShading);
+		}
+
+		/// <summary>
+		/// Sets the front wall at minus half the depth with full opacity and the back wall at plus
+		/// half the depth. FadeAway is a percentage: 30 gives back factor 0.7; values over 100
+		/// clamp to 0. Without fading both factors are 1.
+		/// </summary>
+		private void SetFadeWalls(SurfaceSeries3DBase surface)
+		{
+			// Prepare Fading
+			bool fadeAway = false;
+			float fFade = 0;
+
+			if (surface.m_dFadeAway > 0d)
+			{
+				fadeAway = true;
+
+				fFade = 1 - (float)surface.m_dFadeAway / 100;
+				if (fFade > 1) fFade = 1;
+				if (fFade < 0) fFade = 0;
+			}
+
+
+			// set fade wall
+
+			if (m_rd.rbrdr())
+			{
+				if (fadeAway)
+				{
+					// front wall
+					m_rd.rbqye(((int)1), (float)(-m_view3D.m_dimensions.m_dDepth / 2));
+					m_rd.rbqye(((int)2), 1);
+
+					// back wall
+					m_rd.rbqye(((int)0), (float)(m_view3D.m_dimensions.m_dDepth / 2));
+					m_rd.rbqye(((int)3), fFade);
+					m_rd.rbqyf();
+				}
+				else
+				{
+					m_rd.rbqye(((int)1), (float)(-m_view3D.m_dimensions.m_dDepth / 2));
+					m_rd.rbqye(((int)2), 1);
+
+					m_rd.rbqye(((int)0), (float)(m_view3D.m_dimensions.m_dDepth / 2));
+					m_rd.rbqye(((int)3), 1);
+
+					m_rd.rbqyf();
+				}
+			}
+		}
+
+		/// <summary>
+		/// Resets and accumulates the visible-series counters, then assigns bar positions for the
+		/// current grouping mode. An empty list leaves the previous counters untouched.
+		/// </summary>
+		private void CalculateBarLayout(List<BarSeries3D> listBarSeries)
+		{
+			// Calculate visible series, bar gaps and so on
+
+			if (listBarSeries.Count < 1)
+			{
+				return;
+			}
+
+			List<BarGroup3D> listBarGroup = null;
+
+			m_view3D.m_barViewOptions.m_iBarSeriesVisibleCount = 0;
+
+			m_view3D.m_barViewOptions.m_iBarSeriesMaxValueCount = 0;
+			m_view3D.m_barViewOptions.m_dBarSeriesTotalWidth = 0;
+			m_view3D.m_barViewOptions.m_dBarSeriesTotalBarCount = 0;
+			m_view3D.m_barViewOptions.m_dBarSeriesTotalBarGapCount = 0;
+
+			foreach (BarSeries3D bs in listBarSeries)
+			{
+				if (bs.m_bVisible)
+				{
+					if (bs != null)
+					{ bs.rbrjb(this.m_view3D); }
+
+
+					m_view3D.m_barViewOptions.m_iBarSeriesVisibleCount++;
+
+					// Series width is bars times width plus gaps between them. Example: 4 bars of
+					// width 10 with spacing 2 give 46.
+					m_view3D.m_barViewOptions.m_dBarSeriesTotalWidth +=
+						(bs.m_dBarWidth * bs.m_iActualPointCount)	// = Width of the bar series
+						+ ((bs.m_iActualPointCount - 1) * m_view3D.m_barViewOptions.m_dBarSpacing); // Space between the individual bars
+
+
+					m_view3D.m_barViewOptions.m_dBarSeriesTotalBarCount += bs.m_iActualPointCount;
+
+					// Track the BarSeries which has max bars
+					if (m_view3D.m_barViewOptions.m_iBarSeriesMaxValueCount < bs.m_iActualPointCount)
+					{ m_view3D.m_barViewOptions.m_iBarSeriesMaxValueCount = bs.m_iActualPointCount; }
+				}
+			}
+
+
+			switch (m_view3D.m_barViewOptions.m_enumViewGrouping)
+			{
+				// Grouped
+				case BarViewGrouping3D.GroupedIndexedFitWidth:
+
+				case BarViewGrouping3D.GroupedIndexed:
+
+				case BarViewGrouping3D.GroupedByXValue:
+					{
+						listBarGroup = this.CreateBarGroups(listBarSeries);
+
+
+						// Indexed Positions
+						int cGroups = listBarGroup.Count;
+						for (int i = 0; i < cGroups; i++)
+						{
+
+							double sumWidth = 0;
+
+							// Each group with n bars contributes n−1 gaps.
+							m_view3D.m_barViewOptions.m_dBarSeriesTotalBarGapCount += (listBarGroup[i].m_listBarSeriesValue.Count - 1);
+
+							int c = listBarGroup[i].m_listBarSeriesValue.Count;
+							for (int j = 0; j < c; j++)
+							{
+								// This adds the group's own X once per member and divides by the
+								// count, so the group X is left unchanged.
+								sumWidth += listBarGroup[i].m_dX;
+
+								BarSeriesValue3D val = listBarGroup[i].m_listBarSeriesValue[j];
+								val.m_iIndexGroup = j;
+								val.m_dPositionBottom = 0;
+							}
+
+							listBarGroup[i].m_dX = (sumWidth) / c;
+						}
+
+						break;
+					}
+				// Stacked
+				case BarViewGrouping3D.StackedIndexed:
+
+				case BarViewGrouping3D.StackedByXValue:
+					{
+						// Similar as in Grouped, but the bars are stacked instead of placed next to each other
+						listBarGroup = this.CreateBarGroups(listBarSeries);
+
+						// Indexed Positions
+						int cGroups = listBarGroup.Count;
+
+						for (int i = 0; i < cGroups; i++)
+						{
+							double dBottom = 0;
+
+							for (int j = 0, c = listBarGroup[i].m_listBarSeriesValue.Count; j < c; j++)
+							{
+								// Update all
+								BarSeriesValue3D val = listBarGroup[i].m_listBarSeriesValue[j];
+
+								// Stacking places each bar on the running sum of the previous Y
+								// values in the group, so negative values move later bars down.
+								val.m_dPositionBottom = dBottom;
+
+								val.m_iIndexGroup = 0;
+
+								dBottom += val.Y;
+							}
+						}
+
+						break;
+					}
+				case BarViewGrouping3D.StackedStretchedToSum:
+					{
+						// Similar as in Grouped, but the bars are stacked instead of placed next to each other
+						listBarGroup = this.CreateBarGroups(listBarSeries);
+
+						// Indexed Positions
+						int cGroups = listBarGroup.Count;
+
+						for (int i = 0; i < cGroups; i++)
+						{
+							double dBottom = 0;
+
+							for (int j = 0, c = listBarGroup[i].m_listBarSeriesValue.Count; j < c; j++)
+							{
+								// Update all
+								BarSeriesValue3D val = listBarGroup[i].m_listBarSeriesValue[j];
+
+								val.m_dPositionBottom = dBottom;
+
+								dBottom += val.Y;
+							}
+						}
+
+						break;
+					}
+
+				case BarViewGrouping3D.Manhattan:
+					{
+						// Set depth positions
+
+						// Re-number
+						int iBarDepthPosition = 0;
+
+						// Only visible series take a depth layer, numbered from 0 in list order,
+						// so hidden series leave no gap.
+						for (int i = 0, c = listBarSeries.Count; i < c; i++)
+						{
+							if (listBarSeries[i].m_bVisible)
+							{ listBarSeries[i].m_iDepthLayer = iBarDepthPosition++; }
+						}
+
+						break;
+					}
+			}
+		}
+
+		/// <summary>
+		/// Builds bar groups either by index, where group j holds the j-th value of each visible
+		/// series, or by equal X value across series. Each value gets a back-reference to its group
+		/// and an offset within it.
+		/// </summary>
+		internal List<BarGroup3D> CreateBarGroups(List<BarSeries3D> listBarSeries)
+		{
+			List<BarGroup3D> listBarGroup = new List<BarGroup3D>();
+
+			int llc = 0;
+
+			for (int i = 0, c = listBarSeries.Count; i < c; i++)
+			{
+				var bs = listBarSeries[i];
+
+				if (bs.m_bVisible && bs.m_aValues != null)
+				{
+					// Find the biggest value list (ignoring null arrays)
+					llc = (llc < bs.m_aValues.Length) ? bs.m_aValues.Length : llc;
+				}
+			}
+
+
+			int j = 0;
+			double currentX = 0;
+			switch (m_view3D.m_barViewOptions.m_enumViewGrouping)
+			{
+				case BarViewGrouping3D.GroupedIndexedFitWidth:
+				case BarViewGrouping3D.GroupedIndexed:
+				case BarViewGrouping3D.StackedStretchedToSum:
+				case BarViewGrouping3D.StackedIndexed:
+					{
+						// Use index groups
+						int indGroup = 0;
+
+						for (; j < llc; j++)
+						{
+							BarGroup3D barGroup = new BarGroup3D();
+
+							double widthSum = 0;
+							for (int i = 0, c = listBarSeries.Count; i < c; i++)
+							{
+								if (listBarSeries[i].m_bVisible && j < listBarSeries[i].m_iActualPointCount)
+								{
+									// Bar preparation
+									barGroup.m_dX = indGroup;
+									widthSum += listBarSeries[i].m_dBarWidth * 0.5f;
+
+									listBarSeries[i].m_aValues[j].m_dXPosition = currentX;
+
+									barGroup.m_dSumValue += Math.Abs(listBarSeries[i].m_aValues[j].Y);
+
+									barGroup.m_listBarSeriesValue.Add(listBarSeries[i].m_aValues[j]);
+									barGroup.m_dWidth += listBarSeries[i].m_dBarWidth;
+
+									listBarSeries[i].m_aValues[j].m_barGroup = barGroup;
+
+
+									widthSum += (listBarSeries[i].m_dBarWidth * 0.5f) + m_view3D.m_barViewOptions.m_dBarSpacing;
+
+									currentX += listBarSeries[i].m_dBarWidth;
+								}
+							}
+
+							// Indexes where no visible series has a value make no group, so group
+							// numbers stay dense.
+							if (0 < barGroup.m_listBarSeriesValue.Count)
+							{
+								listBarGroup.Add(barGroup);
+								indGroup++;
+
+								currentX = 0;
+							}
+						}
+
+						break;
+					}
+				case BarViewGrouping3D.StackedByXValue:
+				case BarViewGrouping3D.GroupedByXValue:
+					{
+						// Add by X-Value
+						// Over all series
+						for (int indSeries = 0, cSeries = listBarSeries.Count; indSeries < cSeries; indSeries++)
+						{
+							if (listBarSeries[indSeries].m_bVisible)
+							{
+								// Add data to groups
+								double widthSum = 0;
+								for (j = 0; j < listBarSeries[indSeries].m_iActualPointCount; j++)
+								{
+
+									// Was the value added to an existing group?
+									bool bIsNew = false;
+
+									// Find existing group
+
+									foreach (BarGroup3D barGroup in listBarGroup)
+									{
+										// Exact floating-point equality: X values differing by
+										// rounding fall into separate groups.
+										if (barGroup.m_dX == listBarSeries[indSeries].m_aValues[j].X)
+										{
+											// Set when the value joins an existing group, despite
+											// the name; only when it stays false is a new group
+											// created.
+											bIsNew = true;
+											widthSum += listBarSeries[indSeries].m_dBarWidth * 0.5f;
+
+											// Add value
+											barGroup.m_dSumValue += Math.Abs(listBarSeries[indSeries].m_aValues[j].Y);
+
+											listBarSeries[indSeries].m_aValues[j].m_iIndexGroup = barGroup.m_listBarSeriesValue.Count;
+											// parent of current value
+											listBarSeries[indSeries].m_aValues[j].m_bseries = listBarSeries[indSeries];
+
+											barGroup.m_listBarSeriesValue.Add(listBarSeries[indSeries].m_aValues[j]);
+											barGroup.m_dWidth += listBarSeries[indSeries].m_dBarWidth;
+
+											listBarSeries[indSeries].m_aValues[j].m_barGroup = barGroup;
+
+
+											widthSum += (listBarSeries[indSeries].m_dBarWidth * 0.5f) + m_view3D.m_barViewOptions.m_dBarSpacing;
+											break; // Added to the group
+										}
+									}
+
+									// Otherwise, make a new group
+									if (!bIsNew)
+									{
+										BarGroup3D barGroup = new BarGroup3D();
+
+										listBarSeries[indSeries].m_aValues[j].m_iIndexGroup = 0;
+										listBarSeries[indSeries].m_aValues[j].m_bseries = listBarSeries[indSeries];
+
+
+										barGroup.m_dX = listBarSeries[indSeries].m_aValues[j].X;
+
+										barGroup.m_dSumValue += Math.Abs(listBarSeries[indSeries].m_aValues[j].Y);
+
+
+										barGroup.m_listBarSeriesValue.Add(listBarSeries[indSeries].m_aValues[j]);
+										barGroup.m_dWidth += listBarSeries[indSeries].m_dBarWidth;
+
+										listBarSeries[indSeries].m_aValues[j].m_barGroup = barGroup;
+
+
+										listBarGroup.Add(barGroup);
+									}
+								}
+							}
+						}
+
+						// Position bar groups and bars horizontally
+						for (int i = 0, cGroups = listBarGroup.Count; i < cGroups; i++)
+						{
+							BarGroup3D barGroup = listBarGroup[i];
+
+							currentX = 0;
+							// Offsets inside a group are cumulative bar widths in the order of
+							// insertion, so series order decides placement.
+							for (j = 0; j < barGroup.m_listBarSeriesValue.Count; j++)
+							{
+								barGroup.m_listBarSeriesValue[j].m_dXPosition = currentX;
+								currentX += barGroup.m_listBarSeriesValue[j].m_bseries.m_dBarWidth;
+							}
+						}
+						break;
+					}
+			}
+			return listBarGroup;
+		}
+
+		private bool IsWireframeSingleColor(SurfaceSeries3DBase surfaceSeries)
+		{
+			if (surfaceSeries is SurfaceGridSeries3D)
+			{
+				SurfaceWireframeType3D m_wrtype = ((surfaceSeries) as SurfaceGridSeries3D).m_wireframeType;
+				if (m_wrtype == SurfaceWireframeType3D.Wireframe || 
+					m_wrtype == SurfaceWireframeType3D.Dots)
+				{
+					return true;
+				}
+			}
+			else if (surfaceSeries is SurfaceMeshSeries3D)
+			{
+				SurfaceWireframeType3D m_wrtype = ((surfaceSeries) as SurfaceMeshSeries3D).m_wireframeType;
+				if (m_wrtype == SurfaceWireframeType3D.Wireframe || 
+					m_wrtype == SurfaceWireframeType3D.Dots)
+				{
+					return true;
+				}
+			}
+			else if (surfaceSeries is WaterfallSeries3D)
+			{
+				if (((surfaceSeries) as WaterfallSeries3D).m_wireframeStyle == WaterfallWireframeType.Wireframe)
+				{
+					return true;
+				}
+			}
+			return false;
+		}
+		private bool IsWireframeSourcePointColored(SurfaceSeries3DBase surfaceSeries)
+		{
+			if (surfaceSeries is SurfaceGridSeries3D)
+			{
+				SurfaceWireframeType3D m_wrtype = ((surfaceSeries) as SurfaceGridSeries3D).m_wireframeType;
+				if (m_wrtype == SurfaceWireframeType3D.WireframeSourcePointColored || 
+					m_wrtype == SurfaceWireframeType3D.DotsSourcePointColored)
+				{
+					return true;
+				}
+			}
+			else if (surfaceSeries is SurfaceMeshSeries3D)
+			{
+				SurfaceWireframeType3D m_wrtype = ((surfaceSeries) as SurfaceMeshSeries3D).m_wireframeType;
+				if (m_wrtype == SurfaceWireframeType3D.WireframeSourcePointColored || 
+					m_wrtype == SurfaceWireframeType3D.DotsSourcePointColored)
+				{
+					return true;
+				}
+			}
+			else if (surfaceSeries is WaterfallSeries3D)
+			{
+				if (((surfaceSeries) as WaterfallSeries3D).m_wireframeStyle == WaterfallWireframeType.WireframeSourcePointColored)
+				{
+					return true;
+				}
+			}
+			return false;
+		}
+		private bool IsWireframePalettedByY(SurfaceSeries3DBase surfaceSeries)
+		{
+			if (surfaceSeries is SurfaceGridSeries3D)
+			{
+				SurfaceWireframeType3D m_wrtype = ((surfaceSeries) as SurfaceGridSeries3D).m_wireframeType;
+				if (m_wrtype == SurfaceWireframeType3D.WireframePalettedByY || 
+					m_wrtype == SurfaceWireframeType3D.DotsPalettedByY)
+				{
+					return true;
+				}
+			}
+			else if (surfaceSeries is SurfaceMeshSeries3D)
+			{
+				SurfaceWireframeType3D m_wrtype = ((surfaceSeries) as SurfaceMeshSeries3D).m_wireframeType;
+				if (m_wrtype == SurfaceWireframeType3D.WireframePalettedByY || 
+					m_wrtype == SurfaceWireframeType3D.DotsPalettedByY)
+				{
+					return true;
+				}
+			}
+			else if (surfaceSeries is WaterfallSeries3D)
+			{
+				if (((surfaceSeries) as WaterfallSeries3D).m_wireframeStyle == WaterfallWireframeType.WireframePalettedByY)
+				{
+					return true;
+				}
+			}
+			return false;
+		}
+		private bool IsWireframePalettedByValue(SurfaceSeries3DBase surfaceSeries)
+		{
+			if (surfaceSeries is SurfaceGridSeries3D)
+			{
+				SurfaceWireframeType3D m_wrtype = ((surfaceSeries) as SurfaceGridSeries3D).m_wireframeType;
+				if (m_wrtype == SurfaceWireframeType3D.WireframePalettedByValue || 
+					m_wrtype == SurfaceWireframeType3D.DotsPalettedByValue)
+				{
+					return true;
+				}
+			}
+			else if (surfaceSeries is SurfaceMeshSeries3D)
+			{
+				SurfaceWireframeType3D m_wrtype = ((surfaceSeries) as SurfaceMeshSeries3D).m_wireframeType;
+				if (m_wrtype == SurfaceWireframeType3D.WireframePalettedByValue || 
+					m_wrtype == SurfaceWireframeType3D.DotsPalettedByValue)
+				{
+					return true;
+				}
+			}
+			else if (surfaceSeries is WaterfallSeries3D)
+			{
+				if (((surfaceSeries) as WaterfallSeries3D).m_wireframeStyle == WaterfallWireframeType.WireframePalettedByValue)
+				{
+					return true;
+				}
+			}
+			return false;
+		}
+		/// <summary>
+		/// Waterfall series are never treated as dots here, whatever their style.
+		/// </summary>
+		private bool IsDotsWireframe(SurfaceSeries3DBase surfaceSeries)
+		{
+			if (surfaceSeries is SurfaceGridSeries3D)
+			{
+				SurfaceWireframeType3D m_wrtype = ((surfaceSeries) as SurfaceGridSeries3D).m_wireframeType;
+				if (m_wrtype == SurfaceWireframeType3D.Dots || 
+					m_wrtype == SurfaceWireframeType3D.DotsPalettedByY || 
+					m_wrtype == SurfaceWireframeType3D.DotsSourcePointColored)
+				{
+					return true;
+				}
+			}
+			else if (surfaceSeries is SurfaceMeshSeries3D)
+			{
+				SurfaceWireframeType3D m_wrtype = ((surfaceSeries) as SurfaceMeshSeries3D).m_wireframeType;
+				if (m_wrtype == SurfaceWireframeType3D.Dots || 
+					m_wrtype == SurfaceWireframeType3D.DotsPalettedByY || 
+					m_wrtype == SurfaceWireframeType3D.DotsSourcePointColored)
+				{
+					return true;
+				}
+			}
+			return false;
+		}
+        RenderingDefinitions.PointFloat GetLabelEdgePosition(RenderingDefinitions.PointFloat posnMargin, RenderingDefinitions.PointFloat posnInMargin, RectangleRD rect, double angleInRadians)
+		{
+			// Rotation is applied only when the angle modulo a full turn exceeds cdDIT, so
+			// near-zero angles skip the round trip.
+			bool b = Math.Abs(angleInRadians % (2 * System.Math.PI)) > cdDIT;
+			RenderingDefinitions.PointFloat p = posnInMargin - posnMargin;
+			if (b)
+			{ p.rbgwc((float)angleInRadians); }
+
+			// Finds the offset from the margin point toward the rectangle edge along the direction
+			// to the inner point, using half the width and height. The sign follows the Y
+			// direction.
+			RenderingDefinitions.PointFloat p2 = MathRoutines.rblew(rect.Width / 2, rect.Height / 2, -p.X / p.Y) * (p.Y < 0 ? -1 : 1);
+			if (b)
+			{ p2.rbgwc((float)-angleInRadians); }
+
+			return posnMargin - p2;
+		}
+		/// <summary>
+		/// Specular highlights and environment mapping are switched together, and the opposite
+		/// value is passed to rbjqi.
+		/// </summary>
+		private void SetSpecularEnabled(bool enabled)
+		{
+			m_rd.rbhnr(RDE.SpecularHighlight, enabled);
+			m_rd.rbhnr(RDE.EnvironmentMapping, enabled);
+
+			rbjqi(!enabled);
+		}
+
+		#region Pie3D Rendering
+
+		internal void RenderPie3D()
+		{
+			if (m_rd == null || m_viewPie3D == null)
+			{
+				rbikp(MessageSeverity.RecoverableError, MessageType.NullReference, m_rd, "Errors while rendering pie chart", null, false, null);
+				return;
+			}
+
+
+			// The depth buffer is cleared first so earlier views do not hide the pie.
+			m_rd.rbrcc();
+
+
+			if (m_viewPie3D.rbloj.HasFlag(renderviewuserinput.rbhwj))
+			{
+				m_viewPie3D.rbrjr();
+			}
+
+			// Reset scissor
+			RectangleRD rectCurrent = RectangleRD.Empty;
+
+			m_rd.rbhmv(rectCurrent);
+
+
+			m_rd.rbhnr(RDE.TransformType, TransformType.Normal2D);
+
+
+			rbjlb();
+
+
+			m_rd.rbhnr(RDE.TransformType, TransformType.Perspective3D);
+
+			var pointLcOffset = m_viewPie3D.rbmip(rbjaj, rbjbe);
+
+			// Set ViewPort
+			m_rd.rbrii(m_viewPie3D.m_iMarginLeft, m_viewPie3D.m_iMarginTop, m_viewPie3D.m_iMarginRight, m_viewPie3D.m_iMarginBottom);
+
+
+			// Prepare Render Data
+			if (m_viewPie3D != null)
+			{ m_viewPie3D.rbrjb(this); }
+
+
+			// Determine chart view's rectangle
+			RectangleRD rectChartView = m_viewPie3D.rblof;
+
+
+			// Set Scissor
+			rectCurrent = m_rd.rbrdv(rectChartView);
+
+			// Apply (Extern) ViewPort
+			m_rd.rbhmv(rectChartView);
+
+
+			// Set camera & light
+			m_viewPie3D.rblpu();
+
+
+			m_rd.rbqyh(false);
+			m_rd.rbrfj(m_viewPie3D.m_camera.rbmls);
+
+
+			// Enable test
+			m_rd.rbhnn(true);
+
+
+			this.RenderPieSlices();
+
+
+			// Clear z-buffer
+			m_rd.rbrcc();
+
+			m_viewPie3D.rblot(m_rd, false);
+
+
+			// Render chart at current ViewPort (on its rectangle)
+			rbjqo(rectCurrent);
+			m_rd.rbrcc();
+
+
+			rbjsg(pointLcOffset);
+
+			m_viewPie3D.rbloq();
+
+			rbjne(m_viewPie3D);
+		}
+
+		#region 3D Pie
+
+		private void RenderPieSlices()
+		{
+			m_rd.rbqyg(rdt.rbgpq, m_viewPie3D.m_camera.rbmli);
+			m_rd.rbqyg(rdt.rbgpr, m_viewPie3D.m_camera.rbmll);
+
+			// The wireframe flag is read before drawing; when set, depth is cleared again after
+			// the edges.
+			bool wireFrame = (m_rd.rbqxh() == FeatureNumberViewPie3D) ? true : false;
+
+			if (m_viewPie3D.rbmkt())
+			{
+				m_viewPie3D.rbhtp();
+			}
+
+			// update active PieItems
+			m_viewPie3D.rbmkq();
+
+
+			int cItems = m_viewPie3D.rbmke;
+
+			// With no items or a non-positive total there is nothing to divide by, so no slices,
+			// walls or titles are rendered.
+			if ((cItems < 1) || m_viewPie3D.rbmkf <= 0)
+			{
+				return;
+			}
+
+
+			// to sort them into back-to-front order
+			List<PieItemAssistData> listDistanceSorter = new List<PieItemAssistData>(cItems);
+
+
+			double width = m_viewPie3D.m_dimensions.m_dWidth;
+			double height = m_viewPie3D.m_dimensions.m_dHeight;
+			double depth = m_viewPie3D.m_dimensions.m_dDepth;
+
+			double sum = 0;
+
+
+			// start angle
+			double angle = MathRoutines.DegreesAsRadians(m_viewPie3D.m_dStartAngle);
+			// A NaN start angle would make every slice angle NaN, so it falls back to zero.
+			if (double.IsNaN(angle)) { angle = 0; }
+
+			double sumAngle = angle;
+
+			for (int i = 0; i < cItems; i++)
+			{
+				PieSlice itemPie = m_viewPie3D.m_listPieItems[i];
+
+				if (itemPie != null)
+				{ itemPie.rbrjb(m_viewPie3D); }
+
+				// This check dereferences the item even when it is null; only the preparation call
+				// above is guarded.
+				if (double.IsNaN(itemPie.m_dValue))
+				{ continue; }
+
+				sum += System.Math.Abs(itemPie.m_dValue);
+
+				// new end angle
+				double angleEnd = (((2 * System.Math.PI) * sum) / m_viewPie3D.rbmkf) + angle;
+
+				// A NaN end angle, for example when the total is NaN, collapses the slice to zero
+				// width at the previous end.
+				if (double.IsNaN(angleEnd)) { angleEnd = sumAngle; }
+
+				if (itemPie.rbmka)
+				{ itemPie.rbmkd(sumAngle, angleEnd, width, height, depth); }
+
+				itemPie.rbmjz.rbmjp(m_viewPie3D.m_camera.rbmlk);
+				listDistanceSorter.Add(itemPie.rbmjz);
+
+				// end angle is new start angle
+				sumAngle = angleEnd;
+			}
+
+			listDistanceSorter.Sort(new Comparison<PieItemAssistData>(CompareBackToFront));
+
+			RDLight3DList lights = rbjqd(m_viewPie3D);
+			m_rd.rbrbr(lights, m_viewPie3D.m_camera.rbmlk);
+			m_rd.rbhnr(RDE.SpecularHighlight, true);
+
+			int cSorted = listDistanceSorter.Count;
+			SharpDX.Matrix mtxSlice = m_mtxIdentity;
+			// Drawn in reverse of the sort order so that slices sorted last are rendered before
+			// those sorted first; changing either the comparer or this direction alone flips the
+			// depth order.
+			for (int i = cSorted - 1; 0 <= i; i--)
+			{
+				PieItemAssistData assistData = listDistanceSorter[i];
+				PieSlice itemPie = assistData.rbmjo;
+
+				if (itemPie.m_bExplode)
+				{ mtxSlice = SharpDX.Matrix.Translation(itemPie.rbmju); }
+				else
+				{ mtxSlice = m_mtxIdentity; }
+
+				m_rd.rbqyg(rdt.rbgqa, mtxSlice);
+
+				RenderingEngineBase.jjbmh materialDraw = m_viewPie3D.m_material.rbmjf;
+
+				// The view's shared material is tinted in place for a highlighted slice and
+				// restored after the draw, so later slices get the untinted color.
+				ColorRD colorOld = materialDraw.rbihq;
+
+				if (itemPie.IsHighlighted())
+				{
+					itemPie.rbivr = (itemPie.m_mouseHighlight != Highlight.OFF);
+
+					ColorRD colorFrame = DefaultColors.rbipu.ToColorRD();
+					if (itemPie.m_bBlinkOnMouseOver)
+					{
+						rbixa++;
+						colorFrame = this.rbiwi;
+					}
+
+					// Highlight mixes the frame color into the base color at weight 50; blinking
+					// uses the current blink color and advances the blink counter once per
+					// highlighted slice per frame.
+					materialDraw.rbihq = materialDraw.rbihq.rbhbi(colorFrame, 50);
+				}
+				else
+				{
+					itemPie.rbivr = false;
+				}
+
+				m_rd.rbmko(materialDraw);
+
+				m_rd.rbrap(assistData.rbmjj);
+
+				// Undo-Modification
+				materialDraw.rbihq = colorOld;
+			}
+
+
+			// Reset ModelView Matrix on Device
+			m_rd.rbqyg(rdt.rbgqa, m_mtxIdentity);
+
+
+			m_rd.rbhnr(RDE.SpecularHighlight, false);
+			// fill lines between sectors in black
+			m_rd.rbhnr(RDE.EdgeMaterialColor, ColorRD.Black.rbhbh());
+
+
+			m_rd.rbmko(m_viewPie3D.rbmxs);
+
+			m_rd.rbrbs();
+
+
+			if (wireFrame)
+			{ m_rd.rbrcc(); }
+
+
+			m_rd.rbrdv(new RectangleRD(0f, 0f, this.rbixd, this.rbixc));
+
+
+			// Reset camera-specifics
+			m_viewPie3D.rblpu();
+			m_rd.rbrfj(m_viewPie3D.m_camera.rbmls);
+
+
+			// Titles
+			for (int i = 0; i < cItems; i++)
+			{
+				PieSlice itemPie = m_viewPie3D.m_listPieItems[i];
+
+				if (itemPie.m_title.m_bVisible == false)
+				{
+					continue;
+				}
+
+				Vector3 vecTranslation; vecTranslation = default(Vector3);
+
+				switch (itemPie.m_titleAlign)
+				{
+					case AlignmentPie3DTitle.Center:
+						{
+							vecTranslation = itemPie.rbmjv;
+							break;
+						}
+
+					case AlignmentPie3DTitle.Outside:
+						{
+							vecTranslation = itemPie.rbmjw;
+							break;
+						}
+				}
+
+				// apply title offset
+				vecTranslation.X += (float)itemPie.m_title.m_worldOffset.m_dX;
+				// Titles are lifted by half the pie height so the anchor sits on the top face
+				// rather than the middle of the slice.
+				vecTranslation.Y += (float)(itemPie.m_title.m_worldOffset.m_dY
+									+ m_viewPie3D.m_dimensions.m_dHeight / 2);
+				vecTranslation.Z += (float)itemPie.m_title.m_worldOffset.m_dZ;
+
+
+
+				m_viewPie3D.rblpu();
+				Vector2 vecPointSCIPanel = rbiwc.rbmxz(vecTranslation, false);
+
+				PointFloat pointSCIPanelIn = new PointFloat(vecPointSCIPanel.X, vecPointSCIPanel.Y);
+
+				String strTitleText = itemPie.m_title.m_strTitleText;
+
+				// recalculate title size
+				itemPie.m_title.rbgwz = RectangleRD.Empty;
+
+
+				// Value and percent styles overwrite the title text only for this draw; the user
+				// text is restored after RenderTitle3D. Percent example: value 25 with total 200
+				// gives "12.5%" in the default format.
+				if (m_viewPie3D.m_titlesStyle == PieTitleStyle.Values)
+				{
+					itemPie.m_title.m_strTitleText = itemPie.m_dValue.ToString(m_viewPie3D.m_strTitlesNumberFormat);
+				}
+				else if (m_viewPie3D.m_titlesStyle == PieTitleStyle.Percents)
+				{
+					double dPercent;
+					dPercent = ((itemPie.m_dValue / m_viewPie3D.rbmkf) * 100);
+					itemPie.m_title.m_strTitleText = dPercent.ToString(m_viewPie3D.m_strTitlesNumberFormat) + "%";
+				}
+
+				RenderTitle3D(pointSCIPanelIn, itemPie.m_title);
+
+				itemPie.m_title.m_strTitleText = strTitleText;
+			}
+
+
+			m_viewPie3D.rblpu();
+			m_rd.rbrfj(m_viewPie3D.m_camera.rbmls);
+		}
+
+		/// <summary>
+		/// Orders slices for drawing: each slice scores one point if its rotated centre has a
+		/// positive dot product with the camera vector and one more if its top centre does. Lower
+		/// scores sort first; equal scores fall back to distance to the camera plane, smaller
+		/// first. The draw loop walks the sorted list from the end, so the highest score and
+		/// largest distance are drawn first.
+		/// </summary>
+		int CompareBackToFront(PieItemAssistData idrPieItemAD, PieItemAssistData idrPieItemAD2)
+		{
+			// scalar product: dot-product
+			float scalar1, scalar2;
+			int iBack1, iBack2 = 0;
+
+			float scalar3, scalar4;
+			int iFront1, iFront2 = 0;
+
+
+			scalar1 = Vector3.Dot(idrPieItemAD.m_pointCenterRotated, m_viewPie3D.m_camera.rbmlk);
+			scalar2 = Vector3.Dot(idrPieItemAD2.m_pointCenterRotated, m_viewPie3D.m_camera.rbmlk);
+
+			scalar3 = Vector3.Dot(idrPieItemAD.m_pointCenterTop, m_viewPie3D.m_camera.rbmlk);
+			scalar4 = Vector3.Dot(idrPieItemAD2.m_pointCenterTop, m_viewPie3D.m_camera.rbmlk);
+
+			iBack1 = (0 < scalar1) ? 1 : 0;
+			iBack2 = (0 < scalar2) ? 1 : 0;
+
+			iFront1 = (0 < scalar3) ? 1 : 0;
+			iFront2 = (0 < scalar4) ? 1 : 0;
+
+			// Add
+			iBack1 += iFront1;
+			iBack2 += iFront2;
+
+
+			if (iBack1 < iBack2)
+			{
+				return -1;
+			}
+			else if (iBack2 < iBack1)
+			{
+				return 1;
+			}
+
+
+			if (idrPieItemAD.m_dDistanceToCameraPlane < idrPieItemAD2.m_dDistanceToCameraPlane)
+			{ return -1; }
+			if (idrPieItemAD2.m_dDistanceToCameraPlane < idrPieItemAD.m_dDistanceToCameraPlane)
+			{ return 1; }
+
+
+			return 0;
+		}
+
+
+		#endregion
+		#endregion
+
+
+		#endregion
+	}
+}

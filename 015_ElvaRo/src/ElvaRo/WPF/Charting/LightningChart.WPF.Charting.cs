@@ -1,0 +1,686 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Markup;
+using System.Windows.Media;
+using ElvaRo.Charts;
+using ElvaRo.DirectXInitNET;
+using ElvaRo.RenderingDefinitions;
+using ElvaRo.RenderingEngine;
+using ElvaRo.WPF.Charting;
+using ElvaRo.WPF.Charting.Axes;
+using ElvaRo.WPF.Charting.Charts;
+using ElvaRo.WPF.Charting.Views.View2D;
+using ElvaRo.WPF.Charting.Views.View3D;
+using SharpDX;
+using PointDouble3D = ElvaRo.RenderingDefinitions.PointDouble3D;
+using PointFloat3D = ElvaRo.RenderingDefinitions.PointFloat3D;
+
+
+namespace ElvaRo.WPF.Charting
+{
+	#region Classes and Interfaces
+
+	public sealed partial class LightningChart : ContentControl, global::System.Windows.IWeakEventListener, global::ElvaRo.WPF.Charting.IChartNode, global::ElvaRo.WPF.Charting.IChartNodeInt, global::System.IDisposable
+	{
+		#region Private methods
+
+		/// <summary>
+		/// Renders the 3D View
+		/// </summary>
+		private void RenderView3D()
+		{
+			if (rbjdt != null)
+				rbjdt.Clear();
+			if (rbjdu != null)
+				rbjdu.Clear();
+
+			#region Check required elements
+			if (m_rd == null || m_view3D == null || m_view3D.m_dimensions == null || m_view3D.m_camera == null || m_view3D.m_zoomPanOptions == null || m_view3D.m_orientationArrowsOptions == null || m_view3D.XAxisPrimary3D == null || m_view3D.YAxisPrimary3D == null || m_view3D.ZAxisPrimary3D == null || _featureNumbers == null)
+				return;
+			#endregion
+
+			#region Init
+			this.m_rd.rbrcc();
+			this.rbjrj();
+			if (this.m_rd == null || this.m_view3D == null || this.m_view3D.m_camera == null)
+				return;
+
+			// Prepare cube parameters
+			m_view3D.rbrjb(this);
+			if ((m_view3D.rbloj & global::tawaw.rbhwj) == global::tawaw.rbhwj)
+			{
+				m_view3D.rbrjr();
+				m_view3D.rbloj &= ~(global::tawaw.rbhwj);
+			}
+
+			// Check background color
+			this.m_rd.rbhnr(global::tavuz.rbglh, global::tavvj.rbgqw);
+			this.m_rd.rbhnr(global::tavuz.rbglj, global::tawak.rbhtu(ShadeMode.Gouraud));
+			RectangleRD rctBakViewport = RectangleRD.Empty;
+			this.m_rd.rbhmv(rctBakViewport);
+			this.rbjlb();
+			#endregion
+
+			#region Init
+			// Apply perspective projection
+			global::tawdq projMatrix = m_view3D.rbmip(rbjaj, this.rbjbe);
+
+			// Apply dynamic margins
+			m_rd.rbrii(m_view3D.m_iMarginLeft, m_view3D.m_iMarginTop, m_view3D.m_iMarginRight, m_view3D.m_iMarginBottom);
+
+			// Apply scene color
+			this.m_rd.rbhnr(global::tavuz.rbglh, global::tavvj.rbgqx);
+			RectangleRD rctScene = m_view3D.rblof;
+			rctBakViewport = this.m_rd.rbrdv(rctScene);
+			this.m_rd.rbhmv(rctScene);
+
+			// Apply lighting
+			m_view3D.rblpu();
+
+			// Apply additional settings
+			this.m_rd.rbqyh(m_view3D.m_bUseFlatShading);
+			this.m_rd.rbrfj(m_view3D.m_camera.rbmls);
+			this.m_rd.rbhnn(true);
+
+			// Render scene
+			int iSurfaceGridSeriesCount = m_view3D.m_listSurfaceGridSeries3D != null ? (int)m_view3D.m_listSurfaceGridSeries3D.Count : 0;
+			int iSurfaceMeshSeriesCount = m_view3D.m_listSurfaceMeshSeries3D != null ? (int)m_view3D.m_listSurfaceMeshSeries3D.Count : 0;
+			int iWaterfallSeriesCount = m_view3D.m_listWaterfallSeries3D != null ? (int)m_view3D.m_listWaterfallSeries3D.Count : 0;
+			// The effect is needed whenever any surface or waterfall series exists. Point-line
+			// series with compact colored points also enable it in the loop below.
+			Boolean bEffectEnabled = (iSurfaceGridSeriesCount > 0 || iSurfaceMeshSeriesCount > 0 || iWaterfallSeriesCount > 0);
+			// Check if any Point Line series require Effect (i.e. compact points)
+			if (m_view3D.m_listPointLineSeries3D != null && 0 < m_view3D.m_listPointLineSeries3D.Count)
+			{
+				// Check and update rendering data.
+				foreach (ElvaRo.WPF.Charting.Series3D.PointLineSeries3D series3D in m_view3D.m_listPointLineSeries3D)
+				{
+					if (series3D.rbiko == null || series3D.rbemg == null)
+					series3D.rbrjb(m_view3D);
+					if (series3D.m_pointsType == PointsType3D.CompactPointsColor)
+					{
+						bEffectEnabled = true;
+						break;
+					}
+				}
+			}
+			IList<ElvaRo.WPF.Charting.Series3D.SurfaceSeries3DBase> listSurfaceSeries = m_view3D.GetAll3DSurfaceSeries();
+			int iPalettedRenderablesCount = 0;
+			foreach(ElvaRo.WPF.Charting.Series3D.SurfaceSeries3DBase pSurface in listSurfaceSeries)
+			{
+				// A palette with N steps needs N + 1 renderables. A palette without a step list
+				// still counts as one.
+				int iSeriesCount = pSurface.m_palette.m_listSteps != null ? pSurface.m_palette.m_listSteps.Count + 1 : 1;
+				if(iSeriesCount > iPalettedRenderablesCount)
+				{
+					iPalettedRenderablesCount = iSeriesCount;
+				}
+			}
+			// Check lights, which require Effect
+			int iDirectionalLightCount = 0;
+			int iPointLightCount = 0;
+			int iLaserLightCount = 0;
+			if (m_view3D.m_listLights != null)
+			{
+				foreach (ElvaRo.WPF.Charting.Views.View3D.Light3D light in m_view3D.m_listLights)
+				{
+					// Only enabled lights count toward the effect's light totals. Light types
+					// other than directional and point of light are prepared but not counted.
+					if (light.m_bEnabled)
+					{
+						if (light != null)
+						{
+							light.rbrjb(m_view3D);
+						}
+
+						if (light.m_type == LightType.DirectionalLight)
+						{
+							++iDirectionalLightCount;
+						}
+						else if (light.m_type == LightType.PointOfLight)
+						{
+							++iPointLightCount;
+						}
+					}
+				}
+			}
+			// The clip flag is cached once per frame. It decides both the shader clip parameter
+			// and whether the hardware clip planes are set, and it is read again after series
+			// rendering to switch the planes off.
+			rbjdq = m_view3D.m_bClipDrawingOnAxesRange;
+			// Autofit overrides the three primary axis ranges before any series is drawn, so a
+			// user-set range is replaced whenever autofit finds a range.
+			if (m_view3D.m_zoomPanOptions.m_bAutoFit)
+			{
+				PointDouble3D pdMin; PointDouble3D pdMax;
+				if (m_view3D.m_zoomPanOptions.GetAutoFitRange(out pdMin, out pdMax))
+				{
+					m_view3D.XAxisPrimary3D.SetRange(pdMin.X, pdMax.X);
+					m_view3D.YAxisPrimary3D.SetRange(pdMin.Y, pdMax.Y);
+					m_view3D.ZAxisPrimary3D.SetRange(pdMin.Z, pdMax.Z);
+				}
+			}
+
+			if (bEffectEnabled)
+			{
+				// The effect variant depends on these four counts. The palette count is the
+				// largest step count plus one over all surface series, and the laser light count
+				// is always zero here.
+				this.m_rd.rbqxw(this.m_rd.rbqxy(global::ElvaRo.RenderingDefinitions.EffectFlags.BasicEffect, new int[] {iPalettedRenderablesCount, iDirectionalLightCount, iPointLightCount, iLaserLightCount}));
+				// Effect parameters are pushed only when the renderer reports a parameter change,
+				// so skipping this block on an unchanged frame leaves the previous values bound.
+				if (this.m_rd.rbrdr()) // Do it only if there has been change in parameters.
+				{
+					this.m_rd.rbqyd(global::tawgm.rbqwg(59692));
+					this.m_rd.rbqye(global::tawgm.rbqwg(59597), m_view3D.m_camera.rbmls);
+					this.m_rd.rbqye(global::tawgm.rbqwg(59641), m_view3D.m_camera.rbmlk);
+					this.m_rd.rbqye(global::tawgm.rbqwg(59629), 0);
+					// These offsets are minus half of each box dimension, so the shader receives
+					// the box corner at (-W/2, -H/2, -D/2). Example: a width of 200 gives -100.
+					this.m_rd.rbqye(global::tawgm.rbqwg(59537), (float)-(m_view3D.m_dimensions.m_dWidth / 2.0));
+					this.m_rd.rbqye(global::tawgm.rbqwg(59550), (float)-(m_view3D.m_dimensions.m_dHeight / 2.0));
+					this.m_rd.rbqye(global::tawgm.rbqwg(59547), (float)-(m_view3D.m_dimensions.m_dDepth / 2.0));
+					this.m_rd.rbqye(global::tawgm.rbqwg(59520), rbjdq ? 1 : 0);
+					this.m_rd.rbqyf();
+					// Feed lights' parameters
+					this.rbjqh(m_view3D);
+				}
+			}
+			else
+			{
+				this.m_rd.rbqxw(null);
+			}
+
+			this.m_rd.rbhnr(global::tavuz.rbgnu, global::tavvh.rbgql);
+			this.m_rd.rbhnr(global::tavuz.rbgpc, global::tavvh.rbgql);
+
+			// Initial check that no cull flags are in place
+			this.m_rd.rbhnr(global::tavuz.rbgln, global::tavvf.rbged);
+			this.m_rd.rbhnr(global::tavuz.rbgpa, global::tavvf.rbged);
+			this.m_rd.rbhnr(global::tavuz.rbglo, global::tavvf.rbgeh);
+			this.m_rd.rbhnr(global::tavuz.rbgpb, global::tavvf.rbgeh);
+
+			// Apply default normal transforms
+			this.m_rd.rbhnr(global::tavuz.rbglu, true);
+
+			// Apply camera matrices
+			this.m_rd.rbqyg(global::tavve.rbgpq, m_view3D.m_camera.rbmli);
+			this.m_rd.rbqyg(global::tavve.rbgpr, m_view3D.m_camera.rbmll);
+
+			this.rbjqm();
+
+			List<tavxd> listTempPointLineLegendsGLOES;
+			this.rbjqp(out listTempPointLineLegendsGLOES);
+
+			this.m_rd.rbhnr(global::tavuz.rbgln, global::tavvf.rbgeg);
+			this.m_rd.rbhnr(global::tavuz.rbglo, global::tavvf.rbgeh);
+
+			// Check the surrounding boundaries
+			if (m_view3D.rbmym)
+			{
+				// The closest distance is tracked as a squared distance so no square root is
+				// needed. It starts at float.MaxValue, so an empty vertex array leaves it at that
+				// value.
+				m_view3D.m_fSeriesBoundingBoxClosestDistanceSq = float.MaxValue;
+				float fDistance2 = float.MaxValue;
+				Vector3[] vertices3 = rbjqj();
+
+				// Find min distance between each vertex and Camera position
+				int iLength = vertices3.Length;
+				for (int i = 0; i < iLength; ++i)
+				{
+					fDistance2 = global::SharpDX.Vector3.DistanceSquared(vertices3[i], m_view3D.m_camera.rbmlk);
+					if (fDistance2 < m_view3D.m_fSeriesBoundingBoxClosestDistanceSq)
+					{
+						m_view3D.m_fSeriesBoundingBoxClosestDistanceSq = fDistance2;
+					}
+				}
+
+				// Find what box is closest to Camera...
+				List<ElvaRo.WPF.Charting.Views.View3D.WallBase> listBoxCandidates = new List<ElvaRo.WPF.Charting.Views.View3D.WallBase>();
+				if (m_view3D.m_wallBack != null && m_view3D.m_wallBack.m_bVisible)
+				{
+					m_view3D.m_wallBack.rbrjb(m_view3D);
+					listBoxCandidates.Add(m_view3D.m_wallBack);
+					if (m_view3D.m_wallBack.rbmdm)
+					{
+						m_view3D.m_wallBack.rbmkd(); // Recalc shape with axis divisions, if needed..
+					}
+				}
+				if (m_view3D.m_wallFront != null && m_view3D.m_wallFront.m_bVisible)
+				{
+					m_view3D.m_wallFront.rbrjb(m_view3D);
+					listBoxCandidates.Add(m_view3D.m_wallFront);
+					if (m_view3D.m_wallFront.rbmdm)
+					{
+						m_view3D.m_wallFront.rbmkd(); // Recalc shape with axis divisions, if needed..
+					}
+				}
+				if (m_view3D.m_wallBottom != null && m_view3D.m_wallBottom.m_bVisible)
+				{
+					m_view3D.m_wallBottom.rbrjb(m_view3D);
+					listBoxCandidates.Add(m_view3D.m_wallBottom);
+					if (m_view3D.m_wallBottom.rbmdm)
+					{
+						m_view3D.m_wallBottom.rbmkd(); // Recalc shape with axis divisions, if needed..
+					}
+				}
+				if (m_view3D.m_wallTop != null && m_view3D.m_wallTop.m_bVisible)
+				{
+					m_view3D.m_wallTop.rbrjb(m_view3D);
+					listBoxCandidates.Add(m_view3D.m_wallTop);
+					if (m_view3D.m_wallTop.rbmdm)
+					{
+						m_view3D.m_wallTop.rbmkd(); // Recalc shape with axis divisions, if needed..
+					}
+				}
+				if (m_view3D.m_wallLeft != null && m_view3D.m_wallLeft.m_bVisible)
+				{
+					m_view3D.m_wallLeft.rbrjb(m_view3D);
+					listBoxCandidates.Add(m_view3D.m_wallLeft);
+					if (m_view3D.m_wallLeft.rbmdm)
+					{
+						m_view3D.m_wallLeft.rbmkd(); // Recalc shape with axis divisions, if needed..
+					}
+				}
+				if (m_view3D.m_wallRight != null && m_view3D.m_wallRight.m_bVisible)
+				{
+					m_view3D.m_wallRight.rbrjb(m_view3D);
+					listBoxCandidates.Add(m_view3D.m_wallRight);
+					if (m_view3D.m_wallRight.rbmdm)
+					{
+						m_view3D.m_wallRight.rbmkd(); // Recalc shape with axis divisions, if needed..
+					}
+				}
+				// Only visible, non-null walls are candidates. Each wall is prepared before
+				// selection, so the chosen wall's shape is up to date.
+				m_view3D.rbmrb = this.rbjrb(listBoxCandidates, m_view3D.m_fSeriesBoundingBoxClosestDistanceSq);
+
+				m_view3D.rbmym = false;
+			}
+			
+
+			this.m_rd.rbhnr(global::tavuz.rbgmu, true);
+			this.rbjqn(false);
+
+			if (rbjdq)
+			{
+				// Six user clip planes bound the data box: each has a unit normal pointing inward
+				// along one axis, and its distance term is half the box size on that axis.
+				// Example: with a width of 200, points with x between -100 and 100 pass the left
+				// and right planes.
+				this.m_rd.rbrbt(0, new global::SharpDX.Mathematics.Interop.RawVector4(-1f, 0f, 0f, (float)(m_view3D.m_dimensions.m_dWidth / 2.0))); // Move left
+				this.m_rd.rbrbt(1, new global::SharpDX.Mathematics.Interop.RawVector4(1f, 0f, 0f, (float)(m_view3D.m_dimensions.m_dWidth / 2.0))); // Move right
+				this.m_rd.rbrbt(2, new global::SharpDX.Mathematics.Interop.RawVector4(0f, 0f, -1f, (float)(m_view3D.m_dimensions.m_dDepth / 2.0))); // Move back
+				this.m_rd.rbrbt(3, new global::SharpDX.Mathematics.Interop.RawVector4(0f, 0f, 1f, (float)(m_view3D.m_dimensions.m_dDepth / 2.0))); // Move front
+				this.m_rd.rbrbt(4, new global::SharpDX.Mathematics.Interop.RawVector4(0f, -1f, 0f, (float)(m_view3D.m_dimensions.m_dHeight / 2.0))); // Move bottom
+				this.m_rd.rbrbt(5, new global::SharpDX.Mathematics.Interop.RawVector4(0f, 1f, 0f, (float)(m_view3D.m_dimensions.m_dHeight / 2.0))); // Move top
+				// The bit mask 0b111111 (63) turns on exactly the six planes set above, indexes 0
+				// through 5. Adding a plane without widening this mask leaves it inactive.
+				int iEnabledClipPlaneFlags = (1 << 0) | (1 << 1) | (1 << 2) | (1 << 3) | (1 << 4) | (1 << 5);
+				this.m_rd.rbhnr(global::tavuz.rbgne, iEnabledClipPlaneFlags);
+			}
+			else
+			{
+				this.m_rd.rbhnr(global::tavuz.rbgne, 0);
+			}
+
+			List<tavxd> listTempPointLineLabels_MMOES = null;
+			this.m_rd.rbhnr(global::tavuz.rbgmu, true);
+			this.rbjrj();
+			// Feature slot 10 gates mesh models, series rendering and point-line draw modes
+			// together.
+			if (_featureNumbers[10] > 0)
+			{
+				// Mesh models are drawn in two groups around the series pass, so the BeforeSeries
+				// and AfterSeries order follows the enum.
+				this.rbjrq(MeshModelRenderingOrder.BeforeSeries);
+				// Needs separate list for labels in order to allow point-line series labels always to be rendered over graphics layer.
+				listTempPointLineLabels_MMOES = new List<tavxd>();
+				this.rbjri(out listTempPointLineLabels_MMOES, iPalettedRenderablesCount, iDirectionalLightCount, iPointLightCount);
+
+				this.rbjrq(MeshModelRenderingOrder.AfterSeries);
+				this.m_rd.rbhnr(global::tavuz.rbglh, global::tavvj.rbgqx);
+			}
+
+			// These three colors are set after series rendering only when parameters changed, for
+			// the passes that follow.
+			if (this.m_rd.rbrdr())
+			{
+				this.m_rd.rbqye(global::tawgm.rbqwg(59531), new global::SharpDX.Mathematics.Interop.RawColor4(1f, 1f, 1f, 1f));
+				this.m_rd.rbqye(global::tawgm.rbqwg(59576), new global::SharpDX.Mathematics.Interop.RawColor4(0f, 0f, 0f, 1f));
+				this.m_rd.rbqye(global::tawgm.rbqwg(59502), new global::SharpDX.Mathematics.Interop.RawColor4(1f, 1f, 1f, 1f));
+				this.m_rd.rbqyf();
+			}
+
+			this.m_rd.rbrdv(rctScene);
+			this.m_rd.rbhmv(rctScene);
+			m_view3D.rblpu();
+			this.m_rd.rbrfj(m_view3D.m_camera.rbmls);
+			if (_featureNumbers[10] > 0)
+			{
+				this.m_rd.rbhnr(global::tavuz.rbgmu, true);
+				this.rbjqc();
+				this.rbjqe();
+			}
+			// Clipping is switched off after series and mesh passes, so the second pass and the
+			// draw modes that follow are not cut at the axis ranges.
+			if (rbjdq)
+			{
+				this.m_rd.rbhnr(global::tavuz.rbgne, 0);
+			}
+			this.m_rd.rbhnr(global::tavuz.rbgmu, true);
+			this.rbjqn(true);
+			if (_featureNumbers[10] > 0)
+			{
+				this.RenderPointLineDrawModes();
+			}
+			this.m_rd.rbhnr(global::tavuz.rbglh, global::tavvj.rbgqw);
+
+			// Reset viewports
+			this.m_rd.rbrdv(rctBakViewport);
+			// The orientation arrows are drawn with the viewport reset, then the scene viewport is
+			// restored for the legends.
+			this.m_rd.rbhmv(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
+
+			if (m_view3D.m_orientationArrowsOptions.m_bArrowVisible)
+			{
+				this.RenderOrientationArrows();
+
+			}
+
+			this.m_rd.rbrdv(rctScene);
+			this.m_rd.rbhmv(rctScene);
+			#endregion
+
+			#region Draw Point-Line series 3D Marker and Line Legends
+			m_view3D.rblpu();
+
+			this.m_rd.rbhnr(global::tavuz.rbglp, global::tavvb.rbgph);
+			// Feature slot 17 gates the legend pass.
+			if (_featureNumbers[17] > 0)
+			{
+				rbjrd();
+			}
+			this.m_rd.rbrdv(rctBakViewport);
+			rbjdr = rctScene;
+			rbjds = rctBakViewport;
+
+			// The label and legend lists, viewports and projection are kept for a later overlay
+			// pass. The lists are cleared at the start of the next render.
+			rbjdt = listTempPointLineLabels_MMOES;
+			rbjdu = listTempPointLineLegendsGLOES;
+			rbjdv = projMatrix;
+
+			this.rbjrj();
+			#endregion
+
+			this.m_rd.rbhnr(global::tavuz.rbglh, false);
+
+			this.m_rd.rbrcc();
+
+			// Update Legends's Y-positions.
+			if (!rbixb)
+			{
+				rbjpv();
+			}
+
+			#region Draw Data Cursor
+			// Draw Data Cursor
+			if (this.m_rd != null && this.m_rd.rbqxi() && this.m_view3D != null && rbjdj)
+			{
+				ElvaRo.RenderingDefinitions.PointFloat ptCPosition = new ElvaRo.RenderingDefinitions.PointFloat((float)rbizo.X, (float)rbizo.Y);
+				m_view3D.m_dataCursor.rbpjx(0, iDirectionalLightCount, iPointLightCount);
+				this.rbjpq(m_view3D.m_dataCursor, ptCPosition, false);
+			}
+			#endregion
+			m_view3D.rblpu();
+			m_view3D.rbloq();
+
+			this.rbjne(m_view3D);
+		}
+
+		/// <summary>
+		/// Perform transparency pass check, and re-sort if required
+		/// </summary>
+		/// <param name="transRender">transparency object that is being rendered</param>
+		private void CheckTransparencyPass(global::ElvaRo.WPF.Charting.Views.View3D.TransparencyRenderItem transRender, ref bool performTransparencyAdapter, global::tawbn[] pudds, bool bProceedWithRender = true)
+		{
+			switch (transRender.m_transparencyRenderMode)
+			{
+				// Shader approximation only sets the adapter flag. The caller then has to finish
+				// the pass through FinishTransparencyPass.
+				case TransparencyRenderMode.ShaderApproximation:
+					performTransparencyAdapter = true;
+					break;
+				case TransparencyRenderMode.OrderingTriangles:
+					// Triangles are re-sorted against the camera position only when the item is
+					// flagged, and the flag is cleared afterwards. Later frames reuse the order
+					// until the item is flagged again.
+					if (transRender.rbmqz == true)
+					{
+						foreach (global::tawbn pPudds in pudds)
+						{
+							if (pPudds != null)
+								this.m_rd.rbreb(pPudds, this.m_view3D.m_camera.rbmlk);
+						}
+						transRender.rbmqz = false;
+					}
+					break;
+				case TransparencyRenderMode.Unordered:
+					break;
+			}
+
+
+			if (bProceedWithRender)
+			{
+				this.rbjrk(transRender);
+			}
+		}
+
+		private void FinishTransparencyPass(bool bFinish)
+		{
+			if (bFinish)
+			{
+				this.m_rd.rbreh();
+			}
+		}
+		#endregion Private methods
+
+		#region 3D Render
+
+		private void RenderOrientationArrows()
+		{
+			#region Get Camera matrices
+			this.m_rd.rbqyg(global::tavve.rbgpq, m_view3D.m_camera.rbmli);
+			SharpDX.Matrix orientBak = m_view3D.m_camera.rbmll;
+			this.m_rd.rbqyg(global::tavve.rbgpr, m_view3D.m_camera.rbmlm);
+			SharpDX.Matrix projBak = m_view3D.m_camera.rbmls;
+			// The arrow pass temporarily swaps the camera projection. It is restored at the end of
+			// this method, so an early return in between would leave the wrong projection in
+			// place.
+			m_view3D.m_camera.rbmls = m_view3D.m_camera.rbmln; // <- Temporary change to Projection Matrix
+			#endregion
+			#region Calc 3D position
+			float arrowSize = (float)m_view3D.m_orientationArrowsOptions.m_dArrowLength;
+			float shaftWidthFitted = (float)10;
+			// The arrow anchor sits arrowSize + 10 pixels in from the left and bottom margins.
+			// Screen Y grows downward, so it is measured from the control height.
+			Vector2 view2Center = new Vector2(arrowSize + shaftWidthFitted + m_view3D.m_iMarginLeft, (this.rbixc) - arrowSize - shaftWidthFitted - m_view3D.m_iMarginBottom);
+			Vector3 screenCenter = new Vector3(view2Center.X, view2Center.Y, (float)0);
+			Vector3 screenCenterForward = new Vector3(view2Center.X, view2Center.Y, (float)1);
+			Vector3 origin = Vector3.Unproject(screenCenter, (float)0, (float)0, (float)this.rbixd, (float)this.rbixc, (float)0, (float)1, m_view3D.m_camera.rbmls);
+			Vector3 dir = Vector3.Unproject(screenCenterForward, (float)0, (float)0, (float)this.rbixd, (float)this.rbixc, (float)0, (float)1, m_view3D.m_camera.rbmls) - origin;
+			dir.Normalize();
+			// The tip is placed 100 units along the unprojected view ray, starting from the
+			// near-plane point under the anchor.
+			Vector3 tip = origin + (dir * (float)100);
+			#endregion
+
+			#region Lighting
+			RDLight3DList lightList = rbjqd(rbiwc);
+			this.m_rd.rbrbr(lightList, rbiwc.m_camera.rbmlk);
+			this.rbjsc(false);
+			this.m_rd.rbhnr(global::tavuz.rbglh, true);
+			#endregion
+
+			#region Fit arrow size to screen
+			// A 10-unit segment is projected along each axis at the tip. The longest projected
+			// length sets the world-to-pixel scale.
+			Vector2 ptXStart = rbiwc.rbmya(new Vector3(tip.X - shaftWidthFitted / 2f, tip.Y, tip.Z), false);
+			Vector2 ptXEnd = rbiwc.rbmya(new Vector3(tip.X + shaftWidthFitted / 2f, tip.Y, tip.Z), false);
+			Vector2 ptYStart = rbiwc.rbmya(new Vector3(tip.X, tip.Y - shaftWidthFitted / 2f, tip.Z), false);
+			Vector2 ptYEnd = rbiwc.rbmya(new Vector3(tip.X, tip.Y + shaftWidthFitted / 2f, tip.Z), false);
+			Vector2 ptZStart = rbiwc.rbmya(new Vector3(tip.X, tip.Y, tip.Z - shaftWidthFitted / 2f), false);
+			Vector2 ptZEnd = rbiwc.rbmya(new Vector3(tip.X, tip.Y, tip.Z + shaftWidthFitted / 2f), false);
+			double dXLengthSq = (ptXEnd.X - ptXStart.X) * (ptXEnd.X - ptXStart.X) + (ptXEnd.Y - ptXStart.Y) * (ptXEnd.Y - ptXStart.Y);
+			double dYLengthSq = (ptYEnd.X - ptYStart.X) * (ptYEnd.X - ptYStart.X) + (ptYEnd.Y - ptYStart.Y) * (ptYEnd.Y - ptYStart.Y);
+			double dZLengthSq = (ptZEnd.X - ptZStart.X) * (ptZEnd.X - ptZStart.X) + (ptZEnd.Y - ptZStart.Y) * (ptZEnd.Y - ptZStart.Y);
+			double dScreenLength;
+			if (dXLengthSq > dYLengthSq)
+			{
+				if (dXLengthSq > dZLengthSq)
+					dScreenLength = Math.Sqrt(dXLengthSq);
+				else
+					dScreenLength = Math.Sqrt(dZLengthSq);
+			}
+			else if (dYLengthSq > dZLengthSq)
+			{
+				dScreenLength = Math.Sqrt(dYLengthSq);
+			}
+			else
+			{
+				dScreenLength = Math.Sqrt(dZLengthSq);
+			}
+			// The world length is chosen so the longest axis spans arrowSize pixels on screen.
+			// Example: if 10 units project to 20 px and arrowSize is 50, the length is 50 * 10 /
+			// 20 = 25. A zero projected length would divide by zero.
+			float arrowLength = arrowSize * shaftWidthFitted / (float)dScreenLength;
+			float arrowWidth = (float)m_view3D.m_orientationArrowsOptions.m_dArrowWidth * shaftWidthFitted / (float)dScreenLength;
+			#endregion
+
+			#region Render
+			global::tawbn arrowX, arrowY, arrowZ; global::tawbn headX, headY, headZ;
+			#region Cones
+			Vector3[] dvXCone = new Vector3[2] { tip, tip + new Vector3(arrowLength, 0, 0) };
+			Vector3[] dvYCone = new Vector3[2] { tip, tip + new Vector3(0, arrowLength, 0) };
+			Vector3[] dvZCone = new Vector3[2] { tip, tip + new Vector3(0, 0, arrowLength) };
+
+			arrowX = this.m_rd.rbqyx(dvXCone, true, arrowWidth, global::tavwb.rbejn, global::tavvz.rbgsl, 1, global::tavwa.rbfla, m_view3D.m_orientationArrowsOptions.rbmqa, tavwd.rbgtu);
+			arrowY = this.m_rd.rbqyx(dvYCone, true, arrowWidth, global::tavwb.rbejn, global::tavvz.rbgsl, 1, global::tavwa.rbfla, m_view3D.m_orientationArrowsOptions.rbmqb, tavwd.rbgtu);
+			arrowZ = this.m_rd.rbqyx(dvZCone, true, arrowWidth, global::tavwb.rbejn, global::tavvz.rbgsl, 1, global::tavwa.rbfla, m_view3D.m_orientationArrowsOptions.rbmqc, tavwd.rbgtu);
+			#endregion
+			#region Arrowheads
+			// Cone heads point up +Y by default. Rotating by -90 degrees about Z aligns the head
+			// with +X, and +90 degrees about X aligns it with +Z, before it moves to the shaft
+			// end.
+			SharpDX.Matrix XT = SharpDX.Matrix.RotationZ(-(float)Math.PI / 2) * SharpDX.Matrix.Translation(dvXCone[1]);
+			// Each head is three times the shaft width and one fifth of the shaft length, built
+			// with 20 segments.
+			headX = this.m_rd.rbqzf(arrowWidth * 3, arrowLength / 5.0F, 20, XT, m_view3D.m_orientationArrowsOptions.rbmqa);
+			SharpDX.Matrix YT = SharpDX.Matrix.Translation(dvYCone[1]);
+			headY = this.m_rd.rbqzf(arrowWidth * 3, arrowLength / 5.0F, 20, YT, m_view3D.m_orientationArrowsOptions.rbmqb);
+			SharpDX.Matrix ZT = SharpDX.Matrix.RotationX((float)Math.PI / 2) * SharpDX.Matrix.Translation(dvZCone[1]);
+			headZ = this.m_rd.rbqzf(arrowWidth * 3, arrowLength / 5.0F, 20, ZT, m_view3D.m_orientationArrowsOptions.rbmqc);
+			#endregion
+
+			this.m_rd.rbrap(arrowX);
+			this.m_rd.rbrap(arrowY);
+			this.m_rd.rbrap(arrowZ);
+
+			this.m_rd.rbrap(headX);
+			this.m_rd.rbrap(headY);
+			this.m_rd.rbrap(headZ);
+
+			// The renderables are released only after all six draw calls.
+			global::tawbn.rbiae(ref arrowX);
+			global::tawbn.rbiae(ref arrowY);
+			global::tawbn.rbiae(ref arrowZ);
+
+			global::tawbn.rbiae(ref headX);
+			global::tawbn.rbiae(ref headY);
+			global::tawbn.rbiae(ref headZ);
+
+			this.m_rd.rbrbs();
+			#endregion
+
+			#region Restore Camera matrices
+			this.m_rd.rbqyg(global::tavve.rbgpr, orientBak);
+			m_view3D.m_camera.rbmls = projBak;
+			#endregion
+
+			this.m_rd.rbhnr(global::tavuz.rbglh, false);
+		}
+
+		/// <summary>
+		/// Renders PLD's associated with Series
+		/// </summary>
+		private void RenderPointLineDrawModes()
+		{
+			if (m_view3D == null)
+				return;
+			if (m_view3D.rbmrn != PointLineDrawModes.None)
+			{
+
+				if (m_view3D.rbmrl != null)
+				{
+					RDLight3DList lightList = rbjqd(m_view3D);
+					this.m_rd.rbrbr(lightList, m_view3D.m_camera.rbmlk);
+
+					this.m_rd.rbqyg(global::tavve.rbgpq, m_view3D.m_camera.rbmli);
+					this.m_rd.rbqyg(global::tavve.rbgpr, m_view3D.m_camera.rbmll);
+					this.m_rd.rbqyg(global::tavve.rbgqa, SharpDX.Matrix.Identity);
+
+					this.m_rd.rbhnr(global::tavuz.rbglw, true);
+					this.m_rd.rbhnr(global::tavuz.rbglp, global::tavvb.rbfla);
+					ElvaRo.RenderingEngine.RenderingEngineBase.jjbmh flhVertexBinaryDefLayer = default(ElvaRo.RenderingEngine.RenderingEngineBase.jjbmh);
+					flhVertexBinaryDefLayer.rbgzr = m_view3D.m_zoomPanOptions.rbnac;
+					this.m_rd.rbmko(flhVertexBinaryDefLayer);
+
+					// The fill renderable is drawn only when the fill color's alpha is nonzero.
+					// The outline renderable is always drawn.
+					if ((int)m_view3D.m_zoomPanOptions.rbnac.A > 0)
+					{
+						this.m_rd.rbrap(m_view3D.rbmrl);
+					}
+
+					this.m_rd.rbrap(m_view3D.rbmrm);
+
+					this.m_rd.rbhnr(global::tavuz.rbglw, false);
+
+					this.m_rd.rbhnr(global::tavuz.rbehs, ElvaRo.RenderingDefinitions.ColorRD.Black.rbhbh());
+
+					this.m_rd.rbmko(m_view3D.rbmxs);
+					this.m_rd.rbrbs();
+					this.m_rd.rbhnr(global::tavuz.rbglp, global::tavvb.rbgph);
+				}
+			}
+		}
+
+		private void RenderDirectionLine(ElvaRo.RenderingDefinitions.ColorRD color, Vector3 direction)
+		{
+			float fLength = (float)(m_view3D.m_dimensions.m_dWidth / 2.0);
+
+
+			// The same segment is listed three times, which makes six vertices for one drawn
+			// direction line of half the box width.
+			Vector3[] vertices = new Vector3[6];
+			vertices[0] = new Vector3(0F, 0F, 0F);
+			vertices[1] = (Vector3)(direction * fLength);
+			vertices[2] = new Vector3(0F, 0F, 0F);
+			vertices[3] = (Vector3)(direction * fLength);
+			vertices[4] = new Vector3(0F, 0F, 0F);
+			vertices[5] = (Vector3)(direction * fLength);
+
+			global::tawbn lineRenderable = m_rd.rbqyx(vertices, true, 1.0f, global::tavwb.rbfjx, global::tavvz.rbgsl, 1, global::tavwa.rbfla, color, tavwd.rbgtu);
+
+			this.m_rd.rbhme(lineRenderable);
+			global::tawbn.rbgkz(lineRenderable);
+		}
+		#endregion 3D Render
+	}
+	#endregion Classes and Interfaces
+}

@@ -1,0 +1,491 @@
+using System.Collections.Generic;
+using global_tawgm = global::tawgm;
+using ElvaRo.RenderingDefinitions;
+using ElvaRo.WPF.Charting.Axes;
+using ElvaRo.WPF.Charting.SeriesXY;
+using ElvaRo.WPF.Charting.Views;
+using ElvaRo.WPF.Charting.Views.ViewXY;
+namespace ElvaRo.WPF.Charting
+{
+ public sealed partial class LightningChart : System.Windows.Controls.ContentControl, System.Windows.IWeakEventListener, ElvaRo.WPF.Charting.IChartNode, ElvaRo.WPF.Charting.IChartNodeInt, System.IDisposable
+ {
+  /// <summary>
+  /// Renders the visible point line series assigned to the given X axis.
+  /// </summary>
+  private void RenderPointLineSeries(ElvaRo.WPF.Charting.Axes.AxisX axisX, double y0, double y1, int mode, double graphY, int pass, bool bypassInvisibility)
+  {
+   if (this.m_rd == null)  return;
+   if ((mode != 0) && (mode != 1))  return;
+   System.Collections.Generic.IList<PointLineSeriesBase> listPLS = this.m_viewXY.GetLineSeriesOfAxisX(axisX);
+   System.Collections.Generic.List<PointLineSeriesBase> listPLS2 = new System.Collections.Generic.List<PointLineSeriesBase>();
+   for (int i = 0; i < listPLS.Count; i++)//each series
+   {
+    if ((listPLS[i].m_bVisible && listPLS[i].rbrmf()) || rbjxe(listPLS[i]))
+     listPLS2.Add(listPLS[i]);
+    listPLS[i]?.rbrjb(this.m_viewXY);
+   }
+   if (0 < listPLS2.Count) RenderPointLineSeries(listPLS2, pass, graphY, mode, y0, y1, bypassInvisibility);
+  }
+  /// <summary>
+  /// Renders the point line series of the given X axis, smoothing the lines with a blur pass when enhanced anti-aliasing is not used.
+  /// </summary>
+  private void RenderPointLineSeriesWithBlur(ElvaRo.WPF.Charting.Axes.AxisX axisX, double y0, double y1, int mode, int pass)
+  {
+   if (this.m_rd == null) return;
+   if ((mode != 0) && (mode != 1))  return;
+   System.Collections.Generic.IList<PointLineSeriesBase> listPLS = this.m_viewXY.GetLineSeriesOfAxisX(axisX);
+   if (listPLS.Count < 1)  return;
+   //collect list of series to be drawn
+   System.Collections.Generic.List<PointLineSeriesBase> plsTobeDrawn = new System.Collections.Generic.List<PointLineSeriesBase>();
+   for (int i = 0; i < listPLS.Count; i++)//each series
+   {
+    if ((listPLS[i].m_bVisible && listPLS[i].rbrmf()) || rbjxe(listPLS[i]))
+     plsTobeDrawn.Add(listPLS[i]);
+    listPLS[i]?.rbrjb(this.m_viewXY);
+   }
+   if (plsTobeDrawn.Count < 1) return;
+   // The blur path is taken only when enhanced anti-aliasing is None, or when it is
+   // IfNotSupportedByHardware and rbqxk reports no hardware support. In all other cases the series
+   // are drawn directly.
+   if (!((this.m_renderOptions.m_renderOptionsViewXY.m_enhancedAA == EnhancedAntiAliasing.None)
+    || (this.m_renderOptions.m_renderOptionsViewXY.m_enhancedAA == EnhancedAntiAliasing.IfNotSupportedByHardware 
+    && !m_rd.rbqxk())))
+   {
+    this.DrawPointLineSeries(plsTobeDrawn, mode, axisX, y0, y1, false, pass, -1);
+   }
+   else
+   {
+    int texW = this.rbixd;
+    int texH = this.rbixc;
+    int renderTarget = this.m_rd.rbrbv();
+    // If the offscreen target exists but can no longer take texW by texH, it is released through
+    // rbhtj so that the check on the next line creates a new one at the current size.
+    if (0 <= this.rbiyb && !this.m_rd.rbril(
+     this.rbiyb, texW, texH))
+     global::tawak.rbhtj(
+      this, ref this.rbiyb);
+    if (this.rbiyb < 0)
+     this.rbiyb = this.m_rd.rbray(texW, texH);
+    this.m_rd.rbgaf(0, ref this.rbiyb, /*clearColor*/false);
+    //Graph background
+    ElvaRo.RenderingDefinitions.RectangleRD viewXYBackground;
+    if (null != this.m_viewXY.m_fillGraph)
+    {
+     // The graph fill colour is used with alpha 0, so the offscreen target is cleared to a fully
+     // transparent copy of the background colour before the lines are blurred over it.
+     ElvaRo.RenderingDefinitions.ColorRD color = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(0, this.m_viewXY.m_fillGraph.m_color);
+     this.m_rd.rbhak(color, 0.0f, 0);
+    }
+    else
+    {
+     this.m_rd.rbhak(ElvaRo.RenderingDefinitions.ColorRD.White, 0.0f, 0);
+    }
+    this.DrawPointLineSeries(plsTobeDrawn, mode, axisX, y0, y1, false, pass, -1);
+    //Set original position and background
+    viewXYBackground = this.m_rd.rbhmu();
+    // Mode 1 clips to rbqin and every other mode clips to rbqim. Only modes 0 and 1 can reach this
+    // point.
+    if (mode == 1)
+     this.m_rd.rbhmv(axisX.rbqin);
+    else
+     this.m_rd.rbhmv(axisX.rbqim);
+    //Render blur effect
+    this.m_rd.rbqxw(this.m_rd.rbqxy(ElvaRo.RenderingDefinitions.EffectFlags.BlurEffect, null));
+    // If the blur effect could not be set up, the method returns while the offscreen target is
+    // still bound, and it skips the rbhnn(false) reset at the end.
+    if (!this.m_rd.rbrdr())
+     return;
+    //Go back to rendertarget bitmap width and height
+    this.m_rd.rbgaf(0, ref renderTarget, /*clearColor*/true);
+    // Once renderTarget has been handed back to the renderer it is set to -1 so the index is not
+    // reused or treated as still owned here.
+    renderTarget = -1;//mark as not used
+    this.m_rd.rbqyd(global_tawgm.rbqwg(80791));
+    this.m_rd.rbqxz();
+    // The blur samples by one texel step, so 1/(texW-1) is used. For example, with texW = 1025 the
+    // step is 1/1024. A width of 1 would divide by zero, giving an infinite float rather than an
+    // exception.
+    this.m_rd.rbqye(global_tawgm.rbqwg(80794), 1.0f / (texW - 1));
+    this.m_rd.rbqye(global_tawgm.rbqwg(80781), 1.0f / (texH - 1));
+    this.m_rd.rbqyf();
+    this.m_rd.rbqyb(0);
+    // When rbjaz is 9 the blurred texture is drawn one pixel narrower and shorter than texW and
+    // texH; every other value uses the full size. The point bitmap further down follows the same
+    // split.
+    if (this.rbjaz == 9)
+    {
+     this.m_rd.rberp(this.rbiyb, 
+      0, 0, texW - 1, texH - 1
+      );
+    }
+    else
+    {
+     this.m_rd.rberp(this.rbiyb,
+      0, 0, texW, texH
+      );
+    }
+    this.m_rd.rbqyc();
+    this.m_rd.rbqya();
+    this.m_rd.rbhmv(viewXYBackground);//Set view XY background back to what it was
+   }
+   this.m_rd.rbhnn(false);
+  }
+  /// <summary>
+  /// Sets the palette step values and colors as effect parameters.
+  /// </summary>
+  private void SetPaletteStepParameters(ElvaRo.WPF.Charting.Axes.AxisY axisY, ValueRangePalette palette, bool halfTransparent)
+  {
+   // The cached step list is rebuilt whenever its count no longer matches m_listSteps. A null step
+   // list counts as zero steps.
+   if (palette.rblhf.Count != (palette.m_listSteps != null ? palette.m_listSteps.Count : 0)) palette.rblhk();
+   //Set count
+   int n = palette.rblhf.Count;
+   for (int i = 0; i < n; i++)
+   {
+    string i2 = i.ToString();
+    float maxValF = axisY.rblxx(palette.rblhf[i].m_dMaxValue);
+    // Each step i gets its own maximum-value parameter and its own colour parameter, and both
+    // names are built from the step index. The step count is written last.
+    string paramName = global_tawgm.rbqwg(80816) + i2 + global_tawgm.rbqwg(80724);
+    this.m_rd.rbqye(paramName, maxValF);
+    ElvaRo.RenderingDefinitions.ColorRD color = palette.rblhf[i].m_color;
+    if (halfTransparent)
+     color = ElvaRo.RenderingDefinitions.ColorRD.FromArgb((int)(color.A / 2), (int)(color.R), (int)(color.G), (int)(color.B));
+    this.m_rd.rbqye<SharpDX.Mathematics.Interop.RawColor4>(
+     global_tawgm.rbqwg(80726) + i2 + global_tawgm.rbqwg(80724),
+     global::tavxs.rbhdc(color));
+   }
+   this.m_rd.rbqye(global_tawgm.rbqwg(80705), n);
+  }
+  /// <summary>
+  /// Renders point line series, in parallel when there is more than one series.
+  /// </summary>
+  private void RenderPointLineSeries(System.Collections.Generic.List<PointLineSeriesBase> customTargetSeries, int pass
+   , double graphY, int mode, double y0, double y1, bool bypassInvisibility)
+  {
+   int sCount = customTargetSeries.Count;
+   if (sCount == 0) return;
+   // Several series are rendered on parallel workers, so rbjxm must be safe to call concurrently
+   // for different series. A single series runs on the calling thread.
+   if (1 < sCount)
+   {
+    System.Threading.Tasks.Parallel.For(0, sCount, global::tavrp.rbegm,
+     index => this.rbjxm(customTargetSeries[index], mode, y0, y1, graphY, pass, bypassInvisibility));
+   }
+   else
+   {
+    for (int i = 0; i < sCount; i++)
+    {
+     this.rbjxm(customTargetSeries[i], mode, y0, y1, graphY, pass, bypassInvisibility);
+    }
+   }
+  }
+  /// <summary>
+  /// Renders high-low series, in parallel when there is more than one series.
+  /// </summary>
+  private void RenderHighLowSeries(System.Collections.Generic.IList<HighLowSeriesBase> customTargetSeries, int pass
+   , double graphY, int mode, double y0, double y1)
+  {
+   int sCount = customTargetSeries.Count;
+   if (sCount == 0) return;
+   if (1 < sCount)
+   {
+    // Each high-low series is handed to rbjxp on its own worker; the same rule about concurrent
+    // calls applies as for point line series.
+    System.Threading.Tasks.Parallel.For(0, sCount, global::tavrp.rbegm,
+     index => this.rbjxp(customTargetSeries[index], mode, y0, y1, graphY, pass));
+   }
+   else
+   {
+    for (int i = 0; i < sCount; i++)
+    {
+     this.rbjxp(customTargetSeries[i], mode, y0, y1, graphY, pass);
+    }
+   }
+  }
+  /// <summary>
+  /// Renders stock series, in parallel when there is more than one series.
+  /// </summary>
+  private void RenderStockSeries(System.Collections.Generic.IList<StockSeries> customTargetSeries, int pass
+   , double graphY, int mode, ElvaRo.WPF.Charting.Axes.AxisX axisX, double y0, double y1)
+  {
+   int sCount = customTargetSeries.Count;
+   if (sCount == 0) return;
+   if (1 < sCount)
+   {
+    // Each stock series is handed to rbjxn on its own worker; the same rule about concurrent calls
+    // applies.
+    System.Threading.Tasks.Parallel.For(0, sCount, global::tavrp.rbegm,
+     index => this.rbjxn(customTargetSeries[index], mode, axisX, y0, y1, graphY, pass));
+   }
+   else
+   {
+    for (int i = 0; i < sCount; i++)
+    {
+     this.rbjxn(customTargetSeries[i], mode, axisX, y0, y1, graphY, pass);
+    }
+   }
+  }
+  /// <summary>
+  /// Render series.
+  /// </summary>
+  private void DrawPointLineSeries(System.Collections.Generic.List<PointLineSeriesBase> seriesList, int mode,
+   ElvaRo.WPF.Charting.Axes.AxisX axisX, double y0, double y1,
+    bool bypassInvisibility, int pass, int initialBlurRectHeight = -1)
+  {
+   ElvaRo.RenderingDefinitions.RectangleRD axisXRect;
+   if (mode == 0)
+    axisXRect = axisX.rbqim;
+   else
+    axisXRect = axisX.rbqin;
+   //Determine can colour palettes be used
+   int maxEntryCount = 0;
+   bool bUseAnyPalette = false;
+   foreach (PointLineSeriesBase pls in seriesList)
+   {
+    int count = pls.m_palette.m_listSteps != null ? pls.m_palette.m_listSteps.Count : 0;
+    // The palette cache is rebuilt before maxEntryCount is read, so the multi-colour effect is
+    // sized for the largest current step list among all the series.
+    if (pls.m_palette.rblhf == null ||
+     count != pls.m_palette.rblhf.Count)
+     pls.m_palette.rblhk();
+    if (maxEntryCount < pls.m_palette.rblhf.Count) maxEntryCount = pls.m_palette.rblhf.Count;
+    // The palette flag uses the count taken before the rebuild, so a series with no steps never
+    // turns on the multi-colour effect.
+    bUseAnyPalette |= (pls.m_bUsePalette && pls.m_palette != null && count > 0);
+   }
+   if (bUseAnyPalette)
+   {
+    this.m_rd.rbqxw(this.m_rd.rbqxy(ElvaRo.RenderingDefinitions.EffectFlags.MultiColorLineEffect, new int[] { maxEntryCount }));
+    // If the multi-colour effect cannot be prepared, no series is drawn at all.
+    if (!this.m_rd.rbrdr())  return;
+    this.m_rd.rbqyd(global_tawgm.rbqwg(80737));
+   }
+   YAxesLayout yAxesLayout = YAxesLayout.Layered;
+   if (this.m_viewXY.m_axisLayout != null)
+    yAxesLayout = this.m_viewXY.m_axisLayout.m_YAxesLayout;
+   // This toggles the anti-aliasing state from its current value. Each series then sets it again
+   // from its own line style.
+   this.m_rd.rbhnn(!this.m_rd.rbhnm());
+   for (int i = 0; i < seriesList.Count; i++)//each series
+   {
+    PointLineSeriesBase pls = seriesList[i];
+    if (!(pls.m_bVisible || bypassInvisibility)) continue;
+    if (pls.m_iAssignXAxisIndex < 0 || pls.m_iAssignYAxisIndex < 0)
+     continue;
+    if (!pls.rbnxq(m_viewXY))
+     pls.rbrjb(m_viewXY);
+    // Axis indexes that cannot be resolved are treated as a configuration error and stop
+    // rendering. Negative indexes were already skipped above.
+    if (!m_viewXY.rblyt(pls))
+     throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, global_tawgm.rbqwg(80656), false);
+    if (!m_viewXY.rblyu(pls))
+     throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, global_tawgm.rbqwg(80594), false);
+    ElvaRo.WPF.Charting.Axes.AxisY axisY = pls.rbkqf;
+    if (axisY == null)
+    {
+     int count = m_viewXY.m_listYAxes != null ? m_viewXY.m_listYAxes.Count : 0;
+     // A Y axis index past the end of the list, including the case of an empty or null list, skips
+     // the series instead of throwing.
+     if (pls.m_iAssignYAxisIndex >= count)
+      continue;
+     axisY = m_viewXY.m_listYAxes[pls.m_iAssignYAxisIndex];
+    }
+    if (pls.rbkqe != null && !pls.rbnuf)
+    {
+     // bUseAnyPalette is recalculated for each series, so the begin and end calls for the effect
+     // below always pair up within the same series.
+     bUseAnyPalette = pls.m_bUsePalette && pls.m_palette != null && (pls.m_palette.m_listSteps != null ? pls.m_palette.m_listSteps.Count : 0) > 0;
+     if (bUseAnyPalette)
+     {
+      this.SetPaletteEffectParameters(axisY, pls.m_palette);
+      this.m_rd.rbqxz();
+     }
+     this.m_rd.rbhnn(pls.m_lineStyle.m_enumAntiAliasing == LineAntialias.Normal);
+     //On default, render in axis rectangle
+     ElvaRo.RenderingDefinitions.RectangleRD yRect = axisXRect;
+     float yGraphSegment_Top;
+     float yGraphSegment_Height;
+     axisY.GetGraphSegmentTopAndHeight(out yGraphSegment_Top, out yGraphSegment_Height);
+     // When stacked or segmented Y axes are used, the clip rectangle is limited to the vertical
+     // segment that belongs to this series' Y axis.
+     if (pls.m_bLimitYToStackSegment &&
+      (yAxesLayout == YAxesLayout.Stacked ||
+       yAxesLayout == YAxesLayout.Segmented))
+     {
+      ElvaRo.RenderingDefinitions.RectangleRD tmpRect;
+      if (!m_viewXY.Border.m_RenderBehindSeries)
+       tmpRect = new ElvaRo.RenderingDefinitions.RectangleRD(m_viewXY.rblup.Left, yGraphSegment_Top, m_viewXY.rblup.Width, yGraphSegment_Height);
+      else //behind series - clip to segment area.
+      {
+       global::tawdw clippingSeg = axisX.rbqir.rbkze[axisX.rbqio];
+       tmpRect = new ElvaRo.RenderingDefinitions.RectangleRD(clippingSeg.rbkzt.X, yGraphSegment_Top, clippingSeg.rbkzt.Width, yGraphSegment_Height);
+      }
+      tmpRect.rbgwu(yRect);
+      yRect = tmpRect;
+     }
+     if (mode == 0)
+     {
+      int axisSegmentCount = axisX.rbqir.rbkze.Count;
+      if (0 <= axisX.rbqio && axisX.rbqio < axisSegmentCount)
+      {
+       global::tawdw seg = axisX.rbqir.rbkze[axisX.rbqio];
+       ElvaRo.RenderingDefinitions.RectangleRD tmpRect = seg.rbkzt;
+       // When the line runs continuously across a scale break, the segment is widened by the break
+       // gap. On a reversed axis the segment is also shifted left by that gap, so the widening
+       // falls on the other side.
+       if (pls.m_bContinuousOverScaleBreak && 0 <= seg.rbkzs)
+       {
+        float gap = (float)axisX.rbqjd[seg.rbkzs].m_dGap;
+        tmpRect.Width = tmpRect.Width + gap;
+        if (axisX.m_bReversed) tmpRect.X = tmpRect.X - gap;
+       }
+       tmpRect.rbgwu(yRect);
+       yRect = tmpRect;
+      }
+     }
+     // An empty clip rectangle means there is nothing to draw, but an effect pass that has already
+     // been started must still be ended before moving on.
+     if (yRect.Width <= 0)
+     {
+      if (bUseAnyPalette)
+       this.m_rd.rbqya();
+      continue;///continue to next PointLineSeries
+     }
+     //Clip rectangle for all render operations below.
+     this.m_rd.rbhmv(yRect);
+     // A clip geometry built from the series' clip areas is applied on top of the clip rectangle,
+     // and it is released as soon as it has been set.
+     if (null != pls.m_aClipAreas && 0 < pls.m_aClipAreas.Count)
+     {
+      this.m_rd.rbhmh(this.rbjad, 0);
+      this.m_rd.rbhmg(this.rbjem);
+      global::tawbn clipGeometry = rbjue(pls, y0, y1, yGraphSegment_Top, yGraphSegment_Height);
+      this.m_rd.rbhnq(clipGeometry);
+      global::tawbn.rbiae(ref clipGeometry);
+     }
+     else
+      pls.rbnxj = null;
+     bool showErrorBars = false;
+     if (pls is ElvaRo.WPF.Charting.SeriesXY.PointLineSeries asPLS) showErrorBars = asPLS.m_errorBarSettings.m_bShowXError || asPLS.m_errorBarSettings.m_bShowYError;
+     else if (pls is ElvaRo.WPF.Charting.SeriesXY.FreeformPointLineSeries fplsr) showErrorBars = fplsr.m_errorBarSettings.m_bShowXError || fplsr.m_errorBarSettings.m_bShowYError;
+     if (bUseAnyPalette)
+      this.m_rd.rbqyb(0);
+     if (showErrorBars)
+      this.rbjyb(pls, mode, 0f, false);
+     //draw series line
+     this.m_rd.rbhnr(global::tavuz.rbglu, true);
+     this.m_rd.rbhnr(global::tavuz.rbgnz, pls.m_lineStyle.m_enumAntiAliasing == LineAntialias.Normal);
+     int si = pls.rbnlp();
+     if (pls.m_bVisible | bypassInvisibility && pls.m_bLineVisible)
+     {
+      //SERIES LINE. Render from buffer if can
+      if (mode == 0)
+      {
+       // A scrolling X axis draws the buffer directly and does not use the rbnut path.
+       if (axisX.m_enumScrollMode == XAxisScrollMode.Scrolling)
+       {
+        if (pls.rbnug[si].rblaf.Count > 0)
+        {
+         m_rd.rbhme(pls.rbnug[si].rblaf[0]);
+        }
+       }
+       else
+       {
+        global::tawbn lineBuffer = null;
+        if (pls.rbnug[si].rblaf.Count > 0)
+        {
+         lineBuffer = pls.rbnug[si].rblaf[0];
+        }
+        if (lineBuffer != null)
+        {
+         if (pls.rbnut != null) this.m_rd.rbesg(pls.rbnut, lineBuffer, pls.rbnop);
+         else m_rd.rbhme(lineBuffer);
+        }
+       }
+      }
+      else if (pls.rbnuh.Count > 0)
+      {
+       m_rd.rbhme(pls.rbnuh[0]);
+      }
+     }
+     if (bUseAnyPalette)
+     {
+      this.m_rd.rbqyc();
+      this.m_rd.rbqya();
+     }
+     ///POINT STYLE LINE & SYMBOL
+     if (pls.m_bVisible | bypassInvisibility && pls.m_bPointsVisible)
+     {
+      if (0 <= pls.rbnur)
+      {
+       ElvaRo.RenderingDefinitions.RectangleRD fRect;
+       if (mode == 0)
+        fRect = ElvaRo.RenderingDefinitions.RectangleRD.rbgwu(axisX.rbqim, m_viewXY.rblup);
+       else
+        fRect = ElvaRo.RenderingDefinitions.RectangleRD.rbgwu(axisX.rbqin, m_viewXY.rblup);
+       pls.rbnus = new ElvaRo.RenderingDefinitions.PointFloat((float)fRect.X, (float)fRect.Y);
+       // rbizs records whether the point bitmap rbnur is missing or invalid at the moment it is
+       // drawn.
+       rbizs = !this.m_rd.rbfzx(pls.rbnur);
+       if (rbjaz == 9)
+       {
+        this.m_rd.rberp(pls.rbnur, (int)fRect.Left, (int)fRect.Top, (int)fRect.Width, (int)fRect.Height);
+       }
+       else
+        this.m_rd.rberp(pls.rbnur, (int)fRect.Left, (int)fRect.Top, (int)fRect.Width + 1, (int)fRect.Height + 1);
+      }
+      else
+      {
+       this.m_rd.rbhnn(pls.m_pointStyle.m_bAntialiasing);
+       if (mode == 0)
+       {
+        if (pls.rbnuk[si].rblaf.Count > 0) m_rd.rbhme(pls.rbnuk[si].rblaf[0]);
+       }
+       else if (pls.rbnul.Count > 0) m_rd.rbhme(pls.rbnul[0]);
+      }
+     }
+     //RENDER ERRORBARS
+     rbjyw(y0, y1, pls, mode, pass);
+     // This is undone whenever m_aClipAreas is not null, even when it is empty and no clip
+     // geometry was pushed.
+     if (null != pls.m_aClipAreas)
+     {
+      this.m_rd.rbhmk();
+     }
+    }
+   }
+  }
+  /// <summary>
+  /// Sets the palette effect parameters for the given Y axis. 
+  /// </summary>
+  private void SetPaletteEffectParameters(ElvaRo.WPF.Charting.Axes.AxisY axisY, ValueRangePalette pPalette)
+  {
+   LightningChart.dkamd orient = LightningChart.dkamd.Undefined;
+   if (axisY.m_scaleType == AxisScaleType.Linear)
+   {
+    if (pPalette.m_type == PaletteType.Gradient)
+     orient = (axisY.m_bReversed) ? LightningChart.dkamd.LinearGradientReversed : LightningChart.dkamd.LinearGradient;
+    else //Gradient steps
+     orient = (axisY.m_bReversed) ? LightningChart.dkamd.StepsReversed : LightningChart.dkamd.Steps;
+   }
+   else
+   {
+    if (pPalette.m_type == PaletteType.Gradient)
+     orient = (axisY.m_bReversed) ? LightningChart.dkamd.LogarithmicGradientReversed : LightningChart.dkamd.LogarithmicGradient;
+    else //Gradient steps
+     orient = (axisY.m_bReversed) ? LightningChart.dkamd.StepsReversed : LightningChart.dkamd.Steps;
+   }
+   // A palette with no entries leaves the effect parameters as they were. The orientation computed
+   // above is then unused.
+   if (pPalette.rblhf.Count < 1) return;// There must be atleast one entry. Either gradient palette's default entry, single entry, or gradient steps min and max entry.
+   SetPaletteStepParameters(axisY, pPalette, false);
+   this.m_rd.rbqye(global_tawgm.rbqwg(80540), (int)orient);
+   this.m_rd.rbqye(global_tawgm.rbqwg(80512), axisY.rblxx(pPalette.m_dMinValue));
+   // The top of the range is the last entry's maximum, so entries must be in ascending order for
+   // the range to come out right.
+   this.m_rd.rbqye(global_tawgm.rbqwg(80574), axisY.rblxx(pPalette.rblhf[pPalette.rblhf.Count - 1].m_dMaxValue));
+   this.m_rd.rbqyf();
+  }
+ }
+}

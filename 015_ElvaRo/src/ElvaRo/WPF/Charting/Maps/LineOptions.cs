@@ -1,0 +1,175 @@
+namespace ElvaRo.WPF.Charting.Maps
+{
+	/// <summary>
+	/// Line Options.
+	/// </summary>
+	[System.Serializable]
+	[System.ComponentModel.Description("Line Options.")]
+	public class LineOptions : ElvaRo.WPF.Charting.Maps.ChartNode
+	{
+		// Style options.
+		/// <summary>
+		/// Line style.
+		/// </summary>
+		internal ElvaRo.WPF.Charting.Maps.LineStyle m_lineStyle;
+
+		/// <summary>
+		/// Label style.
+		/// </summary>
+		internal ElvaRo.WPF.Charting.Maps.MapItemTitle m_itemNameTextStyle;
+
+		/// <summary>
+		/// Line style.
+		/// </summary>
+		[System.ComponentModel.Description("Line style.")]
+		public ElvaRo.WPF.Charting.Maps.LineStyle LineStyle
+		{
+			get
+			{
+				return this.m_lineStyle;
+			}
+
+			// Assigning null does not leave the options without a line style: a default one is
+			// created.
+			set
+			{
+				this.SetLineStyle(value);
+				this.rbriz(this, this, 16384U, "");
+			}
+		}
+
+		/// <summary>
+		/// Label style.
+		/// </summary>
+		[System.ComponentModel.Description("Label style.")]
+		public ElvaRo.WPF.Charting.Maps.MapItemTitle LabelStyle
+		{
+			get
+			{
+				return this.m_itemNameTextStyle;
+			}
+
+			// Assigning null creates a default label style, so LabelStyle is never null after a
+			// set.
+			set
+			{
+				this.SetLabelStyle(value);
+				this.rbriz(this, this, 16384U, "");
+			}
+		}
+
+		/// <summary>
+		/// LineOptions constructor.
+		/// </summary>
+		public LineOptions()
+		{
+			this.Construct();
+		}
+
+		/// <summary>
+		/// LineOptions constructor.
+		/// </summary>
+		/// <param name="owner">Owner</param>
+		public LineOptions(ElvaRo.WPF.Charting.Maps.Map owner) : base((ElvaRo.WPF.Charting.Maps.IChartNode) owner)
+		{
+			this.Construct();
+		}
+
+		/// <summary>
+		/// Both styles are disposed only when disposing, but both are cleared on both paths before
+		/// the base runs.
+		/// </summary>
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing)
+			{
+				if (this.m_lineStyle != null)
+				{
+					this.m_lineStyle.Dispose();
+				}
+
+				if (this.m_itemNameTextStyle != null)
+				{
+					this.m_itemNameTextStyle.Dispose();
+				}
+			}
+
+			this.m_lineStyle = null;
+			this.m_itemNameTextStyle = null;
+			base.Dispose(disposing);
+		}
+
+		/// <summary>
+		/// Creates both default styles. Both constructors call this, so a fresh object never has a
+		/// null style.
+		/// </summary>
+		protected virtual void Construct()
+		{
+			this.CreateLineStyle();
+			this.CreateLabelStyle();
+		}
+
+		private void SetLineStyle(ElvaRo.WPF.Charting.Maps.LineStyle lineStyle)
+		{
+			this.m_lineStyle = lineStyle;
+			if (this.m_lineStyle != null)
+			{
+				this.m_lineStyle.rbrjb(this);
+			}
+			else
+			{
+				this.CreateLineStyle();
+			}
+		}
+
+		private void SetLabelStyle(ElvaRo.WPF.Charting.Maps.MapItemTitle labelStyle)
+		{
+			this.m_itemNameTextStyle = labelStyle;
+			if (this.m_itemNameTextStyle != null)
+			{
+				this.m_itemNameTextStyle.rbrjb(this);
+			}
+			else
+			{
+				this.CreateLabelStyle();
+			}
+		}
+
+		private void CreateLineStyle()
+		{
+			this.m_lineStyle = new ElvaRo.WPF.Charting.Maps.LineStyle((ElvaRo.WPF.Charting.Maps.IChartNode) this);
+		}
+
+		private void CreateLabelStyle()
+		{
+			this.m_itemNameTextStyle = new ElvaRo.WPF.Charting.Maps.MapItemTitle((ElvaRo.WPF.Charting.Maps.IChartNode) this, global::tawcm.rbiue);
+		}
+
+		public override string ToString()
+		{
+			return "";
+		}
+
+		/// <summary>
+		/// Recreates any missing style, for example after deserialization, then re-parents both.
+		/// Reports a change if the base or either style changed.
+		/// </summary>
+		internal override bool rbrjb(global::ElvaRo.WPF.Charting.Maps.IChartNodeInt owner)
+		{
+			bool bChg = base.rbrjb(owner);
+			if (this.m_lineStyle == null)
+			{
+				this.m_lineStyle = new ElvaRo.WPF.Charting.Maps.LineStyle((ElvaRo.WPF.Charting.Maps.IChartNode) this);
+			}
+
+			if (this.m_itemNameTextStyle == null)
+			{
+				this.m_itemNameTextStyle = new ElvaRo.WPF.Charting.Maps.MapItemTitle((ElvaRo.WPF.Charting.Maps.IChartNode) this, global::tawcm.rbiue);
+			}
+
+			// Uses the non-short-circuit | so both styles are always re-parented.
+			bChg = bChg | this.m_lineStyle.rbrjb(this) | this.m_itemNameTextStyle.rbrjb(this);
+			return bChg;
+		}
+	}
+}

@@ -1,0 +1,455 @@
+using ElvaRo.RenderingDefinitions;
+using ElvaRo.WPF.Charting.Axes;
+using ElvaRo.WPF.Charting.Drawing;
+using ElvaRo.WPF.Charting.Extensions;
+using ElvaRo.WPF.Charting.LegendBox;
+using ElvaRo.WPF.Charting.Titles;
+using ElvaRo.WPF.Charting.Views.ViewPolar;
+using ElvaRo.WPF.Charting.Views.ViewRound;
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using ElvaRo.WPF.Charting.DataCursor;
+namespace ElvaRo.WPF.Charting.SeriesPolar
+{
+	/// <summary>
+	/// Angle and amplitude ranges are serialized in user units. Radian angles, grid data and all
+	/// render state are NonSerialized and rebuilt at run time.
+	/// </summary>
+	[Serializable]
+	[Description("Intensity grid series for polar chart.")]
+	public class IntensityGridSeriesPolar : RoundItemBase, IDataCursor<PointDouble3D>
+	{
+		internal double m_dBeginAngleUI;
+		internal double m_dEndAngleUI = 360.0;
+		internal double m_dMinAmplitude;
+		internal double m_dMaxAmplitude = 100.0;
+		[NonSerialized]
+		internal double m_dBeginAngleRad;
+		[NonSerialized]
+		internal double m_dEndAngleRad = 6.2831853071795862;
+		[NonSerialized]
+		internal double[,] m_data;
+		[NonSerialized]
+		internal tawbn m_drawData;
+		[NonSerialized]
+		internal float m_fStartAngleRad;
+		[NonSerialized]
+		internal float m_fAngleInc;
+		[NonSerialized]
+		internal PointFloat m_centerPoint = new PointFloat(-1f, -1f);
+		[NonSerialized]
+		internal float m_fAmplitudeInc;
+		[NonSerialized]
+		internal AxisPolar m_axisPolar;
+		[NonSerialized]
+		private double m_dHalfSize = -1.0;
+		[NonSerialized]
+		internal double m_dMinRadius = -1.0;
+		[NonSerialized]
+		internal double m_dMaxRadius = -1.0;
+		[NonSerialized]
+		internal int m_iCursorAngleIndex;
+		[NonSerialized]
+		internal int m_iCursorAmplitudeIndex;
+		public IntensityGridSeriesPolar()
+		{
+			Initialize();
+		}
+		public IntensityGridSeriesPolar(ViewPolar owner, AxisPolar axisPolar)
+			: base(owner)
+		{
+			m_axisPolar = axisPolar;
+			Initialize();
+		}
+		private void Initialize()
+		{
+			m_title.m_strTitleText = tawgm.rbqwg(65447);
+		}
+		/// <summary>
+		/// Nothing happens until draw data exists. If no grid is stored yet, the passed array
+		/// becomes the stored grid. Otherwise the block is copied in with indices wrapping on both
+		/// axes. For example, in a 360-row grid, angleStart 350 with 20 rows writes rows 350 to 359
+		/// and then 0 to 9.
+		/// </summary>
+		public void UpdateData(int angleStart, int amplitudeStart, double[,] data)
+		{
+			if (m_drawData != null)
+			{
+				if (m_data == null)
+				{
+					m_data = data;
+				}
+				uint num = (uint)m_data.GetLength(0);
+				uint num2 = (uint)m_data.GetLength(1);
+				if (m_data != data)
+				{
+					for (uint num3 = 0u; num3 < data.GetLength(0); num3 += 1u)
+					{
+						for (uint num4 = 0u; num4 < data.GetLength(1); num4 += 1u)
+						{
+							uint num5 = ((uint)angleStart + num3) % num;
+							uint num6 = ((uint)amplitudeStart + num4) % num2;
+							// Values pass through float before they are stored, so stored doubles
+							// keep only float precision.
+							m_data[(int)num5, (int)num6] = (float)data[(int)num3, (int)num4];
+						}
+					}
+				}
+				// The draw data is patched with the incoming block only, using the stored grid's
+				// dimensions for the wrap.
+				rbemg.m_rd.rbrej(ref m_drawData, data, (uint)angleStart, (uint)amplitudeStart, num, num2);
+				rbriz(this, this);
+			}
+		}
+		internal override void rbriy(ChartNode node)
+		{
+			if (rbfhb && rbiko != null && rbiko.Chart != null && rbiko.Chart.m_viewPolar.m_listIntensityGridSeries != null)
+			{
+				rbiko.Chart.m_viewPolar.m_listIntensityGridSeries.Remove((IntensityGridSeriesPolar)node);
+			}
+		}
+		public bool GetMinMaxFromXRange(out double minAmplitude, out double maxAmplitude, double minAngle, double maxAngle)
+		{
+			minAmplitude = m_dMinAmplitude;
+			maxAmplitude = m_dMaxAmplitude;
+			return true;
+		}
+		/// <summary>
+		/// Derives screen-space start angle, radii and per-cell steps from the assigned axis. When
+		/// the axis is reversed, the angles are negated before the axis rotation is added.
+		/// </summary>
+		internal void UpdateRenderParameters()
+		{
+			m_centerPoint = rbkqg.rbqgb;
+			m_dHalfSize = rbkqg.rbqfe / 2.0;
+			double num;
+			double num2;
+			if (rbkqg.m_bReversed)
+			{
+				num = -m_dBeginAngleRad + rbkqg.m_dAngularAxisRenderedAngleRad;
+				num2 = -m_dEndAngleRad + rbkqg.m_dAngularAxisRenderedAngleRad;
+			}
+			else
+			{
+				num = m_dBeginAngleRad + rbkqg.m_dAngularAxisRenderedAngleRad;
+				num2 = m_dEndAngleRad + rbkqg.m_dAngularAxisRenderedAngleRad;
+			}
+			m_fStartAngleRad = (float)num;
+			m_dMinRadius = m_centerPoint.rbgwf(rbkqg.rbqes(num, m_dMinAmplitude, false));
+			m_dMaxRadius = m_centerPoint.rbgwf(rbkqg.rbqes(num, m_dMaxAmplitude, false));
+			if (m_data != null)
+			{
+				int num3 = m_data.GetLength(0) - 1;
+				int num4 = m_data.GetLength(1) - 1;
+				// The angle step spans count - 1 intervals. For example, 0 to 2π with 361 rows
+				// gives π/180 per row.
+				m_fAngleInc = (float)((num2 - num) / (double)num3);
+				m_fAmplitudeInc = (float)((m_dMaxRadius - m_dMinRadius) / (double)num4);
+			}
+		}
+		/// <summary>
+		/// Rebuilds draw data only when an axis and grid exist, the axis is at least one unit
+		/// across, and the rebuild flag is set. The flag is cleared before rebuilding.
+		/// </summary>
+		internal override void rbmkd(double value)
+		{
+			if (rbkqg == null || rbemg == null)
+			{
+				return;
+			}
+			if (rbkqg.rbqfe < 1.0)
+			{
+				return;
+			}
+			if (m_data == null || !rbmdm)
+			{
+				return;
+			}
+			rbmdm = false;
+			if (m_drawData != null)
+			{
+				m_drawData.Dispose();
+			}
+			m_drawData = null;
+			rbemg.m_rd.rbrek(ref m_drawData, m_data);
+		}
+		internal override void FreeDrawData(bool value = false)
+		{
+			base.FreeDrawData(value);
+			if (m_drawData != null)
+			{
+				m_drawData.Dispose();
+			}
+			m_drawData = null;
+			// Setting the flag makes the next render pass rebuild the draw data from m_data.
+			rbmdm = true;
+		}
+		internal override bool rbrjy(out string title)
+		{
+			title = ((m_title != null) ? m_title.m_strTitleText : "");
+			return m_title != null && m_bShowInLegendBox;
+		}
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing && m_drawData != null)
+			{
+				m_drawData.Dispose();
+			}
+			m_drawData = null;
+			base.Dispose(disposing);
+		}
+		[Description("Set subnode owners.")]
+		internal override bool rbrjb(IChartNodeInt owner)
+		{
+			if (rbfhb)
+			{
+				return false;
+			}
+			bool flag = base.rbrjb(owner);
+			ViewPolar viewPolar = owner as ViewPolar;
+			// Binds to the polar axis by index only once, and only while no axis is assigned yet.
+			if (viewPolar != null && rbkqg == null && rbemg.rbhtb(false) && 0 <= m_iAssignPolarAxisIndex)
+			{
+				rbkqg = viewPolar.m_listAxesPolar[m_iAssignPolarAxisIndex];
+				flag = true;
+			}
+			return flag;
+		}
+		/// <summary>
+		/// Returns the interpolated value under the cursor as (angle in degrees, amplitude, value).
+		/// A NaN result means no value. Distance is 0 only on a hit.
+		/// </summary>
+		PointDouble3D IDataCursor<PointDouble3D>.rbrkj(PointFloat coord, DataCursor.DataCursor cursor, out PointFloat nearestCoord, out float distance)
+		{
+			nearestCoord = new PointFloat(float.NaN, float.NaN);
+			distance = float.MaxValue;
+			m_iCursorAngleIndex = -1;
+			m_iCursorAmplitudeIndex = -1;
+			if (!m_bEnableCursorTracking || !m_bVisible)
+			{
+				return new PointDouble3D(double.NaN, double.NaN, double.NaN);
+			}
+			PointDouble3D result = new PointDouble3D(double.NaN, double.NaN, double.NaN);
+			if (!(rbiko is ViewPolar))
+			{
+				return result;
+			}
+			PointPolar pointPolar = rbkqg.CoordToValue(coord.rbfms(), false);
+			double dAngularCoordRad = pointPolar.rbkqw.DegToRad();
+			double rbkqv = pointPolar.rbkqv;
+			if (m_dBeginAngleRad <= dAngularCoordRad && dAngularCoordRad <= m_dEndAngleRad && m_dMinAmplitude <= rbkqv && rbkqv <= m_dMaxAmplitude)
+			{
+				int num = m_data.GetLength(0);
+				int num2 = m_data.GetLength(1);
+				double num3 = m_dMaxAmplitude - m_dMinAmplitude;
+				double num4 = m_dEndAngleRad - m_dBeginAngleRad;
+				// The cell index is found by truncation. For example, with 361 rows over 0 to 2π,
+				// an angle of 1.5° lands at row 1 and the next row is 2.
+				int num5 = (int)((dAngularCoordRad - m_dBeginAngleRad) / num4 * (double)(num - 1));
+				int num6 = num5 + 1;
+				int num7 = (int)((rbkqv - m_dMinAmplitude) / num3 * (double)(num2 - 1));
+				int num8 = num7 + 1;
+				double num9 = m_dBeginAngleRad + num4 * (double)num5 / (double)(num - 1);
+				double num10 = m_dBeginAngleRad + num4 * (double)num6 / (double)(num - 1);
+				double num11 = m_dMinAmplitude + num3 * (double)num7 / (double)(num2 - 1);
+				double num12 = m_dMinAmplitude + num3 * (double)num8 / (double)(num2 - 1);
+				// If the point falls outside the computed cell bounds, the result is NaN but the
+				// cell indices are still recorded.
+				if (!(num9 <= dAngularCoordRad) || !(dAngularCoordRad <= num10) || !(num11 <= rbkqv) || !(rbkqv <= num12))
+				{
+					m_iCursorAngleIndex = num5;
+					m_iCursorAmplitudeIndex = num7;
+					return result;
+				}
+				// When the upper angle row runs past the last row, it wraps to row 0.
+				if (num <= num6)
+				{
+					num6 = 0;
+					num5 = num6 + 1;
+				}
+				// When the upper amplitude column runs past the last column, the pair is clamped
+				// to the last two columns.
+				if (num2 <= num8)
+				{
+					num8 = num2 - 1;
+					num7 = num8 - 1;
+				}
+				ChartTools.rbinh(num5, num8, num6, num7, (float)num9, (float)num11, (float)num9, (float)num12, (float)num10, (float)num12, (float)num10, (float)num11, (float)dAngularCoordRad, (float)rbkqv, out double weight1, out double weight2, out double weight3, out int angleIndex1, out int angleIndex2, out int angleIndex3, out int amplitudeIndex1, out int amplitudeIndex2, out int amplitudeIndex3);
+				// A negative index means no interpolation triangle was found, so the result stays
+				// NaN.
+				if (0 <= angleIndex1)
+				{
+					double z = weight1 * m_data[angleIndex1, amplitudeIndex1] + weight2 * m_data[angleIndex2, amplitudeIndex2] + weight3 * m_data[angleIndex3, amplitudeIndex3];
+					result.X = dAngularCoordRad.RadToDeg();
+					result.Y = rbkqv;
+					result.Z = z;
+					distance = 0f;
+					m_iCursorAngleIndex = num5;
+					m_iCursorAmplitudeIndex = num7;
+					nearestCoord = rbkqg.rbqes(dAngularCoordRad, rbkqv, false);
+				}
+			}
+			return result;
+		}
+		public override string ToString()
+		{
+			return "";
+		}
+		[Description("Begin angle of data in degrees.")]
+		public double BeginAngle
+		{
+			get
+			{
+				return m_dBeginAngleUI;
+			}
+			set
+			{
+				m_dBeginAngleUI = value;
+				// The radian copy is what cursor tracking and rendering read. Set angles only
+				// through this property so both stay consistent.
+				m_dBeginAngleRad = m_dBeginAngleUI.DegToRad();
+				rbriz(this, this);
+			}
+		}
+		[Description("End angle of data in degrees.")]
+		public double EndAngle
+		{
+			get
+			{
+				return m_dEndAngleUI;
+			}
+			set
+			{
+				m_dEndAngleUI = value;
+				m_dEndAngleRad = m_dEndAngleUI.DegToRad();
+				rbriz(this, this);
+			}
+		}
+		[Description("Minimum amplitude  of data.")]
+		public double MinimumAmplitude
+		{
+			get
+			{
+				return m_dMinAmplitude;
+			}
+			set
+			{
+				m_dMinAmplitude = value;
+				rbriz(this, this);
+			}
+		}
+		[Description("Maximum amplitude  of data.")]
+		public double MaximumAmplitude
+		{
+			get
+			{
+				return m_dMaxAmplitude;
+			}
+			set
+			{
+				m_dMaxAmplitude = value;
+				rbriz(this, this);
+			}
+		}
+		[Description("Intensity data in format: [Angle, Amplitude].")]
+		[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+		public double[,] Data
+		{
+			get
+			{
+				return m_data;
+			}
+			set
+			{
+				// Assigning a new grid flags draw data for a full rebuild. UpdateData is used for
+				// partial changes instead.
+				m_data = value;
+				rbmdm = true;
+				rbriz(this, this, 32u);
+			}
+		}
+		[Description("Show series in LegendBox.")]
+		public bool ShowInLegendBox
+		{
+			get
+			{
+				return m_bShowInLegendBox;
+			}
+			set
+			{
+				m_bShowInLegendBox = value;
+				rbriz(this, this);
+			}
+		}
+		[Description("Legend box value format.")]
+		public string LegendBoxValueFormat
+		{
+			get
+			{
+				return m_strLegendBoxValuesFormat;
+			}
+			// Shares its field with PaletteValueFormat, so setting either one changes both.
+			set
+			{
+				m_strLegendBoxValuesFormat = value;
+				rbriz(this, this);
+			}
+		}
+		[Description("Units texts, shown in legend box.")]
+		public string LegendBoxUnits
+		{
+			get
+			{
+				return m_strUnitsText;
+			}
+			set
+			{
+				m_strUnitsText = value;
+				rbriz(this, this);
+			}
+		}
+		[Description("Palette colors for values.")]
+		public ValueRangePalette ValueRangePalette
+		{
+			get
+			{
+				return m_palette;
+			}
+			set
+			{
+				m_palette = value;
+				rbriz(this, this);
+			}
+		}
+		[Description("Palette value LegendBox format string.")]
+		public string PaletteValueFormat
+		{
+			get
+			{
+				return m_strLegendBoxValuesFormat;
+			}
+			set
+			{
+				m_strLegendBoxValuesFormat = value;
+				rbriz(this, this);
+			}
+		}
+		[Description("Gets or sets title.")]
+		public RoundSeriesTitle Title
+		{
+			get
+			{
+				return m_title;
+			}
+			set
+			{
+				if (value != m_title)
+				{
+					rbjht(value);
+					rbriz(this, this);
+				}
+			}
+		}
+	}
+}

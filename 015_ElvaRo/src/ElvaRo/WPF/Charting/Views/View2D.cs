@@ -1,0 +1,278 @@
+using System;
+using System.Windows;
+using System.Drawing;
+using System.ComponentModel;
+
+using ElvaRo.WPF.Charting.Titles;
+using ElvaRo.RenderingDefinitions;
+
+namespace ElvaRo.WPF.Charting.Views
+{
+	/// <summary>
+	/// XY graph view. Allows super-fast data visualization in XY graph.
+	/// </summary>
+	[Serializable]
+	[Description("XY graph view. Allows super-fast data visualization in XY graph.")]
+	public abstract class View2D : ViewBase
+	{
+		#region Constructor / Destructor
+		public View2D()
+		{
+			Initialize();
+		}
+
+		public View2D(LightningChart owner)
+			: base(owner)
+		{
+			Initialize();
+		}
+		#endregion
+
+		#region Initialize
+		void Initialize()
+		{
+			InitializeGraphFill();
+			CreateZoomPanOptions();
+		}
+		void InitializeGraphFill()
+		{
+			if (m_fillGraph != null)
+				m_fillGraph.Dispose();
+
+			m_fillGraph = new Fill(this);
+			// The fill's WPF and render color fields are set as pairs so they stay consistent.
+			ChartTools.SetColor(ref m_fillGraph.m_colorUI, DefaultColors.Background2DUI, ref m_fillGraph.m_color);
+			ChartTools.SetColor(ref m_fillGraph.m_colorGradientUI, DefaultColors.Background2DGradientUI, ref m_fillGraph.m_colorGradient);
+			m_fillGraph.m_enumGradientFillType = GradientFill.Linear;
+		}
+		#endregion
+
+		#region Dispose
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing)
+			{
+				if (m_bitmapForm != null)
+					m_bitmapForm.Dispose();
+
+				if (m_fillGraph != null)
+					m_fillGraph.Dispose();
+
+				FreeZoomDrawData();
+			}
+			m_bitmapForm = null;
+			m_fillGraph = null;
+			base.Dispose(disposing);
+		}
+		#endregion
+
+		#region Other Methods
+		internal override void ResetZoomPanState()
+		{
+			if (ZoomPanStateInternal == ZoomPanState.Finishing)
+				ZoomPanStateInternal = ZoomPanState.None;
+		}
+
+		/// <summary>Set background fill.</summary>
+		protected void SetGraphBackground(Fill value)
+		{
+			// Assigning the current fill again returns early so the fill in use is not disposed.
+			if (value == m_fillGraph)
+				return;
+
+			// The previous fill is disposed, so a caller must not keep using a fill object after
+			// replacing it.
+			if (m_fillGraph != null)
+				m_fillGraph.Dispose();
+
+			m_fillGraph = value;
+
+			if (m_fillGraph != null)
+				m_fillGraph.SetOwners(this);
+		}
+
+		/// <summary>
+		/// Gets a rectangle defining the area inside margins in DIPs.
+		/// </summary>
+		[Description("Gets a rectangle defining the area inside margins in DIPs.")]
+		public Rect GetMarginsRect(bool useDIP = true)
+		{
+			Rect marginsRect;
+			marginsRect = new Rect();
+			if (useDIP)
+			{
+				if (ChartHelpers.IsChartAlive(m_chart, false))
+				{
+					// Margins are stored in device pixels and divided by the DPI scale to get
+					// DIPs, truncated to whole units. For example, a left margin of 60 at scale
+					// 1.5 gives 40.
+					marginsRect.X = (int)(m_iMarginLeft / m_chart.DpiScaleX);
+					marginsRect.Y = (int)(m_iMarginTop / m_chart.DpiScaleY);
+					// The height and width are clamped to 0 when the margins exceed the control
+					// size.
+					marginsRect.Height = Math.Max((int)((m_chart.ControlHeight - m_iMarginTop - m_iMarginBottom) / m_chart.DpiScaleY), 0);
+					marginsRect.Width = Math.Max((int)((m_chart.ControlWidth - m_iMarginLeft - m_iMarginRight) / m_chart.DpiScaleX), 0);
+				}
+				else
+				{
+					// Without a live chart, only the margin origin is known, scaled by the system
+					// DPI factor, and the size stays 0.
+					marginsRect = new Rect((int)(m_iMarginLeft / DpiHelper.DpiXFactor), (int)(m_iMarginTop / DpiHelper.DpiYFactor), 0, 0);
+				}
+			}
+			else
+			{
+				marginsRect.X = m_iMarginLeft;
+				marginsRect.Y = m_iMarginTop;
+				if (ChartHelpers.IsChartAlive(m_chart, false))
+				{
+					marginsRect.Height = Math.Max(m_chart.ControlHeight - m_iMarginTop - m_iMarginBottom, 0);
+					marginsRect.Width = Math.Max(m_chart.ControlWidth - m_iMarginLeft - m_iMarginRight, 0);
+				}
+			}
+			return marginsRect;
+		}
+
+		internal RectangleRD GetMarginsRectangle()
+		{
+			RectangleRD rc;
+			rc = new RectangleRD();
+			rc.X = m_iMarginLeft;
+			rc.Y = m_iMarginTop;
+			if (ChartHelpers.IsChartAlive(m_chart, false))
+			{
+				rc.Height = Math.Max(m_chart.ControlHeight - m_iMarginTop - m_iMarginBottom, 0);
+				rc.Width = Math.Max(m_chart.ControlWidth - m_iMarginLeft - m_iMarginRight, 0);
+			}
+			return rc;
+		}
+
+		#region Internal Methods
+		internal override void FreeDrawData()
+		{
+			// Free brush resource's in graph fill property.
+			if (m_fillGraph != null)
+				m_fillGraph.FreeBrushes();
+
+			// Resources are released in the released-device mode when the device has already been
+			// released.
+			FreeResources(DeviceState == RenderDeviceState.Released);
+			FreeBuffers();
+			FreeZoomDrawData();
+
+			base.FreeDrawData();
+		}
+
+		protected virtual void FreeZoomDrawData()
+		{
+			ChartHelpers.DisposeObject(m_zoomBitmapOld);
+			m_zoomBitmapOld = null;
+			ChartHelpers.DisposeObject(m_zoomBitmapNew);
+			m_zoomBitmapNew = null;
+		}
+
+		internal virtual void BeginResize()
+		{
+			if (m_bitmapForm != null)
+			{
+				m_bitmapForm.Dispose();
+				m_bitmapForm = null;
+			}
+			m_bResizing = true;
+		}
+
+		internal override bool SetOwners(IChartNodeInt _owner)
+		{
+			bool result = base.SetOwners(_owner);
+
+			if (m_fillGraph != null)
+				result |= m_fillGraph.SetOwners(this);
+
+			return result;
+		}
+		internal virtual void InvalidateGraphBitmapFill()
+		{
+			if ((m_fillGraph != null) && (m_fillGraph.m_bitmapFill != null))
+				m_fillGraph.m_bitmapFill.Invalidate();
+		} 
+		#endregion
+		#endregion
+
+
+		#region Public Properties
+		/// <summary>
+		/// Graph background
+		/// </summary>
+		[Category("Chart")]
+		[Description("Graph background")]
+		public Fill GraphBackground
+		{
+			get
+			{
+				return m_fillGraph;
+			}
+			set
+			{
+				SetGraphBackground(value);
+				OnPropertyChanged(this);
+			}
+		}
+		#endregion
+		#region Inner Classes
+		public enum ObjectType
+		{
+			Axis,
+			Series,
+			LegendBox,
+			Sectors
+		} 
+		#endregion
+		#region Internal Members
+
+		internal Fill m_fillGraph;
+
+		internal enum ZoomPanState
+		{
+			None,
+			Panning,
+			ZoomAnimating,
+			RectangleZooming,
+			WheelZooming,
+			RightButtonZooming,
+			Finishing,
+			Cancelled
+		}
+		private ZoomPanState m_ZoomPanStateInternal;
+		internal ZoomPanState ZoomPanStateInternal
+		{
+			get
+			{
+				return m_ZoomPanStateInternal;
+			}
+			set
+			{
+				if (m_ZoomPanStateInternal != value)
+				{
+					// Zoom bitmaps exist only during the zoom animation, so they are freed
+					// whenever the state leaves ZoomAnimating.
+					if (m_ZoomPanStateInternal == ZoomPanState.ZoomAnimating)
+						FreeZoomDrawData();
+					m_ZoomPanStateInternal = value;
+				}
+			}
+		}
+		internal Bitmap m_bitmapForm;
+		internal bool m_bResizing;
+		internal bool m_bLastRenderGDI;
+		[NonSerialized]
+		internal RectangleRD m_graphRectangle;
+		[NonSerialized]
+		internal RectangleRD m_oldGraphRectangle;
+		[NonSerialized]
+		internal GpuBitmap m_zoomBitmapOld;
+		[NonSerialized]
+		internal GpuBitmap m_zoomBitmapNew;
+		protected abstract void CreateZoomPanOptions();
+		#endregion
+	}
+}

@@ -1,0 +1,697 @@
+using System;
+using SharpDX;
+using SharpDX.Mathematics.Interop;
+using ElvaRo.PublicEnums;
+using System.Runtime.CompilerServices;
+using System.Windows.Media.Imaging;
+using ElvaRo.WPF.Charting.Visual;
+using ElvaRo.WPF.Charting.Axes;
+using ElvaRo.RenderingDefinitions;
+using ElvaRo.Licensing;
+using System.ComponentModel;
+using ElvaRo.Managed;
+using System.Collections.Generic;
+using System.Runtime.Serialization;
+using ElvaRo.PublicEnums.Axes;
+using ElvaRo.CrossPlatform;
+using ElvaRo.Functions.Reflection;
+
+namespace ElvaRo.WPF.Charting.Views.View3D
+{
+	/// <summary>
+	/// Flat rectangle placed in a 3D view, positioned by a center, oriented by a rotation in
+	/// degrees and sized in its own plane. Render data is rebuilt lazily: setters raise
+	/// shouldUpdate and CreateDrawData clears it.
+	/// </summary>
+	[Serializable]
+	[Description("Rectangle in 3D.")]
+	public class Rectangle3D : TransparencyRenderItem
+	{
+		internal PointDoubleXYZ m_center;
+		internal PointDoubleXYZ m_rotation;
+		internal RectangleFill m_rectangleFill;
+		internal SizeDoubleXY m_size;
+		internal Axis3DBinding m_xAxisBinding;
+		internal Axis3DBinding m_yAxisBinding;
+		internal Axis3DBinding m_zAxisBinding;
+		/// <summary>
+		/// Runtime-only state below is not serialized; OnDeserialized restores it so a deserialized
+		/// rectangle rebuilds its render data on next use.
+		/// </summary>
+		[NonSerialized]
+		internal SharpDX.Matrix worldMatrix = Matrix.Identity;
+		[NonSerialized]
+		internal bool shouldUpdate = true;
+		[NonSerialized]
+		private SharpDX.Vector3[] bboxMinimum = new SharpDX.Vector3[0];
+		[NonSerialized]
+		private SharpDX.Vector3[] bboxMaximum = new SharpDX.Vector3[0];
+		[NonSerialized]
+		internal Axis3DBase m_XAxis;
+		[NonSerialized]
+		internal Axis3DBase m_YAxis;
+		[NonSerialized]
+		internal Axis3DBase m_ZAxis;
+		[NonSerialized]
+		internal RectangleID3D m_pointLineSeriesID;
+		
+		/// <summary>
+		/// Without an owner the axes stay unresolved until NotifyOwner or CreateDrawData calls
+		/// UpdateBinding.
+		/// </summary>
+		public Rectangle3D() : base()
+		{
+			m_xAxisBinding = Axis3DBinding.Primary;
+			m_yAxisBinding = Axis3DBinding.Primary;
+			m_zAxisBinding = Axis3DBinding.Primary;
+			Construct();
+		}
+		
+		public Rectangle3D(View3D owner) : base((IChartNode)owner)
+		{
+			m_xAxisBinding = Axis3DBinding.Primary;
+			m_yAxisBinding = Axis3DBinding.Primary;
+			m_zAxisBinding = Axis3DBinding.Primary;
+			Construct();
+		}
+		
+		public Rectangle3D(View3D owner, Axis3DBinding xAxis, Axis3DBinding yAxis, Axis3DBinding zAxis) : base((IChartNode)owner)
+		{
+			m_xAxisBinding = xAxis;
+			m_yAxisBinding = yAxis;
+			m_zAxisBinding = zAxis;
+			Construct();
+		}
+		
+		/// <summary>
+		/// Every sub-object is created here, so Center, Rotation, Fill and Size are never null
+		/// after construction.
+		/// </summary>
+		protected virtual void Construct()
+		{
+			CreateCenter();
+			CreateRotation();
+			CreateFill();
+			CreateSize();
+		}
+		
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing)
+			{
+				if (null != m_rotation)
+				{
+					m_rotation.Dispose();
+				}
+				if (null != m_center)
+				{
+					m_center.Dispose();
+				}
+				if (null != m_size)
+				{
+					m_size.Dispose();
+				}
+				if (null != m_rectangleFill)
+				{
+					m_rectangleFill.Dispose();
+				}
+			}
+			// m_rectangleFill is disposed but not cleared here, unlike the other three fields.
+			m_rotation = null;
+			m_center = null;
+			m_size = null;
+			base.Dispose(disposing);
+		}
+		
+		void CreateCenter()
+		{
+			m_center = new PointDoubleXYZ((IChartNode)this, 0, 0, 0);
+		}
+		
+		void CreateRotation()
+		{
+			m_rotation = new PointDoubleXYZ((IChartNode)this, 0, 0, 0);
+		}
+		
+		void CreateFill()
+		{
+			m_rectangleFill = new RectangleFill(this);
+		}
+		
+		void CreateSize()
+		{
+			m_size = new SizeDoubleXY((IChartNode)this, 10, 10);
+		}
+		
+		/// <summary>
+		/// Assigning null replaces the center with a fresh one at the origin rather than leaving
+		/// the field null.
+		/// </summary>
+		void SetCenter(PointDoubleXYZ value)
+		{
+			m_center = value;
+			if (null != m_center)
+			{
+				m_center.NotifyOwner(this);
+			}
+			else
+			{
+				CreateCenter();
+			}
+		}
+		
+		void SetRotation(PointDoubleXYZ value)
+		{
+			m_rotation = value;
+			if (null != m_rotation)
+			{
+				m_rotation.NotifyOwner(this);
+			}
+			else
+			{
+				CreateRotation();
+			}
+		}
+		
+		internal override void NotifyOwnerDisposed(ChartNode sender)
+		{
+			// Removes the sender from the view's rectangle list only while the whole owner chain
+			// exists, so disposal during teardown needs no checks by the caller.
+			if (WpfAllocated && null != owner && null != owner.Chart && null != owner.Chart.m_view3D.m_listRectangles)
+			{
+				owner.Chart.m_view3D.m_listRectangles.Remove((Rectangle3D)sender);
+			}
+		}
+		
+		/// <summary>
+		/// Despite the name, this is the Fill setter body; null falls back to a default fill.
+		/// </summary>
+		private void CreateFill(RectangleFill value)
+		{
+			m_rectangleFill = value;
+			if (null != m_rectangleFill)
+			{
+				m_rectangleFill.NotifyOwner(this);
+			}
+			else
+			{
+				CreateFill();
+			}
+		}
+		
+		private void CreateSize(SizeDoubleXY value)
+		{
+			m_size = value;
+			if (null != m_size)
+			{
+				m_size.NotifyOwner(this);
+			}
+			else
+			{
+				CreateSize();
+			}
+			// Size feeds the renderer's geometry, so a change forces CreateDrawData to run again.
+			shouldUpdate = true;
+		}
+		
+		/// <summary>
+		/// With no owner only the binding is stored; the axis reference is resolved later by
+		/// UpdateBinding. The axis-binding setters and UpdateBinding assume the owner is a View3D.
+		/// </summary>
+		void SetXAxisBinding(Axis3DBinding value)
+		{
+			m_xAxisBinding = value;
+			if (null == owner)
+			{
+				return;
+			}
+			var view = owner as View3D;
+			if (m_xAxisBinding == Axis3DBinding.Primary)
+			{
+				m_XAxis = view.m_XAxisPrimary3D;
+			}
+			else
+			{
+				m_XAxis = view.m_XAxisSecondary3D;
+			}
+		}
+		
+		void SetYAxisBinding(Axis3DBinding value)
+		{
+			m_yAxisBinding = value;
+			if (null == owner)
+			{
+				return;
+			}
+			var view = owner as View3D;
+			if (m_yAxisBinding == Axis3DBinding.Primary)
+			{
+				m_YAxis = view.m_YAxisPrimary3D;
+			}
+			else
+			{
+				m_YAxis = view.m_YAxisSecondary3D;
+			}
+		}
+		
+		void SetZAxisBinding(Axis3DBinding value)
+		{
+			m_zAxisBinding = value;
+			if (null == owner)
+			{
+				return;
+			}
+			var view = owner as View3D;
+			if (m_zAxisBinding == Axis3DBinding.Primary)
+			{
+				m_ZAxis = view.m_ZAxisPrimary3D;
+			}
+			else
+			{
+				m_ZAxis = view.m_ZAxisSecondary3D;
+			}
+		}
+		
+		/// <summary>
+		/// Returns without freeing anything while no renderer exists, so shouldUpdate stays as it
+		/// was in that case.
+		/// </summary>
+		public virtual void FreeDrawData()
+		{
+			var view = owner as View3D;
+			if (null == view || null == view.m_chart3D || view.m_chart3D.m_rd == null)
+			{
+				return;
+			}
+			RectangleID3D.Destroy(ref m_pointLineSeriesID);
+			shouldUpdate = true;
+			// An image id of -1 means no renderer image exists for the fill.
+			if (0 <= m_rectangleFill.m_imageId)
+			{
+				InternalChartTools.DestroyImage(m_chart3D, ref m_rectangleFill.m_imageId);
+			}
+		}
+		
+		internal void CreateDrawData()
+		{
+			var view = owner as View3D;
+			if (null == view || null == view.m_chart3D || view.m_chart3D.m_rd == null)
+			{
+				return;
+			}
+			// The axes may still be unresolved if the rectangle was created before it had an
+			// owner.
+			if (null == m_XAxis || null == m_YAxis || null == m_ZAxis)
+			{
+				UpdateBinding();
+			}
+			// The old handle is destroyed before creating a new one so repeated rebuilds do not
+			// leak renderer rectangles.
+			RectangleID3D.Destroy(ref m_pointLineSeriesID);
+			
+			// Any layout other than Stretch is drawn as Tile. The renderer may create or replace
+			// the fill's image id through the ref argument.
+			view.m_chart3D.m_rd.CreateRectangle(m_size.m_dWidth, m_size.m_dHeight, m_rectangleFill.m_iImageAlpha, m_rectangleFill.m_bUseImage, m_rectangleFill.m_enumLayout == FillLayout.Stretch ? ImageFlowStyleFlags.Stretch : ImageFlowStyleFlags.Tile, m_rectangleFill.m_iImageWidth, m_rectangleFill.m_iImageHeight, m_rectangleFill.m_image4Byte, m_rectangleFill.m_iTileCountWidth, m_rectangleFill.m_iTileCountHeight, m_rectangleFill.m_material.m_material3DID, view.m_camera.m_eFillDirection, ref m_rectangleFill.m_imageId, ref m_pointLineSeriesID);
+			// Materials are evaluated per frame only in ordering-triangles mode, matching the mode
+			// in effect at creation time.
+			m_transparencyRenderShouldEvaluateMaterials = m_transparencyRenderMode == TransparencyRenderMode.OrderingTriangles;
+			
+			shouldUpdate = false;
+		}
+		
+		internal void RefreshData(View3D view3D)
+		{
+			// Rotation is given in degrees: Y is yaw, X is pitch, Z is roll. For example, Y = 90
+			// gives a yaw of π/2.
+			Matrix rotationMatrix = Matrix.RotationYawPitchRoll((float)(Math.PI * m_rotation.m_dY / 180), (float)(Math.PI * m_rotation.m_dX / 180), (float)(Math.PI * m_rotation.m_dZ / 180));
+			var x = m_XAxis.ValueToModelFactor(m_center.m_dX, view3D.m_dimensions.m_dWidth);
+			var y = m_YAxis.ValueToModelFactor(m_center.m_dY, view3D.m_dimensions.m_dHeight);
+			var z = m_ZAxis.ValueToModelFactor(m_center.m_dZ, view3D.m_dimensions.m_dDepth);
+			var translateMatrix = Matrix.Translation(x, y, z);
+			// Unit scaling: the rectangle's size is baked into the renderer geometry, not into the
+			// world matrix.
+			var sizeMatrix = Matrix.Scaling(1f, 1f, 1f);
+			// Row-vector order: scale first, then rotate about the rectangle's own center, then
+			// translate to the axis position.
+			worldMatrix = sizeMatrix * rotationMatrix * translateMatrix;
+			// The bounding box depends on worldMatrix, so it has to be refreshed after the matrix
+			// changes.
+			UpdateBoundingBox();
+		}
+		
+		/// <summary>
+		/// Secondary is chosen for every binding value other than Primary.
+		/// </summary>
+		void UpdateBinding()
+		{
+			if (null == owner)
+			{
+				return;
+			}
+			var view = owner as View3D;
+			if (m_xAxisBinding == Axis3DBinding.Primary)
+			{
+				m_XAxis = view.m_XAxisPrimary3D;
+			}
+			else
+			{
+				m_XAxis = view.m_XAxisSecondary3D;
+			}
+			if (m_yAxisBinding == Axis3DBinding.Primary)
+			{
+				m_YAxis = view.m_YAxisPrimary3D;
+			}
+			else
+			{
+				m_YAxis = view.m_YAxisSecondary3D;
+			}
+			if (m_zAxisBinding == Axis3DBinding.Primary)
+			{
+				m_ZAxis = view.m_ZAxisPrimary3D;
+			}
+			else
+			{
+				m_ZAxis = view.m_ZAxisSecondary3D;
+			}
+		}
+		
+		[OnDeserialized]
+		void OnDeserialized(StreamingContext value)
+		{
+			bboxMinimum = new SharpDX.Vector3[0];
+			bboxMaximum = new SharpDX.Vector3[0];
+			worldMatrix = SharpDX.Matrix.Identity;
+			shouldUpdate = true;
+		}
+		
+		internal void UpdateBoundingBox()
+		{
+			// Before CreateDrawData has run there is no renderer handle, so the previous box is
+			// kept.
+			if (m_pointLineSeriesID == null || null == m_chart3D || m_chart3D.m_rd == null)
+			{
+				return;
+			}
+			
+			m_chart3D.m_rd.RectangleGet3DBbox(m_pointLineSeriesID, ref worldMatrix, ref bboxMinimum, ref bboxMaximum);
+		}
+		
+		internal override void BaseObject_PropertyChanged(object sender, object value, uint type, string errorInfo)
+		{
+			// Only a size change requires new geometry; other property changes keep the existing
+			// render data.
+			if (value == m_size)
+			{
+				shouldUpdate = true;
+			}
+			base.BaseObject_PropertyChanged(sender, value, type, errorInfo);
+		}
+		
+		internal override Boolean NotifyOwner(IChartNodeInt owner)
+		{
+			// A successful owner change forces a rebuild, because render data belongs to the
+			// renderer of the new owner.
+			Boolean result = base.NotifyOwner(owner);
+			if (result)
+			{
+				shouldUpdate = true;
+			}
+			if (null != m_center)
+			{
+				result |= m_center.NotifyOwner(this);
+			}
+			if (null != m_rotation)
+			{
+				result |= m_rotation.NotifyOwner(this);
+			}
+			if (null != m_rectangleFill)
+			{
+				result |= m_rectangleFill.NotifyOwner(this);
+			}
+			if (null != m_size)
+			{
+				result |= m_size.NotifyOwner(this);
+			}
+			// The axes are rebound to the new owner's primary or secondary axes.
+			UpdateBinding();
+			return result;
+		}
+		
+		/// <summary>
+		/// Hit testing is done along the view ray under the cursor; useDIP converts
+		/// device-independent coordinates to pixels first.
+		/// </summary>
+		public override bool IsPositionOver(int x, int y, bool useDIP=false)
+		{
+			if (null == m_chart3D || !m_bUserInteraction || null == m_chart3D.view3D)
+			{
+				return false;
+			}
+			
+			if (useDIP)
+			{
+				UserInteractiveObject.ConvertDIPsToPixels(ref x, ref y);
+			}
+			
+			var ray = m_chart3D.view3D.RayAt(new Vector2(x, y));
+			float tmp = 0;
+			return IsPositionOver(x, y, ray, out tmp);
+		}
+		
+		internal bool IsPositionOver(int x, int y, Ray ray, out float distance)
+		{
+			// MaxValue is reported whenever nothing is hit, so callers can choose the nearest item
+			// by distance.
+			distance = float.MaxValue;
+			
+			if (null == m_pointLineSeriesID)
+			{
+				return false;
+			}
+			if (!m_bUserInteraction)
+			{
+				return false;
+			}
+			Vector3 position;
+			
+			var r = InternalChartTools.Create3DTransformMatrixFor2DObjects(m_chart3D, false) && m_chart3D.m_rd != null && m_chart3D.m_rd.RectangleIsOver(m_pointLineSeriesID, x, y, ray, bboxMinimum, bboxMaximum, out distance, out position, true);
+			return r;
+		}
+		
+		/// <summary>
+		/// Updates the hover state from a device event and returns true only when the interaction
+		/// state changed.
+		/// </summary>
+		internal virtual bool HandleEvents(UserInteractiveDeviceEventArgs args, UserInteractiveDeviceEventType deviceEventType, Ray ray, InteractionOverCheck overCheck)
+		{
+			if (!m_bUserInteraction)
+			{
+				m_interactionState = UserInteractiveObject.InteractionState.Idle;
+				return false;
+			}
+			if (null == owner || null == m_chart3D || m_chart3D.m_rd == null)
+			{
+				return false;
+			}
+			m_deviceEventArgs = args;
+			m_userInteractiveDeviceEventType = deviceEventType;
+			Double2 r = m_chart3D.CurrentMouseLocation;
+			int x = (int)r.X;
+			int y = (int)r.Y;
+			m_stateChanged = false;
+			// On mouse down the previous position is set to the current one, so a drag starts with
+			// zero movement.
+			if (deviceEventType == UserInteractiveDeviceEventType.MouseDown)
+			{
+				m_iLastMouseX = x;
+				m_iLastMouseY = y;
+			}
+			else
+			{
+				m_iLastMouseX = m_iMouseX;
+				m_iLastMouseY = m_iMouseY;
+			}
+			m_iMouseX = x;
+			m_iMouseY = y;
+			
+			m_previousInteractionState = m_interactionState;
+			// IsOver and IsOverNoActivation force the result without testing; only IsOverCheckZ
+			// performs the ray test. Any other value keeps the previous m_isOver.
+			if (overCheck == InteractionOverCheck.IsOver)
+			{
+				m_isOver = true;
+			}
+			if (overCheck == InteractionOverCheck.IsOverNoActivation)
+			{
+				m_isOver = false;
+			}
+			if (overCheck == InteractionOverCheck.IsOverCheckZ)
+			{
+				float tmp = 0;
+				m_isOver = IsPositionOver(m_iMouseX, m_iMouseY, ray, out tmp);
+			}
+			
+			if (m_isOver)
+			{
+				HandleOver();
+			}
+			else
+			{
+				HandleNotOver();
+			}
+			m_stateChanged |= !(m_previousInteractionState == m_interactionState);
+			return !(m_previousInteractionState == m_interactionState);
+		}
+		
+		/// <summary>
+		/// Appends the four world-space corners, in the order bottom-left, bottom-right, top-right,
+		/// top-left, without clearing the list first. Width is laid out along X and height along Z,
+		/// in the rectangle's local XZ plane.
+		/// </summary>
+		internal void GetCoordinates<T>(ref T resultPoints) where T : System.Collections.Generic.IList<SharpDX.Vector3>
+		{
+			if (!(owner is View3D))
+			{
+				return;
+			}
+			// For example, a default 10 by 10 size gives corners at ±5 on X and Z before rotation.
+			float halfWidth = (float)(m_size.Width / 2);
+			float halfHeight = (float)(m_size.Height / 2);
+			Vector3 pointBottomLeft = new SharpDX.Vector3(-halfWidth, 0, halfHeight);
+			Vector3 pointBottomRight = new SharpDX.Vector3(halfWidth, 0, halfHeight);
+			Vector3 pointTopRight = new SharpDX.Vector3(halfWidth, 0, -halfHeight);
+			Vector3 pointTopLeft = new SharpDX.Vector3(-halfWidth, 0, -halfHeight);
+			Matrix rotationMatrix = Matrix.RotationYawPitchRoll((float)(Math.PI * m_rotation.m_dY / 180), (float)(Math.PI * m_rotation.m_dX / 180), (float)(Math.PI * m_rotation.m_dZ / 180));
+			pointBottomLeft = Vector3.TransformCoordinate(pointBottomLeft, rotationMatrix);
+			pointBottomRight = Vector3.TransformCoordinate(pointBottomRight, rotationMatrix);
+			pointTopRight = Vector3.TransformCoordinate(pointTopRight, rotationMatrix);
+			pointTopLeft = Vector3.TransformCoordinate(pointTopLeft, rotationMatrix);
+			var view = owner as View3D;
+			// Same translation as RefreshData; the axes must already be bound before this is
+			// called.
+			var translateVector = new Vector3(m_XAxis.ValueToModelFactor(m_center.m_dX, view.m_dimensions.m_dWidth), m_YAxis.ValueToModelFactor(m_center.m_dY, view.m_dimensions.m_dHeight), m_ZAxis.ValueToModelFactor(m_center.m_dZ, view.m_dimensions.m_dDepth));
+			resultPoints.Add(pointBottomLeft + translateVector);
+			resultPoints.Add(pointBottomRight + translateVector);
+			resultPoints.Add(pointTopRight + translateVector);
+			resultPoints.Add(pointTopLeft + translateVector);
+		}
+		
+		public override string ToString()
+		{
+			return "";
+		}
+		
+		[Description("Center of rectangle.")]
+		public PointDoubleXYZ Center
+		{
+			set
+			{
+				SetCenter(value);
+				BaseObject_PropertyChanged(this, this, 0, "");
+			}
+			get
+			{
+				return m_center;
+			}
+		}
+		
+		[Description("Rotation of rectangle.")]
+		public PointDoubleXYZ Rotation
+		{
+			set
+			{
+				SetRotation(value);
+				BaseObject_PropertyChanged(this, this, 0, "");
+			}
+			get
+			{
+				return m_rotation;
+			}
+		}
+		
+		[Description("Rectangle fill.")]
+		public RectangleFill Fill
+		{
+			set
+			{
+				CreateFill(value);
+				BaseObject_PropertyChanged(this, this, 0, "");
+			}
+			get
+			{
+				return m_rectangleFill;
+			}
+		}
+		
+		[Description("Rectangle size.")]
+		public SizeDoubleXY Size
+		{
+			set
+			{
+				CreateSize(value);
+				BaseObject_PropertyChanged(this, this, 0, "");
+			}
+			get
+			{
+				return m_size;
+			}
+		}
+		
+		[Description("X axis binding.")]
+		public Axis3DBinding XAxisBinding
+		{
+			set
+			{
+				SetXAxisBinding(value);
+				// Flag bits passed to the owner; the Y binding setter adds bit 12 on top of these.
+				BaseObject_PropertyChanged(this, this, (1 << 5) | (1 << 6), "");
+			}
+			get
+			{
+				return m_xAxisBinding;
+			}
+		}
+		
+		[Description("Y axis binding.")]
+		public Axis3DBinding YAxisBinding
+		{
+			set
+			{
+				SetYAxisBinding(value);
+				BaseObject_PropertyChanged(this, this, (1 << 5) | (1 << 6) | (1 << 12), "");
+			}
+			get
+			{
+				return m_yAxisBinding;
+			}
+		}
+		
+		[Description("Z axis binding.")]
+		public Axis3DBinding ZAxisBinding
+		{
+			set
+			{
+				SetZAxisBinding(value);
+				BaseObject_PropertyChanged(this, this, (1 << 5) | (1 << 6), "");
+			}
+			get
+			{
+				return m_zAxisBinding;
+			}
+		}
+		
+		[Description("Visible.")]
+		public bool Visible
+		{
+			set
+			{
+				m_bVisible = value;
+				BaseObject_PropertyChanged(this, this, 0, "");
+			}
+			get
+			{
+				return m_bVisible;
+			}
+		}
+	}
+}

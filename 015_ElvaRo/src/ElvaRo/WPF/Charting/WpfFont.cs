@@ -1,0 +1,531 @@
+using System;
+using System.ComponentModel;
+using System.Windows;
+using System.Windows.Media;
+using System.Windows.Markup;
+using Drawing = System.Drawing;
+using ElvaRo.WPF.Charting.TypeConverters;
+
+namespace ElvaRo.WPF.Charting
+{
+	/// <summary>
+	/// Family, size, bold and italic are kept both in dependency properties and in mirrored fields.
+	/// Each change callback returns when the new value equals its field, and that early return is
+	/// what stops the nested property sets below from recursing.
+	/// </summary>
+	[Serializable]
+	[Description("WPF font. Converts WPF font to Winforms font.")]
+	[TypeConverter(typeof(WpfFontTypeConverter))]
+	public class WpfFont : ChartNode
+	{
+		public enum DeviceCap
+		{
+			DRIVERVERSION = 0,
+			TECHNOLOGY = 2,
+			HORZSIZE = 4,
+			VERTSIZE = 6,
+			HORZRES = 8,
+			VERTRES = 10,
+			BITSPIXEL = 12,
+			PLANES = 14,
+			NUMBRUSHES = 16,
+			NUMPENS = 18,
+			NUMMARKERS = 20,
+			NUMFONTS = 22,
+			NUMCOLORS = 24,
+			PDEVICESIZE = 26,
+			CURVECAPS = 28,
+			LINECAPS = 30,
+			POLYGONALCAPS = 32,
+			TEXTCAPS = 34,
+			CLIPCAPS = 36,
+			RASTERCAPS = 38,
+			ASPECTX = 40,
+			ASPECTY = 42,
+			ASPECTXY = 44,
+			SHADEBLENDCAPS = 45,
+			LOGPIXELSX = 88,
+			LOGPIXELSY = 90,
+			SIZEPALETTE = 104,
+			NUMRESERVED = 106,
+			COLORRES = 108,
+
+			PHYSICALWIDTH = 110, // Physical Width in device units
+			PHYSICALHEIGHT = 111, // Physical Height in device units
+			PHYSICALOFFSETX = 112, // Physical Printable Area x margin
+			PHYSICALOFFSETY = 113, // Physical Printable Area y margin
+			SCALINGFACTORX = 114, // Scaling factor x
+			SCALINGFACTORY = 115, // Scaling factor y
+			VREFRESH = 116,  // Current vertical refresh rate of the display device (for displays only) in Hz
+			DESKTOPVERTRES = 117, // Vertical height of entire desktop in pixels
+			DESKTOPHORZRES = 118, // Horizontal width of entire desktop in pixels
+			BLTALIGNMENT = 119  // Preferred blt alignment
+		}
+
+		/// <summary>
+		/// Construct and ToString read this directly. EnsureFontFamily keeps it non-null from
+		/// construction on.
+		/// </summary>
+		internal FontFamily m_ffWpfFontFamily;
+
+		/// <summary>
+		/// When this is null, ToString formats m_dFontSize instead.
+		/// </summary>
+		private string m_strSizeDescriptor;
+
+		/// <summary>Identifies the Family dependency property.</summary>
+		public static readonly DependencyProperty FamilyProperty =
+			DependencyProperty.Register(Localization.rbqwg(48528), typeof(FontFamily), typeof(WpfFont),
+				new PropertyMetadata(null, OnFamilyChanged));
+
+		/// <summary>
+		/// A repeated non-null family is skipped. Null is not skipped, so clearing Family falls
+		/// back to the default family from EnsureFontFamily.
+		/// </summary>
+		internal static void OnFamilyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+		{
+			WpfFont font = (WpfFont)d;
+			FontFamily family = (FontFamily)e.NewValue;
+			if (font.m_ffWpfFontFamily == family && family != null)
+				return;
+
+			// The field is set first, so when EnsureFontFamily sets the property again, the nested
+			// callback finds an equal family and returns.
+			font.m_ffWpfFontFamily = family;
+			if (font.m_ffWpfFontFamily == null)
+				font.EnsureFontFamily();
+			font.CalculateHeight();
+
+			UpdateOwnerFonts(font);
+			font.Modified(0);
+		}
+
+		/// <summary>Refreshes the cached fonts of the object that owns this font.</summary>
+		private static void UpdateOwnerFonts(WpfFont font)
+		{
+			// Only the first owner type that matches is handled. Each branch rebuilds the owner's
+			// cached fonts from its font references and resets stored sizes to -1 or Empty, so
+			// they are measured again with the new font.
+			if (font.rbiko is Titles.TitleBase)
+			{
+				Titles.TitleBase title = font.rbiko as Titles.TitleBase;
+				title.rbgjr = tawak.rbhuz(title.m_fontRef);
+				title.rbnbf = new RenderingDefinitions.SizeFloat(-1f, -1f);
+				title.rbgwz = RenderingDefinitions.RectangleRD.Empty;
+				if (title.rbiko is SeriesXY.BarSeries)
+				{
+					SeriesXY.BarSeries barSeries = title.rbiko as SeriesXY.BarSeries;
+					if (barSeries.m_aValues != null)
+					{
+						int count = barSeries.m_aValues.Length;
+						// A null value array is skipped; otherwise every bar's rectangle is reset.
+						for (int i = 0; i < count; i++)
+							barSeries.m_aValues[i].rbkue = RenderingDefinitions.RectangleRD.Empty;
+					}
+				}
+				else if (title is Titles.ChartTitle)
+				{
+					Titles.ChartTitle chartTitle = title as Titles.ChartTitle;
+					if (chartTitle.rbiko is LanneRen)
+						(chartTitle.rbiko as LanneRen).rbiyg = null;
+				}
+			}
+			else if (font.rbiko is Axes.AxisBase)
+			{
+				Axes.AxisBase axis = font.rbiko as Axes.AxisBase;
+				axis.rbqch = tawak.rbhuz(axis.m_labelsFontRef);
+				axis.rbqbs = -1f;
+			}
+			else if (font.rbiko is Axes.AxisPolarBase)
+			{
+				Axes.AxisPolarBase polarAxis = font.rbiko as Axes.AxisPolarBase;
+				polarAxis.rbqch = tawak.rbhuz(polarAxis.m_labelsFontRef);
+				if (polarAxis.rbiko is Views.ViewPolar.ViewPolar)
+				{
+					Views.ViewPolar.ViewPolar view = polarAxis.rbiko as Views.ViewPolar.ViewPolar;
+					view.rbjkh();
+					view.rbrjq();
+					view.rbjki(false);
+					view.rblyh(tawax.rbhwn);
+				}
+			}
+			else if (font.rbiko is Annotations.AnnotationTextStyle)
+			{
+				Annotations.AnnotationTextStyle textStyle = font.rbiko as Annotations.AnnotationTextStyle;
+				textStyle.rbgjr = tawak.rbhuz(textStyle.rbqux);
+				if (textStyle.rbiko is Annotations.AnnotationBase)
+					(textStyle.rbiko as Annotations.AnnotationBase).FreeDrawData(tawax.rbfla);
+			}
+			else if (font.rbiko is Views.LegendBoxBase)
+			{
+				Views.LegendBoxBase legend = font.rbiko as Views.LegendBoxBase;
+				legend.rbljq = tawak.rbhuz(legend.m_fontSeriesTitleRef);
+				legend.rbljs = tawak.rbhuz(legend.m_fontUnitsTextRef);
+				legend.rbljr = tawak.rbhuz(legend.m_fontValueTextRef);
+				if (font.rbiko is Views.ViewXY.LegendBoxXY)
+				{
+					Views.ViewXY.LegendBoxXY legendXY = font.rbiko as Views.ViewXY.LegendBoxXY;
+					legendXY.rblru = tawak.rbhuz(legendXY.m_fontCategoryRef);
+				}
+				else if (font.rbiko is Views.View3D.LegendBox3D)
+				{
+					Views.View3D.LegendBox3D legend3D = font.rbiko as Views.View3D.LegendBox3D;
+					legend3D.rblru = tawak.rbhuz(legend3D.m_fontCategoryRef);
+				}
+				else if (font.rbiko is Views.ViewPolar.LegendBoxPolar)
+				{
+					Views.ViewPolar.LegendBoxPolar legendPolar = font.rbiko as Views.ViewPolar.LegendBoxPolar;
+					legendPolar.rblru = tawak.rbhuz(legendPolar.m_fontCategoryRef);
+				}
+				if (legend.rbiko is Views.ViewBase)
+					(legend.rbiko as Views.ViewBase).rbrjq();
+			}
+			else if (font.rbiko is DataCursor.ResultTable)
+			{
+				DataCursor.ResultTable resultTable = font.rbiko as DataCursor.ResultTable;
+				resultTable.rbpms = tawak.rbhuz(resultTable.m_titleFont);
+				resultTable.rbpmt = tawak.rbhuz(resultTable.m_dataRowFont);
+			}
+			else if (font.rbiko is DataCursor.DataCursor)
+			{
+				DataCursor.DataCursor dataCursor = font.rbiko as DataCursor.DataCursor;
+				dataCursor.rbpix = tawak.rbhuz(dataCursor.m_labelFont);
+			}
+			else if (font.rbiko is CustomMessageOptions)
+			{
+				(font.rbiko as CustomMessageOptions).rbios = tawak.rbhuz(font);
+			}
+		}
+
+		[Description("Gets or sets font family. This is a dependency property.")]
+		[TypeConverter(typeof(FontFamilyConverter))]
+		public FontFamily Family
+		{
+			get { return (FontFamily)GetValue(FamilyProperty); }
+			set
+			{
+				SetValue(FamilyProperty, value);
+				rbriz(this, this, 65536u, "");
+			}
+		}
+
+		/// <summary>Font size in 1/96 inch. (1 dip/pixel = 1/96 inch)</summary>
+		[Description("Gets or sets font size in inch/96 units (DIP). This is a dependency property.")]
+		public double Size
+		{
+			get { return (double)GetValue(SizeProperty); }
+			set
+			{
+				// SizeInternal updates the field before the property, so OnSizeChanged returns
+				// early. The owner refresh comes from SizeInternal instead.
+				SizeInternal = value;
+				SetValue(SizeProperty, value);
+			}
+		}
+
+		/// <summary>
+		/// Keep this equal to the SizeProperty default of 12. The callback fires only on a change,
+		/// so a mismatch would leave the field out of step until the size is set.
+		/// </summary>
+		private double m_dFontSize = 12;
+
+		/// <summary>Identifies the Size dependency property.</summary>
+		public static readonly DependencyProperty SizeProperty =
+		  DependencyProperty.Register(Localization.rbqwg(48543), typeof(double), typeof(WpfFont),
+			new PropertyMetadata(12.0d, OnSizeChanged));
+		internal static void OnSizeChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+		{
+			WpfFont font = (WpfFont)d;
+			double fontSize = (double)e.NewValue;
+			// This is an exact comparison. The early return ends the loop between SizeInternal and
+			// this callback.
+			if (font.m_dFontSize == fontSize)
+				return;
+			font.m_dFontSize = fontSize;
+			font.CalculateHeight();
+			// The descriptor is rebuilt on every change, replacing any descriptor given to a
+			// constructor.
+			font.m_strSizeDescriptor = fontSize.ToString(Localization.rbqwg(48726));
+
+			UpdateOwnerFonts(font);
+
+			font.Modified(0);
+		}
+
+		/// <summary>Font size setter for normal users, when DependencyProperty Size is not To/from-Binded.</summary>
+		internal double SizeInternal
+		{
+			get { return m_dFontSize; }
+			set
+			{
+				if (value == m_dFontSize)
+					return;
+				m_dFontSize = value;
+				m_strSizeDescriptor = m_dFontSize.ToString(Localization.rbqwg(48695));
+
+				this.SetCurrentValue(SizeProperty, value);
+
+				UpdateOwnerFonts(this);
+				rbriz(this, this, 65536u, "");
+			}
+		}
+
+
+		/// <summary>Gets or sets bold.</summary>
+		[Description("Gets or sets bold. This is a dependency property.")]
+		public bool Bold
+		{
+			get { return (bool)GetValue(BoldProperty); }
+			set { SetValue(BoldProperty, value); rbriz(this, this, 65536u, ""); }
+		}
+
+		/// <summary>
+		/// The default matches BoldProperty's default of false, for the same reason as m_dFontSize.
+		/// </summary>
+		internal bool m_bBold = false;
+
+		/// <summary>Identifies the Bold dependency property.</summary>
+		public static readonly DependencyProperty BoldProperty =
+		  DependencyProperty.Register(Localization.rbqwg(48516), typeof(bool), typeof(WpfFont),
+			new PropertyMetadata(false, OnBoldChanged));
+		internal static void OnBoldChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+		{
+			WpfFont font = (WpfFont)d;
+			bool bold = (bool)e.NewValue;
+			if (font.m_bBold == bold)
+				return;
+			font.m_bBold = bold;
+			font.CalculateHeight();
+			UpdateOwnerFonts(font);
+			font.Modified(0);
+		}
+
+		/// <summary>Gets or sets italic.</summary>
+		[Description("Gets or sets italic. This is a dependency property.")]
+		public bool Italic
+		{
+			get { return (bool)GetValue(ItalicProperty); }
+			set { SetValue(ItalicProperty, value); rbriz(this, this, 65536u, ""); }
+		}
+
+		internal bool m_bItalic = false;
+
+		/// <summary>Identifies the Italic dependency property.</summary>
+		public static readonly DependencyProperty ItalicProperty =
+		  DependencyProperty.Register(Localization.rbqwg(48513), typeof(bool), typeof(WpfFont),
+			new PropertyMetadata(false, OnItalicChanged));
+		internal static void OnItalicChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+		{
+			WpfFont font = (WpfFont)d;
+			bool italic = (bool)e.NewValue;
+			if (font.m_bItalic == italic)
+				return;
+			font.m_bItalic = italic;
+			font.CalculateHeight();
+			UpdateOwnerFonts(font);
+			font.Modified(0);
+		}
+
+		/// <summary>Identifies the HeightProperty dependency property.</summary>
+		public static readonly DependencyProperty HeightProperty =
+		  DependencyProperty.Register(Localization.rbqwg(48520), typeof(double), typeof(WpfFont),
+			new PropertyMetadata(24.0d, OnHeightChanged));
+		/// <summary>
+		/// Height cannot hold any value other than HeightPixels. A differing value is replaced, and
+		/// the nested call then sees an equal value and stops. So the unscaled value from
+		/// CalculateHeight is swapped for the DPI-scaled one.
+		/// </summary>
+		internal static void OnHeightChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+		{
+			WpfFont font = d as WpfFont;
+			if (e.Property == HeightProperty && (double)e.NewValue != font.HeightPixels)
+				font.SetCurrentValue(HeightProperty, (double)font.HeightPixels);
+		}
+
+		/// <summary>Font height in pixels, scaled by the vertical DPI factor.</summary>
+		internal int HeightPixels
+		{
+			// Example: size 12 with line spacing 1.15 gives 13.8 + 0.5, truncated to 14. With a
+			// DPI factor of 1.25 that becomes 17.5, truncated to 17.
+			get { return (int)(ScaleByLineSpacing((float)m_dFontSize) * DpiHelper.DpiYFactor); }
+		}
+
+		internal System.Windows.FontStyle m_fontStyle = System.Windows.FontStyles.Normal;
+
+		private static System.Collections.Generic.Dictionary<string, Drawing.Font> m_fontCache = new System.Collections.Generic.Dictionary<string, System.Drawing.Font>();
+
+		/// <summary>Line spacing of the font family in em units.</summary>
+		[NonSerialized]
+		private float m_fLineSpacing = 1;
+
+		/// <summary>Creates WPF font with default properties.</summary>
+		public WpfFont() : base()
+		{
+			Construct();
+		}
+
+		/// <summary>Creates WPF font of a particular font size.</summary>
+		/// <param name="size">Font size in 1/96 inch.</param>
+		public WpfFont(double size) : base()
+		{
+			SizeInternal = size;
+			SetCurrentValue(SizeProperty, size);
+			Construct();
+		}
+		/// <summary>Creates WPF font of a particular font family and size.</summary>
+		/// <param name="family">Font family as a string.</param>
+		/// <param name="size">Font size in 1/96 inch.</param>
+		public WpfFont(string family, double size)
+		{
+			m_ffWpfFontFamily = new FontFamily(family);
+			SetCurrentValue(FamilyProperty, m_ffWpfFontFamily);
+			SizeInternal = size;
+			Construct();
+		}
+
+		public WpfFont(string family, double size, string strSize, bool bold, bool italics)
+		{
+			m_ffWpfFontFamily = new FontFamily(family);
+			SetCurrentValue(FamilyProperty, m_ffWpfFontFamily);
+			SizeInternal = size;
+			// This is assigned after SizeInternal, which would otherwise overwrite it with the
+			// formatted size.
+			m_strSizeDescriptor = strSize;
+			m_bBold = bold;
+			m_bItalic = italics;
+			// The fields are set before the properties so the change callbacks return early,
+			// instead of computing the height before Construct has read the line spacing.
+			SetCurrentValue(BoldProperty, m_bBold);
+			SetCurrentValue(ItalicProperty, m_bItalic);
+
+			Construct();
+
+			SetCurrentValue(FamilyProperty, m_ffWpfFontFamily);
+		}
+
+		public WpfFont(string family, double size, bool bold, bool italics)
+		{
+			m_ffWpfFontFamily = new FontFamily(family);
+			SetCurrentValue(FamilyProperty, m_ffWpfFontFamily);
+			SizeInternal = size;
+			m_strSizeDescriptor = size.ToString(Localization.rbqwg(48611));
+			m_bBold = bold;
+			m_bItalic = italics;
+			SetCurrentValue(BoldProperty, m_bBold);
+			SetCurrentValue(ItalicProperty, m_bItalic);
+
+			Construct();
+
+			SetCurrentValue(FamilyProperty, m_ffWpfFontFamily);
+		}
+
+		/// <summary>Creates WPF font of a particular font family.</summary>
+		public WpfFont(string fontFamily)
+		{
+			m_ffWpfFontFamily = new FontFamily(fontFamily);
+			SetCurrentValue(FamilyProperty, m_ffWpfFontFamily);
+			Construct();
+		}
+
+		/// <summary>Creates WPF font from the parameters of the standard .net Winforms Font constructor.</summary>
+		/// <param name="family">Winforms font family.</param>
+		/// <param name="emSize">Winforms Emsize in 1/72 inch units.</param>
+		public WpfFont(System.Drawing.FontFamily family, double emSize, System.Drawing.FontStyle fontStyle)
+		{
+			m_ffWpfFontFamily = new FontFamily(family.Name);
+			SetCurrentValue(FamilyProperty, m_ffWpfFontFamily);
+			// Converts points to DIP at 96/72, so 9 pt becomes 12.
+			SizeInternal = emSize * (96f / 72f);
+			m_bBold = fontStyle.HasFlag(System.Drawing.FontStyle.Bold);
+			m_bItalic = fontStyle.HasFlag(System.Drawing.FontStyle.Italic);
+			m_fontStyle = (m_bItalic) ? System.Windows.FontStyles.Italic : System.Windows.FontStyles.Normal;
+			Construct();
+		}
+
+		/// <summary>Creates a WPF font based on standard .net Winforms font.</summary>
+		public WpfFont(System.Drawing.Font font)
+		{
+			m_ffWpfFontFamily = new FontFamily(font.FontFamily.Name);
+			SetCurrentValue(FamilyProperty, m_ffWpfFontFamily);
+			SizeInternal = font.Size * (double)(96f / 72f);
+			m_bBold = font.Bold;
+			m_bItalic = font.Italic;
+			Construct();
+		}
+
+		/// <summary>Creates a WpfFont.</summary>
+		/// <param name="owner">IChartNode The creator (owner) of this font.</param>
+		public WpfFont(IChartNode owner)
+			: base(owner)
+		{
+			Construct();
+		}
+		protected override void Dispose(bool disposing)
+		{
+			base.Dispose(disposing);
+		}
+
+		/// <summary>
+		/// Falls back to a default family when none is set. The nested OnFamilyChanged returns
+		/// because the field already holds that family.
+		/// </summary>
+		private void EnsureFontFamily()
+		{
+			if (m_ffWpfFontFamily == null)
+			{
+				m_ffWpfFontFamily = new FontFamily(Localization.rbqwg(48621));
+				SetCurrentValue(FamilyProperty, m_ffWpfFontFamily);
+			}
+		}
+		/// <summary>
+		/// Order matters here. A family must exist before its LineSpacing is read, and the spacing
+		/// must be read before CalculateHeight scales by it.
+		/// </summary>
+		protected virtual void Construct()
+		{
+			EnsureFontFamily();
+
+			m_fLineSpacing = (float)m_ffWpfFontFamily.LineSpacing;
+
+			CalculateHeight();
+		}
+
+		/// <summary>Calculates the Height property.</summary>
+		internal void CalculateHeight()
+		{
+			float height = (float)m_dFontSize;
+			float pointHeight = ScaleByLineSpacing(height);
+			SetCurrentValue(HeightProperty, (double)pointHeight);
+		}
+
+		/// <summary>
+		/// For non-negative values this rounds half up to a whole number while still returning a
+		/// float; for example, 12 * 1.15 = 13.8 gives 14.
+		/// </summary>
+		private float ScaleByLineSpacing(float value)
+		{
+			return (int)(value * m_fLineSpacing + 0.5f);
+		}
+		/// <summary>
+		/// A stored descriptor takes precedence over formatting the numeric size.
+		/// </summary>
+		public override string ToString()
+		{
+			if (m_strSizeDescriptor != null)
+				return m_ffWpfFontFamily.ToString() + Localization.rbqwg(48619) + m_strSizeDescriptor;
+			else
+				return m_ffWpfFontFamily.ToString() + Localization.rbqwg(48619) + m_dFontSize.ToString(Localization.rbqwg(48534));
+		}
+
+
+		/// <summary>
+		/// Freezable cloning starts from this default instance and then copies the dependency
+		/// property values onto it, which passes through the change callbacks above.
+		/// </summary>
+		protected override Freezable CreateInstanceCore()
+		{
+			return new WpfFont();
+		}
+	}
+
+}

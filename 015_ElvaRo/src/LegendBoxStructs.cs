@@ -1,0 +1,191 @@
+using ElvaRo.WPF.Charting.Views;
+using ElvaRo.WPF.Charting.Views.View3D;
+using ElvaRo.WPF.Charting.Views.ViewPie3D;
+using ElvaRo.WPF.Charting.Views.ViewPolar;
+using ElvaRo.WPF.Charting.Views.ViewXY;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+#region LegendBox structs
+/// <summary>
+/// Layout metrics measured for one legend box. The private parameterless constructor forces every
+/// instance, including those of derived classes, through the legend-box constructor.
+/// </summary>
+internal class LegendBoxLayout
+{
+	public int Width;
+	public int Height;
+	public int ContentWidth;
+	public int ContentHeight;
+	public int Padding;
+	public int ColumnCount;
+	public int RowHeight;
+	public int RowCount;
+	public int GroupCount;
+	public int TextHeight;
+	public int TextWidth;
+	public int IconWidth;
+	public int IconHeight;
+	public int ItemWidth;
+	public int ItemHeight;
+	public int ColumnWidth;
+	public int ItemSpacing;
+	public float Scale;
+	public int TitleHeight;
+	public int CategoryTitleHeight;
+	public int ScrollOffset;
+	[NonSerialized]
+	public tavxo CategoryFont;
+	[NonSerialized]
+	public tavxo TitleFont;
+	[NonSerialized]
+	public tavxo ValueFont;
+	[NonSerialized]
+	public tavxo UnitsFont;
+	public ElvaRo.WPF.Charting.PointInt Origin;
+	public ElvaRo.WPF.Charting.PointInt ContentOrigin;
+	public ElvaRo.WPF.Charting.PointInt ItemOrigin;
+	public int OffsetX;
+	public int OffsetY;
+	private LegendBoxLayout( )
+	{
+	}
+	/// <summary>
+	/// The fonts are assigned first because the measuring branch below reads TitleFont.
+	/// </summary>
+	public LegendBoxLayout( ElvaRo.WPF.Charting.Views.LegendBoxBase legendBox , ElvaRo.WPF.Charting.LanneRen.dkalr measureText , float scale , int textHeight )
+	{
+		TitleFont = legendBox.rbljq;
+		ValueFont = legendBox.rbljs;
+		UnitsFont = legendBox.rbljr;
+		// A negative textHeight means "measure it"; zero or a positive value is used as given.
+		if( textHeight < 0 )
+		{
+			TextHeight = MeasureTextHeight( TitleFont , measureText );
+		}
+		else
+		{
+			TextHeight = textHeight;
+		}
+		// Eight pixels of row padding around the text, so a text height of 14 gives a row of 22.
+		RowHeight = TextHeight + 8;
+		// Writes the scaled checkbox size back into the legend box even when checkboxes are
+		// hidden. The cast truncates, so a base of 15 at scale 1.5 gives 22.
+		legendBox.rbljo = (int)( legendBox.m_iLegendBoxCheckBoxSizeBase * scale );
+		if( legendBox.m_bShowCheckboxes )
+		{
+			// With checkboxes shown, the row grows to fit the box plus 8, so a 20 px box turns a
+			// 22 px row into 28.
+			RowHeight = System.Math.Max( RowHeight , legendBox.rbljo + 8 );
+		}
+		OffsetX = legendBox.rbliz;
+		OffsetY = legendBox.rblja;
+		// Border width plus 5, so a border of 2 gives a padding of 7.
+		Padding = legendBox.m_iBorderWidth + 5;
+	}
+	/// <summary>
+	/// The cast truncates the measured height, so 15.9 becomes 15.
+	/// </summary>
+	internal static int MeasureTextHeight( tavxo font , ElvaRo.WPF.Charting.LanneRen.dkalr measureText )
+	{
+		return (int)( measureText( tawgm.rbqwg( 17915 ) , font ).Height );
+	}
+}
+internal class LegendBoxXYLayout : LegendBoxLayout
+{
+	public System.Collections.Generic.IList<ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY> Series;
+	public System.Collections.Generic.List<object> Items;
+	public bool HasPointLineSeries;
+	public bool HasFreeformPointLineSeries;
+	public bool HasSampleDataSeries;
+	public bool HasHighLowSeries;
+	public bool HasAreaSeries;
+	public bool HasBarSeries;
+	public bool HasStockSeries;
+	public bool HasPolygonSeries;
+	public bool HasLineCollections;
+	public bool HasIntensityGridSeries;
+	public bool HasIntensityMeshSeries;
+	public bool HasBands;
+	public bool HasConstantLines;
+	public bool HasDigitalLineSeries;
+	public bool HasSeriesTitles;
+	public bool HasRectangles;
+	public bool HasLineSeriesCursors;
+	public bool HasAnnotations;
+	public bool HasHeatMaps;
+	public bool HasCategories;
+	/// <summary>
+	/// The base constructor runs first, so RowHeight already covers the text and any checkbox; the
+	/// category title can only make it larger.
+	/// </summary>
+	public LegendBoxXYLayout( ElvaRo.WPF.Charting.Views.ViewXY.LegendBoxXY legendBox , ElvaRo.WPF.Charting.LanneRen.dkalr measureText , float scale , int textHeight ) : base( (ElvaRo.WPF.Charting.Views.LegendBoxBase)legendBox , measureText , scale , textHeight )
+	{
+		CategoryFont = legendBox.rblru;
+		// With Categorization.None, CategoryTitleHeight stays 0 and RowHeight is left unchanged.
+		if( legendBox.m_enumCategorization != ElvaRo.WPF.Charting.Categorization.None )
+		{
+			CategoryTitleHeight = MeasureTextHeight( CategoryFont , measureText );
+			RowHeight = System.Math.Max( RowHeight , CategoryTitleHeight );
+		}
+	}
+}
+internal class LegendBox3DLayout : LegendBoxLayout
+{
+	public bool HasPointSeries;
+	public bool HasBarSeries;
+	public bool HasSurfaceSeries;
+	public bool HasMeshModels;
+	public bool HasWaterfallSeries;
+	public bool HasPolygons;
+	public bool HasSeriesTitles;
+	public LegendBox3DLayout( ElvaRo.WPF.Charting.Views.View3D.LegendBox3D legendBox , ElvaRo.WPF.Charting.LanneRen.dkalr measureText , float scale , int textHeight ) : base( (ElvaRo.WPF.Charting.Views.LegendBoxBase)legendBox , measureText , scale , textHeight )
+	{
+		CategoryFont = legendBox.rblru;
+		if( legendBox.m_enumCategorization != ElvaRo.WPF.Charting.Categorization.None )
+		{
+			CategoryTitleHeight = MeasureTextHeight( CategoryFont , measureText );
+			RowHeight = System.Math.Max( RowHeight , CategoryTitleHeight );
+		}
+		// 3D legends always show series titles and start with a single row.
+		HasSeriesTitles = true;
+		RowCount = 1;
+	}
+}
+internal class LegendBoxPie3DLayout : LegendBoxLayout
+{
+	public LegendBoxPie3DLayout( ElvaRo.WPF.Charting.Views.ViewPie3D.LegendBoxPie3D legendBox , ElvaRo.WPF.Charting.LanneRen.dkalr measureText , float scale , int textHeight ) : base( (ElvaRo.WPF.Charting.Views.LegendBoxBase)legendBox , measureText , scale , textHeight )
+	{
+		// The pie legend uses one row, one column and one group. CategoryFont is never assigned
+		// here, so it stays null.
+		RowCount = 1;
+		ColumnCount = 1;
+		GroupCount = 1;
+	}
+}
+internal class LegendBoxPolarLayout : LegendBoxLayout
+{
+	public bool HasPointSeries;
+	public bool HasAreaSeries;
+	public bool HasSectors;
+	public bool HasMarkers;
+	/// <summary>
+	/// Series titles are shown by default in the polar legend.
+	/// </summary>
+	public bool ShowSeriesTitles = true;
+	public bool HasAxes;
+	public LegendBoxPolarLayout( ElvaRo.WPF.Charting.Views.ViewPolar.LegendBoxPolar legendBox , ElvaRo.WPF.Charting.LanneRen.dkalr measureText , float scale , int textHeight ) : base( (ElvaRo.WPF.Charting.Views.LegendBoxBase)legendBox , measureText , scale , textHeight )
+	{
+		CategoryFont = legendBox.rblru;
+		if( legendBox.m_enumCategorization != ElvaRo.WPF.Charting.Categorization.None )
+		{
+			CategoryTitleHeight = MeasureTextHeight( CategoryFont , measureText );
+			RowHeight = System.Math.Max( RowHeight , CategoryTitleHeight );
+		}
+		RowCount = 1;
+		ColumnCount = 1;
+		GroupCount = 1;
+	}
+}
+#endregion

@@ -1,0 +1,13 @@
+/// <summary>
+/// Command that adds no parameters of its own. Its label goes to the base constructor of rrcyj.
+/// </summary>
+class rrczo
+  : rrcyj
+{
+    public rrczo()
+    { }
+    public rrczo(string label)
+      : base(label)
+    { }
+    public override string kquvz { get { return rrdgx.krfxo(1864); } }
+}

@@ -1,0 +1,17 @@
+using ElvaRo.RenderingDefinitions;
+using System.ComponentModel;
+
+namespace ElvaRo.RenderingDefinitions
+{
+    [Description("Rendering device type.")]
+    internal enum RendererDeviceType
+    {
+        /// <summary>
+        /// Members pair a Direct3D version with hardware or software device creation.
+        /// </summary>
+        HardwareOnlyD9 = 0,
+        SoftwareOnlyD9 = 1,
+        HardwareOnlyD11 = 2,
+        SoftwareOnlyD11 = 3
+    }
+}

@@ -1,0 +1,879 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Windows.Controls;
+using System.Windows.Media;
+using ElvaRo.Common.InternalExtensions;
+using ElvaRo.RenderingDefinitions;
+using ElvaRo.RenderingEngine;
+using ElvaRo.WPF.BindableCharting;
+using SharpDX.Mathematics.Interop;
+
+namespace ElvaRo.RenderingEngine9;
+
+internal partial class RenderingEngine9 : RenderingEngineBase
+{
+	//MakeMultiColorRectListDrawData
+	public override RenderingEngine.DrawData MakeMultiColorRectListDrawData(PointFloat[] centerPoints, float width, float height, float borderWidth, float angle, Shape shape, GradientFillPoint gradientFill, Direction linearGradientDirection, ColorRD color1, ColorRD color2, ColorRD color3, ColorRD colorBorder, int[] primaryColors)
+	{
+		FastColored2DVertexDirectX[] array = null;
+		int num = centerPoints.Length;
+		int num2 = 4;
+		// Scale by half the size so the unit square from -1 to 1 spans exactly width by height,
+		// e.g. width 10 gives corners at x = -5 and x = +5.
+		SharpDX.Matrix left = SharpDX.Matrix.Scaling(width / 2f, height / 2f, 0f);
+		// The angle is in degrees and is negated before conversion to radians, so a positive angle
+		// turns the marker the other way from RotationZ's positive direction; 90 degrees becomes
+		// -PI/2.
+		SharpDX.Matrix right = SharpDX.Matrix.RotationZ((0f - angle) * 3.1415927f / 180f);
+		// Corner offsets from the marker centre, in the order (1,-1), (1,1), (-1,1), (-1,-1), so
+		// consecutive entries share an edge and entry 3 closes back to entry 0.
+		SharpDX.Vector2[] array2 = new SharpDX.Vector2[num2];
+		array2[0].X = 1f;
+		array2[0].Y = -1f;
+		array2[1].X = 1f;
+		array2[1].Y = 1f;
+		array2[2].X = -1f;
+		array2[2].Y = 1f;
+		array2[3].X = -1f;
+		array2[3].Y = -1f;
+		// The offsets are computed once and added to every centre, so every marker shares the same
+		// size and rotation.
+		for (int i = 0; i < num2; i++)
+		{
+			array2[i] = SharpDX.Vector2.TransformCoordinate(array2[i], left * right);
+		}
+		// Linear, unfilled and single-colour markers need two triangles each; only a radial
+		// gradient with two distinct colours takes the four-triangle fan below.
+		if (gradientFill == GradientFillPoint.Linear || gradientFill == GradientFillPoint.None || color1 == color2)
+		{
+			// Triangle one uses corners 3, 0 and 2, triangle two uses corners 0, 1 and 2; they
+			// share the diagonal from corner 0 to corner 2.
+			float x = array2[3].X;
+			float x2 = array2[0].X;
+			float x3 = array2[2].X;
+			float y = array2[3].Y;
+			float y2 = array2[0].Y;
+			float y3 = array2[2].Y;
+			float x4 = array2[0].X;
+			float x5 = array2[1].X;
+			float x6 = array2[2].X;
+			float y4 = array2[0].Y;
+			float y5 = array2[1].Y;
+			float y6 = array2[2].Y;
+			int num3 = 2;
+			int num4 = 3;
+			// Six vertices per marker: two triangles of three vertices, so 100 markers need 600
+			// vertices.
+			array = new FastColored2DVertexDirectX[centerPoints.Length * num3 * num4];
+			int num5 = 0;
+			int color;
+			// argb holds color2 until a marker without a gradient replaces it. Once replaced it is
+			// never restored, so later markers keep the previous marker's primary colour as their
+			// second colour.
+			int argb = color2.ToArgb();
+			for (int j = 0; j < num; j++)
+			{
+				// primaryColors is indexed per centre point and must be at least as long as
+				// centerPoints; color1 and color3 are not used for fill colours.
+				color = primaryColors[j];
+				// With no gradient, both ends of the ramp get the marker's own colour so the
+				// rectangle is flat.
+				if ((gradientFill == GradientFillPoint.Linear) && linearGradientDirection == Direction.None || gradientFill == GradientFillPoint.None)
+				{
+					argb = color;
+				}
+				int color2Triangle = color;
+				int color3Triangle = argb;
+				int color2Triangle2 = color;
+				int color3Triangle2 = argb;
+				// The four colour slots decide which corners get the primary colour and which get
+				// the second colour. Swapping the pairs flips the gradient between up and down, or
+				// between left and right. Any other direction keeps the initial values, which
+				// match the Down case.
+				if (linearGradientDirection == Direction.Down || linearGradientDirection == Direction.Vertical)
+				{
+					color2Triangle = color;
+					color3Triangle = argb;
+					color2Triangle2 = color;
+					color3Triangle2 = argb;
+				}
+				else if (linearGradientDirection == Direction.Up)
+				{
+					color2Triangle = argb;
+					color3Triangle = color;
+					color2Triangle2 = argb;
+					color3Triangle2 = color;
+				}
+				else if (linearGradientDirection == Direction.Right || linearGradientDirection == Direction.Horizontal)
+				{
+					color2Triangle = color;
+					color3Triangle = color;
+					color2Triangle2 = argb;
+					color3Triangle2 = argb;
+				}
+				else if (linearGradientDirection == Direction.Left)
+				{
+					color2Triangle = argb;
+					color3Triangle = argb;
+					color2Triangle2 = color;
+					color3Triangle2 = color;
+				}
+				// The two shared diagonal corners (0 and 2) get the same colour in both triangles,
+				// so the two halves blend without a seam.
+				array[num5].X = centerPoints[j].X + x;
+				array[num5].Y = centerPoints[j].Y + y;
+				array[num5].Color = color2Triangle;
+				num5++;
+				array[num5].X = centerPoints[j].X + x2;
+				array[num5].Y = centerPoints[j].Y + y2;
+				array[num5].Color = color2Triangle2;
+				num5++;
+				array[num5].X = centerPoints[j].X + x3;
+				array[num5].Y = centerPoints[j].Y + y3;
+				array[num5].Color = color3Triangle;
+				num5++;
+				array[num5].X = centerPoints[j].X + x4;
+				array[num5].Y = centerPoints[j].Y + y4;
+				array[num5].Color = color2Triangle2;
+				num5++;
+				array[num5].X = centerPoints[j].X + x5;
+				array[num5].Y = centerPoints[j].Y + y5;
+				array[num5].Color = color3Triangle2;
+				num5++;
+				array[num5].X = centerPoints[j].X + x6;
+				array[num5].Y = centerPoints[j].Y + y6;
+				array[num5].Color = color3Triangle;
+				num5++;
+			}
+		}
+		else
+		{
+			int color4;
+			int argb2 = color2.ToArgb();
+			// The radial fan has four triangles per marker, one per edge, at three vertices each,
+			// so 12 vertices per marker.
+			array = new FastColored2DVertexDirectX[num * num2 * 3];
+			int num6 = 0;
+			for (int k = 0; k < num; k++)
+			{
+				color4 = primaryColors[k];
+				for (int l = 0; l < num2; l++)
+				{
+					// The fan centre carries the marker's primary colour and the outer corners
+					// carry color2, so the gradient runs outward from the centre.
+					array[num6].X = centerPoints[k].X;
+					array[num6].Y = centerPoints[k].Y;
+					array[num6].Color = color4;
+					num6++;
+					array[num6].X = centerPoints[k].X + array2[l].X;
+					array[num6].Y = centerPoints[k].Y + array2[l].Y;
+					array[num6].Color = argb2;
+					num6++;
+					// Wrap from the last corner back to corner 0 to close the fourth edge.
+					int num7 = l + 1;
+					if (l == num2 - 1)
+					{
+						num7 = 0;
+					}
+					array[num6].X = centerPoints[k].X + array2[num7].X;
+					array[num6].Y = centerPoints[k].Y + array2[num7].Y;
+					array[num6].Color = argb2;
+					num6++;
+				}
+			}
+		}
+		DrawDataDirectX drawDataDirectX = new DrawDataDirectX(this);
+		drawDataDirectX.Type = DrawDataType.TriangleListPrimitives;
+		// Without fast-vertex support the same geometry is converted to the other vertex format;
+		// only one of the two arrays is filled.
+		if (!m_bFastVerticesSupported)
+		{
+			drawDataDirectX.PrimitiveVertices = ConvertFastVerticesToVertices(array);
+		}
+		else
+		{
+			drawDataDirectX.FastPrimitiveVertices = array;
+		}
+		return drawDataDirectX;
+	}
+
+	//CombineDrawData
+	public override RenderingEngine.DrawData CombineDrawData(List<RenderingEngine.DrawData> listData, bool isMiteredThickPolyLine = false, bool disposeOldDDs = true)
+	{
+		// Returns null for an empty list. For a single entry, either the caller's object is handed
+		// back (and the list is cleared) or a copy is returned, depending on disposeOldDDs.
+		if (listData.Count == 0)
+		{
+			return null;
+		}
+		if (listData.Count == 1)
+		{
+			if (listData[0] == null)
+			{
+				return null;
+			}
+			RenderingEngine.DrawData drawData = listData[0];
+			if (drawData == null)
+			{
+				throw new ArgumentException("Invalid object given for CombineDrawData. Not of DrawData type.");
+			}
+			if (disposeOldDDs)
+			{
+				listData.Clear();
+			}
+			else
+			{
+				drawData = drawData.Copy();
+			}
+			return drawData;
+		}
+		RenderingEngine.DrawData drawData2 = null;
+		List<RenderingEngine.DrawData> list = new List<RenderingEngine.DrawData>();
+		// The first valid entry becomes the target that the others are appended to. When
+		// disposeOldDDs is false, that target is a copy, so the caller's objects are left
+		// untouched.
+		foreach (object listDatum in listData)
+		{
+			if (listDatum == null)
+			{
+				continue;
+			}
+			RenderingEngine.DrawData drawData3 = listDatum as RenderingEngine.DrawData;
+			// Null and invalid entries are skipped and never disposed here.
+			if (drawData3 == null || !drawData3.IsValid(false))
+			{
+				continue;
+			}
+			if (drawData2 == null)
+			{
+				if (disposeOldDDs)
+				{
+					drawData2 = drawData3;
+				}
+				else
+				{
+					drawData2 = drawData3.Copy();
+				}
+			}
+			else
+			{
+				list.Add(drawData3);
+			}
+		}
+		if (disposeOldDDs)
+		{
+			listData.Clear();
+		}
+		if (drawData2 == null)
+		{
+			return null;
+		}
+		if (list.Count == 0)
+		{
+			return drawData2;
+		}
+		// The merge assumes all entries share the target's concrete type and buffer kind. A
+		// foreach cast to DrawDataDirectX throws InvalidCastException for any other kind, and the
+		// outer catch then disposes the target and returns null.
+		if (drawData2 is DrawDataDirectX)
+		{
+			DrawDataType type = ((DrawDataDirectX)drawData2).Type;
+			DrawDataDirectX drawDataDirectX = (DrawDataDirectX)drawData2;
+			try
+			{
+				if (type == DrawDataType.LineListPrimitives || type == DrawDataType.LineStripPrimitives || type == DrawDataType.TriangleListPrimitives || type == DrawDataType.Dots)
+				{
+					int num = drawDataDirectX.VerticeCount;
+					// num2 is the write offset, starting at the target's existing vertex count;
+					// num becomes the total after appending.
+					int num2 = num;
+					foreach (DrawDataDirectX item in list)
+					{
+						if (item != null)
+						{
+							if (m_bFastVerticesSupported)
+							{
+								if (item.FastPrimitiveVertices != null)
+								{
+									num += item.FastPrimitiveVertices.Length;
+								}
+							}
+							else if (item.PrimitiveVertices != null)
+							{
+								num += item.PrimitiveVertices.Length;
+							}
+						}
+					}
+					// On OutOfMemoryException, one full collection is forced and the resize is
+					// retried once. On a second failure, a recoverable message is emitted, the
+					// target is disposed, and null is returned.
+					try
+					{
+						if (m_bFastVerticesSupported)
+						{
+							Array.Resize(ref drawDataDirectX.FastPrimitiveVertices, num);
+						}
+						else
+						{
+							Array.Resize(ref drawDataDirectX.PrimitiveVertices, num);
+						}
+					}
+					catch (OutOfMemoryException)
+					{
+						GC.Collect();
+						try
+						{
+							if (m_bFastVerticesSupported)
+							{
+								Array.Resize(ref drawDataDirectX.FastPrimitiveVertices, num);
+							}
+							else
+							{
+								Array.Resize(ref drawDataDirectX.PrimitiveVertices, num);
+							}
+						}
+						catch (OutOfMemoryException)
+						{
+							EmitEngineMessage(MessageSeverity.RecoverableError, EngineMessageType.MemoryAllocationError, SharedExtensions.ToString<EngineMessageType>(EngineMessageType.MemoryAllocationError), "Unable to combine vertex draw data.", this, drawDataDirectX, DateTime.Now);
+							drawDataDirectX.Dispose();
+							if (disposeOldDDs)
+							{
+								list.DisposeAllAndClear();
+							}
+							return null;
+						}
+					}
+					// Vertex arrays are concatenated in list order with no index remapping, which
+					// works because these primitive types are drawn unindexed.
+					foreach (DrawDataDirectX item2 in list)
+					{
+						if (item2 == null || item2 == drawDataDirectX)
+						{
+							continue;
+						}
+						if (m_bFastVerticesSupported)
+						{
+							if (item2.FastPrimitiveVertices != null)
+							{
+								int num3 = item2.FastPrimitiveVertices.Length;
+								Array.Copy(item2.FastPrimitiveVertices, 0, drawDataDirectX.FastPrimitiveVertices, num2, num3);
+								num2 += num3;
+							}
+						}
+						else if (item2.PrimitiveVertices != null)
+						{
+							int num4 = item2.PrimitiveVertices.Length;
+							Array.Copy(item2.PrimitiveVertices, 0, drawDataDirectX.PrimitiveVertices, num2, num4);
+							num2 += num4;
+						}
+					}
+				}
+				else if (type == DrawDataType.LinesDxLine || type == DrawDataType.LineStripDxLine)
+				{
+					int num5 = drawDataDirectX.VerticeCount;
+					int num6 = num5;
+					foreach (DrawDataDirectX item3 in list)
+					{
+						if (item3 != null && item3.DxLineVertices != null)
+						{
+							num5 += item3.DxLineVertices.Length;
+						}
+					}
+					try
+					{
+						Array.Resize(ref drawDataDirectX.DxLineVertices, num5);
+					}
+					catch (OutOfMemoryException)
+					{
+						GC.Collect();
+						try
+						{
+							Array.Resize(ref drawDataDirectX.DxLineVertices, num5);
+						}
+						catch (OutOfMemoryException)
+						{
+							EmitEngineMessage(MessageSeverity.RecoverableError, EngineMessageType.MemoryAllocationError, SharedExtensions.ToString<EngineMessageType>(EngineMessageType.MemoryAllocationError), "Unable to combine DirectX line draw data.", this, drawDataDirectX, DateTime.Now);
+							drawDataDirectX.Dispose();
+							if (disposeOldDDs)
+							{
+								list.DisposeAllAndClear();
+							}
+							return null;
+						}
+					}
+					foreach (DrawDataDirectX item4 in list)
+					{
+						if (item4 != null && item4.DxLineVertices != null)
+						{
+							int num7 = item4.DxLineVertices.Length;
+							Array.Copy(item4.DxLineVertices, 0, drawDataDirectX.DxLineVertices, num6, num7);
+							num6 += num7;
+						}
+					}
+				}
+				else if (type == DrawDataType.TexturedTriangleListPrimitives)
+				{
+					int num8 = drawDataDirectX.VerticeCount;
+					int num9 = num8;
+					foreach (DrawDataDirectX item5 in list)
+					{
+						if (item5 != null && item5.TextureVertices != null)
+						{
+							num8 += item5.TextureVertices.Length;
+						}
+					}
+					try
+					{
+						Array.Resize(ref drawDataDirectX.TextureVertices, num8);
+					}
+					catch (OutOfMemoryException)
+					{
+						GC.Collect();
+						try
+						{
+							Array.Resize(ref drawDataDirectX.TextureVertices, num8);
+						}
+						catch (OutOfMemoryException)
+						{
+							EmitEngineMessage(MessageSeverity.RecoverableError, EngineMessageType.MemoryAllocationError, SharedExtensions.ToString<EngineMessageType>(EngineMessageType.MemoryAllocationError), "Unable to combine vertex draw data.", this, drawDataDirectX, DateTime.Now);
+							drawDataDirectX.Dispose();
+							if (disposeOldDDs)
+							{
+								list.DisposeAllAndClear();
+							}
+							return null;
+						}
+					}
+					foreach (DrawDataDirectX item6 in list)
+					{
+						if (item6 != null && item6.TextureVertices != null)
+						{
+							int num10 = item6.TextureVertices.Length;
+							Array.Copy(item6.TextureVertices, 0, drawDataDirectX.TextureVertices, num9, num10);
+							num9 += num10;
+						}
+					}
+				}
+			}
+			catch (Exception)
+			{
+				drawDataDirectX.Dispose();
+				drawDataDirectX = null;
+			}
+			finally
+			{
+				if (disposeOldDDs)
+				{
+					foreach (DrawDataDirectX item7 in list)
+					{
+						if (item7 != null)
+						{
+							item7.Dispose();
+						}
+					}
+					list.Clear();
+				}
+				list = null;
+			}
+			return drawDataDirectX;
+		}
+		if (drawData2 is DrawData3DDirectX)
+		{
+			_ = ((DrawData3DDirectX)drawData2).Type;
+			DrawData3DDirectX drawData3DDirectX = (DrawData3DDirectX)drawData2;
+			try
+			{
+				int num11 = drawData3DDirectX.PrimitiveCount;
+				int num12 = drawData3DDirectX.IndexCount;
+				int primCountStart = num11;
+				int idxCountStart = num12;
+				foreach (DrawData3DDirectX item8 in list)
+				{
+					if (item8 != null)
+					{
+						num11 += item8.PrimitiveCount;
+						num12 += item8.IndexCount;
+					}
+				}
+				// The primitive type comes from the first appended item rather than from the
+				// target, so all items are expected to match.
+				Type primitiveType = ((DrawData3DDirectX)list[0]).GetPrimitiveType();
+				try
+				{
+					drawData3DDirectX.ResizeByType(primitiveType, num11, num12);
+				}
+				catch (OutOfMemoryException)
+				{
+					GC.Collect();
+					try
+					{
+						drawData3DDirectX.ResizeByType(primitiveType, num11, num12);
+					}
+					catch (OutOfMemoryException)
+					{
+						EmitEngineMessage(MessageSeverity.RecoverableError, EngineMessageType.MemoryAllocationError, SharedExtensions.ToString<EngineMessageType>(EngineMessageType.MemoryAllocationError), "Unable to combine vertex draw data.", this, drawData3DDirectX, DateTime.Now);
+						drawData3DDirectX.Dispose();
+						if (disposeOldDDs)
+						{
+							list.Clear();
+						}
+						return null;
+					}
+				}
+				// Items with no primitives are skipped so their index counts do not shift the
+				// following offsets.
+				foreach (DrawData3DDirectX item9 in list)
+				{
+					if (item9 != null && item9.PrimitiveCount > 0)
+					{
+						drawData3DDirectX.Append(item9, primCountStart, idxCountStart);
+						primCountStart += item9.PrimitiveCount;
+						idxCountStart += item9.IndexCount;
+					}
+				}
+			}
+			catch (Exception)
+			{
+				drawData3DDirectX.Dispose();
+				drawData3DDirectX = null;
+			}
+			finally
+			{
+				if (disposeOldDDs)
+				{
+					foreach (DrawData3DDirectX item10 in list)
+					{
+						if (item10 != null)
+						{
+							item10.Dispose();
+						}
+					}
+					list.Clear();
+				}
+				list = null;
+			}
+			return drawData3DDirectX;
+		}
+		return null;
+	}
+
+	/// <summary>
+	/// Merges indexed 3D data into the first entry, disposing every other entry before copying from
+	/// it; list holds the same references, so the copy reads from disposed objects.
+	/// </summary>
+	private RenderingEngine.DrawData CombineDrawData(List<DrawData3DDirectX> listData)
+	{
+		if (listData.Count == 0)
+		{
+			return null;
+		}
+		if (listData[0] == null)
+		{
+			return null;
+		}
+		if (listData.Count == 1)
+		{
+			DrawData3DDirectX result = listData[0];
+			listData.Clear();
+			return result;
+		}
+		List<DrawData3DDirectX> list = new List<DrawData3DDirectX>();
+		foreach (object listDatum in listData)
+		{
+			list.Add(listDatum as DrawData3DDirectX);
+		}
+		for (int i = 1; i < listData.Count; i++)
+		{
+			RenderingEngine.DrawData.Dispose(listData[i]);
+		}
+		listData.Clear();
+		listData = null;
+		DrawData3DDirectX drawData3DDirectX = list[0];
+		int count = list.Count;
+		int num = 0;
+		if (drawData3DDirectX.Type == DrawDataType3D.TriangleListPrimitives || drawData3DDirectX.Type == DrawDataType3D.LineListPrimitives)
+		{
+			int num2 = 0;
+			for (int i = 0; i < count; i++)
+			{
+				DrawData3DDirectX drawData3DDirectX2 = list[i];
+				if (drawData3DDirectX2 == null)
+				{
+					continue;
+				}
+				if (drawData3DDirectX2.PrimitiveVerticesWithNormals != null)
+				{
+					num2 += drawData3DDirectX2.PrimitiveVerticesWithNormals.Length;
+				}
+				if (drawData3DDirectX2.Indices16 != null)
+				{
+					num += drawData3DDirectX2.Indices16.Length;
+				}
+				else if (drawData3DDirectX2.Indices32 != null)
+				{
+					num += drawData3DDirectX2.Indices32.Length;
+				}
+			}
+			int num3 = 0;
+			int num4 = 0;
+			// The original vertex and index lengths are the offsets where appending starts.
+			num3 = drawData3DDirectX.PrimitiveVerticesWithNormals.Length;
+			if (drawData3DDirectX.Indices16 != null)
+			{
+				num4 = drawData3DDirectX.Indices16.Length;
+			}
+			else if (drawData3DDirectX.Indices32 != null)
+			{
+				num4 = drawData3DDirectX.Indices32.Length;
+			}
+			try
+			{
+				Array.Resize(ref drawData3DDirectX.PrimitiveVerticesWithNormals, num2);
+				if (drawData3DDirectX.Indices16 != null)
+				{
+					Array.Resize(ref drawData3DDirectX.Indices16, num);
+				}
+				else if (drawData3DDirectX.Indices32 != null)
+				{
+					Array.Resize(ref drawData3DDirectX.Indices32, num);
+				}
+			}
+			catch (OutOfMemoryException)
+			{
+				GC.Collect();
+				try
+				{
+					Array.Resize(ref drawData3DDirectX.PrimitiveVerticesWithNormals, num2);
+					if (drawData3DDirectX.Indices16 != null)
+					{
+						Array.Resize(ref drawData3DDirectX.Indices16, num);
+					}
+					else if (drawData3DDirectX.Indices32 != null)
+					{
+						Array.Resize(ref drawData3DDirectX.Indices32, num);
+					}
+				}
+				catch (OutOfMemoryException)
+				{
+					EmitEngineMessage(MessageSeverity.RecoverableError, EngineMessageType.MemoryAllocationError, SharedExtensions.ToString<EngineMessageType>(EngineMessageType.MemoryAllocationError), "Unable to combine vertex draw data.", this, drawData3DDirectX, DateTime.Now);
+					return null;
+				}
+			}
+			for (int j = 1; j < count; j++)
+			{
+				DrawData3DDirectX drawData3DDirectX3 = list[j];
+				if (drawData3DDirectX3 != null && drawData3DDirectX3.PrimitiveVerticesWithNormals != null)
+				{
+					int num5 = drawData3DDirectX3.PrimitiveVerticesWithNormals.Length;
+					Array.Copy(drawData3DDirectX3.PrimitiveVerticesWithNormals, 0, drawData3DDirectX.PrimitiveVerticesWithNormals, num3, num5);
+					// Indices must be copied before num3 advances, because each copied index is
+					// offset by the number of vertices already in the target.
+					CopyIndexBuffer(drawData3DDirectX, ref num4, num3, drawData3DDirectX3);
+					num3 += num5;
+				}
+			}
+		}
+		return drawData3DDirectX;
+	}
+
+	/// <summary>
+	/// Copies the source indices after dstIndex and adds iVerticeCount to each one so they point at
+	/// the source's vertices in the merged array. For example, index 2 with 300 existing vertices
+	/// becomes 302.
+	/// </summary>
+	private static void CopyIndexBuffer(DrawData3DDirectX ddDst, ref int dstIndex, int iVerticeCount, DrawData3DDirectX ddSrc)
+	{
+		// Both buffers must use the same index width; a mixed pair copies nothing and leaves
+		// dstIndex unchanged.
+		if (ddDst.Indices16 != null && ddSrc.Indices16 != null)
+		{
+			int num = ddSrc.Indices16.Length;
+			Array.Copy(ddSrc.Indices16, 0, ddDst.Indices16, dstIndex, num);
+			for (int i = dstIndex; i < dstIndex + num; i++)
+			{
+				// The 16-bit sum wraps silently once the merged vertex count passes 65535.
+				ddDst.Indices16[i] += (ushort)iVerticeCount;
+			}
+			dstIndex += num;
+		}
+		else if (ddDst.Indices32 != null && ddSrc.Indices32 != null)
+		{
+			int num2 = ddSrc.Indices32.Length;
+			Array.Copy(ddSrc.Indices32, 0, ddDst.Indices32, dstIndex, num2);
+			for (int j = dstIndex; j < dstIndex + num2; j++)
+			{
+				ddDst.Indices32[j] += (uint)iVerticeCount;
+			}
+			dstIndex += num2;
+		}
+	}
+
+	/// <summary>
+	/// Increments the texture's reference count count times; a null texture does nothing.
+	/// </summary>
+	internal static void AddReferenceToTexture(TextureUV tuv, int count = 1)
+	{
+		if (tuv != null)
+		{
+			for (int i = 0; i < count; i++)
+			{
+				tuv.AddRefCount();
+			}
+		}
+	}
+
+	private static void RemoveReferenceFromTexture(TextureUV tuv, int count = 1)
+	{
+		if (tuv != null)
+		{
+			for (int i = 0; i < count; i++)
+			{
+				tuv.DecRefCount();
+			}
+		}
+	}
+
+	//CombineDrawData
+	public override RenderingEngine.DrawData CombineDrawData(List<RenderingEngine.DrawData> listData, float oldShiftX, bool isMiteredThickPolyLine = false)
+	{
+		// The first entry is shifted by oldShiftX before merging; the remaining entries are
+		// appended unshifted.
+		if (listData == null || listData.Count == 0 || listData[0] == null)
+		{
+			return null;
+		}
+		List<DrawDataDirectX> list = new List<DrawDataDirectX>();
+		foreach (RenderingEngine.DrawData listDatum in listData)
+		{
+			DrawDataDirectX drawDataDirectX = listDatum as DrawDataDirectX;
+			if (drawDataDirectX != null)
+			{
+				if (drawDataDirectX.IsValid(compareToEmpty: false))
+				{
+					list.Add(drawDataDirectX);
+				}
+				else
+				{
+					// Invalid entries are disposed here, unlike in the overload above.
+					drawDataDirectX.Dispose();
+				}
+			}
+		}
+		if (list.Count == 0 || list[0] == null)
+		{
+			return null;
+		}
+		int count = list.Count;
+		if (count == 1)
+		{
+			// The original listData is passed on, so invalid or non-DirectX entries are still in
+			// it and ShiftDataX disposes all but the first.
+			return ShiftDataX(listData, oldShiftX);
+		}
+		listData.Clear();
+		listData = null;
+		DrawDataDirectX drawDataDirectX2 = list[0];
+		List<RenderingEngine.DrawData> list2 = new List<RenderingEngine.DrawData>(count);
+		list2.Add(drawDataDirectX2);
+		drawDataDirectX2 = ShiftDataX(list2, oldShiftX) as DrawDataDirectX;
+		list.RemoveAt(0);
+		// list2 holds the shifted object twice; CombineDrawData treats the duplicate as the target
+		// itself and skips copying it.
+		list2.Add(drawDataDirectX2);
+		list2.AddRange(list);
+		list.Clear();
+		list = null;
+		return CombineDrawData(list2, isMiteredThickPolyLine);
+	}
+
+	//ShiftDataX
+	public override RenderingEngine.DrawData ShiftDataX(List<RenderingEngine.DrawData> listData, float oldShiftX)
+	{
+		if (listData == null || listData.Count == 0)
+		{
+			return null;
+		}
+		// Assumes every entry is a DrawDataDirectX. Anything else makes the as-cast null and
+		// throws NullReferenceException.
+		if ((listData[0] as DrawDataDirectX).VerticeCount < 1)
+		{
+			(listData[0] as DrawDataDirectX).Dispose();
+			listData.Clear();
+			return null;
+		}
+		DrawDataDirectX drawDataDirectX = listData[0] as DrawDataDirectX;
+		// Only the first entry survives; all others are disposed and the list is emptied.
+		for (int i = 1; i < listData.Count; i++)
+		{
+			(listData[i] as DrawDataDirectX).Dispose();
+		}
+		listData.Clear();
+		// A zero shift returns the data unchanged, avoiding a pass over every vertex.
+		if (oldShiftX == 0f)
+		{
+			if (drawDataDirectX.IsValid(compareToEmpty: false))
+			{
+				return drawDataDirectX;
+			}
+			drawDataDirectX.Dispose();
+			return null;
+		}
+		if (drawDataDirectX != null)
+		{
+			if (!drawDataDirectX.IsValid(compareToEmpty: false))
+			{
+				drawDataDirectX.Dispose();
+				return null;
+			}
+			if (drawDataDirectX.Type == DrawDataType.LineListPrimitives || drawDataDirectX.Type == DrawDataType.LineStripPrimitives || drawDataDirectX.Type == DrawDataType.TriangleListPrimitives || drawDataDirectX.Type == DrawDataType.Dots)
+			{
+				if (m_bFastVerticesSupported)
+				{
+					if (drawDataDirectX.FastPrimitiveVertices != null)
+					{
+						int num = drawDataDirectX.FastPrimitiveVertices.Length;
+						for (int j = 0; j < num; j++)
+						{
+							// Only X moves, which shifts the geometry sideways for scrolling; Y is
+							// left as is.
+							drawDataDirectX.FastPrimitiveVertices[j].X += oldShiftX;
+						}
+					}
+				}
+				else if (drawDataDirectX.PrimitiveVertices != null)
+				{
+					int num2 = drawDataDirectX.PrimitiveVertices.Length;
+					for (int k = 0; k < num2; k++)
+					{
+						drawDataDirectX.PrimitiveVertices[k].X += oldShiftX;
+					}
+				}
+			}
+			else if (drawDataDirectX.Type == DrawDataType.LinesDxLine || drawDataDirectX.Type == DrawDataType.LineStripDxLine)
+			{
+				if (drawDataDirectX.DxLineVertices != null)
+				{
+					int num3 = drawDataDirectX.DxLineVertices.Length;
+					for (int l = 0; l < num3; l++)
+					{
+						drawDataDirectX.DxLineVertices[l].X += oldShiftX;
+					}
+				}
+			}
+			else if (drawDataDirectX.Type == DrawDataType.TexturedTriangleListPrimitives && drawDataDirectX.TextureVertices != null)
+			{
+				int num4 = drawDataDirectX.TextureVertices.Length;
+				for (int m = 0; m < num4; m++)
+				{
+					drawDataDirectX.TextureVertices[m].X += oldShiftX;
+				}
+			}
+			return drawDataDirectX;
+		}
+		return null;
+	}
+}

@@ -1,0 +1,19 @@
+using ElvaRo.WPF.BindableCharting;
+
+namespace ElvaRo.WPF.BindableCharting.Axes
+{
+	// Multipurpose structure for storing position specific settings for axes.
+	internal struct AxisPositioningSettings
+	{
+		public YAxisTitleAlignmentHorizontal TitleHAlign;
+		public YAxisTitleAlignmentHorizontal UnitsHAlign;
+		public AlignmentHorizontal AxisHAlign;
+		public Alignment MajorTickAlign;
+		public Alignment MinorTickAlign;
+		/// <summary>
+		/// A struct, so copies are independent. Changing a copy's position leaves the original's
+		/// unchanged.
+		/// </summary>
+		public double position;
+	}
+}

@@ -1,0 +1,594 @@
+using ElvaRo.RenderingDefinitions;
+using ElvaRo.RenderingEngine;
+using ElvaRo.WPF.BindableCharting.CentralProcessorUnitSupport;
+using ElvaRo.WPF.BindableCharting.ExternalDataObject;
+using ElvaRo.WPF.BindableCharting.Series2D;
+using ElvaRo.WPF.BindableCharting.Series3D;
+using ElvaRo.WPF.BindableCharting.SeriesData;
+using ElvaRo.WPF.BindableCharting.SeriesXY;
+using ElvaRo.WPF.BindableCharting.Supporting;
+using ElvaRo.WPF.BindableCharting.SurfaceColorPalettes;
+using ElvaRo.WPF.BindableCharting.XYData;
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Documents;
+using System.Windows.Media;
+
+namespace ElvaRo.WPF.BindableCharting {
+	public sealed partial class LightningChart: ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, IDisposable {
+		#region ColorSpectrum
+
+		/// <summary>
+		/// Color palette of vertical axis of Surface- and WaterfallLegendBox when in horizontal orientation.
+		/// </summary>
+		private List<DrawData> MakeWireframeLegendBoxVerticalScale(float fLeft, float fBottom, float fScaleWidth, float fScaleItemHeight,
+			float fXStep, float fYStep, LineStyle lineStyle, WaterfallWireframeType wireFrameStyle,
+			List<PaletteStep> listPalettes, int palette, float fWireframeXStep, float fWireframeYStep, bool gradient, bool reversed) {
+			// Work on a private copy so the color and width changes made below and in the builders
+			// never reach the caller's line style. The copy is disposed before returning.
+			LineStyle lineStyle1 = new LineStyle(null);
+			lineStyle1.m_color = lineStyle.m_color;
+			lineStyle1.m_enumPattern = lineStyle.m_enumPattern;
+			lineStyle1.m_enumJointMitering = LineJointMitering.Mitered;
+			lineStyle1.m_dWidth = lineStyle.m_dWidth;
+			// A Y-paletted waterfall wireframe takes this step's palette color. An index past the
+			// end of the list keeps the copied line color.
+			if (wireFrameStyle == WaterfallWireframeType.WireframePalettedByY) {
+				if (palette < listPalettes.Count) {
+					lineStyle1.m_color = listPalettes[palette].m_color;
+				}
+			}
+			List<DrawData> list = null;
+			// Each waterfall type maps to its matching surface type. A type not listed here
+			// returns null, not an empty list.
+			switch (wireFrameStyle) {
+				case WaterfallWireframeType.Wireframe:
+					list = MakeWireframeLegendBoxVerticalDD(fLeft, fBottom, fScaleWidth, fScaleItemHeight, fXStep, fYStep, SurfaceWireframeType3D.Wireframe,
+						listPalettes, palette, lineStyle1, gradient, reversed);
+					break;
+				case WaterfallWireframeType.WireframePalettedByY:
+					list = MakeWireframeLegendBoxVerticalDD(fLeft, fBottom, fScaleWidth, fScaleItemHeight, fXStep, fYStep, SurfaceWireframeType3D.WireframePalettedByY,
+						listPalettes, palette, lineStyle1, gradient, reversed);
+					break;
+				case WaterfallWireframeType.WireframeSourcePointColored:
+					list = MakeWireframeLegendBoxVerticalDDSourcePointColored(fLeft, fBottom, fScaleWidth, fScaleItemHeight, fXStep, fYStep, SurfaceWireframeType3D.WireframeSourcePointColored, lineStyle1);
+					break;
+			}
+			// The builders only read the copy while building, so it can be disposed once the list
+			// exists.
+			lineStyle1.Dispose();
+			return list;
+		}
+
+		/// <summary>
+		/// Color palette of horizontal axis of Surface- and WaterfallLegendBox when in vertical orientation.
+		/// </summary>
+		private List<DrawData> MakeWireframeLegendBoxHorizontalScale(float fLeft, float fTop, float fScaleItemWidth, float fScaleHeight,
+			float fXStep, float fYStep, LineStyle lineStyle, SurfaceWireframeType3D wireFrameStyle,
+			List<PaletteStep> listPalettes, int palette, bool gradient) {
+			// Work on a copy, because MakeWireframeLegendBoxHorizontalDD writes the palette color
+			// into the style it is given.
+			LineStyle lineStyle1 = new LineStyle(null);
+			lineStyle1.m_color = lineStyle.m_color;
+			lineStyle1.m_enumPattern = lineStyle.m_enumPattern;
+			lineStyle1.m_enumJointMitering = LineJointMitering.Mitered;
+			lineStyle1.m_dWidth = lineStyle.m_dWidth;
+			List<DrawData> list = null;
+			switch (wireFrameStyle) {
+				case SurfaceWireframeType3D.Dots:
+					// The scale height is reduced by half a Y step because each dot is offset by
+					// half a step from its cell corner. Plain dots never use a gradient.
+					list = MakeWireframeLegendBoxFrameDDDots(true, fLeft, fTop, fXStep, fYStep, fScaleItemWidth, fScaleHeight - (fYStep / 2f), wireFrameStyle, lineStyle1.m_color, listPalettes, palette, false, false);
+					break;
+				case SurfaceWireframeType3D.DotsPalettedByY:
+				case SurfaceWireframeType3D.DotsPalettedByValue:
+					list = MakeWireframeLegendBoxFrameDDDots(true, fLeft, fTop, fXStep, fYStep, fScaleItemWidth, fScaleHeight - (fYStep / 2f), wireFrameStyle, lineStyle1.m_color, listPalettes, palette, gradient, false);
+					break;
+				case SurfaceWireframeType3D.DotsSourcePointColored:
+					list = MakeWireframeLegendBoxDDDotsSourcePointColored(true, fLeft, fTop, fScaleItemWidth, fScaleHeight, fXStep, fYStep);
+					break;
+				case SurfaceWireframeType3D.Wireframe:
+				case SurfaceWireframeType3D.WireframePalettedByY:
+				case SurfaceWireframeType3D.WireframePalettedByValue:
+					list = MakeWireframeLegendBoxHorizontalDD(fLeft, fTop, fScaleItemWidth, fScaleHeight, fXStep, fYStep, wireFrameStyle,
+						listPalettes, palette, lineStyle1, gradient);
+					break;
+				case SurfaceWireframeType3D.WireframeSourcePointColored:
+					list = MakeWireframeLegendBoxHorizontalDDSourcePointColored(fLeft, fTop, fScaleItemWidth, fScaleHeight, fXStep, fYStep, wireFrameStyle, lineStyle1);
+					break;
+				// None draws nothing, so the caller gets null.
+				case SurfaceWireframeType3D.None: {
+						break;
+					}
+
+			}
+			lineStyle1.Dispose();
+			return list;
+		}
+
+
+		/// <summary>
+		/// Color palette of horizontal axis of Surface- and WaterfallLegendBox when in vertical orientation.
+		/// </summary>
+		private List<DrawData> MakeWireframeLegendBoxHorizontalScale(float fLeft, float fTop, float fScaleItemWidth, float fScaleHeight,
+			float fXStep, float fYStep, LineStyle lineStyle, WaterfallWireframeType wireFrameStyle,
+			List<PaletteStep> listPalettes, int palette, bool gradient) {
+			// Work on a copy so the palette color set below does not leak into the caller's line
+			// style.
+			LineStyle lineStyle1 = new LineStyle(null);
+			lineStyle1.m_color = lineStyle.m_color;
+			lineStyle1.m_enumPattern = lineStyle.m_enumPattern;
+			lineStyle1.m_dWidth = lineStyle.m_dWidth;
+			if (wireFrameStyle == WaterfallWireframeType.WireframePalettedByY && palette < listPalettes.Count) {
+				lineStyle1.m_color = listPalettes[palette].m_color;
+			}
+			List<DrawData> list = null;
+			switch (wireFrameStyle) {
+				case WaterfallWireframeType.Wireframe:
+					list = MakeWireframeLegendBoxHorizontalDD(fLeft, fTop, fScaleItemWidth, fScaleHeight, fXStep, fYStep, SurfaceWireframeType3D.Wireframe,
+						listPalettes, palette, lineStyle1, gradient);
+					break;
+				case WaterfallWireframeType.WireframePalettedByY:
+					list = MakeWireframeLegendBoxHorizontalDD(fLeft, fTop, fScaleItemWidth, fScaleHeight, fXStep, fYStep, SurfaceWireframeType3D.WireframePalettedByY,
+						listPalettes, palette, lineStyle1, gradient);
+					break;
+				case WaterfallWireframeType.WireframeSourcePointColored:
+					list = MakeWireframeLegendBoxHorizontalDDSourcePointColored(fLeft, fTop, fScaleItemWidth, fScaleHeight, fXStep, fYStep, SurfaceWireframeType3D.WireframeSourcePointColored, lineStyle1);
+					break;
+				case WaterfallWireframeType.None: {
+						break;
+					}
+
+			}
+			lineStyle1.Dispose();
+			return list;
+		}
+
+
+		/// <summary>
+		/// Draws a grid whose color runs along X through ColorSpectrumArray. The width is split
+		/// into Length - 1 equal segments, and each line blends the two spectrum colors at the ends
+		/// of its segment. Example: width 100 and 6 colors give segments of 20, so x = 30 falls in
+		/// segment 1 at 50 percent.
+		/// </summary>
+		private List<DrawData> MakeWireframeLegendBoxVerticalDDSourcePointColored(float fLeft, float fBottom, float fScaleWidth, float fScaleH,
+			float fXStep, float fYStep, SurfaceWireframeType3D wireFrameStyle,
+			LineStyle lineStyle) {
+			List<DrawData> list = new List<DrawData>();
+			ColorRD color = ColorRD.Red;
+			ColorRD color2 = ColorRD.Violet;
+			PointFloat[] array = new PointFloat[2];
+			// Moves the scale up by one unit so the bottom line lies inside the box.
+			fBottom -= 1f;
+			int num2 = ColorSpectrumArray.Length;
+			float num3 = fScaleWidth / (float) (num2 - 1);
+			float num4 = fLeft;
+			int num5 = 0;
+			for (float num6 = fLeft; num6 < fLeft + fScaleWidth; num6 += fXStep) {
+				// Step to the next segment once x passes the current segment's end. Only one step
+				// is taken per x, so fXStep should not exceed the segment width.
+				if (num4 + num3 < num6) {
+					num4 += num3;
+					num5++;
+				}
+				// Position inside the current segment, from 0 to 100 percent, as CalculateGradient
+				// expects.
+				double gradientValue = (num6 - num4) / num3 * 100f;
+				color = ColorSpectrumArray[num5];
+				color2 = ColorSpectrumArray[num5 + 1];
+				array[0] = new PointFloat(num6, fBottom);
+				array[1] = new PointFloat(num6, fBottom - fScaleH);
+				list.Add(m_rd.MakeLineDrawData(array, true, (float) lineStyle.m_dWidth, (LinePattern) lineStyle.m_enumPattern, lineStyle.m_iPatternScale, (LineAntialias) lineStyle.m_enumAntiAliasing, color.CalculateGradient(color2, gradientValue).ToArgb(), lineStyle.m_enumJointMitering, true, false));
+			}
+			// The horizontal lines are split into pieces of one X step each, so every piece can
+			// have its own spectrum color.
+			for (float num8 = fBottom; fBottom - fScaleH < num8; num8 -= fYStep) {
+				num4 = fLeft;
+				num5 = 0;
+				for (float num9 = fLeft; num9 < fLeft + fScaleWidth; num9 += fXStep) {
+					// The last piece is moved back so it ends exactly on the right edge instead of
+					// running past it.
+					if (fLeft + fScaleWidth < num9 + fXStep) {
+						num9 = fLeft + fScaleWidth - fXStep;
+					}
+					if (num4 + num3 < num9) {
+						num4 += num3;
+						num5++;
+					}
+					double gradientValue = (num9 - num4) / num3 * 100f;
+					color = ColorSpectrumArray[num5];
+					color2 = ColorSpectrumArray[num5 + 1];
+					array[0] = new PointFloat(num9, num8);
+					array[1] = new PointFloat(num9 + fXStep, num8);
+					list.Add(m_rd.MakeLineDrawData(array, true, (float) lineStyle.m_dWidth, (LinePattern) lineStyle.m_enumPattern, lineStyle.m_iPatternScale, (LineAntialias) lineStyle.m_enumAntiAliasing, color.CalculateGradient(color2, gradientValue).ToArgb(), lineStyle.m_enumJointMitering, true, false));
+				}
+			}
+			return list;
+		}
+
+		/// <summary>
+		/// Same as the vertical spectrum grid, with the color running along Y. The height is split
+		/// into Length - 1 segments.
+		/// </summary>
+		private List<DrawData> MakeWireframeLegendBoxHorizontalDDSourcePointColored(float fLeft, float fTop, float fScaleW, float fScaleHeight,
+			float fXStep, float fYStep, SurfaceWireframeType3D wireFrameStyle,
+			LineStyle lineStyle) {
+			List<DrawData> list = new List<DrawData>();
+			ColorRD color = ColorRD.Red;
+			ColorRD color2 = ColorRD.Violet;
+			PointFloat[] array = new PointFloat[2];
+			int num = ColorSpectrumArray.Length;
+			float num2 = fScaleHeight / (float) (num - 1);
+			float num3 = fTop;
+			int num4 = 0;
+			for (float num6 = fTop; num6 < fTop + fScaleHeight; num6 += fYStep) {
+				if (num3 + num2 < num6) {
+					num3 += num2;
+					num4++;
+				}
+				double gradientValue = (num6 - num3) / num2 * 100f;
+				color = ColorSpectrumArray[num4];
+				color2 = ColorSpectrumArray[num4 + 1];
+				array[0] = new PointFloat(fLeft, num6);
+				array[1] = new PointFloat(fLeft + fScaleW, num6);
+				list.Add(m_rd.MakeLineDrawData(array, true, (float) lineStyle.m_dWidth, (LinePattern) lineStyle.m_enumPattern, lineStyle.m_iPatternScale, (LineAntialias) lineStyle.m_enumAntiAliasing, color.CalculateGradient(color2, gradientValue).ToArgb(), lineStyle.m_enumJointMitering, true, false));
+			}
+			for (float num7 = fLeft; num7 < fLeft + fScaleW; num7 += fXStep) {
+				num3 = fTop;
+				num4 = 0;
+				for (float num8 = fTop; num8 < fTop + fScaleHeight; num8 += fYStep) {
+					// The last piece is moved up so it ends on the bottom edge of the scale.
+					if (fTop + fScaleHeight < num8 + fYStep) {
+						num8 = fTop + fScaleHeight - fYStep;
+					}
+					if (num3 + num2 < num8) {
+						num3 += num2;
+						num4++;
+					}
+					double gradientValue = (num8 - num3) / num2 * 100f;
+					color = ColorSpectrumArray[num4];
+					color2 = ColorSpectrumArray[num4 + 1];
+					array[0] = new PointFloat(num7, num8);
+					array[1] = new PointFloat(num7, num8 + fYStep);
+					list.Add(m_rd.MakeLineDrawData(array, true, (float) lineStyle.m_dWidth, (LinePattern) lineStyle.m_enumPattern, lineStyle.m_iPatternScale, (LineAntialias) lineStyle.m_enumAntiAliasing, color.CalculateGradient(color2, gradientValue).ToArgb(), lineStyle.m_enumJointMitering, true, false));
+				}
+			}
+			return list;
+		}
+
+		/// <summary>
+		/// Builds one point batch for a dot grid. Each palette step is shaded from the previous
+		/// step's color to its own color. Step 0 has no previous step, so it stays flat.
+		/// </summary>
+		private List<DrawData> MakeWireframeLegendBoxFrameDDDots(bool horizontal, float fLeft, float fTop, float fXStep, float fYStep, float fScaleWidth, float fScaleHeight, SurfaceWireframeType3D wireFrameStyle, ColorRD colorWireframeDots,
+			List<PaletteStep> listPalettes, int palette, bool gradient, bool reversed) {
+			List<DrawData> list = new List<DrawData>();
+			// A palette index past the end of the list falls back to opaque red.
+			ColorRD color = (palette < listPalettes.Count) ? new ColorRD(listPalettes[palette].m_color.Color) : new ColorRD(255, 255, 0, 0);
+			ColorRD second = (1 <= palette) ? new ColorRD(listPalettes[palette - 1].m_color.Color) : color;
+			// The counts are truncated and the +1 covers the edge column and row. Example: width
+			// 50 and step 10 give 6 columns. Their product sizes the arrays. Max(1, ...) keeps the
+			// arrays from being empty.
+			float num = (int) (fScaleWidth / fXStep + 1f);
+			float num2 = (int) (fScaleHeight / fYStep + 1f);
+			int num3 = (int) (System.Math.Max(1f, num) * System.Math.Max(1f, num2));
+			// Only the paletted dot types may use a gradient. All other types draw in a single
+			// color.
+			switch (wireFrameStyle) {
+				case SurfaceWireframeType3D.DotsPalettedByY:
+					break;
+				case SurfaceWireframeType3D.DotsPalettedByValue:
+					break;
+				default:
+					gradient = false;
+					break;
+			}
+			PointFloat[] array = new PointFloat[num3];
+			ColorRD[] array2 = new ColorRD[num3];
+			ColorRD color2 = color;
+			if (wireFrameStyle == SurfaceWireframeType3D.Dots) {
+				color2 = colorWireframeDots;
+			}
+			double num4 = 0.0;
+			int num5 = 0;
+			if (horizontal) {
+				// Columns run from the far edge down to 0 inclusive, which is width/step + 1
+				// columns, matching the count above. For a horizontal scale the gradient advances
+				// per column.
+				for (float num6 = fScaleWidth; 0f <= num6; num6 -= fXStep) {
+					if (gradient) {
+						// num4 counts the columns already drawn, so the percent climbs in steps of
+						// 100 / column count.
+						double percent = 100.0 * num4 / (double) num;
+						color2 = second.CalculateGradient(color, percent);
+						num4 += 1.0;
+					}
+					for (float num7 = 0f; num7 < fScaleHeight; num7 += fYStep) {
+						array2[num5] = color2;
+						array[num5++] = new PointFloat(fLeft + num6 + fXStep / 2f, fTop + num7 + fYStep / 2f);
+					}
+				}
+			} else if (reversed) {
+				// Reversed scales fill rows from the top down, so the gradient runs the opposite
+				// way to the default branch below.
+				for (float num8 = 0f; num8 < fScaleHeight; num8 += fYStep) {
+					if (gradient) {
+						double percent = 100.0 * num4 / (double) num2;
+						color2 = second.CalculateGradient(color, percent);
+						num4 += 1.0;
+					}
+					for (float num9 = 0f; num9 < fScaleWidth; num9 += fXStep) {
+						array2[num5] = color2;
+						array[num5++] = new PointFloat(fLeft + num9 + fXStep / 2f, fTop + num8 - fYStep / 2f);
+					}
+				}
+			} else {
+				// Rows start at the bottom, and the loop stops once half a step would fall below
+				// the top.
+				for (float num10 = fScaleHeight; 0f < num10 - fYStep / 2f; num10 -= fYStep) {
+					if (gradient) {
+						double percent = 100.0 * num4 / (double) num2;
+						color2 = second.CalculateGradient(color, percent);
+						num4 += 1.0;
+					}
+					for (float num11 = 0f; num11 < fScaleWidth; num11 += fXStep) {
+						array2[num5] = color2;
+						array[num5++] = new PointFloat(fLeft + num11 + fXStep / 2f, fTop + num10 - fYStep / 2f);
+					}
+				}
+			}
+			list.Add(m_rd.MakePointDrawData(array, array2));
+			return list;
+		}
+
+		/// <summary>
+		/// A dot grid colored by ColorSpectrumArray. The spectrum is spread over the height for a
+		/// horizontal scale and over the width otherwise. The segment math matches the line
+		/// versions.
+		/// </summary>
+		private List<DrawData> MakeWireframeLegendBoxDDDotsSourcePointColored(bool horizontal, float fLeft, float fTop, float fScaleWidth, float fScaleHeight, float fXStep, float fYStep) {
+			List<DrawData> list = new List<DrawData>();
+			ColorRD color = ColorRD.Red;
+			ColorRD second = ColorRD.Violet;
+			float num = (int) (fScaleWidth / fXStep + 1f);
+			float num2 = (int) (fScaleHeight / fYStep + 1f);
+			int num3 = (int) (System.Math.Max(1f, num) * System.Math.Max(1f, num2));
+			PointFloat[] array = new PointFloat[num3];
+			ColorRD[] array2 = new ColorRD[num3];
+			int num4 = 0;
+			int num5 = ColorSpectrumArray.Length;
+			if (horizontal) {
+				float num6 = fScaleHeight / (float) (num5 - 1);
+				for (float num7 = 0f; num7 < fScaleWidth; num7 += fXStep) {
+					float num8 = 0f;
+					int num9 = 0;
+					// Rows stop half a step short so the dot centres, offset by half a step, stay
+					// inside the scale.
+					for (float num10 = 0f; num10 < fScaleHeight - fYStep / 2f; num10 += fYStep) {
+						if (num8 + num6 < num10) {
+							num8 += num6;
+							num9++;
+						}
+						double percent = (num10 - num8) / num6 * 100f;
+						color = ColorSpectrumArray[num9];
+						second = ColorSpectrumArray[num9 + 1];
+						array2[num4] = color.CalculateGradient(second, percent);
+						array[num4++] = new PointFloat(fLeft + num7 + fXStep / 2f, fTop + num10 + fYStep / 2f);
+					}
+				}
+			} else {
+				float num11 = fScaleWidth / (float) (num5 - 1);
+				for (float num12 = fScaleHeight; 0f < num12 - fYStep / 2f; num12 -= fYStep) {
+					float num13 = 0f;
+					int num14 = 0;
+					for (float num15 = 0f; num15 < fScaleWidth; num15 += fXStep) {
+						if (num13 + num11 < num15) {
+							num13 += num11;
+							num14++;
+						}
+						double percent = (num15 - num13) / num11 * 100f;
+						color = ColorSpectrumArray[num14];
+						second = ColorSpectrumArray[num14 + 1];
+						array2[num4] = color.CalculateGradient(second, percent);
+						array[num4++] = new PointFloat(fLeft + num15 + fXStep / 2f, fTop + num12 - fYStep / 2f);
+					}
+				}
+			}
+			list.Add(m_rd.MakePointDrawData(array, array2));
+			return list;
+		}
+
+		/// <summary>
+		/// A vertical-line grid for one palette step. With gradient set, each vertical line is cut
+		/// into pieces of one Y step so the color can move from the previous step to this one.
+		/// </summary>
+		private List<DrawData> MakeWireframeLegendBoxVerticalDD(float fLeft, float fBottom, float fScaleWidth, float fScaleH,
+			float fXStep, float fYStep, SurfaceWireframeType3D wireFrameStyle,
+			List<PaletteStep> listPalettes, int palette, LineStyle lineStyle,
+			bool gradient, bool reversed) {
+			List<DrawData> list = new List<DrawData>();
+			ColorRD color = (listPalettes.Count <= palette) ? ColorRD.Red : listPalettes[palette].m_color;
+			ColorRD second = (1 <= palette) ? listPalettes[palette - 1].m_color : color;
+			double num = 0.0;
+			// Used as the gradient divisor. Example: height 40 and step 10 give 4, so the pieces
+			// get 0, 25, 50 and 75 percent.
+			double num2 = fScaleH / fYStep;
+			switch (wireFrameStyle) {
+				case SurfaceWireframeType3D.Wireframe:
+					gradient = false;
+					// Plain wireframe ignores the palette and the gradient and uses the line
+					// color.
+					color = lineStyle.m_color;
+					break;
+				case SurfaceWireframeType3D.WireframePalettedByY:
+				case SurfaceWireframeType3D.WireframePalettedByValue:
+					// This writes into the style passed in. Callers hand in a copy.
+					lineStyle.m_color = color;
+					// A reversed scale swaps the ends, so the gradient runs from this step's color
+					// to the previous one.
+					if (reversed) {
+						ColorRD colorRD = color;
+						color = second;
+						second = colorRD;
+					}
+					break;
+			}
+			PointFloat[] array = new PointFloat[2];
+			fBottom -= 1f;
+			// Save the original Y step. The gradient branch may shrink fYStep, and the horizontal
+			// lines below need the original value.
+			float num3 = fYStep;
+			for (float num4 = fLeft; num4 < fLeft + fScaleWidth; num4 += fXStep) {
+				if (gradient) {
+					num = 0.0;
+					// A scale shorter than one step is drawn as a single piece.
+					if (fScaleH < fYStep) {
+						fYStep = fScaleH;
+					}
+					bool flag = true;
+					for (float num5 = fBottom; fBottom - fScaleH < num5 & flag; num5 -= fYStep) {
+						// The last piece is moved so it ends exactly on the top edge. The flag
+						// then ends the loop after this piece.
+						if (num5 - fYStep < fBottom - fScaleH) {
+							num5 = fBottom - fScaleH + fYStep;
+							flag = false;
+						}
+						  double percent = 100.0 * num / num2;
+						array[0] = new PointFloat(num4, num5);
+						array[1] = new PointFloat(num4, num5 - fYStep);
+						list.Add(m_rd.MakeLineDrawData(array, true, (float) lineStyle.m_dWidth, (LinePattern) lineStyle.m_enumPattern, lineStyle.m_iPatternScale, (LineAntialias) lineStyle.m_enumAntiAliasing, second.CalculateGradient(color, percent).ToArgb(), lineStyle.m_enumJointMitering, true, false));
+						num += 1.0;
+					}
+				} else {
+					array[0] = new PointFloat(num4, fBottom);
+					array[1] = new PointFloat(num4, fBottom - fScaleH);
+					list.Add(m_rd.MakeLineDrawData(array, true, (float) lineStyle.m_dWidth, (LinePattern) lineStyle.m_enumPattern, lineStyle.m_iPatternScale, (LineAntialias) lineStyle.m_enumAntiAliasing, lineStyle.m_color.ToArgb(), lineStyle.m_enumJointMitering, true, false));
+				}
+			}
+			num = 0.0;
+			// Restore the Y step so the horizontal lines keep their original spacing.
+			fYStep = num3;
+			for (float num5 = fBottom; fBottom - fScaleH < num5; num5 -= fYStep) {
+				array[0] = new PointFloat(fLeft, num5);
+				array[1] = new PointFloat(fLeft + fScaleWidth, num5);
+				if (gradient) {
+					  double percent = 100.0 * num / num2;
+					list.Add(m_rd.MakeLineDrawData(array, true, (float) lineStyle.m_dWidth, (LinePattern) lineStyle.m_enumPattern, lineStyle.m_iPatternScale, (LineAntialias) lineStyle.m_enumAntiAliasing, second.CalculateGradient(color, percent).ToArgb(), lineStyle.m_enumJointMitering, true, false));
+					num += 1.0;
+				} else {
+					list.Add(m_rd.MakeLineDrawData(array, true, (float) lineStyle.m_dWidth, (LinePattern) lineStyle.m_enumPattern, lineStyle.m_iPatternScale, (LineAntialias) lineStyle.m_enumAntiAliasing, lineStyle.m_color.ToArgb(), lineStyle.m_enumJointMitering, true, false));
+				}
+			}
+			return list;
+		}
+
+		/// <summary>
+		/// The horizontal counterpart of the grid above. With gradient set, the gradient runs along
+		/// X, and each horizontal line is cut into pieces of one X step.
+		/// </summary>
+		private List<DrawData> MakeWireframeLegendBoxHorizontalDD(float fLeft, float fTop, float fScaleW, float fScaleHeight,
+			float fXStep, float fYStep, SurfaceWireframeType3D wireFrameStyle,
+			List<PaletteStep> listPalettes, int palette, LineStyle lineStyle, bool gradient) {
+			List<DrawData> list = new List<DrawData>();
+			ColorRD color = (listPalettes.Count <= palette) ? ColorRD.Red : listPalettes[palette].m_color;
+			ColorRD second = (1 <= palette) ? listPalettes[palette - 1].m_color : color;
+			switch (wireFrameStyle) {
+				case SurfaceWireframeType3D.Wireframe:
+					gradient = false;
+					color = lineStyle.m_color;
+					break;
+				case SurfaceWireframeType3D.WireframePalettedByY:
+				case SurfaceWireframeType3D.WireframePalettedByValue:
+					lineStyle.m_color = color;
+					break;
+			}
+			PointFloat[] array = new PointFloat[2];
+			double num = 0.0;
+			// Used as the gradient divisor. Example: width 50 and step 10 give 5, so the percent
+			// goes up by 20 per piece.
+			float num4 = fScaleW / fXStep;
+			for (float num2 = fTop; num2 < fTop + fScaleHeight; num2 += fYStep) {
+				if (gradient) {
+					num = 0.0;
+					// The right end is pulled in by one unit. The last piece is moved back so it
+					// ends on that inset edge.
+					for (float num3 = fLeft; num3 < fLeft + fScaleW - 1f; num3 += fXStep) {
+						if (fLeft + fScaleW - 1f < num3 + fXStep) {
+							num3 = fLeft + fScaleW - fXStep - 1f;
+						}
+						  double percent = 100.0 * num / num4;
+						array[0] = new PointFloat(num3, num2);
+						array[1] = new PointFloat(num3 + fXStep, num2);
+						list.Add(m_rd.MakeLineDrawData(array, true, (float) lineStyle.m_dWidth, (LinePattern) lineStyle.m_enumPattern, lineStyle.m_iPatternScale, (LineAntialias) lineStyle.m_enumAntiAliasing, second.CalculateGradient(color, percent).ToArgb(), lineStyle.m_enumJointMitering, true, false));
+						num += 1.0;
+					}
+				} else {
+					array[0] = new PointFloat(fLeft, num2);
+					array[1] = new PointFloat(fLeft + fScaleW, num2);
+					list.Add(m_rd.MakeLineDrawData(array, true, (float) lineStyle.m_dWidth, (LinePattern) lineStyle.m_enumPattern, lineStyle.m_iPatternScale, (LineAntialias) lineStyle.m_enumAntiAliasing, lineStyle.m_color.ToArgb(), lineStyle.m_enumJointMitering, true, false));
+				}
+			}
+			num = 0.0;
+			num4 = fScaleW / fXStep;
+			for (float num5 = fLeft; num5 < fLeft + fScaleW; num5 += fXStep) {
+				array[0] = new PointFloat(num5, fTop);
+				array[1] = new PointFloat(num5, fTop + fScaleHeight);
+				if (gradient) {
+					    double percent = 100.0 * num / num4;
+					list.Add(m_rd.MakeLineDrawData(array, true, (float) lineStyle.m_dWidth, (LinePattern) lineStyle.m_enumPattern, lineStyle.m_iPatternScale, (LineAntialias) lineStyle.m_enumAntiAliasing, second.CalculateGradient(color, percent).ToArgb(), lineStyle.m_enumJointMitering, true, false));
+					num += 1.0;
+				} else {
+					list.Add(m_rd.MakeLineDrawData(array, true, (float) lineStyle.m_dWidth, (LinePattern) lineStyle.m_enumPattern, lineStyle.m_iPatternScale, (LineAntialias) lineStyle.m_enumAntiAliasing, lineStyle.m_color.ToArgb(), lineStyle.m_enumJointMitering, true, false));
+				}
+			}
+			return list;
+		}
+
+		/// <summary>
+		/// Picks the contour separator color shown between palette steps in the legend. The series'
+		/// own contour line color is used, or the step's palette color when its contour lines are
+		/// paletted. Any other series gets white.
+		/// </summary>
+		private static ColorRD GetLegendBoxSurfaceSeparatorColor(object series, List<PaletteStep> listPalettes, int iPalette) {
+			ColorRD colorRD = ColorRD.White;
+			if (series is SurfaceMeshSeries3D) {
+				SurfaceMeshSeries3D surfaceMeshSeries3D = series as SurfaceMeshSeries3D;
+				colorRD = surfaceMeshSeries3D.m_colorContourLine;
+				if (surfaceMeshSeries3D.IsPalettedContourLines()) {
+					// In the paletted cases iPalette must be a valid index into listPalettes.
+					colorRD = listPalettes[iPalette].m_color;
+				}
+			} else if (series is SurfaceGridSeries3D) {
+				SurfaceGridSeries3D surfaceGridSeries3D = series as SurfaceGridSeries3D;
+				colorRD = surfaceGridSeries3D.m_colorContourLine;
+				if (surfaceGridSeries3D.IsPalettedContourLines()) {
+					colorRD = listPalettes[iPalette].m_color;
+				}
+			} else if (series is WaterfallSeries3D) {
+				WaterfallSeries3D waterfallSeries3D = series as WaterfallSeries3D;
+				colorRD = waterfallSeries3D.m_colorContourLine;
+				if (waterfallSeries3D.m_contourLineStyle == WaterfallContourLineType.FastPalettedZones) {
+					colorRD = listPalettes[iPalette].m_color;
+				}
+			} else if (series is SurfaceSeries3DBase) {
+				colorRD = (series as SurfaceSeries3DBase).m_colorContourLine;
+			} else if (series is IntensitySeriesBase) {
+				IntensitySeriesBase intensitySeriesBase = series as IntensitySeriesBase;
+				colorRD = intensitySeriesBase.m_contourLineStyle.m_color;
+				// Both paletted contour types take the step's palette color. Other contour types
+				// keep the line style color.
+				if (intensitySeriesBase.m_contourLineType == ContourLineTypeXY.FastPalettedZones || intensitySeriesBase.m_contourLineType == ContourLineTypeXY.PalettedLine) {
+					colorRD = listPalettes[iPalette].m_color;
+				}
+			}
+			return colorRD;
+		}
+
+		#endregion
+
+	}
+
+}

@@ -1,0 +1,15 @@
+using System.Collections.Generic;
+using System.Text;
+
+namespace ElvaRo.WPF.BindableCharting.Maps.Interfaces
+{
+    internal interface IShapefileReader
+    {
+        List<SHPRecord> ReadDBFData(string file);
+
+        /// <summary>
+        /// Settable per reader, so one reader's encoding choice does not affect another.
+        /// </summary>
+        Encoding TextEncoding { get; set; }
+    }
+}

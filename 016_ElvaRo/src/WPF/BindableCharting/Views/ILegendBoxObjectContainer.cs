@@ -1,0 +1,13 @@
+using ElvaRo.RenderingDefinitions;
+using ElvaRo.WPF.BindableCharting.Graphics;
+
+namespace ElvaRo.WPF.BindableCharting.Views
+{
+    internal interface ILegendBoxObjectContainer
+    {
+        /// <summary>
+        /// Implementers supply the object the legend box shows for them.
+        /// </summary>
+        LegendBoxObject GetLegendBoxObject();
+    }
+}

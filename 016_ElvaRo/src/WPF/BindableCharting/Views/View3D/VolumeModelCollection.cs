@@ -1,0 +1,10 @@
+namespace ElvaRo.WPF.BindableCharting.Views.View3D
+{
+    /// <summary>
+    /// Typed collection of VolumeModel items, inheriting ChildObjectCollection behaviour.
+    /// </summary>
+    public class VolumeModelCollection : Types.ChildObjectCollection<VolumeModel>
+    {
+        public VolumeModelCollection() { }
+    }
+}

@@ -1,0 +1,47 @@
+using System.Windows;
+using System.Windows.Media.Media3D;
+using ElvaRo.Common.InternalLists;
+using ElvaRo.Common.InternalLists.Collections;
+using ElvaRo.RenderingEngine;
+using ElvaRo.RenderingEngine.RenderingEngineBase;
+using ElvaRo.Common.Interface;
+using System.Windows.Controls;
+using System.Security.Policy;
+using System.Windows.Forms;
+using ElvaRo.WPF.BindableCharting.Annotations;
+using ElvaRo.WPF.BindableCharting.Views;
+using ElvaRo.WPF.BindableCharting.TypeConverters;
+using ElvaRo.WPF.BindableCharting.Axes;
+using ElvaRo.Common;
+using ElvaRo.WPF.BindableCharting.Series;
+using ElvaRo.WPF.BindableCharting.Viewports;
+using ElvaRo.Common.PropertyEditors;
+using Colors = System.Windows.Media.Colors;
+using System.Drawing;
+using Color = System.Windows.Media.Color;
+using ElvaRo.Common.Trees;
+using ElvaRo.Common.InternalExtensions;
+using ElvaRo.Common.InternalManaging;
+using ElvaRo.WPF.BindableCharting.Views.View3D;
+using ElvaRo.WPF.BindableCharting.Views.ViewXY;
+using Size = System.Drawing.Size;
+using System.ComponentModel.Design;
+using System.Windows.Media;
+
+
+namespace ElvaRo.WPF.BindableCharting.Views.ViewPie3D
+{
+  /// <summary>
+  /// Typed collection of pie annotations; all list behaviour comes from ChildObjectCollection, and
+  /// this class only fixes the item type to Annotation3DPie.
+  /// </summary>
+  public class Annotation3DPieCollection : ChildObjectCollection<Annotation3DPie>
+  {       
+    /// <summary>
+    /// Parameterless constructor, so the collection can be created empty and filled afterwards.
+    /// </summary>
+    public Annotation3DPieCollection() 
+    {
+    }
+  }
+}

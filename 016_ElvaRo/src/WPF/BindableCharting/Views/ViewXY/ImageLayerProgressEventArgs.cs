@@ -1,0 +1,16 @@
+using System.Windows;
+
+namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
+{
+    /// <summary>
+    /// Event data for image layer progress: the layer index, its image count and a Finished flag.
+    /// </summary>
+    public class ImageLayerProgressEventArgs : ChartEventArgs
+    {
+        public int LayerIndex;
+        public int LayerImageCount;
+        public bool Finished;
+
+        public ImageLayerProgressEventArgs() { }
+    }
+}

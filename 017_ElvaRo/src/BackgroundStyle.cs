@@ -1,0 +1,14 @@
+/// <summary>
+/// None is 0, so the default means no background.
+/// </summary>
+internal enum BackgroundStyle
+{
+    None = 0,
+    Style1 = 1,
+    Style2 = 2,
+    Style3 = 3,
+    Style4 = 4,
+    Style5 = 5,
+    Style6 = 6,
+    Style7 = 7,
+}

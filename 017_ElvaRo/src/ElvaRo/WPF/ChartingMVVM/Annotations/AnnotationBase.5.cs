@@ -1,0 +1,1195 @@
+using System;
+using System.Linq;
+using System.Windows;
+using ElvaRo.RenderingDefinitions;
+using ElvaRo.RenderingEngine;
+
+namespace ElvaRo.WPF.ChartingMVVM.Annotations
+{
+    //=============================================================================================================
+
+    /// <summary>
+    /// Annotation base class.
+    /// </summary>
+    public abstract partial class AnnotationBase : DraggableObject, IDDContainer
+    {
+        //=========================================================================================================
+
+        #region --  NIBs --
+
+#pragma warning disable 1591
+
+        //-----------------------------------------------------------------------------------------------------
+
+        internal void mudpw(SharpDX.Vector2[] corners, ElvaRo.RenderingDefinitions.PointFloat anchorPoint, ElvaRo.RenderingDefinitions.PointFloat targetPoint, out global::jjksk[] resizeNibs, out global::jjksk rotateNib, out global::jjksk anchorNib, out global::jjksk targetNib)
+        {
+            // Builds the resize, rotate, anchor and target nibs from the four corners. Every
+            // output starts null and stays null when there is no rendering engine or when the
+            // matching AllowXxxByMouse flag is off, so callers must allow for null nibs.
+            resizeNibs = null;
+            rotateNib = null;
+            anchorNib = null;
+            targetNib = null;
+
+            if (mtqcj == null || mtqcj.m_rd == null)
+            {
+                return;
+            }
+
+            global::ElvaRo.RenderingEngine.IRenderingEngine engine = mtqcj.m_rd;
+
+            global::ElvaRo.RenderingDefinitions.PointFloat topCenter;
+            // The midpoints pair corners as 0-1 (top), 0-2 (left), 1-3 (right) and 2-3 (bottom).
+            // The corners array must follow that order for the side nibs and the resize math to
+            // line up.
+            topCenter.X = (corners[0].X + corners[1].X) / 2.0f;
+            topCenter.Y = (corners[0].Y + corners[1].Y) / 2.0f;
+            global::ElvaRo.RenderingDefinitions.PointFloat leftCenter;
+            leftCenter.X = (corners[0].X + corners[2].X) / 2.0f;
+            leftCenter.Y = (corners[0].Y + corners[2].Y) / 2.0f;
+            global::ElvaRo.RenderingDefinitions.PointFloat rightCenter;
+            rightCenter.X = (corners[1].X + corners[3].X) / 2.0f;
+            rightCenter.Y = (corners[1].Y + corners[3].Y) / 2.0f;
+            global::ElvaRo.RenderingDefinitions.PointFloat bottomCenter;
+            bottomCenter.X = (corners[2].X + corners[3].X) / 2.0f;
+            bottomCenter.Y = (corners[2].Y + corners[3].Y) / 2.0f;
+
+            global::ElvaRo.RenderingDefinitions.ColorRD nibColor;
+            nibColor = m_nibStyle.mtsnw;
+            // Each channel is halved with integer division, e.g. R 200 gives 100 and R 255 gives
+            // 127. The dark colour divides by 10 instead, so 255 gives 25. Both take their alpha
+            // from m_iAlpha, not from the nib colour.
+            global::ElvaRo.RenderingDefinitions.ColorRD halfColor = new global::ElvaRo.RenderingDefinitions.ColorRD((Byte)m_nibStyle.m_iAlpha, (Byte)(m_nibStyle.mtsnw.R / 2), (Byte)(m_nibStyle.mtsnw.G / 2), (Byte)(m_nibStyle.mtsnw.B / 2));
+            global::ElvaRo.RenderingDefinitions.ColorRD darkColor = new global::ElvaRo.RenderingDefinitions.ColorRD((Byte)m_nibStyle.m_iAlpha, (Byte)(m_nibStyle.mtsnw.R / 10), (Byte)(m_nibStyle.mtsnw.G / 10), (Byte)(m_nibStyle.mtsnw.B / 10));
+
+            if (m_bAllowResizeByMouse)
+            {
+                // Slot layout is fixed: 0 to 3 hold nibs at corners[0..3], 4 the top-edge
+                // midpoint, 5 right, 6 bottom and 7 left. The resize switch in muegv reads the
+                // same indices, so the two must be kept in step.
+                resizeNibs = new global::jjksk[8];
+
+                global::ElvaRo.RenderingDefinitions.PointFloat[] cornerPoints = new global::ElvaRo.RenderingDefinitions.PointFloat[4];
+                for (int i = 0; i < 4; i++)
+                {
+                    cornerPoints[i].X = corners[i].X;
+                    cornerPoints[i].Y = corners[i].Y;
+                }
+
+                // Sizes scale with m_dSizeFactor, e.g. a factor of 2 gives 14 by 14 resize nibs.
+                float nibWidth = (float)(7.0 * m_nibStyle.m_dSizeFactor);
+                float nibHeight = (float)(7.0 * m_nibStyle.m_dSizeFactor);
+
+                // Corner nibs turn by the annotation angle plus 45 degrees, while side nibs below
+                // use the plain angle.
+                global::jjkok cornerStyle = new global::jjkok(global::jjkmt.mtsjl,
+                    nibWidth, nibHeight, nibColor.mtssf(), darkColor.mtssf(), global::ElvaRo.RenderingDefinitions.ColorRD.Transparent.mtssf(), halfColor.mtssf(), 1.0f, (float)m_dAngle + 45.0f, 1.0f);
+                for (int i = 0; i < 4; i++)
+                {
+                    engine.mttdy(ref resizeNibs[i],
+                        new global::ElvaRo.RenderingDefinitions.PointFloat[] { cornerPoints[i] },
+                        cornerStyle, false, false, null, PointColoringTarget.Off);
+                }
+
+                global::jjkok sideStyle = new global::jjkok(global::jjkmt.mtsjl,
+                    nibWidth, nibHeight, nibColor.mtssf(), darkColor.mtssf(), global::ElvaRo.RenderingDefinitions.ColorRD.Transparent.mtssf(), halfColor.mtssf(), 1.0f, (float)m_dAngle, 1.0f);
+
+                engine.mttdy(ref resizeNibs[4],
+                    new global::ElvaRo.RenderingDefinitions.PointFloat[] { topCenter },
+                    sideStyle, false, false, null, PointColoringTarget.Off);
+                engine.mttdy(ref resizeNibs[5],
+                    new global::ElvaRo.RenderingDefinitions.PointFloat[] { rightCenter },
+                    sideStyle, false, false, null, PointColoringTarget.Off);
+                engine.mttdy(ref resizeNibs[6],
+                    new global::ElvaRo.RenderingDefinitions.PointFloat[] { bottomCenter },
+                    sideStyle, false, false, null, PointColoringTarget.Off);
+                engine.mttdy(ref resizeNibs[7],
+                    new global::ElvaRo.RenderingDefinitions.PointFloat[] { leftCenter },
+                    sideStyle, false, false, null, PointColoringTarget.Off);
+            }
+
+            if (m_bAllowRotateByMouse)
+            {
+                float width = (float)(12.0 * m_nibStyle.m_dSizeFactor);
+                float height = (float)(14.0 * m_nibStyle.m_dSizeFactor);
+
+                global::jjkok rotateStyle = new global::jjkok(global::jjkmt.mtsjn,
+                    width, height, nibColor.mtssf(), darkColor.mtssf(), darkColor.mtssf(), darkColor.mtssf(), 1.0f, (float)m_dAngle, 1.0f);
+                engine.mttdy(ref rotateNib,
+                    new global::ElvaRo.RenderingDefinitions.PointFloat[] { topCenter },
+                    rotateStyle, false, false, null, PointColoringTarget.Off);
+            }
+
+            if (m_bAllowAnchorAdjustByMouse)
+            {
+                float width = (float)(13.0 * m_nibStyle.m_dSizeFactor);
+                float height = (float)(13.0 * m_nibStyle.m_dSizeFactor);
+
+                global::jjkok anchorStyle = new global::jjkok(global::jjkmt.mtshn,
+                    width, height, nibColor.mtssf(), darkColor.mtssf(), global::ElvaRo.RenderingDefinitions.ColorRD.Transparent.mtssf(), halfColor.mtssf(), 1.0f, (float)m_dAngle, 1.0f);
+                engine.mttdy(ref anchorNib,
+                    new global::ElvaRo.RenderingDefinitions.PointFloat[] { new global::ElvaRo.RenderingDefinitions.PointFloat(anchorPoint.X, anchorPoint.Y) },
+                    anchorStyle, false, false, null, PointColoringTarget.Off);
+            }
+
+            if (m_bAllowTargetMoveByMouse)
+            {
+                float width = (float)(11.0 * m_nibStyle.m_dSizeFactor);
+                float height = (float)(11.0 * m_nibStyle.m_dSizeFactor);
+
+                // Unlike the other nibs, the target nib is given an angle of 0, so it does not
+                // turn with the annotation.
+                global::jjkok targetStyle = new global::jjkok(global::jjkmt.mtsjp,
+                    width, height, nibColor.mtssf(), darkColor.mtssf(), global::ElvaRo.RenderingDefinitions.ColorRD.Transparent.mtssf(), halfColor.mtssf(), 1.0f, 0.0f, 3.0f);
+                engine.mttdy(ref targetNib,
+                    new global::ElvaRo.RenderingDefinitions.PointFloat[] { new global::ElvaRo.RenderingDefinitions.PointFloat(targetPoint.X, targetPoint.Y) },
+                    targetStyle, false, false, null, PointColoringTarget.Off);
+            }
+        }
+
+        //-----------------------------------------------------------------------------------------------------
+
+        internal override bool muegv(UserInteractiveDeviceEventArgs args, UserInteractiveDeviceEventType eventType, global::jjkro source, bool suppressCursor, bool outsideGraphMargins, bool passThrough)
+        {
+            // The previous hovered part is kept so a plain pointer move can tell whether the
+            // hovered part changed. mudml is cleared before the early returns, so a hidden or
+            // non-interactive annotation reports no hovered part.
+            lbsgi previousOverPart = mudml;
+            mudml = lbsgi.mtrbe;
+
+            if ((!m_bVisible) || (!m_bUserInteraction)) return false;
+
+            if (mtqcj == null)
+            {
+                return false;
+            }
+            global::ElvaRo.RenderingDefinitions.Double2 mousePosition = mtqcj.mtutn;
+
+            float mouseX = (float)mousePosition.X, mouseY = (float)mousePosition.Y;
+            int sweepPageIndex = DetectPositionOverSweepPageIndex((int)mouseX);
+
+            bool handled = base.muegv(args, eventType, global::jjkro.mttmw, suppressCursor, outsideGraphMargins, passThrough);
+
+            bool constrain = (mtqcj.mtvhu() & global::jjkrp.mttmz) != 0;
+            bool primaryPressed = args.IsButtonPressed(UserInteractiveDeviceButton.Primary);
+            bool anyButtonPressed = args.mtxav();
+
+            // While another object owns the pointer, the event is reported as handled and nothing
+            // here changes.
+            if (mtwlw == UserInteractiveObject.InteractionState.OtherUserInteractiveDeviceButtonOpen ||
+                mtwlw == UserInteractiveObject.InteractionState.OtherUserInteractiveDeviceButtonRelease ||
+                mtwlw == UserInteractiveObject.InteractionState.OtherUserInteractiveDeviceButtonSelected ||
+                mtwlw == UserInteractiveObject.InteractionState.OtherUserInteractiveDeviceButtonSelecting)
+            {
+                return true;
+            }
+
+            bool showSuppressingVisual = false;
+
+            // Only an AnnotationXY limited inside the graph margins can suppress interaction. When
+            // the pointer is outside the margins, press, click, selecting and drag updates are
+            // skipped.
+            var aAxisXY = this as AnnotationXY;
+            if (aAxisXY != null)
+            {
+                if (aAxisXY.m_bLimitInsideGraphMargins)
+                {
+                    if (outsideGraphMargins) showSuppressingVisual = true;
+                }
+            }
+
+            // The location is captured at press because the drag code later adds the drag offset
+            // to these values. Without this snapshot the offsets would pile up from event to
+            // event.
+            if (eventType == UserInteractiveDeviceEventType.ButtonPressed && !showSuppressingVisual)
+            {
+                mudoc.X = (float)m_pnLocationScreenCoords.m_dX;
+                mudoc.Y = (float)m_pnLocationScreenCoords.m_dY;
+                mudod.X = (float)m_pnLocationRelativeOffset.m_dX;
+                mudod.Y = (float)m_pnLocationRelativeOffset.m_dY;
+            }
+
+
+            // A click always returns here, so it never reaches the move, resize or drag handling
+            // below.
+            if (eventType == UserInteractiveDeviceEventType.ButtonClicked && !showSuppressingVisual)
+            {
+                if (mtwlw == InteractionState.Selected || mtwlw == UserInteractiveObject.InteractionState.IdleOver)
+                {
+                    // Selecting needs at least one of resize, rotate or anchor adjust. Allowing
+                    // only target move does not make a click select the annotation.
+                    if (m_bAllowResizeByMouse || m_bAllowRotateByMouse || m_bAllowAnchorAdjustByMouse)
+                    {
+                        mtwlz = true;
+                        SetCurrentValue(SelectedProperty, mtwlz);
+                        handled = true;
+                        mtwly = true;
+                        FreeDrawData(jjkru.mttnv);
+                    }
+                }
+
+                if (mtwlw == InteractionState.ContextMenuSelecting)
+                {
+                    mtwlz = false;
+                    SetCurrentValue(SelectedProperty, mtwlz);
+                    handled = true;
+                    mtwly = true;
+                    FreeDrawData(jjkru.mttnv);
+                }
+
+                return handled;
+            }
+
+            // On selecting, the press point, anchor, corners, size and centres are frozen. Every
+            // later move is measured from these frozen values rather than from geometry that
+            // changes during the drag.
+            if (mtwlw == UserInteractiveObject.InteractionState.Selecting)
+            {
+                if (!showSuppressingVisual)
+                {
+                    mudms.X = mouseX;
+                    mudms.Y = mouseY;
+                    mudod.Y = (float)m_pnLocationRelativeOffset.m_dY;
+                    mudod.X = (float)m_pnLocationRelativeOffset.m_dX;
+
+                    mudmt.X = (float)m_pnAnchor.m_dX;
+                    mudmt.Y = (float)m_pnAnchor.m_dY;
+
+                    ResetWheelState();
+
+                    // Each sweep page keeps its own set of fields. Page 0 copies from
+                    // mudnm/mudna/mudnh/mudnt/mudnf and page 1 from mudnn/mudnb/mudni/mudnu/mudng.
+                    // Any other index leaves both snapshots untouched.
+                    if (sweepPageIndex == 0)
+                    {
+                        for (int i = 0; i < 4; i++)
+                        {
+                            mudno[i] = mudnm[i];
+                        }
+
+                        mudmm = mudna;
+                        mudmo = mudnh;
+                        mudmq = mudnt;
+                        mudmu.X = mudnf.X;
+                        mudmu.Y = mudnf.Y;
+                    }
+                    else if (sweepPageIndex == 1)
+                    {
+                        for (int i = 0; i < 4; i++)
+                        {
+                            mudnp[i] = mudnn[i];
+                        }
+
+                        mudmn = mudnb;
+                        mudmp = mudni;
+                        mudmr = mudnu;
+                        mudmv.X = mudng.X;
+                        mudmv.Y = mudng.Y;
+                    }
+                }
+            }
+
+            if (mtwlz)
+            {
+                handled = true;
+
+                // Falls back to the page-0 corners for any page index other than 1.
+                global::ElvaRo.RenderingDefinitions.PointFloat[] corners = mudno;
+                if (sweepPageIndex == 0)
+                {
+                    corners = mudno;
+                }
+                else if (sweepPageIndex == 1)
+                {
+                    corners = mudnp;
+                }
+
+                // Detect User Over from Nibs
+                if (mtwlw == UserInteractiveObject.InteractionState.Selecting && !showSuppressingVisual)
+                {
+                    // Pressing on the anchor nib enters anchor-drag mode and returns at once, so
+                    // this event does no move processing below.
+                    if (mudml == lbsgi.mudrt)
+                    {
+                        mudmh = lbsgh.mudro;
+                        if (!suppressCursor) SetChartCursor(MouseCursors.Hand);
+                        return true;
+                    }
+                    else if (mudml == lbsgi.mudru)
+                    {
+                        if (!suppressCursor) SetChartCursor(MouseCursors.SizeAll);
+                        HandleUserOverResizeNib();
+                    }
+                    else if (mudml == lbsgi.mudrv)
+                    {
+                        // The start angle and the start pointer direction are both saved, so
+                        // rotation follows the change in pointer angle rather than the absolute
+                        // pointer angle.
+                        mudmh = lbsgh.mudrq;
+
+                        mudmi = m_dAngle;
+
+                        double dx = 0.0;
+                        double dy = 0.0;
+
+                        if (sweepPageIndex == 0)
+                        {
+                            dx = mouseX - mudnh.X;
+                            // The y difference is taken as centre minus pointer because screen y
+                            // grows downward. This makes the measured angle grow counter-clockwise
+                            // on screen.
+                            dy = mudnh.Y - mouseY;
+                        }
+                        else if (sweepPageIndex == 1)
+                        {
+                            dx = mouseX - mudni.X;
+                            dy = mudni.Y - mouseY;
+                        }
+
+                        double length = Math.Sqrt(dx * dx + dy * dy);
+                        dx /= length;
+                        dy /= length;
+                        mudoe = Math.Atan2(dy, dx);
+
+                        mudof = m_dAngle;
+
+                        if (!suppressCursor) SetChartCursor(MouseCursors.Rotate);
+                        mtwlw = UserInteractiveObject.InteractionState.Rotate;
+                    }
+                    else if (mudml == lbsgi.mudrw)
+                    {
+                        HandleUserOverTargetNib();
+                    }
+                }
+
+                if (eventType == UserInteractiveDeviceEventType.Moved)
+                {
+                    // A move with no button down only needs a refresh when the hovered part
+                    // changed. It then returns before any drag handling.
+                    if (!anyButtonPressed && !showSuppressingVisual && previousOverPart != mudml)
+                    {
+                        mtwly = true;
+                        return true;
+                    }
+                }
+
+                // Shape changes happen only while the primary button is held over a known sweep
+                // page and the pointer is not being suppressed.
+                if (eventType == UserInteractiveDeviceEventType.Moved && primaryPressed && sweepPageIndex != -1 && !showSuppressingVisual)
+                {
+                    global::ElvaRo.RenderingDefinitions.PointFloat renderCenter = new global::ElvaRo.RenderingDefinitions.PointFloat(0f, 0f);
+                    global::ElvaRo.RenderingDefinitions.PointFloat targetCenter = new global::ElvaRo.RenderingDefinitions.PointFloat(0f, 0f);
+                    global::ElvaRo.RenderingDefinitions.PointFloat resizeCenter = new global::ElvaRo.RenderingDefinitions.PointFloat(0f, 0f);
+
+                    if (sweepPageIndex == 0)
+                    {
+                        renderCenter = mudmo;
+                        targetCenter = mudmu;
+                        resizeCenter = mudmq;
+                    }
+                    else if (sweepPageIndex == 1)
+                    {
+                        renderCenter = mudmp;
+                        targetCenter = mudmv;
+                        resizeCenter = mudmr;
+                    }
+
+                    if (mudmh == lbsgh.mudrq)
+                    {
+                        // Rotate
+                        double dx = 0.0;
+                        double dy = 0.0;
+
+                        if (sweepPageIndex == 0)
+                        {
+                            dx = mouseX - mudnh.X;
+                            dy = mudnh.Y - mouseY;
+                        }
+                        else if (sweepPageIndex == 1)
+                        {
+                            dx = mouseX - mudni.X;
+                            dy = mudni.Y - mouseY;
+                        }
+
+                        double length = Math.Sqrt(dx * dx + dy * dy);
+
+                        dx /= length;
+                        dy /= length;
+
+                        // Example: the start angle is 30 and the pointer started straight right of
+                        // the centre. If it is now straight above, atan2 gives pi/2, the delta is
+                        // 90 degrees and the new angle is 120.
+                        double angleDelta = Math.Atan2(dy, dx) - mudoe;
+
+                        m_dAngle = mudof + MathRoutines.RadiansAsDegrees(angleDelta);
+
+
+                        // The C# remainder keeps the sign of the dividend, so 370 becomes 10 but
+                        // -30 stays -30. The angle stays within -360 to 360, not 0 to 360.
+                        m_dAngle = m_dAngle % 360;
+
+                        if (constrain)
+                        {
+                            // Snaps to the nearer multiple of 15. For 37 the steps are 30 and 45
+                            // with distances 7 and 8, giving 30. For 38 it gives 45. An exact tie
+                            // such as 37.5 goes to the lower step because the test is strict.
+                            double upperStep = m_dAngle - m_dAngle % 15 + 15.0;
+                            double lowerStep = m_dAngle - m_dAngle % 15;
+                            if (Math.Abs(m_dAngle - upperStep) < Math.Abs(m_dAngle - lowerStep))
+                            {
+                                m_dAngle = upperStep;
+                            }
+                            else
+                            {
+                                m_dAngle = lowerStep;
+                            }
+                        }
+
+                        // SetCurrentValue updates the dependency property without replacing any
+                        // binding on it.
+                        SetCurrentValue(RotateAngleProperty, m_dAngle);
+
+                        bool cancelRendering = false;
+
+                        uint modifiedSettings = 0;
+                        // A handler may set CancelRendering. That choice becomes the 32768 bit in
+                        // the settings passed to muegl, and the same bit is used in every branch
+                        // below.
+                        if (mudoj != null)
+                        {
+                            RotatedByUserEventArgs eas = new RotatedByUserEventArgs();
+                            eas.Annotation = this;
+                            eas.CancelRendering = cancelRendering;
+                            eas.NewAngle = m_dAngle;
+                            mudoj(this, eas);
+                            cancelRendering = eas.CancelRendering;
+                        }
+                        if (cancelRendering)
+                        {
+                            modifiedSettings |= 32768u;
+                        }
+                        muegl(this, this, modifiedSettings, "");
+                    }
+                    else if ((mudmh == lbsgh.mudrp) && (mudmk >= 0) && sweepPageIndex != -1)
+                    {
+                        // This branch runs only when a resize nib was captured at press (mudmk >=
+                        // 0). Each delta stays 0 unless the chosen case sets it.
+                        float left = 0.0f, right = 0.0f, top = 0.0f, bottom = 0.0f;
+
+                        float halfWidth = 0.0f, halfHeight = 0.0f;
+                        if (sweepPageIndex == 0)
+                        {
+                            halfWidth = mudmm.Width * 0.5f;
+                            halfHeight = mudmm.Height * 0.5f;
+                        }
+                        else if (sweepPageIndex == 1)
+                        {
+                            halfWidth = mudmn.Width * 0.5f;
+                            halfHeight = mudmn.Height * 0.5f;
+                        }
+
+                        // Case numbers match the nib slots: 0 to 3 are corners, each moving its
+                        // two adjoining edges, and 4 to 7 are top, right, bottom and left. A
+                        // positive delta moves an edge outward from the frozen centre.
+                        switch (mudmk)
+                        {
+                            case 0:
+                                if (constrain)
+                                {
+                                    // With constrain on, a corner moves along the diagonal and the
+                                    // delta is split in the box's proportions. For example, half
+                                    // sizes 30 and 40 give a half diagonal of 50, so a diagonal
+                                    // delta of 10 becomes 8 vertically and 6 horizontally.
+                                    float halfDiagonal = (float)Math.Sqrt(halfWidth * halfWidth + halfHeight * halfHeight);
+                                    float diagonalDelta = ComputeDiagonalResizeDelta(corners[0], mouseX, mouseY, halfDiagonal, resizeCenter);
+
+                                    top = diagonalDelta * halfHeight / halfDiagonal;
+                                    left = halfWidth * diagonalDelta / halfDiagonal;
+                                }
+                                else
+                                {
+                                    top = ComputeEdgeResizeDelta(corners[0], corners[1], mouseX, mouseY, halfHeight, resizeCenter);
+                                    left = ComputeEdgeResizeDelta(corners[0], corners[2], mouseX, mouseY, halfWidth, resizeCenter);
+                                }
+                                break;
+
+                            case 1:
+                                if (constrain)
+                                {
+                                    float halfDiagonal = (float)Math.Sqrt(halfWidth * halfWidth + halfHeight * halfHeight);
+                                    float diagonalDelta = ComputeDiagonalResizeDelta(corners[1], mouseX, mouseY, halfDiagonal, resizeCenter);
+
+                                    top = diagonalDelta * halfHeight / halfDiagonal;
+                                    right = halfWidth * diagonalDelta / halfDiagonal;
+                                }
+                                else
+                                {
+                                    top = ComputeEdgeResizeDelta(corners[0], corners[1], mouseX, mouseY, halfHeight, resizeCenter);
+                                    right = ComputeEdgeResizeDelta(corners[1], corners[3], mouseX, mouseY, halfWidth, resizeCenter);
+                                }
+                                break;
+
+                            case 2:
+                                if (constrain)
+                                {
+                                    float halfDiagonal = (float)Math.Sqrt(halfWidth * halfWidth + halfHeight * halfHeight);
+                                    float diagonalDelta = ComputeDiagonalResizeDelta(corners[2], mouseX, mouseY, halfDiagonal, resizeCenter);
+
+                                    bottom = diagonalDelta * halfHeight / halfDiagonal;
+                                    left = halfWidth * diagonalDelta / halfDiagonal;
+                                }
+                                else
+                                {
+                                    bottom = ComputeEdgeResizeDelta(corners[2], corners[3], mouseX, mouseY, halfHeight, resizeCenter);
+                                    left = ComputeEdgeResizeDelta(corners[0], corners[2], mouseX, mouseY, halfWidth, resizeCenter);
+                                }
+                                break;
+
+                            case 3:
+                                if (constrain)
+                                {
+                                    float halfDiagonal = (float)Math.Sqrt(halfWidth * halfWidth + halfHeight * halfHeight);
+                                    float diagonalDelta = ComputeDiagonalResizeDelta(corners[3], mouseX, mouseY, halfDiagonal, resizeCenter);
+
+                                    bottom = diagonalDelta * halfHeight / halfDiagonal;
+                                    right = halfWidth * diagonalDelta / halfDiagonal;
+                                }
+                                else
+                                {
+                                    bottom = ComputeEdgeResizeDelta(corners[2], corners[3], mouseX, mouseY, halfHeight, resizeCenter);
+                                    right = ComputeEdgeResizeDelta(corners[1], corners[3], mouseX, mouseY, halfWidth, resizeCenter);
+                                }
+                                break;
+
+                            case 4:
+                                top = ComputeEdgeResizeDelta(corners[0], corners[1], mouseX, mouseY, halfHeight, resizeCenter);
+                                // With constrain on, the opposite edge gets the same delta, so the
+                                // box grows or shrinks evenly about its centre.
+                                if (constrain) bottom = top;
+                                break;
+
+                            case 5:
+                                right = ComputeEdgeResizeDelta(corners[1], corners[3], mouseX, mouseY, halfWidth, resizeCenter);
+                                if (constrain) left = right;
+                                break;
+
+                            case 6:
+                                bottom = ComputeEdgeResizeDelta(corners[2], corners[3], mouseX, mouseY, halfHeight, resizeCenter);
+                                if (constrain) top = bottom;
+                                break;
+
+                            case 7:
+                                left = ComputeEdgeResizeDelta(corners[0], corners[2], mouseX, mouseY, halfWidth, resizeCenter);
+                                if (constrain) right = left;
+                                break;
+                        }
+
+                        // The frozen snapshot for the current page is passed so the new shape is
+                        // always rebuilt from press-time geometry plus the deltas.
+                        if (sweepPageIndex == 0)
+                            mueln(mudmo, mudno, mudmm, mudmq, mudmo,
+                                top, right, bottom, left, true);
+                        else if (sweepPageIndex == 1)
+                            mueln(mudmp, mudnp, mudmn, mudmr, mudmp,
+                                top, right, bottom, left, true);
+                    }
+                    else if ((mudmh == lbsgh.mudro) && sweepPageIndex != -1)
+                    {
+                        // The gap between the press point and the render centre is removed, so the
+                        // anchor does not jump to wherever the nib was grabbed.
+                        SharpDX.Vector2 downOffset;
+                        downOffset.X = mudms.X - renderCenter.X;
+                        downOffset.Y = mudms.Y - renderCenter.Y;
+
+                        float pointerX = mouseX - downOffset.X;
+                        float pointerY = mouseY - downOffset.Y;
+
+                        SharpDX.Vector2 horizontalEdge;
+                        horizontalEdge.X = corners[3].X - corners[2].X;
+                        horizontalEdge.Y = corners[3].Y - corners[2].Y;
+
+                        SharpDX.Vector2 verticalEdge;
+                        verticalEdge.X = corners[0].X - corners[2].X;
+                        verticalEdge.Y = corners[0].Y - corners[2].Y;
+
+                        SharpDX.Vector2 fromCorner;
+                        fromCorner.X = pointerX - corners[2].X;
+                        fromCorner.Y = pointerY - corners[2].Y;
+
+                        // Both anchor components are measured from corners[2], along the edge to
+                        // corners[3] and along the edge to corners[0].
+                        float anchorX = global::jjkve.mtxcu(fromCorner, horizontalEdge);
+                        float anchorY = global::jjkve.mtxcu(fromCorner, verticalEdge);
+                        m_pnAnchor.m_dX = anchorX;
+                        // Y is flipped because the vertical edge runs from corners[2] toward
+                        // corners[0], while the anchor's Y is stored from the opposite side.
+                        m_pnAnchor.m_dY = 1.0 - anchorY;
+                        m_pnAnchor.mtucq();
+
+                        // Only in these two secondary-dragging modes does moving the anchor also
+                        // move the location by the pointer travel since press.
+                        if (m_bAllowSecondaryDragging == lyfvx.mtwna || m_bAllowSecondaryDragging == lyfvx.mtwnb)
+                        {
+                            if (m_locationCoordSystem == CoordinateSystem.AxisValues)
+                            {
+                                MoveValueLocationByUser(mouseX, mouseY, new PointFloat(renderCenter.X, renderCenter.Y));
+                            }
+                            else if (m_locationCoordSystem == CoordinateSystem.ScreenCoordinates)
+                            {
+                                m_pnLocationScreenCoords.m_dX = mudoc.X + (mouseX - mudms.X);
+                                m_pnLocationScreenCoords.m_dY = mudoc.Y + (mouseY - mudms.Y);
+                                m_pnLocationScreenCoords.mtucq();
+                            }
+                            else if (m_locationCoordSystem == CoordinateSystem.RelativeCoordinatesToTarget)
+                            {
+                                m_pnLocationRelativeOffset.m_dX = mudod.X + (mouseX - mudms.X);
+                                m_pnLocationRelativeOffset.m_dY = mudod.Y + (mouseY - mudms.Y);
+                                m_pnLocationRelativeOffset.mtucq();
+                            }
+                        }
+
+                        uint modifiedSettings = 0;
+                        bool cancelRendering = false;
+                        if (mudog != null)
+                        {
+                            AnchorAdjustedByUserEventArgs eas = new AnchorAdjustedByUserEventArgs();
+                            eas.Annotation = this;
+                            eas.CancelRendering = cancelRendering;
+                            eas.NewAnchor = new PointFloat((float)m_pnAnchor.m_dX, (float)m_pnAnchor.m_dY);
+                            // The old anchor is the one frozen at press, not the value from the
+                            // previous move event.
+                            eas.OldAnchor = new PointFloat(mudmt.X, mudmt.Y);
+                            mudog(this, eas);
+                            cancelRendering = eas.CancelRendering;
+                        }
+                        if (cancelRendering)
+                        {
+                            modifiedSettings |= 32768u;
+                        }
+                        muegl(this, this, modifiedSettings, "");
+                    }
+                    else if (mudmh == lbsgh.mudrr && sweepPageIndex != -1)
+                    {
+                        // Move target.
+                        PointFloat offset;
+                        // The offset from the press point to the target centre is passed on so the
+                        // target keeps its grab offset instead of snapping to the pointer.
+                        offset.X = mudms.X - targetCenter.X;
+                        offset.Y = mudms.Y - targetCenter.Y;
+                        MoveTargetLocationByUser(mouseX, mouseY, offset);
+
+                        uint modifiedSettings = 0;
+                        bool cancelRendering = false;
+                        muelm(ref cancelRendering);
+                        if (cancelRendering)
+                        {
+                            modifiedSettings |= 32768u;
+                        }
+                        muegl(this, this, modifiedSettings, "");
+                    }
+                }
+
+                int wheelDelta = (int)args.Delta;
+
+                // Wheel input is handled only while hovering or just after release, never in the
+                // middle of a drag.
+                if (mtwlw == UserInteractiveObject.InteractionState.IdleOver ||
+                    mtwlw == UserInteractiveObject.InteractionState.Release)
+                {
+                    HandleWheelStateChanged(wheelDelta, eventType);
+                }
+            }
+
+            if (eventType == UserInteractiveDeviceEventType.ButtonUp)
+            {
+                // Releasing the button clears both nib indices and the active mode, so the next
+                // drag must capture them again.
+                mudmj = mudmk = -1;
+
+                mudmh = lbsgh.mttov;
+
+                // A selected annotation stops here, so a button-up never falls into the body-drag
+                // code below.
+                if (mtwlz) return handled;
+            }
+
+            if (mtwlw == UserInteractiveObject.InteractionState.Drag && !showSuppressingVisual)
+            {
+                // Body drag takes over only when no nib mode is active. It then holds the mode at
+                // mudrn until the button is released.
+                if (mudmh == lbsgh.mttov || mudmh == lbsgh.mudrn)
+                {
+                    mudmh = lbsgh.mudrn;
+                    handled = true;
+
+                    bool resizeByAxisBoundaries = false;
+                    if (m_bAllowDragging == true)
+                    {
+                        if (aAxisXY != null)
+                        {
+                            if (aAxisXY.m_sizing == AnnotationXYSizing.AxisValuesBoundaries)
+                            {
+                                resizeByAxisBoundaries = true;
+                            }
+                        }
+
+                        if (resizeByAxisBoundaries)
+                        {
+                            // Sizing by axis boundaries turns the drag into opposite edge deltas
+                            // that move the box without resizing it. For example, an offset of 5
+                            // to the right gives left -5 and right +5, so both vertical edges
+                            // shift right by 5.
+                            if (sweepPageIndex == 0)
+                                mueln(mudmo, mudno, mudmm, mudmq, mudmo,
+                                    -mtwmg, mtwmf, mtwmg, -mtwmf, false);
+                            else if (sweepPageIndex == 1)
+                                mueln(mudmp, mudnp, mudmn, mudmr, mudmp,
+                                    -mtwmg, mtwmf, mtwmg, -mtwmf, false);
+                        }
+                        else
+                        {
+                            bool cancellingVisual = false;
+                            if (m_locationCoordSystem == CoordinateSystem.AxisValues)
+                            {
+                                AdjustLocationAxisValueByUser(sweepPageIndex);// use the screen coordinate changes and adjust the location.
+
+                                muelj(ref cancellingVisual);
+                            }
+                            else if (m_locationCoordSystem == CoordinateSystem.ScreenCoordinates)
+                            {
+                                // The location is the press-time value plus the drag offset, not
+                                // the previous value plus a step.
+                                m_pnLocationScreenCoords.m_dX = mtwmf + mudoc.X;
+                                m_pnLocationScreenCoords.m_dY = mtwmg + mudoc.Y;
+                                m_pnLocationScreenCoords.mtucq();
+
+                                if (mudoi != null)
+                                {
+                                    LocationScreenCoordinatesChangedByUserEventArgs eventArgs = new LocationScreenCoordinatesChangedByUserEventArgs();
+                                    eventArgs.Annotation = this;
+                                    eventArgs.CancelRendering = cancellingVisual;
+
+                                    eventArgs.X = (float)m_pnLocationScreenCoords.m_dX;
+                                    eventArgs.Y = (float)m_pnLocationScreenCoords.m_dY;
+                                    mudoi(this, eventArgs);
+
+                                    cancellingVisual = eventArgs.CancelRendering;
+                                }
+                            }
+                            else if (m_locationCoordSystem == CoordinateSystem.RelativeCoordinatesToTarget)
+                            {
+                                m_pnLocationRelativeOffset.m_dY = mtwmg + mudod.Y;
+                                m_pnLocationRelativeOffset.m_dX = mtwmf + mudod.X;
+                                m_pnLocationRelativeOffset.mtucq();
+
+                                if (mudoh != null)
+                                {
+                                    LocationRelativeOffsetChangedByUserEventArgs eventArgs = new LocationRelativeOffsetChangedByUserEventArgs();
+                                    eventArgs.Annotation = this;
+                                    eventArgs.CancelRendering = cancellingVisual;
+                                    eventArgs.X = (float)m_pnLocationRelativeOffset.m_dX;
+                                    eventArgs.Y = (float)m_pnLocationRelativeOffset.m_dY;
+                                    mudoh(this, eventArgs);
+
+                                    cancellingVisual = eventArgs.CancelRendering;
+                                }
+                            }
+
+                            uint cancelledModifiedSettings = 0;
+                            if (cancellingVisual == true)
+                            {
+                                cancelledModifiedSettings |= 32768u;
+                            }
+                            muegl(this, this, cancelledModifiedSettings, "");
+                        }
+                    }
+                }
+            }
+
+            return handled;
+        }
+
+        //-----------------------------------------------------------------------------------------------------
+
+        /// <summary>
+        /// Override to allow setting or adjust by custom logic.
+        /// </summary>
+        public override void SetProperCursor()
+        {
+            // The branches are tried in priority order: dragging shows the hand, then resize,
+            // rotate, anchor drag and a resize-nib hover. A selected annotation that is not idle
+            // shows the hand, and everything else gets the default cursor.
+            if (mtwlw == UserInteractiveObject.InteractionState.Drag)
+            {
+                SetChartCursor(MouseCursors.Hand);
+            }
+            else if (mtwlw == UserInteractiveObject.InteractionState.Resize ||
+                mudmh == lbsgh.mudrp || (m_bAllowResizeByMouse && mudml == lbsgi.mudru))
+            {
+                SetChartCursor(MouseCursors.SizeAll);
+            }
+            else if (mtwlw == UserInteractiveObject.InteractionState.Rotate ||
+                mudmh == lbsgh.mudrq || (m_bAllowRotateByMouse && mudml == lbsgi.mudrv))
+            {
+                SetChartCursor(MouseCursors.Rotate);
+            }
+            else if (mtwlw == UserInteractiveObject.InteractionState.Selected && mudmh == lbsgh.mudro)
+            {
+                SetChartCursor(MouseCursors.Hand);
+            }
+            else if ((mudml == lbsgi.mudru) || (mudmh == lbsgh.mudrp && mudmj >= 0))
+            {
+                SetChartCursor(MouseCursors.SizeAll);
+            }
+            else if ((mtwlz && (mtwlw != UserInteractiveObject.InteractionState.Idle)))
+            {
+                SetChartCursor(MouseCursors.Hand);
+            }
+            else
+            {
+                SetChartCursor(MouseCursors.Default);
+            }
+
+        }
+
+        /// <summary>
+        /// Detects the position which is onto over the sweep page index.
+        /// </summary>
+        protected virtual int DetectPositionOverSweepPageIndex(int x)
+        {
+            // The base always reports page 0. The handling code treats -1 as "not over any page"
+            // and skips shape changes for it.
+            return 0;
+        }
+
+        /// <summary>
+        /// resets the wheel state.
+        /// </summary>
+        protected virtual void ResetWheelState()
+        {
+        }
+
+        /// <summary>
+        /// Adjusts the location corresponding to the Axis Value by a user.
+        /// </summary>
+        protected virtual void AdjustLocationAxisValueByUser(int sweepPageIndex)
+        {
+        }
+
+        /// <summary>
+        /// Handle the wheel state changed with an event type
+        /// </summary>
+        protected virtual void HandleWheelStateChanged(int change, UserInteractiveDeviceEventType eventType)
+        {
+        }
+
+        /// <summary>
+        /// Moves the target location by user.
+        /// </summary>
+        protected virtual void MoveTargetLocationByUser(float x, float y,
+            PointFloat buttonDownFromTargetRenderCenter)
+        {
+        }
+
+        /// <summary>
+        /// Moves the value location by user.
+        /// </summary>
+        protected virtual void MoveValueLocationByUser(float x, float y,
+            PointFloat pnRenderLocationCoordOnButtonDown)
+        {
+        }
+
+        /// <summary>
+        /// Handles user is over to Resize-Nib.
+        /// </summary>
+        protected virtual void HandleUserOverResizeNib()
+        {
+            // Overrides that replace this must still set a mode and a state, or the resize branch
+            // in muegv will not run.
+            mudmh = lbsgh.mudrp;
+            mtwlw = UserInteractiveObject.InteractionState.Resize;
+        }
+
+        /// <summary>
+        /// Invokes the button down event.
+        /// </summary>
+        internal void mudpx()
+        {
+            InvokeButtonDownEvent();
+        }
+
+        /// <summary>
+        /// Handles user is over to Target-Nib.
+        /// </summary>
+        protected virtual void HandleUserOverTargetNib()
+        {
+            // The state goes back to Selecting so the target move passes through the same
+            // press-time snapshot as the other nib drags.
+            mudmh = lbsgh.mudrr;
+            mtwlw = UserInteractiveObject.InteractionState.Selecting;
+        }
+
+        //-----------------------------------------------------------------------------------------------------
+
+        private void DetectNibUnderPosition(float x, float y, int sweepPageIndex)
+        {
+            // Page -1 leaves mudml as the caller set it. Only page 1 switches to the second set of
+            // nibs; every other page uses the first set.
+            if (sweepPageIndex == -1) return;
+
+            global::jjksk anchorNib = mudlv;
+            global::jjksk[] resizeNibs = mudlr;
+            global::jjksk rotateNib = mudlt;
+            global::jjksk targetNib = mudlx;
+
+            if (sweepPageIndex == 1)
+            {
+                anchorNib = mudlw;
+                resizeNibs = mudls;
+                rotateNib = mudlu;
+                targetNib = mudly;
+            }
+
+            // Without an engine nothing can be hit-tested, so the hovered part is cleared.
+            if (mtqcj == null || mtqcj.m_rd == null)
+            {
+                mudml = lbsgi.mtrbe;
+                return;
+            }
+
+            global::ElvaRo.RenderingEngine.IRenderingEngine engine = mtqcj.m_rd;
+
+            // The test order sets priority where nibs overlap: anchor first, then the resize nibs,
+            // then rotate, then target. The first hit returns, so a later nib is never reported
+            // where an earlier one covers the point.
+            if (engine.mueay(anchorNib, x, y))
+            {
+                mudml = lbsgi.mudrt;
+                return;
+            }
+
+            if (resizeNibs != null)
+            {
+                // Resize nibs are tested from index 7 down to 0, so a side nib (4 to 7) wins over
+                // a corner nib (0 to 3) wherever the two overlap.
+                for (int i = resizeNibs.Length - 1; i >= 0; i--)
+                {
+                    if (engine.mueay(resizeNibs[i], x, y))
+                    {
+                        mudmj = i;
+                        // mudmj follows whichever resize nib is hovered. mudmk is written only on
+                        // a button press, so the nib grabbed at press stays the one being resized
+                        // while the pointer wanders during the drag.
+                        if (m_userInteractiveDeviceEventType == UserInteractiveDeviceEventType.ButtonPressed)
+                        {
+                            mudmk = i;
+                        }
+                        mudml = lbsgi.mudru;
+                        return;
+                    }
+                }
+            }
+
+            // The rotate nib sits at the same top-edge midpoint as resize nib 4, and resize nibs
+            // are tested first. Where both are enabled and overlap, the pointer reports a resize
+            // part there.
+            if (engine.mueay(rotateNib, x, y))
+            {
+                mudml = lbsgi.mudrv;
+                return;
+            }
+            if (engine.mueay(targetNib, x, y))
+            {
+                mudml = lbsgi.mudrw;
+            }
+        }
+
+        /// <summary>
+        /// Returns null without a chart. When useGdi is left at its default, the GDI engine is
+        /// returned rather than m_rd.
+        /// </summary>
+        private global::ElvaRo.RenderingEngine.IRenderingEngine GetRenderingEngine(Boolean useGdi = true)
+        {
+            if (mtqcj == null)
+            {
+                return null;
+            }
+
+            if (useGdi)
+            {
+                return mtqcj.m_reGDI;
+            }
+            else
+            {
+                return mtqcj.m_rd;
+            }
+        }
+
+        /// <summary>
+        /// Returns how far one edge should move when its midpoint nib is dragged. The result is 0
+        /// when mtxcu returns 1.
+        /// </summary>
+        private float ComputeEdgeResizeDelta(global::ElvaRo.RenderingDefinitions.PointFloat edgeStart, global::ElvaRo.RenderingDefinitions.PointFloat edgeEnd, float x, float y, float halfSize,
+            global::ElvaRo.RenderingDefinitions.PointFloat center)
+        {
+            global::ElvaRo.RenderingDefinitions.PointFloat edgeCenter;
+            edgeCenter.X = (edgeStart.X + edgeEnd.X) / 2.0f;
+            edgeCenter.Y = (edgeStart.Y + edgeEnd.Y) / 2.0f;
+
+            // The press point's offset from the edge midpoint is removed, so at the press point
+            // itself moved equals edgeDirection.
+            SharpDX.Vector2 downOffset;
+            downOffset.X = (float)mudms.X - edgeCenter.X;
+            downOffset.Y = (float)mudms.Y - edgeCenter.Y;
+
+            SharpDX.Vector2 edgeDirection;
+            edgeDirection.X = edgeCenter.X - center.X;
+            edgeDirection.Y = edgeCenter.Y - center.Y;
+
+            SharpDX.Vector2 pointer;
+            pointer.X = x - center.X;
+            pointer.Y = y - center.Y;
+
+            SharpDX.Vector2 moved;
+            moved.X = pointer.X - downOffset.X;
+            moved.Y = pointer.Y - downOffset.Y;
+
+            float projection = global::jjkve.mtxcu(moved, edgeDirection);
+            // For example, with halfSize 40 a projection of 1.25 gives an outward move of 10 and a
+            // projection of 0.75 gives -10.
+            return halfSize * (projection - 1);
+        }
+
+        /// <summary>
+        /// This is the corner version of the edge calculation: the pointer is projected onto the
+        /// centre-to-corner direction and scaled by the half diagonal.
+        /// </summary>
+        private float ComputeDiagonalResizeDelta(global::ElvaRo.RenderingDefinitions.PointFloat corner, float x, float y, float halfDiagonal, global::ElvaRo.RenderingDefinitions.PointFloat center)
+        {
+            SharpDX.Vector2 downOffset;
+            downOffset.X = (float)mudms.X - corner.X;
+            downOffset.Y = (float)mudms.Y - corner.Y;
+
+            SharpDX.Vector2 cornerDirection;
+            cornerDirection.X = corner.X - center.X;
+            cornerDirection.Y = corner.Y - center.Y;
+
+            SharpDX.Vector2 pointer;
+            pointer.X = x - center.X;
+            pointer.Y = y - center.Y;
+
+            SharpDX.Vector2 moved;
+            moved.X = pointer.X - downOffset.X;
+            moved.Y = pointer.Y - downOffset.Y;
+
+            float projection = global::jjkve.mtxcu(moved, cornerDirection);
+            return halfDiagonal * (projection - 1);
+        }
+
+        //-----------------------------------------------------------------------------------------------------
+
+        /// <summary>
+        /// Returns true if the given position is over this element or not.
+        /// </summary>
+        /// <param name="x">x-coordinate in pixels.</param>
+        /// <param name="y">y-coordinate in pixels.</param>
+        /// <param name="useDIP">Specify whether the coordinates are given in DIP.</param>
+        /// <returns>True, if the given position is over this element.</returns>
+        public override bool IsPositionOver(int x, int y, Boolean useDIP = false)
+        {
+            // The hovered part is cleared first, so every path that returns false also leaves no
+            // part set.
+            mudml = lbsgi.mtrbe;
+
+            if (mtqcj == null || mtqcj.m_rd == null)
+            {
+                return false;
+            }
+
+            if (useDIP == true)
+            {
+                mtwmo(ref x, ref y);
+            }
+
+            int sweepPageIndex = (mtwmv != null) ? mtwmv.muddp(x) : 0;
+            // Unlike the event handler, a negative page index is clamped to 0 here, so the hit
+            // test never runs with -1.
+            if (sweepPageIndex < 0) sweepPageIndex = 0;
+
+            DetectNibUnderPosition(x, y, sweepPageIndex);
+            // Nibs are checked before the body, so a nib over the body is reported as the nib
+            // part.
+            if (mudml != lbsgi.mtrbe) return true;
+
+            //======================================
+
+            mudml = lbsgi.mudrs;
+
+            // The hovered part was just set to the body, so a hit below returns with that value. A
+            // miss resets it at the end.
+            global::jjksk[] elements = null;
+            PointFloat firstPosition, secondPosition;
+            if (sweepPageIndex == 0)
+            {
+                // Page 0 uses the first set of elements when any of them exists, otherwise the
+                // second set. Page 1 always uses the second set.
+                if (muamf != null || muamh != null || mudlh != null || mudlj != null ||
+                    mudll != null)
+                {
+                    elements = new global::jjksk[5]
+                    {
+                        muamf, muamh, mudlh, mudlj, mudll
+                    };
+                }
+                else
+                {
+                    elements = new global::jjksk[5]
+                    {
+                        muamg, muami, mudli, mudlk, mudlm
+                    };
+                }
+
+                firstPosition = new PointFloat(mudmw.X, mudmw.Y);
+                secondPosition = new PointFloat(mudmy.X, mudmy.Y);
+            }
+            else
+            {
+                elements = new global::jjksk[5]
+                {
+                    muamg, muami, mudli, mudlk, mudlm
+                };
+
+                firstPosition = new PointFloat(mudmx.X, mudmx.Y);
+                secondPosition = new PointFloat(mudmz.X, mudmz.Y);
+            }
+
+            for (int i = 0; i < elements.Length; i++)
+            {
+                if (mtqcj.m_rd.mueay(elements[i], x, y))
+                {
+                    return true;
+                }
+            }
+
+            if (m_textStyle.m_bVisible == true)
+            {
+               // Text is hit-tested only for an AnnotationXY with visible text, as a box of the
+               // text size between the two stored positions, turned by the annotation angle.
+               if (this is AnnotationXY &&
+                    global::jjkve.mtxcx(
+                       new PointFloat(x, y), firstPosition, secondPosition,
+                   new SizeFloat(mtsnr.Width, mtsnr.Height), m_dAngle))
+                {
+                    return true;
+                }
+            }
+
+            mudml = lbsgi.mtrbe;
+            return false;
+        }
+
+#pragma warning restore 1591
+
+        #endregion
+    }
+}

@@ -1,0 +1,12 @@
+using System.Collections.Generic;
+
+namespace ElvaRo.WPF.ChartingMVVM
+{
+    /// <summary>
+    /// Each ClipArea element must be serializable, or saving this list fails.
+    /// </summary>
+    [System.Serializable]
+    public class ClipAreaList : List<ClipArea>
+    {
+    }
+}

@@ -1,0 +1,12 @@
+using System.Collections.Generic;
+
+namespace ElvaRo.WPF.ChartingMVVM
+{
+  /// <summary>
+  /// The attribute applies only here; each extra-line element needs its own.
+  /// </summary>
+  [System.Serializable]
+  public class GridOptionsSmithExtraLineList: List<GridOptionsSmithExtraLine>
+  {
+  }
+}

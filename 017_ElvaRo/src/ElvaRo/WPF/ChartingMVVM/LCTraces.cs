@@ -1,0 +1,3 @@
+namespace ElvaRo.WPF.ChartingMVVM
+{
+}

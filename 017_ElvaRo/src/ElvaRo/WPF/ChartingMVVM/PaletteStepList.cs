@@ -1,0 +1,12 @@
+using System.Collections.Generic;
+
+namespace ElvaRo.WPF.ChartingMVVM
+{
+  /// <summary>
+  /// Every PaletteStep element must also be serializable for the list to save.
+  /// </summary>
+  [System.Serializable]
+  public class PaletteStepList: List<PaletteStep>
+  {
+  }
+}

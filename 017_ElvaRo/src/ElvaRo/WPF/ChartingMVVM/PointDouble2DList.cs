@@ -1,0 +1,12 @@
+using System.Collections.Generic;
+
+namespace ElvaRo.WPF.ChartingMVVM
+{
+    /// <summary>
+    /// Every PointDouble2D element must be serializable for this list to save.
+    /// </summary>
+    [System.Serializable]
+    public class PointDouble2DList : List<PointDouble2D>
+    {
+    }
+}

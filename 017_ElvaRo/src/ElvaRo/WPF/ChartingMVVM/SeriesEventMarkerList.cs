@@ -1,0 +1,13 @@
+using ElvaRo.WPF.ChartingMVVM.EventMarkers;
+using System.Collections.Generic;
+
+namespace ElvaRo.WPF.ChartingMVVM
+{
+	/// <summary>
+	/// List&lt;T&gt; subclasses must declare Serializable themselves, as this one does.
+	/// </summary>
+	[System.Serializable]
+	public class SeriesEventMarkerList : List<SeriesEventMarker>
+	{
+	}
+}

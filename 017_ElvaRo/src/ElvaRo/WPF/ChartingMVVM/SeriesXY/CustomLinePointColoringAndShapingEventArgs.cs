@@ -1,0 +1,11 @@
+using ElvaRo.WPF.ChartingMVVM.Shapes;
+
+namespace ElvaRo.WPF.ChartingMVVM.SeriesXY;
+
+/// <summary>
+/// Arguments for per-point custom coloring and shaping of a point line series.
+/// </summary>
+public class CustomLinePointColoringAndShapingEventArgs : CustomLinePointColoringAndShapingBaseEventArgs
+{
+	public PointLineSeriesBase Series;
+}

@@ -1,0 +1,9 @@
+namespace ElvaRo.WPF.ChartingMVVM.SeriesXY;
+
+/// <summary>
+/// Old-data-dropped arguments for a BarSeries.
+/// </summary>
+public class OldDataDroppedBarSeriesEventArgs : OldDataDroppedEventArgs
+{
+	public BarSeries Series;
+}

@@ -1,0 +1,9 @@
+namespace ElvaRo.WPF.ChartingMVVM.SeriesXY;
+
+/// <summary>
+/// Old-data-dropped arguments for a DigitalLineSeries.
+/// </summary>
+public class OldDataDroppedDigitalLineSeriesEventArgs : OldDataDroppedEventArgs
+{
+	public DigitalLineSeries Series;
+}

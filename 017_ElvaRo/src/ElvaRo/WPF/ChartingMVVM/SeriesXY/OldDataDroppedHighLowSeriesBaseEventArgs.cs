@@ -1,0 +1,9 @@
+namespace ElvaRo.WPF.ChartingMVVM.SeriesXY;
+
+/// <summary>
+/// Old-data-dropped arguments for a HighLowSeriesBase.
+/// </summary>
+public class OldDataDroppedHighLowSeriesBaseEventArgs : OldDataDroppedEventArgs
+{
+	public HighLowSeriesBase Series;
+}

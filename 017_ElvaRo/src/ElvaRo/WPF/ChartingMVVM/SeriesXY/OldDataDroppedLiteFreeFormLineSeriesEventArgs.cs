@@ -1,0 +1,9 @@
+namespace ElvaRo.WPF.ChartingMVVM.SeriesXY;
+
+/// <summary>
+/// Old-data-dropped arguments for a LiteFreeformLineSeries.
+/// </summary>
+public class OldDataDroppedLiteFreeFormLineSeriesEventArgs : OldDataDroppedEventArgs
+{
+	public LiteFreeformLineSeries Series;
+}

@@ -1,0 +1,9 @@
+namespace ElvaRo.WPF.ChartingMVVM.SeriesXY;
+
+/// <summary>
+/// Old-data-dropped arguments for a LiteLineSeries.
+/// </summary>
+public class OldDataDroppedLiteLineSeriesEventArgs : OldDataDroppedEventArgs
+{
+	public LiteLineSeries Series;
+}

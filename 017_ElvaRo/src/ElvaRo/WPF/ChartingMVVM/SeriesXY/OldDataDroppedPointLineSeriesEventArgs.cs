@@ -1,0 +1,9 @@
+namespace ElvaRo.WPF.ChartingMVVM.SeriesXY;
+
+/// <summary>
+/// Old-data-dropped arguments for a PointLineSeries.
+/// </summary>
+public class OldDataDroppedPointLineSeriesEventArgs : OldDataDroppedEventArgs
+{
+	public PointLineSeries Series;
+}

@@ -1,0 +1,9 @@
+namespace ElvaRo.WPF.ChartingMVVM.SeriesXY;
+
+/// <summary>
+/// Old-data-dropped arguments for a SampleDataBlockSeries.
+/// </summary>
+public class OldDataDroppedSampleDataBlockSeriesEventArgs : OldDataDroppedEventArgs
+{
+	public SampleDataBlockSeries Series;
+}

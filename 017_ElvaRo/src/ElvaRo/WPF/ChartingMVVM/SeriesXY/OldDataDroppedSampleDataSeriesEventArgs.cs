@@ -1,0 +1,9 @@
+namespace ElvaRo.WPF.ChartingMVVM.SeriesXY;
+
+/// <summary>
+/// Old-data-dropped arguments for a SampleDataSeries.
+/// </summary>
+public class OldDataDroppedSampleDataSeriesEventArgs : OldDataDroppedEventArgs
+{
+	public SampleDataSeries Series;
+}

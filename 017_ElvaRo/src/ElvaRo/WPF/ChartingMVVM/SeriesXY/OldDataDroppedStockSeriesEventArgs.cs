@@ -1,0 +1,9 @@
+namespace ElvaRo.WPF.ChartingMVVM.SeriesXY;
+
+/// <summary>
+/// Old-data-dropped arguments for a StockSeries.
+/// </summary>
+public class OldDataDroppedStockSeriesEventArgs : OldDataDroppedEventArgs
+{
+	public StockSeries Series;
+}

@@ -1,0 +1,13 @@
+namespace ElvaRo.WPF.ChartingMVVM.SeriesXY;
+
+/// <summary>
+/// Setting CancelRendering in a ValueChanged handler adds a flag to the update that follows.
+/// </summary>
+public class ValueChangedEventArgs : ChartEventArgs
+{
+	public bool CancelRendering;
+
+	public ConstantLine ConstantLine;
+
+	public double NewValue = double.NaN;
+}

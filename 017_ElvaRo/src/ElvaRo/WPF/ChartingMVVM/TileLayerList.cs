@@ -1,0 +1,13 @@
+using ElvaRo.WPF.ChartingMVVM.Maps;
+using System.Collections.Generic;
+
+namespace ElvaRo.WPF.ChartingMVVM
+{
+	/// <summary>
+	/// This attribute covers only the list; every TileLayer must be serializable too.
+	/// </summary>
+	[System.Serializable]
+	public class TileLayerList : List<TileLayer>
+	{
+	}
+}

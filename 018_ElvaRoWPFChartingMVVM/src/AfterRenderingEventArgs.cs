@@ -1,0 +1,13 @@
+namespace ElvaRo.WPF.ChartingMVVM
+{
+    /// <summary>
+    /// Arguments for event raised after the <see cref="LightningChart"/> has been rendered.
+    /// </summary>
+    public class AfterRenderingEventArgs : ChartEventArgs
+    {
+        /// <summary>
+        /// Public field with no initializer; null until the raiser assigns it.
+        /// </summary>
+        public LightningChart Chart;
+    }
+}

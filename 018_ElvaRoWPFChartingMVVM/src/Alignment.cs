@@ -1,0 +1,27 @@
+using System.ComponentModel;
+
+namespace ElvaRo.WPF.ChartingMVVM
+{
+	/// <summary>
+	/// General alignment.
+	/// </summary>
+	[DescriptionAttribute("General alignment.")]
+	public enum Alignment
+	{
+		/// <summary>
+		/// Near.
+		/// </summary>
+		[DescriptionAttribute("Near.")]
+		Near = 1,
+		/// <summary>
+		/// Center.
+		/// </summary>
+		[DescriptionAttribute("Center.")]
+		Center = 2,
+		/// <summary>
+		/// Far.
+		/// </summary>
+		[DescriptionAttribute("Far.")]
+		Far = 3,
+	}
+}

@@ -1,0 +1,20 @@
+using System.ComponentModel;
+
+namespace ElvaRo.WPF.ChartingMVVM
+{
+	/// <summary>
+	/// XY LegendBox alignment between segments.
+	/// </summary>
+	[DescriptionAttribute("XY LegendBox alignment between segments.")]
+	public enum AlignmentInSegmentGap
+	{
+		/// <summary>
+		/// Near.
+		/// </summary>
+		Near,
+		/// <summary>
+		/// Center.
+		/// </summary>
+		Center
+	}
+}

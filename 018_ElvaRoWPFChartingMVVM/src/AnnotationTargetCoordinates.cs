@@ -1,0 +1,21 @@
+using System.ComponentModel;
+
+namespace ElvaRo.WPF.ChartingMVVM
+{
+	/// <summary>
+	/// Annotation target coordinate system.
+	/// </summary>
+	public enum AnnotationTargetCoordinates
+	{
+		/// <summary>
+		/// Use screen coordinates.
+		/// </summary>
+		[DescriptionAttribute("Use screen coordinates.")]
+		ScreenCoordinates,
+		/// <summary>
+		/// Use axis values.
+		/// </summary>
+		[DescriptionAttribute("Use axis values.")]
+		AxisValues
+	}
+}

@@ -1,0 +1,25 @@
+using System.Diagnostics.CodeAnalysis;
+using System.Collections.Specialized;
+using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
+
+using ElvaRo.WPF.ChartingMVVM.Charts;
+
+namespace ElvaRo.WPF.ChartingMVVM.Axes
+{
+    public class AxisXCollection : ChildObjectCollection<AxisX>
+    {
+        public AxisXCollection()
+        {
+            // Removed axes keep their resources for up to 1024 frames.
+            m_framesToRetainAfterRemove = 1024;
+        }
+        internal override void CloseThisAxis(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            // Read the owning view before the base call, so the layout can still be refreshed once
+            // the axis is closed.
+            var viewXY = m_owner.Target as ViewXY;
+            base.CloseThisAxis(sender, e);
+            viewXY.UpdateViewLayout();
+        }
+    }
+}

@@ -1,0 +1,31 @@
+using System.ComponentModel;
+
+namespace ElvaRo.WPF.ChartingMVVM
+{
+	/// <summary>
+	/// Style for drawing an axis range gap
+	/// </summary>
+    public enum AxisRangeGapStyle
+    {
+		/// <summary>
+		/// Empty space.
+		/// </summary>
+		[DescriptionAttribute("Empty space.")]
+		None,
+		/// <summary>
+		/// Use Fill.
+		/// </summary> 
+		[DescriptionAttribute("Use Fill.")]
+		Fill,
+		/// <summary>
+		/// Draw diagonal line down: \
+		/// </summary>
+		[DescriptionAttribute("Draw diagonal line down: \\" )]
+		DiagonalLineDown,
+		/// <summary>
+		/// Draw diagonal line up: /
+		/// </summary>
+		[DescriptionAttribute("Draw diagonal line up: /")]
+		DiagonalLineUp,
+	}
+}

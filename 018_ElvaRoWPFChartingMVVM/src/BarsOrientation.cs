@@ -1,0 +1,20 @@
+using System.ComponentModel;
+
+namespace ElvaRo.WPF.ChartingMVVM
+{
+	/// <summary>
+	/// Bars orientation.
+	/// </summary>
+	[DescriptionAttribute("Bars orientation.")]
+	public enum BarsOrientation
+	{
+		/// <summary>
+		/// Horizontal bars.
+		/// </summary>
+		Horizontal,
+		/// <summary>
+		/// Vertical bars.
+		/// </summary>
+		Vertical
+	}
+}

@@ -1,0 +1,12 @@
+namespace ElvaRo.WPF.ChartingMVVM
+{
+    /// <summary>
+    /// Chart update types. Sync is 0, so it is the default value.
+    /// </summary>
+    public enum ChartUpdateTypes
+    {
+        Sync,
+        Async,
+        LimitedFrameRate,
+    }
+}

@@ -1,0 +1,1474 @@
+using System;
+using System.ComponentModel;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media;
+
+using LanneRen;
+
+using ElvaRo.RenderingDefinitions;
+using ElvaRo.WPF.ChartingMVVM.Axes;
+using ElvaRo.WPF.ChartingMVVM.SeriesXY;
+using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
+
+
+
+namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
+{
+  /// <summary>
+  /// Event marker that can be attached to a series.
+  /// </summary>
+  [Serializable]
+  [Description("Event marker that can be attached to a series.")]
+  [System.ComponentModel.TypeConverter(typeof(TypeConverters.GeneralTypeConverter))]
+  public class SeriesEventMarker : EventMarkerCommonBase<SeriesMarkerPointShapeStyle>
+  {
+    #region DependencyProperties
+    public static readonly DependencyProperty VerticalPositionProperty = System.Windows.DependencyProperty.Register(tastd.anfys(35134), typeof(SeriesEventMarkerVerticalPosition), typeof(SeriesEventMarker),
+    new System.Windows.PropertyMetadata(SeriesEventMarkerVerticalPosition.AtYValue, anekk));
+    
+    public static readonly DependencyProperty HorizontalPositionProperty = System.Windows.DependencyProperty.Register(tastd.anfys(35114), typeof(SeriesEventMarkerHorizontalPosition), typeof(SeriesEventMarker),
+    new System.Windows.PropertyMetadata(SeriesEventMarkerHorizontalPosition.SnapToPoints, anelo));
+
+    public static readonly DependencyProperty XValueProperty = System.Windows.DependencyProperty.Register(tastd.anfys(35141), typeof(double), typeof(SeriesEventMarker),
+    new System.Windows.PropertyMetadata(0.0, anekl));
+
+    public static readonly DependencyProperty YValueProperty = System.Windows.DependencyProperty.Register(tastd.anfys(35148), typeof(double), typeof(SeriesEventMarker),
+    new System.Windows.PropertyMetadata(0.0, anelp));     
+
+    public static readonly DependencyProperty SymbolProperty = System.Windows.DependencyProperty.Register(tastd.anfys(35147), typeof(SeriesMarkerPointShapeStyle), typeof(SeriesEventMarker),
+    new System.Windows.PropertyMetadata(null, anekm));
+    #endregion
+
+    [NonSerialized]
+    internal float aneld;
+
+    #region EventsAndDelegates
+    /// <summary>
+    /// The delegate to use for handlers that receive the PositionChanged event.
+    /// </summary>
+    [Description("The delegate to use for handlers that receive the PositionChanged event.")]
+    public delegate void PositionChangedEventHandler(object sender, PositionChangedSeriesEventMarkerEventArgs e);
+
+    [Description("Event marker X or Y value has been changed.")]
+    public event PositionChangedEventHandler PositionChanged;
+    #endregion
+
+    internal SeriesEventMarkerHorizontalPosition m_enumHorizPosition;
+    internal SeriesEventMarkerVerticalPosition m_enumVertPosition = SeriesEventMarkerVerticalPosition.AtYValue;
+
+    internal double m_dXValue, m_dYValue;
+    [NonSerialized]
+    internal int anelg = -1;
+    [NonSerialized]
+    internal tasog anele;
+    [NonSerialized]
+    internal tasog anelf;
+    [NonSerialized]
+    internal bool anelh = true;
+
+    #region Constructor
+    /// <summary>
+    /// The axes are copied from the owner so the marker can convert coordinates before its first
+    /// render.
+    /// </summary>
+    public SeriesEventMarker(SeriesBaseXY owner)
+      : base(owner)
+    {
+      if (owner != null)
+      {
+        amzcp = owner.amzcp;
+        amzcq = owner.amzcq;
+      }
+      InitializeMarker();
+      return;
+    }
+    
+    public SeriesEventMarker()
+    {
+      InitializeMarker();
+      return;
+    }
+    #endregion
+
+    #region Dispose
+    /// <summary>
+    /// anele and anelf are released only on explicit disposal, because they are never serialized.
+    /// </summary>
+    protected override void Dispose(bool disposing)
+    {
+      if (disposing)
+      {
+        tasog.amuzh(anele);
+        tasog.amuzh(anelf);
+      }
+      base.Dispose(disposing);
+    }
+    #endregion
+
+    #region Constructor()
+    /// <summary>
+    /// The field values are set before the dependency properties are assigned. The change callbacks
+    /// then see equal values and return early, so construction raises no PositionChanged. The X
+    /// callback only syncs amzcn when amzco is set.
+    /// </summary>
+    public SeriesEventMarker(SeriesBaseXY owner, SeriesMarkerPointShapeStyle symbol, SeriesEventMarkerVerticalPosition verticalPos, double xValue, double yValue, ElvaRo.WPF.ChartingMVVM.Titles.EventMarkerTitle label)
+      : base(owner)
+    {
+      if (owner != null)
+      {
+        amzcp = owner.amzcp;
+        amzcq = owner.amzcq;
+      }
+      // The vertical position is set before InitializeMarker, because that method picks the drag
+      // cursor from it.
+      m_enumVertPosition = verticalPos;
+      InitializeMarker();
+
+      m_dXValue = xValue;
+      m_dYValue = yValue;
+
+      // A label or symbol being replaced is disposed, unless the same instance is passed in again.
+      // The new one is then bound to this marker through anglb.
+      if (m_label != null && m_label != label)
+      {
+        m_label.Dispose();
+      }
+      m_label = label;
+      if (m_label != null)
+      {
+        m_label.anglb(this);
+      }
+
+      if (m_symbol != null && m_symbol != symbol)
+      {
+        m_symbol.Dispose();
+      }
+      m_symbol = symbol;
+      if (m_symbol != null)
+      {
+        m_symbol.anglb(this);
+      }
+      base.SetCurrentValue(VerticalPositionProperty, (object)m_enumVertPosition);
+      base.SetCurrentValue(XValueProperty, (object)m_dXValue);
+      base.SetCurrentValue(YValueProperty, (object)m_dYValue);     
+      base.SetCurrentValue(LabelProperty, (object)m_label);
+      base.SetCurrentValue(SymbolProperty, (object)m_symbol);
+    }
+    #endregion
+
+    /// <summary>
+    /// AtYValue allows dragging in both directions. Every other vertical mode moves only along X,
+    /// so the drag cursor changes to match.
+    /// </summary>
+    private void InitializeMarker()
+    {
+      m_bVisible = true;
+      if (m_enumVertPosition == SeriesEventMarkerVerticalPosition.AtYValue)
+      {
+        m_cursorDragging = MouseCursors.SizeAll;
+      }
+      else
+      {
+        m_cursorDragging = MouseCursors.SizeWE;
+      }
+      base.SetCurrentValue(VisibleProperty, m_bVisible);
+    }
+
+    #region DrawStyle
+    /// <summary>
+    /// The draw style object is created once and then refreshed from the symbol on every read. This
+    /// property requires m_symbol to be non-null.
+    /// </summary>
+    internal override tasqt angrf
+    {
+      get
+      {
+        if (aneko == null)
+        {
+          aneko = new tasqt();
+        }
+
+        aneko.amzpf = m_symbol.m_bAntialiasing;
+        aneko.amzpb = m_symbol.amylu;
+        aneko.amzpc = m_symbol.m_iBitmapAlphaLevel;
+        aneko.amzpe = m_symbol.m_bUseImageSize;
+        aneko.amyme = m_symbol.amyme;
+        aneko.amzot = m_symbol.m_color1UI;
+        aneko.amymf = m_symbol.amymf;
+        aneko.amzou = m_symbol.m_color2UI;
+        aneko.amzds = m_symbol.amzds;
+        aneko.amzov = m_symbol.m_color3UI;
+        aneko.amzdt = m_symbol.amzdt;
+        aneko.amzpd = m_symbol.m_colorBitmapImageTintUI;
+        aneko.amzdr = m_symbol.amzdr;
+        aneko.amzoz = m_symbol.m_colorBorderUI;
+        aneko.amzox = m_symbol.m_enumGradientFill;
+        aneko.amzow = m_symbol.m_enumLinearGradientDirection;
+        aneko.amvlz = m_symbol.m_dAngle;
+        aneko.amzpg = m_symbol.m_dBodyThickness;
+        aneko.amzoy = m_symbol.m_dBorderWidth;
+        aneko.amzos = m_symbol.m_dHeight;
+        aneko.amzor = m_symbol.m_dWidth;
+        aneko.amzdu = m_symbol.amzdu;
+        aneko.amzdv = m_symbol.amzdv;
+        aneko.amzpa = angox();
+        return aneko;
+      }
+    }
+    #endregion
+
+    /// <summary>
+    /// HollowYAxis and HollowYAxisActive draw as the basic hollow shapes. Their vertical line is
+    /// handled separately, through aneli. Unknown shapes draw as rectangles.
+    /// </summary>
+    internal override Shape angox()
+    {
+      switch (m_symbol.m_enumShape)
+      {
+        case SeriesMarkerPointShape.Bitmap:
+          return Shape.Bitmap;
+        case SeriesMarkerPointShape.Circle:
+          return Shape.Circle;
+        case SeriesMarkerPointShape.Cross:
+          return Shape.Cross;
+        case SeriesMarkerPointShape.CrossAim:
+          return Shape.CrossAim;
+        case SeriesMarkerPointShape.Flag:
+          return Shape.Flag;
+        case SeriesMarkerPointShape.FlagLightning:
+          return Shape.FlagLightning;
+        case SeriesMarkerPointShape.HollowActiveSideband:
+          return Shape.HollowActiveSideband;
+        case SeriesMarkerPointShape.HollowBasic:
+          return Shape.HollowBasic;
+        case SeriesMarkerPointShape.HollowBasicActive:
+          return Shape.HollowBasicActive;
+        case SeriesMarkerPointShape.HollowHarmonic:
+          return Shape.HollowHarmonic;
+        case SeriesMarkerPointShape.HollowSideband:
+          return Shape.HollowSideband;
+        case SeriesMarkerPointShape.HollowTailed:
+          return Shape.HollowTailed;
+        case SeriesMarkerPointShape.HollowTailedActive:
+          return Shape.HollowTailedActive;
+        case SeriesMarkerPointShape.HollowYAxis:
+          return Shape.HollowBasic;
+        case SeriesMarkerPointShape.HollowYAxisActive:
+          return Shape.HollowBasicActive;
+        case SeriesMarkerPointShape.Rectangle:
+          return Shape.Rectangle;
+        case SeriesMarkerPointShape.Triangle:
+          return Shape.Triangle;
+        default:
+          return Shape.Rectangle;
+      }
+    }
+
+    internal override bool angoy()
+    {
+      return (m_symbol != null)
+        && (m_symbol.m_enumShape == SeriesMarkerPointShape.Flag || m_symbol.m_enumShape == SeriesMarkerPointShape.FlagLightning);
+    }
+
+    internal bool aneli()
+    {
+      return (m_symbol != null)
+        && (m_symbol.m_enumShape == SeriesMarkerPointShape.HollowYAxis || m_symbol.m_enumShape == SeriesMarkerPointShape.HollowYAxisActive);
+    }
+
+    internal override float angoz()
+    {
+      if (m_symbol != null)
+      {
+        return (float)m_symbol.m_dWidth;
+      }
+      return 0;
+    }
+
+    internal override float angpa()
+    {
+      if (m_symbol != null)
+      {
+        return (float)m_symbol.m_dHeight;
+      }
+      return 0;
+    }
+
+    #region SymbolIndex
+    /// <summary>
+    /// This returns -1 when there is no symbol. Setting it without a symbol has no effect.
+    /// </summary>
+    internal override int angrg
+    {
+      get
+      {
+        if (m_symbol != null)
+        {
+          return m_symbol.amtqi;
+        }
+        else
+        {
+          return -1;
+        }
+      }
+      set
+      {
+        if (m_symbol != null)
+        {
+          m_symbol.amtqi = value;
+        }
+      }
+    }
+    #endregion
+
+    #region CreateSymbol
+    /// <summary>
+    /// The default symbol is a 10 by 10 red rectangle. The fields are written first and then pushed
+    /// into the dependency properties, so both hold the same values.
+    /// </summary>
+    protected override void CreateSymbol()
+    {
+      base.CreateSymbol();
+
+      m_symbol = new SeriesMarkerPointShapeStyle(this);
+
+      ChartTools.amypp(ref m_symbol.m_color1UI, Colors.Red, ref m_symbol.amyme);
+      ChartTools.amypp(ref m_symbol.m_color2UI, Colors.Black, ref m_symbol.amymf);
+      ChartTools.amypp(ref m_symbol.m_color3UI, Colors.Yellow, ref m_symbol.amzds);
+
+      m_symbol.m_enumLinearGradientDirection = Direction.Right;
+      m_symbol.m_enumShape = SeriesMarkerPointShape.Rectangle;
+      m_symbol.m_dHeight = 10;
+      m_symbol.m_dWidth = 10;
+
+      m_symbol.SetCurrentValue(PointShapeStyleBase<SeriesMarkerPointShape>.Color1Property, (object)m_symbol.m_color1UI);
+      m_symbol.SetCurrentValue(PointShapeStyleBase<SeriesMarkerPointShape>.Color2Property, (object)m_symbol.m_color2UI);    
+      m_symbol.SetCurrentValue(PointShapeStyleBase<SeriesMarkerPointShape>.Color3Property, (object)m_symbol.m_color3UI);    
+      m_symbol.SetCurrentValue(PointShapeStyleBase<SeriesMarkerPointShape>.LinearGradientDirectionProperty, (object)m_symbol.m_enumLinearGradientDirection);
+      m_symbol.SetCurrentValue(PointShapeStyleBase<SeriesMarkerPointShape>.ShapeProperty, (object)m_symbol.m_enumShape);
+      m_symbol.SetCurrentValue(PointShapeStyleBase<SeriesMarkerPointShape>.HeightProperty, (object)m_symbol.m_dHeight);
+      m_symbol.SetCurrentValue(PointShapeStyleBase<SeriesMarkerPointShape>.WidthProperty, (object)m_symbol.m_dWidth);
+      base.SetCurrentValue(SymbolProperty, m_symbol);
+    }
+    #endregion
+
+    /// <summary>
+    /// Only a full free releases anele and anelf. A partial free keeps them for the next render.
+    /// </summary>
+    internal override void FreeDrawData(bool freeAll = false)
+    {
+      if (freeAll)
+      {
+        tasog.amwon(ref anelf);
+        tasog.amwon(ref anele);
+      }
+      base.FreeDrawData(freeAll);
+    }
+
+    /// <summary>
+    ///Indicates if this event marker is over the given pixel position.
+    /// </summary>
+    public override bool IsPositionOver(int x,int y,bool useDIP=false)
+    {
+      if (m_userInteractiveDeviceEventType == UserInteractiveDeviceEventType.MouseMove)
+      {
+        anelh = true;
+      }
+
+      if (base.IsPositionOver(x, y, useDIP))
+      {
+        return true;
+      }
+      if (m_userInteractiveDeviceEventType == UserInteractiveDeviceEventType.MouseMove)
+      {
+        anelh = false;
+      }
+
+      // Supoort over detection also for the marker vertical line.
+      if (m_symbol != null && (m_symbol.m_enumShape == SeriesMarkerPointShape.HollowYAxis || m_symbol.m_enumShape == SeriesMarkerPointShape.HollowYAxisActive))
+      {
+        int iMarkerLineOverWidth = 0;
+        if (amzcq != null && amzcq.m_majorTickStyle != null)
+        {
+          iMarkerLineOverWidth = amzcq.m_majorTickStyle.m_iLineLength / 2;
+        }
+        if (iMarkerLineOverWidth < 2 * DpiHelper.DpiXFactor)
+        {
+          iMarkerLineOverWidth = (int)(2 * DpiHelper.DpiXFactor);
+        }
+        // Only y is converted from DIPs here, because the base call already received the original
+        // coordinates. x is compared as given.
+        if (useDIP)
+        {
+          y = (int)(DpiHelper.DipToPx(y, false));
+        }
+        // Is mouse in the rectangle of the marker line?
+        if (-iMarkerLineOverWidth <= anelg - x && anelg - x <= iMarkerLineOverWidth)
+        {
+          RectangleRD rect = amzcq.anflf;
+          if (rect.Top <= y && y <= rect.Bottom)
+          {
+            return true;
+          }
+        }
+
+        // Symbol?
+        if (tasnc.amwhn(amtbt, false))
+        {
+          if (amtbt.m_rd != null)
+          {
+            return amtbt.m_rd.angfy(anele, x, y);
+          }
+        }
+      }
+
+      return false;
+    }
+
+    /// <summary>
+    ///Indicates if this event marker is over the given position.
+    /// </summary>
+    internal override bool anglq(UserInteractiveDeviceEventArgs eventArgs, UserInteractiveDeviceEventType eventType, tasnj interaction, bool flagA, bool flagB, bool flagC)
+    {
+      // These are the position values before the drag step. They are compared against later to
+      // decide whether PositionChanged must be raised.
+      double dXValue = m_dXValue, dYValue = m_dYValue;
+      if (amynb == null)
+      {
+        return false;
+      }
+      bool res = base.anglq(eventArgs, eventType, interaction, flagA, flagB, flagC);
+      SeriesBaseXY series = (SeriesBaseXY)amynb;
+      // Both axes are required before any coordinate conversion. The axes are copied from the
+      // owner series on every call, so the marker follows the series if it is moved to other axes.
+      if (series.amzcp == null || series.amzcq == null)
+      {
+        return false;
+      }
+      amzcp = series.amzcp;
+      amzcq = series.amzcq;
+
+      // When a HollowYAxis symbol moves from Selecting to Drag, the grab offsets are cleared. The
+      // marker then jumps to the pointer instead of keeping the offset where it was grabbed. The X
+      // offset is cleared only in AtXValue mode, because in SnapToPoints mode X comes from the
+      // data.
+      if (amzbr == UserInteractiveObject.InteractionState.Selecting && amzbq == UserInteractiveObject.InteractionState.Drag
+        && aneli())
+      {
+        if (m_enumHorizPosition == SeriesEventMarkerHorizontalPosition.AtXValue)
+        {
+          anbyn = 0;
+        }
+        anbyo = 0;
+      }
+      if (amzbq == UserInteractiveObject.InteractionState.Drag)
+      {
+        anelm(out int x, out int y);
+        double dx;
+        amzcp.anfjc(x, out dx, m_bClipInsideGraph);
+        double dy;
+        amzcq.anfjc((float)y, out dy);
+        amzcn.X = dx;
+        amzcn.Y = dy;
+        // In sweeping scroll mode, anfiv picks which record set the pointer is over: 0 looks in
+        // amznn and 1 looks in amzno. In other modes it is always 0. If anfix finds nothing, the
+        // code falls back to the first record of the chosen set, and only if that set is
+        // non-empty.
+        int iCheckRec = (amzcp.m_enumScrollMode == XAxisScrollMode.Sweeping
+        ? amzcp.anfiv(x) : 0);
+        tasqq rec;
+        if (!amzcp.anfix(x, iCheckRec, out rec))
+        {
+          if (iCheckRec == 0 && 0 < amzcp.anfic.amznn.Count)
+          {
+            rec = amzcp.anfic.amznn[0];
+          }
+          else if (iCheckRec == 1 && 0 < amzcp.anfic.amzno.Count)
+          {
+            rec = amzcp.anfic.amzno[0];
+          }
+        }
+        if (rec == null)
+        {
+          // When no record lies under the pointer, nothing is snapped and no event fires. The
+          // redraw flag is still raised when the interaction state changed (amzbr differs from
+          // amzbq), so the chart can show the state change.
+          amzbs |= (amzbr != amzbq);
+          return res;
+        }
+        SnapToSeriesPoint(rec.amvfh, rec.amvfi);
+        
+        // The event fires only if the snap actually moved the stored X or Y and the marker is
+        // visible. The values are compared against the copies taken on entry, so a drag that snaps
+        // back onto the same data point raises no event.
+        if((!m_dXValue.Equals(dXValue) || !m_dYValue.Equals(dYValue)) && m_bVisible)
+        {
+          bool bCancelRendering = false;
+          if (PositionChanged != null)
+          {
+            var args = new PositionChangedSeriesEventMarkerEventArgs();
+            args.CancelRendering = bCancelRendering;
+            args.Marker = this;
+            args.X = m_dXValue;
+            args.Y = m_dYValue;
+            PositionChanged.Invoke(this, args);
+            bCancelRendering = args.CancelRendering;
+          }
+
+          // A handler may suppress the redraw request through CancelRendering. However, while
+          // dragging, amzbs is then forced to true anyway, and this branch is reached only during
+          // a drag. So within this method, cancelling never prevents the flag from being set.
+          amzbs |= !bCancelRendering;
+          if (amzbq == UserInteractiveObject.InteractionState.Drag)
+          {
+            amzbs = true;
+          }
+        }
+        else
+        {
+          amzbs |= (amzbr != amzbq);
+        }
+      }
+
+      return res;
+    }
+
+    #region SnapPosition
+    /// <summary>
+    /// This applies a drag position to the stored values. AtXValue and AtYValue take the dragged X
+    /// or Y directly from amzcn. SnapToPoints replaces X with the nearest data point, and
+    /// TrackSeries replaces Y with the nearest point's value. The dependency properties are updated
+    /// only for values that changed.
+    /// </summary>
+    void SnapToSeriesPoint(double rangeMin, double rangeMax)
+    {
+      double prev_Xvalue = m_dXValue, prev_YValue = m_dYValue;
+      if (m_enumHorizPosition == SeriesEventMarkerHorizontalPosition.AtXValue)
+      {
+        m_dXValue = amzcn.X;
+      }
+      if (m_enumVertPosition == SeriesEventMarkerVerticalPosition.AtYValue)
+      {
+        m_dYValue = amzcn.Y;
+      }
+
+      if (m_enumHorizPosition == SeriesEventMarkerHorizontalPosition.SnapToPoints || m_enumVertPosition == SeriesEventMarkerVerticalPosition.TrackSeries)
+      {
+        if (amynb is FreeformPointLineSeries)
+        {
+          FreeformPointLineSeries series = amynb as FreeformPointLineSeries;
+          LineSeriesCoordinateSolveResult solveresult = SolveNearestFreeformPoint(rangeMin, rangeMax, series, m_enumHorizPosition == SeriesEventMarkerHorizontalPosition.AtXValue);
+          if (solveresult.SolveStatus == LineSeriesSolveStatus.OK)
+          {
+            // Freeform series keep their points either in m_aPoints or in m_aPointsWithErrors,
+            // depending on m_pointsType. The index from the solver must be read from the array
+            // that matches that type.
+            if (series.m_pointsType == LinearXYPointsType.Normal)
+            {
+              if (m_enumHorizPosition == SeriesEventMarkerHorizontalPosition.SnapToPoints)
+              {
+                m_dXValue = series.m_aPoints[solveresult.MinIndex].X;
+              }
+              if (m_enumVertPosition == SeriesEventMarkerVerticalPosition.TrackSeries)
+              {
+                m_dYValue = series.m_aPoints[solveresult.MinIndex].Y;
+              }
+            }
+            else
+            {
+              if (m_enumHorizPosition == SeriesEventMarkerHorizontalPosition.SnapToPoints)
+              {
+                m_dXValue = series.m_aPointsWithErrors[solveresult.MinIndex].X;
+              }
+              if (m_enumVertPosition == SeriesEventMarkerVerticalPosition.TrackSeries)
+              {
+                m_dYValue = series.m_aPointsWithErrors[solveresult.MinIndex].Y;
+              }
+            }
+          }
+        }
+        else if (amynb is LiteFreeformLineSeries)
+        {
+          LiteFreeformLineSeries series = amynb as LiteFreeformLineSeries;
+          LineSeriesCoordinateSolveResult solveresult = SolveNearestLiteFreeformPoint(rangeMin, rangeMax, series, m_enumHorizPosition == SeriesEventMarkerHorizontalPosition.AtXValue);
+          if (solveresult.SolveStatus == LineSeriesSolveStatus.OK)
+          {
+            if (m_enumHorizPosition == SeriesEventMarkerHorizontalPosition.SnapToPoints)
+            {
+              m_dXValue = series[solveresult.MinIndex].X;
+            }
+            if (m_enumVertPosition == SeriesEventMarkerVerticalPosition.TrackSeries)
+            {
+              m_dYValue = series[solveresult.MinIndex].Y;
+            }
+          }
+        }
+        else if (amynb is IDataReader)
+        {
+          int index = -1;
+          IDataReader series = amynb as IDataReader;
+          if (amynb is SampleDataSeries)
+          {
+            SampleDataSeries sampleseries = amynb as SampleDataSeries;
+            // ancwg gives an index near X. The next sample is then checked, and it is chosen if it
+            // lies strictly closer. For example, with X = 2.6, samples at 2 and 3, and index
+            // pointing at 2: |2.6 - 3| = 0.4 is less than 0.6, so the index becomes the one at 3.
+            // On a tie, the lower index is kept.
+            index = sampleseries.ancwg(amzcn.X);
+            if (index + 1 < sampleseries.amuan)
+            {
+              double x1 = series.angoa(index + 1);
+              if (Math.Abs(amzcn.X - x1) < Math.Abs(amzcn.X - series.angoa(index)))
+              {
+                ++index;
+              }
+            }
+          }
+          else
+          {
+            index = SeriesBaseXY.ancxd(series, amzcn.X, series.angod());
+          }
+          // A negative index means no point was found, and the values from the AtXValue or
+          // AtYValue step above remain.
+          if (0 <= index)
+          {
+            if (m_enumHorizPosition == SeriesEventMarkerHorizontalPosition.SnapToPoints)
+            {
+              m_dXValue = series.angoa(index);
+            }
+            if (m_enumVertPosition == SeriesEventMarkerVerticalPosition.TrackSeries)
+            {
+              m_dYValue = series.angob(index);
+            }
+          }
+        }
+      }
+      // Calling SetCurrentValue runs the XValue and YValue change callbacks. Those callbacks find
+      // the field already equal and return early (the X callback only re-syncs amzcn), so no
+      // second PositionChanged event is raised from here.
+      if (prev_Xvalue != m_dXValue)
+      {
+        base.SetCurrentValue(XValueProperty, (object)m_dXValue);
+      }
+      if (prev_YValue != m_dYValue)
+      {
+          base.SetCurrentValue(YValueProperty, (object)m_dYValue);
+      }
+    }
+    #endregion
+
+    #region CoordinateSolving
+    /// <summary>
+    /// This finds the freeform series point nearest to the marker, in screen coordinates. While
+    /// amzco is set, it starts from amzcn, or from the raw drag pixel position if amzcn is not yet
+    /// valid. Otherwise it starts from the stored X and Y values. The result has status
+    /// NoPointsFound and MinIndex -1 unless ancgs succeeds.
+    /// </summary>
+    LineSeriesCoordinateSolveResult SolveNearestFreeformPoint(double rangeMin, double rangeMax, FreeformPointLineSeries series, bool getAbove)
+    {
+      LineSeriesCoordinateSolveResult res = new LineSeriesCoordinateSolveResult();
+      res.CoordBottom = res.CoordTop = float.MinValue;
+      res.MinIndex = -1;
+      res.NearestX = float.MinValue;
+      res.PointCount = 0;
+      res.SolveStatus = LineSeriesSolveStatus.NoPointsFound;
+      double dxn = double.MinValue;
+      double dyn = double.MinValue;
+      int nearestIndex = -1;
+
+      int x, y;
+      if (amzco)
+      {
+        if (!ChartTools.amyov(amzcn.X) && !ChartTools.amyov(amzcn.Y))
+        {
+          x = (int)series.amzcp.anapc(amzcn.X, rangeMin, rangeMax);
+          y = (int)series.amzcq.ValueToCoord(amzcn.Y, false);
+        }
+        else
+        {
+          x = amzbv + amzbz;
+          y = amzbw + amzca;
+        }
+      }
+      else
+      {
+        x = (int)series.amzcp.anapc(m_dXValue, rangeMin, rangeMax);
+        y = (int)series.amzcq.ValueToCoord(m_dYValue, false);
+      }
+      if (series.ancgs(x, y, out dxn, out dyn, out nearestIndex, false, getAbove))
+      {
+        res.CoordBottom = res.CoordTop = series.amzcq.ValueToCoord(dyn, false);
+        res.MinIndex = nearestIndex;
+        res.NearestX = series.amzcp.anapc(dxn, rangeMin, rangeMax);
+        res.PointCount = 1;
+        res.SolveStatus = LineSeriesSolveStatus.OK;
+      }
+
+      return res;
+    }
+
+    /// <summary>
+    /// This is the same search as for FreeformPointLineSeries, but for LiteFreeformLineSeries,
+    /// using its SolveNearestSampleByCoord.
+    /// </summary>
+    LineSeriesCoordinateSolveResult SolveNearestLiteFreeformPoint(double rangeMin, double rangeMax, LiteFreeformLineSeries series, bool getAbove)
+    {
+      LineSeriesCoordinateSolveResult res = new LineSeriesCoordinateSolveResult();
+      res.CoordBottom = res.CoordTop = float.MinValue;
+      res.MinIndex = -1;
+      res.NearestX = float.MinValue;
+      res.PointCount = 0;
+      res.SolveStatus = LineSeriesSolveStatus.NoPointsFound;
+      double dxn = double.MinValue;
+      double dyn = double.MinValue;
+      int nearestIndex = -1;
+
+      int x, y;
+      if (amzco)
+      {
+        if (!ChartTools.amyov(amzcn.X) && !ChartTools.amyov(amzcn.Y))
+        {
+          x = (int)series.amzcp.anapc(amzcn.X, rangeMin, rangeMax);
+          y = (int)series.amzcq.ValueToCoord(amzcn.Y, false);
+        }
+        else
+        {
+          x = amzbv + amzbz;
+          y = amzbw + amzca;
+        }
+      }
+      else
+      {
+        x = (int)series.amzcp.anapc(m_dXValue, rangeMin, rangeMax);
+        y = (int)series.amzcq.ValueToCoord(m_dYValue, false);
+      }
+      if (series.SolveNearestSampleByCoord(x, y, out dxn, out dyn, out nearestIndex))
+      {
+        res.CoordBottom = res.CoordTop = series.amzcq.ValueToCoord(dyn, false);
+        res.MinIndex = nearestIndex;
+        res.NearestX = series.amzcp.anapc(dxn, rangeMin, rangeMax);
+        res.PointCount = 1;
+        res.SolveStatus = LineSeriesSolveStatus.OK;
+      }
+
+      return res;
+    }
+
+    /// <summary>
+    /// This gives the marker's current pixel position. While amzco is set, it is the drag origin
+    /// plus the grab offsets plus amzbz and amzca. Otherwise it is the stored X and Y values
+    /// converted through the axes.
+    /// </summary>
+    internal void anelm(out int x, out int y)
+    {
+      if (amzco)
+      {
+        x = (amzbv + anbyn) + amzbz;
+        y = (amzbw + anbyo) + amzca;
+      }
+      else
+      {
+        x = (int)amzcp.anapc(m_dXValue, false, null);
+        y = (int)amzcq.anapc(m_dYValue);
+      }
+    }
+    #endregion
+
+    /// <summary>
+    /// Sets item drag position.
+    /// </summary>
+    protected override void SetItemDragPosition(int x, int y, bool FinalPosition)
+    {
+      if (tasnc.amwhn(amtbt, false))
+      {
+        if (amtbt.m_viewXY != null)
+        {
+          AxisX xAxis = amzcp;
+          AxisY yAxis = amzcq;
+
+          // If the axes are missing, they are taken from the owner series. The method gives up if
+          // the series still lacks either axis.
+          if (amzcp == null || amzcq == null)
+          {
+            if (amynb is SeriesBaseXY)
+            {
+              SeriesBaseXY series = amynb as SeriesBaseXY;
+              xAxis = amzcp = series.amzcp;
+              yAxis = amzcq = series.amzcq;
+              if (xAxis == null)
+              {
+                return ;
+              }
+              if (yAxis == null)
+              {
+                return ;
+              }
+            }
+          }
+
+          if (xAxis != null && yAxis != null)
+          {
+            double dX;
+
+            xAxis.anfjc((int)x + anbyn, out dX, m_bClipInsideGraph);
+
+            double dY;
+
+            // When clipping is on, the dragged Y pixel is held between the top margin and amwyz
+            // minus the bottom margin. This keeps the value inside the graph area before it is
+            // converted to a Y value.
+            int newpos_y = y + anbyo;
+            if (m_bClipInsideGraph)
+            {
+              if (newpos_y < (int)amtbt.m_viewXY.m_iMarginTop)
+              {
+                newpos_y = (int)amtbt.m_viewXY.m_iMarginTop;
+              }
+              else
+              {
+                if (amtbt.amwyz - amtbt.m_viewXY.m_iMarginBottom < newpos_y)
+                {
+                  newpos_y = (int)(amtbt.amwyz - amtbt.m_viewXY.m_iMarginBottom);
+                }
+              }
+            }
+            yAxis.anfjc((float)newpos_y, out dY);
+                       
+            amzcn = new PointDouble2D(dX, dY);
+          }
+        }
+      }
+    }
+
+    /// <summary>
+    /// Retrieves series to which this event marker is attached.
+    /// </summary>
+    public SeriesBaseXY GetOwnerSeries()
+    {
+      return (SeriesBaseXY)amynb;
+    }
+
+    #region Rendering
+    /// <summary>
+    /// This computes the marker's screen position for one render pass. It returns false when the
+    /// marker is hidden, belongs to another X axis, has an X value (or, in AtYValue mode, a Y
+    /// value) rejected by ChartTools.amyov, lies outside the segment, or cannot be snapped. The
+    /// outputs start at float.MinValue, so callers can tell that no value was set.
+    /// </summary>
+    internal bool aneln(dcneh solveCoordinate, ElvaRo.WPF.ChartingMVVM.Views.ViewXY.ViewXY view,
+      SeriesBaseXY series, AxisX xAxis, double xMin,
+      double xMax, int segmentIndex, int segmentCount, int sweepPage,
+      float graphLeft, float graphRight, float graphTop, float graphHeight,
+      double axisRange, double sweepMin, double sweepMax, bool trackingEnabled,
+      ref bool tracked, ref bool notTrackable, out bool levelsDiffer, out float markerX, out float markerY, out float markerLowY)
+    {
+      levelsDiffer = false;
+      markerX = markerY = markerLowY = float.MinValue;
+
+      if (!m_bVisible)
+      {
+        return false;
+      }
+      if (series.amzcp != xAxis)
+      {
+        return false;
+      }
+      if (ChartTools.amyov(m_dXValue) || (m_enumVertPosition == SeriesEventMarkerVerticalPosition.AtYValue && ChartTools.amyov(m_dYValue)))
+      {
+        return false;
+      }
+      if (!AxisX.anfjz(xAxis, segmentIndex, m_dXValue, m_bClipInsideGraph))
+      {
+        return false;
+      }
+      amzcp = series.amzcp;
+      amzcq = series.amzcq;
+
+      LineSeriesCoordinateSolveResult lineSolvingResult = new LineSeriesCoordinateSolveResult();
+      lineSolvingResult.SolveStatus = LineSeriesSolveStatus.NoPointsFound;
+      lineSolvingResult.CoordTop = lineSolvingResult.CoordBottom = lineSolvingResult.NearestX = float.MinValue;
+      if (m_enumHorizPosition == SeriesEventMarkerHorizontalPosition.SnapToPoints)
+      {
+        var xValue = 0.0;
+        if (amynb is FreeformPointLineSeries)
+        {
+          lineSolvingResult = SolveNearestFreeformPoint(xMin, xMax, amynb as FreeformPointLineSeries, false);
+        }
+        else if (amynb is LiteFreeformLineSeries)
+        {
+          lineSolvingResult = SolveNearestLiteFreeformPoint(xMin, xMax, amynb as LiteFreeformLineSeries, false);
+        }
+        else
+        {
+          int index = 0;
+          lineSolvingResult = new LineSeriesCoordinateSolveResult();
+          if (amynb is IDataReader)
+          {
+            IDataReader dataReader = amynb as IDataReader;
+
+            if (amynb is SampleDataSeries)
+            {
+              SampleDataSeries sampleseries = amynb as SampleDataSeries;
+              index = sampleseries.ancwg(m_dXValue);
+
+              if (index + 1 < sampleseries.amuan)
+              {
+                double x0 = m_dXValue;
+
+                double x1 = dataReader.angoa(index + 1);
+
+                if (Math.Abs(m_dXValue - x1) < Math.Abs(x0 - dataReader.angoa(index)))
+                {
+                  ++index;
+                }
+              }
+            }
+            else
+            {
+              index = SeriesBaseXY.ancxd(dataReader, m_dXValue, dataReader.angod());
+            }
+            if (0 <= index)
+            {              
+              xValue = dataReader.angoa(index);
+              lineSolvingResult.CoordTop = lineSolvingResult.CoordBottom = (float)amzcq.anapc(dataReader.angob(index));
+            }
+            else
+            {
+              lineSolvingResult.SolveStatus = LineSeriesSolveStatus.NoPointsFound;
+            }
+          }
+
+          if (-1 < index)
+          {
+            lineSolvingResult.MinIndex = index;
+            lineSolvingResult.NearestX = (float)xAxis.anapc(xValue, xMin, xMax);
+            lineSolvingResult.PointCount = 1;
+            lineSolvingResult.SolveStatus = LineSeriesSolveStatus.OK;
+          }
+          else
+          {
+            return false;
+          }
+        }
+
+        // The solved nearest X is used directly only when there is a single segment. In any other
+        // case, the X pixel is computed through anfjb with the sweep parameters.
+        if (lineSolvingResult.SolveStatus == LineSeriesSolveStatus.OK && segmentIndex == 0 && segmentCount == 1)
+        {
+          markerX = lineSolvingResult.NearestX;
+          // When clipping is on, the marker is dropped if no part of its width lies inside the
+          // graph. For example, with a symbol width of 10, graphLeft 100 and markerX 96, the right
+          // half reaches 101, so the marker is still drawn.
+          if (m_bClipInsideGraph && !((xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling
+            && graphLeft <= markerX && markerX < graphRight)
+            || (graphLeft <= markerX + angrf.amzor / 2 && markerX - angrf.amzor / 2 <= graphRight)))
+          {
+            return false;
+          }
+          if (amzco)
+          {
+            if (amynb is FreeformPointLineSeries)
+            {
+              FreeformPointLineSeries freeformSeries = amynb as FreeformPointLineSeries;
+              if (freeformSeries.m_pointsType == LinearXYPointsType.Normal)
+              {
+                amzcn.X = freeformSeries.m_aPoints[lineSolvingResult.MinIndex].X;
+              }
+              else
+              {
+                amzcn.X = freeformSeries.m_aPointsWithErrors[lineSolvingResult.MinIndex].X;
+              }
+            }
+            else
+            {
+              amzcn.X = xValue;
+            }
+          }
+        }        
+        else
+        {
+          markerX = (float)xAxis.anfjb(xMin, sweepMin, sweepMax, m_dXValue, axisRange, sweepPage, graphLeft, graphRight);
+        }
+      }
+      else
+      {
+        markerX = (float)xAxis.anfjb(xMin, sweepMin, sweepMax, m_dXValue, axisRange, sweepPage, graphLeft, graphRight);
+      }
+
+      var isTrackable = series is ITrackable;
+      var isTrackableOHLC = series is HighLowSeriesBase;
+      switch (m_enumVertPosition)
+      {
+        case SeriesEventMarkerVerticalPosition.TrackSeries:
+          if (series is FreeformPointLineSeries)
+          {
+            FreeformPointLineSeries freeformSeries = series as FreeformPointLineSeries;
+            bool getAbove = m_enumHorizPosition == SeriesEventMarkerHorizontalPosition.AtXValue && freeformSeries.m_bLineVisible
+              && (m_symbol != null && (m_symbol.m_enumShape == SeriesMarkerPointShape.HollowYAxis || m_symbol.m_enumShape == SeriesMarkerPointShape.HollowYAxisActive));
+            if (lineSolvingResult.SolveStatus != LineSeriesSolveStatus.OK)
+            {
+              lineSolvingResult = SolveNearestFreeformPoint(xMin, xMax, freeformSeries, getAbove);
+            }
+            if (lineSolvingResult.SolveStatus == LineSeriesSolveStatus.OK)
+            {
+              if (m_enumHorizPosition == SeriesEventMarkerHorizontalPosition.SnapToPoints)
+              {
+                markerX = lineSolvingResult.NearestX;
+              }
+              markerY = lineSolvingResult.CoordTop;
+            }
+          }
+          else if (series is LiteFreeformLineSeries)
+          {
+            LiteFreeformLineSeries liteSeries = series as LiteFreeformLineSeries;
+            bool getAbove = m_enumHorizPosition == SeriesEventMarkerHorizontalPosition.AtXValue
+              && liteSeries.m_bVisible
+              && (m_symbol != null
+                && (m_symbol.m_enumShape == SeriesMarkerPointShape.HollowYAxis || m_symbol.m_enumShape == SeriesMarkerPointShape.HollowYAxisActive));
+            if (lineSolvingResult.SolveStatus != LineSeriesSolveStatus.OK)
+            {
+              lineSolvingResult = SolveNearestLiteFreeformPoint(xMin, xMax, liteSeries, getAbove);
+            }
+            if (lineSolvingResult.SolveStatus == LineSeriesSolveStatus.OK)
+            {
+              if (m_enumHorizPosition == SeriesEventMarkerHorizontalPosition.SnapToPoints)
+              {
+                markerX = lineSolvingResult.NearestX;
+              }
+              markerY = lineSolvingResult.CoordTop;
+            }
+          }
+
+          else if (isTrackable )
+          {
+            // When clipping is on and X lies outside the visible range, the last solved Y in aneld
+            // is reused. This keeps the marker at its previous height instead of solving against
+            // data that is not shown.
+            if (!m_bClipInsideGraph
+              || (m_dXValue >= xMin && m_dXValue <= xMax))
+            {
+              lineSolvingResult = solveCoordinate(markerX, segmentIndex, -1);
+
+              if (lineSolvingResult.SolveStatus == LineSeriesSolveStatus.OK)
+              {
+                if (isTrackableOHLC)
+                {
+                  markerY = lineSolvingResult.CoordTop;
+                }
+                else
+                {
+                  // For an OHLC series, the marker sits at the top coordinate. For other trackable
+                  // series, it sits midway between the top and bottom that were solved at that X.
+                  markerY = (lineSolvingResult.CoordTop + lineSolvingResult.CoordBottom) / 2;
+                }
+                aneld = markerY;
+              }
+            }
+            else
+            {
+              markerY = aneld;
+            }
+            if (trackingEnabled)
+            {
+              tracked = true;
+            }
+          }
+          else
+          {
+            // A series type that cannot be tracked gives position 0,0 and raises notTrackable, so
+            // the caller can react. The property callback already warns against choosing
+            // TrackSeries for such series.
+            markerY = markerLowY = 0;
+            markerX = 0;
+            notTrackable = true;
+          }
+
+          // HollowYAxis symbols on point-line series need the Y level that lies exactly on the
+          // line at the marker X. The series' own ancjv supplies it, which is why it overrides the
+          // Y chosen above.
+          if (series is PointLineSeriesBase && aneli())
+          {
+            if (lineSolvingResult.SolveStatus != LineSeriesSolveStatus.OK && !(series is FreeformPointLineSeries))
+            {
+              lineSolvingResult = solveCoordinate(markerX, segmentIndex, -1);
+            }
+            if (lineSolvingResult.SolveStatus == LineSeriesSolveStatus.OK)
+            {
+              var snappedX = m_enumHorizPosition == SeriesEventMarkerHorizontalPosition.SnapToPoints ? lineSolvingResult.NearestX : markerX;
+              markerX = snappedX;
+              if (series is HighLowSeriesBase)
+              {
+                (series as HighLowSeriesBase).ancjv(ref snappedX, lineSolvingResult, true, ref markerY, ref markerLowY, xMin, xMax);
+                markerY = markerLowY;
+                levelsDiffer = (markerLowY != markerY);
+              }
+              else if (series is FreeformPointLineSeries)
+              {
+                markerY = lineSolvingResult.CoordBottom;
+              }
+              else
+              {
+                // The rest.
+                markerY = series.ancjv(ref snappedX, false, lineSolvingResult, new DigitalLineSeriesCoordinateSolveResult(),
+                  m_enumVertPosition == SeriesEventMarkerVerticalPosition.TrackSeries, xMin, xMax, null);
+              }
+            }
+          }
+          break;
+        case SeriesEventMarkerVerticalPosition.AtYValue:
+          markerY = (float)amzcq.anapc(m_dYValue);
+          break;
+
+        case SeriesEventMarkerVerticalPosition.ZeroLevel:
+          markerY = (float)amzcq.anapc(0.0);
+          break;
+
+        case SeriesEventMarkerVerticalPosition.YAxisTop:
+          markerY = graphTop;
+          break;
+
+        case SeriesEventMarkerVerticalPosition.YAxisCenter:
+          markerY = graphTop + graphHeight / (float)2;
+          break;
+
+        case SeriesEventMarkerVerticalPosition.YAxisBottom:
+          markerY = graphTop + graphHeight;
+          break;
+
+        default:
+          markerY = graphTop + graphHeight / (float)2;
+          break;
+      }
+
+      // While amzco is set, the Y value being dragged wins for non-trackable series, and for
+      // tracking series only in AtYValue mode. Otherwise amzcn is rebuilt from the final pixel
+      // position, so a later drag starts from where the marker is drawn.
+      if (amzco)
+      {
+        if (isTrackable || series is ElvaRo.WPF.ChartingMVVM.SeriesXY.FreeformPointLineSeries)
+        {
+          if(m_enumVertPosition == SeriesEventMarkerVerticalPosition.AtYValue)
+            markerY = (float)amzcq.anapc(amzcn.Y);
+        }
+        else
+        {
+          markerY = (float)amzcq.anapc(amzcn.Y);
+        }
+      }
+      else
+      {
+        double dX;
+        xAxis.anfjc((int)markerX, out dX, m_bClipInsideGraph);
+        double dY;
+        amzcq.anfjc(markerY, out dY);
+        amzcn = new PointDouble2D(dX, dY);
+      }
+      // The offset is applied last, after amzcn has been worked out. The stored value position
+      // therefore excludes the offset.
+      if (m_offset != null)
+      {
+        markerX = markerX + m_offset.m_iX;
+        markerY = markerY + m_offset.m_iY;
+        markerLowY = markerLowY + m_offset.m_iY;
+      }
+
+      // Rendering clears the pending-redraw flag that interaction code sets.
+      amzbs = false;
+
+      return true;
+    }
+    #endregion
+
+      
+    #region ToString
+    public override string ToString()
+    {
+      return "";
+    }
+    #endregion
+
+    internal static void anekk(DependencyObject d, DependencyPropertyChangedEventArgs e)
+    {
+      SeriesEventMarker marker = (((SeriesEventMarker)(d)));
+      SeriesEventMarkerVerticalPosition val = (SeriesEventMarkerVerticalPosition)(e.NewValue);
+      if (marker.m_enumVertPosition != val)
+      {
+        // TrackSeries is refused, with a warning, for owners that are neither ITrackable nor
+        // FreeformPointLineSeries. In that case the field keeps its old value, while the
+        // dependency property keeps the new one.
+        if (marker.amynb != null && !(marker.amynb is ITrackable)
+          && !(marker.amynb is ElvaRo.WPF.ChartingMVVM.SeriesXY.FreeformPointLineSeries)
+          && val == SeriesEventMarkerVerticalPosition.TrackSeries)
+        {
+          if (tasnc.amwhn(marker.amtbt, false))
+          {
+            marker.amtbt.amxpa(MessageSeverity.Warning, MessageType.InvalidPropertySetting, marker,
+              tastd.anfys(35088), "", true, null);
+          }
+        }
+        else
+        {
+          marker.m_enumVertPosition = val;
+          if (marker.m_enumVertPosition == SeriesEventMarkerVerticalPosition.AtYValue)
+          {
+            // Switching to AtYValue while amzco is set copies the stored values into amzcn. This
+            // way the next drag step does not move the marker to a stale point.
+            if (marker.amzco)
+            {
+              marker.amzcn = new PointDouble2D(marker.m_dXValue, marker.m_dYValue);
+            }
+            marker.m_cursorDragging = MouseCursors.SizeAll;
+          }
+          else
+          {
+            marker.m_cursorDragging = MouseCursors.SizeWE;
+          }
+          marker.amxoy(0, null);
+        }
+      }
+    }
+
+    internal static void anelo(DependencyObject d, DependencyPropertyChangedEventArgs e)
+    {
+      SeriesEventMarker marker = (((SeriesEventMarker)(d)));
+      SeriesEventMarkerHorizontalPosition val = (SeriesEventMarkerHorizontalPosition)(e.NewValue);
+      if (marker.m_enumHorizPosition != val)
+      {
+        marker.m_enumHorizPosition = val;
+        // In AtXValue mode both axes can be dragged. In the other horizontal modes only horizontal
+        // movement is allowed, so the drag cursor changes to match.
+        if (marker.m_enumHorizPosition == SeriesEventMarkerHorizontalPosition.AtXValue)
+        {
+          if (marker.amzco)
+          {
+            marker.amzcn = new PointDouble2D(marker.m_dXValue, marker.m_dYValue);
+          }
+          marker.m_cursorDragging = MouseCursors.SizeAll;
+        }
+        else
+        {
+          marker.m_cursorDragging = MouseCursors.SizeWE;
+        }
+        marker.amxoy(0, null);
+      }
+    }
+
+    internal static void anekl(DependencyObject d, DependencyPropertyChangedEventArgs e)
+    {
+      SeriesEventMarker marker = (((SeriesEventMarker)(d)));
+      double val = (double)(e.NewValue);
+      // When X is unchanged, amzcn.X is still brought back in line with m_dXValue while amzco is
+      // set, because a drag may have moved amzcn away from the stored value. Unlike the Y
+      // callback, this early path still does that sync.
+      if (marker.m_dXValue.Equals(val))
+      {
+        if (marker.amzco)
+        {
+          marker.amzcn.X = marker.m_dXValue;
+        }
+        return;
+      }
+      marker.m_dXValue = val;
+      if (marker.amzco)
+      {
+        marker.amzcn.X = marker.m_dXValue;
+      }
+
+      // The X callback raises PositionChanged only when a handler is attached and amtbt is set, so
+      // a marker with no amtbt changes position silently. If a handler sets CancelRendering, flag
+      // 32768 is passed to amxoy in place of 0. With no handler, or with CancelRendering left
+      // false, the flags stay 0.
+      uint iRenderingOptimizationFlags = 0;
+      bool bCancelRendering = false;
+      if ((marker.PositionChanged != null) && (marker.amtbt != null))
+      {
+        var args = new PositionChangedSeriesEventMarkerEventArgs();
+        args.CancelRendering = bCancelRendering;
+        args.Marker = marker;
+        args.X = marker.m_dXValue;
+        args.Y = marker.m_dYValue;
+        marker.PositionChanged(marker, args);
+        bCancelRendering = args.CancelRendering;
+      }
+      if (bCancelRendering)
+      {
+        iRenderingOptimizationFlags |= 32768u;
+      }
+      marker.amxoy(iRenderingOptimizationFlags, null);
+    }
+
+    internal static void anelp(DependencyObject d, DependencyPropertyChangedEventArgs e)
+    {
+      SeriesEventMarker marker = (((SeriesEventMarker)(d)));
+      double val = (double)(e.NewValue);
+      if (marker.m_dYValue.Equals(val))
+      {
+        return;
+      }
+      marker.m_dYValue = val;
+      if (marker.amzco)
+      {
+        marker.amzcn.Y = marker.m_dYValue;
+      }
+
+      // This mirrors the X callback. An equal Y value returns early, so listeners hear about real
+      // changes only. A value set again to the same number raises no event and triggers no redraw.
+      uint iRenderingOptimizationFlags = 0;
+      bool bCancelRendering = false;
+      if ((marker.PositionChanged != null) && (marker.amtbt != null))
+      {
+        var args = new PositionChangedSeriesEventMarkerEventArgs();
+        args.CancelRendering = bCancelRendering;
+        args.Marker = marker;
+        args.X = marker.m_dXValue;
+        args.Y = marker.m_dYValue;
+        marker.PositionChanged(marker, args);
+        bCancelRendering = args.CancelRendering;
+      }
+      if (bCancelRendering)
+      {
+        iRenderingOptimizationFlags |= 32768u;
+      }
+      marker.amxoy(iRenderingOptimizationFlags, null);
+    }
+
+    internal static void anekm(DependencyObject d, DependencyPropertyChangedEventArgs e)
+    {
+      SeriesEventMarker marker = (((SeriesEventMarker)(d)));
+      SeriesMarkerPointShapeStyle val = (SeriesMarkerPointShapeStyle)(e.NewValue);
+      // Assigning the same symbol instance again does nothing. A different instance is handed to
+      // anekx, followed by a redraw.
+      if (marker.m_symbol == val)
+      {
+        return;
+      }
+
+      marker.anekx(val);
+      marker.amxoy(0, null);
+    }
+    
+    internal static void andba(DependencyObject d, DependencyPropertyChangedEventArgs e)
+    {
+      SeriesEventMarker marker = (((SeriesEventMarker)(d)));
+      bool val = (bool)(e.NewValue);
+      if (marker.m_bClipInsideGraph == val)
+      {
+        return;
+      }
+      marker.m_bClipInsideGraph = val;
+      marker.amxoy(0, null);
+    }
+
+
+    #region VerticalPosition
+    /// <summary>
+    /// Gets or sets vertical position. This is a dependency property.
+    /// </summary>
+    /// <exception cref="System.ArgumentException">Specified value has incorrect type.</exception>
+    [DefaultValue(SeriesEventMarkerVerticalPosition.AtYValue)]
+    [Description("Gets or sets vertical position. This is a dependency property.")]
+    public SeriesEventMarkerVerticalPosition VerticalPosition
+    {
+      get
+      {
+        SeriesEventMarkerVerticalPosition enumTmp = (SeriesEventMarkerVerticalPosition)(object)(base.GetValue(VerticalPositionProperty));
+        return enumTmp;
+      }
+      set
+      {
+        base.SetValue(VerticalPositionProperty, value);
+      }
+    }
+    #endregion
+
+    #region HorizontalPosition
+    /// <summary>
+    /// Gets or sets horizontal position. This is a dependency property.
+    /// </summary>
+    /// <exception cref="System.ArgumentException">Specified value has incorrect type.</exception>
+    [DefaultValue(SeriesEventMarkerHorizontalPosition.SnapToPoints)]
+    [Description("Gets or sets horizontal position. This is a dependency property.")]
+    public SeriesEventMarkerHorizontalPosition HorizontalPosition
+    {
+      get
+      {
+        SeriesEventMarkerHorizontalPosition markerEventMarkerHorizontalPosition = (SeriesEventMarkerHorizontalPosition)(object)(base.GetValue(HorizontalPositionProperty));
+        return markerEventMarkerHorizontalPosition;
+      }
+      set
+      {
+        base.SetValue(HorizontalPositionProperty, value);
+      }
+    }
+    #endregion
+
+    #region XValue
+    /// <summary>
+    /// Gets or sets X value of marker. This is a dependency property.
+    /// </summary>
+    /// <exception cref="System.ArgumentException">Specified value has incorrect type.</exception>
+    [DefaultValue(typeof(double), "0")]
+    [Description("Gets or sets X value of marker. This is a dependency property.")]
+    public double XValue
+    {
+      get
+      {
+        double dValue = (double)(object)(base.GetValue(XValueProperty));
+        return dValue;
+      }
+      set
+      {
+        base.SetValue(XValueProperty, (double)value);
+      }
+    }
+    #endregion
+
+    #region YValue
+    /// <summary>
+    /// Gets or sets Y value of marker. This is a dependency property.
+    /// </summary>
+    /// <exception cref="System.ArgumentException">Specified value has incorrect type.</exception>
+    [DefaultValue(typeof(double), "0")]
+    [Description("Gets or sets Y value of marker. This is a dependency property.")]
+    public double YValue
+    {
+      get
+      {
+        double dValue = (double)(object)(base.GetValue(YValueProperty));
+        return dValue;
+      }
+      set
+      {
+        base.SetValue(YValueProperty, (double)value);
+      }
+    }
+    #endregion
+
+    #region Symbol
+    /// <summary>
+    /// Gets or sets marker symbol. This is a dependency property.
+    /// </summary>
+    /// <exception cref="System.ArgumentException">Specified value has incorrect type.</exception>
+    [Description("Gets or sets marker symbol. This is a dependency property.")]
+    public SeriesMarkerPointShapeStyle Symbol
+    {
+      get
+      {
+        SeriesMarkerPointShapeStyle symbol = (SeriesMarkerPointShapeStyle)(object)(base.GetValue(SymbolProperty));
+        return symbol;
+      }
+      set
+      {
+        base.SetValue(SymbolProperty, value);
+      }
+    }
+    #endregion
+
+    protected override Freezable CreateInstanceCore()
+    {
+      return new SeriesEventMarker();
+    }
+  }
+}

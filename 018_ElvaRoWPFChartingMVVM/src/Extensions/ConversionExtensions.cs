@@ -1,0 +1,1591 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using System.Threading.Tasks;
+using System.Windows;
+using System.Windows.Input;
+using ElvaRo.RenderingDefinitions;
+using ElvaRo.WPF.ChartingMVVM.SeriesXY;
+using ElvaRo.WPF.ChartingMVVM.Views;
+using ElvaRo.WPF.ChartingMVVM.Views.View3D;
+using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
+using SharpDX;
+using Forms = System.Windows.Forms;
+using PointRD = ElvaRo.RenderingDefinitions.PointFloat;
+using PointWpf = ElvaRo.WPF.ChartingMVVM.PointFloat;
+using PointDoubleRD = ElvaRo.RenderingDefinitions.PointDouble2D;
+using PointDoubleWpf = ElvaRo.WPF.ChartingMVVM.PointDouble2D;
+using SizeRD = ElvaRo.RenderingDefinitions.SizeFloat;
+using SizeWpf = ElvaRo.WPF.ChartingMVVM.SizeFloat;
+using Point3DRD = ElvaRo.RenderingDefinitions.PointFloat3D;
+using Point3DWpf = ElvaRo.WPF.ChartingMVVM.PointFloat3D;
+
+namespace ElvaRo.WPF.ChartingMVVM.Extensions
+{
+	internal static class ConversionExtensions
+	{
+		#region Type conversion representations
+
+		internal static ColorRD RD(this ColorRD color)
+		{
+			return color;
+		}
+
+		internal static ColorRD RD(this System.Windows.Media.Color color)
+		{
+			// The channels are converted one to one, with alpha first, so no value is scaled.
+			return ColorRD.FromArgb((int)color.A, (int)color.R, (int)color.G, (int)color.B);
+		}
+
+		internal static ColorRD RD(this System.Drawing.Color color)
+		{
+			return new ColorRD(color.A, color.R, color.G, color.B);
+		}
+
+		/// <summary>
+		/// Converts CoordXY to PointFloat
+		/// </summary>
+		internal static PointRD ToPointRD(this CoordXY cxy)
+		{
+			return new PointRD((float) cxy.X, (float) cxy.Y);
+		}
+
+		internal static PointRD ToPointFloatRD(this PointDouble point)
+		{
+			return new PointRD((float) point.X, (float) point.Y);
+		}
+
+		internal static PointRD ToPointFloatRD(this PointWpf point)
+		{
+			return new PointRD(point.X, point.Y);
+		}
+
+		internal static PointWpf ToPointFloat(this PointDouble point)
+		{
+			return new PointWpf((float) point.X, (float) point.Y);
+		}
+
+		internal static PointWpf ToPointFloat(this PointRD point)
+		{
+			return new PointWpf(point.X, point.Y);
+		}
+
+		internal static PointRD ToPointFloat(this Vector2 vector)
+		{
+			return new PointRD(vector.X, vector.Y);
+		}
+
+		/// <summary>
+		/// Converts a point from device units (pixels) to device-independent units.
+		/// </summary>
+		internal static PointRD ToDip(this PointRD point)
+		{
+			return new PointRD(Extensions.PxToDip(point.X, true), Extensions.PxToDip(point.Y, false));
+		}
+
+		/// <summary>
+		/// Converts a point from device-independent units to device units (pixels).
+		/// </summary>
+		internal static PointRD ToPx(this PointRD point)
+		{
+			return new PointRD(Extensions.DipToPx(point.X, true), Extensions.DipToPx(point.Y, false));
+		}
+
+		internal static SizeWpf ToSizeFloat(this SizeRD size)
+		{
+			return new SizeWpf(size.Width, size.Height);
+		}
+
+		/// <summary>
+		/// Returns corners points of the rectangle as array of points.
+		/// </summary>
+		/// <param name="loop">Whether to "close" the loop by adding to the end of result array a duplicate of its first element.</param>
+		internal static PointRD[] ToPoints(this RectangleRD @this, bool loop = false)
+		{
+			// The corners run top-left, top-right, bottom-right, bottom-left. With loop set, a
+			// fifth entry repeats the first corner so that a polyline closes the shape.
+			var result = new PointRD[loop ? 5 : 4];
+			result[0] = new PointRD(@this.Left, @this.Top);
+			result[1] = new PointRD(@this.Right, @this.Top);
+			result[2] = new PointRD(@this.Right, @this.Bottom);
+			result[3] = new PointRD(@this.Left, @this.Bottom);
+			if(loop)
+				result[4] = result[0];
+
+			return result;
+		}
+
+		internal static PointRD Point_TopLeft(this RectangleRD @this)
+		{
+			return new PointRD(@this.X, @this.Y);
+		}
+
+		internal static PointRD Point_TopRight(this RectangleRD @this)
+		{
+			return new PointRD(@this.Right, @this.Top);
+		}
+
+		internal static PointRD Point_BottomRight(this RectangleRD @this)
+		{
+			return new PointRD(@this.Right, @this.Bottom);
+		}
+
+		internal static PointRD Point_BottomLeft(this RectangleRD @this)
+		{
+			return new PointRD(@this.X, @this.Bottom);
+		}
+
+		internal static PointRD Point_TopLeft(this RectangleXYF @this)
+		{
+			return new PointRD(@this.X, @this.Y);
+		}
+
+		internal static PointRD Point_BottomRight(this RectangleXYF @this)
+		{
+			return new PointRD(@this.X + @this.Width, @this.Y + @this.Height);
+		}
+
+		/// <summary>
+		/// Squared euclidean distance between two points
+		/// </summary>
+		internal static double DistanceSquared(this PointWpf @this, PointRD point)
+		{
+			// Math.Pow is used here, while the next overloads multiply directly. Both give the
+			// same squared distance, for example (0,0) to (3,4) gives 25.
+			return Math.Pow(point.X - @this.X, 2) + Math.Pow(point.Y - @this.Y, 2);
+		}
+
+		internal static double DistanceSquared(this PointRD @this, PointRD point)
+		{
+			return (point.X - @this.X) * (point.X - @this.X) + (point.Y - @this.Y) * (point.Y - @this.Y);
+		}
+
+		internal static double DistanceSquared(this PointDoubleRD @this, PointDoubleRD point)
+		{
+			return (point.X - @this.X) * (point.X - @this.X) + (point.Y - @this.Y) * (point.Y - @this.Y);
+		}
+
+		internal static RectangleRD Inflate(this RectangleRD @this, double by)
+		{
+			// With a non-negative size, Max(by, by - Width/2) is always by. In that case each side
+			// moves inward by by. Example: X=0, Width=10, by=2 gives X=2, Width=6.
+			float dx = (float)Math.Max(by, by - @this.Width / 2f);
+			float dy = (float)Math.Max(by, by - @this.Height / 2f);
+			return new RectangleRD(@this.X + dx, @this.Y + dy, @this.Width - 2f * dx, @this.Height - 2f * dy);
+		}
+
+		internal static RectangleRD Inflate(this RectangleRD @this, PointRD by)
+		{
+			float dx = (float)Math.Max(by.X, by.X - @this.Width / 2f);
+			float dy = (float)Math.Max(by.Y, by.Y - @this.Height / 2f);
+			return new RectangleRD(@this.X + dx, @this.Y + dy, @this.Width - 2f * dx, @this.Height - 2f * dy);
+		}
+
+		/// <summary>
+		/// Moves the rectangle so that its center is at the given point.
+		/// </summary>
+		internal static RectangleRD CenterAt(this RectangleRD @this, PointRD center)
+		{
+			// The rectangle is a value copy, so only the returned value moves. Example: a 4x2
+			// rectangle centered at (10,10) gets its top-left at (8,9).
+			PointRD topLeft = center - SizeVector(@this) / 2f;
+			@this.X = topLeft.X;
+			@this.Y = topLeft.Y;
+			return @this;
+		}
+
+		internal static PointWpf ToWpf(this PointRD @this)
+		{
+			return new PointWpf(@this.X, @this.Y);
+		}
+
+		internal static PointRD ToRD(this PointWpf @this)
+		{
+			return new PointRD(@this.X, @this.Y);
+		}
+
+		internal static PointRD ToRD(this PointDouble @this)
+		{
+			return new PointRD((float)@this.X, (float)@this.Y);
+		}
+
+		internal static PointWpf Convert(this PointRD @this)
+		{
+			return ToWpf(@this);
+		}
+
+		internal static PointRD Convert(this PointWpf @this)
+		{
+			return ToRD(@this);
+		}
+
+		internal static PointRD[] Convert(this PointWpf[] @this)
+		{
+			var result = new PointRD[@this.Length];
+			for(int i = 0; i < @this.Length; i++)
+				result[i] = Convert(@this[i]);
+			return result;
+		}
+
+		internal static PointRD[] Convert(this Array @this)
+		{
+			var result = new PointRD[@this.Length];
+			for(int i = 0; i < @this.Length; i++)
+				result[i] = Convert((PointWpf)@this.GetValue(i));
+			return result;
+		}
+
+		internal static PointDoubleRD TopLeftDouble(this RectangleRDD @this)
+		{
+			return new PointDoubleRD(@this.X, @this.Y);
+		}
+
+		internal static PointDoubleRD BottomRightDouble(this RectangleRDD @this)
+		{
+			return new PointDoubleRD(@this.Right, @this.Bottom);
+		}
+
+		internal static PointDoubleRD TopLeftDouble(this RectangleXYF @this)
+		{
+			return new PointDoubleRD(@this.X, @this.Y);
+		}
+
+		internal static PointDoubleRD BottomRightDouble(this RectangleXYF @this)
+		{
+			return new PointDoubleRD(@this.X + @this.Width, @this.Y + @this.Height);
+		}
+
+		internal static PointDoubleRD SizeVectorDouble(this RectangleRDD @this)
+		{
+			return new PointDoubleRD(@this.Width, @this.Height);
+		}
+
+		internal static PointDoubleRD SizeVectorDouble(this RectangleXYF @this)
+		{
+			return new PointDoubleRD(@this.Width, @this.Height);
+		}
+
+		internal static PointDoubleRD HalfSizeDouble(this RectangleRDD @this)
+		{
+			return new PointDoubleRD(@this.Width / 2d, @this.Height / 2d);
+		}
+
+		internal static PointDoubleRD CenterDouble(this RectangleRDD @this)
+		{
+			return new PointDoubleRD(@this.Width / 2d + @this.Left, @this.Height / 2d + @this.Top);
+		}
+
+		internal static RectangleRD Normalized(this RectangleRD @this)
+		{
+			MathRoutines.NormalizeRect(ref @this);
+			return @this;
+		}
+
+		internal static PointRD SizeVector(this RectangleRD @this)
+		{
+			return new PointRD(@this.Width, @this.Height);
+		}
+
+		internal static PointRD SizeVector(this RectangleXYF @this)
+		{
+			return new PointRD(@this.Width, @this.Height);
+		}
+
+		internal static PointRD HalfSizeVector(this RectangleRD @this)
+		{
+			return new PointRD(@this.Width / 2f, @this.Height / 2f);
+		}
+
+		internal static PointRD CenterPoint(this RectangleRD @this)
+		{
+			return new PointRD(@this.Width / 2f + @this.Left, @this.Height / 2f + @this.Top);
+		}
+
+		internal static RectangleRDD InflateDouble(this RectangleRDD @this, double by)
+		{
+			// Double-precision version of the same arithmetic: a width of 10 with by=2 becomes 6,
+			// and X moves by 2.
+			double dx = Math.Max(by, by - @this.Width / 2d);
+			double dy = Math.Max(by, by - @this.Height / 2d);
+			return new RectangleRDD(@this.X + dx, @this.Y + dy, @this.Width - 2d * dx, @this.Height - 2d * dy);
+		}
+
+		internal static RectangleRDD InflateDouble(this RectangleRDD @this, PointDoubleRD by)
+		{
+			double dx = Math.Max(by.X, by.X - @this.Width / 2d);
+			double dy = Math.Max(by.Y, by.Y - @this.Height / 2d);
+			return new RectangleRDD(@this.X + dx, @this.Y + dy, @this.Width - 2d * dx, @this.Height - 2d * dy);
+		}
+
+		/// <summary>
+		/// Moves the rectangle so that its center is at the given point.
+		/// </summary>
+		internal static RectangleRDD CenterAtDouble(this RectangleRDD @this, PointDoubleRD center)
+		{
+			// Example: a 4x2 rectangle centered at (10,10) gets its top-left at (8,9). The
+			// caller's rectangle is not changed.
+			PointDoubleRD topLeft = center - SizeVectorDouble(@this) / 2d;
+			@this.X = topLeft.X;
+			@this.Y = topLeft.Y;
+			return @this;
+		}
+
+		internal static PointDoubleWpf ToWpf(this PointDoubleRD @this)
+		{
+			return new PointDoubleWpf(@this.X, @this.Y);
+		}
+
+		internal static PointDoubleRD ToRD(this PointDoubleWpf @this)
+		{
+			return new PointDoubleRD(@this.X, @this.Y);
+		}
+
+		internal static PointDoubleWpf Convert(this PointDoubleRD @this)
+		{
+			return ToWpf(@this);
+		}
+
+		internal static PointDoubleRD Convert(this PointDoubleWpf @this)
+		{
+			return ToRD(@this);
+		}
+		#endregion
+
+		internal static void ClearChildObjects<T>(this ChildObjectCollection<T> @this) where T : Freezable
+		{
+			if(@this == null || @this.Count == 0)
+				return;
+
+			// The cast throws if an item does not implement IDisposable.
+			foreach(T o in @this) {
+				((IDisposable)o).Dispose();
+			}
+			@this.Clear();
+		}
+
+		/// <summary>
+		/// Copies into a new list, so callers can modify it without touching the collection.
+		/// </summary>
+		internal static List<BlockSeriesBase> ForCalculations(this SampleDataBlockSeriesCollection @this) {
+			var result = new List<BlockSeriesBase>(@this.Count);
+			foreach(SampleDataBlockSeries s in @this) {
+				result.Add(s);
+			}
+			return result;
+		}
+
+		internal static List<BlockSeriesBase> ForCalculations(this LiteLineSeriesCollection @this) {
+			var result = new List<BlockSeriesBase>(@this.Count);
+			foreach(LiteLineSeries s in @this) {
+				result.Add(s);
+			}
+			return result;
+		}
+
+		internal static List<BlockSeriesBase> ForCalculations(this LiteFreeformLineSeriesCollection @this) {
+			var result = new List<BlockSeriesBase>(@this.Count);
+			foreach(LiteFreeformLineSeries s in @this) {
+				result.Add(s);
+			}
+			return result;
+		}
+
+		internal static List<BlockSeriesBase> ForCalculations(this DigitalLineSeriesCollection @this) {
+			var result = new List<BlockSeriesBase>(@this.Count);
+			foreach(DigitalLineSeries s in @this) {
+				result.Add(s);
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// Returns list of chart nodes that satisfy user defined criteria.
+		/// </summary>
+		internal static List<T> ListWhere<T>(this ChildObjectCollection<T> @this, Predicate<T> t_predicate) where T : ChartNode
+		{
+			// Filters a snapshot copy, so later changes to the collection do not affect the
+			// result.
+			var result = new List<T>(@this.ToList());
+			return result.FindAll(t_predicate);
+		}
+
+		internal static void ClearChildObjects<T>(this List<T> t_list) where T : IDisposable
+		{
+			if(t_list == null)
+				return;
+
+			foreach (T t in t_list)
+			{
+				IDisposable t1 = t;
+				t1?.Dispose();
+			}
+			t_list.Clear();
+		}
+
+		/// <summary>
+		/// Disposes all items in list, and then clears the list.
+		/// </summary>
+		internal static void DisposeAndClear<T>(this List<T> @this) where T : IDisposable
+		{
+			if(@this == null)
+				return;
+
+			// Disposes a snapshot array, so that a Dispose call that modifies the list cannot
+			// break the enumeration.
+			DisposeAll(@this.ToArray());
+			@this.Clear();
+		}
+
+		internal static void DisposeAll<T>(this IEnumerable<T> t_collection) where T : IDisposable
+		{
+			if(t_collection == null)
+				return;
+
+			foreach(T t in t_collection) {
+				IDisposable t1 = t;
+				t1?.Dispose();
+			}
+		}
+
+		/// <summary>
+		/// Returns new rectangle with center having specified size.
+		/// </summary>
+		internal static RectangleRD RectGivenCenter(this PointRD @this, float pointSize)
+		{
+			float size = pointSize / 2F;
+			return new RectangleRD(@this.X - size, @this.Y - size, pointSize, pointSize);
+		}
+
+		internal static List<PointRD> Intersections(this RectangleRD @this, PointRD point, double r)
+		{
+			return MathRoutines.IntersectionsCircumferences(point, r, @this);
+		}
+
+		internal static List<PointRD> Intersections(this RectangleRD @this, PointRD point, double r1, double r2,
+			double angleInRad)
+		{
+			return MathRoutines.IntersectionsCircumferences(point, r1, @this, r2, angleInRad);
+		}
+
+		internal static List<PointRD> LineIntersections(this RectangleRD @this, PointRD p1, PointRD p2)
+		{
+			return MathRoutines.GetIntersection(@this, p1, p2);
+		}
+
+		/// <summary>
+		/// Returns the element of the list closest to the given point.
+		/// </summary>
+		internal static PointRD Closest(this List<PointRD> @this, PointRD point)
+		{
+			// An empty list returns the query point itself. When distances tie, the earliest
+			// element wins because the comparison is strict.
+			int count = @this.Count;
+			var result = point;
+			if(0 < count)
+			{
+				result = @this[0];
+				double distance;
+				double minDistanceSq = point.SquaredDistanceTo(result);
+				for(int i = 1; i < count; ++i)
+				{
+					distance = point.SquaredDistanceTo(@this[i]);
+					if(distance < minDistanceSq)
+					{
+						minDistanceSq = distance;
+						result = @this[i];
+					}
+				}
+			}
+
+			return result;
+		}
+
+		internal static Vector3 UnitVector(this Vector3 @this)
+		{
+			@this.Normalize();
+			return @this;
+		}
+
+		internal static Vector4 UnitVector(this Vector4 @this)
+		{
+			@this.Normalize();
+			return @this;
+		}
+
+		internal static Vector3 ToUnitVector3(this Vector4 position4)
+		{
+			// The W component is dropped before normalizing. A zero vector stays zero or becomes
+			// NaN, depending on SharpDX's Normalize.
+			var position = (Vector3)position4;
+
+			position.Normalize();
+
+			return position;
+		}
+
+		internal static double AngleInDegrees(this Vector3 left, Vector3 right)
+		{
+			return Extensions.RadToDeg(MathRoutines.Angle(left, right));
+		}
+
+		internal static double AngleInRad(this Vector3 left, Vector3 right)
+		{
+			return MathRoutines.Angle(left, right);
+		}
+
+		internal static bool IsEqualTo(this Vector3 left, Vector3 right)
+		{
+			return MathRoutines.AreEqual(left, right);
+		}
+
+		internal static Vector3 CrossProduct(this Vector3 left, Vector3 right)
+		{
+			return MathRoutines.Cross(left, right);
+		}
+
+		internal static bool AssertAA(this LanneRen @this, bool logOnlyOnce = false)
+		{
+			// Only checks for null; logOnlyOnce has no effect here.
+			return @this != null;
+		}
+
+		internal static void Dispose(this IDisposable t)
+		{
+			t?.Dispose();
+		}
+
+		internal static LinePattern2 Convert(this LinePattern @this)
+		{
+			return (LinePattern2)@this;
+		}
+
+		internal static LinePattern Convert(this LinePattern2 @this)
+		{
+			return (LinePattern)@this;
+		}
+
+		internal static int ToInverseIndex(this AxisOrientation2 this_)
+		{
+			// Vertical gives 0 and every other value gives 1.
+			return this_ != AxisOrientation2.Vertical ? 1 : 0;
+		}
+
+		internal static int ToIndex(this AxisOrientation2 this_)
+		{
+			// Only the underlying value 0 gives index 0; all other values give 1.
+			return (int)this_ != 0 ? 1 : 0;
+		}
+
+		internal static AxisOrientation2 Invert(this AxisOrientation2 this_)
+		{
+			return this_ != AxisOrientation2.Vertical ? AxisOrientation2.Vertical : AxisOrientation2.Horizontal;
+		}
+
+		internal static PointRD AsPointFloat(this PointIntXY @this)
+		{
+			return new PointRD(@this.X, @this.Y);
+		}
+
+		internal static void Increase(this LanneRen @this)
+		{
+			// A null instance is ignored, so callers do not need to check before counting.
+			if(@this != null)
+				@this.m_iReferenceCounter++;
+		}
+
+		internal static void Decrease(this LanneRen @this)
+		{
+			if(@this != null)
+				@this.m_iReferenceCounter--;
+		}
+
+		/// <summary>
+		/// Tests element rather than array container for null handling.
+		/// </summary>
+		internal static bool Contains<T>(this T[] @this, T valueIn) where T : IComparable
+		{
+			// Equals is called on valueIn, so a null valueIn throws, while null elements are
+			// allowed. Each element is compared in a linear scan.
+			foreach(T t in @this) {
+				if(valueIn.Equals((object)t))
+					return true;
+			}
+			return false;
+		}
+
+		/// <summary>
+		/// Releases the renderer resource with the given key and resets the key.
+		/// </summary>
+		internal static void ReleaseResource(this LanneRen @this, ref int key)
+		{
+			// Negative keys mean that no resource is held. The key is reset to -1 even when
+			// nothing is released, so a second call does nothing.
+			if(0 <= key && @this != null && @this.m_rd != null)
+				@this.m_rd.ReleaseResource(key);
+			key = -1;
+		}
+
+		/// <summary>
+		/// See if the container has duplicate elements.
+		/// </summary>
+		internal static bool AreDuplicates<T>(this List<T> @this)
+		{
+			// Compares every pair, which is quadratic in the count. A null element in the first
+			// position of a pair throws.
+			for(int i = 0; i < @this.Count - 1; ++i)
+				for(int j = i + 1; j < @this.Count; ++j)
+					if(@this[i].Equals((object)@this[j]))
+						return true;
+			return false;
+		}
+
+		internal static SurfaceWireframeType3D ToWireframeType3D(this SurfaceWireframeType @this)
+		{
+			switch(@this)
+			{
+				case SurfaceWireframeType.Dots:
+					return SurfaceWireframeType3D.Dots;
+				case SurfaceWireframeType.DotsPaletted:
+					return SurfaceWireframeType3D.DotsPalettedByValue;
+				case SurfaceWireframeType.DotsSourcePointColored:
+					return SurfaceWireframeType3D.DotsSourcePointColored;
+				case SurfaceWireframeType.None:
+					return SurfaceWireframeType3D.None;
+				case SurfaceWireframeType.Wireframe:
+					return SurfaceWireframeType3D.Wireframe;
+				case SurfaceWireframeType.WireframePalettedByValue:
+					return SurfaceWireframeType3D.WireframePalettedByValue;
+				case SurfaceWireframeType.WireframeSourcePointColored:
+					return SurfaceWireframeType3D.WireframeSourcePointColored;
+				default:
+					return SurfaceWireframeType3D.None;
+			}
+		}
+
+		/// <summary>
+		/// Near gives 1, Far gives 0 and Center gives 0.5. Any other value falls to 0.
+		/// </summary>
+		internal static double ToFactor(this Alignment @this)
+		{
+			if(@this == Alignment.Center)
+				return 0.5;
+			if(@this == Alignment.Near)
+				return 1d;
+			return 0d;
+		}
+
+		internal static double ToFactor(this YAxisTitleAlignmentHorizontal @this)
+		{
+			return ToFactor(ToAlignment(@this));
+		}
+
+		internal static double ToFactor(this AlignmentHorizontal @this)
+		{
+			return ToFactor(ToAlignment(@this));
+		}
+
+		internal static Alignment ToAlignment(this YAxisTitleAlignmentHorizontal @this)
+		{
+			// This is a plain numeric cast, so it relies on the two enums sharing their underlying
+			// values.
+			return (Alignment)@this;
+		}
+
+		internal static Alignment ToAlignment(this AlignmentHorizontal @this)
+		{
+			switch(@this)
+			{
+				case AlignmentHorizontal.Left:
+					return Alignment.Near;
+				case AlignmentHorizontal.Center:
+					return Alignment.Center;
+				case AlignmentHorizontal.Right:
+					return Alignment.Far;
+				default:
+					// Breaks into the debugger, then passes the raw numeric value through
+					// unchanged.
+					Debugger.Break();
+					return (Alignment)@this;
+			}
+		}
+
+		/// <summary>
+		/// Top maps to Far and Bottom to Near, so through ToFactor, Bottom gives 1 and Top gives 0.
+		/// </summary>
+		internal static Alignment ToAlignment(this AlignmentVertical @this)
+		{
+			switch(@this)
+			{
+				case AlignmentVertical.Top:
+					return Alignment.Far;
+				case AlignmentVertical.Center:
+					return Alignment.Center;
+				case AlignmentVertical.Bottom:
+					return Alignment.Near;
+				default:
+					Debugger.Break();
+					return (Alignment)@this;
+			}
+		}
+
+		internal static YAxisTitleAlignmentHorizontal ToYAxisTitleAlignment(this Alignment @this)
+		{
+			return (YAxisTitleAlignmentHorizontal)@this;
+		}
+
+		/// <summary>
+		/// Converts an angle in radians to full turns.
+		/// </summary>
+		internal static double RadToTurns(this double @this)
+		{
+			// One full turn is 2π radians: π gives 0.5 and -π/2 gives -0.25.
+			return @this / (2 * Math.PI);
+		}
+
+		internal static void DisposeItems(this object[] @this)
+		{
+			if(@this == null)
+				return;
+
+			for(int i = 0; i < @this.Length; i++)
+			{
+				if(@this[i] is IDisposable disposable)
+					disposable.Dispose();
+			}
+		}
+
+		internal static void FreeAllDrawData<T>(this IList<T> @this) where T : IDDContainer
+		{
+			if(@this == null)
+				return;
+
+			foreach(T item in @this)
+				item.FreeDrawData();
+		}
+
+		internal static bool IsSameAs(this SeriesPoint @this, SeriesPoint other)
+		{
+			// Exact floating-point equality is used, so values that differ only by rounding count
+			// as different.
+			return @this.X == other.X && @this.Y == other.Y;
+		}
+
+		internal static bool IsSameAs(this PointDoubleWpf @this, PointDoubleWpf other)
+		{
+			return @this.X == other.X && @this.Y == other.Y;
+		}
+
+		internal static double SquaredDistance(this SeriesPoint @this, SeriesPoint other)
+		{
+			// Example: (1,1) and (4,5) give 9 + 16 = 25.
+			return Math.Pow(@this.X - other.X, 2) + Math.Pow(@this.Y - other.Y, 2);
+		}
+
+		internal static double SquaredDistance(this PointDoubleWpf @this, PointDoubleWpf other)
+		{
+			return Math.Pow(@this.X - other.X, 2) + Math.Pow(@this.Y - other.Y, 2);
+		}
+
+		/// <summary>
+		/// Copies the list into a typed array, converting each item; large lists are converted in parallel.
+		/// </summary>
+		internal static T[] ToTypedArray<T>(this IList @this)
+		{
+			if(@this == null)
+				return new T[0];
+
+			int count = @this.Count;
+			var result = new T[count];
+			if(count > 1000000)
+			{
+				Parallel.For(0, count, ParallelSettings.Options, i => result[i] = (T)(dynamic)@this[i]);
+			}
+			else
+			{
+				for(int i = 0; i < count; i++)
+					result[i] = (T)(dynamic)@this[i];
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// Device types 0 to 2 are compatible with any type except None. Types 3 to 7 are
+		/// compatible only with themselves. The uint cast turns negative values into very large
+		/// numbers, so they fall through to the throw together with anything above 7.
+		/// </summary>
+		internal static bool IsCompatibleWith(this RendererDeviceType @this, RendererDeviceType other)
+		{
+			uint type = (uint)(int)@this;
+			if(type <= 2u)
+				return other != RendererDeviceType.None;
+			if(type - 3u <= 4u)
+				return other == @this;
+			throw new ArgumentException(StringTable.Get(15125));
+		}
+
+		internal static EngineWarning[] ToWarningArray(this List<EngineWarning> @this)
+		{
+			if(@this == null)
+				return new EngineWarning[0];
+
+			int count = @this.Count;
+			var result = new EngineWarning[count];
+			for(int i = 0; i < count; i++)
+				result[i] = @this[i];
+			return result;
+		}
+
+		internal static RendererParameters ToRendererParameters(this RenderOptionsCommon this_)
+		{
+			return new RendererParameters()
+			{
+				AntiAliasLevel = (uint) this_.AntiAliasLevel,
+				D2DEnabled = this_.m_bD2DEnabled,
+				FontQuality = (FontQualityRD) this_.m_fontsQuality,
+				ForceDeviceCreateOnResize = this_.m_bForceDeviceCreateOnResize,
+				GpuPreference = this_.m_gpuPreference,
+				HeadlessMode = this_.HeadlessMode,
+				VSync = this_.m_bVSync
+			};
+		}
+
+		internal static RendererShadeMode ToRendererShadeMode(this ShadeMode @this)
+		{
+			switch(@this)
+			{
+				case ShadeMode.Flat:
+					return RendererShadeMode.Flat;
+				case ShadeMode.Gouraud:
+				default:
+					return RendererShadeMode.Gouraud;
+			}
+		}
+
+		internal static Point3DRD ToPointFloat3D(this PointFloat3DWithIndex this_)
+		{
+			return new Point3DRD(this_.X, this_.Y, this_.Z);
+		}
+
+		internal static Point3DRD ToPointFloat3D(this Vector3 this_)
+		{
+			return new Point3DRD(this_.X, this_.Y, this_.Z);
+		}
+
+		internal static Point3DRD ToPointFloat3D(this PointDouble3D this_)
+		{
+			return new Point3DRD((float) this_.X, (float) this_.Y, (float) this_.Z);
+		}
+
+		internal static Point3DRD ToPointFloat3D(this CoordXYZ this_)
+		{
+			return new Point3DRD(this_.X, this_.Y, this_.Z);
+		}
+
+		internal static Vector3 ToVector3(this Point3DRD @this)
+		{
+			return new Vector3(@this.X, @this.Y, @this.Z);
+		}
+
+		internal static Vector3 ToVector3(this PointFloatXYZ this_)
+		{
+			return new Vector3(this_.m_fX, this_.m_fY, this_.m_fZ);
+		}
+
+		internal static Vector3 ToVector3(this PointDoubleXYZ this_)
+		{
+			return new Vector3((float) this_.m_dX, (float) this_.m_dY, (float) this_.m_dZ);
+		}
+
+		internal static Vector3 ToVector3(this Point3DWpf @this)
+		{
+			return new Vector3(@this.X, @this.Y, @this.Z);
+		}
+
+		internal static Vector2 ToVector2(this PointRD @this)
+		{
+			return new Vector2(@this.X, @this.Y);
+		}
+
+		internal static Vector2 ToVector2(this PointInt this_)
+		{
+			return new Vector2((float) this_.X, (float) this_.Y);
+		}
+
+		internal static Vector2 ToVector2(this ElvaRo.RenderingDefinitions.Double2 this_)
+		{
+			return new Vector2((float) this_.X, (float) this_.Y);
+		}
+
+		internal static FontDescriptor Copy(this FontDescriptor @this)
+		{
+			var copyOf = new FontDescriptor(@this.FamilyName, @this.Size, @this.Style, @this.Weight, @this.Height)
+			{
+				Underline = @this.Underline,
+				Strikethrough = @this.Strikethrough
+			};
+			return copyOf;
+		}
+
+		internal static bool AreEqual(this FontDescriptor @this, FontDescriptor other)
+		{
+			// Returns true whenever either side is null. Fields are compared only when both sides
+			// are set.
+			if(@this == null && other == null)
+				return true;
+			if(@this == null && other != null)
+				return true;
+			if(@this != null && other == null)
+				return true;
+			return string.Equals(@this.FamilyName, other.FamilyName) && @this.Height == other.Height
+			       && @this.Size == other.Size && @this.Underline == other.Underline
+			       && other.Style == @this.Style && @this.Strikethrough == other.Strikethrough
+			       && @this.Weight == other.Weight;
+		}
+
+		internal static PointIntXY ToPointInt(this PointFloatXY this_)
+		{
+			return new PointIntXY((int) this_.X, (int) this_.Y);
+		}
+
+		internal static PointIntXY ToPointInt(this CoordXY this_)
+		{
+			return new PointIntXY((int) this_.X, (int) this_.Y);
+		}
+
+		internal static ElvaRo.RenderingDefinitions.Double2 ToDouble2(this PointInt this_)
+		{
+			return new ElvaRo.RenderingDefinitions.Double2(this_.X, this_.Y);
+		}
+
+		internal static PointInt ToPointInt(this ElvaRo.RenderingDefinitions.Double2 this_, RoundingMode rounding)
+		{
+			// Truncate cuts toward zero: -2.7 becomes -2. Round uses Math.Round's default
+			// round-half-to-even: 2.5 becomes 2 and 3.5 becomes 4. Any other mode throws.
+			if(rounding == RoundingMode.Truncate)
+				return new PointInt((int) this_.X, (int) this_.Y);
+			if(rounding == RoundingMode.Round)
+				return new PointInt((int) Math.Round(this_.X), (int) Math.Round(this_.Y));
+			throw new ArgumentOutOfRangeException(nameof(rounding), StringTable.Get(15158));
+		}
+
+		internal static PointStyleParameters ToPointStyleParameters(this PointShapeStyle this_)
+		{
+			var parameters = new PointStyleParameters()
+			{
+				Angle = (float) this_.m_dAngle,
+				Antialiasing = this_.m_bAntialiasing,
+				BodyThickness = (float) this_.m_dBodyThickness,
+				BorderWidth = (float) this_.m_dBorderWidth,
+				Color1 = this_.Color1RD.D3D(),
+				Color2 = this_.Color2RD.D3D(),
+				Color3 = this_.Color3RD.D3D(),
+				ColorBorder = this_.ColorBorderRD.D3D(),
+				ColorBitmapImageTint = this_.ColorBitmapImageTintRD.D3D(),
+				GradientDirection = (GradientDirectionRD) this_.m_enumLinearGradientDirection,
+				GradientFill = (GradientFillRD) this_.m_enumGradientFill,
+				Height = (float) this_.m_dHeight,
+				Shape = (PointShapeRD) this_.m_enumShape,
+				BitmapImageKey = this_.BitmapImageKey,
+				Width = (float) this_.m_dWidth
+			};
+			// With UseImageSize on and a valid image key (0 or above), the image's own dimensions
+			// replace the configured width and height.
+			if(this_.m_bUseImageSize && 0 <= parameters.BitmapImageKey)
+			{
+				parameters.Width = this_.ImageWidth;
+				parameters.Height = this_.ImageHeight;
+			}
+			return parameters;
+		}
+
+		internal static PointStyleParameters ToPointStyleParameters(this PointStyle3D this_)
+		{
+			// Without a 2D shape, the parameters start from the zeroed default, so all 2D fields
+			// stay zero.
+			var parameters = default(PointStyleParameters);
+			if(this_.m_shape2D != null)
+				parameters = ToPointStyleParameters(this_.m_shape2D);
+			parameters.DetailLevel = this_.m_iDetailLevel;
+			parameters.Shape3D = (PointShape3DRD) this_.m_shape;
+			parameters.ShapeType = (PointStyle3DTypeRD) this_.m_shapeType;
+			if(this_.m_size != null)
+				parameters.Size = new SizeFloat3D((float) this_.m_size.m_dWidth, (float) this_.m_size.m_dHeight, (float) this_.m_size.m_dDepth);
+			parameters.RotationX = this_.m_rotation.m_dX;
+			parameters.RotationY = this_.m_rotation.m_dY;
+			parameters.RotationZ = this_.m_rotation.m_dZ;
+			return parameters;
+		}
+
+		internal static PointStyleParameters ToPointStyleParameters(this PointStyleBasic3D this_)
+		{
+			// 2D fields stay at their zeroed defaults. Only the 3D shape, size and rotation are
+			// set.
+			var parameters = default(PointStyleParameters);
+			parameters.DetailLevel = this_.m_iDetailLevel;
+			parameters.Shape3D = (PointShape3DRD) this_.m_shape;
+			parameters.ShapeType = PointStyle3DTypeRD.Shape3D;
+			if(this_.m_size != null)
+				parameters.Size = new SizeFloat3D((float) this_.m_size.m_dWidth, (float) this_.m_size.m_dHeight, (float) this_.m_size.m_dDepth);
+			parameters.RotationX = this_.m_rotation.m_dX;
+			parameters.RotationY = this_.m_rotation.m_dY;
+			parameters.RotationZ = this_.m_rotation.m_dZ;
+			return parameters;
+		}
+
+		internal static PointStyleParameters ToPointStyleParameters(this PointStyleSettings @this, PointShapeRD shape, int imgKey)
+		{
+			return new PointStyleParameters()
+			{
+				Angle = (float) @this.Angle,
+				Antialiasing = @this.Antialiasing,
+				BodyThickness = (float) @this.BodyThickness,
+				BorderWidth = (float) @this.BorderWidth,
+				Color1 = @this.Color1RD.D3D(),
+				Color2 = @this.Color2RD.D3D(),
+				Color3 = @this.Color3RD.D3D(),
+				ColorBorder = @this.ColorBorderRD.D3D(),
+				ColorBitmapImageTint = @this.ColorBitmapImageTintRD.D3D(),
+				GradientDirection = (GradientDirectionRD) @this.LinearGradientDirection,
+				GradientFill = (GradientFillRD) @this.GradientFill,
+				Height = (float) @this.Height,
+				Shape = shape,
+				BitmapImageKey = imgKey,
+				Width = (float) @this.Width
+			};
+		}
+
+		/// <summary>
+		/// Indicates whether no margin for this <see cref="Thickness"/>
+		/// </summary>
+		internal static bool HasNoMargin(Thickness @this)
+		{
+			return @this.Left == 0 && @this.Right == 0 && @this.Top == 0 && @this.Bottom == 0;
+		}
+
+		/// <summary>
+		/// Returns the horizontal and vertical sums of the thickness as a point.
+		/// </summary>
+		internal static PointRD MarginSum(this Thickness @this)
+		{
+			// Example: left 2, right 3, top 1, bottom 4 gives (5, 5).
+			return new PointRD((float) @this.Left + (float) @this.Right, (float) @this.Top + (float) @this.Bottom);
+		}
+
+		internal static float Ratio(this RectangleRD @this)
+		{
+			// A zero height gives infinity or NaN, because float division does not throw.
+			return @this.Width / @this.Height;
+		}
+
+		internal static LegendBoxPositionXY ToLegendBoxPositionXY(this LegendBoxPosition this_)
+		{
+			switch(this_)
+			{
+				case LegendBoxPosition.BottomCenter: {
+					return LegendBoxPositionXY.BottomCenter;
+				}
+				case LegendBoxPosition.BottomLeft: {
+					return LegendBoxPositionXY.BottomLeft;
+				}
+				case LegendBoxPosition.BottomRight: {
+					return LegendBoxPositionXY.BottomRight;
+				}
+				case LegendBoxPosition.GraphBottomCenter: {
+					return LegendBoxPositionXY.SegmentBottomCenter;
+				}
+				case LegendBoxPosition.GraphBottomLeft: {
+					return LegendBoxPositionXY.SegmentBottomLeft;
+				}
+				case LegendBoxPosition.GraphBottomRight: {
+					return LegendBoxPositionXY.SegmentBottomRight;
+				}
+				case LegendBoxPosition.GraphLeftMarginCenter: {
+					return LegendBoxPositionXY.SegmentLeftMarginCenter;
+				}
+				case LegendBoxPosition.GraphRightMarginCenter: {
+					return LegendBoxPositionXY.SegmentRightMarginCenter;
+				}
+				case LegendBoxPosition.GraphTopCenter: {
+					return LegendBoxPositionXY.SegmentTopCenter;
+				}
+				case LegendBoxPosition.GraphTopLeft: {
+					return LegendBoxPositionXY.SegmentTopLeft;
+				}
+				case LegendBoxPosition.GraphTopRight: {
+					return LegendBoxPositionXY.SegmentTopRight;
+				}
+				case LegendBoxPosition.LeftCenter: {
+					return LegendBoxPositionXY.LeftCenter;
+				}
+				case LegendBoxPosition.Manual: {
+					return LegendBoxPositionXY.Manual;
+				}
+				case LegendBoxPosition.RightCenter: {
+					return LegendBoxPositionXY.RightCenter;
+				}
+				case LegendBoxPosition.TopCenter: {
+					return LegendBoxPositionXY.TopCenter;
+				}
+				case LegendBoxPosition.TopLeft: {
+					return LegendBoxPositionXY.TopLeft;
+				}
+				case LegendBoxPosition.TopRight: {
+					return LegendBoxPositionXY.TopRight;
+				}
+				default: {
+					return LegendBoxPositionXY.Manual;
+				}
+			}
+		}
+
+		internal static RendererImageFormat ToRendererImageFormat(this TargetImageFormat imageFormat)
+		{
+			switch(imageFormat)
+			{
+				case TargetImageFormat.Bmp:
+				{
+					return RendererImageFormat.Bmp;
+				}
+				case TargetImageFormat.Gif:
+				{
+					return RendererImageFormat.Gif;
+				}
+				case TargetImageFormat.Jpg:
+				{
+					return RendererImageFormat.Jpg;
+				}
+				case TargetImageFormat.Png:
+				{
+					return RendererImageFormat.Png;
+				}
+				case TargetImageFormat.Tif:
+				{
+					return RendererImageFormat.Tif;
+				}
+				// Breaks into the debugger, then still maps to Emf.
+				case TargetImageFormat.Emf:
+				{
+					Debugger.Break();
+					return RendererImageFormat.Emf;
+				}
+				case TargetImageFormat.Svg:
+				{
+					// SVG is produced as PNG.
+					Debugger.Break();
+					return RendererImageFormat.Png;
+				}
+				case TargetImageFormat.Wmf:
+				{
+					// WMF is produced as EMF. Unknown formats fall back to BMP.
+					return RendererImageFormat.Emf;
+				}
+				default:{
+					return RendererImageFormat.Bmp;
+				}
+			}
+		}
+
+		internal static PointStyleSettings ToPointStyleSettings(this PointShapeStyle this_)
+		{
+			var settings = new PointStyleSettings();
+			ToPointStyleSettings(this_, ref settings);
+			return settings;
+		}
+
+		internal static void ToPointStyleSettings(this PointShapeStyle this_, ref PointStyleSettings settings)
+		{
+			// Allocates settings when the caller passes null, so the reference parameter always
+			// ends up set.
+			if (settings == null)
+				settings = new PointStyleSettings();
+			settings.Antialiasing = this_.m_bAntialiasing;
+			settings.ImageTexture = this_.ImageTexture;
+			settings.BitmapAlphaLevel = this_.m_iBitmapAlphaLevel;
+			settings.UseImageSize = this_.m_bUseImageSize;
+			settings.Color1RD = this_.Color1RD;
+			settings.Color1 = this_.m_color1UI;
+			settings.Color2RD = this_.Color2RD;
+			settings.Color2 = this_.m_color2UI;
+			settings.Color3RD = this_.Color3RD;
+			settings.Color3 = this_.m_color3UI;
+			settings.ColorBorderRD = this_.ColorBorderRD;
+			settings.ColorBitmapImageTint = this_.m_colorBitmapImageTintUI;
+			settings.ColorBitmapImageTintRD = this_.ColorBitmapImageTintRD;
+			settings.ColorBorder = this_.m_colorBorderUI;
+			settings.GradientFill = this_.m_enumGradientFill;
+			settings.LinearGradientDirection = this_.m_enumLinearGradientDirection;
+			settings.Shape = this_.m_enumShape;
+			settings.Angle = this_.m_dAngle;
+			settings.BodyThickness = this_.m_dBodyThickness;
+			settings.BorderWidth = this_.m_dBorderWidth;
+			settings.Height = this_.m_dHeight;
+			settings.Width = this_.m_dWidth;
+			settings.ImageWidth = this_.ImageWidth;
+			settings.ImageHeight = this_.ImageHeight;
+		}
+
+		/// <summary>
+		/// Packs four byte values (lowest first) into one integer.
+		/// </summary>
+		internal static int PackBytes(this int[] @this)
+		{
+			if(@this.Length != 4)
+				throw new ArgumentException(StringTable.Get(14471));
+			// Each element must be in 0 to 255, otherwise its bits spill into the neighbouring
+			// byte. Example: {1, 2, 3, 4} packs to 0x04030201.
+			return @this[0] | @this[1] << 8 | @this[2] << 16 | @this[3] << 24;
+		}
+
+		/// <summary>
+		/// Splits an integer into its four bytes, lowest first.
+		/// </summary>
+		internal static int[] UnpackBytes(this int @this)
+		{
+			// The byte casts keep only the low eight bits of each shift, so a negative input still
+			// yields values in 0 to 255.
+			return new int[] { (byte)@this, (byte)(@this >> 8), (byte)(@this >> 16), (byte)(@this >> 24) };
+		}
+
+		/// <summary>
+		/// Blends two packed colors byte by byte; <paramref name="percent"/> 0 gives the first, 100 the second.
+		/// </summary>
+		internal static int BlendArgb(this int @this, int target, double percent)
+		{
+			int[] from = UnpackBytes(@this);
+			int[] result = UnpackBytes(target);
+			for(int i = 0; i < 4; i++)
+				result[i] = from[i] + (int)(percent * (result[i] - from[i]) / 100d);
+			return PackBytes(result);
+		}
+
+		internal static Forms.MessageBoxButtons ToMessageBoxButtons(this MessageButtons @this)
+		{
+			switch(@this)
+			{
+				case MessageButtons.OKCancel:
+					return Forms.MessageBoxButtons.OKCancel;
+				case MessageButtons.AbortRetryIgnore:
+					return Forms.MessageBoxButtons.AbortRetryIgnore;
+				case MessageButtons.YesNoCancel:
+					return Forms.MessageBoxButtons.YesNoCancel;
+				case MessageButtons.YesNo:
+					return Forms.MessageBoxButtons.YesNo;
+				case MessageButtons.RetryCancel:
+					return Forms.MessageBoxButtons.RetryCancel;
+				case MessageButtons.OK:
+				default:
+					return Forms.MessageBoxButtons.OK;
+			}
+		}
+
+		internal static Forms.MessageBoxIcon ToMessageBoxIcon(this MessageIcon @this)
+		{
+			switch(@this)
+			{
+				case MessageIcon.Information:
+					return Forms.MessageBoxIcon.Information;
+				case MessageIcon.Error:
+					return Forms.MessageBoxIcon.Error;
+				case MessageIcon.Warning:
+					return Forms.MessageBoxIcon.Warning;
+				case MessageIcon.None:
+					return Forms.MessageBoxIcon.None;
+				case MessageIcon.Question:
+					return Forms.MessageBoxIcon.Question;
+				default:
+					return Forms.MessageBoxIcon.None;
+			}
+		}
+
+		internal static MessageResult ToMessageResult(this Forms.DialogResult @this)
+		{
+			switch(@this)
+			{
+				case Forms.DialogResult.Abort:
+					return MessageResult.Abort;
+				case Forms.DialogResult.Cancel:
+					return MessageResult.Cancel;
+				case Forms.DialogResult.Ignore:
+					return MessageResult.Ignore;
+				case Forms.DialogResult.No:
+					return MessageResult.No;
+				case Forms.DialogResult.None:
+					return MessageResult.None;
+				case Forms.DialogResult.OK:
+					return MessageResult.OK;
+				case Forms.DialogResult.Retry:
+					return MessageResult.Retry;
+				case Forms.DialogResult.Yes:
+					return MessageResult.Yes;
+				default:
+					return MessageResult.None;
+			}
+		}
+
+		internal static KeyModifiers ToKeyModifiers(this ModifierKeys @this)
+		{
+			KeyModifiers result = KeyModifiers.None;
+			// Each flag is copied on its own, so any combination of modifiers survives.
+			if(@this.HasFlag(ModifierKeys.Alt))
+				result |= KeyModifiers.Alt;
+			if(@this.HasFlag(ModifierKeys.Control))
+				result |= KeyModifiers.Control;
+			if(@this.HasFlag(ModifierKeys.Shift))
+				result |= KeyModifiers.Shift;
+			if(@this.HasFlag(ModifierKeys.Windows))
+				result |= KeyModifiers.Windows;
+			return result;
+		}
+
+		internal static KeyCode ToKeyCode(this Key @this)
+		{
+			switch(@this)
+			{
+				case Key.G:
+					return KeyCode.G;
+				case Key.X:
+					return KeyCode.X;
+				case Key.Y:
+					return KeyCode.Y;
+				case Key.Left:
+					return KeyCode.Left;
+				case Key.Right:
+					return KeyCode.Right;
+				case Key.PageDown:
+					return KeyCode.PageDown;
+				case Key.PageUp:
+					return KeyCode.PageUp;
+				case Key.Up:
+					return KeyCode.Up;
+				case Key.Down:
+					return KeyCode.Down;
+				// Left and right modifier keys collapse into a single code each. Keys not listed
+				// map to None.
+				case Key.LeftAlt:
+					return KeyCode.Alt;
+				case Key.LeftCtrl:
+					return KeyCode.Control;
+				case Key.LeftShift:
+					return KeyCode.Shift;
+				case Key.RightAlt:
+					return KeyCode.Alt;
+				case Key.RightCtrl:
+					return KeyCode.Control;
+				case Key.RightShift:
+					return KeyCode.Shift;
+				case Key.F1:
+					return KeyCode.F1;
+				case Key.F2:
+					return KeyCode.F2;
+				case Key.F3:
+					return KeyCode.F3;
+				case Key.F4:
+					return KeyCode.F4;
+				case Key.F5:
+					return KeyCode.F5;
+				case Key.F6:
+					return KeyCode.F6;
+				case Key.F7:
+					return KeyCode.F7;
+				case Key.F8:
+					return KeyCode.F8;
+				case Key.F9:
+					return KeyCode.F9;
+				case Key.F10:
+					return KeyCode.F10;
+				case Key.F11:
+					return KeyCode.F11;
+				case Key.F12:
+					return KeyCode.F12;
+				case Key.System:
+					return KeyCode.System;
+				default:
+					return KeyCode.None;
+			}
+		}
+
+		internal static ITextureImage ToTextureImage(this System.Drawing.Image @this)
+		{
+			// The cast throws if the image is not a Bitmap, for example a metafile.
+			return new BitmapTextureImage((System.Drawing.Bitmap)@this);
+		}
+
+		internal static System.Drawing.Rectangle ToDrawingRectangle(this RectangleRD rect)
+		{
+			// The casts truncate toward zero, so fractional edges are dropped rather than rounded.
+			return new System.Drawing.Rectangle((int) rect.X, (int) rect.Y, (int) rect.Width, (int) rect.Height);
+		}
+
+		internal static RectangleRD ToRectangleRD(this System.Drawing.RectangleF rect)
+		{
+			return new RectangleRD(rect.X, rect.Y, rect.Width, rect.Height);
+		}
+
+		internal static UserInteractiveDeviceButton ToDeviceButton(this MouseButton this_)
+		{
+			switch(this_)
+			{
+				case MouseButton.Left: {
+					return UserInteractiveDeviceButton.Primary;
+				}
+				case MouseButton.Middle: {
+					return UserInteractiveDeviceButton.Tertiary;
+				}
+				case MouseButton.Right: {
+					return UserInteractiveDeviceButton.Secondary;
+				}
+				case MouseButton.XButton1: {
+					return UserInteractiveDeviceButton.Other1;
+				}
+				case MouseButton.XButton2: {
+					return UserInteractiveDeviceButton.Other2;
+				}
+				default: {
+					return UserInteractiveDeviceButton.None;
+				}
+			}
+		}
+
+		internal static CoordXY ToCoordXY(this System.Windows.Point point, bool toPixels = false)
+		{
+			// With toPixels set, DIP coordinates are scaled to device pixels per axis.
+			if(toPixels)
+				return new CoordXY(DpiHelper.DipToPx(point.X, true), DpiHelper.DipToPx(point.Y, false));
+			return new CoordXY(point.X, point.Y);
+		}
+
+		/// <summary>
+		/// The position is converted to pixels. The wheel delta is taken only from wheel events and
+		/// is 0 for every other event.
+		/// </summary>
+		internal static UserInteractiveDeviceEventArgs ToDeviceEventArgs(this MouseEventArgs this_, IInputElement inputelement, UserInteractiveDeviceEventType args_type)
+		{
+			// Event types not listed below keep the Pressed state with no buttons set.
+			var state = default(ButtonState);
+			state.State = UserInteractiveDeviceButtonState.Pressed;
+			switch(args_type)
+			{
+				case UserInteractiveDeviceEventType.ButtonDown:
+				case UserInteractiveDeviceEventType.Moved:
+				case UserInteractiveDeviceEventType.ButtonClicked:
+				case UserInteractiveDeviceEventType.ButtonDoubleClicked:
+				case UserInteractiveDeviceEventType.WheelScrolled:{
+					state.State = UserInteractiveDeviceButtonState.Pressed;
+					if(this_.LeftButton == MouseButtonState.Pressed)
+						state.Button |= UserInteractiveDeviceButton.Primary;
+					if(this_.RightButton == MouseButtonState.Pressed)
+						state.Button |= UserInteractiveDeviceButton.Secondary;
+					if(this_.MiddleButton == MouseButtonState.Pressed)
+						state.Button |= UserInteractiveDeviceButton.Tertiary;
+					if(this_.XButton1 == MouseButtonState.Pressed)
+						state.Button |= UserInteractiveDeviceButton.Other1;
+					if(this_.XButton2 == MouseButtonState.Pressed)
+						state.Button |= UserInteractiveDeviceButton.Other2;
+					break;
+				}
+				// On button-up, every button that is currently released is reported, not only the
+				// button that changed. MouseButtonEventArgs has its own overload that reports just
+				// the changed button.
+				case UserInteractiveDeviceEventType.ButtonUp:{
+					state.State = UserInteractiveDeviceButtonState.Released;
+					if(this_.LeftButton == MouseButtonState.Released)
+						state.Button |= UserInteractiveDeviceButton.Primary;
+					if(this_.RightButton == MouseButtonState.Released)
+						state.Button |= UserInteractiveDeviceButton.Secondary;
+					if(this_.MiddleButton == MouseButtonState.Released)
+						state.Button |= UserInteractiveDeviceButton.Tertiary;
+					if(this_.XButton1 == MouseButtonState.Released)
+						state.Button |= UserInteractiveDeviceButton.Other1;
+					if(this_.XButton2 == MouseButtonState.Released)
+						state.Button |= UserInteractiveDeviceButton.Other2;
+					break;
+				}
+			}
+			// Only wheel events carry a delta.
+			double delta = this_ is MouseWheelEventArgs wheelArgs ? wheelArgs.Delta : 0;
+			CoordXY point = this_.GetPosition(inputelement).ToCoordXY(true);
+			return new UserInteractiveDeviceEventArgs(state, point, delta, args_type, 0u, this_.Handled)
+			{
+				InputArgs = this_
+			};
+		}
+
+		internal static UserInteractiveDeviceEventArgs ToDeviceEventArgs(this MouseButtonEventArgs this_, IInputElement inputelement, UserInteractiveDeviceEventType args_type)
+		{
+			// Only the changed button is reported. ButtonUp gives Released; every other type gives
+			// Pressed.
+			var state = new ButtonState(this_.ChangedButton.ToDeviceButton(),
+				(args_type == UserInteractiveDeviceEventType.ButtonUp ? UserInteractiveDeviceButtonState.Released : UserInteractiveDeviceButtonState.Pressed));
+			CoordXY point = this_.GetPosition(inputelement).ToCoordXY(true);
+			return new UserInteractiveDeviceEventArgs(state, point, 0d, args_type, 0u, this_.Handled)
+			{
+				InputArgs = this_
+			};
+		}
+
+		internal static System.Drawing.Bitmap ToBitmap(this ITextureImage this_)
+		{
+			return BitmapTextureImage.GetBitmap(this_);
+		}
+
+		internal static System.Drawing.Rectangle ToRectangle(this Rect r)
+		{
+			// The casts truncate toward zero, as in ToDrawingRectangle.
+			return new System.Drawing.Rectangle((int) r.X, (int) r.Y, (int) r.Width, (int) r.Height);
+		}
+
+		internal static System.Drawing.Color ToDrawingColor(this ColorRD this_)
+		{
+			return System.Drawing.Color.FromArgb((int) this_.A, (int) this_.R, (int) this_.G, (int) this_.B);
+		}
+
+		internal static System.Windows.Media.Color ToMediaColor(this ColorRD this_)
+		{
+			return System.Windows.Media.Color.FromArgb(this_.A, this_.R, this_.G, this_.B);
+		}
+
+		internal static FontDescriptor ToFontDescriptor(this System.Drawing.Font this_)
+		{
+			if(this_ == null)
+				return null;
+			// Multiplying by 72/96 converts pixels at 96 DPI to points. Example: 16 px becomes 12
+			// pt.
+			return new FontDescriptor(this_.FontFamily.Name, this_.Size * 72f / 96f,
+				this_.Italic ? FontStyleRD.Italic : FontStyleRD.Normal,
+				this_.Bold ? FontWeightRD.Bold : FontWeightRD.Normal, (float) this_.Height);
+		}
+
+		internal static FontDescriptor ToFontDescriptor(this WpfFont this_)
+		{
+			if(this_ == null)
+				return null;
+			// Same 72/96 scale as the Drawing overload: a 16 px WPF size becomes 12 pt. The raw
+			// size is passed as the last argument.
+			return new FontDescriptor(this_.Family.Source, (float) this_.Size * 72f / 96f,
+				this_.Italic ? FontStyleRD.Italic : FontStyleRD.Normal,
+				this_.Bold ? FontWeightRD.Bold : FontWeightRD.Normal, (float) this_.Size);
+		}
+
+		internal static WpfFont ToWpfFont(this FontDescriptor this_, IChartNodeInt owner = null)
+		{
+			if(this_ == null)
+				return null;
+			// Dividing by 0.75 reverses the 72/96 scale: 12 pt becomes 16.
+			var font = new WpfFont(this_.FamilyName, (double) (this_.Size / 0.75f), this_.Weight == FontWeightRD.Bold, this_.Style == FontStyleRD.Italic);
+			if(owner != null)
+				font.SetOwner(owner);
+			return font;
+		}
+
+		internal static System.Drawing.Font ToDrawingFont(this FontDescriptor this_)
+		{
+			if(this_ == null)
+				return null;
+			// Every style other than Normal maps to Italic. Weight is not carried over.
+			return new System.Drawing.Font(this_.FamilyName, (float) this_.Size,
+				this_.Style != FontStyleRD.Normal ? System.Drawing.FontStyle.Italic : System.Drawing.FontStyle.Regular);
+		}
+	}
+}

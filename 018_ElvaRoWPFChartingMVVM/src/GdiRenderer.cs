@@ -1,0 +1,3595 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Drawing2D;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Runtime.InteropServices;
+using System.Threading.Tasks;
+using ElvaRo.RenderingDefinitions;
+using ElvaRo.WPF.ChartingMVVM;
+using ElvaRo.WPF.ChartingMVVM.Views;
+using Bitmap = System.Drawing.Bitmap;
+using Brush = System.Drawing.Brush;
+using Color = System.Drawing.Color;
+using Font = System.Drawing.Font;
+using Image = System.Drawing.Image;
+using Matrix = System.Drawing.Drawing2D.Matrix;
+using Pen = System.Drawing.Pen;
+using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
+using ChartPointFloat = ElvaRo.WPF.ChartingMVVM.PointFloat;
+
+internal class GdiRenderer : IDisposable
+{
+  /// <summary>
+  /// Rectangle clip coordinates are clamped to this range before being added to a GraphicsPath.
+  /// </summary>
+  private const float MinCoordinate = -1e+06f;
+  private const float MaxCoordinate = 1e+06f;
+  private const int OverflowHResult = -2146233066;
+  private const int GenericErrorHResult = -2147467259;
+
+  /// <summary>
+  /// Each entry indexes the offsets array in CreatePoints. The 16 entries form four quads of four
+  /// corners each, making up the border of a rotated rectangle marker.
+  /// </summary>
+  private static readonly int[] RotatedRectangleBorderCorners = { 4, 5, 9, 8, 1, 9, 10, 2, 11, 10, 6, 7, 8, 0, 3, 11 };
+  /// <summary>
+  /// Corner indexes for the triangle-marker border: six triangles of three corners each, eighteen
+  /// entries that pair with TriangleBorderIsOuter.
+  /// </summary>
+  private static readonly int[] TriangleBorderCorners = { 0, 1, 0, 0, 1, 1, 0, 0, 2, 0, 2, 2, 2, 1, 1, 2, 1, 2 };
+  /// <summary>
+  /// Selects, per entry in TriangleBorderCorners, whether the corner comes from the outer (true) or
+  /// the inner (false) triangle.
+  /// </summary>
+  private static readonly bool[] TriangleBorderIsOuter = { true, false, false, true, true, false, true, false, false, true, false, true, false, false, true, false, true, true };
+
+  private tasmt m_settings;
+  internal Graphics m_graphics;
+  internal taslp m_vectorWriter;
+  private Graphics m_referenceGraphics;
+  private Metafile m_metafile;
+  private Bitmap m_bitmap;
+  private string m_outputPath;
+  [NonSerialized]
+  private RectangleRD m_clipRect;
+  private tasnm m_targetType;
+  internal bool m_pending;
+  private LanneRen m_chart;
+  private string m_tempFilePath;
+  internal bool m_disposed;
+  private ColorRD[] m_paletteColors;
+  private float[][] m_palettePositions;
+  private bool m_ownsGraphics = true;
+  internal bool m_enabled = true;
+  internal bool m_active = true;
+  [NonSerialized]
+  private GraphicsPath m_includeClipPath = new GraphicsPath(FillMode.Winding);
+  [NonSerialized]
+  private GraphicsPath m_excludeClipPath = new GraphicsPath(FillMode.Winding);
+
+  public GdiRenderer(tasmt settings, LanneRen chart)
+  {
+    m_settings = settings;
+    m_chart = chart;
+    Initialize();
+  }
+
+  public void Dispose()
+  {
+    Dispose(true);
+    GC.SuppressFinalize(this);
+  }
+
+  private void Dispose(bool disposing)
+  {
+    m_disposed = true;
+    if (disposing)
+    {
+      // A borrowed Graphics, whether the amwko target or one not owned, is never disposed here
+      // because the caller owns it.
+      if (m_graphics != null && m_targetType != tasnm.amwko && m_ownsGraphics)
+      {
+        m_graphics.Dispose();
+      }
+
+      if (m_referenceGraphics != null)
+      {
+        // ReleaseHdc must come before Dispose, because the metafile was created against this
+        // reference DC.
+        m_referenceGraphics.ReleaseHdc();
+        m_referenceGraphics.Dispose();
+      }
+
+      if (m_metafile != null)
+      {
+        m_metafile.Dispose();
+      }
+
+      if (m_bitmap != null)
+      {
+        m_bitmap.Dispose();
+      }
+
+      if (m_includeClipPath != null)
+      {
+        m_includeClipPath.Dispose();
+      }
+
+      if (m_excludeClipPath != null)
+      {
+        m_excludeClipPath.Dispose();
+      }
+    }
+
+    m_graphics = null;
+    m_referenceGraphics = null;
+    m_metafile = null;
+    m_bitmap = null;
+  }
+
+  private void Initialize()
+  {
+    BeginDrawing();
+  }
+
+  public void BeginDrawing()
+  {
+    // Each BeginDrawing starts from a fresh surface. Graphics and the bitmap left over from a
+    // previous pass are released first.
+    if (m_graphics != null && m_ownsGraphics)
+    {
+      m_graphics.Dispose();
+      m_graphics = null;
+    }
+
+    if (m_bitmap != null)
+    {
+      m_bitmap.Dispose();
+      m_bitmap = null;
+    }
+
+    m_targetType = m_settings.amvzh;
+    m_outputPath = m_settings.amvzi;
+    // Restored in the default branch, so an unknown target type keeps the earlier ownership state.
+    bool ownedBefore = m_ownsGraphics;
+    m_ownsGraphics = true;
+
+    switch (m_targetType)
+    {
+      case tasnm.amwkq:
+        if (m_outputPath == null)
+        {
+          throw new Exception(tastd.anfys(15879));
+        }
+
+        m_bitmap = new Bitmap(m_settings.amtbt.amwza, m_settings.amtbt.amwyz);
+        m_graphics = Graphics.FromImage(m_bitmap);
+        return;
+
+      case tasnm.amwkp:
+        throw new NotSupportedException(tastd.anfys(15906));
+
+      case tasnm.amwkr:
+        if (m_outputPath == null)
+        {
+          throw new Exception(tastd.anfys(16308));
+        }
+
+        m_bitmap = new Bitmap(m_settings.amtbt.amwza, m_settings.amtbt.amwyz);
+        if (m_referenceGraphics != null)
+        {
+          m_referenceGraphics.ReleaseHdc();
+          m_referenceGraphics.Dispose();
+        }
+
+        m_referenceGraphics = Graphics.FromImage(m_bitmap);
+        if (m_metafile != null)
+        {
+          m_metafile.Dispose();
+        }
+
+        // The reference DC stays acquired for the metafile's lifetime. It is released in
+        // EndDrawing or Dispose.
+        m_metafile = new Metafile(m_outputPath, m_referenceGraphics.GetHdc(), EmfType.EmfPlusDual);
+        m_graphics = Graphics.FromImage(m_metafile);
+        return;
+
+      case tasnm.amwkt:
+        if (m_outputPath == null)
+        {
+          throw new Exception(tastd.anfys(16294));
+        }
+
+        m_bitmap = new Bitmap(m_settings.amtbt.amwza, m_settings.amtbt.amwyz);
+        if (m_referenceGraphics != null)
+        {
+          m_referenceGraphics.ReleaseHdc();
+          m_referenceGraphics.Dispose();
+        }
+
+        m_referenceGraphics = Graphics.FromImage(m_bitmap);
+        if (m_metafile != null)
+        {
+          m_metafile.Dispose();
+        }
+
+        // The metafile is first written to a temporary file, which EndDrawing converts to the
+        // output path and then removes.
+        m_tempFilePath = Path.GetTempFileName();
+        m_metafile = new Metafile(m_tempFilePath, m_referenceGraphics.GetHdc(), EmfType.EmfOnly);
+        m_graphics = Graphics.FromImage(m_metafile);
+        return;
+
+      case tasnm.amwks:
+        if (m_outputPath == null)
+        {
+          throw new Exception(tastd.anfys(16336));
+        }
+
+        m_vectorWriter = new taslp(m_chart.amwza, m_chart.amwyz);
+        return;
+
+      case tasnm.amwkn:
+        if (m_settings.amtbt.amwya is View2D view)
+        {
+          // Creating or replacing the form bitmap must not change the view's resizing flag, so the
+          // flag is saved and then put back.
+          bool resizing = view.m_bResizing;
+          // The form bitmap is reused while its size matches, and replaced only when the size
+          // differs.
+          if (view.m_bitmapForm == null
+            || view.m_bitmapForm.Width != m_settings.amtbt.amwza
+            || view.m_bitmapForm.Height != m_settings.amtbt.amwyz)
+          {
+            if (view.m_bitmapForm != null)
+            {
+              view.m_bitmapForm.Dispose();
+              view.m_bitmapForm = null;
+            }
+
+            view.m_bitmapForm = new Bitmap(m_settings.amtbt.amwza, m_settings.amtbt.amwyz);
+          }
+
+          m_graphics = Graphics.FromImage(view.m_bitmapForm);
+          view.m_bResizing = resizing;
+          return;
+        }
+
+        break;
+
+      case tasnm.amwko:
+        m_graphics = m_settings.amtbt.amwyo;
+        m_ownsGraphics = false;
+        return;
+
+      default:
+        m_ownsGraphics = ownedBefore;
+        break;
+    }
+  }
+
+  public void EndDrawing()
+  {
+    // Graphics must be disposed before the metafile or bitmap is finalised, so that all pending
+    // records are flushed.
+    if (m_graphics != null
+      && m_targetType != tasnm.amwko
+      && m_targetType != default(tasnm)
+      && m_ownsGraphics)
+    {
+      m_graphics.Dispose();
+      m_graphics = null;
+    }
+
+    switch (m_targetType)
+    {
+      case tasnm.amwkp:
+        throw new NotSupportedException(tastd.anfys(16373));
+
+      case tasnm.amwks:
+        {
+          string content = m_vectorWriter.amvsq();
+          using (StreamWriter writer = File.CreateText(m_outputPath))
+          {
+            writer.Write(content);
+          }
+
+          m_vectorWriter = null;
+          return;
+        }
+
+      case tasnm.amwkr:
+        if (m_metafile != null)
+        {
+          // For this target the metafile is disposed before the reference DC is released, which is
+          // the reverse of the amwkt order.
+          m_metafile.Dispose();
+          m_metafile = null;
+        }
+
+        if (m_referenceGraphics != null)
+        {
+          m_referenceGraphics.ReleaseHdc();
+          m_referenceGraphics.Dispose();
+          m_referenceGraphics = null;
+        }
+
+        return;
+
+      case tasnm.amwkt:
+        if (m_referenceGraphics != null)
+        {
+          m_referenceGraphics.ReleaseHdc();
+          m_referenceGraphics.Dispose();
+          m_referenceGraphics = null;
+        }
+
+        if (m_metafile != null)
+        {
+          m_metafile.Dispose();
+          m_metafile = null;
+        }
+
+        // By this point the temporary metafile is closed, so it can be converted and then deleted.
+        tasms.amvzc(m_settings.amtbt.Handle, m_tempFilePath, m_outputPath);
+        ChartTools.amyoy(m_tempFilePath);
+        return;
+
+      case tasnm.amwkq:
+        // The image format is chosen by substring match on the output path. Anything unmatched is
+        // saved as PNG.
+        if (m_outputPath.Contains(tastd.anfys(16197)) || m_outputPath.Contains(tastd.anfys(16194)))
+        {
+          m_bitmap.Save(m_outputPath, ImageFormat.Jpeg);
+        }
+        else if (m_outputPath.Contains(tastd.anfys(16200)))
+        {
+          m_bitmap.Save(m_outputPath, ImageFormat.Gif);
+        }
+        else if (m_outputPath.Contains(tastd.anfys(16245)))
+        {
+          m_bitmap.Save(m_outputPath, ImageFormat.Bmp);
+        }
+        else
+        {
+          m_bitmap.Save(m_outputPath, ImageFormat.Png);
+        }
+
+        m_bitmap.Dispose();
+        m_bitmap = null;
+        return;
+
+      default:
+        return;
+    }
+  }
+
+  internal void DrawPrimitives(List<tasmu> primitives)
+  {
+    foreach (tasmu primitive in primitives)
+    {
+      DrawPrimitive(primitive, true);
+    }
+  }
+
+  internal void AddClipRegion(RectangleRD rect)
+  {
+    AddToPath(m_includeClipPath, rect);
+  }
+
+  internal void AddClipRegion(List<tasmu> regions)
+  {
+    foreach (tasmu region in regions)
+    {
+      AddToPath(m_includeClipPath, region);
+    }
+  }
+
+  internal void SetClipRegion(tasmu region)
+  {
+    AddClipRegion(region);
+  }
+
+  internal void SetClipRegion(RectangleRD rect)
+  {
+    AddClipRegion(rect);
+  }
+
+  internal void AddClipRegion(tasmu region)
+  {
+    if (region == null)
+    {
+      return;
+    }
+
+    AddToPath(m_includeClipPath, region);
+  }
+
+  internal void ResetClipPaths()
+  {
+    if (m_includeClipPath != null)
+    {
+      m_includeClipPath.Dispose();
+    }
+
+    if (m_excludeClipPath != null)
+    {
+      m_excludeClipPath.Dispose();
+    }
+
+    m_includeClipPath = new GraphicsPath(FillMode.Winding);
+    m_excludeClipPath = new GraphicsPath(FillMode.Winding);
+  }
+
+  internal void ApplyClipPaths()
+  {
+    if (m_graphics != null)
+    {
+      // An empty path is skipped, because it would otherwise clip everything away. The include
+      // path is intersected first and the exclude path removed afterwards.
+      if (m_includeClipPath != null && 0 < m_includeClipPath.PointCount)
+      {
+        m_graphics.SetClip(m_includeClipPath, CombineMode.Intersect);
+      }
+
+      if (m_excludeClipPath != null && 0 < m_excludeClipPath.PointCount)
+      {
+        m_graphics.SetClip(m_excludeClipPath, CombineMode.Exclude);
+      }
+    }
+    else if (m_vectorWriter != null)
+    {
+      if (m_includeClipPath != null && 0 < m_includeClipPath.PointCount)
+      {
+        m_vectorWriter.angjr(m_includeClipPath, CombineMode.Intersect);
+      }
+
+      if (m_excludeClipPath != null && 0 < m_excludeClipPath.PointCount)
+      {
+        m_vectorWriter.angjr(m_excludeClipPath, CombineMode.Exclude);
+      }
+    }
+  }
+
+  internal void AddExcludedRegion(tasmu region)
+  {
+    if (region == null)
+    {
+      return;
+    }
+
+    AddToPath(m_excludeClipPath, region);
+  }
+
+  internal void RestoreClipRect()
+  {
+    SetClipRect(m_clipRect);
+    if (m_vectorWriter != null)
+    {
+      m_vectorWriter.amvvu();
+    }
+  }
+
+  private static void AddToPath(GraphicsPath path, RectangleRD rect)
+  {
+    if (rect.IsEmpty)
+    {
+      return;
+    }
+
+    // The rectangle is truncated to integer pixels before it is added to the path.
+    System.Drawing.Rectangle bounds = new System.Drawing.Rectangle((int)rect.X, (int)rect.Y, (int)rect.Width, (int)rect.Height);
+    path.AddRectangle(bounds);
+  }
+
+  private static void AddToPath(GraphicsPath path, tasmu region)
+  {
+    if (region == null)
+    {
+      return;
+    }
+
+    int count = region.amvzj.Count;
+    switch (region.amvzm)
+    {
+      case tasmu.sitfw.amwac:
+        // Polygons with fewer than three vertices add nothing to the clip path.
+        if (3 <= count)
+        {
+          PointF[] polygon = new PointF[region.amvzj.Count];
+          for (int i = 0; i < polygon.Length; i++)
+          {
+            polygon[i] = new PointF(region.amvzj[i].X, region.amvzj[i].Y);
+          }
+
+          path.AddPolygon(polygon);
+        }
+
+        break;
+
+      case tasmu.sitfw.amwab:
+        // Points are read in pairs as opposite corners and normalised to a min/max rectangle,
+        // whatever order the corners come in.
+        for (int i = 0; i < count; i += 2)
+        {
+          float minX, maxX, minY, maxY;
+          if (region.amvzj[i + 1].X < region.amvzj[i].X)
+          {
+            minX = region.amvzj[i + 1].X;
+            maxX = region.amvzj[i].X;
+          }
+          else
+          {
+            minX = region.amvzj[i].X;
+            maxX = region.amvzj[i + 1].X;
+          }
+
+          if (minX < MinCoordinate)
+          {
+            minX = MinCoordinate;
+          }
+
+          if (MaxCoordinate < maxX)
+          {
+            maxX = MaxCoordinate;
+          }
+
+          if (region.amvzj[i + 1].Y < region.amvzj[i].Y)
+          {
+            minY = region.amvzj[i + 1].Y;
+            maxY = region.amvzj[i].Y;
+          }
+          else
+          {
+            minY = region.amvzj[i].Y;
+            maxY = region.amvzj[i + 1].Y;
+          }
+
+          if (minY < MinCoordinate)
+          {
+            minY = MinCoordinate;
+          }
+
+          if (MaxCoordinate < maxY)
+          {
+            maxY = MaxCoordinate;
+          }
+
+          path.AddRectangle(new RectangleF(minX, minY, maxX - minX, maxY - minY));
+        }
+
+        break;
+
+      case tasmu.sitfw.amvjl:
+        {
+          PointF[] triangle = new PointF[3];
+          int index = 0;
+          while (index < count)
+          {
+            for (int corner = 0; corner < 3; corner++)
+            {
+              triangle[corner] = new PointF(region.amvzj[index].X, region.amvzj[index].Y);
+              index++;
+            }
+
+            path.AddPolygon(triangle);
+          }
+
+          break;
+        }
+
+      default:
+        break;
+    }
+  }
+
+  internal void DrawPrimitive(tasmu primitive, bool dispose = true)
+  {
+    try
+    {
+      if (primitive != null && 0 < primitive.amvzj.Count)
+      {
+        bool useGraphics = m_graphics != null && m_targetType != tasnm.amwks;
+        bool useWriter = m_vectorWriter != null && m_targetType == tasnm.amwks;
+        int count = primitive.amvzj.Count;
+
+        switch (primitive.amvzm)
+        {
+          case tasmu.sitfw.amszr:
+            for (int i = 0; i < count; i++)
+            {
+              if (useGraphics)
+              {
+                // Only the offset of the current transform is kept. The rotation is rebuilt from
+                // identity so each image rotates about its own centre, and the full transform is
+                // restored after every image.
+                Matrix saved = m_graphics.Transform;
+                float offsetX = saved.OffsetX;
+                float offsetY = saved.OffsetY;
+                m_graphics.Transform = new Matrix();
+                m_graphics.RotateTransform(-primitive.amvzq);
+                m_graphics.TranslateTransform(primitive.amvzj[i].X + offsetX, primitive.amvzj[i].Y + offsetY, MatrixOrder.Append);
+                // The image is drawn centred on the origin, so it rotates about its midpoint
+                // before being moved to the point.
+                m_graphics.DrawImage(primitive.amvzp, -primitive.amvzr / 2f, -primitive.amvzs / 2f, primitive.amvzr, primitive.amvzs);
+                m_graphics.Transform = saved;
+              }
+              else if (useWriter)
+              {
+                Bitmap image = (Bitmap)primitive.amvzp;
+                Matrix saved = m_vectorWriter.amvsf;
+                float offsetX = saved.OffsetX;
+                float offsetY = saved.OffsetY;
+                m_vectorWriter.amvsf = new Matrix();
+                m_vectorWriter.angir(-primitive.amvzq);
+                m_vectorWriter.angip(
+                  primitive.amvzj[i].X + offsetX - image.Width / 2,
+                  primitive.amvzj[i].Y + offsetY - image.Height / 2,
+                  MatrixOrder.Append);
+                m_vectorWriter.amvwe(image);
+                m_vectorWriter.amvsf = saved;
+              }
+            }
+
+            break;
+
+          case tasmu.sitfw.amvji:
+            {
+              // Per-point colours are used only when there is exactly one colour per point.
+              // Otherwise the shared brush fills every ellipse.
+              bool perPointColors = primitive.amvzk.Count == primitive.amvzj.Count;
+              Brush brush = primitive.amvzo;
+              SolidBrush pointBrush = new SolidBrush(Color.Red);
+              if (perPointColors)
+              {
+                brush = pointBrush;
+              }
+
+              for (int i = 0; i < count; i++)
+              {
+                if (perPointColors)
+                {
+                  pointBrush.Color = tasnc.amwjk(primitive.amvzk[i]);
+                }
+
+                float x = primitive.amvzj[i].X - primitive.amvzr / 2f;
+                float y = primitive.amvzj[i].Y - primitive.amvzs / 2f;
+                if (useGraphics)
+                {
+                  m_graphics.FillEllipse(brush, x, y, primitive.amvzr, primitive.amvzs);
+                }
+                else if (useWriter)
+                {
+                  m_vectorWriter.angjh(brush, x, y, primitive.amvzr, primitive.amvzs);
+                }
+              }
+
+              break;
+            }
+
+          case tasmu.sitfw.amwaa:
+            {
+              SolidBrush pointBrush = new SolidBrush(tasnc.amwjk(primitive.amvzk[0]));
+              for (int i = 0; i < count; i++)
+              {
+                pointBrush.Color = tasnc.amwjk(primitive.amvzk[i]);
+                float x = primitive.amvzj[i].X - primitive.amvzr / 2f;
+                float y = primitive.amvzj[i].Y - primitive.amvzs / 2f;
+                if (useGraphics)
+                {
+                  m_graphics.FillEllipse(pointBrush, x, y, primitive.amvzr, primitive.amvzs);
+                }
+                else if (useWriter)
+                {
+                  m_vectorWriter.angjh(pointBrush, x, y, primitive.amvzr, primitive.amvzs);
+                }
+              }
+
+              break;
+            }
+
+          case tasmu.sitfw.amvzz:
+            {
+              // colorStep is the number of colours per point and is 0 when there are fewer colours
+              // than points. In that case every segment uses colour 0.
+              int colorStep = primitive.amvzl.Count / count;
+              PointFloat[] points = primitive.amvzj.ToArray();
+              int pointCount = points.Length;
+              // Points are consumed in pairs, one segment per pair. A pair is skipped when its
+              // start index has no matching colour entry.
+              for (int i = 0; i < pointCount; i += 2)
+              {
+                if (i < primitive.amvzl.Count)
+                {
+                  primitive.amvzn.Color = tasnc.amwjk(primitive.amvzl[i * colorStep]);
+                  PointF start = new PointF(points[i].X, points[i].Y);
+                  PointF end = new PointF(points[i + 1].X, points[i + 1].Y);
+                  if (useGraphics)
+                  {
+                    m_graphics.DrawLine(primitive.amvzn, start, end);
+                  }
+                  else if (useWriter)
+                  {
+                    m_vectorWriter.amxun(primitive.amvzn, start, end);
+                  }
+                }
+              }
+
+              break;
+            }
+
+          case tasmu.sitfw.amvjj:
+            {
+              bool hasColors = primitive.amvzk.Count > 0;
+              // Points are taken as start/end pairs, so an odd trailing point would be read past
+              // the end. The colour is looked up at each segment's start index.
+              for (int i = 0; i < count; i += 2)
+              {
+                if (hasColors)
+                {
+                  primitive.amvzn.Color = tasnc.amwjk(primitive.amvzk[i]);
+                }
+
+                PointF start = new PointF(primitive.amvzj[i].X, primitive.amvzj[i].Y);
+                PointF end = new PointF(primitive.amvzj[i + 1].X, primitive.amvzj[i + 1].Y);
+                if (useGraphics)
+                {
+                  m_graphics.DrawLine(primitive.amvzn, start, end);
+                }
+                else if (useWriter)
+                {
+                  m_vectorWriter.amxun(primitive.amvzn, start, end);
+                }
+              }
+
+              break;
+            }
+
+          case tasmu.sitfw.amvjk:
+            // Polylines with more than 8000 points are split into chunks before drawing. A
+            // single-point strip draws nothing.
+            if (8000 < count)
+            {
+              PointFloat[] points = primitive.amvzj.ToArray();
+              int pointCount = points.Length;
+              // Chunks advance by 7999 but hold up to 8000 points, so each chunk repeats the
+              // previous chunk's last point and the polyline stays joined. For example, 20000
+              // points are drawn as chunks starting at 0, 7999 and 15998, with lengths 8000, 8000
+              // and 4002.
+              for (int start = 0; start < pointCount; start += 7999)
+              {
+                int chunkLength = 8000;
+                if (primitive.amvzj.Count - start < 8000)
+                {
+                  chunkLength = primitive.amvzj.Count - start;
+                }
+
+                PointF[] chunk = new PointF[chunkLength];
+                for (int i = 0; i < chunkLength; i++)
+                {
+                  chunk[i].X = points[i + start].X;
+                  chunk[i].Y = points[i + start].Y;
+                }
+
+                if (useGraphics)
+                {
+                  m_graphics.DrawLines(primitive.amvzn, chunk);
+                }
+                else if (useWriter)
+                {
+                  m_vectorWriter.angiu(primitive.amvzn, chunk);
+                }
+              }
+            }
+            else if (2 <= count)
+            {
+              PointF[] line = new PointF[count];
+              for (int i = 0; i < line.Length; i++)
+              {
+                line[i].X = primitive.amvzj[i].X;
+                line[i].Y = primitive.amvzj[i].Y;
+              }
+
+              if (useGraphics)
+              {
+                m_graphics.DrawLines(primitive.amvzn, line);
+              }
+              else if (useWriter)
+              {
+                m_vectorWriter.angiu(primitive.amvzn, line);
+              }
+            }
+
+            break;
+
+          case tasmu.sitfw.amwab:
+            for (int i = 0; i < count; i += 2)
+            {
+              // The rectangle is anchored at the first point and uses absolute sizes, so the first
+              // point of each pair is treated as the top-left corner.
+              float width = Math.Abs(primitive.amvzj[i + 1].X - primitive.amvzj[i].X);
+              float height = Math.Abs(primitive.amvzj[i + 1].Y - primitive.amvzj[i].Y);
+              // This comparison is false only for NaN or infinite sizes, which skips rectangles
+              // that cannot be drawn.
+              if (width <= float.MaxValue && height <= float.MaxValue)
+              {
+                RectangleF rect = new RectangleF(primitive.amvzj[i].X, primitive.amvzj[i].Y, width, height);
+                if (0 < primitive.amvzk.Count)
+                {
+                  Brush rectBrush = new SolidBrush(tasnc.amwjk(primitive.amvzk[i]));
+                  if (useGraphics)
+                  {
+                    m_graphics.FillRectangle(rectBrush, rect);
+                  }
+                  else if (useWriter)
+                  {
+                    m_vectorWriter.angje(rectBrush, rect);
+                  }
+                }
+                else if (useGraphics)
+                {
+                  m_graphics.FillRectangle(primitive.amvzo, rect);
+                }
+                else if (useWriter)
+                {
+                  m_vectorWriter.angje(primitive.amvzo, rect);
+                }
+              }
+            }
+
+            break;
+
+          case tasmu.sitfw.amvjl:
+            {
+              PointF[] triangle = new PointF[3];
+              int index = 0;
+              // Vertices are consumed three at a time, so the count must be a multiple of three.
+              // The colour comes from the last vertex of each triangle.
+              while (index < count)
+              {
+                for (int corner = 0; corner < 3; corner++)
+                {
+                  triangle[corner] = new PointF(primitive.amvzj[index].X, primitive.amvzj[index].Y);
+                  index++;
+                }
+
+                if (0 < primitive.amvzk.Count)
+                {
+                  SolidBrush triangleBrush = new SolidBrush(tasnc.amwjk(primitive.amvzk[index - 1]));
+                  if (useGraphics)
+                  {
+                    m_graphics.FillPolygon(triangleBrush, triangle);
+                  }
+                  else if (useWriter)
+                  {
+                    m_vectorWriter.angjg(triangleBrush, triangle);
+                  }
+                }
+                else if (useGraphics)
+                {
+                  m_graphics.FillPolygon(primitive.amvzo, triangle);
+                }
+                else if (useWriter)
+                {
+                  m_vectorWriter.angjg(primitive.amvzo, triangle);
+                }
+              }
+
+              break;
+            }
+
+          case tasmu.sitfw.amwac:
+            if (useGraphics)
+            {
+              m_graphics.FillPolygon(primitive.amvzo, tasnc.amwid<PointF>(primitive.amvzj));
+            }
+            else if (useWriter)
+            {
+              m_vectorWriter.angjg(primitive.amvzo, tasnc.amwid<PointF>(primitive.amvzj));
+            }
+
+            break;
+
+          case tasmu.sitfw.amwad:
+            {
+              // Each polygon has amvzt vertices. Any trailing vertices that do not fill a whole
+              // polygon are ignored.
+              int polygonCount = primitive.amvzj.Count / primitive.amvzt;
+              int start = 0;
+              PointF[] polygon = new PointF[primitive.amvzt];
+              PointF[] allPoints = tasnc.amwid<PointF>(primitive.amvzj);
+              SolidBrush polygonBrush = null;
+              Color brushColor = Color.Black;
+              for (int i = 0; i < polygonCount; i++)
+              {
+                Array.Copy(allPoints, start, polygon, 0, primitive.amvzt);
+                if (0 < primitive.amvzk.Count)
+                {
+                  // A new brush is created only when the colour changes between consecutive
+                  // polygons.
+                  if (polygonBrush == null || brushColor != tasnc.amwjk(primitive.amvzk[start]))
+                  {
+                    brushColor = tasnc.amwjk(primitive.amvzk[start]);
+                    polygonBrush = new SolidBrush(brushColor);
+                  }
+
+                  if (useGraphics)
+                  {
+                    m_graphics.FillPolygon(polygonBrush, polygon);
+                  }
+                  else if (useWriter)
+                  {
+                    m_vectorWriter.angjg(polygonBrush, polygon);
+                  }
+                }
+                else if (useGraphics)
+                {
+                  m_graphics.FillPolygon(primitive.amvzo, polygon);
+                }
+                else if (useWriter)
+                {
+                  m_vectorWriter.angjg(primitive.amvzo, polygon);
+                }
+
+                start += primitive.amvzt;
+              }
+
+              break;
+            }
+
+          default:
+            break;
+        }
+      }
+    }
+    catch (Exception ex)
+    {
+      // Only the listed HRESULTs are reported to the chart. Any other exception is swallowed
+      // silently and drawing continues.
+      int hResult = Marshal.GetHRForException(ex);
+      if (hResult == OverflowHResult || hResult == GenericErrorHResult)
+      {
+        m_chart.amxpa(MessageSeverity.Information, MessageType.DrawingOfImageFailed, this, tastd.anfys(15542), ex.StackTrace, false, ex);
+      }
+    }
+
+    // The primitive's brush and pen are released even when drawing threw. This means a primitive
+    // cannot be drawn twice with dispose set.
+    if (dispose)
+    {
+      DisposePrimitive(primitive);
+    }
+  }
+
+  public static void DisposePrimitive(tasmu primitive)
+  {
+    if (primitive != null)
+    {
+      if (primitive.amvzo != null)
+      {
+        primitive.amvzo.Dispose();
+        primitive.amvzo = null;
+      }
+
+      if (primitive.amvzn != null)
+      {
+        primitive.amvzn.Dispose();
+        primitive.amvzn = null;
+      }
+    }
+  }
+
+  public void ReleasePrimitive(tasmu primitive)
+  {
+    DisposePrimitive(primitive);
+  }
+
+  private static void ApplyCaps(Pen pen, bool round)
+  {
+    if (round)
+    {
+      pen.EndCap = LineCap.Round;
+      pen.StartCap = LineCap.Round;
+      pen.LineJoin = LineJoin.Round;
+    }
+    else
+    {
+      pen.EndCap = LineCap.Flat;
+      pen.StartCap = LineCap.Flat;
+      pen.LineJoin = LineJoin.MiterClipped;
+    }
+  }
+
+  private static void ApplyLinePattern(Pen pen, LinePattern pattern, float width, int scale)
+  {
+    switch (pattern)
+    {
+      case LinePattern.Solid:
+        pen.DashStyle = DashStyle.Solid;
+        break;
+      case LinePattern.Dash:
+        pen.DashPattern = new float[] { scale * 2, scale * 2 };
+        break;
+      case LinePattern.DashDot:
+        pen.DashPattern = new float[] { scale * 2, scale, scale, scale };
+        break;
+      case LinePattern.Dot:
+        pen.DashPattern = new float[] { width, width * scale };
+        break;
+      case LinePattern.SmallDot:
+        pen.DashPattern = new float[] { scale, scale };
+        break;
+      default:
+        break;
+    }
+  }
+
+  private static void ApplyLinePattern(Pen pen, tasis pattern, float width, int scale)
+  {
+    switch (pattern)
+    {
+      case tasis.amvhf:
+        pen.DashStyle = DashStyle.Solid;
+        break;
+      case tasis.amvie:
+        pen.DashPattern = new float[] { scale * 2, scale * 2 };
+        break;
+      case tasis.amvif:
+        pen.DashPattern = new float[] { scale * 2, scale, scale, scale };
+        break;
+      case tasis.amvid:
+        pen.DashPattern = new float[] { width, width * scale };
+        break;
+      case tasis.amvig:
+        pen.DashPattern = new float[] { scale, scale };
+        break;
+      default:
+        break;
+    }
+  }
+
+  public tasmu CreateLine(PointFloat[] points, bool asStrip, LineStyle style, bool roundCaps)
+  {
+    if (points == null || points.Length < 2)
+    {
+      return null;
+    }
+
+    tasmu line = new tasmu(asStrip ? tasmu.sitfw.amvjk : tasmu.sitfw.amvjl);
+    line.amvzn = new Pen(tasnc.amwjk(style.amvlw));
+    line.amvzn.Width = (float)style.m_dWidth;
+    line.amvzn.DashStyle = DashStyle.Custom;
+    ApplyCaps(line.amvzn, roundCaps);
+    ApplyLinePattern(line.amvzn, style.m_enumPattern, (float)style.m_dWidth, style.m_iPatternScale);
+
+    line.amvzu(points);
+    return line;
+  }
+
+  public tasmu CreateLine(PointFloat[] points, bool asStrip, float width, tasis pattern, int patternScale, tasit capStyle, int argb, tasiw joinStyle, bool smoothCaps, bool roundCaps)
+  {
+    if (points == null || points.Length < 2)
+    {
+      return null;
+    }
+
+    tasmu line = new tasmu(asStrip ? tasmu.sitfw.amvjk : tasmu.sitfw.amvjl);
+    line.amvzn = new Pen(Color.FromArgb(argb));
+    line.amvzn.Width = width;
+    line.amvzn.DashStyle = DashStyle.Custom;
+    ApplyCaps(line.amvzn, roundCaps);
+    ApplyLinePattern(line.amvzn, pattern, width, patternScale);
+
+    line.amvzu(points);
+    return line;
+  }
+
+  internal void CreateLine(PointFloat[] points, bool asStrip, float width, tasis pattern, int patternScale, tasit capStyle, int argb, tasiw joinStyle, bool smoothCaps, bool roundCaps, int[] colors, ref tasmu line)
+  {
+    if (points == null || points.Length < 2)
+    {
+      return;
+    }
+
+    // The pen of the newly created primitive is configured directly. No colour is set here,
+    // because colours come per segment from amvzl.
+    line = new tasmu(asStrip ? tasmu.sitfw.amvjk : tasmu.sitfw.amvjl);
+    line.amvzn.Width = width;
+    line.amvzn.DashStyle = DashStyle.Custom;
+    ApplyCaps(line.amvzn, smoothCaps);
+    ApplyLinePattern(line.amvzn, pattern, width, patternScale);
+
+    int colorCount = colors.Length;
+    // The primitive type is switched to per-segment coloured lines, whichever of asStrip was
+    // requested.
+    line.amvzm = tasmu.sitfw.amvzz;
+    line.amvzl = new List<ColorRD>(colorCount);
+    for (int i = 0; i < colorCount; i++)
+    {
+      line.amvzl.Add(ColorRD.FromArgb(colors[i]));
+    }
+
+    line.amvzu((IList<PointFloat>)points, (IList<ColorRD>)line.amvzl);
+  }
+
+  internal tasmu CreateColoredLine(PointFloat[] points, bool asStrip, LineStyle style, bool roundCaps, int[] colors)
+  {
+    if (points == null || points.Length < 2)
+    {
+      return null;
+    }
+
+    tasmu line = new tasmu(asStrip ? tasmu.sitfw.amvjk : tasmu.sitfw.amvjl);
+    line.amvzn.Width = (float)style.m_dWidth;
+    line.amvzn.DashStyle = DashStyle.Custom;
+    ApplyCaps(line.amvzn, roundCaps);
+    ApplyLinePattern(line.amvzn, style.m_enumPattern, (float)style.m_dWidth, style.m_iPatternScale);
+
+    if (colors != null && colors.Length != 0)
+    {
+      int colorCount = colors.Length;
+      line.amvzm = tasmu.sitfw.amvzz;
+      line.amvzl = new List<ColorRD>(colorCount);
+      for (int i = 0; i < colorCount; i++)
+      {
+        line.amvzl.Add(ColorRD.FromArgb(colors[i]));
+      }
+    }
+    else
+    {
+      line.amvzn = new Pen(tasnc.amwjk(style.amvlw));
+    }
+
+    // Returns null when no colour array was supplied, even though a plain pen was created.
+    if (line.amvzl != null)
+    {
+      line.amvzu((IList<PointFloat>)points, (IList<ColorRD>)line.amvzl);
+      return line;
+    }
+
+    return null;
+  }
+
+  internal void Clear(int argb)
+  {
+    if (m_graphics != null)
+    {
+      m_graphics.Clear(Color.FromArgb(argb));
+    }
+
+    if (m_vectorWriter != null)
+    {
+      m_vectorWriter.amvpe(Color.FromArgb(argb));
+    }
+  }
+
+  internal void CreateRectangle(RectangleRD rect, double angle, ColorRD color1, ColorRD color2, ref tasog result)
+  {
+    result = CreateRectangle(rect, angle, color1, color2, 0d);
+  }
+
+  internal tasmu CreateRectangle(RectangleRD rect, double angle, ColorRD color1, ColorRD color2, double gradientAngle)
+  {
+    if (rect.Width <= 0f || rect.Height <= 0f)
+    {
+      return null;
+    }
+
+    tasmu fill = new tasmu(tasmu.sitfw.amwac);
+    fill.amvzn = null;
+    angle %= 360d;
+    PointFloat[] corners;
+
+    // An angle that is a whole multiple of 360 produces an axis-aligned rectangle from two
+    // corners. Any other angle produces a rotated four-corner polygon around the centre.
+    if (angle % 360d == 0d)
+    {
+      corners = new PointFloat[2];
+      fill.amvzm = tasmu.sitfw.amwab;
+      corners[0] = new PointFloat(rect.X, rect.Y);
+      corners[1] = new PointFloat(rect.Right, rect.Bottom);
+      if (color1 != color2)
+      {
+        // Gradient angles are negated because screen Y grows downward.
+        LinearGradientBrush gradient = new LinearGradientBrush(
+          tasnc.amwjd(new RectangleRD(rect.X, rect.Y, rect.Width, rect.Height)),
+          tasnc.amwjk(color1),
+          tasnc.amwjk(color2),
+          -(float)gradientAngle);
+        ColorBlend blend = new ColorBlend(2);
+        blend.Colors = new Color[] { tasnc.amwjk(color1), tasnc.amwjk(color2) };
+        blend.Positions = new float[] { 0f, 1f };
+        gradient.InterpolationColors = blend;
+        fill.amvzo = gradient;
+      }
+      else
+      {
+        fill.amvzo = new SolidBrush(tasnc.amwjk(color1));
+      }
+    }
+    else
+    {
+      corners = new PointFloat[4];
+      float left = -rect.Width / 2f;
+      float top = -rect.Height / 2f;
+      float right = rect.Width / 2f;
+      float bottom = rect.Height / 2f;
+      angle = -MathRoutines.DegreesAsRadians(angle);
+      corners[0] = MathRoutines.amvkw(new PointFloat(left, top), angle);
+      corners[1] = MathRoutines.amvkw(new PointFloat(right, top), angle);
+      corners[2] = MathRoutines.amvkw(new PointFloat(right, bottom), angle);
+      corners[3] = MathRoutines.amvkw(new PointFloat(left, bottom), angle);
+      float centerX = rect.Left + rect.Width / 2f;
+      float centerY = rect.Top + rect.Height / 2f;
+      for (int i = 0; i < 4; i++)
+      {
+        corners[i].X += centerX;
+        corners[i].Y += centerY;
+      }
+
+      if (color1 != color2)
+      {
+        // A rotated gradient spans the axis-aligned bounding box of the four rotated corners.
+        float minX = Math.Min(corners[0].X, corners[1].X);
+        minX = Math.Min(minX, corners[2].X);
+        minX = Math.Min(minX, corners[3].X);
+        float boundsWidth = Math.Max(Math.Max(Math.Max(corners[0].X, corners[1].X), corners[2].X), corners[3].X) - minX;
+        float minY = Math.Min(corners[0].Y, corners[1].Y);
+        minY = Math.Min(minY, corners[2].Y);
+        minY = Math.Min(minY, corners[3].Y);
+        float boundsHeight = Math.Max(Math.Max(Math.Max(corners[0].Y, corners[1].Y), corners[2].Y), corners[3].Y) - minY;
+        RectangleF bounds = new RectangleF(minX, minY, boundsWidth, boundsHeight);
+        float brushAngle = (float)MathRoutines.RadiansAsDegrees(angle);
+        LinearGradientBrush gradient = new LinearGradientBrush(bounds, tasnc.amwjk(color1), tasnc.amwjk(color2), brushAngle);
+        ColorBlend blend = new ColorBlend(2);
+        blend.Colors = new Color[] { tasnc.amwjk(color1), tasnc.amwjk(color2) };
+        blend.Positions = new float[] { 0f, 1f };
+        gradient.InterpolationColors = blend;
+        fill.amvzo = gradient;
+      }
+      else
+      {
+        fill.amvzo = new SolidBrush(tasnc.amwjk(color1));
+      }
+    }
+
+    fill.amvzu(corners);
+    return fill;
+  }
+
+  internal tasmu CreateRectangle(PointFloat origin, PointFloat position, float width, float height, float angle, ColorRD color1, ColorRD color2)
+  {
+    // origin is a fraction of the size. With (0.5, 0.5) the rectangle is centred on position. For
+    // example, origin.X 0 with width 10 shifts it 5 right.
+    float shiftX = (0.5f - origin.X) * width;
+    float shiftY = (origin.Y - 0.5f) * height;
+    float left = -width / 2f + shiftX;
+    float top = -height / 2f + shiftY;
+    // angle is also passed as the gradient angle, so the gradient rotates with the rectangle.
+    return CreateRectangle(new RectangleRD(left + position.X, top + position.Y, width, height), angle, color1, color2, angle);
+  }
+
+  internal void DrawTexts(IEnumerable<tasjw> texts)
+  {
+    if (texts == null)
+    {
+      return;
+    }
+
+    foreach (tasjw text in texts)
+    {
+      Brush brush = new SolidBrush(tasnc.amwjk(text.amvlw));
+      RectangleRD textBounds = MeasureText(text.amvlq, text.amuxw);
+      float width = textBounds.Width;
+      float height = textBounds.Height;
+      double angle = MathRoutines.DegreesAsRadians(text.amvlz);
+      ChartPointFloat[] corners = new ChartPointFloat[]
+      {
+        MathRoutines.Rotate(new ChartPointFloat(-width / 2f, -height / 2f), angle),
+        MathRoutines.Rotate(new ChartPointFloat(width / 2f, -height / 2f), angle),
+        MathRoutines.Rotate(new ChartPointFloat(width / 2f, height / 2f), angle),
+        MathRoutines.Rotate(new ChartPointFloat(-width / 2f, height / 2f), angle)
+      };
+
+      float maxX = float.MinValue;
+      float minX = float.MaxValue;
+      float maxY = float.MinValue;
+      float minY = float.MaxValue;
+      for (int i = 0; i < corners.Length; i++)
+      {
+        if (corners[i].X > maxX)
+        {
+          maxX = corners[i].X;
+        }
+
+        if (corners[i].X < minX)
+        {
+          minX = corners[i].X;
+        }
+
+        if (corners[i].Y > maxY)
+        {
+          maxY = corners[i].Y;
+        }
+
+        if (corners[i].Y < minY)
+        {
+          minY = corners[i].Y;
+        }
+      }
+
+      float shiftX = 0f;
+      float shiftY = 0f;
+      // The alignment shifts the rotated text so that its bounding box ends or starts at the
+      // anchor. With the other value it stays centred.
+      if (text.amvlx == tasim.amutu)
+      {
+        shiftX = -maxX;
+      }
+      else if (text.amvlx == tasim.amutv)
+      {
+        shiftX = -minX;
+      }
+
+      if (text.amvly == tasim.amutu)
+      {
+        shiftY = -maxY;
+      }
+      else if (text.amvly == tasim.amutv)
+      {
+        shiftY = -minY;
+      }
+
+      taskh font = text.amuxw;
+      if (m_targetType == tasnm.amwks)
+      {
+        Matrix saved = m_vectorWriter.amvsf;
+        m_vectorWriter.angin();
+        m_vectorWriter.angir((float)(-text.amvlz));
+        m_vectorWriter.angip(text.amvlv.X + shiftX, text.amvlv.Y + shiftY, MatrixOrder.Append);
+        taskh scaledFont = font;
+        // Vector output scales the font by the DPI factor and adds the ascent, because the vector
+        // writer positions text at the baseline rather than the top of the cell.
+        if (DpiHelper.amyxn.Y != 1f)
+        {
+          scaledFont = new taskh(font, font.amswc * DpiHelper.amyxn.Y);
+        }
+
+        Font gdiFont = tasnc.amwjn(scaledFont);
+        // ascent = cell ascent × font height at the reference DPI ÷ line spacing ÷ DPI scale.
+        float ascent = gdiFont.FontFamily.GetCellAscent(gdiFont.Style) * gdiFont.GetHeight(DpiHelper.amyxq.Y)
+          / gdiFont.FontFamily.GetLineSpacing(gdiFont.Style) / DpiHelper.amyxn.Y;
+        StringFormat format = StringFormat.GenericTypographic;
+        format.FormatFlags |= StringFormatFlags.MeasureTrailingSpaces;
+        m_vectorWriter.anggn(text.amvlq, gdiFont, brush, new PointF(-width / 2f, -height / 2f + ascent), format);
+        m_vectorWriter.amvsf = saved;
+        if (gdiFont != null)
+        {
+          gdiFont.Dispose();
+        }
+      }
+      else
+      {
+        Matrix saved = m_graphics.Transform;
+        m_graphics.RotateTransform((float)(-text.amvlz));
+        m_graphics.TranslateTransform(text.amvlv.X + shiftX, text.amvlv.Y + shiftY, MatrixOrder.Append);
+        StringFormat format = StringFormat.GenericTypographic;
+        format.FormatFlags |= StringFormatFlags.MeasureTrailingSpaces;
+        m_graphics.DrawString(text.amvlq, tasnc.amwjn(font), brush, new PointF(-width / 2f, -height / 2f), format);
+        m_graphics.Transform = saved;
+      }
+    }
+  }
+
+  internal RectangleRD GetClipRect()
+  {
+    return m_clipRect;
+  }
+
+  internal void SetClipRect(RectangleRD rect)
+  {
+    m_clipRect = rect;
+    if (m_graphics != null)
+    {
+      // An empty rectangle clears both clip paths and the clip itself, instead of clipping to
+      // nothing.
+      if (m_clipRect.IsEmpty)
+      {
+        ResetClipPaths();
+        ApplyClipPaths();
+        m_graphics.ResetClip();
+        return;
+      }
+
+      m_graphics.SetClip(new RectangleF(m_clipRect.X, m_clipRect.Y, m_clipRect.Width, m_clipRect.Height));
+      return;
+    }
+
+    if (m_vectorWriter != null)
+    {
+      if (m_clipRect.IsEmpty)
+      {
+        ResetClipPaths();
+        ApplyClipPaths();
+        m_vectorWriter.angju();
+        return;
+      }
+
+      m_vectorWriter.angjr(new RectangleF(m_clipRect.X, m_clipRect.Y, m_clipRect.Width, m_clipRect.Height));
+    }
+  }
+
+  internal void FillRectangle(RectangleRD rect, ColorRD color)
+  {
+    DrawPrimitive(CreateRectangle(rect, 0d, color, color, 0d), true);
+  }
+
+  internal RectangleRD DrawBorder(RectangleRD rect, PointFloat origin, double angle, BorderType borderType, float borderWidth, ColorRD color, ColorRD secondaryColor)
+  {
+    RectangleRD result = RectangleRD.Empty;
+    if (m_graphics == null && m_vectorWriter == null)
+    {
+      return result;
+    }
+
+    float width = rect.Width;
+    float height = rect.Height;
+    PointF center = new PointF(rect.X + width / 2f, rect.Y + height / 2f);
+    PointF pivot = new PointF(center.X, center.Y);
+    int cornerCount = 4;
+    PointF[] corners = new PointF[cornerCount];
+    // A non-centre origin or a non-right angle builds the corners relative to origin. Otherwise
+    // they are centred.
+    if (origin.X != 0.5f || origin.Y != 0.5f || angle % 90d != 0d)
+    {
+      corners[0].X = -origin.X * width;
+      corners[0].Y = -origin.Y * height;
+      corners[1].X = (1f - origin.X) * width;
+      corners[1].Y = -origin.Y * height;
+      corners[2].X = (1f - origin.X) * width;
+      corners[2].Y = (1f - origin.Y) * height;
+      corners[3].X = -origin.X * width;
+      corners[3].Y = (1f - origin.Y) * height;
+    }
+    else
+    {
+      corners[0].X = -width / 2f;
+      corners[0].Y = -height / 2f;
+      corners[1].X = width / 2f;
+      corners[1].Y = -height / 2f;
+      corners[2].X = width / 2f;
+      corners[2].Y = height / 2f;
+      corners[3].X = -width / 2f;
+      corners[3].Y = height / 2f;
+    }
+
+    PointF[] outer = null;
+    PointF[] inner = null;
+    if (borderType == BorderType.Inner && borderWidth > 0f)
+    {
+      inner = new PointF[cornerCount];
+      inner[0].X = corners[0].X + borderWidth;
+      inner[0].Y = corners[0].Y + borderWidth;
+      inner[1].X = corners[1].X - borderWidth;
+      inner[1].Y = corners[1].Y + borderWidth;
+      inner[2].X = corners[2].X - borderWidth;
+      inner[2].Y = corners[2].Y - borderWidth;
+      inner[3].X = corners[3].X + borderWidth;
+      inner[3].Y = corners[3].Y - borderWidth;
+    }
+    else if (borderType == BorderType.Outer && borderWidth > 0f)
+    {
+      outer = new PointF[cornerCount];
+      outer[0].X = corners[0].X - borderWidth;
+      outer[0].Y = corners[0].Y - borderWidth;
+      outer[1].X = corners[1].X + borderWidth;
+      outer[1].Y = corners[1].Y - borderWidth;
+      outer[2].X = corners[2].X + borderWidth;
+      outer[2].Y = corners[2].Y + borderWidth;
+      outer[3].X = corners[3].X - borderWidth;
+      outer[3].Y = corners[3].Y + borderWidth;
+    }
+
+    // Only one of inner or outer is ever built, so there are at most 8 triangles, i.e. 24
+    // vertices.
+    int triangleCount = 0;
+    if (outer != null)
+    {
+      triangleCount += 8;
+    }
+
+    if (inner != null)
+    {
+      triangleCount += 8;
+    }
+
+    PointFloat[] vertices = new PointFloat[triangleCount * 3];
+    PointF[] innerEdge;
+    PointF[] outerEdge = null;
+    if (borderType == BorderType.Inner && borderWidth > 0f)
+    {
+      innerEdge = inner;
+      outerEdge = corners;
+    }
+    else if (borderType == BorderType.Outer)
+    {
+      innerEdge = corners;
+      outerEdge = outer;
+    }
+    else
+    {
+      innerEdge = corners;
+    }
+
+    // Eight triangles, two per side, fill the band between the two edges. With no border width
+    // there is no outer edge, so nothing is drawn.
+    if (outerEdge != null)
+    {
+      PointF[] sequence = new PointF[]
+      {
+        outerEdge[0], innerEdge[1], innerEdge[0],
+        outerEdge[0], outerEdge[1], innerEdge[1],
+        innerEdge[1], outerEdge[1], innerEdge[2],
+        outerEdge[1], outerEdge[2], innerEdge[2],
+        outerEdge[2], innerEdge[3], innerEdge[2],
+        outerEdge[2], outerEdge[3], innerEdge[3],
+        outerEdge[0], innerEdge[0], outerEdge[3],
+        innerEdge[0], innerEdge[3], outerEdge[3]
+      };
+
+      for (int i = 0; i < sequence.Length; i++)
+      {
+        vertices[i].X = sequence[i].X;
+        vertices[i].Y = sequence[i].Y;
+      }
+    }
+
+    if (vertices.Length == 0)
+    {
+      return result;
+    }
+
+    if (m_targetType == tasnm.amwks)
+    {
+      Matrix saved = m_vectorWriter.amvsf;
+      m_vectorWriter.angir((float)(-angle));
+      m_vectorWriter.angip(pivot.X, pivot.Y, MatrixOrder.Append);
+      DrawPrimitive(CreateTriangles(vertices, color, true), true);
+      m_vectorWriter.amvsf = saved;
+    }
+    else
+    {
+      Matrix saved = m_graphics.Transform;
+      m_graphics.RotateTransform((float)(-angle));
+      m_graphics.TranslateTransform(pivot.X, pivot.Y, MatrixOrder.Append);
+      DrawPrimitive(CreateTriangles(vertices, color, true), true);
+      m_graphics.Transform = saved;
+    }
+
+    // The returned rectangle is always empty.
+    return result;
+  }
+
+  private static PointFloat[] RectangleCorners(RectangleRD rect)
+  {
+    return new PointFloat[] { new PointFloat(rect.Left, rect.Top), new PointFloat(rect.Right, rect.Bottom) };
+  }
+
+  internal tasmu CreatePoints(PointFloat[] points, tasqt style, PointColoringTarget coloringTarget = PointColoringTarget.Off, int[] pointColors = null)
+  {
+    tasmu shapes = new tasmu(tasmu.sitfw.amvji);
+    shapes.amvzo = new SolidBrush(tasnc.amwjk(style.amyme));
+    tashn<ColorRD> fillColors = (tashn<ColorRD>)style.amyme;
+    tashn<ColorRD> borderColors = (tashn<ColorRD>)style.amzdr;
+    bool hollowShape = false;
+    bool usePointColors = coloringTarget != default(PointColoringTarget) && pointColors != null && pointColors.Length != 0;
+
+    if (usePointColors)
+    {
+      ColorRD[] colors = new ColorRD[pointColors.Length];
+      Parallel.For(0, pointColors.Length, tasei.amsvv, i => colors[i] = ColorRD.FromArgb(pointColors[i]));
+      if (coloringTarget == PointColoringTarget.Color1)
+      {
+        fillColors = (tashn<ColorRD>)colors;
+      }
+      else if (coloringTarget == PointColoringTarget.BorderColor)
+      {
+        borderColors = (tashn<ColorRD>)colors;
+      }
+    }
+
+    if (style.amzpa == Shape.Circle)
+    {
+      float borderWidth = (float)style.amzoy;
+      if (borderWidth <= 0f)
+      {
+        shapes.amvzr = (float)style.amzor;
+        shapes.amvzs = (float)style.amzos;
+        shapes.amvzu(points, (ColorRD[])fillColors);
+      }
+      else
+      {
+        shapes.amvzm = tasmu.sitfw.amvjl;
+        int pointCount = points.Length;
+        PointFloat[] centers = new PointFloat[pointCount];
+        for (int i = 0; i < pointCount; i++)
+        {
+          centers[i] = new PointFloat(points[i].X, points[i].Y);
+        }
+
+        ColorRD firstColor = fillColors[0];
+        SharpDX.Vector2[] outline;
+        PointFloat[] borderVertices = tasou.amtgh(centers, (float)style.amzor, (float)style.amzos, (float)style.amvlz, firstColor.amvqd(), borderWidth, out outline);
+        int vertexCount = borderVertices.Length;
+        PointFloat[] triangle = new PointFloat[3];
+        // Each marker produces the same number of triangles, so a marker index is triangle index ÷
+        // trianglesPerPoint.
+        int trianglesPerPoint = vertexCount / pointCount / 3;
+        ColorRD[] triangleColors = new ColorRD[3];
+        for (int t = 0; t < vertexCount / 3; t++)
+        {
+          if (t % trianglesPerPoint == 0)
+          {
+            triangleColors[0] = triangleColors[1] = triangleColors[2] = borderColors[t / trianglesPerPoint];
+          }
+
+          for (int k = 0; k < 3; k++)
+          {
+            triangle[k].X = borderVertices[t * 3 + k].X;
+            triangle[k].Y = borderVertices[t * 3 + k].Y;
+          }
+
+          shapes.amvzu(triangle, triangleColors);
+        }
+
+        tasjr[] fillVertices = tasou.amtgi(centers, (float)style.amzor, (float)style.amzos, (float)style.amvlz, style.amyme.amvqd(), style.amymf.amvqd(), borderWidth, (tasio)style.amzox, outline);
+        int fillCount = fillVertices.Length;
+        trianglesPerPoint = fillCount / pointCount / 3;
+        for (int t = 0; t < fillCount / 3; t++)
+        {
+          if (t % trianglesPerPoint == 0)
+          {
+            triangleColors[0] = triangleColors[1] = triangleColors[2] = fillColors[t / trianglesPerPoint];
+          }
+
+          for (int k = 0; k < 3; k++)
+          {
+            triangle[k].X = fillVertices[t * 3 + k].amsyz;
+            triangle[k].Y = fillVertices[t * 3 + k].amsza;
+          }
+
+          shapes.amvzu(triangle, triangleColors);
+        }
+      }
+    }
+    else if (style.amzpa == Shape.Rectangle)
+    {
+      if (style.amvlz % 360d == 0d)
+      {
+        shapes.amvzm = tasmu.sitfw.amwab;
+        int pointCount = points.Length;
+        float halfWidth = (float)(style.amzor / 2d);
+        float halfHeight = (float)(style.amzos / 2d);
+        int border = (int)style.amzoy;
+        for (int i = 0; i < pointCount; i++)
+        {
+          int left = (int)(points[i].X - halfWidth - border);
+          int top = (int)(points[i].Y - halfHeight - border);
+          // Outer bounds include the border on both sides, and the fill sits inside them. For
+          // example, point 10, width 6, border 1 gives left 6, right 14 and a fill from 7 with
+          // width 6.
+          int right = (int)(left + halfWidth * 2f + border * 2);
+          int bottom = (int)(top + halfHeight * 2f + border * 2);
+          int outerWidth = right - left;
+          int outerHeight = bottom - top;
+          RectangleRD rect = new RectangleRD(left + border, top + border, right - left - border * 2, bottom - top - border * 2);
+          ColorRD[] cornerColors = new ColorRD[] { fillColors[i], fillColors[i] };
+          shapes.amvzu(RectangleCorners(rect), cornerColors);
+          // Four border strips: top and bottom span the full width, while the right and left
+          // strips sit between them so that the corners do not overlap.
+          if (0 < border)
+          {
+            cornerColors[0] = borderColors[i];
+            cornerColors[1] = borderColors[i];
+
+            rect.X = left;
+            rect.Y = top;
+            rect.Width = outerWidth;
+            rect.Height = border;
+            shapes.amvzu(RectangleCorners(rect), cornerColors);
+
+            rect.X = right - border;
+            rect.Y = top + border;
+            rect.Width = border;
+            rect.Height = outerHeight - border * 2;
+            shapes.amvzu(RectangleCorners(rect), cornerColors);
+
+            rect.X = left;
+            rect.Y = bottom - border;
+            rect.Width = outerWidth;
+            rect.Height = border;
+            shapes.amvzu(RectangleCorners(rect), cornerColors);
+
+            rect.X = left;
+            rect.Y = top + border;
+            rect.Width = border;
+            rect.Height = outerHeight - border * 2f;
+            shapes.amvzu(RectangleCorners(rect), cornerColors);
+          }
+        }
+      }
+      else
+      {
+        shapes.amvzm = tasmu.sitfw.amwad;
+        int pointCount = points.Length;
+        float halfWidth = (float)(style.amzor / 2d);
+        float halfHeight = (float)(style.amzos / 2d);
+        float border = (float)style.amzoy;
+        double angle = MathRoutines.DegreesAsRadians(-style.amvlz);
+        ChartPointFloat[] offsets = new ChartPointFloat[]
+        {
+          MathRoutines.Rotate(new ChartPointFloat(-halfWidth, -halfHeight), angle),
+          MathRoutines.Rotate(new ChartPointFloat(halfWidth, -halfHeight), angle),
+          MathRoutines.Rotate(new ChartPointFloat(halfWidth, halfHeight), angle),
+          MathRoutines.Rotate(new ChartPointFloat(-halfWidth, halfHeight), angle),
+          MathRoutines.Rotate(new ChartPointFloat(-halfWidth - border, -halfHeight - border), angle),
+          MathRoutines.Rotate(new ChartPointFloat(halfWidth + border, -halfHeight - border), angle),
+          MathRoutines.Rotate(new ChartPointFloat(halfWidth + border, halfHeight + border), angle),
+          MathRoutines.Rotate(new ChartPointFloat(-halfWidth - border, halfHeight + border), angle),
+          MathRoutines.Rotate(new ChartPointFloat(-halfWidth - border, -halfHeight), angle),
+          MathRoutines.Rotate(new ChartPointFloat(halfWidth + border, -halfHeight), angle),
+          MathRoutines.Rotate(new ChartPointFloat(halfWidth + border, halfHeight), angle),
+          MathRoutines.Rotate(new ChartPointFloat(-halfWidth - border, halfHeight), angle)
+        };
+
+        PointFloat[] borderQuads = new PointFloat[16];
+        ColorRD[] borderQuadColors = new ColorRD[16];
+        ColorRD[] fillQuadColors = new ColorRD[4];
+        shapes.amvzt = 4;
+        PointFloat[] quad = new PointFloat[4];
+        for (int i = 0; i < pointCount; i++)
+        {
+          // Colours are refilled per point only when point colours are in use. Otherwise the first
+          // point's colours are reused for all points.
+          if (usePointColors || i == 0)
+          {
+            fillQuadColors = new ColorRD[] { fillColors[i], fillColors[i], fillColors[i], fillColors[i] };
+            for (int k = 0; k < 16; k++)
+            {
+              borderQuadColors[k] = borderColors[i];
+            }
+          }
+
+          for (int k = 0; k < 4; k++)
+          {
+            quad[k].X = points[i].X + offsets[k].X;
+            quad[k].Y = points[i].Y + offsets[k].Y;
+          }
+
+          if (border <= 0f)
+          {
+            shapes.amvzu(quad);
+          }
+          else
+          {
+            shapes.amvzu(quad, fillQuadColors);
+            for (int k = 0; k < 16; k++)
+            {
+              int corner = RotatedRectangleBorderCorners[k];
+              borderQuads[k].X = points[i].X + offsets[corner].X;
+              borderQuads[k].Y = points[i].Y + offsets[corner].Y;
+            }
+
+            shapes.amvzu(borderQuads, borderQuadColors);
+          }
+        }
+      }
+    }
+    else if (style.amzpa == Shape.Triangle)
+    {
+      shapes.amvzm = tasmu.sitfw.amvjl;
+      int pointCount = points.Length;
+      if (style.amzoy <= 0d)
+      {
+        float halfWidth = (float)(style.amzor / 2d);
+        float halfHeight = (float)(style.amzos / 2d);
+        double angle = MathRoutines.DegreesAsRadians(-style.amvlz);
+        ChartPointFloat leftCorner = MathRoutines.Rotate(new ChartPointFloat(-halfWidth, halfHeight), angle);
+        ChartPointFloat apex = MathRoutines.Rotate(new ChartPointFloat(0f, -halfHeight), angle);
+        ChartPointFloat rightCorner = MathRoutines.Rotate(new ChartPointFloat(halfWidth, halfHeight), angle);
+        for (int i = 0; i < pointCount; i++)
+        {
+          PointFloat[] triangle = new PointFloat[]
+          {
+            new PointFloat(points[i].X + leftCorner.X, points[i].Y + leftCorner.Y),
+            new PointFloat(points[i].X + apex.X, points[i].Y + apex.Y),
+            new PointFloat(points[i].X + rightCorner.X, points[i].Y + rightCorner.Y)
+          };
+          ColorRD[] triangleColors = new ColorRD[] { fillColors[i], fillColors[i], fillColors[i] };
+          shapes.amvzu(triangle, triangleColors);
+        }
+      }
+      else
+      {
+        int cornerCount = 3;
+        SharpDX.Vector2 up = new SharpDX.Vector2(0f, -1f);
+        float border = (float)style.amzoy;
+        float scale = 0.63661975f;
+        SharpDX.Matrix outerScaling = SharpDX.Matrix.Scaling((float)((style.amzor + border * 2f) * scale), (float)((style.amzos + border * 2f) * scale), 0f);
+        SharpDX.Matrix innerScaling = SharpDX.Matrix.Scaling((float)(style.amzor * scale), (float)(style.amzos * scale), 0f);
+        SharpDX.Matrix rotation = SharpDX.Matrix.RotationZ((float)(-style.amvlz * Math.PI / 180d));
+        SharpDX.Vector2[] outerCorners = new SharpDX.Vector2[cornerCount];
+        SharpDX.Vector2[] innerCorners = new SharpDX.Vector2[cornerCount];
+        for (int k = 0; k < cornerCount; k++)
+        {
+          // Corners sit at 120° steps starting from straight up, then are scaled and rotated by
+          // the marker angle.
+          SharpDX.Matrix cornerRotation = SharpDX.Matrix.RotationZ((float)((k + 1) * 2d * Math.PI / cornerCount));
+          outerCorners[k] = SharpDX.Vector2.TransformCoordinate(up, cornerRotation);
+          outerCorners[k] = SharpDX.Vector2.TransformCoordinate(outerCorners[k], outerScaling * rotation);
+          innerCorners[k] = SharpDX.Vector2.TransformCoordinate(up, cornerRotation);
+          innerCorners[k] = SharpDX.Vector2.TransformCoordinate(innerCorners[k], innerScaling * rotation);
+        }
+
+        ColorRD[] fillTriangleColors = new ColorRD[3];
+        ColorRD[] borderTriangleColors = new ColorRD[18];
+        PointFloat[] triangle = new PointFloat[3];
+        PointFloat[] borderTriangles = new PointFloat[18];
+        for (int i = 0; i < pointCount; i++)
+        {
+          if (usePointColors || i == 0)
+          {
+            fillTriangleColors[0] = fillTriangleColors[1] = fillTriangleColors[2] = fillColors[i];
+            for (int k = 0; k < 18; k++)
+            {
+              borderTriangleColors[k] = borderColors[i];
+            }
+          }
+
+          for (int k = 0; k < 3; k++)
+          {
+            triangle[k].X = points[i].X + innerCorners[k].X;
+            triangle[k].Y = points[i].Y + innerCorners[k].Y;
+          }
+
+          if (border <= 0f)
+          {
+            shapes.amvzu(triangle);
+          }
+          else
+          {
+            shapes.amvzu(triangle, fillTriangleColors);
+            for (int k = 0; k < 18; k++)
+            {
+              SharpDX.Vector2 corner = TriangleBorderIsOuter[k]
+                ? outerCorners[TriangleBorderCorners[k]]
+                : innerCorners[TriangleBorderCorners[k]];
+              borderTriangles[k].X = points[i].X + corner.X;
+              borderTriangles[k].Y = points[i].Y + corner.Y;
+            }
+
+            shapes.amvzu(borderTriangles, borderTriangleColors);
+          }
+        }
+      }
+    }
+    else
+    {
+      if (!fillColors.amuyw)
+      {
+        shapes.amvzo = new SolidBrush(tasnc.amwjk((ColorRD)fillColors));
+      }
+
+      tasjr[] vertices = null;
+      int pointCount = points.Length;
+      PointFloat[] centers = new PointFloat[pointCount];
+      for (int i = 0; i < pointCount; i++)
+      {
+        centers[i] = new PointFloat(points[i].X, points[i].Y);
+      }
+
+      tasho color1 = (tasho)style.amyme.amvqd();
+      tasho color2 = (tasho)style.amymf.amvqd();
+      tasho color3 = (tasho)style.amzds.amvqd();
+      tasho borderColor = (tasho)style.amzdr.amvqd();
+      if (usePointColors)
+      {
+        switch (coloringTarget)
+        {
+          case PointColoringTarget.Color1:
+            color1 = (tasho)pointColors;
+            break;
+          case PointColoringTarget.Color2:
+            color2 = (tasho)pointColors;
+            break;
+          case PointColoringTarget.Color3:
+            color3 = (tasho)pointColors;
+            break;
+          case PointColoringTarget.BorderColor:
+            borderColor = (tasho)pointColors;
+            break;
+          default:
+            break;
+        }
+      }
+
+      if (style.amzpa == Shape.Cross)
+      {
+        vertices = tasou.amtgj(centers, (float)style.amzor, (float)style.amzos, (float)style.amvlz, color1, color2, borderColor, (float)style.amzoy, (tasio)style.amzox);
+      }
+      else if (style.amzpa == Shape.CrossAim)
+      {
+        vertices = tasou.amtgg(centers, (float)style.amzor, (float)style.amzos, (float)style.amvlz, color1, color2, borderColor, (float)style.amzoy, (tasio)style.amzox);
+      }
+      else if (style.amzpa == Shape.Flag || style.amzpa == Shape.FlagLightning)
+      {
+        vertices = tasou.amwrx(centers, (float)style.amzor, (float)style.amzos, (float)style.amvlz, color1, color2, color3, borderColor, (float)style.amzoy, (float)style.amzpg, (tasip)style.amzpa, (tasio)style.amzox);
+      }
+      else if (style.amzpa == default(Shape))
+      {
+        CreateHollowDefaultShape(points, style, shapes);
+        hollowShape = true;
+      }
+      else if (style.amzpa == Shape.HollowBasic)
+      {
+        CreateHollowBasic(points, style, shapes);
+        hollowShape = true;
+      }
+      else if (style.amzpa == Shape.HollowHarmonic)
+      {
+        CreateHollowHarmonic(points, style, shapes);
+        hollowShape = true;
+      }
+      else if (style.amzpa == Shape.HollowActiveSideband)
+      {
+        CreateHollowActiveSideband(points, style, shapes);
+        hollowShape = true;
+      }
+      else if (style.amzpa == Shape.HollowSideband)
+      {
+        CreateHollowSideband(points, style, shapes);
+        hollowShape = true;
+      }
+      else if (style.amzpa == Shape.HollowTailedActive)
+      {
+        CreateHollowTailedActive(points, style, shapes);
+        hollowShape = true;
+      }
+      else if (style.amzpa == Shape.HollowTailed)
+      {
+        CreateHollowTailed(points, style, shapes);
+        hollowShape = true;
+      }
+      else if (style.amzpa == Shape.Bitmap)
+      {
+        if (style.amzpb == null)
+        {
+          if (m_chart != null)
+          {
+            m_chart.amxpa(MessageSeverity.Warning, MessageType.InvalidPropertySetting, this, tastd.anfys(15178), new System.Diagnostics.StackTrace().ToString(), false, null);
+          }
+
+          return shapes;
+        }
+
+        shapes.amvzm = tasmu.sitfw.amszr;
+        shapes.amvzp = ChartTools.ConvertImageToFormat32bppArgb(tasnc.amwji(style.amzpb));
+        shapes.amvzq = (float)style.amvlz;
+        shapes.amvzr = (float)style.amzor;
+        shapes.amvzs = (float)style.amzos;
+        shapes.amvzu(points);
+      }
+      else
+      {
+        shapes.amvzm = tasmu.sitfw.amvji;
+        shapes.amvzr = (float)style.amzor;
+        shapes.amvzs = (float)style.amzos;
+        if (fillColors.amuyw)
+        {
+          shapes.amvzu(points, (ColorRD[])fillColors);
+        }
+        else
+        {
+          shapes.amvzu(points);
+        }
+
+        return shapes;
+      }
+
+      // Point colours are applied after the hollow geometry is built, spread evenly across each
+      // marker's vertices.
+      if (shapes != null && hollowShape && coloringTarget == PointColoringTarget.Color1 && pointColors != null && pointColors.Length != 0)
+      {
+        ApplyPointColors(ref shapes, pointCount, color1);
+      }
+
+      if (vertices != null)
+      {
+        shapes.amvzm = tasmu.sitfw.amvjl;
+        int vertexCount = vertices.Length;
+        PointFloat[] positions = new PointFloat[vertexCount];
+        ColorRD[] colors = new ColorRD[vertexCount];
+        for (int i = 0; i < vertexCount; i++)
+        {
+          positions[i].X = vertices[i].amsyz;
+          positions[i].Y = vertices[i].amsza;
+          colors[i] = ColorRD.FromArgb(vertices[i].amsyu);
+        }
+
+        shapes.amvzu(positions, colors);
+      }
+    }
+
+    return shapes;
+  }
+
+  private void ApplyPointColors(ref tasmu shapes, int pointCount, tasho colors)
+  {
+    int vertexCount = shapes.amvzj.Count;
+    // Assumes that every point produced the same number of vertices. For example, 30 vertices for
+    // 10 points means each colour covers 3 vertices.
+    int verticesPerPoint = vertexCount / pointCount;
+    List<ColorRD> vertexColors = new List<ColorRD>(vertexCount);
+    for (int i = 0; i < vertexCount; i++)
+    {
+      vertexColors.Add(ColorRD.FromArgb(colors[i / verticesPerPoint]));
+    }
+
+    shapes.amvzk = vertexColors;
+  }
+
+  internal tasmu CreateRectangles(RectangleRD[] rects, ColorRD fillColor, ColorRD gradientColor, tasil gradient, float borderWidth, ColorRD borderColor)
+  {
+    tasmu result = new tasmu(tasmu.sitfw.amwab);
+    result.amvzo = new SolidBrush(tasnc.amwjk(fillColor));
+    for (int i = 0; i < rects.Length; i++)
+    {
+      result.amvzu(RectangleCorners(rects[i]));
+    }
+
+    return result;
+  }
+
+  internal void DrawText(string text, PointFloat position, PointFloat origin, taskh font, ColorRD color, double angle, ref RectangleRD bounds)
+  {
+    RectangleRD textBounds = MeasureText(text, font);
+    float x = position.X;
+    float y = position.Y;
+    float width = textBounds.Width;
+    float height = textBounds.Height;
+    PointF offset = new PointF(
+      MathRoutines.RoundToInt(-origin.X * width),
+      MathRoutines.RoundToInt(-origin.Y * height));
+    Brush brush = new SolidBrush(tasnc.amwjk(color));
+
+    if (m_targetType == tasnm.amwks)
+    {
+      Matrix saved = m_vectorWriter.amvsf;
+      m_vectorWriter.angir((float)(-angle));
+      m_vectorWriter.angip(x, y, MatrixOrder.Append);
+      taskh scaledFont = font;
+      if (DpiHelper.amyxn.Y != 1f)
+      {
+        scaledFont = new taskh(font, font.amswc * DpiHelper.amyxn.Y);
+      }
+
+      Font gdiFont = tasnc.amwjn(scaledFont);
+      float ascent = gdiFont.FontFamily.GetCellAscent(gdiFont.Style) * gdiFont.GetHeight(DpiHelper.amyxq.Y)
+        / gdiFont.FontFamily.GetLineSpacing(gdiFont.Style) / DpiHelper.amyxn.Y;
+      offset.Y += ascent;
+      StringFormat format = StringFormat.GenericTypographic;
+      format.FormatFlags |= StringFormatFlags.MeasureTrailingSpaces;
+      m_vectorWriter.anggn(text, gdiFont, brush, offset, format);
+      m_vectorWriter.amvsf = saved;
+      gdiFont.Dispose();
+      return;
+    }
+
+    Matrix savedTransform = m_graphics.Transform;
+    m_graphics.RotateTransform((float)(-angle));
+    m_graphics.TranslateTransform(x, y, MatrixOrder.Append);
+    StringFormat stringFormat = StringFormat.GenericTypographic;
+    stringFormat.FormatFlags |= StringFormatFlags.MeasureTrailingSpaces;
+    m_graphics.DrawString(text, tasnc.amwjn(font), brush, offset, stringFormat);
+    m_graphics.Transform = savedTransform;
+  }
+
+  internal List<tasmu> CreateHighLowFill(tasjx[] bars, float width, float height, bool swap, bool useWhite, ColorRD upColor, ColorRD downColor, out List<tasmu> downFills)
+  {
+    downFills = new List<tasmu>();
+    if (bars.Length < 1)
+    {
+      return null;
+    }
+
+    List<tasmu> upList = new List<tasmu>((bars.Length - 1) * 2);
+    List<tasmu> downList = new List<tasmu>((bars.Length - 1) * 2);
+    PointFloat[] quad = new PointFloat[6];
+    PointFloat[] triangle = new PointFloat[3];
+    PointFloat p1, p2, p3, p4, crossing;
+    // A fill is made for each pair of adjacent bars, so a single bar yields an empty list.
+    int segmentCount = bars.Length - 1;
+    if (useWhite)
+    {
+      upColor = downColor = ColorRD.White;
+    }
+
+    for (int i = 0; i < segmentCount; i++)
+    {
+      float startA = bars[i].amvmi;
+      float startB = bars[i].amvmh;
+      float startC = bars[i].amvmk;
+      float startD = bars[i].amvmj;
+      float endA = bars[i + 1].amvmi;
+      float endB = bars[i + 1].amvmh;
+      float endC = bars[i + 1].amvmk;
+      float endD = bars[i + 1].amvmj;
+      if (swap)
+      {
+        float temp = startA;
+        startA = endA;
+        endA = temp;
+        temp = startB;
+        startB = endB;
+        endB = temp;
+        temp = startC;
+        startC = endC;
+        endC = temp;
+        temp = startD;
+        startD = endD;
+        endD = temp;
+      }
+
+      float leftMin = startC;
+      float leftMax = startD;
+      float rightMin = endA;
+      float rightMax = endB;
+      if (startD < leftMin)
+      {
+        leftMin = startD;
+      }
+
+      if (startA < leftMin)
+      {
+        leftMin = startA;
+      }
+
+      if (startB < leftMin)
+      {
+        leftMin = startB;
+      }
+
+      if (leftMax < startC)
+      {
+        leftMax = startC;
+      }
+
+      if (leftMax < startA)
+      {
+        leftMax = startA;
+      }
+
+      if (leftMax < startB)
+      {
+        leftMax = startB;
+      }
+
+      if (endD < rightMin)
+      {
+        rightMin = endD;
+      }
+
+      if (endC < rightMin)
+      {
+        rightMin = endC;
+      }
+
+      if (endB < rightMin)
+      {
+        rightMin = endB;
+      }
+
+      if (rightMax < endD)
+      {
+        rightMax = endD;
+      }
+
+      if (rightMax < endC)
+      {
+        rightMax = endC;
+      }
+
+      if (rightMax < endA)
+      {
+        rightMax = endA;
+      }
+
+      float x0 = bars[i].amvmf;
+      float x1 = bars[i + 1].amvmf;
+      if (swap)
+      {
+        float temp = x0;
+        x0 = x1 - 0.5f;
+        x1 = temp + 0.5f;
+      }
+
+      if (x1 == x0)
+      {
+        x1 += 0.5f;
+      }
+
+      // Only these four values are truncated to integers before the comparisons. The fill corners
+      // keep their full precision.
+      startA = (int)startA;
+      startC = (int)startC;
+      endC = (int)endC;
+      endA = (int)endA;
+
+      if (startA <= startC && endA <= endC)
+      {
+        quad[0] = new PointFloat(x0, leftMin);
+        quad[1] = new PointFloat(x0, leftMax);
+        quad[2] = new PointFloat(x1, rightMax);
+        quad[3] = new PointFloat(x0, leftMin);
+        quad[4] = new PointFloat(x1, rightMax);
+        quad[5] = new PointFloat(x1, rightMin);
+        upList.Add(CreateTriangles(quad, upColor, false));
+      }
+      else if (startC < startA && endC < endA)
+      {
+        quad[0] = new PointFloat(x0, leftMin);
+        quad[1] = new PointFloat(x0, leftMax);
+        quad[2] = new PointFloat(x1, rightMax);
+        quad[3] = new PointFloat(x0, leftMin);
+        quad[4] = new PointFloat(x1, rightMax);
+        quad[5] = new PointFloat(x1, rightMin);
+        downList.Add(CreateTriangles(quad, downColor, false));
+      }
+      else if (startA < startC && endC < endA)
+      {
+        p1 = new PointFloat(x0, leftMin);
+        p2 = new PointFloat(x0, leftMax);
+        p3 = new PointFloat(x1, rightMin);
+        p4 = new PointFloat(x1, rightMax);
+        // When the diagonals do not intersect, the crossing falls back to the mean height at the
+        // left edge.
+        if (!MathRoutines.amwsq(p1, p4, p2, p3, out crossing))
+        {
+          float average = (leftMin + leftMax + rightMin + rightMax) / 4f;
+          crossing = new PointFloat(x0, average);
+        }
+
+        triangle[0] = p1;
+        triangle[1] = p2;
+        triangle[2] = crossing;
+        upList.Add(CreateTriangles(triangle, upColor, false));
+        triangle[0] = crossing;
+        triangle[1] = p4;
+        triangle[2] = p3;
+        downList.Add(CreateTriangles(triangle, downColor, false));
+      }
+      else if (startA == startC)
+      {
+        p1 = new PointFloat(x0, leftMin);
+        p3 = new PointFloat(x1, rightMin);
+        p4 = new PointFloat(x1, rightMax);
+        triangle[0] = p1;
+        triangle[1] = p4;
+        triangle[2] = p3;
+        if (endC < endA)
+        {
+          downList.Add(CreateTriangles(triangle, downColor, false));
+        }
+        else
+        {
+          upList.Add(CreateTriangles(triangle, upColor, false));
+        }
+      }
+      else if (endC == endA)
+      {
+        p1 = new PointFloat(x0, leftMin);
+        p2 = new PointFloat(x0, leftMax);
+        p3 = new PointFloat(x1, rightMin);
+        triangle[0] = p1;
+        triangle[1] = p2;
+        triangle[2] = p3;
+        if (startA < startC)
+        {
+          upList.Add(CreateTriangles(triangle, upColor, false));
+        }
+        else
+        {
+          downList.Add(CreateTriangles(triangle, downColor, false));
+        }
+      }
+      else
+      {
+        p1 = new PointFloat(x0, leftMin);
+        p2 = new PointFloat(x0, leftMax);
+        p3 = new PointFloat(x1, rightMin);
+        p4 = new PointFloat(x1, rightMax);
+        if (MathRoutines.amwsq(p1, p4, p2, p3, out crossing))
+        {
+          triangle[0] = p1;
+          triangle[1] = p2;
+          triangle[2] = crossing;
+          downList.Add(CreateTriangles(triangle, downColor, false));
+          triangle[0] = crossing;
+          triangle[1] = p4;
+          triangle[2] = p3;
+          upList.Add(CreateTriangles(triangle, upColor, false));
+        }
+        else
+        {
+          triangle[0] = p1;
+          triangle[1] = p2;
+          triangle[2] = p3;
+          downList.Add(CreateTriangles(triangle, downColor, false));
+        }
+      }
+    }
+
+    // downFills is an empty list, never null, when there are no down segments.
+    if (0 < downList.Count)
+    {
+      downFills = downList;
+    }
+    else
+    {
+      downFills.Clear();
+    }
+
+    return upList;
+  }
+
+  internal void CreateTriangles(ref tasog result, PointFloat[] points, ColorRD color, bool closed)
+  {
+    tasmu triangles = new tasmu(tasmu.sitfw.amvjl);
+    triangles.amvzo = new SolidBrush(tasnc.amwjk(color));
+    triangles.amvzn = null;
+    triangles.amvzu(points);
+    result = triangles;
+  }
+
+  internal tasmu CreateTriangles(PointFloat[] points, ColorRD color, bool closed)
+  {
+    tasog result = null;
+    CreateTriangles(ref result, points, color, closed);
+    return result as tasmu;
+  }
+
+  internal List<tasmu> CreateWickLines(tasjx[] bars, bool drawUp, bool drawDown, LineStyle upStyle, LineStyle downStyle)
+  {
+    if (!drawUp && !drawDown)
+    {
+      return null;
+    }
+
+    int capacity = bars.Length * 2;
+    List<PointFloat> upPoints = null;
+    List<PointFloat> downPoints = null;
+    if (drawUp && upStyle != null && 0d < upStyle.m_dWidth)
+    {
+      upPoints = new List<PointFloat>(capacity * 2);
+    }
+
+    if (drawDown && downStyle != null && 0d < downStyle.m_dWidth)
+    {
+      downPoints = new List<PointFloat>(capacity * 2);
+    }
+
+    if (upPoints == null && downPoints == null)
+    {
+      return null;
+    }
+
+    for (int i = 0; i < bars.Length; i++)
+    {
+      int x = bars[i].amvmf;
+      if (upPoints != null)
+      {
+        upPoints.Add(new PointFloat(x, bars[i].amvml));
+        // The inner segment is added only when it spans at least 2 pixels.
+        if (2f <= bars[i].amvmj - bars[i].amvmk)
+        {
+          upPoints.Add(new PointFloat(x, bars[i].amvmk));
+          upPoints.Add(new PointFloat(x, bars[i].amvmj));
+        }
+
+        if (bars[i].amvmm != bars[i].amvml)
+        {
+          upPoints.Add(new PointFloat(x, bars[i].amvmm));
+        }
+      }
+
+      if (downPoints != null)
+      {
+        downPoints.Add(new PointFloat(x, bars[i].amvmn));
+        if (2f <= bars[i].amvmh - bars[i].amvmi)
+        {
+          downPoints.Add(new PointFloat(x, bars[i].amvmi));
+          downPoints.Add(new PointFloat(x, bars[i].amvmh + 1f));
+        }
+
+        if (bars[i].amvmo != bars[i].amvmn)
+        {
+          downPoints.Add(new PointFloat(x, bars[i].amvmo));
+        }
+      }
+    }
+
+    List<tasmu> lines = new List<tasmu>();
+    if (upPoints != null)
+    {
+      // The result always has two entries, up then down. null stands for a side that is not drawn.
+      lines.Add(CreateLine(upPoints.ToArray(), false, upStyle, true));
+    }
+    else
+    {
+      lines.Add(null);
+    }
+
+    if (downPoints != null)
+    {
+      lines.Add(CreateLine(downPoints.ToArray(), false, downStyle, true));
+    }
+    else
+    {
+      lines.Add(null);
+    }
+
+    return lines;
+  }
+
+  internal void DrawCheckBox(int x, int y, int size, int thickness, bool isChecked, ColorRD frameColor, ColorRD checkColor)
+  {
+    float left = x;
+    float top = y;
+    float side = size;
+    float frame = thickness;
+    PointFloat[] frameVertices = new PointFloat[]
+    {
+      new PointFloat(left, top),
+      new PointFloat(left + side, top + frame),
+      new PointFloat(left, top + frame),
+      new PointFloat(left + side, top),
+      new PointFloat(left + side, top + frame),
+      new PointFloat(left, top),
+      new PointFloat(left, top + side - frame),
+      new PointFloat(left + side, top + side),
+      new PointFloat(left, top + side),
+      new PointFloat(left + side, top + side - frame),
+      new PointFloat(left + side, top + side),
+      new PointFloat(left, top + side - frame),
+      new PointFloat(left, top + frame),
+      new PointFloat(left + frame, top + frame),
+      new PointFloat(left, top + side - frame),
+      new PointFloat(left + frame, top + frame),
+      new PointFloat(left + frame, top + side - frame),
+      new PointFloat(left, top + side - frame),
+      new PointFloat(left + side - frame, top + frame),
+      new PointFloat(left + side, top + frame),
+      new PointFloat(left + side - frame, top + side - frame),
+      new PointFloat(left + side, top + frame),
+      new PointFloat(left + side, top + side - frame),
+      new PointFloat(left + side - frame, top + side - frame)
+    };
+    DrawPrimitive(CreateTriangles(frameVertices, frameColor, true), true);
+
+    if (isChecked)
+    {
+      PointFloat[] checkVertices = new PointFloat[]
+      {
+        new PointFloat(left + side * 0.15f, top + side * 0.25f),
+        new PointFloat(left + side * 0.45f, top + side * 0.55f),
+        new PointFloat(left + side * 0.45f, top + side * 0.85f),
+        new PointFloat(left + side * 0.15f, top + side * 0.25f),
+        new PointFloat(left + side * 0.45f, top + side * 0.85f),
+        new PointFloat(left + side * 0.15f, top + side * 0.55f),
+        new PointFloat(left + side * 0.45f, top + side * 0.55f),
+        new PointFloat(left + side * 0.85f, top + side * 0.1f),
+        new PointFloat(left + side * 0.45f, top + side * 0.85f),
+        new PointFloat(left + side * 0.45f, top + side * 0.85f),
+        new PointFloat(left + side * 0.85f, top + side * 0.1f),
+        new PointFloat(left + side * 0.85f, top + side * 0.4f)
+      };
+      DrawPrimitive(CreateTriangles(checkVertices, checkColor, true), true);
+    }
+  }
+
+  internal RectangleRD MeasureText(string text, taskh font)
+  {
+    RectangleRD bounds = default(RectangleRD);
+    if (text == null || text.Length <= 0)
+    {
+      return bounds;
+    }
+
+    Font gdiFont = tasnc.amwjn(font);
+    StringFormat format = StringFormat.GenericTypographic;
+    format.FormatFlags |= StringFormatFlags.MeasureTrailingSpaces;
+    if (m_graphics != null)
+    {
+      SizeF size = m_graphics.MeasureString(text, gdiFont, new PointF(0f, 0f), format);
+      bounds = new RectangleRD(0f, 0f, size.Width, size.Height);
+    }
+    else if (m_vectorWriter != null)
+    {
+      SizeF size = m_vectorWriter.amwce(text, gdiFont, new PointF(0f, 0f), format);
+      bounds = new RectangleRD(0f, 0f, size.Width, size.Height);
+    }
+    else
+    {
+      throw new Exception(tastd.anfys(13487));
+    }
+
+    return bounds;
+  }
+
+  internal void DrawPointShape(tasqt style, int x, int y)
+  {
+    if (style.amzpa == Shape.Bitmap)
+    {
+      Matrix saved = m_graphics.Transform;
+      float offsetX = m_graphics.Transform.OffsetX;
+      float offsetY = m_graphics.Transform.OffsetY;
+      m_graphics.Transform = new Matrix();
+      m_graphics.RotateTransform((float)(-style.amvlz));
+      m_graphics.TranslateTransform(x + offsetX, y + offsetY, MatrixOrder.Append);
+      m_graphics.DrawImage(tasnz.amwnc(style.amzpb), 0, 0, style.amzdu, style.amzdv);
+      m_graphics.Transform = saved;
+      return;
+    }
+
+    tasmu shape = CreatePoints(new PointFloat[] { new PointFloat(x, y) }, style, PointColoringTarget.Off, null);
+    DrawPrimitive(shape, true);
+  }
+
+  private static tasqt CreateSolidMarker(ColorRD color, Shape shape, double angle, double height, double width)
+  {
+    tasqt marker = new tasqt();
+    marker.amzpf = false;
+    marker.amzpb = null;
+    marker.amzpc = 255;
+    marker.amzpe = false;
+    marker.amyme = color;
+    marker.amymf = color;
+    marker.amzds = color;
+    marker.amzdr = color;
+    marker.amzox = GradientFillPoint.Solid;
+    marker.amzow = Direction.None;
+    marker.amzpa = shape;
+    marker.amvlz = angle;
+    marker.amzpg = 1d;
+    marker.amzoy = 0d;
+    marker.amzos = height;
+    marker.amzor = width;
+    return marker;
+  }
+
+  private static PointFloat[] ToPointFloats(PointF[] points)
+  {
+    PointFloat[] result = new PointFloat[points.Length];
+    for (int i = 0; i < points.Length; i++)
+    {
+      result[i] = new PointFloat(points[i].X, points[i].Y);
+    }
+
+    return result;
+  }
+
+  internal void CreateArrowLine(PointFloat[] points, LineStyle style, ArrowStyle startArrow, ArrowStyle endArrow, out List<tasmu> lines, out List<tasmu> startShapes, out List<tasmu> endShapes)
+  {
+    lines = null;
+    startShapes = null;
+    endShapes = null;
+    if (points == null || points.Length < 2 || style == null)
+    {
+      return;
+    }
+
+    int count = points.Length;
+    PointFloat lineStart = new PointFloat(points[0].X, points[0].Y);
+    PointFloat lineEnd = new PointFloat(points[count - 1].X, points[count - 1].Y);
+    ColorRD color = style.amvlw;
+
+    if (startArrow == ArrowStyle.Arrow || startArrow == ArrowStyle.Caliper)
+    {
+      float arrowWidth = (float)(style.m_dWidth * 3d);
+      // The arrow head is an isosceles triangle of base w = 3 × line width and height √(w² −
+      // (w/2)²). For width 2: w = 6 and height ≈ 5.2.
+      float arrowLength = (float)Math.Sqrt((double)(arrowWidth * arrowWidth - arrowWidth / 2f * arrowWidth / 2f));
+      PointFloat tip = new PointFloat(points[0].X, points[0].Y);
+      PointFloat next = new PointFloat(points[1].X, points[1].Y);
+      PointFloat shortened;
+      // When the segment is too short to shorten, no head is drawn and the line keeps its
+      // endpoint.
+      if (ChartTools.amwsr(tip, next, arrowLength, out shortened))
+      {
+        lineStart = shortened;
+        float angle = MathRoutines.amwse(tip, next);
+        Matrix transform = new Matrix();
+        transform.Rotate((float)MathRoutines.RadiansAsDegrees(angle) - 90f);
+        transform.Translate(points[0].X, points[0].Y, MatrixOrder.Append);
+        PointF[] head = new PointF[]
+        {
+          new PointF(0f, 0f),
+          new PointF(arrowWidth / 2f, arrowLength),
+          new PointF(-arrowWidth / 2f, arrowLength)
+        };
+        transform.TransformPoints(head);
+        startShapes = new List<tasmu>();
+        startShapes.Add(CreateTriangles(ToPointFloats(head), color, false));
+        if (startArrow == ArrowStyle.Caliper)
+        {
+          tasqt caliper = CreateSolidMarker(style.amvlw, Shape.Rectangle, (float)MathRoutines.RadiansAsDegrees(-angle), arrowWidth, 1d);
+          startShapes.Add(CreatePoints(new PointFloat[] { points[0] }, caliper, PointColoringTarget.Off, null));
+        }
+      }
+    }
+    else if (startArrow == ArrowStyle.Circle)
+    {
+      tasqt circle = CreateSolidMarker(style.amvlw, Shape.Circle, 0d, style.m_dWidth * 3d, style.m_dWidth * 3d);
+      startShapes = new List<tasmu>();
+      startShapes.Add(CreatePoints(new PointFloat[] { points[0] }, circle, PointColoringTarget.Off, null));
+    }
+    else if (startArrow == ArrowStyle.Square)
+    {
+      tasqt square = CreateSolidMarker(style.amvlw, Shape.Rectangle, 0d, style.m_dWidth * 3d, style.m_dWidth * 3d);
+      startShapes = new List<tasmu>();
+      startShapes.Add(CreatePoints(new PointFloat[] { points[0] }, square, PointColoringTarget.Off, null));
+    }
+
+    if (endArrow == ArrowStyle.Arrow || endArrow == ArrowStyle.Caliper)
+    {
+      float arrowWidth = (float)(style.m_dWidth * 3d);
+      float arrowLength = (float)Math.Sqrt((double)(arrowWidth * arrowWidth - arrowWidth / 2f * arrowWidth / 2f));
+      PointFloat tip = new PointFloat(points[count - 1].X, points[count - 1].Y);
+      PointFloat previous = new PointFloat(points[count - 2].X, points[count - 2].Y);
+      PointFloat shortened;
+      if (ChartTools.amwsr(tip, previous, arrowLength, out shortened))
+      {
+        lineEnd = new PointFloat(shortened.X, shortened.Y);
+        float angle = MathRoutines.amwse(tip, previous);
+        Matrix transform = new Matrix();
+        transform.Rotate((float)MathRoutines.RadiansAsDegrees(angle) - 90f);
+        transform.Translate(points[count - 1].X, points[count - 1].Y, MatrixOrder.Append);
+        PointF[] head = new PointF[]
+        {
+          new PointF(0f, 0f),
+          new PointF(arrowWidth / 2f, arrowLength),
+          new PointF(-arrowWidth / 2f, arrowLength)
+        };
+        transform.TransformPoints(head);
+        endShapes = new List<tasmu>();
+        endShapes.Add(CreateTriangles(ToPointFloats(head), color, false));
+        if (endArrow == ArrowStyle.Caliper)
+        {
+          tasqt caliper = CreateSolidMarker(style.amvlw, Shape.Rectangle, MathRoutines.RadiansAsDegrees(-angle) + 180d, arrowWidth, 1d);
+          endShapes.Add(CreatePoints(new PointFloat[] { points[count - 1] }, caliper, PointColoringTarget.Off, null));
+        }
+      }
+    }
+    else if (endArrow == ArrowStyle.Circle)
+    {
+      tasqt circle = new tasqt(style.amvlw, GradientFillPoint.Solid, Shape.Circle, style.m_dWidth * 3d, style.m_dWidth * 3d);
+      endShapes = new List<tasmu>();
+      endShapes.Add(CreatePoints(new PointFloat[] { points[count - 1] }, circle, PointColoringTarget.Off, null));
+    }
+    else if (endArrow == ArrowStyle.Square)
+    {
+      tasqt square = new tasqt(style.amvlw, GradientFillPoint.Solid, Shape.Rectangle, style.m_dWidth * 3d, style.m_dWidth * 3d);
+      endShapes = new List<tasmu>();
+      endShapes.Add(CreatePoints(new PointFloat[] { points[count - 1] }, square, PointColoringTarget.Off, null));
+    }
+
+    // The caller's points array is modified in place so that the line stops at the arrow heads.
+    points[0].X = lineStart.X;
+    points[0].Y = lineStart.Y;
+    points[count - 1].X = lineEnd.X;
+    points[count - 1].Y = lineEnd.Y;
+    lines = new List<tasmu>();
+    lines.Add(CreateLine(points, false, style, true));
+  }
+
+  internal void DrawBitmapFill(PointFloat origin, PointFloat position, SizeFloat size, BitmapFill fill, double angle, float margin)
+  {
+    if (fill.m_image == null || m_settings == null || m_chart == null)
+    {
+      return;
+    }
+
+    if (m_settings.amvzh == tasnm.amwks && !m_chart.amxbe)
+    {
+      return;
+    }
+
+    float areaWidth = size.Width;
+    float areaHeight = size.Height;
+    float imageWidth = ((System.Windows.Media.Imaging.BitmapSource)fill.m_image).PixelWidth;
+    float imageHeight = ((System.Windows.Media.Imaging.BitmapSource)fill.m_image).PixelHeight;
+    if (margin < 0f)
+    {
+      margin = 0f;
+    }
+
+    switch (fill.m_enumLayout)
+    {
+      case BitmapFillLayout.Center:
+        {
+          // Center and Stretch never draw the image larger than the area.
+          float drawWidth = Math.Min(imageWidth, areaWidth);
+          float drawHeight = Math.Min(imageHeight, areaHeight);
+          float x = -origin.X * drawWidth + margin;
+          float y = -origin.Y * drawHeight + margin;
+          if (m_targetType == tasnm.amwks)
+          {
+            Matrix saved = m_vectorWriter.amvsf;
+            float offsetX = m_vectorWriter.amvsf.OffsetX;
+            float offsetY = m_vectorWriter.amvsf.OffsetY;
+            m_vectorWriter.amvsf = new Matrix();
+            m_vectorWriter.angir((float)(-angle));
+            m_vectorWriter.angip(position.X + offsetX, position.Y + offsetY, MatrixOrder.Append);
+            m_vectorWriter.angjp(ConversionRoutines.amyrs(fill.m_image), x, y, drawWidth, drawHeight);
+            m_vectorWriter.amvsf = saved;
+            return;
+          }
+
+          Matrix savedTransform = m_graphics.Transform;
+          float graphicsOffsetX = m_graphics.Transform.OffsetX;
+          float graphicsOffsetY = m_graphics.Transform.OffsetY;
+          m_graphics.Transform = new Matrix();
+          m_graphics.RotateTransform((float)(-angle));
+          m_graphics.TranslateTransform(position.X + graphicsOffsetX, position.Y + graphicsOffsetY, MatrixOrder.Append);
+          m_graphics.DrawImage(ConversionRoutines.amyrs(fill.m_image), x, y, drawWidth, drawHeight);
+          m_graphics.Transform = savedTransform;
+          return;
+        }
+
+      case BitmapFillLayout.Stretch:
+        {
+          float drawWidth = Math.Min(imageWidth, areaWidth);
+          float drawHeight = Math.Min(imageHeight, areaHeight);
+          float x = -origin.X * drawWidth + margin;
+          float y = -origin.Y * drawHeight + margin;
+          if (m_targetType == tasnm.amwks)
+          {
+            Matrix saved = m_vectorWriter.amvsf;
+            float offsetX = m_vectorWriter.amvsf.OffsetX;
+            float offsetY = m_vectorWriter.amvsf.OffsetY;
+            m_vectorWriter.amvsf = new Matrix();
+            m_vectorWriter.angir((float)(-angle));
+            m_vectorWriter.angip(position.X + offsetX, position.Y + offsetY, MatrixOrder.Append);
+            if (imageHeight < areaHeight || imageWidth < areaWidth)
+            {
+              m_vectorWriter.angiq(areaWidth / imageWidth, areaHeight / imageHeight);
+              m_vectorWriter.angjp(ConversionRoutines.amyrs(fill.m_image), x, y, imageWidth, imageHeight);
+            }
+            else
+            {
+              m_vectorWriter.angjp(ConversionRoutines.amyrs(fill.m_image), x, y, areaWidth, areaHeight);
+            }
+
+            m_vectorWriter.amvsf = saved;
+            return;
+          }
+
+          Matrix savedTransform = m_graphics.Transform;
+          float graphicsOffsetX = m_graphics.Transform.OffsetX;
+          float graphicsOffsetY = m_graphics.Transform.OffsetY;
+          m_graphics.Transform = new Matrix();
+          m_graphics.RotateTransform((float)(-angle));
+          m_graphics.TranslateTransform(position.X + graphicsOffsetX, position.Y + graphicsOffsetY, MatrixOrder.Append);
+          if (imageHeight < areaHeight || imageWidth < areaWidth)
+          {
+            m_graphics.ScaleTransform(areaWidth / imageWidth, areaHeight / imageHeight);
+            m_graphics.DrawImage(ConversionRoutines.amyrs(fill.m_image), x, y, imageWidth, imageHeight);
+          }
+          else
+          {
+            m_graphics.DrawImage(ConversionRoutines.amyrs(fill.m_image), x, y, areaWidth, areaHeight);
+          }
+
+          m_graphics.Transform = savedTransform;
+          return;
+        }
+
+      case BitmapFillLayout.Tile:
+        {
+          int columns = 1;
+          // Rotated tiles are overlapped by half a pixel and then drawn one pixel larger, which
+          // hides seams.
+          if (angle != 0d)
+          {
+            imageWidth -= 0.5f;
+            imageHeight -= 0.5f;
+          }
+
+          if (imageWidth > 0f)
+          {
+            columns = (int)Math.Ceiling((double)areaWidth / (double)imageWidth);
+          }
+
+          int rows = 1;
+          if (imageHeight > 0f)
+          {
+            rows = (int)Math.Ceiling((double)areaHeight / (double)imageHeight);
+          }
+
+          // tileCount is used only as a positive check. The number of drawn tiles is cellCount.
+          int tileCount = rows * columns * 2;
+          int cellCount = columns * rows;
+          PointF[] tilePositions = new PointF[cellCount];
+          int index = 0;
+          float startX = -origin.X * areaWidth;
+          float startY = -origin.Y * areaHeight;
+          if (tileCount > 0)
+          {
+            for (int column = 0; column < columns; column++)
+            {
+              for (int row = 0; row < rows; row++)
+              {
+                tilePositions[index].X = startX + imageWidth * column;
+                tilePositions[index].Y = startY + imageHeight * row;
+                index++;
+              }
+            }
+
+            if (angle != 0d)
+            {
+              imageWidth++;
+              imageHeight++;
+            }
+
+            if (m_targetType == tasnm.amwks)
+            {
+              Matrix saved = m_vectorWriter.amvsf;
+              float offsetX = m_vectorWriter.amvsf.OffsetX;
+              float offsetY = m_vectorWriter.amvsf.OffsetY;
+              m_vectorWriter.amvsf = new Matrix();
+              m_vectorWriter.angir((float)(-angle));
+              m_vectorWriter.angip(position.X + offsetX, position.Y + offsetY, MatrixOrder.Append);
+              for (int i = 0; i < cellCount; i++)
+              {
+                m_vectorWriter.angjp(ConversionRoutines.amyrs(fill.m_image), tilePositions[i].X, tilePositions[i].Y, imageWidth, imageHeight);
+              }
+
+              m_vectorWriter.amvsf = saved;
+              return;
+            }
+
+            Matrix savedTransform = m_graphics.Transform;
+            float graphicsOffsetX = m_graphics.Transform.OffsetX;
+            float graphicsOffsetY = m_graphics.Transform.OffsetY;
+            m_graphics.Transform = new Matrix();
+            m_graphics.RotateTransform((float)(-angle));
+            m_graphics.TranslateTransform(position.X + graphicsOffsetX, position.Y + graphicsOffsetY, MatrixOrder.Append);
+            for (int i = 0; i < cellCount; i++)
+            {
+              m_graphics.DrawImage(ConversionRoutines.amyrs(fill.m_image), tilePositions[i].X, tilePositions[i].Y, imageWidth, imageHeight);
+            }
+
+            m_graphics.Transform = savedTransform;
+            return;
+          }
+
+          break;
+        }
+
+      case BitmapFillLayout.Fit:
+        {
+          float drawWidth = Math.Min(imageWidth, areaWidth);
+          float drawHeight = Math.Min(imageHeight, areaHeight);
+          float x = -origin.X * drawWidth + margin;
+          float y = -origin.Y * drawHeight + margin;
+          float left = 0f;
+          float top = 0f;
+          float right = 1f;
+          float bottom = 1f;
+          // Crops the source so that the image fills the area while keeping its aspect ratio.
+          CalculateFitRange(areaWidth, areaHeight, ref left, ref top, ref right, ref bottom, imageWidth, imageHeight);
+          RectangleF source = new RectangleF(left * imageWidth, top * imageHeight, (right - left) * imageWidth, (bottom - top) * imageHeight);
+          Image image = ConversionRoutines.amyrs(fill.m_image);
+          RectangleF destination = new RectangleF(x, y, areaWidth, areaHeight);
+          if (m_targetType == tasnm.amwks)
+          {
+            Matrix saved = m_vectorWriter.amvsf;
+            float offsetX = m_vectorWriter.amvsf.OffsetX;
+            float offsetY = m_vectorWriter.amvsf.OffsetY;
+            m_vectorWriter.amvsf = new Matrix();
+            m_vectorWriter.angir((float)(-angle));
+            m_vectorWriter.angip(position.X + offsetX, position.Y + offsetY, MatrixOrder.Append);
+            if (imageHeight < areaHeight && imageWidth < areaWidth)
+            {
+              m_vectorWriter.angiq(areaWidth / imageWidth, areaHeight / imageHeight);
+              source.Width *= areaWidth / imageWidth;
+              source.Height *= areaHeight / imageHeight;
+            }
+            else if (imageHeight < areaHeight)
+            {
+              m_vectorWriter.angiq(1f, areaHeight / imageHeight);
+              source.Height *= areaHeight / imageHeight;
+            }
+            else if (imageWidth < areaWidth)
+            {
+              m_vectorWriter.angiq(areaWidth / imageWidth, 1f);
+              source.Width *= areaWidth / imageWidth;
+            }
+
+            m_vectorWriter.angjp(image, destination, source, GraphicsUnit.Pixel);
+            m_vectorWriter.amvsf = saved;
+          }
+          else
+          {
+            Matrix saved = m_graphics.Transform;
+            float offsetX = m_graphics.Transform.OffsetX;
+            float offsetY = m_graphics.Transform.OffsetY;
+            m_graphics.Transform = new Matrix();
+            m_graphics.RotateTransform((float)(-angle));
+            m_graphics.TranslateTransform(position.X + offsetX, position.Y + offsetY, MatrixOrder.Append);
+            if (imageHeight < areaHeight && imageWidth < areaWidth)
+            {
+              m_graphics.ScaleTransform(areaWidth / imageWidth, areaHeight / imageHeight);
+              source.Width *= areaWidth / imageWidth;
+              source.Height *= areaHeight / imageHeight;
+            }
+            else if (imageHeight < areaHeight)
+            {
+              m_graphics.ScaleTransform(1f, areaHeight / imageHeight);
+              source.Height *= areaHeight / imageHeight;
+            }
+            else if (imageWidth < areaWidth)
+            {
+              m_graphics.ScaleTransform(areaWidth / imageWidth, 1f);
+              source.Width *= areaWidth / imageWidth;
+            }
+
+            m_graphics.DrawImage(image, destination, source, GraphicsUnit.Pixel);
+            m_graphics.Transform = saved;
+          }
+
+          image.Dispose();
+          break;
+        }
+
+      default:
+        return;
+    }
+  }
+
+  protected static void CalculateFitRange(float width, float height, ref float left, ref float top, ref float right, ref float bottom, float imageWidth, float imageHeight)
+  {
+    // For example, a 200×100 image in a 100×100 area gives aspect 2 ≥ 1, scaledWidth 200 and a cut
+    // of 0.25, so left and right become 0.25 and 0.75.
+    float imageAspect = imageWidth / imageHeight;
+    float areaAspect = width / height;
+    if (imageAspect < areaAspect)
+    {
+      float scaledHeight = width / imageAspect;
+      float verticalCut = (scaledHeight - height) / scaledHeight / 2f;
+      top = verticalCut;
+      bottom = 1f - verticalCut;
+      return;
+    }
+
+    float scaledWidth = height * imageAspect;
+    float horizontalCut = (scaledWidth - width) / scaledWidth / 2f;
+    left = horizontalCut;
+    right = 1f - horizontalCut;
+  }
+
+  internal tasmu CreatePointRectangles(PointFloat[] points, PointShapeStyle style, int[] colors)
+  {
+    PointFloat[] vertices = null;
+    int pointCount = points.Length;
+    int cornerCount = 4;
+    tasmu result = new tasmu(tasmu.sitfw.amvjl);
+    PointFloat[] corners = new PointFloat[cornerCount];
+    float halfWidth = (float)(style.m_dWidth / 2d);
+    float halfHeight = (float)(style.m_dHeight / 2d);
+    corners[0].X = halfWidth;
+    corners[0].Y = -halfHeight;
+    corners[1].X = halfWidth;
+    corners[1].Y = halfHeight;
+    corners[2].X = -halfWidth;
+    corners[2].Y = halfHeight;
+    corners[3].X = -halfWidth;
+    corners[3].Y = -halfHeight;
+    for (int i = 0; i < cornerCount; i++)
+    {
+      corners[i] = MathRoutines.amvkw(corners[i], -style.m_dAngle);
+    }
+
+    // A linear gradient, the default gradient or a single colour uses two triangles per marker.
+    // Other fills use a four-triangle fan from the centre.
+    if (style.m_enumGradientFill == GradientFillPoint.Linear
+      || style.m_enumGradientFill == default(GradientFillPoint)
+      || style.amyme == style.amymf)
+    {
+      vertices = new PointFloat[points.Length * 2 * 3];
+      int index = 0;
+      int[] triangleCorners = { 3, 0, 2, 0, 1, 2 };
+      for (int i = 0; i < pointCount; i++)
+      {
+        for (int k = 0; k < triangleCorners.Length; k++)
+        {
+          vertices[index].X = points[i].X + corners[triangleCorners[k]].X;
+          vertices[index].Y = points[i].Y + corners[triangleCorners[k]].Y;
+          index++;
+        }
+      }
+    }
+    else
+    {
+      vertices = new PointFloat[pointCount * cornerCount * 3];
+      int index = 0;
+      for (int i = 0; i < pointCount; i++)
+      {
+        for (int k = 0; k < cornerCount; k++)
+        {
+          vertices[index].X = points[i].X;
+          vertices[index].Y = points[i].Y;
+          index++;
+          vertices[index].X = points[i].X + corners[k].X;
+          vertices[index].Y = points[i].Y + corners[k].Y;
+          index++;
+          int nextCorner = k + 1;
+          if (k == cornerCount - 1)
+          {
+            nextCorner = 0;
+          }
+
+          vertices[index].X = points[i].X + corners[nextCorner].X;
+          vertices[index].Y = points[i].Y + corners[nextCorner].Y;
+          index++;
+        }
+      }
+    }
+
+    result.amvzu(vertices);
+    return result;
+  }
+
+  internal tasmu CreateColoredPoints(PointFloat[] points, ColorRD[] colors)
+  {
+    tasmu result = new tasmu(tasmu.sitfw.amwaa);
+    if (points != null)
+    {
+      result.amvzu(points, colors);
+    }
+
+    return result;
+  }
+
+  internal tasmu CreateSampleLine(int length, PointFloat[] points, LineStyle style)
+  {
+    if (points == null || points.Length < 2)
+    {
+      return null;
+    }
+
+    tasmu line = new tasmu(tasmu.sitfw.amvjk);
+    line.amvzn = new Pen(tasnc.amwjk(style.amvlw));
+    line.amvzn.Width = 2f;
+    line.amvzn.DashStyle = DashStyle.Custom;
+    line.amvzn.EndCap = LineCap.Flat;
+    line.amvzn.StartCap = LineCap.Flat;
+    line.amvzn.LineJoin = LineJoin.MiterClipped;
+    int dash;
+    switch (style.m_enumPattern)
+    {
+      case LinePattern.Solid:
+        line.amvzn.DashStyle = DashStyle.Solid;
+        break;
+      case LinePattern.Dash:
+        // Dash lengths are derived from the sample length. For example, length 60 with the Dash
+        // pattern gives 60 ÷ 3 ÷ 2 = 10.
+        dash = (int)Math.Round(length / 3d / line.amvzn.Width);
+        line.amvzn.DashPattern = new float[] { dash, dash };
+        break;
+      case LinePattern.DashDot:
+        dash = (int)Math.Round(length / 2.4 / line.amvzn.Width);
+        line.amvzn.DashPattern = new float[] { dash, dash, 2f / line.amvzn.Width, dash };
+        break;
+      case LinePattern.Dot:
+        dash = (int)Math.Round(length / 5d / line.amvzn.Width);
+        line.amvzn.DashPattern = new float[] { dash, dash };
+        break;
+      case LinePattern.SmallDot:
+        dash = (int)Math.Round(length / 7d / line.amvzn.Width);
+        line.amvzn.DashPattern = new float[] { dash, dash };
+        break;
+      default:
+        break;
+    }
+
+    line.amvzu(points);
+    return line;
+  }
+
+  internal bool UsesDirectX()
+  {
+    return false;
+  }
+
+  internal void SetMultisampling(bool enabled)
+  {
+  }
+
+  internal void SetPalette(ColorRD[] colors, float[][] positions)
+  {
+    m_paletteColors = colors;
+    m_palettePositions = positions;
+  }
+
+  internal void Flush()
+  {
+  }
+
+  internal void ResetClipPaths(ColorRD color)
+  {
+  }
+
+  internal void ExcludeRegion(tasog region)
+  {
+    if (region == null)
+    {
+      return;
+    }
+
+    AddToPath(m_excludeClipPath, region as tasmu);
+  }
+
+  internal void SetCulling(tashs state, Cull cull)
+  {
+  }
+
+  internal void DrawClippedSeries(tasog primitive, tasjz data, bool clipFirst, int seriesIndex)
+  {
+    tasmv seriesLines = primitive as tasmv;
+    if (seriesLines == null)
+    {
+      return;
+    }
+
+    int seriesCount = data.amsyu.Length;
+    int first = 0;
+    int last = seriesCount - 1;
+    if (0 <= seriesIndex)
+    {
+      first = seriesIndex;
+      last = first;
+    }
+
+    for (int i = first; i <= last; i++)
+    {
+      RectangleRD clip = data.amvne[i];
+      if (clipFirst)
+      {
+        SetClipRect(clip);
+      }
+
+      // Per-series clip paths are rebuilt only when that series has an exclude region.
+      if (data.amvnf != null && data.amvnf[i] != null)
+      {
+        ResetClipPaths(data.amvnk);
+        SetClipRegion(data.amvnj as tasmu);
+        AddExcludedRegion(data.amvnf[i] as tasmu);
+        ApplyClipPaths();
+      }
+
+      if (!clipFirst)
+      {
+        SetClipRect(clip);
+      }
+
+      DrawPrimitive(seriesLines.amwai[i], true);
+    }
+  }
+
+  internal void DrawBarSeries(List<double[,]> values, List<ColorRD> colors, List<double[]> transforms, List<tasjf[]> barKinds, List<RectangleRD> clips, List<tasog> excludeRegions, ColorRD backgroundColor, tasog includeRegion, ref tasog cache, bool clipFirst, int seriesIndex)
+  {
+    if (values == null || values.Count < 1)
+    {
+      return;
+    }
+
+    int first = 0;
+    int last = values.Count - 1;
+    if (0 <= seriesIndex)
+    {
+      first = seriesIndex;
+      last = first;
+    }
+
+    for (int series = first; series <= last; series++)
+    {
+      RectangleRD clip = clips[series];
+      double[,] seriesValues = values[series];
+      int valueCount = seriesValues.GetLength(0);
+      ColorRD color = colors[series];
+      double minX = transforms[series][0];
+      double scaleX = transforms[series][1];
+      double offsetX = transforms[series][2];
+      double minY = transforms[series][3];
+      double scaleY = transforms[series][4];
+      double offsetY = transforms[series][5];
+      float barWidth = (float)transforms[series][8];
+      int startIndex = (int)transforms[series][6];
+      int barCount = (int)transforms[series][7];
+      RectangleRD bar = default(RectangleRD);
+
+      for (int b = 0; b < barCount; b++)
+      {
+        int index = b + startIndex;
+        // Bar indexes wrap around like a ring buffer starting at startIndex.
+        if (valueCount <= index)
+        {
+          index -= valueCount;
+        }
+
+        double x1 = seriesValues[index, 0];
+        double y1 = seriesValues[index, 1];
+        double x2 = seriesValues[index, 2];
+        double y2 = seriesValues[index, 3];
+        float xStart, xEnd, yEnd, yStart;
+        switch (barKinds[series][index])
+        {
+          case tasjf.amveb:
+            xStart = (float)((x1 - minX) * scaleX + offsetX);
+            xEnd = (float)((x2 - minX) * scaleX + offsetX);
+            if (0d < scaleY)
+            {
+              yStart = (float)(offsetY + (y1 - minY) * scaleY);
+              yEnd = yStart + barWidth;
+            }
+            else
+            {
+              yEnd = (float)(offsetY + (y2 - minY) * scaleY);
+              yStart = yEnd - barWidth;
+            }
+
+            break;
+
+          case tasjf.amved:
+            xStart = (float)((x1 - minX) * scaleX + offsetX);
+            xEnd = (float)((x2 - minX) * scaleX + offsetX);
+            if (0d < scaleY)
+            {
+              yEnd = (float)(offsetY + (y2 - minY) * scaleY);
+              yStart = yEnd - barWidth;
+            }
+            else
+            {
+              yStart = (float)(offsetY + (y1 - minY) * scaleY);
+              yEnd = yStart + barWidth;
+            }
+
+            break;
+
+          case tasjf.amvjh:
+          default:
+            yStart = (float)(offsetY + (y1 - minY) * scaleY);
+            yEnd = (float)(offsetY + (y2 - minY) * scaleY);
+            xStart = (float)((x1 - minX) * scaleX + offsetX);
+            if (x1 == x2)
+            {
+              xStart -= barWidth / 2f;
+              xEnd = xStart + barWidth;
+            }
+            else
+            {
+              xStart = (float)((x1 - minX) * scaleX + offsetX);
+              xEnd = (float)((x2 - minX) * scaleX + offsetX);
+            }
+
+            break;
+        }
+
+        bar.X = xStart;
+        bar.Y = yStart;
+        bar.Width = xEnd - xStart;
+        bar.Height = yEnd - yStart;
+        // Negative extents are normalised to positive ones, and zero extents become 1 pixel, so
+        // every bar is visible.
+        if (bar.Width <= 0f)
+        {
+          bar.X = bar.Right;
+          if (xStart == xEnd)
+          {
+            bar.Width = 1f;
+          }
+          else
+          {
+            bar.Width = xStart - xEnd;
+          }
+        }
+
+        if (bar.Height <= 0f)
+        {
+          bar.Y = bar.Bottom;
+          if (yStart == yEnd)
+          {
+            bar.Height = 1f;
+          }
+          else
+          {
+            bar.Height = yStart - yEnd;
+          }
+        }
+
+        if (clipFirst)
+        {
+          SetClipRect(clip);
+        }
+
+        if (excludeRegions[series] != null)
+        {
+          ResetClipPaths();
+          SetClipRegion(includeRegion as tasmu);
+          AddExcludedRegion(excludeRegions[series] as tasmu);
+          ApplyClipPaths();
+        }
+
+        if (!clipFirst)
+        {
+          SetClipRect(clip);
+        }
+
+        FillRectangle(bar, color);
+      }
+    }
+  }
+
+  internal void BuildSampledSeries(ref tasog primitive, double[][,] pointData, float[][][] sampleBlocks, double[][][,] pointBlocks, tasjz data, tasqv layout)
+  {
+    tasmv seriesLines = primitive as tasmv;
+    if (seriesLines == null)
+    {
+      if (primitive != null)
+      {
+        primitive.Dispose();
+      }
+
+      seriesLines = new tasmv(pointData, sampleBlocks, pointBlocks, data);
+      primitive = seriesLines;
+    }
+    else
+    {
+      seriesLines.amuas(pointData, sampleBlocks, pointBlocks, data);
+    }
+
+    int seriesCount = data.amsyu.Length;
+    if (!data.amvni)
+    {
+      return;
+    }
+
+    for (int series = 0; series < seriesCount; series++)
+    {
+      tasmu line = new tasmu(tasmu.sitfw.amvjk);
+      if (sampleBlocks[series] != null)
+      {
+        ChartPointFloat[] samples = new ChartPointFloat[data.amvmv[series]];
+        int sampleIndex = 0;
+        int block = data.amvmz[series];
+        int blockCapacity = sampleBlocks[series].GetLength(0);
+        int blockCount = tasou.amwww(block, data.amvnb[series], blockCapacity);
+        double firstTimeStamp = m_chart.m_viewXY.m_listSampleDataBlockSeries[series].m_dFirstSampleTimeStamp;
+        double samplingFrequency = m_chart.m_viewXY.m_listSampleDataBlockSeries[series].m_dSamplingFrequency;
+        for (int r = 0; r < blockCount; r++)
+        {
+          // Block scanning stops at the first missing block.
+          if (sampleBlocks[series][r] == null)
+          {
+            break;
+          }
+
+          for (int s = 0; s < sampleBlocks[series][block].Length; s++)
+          {
+            samples[sampleIndex].X = (float)(firstTimeStamp + sampleIndex / samplingFrequency);
+            samples[sampleIndex].Y = sampleBlocks[series][block][s];
+            sampleIndex++;
+          }
+
+          block++;
+          if (blockCapacity <= block)
+          {
+            block = 0;
+          }
+        }
+
+        AssignSeriesLine(data, layout, seriesLines, seriesCount, series, line, samples);
+      }
+      else if (pointData[series] != null)
+      {
+        // pointData counts are stored as twice the point count, hence the halving.
+        int pointCount = data.amvng[series] / 2;
+        PointDouble2D[] seriesPoints = new PointDouble2D[pointCount];
+        for (int i = 0; i < pointCount; i++)
+        {
+          seriesPoints[i].X = pointData[series][i, 0];
+          seriesPoints[i].Y = pointData[series][i, 1];
+        }
+
+        AssignSeriesLine(data, layout, seriesLines, seriesCount, series, line, seriesPoints);
+      }
+      else if (pointBlocks[series] != null)
+      {
+        PointDouble2D[] seriesPoints = new PointDouble2D[data.amvmv[series]];
+        int pointIndex = 0;
+        int block = data.amvmz[series];
+        int blockCapacity = pointBlocks[series].GetLength(0);
+        int blockCount = tasou.amwww(block, data.amvnb[series], blockCapacity);
+        for (int r = 0; r < blockCount; r++)
+        {
+          if (pointBlocks[series][r] == null)
+          {
+            break;
+          }
+
+          for (int s = 0; s < pointBlocks[series][block].GetLength(0); s++)
+          {
+            seriesPoints[pointIndex].X = pointBlocks[series][block][s, 0];
+            seriesPoints[pointIndex].Y = pointBlocks[series][block][s, 1];
+            pointIndex++;
+          }
+
+          block++;
+          if (blockCapacity <= block)
+          {
+            block = 0;
+          }
+        }
+
+        // The array is trimmed to the number of points actually copied, because blocks may be
+        // missing or short.
+        Array.Resize(ref seriesPoints, pointIndex);
+        AssignSeriesLine(data, layout, seriesLines, seriesCount, series, line, seriesPoints);
+      }
+    }
+  }
+
+  private void AssignSeriesLine(tasjz data, tasqv layout, tasmv seriesLines, int seriesCount, int series, tasmu line, ChartPointFloat[] points)
+  {
+    float segmentTop = layout.amzqr[series];
+    float segmentHeight = layout.amzqs[series];
+    PointFloat[] screenPoints = m_chart.m_viewXY.anapd(points, segmentTop, segmentHeight, layout.amzqt[series], layout.amzqu[series], layout.amysn[series], layout.amyso[series]);
+    ClampToSegment(layout, series, segmentTop, segmentHeight, screenPoints);
+    line.amvzu(screenPoints);
+    line.amvzn = new Pen(Color.FromArgb(data.amsyu[series].Color), (float)data.amszk[series]);
+    line.amvzn.LineJoin = LineJoin.Round;
+    seriesLines.amwai[series] = line;
+  }
+
+  private void AssignSeriesLine(tasjz data, tasqv layout, tasmv seriesLines, int seriesCount, int series, tasmu line, PointDouble2D[] points)
+  {
+    float segmentTop = layout.amzqr[series];
+    float segmentHeight = layout.amzqs[series];
+    PointFloat[] screenPoints = new PointFloat[points.Length];
+    m_chart.m_viewXY.anapf(0, points, segmentTop, segmentHeight, layout.amzqt[series], layout.amzqu[series], layout.amysn[series], layout.amyso[series], ref screenPoints);
+    ClampToSegment(layout, series, segmentTop, segmentHeight, screenPoints);
+    line.amvzu(screenPoints);
+    line.amvzn = new Pen(Color.FromArgb(data.amsyu[series].Color), (float)data.amszk[series]);
+    line.amvzn.LineJoin = LineJoin.Round;
+    seriesLines.amwai[series] = line;
+  }
+
+  private static void ClampToSegment(tasqv layout, int series, float segmentTop, float segmentHeight, PointFloat[] screenPoints)
+  {
+    if (layout.amzqv[series] != LimitYToSegment.ClampToSegment)
+    {
+      return;
+    }
+
+    // Clamping affects only Y. X is left as it is.
+    float segmentBottom = segmentTop + segmentHeight;
+    for (int i = 0; i < screenPoints.Length; i++)
+    {
+      if (screenPoints[i].Y < segmentTop)
+      {
+        screenPoints[i].Y = segmentTop;
+      }
+      else if (segmentBottom < screenPoints[i].Y)
+      {
+        screenPoints[i].Y = segmentBottom;
+      }
+    }
+  }
+
+  private static void PrepareHollowShape(tasqt style, tasmu shapes)
+  {
+    shapes.amvzo = new SolidBrush(tasnc.amwjk(style.amyme));
+    shapes.amvzn = new Pen(tasnc.amwjk(style.amyme));
+    shapes.amvzm = tasmu.sitfw.amvjj;
+  }
+
+  private static void CreateHollowSideband(PointFloat[] points, tasqt style, tasmu shapes)
+  {
+    PrepareHollowShape(style, shapes);
+    SharpDX.Vector2[] vertices;
+    bool[] visible;
+    ElvaRo.RenderingEngine.RenderingEngineBase.amwtc((float)style.amzor, (float)style.amzos, (float)style.amvlz, out vertices, out visible);
+    shapes.amvzu(OffsetShapeVertices(points, vertices, visible));
+  }
+
+  private static void CreateHollowActiveSideband(PointFloat[] points, tasqt style, tasmu shapes)
+  {
+    PrepareHollowShape(style, shapes);
+    SharpDX.Vector2[] vertices;
+    bool[] visible;
+    ElvaRo.RenderingEngine.RenderingEngineBase.amwtd((float)style.amzor, (float)style.amzos, (float)style.amvlz, out vertices, out visible);
+    shapes.amvzu(OffsetShapeVertices(points, vertices, visible));
+  }
+
+  private static void CreateHollowHarmonic(PointFloat[] points, tasqt style, tasmu shapes)
+  {
+    PrepareHollowShape(style, shapes);
+    SharpDX.Vector2[] vertices;
+    bool[] visible;
+    ElvaRo.RenderingEngine.RenderingEngineBase.amwtb((float)style.amzor, (float)style.amzos, (float)style.amvlz, out vertices, out visible);
+    shapes.amvzu(OffsetShapeVertices(points, vertices, visible));
+  }
+
+  private static void CreateHollowBasic(PointFloat[] points, tasqt style, tasmu shapes)
+  {
+    PrepareHollowShape(style, shapes);
+    SharpDX.Vector2[] vertices;
+    bool[] visible;
+    ElvaRo.RenderingEngine.RenderingEngineBase.amwsx((float)style.amzor, (float)style.amzos, (float)style.amvlz, out vertices, out visible);
+    shapes.amvzu(OffsetShapeVertices(points, vertices, visible));
+  }
+
+  private static void CreateHollowTailed(PointFloat[] points, tasqt style, tasmu shapes)
+  {
+    PrepareHollowShape(style, shapes);
+    SharpDX.Vector2[] vertices;
+    bool[] visible;
+    ElvaRo.RenderingEngine.RenderingEngineBase.amwsz((float)style.amzor, (float)style.amzos, (float)style.amvlz, out vertices, out visible);
+    shapes.amvzu(OffsetShapeVertices(points, vertices, visible));
+  }
+
+  private static void CreateHollowTailedActive(PointFloat[] points, tasqt style, tasmu shapes)
+  {
+    PrepareHollowShape(style, shapes);
+    SharpDX.Vector2[] vertices;
+    bool[] visible;
+    ElvaRo.RenderingEngine.RenderingEngineBase.amwta((float)style.amzor, (float)style.amzos, (float)style.amvlz, out vertices, out visible);
+    shapes.amvzu(OffsetShapeVertices(points, vertices, visible));
+  }
+
+  private static void CreateHollowDefaultShape(PointFloat[] points, tasqt style, tasmu shapes)
+  {
+    PrepareHollowShape(style, shapes);
+    SharpDX.Vector2[] vertices;
+    bool[] visible;
+    ElvaRo.RenderingEngine.RenderingEngineBase.amwsy((float)style.amzor, (float)style.amzos, (float)style.amvlz, out vertices, out visible);
+    shapes.amvzu(OffsetShapeVertices(points, vertices, visible));
+  }
+
+  private static PointFloat[] OffsetShapeVertices(PointFloat[] points, SharpDX.Vector2[] vertices, bool[] visible)
+  {
+    int pointCount = points.Length;
+    int vertexCount = vertices.Length;
+    // Sized for all vertices and trimmed afterwards, because hidden vertices are skipped.
+    PointFloat[] result = new PointFloat[pointCount * vertexCount];
+    int index = 0;
+    for (int i = 0; i < pointCount; i++)
+    {
+      for (int k = 0; k < vertexCount; k++)
+      {
+        if (visible[k])
+        {
+          result[index].X = points[i].X + vertices[k].X;
+          result[index].Y = points[i].Y + vertices[k].Y;
+          index++;
+        }
+      }
+    }
+
+    Array.Resize(ref result, index);
+    return result;
+  }
+}

@@ -1,0 +1,13 @@
+namespace ElvaRo.WPF.ChartingMVVM
+{
+    /// <summary>
+    /// Colored point with the color as an integer.
+    /// </summary>
+    internal interface IColorPointInt : IColoredPoint
+    {
+        /// <summary>
+        /// Point color as an integer.
+        /// </summary>
+        int ColorInt { get; }
+    }
+}

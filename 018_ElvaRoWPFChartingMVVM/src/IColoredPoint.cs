@@ -1,0 +1,15 @@
+using System.Windows.Media;
+
+namespace ElvaRo.WPF.ChartingMVVM
+{
+    /// <summary>
+    /// Point with a color.
+    /// </summary>
+    public interface IColoredPoint
+    {
+        /// <summary>
+        /// Point color.
+        /// </summary>
+        Color PointColor { get; set; }
+    }
+}

@@ -1,0 +1,22 @@
+using System.ComponentModel;
+
+namespace ElvaRo.WPF.ChartingMVVM
+{
+    ///<summary>
+    /// Point with Angle and Amplitude values.
+    ///</summary>
+    public interface IPointPolar : IPointRound
+    {
+        /// <summary>
+        /// Angle value (degrees).
+        /// </summary>
+        [Description("Angle value (degrees).")]
+        double Angle { get; set; }
+
+        /// <summary>
+        /// Amplitude.
+        /// </summary>
+        [Description("Amplitude.")]
+        double Amplitude { get; set; }
+    }
+}

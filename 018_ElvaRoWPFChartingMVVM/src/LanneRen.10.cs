@@ -1,0 +1,732 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using System.Windows.Threading;
+using ElvaRo.Licensing;
+using System.ComponentModel;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Windows.Automation.Peers;
+using System.Windows.Controls;
+using System.Windows.Input;
+using System.Windows.Markup;
+using System.Windows.Media;
+using PointD = ElvaRo.RenderingDefinitions.PointFloat;
+using Point3D = ElvaRo.RenderingDefinitions.Point3DFloat;
+using ElvaRo.RenderingDefinitions;
+using ElvaRo.RenderingEngine;
+using ElvaRo.WPF.ChartingMVVM.Series;
+using ElvaRo.WPF.ChartingMVVM.Series.XY;
+using System.Xml.Serialization;
+using ElvaRo.WPF.ChartingMVVM.DataCursor;
+using ElvaRo.WPF.ChartingMVVM.Annotations;
+using ElvaRo.WPF.ChartingMVVM.Views.View3D;
+using ElvaRo.WPF.ChartingMVVM.Axes;
+using ElvaRo.WPF.ChartingMVVM.SeriesXY;
+using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
+using ElvaRo.WPF.ChartingMVVM.Views;
+using System.Windows.Media.TextFormatting;
+
+namespace ElvaRo.WPF.ChartingMVVM
+{
+    public sealed partial class LanneRen : ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
+    {
+        /// <summary>
+        /// Checks if system supports hardware accelerated (D3D) rendering.
+        /// 
+        /// The function examines,
+        /// 1) if hardware rendering has been disabled by a known registry flag (the function returns false if the registry flag is defined)
+        /// 2) graphic adapter tier level (XP, Vista & Windows7 GPUs supports this "tier 2: huge textures" minimum requirement)
+        /// 3) adapter info (DX9 vs DX11)
+        /// </summary>
+        public static bool IsHardwareRenderingSupported(out bool isHardwareEnabledByRegistryFlag, out bool isSufficientLevelHardwareAvailableByTierTest, out DeviceTypeFlags isHardwareAvailableByAdapterInfo)
+        {
+            isHardwareEnabledByRegistryFlag = !SoftwareRenderingOnlyRegistryOptionEnabled();
+            // The high word of RenderCapability.Tier holds the rendering tier, and the check
+            // requires tier 2.
+            isSufficientLevelHardwareAvailableByTierTest = (RenderCapability.Tier >> 16) >= 2;
+            isHardwareAvailableByAdapterInfo = DeviceTypeFlags.None;
+            // Both adapter checks always run, so the out flags report DX11 and DX9 independently
+            // even when the first one succeeds.
+            if (Dx11HardwareCheck.IsAvailable(true))
+            {
+                isHardwareAvailableByAdapterInfo |= DeviceTypeFlags.DX11;
+            }
+            if (Dx9cHardwareCheck.IsAvailable(true))
+            {
+                isHardwareAvailableByAdapterInfo |= DeviceTypeFlags.DX9;
+            }
+            // All three conditions must hold: at least one adapter type, a sufficient tier, and no
+            // software-only registry flag.
+            return (isHardwareAvailableByAdapterInfo != DeviceTypeFlags.None && isSufficientLevelHardwareAvailableByTierTest && isHardwareEnabledByRegistryFlag);
+        }
+        public static bool IsHardwareRenderingSupported()
+        {
+            bool r1;
+            bool r2;
+            DeviceTypeFlags r3;
+            return IsHardwareRenderingSupported(out r1, out r2, out r3);
+        }
+
+        private void SetStreamOutput(System.IO.Stream streamOutput)
+        {
+            // Parameters are recomputed only when the stream reference changes; passing the same
+            // stream again does nothing.
+            if (m_streamOutput != streamOutput)
+            {
+                m_streamOutput = streamOutput;
+                PrepareStreamedOutputParameters();
+            }
+        }
+
+        internal static void Test1(int width = 1, bool bl = true) { }
+
+        /// <summary>
+        /// Gets the list of all attempts for this process to initialize rendering engine.
+        /// </summary>
+        public List<EngineInitResult> GetLastEngineInitResults()
+        {
+            // A copy is returned, so callers can change the list without affecting the recorded
+            // attempts.
+            return new List<EngineInitResult>(amxdi);
+        }
+
+        /// <summary>
+        /// Debug tool. Creates a string presentation of a list of EngineInitResults.
+        /// </summary>
+        public static string EngineInitResultsToString(List<EngineInitResult> results)
+        {
+            // Items are joined with no separator; an empty list gives an empty string.
+            StringBuilder helper = new StringBuilder();
+            foreach (EngineInitResult item in results)
+            {
+                helper.Append(item.ToString());
+            }
+            return helper.ToString();
+        }
+
+        private RenderingParameters UpdateRenderParametersForThisFrame()
+        {
+            // Throws ArgumentException rather than returning defaults when the render options are
+            // missing.
+            if (m_renderOptions == null)
+            {
+                throw new ArgumentException("Internal Error: This cannot be null. LanneRen.m_renderOption not initialized(?)");
+            }
+
+            // A new parameter set is built from the options every frame, and the fields below are
+            // assigned afterwards, so they take precedence over anything the options produced.
+            RenderingParameters retVal = m_renderOptions.ToRenderingParameters();
+            retVal.UseSimpleRendering = amxbs;
+            retVal.CaptureInProgress = amxcj;
+            retVal.DpiFactors = new SizeFloat(DpiHelper.DpiXFactor, DpiHelper.DpiYFactor);
+            retVal.IsOutputStreamed = GetIsStreamingOutput();
+            return retVal;
+        }
+
+        /// <summary>
+        /// Used internally. Updates internal state of annotations.
+        /// </summary>
+        private void UpdateAnnotations()
+        {
+            // All three lists are rebuilt from scratch on every call, so annotations removed or
+            // hidden since the last frame drop out.
+            amxfu.Clear();
+            amxfz.Clear();
+            amxgb.Clear();
+            if (m_viewXY.m_listAnnotations != null)
+            {
+                IList<AnnotationXY> annotations = m_viewXY.m_listAnnotations;
+                foreach (AnnotationXY ann in annotations ?? Enumerable.Empty<AnnotationXY>())
+                {
+                    // An annotation without an axis reference is re-bound by its assigned index
+                    // before it is classified, so the range test that follows sees the current
+                    // axis.
+                    if (ann.m_xAxis == null)
+                    {
+                        ann.UpdateXAxisReference(ann.m_iAssignXAxisIndex);
+                    }
+                    if (ann.m_yAxis == null)
+                    {
+                        ann.UpdateYAxisReference(ann.m_iAssignYAxisIndex);
+                    }
+                    if (ann.m_bVisible)
+                    {
+                        // An annotation goes to the behind group only when both flags are set;
+                        // every other visible annotation goes to the other group.
+                        if (ann.m_bBehind && ann.m_bRenderBehindAxes)
+                        {
+                            amxfz.Add(ann);
+                        }
+                        else
+                        {
+                            amxgb.Add(ann);
+                        }
+                    }
+                }
+            }
+
+            // Move annotations in range to a new list that is going to be handled and rendered later
+            IList<AnnotationXY> listAnnsBehind = amxfz;
+            foreach (AnnotationXY ann in listAnnsBehind ?? Enumerable.Empty<AnnotationXY>())
+            {
+                if (IsAnnotationInRange(ann))
+                {
+                    amxfu.Add(ann);
+                }
+            }
+            IList<AnnotationXY> listAhead = amxgb;
+            foreach (AnnotationXY ann in listAhead ?? Enumerable.Empty<AnnotationXY>())
+            {
+                if (IsAnnotationInRange(ann))
+                {
+                    amxfu.Add(ann);
+                }
+            }
+        }
+        /// <summary>
+        /// Used internally. Determines if a specific annotation has to be rendered at all.
+        /// </summary>
+        private bool IsAnnotationInRange(AnnotationXY ann)
+        {
+            if (ann.m_xAxis != null && ann.m_xAxis.m_enumScrollMode == XAxisScrollMode.Sweeping)
+            {
+                AxisX xAxis = (AxisX)ann.m_xAxis;
+                double viewRange = xAxis.m_dMaximum - xAxis.m_dMinimum;
+                // The gap is a percentage of the visible span. For example, minimum 0, maximum 100
+                // and 5 percent give a gap of 5, so a scroll position above 95 sets runFlag to 2.
+                double sweepingGap = xAxis.m_dSweepingGapPercents * viewRange / 100.0;
+                int runFlag = 1;
+                if (xAxis.m_dScrollPos > xAxis.m_dMaximum - sweepingGap)
+                {
+                    runFlag = 2;
+                }
+                // Iterate through all feasible intervals
+
+                for (int i = 0; i < xAxis.m_axisGraphSegment.m_intervalsOf0.Count; i++)
+                {
+                    SegmentIntervalXAxis interval = xAxis.m_axisGraphSegment.m_intervalsOf0[i];
+                    if (ann.IsInDisplayRange(0, runFlag, interval))
+                    {
+                        return true;
+                    }
+                }
+                for (int i = 0; runFlag > 1 && i < xAxis.m_axisGraphSegment.m_intervalsOf1.Count; i++)
+                {
+                    SegmentIntervalXAxis interval = xAxis.m_axisGraphSegment.m_intervalsOf1[i];
+                    if (ann.IsInDisplayRange(1, runFlag, interval))
+                    {
+                        return true;
+                    }
+                }
+            }
+            else
+            {
+                // Simple X-axis, no skipped sweeping segments to worry about
+                if (ann.IsInDisplayRange(-1, -1, null))
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        private PointFloat[] BuildYAxisTickLocations(RenderingContext renderingContext, AxisY ay, int iX, out float top, out float height, out int[] tickCategories2)
+        {
+            ay.GetGraphSegmentTopAndHeight(out top, out height);
+            PointFloat[] retVal = null;
+            int idOfMajorGrid = renderingContext.m_renderingParameters.GetGridNumber();
+            tickCategories2 = null;
+            int drawLabelLimit = 0;
+            double[] tickValuesToUse = null;
+            bool[] majorFlags = null;
+            double[] dereks = null;
+            int[] ticksCategories = null;
+            double zlevel = 0;
+            bool bMinorsDrawn = false;
+
+            if (ay.m_bCustomTicksEnabled)
+            {
+                tickValuesToUse = ay.GetCustomTicks(ref majorFlags, ref dereks, ref ticksCategories, false, true, ref zlevel);
+            }
+            else
+            {
+                string labelFormat = "";
+                string labelPrefix = "";
+                string labelUnits = "";
+                tickValuesToUse = ay.GetTickLocations(height, ref labelFormat, ref labelPrefix, ref labelUnits, amxcp);
+            }
+            bool bDrawMinorTicks = ((ay.m_minorGrid != null && ay.m_minorGrid.m_bVisible) || (ay.m_minorTickStyle != null && ay.m_minorTickStyle.m_bVisible)) && !ay.m_bCustomTicksEnabled && ay.m_minorTickPositions != null;
+            if (tickValuesToUse != null && tickValuesToUse.Length > 0)
+            {
+                // The point array has two slots for the axis line, two per major tick and one per
+                // minor position. For example, 5 ticks and 8 minor positions give 10 + 2 + 8 = 20
+                // points.
+                retVal = new PointFloat[tickValuesToUse.Length * 2 + 2 + (ay.m_minorTickPositions != null ? ay.m_minorTickPositions.Length : 0)];
+
+                // This is half the major tick length with a floor of 1, so a major tick always
+                // spans at least 2 pixels around iX. For example, a length of 1 gives 0, which is
+                // raised to 1.
+                int dellen = ay.m_majorTickStyle.m_iLineLength / 2;
+                if (dellen < 1)
+                {
+                    dellen = 1;
+                }
+
+                if (ay.m_bCustomTicksEnabled)
+                {
+                    tickCategories2 = new int[retVal.Length];
+                }
+                else
+                {
+                    // Without custom ticks the category array has a single entry for all segments
+                    // instead of one entry per point.
+                    tickCategories2 = new[] { idOfMajorGrid };
+                }
+
+                // Vertical line
+                if (ay.m_bCustomTicksEnabled)
+                {
+                    // The first two points are always the vertical axis line at iX, from top to
+                    // top + height, and tick pairs follow after them.
+                    tickCategories2[drawLabelLimit] = idOfMajorGrid;
+                }
+                retVal[drawLabelLimit].X = iX;
+                retVal[drawLabelLimit++].Y = top;
+                if (ay.m_bCustomTicksEnabled)
+                {
+                    tickCategories2[drawLabelLimit] = idOfMajorGrid;
+                }
+                retVal[drawLabelLimit].X = iX;
+                retVal[drawLabelLimit++].Y = top + height;
+
+                // Setting the flag here records that the axis line has already been emitted, so
+                // neither the minor tick block nor the final fallback adds it a second time.
+                bMinorsDrawn = true;
+                for (int i = 0; i < tickValuesToUse.Length; i++)
+                {
+                    retVal[drawLabelLimit].X = iX - dellen;
+                    // The tick Y is rounded to a whole pixel, and the right end copies it, so each
+                    // major tick is a horizontal segment.
+                    retVal[drawLabelLimit].Y = MathRoutines.RoundToInt(ay.ConvertValueToUnitYLocation(tickValuesToUse[i], top, height));
+                    drawLabelLimit++;
+                    retVal[drawLabelLimit].X = iX + dellen;
+                    retVal[drawLabelLimit].Y = retVal[drawLabelLimit - 1].Y;
+                    drawLabelLimit++;
+                    if (ay.m_bCustomTicksEnabled && ticksCategories != null && tickValuesToUse.Length * 2 == ticksCategories.Length)
+                    {
+                        tickCategories2[2 + i * 2] = ticksCategories[i * 2];
+                        tickCategories2[2 + i * 2 + 1] = ticksCategories[i * 2 + 1];
+                    }
+                }
+            }
+            else
+            {
+                // With no tick values there is room only for the axis line and the minor
+                // positions.
+                retVal = new PointFloat[2 + (ay.m_minorTickPositions != null ? ay.m_minorTickPositions.Length : 0)];
+                if (ay.m_bCustomTicksEnabled)
+                {
+                    tickCategories2 = new int[retVal.Length];
+                }
+                else
+                {
+                    tickCategories2 = new[] { idOfMajorGrid };
+                }
+            }
+
+            if (bDrawMinorTicks)
+            {
+                if (!bMinorsDrawn)
+                {
+                    // Vertical line
+                    if (ay.m_bCustomTicksEnabled)
+                    {
+                        tickCategories2[drawLabelLimit] = idOfMajorGrid;
+                    }
+                    retVal[drawLabelLimit].X = iX;
+                    retVal[drawLabelLimit++].Y = top;
+                    if (ay.m_bCustomTicksEnabled)
+                    {
+                        tickCategories2[drawLabelLimit] = idOfMajorGrid;
+                    }
+                    retVal[drawLabelLimit].X = iX;
+                    retVal[drawLabelLimit++].Y = top + height;
+                    bMinorsDrawn = true;
+                }
+                int minorLeft = iX - ay.m_minorTickStyle.m_iLineLength / 2;
+                int minorRight = iX + ay.m_minorTickStyle.m_iLineLength / 2;
+                // Minor positions come in pairs: the even entry gives the Y of the left end and
+                // the odd entry gives the Y of the right end.
+                for (int i = 0; i < ay.m_minorTickPositions.Length / 2; i++)
+                {
+                    retVal[drawLabelLimit].X = minorLeft;
+                    retVal[drawLabelLimit].Y = ay.m_minorTickPositions[i * 2].Y;
+                    if (ay.m_bCustomTicksEnabled)
+                    {
+                        tickCategories2[2 + drawLabelLimit] = idOfMajorGrid;
+                    }
+                    drawLabelLimit++;
+                    retVal[drawLabelLimit].X = minorRight;
+                    retVal[drawLabelLimit].Y = ay.m_minorTickPositions[i * 2 + 1].Y;
+                    if (ay.m_bCustomTicksEnabled)
+                    {
+                        tickCategories2[2 + drawLabelLimit] = idOfMajorGrid;
+                    }
+                    drawLabelLimit++;
+                }
+            }
+            // Ensure that vertical line is drawn, even if other features are off.
+            if (!bMinorsDrawn)
+            {
+                // Vertical line
+                if (ay.m_bCustomTicksEnabled)
+                {
+                    tickCategories2[drawLabelLimit] = idOfMajorGrid;
+                }
+                retVal[drawLabelLimit].X = iX;
+                retVal[drawLabelLimit++].Y = top;
+                if (ay.m_bCustomTicksEnabled)
+                {
+                    tickCategories2[drawLabelLimit] = idOfMajorGrid;
+                }
+                retVal[drawLabelLimit].X = iX;
+                retVal[drawLabelLimit++].Y = top + height;
+                bMinorsDrawn = true;
+            }
+            return retVal;
+        }
+
+        /// <summary>
+        /// Should be used internally only. Fetches pixel location for an isolated X value, returns the x pixel location and the axis location that was used (along with appropriate sweeping interval index, if any).
+        /// </summary>
+        internal static void PrepareXAxisMeasurementParameters(SeriesBaseXY series, double xStart, double xEnd, int runFlag, ref int width, ref float left, ref float right, out AxisX xAxis, ref double log2start, ref double log2end, out double xAxisPosValue)
+        {
+            xAxis = series.m_xAxis;
+            // The log values are written only for logarithmic axes; otherwise the ref arguments
+            // keep their incoming values.
+            if (xAxis.m_scaleType == ScaleType.Logarithmic)
+            {
+                log2start = xAxis.TransformToInternalLogValue(xStart);
+                log2end = xAxis.TransformToInternalLogValue(xEnd);
+            }
+
+            IAxisXAxisMeasurements measurements = null;
+            // Only 0 selects the first measurement set; any other runFlag, including -1, selects
+            // the second.
+            if (runFlag == 0)
+            {
+                measurements = xAxis.m_axisGraphSegment.m_axisOfInterest0;
+            }
+            else
+            {
+                measurements = xAxis.m_axisGraphSegment.m_axisOfInterest1;
+            }
+            // If no current value range is set, left, right and width are returned as passed in.
+            if (xAxis.currentValueRange != null)
+            {
+                left = (int)xAxis.currentValueRange.m_rectOuter.Left;
+                // Right is kept when it lies inside the outer rectangle. Otherwise it becomes the
+                // outer right plus 0.5, truncated. For example, right 800 and outer right 640.3
+                // give 640, and width becomes right minus left.
+                right = (int)(right < xAxis.currentValueRange.m_rectOuter.Right ? right : xAxis.currentValueRange.m_rectOuter.Right + 0.5f);
+                width = (int)(right - left);
+            }
+            xAxisPosValue = measurements.m_axisPosValue;
+        }
+
+        /// <summary>
+        /// Used internally. Returns total height of the internal chart area, in pixels.
+        /// </summary>
+        internal float GetChartAreaHeight
+        {
+            get
+            {
+                // Total height minus two margins. For example, 600 - 40 - 20 gives 540.
+                return amwza - amxgg - amxgi;
+            }
+        }
+
+        /// <summary>
+        /// Used internally. Returns total width of the internal chart area, in pixels.
+        /// </summary>
+        internal float GetChartAreaWidth
+        {
+            get
+            {
+                // Total width minus two margins, computed the same way as the height.
+                return amwyz - amxgh - amxgj;
+            }
+        }
+
+        private void UpdateDataCursor(DataCursor.DataCursor cursor, PointFloat offset, bool setLatestMouseMove = false)
+        {
+            if (setLatestMouseMove)
+            {
+                // The mouse position is clamped to the graph minimums before the null and
+                // visibility check, so the clamp happens even when no cursor is drawn. Only the
+                // lower bounds are enforced.
+                if (m_viewXY.m_iCurrentMouseMoveX < m_viewXY.m_iGraphsMinX)
+                {
+                    m_viewXY.m_iCurrentMouseMoveX = m_viewXY.m_iGraphsMinX;
+                }
+                if (m_viewXY.m_iCurrentMouseMoveY < m_viewXY.m_iGraphsMinY)
+                {
+                    m_viewXY.m_iCurrentMouseMoveY = m_viewXY.m_iGraphsMinY;
+                }
+            }
+            if (cursor == null || !cursor.GetVisibleToRender())
+            {
+                return;
+            }
+            // The order matters: the array is prepared from the series indices first, then
+            // positions are computed with the offset, then rendering values are derived from those
+            // positions.
+            cursor.PrepareArray(cursor.SeriesIndices);
+            cursor.UpdatePositionsForCursors(m_rd, offset);
+            cursor.UpdateRenderingValuesForCursor(m_rd);
+        }
+
+        /// <summary>
+        /// Gets the size of the last output stream
+        /// </summary>
+        public System.Windows.Size GetLastOutputStreamSize()
+        {
+            return m_lastOutputStreamSize.ToPlatSize();
+        }
+
+        /// <summary>
+        /// Gets the pixel format of the last output stream
+        /// </summary>
+        public System.Windows.Media.PixelFormat GetLastOutputStreamFormat()
+        {
+            return m_lastOutputStreamFormat;
+        }
+
+        /// <summary>
+        /// Gets the version of the assembly.
+        /// </summary>
+        /// <param name="version">Version of assembly.</param>
+        /// <param name="revision">Revision of assembly.</param>
+        public void GetVersion(out string version, out string revision)
+        {
+            string productTag;
+            ChartTools.GetProductInfo(this, out productTag, out version);
+            // The revision is always returned empty; only the version comes from the product info.
+            revision = "";
+        }
+
+        public static event TotalChartCountChangedEventHandler TotalChartCountChanged;
+        
+        /// <summary>
+        /// Occurs right after the chart has been rendered.
+        /// </summary>
+        [Description("Occurs right after the chart has been rendered.")]
+        [Category("Chart")]
+        public event AfterRenderingEventHandler AfterRendering
+        {
+            add
+            {
+                // Delegates are immutable. The combined delegate is published only if the field
+                // still holds the value that was read; if another thread changed it in between,
+                // the loop retries with the new value, so no subscription is lost.
+                AfterRenderingEventHandler handler = this.amxev;
+                AfterRenderingEventHandler staff;
+                do
+                {
+                    staff = handler;
+                    AfterRenderingEventHandler value2 = (AfterRenderingEventHandler)Delegate.Combine(staff, value);
+                    handler = System.Threading.Interlocked.CompareExchange<AfterRenderingEventHandler>(ref this.amxev, value2, staff);
+                } while ((staff != handler));
+            }
+            remove
+            {
+                // Removal follows the same compare-and-retry rule as add.
+                AfterRenderingEventHandler handler = this.amxev;
+                AfterRenderingEventHandler staff;
+                do
+                {
+                    staff = handler;
+                    AfterRenderingEventHandler value2 = (AfterRenderingEventHandler)Delegate.Remove(staff, value);
+                    handler = System.Threading.Interlocked.CompareExchange<AfterRenderingEventHandler>(ref this.amxev, value2, staff);
+                } while ((staff != handler));
+            }
+        }
+        /// <summary>
+        /// Occurs just before the chart is going to get rendered. This is the place where you can create custom graphics objects etc.
+        /// </summary>
+        [Description("Occurs just before the chart is going to get rendered. This is the place where you can create custom graphics objects etc.")]
+        [Category("Chart")]
+        public event BeforeRenderingEventHandler BeforeRendering
+        {
+            add
+            {
+                BeforeRenderingEventHandler handler = this.amxew;
+                BeforeRenderingEventHandler staff;
+                do
+                {
+                    staff = handler;
+                    BeforeRenderingEventHandler value2 = (BeforeRenderingEventHandler)Delegate.Combine(staff, value);
+                    handler = System.Threading.Interlocked.CompareExchange<BeforeRenderingEventHandler>(ref this.amxew, value2, staff);
+                } while ((staff != handler));
+            }
+            remove
+            {
+                BeforeRenderingEventHandler handler = this.amxew;
+                BeforeRenderingEventHandler staff;
+                do
+                {
+                    staff = handler;
+                    BeforeRenderingEventHandler value2 = (BeforeRenderingEventHandler)Delegate.Remove(staff, value);
+                    handler = System.Threading.Interlocked.CompareExchange<BeforeRenderingEventHandler>(ref this.amxew, value2, staff);
+                } while ((staff != handler));
+            }
+        }
+
+        /// <summary>
+        /// Occurs when mouse released.
+        /// </summary>
+        [Description("Occurs when mouse released.")]
+        [Category("Chart")]
+        public event MouseButtonEventHandler MouseClick
+        {
+            add
+            {
+                MouseButtonEventHandler handler = this.amxex;
+                MouseButtonEventHandler staff;
+                do
+                {
+                    staff = handler;
+                    MouseButtonEventHandler value2 = (MouseButtonEventHandler)Delegate.Combine(staff, value);
+                    handler = System.Threading.Interlocked.CompareExchange<MouseButtonEventHandler>(ref this.amxex, value2, staff);
+                } while ((staff != handler));
+            }
+            remove
+            {
+                MouseButtonEventHandler handler = this.amxex;
+                MouseButtonEventHandler staff;
+                do
+                {
+                    staff = handler;
+                    MouseButtonEventHandler value2 = (MouseButtonEventHandler)Delegate.Remove(staff, value);
+                    handler = System.Threading.Interlocked.CompareExchange<MouseButtonEventHandler>(ref this.amxex, value2, staff);
+                } while ((staff != handler));
+            }
+        }
+        /// <summary>
+        /// Occurs right after the chart has been captured.
+        /// </summary>
+        [Description("Occurs right after the chart has been captured.")]
+        [Category("Chart")]
+        public event CaptureEventHandler Captured
+        {
+            add
+            {
+                CaptureEventHandler handler = this.amxey;
+                CaptureEventHandler staff;
+                do
+                {
+                    staff = handler;
+                    CaptureEventHandler value2 = (CaptureEventHandler)Delegate.Combine(staff, value);
+                    handler = System.Threading.Interlocked.CompareExchange<CaptureEventHandler>(ref this.amxey, value2, staff);
+                } while ((staff != handler));
+            }
+            remove
+            {
+                CaptureEventHandler handler = this.amxey;
+                CaptureEventHandler staff;
+                do
+                {
+                    staff = handler;
+                    CaptureEventHandler value2 = (CaptureEventHandler)Delegate.Remove(staff, value);
+                    handler = System.Threading.Interlocked.CompareExchange<CaptureEventHandler>(ref this.amxey, value2, staff);
+                } while ((staff != handler));
+            }
+        }
+
+        /// <summary>
+        /// Sets the deployment license key shared by all charts of the process.
+        /// Throws an ArgumentException if a non-empty key is not deployable.
+        /// </summary>
+        public static void SetDeploymentKey(string deploymentKey)
+        {
+            // A null or empty key skips validation, so the key can be cleared. The check runs
+            // before the lock is taken, so an invalid key never changes shared state.
+            if (!String.IsNullOrEmpty(deploymentKey) && !LicenseChecker.IsDeployable(deploymentKey))
+            {
+                throw new ArgumentException(".NET WPF exceptions: LCXY\\TOOLKIT\\EXCEPTIONS. This is not a valid deployment key.");
+            }
+            lock (DeploymentKeyLock)
+            {
+                // The counter rises only when the key actually differs, but the change flag is set
+                // even when the same key is set again.
+                if (DeploymentKey != deploymentKey)
+                {
+                    System.Threading.Interlocked.Increment(ref LanneRen.amxcz);
+                }
+                DeploymentKey = deploymentKey;
+                LanneRen.HasDeploymentKeyChanged = true;
+            }
+        }
+        internal static bool HasDeploymentKeyNeverChanged()
+        {
+            return LanneRen.amxcz > 0;
+        }
+
+        internal int GetLicenseStatus()
+        {
+            // Returns 0 when amxdj is not set.
+            if (amxdj == null)
+            {
+                return 0;
+            }
+            return amxdj.Status;
+        }
+
+        internal string GetReasonToHideChart()
+        {
+            // Labels that are null are skipped, so the result is empty when none is set.
+            string retString = "";
+            retString += amxac != null ? amxac.m_textLabel.m_strText.ToString() : "";
+            retString += amxad != null ? amxad.m_textLabel.m_strText.ToString() : "";
+            retString += amxae != null ? amxae.m_textLabel.m_strText.ToString() : "";
+            retString += amxaf != null ? amxaf.m_textLabel.m_strText.ToString() : "";
+            retString += amxao != null ? amxao.m_textLabel.m_strText.ToString() : "";
+            return retString;
+        }
+        
+
+        private void RenderContent()
+        {
+            m_view3D.RunAnimations();
+            m_view3D.RenderBackgroundAndSeries();
+
+            m_rd.RenderRectangleWithoutBorders(amxfa);
+            if (amxfc != null)
+            {
+                m_rd.RenderText(amxfc, false);
+            }
+            m_rd.RenderText(amxfd, false);
+            amxfc.DisposeAllAndClear();
+            m_view3D.RenderBackgroundAndSeries();
+            m_rd.RenderRectangleWithoutBorders(RectangleRD.Empty);
+            RenderAnnotations(amxfb);
+            m_view3D.RenderBackgroundAndSeries();
+            // Entry 10 of the feature numbers gates this step; zero or a negative value skips it.
+            if (_featureNumbers[10] > 0)
+            {
+                RenderReasonsAfterSetting(amxfe);
+            }
+
+            // The data cursor is refreshed only when the output goes to the screen and amxet is
+            // set; other outputs leave the cursor state as it is.
+            if (m_rd != null && m_rd.IsRenderingToScreen() && m_viewXY != null && amxet)
+            {
+                PointFloat pt = new PointFloat((float)amxaz.X, (float)amxaz.Y);
+                UpdateDataCursor(m_view3D.m_dataCursor, pt, true);
+            }
+        }
+    }
+}

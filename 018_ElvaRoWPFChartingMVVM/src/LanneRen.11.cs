@@ -1,0 +1,882 @@
+using System;
+using System.Collections.Generic;
+using System.Windows;
+using System.Linq;
+using ElvaRo.WPF.ChartingMVVM.Views.View2D;
+using ElvaRo.WPF.ChartingMVVM.Series2D;
+using ElvaRo.WPF.ChartingMVVM.Views.View3D;
+using ElvaRo.WPF.ChartingMVVM.Series3D;
+using ElvaRo.WPF.ChartingMVVM.Views;
+using ElvaRo.RenderingDefinitions;
+using ElvaRo.RenderingEngine;
+using SharpDX;
+using SharpDX.Mathematics.Interop;
+
+namespace ElvaRo.WPF.ChartingMVVM
+{
+  public sealed partial class LanneRen : IWeakEventListener, IChartNode, IChartNodeInt
+
+  {
+    #region private-methods
+
+
+
+    private void amxri()
+    {
+      // Clearing the kept lists before the guard means a frame that returns early leaves them
+      // empty rather than holding the previous frame's results.
+      if (this.amxfc != null)
+      {
+        this.amxfc.Clear();
+      }
+      if (this.amxfd != null)
+      {
+        this.amxfd.Clear();
+      }
+      // Any missing view part, camera, option set, primary axis or feature table ends the frame
+      // before any render state changes.
+      if (this.m_rd == null || this.m_view3D == null || this.m_view3D.m_dimensions == null ||
+          this.m_view3D.m_camera == null ||
+          this.m_view3D.m_zoomPanOptions == null || this.m_view3D.m_orientationArrowsOptions == null ||
+          this.m_view3D.XAxisPrimary3D == null || this.m_view3D.YAxisPrimary3D == null ||
+          this.m_view3D.ZAxisPrimary3D == null || this._featureNumbers == null)
+      {
+        return;
+      }
+
+      {
+        this.m_rd.angep();
+        this.amxst();
+      }
+
+      var rd = this.m_rd;
+      var o3D = this.m_view3D;
+      if (rd == null || o3D == null || o3D.m_camera == null)
+      {
+        return;
+      }
+
+      this.m_view3D.anglb(this);
+
+      // The flag is cleared right after angma, so angma runs once each time the flag is set, not
+      // on every frame.
+      if (this.m_view3D.anabw.HasFlag(global::tasno.amwkx))
+      {
+        this.m_view3D.angma();
+
+        this.m_view3D.anabw &= ~global::tasno.amwkx;
+      }
+
+      rd.amwcq(global::tashs.amuzz, global::tasic.amvfp);
+      rd.amwcq(global::tashs.amvab, global::tasnc.amwih(ShadeMode.Gouraud));
+
+      RectangleRD windowViewRD = RectangleRD.Empty;
+      rd.amwbu(windowViewRD);
+      this.amxmw();
+
+      global::tasqk chartPathMat = this.m_view3D.anazk(this.amxbu, this.amxcp);
+      rd.angkr(this.m_view3D.m_iMarginLeft, this.m_view3D.m_iMarginTop, this.m_view3D.m_iMarginRight,
+        this.m_view3D.m_iMarginBottom);
+
+      rd.amwcq(global::tashs.amuzz, global::tasic.amvfq);
+      RectangleRD chartRectRD = this.m_view3D.anabs;
+      windowViewRD = rd.anggi(chartRectRD);
+      rd.amwbu(chartRectRD);
+      this.m_view3D.anady();
+
+      rd.angau(this.m_view3D.m_bUseFlatShading);
+      rd.anghs(this.m_view3D.m_camera.anbdv);
+
+      rd.amwcm(true);
+
+      int surfaceDataDraws = this.m_view3D.m_listSurfaceGridSeries3D != null ? this.m_view3D.m_listSurfaceGridSeries3D.Count : 0;
+      int mySurfaceDataDraws = this.m_view3D.m_listSurfaceMeshSeries3D != null ? this.m_view3D.m_listSurfaceMeshSeries3D.Count : 0;
+      int waterFallDraws = this.m_view3D.m_listWaterfallSeries3D != null ? this.m_view3D.m_listWaterfallSeries3D.Count : 0;
+      // Surface grid, surface mesh and waterfall series always need the effect path. Point-line
+      // series turn it on only with CompactPointsColor.
+      bool bUseTarget = (surfaceDataDraws > 0 || mySurfaceDataDraws > 0 || waterFallDraws > 0);
+
+      if (this.m_view3D.m_listPointLineSeries3D != null && 0 < this.m_view3D.m_listPointLineSeries3D.Count)
+      {
+        foreach (PointLineSeries3D series in this.m_view3D.m_listPointLineSeries3D)
+        {
+          if (series.amynb == null || series.amtbt == null)
+          {
+            series.anglb(this.m_view3D);
+          }
+          // The break stops at the first CompactPointsColor series, so series after it do not get
+          // the anglb call in this loop.
+          if (series.m_pointsType == PointsType3D.CompactPointsColor)
+          {
+            bUseTarget = true;
+            break;
+          }
+        }
+      }
+      
+      // calculate coloring steps for all surface series
+      var surfaceSeriesList = this.m_view3D.GetAll3DSurfaceSeries();
+      // i_max is the largest palette step count plus one over all surface series. For example,
+      // palettes with 3 and 5 steps give 6, and a null step list counts as 1. With no surface
+      // series it stays 0.
+      int i_max = 0;
+      foreach (var surface in surfaceSeriesList)
+      {
+        var steps = surface.m_palette.m_listSteps != null ? surface.m_palette.m_listSteps.Count + 1 : 1;
+        if (steps > i_max)
+        {
+          i_max = steps;
+        }
+      }
+
+      // Only enabled lights are counted, and only the Classic and PointOfLight types. The counts
+      // go to the effect at 163, to amxss and to the data cursor.
+      int nClassicLights = 0; int nCustomLights = 0; int nDotLights = 0;
+
+      var listDynamic = this.m_view3D.m_listLights;
+      if (listDynamic != null)
+      {
+        foreach (var light in listDynamic ?? Enumerable.Empty<Light3D>())
+        {
+          if (light.m_bEnabled)
+          {
+            light?.anglb(this.m_view3D);
+
+            if (light.m_type == LightType.Classic)
+            {
+              nClassicLights++;
+            }
+            else if (light.m_type == LightType.PointOfLight)
+            {
+              nDotLights++;
+            }
+          }
+        }
+      }
+
+      // Cached for the whole frame so the shader flag, the clip-plane setup and the later reset at
+      // 347 all use the same value.
+      this.amxez = this.m_view3D.m_bClipDrawingOnAxesRange;
+      {
+        // Auto-fit changes the axis ranges before any series is prepared or drawn, so this frame
+        // already uses the fitted ranges.
+        if (this.m_view3D.m_zoomPanOptions.m_bAutoFit)
+        {
+          PointDouble3D v, w;
+          if (this.m_view3D.m_zoomPanOptions.GetAutoFitRange(out v, out w))
+          {
+            this.m_view3D.XAxisPrimary3D.SetRange(v.X, w.X);
+
+            this.m_view3D.YAxisPrimary3D.SetRange(v.Y, w.Y);
+
+            this.m_view3D.ZAxisPrimary3D.SetRange(v.Z, w.Z);
+          }
+        }
+
+        if (bUseTarget)
+        {
+          // The array order is i_max, classic, point, custom. It must match what angak expects.
+          rd.angai(rd.angak(EffectFlags.BasicEffect, new int[] { i_max, nClassicLights, nDotLights, nCustomLights }));
+
+          if (rd.angge())
+          {
+            rd.angap(global::tastd.anfys(46512));
+            rd.angaq(global::tastd.anfys(46500), this.m_view3D.m_camera.anbdv);
+            rd.angaq(global::tastd.anfys(46544), this.m_view3D.m_camera.anbdn);
+            
+            rd.angaq(global::tastd.anfys(46532), 0);
+
+            // Each offset is minus half the box extent. For example, a width of 200 gives -100.
+            rd.angaq(global::tastd.anfys(46536), (float)(-this.m_view3D.m_dimensions.m_dWidth / 2.0));
+            rd.angaq(global::tastd.anfys(46581), (float)(-this.m_view3D.m_dimensions.m_dHeight / 2.0));
+            rd.angaq(global::tastd.anfys(46578), (float)(-this.m_view3D.m_dimensions.m_dDepth / 2.0));
+            // The clip flag is passed as an integer, 1 or 0.
+            rd.angaq(global::tastd.anfys(46591), this.amxez ? 1 : 0);
+
+            rd.angas();
+
+            amxrr(this.m_view3D);
+          }
+        }
+
+        rd.amwcq(global::tashs.amvaf, global::tashy.amusn);
+        rd.amwcq(global::tashs.amvag, global::tashy.amusm);
+      }
+
+      this.amxrw();
+
+      System.Collections.Generic.List<global::tasjw> tjw;
+      this.amxrz(out tjw);
+
+      rd.amwcq(global::tashs.amvaf, global::tashy.amusq);
+      rd.amwcq(global::tashs.amvag, global::tashy.amusr);
+
+      // The closest wall is recomputed only while anbuj is set, and the flag is cleared at 283.
+      // With no points from amxrt the closest distance stays float.MaxValue.
+      if (this.m_view3D.anbuj)
+      {
+        this.m_view3D.m_fSeriesBoundingBoxClosestDistanceSq = float.MaxValue;
+        float targetSquare = float.MaxValue;
+
+        var pointsArray = this.amxrt();
+
+        foreach (var point in pointsArray)
+        {
+          // This is a squared distance to the camera position anbdn, so it is compared against
+          // squared values only.
+          targetSquare = (float)global::SharpDX.Vector3.DistanceSquared(point, this.m_view3D.m_camera.anbdn);
+
+          if (targetSquare < this.m_view3D.m_fSeriesBoundingBoxClosestDistanceSq)
+          {
+            this.m_view3D.m_fSeriesBoundingBoxClosestDistanceSq = targetSquare;
+          }
+        }
+
+        // Only visible walls are prepared and offered to amxsl. They are added in the order back,
+        // front, bottom, top, left, right.
+        var closestToCamAndVisiableWalls = new List<WallBase>();
+        if (null != this.m_view3D.m_wallBack && this.m_view3D.m_wallBack.m_bVisible)
+        {
+          this.m_view3D.m_wallBack.anglb(this.m_view3D);
+
+          closestToCamAndVisiableWalls.Add(this.m_view3D.m_wallBack);
+
+          if (this.m_view3D.m_wallBack.anbiq)
+          {
+            this.m_view3D.m_wallBack.anbbk();
+          }
+        }
+        if (null != this.m_view3D.m_wallFront && this.m_view3D.m_wallFront.m_bVisible)
+        {
+          this.m_view3D.m_wallFront.anglb(this.m_view3D);
+
+          closestToCamAndVisiableWalls.Add(this.m_view3D.m_wallFront);
+
+          if (this.m_view3D.m_wallFront.anbiq)
+          {
+            this.m_view3D.m_wallFront.anbbk();
+          }
+        }
+
+        if (null != this.m_view3D.m_wallBottom && this.m_view3D.m_wallBottom.m_bVisible)
+        {
+          this.m_view3D.m_wallBottom.anglb(this.m_view3D);
+
+          closestToCamAndVisiableWalls.Add(this.m_view3D.m_wallBottom);
+
+          if (this.m_view3D.m_wallBottom.anbiq)
+          {
+            this.m_view3D.m_wallBottom.anbbk();
+          }
+        }
+        if (null != this.m_view3D.m_wallTop && this.m_view3D.m_wallTop.m_bVisible)
+        {
+          this.m_view3D.m_wallTop.anglb(this.m_view3D);
+
+          closestToCamAndVisiableWalls.Add(this.m_view3D.m_wallTop);
+
+          if (this.m_view3D.m_wallTop.anbiq)
+          {
+            this.m_view3D.m_wallTop.anbbk();
+          }
+        }
+        if (null != this.m_view3D.m_wallLeft && this.m_view3D.m_wallLeft.m_bVisible)
+        {
+          this.m_view3D.m_wallLeft.anglb(this.m_view3D);
+
+          closestToCamAndVisiableWalls.Add(this.m_view3D.m_wallLeft);
+
+          if (this.m_view3D.m_wallLeft.anbiq)
+          {
+            this.m_view3D.m_wallLeft.anbbk();
+          }
+        }
+        if (null != this.m_view3D.m_wallRight && this.m_view3D.m_wallRight.m_bVisible)
+        {
+          this.m_view3D.m_wallRight.anglb(this.m_view3D);
+
+          closestToCamAndVisiableWalls.Add(this.m_view3D.m_wallRight);
+
+          if (this.m_view3D.m_wallRight.anbiq)
+          {
+            this.m_view3D.m_wallRight.anbbk();
+          }
+        }
+
+        this.m_view3D.anblu = this.amxsl(closestToCamAndVisiableWalls, this.m_view3D.m_fSeriesBoundingBoxClosestDistanceSq);
+        this.m_view3D.anbuj = false;
+      }
+
+
+      rd.amwcq(global::tashs.amvbn, true);
+
+      this.amxrx(false);
+
+      if (this.amxez)
+      {
+        // The six planes bound a box of half width, half depth and half height around the origin.
+        // For example, a width of 200 puts both x planes at distance 100.
+        rd.angeg(0, new RawVector4(-1f, 0, 0, (float)(this.m_view3D.m_dimensions.m_dWidth / 2.0))); // -x
+        rd.angeg(1, new RawVector4(1f, 0, 0, (float)(this.m_view3D.m_dimensions.m_dWidth / 2.0))); // +x
+        rd.angeg(2, new RawVector4(0, 0, -1f, (float)(this.m_view3D.m_dimensions.m_dDepth / 2.0))); // -z
+        rd.angeg(3, new RawVector4(0, 0, 1f, (float)(this.m_view3D.m_dimensions.m_dDepth / 2.0))); // +z
+        rd.angeg(4, new RawVector4(0, -1, 0, (float)(this.m_view3D.m_dimensions.m_dHeight / 2.0))); // -y
+        rd.angeg(5, new RawVector4(0, 1, 0, (float)(this.m_view3D.m_dimensions.m_dHeight / 2.0))); // +y
+
+        // The mask is 63, with bits 0 through 5 set, one for each plane given to angeg above.
+        int clipPlanes = (1 << 6) - 1;
+
+        rd.amwcq(global::tashs.amvbx, clipPlanes);
+      }
+      else
+      {
+        rd.amwcq(global::tashs.amvbx, 0);
+      }
+      
+      System.Collections.Generic.List<global::tasjw> dle = null;
+
+      rd.amwcq(global::tashs.amvbn, true);
+      // Feature 10 gates mesh models, the series pass, rectangles and highlights. Without it dle
+      // stays null and is kept as null at 387.
+      if (this._featureNumbers[10] > 0)
+      {
+        this.amxta(MeshModelRenderingOrder.BeforeSeries);
+
+        dle = new System.Collections.Generic.List<global::tasjw>();
+        this.amxss(out dle, i_max, nClassicLights, nDotLights);
+
+        this.amxta(MeshModelRenderingOrder.AfterSeries);
+        rd.amwcq(global::tashs.amuzz, global::tasic.amvfq);
+      }
+
+      if (rd.angge())
+      {
+        rd.angaq(global::tastd.anfys(46562), new RawColor4(1f, 1f, 1f, 1f));
+        rd.angaq(global::tastd.anfys(46359), new RawColor4(0f, 0f, 0f, 1f));
+        rd.angaq(global::tastd.anfys(46341), new RawColor4(1f, 1f, 1f, 1));
+        rd.angas();
+      }
+
+      // restore render target and viewport
+      rd.anggi(chartRectRD);
+      rd.amwbu(chartRectRD);
+      this.m_view3D.anady();
+      
+      rd.anghs(this.m_view3D.m_camera.anbdv);
+
+      if (this._featureNumbers[10] > 0)
+      {
+        rd.amwcq(global::tashs.amvbn, true);
+
+        this.amxrm();
+
+        this.amxro();
+      }
+
+      // Clipping is switched off here, so the second amxrx pass and the highlights are drawn
+      // outside the axis box as well.
+      if (this.amxez)
+      {
+        rd.amwcq(global::tashs.amvbx, 0);
+      }
+
+      rd.amwcq(global::tashs.amvbn, true);
+      this.amxrx(true);
+
+      if (this._featureNumbers[10] > 0)
+      {
+        this.amxrk();
+      }
+
+      rd.amwcq(global::tashs.amuzz, global::tasic.amvfp);
+
+
+
+      // The orientation arrows are drawn with the saved window view and an empty rectangle. The
+      // chart rectangle is then set again for amxsn.
+      rd.anggi(windowViewRD);
+
+      rd.amwbu(RectangleRD.Empty);
+
+      if (this.m_view3D.m_orientationArrowsOptions.m_bArrowVisible)
+      {
+        this.amxrj();
+      }
+
+      rd.anggi(chartRectRD);
+      rd.amwbu(chartRectRD);
+      this.m_view3D.anady();
+
+      rd.amwcq(global::tashs.amvah, global::tashu.amvea);
+      if (this._featureNumbers[17] > 0)
+      {
+        this.amxsn();
+      }
+
+      rd.anggi(windowViewRD);
+
+      // These kept values are read after the frame. amxfc and amxfd are cleared at the start of
+      // the next call.
+      this.amxfa = chartRectRD;
+      this.amxfb = windowViewRD;
+      this.amxfc = dle;
+      this.amxfd = tjw;
+      this.amxfe = chartPathMat;
+
+      rd.angep();
+
+      if (!this.amwyy)
+      {
+        this.amxrh();
+      }
+
+      // The data cursor is drawn only after angep, and only when anfzu returns true and amxet is
+      // set.
+      if (rd != null && rd.anfzu() && o3D != null)
+      {
+        if (this.amxet)
+        {
+          PointFloat xy = new PointFloat((float)this.amxaz.X, (float)this.amxaz.Y);
+          o3D.m_dataCursor.aneoh(0, nClassicLights, nDotLights);
+          this.amxrd(o3D.m_dataCursor, xy, false);
+        }
+      }
+
+      // o3D is not null here because of the check at 54.
+      o3D.anady();
+
+      o3D.anace();
+    }
+
+    private void amxrj()
+    {
+      var rd = this.m_rd;
+
+      // The camera view is replaced with anbdq for the arrows. It and the world transform are
+      // restored at 533–534, so an early return in between would leave the camera altered.
+      rd.angat(global::tashx.amvej, this.m_view3D.m_camera.anbdl);
+      global::SharpDX.Matrix savedCameraWorldTransform = this.m_view3D.m_camera.anbdo;
+      rd.angat(global::tashx.amvek, this.m_view3D.m_camera.anbdp);
+      global::SharpDX.Matrix savedCameraViewTransform = this.m_view3D.m_camera.anbdv;
+      this.m_view3D.m_camera.anbdv = this.m_view3D.m_camera.anbdq;
+
+      float arrowLength = (float)this.m_view3D.m_orientationArrowsOptions.m_dArrowLength;
+      float margin = 10.0f;
+      // The arrow origin sits one arrow length plus a 10-pixel margin inside the left and bottom
+      // margins. For example, a length of 40 with a left margin of 20 gives x = 70.
+      global::SharpDX.Vector2 vectorWin =
+        new global::SharpDX.Vector2(arrowLength + margin + this.m_view3D.m_iMarginLeft,
+          this.amwyz - arrowLength - margin - this.m_view3D.m_iMarginBottom);
+      global::SharpDX.Vector3 vectorWin1 = new global::SharpDX.Vector3(vectorWin.X, vectorWin.Y, 0f);
+      global::SharpDX.Vector3 vectorWin2 = new global::SharpDX.Vector3(vectorWin.X, vectorWin.Y, 1f);
+      // SharpDX Unproject takes amwza and amwyz as the viewport width and height. Depths 0 and 1
+      // give the near and far points of the pick ray through the origin pixel.
+      global::SharpDX.Vector3 nearWorld =
+        global::SharpDX.Vector3.Unproject(vectorWin1, 0, 0, this.amwza, this.amwyz, 0, 1.0f, this.m_view3D.m_camera.anbdv);
+      global::SharpDX.Vector3 farWorld =
+        global::SharpDX.Vector3.Unproject(vectorWin2, 0, 0, this.amwza, this.amwyz, 0, 1.0f,
+          this.m_view3D.m_camera.anbdv) -
+        nearWorld;
+      farWorld.Normalize();
+      // The origin is fixed 100 world units along the normalized ray, so the arrows keep the same
+      // depth whatever the camera distance.
+      global::SharpDX.Vector3 farWorldFixed = nearWorld + farWorld * 100;
+
+      var listDynamic = amxrn(this.amwxz);
+
+      rd.angee(listDynamic, this.amwxz.m_camera.anbdn);
+
+      this.amxtm(false);
+      rd.amwcq(global::tashs.amuzz, true);
+
+      // Ten-unit segments along each axis are projected, and the longest on-screen one sets the
+      // world-to-pixel scale.
+      float toleranceStep = 10.0f;
+      global::SharpDX.Vector2 v0l = this.amwxz.anbtv(new Vector3(farWorldFixed.X - toleranceStep / 2, farWorldFixed.Y, farWorldFixed.Z), false);
+      global::SharpDX.Vector2 v0r = this.amwxz.anbtv(new Vector3(farWorldFixed.X + toleranceStep / 2, farWorldFixed.Y, farWorldFixed.Z), false);
+
+      global::SharpDX.Vector2 v1d = this.amwxz.anbtv(new Vector3(farWorldFixed.X, farWorldFixed.Y - toleranceStep / 2, farWorldFixed.Z), false);
+      global::SharpDX.Vector2 v1u = this.amwxz.anbtv(new Vector3(farWorldFixed.X, farWorldFixed.Y + toleranceStep / 2, farWorldFixed.Z), false);
+
+      global::SharpDX.Vector2 v2b = this.amwxz.anbtv(new Vector3(farWorldFixed.X, farWorldFixed.Y, farWorldFixed.Z - toleranceStep / 2), false);
+      global::SharpDX.Vector2 v2u = this.amwxz.anbtv(new Vector3(farWorldFixed.X, farWorldFixed.Y, farWorldFixed.Z + toleranceStep / 2), false);
+
+      double distX = (v0r.X - v0l.X) * (v0r.X - v0l.X) + (v0r.Y - v0l.Y) * (v0r.Y - v0l.Y);
+      double distY = (v1u.X - v1d.X) * (v1u.X - v1d.X) + (v1u.Y - v1d.Y) * (v1u.Y - v1d.Y);
+      double distZ = (v2u.X - v2b.X) * (v2u.X - v2b.X) + (v2u.Y - v2b.Y) * (v2u.Y - v2b.Y);
+      double longestWinDistance;
+      if (distX > distY)
+      {
+        if (distX > distZ)
+        {
+          longestWinDistance = Math.Sqrt(distX);
+        }
+        else
+        {
+          longestWinDistance = Math.Sqrt(distZ);
+        }
+      }
+      else if (distY > distZ)
+      {
+        longestWinDistance = Math.Sqrt(distY);
+      }
+      else
+      {
+        longestWinDistance = Math.Sqrt(distZ);
+      }
+
+      // This scales the world length so the longest arrow spans arrowLength pixels. For example,
+      // with 10 units projecting to 25 pixels, a length of 40 gives 16 world units.
+      float arrowWidthClip = (arrowLength * toleranceStep / (float)longestWinDistance);
+      float arrowHeadLength = (float)this.m_view3D.m_orientationArrowsOptions.m_dArrowWidth * toleranceStep / (float)longestWinDistance;
+
+      Vector3[] inPoints = new Vector3[2];
+
+      inPoints[0] = farWorldFixed;
+      inPoints[1] = farWorldFixed + new Vector3(arrowWidthClip, 0, 0); //xAxis
+
+      Vector3[] inPoints2 = new Vector3[2];
+      inPoints2[0] = farWorldFixed;
+      inPoints2[1] = farWorldFixed + new Vector3(0, arrowWidthClip, 0); //yAxis
+
+      Vector3[] inPoints3 = new Vector3[2];
+      inPoints3[0] = farWorldFixed;
+      inPoints3[1] = farWorldFixed + new Vector3(0, 0, arrowWidthClip); //zAxis
+
+      global::tasog model1 = rd.angbk(inPoints, true, arrowHeadLength, global::tasiu.amsyx, global::tasis.amvhf, 1,
+        global::tasit.amtzx, this.m_view3D.m_orientationArrowsOptions.anbke, global::tasiw.amvim);
+      global::tasog model2 = rd.angbk(inPoints2, true, arrowHeadLength, global::tasiu.amsyx, global::tasis.amvhf, 1,
+        global::tasit.amtzx, this.m_view3D.m_orientationArrowsOptions.anbkf, global::tasiw.amvim);
+      global::tasog model3 = rd.angbk(inPoints3, true, arrowHeadLength, global::tasiu.amsyx, global::tasis.amvhf, 1,
+        global::tasit.amtzx, this.m_view3D.m_orientationArrowsOptions.anbkg, global::tasiw.amvim);
+
+      // The rotation is applied before the translation, so each head is turned to its axis and
+      // then moved to the arrow tip. The y head needs no rotation.
+      global::SharpDX.Matrix finalRotationArrow1 = global::SharpDX.Matrix.RotationZ((float)-Math.PI / 2) *
+                                                  global::SharpDX.Matrix.Translation(inPoints[1]);
+      global::tasog model4 = rd.angbs(arrowHeadLength * 3.0f, arrowWidthClip / 5.0f, 20, finalRotationArrow1,
+        this.m_view3D.m_orientationArrowsOptions.anbke);
+
+      global::SharpDX.Matrix finalRotationArrow2 = global::SharpDX.Matrix.Translation(inPoints2[1]);
+      global::tasog model5 = rd.angbs(arrowHeadLength * 3.0f, arrowWidthClip / 5.0f, 20, finalRotationArrow2,
+        this.m_view3D.m_orientationArrowsOptions.anbkf);
+
+      global::SharpDX.Matrix finalRotationArrow3 = global::SharpDX.Matrix.RotationX((float)Math.PI / 2) *
+                                                  global::SharpDX.Matrix.Translation(inPoints3[1]);
+      global::tasog model6 = rd.angbs(arrowHeadLength * 3.0f, arrowWidthClip / 5.0f, 20, finalRotationArrow3,
+        this.m_view3D.m_orientationArrowsOptions.anbkg);
+
+      rd.angdc(model1);
+      rd.angdc(model2);
+      rd.angdc(model3);
+
+      rd.angdc(model4);
+      rd.angdc(model5);
+      rd.angdc(model6);
+
+      // All six models are built on every call and passed to amwon only after they have been
+      // drawn.
+      global::tasog.amwon(ref model1);
+      global::tasog.amwon(ref model2);
+      global::tasog.amwon(ref model3);
+      global::tasog.amwon(ref model4);
+      global::tasog.amwon(ref model5);
+      global::tasog.amwon(ref model6);
+
+      rd.angef();
+      rd.angat(global::tashx.amvek, savedCameraWorldTransform);
+      this.m_view3D.m_camera.anbdv = savedCameraViewTransform;
+      rd.amwcq(global::tashs.amuzz, false);
+    }
+
+    private void amxrk()
+    {
+      // No highlight when anbmg is 0.
+      if (this.m_view3D == null || this.m_view3D.anbmg == 0)
+      {
+        return;
+      }
+
+      if (this.m_view3D.anbme != null)
+      {
+        var listDynamic = amxrn(this.m_view3D);
+        this.m_rd.angee(listDynamic, this.m_view3D.m_camera.anbdn);
+
+        this.m_rd.angat(global::tashx.amvej, this.m_view3D.m_camera.anbdl);
+        this.m_rd.angat(global::tashx.amvek, this.m_view3D.m_camera.anbdo);
+        this.m_rd.angat(global::tashx.amvet, global::SharpDX.Matrix.Identity);
+
+        this.m_rd.amwcq(global::tashs.amvao, true);
+        this.m_rd.amwcq(global::tashs.amvah, global::tashu.amtzx);
+
+        var chyData = new RenderingEngineBase.smchy();
+        // highlight color
+        chyData.amvok = this.m_view3D.m_zoomPanOptions.anbwt;
+        this.m_rd.anbca(chyData);
+
+        // anbme is drawn only when the highlight color has nonzero alpha. anbmf is always drawn.
+        if (0 < this.m_view3D.m_zoomPanOptions.anbwt.A)
+        {
+          this.m_rd.angdc(this.m_view3D.anbme);
+        }
+        this.m_rd.angdc(this.m_view3D.anbmf);
+
+        this.m_rd.amwcq(global::tashs.amvao, false);
+
+        // The ambient color and the anbtm material are set back so that later draws do not inherit
+        // the highlight material.
+        this.m_rd.amwcq(global::tashs.amsxb, RenderingDefinitions.ColorRD.Black.amvqd());
+
+        this.m_rd.anbca(this.m_view3D.anbtm);
+
+        this.m_rd.angef();
+
+        this.m_rd.amwcq(global::tashs.amvah, global::tashu.amvea);
+      }
+    }
+
+    private void amxrl(RenderingDefinitions.ColorRD color, Vector3 direction)
+    {
+      float length = (float)(this.m_view3D.m_dimensions.m_dWidth / 2.0);
+      float lengthHead = (float)1;
+
+      Vector3[] v = new Vector3[6];
+      v[0] = new Vector3(0, 0, 0);
+      v[1] = direction * length;
+
+      v[2] = new Vector3(0, 0, 0);
+      v[3] = direction * length;
+
+      v[4] = new Vector3(0, 0, 0);
+      v[5] = direction * length;
+
+      global::tasog model = this.m_rd.angbk(v, true, lengthHead, global::tasiu.amtyv, global::tasis.amvhf, 1,
+        global::tasit.amtzx, color, global::tasiw.amvim);
+      this.m_rd.amwbf(model);
+
+      global::tasog.amuzh(model);
+    }
+
+    private void amxrm()
+    {
+      int drawings = 0;
+
+      // Both lists are sized to the full rectangle count so that adding never reallocates.
+      var vectorRectangle = new System.Collections.Generic.List<Rectangle3D>(this.m_view3D.m_listRectangles != null
+        ? this.m_view3D.m_listRectangles.Count
+        : 0);
+      var vectorRectangleTransparentWhite = new System.Collections.Generic.List<Rectangle3D>(this.m_view3D.m_listRectangles !=
+                                                                                 null
+        ? this.m_view3D.m_listRectangles.Count
+        : 0);
+      if (this.m_view3D.m_listRectangles != null)
+      {
+        var listOfRectangle = this.m_view3D.m_listRectangles;
+        foreach (var rect in listOfRectangle ?? Enumerable.Empty<Rectangle3D>())
+        {
+          if (rect.m_bVisible)
+          {
+            // A diffuse alpha or image alpha below 255 sends a rectangle to vectorRectangle. Fully
+            // opaque ones go to vectorRectangleTransparentWhite.
+            if (rect.m_rectangleFill.m_material.DiffuseColor.A < 255 ||
+                rect.m_rectangleFill.m_iImageAlpha < 255)
+            {
+              vectorRectangle.Add(rect);
+            }
+            else
+            {
+              vectorRectangleTransparentWhite.Add(rect);
+            }
+
+            if (rect.anbiq)
+            {
+              rect?.anglb(this.m_view3D);
+
+              rect.anbbk();
+            }
+
+            drawings++;
+          }
+        }
+      }
+
+      // Returning here, before any state change, leaves the render state untouched when no
+      // rectangle is visible.
+      if (drawings == 0)
+      {
+        return;
+      }
+
+      var rd = this.m_rd;
+      var listDynamic = amxrn(this.m_view3D);
+      rd.angee(listDynamic, this.m_view3D.m_camera.anbdn);
+
+      rd.angat(global::tashx.amvej, this.m_view3D.m_camera.anbdl);
+      rd.angat(global::tashx.amvek, this.m_view3D.m_camera.anbdo);
+
+      rd.amwcq(global::tashs.amvao, true);
+      rd.amwcq(global::tashs.amvah, global::tashu.amtzx);
+
+      rd.angaa(0, SamplerState.AddressU, global::tashw.amvee);
+      rd.angaa(0, SamplerState.AddressV, global::tashw.amvee);
+      rd.angaa(0, SamplerState.AddressW, global::tashw.amvee);
+      rd.angaa(0, SamplerState.MinFilter, TextureFilter.Linear);
+      rd.angaa(0, SamplerState.MagFilter, TextureFilter.Linear);
+
+      rd.amwcm(true);
+
+      Comparison<Rectangle3D>
+        sortComparison = new Comparison<Rectangle3D>(amxrq);
+
+      // Only the vectorRectangle set is sorted with amxrq. It is then appended after the other
+      // set, so that set is always drawn first.
+      vectorRectangle.Sort(sortComparison);
+
+      vectorRectangleTransparentWhite.AddRange(vectorRectangle);
+
+      foreach (var rect in vectorRectangleTransparentWhite)
+      {
+        rect.anbli(this.m_view3D);
+
+        rd.angat(global::tashx.amvet, rect.amtbu);
+
+        var rectFill = rect.m_rectangleFill;
+
+        int visibility = 255;
+
+        if (rectFill.m_bUseImage)
+        {
+          rd.amwcq(global::tashs.amvam, true);
+
+          rd.amwcq(global::tashs.amvdt, global::tashy.amusq);
+          rd.amwcq(global::tashs.amvdu, global::tashy.amusr);
+
+          rd.amwcq(global::tashs.amvdv, global::tasia.amvfe);
+
+          rd.angaa(0, SamplerState.MinFilter, TextureFilter.Linear);
+          rd.angaa(0, SamplerState.MagFilter, TextureFilter.Linear);
+
+          if (rectFill.m_image != null)
+          {
+            // The texture is made again when there is none yet (negative id) or when amuoj reports
+            // it for the current id.
+            if (rectFill.amtqi < 0 || rd.amuoj(rectFill.amtqi))
+            {
+              rectFill.amtqi =
+                rd.amune(rectFill.amylu, rectFill.m_iImageAlpha);
+            }
+          }
+
+          rd.angay(0, rectFill.amtqi);
+
+          visibility = rectFill.m_iImageAlpha;
+        }
+        else
+        {
+          rd.angay(0, -1);
+        }
+
+        if (rect.IsHighlighted())
+        {
+          var chyData = rectFill.m_material.anbah;
+
+          var color = chyData.amwvw;
+          if (rect.m_mouseHighlight == Highlight.Blink)
+          {
+            // amwyx counts every blinking rectangle drawn.
+            this.amwyx++;
+            color = this.amwyf;
+          }
+          else if (rect.m_mouseHighlight == Highlight.Simple)
+          {
+            color = global::tasnc.amwga(DefaultColors.amysl);
+          }
+
+          var hiData = new RenderingEngineBase.smchy();
+          hiData.amvoj = chyData.amvoj;
+          hiData.amvok = chyData.amvok;
+          hiData.amwvw = hiData.amwvw.amvqe(color, 50);
+          hiData.amwvx = chyData.amwvx;
+          hiData.amvol = chyData.amvol;
+
+          // The image alpha replaces the alpha of amvok, so an image rectangle's material follows
+          // the image transparency.
+          if (visibility < 255)
+          {
+            hiData.amvok = RenderingDefinitions.ColorRD.FromArgb(visibility,
+              hiData.amvok);
+          }
+
+          this.m_rd.anbca(hiData);
+        }
+        else
+        {
+          // The shared material is changed only for this draw and restored at 754, so the image
+          // alpha does not build up over frames.
+          var curValue = rectFill.m_material.anbah.amvok;
+
+          if (visibility < 255)
+          {
+            rectFill.m_material.anbah.amvok = RenderingDefinitions.ColorRD.FromArgb(visibility,
+              rectFill.m_material.anbah.amvok);
+          }
+
+          this.m_rd.anbca(rectFill.m_material.anbah);
+
+          rectFill.m_material.anbah.amvok = curValue;
+        }
+
+        this.m_rd.angdc(rect.amtxb);
+
+        if (rectFill.m_bUseImage)
+        {
+          // Filtering is turned off again after each image rectangle. The next image rectangle
+          // sets Linear again at 691.
+          rd.angaa(0, SamplerState.MinFilter, TextureFilter.None);
+          rd.angaa(0, SamplerState.MagFilter, TextureFilter.None);
+        }
+      }
+
+      // The texture is unbound, the world transform reset and the default material set, so later
+      // drawing starts from neutral state.
+      rd.angay(0, -1);
+
+      rd.angat(global::tashx.amvet, this.m_mtxIdentity);
+      rd.amwcq(global::tashs.amvao, false);
+
+      rd.amwcq(global::tashs.amsxb, RenderingDefinitions.ColorRD.Black.amvqd());
+
+      this.m_rd.anbca(this.m_view3D.anbtm);
+
+      rd.angef();
+      rd.amwcq(global::tashs.amvah, global::tashu.amvea);
+    }
+
+    internal static System.Collections.Generic.List<global::taskd> amxrn(View3DBase view)
+    {
+      // Only enabled lights are converted. A null light list gives an empty list.
+      var lights = new System.Collections.Generic.List<global::taskd>(view.m_listLights != null ? view.m_listLights.Count : 0);
+
+      if (view.m_listLights != null)
+      {
+        var listOfLights = view.m_listLights;
+        foreach (var light in listOfLights ?? Enumerable.Empty<Light3D>())
+        {
+          if (light.m_bEnabled)
+          {
+            lights.Add(new global::taskd(light.m_bEnabled, (global::tasiy)light.m_type, light.amvoj, light.amvok, light.amvol,
+              new ElvaRo.RenderingDefinitions.PointDouble3D(light.m_target.X, light.m_target.Y, light.m_target.Z),
+              light.m_bLocationFromCamera,
+              new ElvaRo.RenderingDefinitions.PointDouble3D(light.m_location.X, light.m_location.Y, light.m_location.Z),
+              light.m_dSpotlightDistribution,
+              light.m_dSpotlightConeAngle, light.m_dAttn0, light.m_dAttn1, light.m_dAttn2));
+          }
+        }
+      }
+
+      return lights;
+    }
+
+    #endregion
+  }
+}

@@ -1,0 +1,698 @@
+using System;
+using System.CodeDom.Compiler;
+using System.Collections;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Diagnostics.CodeAnalysis;
+using System.Drawing.Text;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Security.Cryptography;
+using ElvaRo.RenderingDefinitions;
+using ElvaRo.RenderingEngine;
+using ElvaRo.WPF.ChartingMVVM.Annotations;
+using ElvaRo.WPF.ChartingMVVM.Views;
+using ElvaRo.WPF.ChartingMVVM.Views.View3D;
+using ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D;
+using Microsoft.CSharp.RuntimeBinder;
+using Microsoft.Win32;
+using SharpDX;
+using SharpDX.Mathematics.Interop;
+using Binding = System.Windows.Data.Binding;
+using Color = System.Windows.Media.Color;
+using ComponentModel = System.ComponentModel;
+using InputDevice = System.Windows.Input.InputDevice;
+
+namespace ElvaRo.WPF.ChartingMVVM
+{
+	/// <summary>
+	/// Chart control.
+	/// </summary>
+	public sealed partial class LanneRen : System.Windows.Controls.ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, IDisposable, System.Windows.Markup.IComponentConnector
+	{
+		#region Methods
+
+		#region Render Section
+
+		private void amxro()
+		{
+			List<Polygon3D> listPolygons = new List<Polygon3D>();
+			List<Polygon3D> listAlphaPolygons = new List<Polygon3D>();
+
+			if (m_view3D.m_listPolygons != null)
+			{
+				foreach (var p in m_view3D.m_listPolygons)
+				{
+					if (p.m_bVisible)
+					{
+						// A diffuse alpha below 255 marks a polygon as translucent. Only visible
+						// polygons are sorted into either list.
+						if (p.m_material.matMat.m_uiDiffuseColor.A < byte.MaxValue)
+							listAlphaPolygons.Add(p);
+						else
+							listPolygons.Add(p);
+					}
+				}
+			}
+
+			// With nothing visible, return before any render state is touched, so the engine state
+			// stays as the previous step left it.
+			if (listPolygons.Count+listAlphaPolygons.Count < 1)
+				return;
+
+			//set light states
+			List<taskd> listLightPOLs = amxrn(m_view3D);
+			m_rd.angee(listLightPOLs, m_view3D.m_camera.m_vecEye);
+
+			m_rd.angat(tashx.m_mtxView, m_view3D.m_camera.m_mtxView);
+			m_rd.angat(tashx.m_mtxProjection, m_view3D.m_camera.m_mtxProjection);
+
+            m_rd.amwcq(tashs.m_bCullNone, true);
+			m_rd.angaa(0, SamplerState.AddressU, tashw.m_texaddrMirror);
+			m_rd.angaa(0, SamplerState.AddressV, tashw.m_texaddrMirror);
+			m_rd.angaa(0, SamplerState.AddressW, tashw.m_texaddrMirror);
+
+			m_rd.amwcm(true);
+
+			m_rd.angay(0, -1);
+
+			// Pass 0 draws the opaque list and pass 1 the translucent list, so translucent
+			// polygons always blend over opaque ones already drawn.
+			for (int bRenderTransparentPolygons = 0; bRenderTransparentPolygons < 2; bRenderTransparentPolygons++)
+			{
+				IList<Polygon3D> listPolygonsForThisPass;
+				if (bRenderTransparentPolygons == 0)
+					listPolygonsForThisPass = listPolygons;
+				else
+					listPolygonsForThisPass = listAlphaPolygons;
+
+				foreach (var p in listPolygonsForThisPass)
+				{
+					if (p.m_bSetupMatrix)
+						p.anbbk();
+
+					if (p.m_mtxTransform != null)
+					{
+						p.anbli(m_view3D);
+
+
+						m_rd.angat(tashx.m_mtxWorld, p.m_mtxWorldFinal);
+						if (p.IsHighlighted())
+						{
+							var temp2 = p.m_material.matMat;
+							ColorRD eColor = temp2.m_uiEmissiveColor;
+							// Blink advances the amwyx counter once per highlighted polygon drawn
+							// and uses amwyf. Simple uses a fixed default colour. Any other
+							// highlight kind keeps the material's own emissive colour.
+							if (p.m_mouseHighlight == Highlight.Blink)
+							{
+								amwyx++;
+								eColor = amwyf;
+							}
+							else if (p.m_mouseHighlight == Highlight.Simple)
+							{
+								eColor = tasnc.amwga(DefaultColors.amysl);
+							}
+
+							// A separate material is built from the stored one, so the highlight
+							// affects only this draw call and never writes back into the polygon's
+							// material.
+							RenderingEngineBase.SharpMateral finalMat = default(RenderingEngineBase.SharpMateral);
+							finalMat.m_fSpecularFactor = temp2.m_fSpecularFactor;
+							finalMat.m_uiDiffuseColor = temp2.m_uiDiffuseColor;
+							finalMat.m_uiEmissiveColor = finalMat.m_uiEmissiveColor.amvqe(eColor, 50d);
+							finalMat.m_uiSpecularColor = temp2.m_uiSpecularColor;
+							finalMat.m_uiAmbientColor = temp2.m_uiAmbientColor;
+							m_rd.anbca(finalMat);
+						}
+						else
+							m_rd.anbca(p.m_material.matMat);
+
+
+						// The axis part is drawn with depth writes off so it does not hide what
+						// follows. Depth writes are switched back on before the main draw, so
+						// every polygon leaves depth writing on.
+						if (p.m_polyAxis != null)
+						{
+							m_rd.amwcq(tashs.m_bDepthWrite, eDepthBufferMode.DepthBufferOff);
+							m_rd.angdc(p.m_polyAxis);
+						}
+						if (p.m_mtxTransform != null)
+						{
+							m_rd.amwcq(tashs.m_bDepthWrite, eDepthBufferMode.DepthBufferOn);
+							m_rd.angdc(p.m_mtxTransform);
+						}
+					}
+				}
+			}
+
+			// Restore identity world, back-face culling, fog end and the background material, so
+			// later drawing starts from a known state.
+			m_rd.angat(tashx.m_mtxWorld, m_mtxIdentity);
+			m_rd.amwcq(tashs.m_bCullNone, false);
+
+			m_rd.amwcq(tashs.m_fFogEnd, ColorRD.Black.amvqd());
+			m_rd.anbca(m_view3D.m_materialBackgound);
+            
+            m_rd.angef();
+		}
+
+		/// <summary>
+		/// Sort comparison by eye distance of the normalised centres. It returns 1 when p1 is
+		/// nearer, so an ascending sort puts the farthest first (back to front). Equal distances
+		/// return 0.
+		/// </summary>
+		private int amxrp(Polygon3D p1, Polygon3D p2)
+		{
+			float fD1 = 0.0f;
+			float fD2 = 0.0f;
+
+			// Centres are mapped through each polygon's normalisation strategy with the view
+			// dimensions, so the distance is measured in the same space as the camera eye.
+			float p1x = (float)p1.StrategyNormalizedX.anewg(p1.m_vecCenter.X, m_view3D.m_dimensions.m_dWidth);
+			float p1y = (float)p1.StrategyNormalizedY.anewg(p1.m_vecCenter.Y, m_view3D.m_dimensions.m_dHeight);
+			float p1z = (float)p1.StrategyNormalizedZ.anewg(p1.m_vecCenter.Z, m_view3D.m_dimensions.m_dDepth);
+			float p2x = (float)p2.StrategyNormalizedX.anewg(p2.m_vecCenter.X, m_view3D.m_dimensions.m_dWidth);
+			float p2y = (float)p2.StrategyNormalizedY.anewg(p2.m_vecCenter.Y, m_view3D.m_dimensions.m_dHeight);
+			float p2z = (float)p2.StrategyNormalizedZ.anewg(p2.m_vecCenter.Z, m_view3D.m_dimensions.m_dDepth);
+
+			Vector3 vec1 = new Vector3(p1x, p1y, p1z);
+			Vector3 vec2 = new Vector3(p2x, p2y, p2z);
+
+			fD1 = Vector3.Distance(m_view3D.m_camera.m_vecEye, vec1);
+			fD2 = Vector3.Distance(m_view3D.m_camera.m_vecEye, vec2);
+
+			if (fD1 < fD2) return 1;
+			else if (fD1 == fD2) return 0;
+			else return -1;
+		}
+
+		/// <summary>
+		/// Same ordering rule as amxrp, applied to rectangle centres: nearer returns 1, farther
+		/// first after an ascending sort.
+		/// </summary>
+		private int amxrq(Rectangle3D r1, Rectangle3D r2)
+		{
+			float p1x = (float)r1.StrategyNormalizedX.anewg(r1.m_center.X, m_view3D.m_dimensions.m_dWidth);
+			float p1y = (float)r1.StrategyNormalizedY.anewg(r1.m_center.Y, m_view3D.m_dimensions.m_dHeight);
+			float p1z = (float)r1.StrategyNormalizedZ.anewg(r1.m_center.Z, m_view3D.m_dimensions.m_dDepth);
+			float p2x = (float)r2.StrategyNormalizedX.anewg(r2.m_center.X, m_view3D.m_dimensions.m_dWidth);
+			float p2y = (float)r2.StrategyNormalizedY.anewg(r2.m_center.Y, m_view3D.m_dimensions.m_dHeight);
+			float p2z = (float)r2.StrategyNormalizedZ.anewg(r2.m_center.Z, m_view3D.m_dimensions.m_dDepth);
+
+			Vector3 vec1 = new Vector3(p1x, p1y, p1z);
+			Vector3 vec2 = new Vector3(p2x, p2y, p2z);
+
+			float fD1 = Vector3.Distance(m_view3D.m_camera.m_vecEye, vec1);
+			float fD2 = Vector3.Distance(m_view3D.m_camera.m_vecEye, vec2);
+
+			if (fD1 < fD2)
+				return 1;
+			else if (fD1 == fD2)
+				return 0;
+			else
+				return -1;
+		}
+
+		/// <summary>
+		/// Directional and point lights are numbered separately. The nth enabled light of each type
+		/// gets index n, and disabled lights use no index.
+		/// </summary>
+		internal void amxrr(View3DBase v3d)
+		{
+			int iDIRLight = 0;
+			int iPOLLight = 0;
+			m_iEnabledDirectionalLightCount = 0;
+			m_iEnabledPointLightCount = 0;
+
+			//set light states
+			if (v3d.m_listLights != null)
+			{
+				foreach (Light3D lgt in v3d.m_listLights)
+				{
+					if (lgt.m_bEnabled)
+					{
+						if (lgt.m_type == LightType.DirectionalLight)
+						{
+							Vector3 vecSource = new Vector3((float)lgt.m_location.X, (float)lgt.m_location.Y, (float)lgt.m_location.Z);
+							// When the light follows the camera, the eye position replaces the
+							// configured location as the source.
+							if (lgt.m_bLocationFromCamera)
+								vecSource = v3d.m_camera.m_vecEye;
+							// Direction runs from source to target and is normalised. Example:
+							// source (0,0,10), target (0,0,0) gives (0,0,-1).
+							Vector3 vec = new Vector3((float)lgt.m_target.X - vecSource.X, (float)lgt.m_target.Y - vecSource.Y, (float)lgt.m_target.Z - vecSource.Z);
+							vec.Normalize();
+
+
+                            m_rd.angaq(tastd.anfys(45573) + iDIRLight.ToString() + tastd.anfys(45624), vec);
+
+							m_rd.angaq(tastd.anfys(45626) + iDIRLight.ToString() + tastd.anfys(45624), lgt.m_uiDiffuseColor.amvry());
+							m_rd.angaq(tastd.anfys(45656) + iDIRLight.ToString() + tastd.anfys(45624), lgt.m_uiAmbientColor.amvry());
+
+							iDIRLight++;
+
+						}
+						if (lgt.m_type == LightType.PointOfLight)
+						{
+							Vector3 vecSourcePOL = new Vector3(
+								(float)lgt.m_location.m_dX,
+								(float)lgt.m_location.m_dY,
+								(float)lgt.m_location.m_dZ);
+
+							if (lgt.m_bLocationFromCamera)
+								vecSourcePOL = v3d.m_camera.m_vecEye;
+
+							m_rd.angaq(tastd.anfys(45695)+ iPOLLight.ToString() + tastd.anfys(45624),vecSourcePOL );
+
+
+							m_rd.angaq(tastd.anfys(45675)+ iPOLLight.ToString() + tastd.anfys(45624),lgt.m_uiDiffuseColor.amvry());
+
+							m_rd.angaq(tastd.anfys(45955)+ iPOLLight.ToString() + tastd.anfys(45624),lgt.m_uiAmbientColor.amvry());
+
+
+							m_rd.angaq(tastd.anfys(45988)+ iPOLLight.ToString() + tastd.anfys(45624),new Vector3((float)lgt.m_dAttn0, (float)lgt.m_dAttn1, (float)lgt.m_dAttn2));
+
+							iPOLLight++;
+						}
+					}
+				}
+			}
+			// Counts are pushed only after the loop, so they always match the number of indexed
+			// entries written above.
+			m_rd.angaq(tastd.anfys(46039),iDIRLight);
+			m_rd.angaq(tastd.anfys(46029),iPOLLight);
+
+			m_rd.angas();
+			// The member counts are set only after angas, so they always reflect the last
+			// completed light setup.
+			m_iEnabledDirectionalLightCount = iDIRLight;
+			m_iEnabledPointLightCount = iPOLLight;
+		}
+
+		internal void amxrs(bool bState)
+		{
+			// A no-op until the renderer exists and angge reports true. The value sent is the
+			// inverse of bState.
+			if (m_rd == null || !m_rd.angge())
+				return;
+			m_rd.angaq(tastd.anfys(46077),!bState);
+		}
+		#endregion //Render Section
+
+		#region Util
+		/// <summary>
+		/// Returns the eight corners of a box centred on the origin. Indices 0-3 lie at -depth/2,
+		/// 4-7 at +depth/2, and each face runs (-x,+y), (+x,+y), (+x,-y), (-x,-y). Example:
+		/// 100×50×20 gives corner 0 = (-50, 25, -10).
+		/// </summary>
+		internal Vector3[] amxrt()
+		{
+			Vector3[] vOverAllBox = new Vector3[8];
+			vOverAllBox[0] = new Vector3((float)(-amwxz.m_dimensions.m_dWidth / 2.0f), (float)(amwxz.m_dimensions.m_dHeight / 2.0f), (float)(-amwxz.m_dimensions.m_dDepth / 2.0f));
+			vOverAllBox[1] = new Vector3((float)(amwxz.m_dimensions.m_dWidth / 2.0f), (float)(amwxz.m_dimensions.m_dHeight / 2.0f), (float)(-amwxz.m_dimensions.m_dDepth / 2.0f));
+			vOverAllBox[2] = new Vector3((float)(amwxz.m_dimensions.m_dWidth / 2.0f), (float)(-amwxz.m_dimensions.m_dHeight / 2.0f), (float)(-amwxz.m_dimensions.m_dDepth / 2.0f));
+			vOverAllBox[3] = new Vector3((float)(-amwxz.m_dimensions.m_dWidth / 2.0f), (float)(-amwxz.m_dimensions.m_dHeight / 2.0f), (float)(-amwxz.m_dimensions.m_dDepth / 2.0f));
+
+			vOverAllBox[4] = new Vector3((float)(-amwxz.m_dimensions.m_dWidth / 2.0f), (float)(amwxz.m_dimensions.m_dHeight / 2.0f), (float)(amwxz.m_dimensions.m_dDepth / 2.0f));
+			vOverAllBox[5] = new Vector3((float)(amwxz.m_dimensions.m_dWidth / 2.0f), (float)(amwxz.m_dimensions.m_dHeight / 2.0f), (float)(amwxz.m_dimensions.m_dDepth / 2.0f));
+			vOverAllBox[6] = new Vector3((float)(amwxz.m_dimensions.m_dWidth / 2.0f), (float)(-amwxz.m_dimensions.m_dHeight / 2.0f), (float)(amwxz.m_dimensions.m_dDepth / 2.0f));
+			vOverAllBox[7] = new Vector3((float)(-amwxz.m_dimensions.m_dWidth / 2.0f), (float)(-amwxz.m_dimensions.m_dHeight / 2.0f), (float)(amwxz.m_dimensions.m_dDepth / 2.0f));
+
+			return vOverAllBox;
+		}
+
+		/// <summary>
+		/// Calls to this method are removed at compile time unless DRAW_DEBUG_OBJECTS is defined.
+		/// </summary>
+		[Conditional("DRAW_DEBUG_OBJECTS")]
+		private void amxru()
+		{
+		}
+		#endregion //Util
+
+		#region Draw Dorffle
+
+		private void amxrv() //Dorffle
+		{
+			// The marker is created once at the camera target of that moment and reused
+			// afterwards, so later target changes do not move it.
+			if (amwxz.m_poly3DCamera == null)
+				amwxz.m_poly3DCamera = m_rd.angbp(2.0f, 2.0f, 2.0f, new Vector3((float)amwxz.m_camera.m_target.m_dX, (float)amwxz.m_camera.m_target.m_dY, (float)amwxz.m_camera.m_target.m_dZ), ColorRD.Red);
+
+			List<global::taskd> listPol = amxrn(amwxz);
+			m_rd.angee(listPol, amwxz.m_camera.m_vecEye);
+
+			m_rd.angat(tashx.m_mtxView, amwxz.m_camera.m_mtxView);
+			m_rd.angat(tashx.m_mtxProjection, amwxz.m_camera.m_mtxProjection);
+
+
+			m_rd.angdc(amwxz.m_poly3DCamera);
+			m_rd.angef();
+		}
+		#endregion //Draw Dorffle
+
+		#region Draw Walls
+
+		private void amxrw()
+		{
+			m_view3D?.amxrw();
+		}
+
+		private void amxrx(bool bBehindSeries)
+		{
+			if (m_view3D.m_listWalls == null || m_view3D.m_listWalls.Count < 1)
+				return;
+
+			List<taskd> listPol = amxrn(m_view3D);
+
+			m_rd.angee(listPol, m_view3D.m_camera.m_vecEye);
+
+			m_rd.amwcq(tashs.m_bCullNone, true);
+
+			if (m_view3D.m_listWalls != null) //ORTHO WALLS
+			{
+				foreach (var w in m_view3D.m_listWalls)
+				{
+					// With bBehindSeries true only walls whose m_vDistanceCamera is below the
+					// series threshold are drawn, with false only the rest. Calling once with each
+					// value draws every wall exactly once.
+					bool bB = (w.m_vDistanceCamera < m_view3D.m_fSeriesBoundingBoxClosestDistanceSq);
+					if ((bBehindSeries && bB) || (!bBehindSeries && !bB))
+					{
+						// Fully transparent walls are skipped in the opaque pass. Every matching
+						// wall still goes through amxsp below.
+						if (!w.m_bFullTransparent)
+							amxso(w);
+					}
+				}
+			}
+
+			#region Own background opaque objects
+			// The background material and culling state are restored between the opaque and
+			// transparent wall passes, so amxsp starts from the same state each time.
+			m_rd.anbca(m_view3D.m_materialBackgound);
+			m_rd.amwcq(tashs.m_bCullNone, false);
+			m_rd.amwcq(tashs.m_fFogEnd, ColorRD.Black.amvqd());
+			#endregion
+
+
+			#region Render Transparent Walls
+			if (m_view3D.m_listWalls != null)//ORTHO WALLS
+			{
+				foreach (var w in m_view3D.m_listWalls)
+				{
+					bool bB = (w.m_vDistanceCamera < m_view3D.m_fSeriesBoundingBoxClosestDistanceSq);
+					if ((bBehindSeries && bB) || (!bBehindSeries && !bB))
+					{
+						amxsp(w);
+					}
+				}
+			}
+			#endregion
+
+			m_rd.angef();
+		}
+		#endregion //Draw Walls
+
+
+		#region Draw Dimensions
+
+		private void amxry(RectangleRD rdViewportRect)
+		{
+			List<Annotation3DBase> listAnnotations = new List<Annotation3DBase>();
+			// Only the two known views have annotations. Any other current view logs a warning and
+			// draws nothing.
+			if (amwxz == m_view3D)
+			{
+				int iAnnoCount = m_view3D.m_listAnnotations != null ? m_view3D.m_listAnnotations.Count : 0;
+				for (int k = 0; k < iAnnoCount; k++)
+				{
+					if (m_view3D.m_listAnnotations[k] != null)
+					{
+						m_view3D.m_listAnnotations[k].anglb(m_view3D);
+					}
+
+					if (m_view3D.m_listAnnotations[k].m_bVisible)
+						listAnnotations.Add(m_view3D.m_listAnnotations[k]);
+				}
+			}
+			else if (amwxz == m_viewPie3D)
+			{
+				int iAnnoCount = m_viewPie3D.m_listAnnotations != null ? m_viewPie3D.m_listAnnotations.Count : 0;
+				for (int k = 0; k < iAnnoCount; k++)
+				{
+					if (m_viewPie3D.m_listAnnotations[k] != null)
+					{
+						m_viewPie3D.m_listAnnotations[k].anglb(m_viewPie3D);
+					}
+
+					if (m_viewPie3D.m_listAnnotations[k].m_bVisible)
+						listAnnotations.Add(m_viewPie3D.m_listAnnotations[k]);
+				}
+			}
+			else
+			{
+				amxpa(MessageSeverity.Warning, MessageType.DrawingOfImageFailed, rdViewportRect, tastd.anfys(46057), null, false, null);
+				return;
+			}
+
+			View3DBase v3d;
+			if (amwxz != m_viewPie3D)
+				v3d = m_view3D;
+			else
+				v3d = m_viewPie3D;
+
+			List<tasjw> listAnnoTransformations = new List<tasjw>();
+
+			foreach (Annotation3DBase ann in listAnnotations)
+			{
+
+				if (ann != null)
+				{
+					ann.anglb(v3d);
+				}
+				// Clearing the crosshair material for selected or always-on annotations forces
+				// angpr to rebuild it below each time.
+				if (ann.m_eState == UserInteractiveObject.InteractionState.Selected || ann.m_eTargetCrosshair == ElvaRo.WPF.ChartingMVVM.TargetCrossHair.On)
+				{
+					ann.m_materialCrossHair = null;
+				}
+				if (ann.m_bRenderMirrored[0])
+				{
+					ann.anbbk();
+				}
+
+				m_rd.amwbu(RectangleRD.Empty);
+
+				if (ann.m_eTargetCrosshair != TargetCrossHair.Off && ann.m_targetCoordSystem == AnnotationTargetCoordinates.AxisValues)
+				{
+					if (ann.m_materialCrossHair == null)
+						ann.angpr();
+
+					// On always shows the crosshair. Auto shows it while dragging, selected or
+					// released, and while idle-over only if m_bShowCrosshairOnIdle is set.
+					if (ann.m_eTargetCrosshair == ElvaRo.WPF.ChartingMVVM.TargetCrossHair.On
+						|| (ann.m_eTargetCrosshair == ElvaRo.WPF.ChartingMVVM.TargetCrossHair.Auto && ((ann.m_bShowCrosshairOnIdle && ann.m_eState == UserInteractiveObject.InteractionState.IdleOver)
+							|| ann.m_eState == UserInteractiveObject.InteractionState.Drag
+							|| ann.m_eState == UserInteractiveObject.InteractionState.Selected
+							|| ann.m_eState == ElvaRo.WPF.ChartingMVVM.UserInteractiveObject.InteractionState.Release)))
+					{
+						// The crosshair is drawn in the viewport captured before anady. The
+						// caller's viewport is then restored and the view rect recomputed.
+						RectangleRD rdOldViewport = v3d.anabs;
+						v3d.anady();
+						m_rd.angau(false);
+						m_rd.anghs(v3d.m_camera.m_tdstViewRect3d);
+						m_rd.angat(tashx.m_mtxWorld, Matrix.Identity);
+						m_rd.amwcq(tashs.m_bTextureEnabled, true);
+
+						m_rd.anggi(rdOldViewport);
+						m_rd.amwbf(ann.m_materialCrossHair);
+						m_rd.anggi(rdViewportRect);
+
+						v3d.anady();
+						m_rd.anghs(v3d.m_camera.m_tdstViewRect3d);
+						m_rd.angep();
+					}
+				}
+
+				amxmx(ann, listAnnoTransformations);
+			}
+
+			// All annotation transformations are drawn in one batch after the loop, then disposed,
+			// since the list owns them.
+			m_rd.amwbs(listAnnoTransformations, false);
+			listAnnoTransformations.DisposeAllAndClear();
+
+            // Texturing was enabled for crosshairs and is turned off so later drawing is not
+            // textured.
+            m_rd.amwcq(tashs.m_bTextureEnabled, false);
+        }
+        #endregion //Draw Dimensions
+
+        #region Draw Axes
+
+        /// <summary>
+        /// The returned list is grouped by kind across all axes: every major grid first, then minor
+        /// grids and guides, then minor and major ticks.
+        /// </summary>
+        private void amxrz(out List<global::tasjw> listEngineAxes)
+        {
+            m_rd.angef();
+            m_rd.angat(tashx.m_mtxView, amwxz.m_camera.m_mtxView);
+            m_rd.angat(tashx.m_mtxProjection, amwxz.m_camera.m_mtxProjection);
+            // Depth is read-only while axis geometry is gathered and set back on at the end.
+            m_rd.amwcq(tashs.m_bDepthWrite, eDepthBufferMode.DepthBufferReadOnly);
+            m_rd.anbca(amwxz.m_materialBackgound);
+
+            List<tasjw> listEngineAxesAdded = new List<tasjw>();
+
+            List<tasjw> listEngineAxesForeground = new List<tasjw>();
+            List<tasjw> listEngineAxesBackground = new List<tasjw>();
+
+            {
+
+                tasjw gmAxisGuides = null;
+                List<tasjw> listAxesMajorGrids = null;
+                tasjw gmTempTickMajor = null;
+                List<tasjw> listAxesMinorGrids = null;
+                List<tasjw> gmTempTickMinor = null;
+                #region Primary X
+
+                // The out values are reassigned for each visible axis. Hidden axes add nothing,
+                // and null outputs are skipped.
+                if (m_view3D.m_XAxisPrimary3D.m_bVisible)
+                {
+                    amxsd(m_view3D.m_XAxisPrimary3D, out listAxesMajorGrids, out gmAxisGuides, out listAxesMinorGrids, out gmTempTickMajor, out gmTempTickMinor);
+
+                    if (listAxesMajorGrids != null)
+                        listEngineAxesAdded.AddRange((IEnumerable<tasjw>)listAxesMajorGrids);
+                    if (listAxesMinorGrids != null)
+                        listEngineAxesForeground.AddRange((IEnumerable<tasjw>)listAxesMinorGrids);
+                    if (gmAxisGuides != null)
+                        listEngineAxesForeground.Add(gmAxisGuides);
+                    if (gmTempTickMinor != null)
+                        listEngineAxesBackground.AddRange((IEnumerable<tasjw>)gmTempTickMinor);
+                    if (gmTempTickMajor != null)
+                        listEngineAxesBackground.Add(gmTempTickMajor);
+                }
+
+                #endregion
+
+                #region Secondary X
+
+                if (m_view3D.m_XAxisSecondary3D.m_bVisible)
+                {
+                    amxsd(m_view3D.m_XAxisSecondary3D, out listAxesMajorGrids, out gmAxisGuides, out listAxesMinorGrids, out gmTempTickMajor, out gmTempTickMinor);
+
+                    if (listAxesMajorGrids != null)
+                        listEngineAxesAdded.AddRange((IEnumerable<tasjw>)listAxesMajorGrids);
+                    if (listAxesMinorGrids != null)
+                        listEngineAxesForeground.AddRange((IEnumerable<tasjw>)listAxesMinorGrids);
+                    if (gmAxisGuides != null)
+                        listEngineAxesForeground.Add(gmAxisGuides);
+                    if (gmTempTickMinor != null)
+                        listEngineAxesBackground.AddRange((IEnumerable<tasjw>)gmTempTickMinor);
+                    if (gmTempTickMajor != null)
+                        listEngineAxesBackground.Add(gmTempTickMajor);
+                }
+
+                #endregion
+
+                #region Primary Y
+
+                if (m_view3D.m_YAxisPrimary3D.m_bVisible)
+                {
+                    amxsd(m_view3D.m_YAxisPrimary3D, out listAxesMajorGrids, out gmAxisGuides, out listAxesMinorGrids, out gmTempTickMajor, out gmTempTickMinor);
+
+                    if (listAxesMajorGrids != null)
+                        listEngineAxesAdded.AddRange((IEnumerable<tasjw>)listAxesMajorGrids);
+                    if (listAxesMinorGrids != null)
+                        listEngineAxesForeground.AddRange((IEnumerable<tasjw>)listAxesMinorGrids);
+                    if (gmAxisGuides != null)
+                        listEngineAxesForeground.Add(gmAxisGuides);
+                    if (gmTempTickMinor != null)
+                        listEngineAxesBackground.AddRange((IEnumerable<tasjw>)gmTempTickMinor);
+                    if (gmTempTickMajor != null)
+                        listEngineAxesBackground.Add(gmTempTickMajor);
+                }
+
+                #endregion
+
+                #region Secondary Y
+
+                if (m_view3D.m_YAxisSecondary3D.m_bVisible)
+                {
+                    amxsd(m_view3D.m_YAxisSecondary3D, out listAxesMajorGrids, out gmAxisGuides, out listAxesMinorGrids, out gmTempTickMajor, out gmTempTickMinor);
+
+                    if (listAxesMajorGrids != null)
+                        listEngineAxesAdded.AddRange((IEnumerable<tasjw>)listAxesMajorGrids);
+                    if (listAxesMinorGrids != null)
+                        listEngineAxesForeground.AddRange((IEnumerable<tasjw>)listAxesMinorGrids);
+                    if (gmAxisGuides != null)
+                        listEngineAxesForeground.Add(gmAxisGuides);
+                    if (gmTempTickMinor != null)
+                        listEngineAxesBackground.AddRange((IEnumerable<tasjw>)gmTempTickMinor);
+                    if (gmTempTickMajor != null)
+                        listEngineAxesBackground.Add(gmTempTickMajor);
+                }
+
+                #endregion
+
+                #region Primary Z
+
+                if (m_view3D.m_ZAxisPrimary3D.m_bVisible)
+                {
+                    amxsd(m_view3D.m_ZAxisPrimary3D, out listAxesMajorGrids, out gmAxisGuides, out listAxesMinorGrids, out gmTempTickMajor, out gmTempTickMinor);
+
+                    if (listAxesMajorGrids != null)
+                        listEngineAxesAdded.AddRange((IEnumerable<tasjw>)listAxesMajorGrids);
+                    if (listAxesMinorGrids != null)
+                        listEngineAxesForeground.AddRange((IEnumerable<tasjw>)listAxesMinorGrids);
+                    if (gmAxisGuides != null)
+                        listEngineAxesForeground.Add(gmAxisGuides);
+                    if (gmTempTickMinor != null)
+                        listEngineAxesBackground.AddRange((IEnumerable<tasjw>)gmTempTickMinor);
+                    if (gmTempTickMajor != null)
+                        listEngineAxesBackground.Add(gmTempTickMajor);
+                }
+
+                #endregion
+
+                #region Secondary Z
+
+                if (m_view3D.m_ZAxisSecondary3D.m_bVisible)
+                {
+                    amxsd(m_view3D.m_ZAxisSecondary3D, out listAxesMajorGrids, out gmAxisGuides, out listAxesMinorGrids, out gmTempTickMajor, out gmTempTickMinor);
+
+                    if (listAxesMajorGrids != null)
+                        listEngineAxesAdded.AddRange((IEnumerable<tasjw>)listAxesMajorGrids);
+                    if (listAxesMinorGrids != null)
+                        listEngineAxesForeground.AddRange((IEnumerable<tasjw>)listAxesMinorGrids);
+                    if (gmAxisGuides != null)
+                        listEngineAxesForeground.Add(gmAxisGuides);
+                    if (gmTempTickMinor != null)
+                        listEngineAxesBackground.AddRange((IEnumerable<tasjw>)gmTempTickMinor);
+                    if (gmTempTickMajor != null)
+                        listEngineAxesBackground.Add(gmTempTickMajor);
+                }
+
+                #endregion
+            }
+
+            if (listEngineAxesForeground != null)
+                listEngineAxesAdded.AddRange((IEnumerable<tasjw>)listEngineAxesForeground);
+            if (listEngineAxesBackground != null)
+                listEngineAxesAdded.AddRange((IEnumerable<tasjw>)listEngineAxesBackground);
+
+            listEngineAxes = listEngineAxesAdded;
+            m_rd.amwcq(tashs.m_bDepthWrite, eDepthBufferMode.DepthBufferOn);
+
+        }
+
+        #endregion
+
+        #endregion //Methods
+    }
+}

@@ -1,0 +1,758 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using ElvaRo.RenderingDefinitions;
+using SharpDX;
+using ElvaRo.RenderingEngine;
+
+using ElvaRo.WPF.ChartingMVVM.Titles;
+using ElvaRo.WPF.ChartingMVVM.Views.View3D;
+using System.Runtime.CompilerServices;
+using System.Collections.Concurrent;
+using ElvaRo.WPF.ChartingMVVM.Series3D;
+using ElvaRo.WPF.ChartingMVVM.Annotations;
+using ElvaRo.WPF.ChartingMVVM.BarCharts;
+using ElvaRo.WPF.ChartingMVVM.Bars3D;
+using ElvaRo.WPF.ChartingMVVM.BoxSeries;
+using ElvaRo.WPF.ChartingMVVM.Circular;
+using ElvaRo.WPF.ChartingMVVM.Data;
+using ElvaRo.WPF.ChartingMVVM.Dialogs;
+using ElvaRo.WPF.ChartingMVVM.Events;
+using ElvaRo.WPF.ChartingMVVM.GeoMap;
+using ElvaRo.WPF.ChartingMVVM.MarkerTools;
+using ElvaRo.WPF.ChartingMVVM.ParallelCoordinates;
+using ElvaRo.WPF.ChartingMVVM.PieCharts;
+using ElvaRo.WPF.ChartingMVVM.PointLineSeries;
+using ElvaRo.WPF.ChartingMVVM.Primitives;
+using ElvaRo.WPF.ChartingMVVM.Rendering;
+using ElvaRo.WPF.ChartingMVVM.Series3D.Rendering;
+using ElvaRo.WPF.ChartingMVVM.SmithChart;
+using ElvaRo.WPF.ChartingMVVM.StripCharts;
+using SharpDX.Mathematics.Interop;
+using ElvaRo.WPF.ChartingMVVM.DataGridWPF;
+using ElvaRo.WPF.ChartingMVVM.SpiderCharts;
+
+namespace ElvaRo.WPF.ChartingMVVM {
+	/// <summary>
+	/// Chart control.
+	/// </summary>
+	public sealed partial class LanneRen : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable {
+		/// <summary>
+		/// Renders one surface series and returns its title's text draw parameters. The list is
+		/// never null: it stays empty when the series or its title is hidden. The cleanup at the
+		/// end runs whether or not the series is visible.
+		/// </summary>
+		void RenderSurfaceSeries(SurfaceSeries3DBase series, out List<FontDrawParamsWPF> listFontParams) {
+			listFontParams = new List<FontDrawParamsWPF> ();
+			bool useShaderParams = m_rd.angge ();
+			if (series.m_bVisible) {
+				// Any missing reference among anbii, anbij and anbik forces the rebuild below.
+				if (series.anbii == null || series.anbij == null || series.anbik == null) {
+					series.anbiq = true;
+				}
+				// Rebuild also happens when andgi is null for a style that fills. Clearing the
+				// title rectangle makes it get measured again further down.
+				if (series.anbiq || (series.andgi == null && series.m_fillStyle != SurfaceFillStyle.None)) {
+					series?.anglb (m_view3D);
+					series.anbbk ();
+					series.m_title.amvlr = RectangleRD.Empty;
+				}
+
+				//lights
+				List<Light3D> listLights = amxrn (m_view3D);
+
+				//material
+				RenderingEngineBase.MaterialParams matParams = series.m_material.anbah;
+
+				bool isHighlight = series.IsHighlighted ();
+				if (isHighlight) {
+					ColorRD colorToSet;
+					if (series.m_mouseHighlight == Highlight.Blink) {
+						series.amyys = true;
+						// amwyx only advances in Blink mode, once per render of a highlighted
+						// series.
+						amwyx++;
+						colorToSet = amwyf;
+					}
+					else {
+						series.amyys = true;
+						colorToSet = DefaultColors.amysl.amwga();
+					}
+					// The highlight colour is mixed into amwvw with a factor of 50.
+					matParams.amwvw = matParams.amwvw.amvqe (colorToSet, 50d);
+				}
+				else {
+					series.amyys = false;
+				}
+				// This is the view's material. The bitmap branch swaps in matParams and restores
+				// this one after drawing.
+				m_rd.anbca (m_view3D.anbtm);
+				if (useShaderParams) {
+					m_rd.angaq (global::tastd.anfys (85023), matParams.amvok.amvry ());
+					m_rd.angaq (global::tastd.anfys (85004), matParams.amwvw.amvry ());
+					m_rd.angaq (global::tastd.anfys (85042), matParams.amvol.amvry ());
+					m_rd.angaq (global::tastd.anfys (85024), matParams.amwvx);
+					// The offsets are minus half of each dimension, for example width 100 gives
+					// -50.
+					m_rd.angaq (global::tastd.anfys (85078), (float)(-m_view3D.m_dimensions.m_dWidth / 2));
+					m_rd.angaq (global::tastd.anfys (85075), (float)(-m_view3D.m_dimensions.m_dHeight / 2));
+					m_rd.angaq (global::tastd.anfys (85080), (float)(-m_view3D.m_dimensions.m_dDepth / 2));
+					m_rd.angaq (global::tastd.anfys (85061), (amxez ? 1 : 0));
+					m_rd.angaq (global::tastd.anfys (85064), 0);
+					m_rd.angas ();
+				}
+				bool hasZPoints = series.angoq ();
+				bool hasAreaMap = series.angor ();
+				bool isMonochrome = series.angot ();
+				// Worked example: height 100, zone range 10, anbij bounds 0 to 50 gives 100 * 10 /
+				// 50 = 20. With equal bounds the double division gives infinity, or NaN when the
+				// numerator is also zero.
+				double heightScaler = m_view3D.m_dimensions.m_dHeight * series.m_dFastContourZoneRange / (series.anbij.m_dMaximum - series.anbij.m_dMinimum);
+				//alpha if used
+				amxtd (series);
+				// Suppressed lighting passes null instead of the light list.
+				if (!series.m_bSuppressLighting) {
+					m_rd.angee (listLights, m_view3D.m_camera.anbdn);
+				}
+				else {
+					m_rd.angee (null, m_view3D.m_camera.anbdn);
+				}
+				m_rd.amwcq (State.GL_MAX_TEXTURE_SIZE, true);
+				// Only ShaderApproximation sets this flag. It triggers anggu after the fill, after
+				// the wireframe and after the area map.
+				bool useAlphaPrecalculated = false;;
+				switch (series.m_transparencyRenderMode) {
+					case TransparencyRenderMode.ShaderApproximation: {
+							useAlphaPrecalculated = true;
+							break;
+						}
+					// anggo runs only while andfj is set, and clearing the flag limits it to one
+					// run per setting.
+					case TransparencyRenderMode.OrderingTriangles: {
+							if (series.andfj) {
+								m_rd.anggo (series.andgi, m_view3D.m_camera.anbdn);
+								series.andfj = false;
+							};
+							break;
+						}
+				}
+				// The None style still enters this block when the series has Z points.
+				if (hasZPoints || series.m_fillStyle != SurfaceFillStyle.None) {
+					if (series.m_fillStyle == SurfaceFillStyle.Bitmap) {
+						// Bitmap fill draws only on the shader path. Without shader parameters
+						// nothing is drawn for this style, whereas the other styles fall back to a
+						// plain angdc.
+						if (series.m_bitmapFill != null && series.m_bitmapFill.m_image != null && useShaderParams) {
+							m_rd.angap (global::tastd.anfys (85118));
+							amxsq (series.m_palette);
+							m_rd.angaq (global::tastd.anfys (85090), series.andhe.amvry());
+							// Half the height scaler, for example 20 gives 10.
+							double xz = heightScaler / 2d;
+							m_rd.angaq (global::tastd.anfys (85395), (float)xz);
+							// The mode depends on Z points and monochrome: without Z points 16,
+							// with colour 17, monochrome 18.
+							if (!hasZPoints) {
+								m_rd.angaq (global::tastd.anfys (85429), 16);
+							}
+							else if (hasZPoints && !isMonochrome) {
+								m_rd.angaq (global::tastd.anfys (85429), 17);
+							}
+							else {
+								m_rd.angaq (global::tastd.anfys (85429), 18);
+							}
+
+							m_rd.angaq (global::tastd.anfys (85064), 1);
+							// Saturation is a percentage scaled to 0..1, for example 75 gives
+							// 0.75.
+							m_rd.angaq (global::tastd.anfys (85433), (float)(series.m_dColorSaturation / 100d));
+
+							var bm = series.m_bitmapFill;
+							// A negative handle, or a true result from amuoj, makes a new texture.
+							// The handle is stored back on the bitmap fill so later frames reuse
+							// it.
+							if (bm.amtqi < 0 || m_rd.amuoj (bm.amtqi)) {
+								bm.amtqi = m_rd.amune (bm.amylu, bm.m_iImageAlpha);
+							}
+							m_rd.angar (global::tastd.anfys (85417), bm.amtqi);
+							m_rd.angas ();
+							m_rd.anbca (matParams);
+							//sampler setstate
+							m_rd.angaa (0, SamplerState.AddressU, TextureAddressMode.Border);
+							m_rd.angaa (0, SamplerState.AddressV, TextureAddressMode.Border);
+							m_rd.angaa (0, SamplerState.AddressW, TextureAddressMode.Border);
+							if (bm.m_bAntialias) {
+								m_rd.angaa (0, SamplerState.MinFilter, TextureFilter.Linear);
+								m_rd.angaa (0, SamplerState.MagFilter, TextureFilter.Linear);
+							}
+							else {
+								m_rd.angaa (0, SamplerState.MinFilter, TextureFilter.None);
+								m_rd.angaa (0, SamplerState.MagFilter, TextureFilter.None);
+							}
+							m_rd.angal ();
+							m_rd.angan (0);
+							amxsu (series);
+							// angdc runs only when angdv returns false. The same pattern repeats
+							// for every style.
+							if (!m_rd.angdv (series.andgi)) {
+								m_rd.angdc (series.andgi);
+							}
+							m_rd.angao ();
+							m_rd.angam ();
+							// After the draw, texture parameter and slot 0 are cleared with -1,
+							// then the view material is restored.
+							m_rd.angar (global::tastd.anfys (85417), -1);
+							m_rd.angay (0, -1);
+							m_rd.anbca (m_view3D.anbtm);
+						}
+					} else if (series.m_fillStyle == SurfaceFillStyle.Toned) {
+							if (useShaderParams) {
+								m_rd.angap (global::tastd.anfys (85118));
+								m_rd.angaq (global::tastd.anfys (85470), series.ancmn.amvry ());
+								m_rd.angaq (global::tastd.anfys (85090), series.andhe.amvry ());
+
+								double xz = heightScaler/2d;
+								m_rd.angaq (global::tastd.anfys (85395), (float)xz);
+								amxsq(series.m_palette);
+								//set color array material
+								m_rd.angaq (global::tastd.anfys (85433), (float)(series.m_dColorSaturation/100d));
+								// Modes 8 and 9 need both Z points and a non-empty palette list.
+								// Anything else uses 7.
+								if (hasZPoints && 0 < series.m_palette.amztj.Count) {
+									if (!isMonochrome) {
+										m_rd.angaq (global::tastd.anfys (85429), 8);
+									}
+									else {
+										m_rd.angaq (global::tastd.anfys (85429), 9);
+									}
+								}
+								else {
+									m_rd.angaq (global::tastd.anfys (85429), 7);
+								}
+								m_rd.angas ();
+								m_rd.angal ();
+								m_rd.angan (0);
+								amxsu (series);
+								if (!m_rd.angdv (series.andgi)) {
+									m_rd.angdc (series.andgi);
+								}
+								m_rd.angao ();
+								m_rd.angam ();
+							}
+							else if (!m_rd.angdv (series.andgi)) {
+								m_rd.angdc (series.andgi);
+							}
+						} else if (series.m_fillStyle == SurfaceFillStyle.FromSurfacePoints) {
+							if (useShaderParams) {
+								m_rd.angap (global::tastd.anfys (85118));
+								amxsq(series.m_palette);
+								m_rd.angaq (global::tastd.anfys (85090), series.andhe.amvry ());
+								double xz = heightScaler/2d;
+								m_rd.angaq (global::tastd.anfys (85395), (float)xz);
+								//set color array material
+								if (hasZPoints) {
+									if (!isMonochrome) {
+										m_rd.angaq (global::tastd.anfys (85429), 5);
+									}
+									else {
+										m_rd.angaq (global::tastd.anfys (85429), 6);
+									}
+								}
+								else {
+									m_rd.angaq (global::tastd.anfys (85429), 4);
+								}
+								m_rd.angaq (global::tastd.anfys (85433), (float)(series.m_dColorSaturation/100d));
+								m_rd.angas();
+								m_rd.angal ();
+								m_rd.angan (0);
+								amxsu (series);
+								if (!m_rd.angdv (series.andgi)) {
+									m_rd.angdc (series.andgi);
+								}
+								m_rd.angao ();
+								m_rd.angam ();
+							}
+							else if (!m_rd.angdv (series.andgi)) {
+								m_rd.angdc (series.andgi);
+							}
+						} else if (series.m_fillStyle == SurfaceFillStyle.PalettedByY) {
+							if (useShaderParams) {
+								m_rd.angap (global::tastd.anfys (85118));
+								amxsq(series.m_palette);
+								m_rd.angaq (global::tastd.anfys (85090), series.andhe.amvry ());
+
+								double xz = heightScaler/2d;
+								m_rd.angaq (global::tastd.anfys (85395), (float)xz);
+								//set specific material
+								if (series.m_palette.amztj.Count <= 0) {
+									m_rd.angaq (global::tastd.anfys (85429), 1); //color array says to not use color (for color array = 0)
+								}
+								else if(series.m_palette.m_type == PaletteType.Linear) {
+									if (!hasZPoints) {
+										m_rd.angaq (global::tastd.anfys (85429), 10);
+									}
+									else if (hasZPoints && !isMonochrome) {
+										m_rd.angaq (global::tastd.anfys (85429), 11);
+									}
+									else {
+										m_rd.angaq (global::tastd.anfys (85429), 12);
+									}
+								}
+								else {
+									if (!hasZPoints) {
+										m_rd.angaq (global::tastd.anfys (85429), 13);
+									}
+									else if (hasZPoints && !isMonochrome) {
+										m_rd.angaq (global::tastd.anfys (85429), 14);
+									}
+									else {
+										m_rd.angaq (global::tastd.anfys (85429), 15);
+									}
+								}
+								m_rd.angaq (global::tastd.anfys (85433), (float)(series.m_dColorSaturation/100d));
+								m_rd.angas();
+								m_rd.angal ();
+								m_rd.angan (0);
+								amxsu (series);
+								if (!m_rd.angdv (series.andgi)) {
+									m_rd.angdc (series.andgi);
+								}
+								m_rd.angao ();
+								m_rd.angam ();
+							}
+							else if (!m_rd.angdv (series.andgi)) {
+								m_rd.angdc (series.andgi);
+							}
+						} else if (series.m_fillStyle == SurfaceFillStyle.PalettedByValue) {
+							if (useShaderParams) {
+								m_rd.angap (global::tastd.anfys (85118));
+								amxsq(series.m_palette);
+								m_rd.angaq (global::tastd.anfys (85090), series.andhe.amvry ());
+								double xz = heightScaler/2d;
+								m_rd.angaq (global::tastd.anfys (85395), (float)xz);
+								// This value stays in effect until a later branch overwrites it or
+								// the cleanup resets it to 0.
+								m_rd.angaq (global::tastd.anfys (85064), 3);
+								//set specific material
+								if (series.m_palette.amztj.Count <= 0) {
+									m_rd.angaq (global::tastd.anfys (85429), 1); //color array says to not use color (for color array = 0)
+								}
+								else if(series.m_palette.m_type == PaletteType.Linear) {
+									if (!hasZPoints) {
+										m_rd.angaq (global::tastd.anfys (85429), 10);
+									}
+									else if (hasZPoints && !isMonochrome) {
+										m_rd.angaq (global::tastd.anfys (85429), 11);
+									}
+									else {
+										m_rd.angaq (global::tastd.anfys (85429), 12);
+									}
+								}
+								else {
+									if (!hasZPoints) {
+										m_rd.angaq (global::tastd.anfys (85429), 13);
+									}
+									else if (hasZPoints && !isMonochrome) {
+										m_rd.angaq (global::tastd.anfys (85429), 14);
+									}
+									else {
+										m_rd.angaq (global::tastd.anfys (85429), 15);
+									}
+								}
+								m_rd.angaq (global::tastd.anfys (85433), (float)(series.m_dColorSaturation/100d));
+								m_rd.angas();
+								m_rd.angal ();
+								m_rd.angan (0);
+								amxsu (series);
+								if (!m_rd.angdv (series.andgi)) {
+									m_rd.angdc (series.andgi);
+								}
+								m_rd.angao ();
+								m_rd.angam ();
+							}
+							else if (!m_rd.angdv (series.andgi)) {
+								m_rd.angdc (series.andgi);
+							}
+						} else if (series.m_fillStyle == SurfaceFillStyle.None) {
+							if (useShaderParams) {
+								m_rd.angap (global::tastd.anfys (85118));
+								amxsq(series.m_palette);
+								m_rd.angaq (global::tastd.anfys (85090), series.andhe.amvry ());
+								double xz = heightScaler/2d;
+								m_rd.angaq (global::tastd.anfys (85395), (float)xz);
+								//set specific material
+								if (!hasZPoints) {
+									m_rd.angaq (global::tastd.anfys (85429), 1);
+								}
+								else if (hasZPoints && !isMonochrome) {
+									m_rd.angaq (global::tastd.anfys (85429), 2);
+								}
+								else {
+									m_rd.angaq (global::tastd.anfys (85429), 3);
+								}
+								m_rd.angaq (global::tastd.anfys (85433), (float)(series.m_dColorSaturation/100d));
+								m_rd.angas();
+								m_rd.angal ();
+								m_rd.angan (0);
+								amxsu (series);
+								if (!m_rd.angdv (series.andgi)) {
+									m_rd.angdc (series.andgi);
+								}
+								m_rd.angao ();
+								m_rd.angam ();
+							}
+							else if (!m_rd.angdv (series.andgi)) {
+								m_rd.angdc (series.andgi);
+							}
+						}
+				}
+				//alpha if used
+				if (useAlphaPrecalculated) {
+					m_rd.anggu();
+				}
+				m_rd.amwcq (State.GL_MAX_TEXTURE_SIZE, true);
+
+				//wireframe draw
+				if (amxtg(series)) {
+					// Lines wider than 1 go through the shader path only when angop() also holds.
+					// If useShaderParams is false in that case, this branch draws nothing. Width
+					// exactly 1 takes the else path.
+					if (series.m_lineStyleWireframe.m_dWidth > 1 && series.angop()) {
+						if (useShaderParams) {
+							m_rd.angap (global::tastd.anfys (85118));
+							m_rd.angaq (global::tastd.anfys (85429), 19);
+							m_rd.angaq (global::tastd.anfys (85064), 2);
+							m_rd.angaq (global::tastd.anfys (85453), (float)series.m_lineStyleWireframe.m_dWidth);
+							m_rd.angaq<RawColor4> (global::tastd.anfys (85490), series.m_lineStyleWireframe.amvlw.amvry ());
+							//set perspective values
+							m_rd.angat(MatrixType.View, m_view3D.m_camera.anbdl);
+							m_rd.angat(MatrixType.Projection, m_view3D.m_camera.anbdo);
+							m_rd.angas();
+							// Culling is switched off around the draw and set to Back afterwards.
+							// It ends as Back regardless of its state before.
+							if (series.andgw) {
+								m_rd.amwcq<CullMode>(State.GL_CULL_FACE, CullMode.None);
+							}
+							amxtm(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
+							m_rd.angal();
+							m_rd.angan (0);
+							amxsu (series);
+							// A non-null andgu selects angdw with andgj and andgv. Otherwise andgj
+							// is drawn alone.
+							if (series.andgu != null) {
+								m_rd.angdw (series.andgj, series.andgv);
+							}
+							else {
+								m_rd.angdc (series.andgj);
+							}
+							m_rd.angao ();
+							m_rd.angam ();
+							if (series.andgw) {
+								m_rd.amwcq<CullMode> (State.GL_CULL_FACE, CullMode.Back);
+							}
+						}
+					}
+					else {
+						//set perspective values
+						m_rd.angat(MatrixType.View, m_view3D.m_camera.anbdl);
+						m_rd.angat(MatrixType.Projection, m_view3D.m_camera.anbdo);
+						if (series.andgw) {
+							m_rd.amwcq<CullMode> (State.GL_CULL_FACE, CullMode.None);
+						}
+						amxtm(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
+						amxsu (series);
+						if (series.andgu != null) {
+							m_rd.angdw (series.andgj, series.andgv);
+						}
+						else {
+							m_rd.angdc (series.andgj);
+						}
+						if (series.andgw) {
+							m_rd.amwcq<CullMode> (State.GL_CULL_FACE, CullMode.Back);
+						}
+					}
+				}
+				else if (amxth(series)) {
+					if (series.m_lineStyleWireframe.m_dWidth > 1 && series.angop()) {
+						if (useShaderParams) {
+							m_rd.angap (global::tastd.anfys (85118));
+							m_rd.angaq (global::tastd.anfys (85429), 20);
+							m_rd.angaq (global::tastd.anfys (85064), 2);
+							m_rd.angaq (global::tastd.anfys (85453), (float)series.m_lineStyleWireframe.m_dWidth);
+							//set perspective values
+							m_rd.angat(MatrixType.View, m_view3D.m_camera.anbdl);
+							m_rd.angat(MatrixType.Projection, m_view3D.m_camera.anbdo);
+							m_rd.angas();
+							if (series.andgw) {
+								m_rd.amwcq<CullMode> (State.GL_CULL_FACE, CullMode.None);
+							}
+							amxtm(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
+							m_rd.angal();
+							m_rd.angan (0);
+							amxsu (series);
+							if (series.andgu != null) {
+								m_rd.angdw (series.andgj, series.andgv);
+							}
+							else {
+								m_rd.angdc (series.andgj);
+							}
+							m_rd.angao ();
+							m_rd.angam ();
+							if (series.andgw) {
+								m_rd.amwcq<CullMode> (State.GL_CULL_FACE, CullMode.Back);
+							}
+						}
+					}
+					else {
+						// Unlike the amxtg thin path, this path reapplies the lights unless
+						// lighting is suppressed.
+						if (!series.m_bSuppressLighting) {
+							m_rd.angee (listLights, m_view3D.m_camera.anbdn);
+						}
+						//set perspective values
+						m_rd.angat(MatrixType.View, m_view3D.m_camera.anbdl);
+						m_rd.angat(MatrixType.Projection, m_view3D.m_camera.anbdo);
+						if (series.andgw) {
+							m_rd.amwcq<CullMode> (State.GL_CULL_FACE, CullMode.None);
+						}
+						amxtm(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
+						amxsu (series);
+						if (series.andgu != null) {
+							m_rd.angdw (series.andgj, series.andgv);
+						}
+						else {
+							m_rd.angdc (series.andgj);
+						}
+						if (series.andgw) {
+							m_rd.amwcq<CullMode> (State.GL_CULL_FACE, CullMode.Back);
+						}
+					}
+				}
+				else if (amxti(series)) { //lines from fill style palette
+					if (useShaderParams) {
+						m_rd.angap (global::tastd.anfys (85118));
+						// Thin lines, or a false angop(), use palette modes 10 or 13 with 0. Thick
+						// lines use 21 or 22 with 2, plus width and colour.
+						if (!(series.m_lineStyleWireframe.m_dWidth > 1) || !series.angop()) {
+							m_rd.angaq (global::tastd.anfys (85433), (float)(series.m_dColorSaturation/100d));
+							m_rd.angaq (global::tastd.anfys (85064), 0);
+							if (series.m_palette.m_type == PaletteType.Linear) {
+								m_rd.angaq (global::tastd.anfys (85429), 10);
+							}
+							else {
+								m_rd.angaq (global::tastd.anfys (85429), 13);
+							}
+						}
+						else {
+							if (series.m_palette.m_type == PaletteType.Linear) {
+								m_rd.angaq (global::tastd.anfys (85429), 21);
+							}
+							else {
+								m_rd.angaq (global::tastd.anfys (85429), 22);
+							}
+							m_rd.angaq (global::tastd.anfys (85064), 2);
+							m_rd.angaq (global::tastd.anfys (85453), (float)series.m_lineStyleWireframe.m_dWidth);
+							m_rd.angaq<RawColor4> (global::tastd.anfys (85490), series.m_lineStyleWireframe.amvlw.amvry ());
+						}
+						amxsr(series);
+						//set perspective values
+						m_rd.angat(MatrixType.View, m_view3D.m_camera.anbdl);
+						m_rd.angat(MatrixType.Projection, m_view3D.m_camera.anbdo);
+						if (series.andgw) {
+							m_rd.amwcq<CullMode> (State.GL_CULL_FACE, CullMode.None);
+						}
+						amxtm(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
+						m_rd.angas();
+						m_rd.angal();
+						m_rd.angan (0);
+						amxsu (series);
+						if (series.andgu != null) {
+							m_rd.angdw (series.andgj, series.andgv);
+						}
+						else {
+							m_rd.angdc (series.andgj);
+						}
+						m_rd.angao ();
+						m_rd.angam ();
+						if (series.andgw) {
+							m_rd.amwcq<CullMode> (State.GL_CULL_FACE, CullMode.Back);
+						}
+					}
+					else {
+						amxsu (series);
+						if (series.andgu != null) {
+							m_rd.angdw (series.andgj, series.andgv);
+						}
+						else {
+							m_rd.angdc (series.andgj);
+						}
+					}
+				}
+				else  if (amxtj(series)) { //lines from fill style palette
+					if (useShaderParams) {
+						m_rd.angap (global::tastd.anfys (85118));
+						if (!(series.m_lineStyleWireframe.m_dWidth > 1) || !series.angop()) {
+							m_rd.angaq (global::tastd.anfys (85433), (float)(series.m_dColorSaturation/100d));
+							// Normal optimization selects 5 and any other selects 3. The
+							// thick-line path below uses 4.
+							if (series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.Normal) {
+								m_rd.angaq (global::tastd.anfys (85064), 5);
+							}
+							else {
+								m_rd.angaq (global::tastd.anfys (85064), 3);
+							}
+							if (series.m_palette.m_type == PaletteType.Linear) {
+								m_rd.angaq (global::tastd.anfys (85429), 10);
+							}
+							else {
+								m_rd.angaq (global::tastd.anfys (85429), 13);
+							}
+						}
+						else {
+							if(series.m_palette.m_type == PaletteType.Linear) {
+								m_rd.angaq (global::tastd.anfys (85429), 21);
+							}
+							else {
+								m_rd.angaq (global::tastd.anfys (85429), 22);
+							}
+							m_rd.angaq (global::tastd.anfys (85064), 4);
+							m_rd.angaq (global::tastd.anfys (85453), (float)series.m_lineStyleWireframe.m_dWidth);
+							m_rd.angaq<RawColor4> (global::tastd.anfys (85490), series.m_lineStyleWireframe.amvlw.amvry ());
+						}
+						amxsr(series);
+						//set perspective values
+						m_rd.angat(MatrixType.View, m_view3D.m_camera.anbdl);
+						m_rd.angat(MatrixType.Projection, m_view3D.m_camera.anbdo);
+						if (series.andgw) {
+							m_rd.amwcq<CullMode> (State.GL_CULL_FACE, CullMode.None);
+						}
+						amxtm(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
+						m_rd.angas();
+						m_rd.angal();
+						m_rd.angan (0);
+						amxsu (series);
+						if (series.andgu != null) {
+							m_rd.angdw (series.andgj, series.andgv);
+						}
+						else {
+							m_rd.angdc (series.andgj);
+						}
+						m_rd.angao ();
+						m_rd.angam ();
+						if (series.andgw) {
+							m_rd.amwcq<CullMode> (State.GL_CULL_FACE, CullMode.Back);
+						}
+					}
+					else {
+						amxtm(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
+						amxsu (series);
+						if (series.andgu != null) {
+							m_rd.angdw (series.andgj, series.andgv);
+						}
+						else {
+							m_rd.angdc (series.andgj);
+						}
+					}
+				}
+				// Called with true after any wireframe path, whichever one ran.
+				amxtm(true);
+				if (useAlphaPrecalculated) {
+					m_rd.anggu();
+				}
+
+				//area map
+				if (series.andgk != null && (hasZPoints || isMonochrome || hasAreaMap)) {
+					//set perspective values
+					m_rd.angat(MatrixType.View, m_view3D.m_camera.anbdl);
+					m_rd.angat(MatrixType.Projection, m_view3D.m_camera.anbdo);
+					amxtm(false);
+					//update vbuffers
+					amxsu(series);
+					var cachedMatrices = series.andgm;
+					// Every handle is drawn once with the current World transform before the
+					// per-matrix pass.
+					for (var i = 0; i < series.andgk.Length; i++) {
+						var h = series.andgk[i];
+						m_rd.angdc(h);
+					}
+					var paramsToSet = series.andgl;
+					//set material
+					if (!(isMonochrome && hasAreaMap)) {
+						m_rd.amthh(paramsToSet, series.andhe);
+					}
+					
+					for (var i = 0; i < series.andgk.Length; i++) {
+						// A null matrix cache skips the per-matrix pass entirely. Null or empty
+						// entries skip their index.
+						if (cachedMatrices != null) {
+							var mtx = cachedMatrices[i];
+							if (mtx != null && mtx.Length > 0) {
+								if (isMonochrome && hasAreaMap) {
+									var step = series.m_palette.m_listSteps[i];
+									m_rd.amthh(paramsToSet, step.amvlw);
+								}
+								for (var j = 0; j < mtx.Length; j++) {
+									m_rd.angat(MatrixType.World, mtx[j]);
+									m_rd.amwer(paramsToSet);
+								}
+								// World is reset to identity after each batch so later draws are
+								// not offset.
+								m_rd.angat(MatrixType.World, Matrix.Identity);
+							}
+						}
+					}
+				}
+
+				//alpha if used
+				if (useAlphaPrecalculated) {
+					m_rd.anggu();
+				}
+
+				//vertices
+				if (amxtg(series) || amxth(series)) {
+					// angef runs only on the thin-line path of amxtg or amxth.
+					if (!(series.m_lineStyleWireframe.m_dWidth > 1) || !series.angop()) {
+						m_rd.angef();
+					}
+				}
+
+				//labels
+				if (series.m_title.m_bVisible) {
+					// The title is anchored at its projected world offset, truncated to whole
+					// pixels, for example 120.7 gives 120.
+					Vector2 hh = m_view3D.anbtu (new Vector3 ((float)series.m_title.m_worldOffset.X, (float)series.m_title.m_worldOffset.Y, (float)series.m_title.m_worldOffset.Z), false);
+					var pInt = new PointInt ((int)hh.X, (int)hh.Y);
+					// Measured only when empty, which happens after a rebuild or on first use.
+					if (series.m_title.amvlr.IsEmpty) {
+						series.m_title.amvlr = amxcp (series.m_title.m_strTitleText, series.m_title.amuxw);
+					}
+					FontDrawParamsWPF fontParams = new FontDrawParamsWPF (
+						series.m_title, series.m_title, series.m_title.m_strTitleText,
+						new PointFloat (pInt.X, pInt.Y), series.m_title.amuxw,
+						series.m_title.amvlw,
+						Alignment.Center,
+						Alignment.Center,
+						series.m_title.m_dAngle, ref series.m_title.amvlr);
+
+					// Shadow entries are added to the list ahead of the title's own entry.
+					var sharowParams = series.m_title.m_shadow.amzru (fontParams);
+					listFontParams.AddRange (sharowParams);
+					listFontParams.Add (fontParams);
+
+					//labelBgParams
+					var mainRect = new RectangleRD (pInt.X - series.m_title.amvlr.Width / 2f, pInt.Y - series.m_title.amvlr.Height / 2f, series.m_title.amvlr.Width, series.m_title.amvlr.Height);
+					amxwq (mainRect, new PointFloat (0.5f, 0.5f), series.m_title.m_fill, false, RectangleRD.Empty, series.m_title.m_dAngle, series.m_title.m_border.m_style, (float)series.m_title.m_border.m_dWidth, series.m_title.m_border.amyme, series.m_title.m_border.amymf, false);
+				}
+			}
+
+			//cleanup
+			if (m_rd != null && useShaderParams) {
+				m_rd.angaq (global::tastd.anfys (85064), 0);
+				m_rd.angas ();
+			}
+			m_rd.amwcq (State.GL_CULL_FACE, true);
+			m_rd.amwcq (State.GL_DEPTH_TEST, true);
+		}
+	}
+}

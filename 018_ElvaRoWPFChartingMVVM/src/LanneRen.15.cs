@@ -1,0 +1,969 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Threading;
+using ElvaRo.RenderingDefinitions;
+using ElvaRo.RenderingEngine;
+using ElvaRo.WPF.ChartingMVVM.Axes;
+using ElvaRo.WPF.ChartingMVVM.External;
+using ElvaRo.WPF.ChartingMVVM.Extensions;
+using ElvaRo.WPF.ChartingMVVM.Miscellaneous;
+using ElvaRo.WPF.ChartingMVVM.Policies;
+using ElvaRo.WPF.ChartingMVVM.SeriesPolar;
+using ElvaRo.WPF.ChartingMVVM.Titles;
+using ElvaRo.WPF.ChartingMVVM.Views;
+using ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D;
+using ElvaRo.WPF.ChartingMVVM.Views.ViewPolar;
+using ElvaRo.WPF.ChartingMVVM.Views.ViewRound;
+using ElvaRo.WPF.ChartingMVVM.Views.ViewSmith;
+using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
+using SharpDX.Mathematics.Interop;
+using Grid = System.Windows.Controls.Grid;
+using Size = System.Windows.Size;
+using UserControl = System.Windows.Controls.ContentControl;
+using DirtyFlags = tasno;
+using GraphicsFont = taskh;
+using PieLegendLayoutData = tasqm;
+using PieText = tasjw;
+using TextAlignment = tasim;
+
+namespace ElvaRo.WPF.ChartingMVVM
+{
+    public sealed partial class LanneRen : UserControl, IWeakEventListener, IChartNode
+    {
+        #region private methods
+
+        #region drawing pie
+
+        /// <summary>
+        ///     Draw Pie Legend items.
+        /// </summary>
+        /// <param name="pieSlice">Pie slice of the legend item.</param>
+        /// <param name="iLegendStartX">Left of the icon.</param>
+        /// <param name="iLegendStartY">Vertical center of the icon.</param>
+        /// <param name="iLegendItemWidth">Icon width.</param>
+        /// <param name="iLegendItemHeight">Icon height.</param>
+        /// <param name="iCheckboxX">Left of the checkbox.</param>
+        /// <param name="iCheckboxY">Top of the checkbox.</param>
+        /// <param name="iLegendSquareSize">Checkbox size.</param>
+        /// <param name="font">Text font.</param>
+        /// <param name="iLegendStartTextX">Left of the text.</param>
+        /// <param name="iLegendStartTextY">Top of the text.</param>
+        /// <param name="clrLegendStyleTextColor">Text color.</param>
+        /// <param name="questionsPiesLegend">List the text is added to.</param>
+        private void drawPieLegItem(PieSlice pieSlice,
+            int iLegendStartX, int iLegendStartY,
+            int iLegendItemWidth, int iLegendItemHeight,
+            int iCheckboxX, int iCheckboxY, int iLegendSquareSize, GraphicsFont font,
+            int iLegendStartTextX, int iLegendStartTextY, ColorRD clrLegendStyleTextColor,
+            ref List<PieText> questionsPiesLegend)
+        {
+            if (m_viewPie3D.m_legendBox3DPie.m_bShowCheckboxes)
+            {
+                RectangleRD rectCheckBox = new RectangleRD(iCheckboxX, iCheckboxY,
+                    iLegendSquareSize,
+                    iLegendSquareSize);
+                // amxzt takes the rectangle by ref and may narrow it. When it returns false,
+                // nothing is drawn and the stored rectangle is cleared.
+                if (amxzt(m_viewPie3D.m_legendBox3DPie, ref rectCheckBox, false))
+                {
+                    // Stored per slice. It is set to Empty when the checkbox is hidden, so no
+                    // rectangle from an earlier frame remains.
+                    pieSlice.anbaz.amzza = rectCheckBox;
+
+                    // The current clip is saved, replaced by the checkbox rectangle for the draw,
+                    // and restored afterwards. The restore must stay after amwcc.
+                    RectangleRD rectClip = m_rd.amwbt();
+                    m_rd.amwbu(rectCheckBox);
+
+                    m_rd.amwcc(iCheckboxX, iCheckboxY, iLegendSquareSize,
+                        m_viewPie3D.m_legendBox3DPie.amzve,
+                        pieSlice.m_bExplode,
+                        m_viewPie3D.m_legendBox3DPie.amzuy,
+                        m_viewPie3D.m_legendBox3DPie.amzuz);
+
+                    m_rd.amwbu(rectClip);
+                }
+                else
+                {
+                    pieSlice.anbaz.amzza = RectangleRD.Empty;
+                }
+            }
+
+
+            if (m_viewPie3D.m_legendBox3DPie.m_bShowIcons)
+            {
+                // The icon shape is built once per slice, while anbba is still null, and reused on
+                // later frames; the ref lets the call fill the field. Its centre x uses integer
+                // division: start 20 with width 15 gives 27.
+                if (pieSlice.anbba == null && m_viewPie3D.m_legendBox3DPie.m_bShowIcons)
+                {
+                    m_rd.amwbr(new PointFloat(0.5f, 0.5f),
+                        new PointFloat(iLegendStartX + iLegendItemWidth / 2, iLegendStartY), iLegendItemWidth,
+                        iLegendItemHeight,
+                        0f, pieSlice.anbaw, pieSlice.anbaw, ref pieSlice.anbba);
+                }
+
+                // iLegendStartY is the vertical centre, so the top lies half the height above it.
+                // Centre 40 with height 10 gives top 35.
+                RectangleRD rectBlob = new RectangleRD(iLegendStartX, iLegendStartY - iLegendItemHeight / 2,
+                    iLegendItemWidth, iLegendItemHeight);
+                if (amxzt(m_viewPie3D.m_legendBox3DPie, ref rectBlob, false))
+                {
+                    m_rd.amwbf(pieSlice.anbba);
+                }
+            }
+
+
+            RectangleRD rectTextLegendMaxWidthHeight = RectangleRD.Empty;
+            // && binds tighter than ||. Mouse-over recolours the text only when
+            // m_bHighlightSeriesWhenMouseOverTitle is set, while IsHighlighted() is enough on its
+            // own.
+            if (pieSlice.amzbq == UserInteractiveObject.InteractionState.IdleOver &&
+                m_viewPie3D.m_legendBox3DPie.m_bHighlightSeriesWhenMouseOverTitle ||
+                pieSlice.IsHighlighted())
+            {
+                // clrLegendStyleTextColor is a value parameter, so the override affects only this
+                // item.
+                clrLegendStyleTextColor = m_viewPie3D.m_legendBox3DPie.amzux;
+            }
+
+            string text = pieSlice.m_title.m_strTitleText;
+            RectangleRD rectTextBounds = amxcp(text, font);
+            RectangleRD rectText = new RectangleRD(iLegendStartTextX, iLegendStartTextY, rectTextBounds.Width,
+                rectTextBounds.Height);
+
+            if (amxzt(m_viewPie3D.m_legendBox3DPie, ref rectText, false))
+            {
+                // A width smaller than the measured text width means amxzt cut the rectangle. The
+                // text and the rectangle are then passed by ref to amxzr together with the font
+                // and the measuring delegate.
+                if (rectText.Width < rectTextBounds.Width)
+                {
+                    amxzr(ref text, font, amxcp, ref rectText, iLegendStartTextX);
+                }
+
+                // The text is not drawn here. It is only added to the caller's list.
+                questionsPiesLegend.Add(new PieText(pieSlice.m_title, pieSlice.m_title, text,
+                    new PointFloat(iLegendStartTextX, iLegendStartTextY), font,
+                    clrLegendStyleTextColor, TextAlignment.amutv, TextAlignment.amutv, 0.0,
+                    ref rectTextLegendMaxWidthHeight));
+
+                pieSlice.anbaz.amzzb = rectText;
+            }
+            else
+            {
+                // Cleared when the text is not shown, in the same way as the checkbox rectangle.
+                pieSlice.anbaz.amzzb = RectangleRD.Empty;
+            }
+        }
+
+        /// <summary>
+        ///     Draw polar view.
+        /// </summary>
+        private void DrawPie()
+        {
+            m_rd.angep();
+
+            //no view polar available, nothing to draw
+            if (m_viewPolar == null)
+            {
+                return;
+            }
+
+
+            m_viewPolar.anglb(this);
+
+            m_viewPolar.anavf();
+
+
+            if (m_viewPolar.anabw.HasFlag(DirtyFlags.amwkx))
+            {
+                m_viewPolar.angma();
+            }
+
+            m_rd.amwcm(1u < m_renderOptions.m_uiAntiAliasLevel);
+
+            if (m_viewPolar.anbpo())
+            {
+                m_viewPolar.anglz();
+            }
+
+
+            // Any exception raised while drawing is reported as a warning message. amwcm(false)
+            // and anace() after the catch still run.
+            try
+            {
+                m_viewPolar.anaus.Clear();
+
+                amxmw();
+
+                PieLegendLayoutData pieLegendLayoutData = m_viewPolar.anazk(amxbu, amxcp);
+
+
+                m_rd.angkr(m_viewPolar.m_iMarginLeft, m_viewPolar.m_iMarginTop, m_viewPolar.m_iMarginRight,
+                    m_viewPolar.m_iMarginBottom);
+
+
+                UpdateLastSumPieWidth();
+
+                // The inner rectangle is read before drawing and written back afterwards, so
+                // changes made by the steps in between do not outlast this frame.
+                RectangleRD rectViewPolarInner = m_viewPolar.anavk();
+
+                amxue(m_viewPolar);
+                // Called with true before the series and with false after them, so this pass draws
+                // the grids that end up behind the series.
+                DrawPolarAxesGrid(true);
+
+                // The grid pass sets the flag from each axis's own m_bAntialiasing, so the
+                // view-wide value is set again before the series. Anti-alias levels 0 and 1 give
+                // false.
+                m_rd.amwcm(1u < m_renderOptions.m_uiAntiAliasLevel);
+
+                amxty(true);
+
+
+                DrawPolarSeries();
+
+
+                amxud(m_viewPolar);
+                amxty(false);
+                // Second grid pass, after the series, for grids ordered in front of them. The axis
+                // titles, units and nibs follow, so they are drawn over both.
+                DrawPolarAxesGrid(false);
+                DrawPolarAxes();
+                amxtz();
+
+
+                m_viewPolar.anavk(rectViewPolarInner);
+                m_viewPolar.anach();
+
+                amxub();
+                amxuc(pieLegendLayoutData);
+
+
+                // The data cursor is drawn last, over everything else. This happens only when it
+                // is visible and amxet is set; amxaz is converted to float for the position.
+                if (m_rd != null && m_rd.anfzu())
+                {
+                    if (m_viewPolar != null)
+                    {
+                        if (m_viewPolar.m_dataCursor != null && m_viewPolar.m_dataCursor.m_bVisible && amxet)
+                        {
+                            PointFloat pointFloat = new PointFloat((float) amxaz.X,
+                                (float) amxaz.Y);
+                            m_viewPolar.m_dataCursor.anglb(m_viewPolar);
+                            amxrd(m_viewPolar.m_dataCursor, pointFloat, false);
+                        }
+                    }
+                }
+
+                m_viewPolar.amtxq();
+            }
+            catch (Exception ex)
+            {
+                amxpa(MessageSeverity.Warning, MessageType.DrawingOfImageFailed, this, ex.ToString(),
+                    ex.StackTrace, false, ex);
+            }
+
+            m_rd.amwcm(false);
+
+            m_viewPolar.anace();
+        }
+
+        private void UpdateLastSumPieWidth()
+        {
+            // amxff is updated only when amwya is a ViewRoundBase; otherwise it keeps its previous
+            // value.
+            if (!(amwya is ViewRoundBase))
+            {
+                return;
+            }
+
+            amxff = m_viewPolar.anavs;
+        }
+
+        private void ClipToPieArea(PointFloat midVPPoint, float outerRadP, double innerRadPCurrent, double innerRadPOuter)
+        {
+            // The clip path is cached in amxfg. It is rebuilt only when there is no path yet or
+            // when the centre or any radius differs from the previous call. The comparisons are
+            // exact, so any change in these float or double values triggers a rebuild.
+            if (amxfg == null || amxfh != midVPPoint
+                              || amxfi != outerRadP
+                              || amxfj != innerRadPCurrent ||
+                              amxfk != innerRadPOuter)
+            {
+                PointFloat[] points = null;
+                RectangleRD realBounds;
+                realBounds = new RectangleRD();
+
+                m_rd.angcx(midVPPoint, innerRadPCurrent, innerRadPOuter, 0,
+                    0,
+                    outerRadP,
+                    ColorRD.White, ColorRD.White,
+                    outerRadP, ref points, ref realBounds, ref amxfg);
+
+
+                amxfh = midVPPoint;
+                amxfi = outerRadP;
+                amxfj = innerRadPCurrent;
+                amxfk = innerRadPOuter;
+            }
+
+
+            // The build may leave amxfg null; in that case the clip is not changed.
+            if (amxfg != null)
+            {
+                m_rd.amwbi(amxbo, 0);
+                m_rd.amwbh(amxfg);
+            }
+        }
+
+        /// <summary>
+        ///     Draw polar axes grids.
+        /// </summary>
+        /// <param name="drawFrontOfSeriesPass">True when axes drawn at front of series, else false.</param>
+        private void DrawPolarAxesGrid(bool drawFrontOfSeriesPass)
+        {
+            if (m_viewPolar == null || m_viewPolar.m_listAxesPolar == null)
+            {
+                return;
+            }
+
+            for (int iAxisIndex = 0; iAxisIndex < m_viewPolar.m_listAxesPolar.Count; iAxisIndex++)
+            {
+                AxisPolar axis = m_viewPolar.m_listAxesPolar[iAxisIndex];
+                // C# reads this as (GridVisibilityOrder == FrontOfSeries) !=
+                // drawFrontOfSeriesPass, and only then applies &&. With true, only grids not
+                // ordered in front of the series are drawn; with false, only front-of-series grids
+                // are drawn. Each visible axis is therefore drawn in exactly one of the two calls.
+                if (axis.m_bVisible && axis.GridVisibilityOrder == GridVisibilityOrder.FrontOfSeries !=
+                    drawFrontOfSeriesPass)
+                {
+                    if (axis.anfdk)
+                    {
+                        axis.anfbu();
+                    }
+
+                    axis.anfef(false);
+
+                    m_rd.amwcm(axis.m_bAntialiasing);
+                    if (axis.m_gridOptionsAngular != null && axis.m_gridOptionsAngular.m_bVisible &&
+                        axis.anfdm != null)
+                    {
+                        m_rd.amwbf(axis.anfdm
+                        );
+                    }
+
+                    if (axis.m_bAngularAxisCircleVisible && axis.anfdo != null)
+                    {
+                        m_rd.amwbf(axis.anfdo
+                        );
+                    }
+
+                    if (axis.amzso != null)
+                    {
+                        foreach (tasog shadowPath in axis.amzso)
+                        {
+                            m_rd.amwbf(shadowPath
+                            );
+                        }
+                    }
+
+
+                    if (axis.amzsn != null)
+                    {
+                        foreach (tasog shadowPath in axis.amzsn)
+                        {
+                            m_rd.amwbf(shadowPath
+                            );
+                        }
+                    }
+
+                    if (axis.anfdn != null)
+                    {
+                        m_rd.amwbf(axis.anfdn
+                        );
+                    }
+
+                    if (axis.anfdr != null)
+                    {
+                        m_rd.amwbs(axis.anfdr, false);
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        ///     Draw polar axes titles, units and nibs.
+        /// </summary>
+        private void DrawPolarAxes()
+        {
+            if (m_viewPolar.m_listAxesPolar == null || m_viewPolar.m_listAxesPolar.Count < 1)
+            {
+                return;
+            }
+
+            ViewPolar viewPolar = m_viewPolar;
+            PointFloat pointFloat = viewPolar.anavr;
+            // Title and unit texts are collected again on every frame.
+            viewPolar.anaur.Clear();
+
+            foreach (AxisPolar axisPolar in viewPolar.m_listAxesPolar)
+            {
+                if (axisPolar.m_bVisible)
+                {
+                    axisPolar?.anglb(viewPolar); //rarely the variable typed "Axis" might be null
+
+                    List<PieText> questionsPiesLegend = new List<PieText>();
+
+                    double ampAxisRad = axisPolar.m_dAmplitudeAxisRenderedAngleRad;
+                    double angAxisRad = axisPolar.m_dAngularAxisRenderedAngleRad;
+
+                    //title.
+                    if (axisPolar.m_title != null && axisPolar.m_title.m_bVisible)
+                    {
+                        // The text size is measured only while amvlr is Empty and is reused after
+                        // that.
+                        if (axisPolar.m_title.amvlr == RectangleRD.Empty)
+                        {
+                            axisPolar.m_title.amvlr = amxcp(axisPolar.m_title.m_strTitleText,
+                                axisPolar.m_title.amuxw);
+                        }
+
+                        PieText questionTitle = amxuf(viewPolar, axisPolar,
+                            axisPolar.m_title, pointFloat,
+                            axisPolar.anfdq,
+                            ampAxisRad, axisPolar.m_innerCircleRadiusPercentage, ref questionsPiesLegend);
+
+                        viewPolar.anaur.AddRange(questionsPiesLegend);
+                        PointFloat pointFloat1 = amxqe(questionTitle, amxcp);
+                        // Centres the measured size on the point returned by amxqe. Point (100,
+                        // 50) with size 40 x 12 gives left 80 and top 44.
+                        RectangleRD rectS = new RectangleRD(pointFloat1.X - axisPolar.m_title.amvlr.Width / 2,
+                            pointFloat1.Y - axisPolar.m_title.amvlr.Height / 2,
+                            axisPolar.m_title.amvlr.Width, axisPolar.m_title.amvlr.Height);
+                        // Casting to int truncates toward zero, so 80.7 becomes 80 and -0.5
+                        // becomes 0.
+                        axisPolar.m_title.anbzg = new RectangleRD((int) rectS.Left, (int) rectS.Top,
+                            (int) rectS.Width,
+                            (int) rectS.Height);
+                        axisPolar.m_title.anbzm();
+
+                        double angle = axisPolar.m_title.m_dAngle;
+                        // On a reversed axis the title angle is negated. The axis angle, converted
+                        // to degrees, is added only for drawing; m_dDrawAngle keeps the title
+                        // angle alone.
+                        if (axisPolar.m_bReversed)
+                        {
+                            angle = -axisPolar.m_title.m_dAngle;
+                        }
+
+                        amxwq(rectS, new PointFloat(0.5f, 0.5f),
+                            axisPolar.m_title.m_fill,
+                            false, RectangleRD.Empty,
+                            angle + Extensions.Extensions.RadToDeg(ampAxisRad),
+                            axisPolar.m_title.m_border.m_style,
+                            (float) axisPolar.m_title.m_border.m_dWidth,
+                            axisPolar.m_title.m_border.amyme,
+                            axisPolar.m_title.m_border.amymf, false);
+
+
+                        axisPolar.m_title.m_dDrawAngle = angle;
+                    }
+
+
+                    //units.
+                    if (axisPolar.m_units != null && axisPolar.m_units.m_bVisible)
+                    {
+                        if (axisPolar.m_units.amvlr == RectangleRD.Empty)
+                        {
+                            axisPolar.m_units.amvlr = amxcp(axisPolar.m_units.m_strTitleText,
+                                axisPolar.m_units.amuxw);
+                        }
+
+                        PieText questionUnits = amxuf(viewPolar, axisPolar,
+                            axisPolar.m_units, pointFloat,
+                            axisPolar.anfdq,
+                            angAxisRad, axisPolar.m_innerCircleRadiusPercentage, ref questionsPiesLegend);
+
+                        viewPolar.anaur.AddRange(questionsPiesLegend);
+
+                        PointFloat pointFloat2 = amxqe(
+                            questionUnits, amxcp);
+                        RectangleRD rectS = new RectangleRD(pointFloat2.X - axisPolar.m_units.amvlr.Width / 2,
+                            pointFloat2.Y - axisPolar.m_units.amvlr.Height / 2,
+                            axisPolar.m_units.amvlr.Width, axisPolar.m_units.amvlr.Height);
+                        axisPolar.m_units.anbzg =
+                            new RectangleRD((int) rectS.Left, (int) rectS.Top, (int) rectS.Width,
+                                (int) rectS.Height);
+                        axisPolar.m_units.anbzm();
+
+                        double angle = axisPolar.m_units.m_dAngle;
+                        if (axisPolar.m_bReversed)
+                        {
+                            angle = -axisPolar.m_units.m_dAngle;
+                        }
+
+                        amxwq(rectS, new PointFloat(0.5f, 0.5f), axisPolar.m_units.m_fill,
+                            false,
+                            RectangleRD.Empty,
+                            angle + Extensions.Extensions.RadToDeg(angAxisRad), axisPolar.m_units.m_border.m_style,
+                            (float) axisPolar.m_units.m_border.m_dWidth, axisPolar.m_units.m_border.amyme,
+                            axisPolar.m_units.m_border.amymf, false);
+
+                        axisPolar.m_units.m_dDrawAngle = angle;
+                    }
+
+
+                    if (axisPolar.anfdj || (axisPolar.m_bAllowMouseScaling))
+                    {
+                        axisPolar.angpl();
+                    }
+
+
+                    if (axisPolar.m_bDiamAxisLineVisible)
+                    {
+                        m_rd.amwcm(axisPolar.m_bAntialiasing);
+
+                        if (axisPolar.anfbz != null)
+                        {
+                            m_rd.amwbf(axisPolar.anfbz
+                            );
+                        }
+
+                        if (axisPolar.anfby != null)
+                        {
+                            m_rd.amwbf(axisPolar.anfby
+                            );
+                        }
+
+                        if (axisPolar.anfdp != null)
+                        {
+                            m_rd.amwbf(axisPolar.anfdp
+                            );
+                        }
+
+
+                        PointFloat pointF = new PointFloat(0.5f, 0.5f);
+
+                        PointFloat pointFloat3 = new PointFloat(axisPolar.anfds.X, axisPolar.anfds.Y);
+                        SizeFloat sizeF = new SizeFloat(axisPolar.anfds.Width, axisPolar.anfds.Height);
+
+                        ColorRD clrNib;
+
+                        // The amplitude nib is blended with white only when interaction and mouse
+                        // highlight are both on and the axis is in state anffb, or hovered as
+                        // anewz in state mboum with scrolling allowed. In every other case it is
+                        // blended with black. Non-Simple highlighting uses amwyf and advances
+                        // amwyx, as blinking series do.
+                        if (axisPolar.m_bUserInteraction &&
+                            axisPolar.m_mouseHighlight != Highlight.None &&
+                            (axisPolar.anfdg == AxisRoundBase.mbjve.anffb ||
+                             (axisPolar.m_mouseOverState == AxisRoundBase.mbjvf.anewz &&
+                              axisPolar.anfdg == AxisRoundBase.mbjve.mboum && axisPolar.m_bAllowMouseScrolling)))
+                        {
+                            if (axisPolar.m_mouseHighlight == Highlight.Simple)
+                            {
+                                clrNib = axisPolar.anexv.amvqe(ColorRD.White,
+                                    50);
+                            }
+                            else
+                            {
+                                amwyx++;
+                                clrNib = axisPolar.anexv.amvqe(amwyf, 50);
+                            }
+                        }
+                        else
+                        {
+                            clrNib = axisPolar.anexv.amvqe(ColorRD.Black,
+                                50);
+                        }
+
+                        m_rd.angdq(pointF, pointFloat3, sizeF,
+                            clrNib, clrNib, tasil.amtzx,
+                            axisPolar.AmplitudeAxisRenderedAngle,
+                            tasix.amvio, 0f, axisPolar.anexv,
+                            axisPolar.anexv
+                        );
+
+                        // The two scale nibs are drawn only when mouse scaling is allowed. Each
+                        // nib picks white or black from its own state: anffd for the first and
+                        // anffe for the second.
+                        if (axisPolar.m_bAllowMouseScaling)
+                        {
+                            pointF = new PointFloat(0.5f, 0.5f);
+
+                            pointFloat3 = new PointFloat(axisPolar.anfdt.Left, axisPolar.anfdt.Top);
+                            sizeF = new SizeFloat(axisPolar.anfdt.Size.Width, axisPolar.anfdt.Size.Height);
+
+                            if (axisPolar.m_bUserInteraction &&
+                                (axisPolar.anfdg == AxisPolar.mbjve.anffd ||
+                                 (axisPolar.m_mouseOverState == AxisRoundBase.mbjvf.anffg &&
+                                  axisPolar.anfdg == AxisRoundBase.mbjve.mboum)))
+                            {
+                                clrNib = axisPolar.m_scaleNib.amvlw.amvqe(ColorRD.White, 50);
+                            }
+                            else
+                            {
+                                clrNib = axisPolar.m_scaleNib.amvlw.amvqe(ColorRD.Black, 50);
+                            }
+
+                            m_rd.angdq(pointF, pointFloat3, sizeF, clrNib, clrNib,
+                                tasil.amtzx,
+                                axisPolar.m_dAngleScaleNib, tasix.amvio, 1f,
+                                axisPolar.m_scaleNib.amvlw,
+                                axisPolar.m_scaleNib.amvlw
+                            );
+
+                            pointFloat3 = new PointFloat(axisPolar.anfdu.Left, axisPolar.anfdu.Top);
+
+                            if (axisPolar.m_bUserInteraction &&
+                                (axisPolar.anfdg == AxisPolar.mbjve.anffe ||
+                                 (axisPolar.m_mouseOverState == AxisRoundBase.mbjvf.anffh &&
+                                  axisPolar.anfdg == AxisRoundBase.mbjve.mboum)))
+                            {
+                                clrNib = axisPolar.m_scaleNib.amvlw.amvqe(ColorRD.White, 50);
+                            }
+                            else
+                            {
+                                clrNib = axisPolar.m_scaleNib.amvlw.amvqe(ColorRD.Black, 50);
+                            }
+
+                            // The second nib's size comes from anfdu and is set after its colour
+                            // is chosen.
+                            sizeF = new SizeFloat(axisPolar.anfdu.Size.Width, axisPolar.anfdu.Size.Height);
+
+                            m_rd.angdq(pointF, pointFloat3, sizeF, clrNib, clrNib,
+                                tasil.amtzx,
+                                axisPolar.m_dAngleScaleNib, tasix.amvio, 1f,
+                                axisPolar.m_scaleNib.amvlw,
+                                axisPolar.m_scaleNib.amvlw
+                            );
+                        }
+                    }
+
+                    if (axisPolar.anfca != null && 0 < axisPolar.anfca.Count)
+                    {
+                        m_rd.amwbs(axisPolar.anfca, false);
+                    }
+
+                    if (0 < questionsPiesLegend.Count)
+                    {
+                        m_rd.amwbs(questionsPiesLegend, false);
+                    }
+                }
+            }
+        }
+
+
+        /// <summary>
+        ///     Draws polar series
+        /// </summary>
+        private void DrawPolarSeries()
+        {
+            if (m_viewPolar == null || m_viewPolar.m_listAxesPolar == null)
+            {
+                return;
+            }
+
+            List<SeriesBasePolar> listSeriesAll = m_viewPolar.anazx();
+            SeriesBasePolar selectedSeriesRearrangeLayerDisabled = null;
+            if (m_viewPolar.anaby.amuyx is SeriesBasePolar seriesBasePolar)
+            {
+                selectedSeriesRearrangeLayerDisabled = seriesBasePolar;
+            }
+
+
+            //draw series on each amplitude axis
+            for (int ampAxisIndex = 0; ampAxisIndex < m_viewPolar.m_listAxesPolar.Count; ampAxisIndex++)
+            {
+                AxisPolar ampAxis = m_viewPolar.m_listAxesPolar[ampAxisIndex];
+
+                for (int iSeriesIdx = 0; iSeriesIdx < listSeriesAll.Count; iSeriesIdx++)
+                {
+                    SeriesBasePolar series = listSeriesAll[iSeriesIdx];
+                    // Each series is drawn once, under the amplitude axis it references by
+                    // identity. A series whose axis is not in m_listAxesPolar is never drawn.
+                    // Within one axis, series follow the order returned by anazx().
+                    if (series.m_bVisible && ReferenceEquals(series.amzcr, ampAxis))
+                    {
+                        series?.anglb(m_viewPolar); //rarely the variable typed "Axis" might be null
+
+                        //prepare highlight color
+                        bool bHighlighted = false;
+                        ColorRD currentColor = ColorRD.Violet;
+
+                        bool bBlink = series.IsHighlighted();
+
+                        ColorRD currentdHighlightColor = currentColor;
+                        // A highlighted series has its colour changed in place for this draw. The
+                        // original is kept in currentColor and written back in the bBlink block
+                        // after drawing.
+                        if (bBlink)
+                        {
+                            bHighlighted = true;
+                            currentColor = series.m_lineStyle.amvlw;
+                            if (series.m_mouseHighlight == Highlight.Blink)
+                            {
+                                amwyx++;
+                                // amyys is true only for Blink and Simple highlighting. Any other
+                                // mode clears bBlink, so palette colours are not blended and the
+                                // colour is not written back.
+                                series.amyys = true;
+                                currentdHighlightColor = amwyf;
+                            }
+                            else if (series.m_mouseHighlight == Highlight.Simple)
+                            {
+                                series.amyys = true;
+                                currentdHighlightColor = tasnc.amwga(DefaultColors.amysl);
+                            }
+                            else
+                            {
+                                series.amyys = false;
+                                currentdHighlightColor = currentColor;
+                                bBlink = false;
+                            }
+
+                            if (series is AreaSeriesPolar)
+                            {
+                                currentColor = ((AreaSeriesPolar) series).andbc;
+                                if (series.IsHighlighted())
+                                {
+                                    ((AreaSeriesPolar) series).andbc =
+                                        currentColor.amvqe(currentdHighlightColor, 50);
+                                }
+                            }
+                            else
+                            {
+                                if (series.IsHighlighted())
+                                {
+                                    series.m_lineStyle.amvlw = currentColor.amvqe(currentdHighlightColor, 50);
+                                }
+                            }
+                        }
+                        else
+                        {
+                            series.amyys = false;
+                        }
+
+
+                        //clip drawing if necessary
+                        if (((series.anbiq || !series.andao || selectedSeriesRearrangeLayerDisabled != null) ||
+                             bBlink))
+                        {
+                            series.anbbk(0);
+                        }
+
+
+                        // The clip is set per series and undone after its title, before the next
+                        // series starts.
+                        if (series.ClipInsideGraph || series.CenterClipping == CenterClipping.InnerCircle)
+                        {
+                            m_viewPolar.anavh();
+                            tasog shadowPathClip =
+                                ViewPolar.anavj(ampAxis, series.ClipInsideGraph,
+                                    series.CenterClipping == CenterClipping.InnerCircle);
+
+
+                            m_rd.amwbi(amxbo, 0);
+                            if (series.ClipInsideGraph)
+                            {
+                                m_rd.amwbh(shadowPathClip);
+                            }
+                            else //source - clip outside graph
+                            {
+                                m_rd.amwbh(amxfw);
+                                m_rd.amwcp(shadowPathClip);
+                            }
+                        }
+
+                        //colors.
+                        m_rd.amwcm(true);
+
+                        //Shadow
+                        if (series.andak != null)
+                        {
+                            m_rd.amwbf(series.andak
+                            );
+                        }
+
+                        //value range gradient.
+                        bool bMultiColoring = series.ColorStyle != ColorStyle.Solid &&
+                                              series.m_palette != null && 0 < series.m_palette.Steps.Count;
+
+                        // The palette effect covers the series line only. It is switched on here
+                        // and switched off again after the line and before the point markers.
+                        if (bMultiColoring)
+                        {
+                            m_rd.angfl(true);
+
+                            series.m_palette.amzto();
+
+
+                            m_rd.angai(m_rd.angak(
+                                EffectFlags.MultiColorLineEffect,
+                                new[] {series.m_palette.amztj.Count}));
+
+
+                            m_rd.angap(tastd.anfys(83878));
+
+
+                            m_rd.angaq(tastd.anfys(83922),
+                                series.m_palette.m_type == PaletteType.Gradient ? 6 : 7);
+
+
+                            // Holds exactly amztj.Count entries and is read after amzto(), so
+                            // floats[i] lines up with step i in the loop below.
+                            float[] floats = GetPaletteStepValues(series.m_palette);
+                            m_rd.angaq(tastd.anfys(83910), series.m_palette.amztj.Count);
+                            for (int i = 0; i < series.m_palette.amztj.Count; i++)
+                            {
+                                // Each per-step name is built by placing the index between two
+                                // fixed strings. One prefix is used for the step value and another
+                                // for the step colour.
+                                m_rd.angaq(tastd.anfys(83942) + i + tastd.anfys(83738), floats[i]);
+
+                                ColorRD tval = series.m_palette.amztj[i].amvlw;
+                                if (bBlink)
+                                {
+                                    // While blinking, each step colour goes through amvqe with the
+                                    // highlight colour and 50, the same way the line colour does
+                                    // above.
+                                    tval = tval.amvqe(currentdHighlightColor, 50);
+                                }
+
+
+                                m_rd.angaq(tastd.anfys(83716) + i + tastd.anfys(83738), taskl.amvry(tval));
+                            }
+
+                            m_rd.angas();
+                            m_rd.angal();
+                            m_rd.angan(0);
+                        }
+
+
+                        //series lines drawn?
+                        m_rd.amwcm(series.m_lineStyle.m_enumAntiAliasing == LineAntialias.Normal);
+
+                        // The full double range is passed as the bounds.
+                        series.GetMinMaxFromAngleRange(out double minAngle, out double maxAngle, double.MinValue,
+                            double.MaxValue);
+                        ampAxis.anfcn(out double dAmplitudeSin, out double dAmplitudeCos);
+
+                        // bDrawStar is false only under InnerCircle or Center clipping, when the
+                        // whole range from GetMinMaxFromAngleRange lies past the amplitude limit
+                        // on the side chosen by m_bAmplitudeReversed. The line, markers and title
+                        // are then skipped, but the shadow above is still drawn.
+                        bool bDrawStar =
+                            (series.CenterClipping != CenterClipping.InnerCircle ||
+                             ampAxis.m_bAmplitudeReversed ||
+                             !(maxAngle < ampAxis.m_dMinAmplitude)) &&
+                            (series.CenterClipping != CenterClipping.InnerCircle ||
+                             !ampAxis.m_bAmplitudeReversed ||
+                             !(minAngle > ampAxis.m_dMaxAmplitude)) &&
+                            (series.CenterClipping != CenterClipping.Center ||
+                             ampAxis.m_bAmplitudeReversed ||
+                             !(maxAngle <
+                               ampAxis.anfdq / 2.0 / -dAmplitudeCos + ampAxis.m_dMaxAmplitude)) &&
+                            (series.CenterClipping != CenterClipping.Center ||
+                             !ampAxis.m_bAmplitudeReversed ||
+                             !(minAngle >
+                               ampAxis.anfdq / 2.0 / dAmplitudeCos + ampAxis.m_dMinAmplitude));
+
+
+                        if (series.andal != null & bDrawStar)
+                        {
+                            m_rd.amwbf(series.andal
+                            );
+                        }
+
+                        // Ends the palette effect set up above; the point markers after this are
+                        // drawn without it.
+                        if (bMultiColoring)
+                        {
+                            m_rd.angfl(false);
+                            m_rd.angao();
+                            m_rd.angam();
+                        }
+
+                        //point marker.
+                        if (series.andam != null & bDrawStar)
+                        {
+                            m_rd.amwbf(series.andam
+                            );
+                        }
+
+                        m_rd.amwcm(false);
+
+                        //title.
+                        if (series.m_title.m_bVisible & bDrawStar)
+                        {
+                            series.m_title?.anglb(series);
+                            amxuh(ampAxis, series);
+                        }
+
+                        //return colors.
+                        if (bBlink)
+                        {
+                            if (series is AreaSeriesPolar)
+                            {
+                                ((AreaSeriesPolar) series).andbc = currentColor;
+                            }
+                            else
+                            {
+                                series.m_lineStyle.amvlw = currentColor;
+                            }
+                        }
+
+
+                        // This must use the same condition as the clip set-up before drawing, so
+                        // that amwbl is called once for each series that changed the clip and for
+                        // no other.
+                        if (series.ClipInsideGraph || series.CenterClipping == CenterClipping.InnerCircle)
+                        {
+                            m_rd.amwbl();
+                        }
+
+
+                        // This frame's highlight state is kept in anbiq. The next frame's clipping
+                        // check reads it, so a series highlighted last frame still goes through
+                        // anbbk(0) once after the highlight ends.
+                        series.anbiq = bHighlighted;
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Returns one float per palette step, holding that step's m_dMaxValue, or an empty array
+        /// for a null palette. The conversion to float can lose precision for very large or closely
+        /// spaced limits.
+        /// </summary>
+        private float[] GetPaletteStepValues(ValueRangePalette palette)
+        {
+            if (palette == null)
+            {
+                return new float[0];
+            }
+
+            float[] ts = new float[palette.amztj.Count];
+            for (int i = 0; i < palette.amztj.Count; i++)
+            {
+                ts[i] = (float) palette.amztj[i].m_dMaxValue;
+            }
+
+            return ts;
+        }
+
+        #endregion drawing pie
+
+        #endregion private methods
+    }
+}

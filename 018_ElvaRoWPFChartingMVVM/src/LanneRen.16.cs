@@ -1,0 +1,1400 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.ComponentModel.Design;
+using System.Drawing.Drawing2D;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Threading;
+using ElvaRo.WPF.ChartingMVVM.Animations;
+using ElvaRo.WPF.ChartingMVVM.Axes;
+using ElvaRo.WPF.ChartingMVVM.Exporting;
+using ElvaRo.WPF.ChartingMVVM.GDI;
+using ElvaRo.WPF.ChartingMVVM.Series;
+using ElvaRo.WPF.ChartingMVVM.Series3D;
+using ElvaRo.WPF.ChartingMVVM.SeriesXY;
+using ElvaRo.WPF.ChartingMVVM.Shapes;
+using ElvaRo.WPF.ChartingMVVM.Spans;
+using ElvaRo.WPF.ChartingMVVM.ViewPie;
+using ElvaRo.WPF.ChartingMVVM.ViewPie.ConcretePie;
+using ElvaRo.WPF.ChartingMVVM.ViewPie3D;
+using ElvaRo.WPF.ChartingMVVM.ViewPie3D.ConcretePie3D;
+using ElvaRo.WPF.ChartingMVVM.Views;
+using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
+
+
+namespace ElvaRo.WPF.ChartingMVVM
+{
+	/// <summary>
+	/// WPF chart control.
+	/// </summary>
+	public sealed partial class LanneRen : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
+	{
+		/// <summary>
+		/// Recomputes all four plot margins and the positions of the visible X and Y axes. It
+		/// returns true only when a margin differs from its value on entry. It returns false with
+		/// no work when there is no XY view or no X or Y axes at all.
+		/// </summary>
+		private bool UpdateAxesLayoutAndMargins( YAxesLayout enumYAxesLayout )
+		{
+			if ( m_viewXY == null )
+				return false;
+
+			if ( m_viewXY.m_listXAxes == null || m_viewXY.m_listYAxes == null || m_viewXY.m_listXAxes.Count < 1 || m_viewXY.m_listYAxes.Count < 1 )
+				return false;
+
+			// These are captured before anything is written, so the final comparison sees the
+			// state from before this call.
+			int prevLeft = s_iLeftMargin, prevBottom = s_iBottomMargin, prevTop = s_iTopMargin, prevRight = s_iRightMargin;
+			int newLeft = s_iLeftMargin, newTop = s_iTopMargin, newRight = s_iRightMargin, newBottom = s_iBottomMargin;
+
+			m_viewXY.m_iMarginLeft = (int)m_viewXY.m_margins.Left;
+			m_viewXY.m_iMarginTop = (int)m_viewXY.m_margins.Top;
+			m_viewXY.m_iMarginRight = (int)m_viewXY.m_margins.Right;
+			m_viewXY.m_iMarginBottom = (int)m_viewXY.m_margins.Bottom;
+
+			AxisLayout axisLayout = m_viewXY.m_axisLayout;
+			if ( axisLayout != null )
+			{
+				// Update last drawn flags.
+
+				axisLayout.SetLastDrawnProperties( m_viewXY );   // Set last drawn properties
+			}
+
+			float fSpaceBetweenAxes = 5;
+			bool bAutoAdjustMargins = false;
+
+			if ( axisLayout != null )
+			{
+				fSpaceBetweenAxes = (float)axisLayout.m_dAutoAdjustAxisGap;
+				bAutoAdjustMargins = axisLayout.m_bAutoAdjustMargins;
+			}
+
+			listXAxes.Clear ();
+			listXAxes_Height.Clear ();
+			listXAxes_Align_Labels.Clear ();
+			listXAxes_Align_Title.Clear ();
+			listXAxes_Align_Units.Clear ();
+			listXAxes_AlignmentVertical.Clear ();
+			listXAxes_AlignmentMajorTicks.Clear ();
+			listXAxes_AlignmentMinorTicks.Clear ();
+
+			int nXAxes = m_viewXY.m_listXAxes != null ? m_viewXY.m_listXAxes.Count : 0;
+			for ( int i = 0; i < nXAxes; i++ )
+			{
+				ElvaRo.WPF.ChartingMVVM.Axes.AxisX axx = m_viewXY.m_listXAxes [ i ];
+
+				if ( axx.m_bVisible )
+				{
+					listXAxes.Add( axx );
+					listXAxes_Height.Add( axx.CalculateAxisXVerticalLength( axisLayout, i, axx.m_dMinimum, axx.m_dMaximum, l_cachedFont, s_iWidth - s_iLeftMargin - s_iRightMargin, false ) );
+					listXAxes_Align_Labels.Add( axx.m_enumLabelsPos );
+
+					if ( axx.m_title != null )
+					{
+						listXAxes_Align_Title.Add( axx.m_title.m_enumVertAlign );
+					}
+
+					if ( axx.m_units != null )
+					{
+						listXAxes_Align_Units.Add( axx.m_units.m_enumVertAlign );
+					}
+
+					listXAxes_AlignmentVertical.Add( axx.m_enumAlignment );
+
+					if ( axx.m_majorTickStyle != null )
+					{
+						listXAxes_AlignmentMajorTicks.Add( axx.m_majorTickStyle.m_enumAlignment );
+					}
+					if ( axx.m_minorTickStyle != null )
+					{
+						listXAxes_AlignmentMinorTicks.Add( axx.m_minorTickStyle.m_enumAlignment );
+					}
+				}
+			}
+
+			iXAxesCount = listXAxes.Count;
+			fXAxesVerticalPositions = new float [ iXAxesCount ];
+
+			// Variables to store top and bottom boundaries
+			float fTop, fBottom;
+			fTop = m_viewXY.m_iMarginTop;
+			fBottom = s_iHeight - s_iBottomMargin - 1;
+
+			// Calculate the space needed for chart title autoplacement
+			if ( axisLayout != null && bAutoAdjustMargins && m_title != null && m_title.m_bVisible && !m_title.m_bTitleAngleChanged )
+			{
+				if ( m_title.m_fTitleRectHeight < 0 )
+				{
+					m_title.m_fTitleRectHeight = AxisBase.MeasureStringSize ( m_title.m_strTitleText, m_title.m_titleFont, m_title.m_dAngle, l_cachedFont ).Height;
+				}
+
+				// The range test relies on TopLeft..TopRight, and likewise
+				// BottomLeft..BottomRight, being contiguous in the enum order.
+				if ( (int)m_title.m_enumAlign >= (int)ChartTitleAlignment.TopLeft && (int)m_title.m_enumAlign <= (int)ChartTitleAlignment.TopRight )
+				{
+					fTop = m_title.m_fTitleRectHeight + 4;
+				}
+				else if ( (int)m_title.m_enumAlign >= (int)ChartTitleAlignment.BottomLeft && (int)m_title.m_enumAlign <= (int)ChartTitleAlignment.BottomRight )
+				{
+					fBottom = s_iHeight - m_title.m_fTitleRectHeight - 4;
+				}
+			}
+
+			float fTotalLength1 = 0;
+			fTotalLength2 = 0;
+
+			bool bXAxisTitleAutoplacement = false;
+			XAxisAutoPlacement xAutoPlacement = XAxisAutoPlacement.Off;
+
+			if ( axisLayout != null )
+			{
+				bXAxesAutoPlacementApplied = true;
+				xAutoPlacement = axisLayout.m_XAxisAutoPlacement;
+				bXAxisTitleAutoplacement = axisLayout.m_bXAxisTitleAutoplacement;
+			}
+
+			switch ( xAutoPlacement )
+			{
+				case XAxisAutoPlacement.Off:
+					// With placement Off, the applied flag follows only the title autoplacement
+					// setting.
+					bXAxesAutoPlacementApplied = bXAxisTitleAutoplacement;
+					for ( int i = 0; i < iXAxesCount; i++ )
+					{
+						ElvaRo.WPF.ChartingMVVM.Axes.AxisX ax = listXAxes [ i ];
+						if ( bXAxisTitleAutoplacement )
+						{
+							// The title and units go on the side away from the plot: Bottom for an
+							// axis aligned at Top, Top otherwise.
+							XAxisTitleAlignmentVertical enumXAligment = XAxisTitleAlignmentVertical.Center;
+							if ( ax.m_enumAlignment == AlignmentVertical.Top )
+							{
+								enumXAligment = XAxisTitleAlignmentVertical.Bottom;
+							}
+							else
+							{
+								enumXAligment = XAxisTitleAlignmentVertical.Top;
+							}
+
+							if ( ax.m_title != null )
+							{
+								ax.m_title.m_enumVertAlign = enumXAligment;
+							}
+							if ( ax.m_units != null )
+							{
+								ax.m_units.m_enumVertAlign = enumXAligment;
+							}
+						}
+
+						// Position is a percent of the content area height, measured from the top.
+						// The distance to the bottom is subtracted, so only the part of the axis
+						// below the content area counts. For height 400 and Position 90, the
+						// distance is 40, and an axis 55 tall needs 15. Since the running maximum
+						// starts at 0, axes fully inside never add margin.
+						float SetMaxBottom = m_viewXY.m_rectContentArea.Height - ( float )ax.Position / 100 * m_viewXY.m_rectContentArea.Height != 0 ?
+							m_viewXY.m_rectContentArea.Height - ( float )ax.Position / 100 * m_viewXY.m_rectContentArea.Height : 0;
+
+						fTotalLength1 = Math.Max ( fTotalLength1, listXAxes_Height [ i ] - SetMaxBottom );
+					}
+
+					if ( fTotalLength1 < m_viewXY.m_fMinMargin_Bottom )
+					{
+						fTotalLength1 = m_viewXY.m_fMinMargin_Bottom;
+					}
+					break;
+
+				case XAxisAutoPlacement.AllBottom:
+					for ( int i = 0; i < iXAxesCount; i++ )
+					{
+						fTotalLength1 += listXAxes_Height [ i ];
+
+						if ( bXAxisTitleAutoplacement == true )
+						{
+							if ( listXAxes [ i ].m_title != null )
+							{
+								listXAxes [ i ].m_title.m_enumVertAlign = XAxisTitleAlignmentVertical.Top;
+							}
+							if ( listXAxes [ i ].m_units != null )
+							{
+								listXAxes [ i ].m_units.m_enumVertAlign = XAxisTitleAlignmentVertical.Top;
+							}
+						}
+
+						listXAxes [ i ].m_enumLabelsPos = Alignment.Far;
+					}
+
+					// n axes have n - 1 gaps. With no visible axes the sum goes negative, and the
+					// minimum clamp below then lifts it.
+					fTotalLength1 += ( iXAxesCount - 1 ) * fSpaceBetweenAxes;
+
+					if ( fTotalLength1 < m_viewXY.m_fMinMargin_Bottom )
+					{
+						fTotalLength1 = m_viewXY.m_fMinMargin_Bottom;
+					}
+					break;
+
+				case XAxisAutoPlacement.AllTop:
+					for ( int i = 0; i < iXAxesCount; i++ )
+					{
+						fTotalLength2 += listXAxes_Height [ i ];
+
+						ElvaRo.WPF.ChartingMVVM.Axes.AxisX ax = listXAxes [ i ];
+
+						if ( bXAxisTitleAutoplacement == true )
+						{
+							if ( ax.m_title != null )
+							{
+								ax.m_title.m_enumVertAlign = XAxisTitleAlignmentVertical.Bottom;
+							}
+
+							if ( ax.m_units != null )
+							{
+								ax.m_units.m_enumVertAlign = XAxisTitleAlignmentVertical.Bottom;
+							}
+						}
+
+						ax.m_enumLabelsPos = Alignment.Near;
+						ax.m_enumAlignment = AlignmentVertical.Top;
+
+						if ( ax.m_majorTickStyle != null )
+						{
+							ax.m_majorTickStyle.m_enumAlignment = Alignment.Near;
+						}
+						if ( ax.m_minorTickStyle != null )
+						{
+							ax.m_minorTickStyle.m_enumAlignment = Alignment.Near;
+						}
+					}
+
+					fTotalLength2 += ( iXAxesCount - 1 ) * fSpaceBetweenAxes;
+
+					if ( fTotalLength2 < m_viewXY.m_fMinMargin_Bottom )
+					{
+						fTotalLength2 = m_viewXY.m_fMinMargin_Bottom;
+					}
+
+					break;
+
+				case XAxisAutoPlacement.BottomThenTop:
+					bool bTopAdd = true;
+
+					// The counters start at -1, so after the loop each one equals the number of
+					// gaps on its side. A value of -1 means the side has no axes, and then the
+					// minimum margin is not forced onto that empty side.
+					int iCountBottom = -1;
+					int iCountTop = -1;
+
+					for ( int i = 0; i < iXAxesCount; i++ )
+					{
+						if ( bTopAdd )
+						{
+							++iCountBottom;
+
+							fTotalLength1 += listXAxes_Height [ i ];
+
+							if ( bXAxisTitleAutoplacement == true )
+							{
+								if ( listXAxes [ i ].m_title != null )
+								{
+									listXAxes [ i ].m_title.m_enumVertAlign = XAxisTitleAlignmentVertical.Top;
+								}
+								if ( listXAxes [ i ].m_units != null )
+								{
+									listXAxes [ i ].m_units.m_enumVertAlign = XAxisTitleAlignmentVertical.Top;
+								}
+							}
+
+							listXAxes [ i ].m_enumLabelsPos = Alignment.Far;
+						}
+						else
+						{
+							++iCountTop;
+
+							fTotalLength2 += listXAxes_Height [ i ];
+
+							ElvaRo.WPF.ChartingMVVM.Axes.AxisX ax = listXAxes [ i ];
+
+							if ( bXAxisTitleAutoplacement )
+							{
+								if ( ax.m_title != null )
+								{
+									ax.m_title.m_enumVertAlign = XAxisTitleAlignmentVertical.Bottom;
+								}
+
+								if ( ax.m_units != null )
+								{
+									ax.m_units.m_enumVertAlign = XAxisTitleAlignmentVertical.Bottom;
+								}
+							}
+
+							ax.m_enumLabelsPos = Alignment.Near;
+							ax.m_enumAlignment = AlignmentVertical.Top;
+
+							if ( ax.m_majorTickStyle != null )
+							{
+								ax.m_majorTickStyle.m_enumAlignment = Alignment.Near;
+							}
+
+							if ( ax.m_minorTickStyle != null )
+							{
+								ax.m_minorTickStyle.m_enumAlignment = Alignment.Near;
+							}
+						}
+
+						bTopAdd = !bTopAdd;
+					}
+
+					if ( 0 < iCountBottom )
+					{
+						fTotalLength1 += iCountBottom * fSpaceBetweenAxes;
+					}
+
+					if ( 0 < iCountTop )
+					{
+						fTotalLength2 += iCountTop * fSpaceBetweenAxes;
+					}
+
+					if ( 0 <= iCountBottom && fTotalLength1 < m_viewXY.m_fMinMargin_Bottom )
+					{
+						fTotalLength1 = m_viewXY.m_fMinMargin_Bottom;
+					}
+
+					if ( 0 <= iCountTop && fTotalLength2 < m_viewXY.m_fMinMargin_Bottom )
+					{
+						fTotalLength2 = m_viewXY.m_fMinMargin_Bottom;
+					}
+					break;
+				case XAxisAutoPlacement.TopThenBottom:
+					bool bAddBottom = false;
+
+					int iCountBottomTopThenBottom = -1;
+					int iCountTopTopThenBottom = -1;
+
+					for ( int i = 0; i < iXAxesCount; i++ )
+					{
+						if ( bAddBottom == true )
+						{
+							++iCountTopTopThenBottom;
+
+							fTotalLength1 += listXAxes_Height [ i ];
+
+							if ( bXAxisTitleAutoplacement == true )
+							{
+								if ( listXAxes [ i ].m_title != null )
+								{
+									listXAxes [ i ].m_title.m_enumVertAlign = XAxisTitleAlignmentVertical.Top;
+								}
+								if ( listXAxes [ i ].m_units != null )
+								{
+									listXAxes [ i ].m_units.m_enumVertAlign = XAxisTitleAlignmentVertical.Top;
+								}
+							}
+
+							listXAxes [ i ].m_enumLabelsPos = Alignment.Far;
+						}
+						else
+						{
+							++iCountBottomTopThenBottom;
+
+							fTotalLength2 += listXAxes_Height [ i ];
+
+							ElvaRo.WPF.ChartingMVVM.Axes.AxisX ax = listXAxes [ i ];
+
+							if ( bXAxisTitleAutoplacement == true )
+							{
+								if ( ax.m_title != null )
+								{
+									ax.m_title.m_enumVertAlign = XAxisTitleAlignmentVertical.Bottom;
+								}
+								if ( ax.m_units != null )
+								{
+									ax.m_units.m_enumVertAlign = XAxisTitleAlignmentVertical.Bottom;
+								}
+							}
+
+							ax.m_enumLabelsPos = Alignment.Near;
+							ax.m_enumAlignment = AlignmentVertical.Top;
+
+							if ( ax.m_majorTickStyle != null )
+							{
+								ax.m_majorTickStyle.m_enumAlignment = Alignment.Near;
+							}
+
+							if ( ax.m_minorTickStyle != null )
+							{
+								ax.m_minorTickStyle.m_enumAlignment = Alignment.Near;
+							}
+						}
+
+						bAddBottom = !bAddBottom;
+					}
+
+					if ( 0 < iCountTopTopThenBottom )
+					{
+						fTotalLength1 += iCountTopTopThenBottom * fSpaceBetweenAxes;
+					}
+					if ( 0 < iCountBottomTopThenBottom )
+					{
+						fTotalLength2 += iCountBottomTopThenBottom * fSpaceBetweenAxes;
+					}
+
+					if ( 0 <= iCountTopTopThenBottom && fTotalLength1 < m_viewXY.m_fMinMargin_Bottom )
+					{
+						fTotalLength1 = m_viewXY.m_fMinMargin_Bottom;
+					}
+					if ( 0 <= iCountBottomTopThenBottom && fTotalLength2 < m_viewXY.m_fMinMargin_Bottom )
+					{
+						fTotalLength2 = m_viewXY.m_fMinMargin_Bottom;
+					}
+					break;
+				case XAxisAutoPlacement.Explicit:
+					int iCountTop_Explicit = -1;
+					int iCountBottom_Explicit = -1;
+
+					for ( int i = 0; i < iXAxesCount; i++ )
+					{
+						if ( listXAxes [ i ].m_eExplicitAutoPlacementSide == XAxisExplicitAutoPlacementSide.Bottom )
+						{
+							++iCountTop_Explicit;
+							fTotalLength1 += listXAxes_Height [ i ];
+
+							if ( bXAxisTitleAutoplacement == true )
+							{
+								if ( listXAxes [ i ].m_title != null )
+								{
+									listXAxes [ i ].m_title.m_enumVertAlign = XAxisTitleAlignmentVertical.Top;
+								}
+								if ( listXAxes [ i ].m_units != null )
+								{
+									listXAxes [ i ].m_units.m_enumVertAlign = XAxisTitleAlignmentVertical.Top;
+								}
+							}
+
+							listXAxes [ i ].m_enumLabelsPos = Alignment.Far;
+						}
+						else
+						{
+							++iCountBottom_Explicit;
+							fTotalLength2 += listXAxes_Height [ i ];
+
+							ElvaRo.WPF.ChartingMVVM.Axes.AxisX ax = listXAxes [ i ];
+
+							if ( bXAxisTitleAutoplacement )
+							{
+								if ( ax.m_title != null )
+								{
+									ax.m_title.m_enumVertAlign = XAxisTitleAlignmentVertical.Bottom;
+								}
+
+								if ( ax.m_units != null )
+								{
+									ax.m_units.m_enumVertAlign = XAxisTitleAlignmentVertical.Bottom;
+								}
+							}
+
+							ax.m_enumLabelsPos = Alignment.Near;
+							ax.m_enumAlignment = AlignmentVertical.Top;
+
+							if ( ax.m_majorTickStyle != null )
+							{
+								ax.m_majorTickStyle.m_enumAlignment = Alignment.Near;
+							}
+
+							if ( ax.m_minorTickStyle != null )
+							{
+								ax.m_minorTickStyle.m_enumAlignment = Alignment.Near;
+							}
+						}
+					}
+
+					if ( 0 < iCountTop_Explicit )
+					{
+						fTotalLength1 += iCountTop_Explicit * fSpaceBetweenAxes;
+					}
+					if ( 0 < iCountBottom_Explicit )
+					{
+						fTotalLength2 += iCountBottom_Explicit * fSpaceBetweenAxes;
+					}
+
+					if ( 0 <= iCountTop_Explicit && fTotalLength1 < m_viewXY.m_fMinMargin_Bottom )
+					{
+						fTotalLength1 = m_viewXY.m_fMinMargin_Bottom;
+					}
+					if ( 0 <= iCountBottom_Explicit && fTotalLength2 < m_viewXY.m_fMinMargin_Bottom )
+					{
+						fTotalLength2 = m_viewXY.m_fMinMargin_Bottom;
+					}
+					break;
+
+			}
+
+			// Calculate the top and bottom margins
+			if ( bAutoAdjustMargins == true )
+			{
+				float fTopMax = 0;
+				float fTitleHeight = 0;
+
+				// Check chart title
+				if ( m_title != null && m_title.m_bVisible && !m_title.m_bTitleAngleChanged )
+				{
+					if ( m_title.m_fTitleRectHeight <= 0 )
+					{
+						m_title.m_fTitleRectHeight = AxisBase.MeasureStringSize ( m_title.m_strTitleText, m_title.m_titleFont, m_title.m_dAngle, l_cachedFont ).Height;
+					}
+					fTitleHeight = m_title.m_fTitleRectHeight;
+
+					if ( (int)m_title.m_enumAlign >= (int)ChartTitleAlignment.TopLeft && (int)m_title.m_enumAlign <= (int)ChartTitleAlignment.TopRight
+						&& m_title.m_strTitleText.Length > 0 )
+					{
+						fTopMax = fTitleHeight + 4;
+					}
+				}
+
+				// These sums use the raw axis heights without gaps. The check that follows lifts
+				// fTopMax to at least fTotalLength2, which includes gaps and the minimum.
+				if ( axisLayout.m_XAxisAutoPlacement == XAxisAutoPlacement.AllTop )
+				{
+					fTopMax += fTotalLength2;
+				}
+				else if ( axisLayout.m_XAxisAutoPlacement == XAxisAutoPlacement.TopThenBottom )
+				{
+					for ( int i = 0; i < iXAxesCount; ++i )
+					{
+						if ( i % 2 == 0 )
+						{
+							fTopMax += listXAxes_Height [ i ];
+						}
+					}
+				}
+				else if ( axisLayout.m_XAxisAutoPlacement == XAxisAutoPlacement.BottomThenTop )
+				{
+					for ( int i = 0; i < iXAxesCount; ++i )
+					{
+						if ( i % 2 == 1 )
+						{
+							fTopMax += listXAxes_Height [ i ];
+						}
+					}
+				}
+				else if ( axisLayout.m_XAxisAutoPlacement == XAxisAutoPlacement.Explicit )
+				{
+					for ( int i = 0; i < iXAxesCount; ++i )
+					{
+						if ( listXAxes [ i ].m_eExplicitAutoPlacementSide == XAxisExplicitAutoPlacementSide.Top )
+						{
+							fTopMax += listXAxes_Height [ i ];
+						}
+					}
+				}
+
+				if ( (int)m_title.m_enumAlign >= (int)ChartTitleAlignment.TopLeft && (int)m_title.m_enumAlign <= (int)ChartTitleAlignment.TopRight )
+				{
+					// With a top title the legend space also has to clear the title height.
+					// Otherwise it only has to clear the top axes.
+					if ( m_viewXY.m_bAutoSpaceLegendBoxes && m_legendBoxSpace != null && fTopMax < m_legendBoxSpace.m_fTopMax + fTotalLength2 + fTitleHeight )
+					{
+						fTopMax = m_legendBoxSpace.m_fTopMax + fTotalLength2 + fTitleHeight;
+					}
+				}
+				else if ( m_viewXY.m_bAutoSpaceLegendBoxes && m_legendBoxSpace != null && fTopMax < m_legendBoxSpace.m_fTopMax + fTotalLength2 )
+				{
+					fTopMax = m_legendBoxSpace.m_fTopMax + fTotalLength2;
+				}
+
+				if ( fTopMax < fTotalLength2 )
+				{
+					fTopMax = fTotalLength2;
+				}
+
+				newTop = ( int )fTopMax;
+
+				float fMaxTopLabel = 0;
+				float fMaxBottomLabel = 0;
+
+				// Go through all Y axis labels to find the highest ones
+				int nYAxes = m_viewXY.m_listYAxes != null ? m_viewXY.m_listYAxes.Count : 0;
+				for ( int i = 0; i < nYAxes; i++ )
+				{
+					ElvaRo.WPF.ChartingMVVM.Axes.AxisY ay = m_viewXY.m_listYAxes [ i ];
+					if ( ay.m_bVisible == true )
+					{
+						string strMaximum = ay.CreateAxisYLabel ( ay.m_dMaximum );
+						string strMini;
+
+						// When the axis label is empty, the value is formatted directly. Auto
+						// format picks units from the axis range.
+						if ( strMaximum == null || strMaximum.Length == 0 )
+						{
+							if ( ay.m_bAutoFormatLabels )
+							{
+								string strUnits = AxisBase.CalculateBestUnits_General ( ay.m_dMaximum - ay.m_dMinimum );
+								strMaximum = ay.FormatAxisValue ( ay.m_dMaximum, strUnits, ay.m_strLabelsNumberFormat, true );
+							}
+							else
+							{
+								strMaximum = ay.FormatAxisValue ( ay.m_dMaximum,
+									ay.m_strLabelsTimeFormat, ay.m_strLabelsNumberFormat, true );
+							}
+						}
+						strMini = ay.CreateAxisYLabel ( ay.m_dMinimum );
+
+						if ( strMini == null || strMini.Length == 0 )
+						{
+							if ( ay.m_bAutoFormatLabels )
+							{
+								string strUnits = AxisBase.CalculateBestUnits_General ( ay.m_dMaximum - ay.m_dMinimum );
+								strMini = ay.FormatAxisValue ( ay.m_dMinimum, strUnits, ay.m_strLabelsNumberFormat, true );
+							}
+							else
+							{
+								strMini = ay.FormatAxisValue ( ay.m_dMinimum,
+									ay.m_strLabelsTimeFormat, ay.m_strLabelsNumberFormat, true );
+							}
+						}
+
+						var fntt = ay.m_labelsFont;
+
+						// Reversed axis has the minimum on top
+						if ( ay.m_bReversed == true )
+						{
+							fMaxTopLabel = Math.Max ( fMaxTopLabel,
+								AxisBase.MeasureStringSize ( strMini, fntt, ay.m_dLabelsAngle, l_cachedFont ).Height );
+
+							fMaxBottomLabel = Math.Max ( fMaxBottomLabel,
+								AxisBase.MeasureStringSize ( strMaximum, fntt, ay.m_dLabelsAngle, l_cachedFont ).Height );
+						}
+						else
+						{
+							fMaxTopLabel = Math.Max ( fMaxTopLabel,
+								AxisBase.MeasureStringSize ( strMaximum, fntt, ay.m_dLabelsAngle, l_cachedFont ).Height );
+
+							fMaxBottomLabel = Math.Max ( fMaxBottomLabel,
+								AxisBase.MeasureStringSize ( strMini, fntt, ay.m_dLabelsAngle, l_cachedFont ).Height );
+						}
+					}
+				}
+
+				// End labels centered on the minimum and maximum ticks stick out by half their
+				// height. A label 14 tall needs 7 above or below the plot.
+				newTop = Math.Max ( newTop, ( int )( fMaxTopLabel / 2 ) );
+				newBottom = ( int )Math.Max ( fTotalLength1, fMaxBottomLabel / 2 );
+
+				// If scrollbars are visible, they might increase the size of the margins.
+				if ( m_listHorizontalScrollBars != null )
+				{
+					foreach ( HorizontalScrollBar hsb in m_listHorizontalScrollBars )
+					{
+						if ( hsb.m_alignment == HorizontalScrollBarAlignment.BelowGraph )
+						{
+							int tmp = ( int )( hsb.m_offset.Y + hsb.m_size.Height + hsb.m_border.m_dWidth * 2 );
+							if ( newBottom < tmp )
+							{
+								newBottom = tmp;
+							}
+						}
+						else if ( hsb.m_alignment == HorizontalScrollBarAlignment.AboveGraph )
+						{
+							// offset.Y is negated for scroll bars above the graph. An offset of
+							// -10 with height 16 and border 1 gives 10 + 16 + 2 = 28.
+							int tmp = ( int )( -hsb.m_offset.Y + hsb.m_size.Height + hsb.m_border.m_dWidth * 2 );
+							if ( newTop < tmp )
+							{
+								newTop = tmp;
+							}
+						}
+					}
+				}
+
+				if ( m_viewXY.m_bAutoSpaceLegendBoxes && m_legendBoxSpace != null && newBottom < m_legendBoxSpace.m_fBottomMax + fTotalLength1 )
+				{
+					newBottom = ( int )( m_legendBoxSpace.m_fBottomMax + fTotalLength1 );
+				}
+
+				if ( m_title != null && m_title.m_bVisible
+					&& (int)m_title.m_enumAlign >= (int)ChartTitleAlignment.BottomLeft && (int)m_title.m_enumAlign <= (int)ChartTitleAlignment.BottomRight )
+				{
+					// A bottom title adds its height after the legend adjustment, with no 4 pixel
+					// gap, unlike the top title.
+					newBottom += ( int )fTitleHeight;
+				}
+
+				fTop = Math.Max ( fTopMax, newTop );
+			}
+			else
+			{
+				newTop = m_viewXY.m_iMarginTop;
+				newBottom = m_viewXY.m_iMarginBottom;
+				fTop = newTop;
+
+				if ( m_viewXY.m_bAutoSpaceLegendBoxes && m_legendBoxSpace != null )
+				{
+					if ( newTop < m_legendBoxSpace.m_fTopMax )
+					{
+						newTop = ( int )m_legendBoxSpace.m_fTopMax;
+					}
+
+					if ( newBottom < m_legendBoxSpace.m_fBottomMax )
+					{
+						newBottom = ( int )m_legendBoxSpace.m_fBottomMax;
+					}
+				}
+			}
+
+			fBottom = s_iHeight - newBottom;
+
+			// Bottom axes start at fBottom and move down, with y increasing. Top axes start at
+			// fTop and move up. Each step is the axis height plus the gap. With fBottom = 500,
+			// heights of 30 and a gap of 5, the bottom axes sit at 500 and 535.
+			switch ( xAutoPlacement )
+			{
+				case XAxisAutoPlacement.Off:
+					for ( int i = 0; i < iXAxesCount; ++i )
+					{
+						fXAxesVerticalPositions [ i ] = fTop + 1;
+					}
+					break;
+
+				case XAxisAutoPlacement.AllBottom:
+					float sumLength1 = fBottom;
+
+					for ( int i = 0; i < iXAxesCount; ++i )
+					{
+						fXAxesVerticalPositions [ i ] = sumLength1;
+						sumLength1 += listXAxes_Height [ i ] + fSpaceBetweenAxes;
+					}
+					break;
+
+				case XAxisAutoPlacement.AllTop:
+					float sumLength2 = fTop;
+
+					for ( int i = 0; i < iXAxesCount; ++i )
+					{
+						fXAxesVerticalPositions [ i ] = sumLength2;
+						sumLength2 -= listXAxes_Height [ i ] + fSpaceBetweenAxes;
+					}
+
+					break;
+
+				case XAxisAutoPlacement.BottomThenTop:
+					bool bTop = true;
+
+					float sumLength3 = fBottom;
+					float sumLength4 = fTop;
+
+					for ( int i = 0; i < iXAxesCount; ++i )
+					{
+						if ( bTop == true )
+						{
+							fXAxesVerticalPositions [ i ] = sumLength3;
+							sumLength3 += listXAxes_Height [ i ] + fSpaceBetweenAxes;
+						}
+						else
+						{
+							fXAxesVerticalPositions [ i ] = sumLength4;
+							sumLength4 -= listXAxes_Height [ i ] + fSpaceBetweenAxes;
+						}
+
+						bTop = !bTop;
+					}
+
+					break;
+				case XAxisAutoPlacement.TopThenBottom:
+					bool bBottomFirst = false;
+
+					float sumLength5 = fBottom;
+					float sumLength6 = fTop;
+
+					for ( int i = 0; i < iXAxesCount; ++i )
+					{
+						if ( bBottomFirst == true )
+						{
+							fXAxesVerticalPositions [ i ] = sumLength5;
+							sumLength5 += listXAxes_Height [ i ] + fSpaceBetweenAxes;
+						}
+						else
+						{
+							fXAxesVerticalPositions [ i ] = sumLength6;
+							sumLength6 -= listXAxes_Height [ i ] + fSpaceBetweenAxes;
+						}
+
+						bBottomFirst = !bBottomFirst;
+					}
+
+					break;
+				case XAxisAutoPlacement.Explicit:
+					float sumLength7 = fBottom;
+					float sumLength8 = fTop;
+
+					for ( int i = 0; i < iXAxesCount; ++i )
+					{
+						if ( listXAxes [ i ].m_eExplicitAutoPlacementSide == XAxisExplicitAutoPlacementSide.Bottom )
+						{
+							fXAxesVerticalPositions [ i ] = sumLength7;
+							sumLength7 += listXAxes_Height [ i ] + fSpaceBetweenAxes;
+						}
+						else
+						{
+							fXAxesVerticalPositions [ i ] = sumLength8;
+							sumLength8 -= listXAxes_Height [ i ] + fSpaceBetweenAxes;
+						}
+					}
+					break;
+			}
+
+			// Top and bottom are stored, and the graph area refreshed, before the Y axes are
+			// gathered and measured. So the Y pass starts from the new vertical margins.
+			s_iTopMargin = newTop;
+			s_iBottomMargin = newBottom;
+			m_viewXY.m_iMarginTop = newTop;
+			m_viewXY.m_iMarginBottom = newBottom;
+
+			if ( m_viewXY.IsInitialized () )
+			{
+				m_viewXY.UpdateGraphArea ( false );
+			}
+
+			bool bUseYAxesAsYSegments = false;
+			YAxisAutoPlacement yAutoPlacement = YAxisAutoPlacement.Off;
+
+			if ( axisLayout != null )
+			{
+				yAutoPlacement = axisLayout.m_YAxisAutoPlacement;
+			}
+
+			listYAxes.Clear ();
+			listYAxes_Length.Clear ();
+
+			fLeftLength = 0;
+			float fRightLength = 0;
+
+			if ( m_viewXY != null && m_viewXY.m_listYAxes != null )
+			{
+				int cnt2 = m_viewXY.m_listYAxes.Count;
+				for ( int i = 0; i < cnt2; i++ )
+				{
+					if ( m_viewXY.m_listYAxes [ i ].m_bVisible )
+					{
+						listYAxes.Add ( m_viewXY.m_listYAxes [ i ] );
+					}
+				}
+			}
+
+			iYAxesCount = listYAxes.Count;
+
+			double fPhL1 = 0, fPhL2 = 0;
+
+			axSegmentLists.Clear ();
+
+			foreach ( ElvaRo.WPF.ChartingMVVM.Axes.AxisY axy in listYAxes )
+			{
+				axy.ResetValues ();
+			}
+
+			Dictionary<int, List<int>>.KeyCollection keysList = null;
+
+			if ( enumYAxesLayout == YAxesLayout.Segmented )
+			{
+				bUseYAxesAsYSegments = axisLayout.m_listYAxisSegments != null && 0 < axisLayout.m_listYAxisSegments.Count;
+
+				if ( bUseYAxesAsYSegments )
+				{
+					for ( int i = 0; i < iYAxesCount; ++i )
+					{
+						int iSegmentIndex = listYAxes [ i ].m_iSegmentIndex;
+
+						if ( !axSegmentLists.ContainsKey ( iSegmentIndex ) )
+						{
+							axSegmentLists.Add ( iSegmentIndex, new List<int> () );
+						}
+
+						axSegmentLists [ iSegmentIndex ].Add ( i );
+					}
+				}
+
+				keysList = axSegmentLists.Keys;
+				foreach ( int key in keysList )
+				{
+					List<int> lt;
+					axSegmentLists.TryGetValue ( key, out lt );
+					int cntlt = lt.Count;
+
+					for ( int i = 0; i < cntlt; ++i )
+					{
+						int j = lt [ i ];
+						ElvaRo.WPF.ChartingMVVM.Axes.AxisY ayy = listYAxes [ j ];
+
+						bool bRightAlignment = false;
+
+						// i is the index inside the segment, so LeftThenRight and RightThenLeft
+						// alternation restarts in every segment.
+						if ( yAutoPlacement == YAxisAutoPlacement.AllRight
+						|| ( yAutoPlacement == YAxisAutoPlacement.LeftThenRight && i % 2 == 1 )
+						|| ( yAutoPlacement == YAxisAutoPlacement.RightThenLeft && i % 2 == 0 )
+						|| ( yAutoPlacement == YAxisAutoPlacement.Explicit && ayy.m_eExplicitAutoPlacementSide == YAxisExplicitAutoPlacementSide.Right )
+						)
+						{
+							bRightAlignment = true;
+						}
+
+						AddYAxisToList ( ayy, axisLayout, bRightAlignment );
+					}
+				}
+			}
+			else
+			{
+				for ( int i = 0; i < iYAxesCount; ++i )
+				{
+					ElvaRo.WPF.ChartingMVVM.Axes.AxisY ayy = listYAxes [ i ];
+
+					bool bRightAlignment = false;
+
+					if ( yAutoPlacement == YAxisAutoPlacement.AllRight
+					|| ( yAutoPlacement == YAxisAutoPlacement.LeftThenRight && i % 2 == 1 )
+					|| ( yAutoPlacement == YAxisAutoPlacement.RightThenLeft && i % 2 == 0 )
+					|| ( yAutoPlacement == YAxisAutoPlacement.Explicit && ayy.m_eExplicitAutoPlacementSide == YAxisExplicitAutoPlacementSide.Right )
+					)
+					{
+						bRightAlignment = true;
+					}
+
+					AddYAxisToList ( ayy, axisLayout, bRightAlignment );
+				}
+			}
+
+			bYAxesAutoPlacementApplied = true;
+
+			List<double> listCoeff = new List<double> (), listPos = new List<double> (), listValue = new List<double> ();
+
+			// Indexes 0 and 1 hold two fixed entries, the left edge (coefficient 0, length 0,
+			// position 0) and the right edge (coefficient 1, length 0, position 1). Real Y axes
+			// start at index 2, which is why later code reads ind + 2 and writes i - 2. Because
+			// these entries always exist, the Off search below always finds an indMini and an
+			// indMaxx.
+			listCoeff.Add ( 0 );
+			listPos.Add ( 0 );
+			listValue.Add ( 0 );
+			listCoeff.Add ( 1 );
+			listPos.Add ( 0 );
+			listValue.Add ( 1 );
+
+			if ( m_viewXY.m_bAutoSpaceLegendBoxes )
+			{
+				if ( newLeft < m_legendBoxSpace.m_fLeftMax )
+					newLeft = ( int )m_legendBoxSpace.m_fLeftMax;
+
+				if ( newRight < m_legendBoxSpace.m_fRightMax )
+					newRight = ( int )m_legendBoxSpace.m_fRightMax;
+			}
+
+			foreach ( ElvaRo.WPF.ChartingMVVM.Axes.AxisY axisY in listYAxes )
+			{
+				axisY.m_fLengthForStringLabel = axisY.CalculateYAxisXAxisLength ( true );
+
+				double value = 0;
+
+				// Going by the formulas below, coeff * force is how far an axis reaches to the
+				// left of its line and (1 - coeff) * force is how far it reaches to the right.
+				// Position is the axis percent turned into a 0..1 fraction of the width.
+				float force = axisY.CalculateForce ( axisLayout, l_cachedFont, out value );
+				listCoeff.Add ( value );
+				listPos.Add ( force );
+				listValue.Add ( axisY.m_dPositionInPercents / 100.0 );
+
+				listYAxes_Length.Add ( force );
+			}
+
+			if ( yAutoPlacement == YAxisAutoPlacement.Off )
+			{
+				#region __OFF case__
+
+				double w = s_iWidth;
+				double ww = 0;
+				double mini = double.MaxValue;
+				int indMini = -1;
+				double maxx = double.MinValue;
+				int indMaxx = -1;
+
+				// Each entry is checked twice. Even i tests how far it reaches left of the plot
+				// and odd i how far it reaches right. For example, with w = 800 and an axis at 0%
+				// with force 60 and coeff 0.5, the left check gives ww = 0 - 30 = -30.
+				for ( int i = 0; i < listCoeff.Count * 2; ++i )
+				{
+					int ind = i / 2;
+					bool bCurLeftSide = i % 2 == 0;
+
+					double dPercentPos = listValue [ ind ];
+					double force = listPos [ ind ];
+					double coeff = listCoeff [ ind ];
+					double sign = -1;
+
+					if ( !bCurLeftSide )
+					{
+						coeff = 1 - coeff;
+						sign = 1;
+					}
+
+					ww = w * dPercentPos + coeff * force * sign;
+
+					if ( bCurLeftSide && Math.Min ( ww, 0 ) < mini )
+					{
+						mini = ww;
+						indMini = ind;
+					}
+					if ( !bCurLeftSide && Math.Max ( ww, 0 ) > maxx )
+					{
+						maxx = ww;
+						indMaxx = ind;
+					}
+				}
+
+				// This solves for the plot width that lets the outermost axes on both sides still
+				// fit inside w. With w = 800 and the axis above as indMini and the right edge
+				// entry as indMaxx: lll1 = (800 - 30 - 0) / (0 + 1) = 770, fPhL1 = 30 and fPhL2 =
+				// 0.
+				double lll1 = ( w
+					- listCoeff [ indMini ] * listPos [ indMini ]
+					- ( 1 - listCoeff [ indMaxx ] ) * listPos [ indMaxx ] )
+					/ ( -listValue [ indMini ] + listValue [ indMaxx ] );
+
+				fPhL1 = -listValue [ indMini ] * lll1 + listCoeff [ indMini ] * listPos [ indMini ];
+				fPhL2 = -( 1 - listValue [ indMaxx ] ) * lll1 + ( 1 - listCoeff [ indMaxx ] ) * listPos [ indMaxx ];
+
+				#endregion
+			}
+
+			// The array is reused while the count of visible Y axes stays the same, so its entries
+			// keep old values until the loop below overwrites them.
+			if ( fYAxesHorizontalPositions == null || fYAxesHorizontalPositions.Length != iYAxesCount )
+			{
+				fYAxesHorizontalPositions = new float [ iYAxesCount ];
+			}
+
+			double[] diffY = new double [ listYAxes.Count ];
+
+			if ( bUseYAxesAsYSegments )
+			{
+				double[] minDiffXs = new double [ listYAxes.Count ];
+				double[] minDiffYs = new double [ listYAxes.Count ];
+
+				double[] maxDiffYs = new double [ listYAxes.Count ];
+				double[] maxDiffXs = new double [ listYAxes.Count ];
+
+				double[] diffXCur = new double [ listYAxes.Count ];
+				double[] diffYCur = new double [ listYAxes.Count ];
+
+				foreach ( int key in keysList )
+				{
+					if ( yAutoPlacement != YAxisAutoPlacement.Off )
+					{
+						List<int> lt;
+						axSegmentLists.TryGetValue ( key, out lt );
+
+						double dblCurDiffY = 0;
+						double dblCurDiffX = 0;
+
+						int iMinYPos = 0;
+						int iMaxXPos = 0;
+
+						foreach ( int ind in lt )
+						{
+							int iInd = ind + 2;
+
+							// Within a segment the k-th axis on a side lands in slot k. Each slot
+							// keeps the largest outer part (X) and inner part (Y) over all
+							// segments, so the k-th axes of all segments share one column.
+							dblCurDiffX = listPos [ iInd ] * listCoeff [ iInd ];
+							dblCurDiffY = listPos [ iInd ] - dblCurDiffX;
+
+							// The 0.4 split between left and right must match the tests at the
+							// diffY mapping and at the final position loop, or axes would be
+							// measured on one side and drawn on the other.
+							if ( listValue [ iInd ] < 0.4 )
+							{
+								if ( dblCurDiffX > minDiffXs [ iMinYPos ] )
+									minDiffXs [ iMinYPos ] = dblCurDiffX;
+								if ( dblCurDiffY > minDiffYs [ iMinYPos ] )
+									minDiffYs [ iMinYPos ] = dblCurDiffY;
+
+								iMinYPos++;
+							}
+							else
+							{
+								if ( dblCurDiffX > maxDiffXs [ iMaxXPos ] )
+									maxDiffXs [ iMaxXPos ] = dblCurDiffX;
+								if ( dblCurDiffY > maxDiffYs [ iMaxXPos ] )
+									maxDiffYs [ iMaxXPos ] = dblCurDiffY;
+
+								iMaxXPos++;
+							}
+						}
+					}
+				}
+
+				{
+					double dCurLeftLength = fPhL1;
+					double dCurRightLength = fPhL2;
+
+					if ( yAutoPlacement != YAxisAutoPlacement.Off )
+					{
+						int iStepMinDiffY = 0;
+						int iStepMaxDiffX = 0;
+
+						for ( int i = 0; i < maxDiffXs.Length; ++i )
+						{
+							// The first slot gets no inner part added because the running length
+							// is still 0. Each later slot moves out by the inner part of its own
+							// slot plus the outer part of the slot before it. Unused slots are all
+							// zero and add nothing.
+							diffYCur [ iStepMaxDiffX ] = dCurLeftLength + ( dCurLeftLength == 0 ? 0 : minDiffYs [ i ] );
+							dCurLeftLength = diffYCur [ iStepMaxDiffX++ ] + minDiffXs [ i ];
+
+							diffXCur [ iStepMinDiffY ] = dCurRightLength + ( dCurRightLength == 0 ? 0 : maxDiffXs [ i ] );
+							dCurRightLength = diffXCur [ iStepMinDiffY++ ] + maxDiffYs [ i ];
+						}
+
+						foreach ( int key in keysList )
+						{
+							List<int> lt;
+							axSegmentLists.TryGetValue ( key, out lt );
+
+							iStepMaxDiffX = iStepMinDiffY = 0;
+
+							foreach ( int ind in lt )
+							{
+								// diffY is indexed by the axis position in listYAxes, so the slot
+								// offsets are mapped back through the segment index lists.
+								diffY [ ind ] = listValue [ ind + 2 ] < 0.4 ? diffYCur [ iStepMaxDiffX++ ] : diffXCur [ iStepMinDiffY++ ];
+							}
+						}
+					}
+
+					fPhL1 = dCurLeftLength;
+					fPhL2 = dCurRightLength;
+				}
+			}
+			else
+			{
+				if ( yAutoPlacement != YAxisAutoPlacement.Off )
+				{
+					fPhL2 = fPhL1 = 0;
+
+					for ( int i = 2; i < listPos.Count; ++i )
+					{
+						if ( enumYAxesLayout == YAxesLayout.Stacked )
+						{
+							// In stacked layout the axes share one column, so each side only needs
+							// the largest single reach, not a sum.
+							fPhL1 = Math.Max ( fPhL1, ( 1 - listValue [ i ] ) * listPos [ i ] * listCoeff [ i ] );
+							fPhL2 = Math.Max ( fPhL2, listValue [ i ] * listPos [ i ] * ( 1 - listCoeff [ i ] ) );
+						}
+						else
+						{
+							// Axes side by side build outward from the plot, and each offset is
+							// the sum of the earlier reaches on its side. Position weights the
+							// side, with 0 meaning fully left and 1 fully right. For two axes at
+							// 0% with force 40 and coeff 0.25: the first gets offset 0 and fPhL1
+							// becomes 10; the second gets 10 + 40 * 0.75 = 40 and fPhL1 becomes
+							// 50.
+							diffY [ i - 2 ] =
+								fPhL1 * ( 1 - listValue [ i ] )
+								+ fPhL2 * listValue [ i ]
+								+ ( ( fPhL2 == 0 ) ? 0 : ( listPos [ i ] * listCoeff [ i ] * listValue [ i ] ) )
+								+ ( ( fPhL1 == 0 ) ? 0 : ( listPos [ i ] * ( 1 - listCoeff [ i ] ) * ( 1 - listValue [ i ] ) ) );
+
+							fPhL1 += ( 1 - listValue [ i ] ) * listPos [ i ] * ( fPhL1 == 0 ? listCoeff [ i ] : ( 1 ) );
+							fPhL2 += listValue [ i ] * listPos [ i ] * ( fPhL2 == 0 ? ( 1 - listCoeff [ i ] ) : ( 1 ) );
+						}
+					}
+				}
+			}
+
+			fLeftLength = ( float )fPhL1;
+			// The minimum only applies when a side has some axis length. A side with zero length
+			// keeps a zero margin.
+			if ( 0 < fPhL1 && fLeftLength < m_viewXY.m_fMinMargin_Left )
+			{
+				fLeftLength = m_viewXY.m_fMinMargin_Left;
+			}
+
+			fRightLength = ( float )fPhL2;
+			if ( 0 < fPhL2 && fRightLength < m_viewXY.m_fMinMargin_Left )
+			{
+				fRightLength = m_viewXY.m_fMinMargin_Left;
+			}
+
+			if ( axisLayout != null && bAutoAdjustMargins )
+			{
+				float fLeftAutoMargin = fLeftLength;
+				float fRightAutoMargin = fRightLength;
+
+				float fMaxLeftLabel = 0;
+				float fMaxRightLabel = 0;
+
+				// Outermost X axis labels may need extra space at the sides
+				for ( int i = 0; i < iXAxesCount; i++ )
+				{
+					ElvaRo.WPF.ChartingMVVM.Axes.AxisX axisX = listXAxes [ i ];
+					if ( axisX.m_bLabelsVisible )
+					{
+						// The first and last label values are reset, then the labels are measured
+						// again for the width left by the Y axis lengths. The outermost label
+						// lengths decide how far labels hang past the plot sides.
+						axisX.m_labelsCache.m_firstLabel.m_dValue = double.MinValue;
+						axisX.m_labelsCache.m_lastLabel.m_dValue = double.MinValue;
+						axisX.CalculateAxisXVerticalLength ( axisLayout, i, axisX.m_dMinimum, axisX.m_dMaximum, l_cachedFont, ( int )( s_iWidth - fLeftAutoMargin - fRightAutoMargin ), true );
+
+						float fFirstLabel = 0;
+						float fLastLabel = 0;
+
+						if ( 0 < axisX.m_listLabelsLengths.Count )
+						{
+							fFirstLabel = axisX.m_listLabelsLengths [ 0 ];
+							fLastLabel = axisX.m_listLabelsLengths [ axisX.m_listLabelsLengths.Count - 1 ];
+						}
+
+						if ( axisX.m_bReversed )
+						{
+							fMaxRightLabel = Math.Max ( fMaxRightLabel, fFirstLabel );
+							fMaxLeftLabel = Math.Max ( fMaxLeftLabel, fLastLabel );
+						}
+						else
+						{
+							fMaxRightLabel = Math.Max ( fMaxRightLabel, fLastLabel );
+							fMaxLeftLabel = Math.Max ( fMaxLeftLabel, fFirstLabel );
+						}
+					}
+				}
+
+				// Labels centered on the end ticks hang over by half their length. A last label 80
+				// wide needs a right margin of 40 unless the Y axes already need more.
+				if ( fLeftAutoMargin < fMaxLeftLabel / 2 )
+				{
+					newLeft = ( int )( fMaxLeftLabel / 2 );
+				}
+				else
+				{
+					newLeft = ( int )fLeftAutoMargin;
+				}
+
+				if ( fRightLength < fMaxRightLabel / 2 )
+				{
+					newRight = ( int )( fMaxRightLabel / 2 );
+				}
+				else
+				{
+					newRight = ( int )fRightLength;
+				}
+
+				// Handle chart title autoplacement for titles at the sides.
+				if ( m_title != null && m_title.m_bVisible &&
+					( m_title.m_enumAlign == ChartTitleAlignment.LeftCenter ||
+					m_title.m_enumAlign == ChartTitleAlignment.RightCenter ) )
+				{
+					float maxCurrentHeight = 0;
+					if ( m_title != null && m_title.m_bVisible && !m_title.m_bTitleAngleChanged )
+					{
+						// Side titles are measured again on every pass unless their angle was
+						// changed. Otherwise the stored height is used.
+						m_title.m_fTitleRectHeight =
+							AxisX.MeasureStringHeight ( m_title.m_strTitleText, m_title.m_titleFont,
+							m_title.m_dAngle, l_cachedFont );
+					}
+					maxCurrentHeight = m_title.m_fTitleRectHeight;
+
+					if ( m_title.m_enumAlign == ChartTitleAlignment.LeftCenter )
+					{
+						newLeft += ( int )maxCurrentHeight;
+					}
+					else
+					{
+						newRight += ( int )maxCurrentHeight;
+					}
+				}
+
+				if ( m_listVerticalScrollBars != null )
+				{
+					foreach ( VerticalScrollBar vsb in m_listVerticalScrollBars )
+					{
+						if ( vsb.m_alignment == VerticalScrollBarAlignment.LeftToGraph )
+						{
+							int tmp = ( int )( vsb.m_offset.X + vsb.m_size.Width + vsb.m_border.m_dWidth * 2 );
+							if ( tmp > newLeft )
+							{
+								newLeft = tmp;
+							}
+						}
+						else if ( vsb.m_alignment == VerticalScrollBarAlignment.RightToGraph )
+						{
+							int tmp = ( int )( vsb.m_offset.X + vsb.m_size.Width + vsb.m_border.m_dWidth * 2 );
+							if ( tmp > newRight )
+							{
+								newRight = tmp;
+							}
+						}
+					}
+				}
+
+				if ( m_viewXY.m_bAutoSpaceLegendBoxes )
+				{
+					// In auto mode the legend space is added on top of the axis margins. In manual
+					// mode it only acts as a lower bound.
+					newLeft += ( int )m_legendBoxSpace.m_fLeftMax;
+					newRight += ( int )m_legendBoxSpace.m_fRightMax;
+				}
+			}
+			else
+			{
+				newLeft = ( int )m_viewXY.m_margins.Left;
+				newRight = ( int )m_viewXY.m_margins.Right;
+
+				if ( m_viewXY.m_bAutoSpaceLegendBoxes )
+				{
+					if ( newLeft < ( int )m_legendBoxSpace.m_fLeftMax )
+						newLeft = ( int )m_legendBoxSpace.m_fLeftMax;
+					if ( newRight < ( int )m_legendBoxSpace.m_fRightMax )
+						newRight = ( int )m_legendBoxSpace.m_fRightMax;
+				}
+
+				// With manual margins the stored last position of each visible axis is cleared,
+				// and the applied flag is turned off once any visible axis exists.
+				for ( int i = 0; i < listYAxes.Count; ++i )
+				{
+					listYAxes [ i ].ClearToBeenObjectLastPosition ();
+
+					bYAxesAutoPlacementApplied = false;
+				}
+			}
+
+			double dRightEdge = s_iWidth - newRight;
+			for ( int i = 0; i < listYAxes.Count; ++i )
+			{
+				double dOffset = diffY [ i ];
+				// Left axes are drawn at newLeft minus their offset and right axes at the right
+				// plot edge plus their offset. An offset of 0 puts the axis on the plot border.
+				fYAxesHorizontalPositions [ i ] = ( float )( listValue [ i + 2 ] < 0.4 ? newLeft - dOffset : dRightEdge + dOffset );
+			}
+
+			s_iLeftMargin = newLeft;
+			s_iTopMargin = newTop;
+			s_iRightMargin = newRight;
+			s_iBottomMargin = newBottom;
+
+			m_viewXY.m_iMarginLeft = newLeft;
+			m_viewXY.m_iMarginTop = newTop;
+			m_viewXY.m_iMarginBottom = newBottom;
+			m_viewXY.m_iMarginRight = newRight;
+
+			// The graph area is rebuilt again only when a margin really changed. The return value
+			// reports the same condition.
+			if ( prevLeft != newLeft || prevRight != newRight || prevTop != newTop || prevBottom != newBottom )
+			{
+				m_viewXY.UpdateGraphArea ( false ); // New area
+				return true;
+			}
+
+			return false;
+		}
+	}
+}

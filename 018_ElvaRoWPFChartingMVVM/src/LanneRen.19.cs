@@ -1,0 +1,1136 @@
+using ElvaRo.RenderingEngine.Factory;
+using ElvaRo.WPF.ChartingMVVM.Customization;
+using ElvaRo.WPF.ChartingMVVM.Dashboard;
+using ElvaRo.WPF.ChartingMVVM.TitleBox;
+using SharpDX.Direct2D1;
+using SharpDX.DirectWrite;
+using SharpDX;
+using ElvaRo.WPF.ChartingMVVM.DashboardMVVM;
+using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
+using ElvaRo.WPF.ChartingMVVM.Annotations;
+using ElvaRo.WPF.ChartingMVVM.Grids;
+using ElvaRo.WPF.ChartingMVVM.Titles;
+using ElvaRo.WPF.ChartingMVVM.Views.ViewPie;
+using ElvaRo.WPF.ChartingMVVM.Views.Orbit;
+using ElvaRo.WPF.ChartingMVVM.Templates;
+using ElvaRo.Logic;
+using System.Windows;
+using System.Windows.Threading;
+using System.Windows.Media;
+using System.Windows.Controls;
+using ElvaRo.Legacy;
+using ElvaRo.Logic.Alignment;
+using ElvaRo.RenderingDefinitions;
+using ElvaRo.Localization;
+using ElvaRo.Charting;
+using ElvaRo.LCChartEnums;
+using System.Windows.Media.Animation;
+using ElvaRo.WPF.ChartingMVVM.Application;
+using ElvaRo.WPF.ChartingMVVM.Axes;
+using ElvaRo.WPF.ChartingMVVM.Data;
+using ElvaRo.WPF.ChartingMVVM.Exceptions;
+using ElvaRo.WPF.ChartingMVVM.Grids.Args;
+using ElvaRo.WPF.ChartingMVVM.Light;
+using ElvaRo.WPF.ChartingMVVM.Light.Features.Axis;
+using ElvaRo.WPF.ChartingMVVM.Light.Features.Axis.ScaleBreaks;
+using ElvaRo.WPF.ChartingMVVM.Light.Features.Axis.Strips;
+using ElvaRo.WPF.ChartingMVVM.Light.Features.Axis.Ticks;
+using ElvaRo.WPF.ChartingMVVM.Light.Features.TextBox;
+using ElvaRo.WPF.ChartingMVVM.Light.Other;
+using ElvaRo.WPF.ChartingMVVM.Light.Utils;
+using ElvaRo.WPF.ChartingMVVM.Views;
+using ElvaRo.WPF.ChartingMVVM.Views.ViewPolar;
+using ElvaRo.WPF.ChartingMVVM.Zoombar;
+using ElvaRo.WPF;
+using System.Collections.Generic;
+using System;
+using System.Linq;
+using System.Security.Permissions;
+using System.Security.Cryptography;
+using System.Windows.Markup;
+using System.Security;
+using System.Drawing;
+using System.Windows.Data.LCPersistence;
+using SharpDX.Mathematics.Interop;
+using ElvaRo.WPF.ChartingMVVM.Collections;
+
+using Color = System.Windows.Media.Color;
+using Colors = System.Windows.Media.Colors;
+using Point = ElvaRo.RenderingDefinitions.Point;
+using Rectangle = ElvaRo.RenderingDefinitions.Rectangle;
+using Size = ElvaRo.RenderingDefinitions.Size;
+using SizeConverter = ElvaRo.RenderingDefinitions.SizeConverter;
+using Polygon = ElvaRo.WPF.ChartingMVVM.Polygon;
+using SolidColorBrush = System.Windows.Media.SolidColorBrush;
+using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
+using RectangleF = ElvaRo.RenderingDefinitions.RectangleRD;
+using Label = ElvaRo.WPF.ChartingMVVM.Annotations.Label;
+using Geometry = SharpDX.Direct2D1.Geometry;
+using Font = ElvaRo.WPF.ChartingMVVM.Fonts.Font;
+using Brush = ElvaRo.WPF.ChartingMVVM.Fill.Brush;
+
+
+
+namespace ElvaRo.WPF.ChartingMVVM
+{
+    /// <summary>
+    /// Class which represents LanneRen control.
+    /// </summary>
+    public sealed partial class LanneRen : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
+    {
+        #region Methods
+
+
+        #region Private Methods
+
+        /// <summary>
+        /// Fills one tick segment into points[pointIndex] and points[pointIndex + 1], so the array
+        /// needs two slots from pointIndex. Both ends share the rounded screen Y of value, giving a
+        /// horizontal segment. tickLengths is read only with custom ticks.
+        /// </summary>
+        private static void amxxa(int left, int right, double[] tickLengths, ElvaRo.WPF.ChartingMVVM.Axes.AxisY axis, float screenMin, float screenMax, PointFloat[] points, int pointIndex, double value, int tickIndex)
+        {
+            points[pointIndex].Y = MathRoutines.RoundToInt(axis.anfco(value, screenMin, screenMax));
+            if (axis.m_bCustomTicksEnabled)
+            {
+                // Near ends the tick at the right edge, Center centres it between left and right,
+                // and any other alignment starts it at left. For example, left 10, right 30,
+                // length 8 and Center give X from 16 to 24.
+                if (axis.m_majorTickStyle.m_enumAlignment == ElvaRo.Charting.Alignment.Near)
+                {
+                    points[pointIndex].X = right - (float)tickLengths[tickIndex];
+                    points[(pointIndex + 1)].X = right;
+                }
+                else if (axis.m_majorTickStyle.m_enumAlignment == ElvaRo.Charting.Alignment.Center)
+                {
+                    var centerX = ((float)right + (float)left) / 2;
+                    points[pointIndex].X = centerX - ((float)tickLengths[tickIndex] / 2);
+                    points[(pointIndex + 1)].X = centerX + ((float)tickLengths[tickIndex] / 2);
+                }
+                else
+                {
+                    points[pointIndex].X = (float)left;
+                    points[(pointIndex + 1)].X = (float)left + (float)tickLengths[tickIndex];
+                }
+            }
+            else
+            {
+                // Without custom ticks the segment spans the full width from left to right.
+                points[pointIndex].X = (float)left;
+                points[(pointIndex + 1)].X = (float)right;
+            }
+            // Copied from the first point, so this must follow the Y assignment above.
+            points[(pointIndex + 1)].Y = (float)points[pointIndex].Y;
+        }
+
+        /// <summary>
+        /// Keeps points whose Y lies within min..max inclusive, in input order. Reversed bounds are
+        /// swapped first. Empty input or no match returns an empty array, and the input array is
+        /// not changed.
+        /// </summary>
+        private PointFloat[] amxxb(PointFloat[] points, float min, float max)
+        {
+            if (min > max)
+            {
+                float temp = max;
+                max = min;
+                min = temp;
+            }
+
+            PointFloat[] result = new PointFloat[points.Length];
+            int count = points.Length;
+            int resultCount = 0;
+            for (int i = 0; i < count; i++)
+            {
+                if (min <= points[i].Y && points[i].Y <= max)
+                {
+                    result[resultCount++] = points[i];
+                }
+            }
+            Array.Resize(ref result, resultCount);
+            return result;
+        }
+
+        /// <summary>
+        /// Same as amxxb, but filters on X.
+        /// </summary>
+        private PointFloat[] amxxc(PointFloat[] points, float min, float max)
+        {
+            if (min > max)
+            {
+                float temp = max;
+                max = min;
+                min = temp;
+            }
+
+            PointFloat[] result = new PointFloat[points.Length];
+            int count = points.Length;
+            int resultCount = 0;
+            for (int i = 0; i < count; i++)
+            {
+                if (min <= points[i].X && points[i].X <= max)
+                {
+                    result[resultCount++] = points[i];
+                }
+            }
+            Array.Resize(ref result, resultCount);
+            return result;
+        }
+
+        /// <summary>
+        /// Returns the label step: every step-th value keeps a label so that labels fit in
+        /// availableSpace. The maximum and minimum labels are measured as well as the first
+        /// valueCount values. maxTextLength and maxTextHeight report the longest text and the
+        /// tallest rotated extent.
+        /// </summary>
+        private int amxxd(ElvaRo.WPF.ChartingMVVM.Axes.AxisBase axis, double min, double max, string customFormat, string format, double[] values, int valueCount, taskh font,
+            LanneRen.dcndu measureText,
+            float availableSpace, ref int maxTextLength, ref int maxTextHeight)
+        {
+            int step = 1;
+            double value;
+            string text;
+            bool limitLabelCount = true;
+
+            // Sizes are projected on the screen Y direction after rotation by m_dLabelsAngle,
+            // because the fitting count divides availableSpace by that extent.
+            SharpDX.Vector2 direction = new SharpDX.Vector2(0, 1);
+
+            text = axis.FormatAxisValue(max, format, customFormat, true);
+            if (!string.IsNullOrEmpty(text))
+            {
+                // The max label overwrites the incoming ref values instead of comparing with them.
+                // Later labels only raise them.
+                maxTextLength = text.Length;
+                maxTextHeight = (int)System.Math.Ceiling((double)tasrb.amzsk(amxcp(text, font), axis.m_dLabelsAngle, direction));
+            }
+
+            text = axis.FormatAxisValue(min, format, customFormat, true);
+            if (!string.IsNullOrEmpty(text))
+            {
+                int _height = (int)(System.Math.Ceiling((double)tasrb.amzsk(amxcp(text, font), axis.m_dLabelsAngle, direction)));
+                int maxh = System.Math.Max(maxTextHeight, (int)(_height));
+                if (maxTextHeight < maxh)
+                {
+                    maxTextHeight = maxh;
+                }
+                int textLength = text.Length;
+                if (maxTextLength < textLength)
+                {
+                    maxTextLength = textLength;
+                }
+            }
+
+            for (int i = 0; i < valueCount; i++)
+            {
+                value = values[i];
+                text = axis.FormatAxisValue(value, format, customFormat, true);
+                if (!string.IsNullOrEmpty(text))
+                {
+                    if (maxTextLength < text.Length)
+                    {
+                        maxTextLength = text.Length;
+                    }
+                    int _height = (int)(System.Math.Ceiling((double)tasrb.amzsk(measureText.Invoke(text, font), axis.m_dLabelsAngle, direction)));
+                    if (maxTextHeight < _height)
+                    {
+                        maxTextHeight = _height;
+                    }
+                }
+            }
+
+            if (limitLabelCount)
+            {
+                // The two extra pixels allow for label spacing. For example, 100 px of space and
+                // 12 px labels give (100 + 2) / 12 = 8 fitting labels. With 20 values, step = 20 /
+                // 8 + 1 = 3.
+                int fittingCount = ((int)availableSpace + 2 /*spacing*/) / maxTextHeight;
+                // At least one label is assumed to fit, so the step stays bounded by valueCount +
+                // 1.
+                if (fittingCount < 1)
+                {
+                    fittingCount = 1;
+                }
+                // When every value fits, the step stays 1 and all labels are kept.
+                if (fittingCount < valueCount)
+                {
+                    step = valueCount / fittingCount + 1;
+                }
+            }
+            return step;
+        }
+
+        /// <summary>
+        /// Draws the mini scale bar of yAxis, with the horizontal span measured on the first X
+        /// axis, and appends its label items to texts. Nothing is drawn when there is no X axis.
+        /// </summary>
+        private void amxxe(ElvaRo.WPF.ChartingMVVM.Axes.AxisY yAxis, float top, float bottom, int offsetX, int offsetY, ref System.Collections.Generic.List<tasjw> texts
+
+            )
+        {
+            if (m_viewXY.m_listXAxes == null || m_viewXY.m_listXAxes.Count == 0)
+            {
+                return;
+            }
+
+            var firstXAxis = (m_viewXY.m_listXAxes != null) ? m_viewXY.m_listXAxes[0] : null;
+            ElvaRo.WPF.ChartingMVVM.Axes.AxisX xAxis = firstXAxis;
+
+            yAxis.m_miniScale.anajb = m_viewXY.anapi(xAxis, (int)yAxis.m_miniScale.m_preferredSize.m_dWidth, 0, -1, -1);
+            yAxis.m_miniScale.anajc = m_viewXY.anapi(yAxis, 0, (int)yAxis.m_miniScale.m_preferredSize.m_dHeight, -1, -1);
+            // The Y span can come out negative, so it is made positive before rounding. The same
+            // is done for both pixel sizes below.
+            if (yAxis.m_miniScale.anajc < 0)
+            {
+                yAxis.m_miniScale.anajc = -yAxis.m_miniScale.anajc;
+            }
+
+            // The preferred sizes are converted to value spans and rounded to friendly values. The
+            // pixel size is then scaled by the same ratio. For example, if a 100 px preferred
+            // width gives a span of 37 and the friendly value is 50, the width becomes round(50 /
+            // 37 * 100) = 135 px.
+            yAxis.m_miniScale.anajd = Axes.AxisBase.CalculateUserFriendlyScaleRange(yAxis.m_miniScale.anajb,
+                out yAxis.m_miniScale.anajf, UserFriendlyScaleCalcCondition.Nearest, ScaleMultipleFlags.B2B5);
+            yAxis.m_miniScale.anaje = Axes.AxisBase.CalculateUserFriendlyScaleRange(yAxis.m_miniScale.anajc,
+                out yAxis.m_miniScale.anajg, UserFriendlyScaleCalcCondition.Nearest, ScaleMultipleFlags.B2B5);
+
+            int scaleWidth = (int)System.Math.Round(yAxis.m_miniScale.anajd / yAxis.m_miniScale.anajb * yAxis.m_miniScale.m_preferredSize.m_dWidth);
+            int scaleHeight = (int)System.Math.Round(yAxis.m_miniScale.anaje / yAxis.m_miniScale.anajc * yAxis.m_miniScale.m_preferredSize.m_dHeight);
+            if (scaleWidth < 0)
+            {
+                scaleWidth = -scaleWidth;
+            }
+            if (scaleHeight < 0)
+            {
+                scaleHeight = -scaleHeight;
+            }
+
+            int scaleX = 0;
+            float scaleY = 0;
+            if (yAxis.m_miniScale.m_enumHorizAlign == AlignmentHorizontal.Left)
+            {
+                scaleX = m_viewXY.m_iMarginLeft + yAxis.m_miniScale.m_offset.m_iX;
+            }
+            else if (yAxis.m_miniScale.m_enumHorizAlign == AlignmentHorizontal.Center)
+            {
+                // amwza minus the right margin is the right edge of the plot area. Center uses the
+                // midpoint between the margins minus half the scale width. An alignment matching
+                // no branch leaves 0.
+                scaleX = (m_viewXY.m_iMarginLeft + amwza - m_viewXY.m_iMarginRight) / 2 + yAxis.m_miniScale.m_offset.m_iX - scaleWidth / 2;
+            }
+            else if (yAxis.m_miniScale.m_enumHorizAlign == AlignmentHorizontal.Right)
+            {
+                scaleX = amwza - m_viewXY.m_iMarginRight + yAxis.m_miniScale.m_offset.m_iX - scaleWidth;
+            }
+
+            if (yAxis.m_miniScale.m_enumVertAlign == AlignmentVertical.Top)
+            {
+                scaleY = top + yAxis.m_miniScale.m_offset.m_iY;
+            }
+            else if (yAxis.m_miniScale.m_enumVertAlign == AlignmentVertical.Center)
+            {
+                scaleY = (top + bottom) / 2 + yAxis.m_miniScale.m_offset.m_iY - scaleHeight / 2;
+            }
+            else if (yAxis.m_miniScale.m_enumVertAlign == AlignmentVertical.Bottom)
+            {
+                scaleY = bottom + yAxis.m_miniScale.m_offset.m_iY - scaleHeight;
+            }
+
+            // The extra offsets are added after alignment, so they shift whatever position
+            // alignment produced.
+            scaleX += offsetX;
+            scaleY += offsetY;
+
+            xAxis.anfjc(scaleX, out yAxis.m_miniScale.anajh, false);
+            yAxis.anfjc(scaleY, out yAxis.m_miniScale.anaji);
+
+            int lineWidth = 1;   /* line width: 1 */
+            int capLength = 2;
+            // Caps stick out capLength pixels on each side of the bar. For example, thickness 4
+            // gives an 8 px cap starting at scaleX - 2.
+            int capSize = yAxis.m_miniScale.m_iThickness + 2 * capLength;
+
+            if (yAxis.m_miniScale.m_bShowY)
+            {
+                // A logarithmic Y axis only posts an information message and draws no Y bar. The X
+                // bar is still processed.
+                if (yAxis.m_scaleType == ScaleType.Logarithmic)
+                {
+                    amxpa(MessageSeverity.Information, MessageType.InvalidLogAxisOperation, this,
+                        tastd.anfys(77838), "", false);
+                }
+                else
+                {
+                    // The bar starts one line below the top cap and stops above the bottom cap.
+                    // With Center direction one more line is removed.
+                    int barLength = scaleHeight - lineWidth;
+                    if (yAxis.m_miniScale.m_enumDirection == VerticalDirection.Center)
+                    {
+                        barLength -= lineWidth;
+                    }
+
+                    ElvaRo.RenderingDefinitions.RectangleRD rect1 =
+                        new RenderingDefinitions.RectangleRD(
+                            (int)scaleX, scaleY + lineWidth, yAxis.m_miniScale.m_iThickness, barLength);
+                    m_rd.amwbv(rect1, yAxis.m_miniScale.amvlw);
+                    ElvaRo.RenderingDefinitions.RectangleRD rect2 =
+                        new RenderingDefinitions.RectangleRD((int)scaleX - capSize / 2 + yAxis.m_miniScale.m_iThickness / 2, scaleY,
+                            capSize, lineWidth);
+                    m_rd.amwbv(rect2, yAxis.m_miniScale.amvlw);
+
+                    // When the X bar meets the Y bar at the bottom, only the part of the cap left
+                    // of the Y bar is drawn, and the X bar covers the rest. Otherwise the full cap
+                    // is used.
+                    int bottomCapLength = capLength;
+                    if (!yAxis.m_miniScale.m_bShowX || yAxis.m_miniScale.Direction == VerticalDirection.Center)
+                    {
+                        bottomCapLength = capSize;
+                    }
+
+                    ElvaRo.RenderingDefinitions.RectangleRD rect3 =
+                        new RenderingDefinitions.RectangleRD((int)scaleX - capSize / 2 + yAxis.m_miniScale.m_iThickness / 2, scaleY + scaleHeight - lineWidth,
+                            bottomCapLength, lineWidth);
+                    m_rd.amwbv(rect3, yAxis.m_miniScale.amvlw);
+
+                    if (yAxis.m_miniScale.m_labelY.m_bVisible)
+                    {
+                        string yLabelString = yAxis.m_miniScale.anaje.ToString(yAxis.m_miniScale.anajg) + tastd.anfys(77902) + yAxis.m_units.m_strTitleText;
+                        Alignment yLabelVertAlign = Alignment.Center;
+                        Alignment yLabelHorizAlign = Alignment.Near;
+                        // The Y label sits m_iDistance pixels left of the bar. Its vertical text
+                        // alignment is the opposite of the requested position along the bar.
+                        int yLabelX = (int)scaleX - yAxis.m_miniScale.m_labelY.m_iDistance;
+                        float yLabelY = 0;
+                        if (yAxis.m_miniScale.m_labelY.m_enumAlign == Alignment.Near)
+                        {
+                            yLabelVertAlign = Alignment.Far;
+                            yLabelY = scaleY;
+                        }
+                        else if (yAxis.m_miniScale.m_labelY.m_enumAlign == Alignment.Center)
+                        {
+                            yLabelVertAlign = Alignment.Center;
+                            yLabelY = scaleY + scaleHeight / 2;
+                        }
+                        else if (yAxis.m_miniScale.m_labelY.m_enumAlign == Alignment.Far)
+                        {
+                            yLabelVertAlign = Alignment.Near;
+                            yLabelY = scaleY + scaleHeight;
+                        }
+                        var yLabelFont = yAxis.m_miniScale.m_labelY.amuxw;
+
+                        tasjw yLabelItem = new tasjw(yAxis.m_miniScale.m_labelY,
+                            null,
+                            yLabelString,
+                            new PointFloat(yLabelX, yLabelY),
+                            yLabelFont,
+                            yAxis.m_miniScale.m_labelY.amvlw,
+                            (tasim)yLabelHorizAlign, (tasim)yLabelVertAlign,
+                            yAxis.m_miniScale.m_labelY.m_dAngle,
+                            ref yAxis.m_miniScale.m_labelY.amvlr);
+                        texts.AddRange(yAxis.m_miniScale.m_labelY.m_shadow.amzru(yLabelItem));
+                        texts.Add(yLabelItem);
+
+                        // The size is measured again after the item is built. The background
+                        // rectangle is centred on the item's centre with this size, and it is
+                        // rotated about its centre by the label angle.
+                        yAxis.m_miniScale.m_labelY.amvlr = amxcp(yLabelString, yLabelFont);
+
+                        PointFloat yLabelCenter = amxqe(yLabelItem, amxcp);
+                        ElvaRo.RenderingDefinitions.RectangleRD yLabelRect = new RenderingDefinitions.RectangleRD(
+                            yLabelCenter.X - yAxis.m_miniScale.m_labelY.amvlr.Width / 2,
+                            yLabelCenter.Y - yAxis.m_miniScale.m_labelY.amvlr.Height / 2,
+                            yAxis.m_miniScale.m_labelY.amvlr.Width,
+                            yAxis.m_miniScale.m_labelY.amvlr.Height);
+                        amxwq(yLabelRect, new ElvaRo.RenderingDefinitions.PointFloat(.5f, .5f),
+                            yAxis.m_miniScale.m_labelY.m_fill,
+                            false,
+                            ElvaRo.RenderingDefinitions.RectangleRD.Empty,
+                            yAxis.m_miniScale.m_labelY.m_dAngle,
+                            yAxis.m_miniScale.m_labelY.m_border.m_style,
+                            (float)yAxis.m_miniScale.m_labelY.m_border.m_dWidth,
+                            yAxis.m_miniScale.m_labelY.m_border.amyme,
+                            yAxis.m_miniScale.m_labelY.m_border.amymf,
+                            false);
+                    }
+                }
+            }
+
+            if (yAxis.m_miniScale.m_bShowX)
+            {
+                if (xAxis.m_scaleType == Charting.ScaleType.Logarithmic)
+                {
+                    amxpa(MessageSeverity.Information, MessageType.InvalidLogAxisOperation, this,
+                        tastd.anfys(77896), "", false);
+                }
+                else
+                {
+                    float barY = scaleY;
+                    bool drawStartCap = true;
+
+                    // In Center direction with a Y bar, the X bar is centred on the Y bar's
+                    // height. The start cap is dropped because the Y bar takes its place. Up puts
+                    // the bar at the bottom, and any other direction keeps it at the top.
+                    if (yAxis.m_miniScale.m_enumDirection == VerticalDirection.Center && yAxis.m_miniScale.m_bShowY)
+                    {
+                        barY = scaleY + scaleHeight / 2 - yAxis.m_miniScale.m_iThickness / 2;
+                        drawStartCap = false;
+                    }
+                    else if (yAxis.m_miniScale.m_enumDirection == VerticalDirection.Up)
+                    {
+                        barY = scaleY + scaleHeight - yAxis.m_miniScale.m_iThickness;
+                    }
+
+                    // With a Y bar, the X bar starts after the Y bar's thickness and stops one
+                    // line before the end cap. The start cap is a short stub below the Y bar.
+                    int xBarLength = scaleWidth - yAxis.m_miniScale.m_iThickness - lineWidth;
+                    int barX = (int)(scaleX + yAxis.m_miniScale.m_iThickness);
+                    float startCapY = scaleY + scaleHeight;
+                    int startCapHeight = capLength;
+
+                    // Without a Y bar, the X bar leaves one line at each end for two full-size
+                    // vertical caps centred on the bar.
+                    if (!yAxis.m_miniScale.m_bShowY)
+                    {
+                        barX = (int)scaleX + lineWidth;
+                        xBarLength = scaleWidth - 2 * lineWidth;
+                        startCapY = barY - capSize / 2 + yAxis.m_miniScale.m_iThickness / 2;
+                        startCapHeight = capSize;
+                    }
+
+                    ElvaRo.RenderingDefinitions.RectangleRD rect =
+                        new RenderingDefinitions.RectangleRD(
+                            barX, barY, xBarLength, yAxis.m_miniScale.m_iThickness);
+                    m_rd.amwbv(rect, yAxis.m_miniScale.amvlw);
+                    ElvaRo.RenderingDefinitions.RectangleRD rect1;
+                    if (drawStartCap)
+                    {
+                        rect1 = new RenderingDefinitions.RectangleRD(
+                                (int)scaleX, startCapY, lineWidth, startCapHeight);
+                        m_rd.amwbv(rect1, yAxis.m_miniScale.amvlw);
+                    }
+                    rect1 = new RenderingDefinitions.RectangleRD(
+                            (int)scaleX + scaleWidth - lineWidth,
+                            barY - capSize / 2 + yAxis.m_miniScale.m_iThickness / 2,
+                            lineWidth, capSize);
+                    m_rd.amwbv(rect1, yAxis.m_miniScale.amvlw);
+
+                    if (yAxis.m_miniScale.m_labelX.m_bVisible)
+                    {
+                        string xLabelString = yAxis.m_miniScale.anajd.ToString(yAxis.m_miniScale.anajf) + tastd.anfys(77902) + xAxis.m_units.m_strTitleText;
+                        // Unlike the Y label, the requested alignment is used directly as the
+                        // text's vertical alignment. Near puts the label above the bar, Center on
+                        // its middle, and Far below it.
+                        Alignment xLabelVertAlign = yAxis.m_miniScale.m_labelX.m_enumAlign;
+                        Alignment xLabelHorizAlign = Alignment.Center;
+                        int xLabelX = (int)((int)scaleX + scaleWidth / 2);
+                        float xLabelY = 0;
+                        if (yAxis.m_miniScale.m_labelX.m_enumAlign == Alignment.Near)
+                        {
+                            xLabelY = barY - yAxis.m_miniScale.m_labelX.m_iDistance;
+                        }
+                        else if (yAxis.m_miniScale.m_labelX.m_enumAlign == Alignment.Center)
+                        {
+                            xLabelY = barY + yAxis.m_miniScale.m_iThickness / 2;
+                        }
+                        else if (yAxis.m_miniScale.m_labelX.m_enumAlign == Alignment.Far)
+                        {
+                            xLabelY = barY + yAxis.m_miniScale.m_iThickness + yAxis.m_miniScale.m_labelX.m_iDistance;
+                        }
+
+                        var xLabelFont = yAxis.m_miniScale.m_labelX.amuxw;
+
+                        tasjw xLabelItem = new tasjw(yAxis.m_miniScale.m_labelX,
+                            null,
+                            xLabelString,
+                            new PointFloat(xLabelX, xLabelY),
+                            xLabelFont,
+                            yAxis.m_miniScale.m_labelX.amvlw,
+                            (tasim)xLabelHorizAlign, (tasim)xLabelVertAlign,
+                            yAxis.m_miniScale.m_labelX.m_dAngle,
+                            ref yAxis.m_miniScale.m_labelX.amvlr);
+                        texts.AddRange(yAxis.m_miniScale.m_labelX.m_shadow.amzru
+                            (xLabelItem));
+                        texts.Add(xLabelItem);
+
+                        yAxis.m_miniScale.m_labelX.amvlr = amxcp(xLabelString, xLabelFont);
+
+                        PointFloat xLabelCenter = amxqe(xLabelItem, amxcp);
+                        ElvaRo.RenderingDefinitions.RectangleRD xLabelRect = new RenderingDefinitions.RectangleRD(
+                            xLabelCenter.X - yAxis.m_miniScale.m_labelX.amvlr.Width / 2,
+                            xLabelCenter.Y - yAxis.m_miniScale.m_labelX.amvlr.Height / 2,
+                            yAxis.m_miniScale.m_labelX.amvlr.Width,
+                            yAxis.m_miniScale.m_labelX.amvlr.Height);
+                        amxwq(xLabelRect, new ElvaRo.RenderingDefinitions.PointFloat(.5f, .5f),
+                            yAxis.m_miniScale.m_labelX.m_fill,
+                            false,
+                            ElvaRo.RenderingDefinitions.RectangleRD.Empty,
+                            yAxis.m_miniScale.m_labelX.m_dAngle,
+                            yAxis.m_miniScale.m_labelX.m_border.m_style,
+                            (float)yAxis.m_miniScale.m_labelX.m_border.m_dWidth,
+                            yAxis.m_miniScale.m_labelX.m_border.amyme,
+                            yAxis.m_miniScale.m_labelX.m_border.amymf,
+                            false);
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Renders grid lines over the full diagram (including data area).
+        /// </summary>
+        /// <param name="strip">Strip or empty, the context in which grids are rendered.</param>
+        private void amxxf(ElvaRo.WPF.ChartingMVVM.Axes.AxisX axis, int subWindowIndex, int subWindowCount,
+            double min, double max,
+            int startIndex,
+            tasqq strip)
+        {
+            // Draws only grid lines for one sub-window or strip. Labels are off and the item lists
+            // stay null.
+            if (null == axis.m_majorGrid || !axis.m_majorGrid.m_bVisible)
+            {
+                return;
+            }
+
+            bool renderLabels = false;
+            bool renderGrid = true;
+
+            List<tasjw> items = null;
+            List<tasjw> overlayItems = null;
+            List<tasjw> labelItems = null;
+
+            m_rd.amwcm(true);
+            m_rd.amwcm(false);
+
+            amxxk(
+                axis,
+                subWindowIndex,
+                subWindowCount,
+                m_viewXY.m_iMarginTop,
+                m_viewXY.analx.Height,
+                startIndex,
+                min,
+                max,
+                false,
+                false,
+                renderLabels,
+                renderGrid,
+                false,
+                ref items,
+                ref overlayItems,
+                ref labelItems,
+                strip
+                
+                );
+            // The axis geometries anfhs and anfhu are released after each strip with non-negative
+            // amzoc. Nothing is released when strip is null.
+            if (strip!=null && 0 <= strip.amzoc)
+            {
+                if (null != axis.anfhs)
+                {
+                    tasog.amwon(ref axis.anfhs);
+                }
+                if (null != axis.anfhu)
+                {
+                    tasog.amwon(ref axis.anfhu);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Draws the fixed minor grid of a triggered axis, with majorDiv * minorDiv + 1 lines
+        /// evenly spaced across the plot. For example, 10 × 5 divisions over 500 px give 51 lines
+        /// 10 px apart. The geometry is built only while amzsn is null, so later changes to the
+        /// division counts do not apply until it is cleared.
+        /// </summary>
+        private void amxxg(Axes.AxisX axis)
+        {
+            if (null == axis.m_triggering.amzsn)
+            {
+                int lineCount = (int)(axis.m_triggering.m_staticXGridMajorOptions.m_uiDivCount * axis.m_triggering.m_staticXGridMinorOptions.m_uiDivCount) + 1;
+                // if only one line, not needed
+                if (lineCount < 2)
+                {
+                    // Returning here also skips the strip handling and any drawing.
+                    return;
+                }
+
+                // Each line takes two points. Only X is set here, and amxzy receives the points
+                // together with the grid options.
+                int pointCount = lineCount * 2;
+                PointFloat[] points = new PointFloat[pointCount];
+                float left = m_viewXY.m_iMarginLeft;
+                float x;
+                float spacing = (float)(amwza - m_viewXY.m_iMarginRight - m_viewXY.m_iMarginLeft) / (float)(lineCount - 1);
+                for (int i = 0; i < pointCount; i += 2)
+                {
+                    x = left + spacing * i / 2;
+                    points[i].X = x;
+                    points[i + 1].X = x;
+                }
+
+                m_rd.angbd(tasjg.amvjg, ref axis.m_triggering.amzsn, amxzy(points, true,
+                    axis.m_triggering.m_staticXGridMinorOptions),
+                    true, 1, tasis.amvhf, 1, tasit.amtzx,
+                    axis.m_triggering.m_staticXGridMinorOptions.amvlw.amvqd(),
+                    tasiw.amvil, true, false);
+            }
+
+            bool stripsRendered = false;
+            if (null != axis.anfic.amznn && 0 < axis.anfic.amznn.Count)
+            {
+                stripsRendered = true;
+                //////////////////// render all strip lines ////////////////////
+                foreach (tasqq strip in axis.anfic.amznn)
+                {
+                    // Each strip geometry is released right after it is passed to amwbh. amwbl is
+                    // called only if any strip was used.
+                    tasog geometry = m_rd.angcu(strip.amzod, 0, new ColorRD(255, 255, 255, 255));
+                    m_rd.amwbh(geometry);
+                    tasog.amwon(ref geometry);
+                }
+            }
+
+            m_rd.amwbf(axis.m_triggering.amzsn);
+            if (stripsRendered)
+            {
+                m_rd.amwbl();
+            }
+        }
+
+        /// <summary>
+        /// Same as amxxg for the major grid, with divCount + 1 lines cached in amzso. For example,
+        /// 10 divisions give 11 lines and 22 points.
+        /// </summary>
+        private void amxxh(ElvaRo.WPF.ChartingMVVM.Axes.AxisX axis)
+        {
+            if (null == axis.m_triggering.amzso)
+            {
+                int lineCount = (int)axis.m_triggering.m_staticXGridMajorOptions.m_uiDivCount + 1;
+                // if only one line, not needed
+                if (lineCount < 2)
+                {
+                    return;
+                }
+                int pointCount = lineCount * 2;
+                PointFloat[] points = new PointFloat[pointCount];
+                float left = m_viewXY.m_iMarginLeft;
+                float x;
+                float spacing = (float)(amwza - m_viewXY.m_iMarginRight - m_viewXY.m_iMarginLeft) /
+                              (float)(lineCount - 1);
+                for (int i = 0; i < pointCount; i += 2)
+                {
+                    x = left + spacing * i / 2;
+                    points[i].X = x;
+                    points[i + 1].X = x;
+                }
+
+                m_rd.angbd(tasjg.amvjg, ref axis.m_triggering.amzso, amxzy(points, true,
+                    axis.m_triggering.m_staticXGridMajorOptions),
+                    true, 1, tasis.amvhf, 1, tasit.amtzx,
+                    axis.m_triggering.m_staticXGridMajorOptions.amvlw.amvqd(),
+                    tasiw.amvil, true, false);
+            }
+
+
+            m_rd.amwbf(axis.m_triggering.amzso);
+        }
+
+        private void amxxi()
+        {
+            m_rd.amwcm(true);
+            m_rd.amwcm(false);
+
+            bool renderLabels = true;
+            bool renderGrid = false;
+            bool renderAxisLine = true;
+
+            // Cleared first so analq holds only labels produced in this pass.
+            m_viewXY.analq.Clear();
+            List<tasjw> overlayItems = new List<tasjw>();
+            List<tasjw> firstLabelItems = new List<tasjw>();
+            List<tasjw> labelItems = new List<tasjw>();
+
+            int titleIndex = 0;
+            int unitsIndex = 0;
+            int majorTickIndex = 0;
+            int minorTickIndex = 0;
+
+            // amxgk and amxgt are read in parallel by i, so both must hold at least amxgs entries.
+            for (int i = 0; i < amxgs; i++)
+            {
+                Axes.AxisX xAxis = amxgk[i];
+                float position = amxgt[i];
+
+                if (null != xAxis)
+                {
+                    xAxis.anglb(m_viewXY);
+                }
+
+                bool isActive = xAxis.anfmd(m_viewXY);
+
+                // A sweeping axis is drawn as up to two clipped sub-windows. The first covers the
+                // older data after the gap, and the second covers the same range shifted by one
+                // full range, showing the new sweep.
+                if (xAxis.m_enumScrollMode == XAxisScrollMode.Sweeping)
+                {
+                    int m = 1;
+
+                    double range = xAxis.m_dMaximum - xAxis.m_dMinimum;
+                    double gap = xAxis.m_dSweepingGapPercents * range / 100;
+                    // Two sub-windows are needed only once the scroll position has entered the
+                    // trailing gap. With min 0, max 100 and 10 % gap, positions above 90 take this
+                    // path; 90 itself still uses one window.
+                    if (xAxis.m_dScrollPos > xAxis.m_dMaximum - gap)
+                    {
+                        m = 2;
+                    }
+
+                    // first sub win (except the ending pt)
+                    if (1 == m)
+                    {
+                        m_rd.amwbu(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
+
+                        List<tasjw> lst1 = new List<tasjw>();
+
+                        amxxk(
+                            xAxis,
+                            0,
+                            m,
+                            position,
+                            m_viewXY.analx.Height,
+                            0,
+                            xAxis.m_dMinimum, xAxis.m_dMaximum,
+                            renderAxisLine, isActive, renderLabels, renderGrid, true,
+                            ref lst1,
+                            ref overlayItems,
+                            ref firstLabelItems,
+                            null
+                            
+                            );
+
+                        if (0 < lst1.Count)
+                        {
+                            m_rd.amwbs(lst1, false);
+                        }
+
+                        if (0 < firstLabelItems.Count)
+                        {
+                            // First-window labels go to firstLabelItems, and second-window labels
+                            // go to labelItems. Both end up in analq.
+                            m_viewXY.analq.AddRange(firstLabelItems);
+                        }
+
+                        ExtensionsClass.DisposeAllAndClear(lst1);
+                    }
+
+                        // 2nd subwin (contains the ending pt)
+                    else
+                    {
+                        // gapStart marks where the older sweep resumes after the gap, in the first
+                        // window's values. For example, min 0, max 100, gap 10 % and scroll
+                        // position 95 give 95 - 100 + 10 = 5.
+                        double gapStart = xAxis.m_dScrollPos - range + gap;
+                        int gapWidth = MathRoutines.RoundToInt((amwza - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight) * xAxis.m_dSweepingGapPercents / 100);
+
+                        RectangleF rctdata = m_viewXY.analx;
+
+                        if (xAxis.m_bReversed)
+                        {
+                            xAxis.anfhx.X = rctdata.X - 1;
+                            xAxis.anfhx.Width = MathRoutines.RoundToInt(xAxis.anapc(gapStart, false, null) - m_viewXY.m_iMarginLeft);
+                        }
+                        else
+                        {
+                            xAxis.anfhx.X = MathRoutines.RoundToInt(xAxis.anapc(gapStart, false, null));
+                            xAxis.anfhx.Width = amwza - m_viewXY.m_iMarginRight - xAxis.anfhx.X + 1;
+                        }
+
+                        // A non-positive width means nothing of the older sweep is visible, so the
+                        // window is skipped.
+                        if (xAxis.anfhx.Width > 0)
+                        {
+                            xAxis.anfhx.Y = 0;
+                            xAxis.anfhx.Height = amwyz;
+                            List<tasjw> lst = new List<tasjw>();
+
+                            m_rd.amwbu(xAxis.anfhx);
+                            amxxk(
+                                xAxis,
+                                0,
+                                m,
+                                position,
+                                m_viewXY.analx.Height,
+                                0,
+                                xAxis.m_dMinimum, xAxis.m_dMaximum,
+                                renderAxisLine, isActive, renderLabels, renderGrid, true,
+                                ref lst,
+                                ref overlayItems,
+                                ref firstLabelItems,
+                                null
+                                );
+
+                            if (0 < lst.Count)
+                            {
+                                // The clip is widened into the margin on the outer side so labels
+                                // and the axis line past the data area are not cut. It is then
+                                // restored, so anfhx keeps the data-area extent for later use.
+                                int width = (int)xAxis.anfhx.Width;
+                                int x = (int)xAxis.anfhx.X;
+                                if (xAxis.m_bReversed)
+                                {
+                                    xAxis.anfhx.Width = m_viewXY.m_iMarginLeft + width;
+                                    xAxis.anfhx.X = 0;
+                                }
+                                else
+                                {
+                                    xAxis.anfhx.Width = amwza - x;
+                                }
+                                m_rd.amwbu(xAxis.anfhx);
+                                m_rd.amwbs(lst, false);
+
+                                xAxis.anfhx.X = x;
+                                xAxis.anfhx.Width = width;
+                            }
+                            if (0 < firstLabelItems.Count)
+                            {
+                                m_viewXY.analq.AddRange(firstLabelItems);
+                            }
+
+                            m_rd.amwbu(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
+                            ExtensionsClass.DisposeAllAndClear(lst);
+                        }
+
+                        // gapClipped is set when the gap runs past the far edge of the data area.
+                        // In that case the second window's clip is not widened into the margin.
+                        bool gapClipped = false;
+
+                        if (xAxis.m_bReversed)
+                        {
+                            int gapEnd = MathRoutines.RoundToInt(xAxis.anapc(xAxis.m_dScrollPos - range, false, null));
+                            xAxis.anfhy.X = gapEnd;
+                            if (gapEnd - gapWidth < rctdata.Left)
+                            {
+                                xAxis.anfhy.Width = rctdata.Right - rctdata.Left - gapWidth;
+                                gapClipped = true;
+                            }
+                            else
+                            {
+                                xAxis.anfhy.Width = rctdata.Right - gapEnd;
+                            }
+                        }
+                        else
+                        {
+                            int gapEnd = MathRoutines.RoundToInt(xAxis.anapc(xAxis.m_dScrollPos - range, false, null));
+                            if (gapEnd + gapWidth > amwza - m_viewXY.m_iMarginRight)
+                            {
+                                xAxis.anfhy.Width = amwza - gapWidth - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight;
+                                gapClipped = true;
+                            }
+                            else
+                            {
+                                xAxis.anfhy.X = rctdata.X - 1;
+                                xAxis.anfhy.Width = gapEnd - xAxis.anfhy.X;
+                            }
+                        }
+
+                        if (xAxis.anfhy.Width > 0)
+                        {
+                            List<tasjw> lst = new List<tasjw>();
+
+                            xAxis.anfhy.Y = 0;
+                            xAxis.anfhy.Height = amwyz;
+                            xAxis.anfia = 0;
+
+                            m_rd.amwbu(xAxis.anfhy);
+                            amxxk(
+                                xAxis,
+                                1,
+                                m,
+                                position,
+                                m_viewXY.analx.Height,
+                                0,
+                                xAxis.m_dMinimum + range, xAxis.m_dMaximum + range,
+                                renderAxisLine, isActive, renderLabels, renderGrid, true,
+                                ref lst,
+                                ref overlayItems,
+                                ref labelItems,
+                                null
+                            
+                                );
+
+                            if (0 < lst.Count)
+                            {
+                                // Same widen-draw-restore pattern as the first window, so anfhy
+                                // keeps its unwidened extent.
+                                int width = (int)xAxis.anfhy.Width;
+                                int x = (int)xAxis.anfhy.X;
+
+                                if (xAxis.m_bReversed)
+                                {
+                                    if (!gapClipped)
+                                    {
+                                        xAxis.anfhy.Width = amwza - x;
+                                    }
+                                }
+                                else
+                                {
+                                    if (!gapClipped)
+                                    {
+                                        xAxis.anfhy.X = 0;
+                                        xAxis.anfhy.Width = m_viewXY.m_iMarginLeft + width;
+                                    }
+                                }
+
+                                m_rd.amwbu(xAxis.anfhy);
+                                m_rd.amwbs(lst, false);
+
+                                xAxis.anfhy.X = x;
+                                xAxis.anfhy.Width = width;
+                            }
+                            if (0 < labelItems.Count)
+                            {
+                                m_viewXY.analq.AddRange(labelItems);
+                            }
+
+                            m_rd.amwbu(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
+
+                            ExtensionsClass.DisposeAllAndClear(lst);
+                        }
+                    }
+                }
+                else
+                {
+                    // A non-sweeping axis uses analy as its clip region.
+                    xAxis.anfhx = m_viewXY.analy;
+
+                    List<tasjw> items = new List<tasjw>();
+
+                    m_rd.amwbu(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
+
+                    if (null != xAxis.anfic.amznn && 0 < xAxis.anfic.amznn.Count)
+                    {
+                        for (int j = 0; j < xAxis.anfic.amznn.Count; j++)
+                        {
+                            tasqq strip = xAxis.anfic.amznn[j];
+
+                            // The strip index is stored on the axis before each strip is rendered
+                            // with its own value range.
+                            xAxis.anfhz = j;
+                            amxxk(
+                                xAxis,
+                                0, 1,
+                                position,
+                                m_viewXY.analx.Height,
+                                0,
+                                strip.amvfh, strip.amvfi,
+                                renderAxisLine, isActive,
+                                renderLabels,
+                                renderGrid, true,
+                                ref items,
+                                ref overlayItems,
+                                ref labelItems,
+                                strip
+                            
+                            );
+                        }
+
+                        float breakStartPos;
+                        float breakEndPos;
+                        ElvaRo.WPF.ChartingMVVM.Axes.ScaleBreak firstBreak;
+                        ElvaRo.WPF.ChartingMVVM.Axes.ScaleBreak secondBreak;
+
+                        breakStartPos = breakEndPos = 0;
+                        firstBreak = secondBreak = null;
+                        // Only the first scale break found is drawn, and only when its style is
+                        // not Invisible.
+                        xAxis.anfjr(ref firstBreak, ref secondBreak, ref breakStartPos, ref breakEndPos);
+
+                        if (null != firstBreak && firstBreak.m_style != ScaleBreakStyle.Invisible)
+                        {
+                            amxxl(xAxis, null, firstBreak);
+                        }
+                    }
+                    else
+                    {
+                        amxxk(
+                            xAxis,
+                            0, 1,
+                            position,
+                            m_viewXY.analx.Height,
+                            0,
+                            xAxis.m_dMinimum, xAxis.m_dMaximum,
+                            renderAxisLine, isActive,
+                            renderLabels,
+                            renderGrid, true,
+                            ref items,
+                            ref overlayItems,
+                            ref labelItems,
+                            null
+                            
+                            );
+                    }
+                    if (0 < items.Count)
+                    {
+                        m_rd.amwbs(items, false);
+                    }
+
+                    if (0 < labelItems.Count)
+                    {
+                        m_viewXY.analq.AddRange(labelItems);
+                    }
+
+                    ExtensionsClass.DisposeAllAndClear(items);
+                }
+                // Title, units and tick alignments use their own running indexes, which advance
+                // only for axes that have that element and a non-empty list. Label position and
+                // axis alignment are indexed by i directly.
+                if (amxgu)
+                {
+                    if (null != xAxis.m_title && 0 != amxgn.Count)
+                    {
+                        xAxis.m_title.m_enumVertAlign = amxgn[titleIndex++];
+                    }
+                    if (null != xAxis.m_units && 0 != amxgo.Count)
+                    {
+                        xAxis.m_units.m_enumVertAlign = amxgo[unitsIndex++];
+                    }
+                    xAxis.m_enumLabelsPos = amxgm[i];
+                    xAxis.m_enumAlignment = amxgp[i];
+                    if (null != xAxis.m_majorTickStyle && 0 != amxgq.Count)
+                    {
+                        xAxis.m_majorTickStyle.m_enumAlignment = amxgq[majorTickIndex++];
+                    }
+                    if (null != xAxis.m_minorTickStyle && 0 != amxgr.Count)
+                    {
+                        xAxis.m_minorTickStyle.m_enumAlignment = amxgr[minorTickIndex++];
+                    }
+                }
+            }
+
+            // Overlay items from all axes are drawn once at the end with an empty clip rectangle.
+            // The clip that was active before is then restored.
+            var previousClip = m_rd.amwbt();
+
+            m_rd.amwbu(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
+
+            if (0 < overlayItems.Count)
+            {
+                m_rd.amwbs(overlayItems, false);
+            }
+
+            foreach (tasjw item in overlayItems)
+            {
+                item.Dispose();
+            }
+
+            foreach (tasjw item in firstLabelItems)
+            {
+                item.Dispose();
+            }
+
+            m_rd.amwbu(previousClip);
+        }
+        #endregion Private Methods
+        #endregion Methods
+    }
+}

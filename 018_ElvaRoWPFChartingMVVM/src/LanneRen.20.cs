@@ -1,0 +1,87 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Xml.Linq;
+using System.IO.Packaging;
+
+using ElvaRo.RenderingEngine;
+using ElvaRo.RenderingDefinitions;
+using ElvaRo.WPF.ChartingMVVM.Series;
+using ElvaRo.WPF.ChartingMVVM.Series.SeriesBase;
+using ElvaRo.WPF.ChartingMVVM.TextRendering;
+using ElvaRo.WPF.ChartingMVVM.Titles;
+using ElvaRo.WPF.ChartingMVVM.Axes;
+using ElvaRo.WPF.ChartingMVVM.BackgroundBase;
+using ElvaRo.WPF.ChartingMVVM.Shapes;
+using ElvaRo.WPF.ChartingMVVM.Shapes.Shapes3D.ShapeContainers3D;
+using ElvaRo.WPF.ChartingMVVM.CursorBase;
+using ElvaRo.WPF.ChartingMVVM.SeriesHatching;
+using ElvaRo.WPF.ChartingMVVM.Reference;
+using ElvaRo.WPF.ChartingMVVM.Reference.SerializerBase;
+using ElvaRo.WPF.ChartingMVVM.Reference.StructureSynchronizerBase;
+using ElvaRo.WPF.ChartingMVVM.Reference.ResourcesManager;
+using ElvaRo.WPF.ChartingMVVM.SeriesGallery;
+
+namespace ElvaRo.WPF.ChartingMVVM
+{
+    public sealed partial class LanneRen: ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
+    {
+        private void AddEndPointLabel(string valueFormat, ElvaRo.RenderingDefinitions.PointFloat labelPosition, taskh font, ColorRD color, RectangleRD bounds, int divisor, PointFloat[] tickPositions, PointFloat[] labelPositions, double[] labelValues, List<tasjw> labels, ElvaRo.WPF.ChartingMVVM.Axes.AxisBase axis, ElvaRo.WPF.ChartingMVVM.Titles.AxisTitle axisTitle, tasim firstLayout, tasim secondLayout)
+        {
+            // Nothing is added once three labels exist, when end-point labels are turned off on
+            // the axis, or when either array is null or empty.
+            if (labels != null && labels.Count < 3 && axis.m_bEndPointLabelsVisible && labelPositions != null && labelPositions.Length != 0 && labelValues != null && labelValues.Length != 0)
+            {
+                // Divisor must be nonzero. With 10 positions and divisor 2, the label takes the x
+                // of position 5.
+                int positionIndex = labelPositions.Length / divisor;
+                int valueIndex = labelValues.Length / divisor;
+                float x = labelPositions[positionIndex].X;
+                // On a Y axis the x comes from labelPosition, not from the position arrays.
+                if (axis is AxisY)
+                {
+                    x = labelPosition.X;
+                }
+                double value = labelValues[valueIndex];
+                string valueText = axis.anezo(value);
+                string labelText = axis.FormatAxisValue(value, valueFormat, valueText, true);
+                tasjw label = new tasjw(axis.m_majorTickStyle, axisTitle, labelText, labelPosition, font, color, firstLayout, secondLayout, axis.m_dLabelsAngle, ref bounds);
+                RectangleRD labelRect = label.amvma;
+                // A label without a size of its own is measured from its text and font instead.
+                if (labelRect.IsEmpty)
+                {
+                    labelRect = m_rd.amwcd(labelText, font);
+                }
+                label.amvlv.X = x;
+                // The box is centred on x. For example, x = 100 and width = 40 give X = 80.
+                labelRect.X = label.amvlv.X - labelRect.Width / 2f;
+                labelRect.Y = label.amvlv.Y;
+                bool overlaps = false;
+                foreach (tasjw existing in labels)
+                {
+                    RectangleRD existingRect = existing.amvma;
+                    if (existingRect.IsEmpty)
+                    {
+                        existingRect = m_rd.amwcd(existing.amvlq, font);
+                    }
+                    // Existing labels are placed the same way, so both boxes are compared on one
+                    // basis.
+                    existingRect.X = existing.amvlv.X - existingRect.Width / 2f;
+                    existingRect.Y = existing.amvlv.Y;
+                    if (labelRect.amvll(existingRect))
+                    {
+                        overlaps = true;
+                        break;
+                    }
+                }
+                if (!overlaps)
+                {
+                    // A colliding label is dropped. A new label goes ahead of the existing ones.
+                    labels.Insert(0, label);
+                }
+            }
+        }
+    }
+}

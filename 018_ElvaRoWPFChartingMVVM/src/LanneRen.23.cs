@@ -1,0 +1,1070 @@
+using System;
+using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media.TextFormatting;
+using System.Diagnostics.CodeAnalysis;
+using System.Linq;
+
+using System.Drawing;
+
+
+
+using System.Windows.Shell;
+
+using ElvaRo.WPF.ChartingMVVM.Axes;
+using ElvaRo.WPF.ChartingMVVM.SeriesXY;
+
+using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
+
+using ElvaRo.RenderingEngine;
+using ElvaRo.RenderingDefinitions;
+using ElvaRo.WPF.ChartingMVVM.Views;
+
+namespace ElvaRo.WPF.ChartingMVVM
+{
+	public sealed partial class LanneRen : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt
+	{
+		///////////////////////////////////////////////////////////////////
+		#region Private fields, methods, properties
+
+        private void amxye( PointLineSeriesBase series, int dataIndex, double xMin, double xMax, double position, int sweepPageCount, bool forceRefresh )
+		{
+            // Builds or shifts the line, point and error-bar geometry of a point-line series for
+            // one data index. ancsv is reset before ancxa so a value left from a previous call
+            // cannot skip this draw.
+            series.ancsv = false;
+            series.ancxa(ref series.ancsv);
+			if ( series.ancsv )
+			{
+				return;
+			}
+			if ( m_rd == null )
+			{
+				return;
+			}
+
+			// A negative assigned axis index means unassigned; return quietly before the axis
+			// checks that would throw.
+			if ( series.m_iAssignXAxisIndex < 0 || series.m_iAssignYAxisIndex < 0 )
+			{
+				return;
+			}
+
+			if ( !series.ancws( m_viewXY ) )
+			{
+				series.anglb( m_viewXY );
+			}
+
+			// A failed axis check throws instead of returning, unlike the null-axis cases below.
+			if ( !m_viewXY.anapy( series ) )
+			{
+				throw new ChartException( this, MessageType.InvalidAxisIndexForSeries, tastd.anfys(77614), false );
+			}
+
+			AxisX axisX = series.amzcp;
+
+			if ( axisX == null || series.m_iAssignXAxisIndex < 0 )
+			{
+				return;
+			}
+
+			if ( !m_viewXY.anapz( series ) )
+			{
+				throw new ChartException( this, MessageType.InvalidAxisIndexForSeries, tastd.anfys(77676), false );
+			}
+
+			if ( series.amzcq == null || series.m_iAssignYAxisIndex < 0 )
+			{
+				return;
+			}
+			// amyna is only set further down, when a line object comes back with a different
+			// render type than the objects already stored; clearing it here makes the free happen
+			// once.
+			if(series.amyna)
+			{
+				series.amyna = false;
+				series.FreeDrawData( false );
+			}
+
+			bool updateMain = false;
+			bool updateSecondary = false;
+			bool shiftRequired = false;
+			PointLineSeries pointLineSeries = null;
+            FreeformPointLineSeries freeformSeries = null;
+            bool errorBarsVisible = false;
+			if ( series is PointLineSeries )
+			{
+				pointLineSeries = series as PointLineSeries;
+				errorBarsVisible = pointLineSeries.m_errorBarSettings.m_bShowXError || pointLineSeries.m_errorBarSettings.m_bShowYError;
+			}
+            else if (series is FreeformPointLineSeries)
+            {
+                freeformSeries = series as FreeformPointLineSeries;
+                errorBarsVisible = freeformSeries.m_errorBarSettings.m_bShowXError || freeformSeries.m_errorBarSettings.m_bShowYError;
+
+            }
+
+            // A forced refresh only marks the primary data as changed, and only when anfhz is not
+            // negative.
+            if ( forceRefresh && dataIndex == 0 && axisX.anfhz >= 0 )
+			{
+				series.m_aHasPointsChangedSinceLastDrawdataUpdate[ dataIndex ] = true;
+			}
+			if ( series.m_aHasPointsChangedSinceLastDrawdataUpdate[ dataIndex ] )
+			{
+				if ( dataIndex == 0 )
+				{
+					updateMain = true;
+				}
+				else
+				{
+					updateSecondary = true;
+				}
+
+				// The changed flag is consumed here, so the next call rebuilds only if points
+				// change again.
+				series.m_aHasPointsChangedSinceLastDrawdataUpdate[ dataIndex ] = false;
+			}
+
+			// Captures updateMain before the empty-geometry and xMax checks can set it, so the
+			// scroll branch below can tell real data changes from a plain shift.
+			bool dataChanged = updateMain;
+            if(axisX.m_enumScrollMode == XAxisScrollMode.Scrolling)
+            {
+                if(axisX.ScrollPosition != 0)
+                {
+                    m_rd.angbm();
+                }
+            }
+            int lineIndex = series.anckg();
+
+			// && binds tighter than ||: a rebuild is forced when the line is visible with no line
+			// objects, or the points are visible with no point objects.
+			if ( series.m_bLineVisible && series.ancsw != null && series.ancsw[ lineIndex ].amzoq.Count == 0
+				|| series.m_bPointsVisible && series.ancta != null && series.ancta[ lineIndex ].amzoq.Count == 0 )
+			{
+				updateMain = true;
+			}
+
+            // Fires when xMax has moved since the last draw for the line, the points or, for
+            // PointLineSeries only, the error bars; the first term is line-visible AND xMax
+            // changed.
+            if (series.m_bLineVisible && xMax != series.ancsm || ((series.m_bPointsVisible && xMax != series.ancsn) || (errorBarsVisible && pointLineSeries != null && xMax != pointLineSeries.ancrn && (series.ancdb < series.amuan - 1) && axisX.anfib)))
+            {
+                if (axisX.m_enumScrollMode == XAxisScrollMode.Scrolling)
+                {
+                    if (series.ancdi)
+                    {
+                        shiftRequired = true;
+                        updateMain = true;
+                        series.ancdi = false;
+                    }
+                    else
+                    {
+                        if ((series.ancdb < series.amuan - 1 && series.m_bLineVisible)
+                            || (series.ancso < series.amuan - 1 && series.m_bPointsVisible))
+                        {
+                            // Remove old points
+                            if (!dataChanged)
+                            {
+                                shiftRequired = true;
+                                updateMain = true;
+                            }
+                        }
+                    }
+                }
+            }
+
+
+            // The Y axis must be in the view's list in every layout; the layered layout then draws
+            // every series into slot 0.
+            int yAxisIndex = m_viewXY.m_listYAxes != null ? m_viewXY.m_listYAxes.IndexOf( series.amzcq ) : -1;
+
+			if ( yAxisIndex < 0 )
+			{
+				return;
+			}
+			YAxesLayout yAxesLayout = YAxesLayout.Layered;
+			if ( m_viewXY.m_axisLayout != null )
+			{
+				yAxesLayout = m_viewXY.m_axisLayout.m_YAxesLayout;
+			}
+			if ( yAxesLayout == YAxesLayout.Layered )
+			{
+				yAxisIndex = 0;
+			}
+
+			float pixelOffset = 0;
+			double xValue = 0.0d;
+			// Saved before VisibleXMin is overwritten at the end of this method; the shift from
+			// the visible range below needs the old minimum.
+			double previousXMin = series.m_stat.VisibleXMin;
+
+			if ( errorBarsVisible )
+			{
+                // 0 keeps existing bars, 1 means the primary list is empty, 2 the secondary list.
+                int clearMode = 0;
+
+				pointLineSeries = series as PointLineSeries;
+                freeformSeries = series as FreeformPointLineSeries;
+
+				if ( ( dataIndex == 0 && updateMain ) || ( dataIndex == 1 && updateSecondary ) )
+				{
+					if ( pointLineSeries != null )
+					{
+                        xValue = pointLineSeries.ancrl;
+                        if (dataIndex == 0)
+                        {
+                            if(pointLineSeries.ancgf.Count == 0)
+                            {
+                                clearMode = 1;
+                            }
+                        }
+                        else if (pointLineSeries.ancgg.Count == 0)
+                        {
+                            clearMode = 2;
+                        }
+					}
+                    else if(freeformSeries != null)
+                    {
+                        // Zero keeps the double.MinValue guard below from blocking freeform
+                        // series.
+                        xValue = 0;
+                        if (dataIndex == 0)
+                        {
+                            if (freeformSeries.ancgf.Count == 0)
+                            {
+                                clearMode = 1;
+                            }
+                        }
+                        else if (freeformSeries.ancgg.Count == 0)
+                        {
+                            clearMode = 2;
+                        }
+                    }
+					// Recompute pixel positions
+					if ( axisX.anfib && xValue != double.MinValue )
+					{
+                        if (pointLineSeries != null)
+                        {
+                            // Pixel distance between the last stored xMax and the new one, e.g.
+                            // 320 and 300 give 20; the existing bars are moved by it before new
+                            // ones are added.
+                            float xOffset = axisX.anapc(pointLineSeries.ancrn, false) - axisX.anapc(xMax, false);
+                            // The list is copied before Clear so angdb still gets every piece;
+                            // afterwards the list holds only the single object it returns.
+                            tasog errorBars = m_rd.angdb(new List<tasog>(pointLineSeries.ancgf), xOffset);
+                            pointLineSeries.ancgf.Clear();
+                            pointLineSeries.ancgf.Add(errorBars);
+
+                            tasog errorBarsHi = m_rd.angdb(new List<tasog>(pointLineSeries.ancgh), xOffset);
+                            pointLineSeries.ancgh.Clear();
+                            pointLineSeries.ancgh.Add(errorBarsHi);
+                        }
+                        else if (freeformSeries != null)
+                        {
+                            // Freeform series move error bars with a zero offset, and never store
+                            // ancrn, so they are not shifted with the scroll.
+                            tasog errorBars = m_rd.angdb(new List<tasog>(freeformSeries.ancgf), 0);
+                            freeformSeries.ancgf.Clear();
+                            freeformSeries.ancgf.Add(errorBars);
+
+                            tasog errorBarsHi = m_rd.angdb(new List<tasog>(freeformSeries.ancgh), 0);
+                            freeformSeries.ancgh.Clear();
+                            freeformSeries.ancgh.Add(errorBarsHi);
+                        }
+					}
+					amxys( series, xMin, xMax, dataIndex, position, yAxisIndex, clearMode );
+				}
+				else
+				{
+					float errorBarOffset;
+
+					if ( series.m_bLineVisible )
+					{
+						// Without a data update the bars follow the line's last xMax when the line
+						// is shown, otherwise the points' last xMax.
+						xValue = series.ancte;
+						errorBarOffset = axisX.anapc(series.ancsm, false) - axisX.anapc(xMax, false);
+					}
+					else
+					{
+						xValue = series.ancsl;
+						errorBarOffset = axisX.anapc(series.ancsn, false) - axisX.anapc(xMax, false);
+					}
+
+					if ( axisX.anfib && xValue != double.MinValue )
+					{
+                        if (pointLineSeries != null)
+                        {
+                            tasog errorBars = m_rd.angdb(new List<tasog>(pointLineSeries.ancgf), errorBarOffset);
+                            pointLineSeries.ancgf.Clear();
+                            pointLineSeries.ancgf.Add(errorBars);
+
+                            tasog errorBarsHi = m_rd.angdb(new List<tasog>(pointLineSeries.ancgh), errorBarOffset);
+                            pointLineSeries.ancgh.Clear();
+                            pointLineSeries.ancgh.Add(errorBarsHi);
+                        }
+                        else if (freeformSeries != null)
+                        {
+                            tasog errorBars = m_rd.angdb(new List<tasog>(freeformSeries.ancgf), errorBarOffset);
+                            freeformSeries.ancgf.Clear();
+                            freeformSeries.ancgf.Add(errorBars);
+
+                            tasog errorBarsHi = m_rd.angdb(new List<tasog>(freeformSeries.ancgh), errorBarOffset);
+                            freeformSeries.ancgh.Clear();
+                            freeformSeries.ancgh.Add(errorBarsHi);
+                        }
+					}
+				}
+
+                if(pointLineSeries != null)
+                {
+                    // Stored after the bars are built so the next call measures its offset from
+                    // this xMax.
+                    pointLineSeries.ancrn = xMax;
+                }
+			}
+			// Snapshot of anctg taken before any amxyr call here; it is written back before the
+			// later roundings so each starts from the same carried remainder.
+			float shiftRemainder = series.anctg;
+
+			if ( series.m_bLineVisible )
+			{
+				tasog.amwon(ref series.ancsy);
+				bool shiftFromVisibleRange = false;
+
+				xValue = series.ancte;
+				float lastPixelX = series.ancdj;
+				int lastSegmentCount = series.ancdb;
+
+				bool segmentsChanged = false;
+
+				// First point is the point to continue from when calling GetLineDataPoints
+				bool continueFromFirst = ( lastSegmentCount > 0 || series.ancdb == -2 );
+
+				bool appendMode = series.ancua();
+				bool trackIndices = series.ancty() && series is FreeformPointLineSeries;
+
+				List<int[]> pointIndices = null;
+
+				if ( ( dataIndex == 0 && updateMain ) || ( dataIndex == 1 && updateSecondary ) )
+				{
+					int clearMode = 0;
+					if ( dataIndex == 0 )
+					{
+						if ( series.ancsw[ lineIndex ].amzoq.Count == 0 )
+						{
+							clearMode = 1;
+						}
+					}
+					else if ( series.ancsx.Count == 0 )
+					{
+						clearMode = 2;
+					}
+					List<PointFloat[]> lineSegments = series.angof( xMin, xMax, amwza, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, dataIndex, position, clearMode, shiftRemainder, trackIndices, out pointIndices, true );
+
+					// Update all
+					segmentsChanged = ( lastSegmentCount != series.ancdb || series is FreeformPointLineSeries );
+					if ( segmentsChanged || ( appendMode && series.ancts ) )
+					{
+						if ( axisX.anfib && xValue != double.MinValue &&
+							axisX.m_enumScrollMode == XAxisScrollMode.Scrolling )
+						{
+							pixelOffset = axisX.anapc(xValue, false) - lastPixelX;
+
+							if ( series.m_bScrollModeShiftPixelRounding )
+							{
+								pixelOffset = amxyr( series, pixelOffset );
+							}
+						}
+
+					}
+					// Read before the loop because the last segment overwrites anctd below; the
+					// join needs the end of the previous draw.
+					float lastLineX = series.anctd;
+					if ( lineSegments != null && 0 < lineSegments.Count )
+					{
+						bool rebuildShortSegments = axisX.anfiy(dataIndex);
+						bool lineAdded = false;
+
+						for ( int i = 0; i < lineSegments.Count; i++ )
+						{
+							PointFloat[] points = lineSegments[ i ];
+
+							// A two-point segment is also rebuilt when anfiy is true for this data
+							// index, even with an unchanged segment count.
+							if ( ( segmentsChanged || ( rebuildShortSegments && points.Length == 2 ) ) )
+							{
+								// Delete old line
+								if ( dataIndex == 0 )
+								{
+									if ( series.ancsw != null && 0 < series.ancsw.Count && 0 < series.ancsw[ lineIndex ].amzoq.Count )
+									{
+										tasog.amwon(ref series.ancsy);
+									}
+								}
+								else
+								{
+									if ( series.ancsx != null && 0 < series.ancsx.Count )
+									{
+										tasog.amwon(ref series.ancsy);
+									}
+								}
+
+								if ( points != null && 1 < points.Length )
+								{
+									lineAdded = true;
+
+									// Join the first point to the end of the previous line
+									if ( i == 0 )
+									{
+										if ( dataIndex == 0 && series.ancsw != null && 0 < series.ancsw.Count && 0 < series.ancsw[ lineIndex ].amzoq.Count
+											|| dataIndex == 1 && series.ancsx != null && 0 < series.ancsx.Count )
+										{
+											float joinOffset = 0;
+											if ( axisX.anfib && axisX.m_enumScrollMode == XAxisScrollMode.Scrolling && xValue != double.MinValue )
+											{
+												joinOffset = axisX.anapc(series.ancsm, false) - axisX.anapc(xMax, false);
+												if ( series.m_bScrollModeShiftPixelRounding )
+												{
+													float unrounded = joinOffset + shiftRemainder;
+													// Rounds half away from zero, since the int cast
+													// truncates toward zero: 2.5 gives 3, -2.5 gives -3,
+													// 2.4 gives 2.
+													if ( unrounded >= 0 )
+													{
+														joinOffset = (int)( unrounded + 0.5f );
+													}
+													else
+													{
+														joinOffset = (int)( unrounded - 0.5f );
+													}
+												}
+											}
+											// Snaps the first point onto the end of the previous
+											// line when they are less than one pixel apart, so no
+											// gap appears between old and new geometry; skipped on
+											// forced refresh or when ancts is set.
+											if ( !series.ancts && !forceRefresh && Math.Abs( points[ 0 ].X - ( lastLineX + joinOffset ) ) < 1 )
+											{
+												points[ 0 ].X = lastLineX + joinOffset;
+											}
+										}
+									}
+									if ( i == lineSegments.Count - 1 )
+									{
+										// The end x of the last segment is kept so the next call
+										// can join its first point to it.
+										series.anctd = points[ points.Length - 1 ].X;
+									}
+
+                                    bool shiftedLinear = true;
+                                    bool xOffsetable = true;
+                                    int[] segmentIndices = null;
+                                    // pointIndices may hold fewer entries than there are segments;
+                                    // missing ones leave segmentIndices null.
+                                    if ( pointIndices != null && pointIndices.Count >= ( i + 1 ) )
+                                    {
+                                        segmentIndices = pointIndices[ i ];
+                                    }
+                                    int[] segmentMap = series.anctz( ref points, dataIndex, shiftedLinear, xOffsetable, ref segmentIndices );
+
+                                    bool simpleLine = true;
+                                    // A segment map from anctz switches lines wider than 1 to the
+                                    // non-simple path, where points and map go through the tasra
+                                    // conversions.
+                                    if ( segmentMap != null )
+                                    {
+                                        if ( series.m_lineStyle.m_dWidth > 1 )
+                                            simpleLine = false;
+                                        
+                                        series.anctq = segmentMap;
+                                        series.anctr = segmentIndices;
+                                    }
+
+                                    float lineWidth = (float)series.m_lineStyle.m_dWidth;
+                                    int lineColor = series.m_lineStyle.amyyw;
+                                    if ( series.IsHighlighted() )
+                                    {
+                                        if ( series.m_mouseHighlight == Highlight.Blink )
+                                        {
+                                            // amwyx counts blink draws and grows on every
+                                            // highlighted redraw.
+                                            amwyx++;
+                                            lineColor = series.m_lineStyle.amvlw.amvqe( amwyf, 50 ).amvqd();
+                                            // Highlight widens the line by 2, e.g. width 1 draws
+                                            // as 3, and mixes the colour at 50 with the highlight
+                                            // colour.
+                                            lineWidth = ( (float)series.m_lineStyle.m_dWidth + 2.0f );
+                                            series.amyys = true;
+                                        }
+                                        else if ( series.m_mouseHighlight == Highlight.Simple )
+                                        {
+                                            lineColor = series.m_lineStyle.amvlw.amvqe( tasnc.amwga( DefaultColors.amysl ), 50 ).amvqd();
+                                            lineWidth = ( (float)series.m_lineStyle.m_dWidth + 2.0f );
+                                            series.amyys = true;
+                                        }
+                                        else
+                                        {
+                                            series.amyys = false;
+                                        }
+                                    }
+                                    else
+                                    {
+                                        series.amyys = false;
+                                    }
+
+                                    tasjg renderType = tasjg.amvjg;
+
+                                    if ( dataIndex == 0 )
+                                    {
+                                        // Render type of the first stored primary object, or 0
+                                        // when there is none.
+                                        renderType = ( 0 < series.ancsw[ lineIndex ].amzoq.Count ? (tasjg)m_rd.anggv( series.ancsw[ lineIndex ].amzoq[ 0 ] ) : 0 );
+                                    }
+                                    else
+                                    {
+                                        if ( series.ancsx != null && 0 < series.ancsx.Count )
+                                        {
+                                            renderType = m_rd.anggv( series.ancsx[ 0 ] );
+                                        }
+                                    }
+                                    // A non-zero existing render type that differs from the one
+                                    // angbd returns sets amyna, so the next call frees the draw
+                                    // data before rebuilding and one list never mixes render
+                                    // types.
+                                    if ( (int)m_rd.angbd( renderType, ref series.ancsy, simpleLine ? points : tasra.amzsf( points ), appendMode, lineWidth, (tasis)series.m_lineStyle.m_enumPattern, (int)series.m_lineStyle.m_iPatternScale, (tasit)series.m_lineStyle.m_enumAntiAliasing, lineColor, series.m_lineStyle.amyyx, !simpleLine, continueFromFirst, simpleLine ? segmentMap : tasra.amzsi( segmentMap ) ) != (int)renderType && (int)renderType != 0 )
+                                    {
+                                        series.amyna = true;
+                                    }
+                                    if ( dataIndex == 0 )
+                                    {
+                                        series.ancsw[ lineIndex ].amzoo( series.ancsy );
+                                    }
+                                    else
+                                    {
+                                        series.ancsx.Add( series.ancsy );
+                                    }
+                                    // The slot is cleared once the object is stored, so the next
+                                    // segment starts empty.
+                                    series.ancsy = null;
+
+                                }
+							}
+							else
+							{
+								// Preserve old
+								if ( axisX.anfib )
+								{
+									// Keeps the counters and last x at their values from entry,
+									// undoing what angof wrote, so an unchanged segment is shifted
+									// next time from the same reference.
+									series.ancdj = lastPixelX;
+									series.ancdb = lastSegmentCount;
+									series.ancte = xValue;
+								}
+							}
+						}
+						// Nothing was drawn, so the state from entry is put back and
+						// segmentsChanged cleared; the shift block below then runs only if a shift
+						// was already required.
+						if ( !lineAdded && !series.ancts )
+						{
+							series.ancdb = lastSegmentCount;
+							series.ancte = xValue;
+							series.ancdj = lastPixelX;
+							segmentsChanged = false;
+						}
+					}
+					else
+					{
+						if ( !series.ancts )
+						{
+							series.ancdb = lastSegmentCount;
+							series.ancte = xValue;
+							series.ancdj = lastPixelX;
+							segmentsChanged = false;
+						}
+					}
+				}
+				else
+				{
+					if ( axisX.anfib )
+					{
+						// Compute offset based on internal Visible range
+						if ( axisX.m_enumScrollMode == XAxisScrollMode.Scrolling )
+						{
+							pixelOffset = axisX.anapc(previousXMin, false) - axisX.anapc(xMin, false);
+
+							if ( series.m_bScrollModeShiftPixelRounding )
+							{
+								pixelOffset = amxyr( series, pixelOffset );
+							}
+						}
+						shiftRequired = true;
+						shiftFromVisibleRange = true;
+					}
+				}
+
+				if ( shiftRequired && axisX.anfib &&
+					axisX.m_enumScrollMode == XAxisScrollMode.Scrolling && xValue != double.MinValue )
+				{
+					// Replaces any earlier offset: the shift is measured between the xMax of the
+					// last line draw and the new xMax, e.g. pixels 320 and 300 give 20.
+					pixelOffset = axisX.anapc(series.ancsm, false) - axisX.anapc(xMax, false);
+					series.anctg = shiftRemainder;
+
+					if ( series.m_bScrollModeShiftPixelRounding )
+					{
+						pixelOffset = amxyr( series, pixelOffset );
+					}
+
+					series.ancdj += pixelOffset;
+					// With a single stored line object, its end x moves by the same offset so the
+					// next join still matches.
+					if ( series.ancsw[ lineIndex ].amzoq.Count == 1 )
+					{
+						series.anctd += pixelOffset;
+					}
+				}
+				if ( segmentsChanged || shiftRequired || ( appendMode && series.ancts ) )
+				{
+					if ( dataIndex == 0 )
+					{
+						tasog shiftedLine = null;
+						if ( axisX.m_enumScrollMode == XAxisScrollMode.Scrolling )
+						{
+							if ( shiftFromVisibleRange )
+							{
+								shiftedLine = m_rd.angdb(series.ancsw[lineIndex].amzoq, pixelOffset);
+
+								series.ancue( lineIndex, pixelOffset );
+							}
+							else
+							{
+								// Thick lines of style amvim pass the data-breaking state on;
+								// every other line passes true.
+								if (series.m_lineStyle.amyyx == tasiw.amvim && series.m_lineStyle.m_dWidth > 1)
+								{
+									shiftedLine = m_rd.amtgs(series.ancsw[lineIndex].amzoq, pixelOffset, !series.m_dataBreaking.m_bEnabled);
+								}
+								else
+								{		
+									shiftedLine = m_rd.amtgs(series.ancsw[lineIndex].amzoq,
+									pixelOffset, true );
+								}
+
+								series.ancue( lineIndex, pixelOffset );
+							}
+							if ( shiftedLine != null )
+							{
+								series.ancsw[ lineIndex ].amzoo( shiftedLine );
+								shiftedLine = null;
+							}
+						}
+						else
+						{
+
+							// Colour is updated only for solid lines while sweeping over more than
+							// one page.
+							bool updateLineColor = ( series.m_lineStyle.m_enumPattern == LinePattern.Solid && ( axisX.m_enumScrollMode == XAxisScrollMode.Sweeping && sweepPageCount > 1 ) );
+
+							tasog firstLine = null;
+							if ( series.ancsw[ lineIndex ].amzoq.Count > 1 )
+							{
+								shiftedLine = m_rd.amtgs(series.ancsw[lineIndex].amzoq, false, true);
+								series.ancsw[ lineIndex ].amzoq.Clear();
+								if ( shiftedLine != null )
+								{
+									series.ancsw[ lineIndex ].amzoo( shiftedLine );
+								}
+							}
+							if ( series.ancsw[ lineIndex ].amzoq.Count > 0 )
+							{
+								firstLine = series.ancsw[ lineIndex ].amzoq[ 0 ];
+							}
+
+							// Don't change color if terminal point
+							if ( updateLineColor && m_rd.angds( firstLine ) )
+							{
+								updateLineColor = false;
+								if ( series.anctj != null )
+								{
+									m_rd.amthp(ref series.anctj);
+									series.anctj = null;
+								}
+							}
+							if ( updateLineColor && series.ancsw[ lineIndex ].amzoq.Count > 0 )
+							{
+								series.anctj = m_rd.angdt(series.anctj, firstLine, true, out series.ancnf);
+							}
+						}
+					}
+					else
+					{
+						tasog shiftedSecondary = null;
+
+						if ( axisX.m_enumScrollMode == XAxisScrollMode.Scrolling )
+						{
+							shiftedSecondary = m_rd.amtgs(series.ancsx, pixelOffset, true);
+
+
+						}
+						else
+						{
+							shiftedSecondary = m_rd.amtgs(series.ancsx, false, true);
+						}
+						if ( shiftedSecondary != null )
+						{
+							series.ancsx.Add( shiftedSecondary );
+						}
+					}
+				}
+
+				series.ancsy = null;
+				// Stored for the change test and offset computation on the next call.
+				series.ancsm = xMax;
+
+			}
+
+			if ( series.m_bPointsVisible )
+			{
+				bool lotsOfPixels = false;
+				bool shiftPointsFromVisibleRange = false;
+				int lastPointCount = series.ancso;
+				xValue = series.ancsl;
+				float lastPointsX = series.anctf;
+
+				bool rebuildPoints = false;
+				bool pointsShifted = false;
+
+				if ( ( dataIndex == 0 && updateMain ) || ( dataIndex == 1 && updateSecondary ) )
+				{
+					int clearMode = 0;
+					if ( dataIndex == 0 )
+					{
+						if ( series.ancta.Count == 0 )
+						{
+							clearMode = 1;
+						}
+					}
+					else if ( series.anctb.Count == 0 )
+					{
+						// Secondary points use clear mode 3, where lines and error bars use 2.
+						clearMode = 3;
+					}
+					PointFloat[] points = series.ancka( xMin, xMax, amwza, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, dataIndex, position, clearMode, shiftRemainder, out var pointColors );
+
+					// Re-read after ancka, which may change it.
+					lineIndex = series.anckg();
+
+					rebuildPoints = !( series.ancso == lastPointCount );
+					if ( series is FreeformPointLineSeries )
+						rebuildPoints = true;
+
+					// LotsOfPixels gets its own bitmap path only without scrolling; while
+					// scrolling it is drawn as pixel points.
+					if ( axisX.m_enumScrollMode == XAxisScrollMode.None )
+						lotsOfPixels = series.m_pointsOptimization == PointsRenderOptimization.LotsOfPixels;
+
+					// Update all
+					if ( rebuildPoints )
+					{
+						// Points compute their own offset only when the line is hidden, since
+						// otherwise the line path already moved xValue.
+						if ( axisX.anfib && xValue != double.MinValue && !series.m_bLineVisible &&
+							axisX.m_enumScrollMode == XAxisScrollMode.Scrolling )
+						{
+							pixelOffset = axisX.anapc(xValue, false) - lastPointsX;
+
+							if ( series.m_bScrollModeShiftPixelRounding )
+							{
+								pixelOffset = amxyr( series, pixelOffset );
+							}
+						}
+
+						PointColoringTarget colorizeArg = PointColoringTarget.Off;
+
+						if ( series is IPerPointColoredSeries)
+						{
+							colorizeArg = (series as IPerPointColoredSeries).PointColoringTaget;
+						}
+
+						if ( points != null )
+						{
+							if ( series.m_pointStyle.m_enumShape == Shape.Bitmap )
+							{
+								// Update bitmap brush if changed
+								if ( series.m_pointStyle.amtqi < 0 ||
+									m_rd.amuoj( series.m_pointStyle.amtqi ) )
+								{
+									series.m_pointStyle.amtqi = m_rd.amune( series.m_pointStyle.amylu,
+										series.m_pointStyle.m_iBitmapAlphaLevel );
+								}
+							}
+
+							tasog.amwon(ref series.ancsz);
+
+							bool pixelPoints = ( series.m_pointsOptimization == PointsRenderOptimization.Pixels ||
+								( series.m_pointsOptimization == PointsRenderOptimization.LotsOfPixels && axisX.m_enumScrollMode != XAxisScrollMode.None ) );
+
+							if ( series.IsHighlighted() )
+							{
+								ColorRD color = series.m_pointStyle.amyme;
+								ColorRD gradientColor = series.m_pointStyle.amymf;
+								ColorRD borderColor = series.m_pointStyle.amzds;
+								series.amyys = true;
+								ColorRD highlightColor;
+								if ( series.m_mouseHighlight == Highlight.Blink )
+								{
+									amwyx++;
+									highlightColor = amwyf;
+								}
+								else
+								{
+									highlightColor = tasnc.amwga( DefaultColors.amysl );
+								}
+								color = series.m_pointStyle.amyme.amvqe( highlightColor, 50 );
+								gradientColor = series.m_pointStyle.amymf.amvqe( highlightColor, 50 );
+								borderColor = series.m_pointStyle.amzds.amvqe( highlightColor, 50 );
+
+								if ( colorizeArg != PointColoringTarget.Off )
+								{
+									int highlightArgb = highlightColor.amvqd();
+									// Above 100000 colours the blend runs in parallel; each index
+									// is written only by its own iteration.
+									if ( 100000 < pointColors.Length )
+									{
+										System.Threading.Tasks.Parallel.For( 0, pointColors.Length, tasei.amsvv, index => pointColors[ index ] = tasnc.amwiw( pointColors[ index ], highlightArgb, 50 ) );
+									}
+									else
+									{
+										for ( int i = 0; i < pointColors.Length; i++ )
+										{
+											pointColors[ i ] = tasnc.amwiw( pointColors[ i ], highlightArgb, 50 );
+										}
+									}
+								}
+
+								taskg pointStyle = tasnc.amwio( series.m_pointStyle );
+								pointStyle.amvpk = color.amvqd();
+								pointStyle.amvpl = gradientColor.amvqd();
+								pointStyle.amvpm = borderColor.amvqd();
+
+								m_rd.amwbx(ref series.ancsz, points, pointStyle, !series.m_bUserInteraction, pixelPoints, pointColors, colorizeArg);
+
+							}
+							else
+							{
+								series.amyys = false;
+								if ( lotsOfPixels )
+								{
+									RectangleRD bounds;
+									if ( dataIndex == 0 )
+									{
+										bounds = RectangleRD.amvlm( axisX.anfhx, m_viewXY.analy );
+									}
+									else
+									{
+										bounds = RectangleRD.amvlm( axisX.anfhy, m_viewXY.analy );
+									}
+									// Grows the area by one pixel each way, e.g. 400x300 becomes
+									// 401x301.
+									bounds.Width += 1;
+									bounds.Height += 1;
+									series.anctn = m_rd.angke( points, dataIndex, bounds );
+
+									tasnc.amwhv( this, ref series.ancth );
+									series.ancth = m_rd.amune( series.anctn, series.m_pointStyle.amyme, bounds );
+									// Bitmap width kept alongside the bitmap in ancth.
+									series.ancto = (int)bounds.Width;
+								}
+								else
+								{
+									m_rd.amwbx(ref series.ancsz, points, tasnc.amwio(series.m_pointStyle), !series.m_bUserInteraction, pixelPoints, pointColors, colorizeArg);
+								}
+							}
+						}
+					}
+					else
+					{
+						if ( axisX.anfib )
+						{
+							series.anctf = lastPointsX;
+						}
+					}
+				}
+				else
+				{
+					if ( axisX.anfib )
+					{
+						// Compute offset based on internal Visible range
+						if ( !series.m_bLineVisible && axisX.m_enumScrollMode == XAxisScrollMode.Scrolling )
+						{
+							pixelOffset = axisX.anapc(series.m_stat.VisibleXMin, false) - axisX.anapc(xMin, false);
+							// anctf moves by the unrounded offset; rounding is applied to
+							// pixelOffset only afterwards.
+							series.anctf += pixelOffset;
+
+							if ( series.m_bScrollModeShiftPixelRounding )
+							{
+								pixelOffset = amxyr( series, pixelOffset );
+							}
+							pointsShifted = true;
+						}
+						shiftPointsFromVisibleRange = true;
+						shiftRequired = true;
+					}
+				}
+
+				if ( shiftRequired && axisX.anfib && !series.m_bLineVisible &&
+					axisX.m_enumScrollMode == XAxisScrollMode.Scrolling )
+				{
+					pixelOffset = axisX.anapc(series.ancsn, false) - axisX.anapc(xMax, false);
+					if ( pointsShifted )
+					{
+						series.anctg = shiftRemainder;
+					}
+
+					// This offset is rounded whatever m_bScrollModeShiftPixelRounding holds.
+					pixelOffset = amxyr( series, pixelOffset );
+				}
+				// Point geometry is shifted only while ancth is negative; after the lots-of-pixels
+				// path stores a value there, this block is skipped.
+				if ( ( rebuildPoints || shiftRequired ) && 0 > series.ancth )
+				{
+					if ( dataIndex == 0 )
+					{
+						tasog shiftedPoints = null;
+						if ( series.ancsz != null )
+						{
+							// The newly built points object joins the list before the list is
+							// shifted, so it moves with the rest.
+							series.ancta[ lineIndex ].amzoo( series.ancsz );
+						}
+						if ( axisX.m_enumScrollMode == XAxisScrollMode.Scrolling )
+						{
+							if ( shiftPointsFromVisibleRange )
+							{
+								shiftedPoints = m_rd.angdb(series.ancta[lineIndex].amzoq, pixelOffset);
+							}
+							else
+							{
+								shiftedPoints = m_rd.amtgs(series.ancta[lineIndex].amzoq, pixelOffset, true);
+							}
+						}
+						else
+						{
+							shiftedPoints = m_rd.amtgs(series.ancta[lineIndex].amzoq, false, true);
+						}
+						if ( shiftedPoints != null )
+						{
+							series.ancta[ lineIndex ].amzoo( shiftedPoints );
+						}
+					}
+					else
+					{
+						if ( series.ancsz != null )
+						{
+							series.anctb.Add(series.ancsz);
+						}
+						tasog shiftedSecondaryPoints = null;
+						if ( axisX.m_enumScrollMode == XAxisScrollMode.Scrolling )
+						{
+							shiftedSecondaryPoints = m_rd.amtgs(series.anctb, pixelOffset, true);
+						}
+						else
+						{
+							shiftedSecondaryPoints = m_rd.amtgs(series.anctb, false, true);
+						}
+						if ( shiftedSecondaryPoints != null )
+						{
+							series.anctb.Add( shiftedSecondaryPoints );
+						}
+					}
+					series.ancsz = null;
+				}
+				series.ancsn = xMax;
+			}
+			// Updated last; any early return above leaves the previous minimum for the next
+			// offset.
+			series.m_stat.VisibleXMin = xMin;
+		}
+
+		/// <summary>
+		/// Draws a stock series only when it is visible, has ancya not zero and belongs to the
+		/// given X axis.
+		/// </summary>
+		private void amxyf( StockSeries series, int dataIndex, AxisX axisX, double xMin, double xMax, double position, int pageCount )
+		{
+			if ( !series.ancws( m_viewXY ) )
+			{
+				series.anglb( m_viewXY );
+			}
+
+			// The X axis is looked up only while unset and only for an index inside the list; an
+			// out-of-range index leaves it null and the axis test below returns.
+			if ( series.amzcp == null && series.m_iAssignXAxisIndex >= 0 )
+			{
+				if ( series.m_iAssignXAxisIndex < (( m_viewXY.m_listXAxes != null ) ? ( m_viewXY.m_listXAxes.Count ) : ( 0 )) )
+				{
+					series.amzcp = m_viewXY.m_listXAxes[ series.m_iAssignXAxisIndex ];
+				}
+			}
+
+			if ( !series.m_bVisible || series.amzcp != axisX )
+			{
+				return;
+			}
+			if ( series.ancya == 0 )
+			{
+				return;
+			}
+
+			if ( !m_viewXY.anapy( series ) )
+			{
+				throw new ChartException( this, MessageType.InvalidAxisIndexForSeries, tastd.anfys(76963), false );
+			}
+			if ( !m_viewXY.anapz( series ) )
+			{
+				throw new ChartException( this, MessageType.InvalidAxisIndexForSeries, tastd.anfys(77037), false );
+			}
+
+			int axisYIndex = -1;
+			if ( m_viewXY.m_listYAxes != null )
+			{
+				axisYIndex = m_viewXY.m_listYAxes.IndexOf( series.amzcq );
+			}
+			YAxesLayout yAxesLayout = YAxesLayout.Layered;
+			if ( m_viewXY.m_axisLayout != null )
+			{
+				yAxesLayout = m_viewXY.m_axisLayout.m_YAxesLayout;
+			}
+			// Layered layout forces index 0 before the negative test, so the return below can only
+			// happen in other layouts.
+			if ( yAxesLayout == YAxesLayout.Layered )
+			{
+				axisYIndex = 0;
+			}
+
+			if ( axisYIndex < 0 )
+			{
+				return;
+			}
+
+			// Here ancsv is tested before being reset, the reverse of the point-line path; a true
+			// value left from before stops this draw.
+			if ( !series.m_bVisible || series.amzcq == null || series.ancsv )
+			{
+				return;
+			}
+
+			series.ancsv = false;
+			series.ancxa(ref series.ancsv);
+			amxyv( series, xMin, xMax, dataIndex, position );
+		}
+		#endregion
+	}
+}

@@ -1,0 +1,797 @@
+using System;
+using System.Collections.Generic;
+using ElvaRo.RenderingDefinitions;
+
+namespace ElvaRo.WPF.ChartingMVVM
+{
+	public sealed partial class LanneRen : System.Windows.Controls.ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, System.IDisposable, System.Windows.Markup.IComponentConnector
+	{
+		/// <summary>
+		///     Renders the visible legend boxes of the XY view.
+		/// </summary>
+		internal void RenderLegendBoxes()
+		{
+			if (m_viewXY.m_listLegendBoxes == null ||
+				m_viewXY.m_listLegendBoxes.Count < 1)
+			{
+				return;
+			}
+
+			// No renderer state is touched unless at least one box is visible.
+			bool bDrawRequired = false;
+			{
+				IList<ElvaRo.WPF.ChartingMVVM.Views.ViewXY.LegendBoxXY> listLegendBoxes = m_viewXY.m_listLegendBoxes;
+				foreach (ElvaRo.WPF.ChartingMVVM.Views.ViewXY.LegendBoxXY legendBox in listLegendBoxes ?? tasph<ElvaRo.WPF.ChartingMVVM.Views.ViewXY.LegendBoxXY>.amsyy)
+				{
+					if (legendBox.m_bVisible)
+					{
+						bDrawRequired = true;
+						break;
+					}
+				}
+			}
+			if (!bDrawRequired)
+			{
+				return;
+			}
+
+			// amxzq may change analy. It is put back here and passed to amwbr when it changed.
+			RectangleRD rectOldGraphRect = m_viewXY.analy;
+
+			m_rd.amwcm(false);
+
+			amxkz();
+
+			// Every index is passed, hidden boxes included.
+			for (int iIndex = 0; iIndex < m_viewXY.m_listLegendBoxes.Count; ++iIndex)
+			{
+				amxzq(iIndex);
+			}
+
+			if (rectOldGraphRect != m_viewXY.analy)
+			{
+				m_viewXY.analy = rectOldGraphRect;
+				m_rd.amwbr(m_viewXY.analy, 0.0, ColorRD.White, ColorRD.White, ref amxfv);
+			}
+			// This always ends with RectangleRD.Empty, whatever rectangle was set before.
+			m_rd.amwbu(RectangleRD.Empty);
+		}
+
+		private void RenderChartEventMarkers(ElvaRo.WPF.ChartingMVVM.Axes.AxisX xAxis, double startValue, double endValue, int renderIndex, global::tasqq graphArea = null)
+		{
+			if (m_viewXY.m_listChartEventMarkers == null ||
+				m_viewXY.m_listChartEventMarkers.Count < 1)
+			{
+				return;
+			}
+
+			float fX, fY;
+			// Labels are collected per clipping mode and passed to amwbs only after every marker
+			// shape. Each group goes under the same rectangle its markers were drawn with.
+			List<global::tasjw> listSeriesDataFull = new List<global::tasjw>();
+			List<global::tasjw> listSeriesDataClipped = new List<global::tasjw>();
+			List<global::tasjw> listSeriesDataClippedYOver = new List<global::tasjw>(9);
+
+			RectangleRD rectAtmGraphRect = m_rd.amwbt();
+			RectangleRD graphRectYOverride = RectangleRD.amvlm(m_viewXY.analy, rectAtmGraphRect);
+			if (m_viewXY.m_listChartEventMarkers != null)
+			{
+				IList<ElvaRo.WPF.ChartingMVVM.EventMarkers.ChartEventMarker> listMarkers = m_viewXY.m_listChartEventMarkers;
+				foreach (ElvaRo.WPF.ChartingMVVM.EventMarkers.ChartEventMarker marker in listMarkers ?? tasph<ElvaRo.WPF.ChartingMVVM.EventMarkers.ChartEventMarker>.amsyy)
+				{
+					// Binding happens before the visibility check, so hidden markers are attached
+					// too.
+					if (marker.amzcp == null &&
+						marker.m_bBindToXAxis)
+					{
+						marker.anglb(m_viewXY);
+					}
+
+					if (!marker.m_bVisible)
+					{
+						continue;
+					}
+
+					if (marker.m_bBindToXAxis)
+					{
+						// A marker is drawn only in the pass for its own X axis, and only when
+						// anfjz accepts its X value.
+						if (marker.amzcp != xAxis ||
+							!ElvaRo.WPF.ChartingMVVM.Axes.AxisX.anfjz(xAxis, 0, marker.m_dXValue, marker.m_bClipInsideXRange))
+						{
+							continue;
+						}
+
+						fX = xAxis.anapc(marker.m_dXValue, startValue, endValue);
+					}
+					else
+					{
+						fX = 0.0f;
+					}
+
+					// With amwyz 400, top margin 30 and bottom margin 50, GraphCenter gives 190
+					// and GraphBottom gives 350. An unknown value falls back to GraphCenter.
+					switch (marker.m_enumVertPosition)
+					{
+						case ChartEventMarkerVerticalPosition.Top:
+							fY = 0;
+							break;
+						case ChartEventMarkerVerticalPosition.GraphTop:
+							fY = m_viewXY.m_iMarginTop;
+							break;
+						case ChartEventMarkerVerticalPosition.GraphCenter:
+							fY = (amwyz - m_viewXY.m_iMarginBottom + m_viewXY.m_iMarginTop) / 2f;
+							break;
+						case ChartEventMarkerVerticalPosition.GraphBottom:
+							fY = (amwyz - m_viewXY.m_iMarginBottom);
+							break;
+						case ChartEventMarkerVerticalPosition.Bottom:
+							fY = amwyz;
+							break;
+						default:
+							fY = (amwyz - m_viewXY.m_iMarginBottom + m_viewXY.m_iMarginTop) / 2f;
+							break;
+					}
+
+					if (marker.amzco) // if direct coordinates (by mouse), set the coordinates
+					{
+						if (marker.m_bBindToXAxis)
+						{
+							fX = xAxis.anapc(marker.amzcn.X, false, (global::tasqq)null) + (float)-marker.m_offset.m_iX;
+						}
+						else
+						{
+							fX = marker.amzbx + marker.amzbz + (float)-marker.m_offset.m_iX + (float)marker.anbyn;
+						}
+						fY = marker.amzby + marker.amzca + (float)-marker.m_offset.m_iY + (float)marker.anbyo;
+					}
+					else
+					{ // the marker remains at same position relative to values/coords
+						ElvaRo.WPF.ChartingMVVM.Axes.AxisX axisX = xAxis;
+						ElvaRo.WPF.ChartingMVVM.Axes.AxisY axisY = marker.amzcq;
+						if (axisX == null)
+						{
+							axisX = m_viewXY.m_listXAxes != null ? m_viewXY.m_listXAxes[0] : null;
+						}
+
+						if (axisY == null)
+						{
+							axisY = m_viewXY.m_listYAxes != null ? m_viewXY.m_listYAxes[0] : null;
+						}
+
+						axisX.anfjc((int)fX + marker.anbyn, out double dX, marker.m_bClipInsideGraph);
+						axisY.anfjc(fY, out double dY);
+						marker.amzcn = new PointDouble2D(dX, dY);
+					}
+
+					// For markers with direct coordinates this adds back the offset subtracted
+					// above, so the offset cancels. If anapc gives 120 and m_iX is 5, then 120 - 5
+					// + 5 = 120.
+					fX += marker.m_offset.m_iX;
+					fY += marker.m_offset.m_iY;
+
+					// These are the three clipping modes. ClipInsideGraph uses graphRectYOverride.
+					// With neither flag set, the rectangle is Empty. With only ClipInsideXRange
+					// set, the current rectangle stays. The rectangle read by amwbt is put back
+					// after each one.
+					if (marker.m_bClipInsideGraph) // temporarily change the graph renderect since this marker is for graph/bottom GUI only
+					{
+						m_rd.amwbu(graphRectYOverride);
+						RenderEventMarker(fX, fY, marker, renderIndex, ref listSeriesDataClipped, marker.m_bClipInsideXRange || marker.m_bClipInsideGraph, false, graphArea);
+						m_rd.amwbu(rectAtmGraphRect);
+					}
+					else if (!marker.m_bClipInsideXRange)
+					{
+						m_rd.amwbu(RectangleRD.Empty);
+						RenderEventMarker(fX, fY, marker, renderIndex, ref listSeriesDataFull, marker.m_bClipInsideXRange || marker.m_bClipInsideGraph, false, graphArea);
+						m_rd.amwbu(rectAtmGraphRect);
+					}
+					else
+					{
+						m_rd.amwbu(rectAtmGraphRect);
+						RenderEventMarker(fX, fY, marker, renderIndex, ref listSeriesDataClippedYOver, marker.m_bClipInsideXRange || marker.m_bClipInsideGraph, false, graphArea);
+					}
+
+					// renderIndex 0 reads anekp and any other value reads anekq. The int casts
+					// truncate.
+					if (renderIndex == 0)
+					{
+						marker.anekr = (int)marker.anekp.X;
+						marker.aneks = (int)marker.anekp.Y;
+					}
+					else
+					{
+						marker.anekr = (int)marker.anekq.X;
+						marker.aneks = (int)marker.anekq.Y;
+					}
+				}
+			}
+
+			if (0 < listSeriesDataFull.Count)
+			{
+				m_rd.amwbu(RectangleRD.Empty);
+				m_rd.amwbs(listSeriesDataFull, false);
+				m_rd.amwbu(rectAtmGraphRect);
+			}
+
+			if (0 < listSeriesDataClippedYOver.Count)
+			{
+				m_rd.amwbu(rectAtmGraphRect);
+				m_rd.amwbs(listSeriesDataClippedYOver, false);
+			}
+
+			if (0 < listSeriesDataClipped.Count)
+			{
+				m_rd.amwbu(graphRectYOverride);
+				m_rd.amwbs(listSeriesDataClipped, false);
+				m_rd.amwbu(rectAtmGraphRect);
+			}
+		}
+
+		private void RenderSeriesEventMarkers(double startValue, double endValue, ElvaRo.WPF.ChartingMVVM.SeriesXY.SeriesBaseXY series, int renderIndex, int secondaryIndex)
+		{
+			// The series is attached before the axis checks below. A failed check throws
+			// ChartException, and nothing is drawn.
+			if (!series.ancws(m_viewXY))
+			{
+				series.anglb(m_viewXY);
+			}
+
+			if (!m_viewXY.anapy(series))
+			{
+				throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, tastd.anfys(75807));
+			}
+
+			if (!m_viewXY.anapz(series))
+			{
+				throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, tastd.anfys(75841));
+			}
+
+			// Missing axes end the call quietly.
+			if (series.amzcq == null || series.amzcp == null)
+			{
+				return;
+			}
+
+			series.amzcq.GetGraphSegmentTopAndHeight(out float fGraphSegmentTopY, out float fGraphSegmentHeight);
+
+			bool showErrorNoData = false;
+			bool showErrorNotTrackable = false;
+
+			List<global::tasjw> listSeriesDataClipped = new List<global::tasjw>();
+			List<global::tasjw> listSeriesDataClippedYOverride = new List<global::tasjw>();
+			IList<ElvaRo.WPF.ChartingMVVM.EventMarkers.SeriesEventMarker> liSoVi;
+
+
+			dcneh chartObjectHelper = null;
+			bool bIsChartObjectBasedSeriesIsAffectedByScrollbar = false;
+			// Only these series families supply markers; any other series gets an empty list.
+			// StockSeries always leaves the scrollbar flag false.
+			if (series is ElvaRo.WPF.ChartingMVVM.SeriesXY.PointLineSeriesBase)
+			{
+				ElvaRo.WPF.ChartingMVVM.SeriesXY.PointLineSeriesBase ls = series as ElvaRo.WPF.ChartingMVVM.SeriesXY.PointLineSeriesBase;
+				if (ls.m_listSeriesEventMarkers != null)
+				{
+					liSoVi = ls.m_listSeriesEventMarkers;
+					liSoVi = liSoVi ?? tasph<ElvaRo.WPF.ChartingMVVM.EventMarkers.SeriesEventMarker>.amsyy;
+				}
+				else
+				{
+					liSoVi = new List<ElvaRo.WPF.ChartingMVVM.EventMarkers.SeriesEventMarker>();
+				}
+
+				if (ls is ElvaRo.WPF.ChartingMVVM.SeriesXY.HighLowSeriesBase)
+				{
+					chartObjectHelper = new dcneh((ls as ElvaRo.WPF.ChartingMVVM.SeriesXY.HighLowSeriesBase).ancdo);
+				}
+				else if (ls is ElvaRo.WPF.ChartingMVVM.SeriesXY.ProgressiveSingleLineSeriesBase)
+				{
+					chartObjectHelper = new dcneh((ls as ElvaRo.WPF.ChartingMVVM.SeriesXY.ProgressiveSingleLineSeriesBase).ancdo);
+				}
+				bIsChartObjectBasedSeriesIsAffectedByScrollbar = ls.ancdh;
+			}
+			else if (series is ElvaRo.WPF.ChartingMVVM.SeriesXY.BlockSeriesBase)
+			{
+				ElvaRo.WPF.ChartingMVVM.SeriesXY.BlockSeriesBase ls = series as ElvaRo.WPF.ChartingMVVM.SeriesXY.BlockSeriesBase;
+				if (ls.m_listSeriesEventMarkers != null)
+				{
+					liSoVi = ls.m_listSeriesEventMarkers;
+					liSoVi = liSoVi ?? tasph<ElvaRo.WPF.ChartingMVVM.EventMarkers.SeriesEventMarker>.amsyy;
+				}
+				else
+				{
+					liSoVi = new List<ElvaRo.WPF.ChartingMVVM.EventMarkers.SeriesEventMarker>();
+				}
+
+				if (ls is ElvaRo.WPF.ChartingMVVM.SeriesXY.SampleDataBlockSeries ||
+					ls is ElvaRo.WPF.ChartingMVVM.SeriesXY.LiteLineSeries)
+				{
+					chartObjectHelper = new dcneh(ls.ancdo);
+				}
+				else if (ls is ElvaRo.WPF.ChartingMVVM.SeriesXY.LiteFreeformLineSeries)
+				{
+					chartObjectHelper = new dcneh(ls.ancdo);
+				}
+				bIsChartObjectBasedSeriesIsAffectedByScrollbar = ls.ancdh;
+			}
+			else if (series is ElvaRo.WPF.ChartingMVVM.SeriesXY.StockSeries)
+			{
+				ElvaRo.WPF.ChartingMVVM.SeriesXY.StockSeries ls = series as ElvaRo.WPF.ChartingMVVM.SeriesXY.StockSeries;
+				if (ls.m_listSeriesEventMarkers != null)
+				{
+					liSoVi = ls.m_listSeriesEventMarkers;
+					liSoVi = liSoVi ?? tasph<ElvaRo.WPF.ChartingMVVM.EventMarkers.SeriesEventMarker>.amsyy;
+				}
+				else
+				{
+					liSoVi = new List<ElvaRo.WPF.ChartingMVVM.EventMarkers.SeriesEventMarker>();
+				}
+				chartObjectHelper = new dcneh(ls.ancdo);
+			}
+			else
+			{
+				liSoVi = new List<ElvaRo.WPF.ChartingMVVM.EventMarkers.SeriesEventMarker>();
+			}
+
+			// With no markers, the error flags are never reported.
+			if (liSoVi.Count > 0)
+			{
+				RectangleRD rectAtmGraphRect = m_rd.amwbt();
+				int iNewHeight = (amwza - amxgg - amxgi);
+				float fNewTop = amxgg;
+				float fNewHeight = (amwza - amxgi);
+
+				ElvaRo.WPF.ChartingMVVM.Axes.AxisX axisX = null;
+				double dStartValue = 0.0;
+				double dEndValue = 0.0;
+				double dValueLength = 0.0;
+
+				// axisX is still null here, and amzcp was checked non-null above, so amxrc always
+				// runs and fills axisX and the value range.
+				if (series.amzcp != axisX)
+				{
+					amxrc(series
+					, startValue, endValue, renderIndex
+					, ref iNewHeight, ref fNewTop, ref fNewHeight
+					, out axisX
+					, ref dStartValue, ref dEndValue, out dValueLength);
+				}
+
+				foreach (ElvaRo.WPF.ChartingMVVM.EventMarkers.SeriesEventMarker marker in liSoVi)
+				{
+					if (marker == null)
+					{
+						continue;
+					}
+
+					bool showingVarianceValuedMarker = false;
+					marker.anglb(series);
+					// When aneln returns false, the marker is skipped. Its error flags are
+					// reported once after the loop.
+					if (marker.aneln(chartObjectHelper, m_viewXY, series
+										, axisX, startValue, endValue, renderIndex, secondaryIndex
+										, iNewHeight, fNewTop, fNewHeight
+										, fGraphSegmentTopY, fGraphSegmentHeight
+										, dValueLength, dStartValue, dEndValue, bIsChartObjectBasedSeriesIsAffectedByScrollbar
+										, ref showErrorNoData, ref showErrorNotTrackable
+										, out showingVarianceValuedMarker, out float fStartX, out float fStartY, out float fStartYVariance))
+					{
+						// Despite the names, listSeriesDataClipped gets the labels of unclipped
+						// markers, which are flushed under RectangleRD.Empty.
+						// listSeriesDataClippedYOverride gets the labels of clipped markers, which
+						// are flushed under the current rectangle.
+						if (!marker.m_bClipInsideGraph)
+						{
+							m_rd.amwbu(RectangleRD.Empty);
+							RenderEventMarker(fStartX, fStartY, marker, renderIndex, ref listSeriesDataClipped, marker.m_bClipInsideGraph, false);
+
+							// A variance marker draws a second shape at the same X.
+							if (showingVarianceValuedMarker)
+							{
+								RenderEventMarker(fStartX, fStartYVariance, marker, renderIndex, ref listSeriesDataClipped, marker.m_bClipInsideGraph, false);
+							}
+						}
+						else
+						{
+							m_rd.amwbu(rectAtmGraphRect);
+							RenderEventMarker(fStartX, fStartY, marker, renderIndex, ref listSeriesDataClippedYOverride, marker.m_bClipInsideGraph, false);
+
+							if (showingVarianceValuedMarker)
+							{
+								RenderEventMarker(fStartX, fStartYVariance, marker, renderIndex, ref listSeriesDataClippedYOverride, marker.m_bClipInsideGraph, false);
+							}
+						}
+
+						if (renderIndex == 0)
+						{
+							marker.anekr = (int)marker.anekp.X;
+							marker.aneks = (int)marker.anekp.Y;
+						}
+						else
+						{
+							marker.anekr = (int)marker.anekq.X;
+							marker.aneks = (int)marker.anekq.Y;
+						}
+					}
+				}
+
+				if (0 < listSeriesDataClipped.Count)
+				{
+					m_rd.amwbu(RectangleRD.Empty);
+					m_rd.amwbs(listSeriesDataClipped, false);
+					// The label objects are disposed once they have been passed to amwbs.
+					foreach (global::tasjw objTitle in listSeriesDataClipped)
+					{
+						objTitle.Dispose();
+					}
+				}
+
+				if (0 < listSeriesDataClippedYOverride.Count)
+				{
+					m_rd.amwbu(rectAtmGraphRect);
+					m_rd.amwbs(listSeriesDataClippedYOverride, false);
+					foreach (global::tasjw objTitle in listSeriesDataClippedYOverride)
+					{
+						objTitle.Dispose();
+					}
+				}
+
+				m_rd.amwbu(rectAtmGraphRect);
+
+				if (showErrorNoData)
+				{
+					amxpa(MessageSeverity.Information, MessageType.InvalidSeriesResolverDataWithSeriesEventMarker, this, tastd.anfys(76171), "");
+				}
+
+				if (showErrorNotTrackable)
+				{
+					amxpa(MessageSeverity.Information, MessageType.SeriesIsNotTrackable, this, tastd.anfys(75416), "");
+				}
+			}
+		}
+		private void RenderEventMarker<TStyle>(float x, float y, ElvaRo.WPF.ChartingMVVM.EventMarkers.EventMarkerCommonBase<TStyle> marker, int renderIndex, ref List<global::tasjw> titleObjects, bool clipToGraphWidth, bool renderImmediately, global::tasqq graphArea = null)
+			where TStyle : ChartNode
+		{
+			// An amyov coordinate leaves everything untouched, so anekp, anekq and the label cache
+			// keep their previous values.
+			if (ChartTools.amyov(x) || ChartTools.amyov(y))
+			{
+				return;
+			}
+
+			global::tasqt pointShapeStyle = marker.angrf;
+			float fPointSize = (float)pointShapeStyle.amzpg;
+
+			m_rd.amwcm(pointShapeStyle.amzpf);
+
+			Shape pst = pointShapeStyle.amzpa;
+
+			// The shape is culled only by its horizontal extent. With amzor 10 and a left margin
+			// of 40, x=36 is kept and x=34 is dropped. The hit rectangle and label below are still
+			// computed.
+			if (!clipToGraphWidth || ((x + (double)pointShapeStyle.amzor / 2) >= m_viewXY.m_iMarginLeft && (x - (double)pointShapeStyle.amzor / 2) <= amwza - m_viewXY.m_iMarginRight))
+			{
+				if (pst == Shape.Bitmap)
+				{
+					if (marker.angrg < 0 || m_rd.amuoj(marker.angrg))
+					{
+						if (pointShapeStyle.amzpb != null)
+						{
+							marker.angrg = m_rd.amune(pointShapeStyle.amzpb, pointShapeStyle.amzpc);
+						}
+					}
+
+				}
+
+				int iFX = MathRoutines.RoundToInt(x);
+				int iFY = MathRoutines.RoundToInt(y);
+
+				// The blended colors are written into the style itself, so they are restored
+				// afterwards. Without that, every highlighted pass would blend again from the
+				// already blended colors. angca then runs a second time so that amtxb is left
+				// built with the plain colors.
+				if (marker.IsHighlighted())
+				{
+					ColorRD colorTempFinner = pointShapeStyle.amyme;
+					ColorRD colorTempOutliner = pointShapeStyle.amymf;
+					ColorRD colorTempLabelTextHalo = pointShapeStyle.amzds;
+					ColorRD colorTempLabelTextColor = pointShapeStyle.amzdr;
+					ColorRD colorTempLabelTextColorGraphAndToBottom = pointShapeStyle.amzdt;
+
+					ColorRD colorToAddTempFinner = global::tasnc.amwga(DefaultColors.amysl);
+
+					if (marker.m_mouseHighlight == Highlight.Blink)
+					{
+						// Blink advances amwyx on each highlighted draw and blends toward amwyf.
+						++amwyx;
+						colorToAddTempFinner = amwyf;
+					}
+
+					pointShapeStyle.amyme = pointShapeStyle.amyme.amvqe(colorToAddTempFinner, 50);
+					pointShapeStyle.amymf = pointShapeStyle.amymf.amvqe(colorToAddTempFinner, 50);
+					pointShapeStyle.amzds = pointShapeStyle.amzds.amvqe(colorToAddTempFinner, 50);
+					pointShapeStyle.amzdr = pointShapeStyle.amzdr.amvqe(colorToAddTempFinner, 50);
+					pointShapeStyle.amzdt = pointShapeStyle.amzdt.amvqe(colorToAddTempFinner, 50);
+
+					global::taskg shapeParams = global::tasnc.amwio(pointShapeStyle, (global::tasip)pst, marker.angrg);
+					m_rd.angca(ref marker.amtxb, iFX, iFY, shapeParams);
+
+					marker.aneku = iFX;
+					marker.anekv = iFY;
+
+					if (marker is ElvaRo.WPF.ChartingMVVM.EventMarkers.SeriesEventMarker)
+					{
+						RenderSeriesEventMarkerStripLine(marker as ElvaRo.WPF.ChartingMVVM.EventMarkers.SeriesEventMarker, pointShapeStyle, marker.amzcq, iFX);
+					}
+
+					if (marker.amtxb != null)
+					{
+						if (pst == Shape.Bitmap)
+						{
+							m_rd.angaa(0, SamplerState.MinFilter, TextureFilter.Linear);
+							m_rd.angaa(0, SamplerState.MagFilter, TextureFilter.Linear);
+							m_rd.angaa(0, SamplerState.MipFilter, TextureFilter.None);
+						}
+
+						m_rd.amwbf(marker.amtxb);
+					}
+
+					pointShapeStyle.amyme = colorTempFinner;
+					pointShapeStyle.amymf = colorTempOutliner;
+					pointShapeStyle.amzds = colorTempLabelTextHalo;
+					pointShapeStyle.amzdr = colorTempLabelTextColor;
+					pointShapeStyle.amzdt = colorTempLabelTextColorGraphAndToBottom;
+					shapeParams.amvpk = colorTempFinner.amvqd();
+					shapeParams.amvpl = colorTempOutliner.amvqd();
+					shapeParams.amvpm = colorTempLabelTextHalo.amvqd();
+					shapeParams.amvpq = colorTempLabelTextColor.amvqd();
+					shapeParams.amvps = colorTempLabelTextColorGraphAndToBottom.amvqd();
+					m_rd.angca(ref marker.amtxb, iFX, iFY, shapeParams);
+				}
+				else
+				{
+					// The shape is rebuilt only when it is missing, amwoo is set, or the rounded
+					// position moved. Moves smaller than half a pixel reuse amtxb.
+					if (marker.amtxb == null ||
+						marker.amtxb.amwoo ||
+						marker.aneku != iFX ||
+						marker.anekv != iFY)
+					{
+						global::taskg shapeParams = global::tasnc.amwio(pointShapeStyle, (global::tasip)pst, marker.angrg);
+						// When anekt matches and a shape exists, the previous position goes into
+						// amvpu with amvqb set. anekt is then stored with the new position.
+						if (shapeParams.amsze(marker.anekt) && marker.amtxb != null)
+						{
+							shapeParams.amvqb = true;
+							shapeParams.amvpu.X = marker.aneku;
+							shapeParams.amvpu.Y = marker.anekv;
+						}
+						else
+						{
+							shapeParams.amvpu.X = iFX;
+							shapeParams.amvpu.Y = iFY;
+						}
+
+						m_rd.angca(ref marker.amtxb, iFX, iFY, shapeParams);
+
+						marker.aneku = iFX;
+						marker.anekv = iFY;
+
+						marker.anekt = shapeParams;
+						marker.anekt.amvpu.X = iFX;
+						marker.anekt.amvpu.Y = iFY;
+					}
+
+					if (marker is ElvaRo.WPF.ChartingMVVM.EventMarkers.SeriesEventMarker)
+					{
+						RenderSeriesEventMarkerStripLine(marker as ElvaRo.WPF.ChartingMVVM.EventMarkers.SeriesEventMarker, pointShapeStyle, marker.amzcq, iFX);
+					}
+
+					if (marker.amtxb != null)
+					{
+						if (pst == Shape.Bitmap)
+						{
+							m_rd.angaa(0, SamplerState.MinFilter, TextureFilter.Linear);
+							m_rd.angaa(0, SamplerState.MagFilter, TextureFilter.Linear);
+							m_rd.angaa(0, SamplerState.MipFilter, TextureFilter.None);
+						}
+
+						m_rd.amwbf(marker.amtxb);
+
+						if (pst == Shape.Bitmap)
+						{
+							// This runs only in the non-highlighted path.
+							m_rd.angay(0, -1);
+						}
+					}
+				}
+			}
+			// The hit rectangle is amzor by amzos, grown by amzoy on every side. With amzor 20,
+			// amzos 10, amzoy 2 and x=100, y=50, it is (88, 43, 24, 14). For flags, a point size
+			// of 4 shifts it by (+12, -5), giving (100, 38).
+			int iRectFromDX_Y = -(int)(pointShapeStyle.amzos / 2);
+			int iRectFromDX_X = (int)((pointShapeStyle.amzor / 2) + (fPointSize / 2));
+			float fSpread = (float)pointShapeStyle.amzoy;
+			RectangleRD rectForSArcLightningMarkerTemp;
+			if (pst == Shape.Flag || pst == Shape.FlagLightning)
+			{
+				rectForSArcLightningMarkerTemp = new RectangleRD((float)(x + iRectFromDX_X - (pointShapeStyle.amzor / 2) - fSpread),
+								(float)(y + iRectFromDX_Y - (pointShapeStyle.amzos / 2) - fSpread),
+								(float)(pointShapeStyle.amzor + (2.0f * fSpread)),
+								(float)(pointShapeStyle.amzos + (2.0f * fSpread)));
+			}
+			else
+			{
+				rectForSArcLightningMarkerTemp = new RectangleRD((float)(x - (pointShapeStyle.amzor / 2) - fSpread),
+								(float)(y - (pointShapeStyle.amzos / 2) - fSpread),
+								(float)(pointShapeStyle.amzor + (2.0f * fSpread)),
+								(float)(pointShapeStyle.amzos + (2.0f * fSpread)));
+			}
+
+			if (renderIndex == 1)
+			{
+				marker.anekq = rectForSArcLightningMarkerTemp;
+			}
+			else
+			{
+				// With a graph area, anekp changes only when amvll accepts the new rectangle.
+				// Otherwise the old one stays.
+				if (graphArea != null)
+				{
+					if (rectForSArcLightningMarkerTemp.amvll(graphArea.amzod))
+					{
+						marker.anekp = rectForSArcLightningMarkerTemp;
+					}
+				}
+				else
+				{
+					marker.anekp = rectForSArcLightningMarkerTemp;
+				}
+			}
+
+			if (marker.m_label != null && marker.m_label.m_bVisible)
+			{
+				Alignment eHA = Alignment.Center;
+				Alignment eVA = Alignment.Near;
+
+				// text is centered to tip/start
+				float fX = (float)x;
+				float fY = (float)y;
+				float iDistance = (float)marker.m_label.m_iDistance;
+
+				// The vertical setting picks eHA and the horizontal one picks eVA. Center leaves
+				// that coordinate at the marker center. With amzos 10, distance 4 and y=50, Bottom
+				// gives fY=59.
+				if (marker.m_label.m_enumVertAlign == AlignmentVertical.Bottom)
+				{
+					eHA = Alignment.Far;
+					fY = (int)((y + (pointShapeStyle.amzos / 2)) + iDistance);
+				}
+				else if (marker.m_label.m_enumVertAlign == AlignmentVertical.Center)
+				{
+					eHA = Alignment.Center;
+				}
+				else if (marker.m_label.m_enumVertAlign == AlignmentVertical.Top)
+				{
+					eHA = Alignment.Near;
+					fY = (int)((y - (pointShapeStyle.amzos / 2)) - iDistance);
+				}
+
+				if (marker.m_label.m_enumHorizAlign == AlignmentHorizontal.Left)
+				{
+					eVA = Alignment.Near;
+					fX = (int)((x - (pointShapeStyle.amzor / 2)) - iDistance);
+				}
+				else if (marker.m_label.m_enumHorizAlign == AlignmentHorizontal.Center)
+				{
+					eVA = Alignment.Center;
+				}
+				else if (marker.m_label.m_enumHorizAlign == AlignmentHorizontal.Right)
+				{
+					eVA = Alignment.Far;
+					fX = (int)((x + (pointShapeStyle.amzor / 2)) + iDistance);
+				}
+
+				if (pst == Shape.Flag || pst == Shape.FlagLightning)
+				{ // text is centered to top left of this new constructed rect (relative to the shape's center point coords)
+
+					// These are the same offsets as the flag hit rectangle above, so the label
+					// moves with the flag.
+					iRectFromDX_Y = -(int)(pointShapeStyle.amzos / 2);
+					iRectFromDX_X = (int)((pointShapeStyle.amzor / 2) + (fPointSize / 2));
+
+					fY += iRectFromDX_Y;
+					fX += iRectFromDX_X;
+				}
+
+				global::tasjw objTitle = new global::tasjw(marker, null, marker.m_label.m_strTitleText
+																, new PointFloat(fX, fY)
+																, marker.m_label.amuxw
+																, marker.m_label.amvlw
+																, (global::tasim)eVA
+																, (global::tasim)eHA
+																, marker.m_label.m_dAngle
+																, ref marker.m_label.amvlr);
+
+				if (marker.m_label.m_shadow != null)
+				{
+					// Shadow copies are added before the title so they come first in the list.
+					titleObjects.AddRange(marker.m_label.m_shadow.amzru(objTitle));
+				}
+
+				titleObjects.Add(objTitle);
+
+				// amvlr is passed by ref to tasjw. If it is still Empty afterwards, it is measured
+				// with amxcp.
+				if (marker.m_label.amvlr == RectangleRD.Empty)
+				{ // was emptied
+					marker.m_label.amvlr = amxcp(marker.m_label.m_strTitleText, marker.m_label.amuxw);
+				}
+
+				objTitle.amvma = marker.m_label.amvlr;
+
+				PointFloat fVec = amxqe(objTitle, amxcp);
+
+				RectangleRD rectLabel = new RectangleRD(fVec.X - marker.m_label.amvlr.Width / 2
+						, fVec.Y - marker.m_label.amvlr.Height / 2
+						, marker.m_label.amvlr.Width
+						, marker.m_label.amvlr.Height);
+
+				amxwq(rectLabel
+						, new PointFloat(0.5f, 0.5f), marker.m_label.m_fill
+						, false
+						, RectangleRD.Empty
+						, marker.m_label.m_dAngle, marker.m_label.m_border.m_style, (float)marker.m_label.m_border.m_dWidth, marker.m_label.m_border.amyme, marker.m_label.m_border.amymf, renderImmediately);
+
+				// update cache
+				marker.m_label.anbzg.X = (int)rectLabel.X;
+				marker.m_label.anbzg.Y = (int)rectLabel.Y;
+				marker.m_label.anbzg.Width = (int)rectLabel.Width;
+				marker.m_label.anbzg.Height = (int)rectLabel.Height;
+
+				marker.m_label.anbzm();
+			}
+		}
+
+		private void RenderSeriesEventMarkerStripLine(ElvaRo.WPF.ChartingMVVM.EventMarkers.SeriesEventMarker marker, global::tasqt pointShapeStyle, ElvaRo.WPF.ChartingMVVM.Axes.AxisY yAxis, int x)
+		{
+			// -1000 stays in anelg whenever no strip line is drawn.
+			marker.anelg = -1000;
+
+			if (yAxis == null ||
+				!marker.aneli())
+			{
+				return;
+			}
+
+			marker.anelg = x;
+
+			float fTop, fHeight;
+			int[] arrStripLineIndices;
+			PointFloat[] arrStripLineCoordinates = amxrb(pointShapeStyle, yAxis, x, out fTop, out fHeight, out arrStripLineIndices);
+
+			// A single index is passed as a scalar. Otherwise the whole array is passed.
+			if (arrStripLineIndices != null && arrStripLineIndices.Length == 1)
+				m_rd.angbd(global::tasjg.amvjg, ref marker.anele, arrStripLineCoordinates, true, 1.0f, global::tasis.amvhf, 1, global::tasit.amtzx, arrStripLineIndices[0], global::tasiw.amvim, false, false);
+			else
+				m_rd.angbd(global::tasjg.amvjg, ref marker.anele, arrStripLineCoordinates, true, 1.0f, global::tasis.amvhf, 1, global::tasit.amtzx, 0, global::tasiw.amvim, false, false, arrStripLineIndices);
+
+			// crops off the left side of the graph for the stripline
+			RectangleRD rectAtmGraphRect = m_rd.amwbt();
+			// This starts one pixel right of amxgg and is two pixels narrower. When the X axis has
+			// anfig, its X range replaces this one. Top and height come from amxrb.
+			RectangleRD newGraphRect = new RectangleRD((float)(amxgg + 1), fTop, (float)(amwza - amxgg - amxgi - 2), fHeight);
+			if (marker.amzcp != null && marker.amzcp.anfig != null)
+			{
+				newGraphRect.X = marker.amzcp.anfig.amzod.Left;
+				newGraphRect.Width = marker.amzcp.anfig.amzod.Width;
+			}
+			m_rd.amwbu(newGraphRect);
+
+			// render the stripLine object
+			m_rd.amwbf(marker.anele);
+
+			m_rd.amwbu(rectAtmGraphRect);
+		}
+	}
+}

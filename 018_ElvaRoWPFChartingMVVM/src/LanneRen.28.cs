@@ -1,0 +1,1041 @@
+using System.Collections.Generic;
+using System.Drawing.Drawing2D;
+using ElvaRo.RenderingDefinitions;
+using ElvaRo.WPF.ChartingMVVM.Annotations;
+using ElvaRo.WPF.ChartingMVVM.SeriesXY;
+
+namespace ElvaRo.WPF.ChartingMVVM
+{
+    public sealed partial class LanneRen
+    {
+        /// <summary>
+        /// Main rendering routine.
+        /// </summary>
+        private void DoRenderingJobs(RenderRequest updateRequest)
+        {
+            if (m_viewXY == null)
+                return;
+
+            m_viewXY.RefreshGraphSegmentY(this);
+
+            // At least one X axis and one Y axis are required. Later code indexes m_listXAxes[0]
+            // without checking.
+            if ((m_viewXY.m_listXAxes == null) || (m_viewXY.m_listXAxes.Count < 1) || (m_viewXY.m_listYAxes == null) || (m_viewXY.m_listYAxes.Count < 1))
+                return;
+
+            ChartUpdateTypes updateType;
+            // The recommended update type is also stored in the render options when they exist.
+            UpdateReason_XYChart_GetRecommendedUpdateType(out updateType);
+            if (m_renderOptions != null)
+                m_renderOptions.UpdateType = updateType;
+
+            DoRenderingJobs_Begin();
+            // The finally block restores the back buffer with this target on every exit after this
+            // point, including exceptions and early returns. The returns above it need no restore.
+            RenderTarget previousRenderTarget = m_renderTarget;
+            try
+            {
+                m_renderingJob = new RenderingJob(updateRequest, this);
+
+                DoRenderingJobs_ChartUpdaterInfo_Create_Log(m_renderingJob);
+                m_renderTarget = updateRequest.Target;
+
+                if (m_viewXY.m_autoLabelLocator != null)
+                    m_viewXY.m_autoLabelLocator.m_bRecalculate = true;
+
+                m_renderingJob.m_bSaveScreenshot = false;
+                previousXRectangle = RectangleRD.Empty;
+                DoRenderingJobs_XAxes_Calculate();
+                // A negative relative title size marks the title as not yet measured. Once
+                // measured, it is not measured again on later frames.
+                if (m_title != null && m_title.m_bVisible && !m_title.m_bSideWinTitle &&
+                    (m_title.m_fRequiredRelativeSizeOfTitle < 0f))
+                    m_title.m_fRequiredRelativeSizeOfTitle = ElvaRo.WPF.ChartingMVVM.Axes.AxisBase.MeasureTextSize(
+                                                               m_title.m_strTitleText, m_title.m_FontForTitle,
+                                                               m_title.m_dAngle, m_rendererContext).Height;
+                // Margins are truncated to whole pixels and written both to locals and to the
+                // view.
+                int marginLeft = m_viewXY.m_iMarginLeft = (int)m_viewXY.m_margins.Left;
+                int marginRight = m_viewXY.m_iMarginRight = (int)m_viewXY.m_margins.Right;
+                int marginTop = m_viewXY.m_iMarginTop = (int)m_viewXY.m_margins.Top;
+                int marginBottom = m_viewXY.m_iMarginBottom = (int)m_viewXY.m_margins.Bottom;
+
+                // The layout width is the chart width minus both margins. For example, 800 - 60 -
+                // 40 = 700.
+                m_viewXY.YAxesReCalculateLayout(m_nChartWidth - m_iMarginLeft - m_iMarginRight,
+                                                m_rendererContext);
+                m_viewXY.XAxesReCalculateLayout(m_nChartWidth - m_iMarginLeft - m_iMarginRight,
+                                                m_rendererContext);
+
+                m_autoLabelLocatorY.AttachXY(m_viewXY, m_rendererContext, m_nChartWidth, m_nChartHeight, 5, borderThickness);
+                // Segment info is fetched again after each layout change: here, after Y layout,
+                // and once the graph area is known.
+                m_viewXY.m_graphSegmentInfo = m_viewXY.GetGraphSegmentInfo();
+
+                // A Y axis that points at a segment that does not exist stops the frame. The zero
+                // based index goes into the message, and the finally block still runs.
+                int invalidSegmentIndex = m_viewXY.FindInvalidYAxisSegmentIndex();
+                if (invalidSegmentIndex >= 0)
+                    throw new ChartException(this, MessageType.InvalidSegmentForYAxis, "Zero based index: " + invalidSegmentIndex.ToString(), false);
+
+                YAxesLayout yAxesLayout = YAxesLayout.Layered;
+                if (m_viewXY.m_axisLayout != null)
+                    yAxesLayout = m_viewXY.m_axisLayout.m_YAxesLayout;
+
+                m_viewXY.m_graphSegmentInfo = m_viewXY.GetGraphSegmentInfo();
+
+                DoRenderingJobs_Y_Horizontal_Calculate_Width(m_nXAxesCount, m_nYAxesCount, marginLeft, marginRight, marginTop, marginBottom, yAxesLayout);
+
+                m_timer_Rearmed = true;
+                // Offscreen targets are translated by the render offset and keep their content.
+                // On-screen targets are cleared and have both transforms reset.
+                if (m_renderTarget == RenderTarget.Offscreen)
+                {
+                    if (m_renderingJob.m_graphics != null)
+                    {
+                        m_renderingJob.m_graphics.TranslateTransform(m_RenderSizeVector.X, (float)(int)m_RenderSizeVector.Y);
+                    }
+                    if (m_renderingJob.m_deviceTransform != null)
+                    {
+                        m_renderingJob.m_deviceTransform.SetTranslate((float)(int)m_RenderSizeVector.X, (float)(int)m_RenderSizeVector.Y);
+                    }
+                }
+                else
+                {
+                    m_renderingJob.SetClip(previousXRectangle);
+                    m_renderingJob.Clear(m_iColorRenderDeviceClear);
+
+                    if (m_renderingJob.m_graphics != null)
+                    {
+                        m_renderingJob.m_graphics.ResetTransform();
+                    }
+                    if (m_renderingJob.m_deviceTransform != null)
+                    {
+                        m_renderingJob.m_deviceTransform.Reset();
+                    }
+                }
+
+                if (null != m_viewXY.m_listYAxes)
+                {
+                    foreach (ElvaRo.WPF.ChartingMVVM.Axes.AxisY yAxis in m_viewXY.m_listYAxes)
+                    {
+                        // Per-frame Y axis state is reset before layout is redone. Custom ticks
+                        // are dropped unless custom ticks are enabled.
+                        yAxis.LogLabelsComplexity_UserOrdered = false;
+                        yAxis.m_nUserDefinedLogarithm = -1;
+                        if (yAxis.m_bCustomTicksEnabled == false)
+                            yAxis.m_customTicks = null;
+                    }
+                }
+
+                m_viewXY.XAxesReCalculateLayout(m_nChartWidth - m_iMarginLeft - m_iMarginRight,
+                                                m_rendererContext);
+                m_viewXY.VisualizeAxisArea();
+
+                m_viewXY.m_graphArea = m_viewXY.CalculateGraphArea();
+
+                // The previous frame's rectangles are disposed before being replaced, so each
+                // frame holds only one of each.
+                if (filledRectLayer != null)
+                {
+                    filledRectLayer.Dispose();
+                }
+                filledRectLayer = m_renderingJob.CreateRectangle(m_viewXY.m_graphArea, 0d,
+                                                                 ColorRD.White, ColorRD.White, 0d);
+
+                if (filledRectWindow != null)
+                {
+                    filledRectWindow.Dispose();
+                }
+                filledRectWindow = m_renderingJob.CreateRectangle(new RectangleRD(0f,
+                                                                                  0f,
+                                                                                  (float)m_nChartWidth,
+                                                                                  (float)m_nChartHeight),
+                                                                                  0d,
+                                                                                  ColorRD.White,
+                                                                                  ColorRD.White,
+                                                                                  0d);
+                // A graph area with no width or height ends the frame after flushing resources.
+                if ((m_viewXY.m_graphArea.Width <= 0f) || (m_viewXY.m_graphArea.Height <= 0f))
+                {
+                    if (_featureNumbers[8] > 0)
+                        DoRenderingJobs_LabelLocator_Update();
+
+                    m_viewXY.m_graphArea = m_viewXY.CalculateGraphArea();
+                    // The message is logged only when margins are fixed and the chart is larger
+                    // than 1 x 1 px, so a collapsed control does not log.
+                    if ((!m_viewXY.m_axisLayout.m_bAutoAdjustMargins) && (1 < m_nChartWidth) && (1 < m_nChartHeight))
+                    {
+                        LogToErrorFile(MessageSeverity.Information, MessageType.InvalidPropertySetting, this, "Graph area is too small, enlarge the chart or tweak margins.", "", false, null);
+                    }
+
+                    DoRenderingJobs_Y_Horizontal_Flush_Resources();
+                    return;
+                }
+
+                m_viewXY.m_graphSegmentInfo = m_viewXY.GetGraphSegmentInfo();
+                // Axis counts are kept for comparison on the next frame.
+                m_viewXY.m_iPreviousTimerRoundYAxisCount = (m_viewXY.m_listYAxes != null) ? m_viewXY.m_listYAxes.Count : 0;
+                m_viewXY.m_iPreviousTimerRoundXAxisCount = (m_viewXY.m_listXAxes != null) ? m_viewXY.m_listXAxes.Count : 0;
+
+                m_viewXY.m_graphAreaInner.X = m_viewXY.m_graphArea.X;
+                m_viewXY.m_graphAreaInner.Y = m_viewXY.m_graphArea.Y;
+                m_viewXY.m_graphAreaInner.Width = m_viewXY.m_graphArea.Width;
+                m_viewXY.m_graphAreaInner.Height = m_viewXY.m_graphArea.Height;
+
+                byte[] featureNumbers = _featureNumbers;
+                DoRenderingJobs_Log_CalculateSeriesCount();
+                // When entries 8 and 9 of the feature table are both zero, only the back buffer
+                // and the resources are handled.
+                if (featureNumbers[8] <= 0 && featureNumbers[9] <= 0)
+                {
+                    DoRenderingJobs_RestoreBackBuffer(previousRenderTarget, true);
+                    DoRenderingJobs_Y_Horizontal_Flush_Resources();
+                    return;
+                }
+
+                DoRenderingJobs_GraphArea_Reduced_log();
+
+                // The graph area before the one pixel inset. It is put back only for Offscreen
+                // targets, after series clipping ends.
+                RectangleRD previousGraphAreaRect = m_viewXY.m_graphArea;
+
+                if (m_activeView.m_tbMarginBorder.HasThickness())
+                {
+                    DoRenderingJobs_AfterAxisMarginsSet_Log();
+                }
+
+                // The inner area is inset by one pixel on every side, while the graph area only
+                // moves by one. For example, 60,20,700,500 gives an inner area of 61,21,698,498
+                // and a graph area of 61,21,699,499.
+                m_viewXY.m_graphAreaInner.X = m_viewXY.m_graphArea.X + 1f;
+                m_viewXY.m_graphAreaInner.Y = m_viewXY.m_graphArea.Y + 1f;
+                m_viewXY.m_graphAreaInner.Width = m_viewXY.m_graphArea.Width - 2f;
+                m_viewXY.m_graphAreaInner.Height = m_viewXY.m_graphArea.Height - 2f;
+
+                m_viewXY.m_graphArea.X = m_viewXY.m_graphArea.X + 1f;
+                m_viewXY.m_graphArea.Y = m_viewXY.m_graphArea.Y + 1f;
+                m_viewXY.m_graphArea.Width = m_viewXY.m_graphArea.Width - 1f;
+                m_viewXY.m_graphArea.Height = m_viewXY.m_graphArea.Height - 1f;
+
+                m_renderingJob.SetClip(m_viewXY.m_graphAreaInner);
+
+                // The transform is saved before the map and intensity layers and put back after
+                // them, so later layers start from the same transform.
+                Matrix savedTransform = null;
+                if (m_currentRenderRequest.Target == RenderTarget.Device)
+                {
+                    savedTransform = m_renderingJob.m_deviceTransform.TransformMatrix;
+                }
+                else
+                {
+                    savedTransform = m_renderingJob.m_graphics.Transform;
+                }
+
+                // A true result means the data is locked, and the frame is abandoned.
+                if (DoRenderingJobs_DataManipulationLock())
+                {
+                    DoRenderingJobs_Y_Horizontal_Flush_Resources();
+                    return;
+                }
+
+                bool hasValueRangeOfData = false; // Does the axes have visible, non-empty series to define a value range
+                // Every X axis gets its visualization area set, even if none turns out to have
+                // data.
+                if (m_viewXY.m_listXAxes != null)
+                {
+                    foreach (var xAxis in m_viewXY.m_listXAxes)
+                    {
+                        xAxis.VisualizationArea_Set(m_nChartWidth, m_nChartHeight, m_iMarginLeft, m_iMarginTop, m_iMarginRight, m_iMarginBottom);
+
+                        if (xAxis.m_seriesRanges.m_timeStampsX != null && 0 < xAxis.m_seriesRanges.m_timeStampsX.Count)
+                        {
+                            hasValueRangeOfData = true;
+                        }
+                    }
+                }
+                // Without an X axis that has at least one time stamp range, nothing is drawn.
+                if (hasValueRangeOfData == false)
+                {
+                    DoRenderingJobs_Y_Horizontal_Flush_Resources();
+                    return;
+                }
+
+                // True unless the map draws intensity series layered.
+                bool renderIntensitySeriesBefore = true;
+                if (m_viewXY.m_map != null && _featureNumbers[9] > 0)
+                {
+                    DoRenderingJobs_Map_Clear_AxesDataMinMax();
+
+                    m_bCheckAxesMinMaxBeforeRendering = true;
+                    DoRenderingJobs_Map_Calculate_MapMargin_By_AxesMinMax();
+
+                    AxisLayoutTransfer_ToHologram(false);
+
+                    // A non-negative layer index draws intensity series layered with the map. This
+                    // defers axis values to the per-axis calls and skips them in the per-range
+                    // drawing.
+                    if (m_viewXY.m_map.m_iRenderIntensitySeriesBeforeLayerIndex < 0)
+                    {
+                        DoRenderingJobs_IntensityGridSeries_Render();
+                    }
+                    else
+                    {
+                        renderIntensitySeriesBefore = false;
+                        DoRenderingJobs_IntensityGridSeries_Render_Layered(true);
+                    }
+                    AxisLayoutTransfer_ToHologram(true);
+                    DoRenderingJobs_Map_Render();
+
+                    m_bCheckAxesMinMaxBeforeRendering = true;
+                }
+
+                if (m_currentRenderRequest.Target == RenderTarget.Device)
+                {
+                    m_renderingJob.m_deviceTransform.TransformMatrix = savedTransform;
+                }
+                else
+                {
+                    m_renderingJob.m_graphics.Transform = savedTransform;
+                }
+                m_renderingJob.SetClip(m_viewXY.m_graphAreaInner);
+
+                if (m_viewXY.m_listXAxes != null)
+                {
+                    foreach (var triggeringAxis in m_viewXY.m_listXAxes)
+                    {
+                        // Triggered grids flagged as behind are drawn here, before series. The
+                        // rest are drawn in the per-axis loop after them.
+                        if ((triggeringAxis.m_enumScrollMode == XAxisScrollMode.Triggering) && (triggeringAxis.m_triggering.m_staticXGridMajorOptions.m_bVisible))
+                        {
+                            if (triggeringAxis.m_triggering.m_staticXGridMinorOptions.m_bVisible && triggeringAxis.m_triggering.m_staticXGridMinorOptions.m_bBehind)
+                            {
+                                DoRenderingJobs_AxisX_XGridMinor_Triggered_Render(triggeringAxis);
+                            }
+                            if (triggeringAxis.m_triggering.m_staticXGridMajorOptions.m_bBehind)
+                            {
+                                DoRenderingJobs_AxisX_XGridMajor_Triggered_Render(triggeringAxis);
+                            }
+                        }
+
+                        if (!renderIntensitySeriesBefore && (_featureNumbers[9] > 0))
+                        {
+                            DoRenderingJobs_XAxis_AxisValuesToAxis(triggeringAxis);
+                        }
+                    }
+                }
+
+                // This stays true only while no X axis uses Sweeping scroll mode. It is passed on
+                // as gridRenderedSeparately.
+                bool sweep_nontransient_is_absent = true;
+                int xAxes_count = (m_viewXY.m_listXAxes != null) ? m_viewXY.m_listXAxes.Count : 0;
+                for (int i = 0; i < xAxes_count; i++)
+                {
+                    if (m_viewXY.m_listXAxes[i].m_enumScrollMode == XAxisScrollMode.Sweeping)
+                    {
+                        sweep_nontransient_is_absent = false;
+                    }
+                }
+                // With grids behind series, the grid is drawn now. With grids in front of series,
+                // it is drawn after the per-axis pass.
+                if (m_viewXY.m_axisLayout.m_gridVisibilityOrder == GridVisibilityOrder.BehindSeries)
+                {
+                    // With any sweeping axis present, the axis values are not drawn in this shared
+                    // pass; they come from the per-part drawing instead.
+                    if (sweep_nontransient_is_absent)
+                    {
+                        DoRenderingJobs_AxisXY_YAxisValuesToAxis_XAxisValuesToAxis_Sweeping(xAxes_count);
+                    }
+                    DoRenderingJobs_AxisXY_XGridMajor_YGridMajor_Render(false, true);
+                }
+
+                // Bands and constant lines are flagged for this frame before any series are drawn.
+                if (m_viewXY.m_listBands != null)
+                {
+                    foreach (Band band in m_viewXY.m_listBands)
+                    {
+                        band.m_bBussyChecking = true;
+                    }
+                }
+                if (null != m_viewXY.m_listConstantLineSeries)
+                {
+                    foreach (ConstantLine constantLine in m_viewXY.m_listConstantLineSeries)
+                    {
+                        constantLine.m_bBussyChecking = true;
+                    }
+                }
+
+                DoRenderingJobs_Y_Horizontal_SetColorMap();
+
+                previousAxisLayoutLeft = m_iMarginLeft;
+                previousAxisLayoutRight = m_iMarginRight;
+
+                // The first per-axis pass draws grids, series and rulers. The second pass, after
+                // series and legend, draws annotations only.
+                for (int i = 0; i < xAxes_count; i++)
+                {
+                    var xAxis = m_viewXY.m_listXAxes[i];
+                    if (xAxis != null)
+                    {
+                        xAxis.VisualizationArea_Check(m_viewXY);
+                    }
+                    bool isSweepingXAxis = xAxis.m_enumScrollMode == XAxisScrollMode.Sweeping;
+                    DoRenderingJobs_XAxis_XGridMinor_XGridMajor_Render(renderIntensitySeriesBefore, sweep_nontransient_is_absent, i, xAxis, isSweepingXAxis, false);
+                    if (xAxis.m_triggering != null && xAxis.m_triggering.m_staticXGridMajorOptions != null && xAxis.m_triggering.m_staticXGridMajorOptions.m_bVisible)
+                    {
+                        if (xAxis.m_triggering.m_staticXGridMinorOptions.m_bVisible && !xAxis.m_triggering.m_staticXGridMinorOptions.m_bBehind)
+                        {
+                            DoRenderingJobs_AxisX_XGridMinor_Triggered_Render(xAxis);
+                        }
+                        if (!xAxis.m_triggering.m_staticXGridMajorOptions.m_bBehind)
+                        {
+                            DoRenderingJobs_AxisX_XGridMajor_Triggered_Render(xAxis);
+                        }
+                    }
+                }
+                if (m_viewXY.m_axisLayout.m_gridVisibilityOrder == GridVisibilityOrder.FrontOfSeries)
+                {
+                    DoRenderingJobs_AxisXY_YAxisValuesToAxis_XAxisValuesToAxis_Sweeping(xAxes_count);
+                    DoRenderingJobs_AxisXY_XGridMajor_YGridMajor_Render(false, true);
+                }
+
+                DoRenderingJobs_Chart_AxisMarkerLines_Log_Render();
+
+                DoRenderingJobs_AxisXY_XGridMajor_YGridMajor_Render(true, false);
+
+                // Y axis visualization areas are restored once, and the flag is cleared so it does
+                // not repeat.
+                if (m_bRestoreYAxesVisualizationArea)
+                {
+                    m_bRestoreYAxesVisualizationArea = false;
+                    for (int i = 0; i < m_nYAxesCount; i++)
+                    {
+                        m_arrayAxisY[i].VisualizationArea_Restore();
+                    }
+                }
+
+                m_renderingJob.ResetClip();
+
+                if (m_renderTarget == RenderTarget.Offscreen)
+                {
+                    m_viewXY.m_graphArea = previousGraphAreaRect;
+                    if (m_activeView.m_tbMarginBorder.HasThickness())
+                    {
+                        DoRenderingJobs_AfterAxisMarginsSet_Log();
+                    }
+                }
+
+                m_renderingJob.SetClip(previousXRectangle);
+
+                if (featureNumbers[8] > 0)
+                {
+                    DoRenderingJobs_Z_AxisXY_Series_Render();
+                    DoRenderingJobs_Z_Scrolling_Legend_DataTip_Render();
+                }
+
+                // The annotation pass runs per axis, with the same one-part or two-part split as
+                // the grid pass.
+                for (int i = 0; i < xAxes_count; i++)
+                {
+                    var xAxis = m_viewXY.m_listXAxes[i];
+                    DoRenderingJobs_XAxis_XGridMinor_XGridMajor_Render(renderIntensitySeriesBefore, sweep_nontransient_is_absent, i, xAxis, xAxis.m_enumScrollMode == XAxisScrollMode.Sweeping, true);
+                }
+
+                if (m_viewXY.m_listPolygonSeries != null)
+                {
+                    foreach (PolygonSeries polygonSeries in m_viewXY.m_listPolygonSeries)
+                    {
+                        polygonSeries.FreeDrawData(false);
+                    }
+                }
+
+                if ((featureNumbers[8] > 0))
+                {
+                    // The label locator is attached again after everything is drawn, with the same
+                    // arguments as during layout, and then updated.
+                    m_autoLabelLocatorY.AttachXY(m_viewXY, m_rendererContext, m_nChartWidth, m_nChartHeight, 5, borderThickness);
+                    DoRenderingJobs_LabelLocator_Update();
+                    DoRenderingJobs_UserdefinedLogs_Render(m_viewXY);
+                }
+
+                if (m_watermark.Status == Watermark.StatusType.Visible)
+                {
+                    if (m_bEnableTaskBarRenderingConsume)
+                    {
+                        DoRenderingJobs_Watermark_TaskbarRegion_Handling();
+                    }
+                    else
+                    {
+                        if (m_watermark.IsAcademic)
+                        {
+                            DoRenderingJobs_Watermark_TaxedText_Layer();
+                        }
+                    }
+                }
+                else if (m_watermark.Status == Watermark.StatusType.DoNotShow)
+                {
+                    DoRenderingJobs_Watermark_ShortRegion_Render();
+                }
+            }
+            finally
+            {
+                DoRenderingJobs_RestoreBackBuffer(previousRenderTarget, false);
+            }
+        }
+
+        /// <summary>
+        /// Draws one X axis's grid, series and rulers (or only annotations when annotationsPass is
+        /// true). A sweeping axis is drawn in one or two clipped parts; any other axis is drawn in
+        /// its grid outline.
+        /// </summary>
+        private void DoRenderingJobs_XAxis_XGridMinor_XGridMajor_Render(bool renderIntensitySeriesBefore, bool gridRenderedSeparately, int axisIndex, ElvaRo.WPF.ChartingMVVM.Axes.AxisX xAxis,
+                                                                        bool isSweepingXAxis, bool annotationsPass = false)
+        {
+            int margin = 1;
+            if (isSweepingXAxis == true)
+            {
+                double total_axis_range = xAxis.m_dMaximum - xAxis.m_dMinimum;
+                double nontransient_part_of_sweep_in_AxisRange = xAxis.m_dSweepingGapPercents * total_axis_range / 100.0;
+                // The sweep is drawn as one part until the scroll position passes Maximum minus
+                // the gap. For example, with Minimum 0, Maximum 100 and a 10 % gap the gap is 10
+                // value units, so a scroll position of 95 (> 90) gives two parts and 50 gives one.
+                if (xAxis.m_dScrollPos > xAxis.m_dMaximum - nontransient_part_of_sweep_in_AxisRange)
+                {
+                    margin = 2;
+                }
+                if (margin == 1)
+                {
+                    xAxis.m_gridAreaFirst = m_viewXY.m_graphAreaInner;
+                    // With a margin border, the area grows back by one pixel on every side. For
+                    // example, inner 61,21,698,498 becomes 60,20,700,500, the same as the graph
+                    // area before the inset.
+                    if (m_viewXY.m_tbMarginBorder.IsGreaterThanZero())
+                    {
+                        xAxis.m_gridAreaFirst.X -= 1.0f;
+                        xAxis.m_gridAreaFirst.Y -= 1.0f;
+                        xAxis.m_gridAreaFirst.Width += 2f;
+                        xAxis.m_gridAreaFirst.Height += 2f;
+                    }
+
+                    // A valid segment index clips to that segment's vertical span but keeps the
+                    // area's horizontal span. A negative or too large index clips to the whole
+                    // area.
+                    int segmentIndex = xAxis.m_iGridSegmentIndex;
+                    if (segmentIndex >= 0 && segmentIndex < m_viewXY.m_graphSegmentInfo.SegmentCount)
+                    {
+                        RectangleRD segmentRect = new RectangleRD(xAxis.m_gridAreaFirst.Left,
+                                                                  m_viewXY.m_graphSegmentInfo.SegmentTops[segmentIndex],
+                                                                  xAxis.m_gridAreaFirst.Width,
+                                                                  m_viewXY.m_graphSegmentInfo.SegmentBottoms[segmentIndex] - m_viewXY.m_graphSegmentInfo.SegmentTops[segmentIndex]);
+                        m_renderingJob.SetClip(segmentRect);
+                    }
+                    else
+                    {
+                        m_renderingJob.SetClip(xAxis.m_gridAreaFirst);
+                    }
+
+                    if (annotationsPass == true)
+                    {
+                        DoRenderingJobs_Annotations_Render(xAxis, 0, 1, xAxis.m_seriesRanges.m_timeStampsX, false, false);
+                    }
+                    else
+                    {
+                        DoRenderingJobs_Conditional_GridDraw(0, 1, renderIntensitySeriesBefore, gridRenderedSeparately, axisIndex, xAxis, xAxis.m_seriesRanges.m_timeStampsX);
+                    }
+                    return;
+                }
+                // This is the value where the first part starts. With the numbers above it is 95 -
+                // 100 + 10 = 5, and the first part runs from that value's coordinate to the right
+                // plot edge.
+                double sweepStart = xAxis.m_dScrollPos - total_axis_range + nontransient_part_of_sweep_in_AxisRange;
+                xAxis.m_gridAreaFirst.X = MathRoutines.RoundToInt(xAxis.ValueToCoord(sweepStart, false));
+                xAxis.m_gridAreaFirst.Y = m_viewXY.m_graphAreaInner.Y;
+                xAxis.m_gridAreaFirst.Height = m_viewXY.m_graphAreaInner.Height;
+                // The width reaches one pixel short of the right margin. With a chart width of 800
+                // and a right margin of 40, the part ends at x 759.
+                xAxis.m_gridAreaFirst.Width = m_nChartWidth - m_viewXY.m_iMarginRight - xAxis.m_gridAreaFirst.X - 1f;
+
+                // On a reversed axis the first part is mirrored. It starts at the plot's left edge
+                // and ends one pixel before the sweep start coordinate.
+                if (xAxis.m_bReversed)
+                {
+                    int wh_Left = (int)m_viewXY.m_graphAreaInner.X;
+                    xAxis.m_gridAreaFirst.X = wh_Left;
+                    xAxis.m_gridAreaFirst.Width = MathRoutines.RoundToInt(xAxis.ValueToCoord(sweepStart, false)) - wh_Left - 1;
+                }
+
+                xAxis.m_gridAreaFirst.Y = m_viewXY.m_graphAreaInner.Y;
+                xAxis.m_gridAreaFirst.Height = m_viewXY.m_graphAreaInner.Height;
+                if (m_viewXY.m_tbMarginBorder.IsGreaterThanZero())
+                {
+                    xAxis.m_gridAreaFirst.Y -= 1f;
+                    xAxis.m_gridAreaFirst.Height += 2f;
+                    xAxis.m_gridAreaFirst.Width += 1f;
+                }
+                RectangleRD wh_gap = m_viewXY.m_graphAreaInner;
+
+                // The gap in pixels is a share of the plot width, not of the inner area. For
+                // example, 800 - 60 - 40 = 700 px at 10 % gives 70 px.
+                int gapWidth = MathRoutines.RoundToInt((m_nChartWidth - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight) * xAxis.m_dSweepingGapPercents / 100.0);
+                if (xAxis.m_bReversed)
+                {
+                    int sweepCoord = MathRoutines.RoundToInt(xAxis.ValueToCoordInRange(xAxis.m_dScrollPos - total_axis_range, false, (DataRanges)null));
+                    xAxis.m_gridAreaSecond.X = sweepCoord;
+                    // When the gap would pass the inner left edge, the second part is the inner
+                    // width minus the gap. Otherwise it runs from the sweep coordinate to the
+                    // inner right edge.
+                    if (sweepCoord - gapWidth < wh_gap.Left)
+                    {
+                        xAxis.m_gridAreaSecond.Width = wh_gap.Right - wh_gap.Left - gapWidth;
+                    }
+                    else
+                    {
+                        xAxis.m_gridAreaSecond.Width = wh_gap.Right - sweepCoord;
+                    }
+                }
+                else
+                {
+                    // The second part starts at the inner left edge. If the sweep coordinate plus
+                    // the gap would pass the right plot edge, the start moves right by the
+                    // overflow. For example, a right edge of 760, a sweep coordinate of 720 and a
+                    // 70 px gap give 790, so the start moves 30 px right.
+                    int sweepCoord = MathRoutines.RoundToInt(xAxis.ValueToCoordInRange(xAxis.m_dScrollPos - total_axis_range, false, (DataRanges)null));
+                    xAxis.m_gridAreaSecond.X = wh_gap.X;
+                    if (sweepCoord + gapWidth > m_nChartWidth - m_viewXY.m_iMarginRight)
+                    {
+                        xAxis.m_gridAreaSecond.X += sweepCoord + gapWidth - (m_nChartWidth - m_viewXY.m_iMarginRight);
+                    }
+                    // The width ends at the sweep coordinate, so it shrinks by any shift applied
+                    // above.
+                    xAxis.m_gridAreaSecond.Width = sweepCoord - xAxis.m_gridAreaSecond.X;
+                }
+
+                xAxis.m_gridAreaSecond.Y = wh_gap.Y;
+                xAxis.m_gridAreaSecond.Height = wh_gap.Height;
+                if (m_viewXY.m_tbMarginBorder.IsGreaterThanZero())
+                {
+                    xAxis.m_gridAreaSecond.X -= 1f;
+                    xAxis.m_gridAreaSecond.Y -= 1f;
+                    xAxis.m_gridAreaSecond.Height += 2f;
+                    xAxis.m_gridAreaSecond.Width += 1f;
+                }
+                int wh_index1 = xAxis.m_iGridSegmentIndex;
+                if (wh_index1 >= 0 && wh_index1 < m_viewXY.m_graphSegmentInfo.SegmentCount)
+                {
+                    RectangleRD firstSegmentRect = new RectangleRD(xAxis.m_gridAreaFirst.Left,
+                                                                   m_viewXY.m_graphSegmentInfo.SegmentTops[wh_index1],
+                                                                   xAxis.m_gridAreaFirst.Width,
+                                                                   m_viewXY.m_graphSegmentInfo.SegmentBottoms[wh_index1] - m_viewXY.m_graphSegmentInfo.SegmentTops[wh_index1]);
+                    m_renderingJob.SetClip(firstSegmentRect);
+                }
+                else
+                {
+                    m_renderingJob.SetClip(xAxis.m_gridAreaFirst);
+                }
+                xAxis.m_iSweepGridXCounterX = 0;
+                // A first part with no width falls back to annotation drawing. In the grid pass,
+                // !annotationsPass makes this draw annotations flagged to render behind axes.
+                if ((annotationsPass == true) || (xAxis.m_gridAreaFirst.Width <= 0f))
+                {
+                    DoRenderingJobs_Annotations_Render(xAxis, 0, 2, xAxis.m_seriesRanges.m_timeStampsX, false, !annotationsPass);
+                }
+                else
+                {
+                    DoRenderingJobs_Conditional_GridDraw(0,
+                                          2,
+                                          renderIntensitySeriesBefore,
+                                          gridRenderedSeparately,
+                                          axisIndex,
+                                          xAxis,
+                                          xAxis.m_seriesRanges.m_timeStampsX);
+                }
+                // After part 0, the first area is widened to the full chart height.
+                xAxis.m_gridAreaFirst.Y = 0;
+                xAxis.m_gridAreaFirst.Height = m_nChartHeight;
+                m_renderingJob.SetClip(RectangleRD.Empty);
+                // The second part is skipped when it has no width, for example right after a
+                // one-part sweep turns into two.
+                if (xAxis.m_gridAreaSecond.Width > 0f)
+                {
+                    int wh_index2 = xAxis.m_iGridSegmentIndex;
+                    if (wh_index2 >= 0 && wh_index2 < m_viewXY.m_graphSegmentInfo.SegmentCount)
+                    {
+                        RectangleRD secondSegmentRect = new RectangleRD(xAxis.m_gridAreaSecond.Left,
+                                                                        m_viewXY.m_graphSegmentInfo.SegmentTops[wh_index2],
+                                                                        xAxis.m_gridAreaSecond.Width,
+                                                                        m_viewXY.m_graphSegmentInfo.SegmentBottoms[wh_index2] - m_viewXY.m_graphSegmentInfo.SegmentTops[wh_index2]);
+                        m_renderingJob.SetClip(secondSegmentRect);
+                    }
+                    else
+                    {
+                        m_renderingJob.SetClip(xAxis.m_gridAreaSecond);
+                    }
+
+                    if (annotationsPass == true || xAxis.m_gridAreaSecond.Width <= 0f)
+                    {
+                        DoRenderingJobs_Annotations_Render(xAxis, 1, 2, xAxis.m_seriesRanges.m_seriesValuesY, false,
+                                                           !annotationsPass);
+                    }
+                    else
+                    {
+                        DoRenderingJobs_Conditional_GridDraw(1,
+                                              2,
+                                              renderIntensitySeriesBefore,
+                                              gridRenderedSeparately,
+                                              axisIndex,
+                                              xAxis,
+                                              xAxis.m_seriesRanges.m_seriesValuesY);
+                    }
+                    xAxis.m_gridAreaSecond.Height = m_nChartHeight;
+                    m_renderingJob.SetClip(RectangleRD.Empty);
+                }
+            }
+            else
+            {
+                xAxis.m_gridAreaFirst = CalculateXAxisGridOutLine(xAxis);
+                int wh_index3 = xAxis.m_iGridSegmentIndex;
+                if (wh_index3 >= 0 && wh_index3 < m_viewXY.m_graphSegmentInfo.SegmentCount)
+                {
+                    RectangleRD segmentRect = new RectangleRD(xAxis.m_gridAreaFirst.Left,
+                                                              m_viewXY.m_graphSegmentInfo.SegmentTops[wh_index3],
+                                                              xAxis.m_gridAreaFirst.Width,
+                                                              m_viewXY.m_graphSegmentInfo.SegmentBottoms[wh_index3] - m_viewXY.m_graphSegmentInfo.SegmentTops[wh_index3]);
+                    m_renderingJob.SetClip(segmentRect);
+                }
+                else
+                {
+                    m_renderingJob.SetClip(xAxis.m_gridAreaFirst);
+                }
+                if (xAxis.m_seriesRanges.m_timeStampsX != null &&
+                    0 < xAxis.m_seriesRanges.m_timeStampsX.Count)
+                {
+                    // Apply and Calculate change the margins. The originals are put back after
+                    // drawing so the next axis starts from the frame's margins.
+                    int marginLeftOriginal = m_iMarginLeft;
+                    int marginRightOriginal = m_iMarginRight;
+                    int viewMarginLeftOriginal = m_viewXY.m_iMarginLeft;
+                    int viewMarginRightOriginal = m_viewXY.m_iMarginRight;
+
+                    DoRenderingJobs_Margins_Apply();
+                    DoRenderingJobs_Margins_Calculate();
+
+                    if (annotationsPass == true)
+                    {
+                        DoRenderingJobs_Annotations_Render(xAxis, 0, 1, xAxis.m_seriesRanges.m_timeStampsX, false, false);
+                    }
+                    else
+                    {
+                        DoRenderingJobs_Conditional_GridDraw(0, 1, renderIntensitySeriesBefore, gridRenderedSeparately, axisIndex, xAxis, xAxis.m_seriesRanges.m_timeStampsX);
+                    }
+
+                    m_iMarginLeft = marginLeftOriginal;
+                    m_iMarginRight = marginRightOriginal;
+                    m_viewXY.m_iMarginLeft = viewMarginLeftOriginal;
+                    m_viewXY.m_iMarginRight = viewMarginRightOriginal;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Draws annotations for each range of one axis part. Only visible annotations whose behind
+        /// and behindAxes flags match are drawn. Margins and the clip are saved and restored; null
+        /// or empty ranges draw nothing.
+        /// </summary>
+        private void DoRenderingJobs_Annotations_Render(ElvaRo.WPF.ChartingMVVM.Axes.AxisX xAxis,
+                                                        int part, int partCount, List<DataRanges> ranges,
+                                                        bool behind,
+                                                        bool behindAxes)
+        {
+            if (ranges != null && 0 < ranges.Count)
+            {
+                int marginLeftOriginal = m_iMarginLeft;
+                int marginRightOriginal = m_iMarginRight;
+                int minLeftMargin = m_viewXY.m_iMarginLeft;
+                int minRightMargin = m_viewXY.m_iMarginRight;
+
+                // ResetClip returns the clip in force, which is set again at the end.
+                RectangleRD previousClip = m_renderingJob.ResetClip();
+                bool samearea = xAxis.GridIsInsideAxis(part);
+
+                for (int i = 0; i < ranges.Count; i++)
+                {
+                    var data = ranges[i];
+                    // Same per-range margins as in the grid drawing: left = range left, right =
+                    // chart width - range right. All four margin fields are restored after the
+                    // loop.
+                    m_iMarginLeft = m_viewXY.m_iMarginLeft = (int)data.Range.Left;
+                    m_iMarginRight = m_viewXY.m_iMarginRight = (int)(m_nChartWidth - data.Range.Right);
+
+                    RectangleRD area;
+                    if (part == 0)
+                    {
+                        xAxis.m_iSweepGridXCounterX = i;
+                        if (samearea)
+                        {
+                            // When the grid lies inside the axis, the area takes its X and width
+                            // from the range and its Y and height from the first grid area, all
+                            // truncated to whole pixels.
+                            area = new RectangleRD((float)(int)data.Range.X,
+                                                   (float)(int)xAxis.m_gridAreaFirst.Y,
+                                                   (float)(int)data.Range.Width,
+                                                   (float)(int)xAxis.m_gridAreaFirst.Height);
+                        }
+                        else
+                        {
+                            area = xAxis.m_gridAreaFirst;
+                        }
+                    }
+                    else
+                    {
+                        xAxis.m_iSweepGridXCounterY = i;
+                        if (samearea)
+                        {
+                            area = new RectangleRD((float)(int)data.Range.X,
+                                                   (float)(int)xAxis.m_gridAreaFirst.Y,
+                                                   (float)(int)data.Range.Width,
+                                                   (float)(int)xAxis.m_gridAreaFirst.Height);
+                        }
+                        else
+                        {
+                            area = xAxis.m_gridAreaSecond;
+                        }
+                    }
+                    // The range's layout data replaces the loop item after the area is computed,
+                    // so the annotation calls get layout data rather than the raw range.
+                    data = LayoutCheck_GetCurrentChartRectRD(part, xAxis, i);
+
+                    IList<AnnotationXY> annotations = m_viewXY.m_listAnnotations;
+                    if (annotations != null)
+                    {
+                        foreach (AnnotationXY annotation in annotations)
+                        {
+                            if (annotation.m_bVisible == false)
+                                continue;
+
+                            if (annotation.m_bBehind != behind)
+                                continue;
+                            if (annotation.m_bRenderBehindAxes != behindAxes)
+                                continue;
+                            // An axis-bound annotation is drawn only in the call for its own X
+                            // axis, and it receives the current range's layout data.
+                            if (null != annotation.m_axis)
+                            {
+                                if (annotation.m_axis == xAxis)
+                                {
+                                    DoRenderingJobs_Conditional_GridDraw_SingleAnnotation(annotation.m_axis.m_dMinimum,
+                                                                                          annotation.m_axis.m_dMaximum, part,
+                                                                                          partCount, area, annotation, data);
+                                }
+                            }
+                            else
+                            {
+                                // An annotation bound to no axis uses the first X axis's limits.
+                                // The axis check at the start of the frame guarantees that axis
+                                // exists. It gets no range data.
+                                DoRenderingJobs_Conditional_GridDraw_SingleAnnotation(m_viewXY.m_listXAxes[0].m_dMinimum,
+                                                                                      m_viewXY.m_listXAxes[0].m_dMaximum,
+                                                                                      part, partCount, area, annotation, null);
+                            }
+                        }
+                    }
+                }
+                m_iMarginLeft = marginLeftOriginal;
+                m_iMarginRight = marginRightOriginal;
+                m_viewXY.m_iMarginLeft = minLeftMargin;
+                m_viewXY.m_iMarginRight = minRightMargin;
+                m_renderingJob.SetClip(previousClip);
+            }
+        }
+
+        /// <summary>
+        /// Draws every range of one axis part. Margins are recalculated before the loop and
+        /// restored after it; null or empty ranges draw nothing.
+        /// </summary>
+        private void DoRenderingJobs_Conditional_GridDraw(int part, int partCount, bool renderIntensitySeriesBefore, bool gridRenderedSeparately, int axisIndex,
+                                                          ElvaRo.WPF.ChartingMVVM.Axes.AxisX xAxis,
+                                                          List<DataRanges> ranges)
+        {
+            if (ranges != null && 0 < ranges.Count)
+            {
+                int marginLeftOriginal = m_iMarginLeft;
+                int marginRightOriginal = m_iMarginRight;
+                int minLeftMargin = m_viewXY.m_iMarginLeft;
+                int minRightMargin = m_viewXY.m_iMarginRight;
+
+                bool samearea = xAxis.GridIsInsideAxis(part);
+
+                DoRenderingJobs_Margins_Calculate();
+                DoRenderingJobs_Margins_Apply();
+                m_viewXY.VisualizeAxisArea();
+
+                for (int i = 0; i < ranges.Count; i++)
+                {
+                    var range = ranges[i];
+                    // For each range, the margins are set from the range's pixel span. For
+                    // example, a range from 100 to 500 in an 800 px chart gives a left margin of
+                    // 100 and a right margin of 300. They are restored after the loop.
+                    m_iMarginLeft = m_viewXY.m_iMarginLeft = (int)range.Range.Left;
+                    m_iMarginRight = m_viewXY.m_iMarginRight = (int)(m_nChartWidth - range.Range.Right);
+
+                    RectangleRD area;
+                    if (part == 0)
+                    {
+                        xAxis.m_iSweepGridXCounterX = i;
+                        if (samearea)
+                        {
+                            float dX = (int)range.Range.X;
+                            float dY = (int)xAxis.m_gridAreaFirst.Y;
+                            float dWidth = (int)range.Range.Width;
+                            float dHeight = (int)xAxis.m_gridAreaFirst.Height;
+                            area = new RectangleRD(dX, dY, dWidth, dHeight);
+                        }
+                        else
+                        {
+                            area = xAxis.m_gridAreaFirst;
+                        }
+                    }
+                    else
+                    {
+                        xAxis.m_iSweepGridXCounterY = i;
+                        if (samearea)
+                        {
+                            float dX = (int)range.Range.X;
+                            float dY = (int)xAxis.m_gridAreaFirst.Y;
+                            float dWidth = (int)range.Range.Width;
+                            float dHeight = (int)xAxis.m_gridAreaFirst.Height;
+                            area = new RectangleRD(dX, dY, dWidth, dHeight);
+                        }
+                        else
+                        {
+                            area = xAxis.m_gridAreaSecond;
+                        }
+                    }
+                    DoRenderingJobs_Conditional_GridDraw_Range(part, partCount, renderIntensitySeriesBefore, gridRenderedSeparately, axisIndex,
+                                                               range.Minimum, range.Maximum, range.Minimum, area, xAxis, i);
+                }
+                m_iMarginLeft = marginLeftOriginal;
+                m_iMarginRight = marginRightOriginal;
+                m_viewXY.m_iMarginLeft = minLeftMargin;
+                m_viewXY.m_iMarginRight = minRightMargin;
+            }
+        }
+
+        /// <summary>
+        /// Draws one range of one part in a fixed order: grid, back annotations, bottom rulers,
+        /// series, top rulers, overlays, axis values, front annotations. Chart width and margins
+        /// are restored on both exits.
+        /// </summary>
+        private void DoRenderingJobs_Conditional_GridDraw_Range(int part, int partCount, bool renderIntensitySeriesBefore, bool gridRenderedSeparately, int axisIndex,
+                                                                double minimum, double maximum, double startValue,
+                                                                RectangleRD area, ElvaRo.WPF.ChartingMVVM.Axes.AxisX xAxis, int rangeIndex)
+        {
+            int previous_width = m_nChartWidth;
+            int previous_axis_left = m_iMarginLeft;
+            int previous_axis_right = m_iMarginRight;
+
+            bool samearea = xAxis.GridIsInsideAxis(part);
+            DataRanges data = LayoutCheck_GetCurrentChartRectRD(part, xAxis, rangeIndex);
+
+            // The second argument passed here is true only when no X axis sweeps. The per-range
+            // grid is drawn here only when at least one axis sweeps; otherwise the shared grid
+            // pass has already drawn it.
+            if (gridRenderedSeparately == false)
+            {
+                DoRenderingJobs_XAxis_Grid_Minor_XGrid_Unit_Minor_Draw_Render(xAxis, part, partCount, minimum, maximum, axisIndex, data);
+                m_renderingJob.SetClip(area);
+            }
+
+            DoRenderingJobs_Annotations_Render(xAxis, minimum, maximum, part, partCount, area, true, true, data);
+            // A range narrower than one pixel gets only the first annotation layer.
+            if (area.Width < 1.0f)
+            {
+                m_nChartWidth = previous_width;
+                m_iMarginLeft = previous_axis_left;
+                m_iMarginRight = previous_axis_right;
+                m_viewXY.m_iMarginLeft = m_iMarginLeft;
+                m_viewXY.m_iMarginRight = m_iMarginRight;
+                return;
+            }
+
+            DoRenderingJobs_Annotations_Render(xAxis, minimum, maximum, part, partCount, area, false, true, data);
+            if (_featureNumbers[8] > 0)
+            {
+                m_renderingJob.SetClip(area);
+                DoRenderingJobs_Rulers_Series(xAxis, minimum, maximum, true, part);
+                m_renderingJob.SetClip(area);
+                DoRenderingJobs_YRulers_Draw(xAxis, RenderingLayer_Type.RenderingLayer_Bottom, minimum, maximum, part, area);
+                DoRenderingJobs_XRulers_Render(false, xAxis, RenderingLayer_Type.RenderingLayer_Bottom, minimum, maximum,
+                                               part, area, rangeIndex);
+                DoRenderingJobs_XRulers_Render_Sweeping_Intervals(xAxis, RenderingLayer_Type.RenderingLayer_Bottom, part, area);
+                DoRenderingJobs_AxisX_SeriesAndRulers_IndicatorArea_Render(xAxis, minimum, maximum, part, area, true, samearea);
+
+                // Secondary margins are drawn only when partCount is not 2, so never for a
+                // two-part sweep.
+                if (part != 1 && partCount != 2)
+                {
+                    DoRenderingJobs_Axis_SecondaryMargin_Render(xAxis, area, data);
+                }
+            }
+
+            m_renderingJob.SetClip(area);
+
+            if (renderIntensitySeriesBefore == true)
+            {
+                if (_featureNumbers[8] > 0)
+                {
+                    DoRenderingJobs_XAxis_AnnotationsXY_Render(xAxis, minimum, maximum, part, startValue, partCount, samearea);
+                }
+
+                if (_featureNumbers[9] > 0)
+                {
+                    DoRenderingJobs_XAxis_AxisValuesToAxis(xAxis);
+                }
+
+                if (part != 1 && partCount != 2)
+                {
+                    m_renderingJob.SetClip(area);
+                }
+            }
+
+            if (_featureNumbers[8] > 0)
+            {
+                DoRenderingJobs_IndicatorLeft_Render(xAxis, minimum, maximum, part, startValue, partCount, false);
+                DoRenderingJobs_IndicatorRight_Render(xAxis, minimum, maximum, part, startValue, partCount, true);
+                DoRenderingJobs_IndicatorLine_Render(xAxis, minimum, maximum, part, startValue, partCount);
+                // Series lists are drawn in this order, sample data blocks first and basic series
+                // last, so later lists are drawn over earlier ones.
+                DoRenderingJobs_DataSeries_Type_Render(SeriesListConverter.ToSeriesList(m_viewXY.m_listSampleDataBlockSeries), xAxis, minimum, maximum, part, partCount);
+                DoRenderingJobs_DataSeries_Type_Render(SeriesListConverter.ToSeriesList(m_viewXY.m_listLiteLineSeries), xAxis, minimum, maximum, part, partCount);
+                DoRenderingJobs_DataSeries_Type_Render(SeriesListConverter.ToSeriesList(m_viewXY.m_listLiteFreeformLineSeries), xAxis, minimum, maximum, part,
+                                                       partCount);
+                DoRenderingJobs_Series_Basic_Render(xAxis, minimum, maximum, part, partCount, true);
+                DoRenderingJobs_IndicatorRight_Render(xAxis, minimum, maximum, part, startValue, partCount, false);
+                DoRenderingJobs_AxisX_SeriesAndRulers_IndicatorArea_Render(xAxis, minimum, maximum, part, area, false, samearea);
+                DoRenderingJobs_XRulers_Render_Sweeping_Intervals(xAxis, RenderingLayer_Type.RenderingLayer_Top, part, area);
+                // Same columns as the area but the full chart height, so axis values and series
+                // rulers outside the plot's vertical span are not cut.
+                RectangleRD fullHeightArea = new RectangleRD(area.X, 0f, area.Width, (float)m_nChartHeight);
+                m_renderingJob.SetClip(area);
+                DoRenderingJobs_XRulers_Render(false, xAxis, RenderingLayer_Type.RenderingLayer_Top, minimum, maximum,
+                                               part, area, rangeIndex);
+                DoRenderingJobs_YRulers_Draw(xAxis, RenderingLayer_Type.RenderingLayer_Top, minimum, maximum, part, area);
+                foreach (ChartOverlay overlay in m_viewXY.m_listOverlays)
+                {
+                    DoRenderingJobs_Overlay_Render(area, overlay);
+                }
+                m_renderingJob.SetClip(fullHeightArea);
+                DoRenderingJobs_XAxis_Values_Render(xAxis, minimum, maximum, part);
+                m_renderingJob.SetClip(fullHeightArea);
+                DoRenderingJobs_Rulers_Series(xAxis, minimum, maximum, false, part);
+                DoRenderingJobs_Annotations_Render(xAxis, minimum, maximum, part, partCount, area, true, false, data);
+            }
+            m_renderingJob.SetClip(RectangleRD.Empty);
+            m_nChartWidth = previous_width;
+            m_iMarginLeft = previous_axis_left;
+            m_iMarginRight = previous_axis_right;
+
+            m_viewXY.m_iMarginLeft = m_iMarginLeft;
+            m_viewXY.m_iMarginRight = m_iMarginRight;
+        }
+    }
+}

@@ -1,0 +1,554 @@
+using System;
+using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Controls;
+using ElvaRo.RenderingDefinitions;
+
+namespace ElvaRo.WPF.ChartingMVVM
+{
+    public sealed partial class LanneRen : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
+    {
+        #region ChartViewUtils
+
+        /// <summary>
+        /// Lays out one series' legend entry with a surface scale: the title lines, the scale via
+        /// amycz, the units lines and the checkbox. Nothing happens when the entry is not visible.
+        /// </summary>
+        private void amydg(int x, int y, object series, taskh titleFont, int titleSize, bool scaleFlag, int checkboxX, int checkboxY, bool reserved, bool visible, double contourLineWidth, ColorRD color, SurfaceFillStyle fillStyle, Titles.BorderedFilledTitle title, ValueRangePalette palette, string unitsText, int gap, int titleRows, ref PointInt titleOffset, ref PointInt scaleOffset, ref PointInt unitsOffset, List<taspu> labels, List<tasjw> texts, Views.LegendBoxBase legendBox)
+        {
+            if (!visible)
+                return;
+            Views.LegendBoxSurfaces surfaceLegend = amxli(legendBox);
+            string[] titleLines = title.m_strTitleText.Split(new char[] { '\n' });
+            taskh unitsFont = legendBox.m_fontUnitsText;
+            RectangleRD measured = amxcp.Invoke("", legendBox.m_fontValueText);
+            int valueTextHeight = (int)measured.Height;
+            measured = amxcp.Invoke(titleLines[0], titleFont);
+            int lineHeight = (int)measured.Height;
+            // Titles are aligned to the bottom of titleRows rows, so shorter titles start lower.
+            // Example: titleRows 3 and a two-line title give firstRow 1, so the first line is
+            // drawn one line height below y + titleOffset.Y.
+            int firstRow = titleRows - titleLines.Length;
+            ColorRD titleColor = legendBox.m_bUseSeriesTitlesColors ? amxlz(series, legendBox.amzva) : legendBox.amzva;
+            // When tasrh.amzyx rejects the series palette, the value text height counts as zero.
+            // The units lines below are then not shifted down by half a value line.
+            if (series is SeriesXY.IntensitySeriesBase)
+            {
+                if (!tasrh.amzyx(((SeriesXY.IntensitySeriesBase)series).m_palette))
+                    valueTextHeight = 0;
+            }
+            else
+                if (series is Series3D.SurfaceSeries3DBase)
+                {
+                    if (!tasrh.amzyx(((Series3D.SurfaceSeries3DBase)series).m_palette))
+                        valueTextHeight = 0;
+                }
+                else
+                    if (series is SeriesPolar.PointLineSeriesPolar)
+                    {
+                        if (!tasrh.amzyx(((SeriesPolar.PointLineSeriesPolar)series).m_palette))
+                            valueTextHeight = 0;
+                    }
+            int titleLeft = 0;
+            int titleTop = 0;
+            int titleWidth = 0;
+            int titleHeight = 0;
+            // The title is horizontal when the scale is hidden or titled on top. Otherwise each
+            // line is rotated 90 degrees and placed as a column beside the scale.
+            if (!surfaceLegend.m_bVisible || (surfaceLegend.m_bVisible && surfaceLegend.m_surfaceScaleTitlePosition == SurfaceLegendBoxTitlePosition.Top))
+            {
+                titleLeft = x + titleOffset.X;
+                titleTop = y + (firstRow) * lineHeight + titleOffset.Y;
+                for (int line = 0; line < titleLines.Length; line++)
+                {
+                    string lineText = titleLines[line];
+                    RectangleRD lineSize = amxcp.Invoke(lineText, titleFont);
+                    RectangleRD lineRect = new RectangleRD(titleLeft, titleTop, lineSize.Width, lineSize.Height);
+                    // Only lines that amxzt accepts within the legend box are recorded. When it
+                    // narrows the rectangle below the text width, amxzr shortens the text to fit.
+                    if (amxzt(legendBox, ref lineRect, false))
+                    {
+                        if (lineRect.Width < lineSize.Width)
+                        {
+                            amxzr(ref lineText, titleFont, amxcp, ref lineRect, titleLeft);
+                        }
+                        labels.Add(new taspu(lineText, RectangleRD.Empty, false));
+                        texts.Add(new tasjw(surfaceLegend, null, lineText, new PointFloat((float)(x + titleOffset.X), (float)(y + (line + firstRow) * lineHeight + titleOffset.Y)), titleFont, titleColor, tasim.amutv, tasim.amutv, 0d, ref labels[line].amvlr));
+                        titleHeight += lineHeight;
+                        // The text is measured again so the title bounds use the shortened text.
+                        measured = amxcp.Invoke(lineText, titleFont);
+                        int lineWidth = (int)measured.Width;
+                        if (titleWidth < lineWidth)
+                            titleWidth = lineWidth;
+                    }
+                }
+            }
+            else
+            {
+                // When the scale is shorter than titleSize, the checkbox moves down by the
+                // difference.
+                if (surfaceLegend.m_iScaleSizeDim1 < titleSize)
+                    checkboxY += titleSize - surfaceLegend.m_iScaleSizeDim1;
+                // Rotated lines step along x by one line height per row, shifted back by half a
+                // line. Their total width is the sum of the line heights, and their height is the
+                // width of the longest line.
+                titleLeft = x + (firstRow) * lineHeight + titleOffset.X - lineHeight / 2;
+                titleTop = y + titleOffset.Y;
+                for (int line = 0; line < titleLines.Length; line++)
+                {
+                    string lineText = titleLines[line];
+                    labels.Add(new taspu(lineText, RectangleRD.Empty, false));
+                    texts.Add(new tasjw(surfaceLegend, null, lineText, new PointFloat((float)(x + (line + firstRow) * lineHeight + titleOffset.X - lineHeight / 2), (float)(y + titleOffset.Y)), titleFont, titleColor, tasim.amutv, tasim.amutu, 90d, ref labels[line].amvlr));
+                    RectangleRD lineSize = amxcp.Invoke(lineText, titleFont);
+                    titleWidth += (int)lineSize.Height;
+                    int lineWidth = (int)lineSize.Width;
+                    if (titleHeight < lineWidth)
+                        titleHeight = lineWidth;
+                }
+                // The recorded bounds extend upward from the anchor by the length of the longest
+                // rotated line.
+                titleTop -= titleHeight;
+            }
+            // Series of any other type get no stored title rectangle.
+            if (series is SeriesXY.SeriesBaseXY)
+                ((SeriesXY.SeriesBaseXY)series).anbaz.amzzb = new RectangleRD(titleLeft, titleTop, titleWidth, titleHeight);
+            else
+                if (series is Series3D.SeriesBase3D)
+                    ((Series3D.SeriesBase3D)series).anbaz.amzzb = new RectangleRD(titleLeft, titleTop, titleWidth, titleHeight);
+                else
+                    if (series is SeriesPolar.PointLineSeriesPolar)
+                        ((SeriesPolar.PointLineSeriesPolar)series).anbaz.amzzb = new RectangleRD(titleLeft, titleTop, titleWidth, titleHeight);
+            if ((surfaceLegend != null) && surfaceLegend.m_bVisible)
+            {
+                amycz(x, y, gap, series, scaleFlag, contourLineWidth, color, fillStyle, palette, legendBox, scaleOffset, labels, texts);
+                if (!String.IsNullOrEmpty(unitsText))
+                {
+                    string[] unitsLines = unitsText.Split(new char[] { '\n' });
+                    measured = amxcp.Invoke(unitsLines[0], unitsFont);
+                    int unitsLineHeight = (int)measured.Height;
+                    int unitsX = unitsOffset.X;
+                    // Units lines start below unitsOffset by gap plus half the value text height,
+                    // and each further line advances by the height of the first units line.
+                    // Example: offset Y 40, gap 4, value height 14 and units height 12 put the
+                    // lines at y+51 and y+63.
+                    int unitsY = unitsOffset.Y + gap + valueTextHeight / 2;
+                    for (int line = 0; line < unitsLines.Length; line++)
+                    {
+                        string unitsLine = unitsLines[line];
+                        labels.Add(new taspu(unitsLine, RectangleRD.Empty, false));
+                        tasjw unitsItem = new tasjw(surfaceLegend, null, unitsLine, new PointFloat((float)(x + unitsX), (float)(y + unitsY)), unitsFont, legendBox.amzvc, tasim.amutv, tasim.amutv, 0d, ref labels[labels.Count - 1].amvlr);
+                        unitsItem.amvma = amxcp.Invoke(unitsLine, unitsFont);
+                        texts.Add(unitsItem);
+                        unitsY += unitsLineHeight;
+                    }
+                }
+            }
+            // Checkboxes are drawn only when the legend box shows them.
+            if (legendBox.m_bShowCheckboxes)
+            {
+                amydb(series, checkboxX, checkboxY, gap, legendBox);
+            }
+        }
+
+        /// <summary>
+        /// In this variant the scale is drawn by amydi with scaleText. It stores no title bounds
+        /// and always draws the checkbox.
+        /// </summary>
+        private void amydh(int x, int y, int checkboxX, int checkboxY, object series, taskh titleFont, bool reserved, bool visible, double contourLineWidth, ColorRD color, SurfaceFillStyle fillStyle, Titles.BorderedFilledTitle title, ValueRangePalette palette, string scaleText, string unitsText, int gap, int titleRows, ref PointInt titleOffset, ref PointInt scaleOffset, ref PointInt unitsOffset, List<taspu> labels, List<tasjw> texts, Views.LegendBoxBase legendBox)
+        {
+            if (!visible)
+                return;
+            Views.LegendBoxSurfaces surfaceLegend = amxli(legendBox);
+            string[] titleLines = title.m_strTitleText.Split(new char[] { '\n' });
+            taskh unitsFont = legendBox.m_fontUnitsText;
+            int lineHeight = (int)amxcp.Invoke(titleLines[0], title.amuxw).Height;
+            int firstRow = titleRows - titleLines.Length;
+            ColorRD titleColor = legendBox.m_bUseSeriesTitlesColors ? amxlz(series, legendBox.amzva) : legendBox.amzva;
+            if (series is SeriesXY.IntensitySeriesBase)
+            {
+                SeriesXY.IntensitySeriesBase intensitySeries = (SeriesXY.IntensitySeriesBase)series;
+                // The title takes the highlight colour while the pointer is over the series, if
+                // the legend box enables that, or while the series is highlighted.
+                if ((intensitySeries.amzbq == UserInteractiveObject.InteractionState.IdleOver && legendBox.m_bHighlightSeriesWhenMouseOverTitle) || intensitySeries.IsHighlighted())
+                    titleColor = legendBox.amzux;
+            }
+            else
+                if (series is Series3D.SurfaceSeries3DBase)
+                {
+                    Series3D.SurfaceSeries3DBase surfaceSeries = (Series3D.SurfaceSeries3DBase)series;
+                    if ((surfaceSeries.amzbq == UserInteractiveObject.InteractionState.IdleOver && legendBox.m_bHighlightSeriesWhenMouseOverTitle) || surfaceSeries.IsHighlighted())
+                        titleColor = legendBox.amzux;
+                }
+                else
+                    if (series is SeriesPolar.PointLineSeriesPolar)
+                    {
+                        SeriesPolar.PointLineSeriesPolar polarSeries = (SeriesPolar.PointLineSeriesPolar)series;
+                        if ((polarSeries.amzbq == UserInteractiveObject.InteractionState.IdleOver && legendBox.m_bHighlightSeriesWhenMouseOverTitle) || polarSeries.IsHighlighted())
+                            titleColor = legendBox.amzux;
+                    }
+            // Here the title layout depends only on the title position, not on scale visibility,
+            // and rotated lines get no half-line shift.
+            if (surfaceLegend.m_surfaceScaleTitlePosition == SurfaceLegendBoxTitlePosition.Top)
+            {
+                for (int line = 0; line < titleLines.Length; line++)
+                {
+                    string lineText = titleLines[line];
+                    labels.Add(new taspu(lineText, RectangleRD.Empty, false));
+                    // labels[line] addresses this line's label only while the title labels are the
+                    // first entries in the list.
+                    tasjw lineItem = new tasjw(surfaceLegend, null, lineText, new PointFloat((float)(x + titleOffset.X), (float)(y + (line + firstRow) * lineHeight + titleOffset.Y)), titleFont, titleColor, tasim.amutv, tasim.amutv, 0d, ref labels[line].amvlr);
+                    lineItem.amvma = amxcp.Invoke(lineText, titleFont);
+                    texts.Add(lineItem);
+                }
+            }
+            else
+            {
+                for (int line = 0; line < titleLines.Length; line++)
+                {
+                    string lineText = titleLines[line];
+                    labels.Add(new taspu(lineText, RectangleRD.Empty, false));
+                    texts.Add(new tasjw(surfaceLegend, null, lineText, new PointFloat((float)(x + (line + firstRow) * lineHeight + titleOffset.X), (float)(y + titleOffset.Y)), titleFont, titleColor, tasim.amutv, tasim.amutu, 90d, ref labels[line].amvlr));
+                }
+            }
+            if ((surfaceLegend != null) && surfaceLegend.m_bVisible)
+            {
+                amydi(x, y, gap, series, contourLineWidth, color, fillStyle, scaleText, palette, legendBox, scaleOffset, labels, texts);
+                if (!String.IsNullOrEmpty(unitsText))
+                {
+                    string[] unitsLines = unitsText.Split(new char[] { '\n' });
+                    int unitsX = unitsOffset.X;
+                    int unitsY = unitsOffset.Y;
+                    int unitsLineHeight = (int)amxcp.Invoke(unitsLines[0], unitsFont).Height;
+                    for (int line = 0; line < unitsLines.Length; line++)
+                    {
+                        // Units lines are laid out bottom-up: the last line sits at unitsOffset.Y
+                        // and earlier lines stack above it. Example: three lines of height 12 with
+                        // offset Y 100 put lines three, two and one at y+100, y+88 and y+76.
+                        string unitsLine = unitsLines[unitsLines.Length - line - 1];
+                        labels.Add(new taspu(unitsLine, RectangleRD.Empty, false));
+                        tasjw unitsItem = new tasjw(surfaceLegend, null, unitsLine, new PointFloat((float)(x + unitsX), (float)(y + unitsY)), unitsFont, legendBox.amzvc, tasim.amutv, tasim.amutv, 0d, ref labels[labels.Count - 1].amvlr);
+                        unitsItem.amvma = amxcp.Invoke(unitsLine, unitsFont);
+                        texts.Add(unitsItem);
+                        unitsY -= unitsLineHeight;
+                    }
+                }
+            }
+            amydb(series, checkboxX, checkboxY, gap, legendBox);
+        }
+
+        // paletted mode
+        private void amydi(int x, int y, int gap, object series, double contourLineWidth, ColorRD color, SurfaceFillStyle fillStyle, string scaleText, ValueRangePalette palette, Views.LegendBoxBase legendBox, PointInt offset, List<taspu> labels, List<tasjw> texts)
+        {
+            // Draws the paletted colour scale from left to right. Each palette step gets one
+            // rectangle sized by its value range, with separators between steps, then the border
+            // and the minimum, boundary and maximum value labels.
+            Views.LegendBoxSurfaces surfaceLegend = amxli(legendBox);
+            float separatorWidth = (float)contourLineWidth;
+            float borderWidth = (float)surfaceLegend.m_iScaleBorderWidth;
+            float scaleLength = (float)surfaceLegend.m_iScaleSizeDim1;
+            float scaleThickness = (float)surfaceLegend.m_iScaleSizeDim2;
+            float offsetX = (float)offset.X;
+            float offsetY = (float)offset.Y;
+            ColorRD valueColor = legendBox.amzvb;
+            taskh valueFont = legendBox.m_fontValueText;
+            SizeDoubleXY gridSize = surfaceLegend.m_sizeGrid;
+            float left = (float)(x + offsetX);
+            float top = (float)(y + offsetY);
+            // Separators get zero width when the series draws no contour lines (style or type 0).
+            if (series is Series3D.WaterfallSeries3D && ((Series3D.WaterfallSeries3D)series).m_contourLineStyle == 0)
+                separatorWidth = 0;
+            if (series is Series3D.SurfaceGridSeries3D && ((Series3D.SurfaceGridSeries3D)series).m_contourLineType == 0)
+                separatorWidth = 0;
+            if (series is Series3D.SurfaceMeshSeries3D && ((Series3D.SurfaceMeshSeries3D)series).m_contourLineType == 0)
+                separatorWidth = 0;
+            if (series is SeriesXY.IntensitySeriesBase)
+            {
+                if (((SeriesXY.IntensitySeriesBase)series).m_contourLineType == 0)
+                    separatorWidth = 0;
+            }
+            // When amztj and m_listSteps differ in count, the palette is rebuilt with amzto; a
+            // null step list counts as zero. steps is read only after this.
+            if (palette.amztj.Count != (palette.m_listSteps == null ? 0 : palette.m_listSteps.Count))
+                palette.amzto();
+            List<PaletteStep> steps = palette.amztk;
+            int stepCount = steps.Count;
+            // With no steps, or a non-positive scale length below, nothing is drawn and no labels
+            // are recorded.
+            if (stepCount < 1)
+                return;
+            double valueRange = steps[stepCount - 1].m_dMaxValue - palette.m_dMinValue;
+            double scaleSize = (double)surfaceLegend.m_iScaleSizeDim1;
+            string labelText = "";
+            RectangleRD labelRect = RectangleRD.Empty;
+            if (scaleSize <= 0)
+                return;
+            List<RectangleRD> separatorRects = new List<RectangleRD>(5);
+            List<Fill> separatorFills = new List<Fill>(5);
+            int separatorCount = 0;
+            double stepRange = Math.Abs(steps[0].m_dMaxValue - palette.m_dMinValue);
+            // Step widths are whole pixels. The fractional part of each proportional width is
+            // carried in remainder, and a step gains one pixel whenever the carry reaches 1, so
+            // the steps add up to the scale length. Example: scale 10, minimum 0 and step maxima
+            // 2.5, 5 and 10 give exact widths 2.5, 2.5 and 5. The drawn widths are 2, then 3 (2
+            // plus the carried 1), then 5, totalling 10.
+            double remainder = scaleSize * stepRange / valueRange;
+            float stepWidth = (int)remainder;
+            remainder -= stepWidth;
+            RectangleRD stepRect = new RectangleRD(left, top, stepWidth, scaleThickness);
+            LineStyle borderLine = new LineStyle((IChartNode)null);
+            Fill stepFill = null;
+            float gridWidth = (float)gridSize.Width;
+            float gridHeight = (float)gridSize.Height;
+            // A gradient intensity palette filled by Y is drawn as one gradient over the whole
+            // scale by amydj, which also receives the separator lists. This branch always returns,
+            // so the per-step fills below are skipped.
+            if (series is SeriesXY.IntensitySeriesBase && fillStyle == SurfaceFillStyle.PalettedByY && ((SeriesXY.IntensitySeriesBase)series).m_palette.m_type == PaletteType.Gradient)
+            {
+                RectangleRD gradientRect = new RectangleRD(left, top, scaleLength, scaleThickness);
+                RectangleRD gradientClip = gradientRect;
+                if (amxzt(legendBox, ref gradientClip, true))
+                {
+                    RectangleRD oldClip = amxhg.amwbt();
+                    amxhg.amwbu(gradientClip);
+                    amydj(x, y, gap, series, legendBox, contourLineWidth, scaleText, gradientRect, palette, steps, offset, labels, texts, separatorRects, separatorFills);
+                    if (((SeriesXY.IntensitySeriesBase)series).m_wireframeType == SurfaceWireframeType.Wireframe)
+                    {
+                        amydk(series, left, top, gridWidth, gridHeight, scaleLength, scaleThickness, steps, 0);
+                    }
+                    else
+                        for (int step = 0; step < stepCount; step++)
+                        {
+                            if (step == 0)
+                                stepRange = steps[step].m_dMaxValue - palette.m_dMinValue;
+                            else
+                                stepRange = steps[step].m_dMaxValue - steps[step - 1].m_dMaxValue;
+                            double stepSize = stepRange * scaleSize / valueRange;
+                            stepWidth = (int)stepSize;
+                            stepSize -= stepWidth;
+                            remainder += stepSize;
+                            if (1 <= remainder)
+                            {
+                                stepWidth += 1;
+                                remainder -= 1;
+                            }
+                            // The last step is clamped so it ends no further right than
+                            // stepRect.Right.
+                            if ((step == stepCount - 1) && (stepRect.Right < x + offsetX + stepWidth))
+                                stepWidth = stepRect.Right - x - offsetX;
+                            if (0 < stepWidth)
+                                amydk(series, x + offsetX, y + offsetY, gridWidth, gridHeight, stepWidth, scaleThickness, steps, step);
+                            offsetX += stepWidth + separatorWidth;
+                        }
+                    separatorCount = separatorRects.Count;
+                    for (int index = 0; index < separatorCount; index++)
+                        amycu(separatorRects[index], separatorFills[index], false);
+                    // The previous clip is restored before the border is drawn, because the border
+                    // reaches half its width outside the scale.
+                    amxhg.amwbu(oldClip);
+                    if (borderLine != null)
+                        borderLine.Dispose();
+                    borderLine = new LineStyle((IChartNode)null);
+                    borderLine.amvlw = surfaceLegend.amzzi;
+                    borderLine.m_dWidth = borderWidth;
+                    borderLine.m_enumPattern = LinePattern.Solid;
+                    borderLine.m_enumAntiAliasing = LineAntialias.None;
+                    borderLine.amyyx = tasiw.amvim;
+                    // The border clip grows by half the border width on every side plus one pixel,
+                    // so the stroke is not cut off at the edges.
+                    RectangleRD borderClip = new RectangleRD(gradientRect.Left - borderWidth / 2f, gradientRect.Top - borderWidth / 2f, gradientRect.Right + borderWidth / 2f - (gradientRect.Left - borderWidth / 2f) + 1f, gradientRect.Bottom + borderWidth / 2f - (gradientRect.Top - borderWidth / 2f) + 1f);
+                    if (amxzt(legendBox, ref borderClip, true))
+                    {
+                        oldClip = amxhg.amwbt();
+                        amxhg.amwbu(borderClip);
+                        amxhg.amwbf(amxhg.amwbp(new PointFloat[]{new PointFloat(gradientRect.Left - borderWidth / 2f, gradientRect.Top - borderWidth / 2f), new PointFloat(gradientRect.Right + borderWidth / 2f, gradientRect.Top - borderWidth / 2f), new PointFloat(gradientRect.Right + borderWidth / 2f, gradientRect.Top - borderWidth / 2f), new PointFloat(gradientRect.Right + borderWidth / 2f, gradientRect.Bottom + borderWidth / 2f), new PointFloat(gradientRect.Left - borderWidth / 2f, gradientRect.Bottom + borderWidth / 2f), new PointFloat(gradientRect.Right + borderWidth / 2f, gradientRect.Bottom + borderWidth / 2f), new PointFloat(gradientRect.Left - borderWidth / 2f, gradientRect.Bottom + borderWidth / 2f), new PointFloat(gradientRect.Left - borderWidth / 2f, gradientRect.Top - borderWidth / 2f)}, true, borderLine, false), true);
+                        amxhg.amwbu(oldClip);
+                    }
+                    borderLine.Dispose();
+                }
+                return;
+            }
+            if (stepFill != null)
+                stepFill.Dispose();
+            stepFill = amxsh(fillStyle, palette, steps, color, 0, true, false);
+            RectangleRD clipRect = stepRect;
+            if (amxzt(legendBox, ref clipRect, true))
+            {
+                RectangleRD oldView = m_viewXY.analy;
+                // m_viewXY.analy is swapped for the step's clip rectangle, truncated to whole
+                // pixels, only while amydq fills the step. It is restored before anything else
+                // draws.
+                m_viewXY.analy = new RectangleRD((float)((int)clipRect.X), (float)((int)clipRect.Y), (float)((int)clipRect.Width), (float)((int)clipRect.Height));
+                amydq(fillStyle, stepRect, stepFill, stepRect);
+                m_viewXY.analy = oldView;
+                RectangleRD oldClip = amxhg.amwbt();
+                amxhg.amwbu(clipRect);
+                // The grid is drawn with the full scale width, but the clip set just above limits
+                // it to the first step's rectangle.
+                amydk(series, left, top, gridWidth, gridHeight, (float)scaleSize, scaleThickness, steps, 0);
+                amxhg.amwbu(oldClip);
+            }
+            // Value labels sit below the scale by gap plus twice the border width.
+            int labelGap = surfaceLegend.m_iScaleBorderWidth * 2;
+            // Index -1 gives the minimum label. It is centred on the scale's left edge and shown
+            // only when m_bShowMinValueLegendLabel is set.
+            labelText = tasrh.amzyy(series, palette, -1);
+            labelRect = amxcp.Invoke(labelText, valueFont);
+            float labelTop = (float)(top + gap + scaleThickness + labelGap);
+            float labelLeft = (float)(left - labelRect.Width / 2f);
+            labelRect.Location = new PointFloat((int)(labelLeft), (int)(labelTop));
+            if (palette.m_bShowMinValueLegendLabel)
+            {
+                labels.Add(new taspu(labelText, labelRect, false));
+                tasjw minText = new tasjw(surfaceLegend, null, labelText, new PointFloat(labelLeft, labelTop), valueFont, valueColor, tasim.amutv, tasim.amutv, 0d, ref labels[labels.Count - 1].amvlr);
+                minText.amvma = amxcp.Invoke(labelText, valueFont);
+                texts.Add(minText);
+            }
+            // The first separator sits inside the first step and ends at that step's right edge.
+            offsetX += stepWidth;
+            float stepLeft = (float)(x + offsetX);
+            if (0 < separatorWidth)
+            {
+                RectangleRD firstSeparator = new RectangleRD(stepLeft - separatorWidth, top, separatorWidth, scaleThickness);
+                separatorRects.Add(firstSeparator);
+                Fill firstSeparatorFill = new Fill((IChartNode)null);
+                firstSeparatorFill.amvlw = amxly(series, steps, 0);
+                firstSeparatorFill.m_enumStyle = RectFillStyle.ColorOnly;
+                firstSeparatorFill.m_enumGradientFillType = GradientFill.Solid;
+                separatorFills.Add(firstSeparatorFill);
+            }
+            for (int step = 1; step < stepCount; step++)
+            {
+                stepRange = steps[step].m_dMaxValue - steps[step - 1].m_dMaxValue;
+                // This is the same carry as for the first step. remainder is shared across
+                // iterations, so it must not be reset inside the loop.
+                double stepSize = stepRange * scaleSize / valueRange;
+                stepWidth = (int)stepSize;
+                stepSize -= stepWidth;
+                remainder += stepSize;
+                if (1 <= remainder)
+                {
+                    stepWidth += 1;
+                    remainder -= 1;
+                }
+                stepLeft = (float)(x + offsetX);
+                stepRect = new RectangleRD(stepLeft, top, stepWidth, scaleThickness);
+                if (stepFill != null)
+                    stepFill.Dispose();
+                stepFill = amxsh(fillStyle, palette, steps, color, step, true, false);
+                clipRect = stepRect;
+                if (amxzt(legendBox, ref clipRect, true))
+                {
+                    RectangleRD oldView = m_viewXY.analy;
+                    m_viewXY.analy = new RectangleRD((float)((int)clipRect.X), (float)((int)clipRect.Y), (float)((int)clipRect.Width), (float)((int)clipRect.Height));
+                    amydq(fillStyle, stepRect, stepFill, stepRect);
+                    m_viewXY.analy = oldView;
+                    RectangleRD oldClip = amxhg.amwbt();
+                    amxhg.amwbu(clipRect);
+                    amydk(series, stepLeft, top, gridWidth, gridHeight, stepWidth, scaleThickness, steps, step);
+                    amxhg.amwbu(oldClip);
+                }
+                // No separator follows the last step, because the border closes that edge.
+                if (0 < separatorWidth && step < stepCount - 1)
+                {
+                    RectangleRD separatorRect = new RectangleRD(stepLeft + stepWidth - separatorWidth, top, separatorWidth, scaleThickness);
+                    separatorRects.Add(separatorRect);
+                    Fill separatorFill = new Fill((IChartNode)null);
+                    separatorFill.amvlw = amxly(series, steps, step);
+                    separatorFill.m_enumStyle = RectFillStyle.ColorOnly;
+                    separatorFill.m_enumGradientFillType = GradientFill.Solid;
+                    separatorFills.Add(separatorFill);
+                }
+                labelText = tasrh.amzyy(series, palette, step - 1);
+                labelRect = amxcp.Invoke(labelText, valueFont);
+                labelLeft = (float)(stepLeft - labelRect.Width / 2f);
+                labelRect.Location = new PointFloat((int)(labelLeft), (int)(labelTop));
+                // The label at a step's left edge shows the previous step's maximum, centred on
+                // that edge. It is left out when amvlm reports it against the labels already
+                // placed.
+                if ((step < stepCount - 1) && (!amvlm(labels, labelRect)))
+                {
+                    if (steps[step - 1].m_bShowLegendLabel)
+                    {
+                        labels.Add(new taspu(labelText, labelRect, false));
+                        tasjw stepText = new tasjw(surfaceLegend, null, labelText, new PointFloat(labelLeft, labelTop), valueFont, valueColor, tasim.amutv, tasim.amutv, 0d, ref labels[labels.Count - 1].amvlr);
+                        stepText.amvma = amxcp.Invoke(labelText, valueFont);
+                        texts.Add(stepText);
+                    }
+                }
+                else
+                    if (step == stepCount - 1)
+                    {
+                        // Before the last step, the boundary label is kept only if it clears both
+                        // the placed labels and the maximum label. The maximum label sits one step
+                        // width further right.
+                        string lastText = tasrh.amzyy(series, palette, stepCount - 1);
+                        RectangleRD lastRect = amxcp.Invoke(lastText, valueFont);
+                        lastRect.Location = new PointFloat((int)(labelLeft + stepWidth), (int)(labelTop));
+                        if (steps[stepCount - 1].m_bShowLegendLabel && (!amvlm(labels, labelRect)))
+                        {
+                            if (!amvlm(new List<taspu>() { new taspu(labelText, labelRect, false) }, lastRect))
+                            {
+                                labels.Add(new taspu(labelText, labelRect, false));
+                                tasjw stepText = new tasjw(surfaceLegend, null, labelText, new PointFloat(labelLeft, labelTop), valueFont, valueColor, tasim.amutv, tasim.amutv, 0d, ref labels[labels.Count - 1].amvlr);
+                                stepText.amvma = amxcp.Invoke(labelText, valueFont);
+                                texts.Add(stepText);
+                            }
+                        }
+                    }
+                offsetX += stepWidth;
+            }
+            // The maximum label is centred on where the last drawn step ended. Unlike the boundary
+            // labels, it is recorded with an empty rectangle.
+            stepLeft = (float)(x + offsetX);
+            if (steps[stepCount - 1].m_bShowLegendLabel)
+            {
+                labelText = tasrh.amzyy(series, palette, stepCount - 1);
+                labelRect = amxcp.Invoke(labelText, valueFont);
+                labels.Add(new taspu(labelText, RectangleRD.Empty, false));
+                tasjw maxText = new tasjw(surfaceLegend, null, labelText, new PointFloat((float)(stepLeft - labelRect.Width / 2f), (float)(y + offset.Y + gap + scaleThickness + labelGap)), valueFont, valueColor, tasim.amutv, tasim.amutv, 0d, ref labels[labels.Count - 1].amvlr);
+                maxText.amvma = amxcp.Invoke(labelText, valueFont);
+                texts.Add(maxText);
+            }
+            RectangleRD scaleRect = new RectangleRD(left, top, scaleLength, scaleThickness);
+            if (amxzt(legendBox, ref scaleRect, true))
+            {
+                RectangleRD oldClip = amxhg.amwbt();
+                amxhg.amwbu(scaleRect);
+                // Separators are collected during the step loop and drawn here, after every step
+                // fill, so no step fill can paint over them. Each separator fill is disposed once
+                // it is drawn.
+                separatorCount = separatorRects.Count;
+                for (int index = 0; index < separatorCount; index++)
+                {
+                    amycu(separatorRects[index], separatorFills[index], false);
+                    separatorFills[index].Dispose();
+                }
+                amxhg.amwbu(oldClip);
+            }
+            float borderLeft = (float)(left - borderWidth / 2f);
+            float borderTop = (float)(top - borderWidth / 2f);
+            // The border's right edge follows where the steps actually ended rather than
+            // scaleLength.
+            float borderRight = (float)(stepLeft + borderWidth / 2f);
+            float borderBottom = (float)(top + scaleThickness + borderWidth / 2f);
+            clipRect = new RectangleRD(left - borderWidth, top - borderWidth, scaleLength + borderWidth * 2f, scaleThickness + borderWidth * 2f);
+            if (amxzt(legendBox, ref clipRect, true))
+            {
+                borderLine.amvlw = surfaceLegend.amzzi;
+                borderLine.m_dWidth = borderWidth;
+                borderLine.m_enumPattern = LinePattern.Solid;
+                borderLine.m_enumAntiAliasing = LineAntialias.None;
+                borderLine.amyyx = tasiw.amvim;
+                RectangleRD oldClip = amxhg.amwbt();
+                amxhg.amwbu(clipRect);
+                amxhg.amwbf(amxhg.amwbp(new PointFloat[]{new PointFloat(borderLeft - borderWidth / 2f, borderTop), new PointFloat(borderRight + borderWidth / 2f, borderTop), new PointFloat(borderRight, borderTop), new PointFloat(borderRight, borderBottom), new PointFloat(borderLeft - borderWidth / 2f, borderBottom), new PointFloat(borderRight + borderWidth / 2f, borderBottom), new PointFloat(borderLeft, borderBottom), new PointFloat(borderLeft, borderTop)}, true, borderLine, false), true);
+                amxhg.amwbu(oldClip);
+            }
+            if (stepFill != null)
+                stepFill.Dispose();
+            borderLine.Dispose();
+        }
+        #endregion
+
+    }
+}

@@ -1,0 +1,938 @@
+namespace ElvaRo.WPF.ChartingMVVM
+{
+	using System;
+	using System.Windows;
+	using System.Windows.Threading;
+	using System.Collections;
+	using System.Collections.Generic;
+	using System.Diagnostics;
+	using System.Windows.Controls;
+	using System.Windows.Markup;
+	using System.Windows.Media;
+	using ElvaRo.WPF.ChartingMVVM.Views;
+	using ElvaRo.WPF.ChartingMVVM.Views.View3D;
+	using ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D;
+	using ElvaRo.WPF.ChartingMVVM.Views.ViewPolar;
+	using ElvaRo.WPF.ChartingMVVM.Views.ViewSmith;
+	using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
+    using ElvaRo.RenderingDefinitions;
+    using ElvaRo.WPF.ChartingMVVM.ConvertFrom;
+    using ElvaRo.WPF.ChartingMVVM.ChartManager;
+    using ElvaRo.WPF.ChartingMVVM.CustomObjects;
+    using ElvaRo.WPF.ChartingMVVM.Toolbars;
+    using ElvaRo.WPF.ChartingMVVM.Titles;
+    using ElvaRo.WPF.ChartingMVVM.SeriesXY;
+    using ElvaRo.WPF.ChartingMVVM.OverlayElements;
+    using ElvaRo.WPF.ChartingMVVM.Axes;
+    using ElvaRo.WPF.ChartingMVVM.Annotations;
+	using System.Runtime.CompilerServices;
+	using System.Linq;
+    using ElvaRo.WPF.ChartingMVVM.ConvertTo;
+    using System.Windows.Interop;
+    using static ElvaRo.WPF.ChartingMVVM.ToolBarNavigation;
+
+    using RenderingMode = ElvaRo.RenderingDefinitions.RenderingMode;
+    using Image = System.Drawing.Image;
+    using Bitmap = global::System.Drawing.Bitmap;
+    using Graphics = global::System.Drawing.Graphics;
+	using SmoothingMode = global::System.Drawing.Drawing2D.SmoothingMode;
+	using GraphicsUnit = global::System.Drawing.GraphicsUnit;
+
+    /// <summary>
+    /// Chart control.
+    /// </summary>
+    public sealed partial class LanneRen : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable, IComponentConnector
+	{
+		void RenderOverlayLabel( OverlayLabel oOveralyLabel )
+		{
+			// An invisible label returns before measuring, so its stored size keeps the value from
+			// its last visible draw.
+			if( !oOveralyLabel.m_bVisible )
+				return;
+
+			RectangleRD rectTextBounds = amxcp.Invoke( oOveralyLabel.m_strText, oOveralyLabel.m_textStyle.amuxw );
+			// The measured size is stored on the label before drawing, because amzsa at line 106
+			// places the text from m_size.
+			oOveralyLabel.m_size.m_dWidth = rectTextBounds.Width;
+			oOveralyLabel.m_size.m_dHeight = rectTextBounds.Height;
+
+			float fl_Width = rectTextBounds.Width;
+			float fl_Height = rectTextBounds.Height;
+
+			#region LimitInsideGraphMargins
+
+			RectangleRD rectPrevClip = RectangleRD.Empty;
+			if( oOveralyLabel.m_bLimitInsideGraphMargins )
+			{
+				//Save original zoom state
+				rectPrevClip = amxhg.amwbt();
+				
+				amxhg.amwbu( m_viewXY.analx );
+			}
+
+			#endregion
+
+			PointFloat pntfAnchorPos = new PointFloat( ( float )oOveralyLabel.m_pnAnchor.m_dX, ( float )oOveralyLabel.m_pnAnchor.m_dY );
+
+			//Draw text rectangle shadow
+			if( oOveralyLabel.m_shadow.m_bVisible )
+			{
+				var fill = new Fill( ( IChartNode )null );
+				fill.amvlw = oOveralyLabel.m_shadow.amvlw;
+                fill.m_enumGradientFillType = GradientFill.Solid;
+                // The shadow box is centered on the label location and moved by the shadow offset.
+                // For example, location (100,50), size 40x20 and offset (3,3) give a box at
+                // (83,43) that is 40x20.
+                RectangleRD rectTemp1 = new RectangleRD( ( float )
+					( oOveralyLabel.m_pnLocation.m_dX - fl_Width / 2 + oOveralyLabel.m_shadow.m_offset.m_iX ),
+					( float )
+					( oOveralyLabel.m_pnLocation.m_dY - fl_Height / 2 + oOveralyLabel.m_shadow.m_offset.m_iY ),
+					fl_Width, fl_Height );
+				amycv( rectTemp1, pntfAnchorPos, oOveralyLabel.m_dAngle, fill, true );
+				// The shadow fill is created with no parent node and is disposed right after this
+				// single use.
+				fill.Dispose();
+			}
+
+			//Draw text rectangle frame
+			RectangleRD rectTemp = new RectangleRD( ( float )( oOveralyLabel.m_pnLocation.m_dX - fl_Width / 2 ),
+				( float )( oOveralyLabel.m_pnLocation.m_dY - fl_Height / 2 ),
+				fl_Width, fl_Height );
+			amyco( rectTemp,
+				pntfAnchorPos,
+				oOveralyLabel.m_fill,
+				oOveralyLabel.m_bLimitInsideGraphMargins, m_viewXY.analy, oOveralyLabel.m_dAngle,
+				oOveralyLabel.m_border.m_style,
+				( float )oOveralyLabel.m_border.m_dWidth,
+				oOveralyLabel.m_border.amyme,
+				oOveralyLabel.m_border.amymf );
+
+
+			global::tasra.amzsa( new SizeFloat( ( float )oOveralyLabel.m_size.m_dWidth, ( float )oOveralyLabel.m_size.m_dHeight ), new PointFloat( ( float )oOveralyLabel.m_pnLocation.m_dX, ( float )oOveralyLabel.m_pnLocation.m_dY ),
+				pntfAnchorPos, oOveralyLabel.m_textStyle.m_enumHorizAlign,
+				oOveralyLabel.m_textStyle.m_enumVertAlign, oOveralyLabel.m_dAngle, oOveralyLabel.m_textStyle.m_iDistance,
+				out PointFloat Point1, out PointFloat DestRectangleLocation );
+
+			PointFloat textLocation = new PointFloat( DestRectangleLocation.X, DestRectangleLocation.Y );
+
+			// Text is cut to its own box only when the total label angle is a whole multiple of
+			// 90. For example 0, 90, 180 or -90 cut, while 45 or 90.5 (remainder 0.5) do not.
+			bool bCutText = ( oOveralyLabel.m_textStyle.m_bCutOnEdges ) && ( ( oOveralyLabel.m_dAngle % 90 ) == 0 );
+
+			//Draw text
+			if( oOveralyLabel.m_textStyle.m_bVisible )
+			{
+				if( bCutText )
+				{
+					RectangleRD rectXYArea = m_rd.angkd( new SizeFloat( fl_Width, fl_Height ), oOveralyLabel.m_dAngle, new PointFloat( pntfAnchorPos.X, pntfAnchorPos.Y ), new PointFloat( (float)(oOveralyLabel.m_pnLocation.m_dX), (float)(oOveralyLabel.m_pnLocation.m_dY) ) );
+					// With margin limiting on, the margin clip set above is combined with the
+					// label area through amvlm. Otherwise the label area alone is used.
+					if( oOveralyLabel.m_bLimitInsideGraphMargins )
+						amxhg.amwbu( RectangleRD.amvlm( amxhg.amwbt(), rectXYArea ) );
+					else 
+						amxhg.amwbu( rectXYArea );
+				}
+
+				// Shadow copies are drawn before the main text at line 160, so the text ends up on
+				// top of them.
+				if( oOveralyLabel.m_textStyle.m_shadow.m_style == TextShadowStyle.DropShadow )
+				{
+                    RectangleRD rect;
+					rect = new RectangleRD();
+					PointFloat pointShadow = new PointFloat( ( float )
+						( Point1.X + oOveralyLabel.m_textStyle.m_offset.m_iX + oOveralyLabel.m_textStyle.m_shadow.m_offset.m_iX ),
+						( float )
+						( Point1.Y + oOveralyLabel.m_textStyle.m_offset.m_iY + oOveralyLabel.m_textStyle.m_shadow.m_offset.m_iY ) );
+					amxhg.amwbz( oOveralyLabel.m_strText, pointShadow, textLocation,
+						oOveralyLabel.m_textStyle.amuxw,
+						oOveralyLabel.m_textStyle.m_shadow.amvlw,
+						oOveralyLabel.m_textStyle.m_dAngle + oOveralyLabel.m_dAngle,
+						ref rect );
+				}
+				else if( oOveralyLabel.m_textStyle.m_shadow.m_style == TextShadowStyle.HighContrast )
+				{
+                    RectangleRD rect;
+					rect = new RectangleRD();
+					// The two arrays pair up into the eight one-pixel neighbours around the text:
+					// (1,-1), (1,0), (1,1), (0,1), (-1,1), (-1,0), (-1,-1), (0,-1). Together they
+					// build an outline in the amzrs color.
+					int[] arr_x = new int[ 8 ] { 1, 1, 1, 0, -1, -1, -1, 0 };
+					int[] arr_y = new int[ 8 ] { -1, 0, 1, 1, 1, 0, -1, -1 };
+					for( int i = 0 ; i < 8 ; i++ )
+					{
+						PointFloat pointShadow = new PointFloat( ( float )
+							( Point1.X + oOveralyLabel.m_textStyle.m_offset.m_iX + arr_x[ i ] ),
+							( float )
+							( Point1.Y + oOveralyLabel.m_textStyle.m_offset.m_iY + arr_y[ i ] ) );
+						amxhg.amwbz( oOveralyLabel.m_strText, pointShadow, textLocation,
+							oOveralyLabel.m_textStyle.amuxw,
+							oOveralyLabel.m_textStyle.m_shadow.amzrs,
+							oOveralyLabel.m_textStyle.m_dAngle + oOveralyLabel.m_dAngle,
+							ref rect );
+					}
+				}
+				// The main text is always drawn last, with its own offset but no shadow offset.
+				// Its measured rectangle is written back into amvlr by ref.
+				amxhg.amwbz( oOveralyLabel.m_strText, new PointFloat( ( float )
+					( Point1.X + oOveralyLabel.m_textStyle.m_offset.m_iX ),
+					( float )
+					( Point1.Y + oOveralyLabel.m_textStyle.m_offset.m_iY ) ), textLocation,
+					oOveralyLabel.m_textStyle.amuxw,
+					oOveralyLabel.m_textStyle.amvlw,
+					oOveralyLabel.m_textStyle.m_dAngle + oOveralyLabel.m_dAngle,
+					ref oOveralyLabel.m_textStyle.amvlr );
+			}
+
+			if( oOveralyLabel.m_bLimitInsideGraphMargins || bCutText )
+			{
+				//Restore original zoom state
+				amxhg.amwbu( rectPrevClip );
+			}
+		}
+
+		/// <summary>
+		/// Only X axis indices 0 and 1 are handled. The method also returns with nothing drawn when
+		/// there is no renderer or XY view, when the axis has no intensity series, or when none of
+		/// them is visible.
+		/// </summary>
+		void RenderIntensitySeriesOfAxisX( AxisX viewX, double dAxisX_Min, double dAxisX_Max, int iXAxis_Index, double dXAxis_Thickness, int p_Margin, bool bUpper )
+		{
+            if( m_rd == null || m_viewXY == null )
+				return;
+
+			if( iXAxis_Index < 0 || iXAxis_Index > 1 )
+				return;
+
+            // Obtain correct series:
+            IList<IntensitySeriesBase> arrIntensitySeries = m_viewXY.GetIntensitySeriesOfAxisX( viewX );
+			if( arrIntensitySeries.Count < 1 )
+				return;
+
+			// check if colorband is visible
+			bool bVisible = false;
+			foreach( IntensitySeriesBase Intensity in arrIntensitySeries )
+			{
+				if( Intensity.m_bVisible )
+				{
+					bVisible = true;
+					break;
+				}
+			}
+			if( !bVisible )
+				return;
+
+			// Save x,y shifts
+			int iRenderingMode = m_rd.angei();
+            // The x and y shift values are reused below as a temporary view size, and the
+            // rendering mode is kept so line 306 can hand it back to amuop.
+            PointInt yShifts = m_rd.angfk( iRenderingMode );
+			int p_nSrc_height = m_rd.angdl( amwza, amwyz );
+            bool bDoingGL = ( m_rd is global::tashf );
+            if ( bDoingGL )
+			{
+                // bmpTemp will come upside down so we need a new y-shift
+				m_rd.angde( false );
+                m_rd.angab( yShifts.X, yShifts.Y );
+			}
+			// set the 2D view with new view port
+			m_rd.amuop( 0, ref p_nSrc_height, false );
+			ColorRD EmptyColor = ColorRD.Transparent;
+			// The surface is cleared with this color so that line 258 can turn every pixel left
+			// untouched into transparency.
+			m_rd.amvpd( EmptyColor, 0, 0 );
+
+			// Release image data including texture data:
+			foreach ( IntensitySeriesBase Intensity in arrIntensitySeries )
+				Intensity.FreeDrawData( false );
+
+			// Change current view size variable to correspond images drawn here.
+			int iPrevSize_X = amwza;
+			int iPrevSize_Y = amwyz;
+            // Until line 302 restores them, amwza and amwyz hold the shift values, so anything
+            // drawn or measured in between uses that size. Lines 302 and 303 must keep running
+            // after the image is drawn.
+            amwza = yShifts.X;
+            amwyz = yShifts.Y;
+
+			int i_size = arrIntensitySeries.Count;
+			Highlight[] arrHighlight = new Highlight[ i_size ];
+
+			for ( int i = 0; i < i_size; i++ )
+			{
+				IntensitySeriesBase s = arrIntensitySeries[ i ];
+
+				// Store the previous states of the mouseHighlight colors
+				arrHighlight[ i ] = s.m_mouseHighlight;
+
+				// Set mouseHighlight to none since this method draws a texture which 
+				// cannot be highlighted in this method.
+				s.m_mouseHighlight = Highlight.None;
+				s.amzcq.anfnl = false;
+			}
+
+            amxxs( viewX, dAxisX_Min, dAxisX_Max, iXAxis_Index, dXAxis_Thickness, p_Margin, bUpper );
+
+			for ( int i = 0; i < i_size; i++ )
+				arrIntensitySeries[ i ].m_mouseHighlight = arrHighlight[ i ];
+
+			// Reset belonging things
+            if ( bDoingGL )
+            {
+                m_rd.angdg( true, false );
+                m_rd.angad();
+            }
+
+			// The image is read with the height returned at line 206, before amwhv at line 260 is
+			// passed that height by ref.
+			Bitmap bmpTemp = global::tasnz.amwnc( m_rd.angeb( p_nSrc_height ) );
+            // Only RGB is passed, so any pixel whose RGB matches the clear color becomes
+            // transparent, whatever its alpha.
+            bmpTemp.MakeTransparent( global::System.Drawing.Color.FromArgb( ( int )EmptyColor.R, ( int )EmptyColor.G, ( int )EmptyColor.B ) );
+
+			global::tasnc.amwhv( this, ref p_nSrc_height );
+            
+			// surface area
+			RectangleRD rdArea = new RectangleRD();
+			rdArea.X = ( float )( m_viewXY.m_iMarginLeft + 1 );
+			rdArea.Y = ( float )( m_viewXY.m_iMarginTop + 1 );
+			// The destination rectangle uses the temporary size, while the source rectangle below
+			// uses the saved size. For example, with amwza 800 and left and right margins of 50
+			// and 20, X is 51 and Width is 800 - 50 - 20 - 2 = 728.
+			rdArea.Width = ( float )( amwza - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight - 2 );
+			rdArea.Height = ( float )( amwyz - m_viewXY.m_iMarginTop - m_viewXY.m_iMarginBottom - 2 );
+
+			// m_graphMargin area
+			RectangleRD rdMarginArea = new RectangleRD();
+			rdMarginArea.X = ( float )( m_viewXY.m_iMarginLeft + 1 );
+			rdMarginArea.Y = ( float )( m_viewXY.m_iMarginTop + 1 );
+			rdMarginArea.Width = ( float )( iPrevSize_X - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight - 2 );
+			rdMarginArea.Height = ( float )( iPrevSize_Y - m_viewXY.m_iMarginTop - m_viewXY.m_iMarginBottom - 2 );
+
+            // Adjust the drawing positions
+			if( amxhf.amvzh == global::tasnm.amwko )
+			{
+				// In this mode both rectangles start one pixel further out and are two pixels
+				// wider and taller, for example X 49 and Width 800 - 70 + 1 = 731 for the
+				// destination.
+				rdArea = new RectangleRD();
+				rdArea.X = ( float )( m_viewXY.m_iMarginLeft - 1 );
+				rdArea.Y = ( float )( m_viewXY.m_iMarginTop - 1 );
+				rdArea.Width = ( float )( amwza - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight +1 );
+				rdArea.Height = ( float )( amwyz - m_viewXY.m_iMarginTop - m_viewXY.m_iMarginBottom + 1);
+
+				rdMarginArea = new RectangleRD();
+				rdMarginArea.X = ( float )( m_viewXY.m_iMarginLeft - 1 );
+				rdMarginArea.Y = ( float )( m_viewXY.m_iMarginTop );
+				rdMarginArea.Width = ( float )( iPrevSize_X - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight );
+				rdMarginArea.Height = ( float )( iPrevSize_Y - m_viewXY.m_iMarginTop - m_viewXY.m_iMarginBottom );
+			}
+            if( amxhf.amvzh == global::tasnm.amwks )
+            {
+                amxhg.amwam.amvwe( bmpTemp, global::tasnc.amwjd( rdMarginArea ), global::tasnc.amwjd( rdArea ) );
+            }
+            else
+            {
+				amxhg.amwal.DrawImage( bmpTemp, global::tasnc.amwjd( rdMarginArea ), global::tasnc.amwjd( rdArea ), GraphicsUnit.Pixel );
+            }
+			
+			bmpTemp.Dispose();
+
+			amwza = iPrevSize_X;
+			amwyz = iPrevSize_Y;
+
+			// Reset saved x,y shifts
+			m_rd.amuop( 0, ref iRenderingMode, bDoingGL );
+		}
+
+		/// <summary>
+		/// When amzco is set, the position comes from amycl and all margin, axis and legend
+		/// adjustments below are skipped.
+		/// </summary>
+		tasqb CalculateTitlePosition( ViewBase viewBase )
+		{
+			tasqb oTitleSize = new tasqb();
+			if( m_title.amzco )
+			{
+				m_title.amvlr = amxcp.Invoke( m_title.m_strTitleText, m_title.amuxw );
+				oTitleSize.amwkk = amycl( m_title, ref oTitleSize.amzke, ref oTitleSize.amzkf );
+				return oTitleSize;
+			}
+
+			oTitleSize.amzke = Alignment.Center;
+			float fMarginTop = 0;
+			float fMarginBottom = 0;
+			float fMarginLeft = 0;
+			float fMarginRight = 0;
+			bool bXYView = false;
+			if( m_chartType == ActiveView.System_XY )
+			{
+				bXYView = true;
+				fMarginTop = m_viewXY.m_iMarginTop;
+				fMarginBottom = m_viewXY.m_iMarginBottom;
+				fMarginLeft = m_viewXY.m_iMarginLeft;
+				fMarginRight = m_viewXY.m_iMarginRight;
+				// In the XY view the top margin is reduced by amxgv before it is used for the top
+				// gap.
+				fMarginTop -= amxgv;
+			}
+
+			int iXAxisMargin = 0;
+			int iXAxisMargin1 = 0;
+
+			float fGap = 0;
+
+			// interim variable for left center and right center
+			float fInTemp = 0;
+			
+			m_title.amvlr = amxcp.Invoke( m_title.m_strTitleText, m_title.amuxw );
+			// Half the title height is the clamp bound applied at lines 543 to 547.
+			fInTemp = m_title.amvlr.Height / 2;
+
+			if( m_title.m_enumAlign >= ChartTitleAlignment.TopLeftMargin && m_title.m_enumAlign <= ChartTitleAlignment.TopRightMargin )
+			{
+				if( bXYView )
+				{
+                    if( viewBase is ViewXY viewXY )
+                    {
+                        if( viewXY.m_listXAxes != null )
+                        {
+                            foreach( AxisX viewX in viewXY.m_listXAxes )
+                            {
+                                if( viewX.m_bVisible )
+                                {
+                                    // Only the first visible X axis placed at 0 percent counts
+                                    // toward the top margin, because the loop breaks after it.
+                                    if( viewX.m_dPositionInPercents == 0 )
+                                    {
+                                        // The sample text "10.12" is measured only to get a label
+                                        // height for this axis font.
+                                        RectangleRD rectMaxGlyphHeight = amxcp.Invoke( "10.12", viewX.m_labelsFont );
+                                        int iYAxis_Label = ( int )rectMaxGlyphHeight.Height;
+
+                                        iXAxisMargin += (int)viewX.m_dAxisThickness;
+
+                                        // Near and Center major ticks both add their full line
+                                        // length at the top.
+                                        if( viewX.m_majorTickStyle.m_bVisible && viewX.m_majorTickStyle.m_enumAlignment == Alignment.Near )
+                                            iXAxisMargin += viewX.m_majorTickStyle.m_iLineLength;
+                                        else if( viewX.m_majorTickStyle.m_bVisible && viewX.m_majorTickStyle.m_enumAlignment == Alignment.Center )
+                                            iXAxisMargin += viewX.m_majorTickStyle.m_iLineLength;
+
+                                        iXAxisMargin1 = iXAxisMargin;
+
+                                        if( viewX.m_enumLabelsPos == Alignment.Near )
+                                            iXAxisMargin += ( int )viewX.m_dLabelTickGap + iYAxis_Label;
+                                        else if( viewX.m_enumLabelsPos == Alignment.Center && viewX.anexj / 2 > iXAxisMargin1 )
+                                        {
+                                            // With centered labels, only the part of the half
+                                            // label height that reaches beyond the axis and ticks
+                                            // is added.
+                                            iXAxisMargin += iYAxis_Label / 2 - iXAxisMargin1;
+                                        }
+                                        break;
+                                    }
+                                }
+                            }
+                        }
+
+                        if (viewXY.m_listLegendBoxes != null && viewXY.m_listLegendBoxes.Count > 0)
+                        {
+                            bool bBreak = false;
+                            if (viewXY.m_listLegendBoxes != null)
+                            {
+                                foreach (LegendBoxXY lb in viewXY.m_listLegendBoxes)
+                                {
+                                    if (lb.m_bVisible && LegendBoxPosition.TopLeft <= lb.m_position && lb.m_position <= LegendBoxPosition.TopRight)
+                                    {
+                                        // A visible top legend box places the title by anbzh
+                                        // instead of by the top margin and axis space.
+                                        fGap = m_title.anbzh / 2f;
+                                        bBreak = true;
+                                        break;
+                                    }
+                                }
+                            }
+                            if (!bBreak)
+                                fGap = fMarginTop / 2 - iXAxisMargin;
+                        }
+                        else
+                            fGap = fMarginTop / 2 - iXAxisMargin;
+                    }
+					else
+						fGap = fMarginTop / 2 - iXAxisMargin;
+				}
+				else
+					fGap = m_title.amvlr.Height / 2;
+			}
+			else if( m_title.m_enumAlign >= ChartTitleAlignment.BottomLeftMargin && m_title.m_enumAlign <= ChartTitleAlignment.BottomRightMargin )
+			{
+				if( bXYView )
+				{
+                    if( viewBase is ViewXY viewXY )
+                    {
+                        if( viewXY.m_listXAxes != null )
+                        {
+                            foreach( AxisX viewX in viewXY.m_listXAxes )
+                            {
+                                // At the bottom, only the first visible X axis at 100 percent
+                                // counts, and Far or Center ticks add their length.
+                                if( viewX.m_bVisible && viewX.m_dPositionInPercents == 100 )
+                                {
+                                    RectangleRD rectMaxGlyphHeight = amxcp.Invoke( "10.12", viewX.m_labelsFont );
+                                    int iYAxis_Label = ( int )rectMaxGlyphHeight.Height;
+                                    iXAxisMargin += (int)viewX.m_dAxisThickness;
+
+                                    if( viewX.m_majorTickStyle.m_bVisible && viewX.m_majorTickStyle.m_enumAlignment == Alignment.Far )
+                                        iXAxisMargin += viewX.m_majorTickStyle.m_iLineLength;
+                                    else if( viewX.m_majorTickStyle.m_bVisible && viewX.m_majorTickStyle.m_enumAlignment == Alignment.Center )
+                                        iXAxisMargin += viewX.m_majorTickStyle.m_iLineLength;
+
+                                    iXAxisMargin1 = iXAxisMargin;
+
+                                    if( viewX.m_enumLabelsPos == Alignment.Far )
+                                        iXAxisMargin += ( int )viewX.m_dLabelTickGap + iYAxis_Label;
+                                    else if( viewX.m_enumLabelsPos == Alignment.Center && viewX.anexj / 2 > iXAxisMargin1 )
+                                    {
+                                        iXAxisMargin += iYAxis_Label / 2 - iXAxisMargin1;
+                                    }
+                                    break;
+                                }
+                            }
+                        }
+
+                        if(viewXY.m_listLegendBoxes != null && viewXY.m_listLegendBoxes.Count > 0)
+                        {
+                            bool bBreak = false;
+                            if(viewXY.m_listLegendBoxes != null)
+                            {
+                                foreach(LegendBoxXY lb in viewXY.m_listLegendBoxes)
+                                {
+                                    if(lb.m_bVisible && LegendBoxPosition.BottomLeft <= lb.m_position && lb.m_position <= LegendBoxPosition.BottomRight)
+                                    {
+                                        // Bottom gaps are measured from the full height amwyz
+                                        // upward, for example 400 - 30 / 2 = 385 when anbzh is 30.
+                                        fGap = amwyz - m_title.anbzh/2f;
+                                        bBreak = true;
+                                        break;
+                                    }
+                                }
+                            }
+                            if(!bBreak)
+                                fGap = amwyz - fMarginBottom / 2 + iXAxisMargin;
+                        }
+                        else
+                            fGap = amwyz - fMarginBottom / 2 + iXAxisMargin;
+                    }
+					else
+						fGap = amwyz - fMarginBottom / 2 + iXAxisMargin;
+				}
+				else
+					fGap = amwyz - m_title.amvlr.Height / 2;
+			}
+			else
+				fGap = amwyz / 2f;
+
+			float fTemp = 0;
+			float fBorderWidth = 0;
+			if( m_title.m_border.m_style != BorderType.None )
+				fBorderWidth = ( float )m_title.m_border.m_dWidth;
+			switch( m_title.m_enumAlign )
+			{
+				case ChartTitleAlignment.TopLeft:
+					fTemp = m_title.m_offset.m_iX + ( m_title.m_border.m_style == BorderType.Outer ? fBorderWidth : 0 );
+					// Top alignments add the border width once, and a second time for an Outer
+					// border. Bottom alignments subtract it once, and only for Outer.
+					fGap += fBorderWidth + m_title.m_offset.m_iY + ( m_title.m_border.m_style == BorderType.Outer ? fBorderWidth : 0 );
+					// Left positions use Far, right positions use Near and centered ones use
+					// Center for amzkf, whatever the vertical alignment.
+					oTitleSize.amzkf = Alignment.Far;
+					break;
+				case ChartTitleAlignment.BottomLeft:
+					fTemp = m_title.m_offset.m_iX + ( m_title.m_border.m_style == BorderType.Outer ? fBorderWidth : 0 );
+					fGap += m_title.m_offset.m_iY - ( m_title.m_border.m_style == BorderType.Outer ? fBorderWidth : 0 );
+					oTitleSize.amzkf = Alignment.Far;
+					break;
+				case ChartTitleAlignment.TopLeftMargin:
+					fTemp = fMarginLeft + m_title.m_offset.m_iX + ( m_title.m_border.m_style == BorderType.Outer ? fBorderWidth : 0 );
+					fGap += fBorderWidth + m_title.m_offset.m_iY + ( m_title.m_border.m_style == BorderType.Outer ? fBorderWidth : 0 );
+					oTitleSize.amzkf = Alignment.Far;
+					break;
+				case ChartTitleAlignment.BottomLeftMargin:
+					fTemp = fMarginLeft + m_title.m_offset.m_iX + ( m_title.m_border.m_style == BorderType.Outer ? fBorderWidth : 0 );
+					fGap += m_title.m_offset.m_iY - ( m_title.m_border.m_style == BorderType.Outer ? fBorderWidth : 0 );
+					oTitleSize.amzkf = Alignment.Far;
+					break;
+				case ChartTitleAlignment.TopCenter:
+					// For example, with amwza 800 and an X offset of 0 the title is centered at
+					// 400.
+					fTemp = amwza / 2f + m_title.m_offset.m_iX;
+					fGap += fBorderWidth + m_title.m_offset.m_iY + ( m_title.m_border.m_style == BorderType.Outer ? fBorderWidth : 0 );
+					oTitleSize.amzkf = Alignment.Center;
+					break;
+
+				case ChartTitleAlignment.BottomCenter:
+					fTemp = amwza / 2f + m_title.m_offset.m_iX;
+					fGap += m_title.m_offset.m_iY - ( m_title.m_border.m_style == BorderType.Outer ? fBorderWidth : 0 );
+					oTitleSize.amzkf = Alignment.Center;
+					break;
+				case ChartTitleAlignment.TopRightMargin:
+					fTemp = amwza - fMarginRight + m_title.m_offset.m_iX - ( m_title.m_border.m_style == BorderType.Outer ? fBorderWidth : 0 );
+					fGap += fBorderWidth + m_title.m_offset.m_iY + ( m_title.m_border.m_style == BorderType.Outer ? fBorderWidth : 0 );
+					oTitleSize.amzkf = Alignment.Near;
+					break;
+				case ChartTitleAlignment.BottomRightMargin:
+					fTemp = amwza - fMarginRight + m_title.m_offset.m_iX - ( m_title.m_border.m_style == BorderType.Outer ? fBorderWidth : 0 );
+					fGap += m_title.m_offset.m_iY - ( m_title.m_border.m_style == BorderType.Outer ? fBorderWidth : 0 );
+					oTitleSize.amzkf = Alignment.Near;
+					break;
+				case ChartTitleAlignment.TopRight:
+					fTemp = amwza + m_title.m_offset.m_iX - ( m_title.m_border.m_style == BorderType.Outer ? fBorderWidth : 0 );
+					fGap += fBorderWidth + m_title.m_offset.m_iY + ( m_title.m_border.m_style == BorderType.Outer ? fBorderWidth : 0 );
+					oTitleSize.amzkf = Alignment.Near;
+					break;
+				case ChartTitleAlignment.BottomRight:
+					fTemp = amwza + m_title.m_offset.m_iX - ( m_title.m_border.m_style == BorderType.Outer ? fBorderWidth : 0 );
+					fGap += m_title.m_offset.m_iY - ( m_title.m_border.m_style == BorderType.Outer ? fBorderWidth : 0 );
+					oTitleSize.amzkf = Alignment.Near;
+					break;
+				case ChartTitleAlignment.LeftCenter:
+					fTemp = m_title.m_offset.m_iX + ( m_title.m_border.m_style == BorderType.Outer ? fBorderWidth : 0 );
+					fGap += m_title.m_offset.m_iY;
+					oTitleSize.amzkf = Alignment.Far;
+					break;
+				case ChartTitleAlignment.RightCenter:
+					fTemp = amwza + m_title.m_offset.m_iX - ( m_title.m_border.m_style == BorderType.Outer ? fBorderWidth : 0 );
+					fGap += m_title.m_offset.m_iY;
+					oTitleSize.amzkf = Alignment.Near;
+					break;
+			}
+			// The vertical position is clamped to the range from half the title height to amwyz
+			// minus half the title height. For example, a title 20 high in a height of 400 stays
+			// between 10 and 390. When amwyz is smaller than the title height, the second clamp
+			// wins.
+			if( fGap < fInTemp )
+				fGap = fInTemp;
+
+			if( amwyz - fInTemp < fGap )
+				fGap = amwyz - fInTemp;
+
+			// Both coordinates are truncated toward zero by the int cast, so 12.9 becomes 12.
+			oTitleSize.amwkk.X = ( int )fTemp;
+			oTitleSize.amwkk.Y = ( int )( fGap );
+			return oTitleSize;
+		}
+
+		void EmptyHandler()
+		{
+		}
+
+		/// <summary>
+		/// Because of the Conditional attribute, calls to this method and the evaluation of their
+		/// arguments are removed unless DEBUG_LOG_PIX_ALIGN_OPERATIONS is defined in the calling
+		/// build.
+		/// </summary>
+		[Conditional( "DEBUG_LOG_PIX_ALIGN_OPERATIONS" )]
+		void DebugLogPixelAlignment( string p_strMsg )
+		{
+		}
+
+		internal static void OnColorThemeChanged( DependencyObject sender, DependencyPropertyChangedEventArgs e )
+		{
+			LanneRen oLanneRen = ( LanneRen )sender;
+			ColorTheme theme = ( ColorTheme )e.NewValue;
+
+			// The new value is unboxed and compared with the cached theme, so setting the same
+			// theme again skips both the theme reset and the GUI update.
+			if( oLanneRen.m_colorTheme == theme )
+				return;
+
+			oLanneRen.m_colorTheme = theme;
+
+			// set the default color theme for chart.
+			oLanneRen.amxpz( theme );
+
+			// now update chart gui.
+			oLanneRen.amxpc( oLanneRen, oLanneRen, 0x00000400, "" );
+		}
+
+        internal static void OnChartNameChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
+        {
+            // This compares object references, so an equal string held in another instance still
+            // passes and is assigned, which has the same effect.
+            if (e.NewValue == e.OldValue)
+                return;
+
+            LanneRen oLanneRen = (LanneRen)sender;
+            oLanneRen.m_strChartName = (string)e.NewValue;
+        }
+
+		internal static void OnChartBackgroundChanged( DependencyObject sender, DependencyPropertyChangedEventArgs e )
+		{
+			if( e.NewValue == e.OldValue )// Check for identity.
+				return;
+
+			LanneRen oLanneRen = ( LanneRen )sender;
+			// A value that is not a Brush is cached as null, and that null is also passed to the
+			// panel below.
+			oLanneRen.m_backgroundBrush = e.NewValue as Brush; // Set cached valued.
+
+			// Assign it to the chart as well
+            if( oLanneRen.amxhn != null)
+                ( ( Panel )oLanneRen.amxhn ).Background = oLanneRen.m_backgroundBrush;
+		}
+
+		static void OnHorizontalScrollBarCollectionChanged( DependencyObject sender, DependencyPropertyChangedEventArgs e )
+		{
+			LanneRen oLanneRen = sender as LanneRen;
+
+			// Unhook from previous "collection"
+			HorizontalScrollBarCollection collOld = e.OldValue as HorizontalScrollBarCollection;
+			HorizontalScrollBarCollection collNew = e.NewValue as HorizontalScrollBarCollection;
+
+			// Nothing happens when the same collection object is set again.
+			if( collOld != collNew )
+			{
+				// The field is updated before the old collection is unhooked and the new one
+				// hooked.
+				oLanneRen.m_listHorizontalScrollBars = collNew;
+
+				if( collOld != null )
+				{
+					// The old collection's amyqj target is cleared and anglk is called, so it no
+					// longer refers back to this chart.
+					collOld.amyqj.Target = null;
+					collOld.anglk();
+				}
+
+				if( collNew != null )
+				{
+					// The new collection is pointed at this chart and every bar already in it gets
+					// anglb with this chart, before the render at line 629.
+					collNew.amyqj.Target = oLanneRen;
+					collNew.anglj();
+					foreach( HorizontalScrollBar horizontalScrollBar in collNew )
+						horizontalScrollBar.anglb( oLanneRen );
+				}
+				// Render when property value has changed
+                oLanneRen.amxoy( oLanneRen );
+			}
+		}
+
+		static void OnVerticalScrollBarCollectionChanged( DependencyObject sender, DependencyPropertyChangedEventArgs e )
+		{
+			LanneRen oLanneRen = sender as LanneRen;
+
+			// Unhook from previous "collection"
+			VerticalScrollBarCollection collOld = e.OldValue as VerticalScrollBarCollection;
+			VerticalScrollBarCollection collNew = e.NewValue as VerticalScrollBarCollection;
+
+			if( collOld != collNew )
+			{
+				oLanneRen.m_listVerticalScrollBars = collNew;
+
+				if( collOld != null )
+				{
+                    collOld.amyqj.Target = null;
+					collOld.anglk();
+				}
+
+				if( collNew != null )
+				{
+                    collNew.amyqj.Target = oLanneRen;
+					collNew.anglj();
+					foreach( VerticalScrollBar verticalScrollBar in collNew )
+						verticalScrollBar.anglb( oLanneRen );
+				}
+				// Render when property value has changed
+				oLanneRen.amxoy( oLanneRen );
+			}
+		}
+
+        internal static void OnChartManagerChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
+        {
+            if (e.NewValue == e.OldValue)
+                return;
+
+            LanneRen oLanneRen = (LanneRen)sender;
+            ElvaRo.WPF.ChartingMVVM.ChartManager.ChartManager oController = (ElvaRo.WPF.ChartingMVVM.ChartManager.ChartManager)e.NewValue;
+            // A non-null manager is cached and aneus is called with this chart. Setting null calls
+            // aneut on the cached manager before the field is cleared.
+            if (oController != null)
+            {
+                oLanneRen.m_chartManager = oController;
+                if (oLanneRen.m_chartManager != null)
+                    oLanneRen.m_chartManager.aneus(oLanneRen);
+            }
+            else
+            {
+                if (oLanneRen.m_chartManager != null)
+                    oLanneRen.m_chartManager.aneut(oLanneRen);
+
+                oLanneRen.m_chartManager = null;
+            }
+        }
+
+		internal static void OnChartBackgroundFillChanged( DependencyObject sender, DependencyPropertyChangedEventArgs e )
+		{
+			if( e.NewValue == e.OldValue )// Check for identity.
+				return;
+
+			LanneRen oLanneRen = ( LanneRen )sender;
+
+			// equality() and still not null
+			if( oLanneRen.m_fillBackground == e.NewValue as Fill && e.NewValue as Fill != null )
+				return;
+
+			// set fill background
+			oLanneRen.amxjm( e.NewValue as Fill ); // Set cached valued.
+
+			// Render when property value has changed
+			oLanneRen.amxoy( oLanneRen );// Render chart and refresh screen.
+		}
+
+		internal static void OnChartTitleChanged( DependencyObject sender, DependencyPropertyChangedEventArgs e )
+		{
+			if( e.NewValue == e.OldValue )// Check for identity.
+				return;
+
+			LanneRen oLanneRen = ( LanneRen )sender;
+
+			// if equal and new chart title is not null then return
+			if( oLanneRen.m_title == e.NewValue as ElvaRo.WPF.ChartingMVVM.Titles.ChartTitle && e.NewValue as ElvaRo.WPF.ChartingMVVM.Titles.ChartTitle != null )
+				return;
+
+			// set the title
+			oLanneRen.amxjn( e.NewValue as ElvaRo.WPF.ChartingMVVM.Titles.ChartTitle ); // Set cached valued.
+
+			// Only the XY view gets the extra amxmc step after the title changes.
+			if( oLanneRen.m_chartType == ActiveView.System_XY )
+				oLanneRen.amxmc();
+
+			// Render when property value has changed
+			oLanneRen.amxoy( oLanneRen );// Render chart and refresh screen.
+		}
+
+		internal static void OnView3DChanged( DependencyObject sender, DependencyPropertyChangedEventArgs e )
+		{
+			LanneRen oLanneRen = sender as LanneRen;
+			ElvaRo.WPF.ChartingMVVM.Views.View3D.View3D oldValue = e.OldValue as ElvaRo.WPF.ChartingMVVM.Views.View3D.View3D;
+			ElvaRo.WPF.ChartingMVVM.Views.View3D.View3D newValue = e.NewValue as ElvaRo.WPF.ChartingMVVM.Views.View3D.View3D;
+
+			if( newValue == oldValue )// Check for identity.
+				return;
+
+			// set the 3d view
+			oLanneRen.amxjr( newValue ); // Set cached valued.
+
+			// Render when property value has changed
+			oLanneRen.amxoy( oLanneRen );
+		}
+
+		internal static void OnViewXYChanged( DependencyObject sender, DependencyPropertyChangedEventArgs e )
+		{
+			LanneRen oLanneRen = sender as LanneRen;
+			ElvaRo.WPF.ChartingMVVM.Views.ViewXY.ViewXY oldValue = e.OldValue as ElvaRo.WPF.ChartingMVVM.Views.ViewXY.ViewXY;
+			ElvaRo.WPF.ChartingMVVM.Views.ViewXY.ViewXY newValue = e.NewValue as ElvaRo.WPF.ChartingMVVM.Views.ViewXY.ViewXY;
+
+			if( newValue == oldValue )// Check for identity.
+				return;
+
+			// set the XYView view
+			oLanneRen.amxjo( newValue ); // Set cached valued.
+
+			// Render when property value has changed
+			oLanneRen.amxoy( oLanneRen );
+		}
+
+		internal static void OnViewPolarChanged( DependencyObject sender, DependencyPropertyChangedEventArgs e )
+		{
+			LanneRen oLanneRen = sender as LanneRen;
+			ElvaRo.WPF.ChartingMVVM.Views.ViewPolar.ViewPolar oldValue = e.OldValue as ElvaRo.WPF.ChartingMVVM.Views.ViewPolar.ViewPolar;
+			ElvaRo.WPF.ChartingMVVM.Views.ViewPolar.ViewPolar newValue = e.NewValue as ElvaRo.WPF.ChartingMVVM.Views.ViewPolar.ViewPolar;
+
+			if( newValue == oldValue )// Check for identity.
+				return;
+
+			// set the PolarView view
+			oLanneRen.amxjp( newValue ); // Set cached valued.
+
+			// Render when property value has changed
+			oLanneRen.amxoy( oLanneRen );
+		}
+
+		internal static void OnViewSmithChanged( DependencyObject sender, DependencyPropertyChangedEventArgs e )
+		{
+			if( e.NewValue == e.OldValue )// Check for identity.
+				return;
+
+			LanneRen oLanneRen = ( LanneRen )sender;
+			ElvaRo.WPF.ChartingMVVM.Views.ViewSmith.ViewSmith oSmithView = e.NewValue as ElvaRo.WPF.ChartingMVVM.Views.ViewSmith.ViewSmith;
+
+			// if smith view is equal to new value and new value is not null
+			if( oLanneRen.m_viewSmith == oSmithView && oSmithView != null )// Check for identity.
+				return;
+
+			// set ChartSmithView
+			oLanneRen.amxjq( oSmithView ); // Set cached valued.
+
+			// Render when property value has changed
+			oLanneRen.amxoy( oLanneRen );
+		}
+
+		internal static void OnViewPie3DChanged( DependencyObject sender, DependencyPropertyChangedEventArgs e )
+		{
+			if( e.NewValue == e.OldValue )// Check for identity.
+				return;
+
+			LanneRen oLanneRen = ( LanneRen )sender;
+			ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D.ViewPie3D oViewPie3D = e.NewValue as ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D.ViewPie3D;
+
+			// if viewpie3d is equal to new value and new value is not null
+			if( oLanneRen.m_viewPie3D == oViewPie3D && oViewPie3D != null )// Check for identity.
+				return;
+
+			oLanneRen.amxjs( oViewPie3D ); // Set cached valued.
+
+			// Render when property value has changed
+			oLanneRen.amxoy( oLanneRen );
+		}
+
+		internal static void OnChartTypeChanged( DependencyObject sender, DependencyPropertyChangedEventArgs e )
+		{
+			if( e.NewValue == e.OldValue )// Check for identity.
+				return;
+
+			LanneRen oLanneRen = ( LanneRen )sender;
+			ActiveView type = ( ActiveView )e.NewValue;
+
+			// The identity test above compares boxed objects by reference, so two boxed values of
+			// the same view type usually differ there. This comparison of the unboxed ActiveView
+			// values is what actually stops a redundant switch and render.
+			if( oLanneRen.m_chartType == type )
+				return;
+
+			oLanneRen.amxjt( type );
+
+			// Render when property value has changed
+			oLanneRen.amxoy( oLanneRen );
+		}
+
+		internal static void OnEffectControllerTimerChanged( DependencyObject sender, DependencyPropertyChangedEventArgs e )
+		{
+			if( e.NewValue == e.OldValue )// Check for identity.
+				return;
+
+			LanneRen oLanneRen = ( LanneRen )sender;
+			DispatcherTimer effectControllerTimer = ( DispatcherTimer )e.NewValue;
+
+			// If the current timer equals the new one then return
+			if( oLanneRen.m_effectControllerTimer == effectControllerTimer )
+				return;
+
+			oLanneRen.m_effectControllerTimer = effectControllerTimer;
+			// Only clearing the timer to null triggers amxjd. A new non-null timer is just stored.
+			if( oLanneRen.m_effectControllerTimer == null )
+				oLanneRen.amxjd();
+		}
+	}
+}

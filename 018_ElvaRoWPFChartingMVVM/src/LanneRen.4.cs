@@ -1,0 +1,1159 @@
+using global::ElvaRo.RenderingDefinitions;
+using global::ElvaRo.RenderingEngine;
+using global::ElvaRo.WPF.ChartingMVVM.Axes;
+using global::ElvaRo.WPF.ChartingMVVM.Legends;
+using global::ElvaRo.WPF.ChartingMVVM.Maps;
+using global::ElvaRo.WPF.ChartingMVVM.Model3D.Optimization;
+using global::ElvaRo.WPF.ChartingMVVM.Titles;
+using global::ElvaRo.WPF.ChartingMVVM.Views;
+using global::ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D;
+using global::ElvaRo.WPF.ChartingMVVM.Views.ViewRound;
+using global::ElvaRo.WPF.ChartingMVVM.Views.ViewSmith;
+using global::ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
+using global::ElvaRo.WPF.ChartingMVVM.Views.XYView.XYObjects;
+using global::System;
+using global::System.Collections.Generic;
+using global::System.ComponentModel;
+using global::System.Diagnostics;
+using global::System.Globalization;
+using global::System.IO;
+using global::System.Reflection;
+using global::System.Runtime.InteropServices;
+using global::System.Threading;
+using global::System.Timers;
+using global::System.Windows;
+using global::System.Windows.Controls;
+using global::System.Windows.Input;
+using global::System.Windows.Markup;
+using global::System.Windows.Media;
+using global::System.Windows.Media.Imaging;
+using global::System.Windows.Threading;
+
+namespace ElvaRo.WPF.ChartingMVVM
+{
+	public sealed partial class LanneRen : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable, IComponentConnector
+	{
+		private void OnKeyUp(object o, KeyEventArgs e)
+		{
+			// Key-up goes to the active view only for XY, 3D and pie 3D, then to every scroll bar.
+			// Missing scroll bar lists are skipped.
+			ChartKey key = InputUtils.WPFKey2LCKey(e.Key);
+			if (m_bDisposed)
+			{
+				return;
+			}
+			UserInteractiveDeviceButtons buttonState = GetCurrentButtonStates();
+			if (m_chartType == ActiveView.ViewXY)
+			{
+				m_viewXY.KeyUp(key, buttonState, KeyEventOrigin.Chart);
+			}
+			else if (m_chartType == ActiveView.View3D)
+			{
+				m_view3D.KeyUp(key, buttonState, KeyEventOrigin.Chart);
+			}
+			else if (m_chartType == ActiveView.ViewPie3D)
+			{
+				m_viewPie3D.KeyUp(key, buttonState, KeyEventOrigin.Chart);
+			}
+			if (m_listHorizontalScrollBars != null)
+			{
+				foreach (HorizontalScrollBar horizontalScrollBar in m_listHorizontalScrollBars)
+				{
+					horizontalScrollBar.KeyUp(key, buttonState, KeyEventOrigin.Chart);
+				}
+			}
+			if (m_listVerticalScrollBars != null)
+			{
+				foreach (VerticalScrollBar verticalScrollBar in m_listVerticalScrollBars)
+				{
+					verticalScrollBar.KeyUp(key, buttonState, KeyEventOrigin.Chart);
+				}
+			}
+		}
+
+		internal PointFloatXY TranslateToScreenPoint(PointFloatXY p)
+		{
+			Point point = PointToScreen(new Point(p.X, p.Y));
+			// The screen position is truncated toward zero to whole units, e.g. 10.7 becomes 10.
+			// The reverse method converts to pixels through DpiHelper instead.
+			return new PointFloatXY((float)((int)point.X), (float)((int)point.Y));
+		}
+
+		internal PointFloatXY TranslateFromScreenPoint(PointFloatXY p)
+		{
+			Point point = PointFromScreen(new Point(p.X, p.Y));
+			return new PointFloatXY((float)DpiHelper.DipToPx(point.X, true), (float)DpiHelper.DipToPx(point.Y, false));
+		}
+
+		internal void SetCustomMouseCursor(Cursor cursor)
+		{
+			// Assigns only when the cursor actually changes.
+			if (base.Cursor != cursor)
+			{
+				base.Cursor = cursor;
+			}
+		}
+
+		/// <summary>
+		/// Scroll bars get the wheel before the view. A scroll event fires only for bars that ended
+		/// up in the FixedScrolling state, and the chart redraws only when the active view reports
+		/// a change.
+		/// </summary>
+		private void OnMouseWheel(object sender, MouseWheelEventArgs eventArgs)
+		{
+			if (m_bDisposed)
+			{
+				return;
+			}
+			// When the option asks for focus, wheel input is ignored until the chart has focus;
+			// OnMouseDown gives it focus.
+			if (!m_chartOptions.m_bAllowUserInteractionWithInteractionDevice || (m_chartOptions.m_bWheelRequiresFocus && !base.IsFocused))
+			{
+				return;
+			}
+			UserInteractiveDeviceEventArgs mouseEventArgs = InputUtils.GetMouseEventArgs(eventArgs, this, UserInteractiveDeviceEventType.WheelScrolled);
+			// Marked handled before dispatch so that an enclosing scroll container does not also
+			// scroll.
+			eventArgs.Handled = true;
+			foreach (HorizontalScrollBar horizontalScrollBar in m_listHorizontalScrollBars)
+			{
+				horizontalScrollBar.OnMouseMove(mouseEventArgs, UserInteractiveDeviceEventType.WheelScrolled, DeviceButtonFlags.Wheel, true, false, false);
+				if (horizontalScrollBar.m_scrollState == ScrollBarBase.ScrollBarState.FixedScrolling)
+				{
+					FireScrollEvent(this, horizontalScrollBar, 512u, "");
+				}
+			}
+			foreach (VerticalScrollBar verticalScrollBar in m_listVerticalScrollBars)
+			{
+				verticalScrollBar.OnMouseMove(mouseEventArgs, UserInteractiveDeviceEventType.WheelScrolled, DeviceButtonFlags.Wheel, true, false, false);
+				if (verticalScrollBar.m_scrollState == ScrollBarBase.ScrollBarState.FixedScrolling)
+				{
+					FireScrollEvent(this, verticalScrollBar, 512u, "");
+				}
+			}
+			bool flag = false;
+			switch (m_chartType)
+			{
+				case ActiveView.View3D:
+					flag = m_view3D.WheelScrolled(mouseEventArgs, this);
+					break;
+				case ActiveView.ViewPie3D:
+					flag = m_viewPie3D.WheelScrolled(mouseEventArgs, this);
+					break;
+				case ActiveView.ViewXY:
+					flag = m_viewXY.WheelScrolled(mouseEventArgs, this);
+					break;
+				case ActiveView.ViewPolar:
+					flag = m_viewPolar.WheelScrolled(mouseEventArgs, this);
+					break;
+				case ActiveView.ViewSmith:
+					flag = m_viewSmith.WheelScrolled(mouseEventArgs, this);
+					break;
+			}
+			if (flag)
+			{
+				InvalidateVisual();
+			}
+		}
+
+		private void OnLostFocus()
+		{
+			m_bLcMouseDownHappened = false;
+			m_bMouseDoubleClicked = false;
+			// Resets the last forwarded position to a far-off value so the next move is not taken
+			// as a repeat and is always forwarded.
+			m_reUnfilteredMouse = new Double2(-2147483648.0, -2147483648.0);
+			if (m_interactionMonitor != null)
+			{
+				m_interactionMonitor.Stop();
+			}
+			RefreshInteractionState();
+		}
+
+		/// <summary>
+		/// While mouse capture is being taken or released, the leave event is not acted on; it is
+		/// remembered in m_bFireMouseLeaveEvent and replayed at the end of OnMouseUp, so a capture
+		/// change alone does not reset the interaction state.
+		/// </summary>
+		private void OnMouseLeave(object o, MouseEventArgs e)
+		{
+			if (m_bMouseCaptureChanging)
+			{
+				m_bFireMouseLeaveEvent = true;
+				return;
+			}
+			OnLostMouse();
+		}
+
+		/// <summary>
+		/// Interaction state is reset only when a mouse event has been recorded since the last
+		/// reset.
+		/// </summary>
+		private void OnLostMouse()
+		{
+			m_bMouseWithinChart = false;
+			m_bMouseHasLeft = true;
+			if (!lastMouseEvent.IsEmpty())
+			{
+				OnLostFocus();
+			}
+		}
+
+		private void OnMouseEnter(object o, MouseEventArgs e)
+		{
+			CoordXY coordXY = InputUtils.ChartBoundaryLimitationEnforcer(e.GetPosition(this), true);
+			MouseEventIdentifier mouseEventIdentifier = new MouseEventIdentifier(InputUtils.GetMouseEventArgs(e, this, UserInteractiveDeviceEventType.Moved));
+			new PointFloat((float)coordXY.X, (float)coordXY.Y);
+			m_bMouseWithinChart = true;
+			// On re-entry after a leave, the state is reset unless the entering event equals the
+			// last recorded one and that one is empty.
+			if (m_bMouseHasLeft)
+			{
+				m_bMouseHasLeft = false;
+				if (lastMouseEvent == mouseEventIdentifier)
+				{
+					if (!mouseEventIdentifier.IsEmpty())
+					{
+						OnLostFocus();
+					}
+				}
+				else
+				{
+					OnLostFocus();
+					DebugStats.Log("");
+				}
+			}
+		}
+
+		private void OnInputActivity(UserInteractiveDeviceEventArgs mouseArgs)
+		{
+			PrepareForChartInteraction(mouseArgs, false);
+			switch (m_chartType)
+			{
+				case ActiveView.View3D:
+					m_view3D.HandleMouseChartActivity(mouseArgs, mouseArgs.EventType, this);
+					return;
+
+				case ActiveView.ViewPie3D:
+					m_viewPie3D.HandleMouseChartActivity(mouseArgs, mouseArgs.EventType, this);
+					return;
+
+				case ActiveView.ViewXY:
+					m_viewXY.HandleMouseChartActivity(mouseArgs, mouseArgs.EventType, this);
+					return;
+
+				case ActiveView.ViewPolar:
+					m_viewPolar.HandleMouseChartActivity(mouseArgs, mouseArgs.EventType, this);
+					return;
+
+				case ActiveView.ViewSmith:
+					m_viewSmith.HandleMouseChartActivity(mouseArgs, mouseArgs.EventType, this);
+					return;
+
+				default:
+					return;
+			}
+		}
+
+		protected override void OnMouseMove(MouseEventArgs eventArgs)
+		{
+			if (m_bDisposed)
+			{
+				return;
+			}
+			// The first move after a capture change is marked handled but still processed.
+			if (m_bMouseCaptureChanging)
+			{
+				m_bMouseCaptureChanging = false;
+				eventArgs.Handled = true;
+			}
+			// One move arriving while a window is opening or closing is dropped, and both flags
+			// are cleared so the next move goes through.
+			if (m_bWindowChangingClosing || m_bWindowChangingOpening)
+			{
+				DebugStats.LogTime("OnMouseMove() rejected @ {0}", new object[]
+				{
+					DateTime.Now.ToString()
+				});
+				m_bWindowChangingClosing = false;
+				m_bWindowChangingOpening = false;
+				return;
+			}
+			Action handleActions = delegate()
+			{
+				foreach (UserInteractiveDeviceButton button in new UserInteractiveDeviceButton[]
+				{
+					UserInteractiveDeviceButton.Primary,
+					UserInteractiveDeviceButton.Middle,
+					UserInteractiveDeviceButton.Secondary,
+					UserInteractiveDeviceButton.ExtendedButton1
+				})
+				{
+					if (m_chartOptions.m_bCaptureMouse && eventArgs.IsProcessed(button))
+					{
+						break;
+					}
+				}
+				base.OnMouseMove(eventArgs);
+			};
+			if (!m_chartOptions.m_bAllowUserInteractionWithInteractionDevice)
+			{
+				handleActions();
+				return;
+			}
+			UserInteractiveDeviceEventArgs mouseData = InputUtils.GetMouseEventArgs(eventArgs, this, UserInteractiveDeviceEventType.Moved);
+			PrepareForChartInteraction(mouseData, false);
+			// Moves are forwarded to the view only when the mirrored position differs from the
+			// last forwarded one, so repeated events at the same spot cause no work.
+			if (m_reFilteredMouse == m_reUnfilteredMouse)
+			{
+				handleActions();
+				return;
+			}
+			m_reUnfilteredMouse = m_reFilteredMouse;
+			OnInputActivity(mouseData);
+			handleActions();
+		}
+
+		private bool VerifyNewPosition(ElvaRo.RenderingDefinitions.PointFloat newPos, uint buttonEventNumber)
+		{
+			ElvaRo.RenderingDefinitions.PointFloat pointFloat = default(ElvaRo.RenderingDefinitions.PointFloat);
+			return m_dmDeviceMap.TryTranslateButton(buttonEventNumber, ref pointFloat) && pointFloat == newPos;
+		}
+
+		protected override void OnMouseDown(MouseButtonEventArgs eventArgs)
+		{
+			if (m_bDisposed)
+			{
+				return;
+			}
+			m_pointerPressState = PointerPressState.Pressed;
+			StoreMouseEvents(eventArgs);
+			eventArgs.Handled = true;
+			Focus();
+			Action handleActions = delegate()
+			{
+				foreach (UserInteractiveDeviceButton button in new UserInteractiveDeviceButton[]
+				{
+					UserInteractiveDeviceButton.Primary,
+					UserInteractiveDeviceButton.Middle,
+					UserInteractiveDeviceButton.Secondary,
+					UserInteractiveDeviceButton.ExtendedButton1
+				})
+				{
+					if (m_chartOptions.m_bCaptureMouse && eventArgs.IsProcessed(button))
+					{
+						break;
+					}
+				}
+				base.OnMouseDown(eventArgs);
+			};
+			if (!m_chartOptions.m_bAllowUserInteractionWithInteractionDevice)
+			{
+				handleActions();
+				return;
+			}
+			m_meMouseLastDown = eventArgs;
+			UserInteractiveDeviceEventArgs mouseData = InputUtils.GetMouseEventArgs(eventArgs, this, UserInteractiveDeviceEventType.ButtonDown);
+			PrepareForChartInteraction(mouseData, true);
+			if (!IsMouseCaptured)
+			{
+				// The flag brackets CaptureMouse so that a MouseLeave raised by the capture change
+				// is deferred instead of ending the interaction.
+				m_bMouseCaptureChanging = true;
+				CaptureMouse();
+				m_bMouseCaptureChanging = false;
+			}
+			// Only a single click arms the click event; the second press of a double click leaves
+			// it false, so its release does not also fire MouseButtonClicked.
+			m_bLcMouseDownHappened = (eventArgs.ClickCount == 1);
+			OnInputActivity(mouseData);
+			handleActions();
+		}
+
+		protected override void OnMouseUp(MouseButtonEventArgs eventArgs)
+		{
+			if (m_bDisposed)
+			{
+				return;
+			}
+			m_pointerPressState = PointerPressState.Released;
+			// Releasing a button stops any continuous scaling or sliding started on an axis.
+			if (m_viewXY.m_listXAxes != null)
+			{
+				IList<AxisX> listXAxes = m_viewXY.m_listXAxes;
+				foreach (AxisX axisX in listXAxes)
+				{
+					if (axisX.m_scalingContinuation != AxisXYBase.ContinuationDirection.Zero)
+					{
+						axisX.m_scalingContinuation = AxisXYBase.ContinuationDirection.Zero;
+						axisX.m_slideContinuation = AxisXYBase.SlideContinuationStatus.Off;
+					}
+				}
+			}
+			if (m_viewXY.m_listYAxes != null)
+			{
+				IList<AxisY> listYAxes = m_viewXY.m_listYAxes;
+				foreach (AxisY axisY in listYAxes)
+				{
+					if (axisY.m_scalingContinuation != AxisXYBase.ContinuationDirection.Zero)
+					{
+						axisY.m_scalingContinuation = AxisXYBase.ContinuationDirection.Zero;
+						axisY.m_slideContinuation = AxisXYBase.SlideContinuationStatus.Off;
+					}
+				}
+			}
+			m_meMouseLastUp = eventArgs;
+			UserInteractiveDeviceEventArgs mouseEventArgs = InputUtils.GetMouseEventArgs(eventArgs, this, UserInteractiveDeviceEventType.ButtonUp);
+			if (IsMouseCaptured && !mouseEventArgs.IsPressed())
+			{
+				// Capture is released only when no button is still pressed, so a drag with two
+				// buttons held keeps receiving moves until the last one is let go.
+				m_bMouseCaptureChanging = true;
+				ReleaseMouseCapture();
+				m_bMouseCaptureChanging = false;
+			}
+			Action handleActions = delegate()
+			{
+				foreach (UserInteractiveDeviceButton button in new UserInteractiveDeviceButton[]
+				{
+					UserInteractiveDeviceButton.Primary,
+					UserInteractiveDeviceButton.Middle,
+					UserInteractiveDeviceButton.Secondary,
+					UserInteractiveDeviceButton.ExtendedButton1
+				})
+				{
+					if (m_chartOptions.m_bCaptureMouse && eventArgs.IsProcessed(button))
+					{
+						break;
+					}
+				}
+				base.OnMouseUp(eventArgs);
+			};
+			if (!m_chartOptions.m_bAllowUserInteractionWithInteractionDevice)
+			{
+				handleActions();
+				return;
+			}
+			PrepareForChartInteraction(mouseEventArgs, false);
+			handleActions();
+			// The internal handler runs first; the public MouseButtonClicked event is raised only
+			// if that handler left the event unhandled. The flag is cleared so one press yields at
+			// most one click.
+			if (m_bLcMouseDownHappened)
+			{
+				FireMouseButtonClicked(this, eventArgs);
+				if (!eventArgs.Handled)
+				{
+					Fire(MouseButtonClicked, new object[]
+					{
+						this,
+						eventArgs
+					});
+				}
+				m_bLcMouseDownHappened = false;
+			}
+			ReleaseMouseEvents(eventArgs);
+			eventArgs.Handled = true;
+			OnInputActivity(mouseEventArgs);
+			// The context menu opens only on the first release of the secondary button, after the
+			// view has handled the release.
+			if (mouseEventArgs.IsFirstRelease(UserInteractiveDeviceButton.Secondary))
+			{
+				InvokeContextMenu();
+			}
+			// Replays a MouseLeave that arrived while capture was changing; it runs last so the
+			// button-up handling above sees the chart as still hovered.
+			if (m_bFireMouseLeaveEvent)
+			{
+				OnLostMouse();
+				m_bFireMouseLeaveEvent = false;
+			}
+		}
+
+		private void InvokeContextMenu()
+		{
+			if (base.ContextMenu != null)
+			{
+				base.ContextMenu.PlacementTarget = this;
+				base.ContextMenu.IsOpen = true;
+			}
+		}
+
+		private void FireMouseButtonClicked(object sender, MouseButtonEventArgs eventArgs)
+		{
+			if (m_bDisposed)
+			{
+				return;
+			}
+			Action results = delegate()
+			{
+			};
+			UserInteractiveDeviceEventArgs mouseEventArgs = null;
+			// The event args built for the axis drag check are reused below so they are created
+			// only once.
+			if (m_leftAxisDragged != null && ((m_axisDragTracker != null) ? m_axisDragTracker.Status : 0) == 2)
+			{
+				mouseEventArgs = InputUtils.GetMouseEventArgs(eventArgs, this, UserInteractiveDeviceEventType.ButtonClicked);
+				if (m_dmLeftAxisDragged.IsWithinArea((float)mouseEventArgs.Position.X, (float)mouseEventArgs.Position.Y))
+				{
+					if (m_iLeftAxisHiliteFrames <= 5)
+					{
+						SpawnAxisTooltip("");
+					}
+					else
+					{
+						SpawnAxisTooltip("");
+					}
+				}
+			}
+			if (!m_chartOptions.m_bAllowUserInteractionWithInteractionDevice)
+			{
+				results();
+				return;
+			}
+			if (m_bMouseDoubleClicked)
+			{
+				m_bMouseDoubleClicked = false;
+				results();
+			}
+			if (mouseEventArgs == null)
+			{
+				mouseEventArgs = InputUtils.GetMouseEventArgs(eventArgs, this, UserInteractiveDeviceEventType.ButtonClicked);
+			}
+			OnInputActivity(mouseEventArgs);
+			results();
+		}
+
+		protected override void OnMouseDoubleClick(MouseButtonEventArgs eventArgs)
+		{
+			if (m_bDisposed)
+			{
+				return;
+			}
+			Action handleActions = delegate()
+			{
+				foreach (UserInteractiveDeviceButton button in new UserInteractiveDeviceButton[]
+				{
+					UserInteractiveDeviceButton.Primary,
+					UserInteractiveDeviceButton.Middle,
+					UserInteractiveDeviceButton.Secondary,
+					UserInteractiveDeviceButton.ExtendedButton1
+				})
+				{
+					if (m_chartOptions.m_bCaptureMouse && eventArgs.IsProcessed(button))
+					{
+						break;
+					}
+				}
+				base.OnMouseDoubleClick(eventArgs);
+			};
+			if (!m_chartOptions.m_bAllowUserInteractionWithInteractionDevice)
+			{
+				handleActions();
+				return;
+			}
+			m_bMouseDoubleClicked = true;
+			UserInteractiveDeviceEventArgs mouseEventArgs = InputUtils.GetMouseEventArgs(eventArgs, this, UserInteractiveDeviceEventType.ButtonDoubleClicked);
+			OnInputActivity(mouseEventArgs);
+			handleActions();
+		}
+
+		/// <summary>
+		/// Mirrors X for right-to-left layouts, e.g. with a control width of 800 and X = 120 the
+		/// chart sees 680. Button-down positions go to their own field so they do not change the
+		/// move comparison in OnMouseMove.
+		/// </summary>
+		internal Double2 PrepareForChartInteraction(UserInteractiveDeviceEventArgs mouseArgs, bool bMouseDownType = false)
+		{
+			double num;
+			if (base.FlowDirection == FlowDirection.RightToLeft)
+			{
+				num = m_iControlWidth - mouseArgs.Position.X;
+			}
+			else
+			{
+				num = mouseArgs.Position.X;
+			}
+			if (bMouseDownType)
+			{
+				m_mdvMouseDownDevice = new Double2(num, mouseArgs.Position.Y);
+			}
+			else
+			{
+				m_reFilteredMouse = new Double2(num, mouseArgs.Position.Y);
+			}
+			return new Double2(num, mouseArgs.Position.Y);
+		}
+
+		/// <summary>
+		/// The timer is passed by ref so the caller's field is nulled. The handler is detached
+		/// before the reference is dropped so no later tick reaches this control.
+		/// </summary>
+		private void StopWatchdogTimer(ref DispatcherTimer timer, EventHandler handler)
+		{
+			if (timer != null)
+			{
+				timer.Stop();
+				timer.Tick -= handler;
+				timer = null;
+			}
+		}
+
+		/// <summary>
+		/// Unlike DispatcherTimer, System.Timers.Timer is IDisposable and is disposed here.
+		/// </summary>
+		private void StopWatchdogTimer(ref global::System.Timers.Timer timer, ElapsedEventHandler handler)
+		{
+			if (timer != null)
+			{
+				timer.Stop();
+				timer.Elapsed -= handler;
+				timer.Dispose();
+				timer = null;
+			}
+		}
+
+		/// <summary>
+		/// With reusable false, nothing is disposed; only the references are dropped.
+		/// </summary>
+		private void UnloadChart(bool reusable = true)
+		{
+			m_renUpdateThreadState = RenderingUpdateThreadState.Idle;
+			if (reusable)
+			{
+				// The engines are kept in locals because the fields are cleared before the engines
+				// are disposed below.
+				IRenderingEngine rd = m_rd;
+				IRenderingEngine orgEngine = m_OrgEngine;
+				if (m_OrgEngine != null)
+				{
+					ReleaseAssets(false);
+					AcquireOrganizedDrawingAccess(OrgDrawAccessFlags.Release);
+					m_rd = m_OrgEngine;
+				}
+				AcquireOrganizedDrawingAccess(OrgDrawAccessFlags.Release);
+				ReleaseAssets(true);
+				RenderingTasks.ReleaseIdColorRD(ref m_ridImageHandle);
+				RenderingTasks.ReleaseIdColorRD(ref m_ridImageGlheHandle);
+				RenderingTasks.ReleaseIdColorRD(ref m_ridImageBorderHandle);
+				RenderingTasks.ReleaseIdColorRD(ref m_idPendingImageBackColorRDH);
+				m_bdwAreaActive = null;
+				m_rd = (m_OrgEngine = null);
+				if (m_imImage_StaticDisplay != null)
+				{
+					m_imImage_StaticDisplay.Source = null;
+				}
+				if (m_reGDI != null)
+				{
+					m_reGDI.Dispose();
+				}
+				// The rendering-loss handler is detached before Dispose so a disposed engine
+				// cannot call back into this control.
+				if (rd != null)
+				{
+					rd.OnRenderingLoss -= this.OnRenderingLoss;
+					rd.Dispose();
+				}
+				if (orgEngine != null)
+				{
+					orgEngine.OnRenderingLoss -= this.OnRenderingLoss;
+					orgEngine.Dispose();
+				}
+			}
+			// A rebuilt-id of -1 marks the assets as never built, so the next rendering pass has
+			// to create them again.
+			m_bdwAssetsRebuiltId = -1;
+			m_bdwAreaActive = null;
+			m_OrgEngine = null;
+			m_reGDI = null;
+			m_rd = null;
+			m_ridImageHandle = null;
+			m_ridImageGlheHandle = null;
+			m_ridImageBorderHandle = null;
+			m_idPendingImageBackColorRDH = null;
+			m_bdwAreaPending = null;
+		}
+
+		/// <summary>
+		/// With fullCleanup false the collections are only dropped, not disposed or cleared.
+		/// </summary>
+		internal void FreeContent(bool fullCleanup)
+		{
+			if (fullCleanup)
+			{
+				if (m_mllMapLabels != null)
+				{
+					foreach (MapLabel mapLabel in m_mllMapLabels)
+					{
+						if (mapLabel != null)
+						{
+							mapLabel.Dispose();
+							mapLabel.m_hooksReceived = null;
+							mapLabel.m_hooksReceivedRD = null;
+							mapLabel.m_resultsRD = null;
+						}
+					}
+					m_mllMapLabels.Clear();
+				}
+				if (m_tsTextShadows != null)
+				{
+					IList<TextShadow> tsTextShadows = m_tsTextShadows;
+					foreach (TextShadow textShadow in tsTextShadows)
+					{
+						textShadow.Dispose();
+					}
+				}
+				if (m_tsTextShadows != null)
+				{
+					m_tsTextShadows.Clear();
+				}
+				RenderingTasks.FreeReusableDrawData(m_dsTexts11);
+				if (m_listMapItemTitle != null)
+				{
+					IList<MapItemTitle> listMapItemTitle = m_listMapItemTitle;
+					foreach (MapItemTitle mapItemTitle in listMapItemTitle)
+					{
+						mapItemTitle.Dispose();
+						mapItemTitle.SetCurrentValue(TitleBase.FontProperty, null);
+					}
+				}
+				if (m_listMapItemTitle != null)
+				{
+					m_listMapItemTitle.Clear();
+				}
+			}
+			m_mllMapLabels = null;
+			m_tsTextShadows = null;
+			m_dsTexts11 = null;
+			m_listMapItemTitle = null;
+		}
+
+		private void OnDispatcherShutdownStarted(object sender, EventArgs e)
+		{
+			Dispose();
+		}
+
+		public void Dispose()
+		{
+			GC.SuppressFinalize(this);
+			Dispose(true);
+		}
+
+		/// <summary>
+		/// m_bDisposing is set first so resize handlers running during teardown return early. The
+		/// instance count is decremented only on the first call, because m_bDisposed is checked
+		/// before it is set.
+		/// </summary>
+		private void Dispose(bool full)
+		{
+			m_bDisposing = true;
+			if (full)
+			{
+				base.DataContext = null;
+				base.Loaded -= this.OnLoaded;
+				base.KeyDown -= this.OnKeyDown;
+				base.KeyUp -= this.OnKeyUp;
+				base.LayoutTransform = Transform.Identity;
+				base.RenderTransform = Transform.Identity;
+				base.Dispatcher.ShutdownStarted -= this.OnDispatcherShutdownStarted;
+				base.Initialized -= this.Lc_Initialized;
+				base.MouseWheel -= this.OnMouseWheel;
+				base.MouseEnter -= this.OnMouseEnter;
+				base.MouseLeave -= this.OnMouseLeave;
+				base.PreviewKeyDown -= this.ViewXY_PreviewKeyDown;
+				m_iRfDispatchTime++;
+			}
+			m_rtLocalExpirableTransform = null;
+			m_rsMeasuredAxesInnerLayout = RectangleRD.Empty;
+			DisposeContent(full);
+			if (!m_bDisposed)
+			{
+				ReleaseOnFull(m_iLcInstanceCount = m_iLcInstanceCount - 1, full);
+			}
+			m_bDisposed = true;
+		}
+
+		/// <summary>
+		/// With update-on-resize on, assets are rebuilt at once for every size change. Otherwise
+		/// each call restarts a timer, so the rebuild happens only once sizing has been quiet for
+		/// the interval.
+		/// </summary>
+		private void OnUpdateOnResize(double wControl, double hControl)
+		{
+			if (m_bDisposing)
+			{
+				return;
+			}
+			if (m_renderOptions != null && m_renderOptions.m_bUpdateOnResize)
+			{
+				DpiHelper.RefreshDpiOnUiThread();
+				ReleaseAssets(false);
+				OnResizeInternal(wControl, hControl, true);
+				if (m_renUpdateThreadState == RenderingUpdateThreadState.ResizeEventConsumptionRedepiction || m_renUpdateThreadState == RenderingUpdateThreadState.InitialResizeEventConsumptionRedepiction)
+				{
+					RefreshInteractionState();
+					InvalidateVisual();
+					return;
+				}
+			}
+			else
+			{
+				// Resize state is shared with work done under the same lock elsewhere, so it is
+				// only changed while holding it. A pending RefreshRequestWaitFlush is kept rather
+				// than overwritten.
+				lock (m_reWinformResBridge)
+				{
+					if (m_bNextResizeNoDelay)
+					{
+						m_bNextResizeNoDelay = false;
+						ResizeDoMTWorkNow();
+					}
+					if (m_resizeState != ResizeUpdateState.RefreshRequestWaitFlush)
+					{
+						m_resizeState = ResizeUpdateState.UpdateOnUiThreadWaitFlush;
+					}
+				}
+				m_rsMeasuredAxesInnerLayout = new RectangleRD(0f, 0f, (float)wControl, (float)hControl);
+				// The timer is created once and reused; Stop before Start restarts the countdown.
+				// With the default 1000 ms and resizes at 0, 300 and 600 ms,
+				// OnChartResizeCompleted runs once, near 1600 ms.
+				if (m_debounceReset == null)
+				{
+					m_debounceReset = new DispatcherTimer();
+					m_debounceReset.Tick += this.OnChartResizeCompleted;
+				}
+				m_debounceReset.Stop();
+				if (m_renderOptions != null)
+				{
+					m_debounceReset.Interval = new TimeSpan(0, 0, 0, 0, m_renderOptions.m_iUpdateOnResizeTimeInterval);
+				}
+				else
+				{
+					m_debounceReset.Interval = new TimeSpan(0, 0, 0, 0, 1000);
+				}
+				m_debounceReset.Start();
+			}
+		}
+
+		/// <summary>
+		/// Ends the debounce: the timer is stopped so it fires once per burst of resizes, and the
+		/// next resize does its pending work without delay.
+		/// </summary>
+		private void OnChartResizeCompleted(object sender, EventArgs e)
+		{
+			if (m_bDisposing)
+			{
+				return;
+			}
+			m_debounceReset.Stop();
+			ReleaseAssets(false);
+			m_bNextResizeNoDelay = true;
+			lock (m_reWinformResBridge)
+			{
+				m_iResizeRequestsPending--;
+				if (m_resizeState == ResizeUpdateState.UpdateOnUiThreadWaitFlush || m_resizeState == ResizeUpdateState.RefreshRequestWaitFlush)
+				{
+					m_resizeState = ResizeUpdateState.WidthAndHeightUpdate;
+				}
+			}
+			if (m_resizeState == ResizeUpdateState.WidthAndHeightUpdate)
+			{
+				OnResizeInternal(base.ActualWidth, base.ActualHeight, true);
+				FullRepaint();
+			}
+			// Clears the size stored during the debounce; OnResizeInternal() with no arguments
+			// then sees zero width and height until the next resize.
+			m_rsMeasuredAxesInnerLayout = RectangleRD.Empty;
+		}
+
+		internal void OnResizeInternal()
+		{
+			OnResizeInternal((double)m_rsMeasuredAxesInnerLayout.Width, (double)m_rsMeasuredAxesInnerLayout.Height, true);
+		}
+
+		internal bool OnResizeInternal(double wControl, double hControl, bool bTranslateUnits = true)
+		{
+			if (m_bDisposed)
+			{
+				throw new ChartException(this, MessageType.DisposedObjectAction, "LanneRen.OnResizeInternal()", true);
+			}
+			UpdateLocalExpirableTransformCopy();
+			if (UpdateControlSizeMetricsIfChanged(wControl, hControl, bTranslateUnits))
+			{
+				RaiseChartSizeChanged();
+				return true;
+			}
+			if (bTranslateUnits)
+			{
+				wControl = DpiHelper.DipToPx(wControl, false);
+				hControl = DpiHelper.DipToPx(hControl, true);
+			}
+			m_iControlViewAreaX = (int)wControl;
+			m_iControlViewAreaY = (int)hControl;
+			bool bRebuildFailed = false;
+			if (!m_bRenderingLossHappened || m_bFitToScreen || m_bAspectRatioPreserved)
+			{
+				if (m_bAspectRatioPreserved && !bRebuildFailed)
+				{
+					InvalidateChart();
+					bRebuildFailed = true;
+				}
+			}
+			return bRebuildFailed;
+		}
+
+		/// <summary>
+		/// Returns true only when no unit translation is asked for and both DIP sizes match the
+		/// stored ones. Otherwise it stores the new sizes, converts to pixels if asked, and returns
+		/// false.
+		/// </summary>
+		private bool UpdateControlSizeMetricsIfChanged(double wControl, double hControl, bool bTranslateUnits)
+		{
+			if (!bTranslateUnits && m_dWidthControlDIPs == wControl && m_dHeightControlDIPs == hControl)
+			{
+				return true;
+			}
+			m_dWidthControlDIPs = wControl;
+			m_dHeightControlDIPs = hControl;
+			if (bTranslateUnits)
+			{
+				wControl = DpiHelper.DipToPx(wControl, false);
+				hControl = DpiHelper.DipToPx(hControl, true);
+			}
+			m_iControlViewAreaX = (int)wControl;
+			m_iControlViewAreaY = (int)hControl;
+			// The resize flag is OR-ed in, so it stays set until something clears it, even if a
+			// later call brings the size back.
+			m_bChartControlResized |= (m_iControlWidth != m_iControlViewAreaX || m_iControlHeight != m_iControlViewAreaY);
+			return false;
+		}
+
+		/// <summary>
+		/// The new size is recorded and the size-changed event raised before the disposing and
+		/// fault checks, so listeners see it even when no rebuild follows. A zero width or height
+		/// skips the rebuild.
+		/// </summary>
+		internal bool ResetToB0(int wControl, int hControl)
+		{
+			m_bSoftwareSizeChanging = true;
+			ReleaseAssets(false);
+			m_iControlWidth = wControl;
+			m_iControlHeight = hControl;
+			RaiseChartSizeChanged();
+			if (m_bDisposing || m_bRd_b0_fault)
+			{
+				return false;
+			}
+			bool flag = false;
+			if (wControl != 0 && hControl != 0)
+			{
+				TitleDrawDataCleanup();
+				RenderingTasks.ReleaseIdColorRD(ref m_ridImageGlheHandle);
+				RenderingTasks.ReleaseIdColorRD(ref m_ridImageHandle);
+				InputUtils.HookupDpiDetector(this, ref m_idDpiCache);
+				if (m_rd != null)
+				{
+					AcquireOrganizedDrawingAccess(OrgDrawAccessFlags.ProcessorBlocking);
+					try
+					{
+						// A false result from Configure unloads the engine without falling back;
+						// thrown errors also switch over to the fallback path and count as a
+						// failed rebuild.
+						if (!m_rd.Configure(wControl, hControl, m_bAntialias))
+						{
+							UnloadChart(true);
+							m_bRenderingConfigureFailed = true;
+						}
+						else
+						{
+							if (m_rd != null)
+							{
+								m_rd.EndScene(true);
+							}
+							UpdateLocalExpirableTransformCopy();
+						}
+					}
+					catch (SharpDX.SharpDXException ex)
+					{
+						// This result code is logged as a memory allocation error before the same
+						// unload and fallback that every other failure gets.
+						if (ex.ResultCode.Code == -2147024882)
+						{
+							LogUnhandList(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, ex.Source, ex.Message, ex.StackTrace, false, ex);
+						}
+						UnloadChart(true);
+						CriticalSwitchOverToOld();
+						flag = true;
+					}
+					catch
+					{
+						UnloadChart(true);
+						CriticalSwitchOverToOld();
+						flag = true;
+					}
+				}
+				if (m_reGDI != null)
+				{
+					m_reGDI.Configure(wControl, hControl, m_bAntialias);
+				}
+				InitializeRenderingDrawData();
+				if (m_viewXY != null)
+				{
+					m_bChartNeedsRepositioning = true;
+					m_viewXY.RefreshMetricValues();
+				}
+				NotifySizeChanged();
+			}
+			// Overwrites any earlier resize flag with the failure state. The method returns true
+			// only after a successful rebuild while the update thread is consuming a resize.
+			m_bChartControlResized = flag;
+			return !flag && m_renUpdateThreadState == LanneRen.RenderingUpdateThreadState.ResizeEventConsumptionRedepiction;
+		}
+
+		private void NotifySizeChanged()
+		{
+			m_bChartControlResized = true;
+			if (m_interactionMonitor != null)
+			{
+				m_interactionMonitor.NotifySizeChanged(m_iControlViewAreaX, m_iControlViewAreaY);
+			}
+		}
+
+		private void ResetToB0Fallback(int wControl, int hControl)
+		{
+			global::ElvaRo.RenderingDefinitions.RectangleRD rectangleRD = new global::ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, (float)wControl, (float)hControl);
+			if (m_rd != null)
+			{
+				if (m_renUpdateThreadState == LanneRen.RenderingUpdateThreadState.ResizeEventConsumptionRedepiction || m_renUpdateThreadState == LanneRen.RenderingUpdateThreadState.InitialResizeEventConsumptionRedepiction)
+				{
+					m_rd.DrawFilledRectangle(rectangleRD, 0.0, ColorRD.White, ColorRD.White, ref m_ridImageHandle);
+				}
+			}
+		}
+
+		/// <summary>
+		/// With the flag false, only data that can be redrawn is released; images and other
+		/// non-redrawable items are kept. The footprint acquisitions make the views recompute their
+		/// cached extents, strings and legends on the next draw.
+		/// </summary>
+		internal void ReleaseAssets(bool bIncludingNonRedrawableStuff = false)
+		{
+			if (m_interactionOverlay != null)
+			{
+				((IDDContainer)m_interactionOverlay).FreeDrawData();
+			}
+			if (m_captionOverlay != null)
+			{
+				((IDDContainer)m_captionOverlay).FreeDrawData();
+			}
+			if (m_legendOverlay != null)
+			{
+				((IDDContainer)m_legendOverlay).FreeDrawData();
+			}
+			if (m_cursorOverlay != null)
+			{
+				((IDDContainer)m_cursorOverlay).FreeDrawData();
+			}
+			if (m_leftAxisDragged != null)
+			{
+				((IDDContainer)m_leftAxisDragged).FreeDrawData();
+			}
+			if (m_view3D != null)
+			{
+				m_view3D.ReleaseAssets(bIncludingNonRedrawableStuff ? OrgDrawAccessFlags.IncludingNonRedrawable : OrgDrawAccessFlags.RedrawableOnly);
+			}
+			if (m_viewXY != null)
+			{
+				m_viewXY.ReleaseAssets(bIncludingNonRedrawableStuff ? OrgDrawAccessFlags.IncludingNonRedrawable : OrgDrawAccessFlags.RedrawableOnly);
+				m_viewXY.AcquireSeriesExtentsChangedFootprintSlow();
+				m_viewXY.AcquireStringsChangedFootprintSlow();
+				m_viewXY.AcquireSeriesEnabledChangedFootprintSlow();
+				m_viewXY.AcquireXYDataPatternDiscoveryFootprint();
+				m_viewXY.AcquireLegendsFootprintSlow();
+				if (m_viewXY.m_map != null)
+				{
+					m_viewXY.m_map.ReleaseAssets(true);
+				}
+				m_bMapDirtyRefreshBanner = true;
+				if (m_viewXY.m_listPersistentRenderingLayers != null)
+				{
+					IList<PersistentSeriesRenderingLayerBase> listPersistentRenderingLayers = m_viewXY.m_listPersistentRenderingLayers;
+					foreach (PersistentSeriesRenderingLayerBase persistentSeriesRenderingLayerBase in listPersistentRenderingLayers)
+					{
+						persistentSeriesRenderingLayerBase.ResetLayer();
+					}
+				}
+			}
+			if (m_viewPolar != null)
+			{
+				((ViewRoundBase)m_viewPolar).ReleaseAssets(bIncludingNonRedrawableStuff ? OrgDrawAccessFlags.IncludingNonRedrawable : OrgDrawAccessFlags.RedrawableOnly);
+				m_viewPolar.AcquireStringsChangedFootprintSlow();
+				m_viewPolar.AcquireSeriesEnabledChangedFootprintSlow();
+			}
+			if (m_viewSmith != null)
+			{
+				m_viewSmith.ReleaseAssets(bIncludingNonRedrawableStuff ? OrgDrawAccessFlags.IncludingNonRedrawable : OrgDrawAccessFlags.RedrawableOnly);
+				m_viewSmith.AcquireStringsChangedFootprintSlow();
+				m_viewSmith.AcquireSeriesEnabledChangedFootprintSlow();
+			}
+			if (m_viewPie3D != null)
+			{
+				m_viewPie3D.ReleaseAssets(bIncludingNonRedrawableStuff ? OrgDrawAccessFlags.IncludingNonRedrawable : OrgDrawAccessFlags.RedrawableOnly);
+				m_viewPie3D.AcquireStringsChangedFootprintSlow();
+				m_viewPie3D.AcquireSeriesEnabledChangedFootprintSlow();
+			}
+			ReleaseBigItems();
+			OnRenderingPrepareNoCopy();
+			OnRenderingReleaseOldAccess();
+			InitializeRenderingDrawData();
+			if (m_title != null)
+			{
+				m_title.FreeDrawData();
+			}
+			if (0 <= m_idDpiCache)
+			{
+				InputUtils.HookupDpiDetector(this, ref m_idDpiCache);
+			}
+			if (bIncludingNonRedrawableStuff)
+			{
+				RenderingTasks.ReleaseIdColorRD(ref m_ridImageGlheHandle);
+				RenderingTasks.ReleaseIdColorRD(ref m_ridImageHandle);
+				RenderingTasks.ReleaseIdColorRD(ref m_ridImageBorderHandle);
+			}
+			RenderingTasks.FreeReusableDrawData(m_dsTexts11);
+			if (m_legendOverlay != null && m_legendOverlay.m_olBox != null && m_legendOverlay.m_olBox.m_fill != null)
+			{
+				m_legendOverlay.m_olBox.m_fill.ReleaseAssets();
+			}
+			if (m_dsActualAxesInnerLayout18Intl != null)
+			{
+				m_dsActualAxesInnerLayout18Intl.FreeDrawData(bIncludingNonRedrawableStuff ? OrgDrawAccessFlags.IncludingNonRedrawable : OrgDrawAccessFlags.None);
+			}
+			// Model resources are released only when the engine reports the pie 3D feature number,
+			// which is when it is cast to Engine3D.
+			if (m_rd != null && m_rd.FeatureNumberChecksum() == FeatureNumberViewPie3D)
+			{
+				(m_rd as Engine3D).ReleaseModelResources();
+			}
+		}
+
+		/// <summary>
+		/// Reads the current layout size, refreshes the XY view, then frees all assets, including
+		/// non-redrawable ones, before invalidating, so the next frame is built from scratch.
+		/// </summary>
+		public void FullRepaint()
+		{
+			double actualWidth = base.ActualWidth;
+			double actualHeight = base.ActualHeight;
+			UpdateControlDimensions(actualWidth, actualHeight);
+			if (m_viewXY != null)
+			{
+				m_viewXY.Refresh();
+			}
+			ReleaseAssets(true);
+			InitializeRenderingDrawData();
+			InvalidateChart();
+		}
+	}
+}

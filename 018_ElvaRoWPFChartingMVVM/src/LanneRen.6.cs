@@ -1,0 +1,826 @@
+using ElvaRo.WPF.ChartingMVVM.Annotations;
+using ElvaRo.WPF.ChartingMVVM.Axes;
+using ElvaRo.WPF.ChartingMVVM.SeriesXY;
+using ElvaRo.WPF.ChartingMVVM.Titles;
+using System;
+using System.Collections.Generic;
+using System.Windows;
+using ElvaRo.WPF.ChartingMVVM.SeriesPolar;
+using ElvaRo.WPF.ChartingMVVM.Views;
+using ElvaRo.WPF.ChartingMVVM.Views.View3D;
+using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
+using ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D;
+using ElvaRo.WPF.ChartingMVVM.Views.ViewPolar;
+using ElvaRo.WPF.ChartingMVVM.Views.ViewRound;
+using ElvaRo.WPF.ChartingMVVM.Views.ViewSmith;
+
+namespace ElvaRo.WPF.ChartingMVVM
+{
+    public sealed partial class LanneRen : System.Windows.Controls.ContentControl, IChartNode, IChartNodeInt, IWeakEventListener
+    {
+        #region Color Theme
+
+        /// <summary>
+        /// Change the view's color theme.
+        /// </summary>
+        /// <param name="colorTheme">Color theme.</param>
+        private void ApplyColorTheme(ColorTheme colorTheme)
+        {
+            // The preset themes hand off to ApplyTheme and return at once, so none of the
+            // per-element colouring below runs for them. Only SkyBlue, LightGray and any other
+            // enum value reach the colour table. Every assignment below uses SetCurrentValue
+            // rather than a local value, so existing bindings on these properties stay in place
+            // and a later binding update can replace a theme colour.
+            if (colorTheme == ColorTheme.CustomDynamicTheme)
+            {
+                ApplyTheme(CustomDynamicTheme);
+                return;
+            }
+            else if (colorTheme == ColorTheme.Magma)
+            {
+                ApplyTheme(RedMagmaTheme);
+                return;
+            }
+            else if (colorTheme == ColorTheme.TurquoiseHexagon)
+            {
+                ApplyTheme(TurquoiseHexagon);
+                return;
+            }
+            else if (colorTheme == ColorTheme.Paper)
+            {
+                ApplyTheme(Paper);
+                return;
+            }
+            else if (colorTheme == ColorTheme.Auroras)
+            {
+                ApplyTheme(Auroras);
+                return;
+            }
+            else if (colorTheme == ColorTheme.BrushedMetal)
+            {
+                ApplyTheme(BrushedMetal);
+                return;
+            }
+            else if (colorTheme == ColorTheme.RedCarbon)
+            {
+                ApplyTheme(RedCarbon);
+                return;
+            }
+            else if (colorTheme == ColorTheme.WorldCyberSpace)
+            {
+                ApplyTheme(WorldCyberSpace);
+                return;
+            }
+            // Defaults from DefaultColors come first. The SkyBlue and LightGray branches overwrite
+            // them, and any other theme value reaching this point keeps them unchanged.
+            ElvaRo.RenderingDefinitions.ColorRD[] colorSet = ColorConversions.ConvertArray<ElvaRo.RenderingDefinitions.ColorRD>(DefaultColors.SeriesColors);
+            ElvaRo.RenderingDefinitions.ColorRD backgroundColor = ColorConversions.ToColorRD(DefaultColors.Background);
+            ElvaRo.RenderingDefinitions.ColorRD background2Color = ColorConversions.ToColorRD(DefaultColors.BackgroundGradient);
+            ElvaRo.RenderingDefinitions.ColorRD graphFillColor = ColorConversions.ToColorRD(DefaultColors.GraphFill);
+            ElvaRo.RenderingDefinitions.ColorRD graphFillGradientColor = ColorConversions.ToColorRD(DefaultColors.GraphFillGradient);
+            ElvaRo.RenderingDefinitions.ColorRD titleColor = ColorConversions.ToColorRD(DefaultColors.Title);
+            ElvaRo.RenderingDefinitions.ColorRD borderColor = ColorConversions.ToColorRD(DefaultColors.MarginBorder);
+            ElvaRo.RenderingDefinitions.ColorRD axisTitleColor = ColorConversions.ToColorRD(DefaultColors.AxisTitle);
+            ElvaRo.RenderingDefinitions.ColorRD axisColor = ColorConversions.ToColorRD(DefaultColors.AxisLine);
+            ElvaRo.RenderingDefinitions.ColorRD roundAxisColor = ColorConversions.ToColorRD(DefaultColors.AxisRound);
+            ElvaRo.RenderingDefinitions.ColorRD axis3DColor = ColorConversions.ToColorRD(DefaultColors.Axis3D);
+            ElvaRo.RenderingDefinitions.ColorRD scaleNibColor = ColorConversions.ToColorRD(DefaultColors.ScaleNib);
+            ElvaRo.RenderingDefinitions.ColorRD scaleNib3DColor = ColorConversions.ToColorRD(DefaultColors.ScaleNib3D);
+            ElvaRo.RenderingDefinitions.ColorRD majorTickColor = ColorConversions.ToColorRD(DefaultColors.MajorTick);
+            ElvaRo.RenderingDefinitions.ColorRD majorTick3DColor = ColorConversions.ToColorRD(DefaultColors.MajorTick3D);
+            ElvaRo.RenderingDefinitions.ColorRD axisLabelsColor = ColorConversions.ToColorRD(DefaultColors.AxisLabels);
+            ElvaRo.RenderingDefinitions.ColorRD annotationBorderColor = ColorConversions.ToColorRD(DefaultColors.AnnotationBorder);
+            ElvaRo.RenderingDefinitions.ColorRD annotationArrowColor = ColorConversions.ToColorRD(DefaultColors.AnnotationArrow);
+            ElvaRo.RenderingDefinitions.ColorRD annotationFillColor = ColorConversions.ToColorRD(DefaultColors.AnnotationFill);
+            ElvaRo.RenderingDefinitions.ColorRD annotationFillGradientColor = ColorConversions.ToColorRD(DefaultColors.AnnotationFillGradient);
+            ElvaRo.RenderingDefinitions.ColorRD annotationTextColor = ColorConversions.ToColorRD(DefaultColors.AnnotationText);
+            ElvaRo.RenderingDefinitions.ColorRD legendBoxFillColor = ColorConversions.ToColorRD(DefaultColors.LegendBoxFill);
+            ElvaRo.RenderingDefinitions.ColorRD legendBoxFillGradientColor = ColorConversions.ToColorRD(DefaultColors.LegendBoxFillGradient);
+            ElvaRo.RenderingDefinitions.ColorRD legendBoxBorderColor = ColorConversions.ToColorRD(DefaultColors.LegendBoxBorder);
+            ElvaRo.RenderingDefinitions.ColorRD legendBoxCategoryColor = ColorConversions.ToColorRD(DefaultColors.LegendBoxCategory);
+            ElvaRo.RenderingDefinitions.ColorRD legendBoxSeriesTitleColor = ColorConversions.ToColorRD(DefaultColors.LegendBoxSeriesTitle);
+            ElvaRo.RenderingDefinitions.ColorRD legendBoxCheckBoxColor = ColorConversions.ToColorRD(DefaultColors.LegendBoxCheckBox);
+            ElvaRo.RenderingDefinitions.ColorRD legendBoxCheckMarkColor = ColorConversions.ToColorRD(DefaultColors.LegendBoxCheckMark);
+            ElvaRo.RenderingDefinitions.ColorRD legendBoxShadowColor = ColorConversions.ToColorRD(DefaultColors.LegendBoxShadow);
+            ElvaRo.RenderingDefinitions.ColorRD legendBoxValueLabelColor = ColorConversions.ToColorRD(DefaultColors.LegendBoxValueLabel);
+            ElvaRo.RenderingDefinitions.ColorRD legendBoxUnitsColor = ColorConversions.ToColorRD(DefaultColors.LegendBoxValueLabel);
+            ElvaRo.RenderingDefinitions.ColorRD cursorColor = ColorConversions.ToColorRD(DefaultColors.Cursor);
+            ElvaRo.RenderingDefinitions.ColorRD zoomRectLineColor = ColorConversions.ToColorRD(DefaultColors.ZoomRectLine);
+            // The zoom-out rectangle starts with the same line and fill defaults as the zoom
+            // rectangle, and both light palettes also give the two identical values.
+            ElvaRo.RenderingDefinitions.ColorRD zoomOutRectLineColor = ColorConversions.ToColorRD(DefaultColors.ZoomRectLine);
+            ElvaRo.RenderingDefinitions.ColorRD zoomRectFillColor = ColorConversions.ToColorRD(DefaultColors.ZoomRectFill);
+            ElvaRo.RenderingDefinitions.ColorRD zoomOutRectFillColor = ColorConversions.ToColorRD(DefaultColors.ZoomRectFill);
+            // Read only when makeSeriesTransparent is true, which only the SkyBlue and LightGray
+            // branches set.
+            ElvaRo.RenderingDefinitions.ColorRD seriesBlendColor = ElvaRo.RenderingDefinitions.ColorRD.White;
+            ElvaRo.RenderingDefinitions.ColorRD scrollBarBackgroundColor = ColorConversions.ToColorRD(DefaultColors.ScrollBarBackground);
+            ElvaRo.RenderingDefinitions.ColorRD scrollBarBackgroundGradientColor = ColorConversions.ToColorRD(DefaultColors.ScrollBarBackgroundGradient);
+            ElvaRo.RenderingDefinitions.ColorRD scrollBarBorderColor1 = ColorConversions.ToColorRD(DefaultColors.ScrollBarBorder1);
+            ElvaRo.RenderingDefinitions.ColorRD scrollBarBorderColor2 = ColorConversions.ToColorRD(DefaultColors.ScrollBarBorder2);
+            ElvaRo.RenderingDefinitions.ColorRD scrollBarButtonBorderColor = ColorConversions.ToColorRD(DefaultColors.ScrollBarButtonBorder);
+            ElvaRo.RenderingDefinitions.ColorRD scrollBarButtonColor1 = ColorConversions.ToColorRD(DefaultColors.ScrollBarButton1);
+            ElvaRo.RenderingDefinitions.ColorRD scrollBarButtonColor2 = ColorConversions.ToColorRD(DefaultColors.ScrollBarButton2);
+            ElvaRo.RenderingDefinitions.ColorRD scrollBarSymbolBorderColor = ColorConversions.ToColorRD(DefaultColors.ScrollBarSymbolBorder);
+            ElvaRo.RenderingDefinitions.ColorRD scrollBarSymbolColor1 = ColorConversions.ToColorRD(DefaultColors.ScrollBarSymbol1);
+            ElvaRo.RenderingDefinitions.ColorRD scrollBarSymbolColor2 = ColorConversions.ToColorRD(DefaultColors.ScrollBarSymbol2);
+            ElvaRo.RenderingDefinitions.ColorRD scrollBarThumbBorderColor = ColorConversions.ToColorRD(DefaultColors.ScrollBarThumbBorder);
+            ElvaRo.RenderingDefinitions.ColorRD scrollBarThumbColor1 = ColorConversions.ToColorRD(DefaultColors.ScrollBarThumb1);
+            ElvaRo.RenderingDefinitions.ColorRD scrollBarThumbColor2 = ColorConversions.ToColorRD(DefaultColors.ScrollBarThumb2);
+            ElvaRo.RenderingDefinitions.ColorRD dataCursorTextColor = ColorConversions.ToColorRD(DefaultColors.DataCursorText);
+            // Used only for the polar area series fill. It is the same for every non-preset theme.
+            int areaSeriesAlpha = 160;
+            // False by default, so seriesBlendColor has no effect unless one of the two light
+            // palettes sets this.
+            bool makeSeriesTransparent = false;
+            Wall3DColors wall3DColors = new Wall3DColors();
+            if (colorTheme == ColorTheme.SkyBlue)
+            {
+                // Both light palettes switch to the light series colour set, so series colours
+                // differ from the default path even before blending.
+                colorSet = ColorConversions.ConvertArray<ElvaRo.RenderingDefinitions.ColorRD>(DefaultColors.LightSeriesColors);
+                #region Colors
+                backgroundColor = ElvaRo.RenderingDefinitions.ColorRD.White;
+                background2Color = ElvaRo.RenderingDefinitions.ColorRD.SteelBlue;
+                // Both graph fills are White blended with background2Color. The gradient end uses
+                // the larger amount (30 against 10), so it carries more of background2Color.
+                graphFillColor = ElvaRo.RenderingDefinitions.ColorRD.White.BlendWith(background2Color, 10);
+                graphFillGradientColor = ElvaRo.RenderingDefinitions.ColorRD.White.BlendWith(background2Color, 30);
+                titleColor = ElvaRo.RenderingDefinitions.ColorRD.White;
+                borderColor = ElvaRo.RenderingDefinitions.ColorRD.DarkBlue;
+                axisTitleColor = ElvaRo.RenderingDefinitions.ColorRD.RoyalBlue;
+                axisColor = ElvaRo.RenderingDefinitions.ColorRD.RoyalBlue;
+                axis3DColor = ElvaRo.RenderingDefinitions.ColorRD.RoyalBlue;
+                roundAxisColor = ElvaRo.RenderingDefinitions.ColorRD.RoyalBlue;
+                majorTickColor = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(200, 0, 0, 0);
+                majorTick3DColor = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(200, 0, 0, 0);
+                axisLabelsColor = ElvaRo.RenderingDefinitions.ColorRD.MidnightBlue;
+                scaleNibColor = ElvaRo.RenderingDefinitions.ColorRD.AliceBlue;
+                scaleNib3DColor = ElvaRo.RenderingDefinitions.ColorRD.AliceBlue;
+                annotationArrowColor = ElvaRo.RenderingDefinitions.ColorRD.DarkBlue;
+                annotationBorderColor = ElvaRo.RenderingDefinitions.ColorRD.DarkBlue;
+                annotationFillColor = ElvaRo.RenderingDefinitions.ColorRD.SkyBlue;
+                annotationFillGradientColor = ElvaRo.RenderingDefinitions.ColorRD.MidnightBlue;
+                annotationTextColor = ElvaRo.RenderingDefinitions.ColorRD.White;
+                legendBoxFillColor = ElvaRo.RenderingDefinitions.ColorRD.DodgerBlue;
+                legendBoxFillGradientColor = ElvaRo.RenderingDefinitions.ColorRD.MidnightBlue;
+                legendBoxBorderColor = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(160, 0, 0, 200);
+                legendBoxCategoryColor = ElvaRo.RenderingDefinitions.ColorRD.Cyan;
+                legendBoxSeriesTitleColor = ElvaRo.RenderingDefinitions.ColorRD.AliceBlue;
+                legendBoxCheckBoxColor = ElvaRo.RenderingDefinitions.ColorRD.MidnightBlue;
+                legendBoxCheckMarkColor = ElvaRo.RenderingDefinitions.ColorRD.Aqua;
+                legendBoxShadowColor = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(160, 0, 0, 64);
+                legendBoxValueLabelColor = ElvaRo.RenderingDefinitions.ColorRD.AliceBlue;
+                legendBoxUnitsColor = ElvaRo.RenderingDefinitions.ColorRD.AliceBlue;
+                // The cursor colour is Navy with alpha 120, so the series underneath stays
+                // visible.
+                cursorColor = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(120, ElvaRo.RenderingDefinitions.ColorRD.Navy);
+                zoomRectLineColor = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(200, 0, 0, 100);
+                zoomOutRectLineColor = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(200, 0, 0, 100);
+                zoomRectFillColor = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(30, 0, 192, 255);
+                zoomOutRectFillColor = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(30, 0, 192, 255);
+                seriesBlendColor = ElvaRo.RenderingDefinitions.ColorRD.MidnightBlue;
+                // Turns on the 50 blend toward MidnightBlue for every palette-driven series colour
+                // below.
+                makeSeriesTransparent = true;
+                scrollBarBackgroundColor = ElvaRo.RenderingDefinitions.ColorRD.White;
+                scrollBarBackgroundGradientColor = ElvaRo.RenderingDefinitions.ColorRD.SteelBlue;
+                scrollBarBorderColor1 = ElvaRo.RenderingDefinitions.ColorRD.SteelBlue;
+                scrollBarBorderColor2 = ElvaRo.RenderingDefinitions.ColorRD.LightSteelBlue;
+                scrollBarButtonBorderColor = ElvaRo.RenderingDefinitions.ColorRD.LightSteelBlue;
+                scrollBarButtonColor1 = ElvaRo.RenderingDefinitions.ColorRD.White;
+                scrollBarButtonColor2 = ElvaRo.RenderingDefinitions.ColorRD.SteelBlue;
+                scrollBarSymbolBorderColor = ElvaRo.RenderingDefinitions.ColorRD.LightSteelBlue;
+                scrollBarSymbolColor1 = ElvaRo.RenderingDefinitions.ColorRD.Black;
+                scrollBarSymbolColor2 = ElvaRo.RenderingDefinitions.ColorRD.SteelBlue;
+                scrollBarThumbBorderColor = ElvaRo.RenderingDefinitions.ColorRD.LightSteelBlue;
+                scrollBarThumbColor1 = ElvaRo.RenderingDefinitions.ColorRD.White;
+                scrollBarThumbColor2 = ElvaRo.RenderingDefinitions.ColorRD.SteelBlue;
+                dataCursorTextColor = ElvaRo.RenderingDefinitions.ColorRD.AliceBlue;
+                #endregion
+            }
+            else if (colorTheme == ColorTheme.LightGray)
+            {
+                colorSet = ColorConversions.ConvertArray<ElvaRo.RenderingDefinitions.ColorRD>(DefaultColors.LightSeriesColors);
+                #region Colors
+                backgroundColor = ElvaRo.RenderingDefinitions.ColorRD.White;
+                background2Color = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(210, 210, 210);
+                graphFillColor = ElvaRo.RenderingDefinitions.ColorRD.White.BlendWith(backgroundColor, 10);
+                graphFillGradientColor = ElvaRo.RenderingDefinitions.ColorRD.White.BlendWith(background2Color, 50);
+                titleColor = ElvaRo.RenderingDefinitions.ColorRD.DarkGray;
+                borderColor = ElvaRo.RenderingDefinitions.ColorRD.DimGray;
+                axisTitleColor = ElvaRo.RenderingDefinitions.ColorRD.DarkGray;
+                axisColor = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(160, 160, 160);
+                axis3DColor = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(160, 160, 160);
+                roundAxisColor = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(160, 160, 160);
+                majorTickColor = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(200, 0, 0, 0);
+                majorTick3DColor = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(200, 0, 0, 0);
+                axisLabelsColor = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(50, 50, 50);
+                scaleNibColor = ElvaRo.RenderingDefinitions.ColorRD.DimGray;
+                scaleNib3DColor = ElvaRo.RenderingDefinitions.ColorRD.DimGray;
+                annotationArrowColor = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(100, 100, 100);
+                annotationBorderColor = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(100, 100, 100);
+                annotationFillColor = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(200, 200, 200);
+                annotationFillGradientColor = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(150, 150, 150);
+                annotationTextColor = ElvaRo.RenderingDefinitions.ColorRD.Black;
+                legendBoxFillColor = ElvaRo.RenderingDefinitions.ColorRD.WhiteSmoke;
+                legendBoxFillGradientColor = ElvaRo.RenderingDefinitions.ColorRD.Gainsboro;
+                legendBoxBorderColor = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(160, 150, 150, 150);
+                legendBoxCategoryColor = ElvaRo.RenderingDefinitions.ColorRD.Black;
+                legendBoxSeriesTitleColor = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(30, 30, 30);
+                legendBoxCheckBoxColor = ElvaRo.RenderingDefinitions.ColorRD.Black;
+                legendBoxCheckMarkColor = ElvaRo.RenderingDefinitions.ColorRD.DimGray;
+                legendBoxShadowColor = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(160, 0, 0, 0);
+                legendBoxValueLabelColor = ElvaRo.RenderingDefinitions.ColorRD.Black;
+                legendBoxUnitsColor = ElvaRo.RenderingDefinitions.ColorRD.Black;
+                // The cursor colour is a dark grey with alpha 120.
+                cursorColor = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(120, ElvaRo.RenderingDefinitions.ColorRD.FromArgb(40, 40, 40));
+                zoomRectLineColor = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(200, 50, 50, 50);
+                zoomOutRectLineColor = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(200, 50, 50, 50);
+                zoomRectFillColor = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(30, 50, 50, 50);
+                zoomOutRectFillColor = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(30, 50, 50, 50);
+                seriesBlendColor = ElvaRo.RenderingDefinitions.ColorRD.DarkGray;
+                // Turns on the 50 blend toward DarkGray for every palette-driven series colour
+                // below.
+                makeSeriesTransparent = true;
+                scrollBarBackgroundColor = ElvaRo.RenderingDefinitions.ColorRD.White;
+                scrollBarBackgroundGradientColor = ElvaRo.RenderingDefinitions.ColorRD.DarkGray;
+                scrollBarBorderColor1 = ElvaRo.RenderingDefinitions.ColorRD.DarkGray;
+                scrollBarBorderColor2 = ElvaRo.RenderingDefinitions.ColorRD.LightGray;
+                scrollBarButtonBorderColor = ElvaRo.RenderingDefinitions.ColorRD.LightGray;
+                scrollBarButtonColor1 = ElvaRo.RenderingDefinitions.ColorRD.White;
+                scrollBarButtonColor2 = ElvaRo.RenderingDefinitions.ColorRD.DarkGray;
+                scrollBarSymbolBorderColor = ElvaRo.RenderingDefinitions.ColorRD.Silver;
+                scrollBarSymbolColor1 = ElvaRo.RenderingDefinitions.ColorRD.Black;
+                scrollBarSymbolColor2 = ElvaRo.RenderingDefinitions.ColorRD.DarkGray;
+                scrollBarThumbBorderColor = ElvaRo.RenderingDefinitions.ColorRD.LightGray;
+                scrollBarThumbColor1 = ElvaRo.RenderingDefinitions.ColorRD.White;
+                scrollBarThumbColor2 = ElvaRo.RenderingDefinitions.ColorRD.DarkGray;
+                dataCursorTextColor = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(30, 30, 30);
+                #endregion
+            }
+            // Tick and grid colours are derived from the major tick colour: the same RGB with the
+            // alpha halved or quartered by integer division. In both built-in palettes the major
+            // tick alpha is 200, so minor ticks get 100, major grid 50 and minor grid 100 / 4 =
+            // 25. A default alpha of 1 gives 0 for all three derived colours, so they become fully
+            // transparent.
+            ElvaRo.RenderingDefinitions.ColorRD minorTickColor = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(majorTickColor.A / 2, majorTickColor.R, majorTickColor.G, majorTickColor.B);
+            ElvaRo.RenderingDefinitions.ColorRD majorGridColor = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(majorTickColor.A / 4, majorTickColor.R, majorTickColor.G, majorTickColor.B);
+            ElvaRo.RenderingDefinitions.ColorRD minorGridColor = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(minorTickColor.A / 4, minorTickColor.R, minorTickColor.G, minorTickColor.B);
+            // The 3D tick and grid colours follow the same halving and quartering as the 2D ones,
+            // but start from majorTick3DColor. This lets 3D axes be themed separately from 2D
+            // axes.
+            ElvaRo.RenderingDefinitions.ColorRD minorTick3DColor = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(majorTick3DColor.A / 2, majorTick3DColor.R, majorTick3DColor.G, majorTick3DColor.B);
+            ElvaRo.RenderingDefinitions.ColorRD majorGrid3DColor = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(majorTick3DColor.A / 4, majorTick3DColor.R, majorTick3DColor.G, majorTick3DColor.B);
+            ElvaRo.RenderingDefinitions.ColorRD minorGrid3DColor = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(minorTick3DColor.A / 4, minorTick3DColor.R, minorTick3DColor.G, minorTick3DColor.B);
+
+            //Title
+            m_title.SetCurrentValue(TitleBase.ColorProperty, ColorConversions.ToMediaColor(titleColor));
+
+            //Background
+            m_fillBackground.SetCurrentValue(Fill.ColorProperty, ColorConversions.ToMediaColor(backgroundColor));
+            m_fillBackground.SetCurrentValue(Fill.GradientColorProperty, ColorConversions.ToMediaColor(background2Color));
+
+            //2D
+            if (m_viewXY != null)
+            {
+                // Each view is recoloured only if it exists. The views are independent, so the
+                // order of the view blocks does not matter.
+                ViewXY view2D = m_viewXY;
+                //2D- Graph background
+                if (view2D.m_fillGraph != null)
+                {
+                    // The graph fill is optional on the view. When it is absent the view keeps
+                    // whatever it draws without it.
+                    view2D.m_fillGraph.SetCurrentValue(Fill.ColorProperty, ColorConversions.ToMediaColor(graphFillColor));
+                    view2D.m_fillGraph.SetCurrentValue(Fill.GradientColorProperty, ColorConversions.ToMediaColor(graphFillGradientColor));
+                }
+
+                //2D- Margin
+                view2D.m_tbMarginBorder.SetCurrentValue(ThinBorder.ColorProperty, ColorConversions.ToMediaColor(borderColor));
+                //ZoomOut panel colors
+                if (view2D.m_zoomPanOptions != null)
+                {
+                    // Each zoom rectangle part is checked separately, because any of the four can
+                    // be missing.
+                    if (view2D.m_zoomPanOptions.m_zoomRectLine != null)
+                        view2D.m_zoomPanOptions.m_zoomRectLine.SetCurrentValue(LineStyle.ColorProperty, ColorConversions.ToMediaColor(zoomRectLineColor));
+                    if (view2D.m_zoomPanOptions.m_zoomOutRectLine != null)
+                        view2D.m_zoomPanOptions.m_zoomOutRectLine.SetCurrentValue(LineStyle.ColorProperty, ColorConversions.ToMediaColor(zoomOutRectLineColor));
+                    if (view2D.m_zoomPanOptions.m_zoomRectFill != null)
+                        view2D.m_zoomPanOptions.m_zoomRectFill.SetCurrentValue(Fill.ColorProperty, ColorConversions.ToMediaColor(zoomRectFillColor));
+                    if (view2D.m_zoomPanOptions.m_zoomOutRectFill != null)
+                        view2D.m_zoomPanOptions.m_zoomOutRectFill.SetCurrentValue(Fill.ColorProperty, ColorConversions.ToMediaColor(zoomOutRectFillColor));
+                }
+
+                //2D- X-Axis
+                if (view2D.m_listXAxes != null)
+                {
+                    System.Collections.Generic.IList<AxisX> lStaX = view2D.m_listXAxes ?? Array.Empty<AxisX>();
+                    // X and Y axes receive identical colours. Only the 3D and round axes use
+                    // separate values.
+                    foreach (AxisX axisX in lStaX)
+                    {
+                        axisX.m_title.SetCurrentValue(TitleBase.ColorProperty, ColorConversions.ToMediaColor(axisTitleColor));
+
+                        axisX.m_majorTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, ColorConversions.ToMediaColor(majorTickColor));
+                        axisX.m_minorTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, ColorConversions.ToMediaColor(minorTickColor));
+
+                        axisX.m_majorGrid.SetCurrentValue(GridOptions.ColorProperty, ColorConversions.ToMediaColor(majorGridColor));
+                        axisX.m_minorGrid.SetCurrentValue(GridOptions.ColorProperty, ColorConversions.ToMediaColor(minorGridColor));
+
+                        axisX.SetCurrentValue(AxisBase.LabelsColorProperty, ColorConversions.ToMediaColor(axisLabelsColor));
+                        axisX.SetCurrentValue(AxisBase.AxisColorProperty, ColorConversions.ToMediaColor(axisColor));
+
+                        // The scale nib gets its own colour, distinct from the axis line colour.
+                        axisX.m_scaleNib.SetCurrentValue(AxisDragNib.ColorProperty, ColorConversions.ToMediaColor(scaleNibColor));
+                    }
+                }
+
+                //2D- Y-Axis
+                if (view2D.m_listYAxes != null)
+                {
+                    System.Collections.Generic.IList<AxisY> lStaY = view2D.m_listYAxes ?? Array.Empty<AxisY>();
+                    foreach (AxisY axisY in lStaY)
+                    {
+                        axisY.m_title.SetCurrentValue(TitleBase.ColorProperty, ColorConversions.ToMediaColor(axisTitleColor));
+
+                        axisY.m_majorTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, ColorConversions.ToMediaColor(majorTickColor));
+                        axisY.m_minorTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, ColorConversions.ToMediaColor(minorTickColor));
+
+                        axisY.m_majorGrid.SetCurrentValue(GridOptions.ColorProperty, ColorConversions.ToMediaColor(majorGridColor));
+                        axisY.m_minorGrid.SetCurrentValue(GridOptions.ColorProperty, ColorConversions.ToMediaColor(minorGridColor));
+
+                        axisY.SetCurrentValue(AxisBase.LabelsColorProperty, ColorConversions.ToMediaColor(axisLabelsColor));
+                        axisY.SetCurrentValue(AxisBase.AxisColorProperty, ColorConversions.ToMediaColor(axisColor));
+
+                        axisY.m_scaleNib.SetCurrentValue(AxisDragNib.ColorProperty, ColorConversions.ToMediaColor(scaleNibColor));
+                    }
+                }
+
+                //2D- Annotations
+                if (view2D.m_listAnnotations != null)
+                {
+                    System.Collections.Generic.IList<AnnotationXY> lstAnnotations = view2D.m_listAnnotations ?? Array.Empty<AnnotationXY>();
+                    // 2D annotations receive only border, arrow and fill colours. Their fill
+                    // gradient and text colour are left as they were, unlike the 3D, polar, Smith
+                    // and pie annotations.
+                    foreach (AnnotationXY annotationXY in lstAnnotations)
+                    {
+                        annotationXY.m_lineStyleBorder.SetCurrentValue(LineStyle.ColorProperty, ColorConversions.ToMediaColor(annotationBorderColor));
+                        annotationXY.m_lineStyleArrow.SetCurrentValue(LineStyle.ColorProperty, ColorConversions.ToMediaColor(annotationArrowColor));
+                        annotationXY.m_fill.SetCurrentValue(Fill.ColorProperty, ColorConversions.ToMediaColor(annotationFillColor));
+                    }
+                }
+
+                //2D- Line Series
+                int iColor = 0;
+                // Each series kind restarts iColor at 0, so the first line series, the first block
+                // series and the first bar series all take colorSet[0]. The index wraps with
+                // modulo; with an 8-colour palette, for example, the ninth series reuses
+                // colorSet[0]. colorSet must not be empty, or the modulo throws
+                // DivideByZeroException.
+                foreach (ElvaRo.WPF.ChartingMVVM.SeriesXY.PointLineSeriesBase sliA in view2D.GetAllLineSeries())
+                {
+                    // makeSeriesTransparent does not touch alpha here. It only selects whether the
+                    // palette colour is first blended with seriesBlendColor at 50.
+                    if (makeSeriesTransparent)
+                        sliA.m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, ColorConversions.ToMediaColor(colorSet[iColor % colorSet.Length].BlendWith(seriesBlendColor, 50)));
+                    else
+                        sliA.m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, ColorConversions.ToMediaColor(colorSet[iColor % colorSet.Length]));
+                    // Advances even when the blend path is taken, so palette positions stay
+                    // aligned with series order.
+                    iColor += 1;
+                }
+
+                //2D- Block Series
+                iColor = 0;
+                // Block series set the colour on the series itself instead of on a line style.
+                // They follow the same cycling and blending as line series.
+                foreach (SampleDataBlockSeries sigA in view2D.m_listSampleDataBlockSeries)
+                {
+                    if (makeSeriesTransparent)
+                        sigA.SetCurrentValue(BlockSeriesBase.ColorProperty, ColorConversions.ToMediaColor(colorSet[iColor % colorSet.Length].BlendWith(seriesBlendColor, 50)));
+                    else
+                        sigA.SetCurrentValue(BlockSeriesBase.ColorProperty, ColorConversions.ToMediaColor(colorSet[iColor % colorSet.Length]));
+                    iColor += 1;
+                }
+
+                //2D- Line Collection
+                iColor = 0;
+                foreach (ElvaRo.WPF.ChartingMVVM.SeriesXY.LineCollection sliA in view2D.GetAllLineCollectionSeries())
+                {
+                    if (makeSeriesTransparent)
+                        sliA.m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, ColorConversions.ToMediaColor(colorSet[iColor % colorSet.Length].BlendWith(seriesBlendColor, 50)));
+                    else
+                        sliA.m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, ColorConversions.ToMediaColor(colorSet[iColor % colorSet.Length]));
+                    iColor += 1;
+                }
+
+                //2D- High-Low Series
+                iColor = 0;
+                foreach (ElvaRo.WPF.ChartingMVVM.SeriesXY.HighLowSeriesBase srsA in view2D.GetAllHighLowSeries())
+                {
+                    if (makeSeriesTransparent)
+                        srsA.m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, ColorConversions.ToMediaColor(colorSet[iColor % colorSet.Length].BlendWith(seriesBlendColor, 50)));
+                    else
+                        srsA.m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, ColorConversions.ToMediaColor(colorSet[iColor % colorSet.Length]));
+                    // The high-low fill comes from the line style's RenderColor, not from the
+                    // palette. It is blended with black at 20 for the main colour and with white
+                    // at 40 for the gradient. Because of this, it has to follow the line colour
+                    // assignment above.
+                    srsA.m_fill.SetCurrentValue(Fill.ColorProperty, ColorConversions.ToMediaColor(srsA.m_lineStyle.RenderColor.BlendWith(ElvaRo.RenderingDefinitions.ColorRD.Black, 20)));
+                    srsA.m_fill.SetCurrentValue(Fill.GradientColorProperty, ColorConversions.ToMediaColor(srsA.m_lineStyle.RenderColor.BlendWith(ElvaRo.RenderingDefinitions.ColorRD.White, 40)));
+                    iColor += 1;
+                }
+
+                //2D- Bar Series
+                iColor = 0;
+                // iColor is reset before the null check, so a missing bar list leaves it at 0 for
+                // nothing further.
+                if (view2D.m_listBarSeries != null)
+                {
+                    System.Collections.Generic.IList<BarSeries> lstBra = view2D.m_listBarSeries ?? Array.Empty<BarSeries>();
+                    foreach (BarSeries sraA in lstBra)
+                    {
+                        if (makeSeriesTransparent)
+                        {
+                            // The bar fill uses the same 20 toward black and 40 toward white pair
+                            // as the high-low fill, applied after the optional series blend. The
+                            // blends are chained, so the 50 blend with seriesBlendColor is applied
+                            // first.
+                            sraA.m_fill.SetCurrentValue(Fill.ColorProperty, ColorConversions.ToMediaColor(colorSet[iColor % colorSet.Length].BlendWith(seriesBlendColor, 50).BlendWith(ElvaRo.RenderingDefinitions.ColorRD.Black, 20)));
+                            sraA.m_fill.SetCurrentValue(Fill.GradientColorProperty, ColorConversions.ToMediaColor(colorSet[iColor % colorSet.Length].BlendWith(seriesBlendColor, 50).BlendWith(ElvaRo.RenderingDefinitions.ColorRD.White, 40)));
+                        }
+                        else
+                        {
+                            sraA.m_fill.SetCurrentValue(Fill.ColorProperty, ColorConversions.ToMediaColor(colorSet[iColor % colorSet.Length].BlendWith(ElvaRo.RenderingDefinitions.ColorRD.Black, 20)));
+                            sraA.m_fill.SetCurrentValue(Fill.GradientColorProperty, ColorConversions.ToMediaColor(colorSet[iColor % colorSet.Length].BlendWith(ElvaRo.RenderingDefinitions.ColorRD.White, 40)));
+                        }
+                        iColor += 1;
+                    }
+                }
+
+                //2D- ConstantLine Series
+                iColor = 0;
+                foreach (ConstantLine sqcA in view2D.m_listConstantLineSeries)
+                {
+                    // Constant lines are always blended with black at 20, whichever branch runs.
+                    // This keeps them darker than the matching line series colour.
+                    if (makeSeriesTransparent)
+                        sqcA.m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, ColorConversions.ToMediaColor(colorSet[iColor % colorSet.Length].BlendWith(seriesBlendColor, 50).BlendWith(ElvaRo.RenderingDefinitions.ColorRD.Black, 20)));
+                    else
+                        sqcA.m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, ColorConversions.ToMediaColor(colorSet[iColor % colorSet.Length].BlendWith(ElvaRo.RenderingDefinitions.ColorRD.Black, 20)));
+                    iColor += 1;
+                }
+
+                //2D- Cursor
+                if (view2D.m_listCursors != null)
+                {
+                    System.Collections.Generic.IList<LineSeriesCursor> lscAs = view2D.m_listCursors ?? Array.Empty<LineSeriesCursor>();
+                    foreach (LineSeriesCursor cvaA in lscAs)
+                    {
+                        // Every cursor gets the single cursorColor, not a palette entry.
+                        cvaA.m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, ColorConversions.ToMediaColor(cursorColor));
+                    }
+                }
+
+                //2D- LegendBox
+                if (view2D.m_listLegendBoxes != null)
+                {
+                    System.Collections.Generic.IList<LegendBoxXY> lsAs = view2D.m_listLegendBoxes ?? Array.Empty<LegendBoxXY>();
+                    foreach (LegendBoxXY csfA in lsAs)
+                    {
+                        // Null entries in the legend box list are skipped rather than treated as
+                        // an error.
+                        if (csfA != null)
+                        {
+                            csfA.m_fill.SetCurrentValue(Fill.ColorProperty, ColorConversions.ToMediaColor(legendBoxFillColor));
+                            csfA.m_fill.SetCurrentValue(Fill.GradientColorProperty, ColorConversions.ToMediaColor(legendBoxFillGradientColor));
+                            csfA.SetCurrentValue(LegendBoxBase.BorderColorProperty, ColorConversions.ToMediaColor(legendBoxBorderColor));
+                            csfA.SetCurrentValue(LegendBoxXY.CategoryColorProperty, ColorConversions.ToMediaColor(legendBoxCategoryColor));
+                            csfA.SetCurrentValue(LegendBoxBase.SeriesTitleColorProperty, ColorConversions.ToMediaColor(legendBoxSeriesTitleColor));
+                            csfA.SetCurrentValue(LegendBoxBase.CheckBoxColorProperty, ColorConversions.ToMediaColor(legendBoxCheckBoxColor));
+                            csfA.SetCurrentValue(LegendBoxBase.CheckMarkColorProperty, ColorConversions.ToMediaColor(legendBoxCheckMarkColor));
+                            csfA.m_shadow.SetCurrentValue(Shadow.ColorProperty, ColorConversions.ToMediaColor(legendBoxShadowColor));
+                            csfA.SetCurrentValue(LegendBoxBase.ValueLabelColorProperty, ColorConversions.ToMediaColor(legendBoxValueLabelColor));
+                            csfA.SetCurrentValue(LegendBoxBase.UnitsColorProperty, ColorConversions.ToMediaColor(legendBoxUnitsColor));
+                        }
+                    }
+                }
+
+                //2D- DataCursor
+                if (view2D.m_dataCursor != null)
+                {
+                    // The data cursor text is recoloured only once its result panel exists. Before
+                    // that, nothing is set.
+                    if (view2D.m_dataCursor.m_results != null)
+                        view2D.m_dataCursor.m_results.SetTextColor(ColorConversions.ToMediaColor(dataCursorTextColor));
+                }
+            }
+
+            //3D
+            if (m_view3D != null)
+            {
+                View3D view3D = m_view3D;
+                // wall3DColors is a freshly constructed Wall3DColors that no branch changes. Every
+                // non-preset theme therefore resets the 3D walls to those same values.
+                // SpecularPower is narrowed to float for SetWall3DColors.
+                SetWall3DColors(view3D, wall3DColors.Ambient, wall3DColors.Diffuse, wall3DColors.Emissive, wall3DColors.Specular, (float)wall3DColors.SpecularPower, wall3DColors.GridStrip1, wall3DColors.GridStrip2);
+                //3D- Axis
+                foreach (Axis3DBase axis3D in view3D.GetAxes())
+                {
+                    // 3D axes use axis3DColor and scaleNib3DColor, but share axisTitleColor and
+                    // axisLabelsColor with the 2D axes.
+                    axis3D.SetCurrentValue(AxisBase.AxisColorProperty, ColorConversions.ToMediaColor(axis3DColor));
+                    axis3D.m_title.SetCurrentValue(TitleBase.ColorProperty, ColorConversions.ToMediaColor(axisTitleColor));
+                    axis3D.m_majorTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, ColorConversions.ToMediaColor(majorTick3DColor));
+                    axis3D.m_minorTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, ColorConversions.ToMediaColor(minorTick3DColor));
+                    axis3D.m_majorGrid.SetCurrentValue(GridOptions.ColorProperty, ColorConversions.ToMediaColor(majorGrid3DColor));
+                    axis3D.m_minorGrid.SetCurrentValue(GridOptions.ColorProperty, ColorConversions.ToMediaColor(minorGrid3DColor));
+                    axis3D.SetCurrentValue(AxisBase.LabelsColorProperty, ColorConversions.ToMediaColor(axisLabelsColor));
+                    axis3D.m_axisDragNib.SetCurrentValue(AxisDragNib3D.ColorProperty, ColorConversions.ToMediaColor(scaleNib3DColor));
+                }
+                //3D- Annotations
+                foreach (Annotation3D annotation3D in view3D.m_listAnnotations)
+                {
+                    annotation3D.m_lineStyleBorder.SetCurrentValue(LineStyle.ColorProperty, ColorConversions.ToMediaColor(annotationBorderColor));
+                    annotation3D.m_lineStyleArrow.SetCurrentValue(LineStyle.ColorProperty, ColorConversions.ToMediaColor(annotationArrowColor));
+                    annotation3D.m_fill.SetCurrentValue(Fill.ColorProperty, ColorConversions.ToMediaColor(annotationFillColor));
+                    annotation3D.m_fill.SetCurrentValue(Fill.GradientColorProperty, ColorConversions.ToMediaColor(annotationFillGradientColor));
+                    annotation3D.m_textStyle.SetCurrentValue(AnnotationTextStyle.ColorProperty, ColorConversions.ToMediaColor(annotationTextColor));
+                }
+
+                //3D- LegendBox3D
+                view3D.m_legendBox3D.m_fill.SetCurrentValue(Fill.ColorProperty, ColorConversions.ToMediaColor(legendBoxFillColor));
+                view3D.m_legendBox3D.m_fill.SetCurrentValue(Fill.GradientColorProperty, ColorConversions.ToMediaColor(legendBoxFillGradientColor));
+                view3D.m_legendBox3D.SetCurrentValue(LegendBoxBase.BorderColorProperty, ColorConversions.ToMediaColor(legendBoxBorderColor));
+                view3D.m_legendBox3D.SetCurrentValue(LegendBox3D.CategoryColorProperty, ColorConversions.ToMediaColor(legendBoxCategoryColor));
+                view3D.m_legendBox3D.SetCurrentValue(LegendBoxBase.SeriesTitleColorProperty, ColorConversions.ToMediaColor(legendBoxSeriesTitleColor));
+                view3D.m_legendBox3D.SetCurrentValue(LegendBoxBase.CheckBoxColorProperty, ColorConversions.ToMediaColor(legendBoxCheckBoxColor));
+                view3D.m_legendBox3D.SetCurrentValue(LegendBoxBase.CheckMarkColorProperty, ColorConversions.ToMediaColor(legendBoxCheckMarkColor));
+                view3D.m_legendBox3D.m_shadow.SetCurrentValue(Shadow.ColorProperty, ColorConversions.ToMediaColor(legendBoxShadowColor));
+                view3D.m_legendBox3D.SetCurrentValue(LegendBoxBase.ValueLabelColorProperty, ColorConversions.ToMediaColor(legendBoxValueLabelColor));
+                view3D.m_legendBox3D.SetCurrentValue(LegendBoxBase.UnitsColorProperty, ColorConversions.ToMediaColor(legendBoxUnitsColor));
+            }
+
+            //Rounds
+            ElvaRo.RenderingDefinitions.ColorRD smithAxisColor = roundAxisColor;
+            ElvaRo.RenderingDefinitions.ColorRD smithLabelsColor = axisLabelsColor;
+            ElvaRo.RenderingDefinitions.ColorRD roundGridColor = roundAxisColor;
+            int majorTickAlpha = 160;
+            int minorTickAlpha = majorTickAlpha / 2;
+            int majorGridAlpha = minorTickAlpha;
+            int minorGridAlpha = majorGridAlpha / 2;
+
+            //ViewPolar
+            if (m_viewPolar != null)
+            {
+                ViewPolar viewPolar = m_viewPolar;
+                //ViewPolar- Graph background
+                if (viewPolar.m_fillGraph != null)
+                {
+                    viewPolar.m_fillGraph.SetCurrentValue(Fill.ColorProperty, ColorConversions.ToMediaColor(graphFillColor));
+                    viewPolar.m_fillGraph.SetCurrentValue(Fill.GradientColorProperty, ColorConversions.ToMediaColor(graphFillGradientColor));
+                }
+                //ViewPolar- ZoomPanOptionsRound
+                ZoomPanOptionsRound zoomPanOptionsRoundPolar = viewPolar.GetZoomPanOptions();
+                if (zoomPanOptionsRoundPolar != null)
+                {
+                    // Unlike the 2D zoom options, the four round zoom members are used without
+                    // null checks. They must be present whenever GetZoomPanOptions returns an
+                    // object.
+                    zoomPanOptionsRoundPolar.m_zoomRectLine.SetCurrentValue(LineStyle.ColorProperty, ColorConversions.ToMediaColor(zoomRectLineColor));
+                    zoomPanOptionsRoundPolar.m_zoomOutRectLine.SetCurrentValue(LineStyle.ColorProperty, ColorConversions.ToMediaColor(zoomOutRectLineColor));
+                    zoomPanOptionsRoundPolar.m_zoomRectFill.SetCurrentValue(Fill.ColorProperty, ColorConversions.ToMediaColor(zoomRectFillColor));
+                    zoomPanOptionsRoundPolar.m_zoomOutRectFill.SetCurrentValue(Fill.ColorProperty, ColorConversions.ToMediaColor(zoomOutRectFillColor));
+                }
+                #region //Polar- Annotations
+                foreach (AnnotationPolar annotationPolar in viewPolar.m_listAnnotations)
+                {
+                    annotationPolar.m_lineStyleBorder.SetCurrentValue(LineStyle.ColorProperty, ColorConversions.ToMediaColor(annotationBorderColor));
+                    annotationPolar.m_lineStyleArrow.SetCurrentValue(LineStyle.ColorProperty, ColorConversions.ToMediaColor(annotationArrowColor));
+                    annotationPolar.m_fill.SetCurrentValue(Fill.ColorProperty, ColorConversions.ToMediaColor(annotationFillColor));
+                    annotationPolar.m_fill.SetCurrentValue(Fill.GradientColorProperty, ColorConversions.ToMediaColor(annotationFillGradientColor));
+                    annotationPolar.m_textStyle.SetCurrentValue(AnnotationTextStyle.ColorProperty, ColorConversions.ToMediaColor(annotationTextColor));
+                }
+                #endregion
+                #region //Polar- Angular & Radial Axes
+                foreach (AxisPolar axisPolar in viewPolar.Axes)
+                {
+                    axisPolar.SetCurrentValue(AxisRoundBase.AxisColorProperty, ColorConversions.ToMediaColor(roundAxisColor));
+                    axisPolar.m_gridOptionsAngular.SetCurrentValue(GridOptionsRound.LabelsColorProperty, ColorConversions.ToMediaColor(axisLabelsColor));
+                    // roundGridColor is passed with alpha argument majorGridAlpha (80).
+                    axisPolar.m_gridOptionsAngular.SetCurrentValue(GridOptions.ColorProperty, ColorConversions.ToMediaColor(ColorWithAlpha(roundGridColor, majorGridAlpha)));
+                    // The polar axis title uses the axis colour. The units text uses
+                    // axisTitleColor.
+                    axisPolar.m_title.SetCurrentValue(TitleBase.ColorProperty, ColorConversions.ToMediaColor(roundAxisColor));
+                    // The scale nib is the axis colour blended with white at 30, so it stands out
+                    // slightly from the axis line.
+                    axisPolar.m_scaleNib.SetCurrentValue(AxisDragNib.ColorProperty, ColorConversions.ToMediaColor(roundAxisColor.BlendWith(ElvaRo.RenderingDefinitions.ColorRD.White, 30)));
+                    axisPolar.m_units.SetCurrentValue(TitleBase.ColorProperty, ColorConversions.ToMediaColor(axisTitleColor));
+                    axisPolar.m_majorTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, ColorConversions.ToMediaColor(ColorWithAlpha(roundGridColor, majorTickAlpha)));
+                    axisPolar.m_minorTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, ColorConversions.ToMediaColor(ColorWithAlpha(roundGridColor, minorTickAlpha)));
+                    // The grid label colours on the polar major and minor grids use
+                    // roundAxisColor, not axisLabelsColor. Only the angular grid labels use
+                    // axisLabelsColor.
+                    axisPolar.m_majorGrid.SetCurrentValue(GridOptionsRound.LabelsColorProperty, ColorConversions.ToMediaColor(roundAxisColor));
+                    axisPolar.m_minorGrid.SetCurrentValue(GridOptionsRound.LabelsColorProperty, ColorConversions.ToMediaColor(roundAxisColor));
+                    axisPolar.m_majorGrid.SetCurrentValue(GridOptions.ColorProperty, ColorConversions.ToMediaColor(ColorWithAlpha(roundGridColor, majorGridAlpha)));
+                    axisPolar.m_minorGrid.SetCurrentValue(GridOptions.ColorProperty, ColorConversions.ToMediaColor(ColorWithAlpha(roundGridColor, minorGridAlpha)));
+                }
+                #endregion
+                //Polar- Point Series
+                int iColor = 0;
+                foreach (ElvaRo.WPF.ChartingMVVM.SeriesPolar.PointLineSeriesPolar sliA in viewPolar.PointLineSeries)
+                {
+                    if (makeSeriesTransparent)
+                        sliA.m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, ColorConversions.ToMediaColor(colorSet[iColor % colorSet.Length].BlendWith(seriesBlendColor, 50)));
+                    else
+                        sliA.m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, ColorConversions.ToMediaColor(colorSet[iColor % colorSet.Length]));
+                    iColor += 1;
+                }
+                //Polar- Area Series Polar
+                var listAreaSeriesPolar = viewPolar.m_listAreaSeriesPolar;
+                // Polar area series take their palette colour by position i and ignore
+                // makeSeriesTransparent and seriesBlendColor. The fill receives alpha argument
+                // areaSeriesAlpha (160), and the outline is the palette colour blended with white
+                // at 30.
+                for (int i = 0; i < listAreaSeriesPolar.Count; i++)
+                {
+                    ElvaRo.RenderingDefinitions.ColorRD areaColor = colorSet[i % colorSet.Length];
+                    // The explicit cast turns the ColorRD into a System.Windows.Media.Color before
+                    // MediaColorWithAlpha and ToCurrentPlat convert it for FillColorProperty. The
+                    // other assignments go through ColorConversions.ToMediaColor instead.
+                    listAreaSeriesPolar[i].SetCurrentValue(AreaSeriesPolar.FillColorProperty, ExtensionsClass.ToCurrentPlat(MediaColorWithAlpha((System.Windows.Media.Color)areaColor, areaSeriesAlpha)));
+                    listAreaSeriesPolar[i].m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, ColorConversions.ToMediaColor(areaColor.BlendWith(ElvaRo.RenderingDefinitions.ColorRD.White, 30)));
+                }
+                //Polar- LegendBoxPolar
+                if (viewPolar.m_legendBox != null)
+                {
+                    // The polar legend box gets fill, border, category, title, check and shadow
+                    // colours. Its value label and units colours are not set here.
+                    viewPolar.m_legendBox.m_fill.SetCurrentValue(Fill.ColorProperty, ColorConversions.ToMediaColor(legendBoxFillColor));
+                    viewPolar.m_legendBox.m_fill.SetCurrentValue(Fill.GradientColorProperty, ColorConversions.ToMediaColor(legendBoxFillGradientColor));
+                    viewPolar.m_legendBox.SetCurrentValue(LegendBoxBase.BorderColorProperty, ColorConversions.ToMediaColor(legendBoxBorderColor));
+                    viewPolar.m_legendBox.SetCurrentValue(LegendBoxPolar.CategoryColorProperty, ColorConversions.ToMediaColor(legendBoxCategoryColor));
+                    viewPolar.m_legendBox.SetCurrentValue(LegendBoxBase.SeriesTitleColorProperty, ColorConversions.ToMediaColor(legendBoxSeriesTitleColor));
+                    viewPolar.m_legendBox.SetCurrentValue(LegendBoxBase.CheckBoxColorProperty, ColorConversions.ToMediaColor(legendBoxCheckBoxColor));
+                    viewPolar.m_legendBox.SetCurrentValue(LegendBoxBase.CheckMarkColorProperty, ColorConversions.ToMediaColor(legendBoxCheckMarkColor));
+                    viewPolar.m_legendBox.m_shadow.SetCurrentValue(Shadow.ColorProperty, ColorConversions.ToMediaColor(legendBoxShadowColor));
+                }
+            }
+
+            //ViewSmith
+            if (m_viewSmith != null)
+            {
+                ViewSmith viewSmith = m_viewSmith;
+                //ViewSmith- Graph background
+                if (viewSmith.m_fillGraph != null)
+                {
+                    viewSmith.m_fillGraph.SetCurrentValue(Fill.ColorProperty, ColorConversions.ToMediaColor(graphFillColor));
+                    viewSmith.m_fillGraph.SetCurrentValue(Fill.GradientColorProperty, ColorConversions.ToMediaColor(graphFillGradientColor));
+                }
+                //ViewSmith- ZoomPanOptionsRound
+                ZoomPanOptionsRound zoomPanOptionsRoundPolar = viewSmith.GetZoomPanOptions();
+                if (zoomPanOptionsRoundPolar != null)
+                {
+                    zoomPanOptionsRoundPolar.m_zoomRectLine.SetCurrentValue(LineStyle.ColorProperty, ColorConversions.ToMediaColor(zoomRectLineColor));
+                    zoomPanOptionsRoundPolar.m_zoomOutRectLine.SetCurrentValue(LineStyle.ColorProperty, ColorConversions.ToMediaColor(zoomOutRectLineColor));
+                    zoomPanOptionsRoundPolar.m_zoomRectFill.SetCurrentValue(Fill.ColorProperty, ColorConversions.ToMediaColor(zoomRectFillColor));
+                    zoomPanOptionsRoundPolar.m_zoomOutRectFill.SetCurrentValue(Fill.ColorProperty, ColorConversions.ToMediaColor(zoomOutRectFillColor));
+                }
+                #region //Smith- Axis
+                // The Smith axis is dereferenced without a check and must exist whenever
+                // m_viewSmith does. The real, imaginary and angular grids all use alpha argument
+                // majorGridAlpha (80), and their labels use smithLabelsColor.
+                viewSmith.m_Axis.m_GridOptionsReal.SetCurrentValue(GridOptions.ColorProperty, ColorConversions.ToMediaColor(ColorWithAlpha(roundGridColor, majorGridAlpha)));
+                viewSmith.m_Axis.m_gridOptionsAngular.SetCurrentValue(GridOptions.ColorProperty, ColorConversions.ToMediaColor(ColorWithAlpha(roundGridColor, majorGridAlpha)));
+                viewSmith.m_Axis.m_gridOptionsAngular.SetCurrentValue(GridOptionsRound.LabelsColorProperty, ColorConversions.ToMediaColor(smithLabelsColor));
+                viewSmith.m_Axis.m_AngularTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, ColorConversions.ToMediaColor(ColorWithAlpha(roundGridColor, majorTickAlpha)));
+                viewSmith.m_Axis.m_GridOptionsReal.SetCurrentValue(GridOptionsRound.LabelsColorProperty, ColorConversions.ToMediaColor(smithLabelsColor));
+                viewSmith.m_Axis.m_GridOptionsImg.SetCurrentValue(GridOptionsRound.LabelsColorProperty, ColorConversions.ToMediaColor(smithLabelsColor));
+                viewSmith.m_Axis.m_GridOptionsImg.SetCurrentValue(GridOptions.ColorProperty, ColorConversions.ToMediaColor(ColorWithAlpha(roundGridColor, majorGridAlpha)));
+                // Both the units text and the axis line use smithAxisColor, which is the same
+                // value as roundAxisColor.
+                viewSmith.m_Axis.m_units.SetCurrentValue(TitleBase.ColorProperty, ColorConversions.ToMediaColor(smithAxisColor));
+                viewSmith.m_Axis.SetCurrentValue(AxisRoundBase.AxisColorProperty, ColorConversions.ToMediaColor(smithAxisColor));
+                #endregion
+                #region //Smith- Annotations
+                // m_viewSmith is the same object as viewSmith here.
+                foreach (AnnotationSmith annotationSmith in m_viewSmith.m_listAnnotations)
+                {
+                    annotationSmith.m_lineStyleBorder.SetCurrentValue(LineStyle.ColorProperty, ColorConversions.ToMediaColor(annotationBorderColor));
+                    annotationSmith.m_lineStyleArrow.SetCurrentValue(LineStyle.ColorProperty, ColorConversions.ToMediaColor(annotationArrowColor));
+                    annotationSmith.m_fill.SetCurrentValue(Fill.ColorProperty, ColorConversions.ToMediaColor(annotationFillColor));
+                    annotationSmith.m_fill.SetCurrentValue(Fill.GradientColorProperty, ColorConversions.ToMediaColor(annotationFillGradientColor));
+                    annotationSmith.m_textStyle.SetCurrentValue(AnnotationTextStyle.ColorProperty, ColorConversions.ToMediaColor(annotationTextColor));
+                }
+                #endregion
+                #region //Smith- LegendBoxSmith
+                if (viewSmith.m_legendBox != null)
+                {
+                    // The Smith legend box sets no category, value label or units colour. Those
+                    // keep their previous values.
+                    viewSmith.m_legendBox.m_fill.SetCurrentValue(Fill.ColorProperty, ColorConversions.ToMediaColor(legendBoxFillColor));
+                    viewSmith.m_legendBox.m_fill.SetCurrentValue(Fill.GradientColorProperty, ColorConversions.ToMediaColor(legendBoxFillGradientColor));
+                    viewSmith.m_legendBox.SetCurrentValue(LegendBoxBase.BorderColorProperty, ColorConversions.ToMediaColor(legendBoxBorderColor));
+                    viewSmith.m_legendBox.SetCurrentValue(LegendBoxBase.SeriesTitleColorProperty, ColorConversions.ToMediaColor(legendBoxSeriesTitleColor));
+                    viewSmith.m_legendBox.SetCurrentValue(LegendBoxBase.CheckBoxColorProperty, ColorConversions.ToMediaColor(legendBoxCheckBoxColor));
+                    viewSmith.m_legendBox.SetCurrentValue(LegendBoxBase.CheckMarkColorProperty, ColorConversions.ToMediaColor(legendBoxCheckMarkColor));
+                    viewSmith.m_legendBox.m_shadow.SetCurrentValue(Shadow.ColorProperty, ColorConversions.ToMediaColor(legendBoxShadowColor));
+                }
+                #endregion
+            }
+
+            //ViewPie3D
+            if (m_viewPie3D != null)
+            {
+                ViewPie3D viewPie3D = m_viewPie3D;
+                #region //Pie3D- Annotation
+                if (viewPie3D.m_listAnnotations != null)
+                {
+                    System.Collections.Generic.IList<Annotation3DPie> lAs = viewPie3D.m_listAnnotations ?? Array.Empty<Annotation3DPie>();
+                    foreach (Annotation3DPie annotation in lAs)
+                    {
+                        annotation.m_lineStyleBorder.SetCurrentValue(LineStyle.ColorProperty, ColorConversions.ToMediaColor(annotationBorderColor));
+                        annotation.m_lineStyleArrow.SetCurrentValue(LineStyle.ColorProperty, ColorConversions.ToMediaColor(annotationArrowColor));
+                        annotation.m_fill.SetCurrentValue(Fill.ColorProperty, ColorConversions.ToMediaColor(annotationFillColor));
+                        annotation.m_fill.SetCurrentValue(Fill.GradientColorProperty, ColorConversions.ToMediaColor(annotationFillGradientColor));
+                        annotation.m_textStyle.SetCurrentValue(AnnotationTextStyle.ColorProperty, ColorConversions.ToMediaColor(annotationTextColor));
+                    }
+                }
+                #endregion
+                #region //ViewPie3D- PieSlice
+                // Pie slices cycle through the palette in list order, starting at colorSet[0], and
+                // use the same optional 50 blend as line series.
+                int iColor = 0;
+                if (viewPie3D.m_listPieItems != null)
+                {
+                    System.Collections.Generic.IList<PieSlice> lsP = viewPie3D.m_listPieItems ?? Array.Empty<PieSlice>();
+                    foreach (PieSlice pieItem in lsP)
+                    {
+                        if (makeSeriesTransparent)
+                            pieItem.SetCurrentValue(PieSlice.ColorProperty, ColorConversions.ToMediaColor(colorSet[iColor % colorSet.Length].BlendWith(seriesBlendColor, 50)));
+                        else
+                            pieItem.SetCurrentValue(PieSlice.ColorProperty, ColorConversions.ToMediaColor(colorSet[iColor % colorSet.Length]));
+                        iColor += 1;
+                    }
+                }
+                #endregion
+                #region //ViewPie3D- LegendBox3DPie
+                if (viewPie3D.m_legendBox3DPie != null)
+                {
+                    viewPie3D.m_legendBox3DPie.m_fill.SetCurrentValue(Fill.ColorProperty, ColorConversions.ToMediaColor(legendBoxFillColor));
+                    viewPie3D.m_legendBox3DPie.m_fill.SetCurrentValue(Fill.GradientColorProperty, ColorConversions.ToMediaColor(legendBoxFillGradientColor));
+                    viewPie3D.m_legendBox3DPie.SetCurrentValue(LegendBoxBase.BorderColorProperty, ColorConversions.ToMediaColor(legendBoxBorderColor));
+                    viewPie3D.m_legendBox3DPie.SetCurrentValue(LegendBoxBase.SeriesTitleColorProperty, ColorConversions.ToMediaColor(legendBoxSeriesTitleColor));
+                    viewPie3D.m_legendBox3DPie.SetCurrentValue(LegendBoxBase.CheckBoxColorProperty, ColorConversions.ToMediaColor(legendBoxCheckBoxColor));
+                    viewPie3D.m_legendBox3DPie.SetCurrentValue(LegendBoxBase.CheckMarkColorProperty, ColorConversions.ToMediaColor(legendBoxCheckMarkColor));
+                    viewPie3D.m_legendBox3DPie.m_shadow.SetCurrentValue(Shadow.ColorProperty, ColorConversions.ToMediaColor(legendBoxShadowColor));
+                    viewPie3D.m_legendBox3DPie.SetCurrentValue(LegendBoxBase.ValueLabelColorProperty, ColorConversions.ToMediaColor(legendBoxValueLabelColor));
+                    viewPie3D.m_legendBox3DPie.SetCurrentValue(LegendBoxBase.UnitsColorProperty, ColorConversions.ToMediaColor(legendBoxUnitsColor));
+                }
+                #endregion
+            }
+            //ScrollBar
+
+            foreach (HorizontalScrollBar sbr in m_listHorizontalScrollBars)
+            {
+                sbr.m_backgroundFill.SetCurrentValue(Fill.ColorProperty, ColorConversions.ToMediaColor(scrollBarBackgroundColor));
+                sbr.m_backgroundFill.SetCurrentValue(Fill.GradientColorProperty, ColorConversions.ToMediaColor(scrollBarBackgroundGradientColor));
+                sbr.m_border.SetCurrentValue(Border.Color1Property, ColorConversions.ToMediaColor(scrollBarBorderColor1));
+                sbr.m_border.SetCurrentValue(Border.Color2Property, ColorConversions.ToMediaColor(scrollBarBorderColor2));
+                // The button shape, the symbol drawn on it and the scroll thumb each have a border
+                // colour and two fill colours. Vertical bars below receive exactly the same values
+                // as horizontal ones.
+                sbr.m_buttonOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.BorderColorProperty, ColorConversions.ToMediaColor(scrollBarButtonBorderColor));
+                sbr.m_buttonOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, ColorConversions.ToMediaColor(scrollBarButtonColor1));
+                sbr.m_buttonOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color2Property, ColorConversions.ToMediaColor(scrollBarButtonColor2));
+                sbr.m_buttonOptions.m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, ColorConversions.ToMediaColor(scrollBarSymbolColor1));
+                sbr.m_buttonOptions.m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.Color2Property, ColorConversions.ToMediaColor(scrollBarSymbolColor2));
+                sbr.m_buttonOptions.m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.BorderColorProperty, ColorConversions.ToMediaColor(scrollBarSymbolBorderColor));
+                sbr.m_scrollThumbOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.BorderColorProperty, ColorConversions.ToMediaColor(scrollBarThumbBorderColor));
+                sbr.m_scrollThumbOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, ColorConversions.ToMediaColor(scrollBarThumbColor1));
+                sbr.m_scrollThumbOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color2Property, ColorConversions.ToMediaColor(scrollBarThumbColor2));
+            }
+            foreach (VerticalScrollBar sbr in m_listVerticalScrollBars)
+            {
+                sbr.m_backgroundFill.SetCurrentValue(Fill.ColorProperty, ColorConversions.ToMediaColor(scrollBarBackgroundColor));
+                sbr.m_backgroundFill.SetCurrentValue(Fill.GradientColorProperty, ColorConversions.ToMediaColor(scrollBarBackgroundGradientColor));
+                sbr.m_border.SetCurrentValue(Border.Color1Property, ColorConversions.ToMediaColor(scrollBarBorderColor1));
+                sbr.m_border.SetCurrentValue(Border.Color2Property, ColorConversions.ToMediaColor(scrollBarBorderColor2));
+                sbr.m_buttonOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.BorderColorProperty, ColorConversions.ToMediaColor(scrollBarButtonBorderColor));
+                sbr.m_buttonOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, ColorConversions.ToMediaColor(scrollBarButtonColor1));
+                sbr.m_buttonOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color2Property, ColorConversions.ToMediaColor(scrollBarButtonColor2));
+                sbr.m_buttonOptions.m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, ColorConversions.ToMediaColor(scrollBarSymbolColor1));
+                sbr.m_buttonOptions.m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.Color2Property, ColorConversions.ToMediaColor(scrollBarSymbolColor2));
+                sbr.m_buttonOptions.m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.BorderColorProperty, ColorConversions.ToMediaColor(scrollBarSymbolBorderColor));
+                sbr.m_scrollThumbOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.BorderColorProperty, ColorConversions.ToMediaColor(scrollBarThumbBorderColor));
+                sbr.m_scrollThumbOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, ColorConversions.ToMediaColor(scrollBarThumbColor1));
+                sbr.m_scrollThumbOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color2Property, ColorConversions.ToMediaColor(scrollBarThumbColor2));
+            }
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,1212 @@
+using WelveLioLicenceDecoder;
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing.Drawing2D;
+using System.Drawing.Imaging;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using System.Windows.Interop;
+using System.Windows.Media;
+using System.Windows.Media.Animation;
+
+using ElvaRo.RenderingEngine;
+using ElvaRo.WPF.ChartingMVVM.Tools;
+
+namespace ElvaRo.WPF.ChartingMVVM
+{
+	/// <summary>
+	/// User control for LanneRen's base type.
+	/// </summary>
+	public sealed partial class LanneRen : ContentControl, IWeakEventListener, IChartNode
+	{
+		private void setSeriesStackedHorizAxis(Axes.AxisX axisX, Axes.AxisY axisY, int nBarPositions, float minX, List<BarSeriesData> stackItems, int nTotalItemThickness, TempListRectangleRD tempListRects = null)
+		{
+			int j = 0;
+			int nItemWidth = 0;
+			float thickness = 0f, offsetX = 0, offsetY = 0, currentY = 0;
+			float minSliceY = 0;
+			float maxX = 0;
+			nBarPositions = stackItems.Count;
+			for (int i = 0; i < nBarPositions; i++)
+			{
+				BarSeriesData barData = stackItems[i];
+				int nBarSlices = barData.barPointsWithOrder.Count;
+				if (m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByIndexFitWidth)
+				{
+					if (j == 0)
+					{
+						// Fit-width slice width is computed only for the first bar position and
+						// reused for all later ones. Example: total 100, 3 slices, spacing 5 gives
+						// (100 - 10) / 3 = 30, so the group spans 90.
+						nItemWidth = (nTotalItemThickness - (nBarSlices - 1) * m_viewXY.m_barViewOptions.m_iBarSpacing) / nBarSlices;
+						barData.totalBarThickness = nItemWidth * nBarSlices;
+					}
+				}
+
+				double minimum = axisX.m_dMinimum;
+				if (tempListRects != null)
+				{
+					minimum = tempListRects.axisMin;
+				}
+
+				if (m_viewXY.m_barViewOptions.m_enumStacking == BarsStacking.Unstack)
+				{
+					if (m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByIndexFitWidth)
+					{
+						if (axisY.m_bReversed)
+						{
+							// With a reversed Y axis the slices are laid out downwards, so the
+							// first one starts one slice width above the far end. Example: centre
+							// 200, 3 slices of 30 with spacing 5 span 100, giving 200 + 50 - 30 =
+							// 220, then 185 and 150.
+							currentY = barData.sortByLocation + ((((nBarSlices * nItemWidth) + ((nBarSlices - 1) * m_viewXY.m_barViewOptions.m_iBarSpacing)) / 2) - nItemWidth);
+						}
+						else
+						{
+							// The first slice starts half the group span before the centre and
+							// later slices step forward. Example: centre 200, span 100 gives 150,
+							// then 185 and 220.
+							currentY = barData.sortByLocation - ((((nBarSlices * nItemWidth) + ((nBarSlices - 1) * m_viewXY.m_barViewOptions.m_iBarSpacing)) / 2));
+						}
+					}
+					else
+					{
+						if (axisY.m_bReversed)
+						{
+							// The average slice width, totalBarThickness divided by the slice
+							// count, stands in for one slice when stepping down from the far end.
+							currentY = barData.sortByLocation + (((barData.totalBarThickness + ((nBarSlices - 1) * m_viewXY.m_barViewOptions.m_iBarSpacing)) / 2) - barData.totalBarThickness / barData.barPointsWithOrder.Count);
+						}
+						else
+						{
+							currentY = barData.sortByLocation - (((barData.totalBarThickness + ((nBarSlices - 1) * m_viewXY.m_barViewOptions.m_iBarSpacing)) / 2));
+						}
+					}
+
+					if (m_viewXY.m_barViewOptions.m_bBaseLevelKeepAxisAtMinimum)
+					{
+						minX = axisX.normalizedValueToScreenDbl(minimum);
+					}
+
+					// The axis-minimum start is kept here because minX is overwritten for each
+					// slice below.
+					float MinimumOriginalMinX = minX;
+
+					for (int k = 0; k < nBarSlices; k++)
+					{
+						if (m_viewXY.m_barViewOptions.m_bBaseLevelKeepAxisAtMinimum)
+						{
+							minX = MinimumOriginalMinX;
+						}
+						else
+						{
+							minX = axisX.normalizedValueToScreenDbl(barData.barPointsWithOrder[k].m_dBaseLevel);
+						}
+
+						if (m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByIndexFitWidth)
+						{
+							thickness = nItemWidth;
+						}
+						else
+						{
+							thickness = barData.barPointsWithOrder[k].m_iBarThickness;
+						}
+
+						// In unstacked mode the bar end is the value plus its series base level,
+						// and valueX records this same value.
+						double valX = barData.mapping[k].Value + barData.barPointsWithOrder[k].m_dBaseLevel;
+						float currentValX = 0;
+						if (tempListRects != null)
+						{
+							// When a temporary rectangle list is given, mapping uses its axis
+							// minimum, offsets and screen rectangle instead of the axis' current
+							// screen area.
+							currentValX = (float)axisX.normalizedValueToScreenSpaceGen(minimum, tempListRects.offsetSMin, tempListRects.offsetSMax, valX, axisX.datumItems.limitAsPercent, tempListRects.rectangleRD.Width, tempListRects.rectangleRD.Left, tempListRects.rectangleRD.Right);
+						}
+						else
+						{
+							currentValX = axisX.normalizedValueToScreenDbl(valX);
+						}
+
+						if (0 <= valX)
+						{
+							if (currentValX > minX)
+							{
+								offsetX = minX - 0.5f;
+								offsetY = currentValX - minX + 1f;
+							}
+							else
+							{
+								offsetX = currentValX - 0.5f;
+								offsetY = minX - currentValX + 1f + 0.5f;
+							}
+
+							// A zero value drawn from its own base level gets zero length, unless
+							// bars are kept at the axis minimum.
+							if (barData.mapping[k].Value == 0 && !m_viewXY.m_barViewOptions.m_bBaseLevelKeepAxisAtMinimum)
+							{
+								offsetY = 0;
+							}
+							barData.barPointsWithOrder[k].rectangleList.polygozero.Add(new ElvaRo.RenderingDefinitions.RectangleRD(offsetX, currentY, offsetY, thickness));
+
+
+							if (axisY.m_bReversed)
+							{
+								if (m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByIndexFitWidth)
+								{
+									currentY -= nItemWidth + m_viewXY.m_barViewOptions.m_iBarSpacing;
+								}
+								else
+								{
+									currentY -= thickness + m_viewXY.m_barViewOptions.m_iBarSpacing;
+								}
+							}
+							else
+							{
+								currentY += thickness + m_viewXY.m_barViewOptions.m_iBarSpacing;
+							}
+						}
+						else
+						{
+							float thicc;
+							if (currentValX > minX)
+							{
+								thicc = minX - 0.5f;
+								minSliceY = currentValX - minX + 1f;
+							}
+							else
+							{
+								thicc = currentValX - 0.5f;
+								minSliceY = minX - currentValX + 1f + 0.5f;
+							}
+
+							if (barData.mapping[k].Value == 0 && !m_viewXY.m_barViewOptions.m_bBaseLevelKeepAxisAtMinimum)
+							{
+								minSliceY = 0;
+							}
+
+							barData.barPointsWithOrder[k].rectangleList.polygozero.Add(new ElvaRo.RenderingDefinitions.RectangleRD(thicc, currentY, minSliceY, thickness));
+
+							if (axisY.m_bReversed)
+							{
+								if (m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByIndexFitWidth)
+								{
+									currentY -= nItemWidth + m_viewXY.m_barViewOptions.m_iBarSpacing;
+								}
+								else
+								{
+									currentY -= thickness + m_viewXY.m_barViewOptions.m_iBarSpacing;
+								}
+							}
+							else
+							{
+								currentY += thickness + m_viewXY.m_barViewOptions.m_iBarSpacing;
+							}
+						}
+						barData.barPointsWithOrder[k].rectangleList.valueX.Add(valX);
+						barData.barPointsWithOrder[k].rectangleList.xref.Add(barData.indexMapping[k]);
+					}
+				}
+				else if (m_viewXY.m_barViewOptions.m_enumStacking == BarsStacking.Stack)
+				{
+					// Positive and negative parts are summed separately, so positives grow from
+					// the zero position on one side and negatives on the other.
+					double stackCountPosi = 0;
+					double stackCountNega = 0;
+					minSliceY = 0;
+					thickness = 0;
+					offsetY = 0;
+
+					// offsetX tracks the end of the positive stack and maxX the end of the
+					// negative stack; both start at the screen position of zero.
+					maxX = offsetX = axisX.normalizedValueToScreenDbl(0);
+
+					if (tempListRects != null)
+					{
+						// If zero cannot be mapped, the stack starts at whichever end of the
+						// temporary axis range has the smaller absolute value.
+						if (float.IsNaN(offsetX))
+						{
+							if (Math.Abs(tempListRects.axisMin) < Math.Abs(tempListRects.axisMax))
+							{
+								maxX = offsetX = axisX.normalizedValueToScreenDbl(tempListRects.axisMin);
+							}
+							else
+							{
+								maxX = offsetX = axisX.normalizedValueToScreenDbl(tempListRects.axisMax);
+							}
+						}
+					}
+
+					if (m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByIndexFitWidth)
+					{
+						currentY = barData.sortByLocation - nTotalItemThickness / 2f;
+						thickness = nTotalItemThickness;
+					}
+					for (int k = 0; k < nBarSlices; k++)
+					{
+						if (m_viewXY.m_barViewOptions.m_enumGrouping != BarsGrouping.ByIndexFitWidth)
+						{
+							currentY = barData.sortByLocation - barData.barPointsWithOrder[k].m_iBarThickness / 2f;
+							thickness = barData.barPointsWithOrder[k].m_iBarThickness;
+						}
+						// Stacked slices use the distance from the series base level; its sign
+						// selects the positive or negative stack.
+						double val = barData.mapping[k].Value - barData.barPointsWithOrder[k].m_dBaseLevel;
+
+						if (0 <= val)
+						{
+							stackCountPosi += val;
+							if (!axisX.m_bReversed)
+							{
+								offsetY = (axisX.normalizedValueToScreenDbl(stackCountPosi)) - offsetX;
+
+
+								if (tempListRects != null)
+								{
+									if (float.IsNaN(offsetY))
+									{
+										// An unmappable running sum is clamped: at or below the
+										// range minimum it becomes an empty slice at the left
+										// edge, otherwise the slice reaches the right edge.
+										if (stackCountPosi <= tempListRects.axisMin)
+										{
+											offsetY = 0;
+											offsetX = (int)tempListRects.rectangleRD.Left;
+										}
+										else
+										{
+											offsetY = tempListRects.rectangleRD.Right - offsetX;
+										}
+									}
+								}
+
+								// Lengths are truncated to whole pixels before being added to the
+								// running end, so adjacent slices touch without gaps or overlap.
+								offsetY = (int)offsetY;
+								barData.barPointsWithOrder[k].rectangleList.polygozero.Add(new ElvaRo.RenderingDefinitions.RectangleRD(offsetX, currentY, offsetY, thickness));
+								offsetX += offsetY;
+
+							}
+							else
+							{
+								offsetY = offsetX - axisX.normalizedValueToScreenDbl(stackCountPosi);
+
+								if (tempListRects != null)
+								{
+									if (float.IsNaN(offsetY))
+									{
+										if (stackCountPosi <= tempListRects.axisMin)
+										{
+											offsetY = 0;
+											offsetX = tempListRects.rectangleRD.Right;
+										}
+										else
+										{
+											offsetY = (offsetX - tempListRects.rectangleRD.Left);
+										}
+									}
+								}
+								offsetY = (int)offsetY;
+
+								offsetX -= offsetY;
+
+								barData.barPointsWithOrder[k].rectangleList.polygozero.Add(new ElvaRo.RenderingDefinitions.RectangleRD(offsetX, currentY, offsetY, thickness));
+
+							}
+						}
+						else
+						{
+							stackCountNega += val;
+							if (!axisX.m_bReversed)
+							{
+								minSliceY = maxX - axisX.normalizedValueToScreenDbl(stackCountNega);
+
+
+								if (tempListRects != null)
+								{
+									if (float.IsNaN(minSliceY))
+									{
+										if (stackCountNega <= tempListRects.axisMin)
+										{
+											minSliceY = 0;
+											maxX = tempListRects.rectangleRD.Right;
+
+										}
+										else
+										{
+											minSliceY = maxX - tempListRects.rectangleRD.Right;
+										}
+									}
+									else if (tempListRects.axisMax <= stackCountNega)
+									{
+										minSliceY = 0;
+									}
+								}
+
+								minSliceY = (int)minSliceY;
+								maxX -= minSliceY;
+								if (barData.barPointsWithOrder[k].rectangleList == null)
+								{
+									return;
+								}
+								barData.barPointsWithOrder[k].rectangleList.polygozero.Add(new ElvaRo.RenderingDefinitions.RectangleRD(maxX, currentY, minSliceY, thickness));
+							}
+							else
+							{
+								minSliceY = axisX.normalizedValueToScreenDbl(stackCountNega) - maxX;
+
+								if (tempListRects != null)
+								{
+									if (float.IsNaN(minSliceY))
+									{
+										if (stackCountNega <= tempListRects.axisMin)
+										{
+											minSliceY = 0;
+											maxX = (int)tempListRects.rectangleRD.Left;
+										}
+										else
+										{
+											minSliceY = tempListRects.rectangleRD.Right - maxX;
+										}
+									}
+									else if (tempListRects.axisMax <= stackCountNega)
+									{
+										minSliceY = 0;
+									}
+
+								}
+
+								minSliceY = (int)minSliceY;
+								maxX = (int)maxX;
+								barData.barPointsWithOrder[k].rectangleList.polygozero.Add(new ElvaRo.RenderingDefinitions.RectangleRD(maxX, currentY, minSliceY, thickness));
+								maxX += minSliceY;
+
+							}
+						}
+						barData.barPointsWithOrder[k].rectangleList.xref.Add(barData.indexMapping[k]);
+						barData.barPointsWithOrder[k].rectangleList.valueX.Add(val);
+					}
+				}
+				else if (m_viewXY.m_barViewOptions.m_enumStacking == BarsStacking.StackStretchToSum)
+				{
+					// Stretched stacks start one pixel past minX, truncated, and one pixel less
+					// when the Y axis is reversed.
+					offsetX = (int)(minX + 1f);
+					if (axisY.m_bReversed)
+					{
+						offsetX--;
+					}
+
+					double stackCount = 0;
+					double stackCountNormalized = 0;
+					if (m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByIndexFitWidth)
+					{
+						currentY = barData.sortByLocation - nTotalItemThickness / 2f;
+						thickness = nTotalItemThickness;
+					}
+					for (int k = 0; k < nBarSlices; k++)
+					{
+						if (m_viewXY.m_barViewOptions.m_enumGrouping != BarsGrouping.ByIndexFitWidth)
+						{
+							currentY = barData.sortByLocation - barData.barPointsWithOrder[k].m_iBarThickness / 2f;
+							thickness = barData.barPointsWithOrder[k].m_iBarThickness;
+						}
+						double val = barData.mapping[k].Value - barData.barPointsWithOrder[k].m_dBaseLevel;
+						if (val < 0)
+						{
+							val = -(val);
+						}
+						stackCount += val;
+						// A bar whose values all equal their base levels has a zero denominator,
+						// so every slice maps to zero.
+						if (barData.totalBarsThickness <= double.Epsilon)
+						{
+							stackCountNormalized = 0;
+						}
+						else
+						{
+							// Cumulative absolute values are scaled so the whole stack ends at the
+							// stack sum. Example: values 2, 3 and 5 with a sum of 100 end at 20,
+							// 50 and 100.
+							stackCountNormalized = stackCount * m_viewXY.m_barViewOptions.m_dStackSum / barData.totalBarsThickness;
+						}
+
+						if (!axisX.m_bReversed)
+						{
+							offsetY = (axisX.normalizedValueToScreenDbl(stackCountNormalized)) - offsetX;
+							if (tempListRects != null && float.IsNaN(offsetY))
+							{
+								if (stackCountNormalized < tempListRects.axisMin)
+								{
+									offsetY = 0;
+									offsetX = tempListRects.rectangleRD.Left;
+								}
+								else
+								{
+									offsetY = (int)(tempListRects.rectangleRD.Right - offsetX);
+								}
+							}
+
+							barData.barPointsWithOrder[k].rectangleList.polygozero.Add(new ElvaRo.RenderingDefinitions.RectangleRD(offsetX, currentY, offsetY, thickness));
+
+							offsetX += offsetY;
+						}
+						else
+						{
+
+							// With a reversed X axis each slice runs from the previous end back to
+							// the new end, so its length is begin minus end.
+							float offsetXBegin = offsetX;
+							offsetX = axisX.normalizedValueToScreenDbl(stackCountNormalized);
+
+							offsetY = offsetXBegin - offsetX;
+
+							if (tempListRects != null && float.IsNaN(offsetX))
+							{
+								if (stackCountNormalized <= tempListRects.axisMin)
+								{
+									offsetX = tempListRects.rectangleRD.Right;
+									offsetY = 0;
+								}
+								else
+								{
+									offsetX = tempListRects.rectangleRD.Left;
+									offsetY = (int)(offsetXBegin - offsetX);
+								}
+							}
+							barData.barPointsWithOrder[k].rectangleList.polygozero.Add(new ElvaRo.RenderingDefinitions.RectangleRD(offsetX, currentY, offsetY, thickness));
+						}
+						barData.barPointsWithOrder[k].rectangleList.valueX.Add(val);
+						barData.barPointsWithOrder[k].rectangleList.xref.Add(barData.indexMapping[k]);
+					}
+				}
+				j++;
+			}
+		}
+
+		/// <summary>
+		/// Sets each group's centre in sortByLocation and returns the fit-width or index slot
+		/// thickness, or -1 for location grouping.
+		/// </summary>
+		private int setBarGrouping(Axes.AxisY axisY, int nItems, List<BarSeriesData> barDataSorted, int controlHeight)
+		{
+			int thickness = -1;
+			if (m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByLocation)
+			{
+				Comparison<BarSeriesData> comparison = new Comparison<BarSeriesData>(this.barDataSorterComparerByLocation);
+				barDataSorted.Sort(comparison);
+				for (int i = 0; i < nItems; i++)
+				{
+					barDataSorted[i].sortByLocation = MathRoutines.RoundToInt(axisY.normalizedValueToScreenDbl(barDataSorted[i].location2));
+				}
+			}
+			else if (m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByIndex)
+			{
+				if (nItems > 0)
+				{
+					// Plot height between the margins is shared equally. Example: height 500,
+					// margins 50 and 50, 4 items give 100 each with centres 100, 200, 300 and 400.
+					thickness = (windowHeight - m_viewXY.m_iMarginTop - m_viewXY.m_iMarginBottom) / nItems;
+					for (int z = 0; z < nItems; z++)
+					{
+						barDataSorted[z].sortByLocation = m_viewXY.m_iMarginTop + z * thickness + thickness / 2;
+					}
+				}
+			}
+			else if (m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByIndexFitWidth)
+			{
+				if (nItems > 0)
+				{
+					int currentIndexGroupingVerticalCoordinate = m_viewXY.m_iMarginTop + m_viewXY.m_barViewOptions.m_iIndexGroupFitSideMargins;
+					// Group gaps and both side margins are removed before dividing, and one pixel
+					// less is used per slot. Example: height 500, margins 50 and 50, 3 items, gap
+					// 10, side margin 5 give 370 / 3 - 1 = 122.
+					thickness = (windowHeight - m_viewXY.m_iMarginTop - m_viewXY.m_iMarginBottom - (m_viewXY.m_barViewOptions.m_iIndexGroupingFitGroupDistance * (nItems - 1)) - (m_viewXY.m_barViewOptions.m_iIndexGroupFitSideMargins * 2)) / (nItems) - 1;
+					if (axisY.m_bReversed)
+					{
+						// Reversed layout starts from the control height minus the side margin and
+						// moves upwards.
+						currentIndexGroupingVerticalCoordinate = controlHeight - m_viewXY.m_barViewOptions.m_iIndexGroupFitSideMargins;
+					}
+					for (int z = 0; z < nItems; z++)
+					{
+						if (axisY.m_bReversed)
+						{
+							barDataSorted[z].sortByLocation = currentIndexGroupingVerticalCoordinate - thickness / 2;
+							// Each step adds one extra pixel, matching the one pixel taken off the
+							// thickness.
+							currentIndexGroupingVerticalCoordinate -= thickness + m_viewXY.m_barViewOptions.m_iIndexGroupingFitGroupDistance + 1;
+						}
+						else
+						{
+							barDataSorted[z].sortByLocation = currentIndexGroupingVerticalCoordinate + thickness / 2;
+							currentIndexGroupingVerticalCoordinate += thickness + m_viewXY.m_barViewOptions.m_iIndexGroupingFitGroupDistance + 1;
+						}
+					}
+				}
+			}
+			return thickness;
+		}
+
+		/// <summary>
+		/// Builds one BarSeriesData per group, appends it to barDataList and returns the list's
+		/// total count, including entries already present.
+		/// </summary>
+		private int getBarData(List<ElvaRo.WPF.ChartingMVVM.SeriesXY.BarSeries> listAllBarSeries, int nGroups, ref List<BarSeriesData> barDataList)
+		{
+			if (m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByLocation)
+			{
+				List<double> barLocations = new List<double>();
+				foreach (ElvaRo.WPF.ChartingMVVM.SeriesXY.BarSeries series in listAllBarSeries)
+				{
+					if (series.m_aValues != null)
+					{
+						int nValues = series.m_aValues.Length;
+						for (int i = 0; i < nValues; i++)
+						{
+							double currentLocation = series.m_aValues[i].Location;
+							// Locations are matched by exact double equality, so values that
+							// differ only by rounding form separate groups.
+							if (barLocations.IndexOf(currentLocation) < 0)
+							{
+								barLocations.Add(currentLocation);
+							}
+						}
+					}
+				}
+				barLocations.Sort();
+				int barLocationsCount = barLocations.Count;
+				for (int i = 0; i < barLocationsCount; i++)
+				{
+					BarSeriesData barData = new BarSeriesData();
+					barData.location2 = barLocations[i];
+					foreach (ElvaRo.WPF.ChartingMVVM.SeriesXY.BarSeries series in listAllBarSeries)
+					{
+						if (series.m_aValues != null)
+						{
+							int nValues = series.m_aValues.Length;
+							for (int k = 0; k < nValues; k++)
+							{
+								// Only the first point of a series at a location is taken, so each
+								// series contributes at most one slice per group.
+								if (series.m_aValues[k].Location == barData.location2)
+								{
+									double dVal = series.m_aValues[k].Value - series.m_dBaseLevel;
+									{
+										barData.mapping.Add(series.m_aValues[k]);
+										barData.indexMapping.Add(k);
+										barData.barPointsWithOrder.Add(series);
+										// At a shared location bars overlap, so the group
+										// thickness is the widest series rather than a sum.
+										barData.totalBarThickness = System.Math.Max(barData.totalBarThickness, series.m_iBarThickness);
+										if (dVal < 0)
+										{
+											// totalBarsThickness sums absolute distances from base
+											// level; the stretch-to-sum layout divides by it.
+											barData.totalBarsThickness += -dVal;
+										}
+										else
+										{
+											barData.totalBarsThickness += dVal;
+										}
+										break;
+									}
+								}
+							}
+						}
+					}
+					barDataList.Add(barData);
+				}
+			}
+			else
+			{
+				int n = listAllBarSeries.Count;
+				for (int i = 0; i < nGroups; i++)
+				{
+					bool foundGroup = false;
+					for (int k = 0; k < n; k++)
+					{
+						ElvaRo.WPF.ChartingMVVM.SeriesXY.BarSeries bpwo = listAllBarSeries[k];
+						// In index grouping, series shorter than the group index are skipped, and
+						// slices keep the series order.
+						if (i < bpwo.m_aValues.Length)
+						{
+							double location2 = i;
+							foundGroup = false;
+							int nDataList = barDataList.Count;
+							double dVal = bpwo.m_aValues[i].Value - bpwo.m_dBaseLevel;
+							for (int j = 0; j < nDataList; j++)
+							{
+								BarSeriesData barData = barDataList[j];
+								if (barData.location2 == location2)
+								{
+									foundGroup = true;
+									barData.mapping.Add(bpwo.m_aValues[i]);
+									barData.indexMapping.Add(i);
+									barData.barPointsWithOrder.Add(bpwo);
+									barData.totalBarThickness += bpwo.m_iBarThickness;
+									if (dVal < 0)
+									{
+										barData.totalBarsThickness += -dVal;
+									}
+									else
+									{
+										barData.totalBarsThickness += dVal;
+									}
+									break;
+								}
+							}
+							if (!foundGroup)
+							{
+								BarSeriesData barData = new BarSeriesData();
+								barData.location2 = location2;
+								barData.mapping.Add(bpwo.m_aValues[i]);
+								barData.indexMapping.Add(i);
+								barData.barPointsWithOrder.Add(bpwo);
+								barData.totalBarThickness += bpwo.m_iBarThickness;
+								if (dVal < 0)
+								{
+									barData.totalBarsThickness += -dVal;
+								}
+								else
+								{
+									barData.totalBarsThickness += dVal;
+								}
+								barDataList.Add(barData);
+							}
+						}
+					}
+				}
+			}
+			return barDataList.Count;
+		}
+
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		public object[] GetAndResetMappingSpeedResults()
+		{
+			if (m_rd is MappingSpeedRenderingEngine speedEngine)
+			{
+				return ChartHelpers.ToArray<object>(speedEngine.GetAndResetMappingSpeedResults());
+			}
+			// Engines without mapping speed measurement return an empty array.
+			return new object[0];
+		}
+
+		private int getBarDataStretchToSum(List<ElvaRo.WPF.ChartingMVVM.SeriesXY.BarSeries> listAllBarSeries, int nGroups, ref List<BarSeriesData> barDataList, double min, double max)
+		{
+			if (m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByLocation)
+			{
+				List<double> barLocations = new List<double>();
+				foreach (ElvaRo.WPF.ChartingMVVM.SeriesXY.BarSeries series in listAllBarSeries)
+				{
+					if (series.m_aValues != null)
+					{
+						int nValues = series.m_aValues.Length;
+						for (int i = 0; i < nValues; i++)
+						{
+							double currentLocation = series.m_aValues[i].Location;
+							// Only locations inside the inclusive range from min to max become
+							// groups.
+							if (min <= currentLocation && currentLocation <= max)
+							{
+								if (barLocations.IndexOf(currentLocation) < 0)
+								{
+									barLocations.Add(currentLocation);
+								}
+							}
+						}
+					}
+				}
+				barLocations.Sort();
+				int barLocationsCount = barLocations.Count;
+				for (int i = 0; i < barLocationsCount; i++)
+				{
+					BarSeriesData barData = new BarSeriesData();
+					barData.location2 = barLocations[i];
+					foreach (ElvaRo.WPF.ChartingMVVM.SeriesXY.BarSeries series in listAllBarSeries)
+					{
+						if (series.m_aValues != null)
+						{
+							int nValues = series.m_aValues.Length;
+							for (int k = 0; k < nValues; k++)
+							{
+								if (series.m_aValues[k].Location == barData.location2)
+								{
+									barData.mapping.Add(series.m_aValues[k]);
+									barData.indexMapping.Add(k);
+									barData.barPointsWithOrder.Add(series);
+									// Here the group thickness is the sum of the series
+									// thicknesses, unlike the plain location grouping.
+									barData.totalBarThickness += series.m_iBarThickness;
+									double dVal = series.m_aValues[k].Value - series.m_dBaseLevel;
+									if (dVal < 0)
+									{
+										barData.totalBarsThickness += -dVal;
+									}
+									else
+									{
+										barData.totalBarsThickness += dVal;
+									}
+									break;
+								}
+							}
+						}
+					}
+					barDataList.Add(barData);
+				}
+			}
+			else
+			{
+				for (int i = 0; i < nGroups; i++)
+				{
+					bool foundGroup = false;
+					int n = listAllBarSeries.Count;
+					for (int k = 0; k < n; k++)
+					{
+						ElvaRo.WPF.ChartingMVVM.SeriesXY.BarSeries bpwo = listAllBarSeries[k];
+						if (i < bpwo.m_aValues.Length)
+						{
+							double location2 = i;
+							if (m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByLocation)
+							{
+								location2 = bpwo.m_aValues[i].Location;
+							}
+							foundGroup = false;
+							int nDataList = barDataList.Count;
+							double dVal = bpwo.m_aValues[i].Value - bpwo.m_dBaseLevel;
+							for (int j = 0; j < nDataList; j++)
+							{
+								BarSeriesData barData = barDataList[j];
+								if (barData.location2 == location2)
+								{
+									foundGroup = true;
+									barData.mapping.Add(bpwo.m_aValues[i]);
+									barData.indexMapping.Add(i);
+									barData.barPointsWithOrder.Add(bpwo);
+									barData.totalBarThickness += bpwo.m_iBarThickness;
+									if (dVal < 0)
+									{
+										barData.totalBarsThickness += -dVal;
+									}
+									else
+									{
+										barData.totalBarsThickness += dVal;
+									}
+									break;
+								}
+							}
+							if (!foundGroup)
+							{
+								BarSeriesData barData = new BarSeriesData();
+								barData.location2 = location2;
+								barData.mapping.Add(bpwo.m_aValues[i]);
+								barData.indexMapping.Add(i);
+								barData.barPointsWithOrder.Add(bpwo);
+								barData.totalBarThickness += bpwo.m_iBarThickness;
+								if (dVal < 0)
+								{
+									barData.totalBarsThickness += -dVal;
+								}
+								else
+								{
+									barData.totalBarsThickness += dVal;
+								}
+								barDataList.Add(barData);
+							}
+						}
+					}
+				}
+			}
+			return barDataList.Count;
+		}
+
+
+
+
+
+
+		/// <summary>
+		/// Gets the handle value.
+		/// </summary>
+		public IntPtr Handle
+		{
+			// The handle comes from the control's own window, else from the first ancestor that
+			// has one, else zero.
+			get
+			{
+				Window w = Window.GetWindow(this);
+				if (w != null)
+				{
+					return new WindowInteropHelper(w).Handle;
+				}
+				FrameworkElement parent = (FrameworkElement)this.Parent;
+				while (w == null && parent != null)
+				{
+					w = Window.GetWindow(parent);
+					if (w != null)
+					{
+						break;
+					}
+					parent = (FrameworkElement)parent.Parent;
+				}
+				if (w != null)
+				{
+					return new WindowInteropHelper(w).Handle;
+				}
+
+				return (IntPtr)0;
+			}
+		}
+
+
+
+		#region Mouse and touch event handling.
+
+		private PointDouble getLocationAxisDataFromMousePoint(TouchPoint p)
+		{
+			PointDouble normalizedLocation = new PointDouble();
+			if (this.FlowDirection == FlowDirection.RightToLeft)
+			{
+				// Right-to-left layout mirrors X inside the window. Example: width 800, scale
+				// 1.25, touch at 100 gives 800 - 125 = 675.
+				normalizedLocation.X = windowWidth - p.Position.X * m_scaleCorrectionX;
+			}
+			else
+			{
+				normalizedLocation.X = p.Position.X * m_scaleCorrectionX;
+			}
+			normalizedLocation.Y = p.Position.Y * m_scaleCorrectionY;
+			return normalizedLocation;
+		}
+		private void multiTouchZoomView(int touchCount, ref bool _multiTouchZoomOngoing, float distanceScreenDiagonal1, float distanceScreenDiagonal2)
+		{
+			if (_multiTouchZoomOngoing == false)
+			{
+				resetLastKnownMousePosition();
+				_multiTouchZoomOngoing = true;
+			}
+
+			// Two-touch zoom in this view runs only when multi-touch pan is enabled.
+			if (m_viewXY.m_zoomPanOptions.m_bMultiTouchPanEnabled)
+			{
+				List<Axes.AxisX> list1 = new List<Axes.AxisX>(1);
+				List<Axes.AxisY> list2 = new List<Axes.AxisY>(1);
+				// The first move of a gesture anchors the zoom at the touch centre and picks the
+				// axes under that point; later moves keep that anchor.
+				if (_allowOnlyFirstMouseToCauseDataMove_previousIsGreater)
+				{
+					_allowOnlyFirstMouseToCauseDataMove_previousIsGreater = false;
+					lastMouseButtonDownPointX = _touchCenterPointX;
+					lastMouseButtonDownPointY = _touchCenterPointY;
+					m_viewXY.getAxesList(list1, list2, true, (int)lastMouseButtonDownPointX, (int)lastMouseButtonDownPointY);
+					m_mouseDown_prevPoint_ForZoom.X = 0;
+					m_mouseDown_prevPoint_ForZoom.Y = 0;
+				}
+				else
+				{
+					m_viewXY.getAxesList(list1, list2, false, 0, 0);
+				}
+				// Zero distance change on both diagonals leaves the view untouched.
+				if (distanceScreenDiagonal1 != 0 || distanceScreenDiagonal2 != 0)
+				{
+					m_viewXY.zoomUsingTwoTouches((int)lastMouseButtonDownPointX, (int)lastMouseButtonDownPointY, (int)distanceScreenDiagonal1, (int)distanceScreenDiagonal2, false, list1, list2);
+				}
+
+			}
+		}
+
+		private void multiTouchPanView(ref bool _multiTouchDragOngoing, PointInt currentPoint, bool isFirst)
+		{
+			#region The multi touch drag (pan) event handling.
+			if (_multiTouchDragOngoing == false)
+			{
+				// The move counter is raised once per drag; while it is nonzero requestUpdate does
+				// not invalidate.
+				lock (lockValue)
+				{
+					m_numberOfOngoingMouseMoveEvents++;
+				}
+				_multiTouchDragOngoing = true;
+			}
+
+			if (this.isRunningRender3D_lockedState)
+			{
+				m_chart3D.setMouse3DBehaviourNonAxisAction(currentPoint.X, currentPoint.Y, ElvaRo.RenderingEngine.UserInteractiveDeviceButtonAction3D.Pan);
+				this.isRunningRender3D_lockedState = false;
+			}
+			else
+			{
+				if (isFirst)
+				{
+					m_chart3D.setMouseRotateBackgroundPoint(currentPoint.X, currentPoint.Y);
+				}
+			}
+			#endregion
+		}
+
+		private void multiTouchZoomAtTouchPoint(ref bool _multiTouchDragOngoing, float delta, float distanceScreen)
+		{
+			Views.ViewRound.ViewRoundBase rd = null;
+			switch (m_chartType)
+			{
+				case ActiveView.ViewPolar:
+					{
+						rd = m_viewPolar;
+						break;
+					}
+				case ActiveView.ViewSmith:
+					{
+						rd = m_viewSmith;
+						break;
+					}
+				default:
+					{
+						// View types other than Smith use the polar view.
+						rd = m_viewPolar;
+						break;
+					}
+			}
+
+			#region The multi touch zoom event handling.
+
+			if (_multiTouchDragOngoing == false)
+			{
+				resetLastKnownMousePosition();
+				_multiTouchDragOngoing = true;
+			}
+
+			if (this.isRunningRender3D_lockedState)
+			{
+				rd.setMouseDownPointForRotation(_touchCenterPointX, _touchCenterPointY);
+				this.isRunningRender3D_lockedState = false;
+			}
+
+			#endregion
+
+			rd.onTouchZoomEvent(delta, distanceScreen);
+		}
+
+
+		private void multiTouchSingleTouchInTwoTouches(ref bool _multiTouchDragOngoing, double deltaL, ref bool allowTouchPoints)
+		{
+			if (allowTouchPoints == false)
+			{
+				// Math.Sign gives -1, 0 or 1, so a touch that did not move differs from one that
+				// did.
+				int zero1 = Math.Sign(m_lastPointOnScrenToZoomWith[0].X - m_previousPointForZooming[0].X);
+				int one1 = Math.Sign(m_lastPointOnScrenToZoomWith[1].X - m_previousPointForZooming[1].X);
+				int zero2 = Math.Sign(m_lastPointOnScrenToZoomWith[0].Y - m_previousPointForZooming[0].Y);
+				int one2 = Math.Sign(m_lastPointOnScrenToZoomWith[1].Y - m_previousPointForZooming[1].Y);
+				// While touch points are not allowed, fade opacity changes only when the two
+				// touches move in opposite directions on both X and Y.
+				if (zero1 != one1 && zero2 != one2)
+				{
+					m_viewXY.setFadeControlOpacity(m_lastPointOnScrenToZoomWith[0], m_lastPointOnScrenToZoomWith[1], deltaL);
+					_multiTouchDragOngoing = m_viewXY.isGraphicalFadingControlProcessed;
+				}
+			}
+			else
+			{
+				m_viewXY.setFadeControlOpacity(m_lastPointOnScrenToZoomWith[0], m_lastPointOnScrenToZoomWith[1], deltaL);
+				_multiTouchDragOngoing = m_viewXY.isGraphicalFadingControlProcessed;
+			}
+			// Previous points are updated every call so the next direction test compares
+			// consecutive samples.
+			m_previousPointForZooming[0] = m_lastPointOnScrenToZoomWith[0];
+			m_previousPointForZooming[1] = m_lastPointOnScrenToZoomWith[1];
+			// Once a fade control is selected on either side this stays false for the rest of the
+			// gesture.
+			allowTouchPoints = allowTouchPoints & (m_viewXY.currentFadeControlLeft == null && m_viewXY.currentFadeControlRight == null);
+			m_viewXY.hideFadeControlTips();
+		}
+
+		/// <summary>
+		/// Returns false when the active view has no zoom and pan options; polar and Smith views
+		/// always allow both; other views leave the flags unchanged.
+		/// </summary>
+		private bool evaluateMultiTouchZoomAndPanSettings(ref bool _enableMultiTouchZoom, ref bool _enableMultiTouchPanDestDependingCharView)
+		{
+			#region Check whether multi-touch zoom and pan are enabled.
+			switch (m_chartType)
+			{
+				case ActiveView.ViewXY:
+					{
+						if (m_viewXY == null || m_viewXY.m_zoomPanOptions == null)
+						{
+							return false;
+						}
+						ElvaRo.WPF.ChartingMVVM.Views.ViewXY.ZoomPanOptions zpo = m_viewXY.ZoomPanOptions;
+						_enableMultiTouchZoom = zpo.m_bMultiTouchZoomEnabled;
+						_enableMultiTouchPanDestDependingCharView = zpo.m_bMultiTouchPanEnabled;
+						break;
+					}
+				case ActiveView.View3D:
+					{
+						if (m_view3D == null || m_view3D.m_zoomPanOptions == null)
+						{
+							return false;
+						}
+						_enableMultiTouchZoom = m_view3D.m_zoomPanOptions.m_bMultiTouchZoomEnabled;
+						_enableMultiTouchPanDestDependingCharView = m_view3D.m_zoomPanOptions.m_bMultiTouchPanEnabled;
+						break;
+					}
+				case ActiveView.ViewPie3D:
+					{
+						if (m_viewPie3D == null || m_viewPie3D.m_zoomPanOptions == null)
+						{
+							return false;
+						}
+						_enableMultiTouchZoom = m_viewPie3D.m_zoomPanOptions.m_bMultiTouchZoomEnabled;
+						_enableMultiTouchPanDestDependingCharView = m_viewPie3D.m_zoomPanOptions.m_bMultiTouchPanEnabled;
+						break;
+					}
+				case ActiveView.ViewPolar:
+				case ActiveView.ViewSmith:
+					{
+						_enableMultiTouchZoom = true;
+						_enableMultiTouchPanDestDependingCharView = true;
+						break;
+					}
+			}
+
+
+			#endregion
+			return true;
+		}
+
+		#endregion
+		/// <summary>
+		/// Reports zero when no rendering engine exists.
+		/// </summary>
+		public ulong FrameCount { get { if (m_rd == null) { return 0; } return m_rd.FrameCount; } }
+
+		/// <summary>
+		/// Indicates if chart is using hardware rendering.
+		/// </summary>
+		/// <returns>True if chart is using hardware rendering, false if chart is using software rendering.</returns>
+		public bool IsUsingHardwareRendering()
+		{
+			return m_rd != null && m_rd.isUsingHardwareRendering();
+		}
+
+		public bool InitializeRenderingDevice(bool force = false)
+		{
+			if (m_renderOptions == null)
+			{
+				return false;
+			}
+			IRenderingEngine rdb = m_rd;
+			// Creation is skipped when the device type forbids it, unless forced.
+			if (force || ChartHelpers.DeviceTypeIsForcingCreation(m_renderOptions.m_deviceType, this.hasRenderingDeviceBeenCreated_2) == false)
+			{
+				this.setRenderingDevice();
+			}
+			// True only when a different engine instance now exists.
+			return m_rd != null && !ReferenceEquals(rdb, m_rd);
+		}
+
+		internal void onHeadlessModeChange(bool newMode)
+		{
+			// Setting the same mode again does nothing, and the engine is not touched.
+			if (this.isInHeadlessMode == newMode)
+			{
+				return;
+			}
+			this.isInHeadlessMode = newMode;
+			if (m_rd != null)
+			{
+				m_rd.HeadlessMode = newMode;
+			}
+		}
+
+		private static void onHeadlessSizeChanged(DependencyObject o, DependencyPropertyChangedEventArgs e)
+		{
+			if (o is LanneRen lc && lc.isInHeadlessMode)
+			{
+				// Automatic width or height leaves no pixel size to apply, so the change is
+				// ignored.
+				if (double.IsNaN(lc.Width) || double.IsNaN(lc.Height))
+				{
+					return;
+				}
+				if (e.Property == WidthProperty || e.Property == HeightProperty)
+				{
+					// Headless sizes are converted from device-independent units to pixels before
+					// the rendering is resized.
+					lc.setDefaultSizeInPixelsAndAdjustRendering(
+						DpiHelper.DipToPx(lc.Width, true),
+						DpiHelper.DipToPx(lc.Height, false),
+						false);
+				}
+				else
+				{
+					throw new ArgumentException(Properties.Resources.LanneRen7);
+				}
+			}
+		}
+
+		internal void requestUpdate()
+		{
+			// Only the first request sets the flag and invalidates; later ones are dropped while
+			// it stays set.
+			if (this.m_numberOfOngoingMouseMoveEvents == 0 && long_renderingRequestedBeforeEndUpdate == false)
+			{
+				long_renderingRequestedBeforeEndUpdate = true;
+				base.InvalidateVisual();
+			}
+		}
+
+
+		private void writeStreamOutput()
+		{
+			int imageWidth = 0, imageHeight = 0;
+			PixelFormat imageFormat = PixelFormat.None;
+			if (isStreamingAsClient() && m_rd != null && m_streamOutput != null && m_streamOutput.CanWrite)
+			{
+				byte[] array = m_rd.getRenderingResults(out imageWidth, out imageHeight, out imageFormat);
+				m_streamOutput.Write(array, 0, array.Length);
+			}
+			// Size and format are recorded even when nothing is written, then as zero size and
+			// PixelFormat.None.
+			m_lastOutputStreamSize = new SizeInt(imageWidth, imageHeight);
+			m_lastOutputStreamFormat = imageFormat;
+		}
+
+		internal static bool isRegeditSetTo64Bit()
+		{
+			bool returnValue = false;
+
+			using (Microsoft.Win32.RegistryKey currentUser = Microsoft.Win32.Registry.CurrentUser)
+			{
+				Microsoft.Win32.RegistryKey currentUserHkcuSoftware = null;
+				try
+				{
+					if (currentUser != null)
+					{
+						currentUserHkcuSoftware = currentUser.OpenSubKey(ElvaRo.WPF.ChartingMVVM.Properties.Resources.LanneRen27, false);
+						// Only a stored integer equal to 1 gives true; a missing value reads as 0.
+						if (currentUserHkcuSoftware != null && ((Int32)currentUserHkcuSoftware.GetValue(ElvaRo.WPF.ChartingMVVM.Properties.Resources.LanneRen29, (int)0)) == 1)
+						{
+							returnValue = true;
+						}
+					}
+				}
+				catch
+				{
+				}
+				finally
+				{
+					if (currentUserHkcuSoftware != null)
+					{
+						currentUserHkcuSoftware.Dispose();
+					}
+				}
+			}
+			return returnValue;
+		}
+	}
+}

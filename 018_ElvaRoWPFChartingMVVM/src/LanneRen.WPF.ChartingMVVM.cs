@@ -1,0 +1,516 @@
+using ElvaRo.RenderingDefinitions;
+using ElvaRo.RenderingEngine;
+using ElvaRo.WPF.ChartingMVVM.Axes;
+using ElvaRo.WPF.ChartingMVVM.Serializing;
+using ElvaRo.WPF.ChartingMVVM.Series3D;
+using ElvaRo.WPF.ChartingMVVM.Views.View2D;
+using ElvaRo.WPF.ChartingMVVM.Views.View3D;
+using SharpDX;
+using SharpDX.Direct3D11;
+using SharpDX.DXGI;
+using System;
+using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Controls;
+using ChartNode = ElvaRo.WPF.ChartingMVVM.ChartNode;
+
+namespace ElvaRo.WPF.ChartingMVVM
+{
+    public sealed partial class LanneRen : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
+    {
+        #region Methods
+
+        // Creates a set of minor divisions from a given set of major tick locations.
+        private double[] CreateMinorDivisions(double[] majorValues, Axis3DBase axis)
+        {
+            // A null array yields an empty array, so callers never get null back.
+            if (majorValues == null)
+            {
+                return new double[0];
+            }
+            // First we must take a closer look at our value array. It can be any
+            // length starting from 0 items. We can't assume that there are at least
+            // a couple of major divisions.
+            int majorCount = majorValues.Length;
+            // With fewer than two majors there is no spacing to derive a minor step from.
+            if (majorCount < 2)
+            {
+                return new double[0];
+            }
+            // Upper bound on the values written: at most m_iMinorDivCount per gap plus
+            // m_iMinorDivCount before the first and after the last major. A minor count of zero
+            // makes this zero, and then no loop below writes anything.
+            int capacity = (majorCount - 1) * axis.m_iMinorDivCount + 2 * axis.m_iMinorDivCount;
+            double[] minorValues = new double[capacity];
+            int count = 0;
+            double value;
+            double step = 0.0;
+            double start;
+            int firstMinor;
+            firstMinor = 0;
+            // When major ticks are visible, index 0 of each gap is skipped, because it falls
+            // exactly on a major tick. Example: majors 0, 10, 20 with 5 divisions give minors 2,
+            // 4, 6, 8, 12, 14, 16, 18.
+            if (axis.m_majorTickStyle != null && axis.m_majorTickStyle.m_bVisible)
+            {
+                firstMinor = 1;
+            }
+            // Between the major divisions
+            for (int i = 0; i < majorCount - 1; i++)
+            {
+                start = majorValues[i];
+                step = (majorValues[i+1] - start) / axis.m_iMinorDivCount;
+                for (int j = firstMinor; j < axis.m_iMinorDivCount; j++)
+                {
+                    value = start + j * step;
+                    minorValues[count] = value;
+                    count++;
+                }
+            }
+            // The part before the first major division
+            if (axis.m_scaleType == ScaleType.Logarithmic)
+                step = majorValues[0] / axis.m_iMinorDivCount;	// Division after the first major division
+            else
+                step = (majorValues[1] - majorValues[0]) / axis.m_iMinorDivCount;	// Division after the first major division
+            // Walks down from the first major. The value starts one step below it, so the major
+            // itself is never repeated. Values under the axis minimum are dropped, so fewer than
+            // m_iMinorDivCount may be added.
+            for (int k = 0; k < axis.m_iMinorDivCount; k++)
+            {
+                // Linear example: first major 0, step 2 gives -2, -4, -6 and so on. Logarithmic
+                // example: first major 10 with 10 divisions gives step 1, so 9, 8, 7 and so on.
+                value = majorValues[0] - step - k * step;
+                if (value >= axis.m_dMinimum)
+                {
+                    minorValues[count] = value;
+                    count++;
+                }
+            }
+            // The part after the last major division
+            if (axis.m_scaleType == ScaleType.Logarithmic)
+                step = majorValues[majorCount - 1] * axis.m_dLogBase / axis.m_iMinorDivCount;	// Division before the last major division
+            else
+                step = (majorValues[majorCount - 1] - majorValues[majorCount - 2]) / axis.m_iMinorDivCount;	// Division before the last major division
+            // Walks up from the last major, clipped at the axis maximum. Logarithmic example: last
+            // major 100, base 10 and 10 divisions give step 100, so 200, 300, … 900.
+            for (int n = firstMinor; n < axis.m_iMinorDivCount; n++)
+            {
+                value = majorValues[majorCount - 1] + n * step;
+                if (value <= axis.m_dMaximum)
+                {
+                    minorValues[count] = value;
+                    count++;
+                }
+            }
+            // Trim the array to the number of values written.
+            if (count < capacity * 2)
+            {
+                // Shrinks the buffer to the number of values written, so no unused zero entries
+                // reach the caller.
+                Array.Resize(ref minorValues, count);
+            }
+
+            return minorValues;
+        }
+        
+
+        internal Ray CreatePickRay(Vector2 screenPoint, Matrix view, Matrix projection)
+        {
+            // The usable area is the full size minus two offsets on each axis; screenPoint must be
+            // relative to that area.
+            float width = this.amwza - this.amxgg - this.amxgi;
+            float height = this.amwyz - this.amxgh - this.amxgj;
+            // normalized device coordinates
+            float scaleX = projection[0, 0];
+            float scaleY = projection[1, 1];
+            // Maps 0..width to -1..1, then divides by the projection's X scale to get the
+            // view-space slope at z = 1. Example: a point at width / 2 gives x = 0, straight
+            // ahead.
+            float x = (2.0f * screenPoint.X / width - 1.0f) / scaleX;
+            // Y is negated because screen Y grows downward while view-space Y grows upward.
+            float y = (-2.0f * screenPoint.Y / height + 1.0f) / scaleY;
+
+            Vector3 origin = default(Vector3);
+            Vector3 direction = default(Vector3);
+            Vector3 eyeOrigin = new Vector3(0.0f, 0.0f, 0.0f);
+            Vector3 eyeDirection = new Vector3(x, y, 1.0f);
+            Matrix inverseView = Matrix.Invert(view);
+            // The view-space origin transformed by the inverse view is the camera position in
+            // world space. Every ray shares it; only the direction varies with the point.
+            Vector3.TransformCoordinate(ref eyeOrigin, ref inverseView, out origin);
+            // TransformNormal ignores translation, which is what a direction needs.
+            direction = Vector3.TransformNormal(eyeDirection, inverseView);
+            direction.Normalize();
+            return new Ray(origin, direction);
+        }
+
+        private List<WallBase> SortWalls(List<WallBase> walls, float rotation)
+        {
+            Vector3 eye = this.m_view3D.m_camera.anbdn;
+
+            // Each wall's anbvk is written here from the eye position. This must run before the
+            // sort below, because the comparison reads it. It runs for every wall, including ones
+            // dropped afterwards.
+            for (int i = 0; i < walls.Count; i++)
+            {
+                m_rd.angbz(walls[i].anbvf, ref eye, ref walls[i].anbvk);
+            }
+
+            List<WallBase> toRender = new List<WallBase>();
+            for (int i = 0; i < walls.Count; i++)
+            {
+                // Walls for which anbwe(eye) is true are left out of the result entirely.
+                if (!walls[i].anbwe(eye))
+                {
+                    toRender.Add(walls[i]);
+                }
+            }
+
+
+            Comparison<WallBase> comparison = new Comparison<WallBase>(CompareWallDistance);
+            toRender.Sort(comparison);
+            return toRender;
+        }
+
+        private static int CompareWallDistance(WallBase first, WallBase second)
+        {
+            // Descending order: larger anbvk comes first. List.Sort is not stable, so walls with
+            // equal values can come out in any order.
+            if (first.anbvk > second.anbvk)
+                return -1;
+            if (first.anbvk == second.anbvk)
+                return 0;
+            return 1;
+        }
+
+        private void RenderVolumeModels()
+        {
+            List<VolumeModel> models = this.m_view3D.anboe();
+            int renderableCount = 0;
+            bool modelsUpdated = false;
+
+            foreach (VolumeModel model in models)
+            {
+                if (model.m_bVisible)
+                {
+                    bool highlighted = this.m_view3D.anaby.amuyx == model && model.m_mouseHighlight != MouseOverHighlight.None;
+                    PointRGB darkness = model.Darkness;
+                    if (highlighted)
+                    {
+                        // The highlighted model is darkened by 0.1 per channel only for the
+                        // rebuild below, so the darker colours end up in the rebuilt data.
+                        model.Darkness = new PointRGB(darkness.R - 0.1f, darkness.G - 0.1f, darkness.B - 0.1f);
+                    }
+                    // Rebuilds when the model is flagged by anbiq or has no anbuq yet.
+                    if (model.anbiq || model.anbuq == null)
+                    {
+                        modelsUpdated = true;
+                        model.anglb(this.m_view3D);
+                        model.anbut();
+
+                        // After the rebuild, the temporary darkness value is disposed and the
+                        // original one is put back.
+                        if (highlighted)
+                        {
+                            if (model.Darkness != null)
+                            {
+                                model.Darkness.Dispose();
+                            }
+                            model.Darkness = darkness;
+                        }
+                    }
+                    if (model.anbuq != null)
+                    {
+                        renderableCount++;
+                    }
+                }
+            }
+            if (renderableCount > 0)
+            {
+                bool forceUpdate = modelsUpdated;
+                m_rd.angee(this.amxrn(this.m_view3D), this.m_view3D.m_camera.anbdn);
+
+                // Matrices are uploaded only when the camera changed since the last call. A change
+                // also forces every model to update.
+                if (this.m_view3D.m_camera.anbdl != this.m_oldView ||
+                     this.m_view3D.m_camera.anbdo != this.m_oldProjection)
+                {
+                    m_rd.angat(MatrixType.WVP, m_view3D.m_camera.anbdl);
+                    m_rd.angat(MatrixType.Projection, m_view3D.m_camera.anbdo);
+                    m_oldView = m_view3D.m_camera.anbdl;
+                    m_oldProjection = m_view3D.m_camera.anbdo;
+                    forceUpdate = true;
+                }
+
+                foreach (VolumeModel model in models)
+                {
+                    m_rd.angat(MatrixType.World, model.amtbu);
+                    m_rd.angcl(model.anbuq, forceUpdate);
+                }
+                // Restores the identity world matrix so later drawing is not transformed by the
+                // last model's world matrix.
+                m_rd.angat(MatrixType.World, m_mtxIdentity);
+            }
+        }
+
+        private void RenderWall(WallBase wall)
+        {
+            if (wall.m_bVisible)
+            {
+                // Builds the wall on first use, then rebuilds it whenever anbiq is set. The same
+                // order is used for grid lines.
+                if (wall.amynb == null)
+                {
+                    wall.anglb(this.m_view3D);
+                }
+                if (wall.anbiq)
+                {
+                    wall.anbbk();
+                }
+
+                m_rd.anbca(wall.m_material.anbah);
+                m_rd.angdc(wall.anbvf);
+            }
+        }
+
+        private void RenderWallGridLines(WallBase wall)
+        {
+            if (!wall.m_bVisible)
+            {
+                return;
+            }
+            if (wall.amynb == null)
+            {
+                wall.anglb(this.m_view3D);
+            }
+            if (wall.anbiq)
+            {
+                wall.anbbk();
+            }
+
+            // Each of the four grid line sets is optional and drawn only if it exists.
+            if (wall.anbvh != null)
+                m_rd.angdc(wall.anbvh);
+            if (wall.anbvj != null)
+                m_rd.angdc(wall.anbvj);
+            if (wall.anbvg != null)
+                m_rd.angdc(wall.anbvg);
+            if (wall.anbvi != null)
+                m_rd.angdc(wall.anbvi);
+        }
+
+        private void SetPaletteParameters(ValueRangePalette palette)
+        {
+            if (palette == null)
+            {
+                return;
+            }
+            int itemCount = 0;
+            // Resyncs the steps when the counts differ. A null m_listSteps counts as zero.
+            if (palette.amztj.Count != (palette.m_listSteps != null ? palette.m_listSteps.Count : 0))
+            {
+                palette.amzto();
+            }
+
+            var stepCount = palette.amztj.Count;
+            for (int i = 0; i < stepCount; i++)
+            {
+                // Parameter names carry the step index and an "i" suffix, e.g. step 2 gives
+                // "fMax2i" and "Col2i". iNumItems tells the shader how many of them apply.
+                m_rd.angaq("fMax" + i.ToString() + "i", (float)palette.amztj[i].m_dMaxValue);
+                m_rd.angaq("Col" + i.ToString() + "i", taskl.amvry(palette.amztj[i].amvlw));
+                itemCount++;
+            }
+            m_rd.angaq("iNumItems", itemCount);
+            m_rd.angas();
+        }
+
+        private void SetWireframePaletteParameters(SurfaceSeries3DBase series)
+        {
+            int itemCount = 0;
+            bool paletted = false;
+            if (series is WaterfallSeries3D)
+            {
+                WaterfallWireframeType wireframeType = ((WaterfallSeries3D)series).m_wireframeStyle;
+                if (wireframeType == WaterfallWireframeType.WireframePalettedByY
+                    || wireframeType == WaterfallWireframeType.WireframePalettedByValue)
+                {
+                    paletted = true;
+                }
+            }
+            else if (series is SurfaceGridSeries3D)
+            {
+                SurfaceWireframeType3D wireframeType = ((SurfaceGridSeries3D)series).m_wireframeType;
+                if (wireframeType == SurfaceWireframeType3D.DotsPalettedByY
+                    || wireframeType == SurfaceWireframeType3D.WireframePalettedByY
+                    || wireframeType == SurfaceWireframeType3D.DotsPalettedByValue
+                    || wireframeType == SurfaceWireframeType3D.WireframePalettedByValue)
+                {
+                    paletted = true;
+                }
+            }
+            else if (series is SurfaceMeshSeries3D)
+            {
+                SurfaceWireframeType3D wireframeType = ((SurfaceMeshSeries3D)series).m_wireframeType;
+                if (wireframeType == SurfaceWireframeType3D.DotsPalettedByY
+                    || wireframeType == SurfaceWireframeType3D.WireframePalettedByY
+                    || wireframeType == SurfaceWireframeType3D.DotsPalettedByValue
+                    || wireframeType == SurfaceWireframeType3D.WireframePalettedByValue)
+                {
+                    paletted = true;
+                }
+            }
+            if (paletted)
+            {
+                int stepCount = series.m_palette.amztj.Count;
+                for (int i = 0; i < stepCount; i++)
+                {
+                    // The "w" suffix keeps wireframe palette values apart from the fill palette's
+                    // "i" values. When the series is not paletted, nothing is written here.
+                    m_rd.angaq("fMax" + i.ToString() + "w", (float)series.m_palette.amztj[i].m_dMaxValue);
+                    m_rd.angaq("Col" + i.ToString() + "w", taskl.amvry(series.m_palette.amztj[i].amvlw));
+                    itemCount++;
+                }
+                m_rd.angaq("iNumItemsWireframe", itemCount);
+            }
+        }
+
+        private void Render3DSeries(out List<SeriesRenderer> renderers,
+            int effectParam1, int effectParam2, int effectParam3)
+        {
+            List<SeriesBase3D> seriesList = m_view3D.GetAll3DSeries();
+            renderers = new List<SeriesRenderer>();
+            var lights = this.amxrn(this.m_view3D);
+            m_rd.amwcq(EffectParams.DepthBufferFunc, DepthBufferFuncMode.LessEqual);
+            m_rd.amwcq(EffectParams.CameraStatus, CameraStatusMode.ParallelExceptAxisPrimitives);
+            foreach (SeriesBase3D series in seriesList)
+            {
+                series.anglb(this.m_view3D);
+                m_rd.angee(lights, this.m_view3D.m_camera.anbdn);
+                m_rd.amwcq(EffectParams.IsSeriesRendeing, true);
+
+                if (series is PointLineSeries3D)
+                {
+                    // Highlight mode is switched only when amxez is set, and restored after
+                    // drawing.
+                    if (amxez)
+                    {
+                        m_rd.amwcq(EffectParams.HighlightColorMode, HighlightColorMode.ClassicHighlighting);
+                    }
+                    m_rd.amwcq(EffectParams.DepthBufferFunc, DepthBufferFuncMode.LessEqual);
+                    amxrs(false);
+                    List<SeriesRenderer> seriesRenderers = new List<SeriesRenderer>();
+                    amxsw(series as PointLineSeries3D, out seriesRenderers, effectParam1, effectParam2, effectParam3);
+                    renderers.AddRange(seriesRenderers);
+                    if (amxez)
+                    {
+                        m_rd.amwcq(EffectParams.HighlightColorMode, HighlightColorMode.AmbientLightPointCloud);
+                    }
+                }
+                else if (series is SurfaceSeries3DBase)
+                {
+                    // If angge() is false, a basic effect is loaded first. Shader constants are
+                    // set only if that load succeeds.
+                    if (!m_rd.angge())
+                    {
+                        m_rd.angai(m_rd.angak(EffectFlags.BasicEffect,
+                            new int[] { effectParam1, effectParam2, effectParam3, 0 }));
+                        if (m_rd.angge())
+                        {
+                            m_rd.angap("fEffectTypeCommand");
+                            m_rd.angaq("vLightDir", m_view3D.m_camera.anbdv);
+                            m_rd.angaq("vCamPos", m_view3D.m_camera.anbdn);
+                            m_rd.angaq("bIsStack3DSurfaceSeries", 0);
+                            m_rd.angaq("fDepth", (float)(-m_view3D.m_dimensions.m_dWidth / 2.0));
+                            m_rd.angaq("fHeight", (float)(-m_view3D.m_dimensions.m_dHeight / 2.0));
+                            m_rd.angaq("fWidth", (float)(-m_view3D.m_dimensions.m_dDepth / 2.0));
+                            m_rd.angaq("bOrtho", amxez == true ? 1 : 0);
+                            m_rd.angas();
+                            amxrr(m_view3D);
+                        }
+                    }
+                    List<SeriesRenderer> seriesRenderers = new List<SeriesRenderer>();
+                    // Surface series use classic highlighting while drawn; the mode is set back to
+                    // AmbientLightPointCloud afterwards.
+                    m_rd.amwcq(EffectParams.HighlightColorMode, HighlightColorMode.ClassicHighlighting);
+                    // Still no effect: an information message is posted, and the lights and
+                    // matrices are set directly instead.
+                    if (!m_rd.angge())
+                    {
+                        amxpa(MessageSeverity.Information, MessageType.ShaderModel3NotSupported, this, "Shader4 card does not support surface series window resize", "", false, null);
+                        m_rd.angee(lights, this.m_view3D.m_camera.anbdn);
+                        m_rd.angat(MatrixType.WVP, this.m_view3D.m_camera.anbdl);
+                        m_rd.angat(MatrixType.Projection, this.m_view3D.m_camera.anbdo);
+                    }
+                    SurfaceSeries3DBase chkSurfaceSeries = series as SurfaceSeries3DBase;
+                    if (chkSurfaceSeries.m_bDisableZTest)
+                    {
+                        m_rd.amwcq(EffectParams.DepthBufferFunc, DepthBufferFuncMode.DoNotCheck);
+                    }
+                    else
+                    {
+                        m_rd.amwcq(EffectParams.DepthBufferFunc, DepthBufferFuncMode.LessEqual);
+                    }
+                    // amxrs receives the series' m_bSuppressLighting, so the false passed
+                    // elsewhere is the lighting-on state.
+                    amxrs(chkSurfaceSeries.m_bSuppressLighting);
+                    amxsv(chkSurfaceSeries, out seriesRenderers);
+                    m_rd.amwcq(EffectParams.HighlightColorMode, HighlightColorMode.AmbientLightPointCloud);
+                    renderers.AddRange(seriesRenderers);
+                }
+                // Depth test and lighting go back to their defaults after every series, so the
+                // next series does not inherit this one's settings.
+                m_rd.amwcq(EffectParams.DepthBufferFunc, DepthBufferFuncMode.LessEqual);
+                amxrs(false);
+            }
+            // Bar series are rendered after the other series.
+            List<BarSeries3D> barSeries = this.m_view3D.anboc();
+            if (barSeries.Count > 0)
+            {
+                if (amxez)
+                {
+                    m_rd.amwcq(EffectParams.HighlightColorMode, HighlightColorMode.ClassicHighlighting);
+                }
+                amxte(barSeries);
+                amxsy(barSeries);
+                if (amxez)
+                {
+                    m_rd.amwcq(EffectParams.HighlightColorMode, HighlightColorMode.AmbientLightPointCloud);
+                }
+            }
+        }
+
+        private void ResetRenderStates()
+        {
+            // Full-size target without transparency approximation, plus default effect states.
+            m_rd.anggq(new RectangleRD(0, 0, amwza, amwyz), false);
+            m_rd.amwcq(EffectParams.AA, false);
+            m_rd.amwcq(EffectParams.IsSeriesRendeing, true);
+            m_rd.amwcq(EffectParams.CameraStatus, CameraStatusMode.ParallelExceptAxisPrimitives);
+            m_rd.amwcq(EffectParams.CameraStatusWireframe, CameraStatusMode.ParallelExceptAxisPrimitives);
+            m_rd.amwcq(EffectParams.PaletteEffectMode, PaletteEffectMode.Classic);
+            m_rd.amwcq(EffectParams.PaletteEffectModeWireframe, PaletteEffectMode.Classic);
+            m_rd.amwcq(EffectParams.PaletteEffectBlendingMode, PaletteEffectMode.Disabled);
+            m_rd.amwcq(EffectParams.PaletteEffectBlendingModeWireframe, PaletteEffectMode.Disabled);
+        }
+
+        private void SetSeriesRenderTarget(ChartNode node)
+        {
+            RectangleRD bounds = new RectangleRD(0, 0, amwza, amwyz);
+            bool transparencyApproximation = false;
+
+            if (node is SeriesBase3D)
+            {
+                transparencyApproximation = ((SeriesBase3D)node).m_transparencyRenderMode
+                    == TransparencyRenderMode.ShaderApproximation;
+            }
+
+            m_rd.anggq(bounds, transparencyApproximation);
+            // Once any series uses shader approximation, amwyy stays true; this method never
+            // clears it. Nodes that are not 3D series always request no approximation.
+            amwyy = amwyy || transparencyApproximation;
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,774 @@
+using ElvaRo.RenderingDefinitions;
+using ElvaRo.RenderingEngine;
+using SharpDX.Mathematics.Interop;
+using System;
+using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Markup;
+
+namespace ElvaRo.WPF.ChartingMVVM
+{
+    #region LanneRen Class
+    public sealed partial class LanneRen : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable, IComponentConnector
+    {
+        /// <summary>
+        /// Draws points, then the line, then the title box. Title texts are only collected in
+        /// titleTexts, not drawn here. The effect arguments are passed on to amxsx.
+        /// </summary>
+        private void amxsw(ElvaRo.WPF.ChartingMVVM.Series3D.PointLineSeries3D series, out List<TextCreationParams> titleTexts, int effectArg1, int effectArg2, int effectArg3)
+        {
+            // Assigned before the visibility check, so the caller always receives a list. It is
+            // empty when the series is hidden or its title is not drawn.
+            titleTexts = new List<TextCreationParams>();
+            if (series.m_bVisible)
+            {
+                if (series.anbiq)
+                {
+                    if (series != null)
+                    {
+                        series.anglb(this.m_view3D);
+                    }
+                    series.anbbk();
+                    series.m_title.amvlr = RectangleRD.Empty;
+                }
+                this.m_rd.angat(RenderingEngineBase.dmagn.amvej, this.m_view3D.m_camera.anbdl);
+                this.m_rd.angat(RenderingEngineBase.dmagn.amvek, this.m_view3D.m_camera.anbdo);
+                this.m_rd.anbca(this.m_view3D.anbtm);
+                this.m_rd.amwcq<ElvaRo.RenderingEngine.RenderingEngineBase.rsmpz>(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amuzz, RenderingEngineBase.rsmpz.amvfq);
+                this.m_rd.amwcq<RenderingEngineBase.Cull>(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvah, RenderingEngineBase.Cull.amvea);
+                this.amxrs(false);
+                if (series.m_bPointsVisible && series.m_pointStyle != null)
+                {
+                    bool isShape2D = series.m_pointStyle.m_shapeType == ShapeType.Shape2D && series.m_pointStyle.m_shape2D != null;
+                    ElvaRo.RenderingEngine.RenderingEngineBase.smchy material = series.m_material.anbah;
+                    ColorRD savedColor = material.amwvw;
+                    // A feature number of 9 selects the shader path. Material is then passed as
+                    // shader variables by amxsx instead of through anbca.
+                    bool useEffect = this.m_rd.anfzt() == 9;
+                    if (series.IsHighlighted())
+                    {
+                        ColorRD rhs;
+                        // Each Blink draw increments amwyx and uses amwyf as the highlight colour.
+                        if (series.m_mouseHighlight == Highlight.Blink)
+                        {
+                            series.amyys = true;
+                            this.amwyx++;
+                            rhs = this.amwyf;
+                        }
+                        else if (series.m_mouseHighlight == Highlight.Simple)
+                        {
+                            series.amyys = true;
+                            rhs = Extensions.amwga(DefaultColors.amysl);
+                        }
+                        else
+                        {
+                            series.amyys = false;
+                            rhs = material.amwvw;
+                        }
+                        // In the fallback branch rhs equals amwvw, so the blend combines the
+                        // colour with itself.
+                        material.amwvw = material.amwvw.amvqe(rhs, 50.0);
+                        if (!useEffect)
+                        {
+                            this.m_rd.anbca(material);
+                        }
+                    }
+                    else
+                    {
+                        series.amyys = false;
+                        // Non-highlighted points get an all-zero amwvw. On the shader path this
+                        // value reaches amvaf through amxsx.
+                        material.amwvw = ColorRD.FromArgb(0, 0, 0, 0);
+                        if (!useEffect)
+                        {
+                            // Individual point colours, except for CompactPoints, use the view's
+                            // anbto material with only amvol taken from the series.
+                            if (series.m_bIndividualPointColors && series.m_pointsType != PointsType3D.CompactPoints)
+                            {
+                                this.m_view3D.anbto.amvol = material.amvol;
+                                this.m_rd.anbca(this.m_view3D.anbto);
+                            }
+                            else
+                            {
+                                this.m_rd.anbca(material);
+                            }
+                        }
+                    }
+                    // 2D shapes draw with the identity world matrix, amvao off and amtzx culling.
+                    // Culling is set back to amvea at 148.
+                    if (isShape2D)
+                    {
+                        this.m_rd.angat(RenderingEngineBase.dmagn.amvet, this.m_mtxIdentity);
+                        this.m_rd.amwcq(RenderingEngineBase.DrawingSettings.amvao, false);
+                        this.m_rd.amwcq(RenderingEngineBase.DrawingSettings.amsxb, ColorRD.Black.amvqd());
+                        // 2D shapes that are not highlighted switch to the view's default
+                        // material. This replaces whatever was set above. Highlighted ones keep
+                        // the blended material.
+                        if (!series.IsHighlighted())
+                        {
+                            this.m_rd.anbca(this.m_view3D.anbtm);
+                        }
+                        if (series.m_pointStyle.m_shape2D.m_enumShape == Shape.Bitmap)
+                        {
+                            if (series.m_pointStyle.m_shape2D.m_bAntialiasing)
+                            {
+                                this.m_rd.angaa(0, ElvaRo.RenderingDefinitions.SamplerState.MinFilter, ElvaRo.RenderingDefinitions.TextureFilter.Linear);
+                                this.m_rd.angaa(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, ElvaRo.RenderingDefinitions.TextureFilter.Linear);
+                            }
+                            else
+                            {
+                                this.m_rd.angaa(0, ElvaRo.RenderingDefinitions.SamplerState.MinFilter, ElvaRo.RenderingDefinitions.TextureFilter.None);
+                                this.m_rd.angaa(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, ElvaRo.RenderingDefinitions.TextureFilter.None);
+                            }
+                        }
+                        this.m_rd.amwcq<RenderingEngineBase.Cull>(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvah, RenderingEngineBase.Cull.amtzx);
+                    }
+                    else
+                    {
+                        // 3D shapes clip against the view's planes. amvam follows series.anddh and
+                        // is set back to true at 153.
+                        this.m_rd.angee(this.amxrn(this.m_view3D), this.m_view3D.m_camera.anbdn);
+                        this.m_rd.amwcq(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvam, series.anddh);
+                        this.m_rd.angat(RenderingEngineBase.dmagn.amvet, this.m_mtxIdentity);
+                        this.m_rd.amwcq<RenderingEngineBase.Cull>(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvah, RenderingEngineBase.Cull.amvea);
+                    }
+                    // Enables amvao for 3D shapes and disables it for 2D shapes, overriding the
+                    // value set at 90.
+                    this.m_rd.amwcq(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvao, !isShape2D);
+                    // angal and angan(0) before the draw are matched by angao and angam after it.
+                    // amuym is then reset to transparent.
+                    if (useEffect)
+                    {
+                        this.amxsx(series, effectArg1, effectArg2, effectArg3, material);
+                        this.m_rd.angal();
+                        this.m_rd.angan(0);
+                    }
+                    bool approximateTransparency = false;
+                    // ShaderApproximation only defers an anggu call until after the draw.
+                    // OrderingTriangles calls anggo with the camera's anbdn, and only while andfj
+                    // is set.
+                    switch (series.m_transparencyRenderMode)
+                    {
+                        case TransparencyRenderMode.ShaderApproximation:
+                            approximateTransparency = true;
+                            break;
+                        case TransparencyRenderMode.OrderingTriangles:
+                            if (series.andfj)
+                            {
+                                this.m_rd.anggo(series.anddr, this.m_view3D.m_camera.anbdn);
+                            }
+                            break;
+                    }
+                    this.amxsu(series);
+                    this.m_rd.angdc(series.anddr);
+                    if (useEffect)
+                    {
+                        this.m_rd.angao();
+                        this.m_rd.angam();
+                        this.m_rd.angaq<RawColor4>(RenderingEngineBase.ShaderVariables.amuym, new RawColor4(0f, 0f, 0f, 0f));
+                    }
+                    if (isShape2D)
+                    {
+                        this.m_rd.amwcq<RenderingEngineBase.Cull>(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvah, RenderingEngineBase.Cull.amvea);
+                    }
+                    else
+                    {
+                        // The saved colour is put back only in the 3D branch.
+                        material.amwvw = savedColor;
+                        this.m_rd.amwcq(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvam, true);
+                    }
+                    // Clears the effect that amxsx may have installed with angai.
+                    this.m_rd.angai(null);
+                    if (approximateTransparency)
+                    {
+                        this.m_rd.anggu();
+                    }
+                }
+                if (series.m_bLineVisible && series.m_lineStyle != null && series.ancek != null)
+                {
+                    bool highlighted = false;
+                    ColorRD lineColor = series.m_lineStyle.amvlw;
+                    // Unlike points, a line also counts as highlighted when it is the view's
+                    // anaby.amuyx object. With Highlight.Off the colour is left unchanged.
+                    if (series == this.m_view3D.anaby.amuyx || series.IsHighlighted())
+                    {
+                        if (series.m_mouseHighlight == Highlight.Blink)
+                        {
+                            this.amwyx++;
+                            lineColor = this.amwyf;
+                            highlighted = true;
+                        }
+                        else if (series.m_mouseHighlight == Highlight.Simple)
+                        {
+                            lineColor = lineColor.amvqe(Extensions.amwga(DefaultColors.amysl), 50.0);
+                            highlighted = true;
+                        }
+                    }
+                    // Captured so the buffer colour can be restored after drawing. Multi-colour
+                    // lines instead call FreeDrawData.
+                    ColorRD originalLineColor = series.m_lineStyle.amvlw;
+                    if (highlighted)
+                    {
+                        this.m_rd.amthh(series.ancek, lineColor);
+                    }
+                    // Only Normal antialiasing turns amwcm on here. The None case sets it back to
+                    // true at 255.
+                    this.m_rd.amwcm(series.m_lineStyle.m_enumAntiAliasing == LineAntialias.Normal);
+                    // Built field by field so that only amvok carries the line colour. The other
+                    // fields come from the series material.
+                    ElvaRo.RenderingEngine.RenderingEngineBase.smchy lineMaterial = default(ElvaRo.RenderingEngine.RenderingEngineBase.smchy);
+                    lineMaterial.amvoj = series.m_material.anbah.amvoj;
+                    lineMaterial.amvok = lineColor;
+                    lineMaterial.amvol = series.m_material.anbah.amvol;
+                    lineMaterial.amwvw = series.m_material.anbah.amwvw;
+                    lineMaterial.amwvx = series.m_material.anbah.amwvx;
+                    bool withShading = series.m_lineStyle.m_enumLineOptimization == LineOptimization.NormalWithShading;
+                    this.amxtm(withShading);
+                    this.m_rd.anbca(this.m_view3D.anbtm);
+                    bool approximateLineTransparency = false;
+                    switch (series.m_transparencyRenderMode)
+                    {
+                        case TransparencyRenderMode.ShaderApproximation:
+                            approximateLineTransparency = true;
+                            break;
+                        case TransparencyRenderMode.OrderingTriangles:
+                            if (series.andfj)
+                            {
+                                this.m_rd.anggo(series.ancek, this.m_view3D.m_camera.anbdn);
+                            }
+                            break;
+                    }
+                    // andfj is cleared only here, after both the point buffer (134) and the line
+                    // buffer (203) have had their chance at anggo. If the line is not drawn, the
+                    // flag stays set.
+                    series.andfj = false;
+                    this.amxsu(series);
+                    this.m_rd.angdc(series.ancek);
+                    if (highlighted)
+                    {
+                        if (series.m_bMultiColorLine)
+                        {
+                            series.FreeDrawData();
+                        }
+                        else
+                        {
+                            this.m_rd.amthh(series.ancek, originalLineColor);
+                        }
+                    }
+                    // Per-point shapes (anddo) are drawn once at each anddq transform. This
+                    // happens only for non-Normal optimisation with a Solid pattern. anddt must be
+                    // at least as long as anddq, and its Index values must lie within the point
+                    // array for the point type.
+                    if (series.m_lineStyle.m_enumLineOptimization != LineOptimization.Normal && series.m_lineStyle.m_enumPattern == LinePattern.Solid && series.anddq != null && series.anddq.Length > 0)
+                    {
+                        if (series.m_bMultiColorLine)
+                        {
+                            for (int index = 0; index < series.anddq.Length; ++index)
+                            {
+                                this.m_rd.angat(RenderingEngineBase.dmagn.amvet, series.anddq[index]);
+                                int pointIndex = series.anddt[index].Index;
+                                // A highlighted line ignores per-point colours. Other point types
+                                // keep the previous amvok.
+                                if (highlighted)
+                                    lineMaterial.amvok = lineColor;
+                                else if (series.m_pointsType == PointsType3D.XYZ)
+                                    lineMaterial.amvok = Extensions.amwga(series.m_points[pointIndex].Color);
+                                else if (series.m_pointsType == PointsType3D.CompactPointsColor)
+                                    lineMaterial.amvok = ColorRD.FromArgb(series.m_pointsCompactColored[pointIndex].Color);
+                                this.m_rd.anbca(this.m_view3D.anbtm);
+                                this.m_rd.amthh(series.anddo, lineMaterial.amvok);
+                                this.m_rd.amwer(series.anddo);
+                            }
+                        }
+                        else
+                        {
+                            // Recolours anddo once for all copies and restores it afterwards, so
+                            // the stored colour is unchanged after the loop.
+                            if (highlighted)
+                                this.m_rd.amthh(series.anddo, lineColor);
+                            for (int index = 0; index < series.anddq.Length; ++index)
+                            {
+                                this.m_rd.angat(RenderingEngineBase.dmagn.amvet, series.anddq[index]);
+                                this.m_rd.amwer(series.anddo);
+                            }
+                            if (highlighted)
+                                this.m_rd.amthh(series.anddo, originalLineColor);
+                        }
+                    }
+                    if (series.m_lineStyle.m_enumAntiAliasing == LineAntialias.None)
+                    {
+                        this.m_rd.amwcm(true);
+                    }
+                    if (approximateLineTransparency)
+                    {
+                        this.m_rd.anggu();
+                    }
+                }
+                // Resets the world matrix, amvao, amsxb and material before the title box is drawn
+                // in screen space.
+                this.m_rd.angat(RenderingEngineBase.dmagn.amvet, this.m_mtxIdentity);
+                this.m_rd.amwcq(RenderingEngineBase.DrawingSettings.amvao, false);
+                this.m_rd.amwcq(RenderingEngineBase.DrawingSettings.amsxb, ColorRD.Black.amvqd());
+                this.m_rd.anbca(this.m_view3D.anbtm);
+                if (series.m_title.m_bVisible && !string.IsNullOrEmpty(series.m_title.m_strTitleText))
+                {
+                    // Projects the title's world offset to screen coordinates and truncates it to
+                    // whole pixels.
+                    SharpDX.Vector2 vector2 = this.m_view3D.anbtu(new SharpDX.Vector3((float)series.m_title.m_worldOffset.X, (float)series.m_title.m_worldOffset.Y, (float)series.m_title.m_worldOffset.Z), false);
+                    PointInt pointInt = new PointInt((int)vector2.X, (int)vector2.Y);
+                    if (series.m_title.amvlr.IsEmpty)
+                    {
+                        series.m_title.amvlr = this.amxcp(series.m_title.m_strTitleText, series.m_title.amuxw);
+                    }
+                    TextCreationParams textCreationParams = new TextCreationParams(series.m_title, series.m_title, series.m_title.m_strTitleText, new ElvaRo.RenderingDefinitions.PointFloat((float)pointInt.X, (float)pointInt.Y), series.m_title.amuxw, series.m_title.amvlw, 0.0f, 0.0f, series.m_title.m_dAngle, ref series.m_title.amvlr);
+                    // Shadow copies are added before the main text so they precede it in the list.
+                    titleTexts.AddRange((IEnumerable<TextCreationParams>)series.m_title.m_shadow.amzru(textCreationParams));
+                    titleTexts.Add(textCreationParams);
+                    this.m_rd.amwcq<ElvaRo.RenderingEngine.RenderingEngineBase.rsmpz>(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amuzz, RenderingEngineBase.rsmpz.amvfq);
+                    // Centres the box on the projected point. For example, an 80 × 20 title at
+                    // (200, 100) gives the rectangle (160, 90, 80, 20).
+                    RectangleRD rectangleRd = new RectangleRD((float)pointInt.X - series.m_title.amvlr.Width / 2f, (float)pointInt.Y - series.m_title.amvlr.Height / 2f, series.m_title.amvlr.Width, series.m_title.amvlr.Height);
+                    ElvaRo.RenderingDefinitions.PointFloat mixPoint = new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f);
+                    this.amxwq(rectangleRd, mixPoint, series.m_title.m_fill, false, RectangleRD.Empty, series.m_title.m_dAngle, series.m_title.m_border.m_style, (float)series.m_title.m_border.m_dWidth, series.m_title.m_border.amyme, series.m_title.m_border.amymf, false);
+                }
+                this.m_rd.angef();
+            }
+        }
+
+        internal void amxsx(ElvaRo.WPF.ChartingMVVM.Series3D.PointLineSeries3D series, int effectArg1, int effectArg2, int effectArg3, ElvaRo.RenderingEngine.RenderingEngineBase.smchy material)
+        {
+            // Creates and installs an effect only when angge is false. The fourth flag argument is
+            // always 0. Angge is checked again after this, because if it is still false no shader
+            // variable is set.
+            if (!this.m_rd.angge())
+            {
+                this.m_rd.angai(this.m_rd.angak(EffectFlags.BasicEffect, new int[4] { effectArg1, effectArg2, effectArg3, 0 }));
+            }
+            if (this.m_rd.angge())
+            {
+                bool isShape2D = series.m_pointStyle.m_shapeType == ShapeType.Shape2D;
+                this.m_rd.angap(RenderingEngineBase.ShaderPassVariables.amuzh);
+                this.m_rd.angaq(RenderingEngineBase.ShaderVariables.amuzl, this.m_view3D.m_camera.anbdv);
+                this.m_rd.angaq(RenderingEngineBase.ShaderVariables.amvaa, this.m_view3D.m_camera.anbdn);
+                if (isShape2D)
+                {
+                    // The amvad/amvab pairs select the shading mode: 16/7 with the amtqi texture
+                    // for bitmaps, 0/6 for other 2D shapes, and 0/0 with the amuu colour for 3D
+                    // shapes. m_pointStyle, and m_shape2D for 2D shapes, must be non-null.
+                    if (series.m_pointStyle.m_shape2D.m_enumShape == Shape.Bitmap)
+                    {
+                        this.m_rd.angaq(RenderingEngineBase.ShaderVariables.amvad, 16);
+                        this.m_rd.angaq(RenderingEngineBase.ShaderVariables.amvab, 7);
+                        this.m_rd.angar(RenderingEngineBase.ShaderVariables.amoa, series.m_pointStyle.m_shape2D.amtqi);
+                    }
+                    else
+                    {
+                        this.m_rd.angaq(RenderingEngineBase.ShaderVariables.amvad, 0);
+                        this.m_rd.angaq(RenderingEngineBase.ShaderVariables.amvab, 6);
+                    }
+                }
+                else
+                {
+                    this.m_rd.angaq(RenderingEngineBase.ShaderVariables.amvad, 0);
+                    this.m_rd.angaq(RenderingEngineBase.ShaderVariables.amvab, 0);
+                    this.m_rd.angaq(RenderingEngineBase.ShaderVariables.amuu, Extensions.amvry(material.amvol));
+                }
+                // Negative half-extents of the view box. For example, a width of 200 sends -100.
+                this.m_rd.angaq(RenderingEngineBase.ShaderVariables.amvq, (float)(-this.m_view3D.m_dimensions.m_dWidth / 2.0));
+                this.m_rd.angaq(RenderingEngineBase.ShaderVariables.anb, (float)(-this.m_view3D.m_dimensions.m_dHeight / 2.0));
+                this.m_rd.angaq(RenderingEngineBase.ShaderVariables.amy, (float)(-this.m_view3D.m_dimensions.m_dDepth / 2.0));
+                this.m_rd.angaq(RenderingEngineBase.ShaderVariables.amss, this.amxez ? 1 : 0);
+                // Reciprocal of the control size in pixels. For example, 800 × 600 gives (0.00125,
+                // 0.001667). Because the ints are cast to float first, a zero size gives Infinity
+                // instead of throwing.
+                this.m_rd.angaq(RenderingEngineBase.ShaderVariables.amst, new SharpDX.Vector2(1f / (float)this.amwza, 1f / (float)this.amwyz));
+                // A non-highlighted series sends a fully transparent amvaf. The caller has already
+                // set material.amwvw to all-zero in that case.
+                if (series.IsHighlighted())
+                {
+                    this.m_rd.angaq(RenderingEngineBase.ShaderVariables.amvaf, Extensions.amvry(material.amwvw));
+                }
+                else
+                {
+                    this.m_rd.angaq(RenderingEngineBase.ShaderVariables.amvaf, new RawColor4(0f, 0f, 0f, 0f));
+                }
+                this.m_rd.angas();
+                this.amxrr(this.m_view3D);
+            }
+        }
+
+        /// <summary>
+        /// Collects the items of all visible bar series, gives each a depth key from the camera's
+        /// anbdn, sorts them, and draws bars and labels in that order.
+        /// </summary>
+        private void amxsy(List<ElvaRo.WPF.ChartingMVVM.Series3D.BarSeries3D> barSeriesList)
+        {
+            // With no view, reports a recoverable NullReference message and draws nothing.
+            if (this.m_view3D == null)
+            {
+                this.amxpa(MessageSeverity.RecoverableError, MessageType.NullReference, this.m_rd, RenderingEngineBase.EffectPassNames.amvaj, null, false, null);
+            }
+            else
+            {
+                List<ElvaRo.WPF.ChartingMVVM.Helpers.em> any_new = new List<Helpers.em>();
+                foreach (ElvaRo.WPF.ChartingMVVM.Series3D.BarSeries3D barSeries3d in barSeriesList)
+                {
+                    if (barSeries3d.m_bVisible)
+                    {
+                        if (barSeries3d.anbiq)
+                        {
+                            if (barSeries3d != null)
+                            {
+                                barSeries3d.anglb(this.m_view3D);
+                            }
+                            barSeries3d.anbbk();
+                        }
+                        any_new.AddRange((IEnumerable<ElvaRo.WPF.ChartingMVVM.Helpers.em>)barSeries3d.andcf);
+                    }
+                }
+                foreach (ElvaRo.WPF.ChartingMVVM.Helpers.em item in any_new)
+                {
+                    item.anbav(this.m_view3D.m_camera.anbdn);
+                }
+                Comparison<ElvaRo.WPF.ChartingMVVM.Helpers.em> comparison = new Comparison<ElvaRo.WPF.ChartingMVVM.Helpers.em>(this.amxsz);
+                any_new.Sort(comparison);
+                List<ElvaRo.WPF.ChartingMVVM.Helpers.eq> clipPlanes = this.amxrn(this.m_view3D);
+                this.m_rd.angee(clipPlanes, this.m_view3D.m_camera.anbdn);
+                this.m_rd.angat(ElvaRo.RenderingEngine.RenderingEngineBase.dmagn.amvej, this.m_view3D.m_camera.anbdl);
+                this.m_rd.angat(ElvaRo.RenderingEngine.RenderingEngineBase.dmagn.amvek, this.m_view3D.m_camera.anbdo);
+                this.m_rd.amwcq(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvao, true);
+                this.m_view3D.anady();
+                RectangleRD viewport = this.m_view3D.anabs;
+                this.m_rd.amwbu(viewport);
+                foreach (ElvaRo.WPF.ChartingMVVM.Helpers.em item in any_new)
+                {
+                    ElvaRo.WPF.ChartingMVVM.Series3D.BarSeries3D barSeries = item.amzog;
+                    // The viewport is set again for every item because drawing a value label or
+                    // title (421, 440) switches it to the whole control area, 0,0 to amwza ×
+                    // amwyz.
+                    this.m_rd.anggi(viewport);
+                    this.m_rd.angat(ElvaRo.RenderingEngine.RenderingEngineBase.dmagn.amvet, item.anbcv);
+                    if (item.anbap != null)
+                    {
+                        this.m_rd.anghs(this.m_view3D.m_camera.anbdv);
+                        ElvaRo.RenderingEngine.RenderingEngineBase.smchy material = barSeries.m_material.anbah;
+                        // Any highlight mode other than Blink uses the default highlight colour.
+                        if (item.amzog.IsHighlighted())
+                        {
+                            ColorRD rhs;
+                            if (item.amzog.m_mouseHighlight == Highlight.Blink)
+                            {
+                                barSeries.amyys = true;
+                                this.amwyx++;
+                                rhs = this.amwyf;
+                            }
+                            else
+                            {
+                                barSeries.amyys = true;
+                                rhs = Extensions.amwga(DefaultColors.amysl);
+                            }
+                            material.amwvw = material.amwvw.amvqe(rhs, 50.0);
+                        }
+                        else
+                        {
+                            barSeries.amyys = false;
+                        }
+                        this.m_rd.anbca(material);
+                        // amvao is on only while the bar mesh itself is drawn.
+                        this.m_rd.amwcq<ElvaRo.RenderingEngine.RenderingEngineBase.rsmpz>(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amuzz, RenderingEngineBase.rsmpz.amvfq);
+                        this.m_rd.amwcq(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvao, true);
+                        if (item.anbap != null)
+                        {
+                            this.m_rd.angdc(item.anbap);
+                        }
+                        this.m_rd.amwcq(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvao, false);
+                    }
+                    if (item.anbct != null)
+                    {
+                        this.m_view3D.anady();
+                        // Labels are anchored at the projected Maximum corner of the item's anbcx
+                        // box.
+                        SharpDX.Vector2 vector2 = this.m_view3D.anbtu(item.anbcx.Maximum, false);
+                        // The value label style belongs to the series and is shared by its items,
+                        // so its text is overwritten just before each item's label is drawn.
+                        barSeries.m_valueLabelStyle.m_strTitleText = item.anbct;
+                        // With flat shading, amvab is switched to Gouraud for the label and then
+                        // back to Flat. The camera's anbdv is applied again after each viewport
+                        // change.
+                        if (this.m_view3D.m_bUseFlatShading)
+                        {
+                            this.m_rd.amwcq(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvab, Extensions.amwih(ShadeMode.Gouraud));
+                        }
+                        this.m_rd.anggi(new RectangleRD(0.0f, 0.0f, (float)this.amwza, (float)this.amwyz));
+                        this.m_view3D.anady();
+                        this.m_rd.anghs(this.m_view3D.m_camera.anbdv);
+                        this.amxtc(new PointFloat(vector2.X, vector2.Y), barSeries.m_valueLabelStyle);
+                        if (this.m_view3D.m_bUseFlatShading)
+                        {
+                            this.m_rd.amwcq(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvab, Extensions.amwih(ShadeMode.Flat));
+                        }
+                        this.m_view3D.anady();
+                        this.m_rd.anghs(this.m_view3D.m_camera.anbdv);
+                    }
+                    if (item.anbcu != null && item.anbcu.m_bVisible)
+                    {
+                        this.m_view3D.anady();
+                        SharpDX.Vector2 vector2 = this.m_view3D.anbtu(item.anbcx.Maximum, false);
+                        if (this.m_view3D.m_bUseFlatShading)
+                        {
+                            this.m_rd.amwcq(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvab, Extensions.amwih(ShadeMode.Gouraud));
+                        }
+                        this.m_rd.anggi(new RectangleRD(0.0f, 0.0f, (float)this.amwza, (float)this.amwyz));
+                        this.m_view3D.anady();
+                        this.m_rd.anghs(this.m_view3D.m_camera.anbdv);
+                        this.amxtc(new PointFloat(vector2.X, vector2.Y), item.anbcu);
+                        if (this.m_view3D.m_bUseFlatShading)
+                        {
+                            this.m_rd.amwcq(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvab, Extensions.amwih(ShadeMode.Flat));
+                        }
+                        this.m_view3D.anady();
+                        this.m_rd.anghs(this.m_view3D.m_camera.anbdv);
+                    }
+                }
+                if (this.m_view3D.m_bUseFlatShading)
+                {
+                    this.m_rd.amwcq(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvab, Extensions.amwih(ShadeMode.Gouraud));
+                }
+                if (this.m_view3D.m_bUseFlatShading)
+                {
+                    this.m_rd.amwcq(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvab, Extensions.amwih(ShadeMode.Flat));
+                }
+                this.m_rd.amwcq<ElvaRo.RenderingEngine.RenderingEngineBase.rsmpz>(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amuzz, RenderingEngineBase.rsmpz.amvfq);
+                this.m_rd.angat(ElvaRo.RenderingEngine.RenderingEngineBase.dmagn.amvet, this.m_mtxIdentity);
+                this.m_rd.amwcq(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvao, false);
+                this.m_rd.amwcq(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amsxb, ColorRD.Black.amvqd());
+                this.m_rd.anbca(this.m_view3D.anbtm);
+                this.m_rd.angef();
+            }
+        }
+
+        /// <summary>
+        /// Sorts in descending order of anbat: a larger anbat returns -1 and comes first. For
+        /// example, values 3, 1, 2 sort to 3, 2, 1. Equal values return 0, and List.Sort is not
+        /// stable, so equal items may swap places between frames.
+        /// </summary>
+        private int amxsz(Helpers.em first, Helpers.em second)
+        {
+            if (first.anbat < second.anbat)
+                return 1;
+            return second.anbat >= first.anbat ? 0 : -1;
+        }
+
+        /// <summary>
+        /// Draws the mesh models for one rendering order. When none is visible, it returns before
+        /// any render state is changed.
+        /// </summary>
+        private void amxta(MeshModelRenderingOrder renderingOrder)
+        {
+            List<ElvaRo.WPF.ChartingMVVM.Views.View3D.MeshModel> meshmodels = this.m_view3D.anbod();
+            int visibleCount = 0;
+            foreach (ElvaRo.WPF.ChartingMVVM.Views.View3D.MeshModel meshModel in meshmodels)
+            {
+                if (meshModel != null && meshModel.m_bVisible && meshModel.m_meshModelRenderingOrder == renderingOrder)
+                {
+                    // Rebuilds a model when anbiq is set or when its anbil or amuxh data is
+                    // missing.
+                    if (meshModel.anbiq || meshModel.anbil == null || meshModel.anbil.amuxh == null)
+                    {
+                        meshModel.anglb(this.m_view3D);
+                        meshModel.anbbk();
+                    }
+                    ++visibleCount;
+                }
+            }
+            if (visibleCount <= 0)
+                return;
+            List<Helpers.eq> list = this.amxrn(this.m_view3D);
+            this.m_rd.angee(list, this.m_view3D.m_camera.anbdn);
+            this.m_rd.angat(ElvaRo.RenderingEngine.RenderingEngineBase.dmagn.amvej, this.m_view3D.m_camera.anbdl);
+            this.m_rd.angat(ElvaRo.RenderingEngine.RenderingEngineBase.dmagn.amvek, this.m_view3D.m_camera.anbdo);
+            this.m_rd.amwcq<ElvaRo.RenderingEngine.RenderingEngineBase.rsmpz>(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amuzz, RenderingEngineBase.rsmpz.amvfq);
+            // The sampler uses anisotropic min and mag filtering with no mip filter. These
+            // settings are shared by all models in this pass.
+            this.m_rd.angaa(0, ElvaRo.RenderingDefinitions.SamplerState.BorderColor, 0);
+            this.m_rd.angaa(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, ElvaRo.RenderingDefinitions.TextureFilter.Anisotropic);
+            this.m_rd.angaa(0, ElvaRo.RenderingDefinitions.SamplerState.MinFilter, ElvaRo.RenderingDefinitions.TextureFilter.Anisotropic);
+            this.m_rd.angaa(0, ElvaRo.RenderingDefinitions.SamplerState.MipFilter, ElvaRo.RenderingDefinitions.TextureFilter.None);
+            foreach (ElvaRo.WPF.ChartingMVVM.Views.View3D.MeshModel meshModel in meshmodels)
+            {
+                if (meshModel.m_bVisible && meshModel.m_meshModelRenderingOrder == renderingOrder && meshModel.anbil != null)
+                {
+                    ColorRD colorRd_CurrentFill = ColorRD.Empty;
+                    ColorRD wireframeColor = ColorRD.Empty;
+                    ColorRD highlightFillColor = ColorRD.Empty;
+                    ColorRD emmlDColor = ColorRD.Empty;
+                    // Addressing for U, V and W comes from the model's anbif value cast to the
+                    // engine's mode.
+                    this.m_rd.angaa(0, ElvaRo.RenderingDefinitions.SamplerState.AddressU, (RenderingEngineBase.TextureAddressMode)meshModel.anbif);
+                    this.m_rd.angaa(0, ElvaRo.RenderingDefinitions.SamplerState.AddressV, (RenderingEngineBase.TextureAddressMode)meshModel.anbif);
+                    this.m_rd.angaa(0, ElvaRo.RenderingDefinitions.SamplerState.AddressW, (RenderingEngineBase.TextureAddressMode)meshModel.anbif);
+                    this.m_rd.amwcq<Cull>(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvah, meshModel.m_cull);
+                    this.m_rd.angat(ElvaRo.RenderingEngine.RenderingEngineBase.dmagn.amvet, meshModel.amtbu);
+                    if (meshModel.m_bRenderFill && meshModel.anbil != null)
+                        colorRd_CurrentFill = meshModel.anbil.amwpn.amwph.amwvw;
+                    if (meshModel.m_bRenderWireframe)
+                    {
+                        meshModel.anbjd();
+                        if (meshModel.anbim != null)
+                            wireframeColor = meshModel.anbim.amwpn.amwph.amwvw;
+                    }
+                    if (meshModel.IsHighlighted())
+                    {
+                        if (meshModel.m_mouseHighlight == Highlight.Blink)
+                        {
+                            this.amwyx++;
+                            emmlDColor = this.amwyf;
+                        }
+                        else
+                            emmlDColor = Extensions.amwga(DefaultColors.amysl);
+                        // Meshes blend the highlight at weight 25.0, while point, bar and line
+                        // highlights use 50.0. highlightFillColor stays Empty when the mesh is not
+                        // highlighted.
+                        if (meshModel.anbil != null)
+                            highlightFillColor = meshModel.anbil.amwpn.amwph.amwvw.amvqe(emmlDColor, 25.0);
+                    }
+                    // The fill and wireframe colours captured above are written back after angck.
+                    // This keeps the stored amwph.amwvw values as they were before the call. Each
+                    // is restored only if it was captured, so a non-Empty value is required.
+                    if (meshModel.anbil != null)
+                    {
+                        this.m_rd.angck(meshModel.anbil, meshModel.anbim, meshModel.m_bRenderFill, meshModel.m_bRenderWireframe, (RenderingEngineBase.Cull)meshModel.m_cull, Extensions.amwih(meshModel.m_shadeMode), highlightFillColor);
+                        if (!colorRd_CurrentFill.IsEmpty)
+                            meshModel.anbil.amwpn.amwph.amwvw = colorRd_CurrentFill;
+                    }
+                    if (!wireframeColor.IsEmpty && meshModel.anbim != null)
+                        meshModel.anbim.amwpn.amwph.amwvw = wireframeColor;
+                }
+            }
+            // Restores the identity matrix, Gouraud shading, amtzx culling and the default
+            // material for later drawing.
+            this.m_rd.angat(ElvaRo.RenderingEngine.RenderingEngineBase.dmagn.amvet, this.m_mtxIdentity);
+            this.m_rd.amwcq(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvab, Extensions.amwih(ShadeMode.Gouraud));
+            this.m_rd.amwcq<RenderingEngineBase.Cull>(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvah, RenderingEngineBase.Cull.amtzx);
+            this.m_rd.anbca(this.m_view3D.anbtm);
+        }
+
+        /// <summary>
+        /// Returns the input unchanged unless the mesh is the view's anaby.amuyx object with
+        /// highlight enabled. In that case it returns a new material with amwvw blended at 50.0.
+        /// Modes other than Blink and Simple blend amwvw with itself.
+        /// </summary>
+        private ElvaRo.RenderingEngine.RenderingEngineBase.smchy amxtb(ElvaRo.RenderingEngine.RenderingEngineBase.smchy material, ElvaRo.WPF.ChartingMVVM.Views.View3D.MeshModel meshModel)
+        {
+            if (this.m_view3D.anaby.amuyx == meshModel && meshModel.m_mouseHighlight != Highlight.Off)
+            {
+                ElvaRo.RenderingEngine.RenderingEngineBase.smchy withoutLight = default(ElvaRo.RenderingEngine.RenderingEngineBase.smchy);
+                withoutLight.amvoj = material.amvoj;
+                withoutLight.amvok = material.amvok;
+                ColorRD rhs = material.amwvw;
+                if (meshModel.m_mouseHighlight == Highlight.Blink)
+                {
+                    this.amwyx++;
+                    rhs = this.amwyf;
+                }
+                else if (meshModel.m_mouseHighlight == Highlight.Simple)
+                    rhs = Extensions.amwga(DefaultColors.amysl);
+                withoutLight.amwvw = material.amwvw.amvqe(rhs, 50.0);
+                withoutLight.amwvx = material.amwvx;
+                withoutLight.amvol = material.amvol;
+                return withoutLight;
+            }
+            return material;
+        }
+
+        /// <summary>
+        /// Draws a 3D title box and its texts centred on a screen position. The title must have its
+        /// fill, border and shadow set.
+        /// </summary>
+        private void amxtc(PointFloat position, ElvaRo.WPF.ChartingMVVM.Titles.SeriesTitle3DBase title)
+        {
+            // Measures the title only when no size is cached yet.
+            if ((title.amvlr == RectangleRD.Empty))
+            {
+                title.amvlr = this.amxcp(title.m_strTitleText, title.amuxw);
+            }
+            List<TextCreationParams> textCreationParamsList = new List<TextCreationParams>();
+            ElvaRo.RenderingDefinitions.PointFloat pos = new ElvaRo.RenderingDefinitions.PointFloat(position.X, position.Y);
+            TextCreationParams creationParams = new TextCreationParams(title, title, title.m_strTitleText, pos, title.amuxw, title.amvlw, 0.0f, 0.0f, title.m_dAngle, ref title.amvlr);
+            if (((object)title == this.amwxz.anaby.amuyx && title.m_mouseHighlight != Highlight.Off))
+            {
+                creationParams.amvlw = this.amxwu(title);
+            }
+            textCreationParamsList.AddRange((IEnumerable<TextCreationParams>)title.m_shadow.amzru(creationParams));
+            textCreationParamsList.Add(creationParams);
+            // The box is centred on the position amxqe returns for the text, not on the requested
+            // position.
+            ElvaRo.RenderingDefinitions.PointFloat drawnTextPosition = this.amxqe(creationParams, this.amxcp);
+            RectangleRD rectangleRd = new RectangleRD(drawnTextPosition.X - title.amvlr.Width / 2f, drawnTextPosition.Y - title.amvlr.Height / 2f, title.amvlr.Width, title.amvlr.Height);
+
+            // Truncation toward zero. For example, a rectangle at (130.7, 75.2) sized 40 × 10
+            // stores (130, 75, 40, 10), and -3.6 stores -3.
+            title.anbzg.X = (int)rectangleRd.Location.X;
+            title.anbzg.Y = (int)rectangleRd.Location.Y;
+            title.anbzg.Width = (int)rectangleRd.Size.Width;
+            title.anbzg.Height = (int)rectangleRd.Size.Height;
+            title.anbzm();
+
+            if (this.m_rd.anfzt() == FeatureNumberViewPie3D)
+            {
+                this.m_rd.angep();
+            }
+            // Titles use amvfp here, where the other drawing uses amvfq.
+            this.m_rd.amwcq<ElvaRo.RenderingEngine.RenderingEngineBase.rsmpz>(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amuzz, RenderingEngineBase.rsmpz.amvfp);
+            ElvaRo.RenderingDefinitions.PointFloat mixPoint = new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f);
+            // The box is drawn before the texts, so the text lands over the fill.
+            this.amxwq(rectangleRd, mixPoint, title.m_fill, false, RectangleRD.Empty, title.m_dAngle, title.m_border.m_style, (float)title.m_border.m_dWidth, title.m_border.amyme, title.m_border.amymf, false);
+            this.m_rd.amwbs(textCreationParamsList, false);
+            this.m_rd.amwcq(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvac, true);
+            this.m_rd.angau(this.m_view3D.m_bUseFlatShading);
+        }
+
+        private void amxtd(ElvaRo.WPF.ChartingMVVM.Series3D.SurfaceSeries3DBase series)
+        {
+            bool fadeAway = false;
+            float fadeFactor = 0.0f;
+            if (series.m_dFadeAway > 0.0)
+            {
+                fadeAway = true;
+                // Converts the percentage to a multiplier. For example, 25 gives 0.75 and 100
+                // gives 0. Values above 100 go negative and are clamped to 0. A fade of 0, a
+                // negative fade or NaN fails the test above, so the multiplier stays at 1 (see
+                // 639).
+                fadeFactor = 1f - (float)series.m_dFadeAway / 100f;
+                if (fadeFactor > 1.0)
+                    fadeFactor = 1f;
+                if (fadeFactor < 0.0)
+                    fadeFactor = 0.0f;
+            }
+            // Returns after computing the factor but before setting anything when angge reports
+            // false. In that case no fade variables reach the shader.
+            if (!this.m_rd.angge())
+                return;
+            // Both branches send the same depth range, from -depth/2 to +depth/2, and the same
+            // amud of 1. Only amua differs: the fade multiplier here, 1 otherwise.
+            if (fadeAway)
+            {
+                this.m_rd.angaq(RenderingEngineBase.ShaderVariables.amvaс, (float)(-this.m_view3D.m_dimensions.m_dDepth / 2.0));
+                this.m_rd.angaq(RenderingEngineBase.ShaderVariables.amud, 1f);
+                this.m_rd.angaq(RenderingEngineBase.ShaderVariables.amvc, (float)(this.m_view3D.m_dimensions.m_dDepth / 2.0));
+                this.m_rd.angaq(RenderingEngineBase.ShaderVariables.amua, fadeFactor);
+                this.m_rd.angas();
+            }
+            else
+            {
+                this.m_rd.angaq(RenderingEngineBase.ShaderVariables.amvaс, (float)(-this.m_view3D.m_dimensions.m_dDepth / 2.0));
+                this.m_rd.angaq(RenderingEngineBase.ShaderVariables.amud, 1f);
+                this.m_rd.angaq(RenderingEngineBase.ShaderVariables.amvc, (float)(this.m_view3D.m_dimensions.m_dDepth / 2.0));
+                this.m_rd.angaq(RenderingEngineBase.ShaderVariables.amua, 1f);
+                this.m_rd.angas();
+            }
+        }
+    }
+    #endregion
+}

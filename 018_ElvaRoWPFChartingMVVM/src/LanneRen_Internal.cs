@@ -1,0 +1,904 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Drawing;
+using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
+using ElvaRo;
+using ElvaRo.WPF.ChartingMVVM.Charts;
+using ElvaRo.WPF.ChartingMVVM.Annotations;
+using ElvaRo.WPF.ChartingMVVM.Series;
+using ElvaRo.WPF.ChartingMVVM.Axes;
+using ElvaRo.WPF.ChartingMVVM;
+using ElvaRo.WPF.ChartingMVVM.Utility;
+using System.Windows.Media.Imaging;
+using System.Windows;
+using System.Windows.Controls;
+using System.IO;
+using ElvaRo.WPF.ChartingMVVM.Maps;
+using System.Drawing.Imaging;
+using ElvaRo.RenderingDefinitions;
+
+
+namespace ElvaRo.WPF.ChartingMVVM
+{
+    /// <summary>
+    /// Chart control.
+    /// </summary>
+    public sealed partial class LanneRen : ContentControl, System.Windows.IWeakEventListener, ElvaRo.WPF.ChartingMVVM.IChartNode, ElvaRo.WPF.ChartingMVVM.IChartNodeInt
+    {
+        #region xy render
+
+        void AdjustTransform(int iNumOfActiveXAxes)
+        {
+            for (int iXIndex = 0; iXIndex < iNumOfActiveXAxes; iXIndex++)
+            {
+                AxisX axisX = m_viewXY.m_listXAxes[iXIndex];
+                int iIndex = axisX.m_iGridSegmentIndex;
+                bool bTransformReset = false;
+                // The window is reset to amxhk for every axis, so a segment window set for the
+                // previous axis never carries over.
+                amxhg.SetWindow(amxhk);
+                // An axis whose segment index is out of range keeps the amxhk window.
+                if (0 <= iIndex && iIndex < m_viewXY.m_segmentLayout.SegmentCount)
+                {
+                    axisX.m_rdAxisPosition = GetAxisY4Chart(axisX);
+                    // The horizontal extent comes from the axis and the vertical extent from its
+                    // graph segment.
+                    RectangleRD rectangle = new RectangleRD( 
+                        axisX.m_rdAxisPosition.Left,
+                        m_viewXY.m_segmentLayout.SegmentTops[iIndex],
+                        axisX.m_rdAxisPosition.Width,
+                        m_viewXY.m_segmentLayout.SegmentBottoms[iIndex] - m_viewXY.m_segmentLayout.SegmentTops[iIndex]);
+
+                    amxhg.SetWindow(rectangle);
+                    bTransformReset = true;
+                }
+                
+                // Each break range is written separately with its own begin and end, and
+                // m_iBreakIndex is set to that break before each call.
+                if (axisX.XAxisBreak.m_listBreaks != null)
+                {
+                    for (int iBreak = 0; iBreak < axisX.XAxisBreak.m_listBreaks.Count; iBreak++)
+                    {
+                        axisX.m_iBreakIndex = iBreak;
+                        WriteXAxisRange(axisX, 0, 1, axisX.XAxisBreak.m_listBreaks[iBreak].m_dBegin, axisX.XAxisBreak.m_listBreaks[iBreak].m_dEnd, iXIndex, axisX.XAxisBreak.m_listBreaks[iBreak]);
+                    }
+                }
+                else
+                {
+                    axisX.m_iBreakIndex = 0;
+                    WriteXAxisRange(axisX, 0, 1, axisX.m_dMinimum, axisX.m_dMaximum, iXIndex, null);
+                }
+
+                // The window is set back to Empty only when a segment window was set; otherwise
+                // amxhk stays in place.
+                if (bTransformReset)
+                {
+                    amxhg.SetWindow(RectangleRD.Empty);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Order matters here. Caching stops and the cached view is cleared before amxhg is
+        /// disposed, and amxhg is then left null; WriteMap returns early while it is null. The
+        /// graph is recalculated for the new render state before proportions and title rotations
+        /// are reset.
+        /// </summary>
+        private void AdjustPositionAndForceTransformToCurrent(ChartRenderState renderState, bool bStopCaching)
+        {
+            if (bStopCaching)
+            {
+                StopCaching("");
+            }
+            SetCacheCurrentXY(null);
+            amxhg.Dispose();
+
+            amxhg = null;
+            amwyn = renderState;
+            m_viewXY.ForceGraphCalculation(false);
+            ApplyProportionChange();
+            ClearPositionOfTitles();
+        }
+
+        RectangleRD ApplyPrintingScaling(RectangleRD a_rdRect)
+        {
+            RectangleRD rdRect = a_rdRect;
+            if (amxbs == true)
+            {
+                // Width and height are scaled separately and truncated by the int cast, while the
+                // position is kept. Example: a width of 301 with amxbu 0.5 becomes 150.
+                rdRect.Width = (int)(a_rdRect.Width * amxbu);
+                rdRect.Height = (int)(a_rdRect.Height * amxbv);
+            }
+            return rdRect;
+        }
+
+        private void WriteAnnotationsOfAxis(AxisX axisX, double dMin, double dMax, int iSegmentIndex, int iXIndex, RectangleRD rdClip, bool bBehindAxes, bool bBehind, AxisBreakRange breakRange = null)
+        {
+            List<GraphicPrimitive> listGrouped = new List<GraphicPrimitive>();
+            foreach (AnnotationXY annotation in m_viewXY.m_listAnnotations)
+            {
+                if (annotation != null)
+                {
+                    // Every non-null annotation is prepared, including those filtered out below.
+                    annotation.PrepareForRendering(m_viewXY);
+                }
+                if (annotation != null && annotation.m_bVisible && annotation.m_axisX == axisX && annotation.m_bBehind == bBehind && annotation.m_bRenderBehindAxes == bBehindAxes)
+                {
+                    // Elements from an earlier pass are cleared so they are not grouped twice.
+                    annotation.m_listGraphicElements.Clear();
+                    // Only annotations that produced non-empty bounds and use layer grouping are
+                    // collected. They are rendered together in one call after the loop.
+                    if (WriteAnnotationXY(dMin, dMax, iSegmentIndex, iXIndex, rdClip, annotation, breakRange) != RectangleRD.Empty && annotation.m_bLayerGrouping)
+                    {
+                        listGrouped.AddRange(annotation.m_listGraphicElements);
+                    }
+                }
+            }
+            amxhg.RenderMany(listGrouped);
+        }
+
+
+        /// <summary>
+        /// Only visible axes get their title rotation reset; hidden axes keep their value.
+        /// </summary>
+        void ClearPositionOfTitles()
+        {
+            if (m_viewXY == null)
+            {
+                return;
+            }
+            if (m_viewXY.m_listXAxes != (List<AxisX>)null)
+            {
+                foreach (AxisX axis in (IEnumerable<AxisX>)m_viewXY.m_listXAxes ?? (IEnumerable<AxisX>)new AxisX[0])
+                {
+                    if (axis.m_bVisible)
+                    {
+                        axis.m_title.m_fCalculatedRotation = -1f;
+                    }
+                }
+            }
+            if (m_viewXY.m_listYAxes != (List<AxisY>)null)
+            {
+                foreach (AxisY axis in (IEnumerable<AxisY>)m_viewXY.m_listYAxes ?? (IEnumerable<AxisY>)new AxisY[0])
+                {
+                    if (axis.m_bVisible)
+                    {
+                        axis.m_title.m_fCalculatedRotation = -1f;
+                    }
+                }
+            }
+        }
+
+        private void WriteMapTiles(bool aboveMapLayers)
+        {
+            if (m_viewXY == null || m_viewXY.m_map == null || m_viewXY.m_map.m_listTileLayers == null)
+            {
+                return;
+            }
+            // Both the window and the transform are saved here and restored at the end, so tile
+            // drawing leaves the caller's state as it found it.
+            RectangleRD rect = amxhg.GetWindow();
+            amxhg.SetWindow(m_viewXY.m_rdInnerPosition);
+
+            System.Drawing.Drawing2D.Matrix matrix;
+            if (amxhf.m_renderState == ChartRenderState.dxStateBufferRenderingMode)
+            {
+                matrix = amxhg.m_bufferRenderingMode.m_matrixTransform;
+            }
+            else
+            {
+                matrix = amxhg.m_graphics.Transform;
+            }
+
+            // Outside paint-window state the current transform is set aside before tiles draw: it
+            // is saved in buffer mode and reset otherwise. In paint-window state it is kept.
+            if (amxhf.m_renderState != ChartRenderState.dx_paint_window)
+            {
+                if (amxhf.m_renderState == ChartRenderState.dxStateBufferRenderingMode)
+                {
+                    amxhg.m_bufferRenderingMode.SaveTransform();
+                }
+                else
+                {
+                    amxhg.m_graphics.ResetTransform();
+                }
+            }
+
+            foreach (TileLayer layer in m_viewXY.m_map.m_listTileLayers)
+            {
+                // aboveMapLayers selects the tiles flagged to draw above or below the vector
+                // layers.
+                if (layer.m_bVisible && layer.m_bAboveVectorMap == aboveMapLayers)
+                {
+                    layer.RenderInsideMap(false);
+                }
+            }
+
+            if (amxhf.m_renderState == ChartRenderState.dxStateBufferRenderingMode)
+            {
+                amxhg.m_bufferRenderingMode.m_matrixTransform = matrix;
+            }
+            else
+            {
+                amxhg.m_graphics.Transform = matrix;
+            }
+
+
+            amxhg.SetWindow(rect);
+        }
+
+        private void WriteLicenseString()
+        {
+
+            System.Drawing.Drawing2D.Matrix matrix = null;
+            if (amxhf.m_renderState == ChartRenderState.dxStateBufferRenderingMode)
+            {
+                matrix = amxhg.m_bufferRenderingMode.m_matrixTransform;
+            }
+            else
+            {
+                matrix = amxhg.m_graphics.Transform;
+            }
+
+            bool bSatelliteTilesFound = false;
+            bool bOSMTilesFound = false;
+            if (m_viewXY != null && m_viewXY.m_map != null && 0 < m_viewXY.m_map.m_listTileLayers.Count)
+            {
+                foreach (TileLayer layer in m_viewXY.m_map.m_listTileLayers)
+                {
+                    if (layer.m_bVisible)
+                    {
+                        if (layer.m_layerType == TileLayer.LayerType.Satellite)
+                        {
+                            bSatelliteTilesFound = true;
+                        }
+                        else if (layer.m_layerType == TileLayer.LayerType.OSM)
+                        {
+                            bOSMTilesFound = true;
+                        }
+                    }
+                }
+            }
+            // The attribution prefix follows the visible tile kinds: satellite only, OSM only, or
+            // both.
+            if (bSatelliteTilesFound || bOSMTilesFound)
+            {
+                // license text
+                string strContent = "";
+                string strLicense = m_viewXY.m_map.GetAttributionLicense().Item1;
+                if (bSatelliteTilesFound && !bOSMTilesFound)
+                {
+                    strContent = "SATELLITE MAP TILES " + strLicense;
+                }
+                if (bOSMTilesFound)
+                {
+                    if (bSatelliteTilesFound)
+                    {
+                        strContent = "MAP TILES " + strLicense;
+                    }
+                    else
+                    {
+                        strContent = "OSM TILES " + strLicense;
+                    }
+                }
+                amxgf.m_strText = strContent;
+                if (amxgf != null)
+                {
+                    if (amxgf.m_textStyle.m_font != null)
+                    {
+                        // The previous font is disposed before a new one is created on each call,
+                        // so repeated renders do not pile up font objects.
+                        amxgf.m_textStyle.m_font.Dispose();
+                    }
+                    System.Drawing.FontStyle fs = System.Drawing.FontStyle.Italic;
+                    amxgf.m_textStyle.m_fontStyle = GraphicsRoutines.MapFontStyle(fs);
+                    amxgf.m_textStyle.m_font = GraphicsConverter.GetFontSafe(amxgf.m_textStyle.m_fontStyle, amxgf.m_textStyle);
+                    amxgf.m_locationCoordSystem = CoordinateSystem.ScreenCoordinates;
+                    amxgf.m_sizing = AnnotationXYSizing.ScreenCoordinates;
+
+                    amxgf.m_shadow.m_bVisible = false;
+                    amxgf.m_textStyle.m_color = ColorRD.Black;
+                    amxgf.m_textStyle.m_shadow.m_style = TextShadowStyle.HighContrast;
+                    amxgf.m_textStyle.m_shadow.m_color = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(100, 255, 255, 255);
+
+                    amxgf.m_bAllowDragging = false;
+                    amxgf.m_fill.m_enumStyle = ElvaRo.WPF.ChartingMVVM.RectFillStyle.None;
+
+                    amxgf.m_bBorderVisible = false;
+                    amxgf.m_lineStyleArrow.m_color = ColorRD.Transparent;
+                    amxgf.PrepareForRendering(m_viewXY);
+                }
+                ElvaRo.RenderingDefinitions.RectangleRD recTextBounds = amxcp(amxgf.m_strText, amxgf.m_textStyle.m_fontStyle);
+                // 5 pixels of padding are added to the measured text size.
+                amxgf.m_sizeScreenCoords = new SizeDoubleXY(amxgf, (double)(recTextBounds.Width + 5), (double)(recTextBounds.Height + 5));
+                // Example: with amwza 800, m_iMarginRight 10 and a 100 pixel wide box, the
+                // coordinate is 800 - 10 - 50 - 5 = 735.
+                float fPixelCoordLeft = (float)(amwza - m_viewXY.m_iMarginRight - amxgf.m_sizeScreenCoords.m_dWidth / 2 - 5);
+                float fPixelCoordBottom = (float)(amwyz - m_viewXY.m_iMarginBottom - (recTextBounds.Height) / 2 - 5);
+                amxgf.m_pnLocationScreenCoords = new PointDoubleXY(amxgf, (double)fPixelCoordLeft, (double)fPixelCoordBottom);
+
+                // The screen position is marked as calculated because it is set directly here.
+                amxgf.m_bPositionCalculated[0] = true;
+
+                WriteAnnotationXY(
+                    amxgf.m_axisX.m_dMinimum, amxgf.m_axisX.m_dMaximum,
+                    0, 1,
+                    RectangleRD.Empty, amxgf, null);
+            }
+
+            // The transform read at the start is put back after the attribution is drawn.
+            if (amxhf.m_renderState == ChartRenderState.dxStateBufferRenderingMode)
+            {
+                amxhg.m_bufferRenderingMode.m_matrixTransform = matrix;
+            }
+            else
+            {
+                amxhg.m_graphics.Transform = matrix;
+            }
+        }
+
+        private void WriteMap()
+        {
+            if (m_viewXY == null || amxhg == null)
+            {
+                return;
+            }
+            ElvaRo.WPF.ChartingMVVM.Maps.Map map = m_viewXY.m_map;
+
+            if (map.m_layers == null)
+            {
+                return;
+            }
+            // Backgrounds go first, then all layers by priority, then cities, so each draws over
+            // the previous.
+            WriteMapBackgrounds(map);
+
+            amxhg.SetWindow(m_viewXY.m_rdInnerPosition);
+            WriteMapLayers(map, 0, map.m_layers.Length - 1);
+            WriteMapCities(map);
+        }
+
+        private void WriteMapBackgrounds(ElvaRo.WPF.ChartingMVVM.Maps.Map map)
+        {
+            AxisX mapAxisX = map.m_axisX;
+            for (int backgroundIndex = map.m_listBackground.Count, i = 0; i < backgroundIndex; i++)
+            {
+                MapBackground mapBackground = map.m_listBackground[i];
+
+                if (mapBackground != null && mapBackground.m_bVisible && mapBackground.m_image != null)
+                {
+                    float left = mapAxisX.ValueToCoord(mapBackground.m_dLongitudeMin, true);
+                    float right = mapAxisX.ValueToCoord(mapBackground.m_dLongitudeMax, true);
+                    float top = map.m_axisY.GetCoordinate(mapBackground.m_dLatitudeMin);
+                    float bottom = map.m_axisY.GetCoordinate(mapBackground.m_dLatitudeMax);
+
+                    // Top and bottom are swapped when needed, so the height is never negative
+                    // whichever way the latitude axis runs.
+                    if (top < bottom)
+                    {
+                        //swap 
+                        float temp = top;
+                        top = bottom;
+                        bottom = temp;
+                    }
+
+                    PointFloat pnScale = new PointFloat(0.5f, 0.5f);
+                    PointFloat pnPosition = new PointFloat((left + right) / 2, (top + bottom) / 2);
+                    SizeFloat size = new SizeFloat(right - left, top - bottom);
+                    ElvaRo.WPF.ChartingMVVM.BitmapFill fill = new ElvaRo.WPF.ChartingMVVM.BitmapFill(null);
+
+                    // The source image is copied for each draw, and the fill is disposed after the
+                    // blit.
+                    System.Drawing.Bitmap drawingBitmapFill = GraphicsBitmap.QuickCopyBitmap(mapBackground.m_drawingImage);
+                    fill.m_enumLayout = ElvaRo.WPF.ChartingMVVM.BitmapFillLayout.Stretch;
+                    fill.m_colorMix = ElvaRo.RenderingDefinitions.ColorRD.White;
+                    GraphicsBitmap gb = new GraphicsBitmap(drawingBitmapFill);
+                    fill.m_image = System.Windows.Media.Imaging.BitmapFrame.Create(BitmapFrameConverter.DrawingBitmapToBitmapFrame(gb));
+
+                    amxhg.SetWindow(m_viewXY.m_rdInnerPosition);
+                    amxhg.BitBltRect(
+                        pnScale,
+                        pnPosition,
+                        size,
+                        fill,
+                        0,
+                        0.0f);
+                    fill.Dispose();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Draws positions iFirst..iLast of a priority ordering, not of the layer array. Lower
+        /// priority values land at higher positions, so a full pass draws the lowest priority last,
+        /// on top of the others.
+        /// </summary>
+        private void WriteMapLayers(ElvaRo.WPF.ChartingMVVM.Maps.Map map, int iFirst, int iLast)
+        {
+            if (iLast < iFirst || m_viewXY == null)
+            {
+                return;
+            }
+
+            if (m_viewXY.m_mapItemsByLayer == null)
+            {
+                return;
+            }
+
+            amxhg.SetWindow(m_viewXY.m_rdInnerPosition);
+            int iConut = map.m_layers.Length;
+            List<int> priorities = new System.Collections.Generic.List<int>(iConut);
+            for (int i = 0; i < iConut; i++)
+            {
+                if (map.m_layers[i] != null)
+                {
+                    priorities.Add(map.m_layers[i].m_iPriority);
+                }
+            }
+            // Slots fill from the end backwards. Example: priorities {2, 0, 1} for layers 0..2
+            // give orderedIndexes {0, 2, 1}, so the draw order is layer 0, layer 2, then layer 1.
+            // Among equal priorities the earlier array index takes the later slot and is drawn
+            // after the others.
+            int iIndex = iConut - 1;
+            int[] orderedIndexes = new int[iConut];
+            while (0 < priorities.Count)
+            {
+                // Each pass takes the smallest remaining value. The next pass keeps only values
+                // above it, so the loop ends once every distinct priority has been placed.
+                int iVal = int.MaxValue;
+                for (int ii = 0; ii < priorities.Count; ii++)
+                {
+                    if (priorities[ii] < iVal)
+                    {
+                        iVal = priorities[ii];
+                    }
+                }
+                priorities.Clear();
+                for (int ii = 0; ii < map.m_layers.Length; ii++)
+                {
+                    if (map.m_layers[ii] != null)
+                    {
+                        int iVal1 = map.m_layers[ii].m_iPriority;
+                        if (iVal1 == iVal)
+                        {
+                            orderedIndexes[iIndex--] = ii;
+                        }
+                        else if (iVal < iVal1)
+                        {
+                            priorities.Add(iVal1);
+                        }
+                    }
+                }
+            }
+
+            for (int i = iFirst; i <= iLast; i++)
+            {
+                int iIx = orderedIndexes[i];
+                if (map.m_layers[iIx] != null && map.m_layers[iIx].m_bVisible)
+                {
+                    ElvaRo.WPF.ChartingMVVM.Maps.MapLayer layer = map.m_layers[iIx];
+                    bool bFilled = false;
+                    bool bDrawHatching = false;
+                    ElvaRo.WPF.ChartingMVVM.LineStyle lineStyle = null;
+                    switch (layer.m_layerType)
+                    {
+                        case ElvaRo.WPF.ChartingMVVM.Maps.MapLayer.LayerType.Lake:
+                            bFilled = map.m_lakeOptions.m_bFillVisible;
+                            bDrawHatching = map.m_lakeOptions.m_bShowLine;
+                            lineStyle = map.m_lakeOptions.m_lineStyle;
+                            break;
+                        case ElvaRo.WPF.ChartingMVVM.Maps.MapLayer.LayerType.Land:
+                            bFilled = map.m_landOptions.m_bFillVisible;
+                            bDrawHatching = map.m_landOptions.m_bShowLine;
+                            lineStyle = map.m_landOptions.m_lineStyle;
+                            break;
+                        case ElvaRo.WPF.ChartingMVVM.Maps.MapLayer.LayerType.River:
+                            bDrawHatching = (((ElvaRo.WPF.ChartingMVVM.Maps.LineLayer)layer).m_lineDrawStyle != ElvaRo.WPF.ChartingMVVM.Maps.Map.DrawStyle.Options);
+                            lineStyle = map.m_riverOptions.m_lineStyle;
+                            break;
+                        case ElvaRo.WPF.ChartingMVVM.Maps.MapLayer.LayerType.Road:
+                            bDrawHatching = (((ElvaRo.WPF.ChartingMVVM.Maps.LineLayer)layer).m_lineDrawStyle != ElvaRo.WPF.ChartingMVVM.Maps.Map.DrawStyle.Options);
+                            lineStyle = map.m_roadOptions.m_lineStyle;
+                            break;
+                        case ElvaRo.WPF.ChartingMVVM.Maps.MapLayer.LayerType.Other:
+                            bFilled = map.m_otherOptions.m_bFillVisible;
+                            bDrawHatching = map.m_otherOptions.m_bShowLine;
+                            lineStyle = map.m_otherOptions.m_lineStyle;
+                            break;
+                    }
+                    // Individual draw style drops the shared options style and forces drawing on,
+                    // so each item supplies its own line style.
+                    if (layer is ElvaRo.WPF.ChartingMVVM.Maps.RegionLayer)
+                    {
+                        if (((ElvaRo.WPF.ChartingMVVM.Maps.RegionLayer)layer).m_lineDrawStyle == ElvaRo.WPF.ChartingMVVM.Maps.Map.DrawStyle.Individual)
+                        {
+                            lineStyle = null;
+                            bDrawHatching = true;
+                        }
+                    }
+                    else if (layer is ElvaRo.WPF.ChartingMVVM.Maps.LineLayer && ((ElvaRo.WPF.ChartingMVVM.Maps.LineLayer)layer).m_lineDrawStyle == ElvaRo.WPF.ChartingMVVM.Maps.Map.DrawStyle.Individual)
+                    {
+                        lineStyle = null;
+                        bDrawHatching = true;
+                    }
+                    ElvaRo.WPF.ChartingMVVM.Maps.MapItem[] regions = m_viewXY.m_mapItemsByLayer[iIx];
+                    // The kind of items is judged by the first entry only. If it is a Region, the
+                    // whole layer is drawn as regions; otherwise it is drawn as lines, and only
+                    // when hatching is on.
+                    if (regions != null && 0 < regions.Length && (regions[0] is ElvaRo.WPF.ChartingMVVM.Maps.Region))
+                    {
+                        for (int regionIndex = regions.Length, iIndex1 = 0; iIndex1 < regionIndex; iIndex1++)
+                        {
+                            WriteMapRegion(map, layer, bFilled, bDrawHatching, false, (regions[iIndex1] as ElvaRo.WPF.ChartingMVVM.Maps.Region));
+                        }
+                    }
+                    else if (bDrawHatching && m_viewXY.m_mapLines != null && m_viewXY.m_mapLines[iIx] != null)
+                    {
+                        ElvaRo.WPF.ChartingMVVM.Maps.Line[] lines = m_viewXY.m_mapLines[iIx];
+                        ElvaRo.WPF.ChartingMVVM.Maps.LineLayer lineLayer = layer as ElvaRo.WPF.ChartingMVVM.Maps.LineLayer;
+                        if (lines != null)
+                        {
+                            for (int lineIndex = lines.Length, iLine = 0; iLine < lineIndex; iLine++)
+                            {
+                                ElvaRo.WPF.ChartingMVVM.Maps.Line line = lines[iLine];
+                                // With individual draw style each line uses its own style, and the
+                                // width override below then applies to that style for this pass.
+                                if (lineLayer.m_lineDrawStyle == ElvaRo.WPF.ChartingMVVM.Maps.Map.DrawStyle.Individual)
+                                {
+                                    lineStyle = line.m_lineStyle;
+                                }
+                                float fCoeff = (float)lineLayer.m_dLineWidthCoeff;
+                                if (lineLayer.m_bAutoAdjustLineWidth)
+                                {
+                                    // The coefficient is 18 divided by the larger of the longitude
+                                    // span and the latitude span, kept within 0.5..10. Example: a
+                                    // 36 degree span gives 0.5, a 3.6 degree span gives 5, and a 1
+                                    // degree span gives 18, capped to 10.
+                                    double dLatSize = map.m_axisY.m_dMaximum;
+                                    double dLatMin = map.m_axisY.m_dMinimum;
+                                    double dLongSize = map.m_axisX.m_dMaximum - map.m_axisX.m_dMinimum;
+                                    if (dLongSize < dLatSize - dLatMin)
+                                    {
+                                        dLongSize = dLatSize - dLatMin;
+                                    }
+                                    fCoeff = 18f / (float)dLongSize;
+                                    if (fCoeff < 0.5f)
+                                    {
+                                        fCoeff = 0.5f;
+                                    }
+                                    else if (10f < fCoeff)
+                                    {
+                                        fCoeff = 10f;
+                                    }
+                                }
+
+                                // lineStyle can be the shared river or road options style. Its
+                                // width is changed only while this line is drawn and is restored
+                                // afterwards, so the scaling does not accumulate over lines and
+                                // frames.
+                                float fOriginalWidth = (float)lineStyle.m_dWidth;
+                                // The line's own width is scaled, not the style's width. Example:
+                                // a width of 1.5 with coefficient 5 gives 7.5, and a width of 3
+                                // gives 15, which is capped to 10. A width of 0 falls back to the
+                                // coefficient itself.
+                                float fNewWidth = (float)(line.m_lineStyle.m_dWidth * fCoeff);
+                                if (fNewWidth == 0f)
+                                {
+                                    fNewWidth = fCoeff;
+                                }
+                                if (10f < fNewWidth)
+                                {
+                                    fNewWidth = 10f;
+                                }
+                                lineStyle.m_dWidth = fNewWidth;
+                                float fTop = 0;
+                                float fHeight = 0;
+                                map.m_axisY.GetGraphSegmentTopAndHeight(out fTop, out fHeight);
+                                for (int pointArrayIndex = line.m_arrayPoints.Length, i2 = 0; i2 < pointArrayIndex; i2++)
+                                {
+                                    ElvaRo.RenderingDefinitions.PointFloat [] points = 
+                                        m_viewXY.CalcPoints(line.m_arrayPoints[i2], fTop, fHeight, 
+                                                            map.m_axisX.m_dMinimum, map.m_axisX.m_dMaximum,
+                                                            map.m_axisX, map.m_axisY);
+                                    amxhg.RenderLine(
+                                        amxhg.MakeLinesFromArray(points, false, lineStyle, true), true);
+                                }
+
+                                lineStyle.m_dWidth = fOriginalWidth;
+                            }
+                        }
+                    }
+                }
+            }
+        }
+
+        private void WriteMapRegion(ElvaRo.WPF.ChartingMVVM.Maps.Map map, ElvaRo.WPF.ChartingMVVM.Maps.MapLayer layer,
+             bool bFilled, bool bPaintHatching, bool bBorderVisible,
+             ElvaRo.WPF.ChartingMVVM.Maps.Region region)
+        {
+            // A region with no point rings draws nothing; the ring loops below rely on there being
+            // at least one ring.
+            if (region.m_points == null || region.m_points.Count == 0)
+            {
+                return;
+            }
+            amxhg.SetWindow(m_viewXY.m_rdInnerPosition);
+            float fTop = 0;
+            float fHeight = 0;
+            map.m_axisY.GetGraphSegmentTopAndHeight(out fTop, out fHeight);
+            ElvaRo.WPF.ChartingMVVM.Fill fillRegion;
+
+            if (bFilled)
+            {
+                fillRegion = null;
+                switch (layer.m_layerType)
+                {
+                    case ElvaRo.WPF.ChartingMVVM.Maps.MapLayer.LayerType.Lake:
+                        if ((layer as ElvaRo.WPF.ChartingMVVM.Maps.RegionLayer).m_drawStyleRegion == ElvaRo.WPF.ChartingMVVM.Maps.Map.DrawStyle.Options)
+                        {
+                            fillRegion = map.m_lakeOptions.m_fill;
+                        }
+                        break;
+                    case ElvaRo.WPF.ChartingMVVM.Maps.MapLayer.LayerType.Land:
+                        if ((layer as ElvaRo.WPF.ChartingMVVM.Maps.RegionLayer).m_drawStyleRegion == ElvaRo.WPF.ChartingMVVM.Maps.Map.DrawStyle.Options)
+                        {
+                            fillRegion = map.m_landOptions.m_fill;
+                        }
+                        break;
+                    case ElvaRo.WPF.ChartingMVVM.Maps.MapLayer.LayerType.Other:
+                        if ((layer as ElvaRo.WPF.ChartingMVVM.Maps.RegionLayer).m_drawStyleRegion == ElvaRo.WPF.ChartingMVVM.Maps.Map.DrawStyle.Options)
+                        {
+                            fillRegion = map.m_otherOptions.m_fill;
+                        }
+                        break;
+                }
+
+
+                // The layer options fill is used only when the region layer's draw style is
+                // Options; in every other case the region's own fill applies.
+                if (fillRegion == null)
+                {
+                    fillRegion = region.m_fillArea;
+                }
+                amxhg.BeginGroup();
+
+                float fMarginX = -amwzs.Left;
+                float fMarginY = -amwzs.Top;
+                float width = amwza;
+                float height = amwyz;
+
+                // When printing, the band size comes from the paper, with width and height swapped
+                // for landscape, and the origin is offset by amwzs. On screen the chart margins
+                // are the origin.
+                if (amwyq != (System.Drawing.Printing.PageSettings)null)
+                {
+                    width = (float)amwyq.PaperSize.Width;
+                    height = (float)amwyq.PaperSize.Height;
+                    if (amwyq.Landscape)
+                    {
+                        float fVal = width;
+                        width = height;
+                        height = fVal;
+                    }
+                }
+                else
+                {
+                    fMarginX = m_viewXY.m_iMarginLeft;
+                    fMarginY = m_viewXY.m_iMarginTop;
+                }
+
+                // These are four white bands over the top, bottom, left and right margins, each
+                // reaching 1 pixel into the plot edge. Without page settings the top band starts
+                // at the top margin, so with m_iMarginTop 40 it covers only y 40..41.
+                RectangleRD rectangleTop = new RectangleRD(fMarginX, fMarginY, width, -fMarginY + (float)m_viewXY.m_iMarginTop + (float)1);
+                RectangleRD rectangleBottom = new RectangleRD(fMarginX, (float)(amwyz - m_viewXY.m_iMarginBottom - 1), width, height + fMarginY - (float)m_viewXY.m_iMarginBottom + (float)1);
+                RectangleRD rectangleLeft = new RectangleRD(fMarginX, fMarginY, -fMarginX + (float)m_viewXY.m_iMarginLeft + (float)1, height);
+                RectangleRD rectangleRight = new RectangleRD((float)(amwza - m_viewXY.m_iMarginRight - 1), fMarginY, width + fMarginX - (float)m_viewXY.m_iMarginRight + (float)1, height);
+                List<GraphicElement> listOut = new List<GraphicElement>();
+
+                listOut.Add(amxhg.MakeRectangle(rectangleTop, 0, ColorRD.White, ColorRD.White, 0));
+                listOut.Add(amxhg.MakeRectangle(rectangleBottom, 0, ColorRD.White, ColorRD.White, 0));
+                listOut.Add(amxhg.MakeRectangle(rectangleLeft, 0, ColorRD.White, ColorRD.White, 0));
+                listOut.Add(amxhg.MakeRectangle(rectangleRight, 0, ColorRD.White, ColorRD.White, 0));
+
+                Fill fillHelper = new Fill(null);
+                fillHelper.m_colorPoint = ColorRD.White;
+                fillHelper.m_enumStyle = ElvaRo.WPF.ChartingMVVM.RectFillStyle.ColorOnly;
+                int numGrups = region.m_points.Count;
+                GraphicElement tempHole = null;
+                List<GraphicElement> listHolesTmp = new List<GraphicElement>(numGrups);
+                for (int iHoleIndex = 0; iHoleIndex < numGrups; iHoleIndex++)
+                {
+                    tempHole = MakeHoleForRegion(region.m_points[iHoleIndex], fillHelper);
+
+                    if (amxhf.m_renderState == ChartRenderState.dxStateBufferRenderingMode)
+                    {
+                        listHolesTmp.Add(tempHole);
+                    }
+
+                    // Rings flagged false in m_aboveOrBelow are rendered at once. Rings flagged
+                    // true join the margin bands and are rendered with the group.
+                    if (!region.m_aboveOrBelow[iHoleIndex])
+                    {
+                        amxhg.RenderGraphicElement(tempHole);
+                    }
+                    else
+                    {
+                        listOut.Add(tempHole);
+                    }
+                }
+                // In buffer rendering mode every ring is drawn again as a line with one solid
+                // brush in the region fill colour. The brush is created once and shared by all
+                // rings. In other modes the grouped margin bands and flagged rings are rendered,
+                // the group is closed, and a gradient fill is applied over the region bounds.
+                if (amxhf.m_renderState == ChartRenderState.dxStateBufferRenderingMode)
+                {
+                    amxhg.EndGroup();
+                    System.Drawing.Brush sb = tempHole.m_solidBrush = new SolidBrush(GraphicsConverter.ColorRDToDrawingColor(region.m_fillArea.m_colorPoint));
+                    foreach (GraphicElement ge in listHolesTmp)
+                    {
+                        ge.m_solidBrush = sb;
+                        amxhg.RenderLine(ge, true);
+                    }
+                }
+                else
+                {
+                    int iLength = listOut.Count;
+                    for (int iIx = 0; iIx < iLength; iIx++)
+                    {
+                        amxhg.RenderGroupElement(listOut[iIx]);
+                    }
+                    amxhg.EndGroup();
+
+                    ElvaRo.RenderingDefinitions.RectangleRD regionBounds = new RectangleRD(
+                         (float)region.DrawMinX, (float)region.DrawMinY,
+                         (float)(region.DrawMaxX - region.DrawMinX), (float)(region.DrawMaxY - region.DrawMinY));
+                    // A region with zero width or height gets no gradient fill.
+                    if (0 < regionBounds.Width && 0 < regionBounds.Height)
+                    {
+                        FillGradient(regionBounds, fillRegion, false);
+                        amxhg.BeginGroup();
+                    }
+                }
+                fillHelper.Dispose();
+
+                amxhg.SetWindow(m_viewXY.m_rdInnerPosition);
+            }
+
+            bool bHatching = false;
+            ElvaRo.WPF.ChartingMVVM.LineStyle lineHatching = null;
+            GetRegionHatchingAttributes(map, region, layer, ref bHatching, ref lineHatching);            
+
+            if (bHatching)
+            {
+                // Hatching is drawn only for region layers; other layers return without outlines.
+                if (!(layer is ElvaRo.WPF.ChartingMVVM.Maps.RegionLayer))
+                {
+                    return;
+                }
+                for (int iIndex = region.m_points.Count, ii = 0; ii < iIndex; ii++)
+                {
+                    amxhg.RenderLine(
+                        amxhg.MakeLinesFromArray(region.m_points[ii], false, lineHatching, true), true);
+                }
+            }
+        }
+
+        private void WriteMapCitiesForAxis(AxisX axisX)
+        {
+            ElvaRo.WPF.ChartingMVVM.Maps.Map map = m_viewXY.m_map;
+            // Cities are skipped when the map is off or uses an optimization other than None,
+            // unless m_iRenderIntensitySeriesBeforeLayerIndex holds a value other than -1.
+            if (map.m_mapType == ElvaRo.WPF.ChartingMVVM.Maps.Map.MapType.Off || map.m_drawOptimization != ElvaRo.WPF.ChartingMVVM.Maps.Map.MapOptimization.None)
+            {
+                if (map.m_iRenderIntensitySeriesBeforeLayerIndex == -1)
+                {
+                    return;
+                }
+            }
+            // Only the X axis the map is bound to draws cities, so other X axes draw none.
+            if (map.m_axisX == axisX)
+            {
+                WriteMapCities(map);
+            }
+        }
+
+        private void WriteMapCities(ElvaRo.WPF.ChartingMVVM.Maps.Map map)
+        {
+            amxhg.SetWindow(m_viewXY.m_rdInnerPosition);
+            int iIndex = m_viewXY.m_map.m_cityOptions.m_listPopulationCategories.Count;
+            if (m_viewXY.m_map.m_arrayPopulatedCities == null)
+            {
+                iIndex = 0;
+            }
+            // Category i draws the cities in m_arrayPopulatedCities[i] with that category's point
+            // style, so the array needs an entry for every category. When the array is null, no
+            // city points are drawn.
+            for (int i = 0; i < iIndex; i++)
+            {
+                GraphicElement geCities = amxhg.MakePoints(m_viewXY.m_map.m_arrayPopulatedCities[i].ToArray(), GraphicsConverter.PointStyleToDrawingColor(m_viewXY.m_map.m_cityOptions.m_listPopulationCategories[i].m_pointStyle), ElvaRo.RenderingDefinitions.PointColoringTarget.Off, null);
+                amxhg.RenderLine(geCities, true);
+            }
+
+            int iAnnotationCount = amxfn.Count;
+            if (!map.m_bOverlapLabels)
+            {
+                // The label lists are rebuilt only when amxfm is set. Otherwise the lists from an
+                // earlier pass are drawn again unchanged.
+                if (amxfm)
+                {
+                    map.m_listCityAnnotations = new List<GraphicPrimitive>(iAnnotationCount);
+                    map.m_listCityAnnotationText = new List<GraphicPrimitive>(iAnnotationCount * 8);
+                    List<ElvaRo.RenderingDefinitions.RectangleRD> listBounds = new List<ElvaRo.RenderingDefinitions.RectangleRD>(iAnnotationCount);
+                    List<double> listAzimut = new List<double>(iAnnotationCount);
+                    int iGenerated = 0;
+                    // amxfn, amxfo, amxfp and amxfq are read in step by index, so each must hold
+                    // at least iAnnotationCount entries.
+                    for (int i = 0; i < iAnnotationCount; i++)
+                    {
+                        GraphicPrimitive element = amxfn[i];
+                        ElvaRo.RenderingDefinitions.RectangleRD rdBounds = amxfo[i];
+                        double dAzimut = amxfp[i];
+
+                        bool bIntersects = false;
+                        // Selection is greedy: a label is kept only if its rotated bounds miss
+                        // every label kept so far. Earlier indices therefore win, and the work
+                        // grows with the square of the label count.
+                        for (int j = 0; j < iGenerated; j++)
+                        {
+                            ElvaRo.RenderingDefinitions.RectangleRD rdBoundsOther = listBounds[j];
+                            double dAzimutOther = listAzimut[j];
+                            if (MathRoutines.RectanglesIntersect(rdBoundsOther, dAzimutOther, rdBounds, dAzimut))
+                            {
+                                bIntersects = true;
+                                break;
+                            }
+                        }
+
+                        if (!bIntersects)
+                        {
+                            map.m_listCityAnnotations.Add(element);
+                            listBounds.Add(rdBounds);
+                            listAzimut.Add(dAzimut);
+                            map.m_listCityAnnotationText.AddRange(amxfq[i].MakeBufferedCopy(element));
+                            iGenerated++;
+                        }
+                    }
+                }
+
+                // Text copies are rendered before the label elements, so the elements are drawn
+                // over the text.
+                if (map.m_listCityAnnotationText != null)
+                {
+                    if (map.m_listCityAnnotationText.Count > 0)
+                    {
+                        amxhg.RenderMany(map.m_listCityAnnotationText);
+                    }
+                    amxhg.RenderMany(map.m_listCityAnnotations);
+                }
+
+            }
+            else
+            {
+                // With overlapping allowed, every label is drawn and nothing is stored on the map.
+                List<GraphicPrimitive> listOverlap = new List<GraphicPrimitive>(iAnnotationCount * 8);
+
+                for (int i = 0; i < iAnnotationCount; i++)
+                {
+                    GraphicPrimitive element = amxfn[i];
+                    listOverlap.AddRange(amxfq[i].MakeBufferedCopy(element));
+                }
+
+                if (0 < listOverlap.Count)
+                {
+                    amxhg.RenderMany(listOverlap);
+                }
+                amxhg.RenderMany(amxfn);
+            }
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,23 @@
+using System.ComponentModel;
+
+namespace ElvaRo.WPF.ChartingMVVM
+{
+    /// <summary>
+    /// Light type.
+    /// </summary>
+    [Description("Light type.")]
+    public enum LightType
+    {
+        /// <summary>
+        /// Directional with parallel light beams.
+        /// </summary>
+        [Description("Directional with parallel light beams.")]
+        Directional,
+
+        /// <summary>
+        /// Point of light, like sun.
+        /// </summary>
+        [Description("Point of light, like sun.")]
+        PointOfLight
+    }
+}

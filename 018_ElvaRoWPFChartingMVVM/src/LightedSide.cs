@@ -1,0 +1,23 @@
+using System.ComponentModel;
+
+namespace ElvaRo.WPF.ChartingMVVM
+{
+    /// <summary>
+    /// Side which is being lit correctly.
+    /// </summary>
+    [Description("Side which is being lit correctly.")]
+    public enum LightedSide
+    {
+        /// <summary>
+        /// Front side is lit.
+        /// </summary>
+        [Description("Front side is lit.")]
+        Front,
+
+        /// <summary>
+        /// Back side is lit.
+        /// </summary>
+        [Description("Back side is lit.")]
+        Back
+    }
+}

@@ -1,0 +1,661 @@
+using System;
+using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Controls;
+using ElvaRo.RenderingDefinitions;
+using ElvaRo.RenderingEngine;
+using ElvaRo.WPF.ChartingMVVM.Annotations;
+using ElvaRo.WPF.ChartingMVVM.Axes;
+using ElvaRo.WPF.ChartingMVVM.SeriesPolar;
+using ElvaRo.WPF.ChartingMVVM.SeriesRound;
+using ElvaRo.WPF.ChartingMVVM.Titles;
+using ElvaRo.WPF.ChartingMVVM.Views;
+using ElvaRo.WPF.ChartingMVVM.Views.ViewRound;
+using ElvaRo.WPF.ChartingMVVM.Views.ViewSmith;
+
+namespace ElvaRo.WPF.ChartingMVVM
+{
+	public sealed partial class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt
+	{
+		private void Impl_DrawComponents_LegendBoxRound(LegendBoxBase p_legendBox, object o, string strTitleText, ColorRD backColor, TextFont font, int checkBoxX, int checkBoxY, int checkBoxSize, int iconX, int iconCenterY, int iconWidth, int iconHeight, int textX, int textY, bool bBorder, ref List<ItemLinkColl> localItemLinkColl)
+		{
+			// Only round views have round legend entries. Other views return without drawing
+			// anything.
+			if (!(amwya is ViewRoundBase))
+			{
+				return;
+			}
+			ViewRoundBase viewRoundBase = amwya as ViewRoundBase;
+
+			// === ROUND ONLY, icon  ===
+			if (viewRoundBase.m_legendBox.m_bShowIcons)
+			{
+				// While either scroll bar is being scrolled, icon positions move every frame, so
+				// the cached icon paths below are rebuilt each time.
+				bool bScrolling = false;
+				if (p_legendBox.m_horizontalScrollBar != null && p_legendBox.m_horizontalScrollBar.m_scrollState != ScrollState.None)
+				{
+					bScrolling = true;
+				}
+				if (p_legendBox.m_verticalScrollBar != null && p_legendBox.m_verticalScrollBar.m_scrollState != ScrollState.None)
+				{
+					bScrolling = true;
+				}
+
+				if (o is SeriesBaseRound)
+				{
+					SeriesBaseRound seriesBaseRound = o as SeriesBaseRound;
+
+					if (o is AreaSeriesPolar)
+					{
+						// The cached path is rebuilt when it does not exist yet, when the legend
+						// column layout changed, or while scrolling. Otherwise the previous path
+						// is reused.
+						if ((seriesBaseRound.m_areaIconPolygon == null || viewRoundBase.m_legendBox.m_bColumnChanged) | bScrolling)
+						{
+							// Area icon
+							m_rd.SetPolyPath1(new PointFloat(.5f, .5f), new PointFloat(iconX + iconWidth / 2, iconCenterY), (float)iconWidth, (float)iconHeight, 0f, (o as AreaSeriesPolar).m_colIcon, (o as AreaSeriesPolar).m_colIcon, ref seriesBaseRound.m_areaIconPolygon);
+						}
+
+						// Area icon rectangle:
+						RectangleRD rectangleAreaIcon = new RectangleRD((float)iconX, (float)(iconCenterY - iconHeight / 2), (float)iconWidth, (float)iconHeight);
+						if (FitRectToLegendBox(p_legendBox, ref rectangleAreaIcon, false))
+						{
+							// The current clip rectangle is saved and restored around the icon
+							// draw, so later drawing is not clipped to the icon.
+							RectangleRD rectangle = m_rd.GetRect();
+							m_rd.SetRect(rectangleAreaIcon);
+							m_rd.DrawRawPath(seriesBaseRound.m_areaIconPolygon);
+							m_rd.SetRect(rectangle);
+						}
+					}
+
+					if (seriesBaseRound.m_bLineVisible)
+					{
+						if ((seriesBaseRound.m_lineIconPath == null || viewRoundBase.m_legendBox.m_bColumnChanged) | bScrolling)
+						{
+							// Line icon
+							RenderingEngineObject.SafeDispose(ref seriesBaseRound.m_lineIconPath);
+							seriesBaseRound.m_lineIconPath = m_rd.SetPath(new PointFloat[] { new PointFloat(iconX, iconCenterY), new PointFloat(iconX + iconWidth, iconCenterY) }, false, (float)seriesBaseRound.m_lineStyle.m_dWidth, (PatternStyle)seriesBaseRound.m_lineStyle.m_enumPattern, seriesBaseRound.m_lineStyle.m_iPatternScale, (AntiAliasingOption)seriesBaseRound.m_lineStyle.m_enumAntiAliasing, seriesBaseRound.m_lineStyle.m_color.ToArgb(), ArrowStyle.NoAnchor, true, false);
+						}
+						// line icon rectangle:
+						RectangleRD rectangleLineIcon = new RectangleRD((float)iconX, (float)(iconCenterY - iconHeight / 2), (float)iconWidth, (float)iconHeight);
+						if (FitRectToLegendBox(p_legendBox, ref rectangleLineIcon, false))
+						{
+							RectangleRD rectangle = m_rd.GetRect();
+							m_rd.SetRect(rectangleLineIcon);
+							m_rd.DrawRawPath(seriesBaseRound.m_lineIconPath);
+							m_rd.SetRect(rectangle);
+						}
+					}
+
+					if (seriesBaseRound.m_bPointsVisible)
+					{
+						// A bitmap point shape needs a rendering-engine bitmap. It is created when
+						// the index is unset (negative) or the engine reports it invalid.
+						if (seriesBaseRound.m_pointStyle.m_enumShape == Shape.Bitmap)
+						{
+							if (seriesBaseRound.m_pointStyle.m_iBitmapIndex < 0 || m_rd.IsBitmapInvalid(seriesBaseRound.m_pointStyle.m_iBitmapIndex))
+							{
+								seriesBaseRound.m_pointStyle.m_iBitmapIndex = m_rd.InternalBitmapCreate(seriesBaseRound.m_pointStyle.m_bitmap, seriesBaseRound.m_pointStyle.m_iBitmapAlphaLevel);
+							}
+						}
+
+						if ((seriesBaseRound.m_pointIconPath == null || viewRoundBase.m_legendBox.m_bColumnChanged) | bScrolling)
+						{
+							float fw = (float)seriesBaseRound.m_pointStyle.m_dWidth;
+							float fh = (float)seriesBaseRound.m_pointStyle.m_dHeight;
+							// The series' own point size is swapped for two thirds of the icon box
+							// while the icon path is built, then restored below, so the series
+							// keeps its plotted point size. For an 18 x 12 icon the point is 12 x
+							// 8.
+							seriesBaseRound.m_pointStyle.m_dWidth = 2d * iconWidth / 3d;
+							seriesBaseRound.m_pointStyle.m_dHeight = 2d * iconHeight / 3d;
+							// Point icon
+							m_rd.CreatePointsPath(ref seriesBaseRound.m_pointIconPath, new PointFloat[1] { new PointFloat(iconX + iconWidth / 2, iconCenterY) }, PointStyleConverter.GetPointStyleParams(seriesBaseRound.m_pointStyle), !seriesBaseRound.m_bUserInteraction, false, null, PointColoringTarget.Off);
+							seriesBaseRound.m_pointStyle.m_dWidth = fw;
+							seriesBaseRound.m_pointStyle.m_dHeight = fh;
+						}
+						// Point icon rectangle:
+						RectangleRD rectanglePointIcon = new RectangleRD((float)iconX, (float)(iconCenterY - iconHeight / 2), (float)iconWidth, (float)iconHeight);
+						if (FitRectToLegendBox(p_legendBox, ref rectanglePointIcon, false))
+						{
+							RectangleRD rectangle = m_rd.GetRect();
+							m_rd.SetRect(rectanglePointIcon);
+							// Antialiasing is on only for the point icon and is switched off right
+							// after.
+							m_rd.SetAntialiasing(true);
+							m_rd.DrawRawPath(seriesBaseRound.m_pointIconPath);
+							m_rd.SetAntialiasing(false);
+							m_rd.SetRect(rectangle);
+						}
+					}
+				}
+
+				// Legend icon for Sector
+				else if (o is Sector)
+				{
+					Sector sector = o as Sector;
+					if ((sector.m_fillLegendIcon == null || viewRoundBase.m_legendBox.m_bColumnChanged) | bScrolling)
+					{
+						// The old icon fill copy is disposed before a new copy replaces it.
+						if (sector.m_fillLegendIcon != null)
+							sector.m_fillLegendIcon.Dispose();
+						sector.m_fillLegendIcon = Fill.CreateCopy(sector.m_fill, true);
+
+						if (sector.m_fillLegendIcon.m_enumStyle == RectFillStyle.Bitmap)
+						{
+							// Stretch bitmap 100% to legend box
+							sector.m_fillLegendIcon.m_bitmapFill.m_enumLayout = BitmapFillLayout.Stretch;
+						}
+					}
+
+					// Legend icon rectangle:
+					RectangleRD rectanglePointIcon = new RectangleRD((float)iconX, (float)(iconCenterY - iconHeight / 2), (float)iconWidth, (float)iconHeight);
+					if (FitRectToLegendBox(p_legendBox, ref rectanglePointIcon, false))
+					{
+						// The fill is inset 3 px on each side. With iconX 10 and iconWidth 20 it
+						// covers x 13 to 27, 14 wide. Y comes from the fitted rectangle, truncated
+						// to whole pixels.
+						DrawFill(new RectangleRD((float)(iconX + 3), (float)(int)rectanglePointIcon.Y, (float)(iconWidth - 6), (float)iconHeight), sector.m_fillLegendIcon, true, rectanglePointIcon);
+					}
+				}
+			}
+
+			//  Legend item colors
+			if (o is SeriesBaseRound)
+			{
+				SeriesBaseRound seriesBaseRound = o as SeriesBaseRound;
+				// && binds tighter than ||, so a highlighted item always takes the highlight
+				// color, even when mouse-over highlighting is switched off.
+				if (seriesBaseRound.MouseState == UserInteractiveObject.InteractionState.IdleOver && p_legendBox.m_bHighlightSeriesWhenMouseOverTitle || seriesBaseRound.IsHighlighted())
+				{
+					backColor = p_legendBox.m_ItemColorOnHighlight;
+				}
+			}
+			else if (o is Sector)
+			{
+				Sector sector = o as Sector;
+				if (sector.MouseState == UserInteractiveObject.InteractionState.IdleOver && p_legendBox.m_bHighlightSeriesWhenMouseOverTitle || sector.IsHighlighted())
+				{
+					backColor = p_legendBox.m_ItemColorOnHighlight;
+				}
+			}
+			// ----------------------------------------------
+			// --- Series title name ---
+			// ----------------------------------------------
+			RectangleRD actualSize = amxcp(strTitleText, font);
+			RectangleRD rectText = new RectangleRD((float)textX, (float)textY, actualSize.Width, actualSize.Height);
+			if (FitRectToLegendBox(p_legendBox, ref rectText, false))
+			{
+				// Text is trimmed only when fitting into the legend box made the rectangle
+				// narrower than the text.
+				if (rectText.Width < actualSize.Width)
+				{
+					TrimText(ref strTitleText, font, amxcp, ref rectText, textX);
+				}
+				// --- Push coords to series object: ---
+				if (o is SeriesBaseRound)
+				{
+					(o as SeriesBaseRound).m_legendItemInfo.TitleRect = new RectangleRD((float)(int)rectText.X, (float)(int)rectText.Y, (float)(int)rectText.Width, (float)(int)rectText.Height);
+				}
+				else if (o is Sector)
+				{
+					(o as Sector).m_legendItemInfo.TitleRect = new RectangleRD((float)(int)rectText.X, (float)(int)rectText.Y, (float)(int)rectText.Width, (float)(int)rectText.Height);
+				}
+
+				localItemLinkColl.Add(new ItemLinkColl(p_legendBox, null, strTitleText, new PointFloat(textX, textY), font, backColor, DrawAlignment.Left, DrawAlignment.Left, 0d, ref rectText));
+			}
+			else
+			{
+				// An item that does not fit gets an empty title rectangle, so no rectangle from an
+				// earlier frame remains on it.
+				if (o is SeriesBaseRound)
+				{
+					(o as SeriesBaseRound).m_legendItemInfo.TitleRect = RectangleRD.Empty;
+				}
+				else if (o is Sector)
+				{
+					(o as Sector).m_legendItemInfo.TitleRect = RectangleRD.Empty;
+				}
+			}
+
+			// ----------------------------------------------
+			// --- Toggle series visibility square PART ---
+			// ----------------------------------------------
+			if (bBorder)
+			{
+				bool bVisible = false;
+
+				if (o is SeriesBaseRound)
+				{
+					bVisible = (o as SeriesBaseRound).m_bVisible;
+
+					(o as SeriesBaseRound).m_legendItemInfo.CheckBoxRect = new RectangleRD((float)checkBoxX, (float)checkBoxY, (float)checkBoxSize, (float)checkBoxSize);
+				}
+				else if (o is Sector)
+				{
+					bVisible = (o as Sector).m_bVisible;
+
+					(o as Sector).m_legendItemInfo.CheckBoxRect = new RectangleRD((float)checkBoxX, (float)checkBoxY, (float)checkBoxSize, (float)checkBoxSize);
+				}
+
+				RectangleRD rectangleBox = new RectangleRD((float)checkBoxX, (float)checkBoxY, (float)checkBoxSize, (float)checkBoxSize);
+				if (FitRectToLegendBox(p_legendBox, ref rectangleBox, false))
+				{
+					RectangleRD rectangle = m_rd.GetRect();
+					m_rd.SetRect(rectangleBox);
+					m_rd.DrawSelectionBox(checkBoxX, checkBoxY, checkBoxSize, p_legendBox.m_ActiveColor, bVisible, viewRoundBase.m_legendBox.m_enumCheckBoxStyle, viewRoundBase.m_legendBox.m_SelectionBoxBackColor);
+					m_rd.SetRect(rectangle);
+				}
+			}
+		}
+
+		private void DrawColour_LegendBoxRound_m_dcolColourDraw(AxisRoundBase p_this_axis, SeriesBaseRound p_seriesBaseRound)
+		{
+			PointFloat pointFrom = p_seriesBaseRound.m_titleAnchorPoint;
+			if (p_seriesBaseRound.m_titleAnchorPoint != p_seriesBaseRound.m_titleAnchorPoint)
+				return;
+
+			RoundSeriesTitle acd = p_seriesBaseRound.m_title;
+			ViewRoundBase viewRoundBase = p_this_axis.m_ViewBase;
+
+			List<ItemLinkColl> localItemLinkColl = new List<ItemLinkColl>();
+
+			// Check & Extract size measurements
+			// ===============================================================
+			if (acd.m_textSize == RectangleRD.Empty)
+			{
+				// The text size is measured once and cached until it is reset to empty.
+				acd.m_textSize = amxcp(acd.m_strTitleText, acd.m_font);
+			}
+
+			PointFloat points = new PointFloat(pointFrom.X + acd.m_pointOffset.m_iX, pointFrom.Y + acd.m_pointOffset.m_iY);
+
+			DrawAlignment drawPositionHorAlignment = DrawAlignment.Center;
+			DrawAlignment drawPositionVerAlignment = DrawAlignment.Center;
+			if (acd.m_bLegendBoxText)
+			{
+				// A title placed in the legend box takes the axis's legend position instead of the
+				// anchor plus offset.
+				points = p_this_axis.GetTitlePointForLegend(acd);
+			}
+			ItemLinkColl localItem = new ItemLinkColl(acd, acd, acd.m_strTitleText, points, acd.m_font, acd.m_color, drawPositionHorAlignment, drawPositionVerAlignment, acd.m_dAngle, ref acd.m_textSize);
+			if (ReferenceEquals(viewRoundBase.InteractionInfo.HighlightedObject, acd) && acd.m_mouseHighlight != Highlight.Off)
+			{
+				localItem.m_color = GetHighlightColor(acd);
+			}
+			// Shadow items are added to the list ahead of the title text itself.
+			localItemLinkColl.AddRange(acd.m_shadow.CreateShadowItems(localItem));
+			localItemLinkColl.Add(localItem);
+
+			PointFloat pt = GetAlignedTextCenter(localItem, amxcp);
+			// The rectangle is centered on the aligned text center. A 40 x 12 text centered at
+			// (100, 50) gives (80, 44, 40, 12).
+			RectangleRD rFinalTextTotal = new RectangleRD(pt.X - acd.m_textSize.Width / 2f, pt.Y - acd.m_textSize.Height / 2f, acd.m_textSize.Width, acd.m_textSize.Height);
+			// --- Push adjusted coords to title object: ---
+			acd.m_resultRect = new RectangleRD((float)(int)rFinalTextTotal.Left, (float)(int)rFinalTextTotal.Top, (float)(int)rFinalTextTotal.Width, (float)(int)rFinalTextTotal.Height);
+			acd.CalculateRect();
+
+			// Rendering
+			// =================================================================
+			DrawRectWithFillBorder(rFinalTextTotal, new PointFloat(.5f, .5f), acd.m_fill, false, RectangleRD.Empty, acd.m_dAngle,
+				acd.m_border.m_style, (float)acd.m_border.m_dWidth,
+				acd.m_border.m_color1, acd.m_border.m_color2, false);
+			viewRoundBase.TitleItems.AddRange(localItemLinkColl);
+
+			// String rendering
+			m_rd.DrawTexts(localItemLinkColl, false);
+		}
+
+		private void Impl_DrawAnno(AnnotationBase anno, ref List<ItemLinkColl> localItemLinkColl)
+		{
+			if (!anno.m_bVisible)
+				return;
+
+			// The position is recomputed only while the first dirty flag is set.
+			if (anno.m_dirtyFlags[0])
+				anno.UpdatePosition(-1d, -1d, 0);
+
+			// The clip rectangle is reset to empty before the annotation is drawn.
+			m_rd.SetRect(RectangleRD.Empty);
+			Impl_DrawAnnotation(anno, localItemLinkColl);
+		}
+
+		private void m_imagingThread_DoEventsRound()
+		{
+			// This runs before the null check, so it also happens when there is no Smith view.
+			m_rd.DisposeCoordPointer();
+
+			if (m_viewSmith == null)
+				return;
+
+			m_viewSmith.CalculateRect(this);
+			m_viewSmith.SaveDynamics();
+
+			if (m_viewSmith.OperationMode.HasFlag(SmithChartMode.ShowMarginLines))
+			{
+				m_viewSmith.ShowMarginLine();
+			}
+			// Antialiasing is enabled only for an antialias level above 1. It is switched off
+			// again after the try block, including after a caught exception.
+			m_rd.SetAntialiasing(1 < m_renderOptions.m_uiAntiAliasLevel);
+
+			if (m_viewSmith.CheckInputBuffers())
+				m_viewSmith.PrepareInputBuffers();
+
+			//Draw Chart Grid and Axis
+			try
+			{
+				if (amxca)
+				{
+					// The drawing rectangle is stretched over the whole canvas before the
+					// background is drawn.
+					RectangleRD rectStretch = new RectangleRD(0f, 0f, m_viewSmith.m_canvasSize.X, m_viewSmith.m_canvasSize.Y);
+					m_rd.SetRect(rectStretch);
+				}
+				Impl_DrawBackground();
+
+				// --- Smith part BUFFER 1 ---
+				CircleRD circleMeasureBuffer1 = m_viewSmith.DrawImgBuffers(amxbu, amxcp);
+
+				m_rd.SetMargins(m_viewSmith.m_iMarginLeft, m_viewSmith.m_iMarginTop, m_viewSmith.m_iMarginRight, m_viewSmith.m_iMarginBottom);
+				Impl_SetImgTime();
+
+				// The original rectangle is saved here and restored after the series, grid and
+				// image layers, which may change it.
+				RectangleRD circleTemp = m_viewSmith.GetOriginalRect();
+				Impl_DrawImgSeries(m_viewSmith);
+				// --- Grid Draw ---
+				Implim_DrawGridRound(true);
+				Impl_DrawImg1();
+				Impl_DrawImg2();
+				Implim_DrawGridRound(false);
+				Impl_DrawImg3(m_viewSmith);
+				Impl_DrawImg();
+				Impl_DrawImg4();
+				m_viewSmith.SetOriginalRect(circleTemp);
+				// For Smith datacursor:
+				m_viewSmith.AssignXYValues();
+				Impl_DrawUserGraphics();
+				Impl_FinishImgBuffers(circleMeasureBuffer1);
+
+				if (m_rd != null && m_rd.IsDrawViewCreated() && m_viewSmith != null && m_viewSmith.m_dataCursor != null && m_viewSmith.m_dataCursor.m_bVisible && amxet)
+				{
+					PointFloat pointMouse = new PointFloat((float)amxaz.X, (float)amxaz.Y);
+					m_viewSmith.m_dataCursor.CalculateRect(m_viewSmith);
+					DataCursorCreateResponse_DataCursor(m_viewSmith.m_dataCursor, pointMouse, false);
+				}
+				m_viewSmith.UpdateAfterRender();
+			}
+			catch (Exception exc)
+			{
+				// Drawing failures are reported as a warning and not rethrown, so antialiasing
+				// reset and ExportProperties below still run.
+				ReportInformationMessage(MessageSeverity.Warning, MessageType.DrawingOfImageFailed, this, exc.ToString(), exc.StackTrace, false, exc);
+			}
+
+			m_rd.SetAntialiasing(false);
+			m_viewSmith.ExportProperties();
+		}
+
+		private void Impl_ShowMargins()
+		{
+			Thickness margin = m_viewSmith.Margins;
+			// The drawing area is the canvas minus the margins. An 800 x 600 canvas with 10 px
+			// margins gives (10, 10, 780, 580), with the center lines at x 400 and y 300.
+			RectangleRD drawingSize = new RectangleRD((float)margin.Left, (float)margin.Top, (float)(m_viewSmith.m_canvasSize.X - margin.Right - margin.Left), (float)(m_viewSmith.m_canvasSize.Y - margin.Bottom - margin.Top));
+
+			float vertLineX = drawingSize.Width / 2 + drawingSize.Left;
+			float horzLineY = drawingSize.Height / 2 + drawingSize.Top;
+
+			DrawSingleLine(new PointFloat(vertLineX, drawingSize.Top), new PointFloat(vertLineX, drawingSize.Bottom), ColorRD.Red);
+			DrawSingleLine(new PointFloat(drawingSize.Left, horzLineY), new PointFloat(drawingSize.Right, horzLineY), ColorRD.Red);
+
+			//Draw margin lines
+			DrawSingleLine(new PointFloat(drawingSize.Left, drawingSize.Top), new PointFloat(drawingSize.Left, drawingSize.Bottom), ColorRD.Red);
+			DrawSingleLine(new PointFloat(drawingSize.Left, drawingSize.Top), new PointFloat(drawingSize.Right, drawingSize.Top), ColorRD.Red);
+			DrawSingleLine(new PointFloat(drawingSize.Left, drawingSize.Bottom), new PointFloat(drawingSize.Right, drawingSize.Bottom), ColorRD.Red);
+			DrawSingleLine(new PointFloat(drawingSize.Right, drawingSize.Top), new PointFloat(drawingSize.Right, drawingSize.Bottom), ColorRD.Red);
+			if (ViewSmith.m_marginLinePaths != null)
+			{
+				foreach (RenderingEngineObject len in ViewSmith.m_marginLinePaths)
+				{
+					m_rd.DrawRawPath(len);
+				}
+			}
+		}
+
+		private void Impl_SetImgTime()
+		{
+			amxfl = m_viewSmith.m_imgTime;
+		}
+
+		private void Implim_DrawGridRound(bool bBehindSeries)
+		{
+			AxisSmith axis = m_viewSmith.Axis;
+			if (!axis.m_bVisible)
+				return;
+
+			// True only when this pass matches the axis grid order, so exactly one of the two
+			// calls per frame draws.
+			bool bRenderNow = (bBehindSeries == (axis.GridVisibilityOrder == GridVisibilityOrder.BehindSeries));
+
+			// This runs in both passes, before the pass check below can return early.
+			if (axis.bOutsideAreaPointsCalculated)
+				axis.CheckOutsideAreaPts();
+
+			if (!bRenderNow)
+				return;
+
+			// Grid pattern layers:
+			m_rd.SetAntialiasing(axis.m_bAntialiasing);
+			if (axis.polyMajorGridCircularStraight != null)
+			{
+				foreach (RenderingEngineObject poly in axis.polyMajorGridCircularStraight)
+				{
+					m_rd.DrawRawPath(poly);
+				}
+			}
+
+			if (axis.polyMinorGridCircularStraight != null)
+			{
+				foreach (RenderingEngineObject poly in axis.polyMinorGridCircularStraight)
+				{
+					m_rd.DrawRawPath(poly);
+				}
+			}
+			m_rd.DrawRawPath(axis.polyMajorGridCircularStraightBack);
+			m_rd.DrawRawPath(axis.polyMinorGridCircularStraightBack);
+
+			// zero point line
+			if (axis.polyZeroPoint != null)
+				m_rd.DrawRawPath(axis.polyZeroPoint);
+			if (axis.m_gridOptionsAngular != null && axis.m_gridOptionsAngular.m_bVisible && axis.polyGridRadialCircularPerpendicular != null)
+				m_rd.DrawRawPath(axis.polyGridRadialCircularPerpendicular);
+			if (axis.polyTicksCircularPerpendicular != null)
+				m_rd.DrawRawPath(axis.polyTicksCircularPerpendicular);
+			if (axis.polyTicksCircularGraduationPath != null)
+				m_rd.DrawTexts(axis.polyTicksCircularGraduationPath, false);
+		}
+
+		internal void DrawSingleLine(PointFloat minPoint, PointFloat maxPoint, ColorRD color)
+		{
+			PointFloat[] points = new PointFloat[2] { minPoint, maxPoint };
+			// A temporary 5 px line path is built per call and disposed right after drawing.
+			RenderingEngineObject polyLine = m_rd.SetPath(points, false, 5f, PatternStyle.Hardware, 1, AntiAliasingOption.Normal, color.ToArgb(), ArrowStyle.NoAnchor, false, false);
+			m_rd.DrawRawPath(polyLine);
+			polyLine.Dispose();
+		}
+
+		private void Impl_DrawImg()
+		{
+			ViewSmith viewSmith = m_viewSmith;
+
+			AxisSmith axis = viewSmith.Axis;
+			if (axis == null)
+				return;
+			// A hidden axis draws nothing but clears its annotation list.
+			if (!axis.Visible)
+			{
+				axis.ListColourTimeAnnotation.Clear();
+				return;
+			}
+			PointFloat pointCenter = viewSmith.m_ptfCenter;
+			double radius = viewSmith.m_smithAxisRadius;
+
+			// Both angles start at 0, so angleNow is 0 and the title and units are drawn at their
+			// own m_dAngle.
+			double dPolarAngle = 0;
+			double dRollOffAngle = 0;
+
+			axis.CalculateRect(viewSmith);
+			viewSmith.ColourTimeAnnotations.Clear();
+
+			List<ItemLinkColl> localItemLinkColl = new List<ItemLinkColl>();
+			double dPolarRotationAngleCumulative = dPolarAngle;
+			double angleNow = dPolarRotationAngleCumulative + dRollOffAngle;
+
+			// --- Title and Unit ---
+			// Check & Extract size measurements
+			// ===============================================================
+			if (axis.m_title != null && axis.m_title.m_bVisible)
+			{
+				if (axis.m_title.m_textSize == RectangleRD.Empty)
+				{
+					axis.m_title.m_textSize = amxcp(axis.m_title.m_strTitleText, axis.m_title.m_font);
+				}
+
+				ItemLinkColl itemTitle = Impl_DrawColour_LegendBoxRound(viewSmith, axis, axis.m_title, pointCenter, radius, angleNow, 0d, ref localItemLinkColl);
+				viewSmith.ColourTimeAnnotations.AddRange(localItemLinkColl);
+
+				PointFloat pointStored = GetAlignedTextCenter(itemTitle, amxcp);
+				RectangleRD rFinalTextTotal = new RectangleRD(pointStored.X - axis.m_title.m_textSize.Width / 2f,
+					pointStored.Y - axis.m_title.m_textSize.Height / 2f,
+					axis.m_title.m_textSize.Width, axis.m_title.m_textSize.Height);
+				// --- Push adjusted coords to axis object: ---
+				axis.m_title.m_resultRect = new RectangleRD((float)(int)rFinalTextTotal.Left, (float)(int)rFinalTextTotal.Top, (float)(int)rFinalTextTotal.Width, (float)(int)rFinalTextTotal.Height);
+				axis.m_title.CalculateRect();
+
+				double dTextAngle = axis.m_title.m_dAngle;
+				dTextAngle += MathRoutines.RadiansAsDegrees(angleNow);
+
+				DrawRectWithFillBorder(rFinalTextTotal, new PointFloat(.5f, .5f), axis.m_title.m_fill, false, RectangleRD.Empty, dTextAngle,
+					axis.m_title.m_border.m_style, (float)axis.m_title.m_border.m_dWidth,
+					axis.m_title.m_border.m_color1, axis.m_title.m_border.m_color2, false);
+
+				// Update angle value
+				axis.m_title.m_dDrawAngle = dTextAngle;
+			}
+			if (axis.m_units != null && axis.m_units.m_bVisible)
+			{
+				if (axis.m_units.m_textSize == RectangleRD.Empty)
+				{
+					axis.m_units.m_textSize = amxcp(axis.m_units.m_strTitleText, axis.m_units.m_font);
+				}
+
+				ItemLinkColl itemUnits = Impl_DrawColour_LegendBoxRound(viewSmith, axis, axis.m_units, pointCenter, radius, angleNow, 0d, ref localItemLinkColl);
+				viewSmith.ColourTimeAnnotations.AddRange(localItemLinkColl);
+
+				PointFloat pointStoredUnits = GetAlignedTextCenter(itemUnits, amxcp);
+				RectangleRD rFinalTextUnits = new RectangleRD(pointStoredUnits.X - axis.m_units.m_textSize.Width / 2f,
+					pointStoredUnits.Y - axis.m_units.m_textSize.Height / 2f,
+					axis.m_units.m_textSize.Width, axis.m_units.m_textSize.Height);
+				// --- Push adjusted coords to axis object: ---
+				axis.m_units.m_resultRect = new RectangleRD((float)(int)rFinalTextUnits.Left, (float)(int)rFinalTextUnits.Top, (float)(int)rFinalTextUnits.Width, (float)(int)rFinalTextUnits.Height);
+				axis.m_units.CalculateRect();
+				double dTextAngle = axis.m_units.m_dAngle + MathRoutines.RadiansAsDegrees(angleNow);
+				DrawRectWithFillBorder(rFinalTextUnits, new PointFloat(.5f, .5f), axis.m_units.m_fill, false, RectangleRD.Empty, dTextAngle,
+					axis.m_units.m_border.m_style, (float)axis.m_units.m_border.m_dWidth,
+					axis.m_units.m_border.m_color1, axis.m_units.m_border.m_color2, false);
+
+				// Update angle value
+				axis.m_units.m_dDrawAngle = dTextAngle;
+			}
+
+			// check if should make new data structures:
+			if (axis.bStylesChanged)
+			{
+				// The outer points are recalculated only after styles change.
+				axis.Impl_CalculateOuterPts();
+			}
+			m_rd.SetAntialiasing(axis.m_bAntialiasing);
+
+			// --- Axis Line ---
+			if (axis.m_bDiamAxisLineVisible)
+			{
+				// The axis line path is drawn only once it has been built.
+				if (axis.lastActivePolyAxisCircular != null)
+				{
+					m_rd.DrawRawPath(axis.lastActivePolyAxisCircular);
+				}
+				PointFloat boxPoint = new PointFloat(.5f, .5f);
+				PointFloat boxSize = new PointFloat(axis.rect_polyCircularPartB.X, axis.rect_polyCircularPartB.Y);
+				SizeFloat sizeUsed = new SizeFloat(axis.rect_polyCircularPartB.Width, axis.rect_polyCircularPartB.Height);
+
+				ColorRD col1, col2;
+				col2 = axis.ColourAmplitudeAxisLine;
+
+				// Mouse highlight
+				if (axis.m_bUserInteraction && axis.m_mouseHighlight != Highlight.Off)
+				{
+					// The line is highlighted when the mouse marks the circular line, or hovers
+					// the scale with no mark active while mouse scaling is allowed.
+					if (axis.cur_PolarMark == AxisRoundBase.PolarMark.LineCircular || (axis.m_mouseOverState == AxisRoundBase.MouseOverState.Scale && axis.cur_PolarMark == AxisRoundBase.PolarMark.None && axis.m_bAllowMouseScaling == true))
+					{
+						if (axis.m_mouseHighlight == Highlight.Simple)
+						{
+							col2 = axis.ColourAmplitudeAxisLine.Blend(ColorRD.White, 50d);
+						}
+						else if (axis.m_mouseHighlight == Highlight.Blink)
+						{
+							// Each blinking frame advances amwyx.
+							amwyx++;
+							col2 = axis.ColourAmplitudeAxisLine.Blend(amwyf, 50d);
+						}
+					}
+					else
+						col2 = axis.ColourAmplitudeAxisLine.Blend(ColorRD.Black, 50d);
+				}
+				else
+					col2 = axis.ColourAmplitudeAxisLine.Blend(ColorRD.Black, 50d);
+
+				m_rd.DrawBoxCircle(boxPoint, boxSize, sizeUsed, col2, col2, GradientFillType.Disabled,
+					axis.AmplitudeAxisRenderedAngle, MovementType.Movable, 0f, axis.ColourAmplitudeAxisLine, axis.ColourAmplitudeAxisLine);
+
+				// --- Scaling grip ---
+				if (axis.m_bAllowMouseScaling)
+				{
+					// The grip is drawn only when mouse scaling is allowed. Its color lightens
+					// while the grip is marked or hovered with no mark active.
+					boxSize = new PointFloat(axis.GripOval.Left, axis.GripOval.Top);
+					boxPoint = new PointFloat(0.5f, 0.5f);
+					sizeUsed = new SizeFloat(axis.lastGripOval.Size.Width, axis.lastGripOval.Size.Height);
+
+					if (axis.m_bUserInteraction)
+					{
+						if (axis.cur_PolarMark == AxisRoundBase.PolarMark.GripOvalCircularA || (axis.m_mouseOverState == AxisRoundBase.MouseOverState.CircleCircular && axis.cur_PolarMark == AxisRoundBase.PolarMark.None))
+						{
+							col1 = axis.m_scaleNib.m_color.Blend(ColorRD.White, 50d);
+						}
+						else
+							col1 = axis.m_scaleNib.m_color.Blend(ColorRD.Black, 50d);
+					}
+					else
+						col1 = axis.m_scaleNib.m_color.Blend(ColorRD.Black, 50d);
+
+					sizeUsed = new SizeFloat(axis.GripOval.Size.Width, axis.GripOval.Size.Height);
+					m_rd.DrawBoxCircle(boxPoint, boxSize, sizeUsed, col1, col1, GradientFillType.Disabled,
+						axis.m_dAngleScaleNib, MovementType.Movable, 1f, axis.m_scaleNib.m_color, axis.m_scaleNib.m_color);
+				}
+			}
+
+			int iCount = localItemLinkColl.Count;
+			// Texts are sent to the renderer only when at least one title or unit item was added.
+			if (0 < iCount)
+			{
+				m_rd.DrawTexts(localItemLinkColl, false);
+			}
+		}
+	}
+}

@@ -1,0 +1,488 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media.Effects;
+using System.Windows.Media.Converters;
+
+
+using System.Windows.Threading;
+using System.Linq;
+
+using System.Collections.Generic;
+using ElvaRo.RenderingEngine;
+using ElvaRo.RenderingDefinitions;
+using ElvaRo.WPF.ChartingMVVM.SeriesRound;
+using ElvaRo.WPF.ChartingMVVM.Titles;
+using ElvaRo.WPF.ChartingMVVM.Axes;
+using ElvaRo.WPF.ChartingMVVM.ConstantLines;
+using ElvaRo.WPF.ChartingMVVM.Views;
+using ElvaRo.WPF.ChartingMVVM.ToolTips;
+using ElvaRo.WPF.ChartingMVVM.PointMarkers;
+using ElvaRo.WPF.ChartingMVVM.GridStrips;
+using ElvaRo.WPF.ChartingMVVM.GridStripsRadar;
+using ElvaRo.WPF.ChartingMVVM.GridStripsSmith;
+using ElvaRo.WPF.ChartingMVVM.EventMarkers;
+using ElvaRo.WPF.ChartingMVVM.SeriesXy;
+using ElvaRo.WPF.ChartingMVVM.SeriesRadar;
+using ElvaRo.WPF.ChartingMVVM.SeriesSmith;
+using ElvaRo.WPF.ChartingMVVM.Animations;
+using ElvaRo.WPF.ChartingMVVM.Annotations;
+using ElvaRo.WPF.ChartingMVVM.SeriesStyles;
+using ElvaRo.WPF.ChartingMVVM.LinearGauges;
+using ElvaRo.WPF.ChartingMVVM.RadialGauges;
+
+using ElvaRo.WPF.ChartingMVVM.SeriesXyzSmith;
+using ElvaRo.WPF.ChartingMVVM.SeriesXyzRadar;
+using ElvaRo.WPF.ChartingMVVM.Views.ViewRound;
+using ElvaRo.WPF.ChartingMVVM.Views.ViewSmith;
+using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
+using System.Windows.Input;
+
+using Mouse = System.Windows.Input.Mouse;
+using Point = System.Windows.Point;
+using ElvaRo.WPF.ChartingMVVM.Controls;
+
+namespace ElvaRo.WPF.ChartingMVVM
+{
+    /// <summary>
+    /// Chart control.
+    /// </summary>
+    public sealed partial class LightningChart : ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
+    {
+        #region renderSmith
+
+        private void renderSmithSeries()
+        {
+            // Only whether prevSeries is null is used below. A non-null last series forces line
+            // array reallocation for every visible series.
+            SeriesBaseRound prevSeries = null;
+            if (m_viewSmith.m_listLastSeries.Last is SeriesBaseRound)
+            {
+                prevSeries = (SeriesBaseRound)m_viewSmith.m_listLastSeries.Last;
+            }
+
+            AxisSmith theAxis = m_viewSmith.Axis;
+            // With the axis hidden, the X major tick labels are cleared, so renderSmithAxis draws
+            // none of them.
+            if (theAxis.Visible == false)
+                theAxis.m_ticksLabelMajorX.Clear();
+            foreach (SeriesBaseSmith sr in m_viewSmith.m_listSmithLineSeries)
+            {
+                // Only visible series bound to this view's axis are drawn. Series on any other
+                // axis object are skipped.
+                if (sr.m_bVisible && sr.m_axis == theAxis)
+                {
+                    if (sr != null)
+                        sr.calcAllTransf(m_viewSmith);
+
+                    bool bOverlayOverlap = false;
+                    ColorRD origColorHighlight = ColorRD.Violet;
+                    bool bHighlighted = sr.IsHighlighted();
+                    if (bHighlighted)
+                    {
+                        bOverlayOverlap = true;
+                        origColorHighlight = sr.m_lineStyle.m_colorLine;
+                        ColorRD colorHighlight;
+                        if (sr.m_mouseHighlight == Highlight.Blink) //for Blink
+                        {
+                            this.amwyx++;
+                            sr.m_bIsHighlightedRendering = true;
+                            colorHighlight = this.amwyf;
+                        }
+                        else
+                        {
+                            sr.m_bIsHighlightedRendering = true;
+                            colorHighlight = DefaultColors.HighLightColor.ToColorRD();
+                        }
+                        // The highlight color is an even 50 mix of the series' own line color and
+                        // the highlight color. Blink mixes with amwyf, and any other mode mixes
+                        // with the default highlight color. The original color is kept in
+                        // origColorHighlight and put back after the lines and title are drawn.
+                        sr.m_lineStyle.m_colorLine = origColorHighlight.MixColor(colorHighlight, 50d);
+                    }
+                    else
+                        sr.m_bIsHighlightedRendering = false;
+
+
+                    // Reallocation runs when the series is highlighted now, when a previous series
+                    // exists, or when it was highlighted on the previous pass. m_bOverlayOverlap
+                    // is set at the end of the loop to this frame's highlight state, so the frame
+                    // on which a highlight ends still rebuilds the line arrays once more.
+                    if ((sr.m_bOverlayOverlap || prevSeries != null) | bHighlighted)
+                        sr.reAllocateLineArrays(0);
+
+                    // The clip rectangle is the graph area of this axis. It is set per series and
+                    // removed with RenderState_ClipNone after the series is drawn, so clipping
+                    // does not carry over to the next series.
+                    if (sr.ClipInsideGraph)
+                    {
+                        var rect = ViewSmith.getGraphRectangle(theAxis, true, false);
+                        m_rd.RenderState_AntiAliasing(this.amxbo, 0);
+                        m_rd.RenderState_ClipRectangle(rect);
+                    }
+
+
+                    // Antialiasing is on only for LineAntialias.Normal. It is switched off again
+                    // after the lines, so the title and the next series start with it off.
+                    m_rd.RenderState_AntiAliasing(sr.m_lineStyle.m_enumAntiAliasing == LineAntialias.Normal); //antialiasing filter
+
+                    if (sr.m_lineSegments != null)
+                        m_rd.DrawLineSegments(sr.m_lineSegments);
+                    if (sr.m_lineCircles != null)
+                        m_rd.DrawLineSegments(sr.m_lineCircles);
+
+
+                    m_rd.RenderState_AntiAliasing(false);
+
+                    if (sr.m_title.m_bVisible)
+                    {
+                        if (sr.m_title != null)
+                            sr.m_title.calcAllTransf(sr);
+
+                        renderSmithSeriesTitle(theAxis, sr);
+                    }
+
+
+                    // Restore original line color
+                    if (bHighlighted)
+                    {
+                        sr.m_lineStyle.m_colorLine = origColorHighlight;
+                    }
+
+
+                    if (sr.ClipInsideGraph)
+                        m_rd.RenderState_ClipNone();
+
+                    sr.m_bOverlayOverlap = bOverlayOverlap;
+                }
+            }
+        }
+
+        private void renderSmithAxis()
+        {
+            if (m_viewSmith.Axis.m_ticksLabelMajorX != null)
+            {
+                m_rd.DrawTexts(m_viewSmith.Axis.m_ticksLabelMajorX, false); //without anti_aliasing
+            }
+            if (m_viewSmith.Axis.m_ticksLabelMajorY != null)
+            {
+                m_rd.DrawTexts(m_viewSmith.Axis.m_ticksLabelMajorY, false); //without anti_aliasing
+            }
+        }
+
+
+        private void renderSmithEventMarkers()
+        {
+            List<DrawTextArgs> arrayTexts = new List<DrawTextArgs>();
+            PointFloat prPointMarkerOffset = new PointFloat(0.5f, 0.5f);
+
+
+            // Rendering data is prepared before any marker transform is calculated, so markers use
+            // the current data range.
+            if (m_viewSmith.m_bDataRangePossisblyChanged == true)
+            {
+                m_viewSmith.prepareRenderingData();
+            }
+
+
+            foreach (RoundEventMarkerBase evtMarker in m_viewSmith.m_listEventMarkers)
+            {
+                if (evtMarker != null)
+                    evtMarker.calcAllTransf(m_viewSmith);
+                if (evtMarker.m_bVisible)
+                {
+                    // Each marker collects its texts in its own list. All texts are then drawn in
+                    // one batch below, and that batch is skipped when no marker produced text.
+                    List<DrawTextArgs> obj = new List<DrawTextArgs>();
+
+                    renderSmithEventMarker(evtMarker as SmithEventMarker, obj, prPointMarkerOffset);
+                    arrayTexts.AddRange(obj);
+                }
+            }
+            if (arrayTexts.Count > 0)
+                m_rd.DrawTexts(arrayTexts, false);
+        }
+
+
+        private void renderSmithEventMarker(SmithEventMarker evt,
+            List<DrawTextArgs> arrayTexts, PointFloat prPointMarkerOffset)
+        {
+            if (evt.m_bDisposed == true)
+                return;
+
+
+            // This is the marker's pixel location plus its own offset. Clipping and drawing both
+            // use this combined point.
+            PointFloat location_in_graph_pixels = evt.m_evtLocation + evt.m_offset.ToPointFloat();
+            // When ClipInsideGraph is set, a marker whose inverse graph offset has a distance
+            // above 1.0 is not drawn at all. A distance of exactly 1.0 is still drawn.
+            if (evt.ClipInsideGraph && ViewSmith.getInverseGraphRectPixelLocationOffset(location_in_graph_pixels,
+                                                                                   false).ToPointFloat().getDistance() > 1.0)
+                return;
+
+
+            renderEventMarkerBase<PointShapeStyle>(location_in_graph_pixels.X, location_in_graph_pixels.Y, evt, 0,
+                                                   ref arrayTexts, false, true, null);
+            // These are read after renderEventMarkerBase, so they hold its m_locationInPixels
+            // truncated toward zero. For example, 12.9 becomes 12.
+            evt.m_offsetXInt = (int)evt.m_locationInPixels.X;
+            evt.m_offsetYInt = (int)evt.m_locationInPixels.Y;
+        }
+
+        private void renderSmithAnnotations()
+        {
+            if (m_viewSmith.m_listAnnotations == null)
+                return;
+
+            List<DrawTextArgs> arrayTexts = new List<DrawTextArgs>();
+            foreach (AnnotationBase annotation in m_viewSmith.m_listAnnotations)
+            {
+                if (annotation != null)
+                    annotation.calcAllTransf(m_viewSmith);
+                // Annotations with no axis are not drawn.
+                if (annotation.m_bVisible && annotation.m_axis != null)
+                    renderAnnotation(annotation, ref arrayTexts);
+            }
+            // All annotation texts are drawn in a single call without antialiasing.
+            m_rd.DrawTexts(arrayTexts, false);
+        }
+
+        /// <summary>
+        /// This builds one entry per series that has m_bShowInLegendBox set and places the entries
+        /// into the grid given by context. Entry texts are drawn only inside the legend box
+        /// rectangle.
+        /// </summary>
+        private void renderSmithLegendBox(LegendBoxLayoutContext context)
+        {
+            if (m_rd == null) return;
+            if (m_viewSmith.m_legendBox == null) return;
+            if (!(m_viewSmith.m_legendBox.m_bVisible)) return;
+
+            // Antialiasing is off for the whole legend box, including the frame drawn by
+            // renderLegendBox.
+            m_rd.RenderState_AntiAliasing(false);
+            LegendBoxRound lb = m_viewSmith.m_legendBox;
+            if (lb != null)
+                lb.calcAllTransf(m_viewSmith);
+            renderLegendBox(lb, context.m_position, context.m_size, context.m_borderStyle, context.m_borderWidth, context.m_dpiScale, false);
+
+            // Two separate indexes are kept. iLegendEntryIndex walks every cell entry, while
+            // nCurrentSeries indexes listEntrySeries and advances only when bTitlesRendered is
+            // true. This means label line entries, which have no series, do not shift the series
+            // lookup.
+            int nCurrentSeries = 0;
+
+            List<LegendBoxEntryRect> listEntries = new List<LegendBoxEntryRect>();
+            List<object> listEntrySeries = new List<object>();
+            int iLegendEntryIndex = 0;
+            bool bTitlesRendered;
+            ColorRD cTextColor;
+
+            // With no series, no entries are laid out, and only the box frame and the final clip
+            // reset take effect.
+            List<SeriesBaseRound> listSeriesLocal = m_viewSmith.getSeriesListForLegendBox();
+            if (listSeriesLocal.Count > 0)
+            {
+                PointInt intPnt;
+
+                foreach (SeriesBaseRound srs in listSeriesLocal)
+                {
+                    if (srs.m_bDisposed)
+                        return;
+                    if (srs.m_bShowInLegendBox)
+                    {
+                        listEntries.Add(new LegendBoxEntryRect(srs.m_title.m_strTitleText, RectangleRD.Empty, false));
+                        listEntrySeries.Add(srs);
+                    }
+                }
+                // intPnt is passed by ref to every metrics call, so its value carries over from
+                // one cell to the next.
+                intPnt = new PointInt(0, 0);
+
+                #region "Horizontal"
+                // Horizontal layouts fill cells row by row. For example, with 2 rows and 3
+                // columns, entry index 4 lands in row 1, column 1.
+                if (lb.m_layout == LegendBoxLayout.Horizontal || lb.m_layout == LegendBoxLayout.HorizontalRowSpan)
+                {
+                    // Scroll offsets are truncated to whole pixels. An absent scroll bar counts as
+                    // 0.
+                    int hScrollBarValue = lb.m_horizontalScrollBar != null ? (int)lb.m_horizontalScrollBar.Value : 0;
+                    int vScrollBarValue = lb.m_verticalScrollBar != null ? (int)lb.m_verticalScrollBar.Value : 0;
+
+                    List<DrawTextArgs> arrayLegendItems = new List<DrawTextArgs>();
+
+                    // Render legend entries
+                    for (int iRow = 0; iRow < context.m_nRowCount; iRow++)
+                    {
+                        for (int iCol = 0; iCol < context.m_nColumnCount; iCol++)
+                        {
+                            // This break leaves only the inner loop. The outer loop keeps running,
+                            // but each later pass breaks at once, so cells past the last entry
+                            // stay empty.
+                            if (iLegendEntryIndex >= listEntries.Count)
+                                break;
+
+                            if (listEntries[iLegendEntryIndex].m_bIsLabelLine)
+                            {
+                                renderLegendBoxLabelEntry(lb, context.m_position, context.m_size, iCol, iRow,
+                                    context.m_nCellWidth, context.m_nCellHeight, hScrollBarValue, vScrollBarValue,
+                                    context.m_dpiScale, context.m_textStyle, lb.m_labelSeriesLegendBoxMargin,
+                                    listEntries, iLegendEntryIndex, out bTitlesRendered, arrayLegendItems);
+                            }
+                            else
+                            {
+                                bTitlesRendered = true;
+                                cTextColor = lb.m_colorText;
+
+
+                                // When series title colors are used, the entry text takes the
+                                // series title color. The box text color remains in place if the
+                                // entry object is not a SeriesBaseRound.
+                                if (lb.m_bUseSeriesTitlesColors)
+                                {
+                                    SeriesBaseRound srs = listEntrySeries[nCurrentSeries] as SeriesBaseRound;
+                                    if (srs != null)
+                                    {
+                                        cTextColor = srs.m_title.m_colorText;
+                                    }
+
+                                }
+
+                                int rectLocationXInPixelCoordinates,
+                                    rectLocationYInPixelCoordinates,
+                                    rectLocationX,
+                                    rectLocationY,
+                                    markLocationX,
+                                    markLocationY,
+                                    fsizeX,
+                                    fsizeY;
+
+                                // Both false flags are passed unchanged to the metrics call. The
+                                // metrics call returns the cell, mark and text positions that the
+                                // color mark call below uses.
+                                renderSmithLegendBoxEntryMetrics(lb, context.m_position, context.m_size, context.m_dpiScale,
+                                    hScrollBarValue, vScrollBarValue, iRow, iCol,
+                                    context.m_nCellHeight, context.m_nCellWidth, context.m_nMarkSize, false, false,
+                                    out rectLocationXInPixelCoordinates,
+                                    out rectLocationYInPixelCoordinates, out rectLocationX,
+                                    out rectLocationY, out markLocationX, out markLocationY, out fsizeX,
+                                    out fsizeY, ref intPnt);
+                                renderSmithLegendBoxColorMark(m_viewSmith.m_legendBox, listEntrySeries[nCurrentSeries],
+                                    listEntries[iLegendEntryIndex].m_title, cTextColor, context.m_textStyle,
+                                    rectLocationX, rectLocationY, lb.m_markType, markLocationX, markLocationY,
+                                    lb.m_markSizeX, lb.m_markSizeY, rectLocationXInPixelCoordinates,
+                                    rectLocationYInPixelCoordinates, lb.m_bShowCheckboxes, ref arrayLegendItems);
+                            }
+                            if (bTitlesRendered)
+                                nCurrentSeries++;
+                            iLegendEntryIndex++;
+                        }
+                    }
+
+
+
+
+                    // Entry texts are drawn only when the absolute legend box rectangle has
+                    // positive width and height. The clip rectangle in force before is restored
+                    // right after drawing.
+                    RectangleRD rdRectangleLegent = getAbsoluteLegendBoxRectangle(lb, false);
+                    if (rdRectangleLegent.Height > 0 && rdRectangleLegent.Width > 0)
+                    {
+                        RectangleRD rd = m_rd.RenderState_GetClipRectangle();
+                        m_rd.RenderState_SetClipRectangle(rdRectangleLegent);
+                        m_rd.DrawTexts(arrayLegendItems, false);
+                        m_rd.RenderState_SetClipRectangle(rd);
+                    }
+
+                }
+                #endregion
+                #region "Vertical"
+                else if (lb.m_layout == LegendBoxLayout.Vertical || lb.m_layout == LegendBoxLayout.VerticalColumnSpan)
+                {
+                    int hScrollBarValue = lb.m_horizontalScrollBar != null ? (int)lb.m_horizontalScrollBar.Value : 0;
+                    int vScrollBarValue = lb.m_verticalScrollBar != null ? (int)lb.m_verticalScrollBar.Value : 0;
+
+
+                    List<DrawTextArgs> arrayLegendItems = new List<DrawTextArgs>();
+
+                    // Render legend entries
+                    for (int iCol = 0; iCol < context.m_nColumnCount; iCol++)
+                    {
+                        for (int iRow = 0; iRow < context.m_nRowCount; iRow++)
+                        {
+                            if (iLegendEntryIndex >= listEntries.Count)
+                                break;
+
+                            if (listEntries[iLegendEntryIndex].m_bIsLabelLine)
+                            {
+                                renderLegendBoxLabelEntry(lb, context.m_position, context.m_size, iCol, iRow,
+                                    context.m_nCellWidth, context.m_nCellHeight, hScrollBarValue, vScrollBarValue,
+                                    context.m_dpiScale, context.m_textStyle, lb.m_labelSeriesLegendBoxMargin,
+                                    listEntries, iLegendEntryIndex, out bTitlesRendered, arrayLegendItems);
+                            }
+                            else
+                            {
+                                bTitlesRendered = true;
+                                cTextColor = lb.m_colorText;
+
+
+                                if (lb.m_bUseSeriesTitlesColors)
+                                {
+                                    SeriesBaseRound srs = listEntrySeries[nCurrentSeries] as SeriesBaseRound;
+                                    if (srs != null)
+                                    {
+                                        cTextColor = srs.m_title.m_colorText;
+                                    }
+
+                                }
+
+                                int rectLocationXInPixelCoordinates,
+                                    rectLocationYInPixelCoordinates,
+                                    rectLocationX,
+                                    rectLocationY,
+                                    markLocationX,
+                                    markLocationY,
+                                    fsizeX,
+                                    fsizeY;
+
+                                renderSmithLegendBoxEntryMetricsVertical(lb, context.m_position, context.m_size, context.m_dpiScale,
+                                    hScrollBarValue, vScrollBarValue, iRow, iCol,
+                                    context.m_nCellHeight, context.m_nCellWidth, context.m_nMarkSize, false, false,
+                                    out rectLocationXInPixelCoordinates,
+                                    out rectLocationYInPixelCoordinates, out rectLocationX,
+                                    out rectLocationY, out markLocationX, out markLocationY, out fsizeX,
+                                    out fsizeY, ref intPnt);
+
+                                renderSmithLegendBoxColorMark(m_viewSmith.m_legendBox, listEntrySeries[nCurrentSeries],
+                                    listEntries[iLegendEntryIndex].m_title, cTextColor, context.m_textStyle,
+                                    rectLocationX, rectLocationY, lb.m_markType, markLocationX, markLocationY,
+                                    lb.m_markSizeX, lb.m_markSizeY, rectLocationXInPixelCoordinates,
+                                    rectLocationYInPixelCoordinates, lb.m_bShowCheckboxes, ref arrayLegendItems);
+                            }
+                            if (bTitlesRendered)
+                                nCurrentSeries++;
+                            iLegendEntryIndex++;
+
+                        }
+                    }
+
+
+                    RectangleRD rdRectangleLegent = getAbsoluteLegendBoxRectangle(lb, false);
+                    if (rdRectangleLegent.Height > 0 && rdRectangleLegent.Width > 0)
+                    {
+                        RectangleRD rd = m_rd.RenderState_GetClipRectangle();
+                        m_rd.RenderState_SetClipRectangle(rdRectangleLegent);
+                        m_rd.DrawTexts(arrayLegendItems, false);
+                        m_rd.RenderState_SetClipRectangle(rd);
+                    }
+                }
+                #endregion
+            }
+
+            // The clip rectangle is reset to empty after the legend box, so later drawing is not
+            // limited to the legend area.
+            m_rd.RenderState_SetClipRectangle(RectangleRD.Empty);
+        }
+        #endregion
+    }
+}

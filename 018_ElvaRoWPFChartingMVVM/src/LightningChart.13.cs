@@ -1,0 +1,747 @@
+namespace ElvaRo.WPF.ChartingMVVM {
+    using System;
+    using System.Collections.Generic;
+    using System.Windows;
+    using System.Windows.Controls;
+    using ElvaRo.RenderingDefinitions;
+    using ElvaRo.RenderingEngine;
+    using ElvaRo.WPF.ChartingMVVM.Axes;
+    using ElvaRo.WPF.ChartingMVVM.Maps;
+    using ElvaRo.WPF.ChartingMVVM.SeriesXY;
+    using ElvaRo.WPF.ChartingMVVM.Views;
+    using ElvaRo.WPF.ChartingMVVM.Views.View2D;
+    using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
+
+    public sealed partial class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable, System.Windows.Markup.IComponentConnector {
+        #region Methods
+        /// <summary>
+        /// Draws each visible line collection whose m_bBehind equals noneBehind. Only collections
+        /// bound to axisX0 are drawn, and once FindClosestPoint3Distances sets drawTooltip, the
+        /// rest are skipped.
+        /// </summary>
+        private void UpdateDataAndLabels(AxisX axisX0, double dXMinimum, double dXMaximum, int yIndex, RectangleRD rectATitle, Boolean noneBehind, bool useVisible) {
+            int lineCollectionCount = m_viewXY.m_listLineCollections == null ? 0 : m_viewXY.m_listLineCollections.Count;
+            if (lineCollectionCount <= 0) {
+                return;
+            }
+            Boolean drawTooltip = false;
+            RectangleRD origRect = new RectangleRD(rectATitle.X, rectATitle.Y, rectATitle.Width, rectATitle.Height);
+            for (int index = 0; index < lineCollectionCount; index++) {
+                LineCollection lineCollection = m_viewXY.m_listLineCollections[index];
+                YAxesLayout yAxesLayout = YAxesLayout.Layered;
+                if (m_viewXY.m_axisLayout != null) {
+                    yAxesLayout = m_viewXY.m_axisLayout.m_YAxesLayout;
+                }
+                if (lineCollection != null && lineCollection.m_bBehind == noneBehind && lineCollection.m_bVisible) {
+                    lineCollection.TestAxisAssigns(m_viewXY);
+                    if (lineCollection.m_iAssignXAxisIndex >= 0 && lineCollection.m_iAssignYAxisIndex >= 0) {
+                        // An axis index that cannot be matched throws ChartException instead of
+                        // silently skipping the series.
+                        if (!m_viewXY.TestAxisXAssign(lineCollection))
+                            throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, "can not find corresponding X-Axis (" + lineCollection.m_iAssignXAxisIndex + ")", false);
+                        if (!m_viewXY.TestAxisYAssign(lineCollection))
+                            throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, "can not find corresponding Y-Axis (" + lineCollection.m_iAssignYAxisIndex + ")", false);
+                        if (lineCollection.m_axisX == null || lineCollection.m_axisY == null) {
+                            lineCollection.TestAxisAssigns(m_viewXY);
+                        }
+                        if (lineCollection.m_axisX == axisX0 && !drawTooltip) {
+                            AxisY axisY = lineCollection.m_axisY;
+                            if (axisY == null) {
+                                continue;
+                            }
+                            lineCollection.FindClosestPoint3Distances(ref drawTooltip);
+                            // The viewport is reset for each collection, because an earlier one
+                            // may have narrowed it to its stack segment.
+                            rectATitle = origRect;
+                            // get the top and height of the segment range from the axis definition we just found
+                            float graphSegementTop, graphSegmentHeight;
+                            axisY.GetGraphSegmentTopAndHeight(out graphSegementTop, out graphSegmentHeight);
+                            if (lineCollection.m_bLimitYToStackSegment) {
+                                // Only Stacked and Segmented layouts narrow the viewport to the Y
+                                // axis segment; Layered always uses origRect.
+                                if (yAxesLayout == YAxesLayout.Stacked || yAxesLayout == YAxesLayout.Segmented) {
+                                    rectATitle = new RectangleRD(origRect.Left, graphSegementTop, origRect.Width, graphSegmentHeight);
+                                    rectATitle.Cross(origRect);
+                                }
+                            }
+                            m_rd.SetViewport(rectATitle);
+                            if (lineCollection.IsHighlighted()) {
+                                if (lineCollection.m_mouseHighlight == Highlight.Blink) {
+                                    lineCollection.SetMouseHighlightFromTimer(yIndex, false);
+                                    amwyx++;
+                                }
+                                lineCollection.m_bCurrHighlighted = true;
+                            }
+                            else {
+                                lineCollection.m_bCurrHighlighted = false;
+                            }
+                            // update render data (_arrays)
+                            Boolean yMaximum = false;
+                            // With useVisible on the first pass and an assigned Y axis on axisX0,
+                            // data is refreshed even when m_bUpdateXYLine is off.
+                            if (useVisible && yIndex == 0 && 0 <= axisX0.m_iAssignYAxisIndex) {
+                                yMaximum = true;
+                            }
+                            if ((yIndex == 0 && lineCollection.m_bUpdateXYLine) || yMaximum) {
+                                lineCollection.UpdateData(dXMinimum, dXMaximum, yIndex);
+                            }
+                            else if (yIndex == 1 && lineCollection.m_bUpdateXYZLine) {
+                                lineCollection.UpdateData(dXMinimum, dXMaximum, yIndex);
+                            }
+                            Boolean dontDrawSeries = false;
+                            // A series is skipped only when its statistics are valid and its
+                            // visible X range lies wholly outside dXMinimum..dXMaximum. With Y
+                            // limited to the stack segment, a visible Y range wholly outside the
+                            // axis range also skips it. Invalid statistics always draw.
+                            if (lineCollection.m_stat.StatDataValid) {
+                                if (lineCollection.m_stat.VisibleXMax < dXMinimum || lineCollection.m_stat.VisibleXMin > dXMaximum ||
+                                    (lineCollection.m_bLimitYToStackSegment &&
+                                     (lineCollection.m_stat.VisibleYMax < axisY.m_dMinimum || lineCollection.m_stat.VisibleYMin > axisY.m_dMaximum))) {
+                                    dontDrawSeries = true;
+                                }
+                            }
+                            if (!dontDrawSeries) {
+                                // draw it
+                                GPoint3DList gPoint3DList = null;
+                                if (yIndex == 0) {
+                                    if (lineCollection.ygPointsXYLineLOD0 != null) {
+                                        // select LOD
+                                        foreach (GPoint3DListLOD gPoint3DListLOD_ in lineCollection.ygPointsXYLineLOD0) {
+                                            // Without useVisible the first LOD entry is taken.
+                                            // Otherwise only an entry fitted to the axis's current
+                                            // range counter is taken, and when none fits nothing
+                                            // is drawn.
+                                            if (useVisible == false || gPoint3DListLOD_.IsAxisFitSame(lineCollection.m_axisX.m_iRangeChangeCounter)) {
+                                                gPoint3DList = gPoint3DListLOD_.LOD[0];
+                                                break;
+                                            }
+                                        }
+                                    }
+                                }
+                                else if (yIndex == 1) {
+                                    gPoint3DList = lineCollection.ygPointsXYZLine;
+                                }
+                                if (gPoint3DList != null) {
+                                    m_rd.amwcm(lineCollection.m_lineStyle.m_enumAntiAliasing != AntiAliasing.None);
+                                    // With a clipping area, the draw call is bracketed by
+                                    // amwbi/amwbh before and amwbl after. The temporary rectangle
+                                    // goes back through ReturnRD once amwcp has it.
+                                    if (lineCollection.m_clippingArea != null) {
+                                        m_rd.amwbi(amxbo, 0);
+                                        m_rd.amwbh(amxfv);
+                                        GPoint3DList rectF = ChartRDConvertIntoViewPortRD(lineCollection, dXMinimum, dXMaximum, graphSegementTop, graphSegmentHeight);
+                                        m_rd.amwcp(rectF);
+                                        GPoint3DList.ReturnRD(rectF);
+                                    }
+                                    else {
+                                        lineCollection.m_clippingRenderData = null;
+                                    }
+                                    m_rd.amwbf(gPoint3DList);
+                                    if (lineCollection.m_clippingArea != null) {
+                                        m_rd.amwbl();
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+        }
+
+        // Updates all map data.
+        private void UpdateMapData()
+        {
+            // Setting amxfm makes UpdateMapRenderingData rebuild once a view is present.
+            if (m_viewXY == null)
+            {
+                amxfm = true;
+                return;
+            }
+
+            Map map = m_viewXY.m_map;
+            // Resources are released once per new variant data, and clearing the flag stops a
+            // repeat on the next update.
+            if (null != map && map.m_bNewVariantData)
+            {
+                map.ReleaseMapResources();
+                map.m_bNewVariantData = false;
+            }
+        }
+
+        // Updates the Map's rendering data.
+        private void UpdateMapRenderingData()
+        {
+            if (m_viewXY == null)
+            {
+                amxfm = true;
+                return;
+            }
+
+            Map map = m_viewXY.m_map;
+            if (null != map)
+                map.UpdateMapSeries(m_viewXY);
+
+            if (null == map || Map.MapType.None == map.m_mapType)
+            {
+                return;
+            }
+
+            // The rebuild below runs only while amxfm is set. Both update methods set it when no
+            // view exists.
+            if (!amxfm)
+                return;
+
+            // All title and rendering containers are emptied before any early return below. A
+            // failed axis or item check therefore leaves no map rendering data.
+            this.m_viewXY.m_mapRenderingData = null;
+            map.m_mapVariantData = null;
+            amxfn.DisposeAllAndClear();
+            amxfo.Clear();
+            this.amxfp.Clear();
+            this.amxfq.DisposeAllAndClear();
+            amxfr.Clear();
+            amxfs.DisposeAllAndClear();
+            amxft.Clear();
+            int nXAxesCount = m_viewXY.m_listXAxes == null ? 0 : m_viewXY.m_listXAxes.Count;
+            int nYAxesCount = m_viewXY.m_listYAxes == null ? 0 : m_viewXY.m_listYAxes.Count;
+            // Both axis indices must fall inside their axis lists; otherwise the method returns
+            // with the map data cleared.
+            if (nXAxesCount <= 0 || nYAxesCount <= 0 || nXAxesCount <= map.m_iXAxisIndex ||
+                nYAxesCount <= map.m_iYAxisIndex)
+                return;
+            map.m_axisX = m_viewXY.m_listXAxes == null ? null : m_viewXY.m_listXAxes[map.m_iXAxisIndex];
+            map.m_axisY = m_viewXY.m_listYAxes == null ? null : m_viewXY.m_listYAxes[map.m_iYAxisIndex];
+            AxisY axisYS = map.m_axisY;
+            // get the top and height of the segment range from the axis definition we just found
+            float graphSegementTop, graphSegmentHeight;
+            axisYS.GetGraphSegmentTopAndHeight(out graphSegementTop, out graphSegmentHeight);
+            if (m_viewXY.m_eViewState != ViewState.Idle)
+            {
+                map.SetAxesMargin(true);
+            }
+
+            // The handler index is passed by ref, so Global.SetAxisScreenScaleChange can replace
+            // it.
+            if (0 <= map.m_nOwnXAxieScreenScaleEvHandler)
+            {
+                Global.SetAxisScreenScaleChange(this,
+                                                ref map.m_nOwnXAxieScreenScaleEvHandler);
+            }
+
+            // store old axis settings that we check in case of refresh
+            map.m_dOldXMaximum = map.m_axisX.m_dMaximum;
+            map.m_dOldXMinimum = map.m_axisX.m_dMinimum;
+            map.m_dOldYMinimum = axisYS.m_dMinimum;
+            map.m_dOldYMaximum = axisYS.m_dMaximum;
+
+            AxisX axisX = map.m_axisX;
+            double dMinimum = axisX.m_dMinimum;
+            double dMaximum = axisX.m_dMaximum;
+            double dYAxisMinimum = axisYS.m_dMinimum;
+            double dYAxisMaximum = axisYS.m_dMaximum;
+
+            MapItem[][] mapItemses = map.GetVisibleMapItems();
+            if (mapItemses == null)
+            {
+                return;
+            }
+
+            int MapItemsesLength = mapItemses.Length;
+
+            m_viewXY.m_mapRenderingData = new MapItem[MapItemsesLength][];
+            m_viewXY.m_lineRenderingDataVec = new Line[MapItemsesLength][];
+            City[][] cityVecs = new City[MapItemsesLength][];
+            int nPopulationCategories = map.m_cityOptions.m_listPopulationCategories.Count;
+
+            List<PointFloat>[] cityPointFloatVecs = new List<PointFloat>[nPopulationCategories];
+            for (int i = 0; i < nPopulationCategories; i++)
+                cityPointFloatVecs[i] = new List<PointFloat>(200); /* we guess a city count of 200 */
+
+            for (int mapIdx = 0; mapIdx < MapItemsesLength; mapIdx++)
+            {
+                // mapItemses is indexed in step with m_mapLayers, and hidden layers get no
+                // rendering data.
+                if (mapItemses[mapIdx] != null &&
+                    map.m_mapLayers[mapIdx].m_bVisible)
+                {
+                    // The flag starts true for each layer and is handed to TestRegion and
+                    // TestLines. In TestLines a true value forces name bounds to be measured
+                    // again.
+                    bool bDontDrawDueToOutsideVisibleMap = true;
+                    int len = mapItemses[mapIdx].Length;
+
+                    List<Region> regionVec = new List<Region>(len);
+                    List<City> cityVec = new List<City>(len);
+                    List<Line> lineVec = new List<Line>(len);
+
+                    for (int mapItemIndex = 0; mapItemIndex < len; mapItemIndex++)
+                    {
+                        MapItem mapItem = mapItemses[mapIdx][mapItemIndex];
+
+                        if (mapItem is Region)
+                        {
+                            this.TestRegion(mapIdx, map, axisYS, graphSegementTop, graphSegmentHeight, dMinimum,
+                                dMaximum,
+                                dYAxisMinimum, dYAxisMaximum, regionVec, ref bDontDrawDueToOutsideVisibleMap,
+                                mapItem as Region);
+                        }
+                        else if (mapItem is City && CityOptions.CityType.Disabled != map.m_cityOptions.m_cityType)
+                        {
+                            cityVec.Add(mapItem as City);
+                        }
+                        else if (mapItem is Line)
+                        {
+                            lineVec.Add(mapItem as Line);
+                        }
+                    }
+
+                    this.m_viewXY.m_mapRenderingData[mapIdx] = regionVec.ToArray();
+                    this.m_viewXY.m_lineRenderingDataVec[mapIdx] = this.TestLines(mapIdx, map, axisYS, graphSegementTop, graphSegmentHeight, dMinimum, dMaximum,
+                        dYAxisMinimum, dYAxisMaximum, lineVec, ref bDontDrawDueToOutsideVisibleMap);
+
+                    if (CityOptions.CityType.Disabled != map.m_cityOptions.m_cityType && 0 < cityVec.Count)
+                    {
+                        int nCityCount = cityVec.Count;
+                        // Sort cities by their population.
+                        cityVec.Sort(map.SortByCityPopulation);
+
+                        PointFloat[] vecTempPointFloat = new PointFloat[nCityCount];
+                        for (int i = 0; i < nCityCount; i++)
+                            vecTempPointFloat[i] = Global.LongTupleToPointFloat(cityVec[i].Location);
+
+                        // This conversion runs after the sort, so cityPointVec[i] belongs to
+                        // cityVec[i].
+                        var cityPointVec = this.m_viewXY.ChartPointToScreen(vecTempPointFloat,
+                                                                 graphSegementTop, graphSegmentHeight,
+                                                                 dMinimum,
+                                                                 dMaximum, axisX, axisYS);
+
+                        var popCategories = map.m_cityOptions.m_listPopulationCategories;
+
+                        // For later updating the city point style data. (After rendering cities)
+                        map.m_CityMapItems = cityVec.ToArray();
+
+                        for (int i = 0; i < nCityCount; i++)
+                        {
+                            var city = cityVec[i];
+                            // This break relies on the sort above. In Major mode, the first city
+                            // under m_uiMajorCityPopulation ends the loop, and all later cities
+                            // are skipped.
+                            if (CityOptions.CityType.Major == map.m_cityOptions.m_cityType &&
+                                city.m_uiPopulation <
+                                map.m_cityOptions.m_uiMajorCityPopulation)
+                                break;
+
+                            MapItemTitle divStyle = null;
+                            int j;
+                            // Categories are scanned from last to first, so the highest index
+                            // whose MinPopulation fits wins. With MinPopulation 0, 100000 and
+                            // 1000000, a population of 250000 gives j = 1. j is used again below;
+                            // when nothing matches, divStyle stays null and the city is skipped
+                            // before j = -1 could be used.
+                            for (j = popCategories.Count - 1; 0 <= j; j--)
+                            {
+                                if (popCategories[j].MinPopulation <= city.Population)
+                                {
+                                    divStyle = popCategories[j].m_cityTitle;
+                                    divStyle.TestIntentStyle(this.m_viewXY.m_map.m_cityOptions.m_listPopulationCategories[j]);
+                                    break;
+                                }
+                            }
+
+                            if (null == divStyle ||
+                                false == divStyle.m_bVisible)
+                                continue;
+
+                            float viewX = cityPointVec[i].X;
+                            float viewY = cityPointVec[i].Y;
+
+                            // Cities whose screen point lies outside the graphs area get no title.
+                            if (viewX < m_viewXY.m_rectGraphsArea.Left || m_viewXY.m_rectGraphsArea.Right < viewX ||
+                                viewY < m_viewXY.m_rectGraphsArea.Top || m_viewXY.m_rectGraphsArea.Bottom < viewY)
+                                continue;
+
+                            TextFormatting textFormatting = divStyle.m_tf;
+
+                            MapObjectTitle mapItemTitle = new MapObjectTitle(city, divStyle, city.m_strName,
+                                        new PointFloat(viewX, viewY),
+                                        textFormatting, divStyle.m_fontColorRD,
+                                        AnchorPoint.AnchorRelated.Absolute, AnchorPoint.AnchorRelated.Absolute,
+                                        divStyle.m_dAngle,
+                                        ref city.m_rectText);
+                            // Text bounds are measured once per city, then reused until
+                            // m_bMeasureTextBounds is set again. A drop shadow widens the box by
+                            // its absolute offset, so 40×12 with offset (3,-2) becomes 43×14. High
+                            // contrast adds 2 in each direction.
+                            if (city.m_bMeasureTextBounds)
+                            {
+                                city.m_bMeasureTextBounds = false;
+                                city.m_rectText = this.amxcp.Invoke(mapItemTitle.m_strText, mapItemTitle.m_tf);
+                                if (divStyle.m_shadow.m_style == TextShadowStyle.DropShadow)
+                                {
+                                    city.m_rectText.Size = new SizeFloat(
+                                        city.m_rectText.Width + Math.Abs(divStyle.m_shadow.m_offset.m_iX),
+                                        city.m_rectText.Height + Math.Abs(divStyle.m_shadow.m_offset.m_iY));
+                                }
+                                else if (divStyle.m_shadow.m_style == TextShadowStyle.HighContrast)
+                                {
+                                    city.m_rectText.Size = new SizeFloat(
+                                        city.m_rectText.Width + 2,
+                                        city.m_rectText.Height + 2);
+                                }
+                                mapItemTitle.m_sizeSrcRect = city.m_rectText;
+                            }
+
+                            city.m_rectText.Location = new PointFloat(0, 0);
+
+                            // The label is centred horizontally and sits above the point. A point
+                            // at (100,50) with a 40×12 box gives left 80 and top 38.
+                            city.m_rectText.SetLeftTop(viewX - city.m_rectText.Width / 2,
+                                                       viewY - city.m_rectText.Height);
+
+                            // Moving the anchor up by half the height puts it at the box's
+                            // vertical centre: 50 - 6 = 44.
+                            mapItemTitle.m_anchorPointPred.Y -= city.m_rectText.Height / 2;
+
+                            // All of these containers has related indices.
+                            amxfn.Add(mapItemTitle);
+                            amxfo.Add(city.m_rectText);
+                            this.amxfp.Add(0);
+                            amxfq.Add(divStyle.m_shadow);
+                            amxfr.Add(mapIdx);
+
+                            // Point coordinates are truncated to whole pixels.
+                            cityPointFloatVecs[j].Add(new PointFloat((int)viewX, (int)viewY));
+
+                            this.amxft.Add(divStyle);
+                        }
+                        cityVecs[mapIdx] = cityVec.ToArray();
+                    }
+                }
+            }
+
+            if (CityOptions.CityType.Disabled != map.m_cityOptions.m_cityType)
+            {
+                m_viewXY.m_map.m_iCityPointVecs = cityPointFloatVecs;
+
+                for (int i = 0; i < nPopulationCategories; i++)
+                {
+                    PointShapeStyle pointStyle = m_viewXY.m_map.m_cityOptions.m_listPopulationCategories[i].m_pointStyle;
+
+                    if (0 < cityPointFloatVecs[i].Count)
+                    {
+                        GPoint3DList gPointList = null;
+                        m_rd.amwbx(ref gPointList, cityPointFloatVecs[i].ToArray(), Global.convt(pointStyle), !m_viewXY.m_map.m_bMouseInteraction, false, null, PointColoringTarget.Off);
+                        // Only non-empty categories add a list, so amxfs indices do not line up
+                        // with category indices.
+                        this.amxfs.Add(gPointList);
+                    }
+                }
+            }
+
+            // InvalidateStencil calls can change amwza and amwyz, so both are saved here and
+            // restored after the calls.
+            int savedCounterA = amwza;
+            int savedCounterB = amwyz;
+            if (m_viewXY.m_listIntensityGridSeries != null && m_viewXY.m_listIntensityGridSeries.Count > 0)
+            {
+                for (int count = m_viewXY.m_listIntensityGridSeries.Count, k = 0; k < count; k++)
+                    m_viewXY.m_listIntensityGridSeries[k].InvalidateStencil();
+            }
+            if (m_viewXY.m_listIntensityMeshSeries != null && 0 < m_viewXY.m_listIntensityMeshSeries.Count)
+            {
+                for (int count = m_viewXY.m_listIntensityMeshSeries.Count, k = 0; k < count; k++)
+                    m_viewXY.m_listIntensityMeshSeries[k].InvalidateStencil();
+            }
+            amwza = savedCounterA;
+            amwyz = savedCounterB;
+        }
+
+        private Line[] TestLines(int iMapIndex, Map map, AxisY axisYS, float top, float height,
+            double dMinimum, double dMaximum, double dYAxisMinimum, double dYAxisMaximum, List<Line> lineVec, ref bool bDontDrawDueToOutsideVisibleMap)
+        {
+            // Empty line lists and point layers yield null, which becomes the layer's line
+            // rendering data.
+            if (null == lineVec || 0 == lineVec.Count || map.m_mapLayers[iMapIndex] is PointLayer)
+                return null;
+            LineLayer lineLayerSrc = map.m_mapLayers[iMapIndex] as LineLayer;
+            RegionLayer regionLayerSrc = map.m_mapLayers[iMapIndex] as RegionLayer;
+
+            AxisX axisX = map.m_axisX;
+            double minXLocal = axisX.m_dMinimum;
+            double maxXLocal = axisX.m_dMaximum;
+            ViewAspectRatio aspectRatioSetting = m_viewXY.m_zoomPanOptions.m_aspectRatio.m_aspectRatio;
+            // DoNotDraw returns before any line is touched, so cached m_rec and name labels are
+            // left as they were.
+            if (lineLayerSrc.m_lineDrawStyle == Map.DrawStyle.DoNotDraw) return null;
+
+            // Zooming, panning, resizing, GDI rendering, AutoLatitude aspect ratio or a forced
+            // recreate rebuild every line's point sets.
+            bool bRecreate = this.m_viewXY.m_eViewState == ViewState.Zooming ||
+                this.m_viewXY.m_eViewState == ViewState.Panning ||
+                m_viewXY.m_bResizing ||
+                true == m_renderOptions.m_renderOptionsViewXY.m_bGDIRendering ||
+                this.m_bTriggerGDIRender ||
+                aspectRatioSetting == ViewAspectRatio.AutoLatitude ||
+                map.m_bForceRecreate;
+
+            // Aspect ratio of the entire map, in the map's local min-max format.
+            double aspectRatioY = (double) m_viewXY.m_rectGraphsArea.Width / (double)m_viewXY.m_rectGraphsArea.Height;
+            // ratio compares the axis range aspect with the graph area aspect. X range 360 over Y
+            // range 180 gives 2; an 800×400 area also gives 2, so ratio is 1 and name angles stay
+            // as stored.
+            double ratioRectSrc = (maxXLocal - minXLocal) / (axisYS.m_dMaximum - axisYS.m_dMinimum);
+            double ratio = ratioRectSrc / aspectRatioY;
+            float fLeft = (float)dMinimum;
+            float fRight = (float)dMaximum;
+
+            float fTop = (float)dYAxisMaximum;
+            float fBottom = (float)dYAxisMinimum;
+
+            int nLineCount = lineVec.Count;
+
+            for (int i = 0; i < nLineCount; i++)
+            {
+                Line line = lineVec[i];
+                // A line is also rebuilt when it has no cached point set or was partly outside
+                // last time.
+                bool bRecreateLine = bRecreate || null == line.m_rec || line.m_bPartlyOutside;
+                if (bRecreateLine)
+                {
+                    // Invalidate old pointset.
+                    line.m_rec = null;
+                }
+
+                bool bDontDrawLine;
+                int nLen = line.m_arrayCoords.Length;
+
+                List<PointFloat[]> screenCoordVec = new List<PointFloat[]>(nLen);
+                bDontDrawLine = false;
+
+                for (int j = 0; j < nLen; j++)
+                {
+                    PointFloat[] pointFloatVec;
+                    if (bRecreateLine)
+                    {
+                        pointFloatVec = line.m_arrayCoords[j];
+                        if (pointFloatVec == null || pointFloatVec.Length < 1)
+                            continue;
+
+                        PointFloat screenPixelLocation = pointFloatVec[0];
+                        // A part is converted when its first point is inside the axis ranges or
+                        // ShouldCrop accepts it. Otherwise the line is marked partly outside, and
+                        // the part's name is skipped as well.
+                        if (fLeft <= screenPixelLocation.X && screenPixelLocation.X <= fRight &&
+                            fBottom <= screenPixelLocation.Y && screenPixelLocation.Y <= fTop ||
+                            this.ShouldCrop(pointFloatVec, screenPixelLocation, fLeft, fTop, fRight, fBottom))
+                        {
+                            PointFloat[] screenPixelLocations = m_viewXY.ChartPointToScreen(line.m_arrayCoords[j],
+                                                                           top, height, dMinimum, dMaximum,
+                                                                           axisX, axisYS);
+                            screenCoordVec.Add(screenPixelLocations);
+                        }
+                        else
+                        {
+                            bDontDrawLine = true;
+                            continue;
+                        }
+                    }
+
+                    // Names are placed on every call, even when the point sets are not rebuilt.
+                    TextFormatting textFormatting = null;
+                    ColorRD textColor = ColorRD.Black;
+                    MapItemTitle nameStyle = null;
+                    bool bNameVisible = true;
+                    // Only Other, River and Road layers carry line names; other layer types skip
+                    // naming.
+                    if (lineLayerSrc.m_layerType == MapLayer.LayerType.Other)
+                        nameStyle = map.m_otherOptions.m_itemNameTextStyle;
+                    else if (lineLayerSrc.m_layerType == MapLayer.LayerType.River)
+                        nameStyle = map.m_riverOptions.m_itemNameTextStyle;
+                    else if (lineLayerSrc.m_layerType == MapLayer.LayerType.Road)
+                        nameStyle = map.m_roadOptions.m_itemNameTextStyle;
+                    else
+                        continue;
+
+                    if (null != nameStyle)
+                    {
+                        bNameVisible = nameStyle.m_bVisible;
+                        textFormatting = nameStyle.m_tf;
+                        textColor = nameStyle.m_fontColorRD;
+                    }
+
+                    if (bNameVisible && line.Name != null && 0 < line.Name.Length)
+                    {
+                        PointFloat[] namePoints = new PointFloat[] { line.m_arrayNamePositions[j] };
+                        PointFloat namePoint = m_viewXY.ChartPointToScreen(namePoints, top, height, dMinimum, dMaximum, axisX, axisYS)[0];
+                        namePoint.X = (int)namePoint.X;
+                        namePoint.Y = (int)namePoint.Y;
+                        double dAngle = line.m_arrayNameAngles[j];
+                        // Angles of 0 and odd multiples of ±90 are left unchanged, so Math.Tan is
+                        // never called at a vertical angle. Other angles are skewed by the
+                        // data-to-screen ratio: 45° with ratio 2 becomes atan(2) ≈ 63.4°.
+                        if (dAngle > 0 && dAngle % 180 != 90 || dAngle < 0 && dAngle % -180 != -90)
+                        {
+                            dAngle = MathRoutines.RadiansAsDegrees(Math.Atan(Math.Tan(MathRoutines.DegreesAsRadians(dAngle)) * ratio));
+                            // With a reversed Y axis the angle is mirrored: atan2(-sin, cos) turns
+                            // 63.4° into -63.4°.
+                            if (map.m_axisY.m_bReversed)
+                            {
+                                double dRadians = MathRoutines.DegreesAsRadians(dAngle);
+                                double dCos = Math.Cos(dRadians);
+                                dAngle = MathRoutines.RadiansAsDegrees(Math.Atan2(-Math.Sin(dRadians), dCos));
+                            }
+                        }
+
+                        MapObjectTitle mapItemTitle = new MapObjectTitle(line, null, line.m_strName, namePoint,
+                                    textFormatting, textColor,
+                                    AnchorPoint.AnchorRelated.Absolute, AnchorPoint.AnchorRelated.Absolute,
+                                    dAngle,
+                                    ref line.m_rectText);
+                        // Once the flag is true it stays true for the rest of the layer, so every
+                        // later name there is measured again.
+                        bDontDrawDueToOutsideVisibleMap = bDontDrawDueToOutsideVisibleMap | line.m_bMeasureTextBounds;
+                        if (bDontDrawDueToOutsideVisibleMap)
+                        {
+                            line.m_bMeasureTextBounds = false;
+                            line.m_rectText = this.amxcp.Invoke(mapItemTitle.m_strText, mapItemTitle.m_tf);
+                            mapItemTitle.m_sizeSrcRect = line.m_rectText;
+                        }
+
+                        line.m_rectText.Location = new PointFloat(0, 0);
+                        // The name box is centred on the whole-pixel name point. A point at
+                        // (200,100) with a 50×10 box gives (175,95).
+                        line.m_rectText.SetLeftTop((int)(namePoint.X - line.m_rectText.Width / 2),
+                                                   (int)(namePoint.Y - line.m_rectText.Height / 2));
+
+                        amxfn.Add(mapItemTitle);
+                        amxfo.Add(line.m_rectText);
+                        amxfp.Add(dAngle);
+                        amxfq.Add(nameStyle.m_shadow);
+                        amxfr.Add(iMapIndex);
+                    }
+                }
+                // Storing this makes the next call rebuild a line that had parts left out.
+                line.m_bPartlyOutside = bDontDrawLine;
+                if (bRecreateLine && 0 < screenCoordVec.Count)
+                {
+                    // There could be more than 1 coord.
+                    line.m_rec = new GPoint3DList[screenCoordVec.Count];
+
+                    LineStyle lineStyle = null;
+
+                    float autoLineWidth;
+                    float lineWidthSave;
+                    float dFin;
+
+                    switch (lineLayerSrc.m_layerType)
+                    {
+                        case MapLayer.LayerType.Lake:
+                            if (regionLayerSrc.m_lineDrawStyle ==
+                                Map.DrawStyle.Options)
+                                lineStyle = map.m_lakeOptions.m_lineStyle;
+                            break;
+
+                        case MapLayer.LayerType.Land:
+                            if (regionLayerSrc.m_lineDrawStyle ==
+                                Map.DrawStyle.Options)
+                                lineStyle = map.m_landOptions.m_lineStyle;
+                            break;
+
+                        case MapLayer.LayerType.River:
+                            if (lineLayerSrc.m_lineDrawStyle ==
+                                Map.DrawStyle.Options)
+                                lineStyle = map.m_riverOptions.m_lineStyle;
+                            break;
+
+                        case MapLayer.LayerType.Road:
+                            if (lineLayerSrc.m_lineDrawStyle ==
+                                Map.DrawStyle.Options)
+                                lineStyle = map.m_roadOptions.m_lineStyle;
+                            break;
+
+                        case MapLayer.LayerType.Other:
+                            if (null != lineLayerSrc &&
+                                lineLayerSrc.m_lineDrawStyle ==
+                                Map.DrawStyle.Options)
+                                lineStyle = map.m_otherOptions.m_lineStyle;
+                            else if (null != regionLayerSrc &&
+                                     regionLayerSrc.m_lineDrawStyle ==
+                                     Map.DrawStyle.Options)
+                                lineStyle = map.m_otherOptions.m_lineStyle;
+                            break;
+
+                        default:
+                            // continue skips the width setup and point set building for this line.
+                            continue;
+                    }
+
+                    autoLineWidth = (float)lineLayerSrc.m_dLineWidthCoeff;
+
+                    // The auto width is 18 divided by the larger of the X and Y axis ranges,
+                    // clamped to 0.5..10. A 360-unit range gives 0.05, raised to 0.5. A 3-unit
+                    // range gives 6.
+                    if (lineLayerSrc.m_bAutoAdjustLineWidth)
+                    {
+                        double diff = dMaximum - dMinimum;
+                        if (diff < dYAxisMaximum - dYAxisMinimum)
+                            diff = dYAxisMaximum - dYAxisMinimum;
+
+                        autoLineWidth = 18F / (float)diff;
+                        if (autoLineWidth < 0.5F)
+                            autoLineWidth = 0.5F;
+                        else if (10F < autoLineWidth)
+                            autoLineWidth = 10F;
+                    }
+
+                    if (lineLayerSrc.m_lineDrawStyle ==
+                        Map.DrawStyle.Individual)
+                        lineStyle = line.m_lineStyle;
+
+                    // The width is written into lineStyle only for the angbd calls and restored at
+                    // the end. lineStyle can be a layer options object shared by every line, so
+                    // leaving dFin in it would feed back into the next line's width.
+                    lineWidthSave = (float)lineStyle.m_dWidth;
+                    // Final width is the line's own width times autoLineWidth, with zero falling
+                    // back to autoLineWidth and a cap of 10. For example, width 2 × 6 = 12 is
+                    // capped to 10.
+                    dFin = (float)(line.m_lineStyle.m_dWidth * autoLineWidth);
+                    if (0 == dFin) dFin = autoLineWidth;
+                    if (10F < dFin)
+                        dFin = 10F;
+                    lineStyle.m_dWidth = dFin;
+
+                    int screenCoordCount = screenCoordVec.Count; // Reuse
+                    for (int j = 0; j < screenCoordCount; j++)
+                    {
+                        line.m_rec[j] = m_rd.angbd(
+                            screenCoordVec[j], false,
+                            (float)lineStyle.m_dWidth,
+                            (EPattern)lineStyle.m_enumPattern,
+                            lineStyle.m_iPatternScale,
+                            (EAntialiasing)lineStyle.m_enumAntiAliasing,
+                            lineStyle.m_color.Get_RD(),
+                            lineStyle.m_textureImage,
+                            true,
+                            false);
+                    }
+
+                    lineStyle.m_dWidth = lineWidthSave;
+                }
+                else
+                {
+                    // A line that is not rebuilt keeps its cached m_rec, which is passed to
+                    // deleteMapRec with the world data offsets.
+                    if (null != line.m_rec)
+                    {
+                        this.deleteMapRec(line.m_rec, (float)map.m_lWorldDataXPosOffset, (float)map.m_lWorldDataYPosOffset);
+                    }
+                }
+            }
+
+            // All lines of the layer are returned, including those not drawn this time.
+            return lineVec.ToArray();
+        }
+        #endregion
+    }
+}

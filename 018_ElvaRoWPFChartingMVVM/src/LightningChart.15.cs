@@ -1,0 +1,379 @@
+using global::ElvaRo.WPF.ChartingMVVM.Axes;
+using global::ElvaRo.RenderingDefinitions;
+using global::ElvaRo.WPF.ChartingMVVM.SeriesXY;
+using global::System;
+using global::System.Windows;
+using global::System.Windows.Controls;
+using global::System.Windows.Markup;
+
+namespace ElvaRo.WPF.ChartingMVVM
+{
+	/// <summary>
+	/// LightningChart class.
+	/// </summary>
+	public sealed partial class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable, IComponentConnector
+	{
+		/// <summary>
+		/// Draws one pass of a stock series. Pass 0 uses the entries at the current data index, and
+		/// pass 1 uses the first entry of the other lists.
+		/// </summary>
+		private void amxyw(int pass, StockSeries series, RectangleRD clipRect)
+		{
+			if (series.m_bLimitYToStackSegment)
+			{
+				float segmentTop = 0f;
+				float segmentHeight = 0f;
+				series.amzcq.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
+				// When no axis layout is set, the layout is treated as Layered, so no segment
+				// clipping happens.
+				YAxesLayout yAxesLayout = YAxesLayout.Layered;
+				if (m_viewXY.m_axisLayout != null)
+				{
+					yAxesLayout = m_viewXY.m_axisLayout.m_YAxesLayout;
+				}
+				if (yAxesLayout == YAxesLayout.Stacked || yAxesLayout == YAxesLayout.Segmented)
+				{
+					RectangleRD segmentRect = new RectangleRD(clipRect.Left, segmentTop, clipRect.Width, segmentHeight);
+					clipRect.amvlm(segmentRect);
+					m_rd.amwbu(segmentRect);
+				}
+				else
+				{
+					m_rd.amwbu(clipRect);
+				}
+			}
+			else
+			{
+				m_rd.amwbu(clipRect);
+			}
+			int dataIndex = series.ancoi();
+			if (pass == 0)
+			{
+				if (0 < series.ancyi.Count && 0 < series.ancyi[dataIndex].amzoq.Count)
+				{
+					m_rd.amwbf(series.ancyi[dataIndex].amzoq[0]);
+				}
+				if (0 < series.ancyj.Count && 0 < series.ancyj[dataIndex].amzoq.Count)
+				{
+					m_rd.amwbf(series.ancyj[dataIndex].amzoq[0]);
+				}
+			}
+			else
+			{
+				if (0 < series.ancyl.Count)
+				{
+					m_rd.amwbf(series.ancyl[0]);
+				}
+				if (0 < series.ancym.Count)
+				{
+					m_rd.amwbf(series.ancym[0]);
+				}
+			}
+			if (series.ancyy)
+			{
+				if (series.m_style == StockStyle.CandleStick)
+				{
+					StockSeriesPointCoordinates[] points = null;
+					if (pass == 0 && 0 < series.ancyo.Count && 0 < series.ancyo[dataIndex].Count)
+					{
+						points = series.ancyo[dataIndex][0];
+					}
+					else if (pass == 1 && 0 < series.ancyp.Count)
+					{
+						points = series.ancyp[0];
+					}
+					if (points == null)
+					{
+						return;
+					}
+					int count = points.Length;
+					for (int i = 0; i < count; i++)
+					{
+						StockSeriesPointCoordinates point = points[i];
+						PointFloat origin = new PointFloat(0.5f, 0.5f);
+						// m_fillUp and m_fillDown are the series' own fills. Their colours are
+						// overwritten only for this candle and restored after drawing, so the
+						// configured colours never change.
+						Fill fill = (point.CloseAboveOpen ? series.m_fillUp : series.m_fillDown);
+						ColorRD oldColor = fill.amvlw;
+						ColorRD oldGradientColor = fill.amyxs;
+						fill.amvlw = (point.CloseAboveOpen ? series.ancyq : series.ancys);
+						fill.amyxs = (point.CloseAboveOpen ? series.ancyr : series.ancyt);
+						this.amxwq(point.Range, origin, fill, true, clipRect, 0.0, series.m_border.Style, (float)series.m_border.m_dWidth, series.m_border.amyme, series.m_border.amymf, series.ancwk != null);
+						fill.amvlw = oldColor;
+						fill.amyxs = oldGradientColor;
+					}
+					return;
+				}
+				if (series.m_style == StockStyle.OptimizedCandleStick)
+				{
+					if (pass == 0)
+					{
+						if (0 < series.ancyk.Count && 0 < series.ancyk[dataIndex].amzoq.Count)
+						{
+							m_rd.amwbf(series.ancyk[dataIndex].amzoq[0]);
+						}
+					}
+					else if (0 < series.ancyn.Count)
+					{
+						m_rd.amwbf(series.ancyn[0]);
+					}
+				}
+			}
+			else
+			{
+				StockSeriesPointCoordinates[] points = null;
+				if (pass == 0 && 0 < series.ancyo.Count && 0 < series.ancyo[dataIndex].Count)
+				{
+					points = series.ancyo[dataIndex][0];
+				}
+				else if (pass == 1 && 0 < series.ancyp.Count)
+				{
+					points = series.ancyp[0];
+				}
+				if (points == null)
+				{
+					return;
+				}
+				int count = points.Length;
+				for (int j = 0; j < count; j++)
+				{
+					StockSeriesPointCoordinates point = points[j];
+					PointFloat origin = new PointFloat(0.5f, 0.5f);
+					Fill fill = (point.CloseAboveOpen ? series.m_fillUp : series.m_fillDown);
+					ColorRD oldColor = fill.amvlw;
+					ColorRD oldGradientColor = fill.amyxs;
+					RectangleRD range = points[j].Range;
+					// Recentres the body on the original slot. For example, X=10 and Width=8 with
+					// ancza[j]=4 give X=12 and Width=4. ancza and the colour arrays must be at
+					// least as long as points.
+					range.X = range.X + range.Width / 2f - series.ancza[j] / 2f;
+					range.Width = series.ancza[j];
+					if (point.CloseAboveOpen)
+					{
+						fill.amvlw = ColorRD.FromArgb(series.anczd[j]);
+						fill.amyxs = ColorRD.FromArgb(series.ancze[j]);
+					}
+					else
+					{
+						fill.amvlw = ColorRD.FromArgb(series.anczf[j]);
+						fill.amyxs = ColorRD.FromArgb(series.anczg[j]);
+					}
+					if (series.IsHighlighted())
+					{
+						if (series.m_mouseHighlight == Highlight.Blink)
+						{
+							series.amyys = true;
+							// The amwyx counter goes up once for every candle drawn in blink mode.
+							amwyx++;
+							fill.amvlw = fill.amvlw.amvqe(amwyf, 50.0);
+							fill.amyxs = fill.amyxs.amvqe(amwyf, 50.0);
+						}
+						else
+						{
+							series.amyys = true;
+							fill.amvlw = fill.amvlw.amvqe(tasnc.amwga(DefaultColors.amysl), 50.0);
+							fill.amyxs = fill.amyxs.amvqe(tasnc.amwga(DefaultColors.amysl), 50.0);
+						}
+					}
+					else
+					{
+						series.amyys = false;
+					}
+					this.amxwq(range, origin, fill, true, clipRect, 0.0, series.m_border.Style, (float)series.m_border.m_dWidth, series.m_border.amyme, series.m_border.amymf, series.ancwk != null);
+					fill.amvlw = oldColor;
+					fill.amyxs = oldGradientColor;
+				}
+			}
+		}
+
+		/// <summary>
+		/// Draws the constant lines assigned to axisX for one layer and area. The antialias state
+		/// is restored at the end.
+		/// </summary>
+		private void amxyx(AxisX axisX, tasni layer, int areaIndex, RectangleRD clipRect)
+		{
+			if (m_viewXY.m_listConstantLineSeries == null || m_viewXY.m_listConstantLineSeries.Count < 1)
+			{
+				return;
+			}
+			bool oldAntialias = m_rd.amwcl();
+			float segmentTop = 0f;
+			float segmentHeight = 0f;
+			int lineY = 0;
+			bool hidden = false;
+			YAxesLayout yAxesLayout = YAxesLayout.Layered;
+			if (m_viewXY.m_axisLayout != null)
+			{
+				yAxesLayout = m_viewXY.m_axisLayout.m_YAxesLayout;
+			}
+			foreach (ConstantLine line in m_viewXY.m_listConstantLineSeries)
+			{
+				// Lines with a negative axis index or that are not visible are skipped before any
+				// axis validation.
+				if (line.m_iAssignXAxisIndex < 0 || line.m_iAssignYAxisIndex < 0 || !line.m_bVisible)
+				{
+					continue;
+				}
+				if (!line.ancws(m_viewXY))
+				{
+					line.anglb(m_viewXY);
+				}
+				if (!m_viewXY.anapy(line))
+				{
+					throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, tastd.anfys(76376), false);
+				}
+				if (line.amzcp != axisX)
+				{
+					continue;
+				}
+				if (!m_viewXY.anapz(line))
+				{
+					throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, tastd.anfys(76702), false);
+				}
+				// Lines marked behind are drawn only in layer 0, and all other lines only in layer
+				// tasni.amwka.
+				if ((!line.m_bIsBehind || layer != 0) && (line.m_bIsBehind || layer != tasni.amwka))
+				{
+					continue;
+				}
+				AxisY axisY = line.amzcq;
+				axisY.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
+				line.ancxa(ref hidden);
+				if (hidden)
+				{
+					continue;
+				}
+				if ((line.amzbq != ConstantLine.Selection.None && line.m_mouseHighlight != Highlight.None) || line.amzbq != line.amzbr || line.IsHighlighted())
+				{
+					tasog.amwon(ref line.ancek);
+				}
+				m_rd.amwcm(line.m_lineStyle.m_enumAntiAliasing == LineAntialias.Normal);
+				// The gap stays at -1 when anfig.amzoc is negative.
+				float gap = -1f;
+				bool reversed = axisX.m_bReversed;
+				if (0 <= axisX.anfig.amzoc)
+				{
+					gap = (float)axisX.anfio[axisX.anfig.amzoc].m_dGap;
+				}
+				float left = ((areaIndex == 0) ? line.amzcp.anfhx.Left : line.amzcp.anfhy.Left);
+				float right = ((areaIndex == 0) ? line.amzcp.anfhx.Right : line.amzcp.anfhy.Right);
+				bool rebuild;
+				// The non-short-circuit '|' makes sure anfiy runs and 'rebuild' is assigned even
+				// when no cached geometry exists yet, because 'rebuild' is read again further
+				// down.
+				if (line.ancek == null | (rebuild = axisX.anfiy(areaIndex)))
+				{
+					if (line.ancek != null)
+					{
+						tasog.amwon(ref line.ancek);
+					}
+					lineY = MathRoutines.RoundToInt(axisY.anfco(line.m_dValue, segmentTop, segmentHeight));
+					if (axisX.anfig != null && rebuild)
+					{
+						if (reversed)
+						{
+							if (!line.ancaa)
+							{
+								right = line.ancab;
+							}
+							// The edge is moved by the gap, for example Right=200 with gap=5 gives
+							// 205. The edge is then kept in ancab for the next rebuild while ancaa
+							// is false.
+							left = (int)((float)axisX.anfig.amzod.Left - gap);
+							line.ancab = (int)left;
+						}
+						else
+						{
+							if (!line.ancaa)
+							{
+								left = line.ancab;
+							}
+							right = (float)axisX.anfig.amzod.Right + gap;
+							line.ancab = (int)right;
+						}
+					}
+					// Centres the band on the rounded line Y. For example, lineY=100 with width 3
+					// gives Y=(int)98.5=98 and height 3.
+					line.anbzg = ((areaIndex != 0) ? new RectangleRD(amwzj, (int)((float)lineY - line.m_lineStyle.m_dWidth / 2.0), amwza - amwzj - amwzk, (int)line.m_lineStyle.m_dWidth) : new RectangleRD(amwzj, (int)((float)lineY - line.m_lineStyle.m_dWidth / 2.0), amwza - amwzj - amwzk, (int)line.m_lineStyle.m_dWidth));
+					if (line.IsHighlighted())
+					{
+						ColorRD highlightColor = tasnc.amwga(DefaultColors.amysl);
+						float extraWidth = 0f;
+						if (line.m_mouseHighlight == Highlight.Blink)
+						{
+							line.amyys = true;
+							highlightColor = amwyf;
+							amwyx++;
+							extraWidth = 2f;
+						}
+						else
+						{
+							line.amyys = true;
+							highlightColor = tasnc.amwga(DefaultColors.amysl);
+							// A highlighted line is drawn 2 px wider than its style width and
+							// blended 50% with the highlight colour.
+							extraWidth = 2f;
+						}
+						line.ancek = m_rd.angbd(new PointFloat[2]
+						{
+							new PointFloat(amxgg, lineY),
+							new PointFloat(amwza - amxgi, lineY)
+						}, bContinuous: false, (float)((double)extraWidth + line.m_lineStyle.m_dWidth), line.m_lineStyle.m_enumPattern, line.m_lineStyle.m_iPatternScale, line.m_lineStyle.m_enumAntiAliasing, line.m_lineStyle.amvlw.amvqe(highlightColor, 50.0).amvqd(), line.m_lineStyle.amyyx, true, false);
+					}
+					else
+					{
+						line.amyys = false;
+						line.ancek = m_rd.angbd(new PointFloat[2]
+						{
+							new PointFloat(amxgg, lineY),
+							new PointFloat(amwza - amxgi, lineY)
+						}, bContinuous: false, (float)line.m_lineStyle.m_dWidth, line.m_lineStyle.m_enumPattern, line.m_lineStyle.m_iPatternScale, line.m_lineStyle.m_enumAntiAliasing, line.m_lineStyle.amvlw.amvqd(), line.m_lineStyle.amyyx, true, false);
+					}
+				}
+				RectangleRD rectangle = clipRect;
+				rectangle.X = left;
+				rectangle.Width = right - left;
+				// ancaa is cleared after every drawn line, so a later rebuild takes the stored
+				// edge from ancab.
+				line.ancaa = false;
+				if (line.m_bLimitYToStackSegment && (yAxesLayout == YAxesLayout.Stacked || yAxesLayout == YAxesLayout.Segmented))
+				{
+					RectangleRD segmentRect = new RectangleRD(rectangle.Left, segmentTop, rectangle.Width, segmentHeight);
+					segmentRect.amvlm(clipRect);
+					m_rd.amwbu(segmentRect);
+				}
+				else
+				{
+					m_rd.amwbu(rectangle);
+				}
+				if (line.ancwk != null)
+				{
+					// These calls are made only when ancwk is set, matching the amwbl call after
+					// the line is drawn.
+					m_rd.amwbi(amxbo, 0);
+					m_rd.amwbh(amxfv);
+					tasog clip = amxvi(line, axisX.m_dMinimum, axisX.m_dMaximum, segmentTop, segmentHeight);
+					m_rd.amwcp(clip);
+					tasog.amuzh(clip);
+				}
+				else
+				{
+					line.ancwl = null;
+				}
+				m_rd.amwbf(line.ancek);
+				if (line.ancwk != null)
+				{
+					m_rd.amwbl();
+				}
+				// Geometry built while rebuild is true is disposed right after drawing, so it is
+				// never kept in the cache.
+				if (rebuild)
+				{
+					tasog.amwon(ref line.ancek);
+				}
+			}
+			m_rd.amwcm(oldAntialias);
+		}
+	}
+}

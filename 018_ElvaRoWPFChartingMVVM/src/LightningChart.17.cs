@@ -1,0 +1,681 @@
+using System;
+using ElvaRo.RenderingDefinitions;
+using ElvaRo.WPF.ChartingMVVM.Annotations;
+using ElvaRo.WPF.ChartingMVVM.Axes;
+
+namespace ElvaRo.WPF.ChartingMVVM
+{
+    public sealed partial class LightningChart : System.Windows.Controls.ContentControl, System.Windows.IWeakEventListener {
+
+        /// <summary>
+        /// Draws one side (0 or 1) of an annotation for one render pass. The early exits return
+        /// RectangleRD.Empty; otherwise rectResult comes back unchanged. Every early exit happens
+        /// before rgnBase is created, so none of them skips its Dispose at the end.
+        /// </summary>
+        private RectangleRD DrawAnnotationXY(double dXValue, double dYValue, int iSideIndex, int iPassIndex, RectangleRD rectResult, AnnotationXY annotation, tasqq pasting = null) {
+            if (!annotation.anfuh(m_viewXY)) {
+                annotation.anglb(m_viewXY);
+            }
+
+            if (annotation.m_textStyle != null) {
+                annotation.m_textStyle.anglb(annotation);
+            }
+
+            // The axis references are resolved from the assigned indices only while they are still
+            // null.
+            if (annotation.amzcp == null) {
+                annotation.ancwu(annotation.m_iAssignXAxisIndex);
+            }
+
+            if (annotation.amzcq == null) {
+                annotation.ancwt(annotation.m_iAssignYAxisIndex);
+            }
+
+            // When anfxm rejects this side, pass or paste, nothing is drawn and no clip region is
+            // built.
+            if (!annotation.anfxm(iSideIndex, iPassIndex, pasting)) {
+                return RectangleRD.Empty;
+            }
+
+            // Pasting: skip annotations that fall outside the pasted area.
+            if (pasting != null) {
+                // A negative rectResult width triggers a visibility test against the pasted image.
+                // Annotations kept inside the graph margins are dropped outright. Others are kept
+                // only if their rotated box meets the axis area for this side (anfhx for side 0,
+                // anfhy for side 1).
+                if (rectResult.Width < 0f) {
+                    if (annotation.m_bLimitInsideGraphMargins) {
+                        return RectangleRD.Empty;
+                    }
+                    PointFloat ptPasted = annotation.angpt(pasting.amvfh, pasting.amvfi, 0);
+                    SizeFloat sizePasted = annotation.angpv(pasting.amvfh, pasting.amvfi, 0);
+                    // The box is centred on the pasted point. For example, a point (100, 50) with
+                    // size 40x20 gives the rectangle (80, 40, 40, 20).
+                    RectangleRD rectPasted = new RectangleRD(ptPasted.X - sizePasted.Width / 2f, ptPasted.Y - sizePasted.Height / 2f, sizePasted.Width, sizePasted.Height);
+                    if (annotation.amzcp != null) {
+                        if (iSideIndex == 0 && !MathRoutines.amzah(rectPasted, annotation.m_dAngle, annotation.amzcp.anfhx, 0d)) {
+                            return RectangleRD.Empty;
+                        }
+                        if (iSideIndex == 1 && !MathRoutines.amzah(rectPasted, annotation.m_dAngle, annotation.amzcp.anfhy, 0d)) {
+                            return RectangleRD.Empty;
+                        }
+                    }
+                }
+                // AxisValuesBoundaries sizing needs the whole paste object; other sizings need
+                // only its x and y values.
+                if (annotation.m_sizing == AnnotationXYSizing.AxisValuesBoundaries) {
+                    annotation.anbbk(pasting, iSideIndex, false);
+                } else {
+                    annotation.anbbk(pasting.amvfh, pasting.amvfi, iSideIndex);
+                }
+            } else if (annotation.anfrj[iSideIndex]) {
+                annotation.anbbk(dXValue, dYValue, iSideIndex);
+            }
+
+            AxisX axisX = null;
+            bool bClipRegion = false;
+            XAxisScrollMode enumScrollMode = XAxisScrollMode.None;
+            if (annotation.amzcp != null) {
+                axisX = annotation.amzcp;
+                enumScrollMode = axisX.m_enumScrollMode;
+                // Scale-break clipping applies only to side 0, only when the axis neither scrolls
+                // nor sweeps, and only when both anfiy and m_bClipOnScaleBreak agree.
+                bClipRegion = axisX.anfiy(iSideIndex) && annotation.m_bClipOnScaleBreak && (iSideIndex == 0) && enumScrollMode == XAxisScrollMode.None;
+            }
+
+            // Rectangle region with chart client area width and height.
+            RectangleRD areaXGraphMargins = new RectangleRD(0f, 0f, amwza, amwyz);
+            RectangleRD areaGraphMargin = areaXGraphMargins;
+            tasog rgnBase = null;
+
+            // This is the fast path: the axis area is used as a plain clip rectangle and rgnBase
+            // stays null. The other branch may also leave rgnBase null when no clip rectangles are
+            // collected.
+            if (axisX != null && (enumScrollMode == XAxisScrollMode.None || enumScrollMode == XAxisScrollMode.Scrolling) && !bClipRegion && annotation.m_bLimitInsideGraphMargins) {
+                areaXGraphMargins = axisX.anfhx;
+                areaGraphMargin = areaXGraphMargins;
+            } else {
+                rgnBase = CreateAnnotationClipRegion(iSideIndex, iPassIndex, annotation, pasting, bClipRegion, ref areaXGraphMargins, ref areaGraphMargin, true);
+            }
+
+            tasog rgnShadow = null;
+            tasog rgnLine = null;
+            tasog rgnArea_OLD = null;
+            tasog rgnLineBorder = null;
+            tasog rgnBorder_OLD = null;
+            tasog rgnLineMouseHighlight = null;
+            tasog rgnMouseHighlight = null;
+            tasog rgnArea = null;
+            tasog rgnBorder = null;
+
+            tasog[] auxiliaryLineArrows = null;
+            tasog auxiliaryCricleMarker = null;
+
+            PointFloat pointPosition;
+            SizeFloat sizeRectText;
+            PointFloat coordinateText, coordinateTextAlignment;
+            // Each side has its own cached geometry and regions. The drawing below uses only these
+            // locals, so both sides share one code path.
+            if (iSideIndex == 0) {
+                pointPosition = annotation.anfsk;
+                sizeRectText = annotation.anfsm;
+                coordinateText = annotation.anfrz;
+                coordinateTextAlignment = annotation.anfsb;
+                rgnShadow = annotation.anfqs;
+                rgnLine = annotation.anfqk;
+                rgnArea_OLD = annotation.anfqm;
+                rgnLineBorder = annotation.anfqo;
+                rgnBorder_OLD = annotation.ancve;
+                rgnLineMouseHighlight = annotation.ancvg;
+                rgnMouseHighlight = annotation.anfqq;
+                rgnArea = annotation.anfra;
+                rgnBorder = annotation.anfqw;
+                auxiliaryLineArrows = annotation.anfqu;
+                auxiliaryCricleMarker = annotation.anfqy;
+            } else {
+                pointPosition = annotation.anfsl;
+                sizeRectText = annotation.anfsn;
+                coordinateText = annotation.anfsa;
+                coordinateTextAlignment = annotation.anfsc;
+                rgnShadow = annotation.anfqt;
+                rgnLine = annotation.anfql;
+                rgnArea_OLD = annotation.anfqn;
+                rgnLineBorder = annotation.anfqp;
+                rgnBorder_OLD = annotation.ancvf;
+                rgnLineMouseHighlight = annotation.ancvh;
+                rgnMouseHighlight = annotation.anfqr;
+                rgnArea = annotation.anfrb;
+                rgnBorder = annotation.anfqx;
+                auxiliaryLineArrows = annotation.anfqv;
+                auxiliaryCricleMarker = annotation.anfqz;
+            }
+
+            // Draw: shadow.
+            if (annotation.m_style != AnnotationStyle.Arrow && annotation.m_shadow.m_bVisible) { // Shadow isn't shown for arrows
+                if (rgnShadow != null) {
+                    // The shadow is the text box shifted by the shadow offset. For example, centre
+                    // (200, 100), size 60x30 and offset (3, 3) give (173, 88, 60, 30).
+                    RectangleRD rectangle = new RectangleRD(pointPosition.X - sizeRectText.Width / 2 + annotation.m_shadow.m_offset.m_iX, pointPosition.Y - sizeRectText.Height / 2 + annotation.m_shadow.m_offset.m_iY, sizeRectText.Width, sizeRectText.Height);
+                    m_rd.amwbu(areaXGraphMargins);
+                    m_rd.amwcm(true);
+                    m_rd.amwbi(amxbo, 0);
+                    m_rd.amwbh(rgnShadow);
+                    m_rd.amwcp(rgnBase);
+
+                    // This is a temporary fill with no parent node that takes only the shadow
+                    // colour. It is disposed right after the draw.
+                    Fill aFillGeneratedForShadow = new Fill((IChartNode)null);
+                    aFillGeneratedForShadow.amvlw = annotation.m_shadow.amvlw;
+                    aFillGeneratedForShadow.m_enumGradientFillType = GradientFill.Solid;
+
+                    this.amxwq(rectangle, annotation.anfso, aFillGeneratedForShadow, false, RectangleRD.Empty, annotation.m_dAngle, BorderType.None, 0f, ColorRD.Transparent, ColorRD.Transparent, true);
+                    m_rd.amwbl();
+                    m_rd.amwcm(false);
+                    aFillGeneratedForShadow.Dispose();
+                }
+            }
+
+            // Draw: line, auxiliary lines, arrows.
+            if (rgnLine != null) {
+                m_rd.amwbu(areaGraphMargin);
+                // Anti-aliasing follows the arrow line style and is switched off again at the end
+                // of this block if it was switched on.
+                bool bUseAntiAliasing = (annotation.m_lineStyleArrow.m_enumAntiAliasing != AntiAliasing.None);
+                if (bUseAntiAliasing) {
+                    m_rd.amwcm(true);
+                }
+
+                if (annotation.anfuo() && rgnBorder_OLD != null) {
+                    m_rd.amwbi(amxbo, 0);
+                    if (annotation.m_bLimitInsideGraphMargins) {
+                        m_rd.amwbh(amxfv); // Client area.
+                    } else {
+                        m_rd.amwbh(amxfw);
+                    }
+
+                    m_rd.amwcp(rgnBorder_OLD);
+                    if (rgnBase != null) {
+                        m_rd.amwcp(rgnBase);
+                    }
+                } else if (rgnBase != null) {
+                    this.amxyz(annotation, rgnBase);
+                }
+                m_rd.amwbf(rgnLine);
+                // Line, area and line border are drawn in this order, so each later one is painted
+                // over the earlier ones.
+                if (rgnArea_OLD != null) m_rd.amwbf(rgnArea_OLD);
+                if (rgnLineBorder != null) m_rd.amwbf(rgnLineBorder);
+                amxza(rgnBorder_OLD, rgnBase);
+
+                if (bUseAntiAliasing) {
+                    m_rd.amwcm(false);
+                }
+            }
+
+            // Draw: background rectangle.
+            m_rd.amwbu(areaXGraphMargins);
+            if (!bClipRegion || annotation.anfxe) { // Annotations are displayed also when using Chart scale break clip feature
+                if (rgnBorder_OLD != null) {
+                    // Arrows never use the predefined border.
+                    bool bUsePredefinedBorder = annotation.m_bBorderVisible && !(annotation.m_style == AnnotationStyle.Arrow);
+                    if (!bUsePredefinedBorder) {
+                        m_rd.amwcm(true);
+                    }
+                    m_rd.amwbi(amxbo, 0);
+                    m_rd.amwbh(rgnBorder_OLD);
+
+                    if (bUsePredefinedBorder && rgnMouseHighlight != null) {
+                        if (annotation.m_style == AnnotationStyle.RoundedCallout || annotation.m_style == AnnotationStyle.RoundedRectangle || annotation.m_style == AnnotationStyle.RoundedRectangleArrow) {
+                            m_rd.amwbh(rgnMouseHighlight); // Specified border
+                        }
+                    }
+
+                    if (!bUsePredefinedBorder) {
+                        m_rd.amwcm(!bUsePredefinedBorder);
+                    }
+
+                    // Rectangle area fill specification.
+                    Fill fillArea = annotation.m_fill;
+                    // The style is saved because centred bitmaps temporarily switch the
+                    // annotation's own fill to ColorOnly. Both branches restore it; otherwise the
+                    // change would stay on m_fill.
+                    RectFillStyle styleFillOriginal = fillArea.m_enumStyle;
+                    if (styleFillOriginal != RectFillStyle.None && annotation.anfuo()) {
+                        if (styleFillOriginal == RectFillStyle.Bitmap) {
+                            // Bitmap fills are sampled with linear min and mag filtering on
+                            // sampler 0.
+                            m_rd.angaa(0, ElvaRo.RenderingDefinitions.SamplerState.MinFilter, ElvaRo.RenderingDefinitions.TextureFilter.Linear);
+                            m_rd.angaa(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, ElvaRo.RenderingDefinitions.TextureFilter.Linear);
+                        }
+                        RectangleRD rectangle = new RectangleRD(pointPosition.X - sizeRectText.Width / 2f, pointPosition.Y - sizeRectText.Height / 2f, sizeRectText.Width, sizeRectText.Height);
+                        // For a centred bitmap, the fill call draws only the colour. The bitmap is
+                        // then drawn separately into the per-side border area.
+                        bool bFillBackgroundBorderArea = (styleFillOriginal == RectFillStyle.Bitmap) && fillArea.m_bitmapFill != null && fillArea.m_bitmapFill.m_enumLayout == BitmapFillLayout.Center;
+                        if (bFillBackgroundBorderArea) { // Annotation 'borderArea' is enough for the bitmaps in Center layout
+                            fillArea.m_enumStyle = RectFillStyle.ColorOnly;
+                        }
+
+                        m_rd.amwcp(rgnBase);
+                        this.amxwq(rectangle, annotation.anfso, fillArea, true, areaXGraphMargins, annotation.m_dAngle, BorderType.None, 0f, ColorRD.Transparent, ColorRD.Transparent, true);
+                        if (bFillBackgroundBorderArea) { // Annotation 'borderArea' is enough for the bitmaps in Center layout
+                            RectangleRD oBBAABBpx;
+
+                            if (iSideIndex == 0) {
+                                oBBAABBpx = annotation.anfst;
+                            } else {
+                                oBBAABBpx = annotation.anfsu;
+                            }
+                            // The destination rectangle is truncated to whole pixels. For example,
+                            // (10.7, 20.3, 50.9, 30.5) becomes (10, 20, 50, 30).
+                            RectangleRD oBBAABBpxRD = new RectangleRD((int)oBBAABBpx.Left, (int)oBBAABBpx.Top, (int)oBBAABBpx.Width, (int)oBBAABBpx.Height);
+                            // A negative amtqi means the texture has not been created yet. Once
+                            // created, its handle is stored back so later draws reuse it.
+                            if (fillArea.m_bitmapFill.amtqi < 0) {
+                                fillArea.m_bitmapFill.amtqi = m_rd.amune(fillArea.m_bitmapFill.amylu, fillArea.m_bitmapFill.m_iImageAlpha);
+                            }
+                            amxbd = m_rd.amwcg(oBBAABBpxRD, oBBAABBpx, fillArea.m_bitmapFill.amtqi, (tasiv)(fillArea.m_bitmapFill.m_enumLayout), fillArea.m_bitmapFill.amylr,
+                                fillArea.m_bitmapFill.amyls, fillArea.m_bitmapFill.amylq, annotation.m_dAngle, 0f);
+                        }
+                        fillArea.m_enumStyle = styleFillOriginal; // Restore enumStyle after changing it.
+
+                        // Rectangle area mouse hightlight effect overlay.
+                        if ((annotation.amzbq != SeriesDragMode.None && annotation.amzbt || annotation.amyyt) && (annotation.m_mouseHighlight == Highlight.Blink || annotation.m_mouseHighlight == Highlight.Simple)) {
+                            ColorRD aColor = tasnc.amwga(DefaultColors.amysl);
+                            if (annotation.m_mouseHighlight == Highlight.Blink) {
+                                aColor = amwyf;
+                                amwyx++; // Cycles between two different colors.
+                            } else if (annotation.m_mouseHighlight == Highlight.Simple) {
+                                aColor = tasnc.amwga(DefaultColors.amysl);
+                            }
+                            Fill aFillGenerated = new Fill((IChartNode)null);
+                            // An alpha of 100 out of 255 lets the fill show through the overlay.
+                            aFillGenerated.amvlw = ColorRD.FromArgb(100, aColor); // Semi-transparent.
+                            aFillGenerated.m_enumStyle = RectFillStyle.ColorOnly;
+                            aFillGenerated.m_enumGradientFillType = GradientFill.Solid;
+
+                            this.amxwq(rectangle, annotation.anfso, aFillGenerated, true, areaXGraphMargins, annotation.m_dAngle, BorderType.None, 0f, ColorRD.Transparent, ColorRD.Transparent, true); // No borders.
+                            aFillGenerated.Dispose();
+                        }
+                    } else {
+                        fillArea.m_enumStyle = styleFillOriginal;
+                    }
+
+                    m_rd.amwbl();
+                }
+
+                // Draw: annotation border.
+                if (annotation.m_bBorderVisible && annotation.m_style != AnnotationStyle.Arrow) {
+                    if (rgnLineMouseHighlight != null) {
+                        bool bUseAntiAliasing = (annotation.m_lineStyleBorder.m_enumAntiAliasing != AntiAliasing.None);
+                        // Anti-aliasing follows the border line style here and is switched off
+                        // afterwards only if it was switched on.
+                        m_rd.amwcm(bUseAntiAliasing);
+                        this.amxmy(iSideIndex, annotation, rgnLineMouseHighlight, rgnBase);
+                        if (bUseAntiAliasing) {
+                            m_rd.amwcm(false);
+                        }
+                    }
+                }
+
+                // Draw: text.
+                if (!bClipRegion || annotation.anfxe) { // Annotations are displayed also when using Chart scale break clip feature
+                    if (annotation.m_textStyle.m_bVisible) {
+                        // amxyz reports whether it changed state that amwbl must undo once the
+                        // text is drawn.
+                        bool bDirectAntiAliasingSwitch = this.amxyz(annotation, rgnBase);
+                        this.DrawAnnotationText(annotation, coordinateText, coordinateTextAlignment);
+                        if (bDirectAntiAliasingSwitch) {
+                            m_rd.amwbl();
+                        }
+                    }
+                }
+
+                // Drag helper lines.
+                if (annotation.amzbt || annotation.anfro != 0) {
+                    m_rd.amwcm(true);
+                    bool bDirectAntiAliasingSwitch = this.amxyz(annotation, rgnBase);
+                    m_rd.amwbu(areaXGraphMargins);
+                    if (rgnArea != null) {
+                        amxna(annotation, ref rgnArea, 50d);
+                    }
+                    m_rd.amwbu(areaXGraphMargins);
+                    amxmz(annotation, ref rgnBorder, auxiliaryLineArrows, 50d);
+                    if (auxiliaryCricleMarker != null) amxnb(annotation, ref auxiliaryCricleMarker, 50d);
+                    if (bDirectAntiAliasingSwitch) {
+                        m_rd.amwbl();
+                    }
+                    m_rd.amwcm(false);
+                }
+            }
+
+            // Restore...can become even a null rectangle.
+            if (annotation.m_bLimitInsideGraphMargins) {
+                m_rd.amwbu(RectangleRD.Empty);
+            }
+
+            // rgnBase is created per call and disposed here. The per-side regions belong to the
+            // annotation and are not disposed.
+            if (rgnBase != null) {
+                rgnBase.Dispose();
+            }
+
+            return rectResult;
+        }
+
+        /// <summary>
+        /// Collects the rectangles that make up the annotation's clip region and may adjust the
+        /// passed margin rectangles. It returns null when no rectangle is collected, so callers
+        /// must handle null. bRendererRegion chooses whether m_rd or amxhg builds the region.
+        /// </summary>
+        private tasog CreateAnnotationClipRegion(int iSideIndex, int iPassIndex, AnnotationXY annotation, tasqq pasting, bool bClipRegion, ref RectangleRD areaXGraphMargins, ref RectangleRD areaGraphMargin, bool bRendererRegion) {
+            System.Collections.Generic.List<RectangleRD> listRegions = new System.Collections.Generic.List<RectangleRD>(10);
+            if (annotation.m_bLimitInsideGraphMargins) {
+                // Create helper area rectangles from ChartXY margins: screen space pixel dimensions.
+                RectangleRD areaLeft = new RectangleRD(0, 0, m_viewXY.analy.Left, amwyz);
+                RectangleRD areaTop = new RectangleRD(m_viewXY.analy.Left, 0, m_viewXY.analy.Width, m_viewXY.analy.Top);
+                RectangleRD areaRight = new RectangleRD(m_viewXY.analy.Right, 0, amwza - m_viewXY.analy.Right, areaLeft.Height);
+                RectangleRD areaBottom = new RectangleRD(0, m_viewXY.analy.Bottom, areaTop.Width, amwyz - m_viewXY.analy.Bottom);
+                listRegions.AddRange(new RectangleRD[] { areaLeft, areaTop, areaRight, areaBottom }
+                );
+            }
+
+            // Clip: x axis sweeping.
+            if (annotation.amzcp != null && annotation.amzcp.m_enumScrollMode == XAxisScrollMode.Sweeping) {
+                // On pass 1, side 0 widens the margin rectangle to the full client width and adds
+                // no sweep rectangles.
+                if (iSideIndex == 0 && iPassIndex == 1) {
+                    areaXGraphMargins.X = 0;
+                    areaXGraphMargins.Width = amwza;
+                } else if (annotation.m_bClipWhenXAxisSweeping) {
+                    // Left
+                    if (annotation.amzcp.anfhx.Width <= 0) {
+                        RectangleRD clipAreaLeft = new RectangleRD(m_viewXY.analy.Left, m_viewXY.analy.Top, annotation.amzcp.anfhy.Left - m_viewXY.analy.Left, m_viewXY.analy.Height);
+                        RectangleRD clipAreaRight = new RectangleRD(annotation.amzcp.anfhy.Right, clipAreaLeft.Top, m_viewXY.analy.Right - annotation.amzcp.anfhy.Right, clipAreaLeft.Height);
+                        listRegions.Add(clipAreaLeft);
+                        listRegions.Add(clipAreaRight);
+                    }
+                    // Right
+                    else if (annotation.amzcp.anfhy.Width <= 0) {
+                        RectangleRD clipAreaLeft = new RectangleRD(m_viewXY.analy.Left, m_viewXY.analy.Top, annotation.amzcp.anfhx.Left - m_viewXY.analy.Left, m_viewXY.analy.Height);
+                        RectangleRD clipAreaRight = new RectangleRD(annotation.amzcp.anfhx.Right, clipAreaLeft.Top, m_viewXY.analy.Right - annotation.amzcp.anfhx.Right, clipAreaLeft.Height);
+                        listRegions.Add(clipAreaLeft);
+                        listRegions.Add(clipAreaRight);
+                    } else { // Both.
+                        if (annotation.amzcp.m_bReversed) { // Remove area in the middle.
+                            RectangleRD clipAreaMiddle = new RectangleRD(annotation.amzcp.anfhx.Right, m_viewXY.analy.Top, annotation.amzcp.anfhy.Left - annotation.amzcp.anfhx.Right, m_viewXY.analy.Height);
+                            listRegions.Add(clipAreaMiddle);
+                        } else { // Keep area in the middle.
+                            RectangleRD clipAreaMiddle = new RectangleRD(annotation.amzcp.anfhy.Right, m_viewXY.analy.Top, annotation.amzcp.anfhx.Left - annotation.amzcp.anfhy.Right, m_viewXY.analy.Height);
+                            listRegions.Add(clipAreaMiddle);
+                        }
+                    }
+                }
+
+                // Pass 2 overrides the horizontal bounds, uses the full client height, and makes
+                // areaGraphMargin follow.
+                if (iPassIndex == 2) {
+                    bool bReversed = annotation.amzcp.m_bReversed;
+                    if (iSideIndex == 0) {
+                        if (bReversed) { // Left to Right.
+                            if (0 < annotation.amzcp.anfhx.Width) {
+                                areaXGraphMargins.X = 0;
+                                areaXGraphMargins.Width = annotation.amzcp.anfhy.Left; // From left to the break starting point.
+                            } else { // Not breaked
+                                // When there is no break, the whole client area is used.
+                                areaXGraphMargins = new RectangleRD(0, 0, amwza, amwyz);
+                            }
+                        } else { // Right to Left.
+                            if (0 < annotation.amzcp.anfhx.Width && 0 < annotation.amzcp.anfhy.Width) {
+                                areaXGraphMargins.X = annotation.amzcp.anfhy.Right; // From break to the right.
+                                // For example, a client width of 800 and anfhy.Right of 300 give X
+                                // = 300 and width = 500.
+                                areaXGraphMargins.Width = amwza - areaXGraphMargins.X;
+
+                            } else { // Not breaked
+                                areaXGraphMargins = new RectangleRD(0, 0, amwza, amwyz);
+                            }
+                        }
+                    } else {
+                        if (bReversed) { // Left to Right.
+                            areaXGraphMargins.X = annotation.amzcp.anfhy.Right; // From break to the right.
+                            areaXGraphMargins.Width = amwza - areaXGraphMargins.X;
+                        } else {// Right to Left.
+                            areaXGraphMargins.X = 0; // From left to the break starting point.
+                            areaXGraphMargins.Width = annotation.amzcp.anfhy.Right; // From left to the break starting point.
+                        }
+                    }
+                    areaXGraphMargins.Y = 0;
+                    areaXGraphMargins.Height = amwyz;
+                    areaGraphMargin = areaXGraphMargins;
+                }
+            }
+
+            // Clip: Pasting.
+            else if (pasting != null) {
+                if (annotation.m_bLimitInsideGraphMargins) {
+                    // When the annotation is not limited to the margins, the client rectangle is
+                    // kept.
+                    areaXGraphMargins = pasting.amzod; // Pasting area instead of margins by default.
+                }
+                areaGraphMargin = areaXGraphMargins;
+
+                // Add Viewport clip.
+                if (bClipRegion) {
+                    listRegions.Add(new RectangleRD(0, 0, pasting.amzod.X, amwyz));
+                    listRegions.Add(new RectangleRD(pasting.amzod.Right, 0, amwza, amwyz));
+                }
+            }
+
+            // Create a region.
+            if (0 < listRegions.Count) {
+                if (bRendererRegion) {
+                    return m_rd.angcp(listRegions.ToArray(), ColorRD.White, ColorRD.White, tasil.amtzx, 0f, ColorRD.White);
+                }
+                return amxhg.amwby(listRegions.ToArray(), ColorRD.White, ColorRD.White, tasil.amtzx, 0f, ColorRD.White);
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Draws each text row centred on its own origin. Rows stack from the top edge of the base
+        /// box, and the text is aligned inside that box by ptTextAlignment.
+        /// </summary>
+        private void DrawAnnotationText(AnnotationBase annotation, PointFloat ptText, PointFloat ptTextAlignment) {
+            taskh oFS = annotation.m_textStyle.amuxw;
+            // The anchor is truncated to whole pixels, and rotation is applied around this
+            // truncated point.
+            PointFloat aBBAABBPixelCoordStatic = new PointFloat((int)ptText.X, (int)ptText.Y);
+            PointFloat oPtTextOriginAdjusted;
+
+            AnnotationBase anchor = annotation;
+            if (anchor == null) {
+                throw new ArgumentException(global::tastd.anfys(76562));
+            }
+
+            anchor.anfuj(false);
+
+            RectangleRD oBaseBB = annotation.amvlr;
+
+            // An alignment of 0.5 leaves the box centred on the anchor. For example, with width
+            // 120, alignment X 0 shifts the centre right by 60, which puts the left edge on the
+            // anchor.
+            PointFloat originOffsetWithAlignment = new PointFloat(oBaseBB.Width * (0.5f - ptTextAlignment.X),
+                oBaseBB.Height * (0.5f - ptTextAlignment.Y));
+
+            // Get alignment adjusted origin coordinates.
+            float fXMiddleAlign = aBBAABBPixelCoordStatic.X + MathRoutines.RoundToInt(originOffsetWithAlignment.X);
+            float fYMiddleAlign = aBBAABBPixelCoordStatic.Y + MathRoutines.RoundToInt(originOffsetWithAlignment.Y);
+
+            float fHalfWidth = oBaseBB.Width / 2f;
+            float fXLeftAlign = fXMiddleAlign - fHalfWidth;
+            float fXRightAlign = fXMiddleAlign + fHalfWidth;
+
+            PointFloat ptAlignmentCenter = new PointFloat(0.5f, 0.5f);
+            float fAngleRadianValue = SharpDX.MathUtil.DegreesToRadians((float)annotation.m_dAngle);
+
+            RectangleRD oRectText;
+
+            // Adjust y-coordinate to the top edge.
+            float fY = fYMiddleAlign - oBaseBB.Height / 2f;
+
+            // Draw enumerated text.
+            if (0 < anchor.m_iRowCount) { // Draw, only if there is text
+                oRectText = new RectangleRD(0, 0, 0, anchor.m_fRowHeight);
+
+                // Shadow drawing in a loop
+                if (annotation.m_textStyle.m_shadow.m_style != TextShadowStyle.None) {
+                    for (int ii = 0; ii < anchor.m_iRowCount; ii++) {
+                        string sText = anchor.m_sRowStrings[ii];
+                        oRectText.Width = anchor.m_fRowWidths[ii];
+                        if (ii == 0) {
+                            // Rows are drawn centred, so the first row starts half a row height
+                            // below the top edge and each later row is one height lower. For
+                            // example, top 100 and row height 16 give centres at 108, 124 and 140.
+                            fY += oRectText.Height / 2f;
+                        }
+
+                        float fX;
+                        if (annotation.m_textStyle.m_textAlignmentMultiLine == AlignmentHorizontal.Left) {
+                            // With left alignment, a row's centre is the box's left edge plus half
+                            // the row width. Right alignment mirrors this.
+                            fX = fXLeftAlign + oRectText.Width / 2f;
+                        } else if (annotation.m_textStyle.m_textAlignmentMultiLine == AlignmentHorizontal.Right) {
+                            fX = fXRightAlign - oRectText.Width / 2f;
+                        } else {
+                            fX = fXMiddleAlign;
+                        }
+                        oPtTextOriginAdjusted = new PointFloat(fX, fY);
+                        fY += oRectText.Height;
+
+                        // Draw: text shadow, if not an empty string.
+                        if (!string.IsNullOrWhiteSpace(sText)) {
+                            // Origins are passed through anfdz only when the angle is not a whole
+                            // turn; 0 or 720 skip it.
+                            if (annotation.m_dAngle % 360 != 0d) {
+                                AxisRoundBase.anfdz(aBBAABBPixelCoordStatic, ref oPtTextOriginAdjusted, fAngleRadianValue);
+                            }
+
+                            // Draw: shadow.
+                            if (annotation.m_textStyle.m_shadow.m_style != TextShadowStyle.None) {
+                                TextShadow oShadow = annotation.m_textStyle.m_shadow;
+
+                                if (annotation.m_textStyle.m_shadow.m_style == TextShadowStyle.DropShadow) {
+                                    PointFloat fptDSOriginAdjusted = new PointFloat(oPtTextOriginAdjusted.X + oShadow.m_offset.m_iX, oPtTextOriginAdjusted.Y + oShadow.m_offset.m_iY);
+                                    RectangleRD oRectTextDS = new RectangleRD(oRectText.X, oRectText.Y, oRectText.Width, oRectText.Height);
+                                    // With layer grouping, draw items are queued in anfsv instead
+                                    // of drawn now. The shadow loop runs first, so its items come
+                                    // before the text items.
+                                    if (annotation.m_bLayerGrouping) {
+                                        tasjw oTDO = new tasjw(annotation, null, sText, fptDSOriginAdjusted, oFS, annotation.m_textStyle.amvlw, tasim.amvhe, tasim.amvhe, annotation.m_dAngle, ref oRectTextDS);
+                                        oTDO.amvmd = ptAlignmentCenter;
+                                        annotation.anfsv.Add(oTDO); // Delayed drawing to save time
+                                    } else {
+                                        m_rd.amwbz(sText, fptDSOriginAdjusted, ptAlignmentCenter, oFS, annotation.m_textStyle.m_shadow.amvlw, annotation.m_dAngle, ref oRectTextDS);
+                                    }
+                                } else if (annotation.m_textStyle.m_shadow.m_style == TextShadowStyle.HighContrast) {
+                                    int[] iaOffsetX = new int[]
+                                {
+                            1,
+                            1,
+                            1,
+                            0,
+                            -1,
+                            -1,
+                            -1,
+                            0
+                                };
+                                    int[] iaOffsetY = new int[]
+                                    {
+                            -1,
+                            0,
+                            1,
+                            1,
+                            1,
+                            0,
+                            -1,
+                            -1
+                                    };
+
+                                    // Draw on 8 neighbouring pixels.
+                                    for (int iii = 0; iii < 8; iii++) {
+                                        // A fresh copy is made for each offset because the draw
+                                        // call takes the rectangle by ref. Whatever it writes back
+                                        // stays out of oRectText.
+                                        RectangleRD oRectTextHCS = new RectangleRD(oRectText.X, oRectText.Y, oRectText.Width, oRectText.Height);
+                                        PointFloat fptHCSOriginStatic = new PointFloat(oPtTextOriginAdjusted.X + iaOffsetX[iii], oPtTextOriginAdjusted.Y + iaOffsetY[iii]);
+                                        if (annotation.m_bLayerGrouping) {
+                                            tasjw oTDO = new tasjw(annotation, null, sText, fptHCSOriginStatic, oFS, annotation.m_textStyle.amvlw, tasim.amvhe, tasim.amvhe, annotation.m_dAngle, ref oRectTextHCS);
+                                            oTDO.amvmd = ptAlignmentCenter;
+                                            annotation.anfsv.Add(oTDO); // Delayed drawing to save time
+                                        } else {
+                                            m_rd.amwbz(sText, fptHCSOriginStatic, ptAlignmentCenter, oFS, annotation.m_textStyle.m_shadow.amzrs, annotation.m_dAngle, ref oRectTextHCS);
+                                        }
+                                    }
+                                }
+                            }
+                        }
+                    }
+                    // Resets to the top edge so the text rows land exactly on the shadow rows.
+                    fY = fYMiddleAlign - oBaseBB.Height / 2f;
+                }
+
+                for (int ii = 0; ii < anchor.m_iRowCount; ii++) {
+                    string sText = anchor.m_sRowStrings[ii];
+                    oRectText.Width = anchor.m_fRowWidths[ii];
+                    if (ii == 0) {
+                        fY += oRectText.Height / 2f;
+                    }
+
+                    float fX;
+                    if (annotation.m_textStyle.m_textAlignmentMultiLine == AlignmentHorizontal.Left) {
+                        fX = fXLeftAlign + oRectText.Width / 2f;
+                    } else if (annotation.m_textStyle.m_textAlignmentMultiLine == AlignmentHorizontal.Right) {
+                        fX = fXRightAlign - oRectText.Width / 2f;
+                    } else {
+                        fX = fXMiddleAlign;
+                    }
+                    oPtTextOriginAdjusted = new PointFloat(fX, fY);
+                    fY += oRectText.Height;
+
+                    // Draw: text.
+                    if (!string.IsNullOrWhiteSpace(sText)) { // Draw, only if not an empty string
+                        if (annotation.m_dAngle % 360 != 0d) {
+                            AxisRoundBase.anfdz(aBBAABBPixelCoordStatic, ref oPtTextOriginAdjusted, fAngleRadianValue);
+                        }
+
+                        if (annotation.m_bLayerGrouping) {
+                            tasjw oTDO = new tasjw(annotation, null, sText, oPtTextOriginAdjusted, oFS, annotation.m_textStyle.amvlw, tasim.amvhe, tasim.amvhe, annotation.m_dAngle, ref oRectText);
+                            oTDO.amvmd = ptAlignmentCenter;
+                            annotation.anfsv.Add(oTDO); // Delayed drawing to save time
+                        } else {
+                            m_rd.amwbz(sText, oPtTextOriginAdjusted, ptAlignmentCenter, oFS, annotation.m_textStyle.amvlw, annotation.m_dAngle, ref oRectText);
+                        }
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// listRects and listFills are parallel by index, so listFills must be at least as long as
+        /// listRects. Each rectangle is drawn with an inner border, and the margin rectangle comes
+        /// from the renderer's current clip.
+        /// </summary>
+        private void DrawRectangleFills(System.Collections.Generic.List<RectangleRD> listRects, System.Collections.Generic.List<Fill> listFills, double dAngle, float fBorderWidth, ColorRD colorBorder, bool bSimpleMode) {
+            int iIndex, iMax = listRects.Count;
+
+            RectangleRD oGraphMarginRect = m_rd.amwbt();
+            float fLeft = oGraphMarginRect.Left, fTop = oGraphMarginRect.Top, fRight = oGraphMarginRect.Right, fBottom = oGraphMarginRect.Bottom;
+            for (iIndex = 0; iIndex < iMax; iIndex++) {
+                RectangleRD rect = listRects[iIndex];
+
+                // Skip unrotated rectangles that lie fully outside graph margins.
+                bool bOutsideMargins = (rect.Right < fLeft || fRight < rect.Left || rect.Bottom < fTop || fBottom < rect.Top) && dAngle == 0;
+                if (!bOutsideMargins) {
+                    Fill aFill = listFills[iIndex];
+                    PointFloat origin = new PointFloat(0.5f, 0.5f);
+                    this.amxwq(rect, origin, aFill, !bSimpleMode, oGraphMarginRect, dAngle, BorderType.Inner, fBorderWidth, colorBorder, colorBorder, bSimpleMode);
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,601 @@
+using System;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+using System.Security.Cryptography;
+using System.Text;
+using System.Windows;
+using System.Windows.Automation;
+using System.Windows.Automation.Peers;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Ink;
+using System.Windows.Media;
+using System.Windows.Media.Media3D;
+using System.Windows.Media.TextFormatting;
+using System.Windows.Threading;
+using System.Xml.Serialization;
+using ElvaRo.Licensing;
+using ElvaRo.RenderingDefinitions;
+using ElvaRo.RenderingEngine;
+using ElvaRo.WPF.ChartingMVVM;
+using Microsoft.Win32;
+
+namespace ElvaRo.WPF.ChartingMVVM
+{
+    /// <summary>
+    /// Chart control.
+    /// </summary>
+	public sealed partial class LightningChart : ContentControl, System.Windows.IWeakEventListener, ElvaRo.WPF.ChartingMVVM.IChartNode, ElvaRo.WPF.ChartingMVVM.IChartNodeInt, System.IDisposable
+    {
+
+        private void _DrawPixelAlignmentTest()
+        {
+            var corners = new ElvaRo.RenderingDefinitions.PointFloat[]
+            {
+                new ElvaRo.RenderingDefinitions.PointFloat(100f, 100f),
+                new ElvaRo.RenderingDefinitions.PointFloat(100f, 105f),
+                new ElvaRo.RenderingDefinitions.PointFloat(105f, 105f),
+                new ElvaRo.RenderingDefinitions.PointFloat(105f, 100f)
+            };
+
+            // The outline primitive is created once and reused on every call.
+            if (this.amwyl == null)
+            {
+                // A 5 by 5 outline on whole coordinates, drawn without anti-aliasing, as the
+                // reference.
+                this.amwyl = this.m_rd.CreatePolygonPrimitive(corners, false, 1f, LinePatternRD.Solid, 1, LineJoinRD.Miter, ColorRD.Purple.ToPackedColor(), AntiAliasingRD.None, true, false);
+            }
+            this.m_rd.RenderPrimitive(this.amwyl);
+
+            float x = 110f;
+            float y = 100f;
+            this.m_rd.FillRectangle(new RectangleRD(x, y, 5f, 5f), ColorRD.FromArgb(120, ColorRD.Orange));
+
+            // Fractional positions on either side of half a pixel, such as 99.4, 99.5 and 99.6,
+            // show how fills are rounded against that reference.
+            RectangleRD[] testRectangles =
+            {
+                new RectangleRD(99.5f, 109.5f, 5f, 5f),
+                new RectangleRD(100f, 130f, 5f, 5f),
+                new RectangleRD(99.6f, 140f, 5f, 5f),
+                new RectangleRD(99.5f, 150f, 5f, 5f),
+                new RectangleRD(99.4f, 160f, 5f, 5f),
+                new RectangleRD(99.1f, 170f, 5f, 5f),
+                new RectangleRD(0f, 180f, 5f, 5f),
+                new RectangleRD(0.1f, 190f, 5f, 5f),
+                new RectangleRD(0f, 200f, 5f, 5f),
+                new RectangleRD(0f, 210f, 5.2f, 5f),
+                new RectangleRD(0f, 220f, 5.6f, 5f),
+                new RectangleRD(-0.3f, 240f, 5f, 5f),
+                new RectangleRD(0.6f, 250f, 5f, 5f)
+            };
+            foreach (RectangleRD rect in testRectangles)
+            {
+                this.m_rd.FillRectangle(rect, ColorRD.FromArgb(120, ColorRD.Red));
+            }
+        }
+
+        /// <summary>
+        /// For internal use only
+        /// </summary>
+        public static int GpuUpdateType { get { return LightningChart_s.GpuUpdateType; } set { LightningChart_s.GpuUpdateType = value; } }
+
+        private bool _CheckLicense(out int nFeatureNumber)
+        {
+            // Starts from the last stored feature number, so the early return and the skipped
+            // validation still report a value.
+            nFeatureNumber = this.amxag;
+
+            bool deploymentKeyChange = false;
+            string deploymentKey = string.Empty;
+
+            // The flag is read and cleared under one lock, so a key set between the check and the
+            // reset is not lost. Each change is consumed by exactly one call.
+            lock (DeploymentKeyLock)
+            {
+                if (HasDeploymentKeyChanged)
+                {
+                    deploymentKeyChange = true;
+                    deploymentKey = DeploymentKey;
+                    HasDeploymentKeyChanged = false;
+                }
+            }
+
+            // Validation runs only while amxdj is still null, or once more after the deployment
+            // key has changed.
+            if (this.amxdj == null || deploymentKeyChange)
+            {
+                // On the UI thread, before the control is loaded and outside headless mode, this
+                // returns false without validating.
+                if (this.Dispatcher.CheckAccess() && !this.IsLoaded && !this.m_renderOptions.HeadlessMode)
+                {
+                    return false;
+                }
+
+                byte[] binaryData;
+
+                try
+                {
+                    string text;
+                    string text2;
+                    Assembly assembly = ElvaRo.WPF.ChartingMVVM.ChartTools.IsDebugMode(this, out text, out text2);
+                    Type type = this.GetType();
+                    using (Stream stream = assembly.GetManifestResourceStream(type.Namespace + ".LightningChart.dlf"))
+                    {
+                        using (BinaryReader binaryReader = new BinaryReader(stream))
+                        {
+                            // The length is cast to int, so the resource must stay under 2 GB.
+                            binaryData = binaryReader.ReadBytes((int)binaryReader.BaseStream.Length);
+                        }
+                    }
+                }
+                catch
+                {
+                    binaryData = null;
+                }
+
+                // Uses the key captured under the lock when it changed; otherwise it reads
+                // DeploymentKey again.
+                var 
+                    key = deploymentKeyChange ? deploymentKey : DeploymentKey;
+
+                bool requireDeploymentKeyForWindowsFormsApp = this._RequireDeploymentKeyForWindowsFormsApp();
+
+                DateTime LastChecked;
+
+                this.amxdj = ElvaRo.Licensing.LicenseChecker.Validate(
+                    this.GetType(),
+                    new LicenseInstance(this, key, requireDeploymentKeyForWindowsFormsApp),
+                    binaryData,
+                    out nFeatureNumber,
+                    out LastChecked,
+                    ref this._featureNumbers,
+                    DeploymentHandler,
+                    false);
+
+                // amxcn is reset on every validation. It is set only when a Windows Forms
+                // deployment key is required and LastChecked is earlier than now.
+                this.amxcn = false;
+                if (this._RequireDeploymentKeyForWindowsFormsApp() && LastChecked < DateTime.Now)
+                {
+                    this.amxcn = true;
+                }
+
+                // amxag is also written by DeploymentHandler and ReceiveWeakEvent, so every write
+                // goes through amxai.
+                lock (this.amxai)
+                {
+                    this.amxag = nFeatureNumber;
+                }
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Success stores the time and FeatureNumberTraderPro in amxah. Error stores the error
+        /// code, and any other event type throws.
+        /// </summary>
+        private void DeploymentHandler(DeploymentInfo deploymentInfo)
+        {
+            if (deploymentInfo.Type == DeploymentEventType.Success)
+            {
+                this.amxaj = true;
+                this.amxal = GetCurrentDateAsNonLeapSeconds();
+                this.amxah = FeatureNumberTraderPro;
+            }
+            else if (deploymentInfo.Type == DeploymentEventType.Error)
+            {
+                this.amxaj = false;
+                this.amxah = deploymentInfo.ErrorCode;
+                // An error replaces amxag only while it still holds FeatureNumberTraderPro; any
+                // other stored feature number is kept.
+                if (this.amxag == FeatureNumberTraderPro)
+                {
+                    lock (this.amxai)
+                    {
+                        this.amxag = deploymentInfo.ErrorCode;
+                    }
+                }
+
+                this.MessageCountDeploymentKeyUpdate();
+            }
+            else
+            {
+                throw new ArgumentException("DeploymentHandler errorCode is empty value!");
+            }
+        }
+        
+        private void MessageCountDeploymentKeyUpdate()
+        {
+            // BeginInvoke queues the redraw without blocking the caller. Without a dispatcher only
+            // a warning message is sent.
+            if (this.Dispatcher != null)
+            {
+                this.Dispatcher.BeginInvoke(new Action(this._MessageCountDeploymentKeyUpdate), null);
+            }
+            else
+            {
+                this._SendMessage(MessageSeverity.Warning, MessageType.DrawingOfImageFailed, "MessageCountDeploymentKeyUpdate", "No dispatcher!", new StackTrace(1, false).ToString(), false, null);
+            }
+        }        
+        
+        internal void _MessageCountDeploymentKeyUpdate()
+        {
+            // The redraw is chosen by update mode: an async frame request, a synchronous Invoke of
+            // amwym when thread-safe updates are on, or a direct draw.
+            if (this.amxcr >= 0)
+            {
+                if (this.GetChartUpdateType() == ChartUpdateTypes.Async)
+                {
+                    this._AskRenderFrameAsync();
+                }
+                else if (this.m_renderOptions != null && this.m_renderOptions.m_bThreadSafeUpdates)
+                {
+                    this.Dispatcher.Invoke(this.amwym);
+                }
+                else
+                {
+                    this._DrawImmediatelyFromLicensingThread();
+                }
+            }
+        }
+
+        internal bool Are3DCalculationsDisabled()
+        {
+            return !this.amxbx;
+        }
+
+        internal bool IsOutsideDirectXViews()
+        {
+            return true;
+        }
+
+        /// <summary>
+        /// Charts origin (0, 0) position relative to Parent visual element..
+        /// </summary>
+        /// <returns>Origin point in last operating system pixel units.</returns>
+        public PointFloat PixelAlignmentOffset()
+        {
+            // Returns the stored amxby and does not recalculate it.
+            return GeometryRD.SimplifyError(this.amxby);
+        }
+
+        /// <summary>
+        /// Calculate pixel alignment offset.
+        /// </summary>
+        /// <param name="ReparseParent">Should reparse potentially changed parent.</param>
+        /// <returns>Origin point location as last operating system pixel unit.</returns>
+        public PointFloat CalculatePixelAlignmentOffset(bool ReparseParent = true)
+        {
+            Visual v;
+            // Measures from amxhn when it is the current Content, otherwise from the chart itself.
+            if (this.amxhn != null && this.amxhn == this.Content)
+            {
+                v = this.amxhn;
+            }
+            else
+            {
+                v = this;
+            }
+            Visual basicTransformation = v;
+            Visual visualTop;
+            // With ReparseParent false, the cached top visual in amxas is reused, even if the
+            // chart has since been moved to another tree.
+            if (ReparseParent || this.amxas == null)
+            {
+                visualTop = basicTransformation;
+                while (VisualTreeHelper.GetParent(visualTop) is Visual vParent)
+                {
+                    visualTop = vParent;
+                }
+                this.amxas = visualTop;
+            }
+            else
+            {
+                visualTop = this.amxas;
+            }
+
+            // NaN on both axes when the visual has no parent, because there is no ancestor
+            // transform to read.
+            if ((Visual)basicTransformation == (Visual)visualTop || visualTop == null)
+            {
+                return new PointFloat(float.NaN, float.NaN);
+            }
+
+            var transform = basicTransformation.TransformToAncestor(visualTop) as System.Windows.Media.Transform;
+
+            var matrix = transform.Value;
+
+            // Only the fractional part of the scaled offset is kept. An OffsetX of 10.25 with
+            // amxbu of 1.5 gives 15.375, so the result is 0.375. C# % keeps the sign, so -2.3
+            // gives about -0.3.
+            return new PointFloat(
+                ((float)matrix.OffsetX * this.amxbu) % 1f,
+                ((float)matrix.OffsetY * this.amxbv) % 1f);
+        }
+
+        /// <summary>
+        /// Assert that pixel alignment is OK.
+        /// </summary>
+        /// <returns>True if chart origin is perfecly aligned on screen (it has been positioned to some integer coordinates).</returns>
+        public bool IsPixelAlignmentOK()
+        {
+            var offset = this.CalculatePixelAlignmentOffset();
+            // Both axes must be within 0.0001 of a whole pixel. A NaN offset fails both
+            // comparisons, so a chart without a parent is reported as not aligned.
+            return Math.Abs(offset.X) < 0.0001 && Math.Abs(offset.Y) < 0.0001;
+        }
+
+        internal void _DrawImmediatelyFromLicensingThread()
+        {
+            this._DrawImpl();
+        }
+        /// <summary>
+        /// Choose error message show in chart.
+        /// </summary>
+        /// <param name="errorCode">Error code from _licence activation.</param>
+        private static string Code2ErrorChooser(AlfErrorLevel errorCode)
+        {
+            if (errorCode == AlfErrorLevel.AssemblyTooNew)
+            {
+                return "Error: AssemblyTooNew";
+            }
+            else if (errorCode == AlfErrorLevel.Debugger)
+            {
+                return "Error: Debugger";
+            }
+            else if (errorCode == AlfErrorLevel.Deactivated)
+            {
+                return "Error: Deactivated";
+            }
+            else if (errorCode == AlfErrorLevel.Designer)
+            {
+                return "Error: Designer";
+            }
+            else if (errorCode == AlfErrorLevel.FloatingFailed)
+            {
+                return "Error: FloatingFailed";
+            }
+            else if (errorCode == AlfErrorLevel.LicenseDataInvalid)
+            {
+                return "Error: LicenseDataInvalid";
+            }
+            else if (errorCode == AlfErrorLevel.MonkeyBusiness)
+            {
+                return "Error: MonkeyBusiness";
+            }
+            else if (errorCode == AlfErrorLevel.NotActivated)
+            {
+                return "Error: NotActivated";
+            }
+            else if (errorCode == AlfErrorLevel.NotActivatedToThisMachine)
+            {
+                return "Error: NotActivatedToThisMachine";
+            }
+            else if (errorCode == AlfErrorLevel.NoLicenseAvailable)
+            {
+                return "Error: NoLicenseAvailable";
+            }
+            else if (errorCode == AlfErrorLevel.DateExpired)
+            {
+                return "Error: DateExpired";
+            }
+            else if (errorCode == AlfErrorLevel.EvaluationExpired)
+            {
+                return "Error: EvaluationExpired";
+            }
+            else if (errorCode == AlfErrorLevel.ArctionServerPingFailed)
+            {
+                return "Error: LC WPF Outdated";
+            }
+            else if (errorCode == AlfErrorLevel.CustomerServerPingFailed)
+            {
+                return "Error: LC WPF Outdated";
+            }
+            else if (errorCode == AlfErrorLevel.InternetServerPingFailed)
+            {
+                return "Error: LC WPF Outdated" + System.Environment.NewLine + System.Environment.NewLine +
+                       "Note: In order to run unactivated version with University or Trader Pro deployment key, please install Microsoft .NET Framework 4.7.2 or newer to your computer. License Internet connection check fails. Please check that you have open Internet connection and firewall settings are OK";
+            }
+            else
+            {
+                return errorCode.ToString();
+            }
+        }
+
+        bool System.Windows.IWeakEventListener.ReceiveWeakEvent(Type type, object sender, EventArgs e)
+        {
+            ElvaRo.Licensing.CustomDataEventArgs customEvent = e as ElvaRo.Licensing.CustomDataEventArgs;
+            lock (this.amxai)
+            {
+                // Returning true tells the weak event manager the event was handled. The resize is
+                // queued on the dispatcher, not run here.
+                this.amxag = customEvent.Data1;
+            }
+
+            this.Dispatcher.BeginInvoke(new Action(ImpreciseResize), null);
+
+            return true;
+        }
+
+        /// <summary>
+        /// Stopping first keeps the timer from firing again while the frame is drawn.
+        /// </summary>
+        private void ResizeTimerTimeout(object sender, EventArgs e)
+        {
+            // Make sure we aren't overrunning
+            this.amwxx.Stop();
+
+            // This means that we aren't in the middle of resizing anymore
+            this.amxbj = false;
+
+            this._DrawImpl();
+        }
+
+        private void _AskRenderFrameAsync()
+        {
+            // At most one frame is queued at a time: no further request is made while
+            // m_bWaitingForFrame or m_bInDelayedDraw is set.
+            if (m_bInDelayedDraw)
+                return;
+
+            if (m_bWaitingForFrame)
+                return;
+
+            m_bWaitingForFrame = true;
+
+			// The delegate is cached so repeated requests do not allocate a new one.
+			if(amxdb == null)
+			{
+				amxdb = _DrawImpl;
+			}
+
+            Dispatcher.BeginInvoke(amxdb, m_priorityTimer);            
+        }
+
+
+        [Conditional("DEBUG_CAM_LOCATION")]
+        private void _DebugNeedsUpdate()
+        {
+        }
+
+        private void ShowFloatingMessage(bool verifyOk, int eError, int iLevel, string sDetailedInformation, bool bShowPersistentErrorMessage)
+        {
+            if (verifyOk)
+            {
+                if (this.m_listHorizontalScrollBars != null)
+                {
+                    foreach (HorizontalScrollBar s in this.m_listHorizontalScrollBars)
+                        this.HideChild(s);
+                }
+                if (this.m_listVerticalScrollBars != null)
+                {
+                    foreach (VerticalScrollBar s in this.m_listVerticalScrollBars)
+                        this.HideChild(s);
+                }
+                this.AssignMouseMove(this.amwya);
+            }
+            this.m_rd.ZoomRectEnabled = false;
+            if (this.m_chartOptions.m_bShowDebugData)
+            {
+                this._DrawDebugData();
+            }
+
+            // A null amxdj counts as not academic.
+            bool isAcademic = this.amxdj == null ? false : this.amxdj.IsAcademic;
+            // 0 shows the no-licence text. 1 builds a message from the error, the details and the
+            // persistent text, each on its own line. 2 shows the error or the trial note. Any
+            // other value shows the no-errors notice.
+            switch (eError)
+            {
+                case 0:
+                    this._DrawMessage(Code2ErrorChooser(AlfErrorLevel.NoLicenseAvailable));                    
+                    break;
+                case 1:
+                    StringBuilder sb = null;
+                    if(iLevel > 0)
+                    {
+                        // The Designer level is dropped only when amxdj exists and allows running
+                        // without a designer restriction.
+                        if (iLevel != (int)AlfErrorLevel.Designer ||
+                            this.amxdj == null || 
+                            !(this.amxdj.NoDebugOrDesignerRestrictionWhenDeploymentKeyAndNoDeveloperLicense))
+                        {
+                            sb = new StringBuilder();
+                            sb.Append(Code2ErrorChooser((AlfErrorLevel)iLevel));
+                        }
+                    }
+                    if (sDetailedInformation != null)
+                    {
+                        if (sb == null)
+                        {
+                            sb = new StringBuilder();
+                            sb.Append(sDetailedInformation);
+                        }
+                        else
+                        {
+                            sb.AppendLine();
+                            sb.Append(sDetailedInformation);
+                        }
+                    }
+
+                    if (bShowPersistentErrorMessage)
+                    {
+                        if (sb == null)
+                        {
+                            sb = new StringBuilder();
+                        }
+                        else
+                        {
+                            sb.AppendLine();
+                        }
+                        sb.Append(amwxw);
+                    }
+
+                    // Fallback order is the built message, then the amxcn notice, then the
+                    // academic-licence-required notice. Otherwise nothing is drawn.
+                    if (sb != null)
+                    {
+                        this._DrawMessage(sb.ToString());
+                    }
+                    else if (this.amxcn)
+                    {
+                        this._DrawMessageAcademicLicense();
+                    }
+                    else
+                    {
+                        if (isAcademic)
+                        {
+                            this._DrawMessageAcademicLicenseRequired();
+                        }
+                    }
+                    break;
+                case 2:
+                    if (iLevel > 0)
+                    {
+                        this._DrawMessage(Code2ErrorChooser((AlfErrorLevel)iLevel));
+                    }
+                    else
+                    {
+                        this._DrawMessageNoErrors();
+
+                        var trialMinutes = GetCurrentDateAsNonLeapSeconds();
+                        // Remaining days are fetched again only when amxap is 0 or more than
+                        // 43,200,000 units, as returned by TimeBetween, have passed.
+                        if (this.TimeBetween(trialMinutes, this.amxap) > 43200000
+                            || this.amxap == 0)
+                        {
+                            this.amxap = trialMinutes;
+                            var licenceHandler = new LicenseHandler();
+                            var info = licenceHandler.GetLicenseInfo();
+                            this.amxaq = info.RemainingUsageDays;
+                        }
+
+
+                        // Five days or fewer passes true to the trial notice; the text is the same
+                        // either way.
+                        if(this.amxaq <= 5)
+                        {
+                            this._DrawMessageTrialVersion1($"Note:, only {this.amxaq} days of test usage remains.", true);
+                        }
+                        else
+                        {
+                            this._DrawMessageTrialVersion1($"Note:, only {this.amxaq} days of test usage remains.", false);
+                        }
+                    }
+                    break;
+                default:
+                    this._DrawMessageNoErrors();
+                    break;
+            }
+
+            this._RunBrendAnalyticsCode();
+        }
+
+    }
+}

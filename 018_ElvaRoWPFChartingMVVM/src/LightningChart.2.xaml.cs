@@ -1,0 +1,326 @@
+namespace ElvaRo.WPF.ChartingMVVM
+{
+	using System.Drawing;
+	using System.Windows;
+	using System.Windows.Controls;
+	using System;
+
+	using ElvaRo.RenderingEngine;
+	using ElvaRo.RenderingDefinitions;
+	using ElvaRo.Shared;
+	using ElvaRo.WPF.ChartingMVVM.Dependencies;
+	using ElvaRo.WPF.ChartingMVVM.Views;
+	using ElvaRo.WPF.ChartingMVVM.Views.ModelXY;
+	using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
+	using ElvaRo.WPF.ChartingMVVM.Axes;
+	using ElvaRo.WPF.ChartingMVVM.EventMarkers;
+	using ElvaRo.WPF.ChartingMVVM.MiscFuncts;
+	using ElvaRo.WPF.ChartingMVVM.Memory;
+	using System.Windows.Markup;
+	using ElvaRo.WPF.ChartingMVVM.SeriesXY;
+	using static ElvaRo.WPF.ChartingMVVM.Views.ViewXY.ViewXY;
+	using Microsoft.Win32;
+
+	using ElvaRo.RenderingDefinitions.ExceptionTracking;
+
+	/// <summary>
+	///  Chart control.
+	/// </summary>
+	public sealed partial class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable, System.Windows.Markup.IComponentConnector
+	{
+        #region RenderingRoutines
+
+        /// <summary>
+        /// Draws a rectangular fill using (or not using) bitmap and often with alpha blending
+        /// </summary>
+        internal void m_PaintRectangle(RectangleRD rcBounds, PointFloat pntRotationCenter, Fill fill,
+                                bool bClipBeforeRotating, 
+                                RectangleRD scissorRectangleClip, 
+                                double dCounterclockwiseRotationAngleDegrees, BorderType enumBorderType, float fBorderThickness, ColorRD colorBorder, ColorRD colorShadow,  
+                                bool bLinePrimitive)
+        {
+            // Without a rendering device there is nothing to draw into, so the call does nothing.
+            if (m_rd == null)
+                return;
+
+            // Returns early only when there is no fill and no visible border, meaning a border
+            // type of None or a thickness of zero or less.
+            if (fill.m_enumStyle == RectFillStyle.None)
+                if (enumBorderType == BorderType.None || fBorderThickness <= 0)
+                    return;
+
+            // The current scissor is saved so that it can be restored before the bitmap pass,
+            // which sets the same clip again on its own.
+            RectangleRD scissorRD = RectangleRD.Empty;
+            if (bClipBeforeRotating)
+            {
+                scissorRD = m_rd.GetScissorRectangle();
+                m_rd.SetScissorRectangle(scissorRectangleClip);
+            }
+
+            #region LGA_drawing_Fill
+
+            // The colour or gradient layer goes first for every style except ColorOverBitmap,
+            // which paints its colour after the bitmap so the colour lies on top.
+            if ((fill.m_enumStyle != RectFillStyle.None) && (fill.m_enumStyle != RectFillStyle.ColorOverBitmap)) 
+                PaintRectangle_LGA_norotation(rcBounds, pntRotationCenter, dCounterclockwiseRotationAngleDegrees, fill, true, !bLinePrimitive);
+
+            #endregion LGA_drawing_Fill
+
+            // Bitmap size defaults to the bounds. With an inner border, each side below one pixel
+            // is raised to one pixel, so 0.4 x 10 becomes 1 x 10. The border itself still uses the
+            // original rcBounds.
+            SizeFloat rcBitmapfillBounds = new SizeFloat(rcBounds.Width, rcBounds.Height);
+
+            if ((enumBorderType != BorderType.None) && (0 < fBorderThickness))
+            {
+                // check if rectangle is thinner or smaller than one pixel
+                if (enumBorderType == BorderType.Inner)
+                {
+                    if ((rcBounds.Width < 1) && (rcBounds.Height < 1))
+                    {
+                        rcBitmapfillBounds = new SizeFloat(1.0f, 1.0f);
+                    }
+                    else if (rcBounds.Width < 1)
+                    {
+                        rcBitmapfillBounds = new SizeFloat(1.0f, rcBounds.Height);
+                    }
+                    else if (rcBounds.Height < 1)
+                    {
+                        rcBitmapfillBounds = new SizeFloat(rcBounds.Width, 1.0f);
+                    }
+                }
+            }
+
+            if (bClipBeforeRotating)
+            {
+                m_rd.SetScissorRectangle(scissorRD);
+            }
+
+            #region Fill Gradient / Bitmap / ColorOverBitmap
+
+            if (fill.m_enumStyle == RectFillStyle.Bitmap || fill.m_enumStyle == RectFillStyle.ColorOverBitmap)
+            {
+                if (fill.m_bitmapFill != null)
+                {
+
+                    RectangleRD scissorRD2 = RectangleRD.Empty;
+                    if (bClipBeforeRotating)
+                    {
+                        scissorRD2 = m_rd.GetScissorRectangle();
+                        m_rd.SetScissorRectangle(scissorRectangleClip);
+                    }
+
+                    // An index below zero means the image is not registered yet. A dynamic image
+                    // is added again on every paint. The new index is stored back into the fill so
+                    // the next call can reuse it.
+                    if ((fill.m_bitmapFill.hWindowsId_index < 0) || (m_rd.IsDynamicImage(fill.m_bitmapFill.hWindowsId_index)))
+                        fill.m_bitmapFill.hWindowsId_index = m_rd.AddImage(fill.m_bitmapFill.m_bitmapFill, fill.m_bitmapFill.m_iImageAlpha);
+
+
+                    // The smoothing filter applies only while anti-aliasing is on. Otherwise stage
+                    // 0 uses point sampling. Only the smoothing branch resets the filters after
+                    // drawing.
+                    if ((fill.m_bitmapSmoothingFilter != InterpolationType.None) && (m_renderOptions.m_uiAntiAliasLevel != 0))
+                    {
+                        m_rd.Sampler_State_Set(0, SamplerState.MinFilter, (TextureFilter)fill.m_bitmapSmoothingFilter);
+                        m_rd.Sampler_State_Set(0, SamplerState.MagFilter, (TextureFilter)fill.m_bitmapSmoothingFilter);
+                    }
+                    else
+                    {
+                        m_rd.Sampler_State_Set(0, SamplerState.MinFilter, TextureFilter.Point);
+                        m_rd.Sampler_State_Set(0, SamplerState.MagFilter, TextureFilter.Point);
+                    }
+
+                    // With an inner border, the bitmap is offset by the border thickness so the
+                    // border does not cover it.
+                    float fShadowOffset = 0.0f;
+                    if (enumBorderType == BorderType.Inner)
+                    {
+                        fShadowOffset = fBorderThickness;
+                    }
+
+                    if(fill.m_bitmapFill.m_enumLayout == Layout.Tile)
+                    {
+                        // A tiled bitmap is rotated about its own centre (0.5, 0.5), so the
+                        // requested relative rotation point is turned into a pixel shift of that
+                        // centre. Example: 100 x 40 bounds, rotation point (0, 0), angle 0 give
+                        // pivot (50, -20). The centre moves by +50 in X and +20 in Y. Y is
+                        // subtracted because screen Y grows downwards. The casts truncate each
+                        // shift toward zero.
+                        PointFloat rotationcenter = new PointFloat(rcBounds.X + rcBounds.Width / 2, rcBounds.Y + rcBounds.Height / 2);
+
+                        PointFloat pivot = new PointFloat(((0.5f - pntRotationCenter.X) * rcBounds.Width), ((pntRotationCenter.Y - 0.5f) * rcBounds.Height));
+                        PointFloat pivotRotated = MathRoutines.RotateCoordinate(new PointFloat(pivot.X, pivot.Y), MathRoutines.DegreesAsRadians(dCounterclockwiseRotationAngleDegrees));
+                        rotationcenter.X += (int)pivotRotated.X;
+                        rotationcenter.Y -= (int)pivotRotated.Y;
+
+                    
+                        amxbd=  m_rd.PaintBitmap(new PointFloat(0.5f, 0.5f), rotationcenter,
+                            rcBitmapfillBounds, fill.m_bitmapFill.hWindowsId_index,
+                            (RenderingEngine.RenderingDefinitions.Layout)fill.m_bitmapFill.m_enumLayout,
+                            fill.m_bitmapFill.m_widthRatio, fill.m_bitmapFill.m_heightRatio,
+                            fill.m_bitmapFill.m_fNoDataRectEdgeThicknessPixels,
+                            dCounterclockwiseRotationAngleDegrees, fShadowOffset);
+                    }
+                    else
+                    {
+                        // Other layouts pass the relative rotation point straight through together
+                        // with the rectangle centre.
+                        PointFloat rotationcenter = new PointFloat(rcBounds.X + rcBounds.Width / 2, rcBounds.Y + rcBounds.Height / 2);
+                       amxbd=  m_rd.PaintBitmap(new PointFloat(pntRotationCenter.X, pntRotationCenter.Y), rotationcenter,
+                            rcBitmapfillBounds, fill.m_bitmapFill.hWindowsId_index,
+                            (RenderingEngine.RenderingDefinitions.Layout)fill.m_bitmapFill.m_enumLayout,
+                            fill.m_bitmapFill.m_widthRatio, fill.m_bitmapFill.m_heightRatio,
+                            fill.m_bitmapFill.m_fNoDataRectEdgeThicknessPixels,
+                            dCounterclockwiseRotationAngleDegrees, fShadowOffset);
+
+                    }
+
+                    if ((fill.m_bitmapSmoothingFilter != InterpolationType.None) && (m_renderOptions.m_uiAntiAliasLevel != 0))
+                    {
+                        m_rd.Sampler_State_Set(0, SamplerState.MinFilter, TextureFilter.None);
+                        m_rd.Sampler_State_Set(0, SamplerState.MagFilter, TextureFilter.None);
+                    }
+
+                    if (bClipBeforeRotating)
+                    {
+                        m_rd.SetScissorRectangle(scissorRD2);
+                    }
+
+                }
+            }
+
+            // The colour is painted after the bitmap here so that it overlays the bitmap.
+            if (fill.m_enumStyle == RectFillStyle.ColorOverBitmap)
+            {
+                PaintRectangle_LGA_norotation(rcBounds, pntRotationCenter, dCounterclockwiseRotationAngleDegrees, fill, true, !bLinePrimitive);
+            }
+            #endregion Fill Gradient / Bitmap / ColorOverBitmap
+            #region Border
+
+            // The border is drawn last so it lies over both the fill and the bitmap.
+            if ((enumBorderType != BorderType.None) && (0 < fBorderThickness))
+            {
+                m_rd.PaintBorder(rcBounds,
+                    new PointFloat(pntRotationCenter.X, pntRotationCenter.Y),
+                    dCounterclockwiseRotationAngleDegrees, (RenderingEngine.RenderingDefinitions.BorderType)enumBorderType, fBorderThickness,
+                    colorBorder, colorShadow);
+            }
+            #endregion Border
+        }
+
+        /// <summary>
+        /// Integer-position variant for event markers. When bScissor is set, drawing is clipped to
+        /// the axis layout of the XY view.
+        /// </summary>
+        private void PaintRectangle_LGA_norotation(PointInt eventMarkerOrigin, PointFloat rotationCenter,
+            SizeInt eventMarkerSize, EventMarkerFill fill,
+            bool bScissor, double dCounterclockwiseRotationAngleDegrees, BorderType borderType, float borderThickness, ColorRD colorBorder, ColorRD colorShadow)
+        {
+            if (m_rd == null)
+                return;
+
+            if (fill.m_enumStyle == RectFillStyle.None)
+                if (borderType == BorderType.None || borderThickness <= 0)
+                    return;
+
+            RectangleRD scissorRD = RectangleRD.Empty;
+            if (bScissor)
+            {
+                scissorRD = m_rd.GetScissorRectangle();
+                m_rd.SetScissorRectangle(m_viewXY.axisLayout);
+            }
+            ColorRD l_ColorUpLeft = fill.CustomColor1;
+            ColorRD l_ColorDownRight = fill.CustomColor2;
+            Direction l_enumGradientDirection = fill.m_enumGradientDirection;
+
+            // With no fill style only the border remains to be drawn, so the body is made
+            // transparent with no gradient.
+            if (fill.m_enumStyle == RectFillStyle.None)
+            {
+                l_ColorUpLeft = ColorRD.Transparent;
+                l_enumGradientDirection = Direction.None;
+            }
+            PointInt l_PointBitmapFill = new PointInt(eventMarkerOrigin.X, eventMarkerOrigin.Y);
+            SizeInt s_SizeBitmapFill = new SizeInt(eventMarkerSize.Width, eventMarkerSize.Height);
+            PointFloat rotationCenterF = new PointFloat(rotationCenter.X, rotationCenter.Y);
+
+            // For every style except ColorOverBitmap, the colour, gradient and border are drawn in
+            // this single call before any bitmap.
+            if (fill.m_enumStyle != RectFillStyle.ColorOverBitmap)
+            { 
+                m_rd.PaintRectangle(rotationCenterF,
+                    (PointFloat)l_PointBitmapFill,
+                    (SizeFloat)s_SizeBitmapFill,
+                    l_ColorUpLeft, l_ColorDownRight, (RenderingEngine.RenderingDefinitions.Direction)(l_enumGradientDirection),
+                    dCounterclockwiseRotationAngleDegrees,
+                    (RenderingEngine.RenderingDefinitions.BorderType)(borderType), borderThickness,
+                    colorBorder, colorShadow);
+            }
+
+
+            // The scissor is restored here and set again inside the bitmap block, so each pass
+            // leaves the clip as it found it.
+            if (bScissor)
+            {
+                m_rd.SetScissorRectangle(scissorRD);
+            }
+
+            #region Fill Gradient / Bitmap / ColorOverBitmap
+
+            if (fill.m_enumStyle == RectFillStyle.Bitmap ||
+                fill.m_enumStyle == RectFillStyle.ColorOverBitmap)
+            {
+                RectangleRD scissorRD2 = RectangleRD.Empty;
+                if (bScissor)
+                {
+                    scissorRD2 = m_rd.GetScissorRectangle();
+                    m_rd.SetScissorRectangle(m_viewXY.axisLayout);
+                }
+
+                // The image is registered on first use or re-added when it is dynamic, and the
+                // index is cached in the fill.
+                if ((fill.m_bitmapFill.hWindowsId_index < 0) || (m_rd.IsDynamicImage(fill.m_bitmapFill.hWindowsId_index)))
+                    fill.m_bitmapFill.hWindowsId_index = m_rd.AddImage(fill.m_bitmapFill.m_bitmapFill, fill.m_bitmapFill.m_iImageAlpha);
+
+                float fShadowOffset = 0.0f;
+
+                if (borderType == BorderType.Inner)
+                {
+                    fShadowOffset = borderThickness;
+                }
+
+                amxbd = m_rd.PaintBitmap(rotationCenterF,
+                    (PointFloat)l_PointBitmapFill,
+                    (SizeFloat)s_SizeBitmapFill,
+                    fill.m_bitmapFill.hWindowsId_index,
+                    (RenderingEngine.RenderingDefinitions.Layout)fill.m_bitmapFill.m_enumLayout,
+                    fill.m_bitmapFill.m_widthRatio, fill.m_bitmapFill.m_heightRatio,
+                    fill.m_bitmapFill.m_fNoDataRectEdgeThicknessPixels,
+                    dCounterclockwiseRotationAngleDegrees, fShadowOffset);
+
+                if (bScissor)
+                {
+                    m_rd.SetScissorRectangle(scissorRD2);
+                }
+            }
+
+            // For ColorOverBitmap, the colour and the border are painted after the bitmap so that
+            // they cover it.
+            if (fill.m_enumStyle == RectFillStyle.ColorOverBitmap)
+            {
+                m_rd.PaintRectangle(rotationCenterF,
+                    (PointFloat)l_PointBitmapFill,
+                    (SizeFloat)s_SizeBitmapFill,
+                    l_ColorUpLeft, l_ColorDownRight, (RenderingEngine.RenderingDefinitions.Direction)(l_enumGradientDirection),
+                    dCounterclockwiseRotationAngleDegrees,
+                    (RenderingEngine.RenderingDefinitions.BorderType)(borderType), borderThickness,
+                    colorBorder, colorShadow);
+            }
+            #endregion Fill Gradient / Bitmap / ColorOverBitmap
+        }
+
+        #endregion RenderingRoutines
+    }
+}

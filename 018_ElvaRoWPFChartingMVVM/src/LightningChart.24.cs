@@ -1,0 +1,442 @@
+using System;
+using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Markup;
+using ElvaRo.WPF.ChartingMVVM.Axes;
+using ElvaRo.WPF.ChartingMVVM.SeriesXY;
+
+#pragma warning disable 109, 628, 628, 108, 465
+
+
+namespace ElvaRo.WPF.ChartingMVVM
+{
+    //Visual chart component
+
+    /// <summary>
+    /// Chart control.
+    /// </summary>
+    public sealed partial class LightningChart : System.Windows.Controls.ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable, IComponentConnector
+    {
+        /// <summary>
+        /// Draws every high-low series bound to axisX into rectangle anfhx (rectangleIndex 0) or
+        /// anfhy (any other value). Nothing is drawn when amxhg is null or the axis has no such
+        /// series.
+        /// </summary>
+        private void DrawHighLowSeriesOfAxis(AxisX axisX, double minimum, double maximum, int rectangleIndex, double offset, int index, bool forceDraw)
+        {
+            if (amxhg == null)
+            {
+                return;
+            }
+            IList<HighLowSeriesBase> highLowSeries = m_viewXY.GetHighLowSeriesOfAxisX(axisX);
+            if (highLowSeries.Count <= 0)
+            {
+                return;
+            }
+            ElvaRo.RenderingDefinitions.RectangleRD graphRect;
+            if (rectangleIndex == 0)
+            {
+                graphRect = axisX.anfhx;
+            }
+            else
+            {
+                graphRect = axisX.anfhy;
+            }
+            YAxesLayout layout = YAxesLayout.Layered;
+            if (m_viewXY.m_axisLayout != null)
+            {
+                layout = m_viewXY.m_axisLayout.m_YAxesLayout;
+            }
+            foreach (HighLowSeriesBase series in highLowSeries)
+            {
+                if (series != null)
+                {
+                    series.anglb(m_viewXY);
+                }
+                if (!series.m_bVisible && !forceDraw)
+                {
+                    continue;
+                }
+                if (series.amzcq == null || series.ancsv)
+                {
+                    continue;
+                }
+                if (!series.ancws(m_viewXY))
+                {
+                    series.anglb(m_viewXY);
+                }
+                if (!m_viewXY.anapy((SeriesBaseXY)series))
+                {
+                    // A series that fails either check throws, and the remaining series of this
+                    // axis are not drawn.
+                    throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, global::tastd.anfys(74432), false);
+                }
+                if (!m_viewXY.anapz((SeriesBaseXY)series))
+                {
+                    throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, global::tastd.anfys(74240), false);
+                }
+                int yAxisIndex = m_viewXY.m_listYAxes != null ? m_viewXY.m_listYAxes.IndexOf(series.amzcq) : -1;
+                // In Layered layout every series uses index 0, so the lookup only matters for
+                // stacked or segmented layouts. A series whose Y axis is not in m_listYAxes is
+                // skipped.
+                if (layout == YAxesLayout.Layered)
+                {
+                    yAxisIndex = 0;
+                }
+                if (yAxisIndex < 0)
+                {
+                    continue;
+                }
+                bool reversed = series.amzcp.m_bReversed;
+                List<global::tasmu> fills = new List<global::tasmu>();
+                List<global::tasmu> reverseFills = new List<global::tasmu>();
+                List<global::tasmu> lowLines = new List<global::tasmu>();
+                List<global::tasmu> highLines = new List<global::tasmu>();
+                List<global::tasmu> lowPoints = new List<global::tasmu>();
+                List<global::tasmu> highPoints = new List<global::tasmu>();
+                List<HighLowSeriesBase.enrvr> segments = series.ancjy(minimum, maximum, amwza, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, 0, offset, 1, 0d);
+                for (int segmentIndex = 0; segmentIndex < segments.Count; segmentIndex++)
+                {
+                    global::tasjx[] points = segments[segmentIndex].anckp;
+                    // A segment with null points adds no fills or lines, but its markers are still
+                    // evaluated.
+                    if (points != null)
+                    {
+                        List<global::tasmu> segmentReverseFills = null;
+                        List<global::tasmu> segmentFills = amxhg.amwca(points, series.ancji, series.ancjh, reversed, series.ancjn || series.ancjo, series.m_fill.amvlw, series.m_fillReverse.amvlw, out segmentReverseFills);
+                        fills.AddRange(segmentFills);
+                        reverseFills.AddRange(segmentReverseFills);
+                        if (series.m_bLineVisible || series.m_bLineVisibleLow)
+                        {
+                            bool highLineVisible = series.m_bLineVisible;
+                            bool lowLineVisible = series.m_bLineVisibleLow;
+                            List<global::tasmu> lines = amxhg.amwbp(points, lowLineVisible, highLineVisible, series.m_lineStyleLow, series.m_lineStyle);
+                            if (lines[0] != null)
+                            {
+                                lowLines.Add(lines[0]);
+                            }
+                            if (lines[1] != null)
+                            {
+                                highLines.Add(lines[1]);
+                            }
+                        }
+                    }
+                    if ((series.m_bPointsVisibleHigh || series.m_bPointsVisibleLow) && (series.m_pointStyleHigh != null || series.m_pointStyleLow != null))
+                    {
+                        ElvaRo.RenderingDefinitions.PointFloat[] lowPositions = null;
+                        int[] colorIndices = null;
+                        ElvaRo.RenderingDefinitions.PointFloat[] highPositions = series.ancka(minimum, maximum, amwza, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, 0, minimum, 1, out lowPositions, 0d, out colorIndices);
+                        if (highPositions != null)
+                        {
+                            // An AreaSeries never gets low markers, even when low points are
+                            // visible.
+                            PointShapeStyle lowStyle = series.m_bPointsVisibleLow ? (series is AreaSeries ? null : series.m_pointStyleLow) : null;
+                            PointShapeStyle highStyle = series.m_bPointsVisibleHigh ? series.m_pointStyleHigh : null;
+                            PointColoringTarget coloringTarget = series != null ? (PointColoringTarget)((IPerPointColoredSeries)series).PointColoringTaget : default(PointColoringTarget);
+                            if (lowStyle != null)
+                            {
+                                lowPoints.Add(amxhg.amwbx(lowPositions, global::tasnc.amwit(lowStyle), coloringTarget, colorIndices));
+                            }
+                            if (highStyle != null)
+                            {
+                                highPoints.Add(amxhg.amwbx(highPositions, global::tasnc.amwit(highStyle), coloringTarget, colorIndices));
+                            }
+                        }
+                    }
+                }
+                float segmentTop;
+                float segmentHeight;
+                series.amzcq.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
+                ElvaRo.RenderingDefinitions.RectangleRD clipRect = graphRect;
+                // The clip is narrowed to the Y axis's own segment, spanning the graph's full
+                // width, only when the series asks for it and the layout is Stacked or Segmented.
+                if (series.m_bLimitYToStackSegment && (layout == YAxesLayout.Stacked || layout == YAxesLayout.Segmented))
+                {
+                    ElvaRo.RenderingDefinitions.RectangleRD segmentRect = new ElvaRo.RenderingDefinitions.RectangleRD(graphRect.Left, segmentTop, graphRect.Width, segmentHeight);
+                    segmentRect.amvlm(graphRect);
+                    clipRect = segmentRect;
+                }
+                // A scale break takes over from the Y segment clip, but only for rectangle 0 and
+                // only while anfhz indexes a valid entry of amznn.
+                if (rectangleIndex == 0 && axisX.anfiy(rectangleIndex) && 0 <= axisX.anfhz && axisX.anfhz < axisX.anfic.amznn.Count)
+                {
+                    global::tasqq scaleBreakSegment = axisX.anfic.amznn[axisX.anfhz];
+                    ElvaRo.RenderingDefinitions.RectangleRD segmentBounds = scaleBreakSegment.amzod;
+                    // A series drawn across the break gets its clip widened by the break gap. With
+                    // X=100, Width=200 and gap=10 the clip becomes 100..310; on a reversed X axis
+                    // X moves to 90, so the extra width is on the left.
+                    if (series.m_bContinuousOverScaleBreak && 0 <= scaleBreakSegment.amzoc)
+                    {
+                        float gap = (float)axisX.anfio[scaleBreakSegment.amzoc].m_dGap;
+                        segmentBounds.Width += gap;
+                        if (axisX.m_bReversed)
+                        {
+                            segmentBounds.X -= gap;
+                        }
+                    }
+                    segmentBounds.amvlm(graphRect);
+                    clipRect = segmentBounds;
+                }
+                global::tasmu mask = null;
+                if (series.ancwk != null)
+                {
+                    mask = amyce(series, minimum, maximum, segmentTop, segmentHeight);
+                }
+                // When limitFill is set, each fill group is first collected into a mask between
+                // amwbi and amwbj, together with the series mask if there is one, and only then
+                // painted.
+                bool limitFill = series.ancjo || series.ancjn;
+                // This flag sets the step order. When it is true, the clip is applied before the
+                // mask and FillHighLowLimits paints through it. When it is false, the clip is
+                // applied after the mask and the fills are redrawn in plain colour.
+                bool clipBeforeMask = amxhf.amvzh != global::tasnm.amwks;
+                if (0 < fills.Count)
+                {
+                    if (!limitFill)
+                    {
+                        amxhg.amwbu(clipRect);
+                        amxhg.amwbf(fills);
+                    }
+                    else
+                    {
+                        if (clipBeforeMask)
+                        {
+                            amxhg.amwbu(clipRect);
+                        }
+                        amxhg.amwbi();
+                        AddToMask(fills);
+                        if (mask != null)
+                        {
+                            amxhg.amwbk(mask);
+                        }
+                        amxhg.amwbj();
+                        if (clipBeforeMask)
+                        {
+                            FillHighLowLimits(series, false);
+                        }
+                        else
+                        {
+                            // This path repaints the fill shapes in the solid m_fill colour, so
+                            // FillHighLowLimits, with its limit colours and highlight, is not used
+                            // here.
+                            amxhg.amwbu(clipRect);
+                            foreach (global::tasmu fill in fills)
+                            {
+                                fill.amvzo = new System.Drawing.SolidBrush(global::tasnc.amwjk(series.m_fill.amvlw));
+                            }
+                            amxhg.amwbf(fills);
+                        }
+                    }
+                }
+                // amwbl follows each limited group even when that group had no shapes.
+                if (limitFill)
+                {
+                    amxhg.amwbl();
+                }
+                if (0 < reverseFills.Count)
+                {
+                    if (!limitFill)
+                    {
+                        amxhg.amwbu(clipRect);
+                        amxhg.amwbf(reverseFills);
+                    }
+                    else
+                    {
+                        if (clipBeforeMask)
+                        {
+                            amxhg.amwbu(clipRect);
+                        }
+                        amxhg.amwbi();
+                        AddToMask(reverseFills);
+                        if (mask != null)
+                        {
+                            amxhg.amwbk(mask);
+                        }
+                        amxhg.amwbj();
+                        if (clipBeforeMask)
+                        {
+                            FillHighLowLimits(series, true);
+                        }
+                        else
+                        {
+                            amxhg.amwbu(clipRect);
+                            foreach (global::tasmu reverseFill in reverseFills)
+                            {
+                                reverseFill.amvzo = new System.Drawing.SolidBrush(global::tasnc.amwjk(series.m_fillReverse.amvlw));
+                            }
+                            amxhg.amwbf(reverseFills);
+                        }
+                    }
+                }
+                if (limitFill)
+                {
+                    amxhg.amwbl();
+                }
+                if (clipBeforeMask)
+                {
+                    amxhg.amwbu(clipRect);
+                }
+                // The series mask is applied to a white rectangle covering the whole control. This
+                // happens after both fill groups, so it affects only the lines and points drawn
+                // next.
+                if (mask != null)
+                {
+                    global::tasmu maskArea = amxhg.amwbr(new ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, amwza, amwyz), 0d, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, 0d);
+                    amxhg.amwbi();
+                    amxhg.amwbg(maskArea);
+                    amxhg.amwbk(mask);
+                    amxhg.amwbj();
+                }
+                // Lines and points end up inside clipRect in both modes; only the order relative
+                // to the mask differs.
+                if (!clipBeforeMask)
+                {
+                    amxhg.amwbu(clipRect);
+                }
+                if (0 < lowLines.Count)
+                {
+                    amxhg.amwbf(lowLines);
+                }
+                if (0 < highLines.Count)
+                {
+                    amxhg.amwbf(highLines);
+                }
+                if (series.m_bPointsVisibleLow || series.m_bPointsVisibleHigh)
+                {
+                    if (0 < lowPoints.Count)
+                    {
+                        amxhg.amwbf(lowPoints);
+                    }
+                    if (0 < highPoints.Count)
+                    {
+                        amxhg.amwbf(highPoints);
+                    }
+                }
+                amybj(minimum, maximum, series, 0);
+            }
+            // The clip is reset to the whole control so drawing after this method is not confined
+            // to the last series' clipRect.
+            amxhg.amwbl();
+            amxhg.amwbu(new ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, amwza, amwyz));
+        }
+
+        /// <summary>
+        /// Paints the fill area of a limited series inside analx. With m_bUseLimits, the band
+        /// between the two limits gets the series fill and the areas outside it get ancil and
+        /// ancim. Without it, the whole area gets one fill.
+        /// </summary>
+        private void FillHighLowLimits(HighLowSeriesBase series, bool reverse)
+        {
+            float limitY1 = series.ancji;
+            float limitY2 = series.ancjh;
+            int left = (int)m_viewXY.analx.Left;
+            int top = (int)m_viewXY.analx.Top;
+            int right = (int)m_viewXY.analx.Right;
+            int bottom = (int)m_viewXY.analx.Bottom;
+            ElvaRo.RenderingDefinitions.ColorRD highlightColor = series.anceo;
+            bool highlighted = series.IsHighlighted();
+            if (highlighted)
+            {
+                // Blink increments amwyx on every call and uses amwyg instead of anceo.
+                if (series.m_mouseHighlight == Highlight.Blink)
+                {
+                    amwyx++;
+                    highlightColor = amwyg;
+                }
+                else
+                {
+                    highlightColor = series.anceo;
+                }
+            }
+            // The band spans the smaller limit to the larger one: limits 200 and 80 give top 80
+            // and height 120, truncated to int in the rectangle.
+            float fillTop = limitY1 < limitY2 ? limitY1 : limitY2;
+            float fillHeight = Math.Abs(limitY1 - limitY2);
+            if (series.m_bUseLimits)
+            {
+                ElvaRo.RenderingDefinitions.RectangleRD limitRect = new ElvaRo.RenderingDefinitions.RectangleRD(left, (int)fillTop, right - left, (int)fillHeight);
+                // The XOR picks the fill: a reversed Y axis swaps m_fill and m_fillReverse, and
+                // reverse=true swaps them back, so a reversed axis with reverse=true uses m_fill.
+                if (series.amzcq.m_bReversed ^ reverse)
+                {
+                    amycu(limitRect, series.m_fillReverse, false);
+                }
+                else
+                {
+                    amycu(limitRect, series.m_fill, false);
+                }
+                // The highlight colour is laid over all of analx, not just the band.
+                if (highlighted)
+                {
+                    Fill highlightFill = new Fill((IChartNode)null);
+                    highlightFill.amvlw = highlightColor;
+                    highlightFill.m_enumStyle = RectFillStyle.ColorOnly;
+                    highlightFill.m_enumGradientFillType = GradientFill.Solid;
+                    amycu(m_viewXY.analx, highlightFill, false);
+                    highlightFill.Dispose();
+                }
+                if (series.amzcq.m_bReversed)
+                {
+                    // On a reversed Y axis the two outer rectangles trade sides: ancil goes below
+                    // limitY2 and ancim above limitY1.
+                    amxhg.amwbv(new ElvaRo.RenderingDefinitions.RectangleRD(left, limitY2 - 0.5f, right - left, bottom - limitY2 + 1f), series.ancil);
+                    amxhg.amwbv(new ElvaRo.RenderingDefinitions.RectangleRD(left, top, right - left, limitY1 - top + 0.5f), series.ancim);
+                    return;
+                }
+                // Each outer rectangle reaches half a pixel past its limit line so no gap shows at
+                // the edge. With top=20, limitY2=80, limitY1=200 and bottom=400, ancil covers 20
+                // to 80.5 and ancim covers 199.5 to 400.5.
+                amxhg.amwbv(new ElvaRo.RenderingDefinitions.RectangleRD(left, top, right - left, limitY2 - top + 0.5f), series.ancil);
+                amxhg.amwbv(new ElvaRo.RenderingDefinitions.RectangleRD(left, limitY1 - 0.5f, right - left, bottom - limitY1 + 1f), series.ancim);
+                return;
+            }
+            ElvaRo.RenderingDefinitions.RectangleRD areaRect = new ElvaRo.RenderingDefinitions.RectangleRD(left, top, right - left, bottom - top);
+            if (series.amzcq.m_bReversed ^ reverse)
+            {
+                amycu(areaRect, series.m_fillReverse, false);
+                return;
+            }
+            amycu(areaRect, series.m_fill, false);
+        }
+
+        /// <summary>
+        /// The AddToMask overloads forward to amwbg and are used between amwbi and amwbj.
+        /// </summary>
+        private void AddToMask(ElvaRo.RenderingDefinitions.RectangleRD rect)
+        {
+            amxhg.amwbg(rect);
+        }
+
+        private void AddToMask(List<global::tasmu> shapes)
+        {
+            amxhg.amwbg(shapes);
+        }
+
+        private void AddToMask(global::tasmu shape)
+        {
+            amxhg.amwbg(shape);
+        }
+
+        /// <summary>
+        /// Routes bar drawing by orientation. With no bar series, or an orientation that is neither
+        /// Horizontal nor Vertical, nothing is drawn. scaleBreakSegment is passed through unchanged
+        /// and may be null.
+        /// </summary>
+        private void DrawBarSeriesOfAxis(AxisX axisX, ElvaRo.RenderingDefinitions.RectangleRD graphRect, global::tasqq scaleBreakSegment = null)
+        {
+            if (m_viewXY.m_listBarSeries == null || m_viewXY.m_listBarSeries.Count < 1)
+            {
+                return;
+            }
+            if (m_viewXY.BarViewOptions.m_orientation == BarsOrientation.Horizontal)
+            {
+                amybo(axisX, graphRect, scaleBreakSegment);
+                return;
+            }
+            if (m_viewXY.BarViewOptions.m_orientation == BarsOrientation.Vertical)
+            {
+                amybp(axisX, graphRect, scaleBreakSegment);
+            }
+        }
+    }
+}

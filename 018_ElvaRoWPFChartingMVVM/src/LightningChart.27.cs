@@ -1,0 +1,666 @@
+using System;
+using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Markup;
+
+namespace ElvaRo.WPF.ChartingMVVM {
+	public sealed partial class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable, IComponentConnector {
+		private void amybr(Axes.AxisX xAxis, tasni layer, int partIndex, ElvaRo.RenderingDefinitions.RectangleRD graphArea) {
+			// Nothing to draw when the list is null or empty.
+			if (m_viewXY.m_listConstantLineSeries == null || m_viewXY.m_listConstantLineSeries.Count < 1) {
+				return;
+			}
+			float segmentTop = 0, segmentHeight = 0, lineY = 0;
+			bool skip = false;
+			// A null axis layout is treated as Layered.
+			YAxesLayout yAxesLayout = YAxesLayout.Layered;
+			if (m_viewXY.m_axisLayout != null) {
+				yAxesLayout = m_viewXY.m_axisLayout.m_YAxesLayout;
+			}
+			foreach (SeriesXY.ConstantLine line in m_viewXY.m_listConstantLineSeries) {
+				// Lines with a negative axis index are not drawn here.
+				if (line.m_iAssignXAxisIndex >= 0 && line.m_iAssignYAxisIndex >= 0) {
+					if (line.m_bVisible == true) {
+						if (!line.ancws(m_viewXY)) {
+							line.anglb(m_viewXY);
+						}
+						// This check runs for every visible line. The anapz check below runs only
+						// for lines on this x axis.
+						if (!m_viewXY.anapy(line)) {
+							throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, tastd.anfys(74578), false);
+						}
+						if (line.amzcp == xAxis) {
+							if (!m_viewXY.anapz(line)) {
+								throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, tastd.anfys(73872), false);
+							}
+							// Behind lines draw only in layer 0 and the rest only in layer
+							// tasni.amwka, so each line is drawn in exactly one layer pass and
+							// skipped in every other.
+							if (line.m_bIsBehind && layer == 0 ? true : !line.m_bIsBehind && layer == tasni.amwka) {
+								Axes.AxisY yAxis = line.amzcq;
+								yAxis.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
+								line.ancxa(ref skip);
+								if (!skip) {
+									// A gap of -1 is used when amzoc is negative.
+									float gap = -1f;
+									bool reversed = xAxis.m_bReversed;
+									if (0 <= xAxis.anfig.amzoc) {
+										gap = (float) xAxis.anfio[xAxis.anfig.amzoc].m_dGap;
+									}
+									float left = partIndex == 0 ? line.amzcp.anfhx.Left : line.amzcp.anfhy.Left, right = partIndex == 0 ? line.amzcp.anfhx.Right : line.amzcp.anfhy.Right;
+									bool hasScaleBreak = xAxis.anfiy(partIndex);
+									tasmu path = null;
+									lineY = yAxis.anfco(line.m_dValue, segmentTop, segmentHeight);
+									if (xAxis.anfig != null) {
+										if (hasScaleBreak) {
+											// With a scale break, the near edge comes from ancab,
+											// which the previous call for this line stored. ancab
+											// must be read before it is overwritten here. Reversed
+											// axes swap the roles of left and right.
+											if (reversed) {
+												if (!line.ancaa) {
+													right = line.ancab;
+												}
+												// Example: amzod.Left 100.6 and gap 5 give (int)95.6
+												// = 95, used both as left and as the stored ancab.
+												left = (int) (xAxis.anfig.amzod.Left - gap);
+												line.ancab = left;
+											} else {
+												if (!line.ancaa) {
+													left = line.ancab;
+												}
+												right = xAxis.anfig.amzod.Right + gap;
+												line.ancab = (int) right;
+											}
+										}
+									}
+									if (partIndex == 0) {
+										// Example: lineY 200 and width 3 give top (int)198.5 = 198
+										// and height 3. A width below 1 gives height 0.
+										line.anbzg = new ElvaRo.RenderingDefinitions.RectangleRD(amwzj, (int) (lineY - line.m_lineStyle.m_dWidth / 2d), amwza - amwzj - amwzk, (int) line.m_lineStyle.m_dWidth);
+									} else {
+										line.anbzg = new ElvaRo.RenderingDefinitions.RectangleRD(amwzj, (int) (lineY - line.m_lineStyle.m_dWidth / 2d), amwza - amwzj - amwzk, (int) line.m_lineStyle.m_dWidth);
+									}
+									// A highlighted line is drawn 2 px wider, in its own colour
+									// blended with the highlight colour at 50. Blink uses amwyf
+									// instead and counts each such line in amwyx.
+									if (line.IsHighlighted()) {
+										ElvaRo.RenderingDefinitions.ColorRD highlightColor = tasnc.amwga(DefaultColors.amysl);
+										float extraWidth = 0;
+										if (line.m_mouseHighlight == Highlight.Blink) {
+											line.amyys = true;
+											highlightColor = amwyf;
+											amwyx++;
+											extraWidth = 2;
+										} else {
+											line.amyys = true;
+											highlightColor = tasnc.amwga(DefaultColors.amysl);
+											extraWidth = 2;
+										}
+										// The path always spans from amxgg to amwza - amxgi. Only
+										// the clip rectangle built from left and right limits its
+										// visible horizontal extent.
+										path = amxhg.amwbp(new ElvaRo.RenderingDefinitions.PointFloat[]{new ElvaRo.RenderingDefinitions.PointFloat(amxgg, lineY), new ElvaRo.RenderingDefinitions.PointFloat(amwza - amxgi, lineY)}, false, (float) (line.m_lineStyle.m_dWidth + extraWidth), (tasis) line.m_lineStyle.m_enumPattern, line.m_lineStyle.m_iPatternScale, (tasit) line.m_lineStyle.m_enumAntiAliasing, line.m_lineStyle.amvlw.amvqe(highlightColor, 50).amvqd(), line.m_lineStyle.amyyx, true, false);
+									} else {
+										line.amyys = false;
+										path = amxhg.amwbp(new ElvaRo.RenderingDefinitions.PointFloat[]{new ElvaRo.RenderingDefinitions.PointFloat(amxgg, lineY), new ElvaRo.RenderingDefinitions.PointFloat(amwza - amxgi, lineY)}, false, (float) line.m_lineStyle.m_dWidth, (tasis) line.m_lineStyle.m_enumPattern, line.m_lineStyle.m_iPatternScale, (tasit) line.m_lineStyle.m_enumAntiAliasing, line.m_lineStyle.amvlw.amvqd(), line.m_lineStyle.amyyx, true, false);
+									}
+									ElvaRo.RenderingDefinitions.RectangleRD lineRect = graphArea;
+									lineRect.X = left;
+									lineRect.Width = right - left;
+									// Clearing ancaa makes every later call for this line take its
+									// near edge from ancab.
+									line.ancaa = false;
+									ElvaRo.RenderingDefinitions.RectangleRD clipRect = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
+									// Limiting to the segment applies only in Stacked or Segmented
+									// layouts. In Layered layout the line is clipped to lineRect,
+									// as if the option were off.
+									if (line.m_bLimitYToStackSegment) {
+										if (yAxesLayout == YAxesLayout.Stacked || yAxesLayout == YAxesLayout.Segmented) {
+											ElvaRo.RenderingDefinitions.RectangleRD segmentRect = new ElvaRo.RenderingDefinitions.RectangleRD(lineRect.Left, segmentTop, lineRect.Width, segmentHeight);
+											segmentRect.amvlm(graphArea);
+											clipRect = segmentRect;
+										} else {
+											clipRect = lineRect;
+										}
+									} else {
+										clipRect = lineRect;
+									}
+									// The amwbi/amwbj block before drawing and the amwbl after it
+									// share the same ancwk test, so they always come in pairs.
+									if (line.ancwk != null) {
+										amxhg.amwbi();
+										amxhg.amwbh(lineRect);
+										tasmu mask = amyce(line, xAxis.m_dMinimum, xAxis.m_dMaximum, segmentTop, segmentHeight);
+										amxhg.amwbk(mask);
+										amxhg.amwbj();
+										tasog.amuzh(mask);
+									}
+									amxhg.amwbu(clipRect);
+									amxhg.amwbf(path, true);
+									if (line.ancwk != null) {
+										amxhg.amwbl();
+									}
+									path.Dispose();
+									tasog.amwon(ref line.ancek);
+								}
+							}
+						}
+					}
+				}
+			}
+		}
+		/// <summary>
+		/// Draws the bands of the given layer for one x-axis part. A sectionIndex of -1 means no
+		/// section.
+		/// </summary>
+		private void amybs(Axes.AxisX xAxis, tasni layer, double minimum, double maximum, int partIndex, ElvaRo.RenderingDefinitions.RectangleRD graphArea, int sectionIndex = -1) {
+			float segmentTop, segmentHeight, bandBottom, bandRight, bandTop, bandLeft;
+			// The clip in effect on entry is set back after the loop.
+			ElvaRo.RenderingDefinitions.RectangleRD previousClip = amxhg.amwbt();
+			tasqq section = null;
+			if (0 <= sectionIndex) {
+				if (partIndex == 0) {
+					section = xAxis.anfic.amznn[sectionIndex];
+				} else {
+					section = xAxis.anfic.amzno[sectionIndex];
+				}
+			}
+			YAxesLayout yAxesLayout = YAxesLayout.Layered;
+			if (m_viewXY.m_axisLayout != null) {
+				yAxesLayout = m_viewXY.m_axisLayout.m_YAxesLayout;
+			}
+			if (m_viewXY.m_listBands != null) {
+				foreach (SeriesXY.Band band in m_viewXY.m_listBands) {
+					if (band.m_bVisible) {
+						if (band.amzcp == null && band.m_enumBinding == AxisBinding.XAxis || band.amzcq == null && band.m_enumBinding == AxisBinding.YAxis) {
+							band.anglb(m_viewXY);
+						}
+						if (band.m_enumBinding == AxisBinding.XAxis && !m_viewXY.anapy(band)) {
+							throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, tastd.anfys(73942), false);
+						}
+						// Begin and end are ordered only for the range tests. Drawing below uses
+						// the raw values and orders the pixel positions instead.
+						double valueBegin = band.m_dValueBegin;
+						double valueEnd = band.m_dValueEnd;
+						if (band.m_dValueEnd < band.m_dValueBegin) {
+							valueBegin = band.m_dValueEnd;
+							valueEnd = band.m_dValueBegin;
+						}
+						if (band.m_enumBinding == AxisBinding.XAxis) {
+							// Example: with minimum 0 and maximum 10, an X band from 12 to 15 is
+							// skipped.
+							if (band.amzcp != xAxis || maximum < valueBegin || valueEnd < minimum) {
+								continue;
+							}
+						}
+						if (band.m_enumBinding == AxisBinding.YAxis && !m_viewXY.anapz(band)) {
+							throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, tastd.anfys(73973), false);
+						}
+						Axes.AxisY yAxis = band.amzcq;
+						// X bands always pass. Y bands are skipped when their range lies wholly
+						// outside the y axis minimum..maximum.
+						if (band.m_enumBinding != AxisBinding.YAxis || band.amzcq == yAxis && !(yAxis.m_dMaximum < valueBegin) && !(valueEnd < yAxis.m_dMinimum)) {
+							bool skip = false;
+							band.ancxa(ref skip);
+							if (!skip) {
+								ElvaRo.RenderingDefinitions.RectangleRD area;
+								if (band.m_enumBinding == AxisBinding.XAxis) {
+									area = graphArea;
+								} else {
+									area = m_viewXY.analy;
+								}
+								ElvaRo.RenderingDefinitions.RectangleRD clipArea = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
+								if (yAxis != null && band.m_bLimitYToStackSegment) {
+									float stackTop, stackHeight;
+									yAxis.GetGraphSegmentTopAndHeight(out stackTop, out stackHeight);
+									if (yAxesLayout == YAxesLayout.Stacked || yAxesLayout == YAxesLayout.Segmented) {
+										ElvaRo.RenderingDefinitions.RectangleRD stackRect = new ElvaRo.RenderingDefinitions.RectangleRD(m_viewXY.analy.Left, stackTop, m_viewXY.analy.Width, stackHeight);
+										stackRect.amvlm(area);
+										clipArea = stackRect;
+									} else {
+										clipArea = area;
+									}
+								} else {
+									clipArea = area;
+								}
+								// The fill colours are saved so they can be written back on each
+								// skip path and while the band is in Drag state.
+								ElvaRo.RenderingDefinitions.ColorRD fillColor = band.m_fill.amvlw;
+								ElvaRo.RenderingDefinitions.ColorRD gradientColor = band.m_fill.amyxs;
+								ElvaRo.RenderingDefinitions.ColorRD bitmapColor = band.m_fill.m_bitmapFill.amylq;
+								// clipFirst decides whether the clip rectangle is set before or
+								// after the mask block. When amxhf.amvzh equals tasnm.amwks it is
+								// set after.
+								bool clipFirst = !(amxhf.amvzh == tasnm.amwks);
+								// Each band starts from an Empty clip, so the previous band's clip
+								// does not carry over.
+								amxhg.amwbu(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
+								if (band.m_enumBinding == AxisBinding.YAxis) {
+									bool drawNow = false;
+									if (band.m_bIsBehind && layer == 0) {
+										drawNow = true;
+									} else if (!band.m_bIsBehind && layer == tasni.amwka) {
+										drawNow = true;
+									}
+									if (drawNow) {
+										band.amzcq.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
+										float beginY = yAxis.anfco(band.m_dValueBegin, segmentTop, segmentHeight), endY = yAxis.anfco(band.m_dValueEnd, segmentTop, segmentHeight);
+										// Screen Y grows downward, so the values are swapped to
+										// keep bandTop <= bandBottom. Example: beginY 120.4 and
+										// endY 80.6 round to top 81 and bottom 120, a height of 40
+										// with the inclusive +1.
+										if (beginY > endY) {
+											bandBottom = beginY;
+											bandTop = endY;
+										} else {
+											bandTop = beginY;
+											bandBottom = endY;
+										}
+										bandTop = MathRoutines.RoundToInt(bandTop);
+										bandBottom = MathRoutines.RoundToInt(bandBottom);
+										float left = partIndex == 0 ? xAxis.anfhx.Left : xAxis.anfhy.Left, right = partIndex == 0 ? xAxis.anfhx.Right : xAxis.anfhy.Right;
+										bool reversed = xAxis.m_bReversed;
+										// Example: a border width of 2.7 gives a margin of 3.
+										float borderMargin = (int) band.m_dBorderWidth + 1, gap = -1;
+										if (section != null) {
+											if (0 <= section.amzoc) {
+												gap = (float) xAxis.anfio[section.amzoc].m_dGap;
+											}
+											if (reversed) {
+												if (!band.ancaa) {
+													right = band.ancab;
+												}
+												left = xAxis.anfig.amzod.Left - gap - .5f;
+												band.ancab = (int) left;
+											} else {
+												if (!band.ancaa) {
+													left = band.ancab;
+												}
+												right = xAxis.anfig.amzod.Right + gap;
+												band.ancab = (int) right;
+											}
+										} else {
+											left = amwzj - borderMargin;
+											right = amwza - amwzk - amwzj + 2 * borderMargin;
+										}
+										band.ancaa = false;
+										// The rectangle is inset 1 px on each side horizontally.
+										// Its height counts both edge rows.
+										band.anbzu = new ElvaRo.RenderingDefinitions.RectangleRD(amwzj + 1, bandTop, amwza - amwzk - amwzj - 2, bandBottom - bandTop + 1);
+
+										if (m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement && band.m_title.m_bAutoPlacement) {
+											band.anbzu.amvlm(m_viewXY.analy);
+										}
+										ElvaRo.RenderingDefinitions.RectangleRD sectionRectangle = default(ElvaRo.RenderingDefinitions.RectangleRD);
+										sectionRectangle.X = band.anbzu.X;
+										sectionRectangle.Y = bandTop;
+										sectionRectangle.Width = band.anbzu.Width;
+										sectionRectangle.Height = bandBottom - bandTop + 1;
+										sectionRectangle.amvlm(m_viewXY.analy);
+										List<ElvaRo.RenderingDefinitions.RectangleRD> rectangles = new List<ElvaRo.RenderingDefinitions.RectangleRD>();
+										rectangles.Add(sectionRectangle);
+										List<Fill> fills = new List<Fill>();
+										fills.Add(band.m_fill);
+										if (clipFirst) {
+											amxhg.amwbu(clipArea);
+										}
+										bool hasMask = band.ancwk != null;
+										if (hasMask) {
+											tasmu mask = amyce(band, minimum, maximum, segmentTop, segmentHeight);
+											// The mask area covers the whole control, from (0,0)
+											// to amwza by amwyz.
+											tasmu maskArea = amxhg.amwbr(new ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, amwza, amwyz), 0d, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, 0d);
+											amxhg.amwbi();
+											amxhg.amwbg(maskArea);
+											amxhg.amwbk(mask);
+											amxhg.amwbj();
+										}
+										if (!clipFirst) {
+											amxhg.amwbu(clipArea);
+										}
+										amybq(rectangles, fills, 0, (float) band.m_dBorderWidth, band.amzdr, false);
+										if (band.m_title.m_bVisible) {
+											amyby(band, graphArea);
+										} else {
+											m_viewXY.m_autoLabelLocator.anafp(band.m_title);
+										}
+										if (hasMask) {
+											amxhg.amwbi();
+										}
+										amxhg.amwbu(graphArea);
+									}
+								} else if (band.m_enumBinding == AxisBinding.XAxis) {
+									bool drawNow = false;
+									if (band.m_bIsBehind && layer == 0) {
+										drawNow = true;
+									} else if (!band.m_bIsBehind && layer == tasni.amwka) {
+										drawNow = true;
+									}
+									if (drawNow) {
+										tasqp axisScale;
+										if (partIndex == 0) {
+											axisScale = xAxis.anfic.amznp;
+										} else {
+											axisScale = xAxis.anfic.amznq;
+										}
+										double scaleValue = axisScale.amznz;
+										int widthPixels = amwza - amxgg - amxgi;
+										float leftX = amxgg, rightX = amwza - amxgi;
+										if (section != null) {
+											leftX = (int) section.amzod.Left;
+											// The right edge is held to the section. Example:
+											// rightX 800 and section right 599.6 give (int)600.1 =
+											// 600.
+											rightX = (int) (rightX < section.amzod.Right ? rightX : section.amzod.Right + .5f);
+											widthPixels = (int) (rightX - leftX);
+										}
+										float beginX = (float) xAxis.anfjb(minimum, xAxis.anezd(minimum), xAxis.anezd(maximum), band.m_dValueBegin, scaleValue, widthPixels, leftX, rightX);
+										float endX = (float) xAxis.anfjb(minimum, xAxis.anezd(minimum), xAxis.anezd(maximum), band.m_dValueEnd, scaleValue, widthPixels, leftX, rightX);
+										beginX = MathRoutines.RoundToInt(beginX);
+										endX = MathRoutines.RoundToInt(endX);
+										if (endX > beginX) {
+											bandRight = endX;
+											bandLeft = beginX;
+										} else {
+											bandLeft = endX;
+											bandRight = beginX;
+										}
+										// A band wholly left of the left margin or right of the
+										// right margin is skipped. Its title still goes to anafp,
+										// and its fill colours are restored.
+										if (bandRight < m_viewXY.m_iMarginLeft || amwza - m_viewXY.m_iMarginRight < bandLeft) {
+											m_viewXY.m_autoLabelLocator.anafp(band.m_title);
+											band.m_fill.amvlw = fillColor;
+											band.m_fill.amyxs = gradientColor;
+											band.m_fill.m_bitmapFill.amylq = bitmapColor;
+											continue;
+										}
+										float borderWidth = (float) band.m_dBorderWidth;
+										// The rectangle reaches borderWidth above and below analy
+										// and is half a pixel wider. Example: Top 50, Height 300
+										// and border 2 give Y 48 and height 304.
+										ElvaRo.RenderingDefinitions.RectangleRD bandRect = new ElvaRo.RenderingDefinitions.RectangleRD(bandLeft, m_viewXY.analy.Top - borderWidth, bandRight - bandLeft + .5f, m_viewXY.analy.Height + borderWidth * 2);
+										if (m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement && band.m_title.m_bAutoPlacement) {
+											bandRect.amvlm(graphArea);
+										}
+										if ((bandRect.Width <= 0) || (bandRect.Height <= 0)) {
+											m_viewXY.m_autoLabelLocator.anafp(band.m_title);
+											band.m_fill.amvlw = fillColor;
+											band.m_fill.amyxs = gradientColor;
+											band.m_fill.m_bitmapFill.amylq = bitmapColor;
+											continue;
+										}
+										// It is rebuilt from the same values, so the drawn
+										// rectangle does not depend on the amvlm call made above
+										// for the size test.
+										bandRect = new ElvaRo.RenderingDefinitions.RectangleRD(bandLeft, m_viewXY.analy.Top - borderWidth, bandRight - bandLeft + .5f, m_viewXY.analy.Height + borderWidth * 2);
+										List<ElvaRo.RenderingDefinitions.RectangleRD> rectangles = new List<ElvaRo.RenderingDefinitions.RectangleRD>();
+										rectangles.Add(bandRect);
+										List<Fill> fills = new List<Fill>();
+										fills.Add(band.m_fill);
+										if (clipFirst) {
+											amxhg.amwbu(clipArea);
+										}
+										bool hasMask = band.ancwk != null;
+										if (hasMask) {
+											tasmu mask = amyce(band, minimum, maximum, m_viewXY.analy.Top, m_viewXY.analy.Height);
+											tasmu maskArea = amxhg.amwbr(new ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, amwza, amwyz), 0d, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, 0d);
+											amxhg.amwbi();
+											amxhg.amwbg(maskArea);
+											amxhg.amwbk(mask);
+											amxhg.amwbj();
+										}
+										if (!clipFirst) {
+											amxhg.amwbu(clipArea);
+										}
+										amybq(rectangles, fills, 0, (float) band.m_dBorderWidth, band.amzdr, false);
+										// The rectangle, after amvlm with graphArea, is stored per
+										// part: anbzs for part 0, anbzt otherwise.
+										bandRect.amvlm(graphArea);
+										if (partIndex == 0) {
+											band.anbzs.Add(bandRect);
+										} else {
+											band.anbzt.Add(bandRect);
+										}
+										if (band.m_title.m_bVisible) {
+											amyby(band, graphArea);
+										} else {
+											m_viewXY.m_autoLabelLocator.anafp(band.m_title);
+										}
+										if (hasMask) {
+											amxhg.amwbi();
+										}
+									}
+								}
+								if (band.amzbq == UserInteractiveObject.InteractionState.Drag) {
+									band.m_fill.amvlw = fillColor;
+									band.m_fill.amyxs = gradientColor;
+									band.m_fill.m_bitmapFill.amylq = bitmapColor;
+								}
+							}
+						}
+					}
+				}
+			}
+			amxhg.amwbu(previousClip);
+		}
+		/// <summary>
+		/// Draws one annotation for one part and returns bounds unchanged. Returns Empty when anfxm
+		/// rejects the annotation.
+		/// </summary>
+		private ElvaRo.RenderingDefinitions.RectangleRD amybt(double minimum, double maximum, int partIndex, int renderIndex, ElvaRo.RenderingDefinitions.RectangleRD bounds, Annotations.AnnotationXY annotation, tasqq section = null) {
+			if (!annotation.anfuh(m_viewXY)) {
+				annotation.anglb(m_viewXY);
+			}
+			if (annotation.m_textStyle != null) {
+				annotation.m_textStyle.anglb(annotation);
+			}
+			if (annotation.amzcp == null) {
+				annotation.ancwu(annotation.m_iAssignXAxisIndex);
+			}
+			if (annotation.amzcq == null) {
+				annotation.ancwt(annotation.m_iAssignYAxisIndex);
+			}
+			if (!annotation.anfxm(partIndex, renderIndex, section)) {
+				return ElvaRo.RenderingDefinitions.RectangleRD.Empty;
+			}
+			if (section != null) {
+				if (annotation.m_sizing == AnnotationXYSizing.AxisValuesBoundaries) {
+					annotation.anbbk(section, partIndex, true);
+				} else {
+					annotation.ancqs(section.amvfh, section.amvfi, partIndex);
+				}
+			} else {
+				annotation.ancqs(minimum, maximum, partIndex);
+			}
+			annotation.anfrj[partIndex] = true;
+			Axes.AxisX xAxis = null;
+			bool clipOnScaleBreak = false;
+			XAxisScrollMode scrollMode = XAxisScrollMode.None;
+			if (annotation.amzcp != null) {
+				xAxis = annotation.amzcp;
+				scrollMode = xAxis.m_enumScrollMode;
+				// Clipping at the scale break needs all of these: part 0, no x-axis scrolling, a
+				// break in this part, and m_bClipOnScaleBreak set.
+				clipOnScaleBreak = xAxis.anfiy(partIndex) && annotation.m_bClipOnScaleBreak && partIndex == 0 && annotation.amzcp.m_enumScrollMode == XAxisScrollMode.None;
+			}
+			ElvaRo.RenderingDefinitions.RectangleRD clipRect = new ElvaRo.RenderingDefinitions.RectangleRD(0, 0, amwza, amwyz);
+			ElvaRo.RenderingDefinitions.RectangleRD fillClipRect = clipRect;
+			tasog clipGeometry = null;
+			ElvaRo.RenderingDefinitions.PointFloat anchor, textOrigin;
+			ElvaRo.RenderingDefinitions.SizeFloat size;
+			ElvaRo.RenderingDefinitions.PointFloat textLocation;
+			bool limitedToGraph = false;
+			if (xAxis != null) {
+				// When the annotation is limited to the graph, the clip is anfhx and no clip
+				// geometry is built, so clipGeometry stays null.
+				if (scrollMode == XAxisScrollMode.None || scrollMode == XAxisScrollMode.Scrolling) {
+					if (!clipOnScaleBreak && annotation.m_bLimitInsideGraphMargins) {
+						clipRect = xAxis.anfhx;
+						fillClipRect = clipRect;
+						limitedToGraph = true;
+					}
+				}
+			}
+			if (!limitedToGraph) {
+				// amxzc may replace both clip rectangles through ref.
+				clipGeometry = amxzc(partIndex, renderIndex, annotation, section, clipOnScaleBreak, ref clipRect, ref fillClipRect, false);
+			}
+			ElvaRo.RenderingDefinitions.RectangleRD previousClip = amxhg.amwbt();
+			if (partIndex == 0) {
+				anchor = annotation.anfsk;
+				size = annotation.anfsm;
+				textLocation = annotation.anfrz;
+				textOrigin = annotation.anfsb;
+			} else {
+				anchor = annotation.anfsl;
+				size = annotation.anfsn;
+				textLocation = annotation.anfsa;
+				textOrigin = annotation.anfsc;
+			}
+			// Arrows get no shadow. The shadow is centred on the anchor and shifted by the offset.
+			// Example: anchor (100,50), size 40x20 and offset (3,3) give (83,43,40,20).
+			if (annotation.m_style != AnnotationStyle.Arrow) {
+				if (annotation.m_shadow.m_bVisible && annotation.anfrh != null) {
+					ElvaRo.RenderingDefinitions.RectangleRD shadowRect = new ElvaRo.RenderingDefinitions.RectangleRD(anchor.X - size.Width / 2f + annotation.m_shadow.m_offset.m_iX, anchor.Y - size.Height / 2f + annotation.m_shadow.m_offset.m_iY, size.Width, size.Height);
+					amxhg.amwbu(clipRect);
+					amxhg.amwbi();
+					amybm(annotation.anfrh);
+					amxhg.amwcp(clipGeometry);
+					amxhg.amwbj();
+					// A new solid fill is built on each draw and disposed after use.
+					Fill shadowFill = new Fill(null);
+					shadowFill.amvlw = annotation.m_shadow.amvlw;
+					shadowFill.m_enumGradientFillType = GradientFill.Solid;
+					amyco(shadowRect, annotation.anfso, shadowFill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, annotation.m_dAngle, BorderType.None, 0f, ElvaRo.RenderingDefinitions.ColorRD.Transparent, ElvaRo.RenderingDefinitions.ColorRD.Transparent);
+					amxhg.amwbl();
+					shadowFill.Dispose();
+				}
+			}
+			if (annotation.anfrc != null) {
+				amxhg.amwbu(fillClipRect);
+				if (annotation.anfuo() && annotation.anfrg != null) {
+					amxhg.amwbi(amxbo);
+					if (annotation.m_bLimitInsideGraphMargins) {
+						amxhg.amwbh(amxhi);
+					} else {
+						amxhg.amwbh(amxhj);
+					}
+					amxhg.amwcp(annotation.anfrg);
+					amxhg.amwcp(clipGeometry);
+					amxhg.amwbj();
+				} else {
+					amybw(annotation, clipGeometry);
+				}
+				amxhg.amwbf(annotation.anfrc);
+				if (annotation.anfrd != null) {
+					amxhg.amwbf(annotation.anfrd);
+				}
+				if (annotation.anfre != null) {
+					amxhg.amwbf(annotation.anfre);
+				}
+				amybv(annotation.anfrg, clipGeometry);
+			}
+			amxhg.amwbu(clipRect);
+			// With scale-break clipping on, fill, border and text are drawn only when anfxe is
+			// set.
+			if (!clipOnScaleBreak || annotation.anfxe) {
+				if (annotation.anfrg != null && annotation.m_fill.m_enumStyle != FillType.None && annotation.anfuo()) {
+					amxhg.amwbi();
+					amybm(annotation.anfrg);
+					amxhg.amwcp(clipGeometry);
+					amxhg.amwbj();
+					ElvaRo.RenderingDefinitions.RectangleRD fillRect = new ElvaRo.RenderingDefinitions.RectangleRD(anchor.X - size.Width / 2f, anchor.Y - size.Height / 2f, size.Width, size.Height);
+					amyco(fillRect, annotation.anfso, annotation.m_fill, false, clipRect, annotation.m_dAngle, BorderType.None, 0f, ElvaRo.RenderingDefinitions.ColorRD.Transparent, ElvaRo.RenderingDefinitions.ColorRD.Transparent);
+					amxhg.amwbl();
+				}
+				if (annotation.m_bBorderVisible && annotation.m_style != AnnotationStyle.Arrow) {
+					if (annotation.anfrf != null) {
+						amybu(partIndex, annotation, annotation.anfrf, clipGeometry);
+					}
+				}
+				if (annotation.m_textStyle.m_bVisible) {
+					bool clipped = amybw(annotation, clipGeometry);
+					amybx(annotation, textLocation, textOrigin);
+					if (clipped) {
+						amxhg.amwbl();
+					}
+				}
+			}
+			annotation.amvlr = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
+			if (clipGeometry != null) {
+				clipGeometry.Dispose();
+			}
+			amxhg.amwbu(previousClip);
+			return bounds;
+		}
+		/// <summary>
+		/// Opaque borders (alpha 255) are drawn directly as a path. Other borders are filled
+		/// through m_fillBorder inside a block set up with the border path. m_fillBorder's colour
+		/// is overwritten with the border colour on every call.
+		/// </summary>
+		private void amybu(int partIndex, Annotations.AnnotationXY annotation, tasmu borderPath, tasog clipGeometry) {
+			if (annotation.m_lineStyleBorder.amvlw.A == 255) {
+				if (clipGeometry != null) {
+					amxhg.amwbi(amxbo);
+					amxhg.amwbh(borderPath);
+					amxhg.amwcp(clipGeometry);
+					amxhg.amwbj();
+				}
+				amxhg.amwbf(borderPath, true);
+				if (clipGeometry != null) {
+					amxhg.amwbl();
+				}
+			} else {
+				amxhg.amwbi(amxbo);
+				amxhg.amwbh(borderPath);
+				if (clipGeometry != null) {
+					amxhg.amwcp(clipGeometry);
+				}
+				amxhg.amwbj();
+				ElvaRo.RenderingDefinitions.RectangleRD borderRect;
+				if (partIndex == 0) {
+					borderRect = annotation.anfsf;
+				} else {
+					borderRect = annotation.anfsg;
+				}
+				annotation.m_fillBorder.amvlw = annotation.m_lineStyleBorder.amvlw;
+				amyco(borderRect, 
+					new ElvaRo.RenderingDefinitions.PointFloat (0.5f, 0.5f), 
+					annotation.m_fillBorder, 
+					false, 
+					ElvaRo.RenderingDefinitions.RectangleRD.Empty, 
+					0, 
+					BorderType.None, 
+					0, 
+					ElvaRo.RenderingDefinitions.ColorRD.Transparent, 
+					ElvaRo.RenderingDefinitions.ColorRD.Transparent);
+				amxhg.amwbl();}
+		}
+		private void amybv(tasog shapeGeometry, tasog clipGeometry) {
+			if (shapeGeometry != null || clipGeometry != null){
+				amxhg.amwbl();
+			}
+		}
+		/// <summary>
+		/// Returns true only when it opened the amwbi/amwbj block. The caller then calls amwbl
+		/// exactly once.
+		/// </summary>
+		private bool amybw(Annotations.AnnotationXY annotation, tasog clipGeometry) {
+			if (clipGeometry != null){
+				amxhg.amwbi(amxbo);
+				if (annotation.m_bLimitInsideGraphMargins) {
+					amxhg.amwbh(amxhi);
+				} else {
+					amxhg.amwbh(amxhj);
+				}
+				amxhg.amwcp(clipGeometry);
+				amxhg.amwbj();
+				return true;
+			}
+			return false;
+		}
+	}
+}

@@ -1,0 +1,1274 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+
+namespace ElvaRo.WPF.ChartingMVVM
+{
+    public sealed partial class LightningChart :
+        System.Windows.Controls.ContentControl,
+        System.Windows.IWeakEventListener,
+        ElvaRo.WPF.ChartingMVVM.IChartNode,
+        ElvaRo.WPF.ChartingMVVM.IChartNodeInt,
+        System.IDisposable
+    {
+        #region Inherited Methods
+        private void RenderFrame()
+        {
+            // Both flags are set before any early return, so even a skipped pass leaves amxbl true
+            // and amwyy false.
+            amxbl = true;
+            amwyy = false;
+            // A pass that finds amxbi held never renders. In any state other than amygf it also
+            // releases amxbi so a later pass can enter. In amygg it additionally calls amxmf so
+            // rendering continues while the device is lost.
+            if (amxbi.IsHeld)
+            {
+                if (amxbn != dcndz.amygf)
+                {
+                    amxbi.Exit();
+                    if (amxbn == dcndz.amygg)
+                    {
+                        amxmf();
+                    }
+                }
+                return;
+            }
+
+            // Any failure to take amxbi, including an exception thrown by TryEnter, drops this
+            // pass without touching any state.
+            try
+            {
+                bool lockTaken = false;
+                amxbi.TryEnter(ref lockTaken);
+                if (!lockTaken)
+                {
+                    return;
+                }
+            }
+            catch
+            {
+                return;
+            }
+
+            // do { } while (false) turns every break into a jump to the shared tail below the
+            // loop. That tail clears amwyd and m_bWaitingForFrame, resets amxbg from amygd and
+            // releases amxbi. The two returns inside the loop skip the tail, so each one releases
+            // amxbi and resets amxbg itself before returning.
+            do
+            {
+                if (m_bDisposed || m_bDisposing)
+                {
+                    string strTrace_DispObjAct = new System.Diagnostics.StackTrace().ToString();
+                    amxpa(MessageSeverity.Warning, MessageType.DisposedObjectAction, this, "", strTrace_DispObjAct, false);
+                    break;
+                }
+                amxjy();
+                if (amxbq)
+                {
+                    break;
+                }
+                // amxcr is nonzero while the amxew handler runs, so a render requested from inside
+                // that handler is dropped.
+                if (amxcr != 0)
+                {
+                    break;
+                }
+                if (amxbj) //another frame is waiting for display timer event
+                {
+                    if (!amxbk)//wait until display timer tick
+                    {
+                        break;
+                    }
+                }
+                // A pass sets amxbg to amygd once it commits to drawing and resets it at the end.
+                // Finding amygd here drops this pass instead of nesting it.
+                if (amxbg == dcndy.amygd)
+                {
+                    break;
+                }
+                // amxbm, or state amygg (set when angdg returns amvfl), forces full
+                // reinitialization. amwyd then makes the amxot size check run later in this pass,
+                // and it is cleared at the end.
+                if (amxbm || amxbn == dcndz.amygg)
+                {
+                    amxpi();
+                    amxbt = true;
+                }
+
+                if (amxbt) //full reinitialization required
+                {
+                    amxbt = false;
+                    DpiHelper.amyxl();
+                    amxku();
+                    amwyd = true;
+                }
+                if (amxbx) //Need to validate settings which are dependent from dll capabilities
+                {
+                    amxnt();
+                }
+                bool bWillUseGDIRendering = false;
+                if (m_renderOptions != null)
+                {
+                    if (m_renderOptions.m_renderOptionsViewXY != null)
+                    {
+                        bWillUseGDIRendering = m_renderOptions.m_renderOptionsViewXY.m_bGDIRendering;
+                    }
+                }
+                //Check the license in use  
+                global::tasnm licenseToUse;
+                int status;
+                if (!amxkb(out status))
+                {
+                    // The start tick comes from the first failing pass only; later failing passes
+                    // do not move it.
+                    if (!amxak)
+                    {
+                        // Mark start of counting 4s till unlicensed rendering:
+                        amxak = true;
+                        amxam = GetTickCount();
+                    }
+                }
+                else amxak = false;
+
+                // This is 0 when amxdj is null. The grace period below raises it to 1.
+                int m_iRenderingLicensePresent = amxdj != null ? amxdj.Status : 0;
+
+                // Grace period. For the first 4000 ms after amxkb first fails, the pass runs as
+                // licensed, with status 0 and m_iRenderingLicensePresent 1. After that, status
+                // becomes WM_PAINT and the warning is logged on every pass. amxak is cleared as
+                // soon as amxkb succeeds, so the count restarts on the next failure.
+                if (amxak) // Counting 4s till unlicensed rendering:
+                {
+                    if (GetTickDifference(GetTickCount(), amxam) > 4000) // if 4s elapsed in counting of unlicensed rendering
+                    {
+                        lock (amxai)
+                        {
+                            status = WM_PAINT;
+                            amxpa(MessageSeverity.Warning, MessageType.LicensingError, "LightningChart", String.Format(C_LICERR_UNLICENSED, amxah), "", false);
+                        }
+                    }
+                    else // Render the instance with temporary evaluation license
+                    {
+                        m_iRenderingLicensePresent = 1;
+                        status = 0;
+                    }
+                }
+
+                // This runs after the grace-period override. A status forced to 0 there is still
+                // replaced here when amxaj is false and amxah is nonzero.
+                if (!amxaj && status == 0 && amxah != 0)
+                {
+                    lock (amxai)
+                    {
+                        status = WM_PAINT;
+                        amxpa(MessageSeverity.RecoverableError, MessageType.LicensingError, "LightningChart", String.Format(C_LICERR_UNLICENSED_DURING_EXECUTION, amxah), "", false);
+                    }
+                }
+
+                if (amxaj)
+                {
+                    if (GetTickDifference(GetTickCount(), amxal) > 4000)
+                    {
+                        lock (amxai)
+                        {
+                            status = WM_PAINT;
+                            amxpa(MessageSeverity.Warning, MessageType.LicensingError, "LightningChart", String.Format(C_LICERR_UNLICENSED, amxah), "", false);
+                        }
+                    }
+                    // At exactly 4000 ms neither this check nor the one above applies, so status
+                    // keeps its value for that pass.
+                    if (status == FeatureNumberTraderPro && GetTickDifference(GetTickCount(), amxal) < 4000)      // if timeout is not ready when user has trader pro license, allow to run with temp license
+                    {
+                        status = 0;
+                    }
+                }
+                licenseToUse = amwyn;
+                // GDI rendering always uses license kind amwkn, whatever amwyn holds.
+                if (bWillUseGDIRendering)
+                {
+                    licenseToUse = global::tasnm.amwkn;
+                }
+                // The default clear colour is black; a background fill overrides it.
+                m_iColorRenderDeviceClear = ElvaRo.RenderingDefinitions.ColorRD.Black.amvqd();
+                if (m_fillBackground != null) m_iColorRenderDeviceClear = m_fillBackground.amvlw.amvqd();
+                amxca = false; //init
+
+                //Can GDI-drawing be performed
+                if (bWillUseGDIRendering || m_bTriggerGDIRender)
+                {
+                    //Test rendering is licensed
+                    if (amxdj.Status > 0 && status <= 2 && amwya != null)
+                    {
+                        if (amwya.amtbt == null)
+                        {
+                            amwya.anglb(this);
+                        }
+
+                        if (amwyd && amxot(amwzb, amwzc) == false)
+                        {
+                            break;
+                        }
+                        amwzb = amwza;
+                        amwzc = amwyz;
+                        amwib(true);
+
+                        // An XY view on the GDI path is drawn entirely by amyaf and always ends
+                        // the pass here. It never reaches the device rendering below.
+                        if (m_chartType == ActiveView.ViewXY && m_viewXY != null)
+                        {
+                            // Without at least one X axis and one Y axis nothing is drawn. The GDI
+                            // trigger is cleared and amxdm still runs.
+                            if (m_viewXY.m_listXAxes == null || m_viewXY.m_listXAxes.Count < 1 || m_viewXY.m_listYAxes == null || m_viewXY.m_listYAxes.Count < 1)
+                            {
+                                m_bTriggerGDIRender = false;
+                                lock (amxbh)
+                                {
+                                    amxbg = dcndy.amyga;
+                                }
+                                amwyx = 0;
+                                if (amwyb && amxdm != null) amxdm.Invoke();
+                                break;
+                            }
+
+                            if (licenseToUse == global::tasnm.amwko)
+                            {
+                                amxkw();
+                                amxkv();
+                            }
+
+                            // amxhf is rebuilt only when the license kind or amwzu changes;
+                            // otherwise it is reused across passes.
+                            if (amxhf == null || amxhf.amvzh != licenseToUse || amxhf.amvzi != amwzu)
+                            {
+                                amxhf = new global::tasmt(this, licenseToUse, amwzu);
+                            }
+                            try
+                            {
+                                amyaf(amxhf);
+                            }
+                            catch (Exception ex)
+                            {
+                                // A ChartException of type CancelSVGRendering ends the pass
+                                // quietly after amxpc and ChartTools.amyoy(amwzu). Any other
+                                // exception is rethrown after the finally block and leaves
+                                // RenderFrame.
+                                if (ex is ChartException)
+                                {
+                                    if ((ex as ChartException).ExceptionInfo.ChartMessageInfo.MessageType == MessageType.CancelSVGRendering)
+                                    {
+                                        amxpc(this, this, 0, "");
+                                        ChartTools.amyoy(amwzu);
+                                        lock (amxbh)
+                                        {
+                                            amxbg = dcndy.amyga;
+                                        }
+
+                                        amwyx = 0;
+                                        break;
+                                    }
+                                    else
+                                    {
+                                        throw;
+                                    }
+                                }
+                                else
+                                {
+                                    throw;
+                                }
+                            }
+                            finally
+                            {
+                                // amxkx is called only on the license kind for which amxkw and
+                                // amxkv were called above. The GDI trigger is cleared whether or
+                                // not amyaf threw.
+                                if (licenseToUse == global::tasnm.amwko)
+                                {
+                                    amxkx();
+                                }
+                                m_bTriggerGDIRender = false;
+                                if (amwyb && amxdm != null) amxdm.Invoke();
+                                amwib(true);
+                            }
+                            amwyx = 0;
+                            break;
+                        }
+                        else if (amwya is ElvaRo.WPF.ChartingMVVM.Views.ViewRound.ViewRoundBase) //View without 3D acceleration
+                        {
+                            // Round views take the GDI engine but then continue into the device
+                            // path below. amxca records that m_reGDI was prepared in this pass.
+                            if (licenseToUse == global::tasnm.amwko)
+                            {
+                                amxkw();
+                                amxkv();
+                            }
+                            // m_reGDI is created once. Later passes only update its fileName and
+                            // its license kind.
+                            if (m_reGDI == null)
+                            {
+                                m_reGDI = new ElvaRo.RenderingEngines.Gdi.RenderingEngineGDI(this, licenseToUse, amwzu);
+                                global::tasjn rendererDevice = amxqy();
+                                m_reGDI.amwbd(this, rendererDevice);
+                                // Inside this branch amwya is always a ViewRoundBase, so this
+                                // assignment is always false.
+                                m_reGDI.AllowClipOptimization = !(amwya is ElvaRo.WPF.ChartingMVVM.Views.ViewRound.ViewRoundBase);
+                            }
+                            else
+                            {
+                                m_reGDI.fileName = amwzu;
+                                m_reGDI.amwes = licenseToUse;
+                            }
+                            m_reGDI.amwet = m_iColorRenderDeviceClear;
+                            m_reGDI.amweu = new ElvaRo.RenderingDefinitions.PointFloat(amwzs.X, amwzs.Y);
+                            if (m_bTriggerGDIRender)
+                            {
+                                m_reGDI.amwbe();
+                            }
+                            // This throw is outside the device try block, so the exception leaves
+                            // RenderFrame.
+                            if (!m_reGDI.Usable)
+                            {
+                                throw new ChartException(this, MessageType.RenderDeviceCreateFailed, "LightningChart", true);
+                            }
+                            amxca = true;
+                        }
+                        amwib(true);
+                    }
+                }
+                amxjw();
+                int iRenderDeviceUpdated = GetTickCount();
+                bool bEvaluationText = false;
+                lock (amxbh)
+                {
+                    // In amygg the pass first calls ChartTools.amyow(10). A nonzero angdh code
+                    // then keeps the state and ends the pass, while code 0 returns the state to
+                    // amygf. With m_rd null the state stays amygg. A break inside this lock still
+                    // releases amxbh.
+                    if (amxbn == dcndz.amygg)
+                    {
+                        ChartTools.amyow(10);
+                        //If the wait elapsed while device loose state, try to create engine again.
+                        if (m_rd != null)
+                        {
+                            if (m_rd.angdh().Code != 0)
+                            {
+                                break;
+                            }
+                            else
+                            {
+                                amxbn = dcndz.amygf;
+                            }
+                        }
+                    }
+                    // amygi ends every pass here. amwzy is created once with a 500 ms interval and
+                    // amxpo, and it keeps ticking until a pass gets past the device checks and
+                    // stops it further down.
+                    if (amxbn == dcndz.amygi)
+                    {
+                        if (amwzy == null)
+                        {
+                            amxiv(ref amwzy, new global::taspk(amxpo), 500, true);
+                        }
+                        if (!ChartTools.amypw(amwzy))
+                        {
+                            amwzy.Start();
+                        }
+                        amwyx = 0;
+                        ShowEngineErrorIfNeeded();
+                        break;
+                    }
+                    int framelimiterChartSide = 0;
+
+                    global::tasne frameWaitMethod = amxcs;
+
+                    if (m_renderOptions != null)
+                    {
+                        framelimiterChartSide = m_renderOptions.anaay;
+                    }
+                    //If running on evaluation, use the evaluation frame limiter:
+                    if (m_iRenderingLicensePresent == 1 && status == 2 && !amxdj.NoDebugOrDesignerRestrictionWhenDeploymentKeyAndNoDeveloperLicense)
+                    {
+                        // Evaluation mode replaces both the wait method and the interval, with
+                        // amxcu and amxct, even when the configured interval is longer. It also
+                        // turns on the evaluation text.
+                        frameWaitMethod = amxcu;
+                        framelimiterChartSide = amxct;
+                        bEvaluationText = true;
+                    }
+                    // Measure how long it was since last frame
+                    m_iLastError += (m_iIndendedNextTick == 0 ? 0 : GetTickDifference(iRenderDeviceUpdated, m_iIndendedNextTick));
+                    // m_iLastError adds up how late each pass started against the tick intended
+                    // for it; positive means late. It is clamped to ±500 ms so that one long stall
+                    // cannot cancel the frame waits for many frames afterwards.
+                    m_iLastError = Math.Min(m_iLastError, 500);
+                    m_iLastError = Math.Max(m_iLastError, -500);
+                    m_iIndendedNextTick = amxcv + framelimiterChartSide;
+                    // The wait is the time left until the intended tick minus the accumulated
+                    // error. Example: amxcv 1000, interval 16, now 1008 and error 3 give an
+                    // intended tick of 1016 and a wait of 8 - 3 = 5 ms.
+                    int iTimeToWaitBeforeNextFrameStart = GetTickDifference(m_iIndendedNextTick, iRenderDeviceUpdated) - m_iLastError;
+                    m_iLastFrameTime = 0; // because if we don't wait for the next frame, our measurement becomes incorrect.
+
+                    // Wait for the next frame to begin
+                    bool bTooFrequentRenderProhibited = (framelimiterChartSide <= 0 || 0 >= iTimeToWaitBeforeNextFrameStart);
+                    // There is no wait when the limiter is off (interval <= 0) or the intended
+                    // tick has already passed; the frame renders at once.
+                    if (!bTooFrequentRenderProhibited)
+                    {
+                        if (!amxbk)
+                        {
+                            if (iTimeToWaitBeforeNextFrameStart < 0)
+                            {
+                                iTimeToWaitBeforeNextFrameStart = framelimiterChartSide;
+                            }
+                            // A wait longer than one interval can occur when the error is
+                            // negative. It is not honoured, and the frame renders immediately
+                            // instead.
+                            if (iTimeToWaitBeforeNextFrameStart <= framelimiterChartSide)
+                            {
+                                // amwjv waits inline on this pass. amwju instead arms amwxx with
+                                // amxkj for the remaining time and ends the pass. amxbj then makes
+                                // later passes stop at the check near the top until amxbk is set.
+                                if (frameWaitMethod == global::tasne.amwjv)
+                                {
+                                    if (!bTooFrequentRenderProhibited) ChartTools.amyow(iTimeToWaitBeforeNextFrameStart);
+                                }
+                                else if (frameWaitMethod == global::tasne.amwju)
+                                {
+                                    amxbj = true;
+                                    amxiv(ref amwxx, new global::taspk(amxkj), iTimeToWaitBeforeNextFrameStart, false);
+                                    amwxx.Start();
+                                    ShowEngineErrorIfNeeded();
+                                    break;
+                                }
+                            }
+                        }
+                    }
+
+                    // Any of these conditions ends the pass without drawing. Otherwise amxbg
+                    // becomes amygd under amxbh, which marks the pass as committed.
+                    if (amxbg == dcndy.amygb || amxbg == dcndy.amygd || amxbg == dcndy.amygc || amxbn == dcndz.amygk || amxbn == dcndz.amygh || m_renderOptions == null || m_renderOptions.m_deviceType == RendererDeviceType.None || (m_rd != null && m_rd.IsDisposing) || 0 < amxcr)
+                    {
+                        amwyx = 0;
+                        ShowEngineErrorIfNeeded();
+                        break;
+                    }
+                    RemoveEngineErrorText();
+                    amxbg = dcndy.amygd;
+                }
+                bool bRenderDone = true, bCantEdit = true;
+
+                try
+                {
+                    if (m_rd == null || false == m_rd.anfzu())
+                    {
+                        amxmf(); // must continue rendering to ensure that device loosing will be detected, if renderer not created fully.
+                        lock (amxbh)
+                        {
+                            amxbg = dcndy.amyga;
+                            amwyx = 0;
+                        }
+                        if (amwyb && amxdm != null) amxdm.Invoke();
+                        break;
+                    }
+
+                    //Stop timer if it is ticking
+                    if (ChartTools.amypw(amwzy))
+                    {
+                        amwzy.Stop();
+                    }
+
+                    if (amxhl == null || false == m_rd.angec())
+                    {
+                        lock (amxbh)
+                        {
+                            amxbg = dcndy.amyga;
+                        }
+                        amwyx = 0;
+                        break;
+                    }
+
+                    if (amwyd && amxot(amwzb, amwzc) == false)
+                    {
+                        lock (amxbh)
+                        {
+                            amxbg = dcndy.amyga;
+                        }
+                        break;
+                    }
+                    // A size of 1 pixel or less is recomputed once from ActualWidth and
+                    // ActualHeight. If it is still that small, the pass ends.
+                    if (amwza <= 1 || amwyz <= 1)
+                    {
+                        // The int casts truncate ActualWidth and ActualHeight before they are
+                        // scaled.
+                        UpdateRenderSize((int)base.ActualWidth, (int)base.ActualHeight);
+                    }
+                    if (amwza <= 1 || amwyz <= 1)
+                    {
+                        amwyx = 0;
+                        lock (amxbh)
+                        {
+                            amxbg = dcndy.amyga;
+                        }
+                        break;
+                    }
+
+                    // amwzb and amwzc hold the size last rendered; amxot compares against them on
+                    // later passes.
+                    amwzb = amwza;
+                    amwzc = amwyz;
+
+                    // *** Pre-processing for automatic map tile fetching
+                    if (m_chartType == ActiveView.ViewXY)
+                        if (m_viewXY != null)
+                    {
+                            if (m_viewXY.m_map != null)
+                            {
+                                if (_featureNumbers != null)
+                                {
+                                    if (_featureNumbers[9] > 0)
+                                    {
+                                        if (m_viewXY.m_map.m_mapType == global::tasno.amtzx)
+                                        {
+                                            amxvv();
+                                            amxvw();
+                                            m_viewXY.m_map.andta |= amxvn();
+
+                                            // *** Map fetcher scans the map content: ***
+                                            bool bJustStarted = m_viewXY.m_map.andvn(amwza, amwyz);
+                                            // While amxbk is set and the map fetcher reports
+                                            // andwi, the frame is skipped. If the fetcher was
+                                            // already running, the frame is drawn but marked
+                                            // incomplete, which later reports a failed capture and
+                                            // invalidates the visual.
+                                            if (m_viewXY.m_map.andwi && amxbk)
+                                            {
+                                                break;
+                                            }
+
+                                            if (!bJustStarted && amxbk)
+                                            {
+                                                bRenderDone = false;
+                                            }
+                                        }
+                                    }
+                                }
+                            }
+                        }
+
+                    // amxcv holds this frame's start tick. The next pass computes its intended
+                    // tick as amxcv plus the interval.
+                    amxcv = iRenderDeviceUpdated;
+
+                    // amxfw is created once, at the size of the first frame that reaches this
+                    // point. Later size changes do not recreate it here.
+                    if (amxfw == null)
+                    {
+                        m_rd.amwbr(new ElvaRo.RenderingDefinitions.RectangleRD(0, 0, amwza, amwyz), 0.0d, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, ref amxfw);
+                    }
+
+                    amxov(amwza, amwyz);
+
+                    if (amxew != null)
+                    {
+                        BeforeRenderingEventArgs bres = new BeforeRenderingEventArgs();
+                        bres.Chart = this;
+                        // amxcr is raised around the handler. Exceptions from the handler are
+                        // swallowed, so the decrement always runs.
+                        amxcr++;
+                        try
+                        {
+                            bres.Height = (int)base.ActualHeight;
+                            bres.Width = (int)base.ActualWidth;
+                            amxew(this, bres);
+                        }
+                        catch { }
+                        amxcr--;
+                    }
+
+                    if (!m_rd.angem())
+                    {
+                        global::taspi.amtbj(global::taspi.wktmk.amtbm);
+                    }
+
+                    if (m_rd.angec()) //Rendering context exists for chart?
+                    {
+                        m_rd.angab(amwza, amwyz);
+                    }
+                    else
+                    {
+                        lock (amxbh)
+                        {
+                            amxbg = dcndy.amyga;
+                        }
+
+                        break;
+                    }
+                    amxbd = false;
+                    m_rd.amwbl();
+                    m_rd.amwcq(global::tashs.amuzz, false);
+
+                    amxec = true;
+
+                    m_rd.angde(true);
+                    bCantEdit = false;  // clearing bit given: if we crash now we have the freedom to continue. 
+
+                    if (m_fillBackground != null)
+                    {
+                        m_rd.amvpd(m_fillBackground.amvlw, 1.0f, 0);
+                    }
+                    else
+                    {
+                        m_rd.amvpd(ElvaRo.RenderingDefinitions.ColorRD.White, 1.0f, 0);
+                    }
+
+                    amwyx = 0; //resets these each loop and may set them
+
+                    string strMissingLicText = null;
+                    bool bDrawMissingLic = false;
+                    // View content is drawn only inside this block in this method. A pass that
+                    // fails these conditions presents the cleared background plus whatever amxkm
+                    // draws.
+                    if (m_iRenderingLicensePresent > 0 && _featureNumbers != null && amxdj != null)
+                    {
+                        if (status == 0 || bEvaluationText || amxdj.NoDebugOrDesignerRestrictionWhenDeploymentKeyAndNoDeveloperLicense)
+                        {
+                            bDrawMissingLic = true;
+                            byte[] features = _featureNumbers;
+                            bool bHas3DSeries = (m_view3D.GetAll3DSeries().Count > 0) || m_view3D.anboa().Count > 0;
+                            bool bHasVolumes = m_view3D.m_listVolumeModels.Count > 0;
+                            if (m_chartType == ActiveView.View3D)
+                            {
+                                // If either flag is set, the 3D view is drawn, and the notice key
+                                // names only content whose flag is absent. If neither is set,
+                                // nothing is drawn and the key depends on which content exists.
+                                // strMissingLicText stays null when nothing is missing.
+                                if (features[10] > 0 || features[17] > 0)
+                                {
+                                    amwxz = m_view3D;
+                                    amxri();
+                                    m_rd.amwcq(global::tashs.amvab, global::tasnc.amwih(ShadeMode.Gouraud));
+                                    if (features[10] < 1)
+                                    {
+                                        if (bHas3DSeries)
+                                        {
+                                            strMissingLicText = "WPFLicErrStringSerie3D";
+                                        }
+                                    }
+                                    else
+                                    {
+                                        if (features[17] < 1)
+                                        {
+                                            if (bHasVolumes)
+                                            {
+                                                strMissingLicText = "LICErrStringVolumesSerie";
+                                            }
+                                        }
+                                    }
+                                }
+                                else
+                                {
+                                    if (bHas3DSeries && bHasVolumes)
+                                    {
+                                        strMissingLicText = "LICErrString3D_CHARTTYPE_NOT_DE";
+                                    }
+                                    else
+                                    {
+                                        if (bHas3DSeries)
+                                        {
+                                            strMissingLicText = "LICErrStringSeries3D";
+                                        }
+                                        else if (bHasVolumes)
+                                        {
+                                            strMissingLicText = "LICErrStringVolumesSerie";
+                                        }
+                                    }
+                                }
+                            }
+                            else if (m_chartType == ActiveView.ViewXY)
+                            {
+                                bool bIs2D = (m_viewXY.GetAll2DSeries().Count > 0);
+                                bool bIsMap = ((m_viewXY.m_map.m_mapType != global::tasno.amtzx) || (m_viewXY.m_map.m_listTileLayers.Count > 0));
+
+                                // A map flagged with a faulty size is zoomed to fit before
+                                // drawing.
+                                if (m_viewXY.m_map.m_bChartHasFaultySize)
+                                {
+                                    m_viewXY.ZoomToFit();
+                                }
+
+                                // This follows the same pattern as the 3D view. Using += on a null
+                                // string yields just the key, because string concatenation treats
+                                // null as empty.
+                                if (features[8] > 0 || features[9] > 0)
+                                {
+                                    amxuv();
+                                    m_viewXY.anabw = global::tasno.amtzx;
+                                    if (features[8] < 1)
+                                    {
+                                        if (bIs2D)
+                                        {
+                                            strMissingLicText += "LICErrStringSeries2D";
+                                        }
+                                    }
+                                    else
+                                    {
+                                        if (features[9] < 1)
+                                        {
+                                            if (bIsMap)
+                                            {
+                                                strMissingLicText += "LICErrStringMaps";
+                                            }
+                                        }
+                                    }
+                                }
+                                else
+                                {
+                                    if ((bIs2D) && (bIsMap))
+                                    {
+                                        strMissingLicText = "LICErrString2D_and_Maps";
+                                    }
+                                    else
+                                    {
+                                        if (bIs2D)
+                                        {
+                                            strMissingLicText = "LICErrStringSeries2D";
+                                        }
+                                        else if (bIsMap)
+                                        {
+                                            strMissingLicText = "LICErrStringMaps";
+                                        }
+                                    }
+                                }
+                            }
+                            else if (m_chartType == ActiveView.ViewPolar)
+                            {
+                                if (features[13] > 0)
+                                {
+                                    amxtr();
+                                }
+                                else
+                                {
+                                    strMissingLicText = "LIC_Title_viewPolar";
+                                }
+                            }
+                            else if (m_chartType == ActiveView.ViewSmith)
+                            {
+                                if (features[FeatureNumberViewSmith] > 0)
+                                {
+                                    amxuj();
+                                }
+                                else
+                                {
+                                    strMissingLicText = "LIC_Title_viewSmith";
+                                }
+                            }
+                            else if (m_chartType == ActiveView.ViewPie3D)
+                            {
+                                if (features[FeatureNumberViewPie3D] > 0)
+                                {
+                                    amwxz = m_viewPie3D;
+                                    amxtn();
+                                }
+                                else
+                                {
+                                    strMissingLicText = "LIC_Title_viewPie3D";
+                                }
+                            }
+                            m_rd.amwcm(false);//There shouldnt be anything to draw after this point
+                        }
+                    }
+
+                    //Check chart zoomrect state
+                    bool bZoomRectEnabled = m_rd.ZoomRectEnabled;
+                    // When amwyy is set on a 3D view, the overlay and notice are skipped here.
+                    // They are drawn only in the second pass below, and only if the first angdg
+                    // returns amtbr.
+                    if (!amwyy || m_chartType != ActiveView.View3D)
+                    {
+                        m_rd.angep();
+                        amxkm(bDrawMissingLic, m_iRenderingLicensePresent, status, strMissingLicText, bEvaluationText);
+                    }
+
+                    // The effect timer runs only while some drawing step in this pass set amwyx to
+                    // a nonzero value.
+                    if (amwyx == 0)
+                    {
+                        m_effectControllerTimer.Stop();
+                    }
+                    else
+                    {
+                        m_effectControllerTimer.Start();
+                    }
+
+                    bCantEdit = true;
+                    global::tasib eReturn = m_rd.angdg(amwyy || m_bTweakPresentsDisabled, false);
+                    if (amwyy && m_chartType == ActiveView.View3D && eReturn == global::tasib.amtbr)
+                    {
+                        m_rd.angde(true);
+                        m_rd.amwcm(1 < m_renderOptions.m_uiAntiAliasLevel);
+                        m_rd.anggs(
+                            new ElvaRo.RenderingDefinitions.RectangleRD(
+                            amxgg,
+                            amxgh,
+                            amwza - amxgg - amxgi,
+                            amwyz - amxgh - amxgj));
+                        m_rd.amwcm(false);
+                        m_rd.amwbl(); // clear to black before overlay
+                        //Draw the missing licence rendering bar
+                        amxrh();
+                        amxkm(bDrawMissingLic, m_iRenderingLicensePresent, status, strMissingLicText, bEvaluationText);
+                        eReturn = m_rd.angdg(m_bTweakPresentsDisabled, false);
+                        amwyy = false;
+                    }
+                    // Restore zoomrect values
+                    m_rd.ZoomRectEnabled = bZoomRectEnabled;
+
+                    if (eReturn == global::tasib.amtbr)  //There is no device-- should stop rendering  
+                    {
+                        amxbn = dcndz.amygh;
+                        amxmf();
+                    }
+                    else if (eReturn == global::tasib.amvfk)  //Device created object are lost, should be recreated and continue rendering
+                    {
+                        amxmf(); // continue rendering
+                    }
+                    else if (eReturn == global::tasib.amvfn)  //Device transition state, task not done, no problem but should continue rendering
+                    {
+                        amxmf(); // continue rendering
+                    }
+                    else if (eReturn == global::tasib.amvfj) //DRIVER REMOVAL -- try to reinitialize the engines
+                    {
+                        amxbn = dcndz.amyge;
+                        amxmf(); // continue rendering
+                    }
+                    else if (eReturn == global::tasib.amvfl) //Device lost, Continue rendering
+                    {
+                        amxbn = dcndz.amygg;
+                    }
+                    else if (eReturn == global::tasib.amvfm)
+                    {
+                        // amxbn is set to amygi again after amxor, so the state ends as amygi
+                        // whatever amxor assigns.
+                        amxbn = dcndz.amygi;
+                        amxor(base.ActualWidth, base.ActualHeight, true);
+                        amxbn = dcndz.amygi;
+                        amxmf(); // continue rendering
+                    }
+                    else if (eReturn == global::tasib.amvfo)     //Device lost, Continue rendering
+                    {
+                        // A result of amvfo maps to amyge when there is no device and to amygh
+                        // otherwise.
+                        if (m_rd == null)
+                        {
+                            amxbn = dcndz.amyge;
+                        }
+                        else
+                        {
+                            amxbn = dcndz.amygh;
+                        }
+                        amxmf(); // continue rendering
+                    }
+                    else if (eReturn != global::tasib.amtbr)
+                    {
+                        // amtbr is taken by the first branch, so any result not listed above ends
+                        // up here. The catch below logs it as Unknown.
+                        throw new Exception("Unkown.");
+                    }
+                }
+                catch (Exception ex)
+                {
+                    // Errors are logged here, and the pass continues: angad, event dispatch and
+                    // exports below still run.
+                    if (m_rd != null)
+                    {
+                        // bCantEdit is false only between angde(true) and the reset just before
+                        // angdg. So this cleanup call happens only for exceptions thrown while
+                        // drawing.
+                        if (false == bCantEdit)
+                        {
+                            m_rd.angdg(true, true);
+                        }
+                    }
+                    // A null reference on a device that is not ready (anfzu false) only calls
+                    // amxmf. In every other case, including m_rd being null, it is logged.
+                    if (ex is NullReferenceException)
+                    {
+                        if (m_rd != null && false == m_rd.anfzu())
+                        {
+                            amxmf();
+                        }
+                        else
+                        {
+                            amxpa(MessageSeverity.RecoverableError, MessageType.NullReference, ex.Source, ex.Message, ex.StackTrace, false, ex);
+                        }
+                    }
+                    else if (ex is SharpDX.SharpDXException)
+                    {
+                        SharpDX.SharpDXException se = ex as SharpDX.SharpDXException;
+                        SharpDX.CompilationException ce = ex as SharpDX.CompilationException;
+                        // A shader compilation failure and HRESULT 0x8007000E get their own
+                        // message types. Every SharpDX error ends with amxmf.
+                        if (ce != null)
+                        {
+                            amxpa(MessageSeverity.RecoverableError, MessageType.ShaderLoadingFailed, ce.Source, ce.Message, ex.StackTrace, false, ex);
+                        }
+                        else if (se != null && se.ResultCode == new SharpDX.Result(0x8007000Eu))
+                        {
+                            amxpa(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, se.Source, se.Message, ex.StackTrace, false, se);
+                        }
+                        else
+                        {
+                            amxpa(MessageSeverity.RecoverableError, MessageType.EngineReinitialization, ex.Source, C_ERROR_REINITIALIZATION + ex.Message, ex.StackTrace, false, ex);
+                        }
+                        amxmf();
+                    }
+                    else if (ex is global::tasoq)
+                    {
+                        amxpa(MessageSeverity.RecoverableError, MessageType.EngineReinitialization, ex.Source, C_ERROR_REINITIALIZATION + ex.Message, ex.StackTrace, false, ex);
+                        amxmf();
+                    }
+                    else
+                    {
+                        amxpa(MessageSeverity.RecoverableError, MessageType.Unknown, ex.Source, ex.Message, ex.StackTrace, false, ex);
+                    }
+                }
+
+                if (m_rd != null)
+                {
+                    try
+                    {
+                        m_rd.angad();
+                    }
+                    catch (Exception ex)
+                    {
+                        if (ex is SharpDX.SharpDXException)
+                        {
+                            amxmf();
+                        }
+                        else
+                        {
+                            if (amxbn != dcndz.amygi)
+                            {
+                                amxmf();
+                            }
+                        }
+                    }
+                }
+
+                #region Event handling
+                if (amwzm != null) //only if loadviewint is done
+                {
+                    bool bQueueNotEmpty = (amwzm.Count != 0);
+                    if (bQueueNotEmpty)
+                    {
+                        bool bDispatcherAccess = base.Dispatcher.CheckAccess();
+                        while (amwzm.Count != 0)
+                        {
+                            global::taspt removedEvent;
+                            lock (amwzm)
+                            {
+                                removedEvent = amwzm.Dequeue();
+                            }
+                            if (removedEvent.amvlo != null)
+                            {
+                                // On the dispatcher thread, handlers run synchronously in queue
+                                // order. Otherwise they are posted with BeginInvoke, and this pass
+                                // waits for them below.
+                                if (bDispatcherAccess)
+                                {
+                                    // we are already in STA, send directly
+                                    removedEvent.amvlo.DynamicInvoke(removedEvent.amvlp);
+                                }
+                                else
+                                {
+                                    base.Dispatcher.BeginInvoke(removedEvent.amvlo, removedEvent.amvlp);
+                                }
+                                //Hack for cursor value setter
+                                if (removedEvent.amvlp[0] is ElvaRo.WPF.ChartingMVVM.Views.ViewXY.LineSeriesCursor)
+                                {
+                                    // When the first argument is a LineSeriesCursor, the second is
+                                    // read as PositionChangedEventArgs. The cursor value is
+                                    // written through amynh only when it differs from NewValue.
+                                    ElvaRo.WPF.ChartingMVVM.Views.ViewXY.PositionChangedEventArgs positionArgs = removedEvent.amvlp[1] as ElvaRo.WPF.ChartingMVVM.Views.ViewXY.PositionChangedEventArgs;
+                                    if (positionArgs.Cursor.m_dXValue != positionArgs.NewValue)
+                                        positionArgs.Cursor.amynh(positionArgs.NewValue);
+                                }
+                            }
+                            else
+                            {
+                                // An entry without a delegate is dropped with a warning, and the
+                                // loop continues with the remaining entries.
+                                amxpa(MessageSeverity.Warning, MessageType.EventSystemError, this, "Invalid event elements in event list to raise. Check sequence in code.", "", false);
+                            }
+                        }
+                        if (!bDispatcherAccess)
+                        {
+                            // Off the dispatcher thread, a marker action is posted after the
+                            // events. BeginInvoke at the same priority runs in posting order, so
+                            // once amykn is signalled the queued handlers have run. After 10 s
+                            // this throws outside the try block and leaves RenderFrame.
+                            dcnem dispatcherSignal = new dcnem();
+                            dispatcherSignal.amykn = new System.Threading.ManualResetEvent(false);
+                            base.Dispatcher.BeginInvoke(new Action(dispatcherSignal.amyko));
+                            if (!dispatcherSignal.amykn.WaitOne(10000))
+                            {
+                                throw new Exception("Event precessing from STA in LightningChart timed out while raising.");
+                            }
+                            dispatcherSignal.amykn.Dispose();
+                        }
+                    }
+                }
+
+                if (m_bTimeredErrorPending)
+                {
+                    m_bTimeredErrorPending = false;
+                    // A pending timed error is passed to amxpm through amxaa after 1000 ms.
+                    amxiv(ref amxaa, new global::taspk(amxpm), 1000, false);
+                    amxaa.Start();
+                }
+
+                // Set/clear flags: 
+                lock (amxbh)
+                {
+                    if (amxbg == dcndy.amygd)
+                    {
+                        amxbg = dcndy.amyga;
+                    }
+                }
+                if (m_streamOutput != null)
+                {
+                    amxqu();
+                }
+                // amxbi is released before AfterRendering is raised, so a render started from a
+                // handler is not turned away by the guard check at the top.
+                if (amxbi.IsHeld)
+                {
+                    amxbi.Exit();
+                }
+
+                amxmg(amxev, new Object[] { this, new AfterRenderingEventArgs() { Chart = this } });
+                m_bTriggerGDIRender = false;
+                if (amwyb && amxdm != null)
+                {
+                    amxdm.Invoke();
+                }
+                #endregion
+                #region Exports
+                if (amxeq != null) // if export
+                {
+                    if (amxbi.IsHeld)
+                    {
+                        amxbi.Exit();
+                    }
+                    m_bWaitingForFrame = false;
+
+                    if (amxbg == dcndy.amygd)
+                    {
+                        amxbg = dcndy.amyga;
+                    }
+                    bool bFileFound = true;
+                    // When amygs is false no file is checked, and bFileFound stays true, so the
+                    // capture result depends only on bRenderDone.
+                    if (amxeq.amygs)
+                    {
+                        if (!amxeq.amygt)
+                        {
+                            amxel = SaveToFile(amxeq.amygu, amxeq.amygv);
+                        }
+                        else
+                        {
+                            // With amygt set, amxnm writes the file only for license kind amwkr.
+                            // bFileFound then reports whether the file exists.
+                            if (amwyn == global::tasnm.amwkr)
+                            {
+                                amxnm(amxeq.amygu);
+                            }
+                        }
+                        bFileFound = System.IO.File.Exists(amxeq.amygu);
+                    }
+                    if (m_viewXY != null)
+                    {
+                        if (m_viewXY.m_map != null)
+                        {
+                            m_viewXY.m_map.m_drawOptimization = amxeq.amygo;
+                        }
+                    }
+                    string savedFileNameForEventRaisal = amxeq.amygu;
+                    amxnc(amxeq.amuts, amxeq.amutt, amxeq.amygp, amxeq.amygq, amxeq.amygr);
+                    if (amxey != null)
+                    {
+                        amxey(this, new CaptureEventArgs(bRenderDone && bFileFound, savedFileNameForEventRaisal, (bRenderDone ? null : "Chart render pass failed during export concluding.")));
+                    }
+                    return;
+                }
+                #endregion
+                // An incomplete frame reports a failed capture, and InvalidateVisual asks WPF for
+                // another render.
+                if (!bRenderDone)
+                {
+                    if (amxey != null)
+                    {
+                        amxey(this, new CaptureEventArgs(bRenderDone, null, "Chart render pass was interrupted before actual rendering during export function concluding."));
+                    }
+                    amwib(false);
+                    InvalidateVisual();
+                    return;
+                }
+                //done to prevent repeating the same frame
+                amxjw();
+                if (!amxch && amxdk != null)
+                {
+                    amxpb(amxcb, amxcc, amxcc.ToString(), amxce, amxcf, this, amxcd, amxcg, null);
+                }
+                amxec = false;
+                HighqualityFontConflictCheck();
+                // Frame time runs from the tick taken before the frame wait to the end of the
+                // pass, so an inline wait is included in it.
+                m_iLastFrameTime = GetTickDifference(GetTickCount(), iRenderDeviceUpdated);
+                amxdn++;
+                amxbl = false; //new invalidatevisual can occur
+            } while (false);
+
+            amwyd = false;
+            m_bWaitingForFrame = false;
+
+            if (amxbg == dcndy.amygd) //prevent recursion,if last render threw an exception
+            {
+                amxbg = dcndy.amyga;
+            }
+
+            if (amxbi.IsHeld)
+            {
+                amxbi.Exit();
+            }
+
+            //If xy view is rendering, run global overlay
+            if (m_chartType == ActiveView.ViewXY)
+            {
+                // amxpl runs for XY views after every pass that reaches the end of the loop,
+                // including passes that broke out early. The returns inside the loop and the early
+                // returns at the top skip it.
+                amxpl();
+            }
+        }
+
+        private int GetTickCount()
+        {
+            return Environment.TickCount;
+        }
+        /// <summary>
+        /// Gives the difference between two Environment.TickCount readings, which wrap from
+        /// Int32.MaxValue to Int32.MinValue. Ticks with the same sign are subtracted directly. With
+        /// tickA = Int32.MinValue + 10 and tickB = Int32.MaxValue - 5, the second branch returns 10
+        /// + 5 = 15. With tickA = 100 and tickB = -50, the last branch returns 150.
+        /// </summary>
+        private int GetTickDifference(int tickA, int tickB)
+        {
+            if ((tickA >= 0 && tickB >= 0) || (tickA <= 0 && tickB <= 0))
+                return tickA - tickB;
+            else if (tickA < 0)
+                return (tickA - System.Int32.MinValue) + (System.Int32.MaxValue - tickB);
+            else
+                return (tickA - tickB);
+
+        }
+        /// <summary>
+        /// Unlike the inline evaluation check in RenderFrame, this only raises the interval. With
+        /// anaay 10 and amxct 33, framelimiter becomes 33; with anaay 50 it stays 50. framelimiter
+        /// keeps its incoming value when m_renderOptions is null.
+        /// </summary>
+        private void ApplyEvaluationFrameLimit(int device, int license, ref bool demo, ref int framelimiter, ref global::tasne capinterval)
+        {
+            if (m_renderOptions != null)
+            {
+                framelimiter = m_renderOptions.anaay;
+            }
+            //If running on evaluation, use the evaluation frame limiter:
+            if (license == 1 && device == 2)
+            {
+                capinterval = amxcu;
+                if (framelimiter < amxct)
+                {
+                    framelimiter = amxct;
+                }
+                demo = true;
+            }
+        }
+        /// <summary>
+        /// The error text appears only after amwxu exceeds m_iEngineInitFailCountLimit. It is
+        /// created once and placed at (10, 10) on amxhn when amxhn exists. Below the limit, any
+        /// text already shown is removed.
+        /// </summary>
+        private void ShowEngineErrorIfNeeded()
+        {
+            if (amwxu > m_iEngineInitFailCountLimit)
+            {
+                if (m_tbEngineError == null)
+                {
+                    m_tbEngineError = new TextBlock();
+                    m_tbEngineError.Text = amwxv;
+                    if (amxhn != null)
+                    {
+                        amxhn.Children.Add(m_tbEngineError);
+                        Canvas.SetLeft(m_tbEngineError, 10);
+                        Canvas.SetTop(m_tbEngineError, 10);
+                    }
+                    m_tbEngineError.Visibility = Visibility.Visible;
+                }
+            }
+            else
+            {
+                RemoveEngineErrorText();
+            }
+        }
+        private void RemoveEngineErrorText()
+        {
+            if (null != m_tbEngineError)
+            {
+                if (amxhn != null)
+                {
+                    amxhn.Children.Remove(m_tbEngineError);
+                }
+                m_tbEngineError = null;
+            }
+        }
+        /// <summary>
+        /// This warns once for each stretch in which the condition holds. amxdo is cleared when the
+        /// condition stops holding, so the next occurrence warns again. The condition is high font
+        /// quality, a background fill with alpha 0, and amxck equal to FeatureNumberViewPie3D.
+        /// </summary>
+        public void HighqualityFontConflictCheck()
+        {
+            if (m_renderOptions != null && m_renderOptions.m_fontsQuality == FontsRenderingQuality.High && m_fillBackground != null && m_fillBackground.amvlw.A == 0 && amxck == FeatureNumberViewPie3D)
+            {
+                if (!amxdo)
+                {
+                    amxpa(MessageSeverity.Warning, MessageType.InvalidPropertySetting, this, "Using 3D:s might cause errors with high quality font and transparent background.\r\nHigh quality font disabled automatically.", "", false);
+                    amxdo = true;
+                }
+            }
+            else
+            {
+                amxdo = false;
+            }
+        }
+        /// <summary>
+        /// amxku runs first. The size is scaled by amxbu and amxbv and truncated: a width of 401
+        /// with a factor of 1.25 gives 501.25, stored as 501.
+        /// </summary>
+        internal void UpdateRenderSize(double width, double height)
+        {
+            amxku();
+            amwza = (int)((double)(width) * amxbu); // This screen metrics scaling step is what we want.
+            amwyz = (int)((double)(height) * amxbv);
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,783 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Documents;
+using System.Windows.Media;
+
+using System.Timers;
+
+using System.Drawing;
+
+using System.Drawing.Drawing2D;
+using System.Windows.Media.Effects;
+
+using ElvaRo.WPF.ChartingMVVM.Axes;
+using ElvaRo.RenderingDefinitions;
+using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
+using ElvaRo.WPF.ChartingMVVM.SeriesXY;
+using ElvaRo.WPF.ChartingMVVM.Views;
+using ElvaRo.WPF.ChartingMVVM.Titles;
+
+namespace ElvaRo.WPF.ChartingMVVM
+{
+	/// <summary>   Main chart control. Use this control for adding displayable content into a WPF based interface. </summary>
+    public sealed partial class LightningChart : System.Windows.Controls.ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
+    {
+        private tasjw CreateYAxisTitleRenderInfo(AxisY axis, AxisYTitle title, int axisPosition, float top, float bottom, ref List<tasjw> renderInfos)
+		{
+			float titleY;
+			int titleX;
+			Alignment alignVertical;
+			// Vertical alignment is mirrored. Top anchors at the top edge with Far alignment, and
+			// Bottom anchors at the bottom edge with Near. With Center, top 40 and bottom 300 give
+			// titleY 170.
+			if (title.m_enumVertAlign == YAxisTitleAlignmentVertical.Top)
+			{
+				titleY = top;
+				alignVertical = Alignment.Far;
+			}
+			else if (title.m_enumVertAlign == YAxisTitleAlignmentVertical.Center)
+			{
+				titleY = (top + bottom) / 2.0f;
+				alignVertical = Alignment.Center;
+			}
+			else if (title.m_enumVertAlign == YAxisTitleAlignmentVertical.Bottom)
+			{
+				titleY = bottom;
+				alignVertical = Alignment.Near;
+			}
+			else
+			{
+				// Any other vertical alignment anchors the title at a data value converted to a
+				// screen Y through the axis.
+				titleY = axis.anapc(title.m_dAlignToValue);
+				alignVertical = Alignment.Center;
+			}
+			Alignment alignHorizontal;
+			if (title.m_enumHorizAlign == YAxisTitleAlignmentHorizontal.Left)
+			{
+				titleX = axisPosition - title.m_iDistanceFromAxis;
+				alignHorizontal = Alignment.Near;
+			}
+			else if (title.m_enumHorizAlign == YAxisTitleAlignmentHorizontal.Center)
+			{
+				titleX = axisPosition;
+				alignHorizontal = Alignment.Center;
+			}
+			else
+			{
+				titleX = axisPosition + title.m_iDistanceFromAxis;
+				alignHorizontal = Alignment.Far;
+			}
+			// Adding 0.5 before the cast rounds half up for non-negative coordinates, so 169.5
+			// becomes 170.
+			PointFloat position = new PointFloat(titleX, (int)(titleY + 0.5f));
+			// The text size must be measured before CalculateTitlePosition, because that method
+			// centres the title by subtracting half of amvlr.Width.
+			if (title.amzco)
+			{
+				title.amvlr = amxcp(title.m_strTitleText, title.amuxw);
+				position = CalculateTitlePosition(title, ref alignVertical, ref alignHorizontal);
+			}
+			tasjw renderInfo = new tasjw(axis, title, title.m_strTitleText,
+			position,
+			title.amuxw, title.amvlw,
+			(tasim)alignHorizontal, 
+			(tasim)alignVertical, 
+			title.m_dAngle, ref title.amvlr);
+            renderInfo.amvma = amxcp(title.m_strTitleText, title.amuxw);
+			// Shadow entries are appended before the title entry, so the title always follows its
+			// shadows in the list.
+			renderInfos.AddRange(title.m_shadow.amzru(renderInfo));
+			renderInfos.Add(renderInfo);
+			return renderInfo;
+		}
+
+		/// <summary>
+		/// Vertical alignment always comes back as Center. Horizontal alignment becomes Center for
+		/// rotated titles and Far otherwise. Unless ChartTools.amyov holds for amzcn.X, the stored
+		/// position is replaced by one derived from amzcn.
+		/// </summary>
+		private PointFloat CalculateTitlePosition(BorderedFilledTitle title, ref Alignment alignVertical, ref Alignment alignHorizontal)
+		{
+			alignVertical = Alignment.Center;
+			PointFloat position;
+			position = new PointFloat(title.amzbx + title.amzbz, 
+			                        title.amzby + title.amzca);
+			if (!ChartTools.amyov(title.amzcn.X))
+			{
+			  	// This is a fraction of the height above the bottom margin. With height 600,
+			  	// bottom margin 50 and amzcf 0.5, the value is 275.
+			  	float positionY = (amwyz - m_viewXY.m_iMarginBottom) * title.amzcf;
+            	AxisX axisX = null;
+				if (m_viewXY.m_listXAxes != null && m_viewXY.m_listXAxes.Count > 0)
+				{
+				    axisX = m_viewXY.m_listXAxes[0];
+				}
+				bool lockAutoPosition = false;
+				if (title.amynb is SeriesBaseXY)
+				{
+				    SeriesBaseXY series = (title.amynb as SeriesBaseXY);
+					if (series.amzcp != null)
+					{
+					    axisX = series.amzcp;
+					}
+					if (axisX == null)
+					{
+					    // A series title with no X axis to map through is placed at the default
+					    // point.
+					    return default(PointFloat);
+					}
+					if (series.amzcq != null)
+					{
+					    positionY = series.amzcq.anapc(title.amzcn.Y);
+					}
+					else
+					{
+					    // A series title with no amzcq axis is also placed at the default point.
+					    return default(PointFloat);
+					}
+					if (title is SeriesTitle)
+					{
+					    lockAutoPosition = ((title as SeriesTitle).m_bLockAutoPosition);
+					}
+					else if (title is PolygonSeriesTitle)
+					{
+					    lockAutoPosition = ((title as PolygonSeriesTitle).m_bLockAutoPosition);
+					}
+				}
+				if (lockAutoPosition)
+				{
+				    // The title is centred on the data X. With the axis at 400 and a width of 80,
+				    // X is 360.
+				    position = new PointFloat(axisX.anapc(title.amzcn.X, false, null) - title.amvlr.Width / 2, positionY);
+				}
+				else if (title.amzcc)
+				{
+				    // The title sits in the left margin at fraction amzcb of its width. With
+				    // margin 60, amzcb 0.5 and width 40, X is 10.
+				    position = new PointFloat(title.amzcb * m_viewXY.m_iMarginLeft - title.amvlr.Width / 2, positionY);
+				}
+				else if (title.amzcd)
+				{
+					// The same fraction is measured inside the right margin, starting where that
+					// margin begins.
+					position = new PointFloat(amwza - m_viewXY.m_iMarginRight 
+					                        + title.amzcb * m_viewXY.m_iMarginRight - title.amvlr.Width / 2, 
+					                        positionY);
+				}
+				else
+				{
+					if (m_viewXY.m_listYAxes != null && m_viewXY.m_listYAxes.Count > 0)
+				    {
+				        positionY = m_viewXY.m_listYAxes[0].anapc(title.amzcn.Y);
+				    }
+				    position = new PointFloat(axisX.anapc(title.amzcn.X, false, null) - title.amvlr.Width / 2, positionY);
+
+				}
+			}
+			
+			// Any angle that is not a whole number of turns shifts X by half the width and centres
+			// the text. With width 40, X moves 20 right. Because C# % keeps the sign, -360 also
+			// counts as unrotated.
+			if (title.m_dAngle % 360 != 0)
+			{
+				position.X += (float)(title.amvlr.Width / 2);
+				alignHorizontal = Alignment.Center;
+			}
+			else
+			{
+				alignHorizontal = Alignment.Far;
+			}
+			// amwyx grows by one for each title being dragged in this pass.
+			if (title.amzbq == UserInteractiveObject.InteractionState.Drag)
+			{
+				amwyx++;
+			}
+			return position;
+		}
+		
+		/// <summary>
+		/// Points are consumed in pairs, and each pair becomes a segment spanning the plot area
+		/// between the margins. A vertical pair keeps its X values and runs from the top margin to
+		/// the height minus the bottom margin. For example, height 500 with margins 20 and 30 gives
+		/// Y 20 to 470. Null input, or fewer than two points, returns null.
+		/// </summary>
+		private PointFloat[] CreateFullSpanLinePoints(PointFloat[] points, bool vertical)
+		{
+			if (points == null)
+			{
+				return null;
+			}
+			int count = points.Length;
+			float start = 0, end = 0;
+			if (vertical)
+			{
+				start = m_viewXY.m_iMarginTop;
+				end = amwyz - m_viewXY.m_iMarginBottom;
+			}
+			else
+			{
+				start = m_viewXY.m_iMarginLeft;
+				end = amwza - m_viewXY.m_iMarginRight;
+			}
+			int lineCount = count / 2;
+			PointFloat[] result = null;
+			if (lineCount != 0)
+			{
+				result = new PointFloat[lineCount * 2];
+				int resultIndex = 0; 
+				for (int index = 0; index < count; index += 2)
+				{
+					if (vertical)
+					{
+						result[resultIndex].X = points[index].X;
+						result[resultIndex++].Y = start;
+						result[resultIndex].X = points[index + 1].X;
+						result[resultIndex++].Y = end;
+					}
+					else
+					{
+						result[resultIndex].X = start;
+						result[resultIndex++].Y = points[index].Y;
+						result[resultIndex].X = end;
+						result[resultIndex++].Y = points[index + 1].Y;
+					}
+				}
+			}
+			return result;
+		}
+		
+
+		
+
+		private void RenderMiniScale(AxisY axisY, float graphTop, float graphBottom, int offsetX, int offsetY, ref List<tasjw> renderInfos)
+		{
+			AxisX axisX = (m_viewXY.m_listXAxes != null) ? m_viewXY.m_listXAxes[0] : null;
+            
+            // When either format string is empty, both step sizes are recomputed from half the
+            // preferred width and height and rounded to the nearest 1-2 or 1-5 multiple. The same
+            // calls fill anajf and anajg, so this block runs again only after one of them is
+            // cleared.
+            if (string.IsNullOrEmpty(axisY.m_miniScale.anajf) || string.IsNullOrEmpty(axisY.m_miniScale.anajg))
+			{ // One of them is not properly set. 
+			  // Start user friendly calculation of the mini scale, so that it covers the optimal range but has nice user-friendly values. 
+				axisY.m_miniScale.anajb = m_viewXY.anapi(axisX, (int)axisY.m_miniScale.m_preferredSize.m_dWidth / 2, (int)(0), -1, -1);
+				axisY.m_miniScale.anajc = m_viewXY.anapi(axisY, (int)(0), (int)axisY.m_miniScale.m_preferredSize.m_dHeight / 2, -1, -1);
+				// The Y step can come back negative, and only its magnitude is used.
+				if (axisY.m_miniScale.anajc < 0)
+				{
+				    axisY.m_miniScale.anajc = -axisY.m_miniScale.anajc;
+				}
+				axisY.m_miniScale.anajd = AxisBase.CalculateUserFriendlyScaleRange(axisY.m_miniScale.anajb, out axisY.m_miniScale.anajf, UserFriendlyScaleCalcCondition.Nearest, (ScaleMultipleFlags.Scale_1_2 | ScaleMultipleFlags.Scale_1_5));
+				axisY.m_miniScale.anaje = AxisBase.CalculateUserFriendlyScaleRange(axisY.m_miniScale.anajc, out axisY.m_miniScale.anajg, UserFriendlyScaleCalcCondition.Nearest, (ScaleMultipleFlags.Scale_1_2 | ScaleMultipleFlags.Scale_1_5));
+			}
+			// The pixel length of a step is the distance between the screen positions of the step
+			// value and zero. For example, if 0 maps to 300 and 10 maps to 250, the height is 50.
+			// The sign depends on axis direction, so only the magnitude is kept.
+			int scaleWidth = (int)(axisX.anapc(axisY.m_miniScale.anajd, false, null) - axisX.anapc(0, false, null));
+			int scaleHeight = (int)(axisY.anapc(axisY.m_miniScale.anaje) - axisY.anapc(0));
+
+            if (scaleWidth < 0)
+			{
+			    scaleWidth = -scaleWidth;
+			}
+			if (scaleHeight < 0)
+			{
+			    scaleHeight = -scaleHeight;
+			}
+			int scaleX = 0; float scaleY = 0;
+			if (ChartTools.amyov(axisY.m_miniScale.anajh))
+			{
+				if (axisY.m_miniScale.m_enumHorizAlign == AlignmentHorizontal.Left)
+				{
+					if (axisY.m_miniScale.m_enumHorizAlign == AlignmentHorizontal.Left)
+					{
+						scaleX = m_viewXY.m_iMarginLeft + axisY.m_miniScale.m_offset.X;
+					}
+					else if (axisY.m_miniScale.m_enumHorizAlign == AlignmentHorizontal.Center)
+					{
+						scaleX = (m_viewXY.m_iMarginLeft+ amwza - m_viewXY.m_iMarginRight) / 2 
+						    + axisY.m_miniScale.m_offset.X - scaleWidth / 2;
+					}
+					else if (axisY.m_miniScale.m_enumHorizAlign == AlignmentHorizontal.Right)
+					{
+						scaleX = amwza - m_viewXY.m_iMarginRight + axisY.m_miniScale.m_offset.X - scaleWidth;
+					}
+					scaleX += offsetX;
+				}
+				else
+				{
+					scaleX = (int)axisX.anapc(axisY.m_miniScale.anajh, false, null);
+				}
+				scaleX += offsetX;
+			}
+			else
+			{
+				scaleX = (int)axisX.anapc(axisY.m_miniScale.anajh, false, null);
+			}
+			if (ChartTools.amyov(axisY.m_miniScale.anaji))
+			{
+				if (axisY.m_miniScale.m_enumVertAlign == AlignmentVertical.Top)
+				{
+					if (axisY.m_miniScale.m_enumVertAlign == AlignmentVertical.Top)
+					{
+						scaleY = graphTop + axisY.m_miniScale.m_offset.Y;
+					}
+					else if (axisY.m_miniScale.m_enumVertAlign == AlignmentVertical.Center)
+					{
+						scaleY = (graphTop + graphBottom) / 2 + axisY.m_miniScale.m_offset.Y - scaleHeight / 2;
+					}
+					else if (axisY.m_miniScale.m_enumVertAlign == AlignmentVertical.Bottom)
+					{
+						scaleY = graphBottom + axisY.m_miniScale.m_offset.Y - scaleHeight;
+					}
+					scaleY += offsetY;
+				}
+				else
+				{
+					scaleY = axisY.anapc(axisY.m_miniScale.anaji);
+				}
+				scaleX += offsetX;
+				scaleY += offsetY;
+			}
+			else
+			{
+				scaleY = axisY.anapc(axisY.m_miniScale.anaji);
+			}
+
+			// Ticks overhang the bar by tickLength on each side. A thickness of 3 gives a tickSize
+			// of 7.
+			int lineWidth = 1,
+			    tickLength = 2,
+			    tickSize = axisY.m_miniScale.m_iThickness + 2 * tickLength;
+			if (axisY.m_miniScale.m_bShowY)
+			{
+				if (axisY.m_scaleType == ScaleType.Logarithmic)
+				{
+					amxpa(MessageSeverity.Information, MessageType.InvalidLogAxisOperation, this, tastd.anfys(74028));
+				}
+				else
+				{
+					// The bar is shortened to leave room for the top tick line. In Center
+					// direction it is also shortened for the bottom tick line.
+					int barHeight = scaleHeight - lineWidth;
+					if (axisY.m_miniScale.m_enumDirection == VerticalDirection.Center)
+					{
+						barHeight -= lineWidth;
+					}
+					amxhg.amwbv(new RectangleRD(scaleX, scaleY + lineWidth, axisY.m_miniScale.m_iThickness, barHeight), axisY.m_miniScale.amvlw);
+					// The tick is centred on the bar. With thickness 3 and tickSize 7, integer
+					// division puts it at scaleX - 2.
+					amxhg.amwbv(new RectangleRD(scaleX - tickSize / 2 + axisY.m_miniScale.m_iThickness / 2, scaleY, tickSize, lineWidth), axisY.m_miniScale.amvlw);
+					int endTickWidth = tickLength;
+					// The end tick spans the full tickSize when no X bar joins it or in Center
+					// direction. Otherwise it spans only tickLength and meets the X bar.
+					if (!axisY.m_miniScale.m_bShowX || axisY.m_miniScale.Direction == VerticalDirection.Center)
+					{
+						endTickWidth = tickSize;
+					}
+					amxhg.amwbv(new RectangleRD(scaleX - tickSize / 2 + axisY.m_miniScale.m_iThickness / 2, scaleY + scaleHeight - lineWidth, endTickWidth, lineWidth), axisY.m_miniScale.amvlw);
+					
+					if (axisY.m_miniScale.m_labelY.m_bVisible)
+					{
+						String labelText = axisY.m_miniScale.anaje.ToString(axisY.m_miniScale.anajg) + tastd.anfys(74092) + axisY.m_units.m_strTitleText;
+						Alignment labelAlignVertical = Alignment.Center;
+						Alignment labelAlignHorizontal = Alignment.Near;
+						int labelX = scaleX - axisY.m_miniScale.m_labelY.m_iDistance;
+						float labelY = 0;
+						if (axisY.m_miniScale.m_labelY.m_enumAlign == Alignment.Near)
+						{
+							labelAlignVertical = Alignment.Far;
+							labelY = scaleY;
+						}
+						else if (axisY.m_miniScale.m_labelY.m_enumAlign == Alignment.Center)
+						{
+							labelAlignVertical = Alignment.Center;
+							labelY = scaleY + scaleHeight / 2;
+						}
+						else if (axisY.m_miniScale.m_labelY.m_enumAlign == Alignment.Far)
+						{
+							labelAlignVertical = Alignment.Near;
+							labelY = scaleY + scaleHeight;
+						}
+						taskh labelFont = axisY.m_miniScale.m_labelY.amuxw;
+						tasjw labelInfo = new tasjw(axisY.m_miniScale.m_labelY, null, labelText,
+						                                               new PointFloat(labelX, labelY), labelFont,
+						                                               axisY.m_miniScale.m_labelY.amvlw, (tasim)labelAlignHorizontal, (tasim)labelAlignVertical,
+						                                               axisY.m_miniScale.m_labelY.m_dAngle,
+						                                               ref axisY.m_miniScale.m_labelY.amvlr);
+						renderInfos.AddRange(axisY.m_miniScale.m_labelY.m_shadow.amzru(labelInfo));
+						renderInfos.Add(labelInfo);
+						// The measured label size gives the background rectangle, centred on the
+						// point amxqe returns for the label.
+						axisY.m_miniScale.m_labelY.amvlr = amxcp(labelText, axisY.m_miniScale.m_labelY.amuxw);
+                        PointFloat labelCenter = amxqe(labelInfo, amxcp);
+					    RectangleRD labelRect = new RectangleRD(labelCenter.X - axisY.m_miniScale.m_labelY.amvlr.Width / 2, labelCenter.Y - axisY.m_miniScale.m_labelY.amvlr.Height / 2, axisY.m_miniScale.m_labelY.amvlr.Width, axisY.m_miniScale.m_labelY.amvlr.Height);
+					    DrawRectangle(labelRect, new PointFloat(0.5f, 0.5f), axisY.m_miniScale.m_labelY.m_fill, false, RectangleRD.Empty, axisY.m_miniScale.m_labelY.m_dAngle, axisY.m_miniScale.m_labelY.m_border.m_style, (float)axisY.m_miniScale.m_labelY.m_border.m_dWidth, axisY.m_miniScale.m_labelY.m_border.amyme, axisY.m_miniScale.m_labelY.m_border.amymf);
+					}
+				}
+			}
+			if (axisY.m_miniScale.m_bShowX)
+			{
+			    if (axisX.m_scaleType == ScaleType.Logarithmic)
+			    {
+			        amxpa(MessageSeverity.Information, MessageType.InvalidLogAxisOperation, this, tastd.anfys(74094));
+			    }
+			    else
+			    {
+			        float barY = scaleY;
+			        bool drawStartTick = true;
+			        // In Center direction with the Y bar shown, the X bar runs through the middle
+			        // of the Y bar. Its start tick is dropped because the Y bar already marks that
+			        // end.
+			        if (axisY.m_miniScale.m_enumDirection == VerticalDirection.Center && axisY.m_miniScale.m_bShowY)
+			        {
+			            barY = scaleY + scaleHeight / 2 - axisY.m_miniScale.m_iThickness / 2;
+						drawStartTick = false;
+			        }
+			        else if (axisY.m_miniScale.m_enumDirection == VerticalDirection.Up)
+			        {
+			            // In Up direction the X bar lies along the bottom of the scale.
+			            barY = scaleY + scaleHeight - axisY.m_miniScale.m_iThickness;
+			        }
+			        int barWidth = scaleWidth - axisY.m_miniScale.m_iThickness - lineWidth;
+			        int barX = scaleX + axisY.m_miniScale.m_iThickness;
+			        float startTickY = scaleY + scaleHeight;
+			        int startTickHeight = tickLength;
+			        // Without a Y bar, the X bar starts one pixel in and gets full-size ticks at
+			        // both ends.
+			        if (!axisY.m_miniScale.m_bShowY)
+			        {
+			            barX = scaleX + lineWidth;
+			            barWidth = scaleWidth - 2 * lineWidth;
+			            startTickY = barY - tickSize / 2 + axisY.m_miniScale.m_iThickness / 2;
+			            startTickHeight = tickSize;
+			        }
+			        amxhg.amwbv(new RectangleRD(barX, barY, barWidth, axisY.m_miniScale.m_iThickness), axisY.m_miniScale.amvlw);
+			        if (drawStartTick)
+			        {
+			            amxhg.amwbv(new RectangleRD(scaleX, startTickY, lineWidth, startTickHeight), axisY.m_miniScale.amvlw);
+			        }
+			        amxhg.amwbv(new RectangleRD(scaleX + scaleWidth - lineWidth, barY - tickSize / 2 + axisY.m_miniScale.m_iThickness / 2, lineWidth, tickSize), axisY.m_miniScale.amvlw);
+			        
+			        if (axisY.m_miniScale.m_labelX.m_bVisible)
+			        {
+			            String labelText = axisY.m_miniScale.anajd.ToString(axisY.m_miniScale.anajf) + tastd.anfys(74092) + axisX.m_units.m_strTitleText;
+			            Alignment labelAlignVertical = axisY.m_miniScale.m_labelX.m_enumAlign;
+			            Alignment labelAlignHorizontal = Alignment.Center;
+			            int labelX = scaleX + scaleWidth / 2;
+			            float labelY = 0;
+			            if (axisY.m_miniScale.m_labelX.m_enumAlign == Alignment.Near)
+			            {
+			                labelY = barY - axisY.m_miniScale.m_labelX.m_iDistance;
+			            }
+			            else if (axisY.m_miniScale.m_labelX.m_enumAlign == Alignment.Center)
+			            {
+			                labelY = barY + axisY.m_miniScale.m_iThickness / 2;
+			            }
+			            else if (axisY.m_miniScale.m_labelX.m_enumAlign == Alignment.Far)
+			            {
+			                labelY = barY + axisY.m_miniScale.m_iThickness + axisY.m_miniScale.m_labelX.m_iDistance;
+			            }
+			            taskh labelFont = axisY.m_miniScale.m_labelX.amuxw;
+			            tasjw labelInfo = new tasjw(axisY.m_miniScale.m_labelX, null, labelText,
+			                                                           new PointFloat(labelX, labelY), labelFont,
+			                                                           axisY.m_miniScale.m_labelX.amvlw, (tasim)labelAlignHorizontal, (tasim)labelAlignVertical,
+			                                                           axisY.m_miniScale.m_labelX.m_dAngle,
+			                                                           ref axisY.m_miniScale.m_labelX.amvlr);
+			            renderInfos.AddRange(axisY.m_miniScale.m_labelX.m_shadow.amzru(labelInfo));
+			            renderInfos.Add(labelInfo);
+			            axisY.m_miniScale.m_labelX.amvlr = amxhg.amwcd(labelText, axisY.m_miniScale.m_labelX.amuxw);
+                        PointFloat labelCenter = amxqe(labelInfo, amxcp);
+					    RectangleRD labelRect = new RectangleRD(labelCenter.X - axisY.m_miniScale.m_labelX.amvlr.Width / 2, labelCenter.Y - axisY.m_miniScale.m_labelX.amvlr.Height / 2, axisY.m_miniScale.m_labelX.amvlr.Width, axisY.m_miniScale.m_labelX.amvlr.Height);
+					    DrawRectangle(labelRect, new PointFloat(0.5f, 0.5f), axisY.m_miniScale.m_labelX.m_fill, false, RectangleRD.Empty, axisY.m_miniScale.m_labelX.m_dAngle, axisY.m_miniScale.m_labelX.m_border.m_style, (float)axisY.m_miniScale.m_labelX.m_border.m_dWidth, axisY.m_miniScale.m_labelX.m_border.amyme, axisY.m_miniScale.m_labelX.m_border.amymf);
+					}
+				}
+			}
+		}
+		
+		/// <summary>
+		/// Nothing is drawn without a renderer, or when there is neither a fill nor a visible
+		/// border. When useClip is false, the clip in amxhk is what gets restored.
+		/// </summary>
+		internal void DrawRectangle(RectangleRD rect, PointFloat rotationCenter, Fill fill, bool useClip, RectangleRD clipRect, double angle, BorderType borderType, float borderWidth, ColorRD borderColor, ColorRD borderColor2)
+		{
+			if (amxhg == null)
+			{
+				return;
+			}
+			if (fill.m_enumStyle == RectFillStyle.None && (borderType == BorderType.None || borderWidth <= 0))
+			{
+				return;
+			}
+			RectangleRD previousClip = amxhk;
+			if (useClip)
+			{
+				previousClip = amxhg.amwbt();
+				amxhg.amwbu(clipRect);
+			}
+			if (fill.m_enumStyle != RectFillStyle.None)
+			{
+				RenderFill(rect, rotationCenter, (int)angle, fill, true);
+			}
+			SizeFloat size = new SizeFloat(rect.Width, rect.Height);
+			if (borderType != BorderType.None && 0 < borderWidth)
+			{
+				amxhg.amwbw(rect, 
+				            rotationCenter,
+                            angle,
+				            borderType, 
+				            borderWidth, 
+				            borderColor, 
+				            borderColor2);
+				// With an inner border, sub-pixel dimensions of the bitmap size are raised to 1.
+				// Width 0.4 and height 20 become 1 by 20.
+				if (borderType == BorderType.Inner)
+				{
+					if (rect.Width < 1 && rect.Height < 1)
+					{
+						size = new SizeFloat(1, 1);
+					}
+					else if (rect.Width < 1)
+					{
+						size = new SizeFloat(1, rect.Height);
+					}
+					else if (rect.Height < 1)
+					{
+						size = new SizeFloat(rect.Width, 1);
+					}
+				}
+			}
+			if (useClip)
+			{
+				amxhg.amwbu(previousClip);
+			}
+			// The bitmap texture is drawn after the fill and the border.
+			if (fill.m_enumStyle == RectFillStyle.Bitmap)
+			{
+				RectangleRD bitmapClip = RectangleRD.Empty;
+				if (useClip)
+				{
+					bitmapClip = amxhg.amwbt();
+					amxhg.amwbu(previousClip);
+				}
+				float borderInset = 0;
+				// An inner border insets the bitmap by the border width, keeping the texture
+				// inside the border.
+				if (borderType == BorderType.Inner)
+				{
+				    borderInset = borderWidth;
+				}
+				if (fill.m_bitmapFill.m_enumLayout == BitmapTextureLayout.Unchanged)
+				{
+					// The centre moves by the rotated offset of the rotation centre from the
+					// middle, truncated to whole pixels. For example, rotationCenter (0, 0.5) with
+					// width 100 at angle 0 moves the centre 50 to the right. Y is subtracted
+					// because offset Y grows upward.
+					PointFloat rectCenter = new PointFloat(rect.X + rect.Width / 2, rect.Y + rect.Height / 2);
+					PointFloat offset = new PointFloat((0.5f - rotationCenter.X) * rect.Width, (rotationCenter.Y - 0.5f) * rect.Height);
+					PointFloat rotatedOffset = MathRoutines.Rotate(new PointFloat(offset.X, offset.Y), 
+					                                       MathRoutines.DegreesAsRadians(angle));
+                    rectCenter.X += (int)rotatedOffset.X;
+                    rectCenter.Y -= (int)rotatedOffset.Y;
+                    amxhg.amwcg(new PointFloat(0.5f, 0.5f), 
+					                         rectCenter,
+					                         size,
+                                             fill.m_bitmapFill, angle, borderInset);
+				}
+				else
+				{
+                 	PointFloat rectCenter = new PointFloat(rect.X + rect.Width / 2, rect.Y + rect.Height / 2);
+					amxhg.amwcg(rotationCenter,
+					                     rectCenter,
+					                     size,
+                                         fill.m_bitmapFill,
+                                         angle, borderInset); 
+				}
+			    if (useClip)
+			    {
+			        amxhg.amwbu(bitmapClip);
+			    }
+			}
+		}
+
+
+        private void PrepareXAxis(AxisX axis)
+		{
+			
+		}
+
+		private void CompleteXAxis(AxisX axis)
+		{
+		}
+
+		private void DrawGraphBorder()
+		{
+		    LineStyle lineStyle = new LineStyle(null);
+		    lineStyle.amvlw = amwya.m_tbMarginBorder.anaba;
+			lineStyle.m_dWidth = 1; 
+			lineStyle.m_enumPattern = LinePattern.Solid;
+			lineStyle.m_enumAntiAliasing = LineAntialias.None;
+			lineStyle.amyyx = tasiw.amvim;
+			
+			// Points form pairs for the top, bottom, left and right edges. Right - 1 and Bottom -
+			// 1 keep the lines on the last pixel column and row inside the area.
+			PointFloat[] points = new PointFloat[] 
+			{
+				new PointFloat(m_viewXY.analx.Left, m_viewXY.analx.Top),
+				new PointFloat(m_viewXY.analx.Right - 1, m_viewXY.analx.Top),
+				new PointFloat(m_viewXY.analx.Left, m_viewXY.analx.Bottom - 1),
+				new PointFloat(m_viewXY.analx.Right - 1, m_viewXY.analx.Bottom - 1),
+				new PointFloat(m_viewXY.analx.Left, m_viewXY.analx.Top),
+				new PointFloat(m_viewXY.analx.Left, m_viewXY.analx.Bottom - 1),
+				new PointFloat(m_viewXY.analx.Right - 1, m_viewXY.analx.Top),
+				new PointFloat(m_viewXY.analx.Right - 1, m_viewXY.analx.Bottom - 1),
+			};
+		    amxhg.amwbf(amxhg.amwbp(points, true, lineStyle, false), true);
+            // The temporary line style is disposed once the lines are drawn.
+            lineStyle.Dispose();
+		}
+
+		private void DrawGraphBackground()
+		{
+			FillRectangle(new RectangleRD(m_viewXY.analx.X, m_viewXY.analx.Y, m_viewXY.analx.Width, m_viewXY.analx.Height), m_viewXY.m_fillGraph, true);
+		}
+
+		private void DrawChartBackground()
+		{
+			if (m_fillBackground != null)
+			{
+				RectangleRD chartRect = new RectangleRD(0, 0, amwza, amwyz); 
+				// The fill starts one pixel before the origin. For a width of 800 it covers -1
+				// through 800.
+				RectangleRD fillRect = new RectangleRD(-1, -1, (int)(chartRect.Width + 1), (int)(chartRect.Height + 1));
+				RectangleRD savedGraphRect = new RectangleRD(m_viewXY.analy.X, m_viewXY.analy.Y, m_viewXY.analy.Width, m_viewXY.analy.Height);
+				// In amwko mode the transform is reset, so amwzs is filled untransformed, and the
+				// transform is put back afterwards.
+				if (amwyn == tasnm.amwko)
+				{
+					System.Drawing.Drawing2D.Matrix transform = amxhg.amwal.Transform;
+					amxhg.amwal.ResetTransform();
+					FillRectangle(amwzs, m_fillBackground, false);
+					amxhg.amwal.Transform = transform;
+				}
+				else
+				{
+					FillRectangle(fillRect, m_fillBackground, false);
+				}
+				// analy is restored so the graph rectangle is the same after the background fill.
+				m_viewXY.analy = savedGraphRect;
+			}
+		}
+
+		/// <summary>
+		/// Does nothing without a renderer, a fill, or a fill style. With clipToGraph the fill is
+		/// clipped to analy and the previous clip is restored afterwards.
+		/// </summary>
+		private void FillRectangle(RectangleRD rect, Fill fill, bool clipToGraph)
+		{
+			if (amxhg == null || fill == null)
+			{
+				return;
+			}
+			if (fill.m_enumStyle == RectFillStyle.None)
+			{
+				return;
+			}
+			RectangleRD previousClip = amxhk;
+			if (clipToGraph)
+			{
+				previousClip = amxhg.amwbt();
+				amxhg.amwbu(m_viewXY.analy);
+			}
+			PointFloat center = new PointFloat(0.5f, 0.5f);
+			RenderFill(rect, center, 0, fill, true);
+			if (clipToGraph)
+			{
+				amxhg.amwbu(previousClip);
+			}
+		}
+
+		/// <summary>
+		/// The brush centre is moved the same way as a bitmap with Unchanged layout. BottomToTop
+		/// passes amvlw as both colours, which gives a single-colour brush.
+		/// </summary>
+		private void RenderFill(RectangleRD rect, PointFloat rotationCenter, double angle, Fill fill, bool rotated)
+		{
+			PointFloat rectCenter = new PointFloat(rect.X + rect.Width / 2, rect.Y + rect.Height / 2);
+			float width = rect.Width;
+			float height = rect.Height;
+			PointFloat anchor = rotationCenter;
+			PointFloat offset = new PointFloat((0.5f - rotationCenter.X) * width, (rotationCenter.Y - 0.5f) * height);
+			PointFloat rotatedOffset = MathRoutines.Rotate(new PointFloat(offset.X, offset.Y),
+			                                       -MathRoutines.DegreesAsRadians(-angle));
+			rectCenter.X += (int)rotatedOffset.X;
+			rectCenter.Y -= (int)rotatedOffset.Y;
+			PointFloat gradientCenter = new PointFloat(0.5f, 0.5f);
+			tasmu brush = null;
+			double gradientDirection = fill.m_dGradientDirection % 360;
+			// Both angles are reduced modulo 360. Angle 30 with gradient 350 gives 20. Negative
+			// inputs keep their sign.
+			double totalDirection = (angle % 360 + gradientDirection) % 360;
+			if (rotated)
+			{
+				// The rectangle brush is used only for quarter-turn angles around the centre.
+				// Other cases get a brush built from the centre and size.
+				if (angle % 90 == 0 && anchor.X == 0.5 && anchor.Y == 0.5)
+				{
+					brush = amxhg.amwbr(rect, angle, fill.amvlw, fill.m_enumGradientFillType == GradientFillType.BottomToTop ? fill.amvlw : fill.amyxs, totalDirection);
+				}
+				else
+				{
+					brush = amxhg.amwbr(gradientCenter, rectCenter, width, height, (float)angle, fill.amvlw, fill.m_enumGradientFillType == GradientFillType.BottomToTop ? fill.amvlw : fill.amyxs);
+				}
+			}
+			else
+			{
+				brush = amxhg.amwbr(rect, 0, fill.amvlw, fill.m_enumGradientFillType == GradientFillType.BottomToTop ? fill.amvlw : fill.amyxs, totalDirection);
+			}
+			amxhg.amwbf(brush, true);
+		}
+
+		
+		/// <summary>
+		/// Does nothing unless at least one legend box is visible. analy is saved around the
+		/// per-box drawing, and the clip is reset to amxhk afterwards.
+		/// </summary>
+		private void DrawLegendBoxes()
+		{
+			if (m_viewXY.m_listLegendBoxes == null || m_viewXY.m_listLegendBoxes.Count < 1 || amxhg == null)
+			{
+				return;
+			}
+			bool anyVisible = false;
+			if (m_viewXY.m_listLegendBoxes != null)
+			{
+				foreach (LegendBoxXY legendBox in m_viewXY.m_listLegendBoxes)
+				{
+					if (legendBox.m_bVisible)
+					{
+						anyVisible = true;
+						break;	
+					}
+				}
+			}
+			if (!anyVisible)
+			{
+				return;
+			}
+			RectangleRD savedGraphRect = new RectangleRD(m_viewXY.analy.X, m_viewXY.analy.Y, m_viewXY.analy.Width, m_viewXY.analy.Height);
+			amxkz();
+			for (int index = 0; index < m_viewXY.m_listLegendBoxes.Count; index++)
+			{
+				amycx(index);
+			}
+			m_viewXY.analy = savedGraphRect;
+			amxhg.amwbu(amxhk);
+		}
+    }
+}

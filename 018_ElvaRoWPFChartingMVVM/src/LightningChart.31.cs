@@ -1,0 +1,466 @@
+namespace ElvaRo.WPF.ChartingMVVM
+{
+    using ElvaRo.RenderingDefinitions;
+    using ElvaRo.WPF.ChartingMVVM.Axes;
+    using ElvaRo.WPF.ChartingMVVM.SeriesXY;
+    using ElvaRo.WPF.ChartingMVVM.Titles;
+    using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
+    using System;
+    using System.Collections.Generic;
+    using System.Windows;
+    using System.Windows.Controls;
+    using System.Windows.Markup;
+
+    /// <summary>
+    /// Represents a chart component.
+    /// </summary>
+    public sealed partial class LightningChart : ContentControl, IChartNode, IChartNodeInt, IWeakEventListener, IDisposable, IComponentConnector
+    {
+        /// <summary> 
+        /// Renders the legend box.
+        /// </summary>
+        /// <param name="legendBoxIndex">The index of the legend box.</param>
+        private void amycx( int legendBoxIndex )
+        {
+            // An invisible box draws nothing at all, not even its frame.
+            LegendBoxXY legendBoxXY = m_viewXY.m_listLegendBoxes[ legendBoxIndex ];
+            if ( !legendBoxXY.m_bVisible )
+            {
+                return;
+            }
+
+            amxla( legendBoxXY );
+            int left = legendBoxXY.anahs.amvmf;
+            int top = legendBoxXY.anahs.amzlc;
+            // The stored offset is applied only when amzco is false and an offset exists.
+            // Otherwise the box stays at the position held in anahs.
+            if ( !legendBoxXY.amzco
+                && legendBoxXY.m_offset != null )
+            {
+                left += legendBoxXY.m_offset.X;
+                top += legendBoxXY.m_offset.Y;
+            }
+
+            // Contents start this far inside the box edge, which is the border width plus amzlf.
+            int inset = legendBoxXY.m_iBorderWidth + legendBoxXY.anahs.amzlf;
+            amxma( legendBoxXY, left, top, legendBoxXY.anahs.amzld, legendBoxXY.anahs.amzle, inset, true );
+            // With no series of either kind, only the frame drawn above appears.
+            if ( ( legendBoxXY.anahs.amzmg != null && legendBoxXY.anahs.amzmg.Count > 0 )
+                || ( legendBoxXY.anahs.amzmh != null && legendBoxXY.anahs.amzmh.Count > 0 ) )
+            {
+                // This stays true when no non-intensity series is shown in this box, including
+                // when only intensity series qualify. Only the horizontal layout passes it on; the
+                // vertical layout passes hasIntensitySeries in the same position.
+                bool noRegularSeries = true;
+                if ( legendBoxXY.anahs.amzmg != null )
+                {
+                    foreach ( SeriesBaseXY series in legendBoxXY.anahs.amzmg )
+                    {
+                        if ( !( series is IntensitySeriesBase ) )
+                        {
+                            if ( series.m_bShowInLegendBox && series.m_iLegendBoxIndex == legendBoxIndex )
+                            {
+                                noRegularSeries = false;
+                                break;
+                            }
+                        }
+                    }
+                }
+
+                // items and itemSources run in parallel but are not one-to-one. Header items
+                // (built with true as their last argument) have no source, so itemIndex and
+                // sourceIndex drift apart. For example, with two axes holding one series each,
+                // items is [H0, S0, H1, S1] while itemSources is [S0, S1].
+                List<global::taspu> items = new List<global::taspu>();
+                List<object> itemSources = new List<object>();
+                string title = "";
+                if ( legendBoxXY.m_enumCategorization == LegendBoxCategorization.SeriesType )
+                {
+                    amxzs( ref legendBoxXY.anahs, items, itemSources, legendBoxIndex );
+                }
+                else if ( legendBoxXY.m_enumCategorization == LegendBoxCategorization.YAxes )
+                {
+                    int axisIndex = 0;
+                    if ( m_viewXY.m_listYAxes != null )
+                    {
+                        IList<AxisY> yAxes = m_viewXY.m_listYAxes;
+                        foreach ( AxisY axisY in yAxes ?? global::tasph<AxisY>.amsyy )
+                        {
+                            // At most one header is added per axis, and only when some series on
+                            // that axis is shown in this box. The break prevents a second header
+                            // for the same axis.
+                            foreach ( SeriesBaseXY series in legendBoxXY.anahs.amzmg )
+                            {
+                                if ( axisIndex == series.m_iAssignYAxisIndex
+                                    && series.m_bShowInLegendBox && series.m_iLegendBoxIndex == legendBoxIndex )
+                                {
+                                    items.Add( new global::taspu( axisY.m_title.m_strTitleText, RectangleRD.Empty, true ) );
+                                    break;
+                                }
+                            }
+
+                            foreach ( SeriesBaseXY axisSeries in m_viewXY.GetSeriesOfAxisY( axisY ) )
+                            {
+                                if ( axisSeries.andce( out title )
+                                    && axisSeries.m_iLegendBoxIndex == legendBoxIndex
+                                    && axisSeries.m_iAssignYAxisIndex == axisIndex )
+                                {
+                                    items.Add( new global::taspu( title, RectangleRD.Empty, false ) );
+                                    itemSources.Add( axisSeries );
+                                }
+                            }
+
+                            // axisIndex is the axis's position in m_listYAxes and is compared
+                            // against each series' m_iAssignYAxisIndex, so it must advance once
+                            // per axis, including axes that produced no items.
+                            axisIndex++;
+                        }
+                    }
+
+                    // Intensity layers are appended after all axis groups with no header of their
+                    // own, each using the layer itself as its source.
+                    foreach ( PersistentSeriesRenderingLayerBase layer in m_viewXY.anama )
+                    {
+                        if ( layer is PersistentSeriesRenderingIntensityLayer )
+                        {
+                            PersistentSeriesRenderingIntensityLayer intensityLayer = layer as PersistentSeriesRenderingIntensityLayer;
+                            if ( intensityLayer.m_bShowTextInLegendBox )
+                            {
+                                items.Add( new global::taspu( intensityLayer.m_titleItem.m_strTitleText, RectangleRD.Empty, false ) );
+                                itemSources.Add( layer );
+                            }
+                        }
+                    }
+                }
+                else
+                {
+                    // With no categorization the list is flat: one entry per series that andce
+                    // accepts, followed by the intensity layers, with no headers.
+                    foreach ( SeriesBaseXY series in legendBoxXY.anahs.amzmg )
+                    {
+                        if ( series.andce( out title ) )
+                        {
+                            items.Add( new global::taspu(
+                                title,
+                                RectangleRD.Empty,
+                                false
+                            ) );
+                            itemSources.Add( series );
+                        }
+                    }
+
+                    foreach ( PersistentSeriesRenderingLayerBase layer in m_viewXY.anama )
+                    {
+                        if ( layer is PersistentSeriesRenderingIntensityLayer )
+                        {
+                            PersistentSeriesRenderingIntensityLayer intensityLayer = layer as PersistentSeriesRenderingIntensityLayer;
+                            if ( intensityLayer.m_bShowTextInLegendBox )
+                            {
+                                items.Add( new global::taspu( intensityLayer.m_titleItem.m_strTitleText, RectangleRD.Empty, false ) );
+                                itemSources.Add( layer );
+                            }
+                        }
+                    }
+                }
+
+                int itemIndex = 0;
+                int sourceIndex = 0;
+                bool hasIntensitySeries = legendBoxXY.anahs.amzmh != null && legendBoxXY.anahs.amzmh.Count > 0;
+                bool showIntensityScale = hasIntensitySeries && legendBoxXY.m_legendBoxIntensityScale.m_bVisible;
+                if ( legendBoxXY.m_layout == LegendBoxLayout.Vertical
+                    || legendBoxXY.m_layout == LegendBoxLayout.HorizontalRowSpan )
+                {
+                    int horizontalOffsetValue = legendBoxXY.m_horizontalScrollBar != null ? ( int )legendBoxXY.m_horizontalScrollBar.Value : 0;
+                    int verticalOffsetValue = legendBoxXY.m_verticalScrollBar != null ? ( int )legendBoxXY.m_verticalScrollBar.Value : 0;
+                    List<global::tasjw> renderItems = new List<global::tasjw>();
+                    // In the vertical layouts the inner index j advances first, which is the
+                    // reverse of the nesting used in the horizontal branch.
+                    for ( int i = 0; i < legendBoxXY.anahs.amzlg; i++ )
+                    {
+                        for ( int j = 0; j < legendBoxXY.anahs.amzli; j++ )
+                        {
+                            // Rendering stops as soon as either list runs out, so a header that
+                            // comes after the last source is not drawn. The break leaves only the
+                            // inner loop; each later pass of the outer loop breaks again at once.
+                            if ( itemIndex >= items.Count || sourceIndex >= itemSources.Count )
+                            {
+                                break;
+                            }
+
+                            bool advanceSource;
+                            if ( items[ itemIndex ].amzjf )
+                            {
+                                amxlp( legendBoxXY, left, top, j, i,
+                                    legendBoxXY.anahs.amzlj, legendBoxXY.anahs.amzlh, horizontalOffsetValue, verticalOffsetValue, inset, legendBoxXY.anahs.amzlw,
+                                    legendBoxXY.anahr, items, itemIndex, out advanceSource, renderItems );
+                            }
+                            else
+                            {
+                                advanceSource = true;
+                                object source = itemSources[ sourceIndex ];
+                                // Entries default to the box's own colour. Series and intensity
+                                // layers override it only when m_bUseSeriesTitlesColors is set.
+                                ColorRD baseColor = legendBoxXY.amzva;
+                                if ( legendBoxXY.m_bUseSeriesTitlesColors )
+                                {
+                                    if (source is SeriesBaseXY sourceSeries)
+                                    {
+                                        baseColor = sourceSeries.angmx();
+                                    }
+                                    else if (source is PersistentSeriesRenderingIntensityLayer sourceLayer)
+                                    {
+                                        baseColor = sourceLayer.m_titleItem.amvlw;
+                                    }
+                                }
+
+                                amxld( legendBoxXY, left, top, inset, horizontalOffsetValue, verticalOffsetValue,
+                                    i, j, legendBoxXY.anahs.amzlh, legendBoxXY.anahs.amzlj, legendBoxXY.anahs.amzlk,
+                                    showIntensityScale, hasIntensitySeries,
+                                    out var checkboxX, out var checkboxY, out var itemX, out var itemY, out var symbolX, out var symbolY, out var scaleX, out var scaleY, ref legendBoxXY.anahs.amzma );
+                                // Only grid and mesh intensity series get a colour scale. Any
+                                // other source, including other intensity series types, is drawn
+                                // as a regular entry through amydr.
+                                if ( source is IntensityGridSeries || source is IntensityMeshSeries )
+                                {
+                                    IntensitySeriesBase intensitySeries = source as IntensitySeriesBase;
+                                    amydh( scaleX, scaleY, itemX, itemY, intensitySeries, legendBoxXY.anahs.amzlx, intensitySeries.m_bVisible, intensitySeries.m_bShowInLegendBox, intensitySeries.m_contourLineStyle.m_dWidth, intensitySeries.ancmn, IntensityMeshSeries.ancll( intensitySeries ), intensitySeries.m_title, intensitySeries.m_palette, intensitySeries.m_strLegendBoxValuesFormat, intensitySeries.m_strUnitsText, 4, legendBoxXY.anahs.amzll, ref legendBoxXY.anahs.amzma, ref legendBoxXY.anahs.amzmb, ref legendBoxXY.anahs.amzmc, items, renderItems, legendBoxXY );
+                                }
+                                else if ( source is PersistentSeriesRenderingIntensityLayer )
+                                {
+                                    PersistentSeriesRenderingIntensityLayer intensityLayer = source as PersistentSeriesRenderingIntensityLayer;
+                                    // Layers have no visibility flag, contour width or fill style
+                                    // of their own, so fixed values stand in for those series
+                                    // properties.
+                                    amydh( scaleX, scaleY, itemX, itemY, intensityLayer, legendBoxXY.anahs.amzlx, true, intensityLayer.m_bShowTextInLegendBox, 0.0, ColorRD.White, SurfaceFillStyle.PalettedByY, intensityLayer.m_titleItem.anbyr, intensityLayer.m_palette, intensityLayer.m_strLegendBoxValuesFormat, intensityLayer.m_strUnitsText, 4, legendBoxXY.anahs.amzll, ref legendBoxXY.anahs.amzma, ref legendBoxXY.anahs.amzmb, ref legendBoxXY.anahs.amzmc, items, renderItems, legendBoxXY );
+                                }
+                                else
+                                {
+                                    amydr( legendBoxXY, source as SeriesBaseXY, items[ itemIndex ].amvlq, baseColor,
+                                        legendBoxXY.anahs.amzlx, itemX, itemY, legendBoxXY.amzvu, symbolX, symbolY,
+                                        legendBoxXY.amzvf, legendBoxXY.amzvg, checkboxX, checkboxY, legendBoxXY.m_bShowCheckboxes, ref renderItems );
+                                }
+                            }
+
+                            // Only entries consume a source, and headers never do. This keeps
+                            // sourceIndex pointing at the source that belongs to items[itemIndex].
+                            if ( advanceSource )
+                            {
+                                sourceIndex++;
+                            }
+
+                            itemIndex++;
+                        }
+                    }
+
+                    // The batch is drawn clipped to the box's area, and the previous clip is
+                    // restored afterwards. An empty or zero-sized area skips drawing, but the
+                    // items are still disposed below.
+                    RectangleRD renderedRect = amxzu( legendBoxXY, true );
+                    if ( renderedRect.Height > 0f && renderedRect.Width > 0f )
+                    {
+                        RectangleRD previousClip = amxhg.amwbt();
+                        amxhg.amwbu( renderedRect );
+                        amxhg.amwbs( renderItems );
+                        amxhg.amwbu( previousClip );
+                    }
+
+                    // renderItems holds disposable items created for this pass only, so they are
+                    // released on every path.
+                    ExtensionsClass.DisposeAllAndClear<global::tasjw>( renderItems );
+                }
+                else
+                {
+                    int horizontalOffsetValue = legendBoxXY.m_horizontalScrollBar != null ? ( int )legendBoxXY.m_horizontalScrollBar.Value : 0;
+                    int verticalOffsetValue = legendBoxXY.m_verticalScrollBar != null ? ( int )legendBoxXY.m_verticalScrollBar.Value : 0;
+                    List<global::tasjw> renderItems = new List<global::tasjw>();
+                    // Here k steps along X by amzlj and l steps along Y by amzlh. Because l is the
+                    // inner loop, the grid fills column by column.
+                    for ( int k = 0; k < legendBoxXY.anahs.amzli; k++ )
+                    {
+                        for ( int l = 0; l < legendBoxXY.anahs.amzlg; l++ )
+                        {
+                            if ( itemIndex >= items.Count || sourceIndex >= itemSources.Count )
+                            {
+                                break;
+                            }
+
+                            bool advanceSource;
+                            if ( items[ itemIndex ].amvlq != null && items[ itemIndex ].amvlq.Length > 0 && items[ itemIndex ].amzjf )
+                            {
+                                //TITLE ITEM
+                                advanceSource = false;
+                                string itemText = "";
+                                if ( items[ itemIndex ].amvlq != null )
+                                {
+                                    itemText = ( items[ itemIndex ].amvlq ?? "" );
+                                }
+
+                                // Example: left 100, inset 5, k 2, amzlj 80 and scroll 30 give 100
+                                // + 5 + 160 - 30 = 235.
+                                int textX = left + inset + k * legendBoxXY.anahs.amzlj - horizontalOffsetValue;
+                                int textY = top + inset + l * legendBoxXY.anahs.amzlh - verticalOffsetValue;
+                                RectangleRD textBounds = amxcp.Invoke( itemText, legendBoxXY.anahs.amzlw );
+                                RectangleRD clippedBounds = new RectangleRD( textX, textY, textBounds.Width, textBounds.Height );
+                                // A false result means the text lies outside the box and is
+                                // skipped. Because bDoNotModify is false, clippedBounds may come
+                                // back narrowed to the visible part.
+                                if ( amxzt( legendBoxXY, ref clippedBounds, bDoNotModify: false ) )
+                                {
+                                    //Shorten the text to fit into the boundaries
+                                    if ( clippedBounds.Width < textBounds.Width )
+                                    {
+                                        amxzr( ref itemText, legendBoxXY.anahs.amzlw, amxcp.Invoke, ref clippedBounds, textX );
+                                    }
+
+                                    global::tasjw textItem = new global::tasjw( legendBoxXY, null,
+                                        itemText,
+                                        new PointFloat( textX, textY ),
+                                        legendBoxXY.anahs.amzlw,
+                                        legendBoxXY.anahr,
+                                        global::tasim.amutv,
+                                        global::tasim.amutv,
+                                        0.0,
+                                        ref items[ itemIndex ].amvlr );
+                                    // The item keeps the full measured size, not the clipped one.
+                                    textItem.amvma = textBounds;
+                                    renderItems.Add( textItem );
+                                }
+                            }
+                            else
+                            {
+                                //LEGENDBOXITEM
+                                object source = itemSources[ sourceIndex ];
+                                advanceSource = true;
+                                ColorRD baseColor = legendBoxXY.amzva;
+                                // Here only series use their own title colour; intensity layers
+                                // keep the box default, unlike the vertical layout.
+                                if ( legendBoxXY.m_bUseSeriesTitlesColors && source is SeriesBaseXY )
+                                {
+                                    baseColor = ( source as SeriesBaseXY ).angmx();
+                                }
+
+                                amxle( legendBoxXY, left, top, inset, horizontalOffsetValue, verticalOffsetValue,
+                                    l, k, legendBoxXY.anahs.amzlh, legendBoxXY.anahs.amzlj, legendBoxXY.anahs.amzlk,
+                                    showIntensityScale, noRegularSeries,
+                                    out var checkboxX, out var checkboxY, out var itemX, out var itemY, out var symbolX, out var symbolY,
+                                    out var scaleX, out var scaleY, ref legendBoxXY.anahs.amzma );
+                                if ( source is IntensityGridSeries || source is IntensityMeshSeries )
+                                {
+                                    IntensitySeriesBase intensitySeries = source as IntensitySeriesBase;
+                                    // The scale title is suppressed for entries in the horizontal
+                                    // layout.
+                                    amydg( scaleX, scaleY, intensitySeries, legendBoxXY.anahs.amzlx, legendBoxXY.anahs.amzln, bDrawScaleTitle: false, itemX, itemY,
+                                        intensitySeries.m_bVisible, intensitySeries.m_bShowInLegendBox, intensitySeries.m_contourLineStyle.m_dWidth, intensitySeries.ancmn, IntensityMeshSeries.ancll( intensitySeries ), intensitySeries.m_title, intensitySeries.m_palette, intensitySeries.m_strUnitsText, 4, legendBoxXY.anahs.amzll, ref legendBoxXY.anahs.amzma, ref legendBoxXY.anahs.amzmb, ref legendBoxXY.anahs.amzmc, items, renderItems, legendBoxXY );
+                                }
+                                else if ( source is PersistentSeriesRenderingIntensityLayer )
+                                {
+                                    PersistentSeriesRenderingIntensityLayer intensityLayer = source as PersistentSeriesRenderingIntensityLayer;
+                                    amydg( scaleX, scaleY, intensityLayer, legendBoxXY.anahs.amzlx, legendBoxXY.anahs.amzln, bDrawScaleTitle: false, itemX, itemY, bVisible: true, intensityLayer.m_bShowTextInLegendBox, 0.0, ColorRD.White, SurfaceFillStyle.PalettedByY, intensityLayer.m_titleItem.anbyr, intensityLayer.m_palette, intensityLayer.m_strUnitsText, 4, legendBoxXY.anahs.amzll, ref legendBoxXY.anahs.amzma, ref legendBoxXY.anahs.amzmb, ref legendBoxXY.anahs.amzmc, items, renderItems, legendBoxXY );
+                                }
+                                else
+                                {
+                                    amydr( legendBoxXY, source as SeriesBaseXY, items[ itemIndex ].amvlq, baseColor,
+                                        legendBoxXY.anahs.amzlx, itemX, itemY, legendBoxXY.amzvu, symbolX, symbolY,
+                                        legendBoxXY.amzvf, legendBoxXY.amzvg, checkboxX, checkboxY, legendBoxXY.m_bShowCheckboxes, ref renderItems );
+                                }
+                            }
+
+                            if ( advanceSource )
+                            {
+                                sourceIndex++;
+                            }
+
+                            itemIndex++;
+                        }
+                    }
+
+                    RectangleRD renderedRect = amxzu( legendBoxXY, true );
+                    if ( renderedRect.Height > 0f && renderedRect.Width > 0f )
+                    {
+                        RectangleRD previousClip = amxhg.amwbt();
+                        amxhg.amwbu( renderedRect );
+                        amxhg.amwbs( renderItems );
+                        amxhg.amwbu( previousClip );
+                    }
+
+                    ExtensionsClass.DisposeAllAndClear<global::tasjw>( renderItems );
+                }
+            }
+        }
+
+        /// <summary>
+        /// Draws a framed panel with optional shadow.
+        /// </summary>
+        /// <param name="x">X-coordinate of the upper left corner.</param>
+        /// <param name="y">Y-coordinate of the upper left corner.</param>
+        /// <param name="width">Width.</param>
+        /// <param name="height">Height.</param>
+        /// <param name="padding">Padding.</param>
+        /// <param name="renderedRect">The rectangle to return.</param>
+        /// <param name="shadow">The shadow.</param>
+        /// <param name="borderWidth">The thickness of the outer border.</param>
+        /// <param name="borderColor">The color of the outer border.</param>
+        /// <param name="fill">The fill.</param>
+        internal void amycy( int x, int y, int width, int height, int padding, ref RectangleRD renderedRect, Shadow shadow, int borderWidth, ColorRD borderColor, Fill fill )
+        {
+            // analy is widened while the panel is drawn and restored at the end. Its copy here
+            // truncates each coordinate to an integer.
+            RectangleRD savedArea = new RectangleRD( ( int )m_viewXY.analy.X, ( int )m_viewXY.analy.Y, ( int )m_viewXY.analy.Width, ( int )m_viewXY.analy.Height );
+            int iWidth = width + padding * 2;
+            int iHeight = height + padding * 2;
+            int left = x;
+            int top = y;
+            if ( shadow.m_bVisible )
+            {
+                // The shadow offset enlarges the covered area by its absolute size. A negative
+                // offset also moves the area's origin. Example: width 100, padding 4, offset (-3,
+                // 5) gives iWidth 108 + 3 = 111, left x - 3, and an area starting at x - 7.
+                iWidth += Math.Abs( shadow.m_offset.m_iX );
+                iHeight += Math.Abs( shadow.m_offset.m_iY );
+                if ( shadow.m_offset.m_iX < 0 )
+                {
+                    left += shadow.m_offset.m_iX;
+                }
+
+                if ( shadow.m_offset.m_iY < 0 )
+                {
+                    top += shadow.m_offset.m_iY;
+                }
+            }
+
+            // This rectangle covers the padding on all sides plus the shadow, and it stays in
+            // analy only until the panel is drawn.
+            m_viewXY.analy = new RectangleRD( left - padding, top - padding, iWidth, iHeight );
+            if ( shadow.m_bVisible )
+            {
+                // The shadow is drawn before the panel so that the panel's fill and border paint
+                // over it. The temporary fill is disposed straight after use.
+                Fill shadowFill = new Fill( null );
+                shadowFill.amvlw = shadow.amvlw;
+                shadowFill.m_enumStyle = RectFillStyle.ColorOnly;
+                shadowFill.m_enumGradientFillType = GradientFill.Solid;
+                amycu(
+                    new RectangleRD( x + shadow.m_offset.m_iX, y + shadow.m_offset.m_iY, width, height ),
+                    shadowFill,
+                    true
+                );
+                shadowFill.Dispose();
+            }
+
+            PointFloat styleScaling = new PointFloat( 0.5f, 0.5f );
+            RectangleRD surface = new RectangleRD( x, y, width, height );
+            amyco(
+                surface, styleScaling, fill,
+                bDrawBorder: true, RectangleRD.Empty,
+                0.0, BorderType.Inner, borderWidth, borderColor, borderColor
+            );
+            // The earlier area is restored before returning, so the widened area never outlives
+            // this call.
+            m_viewXY.analy = savedArea;
+            // The returned rectangle and the new clip exclude both padding and shadow. The
+            // caller's previous clip is not restored here.
+            renderedRect = new RectangleRD( x, y, width, height );
+            amxhg.amwbu( renderedRect );
+        }
+    }
+}

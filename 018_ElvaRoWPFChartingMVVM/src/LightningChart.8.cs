@@ -1,0 +1,712 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Markup;
+using System.Windows.Media;
+using System.Windows.Resources;
+using ElvaRo.MultiTouchLogic;
+using ElvaRo.RenderingDefinitions;
+using ElvaRo.RenderingEngine;
+using ElvaRo.RenderingEngineDirectX;
+using ElvaRo.WPF.ChartingMVVM;
+using ElvaRo.WPF.ChartingMVVM.ChartComponents;
+using ElvaRo.WPF.ChartingMVVM.ChartComponents.MouseRouting;
+using ElvaRo.WPF.ChartingMVVM.ChartComponents.ToolTips;
+using ElvaRo.WPF.ChartingMVVM.Series;
+using ElvaRo.WPF.ChartingMVVM.Series.SeriesData;
+using ElvaRo.WPF.ChartingMVVM.Series.SeriesProperties;
+using ElvaRo.WPF.ChartingMVVM.Series3D;
+using ElvaRo.WPF.ChartingMVVM.Series3D.SeriesParts;
+using ElvaRo.WPF.ChartingMVVM.Series3D.SeriesParts.Surface3D;
+using ElvaRo.WPF.ChartingMVVM.Titles;
+using ElvaRo.WPF.ChartingMVVM.Views;
+using ElvaRo.WPF.ChartingMVVM.Views.View3D;
+using ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D;
+using ElvaRo.WPF.MouseEvents;
+using LightningChartShared;
+using SharpDX;
+
+#nullable enable
+namespace ElvaRo.WPF.ChartingMVVM;
+
+public sealed partial class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable, IComponentConnector
+{
+  /// <summary>
+  /// Recomputes the bar view totals from zero on each call, then gives each bar value its stacking
+  /// base or group slot according to m_enumViewGrouping. An empty list returns before the reset, so
+  /// the previous totals stay in place.
+  /// </summary>
+  private void UpdateBarSeriesLayout3D(List<BarSeries3D> barSeries)
+  {
+    if (barSeries.Count < 1)
+      return;
+    List<global::tasqa>? list = null;
+    this.m_view3D.m_barViewOptions.m_iBarSeriesVisibleCount = 0;
+    this.m_view3D.m_barViewOptions.m_iBarSeriesMaxValueCount = 0;
+    this.m_view3D.m_barViewOptions.m_dBarSeriesTotalWidth = 0.0;
+    this.m_view3D.m_barViewOptions.m_dBarSeriesTotalBarCount = 0.0;
+    this.m_view3D.m_barViewOptions.m_dBarSeriesTotalBarGapCount = 0.0;
+    foreach (BarSeries3D barSeries3D in barSeries)
+    {
+      if (barSeries3D.m_bVisible)
+      {
+        barSeries3D?.anglb(this.m_view3D);
+        ++this.m_view3D.m_barViewOptions.m_iBarSeriesVisibleCount;
+        // A series spans its bars plus the gaps between them. E.g. bar width 2, 5 points and
+        // spacing 1 give 2*5 + 4*1 = 14.
+        this.m_view3D.m_barViewOptions.m_dBarSeriesTotalWidth += (double) barSeries3D.m_dBarWidth * (double) barSeries3D.m_iActualPointCount + ((double) barSeries3D.m_iActualPointCount - 1.0) * this.m_view3D.m_barViewOptions.m_dBarSpacing;
+        this.m_view3D.m_barViewOptions.m_dBarSeriesTotalBarCount += (double) barSeries3D.m_iActualPointCount;
+        if (this.m_view3D.m_barViewOptions.m_iBarSeriesMaxValueCount < barSeries3D.m_iActualPointCount)
+          this.m_view3D.m_barViewOptions.m_iBarSeriesMaxValueCount = barSeries3D.m_iActualPointCount;
+      }
+    }
+    switch (this.m_view3D.m_barViewOptions.m_enumViewGrouping)
+    {
+      case BarViewGrouping3D.StackedIndexed:
+      case BarViewGrouping3D.StackedByXValue:
+        list = this.CreateBarGroups3D(barSeries);
+        for (int index1 = 0; index1 < list.Count; ++index1)
+        {
+          double num = 0.0;
+          for (int index2 = 0; index2 < list[index1].amzkb.Count; ++index2)
+          {
+            BarSeriesValue3D barSeriesValue3D = list[index1].amzkb[index2];
+            // Each stacked bar starts where the earlier values in the same group end. E.g. Y
+            // values 3, 4, 2 get bases 0, 3 and 7. A negative value lowers the base of the bars
+            // after it.
+            barSeriesValue3D.amziw = num;
+            barSeriesValue3D.amziu = 0.0;
+            num += barSeriesValue3D.Y;
+          }
+        }
+        break;
+      case BarViewGrouping3D.GroupedIndexedFitWidth:
+      case BarViewGrouping3D.GroupedIndexed:
+      case BarViewGrouping3D.GroupedByXValue:
+        list = this.CreateBarGroups3D(barSeries);
+        for (int index1 = 0; index1 < list.Count; ++index1)
+        {
+          double num = 0.0;
+          // Each group of n bars adds n - 1 gaps. E.g. groups of 3 and 2 bars add 3.
+          this.m_view3D.m_barViewOptions.m_dBarSeriesTotalBarGapCount += (double) (list[index1].amzkb.Count - 1);
+          for (int index3 = list[index1].amzkb.Count - 1; index3 >= 0; --index3)
+          {
+            num += list[index1].amzka;
+            // Grouped bars stand side by side, so the slot is the index within the group and the
+            // stacking base is zero.
+            list[index1].amzkb[index3].amziu = (double) index3;
+            list[index1].amzkb[index3].amziw = 0.0;
+          }
+          list[index1].amzka = num / (double) list[index1].amzkb.Count;
+        }
+        break;
+      case BarViewGrouping3D.StackedStretchedToSum:
+        list = this.CreateBarGroups3D(barSeries);
+        for (int index1 = 0; index1 < list.Count; ++index1)
+        {
+          double num = 0.0;
+          for (int index2 = 0; index2 < list[index1].amzkb.Count; ++index2)
+          {
+            BarSeriesValue3D barSeriesValue3D = list[index1].amzkb[index2];
+            // Same stacking base as the other stacked modes, but amziu is not reset here.
+            barSeriesValue3D.amziw = num;
+            num += barSeriesValue3D.Y;
+          }
+        }
+        break;
+      case BarViewGrouping3D.Manhattan:
+        // Only visible series get consecutive indices starting at 0. Hidden series keep their
+        // earlier andci.
+        int num1 = 0;
+        for (int index = 0; index < barSeries.Count; ++index)
+        {
+          if (barSeries[index].m_bVisible)
+            barSeries[index].andci = num1++;
+        }
+        break;
+    }
+  }
+
+  /// <summary>
+  /// Builds one group per point index in the indexed modes, or one per distinct X value in the
+  /// ByXValue modes, and links each value back to its group through amzix. Any other grouping mode
+  /// returns an empty list.
+  /// </summary>
+  internal List<global::tasqa> CreateBarGroups3D(
+    List<BarSeries3D> barSeries)
+  {
+    List<global::tasqa> list = new List<global::tasqa>();
+    // Longest value array among the visible series; indexed grouping walks this many positions.
+    int length = 0;
+    foreach (BarSeries3D barSeries3D in barSeries)
+    {
+      if (barSeries3D.m_bVisible && barSeries3D.m_aValues != null)
+        length = length < barSeries3D.m_aValues.Length ? barSeries3D.m_aValues.Length : length;
+    }
+    int index1 = 0;
+    double d = 0.0;
+    switch (this.m_view3D.m_barViewOptions.m_enumViewGrouping)
+    {
+      case BarViewGrouping3D.StackedIndexed:
+      case BarViewGrouping3D.StackedStretchedToSum:
+      case BarViewGrouping3D.GroupedIndexedFitWidth:
+      case BarViewGrouping3D.GroupedIndexed:
+        int num = 0;
+        for (; index1 < length; ++index1)
+        {
+          global::tasqa group = new global::tasqa();
+          for (int index2 = 0; index2 < barSeries.Count; ++index2)
+          {
+            if (barSeries[index2].m_bVisible && index1 < barSeries[index2].m_iActualPointCount)
+            {
+              // amzka is the group's ordinal among non-empty groups, so an index where no visible
+              // series has a point leaves no gap.
+              group.amzka = (double) num;
+              // amziv is the running width offset within the group. E.g. bar widths 1, 2, 1 give
+              // offsets 0, 1 and 3, and amzkd becomes 4.
+              barSeries[index2].m_aValues[index1].amziv = d;
+              group.amzkc += Math.Abs(barSeries[index2].m_aValues[index1].Y);
+              group.amzkb.Add(barSeries[index2].m_aValues[index1]);
+              group.amzkd += barSeries[index2].m_dBarWidth;
+              barSeries[index2].m_aValues[index1].amzix = group;
+              d += barSeries[index2].m_dBarWidth;
+            }
+          }
+          // An index with no visible point adds no group and does not advance the ordinal.
+          if (0 < group.amzkb.Count)
+          {
+            list.Add(group);
+            ++num;
+            d = 0.0;
+          }
+        }
+        break;
+      case BarViewGrouping3D.StackedByXValue:
+      case BarViewGrouping3D.GroupedByXValue:
+        int index3;
+        for (int index2 = 0; index2 < barSeries.Count; ++index2)
+        {
+          if (barSeries[index2].m_bVisible)
+          {
+            for (index1 = 0; index1 < barSeries[index2].m_iActualPointCount; ++index1)
+            {
+              bool flag = false;
+              foreach (global::tasqa group in list)
+              {
+                // Groups are matched by exact floating-point equality of X, so values that differ
+                // only by rounding land in separate groups. The lookup is linear in the number of
+                // groups.
+                if (group.amzka == barSeries[index2].m_aValues[index1].X)
+                {
+                  flag = true;
+                  group.amzkc += Math.Abs(barSeries[index2].m_aValues[index1].Y);
+                  // The slot is the number of values already in the group, so slots follow series
+                  // order, then point order.
+                  barSeries[index2].m_aValues[index1].amziu = (double) group.amzkb.Count;
+                  barSeries[index2].m_aValues[index1].amziy = barSeries[index2];
+                  group.amzkb.Add(barSeries[index2].m_aValues[index1]);
+                  group.amzkd += barSeries[index2].m_dBarWidth;
+                  barSeries[index2].m_aValues[index1].amzix = group;
+                  break;
+                }
+              }
+              if (!flag)
+              {
+                global::tasqa group = new global::tasqa();
+                barSeries[index2].m_aValues[index1].amziu = 0.0;
+                barSeries[index2].m_aValues[index1].amziy = barSeries[index2];
+                group.amzka = barSeries[index2].m_aValues[index1].X;
+                group.amzkc = Math.Abs(barSeries[index2].m_aValues[index1].Y);
+                group.amzkb.Add(barSeries[index2].m_aValues[index1]);
+                group.amzkd = barSeries[index2].m_dBarWidth;
+                barSeries[index2].m_aValues[index1].amzix = group;
+                list.Add(group);
+              }
+            }
+          }
+        }
+        // Width offsets are assigned only after every series has been added, because a group's
+        // members are not all known until then. amziy supplies each member's own bar width.
+        int count = list.Count;
+        for (index3 = 0; index3 < count; ++index3)
+        {
+          global::tasqa group = list[index3];
+          d = 0.0;
+          for (int index2 = 0; index2 < group.amzkb.Count; ++index2)
+          {
+            group.amzkb[index2].amziv = d;
+            d += group.amzkb[index2].amziy.m_dBarWidth;
+          }
+        }
+        break;
+    }
+    return list;
+  }
+
+  /// <summary>
+  /// True for plain Wireframe or Dots on grid and mesh series, and for Wireframe on waterfall
+  /// series. Any other series type yields false. The next three classifiers follow the same
+  /// pattern, each matching one wireframe variant and its dots twin.
+  /// </summary>
+  private bool IsWireframeSingleColor(ElvaRo.WPF.ChartingMVVM.Series3D.SurfaceSeries3DBase series)
+  {
+    if (series is ElvaRo.WPF.ChartingMVVM.Series3D.SurfaceGridSeries3D)
+    {
+      SurfaceWireframeType3D surfaceWireframeType3D = (series as ElvaRo.WPF.ChartingMVVM.Series3D.SurfaceGridSeries3D).m_wireframeType;
+      if (surfaceWireframeType3D == SurfaceWireframeType3D.Wireframe || surfaceWireframeType3D == SurfaceWireframeType3D.Dots)
+        return true;
+    }
+    else if (series is ElvaRo.WPF.ChartingMVVM.Series3D.SurfaceMeshSeries3D)
+    {
+      SurfaceWireframeType3D surfaceWireframeType3D = (series as ElvaRo.WPF.ChartingMVVM.Series3D.SurfaceMeshSeries3D).m_wireframeType;
+      if (surfaceWireframeType3D == SurfaceWireframeType3D.Wireframe || surfaceWireframeType3D == SurfaceWireframeType3D.Dots)
+        return true;
+    }
+    else if (series is ElvaRo.WPF.ChartingMVVM.Series3D.WaterfallSeries3D && (series as ElvaRo.WPF.ChartingMVVM.Series3D.WaterfallSeries3D).m_wireframeStyle == WaterfallWireframeType.Wireframe)
+      return true;
+    return false;
+  }
+
+  private bool IsWireframeSourcePointColored(ElvaRo.WPF.ChartingMVVM.Series3D.SurfaceSeries3DBase series)
+  {
+    if (series is ElvaRo.WPF.ChartingMVVM.Series3D.SurfaceGridSeries3D)
+    {
+      SurfaceWireframeType3D surfaceWireframeType3D = (series as ElvaRo.WPF.ChartingMVVM.Series3D.SurfaceGridSeries3D).m_wireframeType;
+      if (surfaceWireframeType3D == SurfaceWireframeType3D.WireframeSourcePointColored || surfaceWireframeType3D == SurfaceWireframeType3D.DotsSourcePointColored)
+        return true;
+    }
+    else if (series is ElvaRo.WPF.ChartingMVVM.Series3D.SurfaceMeshSeries3D)
+    {
+      SurfaceWireframeType3D surfaceWireframeType3D = (series as ElvaRo.WPF.ChartingMVVM.Series3D.SurfaceMeshSeries3D).m_wireframeType;
+      if (surfaceWireframeType3D == SurfaceWireframeType3D.WireframeSourcePointColored || surfaceWireframeType3D == SurfaceWireframeType3D.DotsSourcePointColored)
+        return true;
+    }
+    else if (series is ElvaRo.WPF.ChartingMVVM.Series3D.WaterfallSeries3D && (series as ElvaRo.WPF.ChartingMVVM.Series3D.WaterfallSeries3D).m_wireframeStyle == WaterfallWireframeType.WireframeSourcePointColored)
+      return true;
+    return false;
+  }
+
+  private bool IsWireframePalettedByY(ElvaRo.WPF.ChartingMVVM.Series3D.SurfaceSeries3DBase series)
+  {
+    if (series is ElvaRo.WPF.ChartingMVVM.Series3D.SurfaceGridSeries3D)
+    {
+      SurfaceWireframeType3D surfaceWireframeType3D = (series as ElvaRo.WPF.ChartingMVVM.Series3D.SurfaceGridSeries3D).m_wireframeType;
+      if (surfaceWireframeType3D == SurfaceWireframeType3D.WireframePalettedByY || surfaceWireframeType3D == SurfaceWireframeType3D.DotsPalettedByY)
+        return true;
+    }
+    else if (series is ElvaRo.WPF.ChartingMVVM.Series3D.SurfaceMeshSeries3D)
+    {
+      SurfaceWireframeType3D surfaceWireframeType3D = (series as ElvaRo.WPF.ChartingMVVM.Series3D.SurfaceMeshSeries3D).m_wireframeType;
+      if (surfaceWireframeType3D == SurfaceWireframeType3D.WireframePalettedByY || surfaceWireframeType3D == SurfaceWireframeType3D.DotsPalettedByY)
+        return true;
+    }
+    else if (series is ElvaRo.WPF.ChartingMVVM.Series3D.WaterfallSeries3D && (series as ElvaRo.WPF.ChartingMVVM.Series3D.WaterfallSeries3D).m_wireframeStyle == WaterfallWireframeType.WireframePalettedByY)
+      return true;
+    return false;
+  }
+
+  private bool IsWireframePalettedByValue(ElvaRo.WPF.ChartingMVVM.Series3D.SurfaceSeries3DBase series)
+  {
+    if (series is ElvaRo.WPF.ChartingMVVM.Series3D.SurfaceGridSeries3D)
+    {
+      SurfaceWireframeType3D surfaceWireframeType3D = (series as ElvaRo.WPF.ChartingMVVM.Series3D.SurfaceGridSeries3D).m_wireframeType;
+      if (surfaceWireframeType3D == SurfaceWireframeType3D.WireframePalettedByValue || surfaceWireframeType3D == SurfaceWireframeType3D.DotsPalettedByValue)
+        return true;
+    }
+    else if (series is ElvaRo.WPF.ChartingMVVM.Series3D.SurfaceMeshSeries3D)
+    {
+      SurfaceWireframeType3D surfaceWireframeType3D = (series as ElvaRo.WPF.ChartingMVVM.Series3D.SurfaceMeshSeries3D).m_wireframeType;
+      if (surfaceWireframeType3D == SurfaceWireframeType3D.WireframePalettedByValue || surfaceWireframeType3D == SurfaceWireframeType3D.DotsPalettedByValue)
+        return true;
+    }
+    else if (series is ElvaRo.WPF.ChartingMVVM.Series3D.WaterfallSeries3D && (series as ElvaRo.WPF.ChartingMVVM.Series3D.WaterfallSeries3D).m_wireframeStyle == WaterfallWireframeType.WireframePalettedByValue)
+      return true;
+    return false;
+  }
+
+  /// <summary>
+  /// Only grid and mesh series are checked here, so waterfall series always yield false.
+  /// </summary>
+  private bool IsWireframeDots(ElvaRo.WPF.ChartingMVVM.Series3D.SurfaceSeries3DBase series)
+  {
+    if (series is ElvaRo.WPF.ChartingMVVM.Series3D.SurfaceGridSeries3D)
+    {
+      SurfaceWireframeType3D surfaceWireframeType3D = (series as ElvaRo.WPF.ChartingMVVM.Series3D.SurfaceGridSeries3D).m_wireframeType;
+      if (surfaceWireframeType3D == SurfaceWireframeType3D.Dots || surfaceWireframeType3D == SurfaceWireframeType3D.DotsPalettedByY || surfaceWireframeType3D == SurfaceWireframeType3D.DotsSourcePointColored)
+        return true;
+    }
+    else if (series is ElvaRo.WPF.ChartingMVVM.Series3D.SurfaceMeshSeries3D)
+    {
+      SurfaceWireframeType3D surfaceWireframeType3D = (series as ElvaRo.WPF.ChartingMVVM.Series3D.SurfaceMeshSeries3D).m_wireframeType;
+      if (surfaceWireframeType3D == SurfaceWireframeType3D.Dots || surfaceWireframeType3D == SurfaceWireframeType3D.DotsPalettedByY || surfaceWireframeType3D == SurfaceWireframeType3D.DotsSourcePointColored)
+        return true;
+    }
+    return false;
+  }
+
+  /// <summary>
+  /// A rotation within 0.001 radians of a whole turn counts as none, and both rotations are
+  /// skipped. Otherwise the direction is turned into the ellipse's frame, the edge point is found
+  /// from the half-width, the half-height and the slope -X/Y, and the result is turned back.
+  /// </summary>
+  private ElvaRo.RenderingDefinitions.PointFloat GetEllipseEdgePoint(
+    ElvaRo.RenderingDefinitions.PointFloat center,
+    ElvaRo.RenderingDefinitions.PointFloat point,
+    ElvaRo.RenderingDefinitions.RectangleRD rect,
+    double rotation)
+  {
+    bool flag = Math.Abs(rotation % (2.0 * Math.PI)) > 0.001;
+    ElvaRo.RenderingDefinitions.PointFloat direction = point - center;
+    if (flag)
+      direction.amvkw((float) rotation);
+    // The sign follows direction.Y, so both halves of the ellipse can be reached.
+    ElvaRo.RenderingDefinitions.PointFloat pointFloat = MathRoutines.amzam((float) ((double) rect.Width / 2.0), (float) ((double) rect.Height / 2.0), -direction.X / direction.Y) * ((double) direction.Y < 0.0 ? -1f : 1f);
+    if (flag)
+      pointFloat.amvkw(-(float) rotation);
+    return center - pointFloat;
+  }
+
+  private void SetExportRenderStates(bool enabled)
+  {
+    this.m_rd.amwcq(global::tashs.amvao, enabled);
+    this.m_rd.amwcq(global::tashs.amvbn, enabled);
+    this.amxrs(!enabled);
+  }
+
+  /// <summary>
+  /// A missing renderer or pie view is reported as a recoverable error instead of throwing.
+  /// </summary>
+  internal void RenderViewPie3D()
+  {
+    if (this.m_rd == null || this.m_viewPie3D == null)
+    {
+      this.amxpa(MessageSeverity.RecoverableError, MessageType.NullReference, this.m_rd, global::tastd.anfys(83494), null, false, null);
+    }
+    else
+    {
+      this.m_rd.angep();
+      if (this.m_viewPie3D.anabw.HasFlag(global::tasno.amwkx))
+        this.m_viewPie3D.angma();
+      ElvaRo.RenderingDefinitions.RectangleRD rectangleRd1 = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
+      this.m_rd.amwbu(rectangleRd1);
+      this.m_rd.amwcq<global::tasic>(global::tashs.amuzz, global::tasic.amvfp);
+      this.amxmw();
+      this.m_rd.amwcq<global::tasic>(global::tashs.amuzz, global::tasic.amvfq);
+      // The legend layout is worked out before the margins and pie viewport are applied. The
+      // legend is drawn last so it lies over the slices.
+      global::tasql viewportClipRect = this.m_viewPie3D.anazk(this.amxbu, this.amxcp);
+      this.m_rd.angkr(this.m_viewPie3D.m_iMarginLeft, this.m_viewPie3D.m_iMarginTop, this.m_viewPie3D.m_iMarginRight, this.m_viewPie3D.m_iMarginBottom);
+      this.m_viewPie3D?.anglb(this);
+      ElvaRo.RenderingDefinitions.RectangleRD rectangleRd2 = this.m_viewPie3D.anabs;
+      // The rectangle returned when switching to the pie viewport is handed to amxry after the
+      // slices are drawn.
+      rectangleRd1 = this.m_rd.anggi(rectangleRd2);
+      this.m_rd.amwbu(rectangleRd2);
+      this.m_viewPie3D.anady();
+      this.m_rd.angau(false);
+      this.m_rd.anghs(this.m_viewPie3D.m_camera.anbdv);
+      this.m_rd.amwcm(true);
+      this.RenderPieSlices();
+      this.m_rd.angep();
+      this.m_viewPie3D.anach();
+      this.amxry(rectangleRd1);
+      this.m_rd.angep();
+      this.RenderPieLegendBox(viewportClipRect);
+      this.m_viewPie3D.anace();
+    }
+  }
+
+  private void RenderPieSlices()
+  {
+    this.m_rd.angat(global::tashx.amvej, this.m_viewPie3D.m_camera.anbdl);
+    this.m_rd.angat(global::tashx.amvek, this.m_viewPie3D.m_camera.anbdo);
+    bool flag = this.m_rd.anfzt() == 11;
+    if (this.m_viewPie3D.anbcf())
+      this.m_viewPie3D.amwib();
+    this.m_viewPie3D.anbcc();
+    int sliceCount = this.m_viewPie3D.anbbq;
+    // Nothing is drawn when there are no slices or the total is zero or negative. This also keeps
+    // the angle and percent divisions below from dividing by zero.
+    if (sliceCount < 1 || this.m_viewPie3D.anbbr <= 0.0)
+      return;
+    List<global::tasrm> slices = new List<global::tasrm>(sliceCount);
+    double m_dWidth = this.m_viewPie3D.m_dimensions.m_dWidth;
+    double m_dHeight = this.m_viewPie3D.m_dimensions.m_dHeight;
+    double m_dDepth = this.m_viewPie3D.m_dimensions.m_dDepth;
+    double d = 0.0;
+    double angle1 = MathRoutines.DegreesAsRadians(this.m_viewPie3D.m_dStartAngle);
+    // A NaN start angle falls back to zero so the slice angles stay finite.
+    if (double.IsNaN(angle1))
+      angle1 = 0.0;
+    double num = angle1;
+    for (int index = 0; index < sliceCount; ++index)
+    {
+      ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D.PieSlice listPieItem = this.m_viewPie3D.m_listPieItems[index];
+      if (listPieItem != null)
+        listPieItem.anglb(this.m_viewPie3D);
+      // A NaN value gets no angle span and no geometry, so the next slice starts where the
+      // previous valid one ended.
+      if (!double.IsNaN(listPieItem.m_dValue))
+      {
+        d += Math.Abs(listPieItem.m_dValue);
+        // The end angle comes from the running sum, not from adding per-slice spans, so rounding
+        // does not build up across slices. E.g. values 1, 1, 2 with a total of 4 and a start of 0
+        // give end angles π/2, π and 2π.
+        double angle2 = 2.0 * Math.PI * d / this.m_viewPie3D.anbbr + angle1;
+        // A NaN end angle collapses the slice to zero width at the previous end angle.
+        if (double.IsNaN(angle2))
+          angle2 = num;
+        // Geometry is rebuilt only when anbbh is set. Otherwise the slice keeps its earlier
+        // geometry, which is still added for sorting.
+        if (listPieItem.anbbh)
+          listPieItem.anbbk(num, angle2, m_dWidth, m_dHeight, m_dDepth);
+        listPieItem.anbbg.anbav(this.m_viewPie3D.m_camera.anbdn);
+        slices.Add(listPieItem.anbbg);
+        num = angle2;
+      }
+    }
+    // Slices are ranked by ComparePieSliceDepth and drawn from the end of the sorted list back to
+    // the start. The highest-ranked slices are painted first and lower-ranked ones overdraw them,
+    // so the draw loop's direction and the comparer's sign must change together.
+    slices.Sort(new Comparison<global::tasrm>(this.ComparePieSliceDepth));
+    List<global::taskd> list = this.amxrn(this.m_viewPie3D);
+    this.m_rd.angee(list, this.m_viewPie3D.m_camera.anbdn);
+    this.m_rd.amwcq(global::tashs.amvao, true);
+    int cl = slices.Count;
+    for (int index = cl - 1; 0 <= index; --index)
+    {
+      global::tasrm sliceGeometry = slices[index];
+      ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D.PieSlice slice = sliceGeometry.anbau;
+      SharpDX.Matrix matrix;
+      // An exploded slice is shifted by its anbbb offset through the world matrix; its geometry is
+      // not moved.
+      if (slice.m_bExplode)
+        matrix = SharpDX.Matrix.Translation(slice.anbbb);
+      else
+        matrix = this.m_mtxIdentity;
+      this.m_rd.angat(global::tashx.amvet, matrix);
+      ElvaRo.RenderingEngine.RenderingEngineBase.smchy material = this.m_viewPie3D.m_material.anbah;
+      ElvaRo.RenderingDefinitions.ColorRD originalColor = material.amwvw;
+      if (slice.IsHighlighted())
+      {
+        slice.amyys = slice.m_mouseHighlight != default;
+        ElvaRo.RenderingDefinitions.ColorRD colorRd = global::tasnc.amwga(DefaultColors.amysl);
+        if (slice.m_bBlinkOnMouseOver)
+        {
+          ++this.amwyx;
+          colorRd = this.amwyf;
+        }
+        // A highlighted slice is blended 50 toward the highlight color, or toward the blink color
+        // when blinking is on. amwyx advances once for each blinking slice drawn.
+        material.amwvw = material.amwvw.amvqe(colorRd, 50.0);
+      }
+      else
+        slice.amyys = false;
+      this.m_rd.anbca(material);
+      this.m_rd.angdc(sliceGeometry.anbap);
+      // Restores the base color so the highlight tint applied to this slice does not carry into
+      // the next slice's draw.
+      material.amwvw = originalColor;
+    }
+    // Resets the world matrix so nothing drawn after the slices is shifted by the last exploded
+    // slice.
+    this.m_rd.angat(global::tashx.amvet, this.m_mtxIdentity);
+    this.m_rd.amwcq(global::tashs.amvao, false);
+    this.m_rd.amwcq(global::tashs.amsxb, ElvaRo.RenderingDefinitions.ColorRD.Black.amvqd());
+    this.m_rd.anbca(this.m_viewPie3D.anbtm);
+    this.m_rd.angef();
+    if (flag)
+      this.m_rd.angep();
+    this.m_rd.anggi(new ElvaRo.RenderingDefinitions.RectangleRD(0.0f, 0.0f, (float) this.amwza, (float) this.amwyz));
+    this.m_viewPie3D.anady();
+    this.m_rd.anghs(this.m_viewPie3D.m_camera.anbdv);
+    for (int index = 0; index < sliceCount; ++index)
+    {
+      ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D.PieSlice listPieItem = this.m_viewPie3D.m_listPieItems[index];
+      if (listPieItem.m_title.m_bVisible)
+      {
+        Vector3 titlePosition = Vector3.Zero;
+        switch (listPieItem.m_titleAlign)
+        {
+          case AlignmentPie3DTitle.Center:
+            titlePosition = listPieItem.anbbc;
+            break;
+          case AlignmentPie3DTitle.Outside:
+            titlePosition = listPieItem.anbbd;
+            break;
+        }
+        titlePosition.X += (float) listPieItem.m_title.m_worldOffset.m_dX;
+        // Labels are lifted by half the pie height on top of the title's world offset. Alignments
+        // other than Center and Outside start from the origin.
+        titlePosition.Y += (float) (listPieItem.m_title.m_worldOffset.m_dY + this.m_viewPie3D.m_dimensions.m_dHeight / 2.0);
+        titlePosition.Z += (float) listPieItem.m_title.m_worldOffset.m_dZ;
+        this.m_viewPie3D.anady();
+        Vector2 vector2_1 = this.amwxz.anbtu(titlePosition, false);
+        ElvaRo.RenderingDefinitions.PointFloat pointFloat = new ElvaRo.RenderingDefinitions.PointFloat(vector2_1.X, vector2_1.Y);
+        string strTitleText = listPieItem.m_title.m_strTitleText;
+        // The title text is swapped for the formatted value or percent only while amxtc draws it,
+        // then put back, so the title's own text is kept between frames.
+        listPieItem.m_title.amvlr = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
+        if (this.m_viewPie3D.m_titlesStyle == PieTitleStyle.Values)
+          listPieItem.m_title.m_strTitleText = listPieItem.m_dValue.ToString(this.m_viewPie3D.m_strTitlesNumberFormat);
+        else if (this.m_viewPie3D.m_titlesStyle == PieTitleStyle.Percents)
+        {
+          // E.g. a value of 25 with a total of 200 gives 12.5 before formatting.
+          double percent = listPieItem.m_dValue / this.m_viewPie3D.anbbr * 100.0;
+          listPieItem.m_title.m_strTitleText = percent.ToString(this.m_viewPie3D.m_strTitlesNumberFormat) + global::tastd.anfys(83572);
+        }
+        this.amxtc(pointFloat, listPieItem.m_title);
+        listPieItem.m_title.m_strTitleText = strTitleText;
+      }
+    }
+    this.m_viewPie3D.anady();
+    this.m_rd.anghs(this.m_viewPie3D.m_camera.anbdv);
+  }
+
+  /// <summary>
+  /// Ranks each slice by how many of its two vectors, anbar and anbas, have a positive dot product
+  /// with the camera vector anbdn (0, 1 or 2). Slices with equal counts fall back to comparing
+  /// anbat. It returns 0 only when both the count and anbat match, and List.Sort gives no fixed
+  /// order for such ties.
+  /// </summary>
+  private int ComparePieSliceDepth(
+    global::tasrm first,
+    global::tasrm second)
+  {
+    float num1 = Vector3.Dot(first.anbar, this.m_viewPie3D.m_camera.anbdn);
+    float num2 = Vector3.Dot(second.anbar, this.m_viewPie3D.m_camera.anbdn);
+    float num3 = Vector3.Dot(first.anbas, this.m_viewPie3D.m_camera.anbdn);
+    float num4 = Vector3.Dot(second.anbas, this.m_viewPie3D.m_camera.anbdn);
+    int num5 = 0.0f < (double) num1 ? 1 : 0;
+    int num6 = 0.0f < (double) num3 ? num5 + 1 : num5;
+    int num7 = 0.0f < (double) num2 ? 1 : 0;
+    int num8 = 0.0f < (double) num4 ? num7 + 1 : num7;
+    if (num6 < num8)
+      return -1;
+    if (num8 < num6)
+      return 1;
+    if ((double) first.anbat < (double) second.anbat)
+      return -1;
+    return (double) second.anbat < (double) first.anbat ? 1 : 0;
+  }
+
+  /// <summary>
+  /// Skips when there is no legend box or it is hidden. amwcm is off while the legend draws and is
+  /// switched back on at the end.
+  /// </summary>
+  private void RenderPieLegendBox(global::tasql layout)
+  {
+    if (this.m_rd == null || this.m_viewPie3D.m_legendBox3DPie == null || !this.m_viewPie3D.m_legendBox3DPie.m_bVisible)
+      return;
+    this.m_rd.amwcm(false);
+    ElvaRo.WPF.ChartingMVVM.Views.LegendBoxBase legendBox = this.m_viewPie3D.m_legendBox3DPie;
+    legendBox?.anglb(this.m_viewPie3D);
+    this.amxma(legendBox, layout.amvmf, layout.amzlc, layout.amzld, layout.amzle, layout.amzlf, false);
+    int num1 = this.m_viewPie3D.m_listPieItems != null ? this.m_viewPie3D.m_listPieItems.Count : 0;
+    for (int index1 = 0; index1 < num1; ++index1)
+    {
+      int index2 = 0;
+      List<global::taspu> legendItems = new List<global::taspu>();
+      List<ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D.PieSlice> pieSliceList = new List<ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D.PieSlice>();
+      int num2 = 0;
+      if (this.m_viewPie3D.m_listPieItems != null)
+      {
+        IList<ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D.PieSlice> listPieItems = (IList<ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D.PieSlice>) this.m_viewPie3D.m_listPieItems;
+        foreach (ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D.PieSlice pieSlice in (IEnumerable<ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D.PieSlice>) listPieItems ?? (IEnumerable<ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D.PieSlice>) Array.Empty<ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D.PieSlice>())
+        {
+          ElvaRo.WPF.ChartingMVVM.Titles.SeriesTitle3DBase title = pieSlice.m_title;
+          // legendItems and pieSliceList grow together, so index2 points at the same slice in
+          // both.
+          if (pieSlice.m_bShowInLegendBox)
+          {
+            legendItems.Add(new global::taspu(title.m_strTitleText, ElvaRo.RenderingDefinitions.RectangleRD.Empty, false));
+            pieSliceList.Add(pieSlice);
+          }
+        }
+      }
+      List<global::tasjw> titleTexts = new List<global::tasjw>();
+      PointInt A = new PointInt();
+      if (legendBox.m_layout == LegendBoxLayout.Horizontal || legendBox.m_layout == LegendBoxLayout.HorizontalRowSpan)
+      {
+        // Scroll positions are truncated to whole units.
+        int scrollX = legendBox.m_horizontalScrollBar != null ? (int) legendBox.m_horizontalScrollBar.Value : 0;
+        int scrollY = legendBox.m_verticalScrollBar != null ? (int) legendBox.m_verticalScrollBar.Value : 0;
+        // Horizontal layouts fill row by row, with amzlg outer and amzli inner. Vertical layouts
+        // swap the loops and pass the indices to amxle in swapped order. Placement stops once
+        // every listed item is placed.
+        for (int index3 = 0; index3 < layout.amzlg; ++index3)
+        {
+          for (int index4 = 0; index4 < layout.amzli && num2 < legendItems.Count; ++index4)
+          {
+            ElvaRo.RenderingDefinitions.ColorRD copyFrom = legendBox.amzva;
+            if (legendBox.m_bUseSeriesTitlesColors)
+              copyFrom = pieSliceList[index2].m_title.amvlw;
+            int itemX;
+            int itemY;
+            int iconX;
+            int iconY;
+            int textX;
+            int textY;
+            int endX;
+            int endY;
+            this.amxld(legendBox, layout.amvmf, layout.amzlc, layout.amzlf, scrollX, scrollY, index3, index4, layout.amzlh, layout.amzlj, layout.amzlk, false, false, out itemX, out itemY, out iconX, out iconY, out textX, out textY, out endX, out endY, ref A);
+            this.amxsi(pieSliceList[index2], textX, textY, layout.amzmd, layout.amzme, iconX, iconY, legendBox.amzvu, legendBox.m_fontSeriesTitle, itemX, itemY, copyFrom, ref titleTexts);
+            ++index2;
+            ++num2;
+          }
+        }
+        ElvaRo.RenderingDefinitions.RectangleRD rect = this.amxzu(legendBox, false);
+        // Titles are drawn clipped to the legend rectangle and skipped when it has no area. The
+        // previous clip is restored afterwards.
+        if ((double) rect.Height > 0.0 && (double) rect.Width > 0.0)
+        {
+          ElvaRo.RenderingDefinitions.RectangleRD min = this.m_rd.amwbt();
+          this.m_rd.amwbu(rect);
+          this.m_rd.amwbs((IEnumerable<global::tasjw>) titleTexts, false);
+          this.m_rd.amwbu(min);
+        }
+      }
+      else if (legendBox.m_layout == LegendBoxLayout.Vertical || legendBox.m_layout == LegendBoxLayout.VerticalColumnSpan)
+      {
+        int scrollX = legendBox.m_horizontalScrollBar != null ? (int) legendBox.m_horizontalScrollBar.Value : 0;
+        int scrollY = legendBox.m_verticalScrollBar != null ? (int) legendBox.m_verticalScrollBar.Value : 0;
+        for (int index3 = 0; index3 < layout.amzli; ++index3)
+        {
+          for (int index4 = 0; index4 < layout.amzlg && num2 < legendItems.Count; ++index4)
+          {
+            ElvaRo.RenderingDefinitions.ColorRD copyFrom = legendBox.amzva;
+            if (legendBox.m_bUseSeriesTitlesColors)
+              copyFrom = pieSliceList[index2].m_title.amvlw;
+            int itemX;
+            int itemY;
+            int iconX;
+            int iconY;
+            int textX;
+            int textY;
+            int endX;
+            int endY;
+            this.amxle(legendBox, layout.amvmf, layout.amzlc, layout.amzlf, scrollX, scrollY, index4, index3, layout.amzlh, layout.amzlj, layout.amzlk, false, false, out itemX, out itemY, out iconX, out iconY, out textX, out textY, out endX, out endY, ref A);
+            this.amxsi(pieSliceList[index2], textX, textY, layout.amzmd, layout.amzme, iconX, iconY, legendBox.amzvu, legendBox.m_fontSeriesTitle, itemX, itemY, copyFrom, ref titleTexts);
+            ++index2;
+            ++num2;
+          }
+        }
+        ElvaRo.RenderingDefinitions.RectangleRD rect = this.amxzu(legendBox, false);
+        if ((double) rect.Height > 0.0 && (double) rect.Width > 0.0)
+        {
+          ElvaRo.RenderingDefinitions.RectangleRD min = this.m_rd.amwbt();
+          this.m_rd.amwbu(rect);
+          this.m_rd.amwbs((IEnumerable<global::tasjw>) titleTexts, false);
+          this.m_rd.amwbu(min);
+        }
+      }
+    }
+    // Clears the clip so later drawing is not confined to the legend.
+    this.m_rd.amwbu(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
+    this.m_rd.amwcm(true);
+  }
+}

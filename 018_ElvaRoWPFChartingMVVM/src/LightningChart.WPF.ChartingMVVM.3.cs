@@ -1,0 +1,223 @@
+namespace ElvaRo.WPF.ChartingMVVM
+{
+public sealed partial class LightningChart : System.Windows.Controls.ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, System.IDisposable, System.Windows.Markup.IComponentConnector
+{
+	private void amyaw(bool renderOption)
+	{
+		if (m_viewXY == null)
+		{
+			amxfm = true;
+			return;
+		}
+		if (amxhg == null || (object)amxhg.amwal == null)
+		{
+			amxfm = true;
+			return;
+		}
+		if (m_viewXY.m_listXAxes == null)
+		{
+			amxfm = true;
+			return;
+		}
+		if (m_viewXY.m_listYAxes == null)
+		{
+			amxfm = true;
+			return;
+		}
+		Maps.Map map = m_viewXY.m_map;
+		if (map == null)
+		{
+			amxfm = true;
+			return;
+		}
+		if (map.m_mapType == ElvaRo.WPF.ChartingMVVM.Maps.Map.MapType.NoMap)
+		{
+			return;
+		}
+		bool mapsRefreshed = false;
+		if (map.andsr == null)
+		{
+			amxfm = true;
+			mapsRefreshed = true;
+			amxvw();
+		}
+		if (map.andsr == null)
+		{
+			amxfm = true;
+			return;
+		}
+		if (map.anbii == null)
+		{
+			amxfm = true;
+			return;
+		}
+		if (map.anbij == null)
+		{
+			amxfm = true;
+			return;
+		}
+		if (!mapsRefreshed)
+		{
+			amxfm = true;
+			amxvw();
+		}
+		int m_iRenderIntensitySeriesBeforeLayerIndex = map.m_iRenderIntensitySeriesBeforeLayerIndex;
+		bool renderMap = map.m_mapType != ElvaRo.WPF.ChartingMVVM.Maps.Map.MapType.NoMap && map.andsr != null;
+		if (renderMap)
+		{
+			amxhg.amwbu(m_viewXY.analy);
+			// Map layers below the intensity-series index are drawn before the axes and series.
+			// Line 159 draws the rest afterwards.
+			amyas(map, 0, m_iRenderIntensitySeriesBeforeLayerIndex - 1);
+			amxhg.amwbu(m_viewXY.analy);
+			// The amxvw call may change amwza and amwyz. They are saved here and restored
+			// afterwards, and analx and analv are recomputed from the restored size.
+			int savedWidth = amwza;
+			int savedHeight = amwyz;
+			amwzb = amwza;
+			amwzc = amwyz;
+			m_viewXY.analx = m_viewXY.anabg();
+			m_viewXY.analv = m_viewXY.GetGraphSegmentInfo();
+			amxfm = true;
+			amxvw();
+			amwza = savedWidth;
+			amwyz = savedHeight;
+			amwzb = amwza;
+			amwzc = amwyz;
+			m_viewXY.analx = m_viewXY.anabg();
+			m_viewXY.analv = m_viewXY.GetGraphSegmentInfo();
+		}
+		if (m_viewXY.m_listXAxes != null)
+		{
+			System.Collections.Generic.IList<Axes.AxisX> m_listXAxes = m_viewXY.m_listXAxes;
+			foreach (ElvaRo.WPF.ChartingMVVM.Axes.AxisX axis in m_listXAxes ?? tasph<ElvaRo.WPF.ChartingMVVM.Axes.AxisX>.amsyy)
+			{
+				if (axis.m_enumScrollMode == XAxisScrollMode.Sweeping)
+				{
+					int sweepPart = 1;
+					double range = axis.m_dMaximum - axis.m_dMinimum;
+					double gap = axis.m_dSweepingGapPercents * range / 100.0;
+					// The second sweep part starts once the scroll position is within the gap of
+					// the maximum. For example, with minimum 0, maximum 100 and a 10 % gap, the
+					// gap is 10, so a scroll position of 95 (more than 90) selects part 2.
+					if (axis.m_dScrollPos > axis.m_dMaximum - gap)
+					{
+						sweepPart = 2;
+					}
+					if (sweepPart == 1)
+					{
+						axis.anfhx = m_viewXY.analy;
+						amxhg.amwbu(axis.anfhx);
+						amydt(axis, axis.m_dMinimum, axis.m_dMaximum, 0, axis.m_dMinimum, sweepPart, renderOption);
+						amxhg.amwbu(amxhk);
+						continue;
+					}
+					// This is where the current sweep begins. With the numbers above it is 95 -
+					// 100 + 10 = 5.
+					double sweepStart = axis.m_dScrollPos - range + gap;
+					axis.anfhx.X = MathRoutines.RoundToInt(axis.ValueToCoord(sweepStart, bCheckVertical: true));
+					axis.anfhx.Y = m_viewXY.analy.Y;
+					axis.anfhx.Height = m_viewXY.analy.Height;
+					axis.anfhx.Width = amwza - m_viewXY.m_iMarginRight - axis.anfhx.X - 1f;
+					if (axis.anfhx.Width > 0f)
+					{
+						amxhg.amwbu(axis.anfhx);
+						amydt(axis, axis.m_dMinimum, axis.m_dMaximum, 0, sweepStart, sweepPart, renderOption);
+						axis.anfhx.Y = 0f;
+						axis.anfhx.Height = amwyz;
+						axis.anfhx.Width = amwza - axis.anfhx.X;
+						amxhg.amwbu(amxhk);
+					}
+					ElvaRo.RenderingDefinitions.RectangleRD graphArea = m_viewXY.analy;
+					axis.anfhy.X = graphArea.X;
+					axis.anfhy.Y = graphArea.Y;
+					axis.anfhy.Height = graphArea.Height;
+					// The older region ends at the pixel of the scroll position one range back. If
+					// that pixel plus the gap would pass the right margin, the left edge moves
+					// right by the overflow so the gap stays clear.
+					int sweepCoord = MathRoutines.RoundToInt(axis.ValueToCoord(axis.m_dScrollPos - range, bCheckVertical: true));
+					int gapPixels = MathRoutines.RoundToInt((amwza - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight) * axis.m_dSweepingGapPercents / 100.0);
+					if (sweepCoord + gapPixels > amwza - m_viewXY.m_iMarginRight)
+					{
+						axis.anfhy.X += sweepCoord + gapPixels - (amwza - m_viewXY.m_iMarginRight);
+					}
+					axis.anfhy.Width = sweepCoord - axis.anfhy.X;
+					if (axis.anfhy.Width > 0f)
+					{
+						amxhg.amwbu(axis.anfhy);
+						// Values are shifted up by one range to draw the previous sweep into the
+						// older region.
+						amydt(axis, axis.m_dMinimum + range, axis.m_dMaximum + range, 1, axis.m_dMinimum + range, sweepPart, renderOption);
+						axis.anfhy.Height = amwyz;
+						amxhg.amwbu(amxhk);
+					}
+				}
+				else
+				{
+					axis.anfhx = m_viewXY.analy;
+					amxhg.amwbu(axis.anfhx);
+					amydt(axis, axis.m_dMinimum, axis.m_dMaximum, 0, axis.m_dMinimum, 1, renderOption);
+					amxhg.amwbu(amxhk);
+				}
+			}
+		}
+		if (renderMap)
+		{
+			amxhg.amwbu(m_viewXY.analy);
+			amxfm = true;
+			amxvw();
+			amyas(map, m_iRenderIntensitySeriesBeforeLayerIndex, map.andsr.Length - 1);
+		}
+	}
+
+	private void amyax()
+	{
+		if (m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement && m_viewXY.m_autoLabelLocator.anaef.Count > 0)
+		{
+			try
+			{
+				m_viewXY.m_autoLabelLocator.CalculateLocations();
+			}
+			catch (System.Exception)
+			{
+			}
+			RenderingDefinitions.RectangleRD savedClip = amxhg.amwbt();
+			amxhg.amwbu(m_viewXY.analy);
+			m_viewXY.m_autoLabelLocator.anafo();
+			amxhg.amwbu(savedClip);
+		}
+	}
+
+	private void amyay(Views.ViewBase view)
+	{
+		if (m_title != null && m_title.m_bVisible)
+		{
+			amxhg.amwbu(amxhk);
+			// This copy of amxab is taken before drawing and put back as amxab at the end.
+			tasqb nextPlacement = new tasqb();
+			if (amxab == null)
+			{
+				amxab = amydu(view);
+			}
+			nextPlacement.amwkk = new RenderingDefinitions.PointFloat(amxab.amwkk.X, amxab.amwkk.Y);
+			nextPlacement.amzkf = amxab.amzkf;
+			nextPlacement.amzke = amxab.amzke;
+			System.Collections.Generic.List<tasjw> textItems = new System.Collections.Generic.List<tasjw>();
+			taskh font = new taskh(m_title.amuxw, m_title.amuxw.amswc * 0.9f);
+			// amvlr is temporarily set to the measured text size and restored after drawing.
+			RenderingDefinitions.RectangleRD savedRect = m_title.amvlr;
+			m_title.amvlr = amxcp.Invoke(m_title.m_strTitleText, font);
+			tasjw titleText = new tasjw(m_title, m_title, m_title.m_strTitleText, amxab.amwkk, font, m_title.amvlw, (tasim)amxab.amzkf, (tasim)amxab.amzke, m_title.m_dAngle, ref m_title.amvlr);
+			titleText.amvma = amxcp.Invoke(m_title.m_strTitleText, font);
+			RenderingDefinitions.PointFloat center = amxqe(titleText, amxcp);
+			RenderingDefinitions.RectangleRD titleRect = new RenderingDefinitions.RectangleRD(center.X - m_title.amvlr.Width / 2f, center.Y - m_title.amvlr.Height / 2f, m_title.amvlr.Width, m_title.amvlr.Height);
+			amyco(titleRect, new RenderingDefinitions.PointFloat(0.5f, 0.5f), m_title.m_fill, bFillBackgroundEnabled: false, RenderingDefinitions.RectangleRD.Empty, m_title.m_dAngle, m_title.m_border.m_style, (float)m_title.m_border.m_dWidth, m_title.m_border.amyme, m_title.m_border.amymf);
+			textItems.AddRange(m_title.m_shadow.amzru(titleText));
+			textItems.Add(titleText);
+			amxhg.amwbs(textItems);
+			m_title.amvlr = savedRect;
+			amxab = nextPlacement;
+		}
+	}
+}
+}

@@ -1,0 +1,716 @@
+using System;
+using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Markup;
+
+namespace ElvaRo.WPF.ChartingMVVM;
+
+public sealed partial class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable, IComponentConnector
+{
+    /// <summary>
+    /// Draws map layers in priority order for the range firstIndex to lastIndex. Region layers go
+    /// through amxwk; other layers go through their line objects.
+    /// </summary>
+    private void amxwi(ElvaRo.WPF.ChartingMVVM.Maps.Map map, int firstIndex, int lastIndex)
+    {
+        // Nothing is drawn without an XY view, without its item table, or for an empty range.
+        if (lastIndex < firstIndex || m_viewXY == null)
+        {
+            return;
+        }
+
+        if (m_viewXY.anamh == null)
+        {
+            return;
+        }
+
+        int num = map.andsr.Length;
+        List<int> list = new List<int>(num);
+        for (int i = 0; i < num; i++)
+        {
+            if (map.andsr[i] != null)
+            {
+                list.Add(map.andsr[i].m_iPriority);
+            }
+        }
+
+        int num2 = num - 1;
+        int[] array = new int[num];
+        // Repeated-minimum selection. Each pass takes the smallest remaining priority and writes
+        // the matching layer indexes from the back of the array. The final order runs from the
+        // highest priority at index 0 to the lowest at the end. Example: priorities {2, 1, 2} give
+        // array {2, 0, 1}, and equal priorities end up in reverse layer-index order.
+        while (0 < list.Count)
+        {
+            int num3 = int.MaxValue;
+            for (int j = 0; j < list.Count; j++)
+            {
+                if (list[j] < num3)
+                {
+                    num3 = list[j];
+                }
+            }
+
+            list.Clear();
+            for (int k = 0; k < map.andsr.Length; k++)
+            {
+                if (map.andsr[k] != null)
+                {
+                    int m_iPriority = map.andsr[k].m_iPriority;
+                    if (m_iPriority == num3)
+                    {
+                        array[num2--] = k;
+                    }
+                    else if (num3 < m_iPriority)
+                    {
+                        // Only priorities strictly above the current minimum are carried forward.
+                        // Duplicates are therefore consumed in a single pass, and the loop ends
+                        // after one pass per distinct priority.
+                        list.Add(m_iPriority);
+                    }
+                }
+            }
+        }
+
+        // firstIndex and lastIndex are positions in the priority order, not layer indexes, and
+        // lastIndex must be below map.andsr.Length.
+        for (int l = firstIndex; l <= lastIndex; l++)
+        {
+            int num4 = array[l];
+            if (map.andsr[num4] == null || !map.andsr[num4].m_bVisible)
+            {
+                continue;
+            }
+
+            ElvaRo.WPF.ChartingMVVM.Maps.MapLayer mapLayer = map.andsr[num4];
+            bool bFill = false;
+            bool flag = false;
+            LineStyle lineStyle = null;
+            switch (mapLayer.m_layerType)
+            {
+                case ElvaRo.WPF.ChartingMVVM.Maps.MapLayer.LayerType.Lake:
+                    bFill = map.m_lakeOptions.m_bFillVisible;
+                    flag = map.m_lakeOptions.m_bShowLine;
+                    lineStyle = map.m_lakeOptions.m_lineStyle;
+                    break;
+                case ElvaRo.WPF.ChartingMVVM.Maps.MapLayer.LayerType.Land:
+                    bFill = map.m_landOptions.m_bFillVisible;
+                    flag = map.m_landOptions.m_bShowLine;
+                    lineStyle = map.m_landOptions.m_lineStyle;
+                    break;
+                case ElvaRo.WPF.ChartingMVVM.Maps.MapLayer.LayerType.River:
+                    flag = (mapLayer as ElvaRo.WPF.ChartingMVVM.Maps.LineLayer).m_lineDrawStyle != ElvaRo.WPF.ChartingMVVM.Maps.Map.DrawStyle.Hidden;
+                    lineStyle = map.m_riverOptions.m_lineStyle;
+                    break;
+                case ElvaRo.WPF.ChartingMVVM.Maps.MapLayer.LayerType.Road:
+                    flag = (mapLayer as ElvaRo.WPF.ChartingMVVM.Maps.LineLayer).m_lineDrawStyle != ElvaRo.WPF.ChartingMVVM.Maps.Map.DrawStyle.Hidden;
+                    lineStyle = map.m_roadOptions.m_lineStyle;
+                    break;
+                case ElvaRo.WPF.ChartingMVVM.Maps.MapLayer.LayerType.Other:
+                    bFill = map.m_otherOptions.m_bFillVisible;
+                    flag = map.m_otherOptions.m_bShowLine;
+                    lineStyle = map.m_otherOptions.m_lineStyle;
+                    break;
+            }
+
+            // Individual draw style overrides the layer options. The null style tells the loop
+            // below to use per-line styles, and lines are drawn even when the options hide them.
+            if (mapLayer is ElvaRo.WPF.ChartingMVVM.Maps.RegionLayer)
+            {
+                if ((mapLayer as ElvaRo.WPF.ChartingMVVM.Maps.RegionLayer).m_lineDrawStyle == ElvaRo.WPF.ChartingMVVM.Maps.Map.DrawStyle.Individual)
+                {
+                    lineStyle = null;
+                    flag = true;
+                }
+            }
+            else if (mapLayer is ElvaRo.WPF.ChartingMVVM.Maps.LineLayer && (mapLayer as ElvaRo.WPF.ChartingMVVM.Maps.LineLayer).m_lineDrawStyle == ElvaRo.WPF.ChartingMVVM.Maps.Map.DrawStyle.Individual)
+            {
+                lineStyle = null;
+                flag = true;
+            }
+
+            ElvaRo.WPF.ChartingMVVM.Maps.MapItem[] array2 = m_viewXY.anamh[num4];
+            // A layer whose first item is a Region is drawn whole through amxwk and never reaches
+            // the line path below. The highlight is not drawn from here.
+            if (array2 != null && array2.Length != 0 && array2[0] is ElvaRo.WPF.ChartingMVVM.Maps.Region)
+            {
+                int num6 = array2.Length;
+                for (int n = 0; n < num6; n++)
+                {
+                    amxwk(map, mapLayer, bFill, flag, drawHighlight: false, array2[n] as ElvaRo.WPF.ChartingMVVM.Maps.Region);
+                }
+
+                continue;
+            }
+
+            if (!flag || m_viewXY.anami == null || m_viewXY.anami[num4] == null)
+            {
+                continue;
+            }
+
+            ElvaRo.WPF.ChartingMVVM.Maps.Line[] array3 = m_viewXY.anami[num4];
+            ElvaRo.WPF.ChartingMVVM.Maps.LineLayer lineLayer = mapLayer as ElvaRo.WPF.ChartingMVVM.Maps.LineLayer;
+            if (array3 != null)
+            {
+                // The smoothing state is saved here and restored after the last line, so per-line
+                // antialias changes do not leak into later drawing.
+                bool flag2 = m_rd.amwcl();
+                // With Individual style, lineStyle is null at this point and antialiasing is set
+                // per line instead.
+                if (lineStyle != null)
+                {
+                    m_rd.amwcm(lineStyle.m_enumAntiAliasing == LineAntialias.Normal);
+                }
+
+                int num7 = array3.Length;
+                for (int num8 = 0; num8 < num7; num8++)
+                {
+                    ElvaRo.WPF.ChartingMVVM.Maps.Line line = array3[num8];
+                    if (line.anbap == null)
+                    {
+                        continue;
+                    }
+
+                    if (lineLayer.m_lineDrawStyle == ElvaRo.WPF.ChartingMVVM.Maps.Map.DrawStyle.Individual)
+                    {
+                        lineStyle = line.m_lineStyle;
+                        m_rd.amwcm(lineStyle.m_enumAntiAliasing == LineAntialias.Normal);
+                    }
+
+                    int num9 = line.anbap.Length;
+                    for (int num10 = 0; num10 < num9; num10++)
+                    {
+                        m_rd.amwbf(line.anbap[num10]);
+                    }
+                }
+
+                m_rd.amwcm(flag2);
+            }
+        }
+    }
+
+    /// <summary>
+    /// Draws each visible map background image into the screen rectangle spanned by its longitude
+    /// and latitude limits.
+    /// </summary>
+    private void amxwj(ElvaRo.WPF.ChartingMVVM.Maps.Map map)
+    {
+        // Needs both map axes and at least one background.
+        if (map == null || map.anbii == null || map.anbij == null || map.m_listBackground == null || map.m_listBackground.Count < 1)
+        {
+            return;
+        }
+
+        ElvaRo.WPF.ChartingMVVM.Axes.AxisX axisX = map.anbii;
+        int count = map.m_listBackground.Count;
+        for (int num = 0; num < count; num++)
+        {
+            ElvaRo.WPF.ChartingMVVM.Maps.MapBackground mapBackground = map.m_listBackground[num];
+            if (mapBackground == null || !mapBackground.m_bVisible || mapBackground.andwo == null)
+            {
+                continue;
+            }
+
+            if (amxfm)
+            {
+                tasnc.amwhv(this, ref mapBackground.amtqi);
+            }
+
+            // The texture is created on first use, when the handle is below zero. It is created
+            // again whenever amuoj returns true for the current handle.
+            if (mapBackground.amtqi < 0 || m_rd.amuoj(mapBackground.amtqi))
+            {
+                mapBackground.amtqi = m_rd.amune(mapBackground.andwo, mapBackground.m_iImageAlpha);
+            }
+
+            ElvaRo.RenderingDefinitions.RectangleRD m_Rectangle;
+            m_Rectangle = default(ElvaRo.RenderingDefinitions.RectangleRD);
+            float num2 = axisX.anapc(mapBackground.m_dLongitudeMin);
+            float num3 = axisX.anapc(mapBackground.m_dLongitudeMax);
+            float num4 = map.anbij.anapc(mapBackground.m_dLatitudeMin);
+            float num5 = map.anbij.anapc(mapBackground.m_dLatitudeMax);
+            // Normalise so the rectangle has positive width and height whatever the axis
+            // direction. Y swaps the other way because num4 must end as the larger screen value.
+            // Example: latitudes 10 and 50 mapped to y 300 and 100 keep num4 = 300 and num5 = 100,
+            // giving top 100 and height 200.
+            if (num3 < num2)
+            {
+                float num6 = num2;
+                num2 = num3;
+                num3 = num6;
+            }
+
+            if (num4 < num5)
+            {
+                float num7 = num4;
+                num4 = num5;
+                num5 = num7;
+            }
+
+            m_Rectangle.Size = new ElvaRo.RenderingDefinitions.SizeFloat(num3 - num2, num4 - num5);
+            m_Rectangle.Location = new ElvaRo.RenderingDefinitions.PointFloat(num2, num5);
+            // Coordinates are truncated toward zero to whole pixels.
+            ElvaRo.RenderingDefinitions.RectangleRD drawRect = new ElvaRo.RenderingDefinitions.RectangleRD((int)m_Rectangle.Location.X, (int)m_Rectangle.Location.Y, (int)m_Rectangle.Width, (int)m_Rectangle.Height);
+            if (m_renderOptions.m_uiAntiAliasLevel != 0)
+            {
+                m_rd.angaa(0, ElvaRo.RenderingDefinitions.SamplerState.MinFilter, ElvaRo.RenderingDefinitions.TextureFilter.Linear);
+                m_rd.angaa(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, ElvaRo.RenderingDefinitions.TextureFilter.Linear);
+            }
+
+            amxbd = !m_rd.amuoj(mapBackground.amtqi);
+            // The rectangle is normalised, so axis reversal is passed separately to let the image
+            // be flipped.
+            m_rd.amtgq(mapBackground.amtqi, (int)drawRect.Left, (int)drawRect.Top, (int)drawRect.Width, (int)drawRect.Height, map.anbii.m_bReversed, map.anbij.m_bReversed);
+        }
+    }
+
+    /// <summary>
+    /// Draws one region: the fill or highlight first, then its border lines.
+    /// </summary>
+    private void amxwk(ElvaRo.WPF.ChartingMVVM.Maps.Map map, ElvaRo.WPF.ChartingMVVM.Maps.MapLayer layer, bool fillVisible, bool showLine, bool drawHighlight, ElvaRo.WPF.ChartingMVVM.Maps.Region region)
+    {
+        // The fill block also runs for the region under the mouse (map.andth) when the fill is
+        // hidden, so the highlight can still be painted.
+        if ((fillVisible || (map.andth != null && region == map.andth)) && region.andzm != null)
+        {
+            ElvaRo.WPF.ChartingMVVM.Fill fill = null;
+            bool b_bAntialiasFill = false;
+            switch (layer.m_layerType)
+            {
+                case ElvaRo.WPF.ChartingMVVM.Maps.MapLayer.LayerType.Lake:
+                    fill = map.m_lakeOptions.m_fill;
+                    b_bAntialiasFill = map.m_lakeOptions.m_bAntialiasFill;
+                    break;
+                case ElvaRo.WPF.ChartingMVVM.Maps.MapLayer.LayerType.Land:
+                    fill = map.m_landOptions.m_fill;
+                    b_bAntialiasFill = map.m_landOptions.m_bAntialiasFill;
+                    break;
+                case ElvaRo.WPF.ChartingMVVM.Maps.MapLayer.LayerType.Other:
+                    fill = map.m_otherOptions.m_fill;
+                    b_bAntialiasFill = map.m_otherOptions.m_bAntialiasFill;
+                    break;
+            }
+
+            m_rd.amwcm(b_bAntialiasFill);
+            m_rd.amwbi(amxbo, 0);
+            region.andzm.anghq();
+            m_rd.amwbh(region.andzm);
+            // andzl flags which entries of andzk are passed to amwcp. Both arrays are read with
+            // the same index, so andzk must be at least as long as andzl.
+            if (region.andzl != null && region.andzl.Length != 0)
+            {
+                for (int m = 0; m < region.andzl.Length; m++)
+                {
+                    if (region.andzl[m])
+                    {
+                        int item = region.andzk[m];
+                        m_rd.amwcp(item);
+                    }
+                }
+            }
+
+            ElvaRo.WPF.ChartingMVVM.Maps.RegionLayer regionLayer = layer as ElvaRo.WPF.ChartingMVVM.Maps.RegionLayer;
+            ElvaRo.RenderingDefinitions.RectangleRD regionRect = new ElvaRo.RenderingDefinitions.RectangleRD(region.DrawMinX, region.DrawMinY, region.DrawMaxX - region.DrawMinX, region.DrawMaxY - region.DrawMinY);
+            m_rd.amwcm(b_bAntialiasFill);
+            // The highlight fill's colour and gradient are saved before the gradient is forced to
+            // solid.
+            ElvaRo.RenderingDefinitions.ColorRD amvlw = amwyt.amvlw;
+            GradientFill m_enumGradientFillType = amwyt.m_enumGradientFillType;
+            amwyt.m_enumGradientFillType = GradientFill.Solid;
+            if (fillVisible)
+            {
+                if (regionLayer.m_drawStyleRegion == ElvaRo.WPF.ChartingMVVM.Maps.Map.DrawStyle.Individual)
+                {
+                    if (region.m_fillArea.amyxr != null)
+                    {
+                        region.m_fillArea.amyxr.anghq();
+                    }
+
+                    if (region.m_fillArea.amyxt != null)
+                    {
+                        region.m_fillArea.amyxt.anghq();
+                    }
+
+                    amxwp(regionRect, region.m_fillArea, clip: false, ElvaRo.RenderingDefinitions.RectangleRD.Empty);
+                }
+                else if (regionLayer.m_drawStyleRegion == ElvaRo.WPF.ChartingMVVM.Maps.Map.DrawStyle.Options)
+                {
+                    if (fill.amyxr != null)
+                    {
+                        fill.amyxr.anghq();
+                    }
+
+                    if (fill.amyxt != null)
+                    {
+                        fill.amyxt.anghq();
+                    }
+
+                    amxwp(regionRect, fill, clip: false, ElvaRo.RenderingDefinitions.RectangleRD.Empty);
+                }
+            }
+            else
+            {
+                // With no regular fill, the highlight colour is drawn at alpha 128 over the bare
+                // region. The original colour and gradient are put back below.
+                amwyt.amvlw = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(128, amwyt.amvlw);
+                amwyt.m_enumGradientFillType = GradientFill.Solid;
+            }
+
+            if (amwyt.amyxr != null)
+            {
+                amwyt.amyxr.anghq();
+            }
+
+            if (amwyt.amyxt != null)
+            {
+                amwyt.amyxt.anghq();
+            }
+
+            // Drawn only when the caller asks; the call in amxwi passes false.
+            if (map.andth == region && map.m_mouseOverHighLight != 0 && drawHighlight)
+            {
+                amxwp(regionRect, amwyt, clip: false, ElvaRo.RenderingDefinitions.RectangleRD.Empty);
+            }
+
+            // This restore happens before the border step, so the highlight colour read further
+            // down is the original, not the alpha-128 one.
+            if (!fillVisible)
+            {
+                amwyt.amvlw = amvlw;
+                amwyt.m_enumGradientFillType = m_enumGradientFillType;
+            }
+
+            m_rd.amwbl();
+        }
+
+        if (!showLine || region.andzj.Length == 0)
+        {
+            return;
+        }
+
+        m_rd.amwbl();
+        // Borders are drawn only for region layers; other layer types stop after the fill.
+        if (!(layer is ElvaRo.WPF.ChartingMVVM.Maps.RegionLayer))
+        {
+            return;
+        }
+
+        bool flag = false;
+        if (layer is ElvaRo.WPF.ChartingMVVM.Maps.RegionLayer)
+        {
+            ElvaRo.WPF.ChartingMVVM.Maps.RegionLayer mapRegionLayer = layer as ElvaRo.WPF.ChartingMVVM.Maps.RegionLayer;
+            if (mapRegionLayer.m_lineDrawStyle == ElvaRo.WPF.ChartingMVVM.Maps.Map.DrawStyle.Options)
+            {
+                switch (layer.m_layerType)
+                {
+                    case ElvaRo.WPF.ChartingMVVM.Maps.MapLayer.LayerType.Lake:
+                        flag = map.m_lakeOptions.m_lineStyle.m_enumAntiAliasing == LineAntialias.Normal;
+                        break;
+                    case ElvaRo.WPF.ChartingMVVM.Maps.MapLayer.LayerType.Land:
+                        flag = map.m_landOptions.m_lineStyle.m_enumAntiAliasing == LineAntialias.Normal;
+                        break;
+                    case ElvaRo.WPF.ChartingMVVM.Maps.MapLayer.LayerType.Other:
+                        flag = map.m_otherOptions.m_lineStyle.m_enumAntiAliasing == LineAntialias.Normal;
+                        break;
+                }
+            }
+            else if (mapRegionLayer.m_lineDrawStyle == ElvaRo.WPF.ChartingMVVM.Maps.Map.DrawStyle.Individual)
+            {
+                flag = region.m_lineStyleBorder.m_enumAntiAliasing == LineAntialias.Normal;
+            }
+        }
+
+        int num6 = region.andzj.Length;
+        m_rd.amwcm(flag);
+        // The region under the mouse gets all its borders redrawn in one colour. For Lake, Land
+        // and Other it is the layer's option line colour; otherwise it is the highlight colour.
+        // angeh returns the previous colour, which is put back after each draw when it differed,
+        // so the line objects keep their own colour.
+        if (map.andth == region && map.m_mouseOverHighLight != 0)
+        {
+            int num7 = amwyt.amvlw.amvqd();
+            if (layer.m_layerType == ElvaRo.WPF.ChartingMVVM.Maps.MapLayer.LayerType.Lake)
+            {
+                num7 = map.m_lakeOptions.m_lineStyle.amvlw.amvqd();
+            }
+            else if (layer.m_layerType == ElvaRo.WPF.ChartingMVVM.Maps.MapLayer.LayerType.Land)
+            {
+                num7 = map.m_landOptions.m_lineStyle.amvlw.amvqd();
+            }
+            else if (layer.m_layerType == ElvaRo.WPF.ChartingMVVM.Maps.MapLayer.LayerType.Other)
+            {
+                num7 = map.m_otherOptions.m_lineStyle.amvlw.amvqd();
+            }
+
+            for (int num8 = 0; num8 < num6; num8++)
+            {
+                int previousColor = m_rd.angeh(region.andzj[num8], num7);
+                m_rd.amwbf(region.andzj[num8]);
+                if (previousColor != num7)
+                {
+                    m_rd.angeh(region.andzj[num8], previousColor);
+                }
+            }
+
+            return;
+        }
+
+        for (int num9 = 0; num9 < num6; num9++)
+        {
+            m_rd.amwbf(region.andzj[num9]);
+        }
+    }
+
+    private void amxwl(ElvaRo.WPF.ChartingMVVM.Axes.AxisX axisX)
+    {
+        ElvaRo.WPF.ChartingMVVM.Maps.Map m_map = m_viewXY.m_map;
+        // Labels are drawn only for the X axis the map is bound to. The map type and optimisation
+        // must also match, or m_iRenderIntensitySeriesBeforeLayerIndex must be set to something
+        // other than -1.
+        if (m_map != null && ((m_map.m_mapType != 0 && m_map.m_drawOptimization == 0) || m_map.m_iRenderIntensitySeriesBeforeLayerIndex != -1) && m_map.anbii == axisX)
+        {
+            amxwm(m_map);
+        }
+    }
+
+    /// <summary>
+    /// Draws the amxfs objects, then the map labels, optionally dropping the overlapping ones.
+    /// </summary>
+    private void amxwm(ElvaRo.WPF.ChartingMVVM.Maps.Map map)
+    {
+        // amxfs objects are drawn without smoothing. Smoothing is switched back on only if it was
+        // on before.
+        bool flag = m_rd.amwcl();
+        m_rd.amwcm(b_smooth: false);
+        int count = amxfs.Count;
+        for (int d = 0; d < count; d++)
+        {
+            m_rd.amwbf(amxfs[d]);
+        }
+
+        if (flag)
+        {
+            m_rd.amwcm(b_smooth: true);
+        }
+
+        count = amxfn.Count;
+        // For non-overlapping labels, the kept set is rebuilt only when amxfm is set. Otherwise
+        // the lists cached on the map from an earlier pass are drawn again.
+        if (!map.m_bOverlapLabels)
+        {
+            if (amxfm)
+            {
+                map.andtl = new List<tasjw>(count);
+                // The capacity allows eight amzru items per label; the list grows past that if
+                // needed.
+                map.andtm = new List<tasjw>(count * 8);
+                List<ElvaRo.RenderingDefinitions.RectangleRD> list = new List<ElvaRo.RenderingDefinitions.RectangleRD>(count);
+                List<double> list2 = new List<double>(count);
+                int num = 0;
+                // Greedy placement: each label is tested in list order against every label already
+                // kept, so earlier labels win. A label is dropped if its rectangle, rotated by its
+                // angle, intersects a kept one. The cost grows with the square of the label count.
+                for (int i = 0; i < count; i++)
+                {
+                    tasjw item = amxfn[i];
+                    // amxfn, amxfo, amxfp, amxfr and amxfq are parallel lists read with the same
+                    // index.
+                    ElvaRo.RenderingDefinitions.RectangleRD rectangleRD = amxfo[i];
+                    double item2 = amxfp[i];
+                    int index = amxfr[i];
+                    _ = map.andsr[index];
+                    bool flag2 = false;
+                    for (int j = 0; j < num; j++)
+                    {
+                        ElvaRo.RenderingDefinitions.RectangleRD placedRect = list[j];
+                        double placedAngle = list2[j];
+                        if (MathRoutines.amzah(placedRect, placedAngle, rectangleRD, item2))
+                        {
+                            flag2 = true;
+                            break;
+                        }
+                    }
+
+                    if (flag2)
+                    {
+                        continue;
+                    }
+
+                    map.andtl.Add(item);
+                    list.Add(rectangleRD);
+                    list2.Add(item2);
+                    map.andtm.AddRange(amxfq[i].amzru(item));
+                    num++;
+                }
+            }
+
+            // andtm stays null until a layout pass has run, and then nothing is drawn.
+            if (map.andtm != null)
+            {
+                if (map.andtm.Count > 0)
+                {
+                    // The amzru items are drawn before the labels themselves, so the labels end up
+                    // on top.
+                    m_rd.amwbs(map.andtm, b_Cull: false);
+                }
+
+                m_rd.amwbs(map.andtl, b_Cull: false);
+            }
+        }
+        else
+        {
+            List<tasjw> list3 = new List<tasjw>(count * 8);
+            for (int k = 0; k < count; k++)
+            {
+                tasjw item3 = amxfn[k];
+                _ = amxfo[k];
+                _ = amxfr[k];
+                list3.AddRange(amxfq[k].amzru(item3));
+            }
+
+            if (0 < list3.Count)
+            {
+                m_rd.amwbs(list3, b_Cull: false);
+            }
+
+            m_rd.amwbs(amxfn, b_Cull: false);
+        }
+
+        if (m_viewXY.m_map.m_mouseOverHighLight == Highlight.Blink && m_viewXY.m_map.andth != null)
+        {
+            // Counts frames while a blinking highlight has a target.
+            amwyx++;
+        }
+
+        // Smoothing is left off on exit, whatever its state on entry.
+        m_rd.amwcm(b_smooth: false);
+    }
+
+    private void amxwn()
+    {
+        if (m_viewXY != null)
+        {
+            if (m_viewXY.m_fillGraph != null && m_viewXY.m_fillGraph.m_enumStyle != 0)
+            {
+                // The fill covers analx but is clipped to analy.
+                amxwp(new ElvaRo.RenderingDefinitions.RectangleRD(m_viewXY.analx.X, m_viewXY.analx.Y, m_viewXY.analx.Width, m_viewXY.analx.Height), m_viewXY.m_fillGraph, clip: true, m_viewXY.analy);
+            }
+        }
+    }
+
+    /// <summary>
+    /// Draws a one-pixel margin border around analx.
+    /// </summary>
+    private void amxwo()
+    {
+        if (m_viewXY.m_tbMarginBorder == null || !m_viewXY.m_tbMarginBorder.anglw())
+        {
+            return;
+        }
+
+        // The inset pulls the right and bottom edges in by one pixel. Example: Left 10 and Width
+        // 100 give Right 110, so the right edge is drawn at x 109.
+        float num = 1f;
+        // The eight points are read as four segments: top, bottom, left, right.
+        ElvaRo.RenderingDefinitions.PointFloat[] array = new ElvaRo.RenderingDefinitions.PointFloat[8]
+        {
+            new ElvaRo.RenderingDefinitions.PointFloat(m_viewXY.analx.Left, m_viewXY.analx.Top),
+            new ElvaRo.RenderingDefinitions.PointFloat(m_viewXY.analx.Right - num, m_viewXY.analx.Top),
+            new ElvaRo.RenderingDefinitions.PointFloat(m_viewXY.analx.Left, m_viewXY.analx.Bottom - num),
+            new ElvaRo.RenderingDefinitions.PointFloat(m_viewXY.analx.Right, m_viewXY.analx.Bottom - num),
+            new ElvaRo.RenderingDefinitions.PointFloat(m_viewXY.analx.Left, m_viewXY.analx.Top),
+            new ElvaRo.RenderingDefinitions.PointFloat(m_viewXY.analx.Left, m_viewXY.analx.Bottom - num),
+            new ElvaRo.RenderingDefinitions.PointFloat(m_viewXY.analx.Right - num, m_viewXY.analx.Top),
+            new ElvaRo.RenderingDefinitions.PointFloat(m_viewXY.analx.Right - num, m_viewXY.analx.Bottom - num)
+        };
+        m_rd.amwcm(b_smooth: false);
+
+        tasog r = m_rd.angbd(array, true, 1f, tasis.amvhf, 1, tasit.amtzx, m_viewXY.m_tbMarginBorder.anaba.amvqd(), tasiw.amvil, true, false);
+        m_rd.amwbf(r);
+        // The line object is built on every call and released right after drawing.
+        tasog.amuzh(r);
+    }
+
+    /// <summary>
+    /// Fills rect with fill, optionally clipped to clipRect; bitmap styles also draw the image.
+    /// </summary>
+    private void amxwp(ElvaRo.RenderingDefinitions.RectangleRD rect, ElvaRo.WPF.ChartingMVVM.Fill fill, bool clip, ElvaRo.RenderingDefinitions.RectangleRD clipRect)
+    {
+        if (m_rd == null || fill == null)
+        {
+            return;
+        }
+
+        if (fill.m_enumStyle == RectFillStyle.None)
+        {
+            return;
+        }
+
+        // The clip is pushed only for the colour pass and restored before the bitmap pass, which
+        // pushes its own.
+        ElvaRo.RenderingDefinitions.RectangleRD previousClip = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
+        if (clip)
+        {
+            previousClip = m_rd.amwbt();
+            m_rd.amwbu(clipRect);
+        }
+
+        // ColorOverBitmap skips the colour pass here and draws it after the bitmap, so the colour
+        // lies over the image. Every other style draws the colour pass first.
+        if (fill.m_enumStyle != RectFillStyle.ColorOverBitmap)
+        {
+            amxky(rect, 0.0, fill, whuqn: true, clip);
+        }
+
+        if (clip)
+        {
+            m_rd.amwbu(previousClip);
+        }
+
+        if (fill.m_enumStyle == RectFillStyle.Bitmap || fill.m_enumStyle == RectFillStyle.ColorOverBitmap)
+        {
+            ElvaRo.RenderingDefinitions.RectangleRD previousClip2 = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
+            if (clip)
+            {
+                previousClip2 = m_rd.amwbt();
+                m_rd.amwbu(clipRect);
+            }
+
+            // Same rebuild rule as map backgrounds: create the texture when the handle is negative
+            // or amuoj returns true for it.
+            if (fill.m_bitmapFill.amtqi < 0 || m_rd.amuoj(fill.m_bitmapFill.amtqi))
+            {
+                fill.m_bitmapFill.amtqi = m_rd.amune(fill.m_bitmapFill.amylu, fill.m_bitmapFill.m_iImageAlpha);
+            }
+
+            ElvaRo.RenderingDefinitions.RectangleRD m_Rectangle = new ElvaRo.RenderingDefinitions.RectangleRD((int)rect.Left, (int)rect.Top, (int)rect.Width, (int)rect.Height);
+            // The fill's own smoothing filter applies only when antialiasing is on.
+            if (m_renderOptions.m_uiAntiAliasLevel != 0)
+            {
+                m_rd.angaa(0, ElvaRo.RenderingDefinitions.SamplerState.MinFilter, (ElvaRo.RenderingDefinitions.TextureFilter)fill.m_bitmapSmoothingFilter);
+                m_rd.angaa(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, (ElvaRo.RenderingDefinitions.TextureFilter)fill.m_bitmapSmoothingFilter);
+            }
+
+            amxbd = m_rd.amwcg(m_Rectangle, rect, fill.m_bitmapFill.amtqi, (tasiv)fill.m_bitmapFill.m_enumLayout, fill.m_bitmapFill.amylr, fill.m_bitmapFill.amyls, fill.m_bitmapFill.amylq, 0.0, 0f);
+
+            // Filters are reset to None after the bitmap, so later textures are not sampled with
+            // this fill's filter.
+            if (m_renderOptions.m_uiAntiAliasLevel != 0)
+            {
+                m_rd.angaa(0, ElvaRo.RenderingDefinitions.SamplerState.MinFilter, ElvaRo.RenderingDefinitions.TextureFilter.None);
+                m_rd.angaa(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, ElvaRo.RenderingDefinitions.TextureFilter.None);
+            }
+
+            if (clip)
+            {
+                m_rd.amwbu(previousClip2);
+            }
+        }
+
+        if (fill.m_enumStyle == RectFillStyle.ColorOverBitmap)
+        {
+            amxky(rect, 0.0, fill, whuqn: true, clip);
+        }
+    }
+}

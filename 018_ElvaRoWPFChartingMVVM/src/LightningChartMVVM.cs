@@ -1,0 +1,782 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using ElvaRo.CommonUtilities;
+using ElvaRo.Rendering;
+using ElvaRo.RenderingDefinitions;
+using ElvaRo.RenderingEngine;
+using ElvaRo.TextureAtlasUtilities;
+using ElvaRo.WPF.Charting.Axes;
+using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
+using ElvaRo.WPF.Util;
+
+namespace ElvaRo.WPF.ChartingMVVM
+{
+	/// <summary>
+	/// Chart control.
+	/// </summary>
+	public sealed partial class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
+	{
+		internal void amxku()
+		{
+			DpiHelper.DpiAware = amxbs;
+			DpiHelper.amyxl();
+			amxbu = DpiHelper.DpiXFactor;
+			amxbv = DpiHelper.DpiYFactor;
+			// The factors go to the renderer only when it exists; otherwise only amxbt is set and
+			// nothing is passed on.
+			if (m_rd != null)
+			{
+				m_rd.anfzz(amxbu, amxbv, amxbs);
+				return;
+			}
+			amxbt = true;
+		}
+
+		private void amxkv()
+		{
+			amwza = (int)amwzs.Width;
+			amwyz = (int)amwzs.Height;
+			// amwzb/amwzc take the new size too, so the size-change check in amxkx sees no change
+			// right after this call.
+			amwzb = amwza;
+			amwzc = amwyz;
+			amxou();
+		}
+
+		private void amxkw()
+		{
+			// The plot rectangle is the size minus the margins. For example, width 800 with left
+			// 60 and right 20 gives X 60 and width 720.
+			amwyw = new RectangleRD(m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginTop, amwza - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight, amwyz - m_viewXY.m_iMarginTop - m_viewXY.m_iMarginBottom);
+		}
+
+		private void amxkx()
+		{
+			// This is OR-ed in, so a pending amwyd is never cleared here. It turns true when the
+			// size differs from the last recorded size, and then the record is updated.
+			amwyd |= amwzb != amwza || amwzc != amwyz;
+			amwzb = amwza;
+			amwzc = amwyz;
+			m_viewXY.m_iMarginLeft = (int)amwyw.Left;
+			m_viewXY.m_iMarginTop = (int)amwyw.Top;
+			m_viewXY.m_iMarginRight = (int)amwyw.Right;
+			m_viewXY.m_iMarginBottom = (int)amwyw.Bottom;
+			if (amxhg != null)
+			{
+				if (amxhg.amwal != null)
+				{
+					amxhg.amwal.ResetTransform();
+				}
+				amxhg.amwbu(RectangleRD.Empty);
+			}
+			amxou();
+		}
+
+		/// <summary>
+		/// Paints fill over rect rotated by angle about origin, where origin is given as fractions
+		/// of width and height. With useMask the fill is first clipped to a rectangular or round
+		/// mask stored in fill.amyxt.
+		/// </summary>
+		internal void amxky(RectangleRD rect, PointFloat origin, double angle, Fill fill, bool rectangular, bool useMask)
+		{
+			// Null fills and style None draw nothing, not even the mask.
+			if (fill == null || fill.m_enumStyle == FillStyle.None)
+			{
+				return;
+			}
+			float width = rect.Width;
+			float height = rect.Height;
+			PointFloat originalOrigin = origin;
+			if (useMask)
+			{
+				PointFloat maskCenter = new PointFloat(rect.X + rect.Width / 2f, rect.Y + rect.Height / 2f);
+				// This moves the centre by the origin's distance from the middle, rotated by
+				// angle, with Y flipped for screen space. For example, origin (0, 0.5), width 100
+				// and angle 0 shift the centre 50 px right. Both shifts are truncated to whole
+				// pixels.
+				PointFloat originOffset = new PointFloat((0.5f - origin.X) * width, (origin.Y - 0.5f) * height);
+				PointFloat rotatedOffset = MathRoutines.amvkw(new PointFloat(originOffset.X, originOffset.Y), MathRoutines.DegreesAsRadians(angle));
+				maskCenter.X += (int)rotatedOffset.X;
+				maskCenter.Y -= (int)rotatedOffset.Y;
+				PointFloat maskOrigin = new PointFloat(0.5f, 0.5f);
+				if (rectangular)
+				{
+					// At a multiple of 90 degrees with a centred origin, the axis-aligned rect
+					// overload is used.
+					if (angle % 90d == 0d && originalOrigin.X == 0.5f && originalOrigin.Y == 0.5f)
+					{
+						m_rd.amwbr(rect, angle, ColorRD.White, ColorRD.White, ref fill.amyxt);
+					}
+					else
+					{
+						m_rd.amwbr(maskOrigin, maskCenter, width, height, (float)angle, ColorRD.White, ColorRD.White, ref fill.amyxt);
+					}
+				}
+				else
+				{
+					float maskDiameter = width < height ? width : height;
+					if (fill.m_enumGradientFillType == GradientFill.RadialStretched)
+					{
+						// Scaling by √2 makes the ellipse pass through the rectangle corners, and
+						// the +1 absorbs rounding. For example, 100x60 becomes about 142.4x85.9.
+						width = (float)(width * Math.Sqrt(2d)) + 1f;
+						height = (float)(height * Math.Sqrt(2d)) + 1f;
+						m_rd.angcy(maskCenter, 0d, 6.283185307179586d, MathRoutines.DegreesAsRadians(angle), width, height, fill.amvlw, fill.amyxs, maskDiameter, ref fill.amyxt);
+					}
+					else
+					{
+						PointFloat[] maskPoints = null;
+						RectangleRD maskBounds = default;
+						m_rd.angcx(maskCenter, 0d, 6.283185307179586d, 0d, 0d, maskDiameter / 2f, fill.amvlw, fill.amyxs, maskDiameter / 2f + 1f, ref maskPoints, ref maskBounds, ref fill.amyxt);
+					}
+				}
+				// Masked drawing starts here and is closed by amwbl at the end. Both steps run
+				// only when useMask is true.
+				m_rd.amwbi(amxbo, 0);
+				m_rd.amwbh(fill.amyxt);
+			}
+			float fillWidth = rect.Width;
+			float fillHeight = rect.Height;
+			PointFloat center = new PointFloat(rect.X + fillWidth / 2f, rect.Y + fillHeight / 2f);
+			GradientFill gradientType = fill.m_enumGradientFillType;
+			// The uint test accepts only enum values 1 to 4. Value 0 takes the solid branch. Any
+			// other value builds no new geometry.
+			if (gradientType != 0)
+			{
+				if ((uint)(gradientType - 1) <= 3u)
+				{
+					PointFloat offset = new PointFloat((0.5f - origin.X) * width, (origin.Y - 0.5f) * height);
+					PointFloat rotated = MathRoutines.amvkw(new PointFloat(offset.X, offset.Y), MathRoutines.DegreesAsRadians(angle));
+					center.X += (int)rotated.X;
+					center.Y -= (int)rotated.Y;
+					// The origin shift is already folded into center, so the quad is now drawn
+					// about its own middle.
+					origin.X = 0.5F;
+					origin.Y = 0.5F;
+					double direction = 0d;
+					double totalAngle = 0d;
+					if (fill.m_enumGradientFillType == GradientFill.Cylindrical || fill.m_enumGradientFillType == GradientFill.Linear)
+					{
+						// A round fill in a square rect keeps the rect size, with direction and
+						// totalAngle left at 0.
+						if (rectangular || rect.Width != rect.Height)
+						{
+							// C# % keeps the sign, so a negative direction stays negative here.
+							// totalAngle is built from this unfolded value.
+							direction = fill.m_dGradientDirection % 360.0;
+							totalAngle = (angle % 360.0 + direction) % 360.0;
+							float sideA = rect.Width;
+							float sideB = rect.Height;
+							width = rect.Width;
+							height = rect.Height;
+							if (direction < 0d)
+							{
+								direction += 360d;
+							}
+							// This folds direction into 0 to 90 degrees. In the second and fourth
+							// quadrants the sides swap, so the bounding-box formula below still
+							// holds.
+							if (!(direction <= 90d))
+							{
+								if (direction <= 180d)
+								{
+									float swap = sideB;
+									sideB = sideA;
+									sideA = swap;
+									direction -= 90d;
+								}
+								else if (direction <= 270d)
+								{
+									direction -= 180d;
+								}
+								else
+								{
+									float swap = sideB;
+									sideB = sideA;
+									sideA = swap;
+									direction -= 270d;
+								}
+							}
+							direction = MathRoutines.DegreesAsRadians(direction);
+							double sin = Math.Sin(direction);
+							double cos = Math.Cos(direction);
+							// This is the bounding box of the rect turned by direction, so the
+							// gradient quad covers it. For example, 100x50 at 30° gives
+							// ceil(86.6+25)=112 by ceil(50+43.3)=94.
+							fillWidth = (int)Math.Ceiling(sideA * cos + sideB * sin);
+							fillHeight = (int)Math.Ceiling(sideA * sin + sideB * cos);
+						}
+					}
+					if (fill.m_enumGradientFillType == GradientFill.Cylindrical)
+					{
+						// amyxs is passed on both sides of amvlw.
+						m_rd.angcv(new PointFloat(origin.X, origin.Y), center, fillWidth, fillHeight, (float)totalAngle, fill.amyxs, fill.amvlw, fill.amyxs, ref fill.amyxr);
+					}
+					else if (fill.m_enumGradientFillType == GradientFill.Linear)
+					{
+						m_rd.amwbr(new PointFloat(origin.X, origin.Y), center, fillWidth, fillHeight, (float)totalAngle, fill.amvlw, fill.amyxs, ref fill.amyxr);
+					}
+					else
+					{
+						float diameter = width < height ? width : height;
+						if (rectangular)
+						{
+							// A rectangular radial fill uses the diagonal plus 2, so the circle
+							// reaches the corners. For example, 30x40 gives 52.
+							diameter = (int)Math.Sqrt((width * width) + (height * height)) + 2;
+						}
+						if (fill.m_enumGradientFillType == GradientFill.RadialStretched)
+						{
+							width = (int)(width * Math.Sqrt(2.0)) + 1;
+							height = (int)(height * Math.Sqrt(2.0)) + 1;
+							m_rd.angcy(center, 0d, 6.283185307179586d, MathRoutines.DegreesAsRadians(angle), width, height, fill.amvlw, fill.amyxs, diameter, ref fill.amyxr);
+						}
+						else
+						{
+							PointFloat[] points = null;
+							RectangleRD bounds = default;
+							m_rd.angcx(center, 0d, 6.283185307179586d, 0d, 0d, diameter / 2f, fill.amvlw, fill.amyxs, diameter / 2f + 1f, ref points, ref bounds, ref fill.amyxr);
+						}
+					}
+				}
+			}
+			else if (angle % 90d == 0d && originalOrigin.X == 0.5f && originalOrigin.Y == 0.5f)
+			{
+				m_rd.amwbr(rect, angle, fill.amvlw, fill.amvlw, ref fill.amyxr);
+			}
+			else
+			{
+				m_rd.amwbr(new PointFloat(origin.X, origin.Y), center, width, height, (float)angle, fill.amvlw, fill.amvlw, ref fill.amyxr);
+			}
+			// amyxr is drawn whenever it is non-null, including when this call built no geometry.
+			if (fill.amyxr != null)
+			{
+				m_rd.amwbf(fill.amyxr);
+			}
+			if (useMask)
+			{
+				m_rd.amwbl();
+			}
+		}
+
+		/// <summary>
+		/// Same painting as the overload above, with the origin fixed at the centre of rect.
+		/// </summary>
+		internal void amxky(RectangleRD rect, double angle, Fill fill, bool rectangular, bool useMask)
+		{
+			if (fill == null || fill.m_enumStyle == FillStyle.None)
+			{
+				return;
+			}
+			float width = rect.Width;
+			float height = rect.Height;
+			if (useMask)
+			{
+				PointFloat maskCenter = new PointFloat(rect.X + rect.Width / 2f, rect.Y + rect.Height / 2f);
+				PointFloat maskOrigin = new PointFloat(0.5F, 0.5F);
+				if (rectangular)
+				{
+					// With a fixed centred origin, only the angle decides the axis-aligned path.
+					if (angle % 90d == 0d)
+					{
+						m_rd.amwbr(rect, angle, ColorRD.White, ColorRD.White, ref fill.amyxt);
+					}
+					else
+					{
+						m_rd.amwbr(maskOrigin, maskCenter, width, height, (float)angle, ColorRD.White, ColorRD.White, ref fill.amyxt);
+					}
+				}
+				else
+				{
+					float maskDiameter = width < height ? width : height;
+					if (fill.m_enumGradientFillType == GradientFill.RadialStretched)
+					{
+						width = (float)(width * Math.Sqrt(2d)) + 1f;
+						height = (float)(height * Math.Sqrt(2d)) + 1f;
+						m_rd.angcy(maskCenter, 0d, 6.283185307179586d, MathRoutines.DegreesAsRadians(angle), width, height, fill.amvlw, fill.amyxs, maskDiameter, ref fill.amyxt);
+					}
+					else
+					{
+						PointFloat[] maskPoints = null;
+						RectangleRD maskBounds = default;
+						m_rd.angcx(maskCenter, 0d, 6.283185307179586d, 0d, 0d, maskDiameter / 2f, fill.amvlw, fill.amyxs, maskDiameter / 2f + 1f, ref maskPoints, ref maskBounds, ref fill.amyxt);
+					}
+				}
+				m_rd.amwbi(amxbo, 0);
+				m_rd.amwbh(fill.amyxt);
+			}
+			float sideA = rect.Width;
+			float sideB = rect.Height;
+			width = rect.Width;
+			height = rect.Height;
+			float fillWidth = sideA;
+			float fillHeight = sideB;
+			PointFloat center = new PointFloat(rect.X + fillWidth / 2f, rect.Y + fillHeight / 2f);
+			double direction = fill.m_dGradientDirection % 360.0;
+			double totalAngle = (angle % 360.0 + direction) % 360.0;
+			// The gradient direction always enters totalAngle. A round fill in a square rect keeps
+			// the rect size and does not use the radian value.
+			if (!rectangular && rect.Width == rect.Height)
+			{
+				direction = MathRoutines.DegreesAsRadians(direction);
+			}
+			else
+			{
+				if (direction < 0d)
+				{
+					direction += 360d;
+				}
+				if (!(direction <= 90d))
+				{
+					if (direction <= 180d)
+					{
+						float swap = sideB;
+						sideB = sideA;
+						sideA = swap;
+						direction -= 90d;
+					}
+					else if (direction <= 270d)
+					{
+						direction -= 180d;
+					}
+					else
+					{
+						float swap = sideB;
+						sideB = sideA;
+						sideA = swap;
+						direction -= 270d;
+					}
+				}
+				direction = MathRoutines.DegreesAsRadians(direction);
+				double sin = Math.Sin(direction);
+				double cos = Math.Cos(direction);
+				fillWidth = (int)Math.Ceiling(sideA * cos + sideB * sin);
+				fillHeight = (int)Math.Ceiling(sideA * sin + sideB * cos);
+			}
+			GradientFill gradientType = fill.m_enumGradientFillType;
+			if (gradientType != 0)
+			{
+				if ((uint)(gradientType - 1) <= 3u)
+				{
+					PointFloat origin = new PointFloat(0.5F, 0.5F);
+					if (fill.m_enumGradientFillType == GradientFill.Cylindrical)
+					{
+						m_rd.angcv(origin, center, fillWidth, fillHeight, (float)totalAngle, fill.amyxs, fill.amvlw, fill.amyxs, ref fill.amyxr);
+					}
+					else if (fill.m_enumGradientFillType == GradientFill.Linear)
+					{
+						m_rd.amwbr(origin, center, fillWidth, fillHeight, (float)totalAngle, fill.amvlw, fill.amyxs, ref fill.amyxr);
+					}
+					else
+					{
+						float diameter = width < height ? width : height;
+						if (rectangular)
+						{
+							diameter = (int)Math.Sqrt((width * width) + (height * height)) + 2;
+						}
+						if (fill.m_enumGradientFillType == GradientFill.RadialStretched)
+						{
+							width = (int)(width * Math.Sqrt(2.0)) + 1;
+							height = (int)(height * Math.Sqrt(2.0)) + 1;
+							m_rd.angcy(center, 0d, 6.283185307179586d, MathRoutines.DegreesAsRadians(angle), width, height, fill.amvlw, fill.amyxs, diameter, ref fill.amyxr);
+						}
+						else
+						{
+							PointFloat[] points = null;
+							RectangleRD bounds = default;
+							m_rd.angcx(center, 0d, 6.283185307179586d, 0d, 0d, diameter / 2f, fill.amvlw, fill.amyxs, diameter / 2f + 1f, ref points, ref bounds, ref fill.amyxr);
+						}
+					}
+				}
+			}
+			else if (angle % 90d == 0d)
+			{
+				m_rd.amwbr(rect, angle, fill.amvlw, fill.amvlw, ref fill.amyxr);
+			}
+			else
+			{
+				PointFloat solidOrigin = new PointFloat(0.5F, 0.5F);
+				m_rd.amwbr(solidOrigin, center, width, height, (float)angle, fill.amvlw, fill.amvlw, ref fill.amyxr);
+			}
+			if (fill.amyxr != null)
+			{
+				m_rd.amwbf(fill.amyxr);
+			}
+			if (useMask)
+			{
+				m_rd.amwbl();
+			}
+		}
+
+		private void amxkz()
+		{
+			// Left extents start at 0. rightStart starts at int.MaxValue so the first right box
+			// lowers it.
+			int leftStart = 0;
+			int leftEnd = 0;
+			int rightStart = int.MaxValue;
+			int rightEnd = 0;
+			for (int i = 0; i < m_viewXY.m_listLegendBoxes.Count; i++)
+			{
+				LegendBoxXY legendBox = m_viewXY.m_listLegendBoxes[i];
+				if (legendBox.m_bVisible && !legendBox.amzco)
+				{
+					switch (legendBox.m_position)
+					{
+					default:
+						continue;
+					case LegendBoxPosition.TopLeft:
+					case LegendBoxPosition.LeftCenter:
+					case LegendBoxPosition.BottomLeft:
+					case LegendBoxPosition.GraphLeftMarginCenter:
+						// Each left box overwrites leftStart, so the last one in the list wins,
+						// while leftEnd keeps the largest amvmf + amzld.
+						leftStart = legendBox.anahs.amvmf;
+						if (leftEnd < legendBox.anahs.amvmf + legendBox.anahs.amzld)
+						{
+							leftEnd = legendBox.anahs.amvmf + legendBox.anahs.amzld;
+						}
+						continue;
+					case LegendBoxPosition.TopCenter:
+					case LegendBoxPosition.BottomCenter:
+						continue;
+					case LegendBoxPosition.TopRight:
+					case LegendBoxPosition.RightCenter:
+					case LegendBoxPosition.BottomRight:
+						rightEnd = legendBox.anahs.amvmf + legendBox.anahs.amzld;
+						if (legendBox.anahs.amvmf < rightStart)
+						{
+							rightStart = legendBox.anahs.amvmf;
+						}
+						continue;
+					case LegendBoxPosition.GraphRightMarginCenter:
+						break;
+					}
+					// A right-margin-centre box is anchored to amwza - 1. rightStart is lowered so
+					// that amzld fits before that edge.
+					rightEnd = amwza - 1;
+					if (rightEnd - legendBox.anahs.amzld < rightStart)
+					{
+						rightStart = rightEnd - legendBox.anahs.amzld;
+					}
+				}
+			}
+			int leftCenter = (leftStart + leftEnd) / 2;
+			// With no right boxes rightStart stays int.MaxValue, but no box then reads
+			// rightCenter.
+			int rightCenter = (rightStart + rightEnd) / 2;
+			for (int j = 0; j < m_viewXY.m_listLegendBoxes.Count; j++)
+			{
+				LegendBoxXY box = m_viewXY.m_listLegendBoxes[j];
+				if (!box.m_bVisible || box.amzco)
+				{
+					continue;
+				}
+				switch (box.m_position)
+				{
+				case LegendBoxPosition.TopLeft:
+				case LegendBoxPosition.LeftCenter:
+				case LegendBoxPosition.BottomLeft:
+				case LegendBoxPosition.GraphLeftMarginCenter:
+					switch (box.m_alignmentInVerticalMargin)
+					{
+					case AlignmentInVerticalMargin.Left:
+						box.anahs.amvmf = leftStart;
+						break;
+					case AlignmentInVerticalMargin.Center:
+						// For example, a column from 10 to 110 with amzld 40 gives 60 - 20 = 40.
+						box.anahs.amvmf = leftCenter - box.anahs.amzld / 2;
+						break;
+					case AlignmentInVerticalMargin.Right:
+						box.anahs.amvmf = leftEnd - box.anahs.amzld;
+						break;
+					}
+					break;
+				case LegendBoxPosition.TopRight:
+				case LegendBoxPosition.RightCenter:
+				case LegendBoxPosition.BottomRight:
+				case LegendBoxPosition.GraphRightMarginCenter:
+					switch (box.m_alignmentInVerticalMargin)
+					{
+					case AlignmentInVerticalMargin.Left:
+						box.anahs.amvmf = rightStart;
+						break;
+					case AlignmentInVerticalMargin.Center:
+						box.anahs.amvmf = rightCenter - box.anahs.amzld / 2;
+						break;
+					case AlignmentInVerticalMargin.Right:
+						box.anahs.amvmf = rightEnd - box.anahs.amzld;
+						break;
+					}
+					break;
+				}
+			}
+		}
+
+		private void amxla(LegendBoxXY legendBox)
+		{
+			// Only the Graph* positions from GraphTopLeft to GraphBottomRight are handled, relying
+			// on the enum order.
+			if (legendBox.amzco || legendBox.m_position < LegendBoxPosition.GraphTopLeft || LegendBoxPosition.GraphBottomRight < legendBox.m_position)
+			{
+				return;
+			}
+			GraphSegmentInfo segments = m_viewXY.analv;
+			bool autoSpace = m_viewXY.m_bAutoSpaceLegendBoxes;
+			int segmentIndex = legendBox.m_iSegmentIndex;
+			YAxesLayout layout = m_viewXY.m_axisLayout.m_YAxesLayout;
+			// Layered views, and stacked views whose index passes the last Y axis, use segment 0.
+			// This keeps the SegmentTops/SegmentBottoms lookups in range.
+			if (layout == YAxesLayout.Layered || (layout == YAxesLayout.Stacked && m_viewXY.m_listYAxes.Count - 1 < segmentIndex))
+			{
+				segmentIndex = 0;
+			}
+			switch (legendBox.m_position)
+			{
+			case LegendBoxPosition.GraphTopLeft:
+				legendBox.anahs.amvmf = (int)amxhb + 1;
+				// The box is never placed left of one pixel inside the left margin.
+				if (legendBox.anahs.amvmf < m_viewXY.m_iMarginLeft + 1)
+				{
+					legendBox.anahs.amvmf = m_viewXY.m_iMarginLeft + 1;
+				}
+				amxlb(legendBox, segments, autoSpace, segmentIndex, layout);
+				break;
+			case LegendBoxPosition.GraphTopCenter:
+				legendBox.anahs.amvmf = (int)(m_viewXY.analy.X + m_viewXY.analy.Width / 2f - legendBox.anahs.amzld / 2);
+				amxlb(legendBox, segments, autoSpace, segmentIndex, layout);
+				break;
+			case LegendBoxPosition.GraphTopRight:
+				legendBox.anahs.amvmf = (int)(m_viewXY.analy.Right - legendBox.anahs.amzld);
+				amxlb(legendBox, segments, autoSpace, segmentIndex, layout);
+				break;
+			case LegendBoxPosition.GraphLeftMarginCenter:
+				// The box is centred on the segment's vertical middle. For example, top 100,
+				// bottom 300 and amzle 40 give 180.
+				legendBox.anahs.amzlc = (int)((segments.SegmentTops[segmentIndex] + segments.SegmentBottoms[segmentIndex]) / 2f - legendBox.anahs.amzle / 2);
+				break;
+			case LegendBoxPosition.GraphRightMarginCenter:
+				legendBox.anahs.amzlc = (int)((segments.SegmentTops[segmentIndex] + segments.SegmentBottoms[segmentIndex]) / 2f - legendBox.anahs.amzle / 2);
+				break;
+			case LegendBoxPosition.GraphBottomLeft:
+				legendBox.anahs.amvmf = (int)amxhb + 1;
+				if (legendBox.anahs.amvmf < m_viewXY.m_iMarginLeft + 1)
+				{
+					legendBox.anahs.amvmf = m_viewXY.m_iMarginLeft + 1;
+				}
+				amxlc(legendBox, segments, autoSpace, segmentIndex, layout);
+				break;
+			case LegendBoxPosition.GraphBottomCenter:
+				legendBox.anahs.amvmf = (int)(m_viewXY.analy.X + m_viewXY.analy.Width / 2f - legendBox.anahs.amzld / 2);
+				amxlc(legendBox, segments, autoSpace, segmentIndex, layout);
+				break;
+			case LegendBoxPosition.GraphBottomRight:
+				legendBox.anahs.amvmf = (int)(m_viewXY.analy.Right - legendBox.anahs.amzld);
+				amxlc(legendBox, segments, autoSpace, segmentIndex, layout);
+				break;
+			}
+		}
+
+		private void amxlb(LegendBoxXY legendBox, GraphSegmentInfo segments, bool autoSpace, int segmentIndex, YAxesLayout layout)
+		{
+			legendBox.anahs.amzlc = (int)segments.SegmentTops[segmentIndex];
+			if (autoSpace)
+			{
+				// With autoSpace the box sits above the segment in the gap. For example, top 100,
+				// amzle 30, gap 10 and border 1 give 64. The first segment or a Layered view gives
+				// 69, because no gap half lies above it.
+				legendBox.anahs.amzlc -= legendBox.anahs.amzle + m_viewXY.m_axisLayout.m_iSegmentsGap / 2 + legendBox.m_iBorderWidth;
+				if (layout == YAxesLayout.Layered || segmentIndex == 0)
+				{
+					legendBox.anahs.amzlc += m_viewXY.m_axisLayout.m_iSegmentsGap / 2;
+				}
+			}
+			else if (segmentIndex == 0)
+			{
+				legendBox.anahs.amzlc++;
+			}
+			// This tests the unclamped m_iSegmentIndex, not segmentIndex.
+			if (legendBox.m_alignmentInSegmentGap == Alignment.Near && layout != YAxesLayout.Layered)
+			{
+				legendBox.anahs.amzlc += legendBox.m_iBorderWidth;
+				if (0 < legendBox.m_iSegmentIndex)
+				{
+					legendBox.anahs.amzlc += m_viewXY.m_axisLayout.m_iSegmentsGap / 2;
+				}
+			}
+		}
+
+		private void amxlc(LegendBoxXY legendBox, GraphSegmentInfo segments, bool autoSpace, int segmentIndex, YAxesLayout layout)
+		{
+			legendBox.anahs.amzlc = (int)segments.SegmentBottoms[segmentIndex];
+			if (autoSpace)
+			{
+				// With autoSpace the box starts half a gap plus the border below the segment. Near
+				// alignment undoes this, and the last segment gives back the half gap.
+				legendBox.anahs.amzlc += m_viewXY.m_axisLayout.m_iSegmentsGap / 2 + legendBox.m_iBorderWidth;
+				if (layout != YAxesLayout.Layered)
+				{
+					if (legendBox.m_alignmentInSegmentGap == Alignment.Near)
+					{
+						legendBox.anahs.amzlc -= m_viewXY.m_axisLayout.m_iSegmentsGap / 2 + legendBox.m_iBorderWidth;
+					}
+					else if ((layout == YAxesLayout.Segmented && legendBox.m_iSegmentIndex == m_viewXY.m_axisLayout.m_listYAxisSegments.Count - 1) || (layout == YAxesLayout.Stacked && legendBox.m_iSegmentIndex == m_viewXY.m_listYAxes.Count - 1))
+					{
+						legendBox.anahs.amzlc -= m_viewXY.m_axisLayout.m_iSegmentsGap / 2;
+					}
+				}
+				else
+				{
+					legendBox.anahs.amzlc -= m_viewXY.m_axisLayout.m_iSegmentsGap / 2;
+				}
+			}
+			else
+			{
+				// Without autoSpace the box is drawn inside the segment, m_iHeight above its
+				// bottom.
+				legendBox.anahs.amzlc -= legendBox.m_iHeight;
+				if (layout != YAxesLayout.Layered && segmentIndex == m_viewXY.m_listYAxes.Count - 1)
+				{
+					legendBox.anahs.amzlc--;
+				}
+			}
+		}
+
+		/// <summary>
+		/// Computes one legend item's checkbox, icon, text and cell positions from its row and
+		/// column, less scrolling. For example, x 10, padding 4, column 1 of width 100 and amzvu 16
+		/// give checkboxX 114 and iconX 134.
+		/// </summary>
+		private static void amxld(ElvaRo.WPF.ChartingMVVM.Views.LegendBoxBase legendBox, int x, int y, int padding, int scrollX, int scrollY, int row, int column, int rowHeight, int columnWidth, int itemHeight, bool skipOffset, bool iconHidden, out int textX, out int textY, out int checkboxX, out int checkboxY, out int iconX, out int iconY, out int cellX, out int cellY, ref PointInt offset)
+		{
+			checkboxX = x + padding + column * columnWidth - scrollX;
+			if (legendBox.angls())
+			{
+				// When angls() is true, content shifts 8 px right. offset.X gets the same 8 below.
+				checkboxX += 8;
+			}
+			iconX = checkboxX;
+			if (legendBox.m_bShowCheckboxes)
+			{
+				iconX += legendBox.amzvu + 4;
+			}
+			textX = iconX;
+			if (legendBox.m_bShowIcons)
+			{
+				textX += legendBox.amzvf + 4;
+			}
+			textY = y + padding + row * rowHeight - scrollY + 2;
+			if (skipOffset)
+			{
+				textY += 2;
+			}
+			// A checkbox taller than the item pushes the text down to centre it on the checkbox.
+			if (legendBox.m_bShowCheckboxes && itemHeight < legendBox.amzvu)
+			{
+				textY += (legendBox.amzvu - itemHeight) / 2;
+			}
+			checkboxY = textY + itemHeight / 2 - legendBox.amzvu / 2 - 4;
+			iconY = checkboxY + legendBox.amzvu / 2;
+			cellX = x + column * columnWidth - scrollX;
+			cellY = y + row * rowHeight - scrollY;
+			// When skipOffset is true, offset keeps the caller's value.
+			if (!skipOffset)
+			{
+				if (legendBox.m_bShowCheckboxes && legendBox.m_bShowIcons)
+				{
+					offset = new PointInt(textX - checkboxX, ((itemHeight < legendBox.amzvu) ? (textY - checkboxY + padding) : padding));
+					// A hidden icon still takes its horizontal space in the item; only offset.X
+					// drops amzvf.
+					if (iconHidden)
+					{
+						offset.X -= legendBox.amzvf;
+					}
+				}
+				else if (legendBox.m_bShowCheckboxes && !legendBox.m_bShowIcons)
+				{
+					offset = new PointInt(textX - checkboxX + 4, (itemHeight < legendBox.amzvu) ? (textY - checkboxY + padding) : padding);
+				}
+				else if (!legendBox.m_bShowCheckboxes && legendBox.m_bShowIcons)
+				{
+					if (legendBox.m_layout == LegendBoxLayout.Vertical || legendBox.m_layout == LegendBoxLayout.HorizontalRowSpan)
+					{
+						offset = new PointInt(padding, padding);
+					}
+					else
+					{
+						offset = new PointInt(textX - iconX, padding);
+					}
+				}
+				else
+				{
+					offset = new PointInt(padding, padding);
+				}
+				if (legendBox.angls())
+				{
+					offset.X += 8;
+				}
+			}
+		}
+
+		/// <summary>
+		/// Like amxld, except that iconHidden removes the icon's space entirely. The skipOffset
+		/// nudge and the offset values also differ.
+		/// </summary>
+		private static void amxle(ElvaRo.WPF.ChartingMVVM.Views.LegendBoxBase legendBox, int x, int y, int padding, int scrollX, int scrollY, int row, int column, int rowHeight, int columnWidth, int itemHeight, bool skipOffset, bool iconHidden, out int textX, out int textY, out int checkboxX, out int checkboxY, out int iconX, out int iconY, out int cellX, out int cellY, ref PointInt offset)
+		{
+			bool showIcons = legendBox.m_bShowIcons && !iconHidden;
+			checkboxX = x + padding + column * columnWidth - scrollX;
+			if (legendBox.angls())
+			{
+				checkboxX += 8;
+			}
+			iconX = checkboxX;
+			if (legendBox.m_bShowCheckboxes)
+			{
+				iconX += legendBox.amzvu + 4;
+			}
+			textX = iconX;
+			if (showIcons)
+			{
+				textX += legendBox.amzvf + 4;
+			}
+			textY = y + padding + row * rowHeight - scrollY + 2;
+			if (skipOffset)
+			{
+				textY += 4;
+			}
+			if (legendBox.m_bShowCheckboxes && itemHeight < legendBox.amzvu)
+			{
+				textY += (legendBox.amzvu - itemHeight) / 2;
+			}
+			checkboxY = textY + itemHeight / 2 - legendBox.amzvu / 2 - 4;
+			iconY = checkboxY + legendBox.amzvu / 2;
+			cellX = x + column * columnWidth - scrollX;
+			cellY = y + row * rowHeight - scrollY;
+			if (!skipOffset)
+			{
+				if (legendBox.m_bShowCheckboxes && showIcons)
+				{
+					offset = new PointInt(textX - checkboxX, ((itemHeight < legendBox.amzvu) ? (textY - checkboxY + padding) : padding));
+				}
+				else if (legendBox.m_bShowCheckboxes && !showIcons)
+				{
+					offset = new PointInt(textX - checkboxX + 8, (itemHeight < legendBox.amzvu) ? (textY - checkboxY + padding) : padding);
+				}
+				else if (!legendBox.m_bShowCheckboxes && showIcons)
+				{
+					offset = new PointInt(4 + padding + legendBox.amzvf, padding);
+				}
+				else
+				{
+					offset = new PointInt(8, padding);
+				}
+				if (legendBox.angls())
+				{
+					offset.X += 8;
+				}
+			}
+		}
+	}
+}

@@ -1,0 +1,37 @@
+using System.ComponentModel;
+
+namespace ElvaRo.WPF.ChartingMVVM.RenderingDefinitions {
+    /// <summary>
+    /// Line style draw data info.
+    /// </summary>
+    [Description("Line style draw data info.")]
+    internal struct LineStyleDrawDataInfo {
+        /// <summary>
+        /// Primitive count for line.
+        /// </summary>
+        [Description("Primitive count for line.")]
+        public int primitiveCountLine;
+        /// <summary>
+        /// Primitive count for joint.
+        /// </summary>
+        [Description("Primitive count for joint.")]
+        public int primitiveCountJoint;
+    }
+    /// <summary>
+    /// Intensity point structure for rendering data constuction purposes
+    /// </summary>
+    [Description("Intensity point structure for rendering data constuction purposes")]
+    internal struct IntensityPoint {
+        /// <summary>
+        /// These four fields are 16 bytes in sequential order with the default layout. Keep this
+        /// order if the data is copied into vertex buffers.
+        /// </summary>
+        public float x;
+        public float y;
+        public float value;
+        /// <summary>
+        /// Packed integer color, used alongside value, which feeds palette lookup.
+        /// </summary>
+        public int color;
+    }
+}

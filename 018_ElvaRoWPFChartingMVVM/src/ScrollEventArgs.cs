@@ -1,0 +1,15 @@
+namespace ElvaRo.WPF.ChartingMVVM
+{
+	/// <summary>
+	/// Event args for scroll events.
+	/// </summary>
+	public class ScrollEventArgs : ChartEventArgs
+	{
+		/// <summary>
+		/// Defaults to SmallIncrement when the raiser does not assign a scroll type.
+		/// </summary>
+		public ScrollBarScrollType Type = ScrollBarScrollType.SmallIncrement;
+
+		public double NewValue, OldValue;
+	}
+}

@@ -1,0 +1,11 @@
+namespace ElvaRo.WPF.ChartingMVVM.Views
+{
+    /// <summary>
+    /// Plain public fields filled by the code raising the event; nothing validates them.
+    /// </summary>
+    public class CheckBoxStateChangedEventArgs : ChartEventArgs
+    {
+        public bool IsChecked;
+        public UserInteractiveObject Series;
+    }
+}

@@ -1,0 +1,831 @@
+using System;
+using System.Collections.Generic;
+using System.Collections;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media.Media3D;
+using ElvaRo.WPF.ChartingMVVM;
+using ElvaRo.WPF.ChartingMVVM.Series3D;
+using System.Drawing.Design;
+using ElvaRo.WPF.ChartingMVVM.SeriesCursors;
+using ElvaRo.WPF.ChartingMVVM.Views.View3D;
+using ElvaRo.WPF.ChartingMVVM.TypeConverters;
+using System.Threading.Tasks;
+using System.ComponentModel.Design;
+using Vector3 = SharpDX.Vector3;
+
+namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
+{
+	#region View3D
+	public partial class View3D : View3DBase
+	{
+		#region Public Methods/Properties
+		/// <summary>
+		/// Gets the list of all 3D series which are using given axis as one of their scaling axes (axesX, axesY or axesZ). <br></br>
+		/// The list can not contain any 3D series if the given axis is not currently used by any of them.
+		/// </summary>
+		public List<Series3D.SeriesBase3D> Get3DSeriesOfAxis(Axes.Axis3DBase axis)
+		{
+			// Result order follows the blocks: surface grid, surface mesh, waterfall, point line,
+			// then bar series. A null list is skipped, and no match gives an empty list.
+			List<Series3D.SeriesBase3D> listResult = new List<Series3D.SeriesBase3D>();
+
+			if (m_listSurfaceGridSeries3D != null)
+			{
+				foreach (Series3D.SurfaceGridSeries3D sag3D in m_listSurfaceGridSeries3D)
+				{
+					if (sag3D != null)
+						sag3D.AddView3D(this);
+					// Scaling is resolved first so the axis comparison below sees the series'
+					// actual axes.
+					if (sag3D.m_axisX == null || sag3D.m_axisY == null || sag3D.m_axisZ == null)
+						sag3D.UpdateScaling();
+
+					// A series is included if any of its three axes is the given one; it is added
+					// once even if it uses that axis in several dimensions.
+					if (sag3D.m_axisX == axis || sag3D.m_axisY == axis || sag3D.m_axisZ == axis)
+						listResult.Add(sag3D);
+				}
+			}
+
+			if (m_listSurfaceMeshSeries3D != null)
+			{
+				foreach (Series3D.SurfaceMeshSeries3D sam3D in m_listSurfaceMeshSeries3D)
+				{
+					if (sam3D != null)
+						sam3D.AddView3D(this);
+					if (sam3D.m_axisX == null || sam3D.m_axisY == null || sam3D.m_axisZ == null)
+						sam3D.UpdateScaling();
+
+					if (sam3D.m_axisX == axis || sam3D.m_axisY == axis || sam3D.m_axisZ == axis)
+						listResult.Add(sam3D);
+				}
+			}
+
+			if (m_listWaterfallSeries3D != null)
+			{
+				foreach (Series3D.WaterfallSeries3D waterfall3D in m_listWaterfallSeries3D)
+				{
+					if (waterfall3D != null)
+						waterfall3D.AddView3D(this);
+					if (waterfall3D.m_axisX == null || waterfall3D.m_axisY == null || waterfall3D.m_axisZ == null)
+						waterfall3D.UpdateScaling();
+
+					if (waterfall3D.m_axisX == axis || waterfall3D.m_axisY == axis || waterfall3D.m_axisZ == axis)
+						listResult.Add(waterfall3D);
+				}
+			}
+
+			if (m_listPointLineSeries3D != null)
+			{
+				foreach (Series3D.PointLineSeries3D series3D in m_listPointLineSeries3D)
+				{
+					if (series3D != null)
+						series3D.AddView3D(this);
+					if (series3D.m_axisX == null || series3D.m_axisY == null || series3D.m_axisZ == null)
+						series3D.UpdateScaling();
+
+					if (series3D.m_axisX == axis || series3D.m_axisY == axis || series3D.m_axisZ == axis)
+						listResult.Add(series3D);
+				}
+			}
+
+			if (m_listBarSeries3D != null)
+			{
+				foreach (Series3D.BarSeries3D series3D in m_listBarSeries3D)
+				{
+					if (series3D != null)
+						series3D.AddView3D(this);
+					if (series3D.m_axisX == null || series3D.m_axisY == null || series3D.m_axisZ == null)
+						series3D.UpdateScaling();
+
+					if (series3D.m_axisX == axis || series3D.m_axisY == axis || series3D.m_axisZ == axis)
+						listResult.Add(series3D);
+				}
+			}
+
+			return listResult;
+		}
+		#endregion
+
+		#region Private Methods
+		/// <summary>
+		/// Clears cached drawing for every series and annotation that scales against the axis, so
+		/// the next draw rebuilds it with the new axis settings.
+		/// </summary>
+		private void Free3DSeriesOfAxis(Axes.Axis3DBase axis)
+		{
+			List<Series3D.SeriesBase3D> r_3DSeriesOfAxis = this.Get3DSeriesOfAxis(axis);
+			foreach (Series3D.SeriesBase3D series in r_3DSeriesOfAxis)
+			{
+				if (series != null)
+				{
+					if (series.m_axisX == null || series.m_axisY == null || series.m_axisZ == null)
+						series.AddView3D(this);
+
+					// series is using scaling axes given as parameter
+					if (series.m_axisX == axis || series.m_axisY == axis || series.m_axisZ == axis)
+						// Invalidates the series, so that it regenerates drawing information the next time when it is drawn.
+						series.FreeDrawData();
+
+					// Intensity grid values are built from the Y axis alone (see
+					// CalculateIntensityGrid), so only a Y-dimension axis clears them; X or Z axis
+					// changes keep the cached grid.
+					if ((series is Series3D.SurfaceSeries3DBase) && (axis.m_dimension == AxisDimension3D.Y))
+					{
+						((Series3D.SurfaceSeries3DBase)series).FreeIntensityGridValues();
+					}
+				}
+			}
+
+			// m_listAnnotations must be non-null here; foreach over null throws.
+			foreach (Annotations.Annotation3D annotation in m_listAnnotations)
+			{
+				if (annotation != null)
+				{
+					if (annotation.m_axisX == null || annotation.m_axisY == null || annotation.m_axisZ == null)
+						annotation.AddView3D(this);
+
+					// Annotation is using scaling axes given as a parameter
+					if (annotation.m_axisX == axis || annotation.m_axisY == axis || annotation.m_axisZ == axis)
+					{
+						// Invalidates the annotation, so that it regenerates drawing information the next time when it is drawn.
+						annotation.FreeDrawData(DrawDataFlags.All);
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// Recomputes where major grid lines start on every wall belonging to the axis.
+		/// </summary>
+		private void UpdateGridWalls(Axes.Axis3DBase axis)
+		{
+			List<WallBase> gridWalls = axis.GetGridWalls();
+			foreach (WallBase wall in gridWalls)
+				wall.UpdateMajorStart();
+		}
+		internal Vector3 Point3DToCoordW(double x, double y, double z, Series3D.SeriesBase3D series3D)
+		{
+			// Retrieve scaling
+			if (series3D.m_axisX == null || series3D.m_axisY == null || series3D.m_axisZ == null)
+				series3D.UpdateScaling();
+			// If UpdateScaling still leaves an axis unresolved, the origin is returned instead of
+			// throwing.
+			if (series3D.m_axisX == null || series3D.m_axisY == null || series3D.m_axisZ == null)
+				return new Vector3(0, 0, 0);
+
+			return Point3DToCoordW(x, y, z, series3D.m_axisX, series3D.m_axisY, series3D.m_axisZ);
+
+		}
+
+		#endregion
+
+		#region ConvertSeriesValueTo3DWorldCoord
+		/// <summary>
+		/// Converts series (x, y, z) values into 3D world coordinates (x, y, z).
+		/// </summary>
+		/// <param name="series">A 3D series, which coordinate values are wanted to be converted.</param>
+		/// <param name="x">X-value of the point.</param>
+		/// <param name="y">Y-value of the point.</param>
+		/// <param name="z">Z-value of the point.</param>
+		/// <returns>3D world coordinate (x, y, z) after the conversion</returns>
+		public PointDouble3D ConvertSeriesValueTo3DWorldCoord(Series3D.SeriesBase3D series, double x, double y, double z)
+		{
+			if (series.m_axisX == null || series.m_axisY == null || series.m_axisZ == null)
+				series.UpdateScaling();
+
+			// Each axis maps onto its own world extent: X onto width, Y onto height, Z onto depth.
+			return new PointDouble3D(
+				series.m_axisX.GetPixelPosition(x, m_dimensions.m_dWidth),
+				series.m_axisY.GetPixelPosition(y, m_dimensions.m_dHeight),
+				series.m_axisZ.GetPixelPosition(z, m_dimensions.m_dDepth)
+			);
+		}
+
+		/// <summary>
+		/// Converts polygon (x, y, z) values into 3D world coordinates (x, y, z).
+		/// </summary>
+		/// <param name="polygon">A 3D polygon, which scaling axes are used in conversion.</param>
+		/// <param name="point">(x, y, z) point to be converted.</param>
+		/// <returns>3D world coordinate (x, y, z) after the conversion</returns>
+		internal PointDouble3D ConvertSeriesValueTo3DWorldCoord(Polygon3D polygon, PointDouble3D point)
+		{
+			// Unlike the series overload, scaling is not resolved here; an unbound polygon yields
+			// PointDouble3D.Empty.
+			if (polygon.m_axisX == null || polygon.m_axisY == null || polygon.m_axisZ == null)
+				return PointDouble3D.Empty;
+
+			return new PointDouble3D(
+				polygon.m_axisX.GetPixelPosition(point.X, m_dimensions.m_dWidth),
+				polygon.m_axisY.GetPixelPosition(point.Y, m_dimensions.m_dHeight),
+				polygon.m_axisZ.GetPixelPosition(point.Z, m_dimensions.m_dDepth)
+			);
+		}
+
+		internal Vector3 ConvertSeriesValueTo3DWorldCoord(Axes.AxisX3D xAxis, Axes.AxisY3D yAxis, Axes.AxisZ3D zAxis, double x, double y, double z)
+		{
+			return new Vector3(
+				xAxis.GetPixelPosition(x, m_dimensions.m_dWidth),
+				yAxis.GetPixelPosition(y, m_dimensions.m_dHeight),
+				zAxis.GetPixelPosition(z, m_dimensions.m_dDepth)
+			);
+		}
+		internal Vector3 ConvertSeriesValueTo3DWorldCoord(Axes.AxisX3D xAxis, Axes.AxisY3D yAxis, Axes.AxisZ3D zAxis, PointDouble3D point)
+		{
+			return new Vector3(
+				xAxis.GetPixelPosition(point.X, m_dimensions.m_dWidth),
+				yAxis.GetPixelPosition(point.Y, m_dimensions.m_dHeight),
+				zAxis.GetPixelPosition(point.Z, m_dimensions.m_dDepth)
+			);
+		}
+
+		/// <summary>
+		/// Converts series points' coordinate values into 3D world coordinates.
+		/// </summary>
+		/// <param name="series">A 3D series, which points' coordinate values are wanted to be converted.</param>
+		/// <param name="points">Coordinate values of the points.</param>
+		/// <returns>3D world coordinates of the points after conversion.</returns>
+		public CoordXYZ[] ConvertSeriesPointsTo3DWorldCoords(Series3D.SeriesBase3D series, SeriesPointCompact3D[] points)
+		{
+			return ConvertSeriesPointsTo3DWorldCoords<SeriesPointCompact3D>(series, points);
+		}
+		public CoordXYZ[] ConvertSeriesPointsTo3DWorldCoords(Series3D.SeriesBase3D series, SeriesPointCompactColored3D[] points)
+		{
+			return ConvertSeriesPointsTo3DWorldCoords<SeriesPointCompactColored3D>(series, points);
+		}
+		public CoordXYZ[] ConvertSeriesPointsTo3DWorldCoords(Series3D.SeriesBase3D series, SeriesPoint3D[] points)
+		{
+			return ConvertSeriesPointsTo3DWorldCoords<SeriesPoint3D>(series, points);
+		}
+
+		/// <summary>
+		/// Converts series points' coordinate values into 3D world coordinates.
+		/// </summary>
+		/// <param name="series">A 3D series, which points' coordinate values are wanted to be converted.</param>
+		/// <param name="points">Coordinate values of the points.</param>
+		/// <returns>3D world coordinates of the points after conversion.</returns>
+		private CoordXYZ[] ConvertSeriesPointsTo3DWorldCoords<T>(Series3D.SeriesBase3D series, T[] points)
+		{
+			// All inputs for the parallel worker are gathered into this object before the loop
+			// starts.
+			ConvertSeriesPointsTo3DWorldCoordsClassLocalCopy<T> local = new ConvertSeriesPointsTo3DWorldCoordsClassLocalCopy<T>();// used to make local copies.
+
+			// Null or empty input returns null, not an empty array; callers must handle null.
+			if (points == null || points.Length <= 0)
+				return null;
+			int arrayLength = points.Length;
+
+			local.arr = new CoordXYZ[arrayLength];
+
+			// Retrieve scaling
+			if (series.m_axisX == null || series.m_axisY == null || series.m_axisZ == null)
+				series.UpdateScaling();
+			local.xAxis = series.m_axisX;
+			local.yAxis = series.m_axisY;
+			local.zAxis = series.m_axisZ;
+			local.view3DWidth = m_dimensions.m_dWidth;
+			local.view3DHeight = m_dimensions.m_dHeight;
+			local.view3dDepth = m_dimensions.m_dDepth;
+
+			local.xMin = local.xAxis.m_dMinimum;
+			double xMax = local.xAxis.m_dMaximum;
+			local.yMin = local.yAxis.m_dMinimum;
+			double yMax = local.yAxis.m_dMaximum;
+			local.zMin = local.zAxis.m_dMinimum;
+			double zMax = local.zAxis.m_dMaximum;
+
+			local.xScale = 0.0;
+			// A zero-range axis gets scale 0 instead of a division by zero. Example: width 200
+			// over min 0, max 50 gives 4 world units per value unit.
+			if (xMax - local.xMin != 0.0)
+			{
+				local.xScale = (local.view3DWidth) / (xMax - local.xMin);
+			}
+			local.yScale = 0.0;
+			if (yMax - local.yMin != 0.0)
+			{
+				local.yScale = (local.view3DHeight) / (yMax - local.yMin);
+			}
+			local.zScale = 0.0;
+			if (zMax - local.zMin != 0.0)
+			{
+				local.zScale = (local.view3dDepth) / (zMax - local.zMin);
+			}
+
+			local.xReverse = local.xAxis.m_bReversed;
+			local.yReverse = local.yAxis.m_bReversed;
+			local.zReverse = local.zAxis.m_bReversed;
+
+			local.isXLinear = local.xAxis.m_scaleType == ScaleType.Linear;
+			local.isYLinear = local.yAxis.m_scaleType == ScaleType.Linear;
+			local.isZLinear = local.zAxis.m_scaleType == ScaleType.Linear;
+
+			local.alg = null;
+			local.compAlg = null;
+			local.cmpColoredAlg = null;
+			// Exactly one of the three arrays is set for a supported element type. Any other T
+			// leaves all three null.
+			if (points is SeriesPoint3D[])
+			{
+				local.alg = points as SeriesPoint3D[];
+			}
+			else if (points is SeriesPointCompact3D[])
+			{
+				local.compAlg = points as SeriesPointCompact3D[];
+			}
+			else if (points is SeriesPointCompactColored3D[])
+			{
+				local.cmpColoredAlg = points as SeriesPointCompactColored3D[];
+			}
+
+			local.isDataBreakingEnabled = false;
+			local.isDataBreakingXAxis = false;
+			local.dataBreaking_Value = 0.0;
+			// Data breaking is read only from PointLineSeries3D and only when enabled; every other
+			// case keeps the false/0 defaults set above.
+			if (series is PointLineSeries3D)
+			{
+				PointLineSeries3D pointLineSeries = series as PointLineSeries3D;
+				local.isDataBreakingEnabled = pointLineSeries.IsDataBreakingEnabled;
+				if (local.isDataBreakingEnabled)
+				{
+					local.isDataBreakingXAxis = pointLineSeries.m_dataBreaking.m_bXAxis;
+					local.dataBreaking_Value = pointLineSeries.m_dataBreaking.m_dValue;
+				}
+			}
+
+			// Each iteration writes only its own index of the preallocated array, so output order
+			// matches input order.
+			Parallel.For(0, arrayLength, ChartingMVVM.Tools.P.O, local.DoWork);
+			return local.arr;
+		}
+		#endregion
+
+		#region Convert3DWorldCoordToSeriesValue
+		/// <summary>
+		/// Converts 3D world coordinate values into series (x, y, z) values.
+		/// </summary>
+		/// <param name="series">A 3D series, which scaling axes will be used in conversion.</param>
+		/// <param name="x">X-coordinate value for the 3D world coordinate.</param>
+		/// <param name="y">Y-coordinate value for the 3D world coordinate.</param>
+		/// <param name="z">Z-coordinate value for the 3D world coordinate.</param>
+		/// <returns>(x, y, z) values after the conversion</returns>
+		public PointDouble3D Convert3DWorldCoordToSeriesValue(Series3D.SeriesBase3D series, double x, double y, double z)
+		{
+			if (series.m_axisX == null || series.m_axisY == null || series.m_axisZ == null)
+				series.UpdateScaling();
+
+			return new PointDouble3D(
+				series.m_axisX.GetValueFromPixel(x, m_dimensions.m_dWidth),
+				series.m_axisY.GetValueFromPixel(y, m_dimensions.m_dHeight),
+				series.m_axisZ.GetValueFromPixel(z, m_dimensions.m_dDepth)
+			);
+		}
+
+		internal PointDouble3D Convert3DWorldCoordToSeriesValue(Axes.AxisX3D xAxis, Axes.AxisY3D yAxis, Axes.AxisZ3D zAxis, Vector3 point)
+		{
+			return new PointDouble3D(
+				xAxis.GetValueFromPixel(point.X, m_dimensions.m_dWidth),
+				yAxis.GetValueFromPixel(point.Y, m_dimensions.m_dHeight),
+				zAxis.GetValueFromPixel(point.Z, m_dimensions.m_dDepth)
+			);
+		}
+
+		/// <summary>
+		/// Converts series values ranges into 3D world ranges.
+		/// </summary>
+		/// <param name="series">A 3D series, which scaling axes will be used in conversion.</param>
+		/// <param name="xValueRange">Value range on X-axis.</param>
+		/// <param name="yValueRange">Value range on Y-axis.</param>
+		/// <param name="zValueRange">Value range on Z-axis.</param>
+		/// <returns>Value ranges on X, Y, Z-axis after the conversion.</returns>
+		public PointDouble3D ConvertSeriesValueRangesTo3DWorldRanges(Series3D.SeriesBase3D series,
+			double xValueRange, double yValueRange, double zValueRange)
+		{
+			// On a logarithmic axis a value range has no fixed world length, because it depends on
+			// where the range sits. The range is also centred on zero, which gives negative
+			// values.
+			if (series.m_axisX.m_scaleType == ScaleType.Logarithmic || series.m_axisY.m_scaleType == ScaleType.Logarithmic
+				|| series.m_axisZ.m_scaleType == ScaleType.Logarithmic)
+			{
+				throw new Exception(ElvaRo.Common.CommonExceptionMessage.ExceptionValueRangeNotSupportedLogAxes);
+			}
+
+			// Both ends are converted and the absolute difference is taken, so reversed axes still
+			// give positive extents. On a linear X axis 0..100 mapped to width 200, a range of 10
+			// gives |(-5) - 5| * 2 = 20 world units.
+			PointDouble3D pt1 = ConvertSeriesValueTo3DWorldCoord(series, -xValueRange / 2, -yValueRange / 2, -zValueRange / 2);
+			PointDouble3D pt2 = ConvertSeriesValueTo3DWorldCoord(series, xValueRange / 2, yValueRange / 2, zValueRange / 2);
+
+			return new PointDouble3D(Math.Abs(pt1.X - pt2.X), Math.Abs(pt1.Y - pt2.Y), Math.Abs(pt1.Z - pt2.Z));
+		}
+
+		#endregion
+
+		#region ConvertSeriesValueToScreenCoord
+		/// <summary>
+		/// Converts series values (x, y, z) into screen coordinates (x, y).
+		/// </summary>
+		/// <param name="series">A 3D series, which scaling axes are used in conversion.</param>
+		/// <param name="x">X-coordinate of a series value to be converted.</param>
+		/// <param name="y">Y-coordinate of a series value to be converted.</param>
+		/// <param name="z">Z-coordinate of a series value to be converted.</param>
+		/// <returns>Screen coordinates (x, y) after conversion.</returns>
+		public PointInt ConvertSeriesValueToScreenCoord(Series3D.SeriesBase3D series, double x, double y, double z)
+		{
+			// Retrieve scaling
+			if (series.m_axisX == null || series.m_axisY == null || series.m_axisZ == null)
+				series.UpdateScaling();
+
+			ElvaRo.RenderingDefinitions.RectangleRD rect = Rect3D;
+			float width = rect.Width;
+			float height = rect.Height;
+
+			Vector3 coordW = new Vector3(
+				series.m_axisX.GetPixelPosition(x, m_dimensions.m_dWidth),
+				series.m_axisY.GetPixelPosition(y, m_dimensions.m_dHeight),
+				series.m_axisZ.GetPixelPosition(z, m_dimensions.m_dDepth)
+			);
+			// TransformCoordinate divides by w, leaving X and Y in normalized device coordinates
+			// from -1 to 1.
+			coordW = Vector3.TransformCoordinate(coordW, m_camera.m_matrixViewProjection);
+			// Maps NDC to pixels: X -1..1 spans the rect width from the left margin, and Y is
+			// flipped because NDC Y points up while screen Y points down. Example: width 400,
+			// margin 10, X 0.5 gives 200*0.5 + 200 + 10 = 310.
+			return new PointInt(MathRoutines.RoundToInt(width / 2 * coordW.X + width / 2 + m_iMarginLeft),
+				MathRoutines.RoundToInt(height / 2 + m_iMarginTop - coordW.Y * height / 2));
+		}
+
+		/// <summary>
+		/// Offsets come from Rect3D's Left/Top here, not from m_iMarginLeft/m_iMarginTop as in the
+		/// public overload.
+		/// </summary>
+		internal PointInt ConvertSeriesValueToScreenCoord(Axis3DBinding axBinding, double x, double y, double z)
+		{
+			Axes.AxisX3D xAxis;
+			Axes.AxisY3D yAxis;
+			Axes.AxisZ3D zAxis;
+
+			// Any binding other than Primary selects the secondary axes.
+			if (axBinding == Axis3DBinding.Primary)
+			{
+				xAxis = m_XAxisPrimary3D;
+				yAxis = m_YAxisPrimary3D;
+				zAxis = m_ZAxisPrimary3D;
+			}
+			else
+			{
+				xAxis = m_XAxisSecondary3D;
+				yAxis = m_YAxisSecondary3D;
+				zAxis = m_ZAxisSecondary3D;
+			}
+
+			ElvaRo.RenderingDefinitions.RectangleRD rect = Rect3D;
+			float width = rect.Width;
+			float height = rect.Height;
+			float left = rect.Left;
+			float top = rect.Top;
+
+			Vector3 coordW = new Vector3(
+				xAxis.GetPixelPosition(x, m_dimensions.m_dWidth),
+				yAxis.GetPixelPosition(y, m_dimensions.m_dHeight),
+				zAxis.GetPixelPosition(z, m_dimensions.m_dDepth));
+			coordW = Vector3.TransformCoordinate(coordW, m_camera.m_matrixViewProjection);
+			return new PointInt(MathRoutines.RoundToInt(width / 2 * coordW.X + width / 2 + left),
+				MathRoutines.RoundToInt(height / 2 + top - coordW.Y * height / 2));
+		}
+
+		internal PointInt[] ConvertSeriesPointsToScreenCoords<T>(Series3D.SeriesBase3D series, System.Collections.Generic.IList<T> points)
+		{
+			ConvertSeriesPointsToScreenCoordsClassLocalCopy<T> local = new ConvertSeriesPointsToScreenCoordsClassLocalCopy<T>();
+
+			// Null or empty input returns null, not an empty array.
+			if (points == null || points.Count < 1)
+				return null;
+
+			local.psp = null;
+			local.psp3d = null;
+			local.pspc = null;
+			local.pcsp = null;
+			if (points is System.Collections.Generic.IList<SeriesPoint3D>)
+			{
+				local.psp = points as System.Collections.Generic.IList<SeriesPoint3D>;
+			}
+			else if (points is System.Collections.Generic.IList<PointLineSeries3D.ScreenProcessed3D>)
+			{
+				local.psp3d = points as System.Collections.Generic.IList<PointLineSeries3D.ScreenProcessed3D>;
+			}
+			else if (points is System.Collections.Generic.IList<SeriesPointCompact3D>)
+			{
+				local.pspc = points as System.Collections.Generic.IList<SeriesPointCompact3D>;
+			}
+			else if (points is System.Collections.Generic.IList<SeriesPointCompactColored3D>)
+			{
+				local.pcsp = points as System.Collections.Generic.IList<SeriesPointCompactColored3D>;
+			}
+
+			int arrayLength = points.Count;
+			local.arr = new PointInt[arrayLength];
+
+			ElvaRo.RenderingDefinitions.RectangleRD rect = Rect3D;
+			local.width = rect.Width;
+			local.height = rect.Height;
+			local.left = rect.Left;
+			local.top = rect.Top;
+
+			// The cast goes through object so the compiler accepts it; it throws
+			// InvalidCastException at run time if the axis is not of that type.
+			local.xAxis = (Axes.AxisX3D)(object)series.m_axisX;
+			Axes.AxisY3D yAxis = (Axes.AxisY3D)(object)series.m_axisY;
+			local.zAxis = (Axes.AxisZ3D)(object)series.m_axisZ;
+			local.view3DWidth = m_dimensions.m_dWidth;
+			local.view3DHeight = m_dimensions.m_dHeight;
+			local.view3dDepth = m_dimensions.m_dDepth;
+
+			local.xMin = local.xAxis.m_dMinimum;
+			double xMax = local.xAxis.m_dMaximum;
+			local.yMin = yAxis.m_dMinimum;
+			double yMax = yAxis.m_dMaximum;
+			local.zMin = local.zAxis.m_dMinimum;
+			double zMax = local.zAxis.m_dMaximum;
+
+			local.xScale = 0.0;
+			if (xMax - local.xMin != 0.0)
+			{
+				local.xScale = (local.view3DWidth) / (xMax - local.xMin);
+			}
+			local.yScale = 0.0;
+			if (yMax - local.yMin != 0.0)
+			{
+				local.yScale = (local.view3DHeight) / (yMax - local.yMin);
+			}
+			local.zScale = 0.0;
+			if (zMax - local.zMin != 0.0)
+			{
+				local.zScale = (local.view3dDepth) / (zMax - local.zMin);
+			}
+
+			local.xReverse = local.xAxis.m_bReversed;
+			local.yReverse = yAxis.m_bReversed;
+			local.zReverse = local.zAxis.m_bReversed;
+
+			local.isXLinear = local.xAxis.m_scaleType == ScaleType.Linear;
+			local.isYLinear = yAxis.m_scaleType == ScaleType.Linear;
+			local.isZLinear = local.zAxis.m_scaleType == ScaleType.Linear;
+
+			local.isDataBreakingEnabled = false;
+			local.isDataBreakingXAxis = false;
+			local.dataBreaking_Value = 0.0;
+			if (series is PointLineSeries3D)
+			{
+				PointLineSeries3D pointLineSeries = series as PointLineSeries3D;
+				local.isDataBreakingEnabled = pointLineSeries.IsDataBreakingEnabled;
+				if (local.isDataBreakingEnabled)
+				{
+					local.isDataBreakingXAxis = pointLineSeries.m_dataBreaking.m_bXAxis;
+					local.dataBreaking_Value = pointLineSeries.m_dataBreaking.m_dValue;
+				}
+			}
+
+			// Matrix is a struct, so this copy keeps every point on the same camera state while
+			// the parallel loop runs.
+			local.viewProj = m_camera.m_matrixViewProjection;
+
+			Parallel.For(0, arrayLength, ChartingMVVM.Tools.P.O, local.DoWork);
+			
+			return local.arr;
+		}
+
+		/// <summary>
+		/// Converts points' (x, y, z) values into screen coordinates (x, y).
+		/// </summary>
+		/// <param name="points">Points to be converted into screen coordinates.</param>
+		/// <returns>Screen coordinates of the points after conversion.</returns>
+		public PointInt[] ConvertSeriesPointsToScreenCoords(Series3D.SeriesBase3D series, SeriesPointCompact3D[] points)
+		{
+			return ConvertSeriesPointsToScreenCoords<SeriesPointCompact3D>(series, points);
+		}
+		public PointInt[] ConvertSeriesPointsToScreenCoords(Series3D.SeriesBase3D series, SeriesPointCompactColored3D[] points)
+		{
+			return ConvertSeriesPointsToScreenCoords<SeriesPointCompactColored3D>(series, points);
+		}
+		public PointInt[] ConvertSeriesPointsToScreenCoords(Series3D.SeriesBase3D series, SeriesPoint3D[] points)
+		{
+			return ConvertSeriesPointsToScreenCoords<SeriesPoint3D>(series, points);
+		}
+
+		internal PointInt[] ConvertSeriesPointsToScreenCoords(Series3D.SeriesBase3D series, List<PointLineSeries3D.ScreenProcessed3D> points)
+		{
+			return ConvertSeriesPointsToScreenCoords<PointLineSeries3D.ScreenProcessed3D>(series, points);
+		}
+		#endregion
+
+		#region Convert3DWorldCoordsToScreenCoords
+		public PointInt[] Convert3DWorldCoordsToScreenCoords(CoordXYZ[] coordsW)
+		{
+			Convert3DWorldCoordsToScreenCoordsClassLocalCopy local = new Convert3DWorldCoordsToScreenCoordsClassLocalCopy();
+
+			local.arr_PointXYZ = coordsW;
+
+			// A null input returns null; an empty array yields an empty result because the loop
+			// runs zero times.
+			if (local.arr_PointXYZ == null)
+				return null;
+
+			int arrayLength = local.arr_PointXYZ.Length;
+			local.arrayOfPointInt = new PointInt[arrayLength];
+
+			ElvaRo.RenderingDefinitions.RectangleRD rect = Rect3D;
+			local.width = rect.Width;
+			local.height = rect.Height;
+			local.left = rect.Left;
+			local.top = rect.Top;
+			local.viewProj = m_camera.m_matrixViewProjection;
+			Parallel.For(0, arrayLength, ChartingMVVM.Tools.P.O, local.DoWork);
+			return local.arrayOfPointInt;
+		}
+		#endregion
+
+		#region Convert 3D Series Points To Coords
+
+		/// <summary>
+		/// Same projection as the CoordXYZ overload, with each point's index carried into the
+		/// result.
+		/// </summary>
+		internal PointWithIndex[] Convert3DWorldCoordsToScreenCoords(ElvaRo.RenderingDefinitions.PointFloat3DWithIndex[] fpnts)
+		{
+			ConvertPointsWithIndexToScreenCoordsClassLocalCopy local = new ConvertPointsWithIndexToScreenCoordsClassLocalCopy();
+
+			local.arr_Point3DWithIndex = fpnts;
+
+			// A null input returns null; an empty array yields an empty result.
+			if (local.arr_Point3DWithIndex == null)
+				return null;
+
+			int arrayLength = local.arr_Point3DWithIndex.Length;
+			local.arrayOfPointWithIndex = new PointWithIndex[arrayLength];
+
+			ElvaRo.RenderingDefinitions.RectangleRD rect = Rect3D;
+			local.width = rect.Width;
+			local.height = rect.Height;
+			local.left = rect.Left;
+			local.top = rect.Top;
+			local.viewProj = m_camera.m_matrixViewProjection;
+			Parallel.For(0, arrayLength, ChartingMVVM.Tools.P.O, local.DoWork);
+			return local.arrayOfPointWithIndex;
+		}
+		#endregion
+
+		#region SurfaceChart
+
+		#region DoWork Masters
+		/// <summary>
+		/// Blocks the calling thread until every event in the array is signalled. The argument must
+		/// be a ManualResetEvent array; any other object becomes null through the cast and WaitAll
+		/// then throws. WaitAll also throws for more than 64 handles, or on an STA thread with more
+		/// than one handle.
+		/// </summary>
+		private void ProjectSurfaceMeshPoints(object fpnts)
+		{
+			System.Threading.WaitHandle[] waitHandle = fpnts as System.Threading.ManualResetEvent[];
+			System.Threading.WaitHandle.WaitAll(waitHandle);
+		}
+		#endregion
+
+		internal float[,] CalculateIntensityGrid(SurfacePoint[,] pointsValue, Series3D.SeriesBase3D series3D)
+		{
+			CalculateIntensityGridClassLocalCopy local = new CalculateIntensityGridClassLocalCopy();
+
+			local.points = pointsValue;
+
+			if (m_points == null || pointsValue == null)
+				return null;
+
+			local.pointsLengthX = pointsValue.GetLength(0);
+			local.pointsLengthZ = pointsValue.GetLength(1);
+
+			// Set axis dimension factor (value range mapped to world height).
+			local.view3DHeight = m_dimensions.m_dHeight;
+
+			// Set base axis data
+			local.yAxis = series3D.m_axisY;
+			local.yMin = local.yAxis.m_dMinimum;
+			// Same zero-range guard as the other conversions: a flat Y axis gives scale 0.
+			local.yScale = (local.yAxis.m_dMaximum - local.yAxis.m_dMinimum == 0.0) ? 0.0 : m_dimensions.m_dHeight / (local.yAxis.m_dMaximum - local.yAxis.m_dMinimum);
+			local.isYLinear = local.yAxis.m_scaleType == ScaleType.Linear;
+			// Output has the same [X, Z] shape as the input grid.
+			local.arrayOfValue = new float[local.pointsLengthX, local.pointsLengthZ];
+
+			// Axis reversal is folded into the signs of the height and scale, so no reverse flag
+			// is stored for the workers. A reversed axis mirrors every height through the same
+			// formula.
+			if (local.yAxis.m_bReversed == true)
+			{
+				local.view3DHeight = -local.view3DHeight;
+				local.yScale = -local.yScale;
+			}
+
+			// Half of the signed world height, e.g. height 100 gives 50, or -50 when the Y axis is
+			// reversed.
+			local.yAOTwo = local.view3DHeight / 2;
+			// Parallelization strategy depends on data size
+			if (local.pointsLengthX <= local.pointsLengthZ)
+				// Use parallelization over X
+				Parallel.For(0, local.pointsLengthX, ChartingMVVM.Tools.P.O, local.DoWorkIntensityGridX);
+			else
+				// Use parallelization over Z
+				Parallel.For(0, local.pointsLengthZ, ChartingMVVM.Tools.P.O, local.DoWorkIntensityGridZ);
+			return local.arrayOfValue;
+		}
+
+		/// <summary>
+		/// Returns one row per X index of the input grid, with the same zero-range and reversal
+		/// handling as CalculateIntensityGrid applied to all three axes.
+		/// </summary>
+		internal SharpDX.Vector3[][] CalculateSurfaceGridScreenCoordinates(SurfacePoint[,] pointsValue, Series3D.SeriesBase3D series3D)
+		{
+			CalculateSurfaceGridScreenCoordinatesClassLocalCopy local = new CalculateSurfaceGridScreenCoordinatesClassLocalCopy();
+
+			local.points = pointsValue;
+
+			if (m_points == null || pointsValue == null)
+				return null;
+
+			// Retrieve scaling
+			if (series3D.m_axisX == null || series3D.m_axisY == null || series3D.m_axisZ == null)
+				series3D.UpdateScaling();
+			local.xAxis = series3D.m_axisX;
+			local.yAxis = series3D.m_axisY;
+			local.zAxis = series3D.m_axisZ;
+			local.xScale = 0.0;
+			local.yScale = 0.0;
+			local.zScale = 0.0;
+
+			if (local.xAxis.m_dMaximum - local.xAxis.m_dMinimum != 0.0)
+			{
+				local.xScale = (m_dimensions.m_dWidth) / (local.xAxis.m_dMaximum - local.xAxis.m_dMinimum);
+			}
+			if (local.yAxis.m_dMaximum - local.yAxis.m_dMinimum != 0.0)
+			{
+				local.yScale = (m_dimensions.m_dHeight) / (local.yAxis.m_dMaximum - local.yAxis.m_dMinimum);
+			}
+			if (local.zAxis.m_dMaximum - local.zAxis.m_dMinimum != 0.0)
+			{
+				local.zScale = (m_dimensions.m_dDepth) / (local.zAxis.m_dMaximum - local.zAxis.m_dMinimum);
+			}
+			int pointsLengthX = pointsValue.GetLength(0);
+			local.pointsLengthZ = pointsValue.GetLength(1);
+
+			bool xReverse = local.xAxis.m_bReversed;
+			bool yReverse = local.yAxis.m_bReversed;
+			bool zReverse = local.zAxis.m_bReversed;
+
+			local.isXLinear = local.xAxis.m_scaleType == ScaleType.Linear;
+			local.isYLinear = local.yAxis.m_scaleType == ScaleType.Linear;
+			local.isZLinear = local.zAxis.m_scaleType == ScaleType.Linear;
+			local.view3DWidth = m_dimensions.m_dWidth;
+			local.view3DHeight = m_dimensions.m_dHeight;
+			local.view3dDepth = m_dimensions.m_dDepth;
+
+			local.xMin = local.xAxis.m_dMinimum;
+			local.yMin = local.yAxis.m_dMinimum;
+			local.zMin = local.zAxis.m_dMinimum;
+
+			// Only the outer array, one entry per X index, is allocated here; the inner arrays are
+			// not created in this method.
+			local.vectorArray = new Vector3[pointsLengthX][];
+
+			// As in CalculateIntensityGrid, reversal is folded into negated extents and scales
+			// here. ConvertSeriesPointsTo3DWorldCoords instead passes separate reverse flags to
+			// its worker.
+			if (xReverse == true)
+			{
+				local.view3DWidth = -local.view3DWidth;
+				local.xScale = -local.xScale;
+			}
+			if (yReverse == true)
+			{
+				local.view3DHeight = -local.view3DHeight;
+				local.yScale = -local.yScale;
+			}
+			if (zReverse == true)
+			{
+				local.view3dDepth = -local.view3dDepth;
+				local.zScale = -local.zScale;
+			}
+
+			// The linear path is taken only when all three axes are linear; a single logarithmic
+			// axis sends the whole grid through DoWork.
+			if (local.isXLinear && local.isYLinear && local.isZLinear)
+				// Use parallelization over X
+				Parallel.For(0, pointsLengthX, ChartingMVVM.Tools.P.O, local.DoWorkLinear);
+			else
+				// Use parallelization over X
+				Parallel.For(0, pointsLengthX, ChartingMVVM.Tools.P.O, local.DoWork);
+			return local.vectorArray;
+		}
+		#endregion
+	}
+	#endregion
+}

@@ -1,0 +1,888 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using ElvaRo.RenderingDefinitions;
+using ElvaRo.RenderingEngine;
+using ElvaRo.WPF.ChartingMVVM.Annotations;
+using ElvaRo.WPF.ChartingMVVM.Axes;
+using ElvaRo.WPF.ChartingMVVM.Series3D;
+using ElvaRo.WPF.ChartingMVVM.TypeConverters;
+
+namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
+{
+    /// <summary>
+    /// 3D view class.
+    /// </summary>
+    public partial class View3D : View3DBase
+    {
+        #region Internal methods
+        /// <summary>
+        /// Sets UI element location on 3D axes
+        /// </summary>
+        internal override void UI3DMouseMove(SharpDX.Vector3 diffVector, int currentX, int currentY)
+        {
+            anbmg = LineType.None;
+
+            // Only the pan modes change anything here. None and Rotate fall through with no
+            // effect, and zoom modes are not listed.
+            UserInteractiveDeviceButtonAction3D action = m_userInteractiveDeviceButtonAction;
+            switch (action)
+            {              
+                case UserInteractiveDeviceButtonAction3D.Pan:
+                    // Camera pan is absolute: the target is always the target saved at drag start
+                    // plus the total drag offset. Repeated moves therefore do not build up
+                    // rounding drift.
+                    SharpDX.Vector3 vector = m_vPanZoomStartCamTarget + diffVector;
+                    m_camera.m_target.SetValues(vector.X, vector.Y, vector.Z);
+                    break;
+                case UserInteractiveDeviceButtonAction3D.PanPrimaryXZ:
+                    {
+                        if (this.CalcUI3DHoverRayXZ(ref m_rayUIHover, out SharpDX.Vector3 v3DGlobalCurrent))
+                        {
+                            // X axis
+                            if (m_XAxisPrimary3D.m_scaleType == AxisScaleType.Linear)
+                            {
+                                // Linear pan converts both the drag start anbmk and the current
+                                // hit point to axis values. It then shifts the range saved at drag
+                                // start by their difference. For example, with a start value of 5
+                                // and a current value of 7, the range moves by -2, so the data
+                                // follows the pointer.
+                                double dXStartMin = m_XAxisPrimary3D.GetValueAtPointX(anbmk.X, m_dimensions.m_dWidth);
+                                double dXCurrent = m_XAxisPrimary3D.GetValueAtPointX(v3DGlobalCurrent.X, m_dimensions.m_dWidth);
+                                double dDiffX = dXStartMin - dXCurrent;
+                                m_XAxisPrimary3D.SetRange(m_rangePanOrZoomStartAMin + dDiffX, m_rangePanOrZoomStartAMax + dDiffX);
+                            }
+                            else
+                            {
+                                // LogaritmicBase10 scaling
+                                double width = m_dimensions.m_dWidth; 
+                                // Log pan works in screen space instead. Each saved range end is
+                                // mapped to a point, moved by the drag offset, and mapped back.
+                                // This keeps the visible span in decades constant as the range
+                                // shifts.
+                                double dMin = m_XAxisPrimary3D.GetValueAtPointX(m_XAxisPrimary3D.GetPointAtValueX(m_rangePanOrZoomStartAMin, width) + diffVector.X, width);
+                                double dMax = m_XAxisPrimary3D.GetValueAtPointX(m_XAxisPrimary3D.GetPointAtValueX(m_rangePanOrZoomStartAMax, width) + diffVector.X, width);
+                                // Log values can reach zero, go below it, or come back infinite
+                                // after moving past the axis edge. The minimum is clamped up to
+                                // the axis log clamp so it stays positive.
+                                if (double.IsInfinity(dMin) || dMin < m_XAxisPrimary3D.m_dZeroLogClamp)
+                                {
+                                    dMin = m_XAxisPrimary3D.m_dZeroLogClamp;
+                                }
+                                // The maximum only needs the infinity guard. Double.MaxValue keeps
+                                // the range finite for SetRange.
+                                if (double.IsInfinity(dMax))
+                                {
+                                    dMax = Double.MaxValue;
+                                }
+                                m_XAxisPrimary3D.SetRange(dMin, dMax);
+                            }
+
+                            // Z axis
+                            if (m_ZAxisPrimary3D.m_scaleType == AxisScaleType.Linear)
+                            {
+                                double dZStartMin = m_ZAxisPrimary3D.GetValueAtPointZ(anbmk.Z, m_dimensions.m_dDepth);
+                                double dZCurrent = m_ZAxisPrimary3D.GetValueAtPointZ(v3DGlobalCurrent.Z, m_dimensions.m_dDepth);
+                                double dDiffZ = dZStartMin - dZCurrent;
+                                // The Z axis in the XZ plane uses the B pair of the saved range,
+                                // and X uses the A pair.
+                                m_ZAxisPrimary3D.SetRange(m_rangePanOrZoomStartBMin + dDiffZ, m_rangePanOrZoomStartBMax + dDiffZ);
+                            }
+                            else
+                            {
+                                // LogaritmicBase10 scaling
+                                double depth = m_dimensions.m_dDepth; 
+                                double dMin = m_ZAxisPrimary3D.GetValueAtPointZ(m_ZAxisPrimary3D.GetPointAtValueZ(m_rangePanOrZoomStartBMin, depth) + diffVector.Z, depth);
+                                double dMax = m_ZAxisPrimary3D.GetValueAtPointZ(m_ZAxisPrimary3D.GetPointAtValueZ(m_rangePanOrZoomStartBMax, depth) + diffVector.Z, depth);
+                                if (double.IsInfinity(dMin) || dMin < m_ZAxisPrimary3D.m_dZeroLogClamp)
+                                {
+                                    dMin = m_ZAxisPrimary3D.m_dZeroLogClamp;
+                                }
+                                if (double.IsInfinity(dMax))
+                                {
+                                    dMax = Double.MaxValue;
+                                }
+                                m_ZAxisPrimary3D.SetRange(dMin, dMax);
+                            }
+                        }
+                        break;
+                    }
+                case UserInteractiveDeviceButtonAction3D.PanPrimaryXY:
+                    if (this.CalcUI3DHoverRayXY(ref m_rayUIHover, out SharpDX.Vector3 currentLocationVectorInt))
+                    {
+                        // X axis
+                        if (m_XAxisPrimary3D.m_scaleType == AxisScaleType.Linear)
+                        {
+                            double dXStartMin = m_XAxisPrimary3D.GetValueAtPointX(anbmk.X, m_dimensions.m_dWidth);
+                            double dXCurrent = m_XAxisPrimary3D.GetValueAtPointX(currentLocationVectorInt.X, m_dimensions.m_dWidth);
+                            double dDiffX = dXStartMin - dXCurrent;
+                            m_XAxisPrimary3D.SetRange(m_rangePanOrZoomStartAMin + dDiffX, m_rangePanOrZoomStartAMax + dDiffX);
+                        }
+                        else
+                        {
+                            // LogaritmicBase10 scaling
+                            double width = m_dimensions.m_dWidth; 
+                            double dMin = m_XAxisPrimary3D.GetValueAtPointX(m_XAxisPrimary3D.GetPointAtValueX(m_rangePanOrZoomStartAMin, width) + diffVector.X, width);
+                            double dMax = m_XAxisPrimary3D.GetValueAtPointX(m_XAxisPrimary3D.GetPointAtValueX(m_rangePanOrZoomStartAMax, width) + diffVector.X, width);
+                            if (double.IsInfinity(dMin) || dMin < m_XAxisPrimary3D.m_dZeroLogClamp)
+                            {
+                                dMin = m_XAxisPrimary3D.m_dZeroLogClamp;
+                            }
+                            if (double.IsInfinity(dMax))
+                            {
+                                dMax = Double.MaxValue;
+                            }
+                            m_XAxisPrimary3D.SetRange(dMin, dMax);
+                        }
+
+                        // Y axis
+                        if (m_YAxisPrimary3D.m_scaleType == AxisScaleType.Linear)
+                        {
+                            double dYStartMin = m_YAxisPrimary3D.GetValueAtPointY(anbmk.Y, m_dimensions.m_dHeight);
+                            double dYCurrent = m_YAxisPrimary3D.GetValueAtPointY(currentLocationVectorInt.Y, m_dimensions.m_dHeight);
+                            double dDiffY = dYStartMin - dYCurrent;
+                            // In XY pan the Y axis takes the B pair of the saved range. In YZ pan,
+                            // below, Y takes the A pair and Z the B pair.
+                            m_YAxisPrimary3D.SetRange(m_rangePanOrZoomStartBMin + dDiffY, m_rangePanOrZoomStartBMax + dDiffY);
+                        }
+                        else
+                        {
+                            // LogaritmicBase10 scaling
+                            double height = m_dimensions.m_dHeight; 
+                            double dMin = m_YAxisPrimary3D.GetValueAtPointY(m_YAxisPrimary3D.GetPointAtValueY(m_rangePanOrZoomStartBMin, height) + diffVector.Y, height);
+                            double dMax = m_YAxisPrimary3D.GetValueAtPointY(m_YAxisPrimary3D.GetPointAtValueY(m_rangePanOrZoomStartBMax, height) + diffVector.Y, height);
+                            if (double.IsInfinity(dMin) || dMin < m_YAxisPrimary3D.m_dZeroLogClamp)
+                            {
+                                dMin = m_YAxisPrimary3D.m_dZeroLogClamp;
+                            }
+                            if (double.IsInfinity(dMax))
+                            {
+                                dMax = Double.MaxValue;
+                            }
+                            m_YAxisPrimary3D.SetRange(dMin, dMax);
+                        }
+                    }
+                    break;
+                case UserInteractiveDeviceButtonAction3D.PanPrimaryYZ:
+                    if (this.CalcUI3DHoverRayYZ(ref m_rayUIHover, out SharpDX.Vector3 currentVectorInt))
+                    {
+                        // Y axis
+                        if (m_YAxisPrimary3D.m_scaleType == AxisScaleType.Linear)
+                        {
+                            double dYStartMin = m_YAxisPrimary3D.GetValueAtPointY(anbmk.Y, m_dimensions.m_dHeight);
+                            double dYCurrent = m_YAxisPrimary3D.GetValueAtPointY(currentVectorInt.Y, m_dimensions.m_dHeight);
+                            double dDiffY = dYStartMin - dYCurrent;
+                            m_YAxisPrimary3D.SetRange(m_rangePanOrZoomStartAMin + dDiffY, m_rangePanOrZoomStartAMax + dDiffY);
+                        }
+                        else
+                        {
+                            // LogaritmicBase10 scaling
+                            double height = m_dimensions.m_dHeight; 
+                            double dMin = m_YAxisPrimary3D.GetValueAtPointY(m_YAxisPrimary3D.GetPointAtValueY(m_rangePanOrZoomStartAMin, height) + diffVector.Y, height);
+                            double dMax = m_YAxisPrimary3D.GetValueAtPointY(m_YAxisPrimary3D.GetPointAtValueY(m_rangePanOrZoomStartAMax, height) + diffVector.Y, height);
+                            if (double.IsInfinity(dMin) || dMin < m_YAxisPrimary3D.m_dZeroLogClamp)
+                            {
+                                dMin = m_YAxisPrimary3D.m_dZeroLogClamp;
+                            }
+                            if (double.IsInfinity(dMax))
+                            {
+                                dMax = Double.MaxValue;
+                            }
+                            m_YAxisPrimary3D.SetRange(dMin, dMax);
+                        }
+
+                        // Z axis
+                        if (m_ZAxisPrimary3D.m_scaleType == AxisScaleType.Linear)
+                        {
+                            double dZStartMin = m_ZAxisPrimary3D.GetValueAtPointZ(anbmk.Z, m_dimensions.m_dDepth);
+                            double dZCurrent = m_ZAxisPrimary3D.GetValueAtPointZ(currentVectorInt.Z, m_dimensions.m_dDepth);
+                            double dDiffZ = dZStartMin - dZCurrent;
+                            m_ZAxisPrimary3D.SetRange(m_rangePanOrZoomStartBMin + dDiffZ, m_rangePanOrZoomStartBMax + dDiffZ);
+                        }
+                        else
+                        {
+                            // LogaritmicBase10 scaling
+                            double depth = m_dimensions.m_dDepth;
+                            double dMin = m_ZAxisPrimary3D.GetValueAtPointZ(m_ZAxisPrimary3D.GetPointAtValueZ(m_rangePanOrZoomStartBMin, depth) + diffVector.Z, depth);
+                            double dMax = m_ZAxisPrimary3D.GetValueAtPointZ(m_ZAxisPrimary3D.GetPointAtValueZ(m_rangePanOrZoomStartBMax, depth) + diffVector.Z, depth);
+                            if (double.IsInfinity(dMin) || dMin < m_ZAxisPrimary3D.m_dZeroLogClamp)
+                            {
+                                dMin = m_ZAxisPrimary3D.m_dZeroLogClamp;
+                            }
+                            if (double.IsInfinity(dMax))
+                            {
+                                dMax = Double.MaxValue;
+                            }
+                            m_ZAxisPrimary3D.SetRange(dMin, dMax);
+                        }
+
+                    }
+                    break;
+                case UserInteractiveDeviceButtonAction3D.None:
+                    break;
+                case UserInteractiveDeviceButtonAction3D.Rotate:
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// Redraw rectangle onto screen
+        /// </summary>
+        internal override void Rectangle(int currentX, int currentY)
+        {
+            anbmg = LineType.None;
+
+            // When right-to-left drags are set to take no action, no frame is drawn and anbmg
+            // stays None.
+            if (currentX < m_pnMouseDownCoord.X && m_zoomPanOptions.m_rightToLeftZoomAction == RightToLeftZoomAction3D.NoAction)
+            {
+                return;
+            }
+
+            float width2 = (float)(m_dimensions.m_dWidth / 2.0);
+            float height2 = (float)(m_dimensions.m_dHeight / 2.0);
+            float depth2 = (float)(m_dimensions.m_dDepth / 2.0);
+            ZoomFrameDirection zoomFrameDirection = ZoomFrameDirection.Xy;
+
+            // Frames smaller than the threshold on either screen axis are skipped. A click or a
+            // slight drag therefore does not show a zoom frame.
+            if (m_zoomPanOptions != null && m_zoomPanOptions.m_rectangleZoomingThreshold != null)
+            {
+                int xDiff = Math.Abs(m_pnMouseDownCoord.X - currentX);
+                int yDiff = Math.Abs(m_pnMouseDownCoord.Y - currentY);
+                if (xDiff < m_zoomPanOptions.m_rectangleZoomingThreshold.m_iX ||
+                    yDiff < m_zoomPanOptions.m_rectangleZoomingThreshold.m_iY)
+                {
+                    return;
+                }
+            }
+
+            if (m_userInteractiveDeviceButtonAction == UserInteractiveDeviceButtonAction3D.ZoomXY)
+            {
+                if (!this.CalcUI3DHoverRayXY(ref m_rayUIHover, out SharpDX.Vector3 currentLocationVector))
+                {
+                    return;
+                }
+
+                // An XY frame always spans the full depth, so only X and Y follow the pointer.
+                anbmh.Z = -depth2;
+                anbmi.Z = depth2;
+
+                // With the limit enabled, the pointer point is clamped to the half-extents of the
+                // box. The frame then cannot reach past the chart bounds.
+                if (m_zoomPanOptions.m_bLimitZoomInsideGraph)
+                {
+                    if (currentLocationVector.X < -width2)
+                    {
+                        currentLocationVector.X = -width2;
+                    }
+                    if (width2 < currentLocationVector.X)
+                    {
+                        currentLocationVector.X = width2;
+                    }
+
+                    if (currentLocationVector.Y < -height2)
+                    {
+                        currentLocationVector.Y = -height2;
+                    }
+                    if (height2 < currentLocationVector.Y)
+                    {
+                        currentLocationVector.Y = height2;
+                    }
+                }
+
+                // Corners are ordered by X so that anbmh holds the smaller-X corner. Y goes with
+                // its own corner and is not sorted separately.
+                if (anbmk.X < currentLocationVector.X)
+                {
+                    anbmh.X = anbmk.X;
+                    anbmh.Y = anbmk.Y;
+                    anbmi.X = currentLocationVector.X;
+                    anbmi.Y = currentLocationVector.Y;
+                }
+                else
+                {
+                    anbmh.X = currentLocationVector.X;
+                    anbmh.Y = currentLocationVector.Y;
+                    anbmi.X = anbmk.X;
+                    anbmi.Y = anbmk.Y;
+                }
+            }
+            else if (m_userInteractiveDeviceButtonAction == UserInteractiveDeviceButtonAction3D.ZoomXZ)
+            {
+                zoomFrameDirection = ZoomFrameDirection.Xz;
+                if (!this.CalcUI3DHoverRayXZ(ref m_rayUIHover, out SharpDX.Vector3 vector3DCurrent))
+                {
+                    return;
+                }
+
+                if (m_zoomPanOptions.m_bLimitZoomInsideGraph)
+                {
+                    if (vector3DCurrent.X < -width2)
+                    {
+                        vector3DCurrent.X = -width2;
+                    }
+                    if (width2 < vector3DCurrent.X)
+                    {
+                        vector3DCurrent.X = width2;
+                    }
+
+                    if (vector3DCurrent.Z < -depth2)
+                    {
+                        vector3DCurrent.Z = -depth2;
+                    }
+                    if (depth2 < vector3DCurrent.Z)
+                    {
+                        vector3DCurrent.Z = depth2;
+                    }
+                }
+
+                // An XZ frame spans the full height, with anbmh at +height/2 and anbmi at
+                // -height/2.
+                anbmh.Y = height2;
+                anbmi.Y = -height2;
+
+                if (anbmk.X < vector3DCurrent.X)
+                {
+                    anbmh.X = anbmk.X;
+                    anbmh.Z = anbmk.Z;
+                    anbmi.X = vector3DCurrent.X;
+                    anbmi.Z = vector3DCurrent.Z;
+                }
+                else
+                {
+                    anbmh.X = vector3DCurrent.X;
+                    anbmh.Z = vector3DCurrent.Z;
+                    anbmi.X = anbmk.X;
+                    anbmi.Z = anbmk.Z;
+                }
+            }
+            else if (m_userInteractiveDeviceButtonAction == UserInteractiveDeviceButtonAction3D.ZoomYZ)
+            {
+                zoomFrameDirection = ZoomFrameDirection.Yz;
+                if (!this.CalcUI3DHoverRayYZ(ref m_rayUIHover, out SharpDX.Vector3 currentLocationVector))
+                {
+                    return;
+                }
+
+                if (m_zoomPanOptions.m_bLimitZoomInsideGraph)
+                {
+                    if (currentLocationVector.Y < -height2)
+                    {
+                        currentLocationVector.Y = -height2;
+                    }
+                    if (height2 < currentLocationVector.Y)
+                    {
+                        currentLocationVector.Y = height2;
+                    }
+
+                    if (currentLocationVector.Z < -depth2)
+                    {
+                        currentLocationVector.Z = -depth2;
+                    }
+                    if (depth2 < currentLocationVector.Z)
+                    {
+                        currentLocationVector.Z = depth2;
+                    }
+                }
+
+                anbmh.X = -width2;
+                anbmi.X = width2;
+
+                // Here the larger-Y point goes into anbmh, which is the reverse of the XY and
+                // ZoomY ordering.
+                if (anbmk.Y < currentLocationVector.Y)
+                {
+                    anbmh.Y = currentLocationVector.Y;
+                    anbmh.Z = currentLocationVector.Z;
+                    anbmi.Y = anbmk.Y;
+                    anbmi.Z = anbmk.Z;
+                }
+                else
+                {
+                    anbmh.Y = anbmk.Y;
+                    anbmh.Z = anbmk.Z;
+                    anbmi.Y = currentLocationVector.Y;
+                    anbmi.Z = currentLocationVector.Z;
+                }
+            }
+            else if (m_userInteractiveDeviceButtonAction == UserInteractiveDeviceButtonAction3D.ZoomX)
+            {
+                SharpDX.Vector3 currentLocationVector;
+                // Single-axis zoom uses the plane of the mode recorded in anbml for the hit test.
+                // It bails out when that mode is not a matching two-axis plane or the ray misses.
+                // The matching ZoomFrameDirection is kept for drawing.
+                if (anbml == UserInteractiveDeviceButtonAction3D.ZoomXZ &&
+                    this.CalcUI3DHoverRayXZ(ref m_rayUIHover, out currentLocationVector))
+                {
+                    zoomFrameDirection = ZoomFrameDirection.Xz;
+                }
+                else if (anbml == UserInteractiveDeviceButtonAction3D.ZoomXY &&
+                    this.CalcUI3DHoverRayXY(ref m_rayUIHover, out currentLocationVector))
+                {
+                    zoomFrameDirection = ZoomFrameDirection.Xy;
+                }
+                else
+                {
+                    return;
+                }
+
+                if (m_zoomPanOptions.m_bLimitZoomInsideGraph)
+                {
+                    if (currentLocationVector.X < -width2)
+                    {
+                        currentLocationVector.X = -width2;
+                    }
+                    if (width2 < currentLocationVector.X)
+                    {
+                        currentLocationVector.X = width2;
+                    }
+                }
+
+                if (anbmk.X < currentLocationVector.X)
+                {
+                    anbmh.X = anbmk.X;
+                    anbmi.X = currentLocationVector.X;
+                }
+                else
+                {
+                    anbmh.X = currentLocationVector.X;
+                    anbmi.X = anbmk.X;
+                }
+
+                // A single-axis X frame spans the full height and depth of the box.
+                anbmh.Y = height2;
+                anbmh.Z = -depth2;
+                anbmi.Y = -height2;
+                anbmi.Z = depth2;
+            }
+            else if (m_userInteractiveDeviceButtonAction == UserInteractiveDeviceButtonAction3D.ZoomY)
+            {
+                SharpDX.Vector3 currentLocationVector;
+                if (anbml == UserInteractiveDeviceButtonAction3D.ZoomXY &&
+                    this.CalcUI3DHoverRayXY(ref m_rayUIHover, out currentLocationVector))
+                {
+                    zoomFrameDirection = ZoomFrameDirection.Xy;
+                }
+                else if (anbml == UserInteractiveDeviceButtonAction3D.ZoomYZ &&
+                  this.CalcUI3DHoverRayYZ(ref m_rayUIHover, out currentLocationVector))
+                {
+                    zoomFrameDirection = ZoomFrameDirection.Yz;
+                }
+                else
+                {
+                    return;
+                }
+
+                if (m_zoomPanOptions.m_bLimitZoomInsideGraph)
+                {
+                    if (currentLocationVector.Y < -height2)
+                    {
+                        currentLocationVector.Y = -height2;
+                    }
+                    if (height2 < currentLocationVector.Y)
+                    {
+                        currentLocationVector.Y = height2;
+                    }
+                }
+
+                if (anbmk.Y < currentLocationVector.Y)
+                {
+                    anbmh.Y = anbmk.Y;
+                    anbmi.Y = currentLocationVector.Y;
+                }
+                else
+                {
+                    anbmh.Y = currentLocationVector.Y;
+                    anbmi.Y = anbmk.Y;
+                }
+
+                anbmh.X = -width2;
+                anbmh.Z = -depth2;
+                anbmi.X = width2;
+                anbmi.Z = depth2;
+            }
+            else if (m_userInteractiveDeviceButtonAction == UserInteractiveDeviceButtonAction3D.ZoomZ)
+            {
+                SharpDX.Vector3 vector3DCurrentTag;
+                if (anbml == UserInteractiveDeviceButtonAction3D.ZoomXZ &&
+                    this.CalcUI3DHoverRayXZ(ref m_rayUIHover, out vector3DCurrentTag))
+                {
+                    zoomFrameDirection = ZoomFrameDirection.Xz;
+                }
+                else if (anbml == UserInteractiveDeviceButtonAction3D.ZoomYZ &&
+                    this.CalcUI3DHoverRayYZ(ref m_rayUIHover, out vector3DCurrentTag))
+                {
+                    zoomFrameDirection = ZoomFrameDirection.Yz;
+                }
+                else
+                {
+                    return;
+                }
+
+                if (m_zoomPanOptions.m_bLimitZoomInsideGraph)
+                {
+                    if (vector3DCurrentTag.Z < -depth2)
+                    {
+                        vector3DCurrentTag.Z = -depth2;
+                    }
+
+                    if (depth2 < vector3DCurrentTag.Z)
+                    {
+                        vector3DCurrentTag.Z = depth2;
+                    }
+                }
+
+                if (anbmk.Z < vector3DCurrentTag.Z)
+                {
+                    anbmh.Z = anbmk.Z;
+                    anbmi.Z = vector3DCurrentTag.Z;
+                }
+                else
+                {
+                    anbmh.Z = vector3DCurrentTag.Z;
+                    anbmi.Z = anbmk.Z;
+                }
+
+                anbmh.X = -width2;
+                anbmh.Y = -height2;
+                anbmi.X = width2;
+                anbmi.Y = height2;
+            }
+
+            // A right-to-left drag in zoom-out mode is drawn dashed with the zoom-out edge style.
+            // Every other drag is drawn solid with the zoom-in style.
+            if (currentX < m_pnMouseDownCoord.X && m_zoomPanOptions.m_rightToLeftZoomAction == RightToLeftZoomAction3D.ZoomOut)
+            {
+                anbmg = LineType.Dashed;
+            }
+            else
+            {
+                anbmg = LineType.Solid;
+            }
+
+            if (anbmg == LineType.Solid)
+            {
+                m_chartOwner.m_rd.UpdateZoomRectangle(ref anbme, ref anbmf,
+                    anbmg, m_zoomPanOptions.m_bDrawFrontCrossWhenZoomingOut, anbmh, anbmi,
+                    m_zoomPanOptions.m_zoomRectColor.ToArgb(), (ElvaRo.RenderingDefinitions.PatternType)m_zoomPanOptions.m_lineStyleEdgeZoomIn.m_enumPattern, m_zoomPanOptions.m_lineStyleEdgeZoomIn.m_iPatternScale,
+                    (ElvaRo.RenderingDefinitions.AntiAliasing)m_zoomPanOptions.m_lineStyleEdgeZoomIn.m_enumAntiAliasing, m_zoomPanOptions.m_lineStyleEdgeZoomIn.m_lfWidth, zoomFrameDirection);
+            }
+            else
+            {
+                m_chartOwner.m_rd.UpdateZoomRectangle(ref anbme, ref anbmf,
+                    anbmg, m_zoomPanOptions.m_bDrawFrontCrossWhenZoomingOut, anbmh, anbmi,
+                    m_zoomPanOptions.m_zoomRectColor.ToArgb(), (ElvaRo.RenderingDefinitions.PatternType)m_zoomPanOptions.m_lineStyleEdgeZoomOut.m_enumPattern, m_zoomPanOptions.m_lineStyleEdgeZoomOut.m_iPatternScale,
+                    (ElvaRo.RenderingDefinitions.AntiAliasing)m_zoomPanOptions.m_lineStyleEdgeZoomOut.m_enumAntiAliasing, m_zoomPanOptions.m_lineStyleEdgeZoomOut.m_lfWidth, zoomFrameDirection);
+            }
+        }
+
+        /// <summary>
+        /// Calculates point in 3D axes from screen point
+        /// </summary>
+        ///<returns> True if success <see cref="bool"> </returns>
+        private bool CalcUI3DHoverRayXY(ref SharpDX.Ray hoverRay, out SharpDX.Vector3 v3DGlobal)
+        {
+            // Z axis 
+            SharpDX.Plane plane = new SharpDX.Plane(
+               new SharpDX.Vector3(0, 0, (float)(-m_dimensions.m_dDepth / 2.0)),
+               new SharpDX.Vector3(0, 0, -1));
+
+            // The plane is flipped to the opposite face when the angle between the reversed anbmj
+            // direction and the normal is over 90 degrees. The hover point is then taken on
+            // whichever of the two faces the normal test picks.
+            double angle = VectorHelper.AngleBetween(-anbmj.Direction, plane.Normal);
+            if (Math.PI / 2.0 < angle)
+            {
+                plane = new SharpDX.Plane(
+                    new SharpDX.Vector3(0, 0, (float)(m_dimensions.m_dDepth / 2.0)),
+                    new SharpDX.Vector3(0, 0, 1));
+            }
+            // Returns false when the ray does not hit the chosen plane, and callers then leave
+            // ranges or the frame unchanged.
+            return plane.Intersects(ref hoverRay, out v3DGlobal);
+        }
+
+        /// <summary>
+        /// Calculates point in 3D axes from screen point
+        /// </summary>
+        ///<returns> True if success <see cref="bool"> </returns>
+        private bool CalcUI3DHoverRayXZ(ref SharpDX.Ray hoverRay, out SharpDX.Vector3 v3DGlobalCurrent)
+        {
+            // Y axis
+            SharpDX.Plane plane = new SharpDX.Plane(
+                new SharpDX.Vector3(0, (float)(m_dimensions.m_dHeight / 2.0), 0),
+                new SharpDX.Vector3(0, 1, 0));
+
+            // Same face choice as for XY. The top face (+height/2) is used unless the reversed
+            // anbmj direction makes more than 90 degrees with its normal, in which case the bottom
+            // face is used.
+            double angle = VectorHelper.AngleBetween(-anbmj.Direction, plane.Normal);
+            if (Math.PI / 2.0 < angle)
+            {
+                plane = new SharpDX.Plane(
+                    new SharpDX.Vector3(0, (float)(-m_dimensions.m_dHeight / 2.0), 0),
+                    new SharpDX.Vector3(0, -1, 0));
+            }
+            return plane.Intersects(ref hoverRay, out v3DGlobalCurrent);
+        }
+
+        /// <summary>
+        /// Calculates point in 3D axes from screen point
+        /// </summary>
+        ///<returns> True if success <see cref="bool"> </returns>
+        private bool CalcUI3DHoverRayYZ(ref SharpDX.Ray hoverRay, out SharpDX.Vector3 v3DGlobalPos)
+        {
+            // X axis
+            SharpDX.Plane plane = new SharpDX.Plane(
+                new SharpDX.Vector3((float)(-m_dimensions.m_dWidth / 2.0), 0, (float)(-m_dimensions.m_dDepth / 2.0)),
+                new SharpDX.Vector3(-1, 0, 0));
+
+            // Same face choice, between the -width/2 and +width/2 faces. The plane point also
+            // carries -depth/2 in Z, but that does not move a plane whose normal lies along X.
+            double angle = VectorHelper.AngleBetween(-anbmj.Direction, plane.Normal);
+            if (Math.PI / 2.0 < angle)
+            {
+                plane = new SharpDX.Plane(
+                    new SharpDX.Vector3((float)(m_dimensions.m_dWidth / 2.0), 0, (float)(-m_dimensions.m_dDepth / 2.0)),
+                    new SharpDX.Vector3(1, 0, 0));
+            }
+            return plane.Intersects(ref hoverRay, out v3DGlobalPos);
+        }
+
+        /// <summary>
+        /// Despite the name, this frees cached bitmaps so they can be rebuilt. Axis title and
+        /// annotation fills have their bitmap disposed and their gradient converted to a bitmap
+        /// again. Rectangle and surface fills are only disposed.
+        /// </summary>
+        internal void SetAxisTitlesToBitmaps()
+        {
+            List<Axis3DBase> listAxes = new List<Axis3DBase>();
+            listAxes.Add(m_XAxisPrimary3D);
+            listAxes.Add(m_XAxisSecondary3D);
+            listAxes.Add(m_YAxisPrimary3D);
+            listAxes.Add(m_YAxisSecondary3D);
+            listAxes.Add(m_ZAxisPrimary3D);
+            listAxes.Add(m_ZAxisSecondary3D);
+            // The secondary axes may be null, and those entries are skipped.
+            foreach (Axis3DBase axis3D in listAxes)
+            {
+                /// If using gradient fill, disable it
+                if (axis3D != null && axis3D.m_title != null && axis3D.m_title.m_fill != null)
+                {
+                    if (axis3D.m_title.m_fill.m_bitmapFill != null)
+                    {
+                        axis3D.m_title.m_fill.m_bitmapFill.DisposeBitmap();
+                    }
+
+                    axis3D.m_title.m_fill.ConvertGradientToBitmap();
+                }
+            }
+
+            if (m_listAnnotations != null)
+            {
+                foreach (Annotation3D annoX3D in m_listAnnotations)
+                {
+                    /// If using gradient fill, disable it
+                    if (annoX3D.m_fill != null)
+                    {
+                        if (annoX3D.m_fill.m_bitmapFill != null)
+                        {
+                            annoX3D.m_fill.m_bitmapFill.DisposeBitmap();
+                        }
+
+                        annoX3D.m_fill.ConvertGradientToBitmap();
+                    }
+                }
+            }
+
+            if (m_listRectangles != null)
+            {
+                foreach (Rectangle3D rect3D in m_listRectangles)
+                {
+                    if (rect3D.m_rectangleFill != null)
+                    {
+                        rect3D.m_rectangleFill.DisposeBitmap();
+                    }
+                }
+            }
+
+            if (m_listSurfaceGridSeries3D != null)
+            {
+                foreach (SurfaceGridSeries3D grid3D in m_listSurfaceGridSeries3D)
+                {
+                    if (grid3D.m_bitmapFill != null)
+                    {
+                        grid3D.m_bitmapFill.DisposeBitmap();
+                    }
+                }
+            }
+
+            if (m_listSurfaceMeshSeries3D != null)
+            {
+                foreach (SurfaceMeshSeries3D mesh3D in m_listSurfaceMeshSeries3D)
+                {
+                    if (mesh3D.m_bitmapFill != null)
+                    {
+                        mesh3D.m_bitmapFill.DisposeBitmap();
+                    }
+                }
+            }
+
+            // Mesh model textures are only released when the license check passes.
+            if (LicenseManager.IsValidLicense(m_chartOwner, false))
+            {
+                if (m_listMeshModels != null)
+                {
+                    foreach (MeshModel mm in m_listMeshModels)
+                    {
+                        if (mm.m_textureViewXY != null)
+                        {
+                            mm.m_textureViewXY.m_iSVTexture.DisposeNativeResources();
+                        }
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Updates renderable manager.
+        /// </summary>
+        internal void UILayoutRenderableManager()
+        {
+            if (m_chartOwner == null)
+            {
+                return;
+            }
+
+            // A missing anbms is treated as an error, unlike a missing owner or engine, which just
+            // return.
+            if (anbms == null)
+            {
+                throw new Exception(StringTableRes.GetString(StringIds.Id_Exception_UpdateRenderableFailed));
+            }
+
+            IRenderingEngine renderingEngine = m_chartOwner.m_rd;
+
+            if (renderingEngine == null)
+            {
+                return;
+            }
+
+            // Options and dimensions are set between BeginRenderableUpdate and the registration
+            // with anbms.
+            renderingEngine.BeginRenderableUpdate();
+            renderingEngine.SetRenderingOptionsRD(RenderingOptionRD.QualityTarget, QualityTargetRD.None);
+            renderingEngine.SetDimensions(m_dimensionsRD);
+            renderingEngine.SetRenderingEnabled(true);
+
+            // Back faces are culled for images and features. Text antialiasing is off for sprites
+            // and 3D images and high for features and 2D axes. Blending is off for sprites and 3D
+            // images.
+            renderingEngine.SetRenderingOptionsRD(RenderingOptionRD.CullModeImage3D, CullModeRD.Back);
+            renderingEngine.SetRenderingOptionsRD(RenderingOptionRD.CullModeFeature3D, CullModeRD.Back);
+            renderingEngine.SetRenderingOptionsRD(RenderingOptionRD.TextAntiAliasingSprites, TextAntiAliasingRD.None);
+            renderingEngine.SetRenderingOptionsRD(RenderingOptionRD.TextAntiAliasingImage3D, TextAntiAliasingRD.None);
+            renderingEngine.SetRenderingOptionsRD(RenderingOptionRD.TextAntiAliasingFeature3D, TextAntiAliasingRD.High);
+            renderingEngine.SetRenderingOptionsRD(RenderingOptionRD.TextAntiAliasingAxis2D, TextAntiAliasingRD.High);
+            renderingEngine.SetRenderingOptionsRD(RenderingOptionRD.SpritesBlending, false);
+            renderingEngine.SetRenderingOptionsRD(RenderingOptionRD.Image3DBlending, false);
+
+            // Registration with anbms is wrapped in UploadData(true) and UploadData(false), so the
+            // add happens inside that pair.
+            m_chartOwner.UploadData(true);
+            anbms.Add(renderingEngine);
+            m_chartOwner.UploadData(false);
+        }
+        #endregion
+
+        #region Overrides
+
+        /// <summary>
+        /// Updates layout for buffer rendering
+        /// </summary>
+        internal override void UpdateLayout(int widthInt, int heightInt)
+        {
+            // The order matters here. The base layout and background come first, then the view
+            // transform, then axis layout before axis transforms, and series last, which need
+            // both.
+            base.UpdateLayout(widthInt, heightInt);
+
+            /// Draw background
+            DrawViewBackground();
+
+            /// Calculate 3D transform
+            CalcTransform3D(false);
+
+            UpdateAxesLayout();
+
+            CalcTransform3DAxes();
+
+            UpdateSeriesLayout();
+        }
+
+        /// <summary>
+        /// Resets sort index of all 3D elements.
+        /// </summary>
+        protected override void SortingDirty()
+        {
+            if (anbms != null)
+            {
+                anbms.DirtySorting();
+            }
+        }
+
+        internal FrameBox FrameBoxInternal { 
+            get
+            {
+                return m_frameBoxInt;
+            }
+            private set
+            { 
+                // Setting the same instance again is ignored. Otherwise the value is also copied
+                // into anbms so both hold the same frame box.
+                if (value == m_frameBoxInt)
+                {
+                    return;
+                }
+                m_frameBoxInt = value;
+                anbms.m_frameBox = value;
+            }
+        }
+
+        internal IRenderableObject AddMultiLine3DRD(ArrangeData3D arrangeData, int argb)
+        {
+            ElvaRo.RenderingDefinitions.ColorRD fogColor = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(argb);
+            ElvaRo.RenderingDefinitions.PointFloat3D[] pointArray = arrangeData.PositionsArray3D;
+            SharpDX.Vector3[] vectors = new SharpDX.Vector3[8];
+            // Only as many points as the array holds are copied, and the slots past its length
+            // stay at the origin. A longer array throws, because only eight slots exist.
+            for (int i = 0; i < pointArray.Length; i++)
+            {
+                ElvaRo.RenderingDefinitions.PointFloat3D point = pointArray[i];
+                vectors[i] = new SharpDX.Vector3(point.X, point.Y, point.Z);
+            }
+
+            // Twelve edges given as pairs of endpoints. Points 0-3 form one face ring, 4-7 the
+            // opposite ring, and the last four pairs join matching corners, so corner i links to
+            // corner i+4.
+            SharpDX.Vector3[] points2 = { vectors[0], vectors[1],
+            vectors[1],vectors[2],
+            vectors[2],vectors[3],
+            vectors[3],vectors[0],
+
+            vectors[4],vectors[5],
+            vectors[5],vectors[6],
+            vectors[6],vectors[7],
+            vectors[7],vectors[4],
+
+            vectors[0],vectors[4],
+            vectors[1],vectors[5],
+            vectors[2],vectors[6],
+            vectors[3],vectors[7]};
+
+            return m_chartOwner.m_rd.AddLine3DRD(points2, true, 1f, ElvaRo.RenderingDefinitions.EffectRD.Flat, ElvaRo.RenderingDefinitions.PatternType.Solid, 1, ElvaRo.RenderingDefinitions.AntiAliasing.Multisampling, fogColor, ElvaRo.RenderingDefinitions.TextureRD.TextureOff);
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,22 @@
+using System.Windows;
+
+using ElvaRo.WPF.ChartingMVVM.Axes;
+using ElvaRo.WPF.ChartingMVVM.Views.ViewCartesian;
+using System.Windows.Markup;
+
+namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
+{
+    /// <summary>
+    /// Class representing collection of Polar Axes in Polar chart.
+    /// </summary>
+    public class AxisPolarCollection : ChildObjectCollection<AxisPolar>
+    {
+        /// <summary>
+        /// Default constructor.
+        /// </summary>
+        public AxisPolarCollection() : base()
+        {
+
+        }
+    }
+}

@@ -1,0 +1,1402 @@
+using System;
+using System.Collections.Generic;
+using System.Windows.Media;
+using System.Windows;
+using System.ComponentModel;
+
+using ElvaRo.WPF.ChartingMVVM.DataCursor;
+using ElvaRo.WPF.ChartingMVVM.TypeConverters;
+using RectangleD = ElvaRo.RenderingDefinitions.RectangleRD;
+
+namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
+{
+    /// <summary>
+    /// Polar chart view.
+    /// </summary>
+    [TypeConverter(typeof(GeneralTypeConverter))]
+    [Serializable]
+    public class ViewPolar : ViewPolarBase
+    {
+        #region DP
+        /// <summary> Axis Polar collection dependency property. </summary>    
+        public static readonly DependencyProperty AxesProperty =
+            DependencyProperty.Register("Axes",
+            typeof(AxisPolarCollection), typeof(ViewPolar),
+            new PropertyMetadata(null, AxesPropertyChangedCallback));
+        private static void AxesPropertyChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            ViewPolar view = d as ViewPolar;
+            AxisPolarCollection newValue = e.NewValue as AxisPolarCollection;
+            AxisPolarCollection oldValue = e.OldValue as AxisPolarCollection;
+            // The same collection set again needs no rework. Parents and draw data are only
+            // rebound when the instance changes.
+            if(oldValue != newValue)
+            {
+                // The field is updated first, so the rest of the view sees the new collection
+                // before any parent links change.
+                view.m_listAxesPolar = newValue;
+
+                if (oldValue != null)
+                {
+                    // The old collection is detached from this view, so it no longer refers back
+                    // to a view it does not belong to.
+                    oldValue.m_viewObject.Target = null;
+                    oldValue.ClearParents();
+                }
+                if (newValue != null)
+                {
+                    newValue.m_viewObject.Target = view;
+                    newValue.SetParents();
+
+                    foreach (ElvaRo.WPF.ChartingMVVM.Axes.AxisPolar axisPolar in newValue)
+                        axisPolar.SetAsParentOf(view);
+                }
+
+                // Axis geometry depends on the axis set, so cached axis and sector draw data is
+                // freed. After that a change notification is raised.
+                view.FreeAxisAffectingCalculations();
+                view.NotifyChange(0u, null);
+            }
+        }
+        /// <summary>
+        /// Gets or sets pan polar axis list. This is a dependency property..
+        /// </summary>
+        [DescriptionAttribute("Gets or sets pan polar axis list. This is a dependency property..")]
+        [CategoryAttribute("Chart")]
+        public AxisPolarCollection Axes
+        {
+            set { SetValue(ViewPolar.AxesProperty, value); }
+            get { return (AxisPolarCollection)GetValue(ViewPolar.AxesProperty); }
+        }
+        #endregion
+        #region C
+        /// <summary>
+        /// Number of axes handled at the last axis arrangement.
+        /// </summary>
+        [NonSerialized]
+        protected int m_iAxisCount = 0;
+        internal DataCursorPolar m_dataCursor;
+        internal AxisPolarCollection m_listAxesPolar;
+        internal bool m_bAxisAutoPlacement = true;
+        public ViewPolar() { }
+        public ViewPolar(LightningChart owner) : base(owner) { }
+        /// <summary>
+        /// Object constructor. Initialises the object.
+        /// </summary>
+        protected override void Construct()
+        {
+            // The collection is created before CreateContent and base.Construct. This way the Axes
+            // callback has already stored it in m_listAxesPolar before the base class sets things
+            // up.
+            Axes = new AxisPolarCollection();
+            CreateContent();
+            base.Construct();
+        }
+        /// <summary>
+        /// Create supporting classes.
+        /// </summary>
+        internal override void CreateContent()
+        {
+            m_dataCursor = new DataCursorPolar(this);
+            // SetCurrentValue stores the cursor without overwriting a binding. The DataCursor
+            // callback then also records it in m_dataCursor.
+            SetCurrentValue(DataCursorProperty, m_dataCursor);
+        }
+        #endregion
+        #region Dispose
+        /// <summary>
+        /// Free allocated resources.
+        /// </summary>
+        /// <param name="disposing"></param>
+        protected override void Dispose(bool disposing)
+        {
+            // Child objects are released only on explicit disposal. The references are cleared in
+            // both cases.
+            if (disposing)
+            {
+                if (m_listAxesPolar != null)
+                {
+                    Global.Clear(m_listAxesPolar);
+                }
+                if (m_dataCursor != null)
+                {
+                    m_dataCursor.Dispose();
+                }
+            }
+            m_listAxesPolar = null;
+            m_dataCursor = null;
+
+            // m_dataCursor has just been set to null, so this call does nothing at this point.
+            FreePersistentData(disposing);
+
+            base.Dispose(disposing);
+        }
+        #endregion
+        #region Common interfaces, handlers and utilities
+
+        /// <summary>
+        /// Sets the parent of the view and of its polar axes.
+        /// </summary>
+        /// <param name="parent"></param>
+        /// <returns>True if anything changed.</returns>
+        internal override bool SetAsParentOf(IChartNodeInt parent)
+        {
+            bool changed = base.SetAsParentOf(parent);
+            if (m_listAxesPolar != null)
+            {
+                foreach (ElvaRo.WPF.ChartingMVVM.Axes.AxisPolar axis in m_listAxesPolar)
+                {
+                    changed |= axis.SetAsParentOf(this);
+                }
+            }
+            // A count that differs from m_iAxisCount means axes were added or removed since the
+            // last arrangement, so the layout has to be redone.
+            if (m_listAxesPolar != null && m_listAxesPolar.Count != m_iAxisCount)
+            {
+                changed |= PolarAxisCollectionChanged();
+            }
+            return changed;
+        }
+
+        #region Graph management
+        /// <summary>
+        /// Inherited from UserInteractiveDevice. Tells to check polar axis and data series mouse interaction on DeviceButtonDown event.
+        /// </summary>
+        /// <param name="type"></param>
+        /// <param name="eventArguments"></param>
+        /// <param name="bIsOutsideGraphArea"></param>
+        /// <param name="front"></param>
+        /// <returns></returns>
+        protected override bool DeviceButtonDownCheck(View2D.ObjectType type, UserInteractiveDeviceEventArgs eventArguments, bool bIsOutsideGraphArea, bool front = true)
+        {
+            if (base.DeviceButtonDownCheck(type, eventArguments, bIsOutsideGraphArea, front))
+            {
+                return true;
+            }
+            int i;
+            switch (type)
+            {
+                case View2D.ObjectType.Axis:
+                    // Axes are checked from last to first, so the axis drawn on top gets the first
+                    // chance to take the press. Only visible axes with a visible diameter line or
+                    // circle can be hit.
+                    for (i = m_listAxesPolar.Count - 1; 0 <= i; i--)
+                    {
+                        ElvaRo.WPF.ChartingMVVM.Axes.AxisPolar iaPolar = m_listAxesPolar[i];
+                        if (iaPolar.m_bVisible)
+                        {
+                            if (iaPolar.m_bDiamAxisLineVisible || iaPolar.m_bAngularAxisCircleVisible)
+                            {
+                                if (HandleDeviceButtonDownAction(eventArguments, bIsOutsideGraphArea, iaPolar))
+                                {
+                                    return true;
+                                }
+                            }
+                        }
+                    }
+                    break;
+                case View2D.ObjectType.Series:
+                    // Line series are checked before area series, each from last to first. The
+                    // first series that handles the press stops the search.
+                    for (i = m_listPolarLineSeries.Count - 1; 0 <= i; i--)
+                    {
+                        ElvaRo.WPF.ChartingMVVM.SeriesPolar.PointLineSeriesPolar polarLineSeries = m_listPolarLineSeries[i];
+                        if (HandleDeviceButtonDownAction(eventArguments, bIsOutsideGraphArea, polarLineSeries))
+                        {
+                            return true;
+                        }
+                    }
+                    for (i = m_listAreaSeriesPolar.Count - 1; 0 <= i; i--)
+                    {
+                        ElvaRo.WPF.ChartingMVVM.SeriesPolar.AreaSeriesPolar polarLineSeries = m_listAreaSeriesPolar[i];
+                        if (HandleDeviceButtonDownAction(eventArguments, bIsOutsideGraphArea, polarLineSeries))
+                        {
+                            return true;
+                        }
+                    }
+
+                    break;
+            }
+            return false;
+        }
+        /// <summary>
+        /// Inherited from UserInteractiveDevice. Tells to check polar axis and data series mouse interaction on DeviceButtonUp event.
+        /// </summary>
+        /// <param name="Type"></param>
+        /// <param name="eventArguments"></param>
+        /// <param name="eventType"></param>
+        /// <param name="bIsOutsideGraphArea"></param>
+        /// <param name="bMousedObjectFirst"></param>
+        /// <param name="bExit"></param>
+        /// <param name="Front"></param>
+        protected override void DeviceButtonUpCheck(View2D.ObjectType Type,
+            UserInteractiveDeviceEventArgs eventArguments,
+            UserInteractiveDeviceEventType eventType,
+            bool bIsOutsideGraphArea,
+            ref bool bMousedObjectFirst,
+            ref bool bExit,
+            bool Front = true)
+        {
+            // Unlike the down and click checks, the base result does not end this method. Every
+            // axis and series still gets the release, so none is left in a pressed state.
+            base.DeviceButtonUpCheck(Type, eventArguments, eventType, bIsOutsideGraphArea, ref bMousedObjectFirst, ref bExit, Front);
+
+            switch (Type)
+            {
+                case View2D.ObjectType.Axis:
+                    if (0 < m_listAxesPolar.Count)
+                    {
+                        for (int i = m_listAxesPolar.Count - 1; 0 <= i; i--)
+                        {
+                            // Each axis needs the current rotated center before hit testing,
+                            // because its position relative to the pointer depends on it.
+                            m_listAxesPolar[i].PointCenterRotatedMargins = m_pointCenterRotatedMargins;//Warning: this is not thread-safely since it modifies the state of the class object.
+                            UserInteractiveObject o = m_listAxesPolar[i];
+                            HandleDeviceButtonUpAction(eventArguments, eventType, bIsOutsideGraphArea, ref bMousedObjectFirst, ref bExit, o);
+                        }
+                    }
+                    break;
+                case View2D.ObjectType.Series:
+                    if (0 < m_listPolarLineSeries.Count)
+                    {
+                        for (int i = m_listPolarLineSeries.Count - 1; 0 <= i; i--)
+                        {
+                            UserInteractiveObject o = m_listPolarLineSeries[i];
+                            HandleDeviceButtonUpAction(eventArguments, eventType, bIsOutsideGraphArea, ref bMousedObjectFirst, ref bExit, o);
+                        }
+                    }
+                    if (0 < m_listAreaSeriesPolar.Count)
+                    {
+                        for (int i = m_listAreaSeriesPolar.Count - 1; 0 <= i; i--)
+                        {
+                            UserInteractiveObject o = m_listAreaSeriesPolar[i];
+                            HandleDeviceButtonUpAction(eventArguments, eventType, bIsOutsideGraphArea, ref bMousedObjectFirst, ref bExit, o);
+                        }
+                    }
+                    break;
+            }
+        }
+        /// <summary>
+        /// Inherited from UserInteractiveDevice. Tells to check polar axis and data series mouse interaction on DeviceButtonClick event.
+        /// </summary>
+        /// <param name="Type"></param>
+        /// <param name="eventArguments"></param>
+        /// <param name="eventType"></param>
+        /// <param name="bIsOutsideGraphArea"></param>
+        /// <param name="Front"></param>
+        /// <returns></returns>
+        protected override bool DeviceButtonClickCheck(View2D.ObjectType Type, UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, bool bIsOutsideGraphArea, bool Front = true)
+        {
+            if (base.DeviceButtonClickCheck(Type, eventArguments, eventType, bIsOutsideGraphArea, Front))
+            {
+                return true;
+            }
+            int i;
+            switch (Type)
+            {
+                case View2D.ObjectType.Axis:
+                    int count = m_listAxesPolar.Count;
+                    if (0 < count)
+                    {
+                        for (i = count - 1; 0 <= i; i--)
+                        {
+                            var axis = m_listAxesPolar[i];
+                            axis.PointCenterRotatedMargins = m_pointCenterRotatedMargins;//Warning: this is not thread-safely since it modifies the state of the class object.
+                            // The axis decides whether it is clicked by running its move handling
+                            // at the click position. It counts as clicked only if it reports both
+                            // an interaction state and a mouse-over part.
+                            axis.HandleDeviceMoved(eventArguments, eventType, DeviceCoordinateUnits.Percentage, false, bIsOutsideGraphArea, false);
+                            if (axis.m_interactionState != InteractionState.None && axis.m_mouseOverState != ElvaRo.WPF.ChartingMVVM.Axes.AxisRoundBase.EnumCase.M_NONE)
+                            {
+                                // The first axis that matches, searching from top to bottom,
+                                // becomes the clicked object. Axes under it are not tested.
+                                m_deviceInteraction.m_devMouseButtonClickedObject = axis;
+                                return true;
+                            }
+                        }
+                    }
+                    break;
+                case View2D.ObjectType.Series:
+                    count = m_listPolarLineSeries.Count;
+                    if (0 < count)
+                    {
+                        for (i = m_listPolarLineSeries.Count - 1; 0 <= i; i--)
+                        {
+                            var lineseries = m_listPolarLineSeries[i];
+                            lineseries.HandleDeviceMoved(eventArguments, eventType, DeviceCoordinateUnits.Percentage, false, bIsOutsideGraphArea, false);
+                            if (lineseries.m_interactionState != InteractionState.None)
+                            {
+                                m_deviceInteraction.m_devMouseButtonClickedObject = lineseries;
+                                return true;
+                            }
+
+                        }
+                    }
+                    count = m_listAreaSeriesPolar.Count;
+                    if (0 < count)
+                    {
+                        for (i = m_listAreaSeriesPolar.Count - 1; 0 <= i; i--)
+                        {
+                            var areaseries = m_listAreaSeriesPolar[i];
+                            areaseries.HandleDeviceMoved(eventArguments, eventType, DeviceCoordinateUnits.Percentage, false, bIsOutsideGraphArea, false);
+                            if (areaseries.m_interactionState != InteractionState.None)
+                            {
+                                m_deviceInteraction.m_devMouseButtonClickedObject = areaseries;
+                                return true;
+                            }
+
+                        }
+                    }
+                    break;
+            }
+            return false;
+        }
+        /// <summary>
+        /// Inherited from UserInteractiveDevice. Tells polar axis and data series mouse interaction check starting on UserDeviceCheckStarting event.
+        /// </summary>
+        protected override void UserDeviceCheckStarting()
+        {
+            // Mouse-over state is cleared at the start of each check pass, so an axis the pointer
+            // has left does not keep it.
+            foreach (ElvaRo.WPF.ChartingMVVM.Axes.AxisPolar axis in m_listAxesPolar)
+            {
+                axis.m_mouseOverState = ElvaRo.WPF.ChartingMVVM.Axes.AxisRoundBase.EnumCase.M_NONE;
+            }
+        }
+        /// <summary>
+        /// Inherited from UserInteractiveDevice. Tells polar axis and data series mouse interaction check for axis and series on DeviceMoved event.
+        /// </summary>
+        /// <param name="Type"></param>
+        /// <param name="eventArguments"></param>
+        /// <param name="bIsOutsideGraphArea"></param>
+        /// <param name="mibHandled"></param>
+        /// <param name="Front"></param>
+        /// <returns></returns>
+        protected override bool HandleDeviceMoved(View2D.ObjectType Type, UserInteractiveDeviceEventArgs eventArguments, bool bIsOutsideGraphArea,
+            UserInteractiveObject mibHandled,
+            bool Front = true)
+        {
+            if (base.HandleDeviceMoved(Type, eventArguments, bIsOutsideGraphArea, mibHandled, Front))
+            {
+                return true;
+            }
+            switch (Type)
+            {
+                case View2D.ObjectType.Axis:
+                    for (int i = m_listAxesPolar.Count - 1; 0 <= i; i--)
+                    {
+                        ElvaRo.WPF.ChartingMVVM.Axes.AxisPolarBase iaPolar = m_listAxesPolar[i];
+                        iaPolar.PointCenterRotatedMargins = m_pointCenterRotatedMargins;//Warning: this is not thread-safely since it modifies the state of the class object.
+                        // The object that already handled the move is skipped, so it is not
+                        // processed twice in one pass.
+                        if (iaPolar != mibHandled)
+                        {
+                            if (HandleDeviceMoveAction(eventArguments, bIsOutsideGraphArea, iaPolar))
+                            {
+                                return true;
+                            }
+                        }
+                    }
+                    break;
+                case View2D.ObjectType.Series:
+                    for (int i = m_listPolarLineSeries.Count - 1; 0 <= i; i--)
+                    {
+                        ElvaRo.WPF.ChartingMVVM.SeriesPolar.SeriesBasePolar iaPolar = m_listPolarLineSeries[i];
+                        if (iaPolar != mibHandled)
+                        {
+                            if (HandleDeviceMoveAction(eventArguments, bIsOutsideGraphArea, iaPolar))
+                            {
+                                return true;
+                            }
+                        }
+                    }
+                    for (int i = m_listAreaSeriesPolar.Count - 1; 0 <= i; i--)
+                    {
+                        ElvaRo.WPF.ChartingMVVM.SeriesPolar.SeriesBasePolar iaPolar = m_listAreaSeriesPolar[i];
+                        if (iaPolar != mibHandled)
+                        {
+                            if (HandleDeviceMoveAction(eventArguments, bIsOutsideGraphArea, iaPolar))
+                            {
+                                return true;
+                            }
+                        }
+                    }
+                    break;
+            }
+            return false;
+        }
+        /// <summary>
+        /// Handle mouse wheel events.
+        /// </summary>
+        /// <param name="eventArguments"></param>
+        public override bool WheelScrolled(UserInteractiveDeviceEventArgs eventArguments, LightningChart chart)
+        {
+            // A detached view has no chart to convert coordinates with, so the wheel is ignored.
+            if (Parent == null)
+                return false;
+            if (m_zoomPanOptions.m_axisMouseWheelAction != AxisWheelAction.None)
+            {
+                bool bFound = false;
+                bool bRotationOccurrence = false;
+                bool bCan_I_Rotate = m_zoomPanOptions.m_axisRotateAction == PolarAxisRotateAction.Rotate;
+                bool bCan_I_Pan = m_zoomPanOptions.m_axisMouseWheelAction == AxisWheelAction.Pan;
+                bool bCan_I_Zoom = m_zoomPanOptions.m_axisMouseWheelAction == AxisWheelAction.Zoom;
+                PointInt mousePos = Global.ViewToChartPxPoint(new ElvaRo.RenderingDefinitions.Double2(eventArguments.Position.X, eventArguments.Position.Y), SizeDimensionUnits.Percentage);
+                int mouseX = mousePos.X;
+                int mouseY = mousePos.Y;
+                bool bZoomIn = 0.0 < eventArguments.Delta;
+                foreach (ElvaRo.WPF.ChartingMVVM.Axes.AxisPolar axis in m_listAxesPolar)
+                {
+                    if (m_zoomPanOptions.m_axisRotateAction != PolarAxisRotateAction.None && axis.IsOnAxisRotationLine(mouseX, mouseY))
+                    {
+                        if (bCan_I_Rotate)
+                        {
+                            // The XOR with m_bReversed flips the turn direction on reversed axes,
+                            // so one wheel direction turns every axis the same visual way. Each
+                            // wheel notch turns the axis by one degree. A positive delta adds 1 to
+                            // the angle of a normal axis and subtracts 1 from a reversed one.
+                            axis.m_dAngleOriginUI += (bZoomIn ^ axis.m_bReversed) ? 1 : -1;//Positive angle goes counterclockwise (CCW).
+                            // The radian value must be derived again from the degree value every
+                            // time, so the two stay in step before SetAngleGeom uses them.
+                            axis.m_dAngleOriginValue = MathRoutines.DegreesAsRadians(axis.m_dAngleOriginUI);//Positive angle goes counterclockwise (CCW).
+                            axis.SetAngleGeom();
+                            // SetCurrentValue updates the dependency property without replacing a
+                            // local binding. This keeps AngleOrigin in line with the internal
+                            // field.
+                            axis.SetCurrentValue(ElvaRo.WPF.ChartingMVVM.Axes.AxisPolarBase.AngleOriginProperty, axis.m_dAngleOriginUI);
+                            axis.m_bCoordCalcNeeded = true;
+                            HandleAxisRotation_ApplyRotationAngleForDataInPolarAxis(axis);
+                        }
+                        // A hit on a rotation line counts as a rotation even when only RotateAll
+                        // is allowed. Because of this, the band check below is skipped for this
+                        // axis and for every later axis in the same wheel event.
+                        bRotationOccurrence = true;
+                    }
+                    // Pan or zoom applies only while no rotation line has been hit so far in this
+                    // pass.
+                    if (!bRotationOccurrence && m_zoomPanOptions.m_axisMouseWheelAction != AxisWheelAction.None && axis.IsOnAxisBand(mouseX, mouseY))
+                    {
+                        if (bCan_I_Pan)
+                            WheelPanOnAxis(bZoomIn, axis);
+                        else if (bCan_I_Zoom)
+                            WheelZoomOnAxis(bZoomIn, axis, mouseX, mouseY);
+                        bFound = true;
+                    }
+                }
+                // With RotateAll, the single-axis branch above did not run, because bCan_I_Rotate
+                // is false. This branch turns every axis once instead. It runs only when the mouse
+                // is over some rotation line.
+                if (bRotationOccurrence && m_zoomPanOptions.m_axisRotateAction == PolarAxisRotateAction.RotateAll)
+                {
+                    foreach (ElvaRo.WPF.ChartingMVVM.Axes.AxisPolar axis in m_listAxesPolar)
+                    {
+                        axis.m_dAngleOriginUI += (bZoomIn ^ axis.m_bReversed) ? 1 : -1;//Positive angle goes counterclockwise (CCW).
+                        axis.m_dAngleOriginValue = MathRoutines.DegreesAsRadians(axis.m_dAngleOriginUI);//Positive angle goes counterclockwise (CCW).
+                        axis.SetAngleGeom();
+                        axis.SetCurrentValue(ElvaRo.WPF.ChartingMVVM.Axes.AxisPolarBase.AngleOriginProperty, axis.m_dAngleOriginUI);
+                        axis.m_bCoordCalcNeeded = true;
+                    }
+                    FreeAxisAffectingCalculations();
+                    FreeViewDrawData(false);
+                    return true;
+                }
+                // PanAll and ZoomAll leave bCan_I_Pan and bCan_I_Zoom false, so the loop above
+                // changed nothing. Here every axis is changed, but only when the mouse is over at
+                // least one axis band.
+                if (!bRotationOccurrence && bFound)
+                {
+                    if (m_zoomPanOptions.m_axisMouseWheelAction == AxisWheelAction.PanAll)
+                    {
+                        foreach (ElvaRo.WPF.ChartingMVVM.Axes.AxisPolar ax in m_listAxesPolar)
+                            WheelPanOnAxis(bZoomIn, ax);
+                        FreeAxisAffectingCalculations();
+                        FreeViewDrawData(false);
+                        return true;
+                    }
+                    else if (m_zoomPanOptions.m_axisMouseWheelAction == AxisWheelAction.ZoomAll)
+                    {
+                        foreach (ElvaRo.WPF.ChartingMVVM.Axes.AxisPolar ax in m_listAxesPolar)
+                            WheelZoomOnAxis(bZoomIn, ax, mouseX, mouseY);
+                        FreeAxisAffectingCalculations();
+                        FreeViewDrawData(false);
+                        return true;
+                    }
+                }
+                // After any handled rotation, pan or zoom, cached axis and view draw data is freed
+                // so the next render rebuilds it. The event is then reported as handled.
+                if (bFound || bRotationOccurrence)
+                {
+                    FreeAxisAffectingCalculations();
+                    FreeViewDrawData(false);
+                    return true;
+                }
+            }
+            // The base handler runs only when the wheel action is None, or when nothing under the
+            // mouse was hit.
+            return base.WheelScrolled(eventArguments, chart);
+        }
+        /// <summary>
+        /// Frees drawing data of the data that depends on the rotated axis.
+        /// </summary>
+        /// <param name="axis"></param>
+        private void HandleAxisRotation_ApplyRotationAngleForDataInPolarAxis(ElvaRo.WPF.ChartingMVVM.Axes.AxisPolar axis)
+        {
+            // Only the annotations, series and sectors bound to the rotated axis lose their draw
+            // data. Items on other axes keep their cache.
+            if (m_listAnnotations != null)
+            {
+                foreach (ElvaRo.WPF.ChartingMVVM.Annotations.AnnotationPolar annotation in m_listAnnotations)
+                {
+                    if (annotation.m_assignedAxis == axis)
+                    {
+                        annotation.FreeDrawData(DrawDataState.Changed);
+                    }
+                }
+            }
+            List<ElvaRo.WPF.ChartingMVVM.SeriesPolar.SeriesBasePolar> allSeries = GetAllSeries();
+            if (allSeries != null)
+            {
+                foreach (ElvaRo.WPF.ChartingMVVM.SeriesPolar.SeriesBasePolar series in allSeries)
+                {
+                    if (series.m_assignedAxis == axis)
+                    {
+                        series.FreeDrawData(false);
+                    }
+                }
+            }
+            if (m_listSectors != null)
+            {
+                foreach (ElvaRo.WPF.ChartingMVVM.SeriesPolar.Sector sector in m_listSectors)
+                {
+                    if (sector.m_assignedAxis == axis)
+                    {
+                        sector.FreeDrawData();
+                    }
+                }
+            }
+            if (m_dataCursor != null)
+            {
+                m_dataCursor.FreeDrawData(m_drawDataState);
+            }
+            // This frees the data cursor's persistent data. The argument is true only while draw
+            // data is being disposed.
+            FreePersistentData(m_drawDataState == DrawDataState.Disposing);
+        }
+        #endregion
+
+        #endregion
+
+        #region Common series interfaces, handlers and utilities
+        /// <summary>
+        /// Free persistently stored drawing data, to make the view refresh all drawing instructions and data within. To be used for all types of changes in the data and settings.
+        /// </summary>
+        /// <param name="creatingDeviceOrDisposing"></param>
+        public override void FreeMarkersDrawData(bool creatingDeviceOrDisposing = false)
+        {
+            base.FreeMarkersDrawData(creatingDeviceOrDisposing);
+        }
+        /// <summary>
+        /// Free view drawing data, including the polar event markers.
+        /// </summary>
+        /// <param name="creatingDeviceOrDisposing"></param>
+        internal override void FreeViewDrawData(bool creatingDeviceOrDisposing = false)
+        {
+            base.FreeViewDrawData(creatingDeviceOrDisposing);
+            if (m_listEventMarkers != null)
+            {
+                foreach (ElvaRo.WPF.ChartingMVVM.EventMarkers.PolarEventMarker eventm in m_listEventMarkers)
+                {
+                    eventm.FreeDrawData(creatingDeviceOrDisposing);
+                }
+            }
+        }
+        #endregion
+
+        #region Axis Management
+        /// <summary>
+        /// Free Axis scale coefficients to make Axis fix-up it's scale test.
+        /// </summary>
+        /// <returns></returns>
+        internal override bool RefreshAxisAndPositions()
+        {
+            bool bAxChanged = false;
+            // The axis collection is rearranged here if its count changed since the last
+            // arrangement. The base refresh then runs in any case.
+            if (m_listAxesPolar != null && m_iAxisCount != m_listAxesPolar.Count)
+            {
+                bAxChanged = true;
+                PolarAxisCollectionChanged();
+            }
+            if (base.RefreshAxisAndPositions())
+            {
+                bAxChanged = true;
+            }
+            if (chart2D != null)
+                chart2D.ClearCache();
+
+            return bAxChanged;
+        }
+        /// <summary>
+        /// Handles polar axis collection change. Frees axis drawing data stored seperately for each axis.
+        /// </summary>
+        /// <returns>False if no collection changes done. True if axis were dismissed or added and the system needs refresh.</returns>
+        bool PolarAxisCollectionChanged()
+        {
+            if (chart2D != null)
+                chart2D.ClearCache();
+
+            FreeAxisAffectingCalculations();
+            if (m_legendBox != null && m_legendBox.m_bVisible)
+            {
+                RefreshLegendBox();
+            }
+            // res is worked out before m_iAxisCount is updated. Otherwise it would always be
+            // false.
+            bool res = m_iAxisCount != m_listAxesPolar.Count;
+            m_iAxisCount = m_listAxesPolar.Count;
+            // Placement and view sizing run after the count is stored, so they use the new number
+            // of axes.
+            PolarAxisAutoPlacement();
+            HandleViewChanged();
+            return res;
+        }
+        /// <summary>
+        /// Free any axes that were affecting state calculations.
+        /// </summary>
+        internal override void FreeAxisAffectingCalculations()
+        {
+            if (m_listAxesPolar != null)
+            {
+                foreach (ElvaRo.WPF.ChartingMVVM.Axes.AxisPolar axis in m_listAxesPolar)
+                {
+                    axis.FreeDrawData();
+                }
+            }
+            if (m_listSectors != null)
+            {
+                foreach (ElvaRo.WPF.ChartingMVVM.SeriesPolar.Sector sector in m_listSectors)
+                {
+                    sector.FreeDrawData();
+                }
+            }
+        }
+        private void PolarAxisAutoPlacement()
+        {
+            double firstAxAngleRad = 0.0;
+            double angleRad = 0.0;
+            if (m_bAxisAutoPlacement)
+                angleRad = -2.0 * Math.PI / (double)m_listAxesPolar.Count;
+            foreach (ElvaRo.WPF.ChartingMVVM.Axes.AxisPolar axisPolar in m_listAxesPolar)
+            {
+                axisPolar.M_AngularAxisAuto = firstAxAngleRad;
+                // Subtracting the negative step makes the angle increase from one axis to the
+                // next.
+                firstAxAngleRad -= angleRad;
+            }
+        }
+        internal override void SetAxisAngle(object view2D, object obj, uint uiContext, string propertyChanged)
+        {
+            base.SetAxisAngle(view2D, obj, uiContext, propertyChanged);
+        }
+        #endregion
+
+        #region Drawing and RENDERING / COORDINATE TRANSFORMATION
+        internal override ElvaRo.WPF.ChartingMVVM.DataCursor.DataCursor CreateDataCursorFor()
+        {
+            return m_dataCursor;
+        }        
+        #endregion
+
+        #region Common Check Boxes
+        private void PolarAxisCollectionChanged_Check()
+        {
+            // An empty or missing collection is replaced by a new one holding a single default
+            // axis. This way placement never divides by zero and later code can index axis 0.
+            if (m_listAxesPolar == null || m_listAxesPolar.Count == 0)
+            {
+                m_listAxesPolar = new AxisPolarCollection();
+                SetCurrentValue(AxesProperty, m_listAxesPolar);
+                var axpolar = new ElvaRo.WPF.ChartingMVVM.Axes.AxisPolar(this);
+                m_listAxesPolar.Add(axpolar);
+            }
+            m_iAxisCount = m_listAxesPolar.Count;
+            PolarAxisAutoPlacement();
+        }
+        #endregion
+
+        #region DATA CURSOR
+        /// <summary> Data cursor dependency property. </summary>
+        public static readonly DependencyProperty DataCursorProperty =
+            ChartNode.RegisterChildProperty<DataCursorPolar, ViewPolar>("DataCursor", null,
+            new PropertyChangedCallback(DataCursorPropertyChangedCallback), null, null);
+        /// <summary>
+        /// Data cursor of the view. This is a dependency property.
+        /// </summary>
+        [DescriptionAttribute("Axis value indicator length. This is a dependency property.")]
+        public DataCursorPolar DataCursor
+        {
+            set
+            {
+                SetValue(DataCursorProperty, value); //calls the dependency property callback below
+            }
+            get { return (DataCursorPolar)GetValue(DataCursorProperty); }
+        }
+
+        internal static void DataCursorPropertyChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            ViewPolar viewpolar = (ViewPolar)d;
+            if (e.NewValue != e.OldValue)
+            {
+                viewpolar.m_dataCursor = (DataCursorPolar)e.NewValue;
+                // The context value 0x400 is passed on to SetAxisAngle to mark this kind of
+                // change.
+                viewpolar.SetAxisAngle(viewpolar, viewpolar, 0x400u, null);
+            }
+        }
+        private void FreePersistentData(bool disposing)
+        {
+            if (m_dataCursor != null)
+            {
+                m_dataCursor.FreePersistentData(disposing);
+            }
+        }
+        internal void SetDataCursor(DataCursorPolar dataCursor)
+        {
+            // The old cursor is disposed only when a different one replaces it. Setting the same
+            // instance again keeps it alive.
+            if (m_dataCursor != null && m_dataCursor != dataCursor)
+            {
+                m_dataCursor.Dispose();
+            }
+            m_dataCursor = dataCursor;
+            if (m_dataCursor != null)
+            {
+                m_dataCursor.SetAsParentOf(this);
+            }
+        }
+        #endregion
+
+        #region
+        /// <summary>
+        /// Dependency Property for Axis Auto Placement.
+        /// </summary>    
+        public static readonly DependencyProperty AxisAutoPlacementProperty =
+            DependencyProperty.Register("AxisAutoPlacement",
+            typeof(bool), typeof(ViewPolar),
+            new PropertyMetadata(true, AxisAutoPlacementPropertyChangedCallback));
+        /// <summary>
+        /// Axis Auto Placement dependency property.
+        /// </summary>
+        [DescriptionAttribute("Axis Auto Placement dependency property.")]
+        [DefaultValueAttribute(true)]
+        public bool AxisAutoPlacement
+        {
+            set { SetValue(ViewPolar.AxisAutoPlacementProperty, value); }
+            get { return (bool)GetValue(ViewPolar.AxisAutoPlacementProperty); }
+        }
+        private static void AxisAutoPlacementPropertyChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            ViewPolar polarview = (ViewPolar)d;
+            bool newValue = (bool)e.NewValue;
+            // This compares with the cached field, not e.OldValue, so a value that matches what is
+            // already applied does nothing.
+            if (polarview.m_bAxisAutoPlacement != newValue)
+            {
+                polarview.m_bAxisAutoPlacement = newValue;
+                polarview.PolarAxisAutoPlacement();
+                polarview.SetAxisAngle(polarview, polarview, 0x400u, null);
+            }
+        }
+        #endregion
+
+        #region Compute dimensions
+        /// <summary>
+        /// Calculates the radius of the polar view, from the zoom factor and Axis, converted from angle and distance from center to screen coordinates
+        /// </summary>
+        /// <param name="zoomFactor"></param>
+        /// <returns></returns>
+        protected override double CalcRadius(double zoomFactor)
+        {
+            // An empty axis list gives a radius of 0. Otherwise the first axis sets the radius.
+            if (m_listAxesPolar.Count <= 0)
+                return 0.0;
+            return CalcRadius(zoomFactor, m_listAxesPolar[0]);
+        }
+        protected override void HandleViewChanged()
+        {
+            
+            if (m_listAxesPolar != null)
+            {
+                var originalCenterPoint = m_pointCenterRotatedMargins;
+                // Each axis starts from the zoomed natural diameter. Unless an axis reuses the
+                // previous diameter, the outward label height of the axis before it is taken off
+                // first. This nests the axes inward one after another. For example, with a natural
+                // diameter of 400 px, zoom 1 and 20 px labels, the second axis is sized from 380
+                // px.
+                double dMinimumDimension = m_fDiameterNaturalPx * m_dZoomScale;
+                double m_fArenaWidth = m_fDiameterNaturalPx * m_dZoomScale;//set width
+                m_fArenaWidthSaved = m_fArenaWidth;
+                // Without a render device, text cannot be measured, so sizing stops here. The base
+                // view update then does not run either.
+                if (chart2D == null || chart2D.m_rd == null)
+                    return;
+                bool setDiamOnFirst = true;
+                double prevLabelsOutwardH = 0.0;
+                foreach (ElvaRo.WPF.ChartingMVVM.Axes.AxisPolar axisPolar in m_listAxesPolar)
+                {
+                    axisPolar.PointCenterRotatedMargins = originalCenterPoint;
+                    if (!axisPolar.UsePreviousAxisDiameter)
+                        dMinimumDimension -= prevLabelsOutwardH;
+                    double currentAxisDiamHeight = axisPolar.CalculateMaximumAxisDiameter(dMinimumDimension);
+                    axisPolar.M_AxisDiameter = currentAxisDiamHeight;
+                    if (setDiamOnFirst)
+                    {
+                        // The first axis sets the saved arena height and so the arena radius.
+                        // Inner axes do not change it.
+                        m_fArenaHeightSaved = axisPolar.M_AxisDiameter;
+                        setDiamOnFirst = false;
+                    }
+                    axisPolar.m_bAfterAutofit = true;
+                    // A sample string with tall and descending letters gives the full line height
+                    // of the label font.
+                    RectangleD labelsRectSize = chart2D.m_funcStringSize("Aagj69", axisPolar.m_labelsFont);
+                    axisPolar.SetLabelsOutwardHeight(labelsRectSize.Height);
+                    prevLabelsOutwardH = axisPolar.LabelsOutwardHeight;
+                    axisPolar.m_bAfterAutofit = true;
+                    axisPolar.m_bAfterAutofitAxisOrigin = true;
+                }
+                float newargarenaWidth = (float)(m_fArenaHeightSaved / 2.0);
+                m_fArenaRadius = newargarenaWidth;
+                // m_dOuterRadSq holds the square of half the unshrunk arena width. For example, a
+                // width of 400 gives 200² = 40000.
+                m_dOuterRadSq = Math.Pow(m_fArenaWidthSaved / 2.0, 2.0);
+                //refresh transient sectors as well
+                if (m_listSectors != null)
+                {
+                    foreach (ElvaRo.WPF.ChartingMVVM.SeriesPolar.Sector s in m_listSectors)
+                    {
+                        s.m_bMakeSectorPointsNeeded = true;
+                    }
+                }
+            }
+            var prevCenter = m_pointCenterRotatedMargins;
+            base.HandleViewChanged();
+            // Axes are told the new center only if the base update moved it, which saves work on
+            // every view change.
+            if (prevCenter != m_pointCenterRotatedMargins)
+            {
+                if (m_listAxesPolar != null)
+                {
+                    foreach (ElvaRo.WPF.ChartingMVVM.Axes.AxisPolar axis in m_listAxesPolar)
+                    {
+                        axis.PointCenterRotatedMargins = m_pointCenterRotatedMargins;
+                    }
+                }
+            }
+            if (m_listPolarLineSeries != null)
+            {
+                foreach (ElvaRo.WPF.ChartingMVVM.SeriesPolar.PointLineSeriesPolar pointLine in m_listPolarLineSeries)
+                {
+                    pointLine.HandleViewChanged();
+                }
+            }
+            if (m_listAreaSeriesPolar != null)
+            {
+                foreach (ElvaRo.WPF.ChartingMVVM.SeriesPolar.AreaSeriesPolar areaSeries in m_listAreaSeriesPolar)
+                {
+                    areaSeries.HandleViewChanged();
+                }
+            }
+        }
+        #endregion
+
+        #region Zoom API Additions
+        public void GetViewCornerValues(int AxisIndex, out PointPolar leftTopCorner, out PointPolar rightBottomCorner)
+        {
+            if (m_listAxesPolar == null)
+            {
+                throw new Exception("PolarViewHasNoAxesLoaded");
+            }
+            // Negative indexes are not rejected here, so they reach the list indexer.
+            if (AxisIndex > m_listAxesPolar.Count - 1)
+            {
+                throw new ArgumentException("AxisIndexOutOfRange");
+            }
+
+            ElvaRo.WPF.ChartingMVVM.Axes.AxisPolar axisPolar = m_listAxesPolar[AxisIndex];
+            leftTopCorner = axisPolar.CoordToValue(new PointFloat(0f, 0f), false);
+            // These are the values under the top-left and bottom-right pixels of the view.
+            rightBottomCorner = axisPolar.CoordToValue(new PointFloat(m_viewSizePx), false);
+        }
+        public void GetViewCornerValues(int AxisIndex, out PointPolar leftTopCorner, out PointPolar rightTopCorner, out PointPolar rightBottomCorner, out PointPolar leftBottomCorner)
+        {
+            if (m_listAxesPolar == null)
+            {
+                throw new Exception("PolarViewHasNoAxesLoaded");
+            }
+            if (AxisIndex > m_listAxesPolar.Count - 1)
+            {
+                throw new ArgumentException("AxisIndexOutOfRange");
+            }
+
+            ElvaRo.WPF.ChartingMVVM.Axes.AxisPolar axisPolar = m_listAxesPolar[AxisIndex];
+            PointFloat rightMarginF = Global.FloatMaxXY(m_viewSizePx);
+            leftTopCorner = axisPolar.CoordToValue(new PointFloat(0f, 0f), false);
+            rightTopCorner = axisPolar.CoordToValue(new PointFloat(rightMarginF.X, 0f), false);
+            rightBottomCorner = axisPolar.CoordToValue(rightMarginF, false);
+            leftBottomCorner = axisPolar.CoordToValue(new PointFloat(0f, rightMarginF.Y), false);
+        }
+        public void Zoom(PointPolar Corner1, PointPolar Corner2, int AxisIndex = 0)
+        {
+            if (m_listAxesPolar == null)
+            {
+                throw new Exception("PolarViewHasNoAxesLoaded");
+            }
+            if (AxisIndex > m_listAxesPolar.Count - 1)
+            {
+                throw new ArgumentException("AxisIndexOutOfRange");
+            }
+            ElvaRo.WPF.ChartingMVVM.Axes.AxisPolar axisPolar = m_listAxesPolar[AxisIndex];
+            var corner1 = axisPolar.ValueToCoord(Corner1, false);
+            var corner2 = axisPolar.ValueToCoord(Corner2, false);
+
+            // The rectangle is built from the two corners as given. If Corner2 maps above or to
+            // the left of Corner1, the width or height is negative.
+            RectangleXYF outerRect = new RectangleXYF(corner1.X, corner1.Y, corner2.X - corner1.X, corner2.Y - corner1.Y);
+            // The aspect ratio is fixed before the rectangle is applied, so the polar view stays
+            // circular.
+            FixAspectRatio(ref outerRect, true);
+            SetViewRectangle(outerRect);
+        }
+        #endregion
+
+        #region Utils        
+        /// <summary>
+        /// Sets current zoom center value and disposes the old center value if it is changing.
+        /// </summary>
+        /// <param name="centerPoint"></param>
+        void SetZoomCenter(PointUnitCircle centerPoint)
+        {
+            if (m_pucZoomCenter != centerPoint)
+            {
+                // If the base class rejects the new center, the incoming point is overwritten with
+                // the current values. The instance is still swapped in.
+                if (!base.SetZoomCenter(centerPoint, true))
+                {
+                    centerPoint.SetValues(m_pucZoomCenter);
+                }
+                PointUnitCircle t = m_pucZoomCenter;
+                m_pucZoomCenter = centerPoint;
+                m_pucZoomCenter.SetAsParentOf(this);
+                // The previous center object is disposed only after the new one has been attached.
+                t.Dispose();
+            }
+        }
+        internal override void DestroyBackBufferContent()
+        {
+            //free images etc. from renderTarget
+            if (m_listAnnotations != null)
+            {
+                foreach (ElvaRo.WPF.ChartingMVVM.Annotations.AnnotationPolar annotation in m_listAnnotations)
+                {
+                    if (annotation.m_fill != null && annotation.m_fill.m_bitmapFill != null)
+                    {
+                        annotation.m_fill.m_bitmapFill.DestroyBackBufferContent();
+                    }
+                }
+            }
+            if (m_listEventMarkers != null)
+            {
+                foreach (ElvaRo.WPF.ChartingMVVM.EventMarkers.PolarEventMarker eventm in m_listEventMarkers)
+                {
+                    if (eventm.m_symbol != null)
+                    {
+                        eventm.m_symbol.DestroyBackBufferContent();
+                    }
+                }
+            }
+            if (m_listSectors != null)
+            {
+                foreach (ElvaRo.WPF.ChartingMVVM.SeriesPolar.Sector sector in m_listSectors)
+                {
+
+                    if (sector.m_fill != null && sector.m_fill.m_bitmapFill != null)
+                    {
+                        sector.m_fill.m_bitmapFill.DestroyBackBufferContent();
+                    }
+                }
+            }
+            if (m_listAreaSeriesPolar != null)
+            {
+                foreach (ElvaRo.WPF.ChartingMVVM.SeriesPolar.AreaSeriesPolar areaseries in m_listAreaSeriesPolar)
+                {
+                    if (areaseries.m_title != null && areaseries.m_title.m_fill != null && areaseries.m_title.m_fill.m_bitmapFill != null)
+                    {
+                        areaseries.m_title.m_fill.m_bitmapFill.DestroyBackBufferContent();
+                    }
+                }
+            }
+            if (m_listPolarLineSeries != null)
+            {
+                foreach (ElvaRo.WPF.ChartingMVVM.SeriesPolar.PointLineSeriesPolar pointline in m_listPolarLineSeries)
+                {
+                    if (pointline.m_title != null && pointline.m_title.m_fill != null && pointline.m_title.m_fill.m_bitmapFill != null)
+                    {
+                        pointline.m_title.m_fill.m_bitmapFill.DestroyBackBufferContent();
+                    }
+                }
+            }            
+            base.DestroyBackBufferContent();
+        }
+        protected override void HandleMarginsChanged()
+        {
+            base.HandleMarginsChanged();
+        }
+        /// <summary>
+        /// Creates the default polar axis collection with one axis.
+        /// </summary>
+        /// <returns></returns>
+        public static AxisPolarCollection CreateDefaultPolarAxes()
+        {
+            return new AxisPolarCollection() { new ElvaRo.WPF.ChartingMVVM.Axes.AxisPolar() };
+        }
+        protected override Freezable CreateInstanceCore()
+        {
+            return new ViewPolar();
+        }
+        #endregion
+
+        #region Legend box
+        /// <summary>
+        /// Calculates the legend box layout for the series, sectors and axes of the polar view.
+        /// </summary>
+        /// <param name="dpi"></param>
+        /// <param name="measureString"></param>
+        /// <returns>Layout data, or null if the view has no chart.</returns>
+        internal LegendBoxLayoutData CreateLegendBoxLayout(float dpi, LightningChart.MeasureStringFunc measureString)
+        {
+            LegendBoxPolar legendBox = m_legendBox as LegendBoxPolar;
+            LegendBoxLayoutData layout = new LegendBoxLayoutData(legendBox, measureString, dpi);
+            LightningChart chart = Parent as LightningChart;
+            if (chart == null)
+                return null;
+            List<ElvaRo.WPF.ChartingMVVM.SeriesPolar.SeriesBasePolar> allSeries = GetAllSeries();
+            string text;
+            int itemCount;
+            if (allSeries != null)
+            {
+                foreach (ElvaRo.WPF.ChartingMVVM.SeriesPolar.SeriesBasePolar series in allSeries)
+                {
+                    if (series is ElvaRo.WPF.ChartingMVVM.SeriesPolar.PointLineSeriesPolar)
+                    {
+                        var pointLine = series as ElvaRo.WPF.ChartingMVVM.SeriesPolar.PointLineSeriesPolar;
+                        // m_bShowPaletteScale becomes true if any line series has a non-uniform
+                        // palette with steps. Any other series clears m_bAllSeriesPalette. The
+                        // scan stops once both are known.
+                        if (pointLine.m_palette != null && pointLine.m_ColorStyle != PolarSeriesColorStyle.Uniform && pointLine.m_palette.Steps.Count > 0)
+                            layout.m_bShowPaletteScale = true;
+                        else
+                            layout.m_bAllSeriesPalette = false;
+                    }
+                    else
+                        layout.m_bAllSeriesPalette = false;
+                    if (layout.m_bShowPaletteScale && !layout.m_bAllSeriesPalette)
+                        break;
+                }
+            }
+            // A palette scale that is hidden turns off the scale layout, even when some series use
+            // palettes.
+            if (legendBox.m_scale != null && !legendBox.m_scale.m_bVisible)
+                layout.m_bShowPaletteScale = false;
+
+            if (layout.m_bShowPaletteScale)
+            {
+                int minLabelWidth = 0;
+                int maxLabelWidth = 0;
+                int minLabelHeight = 0;
+                int maxLabelHeight = 0;
+                int titleWidth = 0;
+                int titleHeight = 0;
+                // The border is counted on both sides of the scale.
+                int borderWidth = legendBox.m_scale.m_iScaleBorderWidth * 2;
+                bool gradient = false;
+                foreach (object seriesObject in allSeries)
+                {
+                    if (seriesObject is ElvaRo.WPF.ChartingMVVM.SeriesPolar.PointLineSeriesPolar)
+                    {
+                        var pointLine = seriesObject as ElvaRo.WPF.ChartingMVVM.SeriesPolar.PointLineSeriesPolar;
+                        if (pointLine.m_bShowInLegendBox)
+                        {
+                            ValueRangePalette palette = pointLine.m_palette;
+                            ElvaRo.WPF.ChartingMVVM.Titles.BorderedFilledTitle title = pointLine.m_title;
+                            string valuesFormat = pointLine.m_strLegendBoxValuesFormat;
+                            LegendBoxPaletteHelper.MeasurePaletteItem(legendBox, legendBox.m_scale, layout.m_bAllSeriesPalette, legendBox.m_layout, 4,
+                                layout.m_itemFont, layout.m_scaleFont, layout.m_scaleTitleFont, borderWidth, seriesObject, palette, title, valuesFormat, measureString,
+                                ref layout.m_iScaleMarginLeft, ref layout.m_iScaleMarginTop, ref layout.m_iScaleMarginRight, ref layout.m_iScaleMarginBottom,
+                                ref minLabelWidth, ref maxLabelWidth, ref minLabelHeight, ref maxLabelHeight, ref titleWidth, ref titleHeight,
+                                ref layout.m_fItemMaxWidth, ref layout.m_iTextHeight, ref layout.m_iMaxLineCount);
+                            // Only the last measured series decides whether the scale is drawn as
+                            // a gradient.
+                            gradient = LegendBoxPaletteHelper.IsGradient(palette);
+                        }
+                    }
+                }
+                LegendBoxPaletteHelper.CalculateScaleSize(legendBox, legendBox.m_scale,
+                    layout.m_iScaleMarginLeft, layout.m_iScaleMarginTop, layout.m_iScaleMarginRight, layout.m_iScaleMarginBottom,
+                    minLabelWidth, maxLabelWidth, minLabelHeight, maxLabelHeight, titleWidth, titleHeight,
+                    layout.m_fItemMaxWidth, layout.m_iTextHeight, gradient, layout.m_scaleFont, borderWidth, measureString,
+                    ref layout.m_iScaleWidth, ref layout.m_iScaleHeight, ref layout.m_iScaleOffset);
+            }
+            else
+            {
+                foreach (ElvaRo.WPF.ChartingMVVM.SeriesPolar.PointLineSeriesPolar pointLine in m_listPolarLineSeries)
+                {
+                    if (pointLine.m_title != null)
+                    {
+                        string titleText = pointLine.m_title.m_strTitleText;
+                        if (!string.IsNullOrEmpty(titleText))
+                        {
+                            string[] lines = titleText.Split(new char[] { '\n' });
+                            if (layout.m_iMaxLineCount < lines.Length)
+                                layout.m_iMaxLineCount = lines.Length;
+                            for (int line = 0; line < lines.Length; line++)
+                            {
+                                RectangleD lineSize = measureString(lines[line], layout.m_itemFont);
+                                // Each line takes at least its measured height plus 5 px. The
+                                // total text height is the tallest line times the largest line
+                                // count. For example, a 14 px font and 2 lines give 19 × 2 = 38.
+                                layout.m_iTextHeight = (int)Math.Max((float)layout.m_iTextHeight, 5f + lineSize.Height);
+                            }
+                        }
+                    }
+                }
+                layout.m_iTextHeight *= layout.m_iMaxLineCount;
+            }
+            layout.m_iRowHeight = Math.Max(layout.m_iRowHeight, 5 + layout.m_iItemMargin * 2);
+            layout.m_iRowHeight = Math.Max(layout.m_iRowHeight, layout.m_iTextHeight);
+            // m_bAllSeriesPalette is worked out again from scratch here. It is true only if every
+            // series is a line series with a non-uniform palette that has steps.
+            layout.m_bAllSeriesPalette = true;
+            if (allSeries != null)
+            {
+                foreach (ElvaRo.WPF.ChartingMVVM.SeriesPolar.SeriesBasePolar series in allSeries)
+                {
+                    if (series is ElvaRo.WPF.ChartingMVVM.SeriesPolar.PointLineSeriesPolar)
+                    {
+                        var pointLine = series as ElvaRo.WPF.ChartingMVVM.SeriesPolar.PointLineSeriesPolar;
+                        if (pointLine.m_palette != null && pointLine.m_ColorStyle != PolarSeriesColorStyle.Uniform && pointLine.m_palette.Steps.Count > 0)
+                            continue;
+                    }
+                    layout.m_bAllSeriesPalette = false;
+                    break;
+                }
+            }
+            text = "";
+            itemCount = 0;
+            if (legendBox.m_enumCategorization == PolarLegendBoxCategorization.SeriesType)
+            {
+                if (m_listAreaSeriesPolar != null)
+                {
+                    foreach (ElvaRo.WPF.ChartingMVVM.SeriesPolar.AreaSeriesPolar areaSeries in m_listAreaSeriesPolar)
+                    {
+                        if (areaSeries.m_bShowInLegendBox)
+                        {
+                            ViewBase.MeasureCategoryHeader(measureString, legendBox.AreaSeriesCategoryText, layout, ref layout.m_iAreaSeriesHeaderWidth, ref itemCount);
+                            break;
+                        }
+                    }
+                }
+                if (m_listPolarLineSeries != null)
+                {
+                    foreach (ElvaRo.WPF.ChartingMVVM.SeriesPolar.PointLineSeriesPolar pointLine in m_listPolarLineSeries)
+                    {
+                        if (pointLine.m_bShowInLegendBox)
+                        {
+                            ViewBase.MeasureCategoryHeader(measureString, legendBox.LineSeriesCategoryText, layout, ref layout.m_iLineSeriesHeaderWidth, ref itemCount);
+                            break;
+                        }
+                    }
+                }
+                if (m_listSectors != null)
+                {
+                    foreach (ElvaRo.WPF.ChartingMVVM.SeriesPolar.Sector sector in m_listSectors)
+                    {
+                        if (sector.m_bShowInLegendBox)
+                        {
+                            ViewBase.MeasureCategoryHeader(measureString, legendBox.SectorCategoryText, layout, ref layout.m_iSectorHeaderWidth, ref itemCount);
+                            break;
+                        }
+                    }
+                }
+            }
+            else if (legendBox.m_enumCategorization == PolarLegendBoxCategorization.Axes)
+            {
+                // With axis categorization, each axis adds one header item, and the widest axis
+                // title sets m_iMaxTitleWidth.
+                itemCount += m_listAxesPolar != null ? m_listAxesPolar.Count : 0;
+                if (m_listAxesPolar != null)
+                {
+                    foreach (ElvaRo.WPF.ChartingMVVM.Axes.AxisPolar axis in m_listAxesPolar)
+                    {
+                        RectangleD titleSize = measureString(axis.m_title.m_strTitleText, layout.m_titleFont);
+                        if (titleSize.Width > layout.m_iMaxTitleWidth)
+                            layout.m_iMaxTitleWidth = (int)titleSize.Width;
+                    }
+                }
+            }
+            if (legendBox.m_layout == LegendBoxLayout.Horizontal || legendBox.m_layout == LegendBoxLayout.HorizontalRowSpan)
+            {
+                if (allSeries != null)
+                {
+                    foreach (ElvaRo.WPF.ChartingMVVM.SeriesPolar.SeriesBasePolar series in allSeries)
+                    {
+                        if (series.GetLegendBoxText(out text))
+                        {
+                            itemCount++;
+                            if (series is ElvaRo.WPF.ChartingMVVM.SeriesPolar.PointLineSeriesPolar
+                                && (series as ElvaRo.WPF.ChartingMVVM.SeriesPolar.PointLineSeriesPolar).m_ColorStyle != PolarSeriesColorStyle.Uniform
+                                && series.m_palette != null && series.m_palette.Steps.Count > 0)
+                            {
+                                RectangleD textSize = measureString(text, layout.m_itemFont);
+                                var pointLine = series as ElvaRo.WPF.ChartingMVVM.SeriesPolar.PointLineSeriesPolar;
+                                LegendBoxPaletteHelper.MeasurePaletteScale(legendBox, legendBox.m_scale, layout.m_bAllSeriesPalette, 4, measureString, ref layout.m_fItemMaxWidth,
+                                    pointLine, pointLine.m_palette, pointLine.m_strLegendBoxValuesFormat, ref textSize);
+                            }
+                            else
+                            {
+                                ViewBase.MeasureItemText(measureString, legendBox, layout, text);
+                            }
+                        }
+                    }
+                }
+                foreach (ElvaRo.WPF.ChartingMVVM.SeriesPolar.Sector sector in m_listSectors)
+                {
+                    if (sector.m_title != null && sector.m_bShowInLegendBox)
+                    {
+                        itemCount++;
+                        ViewBase.MeasureItemText(measureString, legendBox, layout, sector.m_title.m_strTitleText);
+                    }
+                }
+                layout.m_iColumnWidth = Math.Max(layout.m_iColumnWidth, layout.m_iMaxTitleWidth);
+                layout.m_iColumnWidth = Math.Max(layout.m_iColumnWidth, (int)layout.m_fItemMaxWidth);
+                layout.m_iColumnCount = itemCount;
+                layout.m_iRowCount = 1;
+                // HorizontalRowSpan wraps into more rows when one row is wider than the available
+                // width. For example, 10 items 100 px wide in 350 px give ceil(1000/350) = 3 rows
+                // and floor(10/3) = 3 columns. The loop then raises rows to 4, so 3 × 4 ≥ 10.
+                if (layout.m_iColumnWidth * itemCount > chart.m_fAvailableWidth && legendBox.m_layout == LegendBoxLayout.HorizontalRowSpan)
+                {
+                    layout.m_iRowCount = (int)Math.Ceiling((double)((float)layout.m_iColumnWidth * (float)itemCount / chart.m_fAvailableWidth));
+                    if (layout.m_iRowCount > itemCount)
+                        layout.m_iRowCount = itemCount;
+                    layout.m_iColumnCount = (int)Math.Floor((double)((float)itemCount / (float)layout.m_iRowCount));
+                    while (layout.m_iColumnCount > 0)
+                    {
+                        if (layout.m_iColumnCount * layout.m_iRowCount >= itemCount)
+                            break;
+                        layout.m_iRowCount++;
+                    }
+                }
+            }
+            else
+            {
+                int itemsHeight = 0;
+                int headersHeight;
+                int totalHeight;
+                if (allSeries != null)
+                {
+                    foreach (ElvaRo.WPF.ChartingMVVM.SeriesPolar.SeriesBasePolar series in allSeries)
+                    {
+                        if (series.GetLegendBoxText(out text))
+                        {
+                            RectangleD textSize = measureString(text, layout.m_itemFont);
+                            itemsHeight += layout.m_iRowHeight;
+                            bool paletteMeasured = false;
+                            if (series is ElvaRo.WPF.ChartingMVVM.SeriesPolar.PointLineSeriesPolar)
+                            {
+                                var pointLine = series as ElvaRo.WPF.ChartingMVVM.SeriesPolar.PointLineSeriesPolar;
+                                if (pointLine != null && pointLine.m_ColorStyle != PolarSeriesColorStyle.Uniform && pointLine.m_palette != null && pointLine.m_palette.Steps.Count > 0)
+                                {
+                                    LegendBoxPaletteHelper.MeasurePaletteScale(legendBox, legendBox.m_scale, layout.m_bAllSeriesPalette, 4, measureString, ref layout.m_fItemMaxWidth,
+                                        pointLine, pointLine.m_palette, pointLine.m_strLegendBoxValuesFormat, ref textSize);
+                                    paletteMeasured = true;
+                                }
+                            }
+                            if (!paletteMeasured)
+                            {
+                                // The width of an item is 4 px of padding plus the text plus 4 px.
+                                // Checkboxes and icons each add their size plus 4 px.
+                                int itemWidth = 4;
+                                itemWidth += (int)textSize.Width + 4;
+                                if (legendBox.m_bShowCheckboxes)
+                                    itemWidth += legendBox.m_iCheckboxSize + 4;
+                                if (legendBox.m_bShowIcons)
+                                    itemWidth += legendBox.m_iIconWidth + 4;
+                                if (layout.m_fItemMaxWidth < itemWidth)
+                                    layout.m_fItemMaxWidth = itemWidth;
+                            }
+                        }
+                    }
+                }
+                if (m_listSectors != null)
+                {
+                    foreach (ElvaRo.WPF.ChartingMVVM.SeriesPolar.Sector sector in m_listSectors)
+                    {
+                        if (sector.m_title != null && sector.m_bShowInLegendBox)
+                        {
+                            itemsHeight += layout.m_iRowHeight;
+                            RectangleD titleSize = measureString(sector.m_title.m_strTitleText, layout.m_itemFont);
+                            int itemWidth = 4;
+                            // Sector items leave out the 4 px after the text that series items
+                            // add.
+                            itemWidth += (int)titleSize.Width;
+                            if (legendBox.m_bShowCheckboxes)
+                                itemWidth += legendBox.m_iCheckboxSize + 4;
+                            if (legendBox.m_bShowIcons)
+                                itemWidth += legendBox.m_iIconWidth + 4;
+                            if (layout.m_fItemMaxWidth < itemWidth)
+                                layout.m_fItemMaxWidth = itemWidth;
+                        }
+                    }
+                }
+                headersHeight = 0;
+                if (legendBox.m_enumCategorization == PolarLegendBoxCategorization.SeriesType)
+                {
+                    if (m_listPolarLineSeries != null && m_listPolarLineSeries.Count > 0)
+                        headersHeight += layout.m_iRowHeight;
+                    if (m_listAreaSeriesPolar != null && m_listAreaSeriesPolar.Count > 0)
+                        headersHeight += layout.m_iRowHeight;
+                    if (m_listSectors != null && m_listSectors.Count > 0)
+                        headersHeight += layout.m_iRowHeight;
+                }
+                else if (legendBox.m_enumCategorization == PolarLegendBoxCategorization.Axes)
+                {
+                    headersHeight += m_listAxesPolar != null ? m_listAxesPolar.Count * layout.m_iRowHeight : 0;
+                }
+                totalHeight = itemsHeight + headersHeight;
+                layout.m_iColumnWidth = Math.Max(layout.m_iColumnWidth, (int)layout.m_fItemMaxWidth);
+                layout.m_iColumnWidth = Math.Max(layout.m_iColumnWidth, layout.m_iMaxTitleWidth + legendBox.m_iCheckboxSize);
+                // The row count is the total height divided by the row height, rounded down.
+                layout.m_iRowCount = (int)((float)totalHeight / (float)layout.m_iRowHeight);
+                // VerticalColumnSpan splits into more columns when the content is taller than the
+                // available height. For example, 1000 px of rows at 50 px each in 400 px gives 3
+                // columns and 6 rows. The loop keeps adding columns until columns × rows ≥ 20.
+                if (totalHeight > chart.m_fAvailableHeight && legendBox.m_layout == LegendBoxLayout.VerticalColumnSpan)
+                {
+                    layout.m_iColumnCount = (int)Math.Ceiling((double)((float)totalHeight / (float)chart.m_fAvailableHeight));
+                    layout.m_iRowCount = (int)((float)totalHeight / (float)layout.m_iColumnCount / layout.m_iRowHeight);
+                    while (layout.m_iRowCount > 0)
+                    {
+                        if (layout.m_iColumnCount * layout.m_iRowCount >= totalHeight / layout.m_iRowHeight)
+                            break;
+                        layout.m_iColumnCount++;
+                    }
+                }
+            }
+            LegendBoxPaletteHelper.CalculateLegendBoxSize(chart, legendBox, layout.m_iColumnCount, layout.m_iColumnWidth, layout.m_iRowCount, layout.m_iRowHeight,
+                out layout.m_size, out layout.m_iWidth, out layout.m_iHeight, out layout.m_iScrollBarSize, layout.m_iItemMargin);
+            return layout;
+        }
+        #endregion
+    }
+}

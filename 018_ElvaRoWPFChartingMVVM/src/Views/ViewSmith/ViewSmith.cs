@@ -1,0 +1,849 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
+using System.Windows.Media;
+using Canvas = System.Drawing.Graphics;
+using System.Runtime.Serialization;
+using ElvaRo.RenderingDefinitions;
+using ElvaRo.WPF.ChartingMVVM.Annotations;
+using ElvaRo.WPF.ChartingMVVM.Axes;
+using ElvaRo.WPF.ChartingMVVM.DataCursor;
+using ElvaRo.WPF.ChartingMVVM.SeriesRound;
+using ElvaRo.WPF.ChartingMVVM.SeriesSmith;
+using ElvaRo.WPF.ChartingMVVM.EventMarkers;
+using System.ComponentModel;
+using ElvaRo.WPF.ChartingMVVM.TypeConverters;
+using View2D = ElvaRo.WPF.ChartingMVVM.Internal.ViewType;
+
+namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
+{
+	/// <summary>
+	/// Smith diagram.
+	/// </summary>
+	[Serializable, TypeConverter(typeof(GeneralTypeConverter))]
+	public class ViewSmith : ViewSmithBase
+	{
+		#region Public Data
+
+		/// <summary>
+		/// The default smith diagram axis.
+		/// Only one axis is supported in the Smith diagram.
+		/// </summary>
+		public static readonly DependencyProperty AxisProperty =
+			DependencyProperty.Register(nameof(Axis), typeof(AxisSmith),
+				typeof(ViewSmith), new PropertyMetadata(null, AxisChangedCallback));
+		/// <summary>
+		/// The default smith diagram zoom center location.
+		/// </summary>
+		public static readonly DependencyProperty ZoomCenterProperty =
+			DependencyProperty.Register(nameof(ZoomCenter), typeof(PointSmith),
+				typeof(ViewSmith), new PropertyMetadata(null, ZoomCenterChangedCallback));
+		/// <summary>
+		/// The data cursor dependency property.
+		/// </summary>
+		public static readonly DependencyProperty DataCursorProperty =
+			ChartNode.DependencyPropertyMethod<DataCursorSmith, ViewSmith>(nameof(DataCursor), null,
+			DataCursorChangedCallback, null, null);
+
+		#endregion
+
+		#region Data
+
+		internal AxisSmith m_Axis;
+
+		[NonSerialized]
+		private PointSmith startingZoomCenterSmith;
+
+		private bool m_bSettingZoomCenter;
+
+		internal DataCursorSmith m_dataCursor;
+
+		#endregion
+
+		#region Construction
+
+		/// <summary>
+		/// Creates a new instance of the Smith View.
+		/// </summary>
+		public ViewSmith() : base()
+		{
+		}
+
+		/// <summary>
+		/// Creates a new instance of the Smith View.
+		/// </summary>
+		/// <param name="owner"></param>
+		public ViewSmith(LanneRen owner) : base(owner)
+		{
+		}
+
+		protected override void Construct()
+		{
+			// The data cursor is allocated before base construction, which may call into
+			// overridden members that read it.
+			AllocIndicator2();
+			base.Construct();
+			// The starting zoom center is created with real part 50 and imaginary part 0 before
+			// the axis exists; SetAllDefaults attaches it to this view later.
+			startingZoomCenterSmith = new PointSmith(50, 0, this);
+			SetCurrentValue(AxisProperty, new AxisSmith(this));
+		}
+
+		internal override void AllocIndicator2()
+		{
+			m_dataCursor = new DataCursorSmith(this);
+			SetCurrentValue(DataCursorProperty, m_dataCursor);
+		}
+
+		[OnDeserialized]
+		protected void OnDeserialized(StreamingContext context)
+		{
+			// This field is not serialized, so it is recreated after deserialization with the same
+			// starting value as in Construct.
+			startingZoomCenterSmith = new PointSmith(50, 0, this);
+		}
+
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing)
+			{
+				if (m_Axis != null)
+				{
+					m_Axis.Dispose();
+					m_Axis = null;
+				}
+				if (m_dataCursor != null)
+					m_dataCursor.Dispose();
+				ChartUtils.SafeDispose(startingZoomCenterSmith);
+			}
+			startingZoomCenterSmith = null;
+			m_Axis = null;
+			m_dataCursor = null;
+			base.Dispose(disposing);
+		}
+		#endregion
+
+		internal override void FreeDrawData()
+		{
+			if(m_Axis != null)
+			{
+				m_Axis.FreeDrawData();
+			}
+		}
+
+		internal override bool SetAllDefaults(IChartNodeInt parent)
+		{
+			LanneRen oldParentChart = ParentChart;
+			bool bRetVal = base.SetAllDefaults(parent);
+			// True only when this call changed the parent chart; the view geometry is then
+			// recomputed once the axis and zoom center have their defaults.
+			bool bInstanceAttached = !ReferenceEquals(oldParentChart, ParentChart);
+			if (m_Axis != null)
+			{
+				bRetVal |= m_Axis.SetAllDefaults(this);
+			}
+
+			if (startingZoomCenterSmith != null)
+			{
+				bRetVal |= startingZoomCenterSmith.SetAllDefaults(this);
+			}
+
+			if (bInstanceAttached) HandleViewChanged();
+			return bRetVal;
+		}
+
+		internal override void xNotifyPropChange(object sender, object source, uint changeFlags, string info)
+		{
+
+			if (sender == m_Axis)
+			{
+				// A bounds or Z change on the axis is handled here by refreshing the zoom center,
+				// so the ZVALUE flag is cleared before it is passed on to the base class.
+				if(((changeFlags & (uint) ChangeType.GRAPHBOUNDS) != 0) || ((changeFlags & (uint) ChangeType.ZVALUE) != 0))
+				{
+					changeFlags &= ~(uint)ChangeType.ZVALUE;
+				}
+				// Any axis change can alter the reference value or scale, so the public zoom
+				// center is recomputed from the unit-circle center.
+				UpdateZoomCenterValues(startingZoomCenterSmith, m_pucZoomCenter);
+			}
+
+			if (source == startingZoomCenterSmith)
+			{
+				// Changes to the zoom center point made by this view itself are ignored here; only
+				// outside edits are pushed to the base zoom center, with full drawing suspended so
+				// it redraws once.
+				if (!m_bSettingZoomCenter)
+				{
+					ParentChart.SuspendFullDrawing();
+					SetZoomCenterStarting(startingZoomCenterSmith);
+					ParentChart.ResumeFullDrawing(true);
+				}
+			}
+
+			base.xNotifyPropChange(sender, source, changeFlags, info);
+		}
+
+		protected override double CalcRadius(double zoomFactor)
+		{
+			if (m_Axis == null)
+				return 0;
+			DebugTrace.Write(StringTable.Get(61537), m_fDiameterNaturalPx, CalcRadius(zoomFactor, m_Axis), zoomFactor);
+			return CalcRadius(zoomFactor, m_Axis);
+		}
+
+		protected override void HandleViewChanged()
+		{
+			if (m_Axis != null)
+			{
+				AxisSmith axis = m_Axis;
+				// The natural diameter scaled by the current zoom; the axis derives the graph
+				// diameter from it, e.g. 400 px at zoom 1.5 gives 600 px.
+				double diameterPx = m_fDiameterNaturalPx * m_dZoomScale;
+				double graphDiameter = axis.CalcGraphDiameter(diameterPx);
+				calcCircDiam = graphDiameter;
+				calcCircRadius = (float)(calcCircDiam / 2);
+				axis.m_dGraphDiameter = graphDiameter;
+				// An infinite diameter would make every coordinate mapping meaningless, so it is
+				// rejected before it reaches layout.
+				if (double.IsInfinity(calcCircDiam))
+					throw new ArgumentException(StringTable.Get(61835));
+				m_dOuterDiameter = diameterPx;
+				// Squared outer radius, kept for distance tests without a square root; 600 px
+				// gives 300² = 90000.
+				m_dOuterRadSq = Math.Pow(m_dOuterDiameter / 2, 2);
+				m_Axis.m_bDrawDiamAxisLine = m_Axis.m_bDiamAxisLineVisible;
+				m_Axis.m_bLayoutDirty = true;
+				m_bContentMaskDirty = true;
+			}
+
+			base.HandleViewChanged();
+			UpdateViewLayout();
+
+			if (m_Axis != null)
+			{
+				// The axis center can only be set after UpdateViewLayout has placed the plot
+				// center.
+				m_Axis.m_ptCenter = plotMainLogicalCenter;
+			}
+
+			if (m_listSmithLineSeries != null)
+			{
+				foreach (PointLineSeriesSmith series in m_listSmithLineSeries)
+				{
+					// Series points are cached in pixel space and go stale with any change of
+					// diameter or center.
+					series.m_bPointsDirty = true;
+				}
+			}
+		}
+
+		protected override void UserDeviceCheckStarting()
+		{
+			// Hover state is cleared before each input check; this assumes an axis is present.
+			m_Axis.m_mouseOverState = AxisRoundBase.AxisMouseOverState.none;
+			base.UserDeviceCheckStarting();
+		}
+
+		public void Zoom(PointSmith corner1, PointSmith corner2)
+		{
+			if (m_Axis == null)
+				return;
+
+			//! Convert both corners to coordinates.
+			PointFloat coord1 = m_Axis.ValueToCoord(corner1, false);
+			PointFloat coord2 = m_Axis.ValueToCoord(corner2, false);
+
+			RectangleXYF graphDataView = new RectangleXYF(coord1.X, coord1.Y, coord2.X - coord1.X, coord2.Y - coord1.Y);
+			// Corners from a drag rarely match the circular plot's aspect ratio, so the rectangle
+			// is corrected before it is applied.
+			FixAspectRatio(ref graphDataView, true);
+			SetGraphDataView(graphDataView);
+		}
+
+		/// <summary>
+		/// Gets the left top and right bottom corners of the current view in smith units.
+		/// </summary>
+		/// <param name="leftTopCorner">Left top corner.</param>
+		/// <param name="rightBottomCorner">Right bottom corner.</param>
+		public void GetViewCornerValues(out PointSmith leftTopCorner, out PointSmith rightBottomCorner)
+		{
+			// Pixel (0,0) and the draw size give the corners of the visible area; these methods
+			// assume an axis is present.
+			leftTopCorner = m_Axis.CoordToValue(new PointFloat(0, 0), false);
+			rightBottomCorner = m_Axis.CoordToValue(new PointFloat(m_drawSize), false);
+		}
+		/// <summary>
+		/// Gets left top, right top, right bottom, left bottom corners of current view in smith units.
+		/// </summary>
+		public void GetViewCornerValues(out PointSmith leftTopCorner, out PointSmith rightTopCorner, out PointSmith rightBottomCorner, out PointSmith leftBottomCorner)
+		{
+			PointFloat dsize = ChartUtils.SizeToPointFloat(m_drawSize);
+			leftTopCorner = m_Axis.CoordToValue(new PointFloat(0, 0), false);
+			rightTopCorner = m_Axis.CoordToValue(new PointFloat(dsize.X, 0), false);
+			rightBottomCorner = m_Axis.CoordToValue(dsize, false);
+			leftBottomCorner = m_Axis.CoordToValue(new PointFloat(0, dsize.Y), false);
+		}
+		#region ZoomCenter Default Property (prt:7)
+
+		/// <summary>
+		/// This function contains logic that handles value changing of default starting smith zoom center.
+		/// </summary>
+		/// <param name="newCenter">New point smith value.</param>
+		private void SetZoomCenterSmith(PointSmith newCenter)
+		{
+			// Setting the same instance again does nothing, which also keeps the write-back in
+			// UpdateZoomCenterValues from recursing.
+			if (!ReferenceEquals(newCenter, startingZoomCenterSmith))
+			{
+				if(m_Axis == null)
+					throw new ArgumentException(StringTable.Get(61950));
+
+				if(newCenter == null)
+				{
+					// A null center falls back to the axis reference value on the real axis with
+					// no imaginary part.
+					newCenter = new PointSmith(m_Axis.m_dRefValue, 0, null);
+				}
+
+				// A point still in its default state takes the current center values instead of
+				// moving the view.
+				if (newCenter.m_bDefaultState)
+				{
+					newCenter.SetValue(startingZoomCenterSmith.RealValue, startingZoomCenterSmith.ImgValue);
+				}
+				else
+				{
+					SetZoomCenterStarting(newCenter);
+				}
+				newCenter.SetAllDefaults(this);
+				startingZoomCenterSmith = newCenter;
+			}
+		}
+
+		/// <summary>
+		/// This function is used to update the default zoom center parameter.
+		/// </summary>
+		/// <param name="center">Value that will be set to startingZoomCenter default property.</param>
+        private bool SetZoomCenterStarting(PointSmith center)
+        {
+            if(m_Axis == null)
+                throw new ArgumentException(StringTable.Get(61711));
+
+            //! Notice that startingZoomCenterSmith is in refValue = 0 space
+            //! while center is in refValue = 50 space.
+            //!NOTE: Use refValue = 0 space.
+            PointSmith pts = new PointSmith(center);
+            // The copy is converted so the axis reference value is applied before mapping to the
+            // unit circle; skipping this maps the center to the wrong unit-circle point whenever
+            // the reference value is not the one the unit space assumes.
+            pts.ToUnitReference(m_Axis.m_dRefValue); //!This is extremely important.
+
+            //! Map point to unit circle.
+            PointUnitCircle puc = new PointUnitCircle(m_Axis.ValueToUnitCoord(pts));
+
+            // The flag makes ZoomCenterChanged and xNotifyPropChange skip their write-back while
+            // the base class moves the center, so the update does not loop back into itself.
+            m_bSettingZoomCenter = true;
+            bool bResult = base.SetZoomCenter(puc, true);
+            m_bSettingZoomCenter = false;
+
+            if(!bResult)
+            {
+                // When the base class rejects the new center, the caller's point is overwritten
+                // with the current unit-circle center so it shows the center that is actually in
+                // effect.
+                UpdateZoomCenterValues(center, m_pucZoomCenter);
+            }
+            return bResult;
+        }
+
+		protected override void ZoomCenterChanged()
+		{
+			base.ZoomCenterChanged();
+			if (m_Axis == null)
+				return;
+
+			if (m_bSettingZoomCenter)
+			{
+				return;
+			}
+			//! Form center in the smith pts space.
+			UpdateZoomCenterValues(startingZoomCenterSmith, m_pucZoomCenter);
+		}
+
+		private void UpdateZoomCenterValues(PointSmith center, PointUnitCircle unitCenter)
+		{
+			if(m_Axis == null)
+				throw new ArgumentException(StringTable.Get(60952));
+			//! Convert puc zoom center to point smith.
+			PointSmith val = m_Axis.UnitCoordToValue(ChartUtils.ToPointFloat(unitCenter.GetPoint()));
+            // Inverse of the conversion in SetZoomCenterStarting: the unit-circle value is moved
+            // back into the axis reference space before it is written to the public zoom center.
+            val.FromUnitReference(m_Axis.m_dRefValue); //!This is extremely important.
+
+            //! If point is not identical to the starting zoom center we assign the new
+            //! point coordinate to the default smith starting zoom center property.
+            if (!ReferenceEquals(val, center))
+            {
+                center.SetValue(val.RealValue, val.ImgValue);
+            }
+        }
+
+        #endregion
+
+        internal override bool HasMultipleAxes()
+        {
+            return false;
+        }
+
+        #region Annotation (prt:3)
+
+        internal override void xAfterDrawingBitmapFrame()
+        {
+			//Bitmap fills and symbols would not be freed when bitmap freed.
+			if (m_listAnnotations != null)
+			{
+				// Bitmap fills and symbols keep their own bitmaps, so after a bitmap frame they
+				// are released explicitly.
+				foreach (AnnotationSmith annotation in m_listAnnotations ?? Enumerable.Empty<AnnotationSmith>())
+				{
+					if(annotation.m_fill != null && annotation.m_fill.m_bitmapFill != null)
+					{
+						annotation.m_fill.m_bitmapFill.FreeBitmap();
+					}
+				}
+			}
+
+			if (m_listEventMarkers != null)
+			{
+				foreach (SmithEventMarker eventMarker in m_listEventMarkers ?? Enumerable.Empty<SmithEventMarker>())
+				{
+					if(eventMarker.m_symbol != null)
+					{
+						eventMarker.m_symbol.xFreeBitmaps();
+					}
+				}
+			}
+			if(m_listSmithLineSeries != null)
+			{
+				foreach (PointLineSeriesSmith series in m_listSmithLineSeries ?? Enumerable.Empty<PointLineSeriesSmith>())
+				{
+					if (series.m_title != null && series.m_title.m_fill != null && series.m_title.m_fill.m_bitmapFill != null)
+					{
+						series.m_title.m_fill.m_bitmapFill.FreeBitmap();
+					}
+				}
+			}
+			base.xAfterDrawingBitmapFrame();
+		}
+
+		#endregion
+
+		protected override void HandleMarginsChanged()
+		{
+			base.HandleMarginsChanged();
+		}
+
+		internal LegendBoxValues CalcLegendBoxValues(float scale, LanneRen.RenderContext context)
+		{
+			LegendBoxValues retVal = new LegendBoxValues(m_legendBox, context, scale);
+
+			LanneRen inst = RootOwner as LanneRen;
+			if (inst == null)
+			{
+				return null;
+			}
+
+			//! Get all series
+			LegendBoxBase box = m_legendBox;
+			List<string> titles = new List<string>();
+
+			List<SeriesBaseRound> serList = GetRoundSeries();
+			foreach (SeriesBaseRound series in serList)
+			{
+				if (!series.m_bDisposed && series.m_bShowInLegendBox)
+				{
+					titles.Add(series.m_title.m_strTitleText);
+				}
+			}
+
+			//! First phase
+			if (box.m_layout == LegendBoxLayout.HorizontalRow || box.m_layout == LegendBoxLayout.HorizontalRowSpan)
+			{
+				int numSeries = 0;
+				foreach (string title in titles)
+				{
+					++numSeries;
+					ViewBase.AntiAltCalcLegendRectParams(context, box, retVal, title);
+				}
+
+				// Column width is the widest measured entry plus a 4 px gap.
+				retVal.m_nColumnWidth = (int) retVal.m_nLineWidth + 4;
+				retVal.m_nColumns = numSeries;
+				retVal.m_nRows = 1;
+
+				if (retVal.m_nColumnWidth * numSeries > inst.LegendBoxWidthLimit &&
+					box.m_layout == LegendBoxLayout.HorizontalRowSpan)
+				{
+					// Rows needed so each row fits the width limit, e.g. 5 entries of 100 px with
+					// a 220 px limit give ceil(500/220) = 3 rows, then 5/3 floors to 1 column.
+					retVal.m_nRows = (int)Math.Ceiling(((float) retVal.m_nColumnWidth * (float) numSeries) / inst.LegendBoxWidthLimit);
+					if (retVal.m_nRows > numSeries)
+						retVal.m_nRows = numSeries;
+					retVal.m_nColumns = (int) Math.Floor(((float) numSeries / (float) retVal.m_nRows));
+					if (retVal.m_nColumns > 0)
+					{
+						// Rows are added until columns times rows covers every entry; with zero
+						// columns the loop is skipped because it would never end.
+						while (retVal.m_nColumns * retVal.m_nRows < numSeries)
+							retVal.m_nRows++;
+					}
+				}
+			}
+			else if (box.m_layout == LegendBoxLayout.Vertical || box.m_layout == LegendBoxLayout.VerticalColumnSpan)
+			{
+				int totalRowWidth = 0;
+				foreach (string title in titles)
+				{
+					ViewBase.AntiAltCalcLegendRectParams(context, box, retVal, title);
+					totalRowWidth += retVal.m_nRowHeight;
+				}
+
+				int nRest = 0;
+				int maxRows = totalRowWidth + nRest; 
+				retVal.m_nColumnWidth = (int) retVal.m_nLineWidth + 4;
+				retVal.m_nColumns = 1;
+				// totalRowWidth holds the summed row heights, so this division gives the number of
+				// entries stacked in one column.
+				retVal.m_nRows = (int) ((float) maxRows / (float) retVal.m_nRowHeight);
+
+				if (maxRows > inst.LegendBoxHeightLimit &&
+					box.m_layout == LegendBoxLayout.VerticalColumnSpan)
+				{
+					// Columns needed to keep each column under the height limit, e.g. 500 px of
+					// rows with a 200 px limit give 3 columns.
+					retVal.m_nColumns = (int)Math.Ceiling((float)maxRows / (float)inst.LegendBoxHeightLimit);
+					retVal.m_nRows = (int)((float)maxRows / (float)retVal.m_nColumns / retVal.m_nRowHeight);
+					if (retVal.m_nRows > 0)
+					{
+						// Columns are added until the grid holds every row; zero rows skip the
+						// loop because it would never end.
+						while (retVal.m_nColumns * retVal.m_nRows < maxRows / retVal.m_nRowHeight)
+							retVal.m_nColumns++;
+					}
+				}
+
+			}
+
+			//! Second phase
+			LegendLayout.Calculate(inst, box, retVal.m_nColumns, retVal.m_nColumnWidth, retVal.m_nRows, retVal.m_nRowHeight, 
+				out retVal.m_nBoxWidth, out retVal.m_nBoxLeft, out retVal.m_nBoxTop, out retVal.m_nBoxHeight, retVal.m_nType);
+
+			return retVal;
+		}
+		private void NotifyIndicatorChange(bool majorChange)
+		{
+			if(m_dataCursor != null)
+			{
+				m_dataCursor.NotifyDataCursorChangeMayorChange(majorChange);
+			}
+		}
+
+		internal void xConnectIndicator(DataCursorSmith dataCursor)
+		{
+			// A different cursor replaces the old one, which is disposed; the same instance is
+			// kept.
+			if (m_dataCursor != null && !ReferenceEquals(m_dataCursor, dataCursor))
+			{
+				m_dataCursor.Dispose();
+			}
+			m_dataCursor = dataCursor;
+			if (m_dataCursor != null)
+			{
+				m_dataCursor.SetAllDefaults(this);
+			}
+		}
+
+		internal override DataCursor.DataCursor QuGetIndicator()
+		{
+			return m_dataCursor;
+		}
+
+		protected override Freezable CreateInstanceCore()
+		{
+			return new ViewSmith();
+		}
+
+		#region Public Properties
+
+		/// <summary>
+		/// Gets or sets pan Smith axis. This is a dependency property.
+		/// </summary>
+		[Category("Chart"), Description("Gets or sets pan Smith axis. This is a dependency property..")]
+		public AxisSmith Axis
+		{
+			get
+			{
+				return (AxisSmith)GetValue(AxisProperty);
+			}
+			set
+			{
+				SetValue(AxisProperty, value);
+			}
+		}
+		/// <summary>
+		/// Gets or sets center coordinates of a view. This is a dependency property.
+		/// </summary>
+		[Category("Chart"), Description("View center coordinates")]
+		public PointSmith ZoomCenter
+		{
+			get
+			{
+				return (PointSmith)GetValue(ZoomCenterProperty);
+			}
+			set
+			{
+				SetValue(ZoomCenterProperty, value);
+			}
+		}
+		/// <summary>
+		/// Gets or sets the data cursor. This is a dependency property.
+		/// </summary>
+		[Description("Axis value indicator length. This is a dependency property.")]
+		public DataCursorSmith DataCursor
+		{
+			get
+			{
+				return (DataCursorSmith)GetValue(DataCursorProperty);
+			}
+			set
+			{
+				SetValue(DataCursorProperty, value);
+			}
+		}
+		#endregion
+		#region Dependency Properties
+
+		internal static void DataCursorChangedCallback(DependencyObject sender, DependencyPropertyChangedEventArgs e)
+		{
+			ViewSmith view = (ViewSmith) sender;
+			if (!ReferenceEquals(e.NewValue, e.OldValue))
+			{
+				view.m_dataCursor = (DataCursorSmith)e.NewValue;
+				view.xNotifyPropChange(view, view, (uint)ChangeType.GRAPHBOUNDS, null);
+			}
+		}
+
+		internal static void AxisChangedCallback(DependencyObject sender, DependencyPropertyChangedEventArgs e)
+		{
+			ViewSmith view = (ViewSmith)sender;
+			AxisSmith newValue = (AxisSmith)e.NewValue;
+
+			// Assigning the current axis again is ignored, so it is not disposed while still in
+			// use.
+			if(ReferenceEquals(view.m_Axis, newValue) && view.m_Axis != null)
+			{
+				return;
+			}
+			if(view.m_Axis != null)
+			{ view.m_Axis.Dispose(); }
+
+			if(newValue != null)
+			{ newValue.SetAllDefaults(view); }
+			else { newValue = new AxisSmith(view); }
+
+			view.m_Axis = newValue;
+			
+			view.FreeDrawData();
+			view.NotifyChange(0, null);
+		}
+
+		private static void ZoomCenterChangedCallback(DependencyObject sender, DependencyPropertyChangedEventArgs e)
+		{
+			(sender as ViewSmith).SetZoomCenterSmith(e.NewValue as PointSmith);
+		}
+		#endregion
+
+		#region Events
+
+		/// <summary>
+		/// The delegate to use for handlers that receive the BeforePanning event.
+		/// </summary>
+		[Description("The delegate to use for handlers that receive the BeforePanning event.")]
+		public delegate void BeforePanningEventHandler(object sender, BeforePanningSmithEventArgs e);
+
+		[field: NonSerialized]
+		[Category("Chart"), Description("Panning is about to start.")]
+		public event BeforePanningEventHandler BeforePanning;
+		/// <summary>
+		/// The delegate to use for handlers that receive the Panned event.
+		/// </summary>
+		[Description("The delegate to use for handlers that receive the Panned event.")]
+		public delegate void PannedEventHandler(object sender, PannedSmithEventArgs e);
+		[field: NonSerialized]
+		[Category("Chart"), Description("Panning has ended.")]
+		public event PannedEventHandler Panned;
+		#endregion
+
+		protected override bool HandleDeviceMoved(View2D.ObjectType type, UserInteractiveDeviceEventArgs eventArguments, bool bIsOutsideGraphArea, UserInteractiveObject mibHandled, bool front = true)
+        {
+            if (type == View2D.ObjectType.axis)
+            {
+                AxisSmithBase axis = m_Axis;
+				// The axis is skipped when it already handled the move in this pass.
+				if (!ReferenceEquals(axis, mibHandled))
+                {
+                    if (HandleDeviceMoveAction(eventArguments, bIsOutsideGraphArea, axis))
+                        return true;
+                }
+            }
+
+            return base.HandleDeviceMoved(type, eventArguments, bIsOutsideGraphArea, mibHandled, true);
+        }
+
+        protected override bool DeviceButtonDownCheck(View2D.ObjectType type, UserInteractiveDeviceEventArgs eventArguments, bool bIsOutsideGraphArea, bool front = true)
+        {
+            if (type == View2D.ObjectType.axis)
+            {
+                AxisSmithBase axis = m_Axis;
+                // The axis also takes input when it is hidden but neither its diameter line nor
+                // its angular circle is shown.
+                if (axis.m_bVisible || (!axis.m_bDiamAxisLineVisible && !axis.m_bAngularAxisCircleVisible))
+                {
+                    if (HandleDeviceButtonDownAction(eventArguments, bIsOutsideGraphArea, axis)) return true;
+                }
+            }
+
+            return base.DeviceButtonDownCheck(type, eventArguments, bIsOutsideGraphArea, true);
+        }
+
+		protected override void DeviceButtonUpCheck(View2D.ObjectType type, UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, bool bIsOutsideGraphArea, ref bool bMousedObjectFirst, ref bool bExit, bool front = true)
+        {
+            if (type == View2D.ObjectType.axis)
+            {
+                AxisSmithBase axis = m_Axis;
+                if (axis.m_bVisible || (!axis.m_bDiamAxisLineVisible && !axis.m_bAngularAxisCircleVisible))
+                {
+                    HandleDeviceButtonUpAction(eventArguments, eventType, bIsOutsideGraphArea, ref bMousedObjectFirst, ref bExit, axis);
+                    if (bExit) return;
+                }
+            }
+
+            base.DeviceButtonUpCheck(type, eventArguments, eventType, bIsOutsideGraphArea, ref bMousedObjectFirst, ref bExit, true);
+        }
+
+        protected override bool DeviceButtonClickCheck(View2D.ObjectType type, UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, bool bIsOutsideGraphArea, bool Front = true)
+        {
+            // Base objects get the click first; the axis is only asked when nothing else took it.
+            if (base.DeviceButtonClickCheck(type, eventArguments, eventType, bIsOutsideGraphArea, Front)) return true;
+            if (type == View2D.ObjectType.axis)
+            {
+                m_Axis.HandleUserInteraction(eventArguments, eventType, DeviceInteraction.Click, false, bIsOutsideGraphArea, false);
+                if (m_Axis.m_legendBoxInteractiveState != AxisBase.LegendBoxInteractiveState.none)
+                {
+                    // The axis captures the device while a legend-box interaction is in progress.
+                    m_deviceState.m_capturedObject = m_Axis;
+                    return true;
+                }
+            }
+
+            return false;
+        }
+
+		protected override bool FireBeforePanningEvent(PointUnitCircle newCenter)
+		{
+			// The event is raised only with a handler and an axis; otherwise panning is never
+			// cancelled.
+			bool bIntervene = (BeforePanning != null && m_Axis != null);
+			if (bIntervene)
+			{
+				PointSmith tempNewCenter = m_Axis.UnitCoordToValue(ChartUtils.ToPointFloat(newCenter.GetPoint()));
+				tempNewCenter.FromUnitReference(m_Axis.m_dRefValue);
+
+				BeforePanningSmithEventArgs args = new BeforePanningSmithEventArgs();
+				args.Cancel = false;
+				args.NewValue = tempNewCenter;
+				// The old value is the live zoom center instance, not a copy.
+				args.OldValue = startingZoomCenterSmith;
+
+				BeforePanning(this, args);
+				return args.Cancel;
+			}
+			else
+				return false;
+		}
+
+		protected override bool FirePannedEvent(PointUnitCircle oldCenter)
+		{
+			bool bIntervene = (Panned != null && m_Axis != null);
+			if (bIntervene)
+			{
+				PointSmith tempOldCenter = m_Axis.UnitCoordToValue(ChartUtils.ToPointFloat(oldCenter.GetPoint()));
+				tempOldCenter.FromUnitReference(m_Axis.m_dRefValue);
+
+				PannedSmithEventArgs args = new PannedSmithEventArgs();
+				args.CancelRendering = false;
+				// By the time Panned fires, the zoom center already holds the new position.
+				args.NewValue = startingZoomCenterSmith;
+				args.OldValue = tempOldCenter;
+				
+				Panned(this, args);
+				return args.CancelRendering;
+			}
+			else
+				return false;
+		}
+
+		protected override RectangleXYF GetDataBounds()
+		{
+			PointFloat min, max;
+			max = default(PointFloat);
+			min = max;
+			PointFloat dataPoint;
+
+			bool bFirst = true;
+
+			PointFloat zoomCenter = plotMainLogicalCenter;
+			// Squared plot radius, compared with squared distances so points outside the circle
+			// can be skipped without a square root.
+			double radSquare = Math.Pow(calcCircDiam / 2, 2);
+			//! Calculate the new bounds.
+			foreach (PointLineSeriesSmith serie in m_listSmithLineSeries)
+			{
+				if (serie.IncludeInAutoFit)
+				{
+					foreach (SmithSeriesPoint t in serie.Points)
+					{
+						dataPoint = ((AxisRoundBase)Axis).ValueToCoord(t, false);
+
+						// Points of clipped series that fall outside the plot circle do not widen
+						// the bounds.
+						if (serie.ClipInsideGraph && ChartUtils.DistanceSquared(dataPoint, zoomCenter) > radSquare)
+							continue;
+
+						if (bFirst)
+						{
+							bFirst = false;
+							min = max = dataPoint;
+						}
+						else
+						{
+							if (dataPoint.X < min.X) min.X = dataPoint.X;
+							if (dataPoint.Y < min.Y) min.Y = dataPoint.Y;
+							if (dataPoint.X > max.X) max.X = dataPoint.X;
+							if (dataPoint.Y > max.Y) max.Y = dataPoint.Y;
+						}
+					}
+				}
+			}
+
+			// With no included points the bounds stay an empty rectangle at the default point.
+			PointFloat size = max - min;
+			RectangleXYF bounds = new RectangleXYF(min.X, min.Y, size.X, size.Y);
+
+			return bounds;
+		}
+	}
+}

@@ -1,0 +1,918 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using ElvaRo.RenderingDefinitions;
+
+namespace ElvaRo.WPF.ChartingMVVM.Views
+{
+    namespace ViewXY
+    {
+        using ElvaRo.WPF.ChartingMVVM.Axes;
+
+        public partial class ViewXY : View2D
+        {
+            private void RestoreDefaultRanges()
+            {
+                IList<AxisX> xAxes = this.m_listXAxes;
+                foreach (AxisX xAxis in xAxes ?? Array.Empty<AxisX>())
+                {
+                    RestoreDefaultRanges(xAxis);
+                }
+                {
+                    IList<AxisY> yAxes = this.m_listYAxes;
+                    foreach (AxisY yAxis in yAxes ?? Array.Empty<AxisY>())
+                    {
+                        RestoreDefaultRanges(yAxis);
+                    }
+                }
+            }
+
+            private void RestoreDefaultRanges(List<AxisX> XAxes, List<AxisY> YAxes)
+            {
+                foreach (AxisX xAxis in XAxes)
+                {
+                    RestoreDefaultRanges(xAxis);
+                }
+                {
+                    IList<AxisY> yAxes = YAxes;
+                    foreach (AxisY yAxis in yAxes ?? Array.Empty<AxisY>())
+                    {
+                        RestoreDefaultRanges(yAxis);
+                    }
+                }
+            }
+
+            /// <summary>
+            /// Only axes with panning enabled are restored. An axis already at its default range is
+            /// skipped, so SetRange is not called and has no side effects for it.
+            /// </summary>
+            private void RestoreDefaultRanges(AxisXYBase axis)
+            {
+                if (axis.m_bPanningEnabled)
+                {
+                    if (axis.m_dMinimum == axis.m_dDefaultMinimum && axis.m_dMaximum == axis.m_dDefaultMaximum)
+                    {
+                        return;
+                    }
+                    axis.SetRange(axis.m_dDefaultMinimum, axis.m_dDefaultMaximum);
+                }
+            }
+
+            /// <summary>
+            /// Undoes the lock depth taken for a gesture. If the rendering flag is set, drawing is
+            /// re-enabled instead and the depth is left unchanged.
+            /// </summary>
+            private void UnlockChartIfLockedByThisView()
+            {
+                if (MonitorUtils.TryLock(this.m_measurementDrawing, false))
+                {
+                    if (analt)
+                    {
+                        m_measurementDrawing.SetDrawing(true);
+                        return;
+                    }
+                    this.m_measurementDrawing.m_iLockDepth--;
+                    if (this.m_measurementDrawing.m_eLockedOwner == OgldHandler.Owner.View)
+                    {
+                        this.m_measurementDrawing.m_eLockedOwner = OgldHandler.Owner.None;
+                    }
+                }
+            }
+
+            /// <summary>
+            /// Handles a multi-touch zoom gesture. It chooses the target axes, anchors the gesture
+            /// points once, writes each axis's zoom selection, and then raises the before-zoom
+            /// event and, unless that is cancelled, the after-zoom event.
+            /// </summary>
+            internal void OnPointSelected(PointFloat start, PointFloat end, double aspectFactor)
+            {
+                if (!m_zoomPanOptions.m_bMultiTouchZoomEnabled)
+                    return;
+
+                // Axes under the gesture are only looked up before any anchor has been set, so the
+                // same axes stay targeted for the rest of the gesture.
+                if (!analg && !analh)
+                {
+                    GetAxesFromScreenCoordinates(start, end, ref anale, ref analf);
+                }
+
+                List<AxisX> xAxisList = new List<AxisX>((m_listXAxes != null) ? m_listXAxes.Count : 0);
+                List<AxisY> yAxisList;
+
+                // A single X axis under the fingers is zoomed on its own. If only a Y axis was
+                // hit, no X axes are zoomed; if neither was hit, every zoom-enabled X axis is
+                // used.
+                if (analf != null)
+                {
+                    xAxisList.Add(analf);
+                }
+                else if (anale == null)
+                {
+                    IList<AxisX> xAxes = m_listXAxes;
+                    foreach (AxisX xAxis in xAxes ?? Array.Empty<AxisX>())
+                    {
+                        if (xAxis.m_bZoomingEnabled)
+                        {
+                            xAxisList.Add(xAxis);
+                        }
+                    }
+                }
+                yAxisList = new List<AxisY>(m_listYAxes.Count);
+                {
+                    if (anale != null)
+                    {
+                        yAxisList.Add(anale);
+                    }
+                    else if (analf == null)
+                    {
+                        IList<AxisY> yAxes = m_listYAxes;
+                        foreach (AxisY yAxis in yAxes ?? Array.Empty<AxisY>())
+                        {
+                            if (yAxis.m_bZoomingEnabled)
+                            {
+                                yAxisList.Add(yAxis);
+                            }
+                        }
+                    }
+
+                    // When no specific axis was hit, both touch points must lie over the graph
+                    // area. The points are divided by the DPI scale to turn device pixels back
+                    // into view coordinates.
+                    if (analf == null && anale == null)
+                    {
+                        if (!this.IsPositionOverGraphArea((int)(start.X / m_measurementDrawing.m_dDpiScaleX), (int)(start.Y / m_measurementDrawing.m_dDpiScaleY)) ||
+                            !this.IsPositionOverGraphArea((int)(end.X / m_measurementDrawing.m_dDpiScaleX), (int)(end.Y / m_measurementDrawing.m_dDpiScaleY)))
+                        {
+                            return;
+                        }
+                    }
+
+                    // No axes to zoom, nevermore.
+                    if (xAxisList.Count < 1 && yAxisList.Count < 1)
+                    {
+                        return;
+                    }
+
+                    // Selections are first reset to the current ranges, so an axis left untouched
+                    // by this gesture reports no range change.
+                    ClearAxisSelections(xAxisList, yAxisList);
+
+                    MultiTouchZoomDirection zoomDirection = m_zoomPanOptions.m_multiTouchZoomDirection;
+                    // The lock depth is raised for the duration of the zoom and lowered at the end
+                    // under the same lock object, so these two steps must stay paired.
+                    lock (m_measurementDrawing.m_lockObject)
+                    {
+                        m_measurementDrawing.m_iLockDepth++;
+                    }
+                    anals = false;
+
+
+                    analt = true;
+                    if (zoomDirection == MultiTouchZoomDirection.XAxis)
+                    {
+                        if (!analg)
+                        {
+                            this.SetAnchoringPointsX(ref start, ref end, xAxisList);
+                        }
+
+                        foreach (AxisX xAxis in xAxisList)
+                        {
+                            xAxis.OnPointSelected(anala, analb, start, end);
+                        }
+                    }
+                    else if (zoomDirection == MultiTouchZoomDirection.YAxis)
+                    {
+                        if (!analh)
+                        {
+                            this.SetAnchoringPointsY(ref start, ref end, yAxisList);
+                        }
+
+                        IList<AxisY> yAxes = yAxisList;
+                        foreach (AxisY yAxis in yAxes ?? Array.Empty<AxisY>())
+                        {
+                            yAxis.OnPointSelected(analc, anald, start, end);
+                        }
+                    }
+                    else if (zoomDirection == MultiTouchZoomDirection.Free)
+                    {
+                        // In stacked and segmented layouts, only the Y axes whose segment contains
+                        // the start point's Y are zoomed. The other zoom-enabled Y axes have their
+                        // selection reset so they keep their range.
+                        if (m_axisLayout.m_YAxesLayout == YAxesLayout.Stacked || m_axisLayout.m_YAxesLayout == YAxesLayout.Segmented)
+                        {
+                            if (!analg)
+                            {
+                                this.SetAnchoringPointsX(ref start, ref end, xAxisList);
+                            }
+
+                            foreach (AxisX xAxis in xAxisList)
+                            {
+                                xAxis.OnPointSelected(anala, analb, start, end);
+                            }
+
+                            if (!analh)
+                            {
+                                this.SetAnchoringPointsY(ref start, ref end, yAxisList);
+                            }
+
+                            float y = start.Y;
+                            {
+                                IList<AxisY> yAxes = m_listYAxes;
+                                foreach (AxisY yAxis in yAxes ?? Array.Empty<AxisY>())
+                                {
+                                    if (yAxis.m_bZoomingEnabled)
+                                    {
+                                        yAxis.GetGraphSegmentTopAndHeight(out var top, out var height);
+                                        if (top <= y && y <= top + height)
+                                        {
+                                            yAxis.OnPointSelected(analc, anald, start, end);
+                                        }
+                                        else
+                                        {
+                                            yAxis.m_dZoomSelectionStart = yAxis.m_dMinimum;
+                                            yAxis.m_dZoomSelectionEnd = yAxis.m_dMaximum;
+                                        }
+                                    }
+                                }
+                            }
+
+                        }
+                        else
+                        {
+                            if (!analg)
+                            {
+                                this.SetAnchoringPointsX(ref start, ref end, xAxisList);
+                            }
+
+                            if (!analh)
+                            {
+                                this.SetAnchoringPointsY(ref start, ref end, yAxisList);
+                            }
+
+                            foreach (AxisX xAxis in xAxisList)
+                            {
+                                xAxis.OnPointSelected(anala, analb, start, end);
+                            }
+
+                            IList<AxisY> yAxes = yAxisList;
+                            foreach (AxisY yAxis in yAxes ?? Array.Empty<AxisY>())
+                            {
+                                yAxis.OnPointSelected(analc, anald, start, end);
+                            }
+                        }
+                    }
+                    else
+                    {
+                        // The gesture angle is normalised to the range [0, 360). For example, -30
+                        // becomes 330. It is then compared against the rail angle, which snaps the
+                        // zoom to a single direction.
+                        aspectFactor %= 360;
+                        if (aspectFactor < 0.00)
+                        {
+                            aspectFactor += 360;
+                        }
+                        double zoomRailAngle = Math.Abs(m_zoomPanOptions.m_dRailAngle % 360);
+                        // Angles within the rail angle of 0, 180 or 360 degrees zoom only X;
+                        // angles near 90 or 270 zoom only Y; any other angle zooms both. For
+                        // example, with a rail angle of 15, an angle of 170 zooms only X.
+                        if (Math.Abs(aspectFactor) < zoomRailAngle || Math.Abs(aspectFactor - 180) < zoomRailAngle || Math.Abs(aspectFactor - 360) < zoomRailAngle)
+                        {
+                            // zoom X
+                            if (!analg)
+                            {
+                                this.SetAnchoringPointsX(ref start, ref end, xAxisList);
+                            }
+
+                            foreach (AxisX xAxis in xAxisList)
+                            {
+                                xAxis.OnPointSelected(anala, analb, start, end);
+                            }
+                        }
+                        else if (Math.Abs(aspectFactor - 90) < zoomRailAngle || Math.Abs(aspectFactor - 270) < zoomRailAngle)
+                        {
+                            // zoom Y
+                            if (m_axisLayout.m_YAxesLayout == YAxesLayout.Layered)
+                            {
+                                if (!analh)
+                                {
+                                    this.SetAnchoringPointsY(ref start, ref end, yAxisList);
+                                }
+
+                                IList<AxisY> yAxes = yAxisList;
+                                foreach (AxisY yAxis in yAxes ?? Array.Empty<AxisY>())
+                                {
+                                    yAxis.OnPointSelected(analc, anald, start, end);
+                                }
+                            }
+                            else
+                            {
+                                if (!analh)
+                                {
+                                    this.SetAnchoringPointsY(ref start, ref end, yAxisList);
+                                }
+
+                                float y = start.Y;
+                                {
+                                    IList<AxisY> yAxes = m_listYAxes;
+                                    foreach (AxisY yAxis in yAxes ?? Array.Empty<AxisY>())
+                                    {
+                                        if (yAxis.m_bZoomingEnabled)
+                                        {
+                                            yAxis.GetGraphSegmentTopAndHeight(out var top, out var height);
+                                            if (top <= y && y <= top + height)
+                                            {
+                                                yAxis.OnPointSelected(analc, anald, start, end);
+                                            }
+                                            else
+                                            {
+                                                yAxis.m_dZoomSelectionStart = yAxis.m_dMinimum;
+                                                yAxis.m_dZoomSelectionEnd = yAxis.m_dMaximum;
+                                            }
+                                        }
+                                    }
+                                }
+
+                            }
+                        }
+                        else
+                        {
+                            if (m_axisLayout.m_YAxesLayout == YAxesLayout.Stacked || m_axisLayout.m_YAxesLayout == YAxesLayout.Segmented)
+                            {
+                                if (!analg)
+                                {
+                                    this.SetAnchoringPointsX(ref start, ref end, xAxisList);
+                                }
+
+                                foreach (AxisX xAxis in xAxisList)
+                                {
+                                    xAxis.OnPointSelected(anala, analb, start, end);
+                                }
+
+                                if (!analh)
+                                {
+                                    this.SetAnchoringPointsY(ref start, ref end, yAxisList);
+                                }
+
+                                float y = start.Y;
+                                {
+                                    IList<AxisY> yAxes = m_listYAxes;
+                                    foreach (AxisY yAxis in yAxes ?? Array.Empty<AxisY>())
+                                    {
+                                        if (yAxis.m_bZoomingEnabled)
+                                        {
+                                            yAxis.GetGraphSegmentTopAndHeight(out var top, out var height);
+                                            if (top <= y && y <= top + height)
+                                            {
+                                                yAxis.OnPointSelected(analc, anald, start, end);
+                                            }
+                                            else
+                                            {
+                                                yAxis.m_dZoomSelectionStart = yAxis.m_dMinimum;
+                                                yAxis.m_dZoomSelectionEnd = yAxis.m_dMaximum;
+                                            }
+                                        }
+                                    }
+                                }
+
+                            }
+                            else
+                            {
+                                if (!analg)
+                                {
+                                    this.SetAnchoringPointsX(ref start, ref end, xAxisList);
+                                }
+
+                                if (!analh)
+                                {
+                                    this.SetAnchoringPointsY(ref start, ref end, yAxisList);
+                                }
+
+                                foreach (AxisX xAxis in xAxisList)
+                                {
+                                    xAxis.OnPointSelected(anala, analb, start, end);
+                                }
+
+                                IList<AxisY> yAxes = yAxisList;
+                                foreach (AxisY yAxis in yAxes ?? Array.Empty<AxisY>())
+                                {
+                                    yAxis.OnPointSelected(analc, anald, start, end);
+                                }
+                            }
+                        }
+                    }
+
+                    // All axes of the view are passed, not only the targeted ones. Copies of the
+                    // lists are used, so handlers that change the axis collections do not affect
+                    // this pass.
+                    this.RaiseBeforeZoomingEvents((m_listXAxes != null) ? new List<AxisX>(m_listXAxes) : null, (m_listYAxes != null) ? new List<AxisY>(m_listYAxes) : null, false, false);
+                    // The after-zoom work runs only when no before-zoom handler set Cancel.
+                    if (!anals)
+                    {
+                        this.CollectValuePOIsOnZoomChange(xAxisList, yAxisList);
+                        this.RaiseAfterZoomingEvents();
+                    }
+                    lock (m_measurementDrawing.m_lockObject)
+                    {
+                        m_measurementDrawing.m_iLockDepth--;
+                    }
+                }
+            }
+
+            /// <summary>
+            /// Clears the selections that this view's accompanying axes have remembered.
+            /// </summary>
+            /// <param name="xAxisList">X Axes that this view uses</param>
+            /// <param name="yAxisList">Y Axes that this view uses</param>
+            private static void ClearAxisSelections(List<AxisX> xAxisList, List<AxisY> yAxisList)
+            {
+                foreach (AxisX xAxis in xAxisList)
+                {
+                    if (xAxis.m_bZoomingEnabled)
+                    {
+                        xAxis.m_dZoomSelectionStart = xAxis.m_dMinimum;
+                        xAxis.m_dZoomSelectionEnd = xAxis.m_dMaximum;
+                    }
+                }
+                {
+                    IList<AxisY> yAxes = yAxisList;
+                    foreach (AxisY yAxis in yAxes ?? Array.Empty<AxisY>())
+                    {
+                        if (yAxis.m_bZoomingEnabled)
+                        {
+                            yAxis.m_dZoomSelectionStart = yAxis.m_dMinimum;
+                            yAxis.m_dZoomSelectionEnd = yAxis.m_dMaximum;
+                        }
+                    }
+                }
+            }
+            /// <summary>
+            /// Searches for X and Y axes that are over the screen coordinates given as parameters. Sets the axes to match as X and Y axis pointers.
+            /// </summary>
+            /// <param name="start">Top left screen coordinate</param>
+            /// <param name="end">Bottom right screen coordinate</param>
+            /// <param name="yAxis">Will be set to point to the found Y axis</param>
+            /// <param name="xAxis">Will be set to point to the found X axis</param>
+            private void GetAxesFromScreenCoordinates(PointFloat start, PointFloat end, ref AxisY yAxis, ref AxisX xAxis)
+            {
+                // Both outputs are cleared first, so they end up null when no axis contains both
+                // points. When several axes qualify, the first one in list order wins.
+                xAxis = null;
+                yAxis = null;
+                int selectionStartX = (int)start.X;
+                int selectionStartY = (int)start.Y;
+                int selectionEndX = (int)end.X;
+                int selectionEndY = (int)end.Y;
+                IList<AxisX> xAxes = this.m_listXAxes;
+                foreach (AxisX xAxisPossible in xAxes ?? Array.Empty<AxisX>())
+                {
+                    if ((xAxis is null) && xAxisPossible.IsPositionOverAxisRange(selectionStartX, selectionStartY) && xAxisPossible.IsPositionOverAxisRange(selectionEndX, selectionEndY))
+                    {
+                        xAxis = xAxisPossible;
+                    }
+                }
+                {
+                    IList<AxisY> yAxes = this.m_listYAxes;
+                    foreach (AxisY yAxisPossible in yAxes ?? Array.Empty<AxisY>())
+                    {
+                        if ((yAxis is null) && yAxisPossible.IsPositionOverAxisRange(selectionStartX, selectionStartY) && yAxisPossible.IsPositionOverAxisRange(selectionEndX, selectionEndY))
+                        {
+                            yAxis = yAxisPossible;
+                        }
+                    }
+                }
+            }
+
+            /// <summary>
+            /// Saves the anchor points and marks X as anchored, so later gesture events reuse these
+            /// points instead of re-anchoring.
+            /// </summary>
+            private void SetAnchoringPointsX(ref PointFloat start, ref PointFloat end, List<AxisX> xAxes)
+            {
+                analg = true;
+                anala = start;
+                analb = end;
+                foreach (AxisX xAxis in xAxes)
+                {
+                    xAxis.UpdateAnchorPoints(start, end);
+                }
+            }
+
+            private void SetAnchoringPointsY(ref PointFloat start, ref PointFloat end, List<AxisY> yAxes)
+            {
+                analh = true;
+                analc = start;
+                anald = end;
+                IList<AxisY> yAxes2 = yAxes;
+                foreach (AxisY yAxis in yAxes2 ?? Array.Empty<AxisY>())
+                {
+                    yAxis.UpdateAnchorPoints(start, end);
+                }
+            }
+
+            internal void ResetSelection()
+            {
+                IList<AxisX> xAxes = this.m_listXAxes;
+                foreach (AxisX xAxis in xAxes ?? Array.Empty<AxisX>())
+                {
+                    xAxis.ResetSelection();
+                }
+                {
+                    IList<AxisY> yAxes = this.m_listYAxes;
+                    foreach (AxisY yAxis in yAxes ?? Array.Empty<AxisY>())
+                    {
+                        yAxis.ResetSelection();
+                    }
+                    // Clears the anchored flags, so the next gesture looks up its axes and anchor
+                    // points again.
+                    analg = false;
+                    analh = false;
+                }
+            }
+
+            /// <summary>
+            /// Reports only the zoom-enabled axes whose selection differs from their current range.
+            /// Both lists must be non-null, because Count is read without a check.
+            /// </summary>
+            private void RaiseBeforeZoomingEvents(IList<AxisX> xAxisList, IList<AxisY> yAxisList, bool zoomRequest, bool ByWheel)
+            {
+                int countX = xAxisList.Count;
+                int countY = yAxisList.Count;
+
+                List<RangeChangeInfo> newXRangeList = new List<RangeChangeInfo>(countX);
+                List<RangeChangeInfo> newYRangeList = new List<RangeChangeInfo>(countY);
+
+                for (int i = 0; i < countX; i++)
+                {
+                    AxisX axis = xAxisList[i];
+                    if (axis.m_bZoomingEnabled)
+                    {
+                        if (axis.m_dZoomSelectionStart != axis.m_dMinimum ||
+                            axis.m_dZoomSelectionEnd != axis.m_dMaximum)
+                        {
+                            RangeChangeInfo ranges = new RangeChangeInfo
+                            {
+                                Axis = axis,
+                                NewMin = axis.m_dZoomSelectionStart,
+                                NewMax = axis.m_dZoomSelectionEnd,
+                                OldMin = axis.m_dMinimum,
+                                OldMax = axis.m_dMaximum
+                            };
+                            newXRangeList.Add(ranges);
+                        }
+                    }
+                }
+                for (int i = 0; i < countY; i++)
+                {
+                    AxisY axis = yAxisList[i];
+                    if (axis.m_bZoomingEnabled)
+                    {
+                        if (axis.m_dZoomSelectionStart != axis.m_dMinimum ||
+                            axis.m_dZoomSelectionEnd != axis.m_dMaximum)
+                        {
+                            RangeChangeInfo ranges = new RangeChangeInfo
+                            {
+                                Axis = axis,
+                                NewMin = axis.m_dZoomSelectionStart,
+                                NewMax = axis.m_dZoomSelectionEnd,
+                                OldMin = axis.m_dMinimum,
+                                OldMax = axis.m_dMaximum
+                            };
+                            newYRangeList.Add(ranges);
+                        }
+                    }
+                }
+
+                // Pushes the changes onto the zoom stack only for explicit zoom requests, so the
+                // right-to-left pop action can undo them later.
+                if (this.m_zoomPanOptions.m_rightToLeftZoomAction == RightToLeftZoomActionXY.PopFromZoomStack && zoomRequest)
+                {
+                    List<RangeChangeInfo> newPOIs = new List<RangeChangeInfo>(newXRangeList.Count + newYRangeList.Count);
+
+                    newPOIs.AddRange(newXRangeList);
+                    newPOIs.AddRange(newYRangeList);
+
+                    this.analw.Push(newPOIs);
+                }
+
+                // The cancel flag is reset before every raise, so a cancel from an earlier zoom
+                // does not carry over when no handler is attached.
+                anals = false;
+                analt = true;
+                if (this.anamk != null)
+                {
+                    BeforeZoomingXYEventArgs args = new BeforeZoomingXYEventArgs();
+                    args.ByWheel = ByWheel;
+                    args.Cancel = anals;
+                    args.XRanges = newXRangeList;
+                    args.YRanges = newYRangeList;
+                    this.anamk(this, args);
+                    anals = args.Cancel;
+                }
+            }
+
+            private void RaiseAfterZoomingEvents()
+            {
+                analt = true;
+
+                if (this.anabm != null)
+                {
+                    int xAxesCount = (m_listXAxes != null) ? m_listXAxes.Count : 0;
+                    int yAxesCount = (m_listYAxes != null) ? m_listYAxes.Count : 0;
+
+                    List<RangeInfo> xAxesInfo = new List<RangeInfo>(xAxesCount);
+                    List<RangeInfo> yAxesInfo = new List<RangeInfo>(yAxesCount);
+
+                    for (int i = 0; i < xAxesCount; i++)
+                    {
+                        var axis = this.m_listXAxes[i];
+                        if (axis.m_bZoomingEnabled)
+                        {
+                            RangeInfo info = new RangeInfo
+                            {
+                                Axis = axis,
+                                CurrentMin = axis.m_dMinimum,
+                                CurrentMax = axis.m_dMaximum
+                            };
+                            xAxesInfo.Add(info);
+                        }
+                    }
+
+                    for (int i = 0; i < yAxesCount; i++)
+                    {
+                        var axis = this.m_listYAxes[i];
+                        if (axis.m_bZoomingEnabled)
+                        {
+                            RangeInfo info = new RangeInfo
+                            {
+                                Axis = axis,
+                                CurrentMin = axis.m_dMinimum,
+                                CurrentMax = axis.m_dMaximum
+                            };
+                            yAxesInfo.Add(info);
+                        }
+                    }
+
+                    ZoomedXYEventArgs args = new ZoomedXYEventArgs();
+                    args.XRanges = xAxesInfo;
+                    args.YRanges = yAxesInfo;
+                    this.anabm(this, args);
+                    // A handler can suppress the redraw by setting CancelRendering.
+                    analt = !args.CancelRendering;
+                }
+            }
+
+            /// <summary>
+            /// Builds an aspect-locked zoom rectangle on the axes chosen by the aspect-ratio
+            /// settings, then converts its pixel corners into axis values. If either axis list is
+            /// null, all four outputs are zero and the out axes may be null.
+            /// </summary>
+            private void CalculateAspectRatioZoomRanges(int iX1, int iY1, int iX2, int iY2, out double p_dMaxY, out double p_dMinY, out double p_dMinX,
+                out double p_dMaxX, bool p_bLimitInsideGraph, out AxisX xAxis, out AxisY yAxis)
+            {
+                xAxis = m_listXAxes != null ? m_listXAxes[m_zoomPanOptions.m_aspectRatio.m_iXAxisIndex] : null;
+                yAxis = m_listYAxes != null ? m_listYAxes[m_zoomPanOptions.m_aspectRatio.m_iYAxisIndex] : null;
+                if (xAxis is null || yAxis is null)
+                {
+                    p_dMaxY = 0;
+                    p_dMinY = 0;
+                    p_dMinX = 0;
+                    p_dMaxX = 0;
+                    return;
+                }
+                // A drag narrower than two pixels is widened to two, so width and height never
+                // reach zero before they are divided into the aspect ratio. For example, iX1 = 100
+                // and iX2 = 100 become 100 and 102.
+                if (iX2 - 1 <= iX1)
+                {
+                    iX2 = iX1 + 2;
+                }
+                if (iY2 - 1 <= iY1)
+                {
+                    iY2 = iY1 + 2;
+                }
+                RecalculateAxisSelectionConversionRatio();
+                RectangleZoomMode rectangleZoomMode = m_zoomPanOptions.m_rectangleZoomMode;
+                bool bLimitArea = m_zoomPanOptions.m_bRectangleZoomLimitInsideGraph;
+                // The plot area excludes the margins plus one pixel of border on each side. For
+                // example, an 800 pixel image with margins of 50 and 30 gives 800 - 50 - 30 - 2 =
+                // 718.
+                double graphWidth = (double)m_measurementDrawing.m_iImageWidth - (double)m_iMarginLeft - (double)m_iMarginRight - 2.0;
+                double graphHeight = (double)m_measurementDrawing.m_iImageHeight - (double)m_iMarginTop - (double)m_iMarginBottom - 2.0;
+                double aspectRatio = graphWidth / graphHeight;
+                double width = iX2 - iX1;
+                double height = iY2 - iY1;
+                // When zooming about the origin, the rectangle is mirrored around the origin
+                // pixel, so the drag end sets half of the width or height. An origin at x = 300
+                // with a drag end at 340 gives an offset of 40, so iX2 = 340, iX1 = 260 and the
+                // width is 80.
+                if (m_zoomPanOptions.IsZoomAboutOrigin())
+                {
+                    if (rectangleZoomMode != RectangleZoomMode.AboutYAxisZoomOrigin)
+                    {
+                        float xOrigin = xAxis.GetPixelLocationValue(xAxis.m_dZoomOrigin, false, null);
+                        if (xOrigin < analn.m_ptEnd.X)
+                        {
+                            iX2 = (int)analn.m_ptEnd.X;
+                        }
+                        else
+                        {
+                            iX2 = (int)xOrigin;
+                        }
+                        // The offset is taken as an absolute value, so the result is the same
+                        // whichever side of the origin the drag ends on.
+                        int originOffsetX = (int)(xOrigin - analn.m_ptEnd.X);
+                        if (originOffsetX < 0)
+                        {
+                            originOffsetX = -originOffsetX;
+                        }
+                        iX1 = iX2 - 2 * originOffsetX;
+                        width = iX2 - iX1;
+                    }
+                    if (rectangleZoomMode != RectangleZoomMode.AboutXAxisZoomOrigin)
+                    {
+                        float yOrigin = yAxis.GetPixelLocationValue(yAxis.m_dZoomOrigin);
+                        if (yOrigin < analn.m_ptEnd.Y)
+                        {
+                            iY2 = (int)analn.m_ptEnd.Y;
+                        }
+                        else
+                        {
+                            iY2 = (int)yOrigin;
+                        }
+                        // Screen Y grows downward, so the subtraction is the reverse of the X
+                        // case; the absolute value that follows makes the order irrelevant.
+                        int originOffsetY = (int)(analn.m_ptEnd.Y - yOrigin);
+                        if (originOffsetY < 0)
+                        {
+                            originOffsetY = -originOffsetY;
+                        }
+                        iY1 = iY2 - 2 * originOffsetY;
+                        height = iY2 - iY1;
+                    }
+                }
+                // The shorter side is grown to match the plot's aspect ratio, so the rectangle
+                // only ever expands. With a ratio of 2.0 and a 100 x 80 drag, the width becomes
+                // 160 and the height stays 80.
+                if (width < height * aspectRatio)
+                {
+                    width = height * aspectRatio;
+                }
+                else
+                {
+                    height = width / aspectRatio;
+                }
+                // If the grown rectangle is larger than the plot, both sides are scaled down by
+                // the same factor, so the aspect ratio is kept while it is made to fit.
+                if (bLimitArea)
+                {
+                    if (graphWidth < width)
+                    {
+                        double scale = graphWidth / width;
+                        width = graphWidth;
+                        height *= scale;
+                    }
+                    if (graphHeight < height)
+                    {
+                        double scale = graphHeight / height;
+                        height = graphHeight;
+                        width *= scale;
+                    }
+                }
+                switch (rectangleZoomMode)
+                {
+                    case RectangleZoomMode.Horizontal:
+                    case RectangleZoomMode.Vertical:
+                    case RectangleZoomMode.HorizontalAndVertical:
+                        // The rectangle is anchored at the drag start and extends toward the drag
+                        // end, so a drag in any direction keeps the start corner fixed.
+                        if (analn.m_ptStart.X < analn.m_ptEnd.X)
+                        {
+                            iX1 = (int)analn.m_ptStart.X;
+                            iX2 = iX1 + (int)width;
+                        }
+                        else
+                        {
+                            iX2 = (int)analn.m_ptStart.X;
+                            iX1 = iX2 - (int)width;
+                        }
+                        if (analn.m_ptStart.Y < analn.m_ptEnd.Y)
+                        {
+                            iY1 = (int)analn.m_ptStart.Y;
+                            iY2 = iY1 + (int)height;
+                        }
+                        else
+                        {
+                            iY2 = (int)analn.m_ptStart.Y;
+                            iY1 = iY2 - (int)height;
+                        }
+                        break;
+                    case RectangleZoomMode.AboutXAxisZoomOrigin:
+                        // The rectangle is centred horizontally on the X zoom origin; vertically
+                        // it stays anchored at the drag start.
+                        iX1 = (int)(xAxis.GetPixelLocationValue(xAxis.m_dZoomOrigin, false, null) - width / 2.0);
+                        iX2 = iX1 + (int)width;
+                        if (analn.m_ptEnd.Y < analn.m_ptStart.Y)
+                        {
+                            iY2 = (int)analn.m_ptStart.Y;
+                            iY1 = iY2 - (int)height;
+                        }
+                        else
+                        {
+                            iY1 = (int)analn.m_ptStart.Y;
+                            iY2 = iY1 + (int)height;
+                        }
+                        break;
+                    case RectangleZoomMode.AboutYAxisZoomOrigin:
+                        // The rectangle is centred vertically on the Y zoom origin; horizontally
+                        // it stays anchored at the drag start.
+                        iY1 = (int)(yAxis.GetPixelLocationValue(yAxis.m_dZoomOrigin) - height / 2.0);
+                        iY2 = iY1 + (int)height;
+                        if (analn.m_ptEnd.X < analn.m_ptStart.X)
+                        {
+                            iX2 = (int)analn.m_ptStart.X;
+                            iX1 = iX2 - (int)width;
+                        }
+                        else
+                        {
+                            iX1 = (int)analn.m_ptStart.X;
+                            iX2 = iX1 + (int)width;
+                        }
+                        break;
+                    case RectangleZoomMode.AboutXYZoomOrigin:
+                        iX1 = (int)(xAxis.GetPixelLocationValue(xAxis.m_dZoomOrigin, false, null) - width / 2.0);
+                        iX2 = iX1 + (int)width;
+                        iY1 = (int)(yAxis.GetPixelLocationValue(yAxis.m_dZoomOrigin) - height / 2.0);
+                        iY2 = iY1 + (int)height;
+                        break;
+                }
+                // Any rectangle that crosses a plot edge is shifted back inside while its size is
+                // kept. Because the right and bottom checks run after the left and top ones, they
+                // win when the rectangle is larger than the plot.
+                if (bLimitArea)
+                {
+                    if (iX1 < m_iMarginLeft - 1)
+                    {
+                        iX1 = m_iMarginLeft - 1;
+                        iX2 = iX1 + (int)width;
+                    }
+                    if (iY1 < m_iMarginTop + 1)
+                    {
+                        iY1 = m_iMarginTop + 1;
+                        iY2 = iY1 + (int)height;
+                    }
+                    if (m_measurementDrawing.m_iImageWidth - m_iMarginRight - 1 < iX2)
+                    {
+                        iX2 = m_measurementDrawing.m_iImageWidth - m_iMarginRight - 1;
+                        iX1 = iX2 - (int)width;
+                    }
+                    if (m_measurementDrawing.m_iImageHeight - m_iMarginBottom - 1 < iY2)
+                    {
+                        iY2 = m_measurementDrawing.m_iImageHeight - m_iMarginBottom - 1;
+                        iY1 = iY2 - (int)height;
+                    }
+                }
+                // Screen Y points downward, so the top pixel iY1 gives the Y maximum and the
+                // bottom pixel iY2 gives the minimum.
+                xAxis.GetData(iX1, out p_dMinX, false);
+                yAxis.GetData((float)iY1, out p_dMaxY);
+                xAxis.GetData(iX2, out p_dMaxX, false);
+                yAxis.GetData((float)iY2, out p_dMinY);
+            }
+
+            /// <summary>
+            /// Called when margins have changed
+            /// </summary>
+            protected override void HandleMarginsChanged()
+            {
+                base.HandleMarginsChanged();
+                // The segment layout and the selection conversion ratio depend on the margins, so
+                // both are recomputed after the base class has handled the change.
+                analv = GetGraphSegmentInfo();
+                analx = RecalculateAxisSelectionConversionRatio();
+            }
+
+            /// <summary>
+            /// Zooms in by factor.
+            /// </summary>
+            [Description("Zooms in by factor.")]
+            public void ZoomByFactor(PointInt zoomCenterCoord, double zoomFactor, bool zoomX, bool zoomY, bool UseDIP = true)
+            {
+                // Releases the chart lock if this thread can take it, so the zoom below can run.
+                if (MonitorUtils.TryLock(this.m_measurementDrawing, false))
+                {
+                    this.m_measurementDrawing.Unlock();
+                }
+                // Coordinates given in device-independent units are multiplied by the DPI scale to
+                // get device pixels. For example, 100 at a scale of 1.5 becomes 150.
+                if (UseDIP)
+                {
+                    zoomCenterCoord.X = (int)(zoomCenterCoord.X * m_measurementDrawing.m_dDpiScaleX);
+                    zoomCenterCoord.Y = (int)(zoomCenterCoord.Y * m_measurementDrawing.m_dDpiScaleY);
+                }
+                ZoomByFactorOnAxes(zoomCenterCoord, zoomFactor, zoomX, zoomY, false, false);
+                m_zoomPanChangeReason = View2D.ReasonForZoomPanChange.WheelZoom;
+                UnlockChartIfLockedByThisView();
+            }
+        }
+    }
+}

@@ -1,0 +1,925 @@
+using ElvaRo.RenderingDefinitions;
+using ElvaRo.WPF.ChartingMVVM.Axes;
+using ElvaRo.WPF.ChartingMVVM.Maps;
+using ElvaRo.WPF.ChartingMVVM.SeriesXY;
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Windows.Input;
+namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
+{
+    public partial class ViewXY : View2D
+    {
+        /// <summary>
+        /// Calls MouseMove on X axes and figures out if mouse is over them.
+        /// If MouseMove of any of the axes requested redraw, returns true.
+        /// </summary>
+        private bool HandleXAxesMouseInteraction(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, bool interactionEnabled)
+        {
+            if (amtbt == null)
+            {
+                return false;
+            }
+            bool redraw = false;
+            bool dropAllowed = false;
+            bool dropDenied = false;
+            // Primary and secondary X axes.
+            IList<AxisX> xAxes = m_listXAxes;
+            foreach (AxisX axisX in xAxes ?? global::tasph<AxisX>.amsyy)
+            {
+                if (anabz != axisX || axisX.amzbq != UserInteractiveObject.InteractionState.None)
+                {
+                    axisX.anglq(eventArguments, eventType, global::tasnj.amwkd, true, interactionEnabled, false);
+                    // Dragging series around.
+                    if (anaby.amuyx is SeriesBaseXY)
+                    {
+                        SeriesBaseXY series = anaby.amuyx as SeriesBaseXY;
+                        if (series.amzbq == UserInteractiveObject.InteractionState.Drag)
+                        {
+                            // While a series is dragged, each processed axis counts either as a
+                            // target or as a refusal. One accepting axis is enough for the Hand
+                            // cursor, whatever the others say. The series' own amzcp is never a
+                            // target.
+                            if (axisX.m_bAllowSeriesDragDrop && axisX.anfle == AxisXYBase.jvupx.anfmp && axisX != series.amzcp)
+                            {
+                                dropAllowed = true;
+                            }
+                            else
+                            {
+                                dropDenied = true;
+                            }
+                        }
+                    }
+                    if (axisX.amzbq != UserInteractiveObject.InteractionState.None)
+                    {
+                        // This replaces anaby.amuyx, possibly after a series was examined above.
+                        // Later iterations and the cursor choice below then see the axis.
+                        anaby.amuyx = axisX;
+                        redraw = true;
+                        if (axisX.anewa != AxisBase.MouseOverPart.None || axisX.amzbq == UserInteractiveObject.InteractionState.Drag)
+                        {
+                            // Map needs redraw.
+                            if (m_map != null)
+                            {
+                                m_map.andta = true;
+                            }
+                        }
+                    }
+                }
+            }
+            if (dropAllowed)
+            {
+                SetChartCursor(MouseCursors.Hand);
+                redraw = true;
+            }
+            else if (dropDenied)
+            {
+                // dropDenied only comes from a dragged series, but anaby.amuyx may have been
+                // replaced by an axis in the loop. The cursor is therefore chosen by what it holds
+                // now. Nothing here sets redraw.
+                Double2 position = amtbt.amxaz;
+                int x = (int)position.X;
+                int y = (int)position.Y;
+                if (anaby.amuyx is ConstantLine)
+                {
+                    if (amtbt.IsPositionOver(x, y))
+                    {
+                        SetChartCursor(MouseCursors.HSplit);
+                    }
+                }
+                else if (anaby.amuyx is Band)
+                {
+                    if (amtbt.IsPositionOver(x, y))
+                    {
+                        ((anaby.amuyx as Band)).SetProperCursor();
+                    }
+                }
+                else
+                {
+                    UserInteractiveObject interactiveObject = anaby.amuyx as UserInteractiveObject;
+                    if (interactiveObject != null && interactiveObject.amzbq == UserInteractiveObject.InteractionState.Drag)
+                    {
+                        // A dragged series shows the No cursor only when its dragging is disabled.
+                        // Any other dragged object always shows it.
+                        if (interactiveObject is SeriesBaseXY)
+                        {
+                            if ((interactiveObject as SeriesBaseXY).m_bDisableDragging)
+                            {
+                                SetChartCursor(MouseCursors.No);
+                            }
+                        }
+                        else
+                        {
+                            SetChartCursor(MouseCursors.No);
+                        }
+                    }
+                }
+            }
+            return redraw;
+        }
+        /// <summary>
+        /// Occurs when the mouse wheel is rotated.
+        /// Event handling done if event given by chart rendering view contol.
+        /// </summary>
+        /// <returns>
+        /// If there is need to re-render all, returns true, otherwise false.
+        /// </returns>
+        public override bool WheelScrolled(UserInteractiveDeviceEventArgs eventArguments, LanneRen chart)
+        {
+            if (amtbt == null || m_zoomPanOptions == null)
+            {
+                return false;
+            }
+            PointInt position = global::tasnc.amwim(amtbt.amxoj(eventArguments, false), global::tasnn.amutx);
+            // The converted pointer position is kept in amtbt.amxaz. The zoom center below reads
+            // it from there, so it must be stored first.
+            amtbt.amxaz = new Double2(position.X, position.Y);
+            // Wheel action over axes.
+            if (m_zoomPanOptions.m_mouseWheelAction != AxisWheelAction.None)
+            {
+                // A zero Delta counts as negative in this block, so it pans or zooms out. Only the
+                // wheel-zoom block further down skips zero.
+                bool panOnly = m_zoomPanOptions.m_mouseWheelAction == AxisWheelAction.Pan;
+                bool zoomOnly = m_zoomPanOptions.m_mouseWheelAction == AxisWheelAction.Zoom;
+                bool pan = m_zoomPanOptions.m_mouseWheelAction == AxisWheelAction.Pan | m_zoomPanOptions.m_mouseWheelAction == AxisWheelAction.PanAll;
+                bool zoom = m_zoomPanOptions.m_mouseWheelAction == AxisWheelAction.Zoom | m_zoomPanOptions.m_mouseWheelAction == AxisWheelAction.ZoomAll;
+                int x = position.X;
+                int y = position.Y;
+                // Wheel direction.
+                bool deltaPositive = 0d < eventArguments.Delta;
+                // Axes vertical.
+                bool overYAxis = false;
+                // First pass. PanAll and ZoomAll act on every Y axis once the pointer is over any
+                // one of them, so that has to be known before the second loop starts changing
+                // ranges.
+                IList<AxisY> yAxes = m_listYAxes;
+                foreach (AxisY axisY in yAxes ?? global::tasph<AxisY>.amsyy)
+                {
+                    if (axisY.m_bVisible && axisY.m_bUserInteraction && axisY.angpq(x, y))
+                    {
+                        overYAxis = true;
+                        break;
+                    }
+                }
+                yAxes = m_listYAxes;
+                foreach (AxisY axisY in yAxes ?? global::tasph<AxisY>.amsyy)
+                {
+                    if (axisY.m_bVisible && axisY.m_bUserInteraction)
+                    {
+                        if (pan && axisY.m_bPanningEnabled)
+                        {
+                            // Panning goes ahead in only two cases. With Pan, the pointer must be
+                            // over this very axis. With PanAll, it must be over any Y axis. Every
+                            // other case skips to the next axis.
+                            if ((!panOnly || !axisY.angpq(x, y)) && !(!panOnly && overYAxis))
+                            {
+                                continue;
+                            }
+                            PanAxisByWheel(deltaPositive, axisY);
+                            anaby.amuyx = axisY;
+                            // With PanAll the loop goes on, so every pannable Y axis shifts by the
+                            // same step, and the X loop and the wheel handling after it run as
+                            // well. With Pan, the first axis under the pointer ends the call.
+                            if (!panOnly)
+                            {
+                                continue;
+                            }
+                            return true;
+                        }
+                        if (zoom && axisY.m_bZoomingEnabled)
+                        {
+                            // The value under the pointer stays fixed. It is read at pixel y
+                            // within the graph segment before the range changes.
+                            if (zoomOnly && axisY.angpq(x, y) || !zoomOnly && overYAxis)
+                            {
+                                axisY.GetGraphSegmentTopAndHeight(out float segmentTop, out float segmentHeight);
+                                double value = axisY.anfcp(y, segmentTop, segmentHeight);
+                                ZoomYAxisByWheel(deltaPositive, axisY, y, value, segmentTop, segmentHeight);
+                                anaby.amuyx = axisY;
+                                if (zoomOnly)
+                                {
+                                    return true;
+                                }
+                            }
+                        }
+                    }
+                }
+                bool overXAxis = false;
+                // Axes horizontal.
+                IList<AxisX> xAxes = m_listXAxes;
+                foreach (AxisX axisX in xAxes ?? global::tasph<AxisX>.amsyy)
+                {
+                    if (axisX.m_bVisible && axisX.m_bUserInteraction && axisX.angpq(x, y))
+                    {
+                        overXAxis = true;
+                        break;
+                    }
+                }
+                xAxes = m_listXAxes;
+                foreach (AxisX axisX in xAxes ?? global::tasph<AxisX>.amsyy)
+                {
+                    if (axisX.m_bVisible && axisX.m_bUserInteraction)
+                    {
+                        if (pan && axisX.m_bPanningEnabled)
+                        {
+                            if ((!panOnly || !axisX.angpq(x, y)) && !(!panOnly && overXAxis))
+                            {
+                                continue;
+                            }
+                            PanAxisByWheel(deltaPositive, axisX);
+                            anaby.amuyx = axisX;
+                            if (!panOnly)
+                            {
+                                continue;
+                            }
+                            return true;
+                        }
+                        if (zoom && axisX.m_bZoomingEnabled)
+                        {
+                            // With ZoomAll, every zoomable X axis is zoomed around the pointer's x
+                            // once the pointer is over any X axis. With Zoom, only the axis under
+                            // the pointer is zoomed, and then the call returns.
+                            if (zoomOnly && axisX.angpq(x, y) || !zoomOnly && overXAxis)
+                            {
+                                ZoomXAxisByWheel(deltaPositive, axisX, x);
+                                anaby.amuyx = axisX;
+                                if (zoomOnly)
+                                {
+                                    return true;
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+            // Rest handled by base class:
+            base.WheelScrolled(eventArguments, chart);
+            // Zoom shift/ctrl.
+            global::tasnk modifierKeys = amtbt.amxpp();
+            anane(modifierKeys);
+            bool aspectRatioLocked = m_zoomPanOptions.m_aspectRatio.m_aspectRatio != AspectRatios.Off;
+            // Modifier keys pressed with mouse wheel.
+            bool shiftPressed = m_zoomPanOptions.m_bShiftEnabled && (amtbt.amxpp() & global::tasnk.amwkg) != 0;
+            bool ctrlPressed = m_zoomPanOptions.m_bCtrlEnabled && (amtbt.amxpp() & global::tasnk.amwkf) != 0;
+            // Any wheel zooming enabled.
+            if (m_zoomPanOptions.m_mouseWheelZooming != WheelZooming.None && amtbt.amwzt == null && eventArguments.Delta != 0)
+            {
+                // Ctrl alone limits zooming to vertical and Shift alone to horizontal. Both or
+                // neither leave the choice to m_mouseWheelZooming. Each key counts only if its
+                // option is enabled.
+                bool zoomHorizontal = !aspectRatioLocked && (m_zoomPanOptions.m_mouseWheelZooming == WheelZooming.Horizontal || m_zoomPanOptions.m_mouseWheelZooming == WheelZooming.HorizontalAndVertical);
+                // Ctrl-wheel zooms vertically only.
+                if (ctrlPressed && !shiftPressed)
+                {
+                    zoomHorizontal = false;
+                }
+                bool zoomVertical = !aspectRatioLocked && (m_zoomPanOptions.m_mouseWheelZooming == WheelZooming.Vertical || m_zoomPanOptions.m_mouseWheelZooming == WheelZooming.HorizontalAndVertical);
+                // Shift-wheel zooms horizontally only.
+                if (!ctrlPressed && shiftPressed)
+                {
+                    zoomVertical = false;
+                }
+                PointInt zoomCenter = global::tasnc.amwim(amtbt.amxaz, global::tasnn.amutx);
+                // A locked aspect ratio overrides the modifier keys and the zoom setting, so both
+                // directions always zoom together.
+                if (aspectRatioLocked)
+                {
+                    zoomHorizontal = zoomVertical = true;
+                }
+                // Any axis has zooming enabled.
+                if (IsAnyAxisZoomingEnabled())
+                {
+                    if (eventArguments.Delta > 0)
+                    {
+                        // Example: m_dZoomFactor 2 and Delta 120 give 1 + 2 * 120 / 1000 = 1.24.
+                        // Large deltas are capped at 8.
+                        double zoomIn = 1d + m_zoomPanOptions.m_dZoomFactor * (double)eventArguments.Delta / 1000d;
+                        if (zoomIn > 8d)
+                        {
+                            zoomIn = 8d;
+                        }
+                        anapb(zoomCenter, zoomIn, zoomHorizontal, zoomVertical, false, true);
+                        // Setting anabi to amwmd makes angmd report the view as unlocked.
+                        anabi = trkou.amwmd;
+                        return analt;
+                    }
+                    if (eventArguments.Delta < 0)
+                    {
+                        // Example: m_dZoomFactor 2 and Delta -120 give 1 - 0.24 = 0.76. The floor
+                        // of 0.125 keeps the factor positive; Delta -480 would give 0.04 and is
+                        // raised to 0.125.
+                        double zoomOut = 1d - m_zoomPanOptions.m_dZoomFactor * (double)-eventArguments.Delta / 1000d;
+                        if (zoomOut < 0.125d)
+                        {
+                            zoomOut = 0.125d;
+                        }
+                        anapb(zoomCenter, zoomOut, zoomHorizontal, zoomVertical, false, true);
+                        anabi = trkou.amwmd;
+                        return analt;
+                    }
+                }
+            }
+            return false;
+        }
+        /// <summary>
+        /// Checks if any of the AxisX or AxisY objects is set to be zoomed with mouse wheel. 
+        /// </summary>
+        /// <returns>
+        /// True if any of the axes has zooming enabled. Otherwise returns false.
+        /// </returns>
+        private bool IsAnyAxisZoomingEnabled()
+        {
+            IList<AxisX> xAxes = m_listXAxes;
+            foreach (AxisX axisX in xAxes ?? global::tasph<AxisX>.amsyy)
+            {
+                if (axisX.m_bZoomingEnabled == true)
+                {
+                    return true;
+                }
+            }
+            IList<AxisY> yAxes = m_listYAxes;
+            foreach (AxisY axisY in yAxes ?? global::tasph<AxisY>.amsyy)
+            {
+                if (axisY.m_bZoomingEnabled == true)
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+        /// <summary>
+        /// Pans given axis according to mouse wheel rotation.
+        /// </summary>
+        /// <param name="deltaPositive">True if wheel delta is positive.</param>
+        /// <param name="axis">Axis to pan.</param>
+        private void PanAxisByWheel(bool deltaPositive, AxisBase axis)
+        {
+            // A positive delta moves the range toward smaller values. A reversed axis flips this.
+            int direction = deltaPositive ? -1 : 1;
+            if (axis is AxisXYBase)
+            {
+                if ((axis as AxisXYBase).m_bReversed)
+                {
+                    direction = -direction;
+                }
+            }
+            if (axis.m_scaleType == ScaleType.Linear)
+            {
+                // Number axis.
+                double range = axis.m_dMaximum - axis.m_dMinimum;
+                double oldMinimum = axis.m_dMinimum;
+                double oldMaximum = axis.m_dMaximum;
+                AxisX axisX = axis as AxisX;
+                if (axisX != null && axisX.anfiz())
+                {
+                    // Horizontal axis.
+                    int shift = (direction * (amtbt.amwza - m_iMarginLeft - m_iMarginRight - 2) / 100);
+                    // The shift is 1% of the plot width in pixels, truncated. Example: amwza 1000
+                    // with margins 60 and 40 gives 898 / 100 = 8 px. The new limits are the values
+                    // at the margin pixels moved by that shift.
+                    double minimum = axisX.anfjw(m_iMarginLeft + shift);
+                    double maximum = axisX.anfjw(amtbt.amwza - m_iMarginRight + shift);
+                    axis.SetRange(minimum, maximum);
+                }
+                else
+                {
+                    // Vertical axis.
+                    double minimum = axis.m_dMinimum + direction * range / 100d;
+                    // This branch serves Y axes and X axes for which anfiz() is false. The minimum
+                    // moves by 1% of the range and the width stays, so 0..50 becomes 0.5..50.5 or
+                    // -0.5..49.5.
+                    double maximum = minimum + range;
+                    axis.SetRange(minimum, maximum);
+                }
+                // anezm receives the limits from before SetRange, which is why they are captured
+                // first.
+                axis.anezm(oldMinimum, oldMaximum);
+            }
+            else
+            {
+                // Logarithmic axis.
+                double factor = System.Math.Pow(axis.m_dLogBase, direction * 2d);
+                // Both ends are multiplied by the log base squared. On base 10 this moves the
+                // range by two decades: 1..1000 becomes 100..100000 or 0.01..10.
+                double newMinimum = axis.m_dMinimum * factor;
+                double newMaximum = axis.m_dMaximum * factor;
+                // Clamp logarithmic axis.
+                if (newMinimum < axis.m_dZeroLogClamp)
+                {
+                    // Below the clamp, only the minimum is pinned to m_dZeroLogClamp. The maximum
+                    // stays as it is, and neither SetRange nor anezm is called.
+                    axis.m_dMinimum = axis.m_dZeroLogClamp;
+                    return;
+                }
+                // An infinite limit leaves the axis unchanged.
+                if (double.IsInfinity(newMinimum) || double.IsInfinity(newMaximum))
+                {
+                    // Infinity.
+                    return;
+                }
+                double oldMinimum = axis.m_dMinimum;
+                double oldMaximum = axis.m_dMaximum;
+                axis.SetRange(newMinimum, newMaximum);
+                axis.anezm(oldMinimum, oldMaximum);
+            }
+        }
+        /// <summary>
+        /// Zooms given X axis to mouse position of mouse wheel derived event.
+        /// </summary>
+        /// <param name="deltaPositive">True if wheel delta is positive.</param>
+        /// <param name="axis">Axis to zoom.</param>
+        /// <param name="position">Mouse position to keep fixed in graph coordinates while zooming.</param>
+        private void ZoomXAxisByWheel(bool deltaPositive, AxisX axis, int position)
+        {
+            double zoomFactor = m_zoomPanOptions.m_dZoomFactor;
+            double value = 0d;
+            axis.CoordToValue(position, out value, true, false);
+            if (axis.m_scaleType == ScaleType.Linear)
+            {
+                // Number axis.
+                if (!double.IsNaN(value))
+                {
+                    // A NaN value at the pointer means no zoom. m_dZoomFactor is used as a plain
+                    // ratio here, not scaled by the wheel delta, so a factor of 1 changes nothing.
+                    int width = amtbt.amwza - m_iMarginRight - m_iMarginLeft;
+                    int leftDistance = position - m_iMarginLeft;
+                    int rightDistance = amtbt.amwza - m_iMarginRight - position;
+                    if (axis.anfiy(0))
+                    {
+                        // Horizontal.
+                        double newWidth = deltaPositive ? 1d / zoomFactor * width : zoomFactor * width;
+                        // The pointer keeps its place because the new pixel span is split in the
+                        // same left/right proportion. Example: width 800, left margin 50, pointer
+                        // at 450, factor 2 on a positive delta gives newWidth 400, left 250 and
+                        // right 650. The values at those pixels become the range.
+                        int left = (int)(position - newWidth * leftDistance / width);
+                        int right = (int)(position + newWidth * rightDistance / width);
+                        double minimum, maximum;
+                        axis.CoordToValue(left, out minimum, true, false);
+                        axis.CoordToValue(right, out maximum, true, false);
+                        if (!double.IsNaN(minimum) && !double.IsNaN(maximum))
+                        {
+                            // The two values come out in either order depending on axis direction,
+                            // so they are sorted before SetRange.
+                            if (minimum < maximum)
+                            {
+                                axis.SetRange(minimum, maximum);
+                            }
+                            else
+                            {
+                                axis.SetRange(maximum, minimum);
+                            }
+                        }
+                    }
+                    else
+                    {
+                        // Vertical.
+                        double range = axis.m_dMaximum - axis.m_dMinimum;
+                        // The value range is scaled and split around the pointer value in the
+                        // pixel proportions. A reversed axis swaps the two distances.
+                        double newRange = deltaPositive ? 1d / zoomFactor * range : zoomFactor * range;
+                        // Set range.
+                        if (!axis.m_bReversed)
+                        {
+                            axis.SetRange(value - (newRange * leftDistance / width), value + (newRange * rightDistance / width));
+                        }
+                        else
+                        {
+                            axis.SetRange(value - (newRange * rightDistance / width), value + (newRange * leftDistance / width));
+                        }
+                    }
+                }
+            }
+            else if (!double.IsNaN(value))
+            {
+                // Log axis.
+                int leftDistance = position - m_iMarginLeft;
+                int rightDistance = amtbt.amwza - m_iMarginRight - position;
+                double factor = deltaPositive ? 1d / zoomFactor : zoomFactor;
+                // Log axis: the pixel distances from the pointer are scaled and truncated to whole
+                // pixels. The values at those pixels become the limits, swapped on a reversed
+                // axis.
+                double left = factor * leftDistance;
+                double right = factor * rightDistance;
+                double minimum, maximum;
+                axis.CoordToValue(position - (int)left, out minimum, false, false);
+                axis.CoordToValue(position + (int)right, out maximum, false, false);
+                if (!axis.m_bReversed)
+                {
+                    axis.SetRange(minimum, maximum);
+                }
+                else
+                {
+                    axis.SetRange(maximum, minimum);
+                }
+            }
+        }
+        /// <summary>
+        /// Zooms given y-axis to mouse position of mouse wheel derived event.
+        /// </summary>
+        /// <param name="deltaPositive">True if wheel delta is positive.</param>
+        /// <param name="axis">Axis to zoom.</param>
+        /// <param name="position">Mouse position to keep fixed in graph coordinates while zooming.</param>
+        /// <param name="positionValue">Value coord on axis.</param>
+        /// <param name="coordTop">Coordinate of axis line bottom or left end, whichever is greater.</param>
+        /// <param name="coordDistAxisLine">Axis line position (length) measured from coordTop to either positive or negative direction.</param>
+        private void ZoomYAxisByWheel(bool deltaPositive, AxisY axis, float position, double positionValue, float coordTop, float coordDistAxisLine)
+        {
+            double zoomFactor = m_zoomPanOptions.m_dZoomFactor;
+            // Screen y grows downward, so on a normal axis the part below the pointer maps to the
+            // lower limit.
+            double topDistance = position - coordTop;
+            double bottomDistance = coordTop + coordDistAxisLine - position;
+            if (axis.m_scaleType == ScaleType.Linear)
+            {
+                // Number axis.
+                double range = axis.m_dMaximum - axis.m_dMinimum;
+                double newRange = deltaPositive ? 1d / zoomFactor * range : zoomFactor * range;
+                // Set range.
+                if (!axis.m_bReversed)
+                {
+                    // Example: segment top 100, height 400, pointer at 200 and range 0..100, so
+                    // the value is 75. Factor 2 on a positive delta gives newRange 50 and
+                    // distances 100 and 300. The range becomes 75 - 37.5 = 37.5 to 75 + 12.5 =
+                    // 87.5, and 75 is still a quarter of the way down from the top.
+                    axis.SetRange(positionValue - (newRange * bottomDistance / coordDistAxisLine), positionValue + (newRange * topDistance / coordDistAxisLine));
+                }
+                else
+                {
+                    axis.SetRange(positionValue - (newRange * topDistance / coordDistAxisLine), positionValue + (newRange * bottomDistance / coordDistAxisLine));
+                }
+            }
+            else
+            {
+                // Logarithmic axis.
+                double factor = deltaPositive ? 1d / zoomFactor : zoomFactor;
+                // Pixels from position towards the top.
+                double top = factor * topDistance;
+                // Pixels from position towards the bottom.
+                double bottom = factor * bottomDistance;
+                // Log axis: the values at the scaled pixel distances above and below the pointer
+                // become the limits. The lower pixel gives the minimum unless the axis is
+                // reversed.
+                double topValue = axis.anfcp((float)(position - top), coordTop, coordDistAxisLine);
+                double bottomValue = axis.anfcp((float)(position + bottom), coordTop, coordDistAxisLine);
+                if (!axis.m_bReversed)
+                {
+                    axis.SetRange(bottomValue, topValue);
+                }
+                else
+                {
+                    axis.SetRange(topValue, bottomValue);
+                }
+            }
+        }
+        /// <summary>
+        /// Calls MouseMove on map items if mouse is over them.
+        /// </summary>
+        /// <returns>
+        /// If any redrawing needed true is returned.
+        /// </returns>
+        private bool HandleMapMouseMove(UserInteractiveDeviceEventArgs eventArguments)
+        {
+            if (amtbt == null || m_map == null)
+            {
+                return false;
+            }
+            MapItem previousItem = m_map.andth;
+            // The hovered item is cleared before the checks below. An early return therefore
+            // leaves no hovered item without asking for a redraw.
+            m_map.andth = null;
+            // Get position.
+            Double2 position = amtbt.amxaz;
+            int x = (int)position.X;
+            int y = (int)position.Y;
+            // Map mouse interaction.
+            if (!m_map.m_bMouseInteraction)
+            {
+                return false;
+            }
+            // Check if position is over the whole graph area.
+            if (x < m_iMarginLeft ||
+                x > amtbt.amwza - m_iMarginRight ||
+                y < m_iMarginTop ||
+                y > amtbt.amwyz - m_iMarginBottom)
+            {
+                return false;
+            }
+            // Check lines and regions.
+            if (m_map.m_mapType != Map.MapType.Off && anamh != null)
+            {
+                float fx = (float)x;
+                float fy = (float)y;
+                // Iterate through map layers.
+                for (int layer = 0; layer < anamh.Length; layer++)
+                {
+                    // anami is indexed within the bounds of anamh, so it must be at least as long.
+                    // Lower layers win, and within a layer lines are tested before regions. The
+                    // first hit ends the search.
+                    if (anamh[layer] != null || anami[layer] != null)
+                    {
+                        if (anami[layer] != null)
+                        {
+                            for (int lineCount = anami[layer].Length, lineIndex = 0; lineIndex < lineCount; lineIndex++)
+                            {
+                                if (anami[layer][lineIndex] != null)
+                                {
+                                    Line line = anami[layer][lineIndex];
+                                    // Make sure there are parts of polyline.
+                                    if (line.anbap != null)
+                                    {
+                                        // Iterate through line segments.
+                                        for (int segmentCount = line.anbap.Length, segment = 0; segment < segmentCount; segment++)
+                                        {
+                                            // Check for each line segment individually because segments can be overlapping.
+                                            if (amtbt.m_rd.angfy(line.anbap[segment], fx, fy))
+                                            {
+                                                // A hit on a layer whose entry in m_map.andsr is
+                                                // null is ignored, and the search goes on.
+                                                if (m_map.andsr[layer] != null)
+                                                {
+                                                    m_map.andth = line;
+                                                    m_map.m_iMouseOverMapItemLayer = layer;
+                                                    m_map.SetCurrentValue(Map.UserInteractiveDeviceOverMapItemLayerProperty, layer);
+                                                    // Refresh last mouse over draw data.
+                                                    m_map.andti = m_map.andsr[layer];
+                                                    bool fillVisible = false; bool showLine = false;
+                                                    switch (m_map.andti.m_layerType)
+                                                    {
+                                                        case MapLayer.LayerType.Lake:
+                                                            fillVisible = m_map.m_lakeOptions.m_bFillVisible;
+                                                            showLine = m_map.m_lakeOptions.m_bShowLine; break;
+                                                        case MapLayer.LayerType.Land:
+                                                            fillVisible = m_map.m_landOptions.m_bFillVisible;
+                                                            showLine = m_map.m_landOptions.m_bShowLine; break;
+                                                        case MapLayer.LayerType.River:
+                                                            showLine = (m_map.andti as LineLayer).m_lineDrawStyle != Map.DrawStyle.Hidden; break;
+                                                        case MapLayer.LayerType.Road:
+                                                            showLine = (m_map.andti as LineLayer).m_lineDrawStyle != Map.DrawStyle.Hidden; break;
+                                                        case MapLayer.LayerType.Other:
+                                                            fillVisible = m_map.m_otherOptions.m_bFillVisible;
+                                                            showLine = m_map.m_otherOptions.m_bShowLine; break;
+                                                    }
+                                                    // The Individual line draw style turns showLine on,
+                                                    // whatever the switch set.
+                                                    if (m_map.andti is RegionLayer)
+                                                    {
+                                                        if (((m_map.andti as RegionLayer).m_lineDrawStyle == Map.DrawStyle.Individual))
+                                                        {
+                                                            showLine = true;
+                                                        }
+                                                    }
+                                                    else if (m_map.andti is LineLayer && ((m_map.andti as LineLayer).m_lineDrawStyle == Map.DrawStyle.Individual))
+                                                    {
+                                                        showLine = true;
+                                                    }
+                                                    m_map.andtj = fillVisible;
+                                                    m_map.andtk = showLine;
+                                                    // Return which ever object in map is currently under mouse.
+                                                    anaby.amuyx = line;
+                                                    // Map segment hit return true for redraw.
+                                                    return true;
+                                                }
+                                            }
+                                        }
+                                    }
+                                }
+                            }
+                        }
+                        if (anamh[layer] != null)
+                        {
+                            for (int regionCount = anamh[layer].Length, regionIndex = 0; regionIndex < regionCount; regionIndex++)
+                            {
+                                Region region = anamh[layer][regionIndex] as Region;
+                                if (region != null)
+                                {
+                                    // Check if mouse was over region's bounding box first
+                                    if (region.DrawMinX <= fx && fx <= region.DrawMaxX && region.DrawMinY <= fy && fy <= region.DrawMaxY)
+                                    {
+                                        // Check for each RectangleF and optionally Region.
+                                        if (region.andzo != null)
+                                        {
+                                            // The rectangle tests come first. The exact test on
+                                            // andzm runs only for a point inside one of the
+                                            // rectangles in andzo.
+                                            for (int rectIndex = 0; rectIndex < region.andzo.Length; rectIndex++)
+                                            {
+                                                RectangleRD rect = region.andzo[rectIndex];
+                                                if (rect.Left <= fx && fx <= rect.Right && rect.Top <= fy && fy <= rect.Bottom)
+                                                {
+                                                    if (amtbt.m_rd.angfy(region.andzm, fx, fy))
+                                                    {
+                                                        if (m_map.andsr[layer] != null)
+                                                        {
+                                                            m_map.andth = region;
+                                                            m_map.m_iMouseOverMapItemLayer = layer;
+                                                            m_map.SetCurrentValue(Map.UserInteractiveDeviceOverMapItemLayerProperty, layer);
+                                                            // Refresh last mouse over draw data.
+                                                            m_map.andti = m_map.andsr[layer];
+                                                            bool fillVisible = false; bool showLine = false;
+                                                            // River and Road are not listed here. For those
+                                                            // layers, showLine is set only by the Individual
+                                                            // draw style below, and fill stays off.
+                                                            switch (m_map.andti.m_layerType)
+                                                            {
+                                                                case MapLayer.LayerType.Lake:
+                                                                    fillVisible = m_map.m_lakeOptions.m_bFillVisible;
+                                                                    showLine = m_map.m_lakeOptions.m_bShowLine; break;
+                                                                case MapLayer.LayerType.Land:
+                                                                    fillVisible = m_map.m_landOptions.m_bFillVisible;
+                                                                    showLine = m_map.m_landOptions.m_bShowLine; break;
+                                                                case MapLayer.LayerType.Other:
+                                                                    fillVisible = m_map.m_otherOptions.m_bFillVisible;
+                                                                    showLine = m_map.m_otherOptions.m_bShowLine; break;
+                                                            }
+                                                            if (m_map.andti is RegionLayer)
+                                                            {
+                                                                if (((m_map.andti as RegionLayer).m_lineDrawStyle == Map.DrawStyle.Individual))
+                                                                {
+                                                                    showLine = true;
+                                                                }
+                                                            }
+                                                            else if (m_map.andti is LineLayer && ((m_map.andti as LineLayer).m_lineDrawStyle == Map.DrawStyle.Individual))
+                                                            {
+                                                                showLine = true;
+                                                            }
+                                                            m_map.andtj = fillVisible;
+                                                            m_map.andtk = showLine;
+                                                            // Return which ever object in map is currently under mouse.
+                                                            anaby.amuyx = region;
+                                                            // Map segment hit return true for redraw.
+                                                            return true;
+                                                        }
+                                                    }
+                                                }
+                                            }
+                                        }
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+            // If nothing was hit but something was hovered before, the hover target is cleared and
+            // a redraw is requested. Moving between empty places asks for no redraw.
+            if (previousItem != m_map.andth)
+            {
+                // Return which ever object in map is currently under mouse.
+                anaby.amuyx = m_map.andth;
+                return true;
+            }
+            return false;
+        }
+        /// <summary>
+        /// Returns true if ViewXY is in any way locked and requires legit InitializeAxes... call.
+        /// </summary>
+        /// <remarks>
+        /// Some instance variables are initialized only in InitializeAxes... but those variables
+        /// should be considered null-valid and never trusted until API user has called InitializeAxes... method.
+        /// </remarks>
+        internal override bool angmd()
+        {
+            // Any anabi value other than amwmd counts as locked. Pan, PanByTouch and a zooming
+            // wheel step all end by setting amwmd.
+            return anabi != trkou.amwmd;
+        }
+        /// <summary>
+        /// Pans the view by given amounts of pixels.
+        /// </summary>
+        [Description("Pan the view.")]
+        public void Pan(int deltaX, int deltaY)
+        {
+            if (deltaX == 0 && deltaY == 0)
+            {
+                return;
+            }
+            List<AxisX> lax = new List<AxisX>(1);
+            List<AxisY> lay = new List<AxisY>(1);
+            // storeStart is false, so this only collects the axes to pan and records no start
+            // intervals.
+            StoreAxesIntervals(lax, lay, false);
+            anabi = trkou.anabn;
+            ananl();
+            anabi = trkou.anabo;
+            anaoh(deltaX, deltaY, lax, lay, false);
+            anaoi();
+            if (!analu)
+            {
+                // anaop gets copies of the lists. It runs only when analu is false.
+                anaop(new List<AxisX>(lax), new List<AxisY>(lay));
+                anabi = trkou.anabp;
+                anaoj();
+            }
+            // This is reached on every path past the zero-delta check, so the view reports
+            // unlocked again.
+            anabi = trkou.amwmd;
+        }
+        /// <summary>
+        /// Pans view by touch using given touchmove distances.
+        /// </summary>
+        [Description("Pan the view by touch.")]
+        internal void PanByTouch(int x, int y, int deltaX, int deltaY, bool touch, List<AxisX> xAxes, List<AxisY> yAxes)
+        {
+            if (deltaX == 0 && deltaY == 0)
+            {
+                return;
+            }
+            // The touch position is divided by amtbt.amxbu before the graph-area test, while
+            // deltaX and deltaY are passed on as given. A touch outside the graph area pans
+            // nothing.
+            if (!IsPositionOverGraphArea((int)(x / amtbt.amxbu), (int)(y / amtbt.amxbu)))
+            {
+                return;
+            }
+            anabi = trkou.anabn;
+            anabi = trkou.anabo;
+            // Unlike Pan, the caller supplies the axis lists, and no intervals are collected here.
+            anaoh(deltaX, deltaY, xAxes, yAxes, true);
+            anaoi();
+            if (!analu)
+            {
+                anaop(new List<AxisX>(xAxes), new List<AxisY>(yAxes));
+                anabi = trkou.anabp;
+                anaoj();
+            }
+            anabi = trkou.amwmd;
+        }
+        /// <summary>
+        /// Store current axes intervals.
+        /// </summary>
+        internal void StoreAxesIntervals(List<AxisX> xAxes, List<AxisY> yAxes, bool storeStart = false, int x = 0, int y = 0)
+        {
+            // The lists are appended to, never cleared.
+            if (storeStart)
+            {
+                anank(x, y, storeStart);
+            }
+            // When analf or anale is set, only those axes are collected, regardless of
+            // m_bPanningEnabled. aneyb and aneyc are not stored for them.
+            if (analf != null || anale != null)
+            {
+                if (analf != null)
+                {
+                    if (storeStart)
+                    {
+                        analf.anflk = analf.m_dMinimum;
+                        analf.anfll = analf.m_dMaximum;
+                        analf.amzbv = x;
+                        analf.amzbw = y;
+                    }
+                    xAxes.Add(analf);
+                }
+                if (anale != null)
+                {
+                    if (storeStart)
+                    {
+                        anale.anflk = anale.m_dMinimum;
+                        anale.anfll = anale.m_dMaximum;
+                        anale.amzbv = x;
+                        anale.amzbw = y;
+                    }
+                    yAxes.Add(anale);
+                }
+                return;
+            }
+            // Primary and secondary X axes.
+            IList<AxisX> listXAxes = m_listXAxes;
+            foreach (AxisX axisX in listXAxes ?? global::tasph<AxisX>.amsyy)
+            {
+                // Every axis gets its start interval recorded, but only panning-enabled axes are
+                // added to the lists.
+                if (storeStart)
+                {
+                    axisX.anflk = axisX.m_dMinimum;
+                    axisX.anfll = axisX.m_dMaximum;
+                    axisX.aneyb = axisX.m_dMinimum;
+                    axisX.aneyc = axisX.m_dMaximum;
+                    axisX.amzbv = x;
+                    axisX.amzbw = y;
+                }
+                if (axisX.m_bPanningEnabled)
+                {
+                    xAxes.Add(axisX);
+                }
+            }
+            IList<AxisY> listYAxes = m_listYAxes;
+            foreach (AxisY axisY in listYAxes ?? global::tasph<AxisY>.amsyy)
+            {
+                if (storeStart)
+                {
+                    axisY.anflk = axisY.m_dMinimum;
+                    axisY.anfll = axisY.m_dMaximum;
+                    axisY.aneyb = axisY.m_dMinimum;
+                    axisY.aneyc = axisY.m_dMaximum;
+                    axisY.amzbv = x;
+                    axisY.amzbw = y;
+                }
+                if (axisY.m_bPanningEnabled)
+                {
+                    yAxes.Add(axisY);
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,966 @@
+using System;
+using System.Collections;
+using System.Runtime.Serialization;
+using System.Windows;
+using System.Windows.Controls;
+using System.Collections.Generic;
+using System.Windows.Threading;
+using System.ComponentModel;
+using ElvaRo.RenderingEngine;
+using ElvaRo.WPF.ChartingMVVM.Managers.InfoManagers;
+using ElvaRo.WPF.ChartingMVVM.Axes;
+using ElvaRo.WPF.ChartingMVVM.SeriesXY;
+using ElvaRo.WPF.ChartingMVVM.TypeConverters;
+using ElvaRo.WPF.ChartingMVVM.Annotations;
+using ElvaRo.WPF.ChartingMVVM.EventMarkers;
+using ElvaRo.WPF.ChartingMVVM.Maps;
+using ElvaRo.WPF.ChartingMVVM.Miscellaneous;
+using ElvaRo.WPF.ChartingMVVM.Managers.ZoomPan;
+
+ 
+using ElvaRo.WPF.ChartingMVVM.DataCursors;
+using System.Windows;
+using System.Windows.Markup;
+using ElvaRo.WPF.ChartingMVVM.Managers.InfoManagers;
+using ElvaRo.WPF.ChartingMVVM.ViewOptions;
+
+ 
+
+using ElvaRo.WPF.ChartingMVVM.TypeConverters;
+using System.ComponentModel;
+using System.Windows;
+using System.Collections.Generic;
+
+namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
+{
+    public partial class ViewXY : View2D
+    {
+
+
+        [Description("Gets graph segment info.")]
+        public GraphSegmentInfo GetGraphSegmentInfo()
+        {
+            GraphSegmentInfo info = new ();
+            // Every early return hands back a default info object with no segment arrays filled
+            // in. Callers must handle that object when there is no chart or no Y-axes.
+            if (m_chart == null)
+            {
+              return info;
+            }
+
+            if (m_listYAxes == null)
+            {
+                return info;
+            }
+
+            if (m_listYAxes.Count < 1)
+            {
+                return info;
+            }
+
+            // Get segment count.
+
+            int gap = 20;
+            // These defaults apply when no axis layout object is set. That case is treated as
+            // Layered with a 20 pixel gap and auto-shrink on.
+            YAxesLayout layout = YAxesLayout.Layered;
+            bool autoShrink = true;
+            Int32 iYASegInAxisLayout = 0;
+            if (m_axisLayout != null)
+            {
+                gap = m_axisLayout.m_iSegmentsGap;
+                layout = m_axisLayout.m_YAxesLayout;
+                autoShrink = m_axisLayout.m_bAutoShrinkSegmentsGap;
+                if (m_axisLayout.m_listYAxisSegments != null)
+                {
+                    iYASegInAxisLayout = m_axisLayout.m_listYAxisSegments.Count;
+                }
+            }
+
+            // The layout overrides the count taken from the axis layout. Stacked gives one segment
+            // per Y-axis and Layered always gives one. Segmented keeps the number of entries in
+            // the layout's segment list.
+            if (layout == YAxesLayout.Stacked)
+            {
+                iYASegInAxisLayout = m_listYAxes.Count;
+            }
+            else if (layout == YAxesLayout.Layered)
+            {
+                iYASegInAxisLayout = 1;
+            }
+
+            int yaCount = 0;
+            // Usable plot height: chart height minus top and bottom margins, less one more pixel
+            // at each edge. Example: height 600, margins 40 and 30 give 528.
+            info.GraphHeight = m_chart.m_Height - m_iMarginBottom - m_iMarginTop - 2;
+            // The first segment starts one pixel below the top margin. This is only a default;
+            // later steps overwrite it when any segment tops exist.
+            info.FirstSegmentTop = m_iMarginTop + 1;
+
+            foreach (var ya in m_listYAxes)
+            {
+                yaCount++;
+            }
+
+            info.SegmentCount = 1;
+            // In Layered layout each Y-axis still reports its own top and bottom, so there is one
+            // entry per axis even though the axes share a single segment.
+            if (layout == YAxesLayout.Layered)
+            {
+                info.SegmentCount = yaCount;
+                info.SegmentTops = new float[info.SegmentCount];
+                info.SegmentBottoms = new float[info.SegmentCount];
+                for (int i = 0; i < info.SegmentCount; i++)
+                {
+                    info.SegmentTops[i] = m_listYAxes[i].m_fTop;
+                    info.SegmentBottoms[i] = info.SegmentTops[i] + m_listYAxes[i].m_iHeight;
+                }
+            }
+            else if( ( (layout == YAxesLayout.Segmented) && (iYASegInAxisLayout <= 1) ) || 
+                       ( (layout == YAxesLayout.Stacked) && (yaCount <= 1) ) )
+            {
+                // A count of zero here means Segmented layout with an empty segment list. The top
+                // then falls back to just below the top margin, not to the axis top.
+                if (iYASegInAxisLayout == 0)
+                {
+                    info.SegmentTops = new float[] { m_iMarginTop + 1 };
+                }
+                else
+                {
+                    info.SegmentTops = new float[] { m_listYAxes[0].m_fTop };
+                }
+                // The bottom is measured from FirstSegmentTop, which is still the margin-based
+                // default at this point. It is not measured from the top chosen just above, and it
+                // uses the first axis height in both cases.
+                info.SegmentBottoms = new float[] { info.FirstSegmentTop + m_listYAxes[0].m_iHeight };
+            }
+            else if (layout == YAxesLayout.Stacked)
+            {
+                int gapsCount = yaCount - 1;
+                float totalMarginDistance = gap * gapsCount;
+
+                // This checks whether the full gaps would leave each stacked segment at one pixel
+                // or less. Example: height 100, 3 axes, gap 20 leaves (100 - 40) / 3 = 20 per
+                // segment, so nothing shrinks.
+                if ((MathRoutines.RoundToInt((info.GraphHeight - totalMarginDistance) / yaCount) <= 1) && autoShrink)
+                {
+                    // This walks the gap down until each segment would be taller than one pixel.
+                    // The loop changes no state that is used later.
+                    for (int i = gap - 1; i >= 0; i--)
+                    {
+                        float currentMargin = gapsCount * i;
+                        if ((info.GraphHeight - currentMargin) / yaCount > 1)
+                        {
+                            break;
+                        }
+                    }
+                }
+
+                info.SegmentCount = yaCount;
+                info.SegmentTops = new float[info.SegmentCount];
+                info.SegmentBottoms = new float[info.SegmentCount];
+                for (int i = 0; i <= info.SegmentCount - 1; i++)
+                {
+                    info.SegmentTops[i] = m_listYAxes[i].m_fTop;
+                    info.SegmentBottoms[i] = info.SegmentTops[i] + m_listYAxes[i].m_iHeight;
+                }
+            }
+            else if (layout == YAxesLayout.Segmented)
+            {
+                info.SegmentCount = iYASegInAxisLayout;
+                info.SegmentTops = new float[iYASegInAxisLayout];
+                info.SegmentBottoms = new float[iYASegInAxisLayout];
+                for (int i = 0; i < iYASegInAxisLayout; i++)
+                {
+                    // Segmented tops and heights come straight from the layout's segment list.
+                    // That list must hold at least as many entries as the count taken above.
+                    info.SegmentTops[i] = m_axisLayout.m_listYAxisSegments[i].m_iTop;
+                      info.SegmentBottoms[i] = 
+                        info.SegmentTops[i] + m_axisLayout.m_listYAxisSegments[i].m_iHeight;
+                }
+                info.FirstSegmentTop = m_axisLayout.m_listYAxisSegments[0].m_iTop;
+            }
+
+            // The first segment top is synced to the first array entry whenever one exists. This
+            // overrides the margin default and the Segmented assignment above.
+            if (info.SegmentTops.Length != 0)
+            {
+                info.FirstSegmentTop = info.SegmentTops[0];
+            }
+
+            return info;
+        }
+
+
+        [Description("View autoscale. Fits all axes so that all series data is shown.")]
+        public void ZoomToFit()
+        {
+            if (m_chart == null)
+            {
+                return;
+            }
+
+            // Reset the data fit status.
+            m_chart.ResetFitStatusForAxes();
+
+            FreeAxesAndSeriesDrawData(false);
+
+            // An active map takes priority. The view is fitted to the map's own bounds and series
+            // data is not used. Animation is suppressed for this fit.
+            if( m_map != null && m_map.m_mapType != MapType.NoMap )
+            {
+                double xMin = m_map.m_fMapXMinimum;
+                double xMax = m_map.m_fMapXMaximum;
+                double yMin = m_map.m_fMapYMinimum;
+                double yMax = m_map.m_fMapYMaximum;
+                m_map.m_bIgnoreAnimation = true;
+                m_map.Fit(xMin, yMin, xMax, yMax);
+            }
+            else if (m_zoomPanOptions.m_aspectRatio.m_aspectRatio == ViewAspectRatio.NoCorrection)
+            {
+                // X-axes.
+
+                if (m_listXAxes != null)
+                {
+                    foreach (AxisX axisX in m_listXAxes)
+                    {
+                        // Axes with no fit data first reconnect to the series list, so the fit
+                        // sees the series assigned to them.
+                        if (axisX.m_seriesFitData == null)
+                        {
+                            axisX.HandleConnectionsToSeriesList(this);
+                        }
+                        bool dm;
+                        axisX.Fit(out dm, false);
+                    }
+                }
+                // Y-axes.
+
+                if (m_listYAxes != null)
+                {
+                    foreach (AxisY axisY in m_listYAxes)
+                    {
+                        bool dm;
+                        bool IgnoreZerosInLogFit = m_zoomPanOptions.m_bIgnoreZerosInLogFit;
+                        if (axisY.m_seriesFitData == null)
+                        {
+                            axisY.HandleConnectionsToSeriesList(this);
+                        }
+                        axisY.Fit(true, 0, m_zoomPanOptions.m_iViewFitYMarginPixels, out dm,false, IgnoreZerosInLogFit,false,0,0);
+
+                    }
+                }
+            }
+            else if (m_zoomPanOptions.m_aspectRatio.m_aspectRatio != ViewAspectRatio.NoCorrection)
+            {
+                AspectRatioOptions aro = m_zoomPanOptions.m_aspectRatio;
+                // If either configured axis index is out of range, the view is only refreshed and
+                // the ranges stay as they are. The label locator update is skipped in that case.
+                if (aro.m_iXAxisIndex < 0 || ((m_listXAxes != null ? m_listXAxes.Count : 0) <= aro.m_iXAxisIndex) || aro.m_iYAxisIndex < 0 || ((m_listYAxes != null ? m_listYAxes.Count : 0) <= aro.m_iYAxisIndex))
+                {
+                    this.m_chart.Refresh(true);
+                    return;
+                }
+                AxisX axisX = m_listXAxes != null ? m_listXAxes[aro.m_iXAxisIndex] : null;
+                AxisY axisY = m_listYAxes != null ? m_listYAxes[aro.m_iYAxisIndex] : null;
+                bool dm;
+                bool IgnoreZerosInLogFit = m_zoomPanOptions.m_bIgnoreZerosInLogFit;
+                // Both axes are fitted first. Their fitted ranges are then widened below so that
+                // one data unit has the same screen length on X and Y, scaled by the chosen ratio.
+                axisX.Fit(out dm, true);
+                axisY.Fit(true, 0, m_zoomPanOptions.m_iViewFitYMarginPixels, out dm, true, IgnoreZerosInLogFit,false,0,0);
+                double axisYmid = (axisY.m_dMaximum + axisY.m_dMinimum) / 2;
+                
+                // Physical width-to-height ratio of the plot area in pixels. Example: 800 wide by
+                // 400 high gives 2.
+                double aPhysical = (double)(m_chart.m_Width - m_iMarginLeft - m_iMarginRight) / (double)(m_chart.m_Height - m_iMarginTop - m_iMarginBottom);
+                ViewAspectRatio viewAspectRatio = aro.m_aspectRatio;
+                if (viewAspectRatio == ViewAspectRatio.Manual)
+                {
+                    // A manual ratio multiplies the physical ratio. Example: manual 0.5 with
+                    // physical 2 gives 1.
+                    aPhysical = aro.m_dManualAspectRatioWH * aPhysical;
+                }
+                else if (viewAspectRatio == ViewAspectRatio.AutoLatitude)
+                {
+                    aPhysical = Map.AutoLatitudeCorrectAspectRatio(aPhysical, axisYmid);
+                }
+                // Ranges only ever grow from the fitted ones, so all data stays visible. Example:
+                // X range 10, Y range 10 with ratio 2 gives X 20 and Y 10.
+                double aRange = axisX.m_dMaximum - axisX.m_dMinimum;
+                double bRange = axisY.m_dMaximum - axisY.m_dMinimum;
+                double midPoint = (axisX.m_dMaximum + axisX.m_dMinimum) / 2;
+                double newRangeX = aRange;
+                double newRangeY = bRange;
+                if (aPhysical < 1)
+                {
+                    newRangeY = aRange / aPhysical;
+                }
+                else
+                {
+                    newRangeX = bRange * aPhysical;
+                }
+                // These two checks make sure neither axis ends up narrower than its fitted range.
+                // Each time, the other range is scaled again to keep the ratio.
+                if (newRangeY < bRange)
+                {
+                    newRangeY = bRange;
+                    newRangeX = newRangeY *  aPhysical;
+                }
+                if (newRangeX < aRange)
+                {
+                    newRangeX = aRange;
+                    newRangeY = newRangeX /  aPhysical;
+                }
+                // Both axes stay centred on their fitted midpoints. Only the minimum is written
+                // here; the maximum is not set in this method.
+                axisX.m_dMinimum = midPoint - newRangeX / 2;
+                axisX.SetCurrentValue(AxisX.MinimumProperty, axisX.m_dMinimum);
+                axisY.m_dMinimum = axisYmid - newRangeY / 2;
+                axisY.SetCurrentValue(AxisY.MinimumProperty, axisY.m_dMinimum);
+            }
+            if (m_autoLabelLocator != null)
+            {
+                m_autoLabelLocator.UpdateIfCanChangeBibTitles();
+            }
+            this.m_chart.Refresh(true);
+        }
+
+        public IList<AxisY> GetYAxesInSegment(int segmentIndex)
+        {
+            if (m_axisLayout == null)
+            {
+                // With no layout, or in Layered layout, every Y-axis belongs to every segment. The
+                // segment index is then ignored and the live list is returned, not a copy.
+                return m_listYAxes;
+            }
+            if (m_axisLayout.m_YAxesLayout == YAxesLayout.Layered)
+            {
+                return m_listYAxes;
+            }
+            if (m_axisLayout.m_YAxesLayout == YAxesLayout.Stacked)
+            {
+                List<AxisY> list = new List<AxisY>();
+                // In Stacked layout, segment i holds only Y-axis i. An index out of range gives an
+                // empty list.
+                if (segmentIndex >= 0)
+                {
+                    if (segmentIndex < (m_listYAxes != null ? m_listYAxes.Count : 0))
+                    {
+                        list.Add(m_listYAxes[segmentIndex]);
+                    }
+                }
+                return list;
+            }
+            if (m_axisLayout.m_YAxesLayout == YAxesLayout.Segmented)
+            {
+                List<AxisY> list = new List<AxisY>();
+                if (m_listYAxes != null)
+                {
+                    foreach (AxisY yaxis in m_listYAxes)
+                    {
+                        // In Segmented layout, axes are matched by their own segment index. A
+                        // negative index gives an empty list.
+                        if (segmentIndex >= 0 && yaxis.m_iSegmentIndex == (Int32)segmentIndex)
+                        {
+                            list.Add(yaxis);
+                        }
+                    }
+                }
+                return list;
+            }
+            // A null result means the layout value matched none of the known layouts.
+            return null;
+        }
+
+        internal void ClearHighlights()
+        {
+            if (m_listXAxes != null)
+            {
+                foreach (AxisX axX in m_listXAxes)
+                {
+                    if (axX.m_triggering != null)
+                    {
+                        // Both highlight resources are released before the fields are set to null,
+                        // so the next highlight creates new ones.
+                        SafeRelease(axX.m_triggering.m_rectHighlightHooker);
+                        SafeRelease(axX.m_triggering.m_lineHighlightHooker);
+                        axX.m_triggering.m_rectHighlightHooker = null;
+                        axX.m_triggering.m_lineHighlightHooker = null;
+                    }
+                }
+            }
+        }
+
+        public List<PersistentSeriesRenderingLayerBase> GetPersistentSeriesRenderingLayers()
+        {
+            return m_listPersistentSeriesRenderingLayers;
+        }
+
+        /// <summary>
+        /// Frees the vertex collections of all series.
+        /// </summary>
+        internal override void FreeSeriesDrawData()
+        {
+            base.FreeSeriesDrawData();
+
+            IList<SeriesBaseXY> seriesList = GetAll2DSeries();
+
+            foreach (SeriesBaseXY serie in seriesList)
+            {
+                serie.FreeVertexCollection();
+            }
+        }
+
+        internal void FreeAxisDrawData(AxisBase axis)
+        {
+            if (axis is AxisY yAxis)
+            {
+                yAxis.FreeDrawData();
+            }
+            else if (axis is AxisX xAxis)
+            {
+                xAxis.FreeDrawData();
+            }
+        }
+
+        internal override void FreeAxesDrawData()
+        {
+            if (m_listYAxes != null)
+            {
+                foreach (var yAxis in m_listYAxes)
+                {
+                    yAxis.FreeDrawData();
+                }
+            }
+            if (m_listXAxes != null)
+            {
+                foreach (var xAxis in m_listXAxes)
+                {
+                    xAxis.FreeDrawData();
+                }
+            }
+            if (m_chart != null)
+            {
+                // Freed axis geometry only gets redrawn if the view is marked dirty.
+                m_chart.m_bIsViewRenderDirty = true;
+            }
+        }
+        internal void ModifyGDIZoomRectDataSize(ModifiedGDIZoomRectangleStatus status)
+        {
+            this.m_modifiedGDIZoomRectStatus = status;
+            this.FreeDrawData();
+            if (m_chart != null)
+            {
+                // Rendering sources are released only when the renderer is a RenderingEngineBase.
+                // Released indices are set to -1 so they are not released twice.
+                if (m_chart.m_rd is RenderingEngineBase renderingEngineBase && this.m_listPersistentSeriesRenderingLayers != null)
+                {
+                    foreach (PersistentSeriesRenderingLayerBase l in this.m_listPersistentSeriesRenderingLayers)
+                    {
+                        if (l.m_iGdiZoomPatternLineRenderingSourceIndex >= 0)
+                        {
+                            renderingEngineBase.ReleaseSourceIndex(l.m_iGdiZoomPatternLineRenderingSourceIndex);
+                            l.m_iGdiZoomPatternLineRenderingSourceIndex = -1;
+                        }
+                        // A layer's main source is released only while the zoom rectangle is
+                        // resized during a mouse drag. The GDI zoom pattern source is always
+                        // released.
+                        if (status == ModifiedGDIZoomRectangleStatus.ModifiedSizeWhileMouseDrag && l.m_iSourceIndex >= 0)
+                        {
+                            renderingEngineBase.ReleaseSourceIndex(l.m_iSourceIndex);
+                            l.m_iSourceIndex = -1;
+                        }
+                    }
+                }
+            }
+        }
+        internal override void FreeDrawData()
+        {
+            FreeBarSeriesDrawData();
+            // Chart event marker resources, and persistent layers, are freed only while the zoom
+            // rectangle size changes during a mouse drag.
+            FreeAxesAndSeriesDrawData(this.m_modifiedGDIZoomRectStatus == ModifiedGDIZoomRectangleStatus.ModifiedSizeWhileMouseDrag);
+            FreeAnnotationDrawData(this.m_modifiedGDIZoomRectStatus);
+            if (m_listLegendBoxes != null)
+            {
+                foreach (LegendBoxXY box in m_listLegendBoxes)
+                {
+                    if (box != null)
+                    {
+                        box.FreeDrawData();
+                    }
+                }
+            }
+            if (m_zoomPanOptions != null)
+            {
+                m_zoomPanOptions.ModifyGDIZoomRectDataSize();
+            }
+            if (m_listCursors != null)
+            {
+                foreach (LineSeriesCursor cursor in m_listCursors)
+                {
+                    if (cursor.m_serieLabelHookers != null)
+                    {
+                        cursor.m_serieLabelHookers.Dispose();
+                        cursor.m_serieLabelHookers = null;
+                    }
+                }
+            }
+            if (this.m_dataCursor != null)
+            {
+                this.m_dataCursor.FreeDrawData(this.m_modifiedGDIZoomRectStatus);
+            }
+            this.FreeAndClearPersistentSeriesRenderingModificationLayers(this.m_modifiedGDIZoomRectStatus == ModifiedGDIZoomRectangleStatus.ModifiedSizeWhileMouseDrag);
+            base.FreeDrawData();
+        }
+
+        protected override void FreeZoomDrawData()
+        {
+            if (this.m_zoomPanOptions != null)
+            {
+                if (this.m_zoomPanOptions.ZoomOutRectFill != null)
+                {
+                    this.m_zoomPanOptions.ZoomOutRectFill.ModifyGDIZoomRectDataSize();
+                }
+                if (this.m_zoomPanOptions.ZoomRectFill != null)
+                {
+                    this.m_zoomPanOptions.ZoomRectFill.ModifyGDIZoomRectDataSize();
+                }
+            }
+            base.FreeZoomDrawData();
+        }
+        internal void FreeBarSeriesDrawData()
+        {
+            // Free bar series data.
+            if (m_listBarSeries != null)
+            {
+                foreach (BarSeries barSeries in m_listBarSeries)
+                {
+                    barSeries.FreeDrawData(false);
+                }
+            }
+            if (m_autoLabelLocator != null)
+            {
+                m_autoLabelLocator.m_bRecalculate = true;
+            }
+        }
+        internal override void FreeAxesAndSeriesDrawData(bool includeChartEventMarkers = false)
+        {
+            // Free series data.
+            foreach (SeriesBaseXY series in this.GetAll2DSeries())
+            {
+                if (series != null)
+                {
+                    series.FreeDrawData(includeChartEventMarkers);
+                }
+            }
+            if (m_autoLabelLocator != null)
+            {
+                if (m_autoLabelLocator.m_LabelLocatorJob != null)
+                {
+                    // A running label locator job is stopped before its inputs are freed.
+                    // Recalculation is then flagged further below.
+                    m_autoLabelLocator.StopLabelLocatorJobThread();
+                }
+            }
+            // Free mark tick drawing data.
+            if (m_lineMarkTickVerticalSegments != null)
+            {
+                foreach (var ilinedraw in this.m_lineMarkTickVerticalSegments)
+                {
+                    // Tick segments are disposed before the lists are cleared, so no cleared item
+                    // is left undisposed.
+                    ilinedraw.Dispose();
+                }
+            }
+            if (m_lineMarkTickHorizontalSegments != null)
+            {
+                foreach (var ilinedraw in this.m_lineMarkTickHorizontalSegments)
+                {
+                    ilinedraw.Dispose();
+                }
+            }
+            if (m_lineMarkTickVerticalSegments != null)
+            {
+                m_lineMarkTickVerticalSegments.Clear();
+            }
+            if (m_lineMarkTickHorizontalSegments != null)
+            {
+                m_lineMarkTickHorizontalSegments.Clear();
+            }
+
+            if (this.m_chart != null)
+            {
+                this.m_chart.m_bIsViewRenderDirty = true;
+            }
+
+            if (m_autoLabelLocator != null)
+            {
+                m_autoLabelLocator.m_bRecalculate = true;
+            }
+
+            // Free ChartEventMarkers.
+            if (m_listChartEventMarkers != null)
+            {
+                foreach (ChartEventMarker cem in m_listChartEventMarkers)
+                {
+                    cem.FreeDrawData(false);
+                }
+            }
+            if (includeChartEventMarkers)
+            {
+                // The shared chart event rectangles are released only when the caller asks for
+                // marker data to be included. Freeing the individual markers does not release
+                // them.
+                SafeRelease(ref m_rectangle_ChartEvents);
+                SafeRelease(ref m_rectangle_ChartEventsBackdrop);
+                SafeRelease(ref m_rectangleText_ChartEventsDate);
+                SafeRelease(ref m_rectangleText_ChartEventsDateBackdrop);
+            }
+        }
+        internal void FreeAnnotationDrawData(ModifiedGDIZoomRectangleStatus status)
+        {
+            if (m_listAnnotations != null)
+            {
+                foreach (AnnotationXY annotationXY in m_listAnnotations)
+                {
+                    annotationXY.FreeDrawData(status);
+                }
+            }
+        }
+
+        private void FreeAxisDrawData(AxisY yAxis)
+        {
+            foreach (SeriesBaseXY series in this.GetSeriesOfAxisY(yAxis))
+            {
+                series.FreeDrawData(false);
+            }
+            if (m_chart != null)
+            {
+                m_chart.m_bIsViewRenderDirty = true;
+            }
+            if (m_autoLabelLocator != null)
+            {
+                m_autoLabelLocator.m_bRecalculate = true;
+            }
+        }
+        private void FreeAxisDrawData(AxisX xAxis, bool mayContainShiftable)
+        {
+            foreach (SeriesBaseXY series in this.GetSeriesOfAxisX(xAxis))
+            {
+                // Realtime-shiftable series keep their draw data when the caller says shiftable
+                // series may be present. Presumably this lets their existing geometry be reused.
+                if (series is IRealtimeShiftable && mayContainShiftable)
+                {
+                    continue;
+                }
+                else
+                {
+                    series.FreeDrawData(false);
+                }
+            }
+
+            if (m_chart != null)
+            {
+                m_chart.m_bIsViewRenderDirty = true;
+            }
+            if (m_autoLabelLocator != null)
+            {
+                m_autoLabelLocator.m_bRecalculate = true;
+            }
+        }
+
+
+        protected RectangleZoomMode GetValidZoomDirection()
+        {
+            RectangleZoomMode rectangleZoomMode = m_zoomPanOptions.m_rectangleZoomMode;
+            // Aspect correction needs both axes to change together. Any one-direction rectangle
+            // zoom is therefore turned into a zoom in both directions.
+            if (m_zoomPanOptions.m_aspectRatio.m_aspectRatio != ViewAspectRatio.NoCorrection && rectangleZoomMode
+            != RectangleZoomMode.HorizontalAndVertical)
+            {
+                rectangleZoomMode = RectangleZoomMode.HorizontalAndVertical;
+            }
+            return rectangleZoomMode;
+        }
+
+        [Description("Get list of series having the given Y-axis assigned.")]
+        public IList<SeriesBaseXY> GetSeriesOfAxisY(AxisY axisY)
+        {
+            // Capacity is set to the series estimate plus 4 to avoid growing the list during
+            // collection.
+            List<SeriesBaseXY> seriesGot = new ( m_iSeriesCapacityEstimate + 4 );
+            IList<SeriesBaseXY> seriesList = this.GetAll2DSeries();
+            foreach (SeriesBaseXY series in seriesList)
+            {
+                if (series != null)
+                {
+                    // A series with no axis reconnects before it is compared, so series not yet
+                    // bound are still matched.
+                    if (series.m_axisY == null)
+                    {
+                        series.HandleConnectionsToSeriesList(this);
+                    }
+                    if (series.m_axisY == axisY)
+                    {
+                        seriesGot.Add(series);
+                    }
+                }
+            }
+            return seriesGot;
+        }
+
+        [Description("Get list of series having the given X-axis assigned.")]
+        public IList<SeriesBaseXY> GetSeriesOfAxisX(AxisX axisX)
+        {
+            List<SeriesBaseXY> seriesGot = new ();
+            IList<SeriesBaseXY> seriesList = this.GetAll2DSeries();
+            foreach (SeriesBaseXY series in seriesList)
+            {
+                if (series != null)
+                {
+                    if (series.m_axisX == null)
+                    {
+                        series.HandleConnectionsToSeriesList(this);
+                    }
+                    if (series.m_axisX == axisX)
+                    {
+                        seriesGot.Add(series);
+                    }
+                }
+            }
+            return seriesGot;
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            // The render cache is cleared even when not disposing.
+            if (m_renderDataCache != null)
+            {
+                m_renderDataCache.Clear();
+            }
+            if (disposing)
+            {
+                m_zoomPanGDIDrawData = null;
+                if (this.m_listBands != null)
+                {
+                    m_listBands.DisposeAllAndClear<Band>();
+                }
+                if (this.m_listAreaSeries != null)
+                {
+                    m_listAreaSeries.DisposeAllAndClear<AreaSeries>();
+                }
+                if (this.m_listBarSeries != null)
+                {
+                    m_listBarSeries.DisposeAllAndClear<BarSeries>();
+                }
+                if (this.m_listConstantLineSeries != null)
+                {
+                    m_listConstantLineSeries.DisposeAllAndClear<ConstantLine>();
+                }
+                if (this.m_listFreeformPointLineSeries != null)
+                {
+                    m_listFreeformPointLineSeries.DisposeAllAndClear<FreeformPointLineSeries>();
+                }
+                if (this.m_listHighLowSeries != null)
+                {
+                    m_listHighLowSeries.DisposeAllAndClear<HighLowSeries>();
+                }
+                if (this.m_listIntensityGridSeries != null)
+                {
+                    m_listIntensityGridSeries.DisposeAllAndClear<IntensityGridSeries>();
+                }
+                if (this.m_listIntensityMeshSeries != null)
+                {
+                    m_listIntensityMeshSeries.DisposeAllAndClear<IntensityMeshSeries>();
+                }
+                if (this.m_listLineCollections != null)
+                {
+                    m_listLineCollections.DisposeAllAndClear<LineCollection>();
+                }
+                if (this.m_listPointLineSeries != null)
+                {
+                    m_listPointLineSeries.DisposeAllAndClear<PointLineSeries>();
+                }
+                if (this.m_listPolygonSeries != null)
+                {
+                    m_listPolygonSeries.DisposeAllAndClear<PolygonSeries>();
+                }
+                if (this.m_listSampleDataBlockSeries != null)
+                {
+                    m_listSampleDataBlockSeries.DisposeAllAndClear<SampleDataBlockSeries>();
+                }
+                if (this.m_listLiteLineSeries != null)
+                {
+                    m_listLiteLineSeries.DisposeAllAndClear<LiteLineSeries>();
+                }
+                if (this.m_listLiteFreeformLineSeries != null)
+                {
+                    m_listLiteFreeformLineSeries.DisposeAllAndClear<LiteFreeformLineSeries>();
+                }
+                if (this.m_listDigitalLineSeries != null)
+                {
+                    m_listDigitalLineSeries.DisposeAllAndClear<DigitalLineSeries>();
+                }
+                if (this.m_listSampleDataSeries != null)
+                {
+                    m_listSampleDataSeries.DisposeAllAndClear<SampleDataSeries>();
+                }
+                if (this.m_listStockStickSeries != null)
+                {
+                    m_listStockStickSeries.DisposeAllAndClear<StockSeries>();
+                }
+                if (this.m_listXAxes != null)
+                {
+                    m_listXAxes.DisposeAllAndClear<AxisX>();
+                }
+                if (this.m_listYAxes != null)
+                {
+                    m_listYAxes.DisposeAllAndClear<AxisY>();
+                }
+                if (this.m_listAnnotations != null)
+                {
+                    m_listAnnotations.DisposeAllAndClear<AnnotationXY>();
+                }
+                if (this.m_zoomPanOptions != null)
+                {
+                    m_zoomPanOptions.Dispose();
+                }
+                // Each map item is passed to the map before the map itself is disposed.
+                if (this.m_map != null && m_mapItemArray != null)
+                {
+                    foreach (MapItem[] maction in m_mapItemArray)
+                    {
+                        if (maction != null)
+                        {
+                            foreach (MapItem mapItem in maction)
+                            {
+                                m_map.ActionForMapItem(mapItem);
+                            }
+                        }
+                    }
+                    m_mapItemArray = null;
+                }
+                if (this.m_map != null)
+                {
+                    m_map.Dispose();
+                }
+                if (this.m_listPersistentSeriesRenderingLayers != null)
+                {
+                    m_listPersistentSeriesRenderingLayers.DisposeAllAndClear<PersistentSeriesRenderingLayerBase>();
+                }
+                if (m_listLegendBoxes != null)
+                {
+                    m_listLegendBoxes.DisposeAllAndClear<LegendBoxXY>();
+                }
+                if (m_autoLabelLocator != null)
+                {
+                    m_autoLabelLocator.Dispose();
+                }
+                if (m_axisLayout != null)
+                {
+                    m_axisLayout.Dispose();
+                }
+                if (m_barViewOptions != null)
+                {
+                    m_barViewOptions.Dispose();
+                }
+                if (m_axisMarkTickVerticalHashUppermostSegments != null)
+                {
+                    m_axisMarkTickVerticalHashUppermostSegments.DisposeAllAndClear<ILineDraw>();
+                }
+                if (m_listChartEventMarkers != null)
+                {
+                    m_listChartEventMarkers.DisposeAllAndClear<ChartEventMarker>();
+                }
+                if (m_listCursors != null)
+                {
+                    m_listCursors.DisposeAllAndClear<LineSeriesCursor>();
+                }
+                if (m_lineMarkTickVerticalSegments != null)
+                {
+                    m_lineMarkTickVerticalSegments.DisposeAllAndClear<ILineDraw>();
+                }
+                if (m_lineMarkTickHorizontalSegments != null)
+                {
+                    m_lineMarkTickHorizontalSegments.DisposeAllAndClear<ILineDraw>();
+                }
+                if (m_lineMarkTickAxisTitlesUppermost != null)
+                {
+                    m_lineMarkTickAxisTitlesUppermost.DisposeAllAndClear<ILineDraw>();
+                }
+                if (m_lineMarkTickSegmentAreaDelimiters != null)
+                {
+                    m_lineMarkTickSegmentAreaDelimiters.DisposeAllAndClear<ILineDraw>();
+                }
+                if (m_rectangle_ChartEvents != null)
+                {
+                    m_rectangle_ChartEvents.Dispose();
+                }
+                if (m_rectangle_ChartEventsBackdrop != null)
+                {
+                    m_rectangle_ChartEventsBackdrop.Dispose();
+                }
+                if (m_rectangleText_ChartEventsDate != null)
+                {
+                    m_rectangleText_ChartEventsDate.Dispose();
+                }
+                if (m_rectangleText_ChartEventsDateBackdrop != null)
+                {
+                    m_rectangleText_ChartEventsDateBackdrop.Dispose();
+                }
+                if (m_dataCursor != null)
+                {
+                    m_dataCursor.Dispose();
+                }
+            }
+            // Persistent modification layers and the field resets below run on every path,
+            // including when not disposing. Base disposal comes last.
+            FreeAndClearPersistentSeriesRenderingModificationLayers(disposing);
+            this.m_axisMarkTickVerticalHashUppermostSegments = null;
+            this.m_lineMarkTickVerticalSegments = null;
+            this.m_lineMarkTickHorizontalSegments = null;
+            this.m_lineMarkTickAxisTitlesUppermost = null;
+            this.m_autoLabelLocator = null;
+            this.m_axisLayout = null;
+            this.m_barViewOptions = null;
+            this.m_flagSegment = null;
+            this.m_cachedSegmentData = null;
+            this.m_cachedLayoutData = null;
+            this.m_listLegendBoxes = null;
+            this.m_map = null;
+            this.m_zoomPanOptions = null;
+            this.m_graphicsStructPool = null;
+            this.m_lineMarkTickSegmentAreaDelimiters = null;
+            this.m_rectangle_ChartEvents = null;
+            this.m_rectangle_ChartEventsBackdrop = null;
+            this.m_rectangleText_ChartEventsDate = null;
+            this.m_rectangleText_ChartEventsDateBackdrop = null;
+            this.m_dataCursor = null;
+            base.Dispose(disposing);
+        }
+        private static void SafelyDisposeAllItemsInIList(IList list)
+        {
+            if (list != null)
+            {
+                list.Clear();
+            }
+        }
+        #region Deserialization.
+        [OnDeserialized]
+        private void OnDeserializedMethod(StreamingContext context)
+        {
+            // These lists are rebuilt after deserialization, and so are the pool and history.
+            // Later code adds to the tick lists without checking for null.
+            this.m_lineMarkTickHorizontalSegments = new List<ILineDraw>(50);
+            this.m_lineMarkTickVerticalSegments = new List<ILineDraw>(50);
+            this.m_lineMarkTickAxisTitlesUppermost = new List<ILineDraw>(50);
+            this.m_axisMarkTickVerticalHashUppermostSegments = new List<ILineDraw>(50);
+            this.m_bDeserialized = true;
+            this.m_graphicsStructPool = new ViewXY.GraphicsStructPool();
+            this.m_rangeChangeHistory = new Stack<List<RangeChangeInfo>>(10);
+        }
+        #endregion
+    }
+}

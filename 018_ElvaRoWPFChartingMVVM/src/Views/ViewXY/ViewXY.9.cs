@@ -1,0 +1,802 @@
+using tasac;
+using tasac.tas;
+using tasac.tas.tas;
+using tasau;
+using System;
+using tasav.tasau;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using tasaw.tasax;
+using tasax.tasry;
+using tasay.tasry;
+using ElvaRo.WPF.ChartingMVVM.Annotations;
+using ElvaRo.WPF.ChartingMVVM.Axes;
+using ElvaRo.WPF.ChartingMVVM.EventMarkers;
+using ElvaRo.WPF.ChartingMVVM.SeriesXY;
+using tasaz;
+using tasbb;
+using tasbc.tasbd;
+using System.ComponentModel;
+using tasbe.task;
+using System.Diagnostics;
+using tasbf;
+using tasbg;
+using tasbh;
+using System.Linq;
+using System.Windows.Threading;
+using tasbi;
+using tasau.tasrn;
+using tasaz.tasbj;
+using tasah.tasrn;
+using tasbk;
+using tasbl;
+using tasbm;
+using tasq.tasbn;
+using tasaz.tastx;
+using tasq.tasbo;
+using tasbp;
+using tasbq;
+using tasbr.tasam;
+using tasbr;
+using System.Windows;
+using tasbs;
+using tasbt;
+using tasbu;
+using tasbv;
+using ElvaRo.WPF.ChartingMVVM.Titles;
+using tasbw.tasy;
+using tasz;
+using tasbx;
+using System.Security;
+using System.Runtime.ExceptionServices;
+using tasbw.tasr;
+using System.Xml.Serialization;
+using System.Xml.Schema;
+using tasbw;
+
+namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
+{
+	/// <summary>
+	/// A 2D view with Cartesian X and Y axes to visualize 2D line charts, scatter plots, point line graphs and sample data series.
+	/// </summary>
+	public partial class ViewXY : View2D
+	{
+		#region LanneRen internal
+
+		#region ChartNode internal 
+
+		/// <summary>
+		/// Child property has changed.
+		/// </summary>
+		[DescriptionAttribute("Child property has changed.")]
+		internal override void angla(object owner, object child, uint flags, string propertyName)
+		{
+			if (child is AxisX)
+			{
+				// Flag bit 4 on an X axis change turns off zoom on every mouse button already
+				// bound to Zoom; pan and other actions stay as they are.
+				if ((flags & 4U) == 4U)
+				{
+					if (m_zoomPanOptions.m_mouseButtonActionLeft == UserInteractiveDeviceButtonAction.Zoom)
+						m_zoomPanOptions.m_mouseButtonActionLeft = UserInteractiveDeviceButtonAction.None;
+
+					if (m_zoomPanOptions.m_mouseButtonActionMiddle == UserInteractiveDeviceButtonAction.Zoom)
+						m_zoomPanOptions.m_mouseButtonActionMiddle = UserInteractiveDeviceButtonAction.None;
+
+					if (m_zoomPanOptions.m_mouseButtonActionRight == UserInteractiveDeviceButtonAction.Zoom)
+						m_zoomPanOptions.m_mouseButtonActionRight = UserInteractiveDeviceButtonAction.None;
+				}
+
+				if (m_axisLayout is object && m_axisLayout.m_bAutoAdjustMargins)
+				{
+
+					// With auto-adjusted margins, a change to one X axis can move all X axes, so
+					// every X axis drops its draw data, not only the sender.
+					foreach (AxisX axisX in m_listXAxes ?? Enumerable.Empty<AxisX>())
+						axisX.FreeDrawData();
+							
+				}
+			}
+			else
+			{
+				if (child is AxisY)
+				{
+										
+					if (m_axisLayout is object && m_axisLayout.m_bAutoAdjustMargins)
+					{
+
+						// Each Y axis is also passed to anapn after its draw data is freed, so
+						// per-axis work reruns for the whole Y axis list.
+						foreach (AxisY axisY in m_listYAxes ?? Enumerable.Empty<AxisY>())
+						{
+							axisY.FreeDrawData();
+							anapn(axisY);
+						}
+					}
+				}
+				else if (child is AutoYFit)
+				{
+					// Auto Y fit runs only when flag bit 8 is set, fitting is enabled and
+					// amwhn(false) holds; otherwise the AutoYFit change does nothing here.
+					if ((flags & 8U) == 8U && m_zoomPanOptions.m_autoYFit.m_bEnabled && amtbt.amwhn(false))
+					{
+						// The counter is raised before the fit and lowered after it, always under
+						// the same lock as amxbh. If anfnx throws, the decrement is skipped and
+						// the counter stays raised.
+						lock (amtbt.amxbh)
+							amtbt.amxcr++;
+
+						foreach (AxisY axisY in m_listYAxes ?? Enumerable.Empty<AxisY>())
+						{
+							// An axis is fitted when fitting targets all Y axes or when that axis
+							// allows auto fit on its own.
+							if (m_zoomPanOptions.m_autoYFit.m_bTargetAllYAxes || axisY.m_bAllowAutoYFit)
+							{
+								axisY.anfnx(false, m_zoomPanOptions.m_autoYFit.m_dMarginPercent, 0, out _, m_zoomPanOptions.m_autoYFit.m_bThorough, m_zoomPanOptions.m_bIgnoreZerosInLogFit, false, 0d, 0d);
+							}
+						}
+
+						lock (amtbt.amxbh)
+							amtbt.amxcr--;
+					}
+				}
+				else if (child is YAxisSegment)
+				{
+					// Segment changes only reshape the layout when Y axes are segmented; the
+					// cached amxab is cleared in either case.
+					if (m_axisLayout is object && m_axisLayout.m_YAxesLayout == YAxesLayout.Segmented)
+					{
+						amxmc();
+						amxmd(false);
+					}
+
+					if (amtbt.amwhn(false))
+						amtbt.amxab = null;
+				}
+			}
+			// Flag bit 16 adds amwkx to anabw with OR, so flags set earlier are kept.
+			if ((flags & 16U) == 16U) anabw |= tasno.amwkx;
+
+
+			if (owner is SeriesBaseXY)
+			{
+				if ((flags & 64U) == 64U)
+				{
+					SeriesBaseXY serie = owner as SeriesBaseXY;
+
+					// The legend index is checked against the list count before indexing. A
+					// negative index would pass this check and throw.
+					if (m_listLegendBoxes is object && serie.m_iLegendBoxIndex < m_listLegendBoxes.Count)
+					{
+						LegendBoxXY legendBoxXY = m_listLegendBoxes[serie.m_iLegendBoxIndex];
+						if (legendBoxXY is object)
+						{
+							// Only a series in a visible legend box runs andbq; hidden legends
+							// skip it.
+							if (legendBoxXY.m_bVisible)
+								serie.andbq();
+						}
+					}
+				}
+
+				if (child is SeriesTitle)
+				{
+					SeriesTitle st = child as SeriesTitle;
+
+					// A title placed by hand is handed to anafp.
+					if (!st.m_bAutoPlacement)
+						m_autoLabelLocator.anafp(st);
+				}
+
+				// Flag bit 32 frees draw data by series type. Bar series rebuild through anapl,
+				// which covers all bars, not one series. Types not listed here free nothing.
+				if ((flags & 32U) == 32U)
+				{
+					if (owner is PointLineSeriesBase)
+						(owner as PointLineSeriesBase).FreeDrawData(false);
+					else if (owner is ConstantLine)
+						(owner as ConstantLine).FreeDrawData(false);
+					else if (owner is BarSeries)
+						anapl();
+					else if (owner is Band)
+						(owner as Band).FreeDrawData(false);
+					else if (owner is IntensitySeriesBase)
+						(owner as IntensitySeriesBase).FreeDrawData(false);
+					else if (owner is PolygonSeries)
+						(owner as PolygonSeries).FreeDrawData(false);
+					else if (owner is StockSeries)
+						(owner as StockSeries).FreeDrawData(false);
+					else if (owner is LineCollection)
+						(owner as LineCollection).FreeDrawData(false);
+				}
+			}
+			else
+			{
+				if (owner is AxisY)
+				{
+					if ((flags & 128U) == 128U) anapn(owner as AxisY);
+
+					// Flag bit 131072 frees only the annotations bound to this Y axis through
+					// amzcq; the X axis branch below does the same through amzcp.
+					if ((flags & 131072U) == 131072U)
+					{
+						foreach (AnnotationXY annotationXY in m_listAnnotations ?? Enumerable.Empty<AnnotationXY>())
+						{
+							if (annotationXY.amzcq is object && annotationXY.amzcq == owner) annotationXY.FreeDrawData(tasnp.amwlc);
+						}
+					}
+
+					if (m_axisLayout is object && m_axisLayout.m_bAutoAdjustMargins)
+					{
+						// After a Y axis change with auto margins, amxmc runs before amxmd. The X
+						// axis branch calls only amxmc.
+						amxmc();
+						amxmd(false);
+						if (amtbt.amwhn(false))
+							amtbt.amxab = null;
+					}
+				}
+				else if (owner is AxisX)
+				{
+					// Flag bit 128 calls anapo with false and flag bit 262144 calls it with true;
+					// both run when both bits are set.
+					if ((flags & 128U) == 128U) anapo(owner as AxisX, false);
+
+					if ((flags & 262144U) == 262144U) anapo(owner as AxisX, true);
+
+					if ((flags & 131072U) == 131072U)
+					{
+						foreach (AnnotationXY annotationXY in m_listAnnotations ?? Enumerable.Empty<AnnotationXY>())
+						{
+							if (annotationXY.amzcp is object && annotationXY.amzcp == owner) annotationXY.FreeDrawData(tasnp.amwlc);
+						}
+					}
+
+					if (m_axisLayout is object && m_axisLayout.m_bAutoAdjustMargins)
+					{
+						amxmc();
+						if (amtbt.amwhn(false))
+							amtbt.amxab = null;
+					}
+				}
+				else if (owner is BarViewOptions)
+				{
+					anapl();
+				}
+				else if (owner is LegendBoxBase)
+				{
+					anglz();
+				}
+				else if (owner is AnnotationXY)
+				{
+					AnnotationXY ann = owner as AnnotationXY;
+
+					// Flag bit 8192 sends the named property to anacm. Any other annotation change
+					// frees its draw data with amwlb.
+					if ((flags & 8192U) == 8192U)
+						anacm(ann, propertyName, this);
+					else
+						ann.FreeDrawData(tasnp.amwlb);
+				}
+			}
+
+			// Replacing the Y axis list or the segment list rebuilds the cached segment info in
+			// analv.
+			if (child == m_listYAxes || (m_axisLayout is object && child == m_axisLayout.m_listYAxisSegments))
+				anapq();
+
+			if (child is AxisBase)
+			{
+				// With auto margins the whole layout is redone; without them only the changed axis
+				// frees its own draw data.
+				if (m_axisLayout is object && m_axisLayout.m_bAutoAdjustMargins)
+				{
+					amxmc();
+					if (amtbt.amwhn(false))
+						amtbt.amxab = null;
+				}
+				else
+					((AxisBase)child).FreeDrawData();
+			}
+			else if (child is AxisLayout)
+			{
+				amxmc();
+
+				if (m_axisLayout is object && m_axisLayout.m_bAutoAdjustMargins)
+					amxmd(false);
+
+				if (amtbt.amwhn(false))
+					amtbt.amxab = null;
+			}
+
+			if (owner == m_fillGraph && amtbt.amwhn(false))
+				amtbt.amxfm = true;
+
+			if (m_autoLabelLocator is object && m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement)
+			{
+				int vcCount = anapr();
+				bool bVrKickJavaUpdates = false;
+
+				// Flag bit 65536 asks for a label update after this call, but the update is
+				// cancelled when the visible series count changed, because anaei already reset the
+				// locator.
+				if ((flags & 65536U) == 65536U)
+				{
+					bVrKickJavaUpdates = true;
+				}
+
+				if (child is SeriesTitle || m_iCountVisibleSeries != vcCount)
+				{
+					if (m_iCountVisibleSeries != vcCount)
+					{
+						m_autoLabelLocator.anaei();
+						bVrKickJavaUpdates = false;
+					}
+
+					SeriesTitle title = child as SeriesTitle;
+
+					if (title is object) m_autoLabelLocator.anafq(title);
+				}
+
+				// The visible count is stored on every pass, so the next call only compares
+				// against the latest state.
+				m_iCountVisibleSeries = vcCount;
+
+				if (bVrKickJavaUpdates) m_autoLabelLocator.anaej();
+			}
+
+			// When the segment count differs from the cached anali, the cache is updated and
+			// amwib(false) is called once for the change.
+			if (m_axisLayout is object && m_axisLayout.m_listYAxisSegments is object && anali != m_axisLayout.m_listYAxisSegments.Count)
+			{
+				anali = m_axisLayout.m_listYAxisSegments.Count;
+
+				if (amtbt.amwhn(false)) amtbt.amwib(false);
+			}
+
+			if ((flags & 16384U) == 16384U && amtbt.amwhn(false))
+				amtbt.amxfm = true;
+
+			// The base class is called with this view as owner, not the original owner.
+			base.angla(this, child, flags, propertyName);
+		}
+
+		internal void anapq()
+		{
+			analv = GetGraphSegmentInfo();
+		}
+
+		internal int anapr()
+		{
+			int count = 0;
+
+			foreach (SeriesBaseXY serie in GetAll2DSeries())
+			{
+				if (serie.m_bVisible) count++;
+			}
+
+			return count;
+		}
+
+		/// <summary>
+		/// Builds the draw order: non-behind polygons, bands, constant lines and line collections
+		/// come first, then plain series, then the behind items in mirror order. Each list is
+		/// walked from last to first. Stock sticks appear twice, split by m_bBehindLineSeries.
+		/// </summary>
+		private List<SeriesBaseXY> anaps()
+		{
+			List<SeriesBaseXY> behinds = new List<SeriesBaseXY>();
+
+			int iVcCount;
+
+			int polygonVcCount = m_listPolygonSeries is object ? m_listPolygonSeries.Count : 0;
+			for (int iVi = polygonVcCount - 1; iVi >= 0; iVi--)
+			{
+				if (!m_listPolygonSeries[iVi].m_bBehind) behinds.Add(m_listPolygonSeries[iVi]);
+			}
+
+			int bandVcCount = m_listBands is object ? m_listBands.Count : 0;
+			for (int iVi = bandVcCount - 1; iVi >= 0; iVi--)
+			{
+				if (!m_listBands[iVi].m_bIsBehind) behinds.Add(m_listBands[iVi]);
+			}
+
+			int clVcCount;
+			// The constant line, stock stick, point line, area, high-low and intensity mesh lists
+			// are read without a null check, so they must exist here.
+			clVcCount = m_listConstantLineSeries.Count;
+			for (int iVi = clVcCount - 1; iVi >= 0; iVi--)
+			{
+				if (!m_listConstantLineSeries[iVi].m_bIsBehind) behinds.Add(m_listConstantLineSeries[iVi]);
+			}
+
+			iVcCount = m_listLineCollections is object ? m_listLineCollections.Count : 0;
+			for (int iVi = iVcCount - 1; iVi >= 0; iVi--)
+			{
+				if (!m_listLineCollections[iVi].m_bBehind) behinds.Add(m_listLineCollections[iVi]);
+			}
+
+			int stockStickVcCount;
+			stockStickVcCount = m_listStockStickSeries.Count;
+			for (int iVi = stockStickVcCount - 1; iVi >= 0; iVi--)
+			{
+				if (!m_listStockStickSeries[iVi].m_bBehindLineSeries) behinds.Add(m_listStockStickSeries[iVi]);
+			}
+
+			for (int iVi = (m_listDigitalLineSeries is object ? m_listDigitalLineSeries.Count : 0) - 1; iVi >= 0; iVi--)
+			{
+				behinds.Add(m_listDigitalLineSeries[iVi]);
+			}
+
+			for (int iVi = (m_listLiteFreeformLineSeries is object ? m_listLiteFreeformLineSeries.Count : 0) - 1; iVi >= 0; iVi--)
+			{
+				behinds.Add(m_listLiteFreeformLineSeries[iVi]);
+			}
+
+			for (int iVi = (m_listLiteLineSeries is object ? m_listLiteLineSeries.Count : 0) - 1; iVi >= 0; iVi--)
+			{
+				behinds.Add(m_listLiteLineSeries[iVi]);
+			}
+
+			for (int iVi = (m_listSampleDataBlockSeries is object ? m_listSampleDataBlockSeries.Count : 0) - 1; iVi >= 0; iVi--)
+			{
+				behinds.Add(m_listSampleDataBlockSeries[iVi]);
+			}
+
+			for (int iVi = (m_listFreeformPointLineSeries is object ? m_listFreeformPointLineSeries.Count : 0) - 1; iVi >= 0; iVi--)
+			{
+				behinds.Add(m_listFreeformPointLineSeries[iVi]);
+			}
+
+			for (int iVi = m_listPointLineSeries.Count - 1; iVi >= 0; iVi--)
+			{
+				behinds.Add(m_listPointLineSeries[iVi]);
+			}
+
+			for (int iVi = (m_listSampleDataSeries is object ? m_listSampleDataSeries.Count : 0) - 1; iVi >= 0; iVi--)
+			{
+				behinds.Add(m_listSampleDataSeries[iVi]);
+			}
+
+			for (int iVi = m_listAreaSeries.Count - 1; 0 <= iVi; iVi--)
+			{
+				behinds.Add(m_listAreaSeries[iVi]);
+			}
+
+			for (int iVi = m_listHighLowSeries.Count - 1; 0 <= iVi; iVi--)
+			{
+				behinds.Add(m_listHighLowSeries[iVi]);
+			}
+
+			for (int iVi = stockStickVcCount - 1; iVi >= 0; iVi--)
+			{
+				if (m_listStockStickSeries[iVi].m_bBehindLineSeries) behinds.Add(m_listStockStickSeries[iVi]);
+			}
+
+			for (int iVi = m_listIntensityMeshSeries.Count - 1; iVi >= 0; iVi--)
+			{
+				behinds.Add(m_listIntensityMeshSeries[iVi]);
+			}
+
+			for (int iVi = (m_listIntensityGridSeries is object ? m_listIntensityGridSeries.Count : 0) - 1; iVi >= 0; iVi--)
+			{
+				behinds.Add(m_listIntensityGridSeries[iVi]);
+			}
+
+			for (int iVi = (m_listBarSeries is object ? m_listBarSeries.Count : 0) - 1; iVi >= 0; iVi--)
+			{
+				behinds.Add(m_listBarSeries[iVi]);
+			}
+
+			// This reuses the line collection count read earlier; the list must not change size
+			// while the method runs.
+			for (int iVi = iVcCount - 1; iVi >= 0; iVi--)
+			{
+				if (m_listLineCollections[iVi].m_bBehind) behinds.Add(m_listLineCollections[iVi]);
+			}
+
+			for (int iVi = clVcCount - 1; iVi >= 0; iVi--)
+			{
+				if (m_listConstantLineSeries[iVi].m_bIsBehind) behinds.Add(m_listConstantLineSeries[iVi]);
+			}
+
+			for (int iVi = bandVcCount - 1; iVi >= 0; iVi--)
+			{
+				if (m_listBands[iVi].m_bIsBehind) behinds.Add(m_listBands[iVi]);
+			}
+
+			for (int iVi = polygonVcCount - 1; iVi >= 0; iVi--)
+			{
+				if (m_listPolygonSeries[iVi].m_bBehind) behinds.Add(m_listPolygonSeries[iVi]);
+			}
+
+			return behinds;
+		}
+
+		internal bool anapt<TSeries>(double alX, double alY, IDisposable avVkUploadBuffer, int aj_bufferToUse, int alBandBufferIndex, List<TSeries> alBehinds, out bool alHadUpdatesInSurface) where TSeries : SeriesBaseXY
+		{
+			alHadUpdatesInSurface = false;
+
+			if (avVkUploadBuffer is null) return false;
+
+			// Only buffer index 0 or 1 is accepted; any other value returns false with no work
+			// done.
+			if (aj_bufferToUse < 0 || 1 < aj_bufferToUse) return false;
+
+			if (alBehinds.Count < 1) return false;
+
+			bool alResult = false;
+
+			foreach (var series in alBehinds)
+			{
+				if (series.m_iAssignXAxisIndex >= 0 && series.m_iAssignYAxisIndex >= 0)
+				{
+					if (!series.ancws(this)) series.anglb(this);
+					// A series with a bad axis index throws ChartException instead of being
+					// skipped, so one bad series stops the whole pass.
+					if (!anapy(series))
+						throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, tastd.anfys(65143), false);
+
+					if (series.amzcp is object && series.m_iAssignXAxisIndex >= 0)
+					{
+						if (!anapz(series))
+							throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, tastd.anfys(65500), false);
+
+						if (series.amzcq is object && series.m_iAssignYAxisIndex >= 0)
+						{
+							if (series is BlockSeriesBase)
+							{
+								if ((series as BlockSeriesBase).amxxw(alX, alY))
+								{
+									alHadUpdatesInSurface = true;
+									alResult = true;
+								}
+							}
+							else
+								Debugger.Break();
+
+							// A visible series with angnd() above zero counts as changed even when
+							// amxxw found no surface update.
+							alResult |= series.m_bVisible && series.angnd() > 0;
+							if (series is object) series.anglb(this);
+						}
+					}
+				}
+			}
+			return alResult || alHadUpdatesInSurface;
+		}
+
+		/// <summary>
+		/// Check if changes happened after Timer1 round.
+		/// </summary>
+		internal override bool anglb(IChartNodeInt node)
+		{
+			bool avGotChanges = base.anglb(node);
+
+			// A missing label locator is created here and always counts as a change.
+			if (m_autoLabelLocator is null) { anamr(); avGotChanges = true; }
+
+			if (m_barViewOptions is object) avGotChanges |= m_barViewOptions.anglb(this);
+			if (m_zoomPanOptions is object) avGotChanges |= m_zoomPanOptions.anglb(this);
+
+			foreach (LegendBoxXY legendBox in m_listLegendBoxes ?? Enumerable.Empty<LegendBoxXY>())
+			{
+				if (legendBox is object) avGotChanges |= legendBox.anglb(this);
+			}
+
+			foreach (AxisY axisY in m_listYAxes ?? Enumerable.Empty<AxisY>())
+			{
+				if (axisY is object) avGotChanges |= axisY.anglb(this);
+			}
+
+			foreach (AxisX axisX in m_listXAxes ?? Enumerable.Empty<AxisX>())
+			{
+				if (axisX is object) avGotChanges |= axisX.anglb(this);
+			}
+
+			int nAnnotationsCount = m_listAnnotations is object ? m_listAnnotations.Count : 0;
+			// Annotation, cursor and event marker counts are cached between timer rounds, so
+			// adding or removing one is reported even when the remaining items report no change.
+			if (anaky != nAnnotationsCount)
+			{
+				avGotChanges = true;
+				anaky = nAnnotationsCount;
+			}
+
+			foreach (AnnotationXY annotation in m_listAnnotations ?? Enumerable.Empty<AnnotationXY>())
+			{
+				if (annotation is object) avGotChanges |= annotation.anglb(this);
+			}
+
+			if (m_autoLabelLocator is object) avGotChanges |= m_autoLabelLocator.anglb(this);
+
+			// Check if axis count changed
+			int yAxisCount = m_listYAxes is object ? m_listYAxes.Count : 0;
+			int xAxisCount = m_listXAxes is object ? m_listXAxes.Count : 0;
+			// A change in the X or Y axis count redoes the layout and legends and updates both
+			// stored counts together.
+			if (yAxisCount != m_iPreviousTimerRoundYAxisCount || xAxisCount != m_iPreviousTimerRoundXAxisCount)
+			{
+				amxmc();
+				anglz();
+				amxmd(false);
+				m_iPreviousTimerRoundYAxisCount = yAxisCount;
+				m_iPreviousTimerRoundXAxisCount = xAxisCount;
+				avGotChanges = true;
+
+				if (amtbt is object) amtbt.amxmo();
+			}
+
+			IList<SeriesBaseXY> allSeries = GetAll2DSeries();
+			int allSeriesCount = allSeries.Count;
+			foreach (SeriesBaseXY series in allSeries)
+			{
+				if (series is object)
+				{
+					avGotChanges |= series.anglb(this);
+					if (series.amzcq is null)
+					{
+						// Setting the index to its own value makes the series look up its axis
+						// again when the axis reference is null.
+						series.AssignYAxisIndex = series.AssignYAxisIndex;
+					}
+					else if (series.amzcq is object && m_listYAxes.IndexOf(series.amzcq) < 0)
+					{
+						// A series whose Y axis is no longer in the list is unassigned with index
+						// -1. This lookup needs m_listYAxes to be set.
+						series.AssignYAxisIndex = -1;
+					}
+
+					if (series.amzcp is null)
+					{
+						series.AssignXAxisIndex = series.AssignXAxisIndex;
+					}
+					else if (series.amzcp is object)
+					{
+						if ((m_listXAxes is object ? m_listXAxes.IndexOf(series.amzcp) : -1) < 0)
+						{
+							series.AssignXAxisIndex = -1;
+						}
+					}
+				}
+			}
+
+			// Series deleted ?
+			if (allSeriesCount != anakx)
+			{
+				bool bLegendBoxVisible = false;
+
+				foreach (LegendBoxXY legendBox in m_listLegendBoxes ?? Enumerable.Empty<LegendBoxXY>())
+				{
+					if (legendBox.m_bVisible)
+					{
+						bLegendBoxVisible = true;
+						break;
+					}
+				}
+
+				if (bLegendBoxVisible) anglz();
+				amxmd(false);
+				anakx = allSeriesCount;
+				avGotChanges = true;
+			}
+
+			int nCursorsCount = m_listCursors is object ? m_listCursors.Count : 0;
+			if (anamg != nCursorsCount)
+			{
+				avGotChanges = true;
+				anamg = nCursorsCount;
+			}
+
+			foreach (LineSeriesCursor cursor in m_listCursors ?? Enumerable.Empty<LineSeriesCursor>())
+			{
+				if (cursor is object) avGotChanges |= cursor.anglb(this);
+			}
+
+			int nChartEventMarkersCount = m_listChartEventMarkers is object ? m_listChartEventMarkers.Count : 0;
+			if (anamf != nChartEventMarkersCount)
+			{
+				avGotChanges = true;
+				anamf = nChartEventMarkersCount;
+			}
+
+			foreach (var marker in m_listChartEventMarkers ?? Enumerable.Empty<ChartEventMarker>())
+			{
+				if (marker is object) avGotChanges |= marker.anglb(this);
+			}
+
+			if (m_map is object) avGotChanges |= m_map.anglb(this);
+
+			if (m_axisLayout is object) avGotChanges |= m_axisLayout.anglb(this);
+
+			return avGotChanges;
+		}
+		#endregion
+
+		#region View2D internal 
+
+		internal override void amwle()
+		{
+			base.amwle();
+
+			if (m_autoLabelLocator is object) m_autoLabelLocator.anaei();
+
+			if (m_zoomPanOptions is object)
+				if (m_zoomPanOptions.m_aspectRatio is object)
+					m_zoomPanOptions.m_aspectRatio.anady();
+
+			analv = GetGraphSegmentInfo();
+			analx = anabg();
+
+			// Order matters: segment info and analx are refreshed before the layout steps that
+			// follow.
+			amxmc();
+			anapu();
+			anapl();
+			anglz();
+			amxmd(false);
+			anapm(tasnp.amwle);
+			anapj();
+		}
+		#endregion
+
+		private void anapu()
+		{
+			if (m_listYAxes is object)
+			{
+				// Resets anexy to 0 on every axis before the layout is redone.
+				for (int i = m_listYAxes.Count, aviCounter = 0; aviCounter < i; aviCounter++)
+				{
+					m_listYAxes[aviCounter].anexy = 0f;
+				}
+			}
+
+			if (m_listXAxes is object)
+			{
+				for (int i = m_listXAxes.Count, aviCounter = 0; aviCounter < i; aviCounter++)
+				{
+					m_listXAxes[aviCounter].anexy = 0f;
+				}
+			}
+		}
+
+		/// <summary>
+		/// Each buffer list is disposed before it is replaced, so old items are not left
+		/// undisposed.
+		/// </summary>
+		internal void anapv()
+		{
+			if (analr is object) analr.DisposeAllAndClear();
+			analr = new List<tasjw>();
+
+			if (analq is object) analq.DisposeAllAndClear();
+			analq = new List<tasjw>();
+
+			if (analp is object) analp.DisposeAllAndClear();
+			analp = new List<tasjw>();
+
+			if (analo is object) analo.DisposeAllAndClear();
+			analo = new List<tasjw>();
+
+			if (anacc is object) anacc.DisposeAllAndClear();
+			anacc = new List<tasjw>();
+		}
+
+		/// <summary>
+		/// Cancels the ongoing rectangle zooming.
+		/// </summary>
+		public void CancelRectangleZooming()
+		{
+			// Runs only while a rectangle zoom is in progress. anals is set and the zoom drawing
+			// freed before the state goes back to amwmd and a change is reported.
+			if (anabi == trkou.anabk)
+			{
+				anals = true;
+				FreeZoomDrawData();
+				anabi = trkou.amwmd;
+				angla(this, this, 0, "");
+			}
+		}
+		#endregion
+	}
+}

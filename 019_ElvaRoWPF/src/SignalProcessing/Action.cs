@@ -1,0 +1,7 @@
+namespace ElvaRo.WPF.SignalProcessing
+{
+    /// <summary>
+    /// Delegate for action.
+    /// </summary>
+    public delegate void Action();
+}

@@ -1,0 +1,7 @@
+namespace ElvaRo.WPF.SignalProcessing
+{
+    /// <summary>
+    /// Delegate for end of file event
+    /// </summary>
+    public delegate void EndOfFileEventHandler();
+}

@@ -1,0 +1,51 @@
+using System;
+
+namespace ElvaRo.WPF.SignalProcessing;
+
+/// <summary>
+/// Describes a recording device. Equality compares only DriverGuid.
+/// </summary>
+public class RecordingDeviceInfo
+{
+	public readonly string Description;
+
+	public readonly Guid DriverGuid;
+
+	public readonly string ModuleName;
+
+	private RecordingDeviceInfo()
+	{
+		Description = "";
+		DriverGuid = Guid.Empty;
+		ModuleName = "";
+	}
+
+	public RecordingDeviceInfo(string description, Guid driverId, string moduleName)
+	{
+		Description = description;
+		DriverGuid = driverId;
+		ModuleName = moduleName;
+	}
+
+	public override string ToString()
+	{
+		return Description;
+	}
+
+	public override bool Equals(object obj)
+	{
+		RecordingDeviceInfo recordingDeviceInfo = obj as RecordingDeviceInfo;
+		if (recordingDeviceInfo != null && recordingDeviceInfo.DriverGuid == DriverGuid)
+		{
+			return true;
+		}
+		return false;
+	}
+
+	public override int GetHashCode()
+	{
+		// The hash also mixes Description and ModuleName, so two instances that are equal can hash
+		// differently. A null Description or ModuleName throws here.
+		return Description.GetHashCode() ^ DriverGuid.GetHashCode() ^ ModuleName.GetHashCode();
+	}
+}

@@ -1,0 +1,7 @@
+namespace ElvaRo.WPF.SignalProcessing
+{
+    /// <summary>
+    /// Delegate for stopped event
+    /// </summary>
+    public delegate void StoppedEventHandler();
+}

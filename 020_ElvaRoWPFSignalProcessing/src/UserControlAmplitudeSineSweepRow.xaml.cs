@@ -1,0 +1,159 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Media;
+using System.Globalization;
+
+namespace ElvaRo.WPF.SignalProcessing
+{
+    /// <summary>
+    /// Interaction logic for UserControlAmplitudeSineSweepRow.xaml
+    /// </summary>
+    internal partial class UserControlAmplitudeSineSweepRow : UserControl
+    {
+        /// <summary>
+        /// Raised with the row itself as sender; the owning table maps it back to the row's
+        /// component.
+        /// </summary>
+        internal delegate void delegRemovedRow(object sender);
+
+        internal event delegRemovedRow RemovedRow;
+
+        /// <summary>
+        /// Each row starts with its own default component, which the Component setter replaces. A
+        /// row that never gets one still edits this private instance.
+        /// </summary>
+        internal AmplitudeSineSweepComponent m_component = new AmplitudeSineSweepComponent();
+
+        public UserControlAmplitudeSineSweepRow()
+        {
+            InitializeComponent();
+
+            checkBoxEnabled.Checked += new RoutedEventHandler(checkBoxEnabled_Checked);
+            checkBoxEnabled.Unchecked += new RoutedEventHandler(checkBoxEnabled_Checked);
+
+            textBoxExFrequency.TextChanged += new TextBoxEx.TextChangedHandler(this.textBoxExFrequency_TextChanged);
+            textBoxExAmplitudeFrom.TextChanged += new TextBoxEx.TextChangedHandler(this.textBoxExAmplitudeFrom_TextChanged);
+            textBoxExAmplitudeTo.TextChanged += new TextBoxEx.TextChangedHandler(this.textBoxExAmplitudeTo_TextChanged);
+            textBoxExDurationMs.TextChanged += new TextBoxEx.TextChangedHandler(this.textBoxExDurationMs_TextChanged);
+            textBoxExOffset.TextChanged += new TextBoxEx.TextChangedHandler(this.textBoxExOffset_TextChanged);
+        }
+
+        /// <summary>
+        /// The component whose fields the row shows and whose properties the row's edits write to.
+        /// </summary>
+        public AmplitudeSineSweepComponent Component
+        {
+            get { return m_component; }
+            set
+            {
+                // Handlers are detached before the boxes are filled. Otherwise each Text write
+                // would fire a handler and write into the old m_component, which is still the
+                // current one until the last line of this setter.
+                checkBoxEnabled.Checked -= new RoutedEventHandler(checkBoxEnabled_Checked);
+                checkBoxEnabled.Unchecked -= new RoutedEventHandler(checkBoxEnabled_Checked);
+                textBoxExFrequency.TextChanged -= new TextBoxEx.TextChangedHandler(this.textBoxExFrequency_TextChanged);
+                textBoxExAmplitudeFrom.TextChanged -= new TextBoxEx.TextChangedHandler(this.textBoxExAmplitudeFrom_TextChanged);
+                textBoxExAmplitudeTo.TextChanged -= new TextBoxEx.TextChangedHandler(this.textBoxExAmplitudeTo_TextChanged);
+                textBoxExDurationMs.TextChanged -= new TextBoxEx.TextChangedHandler(this.textBoxExDurationMs_TextChanged);
+                textBoxExOffset.TextChanged -= new TextBoxEx.TextChangedHandler(this.textBoxExOffset_TextChanged);
+
+                // ToString uses the current culture, so a decimal comma may appear here.
+                // IsConvertible accepts it by turning it into a point.
+                checkBoxEnabled.IsChecked = value.m_bEnabled;
+                textBoxExFrequency.Text = value.m_dFrequency.ToString();
+                textBoxExAmplitudeFrom.Text = value.m_dAmplitudeFrom.ToString();
+                textBoxExAmplitudeTo.Text = value.m_dAmplitudeTo.ToString();
+                textBoxExDurationMs.Text = value.m_dDurationMs.ToString();
+                textBoxExOffset.Text = value.m_dOffset.ToString();
+
+                checkBoxEnabled.Checked += new RoutedEventHandler(checkBoxEnabled_Checked);
+                checkBoxEnabled.Unchecked += new RoutedEventHandler(checkBoxEnabled_Checked);
+                textBoxExFrequency.TextChanged += new TextBoxEx.TextChangedHandler(this.textBoxExFrequency_TextChanged);
+                textBoxExAmplitudeFrom.TextChanged += new TextBoxEx.TextChangedHandler(this.textBoxExAmplitudeFrom_TextChanged);
+                textBoxExAmplitudeTo.TextChanged += new TextBoxEx.TextChangedHandler(this.textBoxExAmplitudeTo_TextChanged);
+                textBoxExDurationMs.TextChanged += new TextBoxEx.TextChangedHandler(this.textBoxExDurationMs_TextChanged);
+                textBoxExOffset.TextChanged += new TextBoxEx.TextChangedHandler(this.textBoxExOffset_TextChanged);
+
+                // Assigned only after the handlers are back on, so later edits reach the new
+                // component.
+                m_component = value;
+            }
+        }
+
+        /// <summary>
+        /// Checked and Unchecked share this handler, so both directions copy the box state into the
+        /// component.
+        /// </summary>
+        private void checkBoxEnabled_Checked(object sender, RoutedEventArgs e)
+        {
+            m_component.Enabled = ((bool)checkBoxEnabled.IsChecked);
+        }
+
+        /// <summary>
+        /// Turns every comma into a point and then parses with the invariant culture, so "2,5" and
+        /// "2.5" both give 2.5. Text with both separators, such as "1,234.5", becomes "1.234.5" and
+        /// fails. Any failure, including null text, returns false with NaN.
+        /// </summary>
+        private bool IsConvertible(string text, out double dValue)//conversion of number format
+        {
+            dValue = double.NaN;
+            try
+            {
+                text = text.Replace(',', '.');
+                dValue = double.Parse(text, System.Globalization.CultureInfo.InvariantCulture);
+                return true;
+            }
+            catch { return false; }
+        }
+
+        /// <summary>
+        /// Only raises the event. The table owns the removal from the collection and from the
+        /// panel.
+        /// </summary>
+        private void RemoveClick(object sender, RoutedEventArgs e)
+        {
+            if (RemovedRow != null)
+                RemovedRow(this);
+        }
+
+        /// <summary>
+        /// Text that does not parse is ignored, so the component keeps its last valid value while
+        /// the user is typing. The same holds for the other fields.
+        /// </summary>
+        private void textBoxExFrequency_TextChanged(string value)
+        {
+            double dValue;
+            if (IsConvertible(textBoxExFrequency.Text, out dValue))
+                m_component.Frequency = dValue;
+        }
+
+        private void textBoxExAmplitudeFrom_TextChanged(string value)
+        {
+            double dValue;
+            if (IsConvertible(textBoxExAmplitudeFrom.Text, out dValue))
+                m_component.AmplitudeFrom = dValue;
+        }
+
+        private void textBoxExAmplitudeTo_TextChanged(string value)
+        {
+            double dValue;
+            if (IsConvertible(textBoxExAmplitudeTo.Text, out dValue))
+                m_component.AmplitudeTo = dValue;
+        }
+
+        private void textBoxExDurationMs_TextChanged(string value)
+        {
+            double dValue;
+            if (IsConvertible(textBoxExDurationMs.Text, out dValue))
+                m_component.DurationMs = dValue;
+        }
+
+        private void textBoxExOffset_TextChanged(string value)
+        {
+            double dValue;
+            if (IsConvertible(textBoxExOffset.Text, out dValue))
+                m_component.Offset = dValue;
+        }
+    }
+}

@@ -1,0 +1,513 @@
+using ElvaRo.WPF.Charting.EventMarkers;
+using ElvaRo.WPF.Charting.SeriesXY;
+using ElvaRo.WPF.Trader.Routines;
+using System.ComponentModel;
+using System.Windows;
+using System.Windows.Media;
+using System.Collections.Generic;
+using System;
+using ElvaRo.WPF.Charting;
+namespace ElvaRo.WPF.Trader.DrawingTools
+{
+    /// <summary>Flat Top/Bottom is a tool that can be used to highlight consolidation areas on charts. Flat Top/Bottom is a Polyline defined by 4 points. The lines starting points may be at same/different level, even ending points may be at same/different level. Colored (with FillColor property you can set color) area is formed between the starting points and the ending points, so there should be at least two data points visible on the area between the starting points and the ending points. In addition the end points which are visible should reside at different level. Flat Top/Bottom can be thought as having upper and lower line. The end points consist of two points for upper line ((x1,y1), (y1,y2), and two point for lower line x1,y3), (x2,y4).</summary>
+    public class FlatTopBottom : DrawingTool
+    {
+        internal PolygonSeries olsit;
+        internal FreeformPointLineSeries olsiu;
+        internal FreeformPointLineSeries olsiv;
+        internal double olsiw;
+        internal double olsix;
+        internal double olsiy;
+        private const double LineWidthDefaultValue = 2d;
+        /// <summary>Gets or sets the color of the Flat Top/Bottom lines.</summary>
+       [Description("Gets or sets the color of the Flat Top/Bottom lines.")]
+        public Color LineColor
+        {
+            get { return (Color)GetValue(LineColorProperty); }
+            set { SetValue(LineColorProperty, value); }
+        }
+        /// <summary>Gets or sets the width of the Flat Top/Bottom lines.</summary>
+       [Description("Gets or sets the width of the Flat Top/Bottom lines.")]
+       [DefaultValue(LineWidthDefaultValue)]
+        public double LineWidth
+        {
+            get { return (double)GetValue(LineWidthProperty); }
+            set { SetValue(LineWidthProperty, value); }
+        }
+        /// <summary>Gets or sets the color of the Flat Top/Bottom's colored area.</summary>
+        [Description("Gets or sets the color of the Flat Top/Bottom's colored area.")]
+      public Color FillColor
+        {
+            get { return (Color)GetValue(FillColorProperty); }
+            set { SetValue(FillColorProperty, value); }
+        }
+       /// <summary>Determines whether the area between the two lines is colored or not. Use FillColor to set the color for the area.</summary>
+        [Description("Determines whether the area between the two lines is colored or not. Use FillColor to set the color for the area.")]
+        [DefaultValue(true)]
+        public bool FillEnabled
+        {
+            get { return (bool)GetValue(FillEnabledProperty); }
+            set { SetValue(FillEnabledProperty, value); }
+        }
+       /// <summary>Gets or sets whether the two lines extend to the edge of the chart.</summary>
+        [Description("Gets or sets whether the two lines extend to the edge of the chart.")]
+        [DefaultValue(false)]
+        public bool ExtendLines
+        {
+            get { return (bool)GetValue(ExtendLinesProperty); }
+            set { SetValue(ExtendLinesProperty, value); }
+        }
+       /// <summary>Flat Top/Bottom control points are attached to the nearest OHLC-data value in vertical direction.</summary>
+        [Description("Flat Top/Bottom control points are attached to the nearest OHLC-data value in vertical direction.")]
+        [DefaultValue(false)]
+        public bool Magnetic
+        {
+            get { return (bool)GetValue(MagneticProperty); }
+            set { SetValue(MagneticProperty, value); }
+        }
+        /// <summary>Flat Top/Bottom is clipped outside the main segment, and not shown on segment indicators.</summary>
+        [Description("Flat Top/Bottom is clipped outside the main segment, and not shown on segment indicators.")]
+        [DefaultValue(false)]
+        public bool LimitYToStackSegment
+        {
+            get { return (bool)GetValue(LimitYToStackSegmentProperty); }
+            set { SetValue(LimitYToStackSegmentProperty, value); }
+        }
+      /// <summary>Dependency Property for <see cref="LineColor"/> Property.</summary>
+        public static readonly
+            DependencyProperty LineColorProperty =
+            DependencyProperty.Register(
+            "LineColor",
+            typeof(Color), typeof(FlatTopBottom),
+            new PropertyMetadata(
+                Definitions.AppearanceSettings.LineSeriesColor,
+                new PropertyChangedCallback(OnLineColorChanged)));
+        private static void OnLineColorChanged(
+            DependencyObject obj,
+            DependencyPropertyChangedEventArgs e)
+        {
+            FlatTopBottom theFlatTopBottom = (FlatTopBottom)obj;
+            // Property changes made before the tool is attached only store the value; CreateSeries
+            // reads it later.
+            if (theFlatTopBottom.olsiu == null || theFlatTopBottom.olsiv == null || theFlatTopBottom.olsit == null)
+                return;
+            theFlatTopBottom.olrzt(
+               delegate()
+               {
+                     // Handles use the line's RGB with the alpha from Definitions.olqtm, not the
+                     // alpha of the chosen color.
+                     theFlatTopBottom.olsfe[0].olseb.Symbol.Color1 = System.Windows.Media.Color.FromArgb(Definitions.olqtm, ((Color)e.NewValue).R, ((Color)e.NewValue).G, ((Color)e.NewValue).B);
+                       theFlatTopBottom.olsfe[1].olseb.Symbol.Color1 = System.Windows.Media.Color.FromArgb(Definitions.olqtm, ((Color)e.NewValue).R, ((Color)e.NewValue).G, ((Color)e.NewValue).B);                      
+                       theFlatTopBottom.olsfe[2].olseb.Symbol.Color1 = System.Windows.Media.Color.FromArgb(Definitions.olqtm, ((Color)e.NewValue).R, ((Color)e.NewValue).G, ((Color)e.NewValue).B);                      
+                       theFlatTopBottom.olsfe[3].olseb.Symbol.Color1 = System.Windows.Media.Color.FromArgb(Definitions.olqtm, ((Color)e.NewValue).R, ((Color)e.NewValue).G, ((Color)e.NewValue).B);                      
+                      theFlatTopBottom.olsiu.LineStyle.Color = (Color)e.NewValue;
+                       theFlatTopBottom.olsiv.LineStyle.Color = (Color)e.NewValue;                                        
+               });
+        }
+       /// <summary>Dependency Property for <see cref="LineWidth"/> Property.</summary>
+        public static readonly
+            DependencyProperty LineWidthProperty =
+            DependencyProperty.Register(
+            "LineWidth",
+            typeof(double), typeof(FlatTopBottom),
+            new PropertyMetadata(
+                LineWidthDefaultValue,
+                new PropertyChangedCallback(OnLineWidthChanged)));
+        private static void OnLineWidthChanged(
+            DependencyObject obj,
+            DependencyPropertyChangedEventArgs e)
+        {
+            FlatTopBottom theFlatTopBottom = (FlatTopBottom)obj;
+            if (theFlatTopBottom.olsiu == null || theFlatTopBottom.olsiv == null || theFlatTopBottom.olsit == null)
+                return;
+            theFlatTopBottom.olrzt(
+               delegate()
+               {
+                     // Handles are kept 2 larger than the line width, so a width of 2 gives 4 by 4
+                     // handles.
+                     theFlatTopBottom.olsfe[0].olseb.Symbol.Width = theFlatTopBottom.olsfe[0].olseb.Symbol.Height = (double)e.NewValue + 2d;
+                     theFlatTopBottom.olsfe[1].olseb.Symbol.Width = theFlatTopBottom.olsfe[1].olseb.Symbol.Height = (double)e.NewValue + 2d;
+                    theFlatTopBottom.olsfe[2].olseb.Symbol.Width = theFlatTopBottom.olsfe[2].olseb.Symbol.Height = (double)e.NewValue + 2d;
+                    theFlatTopBottom.olsfe[3].olseb.Symbol.Width = theFlatTopBottom.olsfe[3].olseb.Symbol.Height = (double)e.NewValue + 2d;
+                      theFlatTopBottom.olsiu.LineStyle.Width = (double)e.NewValue;
+                       theFlatTopBottom.olsiv.LineStyle.Width = (double)e.NewValue;          
+               });
+        }
+       /// <summary>Dependency Property for <see cref="FillColor"/> Property.</summary>
+        public static readonly
+            DependencyProperty FillColorProperty =
+            DependencyProperty.Register(
+            "FillColor",
+            typeof(Color), typeof(FlatTopBottom),
+            new PropertyMetadata(
+                Definitions.AppearanceSettings.DrawingToolFillColor,
+                new PropertyChangedCallback(OnFillColorChanged)));
+        private static void OnFillColorChanged(
+            DependencyObject obj,
+            DependencyPropertyChangedEventArgs e)
+        {
+            FlatTopBottom theFlatTopBottom = (FlatTopBottom)obj;
+            if (theFlatTopBottom.olsiu == null || theFlatTopBottom.olsiv == null || theFlatTopBottom.olsit == null)
+                return;
+            theFlatTopBottom.olrzt(
+               delegate()
+               {
+                     theFlatTopBottom.olsit.Fill.Color = (Color)e.NewValue;
+               });
+        }
+       /// <summary>Dependency Property for <see cref="FillEnabled"/> Property.</summary>
+        public static readonly
+            DependencyProperty FillEnabledProperty =
+            DependencyProperty.Register(
+            "FillEnabled",
+            typeof(bool), typeof(FlatTopBottom),
+            new PropertyMetadata(
+                true,
+                new PropertyChangedCallback(OnFillEnabledChanged)));
+        private static void OnFillEnabledChanged(
+            DependencyObject obj,
+            DependencyPropertyChangedEventArgs e)
+        {
+            FlatTopBottom theFlatTopBottom = (FlatTopBottom)obj;
+            if (theFlatTopBottom.olsiu == null || theFlatTopBottom.olsiv == null || theFlatTopBottom.olsit == null)
+                return;
+            theFlatTopBottom.olrzt(
+               delegate()
+               {
+                     theFlatTopBottom.olsit.Visible = (bool)e.NewValue;
+               });
+        }
+       /// <summary>Dependency Property for <see cref="ExtendLines"/> Property.</summary>
+        public static readonly
+            DependencyProperty ExtendLinesProperty =
+            DependencyProperty.Register(
+            "ExtendLines",
+            typeof(bool), typeof(FlatTopBottom),
+            new PropertyMetadata(
+                false,
+                new PropertyChangedCallback(OnExtendLinesChanged)));
+       /// <summary>Dependency Property for <see cref="Magnetic"/> Property.</summary>
+        public static readonly
+            DependencyProperty MagneticProperty =
+            DependencyProperty.Register(
+            "Magnetic",
+            typeof(bool), typeof(FlatTopBottom),
+            new PropertyMetadata(
+                false,
+                new PropertyChangedCallback(OnMagneticChanged)));
+       /// <summary>Dependency Property for <see cref="LimitYToStackSegment"/> Property.</summary>
+        public static readonly
+            DependencyProperty LimitYToStackSegmentProperty =
+            DependencyProperty.Register(
+            "LimitYToStackSegment",
+            typeof(bool), typeof(FlatTopBottom),
+            new PropertyMetadata(
+                false,
+                new PropertyChangedCallback(OnLimitYToStackSegmentChanged)));
+        private static void OnLimitYToStackSegmentChanged(
+            DependencyObject obj,
+            DependencyPropertyChangedEventArgs e)
+        {
+            FlatTopBottom theFlatTopBottom = (FlatTopBottom)obj;
+            if (theFlatTopBottom.olsiu == null || theFlatTopBottom.olsiv == null || theFlatTopBottom.olsit == null)
+                return;
+            theFlatTopBottom.olrzt(
+               delegate()
+               {
+                    theFlatTopBottom.olsiv.LimitYToStackSegment = theFlatTopBottom.olsiu.LimitYToStackSegment = theFlatTopBottom.olsit.LimitYToStackSegment = (bool)e.NewValue;
+               });
+        }
+       /// <summary>Initializes a new instance of the <see cref="FlatTopBottom"/> class.</summary>
+        public FlatTopBottom()
+        {
+            // Set explicitly even though these match the defaults, so the values are stored
+            // locally on the instance.
+            LineColor = Definitions.AppearanceSettings.LineSeriesColor;
+            FillColor = Definitions.AppearanceSettings.DrawingToolFillColor;
+        }
+        /// <summary>
+        /// Builds the two line series and the fill polygon, hidden and kept out of auto-fit, then
+        /// the four handles; olsfe index order 0 to 3 is relied on by every callback and by
+        /// UpdatePoints.
+        /// </summary>
+        private void CreateSeries()
+        {
+            //===============
+            // initialize lines
+            //===============
+            olsiu = new FreeformPointLineSeries(olquy, olquz, olqva);
+            olsiu.Tag = this;
+            olsiu.AllowUserInteraction = false;
+            olsiu.ShowInLegendBox = false;
+            olsiu.IncludeInAutoFit = false;
+            olsiu.Visible = false;
+            olquy.FreeformPointLineSeries.Add(olsiu);
+
+            olsiv = new FreeformPointLineSeries(olquy, olquz, olqva);
+            olsiv.Tag = this;
+            olsiv.AllowUserInteraction = false;
+            olsiv.ShowInLegendBox = false;
+            olsiv.IncludeInAutoFit = false;
+            olsiv.Visible = false;
+            olquy.FreeformPointLineSeries.Add(olsiv);
+            // Set here because the LimitYToStackSegment callback returns early while the series
+            // are still null.
+            olsiu.LimitYToStackSegment = olsiv.LimitYToStackSegment = LimitYToStackSegment;
+            olsit = new PolygonSeries(olquy, olquz, olqva);
+            olsit.Tag = this;
+            olsit.AllowUserInteraction = false;
+            olsit.BorderVisible = false;
+            olsit.Fill.GradientFill = GradientFill.Solid;
+            olsit.Fill.Color = FillColor;
+            // Allowed so that a crossing upper and lower line still draws a polygon.
+            olsit.IntersectionsAllowed = true;
+            olsit.ShowInLegendBox = false;
+            olsit.IncludeInAutoFit = false;
+            olsit.Visible = false;
+            olsit.LimitYToStackSegment = LimitYToStackSegment;
+            olquy.PolygonSeries.Add(olsit);
+            //===============
+            // initialize control points
+            //===============
+
+            ControlPoint cp = new ControlPoint();
+            // All four handles are bound to the upper line series, the same series whose markers
+            // olsny returns.
+            cp.olscp(this, olsiu);
+            ControlPoint cp1 = new ControlPoint();
+            cp1.olscp(this, olsiu);
+            ControlPoint cp2 = new ControlPoint();
+            cp2.olscp(this, olsiu);
+            ControlPoint cp3 = new ControlPoint();
+            cp3.olscp(this, olsiu);
+            olsfe.Add(cp);
+            olsfe.Add(cp1);
+            olsfe.Add(cp2);
+            olsfe.Add(cp3);
+            {
+                ChartRoutines.UpdateLineAndControlPointStyle(
+                    olsiu,
+                    (float)LineWidth, LineColor);
+                ChartRoutines.UpdateLineAndControlPointStyle(
+                    olsiv,
+                    (float)LineWidth, LineColor);
+
+            }
+        }
+        /// <summary>
+        /// The series need the axes taken from the chart, so they can only be created after the
+        /// tool is attached.
+        /// </summary>
+        internal override void olscp(TradingChart chart)
+        {
+            base.olscp(chart);
+            olquz = olqux.olquz;
+            olqva = olqux.olram(this);
+            CreateSeries();
+        }
+
+        internal override List<SeriesEventMarker> olsny()
+        {
+            return olsiu.SeriesEventMarkers;
+        }
+
+       /// <summary>
+       /// Removes the series from the chart and disposes them before the base cleanup; each field
+       /// is nulled so the property callbacks stop touching them.
+       /// </summary>
+       internal override void olsnz()
+       {
+          if (olsit != null)
+          {
+             olquy.PolygonSeries.Remove(olsit);
+             olsit.Dispose();
+             olsit = null;
+          }
+
+          if (olsiu != null)
+          {
+             // Markers live on the upper line series only, so only it is cleared.
+             olsiu.SeriesEventMarkers.Clear();
+             olquy.FreeformPointLineSeries.Remove(olsiu);
+             olsiu.Dispose();
+             olsiu = null;
+          }
+
+          if (olsiv != null)
+          {
+             olquy.FreeformPointLineSeries.Remove(olsiv);
+             olsiv.Dispose();
+             olsiv = null;
+          }
+
+          base.olsnz();
+       }
+        /// <summary>
+        /// Sets handle visibility by state, then rebuilds the geometry from the handles, all inside
+        /// olrzt.
+        /// </summary>
+        internal override void olsoa()
+        {
+            olrzt(delegate()
+            {
+                ControlPoint firstCp = olsfe[0];
+                ControlPoint secondCp = olsfe[1];
+                ControlPoint thirdCp = olsfe[2];
+                ControlPoint fourthCp = olsfe[3];
+                // In this state nothing is shown yet; the lines keep whatever visibility they had.
+                if (olsfd == DrawingToolStates.olqtp)
+                {
+                    firstCp.Visible = false;
+                    secondCp.Visible = false;
+                    thirdCp.Visible = false;
+                    fourthCp.Visible = false;
+                }
+                else if (olsfd == DrawingToolStates.olqtq)
+                {
+                    firstCp.Visible = true;
+                    secondCp.Visible = true;
+                    thirdCp.Visible = false;
+                    fourthCp.Visible = false;
+                    olsiu.Visible = true;
+                    olsiv.Visible = true;
+                }
+                else
+                {
+                    firstCp.Visible = true;
+                    secondCp.Visible = true;
+                    thirdCp.Visible = true;
+                    fourthCp.Visible = true;
+                }
+                // Skip recalculation while the first two handles coincide, because UpdatePoints
+                // divides by the X difference to get the slope.
+                if (firstCp.X != secondCp.X || firstCp.Y != secondCp.Y)
+                {
+                    // Keep the stored level unless the third handle moved away from it; in that
+                    // case the third handle's Y becomes the shared level, otherwise the fourth's
+                    // is taken, so dragging either lower handle moves both.
+                    olsiw = thirdCp.Y != olsiw ? thirdCp.Y : fourthCp.Y;
+                    // The start X follows whichever of the first and third handles differs from
+                    // the stored value, so moving either one shifts both lines' start together.
+                    olsix = firstCp.X != olsix ? firstCp.X : thirdCp.X;
+                    // The end X follows whichever of the second and fourth handles differs from
+                    // the stored value, keeping both lines' end in step.
+                    olsiy = secondCp.X != olsiy ? secondCp.X : fourthCp.X;
+                    // When Magnetic is set, the points are not placed here; olsfj places them from
+                    // snapped values after the Calculations update.
+                    if (!Magnetic)
+                    {
+                        UpdatePoints(olsix, olsiy, firstCp.Y, secondCp.Y, olsiw);
+                    }
+                    Update(DrawingToolsUpdateFlags.Calculations);
+                }
+            });
+        }
+        void UpdatePoints(double startX, double endX, double startY, double endY, double levelY)
+        {
+            // When startX equals endX this division gives infinity or NaN; the extended points
+            // then hold those values, and the fill is hidden below only outside the two states
+            // checked there.
+            double slope = (endY - startY) / (endX - startX);
+            // Example: start (10, 100) and end (20, 110) give slope 1 and intercept 90, so the
+            // upper line at X 30 sits at 120.
+            double intercept = startY - slope * startX;
+            double lowerStartY = levelY;
+            double lowerEndY = levelY;
+            // In this state only the first two handles are visible, so the lower line copies the
+            // upper one and the fill polygon has no height.
+            if (olsfd == DrawingToolStates.olqtq)
+            {
+                lowerStartY = startY;
+                lowerEndY = endY;
+            }
+            if (ExtendLines)
+            {
+                // The extra 100 places the extended end past the axis maximum, so the line reaches
+                // the edge of the chart whatever the scroll position.
+                double extendedX = olquz.Maximum + 100;
+                // Both lines always run from the handle with the smaller X toward the extended
+                // edge; the later handle's Y is lost when extending.
+                if (startX < endX)
+                {
+                    olsit.Points = new PointDouble2D[] { new PointDouble2D(startX, startY), new PointDouble2D(extendedX, slope * (extendedX) + intercept), new PointDouble2D(extendedX, lowerStartY), new PointDouble2D(startX, lowerEndY) };
+                    olsiu.Points = new SeriesPoint[] { new SeriesPoint(startX, startY), new SeriesPoint(extendedX, slope * (extendedX) + intercept) };
+                    olsiv.Points = new SeriesPoint[] { new SeriesPoint(startX, lowerStartY), new SeriesPoint(extendedX, lowerEndY) };
+                }
+                else
+                {
+                    olsit.Points = new PointDouble2D[] { new PointDouble2D(endX, endY), new PointDouble2D(extendedX, slope * (extendedX) + intercept), new PointDouble2D(extendedX, lowerStartY), new PointDouble2D(endX, lowerEndY) };
+                    olsiu.Points = new SeriesPoint[] { new SeriesPoint(endX, endY), new SeriesPoint(extendedX, slope * (extendedX) + intercept) };
+                    // In this branch the lower line's points are listed from the extended end back
+                    // to the handle, the reverse of the branch above.
+                    olsiv.Points = new SeriesPoint[] { new SeriesPoint(extendedX, lowerStartY), new SeriesPoint(endX, lowerEndY) };
+                }
+            }
+            else
+            {
+                // The polygon goes along the upper line and back along the lower line, so its
+                // corners stay in order and the fill does not cross itself.
+                olsit.Points = new PointDouble2D[] { new PointDouble2D(startX, startY), new PointDouble2D(endX, endY), new PointDouble2D(endX, lowerStartY), new PointDouble2D(startX, lowerEndY) };
+                olsiu.Points = new SeriesPoint[] { new SeriesPoint(startX, startY), new SeriesPoint(endX, endY) };
+                olsiv.Points = new SeriesPoint[] { new SeriesPoint(startX, lowerStartY), new SeriesPoint(endX, lowerEndY) };               
+            }
+            if (olsfd != DrawingToolStates.olqtp && olsfd != DrawingToolStates.olqtq)
+            {
+                // A zero-width range is hidden even when FillEnabled is true.
+                olsit.Visible = FillEnabled && !(startX == endX);              
+            }
+            // Handles are written back after the series, so in the magnetic case they take the
+            // snapped Y values; the third and fourth always share levelY.
+            olsfe[0].X = startX;
+            olsfe[0].Y = startY;
+            olsfe[1].X = endX;
+            olsfe[1].Y = endY;
+            olsfe[2].X = startX;
+            olsfe[2].Y = levelY;
+            olsfe[3].X = endX;
+            olsfe[3].Y = levelY;
+        }
+        /// <summary>
+        /// Places the upper line using Y values snapped from values, indexed by the rounded X of
+        /// the first and second handles; handles outside the array keep their own Y.
+        /// </summary>
+        internal void olsfj(double[] values)
+        {
+            ControlPoint cp1 = olsfe[0];
+            ControlPoint cp2 = olsfe[1];
+            double y1 = cp1.Y;
+            double y2 = cp2.Y;
+            if (values != null)
+            {
+                // The range check uses the stored start X, while the index comes from the handle's
+                // X; these are the same value when olsoa ran first.
+                if (olsix >= 0 && olsix <= values.Length - 1)
+                {
+                    y1 = values[(int)Math.Round(cp1.X)];
+                }
+                if (olsiy >= 0 && olsiy <= values.Length - 1)
+                {
+                    y2 = values[(int)Math.Round(cp2.X)];
+                }
+            }
+            // The lower level is not snapped; it stays at the stored level.
+            UpdatePoints(olsix, olsiy, y1, y2, olsiw);
+        }
+        private static void OnExtendLinesChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e)
+        {
+            FlatTopBottom theFlatTopBottom = (FlatTopBottom)obj;
+            if (theFlatTopBottom.olsiu == null || theFlatTopBottom.olsiv == null || theFlatTopBottom.olsit == null)
+                return;
+            // Extending changes the geometry, so the whole layout is recalculated rather than a
+            // style updated.
+            theFlatTopBottom.olsoa();
+        }
+        private static void OnMagneticChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e)
+        {
+            FlatTopBottom theFlatTopBottom = (FlatTopBottom)obj;
+            if (theFlatTopBottom.olsiu == null || theFlatTopBottom.olsiv == null || theFlatTopBottom.olsit == null)
+                return;
+            // Recalculates so the handles either snap or stop snapping right away.
+            theFlatTopBottom.olsoa();
+        }
+    }
+}

@@ -1,0 +1,603 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Windows;
+using System.Windows.Media;
+using ElvaRo.WPF.Charting;
+using ElvaRo.WPF.Charting.Axes;
+using ElvaRo.WPF.Charting.EventMarkers;
+using ElvaRo.WPF.Charting.SeriesXY;
+
+using ElvaRo.WPF.Trader.Routines;
+
+namespace ElvaRo.WPF.Trader.DrawingTools
+{
+    /// <summary>
+    /// Represents a Parallel Channel drawing tool.
+    /// </summary>
+    public class ParallelChannel : DrawingTool
+    {
+        /// <summary>
+        /// Identifies the LineColor dependency property.
+        /// </summary>
+        public static readonly DependencyProperty LineColorProperty = DependencyProperty.Register("LineColor",
+            typeof (Color), typeof (ParallelChannel),
+            new PropertyMetadata(Definitions.AppearanceSettings.LineSeriesColor, LineColorPropertyChanged));
+ 
+        /// <summary>
+        /// Identifies the LineWidth dependency property.
+        /// </summary>
+        public static readonly DependencyProperty LineWidthProperty = DependencyProperty.Register("LineWidth",
+            typeof (double), typeof (ParallelChannel), new PropertyMetadata(2.0, LineWidthPropertyChanged));
+ 
+        /// <summary>
+        /// Identifies the FillColor dependency property.
+        /// </summary>
+        public static readonly DependencyProperty FillColorProperty = DependencyProperty.Register("FillColor",
+            typeof (Color), typeof (ParallelChannel),
+            new PropertyMetadata(Definitions.AppearanceSettings.DrawingToolFillColor, FillColorPropertyChanged));
+
+        /// <summary>
+        /// Identifies the FillEnabled dependency property.
+        /// </summary>
+        public static readonly DependencyProperty FillEnabledProperty = DependencyProperty.Register("FillEnabled",
+            typeof (bool), typeof (ParallelChannel), new PropertyMetadata(true, FillEnabledPropertyChanged));
+ 
+        /// <summary>
+        /// Identifies the ExtendLines dependency property.
+        /// </summary>
+        public static readonly DependencyProperty ExtendLinesProperty = DependencyProperty.Register("ExtendLines",
+            typeof (bool), typeof (ParallelChannel), new PropertyMetadata(false, ExtendLinesPropertyChanged));
+ 
+        /// <summary>
+        /// Identifies the Magnetic dependency property.
+        /// </summary>
+        public static readonly DependencyProperty MagneticProperty = DependencyProperty.Register("Magnetic",
+            typeof (bool), typeof (ParallelChannel), new PropertyMetadata(false, MagneticPropertyChanged));
+ 
+        /// <summary>
+        /// Identifies the LimitYToStackSegment dependency property.
+        /// </summary>
+        public static readonly DependencyProperty LimitYToStackSegmentProperty = DependencyProperty.Register("LimitYToStackSegment",
+            typeof (bool), typeof (ParallelChannel), new PropertyMetadata(false, LimitYToStackSegmentPropertyChanged));
+
+        /// <summary>
+        /// Fill polygon for the channel area.
+        /// </summary>
+        internal PolygonSeries olsit;
+        /// <summary>
+        /// Upper line, the lower line and the dashed centre line, in that order.
+        /// </summary>
+        internal FreeformPointLineSeries olskl;
+        internal FreeformPointLineSeries olsev;
+        internal FreeformPointLineSeries olskm;
+
+        /// <summary>
+        /// Last applied Y of each handle in control point order. These are compared against the
+        /// handles to find which one was dragged.
+        /// </summary>
+        internal double olskn;
+        internal double olsko;
+        internal double olskp;
+        internal double olskq;
+
+        /// <summary>
+        /// Last applied start and end X of the channel.
+        /// </summary>
+        internal double olsix;
+        internal double olsiy;
+
+        /// <summary>
+        /// Initializes a new Parallel Channel instance.
+        /// </summary>
+        public ParallelChannel()
+        {
+            // Both colours are assigned explicitly even though the metadata defaults hold the same
+            // values.
+            LineColor = Definitions.AppearanceSettings.LineSeriesColor;
+            FillColor = Definitions.AppearanceSettings.DrawingToolFillColor;
+        }
+
+        /// <summary>
+        /// Creates the upper line, the centre line, the lower line and the fill polygon, then adds
+        /// them to the chart. They start hidden and are excluded from user interaction, legend and
+        /// auto-fit. Tag points back to this tool.
+        /// </summary>
+        private void CreateSeries()
+        {
+            olskl = new FreeformPointLineSeries(olquy, olquz, olqva)
+            {
+                Tag = this
+            };
+            olskl.AllowUserInteraction = false;
+            olskl.ShowInLegendBox = false;
+            olskl.IncludeInAutoFit = false;
+            olskl.Visible = false;
+            olquy.FreeformPointLineSeries.Add(olskl);
+
+            olsev = new FreeformPointLineSeries(olquy, olquz, olqva)
+            {
+                Tag = this,
+                LineStyle = {Pattern = LinePattern.Solid},
+                AllowUserInteraction = false,
+                ShowInLegendBox = false,
+                IncludeInAutoFit = false,
+                Visible = false
+            };
+            olquy.FreeformPointLineSeries.Add(olsev);
+
+            olskm = new FreeformPointLineSeries(olquy, olquz, olqva)
+            {
+                Tag = this,
+                AllowUserInteraction = false,
+                ShowInLegendBox = false,
+                IncludeInAutoFit = false,
+                Visible = false
+            };
+            olquy.FreeformPointLineSeries.Add(olskm);
+
+            // All three lines and the polygon must share the same clipping setting, or the fill
+            // could be drawn where the lines are clipped.
+            olskl.LimitYToStackSegment = olsev.LimitYToStackSegment = olskm.LimitYToStackSegment = LimitYToStackSegment;
+
+            olsit = new PolygonSeries(olquy, olquz, olqva)
+            {
+                Tag = this,
+                AllowUserInteraction = false,
+                BorderVisible = false,
+                Fill = {GradientFill = GradientFill.Solid, Color = FillColor},
+                ShowInLegendBox = false,
+                IncludeInAutoFit = false,
+                Visible = false,
+                LimitYToStackSegment = LimitYToStackSegment
+            };
+            olquy.PolygonSeries.Add(olsit);
+
+            // All four handles are attached to the centre line series, so olsny returns markers
+            // from that series.
+            ControlPoint controlPoint1 = new ControlPoint();
+            controlPoint1.olscp(this, olsev);
+            ControlPoint controlPoint2 = new ControlPoint();
+            controlPoint2.olscp(this, olsev);
+            ControlPoint controlPoint3 = new ControlPoint();
+            controlPoint3.olscp(this, olsev);
+            ControlPoint controlPoint4 = new ControlPoint();
+            controlPoint4.olscp(this, olsev);
+
+            olsfe.Add(controlPoint1);
+            olsfe.Add(controlPoint2);
+            olsfe.Add(controlPoint3);
+            olsfe.Add(controlPoint4);
+
+            ChartRoutines.UpdateLineAndControlPointStyle(olskl, (float) LineWidth, LineColor);
+            // The centre line is drawn at half the main line width. Every restyle keeps this
+            // ratio.
+            ChartRoutines.UpdateLineAndControlPointStyle(olsev, (float) LineWidth / 2, LineColor);
+            ChartRoutines.UpdateLineAndControlPointStyle(olskm, (float) LineWidth, LineColor);
+        }
+
+        /// <summary>
+        /// olquz and olqva must be set before CreateSeries, because every series is built with
+        /// them.
+        /// </summary>
+        internal override void olscp(TradingChart chart)
+        {
+            base.olscp(chart);
+            olquz = olqux.olquz;
+            olqva = olqux.olram(this);
+            CreateSeries();
+        }
+
+        internal override List<SeriesEventMarker> olsny()
+        {
+            return olsev.SeriesEventMarkers;
+        }
+
+        /// <summary>
+        /// Each series is removed from its chart collection before disposal, and the field is
+        /// nulled, so repeated calls do nothing.
+        /// </summary>
+        internal override void olsnz()
+        {
+            if (olsit != null)
+            {
+                olquy.PolygonSeries.Remove(olsit);
+                olsit.Dispose();
+                olsit = null;
+            }
+            if (olskl != null)
+            {
+                olquy.FreeformPointLineSeries.Remove(olskl);
+                olskl.Dispose();
+                olskl = null;
+            }
+            if (olsev != null)
+            {
+                // Markers are cleared before removal because olsny exposes this series' marker
+                // list.
+                olsev.SeriesEventMarkers.Clear();
+                olquy.FreeformPointLineSeries.Remove(olsev);
+                olsev.Dispose();
+                olsev = null;
+            }
+            if (olskm != null)
+            {
+                olquy.FreeformPointLineSeries.Remove(olskm);
+                olskm.Dispose();
+                olskm = null;
+            }
+            base.olsnz();
+        }
+
+        /// <summary>
+        /// Geometry is recalculated through olrzt rather than directly.
+        /// </summary>
+        internal override void olsoa()
+        {
+            olrzt(UpdateFromControlPoints);
+        }
+
+        private void SetChannelPoints(double x1, double x2, double y1, double y2, double channelWidth)
+        {
+            // Slope and intercept of the upper line through (x1, y1) and (x2, y2). For example,
+            // (10, 50) and (20, 70) give a gradient of 2 and an intercept of 30. When x1 equals x2
+            // these values are not finite.
+            double gradient = (y2 - y1)/(x2 - x1);
+            double yIntercept = y1 - gradient*x1;
+            if (ExtendLines)
+            {
+                // When extended, lines run from the leftmost handle to 100 units past the X axis
+                // maximum, so their ends fall beyond the visible right edge. They never extend to
+                // the left.
+                double x = olquz.Maximum + 100;
+                // Start from whichever handle has the smaller X, so the extension always goes
+                // rightward regardless of the order the handles were placed in.
+                if (x1 < x2)
+                {
+                    olsit.Points = new[]
+                    {
+                        new PointDouble2D(x1, y1), new PointDouble2D(x, gradient*x + yIntercept),
+                        new PointDouble2D(x, gradient*x + yIntercept - channelWidth),
+                        new PointDouble2D(x1, y1 - channelWidth)
+                    };
+                    olskl.Points = new[]
+                    {
+                        new SeriesPoint(x1, y1), new SeriesPoint(x, gradient*x + yIntercept)
+                    };
+                    olsev.Points = new[]
+                    {
+                        new SeriesPoint(x1, y1 - channelWidth/2), new SeriesPoint(x, gradient*x + yIntercept - channelWidth/2)
+                    };
+                    olskm.Points = new[]
+                    {
+                        new SeriesPoint(x1, y1 - channelWidth), new SeriesPoint(x, gradient*x + yIntercept - channelWidth)
+                    };
+                }
+                else
+                {
+                    olsit.Points = new[]
+                    {
+                        new PointDouble2D(x2, y2), new PointDouble2D(x, gradient*x + yIntercept),
+                        new PointDouble2D(x, gradient*x + yIntercept - channelWidth),
+                        new PointDouble2D(x2, y2 - channelWidth)
+                    };
+                    olskl.Points = new[]
+                    {
+                        new SeriesPoint(x2, y2), new SeriesPoint(x, gradient*x + yIntercept)
+                    };
+                    olsev.Points = new[]
+                    {
+                        new SeriesPoint(x2, y2 - channelWidth/2), new SeriesPoint(x, gradient*x + yIntercept - channelWidth/2)
+                    };
+                    olskm.Points = new[]
+                    {
+                        new SeriesPoint(x2, y2 - channelWidth), new SeriesPoint(x, gradient*x + yIntercept - channelWidth)
+                    };
+                }
+            }
+            else
+            {
+                // Fill polygon vertices go upper start, upper end, lower end, lower start, so the
+                // outline does not cross itself.
+                olsit.Points = new[]
+                {
+                    new PointDouble2D(x1, y1), new PointDouble2D(x2, y2),
+                    new PointDouble2D(x2, y2 - channelWidth), new PointDouble2D(x1, y1 - channelWidth)
+                };
+                olskl.Points = new[]
+                {
+                    new SeriesPoint(x1, y1), new SeriesPoint(x2, y2)
+                };
+                // The dashed centre line sits exactly half the channel width below the upper line.
+                olsev.Points = new[]
+                {
+                    new SeriesPoint(x1, y1 - channelWidth/2), new SeriesPoint(x2, y2 - channelWidth/2)
+                };
+                olskm.Points = new[]
+                {
+                    new SeriesPoint(x1, y1 - channelWidth), new SeriesPoint(x2, y2 - channelWidth)
+                };
+            }
+            // A zero-width channel has no area, so the fill is hidden even when FillEnabled is
+            // true.
+            olsit.Visible = FillEnabled && (channelWidth != 0);
+            // Control point order is fixed everywhere: 0 upper start, 1 upper end, 2 lower start,
+            // 3 lower end. The lower handles sit channelWidth below the upper ones at the same X
+            // values.
+            olsfe[0].X = x1;
+            olsfe[0].Y = y1;
+            olsfe[1].X = x2;
+            olsfe[1].Y = y2;
+            olsfe[2].X = x1;
+            olsfe[2].Y = y1 - channelWidth;
+            olsfe[3].X = x2;
+            olsfe[3].Y = y2 - channelWidth;
+        }
+
+        /// <summary>
+        /// Magnetic placement. Each upper handle takes the data value at its rounded X, for example
+        /// X 12.6 reads values[13]. A handle keeps its own Y when values is null or the stored X is
+        /// outside the array.
+        /// </summary>
+        internal void olsfj(double[] values)
+        {
+            ControlPoint item = olsfe[0];
+            ControlPoint item1 = olsfe[1];
+            double lowOhlcY = item.Y;
+            double highOhlcY = item1.Y;
+            if (values != null)
+            {
+                if (olsix >= 0 && olsix <= values.Length - 1)
+                {
+                    lowOhlcY = values[(int) Math.Round(item.X)];
+                }
+                if (olsiy >= 0 && olsiy <= values.Length - 1)
+                {
+                    highOhlcY = values[(int) Math.Round(item1.X)];
+                }
+            }
+            // Width is measured from the snapped upper end to the current lower end handle, so the
+            // lower line stays where it was while the upper line snaps.
+            SetChannelPoints(olsix, olsiy, lowOhlcY, highOhlcY, highOhlcY - olsfe[3].Y);
+        }
+
+        /// <summary>
+        /// Gets or sets the color of the Parallel Channel lines.
+        /// </summary>
+        [Description("Gets or sets the color of the Parallel Channel lines.")]
+        public Color LineColor
+        {
+            get { return (Color) GetValue(LineColorProperty); }
+            set { SetValue(LineColorProperty, value); }
+        }
+        
+        /// <summary>
+        /// Gets or sets the width of the Parallel Channel lines.
+        /// </summary>
+        [Description("Gets or sets the width of the Parallel Channel lines.")]
+        [DefaultValue(2.0)]
+        public double LineWidth
+        {
+            get { return (double) GetValue(LineWidthProperty); }
+            set { SetValue(LineWidthProperty, value); }
+        }
+        
+        /// <summary>
+        /// Gets or sets the color of the Parallel Channel's colored area.
+        /// </summary>
+        [Description("Gets or sets the color of the Parallel Channel's colored area.")]
+        public Color FillColor
+        {
+            get { return (Color) GetValue(FillColorProperty); }
+            set { SetValue(FillColorProperty, value); }
+        }
+
+        /// <summary>
+        /// Determines whether the channel area is colored or not. Use FillColor to set the color for the area.
+        /// </summary>
+        [Description("Determines whether the channel area is colored or not. Use FillColor to set the color for the area.")]
+        [DefaultValue(true)]
+        public bool FillEnabled
+        {
+            get { return (bool) GetValue(FillEnabledProperty); }
+            set { SetValue(FillEnabledProperty, value); }
+        }
+
+        /// <summary>
+        /// Gets or sets whether the channel lines extend to the edge of the chart.
+        /// </summary>
+        [Description("Gets or sets whether the channel lines extend to the edge of the chart.")]
+        [DefaultValue(false)]
+        public bool ExtendLines
+        {
+            get { return (bool) GetValue(ExtendLinesProperty); }
+            set { SetValue(ExtendLinesProperty, value); }
+        }
+        
+        /// <summary>
+        /// Parallel Channel upper line control points are attached to the nearest OHLC-data value in vertical direction.
+        /// </summary>
+        [Description("Parallel Channel upper line control points are attached to the nearest OHLC-data value in vertical direction.")]
+        [DefaultValue(false)]
+        public bool Magnetic
+        {
+            get { return (bool) GetValue(MagneticProperty); }
+            set { SetValue(MagneticProperty, value); }
+        }
+
+        /// <summary>
+        /// Parallel Channel is clipped outside the main segment, and not shown on segment indicators.
+        /// </summary>
+        [Description("Parallel Channel is clipped outside the main segment, and not shown on segment indicators.")]
+        [DefaultValue(false)]
+        public bool LimitYToStackSegment
+        {
+             get { return (bool) GetValue(LimitYToStackSegmentProperty); }
+            set { SetValue(LimitYToStackSegmentProperty, value); }
+        }
+        
+        private static void LineColorPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            ParallelChannel pc = (ParallelChannel) d;
+            // Property changes that arrive before the chart is attached only store the value.
+            // CreateSeries reads the stored values later.
+            if (pc.olsit == null || pc.olskl == null || pc.olsev == null || pc.olskm == null) return;
+            pc.olrzt(() =>
+            {
+                // Restyling goes through olrzt, with the centre line again at half width.
+                ChartRoutines.UpdateLineAndControlPointStyle(pc.olskl, pc.LineWidth, (Color) e.NewValue);
+                ChartRoutines.UpdateLineAndControlPointStyle(pc.olsev, pc.LineWidth/2, (Color) e.NewValue);
+                ChartRoutines.UpdateLineAndControlPointStyle(pc.olskm, pc.LineWidth, (Color) e.NewValue);
+            });
+        }
+
+        private static void LineWidthPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            ParallelChannel pc = (ParallelChannel) d;
+            if (pc.olsit == null || pc.olskl == null || pc.olsev == null || pc.olskm == null) return;
+            pc.olrzt(() =>
+            {
+                ChartRoutines.UpdateLineAndControlPointStyle(pc.olskl, (double) e.NewValue, pc.LineColor);
+                ChartRoutines.UpdateLineAndControlPointStyle(pc.olsev, (double) e.NewValue/2, pc.LineColor);
+                ChartRoutines.UpdateLineAndControlPointStyle(pc.olskm, (double) e.NewValue, pc.LineColor);
+            });
+        }
+
+        private static void FillColorPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            ParallelChannel pc = (ParallelChannel) d;
+            if (pc.olsit == null || pc.olskl == null || pc.olsev == null || pc.olskm == null) return;
+            // Only the polygon colour changes here. The gradient stays Solid as set at creation.
+            pc.olrzt(() => pc.olsit.Fill.Color = (Color) e.NewValue);
+        }
+
+        private static void FillEnabledPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            ParallelChannel pc = (ParallelChannel) d;
+            if (pc.olsit == null || pc.olskl == null || pc.olsev == null || pc.olskm == null) return;
+            // This shows the fill even when the channel width is zero. The next geometry update
+            // applies the zero-width rule again.
+            pc.olrzt(() => pc.olsit.Visible = (bool) e.NewValue);
+        }
+
+        private static void ExtendLinesPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            ParallelChannel pc = (ParallelChannel) d;
+            if (pc.olsit == null || pc.olskl == null || pc.olsev == null || pc.olskm == null) return;
+            // Extension changes the point layout itself, so a full recalculation is needed rather
+            // than a style change.
+            pc.olsoa();
+        }
+
+        private static void MagneticPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            ParallelChannel pc = (ParallelChannel) d;
+            if (pc.olsit == null || pc.olskl == null || pc.olsev == null || pc.olskm == null) return;
+            // Toggling Magnetic changes whether UpdateFromControlPoints lays out the channel, so
+            // it is recalculated.
+            pc.olsoa();
+        }
+        
+        private static void LimitYToStackSegmentPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            ParallelChannel pc = (ParallelChannel) d;
+            if (pc.olsit == null || pc.olskl == null || pc.olsev == null || pc.olskm == null) return;
+            pc.olrzt(() =>
+            {
+                // The polygon and all three lines receive the same value, keeping the rule set in
+                // CreateSeries.
+                pc.olsit.LimitYToStackSegment = (bool) e.NewValue;
+                pc.olskl.LimitYToStackSegment = pc.olsev.LimitYToStackSegment = pc.olskm.LimitYToStackSegment = (bool) e.NewValue;
+            });
+        }
+
+        /// <summary>
+        /// Rebuilds the channel after a handle drag. Which handle moved is found by comparing the
+        /// current handle positions with the values cached in olsix, olsiy and olskn to olskq.
+        /// </summary>
+        private void UpdateFromControlPoints()
+        {
+            ControlPoint upperStart = olsfe[0];
+            ControlPoint upperEnd = olsfe[1];
+            ControlPoint lowerStart = olsfe[2];
+            ControlPoint lowerEnd = olsfe[3];
+
+            // Handle visibility depends on olsfd. The default value hides all four handles. olqtq
+            // shows only the upper pair and makes the three lines visible. Any other value shows
+            // all four handles.
+            if (olsfd == default(lhjnw))
+            {
+                upperStart.Visible = false;
+                upperEnd.Visible = false;
+                lowerStart.Visible = false;
+                lowerEnd.Visible = false;
+            }
+            else if (olsfd == lhjnw.olqtq)
+            {
+                upperStart.Visible = true;
+                upperEnd.Visible = true;
+                lowerStart.Visible = false;
+                lowerEnd.Visible = false;
+                olskl.Visible = true;
+                olsev.Visible = true;
+                olskm.Visible = true;
+            }
+            else
+            {
+                upperStart.Visible = true;
+                upperEnd.Visible = true;
+                lowerStart.Visible = true;
+                lowerEnd.Visible = true;
+            }
+
+            // Coincident upper handles define no line. Stop here so that no zero-length channel is
+            // built and the cached values stay as they were.
+            if (upperStart.X == upperEnd.X && upperStart.Y == upperEnd.Y)
+            {
+                return;
+            }
+
+            // A start X that differs from the cache means the upper handle was dragged. Otherwise
+            // the lower start handle supplies the new X, so either handle of a pair moves both.
+            olsix = upperStart.X != olsix ? upperStart.X : lowerStart.X;
+            // Same rule for the end X, using the upper end and lower end handles.
+            olsiy = upperEnd.X != olsiy ? upperEnd.X : lowerEnd.X;
+
+            // Width is taken from the handle pair on the side that did not move. Dragging one
+            // upper handle tilts the upper line, and the lower line follows it in parallel.
+            // Dragging a lower handle changes the width. For example, upper start Y 80 and a lower
+            // start dragged to 60 give a width of 20.
+            double channelWidth = upperEnd.Y - lowerEnd.Y;
+            // Only the first changed Y is applied. The branches are checked in handle order, so if
+            // several Y values differ, the later caches are updated on later calls.
+            if (upperStart.Y != olskn)
+            {
+                olskn = upperStart.Y;
+                channelWidth = upperEnd.Y - lowerEnd.Y;
+            }
+            else if (upperEnd.Y != olsko)
+            {
+                olsko = upperEnd.Y;
+                channelWidth = upperStart.Y - lowerStart.Y;
+            }
+            else if (lowerStart.Y != olskp)
+            {
+                olskp = lowerStart.Y;
+                channelWidth = upperStart.Y - lowerStart.Y;
+            }
+            else if (lowerEnd.Y != olskq)
+            {
+                olskq = lowerEnd.Y;
+                channelWidth = upperEnd.Y - lowerEnd.Y;
+            }
+
+            // In magnetic mode the geometry is set by olsfj from the price data, so only the
+            // update request is issued here.
+            if (!Magnetic)
+            {
+                SetChannelPoints(olsix, olsiy, upperStart.Y, upperEnd.Y, channelWidth);
+            }
+            Update(DrawingToolsUpdateFlags.Calculations);
+        }
+    }
+}

@@ -1,0 +1,17 @@
+using System.Windows.Media;
+
+/// <summary>
+/// Width, colour and visibility of one line style, plus the lhjoa that holds it.
+/// </summary>
+internal interface ILineSettings
+{
+	void SetWidth(float width);
+
+	float GetWidth();
+
+	void SetColor(Color color, string name);
+
+	bool IsVisible();
+
+	lhjoa GetOwner();
+}

@@ -1,0 +1,12 @@
+namespace ElvaRo.WPF.Trader
+{
+	internal enum LicenseLevel
+	{
+		/// <summary>
+		/// Zero is the default, so an unset level reads as none.
+		/// </summary>
+		none = 0,
+		basic,
+		pro
+	}
+}

@@ -1,0 +1,367 @@
+using System;
+using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Media;
+using ElvaRo.WPF.Trader.Routines;
+using ElvaRo.WPF.Charting;
+using ElvaRo.WPF.Charting.SeriesXY;
+using ElvaRo.WPF.Charting.Axes;
+using ElvaRo.WPF.Charting.Titles;
+using System.ComponentModel;
+
+namespace ElvaRo.WPF.Trader.TechnicalIndicators
+{
+    /// <summary>
+    /// Provides additional graphic setting options for AroonOscillator.
+    /// </summary>
+    public class AroonOscillator : SegmentIndicator
+    {
+        /// <summary>
+        /// The oscillator's single output line; GetIndicatorValues exposes it at index 0.
+        /// </summary>
+        internal PointLineSeries aroonOsc;
+        internal AxisX axisX;
+        internal ZeroLineSeries aroonOscZeroLineSeries;
+        /// <summary>
+        /// Number of leading input samples with no oscillator output. Example: 100 inputs and 75
+        /// outputs give 25.
+        /// </summary>
+        internal int indexOffset;
+
+        private const string name = "Aroon Osc.";
+
+        /// <summary>
+        /// Indicator constructor. After creating an Indicator it still has to be added
+        /// to the TradingChart instance via the AddIndicator method.
+        /// </summary>
+        public AroonOscillator()
+            : base(null, null)
+        {
+            Title = "Aroon Osc.";
+            LineColor = Definitions.AppearanceSettings.IndicatorPale;
+        }
+
+        /// <summary>
+        /// Builds the line and its last-value marker. Depends on viewXY, axisY and ownerChart from
+        /// the base, so it is called only after base.OnAddToChart.
+        /// </summary>
+        private void CreateRendering()
+        {
+            aroonOsc = new PointLineSeries(viewXY, axisX, axisY);
+            aroonOsc.LineStyle.Width = LineWidth;
+            aroonOsc.Title.Text = Title;
+            aroonOsc.Tag = this;
+            viewXY.PointLineSeries.Add(aroonOsc);
+
+            aroonOsc.LimitYToStackSegment = LimitYToStackSegment;
+            ChartRoutines.UpdateLineAndPointStyle(aroonOsc, LineWidth, LineColor);
+
+            // The oscillator is Up minus Down, two 0..100 values, so its range is fixed to
+            // -100..100.
+            axisY.SetRange(-100, 100);
+            axisY.Title.Text = Title;
+
+            aroonOscZeroLineSeries = new ZeroLineSeries(ownerChart, axisX, axisY);
+            aroonOscZeroLineSeries.Update(LineColor);
+            aroonOscZeroLineSeries.Update(LimitYToStackSegment);
+            ownerChart.zeroLineSeries.Add(aroonOscZeroLineSeries);
+
+            // Set last so the indicator is never drawn with partly created series.
+            hasRenderingReady = true;
+        }
+
+        internal override void OnAddToChart(TradingChart owner)
+        {
+            base.OnAddToChart(owner);
+
+            // Must be set before CreateRendering, which gives axisX to the new series.
+            axisX = ownerChart.AxisX;
+
+            CreateRendering();
+        }
+
+        internal override void OnRemoveFromChart()
+        {
+            // Removed from the view before Dispose so the chart keeps no disposed series.
+            viewXY.PointLineSeries.Remove(aroonOsc);
+            aroonOsc.Dispose();
+
+            aroonOscZeroLineSeries.Clear();
+
+            base.OnRemoveFromChart();
+        }
+
+        internal override string GetTitle(SeriesBaseXY series)
+        {
+            return Title;
+        }
+
+        internal override int GetIvOffset(SeriesBaseXY series = null)
+        {
+            return indexOffset;
+        }
+
+        /// <summary>
+        /// Used to get the indicator values.
+        /// </summary>
+        /// <returns>Indicator values in double[][].</returns>
+        public override double[][] GetIndicatorValues()
+        {
+            return new double[][] { aroonOsc.GetYValues() };
+        }
+
+        internal double[] CalculateIndicatorValues(double[] aroonUpValues, double[] aroonDownY)
+        {
+            double[] values = aroonUpValues;
+            // Measured on the passed-in array, even when the source is replaced below, so
+            // indexOffset refers to that array's length.
+            int valueCount = values.Length;
+
+            // Cleared each run; set again only when values come from another indicator.
+            timePeriodsOffset = 0;
+
+            if (dependingOnIndicator != null)
+            {
+                double[][] tempValues = dependingOnIndicator.GetIndicatorValues();
+
+                // An invalid output index falls back to 0 rather than indexing past the source's
+                // outputs.
+                if (dependingOnIndicatorOutputIndex < 0 || dependingOnIndicatorOutputIndex + 1 > tempValues.Length)
+                {
+                    dependingOnIndicatorOutputIndex = 0;
+                }
+
+                values = tempValues[dependingOnIndicatorOutputIndex];
+                // Keeps the source indicator's shift so the oscillator lines up with its input
+                // bars.
+                timePeriodsOffset = dependingOnIndicator.timePeriodsOffset;
+            }
+            else
+            {
+                if (dataSerieIndex != null)
+                {
+                    OhlcData[] data = ownerChart.GetCurrentData();
+
+                    if (dataSerieIndex != null)
+                    {
+                        switch ((OhlcField)dataSerieIndex)
+                        {
+                            case OhlcField.Open:
+                                values = OhlcDataRoutines.GetOpenValuesFromOhlcData(data);
+                                break;
+                            case OhlcField.High:
+                                values = OhlcDataRoutines.GetHighValuesFromOhlcData(data);
+                                break;
+                            case OhlcField.Low:
+                                values = OhlcDataRoutines.GetLowValuesFromOhlcData(data);
+                                break;
+                            case OhlcField.Close:
+                                values = OhlcDataRoutines.GetCloseValuesFromOhlcData(data);
+                                break;
+                            case OhlcField.Volume:
+                                values = OhlcDataRoutines.GetVolumeValuesFromOhlcData(data);
+                                break;
+                            case OhlcField.OpenInterest:
+                                values = OhlcDataRoutines.GetOpenInterestValuesFromOhlcData(data);
+                                break;
+                            default:
+                                break;
+                        }
+                    }
+                }
+            }
+
+            // PeriodCount is passed directly here, unlike Aroon, which passes an int named old.
+            double[] tempOut = TechnicalAnalysisRoutines.CalculateAroonOscillator(values, aroonDownY, PeriodCount);
+
+            if (tempOut != null)
+            {
+                // Example: 60 inputs and 35 outputs give indexOffset 25.
+                indexOffset = valueCount - tempOut.Length;
+            }
+            else
+            {
+                indexOffset = 0;
+            }
+
+            return tempOut;
+        }
+
+        internal void Paint(double[] xValues, double[] yValues)
+        {
+            aroonOsc.Clear();
+
+            if (xValues != null && yValues != null)
+            {
+
+                double[] tempx = new double[yValues.Length];
+                for (int i = 0; i < yValues.Length; i++)
+                {
+                    // Points are shifted by the warm-up gap plus inherited offset. Example:
+                    // xValues[0] = 0, indexOffset 25 gives X = 25.
+                    tempx[i] = xValues[i] + indexOffset + timePeriodsOffset;
+                }
+
+                aroonOsc.AddPoints(tempx, yValues, false);
+
+                // The marker shows the last value; an empty non-null array would throw here.
+                aroonOscZeroLineSeries.Update(yValues[yValues.Length - 1]);
+            }
+            else
+            {
+                // Double.MaxValue is passed when there is nothing to draw.
+                aroonOscZeroLineSeries.Update(Double.MaxValue);
+            }
+
+            // Value labels of all indicators are rebuilt, since dependents read this output.
+            foreach (Indicator indicator in ownerChart.Indicators)
+            {
+                indicator.CreateValueLabels(this);
+            }
+
+            UpdateDirectionListClientSide();
+        }
+
+        internal override void SetValueLabelType(ValueLabelType valueLabelType)
+        {
+            aroonOscZeroLineSeries.SetValueLabelType(valueLabelType);
+        }
+        /// <summary>
+        /// Used to set the number of time periods used to calculate Aroon-Up and Aroon-Down values.
+        /// Parameter is set to 25 by default.
+        /// </summary>
+        [Description("The number of time periods used to calculate Aroon-Up and Aroon-Down values.")]
+        [DefaultValue(25)]
+        public int PeriodCount
+        {
+            get { return (int)GetValue(PeriodCountProperty); }
+            set { this.SetValue(PeriodCountProperty, value); }
+        }
+        /// <summary>
+        /// Used to set indicator's line color.
+        /// </summary>
+        [Description("Gets or sets the color of the Aroon Oscillator line.")]
+        public Color LineColor
+        {
+            get { return (Color)GetValue(LineColorProperty); }
+            set { this.SetValue(LineColorProperty, value); }
+        }
+        /// <summary>
+        /// Used to set indicator's line width.
+        /// </summary>
+        [Description("Gets or sets the width of the Aroon Oscillator line.")]
+        [DefaultValue(2d)]
+        public double LineWidth
+        {
+            get { return (double)GetValue(LineWidthProperty); }
+            set { this.SetValue(LineWidthProperty, value); }
+        }
+        /// <summary>
+        /// Used to activate or deactivate indicator's clipping outside the segment it is added too.
+        /// </summary>
+        [Description("Indicator is clipped outside the segment it belongs to.")]
+        [DefaultValue(true)]
+        public bool LimitYToStackSegment
+        {
+            get { return (bool)GetValue(LimitYToStackSegmentProperty); }
+            set { this.SetValue(LimitYToStackSegmentProperty, value); }
+        }
+        #region Dependency properties
+        #region PeriodCount
+        private static void OnPeriodCountChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            AroonOscillator aroonoscillator = (AroonOscillator)d;
+
+            if (aroonoscillator.aroonOsc == null)
+            {
+                return;
+            }
+
+            // Values below 1 are set to 1. This re-raises the callback, so Update runs twice for
+            // an invalid entry.
+            if ((int)e.NewValue < 1)
+            {
+                aroonoscillator.PeriodCount = 1;
+            }
+            aroonoscillator.Update(IndicatorUpdateFlags.Data);
+        }
+        #endregion
+
+        #region LineColor
+        private static void OnLineColorChanged(DependencyObject obj, DependencyPropertyChangedEventArgs args)
+        {
+            AroonOscillator aroonoscillator = (AroonOscillator)obj;
+
+            if (aroonoscillator.aroonOsc == null)
+            {
+                return;
+            }
+
+            // Batched so the line and marker colour change in one redraw.
+            aroonoscillator.DeferRendering(() =>
+            {
+                ChartRoutines.UpdateLineAndPointStyle(aroonoscillator.aroonOsc, aroonoscillator.LineWidth, (Color)args.NewValue);
+                aroonoscillator.aroonOscZeroLineSeries.Update((Color)args.NewValue);
+
+                aroonoscillator.Update(IndicatorUpdateFlags.Appearance);
+            });
+        }
+        #endregion
+
+        #region LineWidth
+        private static void OnLineWidthChanged(DependencyObject obj, DependencyPropertyChangedEventArgs args)
+        {
+            AroonOscillator aroonoscillator = (AroonOscillator)obj;
+
+            if (aroonoscillator.aroonOsc == null)
+            {
+                return;
+            }
+
+            aroonoscillator.DeferRendering(() =>
+            {
+                // Uses the current LineColor so a width change keeps the chosen colour.
+                ChartRoutines.UpdateLineAndPointStyle(aroonoscillator.aroonOsc, (double)args.NewValue, aroonoscillator.LineColor);
+
+                aroonoscillator.Update(IndicatorUpdateFlags.Appearance);
+            });
+        }
+        #endregion
+
+        #region LimitYToStackSegmentProperty
+        private static void OnLimitYToStackSegmentChanged(DependencyObject obj, DependencyPropertyChangedEventArgs args)
+        {
+            AroonOscillator aroonoscillator = (AroonOscillator)obj;
+
+            if (aroonoscillator.aroonOsc == null)
+            {
+                return;
+            }
+
+            aroonoscillator.DeferRendering(() =>
+            {
+                aroonoscillator.aroonOsc.LimitYToStackSegment = (bool)args.NewValue;
+
+                aroonoscillator.aroonOscZeroLineSeries.Update((bool)args.NewValue);
+
+                aroonoscillator.Update(IndicatorUpdateFlags.Appearance);
+            });
+        }
+        #endregion
+        /// <summary>
+        /// Store keys associated with the corresponding Dependency properties.
+        /// </summary>
+        public static readonly DependencyProperty PeriodCountProperty = DependencyProperty.Register(nameof(PeriodCount), typeof(int), typeof(AroonOscillator),
+            new PropertyMetadata(25, new PropertyChangedCallback(OnPeriodCountChanged)));
+
+        public static readonly DependencyProperty LineColorProperty = DependencyProperty.Register(nameof(LineColor), typeof(Color), typeof(AroonOscillator),
+            new PropertyMetadata(Definitions.AppearanceSettings.IndicatorPale, new PropertyChangedCallback(OnLineColorChanged)));
+
+        public static readonly DependencyProperty LineWidthProperty = DependencyProperty.Register(nameof(LineWidth), typeof(double), typeof(AroonOscillator),
+            new PropertyMetadata(2d, new PropertyChangedCallback(OnLineWidthChanged)));
+
+        public static readonly DependencyProperty LimitYToStackSegmentProperty = DependencyProperty.Register(nameof(LimitYToStackSegment), typeof(bool), typeof(AroonOscillator),
+            new PropertyMetadata(true, new PropertyChangedCallback(OnLimitYToStackSegmentChanged)));
+        #endregion
+    }
+}

@@ -1,0 +1,510 @@
+using System; 
+using System.ComponentModel; 
+using ElvaRo.WPF.Charting; 
+using ElvaRo.WPF.Charting.Axes; 
+using ElvaRo.WPF.Charting.SeriesXY; 
+using ElvaRo.WPF.Charting.Titles; 
+using ElvaRo.WPF.Trader.Definitions; 
+using ElvaRo.WPF.Trader.Routines; 
+using System.Windows; 
+using System.Windows.Media; 
+
+namespace ElvaRo.WPF.Trader.TechnicalIndicators 
+{ 
+    /// <summary> 
+    /// Calculate the Ehler Fisher Transform and add it to the LanneRen® stock chart ` <see cref="TradingChart"/> ` . 
+    /// </summary> 
+    public class EhlerFisherTransform : SegmentIndicator, IPostEvalIndicator 
+    { 
+        internal PointLineSeries fisherSeries; 
+        internal PointLineSeries signalSeries; 
+        internal AxisX xAxis; 
+        internal ValueLabel fisherValueLabel; 
+        internal ValueLabel signalValueLabel; 
+        /// <summary>
+        /// indexOffset is recomputed by CalculateValues and read by UpdateSeries and
+        /// GetSeriesOffset, so it must be set before the series are refilled.
+        /// </summary>
+        internal int indexOffset; 
+
+        /// <summary> 
+        /// The ` <see cref="DependencyProperty"/>  ` of the PeriodCount property. 
+        /// </summary> 
+        public static readonly DependencyProperty PeriodCountProperty = DependencyProperty.Register(EncodedStrings.Get(33385), typeof(int), typeof(EhlerFisherTransform), 
+                                                                                                     new PropertyMetadata(14, OnPeriodCountChanged)); 
+
+        /// <summary> 
+        /// The ` <see cref="DependencyProperty"/>  ` of the RawSmoothingPeriods property. 
+        /// </summary> 
+        public static readonly DependencyProperty RawSmoothingPeriodsProperty = DependencyProperty.Register(EncodedStrings.Get(33398), typeof(int), typeof(EhlerFisherTransform), 
+                                                                                                           new PropertyMetadata(5, OnRawSmoothingPeriodsChanged)); 
+
+        /// <summary> 
+        /// The ` <see cref="DependencyProperty"/>  ` of the FisherSmoothingPeriods property. 
+        /// </summary> 
+        public static readonly DependencyProperty FisherSmoothingPeriodsProperty = DependencyProperty.Register(EncodedStrings.Get(33410), typeof(int), typeof(EhlerFisherTransform), 
+                                                                                                               new PropertyMetadata(3, OnFisherSmoothingPeriodsChanged)); 
+
+        /// <summary> 
+        /// The ` <see cref="DependencyProperty"/>  ` of the SignalPeriodCount property. 
+        /// </summary> 
+        public static readonly DependencyProperty SignalPeriodCountProperty = DependencyProperty.Register(EncodedStrings.Get(33451), typeof(int), typeof(EhlerFisherTransform), 
+                                                                                                          new PropertyMetadata(10, OnSignalPeriodCountChanged)); 
+
+        /// <summary> 
+        /// The ` <see cref="DependencyProperty"/>  ` of the LineColor property. 
+        /// </summary> 
+        public static readonly DependencyProperty LineColorProperty = DependencyProperty.Register(EncodedStrings.Get(33461), typeof(Color), typeof(EhlerFisherTransform), 
+                                                                                                 new PropertyMetadata(AppearanceSettings.IndicatorBlue, OnLineColorChanged)); 
+
+        /// <summary> 
+        /// The ` <see cref="DependencyProperty"/>  ` of the SignalLineColor property. 
+        /// </summary> 
+        public static readonly DependencyProperty SignalLineColorProperty = DependencyProperty.Register(EncodedStrings.Get(33487), typeof(Color), typeof(EhlerFisherTransform), 
+                                                                                                       new PropertyMetadata(AppearanceSettings.IndicatorSignalDark, OnSignalLineColorChanged)); 
+
+        /// <summary> 
+        /// The ` <see cref="DependencyProperty"/>  ` of the LineWidth property. 
+        /// </summary> 
+        public static readonly DependencyProperty LineWidthProperty = DependencyProperty.Register(EncodedStrings.Get(33503), typeof(double), typeof(EhlerFisherTransform), 
+                                                                                                new PropertyMetadata(2.0, OnLineWidthChanged)); 
+
+        /// <summary> 
+        /// The ` <see cref="DependencyProperty"/>  ` of the LimitYToStackSegment property. 
+        /// </summary> 
+        public static readonly DependencyProperty LimitYToStackSegmentProperty = DependencyProperty.Register(EncodedStrings.Get(33534), typeof(bool), typeof(EhlerFisherTransform), 
+                                                                                                            new PropertyMetadata(true, OnLimitYToStackSegmentChanged)); 
+
+        private const string IndicatorAbbreviation = "EFT"; 
+
+        /// <summary> 
+        /// Constructs an EhlerFisherTransform instance. 
+        /// </summary> 
+        public EhlerFisherTransform() : base(null, null) 
+        { 
+            Title = EncodedStrings.Get(33296); 
+            // The colors are set explicitly even though they match the defaults. At this point the
+            // series do not exist, so the change callbacks return early and only the values are
+            // stored.
+            LineColor = AppearanceSettings.IndicatorBlue; 
+            SignalLineColor = AppearanceSettings.IndicatorSignalDark; 
+        } 
+
+        private void CreateSeries() 
+        { 
+            fisherSeries = new PointLineSeries(View, xAxis, YAxis); 
+            fisherSeries.LineStyle.Width = LineWidth; 
+            fisherSeries.Title.Text = Title; 
+            fisherSeries.Tag = this; 
+            View.PointLineSeries.Add(fisherSeries); 
+
+            signalSeries = new PointLineSeries(View, xAxis, YAxis); 
+            signalSeries.LineStyle.Width = LineWidth; 
+            signalSeries.Title.Text = EncodedStrings.Get(33341); 
+            signalSeries.Tag = this; 
+            View.PointLineSeries.Add(signalSeries); 
+
+            // Both series share one clipping setting. The value labels below are given the same
+            // value so they clip the same way as their lines.
+            fisherSeries.LimitYToStackSegment = signalSeries.LimitYToStackSegment = LimitYToStackSegment; 
+            ChartRoutines.UpdateLineAndPointStyle(fisherSeries, LineWidth, LineColor); 
+            ChartRoutines.UpdateLineAndPointStyle(signalSeries, LineWidth, SignalLineColor); 
+
+            // The y axis starts at a fixed 0 to 100 range when the series are created.
+            YAxis.SetRange(0, 100); 
+            YAxis.Title.Text = Title; 
+
+            // Each value label uses the same x and y axes as its line and takes that line's color.
+            // The color callbacks keep the line and its label in step.
+            fisherValueLabel = new ValueLabel(OwnerChart, xAxis, YAxis); 
+            fisherValueLabel.SetColor(LineColor); 
+            fisherValueLabel.SetLimitYToStackSegment(LimitYToStackSegment); 
+            OwnerChart.ValueLabels.Add(fisherValueLabel); 
+
+            signalValueLabel = new ValueLabel(OwnerChart, xAxis, YAxis); 
+            signalValueLabel.SetColor(SignalLineColor); 
+            signalValueLabel.SetLimitYToStackSegment(LimitYToStackSegment); 
+            OwnerChart.ValueLabels.Add(signalValueLabel); 
+
+            // This flag is set only after both series and both labels exist and have been added to
+            // the chart.
+            IndicatorAdded = true; 
+        } 
+
+        internal override void AttachToChart(TradingChart chart) 
+        { 
+            // The base call must come first because it supplies OwnerChart. The x axis must be
+            // read before CreateSeries, which passes it to every series and label.
+            base.AttachToChart(chart); 
+            xAxis = OwnerChart.XAxis; 
+            CreateSeries(); 
+        } 
+
+        internal override void DetachFromChart() 
+        { 
+            // Each series is removed from the view before it is disposed. The base detach runs
+            // last because the removals above still use View.
+            View.PointLineSeries.Remove(fisherSeries); 
+            fisherSeries.Dispose(); 
+            View.PointLineSeries.Remove(signalSeries); 
+            signalSeries.Dispose(); 
+            fisherValueLabel.Dispose(); 
+            signalValueLabel.Dispose(); 
+            base.DetachFromChart(); 
+        } 
+
+        internal override string GetSeriesTitle(SeriesBaseXY series) 
+        { 
+            // The signal series has its own title text. Every other series, including the Fisher
+            // line, reports the indicator Title.
+            if (series == signalSeries) 
+                return EncodedStrings.Get(33354); 
+
+            return Title; 
+        } 
+
+        internal override int GetSeriesOffset(SeriesBaseXY series = null) 
+        { 
+            // The signal series lags the Fisher series by SignalPeriodCount - 1 samples. This
+            // matches how UpdateSeries slices the x values for the signal line.
+            if (series == signalSeries) 
+                return indexOffset + SignalPeriodCount - 1; 
+
+            return indexOffset; 
+        } 
+
+        /// <summary> 
+        /// Gets the current values of the indicator. 
+        /// </summary> 
+        /// <returns> 
+        /// The indicator values: the Ehler Fisher Transform line values and the signal line values. 
+        /// </returns> 
+        public override double[][] GetIndicatorValues() 
+        { 
+            // Fisher values come first and signal values second. Other indicators that use this
+            // one as a source pick between them with SourceValueIndex 0 or 1.
+            return new double[][] { fisherSeries.GetYValues(), signalSeries.GetYValues() }; 
+        } 
+
+        internal void CalculateValues(double[] primaryValues, double[] secondaryValues, out double[] fisherValues, out double[] signalValues) 
+        { 
+            var inputValues = primaryValues; 
+            int inputCount = inputValues.Length; 
+            // DataOffset is reset on every calculation so an offset from an earlier source
+            // indicator does not carry over. It is set again below only when a source indicator is
+            // used.
+            DataOffset = 0; 
+
+            if (SourceIndicator != null) 
+            { 
+                var sourceValues = SourceIndicator.GetIndicatorValues(); 
+
+                // An out-of-range SourceValueIndex is reset to 0 and kept, so the first output
+                // array of the source indicator is used from then on.
+                if (SourceValueIndex < 0 || SourceValueIndex + 1 > sourceValues.Length) 
+                    SourceValueIndex = 0; 
+
+                inputValues = sourceValues[SourceValueIndex]; 
+                // The source indicator's values already start DataOffset samples into the data.
+                // That offset is inherited so the x positions line up with the price data.
+                DataOffset = SourceIndicator.DataOffset; 
+            } 
+            else if (SourceField.HasValue) 
+            { 
+                // Any field not listed in the switch leaves inputValues as primaryValues.
+                var data = OwnerChart.GetCurrentData(); 
+
+                if (SourceField.HasValue) 
+                    switch (SourceField.Value) 
+                    { 
+                        case OhlcField.Open: inputValues = OhlcDataRoutines.GetOpenValuesFromOhlcData(data); break; 
+                        case OhlcField.High: inputValues = OhlcDataRoutines.GetHighValuesFromOhlcData(data); break; 
+                        case OhlcField.Low: inputValues = OhlcDataRoutines.GetLowValuesFromOhlcData(data); break; 
+                        case OhlcField.Close: inputValues = OhlcDataRoutines.GetCloseValuesFromOhlcData(data); break; 
+                        case OhlcField.Volume: inputValues = OhlcDataRoutines.GetVolumeValuesFromOhlcData(data); break; 
+                        case OhlcField.OpenInterest: inputValues = OhlcDataRoutines.GetOpenInterestValuesFromOhlcData(data); break; 
+                    } 
+            } 
+
+            // The four periods are passed as stored. The change callbacks raise any value below 1
+            // to 1 before a data update is requested.
+            TechnicalAnalysisRoutines.CalculateEhlerFisherTransform(inputValues, 
+                                                                    secondaryValues, 
+                                                                    PeriodCount, 
+                                                                    RawSmoothingPeriods, 
+                                                                    FisherSmoothingPeriods, 
+                                                                    SignalPeriodCount, 
+                                                                    out fisherValues, 
+                                                                    out signalValues); 
+
+            // indexOffset is how many leading input samples produce no output. With 200 inputs and
+            // 180 Fisher values it is 20. Here it is measured against the length of primaryValues,
+            // not the chosen input array.
+            if (fisherValues != null) 
+                indexOffset = inputCount - fisherValues.Length; 
+            else 
+                indexOffset = 0; 
+        } 
+
+        internal void UpdateSeries(double[] xValues, double[] fisherValues, double[] signalValues) 
+        { 
+            // Both series are cleared first, so a calculation that yields null leaves nothing
+            // stale on the chart.
+            fisherSeries.Clear(); 
+            signalSeries.Clear(); 
+
+            if (xValues != null && fisherValues != null) 
+            { 
+                // Only the first fisherValues.Length entries of xValues are read, so xValues must
+                // hold at least that many. Each x is shifted right by indexOffset plus DataOffset.
+                // With xValues[0] = 0, indexOffset 20 and DataOffset 5, the first Fisher point is
+                // drawn at x = 25.
+                var shiftedX = new double[fisherValues.Length]; 
+                for (int i = 0; i < fisherValues.Length; i++) 
+                    shiftedX[i] = xValues[i] + indexOffset + DataOffset; 
+
+                fisherSeries.AddPoints(shiftedX, fisherValues, false); 
+
+                if (signalValues != null) 
+                { 
+                    // The signal line starts SignalPeriodCount - 1 steps after the Fisher line.
+                    // Its x values are therefore the tail of shiftedX. With 100 Fisher values and
+                    // SignalPeriodCount 10, signalX has 91 entries taken from shiftedX[9] onward.
+                    // This must agree with GetSeriesOffset and with the length of signalValues, or
+                    // the points and x values pair up wrongly.
+                    var signalX = new double[shiftedX.Length - SignalPeriodCount + 1]; 
+                    Array.Copy(sourceArray: shiftedX, sourceIndex: SignalPeriodCount - 1, destinationArray: signalX, destinationIndex: 0, length: signalX.Length); 
+                    signalSeries.AddPoints(signalX, signalValues, false); 
+                    signalValueLabel.Update(signalValues[signalValues.Length - 1]); 
+                } 
+                else 
+                    signalValueLabel.Update(double.MaxValue); 
+
+                fisherValueLabel.Update(fisherValues[fisherValues.Length - 1]); 
+            } 
+            else 
+            { 
+                // With no x or Fisher values both series stay empty, and both labels receive
+                // double.MaxValue instead of a number.
+                fisherValueLabel.Update(double.MaxValue); 
+                signalValueLabel.Update(double.MaxValue); 
+            } 
+
+            // Dependent indicators are told only after both series have been refilled, so any of
+            // them that read GetIndicatorValues see the new values.
+            foreach (var indicator in OwnerChart.Indicators) 
+                indicator.OnSourceIndicatorUpdated(this); 
+
+            OnValuesUpdated(); 
+        } 
+
+        internal override void SetValueLabelQueryType(ValueLabelType queryType) 
+        { 
+            // Both labels always share the same query type.
+            fisherValueLabel.SetQueryType(queryType); 
+            signalValueLabel.SetQueryType(queryType); 
+        } 
+
+        /// <summary> 
+        /// The number of overall time periods (lookup periods) used to calculate Ehler Fisher Transform, set to 14 periods by default. 
+        /// </summary> 
+        [Description("The number of overall time periods (lookup periods) used to calculate Ehler Fisher Transform, set to 14 periods by default.")]
+        [DefaultValue(typeof(int), "14")]
+        public int PeriodCount 
+        { 
+            get => (int)GetValue(PeriodCountProperty); 
+            set => SetValue(PeriodCountProperty, value); 
+        } 
+
+        /// <summary> 
+        /// The number of time periods used for raw smoothing before fisher transform, set to 5 periods by default. 
+        /// </summary> 
+        [Description("The number of time periods used for raw smoothing before fisher transform, set to 5 periods by default.")]
+        [DefaultValue(typeof(int), "5")]
+        public int RawSmoothingPeriods 
+        { 
+            get => (int)GetValue(RawSmoothingPeriodsProperty); 
+            set => SetValue(RawSmoothingPeriodsProperty, value); 
+        } 
+
+        /// <summary> 
+        /// The number of time periods used for final smoothing with EMA, set to 3 periods by default. 
+        /// </summary> 
+        [Description("The number of time periods used for final smoothing with EMA, set to 3 periods by default.")]
+        [DefaultValue(typeof(int), "3")]
+        public int FisherSmoothingPeriods 
+        { 
+            get => (int)GetValue(FisherSmoothingPeriodsProperty); 
+            set => SetValue(FisherSmoothingPeriodsProperty, value); 
+        } 
+
+        /// <summary> 
+        /// The number of time periods used to calculate the signal line, set to 10 periods by default. 
+        /// </summary> 
+        [Description("The number of time periods used to calculate the signal line, set to 10 periods by default.")]
+        [DefaultValue(typeof(int), "10")]
+        public int SignalPeriodCount 
+        { 
+            get => (int)GetValue(SignalPeriodCountProperty); 
+            set => SetValue(SignalPeriodCountProperty, value); 
+        } 
+
+        /// <summary> 
+        /// Gets or sets the color of the Ehler Fisher Transform line. 
+        /// </summary> 
+        [Description("Gets or sets the color of the Ehler Fisher Transform line.")]
+        public Color LineColor 
+        { 
+            get => (Color)GetValue(LineColorProperty); 
+            set => SetValue(LineColorProperty, value); 
+        } 
+
+        /// <summary> 
+        /// Gets or sets the color of the Signal line. 
+        /// </summary> 
+        [Description("Gets or sets the color of the Signal line.")]
+        public Color SignalLineColor 
+        { 
+            get => (Color)GetValue(SignalLineColorProperty); 
+            set => SetValue(SignalLineColorProperty, value); 
+        } 
+
+        /// <summary> 
+        /// Gets or sets the width of the indicator lines. 
+        /// </summary> 
+        [Description("Gets or sets the width of the indicator lines.")]
+        [DefaultValue(typeof(double), "2")]
+        public double LineWidth 
+        { 
+            get => (double)GetValue(LineWidthProperty); 
+            set => SetValue(LineWidthProperty, value); 
+        } 
+
+        /// <summary> 
+        /// Indicator is clipped outside the segment it belongs to. 
+        /// </summary> 
+        [Description("Indicator is clipped outside the segment it belongs to.")]
+        [DefaultValue(true)]
+        public bool LimitYToStackSegment 
+        { 
+            get => (bool)GetValue(LimitYToStackSegmentProperty); 
+            set => SetValue(LimitYToStackSegmentProperty, value); 
+        } 
+
+        private static void OnPeriodCountChanged(DependencyObject d, DependencyPropertyChangedEventArgs e) 
+        { 
+            var indicator = (EhlerFisherTransform)d; 
+            // Before AttachToChart has created the series, a property change only stores the
+            // value. CreateSeries reads the stored values when it runs, so nothing is lost.
+            if (indicator.fisherSeries == null || indicator.signalSeries == null) 
+                return; 
+
+            // A value below 1 is raised to 1 by setting the property again. This re-enters this
+            // callback with the value 1, which itself requests a data update.
+            if ((int)e.NewValue < 1) 
+                indicator.PeriodCount = 1; 
+            indicator.Update(IndicatorUpdateFlags.Data); 
+        } 
+
+        private static void OnRawSmoothingPeriodsChanged(DependencyObject d, DependencyPropertyChangedEventArgs e) 
+        { 
+            var indicator = (EhlerFisherTransform)d; 
+            if (indicator.fisherSeries == null || indicator.signalSeries == null) 
+                return; 
+
+            // Same clamp as PeriodCount: values below 1 become 1 through a re-entrant set.
+            if ((int)e.NewValue < 1) 
+                indicator.RawSmoothingPeriods = 1; 
+            indicator.Update(IndicatorUpdateFlags.Data); 
+        } 
+
+        private static void OnFisherSmoothingPeriodsChanged(DependencyObject d, DependencyPropertyChangedEventArgs e) 
+        { 
+            var indicator = (EhlerFisherTransform)d; 
+            if (indicator.fisherSeries == null || indicator.signalSeries == null) 
+                return; 
+
+            // Same clamp as PeriodCount: values below 1 become 1 through a re-entrant set.
+            if ((int)e.NewValue < 1) 
+                indicator.FisherSmoothingPeriods = 1; 
+            indicator.Update(IndicatorUpdateFlags.Data); 
+        } 
+
+        private static void OnSignalPeriodCountChanged(DependencyObject d, DependencyPropertyChangedEventArgs e) 
+        { 
+            var indicator = (EhlerFisherTransform)d; 
+            if (indicator.fisherSeries == null || indicator.signalSeries == null) 
+                return; 
+
+            // Same clamp as PeriodCount. A value of at least 1 also keeps the signal slice start,
+            // SignalPeriodCount - 1, from going negative.
+            if ((int)e.NewValue < 1) 
+                indicator.SignalPeriodCount = 1; 
+            indicator.Update(IndicatorUpdateFlags.Data); 
+        } 
+
+        private static void OnLineColorChanged(DependencyObject d, DependencyPropertyChangedEventArgs e) 
+        { 
+            var indicator = (EhlerFisherTransform)d; 
+            if (indicator.fisherSeries == null || indicator.signalSeries == null) 
+                return; 
+
+            // The style change and the appearance update run together inside one RunChartUpdate
+            // call.
+            indicator.RunChartUpdate(() => 
+            { 
+                ChartRoutines.UpdateLineAndPointStyle(indicator.fisherSeries, indicator.LineWidth, (Color)e.NewValue); 
+                indicator.fisherValueLabel.SetColor((Color)e.NewValue); 
+                indicator.Update(IndicatorUpdateFlags.Appearance); 
+            }); 
+        } 
+
+        private static void OnSignalLineColorChanged(DependencyObject d, DependencyPropertyChangedEventArgs e) 
+        { 
+            var indicator = (EhlerFisherTransform)d; 
+            if (indicator.fisherSeries == null || indicator.signalSeries == null) 
+                return; 
+
+            indicator.RunChartUpdate(() => 
+            { 
+                ChartRoutines.UpdateLineAndPointStyle(indicator.signalSeries, indicator.LineWidth, (Color)e.NewValue); 
+                indicator.signalValueLabel.SetColor((Color)e.NewValue); 
+                indicator.Update(IndicatorUpdateFlags.Appearance); 
+            }); 
+        } 
+
+        private static void OnLineWidthChanged(DependencyObject d, DependencyPropertyChangedEventArgs e) 
+        { 
+            var indicator = (EhlerFisherTransform)d; 
+            if (indicator.fisherSeries == null || indicator.signalSeries == null) 
+                return; 
+
+            indicator.RunChartUpdate(() => 
+            { 
+                // Both lines share one width, so both series are restyled, each keeping its own
+                // color.
+                ChartRoutines.UpdateLineAndPointStyle(indicator.fisherSeries, (double)e.NewValue, indicator.LineColor); 
+                ChartRoutines.UpdateLineAndPointStyle(indicator.signalSeries, (double)e.NewValue, indicator.SignalLineColor); 
+                indicator.Update(IndicatorUpdateFlags.Appearance); 
+            }); 
+        } 
+
+        private static void OnLimitYToStackSegmentChanged(DependencyObject d, DependencyPropertyChangedEventArgs e) 
+        { 
+            var indicator = (EhlerFisherTransform)d; 
+            if (indicator.fisherSeries == null || indicator.signalSeries == null) 
+                return; 
+
+            indicator.RunChartUpdate(() => 
+            { 
+                // Lines and labels are switched together so a label is never clipped differently
+                // from its line.
+                indicator.fisherSeries.LimitYToStackSegment = (bool)e.NewValue; 
+                indicator.signalSeries.LimitYToStackSegment = (bool)e.NewValue; 
+                indicator.fisherValueLabel.SetLimitYToStackSegment((bool)e.NewValue); 
+                indicator.signalValueLabel.SetLimitYToStackSegment((bool)e.NewValue); 
+                indicator.Update(IndicatorUpdateFlags.Appearance); 
+            }); 
+        } 
+    } 
+} 

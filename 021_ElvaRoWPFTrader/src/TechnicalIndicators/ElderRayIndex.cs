@@ -1,0 +1,489 @@
+using System.Windows;
+using System.Windows.Media;
+using System.ComponentModel;
+using ElvaRo.WPF.Charting.Axes;
+using ElvaRo.WPF.Charting.SeriesXY;
+using ElvaRo.WPF.Trader.Routines;
+
+namespace ElvaRo.WPF.Trader.TechnicalIndicators
+{
+    /// <summary>
+    /// Creates a two line indicator to help identify market sentiment and potential market turning points using the Elder-Ray Index.
+    /// </summary>
+    public class ElderRayIndex : SegmentIndicator, ITwoLineIndicator
+    {
+
+        /// <summary>
+        /// Identifies the <see cref="PeriodCount"/> dependency property.
+        /// </summary>
+        public static readonly DependencyProperty PeriodCountProperty = DependencyProperty.Register(
+            lhjoe.olsmo(33514), typeof(int), typeof(ElderRayIndex), new PropertyMetadata(13, (o, e) =>
+            {
+                ElderRayIndex t = ((ElderRayIndex)o);
+                // Property changes that arrive before the series exist, such as values set in XAML
+                // or in the constructor, are ignored. CreateSeries later reads the current
+                // property values.
+                if (t.bullSeries == null || t.bearSeries == null)
+                    return;
+                // Periods below 1 are raised to 1. Re-setting the property runs this callback
+                // again, and Update still runs after the correction.
+                if ((int)e.NewValue < 1)
+                    t.PeriodCount = 1;
+                t.Update(IndicatorUpdateFlags.Data);
+
+            }));
+
+        /// <summary>
+        /// Identifies the <see cref="MovingAverageType"/> dependency property.
+        /// </summary>
+        public static readonly DependencyProperty MovingAverageTypeProperty = DependencyProperty.Register(
+            lhjoe.olsmo(33541), typeof(MovingAverageType), typeof(ElderRayIndex), new PropertyMetadata(MovingAverageType.ExponentialMovingAverage, (o, e) =>
+            {
+                ElderRayIndex t = ((ElderRayIndex)o);
+                if (t.bullSeries == null || t.bearSeries == null)
+                    return;
+                t.Update(IndicatorUpdateFlags.Data);
+            }));
+
+        /// <summary>
+        /// Identifies the <see cref="BullLineColor"/> dependency property.
+        /// </summary>
+        public static readonly DependencyProperty BullLineColorProperty =
+            DependencyProperty.Register(lhjoe.olsmo(33559), typeof(Color), typeof(ElderRayIndex), new PropertyMetadata(Definitions.AppearanceSettings.UpperLine, (o, e) =>
+            {
+                ElderRayIndex t = (ElderRayIndex)o;
+                // Only the bull series is checked because this callback touches only bull objects.
+                // It relies on the trend line existing whenever the series does, which
+                // CreateSeries ensures.
+                if (t.bullSeries == null)
+                    return;
+                t.olrzt(() =>
+                {
+                    ChartRoutines.UpdateLineAndPointStyle(t.bullSeries, t.LineWidth, (Color)e.NewValue);
+                    t.bullTrendLine.olqvl((Color)e.NewValue);
+                    t.Update(IndicatorUpdateFlags.Appearance);
+                });
+            }));
+
+        /// <summary>
+        /// Identifies the <see cref="BearLineColor"/> dependency property.
+        /// </summary>
+        public static readonly DependencyProperty BearLineColorProperty =
+            DependencyProperty.Register(lhjoe.olsmo(33573), typeof(Color), typeof(ElderRayIndex), new PropertyMetadata(Definitions.AppearanceSettings.LowerLine, (o, e) =>
+            {
+                ElderRayIndex t = (ElderRayIndex)o;
+                if (t.bearSeries == null)
+                    return;
+                t.olrzt(() =>
+                {
+                    ChartRoutines.UpdateLineAndPointStyle(t.bearSeries, t.LineWidth, (Color)e.NewValue);
+                    t.bearTrendLine.olqvl((Color)e.NewValue);
+                    t.Update(IndicatorUpdateFlags.Appearance);
+                });
+            }));
+
+        /// <summary>
+        /// Identifies the <see cref="LineWidth"/> dependency property.
+        /// </summary>
+        public static readonly DependencyProperty LineWidthProperty =
+            DependencyProperty.Register(lhjoe.olsmo(33595), typeof(double), typeof(ElderRayIndex), new PropertyMetadata(2.0, (o, e) =>
+            {
+                ElderRayIndex t = (ElderRayIndex)o;
+                if (t.bullSeries == null || t.bearSeries == null)
+                    return;
+                t.olrzt(() =>
+                {
+                    // One width is shared by both lines, so each series is restyled with its own
+                    // current colour.
+                    ChartRoutines.UpdateLineAndPointStyle(t.bullSeries, (double)e.NewValue, t.BullLineColor);
+                    ChartRoutines.UpdateLineAndPointStyle(t.bearSeries, (double)e.NewValue, t.BearLineColor);
+                    t.Update(IndicatorUpdateFlags.Appearance);
+                });
+            }));
+
+        /// <summary>
+        /// Identifies the <see cref="LimitYToStackSegment"/> dependency property.
+        /// </summary>
+        public static readonly DependencyProperty LimitYToStackSegmentProperty =
+            DependencyProperty.Register(lhjoe.olsmo(33613), typeof(bool), typeof(ElderRayIndex), new PropertyMetadata(true, (o, e) =>
+            {
+                ElderRayIndex t = (ElderRayIndex)o;
+                if (t.bullSeries == null || t.bearSeries == null)
+                    return;
+
+                t.olrzt(() =>
+                {
+                    t.bullSeries.LimitYToStackSegment = (bool)e.NewValue;
+                    t.bearSeries.LimitYToStackSegment = (bool)e.NewValue;
+                    // Clipping is kept the same on the series and their marker lines, so a marker
+                    // cannot show outside a segment its line is clipped to.
+                    t.bullTrendLine.olqvm((bool)e.NewValue);
+                    t.bearTrendLine.olqvm((bool)e.NewValue);
+
+                    t.Update(IndicatorUpdateFlags.Appearance);
+                });
+            }));
+
+        internal PointLineSeries bullSeries;
+        internal PointLineSeries bearSeries;
+        internal AxisX xAxis;
+        internal TrendLine bullTrendLine;
+        internal TrendLine bearTrendLine;
+        internal int dataOffset;
+
+        private const string DefaultTitle = "Elder-Ray Index";
+        private const MovingAverageType DefaultMovingAverageType = MovingAverageType.ExponentialMovingAverage;
+
+        /// <summary>
+        /// Initializes a new <see cref="ElderRayIndex"/> instance.
+        /// </summary>
+        public ElderRayIndex()
+            : base(null, null)
+        {
+            this.Title = lhjoe.olsmo(33338);
+            // Setting the colours here runs their callbacks while the series are still null, so
+            // they return early. The values are used when CreateSeries styles the lines.
+            BullLineColor = Definitions.AppearanceSettings.UpperLine;
+            BearLineColor = Definitions.AppearanceSettings.LowerLine;
+        }
+
+        /// <summary>
+        /// Builds the two lines and their marker lines. This runs once the chart is attached,
+        /// because the x axis comes from the chart.
+        /// </summary>
+        private void CreateSeries()
+        {
+            bullSeries = new PointLineSeries(olquy, xAxis, olqva)
+            {
+                LineStyle =
+                {
+                    Width = LineWidth
+                },
+                Title =
+                {
+                    Text = lhjoe.olsmo(33347)
+                },
+                Tag = this
+            };
+
+            olquy.PointLineSeries.Add(bullSeries);
+
+            bearSeries = new PointLineSeries(olquy, xAxis, olqva)
+            {
+                LineStyle =
+                {
+                    Width = LineWidth
+                },
+                Title =
+                {
+                    Text = lhjoe.olsmo(33364)
+                },
+                Tag = this
+            };
+
+            olquy.PointLineSeries.Add(bearSeries);
+
+            // Clipping, width and colour are applied after construction from the current property
+            // values. This picks up anything set before the chart was attached.
+            bullSeries.LimitYToStackSegment = bearSeries.LimitYToStackSegment = LimitYToStackSegment;
+
+            ChartRoutines.UpdateLineAndPointStyle(bullSeries, LineWidth, BullLineColor);
+            ChartRoutines.UpdateLineAndPointStyle(bearSeries, LineWidth, BearLineColor);
+
+            // The y axis starts at 0 to 100. Bear power is usually negative, so this range is only
+            // an initial value.
+            olqva.SetRange(0, 100);
+
+            olqva.Title.Text = Title;
+
+            bullTrendLine = new TrendLine(olqux, xAxis, olqva);
+            bullTrendLine.olqvl(BullLineColor);
+            bullTrendLine.olqvm(LimitYToStackSegment);
+            olqux.olqxp.Add(bullTrendLine);
+
+
+            bearTrendLine = new TrendLine(olqux, xAxis, olqva);
+            bearTrendLine.olqvl(BearLineColor);
+            bearTrendLine.olqvm(LimitYToStackSegment);
+            olqux.olqxp.Add(bearTrendLine);
+
+            olrzn = true;
+        }
+
+        /// <summary>
+        /// Gets or sets the number of time periods used to calculate the Elder-Ray Index,
+        /// set to 13 periods by default.
+        /// </summary>
+        [Description("The number of time periods used to calculate the Elder-Ray Index, set to 13 periods by default.")]
+        [DefaultValue(typeof(int), "13")]
+        public int PeriodCount
+        {
+            get
+            {
+                return (int)GetValue(PeriodCountProperty);
+            }
+            set
+            {
+                SetValue(PeriodCountProperty, value);
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets which <see cref="MovingAverageType"/> is used during Elder-Ray Index calculations.
+        /// </summary>
+        [Description("Gets or sets which moving average is used during Elder-Ray Index calculations.")]
+        [DefaultValue(MovingAverageType.ExponentialMovingAverage)]
+        public MovingAverageType MovingAverageType
+        {
+            get
+            {
+                return (MovingAverageType)GetValue(MovingAverageTypeProperty);
+            }
+            set
+            {
+                SetValue(MovingAverageTypeProperty, value);
+            }
+
+        }
+
+        /// <summary>
+        /// Gets or sets the color of the Bull Power line.
+        /// </summary>
+        [Description("Gets or sets the color of the Bull Power line.")]
+        public Color BullLineColor
+        {
+            get
+            {
+                return (Color)GetValue(BullLineColorProperty);
+            }
+            set
+            {
+                SetValue(BullLineColorProperty, value);
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the color of the Bear Power line.
+        /// </summary>
+        [Description("Gets or sets the color of the Bear Power line.")]
+        public Color BearLineColor
+        {
+            get
+            {
+                return (Color)GetValue(BearLineColorProperty);
+            }
+            set
+            {
+                SetValue(BearLineColorProperty, value);
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the width of the indicator lines.
+        /// </summary>
+        [Description("Gets or sets the width of the indicator lines.")]
+        [DefaultValue(typeof(double), "2")]
+        public double LineWidth
+        {
+            get
+            {
+                return (double)GetValue(LineWidthProperty);
+            }
+            set
+            {
+                SetValue(LineWidthProperty, value);
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets whether the indicator should be clipped outside the segment it belongs to
+        /// or should it be displayed separately for each segment. True by default.
+        /// </summary>
+        [Description("Indicator is clipped outside the segment it belongs to.")]
+        [DefaultValue(true)]
+        public bool LimitYToStackSegment
+        {
+            get
+            {
+                return (bool)GetValue(LimitYToStackSegmentProperty);
+            }
+            set
+            {
+                SetValue(LimitYToStackSegmentProperty, value);
+            }
+        }
+
+        /// <summary>
+        /// The base is attached first because the chart's x axis is read from it before the series
+        /// are built.
+        /// </summary>
+        internal override void olscp(TradingChart chart)
+        {
+            base.olscp(chart);
+            xAxis = olqux.olquz;
+            CreateSeries();
+        }
+
+        /// <summary>
+        /// Everything CreateSeries added is removed and disposed before the base detaches. It
+        /// assumes the series were created, so it must follow olscp.
+        /// </summary>
+        internal override void olsnk()
+        {
+            olquy.PointLineSeries.Remove(bullSeries);
+            bullSeries.Dispose();
+
+            olquy.PointLineSeries.Remove(bearSeries);
+            bearSeries.Dispose();
+
+            bullTrendLine.olqvh();
+            bearTrendLine.olqvh();
+
+            base.olsnk();
+        }
+
+        /// <summary>
+        /// Series that are not one of the two lines get the indicator title.
+        /// </summary>
+        internal override string olscs(SeriesBaseXY series)
+        {
+            if (series == bullSeries)
+            {
+                return lhjoe.olsmo(33405);
+            }
+            if (series == bearSeries)
+            {
+                return lhjoe.olsmo(33489);
+            }
+            return this.Title;
+        }
+
+        internal override int olscr(SeriesBaseXY series = null)
+        {
+            return dataOffset;
+        }
+
+        /// <summary>
+        /// Returns all the values this indicator calculates in a two-dimensional array.
+        /// If this indicator has more than one series, an array of indicator values for each series
+        /// is returned.
+        /// </summary>
+        /// <returns>Two-dimensional array of indicator values.</returns>
+        public override double[][] GetIndicatorValues()
+        {
+            // Bull values come first, then bear. Chained indicators select one of these by index.
+            return new double[][] { bullSeries.GetYValues(), 
+                                           bearSeries.GetYValues() };
+        }
+
+        internal void Calculate(double[] values, double[] highValues, double[] lowValues,
+            out double[] bullPower, out double[] bearPower)
+        {
+            var xValues = values;
+            int valueCount = xValues.Length;
+            //olrzo is chained indicator's reference
+            //olrzq is it's series index
+            olrzr = 0;
+            if (olrzo != null)
+            {
+                var ivals = olrzo.GetIndicatorValues();
+                // A series index that is negative or past the end of the chained indicator's
+                // arrays falls back to the first series instead of throwing.
+                if (olrzq < 0 || olrzq + 1 > ivals.Length)
+                    olrzq = 0;
+                xValues = ivals[olrzq];
+                //so that elder ray places its calculation after these in indicator
+                //array
+                olrzr = olrzo.olrzr;
+            }
+            else if (olrzp != null)
+            {
+                var ohlcData = olqux.GetCurrentData();
+                switch (olrzp)
+                {
+                    case OhlcField.Open:
+                        xValues = OhlcDataRoutines.GetOpenValuesFromOhlcData(ohlcData);
+                        break;
+                    case OhlcField.High:
+                        xValues = OhlcDataRoutines.GetHighValuesFromOhlcData(ohlcData);
+                        break;
+                    case OhlcField.Low:
+                        xValues = OhlcDataRoutines.GetLowValuesFromOhlcData(ohlcData);
+                        break;
+                    case OhlcField.Close:
+                        xValues = OhlcDataRoutines.GetCloseValuesFromOhlcData(ohlcData);
+                        break;
+                    case OhlcField.Volume:
+                        xValues = OhlcDataRoutines.GetVolumeValuesFromOhlcData(ohlcData);
+                        break;
+                    case OhlcField.OpenInterest:
+                        xValues = OhlcDataRoutines.GetOpenInterestValuesFromOhlcData(ohlcData);
+                        break;
+                }
+            }
+            // Both Elder-Ray lines are computed over the chosen source. This is the chained
+            // indicator's values, the selected OHLC field, or the passed-in values when neither is
+            // set. The high and low arrays always come from the caller.
+            TechnicalAnalysisRoutines.CalculateElderRayIndex(xValues, highValues, lowValues,
+                PeriodCount, this.MovingAverageType, out bullPower, out bearPower);
+            // The routine can return shorter arrays than its input, because the first points go
+            // into priming the moving average. The difference is kept as the offset of the first
+            // output point. For example, 100 input values and 88 outputs give an offset of 12. The
+            // count comes from the caller's values array even when the source is a chained
+            // indicator or an OHLC field.
+            if (bullPower != null)
+                dataOffset = valueCount - bullPower.Length;
+            else
+                dataOffset = 0;
+        }
+
+        internal void SetData(double[] xValues, double[] bullPower, double[] bearPower)
+        {
+            // Both series are cleared first, so a call with null arrays leaves the lines empty
+            // rather than showing old points.
+            bullSeries.Clear();
+            bearSeries.Clear();
+
+            if (xValues != null && bullPower != null && bearPower != null)
+            {
+                // X positions are shifted by the moving average offset plus any chained
+                // indicator's shift. This lines up each bull/bear value with the bar it was
+                // computed for. Only the first bullPower.Length x values are read, so xValues must
+                // be at least that long.
+                var nxValues = new double[bullPower.Length];
+                for (var i = 0; i < bullPower.Length; i++)
+                    nxValues[i] = xValues[i] + dataOffset + olrzr;
+
+                bullSeries.AddPoints(nxValues, bullPower, false);
+                bearSeries.AddPoints(nxValues, bearPower, false);
+
+                // The marker lines sit at the most recent bull and bear values. Each is read from
+                // its own array, so both arrays need at least one element here.
+                bullTrendLine.olqvk(bullPower[bullPower.Length - 1]);
+                bearTrendLine.olqvk(bearPower[bearPower.Length - 1]);
+            }
+            else
+            {
+                // With no data, the marker lines are parked at double.MaxValue instead of being
+                // left at stale values.
+                bullTrendLine.olqvk(double.MaxValue);
+                bearTrendLine.olqvk(double.MaxValue);
+            }
+
+            // Every indicator on the chart is told this one changed, so indicators chained to it
+            // can recompute.
+            foreach (Indicator indicator in olqux.Indicators)
+            {
+                indicator.olrzu(this);
+            }
+
+            olsnx();
+        }
+
+        internal override void olsnl(ValueLabelType labelType)
+        {
+            bullTrendLine.olqvj(labelType);
+            bearTrendLine.olqvj(labelType);
+        }
+    }
+}

@@ -1,0 +1,269 @@
+using ElvaRo.WPF.Charting.Axes;
+using ElvaRo.WPF.Charting.SeriesXY;
+using ElvaRo.WPF.Charting.Views.ViewXY;
+using ElvaRo.WPF.Trader.Routines;
+using System.ComponentModel;
+using System.Windows;
+using System.Windows.Media;
+
+
+namespace ElvaRo.WPF.Trader.TechnicalIndicators
+{
+	public class NegativeVolumeIndex : SegmentIndicator, IValueLabelIndicator { 
+		internal PointLineSeries lineSeries; 
+		internal AxisX axisX; 
+		internal ValueLabel valueLabel; 
+		internal int indexOffset; 
+		private const string ShortName = "NVI";
+
+		public NegativeVolumeIndex() : base(null, null)
+		{
+			Title = StringTable.Get(36857);
+			LineColor = Definitions.AppearanceSettings.LowerLine;
+		}
+
+		/// <summary>
+		/// Needs viewXY, axisY and chart set, so it may run only after base.AttachToChart. Sets
+		/// isCreated last, once the series and label exist.
+		/// </summary>
+		private void CreateSeries()
+		{
+			lineSeries = new PointLineSeries(viewXY, axisX, axisY);
+			lineSeries.LineStyle.Width = LineWidth;
+			lineSeries.Title.Text = Title;
+			lineSeries.Tag = this;
+			viewXY.PointLineSeries.Add(lineSeries);
+			lineSeries.LimitYToStackSegment = LimitYToStackSegment;
+
+			ChartRoutines.UpdateLineAndPointStyle(lineSeries, LineWidth, LineColor);
+
+			axisY.Title.Text = Title;
+
+			valueLabel = new ValueLabel(chart, axisX, axisY);
+			valueLabel.SetColor(LineColor);
+			valueLabel.SetLimitYToStackSegment(LimitYToStackSegment);
+			chart.valueLabels.Add(valueLabel);
+
+			isCreated = true;
+		}
+
+		internal override void AttachToChart(TradingChart tradingChart)
+		{
+			base.AttachToChart(tradingChart);
+
+			axisX = chart.axisX;
+
+			CreateSeries();
+		}
+
+		internal override void DetachFromChart()
+		{
+			if (lineSeries != null)
+			{
+				viewXY.PointLineSeries.Remove(lineSeries);
+				lineSeries.Dispose();
+			}
+			// The label is removed unconditionally, so detach assumes CreateSeries ran.
+			valueLabel.Remove();
+
+			base.DetachFromChart();
+		}
+
+		internal override string GetSeriesTitle(SeriesBaseXY series)
+		{
+			return Title;
+		}
+
+		internal override int GetIndexOffset(SeriesBaseXY series = null)
+		{
+			return indexOffset;
+		}
+			
+		public override double[][] GetIndicatorValues()
+		{
+			// Exposes one value array, so index 0 is the only valid sourceValueIndex for
+			// consumers.
+			double[][] values = { lineSeries.GetYValues() };
+			return values;
+		}
+						
+
+		internal double[] CalculateValues(double[] closeValues, double[] volumeValues)
+		{
+			// Count is taken from the passed-in closes before any source swap, so indexOffset is
+			// measured against the chart's bar count.
+			int count = closeValues.Length;
+			// Reset before the source checks so a stale offset from an earlier source indicator
+			// never carries over when plain price data is used.
+			dataOffset = 0;
+
+			if (sourceIndicator != null)
+			{			
+				double[][] indValues = sourceIndicator.GetIndicatorValues();
+				// An out-of-range index falls back to the first value array and is written back,
+				// so later calls read the same array.
+				if (sourceValueIndex < 0 || sourceValueIndex + 1 > indValues.Length)
+				{
+					sourceValueIndex = 0;
+				}
+				closeValues = indValues[sourceValueIndex];
+				dataOffset = sourceIndicator.dataOffset;
+			}
+			else if (sourceField != null)
+			{ 
+				OhlcData[] currentData = chart.GetCurrentData();
+				switch (sourceField.Value)
+				{
+					case OhlcField.Open: 
+						closeValues = OhlcDataRoutines.GetOpenValuesFromOhlcData(currentData); 
+						break;
+					case OhlcField.High: 
+						closeValues = OhlcDataRoutines.GetHighValuesFromOhlcData(currentData); 
+						break;
+					case OhlcField.Low: 
+						closeValues = OhlcDataRoutines.GetLowValuesFromOhlcData(currentData); 
+						break;
+					case OhlcField.Close: 
+						closeValues = OhlcDataRoutines.GetCloseValuesFromOhlcData(currentData); 
+						break;
+					case OhlcField.Volume: 
+						closeValues = OhlcDataRoutines.GetVolumeValuesFromOhlcData(currentData); 
+						break; 
+					case OhlcField.OpenInterest: 
+						closeValues = OhlcDataRoutines.GetOpenInterestValuesFromOhlcData(currentData); 
+						break; 
+					default:
+						break;
+				}
+			}
+			double[] outputArray = TechnicalAnalysisRoutines.CalculateNegativeVolumeIndex(closeValues, volumeValues);
+
+			if (outputArray != null)
+			{
+				// Output can be shorter than the input when the first bars yield no value, so the
+				// gap becomes the X shift. Example: 100 bars and 99 outputs give an offset of 1.
+				indexOffset = count - outputArray.Length;
+			}
+			else
+			{
+				indexOffset = 0;
+			}
+
+			return outputArray;
+		}
+
+		internal void UpdateSeries(double[] indexValues, double[] indicatorValues)
+		{
+			lineSeries.Clear();
+			if(indexValues != null && indicatorValues != null)
+			{
+				double[] xValues = new double[indicatorValues.Length];
+				for (int n = 0; n < indicatorValues.Length; n++)
+				{
+					// Each point is moved right by the output gap plus the source's own offset.
+					// Example: index 5, indexOffset 1, dataOffset 3 puts it at X 9.
+					xValues[n] = indexValues[n] + indexOffset + dataOffset;
+				}
+				lineSeries.AddPoints(xValues, indicatorValues, false);
+
+				// The label shows the newest value. An empty, non-null array would throw here.
+				valueLabel.SetYValue(indicatorValues[indicatorValues.Length - 1]);
+			}
+			else
+			{
+				// MaxValue is passed when there is nothing to show in place of a real value.
+				valueLabel.SetYValue(double.MaxValue);
+			}
+			// Dependants recompute only after this series holds the new points, because they read
+			// it through GetIndicatorValues.
+			foreach (Indicator item in chart.Indicators)
+			{
+				item.SourceIndicatorUpdated(this);
+			}
+			NotifyValuesUpdated();
+		}
+
+		internal override void SetValueLabelType(ValueLabelType valueLabelType)
+		{
+			valueLabel.SetLabelType(valueLabelType);
+		}
+
+		[Description("Gets or sets the color of the Negative Volume Index line.")]
+		public Color LineColor
+		{
+			get { return (Color)GetValue(LineColorProperty); }
+			set { SetValue(LineColorProperty, value); }
+		}
+
+		[Description("Gets or sets the width of the Negative Volume Index line.")]
+		[DefaultValue(typeof(double), "2")]
+		public double LineWidth
+		{
+			get { return (double)GetValue(LineWidthProperty); }
+			set { SetValue(LineWidthProperty, value); }
+		}
+
+		[Description("Indicator is clipped outside the segment it belongs to.")]
+		[DefaultValue(true)]
+		public bool LimitYToStackSegment
+		{
+			get { return (bool)GetValue(LimitYToStackSegmentProperty); }
+			set { SetValue(LimitYToStackSegmentProperty, value); }
+		}
+
+		private static void OnLineColorChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+		{
+			NegativeVolumeIndex indicator = (NegativeVolumeIndex)d;
+			// Changes made before the series exists are skipped; CreateSeries reads the current
+			// property values instead.
+			if (indicator.lineSeries == null)
+			{
+				return;
+			}
+			indicator.InvokeAction(() =>
+			{
+				ChartRoutines.UpdateLineAndPointStyle(indicator.lineSeries, indicator.LineWidth, (Color)e.NewValue);
+				indicator.valueLabel.SetColor((Color)e.NewValue);
+				indicator.Update(IndicatorUpdateFlags.Appearance);
+			});
+		}
+
+		private static void OnLineWidthChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+		{
+			NegativeVolumeIndex indicator = (NegativeVolumeIndex)d;
+			if (indicator.lineSeries == null)
+			{
+				return;
+			}
+			indicator.InvokeAction(() =>
+			{
+				ChartRoutines.UpdateLineAndPointStyle(indicator.lineSeries, (double)e.NewValue, indicator.LineColor);
+				indicator.Update(IndicatorUpdateFlags.Appearance);
+			});
+		}
+
+		private static void OnLimitYToStackSegmentChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+		{
+			NegativeVolumeIndex indicator = (NegativeVolumeIndex)d;
+			if (indicator.lineSeries == null)
+			{
+				return;
+			}
+			indicator.InvokeAction(() =>
+			{
+				indicator.lineSeries.LimitYToStackSegment = (bool)e.NewValue;
+				indicator.valueLabel.SetLimitYToStackSegment((bool)e.NewValue);
+				indicator.Update(IndicatorUpdateFlags.Appearance);
+			});
+		}
+
+		public static readonly DependencyProperty LineColorProperty = DependencyProperty.Register(StringTable.Get(45067), typeof(Color), typeof(NegativeVolumeIndex),
+			new PropertyMetadata(Definitions.AppearanceSettings.LowerLine, OnLineColorChanged));
+
+		public static readonly DependencyProperty LineWidthProperty = DependencyProperty.Register(StringTable.Get(45105), typeof(double), typeof(NegativeVolumeIndex),
+			new PropertyMetadata(2d, OnLineWidthChanged));
+
+		public static readonly DependencyProperty LimitYToStackSegmentProperty = DependencyProperty.Register(StringTable.Get(45131), typeof(bool), typeof(NegativeVolumeIndex),
+			new PropertyMetadata(true, OnLimitYToStackSegmentChanged));
+	}
+}

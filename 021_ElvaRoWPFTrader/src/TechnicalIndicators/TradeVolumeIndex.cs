@@ -1,0 +1,351 @@
+using Definitions;
+using ElvaRo.WPF.Charting;
+using ElvaRo.WPF.Charting.Axes;
+using ElvaRo.WPF.Charting.SeriesXY;
+using ElvaRo.WPF.Charting.Views.ViewXY;
+using ElvaRo.WPF.Trader.Routines;
+using System;
+using System.Windows;
+using System.Windows.Media;
+
+namespace ElvaRo.WPF.Trader.TechnicalIndicators
+{
+    /// <summary>
+    /// Trade volume index line drawn in its own stacked segment. Close can be replaced by another
+    /// indicator's output or by s_field, but Volume always comes from the argument.
+    /// </summary>
+    public class TradeVolumeIndex : SegmentIndicator, IStackableIndicator
+    {
+        internal PointLineSeries s_dataSeries;
+        internal AxisX s_demoXAxis;
+        internal LastValueIndicatorLabel s_lastValueIndicatorLabel;
+        /// <summary>
+        /// Starts at 1 until the first calculation sets it from the real result length.
+        /// </summary>
+        internal int s_endCorrection = 1;   //TVI starts from second sample
+
+        private const string DefaultTitle = "TVI";
+
+        /// <summary>
+        /// Title and color are set before initialization so the series and label pick them up.
+        /// </summary>
+        public TradeVolumeIndex() : base(null, null)
+        {
+            Title = DefaultTitle;
+            LineColor = AppearanceSettings.IndicatorPale;
+        }
+
+        /// <summary>
+        /// A new tick value changes the computed values, so a Data update is queued. Before
+        /// initialization the value is only stored.
+        /// </summary>
+        public static readonly DependencyProperty MinimumTickValueProperty = DependencyProperty.Register(
+            "MinimumTickValue", typeof(double), typeof(TradeVolumeIndex), new PropertyMetadata(0.5, (d, e) =>
+            {
+                var self = (TradeVolumeIndex)d;
+
+                if (self.s_dataSeries == null) { return; }
+
+                self.TaskManager.EnqueueOnMainThread(() =>
+                {
+                    self.Update(IndicatorUpdateFlags.Data);
+                });
+            }));
+
+        [System.ComponentModel.Description("Gets or sets the minimum tick value used in TVI calculations.")]
+        [System.ComponentModel.DefaultValue(0.5)]
+        public double MinimumTickValue
+        {
+            get
+            {
+                return (double)GetValue(MinimumTickValueProperty);
+            }
+            set
+            {
+                SetValue(MinimumTickValueProperty, value);
+            }
+        }
+
+        /// <summary>
+        /// Recolors both the line and the label so they match. Appearance only.
+        /// </summary>
+        public static readonly DependencyProperty LineColorProperty = DependencyProperty.Register(
+            "LineColor", typeof(Color), typeof(TradeVolumeIndex), new PropertyMetadata(AppearanceSettings.IndicatorPale, (d, e) =>
+            {
+                var self = (TradeVolumeIndex)d;
+
+                if (self.s_dataSeries == null) { return; }
+
+                self.TaskManager.EnqueueOnMainThread(() =>
+                {
+                    ChartRoutines.UpdateLineAndPointStyle(self.s_dataSeries, self.LineWidth, (Color)e.NewValue);
+
+                    self.s_lastValueIndicatorLabel.UpdateLabelAppearance((Color)e.NewValue);
+                    self.Update(IndicatorUpdateFlags.Appearance);
+                });
+            }));
+
+        [System.ComponentModel.Description("Gets or sets the color of the Trade Volume Index line.")]
+        public Color LineColor
+        {
+            get
+            {
+                return (Color)GetValue(LineColorProperty);
+            }
+            set
+            {
+                SetValue(LineColorProperty, value);
+            }
+        }
+
+        /// <summary>
+        /// The width changes but the current color is kept.
+        /// </summary>
+        public static readonly DependencyProperty LineWidthProperty = DependencyProperty.Register(
+            "LineWidth", typeof(double), typeof(TradeVolumeIndex), new PropertyMetadata(2.0, (d, e) =>
+            {
+                var self = (TradeVolumeIndex)d;
+
+                if (self.s_dataSeries == null) { return; }
+
+                self.TaskManager.EnqueueOnMainThread(() =>
+                {
+                    ChartRoutines.UpdateLineAndPointStyle(self.s_dataSeries, (double)e.NewValue, self.LineColor);
+                    self.Update(IndicatorUpdateFlags.Appearance);
+                });
+            }));
+
+        [System.ComponentModel.Description("Gets or sets the width of the Trade Volume Index line.")]
+        [System.ComponentModel.DefaultValue(2.0)]
+        public double LineWidth
+        {
+            get
+            {
+                return (double)GetValue(LineWidthProperty);
+            }
+            set
+            {
+                SetValue(LineWidthProperty, value);
+            }
+        }
+
+        /// <summary>
+        /// Applies clipping to both the series and the label so they stay consistent.
+        /// </summary>
+        public static readonly DependencyProperty LimitYToStackSegmentProperty = DependencyProperty.Register(
+            "LimitYToStackSegment", typeof(bool), typeof(TradeVolumeIndex), new PropertyMetadata(true, (d, e) =>
+            {
+                var self = (TradeVolumeIndex)d;
+
+                if (self.s_dataSeries == null) { return; }
+
+                self.TaskManager.EnqueueOnMainThread(() =>
+                    {
+                        self.s_dataSeries.LimitYToStackSegment = (bool)e.NewValue;
+                        self.s_lastValueIndicatorLabel.LimitYToStackSegment = (bool)e.NewValue;
+                        self.Update(IndicatorUpdateFlags.Appearance);
+                    });
+            }));
+
+        [System.ComponentModel.Description("Indicator is clipped outside the segment it belongs to.")]
+        [System.ComponentModel.DefaultValue(true)]
+        public bool LimitYToStackSegment
+        {
+            get
+            {
+                return (bool)GetValue(LimitYToStackSegmentProperty);
+            }
+            set
+            {
+                SetValue(LimitYToStackSegmentProperty, value);
+            }
+        }
+
+        /// <summary>
+        /// Called once after base initialization. It needs s_chart, s_demoXAxis and PrimaryAxisY.
+        /// </summary>
+        private void InitIndicatorSeries()
+        {
+            s_dataSeries = new PointLineSeries(s_chart.ViewXY, s_demoXAxis, PrimaryAxisY);
+            s_dataSeries.LineStyle.Width = LineWidth;
+            s_dataSeries.Title.Text = Title;
+            s_dataSeries.Tag = this;
+            s_chart.ViewXY.PointLineSeries.Add(s_dataSeries);
+            s_dataSeries.LimitYToStackSegment = LimitYToStackSegment;
+
+            //Set style
+            ChartRoutines.UpdateLineAndPointStyle(s_dataSeries, LineWidth, LineColor);
+            PrimaryAxisY.Title.Text = Title;
+            // Automatic label formatting is turned off. RangeChanged sets the label number format
+            // instead.
+            PrimaryAxisY.AutoFormatLabels = false;
+            // This subscription must be removed in ClearTechnicalIndicator.
+            PrimaryAxisY.RangeChanged += RangeChanged;
+
+            s_lastValueIndicatorLabel = new LastValueIndicatorLabel(s_chart, s_demoXAxis, PrimaryAxisY);
+            s_lastValueIndicatorLabel.UpdateLabelAppearance(LineColor);
+            s_lastValueIndicatorLabel.LimitYToStackSegment = LimitYToStackSegment;
+            s_chart.BottomDrawingGroup.Add(s_lastValueIndicatorLabel);
+
+            IsInitialized = true;
+        }
+
+        internal override void InternalInitialize(TradingChart chart)
+        {
+            base.InternalInitialize(chart);
+            s_demoXAxis = s_chart.DemoXAxis;
+            InitIndicatorSeries();
+        }
+
+        internal override void ClearTechnicalIndicator()
+        {
+            // Unsubscribes first so the axis holds no handler into a cleared indicator.
+            PrimaryAxisY.RangeChanged -= RangeChanged;
+            if (this.s_dataSeries != null)
+            {
+                s_chart.ViewXY.PointLineSeries.Remove(s_dataSeries);
+                s_dataSeries.Dispose();
+            }
+            s_lastValueIndicatorLabel.Dispose();
+
+            // Base cleanup runs after this class has removed its own chart objects.
+            base.ClearTechnicalIndicator();
+        }
+
+        internal override string GetAppropriateAxisNameLabel(SeriesBaseXY dataSeries)
+        {
+            return Title;
+        }
+        /// <summary> Returns amount of points not visible e.g.end value correction</summary>
+        /// <param name="dataSeries">Not in use.</param>
+        internal override int GetEndCorrection(SeriesBaseXY dataSeries = null)
+        {
+            return s_endCorrection;
+        }
+
+        public override double[][] GetIndicatorValues()
+        {
+            // Chained indicators read back the plotted values.
+            return new double[][] { s_dataSeries.GetYValues() };
+        }
+
+        /// <summary>
+        /// The format is set only when it differs. Rendering is cancelled for that pass, so a frame
+        /// with the old format is not drawn.
+        /// </summary>
+        private void RangeChanged(object sender, RangeChangedEventArgs e)
+        {
+            string numFormat = ChartRoutines.GetRangeChangedNumberFormatting(e.Axis);
+            if (e.Axis.GetLabelsFormat() != numFormat)
+            {
+                e.CancelRendering = true;
+                e.Axis.LabelsNumberFormat = numFormat;
+            }
+        }
+
+        /// <summary>
+        /// dataLength is taken from the original Close before any replacement. Volume always comes
+        /// from the argument, even when Close is replaced.
+        /// </summary>
+        internal double[] CalculateIndicatorValues(double[] Close, double[] Volume)
+        {
+            var dataLength = Close.Length;
+            InputValuesCorrection = 0;
+            if (s_indicatorInput != null) //Use another indicator as input
+            {
+                var indicatorValues = s_indicatorInput.GetIndicatorValues();
+                // An invalid output index falls back to the first output.
+                if (indicatorValues_index < 0 || indicatorValues_index + 1 > indicatorValues.Length)
+                {
+                    indicatorValues_index = 0;
+                }
+                Close = indicatorValues[indicatorValues_index];
+                // Inherits the input indicator's X shift for alignment.
+                InputValuesCorrection = s_indicatorInput.InternalInputValuesCorrection;
+            }
+            else //Use Ohlc data as input values
+            {
+                if (this.s_field != null)
+                {
+                    var data = this.s_chart.GetCurrentData();
+                    switch (s_field)
+                    {
+                        case OhlcField.Open:
+                            Close = OhlcDataRoutines.GetOpenValuesFromOhlcData(data);
+                            break;
+                        case OhlcField.High:
+                            Close = OhlcDataRoutines.GetHighValuesFromOhlcData(data);
+                            break;
+                        case OhlcField.Low:
+                            Close = OhlcDataRoutines.GetLowValuesFromOhlcData(data);
+                            break;
+                        case OhlcField.Close:
+                            Close = OhlcDataRoutines.GetCloseValuesFromOhlcData(data);
+                            break;
+                        case OhlcField.Volume:
+                            Close = OhlcDataRoutines.GetVolumeValuesFromOhlcData(data);
+                            break;
+                        case OhlcField.OpenInterest:
+                            Close = OhlcDataRoutines.GetOpenInterestValuesFromOhlcData(data);
+                            break;
+                        default:
+                            break;
+                    }
+                }
+            }
+
+            // Example: 100 samples giving 99 results make s_endCorrection 1. A null result sets it
+            // to 0.
+            var retVal = TechnicalAnalysisRoutines.CalculateTradeVolumeIndex(Close, Volume, MinimumTickValue);
+            if (retVal != null)
+            {
+                s_endCorrection = dataLength - retVal.Length;
+            }
+            else
+            {
+                s_endCorrection = 0;
+            }
+
+            return retVal;
+        }
+
+        /// <summary>
+        /// Shifts X by s_endCorrection plus InputValuesCorrection. xAxisValues must have at least
+        /// values.Length items.
+        /// </summary>
+        internal void UpdateIndicatorSeries(double[] xAxisValues, double[] values)
+        {
+            s_dataSeries.Clear();
+            if (xAxisValues != null && values != null)
+            {
+                double[] xAxisValuesWithEndCorrection = new double[values.Length];
+                for (int i = 0; i < values.Length; i++)
+                {
+                    xAxisValuesWithEndCorrection[i] = xAxisValues[i] + s_endCorrection + InputValuesCorrection;
+                }
+                s_dataSeries.AddPoints(xAxisValuesWithEndCorrection, values, resetDataSets: false);
+                // An empty values array would fail here at index -1.
+                s_lastValueIndicatorLabel.UpdateLabelValue(values[values.Length - 1]);
+            }
+            else
+            {
+                // double.MaxValue is passed when there is nothing to show.
+                s_lastValueIndicatorLabel.UpdateLabelValue(double.MaxValue);
+            }
+
+            // Dependents are notified only after the series has been refilled.
+            foreach (Indicator technicalIndicator in s_chart.Indicators)
+            {
+                technicalIndicator.InputIndicatorUpdated(this);
+            }
+
+            RecalculateMouseOverDataSeries();
+        }
+
+        internal override void UpdateValuesFormat(ValueLabelType _valueLabelType)
+        {
+            s_lastValueIndicatorLabel.SetValueLabelType(_valueLabelType);
+        }
+
+    }
+}

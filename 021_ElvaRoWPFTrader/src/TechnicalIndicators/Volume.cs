@@ -1,0 +1,290 @@
+using System;
+using System.Collections.Generic;
+using System.Windows.Media;
+using ElvaRo.WPF.Charting;
+using ElvaRo.WPF.Charting.Axes;
+using ElvaRo.WPF.Charting.SeriesXY;
+using ElvaRo.WPF.Trader.Routines;
+
+namespace ElvaRo.WPF.Trader.TechnicalIndicators
+{
+	/// <summary>
+	/// Volume bars, scaled into the bottom quarter of the Y axis. Bars for rising and falling
+	/// periods sit in two line collections so each set keeps its own colour.
+	/// </summary>
+	public class Volume : Indicator, lhjod
+	{
+        internal LineCollection olsbi;
+        internal LineCollection olsbj;
+        internal VerticalBarsStat olrhf;
+        internal lhjoa olrhg;
+        private BarSeries _barSeries;
+        internal int olrfi;
+        internal double[] olsbk;
+        protected AxisX _xAxis;
+        protected AxisY _yAxis;
+
+
+        public Volume() : base()
+        {
+            this.Title = "Volume";
+        }
+
+
+        internal override void olscp(TradingChart chart)
+        {
+            base.olscp(chart);
+            this._xAxis = this.olqux.olquz;
+            this._yAxis = this.olqux.olqwg;
+            this.CreateSeries();
+        }
+
+
+        private void CreateSeries()
+        {
+            this.olsbi = new LineCollection(this.olquy, this._xAxis, this._yAxis);
+            this.olsbi.Tag = this;
+            this.olsbi.Highlight = Highlight.Off;
+            // Alpha 150 makes the bars partly see-through so price data behind them stays visible.
+            this.olsbi.LineStyle.Color = Color.FromArgb(150, this.olqux.olqwi.FillUp.Color.R, this.olqux.olqwi.FillUp.Color.G, this.olqux.olqwi.FillUp.Color.B);
+            this.olsbi.Title.Text = this.Title;
+            this.olsbi.AllowUserInteraction = false;
+            // Bars are excluded from auto-fit, so their height never changes the price axis range.
+            this.olsbi.IncludeInAutoFit = false;
+            this.olsbi.ShowInLegendBox = false;
+            this.olsbi.LimitYToStackSegment = true;
+            this.olquy.LineCollections.Add(this.olsbi);
+            this.olsbj = new LineCollection(this.olquy, this._xAxis, this._yAxis);
+            this.olsbj.Tag = this;
+            this.olsbj.Highlight = Highlight.Off;
+            this.olsbj.LineStyle.Color = Color.FromArgb(150, this.olqux.olqwi.FillDown.Color.R, this.olqux.olqwi.FillDown.Color.G, this.olqux.olqwi.FillDown.Color.B);
+            this.olsbj.Title.Text = this.Title;
+            this.olsbj.AllowUserInteraction = false;
+            this.olsbj.IncludeInAutoFit = false;
+            this.olsbj.ShowInLegendBox = false;
+            this.olsbj.LimitYToStackSegment = true;
+            this.olquy.LineCollections.Add(this.olsbj);
+            this._barSeries = new BarSeries(this.olquy, this._xAxis, this._yAxis);
+            this._barSeries.Fill.Style = RectFillStyle.ColorOnly;
+            this._barSeries.Fill.GradientFill = GradientFill.Solid;
+            this._barSeries.Fill.Color = this.olqux.olqwi.FillUp.Color;
+            this._barSeries.AllowUserInteraction = false;
+            this._barSeries.Title.Text = "VolumeIndicatorSeries";
+            this.olquy.BarSeries.Add(this._barSeries);
+            this.olrzn = true;
+        }
+
+
+        internal override int olsnw()
+        {
+            return this.olquy.YAxes.FindIndex(new Predicate<ElvaRo.WPF.Charting.Axes.AxisY>(this.IsOwnYAxis));
+        }
+
+
+        internal override string olscs(SeriesBaseXY series)
+        {
+            return this.Title;
+        }
+
+
+        internal override int olscr(SeriesBaseXY series = null)
+        {
+            return this.olrfi;
+        }
+
+
+        public override double[][] GetIndicatorValues()
+        {
+            return new double[][]
+            {
+                this.olsbk
+            };
+        }
+
+
+        /// <summary>
+        /// Each series is removed from the chart before it is disposed, and base cleanup runs last.
+        /// </summary>
+        internal override void olsnk()
+        {
+            this.olquy.LineCollections.Remove(this.olsbi);
+            this.olsbi.Dispose();
+            this.olquy.LineCollections.Remove(this.olsbj);
+            this.olsbj.Dispose();
+            this.olquy.BarSeries.Remove(this._barSeries);
+            this._barSeries.Dispose();
+            base.olsnk();
+        }
+
+
+        /// <summary>
+        /// Each entry in rising decides the colour of the bar at the same index, so it must be at
+        /// least as long as xValues.
+        /// </summary>
+        internal void olrfm(double[] xValues, bool[] rising, double[] volumes)
+        {
+            this.olsbi.Clear();
+            this.olsbj.Clear();
+            if (xValues != null && volumes != null)
+            {
+                // Unscaled volumes are kept for GetIndicatorValues and for the title text.
+                this.olsbk = volumes;
+                double maxVolume = 0.0;
+                for (int i = 0; i < volumes.Length; i++)
+                {
+                    if (volumes[i] > maxVolume)
+                    {
+                        maxVolume = volumes[i];
+                    }
+                }
+                double minimum = this._yAxis.Minimum;
+                // Bars use only the lowest 25% of the current axis span.
+                double range = (this._yAxis.Maximum - this._yAxis.Minimum) * 0.25;
+                double[] scaled = new double[volumes.Length];
+                for (int j = 0; j < volumes.Length; j++)
+                {
+                    // A bar's height is proportional to the largest volume. For example, with an
+                    // axis from 0 to 100 and a largest volume of 2000, a volume of 1000 plots at 0
+                    // + 0.5 × 25 = 12.5. A zero volume is plotted at 0, not at the axis minimum,
+                    // and this also avoids dividing by zero when every volume is zero.
+                    scaled[j] = (volumes[j] == 0.0) ? 0.0 : (minimum + volumes[j] / maxVolume * range);
+                }
+                int count = xValues.Length;
+                this.olrhf.FirstX = xValues[0];
+                this.olrhf.LastX = xValues[count - 1];
+                this.olrhf.Count = count;
+                this.olrhg = new lhjoa();
+                this.olrhg.olqul = xValues;
+                this.olrhg.olqum = scaled;
+                this.olrhg.olqun = new LineCollection[scaled.Length];
+                // Bars start at 0, or lower when the axis minimum is below zero, so they reach the
+                // bottom of the visible axis.
+                SegmentLine[] bars = ChartRoutines.MakeLineCollectionVerticalBars(Math.Min(0.0, this._yAxis.Minimum), xValues, scaled);
+                List<SegmentLine> upLines = new List<SegmentLine>();
+                List<SegmentLine> downLines = new List<SegmentLine>();
+                for (int k = 0; k < xValues.Length; k++)
+                {
+                    if (rising[k])
+                    {
+                        upLines.Add(bars[k]);
+                        // This records which collection holds the bar at each index, for later
+                        // lookup by index.
+                        this.olrhg.olqun[k] = this.olsbi;
+                    }
+                    else
+                    {
+                        downLines.Add(bars[k]);
+                        this.olrhg.olqun[k] = this.olsbj;
+                    }
+                }
+                this.olsbi.Lines = upLines.ToArray();
+                this.olsbj.Lines = downLines.ToArray();
+                this.Update(IndicatorUpdateFlags.Appearance);
+                // Other indicators are told about the new data after it is set, so they read the
+                // updated volumes.
+                foreach (Indicator indicator in this.olqux.Indicators)
+                {
+                    indicator.olrzu(this);
+                }
+            }
+        }
+
+
+        /// <summary>
+        /// An index outside the data shows the first or last volume instead, so a cursor beyond
+        /// either end still shows a value.
+        /// </summary>
+        internal void olsbl(int index)
+        {
+            if (this.olsbk == null)
+            {
+                this._barSeries.Title.Text = this.Title;
+                return;
+            }
+            if (index < 0)
+            {
+                this._barSeries.Title.Text = this.Title + Strings.StrLN641 + ChartRoutines.ToKMB(this.olsbk[0]);
+                return;
+            }
+            if (index >= this.olsbk.Length)
+            {
+                this._barSeries.Title.Text = this.Title + Strings.StrLN641 + ChartRoutines.ToKMB(this.olsbk[this.olsbk.Length - 1]);
+                return;
+            }
+            this._barSeries.Title.Text = this.Title + Strings.StrLN641 + ChartRoutines.ToKMB(this.olsbk[index]);
+        }
+
+
+        public void SetColors(Color positiveColor, Color negativeColor)
+        {
+            this.olsbi.LineStyle.Color = positiveColor;
+            this.olsbj.LineStyle.Color = negativeColor;
+            this._barSeries.Fill.Color = positiveColor;
+        }
+
+
+        /// <summary>
+        /// Bar width in pixels is the space per point, floored, limited to the range 1 to 10, then
+        /// reduced by 0.5 to leave a gap between bars. For example, 200 px across 21 points gives
+        /// 10, then 9.5. Widths below 1 become 1 without the 0.5 reduction.
+        /// </summary>
+        float lhjod.olsnn()
+        {
+            float width = 10f;
+            if (this.olrhf.Count > 1)
+            {
+                width = (float)Math.Floor((this._xAxis.ValueToCoord(this.olrhf.LastX, true) - this._xAxis.ValueToCoord(this.olrhf.FirstX, true)) / (double)(this.olrhf.Count - 1));
+            }
+            if (width > 10f)
+            {
+                width = 10f;
+            }
+            if (width < 1f)
+            {
+                width = 1f;
+            }
+            else
+            {
+                width -= 0.5f;
+            }
+            return width;
+        }
+
+
+        void lhjod.olsnp(float width)
+        {
+            // The width is floored before the 0.5 reduction, so 9.7 becomes 8.5.
+            this.olsbi.LineStyle.Width = Math.Floor(width) - 0.5;
+            this.olsbj.LineStyle.Width = Math.Floor(width) - 0.5;
+        }
+
+
+        void lhjod.olsnr(Color color, string title)
+        {
+            this._barSeries.Fill.Color = color;
+            this._barSeries.Title.Text = title;
+        }
+
+
+        bool lhjod.olsnt()
+        {
+            return true;
+        }
+
+
+        lhjoa lhjod.olsnv()
+        {
+            return this.olrhg;
+        }
+
+
+        /// <summary>
+        /// Used by olsnw to find this indicator's axis among the chart's Y axes.
+        /// </summary>
+        private bool IsOwnYAxis(ElvaRo.WPF.Charting.Axes.AxisY axis)
+        {
+            return axis == this._yAxis;
+        }
+		
+	}
+}

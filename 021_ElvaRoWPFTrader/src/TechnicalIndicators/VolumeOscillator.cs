@@ -1,0 +1,815 @@
+using ElvaRo.WPF.Charting;
+using ElvaRo.WPF.Charting.Axes;
+using ElvaRo.WPF.Charting.SeriesXY;
+using ElvaRo.WPF.Trader.Routines;
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Diagnostics.CodeAnalysis;
+using System.Windows;
+using System.Windows.Media;
+using System.Windows.Media.Media3D;
+
+namespace ElvaRo.WPF.Trader.TechnicalIndicators
+{
+    /// <summary>
+    /// Technical indicator which derives from Indicator class.
+    /// </summary>
+    /// <remarks>VolumeOscillator indicator is displayed together with one technical analysis (TA) tool on a subchart</remarks>
+    public class VolumeOscillator : SegmentIndicator, IVerticalBarsIndicator
+    {
+        #region Properties
+
+        /// <summary>Histogram title.</summary>
+        [Description("Histogram title")]
+        [DefaultValue("Histogram VO - Signal")]
+        public string HistogramTitle
+        {
+            get { return (string)GetValue(HistogramTitleProperty); }
+            set { SetValue(HistogramTitleProperty, value); }
+        }
+        public static readonly DependencyProperty HistogramTitleProperty = DependencyProperty.Register(
+                "HistogramTitle",
+                typeof(string),
+                typeof(VolumeOscillator),
+                new PropertyMetadata("Histogram VO - Signal", delegate (DependencyObject d, DependencyPropertyChangedEventArgs e)
+                {
+                    VolumeOscillator that = (VolumeOscillator)d;
+                    // Changes made before the indicator is assigned to a chart are only stored.
+                    // The series pick up the current values when CreateIndicator runs.
+                    if (that.pointLineSeriesSignal == null || that.pointLineSeriesVO == null || that.constantLine == null || that.lineCollectionHistogram == null)
+                    { return; }
+
+                    // Series objects are touched only on the UI thread, because the property may
+                    // be set from another thread.
+                    that.InvokeOnUIThread(() =>
+                    {
+                        that.lineCollectionHistogram.Title.Text = (string)e.NewValue;
+                        that.Update(IndicatorUpdateFlags.Appearance);
+                    });
+                }));
+
+        /// <summary>Gets or sets the long period count.</summary>
+        [Description("Gets or sets the long period count.")]
+        [DefaultValue(DefaultPeriodLengthLong)]
+        public int LongPeriodCount
+        {
+            get { return (int)GetValue(LongPeriodCountProperty); }
+            set { SetValue(LongPeriodCountProperty, value); }
+        }
+        public static readonly DependencyProperty LongPeriodCountProperty = DependencyProperty.Register(
+                "LongPeriodCount",
+                typeof(int),
+                typeof(VolumeOscillator),
+                new PropertyMetadata(DefaultPeriodLengthLong, delegate (DependencyObject d, DependencyPropertyChangedEventArgs e)
+                {
+                    VolumeOscillator that = (VolumeOscillator)d;
+                    if (that.pointLineSeriesSignal == null || that.pointLineSeriesVO == null || that.constantLine == null || that.lineCollectionHistogram == null)
+                    { return; }
+
+                    // A period below 1 is replaced by 1. Setting the property again re-enters this
+                    // callback with the valid value, which then runs the data update, and the
+                    // outer call runs another one after it.
+                    if ((int)e.NewValue < 1)
+                        that.LongPeriodCount = 1;
+                    that.Update(IndicatorUpdateFlags.Data);
+                }));
+        /// <summary>Gets or sets the short period count.</summary>
+        [Description("Gets or sets the short period count.")]
+         [DefaultValue(DefaultPeriodLengthShort)]
+        public int ShortPeriodCount
+        {
+            get { return (int)GetValue(ShortPeriodCountProperty); }
+            set { SetValue(ShortPeriodCountProperty, value); }
+        }
+        public static readonly DependencyProperty ShortPeriodCountProperty = DependencyProperty.Register(
+                "ShortPeriodCount",
+                typeof(int),
+                typeof(VolumeOscillator),
+                new PropertyMetadata(DefaultPeriodLengthShort, delegate (DependencyObject d, DependencyPropertyChangedEventArgs e)
+                {
+                    VolumeOscillator that = (VolumeOscillator)d;
+                    if (that.pointLineSeriesSignal == null || that.pointLineSeriesVO == null || that.constantLine == null || that.lineCollectionHistogram == null)
+                    { return; }
+
+                    // This uses the same clamp-to-1 rule as the long period, and it also triggers
+                    // its update twice.
+                    if ((int)e.NewValue < 1)
+                        that.ShortPeriodCount = 1;
+                    that.Update(IndicatorUpdateFlags.Data);
+                }));
+
+        /// <summary>Gets or sets the period count for Signal.</summary>
+        [Description("Gets or sets the period count for Signal.")]
+        [DefaultValue(DefaultPeriodLengthSignal)]
+        public int SignalPeriodCount
+        {
+            get { return (int)GetValue(SignalPeriodCountProperty); }
+            set { SetValue(SignalPeriodCountProperty, value); }
+        }
+        public static readonly DependencyProperty SignalPeriodCountProperty = DependencyProperty.Register(
+                "SignalPeriodCount",
+                typeof(int),
+                typeof(VolumeOscillator),
+                new PropertyMetadata(DefaultPeriodLengthSignal, delegate (DependencyObject d, DependencyPropertyChangedEventArgs e)
+                {
+                    VolumeOscillator that = (VolumeOscillator)d;
+                    if (that.pointLineSeriesSignal == null || that.pointLineSeriesVO == null || that.constantLine == null || that.lineCollectionHistogram == null)
+                    { return; }
+
+                    // This uses the same clamp-to-1 rule as the other periods.
+                    if ((int)e.NewValue < 1)
+                        that.SignalPeriodCount = 1;
+                    that.Update(IndicatorUpdateFlags.Data);
+                }));
+
+        /// <summary>Gets or sets which moving average is used to calculate the short and long averages.</summary>
+        [Description("Gets or sets which moving average is used to calculate the short and long averages.")]
+        [DefaultValue(MA_TYPE_MODE)]       
+        public MovingAverageType MovingAverageType
+        {
+            get { return (MovingAverageType)GetValue(MovingAverageTypeProperty); }
+            set { SetValue(MovingAverageTypeProperty, value); }
+        }
+        public static readonly DependencyProperty MovingAverageTypeProperty = DependencyProperty.Register(
+                "MovingAverageType",
+                typeof(MovingAverageType),
+                typeof(VolumeOscillator),
+                new PropertyMetadata(MA_TYPE_MODE, delegate (DependencyObject d, DependencyPropertyChangedEventArgs e)
+                {
+                    VolumeOscillator that = (VolumeOscillator)d;
+                    if (that.pointLineSeriesSignal == null || that.pointLineSeriesVO == null || that.constantLine == null || that.lineCollectionHistogram == null)
+                    { return; }
+
+                    that.Update(IndicatorUpdateFlags.Data);
+                }));
+
+        /// <summary>Gets or sets which moving average is used to calculate the signal line.</summary>
+        [Description("Gets or sets which moving average is used to calculate the signal line.")]
+        [DefaultValue(MA_TYPE_SIGNALMODE)]        
+        public MovingAverageType MovingAverageSignal
+        {
+            get { return (MovingAverageType)GetValue(MovingAverageSignalProperty); }
+            set { SetValue(MovingAverageSignalProperty, value); }
+        }
+        public static readonly DependencyProperty MovingAverageSignalProperty = DependencyProperty.Register(
+                "MovingAverageSignal",
+                typeof(MovingAverageType),
+                typeof(VolumeOscillator),
+                new PropertyMetadata(MA_TYPE_SIGNALMODE, delegate (DependencyObject d, DependencyPropertyChangedEventArgs e)
+                {
+                    VolumeOscillator that = (VolumeOscillator)d;
+                    if (that.pointLineSeriesSignal == null || that.pointLineSeriesVO == null || that.constantLine == null || that.lineCollectionHistogram == null)
+                    { return; }
+
+                    that.Update(IndicatorUpdateFlags.Data);
+                }));
+
+        /// <summary>Gets or sets the width of the lines.</summary>
+        [Description("Gets or sets the width of the lines.")]
+        [DefaultValue(DefaultLineWidth)]
+        public double LineWidth
+        {
+            get { return (double)GetValue(LineWidthProperty); }
+            set { SetValue(LineWidthProperty, value); }
+        }
+        public static readonly DependencyProperty LineWidthProperty = DependencyProperty.Register(
+                "LineWidth",
+                typeof(double),
+                typeof(VolumeOscillator),
+                new PropertyMetadata(DefaultLineWidth, delegate (DependencyObject d, DependencyPropertyChangedEventArgs e)
+                {
+                    VolumeOscillator that = (VolumeOscillator)d;
+                    if (that.pointLineSeriesSignal == null || that.pointLineSeriesVO == null || that.constantLine == null || that.lineCollectionHistogram == null)
+                    { return; }
+
+                    that.InvokeOnUIThread(() =>
+                    {
+                        // Width changes restyle both lines, and each line keeps its own current
+                        // colour.
+                        ChartRoutines.UpdateLineAndPointStyle(that.pointLineSeriesVO, (double)e.NewValue, that.VOLineColor);
+                        ChartRoutines.UpdateLineAndPointStyle(that.pointLineSeriesSignal, (double)e.NewValue, that.SignalLineColor);
+                        that.Update(IndicatorUpdateFlags.Appearance);
+                    });
+                }));
+
+        
+        /// <summary>Gets or sets the Volume Oscillator line color.</summary>
+        [Description("Gets or sets the Volume Oscillator line color.")]
+        public Color VOLineColor
+        {
+            get { return (Color)GetValue(VOLineColorProperty); }
+            set { SetValue(VOLineColorProperty, value); }
+        }
+        public static readonly DependencyProperty VOLineColorProperty = DependencyProperty.Register(
+                "VOLineColor",
+                typeof(Color),
+                typeof(VolumeOscillator),
+                new PropertyMetadata(Definitions.AppearanceSettings.IndicatorCyan, delegate (DependencyObject d, DependencyPropertyChangedEventArgs e)
+                {
+                    VolumeOscillator that = (VolumeOscillator)d;
+                    if (that.pointLineSeriesSignal == null || that.pointLineSeriesVO == null || that.constantLine == null || that.lineCollectionHistogram == null)
+                    { return; }
+
+                    that.InvokeOnUIThread(() =>
+                    {
+                        ChartRoutines.UpdateLineAndPointStyle(that.pointLineSeriesVO, that.LineWidth, (Color)e.NewValue);
+                        // The value label keeps the same colour as the oscillator line.
+                        that.volLineWithValueLabel.SetPenStyleColor((Color)e.NewValue);
+                        that.Update(IndicatorUpdateFlags.Appearance);
+                    });
+                }));
+        /// <summary>Gets or sets the Signal line color.</summary>
+        [Description("Gets or sets the Signal line color.")]
+        public Color SignalLineColor
+        {
+            get { return (Color)GetValue(SignalLineColorProperty); }
+            set { SetValue(SignalLineColorProperty, value); }
+        }
+        public static readonly DependencyProperty SignalLineColorProperty = DependencyProperty.Register(
+                "SignalLineColor",
+                typeof(Color),
+                typeof(VolumeOscillator),
+                new PropertyMetadata(Definitions.AppearanceSettings.IndicatorSignalLight, delegate (DependencyObject d, DependencyPropertyChangedEventArgs e)
+                {
+                    VolumeOscillator that = (VolumeOscillator)d;
+                    if (that.pointLineSeriesSignal == null || that.pointLineSeriesVO == null || that.constantLine == null || that.lineCollectionHistogram == null)
+                    { return; }
+
+                    that.InvokeOnUIThread(() =>
+                    {
+                        ChartRoutines.UpdateLineAndPointStyle(that.pointLineSeriesSignal, that.LineWidth, (Color)e.NewValue);
+                        that.signalLineWithValueLabel.SetPenStyleColor((Color)e.NewValue);
+                        that.Update(IndicatorUpdateFlags.Appearance);
+                    });
+                }));
+        /// <summary>Gets or sets the color for the Histogram.</summary>
+        [Description("Gets or sets the color for the Histogram.")]
+        public Color HistogramColor
+        {
+            get { return (Color)GetValue(HistogramColorProperty); }
+            set { SetValue(HistogramColorProperty, value); }
+        }
+        public static readonly DependencyProperty HistogramColorProperty = DependencyProperty.Register(
+                "HistogramColor",
+                typeof(Color),
+                typeof(VolumeOscillator),
+                new PropertyMetadata(Definitions.AppearanceSettings.MacdHistogramPositiveWeak, delegate (DependencyObject d, DependencyPropertyChangedEventArgs e)
+                {
+                    VolumeOscillator that = (VolumeOscillator)d;
+                    if (that.pointLineSeriesSignal == null || that.pointLineSeriesVO == null || that.constantLine == null || that.lineCollectionHistogram == null)
+                    { return; }
+
+                    that.InvokeOnUIThread(() =>
+                    {
+                        that.lineCollectionHistogram.LineStyle.Color = (Color)e.NewValue;
+                        that.Update(IndicatorUpdateFlags.Appearance);
+                    });
+                }));
+
+        /// <summary>Gets or sets the setting which defines if the MA difference is calculated as a percentage or not.</summary>
+        [Description("When enabled, the difference between the short and long moving averages is calculated as a percentage and not as an actual volume difference.")]
+        [DefaultValue(true)]
+        public bool CalculateAsPercentage
+        {
+            get { return (bool)GetValue(CalculateAsPercentageProperty); }
+            set { SetValue(CalculateAsPercentageProperty, value); }
+        }
+        public static readonly DependencyProperty CalculateAsPercentageProperty = DependencyProperty.Register(
+                "CalculateAsPercentage",
+                typeof(bool),
+                typeof(VolumeOscillator),
+                new PropertyMetadata(true, delegate (DependencyObject d, DependencyPropertyChangedEventArgs e)
+                {
+                    VolumeOscillator that = (VolumeOscillator)d;
+                    if (that.pointLineSeriesSignal == null || that.pointLineSeriesVO == null || that.constantLine == null || that.lineCollectionHistogram == null)
+                    { return; }
+                    that.InvokeOnUIThread(() =>
+                    {
+                        that.Update(IndicatorUpdateFlags.Data);
+                    });
+                }));
+
+        /// <summary>Signal title.</summary>
+        [Description("Signal line title")]
+        [DefaultValue("Signal")]
+        public string SignalTitle
+        {
+            get { return (string)GetValue(SignalTitleProperty); }
+            set { SetValue(SignalTitleProperty, value); }
+        }
+        public static readonly DependencyProperty SignalTitleProperty = DependencyProperty.Register(
+                "SignalTitle",
+                typeof(string),
+                typeof(VolumeOscillator),
+                new PropertyMetadata("Signal", delegate (DependencyObject d, DependencyPropertyChangedEventArgs e)
+                {
+                    VolumeOscillator that = (VolumeOscillator)d;
+                    if (that.pointLineSeriesSignal == null || that.pointLineSeriesVO == null || that.constantLine == null || that.lineCollectionHistogram == null)
+                    { return; }
+
+                    that.InvokeOnUIThread(() =>
+                    {
+                        that.pointLineSeriesSignal.Title.Text = (string)e.NewValue;
+                        that.Update(IndicatorUpdateFlags.Appearance);
+                    });
+                }));
+
+        /// <summary>Indicators are clipped outside the segment it belongs to.</summary>
+        [Description("Indicator is clipped outside the segment it belongs to.")]
+        [DefaultValue(true)]
+        public bool LimitYToStackSegment
+        {
+            get { return (bool)GetValue(LimitYToStackSegmentProperty); }
+            set { SetValue(LimitYToStackSegmentProperty, value); }
+        }
+        public static readonly DependencyProperty LimitYToStackSegmentProperty = DependencyProperty.Register(
+                "LimitYToStackSegment",
+                typeof(bool),
+                typeof(VolumeOscillator),
+                new PropertyMetadata(true, delegate (DependencyObject d, DependencyPropertyChangedEventArgs e)
+                {
+                    VolumeOscillator that = (VolumeOscillator)d;
+                    if (that.pointLineSeriesSignal == null || that.pointLineSeriesVO == null || that.constantLine == null || that.lineCollectionHistogram == null)
+                    { return; }
+
+                    that.InvokeOnUIThread(() =>
+                    {
+                        // The clipping setting is applied to every visual of the indicator so they
+                        // stay consistent. The bar series and the labels are handled separately.
+                        that.pointLineSeriesVO.LimitYToStackSegment = 
+                            that.pointLineSeriesSignal.LimitYToStackSegment = 
+                            that.lineCollectionHistogram.LimitYToStackSegment = 
+                            that.constantLine.LimitYToStackSegment = 
+                            (bool)e.NewValue;
+                        that.volLineWithValueLabel.SetLimitYToStackSegment((bool)e.NewValue);
+                        that.signalLineWithValueLabel.SetLimitYToStackSegment((bool)e.NewValue);
+                        that.Update(IndicatorUpdateFlags.Appearance);
+                    });
+                }));
+        #endregion
+
+        #region Read only members
+        /// <summary>Default long moving average period count.</summary>
+        const int DefaultPeriodLengthLong = 26;
+        /// <summary>Default short moving average period count.</summary>
+        const int DefaultPeriodLengthShort = 12;
+        /// <summary>Default signal moving average period count.</summary>
+        const int DefaultPeriodLengthSignal = 9;
+        /// <summary>Default line width.</summary>
+        const double DefaultLineWidth = 2.0;
+        /// <summary>Default Moving average type.</summary>
+        const MovingAverageType MA_TYPE_MODE = MovingAverageType.ExponentialMovingAverage;
+        /// <summary>Default Moving average type for signal line.</summary>
+        const MovingAverageType MA_TYPE_SIGNALMODE = MovingAverageType.ExponentialMovingAverage;
+
+        #endregion
+
+        /// <summary>
+        /// Creates a new instance of the VolumeOscillator indicator with the default settings.
+        /// </summary>
+        public VolumeOscillator() : base(null, null)
+        {
+            // These are set explicitly even though they equal the metadata defaults.
+            Title = "VO";
+            SignalTitle = "Signal";
+            HistogramTitle = "Histogram VO - Signal";
+            VOLineColor = Definitions.AppearanceSettings.IndicatorCyan;
+            SignalLineColor = Definitions.AppearanceSettings.IndicatorSignalLight;
+            HistogramColor = Definitions.AppearanceSettings.MacdHistogramPositiveWeak;
+        }
+
+        #region Internal implementation
+        internal VerticalBarsLineLabel volLineWithValueLabel, signalLineWithValueLabel;
+        internal VerticalBarsStat verticalData;
+        internal VerticalBarsDataSegmented verticalDataHistogram;
+        internal int currentValueCount = 0;
+        internal int currentSignalCount = 0;
+        internal int currentHistogramCount = 0;
+
+        /// <summary>
+        /// Assigns indicator to given TradingChart and creates required data collection.
+        /// </summary>
+        /// <param name="chart">TradingChart for indicator to be assigned to</param>
+        internal override void AssignToTradingChart(TradingChart chart)
+        {
+            base.AssignToTradingChart(chart);
+
+            // The sub-chart shares the price canvas X axis so indicator bars line up with price
+            // bars. This must be set before CreateIndicator, which uses axisXSub.
+            axisXSub = priceCanvas.MainAxisX;
+            CreateIndicator();
+        }
+
+        void CreateIndicator()
+        {
+            pointLineSeriesVO = new PointLineSeries(chartSub, axisXSub, axisYSub);
+            pointLineSeriesVO.Tag = this;
+            pointLineSeriesVO.Title.Text = Title;
+            pointLineSeriesVO.AllowUserInteraction = false;
+            chartSub.PointLineSeries.Add(pointLineSeriesVO);
+
+            pointLineSeriesSignal = new PointLineSeries(chartSub, axisXSub, axisYSub);
+            pointLineSeriesSignal.Tag = this;
+            pointLineSeriesSignal.Title.Text = SignalTitle;
+            pointLineSeriesSignal.AllowUserInteraction = false;
+            chartSub.PointLineSeries.Add(pointLineSeriesSignal);
+
+            // The histogram is drawn as a line collection behind the lines.
+            lineCollectionHistogram = new LineCollection(chartSub, axisXSub, axisYSub);
+            lineCollectionHistogram.Tag = this;
+            lineCollectionHistogram.Title.Text = Title;
+            lineCollectionHistogram.AllowUserInteraction = false;
+            lineCollectionHistogram.Behind = true;
+            lineCollectionHistogram.LineStyle.Color = HistogramColor;
+            chartSub.LineCollections.Add(lineCollectionHistogram);
+
+            seriesHistogram = new BarSeries(chartSub, axisXSub, axisYSub);
+            seriesHistogram.Fill.Style = RectFillStyle.ColorOnly;
+            seriesHistogram.Fill.GradientFill = GradientFill.Solid;
+            seriesHistogram.Fill.Color = HistogramColor;
+            seriesHistogram.AllowUserInteraction = false;
+            chartSub.BarSeries.Add(seriesHistogram);
+
+            constantLine = new ConstantLine(chartSub, axisXSub, axisYSub);
+            constantLine.LineStyle.Width = 2;
+            constantLine.LineStyle.Color = Definitions.AppearanceSettings.MacdBaseLineColor;
+            constantLine.AllowUserInteraction = false;
+            // The zero line matches BARS_BASE_Y, the base the histogram bars start from.
+            constantLine.Value = 0.0;
+            constantLine.ShowInLegendBox = false;
+            constantLine.Title.Text = Strings.UserInterface.LongLabel_ZeroLeve2;
+            chartSub.ConstantLines.Add(constantLine);
+
+            axisYSub.Title.Text = Title;
+            axisYSub.AutoFormatLabels = false;
+            // This handler must be removed in UnassignFromTradingChart, or the axis would keep the
+            // indicator alive.
+            axisYSub.RangeChanged += new AxisBase.RangeChangedEventHandler(AxisY_RangeChanged);
+
+            ChartRoutines.UpdateLineAndPointStyle(pointLineSeriesVO, LineWidth, VOLineColor);
+            ChartRoutines.UpdateLineAndPointStyle(pointLineSeriesSignal, LineWidth, SignalLineColor);
+
+            pointLineSeriesVO.LimitYToStackSegment =
+                pointLineSeriesSignal.LimitYToStackSegment =
+                lineCollectionHistogram.LimitYToStackSegment =
+                constantLine.LimitYToStackSegment =
+                LimitYToStackSegment;
+
+            volLineWithValueLabel = new VerticalBarsLineLabel(this.priceCanvas, this.axisXSub, this.axisYSub);
+            volLineWithValueLabel.SetPenStyleColor(VOLineColor);
+            volLineWithValueLabel.SetLimitYToStackSegment(LimitYToStackSegment);
+            this.priceCanvas.LineLabels.Add(volLineWithValueLabel);
+
+            signalLineWithValueLabel = new VerticalBarsLineLabel(this.priceCanvas, this.axisXSub, this.axisYSub);
+            signalLineWithValueLabel.SetPenStyleColor(SignalLineColor);
+            signalLineWithValueLabel.SetLimitYToStackSegment(LimitYToStackSegment);
+            this.priceCanvas.LineLabels.Add(signalLineWithValueLabel);
+
+            // IsValid is set only after every series and label exists.
+            IsValid = true;
+        }
+
+        /// <summary>
+        /// Unassigns indicator from TradingChart.
+        /// </summary>
+        internal override void UnassignFromTradingChart()
+        {
+            // Unsubscribing first stops range events from reaching a half-disposed indicator.
+            axisYSub.RangeChanged -= new AxisBase.RangeChangedEventHandler(AxisY_RangeChanged);
+
+            chartSub.PointLineSeries.Remove(pointLineSeriesVO);
+            pointLineSeriesVO.Dispose();
+
+            chartSub.PointLineSeries.Remove(pointLineSeriesSignal);
+            pointLineSeriesSignal.Dispose();
+
+            chartSub.LineCollections.Remove(lineCollectionHistogram);
+            lineCollectionHistogram.Dispose();
+
+            chartSub.BarSeries.Remove(seriesHistogram);
+            seriesHistogram.Dispose();
+
+            chartSub.ConstantLines.Remove(constantLine);
+            constantLine.Dispose();
+
+            volLineWithValueLabel.UnassignFromAxes();
+            signalLineWithValueLabel.UnassignFromAxes();
+            // The base class is unassigned last, after this indicator's own series are removed.
+            base.UnassignFromTradingChart();
+        }
+
+        void AxisY_RangeChanged(object sender, RangeChangedEventArgs e)
+        {
+            string currentFormat = ChartRoutines.OptimalMarksFormatter(e.Axis);
+            if (e.Axis.GetLabelsFormat() != currentFormat)
+            {
+                // When the label format changes, this render pass is cancelled so the axis redraws
+                // with the new format instead of drawing stale labels.
+                e.CancelRendering = true;
+                e.Axis.LabelsNumberFormat = currentFormat;
+            }
+        }
+
+        /// <summary>
+        /// Handler for recalculation neccesary
+        /// </summary>
+        /// <param name="values">Array of values to be used for calculation</param>
+        /// <param name="volValues">Array out values to contain calculated VO values</param>
+        /// <param name="signalValues">Array out values to contain calculated signal values</param>
+        /// <param name="histogramValues">Array out values to contain calculated histogram values</param>
+        internal void RecalculationHandler(System.Double[] values, out System.Double[] volValues, out System.Double[] signalValues, out System.Double[] histogramValues)
+        {
+            double[] usedValues = values;
+            // len is taken from the incoming values even when usedValues is later replaced by
+            // parent or OHLC data, so the offsets assume both arrays have the same length.
+            var len = values.Length;
+
+            // This is reset on every run, so a leftover shift from an earlier parent never stays
+            // in effect once the parent is gone.
+            prependedForPriceCanvasValues = 0;
+            if (indicatorParent != null)
+            {
+                double[][] indVal = indicatorParent.GetIndicatorValues();
+                // An out-of-range output index falls back to the parent's first output and is
+                // stored, so later runs use it too.
+                if (desiredOutputIndex < 0 || desiredOutputIndex + 1 > indVal.Length)
+                {
+                    desiredOutputIndex = 0;
+                }
+                // A parent indicator takes precedence over inputSource. The OHLC field is only
+                // used when there is no parent.
+                usedValues = indVal[desiredOutputIndex];
+                prependedForPriceCanvasValues = indicatorParent.prependedForPriceCanvasValues;
+            }
+            else if (inputSource.HasValue)
+            {
+                OhlcData[] data = priceCanvas.GetCurrentData();
+                switch (inputSource)
+                {
+                    case OhlcField.Open:
+                        usedValues = OhlcDataRoutines.GetOpenValuesFromOhlcData(data);
+                        break;
+                    case OhlcField.High:
+                        usedValues = OhlcDataRoutines.GetHighValuesFromOhlcData(data);
+                        break;
+                    case OhlcField.Low:
+                        usedValues = OhlcDataRoutines.GetLowValuesFromOhlcData(data);
+                        break;
+                    case OhlcField.Close:
+                        usedValues = OhlcDataRoutines.GetCloseValuesFromOhlcData(data);
+                        break;
+                    case OhlcField.Volume:
+                        usedValues = OhlcDataRoutines.GetVolumeValuesFromOhlcData(data);
+                        break;
+                    case OhlcField.OpenInterest:
+                        usedValues = OhlcDataRoutines.GetOpenInterestValuesFromOhlcData(data);
+                        break;
+                }
+            }
+            volValues = null;
+            signalValues = null;
+            histogramValues = null;
+            if (TechnicalAnalysisRoutines.CalculateVolumeOscillator(usedValues, ShortPeriodCount, LongPeriodCount, SignalPeriodCount, CalculateAsPercentage, MovingAverageType, MovingAverageSignal, out volValues, out signalValues, out histogramValues))
+            {
+                // Each count is how many leading input points have no output. For example, 100
+                // inputs and 75 oscillator values give 25, and that number shifts the x values and
+                // is reported by GetSubSeriesPrependPointCount.
+                currentValueCount = len - volValues.Length;
+                currentSignalCount = len - signalValues.Length;
+                currentHistogramCount = len - histogramValues.Length;
+            }
+            else
+            {
+                // When the calculation fails, all offsets are reset so no stale shift carries over
+                // to the next draw.
+                currentValueCount = currentSignalCount = currentHistogramCount = 0;
+            }
+        }
+
+        /// <summary>
+        /// Calculates indicator data and updates them onto the chart.
+        /// </summary>
+        /// <param name="values">Array of values to be used for calculation</param>
+        /// <param name="volValues">Array of values to be drawn as VOL line values</param>
+        /// <param name="signalValues">Array of values to be drawn as signal line values</param>
+        /// <param name="histogramValues">Array of values to be drawn as histogram bar values</param>
+        /// <param name="lineWidth">Width of bars</param>
+        internal void UpdateIndicatorOutput(double[] values, double[] volValues, double[] signalValues, double[] histogramValues, float lineWidth)
+        {
+            pointLineSeriesVO.Clear();
+            pointLineSeriesSignal.Clear();
+            // All series are emptied first, so invalid input leaves a blank chart rather than old
+            // data.
+            lineCollectionHistogram.Lines = new SegmentLine[0];
+            if (values != null && volValues != null && signalValues != null && histogramValues != null)
+            {
+
+                double[] xValues = new double[volValues.Length];
+                for (int i = 0; i < volValues.Length; i++)
+                {
+                    // X values here are shifted by the number of leading inputs the oscillator
+                    // could not produce, plus the parent indicator's own prepended count, so each
+                    // output lands under the bar it belongs to. Only the first volValues.Length
+                    // entries of values are read, so values must hold at least that many.
+                    xValues[i] = values[i] + currentValueCount + prependedForPriceCanvasValues;
+                }
+                pointLineSeriesVO.AddPoints(xValues, volValues, false);
+
+                int tmpCount = signalValues.Length;
+                double[] xValuesSignal = new double[tmpCount];
+                // Signal output is shorter than the oscillator output because the signal average
+                // needs its own warm-up, so its x values are the tail of xValues. For example, 100
+                // oscillator points and 92 signal points give an offset of 8.
+                int offset = volValues.Length - tmpCount;
+                Array.Copy(xValues, offset, xValuesSignal, 0, tmpCount);
+                pointLineSeriesSignal.AddPoints(xValuesSignal, signalValues, false);
+
+                int tmpHistogramCount = histogramValues.Length;
+                double[] xValuesHistogram = new double[tmpHistogramCount];
+                // The histogram is aligned the same way, by taking the last histogramValues.Length
+                // x values of the oscillator.
+                offset = volValues.Length - tmpHistogramCount;
+                Array.Copy(xValues, offset, xValuesHistogram, 0, tmpHistogramCount);
+
+                // This indexes element 0 and the last element, so it needs at least one histogram
+                // value. verticalData is not assigned in this class, so it must already be set
+                // before output is drawn.
+                verticalData.FirstX = xValuesHistogram[0];
+                verticalData.LastX = xValuesHistogram[tmpHistogramCount - 1];
+                verticalData.Count = tmpHistogramCount;
+
+                
+
+
+                List<PointDouble2D> lst = new List<PointDouble2D>();
+                // A new data object is built on each update, so GetVertBarsDataHistrogram returns
+                // the latest snapshot and never a half-filled one.
+                this.verticalDataHistogram = new VerticalBarsDataSegmented();
+                this.verticalDataHistogram.xValues = xValuesHistogram;
+                this.verticalDataHistogram.values = histogramValues;
+                this.verticalDataHistogram.lineCollections = new LineCollection[tmpHistogramCount];
+                
+                for (int i = 0; i < tmpHistogramCount; i++)
+                {
+                    double v = histogramValues[i];
+                    PointDouble2D p = new PointDouble2D(xValuesHistogram[i], v);
+                    lst.Add(p);
+                    // Every bar points to the same single line collection, so colouring is done
+                    // per collection rather than per bar.
+                    this.verticalDataHistogram.lineCollections[i] = lineCollectionHistogram;
+                }
+
+
+                // Each histogram value becomes a vertical segment from the zero base up or down to
+                // the value.
+                lineCollectionHistogram.Lines = ChartRoutines.MakeLineCollectionVerticalBars(BARS_BASE_Y, lst);
+                lineCollectionHistogram.LineStyle.Width = lineWidth;
+
+                volLineWithValueLabel.SetValue(volValues[volValues.Length - 1]);
+                signalLineWithValueLabel.SetValue(signalValues[signalValues.Length - 1]);
+            }
+            else
+            {
+                // double.MaxValue is handed to the labels when there is nothing to draw, which
+                // takes the place of a real last value.
+                volLineWithValueLabel.SetValue(double.MaxValue);
+                signalLineWithValueLabel.SetValue(double.MaxValue);
+            }
+            Update(IndicatorUpdateFlags.Appearance);
+            //let parent know, to support cascading updates
+            foreach (Indicator child in priceCanvas.Indicators)
+            {
+                child.ParentUpdated(this);
+            }
+            bool rescaled;
+            // The Y axis is refitted last, once all series hold their new points.
+            axisYSub.Fit(0, out rescaled, false, false);
+        }
+
+
+        internal override void SetValueLabelType(ValueLabelType current)
+        {
+            this.volLineWithValueLabel.SetLabelType(current);
+            this.signalLineWithValueLabel.SetLabelType(current);
+        }
+
+        #endregion
+
+        #region Public members
+        #region Propeties
+
+
+        #region Implementing VBS interface
+
+        void IVerticalBarsIndicator.AdjustLineWidth(float lineWidth)
+        {
+            // Widths are rounded up so fractional bar widths never draw thinner than computed.
+            float w = (float)Math.Ceiling(lineWidth);
+            lineCollectionHistogram.LineStyle.Width = w;
+        }
+
+        float IVerticalBarsIndicator.GetCalculatedLineWidth()
+        {
+            // This gives the pixel distance per bar across the visible histogram, clamped to
+            // 1..10. A Count of 1 divides by zero, and in float arithmetic that gives infinity or
+            // NaN, not an exception.
+            float tmp = (float)(axisXSub.ValueToCoord(verticalData.LastX, true) - axisXSub.ValueToCoord(verticalData.FirstX, true)) / (verticalData.Count - 1);
+            if (tmp > 10) tmp = 10;
+            if (tmp < 1) tmp = 1;
+            return tmp;
+        }
+
+        void IVerticalBarsIndicator.AdjustColor(Color newColor, string newLegend)
+        {
+            this.seriesHistogram.Fill.Color = newColor;
+            this.seriesHistogram.Title.Text = newLegend;
+        }
+
+        bool IVerticalBarsIndicator.IsDarkTheme()
+        {
+            return true;
+        }
+        VerticalBarsDataSegmented IVerticalBarsIndicator.GetVertBarsDataHistrogram() 
+        {
+            return this.verticalDataHistogram;
+        }
+        #endregion
+        #region Overrides
+
+        /// <summary>
+        /// Gets indicator values that are currently being drawn.
+        /// </summary>
+        public override double[][] GetIndicatorValues()
+        {
+            double[] hv = new double[lineCollectionHistogram.Lines.Length];
+            for (int i = 0; i < lineCollectionHistogram.Lines.Length; i++)
+            {
+                hv[i] = lineCollectionHistogram.Lines[i].BY;
+            }
+            // The output order is oscillator, signal, histogram. A child's desiredOutputIndex
+            // selects from this array.
+            return new double[][] { pointLineSeriesVO.GetYValues(), pointLineSeriesSignal.GetYValues(), hv };
+        }
+
+        internal override int GetSubSeriesPrependPointCount(SeriesBaseXY ssbxy = null)
+        {
+            // Each series reports its own leading gap so hit-testing and labels can map points
+            // back to bars.
+            if (ssbxy == lineCollectionHistogram)
+            {
+                return currentHistogramCount;
+            }
+            else if (ssbxy == pointLineSeriesSignal)
+            {
+                return currentSignalCount;
+            }
+            else if (ssbxy == pointLineSeriesVO)
+            {
+                return currentValueCount;
+            }
+            return 0;
+        }
+
+        internal override string GetTitleForSeriesBaseXY(SeriesBaseXY ssbxy)
+        {
+            if (ssbxy == lineCollectionHistogram)
+            {
+                return HistogramTitle;
+            }
+            else if (ssbxy == pointLineSeriesSignal)
+            {
+                return SignalTitle;
+            }
+            else if (ssbxy == pointLineSeriesVO)
+            {
+                return Title;
+            }
+            // Unknown series fall back to the indicator title.
+            return Title;
+        }
+        #endregion
+
+        #endregion
+        #endregion
+        #region Private implementation
+        /// <summary>Chart sub and price canvas axis' Y 0 line reference coordinate.</summary>
+        private const double BARS_BASE_Y = 0.0;
+
+        /// <summary>XSeries for the indicator lines.</summary>
+        private AxisX axisXSub;
+
+        /// <summary>PointLineSeries Volume Oscillator.</summary>
+        private PointLineSeries pointLineSeriesVO;
+
+        /// <summary>PointLineSeries signal.</summary>
+        private PointLineSeries pointLineSeriesSignal;
+
+        private LineCollection lineCollectionHistogram;
+
+        internal ConstantLine constantLine;
+
+        private BarSeries seriesHistogram;
+        #endregion
+    }
+}

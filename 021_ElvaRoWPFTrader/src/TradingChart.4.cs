@@ -1,0 +1,1190 @@
+using ElvaRo.WPF.Charting;
+using ElvaRo.WPF.Trader.DrawingTools;
+using ElvaRo.WPF.Trader.TechnicalIndicators;
+using ChartTools = ElvaRo.WPF.Charting.ChartTools;
+
+namespace ElvaRo.WPF.Trader
+{
+    using System.Linq;
+    using System.Windows;
+    using System.Windows.Controls;
+    using System.Windows.Controls.Primitives;
+    using System.Windows.Media;
+    using ElvaRo.WPF.Charting.Axes;
+    using ElvaRo.WPF.Charting.EventMarkers;
+    using ElvaRo.WPF.Charting.SeriesXY;
+    using Rectangle = ElvaRo.WPF.Trader.DrawingTools.Rectangle;
+    using TextBox = ElvaRo.WPF.Trader.DrawingTools.TextBox;
+
+
+
+
+    /// <summary>
+    /// Interaction logic for TradingChart.xaml
+    /// </summary>
+    [global::System.Drawing.ToolboxBitmap(typeof(TradingChart), "TradingChart.bmp")]
+    [global::System.ComponentModel.DesignTimeVisible(true)]
+    [global::System.ComponentModel.ToolboxItem(typeof(TradingChart))]
+    public sealed partial class TradingChart : DataAwareControl
+    {
+
+        /// <summary>
+        /// Set selected appearance for the LanneRen® Trading and re-color all its contents.
+        /// </summary>
+        /// <param name="appearance">Appearance to switch</param>
+        public void SetAppearance(Appearance appearance)
+        {
+            // Without the graph there is nothing to recolour, so the call is ignored. The active
+            // appearance and the menu check state stay unchanged.
+            if (_graph == null)
+                return;
+
+            // Values 0 to 7 are the appearances backed by a chart ColorTheme; this relies on the
+            // enum keeping them first. The flag is set before ColorTheme is assigned. If that
+            // assignment calls back into this method, the second call skips this branch and falls
+            // through to the full recolouring below. Higher values skip this branch and are
+            // recoloured directly.
+            if (!_isInternalColorChange && (int)appearance < 8)
+            {
+                _isInternalColorChange = true;
+                switch (appearance)
+                {
+                    case Appearance.TurquoiseHexagon:
+
+                        _chartInstance.ColorTheme = ColorTheme.TurquoiseHexagon;
+
+                        break;
+                    case Appearance.Magma:
+
+                        _chartInstance.ColorTheme = ColorTheme.Magma;
+
+                        break;
+                    case Appearance.Auroras:
+
+                        _chartInstance.ColorTheme = ColorTheme.Auroras;
+
+                        break;
+
+                    case Appearance.BrushedMetal:
+
+                        _chartInstance.ColorTheme = ColorTheme.BrushedMetal;
+
+                        break;
+
+                    case Appearance.RedCarbon:
+
+                        _chartInstance.ColorTheme = ColorTheme.RedCarbon;
+
+                        break;
+
+                    case Appearance.Paper:
+
+                        _chartInstance.ColorTheme = ColorTheme.Paper;
+
+                        break;
+
+                    case Appearance.CyberSpace:
+
+                        _chartInstance.ColorTheme = ColorTheme.CyberSpace;
+
+                        break;
+
+                    case Appearance.Wall:
+
+                        _chartInstance.ColorTheme = ColorTheme.Wall;
+
+                        break;
+                }
+                return;
+            }
+
+            // Menu header text for the chosen appearance; it must match the MenuItem headers
+            // exactly. TurquoiseHexagon is listed in the menu as "User", not by its own name.
+            string values = "";
+            switch (appearance)
+            {
+                case Appearance.TurquoiseHexagon:
+                    values = "User";
+                    break;
+                case Appearance.Magma:
+                    values = "Magma";
+                    break;
+                case Appearance.Auroras:
+                    values = "Auroras";
+                    break;
+                case Appearance.BrushedMetal:
+                    values = "Brushed Metal";
+                    break;
+                case Appearance.RedCarbon:
+                    values = "Red Carbon";
+                    break;
+                case Appearance.Paper:
+                    values = "Paper";
+                    break;
+                case Appearance.CyberSpace:
+                    values = "CyberSpace";
+                    break;
+                case Appearance.Wall:
+                    values = "Wall";
+                    break;
+                case Appearance.Dark:
+                    values = "Dark";
+                    break;
+                case Appearance.White:
+                    values = "White";
+                    break;
+                case Appearance.Turquoise:
+                    values = "Turquoise";
+                    break;
+                case Appearance.AcidGreen:
+                    values = "AcidGreen";
+                    break;
+                case Appearance.Red:
+                    values = "Red";
+                    break;
+                case Appearance.DeepYellow:
+                    values = "DeepYellow";
+                    break;
+                case Appearance.Blue:
+                    values = "Blue";
+                    break;
+                case Appearance.Silver:
+                    values = "Silver";
+                    break;
+                case Appearance.Emerald:
+                    values = "Emerald";
+                    break;
+                case Appearance.Purple:
+                    values = "Purple";
+                    break;
+            }
+
+            // Recorded before recolouring so the current appearance is known even if a later step
+            // throws.
+            _activeAppearance = appearance;
+
+            // Indexes the template list by the enum's numeric value. The list must follow the enum
+            // order exactly, or an appearance gets another theme's colours, or the index goes out
+            // of range.
+            AppearanceSettings settings = _appearanceTemplates[(int)appearance];
+            // Stored globally before anything is recoloured, because the date range and price
+            // range tools below read their annotation colours from Definitions.AppearanceSettings
+            // rather than from the local settings.
+            Definitions.AppearanceSettings = settings;
+
+            // These resource keys are looked up by the control's XAML styles. Replacing the brush
+            // objects, rather than changing their colours, lets dynamic references pick up the new
+            // theme.
+            Resources["ColorTheme_UIBackgroundColorBrush"] = new SolidColorBrush(settings.MenuBackground);
+            Resources["ColorTheme_UIWhiteColorBrush"] = new SolidColorBrush(settings.MenuForeground);
+            Resources["ColorTheme_UIButtonColorFilledBrush"] = new SolidColorBrush(settings.MenuButtonSelection);
+            Resources["ColorTheme_UIButtonColorBrush"] = new SolidColorBrush(settings.MenuBorder);
+            Resources["ColorTheme_UIButtonColorSelectedBrush"] = new SolidColorBrush(settings.MenuSelection);
+            Resources["ColorTheme_UIButtonColorSelectedBorderBrush"] = new SolidColorBrush(settings.MenuSelectionBorder);
+
+
+            // Clears every checked item first, then checks only the item whose header equals the
+            // text above. So at most one theme entry is ticked, provided the headers are unique.
+            foreach (MenuItem item in settingsItem.Items.OfType<MenuItem>())
+            {
+                if (item.IsChecked)
+                    item.IsChecked = false;
+                if (item.Header.ToString() == values)
+                    item.IsChecked = true;
+            }
+
+            // Everything up to EndUpdate is applied as one batch on the chart. The WPF brushes set
+            // after EndUpdate are outside the chart and don't need it.
+            _chartInstance.BeginUpdate();
+
+            Color[] colors = new Color[4];
+
+            for (int i = 0; i < 4; i++)
+            {
+                colors[i] = ChartTools.CalcGradient(settings.MovingAverageColors[i], settings.MovingAverageBlendColor, 50.0);
+            }
+
+            _graph.Border.Color = settings.GraphBorderColor;
+
+            // Only the flat appearances (values above 7) get solid chart and graph backgrounds
+            // here. The ColorTheme based ones keep the backgrounds the theme already set.
+            if ((int)appearance > 7)
+            {
+                _chartInstance.ChartBackground.Color = settings.BackgroundColor;
+                _chartInstance.ChartBackground.GradientFill = GradientFill.Solid;
+
+                _graph.GraphBackground.Color = settings.GraphBackgroundColor;
+                _graph.GraphBackground.GradientFill = GradientFill.Solid;
+            }
+
+            // Transparent so the chart background colour shows through the time range bar.
+            TimeRangeBar.Background = new SolidColorBrush(Colors.Transparent);
+
+            // Text across the UI follows the axis label colour, so labels and menus read alike.
+            Resources["ColorTheme_UITextColorBrush"] = new SolidColorBrush(settings.AxisLabelsColor);
+            var brush = new SolidColorBrush(settings.AxisLabelsColor)
+            {
+                Opacity = 0.08,
+            };
+            // The selected text brush is the label colour at 8% opacity, used as a faint highlight
+            // rather than as text.
+            Resources["ColorTheme_UITextColorSelectedBrush"] = brush;
+            _candlestickSeries.ColorStickUp = settings.CandleUpColor;
+            _candlestickSeries.FillUp.Color = settings.CandleUpColor;
+            _candlestickSeries.ColorStickDown = settings.CandleDownColor;
+            _candlestickSeries.FillDown.Color = settings.CandleDownColor;
+            // The candle border takes the down colour but is given zero width, so it is not drawn.
+            _candlestickSeries.FillBorder.Color1 = settings.CandleDownColor;
+            _candlestickSeries.FillBorder.Width = 0;
+            // Area fill uses the theme colour at alpha 100 of 255, about 39%, so the grid and
+            // candles behind it stay visible.
+            _areaSeries.Fill.Color = Color.FromArgb(100, settings.AreaFillColor.R, settings.AreaFillColor.G, settings.AreaFillColor.B);
+            _areaSeries.Fill.GradientFill = GradientFill.Solid;
+            _areaSeries.LineVisibleHigh = false;
+            _lineSeries.LineStyle.Color = settings.LineSeriesColor;
+
+            _cursorManager.SetColors(settings.CursorLabelsFillColor, settings.CursorLabelsTextColor, settings.CursorHairCrossColor, settings.CursorTrackingPointColor);
+
+            // The legend box uses the chart background at alpha 180 of 255, about 71%, so series
+            // under the legend still show faintly.
+            _cursorManager.LegendBox.Fill.Color = Color.FromArgb(180, settings.BackgroundColor.R, settings.BackgroundColor.G, settings.BackgroundColor.B);
+            // These two appearances only get a gradient colour, at alpha 100. Every other
+            // appearance also gets a black shadow at alpha 160 and a stronger gradient at alpha
+            // 180.
+            if (appearance == Appearance.BrushedMetal || appearance == Appearance.Paper)
+            {
+                _cursorManager.LegendBox.Fill.GradientColor = Color.FromArgb(100, settings.GraphBackgroundColor.R, settings.GraphBackgroundColor.G, settings.GraphBackgroundColor.B);
+            }
+            else
+            {
+                _cursorManager.LegendBox.Shadow.Color = Color.FromArgb(160, 0, 0, 0);
+                _cursorManager.LegendBox.Fill.GradientColor = Color.FromArgb(180, settings.GraphBackgroundColor.R, settings.GraphBackgroundColor.G, settings.GraphBackgroundColor.B);
+            }
+
+            // Flat appearances take the border from the axis label colour at alpha 40 of 255,
+            // about 16%, so it stays faint on a solid background.
+            if ((int)appearance > 7)
+                _cursorManager.LegendBox.BorderColor = Color.FromArgb(40, settings.AxisLabelsColor.R, settings.AxisLabelsColor.G, settings.AxisLabelsColor.B);
+            else
+                _cursorManager.LegendBox.BorderColor = Color.FromArgb(80, _cursorManager.LegendBox.BorderColor.R, _cursorManager.LegendBox.BorderColor.G, _cursorManager.LegendBox.BorderColor.B);
+            _cursorManager.LegendBox.BorderWidth = 1;
+            _cursorManager.LegendBox.SeriesTitleColor = settings.AxisLabelsColor;
+
+            // This compares references, so only these exact template instances match, not equal
+            // copies. Those three templates get a dark, semi-transparent zoom rectangle (alpha 150
+            // of 255, about 59%). All others get a mostly opaque white one (alpha 200, about 78%).
+            if (settings == _appearanceTemplates[3] || settings == _appearanceTemplates[5] || settings == _appearanceTemplates[9])
+            {
+                _graph.ZoomPanOptions.ZoomOutRectLine.Color = _graph.ZoomPanOptions.ZoomRectLine.Color = Color.FromArgb(150, 50, 50, 50);
+            }
+            else
+            {
+                _graph.ZoomPanOptions.ZoomOutRectLine.Color = _graph.ZoomPanOptions.ZoomRectLine.Color = Color.FromArgb(200, 255, 255, 255);
+            }
+
+            
+
+            // Every axis gets a solid major grid in the theme colour, and minor grids are hidden
+            // for all themes.
+            foreach (var axis in GetAxis())
+            {
+                axis.MajorGrid.Pattern = LinePattern.Solid;
+                axis.MajorGrid.Color = settings.GridLineColor;
+
+                axis.MinorGrid.Visible = false;
+                axis.LabelsColor = settings.AxisLabelsColor;
+
+                if (axis is AxisX)
+                {
+                    ((AxisX)axis).Title.Color = settings.AxisTitleColor;
+                }
+
+                if (axis is AxisY)
+                {
+                    ((AxisY)axis).Title.Color = settings.AxisTitleColor;
+
+                    // The right axis keeps its own axis colour; only the other Y axes take the
+                    // theme's AxisColor.
+                    if (axis != _rightAxis)
+                        axis.AxisColor = settings.AxisColor;
+                }
+
+                axis.MajorDivTickStyle.Color = settings.AxisMajorTicksColor;
+                axis.MinorDivTickStyle.Color = settings.AxisMinorTicksColor;
+            }
+
+            // Custom ticks on the date axis are drawn like grid lines, so they take the grid
+            // colour.
+            foreach (CustomAxisTick tick in _dateTimeAxisX.CustomTicks)
+            {
+                tick.Color = settings.GridLineColor;
+            }
+
+            foreach (ConstantLine line in _graph.ConstantLines)
+            {
+                // The bid line is found only by its title text. A constant line with any other
+                // title, or a renamed one, keeps its old colour.
+                if (line.Title.Text == "Bid")
+                {
+                    line.LineStyle.Color = settings.AxisColor;
+                }
+            }
+
+            foreach (SegmentIndicator indicator in _indicatorArray.OfType<SegmentIndicator>())
+            {
+                indicator.SegmentBox.Fill.Color = settings.UIButtonColor;
+                indicator.SegmentBox.BorderLineStyle.Color = settings.GraphBorderColor;
+                indicator.SegmentBox.TextStyle.Color = settings.UITextColor;
+            }
+
+            foreach (MovingAverage average in _indicatorArray.OfType<MovingAverage>())
+            {
+                // The first matching branch wins. A more specific moving average type must be
+                // tested before any type it derives from, or it takes the broader colour. Types
+                // not listed here get OverlayPale.
+                if (average is BollingerBand)
+                {
+                    var bollingerBand = (BollingerBand) average;
+                    bollingerBand.FillColor = settings.BollingerBandFillColor;
+                    bollingerBand.BorderLineColor = settings.BollingerBandLineColor;
+                    bollingerBand.Color = settings.BollingerBandLineColor;
+                } else if (average is ExponentialMovingAverage)
+                {
+                    average.Color = settings.MovingAveragePink;
+                } else if (average is SimpleMovingAverage)
+                {
+                    average.Color = settings.MovingAverageYellow;
+                } else if(average is VIDYA || average is WeightedMovingAverage)
+                {
+                    average.Color = settings.MovingAverageCyan;
+                } else if(average is TriangularMovingAverage || average is TimeSeriesMovingAverage || average is WellesWilderSmoothingAverage)
+                {
+                    average.Color = settings.MovingAverageBlue;
+                }
+                else
+                {
+                    average.Color = settings.OverlayPale;
+                }
+            }
+
+            foreach (AccumulationDistribution accumulationDistribution in _indicatorArray.OfType<AccumulationDistribution>())
+            {
+                accumulationDistribution.LineColor = settings.IndicatorOrange;
+            }
+
+            foreach (AccumulativeSwingIndex accumulativeSwingIndex in _indicatorArray.OfType<AccumulativeSwingIndex>())
+            {
+                accumulativeSwingIndex.LineColor = settings.IndicatorOrange;
+            }
+
+            foreach (Aroon aroon in _indicatorArray.OfType<Aroon>())
+            {
+                aroon.AroonUpLineColor = settings.IndicatorOrange;
+                aroon.AroonDownLineColor = settings.IndicatorBlue;
+            }
+
+            foreach (AroonOscillator aroonOscillator in _indicatorArray.OfType<AroonOscillator>())
+            {
+                aroonOscillator.LineColor = settings.IndicatorPale;
+            }
+
+            foreach (AverageDirectionalIndex averageDirectionalIndex in _indicatorArray.OfType<AverageDirectionalIndex>())
+            {
+                averageDirectionalIndex.LineColor = settings.IndicatorBlue;
+                averageDirectionalIndex.DiMinusColor = settings.LowerLine;
+                averageDirectionalIndex.DiPlusColor = settings.UpperLine;
+            }
+
+            foreach (AverageTrueRange averageTrueRange in _indicatorArray.OfType<AverageTrueRange>())
+            {
+                averageTrueRange.LineColor = settings.IndicatorBlue;
+            }
+
+            foreach (AwesomeOscillator averageTrueRange in _indicatorArray.OfType<AwesomeOscillator>())
+            {
+                averageTrueRange.ColorUp = settings.CandleUpColor;
+                averageTrueRange.ColorDown = settings.CandleDownColor;
+            }
+
+            foreach (BalanceOfPower balanceOfPower in _indicatorArray.OfType<BalanceOfPower>())
+            {
+                balanceOfPower.LineColor = settings.IndicatorRed;
+            }
+
+            foreach (CenterOfGravity centerOfGravity in _indicatorArray.OfType<CenterOfGravity>())
+            {
+                centerOfGravity.LineColor = settings.IndicatorCyan;
+                centerOfGravity.SignalLineColor = settings.IndicatorSignalLight;
+            }
+
+            foreach (ChaikinMoneyFlow chaikinMoneyFlow in _indicatorArray.OfType<ChaikinMoneyFlow>())
+            {
+                chaikinMoneyFlow.LineColor = settings.IndicatorBlue;
+                chaikinMoneyFlow.BaseLine.LineStyle.Color = settings.MacdBaseLineColor;
+            }
+
+            foreach (ChaikinOscillator chaikinOscillator in _indicatorArray.OfType<ChaikinOscillator>())
+            {
+                chaikinOscillator.LineColor = settings.IndicatorBlue;
+                chaikinOscillator.BaseLine.LineStyle.Color = settings.MacdBaseLineColor;
+            }
+
+            foreach (ChaikinVolatility chaikinVolatility in _indicatorArray.OfType<ChaikinVolatility>())
+            {
+                chaikinVolatility.LineColor = settings.IndicatorBlue;
+            }
+
+            foreach (ChandeForecastOscillator chandeForecastOscillator in _indicatorArray.OfType<ChandeForecastOscillator>())
+            {
+                chandeForecastOscillator.LineColor = settings.IndicatorRed;
+                chandeForecastOscillator.BaseLine.LineStyle.Color = settings.MacdBaseLineColor;
+            }
+
+            foreach (ChandeMomentumOscillator chandeMomentumOscillator in _indicatorArray.OfType<ChandeMomentumOscillator>())
+            {
+                chandeMomentumOscillator.LineColor = settings.IndicatorGreen;
+                chandeMomentumOscillator.BaseLine.LineStyle.Color = settings.MacdBaseLineColor;
+            }
+
+            foreach (CommodityChannelIndex commodityChannelIndex in _indicatorArray.OfType<CommodityChannelIndex>())
+            {
+                commodityChannelIndex.LineColor = settings.IndicatorBlue;
+                // The fill is the line colour at alpha 40 of 255, about 16%.
+                commodityChannelIndex.FillColor = System.Windows.Media.Color.FromArgb(40, settings.IndicatorBlue.R, settings.IndicatorBlue.G, settings.IndicatorBlue.B);
+            }
+
+            foreach (CoppockCurve coppockCurve in _indicatorArray.OfType<CoppockCurve>())
+            {
+                coppockCurve.LineColor = settings.IndicatorBlue;
+            }
+
+            foreach (CorrelationCoefficient correlationCoefficient in _indicatorArray.OfType<CorrelationCoefficient>())
+            {
+                correlationCoefficient.LineColor = settings.IndicatorBlue;
+            }
+
+            foreach (DetrendedPriceOscillator detrendedPriceOscillator in _indicatorArray.OfType<DetrendedPriceOscillator>())
+            {
+                detrendedPriceOscillator.LineColor = settings.IndicatorPale;
+            }
+
+            foreach (DonchianChannels donchianChannels in _indicatorArray.OfType<DonchianChannels>())
+            {
+                donchianChannels.FillColor = settings.BollingerBandFillColor;
+                donchianChannels.UpperLineColor = settings.BollingerBandLineColor;
+                donchianChannels.LowerLineColor = settings.BollingerBandLineColor;
+                donchianChannels.MidLineColor = settings.IndicatorOrange;
+            }
+
+            foreach (EaseOfMovement easeOfMovement in _indicatorArray.OfType<EaseOfMovement>())
+            {
+                easeOfMovement.LineColor = settings.IndicatorPale;
+            }
+
+            foreach (EhlerFisherTransform ehlerFisherTransform in _indicatorArray.OfType<EhlerFisherTransform>())
+            {
+                ehlerFisherTransform.LineColor = settings.IndicatorBlue;
+                ehlerFisherTransform.SignalLine.LineStyle.Color = settings.IndicatorSignalDark;
+            }
+
+            foreach (ElderRayIndex elderRayIndex in _indicatorArray.OfType<ElderRayIndex>())
+            {
+                elderRayIndex.BullLineColor = settings.UpperLine;
+                elderRayIndex.BearLineColor = settings.LowerLine;
+            }
+
+            foreach (EldersForceIndex eldersForceIndex in _indicatorArray.OfType<EldersForceIndex>())
+            {
+                eldersForceIndex.LineColor = settings.IndicatorRed;
+                eldersForceIndex.BaseLine.LineStyle.Color = settings.MacdBaseLineColor;
+            }
+
+            foreach (ElderThermometerCustom elderThermometerCustom in _indicatorArray.OfType<ElderThermometerCustom>())
+            {
+                elderThermometerCustom.BullColor = settings.CandleUpColor;
+                elderThermometerCustom.BearColor = settings.CandleDownColor;
+            }
+
+            foreach (FractalChaosBands fractalChaosBands in _indicatorArray.OfType<FractalChaosBands>())
+            {
+                fractalChaosBands.UpperLineColor = settings.UpperLine;
+                fractalChaosBands.LowerLineColor = settings.LowerLine;
+                fractalChaosBands.FillColor = settings.BollingerBandFillColor;
+            }
+
+            foreach (FractalChaosOscillator fractalChaosOscillator in _indicatorArray.OfType<FractalChaosOscillator>())
+            {
+                fractalChaosOscillator.LineColor = settings.IndicatorCyan;
+            }
+
+            foreach (GopalakrishnanRangeIndex gopalakrishnanRangeIndex in _indicatorArray.OfType<GopalakrishnanRangeIndex>())
+            {
+                gopalakrishnanRangeIndex.LineColor = settings.IndicatorOrange;
+            }
+
+            foreach (HighLowBands highLowBands in _indicatorArray.OfType<HighLowBands>())
+            {
+                highLowBands.LineColor = settings.BollingerBandLineColor;
+                highLowBands.FillColor = settings.BollingerBandFillColor;
+            }
+
+            foreach (HighMinusLow highMinusLow in _indicatorArray.OfType<HighMinusLow>())
+            {
+                highMinusLow.LineColor = settings.IndicatorCyan;
+            }
+
+            foreach (HistoricalVolatilityIndex historicalVolatilityIndex in _indicatorArray.OfType<HistoricalVolatilityIndex>())
+            {
+                historicalVolatilityIndex.LineColor = settings.IndicatorBlue;
+            }
+
+            foreach (IchimokuCloud ichimokuCloud in _indicatorArray.OfType<IchimokuCloud>())
+            {
+                ichimokuCloud.TenkanSenColor = settings.MovingAverageBlue;
+                ichimokuCloud.KijunSenColor = settings.IndicatorOrange;
+                ichimokuCloud.ChikouSpanColor = settings.MovingAveragePink;
+                ichimokuCloud.SenkouSpanAColor = settings.IndicatorRed;
+                ichimokuCloud.SenkouSpanBColor = settings.IndicatorGreen;
+                // Cloud fills use the span colours at alpha 35 of 255, about 14%. The green fill
+                // goes with SenkouSpanA... the fill takes IndicatorGreen and the reverse fill
+                // takes IndicatorRed.
+                ichimokuCloud.CloudData.Fill.Color = Color.FromArgb(35, settings.IndicatorGreen.R, settings.IndicatorGreen.G, settings.IndicatorGreen.B);
+                ichimokuCloud.CloudData.ReverseFill.Color = Color.FromArgb(35, settings.IndicatorRed.R, settings.IndicatorRed.G, settings.IndicatorRed.B);
+                
+            }
+
+            foreach (IntradayMomentumIndex intradayMomentumIndex in _indicatorArray.OfType<IntradayMomentumIndex>())
+            {
+                // The high zone takes the LowerLine colour and the low zone takes UpperLine. Keep
+                // this pairing consistent with how the RSI style zones are coloured.
+                intradayMomentumIndex.HighColor = settings.LowerLine;
+                intradayMomentumIndex.LowColor = settings.UpperLine;
+                intradayMomentumIndex.Color = settings.IndicatorPale;
+                // The palette is rebuilt after HighColor, LowColor and Color are assigned. If
+                // GetPalette reads those properties, this order is what lets it pick up the new
+                // colours.
+                intradayMomentumIndex.LineSeries.ValueRangePalette = intradayMomentumIndex.GetPalette();
+            }
+
+            foreach (KeltnerChannels keltnerChannels in _indicatorArray.OfType<KeltnerChannels>())
+            {
+                keltnerChannels.LineColor = settings.BollingerBandLineColor;
+                keltnerChannels.FillColor = settings.BollingerBandFillColor;
+            }
+
+            foreach (KlingerVolumeOscillator klingerVolumeOscillator in _indicatorArray.OfType<KlingerVolumeOscillator>())
+            {
+                klingerVolumeOscillator.KVOLineColor = settings.IndicatorCyan;
+                klingerVolumeOscillator.SignalLineColor = settings.IndicatorSignalLight;
+                klingerVolumeOscillator.HistogramColor = settings.MacdHistogramPositiveWeak;
+                klingerVolumeOscillator.BaseLine.LineStyle.Color = settings.MacdBaseLineColor;
+            }
+
+            foreach (Kurtosis kurtosis in _indicatorArray.OfType<Kurtosis>())
+            {
+                kurtosis.LineColor = settings.IndicatorPale;
+            }
+
+            foreach (var linearRegression in _indicatorArray.OfType<LinearRegression>())
+            {
+                linearRegression.LineColor = settings.IndicatorBlue;
+            }
+
+            foreach (LinearRegressionSlope linearRegressionSlope in _indicatorArray.OfType<LinearRegressionSlope>())
+            {
+                linearRegressionSlope.LineColor = settings.IndicatorSignalDark;
+            }
+
+            foreach (LinearRegressionIF linearRegressionIF in _indicatorArray.OfType<LinearRegressionIF>())
+            {
+                linearRegressionIF.LineColorIntercept = settings.IndicatorCyan;
+                linearRegressionIF.LineColorForecast = settings.IndicatorRed;
+            }
+
+            foreach (MassIndex massIndex in _indicatorArray.OfType<MassIndex>())
+            {
+                massIndex.LineColor = settings.IndicatorBlue;
+            }
+
+            foreach (MedianPrice medianPrice in _indicatorArray.OfType<MedianPrice>())
+            {
+                medianPrice.LineColor = settings.OverlayPale;
+            }
+
+            foreach (MomentumOscillator momentumOscillator in _indicatorArray.OfType<MomentumOscillator>())
+            {
+                momentumOscillator.LineColor = settings.OverlayLineColor;
+            }
+
+            foreach (MoneyFlowIndex moneyFlowIndex in _indicatorArray.OfType<MoneyFlowIndex>())
+            {
+                moneyFlowIndex.Color = settings.IndicatorCyan;
+                moneyFlowIndex.OverboughtColor = settings.RsiHighColor;
+                moneyFlowIndex.OversoldColor = settings.RsiLowColor;
+            }
+
+            foreach (MovingAverageConvergenceDivergence macd in _indicatorArray.OfType<MovingAverageConvergenceDivergence>())
+            {
+                macd.MacdLineColor = settings.IndicatorCyan;
+                macd.SignalLineColor = settings.IndicatorSignalLight;
+                macd.HistogramPositiveStrongColor = settings.MacdHistogramPositiveStrong;
+                macd.HistogramNegativeStrongColor = settings.MacdHistogramNegativeStrong;
+                macd.HistogramPositiveWeakColor = settings.MacdHistogramPositiveWeak;
+                macd.HistogramNegativeWeakColor = settings.MacdHistogramNegativeWeak;
+                macd.BaseLineColor = settings.MacdBaseLineColor;
+            }
+
+            foreach (MovingAverageConvergenceDivergenceCustom macdCustom in _indicatorArray.OfType<MovingAverageConvergenceDivergenceCustom>())
+            {
+                macdCustom.MacdLineColor = settings.IndicatorCyan;
+                macdCustom.SignalLineColor = settings.IndicatorSignalLight;
+                macdCustom.HistogramPositiveStrongColor = settings.MacdHistogramPositiveStrong;
+                macdCustom.HistogramNegativeStrongColor = settings.MacdHistogramNegativeStrong;
+                macdCustom.HistogramPositiveWeakColor = settings.MacdHistogramPositiveWeak;
+                macdCustom.HistogramNegativeWeakColor = settings.MacdHistogramNegativeWeak;
+                macdCustom.BaseLineColor = settings.MacdBaseLineColor;
+            }
+
+            foreach (MovingAverageEnvelopes mae in _indicatorArray.OfType<MovingAverageEnvelopes>())
+            {
+                mae.LineColor = settings.BollingerBandLineColor;
+                mae.FillColor = settings.BollingerBandFillColor;
+            }
+
+            foreach (NegativeVolumeIndex negativeVolumeIndex in _indicatorArray.OfType<NegativeVolumeIndex>())
+            {
+                negativeVolumeIndex.LineColor = settings.LowerLine;
+            }
+
+            foreach (OnBalanceVolume onBalanceVolume in _indicatorArray.OfType<OnBalanceVolume>())
+            {
+                onBalanceVolume.LineColor = settings.IndicatorCyan;
+            }
+
+            foreach (OpenInterest openInterest in _indicatorArray.OfType<OpenInterest>())
+            {
+                openInterest.Color = settings.IndicatorPale;
+            }
+
+            foreach (ParabolicSAR parabolicSar in _indicatorArray.OfType<ParabolicSAR>())
+            {
+                parabolicSar.PointColor = settings.IndicatorBlue;
+            }
+
+            foreach (PercentagePriceOscillator percentagePriceOscillator in _indicatorArray.OfType<PercentagePriceOscillator>())
+            {
+                percentagePriceOscillator.PPOLineColor = settings.IndicatorCyan;
+                percentagePriceOscillator.SignalLineColor = settings.IndicatorSignalLight;
+                percentagePriceOscillator.HistogramColor = settings.MacdHistogramPositiveWeak;
+                percentagePriceOscillator.BaseLine.LineStyle.Color = settings.MacdBaseLineColor;
+            }
+
+            foreach (PerformanceIndex performanceIndex in _indicatorArray.OfType<PerformanceIndex>())
+            {
+                performanceIndex.LineColor = settings.IndicatorSignalLight;
+            }
+
+            foreach (PositiveVolumeIndex positiveVolumeIndex in _indicatorArray.OfType<PositiveVolumeIndex>())
+            {
+                positiveVolumeIndex.LineColor = settings.UpperLine;
+            }
+
+            foreach (PrettyGoodOscillator prettyGoodOscillator in _indicatorArray.OfType<PrettyGoodOscillator>())
+            {
+                prettyGoodOscillator.LineColor = settings.IndicatorOrange;
+            }
+
+            foreach (PriceVolumeTrend priceVolumeTrend in _indicatorArray.OfType<PriceVolumeTrend>())
+            {
+                priceVolumeTrend.LineColor = settings.IndicatorCyan;
+            }
+
+            foreach (PrimeNumberBands primeNumberBands in _indicatorArray.OfType<PrimeNumberBands>())
+            {
+                primeNumberBands.LineColor = settings.MacdHistogramPositiveWeak;
+                primeNumberBands.FillColor = settings.BollingerBandFillColor;
+            }
+
+            foreach (PrimeNumberOscillator primeNumberOscillator in _indicatorArray.OfType<PrimeNumberOscillator>())
+            {
+                primeNumberOscillator.LineColor = settings.MacdHistogramPositiveWeak;
+                primeNumberOscillator.BaseLine.LineStyle.Color = settings.MacdBaseLineColor;
+            }
+
+            foreach (QStick qStick in _indicatorArray.OfType<QStick>())
+            {
+                qStick.LineColor = settings.IndicatorPale;
+            }
+
+            foreach (RainbowOscillator rainbowOscillator in _indicatorArray.OfType<RainbowOscillator>())
+            {
+                rainbowOscillator.PositiveColor = settings.CandleUpColor;
+
+                rainbowOscillator.NegativeColor = settings.CandleDownColor;
+            }
+
+            foreach (RandomWalkIndex randomWalkIndex in _indicatorArray.OfType<RandomWalkIndex>())
+            {
+                randomWalkIndex.RWIHighColor = settings.CandleUpColor;
+                randomWalkIndex.RWILowColor = settings.CandleDownColor;
+            }
+
+            foreach (RangeActionVerificationIndex rangeActionVerificationIndex in _indicatorArray.OfType<RangeActionVerificationIndex>())
+            {
+                rangeActionVerificationIndex.LineColor = settings.IndicatorGreen;
+            }
+
+            foreach (RateOfChange rateOfChange in _indicatorArray.OfType<RateOfChange>())
+            {
+                rateOfChange.LineColor = settings.IndicatorCyan;
+            }
+
+            foreach (RelativeStrengthIndex relativeStrengthIndex in _indicatorArray.OfType<RelativeStrengthIndex>())
+            {
+
+                relativeStrengthIndex.HighColor = settings.RsiHighColor;
+
+                relativeStrengthIndex.LowColor = settings.RsiLowColor;
+
+                relativeStrengthIndex.Color = settings.IndicatorPale;
+
+                // Same order as the intraday momentum index: set the three colours first, then
+                // rebuild the range palette from them.
+                relativeStrengthIndex._lineSeries.ValueRangePalette = relativeStrengthIndex.GetPalette();
+
+            }
+
+            foreach (SchaffTrendCycle schaffTrendCycle in _indicatorArray.OfType<SchaffTrendCycle>())
+            {
+                schaffTrendCycle.LineColor = settings.IndicatorPale;
+            }
+
+            foreach (SchaffTrendCycleSignal schaffTrendCycleSignal in _indicatorArray.OfType<SchaffTrendCycleSignal>())
+            {
+                schaffTrendCycleSignal.LineColor = settings.IndicatorPale;
+            }
+
+            foreach (SecondarySymbol secondarySymbol in _indicatorArray.OfType<SecondarySymbol>())
+            {
+                secondarySymbol.LineColor = settings.IndicatorOrange;
+            }
+
+            foreach (Skewness skewness in _indicatorArray.OfType<Skewness>())
+            {
+                skewness.LineColor = settings.IndicatorPale;
+            }
+
+            foreach (SQNTrend sqnTrend in _indicatorArray.OfType<SQNTrend>())
+            {
+                sqnTrend.LineColor = settings.IndicatorGreen;
+                sqnTrend.LevelLine1.LineStyle.Color = settings.MacdBaseLineColor;
+                sqnTrend.LevelLine2.LineStyle.Color = settings.MacdBaseLineColor;
+                sqnTrend.LevelLine3.LineStyle.Color = settings.MacdBaseLineColor;
+                sqnTrend.LevelLine4.LineStyle.Color = settings.MacdBaseLineColor;
+            }
+
+            foreach (StandardDeviation standardDeviation in _indicatorArray.OfType<StandardDeviation>())
+            {
+                standardDeviation.LineColor = settings.IndicatorPale;
+            }
+
+            foreach (StandardError standardError in _indicatorArray.OfType<StandardError>())
+            {
+                standardError.LineColor = settings.IndicatorPale;
+            }
+
+            foreach (StandardErrorBands standardErrorBands in _indicatorArray.OfType<StandardErrorBands>())
+            {
+                standardErrorBands.LineColor = settings.BollingerBandLineColor;
+                standardErrorBands.FillColor = settings.BollingerBandFillColor;
+            }
+
+            foreach (StochasticMomentumIndex stochasticMomentumIndex in _indicatorArray.OfType<StochasticMomentumIndex>())
+            {
+                stochasticMomentumIndex.OscillatorLineColor = settings.IndicatorBlue;
+                stochasticMomentumIndex.MovingAverageLineColor = settings.IndicatorCyan;
+                stochasticMomentumIndex.OverboughtColor = settings.RsiHighColor;
+                stochasticMomentumIndex.OversoldColor = settings.RsiLowColor;
+            }
+
+            foreach (StochasticOscillator stochasticOscillator in _indicatorArray.OfType<StochasticOscillator>())
+            {
+                stochasticOscillator.OscillatorLineColor = settings.IndicatorBlue;
+                stochasticOscillator.MovingAverageLineColor = settings.IndicatorCyan;
+                stochasticOscillator.OverboughtColor = settings.RsiHighColor;
+                stochasticOscillator.OversoldColor = settings.RsiLowColor;
+            }
+
+            foreach (StochasticOscillatorSmoothed stochasticOscillatorSmoothed in _indicatorArray.OfType<StochasticOscillatorSmoothed>())
+            {
+                stochasticOscillatorSmoothed.OscillatorLineColor = settings.IndicatorBlue;
+                stochasticOscillatorSmoothed.MovingAverageLineColor = settings.IndicatorCyan;
+                stochasticOscillatorSmoothed.OverboughtColor = settings.RsiHighColor;
+                stochasticOscillatorSmoothed.OversoldColor = settings.RsiLowColor;
+            }
+
+            foreach (StollerAverageRangeChannel stollerAverageRangeChannel in _indicatorArray.OfType<StollerAverageRangeChannel>())
+            {
+                stollerAverageRangeChannel.LineColor = settings.BollingerBandLineColor;
+                stollerAverageRangeChannel.FillColor = settings.BollingerBandFillColor;
+            }
+
+            foreach (SuperTrend superTrend in _indicatorArray.OfType<SuperTrend>())
+            {
+                // The upper line takes LowerLine and the lower line takes UpperLine, the crossed
+                // pairing also used for the intraday momentum index.
+                superTrend.UpperLineColor = settings.LowerLine;
+                superTrend.LowerLineColor = settings.UpperLine;
+            }
+
+            foreach (SwingIndex swingIndex in _indicatorArray.OfType<SwingIndex>())
+            {
+                swingIndex.LineColor = settings.IndicatorBlue;
+            }
+
+            foreach (TradeVolumeIndex tradeVolumeIndex in _indicatorArray.OfType<TradeVolumeIndex>())
+            {
+                tradeVolumeIndex.LineColor = settings.IndicatorPale;
+            }
+
+            foreach (TripleExponentialAverage tripleExponentialAverage in _indicatorArray.OfType<TripleExponentialAverage>())
+            {
+                tripleExponentialAverage.LineColor = settings.IndicatorBlue;
+                tripleExponentialAverage.SignalLine.LineStyle.Color = settings.IndicatorSignalDark;
+                tripleExponentialAverage.BaseLine.LineStyle.Color = settings.MacdBaseLineColor;
+            }
+
+            foreach (TrueStrengthIndex trueStrengthIndex in _indicatorArray.OfType<TrueStrengthIndex>())
+            {
+                trueStrengthIndex.LineColor = settings.IndicatorCyan;
+                trueStrengthIndex.SignalLineColor = settings.IndicatorSignalLight;
+            }
+
+            foreach (TwiggsMoneyFlow twiggsMoneyFlow in _indicatorArray.OfType<TwiggsMoneyFlow>())
+            {
+                twiggsMoneyFlow.LineColor = settings.OverlayLineColor;
+            }
+
+            foreach (TwoHistogramsAndLine twoHistogramsAndLine in _indicatorArray.OfType<TwoHistogramsAndLine>())
+            {
+                twoHistogramsAndLine.LineColor = settings.LineSeriesColor;
+                twoHistogramsAndLine.HistogramColor1 = settings.MacdHistogramPositiveStrong;
+                twoHistogramsAndLine.HistogramColor2 = settings.MacdHistogramNegativeStrong;
+            }
+
+            foreach (TypicalPrice typicalPrice in _indicatorArray.OfType<TypicalPrice>())
+            {
+                typicalPrice.LineColor = settings.OverlayPale;
+            }
+
+            foreach (UltimateOscillator ultimateOscillator in _indicatorArray.OfType<UltimateOscillator>())
+            {
+                ultimateOscillator.LineColor = settings.IndicatorRed;
+            }
+
+            foreach (UltimateOscillatorSmoothed ultimateOscillatorSmoothed in _indicatorArray.OfType<UltimateOscillatorSmoothed>())
+            {
+                ultimateOscillatorSmoothed.LineColor = settings.IndicatorRed;
+            }
+
+            foreach (VerticalHorizontalFilter verticalHorizontalFilter in _indicatorArray.OfType<VerticalHorizontalFilter>())
+            {
+                verticalHorizontalFilter.LineColor = settings.IndicatorGreen;
+            }
+
+            foreach (Volume volume in _indicatorArray.OfType<Volume>())
+            {
+                // Volume bars use the candle colours at alpha 150 of 255, about 59%, so up and
+                // down volume matches the candles but is lighter.
+                volume.SetColors(System.Windows.Media.Color.FromArgb(150, settings.CandleUpColor.R, settings.CandleUpColor.G, settings.CandleUpColor.B), System.Windows.Media.Color.FromArgb(150, settings.CandleDownColor.R, settings.CandleDownColor.G, settings.CandleDownColor.B));
+            }
+
+            foreach (VolumeStudy volumeVa in _indicatorArray.OfType<VolumeStudy>())
+            {
+                volumeVa.Color = settings.VolumeIndicatorColor;
+                volumeVa._barSeries2.LineStyle.Color = settings.CandleDownColor;
+                // The up colour is applied only when the study shows two colours. Otherwise the
+                // main bar series keeps the colour set through Color.
+                if (volumeVa.TwoColors)
+                {
+                    volumeVa._barSeries.LineStyle.Color = settings.CandleUpColor;
+                }
+            }
+
+            foreach (VolumeOscillator volumeOscillator in _indicatorArray.OfType<VolumeOscillator>())
+            {
+                volumeOscillator.VOLineColor = settings.IndicatorCyan;
+                volumeOscillator.SignalLineColor = settings.IndicatorSignalLight;
+                volumeOscillator.HistogramColor = settings.MacdHistogramPositiveWeak;
+                volumeOscillator.BaseLine.LineStyle.Color = settings.MacdBaseLineColor;
+            }
+
+            foreach (VolumeRateOfChange volumeRateOfChange in _indicatorArray.OfType<VolumeRateOfChange>())
+            {
+                volumeRateOfChange.LineColor = settings.IndicatorCyan;
+            }
+
+            foreach (WeightedClose weightedClose in _indicatorArray.OfType<WeightedClose>())
+            {
+                weightedClose.LineColor = settings.OverlayPale;
+            }
+
+            foreach (WilliamsAccumulationDistribution williamsAccumulationDistribution in _indicatorArray.OfType<WilliamsAccumulationDistribution>())
+            {
+                williamsAccumulationDistribution.LineColor = settings.IndicatorGreen;
+            }
+
+            foreach (WilliamsPercentRange williamsPercentRange in _indicatorArray.OfType<WilliamsPercentRange>())
+            {
+                williamsPercentRange.LineColor = settings.IndicatorCyan;
+                williamsPercentRange.OverboughtColor = settings.RsiHighColor;
+                williamsPercentRange.OversoldColor = settings.RsiLowColor;
+            }
+
+            foreach (WilliamsVariableAccumulationDistribution williamsVariableAccumulationDistribution in _indicatorArray.OfType<WilliamsVariableAccumulationDistribution>())
+            {
+                williamsVariableAccumulationDistribution.LineColor = settings.IndicatorCyan;
+            }
+
+            foreach (ZValue zValue in _indicatorArray.OfType<ZValue>())
+            {
+                zValue.LineColor = settings.IndicatorPale;
+            }
+
+            //DrawingTools implementation
+
+            foreach (Arrow arrow in _DrawingToolArray.OfType<Arrow>())
+            {
+                // The arrow style is reset before the first point's marker is made fully
+                // transparent, so the reset cannot bring that marker back.
+                arrow.ResetArrowStyle();
+                arrow.Points[0].Marker.Symbol.Color1 = Color.FromArgb(0x00, 0x00, 0x00, 0x00);
+            }
+
+            foreach (CrossLine crossLine in _DrawingToolArray.OfType<CrossLine>())
+            {
+                crossLine.LineColor = settings.LineSeriesColor;
+            }
+
+            foreach (CycleLines cycleLines in _DrawingToolArray.OfType<CycleLines>())
+            {
+                cycleLines.LineColor = settings.LineSeriesColor;
+                cycleLines.FillColor = settings.DrawingToolFillColor;
+            }
+
+            foreach (DateRange dateRange in _DrawingToolArray.OfType<DateRange>())
+            {
+                dateRange.LineColor = settings.LineSeriesColor;
+                dateRange.AreaColor = settings.DrawingToolFillColor;
+                // Reads the global settings stored above, which at this point are the same object
+                // as the local settings.
+                dateRange.ResultAnnotation.Fill.Color = Definitions.AppearanceSettings.BackgroundColor;
+                dateRange.ResultAnnotation.TextStyle.Color = Definitions.AppearanceSettings.AxisLabelsColor;
+            }
+
+            foreach (ElliotWave elliotWave in _DrawingToolArray.OfType<ElliotWave>())
+            {
+                elliotWave.LineColor = settings.LineSeriesColor;
+                elliotWave.LabelColor = settings.AxisLabelsColor;
+            }
+
+            foreach (Ellipse ellipse in _DrawingToolArray.OfType<Ellipse>())
+            {
+                ellipse.FillColor = settings.DrawingToolFillColor;
+                ellipse.LineColor = settings.LineSeriesColor;
+            }
+
+            foreach (FibonacciArc fibonacciArc in _DrawingToolArray.OfType<FibonacciArc>())
+            {
+                fibonacciArc.LineColor = settings.LineSeriesColor;
+                fibonacciArc.LabelColor = settings.AxisLabelsColor;
+                // Labels are repositioned after the colour change, the same step taken for every
+                // Fibonacci tool and the regression channel.
+                fibonacciArc.ChangeLabelPosition();
+            }
+
+            foreach (FibonacciExtension fibonacciExtension in _DrawingToolArray.OfType<FibonacciExtension>())
+            {
+                fibonacciExtension.LineColor = settings.LineSeriesColor;
+                fibonacciExtension.LabelColor = settings.AxisLabelsColor;
+                fibonacciExtension.ChangeLabelPosition();
+            }
+
+            foreach (FibonacciFan fibonacciFan in _DrawingToolArray.OfType<FibonacciFan>())
+            {
+                fibonacciFan.LineColor = settings.LineSeriesColor;
+                fibonacciFan.LabelColor = settings.AxisLabelsColor;
+                fibonacciFan.ChangeLabelPosition();
+            }
+
+            foreach (FibonacciRetracement fibonacciRetracement in _DrawingToolArray.OfType<FibonacciRetracement>())
+            {
+                fibonacciRetracement.LineColor = settings.LineSeriesColor;
+                fibonacciRetracement.LabelColor = settings.AxisLabelsColor;
+                fibonacciRetracement.ChangeLabelPosition();
+            }
+
+            foreach (FibonacciTimeZones fibonacciTimeZones in _DrawingToolArray.OfType<FibonacciTimeZones>())
+            {
+                fibonacciTimeZones.LineColor = settings.LineSeriesColor;
+                fibonacciTimeZones.FillColor = settings.DrawingToolFillColor;
+            }
+
+            foreach (FlatTopBottom flatTopBottom in _DrawingToolArray.OfType<FlatTopBottom>())
+            {
+                flatTopBottom.LineColor = settings.LineSeriesColor;
+                
+                flatTopBottom.FillColor = settings.DrawingToolFillColor;
+            }
+
+            foreach (FreehandAnnotation freehandAnnotation in _DrawingToolArray.OfType<FreehandAnnotation>())
+            {
+                freehandAnnotation.BorderColor = settings.LineSeriesColor;
+                freehandAnnotation.FillColor = settings.DrawingToolFillColor;
+                freehandAnnotation.TextColor = settings.AxisTitleColor;
+            }
+
+            foreach (HeadAndShoulders headAndShoulders in _DrawingToolArray.OfType<HeadAndShoulders>())
+            {
+                headAndShoulders.LineColor = settings.LineSeriesColor;
+                headAndShoulders.FillColor = settings.DrawingToolFillColor;
+                headAndShoulders.LabelColor = settings.AxisLabelsColor;
+            }
+
+            foreach (HorizontalLine horizontalLine in _DrawingToolArray.OfType<HorizontalLine>())
+            {
+                horizontalLine.LineColor = settings.LineSeriesColor;
+            }
+
+            foreach (HorizontalRay horizontalRay in _DrawingToolArray.OfType<HorizontalRay>())
+            {
+                horizontalRay.LineColor = settings.LineSeriesColor;
+            }
+
+            foreach (LinearRegressionChannel linearRegressionChannel in _DrawingToolArray.OfType<LinearRegressionChannel>())
+            {
+                linearRegressionChannel.LineColor = settings.LineSeriesColor;
+                linearRegressionChannel.ChangeLabelPosition();
+            }
+
+            foreach (ParallelChannel parallelChannel in _DrawingToolArray.OfType<ParallelChannel>())
+            {
+                parallelChannel.LineColor = settings.LineSeriesColor;
+                parallelChannel.FillColor = settings.DrawingToolFillColor;
+            }
+
+            foreach (Pitchfork pitchfork in _DrawingToolArray.OfType<Pitchfork>())
+            {
+                pitchfork.LineColor = settings.LineSeriesColor;
+                pitchfork.FillColor = settings.DrawingToolFillColor;
+            }
+
+            foreach (PlainText plainText in _DrawingToolArray.OfType<PlainText>())
+            {
+                plainText.TextColor = settings.AxisTitleColor;
+            }
+
+            foreach (PriceRange priceRange in _DrawingToolArray.OfType<PriceRange>())
+            {
+                priceRange.LineColor = settings.LineSeriesColor;
+                priceRange.AreaColor = settings.DrawingToolFillColor;
+                // Same source as the date range annotation: the global settings set at the start
+                // of this method.
+                priceRange.ResultAnnotation.Fill.Color = Definitions.AppearanceSettings.BackgroundColor;
+                priceRange.ResultAnnotation.TextStyle.Color = Definitions.AppearanceSettings.AxisLabelsColor;
+            }
+
+            foreach (Rectangle rectangle in _DrawingToolArray.OfType<Rectangle>())
+            {
+                rectangle.LineColor = settings.LineSeriesColor;
+                rectangle.FillColor = settings.DrawingToolFillColor;
+            }
+
+            foreach (TextBox textBox in _DrawingToolArray.OfType<TextBox>())
+            {
+                textBox.TextColor = settings.AxisTitleColor;
+                textBox.FillColor = settings.DrawingToolFillColor;
+                textBox.BorderColor = settings.AxisTitleColor;
+            }
+
+            foreach (SineWave sineWave in _DrawingToolArray.OfType<SineWave>())
+            {
+                sineWave.LineColor = settings.LineSeriesColor;
+            }
+
+            foreach (TrendLine trendLine in _DrawingToolArray.OfType<TrendLine>())
+            {
+                trendLine.LineColor = settings.LineSeriesColor;
+            }
+
+            foreach (ElvaRo.WPF.Trader.DrawingTools.Triangle triangle in _DrawingToolArray.OfType<ElvaRo.WPF.Trader.DrawingTools.Triangle>())
+            {
+                triangle.LineColor = settings.LineSeriesColor;
+                triangle.FillColor = settings.DrawingToolFillColor;
+            }
+
+            foreach (VerticalLine verticalLine in _DrawingToolArray.OfType<VerticalLine>())
+            {
+                verticalLine.LineColor = settings.LineSeriesColor;
+                // The vertical line's own style is made fully transparent, while the tool's
+                // LineColor carries the visible colour.
+                verticalLine.Line.LineStyle.Color = Color.FromArgb(0x00, 0x00, 0x00, 0x00);
+            }
+
+            foreach (XABCDPattern xabcdPattern in _DrawingToolArray.OfType<XABCDPattern>())
+            {
+                xabcdPattern.LineColor = settings.LineSeriesColor;
+                xabcdPattern.FillColor = settings.DrawingToolFillColor;
+                xabcdPattern.LabelColor = settings.AxisLabelsColor;
+            }
+
+            // Runs after each tool's own colours are set, using the current annotation UI elements
+            // of the drawing tools.
+            _drawToolManager.SetColors(GetDrawingToolAnnotationUIElements());
+
+            foreach (ChartEventMarker chartEventMarker in _graph.ChartEventMarkers)
+            {
+                // Only event markers whose Tag is a bool are recoloured. Markers tagged any other
+                // way keep their own colours.
+                if (chartEventMarker.Tag is bool)
+                {
+                    chartEventMarker.Symbol.Color1 = settings.AxisMajorTicksColor;
+                    chartEventMarker.Label.Color = settings.AxisLabelsColor;
+                }
+            }
+
+            // The comparison annotation and the chart title share the title colour so they read as
+            // one heading.
+            _comparisonSeriesAnnotation.TextStyle.Color = settings.ChartTitleColor;
+            _chartInstance.Title.Color = settings.ChartTitleColor;
+            // Must pair with the BeginUpdate above. A return or exception between the two would
+            // leave the chart in update mode.
+            _chartInstance.EndUpdate();
+
+            // Set after the chart update, because the grid and control foreground are WPF
+            // properties outside the chart batch.
+            ChartGrid.Background = new SolidColorBrush(settings.BackgroundColor);
+            Foreground = new SolidColorBrush(settings.ForegroundColor);
+
+            // The variable names are crossed. "foreground" holds the menu background brush and
+            // "background" holds the menu foreground brush. The buttons end up with menu text
+            // colour on menu background.
+            var foreground = (SolidColorBrush)Resources["ColorTheme_UIBackgroundColorBrush"];
+            var background = (SolidColorBrush)Resources["ColorTheme_UIWhiteColorBrush"];
+
+            foreach (ToggleButton button in GetToggleButtons())
+            {
+                button.Foreground = background;
+                button.Background = foreground;
+            }
+
+            // A checked toolbar-text toggle is redrawn bold on the filled button brush. Otherwise
+            // it keeps the plain background it was just given.
+            if (showToolBarText.IsChecked.GetValueOrDefault())
+            {
+                showToolBarText.FontWeight = FontWeights.Bold;
+                showToolBarText.Background = (SolidColorBrush)Resources["ColorTheme_UIButtonColorFilledBrush"];
+            }
+        }
+    }
+}

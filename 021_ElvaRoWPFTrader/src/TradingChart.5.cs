@@ -1,0 +1,500 @@
+using ElvaRo.WPF.Charting;
+using ElvaRo.WPF.Charting.Axes;
+using ElvaRo.WPF.Charting.Views.ViewXY;
+using ElvaRo.WPF.Trader.TradingDataCursors;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Media;
+using System.Threading.Tasks;
+using ElvaRo.WPF.Charting.SeriesXY;
+using ElvaRo.WPF.Trader.TechnicalIndicators;
+
+namespace ElvaRo.WPF.Trader
+{
+    /// <summary>
+    /// Special chart for trading applications that contains all needed components: stock series, data cursor, technical indicators, analysis tools etc.
+    /// </summary>
+    public sealed partial class TradingChart : DataAwareControl
+    {
+        #region ChartType StyleMethod
+        /// <summary>
+        /// Sets the fill color for bullish data points.
+        /// </summary>
+        /// <param name="color">New color from System.Windows.Media.Color</param>
+        public void SetPositiveBodyColor(Color color)
+        {
+            olqwi.FillUp.Color = color;
+        }
+
+        /// <summary>
+        /// Sets the border color for bullish data points.
+        /// </summary>
+        /// <param name="color">New color from System.Windows.Media.Color</param>
+        public void SetPositiveWickColor(Color color)
+        {
+            olqwi.ColorStickUp = color; 
+        }
+
+        /// <summary>
+        /// Sets the fill color for bearish data points.
+        /// </summary>
+        /// <param name="color">New color from System.Windows.Media.Color</param>
+        public void SetNegativeBodyColor(Color color)
+        {
+            olqwi.FillDown.Color = color;
+        }
+
+        /// <summary>
+        /// Sets the border color for bearish data points.
+        /// </summary>
+        /// <param name="color">New color from System.Windows.Media.Color</param>
+        public void SetNegativeWickColor(Color color)
+        {
+            olqwi.ColorStickDown = color;
+        }
+
+        /// <summary>
+        /// Sets the line color for high low series and point line series.
+        /// </summary>
+        /// <param name="color">New color from System.Windows.Media.Color</param>
+        public void SetLineColor(Color color)
+        {
+            olqwk.LineStyle.Color = color;
+            // The line and point styles are set together so the markers match the line.
+            olqwk.PointStyle.Color1 = color;
+
+            olqwj.LineStyleHigh.Color = color;
+            olqwj.PointStyleHigh.Color1 = color;
+            // The mountain fill reuses the line colour at alpha 100 of 255, about 39% opacity, so
+            // the area stays lighter than its outline.
+            olqwj.Fill.Color = System.Windows.Media.Color.FromArgb(100, color.R, color.G, color.B);
+        }
+        #endregion
+
+        #region Internal Properties
+        /// <summary>
+        /// Returns X axes first, then Y axes, in a new list, so callers can change the list without
+        /// affecting the chart.
+        /// </summary>
+        private List<AxisBase> TradingChartAxis()
+        {
+            List<AxisBase> axis = new List<AxisBase>();
+            axis.AddRange(olquy.XAxes);
+            axis.AddRange(olquy.YAxes);
+            return axis;
+        }
+
+        /// <summary>
+        /// Changes the chart type to ElvaRo.WPF.Trader.PriceChartType
+        /// </summary>
+        internal void ChangeChartTypeInternal(PriceChartType priceChartType)
+        {
+            // The method does nothing until the chart and the line series exist.
+            if (olqwf == null || olqwk == null)
+            {
+                return;
+            }
+
+            // All visibility and style changes are batched between BeginUpdate and EndUpdate so
+            // the chart redraws once.
+            olqwf.BeginUpdate();
+
+            // Every price series is hidden first, and each branch then shows only the series it
+            // needs.
+            olqwk.Visible = false;
+            olqwj.Visible = false;
+            olqwi.Visible = false;
+
+            // Candlestick is the default menu label, so a type that matches no branch still checks
+            // the Candlestick entry while all series stay hidden.
+            string menuItem = "Candlestick";
+            if (priceChartType == PriceChartType.Candlestick)
+            {
+                olqwi.Visible = true;
+                olqwi.Style = StockStyle.CandleStick;
+
+                ChartTypeMenu.Style = this.FindResource("ChartTypeMenuPrice") as Style;
+            }
+            else if (priceChartType == PriceChartType.Bars)
+            {
+                olqwi.Visible = true;
+                olqwi.Style = StockStyle.OptimizedBars;
+
+                menuItem = "Bar";
+                ChartTypeMenu.Style = this.FindResource("ChartTypeMenuBar") as Style;
+            }
+            else if (priceChartType == PriceChartType.Line)
+            {
+                olqwk.Visible = true;
+                menuItem = "Line";
+
+                ChartTypeMenu.Style = this.FindResource("ChartTypeMenuLine") as Style;
+            }
+            else if (priceChartType == PriceChartType.Mountain)
+            {
+                olqwj.Visible = true;
+                menuItem = "Mountain";
+
+                ChartTypeMenu.Style = this.FindResource("ChartTypeMenuMountain") as Style;
+                // Mountain displays the area series together with the line series drawn over it.
+                olqwk.Visible = true;
+            }
+
+            if (olqwn != null)
+            {
+                // Data is pushed again so the newly visible series gets the current points.
+                SetData(olqwn, true, false);
+            }
+
+            if (olqyu != null)
+            {
+                // The data cursor is refreshed because the visible series changed.
+                olqyu.DataCursorUpdate();
+            }
+
+            olqwf.EndUpdate();
+            // Menu entries are matched by their header text, so the menuItem strings must equal
+            // the headers exactly. Exactly one entry ends up checked when a header matches.
+            foreach (MenuItem item in ChartTypeItem.Items.OfType<MenuItem>())
+            {
+                if (item.IsChecked)
+                {
+                    item.IsChecked = false;
+                }
+                if(item.Header.ToString() == menuItem)
+                {
+                    item.IsChecked = true;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Changes the axis type to ElvaRo.WPF.Trader.AxisType
+        /// </summary>
+        internal void ChangeAxisTypeInternal(AxisType axisType)
+        {
+            BeginUpdate();
+
+            // Percentage keeps a linear scale and differs only in the argument passed to
+            // ChangeAxisToNormal.
+            if (axisType == AxisType.Linear)
+            {
+                olqwg.ScaleType = Charting.ScaleType.Linear;
+                ChangeAxisToNormal(false);
+            }
+            else if (axisType == AxisType.Percentage)
+            {
+                olqwg.ScaleType= Charting.ScaleType.Linear;
+                ChangeAxisToNormal(true);
+            }
+            else if (axisType == AxisType.Logarithmic)
+            {
+                // A logarithmic scale cannot plot zero or negative values.
+                olqwg.ScaleType = Charting.ScaleType.Logarithmic;
+                ChangeAxisToNormal(false);
+            }
+
+            EndUpdate();
+        }
+
+        /// <summary>
+        /// Loads historical data of the symbol for the given time range
+        /// </summary>
+        internal void UseSampleData(string symbol, DateTime startTime, DateTime endTime)
+        {
+            IndicatorsSymbolStatus("Loading chart symbol data...");
+            LoadHistoricalDataFromInternet(symbol,startTime,endTime, new Action<OhlcData[], int, string>(OnHistoricalDataLoaded));
+        }
+
+        /// <summary>
+        /// Gets the close values of the symbol during the run-time
+        /// </summary>
+        internal double[] GetDataValues(string symbol)
+        {
+            double[] dataarray = null;
+            bool check = true;
+            string TextStatus = "";
+            IndicatorsSymbolStatus("Sample Data From Internet...");
+            // The callback runs asynchronously. It turns the bars into a close-only array and
+            // clears check, which ends the wait loop below.
+            LoadHistoricalDataFromInternet(symbol, olqxd, olqxe, (data, barsize, settings) => { dataarray = data.Select((k,i) => k.Close).ToArray(); check = false; TextStatus = "Successfully Loaded Changed Symbol."; });
+
+            // This blocks the calling thread, polling every 10 ms, until the load callback has
+            // run.
+            while (check)
+            {
+                System.Threading.Thread.Sleep(10);
+            }
+            IndicatorsSymbolStatus(TextStatus);
+
+            return dataarray;
+        }
+
+        /// <summary>
+        /// Sets the Rest API key
+        /// </summary>
+        /// <param name="restApiKey"></param>
+        public void SetRestApiKey(string restApiKey)
+        {
+            Definitions.restApiKeyGlobal = restApiKey;
+        }
+
+        /// <summary>
+        /// Creates and Adds the loaded OHLC data to series
+        /// </summary>
+        private void SetupOhlcData(OhlcData[] data)
+        {
+            int dataCount = data.Length;
+            olqwp = new DateTime[dataCount];
+            olqwo = new OhlcData[dataCount];
+            olqwq = new double[dataCount];
+
+            // Each index writes only its own slot in three arrays that were pre-sized to the input
+            // length, so the iterations need no locking. An empty input produces empty arrays.
+            Parallel.For(0, dataCount, (i)=> 
+            {
+                olqwp[i] = data[i].DateTime;
+                // Only open, high, low and close are copied into new OhlcData instances. Time and
+                // volume are stored in their own parallel arrays.
+                olqwo[i] = new OhlcData(data[i].Open, data[i].High, data[i].Low, data[i].Close);
+                olqwq[i] = data[i].Volume;
+            }); 
+        }
+        private void buttonRange_Click(object sender, RoutedEventArgs e)
+        {
+            DateTime EndTime = DateTime.Now;
+            // TimeRange stays zero when the sender matches none of the range buttons.
+            TimeSpan TimeRange = TimeSpan.Zero;
+            string SymbolRange = Symbol; 
+            object AxisRange = sender;
+            //Part.1 time range checks
+
+            if (AxisRange == (object)ButtonRange50Y)
+                TimeRange = TimeSpan.FromDays(50 * 365);
+            else if (AxisRange == (object)ButtonRange20Y)
+                TimeRange = TimeSpan.FromDays(20 * 365);
+            else if (AxisRange == (object)ButtonRange10Y)
+                TimeRange = TimeSpan.FromDays(10 * 365);
+            else if (AxisRange == (object)ButtonRange5Y)
+                TimeRange = TimeSpan.FromDays(5 * 365);
+            else if (AxisRange == (object)ButtonRange3Y)
+                TimeRange = TimeSpan.FromDays(3 * 365);
+            else if (AxisRange == (object)ButtonRange1Y)
+                TimeRange = TimeSpan.FromDays(1 * 365);
+            else if (AxisRange == (object)ButtonRange3M)
+                TimeRange = TimeSpan.FromDays(3 * 30);
+            else if (AxisRange == (object)ButtonRange1M)
+                TimeRange = TimeSpan.FromDays(1 * 30);
+            else if (AxisRange == (object)ButtonRange10D)
+                TimeRange = TimeSpan.FromDays(10);
+            else if (AxisRange == (object)ButtonRange5D)
+                TimeRange = TimeSpan.FromDays(5);
+            else if (AxisRange == (object)ButtonRange1D)
+                TimeRange = TimeSpan.FromDays(1);
+            else if (AxisRange == (object)ButtonRange12H)
+                TimeRange = TimeSpan.FromHours(12);
+            else if (AxisRange == (object)ButtonRange3H)
+                TimeRange = TimeSpan.FromHours(3);
+            else if (AxisRange == (object)ButtonRange1H)
+                TimeRange = TimeSpan.FromHours(1);
+            else if (AxisRange == (object)ButtonRange10m)
+                TimeRange = TimeSpan.FromMinutes(10);
+            else if (AxisRange == (object)ButtonRange1m)
+                TimeRange = TimeSpan.FromMinutes(1);
+
+            //Part.1 drawing tools checks
+            if (AutoClearDrawingTools == ClearDrawingTools.Yes)
+            {
+                // This must run before olqxn is reassigned below. Drawing tools are kept only when
+                // the clicked button is the one already selected and it is still checked; any
+                // other range button clears them.
+                if (olqxn != (ToggleButton)AxisRange || olqxn.IsChecked == false)
+                {
+                    DisposeAllDrawingTools();
+                }
+            }
+            //Part.1 Re-load data
+            if (olqxt)
+            {
+                bool isLive = IsLiveTimeRange(EndTime - TimeRange, EndTime);
+
+                olqxd = EndTime - TimeRange;
+                olqxe = EndTime;
+
+                // Data is fetched again when olqxu is set or the range reaches the current time.
+                // Otherwise the already loaded data is filtered to the new bounds.
+                if (olqxu || isLive)
+                {
+                    UseSampleData(SymbolRange, EndTime - TimeRange, EndTime);
+                }
+                else
+                {
+                    SetData(GetRangeData(olqxd, olqxe, null), false, true);
+                }
+            }
+            else if (olqwr != null && olqwr.Length != 0)
+            {
+                // Without a data source to reload from, the range is cut from the cached olqwr.
+                // The window ends at the last bar's time, not at the current time, and only bars
+                // strictly newer than that time minus the range are kept.
+                DateTime ProcessLastDT = olqwr[olqwr.Length - 1].DateTime - TimeRange;
+                List<OhlcData> process = new List<OhlcData>();
+
+                for (int i = 0; i < olqwr.Length; i++)
+                {
+                    if (olqwr[i].DateTime > ProcessLastDT)
+                    {
+                        process.Add(olqwr[i]);
+                    }
+                }
+                // The range bounds are taken from the first and last kept bars, so the axis snaps
+                // to real data rather than to the requested span.
+                olqxd = process[0].DateTime;
+                olqxe = process[process.Count - 1].DateTime;
+                SetData(process.ToArray(), false, true);
+            }
+            else
+            {
+                olqxd = EndTime - TimeRange;
+                olqxe = EndTime;
+            }
+
+            // All range buttons are reset to the normal look before the clicked one is
+            // highlighted, so only one is shown as selected.
+            foreach (ToggleButton obj in GetAllRangeButtons())
+            {
+                obj.IsChecked = false;
+                obj.FontWeight = FontWeights.Normal;
+                obj.Foreground = (SolidColorBrush)this.Resources["GreyedOut"];
+                obj.Background = (SolidColorBrush)this.Resources["DarkSlate"];
+            }
+
+            olqxn = (ToggleButton)AxisRange;
+
+            olqxn.FontWeight = FontWeights.Bold;
+            olqxn.Background = (SolidColorBrush)this.Resources["HighlightedButton"];
+            olqxn.IsChecked = true;
+
+            // The drop-down button shows the label of the chosen range.
+            TimeRangeButton.Content = (AxisRange as ToggleButton).Content;
+        }
+
+        public LightningChart GetInternalChart()
+        {
+            return olqwf;
+        }
+
+        #endregion
+        #region LicenseCheck
+
+        internal void LicenseCheck(string licenseKey)
+        {
+            string Software = olqwf.RTK(licenseKey);
+
+            // When RTK returns an empty result the key is rejected, and the REST API key is left
+            // unchanged.
+            if (Software == "")
+            {
+                IndicatorsSymbolStatus("Invalid Key!");
+                return;
+            }
+
+            // This specific returned value is treated as an expired licence, and the key is left
+            // unchanged.
+            if (Software == "WelveLioDemor")
+            {
+                IndicatorsSymbolStatus("License expired!");
+                return;
+            }
+
+            byte[] A = new byte[0];
+
+            // The stored REST API key is derived byte by byte from the RTK result. Results of five
+            // characters or fewer are not transformed.
+            if (Software.Length > 5)
+            {
+                int k = 0;
+                byte[] B = System.Text.Encoding.ASCII.GetBytes(Software);
+
+                A = new byte[B.Length];
+
+                foreach (byte b in B)
+                {
+                    A[k] = (byte)(b - 2) < 0 ? (byte)(((byte)(b - 2)) + 127) : (byte)(b - 2);
+                    k++;
+                }
+
+            }
+            // This overwrites any key set earlier through SetRestApiKey.
+            Definitions.restApiKeyGlobal = System.Text.Encoding.ASCII.GetString(A);
+            return;
+        }
+        #endregion
+        #region Explicit Dispose
+        public void Dispose()
+        {
+            // Tools and indicators are released only when olqwe is positive. The chart itself is
+            // always detached and disposed if it exists.
+            if (olqwe > 0)
+            {
+                DisposeAllDrawingTools();
+                List<Indicator> ctsIndicator = new List<Indicator>();
+                // Indicators are copied into a separate list first, because
+                // RemoveAndDisposeIndicator removes them from olqyv, and removing items from a
+                // collection while enumerating it with foreach throws.
+                foreach (var indicator in olqyv)
+                {
+                    ctsIndicator.Add(indicator);
+                }
+                foreach (var indicator in ctsIndicator)
+                {
+                    RemoveAndDisposeIndicator(indicator);
+                }
+            }
+            if (olqwf != null)
+            {
+                // The chart is removed from the visual tree before it is disposed, and the field
+                // is nulled so later calls that check olqwf skip their work.
+                ChartGrid.Children.Remove(olqwf);
+                olqwf.Dispose();
+                olqwf = null;
+            }
+        }
+
+        public void RemoveAndDisposeIndicator(Indicator indicator)
+        {
+            // After Dispose has run, removal does nothing because olqwf is null.
+            if (olqwf != null)
+            {
+                olqwf.BeginUpdate();
+                olqyv.Remove(indicator);
+                indicator = null;
+                olqwf.EndUpdate();
+            }
+        }
+        private Indicator IndicatorFromId(string ID)
+        {
+            // The search returns null both when there is no indicator list and when no ID matches.
+            // It returns the first match.
+            if (olqyv == null)
+            {
+                return null;
+            }
+
+            foreach (var indicator in olqyv)
+            {
+                if (indicator.ID == ID)
+                {
+                    return indicator;
+                }
+            }
+
+            return null;
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,446 @@
+using System;
+using System.ComponentModel;
+using System.Windows;
+using ElvaRo.WPF.Charting;
+using ElvaRo.Licensing;
+
+namespace ElvaRo.WPF.Trader
+{
+    public sealed partial class TradingChart : DataAwareControl
+    {
+        #region Dependency properties
+
+        /// <summary>
+        /// OHLC data is automatically packed if data values are starting to overlap each other.
+        /// Increases performance, but may decrease accuracy.
+        /// </summary>
+        [Description("OHLC data is automatically packed if data values are starting to overlap each other. Increases performance, but may decrease accuracy.")]
+        [DefaultValue(false)]
+        public bool DataPacking
+        {
+            get { return (bool)GetValue(DataPackingProperty); }
+            set { SetValue(DataPackingProperty, value); }
+        }
+
+        /// <summary>
+        /// Indicator data is clipped outside the main chart's segment, 
+        /// and is not shown on segment indicators.
+        /// </summary>
+        [Description("Indicator is clipped outside the main segment, and is not shown on segment indicators.")]
+        [DefaultValue(true)]
+        public bool LimitOhlcDataToStackSegment
+        {
+            get { return (bool)GetValue(LimitOhlcDataToStackSegmentProperty); }
+            set { SetValue(LimitOhlcDataToStackSegmentProperty, value); }
+        }
+
+        /// <summary>
+        /// Allows data cursor to track the visible Ohlc-data. When disabled cursor
+        /// can still track technical indicators, that fall inside the main segment.
+        /// </summary>
+        [Description("Allows data cursor to track the visible Ohlc-data. When disabled, cursor can still track technical indicators.")]
+        [DefaultValue(true)]
+        public bool TrackOhlcData
+        {
+            get { return (bool)GetValue(TrackOhlcDataProperty); }
+            set { SetValue(TrackOhlcDataProperty, value); }
+        }
+
+        /// <summary>
+        /// Trading data loaded to chart. Useful for binding market data,
+        /// that is loaded wherever and whenever, to the chart.
+        /// </summary>          
+        [Description("Trading data loaded to chart. This is a bindable dependency property.")]
+        [DefaultValue(null)]
+        public OhlcData[] TradingData
+        {
+            get { return (OhlcData[])GetValue(TradingDataProperty); }
+            set { SetValue(TradingDataProperty, value); }
+        }
+        #endregion
+        #region Dependency property handlers
+        private static void olrcd(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            TradingChart chart = (TradingChart)d;
+            // Every handler returns early while olqwf is null, so a property set before it is
+            // assigned only stores the value and changes nothing on screen.
+            if (chart.olqwf == null) return;
+            chart.olqwf.ChartName = e.NewValue.ToString();
+        }
+        private static void olrce(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            TradingChart chart = (TradingChart)d;
+            if (chart.olqwf == null) return;
+            // olqye keeps the new toolbar state, and olqxj is always set, whichever value arrives.
+            chart.olqxj = true;
+            chart.olqye = (bool)e.NewValue;
+
+            // Showing the toolbar only opens the settings grid and turns olqwh on. Hiding it also
+            // closes the symbol search and the time range bar and clears their open flags, so
+            // neither panel stays visible without its toolbar.
+            if ((bool)e.NewValue == true)
+            {
+                chart.SettingsGrid.Visibility = Visibility.Visible;
+                chart.ShowToolbarButton.Margin = new Thickness(4, 0, 0, 60);
+                chart.ShowToolbarButton.Content = '⮜';
+                chart.olqwh.Visible = true;
+            }
+            else
+            {
+                chart.SettingsGrid.Visibility = Visibility.Collapsed;
+                chart.ShowToolbarButton.Margin = new Thickness(4, 0, 0, 60);
+                chart.ShowToolbarButton.Content = '⮞';
+                chart.olqwh.Visible = false;
+                chart.olqyf = false;
+                chart.symbolSearch.Visibility = Visibility.Collapsed;
+                chart.olqyg = false;
+                chart.TimeRangeBar.Visibility = Visibility.Collapsed;
+            }
+        }
+        private static void olrcf(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            TradingChart chart = (TradingChart)d;
+            if (chart.olqwf == null) return;
+
+            // When the search button is shown, each button below it moves down by 32 pixels.
+            // Hiding it moves them all up by one step, so the column stays gapless:
+            // TimeRangeButton goes from 34 to 2, the indicator menu from 66 to 34, and so on.
+            if ((bool)e.NewValue)
+            {
+                chart.SearchButton.Visibility = Visibility.Visible;
+                chart.TimeRangeButton.Margin = new Thickness(2, 34, 0, 0);
+                chart.indicatorMenu.Margin = new Thickness(2, 66, 0, 0);
+                chart.drawingToolMenu.Margin = new Thickness(2, 98, 0, 0);
+                chart.ChartTypeMenu.Margin = new Thickness(2, 130, 0, 0);
+                chart.SettingsMenu.Margin = new Thickness(2, 162, 0, 0);
+
+                // The time range bar keeps the same top offset as TimeRangeButton, so it lines up
+                // with the button that opens it.
+                chart.TimeRangeBar.Margin = new Thickness(40, 34, 0, 0);
+            }
+            else
+            {
+                chart.SearchButton.Visibility = Visibility.Collapsed;
+                chart.TimeRangeButton.Margin = new Thickness(2, 2, 0, 0);
+                chart.indicatorMenu.Margin = new Thickness(2, 34, 0, 0);
+                chart.drawingToolMenu.Margin = new Thickness(2, 66, 0, 0);
+                chart.ChartTypeMenu.Margin = new Thickness(2, 98, 0, 0);
+                chart.SettingsMenu.Margin = new Thickness(2, 130, 0, 0);
+
+                chart.TimeRangeBar.Margin = new Thickness(40, 2, 0, 0);
+                // Hiding the search button also closes the symbol search panel and clears its
+                // flag, so the panel cannot be left open with no button to close it.
+                chart.olqyf = false;
+                chart.symbolSearch.Visibility = Visibility.Collapsed;
+            }
+        }
+        private static void olrcg(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            TradingChart chart = (TradingChart)d;
+            if (chart.olqwf == null) return;
+
+            if ((bool)e.NewValue)
+            {
+                chart.olqyc = true;
+                chart.olqyj.AllowUserInteraction = true;
+            }
+            else
+            {
+                chart.olqyc = false;
+                chart.olqyj.AllowUserInteraction = false;
+            }
+            // Both interaction handlers store their flag first and then call olrad(true), which
+            // runs with the updated value.
+            chart.olrad(true);
+        }
+        private static void olrch(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            TradingChart chart = (TradingChart)d;
+            if (chart.olqwf == null) return;
+
+            if ((bool)e.NewValue)
+            {
+                chart.olqyd = true;
+            }
+            else
+            {
+                chart.olqyd = false;
+            }
+            chart.olrad(true);
+        }
+        private static void olrci(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            TradingChart chart = (TradingChart)d;
+            if (chart.olqwf == null) return;
+            chart.BeginUpdate();
+            // Only segment indicators are changed. Each one has olsak cleared and its title text
+            // reset, in addition to the visibility change.
+            foreach (var indicator in chart.olqyv)
+            {
+                if (indicator is TechnicalIndicators.SegmentIndicator)
+                { 
+                    (indicator as TechnicalIndicators.SegmentIndicator).olsaj.Visible = (bool)e.NewValue;
+                    (indicator as TechnicalIndicators.SegmentIndicator).olsak = false;
+                    (indicator as TechnicalIndicators.SegmentIndicator).olsaj.Title.Text = lhjoe.olsmo(51957);
+                }
+            }
+            // The chart is switched back to the XY view before EndUpdate, so the redraw shows the
+            // price view.
+            chart.GetInternalChart().ActiveView = ActiveView.ViewXY;
+            chart.EndUpdate();
+        }
+        private static void olrcj(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            TradingChart chart = (TradingChart)d;
+            if (chart.olqwf == null) return;
+            chart.BeginUpdate();
+            foreach (var item in chart.olqxp)
+            {
+                item.olqvo((bool)e.NewValue);
+            }
+            chart.EndUpdate();
+        }
+        private static void olrck(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            TradingChart chart = (TradingChart)d;
+            if (chart.olqwf == null) return;
+            // This reloads only when the text box holds a symbol. With empty text, nothing is
+            // requested.
+            if (chart.olqwm.Text != "")
+            {
+                chart.olrac(chart.olqwm.Text);
+            }
+        }
+        private static void olrcl(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            TradingChart chart = (TradingChart)d;
+            if (chart.olqwf == null) return;
+            chart.olqwf.BeginUpdate();
+
+            // With true, Y axes are placed right first, and the value label is anchored on its
+            // left edge and shifted 10 pixels right. With false, all axes go to the left, and the
+            // label is anchored on its right edge and shifted 10 pixels left. In both cases the
+            // label stays on the inner side of the axis.
+            if ((bool)e.NewValue)
+            {
+                chart.olqwf.ViewXY.AxisLayout.YAxisAutoPlacement = YAxisAutoPlacement.RightThenLeft;
+                chart.olqwg.Title.HorizontalAlign = YAxisTitleAlignmentHorizontal.Left;
+                chart.olqwg.Units.HorizontalAlign = YAxisTitleAlignmentHorizontal.Right;
+
+                chart.olqyu.olred.Anchor.SetValues(0.0, 0.5);
+                chart.olqyu.olred.LocationRelativeOffset.SetValues(10, 0);
+            }
+            else
+            {
+                chart.olqwf.ViewXY.AxisLayout.YAxisAutoPlacement = YAxisAutoPlacement.AllLeft;
+                chart.olqwg.Title.HorizontalAlign = YAxisTitleAlignmentHorizontal.Right;
+                chart.olqwg.Units.HorizontalAlign = YAxisTitleAlignmentHorizontal.Left;
+
+                chart.olqyu.olred.Anchor.SetValues(1.0, 0.5);
+                chart.olqyu.olred.LocationRelativeOffset.SetValues(-10, 0);
+            }
+
+            // Segment indicators re-run olsaq after the axis sides change, so their own axes
+            // follow the new placement.
+            foreach (var indicator in chart.Indicators)
+            {
+                if (indicator is TechnicalIndicators.SegmentIndicator)
+                {
+                    (indicator as TechnicalIndicators.SegmentIndicator).olsaq();
+                }
+            }
+            // The whole relayout sits in one update block of olqwf, so only one redraw happens.
+            chart.olqwf.EndUpdate();
+        }
+        private static void olrcm(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            TradingChart chart = (TradingChart)d;
+            if (chart.olqwf == null) return;
+            chart.olquy.ZoomPanOptions.DevicePrimaryButtonAction = (UserInteractiveDeviceButtonAction)e.NewValue;
+        }
+        private static void olrcn(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            TradingChart chart = (TradingChart)d;
+            if (chart.olqwf == null) return;
+            chart.olquy.ZoomPanOptions.DeviceSecondaryButtonAction = (UserInteractiveDeviceButtonAction)e.NewValue;
+        }
+        private static void olrco(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            TradingChart chart = (TradingChart)d;
+            if (chart.olqwf == null) return;
+
+            // Turning this off makes the wheel zoom both axes, and a mouse button set to Zoom
+            // becomes ZoomAndPan. Turning it on makes the wheel zoom individually and restores
+            // plain Zoom. Buttons set to other actions are left as they are.
+            if ((bool)e.NewValue == false)
+            {
+                chart.olquy.ZoomPanOptions.WheelZooming = WheelZooming.Both;
+                // Only buttons whose public setting is Zoom are remapped here, so a button the
+                // user set to pan or to no action keeps that setting.
+                if (chart.ZoomPanLeftButtonAction == ZoomPanMouseButtonAction.Zoom) 
+                    chart.olquy.ZoomPanOptions.DevicePrimaryButtonAction = UserInteractiveDeviceButtonAction.ZoomAndPan;
+                if (chart.ZoomPanRightButtonAction == ZoomPanMouseButtonAction.Zoom) 
+                    chart.olquy.ZoomPanOptions.DeviceSecondaryButtonAction = UserInteractiveDeviceButtonAction.ZoomAndPan;
+            }
+            else
+            {
+                chart.olquy.ZoomPanOptions.WheelZooming = WheelZooming.Individual;
+                if (chart.ZoomPanLeftButtonAction == ZoomPanMouseButtonAction.Zoom) 
+                    chart.olquy.ZoomPanOptions.DevicePrimaryButtonAction = UserInteractiveDeviceButtonAction.Zoom;
+                if (chart.ZoomPanRightButtonAction == ZoomPanMouseButtonAction.Zoom) 
+                    chart.olquy.ZoomPanOptions.DeviceSecondaryButtonAction = UserInteractiveDeviceButtonAction.Zoom;
+            }
+        }         
+        private static void olrcp(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            TradingChart chart = (TradingChart)d;
+            if (chart.olqwf == null) return;
+            chart.ZoomToFit();
+        }
+        private static void olrcq(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            TradingChart chart = (TradingChart)d;
+            if (chart.olqwf == null) return;
+        }
+        private static void olrcr(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            TradingChart chart = (TradingChart)d;
+            if (chart.olqwf == null) return;
+            // The provider is also written to the static Definitions.olqtl, so it is shared by all
+            // instances. AlphaVantage and TwelveData each pass a setting to olrbu; other providers
+            // do not.
+            chart.SetProvider((DataProvider)e.NewValue, null);
+            Definitions.olqtl = (DataProvider)e.NewValue;
+            if ((DataProvider)e.NewValue == DataProvider.AlphaVantage)
+                chart.olrbu(lhjoe.olsmo(51980));
+            else if ((DataProvider)e.NewValue == DataProvider.TwelveData)
+                chart.olrbu(lhjoe.olsmo(51971));
+        }
+        private static void olrcs(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            TradingChart chart = (TradingChart)d;
+            if (chart.olqwf == null) return;
+            // The request type is stored only in the static Definitions field, with no per-chart
+            // copy.
+            Definitions.olqtk = (DataRequestType)e.NewValue;
+        }
+        private static void olrct(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            TradingChart chart = (TradingChart)d;
+            if (chart.olqwf == null) return;
+        }
+        private static void olrcu(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            TradingChart chart = (TradingChart)d;
+            if (chart.olqwf == null) return;
+            chart.olrbo((PriceChartType)e.NewValue);
+        }
+        private static void olrcv(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            TradingChart chart = (TradingChart)d;
+            if (chart.olqwf == null) return;
+            chart.olrbp((AxisType)e.NewValue);
+        }
+        private static void olrcw(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            TradingChart chart = (TradingChart)d;
+            if (chart.olqwf == null) return;
+
+            // Bases of 1 or less are replaced by 1.1, because a logarithm base must be greater
+            // than 1. Setting LogarithmicBase re-enters this handler with 1.1, which then passes
+            // the check.
+            if ((double)e.NewValue <= 1)
+            {
+                chart.LogarithmicBase = 1.1;
+            }
+            // This reads the property rather than e.NewValue, so it picks up the 1.1 written above
+            // when the incoming base was too small.
+            chart.olqwg.LogBase = chart.LogarithmicBase;
+        }
+        private static void olrcx(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            TradingChart chart = (TradingChart)d;
+            if (chart.olqwf == null) return;
+            chart.BeginUpdate();
+            chart.olqwl.olqvj((ValueLabelType)e.NewValue);
+            chart.EndUpdate();
+        }
+        private static void olrcy(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            TradingChart chart = (TradingChart)d;
+            if (chart.olqwf == null) return;
+        }
+        private static void olrcz(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            TradingChart chart = (TradingChart)d;
+            if (chart.olqwf == null) return;
+            if ((bool)e.NewValue)
+            {
+                // The flag is inverted: true here turns packing off and false turns it on, so this
+                // must stay in step with whichever property this handler is registered for.
+                chart.olqwi.Packing = StockSeriesPacking.Disabled;
+            }
+            else
+            {
+                chart.olqwi.Packing = StockSeriesPacking.Enabled;
+            }
+        }
+        private static void olrda(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            TradingChart chart = (TradingChart)d;
+            if (chart.olqwf == null) return;
+            chart.BeginUpdate();
+            // Each series and the value label take the same flag, so OHLC data and the labels
+            // drawn from it are clipped to the stack segment together.
+            chart.olqwj.LimitYToStackSegment = chart.olqwk.LimitYToStackSegment = chart.olqwi.LimitYToStackSegment = (bool)e.NewValue;
+            chart.olqwl.olqvm((bool)e.NewValue);
+            chart.EndUpdate();
+        }
+        private static void olrdb(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            TradingChart chart = (TradingChart)d;
+            if (chart.olqwf == null) return;
+            chart.BeginUpdate();
+            // Cursor tracking of the OHLC series and the data cursor's own flag are set together,
+            // and olrev is then called with the new setting.
+            chart.olqwk.CursorTrackEnabled = (bool)e.NewValue;
+            chart.DataCursor.olren = (bool)e.NewValue;
+            chart.DataCursor.olrev();
+            chart.EndUpdate();
+        }
+        private static void olrdc(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            TradingChart chart = (TradingChart)d;
+            if (chart.olqwf == null) return;
+
+            // Incoming data is loaded only while olqyh is false. When it is true the new array is
+            // stored on the property but not drawn.
+            if (chart.olqyh == false)
+            {
+                chart.BeginUpdate();
+                // Loading runs inside BeginUpdate and EndUpdate, so the chart is redrawn once
+                // after all OHLC points are in.
+                chart.olrbd((OhlcData[])e.NewValue, true, true);
+                chart.EndUpdate();
+            }
+        }
+        #endregion
+
+        public static void SetDeploymentKey(string deploymentKey)
+        {
+            // A null or empty key skips the check and is stored as it is. A non-empty key must
+            // pass the deployment check or an ArgumentException is thrown and nothing is stored.
+            if (!string.IsNullOrEmpty(deploymentKey))
+            {
+                var check = LicenseChecker.IsDeployable(deploymentKey);
+                if (!check)
+                {
+                    throw new ArgumentException(lhjoe.olsmo(51991));
+                }
+            }
+            // The key goes into a static field, so it applies to every TradingChart in the process
+            // and not just one instance.
+            olqyy = deploymentKey;
+        }
+    }
+}

@@ -1,0 +1,544 @@
+using System;
+using System.Linq;
+using System.Windows;
+using System.Windows.Media.Media3D;
+using System.ComponentModel;
+using System.Drawing;
+using System.Windows.Markup;
+using System.Globalization;
+using System.Windows.Media;
+using ElvaRo.RenderingDefinitions;
+using SharpDX.Direct3D;
+using SharpDX;
+using ElvaRo.WPF.Charting.Editors;
+using Colors = System.Windows.Media.Colors;
+
+
+namespace ElvaRo.WPF.Charting
+{
+    namespace Axes
+    {
+        public enum AxisValueType
+        {
+            Number = 1,
+            DateTime = 2
+        }
+    }
+
+    #region Chart
+    /// <summary>
+    /// Field-based view settings for the 3D chart; the defaults (60 degrees width, zero height and
+    /// offsets) apply only to code that sets the fields directly, because the sole constructor
+    /// overwrites all four.
+    /// </summary>
+    public class ChartViewDimension3D
+    {
+        public double WidthDegrees = 60.0;
+        /// <summary>
+        /// Stores the heightDegrees constructor argument.
+        /// </summary>
+        public double HeightDegree = 0.0;
+        public double CenterOffsetX = 0.0;
+        public double CenterOffsetY = 0.0;
+
+        public ChartViewDimension3D(double widthDegrees, double heightDegrees, double centerOffsetX, double centerOffsetY)
+        {
+            this.WidthDegrees = widthDegrees;
+            this.HeightDegree = heightDegrees;
+            this.CenterOffsetX = centerOffsetX;
+            this.CenterOffsetY = centerOffsetY;
+        }
+    }
+
+    public enum WheelNavigationDirection
+    {
+        Any = 0,
+        Horizontal = 1,
+        Vertical = 2,
+    }
+
+    public enum IntensityBlurringOperation
+    {
+        Disabled = 0,
+        AntiShading = 1,
+    }
+
+
+    public enum RenderingQuality
+    {
+        Default = 0,
+        Medium = 1,
+    }
+
+    public enum View3DDimensionType
+    {
+        Default = 0,
+        Custom = 1
+    }
+
+    public enum HorizontalAnchoring
+    {
+        Left = 0,
+        Center = 1,
+        Right = 2
+    }
+
+    public enum VerticalAnchoring
+    {
+        Top = 0,
+        Center = 1,
+        Bottom = 2
+    }
+
+    public enum ThumbSide
+    {
+        None = 0,
+        Left = 1,
+        Right = 2,
+        Bottom = 3,
+        Top = 4,
+        Band = 5,
+    }
+
+    public enum LegendPlacement
+    {
+        ChartArea = 0,
+        OwnerArea = 1
+    }
+
+    public enum ChartViewDimension3DZoomType
+    {
+        Standard = 0,
+        JavaStyle = 1
+    }
+    #endregion
+
+
+    #region Miscelaneous
+    public class PersonalizationClass
+    {
+        /// <summary>
+        /// Creates a new PersonalizationClass which carries information regarding customization
+        /// </summary>
+        /// <param name="FullFeatureKey">Name the full feature activation key here. This allows you to use full features in non-licensed version</param>
+        /// <param name="WhiteLabelGUID">White label GUID. This allows you to remove all traces of "LightningChart" from the product.</param>
+        public PersonalizationClass(string FullFeatureKey, string WhiteLabelGUID)
+        {
+            // Null and empty keys are skipped, so an instance created with empty arguments leaves
+            // any previously set key in place.
+            if ((FullFeatureKey != null) && (FullFeatureKey != ""))
+                ElvaRo.WPF.Charting.Customization.FullFeatureKey.Set(FullFeatureKey);
+
+            // As above, only a non-empty GUID replaces the stored one.
+            if ((WhiteLabelGUID != null) && (WhiteLabelGUID != ""))
+                ElvaRo.WPF.Charting.Customization.WhiteLabelGUID.Set(WhiteLabelGUID);
+        }
+
+        /// <summary>
+        /// Clears both values by setting them to empty strings, affecting every chart that reads
+        /// them, not only those tied to this instance.
+        /// </summary>
+        public void Remove()
+        {
+            ElvaRo.WPF.Charting.Customization.FullFeatureKey.Set("");
+            ElvaRo.WPF.Charting.Customization.WhiteLabelGUID.Set("");
+        }
+    }
+
+    /// <summary>
+    /// PointInt(int x, int y) is used to store integer coordinates.
+    /// PointInt can by converted to/from Point and PointF.
+    /// </summary>
+    public class PointIntConverter : TypeConverter
+    {
+        public override bool CanConvertFrom(ITypeDescriptorContext context, Type sourceType)
+        {
+            if (sourceType == typeof(string))
+                return true;
+            else
+                return base.CanConvertFrom(context, sourceType);
+        }
+
+        public override object ConvertFrom(ITypeDescriptorContext context, CultureInfo culture, object value)
+        {
+            if (value is string)
+            {
+                // Splits on comma only, so "10,20" gives (10, 20); fewer than two tokens throws
+                // IndexOutOfRangeException, and tokens after the second are ignored.
+                string[] tokens = ((string)value).Split(new char[] { ',' });
+                // Convert.ToInt32(string) parses with the current thread culture and throws
+                // FormatException on non-integer text such as "1.5".
+                int x = Convert.ToInt32(tokens[0]);
+                int y = Convert.ToInt32(tokens[1]);
+                return new PointInt(x, y);
+            }
+            else
+                return new PointInt(-1,-1);
+        }
+
+        public override object ConvertTo(ITypeDescriptorContext context, CultureInfo culture, object value, Type destinationType)
+        {
+            if (destinationType == typeof(string))
+            {
+                PointInt size = (PointInt)value;
+                // Produces "X,Y" with no spaces, the same shape ConvertFrom splits, so a round
+                // trip of integers returns the same point.
+                return size.X + "," + size.Y;
+            }
+            else
+                return new PointInt(-1, -1);
+        }
+    }
+
+    /// <summary>
+    /// SizeInt (int cx, int cy) is used to store integer sizes. 
+    /// SizeInt(0,0) is interpreted as Automatic size, usually chart's size auto-fitted to current control size. 
+    /// SizeInt can by converted to/from Size and SizeF.
+    /// </summary>
+    public class SizeIntConverter : TypeConverter
+    {
+        public override bool CanConvertFrom(ITypeDescriptorContext context, Type sourceType)
+        {
+            if (sourceType == typeof(string))
+                return true;
+            else
+                return base.CanConvertFrom(context, sourceType);
+        }
+
+        public override object ConvertFrom(ITypeDescriptorContext context, CultureInfo culture, object value)
+        {
+            if (value is string)
+            {
+                // Same comma split as PointIntConverter: "800,600" gives width 800, height 600; a
+                // single token throws.
+                string[] tokens = ((string)value).Split(new char[] { ',' });
+                int cx = Convert.ToInt32(tokens[0]);
+                int cy = Convert.ToInt32(tokens[1]);
+                return new SizeInt(cx, cy);
+            }
+            else
+            {         
+                // A non-string source yields (0,0), which the summary above describes as the
+                // automatic size.
+                return new SizeInt(0,0);
+            }
+        }
+
+        public override object ConvertTo(ITypeDescriptorContext context, CultureInfo culture, object value, Type destinationType)
+        {
+            if (destinationType == typeof(string))
+            {
+                SizeInt size = (SizeInt)value;
+                return size.Width + "," + size.Height;
+            }
+            else
+                return new SizeInt(0, 0);
+        }
+    }
+
+    /// <summary>
+    /// Size (double width, double height) is used to store sizes in double format.
+    /// Size can by converted to/from Size and PointInt.
+    /// </summary>
+    public class SizeDoubleConverter : TypeConverter
+    {
+        public override bool CanConvertFrom(ITypeDescriptorContext context, Type sourceType)
+        {
+            if (sourceType == typeof(string))
+                return true;
+            else
+                return base.CanConvertFrom(context, sourceType);
+        }
+
+        public override object ConvertFrom(ITypeDescriptorContext context, CultureInfo culture, object value)
+        {
+            if (value is string)
+            {
+                string[] tokens = ((string)value).Split(new char[] { ',' });
+                double cx = Convert.ToDouble(tokens[0]);
+                double cy = Convert.ToDouble(tokens[1]);
+                return new SizeDouble(cx, cy);
+            }
+            else
+                return new SizeDouble(0f, 0f);
+        }
+
+        public override object ConvertTo(ITypeDescriptorContext context, CultureInfo culture, object value, Type destinationType)
+        {
+            if (destinationType == typeof(string))
+            {
+                SizeDouble size = (SizeDouble)value;
+                // Doubles are formatted with the current culture; where that culture uses a
+                // decimal comma, 1.5 writes as "1,5", and parsing the result back splits at the
+                // wrong comma.
+                return size.Width + "," + size.Height;
+            }
+            else
+                return new SizeDouble(0f, 0f);
+        }
+    }
+
+    /// <summary>
+    /// PointDouble (double x, double y) is used to store double coordinates.
+    /// </summary>
+    public class PointDoubleConverter : TypeConverter
+    {
+        public override bool CanConvertFrom(ITypeDescriptorContext context, Type sourceType)
+        {
+            if (sourceType == typeof(string))
+                return true;
+            else
+                return base.CanConvertFrom(context, sourceType);
+        }
+
+        public override object ConvertFrom(ITypeDescriptorContext context, CultureInfo culture, object value)
+        {
+            if (value is string)
+            {
+                string[] tokens = ((string)value).Split(new char[] { ',' });
+                // Same culture dependence as SizeDoubleConverter: parsing uses the thread culture
+                // and splits only on commas.
+                double x = Convert.ToDouble(tokens[0]);
+                double y = Convert.ToDouble(tokens[1]);
+                return new PointDouble(x, y);
+            }
+            else
+                return new PointDouble(0, 0);
+        }
+
+        public override object ConvertTo(ITypeDescriptorContext context, CultureInfo culture, object value, Type destinationType)
+        {
+            if (destinationType == typeof(string))
+            {
+                PointDouble size = (PointDouble)value;
+                // "X,Y" with culture-formatted doubles; only cultures with a dot decimal separator
+                // round-trip through ConvertFrom.
+                return size.X + "," + size.Y;
+            }
+            else
+                return new PointDouble(0, 0);
+        }
+    }
+
+
+    #endregion
+
+    public enum EventSender
+    {
+        None,
+        View2D,
+        View3D,
+        Row
+    }
+}
+
+namespace ElvaRo.WPF.Charting
+{
+    /// <summary>
+    /// Holds a float intensity grid with its X and Y data ranges; the ranges default to 0..10 and
+    /// the intensity range to 0..0.
+    /// </summary>
+    public class IntensityDataSet
+    {
+        public float[] intensityValues;
+        public float xMin = 0.0f;
+        public float xEnd = 10.0f;
+        public float yMin = 0.0f;
+        public float yEnd = 10.0f;
+        public float intensityMax = 0.0f;
+        public float intensityMin = 0.0f;
+        public int intensityValuesTranslucent = 0;
+        public int intensityValuesTransparent = 0;
+        public bool yAxisInverted = false;
+    }
+
+    /// <summary>PointFloat (float x, float y) is used to store float coordinates.</summary>
+    public struct PointFloat
+    {
+        /// <summary>Float X coordinate</summary>
+        public float X;
+
+        /// <summary>Float Y coordinate</summary>
+        public float Y;
+
+        /// <summary>Initializes a new instance of the PointFloat structure.</summary>
+        public PointFloat(float x, float y)
+        {
+            X = x;
+            Y = y;
+        }
+    }
+
+    /// <summary>PointDouble (double x, double y) is used to store double coordinates.</summary>
+    public struct PointDouble
+    {
+        /// <summary>Double X coordinate</summary>
+        public double X;
+
+        /// <summary>Double Y coordinate</summary>
+        public double Y;
+
+        /// <summary>Initializes a new instance of the PointDouble structure.</summary>
+        public PointDouble(double x, double y)
+        {
+            X = x;
+            Y = y;
+        }
+    }
+
+    /// <summary>PointInt (int x, int y) is used to store integer coordinates.
+    /// PointInt can by converted to/from Point and PointF.
+    /// </summary>
+    public struct PointInt
+    {
+        /// <summary>Integer X coordinate</summary>
+        public int X;
+
+        /// <summary>Integer Y coordinate</summary>
+        public int Y;
+
+        /// <summary>Initializes a new instance of the PointInt structure.</summary>
+        public PointInt(int x, int y)
+        {
+            X = x;
+            Y = y;
+        }
+    }
+
+    /// <summary>
+    /// Size (int cx, int cy) is used to store integer sizes.
+    /// SizeInt(-1,-1) is interpreted as Automatic size, usually chart's size auto-fitted to current control size.
+    /// SizeInt can by converted to/from Size and SizeF.
+    /// </summary>
+    public struct SizeInt
+    {
+        /// <summary>Integer width</summary>
+        public int Width;
+
+        /// <summary>Integer height</summary>
+        public int Height;
+
+        /// <summary>Initializes a new instance of the SizeInt structure.</summary>
+        public SizeInt(int width, int height)
+        {
+            Width = width;
+            Height = height;
+        }
+
+        /// <summary>Returns a string representation of this SizeInt.</summary>
+        public override string ToString()
+        {
+            // Descriptive text such as "Width = 800, Height = 600", not the "800,600" form that
+            // SizeIntConverter parses.
+            return String.Format("Width = {0}, Height = {1}", Width, Height);
+        }
+    }
+
+    /// <summary>
+    /// Size (double width, double height) is used to store sizes in double format.
+    /// Size can by converted to/from Size and PointInt.
+    /// </summary>
+    public struct SizeDouble
+    {
+        /// <summary>Double width</summary>
+        public double Width;
+
+        /// <summary>Double height</summary>
+        public double Height;
+
+        /// <summary>Initializes a new instance of the SizeDouble structure.</summary>
+        public SizeDouble(double width, double height)
+        {
+            Width = width;
+            Height = height;
+        }
+
+        /// <summary>Returns a string representation of this SizeDouble.</summary>
+        public override string ToString()
+        {
+            // Display text only; use SizeDoubleConverter for a parseable "Width,Height" string.
+            return String.Format("Width = {0}, Height = {1}", Width, Height);
+        }
+    }
+
+
+    /// <summary>
+    /// Reference type, unlike PointDouble, so copies share state and a new instance starts at (0,
+    /// 0).
+    /// </summary>
+    public class LocationDouble
+    {
+        public double X = 0;
+        public double Y = 0;
+    }
+}
+
+namespace ElvaRo.WPF.Charting
+{
+    public enum MouseEventAction
+    {
+        Default = 0,
+        PanDrag = 1,
+        ZoomDrag = 2,
+        RotateDrag = 3,
+        SelectDrag = 4,
+        CreateDrag = 5,
+        Ignore = 6
+    }
+}
+
+namespace ElvaRo.WPF.Charting
+{
+    internal static class TypeConversionExtensions
+    {
+        internal static ElvaRo.WPF.Charting.PointFloat ToWpfType(this ElvaRo.RenderingDefinitions.PointFloat value)
+        {
+            // Component-wise copy between the rendering layer's point and the chart-layer struct
+            // of the same name.
+            return new ElvaRo.WPF.Charting.PointFloat(value.X, value.Y);
+        }
+
+        internal static ElvaRo.RenderingDefinitions.PointFloat ToSdkType(this ElvaRo.WPF.Charting.PointFloat value)
+        {
+            return new ElvaRo.RenderingDefinitions.PointFloat(value.X, value.Y);
+        }
+
+        internal static ElvaRo.WPF.Charting.PointInt ToWpfType(this ElvaRo.RenderingDefinitions.PointInt value)
+        {
+            return new ElvaRo.WPF.Charting.PointInt(value.X, value.Y);
+        }
+
+        internal static ElvaRo.WPF.Charting.SizeInt ToWpfType(this ElvaRo.RenderingDefinitions.SizeInt value)
+        {
+            return new ElvaRo.WPF.Charting.SizeInt(value.Width, value.Height);
+        }
+
+        internal static ElvaRo.WPF.Charting.BorderType ToWpfType(this lnewb value)
+        {
+            // Direct numeric cast: each lnewb value maps to the BorderType member with the same
+            // underlying number, so both enums must keep matching values and order.
+            return (ElvaRo.WPF.Charting.BorderType)value;
+        }
+
+        /// <summary>
+        /// Element-by-element copy into a new array of the same length; an empty input gives an
+        /// empty array and a null input throws NullReferenceException on value.Length.
+        /// </summary>
+        internal static ElvaRo.WPF.Charting.PointFloat[] ToWpfType(this ElvaRo.RenderingDefinitions.PointFloat[] value)
+        {
+            ElvaRo.WPF.Charting.PointFloat[] r = new ElvaRo.WPF.Charting.PointFloat[value.Length];
+            for (int t = 0; t < value.Length; t++) { r[t] = new ElvaRo.WPF.Charting.PointFloat(value[t].X, value[t].Y); }
+            return r;
+        }
+
+        /// <summary>
+        /// The int is read as packed 32-bit ARGB through System.Drawing.Color.FromArgb, so the top
+        /// byte is alpha: 0xFF0000FF is opaque blue and a value with alpha 0 is fully transparent.
+        /// </summary>
+        internal static System.Windows.Media.Color ToColor(this int value)
+        {
+            System.Windows.Media.Color wpfColor = ElvaRo.WPF.Charting.ExtensionsClass.ToWpfColor(System.Drawing.Color.FromArgb(value));
+            return wpfColor;
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+
+namespace ElvaRo.WPF.Charting {
+    /// <summary>
+    /// Defines class IntList.
+    /// </summary>
+    [System.Serializable]
+    public class IntList : List<int> {
+
+    }
+}

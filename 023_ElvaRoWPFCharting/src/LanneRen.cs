@@ -1,0 +1,992 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Windows;
+using System.Windows.Input;
+using System.Windows.Media;
+using System.Windows.Threading;
+using ElvaRo.RenderingDefinitions;
+using ElvaRo.RenderingEngine;
+using ElvaRo.WPF.Charting.Axes;
+using ElvaRo.WPF.Charting.Views.ViewRound;
+using ElvaRo.WPF.Charting.Views.ViewXY;
+
+namespace ElvaRo.WPF.Charting
+{
+    /// <summary>
+    /// Chart control.
+    /// </summary>
+    [DescriptionAttribute("Chart control.")]
+    [DefaultProperty("ChartBackground")]
+    public sealed partial class LanneRen : System.Windows.Controls.ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
+    {
+        #region Overriden, - mouse input handling overrides
+
+        /// <summary>
+        /// Only the active view receives the event. A chart type not listed here drops it, though
+        /// the mouse position is still updated first.
+        /// </summary>
+        private void DispatchInteractiveDeviceEvent(UserInteractiveDeviceEventArgs eventArgs)
+        {
+            // This stores the position in rjped before the view sees the event.
+            // UpdateMousePosition is called again here even when the caller already did so.
+            this.UpdateMousePosition(eventArgs);
+
+            switch (m_chartType)
+            {
+                case ActiveView.ViewXY:
+                    m_viewXY.rjxkk(eventArgs, eventArgs.EventType, this);
+                    break;
+
+                case ActiveView.ViewPolar:
+                    m_viewPolar.rjxkk(eventArgs, eventArgs.EventType, this);
+                    break;
+
+                case ActiveView.ViewSmith:
+                    m_viewSmith.rjxkk(eventArgs, eventArgs.EventType, this);
+                    break;
+                
+                case ActiveView.View3D:
+                    m_view3D.rjxkk(eventArgs, eventArgs.EventType, this);
+                    break;
+
+                case ActiveView.ViewPie3D:
+                    m_viewPie3D.rjxkk(eventArgs, eventArgs.EventType, this);
+                    break;
+                    
+            }
+        }
+
+
+        protected override void OnMouseMove(MouseEventArgs eventArgs)
+        {
+            if (m_bDisposed)
+                return;
+
+            // A mouse move caused by a capture change is marked handled
+            if (this.m_bMouseCaptureChanging)
+            {
+                this.m_bMouseCaptureChanging = false;
+                eventArgs.Handled = true;
+            }
+
+            // While either flag is set, the move is reported and both flags are cleared. This path
+            // returns without calling base.OnMouseMove, unlike every other path in this method.
+            if (rjpkt || rjpks)
+            {
+                global::xtpcr.rjrtj(global::xtpes.rjwxm(58417), new object[] {
+                    DateTime.Now.ToString()
+                });
+
+                rjpkt = false;
+                rjpks = false;
+                return;
+            }
+
+            Action action = () => base.OnMouseMove(eventArgs);
+
+            // With device interaction turned off, only the base handler runs and no view receives
+            // the move.
+            if (!m_chartOptions.m_bAllowUserInteractionWithInteractionDevice)
+            {
+                action();
+                return;
+            }
+
+            var userInteractiveDeviceEventArgs = global::xtoyp.rjomg(eventArgs, this, UserInteractiveDeviceEventType.Moved);
+
+            this.UpdateMousePosition(userInteractiveDeviceEventArgs);
+
+
+            // If the position has not changed, don't bother with the event
+            if (this.rjped == this.rjpcu)
+            {
+                action();
+                return;
+            }
+
+            // This is updated before dispatch, so a view that raises another move at the same spot
+            // sees no change.
+            this.rjpcu = this.rjped;
+
+            this.DispatchInteractiveDeviceEvent(userInteractiveDeviceEventArgs);
+
+            action();
+        }
+
+
+
+        /// <summary>
+        /// This is true only when the lookup for pointId succeeds and the stored point equals the
+        /// given point exactly. A failed lookup gives false whatever the point is.
+        /// </summary>
+        private bool MatchesStoredPoint(PointFloat point, uint pointId)
+        {
+            PointFloat a = default (PointFloat);
+            return this.rjpgk.rjrpu(pointId, ref a) && a == point;
+        }
+
+        protected override void OnMouseDown(MouseButtonEventArgs eventArgs)
+        {
+            if (m_bDisposed)
+            {
+                return;
+            }
+
+            this.rjpeg = global::xtozf.rjnkc;
+            this.rjqhd(eventArgs);
+           
+            // The press is marked handled before the base handler runs, and before the interaction
+            // check, so it never bubbles past the chart.
+            eventArgs.Handled = true;
+           
+            this.Focus();
+
+            Action action = () => base.OnMouseDown(eventArgs);
+
+            if (!m_chartOptions.m_bAllowUserInteractionWithInteractionDevice)
+            {
+                action();
+                return;
+            }
+
+            // The raw press is kept even though the view gets the wrapped arguments.
+            this.rjpee = eventArgs;
+
+            var userInteractiveDeviceEventArgs = global::xtoyp.rjomg(eventArgs, this, UserInteractiveDeviceEventType.ButtonDown);
+
+            // With isButtonDown set, the press position goes to rjpec and rjped is left alone. The
+            // move comparison against rjpcu is therefore not disturbed by a press.
+            this.UpdateMousePosition(userInteractiveDeviceEventArgs, true);
+
+
+            // Capture is taken so the chart keeps receiving moves and the release after the
+            // pointer leaves it. The flag makes the move raised by the capture change count as
+            // handled.
+            if (!this.IsMouseCaptured)
+            {
+                this.m_bMouseCaptureChanging = true;
+                this.CaptureMouse();
+                this.m_bMouseCaptureChanging = false;
+            }
+
+            // Only a single click arms the click that OnMouseUp raises. With a double click
+            // (ClickCount 2) no click event follows the release.
+            rjpkv = eventArgs.ClickCount == 1;
+
+            this.DispatchInteractiveDeviceEvent(userInteractiveDeviceEventArgs);
+
+            action();
+        }
+
+        protected override void OnMouseUp(MouseButtonEventArgs eventArgs)
+        {
+            if (m_bDisposed)
+                return;
+            
+            this.rjpeg = xtozf.rjnkb;
+            
+            // First reset auto zooming thingies
+            if (this.m_viewXY.m_listXAxes != null)
+            {
+                foreach (AxisX axisX in this.m_viewXY.m_listXAxes)
+                {
+                    if (axisX.m_scalingContinuation != AxisXYBase.kerfk.rjmcw)
+                    {
+                        axisX.m_scalingContinuation = AxisXYBase.kerfk.rjmcw;
+                        axisX.rjvuv = AxisXYBase.kerfl.rjopa;
+                    }
+                }
+            }
+
+            if (this.m_viewXY.m_listYAxes != null)
+            {
+                foreach (AxisY axisY in this.m_viewXY.m_listYAxes)
+                {
+                    if (axisY.m_scalingContinuation != AxisXYBase.kerfk.rjmcw)
+                    {
+                        axisY.m_scalingContinuation = AxisXYBase.kerfk.rjmcw;
+                        axisY.rjvuv = AxisXYBase.kerfl.rjopa;
+                    }
+                }
+            }
+
+            this.rjpef = eventArgs;
+
+            UserInteractiveDeviceEventArgs userInteractiveDeviceEventArgs = global::xtoyp.rjomg(eventArgs, this, UserInteractiveDeviceEventType.ButtonUp);
+
+            // Capture is kept while rjrpp reports true for the release. Otherwise it is released,
+            // with the flag guarding the resulting move.
+            if (this.IsMouseCaptured && !userInteractiveDeviceEventArgs.rjrpp())
+            {
+                this.m_bMouseCaptureChanging = true;
+                this.ReleaseMouseCapture();
+                this.m_bMouseCaptureChanging = false;
+            }
+
+            Action action = () => base.OnMouseUp(eventArgs);
+
+            if (!m_chartOptions.m_bAllowUserInteractionWithInteractionDevice)
+            {
+                action();
+                return;
+            }
+
+            // The release position is stored only when interaction is on. The base handler runs
+            // before the click is raised.
+            this.UpdateMousePosition(userInteractiveDeviceEventArgs);
+
+            action();
+
+
+            // rjpkv comes from the matching press. Clearing it afterwards means one press and
+            // release produce at most one click.
+            if (this.rjpkv)
+            {
+                this.OnMouseLeftButtonClicked(this, eventArgs);
+
+                // Send the event to a library client if the user
+                // has not yet handled it
+                if (!eventArgs.Handled)
+                {
+                    this.rjppa(this.rjpib, new object[] { this, eventArgs });
+                }
+
+                this.rjpkv = false;
+            }
+
+            this.rjqhe(eventArgs);
+            eventArgs.Handled = true;
+
+            // The view gets the release after the click handling, so click logic sees the state
+            // from before the release is processed.
+            this.DispatchInteractiveDeviceEvent(userInteractiveDeviceEventArgs);
+
+            // Fires the context menu now
+            if (userInteractiveDeviceEventArgs.rjrpq(UserInteractiveDeviceButton.Secondary))
+            {
+                this.OpenContextMenu();
+            }
+
+            // A mouse-leave held back while the button was down is raised now, once, and the flag
+            // is cleared.
+            if (this.m_bFireMouseLeaveEvent)
+            {
+                this.rjpqx();
+                this.m_bFireMouseLeaveEvent = false;
+            }
+        }
+
+
+        private void OpenContextMenu()
+        {
+            // Without a ContextMenu nothing happens. PlacementTarget is set so the menu is placed
+            // relative to this chart.
+            if (base.ContextMenu != null)
+            {
+                base.ContextMenu.PlacementTarget = this;
+                base.ContextMenu.IsOpen = true;
+            }
+        }
+
+        private void OnMouseLeftButtonClicked(object sender, MouseButtonEventArgs eventArgs)
+        {
+            if (m_bDisposed)
+                return;
+
+            // Define the action to execute
+            Action action = () => PerformanceCounters.rjxpn();
+            UserInteractiveDeviceEventArgs userInteractiveDeviceEventArgs = null;
+
+            if (rjpds != null)
+            {
+                // A null rjpgn counts as status 0. The hit test below runs only when rjpds exists
+                // and the status is 2.
+                if ((this.rjpgn != null ? (int)this.rjpgn.Status : 0) == 2)
+                {
+                    userInteractiveDeviceEventArgs = global::xtoyp.rjomg(eventArgs, this, UserInteractiveDeviceEventType.ButtonClicked);
+
+                    if ((this.rjpdv).rjnoh((float)userInteractiveDeviceEventArgs.Position.X, (float)userInteractiveDeviceEventArgs.Position.Y))
+                    {
+                        // rjpdu selects which of two messages goes to rjpyx.
+                        if (rjpdu <= 5)
+                        {
+                            rjpyx(global::xtpes.rjwxm(58478));
+                        }
+                        else
+                        {
+                            rjpyx(global::xtpes.rjwxm(58558));
+                        }
+                    }
+                }
+            }
+
+            // Pass the mouse event to an interactive device
+            if (!m_chartOptions.m_bAllowUserInteractionWithInteractionDevice)
+            {
+                action();
+                return;
+            }
+
+            // rjpkw is set by OnMouseDoubleClick. The first click handled afterwards clears it and
+            // runs the action an extra time.
+            if (this.rjpkw)
+            {
+                this.rjpkw = false;
+                action();
+            }
+
+            // Arguments built for the hit test above are reused. They are created here only if
+            // that block did not run.
+            if (userInteractiveDeviceEventArgs == null)
+            {
+                userInteractiveDeviceEventArgs = global::xtoyp.rjomg(eventArgs, this, UserInteractiveDeviceEventType.ButtonClicked);
+            }
+
+            this.DispatchInteractiveDeviceEvent(userInteractiveDeviceEventArgs);
+            action();
+        }
+
+        /// <summary>
+        /// OnMouseDoubleClick OVERRIDE
+        /// </summary>
+        /// <param name="eventArgs"></param>
+        protected override void OnMouseDoubleClick(MouseButtonEventArgs eventArgs)
+        {
+            if (m_bDisposed)
+                return;
+
+            Action action = () => base.OnMouseDoubleClick(eventArgs);
+
+            // Pass the mouse event to an interactive device
+            if (!m_chartOptions.m_bAllowUserInteractionWithInteractionDevice)
+            {
+                action();
+                return;
+            }
+
+            // This marks that a double click happened, for the next OnMouseLeftButtonClicked.
+            this.rjpkw = true;
+
+            var userInteractiveDeviceEventArgs = global::xtoyp.rjomg(eventArgs, this, UserInteractiveDeviceEventType.ButtonDoubleClicked);
+
+            this.DispatchInteractiveDeviceEvent(userInteractiveDeviceEventArgs);
+            action();
+        }
+
+        internal Double2 UpdateMousePosition(UserInteractiveDeviceEventArgs eventArgs, bool isButtonDown = false) // Mouse pointer position relative to the chart
+        {
+            // Calculate in pixels, as flow might be RTL, thus needing mapping
+            double x;
+            if (base.FlowDirection == FlowDirection.RightToLeft)
+            {
+                x = (double)(this.rjpce) - eventArgs.Position.X;
+            }
+            else
+            {
+                x = eventArgs.Position.X;
+            }
+
+            if (isButtonDown)
+            {
+                this.rjpec = new Double2(x, eventArgs.Position.Y);
+            }
+            else
+            {
+                this.rjped = new Double2(x, eventArgs.Position.Y);
+            }
+
+            // The mapped point is returned in both cases. Only the field it is stored in depends
+            // on isButtonDown.
+            return new Double2(x, eventArgs.Position.Y);
+        }
+
+
+        #endregion
+
+        /// <summary>
+        /// A null timer is ignored. Otherwise the handler is removed and the caller's reference is
+        /// cleared, so a later call does nothing.
+        /// </summary>
+        private void StopTimer(ref DispatcherTimer timer, EventHandler handler)
+        {
+            if (timer != null)
+            {
+                timer.Stop();
+                timer.Tick -= handler;
+                timer = null;
+            }
+        }
+
+        /// <summary>
+        /// Unlike the DispatcherTimer overload, this one also disposes the timer.
+        /// </summary>
+        private void StopTimer(ref System.Timers.Timer timer, System.Timers.ElapsedEventHandler handler)
+        {
+            if (timer != null)
+            {
+                timer.Stop();
+                timer.Elapsed -= handler;
+
+                timer.Dispose();
+                timer = null;
+            }
+        }
+
+        private void DisposeRenderingEngines(bool dispose = true)
+        {
+            // rjper is set to rjqis even when dispose is false.
+            this.rjper = cgyyg.rjqis;
+            if (dispose)
+            {
+                // Both engines are copied to locals before the fields are cleared below, so their
+                // mwyhc handlers can still be removed and the engines disposed.
+                IRenderingEngine renderingEngine = this.m_rd;
+                IRenderingEngine orgEngine = this.m_OrgEngine;
+                // When an original engine exists, draw data is freed against the current engine
+                // first. m_rd is then switched to the original engine so the full free below runs
+                // against it.
+                if (this.m_OrgEngine != null)
+                {
+                    this.FreeDrawData(false);
+                    this.rjpoy(global::xtozc.rjonv);
+                    this.m_rd = this.m_OrgEngine;
+                }
+                this.rjpoy(global::xtozc.rjonv);
+                this.FreeDrawData(true);
+                global::xtozs.rjorp(ref this.rjpiz);
+                global::xtozs.rjorp(ref this.rjpja);
+                global::xtozs.rjorp(ref this.rjpbp);
+                global::xtozs.rjorp(ref this.rjpik);
+                this.rjpft = null;
+                this.m_rd = (this.m_OrgEngine = null);
+                if (this.rjpkp != null)
+                {
+                    this.rjpkp.Source = null;
+                }
+                if (this.m_reGDI != null)
+                {
+                    this.m_reGDI.Dispose();
+                }
+                if (renderingEngine != null)
+                {
+                    renderingEngine.mwyhc -= this.rjpme;
+                    renderingEngine.Dispose();
+                }
+                if (orgEngine != null)
+                {
+                    orgEngine.mwyhc -= this.rjpme;
+                    orgEngine.Dispose();
+                }
+            }
+            // This runs whether or not dispose is set. With dispose false, every reference is
+            // dropped without disposing, and rjpfo is reset to -1.
+            this.rjpfo = -1;
+            this.rjpft = null;
+            this.m_OrgEngine = null;
+            this.m_reGDI = null;
+            this.m_rd = null;
+            this.rjpiz = null;
+            this.rjpja = null;
+            this.rjpbp = null;
+            this.rjpik = null;
+            this.rjpfs = null;
+        }
+
+        /// <summary>
+        /// When disposing is false, the four lists are only released and their items are not
+        /// disposed.
+        /// </summary>
+        internal void DisposeTextResources(bool disposing)
+        {
+            if (disposing)
+            {
+                if (this.rjpir != null)
+                {
+                    // Null entries are skipped. Each item's three references are cleared after
+                    // Dispose.
+                    foreach (global::xtovi item in this.rjpir)
+                    {
+                        if (item != null)
+                        {
+                            item.Dispose();
+                            item.rjnbb = (null);
+                            item.rjnox = (null);
+                            item.rjnoy = (null);
+                        }
+                    }
+                    this.rjpir.Clear();
+                }
+                if (this.rjpiu != null)
+                {
+                    IList<TextShadow> list = this.rjpiu;
+                    foreach (TextShadow textShadow in list ?? global::xtpat<TextShadow>.Value)
+                    {
+                        textShadow.Dispose();
+                    }
+                }
+                if (this.rjpiu != null)
+                {
+                    this.rjpiu.Clear();
+                }
+                global::xtozs.rjnck(this.rjpiw);
+                if (this.rjpix != null)
+                {
+                    IList<ElvaRo.WPF.Charting.Maps.MapItemTitle> list2 = this.rjpix;
+                    foreach (ElvaRo.WPF.Charting.Maps.MapItemTitle mapItemTitle in list2 ?? global::xtpat<ElvaRo.WPF.Charting.Maps.MapItemTitle>.Value)
+                    {
+                        mapItemTitle.Dispose();
+                    }
+                }
+                if (this.rjpix != null)
+                {
+                    this.rjpix.Clear();
+                }
+            }
+            this.rjpir = null;
+            this.rjpiu = null;
+            this.rjpiw = null;
+            this.rjpix = null;
+        }
+
+        /// <summary>
+        /// The chart is disposed when its dispatcher shuts down, because it may never be disposed
+        /// explicitly.
+        /// </summary>
+        private void OnDispatcherShutdownStarted(object sender, EventArgs e)
+        {
+            this.Dispose();
+        }
+
+        public void Dispose()
+        {
+            // Finalization is suppressed before disposing, so an exception thrown in Dispose(true)
+            // cannot lead to a second run from the finalizer.
+            GC.SuppressFinalize(this);
+            this.Dispose(true);
+        }
+
+        private void Dispose(bool disposing)
+        {
+            // m_bDisposing is set first so that HandleSizeChange and OnResizeTimerTick return
+            // early while teardown runs.
+            this.m_bDisposing = true;
+            if (disposing)
+            {
+                this.DataContext = null;
+                base.Loaded -= this.rjqhg;
+                base.KeyDown -= this.rjpqo;
+                base.KeyUp -= this.rjpqq;
+                this.LayoutTransform = Transform.Identity;
+                this.RenderTransform = Transform.Identity;
+                this.Dispatcher.ShutdownStarted -= this.OnDispatcherShutdownStarted;
+                base.Initialized -= this.rjqhm;
+                base.MouseWheel -= this.rjpqu;
+                base.MouseEnter -= this.rjpqy;
+                base.MouseLeave -= this.rjpqw;
+
+                base.PreviewKeyDown -= rjqhj;
+
+                // rjpga is incremented on every disposing call, including repeated ones.
+                LanneRen.rjpga++;
+            }
+            this.rjpkx = null;
+            this.rjpdr = RectangleRD.Empty;
+            this.rjpre(disposing);
+            // The m_bDisposed check makes rjpgc drop only once per instance, even if Dispose is
+            // called more than once.
+            if (!this.m_bDisposed)
+            {
+                LanneRen.rjplm(--LanneRen.rjpgc, disposing);
+            }
+            this.m_bDisposed = true;
+        }
+
+        private void HandleSizeChange(double width, double height)
+        {
+            if (this.m_bDisposing)
+            {
+                return;
+            }
+            // With m_bUpdateOnResize set, the size is applied at once. Otherwise it is deferred to
+            // the resize timer.
+            if (this.m_renderOptions != null && this.m_renderOptions.m_bUpdateOnResize)
+            {
+                DpiHelper.rjqzm();
+                this.FreeDrawData(false);
+                this.ApplySize(width, height, true);
+                // The repaint and invalidate happen only when rjper is rjqit or rjqiu. In any
+                // other state, the size is applied and nothing is redrawn.
+                if (this.rjper == LanneRen.cgyyg.rjqit || this.rjper == LanneRen.cgyyg.rjqiu)
+                {
+                    this.rjpnb();
+                    base.InvalidateVisual();
+                    return;
+                }
+            }
+            else
+            {
+                // rjpel is also locked by OnResizeTimerTick, so the flags rjpdb and rjpek are
+                // changed consistently between the resize path and the timer.
+                lock (this.rjpel)
+                {
+                    if (this.rjpdb)
+                    {
+                        this.rjpdb = false;
+                        this.rjoku();
+                    }
+                    // rjqip is left as it is. Any other state becomes rjqiq while a resize is
+                    // pending.
+                    if (this.rjpek != LanneRen.cgyyf.rjqip)
+                    {
+                        this.rjpek = LanneRen.cgyyf.rjqiq;
+                    }
+                }
+
+                // The pending size is kept for ApplySize() and cleared when the timer fires.
+                this.rjpdr = new RectangleRD(0f, 0f, (float)width, (float)height);
+                if (this.rjpdd == null)
+                {
+                    this.rjpdd = new DispatcherTimer();
+                    this.rjpdd.Tick += this.OnResizeTimerTick;
+                }
+                // Stopping and starting again restarts the interval. A stream of resizes is
+                // applied once, after no resize has happened for a full interval.
+                this.rjpdd.Stop();
+                if (this.m_renderOptions != null)
+                {
+                    // The interval is in milliseconds. It is 1000 when no render options exist.
+                    this.rjpdd.Interval = new TimeSpan(0, 0, 0, 0, this.m_renderOptions.m_iUpdateOnResizeTimeInterval);
+                }
+                else
+                {
+                    this.rjpdd.Interval = new TimeSpan(0, 0, 0, 0, 1000);
+                }
+                this.rjpdd.Start();
+            }
+        }
+
+        private void OnResizeTimerTick(object sender, EventArgs e)
+        {
+            if (this.m_bDisposing)
+            {
+                return;
+            }
+            // Stopping here makes the timer fire once per burst of resizes.
+            this.rjpdd.Stop();
+            this.FreeDrawData(false);
+            this.rjpdb = true;
+            lock (this.rjpel)
+            {
+                this.rjpfv--;
+                // Both pending states, rjqiq and rjqip, become rjqio under the lock.
+                if (this.rjpek == LanneRen.cgyyf.rjqiq || this.rjpek == LanneRen.cgyyf.rjqip)
+                {
+                    this.rjpek = LanneRen.cgyyf.rjqio;
+                }
+            }
+            // This test runs outside the lock. Size is applied and the chart repainted only when
+            // the state is rjqin.
+            if (this.rjpek == LanneRen.cgyyf.rjqin)
+            {
+                this.ApplySize(base.ActualWidth, base.ActualHeight, true);
+                this.FullRepaint();
+            }
+
+            // The pending size is cleared even when no repaint happened.
+            this.rjpdr = RectangleRD.Empty;
+        }
+
+        internal void ApplySize()
+        {
+            RectangleRD rectangleRD = this.rjpdr;
+            this.ApplySize((double)rectangleRD.Width, (double)rectangleRD.Height, true);
+        }
+
+        internal bool ApplySize(double width, double height, bool convertToPixels = true)
+        {
+            if (this.m_bDisposed)
+            {
+                // Applying a size after disposal throws, instead of touching released engines.
+                throw new ChartException(this, MessageType.DisposedObjectAction, global::xtpes.rjwxm(58505), true);
+            }
+            this.rjpno();
+            // A true result means the size was unchanged with no conversion. rjqhl runs and the
+            // method returns true without the rest.
+            if (this.UpdateStoredSize(width, height, convertToPixels))
+            {
+                this.rjqhl();
+                return true;
+            }
+            // Width and height are converted with different flags to DipToPx, so each uses its own
+            // axis.
+            if (convertToPixels)
+            {
+                double num = DpiHelper.DipToPx(width, false);
+                height = DpiHelper.DipToPx(height, true);
+                width = num;
+            }
+            // The cast truncates. For example, 100.7 px is stored as 100.
+            this.rjpcf = (int)width;
+            this.rjpcg = (int)height;
+            bool result = false;
+
+            if (!this.rjpep || this.rjpbf || this.rjpfa)
+            {
+                if (this.rjpfa && !result)
+                {
+                    this.rjpmy();
+                    result = true;
+                }
+            }
+            return result;
+        }
+
+        private bool UpdateStoredSize(double width, double height, bool convertToPixels)
+        {
+            // An unchanged size is detected only without conversion. With conversion, the size is
+            // always stored again and recomputed.
+            if (!convertToPixels && (this.rjpcl == width && this.rjpcm == height))
+            {
+                return true;
+            }
+            this.rjpcl = width;
+            this.rjpcm = height;
+            if (convertToPixels)
+            {
+                double num = DpiHelper.DipToPx(width, false);
+                height = DpiHelper.DipToPx(height, true);
+                width = num;
+            }
+            this.rjpcf = (int)width;
+            this.rjpcg = (int)height;
+            // rjpbh is only ever set here, never cleared. It turns true when the new pixel size
+            // differs from the size last used by ResizeRenderingEngines.
+            this.rjpbh |= (this.rjpce != this.rjpcf || this.rjpcd != this.rjpcg);
+            return false;
+        }
+
+        internal bool ResizeRenderingEngines(int width, int height)
+        {
+            this.rjpbg = true;
+            this.FreeDrawData(false);
+            // The new size is stored before the disposing check, so a later call sees it even when
+            // no rebuild happens.
+            this.rjpce = width;
+            this.rjpcd = height;
+            this.rjqhl();
+            if (this.m_bDisposing || this.rjpeu)
+            {
+                return false;
+            }
+            bool result = false;
+            // A zero width or height skips every engine rebuild. rjpbh then ends false.
+            if (width != 0 && height != 0)
+            {
+                this.rjqbw();
+                global::xtozs.rjorp(ref this.rjpja);
+                global::xtozs.rjorp(ref this.rjpiz);
+                global::xtoyp.rjokw(this, ref this.rjpda);
+                if (this.m_rd != null)
+                {
+                    this.rjpoy(global::xtozc.rjoob);
+                    try
+                    {
+                        // If rjwzo fails, the engines are disposed and rjpeq is set, but result
+                        // stays false.
+                        if (!this.m_rd.rjwzo(width, height, this.rjpet))
+                        {
+                            this.DisposeRenderingEngines(true);
+                            this.rjpeq = true;
+                        }
+                        else
+                        {
+                            if (m_rd != null)
+                                this.m_rd.rjxcw(true);
+
+                            rjpno();
+                        }
+                    }
+                    catch (SharpDX.SharpDXException exSharpDX)
+                    {
+                        // E_OUTOFMEMORY
+                        if (exSharpDX.ResultCode == new SharpDX.Result(unchecked((int)0x8007000E)))
+                        {
+                            this.rjprt(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, exSharpDX.Source, exSharpDX.Message, exSharpDX.StackTrace, false, exSharpDX);
+                        }
+
+                        this.DisposeRenderingEngines(true);
+                        this.rjpoz();
+                        result = true;
+                    }
+                    catch
+                    {
+                        this.DisposeRenderingEngines(true);
+                        this.rjpoz();
+                        result = true;
+                    }
+                }
+
+                if (this.m_reGDI != null)
+                {
+                    // The GDI engine is resized even after the main engine failed or was disposed.
+                    this.m_reGDI.rjwzo(width, height, this.rjpet);
+                }
+
+                this.rjpmt();
+
+                if (this.m_viewXY != null)
+                {
+                    this.rjpbi = true;
+                    this.m_viewXY.rjoob();
+                }
+
+                this.NotifyActiveViewResized();
+            }
+            // This overwrites the true set by NotifyActiveViewResized with the failure state.
+            this.rjpbh = result;
+            // This is true only when nothing threw and rjper is rjqit.
+            return !result && this.rjper == LanneRen.cgyyg.rjqit;
+        }
+
+        private void NotifyActiveViewResized()
+        {
+            this.rjpbh = true;
+            if (this.rjpbe != null)
+            {
+                this.rjpbe.rjrsr(this.rjpcf, this.rjpcg);
+            }
+        }
+
+        private void DrawBackgroundRectangle(int width, int height)
+        {
+            RectangleRD rectanglRD = new RectangleRD(0f, 0f, (float)width, (float)height);
+            // Nothing is drawn without an engine, or outside the two states rjqit and rjqiu.
+            if (this.m_rd != null && (this.rjper == LanneRen.cgyyg.rjqit || this.rjper == LanneRen.cgyyg.rjqiu))
+            {
+                this.m_rd.rjoei(rectanglRD, 0d, ColorRD.White, ColorRD.White, ref this.rjpiz);
+            }
+        }
+
+        internal void FreeDrawData(bool freeAll = false)
+        {
+            if (this.rjpdj != null)
+            {
+                ((IDDContainer)this.rjpdj).FreeDrawData();
+            }
+            if (this.rjpdh != null)
+            {
+                ((IDDContainer)this.rjpdh).FreeDrawData();
+            }
+            if (this.rjpdg != null)
+            {
+                ((IDDContainer)this.rjpdg).FreeDrawData();
+            }
+            if (this.rjpdi != null)
+            {
+                ((IDDContainer)this.rjpdi).FreeDrawData();
+            }
+            if (this.rjpds != null)
+            {
+                ((IDDContainer)this.rjpds).FreeDrawData();
+            }
+            if (this.m_view3D != null)
+            {
+                // freeAll selects rjonv. Otherwise rjxog is used for every view.
+                this.m_view3D.rjqzw(freeAll ? xtozc.rjonv : xtozc.rjxog);
+            }
+            if (this.m_viewXY != null)
+            {
+                this.m_viewXY.rjqzw(freeAll ? xtozc.rjonv : xtozc.rjxog);
+                this.m_viewXY.rjsil();
+                this.m_viewXY.rjxku();
+                this.m_viewXY.rjxkv();
+                this.m_viewXY.rjpow();
+                this.m_viewXY.rjssk();
+                if (this.m_viewXY.m_map != null)
+                {
+                    this.m_viewXY.m_map.rjqzw(true);
+                }
+                this.rjpiq = true;
+                if (this.m_viewXY.rjsfc != null)
+                {
+                    IList<PersistentSeriesRenderingLayerBase> list = this.m_viewXY.rjsfc;
+                    foreach (PersistentSeriesRenderingLayerBase persistentSeriesRenderingLayerBase in list ?? global::xtpat<PersistentSeriesRenderingLayerBase>.Value)
+                    {
+                        persistentSeriesRenderingLayerBase.rjxla();
+                    }
+                }
+            }
+            if (this.m_viewPolar != null)
+            {
+                ((ViewRoundBase)this.m_viewPolar).rjqzw(freeAll ? xtozc.rjonv : xtozc.rjxog);
+                this.m_viewPolar.rjxku();
+                this.m_viewPolar.rjxkv();
+            }
+            if (this.m_viewSmith != null)
+            {
+                this.m_viewSmith.rjqzw(freeAll ? xtozc.rjonv : xtozc.rjxog);
+                this.m_viewSmith.rjxku();
+                this.m_viewSmith.rjxkv();
+            }
+            if (m_viewPie3D != null)
+            {
+                this.m_viewPie3D.rjqzw(freeAll ? xtozc.rjonv : xtozc.rjxog);
+                this.m_viewPie3D.rjxku();
+                this.m_viewPie3D.rjxkv();
+            }
+            this.rjpox();
+            this.rjprx();
+            this.rjpry();
+            this.rjpmt();
+            if (this.m_title != null)
+            {
+                this.m_title.FreeDrawData();
+            }
+            // This runs only when rjpda is zero or more.
+            if (0 <= this.rjpda)
+            {
+                global::xtoyp.rjokw(this, ref this.rjpda);
+            }
+            // These three resources are kept on a partial free and released only when freeAll is
+            // set.
+            if (freeAll)
+            {
+                global::xtozs.rjorp(ref this.rjpja);
+                global::xtozs.rjorp(ref this.rjpiz);
+                global::xtozs.rjorp(ref this.rjpbp);
+            }
+            global::xtozs.rjnck(this.rjpiw);
+            if (this.rjpdg != null && this.rjpdg.rjurz != null && this.rjpdg.rjurz.m_fill != null)
+            {
+                this.rjpdg.rjurz.m_fill.rjqzw();
+            }
+            if (this.rjpjj != null)
+            {
+                // The partial free here uses rjxoh, not the rjxog passed to the views.
+                this.rjpjj.FreeDrawData(freeAll ? global::xtozc.rjonv : global::xtozc.rjxoh);
+            }
+            // This extra step runs only when the engine reports FeatureNumberViewPie3D.
+            if (this.m_rd != null && this.m_rd.rjwyn() == FeatureNumberViewPie3D)
+            {
+                (this.m_rd as global::xtosr).rjmtq();
+            }
+        }
+
+        public void FullRepaint()
+        {
+            double actualWidth = base.ActualWidth;
+            double actualHeight = base.ActualHeight;
+            // The current actual size is applied before the views are reset. The full free then
+            // drops every cached resource, including those kept by resize frees.
+            this.rjpnn(actualWidth, actualHeight);
+            if (this.m_viewXY != null)
+            {
+                this.m_viewXY.rjsis();
+            }
+            this.FreeDrawData(true);
+            this.rjpmt();
+            this.rjpmy();
+        }
+    }
+}

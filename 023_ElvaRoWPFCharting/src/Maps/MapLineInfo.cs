@@ -1,0 +1,26 @@
+using ElvaRo.WPF.Charting;
+using ElvaRo.WPF.Charting.Maps;
+using ElvaRo.WPF.Charting.Views._3D;
+using System.Windows;
+using System.Windows.Controls;
+using ElvaRo.WPF.Charting.Views._2D;
+using System.Windows.Media.Animation;
+using System.Xml;
+
+namespace ElvaRo.WPF.Charting.Maps
+{
+    class MapLineInfo : MapElementInfo
+    {
+        internal int m_iColor = -1;
+        public MapLineInfo()
+        {
+        }
+        internal void Read(XmlReader reader)
+        {
+            m_iColor = ReadInt(reader, ResourceStrings.Get(62787));
+            m_iId = ReadInt(reader, ResourceStrings.Get(62813));
+            ReadChildren(reader);
+            reader.Close();
+        }
+    }
+}

@@ -1,0 +1,167 @@
+using System;
+using System.Linq;
+using System.Windows;
+using System.ComponentModel;
+using System.Globalization;
+using ElvaRo.WPF.Charting.TypeConverters;
+
+using System;
+using System.Linq;
+using System.ComponentModel;
+using System.Globalization;
+using System.Reflection;
+
+using ElvaRo.WPF.Charting;
+
+namespace ElvaRo.WPF.Charting.TypeConverters
+{
+  /// <summary>
+  /// Converts WpfFont to and from text of the form "family; BOLD; ITALIC; size", where the size is
+  /// written with the invariant culture.
+  /// </summary>
+  class WpfFontConverter : TypeConverter
+  {
+    public override PropertyDescriptorCollection GetProperties(ITypeDescriptorContext context, object value, Attribute[] attributes)
+    {
+      // Passing an empty name list sorts the properties alphabetically, so a property grid shows
+      // them in a stable order.
+      return TypeDescriptor.GetProperties(value.GetType(), attributes).Sort(new string[0]);
+    }
+
+    public override bool GetPropertiesSupported(ITypeDescriptorContext context)
+    {
+      return true;
+    }
+
+    public bool CanConvertToType(Type destinationType)
+    {
+      if ((destinationType == typeof(ElvaRo.WPF.Charting.WpfFont)) ||
+        (destinationType == typeof(string)))
+      {
+        return true;
+      }
+      return base.CanConvertTo(destinationType);
+    }
+
+    public override bool CanConvertTo(ITypeDescriptorContext context, Type destinationType)
+    {
+      return CanConvertToType(destinationType);
+    }
+
+    public bool CanConvertFromType(Type sourceType)
+    {
+      if ((sourceType == typeof(ElvaRo.WPF.Charting.WpfFont)) ||
+        (sourceType == typeof(string)))
+      {
+        return true;
+      }
+      return base.CanConvertFrom(sourceType);
+    }
+
+    public override bool CanConvertFrom(ITypeDescriptorContext context, Type sourceType)
+    {
+      return CanConvertFromType(sourceType);
+    }
+
+    public object ConvertToType(object value, Type destinationType)
+    {
+      if ((value is ElvaRo.WPF.Charting.WpfFont) && (destinationType == typeof(string)))
+      {
+        return (value as ElvaRo.WPF.Charting.WpfFont).ToString();
+      }
+      if ((value is string) && (destinationType == typeof(ElvaRo.WPF.Charting.WpfFont)))
+      {
+        // This path always parses with the invariant culture, unlike ConvertFrom, which uses the
+        // caller's culture.
+        return ParseFont((value as string), System.Globalization.CultureInfo.InvariantCulture);
+      }
+      return base.ConvertTo(value, destinationType);
+    }
+
+    public override object ConvertTo(ITypeDescriptorContext context, CultureInfo culture, object value, Type destinationType)
+    {
+      if ((value is ElvaRo.WPF.Charting.WpfFont) && (destinationType == typeof(string)))
+      {
+        ElvaRo.WPF.Charting.WpfFont wpffont = value as ElvaRo.WPF.Charting.WpfFont;
+        // Bold is read through its property but italic and size through fields, and the size uses
+        // the invariant culture so the text parses back with ParseFont under any culture.
+        return wpffont.m_ffWpfFontFamily.ToString() + (wpffont.Bold ? "; BOLD" : "") + (wpffont.m_bItalic ? "; ITALIC" : "") + "; " + wpffont.wgitp.ToString(CultureInfo.InvariantCulture);
+      }
+      if ((value is string) && (destinationType == typeof(ElvaRo.WPF.Charting.WpfFont)))
+      {
+        return ParseFont((value as string), System.Globalization.CultureInfo.InvariantCulture);
+      }
+      return base.ConvertTo(context, culture, value, destinationType);
+    }
+
+    public object ConvertFromObject(object value)
+    {
+      if (value is string)
+      {
+        return ParseFont((value as string), System.Globalization.CultureInfo.InvariantCulture);
+      }
+      return base.ConvertFrom(value);
+    }
+
+    public override object ConvertFrom(ITypeDescriptorContext context, CultureInfo culture, object value)
+    {
+      if (value is string)
+      {
+        // The caller's culture reaches FontSizeConverter, so a size written by ConvertTo with a
+        // '.' decimal may read differently under a culture that uses ','.
+        return ParseFont((value as string), culture);
+      }
+      return base.ConvertFrom(context, culture, value);
+    }
+
+    /// <summary>
+    /// The first ';' part is always the family, even if it holds digits. Any later part holding a
+    /// digit is the size, and the last such part wins. For "Arial; BOLD; 14", the family is
+    /// "Arial", bold is set and the size is 14.
+    /// </summary>
+    private static object ParseFont(string text, CultureInfo culture)
+    {
+      string[] array = text.Split(new char[]
+      {
+        ';'
+      });
+      if (1 < array.Length)
+      {
+        int num = array.Length;
+        bool flag = false;
+        bool flag2 = false;
+        string sizeText = null;
+        for (int i = 1; i < num; i++)
+        {
+          string text2 = array[i].Trim();
+          if (text2.Contains('0') || text2.Contains('1') || text2.Contains('2') ||
+            text2.Contains('3') || text2.Contains('4') || text2.Contains('5') ||
+            text2.Contains('6') || text2.Contains('7') || text2.Contains('8') ||
+            text2.Contains('9'))
+            sizeText = text2;
+          else if (2 <= text2.Length)
+          {
+            // Only the first two letters are checked, so "BOLD", "bo" and "Bogus" all set bold. A
+            // one-letter part is skipped without error.
+            string prefix = text2.Substring(0, 2);
+            if (prefix.Equals("IT", StringComparison.InvariantCultureIgnoreCase))
+              flag2 = true;
+            else if (prefix.Equals("BO", StringComparison.InvariantCultureIgnoreCase))
+              flag = true;
+            else
+              throw new NotSupportedException("unknown wpf font options: " + prefix + "; only 'ITALIC' and 'BOLD' options are currently supported.");
+          }
+        }
+        // Without a size part the size stays 12. The raw size text is also passed on, or null when
+        // there is none.
+        double num2 = 12.0;
+        if (sizeText != null)
+          num2 = (double)new FontSizeConverter().ConvertFrom(null, culture, sizeText);
+        // The constructor takes italic before bold, which is the reverse of the text order.
+        return new ElvaRo.WPF.Charting.WpfFont(array[0], num2, sizeText, flag2, flag);
+      }
+      else
+        return new ElvaRo.WPF.Charting.WpfFont(text);
+    }
+  }
+}

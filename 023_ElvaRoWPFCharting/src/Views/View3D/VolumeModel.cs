@@ -1,0 +1,1232 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.IO;
+using System.Linq;
+using System.Windows.Media.Imaging;
+using ElvaRo.RenderingDefinitions;
+using ElvaRo.WPF.Charting.Axes;
+using ElvaRo.WPF.Charting.TypeConverters;
+
+using SharpDX;
+using SharpDX.Mathematics.Interop;
+using Matrix = SharpDX.Matrix;
+using Vector3 = SharpDX.Vector3;
+
+namespace ElvaRo.WPF.Charting.Views.View3D
+{
+    /// <summary>
+    /// Volume model.
+    /// </summary>
+    [Serializable]
+    [TypeConverter(typeof(GeneralTypeConverter))]
+    [Description("Volume model.")]
+    public class VolumeModel : TransparencyRenderItem
+    {
+        internal SizeDoubleXYZ m_size;
+        internal PointDoubleXYZ m_rotation;
+        internal PointDoubleXYZ m_position;
+        internal Axis3DBinding m_xAxisBinding;
+        internal Axis3DBinding m_yAxisBinding;
+        internal Axis3DBinding m_zAxisBinding;
+
+        internal PointRGB m_brightness;
+        internal PointRGB m_darkness;
+
+        internal bool m_ClipColorRange;
+
+        internal RangeXYZ m_sliceRange;
+        internal RangeRGB m_threshold;
+
+        internal RangeRGB m_ColorRangeToClip;
+
+        internal SamplingRateOptions m_samplingRateOptions;
+
+        internal byte[] m_imgData;
+        [NonSerialized] internal BitmapFrame[] m_img;
+
+        internal int m_width;
+        internal int m_height;
+
+        internal int m_amountOfSlices;
+
+        internal float m_opacity;
+        internal float m_smoothness;
+        internal int m_emptySpaceSkipping;
+
+        internal bool m_imgOutOfDate = true;
+        internal RayFunction m_rayFunction = RayFunction.Isosurface;
+
+        [NonSerialized] internal bool m_voluneModelOptionsChanged = true;
+
+        [NonSerialized] private Ray m_ptRay;
+        [NonSerialized] internal Axis3DBase m_xAxis;
+        [NonSerialized] internal Axis3DBase m_yAxis;
+        [NonSerialized] internal Axis3DBase m_zAxis;
+        [NonSerialized] internal VolumeModelObject m_vmImage;
+        [NonSerialized] internal Matrix m_matReal;
+
+        /// <summary>
+        /// Assigning null replaces the size with the default 100×100×100 instead of leaving it
+        /// null, so Size is non-null after any assignment. Rotation and position work the same way
+        /// with their own defaults.
+        /// </summary>
+        private void SetSize(SizeDoubleXYZ sizeDoubleXyz)
+        {
+            m_size = sizeDoubleXyz;
+            if (m_size != null)
+            {
+                m_size.Update(this);
+            }
+            else
+            {
+                Size_set();
+            }
+            OnPropertyChanged(this, this, 0, "");
+        }
+
+        private void SetRotation(PointDoubleXYZ pointDoubleXyz)
+        {
+            m_rotation = pointDoubleXyz;
+            if (m_rotation != null)
+            {
+                m_rotation.Update(this);
+            }
+            else
+            {
+                m_rotation_set();
+            }
+            OnPropertyChanged(this, this, 0, "");
+        }
+
+        private void SetPosition(PointDoubleXYZ value)
+        {
+            m_position = value;
+            if (m_position != null)
+            {
+                m_position.Update(this);
+            }
+            else
+            {
+                m_position_set();
+            }
+            OnPropertyChanged(this, this, 0, "");
+        }
+
+        /// <summary>
+        /// View3D members are read without a null check, so the model must already have a View3D
+        /// owner before an axis binding is set.
+        /// </summary>
+        private void SetXAxisBinding(Axis3DBinding value)
+        {
+            m_xAxisBinding = value;
+            View3D view = Owner as View3D;
+            if (m_xAxisBinding == Axis3DBinding.Primary)
+            {
+                m_xAxis = view.m_XAxisPrimary3D;
+            }
+            else
+            {
+                m_xAxis = view.m_XAxisSecondary3D;
+            }
+            // The property code differs between the axes (96 for X and Z, 4192 for Y); the base
+            // change handler receives it as is.
+            OnPropertyChanged(this, this, 96, "");
+        }
+
+        private void SetYAxisBinding(Axis3DBinding value)
+        {
+            m_yAxisBinding = value;
+            View3D view = Owner as View3D;
+            if (m_yAxisBinding == Axis3DBinding.Primary)
+            {
+                m_yAxis = view.m_YAxisPrimary3D;
+            }
+            else
+            {
+                m_yAxis = view.m_YAxisSecondary3D;
+            }
+            OnPropertyChanged(this, this, 4192, "");
+        }
+
+        private void SetZAxisBinding(Axis3DBinding value)
+        {
+            m_zAxisBinding = value;
+            View3D view = Owner as View3D;
+            if (m_zAxisBinding == Axis3DBinding.Primary)
+            {
+                m_zAxis = view.m_ZAxisPrimary3D;
+            }
+            else
+            {
+                m_zAxis = view.m_ZAxisSecondary3D;
+            }
+            OnPropertyChanged(this, this, 96, "");
+        }
+
+        private int GetSlicesPerRow(int width, int height, int imgCound)
+        {
+            // Slices are laid out in a square-ish grid, so the row count is the ceiling of the
+            // square root. Example: 10 slices give ceil(3.16) = 4 per row, and with 300×200 slices
+            // the row spans 4 × 300 = 1200 pixels.
+            int slicesPerRow = (int) Math.Ceiling(Math.Sqrt(imgCound));
+            var largest = width > height ? width : height;
+            // Returns 0 when one grid row would not fit under the renderer's maximum texture
+            // dimension, so callers must treat 0 as "does not fit" rather than a row count.
+            if (slicesPerRow * largest < Chart.m_rd.GetMaximumDimensions())
+            {
+                return slicesPerRow;
+            }
+            return 0;
+        }
+
+        public VolumeModel()
+        {
+            
+        }
+
+        /// <summary>
+        /// Constructor for 2D usage
+        /// <param name="chart">The parent LightningChart object</param>
+        /// </summary>
+        public VolumeModel(LightningChart chart)
+        {
+            Chart = chart;
+            Construct();
+        }
+
+        /// <summary>
+        /// Constructor for 2D usage
+        /// <param name="chart">The parent LightningChart object</param>
+        /// <param name="folderPath">The folder path to read the volume data from</param>
+        /// </summary>
+        public VolumeModel(LightningChart chart, string folderPath)
+        {
+            Chart = chart;
+            Construct();
+            LoadFromSlices(folderPath);
+        }
+
+        public VolumeModel(string folderPath)
+        {
+            Construct();
+            LoadFromSlices(folderPath);
+        }
+
+        public VolumeModel(string filePath, int AmountOfSlices)
+        {
+            Construct();
+            LoadFromSliceMap(filePath, AmountOfSlices);
+        }
+
+        /// <summary>
+        /// Constructor for 2D usage
+        /// <param name="chart">The parent LightningChart object</param>
+        /// <param name="filePath">Path to file containing slice map</param>
+        /// <param name="amountOfSlices">Amount of slices in the slice map</param>
+        /// </summary>
+        public VolumeModel(LightningChart chart, string filePath, int amountOfSlices)
+        {
+            Chart = chart;
+            Construct();
+            LoadFromSliceMap(filePath, amountOfSlices);
+        }
+
+        /// <param name="chart">The parent LightningChart object</param>
+        /// <param name="imgs">Bitmap frames containing data that will be displayed</param>
+        public VolumeModel(LightningChart chart, BitmapFrame[] imgs)
+        {
+            Chart = chart;
+            Construct();
+            LoadFromSlices(imgs);
+        }
+
+        /// <summary>
+        /// <param name="chart">The parent LightningChart object</param>
+        /// <param name="img">Bitmap frame containing data that will be displayed</param>
+        /// <param name="amountOfSlices">Amount of slices model contains</param>
+        /// </summary>
+        public VolumeModel(LightningChart chart, BitmapFrame img, int amountOfSlices)
+        {
+            Chart = chart;
+            Construct();
+            LoadFromSliceMap(img, amountOfSlices);
+        }
+
+        /// <summary>
+        /// <param name="chart">The parent LightningChart object</param>
+        /// <param name="data">Data bytes that will be displayed</param>
+        /// <param name="width">Width of image data</param>
+        /// <param name="height">Height of image data</param>
+        /// <param name="slicesAmount">Amount of slice the model contains</param>
+        /// </summary>
+        public VolumeModel(LightningChart chart, byte[] data, int width, int height, int slicesAmount)
+        {
+            Chart = chart;
+            Construct();
+            LoadFromBytes(data, width, height, slicesAmount);
+        }
+
+        /// <summary>
+        /// <param name="img">Bitmap image containing all slices</param>
+        /// <param name="AmountOfSlices">Amount of slices image contains</param>
+        /// </summary>
+        public void LoadFromSliceMap(BitmapFrame img, int AmountOfSlices)
+        {
+            if (img != null)
+            {
+                var convertedImg = ChartTools.BitmapFrameTo32BGRA(img);
+                byte[] data = new byte[convertedImg.PixelWidth * convertedImg.PixelHeight * 4];
+                convertedImg.CopyPixels(data, convertedImg.PixelWidth * 4, 0);
+                LoadFromBytes(data, convertedImg.PixelWidth, convertedImg.PixelHeight, AmountOfSlices);
+            }
+        }
+
+        /// <summary>
+        /// Load volume model from raw bytes
+        /// </summary>
+        /// <param name="data">Data bytes that will be displayed</param>
+        /// <param name="width">Width of each slice</param>
+        /// <param name="height">Height of each slice</param>
+        /// <param name="slicesAmount">Amount of slice the model contains</param>
+        public void LoadFromBytes(byte[] data, int width, int height, int slicesAmount)
+        {
+            // Raw data must be exactly 4 bytes per pixel over one width × height image;
+            // slicesAmount is stored but not checked against it. Example: a 512×256 slice map
+            // needs 512 × 256 × 4 = 524288 bytes. A null array takes the same ArgumentException
+            // path as a size mismatch.
+            if (data != null && data.Length == width * height * 4)
+            {
+                m_imgData = data;
+                m_width = width;
+                m_height = height;
+                m_amountOfSlices = slicesAmount;
+                // Both flags are raised so the next DrawModel either reloads the existing GPU
+                // volume or creates a new one, and pushes every render option again.
+                m_imgOutOfDate = true;
+                m_voluneModelOptionsChanged = true;
+                if (Chart != null)
+                {
+                    // A redraw is requested only when a chart is attached; otherwise the data
+                    // waits for the first draw.
+                    Chart.RenderFrame();
+                }
+            }
+            else
+            {
+                throw new ArgumentException("Data does not match the width and height dimensions.");
+            }
+        }
+
+        /// <summary>
+        /// Load volume model from sequence of slices
+        /// <param name="filePath">Path to avaicu file containing slice map</param>
+        /// <param name="amountOfSlices">Amount of slices in the slice map</param>
+        /// </summary>
+        public void LoadFromSliceMap(string filePath, int amountOfSlices)
+        {
+            // Only out-of-memory and missing-file/directory errors are turned into chart warnings.
+            // Other exceptions, including the ArgumentException from LoadFromBytes, propagate to
+            // the caller.
+            try
+            {
+                var volume = ChartTools.ReadAvaicuToBitmapImage(filePath);
+                WriteVolume(volume, amountOfSlices);
+            }
+            catch (OutOfMemoryException e)
+            {
+                // Chart is used here without a null check, so loading through a constructor
+                // without a chart depends on no exception being raised.
+                Chart.ChartException(MessageSeverity.Warning, MessageType.VolumeModelError, this,
+                    "The Volume image is too large to be rendered by GPU.", "", false, e);
+            }
+            catch (FileNotFoundException e)
+            {
+                Chart.ChartException(MessageSeverity.Warning, MessageType.VolumeModelNotFound, this,
+                    "Requested file was not found.", "", false, e);
+            }
+            catch (DirectoryNotFoundException e)
+            {
+                Chart.ChartException(MessageSeverity.Warning, MessageType.VolumeModelNotFound, this,
+                    "Requested file was not found.", "", false, e);
+            }
+        }
+
+        /// <summary>
+        /// Load volume model from a set of slices
+        /// <param name="imgs">2D image data used to display the model</param>
+        /// </summary>
+        public bool LoadFromSlices(BitmapFrame[] imgs)
+        {
+            m_img = imgs;
+            // The given frames are kept in m_img so a later assignment to Data can compare them
+            // against new frames.
+            var slices = ChartTools.ConvertBitmapFramesToAvaicuFrames(m_img, true);
+            if (slices != null)
+            {
+                var volume = ChartTools.StackAvaicuFrames(slices, true);
+                WriteVolume(volume, slices.Length);
+            }
+            return slices != null;
+        }
+
+        /// <summary>
+        /// Load volume model from files in folder
+        /// <param name="folderPath">Path to files containing volume data</param>
+        /// </summary>
+        public void LoadFromSlices(string folderPath)
+        {
+            try
+            {
+                var slices = ChartTools.ReadAvaicuFramesToBitmapImages(folderPath, true);
+                if (slices != null)
+                {
+                    var volume = ChartTools.StackAvaicuFrames(slices, true);
+                    WriteVolume(volume, slices.Length);
+                }
+                else
+                {
+                    // A null result from the reader is turned into a general exception, which the
+                    // last catch below reports as a chart warning with its message.
+                    throw new Exception(
+                        "Avaicu files could not be loaded for an unexpected reason. Ensure all relevant files to be loaded are directly in folder specified, and that they follow a naming pattern that allows them to be ordered consistently.");
+                }
+            }
+            catch (OutOfMemoryException e)
+            {
+                Chart.ChartException(MessageSeverity.Warning, MessageType.VolumeModelError, this,
+                    "The Volume Image is too large to be rendered by GPU.", e.StackTrace, false, e);
+            }
+            catch (FileNotFoundException e)
+            {
+                Chart.ChartException(MessageSeverity.Warning, MessageType.VolumeModelNotFound, this,
+                    "Requested path was not found.", e.StackTrace, false, e);
+            }
+            catch (DirectoryNotFoundException e)
+            {
+                Chart.ChartException(MessageSeverity.Warning, MessageType.VolumeModelNotFound, this,
+                    "Requested path was not found.", e.StackTrace, false, e);
+            }
+            catch (Exception e)
+            {
+                Chart.ChartException(MessageSeverity.Warning, MessageType.VolumeModelError, this,
+                    e.Message, e.StackTrace, false, e);
+            }
+        }
+
+        public void SetChart(LightningChart chart)
+        {
+            Chart = chart;
+        }
+
+        public VolumeModel(View3D owner) : base(owner)
+        {
+            m_xAxisBinding = Axis3DBinding.Primary;
+            m_yAxisBinding = Axis3DBinding.Primary;
+            m_zAxisBinding = Axis3DBinding.Primary;
+            Construct();
+        }
+
+        public VolumeModel(View3D owner, Axis3DBinding xAxis, Axis3DBinding yAxis, Axis3DBinding zAxis) : base(owner)
+        {
+            m_xAxisBinding = xAxis;
+            m_yAxisBinding = yAxis;
+            m_zAxisBinding = zAxis;
+            Construct();
+        }
+
+        private void WriteVolume(AVAICUMATE.AvaicuData volume, int amountOfSlices)
+        {
+            if (volume != null)
+            {
+                // Frame dimensions come back as floats and are truncated to whole pixels for the
+                // byte-length check in LoadFromBytes.
+                ElvaRo.RenderingDefinitions.SizeFloat size = volume.GetFrameDimensions();
+                LoadFromBytes(volume.DataInBGRA32(false), (int) size.Width, (int) size.Height, amountOfSlices);
+            }
+            else
+            {
+                throw new Exception("Failed to create volume image from source file(s).");
+            }
+        }
+
+        /// <summary>
+        /// Sets every option object to its default and parents it to this model. Axes are resolved
+        /// only when an owner is already set.
+        /// </summary>
+        protected void Construct()
+        {
+            m_brightness = new PointRGB(this, 1, 1, 1);
+            m_darkness = new PointRGB(this, 0, 0, 0);
+
+            m_ClipColorRange = false;
+
+            m_ColorRangeToClip = new RangeRGB(this, new PointRGB(0, 0, 0), new PointRGB(0, 0, 0));
+            m_ColorRangeToClip.Update(this);
+
+            m_sliceRange = new RangeXYZ(this, new PointDoubleXYZ(0, 0, 0), new PointDoubleXYZ(1, 1, 1));
+            m_sliceRange.Update(this);
+
+            m_threshold = new RangeRGB(this, new PointRGB(0.1f, 0.1f, 0.1f), new PointRGB(1, 1, 1));
+            m_threshold.Update(this);
+
+            m_samplingRateOptions = new SamplingRateOptions()
+            {
+                Enabled = true,
+                Inerthness = 25,
+                ManualSamplingRate = 512,
+                TargetFPS = 20,
+                SamplingRateRange = new RangeInt(128, 512)
+            };
+            m_samplingRateOptions.Update(this);
+
+            m_rayFunction = RayFunction.Isosurface;
+            m_voluneModelOptionsChanged = true;
+
+            // int.MaxValue stands for "no slice count given" until a loader sets the real count.
+            m_amountOfSlices = int.MaxValue;
+            m_opacity = 1;
+            m_smoothness = 1;
+            // Default empty space skipping sampling rate; per its property description, lower
+            // values run faster but can show artifacts.
+            m_emptySpaceSkipping = 128;
+            
+            Size_set();
+            m_rotation_set();
+            m_position_set();
+            AxisBindingsChanged();
+        }
+
+        private void Size_set()
+        {
+            m_size = new SizeDoubleXYZ(this, 100, 100, 100);
+        }
+
+        private void m_rotation_set()
+        {
+            m_rotation = new PointDoubleXYZ(this, 0, 0, 0);
+        }
+
+        private void m_position_set()
+        {
+            m_position = new PointDoubleXYZ(this, 55, 50, 50);
+        }
+
+        /// <summary>
+        /// Child option objects and the GPU volume are released only when disposing. References are
+        /// cleared on both paths so a finalized model holds nothing.
+        /// </summary>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                if (m_position != null)
+                {
+                    m_position.Dispose();
+                }
+
+                if (m_rotation != null)
+                {
+                    m_rotation.Dispose();
+                }
+
+                if (m_size != null)
+                {
+                    m_size.Dispose();
+                }
+
+                if (m_brightness != null)
+                {
+                    m_brightness.Dispose();
+                }
+
+                if (m_darkness != null)
+                {
+                    m_darkness.Dispose();
+                }
+
+                if (m_sliceRange != null)
+                {
+                    m_sliceRange.Dispose();
+                }
+
+                if (m_threshold != null)
+                {
+                    m_threshold.Dispose();
+                }
+
+                if (m_ColorRangeToClip != null)
+                {
+                    m_ColorRangeToClip.Dispose();
+                }
+
+                if (m_samplingRateOptions != null)
+                {
+                    m_samplingRateOptions.Dispose();
+                }
+
+                if (m_vmImage != null)
+                {
+                    m_vmImage.Dispose();
+                }
+
+                DeleteModel();
+            }
+
+            m_position = null;
+            m_rotation = null;
+            m_size = null;
+            m_xAxis = null;
+            m_yAxis = null;
+            m_zAxis = null;
+            m_brightness = null;
+            m_darkness = null;
+            m_sliceRange = null;
+            m_threshold = null;
+            m_samplingRateOptions = null;
+            m_img = null;
+            m_vmImage = null;
+            m_imgData = null;
+            m_ColorRangeToClip = null;
+            // Marks options dirty so any later draw after a reset pushes all settings again.
+            m_voluneModelOptionsChanged = true;
+
+            base.Dispose(disposing);
+        }
+
+        private void SetData(BitmapFrame[] bitmapFrames)
+        {
+            // The GPU volume is rebuilt only when the frame set differs in count or in any frame
+            // by Equals, so assigning an equal array skips re-stacking.
+            if (m_img == null)
+            {
+                LoadFromSlices(bitmapFrames);
+                return;
+            }
+
+            if (bitmapFrames.Length != m_img.Length)
+            {
+                LoadFromSlices(bitmapFrames);
+                return;
+            }
+
+            for (int i = 0; i < bitmapFrames.Length; i++)
+            {
+                if (!bitmapFrames[i].Equals(m_img[i]))
+                {
+                    LoadFromSlices(bitmapFrames);
+                    return;
+                }
+            }
+        }
+
+        /// <summary>
+        /// GPU resources are released only while a chart and renderer exist. The next DrawModel
+        /// then recreates them from the kept byte data.
+        /// </summary>
+        internal void ResetModelDXResources()
+        {
+            if (ChartTools.IsNotNull(Chart, false) && Chart.m_rd != null)
+            {
+                DeleteModel();
+            }
+        }
+
+        /// <summary>
+        /// Dropping the GPU object marks the image stale so it is uploaded again. The CPU-side byte
+        /// data is kept.
+        /// </summary>
+        internal void DeleteModel()
+        {
+            if (m_vmImage != null)
+            {
+                m_vmImage.Dispose();
+                m_vmImage = null;
+                m_imgOutOfDate = true;
+            }
+
+            m_voluneModelOptionsChanged = true;
+        }
+
+        internal void DrawModel()
+        {
+            if (Chart.m_rd != null && m_imgData != null)
+            {
+                try
+                {
+                    // GPU upload happens only while the data is marked stale. When the image
+                    // exceeds the renderer's maximum dimension, a warning is raised and the flag
+                    // is still cleared, so the warning is not repeated every frame.
+                    if (m_imgOutOfDate)
+                    {
+                        int maximumSide = Chart.m_rd.GetMaximumDimensions();
+                        if (maximumSide < m_width || maximumSide < m_height)
+                        {
+                            Chart.ChartException(MessageSeverity.Warning, MessageType.VolumeModelError, this,
+                                "The Volume Image is too large to be rendered by GPU.", "", false, null);
+                        }
+                       else if (m_vmImage != null)
+                        {
+                            Chart.m_rd.ReloadVolumeModelImage(m_vmImage, m_imgData, m_width, m_height, m_amountOfSlices);
+                        }
+                        else
+                        {
+                            m_vmImage = Chart.m_rd.CreateVolumeModelObject(m_imgData, m_width, m_height, m_amountOfSlices);
+                        }
+
+                        m_imgOutOfDate = false;
+                    }
+
+                    // Runs after a too-large warning too, and when the GPU object was dropped
+                    // without the data flag being set, so an existing byte buffer always gets a
+                    // GPU object attempt here.
+                    if (m_vmImage == null)
+                    {
+                        m_vmImage = Chart.m_rd.CreateVolumeModelObject(m_imgData, m_width, m_height, m_amountOfSlices);
+                    }
+
+                    // Creation can yield null; in that case nothing is drawn, and the model matrix
+                    // is not updated either.
+                    if (m_vmImage == null)
+                    {
+                        return;
+                    }
+
+                    // All render options are pushed on every draw, not only when the
+                    // options-changed flag is set, so the GPU side always mirrors the current
+                    // property values.
+                    Chart.m_rd.SetVolumeModelSamplingOptions(m_vmImage, m_samplingRateOptions.m_enabled, m_samplingRateOptions.m_manualSamplingRate,m_samplingRateOptions.m_targetFPS, m_samplingRateOptions.SamplingRateRange.Start, m_samplingRateOptions.SamplingRateRange.End,m_samplingRateOptions.m_inerthness);
+                    Chart.m_rd.SetVolumeModelBrightness(m_vmImage, (float)m_brightness.m_dR, (float)m_brightness.m_dG, (float)m_brightness.m_dB);
+                    Chart.m_rd.SetVolumeModelRayFunction(m_vmImage, m_rayFunction);
+                    Chart.m_rd.SetVolumeModelDarkness(m_vmImage, (float)m_darkness.m_dR, (float)m_darkness.m_dG, (float)m_darkness.m_dB);
+                    Chart.m_rd.SetVolumeModelSliceRange(m_vmImage, (float)m_sliceRange.m_rangeMin.m_dX, (float)m_sliceRange.m_rangeMin.m_dY, (float)m_sliceRange.m_rangeMin.m_dZ, (float)m_sliceRange.m_rangeMax.m_dX, (float)m_sliceRange.m_rangeMax.m_dY, (float)m_sliceRange.m_rangeMax.m_dZ);
+                    Chart.m_rd.SetVolumeModelThresholdRange(m_vmImage, (float)m_threshold.m_rangeMin.m_dR, (float)m_threshold.m_rangeMin.m_dG, (float)m_threshold.m_rangeMin.m_dB, (float)m_threshold.m_rangeMax.m_dR, (float)m_threshold.m_rangeMax.m_dG, (float)m_threshold.m_rangeMax.m_dB);
+                    Chart.m_rd.SetVolumeModelClipRange(m_vmImage, (float)m_ColorRangeToClip.m_rangeMin.m_dR, (float)m_ColorRangeToClip.m_rangeMin.m_dG, (float)m_ColorRangeToClip.m_rangeMin.m_dB, (float)m_ColorRangeToClip.m_rangeMax.m_dR, (float)m_ColorRangeToClip.m_rangeMax.m_dG, (float)m_ColorRangeToClip.m_rangeMax.m_dB,m_ClipColorRange);
+                    Chart.m_rd.SetVolumeModelOpacity(m_vmImage, m_opacity);
+                    Chart.m_rd.SetVolumeModelSmoothness(m_vmImage, m_smoothness);
+                    Chart.m_rd.SetVolumeModelEmptySpaceSkipping(m_vmImage, m_emptySpaceSkipping);
+                }
+                catch (Exception e)
+                {
+                    Chart.ChartException(MessageSeverity.RecoverableError, MessageType.VolumeModelError, this, "DrawVolumeModel failed.", e.StackTrace, false, e);
+                }
+
+                // Prepare matrix for use in model interaction (mouse hover + tooltip)
+                if (Owner != null)
+                {
+                    UpdateModelMatrix();
+                    // The options-changed flag is cleared only when an owner exists, so a model
+                    // without a View3D keeps reporting changes.
+                    m_voluneModelOptionsChanged = false;
+                }
+            }
+        }
+
+        private void UpdateModelMatrix()
+        {
+            // The axis references are [NonSerialized] and can be null after deserialization or
+            // before an owner exists, so they are resolved again from the bindings before building
+            // the matrix.
+            if (m_xAxis == null || m_yAxis == null || m_zAxis == null)
+            {
+                AxisBindingsChanged();
+            }
+
+            if (m_rotation == null || m_position == null || Owner == null || m_xAxis == null || m_yAxis == null ||
+                m_zAxis == null || Chart == null || Chart.m_rd == null)
+                return;
+
+            // Rotation is stored in degrees as X = pitch, Y = yaw, Z = roll and converted to
+            // radians. Example: Y = 90 gives a yaw of π/2.
+            Matrix matRotation = Matrix.RotationYawPitchRoll((float)(Math.PI * m_rotation.m_dY / 180),
+                (float)(Math.PI * m_rotation.m_dX / 180), (float)(Math.PI * m_rotation.m_dZ / 180));
+
+            View3D m_view = Owner as View3D;
+            // Position is in axis values and is mapped to view space through the bound axis and
+            // the view dimension of the matching direction.
+            float posX = m_xAxis.ConvertStoreToOrthographicUsingViewDimension(m_position.X, m_view.m_dimensions.m_dWidth);
+            float posY = m_yAxis.ConvertStoreToOrthographicUsingViewDimension(m_position.Y, m_view.m_dimensions.m_dHeight);
+            float posZ = m_zAxis.ConvertStoreToOrthographicUsingViewDimension(m_position.Z, m_view.m_dimensions.m_dDepth);
+
+            Matrix matScaling = Matrix.Scaling((float)m_size.m_dWidth, (float)m_size.m_dHeight, (float)m_size.m_dDepth);
+            // SharpDX uses row vectors, so this product applies rotation first, then scaling along
+            // the world axes, then translation. Get_Outlines also rotates before it offsets by
+            // position, so the two should be changed together.
+            m_matReal = matRotation * matScaling * Matrix.Translation(posX, posY, posZ);
+        }
+
+        private void AxisBindingsChanged()
+        {
+            if (Owner == null)
+            {
+                return;
+            }
+
+            View3D m_view = Owner as View3D;
+            if (m_xAxisBinding == Axis3DBinding.Primary)
+            {
+                m_xAxis = m_view.m_XAxisPrimary3D;
+            }
+            else
+            {
+                m_xAxis = m_view.m_XAxisSecondary3D;
+            }
+
+            if (m_yAxisBinding == Axis3DBinding.Primary)
+            {
+                m_yAxis = m_view.m_YAxisPrimary3D;
+            }
+            else
+            {
+                m_yAxis = m_view.m_YAxisSecondary3D;
+            }
+
+            if (m_zAxisBinding == Axis3DBinding.Primary)
+            {
+                m_zAxis = m_view.m_ZAxisPrimary3D;
+            }
+            else
+            {
+                m_zAxis = m_view.m_ZAxisSecondary3D;
+            }
+        }
+
+        internal bool AEvent_UserInteractiveMouseDeviceMove(UserInteractiveDeviceEventArgs e, UserInteractiveDeviceEventType type, Ray ptRay, MouseCursorType mouseCursorType)
+        {
+            // The latest pick ray is kept so the public IsPositionOver overload can test against
+            // it.
+            m_ptRay = ptRay;
+            bool changed = base.AEvent_UserInteractiveDevice(e, type, mouseCursorType, true, false, false);
+            return changed;
+        }
+
+        /// <summary>
+        /// Check if given position hits the outer transparent shell.
+        /// <param name="x">X position of the tooltip point in pixel units</param>
+        /// <param name="y">Y position of the tooltip point in pixel units</param>
+        /// </summary>
+        public bool IsPositionOver(int x, int y)
+        {
+            // Uses the ray from the last mouse event, so the result follows the last pointer move
+            // rather than the given pixel alone.
+            float _;
+            return IsPositionOver(x, y, m_ptRay, out _);
+        }
+
+        internal bool IsPositionOver(int x, int y, Ray ptRay, out float intersectionPointX)
+        {
+            m_ptRay = ptRay;
+            // -1 marks "not tested" (no GPU object, or interaction disabled), while 0 marks
+            // "tested and missed".
+            intersectionPointX = -1;
+
+            if (m_vmImage == null)
+            {
+                return false;
+            }
+
+            // Hit testing is off whenever user interaction is disabled, even if the ray crosses
+            // the model.
+            if (!m_bUserInteraction)
+            {
+                return false;
+            }
+
+            //Check ray intersects to model box AABBox, if fails, it just return false
+            Matrix _matVolInv = m_matReal;
+            _matVolInv.Invert();
+            Vector3 rayDir = new Vector3(ptRay.Direction.X, ptRay.Direction.Y, ptRay.Direction.Z);
+            // The direction goes through TransformCoordinate as well, so translation and the
+            // perspective divide are applied to it like to a point.
+            Vector3.TransformCoordinate(ref rayDir, ref _matVolInv, out rayDir);
+            Vector3 rayPos = new Vector3(ptRay.Position.X, ptRay.Position.Y, ptRay.Position.Z);
+            Vector3.TransformCoordinate(ref rayPos, ref _matVolInv, out rayPos);
+            Ray localRay = new Ray(rayPos, rayDir);
+
+            float funcResult = 0;
+            Vector3[] noPoints = null;
+            if (Chart.m_rd.CheckModelBoxHit(m_vmImage, x, y, localRay, noPoints, noPoints, out funcResult, true))
+            {
+                intersectionPointX = funcResult;
+                return true;
+            }
+            else
+            {
+                intersectionPointX = 0;
+                return false;
+            }
+        }
+
+        internal void Get_Outlines<T>(ref T _outline) where T : IList<Vector3>
+        {
+            if (Owner is View3D)
+            {
+                //Slice out volume box, and calculate from there coordinates for disk slices box
+                float offsetX = (float)(m_sliceRange.m_rangeMin.m_dX + (m_sliceRange.m_rangeMax.m_dX - m_sliceRange.m_rangeMin.m_dX) / 2 - 0.5);
+                float offsetY = (float)(m_sliceRange.m_rangeMin.m_dY + (m_sliceRange.m_rangeMax.m_dY - m_sliceRange.m_rangeMin.m_dY) / 2 - 0.5);
+                float offsetZ = (float)(m_sliceRange.m_rangeMin.m_dZ + (m_sliceRange.m_rangeMax.m_dZ - m_sliceRange.m_rangeMin.m_dZ) / 2 - 0.5);
+                float centerX = (float)(offsetX * m_size.m_dWidth);
+                float centerY = (float)(offsetY * m_size.m_dHeight);
+                float centerZ = (float)(offsetZ * m_size.m_dDepth);
+                // Box extents are the sliced fraction times the model size. Example: a range of
+                // 0.2..0.6 with a width of 100 gives 40.
+                ElvaRo.RenderingDefinitions.SizeFloat3D boxDims = new ElvaRo.RenderingDefinitions.SizeFloat3D((float)((m_sliceRange.m_rangeMax.m_dX - m_sliceRange.m_rangeMin.m_dX)*m_size.m_dWidth), (float)((m_sliceRange.m_rangeMax.m_dY - m_sliceRange.m_rangeMin.m_dY) * m_size.m_dHeight), (float)((m_sliceRange.m_rangeMax.m_dZ - m_sliceRange.m_rangeMin.m_dZ) * m_size.m_dDepth));
+
+                AABBox3dFloat _box = new AABBox3dFloat(new PointFloat3D(centerX, centerY, centerZ), boxDims);
+                Matrix matRotation = Matrix.RotationYawPitchRoll((float)(Math.PI * m_rotation.m_dY / 180),
+                    (float)(Math.PI * m_rotation.m_dX / 180), (float)(Math.PI * m_rotation.m_dZ / 180));
+
+                //Position
+                View3D m_view = Owner as View3D;
+                Vector3 _pos = new Vector3(m_xAxis.ConvertStoreToOrthographicUsingViewDimension(m_position.m_dX, m_view.m_dimensions.m_dWidth),
+                    m_yAxis.ConvertStoreToOrthographicUsingViewDimension(m_position.m_dY, m_view.m_dimensions.m_dHeight),
+                    m_zAxis.ConvertStoreToOrthographicUsingViewDimension(m_position.m_dZ, m_view.m_dimensions.m_dDepth));
+
+                // The corners are rotated and then offset by the axis-mapped position. No scaling
+                // matrix is used here because size is already built into the box dimensions.
+                for (int i = 0; i < _box.Corners.Length; i++)
+                {
+                    _outline.Add(_pos + Vector3.TransformCoordinate(new Vector3(_box.Corners[i].X, _box.Corners[i].Y, _box.Corners[i].Z), matRotation));
+                }
+            }
+        }
+
+        /// <summary>
+        /// String information of the view object.
+        /// </summary>
+        public override string ToString()
+        {
+            return "";
+        }
+
+        /// <summary>
+        /// Every property change marks the GPU options dirty before forwarding, and the sender is
+        /// always replaced with this model.
+        /// </summary>
+        internal override void OnPropertyChanged(object sender, object e, uint modifiedProperty, string propName)
+        {
+            m_voluneModelOptionsChanged = true;
+            base.OnPropertyChanged(this, e, modifiedProperty, propName);
+        }
+
+        /// <summary>
+        /// Child objects are re-attached to this model through Update, and their change flags are
+        /// OR-ed together. Changes in the base class also mark the GPU options dirty, but changes
+        /// in the children only reach the return value.
+        /// </summary>
+        internal override bool Update(IChartNodeInt pNode)
+        {
+            bool bChanged = base.Update(pNode);
+            m_voluneModelOptionsChanged |= bChanged;
+
+            //Matrix needs to be calculated with known axis dimensions to calculate transformation for mouse interaction.
+            AxisBindingsChanged();
+
+            if (m_size != null)
+            {
+                bChanged |= m_size.Update(this);
+            }
+
+            if (m_rotation != null)
+            {
+                bChanged |= m_rotation.Update(this);
+            }
+
+            if (m_position != null)
+            {
+                bChanged |= m_position.Update(this);
+            }
+
+            if (m_brightness != null)
+            {
+                bChanged |= m_brightness.Update(this);
+            }
+
+            if (m_darkness != null)
+            {
+                bChanged |= m_darkness.Update(this);
+            }
+
+            if (m_ColorRangeToClip != null)
+            {
+                bChanged |= m_ColorRangeToClip.Update(this);
+            }
+
+            if (m_sliceRange != null)
+            {
+                bChanged |= m_sliceRange.Update(this);
+            }
+
+            if (m_threshold != null)
+            {
+                bChanged |= m_threshold.Update(this);
+            }
+
+            if (m_samplingRateOptions != null)
+            {
+                bChanged |= m_samplingRateOptions.Update(this);
+            }
+
+            if (m_position != null)
+            {
+                bChanged |= m_position.Update(this);
+            }
+
+            return bChanged;
+        }
+
+        /// <summary>
+        /// Size of the model.
+        /// </summary>
+        [Description("Point size.")]
+        public SizeDoubleXYZ Size
+        {
+            get => m_size;
+            set => SetSize(value);
+        }
+
+        /// <summary>
+        /// Rotation of the model, in degrees.
+        /// </summary>
+        [Description("Rotating angles, in degrees.")]
+        public PointDoubleXYZ Rotation
+        {
+            get => m_rotation;
+            set => SetRotation(value);
+        }
+
+        /// <summary>
+        /// Position of the model center.
+        /// </summary>
+        [Description("Position.")]
+        public PointDoubleXYZ Position
+        {
+            get => m_position;
+            set => SetPosition(value);
+        }
+
+        /// <summary>
+        /// X Axis binding.
+        /// </summary>
+        [Description("X axis binding.")]
+        public Axis3DBinding XAxisBinding
+        {
+            get => m_xAxisBinding;
+            set => SetXAxisBinding(value);
+        }
+
+        /// <summary>
+        /// Y axis binding.
+        /// </summary>
+        [Description("Y axis binding.")]
+        public Axis3DBinding YAxisBinding
+        {
+            get => m_yAxisBinding;
+            set => SetYAxisBinding(value);
+        }
+
+        /// <summary>
+        /// Z Axis binding.
+        /// </summary>
+        [Description("Z axis binding.")]
+        public Axis3DBinding ZAxisBinding
+        {
+            get => m_zAxisBinding;
+            set => SetZAxisBinding(value);
+        }
+
+        [Description("Model bitmap data.")]
+        [DefaultValue("")]
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+        [Browsable(false)]
+        public BitmapFrame[] Data
+        {
+            get => m_img;
+            set => SetData(value);
+        }
+
+
+        /// <summary>
+        /// Is model visible.
+        /// </summary>
+        [Description("Visible.")]
+        public bool Visible
+        {
+            get => m_bVisible;
+            set
+            {
+                m_bVisible = value;
+                // Visibility passes 0 as the event argument instead of this model; only the
+                // options-dirty flag and base notification follow.
+                OnPropertyChanged(this, 0, 0, "");
+            }
+        }
+
+        [Description("Set of setting for Sampling Rate Manager.")]
+        public SamplingRateOptions SamplingRateOptions
+        {
+            get => m_samplingRateOptions;
+            set
+            {
+                m_samplingRateOptions = value;
+                // A null value is stored as is, but DrawModel reads its fields, so the draw path
+                // fails and is reported as a recoverable error.
+                if (m_samplingRateOptions != null)
+                {
+                    m_samplingRateOptions.Update(this);
+                }
+
+                m_voluneModelOptionsChanged = true;
+                OnPropertyChanged(this, 0, 0, "");
+            }
+        }
+
+        [Description("Enum specifies Ray Function, which is used to render the model.")]
+        public RayFunction RayFunction
+        {
+            get => m_rayFunction;
+            set
+            {
+                m_rayFunction = value;
+                m_voluneModelOptionsChanged = true;
+                OnPropertyChanged(this, 0, 0, "");
+            }
+        }
+
+        [Description("Brightness option of the transfer function.")]
+        public PointRGB Brightness
+        {
+            get => m_brightness;
+            set
+            {
+                m_brightness = value;
+                if (m_brightness != null)
+                {
+                    m_brightness.Update(this);
+                }
+
+                m_voluneModelOptionsChanged = true;
+                OnPropertyChanged(this, this, 0, "");
+            }
+        }
+
+        [Description("Darkness option of the transfer function.")]
+        public PointRGB Darkness
+        {
+            get => m_darkness;
+            set
+            {
+                m_darkness = value;
+                if (m_darkness != null)
+                {
+                    m_darkness.Update(this);
+                }
+
+                m_voluneModelOptionsChanged = true;
+                OnPropertyChanged(this, 0, 0, "");
+            }
+        }
+
+        [Description("Clip color range")]
+        public RangeRGB ColorRangeToClip
+        {
+            get => m_ColorRangeToClip;
+            set
+            {
+                m_ColorRangeToClip = value;
+                if (m_ColorRangeToClip != null)
+                {
+                    m_ColorRangeToClip.Update(this);
+                }
+
+                m_voluneModelOptionsChanged = true;
+                OnPropertyChanged(this, 0, 0, "");
+            }
+        }
+
+        [Description("Clips color range in volume model")]
+        public bool ClipColorRange
+        {
+            get => m_ClipColorRange;
+            set
+            {
+                m_ClipColorRange = value;
+                m_voluneModelOptionsChanged = true;
+                OnPropertyChanged(this, 0, 0, "");
+            }
+        }
+
+        [Description("Slice Range settings per every dimension.")]
+        public RangeXYZ SliceRange
+        {
+            get => m_sliceRange;
+            set
+            {
+                m_sliceRange = value;
+                if (m_sliceRange != null)
+                {
+                    m_sliceRange.Update(this);
+                }
+
+                m_voluneModelOptionsChanged = true;
+                OnPropertyChanged(this, 0, 0, "");
+            }
+        }
+
+        [Description("Threshold settings, to cut away unaccepted part of the model.")]
+        public RangeRGB Threshold
+        {
+            get => m_threshold;
+            set
+            {
+                m_threshold = value;
+                if (m_threshold != null)
+                {
+                    m_threshold.Update(this);
+                }
+
+                m_voluneModelOptionsChanged = true;
+                OnPropertyChanged(this, 0, 0, "");
+            }
+        }
+
+        [Description("Opacity for semi-transparent volume rendering.")]
+        public double Opacity
+        {
+            get => m_opacity;
+            set
+            {
+                // Stored as float for the renderer, so double precision beyond float is lost when
+                // read back.
+                m_opacity = (float)value;
+                m_voluneModelOptionsChanged = true;
+                OnPropertyChanged(this, 0, 0, "");
+            }
+        }
+
+        [Description("Smoothness settings for Iso-Surface rendering.")]
+        public double Smoothness
+        {
+            get => m_smoothness;
+            set
+            {
+                m_smoothness = (float)value;
+                m_voluneModelOptionsChanged = true;
+                OnPropertyChanged(this, 0, 0, "");
+            }
+        }
+
+        [Description(
+            "Sampling rate for empty space skipping settings. Low level increases performance, but can reveal some artifacts.")]
+        public int EmptySpaceSkipping
+        {
+            get => m_emptySpaceSkipping;
+            set
+            {
+                m_emptySpaceSkipping = value;
+                m_voluneModelOptionsChanged = true;
+                OnPropertyChanged(this, 0, 0, "");
+            }
+        }
+    }
+}

@@ -1,0 +1,896 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+
+using ElvaRo.RenderingDefinitions;
+using ElvaRo.WPF.Charting.Axes;
+using ElvaRo.WPF.Charting.SeriesXY;
+using System.Collections.Concurrent;
+using System.Xml.Linq;
+using System.Reflection.PortableExecutable;
+using System.Windows.Media.TextFormatting;
+
+namespace ElvaRo.WPF.Charting.Views.ViewXY
+{
+    public partial class ViewXY : View2D
+    {
+        #region Further internal methods
+
+        /// <summary>
+        /// Zooms and pans middle mouse button coordinates in to: zoomfactor, zoomfactor
+        /// </summary>
+        /// <param name="zoomOutCoord"></param>
+        /// <param name="zoomfactor"></param>
+        internal void rjsid(PointInt zoomOutCoord, double zoomfactor, bool zoomXAxes, bool zoomYAxes, bool moveOnlyMode, bool alignedIntervals)
+        {
+            int debugOffset = 1;
+
+
+            if (rjleg == null) return;
+
+            rjshv(m_listXAxes, m_listYAxes);
+
+            if (zoomOutCoord.X > m_iMarginLeft && zoomOutCoord.X < rjleg.rjpce - m_iMarginRight && zoomOutCoord.Y > m_iMarginTop && zoomOutCoord.Y < rjleg.rjpcd - m_iMarginBottom)
+            {
+                // Clamping keeps 1.0 / zoomfactor finite, so one call widens a range at most 1000
+                // times.
+                if (zoomfactor < 0.001) zoomfactor = 0.001;
+
+                bool renderingStarted = false;
+                lock (rjleg.rjpel)
+                {
+                    // The counter is raised for the whole zoom and lowered at the end. rjpmy runs
+                    // only when it drops back to zero, so nested calls leave it to the outermost
+                    // one.
+                    rjleg.rjpfv++;
+                }
+                renderingStarted = true;
+
+
+                // X-aksit
+                if (zoomXAxes)
+                {
+                    foreach (AxisX ax in m_listXAxes ?? Enumerable.Empty<AxisX>())
+                    {
+                        if (ax.m_bZoomingEnabled)
+                        {
+                            // Seeding the new limits with the current ones keeps the axis
+                            // unchanged when no branch below assigns them, for example with a null
+                            // segment or a NaN value.
+                            ax.rjvwp = ax.m_dMinimum;
+                            ax.rjvwq = ax.m_dMaximum;
+
+
+                            GraphSegment seg = ax.rjweu(zoomOutCoord.X, zoomOutCoord.Y);
+                            if (seg != null)
+                            {
+                                {
+                                    double left, right;
+                                    if (ax.m_scaleType == ScaleType.Linear)
+                                    {
+                                        double newCoord = 0;
+                                        ax.rjwee(zoomOutCoord.X, out newCoord);
+                                        if (!Double.IsNaN(newCoord))
+                                        {
+                                            int editorWidth = rjleg.rjpce - rjleg.rjpcn - rjleg.rjpco;
+                                            int distanceFromLeft = zoomOutCoord.X - rjleg.rjpcn;
+                                            // debugOffset takes one pixel off the right distance,
+                                            // so the two distances add up to editorWidth - 1.
+                                            int distanceFromRight = rjleg.rjpce - rjleg.rjpco - zoomOutCoord.X - debugOffset;
+
+
+                                            if (ax.rjweb())
+                                            {
+                                                // by-segment zooming mode
+
+                                                double startSegment = 1.0 / zoomfactor * editorWidth;
+
+                                                int fullLeft = (int)(zoomOutCoord.X - startSegment * distanceFromLeft / editorWidth);
+                                                int fullRight = (int)(zoomOutCoord.X + startSegment * distanceFromRight / editorWidth);
+
+                                                double newMinimum = ax.rjwey(fullLeft);
+                                                double newMaximum = ax.rjwey(fullRight);
+
+                                                if (!Double.IsNaN(newMinimum) && !Double.IsNaN(newMaximum))
+                                                {
+                                                    // The converted ends can come back in either order,
+                                                    // so the smaller one always becomes the new minimum.
+                                                    if (newMinimum < newMaximum)
+                                                    {
+                                                        ax.rjvwp = newMinimum;
+                                                        ax.rjvwq = newMaximum;
+                                                    }
+                                                    else
+                                                    {
+                                                        ax.rjvwp = newMaximum;
+                                                        ax.rjvwq = newMinimum;
+                                                    }
+                                                }
+
+                                            }
+                                            else
+                                            {
+                                                double segmentRange = ax.m_dMaximum - ax.m_dMinimum;
+                                                double startSegment = 1.0 / zoomfactor * segmentRange;
+
+                                                if (!ax.m_bReversed)
+                                                {
+                                                    // The new span is the old span divided by
+                                                    // zoomfactor, split in the ratio of the cursor's
+                                                    // distances to the two edges, so newCoord stays
+                                                    // under the same pixel. Example: range 0..100,
+                                                    // zoomfactor 2, editorWidth 400, distances 100 and
+                                                    // 299 give a span of 50, minimum newCoord - 12.5 and
+                                                    // maximum newCoord + 37.375.
+                                                    ax.rjvwp = newCoord - startSegment * distanceFromLeft / editorWidth;
+                                                    ax.rjvwq = newCoord + startSegment * distanceFromRight / editorWidth;
+                                                }
+                                                else
+                                                {
+                                                    // On a reversed axis values grow right to left, so
+                                                    // the left and right distances swap sides.
+                                                    ax.rjvwp = newCoord - startSegment * distanceFromRight / editorWidth;
+                                                    ax.rjvwq = newCoord + startSegment * distanceFromLeft / editorWidth;
+                                                }
+                                            }
+                                        }
+                                    }
+                                    else
+                                    {
+                                        int distanceFromLeft = zoomOutCoord.X - rjleg.rjpcn;
+                                        int distanceFromRight = rjleg.rjpce - rjleg.rjpco - zoomOutCoord.X;
+                                        // On a logarithmic axis the pixel distances from the
+                                        // cursor are shrunk instead, and both ends are read back
+                                        // through rjwee. The zoom is therefore uniform on screen,
+                                        // not in value. The (int) casts truncate toward the
+                                        // cursor.
+                                        double distanceL = 1.0 / zoomfactor * distanceFromLeft;
+                                        double distanceR = 1.0 / zoomfactor * distanceFromRight;
+
+                                        ax.rjwee(zoomOutCoord.X - (int)distanceL, out left);
+                                        ax.rjwee(zoomOutCoord.X + (int)distanceR, out right);
+
+                                        if (!Double.IsNaN(left) && !Double.IsNaN(right))
+                                        {
+                                            if (!ax.m_bReversed)
+                                            {
+                                                ax.rjvwp = left;
+                                                ax.rjvwq = right;
+                                            }
+                                            else
+                                            {
+                                                // When the axis is reversed, the left pixel maps to
+                                                // the larger value, so the ends swap.
+                                                ax.rjvwp = right;
+                                                ax.rjvwq = left;
+                                            }
+                                        }
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+
+
+                // Y-aksit
+                if (zoomYAxes)
+                {
+                    // With Stacked or Segmented layout, more than one Y axis and no move-only
+                    // mode, every zoomable Y axis zooms about its own middle rather than the
+                    // cursor. Holding Alt, when the option allows it, falls through to cursor
+                    // zooming instead.
+                    if (!(m_zoomPanOptions.m_bAltEnabled && (rjleg.rjpsj() & Keys.Alt) != 0) &&
+                        (m_axisLayout.m_YAxesLayout == YAxesLayout.Stacked ||
+                         m_axisLayout.m_YAxesLayout == YAxesLayout.Segmented) &&
+                        !moveOnlyMode &&
+                        (m_listYAxes != null ? m_listYAxes.Count : 0) > 1)
+                    {
+                        foreach (AxisY ay in m_listYAxes)
+                        {
+                            if (ay.m_bZoomingEnabled)
+                            {
+                                if (ay.m_scaleType == ScaleType.Linear)
+                                {
+                                    double center = (ay.m_dMinimum + ay.m_dMaximum) / 2;
+                                    // Example: a range of 0..10 with zoomfactor 2 gives center 5,
+                                    // halfrange 2.5 and a new range of 2.5..7.5.
+                                    double halfrange = (ay.m_dMaximum - ay.m_dMinimum) / zoomfactor / 2;
+                                    ay.rjvwp = center - halfrange;
+                                    ay.rjvwq = center + halfrange;
+                                }
+                                else
+                                {
+                                    float newMinCoord = ay.ValueToCoord(ay.m_dMinimum);
+                                    float newMaxCoord = ay.ValueToCoord(ay.m_dMaximum);
+                                    // On a logarithmic Y axis the middle and half-height are taken
+                                    // in pixels, so the zoom is symmetric on screen.
+                                    float center = (newMinCoord + newMaxCoord) / 2;
+                                    float halfrange = (float)(Math.Abs((newMaxCoord - newMinCoord) / 2) / zoomfactor);
+                                    if (ay.m_bReversed)
+                                    {
+                                        newMinCoord = center - halfrange;
+                                        newMaxCoord = center + halfrange;
+                                    }
+                                    else
+                                    {
+                                        // Screen Y grows downward, so on a normal axis the minimum
+                                        // sits at the larger coordinate. Reversed axes swap this.
+                                        newMinCoord = center + halfrange;
+                                        newMaxCoord = center - halfrange;
+                                    }
+
+                                    double newMinimum, newMaximum;
+                                    ay.CoordToValue(newMinCoord, out newMinimum);
+                                    ay.CoordToValue(newMaxCoord, out newMaximum);
+                                    ay.rjvwp = newMinimum;
+                                    ay.rjvwq = newMaximum;
+                                }
+                            }
+                        }
+                    }
+                    else
+                    {
+                        // Only the Y axes in the segment that contains the cursor are zoomed, and
+                        // they zoom about the cursor value.
+                        for (int i = 0; i < rjsex.SegmentCount; ++i)
+                        {
+                            float top = rjsex.SegmentTops[i];
+                            float height = rjsex.SegmentBottoms[i] - top;
+                            if (zoomOutCoord.Y >= top && zoomOutCoord.Y <= rjsex.SegmentBottoms[i])
+                            {
+                                IList<AxisY> yAxes = GetYAxesInSegment(i);
+                                foreach (AxisY yAx in yAxes ?? Enumerable.Empty<AxisY>())
+                                {
+                                    if (yAx.m_bZoomingEnabled)
+                                    {
+                                        if (yAx.m_scaleType == ScaleType.Linear)
+                                        {
+                                            double center = yAx.rjvzg(zoomOutCoord.Y, top, height);
+                                            double range = yAx.m_dMaximum - yAx.m_dMinimum;
+                                            double startSegment = 1.0 / zoomfactor * range;
+                                            double distLeft = zoomOutCoord.Y - top;
+                                            double distRight = top + height - debugOffset - zoomOutCoord.Y;
+
+                                            if (!yAx.m_bReversed)
+                                            {
+                                                // The distance to the bottom sets how far the
+                                                // minimum moves and the distance to the top sets the
+                                                // maximum, because screen Y grows downward. A
+                                                // reversed axis swaps the two.
+                                                yAx.rjvwp = center - startSegment * distRight / ((double)height - debugOffset);
+                                                yAx.rjvwq = center + startSegment * distLeft / ((double)height - debugOffset);
+                                            }
+                                            else
+                                            {
+                                                yAx.rjvwp = center - startSegment * distLeft / ((double)height - debugOffset);
+                                                yAx.rjvwq = center + startSegment * distRight / ((double)height - debugOffset);
+                                            }
+                                        }
+                                        else
+                                        {
+                                            double center = yAx.rjvzg(zoomOutCoord.Y, top, height);
+                                            double distLeft = zoomOutCoord.Y - top;
+                                            double distRight = top + height - debugOffset - zoomOutCoord.Y;
+                                            double zoomL = 1.0 / zoomfactor * distLeft;
+                                            double zoomR = 1.0 / zoomfactor * distRight;
+                                            // min is read at the upper pixel and max at the lower
+                                            // one. On a normal axis that makes min the larger
+                                            // value, which is why the assignment below swaps them.
+                                            double min = yAx.rjvzg((float)(zoomOutCoord.Y - zoomL), top, height);
+                                            double max = yAx.rjvzg((float)(zoomOutCoord.Y + zoomR), top, height);
+
+                                            if (!yAx.m_bReversed)
+                                            {
+                                                yAx.rjvwp = max;
+                                                yAx.rjvwq = min;
+                                            }
+                                            else
+                                            {
+                                                yAx.rjvwp = min;
+                                                yAx.rjvwq = max;
+                                            }
+                                        }
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+
+
+                if (renderingStarted == true)
+                {
+                    // The lists passed on are fresh copies, so rjsia works on lists that are
+                    // separate from m_listXAxes and m_listYAxes.
+                    rjsia(m_listXAxes  != null ? new List<AxisX>(m_listXAxes) : null, m_listYAxes != null ? new List<AxisY>(m_listYAxes) : null, true, alignedIntervals);
+                    if (!rjseu)
+                    {
+                        rjshp(m_listXAxes, m_listYAxes);
+                        rjsib();
+                    }
+
+                    // Apu-tekstin uusiminen.
+                    if (m_autoLabelLocator != null) m_autoLabelLocator.rjsao();
+
+                    rjryk = qgwat.rjryn;
+                }
+
+
+
+                lock (rjleg.rjpel)
+                {
+                    rjleg.rjpfv--;
+                }
+
+                // The count is read after the lock is released.
+                if (rjleg.rjpfv == 0)
+                {
+                    rjleg.rjpmy();
+                }
+            }
+        }
+
+        internal override void rjxkz()
+        {
+            base.rjxkz();
+
+            // The base reset runs first, then rjryk is set to rjopa. The zoom sets it to rjryn.
+            rjryk = qgwat.rjopa;
+        }
+
+        internal PointFloat rjsie(double dX, double dY, float yTop, float yHeight, AxisX xAxis, AxisY yAxis)
+        {
+            if (rjleg == null) return new PointFloat(float.NaN, float.NaN);
+
+            PointFloat pointFloat = new PointFloat();
+
+            double blah = 0;
+
+            pointFloat.X = xAxis.rjsie(dX, false);
+            if (yAxis.m_scaleType == ScaleType.Linear)
+            {
+                // With a zero range the scale stays 0 and every point lands on the baseline.
+                if (yAxis.m_dMaximum - yAxis.m_dMinimum != 0)
+                    blah = (yHeight - 1) / (yAxis.m_dMaximum - yAxis.m_dMinimum);
+
+                if (yAxis.m_bReversed)
+                    pointFloat.Y = yTop -
+                        (float)((dY - yAxis.m_dMinimum) * -blah);
+                else
+                    pointFloat.Y = yTop + yHeight - 1 -
+                        (float)((dY - yAxis.m_dMinimum) * blah);
+            }
+            else
+            {
+                // The logarithmic position is the fraction (rjvxv(dY) - rjvwb) / (rjvwa - rjvwb)
+                // of the yHeight - 1 pixel span.
+                if (yAxis.m_bReversed)
+                    pointFloat.Y = yTop + (float)((yAxis.rjvxv(dY) - yAxis.rjvwb) * (yHeight - 1) /
+                        (yAxis.rjvwa - yAxis.rjvwb));
+                else
+                    pointFloat.Y = yTop + yHeight - 1 - (float)((yAxis.rjvxv(dY) - yAxis.rjvwb) * (yHeight - 1) /
+                        (yAxis.rjvwa - yAxis.rjvwb));
+            }
+            return pointFloat;
+        }
+
+        internal ElvaRo.RenderingDefinitions.PointFloat[] rjsif(PointFloat[] intArray, float yTop, float yHeight, double xMin, double xMax, AxisX xAxis, AxisY yAxis)
+        {
+            // Null input gives an empty array here, not null.
+            if (intArray == null || rjleg == null) return new PointFloat[0];
+
+            int count = intArray.Length;
+            PointFloat[] pointFloat = new ElvaRo.RenderingDefinitions.PointFloat[count];
+            double xDiff = 0;
+            double yDiff = 0;
+            if (yAxis.m_scaleType == ScaleType.Linear && xAxis.m_scaleType == ScaleType.Linear)
+            {
+                if (xMax - xMin != 0)
+                    xDiff = (rjleg.rjpce - 1 - m_iMarginLeft - m_iMarginRight) / (xMax - xMin);
+                if (yAxis.m_dMaximum - yAxis.m_dMinimum != 0)
+                    yDiff = (yHeight - 1) / (yAxis.m_dMaximum - yAxis.m_dMinimum);
+
+                float left = m_iMarginLeft;
+                // Despite its name, right is the Y baseline that values are subtracted from.
+                float right = yTop + yHeight - 1;
+                if (xAxis.m_bReversed)
+                {
+                    left = rjleg.rjpce - m_iMarginRight;
+                    xDiff = -xDiff;
+                }
+                if (yAxis.m_bReversed)
+                {
+                    right = yTop;
+                    yDiff = -yDiff;
+                }
+                double min = yAxis.m_dMinimum;
+
+                // Fast path: with both axes linear, one scale and origin per axis covers every
+                // point.
+                for (int i = 0; i < count; i++)
+                {
+                    pointFloat[i].X = left + (float)((intArray[i].X - xMin) * xDiff);
+                    pointFloat[i].Y = right - (float)((intArray[i].Y - min) * yDiff);
+                }
+                return pointFloat;
+            }
+
+            if (xAxis.m_scaleType == ScaleType.Linear)
+            {
+                if (xMax - xMin != 0)
+                    xDiff = (rjleg.rjpce - 1 - m_iMarginLeft - m_iMarginRight) / (xMax - xMin);
+                if (xAxis.m_bReversed)
+                    for (int i = 0; i < count; ++i)
+                        pointFloat[i].X = (rjleg.rjpce) - m_iMarginRight - (float)((intArray[i].X - xMin) * xDiff);
+                else
+                    for (int i = 0; i < count; ++i)
+                        pointFloat[i].X = m_iMarginLeft + (float)((intArray[i].X - xMin) * xDiff);
+            }
+            else
+            {
+                // logMax holds the transformed xMin, which is the start of the span.
+                double logMax = xAxis.rjvxv(xMin);
+                double logDiff = xAxis.rjvxv(xMax) - logMax;
+                if (xAxis.m_bReversed)
+                    for (int i = 0; i < count; ++i)
+                    {
+                        double xVal = intArray[i].X;
+                        pointFloat[i].X = rjleg.rjpce - m_iMarginRight - (float)((xAxis.rjvxv(xVal) - logMax) * (rjleg.rjpce - 1 - m_iMarginLeft - m_iMarginRight) / logDiff);
+                    }
+                else
+                    for (int i = 0; i < count; ++i)
+                    {
+                        double xVal = intArray[i].X;
+                        pointFloat[i].X = m_iMarginLeft + (float)((xAxis.rjvxv(xVal) - logMax) * (rjleg.rjpce - 1 - m_iMarginLeft - m_iMarginRight) / logDiff);
+                    }
+            }
+
+            if (yAxis.m_scaleType == ScaleType.Linear)
+            {
+                if (yAxis.m_dMaximum - yAxis.m_dMinimum != 0)
+                    yDiff = (yHeight - 1) / (yAxis.m_dMaximum - yAxis.m_dMinimum);
+                if (yAxis.m_bReversed)
+                {
+                    for (int i = 0; i < count; ++i)
+                    {
+                        pointFloat[i].Y = (float)yTop - (float)((intArray[i].Y - yAxis.m_dMinimum) * -yDiff);
+                    }
+                }
+                else
+                    for (int i = 0; i < count; ++i)
+                        pointFloat[i].Y = ((float)yTop + (float)yHeight - 1) - (float)((intArray[i].Y - yAxis.m_dMinimum) * yDiff);
+            }
+            else
+            {
+                if (yAxis.m_bReversed)
+                {
+                    for (int i = 0; i < count; ++i)
+                    {
+                        double yVal = intArray[i].Y;
+                        pointFloat[i].Y = yTop + (float)((yAxis.rjvxv(yVal) - yAxis.rjvwb) * (yHeight - 1) /
+                            (yAxis.rjvwa - yAxis.rjvwb));
+                    }
+                }
+                else
+                {
+                    for (int i = 0; i < count; ++i)
+                    {
+                        double yVal = intArray[i].Y;
+                        pointFloat[i].Y = yTop + yHeight - 1 - (float)((yAxis.rjvxv(yVal) - yAxis.rjvwb) * (yHeight - 1) /
+                            (yAxis.rjvwa - yAxis.rjvwb));
+                    }
+                }
+            }
+            return pointFloat;
+        }
+
+        /// <summary>
+        /// Filling output array with resulting screen points based ofn values from intensityArray parameter
+        /// </summary>
+        /// <param name="intensityArray">Source array of intensity data</param>
+        /// <param name="serie">Source serie</param>
+        /// <param name="yTop">Top coordinate to render</param>
+        /// <param name="yHeight">Height of rendering segment</param>
+        /// <param name="xMin">Start value at X-AxisX</param>
+        /// <param name="xMax">End value at X-AxisX</param>
+        /// <param name="xAxis">Assigned X-AxisX</param>
+        /// <param name="yAxis">Assigned Y-AxisY</param>
+        /// <param name="dataOrder">Order in which data is stored inside source intensityArray</param>
+        /// <param name="countAlongX">length of a given row</param>
+        /// <param name="xyArray">Output screen coordinate point array to fill</param>
+        /// <param name="transparentColor">Whether transparent color is used in the color scheme</param>
+        internal void rjsig(ref xtovn[][] xyArray, IntensitySeriesBase serie, bool useArgb8888, bool transparentColor, IntensityGridValuesDataOrder dataOrder, int countAlongX, IntensityPoint[,] intensityArray, float yTop, float yHeight, double xMin, double xMax, AxisX xAxis, AxisY yAxis, int countAlongY, int countAlongX_specified)
+        {
+            ViewXY.urvsh AnonObj = new ViewXY.urvsh();
+            AnonObj.rjmxk = countAlongX_specified;
+
+            AnonObj.rjmye = intensityArray;
+
+            AnonObj.rjqmr = xMin;
+            AnonObj.rjmxj = countAlongY;
+
+            AnonObj.rjskd = useArgb8888;
+            AnonObj.rjske = serie;
+
+            AnonObj.rjmxs = transparentColor;
+            AnonObj.rjskg = xAxis;
+            AnonObj.rjskh = yAxis;
+
+            if (AnonObj.rjmye == null || rjleg == null)
+            {
+                xyArray = null;
+                return;
+            }
+
+            // The jagged output is reused unless the row count or the first row's length differs.
+            // A new outer array has all rows null.
+            if ((xyArray == null) || (xyArray.Length != AnonObj.rjmxj)
+                                          || (xyArray[0].Length != AnonObj.rjmxk))
+            {
+                xyArray = new xtovn[AnonObj.rjmxj][];
+            }
+
+            AnonObj.rjsjw = xyArray;
+
+            AnonObj.rjqmt = 0;
+            AnonObj.rjska = 0;
+
+            if (xMax - AnonObj.rjqmr != 0)
+            {
+                AnonObj.rjqmt = (rjleg.rjpce - 1 - m_iMarginLeft - m_iMarginRight) / (xMax - AnonObj.rjqmr);
+            }
+            if (AnonObj.rjskh.m_dMaximum - AnonObj.rjskh.m_dMinimum != 0)
+            {
+                // The denominator is minimum minus maximum, so the Y scale is negative on a normal
+                // axis and becomes positive when reversed.
+                AnonObj.rjska = (yHeight - 1) / (AnonObj.rjskh.m_dMinimum - AnonObj.rjskh.m_dMaximum);
+            }
+            ViewXY.urvsh closure = AnonObj;
+            ElvaRo.RenderingDefinitions.ColorRD white = ElvaRo.RenderingDefinitions.ColorRD.White;
+            closure.rjskf = white.rjnsw();
+            float left = m_iMarginLeft;
+            float right = rjleg.rjpce - m_iMarginRight;
+            // With countAlongX zero and both rjwdi and rjwde present, the pixel span, scale and X
+            // limits come from the axis instead of the margins. This must happen before the
+            // reversal step, which negates whatever scale is set here.
+            if ((countAlongX == 0)
+                && (AnonObj.rjskg.rjwdi != null) && (AnonObj.rjskg.rjwde != null))
+            {
+                left = ((int)AnonObj.rjskg.rjwdi.rjrnk.Left);
+                right = ((int)AnonObj.rjskg.rjwdi.rjrnk.Right);
+                AnonObj.rjqmt = AnonObj.rjskg.rjwde.rjrmw.rjrng;
+                AnonObj.rjqmr = AnonObj.rjskg.rjwdi.rjnij;
+                xMax = AnonObj.rjskg.rjwdi.rjnik;
+            }
+            AnonObj.rjsjx = left;
+            AnonObj.rjskb = LanneRen.rjpfd;
+            if (AnonObj.rjskg.m_bReversed)
+            {
+                AnonObj.rjsjx = right;
+                AnonObj.rjqmt = -AnonObj.rjqmt;
+                AnonObj.rjskb = -AnonObj.rjskb;
+            }
+            AnonObj.rjskc = AnonObj.rjskh.m_bReversed;
+            AnonObj.rjsjy = (yTop + yHeight) - 1;
+            if (AnonObj.rjskh.m_bReversed)
+            {
+                AnonObj.rjsjy = yTop;
+                AnonObj.rjska = -AnonObj.rjska;
+            }
+            AnonObj.rjsjz = AnonObj.rjskh.m_dMinimum;
+
+            // Parallel.For returns only after all rows finish, so the X pass is complete before
+            // the Y pass starts below.
+            if ((AnonObj.rjskg.m_scaleType == ScaleType.Linear) && (AnonObj.rjskh.m_scaleType == ScaleType.Linear))
+            {
+                Parallel.For(0, AnonObj.rjmxj, xtopu.rjkym, new Action<int>(AnonObj.rjski));
+                return;
+            }
+            if (AnonObj.rjskg.m_scaleType == ScaleType.Logarithmic)
+            {
+                ViewXY.urvsi AnonObj2 = new ViewXY.urvsi
+                {
+                    rjlof = AnonObj
+                };
+                AnonObj2.rjskl = AnonObj2.rjlof.rjskg.rjvxv(AnonObj2.rjlof.rjqmr);
+                double rjmxv = AnonObj2.rjlof.rjskg.rjvxv(xMax);
+                AnonObj2.rjskn = rjmxv - AnonObj2.rjskl;
+                // The logarithmic X pass gets the transformed start, the transformed span and the
+                // pixel width. The span is negated for a reversed axis.
+                AnonObj2.rjskm = rjleg.rjpce - 1 - m_iMarginLeft - m_iMarginRight;
+                if (AnonObj2.rjlof.rjskg.m_bReversed)
+                {
+                    AnonObj2.rjskn = -AnonObj2.rjskn;
+                }
+                Parallel.For(0, AnonObj2.rjlof.rjmxj, xtopu.rjkym, new Action<int>(AnonObj2.rjsko));
+            }
+            else
+            {
+                Parallel.For(0, AnonObj.rjmxj, xtopu.rjkym, new Action<int>(AnonObj.rjskj));
+            }
+
+            if (AnonObj.rjskh.m_scaleType == ScaleType.Linear)
+            {
+                Parallel.For(0, AnonObj.rjmxj, xtopu.rjkym, new Action<int>(AnonObj.rjskk));
+                return;
+            }
+
+            ViewXY.urvsj AnonObj3 = new ViewXY.urvsj
+            {
+                rjloh = AnonObj
+            };
+            AnonObj3.rjskp = AnonObj3.rjloh.rjskh.rjvwb;
+            double rjmxw = AnonObj3.rjloh.rjskh.rjvwa;
+            // The Y span is taken as rjvwb minus rjvwa, the opposite sign from the X span, and is
+            // negated again when reversed.
+            AnonObj3.rjskn = AnonObj3.rjskp - rjmxw;
+            AnonObj3.rjskq = (yHeight - 1);
+            if (AnonObj3.rjloh.rjskh.m_bReversed)
+            {
+                AnonObj3.rjskn = -AnonObj3.rjskn;
+            }
+            Parallel.For(0, AnonObj3.rjloh.rjmxj, xtopu.rjkym, new Action<int>(AnonObj3.rjskr));
+        }
+
+
+        internal void rjsih(int intCount, PointDouble2D[] point, float yTop, float yHeight, double xMin, double xMax, AxisX xAxis, AxisY yAxis, ref ElvaRo.RenderingDefinitions.PointFloat[] outPoints)
+        {
+            if (point == null || rjleg == null)
+            {
+                outPoints = null;
+                return;
+            }
+
+            int count = point.Length;
+            // The output array is reused when its length matches the input and reallocated
+            // otherwise.
+            if (outPoints == null || outPoints.Length != count)
+                outPoints = new ElvaRo.RenderingDefinitions.PointFloat[count];
+
+            double xDiff = 0;
+            double yDiff = 0;
+            TransformParameters xTransform = xAxis.rjwdh;
+            double xDelta = xMin - xMax;
+
+            float left = 0;
+            float right = 0;
+            if (xAxis.rjwdi != null)
+            {
+                left = xAxis.rjwdi.rjrnk.Left;
+                // One is subtracted so right is the last pixel inside the rectangle.
+                right = xAxis.rjwdi.rjrnk.Right - 1;
+            }
+            else
+            {
+                left = m_iMarginLeft;
+                right = rjleg.rjpce - m_iMarginRight - 1;
+            }
+
+            // A transform on the axis supplies the scale directly. Otherwise it is derived from
+            // the margin width.
+            if (xTransform != null)
+            {
+                xDiff = xTransform.rjrng;
+            }
+            else
+            {
+                if (xDelta != 0)
+                    xDiff = (rjleg.rjpce - 1 - m_iMarginLeft - m_iMarginRight) / xDelta;
+            }
+
+            float xStart = left;
+            if (xAxis.m_bReversed)
+            {
+                xStart = right;
+                xDiff = -xDiff;
+            }
+            double yDelta = yAxis.m_dMaximum - yAxis.m_dMinimum;
+            if (yDelta != 0)
+            {
+                yDiff = (yHeight - 1) / yDelta;
+            }
+            float yStart = yTop + yHeight - 1;
+            if (yAxis.m_bReversed)
+            {
+                yStart = yTop;
+                yDiff = -yDiff;
+            }
+            double yMin = yAxis.m_dMinimum;
+
+            // In by-segment mode the limits are replaced after the scale has already been fixed.
+            if (xAxis.rjweb())
+            {
+                xMin = xAxis.rjwdi.rjnij;
+                xMax = xAxis.rjwdi.rjnik;
+            }
+
+            if ((xAxis.m_scaleType == ScaleType.Linear) && (yAxis.m_scaleType == ScaleType.Linear))
+            {
+                for (int n = 0; n < count; n++)
+                {
+                    // This path rounds to whole pixels. rjsii keeps fractions.
+                    outPoints[n].X = MathRoutines.RoundToInt(xStart + ((float)((point[n].m_X - xMin) * xDiff)));
+                    outPoints[n].Y = MathRoutines.RoundToInt(yStart - ((float)((point[n].m_Y - yMin) * yDiff)));
+                }
+            }
+            else
+            {
+                // yHeight - 1 is passed, so rjsij treats its yHeight as the pixel span already.
+                rjsij(point, yHeight - 1, xMin, xMax, xAxis, yAxis, outPoints, xDiff, yDiff, xStart, yStart);
+            }
+        }
+
+        internal ElvaRo.RenderingDefinitions.PointFloat[] rjsii(PointDouble2D[] point, float yTop, float yHeight, double xMin, double xMax, AxisX xAxis, AxisY yAxis)
+        {
+            // Null input gives null here, unlike rjsif.
+            if (point == null || rjleg == null) return null;
+
+            int count = point.Length;
+            PointFloat[] pointFloat = new ElvaRo.RenderingDefinitions.PointFloat[count];
+            double xDiff = 0;
+            double yDiff = 0;
+
+            double delta = xMax - xMin;
+            if (delta != 0)
+            {
+                xDiff = (rjleg.rjpce - 1 - m_iMarginLeft - m_iMarginRight) / delta;
+            }
+            delta = yAxis.m_dMaximum - yAxis.m_dMinimum;
+            if (delta != 0)
+            {
+                yDiff = (yHeight - 1) / delta;
+            }
+            float left = m_iMarginLeft;
+            float right = yTop + yHeight - 1;
+            if (xAxis.m_bReversed)
+            {
+                left = rjleg.rjpce - m_iMarginRight;
+                xDiff = -xDiff;
+            }
+            if (yAxis.m_bReversed)
+            {
+                right = yTop;
+                yDiff = -yDiff;
+            }
+            double yMin = yAxis.m_dMinimum;
+
+            if ((xAxis.m_scaleType == ScaleType.Linear) && (yAxis.m_scaleType == ScaleType.Linear))
+            {
+                for (int i = 0; i < count; i++)
+                {
+                    pointFloat[i].X = left + (float)((point[i].m_X - xMin) * xDiff);
+                    pointFloat[i].Y = right - (float)((point[i].m_Y - yMin) * yDiff);
+                }
+            }
+            else
+            {
+                // round is false so the results keep sub-pixel positions.
+                rjsij(point, yHeight - 1, xMin, xMax, xAxis, yAxis, pointFloat, xDiff, yDiff, left, right, false);
+            }
+
+            return pointFloat;
+        }
+
+
+        /// <summary>
+        /// This helper maps points on mixed or logarithmic scales. yTop is the baseline the caller
+        /// chose: the bottom pixel, or the top pixel when reversed. xDiff and yDiff arrive with the
+        /// reversal sign already applied.
+        /// </summary>
+        private void rjsij(PointDouble2D[] point, float yHeight, double xMin, double xMax, AxisX xAxis, AxisY yAxis, PointFloat[] output, double xDiff, double yDiff, float xLeft, float yTop, bool round = true)
+        {
+            float segWidth = 0;
+            if (xAxis.rjwdi != null)
+            {
+                segWidth = xAxis.rjwdi.rjrnk.Width;
+            }
+            else
+            {
+                segWidth = rjleg.rjpce - 1 - m_iMarginLeft - m_iMarginRight;
+            }
+            double xLogMin = xAxis.rjvxv(xMin);
+            double xLogDiff = xAxis.rjvxv(xMax) - xLogMin;
+            // The logarithmic spans are negated for reversed axes to match the start edge the
+            // caller picked.
+            if (xAxis.m_bReversed)
+            {
+                xLogDiff = -xLogDiff;
+            }
+            double yMin = yAxis.m_dMinimum;
+            double yLogMin = yAxis.rjvwb;
+            double yLogDiff = yAxis.rjvwa - yLogMin;
+            if (yAxis.m_bReversed)
+            {
+                yLogDiff = -yLogDiff;
+            }
+
+            bool isLinearX = xAxis.m_scaleType == ScaleType.Linear;
+            bool isLinearY = yAxis.m_scaleType == ScaleType.Linear;
+            for (int i = 0, pointsCount = point.Length; i < pointsCount; i++)
+            {
+                if (isLinearX)
+                {
+                    output[i].X = xLeft + (float)((point[i].m_X - xMin) * xDiff);
+                }
+                else
+                {
+                    output[i].X = xLeft + (float)((xAxis.rjvxv(point[i].m_X) - xLogMin) * segWidth / xLogDiff);
+                }
+
+                if (isLinearY)
+                {
+                    output[i].Y = yTop - (float)((point[i].m_Y - yMin) * yDiff);
+                }
+                else
+                {
+                    output[i].Y = yTop - (float)((yAxis.rjvxv(point[i].m_Y) - yLogMin) * yHeight / yLogDiff);
+                }
+
+                if (round)
+                {
+                    output[i].X = MathRoutines.RoundToInt(output[i].X);
+                    output[i].Y = MathRoutines.RoundToInt(output[i].Y);
+                }
+            }
+        }
+
+        /// <summary>
+        /// This converts a pixel length into a value length on the axis. The result is negative for
+        /// reversed axes, and 0 for other axis types.
+        /// </summary>
+        internal double rjsik(AxisXYBase yxAxis, int editorWidth, int editorHeight, int branchOriginX = -1, double range = -1)
+        {
+            double difference = 0;
+
+            if (yxAxis is AxisY)
+            {
+                double diff = 0;
+                ((AxisY)yxAxis).GetGraphSegmentTopAndHeight(out float top, out float height);
+                // Example: a range of 0..100 over a height of 201 gives 0.5 per pixel, so
+                // editorHeight 10 gives 5.
+                double yAxisHeight = (double)height - 1;
+                if (yAxisHeight != 0)
+                    diff = (yxAxis.m_dMaximum - yxAxis.m_dMinimum) / yAxisHeight;
+                difference = editorHeight * diff;
+                if (yxAxis.m_bReversed)
+                    difference = -difference;
+            }
+            else if (yxAxis is AxisX)
+            {
+                // Only the X branch depends on rjleg, and it returns 0 when rjleg is null.
+                if (rjleg == null) return 0;
+
+                // X-selvitys
+                double right = 0;
+                // A positive branchOriginX replaces the margin width as the pixel span. The
+                // default -1 selects the margins.
+                if (0 < branchOriginX)
+                {
+                    right = branchOriginX;
+                }
+                else
+                {
+                    right = rjleg.rjpce - 1 - m_iMarginLeft - m_iMarginRight;
+                }
+                double blah = 0;
+                if (right != 0)
+                {
+                    // A non-negative range overrides the axis range. Example: range 100 over 400
+                    // pixels with editorWidth 40 gives 10.
+                    if (0 <= range)
+                        blah = range / right;
+                    else
+                        blah = ((double)(yxAxis.m_dMaximum - yxAxis.m_dMinimum)) / right;
+                }
+                difference = editorWidth * blah;
+                if (yxAxis.m_bReversed)
+                    difference = -difference;
+            }
+            return difference;
+        }
+
+        #endregion
+    }
+}
