@@ -12,21 +12,13 @@ using System.Xml.Serialization;
 using System.Windows.Input;
 using ElvaRo.WPF.Charting.SeriesXY;
 using ElvaRo.WPF.Charting;
-using ElvaRo.WPF.Charting.Texture;
-using ElvaRo.WPF.Charting.Views.Primitives;
 using ElvaRo.WPF.Charting.Axes;
 using ElvaRo.WPF.Charting.Views.ViewPolar;
-using ElvaRo.WPF.Charting.Ternary;
 using ElvaRo.WPF.Charting.Annotations;
 using ElvaRo.WPF.Charting.Markers;
 using ElvaRo.WPF.Charting.Views;
 using ElvaRo.WPF.Charting.Views.View3D;
-using ElvaRo.WPF.Charting.Editors;
-using ElvaRo.WPF.Charting.ColorPalettes;
 using ElvaRo.WPF.Charting.Tools;
-using ElvaRo.WPF.Charting.Data;
-using ElvaRo.WPF.Charting.Numeric;
-using ElvaRo.WPF.Charting.SeriesXY.EventMarkers;
 using dmslib;
 
 

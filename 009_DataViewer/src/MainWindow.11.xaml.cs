@@ -10,10 +10,7 @@ using System.Timers;
 
 using dmslib;
 using ElvaRo;
-using ElvaRo.WPF.Charting.Series;
-using ElvaRo.WPF.Charting.Data;
 using ElvaRo.WPF.Charting.Views.ViewXY;
-using ElvaRo.WPF.Charting.Views.Legend;
 using ElvaRo.WPF.Charting.Tools;
 using ElvaRo.WPF.Charting;
 using ElvaRo.WPF.Charting.Axes;

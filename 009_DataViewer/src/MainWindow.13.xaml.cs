@@ -210,7 +210,7 @@ namespace DataViewer
                                     // the invariant culture and rewritten in the format from the
                                     // export options; text that does not parse is written
                                     // unchanged.
-                                    if (DateTime.TryParseExact(dt_temp, dtFormat, CultureInfo.InvariantCulture, CyreNia.None, out DateTime result))
+                                    if (DateTime.TryParseExact(dt_temp, dtFormat, CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime result))
                                     {                                        
                                         sb.Append(exportData.ConvertDateTimeFormat(result) + exportData.DataSeparator());
                                     }

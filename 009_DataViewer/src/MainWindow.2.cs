@@ -4,13 +4,10 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Data;
-using ElvaRo.WPF.Charting.Events;
 using ElvaRo.WPF.Charting.Annotations;
 using ElvaRo.WPF.Charting.Axes;
 using ElvaRo.WPF.Charting.SeriesXY;
-using ElvaRo.WPF.Charting.Viewports;
 using ElvaRo.WPF.Charting.Views.ViewXY;
-using ElvaRo.WPF.Charting.Numeric.Transformations;
 using ElvaRo.WPF.Charting;
 using ElvaRo.WPF.Charting.Markers;
 using ElvaRo.WPF;
@@ -19,19 +16,11 @@ using System.Windows.Threading;
 using System.Windows.Controls;
 using dmslib;
 using WinForms = System.Windows.Forms;
-using static DataViewer.NLogWrapper;
 using log4net.Appender;
-using ElvaRo.WPF.Charting.Numeric.Transformations.Serializing;
 using Xceed.Wpf.Toolkit;
-using SeriesMouseEventArgs = ElvaRo.WPF.Charting.Events.SeriesMouseEventArgs;
-using SelectionMouseEventArgs = ElvaRo.WPF.Charting.Events.SelectionMouseEventArgs;
 using Brushes = System.Windows.Media.Brushes;
 using Border = System.Windows.Controls.Border;
 using TextBox = System.Windows.Controls.TextBox;
-using ElvaRo.WPF.Charting.Axes.TickStrategies;
-using ColorUtilities = MyVectorGraphicsDrawing.ColorUtilities;
-using ElvaRo.WPF.Charting.Views.ViewXY.LineSeriesCursorFormatting;
-using ElvaRo.WPF.Charting.SeriesXY.BasicFigures;
 
 namespace DataViewer
 {

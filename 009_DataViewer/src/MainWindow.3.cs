@@ -1,6 +1,5 @@
 using ElvaRo.WPF.Charting.Annotations;
 using ElvaRo.WPF.Charting.Axes;
-using ElvaRo.WPF.Charting.Legends;
 using ElvaRo.WPF.Charting.SeriesXY;
 using Microsoft.Win32;
 using System;

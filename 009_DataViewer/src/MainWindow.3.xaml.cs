@@ -14,9 +14,7 @@ using System.ComponentModel;
 using System.Timers;
 using dmslib;
 
-using Arction.Wpf.Gauges;
 using WindowResizeBar;
-using UserControls;
 
 namespace DataViewer
 {

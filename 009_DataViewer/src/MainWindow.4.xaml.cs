@@ -537,7 +537,12 @@ namespace DataViewer
             None,
             Off,
             OnlyVisibleChannels,
-            AllChannels
+            AllChannels,
+            InFunction,
+            All,
+            OnlyX,
+            OnlyY,
+            XAndSelectedY
         }
 
         private enum MouseRectangleFunctions

@@ -3,7 +3,6 @@ using dmslib;
 using ElvaRo.WPF.Charting;
 using ElvaRo.WPF.Charting.Annotations;
 using ElvaRo.WPF.Charting.Axes;
-using ElvaRo.WPF.Charting.Colormaps;
 using ElvaRo.WPF.Charting.Views;
 using ElvaRo.WPF.Charting.Views.View3D;
 using ElvaRo.WPF.Charting.Views.ViewXY;

@@ -13,7 +13,6 @@ using Xceed.Wpf.Toolkit;
 using System.Windows.Media;
 using ElvaRo.WPF.Charting;
 using ElvaRo.WPF.Charting.Annotations;
-using ElvaRo.WPF.Charting.Legends;
 using ElvaRo.WPF.Charting.Views.ViewXY;
 using ElvaRo.WPF.Charting.Axes;
 using ElvaRo.WPF.Charting.SeriesXY;

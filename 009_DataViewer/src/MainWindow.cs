@@ -2,7 +2,6 @@ using dmslib;
 using dct;
 using ElvaRo.WPF.Charting;
 using ElvaRo.WPF.Charting.Axes;
-using ElvaRo.WPF.Charting.Views.CartesianChart;
 using Microsoft.Win32;
 using System;
 using System.Collections.Generic;

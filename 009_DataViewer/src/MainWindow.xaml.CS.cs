@@ -16,11 +16,8 @@
  using ElvaRo.WPF.Charting.Views.ViewXY;
  
  using ElvaRo.WPF.Charting.Markers;
- using ElvaRo.WPF.Charting.Gauges;
- using ElvaRo.WPF.Charting.Labels;
  
  using ElvaRo.WPF.Charting.Annotations;
- using ElvaRo.WPF.Charting.Gauges.WPF;
 
  using ElvaRo.WPF.Charting.Tools;
  using System.Security.Cryptography;

@@ -12,11 +12,9 @@ using dct;
 using ElvaRo.WPF.Charting.Annotations;
 using ElvaRo.WPF.Charting.Axes;
 using System.Windows.Controls.Primitives;
-using Arction.WPF.Gauges;
 using System.Windows.Media.Effects;
 using ElvaRo.WPF.Charting;
 using ElvaRo.WPF.Charting.Views;
-using ElvaRo.WPF.Charting.Series;
 using System.Windows.Threading;
 
 namespace DataViewer
@@ -115,7 +113,7 @@ namespace DataViewer
         private string defaultSettingsFilepath = "";
 
         // Event başlangıçını varsa duzenlemek için, with annotations
-        private class EventType
+        private partial class EventType
         {
             /// <summary>
             /// DateTime.MinValue.Date marks that no annotation date has been set yet.

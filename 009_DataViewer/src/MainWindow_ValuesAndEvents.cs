@@ -3,8 +3,6 @@ using dmslib;
 using ElvaRo.WPF.Charting;
 using ElvaRo.WPF.Charting.Annotations;
 using ElvaRo.WPF.Charting.Axes;
-using ElvaRo.WPF.Charting.Cursors;
-using ElvaRo.WPF.Charting.MarkerTools;
 using ElvaRo.WPF.Charting.SeriesXY;
 using ElvaRo.WPF.Charting.Views;
 using ElvaRo.WPF.Charting.Views.ViewXY;

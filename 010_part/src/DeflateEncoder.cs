@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using Lightning;
 
 [Obsolete]
 internal sealed class DeflateEncoder
@@ -327,7 +328,7 @@ internal sealed class DeflateEncoder
 			extraBits = 0;
 			int index = 0;
 			int extraIndex = 0;
-			while (index < symbols.Symbols.udohs)
+			while (index < symbols.Symbols.Count)
 			{
 				ushort symbol = (ushort)symbols.Symbols[index];
 				literalCounts[symbol]++;
@@ -358,8 +359,8 @@ internal sealed class DeflateEncoder
 			else
 			{
 				bits.WriteBits(FixedBlockType, BlockTypeBits);
-				dtull endCode = dtulj.rmoxb[256];
-				bits.WriteCodeReversed(endCode.rmowy, endCode.rmoxj);
+				oylmf endCode = DeflateUtil.LiteralTable[256];
+				bits.WriteCodeReversed(endCode.vufwk, endCode.vufwl);
 			}
 			if (isFinal)
 			{
@@ -385,8 +386,8 @@ internal sealed class DeflateEncoder
 			int[] distanceCounts;
 			int extraBits;
 			CountFrequencies(symbols, out literalCounts, out distanceCounts, out extraBits);
-			int[] literalLengths = dtulj.mddkm(literalCounts);
-			int[] distanceLengths = dtulj.mddkm(distanceCounts);
+			int[] literalLengths = DeflateUtil.ComputeCodeLengths(literalCounts);
+			int[] distanceLengths = DeflateUtil.ComputeCodeLengths(distanceCounts);
 			// Raw-copy cost in bits: the count bytes plus four header bytes. For 100 bytes that is
 			// (4 + 100) * 8 = 832 before the alignment adjustment below.
 			int storedBits = (4 + count) * 8;
@@ -401,8 +402,8 @@ internal sealed class DeflateEncoder
 			{
 				storedBits += bits.PaddingBits - 3;
 			}
-			int dynamicBits = dtulj.mddkb(literalLengths, literalCounts) + dtulj.mddkb(distanceLengths, distanceCounts) + extraBits;
-			int fixedBits = dtulj.mddkc(literalLengths, distanceLengths) + extraBits;
+			int dynamicBits = DeflateUtil.DotProduct(literalLengths, literalCounts) + DeflateUtil.DotProduct(distanceLengths, distanceCounts) + extraBits;
+			int fixedBits = DeflateUtil.FixedCodeCost(literalCounts, distanceCounts) + extraBits;
 			// The custom-table header is costed only when custom tables already beat both other
 			// forms on symbol bits alone. The header can only add to that total.
 			bool skipDynamic = fixedBits <= dynamicBits || storedBits <= dynamicBits;
@@ -428,20 +429,20 @@ internal sealed class DeflateEncoder
 			}
 			else
 			{
-				dtull[] literalTree;
-				dtull[] distanceTree;
+				oylmf[] literalTree;
+				oylmf[] distanceTree;
 				if (skipDynamic)
 				{
 					bits.WriteBits(FixedBlockType, BlockTypeBits);
-					literalTree = dtulj.rmoxb;
-					distanceTree = dtulj.rmoxc;
+					literalTree = DeflateUtil.LiteralTable;
+					distanceTree = DeflateUtil.DistanceTable;
 				}
 				else
 				{
 					bits.WriteBits(DynamicBlockType, BlockTypeBits);
 					WriteDynamicHeader(literalLengths, distanceLengths);
-					literalTree = dtulj.mddkd(literalLengths);
-					distanceTree = dtulj.mddkd(distanceLengths);
+					literalTree = DeflateUtil.CreateCodeTable(literalLengths);
+					distanceTree = DeflateUtil.CreateCodeTable(distanceLengths);
 				}
 				WriteSymbols(symbols, literalTree, distanceTree);
 			}
@@ -456,22 +457,22 @@ internal sealed class DeflateEncoder
 			matcher = new LzMatcher();
 		}
 
-		private void WriteSymbols(SymbolBuffer symbols, dtull[] literalTree, dtull[] distanceTree)
+		private void WriteSymbols(SymbolBuffer symbols, oylmf[] literalTree, oylmf[] distanceTree)
 		{
 			int index = 0;
 			int extraIndex = 0;
-			while (index < symbols.Symbols.udohs)
+			while (index < symbols.Symbols.Count)
 			{
 				int symbol = (ushort)symbols.Symbols[index];
 				if (symbol <= 256)
 				{
-					dtull literalCode = literalTree[symbol];
-					bits.WriteCodeReversed(literalCode.rmowy, literalCode.rmoxj);
+					oylmf literalCode = literalTree[symbol];
+					bits.WriteCodeReversed(literalCode.vufwk, literalCode.vufwl);
 					index++;
 					continue;
 				}
-				dtull code = literalTree[symbol];
-				bits.WriteCodeReversed(code.rmowy, code.rmoxj);
+				oylmf code = literalTree[symbol];
+				bits.WriteCodeReversed(code.vufwk, code.vufwl);
 				if (symbols.ExtraBitCounts[extraIndex] > 0)
 				{
 					bits.WriteBits((ushort)symbols.Symbols[index + 1], symbols.ExtraBitCounts[extraIndex]);
@@ -479,7 +480,7 @@ internal sealed class DeflateEncoder
 				index += 2;
 				extraIndex++;
 				code = distanceTree[(ushort)symbols.Symbols[index]];
-				bits.WriteCodeReversed(code.rmowy, code.rmoxj);
+				bits.WriteCodeReversed(code.vufwk, code.vufwl);
 				if (symbols.ExtraBitCounts[extraIndex] > 0)
 				{
 					bits.WriteBits((ushort)symbols.Symbols[index + 1], symbols.ExtraBitCounts[extraIndex]);
@@ -515,7 +516,7 @@ internal sealed class DeflateEncoder
 			int[] combined = new int[literalCount + distanceCount];
 			Array.Copy(literalLengths, 0, combined, 0, literalCount);
 			Array.Copy(distanceLengths, 0, combined, literalCount, distanceCount);
-			int[] runs = dtulj.mddko(combined, 0, combined.Length);
+			int[] runs = DeflateUtil.EncodeCodeLengths(combined, 0, combined.Length);
 			for (int i = 0; i < runs.Length; i++)
 			{
 				codeLengthCounts[runs[i]]++;
@@ -528,8 +529,8 @@ internal sealed class DeflateEncoder
 			}
 			// Code-length code lengths are limited to 7 so each fits the 3-bit fields written
 			// below.
-			int[] codeLengths = dtulj.mddkl(codeLengthCounts, 7);
-			int[] order = dtulj.rmoxe;
+			int[] codeLengths = DeflateUtil.ComputeCodeLengths(codeLengthCounts, 7);
+			int[] order = DeflateUtil.CodeLengthOrder;
 			int codeLengthCount = 19;
 			// At least 4 code-length entries are always sent, matching the 4-bit field that stores
 			// the count minus 4.
@@ -540,7 +541,7 @@ internal sealed class DeflateEncoder
 			int literalHeader = literalCount - 257;
 			int distanceHeader = distanceCount - 1;
 			int codeLengthHeader = codeLengthCount - 4;
-			dtull[] codeLengthTree = dtulj.mddkd(codeLengths);
+			oylmf[] codeLengthTree = DeflateUtil.CreateCodeTable(codeLengths);
 			bits.WriteBits(literalHeader, 5);
 			bits.WriteBits(distanceHeader, 5);
 			bits.WriteBits(codeLengthHeader, 4);
@@ -551,12 +552,12 @@ internal sealed class DeflateEncoder
 			for (int i = 0; i < runs.Length; i++)
 			{
 				int run = runs[i];
-				dtull code = codeLengthTree[run];
-				bits.WriteCodeReversed(code.rmowy, code.rmoxj);
+				oylmf code = codeLengthTree[run];
+				bits.WriteCodeReversed(code.vufwk, code.vufwl);
 				if (run >= 16)
 				{
 					i++;
-					bits.WriteBits(runs[i], dtulj.mddkn(run));
+					bits.WriteBits(runs[i], DeflateUtil.GetRepeatExtraBits(run));
 				}
 			}
 		}
@@ -574,13 +575,13 @@ internal sealed class DeflateEncoder
 			{
 				literalCount--;
 			}
-			int[] literalRuns = dtulj.mddko(literalLengths, 0, literalCount);
+			int[] literalRuns = DeflateUtil.EncodeCodeLengths(literalLengths, 0, literalCount);
 			for (int i = 0; i < literalRuns.Length; i++)
 			{
 				codeLengthCounts[literalRuns[i]]++;
 				if (literalRuns[i] >= 16)
 				{
-					extraBits += dtulj.mddkn(literalRuns[i]);
+					extraBits += DeflateUtil.GetRepeatExtraBits(literalRuns[i]);
 					i++;
 				}
 			}
@@ -589,19 +590,19 @@ internal sealed class DeflateEncoder
 			{
 				distanceCount--;
 			}
-			int[] distanceRuns = dtulj.mddko(distanceLengths, 0, distanceCount);
+			int[] distanceRuns = DeflateUtil.EncodeCodeLengths(distanceLengths, 0, distanceCount);
 			for (int i = 0; i < distanceRuns.Length; i++)
 			{
 				codeLengthCounts[distanceRuns[i]]++;
 				if (distanceRuns[i] >= 16)
 				{
-					extraBits += dtulj.mddkn(distanceRuns[i]);
+					extraBits += DeflateUtil.GetRepeatExtraBits(distanceRuns[i]);
 					i++;
 				}
 			}
-			int[] codeLengths = dtulj.mddkm(codeLengthCounts);
-			int treeBits = dtulj.mddkb(codeLengthCounts, codeLengths);
-			int[] order = dtulj.rmoxe;
+			int[] codeLengths = DeflateUtil.ComputeCodeLengths(codeLengthCounts);
+			int treeBits = DeflateUtil.DotProduct(codeLengthCounts, codeLengths);
+			int[] order = DeflateUtil.CodeLengthOrder;
 			int codeLengthCount = 19;
 			while (codeLengthCount > 4 && codeLengths[order[codeLengthCount - 1]] == 0)
 			{
@@ -1074,9 +1075,9 @@ internal sealed class DeflateEncoder
 	{
 		internal int InputLength;
 
-		internal dtulk Symbols = new dtulk();
+		internal IntList Symbols = new IntList();
 
-		internal dtulk ExtraBitCounts = new dtulk();
+		internal IntList ExtraBitCounts = new IntList();
 
 		public SymbolBuffer()
 		{
@@ -1084,7 +1085,7 @@ internal sealed class DeflateEncoder
 
 		public void AddLiteral(byte value)
 		{
-			Symbols.mddks(value);
+			Symbols.Add(value);
 			InputLength++;
 		}
 
@@ -1096,20 +1097,20 @@ internal sealed class DeflateEncoder
 			int distanceCode = default(int);
 			int distanceExtra = default(int);
 			int distanceExtraBits = default(int);
-			dtulj.mddkj(length, out lengthCode, out lengthExtra, out lengthExtraBits);
-			dtulj.mddkk(distance, out distanceCode, out distanceExtra, out distanceExtraBits);
-			Symbols.mddks((ushort)lengthCode);
-			Symbols.mddks((ushort)lengthExtra);
-			ExtraBitCounts.mddks((byte)lengthExtraBits);
-			Symbols.mddks((ushort)distanceCode);
-			Symbols.mddks((ushort)distanceExtra);
-			ExtraBitCounts.mddks((byte)distanceExtraBits);
+			DeflateUtil.FindLengthCode(length, out lengthCode, out lengthExtra, out lengthExtraBits);
+			DeflateUtil.FindDistanceCode(distance, out distanceCode, out distanceExtra, out distanceExtraBits);
+			Symbols.Add((ushort)lengthCode);
+			Symbols.Add((ushort)lengthExtra);
+			ExtraBitCounts.Add((byte)lengthExtraBits);
+			Symbols.Add((ushort)distanceCode);
+			Symbols.Add((ushort)distanceExtra);
+			ExtraBitCounts.Add((byte)distanceExtraBits);
 			InputLength += length;
 		}
 
 		internal void AddEndOfBlock()
 		{
-			Symbols.mddks(256);
+			Symbols.Add(256);
 		}
 	}
 

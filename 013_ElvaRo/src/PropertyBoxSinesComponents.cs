@@ -5,18 +5,19 @@ using System.Drawing;
 using System.Threading;
 using System.Windows.Forms;
 using ElvaRo.WinForms.SignalProcessing;
+using SignalToolsExamples.DigitalFilterDesigned;
 
 /// <summary>
 /// Editor for a list of sine wave rows. The list and the rows stay in step: every row's
-/// ComponentData is the same object held in sineComponents, so an edit made in a row changes the
+/// Component is the same object held in sineComponents, so an edit made in a row changes the
 /// list in place.
 /// </summary>
 [ToolboxItem(false)]
-internal class PropertyBoxSinesComponents : System.Windows.Forms.UserControl
+internal class wavetable : System.Windows.Forms.UserControl
 {
     private const int RowHeight = 18;
 
-    public delegate void SineComponentsChangedHandler(PropertyBoxSinesComponents sender, List<SineComponent> components);
+    public delegate void SineComponentsChangedHandler(wavetable sender, List<SineComponent> components);
 
     private SineComponentsChangedHandler sineComponentsChanged;
 
@@ -46,7 +47,7 @@ internal class PropertyBoxSinesComponents : System.Windows.Forms.UserControl
     
     private List<SineComponent> sineComponents = new List<SineComponent>();
 
-    public PropertyBoxSinesComponents()
+    public wavetable()
     {
         InitializeComponent();
     }
@@ -88,13 +89,13 @@ internal class PropertyBoxSinesComponents : System.Windows.Forms.UserControl
 
     private void buttonAdd_Click(object sender, EventArgs e)
     {
-        PropertyBoxSineComponent row = new PropertyBoxSineComponent();
+        SineComponentControl row = new SineComponentControl();
         // The row's data is added as is, so the list entry and the row share one SineComponent.
         row.Parent = panelRows;
         panelRows.Controls.Add(row);
         row.ComponentChanged += Row_ComponentChanged;
-        row.RemoveRequested += Row_RemoveRequested;
-        sineComponents.Add(row.ComponentData);
+        row.DeleteClicked += Row_RemoveRequested;
+        sineComponents.Add(row.Component);
         // Rows are stacked in Controls order, so this must run after the Controls collection
         // changes.
         ArrangeRows();
@@ -109,7 +110,7 @@ internal class PropertyBoxSinesComponents : System.Windows.Forms.UserControl
         panelRows.Controls.Remove((Control)sender);
         // Removal from the list goes by the row's own data object, so it works even when two rows
         // hold equal values.
-        sineComponents.Remove(((PropertyBoxSineComponent)sender).ComponentData);
+        sineComponents.Remove(((SineComponentControl)sender).Component);
         ArrangeRows();
         if (sineComponentsChanged != null)
         {
@@ -134,7 +135,7 @@ internal class PropertyBoxSinesComponents : System.Windows.Forms.UserControl
     private void ArrangeRows()
     {
         int num = 0;
-        foreach (PropertyBoxSineComponent item in panelRows.Controls)
+        foreach (SineComponentControl item in panelRows.Controls)
         {
             item.Location = new Point(0, num);
             num += item.Height;
@@ -151,16 +152,16 @@ internal class PropertyBoxSinesComponents : System.Windows.Forms.UserControl
         panelRows.Controls.Clear();
         foreach (SineComponent source in components)
         {
-            PropertyBoxSineComponent row = new PropertyBoxSineComponent();
+            SineComponentControl row = new SineComponentControl();
             row.Parent = panelRows;
             panelRows.Controls.Add(row);
             SineComponent copy = new SineComponent(source);
             // The copy must be set before UpdateControls so the controls show the new values, and
             // the handlers are attached afterwards.
-            row.ComponentData = copy;
+            row.Component = copy;
             row.UpdateControls();
             row.ComponentChanged += Row_ComponentChanged;
-            row.RemoveRequested += Row_RemoveRequested;
+            row.DeleteClicked += Row_RemoveRequested;
             sineComponents.Add(copy);
         }
         ArrangeRows();
@@ -177,7 +178,7 @@ internal class PropertyBoxSinesComponents : System.Windows.Forms.UserControl
 
     private void InitializeComponent()
     {
-        System.ComponentModel.ComponentResourceManager componentResourceManager = new System.ComponentModel.ComponentResourceManager(typeof(PropertyBoxSinesComponents));
+        System.ComponentModel.ComponentResourceManager componentResourceManager = new System.ComponentModel.ComponentResourceManager(typeof(wavetable));
         this.panelHeader = new System.Windows.Forms.Panel();
         this.buttonAdd = new System.Windows.Forms.Button();
         this.labelTitle = new System.Windows.Forms.Label();

@@ -50,8 +50,8 @@ namespace TordeZo.Media
 
         public long SeekAndReturnSamples(System.TimeSpan timeSpan)
         {
-            // Pending nibbles are cleared only when seeking to a nonzero time, so a seek to zero
-            // keeps any leftover nibbles.
+            // Nibbles left from before the seek belong to the old position.
+            pendingNibbles.Clear();
             decoderState.StepIndex = 0;
             // Reset stream to begin of data
             stream.Position = dataOffset;
@@ -66,7 +66,6 @@ namespace TordeZo.Media
                 // The samples before the target inside that block are decoded and discarded. For
                 // sample 1000: 2 blocks, and 1000 - 505 - 1 = 494 samples are skipped.
                 int preFilledSamples = (int)(sampleCount - (startBuffers - 1) * 505) - 1;
-                pendingNibbles.Clear();
                 GetSamples(new NewFrameRequestedEventArgs(preFilledSamples));
             }
             return sampleCount;

@@ -127,7 +127,7 @@ namespace TordeZo.Media
             long startPosition = binaryReader.BaseStream.Position;
             // Only the bytes left in the data chunk can be read. This is measured from the
             // position after the seek, so a long span is clamped to the end of the data.
-            long remainingStreamLengthInBytes = waveFile.DataLength - binaryReader.BaseStream.Position;
+            long remainingStreamLengthInBytes = waveFile.DataPosition + waveFile.DataLength - binaryReader.BaseStream.Position;
             if (requiredLengthInBytes > remainingStreamLengthInBytes)
             {
                 requiredLengthInBytes = remainingStreamLengthInBytes;

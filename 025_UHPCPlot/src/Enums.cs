@@ -66,6 +66,8 @@ namespace UHPC_Plot
             Elravex = 4,
             MaccorOld = 5,
             NoHeader = 6
+            // The name UHPCFile uses for the Location-headed files that ReadMoliFile reads.
+            , Moli = Elravex
         }
 
         /// <summary>
@@ -239,6 +241,12 @@ namespace UHPC_Plot
             StepNumber,
             CrossEnergies,
             Last
+            // The names UHPCFile uses for the same columns.
+            , DateAndTime = Dates, CycleIndex = Cycles, StepType = Steps, TimeDays = DateTimes, Time = RunTimes,
+            StepTime = StepTimes, Current = Currents, Potential = Voltages, Capacity = Capacities,
+            CapacityCross = CrossCapacities, dVdu = dVdQs, dQdu = dQdVs, Temperature = Temperatures,
+            NextTemp = LocalTemperatures, Energy = Energies, ContinueOrEndTest = StepPosition,
+            ChamberTemperature = ChamberTemperatures, EnergyCross = CrossEnergies
         }
 
         /// <summary>
@@ -280,6 +288,17 @@ namespace UHPC_Plot
             DischargeFades,
             DischargeCapacityRetention,
             Last
+            // The names UHPCFile uses for the same columns.
+            , CycleNumber = Cycles, Date_and_Time = Times, ChargeCapacity = Qcs, DischargeCapacity = Qds,
+            ChargingEfficiency = CEs, Current_Density = CIEs, CurrentDensityDiv10 = CIEhrs,
+            ChargeEndPoint = CEndPts, ChargingEfficiencySlippage = CSlips, ChargeEndPointSlippage = CEndPtsZeroed,
+            DischargeEndPoint = DEndPts, DischargingEfficiencySlippage = DSlips, DischargeEndPointSlippage = DEndPtsZeroed,
+            IntraCycleFade = IntraCycleFades, AverageChargeVoltage = VavgChg, AverageDischargeVoltage = VavgDis,
+            VoltageEfficiency = DeltaV, EnergyEfficiency = EEs, ChargeEnergy = Ecs, DischargeEnergy = Eds,
+            PercentEnergyForCharging = ECP, PercentEnergyForDischarging = EDP, PercentCapacityOnDischarging = CDP,
+            PercentChargeEndPoint = CECP, PercentDischargeEndPoint = DECP, PercentChargeSlippage = CSP,
+            PercentDischargeSlippage = DSP, PercentCapacityOnCharging = CCP, PercentCapacityFade = CFP,
+            ChargeFade = ChargeFades, DischargeFade = DischargeFades
         }
 
         public enum FileLoadStatus
@@ -390,6 +409,9 @@ namespace UHPC_Plot
             DIRECTORY_NOT_FOUND,
             NULL_OR_EMPTY_PATH,
             UNKNOWN_EXCEPTION,
+            // The names ChartSettings and LoadConfiguration test for a read that succeeded.
+            OK = SUCCESS,
+            ERROR_NONE = SUCCESS,
         }
 
         public enum ChargeDischargeCycleState
@@ -537,6 +559,28 @@ namespace UHPC_Plot
             mAh,
             Ahg,
             mAhg
+        }
+
+        /// <summary>
+        /// How an axis is normalised: not at all, divided by a constant, or divided by a reference
+        /// cycle's value or by the same cycle's value of the chosen column.
+        /// </summary>
+        public enum NORMALIZATION
+        {
+            NONE,
+            CONSTANT,
+            REF_CYCLE,
+            SAME_CYCLE
+        }
+
+        /// <summary>
+        /// How an axis is zeroed: not at all, by a constant offset, or by a reference cycle's value.
+        /// </summary>
+        public enum ZEROING
+        {
+            NONE,
+            CONSTANT,
+            REF_CYCLE
         }
 
         internal enum VoltageUnits

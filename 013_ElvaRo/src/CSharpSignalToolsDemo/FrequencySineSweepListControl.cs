@@ -6,19 +6,20 @@ using System.Windows.Forms;
 using System.Threading;
 
 using ElvaRo.WinForms.SignalProcessing;
+using SignalToolsWinForms;
 
 namespace CSharpSignalToolsDemo
 {
     /// <summary>
     /// Editor for a list of frequency sine-sweep components: each row is a
-    /// FrequencySineSweepControl stacked in a scrolling panel, and every add, edit or delete raises
+    /// DCOffsetControl stacked in a scrolling panel, and every add, edit or delete raises
     /// SineSweepListChanged with the whole list.
     /// </summary>
     [ToolboxItem(false)]
-    class FrequencySineSweepListControl : UserControl
+    class FrequencySweepUserControl : UserControl
     {
         public delegate void SineSweepListChangedEventHandler(
-            FrequencySineSweepListControl sender, 
+            FrequencySweepUserControl sender, 
             List<FrequencySineSweepComponent> components);
 
         SineSweepListChangedEventHandler m_eventSineSweepListChanged = null;
@@ -81,7 +82,7 @@ namespace CSharpSignalToolsDemo
         const int SINE_CONTROL_H = 18;
         private System.ComponentModel.IContainer components;
 
-        public FrequencySineSweepListControl()
+        public FrequencySweepUserControl()
         {
             InitializeComponent();
         }
@@ -90,16 +91,16 @@ namespace CSharpSignalToolsDemo
             object sender, 
             EventArgs e)
         {
-            FrequencySineSweepControl ssc = new FrequencySineSweepControl();
+            DCOffsetControl ssc = new DCOffsetControl();
             ssc.Parent = m_panelSineSweepList;
 
             m_panelSineSweepList.Controls.Add(ssc);
-            ssc.SineSweepComponentChanged += new FrequencySineSweepControl.SineSweepComponentChangedEventHandler(ssc_OnSineSweepComponentChanged);
-            ssc.SineSweepComponentDeleted += new FrequencySineSweepControl.SineSweepComponentDeletedEventHandler(ssc_OnSineSweepComponentDeleted);
+            ssc.OnComponentParametersChanged += new DCOffsetControl.OnComponentParametersChangedHandler(ssc_OnSineSweepComponentChanged);
+            ssc.OnComponentRemove += new DCOffsetControl.OnComponentRemoveHandler(ssc_OnSineSweepComponentDeleted);
 
             // The list holds the row's own component object, so edits in the row show up in this
             // list without copying.
-            m_SineSweepList.Add(ssc.Component);
+            m_SineSweepList.Add(ssc.FrequencySineSweepsOffsetComponent);
 
             LayoutSineSweepControls();
 
@@ -111,7 +112,7 @@ namespace CSharpSignalToolsDemo
         }
 
         /// <summary>
-        /// Expects the sender to be a FrequencySineSweepControl; any other sender makes the cast
+        /// Expects the sender to be a DCOffsetControl; any other sender makes the cast
         /// throw.
         /// </summary>
         void ssc_OnSineSweepComponentDeleted(object sender)
@@ -120,7 +121,7 @@ namespace CSharpSignalToolsDemo
             m_panelSineSweepList.Controls.Remove((Control)sender);
 
             // remove component
-            m_SineSweepList.Remove(((FrequencySineSweepControl)sender).Component);
+            m_SineSweepList.Remove(((DCOffsetControl)sender).FrequencySineSweepsOffsetComponent);
 
             // Restack the remaining rows so removing one leaves no gap.
             LayoutSineSweepControls();
@@ -151,7 +152,7 @@ namespace CSharpSignalToolsDemo
 
             // Rows are stacked top to bottom in child order; with heights of 18 the rows land at y
             // = 0, 18, 36 and so on.
-            foreach (FrequencySineSweepControl sc in m_panelSineSweepList.Controls)
+            foreach (DCOffsetControl sc in m_panelSineSweepList.Controls)
             {
                 sc.Location = new Point(0,count);
                 count += sc.Height;
@@ -172,7 +173,7 @@ namespace CSharpSignalToolsDemo
             foreach (FrequencySineSweepComponent component in components)
             {
                 // create and add controls to panel
-                FrequencySineSweepControl control = new FrequencySineSweepControl();
+                DCOffsetControl control = new DCOffsetControl();
 
                 control.Parent = m_panelSineSweepList;
                 m_panelSineSweepList.Controls.Add(control);
@@ -180,17 +181,17 @@ namespace CSharpSignalToolsDemo
                 // set component values
                 FrequencySineSweepComponent newComponent = new FrequencySineSweepComponent(component);
 
-                control.Component = newComponent;
+                control.FrequencySineSweepsOffsetComponent = newComponent;
                 // Init runs before the handlers are attached, so filling the row does not raise
                 // change events.
-                control.Init();
+                control.UpdateFromComponentProperties();
 
                 // add events
-                control.SineSweepComponentChanged += 
-                    new FrequencySineSweepControl.SineSweepComponentChangedEventHandler(ssc_OnSineSweepComponentChanged);
+                control.OnComponentParametersChanged += 
+                    new DCOffsetControl.OnComponentParametersChangedHandler(ssc_OnSineSweepComponentChanged);
 
-                control.SineSweepComponentDeleted += 
-                    new FrequencySineSweepControl.SineSweepComponentDeletedEventHandler(ssc_OnSineSweepComponentDeleted);
+                control.OnComponentRemove += 
+                    new DCOffsetControl.OnComponentRemoveHandler(ssc_OnSineSweepComponentDeleted);
 
                 // add component to list
                 m_SineSweepList.Add(newComponent);
@@ -213,7 +214,7 @@ namespace CSharpSignalToolsDemo
 
         private void InitializeComponent()
         {
-            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(FrequencySineSweepListControl));
+            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(FrequencySweepUserControl));
             this.label1 = new System.Windows.Forms.Label();
             this.label3 = new System.Windows.Forms.Label();
             this.label4 = new System.Windows.Forms.Label();

@@ -1,6 +1,6 @@
 namespace SignalToolsWinForms
 {
-    partial class ComponentsListControl
+    partial class AmplitudeSweepUserControl
     {
         private System.ComponentModel.IContainer components = null;
 
@@ -15,7 +15,7 @@ namespace SignalToolsWinForms
 
         private void InitializeComponent()
         {
-            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(ComponentsListControl));
+            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(AmplitudeSweepUserControl));
             this.panel = new System.Windows.Forms.Panel();
             this.panelHeader = new System.Windows.Forms.Panel();
             this.labelEnabled = new System.Windows.Forms.Label();

@@ -11,19 +11,19 @@ using ElvaRo.WinForms.SignalProcessing;
 namespace SignalToolsWinForms
 {
     /// <summary>
-    /// User control that holds & arranges list of AmplitudeSineSweepControl.
+    /// User control that holds & arranges list of sinesweepoptionsTab.
     /// </summary>
     [ToolboxItem(false)]
-    internal partial class ComponentsListControl : UserControl
+    internal partial class AmplitudeSweepUserControl : UserControl
     {
         /// <summary>
         /// Raised after every add, remove or parameter edit with the live list, not a copy, so
         /// handlers see later changes too.
         /// </summary>
-        public delegate void OnComponentsListChangedHandler(ComponentsListControl sender, List<AmplitudeSineSweepComponent> components);
+        public delegate void OnComponentsListChangedHandler(AmplitudeSweepUserControl sender, List<AmplitudeSineSweepComponent> components);
         public event OnComponentsListChangedHandler OnComponentsListChanged;
 
-        public ComponentsListControl()
+        public AmplitudeSweepUserControl()
         {
             InitializeComponent();
         }
@@ -54,18 +54,18 @@ namespace SignalToolsWinForms
         private void OnButtonAdd(object sender, EventArgs e)
         {
             // create new component control and add to control
-            AmplitudeSineSweepControl componentControl = new AmplitudeSineSweepControl();
+            sinesweepoptionsTab componentControl = new sinesweepoptionsTab();
             // Setting Parent already adds the control to panel.Controls, so the Add below only
             // confirms that membership.
             componentControl.Parent = this.panel;
             this.panel.Controls.Add(componentControl);
 
             // component events
-            componentControl.OnComponentParametersChanged += OnComponentParametersChanged;
-            componentControl.OnComponentRemove += OnComponentRemove;
+            componentControl.AmplitudeChanged += OnComponentParametersChanged;
+            componentControl.AmplitudePreview += OnComponentRemove;
 
             // add new component into collection
-            this.mComponents.Add(componentControl.Component);
+            this.mComponents.Add(componentControl.amplitudesinesweepComponent);
 
             // re-arrange control vertically
             ArrangeComponents();
@@ -86,7 +86,7 @@ namespace SignalToolsWinForms
             this.panel.Controls.Remove((Control)sender);
 
             // remove matching component from collection
-            this.mComponents.Remove(((AmplitudeSineSweepControl)sender).Component);
+            this.mComponents.Remove(((sinesweepoptionsTab)sender).amplitudesinesweepComponent);
 
             // re-arrange control vertically
             ArrangeComponents();
@@ -116,9 +116,9 @@ namespace SignalToolsWinForms
         private void ArrangeComponents()
         {
             int top = 0;
-            // The cast assumes panel holds only AmplitudeSineSweepControl children; any other
+            // The cast assumes panel holds only sinesweepoptionsTab children; any other
             // control type would throw here.
-            foreach (AmplitudeSineSweepControl comp in this.panel.Controls)
+            foreach (sinesweepoptionsTab comp in this.panel.Controls)
             {
                 // Stacks children in panel.Controls order, which is insertion order, so removing
                 // one closes the gap.
@@ -140,23 +140,23 @@ namespace SignalToolsWinForms
 
             foreach (AmplitudeSineSweepComponent comp1 in components)
             {
-                AmplitudeSineSweepControl componentControl = new AmplitudeSineSweepControl();
+                sinesweepoptionsTab componentControl = new sinesweepoptionsTab();
                 componentControl.Parent = this.panel;
                 this.panel.Controls.Add(componentControl);
 
                 // Each entry is copied through the copy constructor, so edits in the list never
                 // reach the caller's objects.
                 AmplitudeSineSweepComponent comp2 = new AmplitudeSineSweepComponent(comp1);
-                componentControl.Component = comp2;
+                componentControl.amplitudesinesweepComponent = comp2;
                 // Pushes the copied values into the editor fields before the handlers below are
                 // attached.
-                componentControl.UpdateFromComponentProperties();
+                componentControl.ConfigComponent();
 
 
                 // Handlers are attached after the values are loaded, so loading raises no change
                 // notification to the host.
-                componentControl.OnComponentParametersChanged += OnComponentParametersChanged;
-                componentControl.OnComponentRemove += OnComponentRemove;
+                componentControl.AmplitudeChanged += OnComponentParametersChanged;
+                componentControl.AmplitudePreview += OnComponentRemove;
 
 
                 this.mComponents.Add(comp2);

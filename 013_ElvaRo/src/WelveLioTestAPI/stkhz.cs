@@ -8,20 +8,20 @@ using ElvaRo.WinForms.SignalProcessing;
 namespace WelveLioTestAPI
 {
     [ToolboxItem(false)]
-    internal class stkhz : UserControl
+    internal class square : UserControl
     {
         /// <summary>
         /// Listeners always get the live list, not a copy, so changes they make to it show up in
         /// this panel's state.
         /// </summary>
-        public delegate void qctjx(stkhz sender, List<SquareComponent> components);
+        public delegate void SquaresChangedHandler(square sender, List<SquareComponent> components);
 
-        public event qctjx btehh;
+        public event SquaresChangedHandler SquaresChanged;
         private List<SquareComponent> squareComponents = new List<SquareComponent>();
         /// <summary>
         /// Exposes the same list that rows write into, so it stays in step with the rows on screen.
         /// </summary>
-        public List<SquareComponent> bcwng => squareComponents;
+        public List<SquareComponent> m_values => squareComponents;
 
         private IContainer components;
         private Panel headerPanel;
@@ -37,7 +37,7 @@ namespace WelveLioTestAPI
         private Panel linesPanel;
         private Panel columnHeaderPanel;
 
-        public stkhz()
+        public square()
         {
             InitializeComponent();
         }
@@ -46,41 +46,41 @@ namespace WelveLioTestAPI
         /// </summary>
         private void addButton_Click(object sender, EventArgs e)
         {
-            var lineControl = new stkhy();
+            var lineControl = new PropertyBoxSquareComponent();
             lineControl.Parent = linesPanel;
             linesPanel.Controls.Add(lineControl);
 
-            lineControl.ejbnf += line_Changed;
-            lineControl.ejbng += line_Removed;
+            lineControl.ComponentChanged += line_Changed;
+            lineControl.RemoveRequested += line_Removed;
 
-            squareComponents.Add(lineControl.xpcgi);
+            squareComponents.Add(lineControl.ComponentData);
 
             // Rows are stacked by hand, so each add or remove must restack them or rows overlap or
             // leave gaps.
             UpdateLayout();             // Update size
 
-            btehh?.Invoke(this, squareComponents);
+            SquaresChanged?.Invoke(this, squareComponents);
         }
         private void line_Removed(object sender)
         {
             linesPanel.Controls.Remove((Control)sender);
             // Only the row's own component is removed; a component equal to another row's could be
             // matched instead if SquareComponent overrides equality.
-            squareComponents.Remove(((stkhy)sender).xpcgi);
+            squareComponents.Remove(((PropertyBoxSquareComponent)sender).ComponentData);
             UpdateLayout();     // Update size
-            btehh?.Invoke(this, squareComponents);
+            SquaresChanged?.Invoke(this, squareComponents);
         }
         private void line_Changed(object sender, SquareComponent component)
         {
-            btehh?.Invoke(this, squareComponents);
+            SquaresChanged?.Invoke(this, squareComponents);
         }
         private void UpdateLayout()
         {
             // Each row starts where the previous one ends; rows 20 high sit at 0, 20, 40.
             int num = 0;
-            // The cast assumes linesPanel holds only stkhy rows; any other control there would
+            // The cast assumes linesPanel holds only PropertyBoxSquareComponent rows; any other control there would
             // throw.
-            foreach (stkhy control in linesPanel.Controls)
+            foreach (PropertyBoxSquareComponent control in linesPanel.Controls)
             {
                 control.Location = new Point(0, num);
                 num += control.Height;
@@ -90,25 +90,25 @@ namespace WelveLioTestAPI
         /// Replaces all rows with copies of the given components and raises no change event, so
         /// loading a list is not reported back.
         /// </summary>
-        public void yqelw(List<SquareComponent> list)
+        public void SetListValues(List<SquareComponent> list)
         {
             squareComponents.Clear();
             // Cleared rows are only detached, not disposed, and keep their handlers.
             linesPanel.Controls.Clear();
             foreach (SquareComponent ped in list)
             {
-                var lineControl = new stkhy();
+                var lineControl = new PropertyBoxSquareComponent();
                 lineControl.Parent = linesPanel;
                 linesPanel.Controls.Add(lineControl);
                 // A copy is edited, so the caller's list is never changed by the rows.
                 var tmpLine = new SquareComponent(ped);
-                lineControl.xpcgi = tmpLine;
+                lineControl.ComponentData = tmpLine;
                 // Pushes the copied values into the row's fields; without it the row shows
                 // defaults.
-                lineControl.owdva();
+                lineControl.UpdateControls();
                 // Subscribe to events
-                lineControl.ejbnf += line_Changed;
-                lineControl.ejbng += line_Removed;
+                lineControl.ComponentChanged += line_Changed;
+                lineControl.RemoveRequested += line_Removed;
                 // Add to collection
                 squareComponents.Add(tmpLine);
             }
@@ -126,7 +126,7 @@ namespace WelveLioTestAPI
 
         private void InitializeComponent()
         {
-            ComponentResourceManager resources = new ComponentResourceManager(typeof(stkhz));
+            ComponentResourceManager resources = new ComponentResourceManager(typeof(square));
             headerPanel = new Panel();
             addButton = new Button();
             titleLabel = new Label();

@@ -1,6 +1,6 @@
 using Newtonsoft.Json;
 using System;
-using UHPC_Plot.Enums;
+using static UHPC_Plot.Enums;
 using UHPC_Plot.Services;
 using UHPC_Plot.Utils;
 

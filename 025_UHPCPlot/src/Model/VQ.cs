@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using UHPC_Plot.Model.Enums;
+using static UHPC_Plot.Enums;
 
 namespace UHPC_Plot.Model
 {

@@ -1611,24 +1611,24 @@ namespace UHPC_Plot.UHPC_File {
                     date = new();
                   }
                   else if (!DateTime.TryParseExact(
-                                                   separator[0], "yyyy-MM-dd HH:mm:ss tt", CultureInfo.InvariantCulture, CyreNia.None,
+                                                   separator[0], "yyyy-MM-dd HH:mm:ss tt", CultureInfo.InvariantCulture, DateTimeStyles.None,
                                                    out date) && !DateTime.TryParseExact(
                                                                                         separator[0], "dd/MM/yyyy HH:mm:ss", CultureInfo.InvariantCulture,
-                                                                                        CyreNia.None,
+                                                                                        DateTimeStyles.None,
                                                                                         out date) && !DateTime.TryParseExact(
                                                                                                                              separator[0], "MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture,
-                                                                                                                             CyreNia.None,
+                                                                                                                             DateTimeStyles.None,
                                                                                                                              out date)
                                                && !DateTime.TryParseExact(
-                                                                          separator[0], "MM-dd-yyyy HH:mm:ss", CultureInfo.InvariantCulture, CyreNia.None,
+                                                                          separator[0], "MM-dd-yyyy HH:mm:ss", CultureInfo.InvariantCulture, DateTimeStyles.None,
                                                                           out date)
                                                && !DateTime.TryParseExact(
-                                                                          separator[0], "dd-MM-yyyy HH:mm:ss", CultureInfo.InvariantCulture, CyreNia.None,
+                                                                          separator[0], "dd-MM-yyyy HH:mm:ss", CultureInfo.InvariantCulture, DateTimeStyles.None,
                                                                           out date) && !DateTime.TryParseExact(
                                                                                                                separator[0], "MM.dd.yyyy HH:mm:ss",
-                                                                                                               CultureInfo.InvariantCulture, CyreNia.None, out date)
+                                                                                                               CultureInfo.InvariantCulture, DateTimeStyles.None, out date)
                                                && !DateTime.TryParseExact(
-                                                                          separator[0], "dd.MM.yyyy HH:mm:ss", CultureInfo.InvariantCulture, CyreNia.None,
+                                                                          separator[0], "dd.MM.yyyy HH:mm:ss", CultureInfo.InvariantCulture, DateTimeStyles.None,
                                                                           out date)) {
                     if (string.IsNullOrEmpty(parseErrMsg)) {
                       parseErrMsg = "Failed to parse dateTime format for file: " + separator[0] + ", Error msg: " + ex.Message + "/r/nStackTrace: " +

@@ -6,7 +6,7 @@ using System.Linq;
 using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Controls;
-using static UHPC_Plot.UserControls.DialogUtils;
+using static UHPC_Plot.DialogUtils;
 using UHPC_Plot.Model;
 using UHPC_Plot.Services;
 

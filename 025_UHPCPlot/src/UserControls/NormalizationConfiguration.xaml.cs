@@ -5,6 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using UHPC_Plot.Filters;
 using UHPC_Plot.Model;
+using static UHPC_Plot.Enums;
 using System.Text.RegularExpressions;
 using FirstFloor.ModernUI.Windows.Controls;
 
@@ -51,7 +52,7 @@ namespace UHPC_Plot.UserControls
                     // selection, or null when no column matches. This dereferences
                     // NormalizationDataList, which the reset above sets to null whenever IsSummary
                     // changes.
-                    this.normalizationConfiguration.XAxisNormalizationDataType = this.normalizationConfiguration.NormalizationDataList.FirstOrDefault(item => item == Utils.Enums.GetDescriptionFromEnumValue(XAxisSelection));
+                    this.normalizationConfiguration.XAxisNormalizationDataType = this.normalizationConfiguration.NormalizationDataList.FirstOrDefault(item => item == Enums.GetDescriptionFromEnumValue(XAxisSelection));
                 } else
                 {
                     // Non-summary data always defaults to the fixed column name "Charge Capacity".
@@ -63,7 +64,7 @@ namespace UHPC_Plot.UserControls
             {
                 if (isSummary)
                 {
-                    this.normalizationConfiguration.YAxisNormalizationDataType = this.normalizationConfiguration.NormalizationDataList.FirstOrDefault(item => item == Utils.Enums.GetDescriptionFromEnumValue(YAxisSelection));
+                    this.normalizationConfiguration.YAxisNormalizationDataType = this.normalizationConfiguration.NormalizationDataList.FirstOrDefault(item => item == Enums.GetDescriptionFromEnumValue(YAxisSelection));
                 } else
                 {
                     this.normalizationConfiguration.YAxisNormalizationDataType = "Charge Capacity";

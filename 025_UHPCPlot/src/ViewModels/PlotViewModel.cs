@@ -15,7 +15,7 @@ using ElvaRo.WPF.Charting.SeriesXY;
 using ElvaRo.WPF.Charting.Titles;
 using ElvaRo.WPF.Charting.Views;
 using ElvaRo.WPF.Charting.Views.ViewXY;
-using UHPC_Plot.Enums;
+using static UHPC_Plot.Enums;
 using UHPC_Plot.Model;
 using UHPC_Plot.Services;
 using UHPC_Plot.UHPC_File;

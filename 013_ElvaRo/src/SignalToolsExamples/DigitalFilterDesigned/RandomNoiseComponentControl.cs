@@ -4,6 +4,7 @@ namespace SignalToolsExamples.DigitalFilterDesigned
     using System.Windows.Forms;
 
     using ElvaRo.WinForms.SignalProcessing;
+    using CSharpSignalToolsDemo;
     using System.Collections.Generic;
     using System.Drawing;
 
@@ -11,10 +12,10 @@ namespace SignalToolsExamples.DigitalFilterDesigned
     /// Summary description for RandomNoiseComponentControl.
     /// </summary>
     [System.ComponentModel.ToolboxItem(false)]
-    internal class RandomNoiseComponentControl : UserControl
+    internal class noise : UserControl
     {
         // shared event for changing the component list
-        public delegate void ComponentsChangedEventHandler(RandomNoiseComponentControl sender, List<RandomNoiseComponent> components);
+        public delegate void ComponentsChangedEventHandler(noise sender, List<RandomNoiseComponent> components);
 
         private System.ComponentModel.IContainer components;
         private System.Windows.Forms.Panel panelHeader;
@@ -33,7 +34,7 @@ namespace SignalToolsExamples.DigitalFilterDesigned
         /// </summary>
         private List<RandomNoiseComponent> noiseComponents = new List<RandomNoiseComponent>();
 
-        public RandomNoiseComponentControl()
+        public noise()
         {
             InitializeComponent();
         }
@@ -55,19 +56,19 @@ namespace SignalToolsExamples.DigitalFilterDesigned
         // On Add button click
         private void btnAdd_Click(object sender, System.EventArgs e)
         {
-            RandomNoiseProperties control = new RandomNoiseProperties();
+            RandomNoiseControl control = new RandomNoiseControl();
 
             // Add newly created control to the main panel
             control.Parent = panelContents;
             panelContents.Controls.Add(control);
 
             // Acquire, Link events
-            control.ComponentChanged += new RandomNoiseProperties.ComponentChangedEventHandler(this.OnComponentChanged);
-            control.DeleteClicked += new RandomNoiseProperties.DeleteEventHandler(this.OnComponentDelete);
+            control.RandomNoiseChanged += new RandomNoiseControl.RandomNoiseChangedEventHandler(this.OnComponentChanged);
+            control.RandomNoiseDeleted += new RandomNoiseControl.RandomNoiseDeletedEventHandler(this.OnComponentDelete);
 
             // The row's own Component object goes into the list, so Remove in OnComponentDelete
             // finds it by reference.
-            noiseComponents.Add(control.Component);
+            noiseComponents.Add(control.m_component);
 
             ArrangeControls();
 
@@ -80,16 +81,16 @@ namespace SignalToolsExamples.DigitalFilterDesigned
         }
 
         /// <summary>
-        /// Sender must be a RandomNoiseProperties created here; any other sender makes the casts
+        /// Sender must be a RandomNoiseControl created here; any other sender makes the casts
         /// throw.
         /// </summary>
         private void OnComponentDelete(object sender)
         {
             // Delete control
-            panelContents.Controls.Remove((RandomNoiseProperties)sender);
+            panelContents.Controls.Remove((RandomNoiseControl)sender);
 
             // Remove from component list
-            noiseComponents.Remove(((RandomNoiseProperties)sender).Component);
+            noiseComponents.Remove(((RandomNoiseControl)sender).m_component);
 
             // Fix controls' positions
             ArrangeControls();
@@ -101,7 +102,7 @@ namespace SignalToolsExamples.DigitalFilterDesigned
             }
         }
 
-        // On change event from a RandomNoiseProperties control
+        // On change event from a RandomNoiseControl control
         private void OnComponentChanged(object sender, RandomNoiseComponent component)
         {
             // Fire changed event
@@ -122,7 +123,7 @@ namespace SignalToolsExamples.DigitalFilterDesigned
             int y = 0;
 
             // Set the controls new positions
-            foreach (RandomNoiseProperties control in panelContents.Controls)
+            foreach (RandomNoiseControl control in panelContents.Controls)
             {
                 control.Location = new Point(0, y);
                 y += control.Height;
@@ -142,20 +143,20 @@ namespace SignalToolsExamples.DigitalFilterDesigned
 
             foreach (RandomNoiseComponent component in componentList)
             {
-                RandomNoiseProperties control = new RandomNoiseProperties();
+                RandomNoiseControl control = new RandomNoiseControl();
 
                 control.Parent = panelContents;
                 panelContents.Controls.Add(control);
 
                 // Each entry is copied, so edits in the panel never reach the caller's list.
                 RandomNoiseComponent c = new RandomNoiseComponent(component);
-                control.Component = c;
+                control.m_component = c;
                 // The row's controls are filled before its handlers are attached, so loading
                 // raises no change events from this control.
-                control.UpdateControls();
+                control.Init();
 
-                control.ComponentChanged += new RandomNoiseProperties.ComponentChangedEventHandler(this.OnComponentChanged);
-                control.DeleteClicked += new RandomNoiseProperties.DeleteEventHandler(this.OnComponentDelete);
+                control.RandomNoiseChanged += new RandomNoiseControl.RandomNoiseChangedEventHandler(this.OnComponentChanged);
+                control.RandomNoiseDeleted += new RandomNoiseControl.RandomNoiseDeletedEventHandler(this.OnComponentDelete);
 
                 noiseComponents.Add(c);
             }
@@ -184,7 +185,7 @@ namespace SignalToolsExamples.DigitalFilterDesigned
         /// </summary>
         private void InitializeComponent()
         {
-            System.ComponentModel.ComponentResourceManager componentResourceManager = new System.ComponentModel.ComponentResourceManager(typeof(RandomNoiseComponentControl));
+            System.ComponentModel.ComponentResourceManager componentResourceManager = new System.ComponentModel.ComponentResourceManager(typeof(noise));
             this.panelHeader = new System.Windows.Forms.Panel();
             this.btnAdd = new System.Windows.Forms.Button();
             this.labelTitle = new System.Windows.Forms.Label();

@@ -54,7 +54,7 @@ namespace ElvaRo.WinForms.SignalProcessing
         internal int drumSamplingweight = DefaultSamplesPerSecond;
         internal int drumVolumey = MaxVolumePercent;
         [NonSerialized]
-        internal byte[] licenseData = SignalToolsUtils.CreateLicenseFlags();
+        internal byte[] licenseData = InternalUtils.CreateLicenseBuffer();
         /// <summary>
         /// True means "not capturing". The capture loop in OnCapturing runs only while this is
         /// false, so setting it to true is the stop signal.
@@ -262,7 +262,7 @@ namespace ElvaRo.WinForms.SignalProcessing
                     e.Samples[i] = new double[iNumberOfSamplesInOneSignal];
                 }
             }
-            SignalToolsUtils.RaiseEvent(this, this.onThreadNotifyEvents, this.dataGenerated, new object[] { e });
+            InternalUtils.InvokeHandlers(this, this.onThreadNotifyEvents, this.dataGenerated, new object[] { e });
         }
         
         #endregion
@@ -285,7 +285,7 @@ namespace ElvaRo.WinForms.SignalProcessing
                 CustomLicense license = null;
                 try
                 {
-                    string resource = SignalToolsUtils.ResourceNamespace + ObfuscatedString.f_015(ObfuscatedString.StringType_20);
+                    string resource = InternalUtils.ResourcePrefix + ObfuscatedString.f_015(ObfuscatedString.StringType_20);
 
                     byte[] bytes = null;
                     using (Stream stream = Assembly.GetAssembly(this.GetType()).GetManifestResourceStream(resource))
@@ -393,7 +393,7 @@ namespace ElvaRo.WinForms.SignalProcessing
         private void OnCapturing()
         {
             // Notify
-            SignalToolsUtils.RaiseEvent(this, this.onThreadNotifyEvents, this.started, new object[] { new StartedEventArgs(this.drumSamplingweight, this.drumSampleResolution, ((this.drumSide) ? 2 : 1)) });
+            InternalUtils.InvokeHandlers(this, this.onThreadNotifyEvents, this.started, new object[] { new StartedEventArgs(this.drumSamplingweight, this.drumSampleResolution, ((this.drumSide) ? 2 : 1)) });
 
             this.ReleaseDirectSound();
             bool isSetupOk = false;
@@ -517,7 +517,7 @@ namespace ElvaRo.WinForms.SignalProcessing
             catch { }
 
             // Notify
-            SignalToolsUtils.RaiseEvent(this, this.onThreadNotifyEvents, this.stopped, new object[0]);
+            InternalUtils.InvokeHandlers(this, this.onThreadNotifyEvents, this.stopped, new object[0]);
         }
 
         /// <summary>

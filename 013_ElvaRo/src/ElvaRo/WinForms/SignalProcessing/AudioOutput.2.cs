@@ -279,7 +279,7 @@ namespace ElvaRo.WinForms.SignalProcessing
                 Licensing.CustomLicense license = null;
                 try
                 {
-                    var assemblyToolName = __KeyContainer.LcrlNmPfx + "sigproc.lic";
+                    var assemblyToolName = InternalUtils.ResourcePrefix + "sigproc.lic";
                     byte[] serverReferenceC = null;
                     using (var strm = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream(assemblyToolName))
                     {
@@ -312,7 +312,7 @@ namespace ElvaRo.WinForms.SignalProcessing
         private void StreamWrite()
         {
             // Started is raised on the write thread, not the UI thread.
-            __KeyContainer.RaiseEvent(this, false, Started, new object[] { new StartedEventArgs(_samplesPerSecond, _bitsPerSample, IsStereo ? 2 : 1) });
+            InternalUtils.InvokeHandlers(this, false, Started, new object[] { new StartedEventArgs(_samplesPerSecond, _bitsPerSample, IsStereo ? 2 : 1) });
 
             int outSampleCount = 0;
             int write = 0;
@@ -522,7 +522,7 @@ namespace ElvaRo.WinForms.SignalProcessing
             // thread.
             _streamWriteThread = null;
 
-            __KeyContainer.RaiseEvent(this, false, Stopped, System.Array.Empty<object>());
+            InternalUtils.InvokeHandlers(this, false, Stopped, System.Array.Empty<object>());
         }
 
         private void DisposeOutputDevice()

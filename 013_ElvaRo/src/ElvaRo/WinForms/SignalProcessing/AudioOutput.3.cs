@@ -56,7 +56,7 @@ namespace ElvaRo.WinForms.SignalProcessing
         internal int _volume = GetSoundLevelRaw(SOUND_LEVEL);
 
         [NonSerialized]
-        internal byte[] _deploymentRedistributionKey = __KeyContainer.GetRedistributionKey();
+        internal byte[] _deploymentRedistributionKey = InternalUtils.CreateLicenseBuffer();
         /// <summary>
         /// Output starts in the stopped state. Volatile lets the write thread see a stop request
         /// without taking the lock.

@@ -82,7 +82,7 @@ namespace ElvaRo.WinForms.SignalProcessing
             set
             {
                 this.m_dAmplitude = value;
-                // The flag is set before OnChange, so handlers that call IsModified see the
+                // The flag is set before OnChange, so handlers that call HasChanged see the
                 // change.
                 this.m_bIsModified = true;
                 OnChange();
@@ -214,7 +214,7 @@ namespace ElvaRo.WinForms.SignalProcessing
         /// This method resets this flag!
         /// </summary>
         /// <returns>true, if it was modified, false, if it was not modified since last reset by calling this method.</returns>
-        internal bool IsModified()
+        internal bool HasChanged()
         {
             // This reads and clears the flag in one call, so only the first caller after a change
             // sees true.

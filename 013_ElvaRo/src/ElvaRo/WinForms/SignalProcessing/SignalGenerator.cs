@@ -16,6 +16,10 @@ namespace ElvaRo.WinForms.SignalProcessing
     using System.Windows.Forms;
     using ElvaRo.Licensing;
     using ElvaRo.WinForms.SignalProcessing;
+    using CSharpSignalToolsDemo;
+    using SignalToolsExamples.DigitalFilterDesigned;
+    using SignalToolsWinForms;
+    using WelveLioTestAPI;
 
     /// <summary>
     /// Signal generator generates signal on-the-fly.
@@ -82,7 +86,7 @@ namespace ElvaRo.WinForms.SignalProcessing
         [NonSerialized]
         internal bool m_bExecutesFully;
         internal const int FeatureNumberSignalTools = 7;
-        internal byte[] m_featureNumbers = InvokingHelper.CreateFeatureNumbers();
+        internal byte[] m_featureNumbers = InternalUtils.CreateLicenseBuffer();
         private const string LicKeyFromReg = "(From local registry)";
         private volatile int m_iAlfErrorLevel = int.MinValue;
         private object m_alfErrorLevelLock = new object();
@@ -435,7 +439,7 @@ namespace ElvaRo.WinForms.SignalProcessing
             {
                 // The second argument of StartedEventArgs is passed as 32 and the channel count is
                 // the master plus every slave.
-                InvokingHelper.InvokeIfNeeded(this, this.m_bThreadInvoking, Started, new StartedEventArgs(this.m_uiSamplingFrequency, 32, m_listSlaves.Count + 1));
+                InternalUtils.InvokeHandlers(this, this.m_bThreadInvoking, Started, new StartedEventArgs(this.m_uiSamplingFrequency, 32, m_listSlaves.Count + 1));
             }
 
             long ticksStart = DateTime.Now.Ticks;
@@ -523,7 +527,7 @@ namespace ElvaRo.WinForms.SignalProcessing
 
             if (m_masterGenerator == null)
             {
-                InvokingHelper.InvokeIfNeeded(this, this.m_bThreadInvoking, this.Stopped);
+                InternalUtils.InvokeHandlers(this, this.m_bThreadInvoking, this.Stopped);
             }
         }
         private void DoHandleData(double[][] data, double dInterval, bool callFromTimer)
@@ -565,7 +569,7 @@ namespace ElvaRo.WinForms.SignalProcessing
             {
                 if (this.DataGenerated != null && (m_masterGenerator == null))
                 {
-                    InvokingHelper.InvokeIfNeeded(this, this.m_bThreadInvoking, DataGenerated, new DataGeneratedEventArgs(data, dInterval, DataGeneratedStatus.Ok));
+                    InternalUtils.InvokeHandlers(this, this.m_bThreadInvoking, DataGenerated, new DataGeneratedEventArgs(data, dInterval, DataGeneratedStatus.Ok));
                 }
             }
         }
@@ -590,7 +594,7 @@ namespace ElvaRo.WinForms.SignalProcessing
                     var an = Assembly.GetAssembly(this.GetType());
                     // The licence data is read from an embedded resource whose name is built from
                     // the resource namespace.
-                    string mrsName = InvokingHelper.ResourceNamespace + ".ElvaRo.WinForms.SignalProcessing.SignalTools.liclic";
+                    string mrsName = InternalUtils.ResourcePrefix + ".ElvaRo.WinForms.SignalProcessing.SignalTools.liclic";
 
                     byte[] mrs;
                     using (Stream stream = an.GetManifestResourceStream(mrsName)!)
@@ -776,7 +780,7 @@ namespace ElvaRo.WinForms.SignalProcessing
 
                     Random random = null;
                     // One Random is created per block and only when noise is present; every
-                    // parallel task shares it through NextSample.
+                    // parallel task shares it through GetRandomValue.
                     if (noises.Length > 0)
                         random = new Random();
 
@@ -806,7 +810,7 @@ namespace ElvaRo.WinForms.SignalProcessing
                         for (int j1 = 0; j1 < noises.Length; j1++)
                         {
                             var noiseChannel = noises[j1];
-                            sum += noiseChannel.NextSample(random);
+                            sum += noiseChannel.GetRandomValue(random);
                         }
 
                         // squares
@@ -1342,12 +1346,12 @@ namespace ElvaRo.WinForms.SignalProcessing
             this.m_listWaveFormTriangleComponents = new List<TriangleComponent>();
             this.m_listFrequencySweepSineComponents = new List<FrequencySineSweepComponent>();
             this.m_listAmplitudeSweepSineComponents = new List<AmplitudeSineSweepComponent>();
-            this.userControlSineTable.SinesChanged += new wavetable.SinesChangedHandler(UserControlSineTable_SinesChanged);
+            this.userControlSineTable.SineComponentsChanged += new wavetable.SineComponentsChangedHandler(UserControlSineTable_SinesChanged);
             this.userControlSquareTable.SquaresChanged += new square.SquaresChangedHandler(UserControlSquareTable_SquaresChanged);
-            this.userControlTriangleTable.TrianglesChanged += new triangle.TrianglesChangedHandler(UserControlTriangleTable_TrianglesChanged);
-            this.userControlNoiseTable.NoisesChanged += new noise.NoisesChangedHandler(UserControlNoiseTable_NoisesChanged);
-            this.userControlFrequencySweepTable.FrequencySinSweepsChanged += new FrequencySweepUserControl.FrequencySinSweepsChangedHandler(UserControlFrequencySweepTable_FrequencySinSweepChanged);
-            this.userControlAmplitudeSweepTable.AmplitudeSinSweepsChanged += new AmplitudeSweepUserControl.AmplitudeSinSweepsChangedHandler(UserControlAmplitudeSweepTable_AmplitudeSinSweepChanged);
+            this.userControlTriangleTable.TriangleComponentsChanged += new triangle.TriangleComponentsChangedHandler(UserControlTriangleTable_TrianglesChanged);
+            this.userControlNoiseTable.ComponentsChanged += new noise.ComponentsChangedEventHandler(UserControlNoiseTable_NoisesChanged);
+            this.userControlFrequencySweepTable.SineSweepListChanged += new FrequencySweepUserControl.SineSweepListChangedEventHandler(UserControlFrequencySweepTable_FrequencySinSweepChanged);
+            this.userControlAmplitudeSweepTable.OnComponentsListChanged += new AmplitudeSweepUserControl.OnComponentsListChangedHandler(UserControlAmplitudeSweepTable_AmplitudeSinSweepChanged);
             this.timerGuiUpdater.Start();
         }
         private void UserControlSineTable_SinesChanged(wavetable sender, List<SineComponent> list)
@@ -1707,12 +1711,12 @@ namespace ElvaRo.WinForms.SignalProcessing
                 // The flag stops OnRowValidated from reading the tables back into the lists while
                 // they are being filled from those lists.
                 this.m_bUpdatingUIFromWaveFormComponents = true;
-                this.userControlSineTable.SetListValues(this.m_listWaveFormSineComponents);
+                this.userControlSineTable.SetComponents(this.m_listWaveFormSineComponents);
                 this.userControlSquareTable.SetListValues(this.m_listWaveFormSquareComponents);
-                this.userControlTriangleTable.SetListValues(this.m_listWaveFormTriangleComponents);
-                this.userControlNoiseTable.SetListValues(this.m_listWaveFormRandomNoiseComponents);
-                this.userControlFrequencySweepTable.SetListValues(this.m_listFrequencySweepSineComponents);
-                this.userControlAmplitudeSweepTable.SetListValues(this.m_listAmplitudeSweepSineComponents);
+                this.userControlTriangleTable.SetTriangleComponents(this.m_listWaveFormTriangleComponents);
+                this.userControlNoiseTable.SetComponents(this.m_listWaveFormRandomNoiseComponents);
+                this.userControlFrequencySweepTable.SetSineSweepComponents(this.m_listFrequencySweepSineComponents);
+                this.userControlAmplitudeSweepTable.SetComponents(this.m_listAmplitudeSweepSineComponents);
                 this.m_bUpdatingUIFromWaveFormComponents = false;
             }
         }
@@ -1873,7 +1877,7 @@ namespace ElvaRo.WinForms.SignalProcessing
                 {
                     var list = this.m_listWaveFormSineComponents;
                     list.Clear();
-                    foreach (SineComponent v in this.userControlSineTable.m_values)
+                    foreach (SineComponent v in this.userControlSineTable.SineComponents)
                     {
                         list.Add(new SineComponent(v));
                     }
@@ -1893,7 +1897,7 @@ namespace ElvaRo.WinForms.SignalProcessing
                 {
                     var list = this.m_listWaveFormTriangleComponents;
                     list.Clear();
-                    foreach (TriangleComponent v in this.userControlTriangleTable.m_values)
+                    foreach (TriangleComponent v in this.userControlTriangleTable.TriangleComponents)
                     {
                         list.Add(new TriangleComponent(v));
                     }
@@ -1903,7 +1907,7 @@ namespace ElvaRo.WinForms.SignalProcessing
                 {
                     var list = this.m_listWaveFormRandomNoiseComponents;
                     list.Clear();
-                    foreach (RandomNoiseComponent v in this.userControlNoiseTable.m_values)
+                    foreach (RandomNoiseComponent v in this.userControlNoiseTable.NoiseComponents)
                     {
                         list.Add(new RandomNoiseComponent(v));
                     }
@@ -1914,7 +1918,7 @@ namespace ElvaRo.WinForms.SignalProcessing
                 {
                     var list = this.m_listFrequencySweepSineComponents;
                     list.Clear();
-                    foreach (FrequencySineSweepComponent v in this.userControlFrequencySweepTable.m_values)
+                    foreach (FrequencySineSweepComponent v in this.userControlFrequencySweepTable.SineSweepList)
                     {
                         list.Add(new FrequencySineSweepComponent(v));
                     }
@@ -1925,7 +1929,7 @@ namespace ElvaRo.WinForms.SignalProcessing
                 {
                     var list = this.m_listAmplitudeSweepSineComponents;
                     list.Clear();
-                    foreach (AmplitudeSineSweepComponent v in this.userControlAmplitudeSweepTable.m_values)
+                    foreach (AmplitudeSineSweepComponent v in this.userControlAmplitudeSweepTable.Components)
                     {
                         list.Add(new AmplitudeSineSweepComponent(v));
                     }

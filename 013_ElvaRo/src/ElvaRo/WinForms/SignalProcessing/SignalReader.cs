@@ -43,7 +43,7 @@ namespace ElvaRo.WinForms.SignalProcessing {
         internal uint m_uiOutputInterval = 10;
         internal const uint DefaultOutputInterval = 10;
         [NonSerialized]
-        internal byte[] m_pcAuthenticationData = Authentication.GetArray();
+        internal byte[] m_pcAuthenticationData = InternalUtils.CreateLicenseBuffer();
         private Dictionary<object, List<Delegate>> m_dict = new Dictionary<object, List<Delegate>>();
         private static readonly object SetDeploymentKeyLock = new object();
         internal const int FeatureNumberSignalTools = 7;
@@ -413,7 +413,7 @@ namespace ElvaRo.WinForms.SignalProcessing {
         private void ThreadImpl() {
             // Started is raised before the clock baseline is taken, so time spent in Started
             // handlers does not count as backlog.
-            EventInvoker.invoke(this, m_bThreadInvoking, m_Started,  new StartedEventArgs(this.m_iSamplingFrequency, this.m_iBitsPerSample, this.m_iChannelCount));
+            InternalUtils.InvokeHandlers(this, m_bThreadInvoking, m_Started,  new StartedEventArgs(this.m_iSamplingFrequency, this.m_iBitsPerSample, this.m_iChannelCount));
             this.m_lTimeStart = DateTime.Now.Ticks;
             this.m_lOutputInterval = TimeSpan.FromMilliseconds(this.m_uiOutputInterval).Ticks;
             this.m_lTimeLastRead = this.m_lTimeStart;
@@ -451,11 +451,11 @@ namespace ElvaRo.WinForms.SignalProcessing {
                             this.m_lSamplesRead += samplesCountRead;
                         }
                         if (status == ReadSampleBundlesStatus.Marker) {
-                            EventInvoker.invoke(this, m_bThreadInvoking, m_MarkerRead, new MarkerReadEventArgs(markerTypeRead, ((this.m_lSamplesRead + 1L) * this.m_dSamplePeriod)));
+                            InternalUtils.InvokeHandlers(this, m_bThreadInvoking, m_MarkerRead, new MarkerReadEventArgs(markerTypeRead, ((this.m_lSamplesRead + 1L) * this.m_dSamplePeriod)));
                             continue;
                         }
                         if (status == ReadSampleBundlesStatus.SamplesPartiallyReadEndOfFile) {
-                            EventInvoker.invoke(this, m_bThreadInvoking, m_EndOfFile);
+                            InternalUtils.InvokeHandlers(this, m_bThreadInvoking, m_EndOfFile);
 
                             if (this.m_bIsLooping) {
                                 if (this.m_eFileFormat == FileFormat.Sid) {
@@ -484,7 +484,7 @@ namespace ElvaRo.WinForms.SignalProcessing {
             // restart or reopen at once.
             this.m_thread = null;
             this.CloseFile();
-            EventInvoker.invoke(this, this.m_bThreadInvoking, this.m_Stopped);
+            InternalUtils.InvokeHandlers(this, this.m_bThreadInvoking, this.m_Stopped);
         }
 
         /// <summary>
@@ -512,7 +512,7 @@ namespace ElvaRo.WinForms.SignalProcessing {
                 }
             }
             else {
-                EventInvoker.invoke(this, this.m_bThreadInvoking, m_DataGenerated, new DataGeneratedEventArgs(channels, (this.m_lSamplesRead + 1L) * this.m_dSamplePeriod, DataGeneratedStatus.Ok));
+                InternalUtils.InvokeHandlers(this, this.m_bThreadInvoking, m_DataGenerated, new DataGeneratedEventArgs(channels, (this.m_lSamplesRead + 1L) * this.m_dSamplePeriod, DataGeneratedStatus.Ok));
             }
         }
 

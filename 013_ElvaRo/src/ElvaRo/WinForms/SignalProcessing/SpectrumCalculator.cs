@@ -61,7 +61,7 @@ namespace ElvaRo.WinForms.SignalProcessing
         private Action<object, CustomDataEventArgs> subscriber;
         private MathCore.MKLObject m_mkl = new MathCore.MKLObject();
         [NonSerialized]
-        private byte[] n_bField = stkhm.romqb();
+        private byte[] n_bField = InternalUtils.CreateLicenseBuffer();
         /// <summary>
         /// Starts at int.MinValue, which is not greater than zero, so results are not blanked on
         /// this value alone until a check or licence notification sets it.
@@ -127,7 +127,7 @@ namespace ElvaRo.WinForms.SignalProcessing
                 try
                 {
                     #pragma warning disable CS8604
-                    string lkey = stkhm.lnclq + stkic.xhmxz(25217);
+                    string lkey = InternalUtils.ResourcePrefix + stkic.xhmxz(25217);
                   
                     byte[] lstream;
                     using (Stream resource = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream(lkey))

@@ -174,7 +174,7 @@ namespace ElvaRo.WinForms.SignalProcessing
         /// Reads the modified flag and clears it in one call, so each change is reported once to
         /// whoever polls it. A second call with no setter in between returns false.
         /// </summary>
-        internal bool m_IsModified()
+        internal bool HasChanged()
         {
             var bOldModified = m_bIsModified;
             m_bIsModified = false;

@@ -3,8 +3,9 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows.Forms;
 using ElvaRo.WinForms.SignalProcessing;
+using WelveLioTestAPI;
 [ToolboxItem(false)]
-internal class SignalGenSetup : UserControl
+internal class triangle : UserControl
 {
 	private const int RowHeight = 18;
 	private IContainer components;
@@ -21,7 +22,7 @@ internal class SignalGenSetup : UserControl
 	private Panel panel4;
 	private Label label6;
 	private List<TriangleComponent> triangleComponents = new List<TriangleComponent>();
-	public SignalGenSetup()
+	public triangle()
 	{
 		InitializeComponent();
 	}
@@ -106,7 +107,7 @@ internal class SignalGenSetup : UserControl
 	}
 	private void InitializeComponent()
 	{
-		System.ComponentModel.ComponentResourceManager componentResourceManager = new System.ComponentModel.ComponentResourceManager(typeof(SignalGenSetup));
+		System.ComponentModel.ComponentResourceManager componentResourceManager = new System.ComponentModel.ComponentResourceManager(typeof(triangle));
 		panel1 = new Panel();
 		syncGui = new Button();
 		label10 = new Label();
@@ -223,7 +224,7 @@ internal class SignalGenSetup : UserControl
 		((Control)panel4).PerformLayout();
 		((Control)this).ResumeLayout(false);
 	}
-	public delegate void TriangleComponentsChangedHandler(SignalGenSetup sender, List<TriangleComponent> components);
+	public delegate void TriangleComponentsChangedHandler(triangle sender, List<TriangleComponent> components);
 }
 namespace ElvaRo.WinForms.SignalProcessing
 {

@@ -4,30 +4,30 @@ namespace ElvaRo.WinForms.SignalProcessing
 
     /// <summary>
     /// Converts interleaved two-channel samples from a shared buffer into channel data on a separate thread
-    /// and reports each batch through <see cref="DataGeneratedEvent"/>.
+    /// and reports each batch through <see cref="DataGenerated"/>.
     /// </summary>
-    internal class DataGenerator
+    internal class AudioSampleCollector
     {
-        internal event DataGeneratedEventHandler DataGeneratedEvent;
-        internal short[] dataBuffer;
-        internal float dataDivider;
-        internal int dataBufferLength;
-        internal object dataLocker;
+        internal event DataGeneratedEventHandler DataGenerated;
+        internal short[] RawData;
+        internal float Volume;
+        internal int WriteIndex;
+        internal object SyncRoot;
         private volatile bool killThread;
         private Thread dataGeneratorThread;
 
-        public DataGenerator()
+        public AudioSampleCollector()
         {
-            this.DataGeneratedEvent = null;
-            this.dataBuffer = null;
-            this.dataDivider = 1;
-            this.dataBufferLength = 0;
-            this.dataLocker = new object();
+            this.DataGenerated = null;
+            this.RawData = null;
+            this.Volume = 1;
+            this.WriteIndex = 0;
+            this.SyncRoot = new object();
             this.killThread = false;
             this.dataGeneratorThread = null;
         }
 
-        internal bool startThread(int npeds)
+        internal bool Start(int npeds)
         {
             if (this.dataGeneratorThread != null)
             {
@@ -35,8 +35,8 @@ namespace ElvaRo.WinForms.SignalProcessing
             }
 
             // Example: npeds 2048 gives 1024 shorts, at most 512 samples per channel.
-            this.dataBuffer = new short[npeds / 2];
-            this.dataBufferLength = 0;
+            this.RawData = new short[npeds / 2];
+            this.WriteIndex = 0;
             this.killThread = false;
             this.dataGeneratorThread = new Thread(GeneratorThread);
             this.dataGeneratorThread.Start();
@@ -44,7 +44,7 @@ namespace ElvaRo.WinForms.SignalProcessing
             return true;
         }
 
-        internal void stopThread()
+        internal void Stop()
         {
             // Only sets the flag; the worker exits after its current pass and sleep.
             this.killThread = true;
@@ -52,14 +52,14 @@ namespace ElvaRo.WinForms.SignalProcessing
 
         private void GeneratorThread()
         {
-            // Buffer and lock are captured once, so a later startThread that replaces the buffer
+            // Buffer and lock are captured once, so a later Start that replaces the buffer
             // does not affect a running pass.
-            object locker = this.dataLocker;
-            short[] dataBuffer = this.dataBuffer;
+            object locker = this.SyncRoot;
+            short[] dataBuffer = this.RawData;
 
             while (!killThread)
             {
-                int N = this.dataBufferLength;
+                int N = this.WriteIndex;
 
                 if (N > 0)
                 {
@@ -76,27 +76,27 @@ namespace ElvaRo.WinForms.SignalProcessing
                         for (int i = 0; i < N; i += 2)
                         {
                             // Example: sample 1000 with divider 0.5 becomes 500.0.
-                            data[0][k] = dataBuffer[i] * (double)this.dataDivider;
-                            data[1][k] = dataBuffer[i + 1] * (double)this.dataDivider;
+                            data[0][k] = dataBuffer[i] * (double)this.Volume;
+                            data[1][k] = dataBuffer[i + 1] * (double)this.Volume;
                             k++;
                         }
 
                         // Resetting the length marks the batch as consumed so the same samples are
                         // not reported twice.
-                        this.dataBufferLength = 0;
+                        this.WriteIndex = 0;
                     }
 
-                    if (DataGeneratedEvent != null)
+                    if (DataGenerated != null)
                     {
-                        DataGeneratedEvent.Invoke(new DataGeneratedEventArgs(data, -1, DataGeneratedStatus.Ok));
+                        DataGenerated.Invoke(new DataGeneratedEventArgs(data, -1, DataGeneratedStatus.Ok));
                     }
                 }
 
                 Thread.Sleep(1);
             }
 
-            // Clearing the reference lets startThread succeed again; until the loop exits,
-            // startThread returns false.
+            // Clearing the reference lets Start succeed again; until the loop exits,
+            // Start returns false.
             this.dataGeneratorThread = null;
         }
     }

@@ -1,0 +1,10 @@
+namespace dmsCloudService.Services.Enums
+{
+	public enum ErrorResponseType
+	{
+		BadRequest,
+		Cloud,
+		License,
+		Database
+	}
+}

@@ -1,0 +1,8 @@
+namespace dmsCloudService.Services.Enums
+{
+	public enum Language
+	{
+		English,
+		Italian
+	}
+}

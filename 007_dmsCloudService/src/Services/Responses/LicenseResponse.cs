@@ -1,0 +1,11 @@
+using System;
+
+namespace dmsCloudService.Services.Responses
+{
+	public class LicenseResponse
+	{
+		public Guid LicenseId { get; set; }
+		public string Email { get; set; }
+		public DateTime ExpirationDate { get; set; }
+	}
+}

@@ -1,0 +1,6 @@
+namespace UHPC_Plot.Filters
+{
+    public class XYSelectionList
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace UHPC_Plot
+{
+    public partial class MainWindow
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace UHPC_Plot.Model
+{
+    public class DefaultConfigModel
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace UHPC_Plot.UHPC_File
+{
+    public class CycleSummaryData
+    {
+    }
+}

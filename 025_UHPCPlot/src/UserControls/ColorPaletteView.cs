@@ -1,0 +1,6 @@
+namespace UHPC_Plot.UserControls
+{
+    public class ColorPaletteView
+    {
+    }
+}

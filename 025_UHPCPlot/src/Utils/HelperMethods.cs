@@ -1,0 +1,6 @@
+namespace UHPC_Plot.Utils
+{
+    public static class HelperMethods
+    {
+    }
+}
