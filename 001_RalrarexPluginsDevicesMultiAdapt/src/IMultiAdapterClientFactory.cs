@@ -1,4 +1,4 @@
-using Baumer.MultiAdapter.MultiAdapterClientLibrary;
+using Lorsavo.MultiAdapter.MultiAdapterClientLibrary;
 
 namespace Ralrarex.Plugins.Devices.MultiAdapter;
 

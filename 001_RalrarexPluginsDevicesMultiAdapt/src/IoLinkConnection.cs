@@ -3,7 +3,7 @@ using System.Threading.Tasks;
 using Ralrarex.Common.IoLink;
 using Ralrarex.Common.IoLink.Configuration;
 using Caliburn.Micro;
-using Baumer.MultiAdapter.MultiAdapterClientLibrary;
+using Lorsavo.MultiAdapter.MultiAdapterClientLibrary;
 using Ralrarex.Common.Devices;
 using Ralrarex.Common.Devices.IoLink;
 

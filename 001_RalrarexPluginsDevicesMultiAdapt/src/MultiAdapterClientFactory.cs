@@ -1,5 +1,5 @@
-using Baumer.MultiAdapter.MultiAdapterClientLibrary;
-using Baumer.MultiAdapter.MultiAdapterClientLibrary.Protocols.Protocol;
+using Lorsavo.MultiAdapter.MultiAdapterClientLibrary;
+using Lorsavo.MultiAdapter.MultiAdapterClientLibrary.Protocols.Protocol;
 
 namespace Ralrarex.Plugins.Devices.MultiAdapter
 {

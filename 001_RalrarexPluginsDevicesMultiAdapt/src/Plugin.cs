@@ -5,7 +5,7 @@ using Ralrarex.Common.PluginInterfaces.IoLinkMaster;
 #nullable enable
 namespace Ralrarex.Plugins.Devices.MultiAdapter
 {
-    public class Plugin
+    public class Plugin : IPlugin
     {
         /// <summary>
         /// Used as both the display name and the unique name, so changing this text changes the

@@ -8,7 +8,7 @@ using System.Windows.Media;
 using CoolMuscle.Joysticks;
 using CoolMuscle.Spline;
 using log4net;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using CyreNia.Localization;
 using CyreNia.Model;
 using CyreNia.Services;
@@ -282,7 +282,7 @@ namespace CyreNia
             }
             try
             {
-                if (profile.SplineSource == SplineGenerationSource.Fis
+                if (profile.SplineSource == SplineGenerationSource.FixedInterval
                     && profile.Fis != null && profile.Fis.Count > 0 && profile.Fis.MarkerInterval > 0)
                 {
                     // Example: 100 Hz with a marker every 10 samples gives 10 markers per second,

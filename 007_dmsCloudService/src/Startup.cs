@@ -124,7 +124,7 @@ namespace dmsCloudService
             app.UseOpenApi(settings =>
             {
                 settings.Path = "/swagger/v1/swagger.json";
-            }).UseSwaggerUi3();
+            }).UseSwaggerUi();
 
             // UseSpa is terminal: any request not handled above falls through to the React app.
             app.UseSpa(spa =>

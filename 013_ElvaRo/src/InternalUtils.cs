@@ -23,8 +23,16 @@ internal class InternalUtils
         // Values come from the cryptographic generator with an exclusive upper bound, so every
         // byte is between 2 and 254 and never 0 or 1.
         byte[] buffer = new byte[2040];
-        for (int index = 0; index < 2040; index++)
-            buffer[index] = (byte)RandomNumberGenerator.GetInt32(2, 255);
+        // net48 has no RandomNumberGenerator.GetInt32: random bytes outside 2..254 are drawn again.
+        byte[] draw = new byte[1];
+        using (RandomNumberGenerator generator = RandomNumberGenerator.Create())
+            for (int index = 0; index < 2040; index++)
+            {
+                do
+                    generator.GetBytes(draw);
+                while (draw[0] < 2 || draw[0] > 254);
+                buffer[index] = draw[0];
+            }
         return buffer;
     }
 

@@ -1,10 +1,10 @@
-// Stand-in for dmslib.ChannelListType (outside DMS code, not in the repo): the members that the DMS programs call.
-using System;
-using System.Collections.Generic;
-
+// Stand-in for dmslib (outside DMS code, not in the repo): a channel to be written into a channel table.
 namespace dmslib
 {
   public class ChannelListType
   {
+    public string name = "";
+    public string nameUser = "";
+    public string unit = "";
   }
 }

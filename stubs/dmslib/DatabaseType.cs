@@ -1,10 +1,12 @@
-// Stand-in for dmslib.DatabaseType (outside DMS code, not in the repo): the members that the DMS programs call.
-using System;
+// Stand-in for dmslib (outside DMS code, not in the repo): a database server and its jobs.
 using System.Collections.Generic;
 
 namespace dmslib
 {
   public class DatabaseType
   {
+    public string ip = "";
+    public string port = "";
+    public List<JobType> jobList = new List<JobType>();
   }
 }

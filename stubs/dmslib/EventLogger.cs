@@ -6,5 +6,8 @@ namespace dmslib
 {
   public class EventLogger
   {
+    public class EventType
+    {
+    }
   }
 }

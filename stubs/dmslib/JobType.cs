@@ -1,4 +1,5 @@
-// Stand-in for dmslib.JobType (outside DMS code, not in the repo): the members that the DMS programs call.
+// Stand-in for dmslib (outside DMS code, not in the repo): a job (a row of the joblist table) and its
+// units. A running job has stopJob DateTime.MinValue.
 using System;
 using System.Collections.Generic;
 
@@ -6,5 +7,10 @@ namespace dmslib
 {
   public class JobType
   {
+    public string identifier = "";
+    public string name = "";
+    public DateTime startJob = DateTime.MinValue;
+    public DateTime stopJob = DateTime.MinValue;
+    public List<UnitType> unitList = new List<UnitType>();
   }
 }

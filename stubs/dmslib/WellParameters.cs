@@ -1,10 +1,15 @@
-// Stand-in for dmslib.WellParameters (outside DMS code, not in the repo): the members that the DMS programs call.
-using System;
-using System.Collections.Generic;
-
+// Stand-in for dmslib (outside DMS code, not in the repo): the volumes of a well, kept per job in the
+// wellparameters table.
 namespace dmslib
 {
   public class WellParameters
   {
+    public class OldWellParameters
+    {
+      public double SurfaceVolume = 0;
+      public string SurfaceVolumeUnit = "";
+      public double WellboreVolume = 0;
+      public string WellboreVolumeUnit = "";
+    }
   }
 }

@@ -1,5 +1,5 @@
 using log4net;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using CyreNia.Model;
 using CyreNia.Services;
 using System;

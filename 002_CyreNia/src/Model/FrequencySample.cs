@@ -4,7 +4,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Runtime.Serialization;
 
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 
 using Xceed.Wpf.Toolkit.PropertyGrid.Attributes;
 

@@ -5,7 +5,8 @@ namespace CyreNia.Model
     using System.Linq;
     using System.Runtime.Serialization;
     using GalaSoft.MvvmLight;
-    using Microsoft.Practices.ServiceLocation;
+    using ObservableObject = CyreNia.ObservableObject;
+    using CommonServiceLocator;
     using CyreNia.Localization;
     using CyreNia.Services;
     using Xceed.Wpf.Toolkit.PropertyGrid.Attributes;

@@ -10,7 +10,7 @@ using System.Windows.Threading;
 using CoolMuscle.Communication;
 using GalaSoft.MvvmLight.Messaging;
 using log4net;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using CyreNia.Localization;
 using CyreNia.Model;
 using CyreNia.Properties;

@@ -222,7 +222,7 @@ namespace CyreNia.ViewModel
 
                 foreach (Profile p in show.Profiles.Where(x => Equals(x.AxisId, axis.Id)))
                 {
-                    if (p.SplineSource == SplineGenerationSource.Algorithhmic && p.Fis != null && p.Fis.Count > 0 &&
+                    if (p.SplineSource == SplineGenerationSource.FixedInterval && p.Fis != null && p.Fis.Count > 0 &&
                           p.Fis.MarkerInterval > 0)
                     {
                         // Only every MarkerInterval-th sample is kept, and the step time is scaled

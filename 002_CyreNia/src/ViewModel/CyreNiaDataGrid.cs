@@ -8,7 +8,7 @@ using System.Reflection;
 using System.ComponentModel;
 using CyreNia.Model;
 using CyreNia.Services;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 
 namespace CyreNia.ViewModel
 {

@@ -1,6 +1,6 @@
 using CoolMuscle.Communication;
 using log4net;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using CyreNia.Helper;
 using CyreNia.Localization;
 using CyreNia.Model;

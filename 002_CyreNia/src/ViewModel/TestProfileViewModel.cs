@@ -4,7 +4,7 @@ using ElvaRo.WPF.Charting;
 using ElvaRo.WPF.Charting.Axes;
 using ElvaRo.WPF.Charting.SeriesXY;
 using log4net;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using CyreNia.Localization;
 using CyreNia.Model;
 using CyreNia.Services;

@@ -39,9 +39,8 @@ namespace dmsCloudService.Controllers
 		[ProducesResponseType(typeof(IEnumerable<JobResponse>), 200)]
 		public async Task<IActionResult> GetWithStatuses()
 		{
-			// The result is returned without being awaited, so this serializes whatever
-			// GetJobsWithStatuses returns for a null filter.
-			return Ok(jobService.GetJobsWithStatuses(null));
+			// A null filter gives every job.
+			return Ok(await jobService.GetJobsWithStatuses(null));
 		}
 		
 		[HttpGet("{identifier}/with-statuses")]

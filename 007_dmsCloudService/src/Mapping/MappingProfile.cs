@@ -28,8 +28,8 @@ namespace dmsCloudService.Mapping
             CreateMap<Channel, ExportChannelResponse>();
             CreateMap<CloudChannelResponse, Channel>();
 
-            // A list-to-list map of the same type, used to copy export channel lists.
-            CreateMap<List<ExportChannel>, List<ExportChannel>>();
+            // An element map of the same type, used to copy export channel lists.
+            CreateMap<ExportChannel, ExportChannel>();
 
             CreateMap<ChannelResponse, ChannelResponse>();
 

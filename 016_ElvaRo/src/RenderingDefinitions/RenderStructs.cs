@@ -3,7 +3,6 @@ using System.ComponentModel;
 using ElvaRo.RenderingEngine;
 using System.Text;
 using System.Windows.Media;
-using MassiveStructs = ElvaRo.Data.MassiveStructs;
 using static System.Math;
 
 
@@ -171,7 +170,7 @@ namespace ElvaRo.RenderingDefinitions
     /// </summary>
     internal struct PointShapeData
 	{
-		public ElvaRo.RenderingEngine.Shape shape;
+		public ElvaRo.RenderingDefinitions.Shape shape;
 		/// <summary>
 		/// used only if (shape == Shape.Bitmap)
 		/// </summary>
@@ -182,8 +181,8 @@ namespace ElvaRo.RenderingDefinitions
 		public int color1;
 		public int color2;
 		public int color3;
-		public ElvaRo.RenderingEngine.GradientFillPoint gradientFillPoint;
-		public ElvaRo.RenderingEngine.Direction gradientDirection;
+		public ElvaRo.RenderingDefinitions.GradientFillPoint gradientFillPoint;
+		public ElvaRo.RenderingDefinitions.Direction gradientDirection;
 		public float borderWidth;
 		public int colorBorder;
 		public float angle;
@@ -225,8 +224,8 @@ namespace ElvaRo.RenderingDefinitions
 			this.bodyThickness = bodyThickness;
 			textureID = -1;
 			antialiasing = true;
-			gradientFillPoint = ElvaRo.RenderingEngine.GradientFillPoint.Edge;
-			gradientDirection = ElvaRo.RenderingEngine.Direction.Down;
+			gradientFillPoint = ElvaRo.RenderingDefinitions.GradientFillPoint.Edge;
+			gradientDirection = ElvaRo.RenderingDefinitions.Direction.Down;
 			colorBitmapTint = 0;
             Shape3D = PointShape3D.Box;
             ShapeType = RenderingDefinitions.ShapeType.Shape2D;

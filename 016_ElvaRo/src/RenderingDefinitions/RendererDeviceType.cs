@@ -12,6 +12,10 @@ namespace ElvaRo.RenderingDefinitions
         HardwareOnlyD9 = 0,
         SoftwareOnlyD9 = 1,
         HardwareOnlyD11 = 2,
-        SoftwareOnlyD11 = 3
+        SoftwareOnlyD11 = 3,
+        /// <summary>
+        /// No device created yet.
+        /// </summary>
+        NONE = -1
     }
 }

@@ -778,7 +778,12 @@ namespace ElvaRo.RenderingDefinitions
         /// Gradient is shaded towards area edges like ellipse.
         /// </summary>
         [Description("Gradient is shaded towards area edges like ellipse.")]
-        Edge
+        Edge,
+
+        // Names the engines use for the same fills.
+        None = Solid,
+        Center = Edge,
+        MiddleToEdge = Edge
     }
 
     /// <summary>
@@ -942,6 +947,11 @@ namespace ElvaRo.RenderingDefinitions
         /// Line strip with adjacency
         /// </summary>
         LineStripWithAdjacency,
+        /// <summary>
+        /// Hairline list and strip, drawn at least 2 wide
+        /// </summary>
+        HairLineList,
+        HairLineStrip,
     }
 
     /// <summary>

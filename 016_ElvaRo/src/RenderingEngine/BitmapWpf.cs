@@ -9,7 +9,6 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.Diagnostics;
 
-using ElvaRo.Common.InternalExtensions;
 
 using ElvaRo.RenderingDefinitions;
 namespace ElvaRo.RenderingEngine

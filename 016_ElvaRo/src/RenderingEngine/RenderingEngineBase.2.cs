@@ -48,14 +48,6 @@ namespace ElvaRo.RenderingEngine
         [NonSerialized]
         protected DisposableContainer<TextureUVBase> m_TextureUVContainer = new DisposableContainer<TextureUVBase>();
 
-        public abstract void DisposeTexture(ref TextureUVBase t);
-
-        public abstract DrawData ConvertIndexedTriangleListToNonIndexedTriangleList(DrawData ddSrc, bool fastVertexFormat);
-
-        public abstract void MakeTriangleDrawData(ref DrawData ddRef, RDPointXY[] pf, ColorRD[] color, bool clockwise);
-
-        public abstract void MakeTriangleDrawData(ref DrawData ddRef, RDPointXY[] pf, ColorRD color, bool clockwise);
-
         private object m_texturedisposeLock = new object();
 
         private object m_lockListDeviceTextures = new object();

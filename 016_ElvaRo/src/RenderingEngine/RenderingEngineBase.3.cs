@@ -13,8 +13,6 @@ namespace ElvaRo.RenderingEngine
     /// </summary>
     internal abstract partial class RenderingEngineBase : IRenderingEngine, IDisposable
     {
-        public abstract void DrawWithDrawData(DrawData drawData);
-
         // shared
         #region TriangulateFlagList
 

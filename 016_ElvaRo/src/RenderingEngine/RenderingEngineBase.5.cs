@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Linq;
-using ElvaRo.IslandSpikeInterval;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.BindableCharting;
 using SharpDX;

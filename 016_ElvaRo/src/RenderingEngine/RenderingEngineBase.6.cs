@@ -4,9 +4,7 @@ using System.Diagnostics;
 using ElvaRo.RenderingDefinitions;
 using SharpDX;
 using SharpDX.Mathematics.Interop;
-using ElvaRo.RenderingCategories;
 using ElvaRo.Licensing;
-using ElvaRo.Base;
 namespace ElvaRo.RenderingEngine
 {
 	/// <summary>

@@ -6,7 +6,6 @@ using ElvaRo.WPF.BindableCharting;
 
 using ElvaRo.RenderingDefinitions;
 using SharpDX;
-using ElvaRo.WPF.ChartingBindable;
 
 namespace ElvaRo.RenderingEngine
 {
@@ -730,12 +729,12 @@ namespace ElvaRo.RenderingEngine
 		/// <summary>
 		/// Antialias state
 		/// </summary>
-		protected AntialiasState m_AntiAliasState = AntialiasState.NONE;
+		protected AntialiasState m_AntiAliasState = AntialiasState.NotSet;
 
 		/// <summary>
 		/// Type of device used in processing (ecompassed) vertex and pixel shaders.
 		/// </summary>
-		protected DeviceType m_deviceTypeRE = DeviceType.HARDWARE;
+		protected DeviceType m_deviceTypeRE = DeviceType.Hardware;
 
 		/// <summary>
 		/// Type of device used in processing (ecompassed) vertex and pixel shaders.

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Threading;
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.WPF.BindableCharting.Diag;
+using ElvaRo.RenderingEngine11.Diag;
 using SharpDX.Direct3D11;
 
 using Buffer = SharpDX.Direct3D11.Buffer;

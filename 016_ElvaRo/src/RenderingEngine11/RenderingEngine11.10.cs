@@ -10,12 +10,10 @@ using System.Windows.Interop;
 using System.Drawing.Imaging;
 using Buffer = SharpDX.Direct3D11.Buffer;
 using Device = SharpDX.Direct3D11.Device;
-using Efficient.Utils;
 
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
 using ElvaRo.Common;
-using ElvaRo.RenderingEngine.LayoutLib;
 using ElvaRo.Shaders11;
 
 namespace ElvaRo.RenderingEngine11

@@ -11,7 +11,6 @@ using System.Diagnostics;
 using SharpDX.Direct3D;
 
 
-using DebugProc = SharpDX.Direct3D11.DebugProc;
 using InfoQueueFilter = SharpDX.Direct3D11.InfoQueueFilter;
 using Resource = SharpDX.Direct3D11.Resource;
 

@@ -16,13 +16,11 @@ using SharpDX.D3DCompiler;
 using System.Windows;
 using System.Windows.Interop;
 using ElvaRo.Shaders11;
-using ColorRGBA=ElvaRo.Common.ColorRGBA;
 using ElvaRo.RenderingEngine;
 using ElvaRo.RenderingDefinitions;
 using System.Runtime.CompilerServices;
 using SharpDX.Direct3D;
 using D3DMatrix = SharpDX.Matrix;
-using SM = ElvaRo.WPF.BindableCharting.ChartingManager;
 using BindableCharting = ElvaRo.WPF.BindableCharting;
 using System.Runtime.ExceptionServices;
 

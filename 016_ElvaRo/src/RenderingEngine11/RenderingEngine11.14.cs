@@ -1,6 +1,5 @@
 using SharpDX;
 using SharpDX.Direct3D;
-using SharpDX.D2D1;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
 using ElvaRo.Shaders11;

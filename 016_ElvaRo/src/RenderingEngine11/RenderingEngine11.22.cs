@@ -1,7 +1,5 @@
-using ElvaRo.RenderEngineTypes100;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
-using ElvaRo.RenderingEngine.Direct2D1;
 using ElvaRo.WPF.BindableCharting;
 using SharpDX;
 using SharpDX.D3DCompiler;

@@ -14,7 +14,6 @@ using Direct3D = SharpDX.Direct3D;
 using SharpDX.Direct2D1;
 using SharpDX.DirectWrite;
 
-using ElvaRo.RenderingEngine.D2DMain;
 
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;

@@ -8,16 +8,12 @@ using System.Windows.Threading;
 using System.Runtime.InteropServices;
 
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.RenderingDefinitions.ChartAreas;
-using ElvaRo.RenderingDefinitions.ColorMapPaletteDefinitions;
 using ElvaRo.RenderingDefinitions.InternalExtensions;
 using ElvaRo.RenderingEngine;
 using ElvaRo.RenderingEngine.Extensions;
 using System.Windows.Media.Effects;
 
 using System.Windows.Media.TextFormatting;
-using ElvaRo.RenderingDefinitions.Fonts;
-using CharRange = ElvaRo.RenderingDefinitions.Fonts.CharRange;
 
 using SharpDX;
 using SharpDX.Direct3D11;

@@ -11,9 +11,6 @@ using ElvaRo.RenderingEngine;
 using ElvaRo.RenderingEngine11;
 using RawVector2 = SharpDX.Vector2;
 using RawBool = SharpDX.Mathematics.Interop.RawBool;
-using static ElvaRo.RenderingEngine11.DirectXHelper;
-using Vector2 = ElvaRo.RenderingEngine.Vector2;
-using Vector3 = ElvaRo.RenderingEngine.Vector3;
 
 
 namespace ElvaRo.RenderingEngine11

@@ -1,4 +1,3 @@
-using ElvaRo.Library;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -25,7 +25,6 @@ using MapFlags = SharpDX.Direct3D11.MapFlags;
 using MapMode = SharpDX.Direct3D11.MapMode;
 using RectangleF = System.Drawing.RectangleF;
 using Resource = SharpDX.Direct3D11.Resource;
-using ShaderBytecode = SharpDX.D3DCompiler.ShaderBytecode;
 using Texture2D = SharpDX.Direct3D11.Texture2D;
 using Texture2Description = SharpDX.Direct3D11.Texture2DDescription;
 #endregion

@@ -11,9 +11,6 @@ using SharpDX.Mathematics.Interop;
 using SharpDX.DXGI;
 using SharpDX.Direct3D;
 using Buffer = SharpDX.Direct3D11.Buffer;
-using ElvaRo.Effects;
-using ElvaRo.BitmapBlocks;
-using GARDEVAN_ChartEngineLib50.Charting;
 
 namespace ElvaRo.RenderingEngine11
 {

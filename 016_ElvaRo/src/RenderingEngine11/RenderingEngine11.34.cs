@@ -5,13 +5,10 @@ using SharpDX.D3DCompiler;
 using SharpDX.Direct3D;
 using SharpDX.Direct3D11;
 using D3D = SharpDX.Direct3D11;
-using ElvaRo.Translations;
 using ElvaRo.RenderingDefinitions;
-using SharpDX.Toolkit.Graphics;
 using SolidColorBrush = System.Windows.Media.SolidColorBrush;
 using ElvaRo.RenderingEngine;
 using SharpDX;
-using TextAlignment = ElvaRo.RenderingDefinitions.TextAlignment;
 using RenderState = ElvaRo.RenderingDefinitions.RenderState;
 
 namespace ElvaRo.RenderingEngine11

@@ -20,7 +20,6 @@ using SharpDX.Mathematics.Interop;
 using DototRGBColor = System.Windows.Media.Color;
 using Ellipse = SharpDX.Direct2D1.Ellipse;
 using GlyphRun = SharpDX.DirectWrite.GlyphRun;
-using ResourcesD3D = ElvaRo.RenderingResources.Direct3D;
 using WinDrawing = System.Drawing;
 using WinForms = System.Windows.Forms;
 

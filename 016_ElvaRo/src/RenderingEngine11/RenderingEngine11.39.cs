@@ -11,7 +11,6 @@ using ElvaRo.WPF.BindableCharting;
 
 using d2d2 = SharpDX.Direct2D1;
 using d3d11 = SharpDX.Direct3D11;
-using dcomp = SharpDX.DirectComposition;
 using dshow = SharpDX.DirectWrite;
 using dxgi = SharpDX.DXGI;
 using mat = SharpDX.Mathematics.Interop;

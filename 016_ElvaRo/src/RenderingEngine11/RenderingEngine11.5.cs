@@ -5,7 +5,6 @@ using System.Linq;
 using System.Windows;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
-using ElvaRo.RenderingMatrix;
 using SharpDX;
 using SharpDX.Direct3D;
 using SharpDX.Direct3D11;

@@ -9,7 +9,6 @@ using System.Runtime.CompilerServices;
 using System.Windows.Interop;
 using SD = System.Drawing;
 using SM = ElvaRo.RenderingDefinitions;
-using SRDA = ElvaRo.RenderingEngineAssist;
 
 namespace ElvaRo.RenderingEngine11
 {

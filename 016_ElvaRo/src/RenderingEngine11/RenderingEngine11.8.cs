@@ -14,7 +14,6 @@ using SharpDX.DXGI;
 using SharpDX.Direct3D11;
 using SharpDX.Direct3D;
 using SharpDX.D3DCompiler;
-using SharpDX.Windows;
 using SharpDX.Mathematics;
 using SharpDX.Mathematics.Interop;
 using System.Runtime.CompilerServices;

@@ -11,7 +11,6 @@ using Buffer = SharpDX.Direct3D11.Buffer;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
 using ElvaRo.RenderingEngine11;
-using static ElvaRo.RenderingEngine.DrawState;
 
 namespace ElvaRo.RenderingEngine11
 {

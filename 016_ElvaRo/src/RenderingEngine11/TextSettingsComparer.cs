@@ -3,7 +3,6 @@ using ElvaRo.RenderingDefinitions;
 using SharpDX;
 using SharpDX.Direct3D;
 using SharpDX.Direct3D11;
-using SharpDX.Windows;
 using SharpDX.IO;
 using SharpDX.Mathematics;
 using System.Drawing;
@@ -12,7 +11,6 @@ using System.Windows;
 using ElvaRo.RenderingEngine;
 using RectangleF = SharpDX.RectangleF;
 using Resource = SharpDX.Direct3D11.Resource;
-using DxErr;
 
 namespace ElvaRo.RenderingEngine11
 {

@@ -1,11 +1,6 @@
 using System;
 using System.Collections.Generic;
 using ElvaRo.RenderingEngine;
-using ElvaRo.WPF.Charting.Charting3d;
-using ElvaRo.WPF.Charting.Views._3D;
-using ElvaRo.WPF.Charting.Axes;
-using ElvaRo.WPF.Charting.SeriesXY;
-using ElvaRo.WPF.Charting.Views._2D;
 
 namespace ElvaRo.RenderingEngine9
 {

@@ -5,7 +5,6 @@ using System.Windows.Media.Media3D;
 using System.ComponentModel;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
-using ElvaRo.InternalDataStructures;
 
 namespace ElvaRo.RenderingEngine9
 {
@@ -13,7 +12,7 @@ namespace ElvaRo.RenderingEngine9
     /// RenderingEngine for LanneRen.
     /// </summary>
     [Description("DirectX9 Rendering engine for LanneRen.")]
-    internal class RenderingEngine9 : RenderingEngineBase
+    internal partial class RenderingEngine9 : RenderingEngineBase
 	{
 		/// <summary>
 		/// World transform matrice.

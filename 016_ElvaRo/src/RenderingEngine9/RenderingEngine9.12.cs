@@ -1,7 +1,6 @@
 using System;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
-using SM = ElvaRo.SystemManager;
 using System.Threading.Tasks;
 
 namespace ElvaRo.RenderingEngine9

@@ -2,20 +2,12 @@ using System;
 using System.Drawing;
 using System.Drawing.Imaging;
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.RenderingEngine.Splash;
 using SharpDX;
 using SharpDX.Direct3D9;
 using SharpDX.Mathematics.Interop;
-using BlendMode = SharpDX.Direct3D9.BlendMode;
-using BlendOperation = SharpDX.Direct3D9.BlendOperation;
-using FillMode = SharpDX.Direct3D9.FillMode;
-using Line = SharpDX.Direct3D9.Line;
 using Matrix = SharpDX.Matrix;
-using PresentFlags = SharpDX.Direct3D9.PresentFlags;
 using RectangleF = System.Drawing.RectangleF;
 using Viewport = SharpDX.ViewportF;
-using Resource = SharpDX.Direct3D9.Resource;
-using ResourceUsage = SharpDX.Direct3D9.ResourceUsage;
 
 namespace ElvaRo.RenderingEngine9
 {

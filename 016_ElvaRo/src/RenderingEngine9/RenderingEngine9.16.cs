@@ -4,9 +4,7 @@ using System.Drawing;
 
 using ElvaRo.RenderingEngine;
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.General;
 
-using ElvaRo.Debug;
 using Microsoft.Win32;
 using System.Windows.Media.Media3D;
 using System.Windows.Media;
@@ -17,17 +15,10 @@ using System.Windows.Interop;
 using SharpDX;
 using SharpDX.D3DCompiler;
 using SharpDX.Multimedia;
-using SharpDX.Windows;
 using SharpDX.DXGI;
 
-using DebugTrace = ElvaRo.Debug.DebugTrace;
-using Device = SharpDX.Direct3D9.Device;
-using Effect = SharpDX.Direct3D9.Effect;
 using Format = SharpDX.Direct3D9.Format;
 using Point = System.Drawing.Point;
-using Surface = SharpDX.Direct3D9.Surface;
-using Texture = SharpDX.Direct3D9.Texture;
-using SamplerState = SharpDX.Direct3D9.SamplerState;
 using SharpDX.Direct3D9;
 
 namespace ElvaRo.RenderingEngine9

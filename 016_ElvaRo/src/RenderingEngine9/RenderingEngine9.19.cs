@@ -8,7 +8,6 @@ using System.Threading;
 using SharpDX;
 using SharpDX.Mathematics.Interop;
 using SharpDX.Multimedia;
-using SharpDX.Windows;
 using SharpDX.Direct3D9;
 using Matrix = SharpDX.Matrix;
 using Color = System.Drawing.Color;

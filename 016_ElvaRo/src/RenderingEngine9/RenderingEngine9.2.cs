@@ -7,8 +7,7 @@ using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
 namespace ElvaRo.RenderingEngine9
 {
-	[Description("DirectX9 Rendering engine for LanneRen.")]
-	internal class RenderingEngine9 : RenderingEngineBase
+	internal partial class RenderingEngine9 : RenderingEngineBase
 	{
 
 		#region FX FILES

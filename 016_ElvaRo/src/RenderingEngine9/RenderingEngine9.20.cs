@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Threading;
-using ElvaRo.IO.ObjIO;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
 using SharpDX;

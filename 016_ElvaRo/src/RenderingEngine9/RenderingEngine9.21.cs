@@ -2,21 +2,16 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Drawing;
-using InitDirectX;
 using SharpDX.Direct3D9;
 using SharpDX.DXGI;
 using SharpDX;
-using SharpDX.Windows;
 using ElvaRo.RenderingEngine;
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.RenderingEngine.Threading;
 using System.Linq;
-using ElvaRo.RenderingEngine.Dictionaries;
 using System.Collections.Concurrent;
 
 namespace ElvaRo.RenderingEngine9
 {
-    using Device = SharpDX.Direct3D9.Device;
 
     internal partial class RenderingEngine9 : RenderingEngineBase
     {

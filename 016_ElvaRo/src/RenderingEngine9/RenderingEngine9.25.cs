@@ -15,7 +15,6 @@ namespace ElvaRo.RenderingEngine9
 #endif
 	using SharpDX.Direct3D9;
 	using SharpDX.DXGI;
-	using AdapterInformation = ElvaRo.RenderingDefinitions.AdapterInformation;
 	using Matrix = SharpDX.Matrix;
 
 	internal partial class RenderingEngine9 : RenderingEngineBase

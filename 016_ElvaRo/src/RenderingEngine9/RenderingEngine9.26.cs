@@ -2,25 +2,19 @@ using System;
 using System.Diagnostics.Tracing;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
-using ElvaRo.RenderingEngine4;
 using System.Drawing;
 using System.Drawing.Drawing2D;
-using CustomRect = ElvaRo.Common.Rectangle;
-using positionMap = ElvaRo.RenderingEngine.PositionGreyScaleMap;
 
 using SharpDX;
 using SharpDX.Direct3D9;
-using ElvaRo.FontCache;
 using System.Security.Cryptography;
 using static ElvaRo.RenderingEngine9.RenderingEngine9;
-using DrawAPI;
 
 namespace ElvaRo.RenderingEngine9
 {
     /// <summary>
     ///   RenderingEngine class
     /// </summary>
-    [System.ComponentModel.Description("DirectX9 Rendering engine for LanneRen.")]
     internal partial class RenderingEngine9 : RenderingEngineBase
     {
         #region Triangulate Polygon

@@ -9,7 +9,6 @@ using SharpDX.Mathematics.Interop;
 using Color = System.Drawing.Color;
 using PointF = System.Drawing.PointF;
 using System.IO;
-using BlendState = ElvaRo.RenderingDefinitions.BlendState;
 
 namespace ElvaRo.RenderingEngine9
 {

@@ -11,7 +11,6 @@ using SharpDX.Mathematics;
 using SharpDX.Mathematics.Interop;
 using SharpDX;
 using System.Windows;
-using SharpDXDevice = SharpDX.Direct3D9.Device;
 
 namespace ElvaRo.RenderingEngine9
 {

@@ -5,7 +5,6 @@ using System.Drawing.Imaging;
 using System.ComponentModel;
 using System.Threading.Tasks;
 
-using ElvaRo.DxHelpers;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
 
@@ -14,8 +13,7 @@ namespace ElvaRo.RenderingEngine9
   /// <summary>
   /// Rendering engine based on DirectX9.
   /// </summary>
-  [Description("DirectX9 Rendering engine for LanneRen.")]
-  internal class RenderingEngine9 : RenderingEngineBase
+  internal partial class RenderingEngine9 : RenderingEngineBase
     {
     /// <summary>
     /// When set, textured rectangles limit their texture coordinates to the values from

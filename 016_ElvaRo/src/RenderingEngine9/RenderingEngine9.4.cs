@@ -6,7 +6,6 @@ namespace ElvaRo.RenderingEngine9
     using System.Threading.Tasks;
     using ElvaRo.RenderingEngine;
     using ElvaRo.RenderingDefinitions;
-    using ElvaRo.RenderingEngine.Vertices;
     using SharpDX;
     using SharpDX.Direct3D9;
     using SharpDX.Mathematics.Interop;

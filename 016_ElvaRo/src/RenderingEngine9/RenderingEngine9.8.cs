@@ -7,7 +7,6 @@ using ElvaRo.RenderingDefinitions;
 
 namespace ElvaRo.RenderingEngine9
 {
-    [Description("DirectX9 Rendering engine for LightningChart.")]
     partial class RenderingEngine9 : RenderingEngineBase
     {
     

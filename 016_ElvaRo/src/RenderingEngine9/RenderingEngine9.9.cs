@@ -1,6 +1,5 @@
 using System;
 
-using ElvaRo.MD3DImports;
 using ElvaRo.RenderingEngine;
 using ElvaRo.RenderingDefinitions;
 

@@ -59,7 +59,7 @@ namespace ElvaRo.Shaders11
         /// <param name="effect">Effect</param>
         /// <param name="tableAllocs">Allocations of tables that correspond to macro array content.</param>
         /// <param name="edgeDetect">Whether to use edge detection instead of alpha multiplying.</param>
-        public ShaderEffectBlur(RenderingEngine11 re, EffectFlags effect, int[] tableAllocs, bool edgeDetect)
+        public ShaderEffectBlur(RenderingEngine11.RenderingEngine11 re, EffectFlags effect, int[] tableAllocs, bool edgeDetect)
             : base(re, effect, tableAllocs)
         {
             // Only one pixel shader name is ever registered, so the effect always has exactly one

@@ -66,7 +66,7 @@ namespace ElvaRo.Shaders11
         /// <param name="re">Owning RenderingEngine11.</param>
         /// <param name="effect">Effects.</param>
         /// <param name="tableAllocs">Allocations of tables that correspond to macro array content.</param>
-        public ShaderEffectIntensity2D(RenderingEngine11 re, EffectFlags effect, int[] tableAllocs)
+        public ShaderEffectIntensity2D(RenderingEngine11.RenderingEngine11 re, EffectFlags effect, int[] tableAllocs)
             : base(re, effect, tableAllocs)
         {
             // Index order matters: GetShaderIndex returns 21, 22 and 23 for passes 1 to 3, which

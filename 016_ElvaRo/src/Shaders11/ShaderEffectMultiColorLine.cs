@@ -58,7 +58,7 @@ namespace ElvaRo.Shaders11
         /// <param name="re">Owning RenderingEngine11.</param>
         /// <param name="effect">Effects.</param>
         /// <param name="tableAllocs">Allocations of tables that correspond to macro array content.</param>
-        public ShaderEffectMultiColorLine(RenderingEngine11 re, EffectFlags effect, int[] tableAllocs)
+        public ShaderEffectMultiColorLine(RenderingEngine11.RenderingEngine11 re, EffectFlags effect, int[] tableAllocs)
             : base (re, effect, tableAllocs)
         {
             // Eight entry points; GetFlags picks compile flags by these exact strings, so a

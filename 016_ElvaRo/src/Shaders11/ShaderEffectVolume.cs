@@ -6,7 +6,6 @@ using D3D11 = SharpDX.Direct3D11;
 using SharpDX.D3DCompiler;
 using SharpDX.Mathematics.Interop;
 
-using BufferVar = ElvaRo.Shaders11.BufferVariables;
 
 
 using RectangleF = System.Drawing.RectangleF;

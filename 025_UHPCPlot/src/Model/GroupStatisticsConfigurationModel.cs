@@ -1,6 +1,72 @@
+using System.ComponentModel;
+using System.Runtime.CompilerServices;
+
 namespace UHPC_Plot.Model
 {
-    public class GroupStatisticsConfigurationModel
+    /// <summary>
+    /// The group statistics options of one graph.
+    /// </summary>
+    public class GroupStatisticsConfigurationModel : INotifyPropertyChanged
     {
+        private GroupStatisticsAnalysisType analysisType = GroupStatisticsAnalysisType.TRENDLINES;
+        private GroupStatisticsTrace trace = GroupStatisticsTrace.MEAN;
+        private GroupStatisticsEnvelope envelope = GroupStatisticsEnvelope.ONE_STD_DEV;
+        private int cycleNumber = 1;
+        private double singleFileVariabilityPercent = 0.1;
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        private void NotifyPropertyChanged([CallerMemberName] string propertyName = "")
+        {
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+        }
+
+        public GroupStatisticsAnalysisType AnalysisType
+        {
+            get { return analysisType; }
+            set { if (value == analysisType) return; analysisType = value; NotifyPropertyChanged(); }
+        }
+
+        public GroupStatisticsTrace Trace
+        {
+            get { return trace; }
+            set { if (value == trace) return; trace = value; NotifyPropertyChanged(); }
+        }
+
+        public GroupStatisticsEnvelope Envelope
+        {
+            get { return envelope; }
+            set { if (value == envelope) return; envelope = value; NotifyPropertyChanged(); }
+        }
+
+        /// <summary>
+        /// The cycle a box and whisker shows, counted from 1.
+        /// </summary>
+        public int CycleNumber
+        {
+            get { return cycleNumber; }
+            set { if (value == cycleNumber) return; cycleNumber = value; NotifyPropertyChanged(); }
+        }
+
+        /// <summary>
+        /// The box height, in percent of the range, given to a group whose quartiles coincide.
+        /// </summary>
+        public double SingleFileVariabilityPercent
+        {
+            get { return singleFileVariabilityPercent; }
+            set { if (value == singleFileVariabilityPercent) return; singleFileVariabilityPercent = value; NotifyPropertyChanged(); }
+        }
+
+        public GroupStatisticsConfigurationModel Copy()
+        {
+            return new GroupStatisticsConfigurationModel
+            {
+                AnalysisType = AnalysisType,
+                Trace = Trace,
+                Envelope = Envelope,
+                CycleNumber = CycleNumber,
+                SingleFileVariabilityPercent = SingleFileVariabilityPercent
+            };
+        }
     }
 }

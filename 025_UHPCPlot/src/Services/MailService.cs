@@ -15,7 +15,7 @@ namespace UHPC_Plot.Services
 
         public MailServerModel VALTELINMailServerDetails = new MailServerModel()
         {
-            MailServerAddress = "smtp.office365.com",
+            MailServerAddress = GlobalVariables.MailServerAddress,
             MailServerPort = 25,
             MailServerUsername = "noreply@mailer.example",
             MailServerPassword = "<MAIL_SERVER_PASSWORD>",

@@ -20,7 +20,7 @@ namespace UHPC_Plot.UserControls
         /// <summary>
         /// Fixed absolute folder used as the start location for both the save and the open dialogs.
         /// </summary>
-        public string startUpPath = "C:\\Valtelin\\UHPC System\\Plot Configurations\\";
+        public string startUpPath = GlobalVariables.PlotConfigurationsDirectory;
 
         public LoadConfiguration()
         {

@@ -119,8 +119,8 @@ namespace UHPC_Plot.UserControls
                 Exception? error = e.Error;
 
                 LogService.WriteToErrorLog(
-                type: GetType().ToString(),
-                source: "CheckDriveConnection_RunWorkerCompleted",
+                className: GetType().ToString(),
+                functionName: "CheckDriveConnection_RunWorkerCompleted",
                 message: $"Exception occured while validating drive. Message: {error.Message}",
                 stackTrace: error.StackTrace
                 );

@@ -28,6 +28,17 @@ namespace Xceed.Wpf.DataGrid
         /// <summary>The items selected in the grid's own context.</summary>
         public System.Collections.IList SelectedItems => GetDataGridContext(this).SelectedItems;
 
+        /// <summary>The first selected item; setting it makes it the only one selected.</summary>
+        public object SelectedItem
+        {
+            get => SelectedItems.Count > 0 ? SelectedItems[0] : null;
+            set
+            {
+                SelectedItems.Clear();
+                if (value != null) SelectedItems.Add(value);
+            }
+        }
+
         internal void OnSelectionChanged(SelectionInfo info)
         {
             SelectionChanged?.Invoke(this, new DataGridSelectionChangedEventArgs(new[] { info }));

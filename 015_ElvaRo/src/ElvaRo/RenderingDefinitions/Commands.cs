@@ -5,7 +5,6 @@ using System.ComponentModel.Design;
 using System.IO;
 using System.Threading;
 
-using ElvaRo.WPF.Charting;
 
 
 namespace ElvaRo.RenderingDefinitions

@@ -5,10 +5,6 @@ using ElvaRo.RenderingEngine;
 using SharpDX.Direct3D9;
 using SharpDX.Mathematics.Interop;
 using System.Runtime.CompilerServices;
-using ElvaRo.ExportFileFormats;
-using ElvaRo.RenderingDefinitions.ExportImagePdf;
-using ElvaRo.Data;
-using MassiveStructs = ElvaRo.Data.MassiveStructs;
 
 
 namespace ElvaRo.RenderingDefinitions.InternalExtensions

@@ -5,7 +5,6 @@ using System.Drawing.Text;
 using System.Windows.Forms;
 using ElvaRo.Common.InternalEnums;
 using ElvaRo.Common.InternalExtensions;
-using ElvaRo.Database;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
 

@@ -12,6 +12,9 @@ using System.IO;
 
 namespace ElvaRo.WinForms.SignalProcessing
 {
+    // ElvaRo.Core holds a global LicenseManager; this name means the framework's one.
+    using LicenseManager = System.ComponentModel.LicenseManager;
+
     /// <summary>
     /// Interfaces audio input (recording) device.
     /// </summary>

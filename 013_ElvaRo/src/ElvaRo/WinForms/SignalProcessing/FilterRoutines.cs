@@ -10,6 +10,9 @@ using Int32 = System.Int32;
 
 namespace ElvaRo.WinForms.SignalProcessing
 {
+    // ElvaRo.Core holds a global LicenseManager; this name means the framework's one.
+    using LicenseManager = System.ComponentModel.LicenseManager;
+
     /// <summary>
     /// Provides access to some common signal processing routines.
     /// </summary>

@@ -192,9 +192,9 @@ namespace ElvaRo.WinForms.SignalProcessing
                     this.factorsA = coeffNumerators;
                     this.factorsB = coeffDenominators;
                     this.gain = gain;
-                    // The orders are the array lengths minus one. FilterSample reads factorsB up
-                    // to numOrder and factorsA up to denOrder, so each array must be at least as
-                    // long as the other to avoid an index error.
+                    // The orders are the array lengths minus one. FilterSample applies the
+                    // numerators (factorsA) to the inputs and the denominators (factorsB) to the
+                    // outputs in Matlab order: index k goes with the sample k steps back.
                     numOrder = this.factorsA.Length - 1;
                     denOrder = this.factorsB.Length - 1;
                     // The taps are resized to match the new orders, which also clears the history.
@@ -221,10 +221,9 @@ namespace ElvaRo.WinForms.SignalProcessing
         /// </remarks>
         public void Reset()
         {
-            // The tap lengths look crossed with their orders. They match only when numOrder equals
-            // denOrder, which is the only case FilterSample indexes without going out of range.
-            FilterXTap = new double[denOrder+1];
-            FilterYTap = new double[numOrder+1];
+            // The input taps follow the numerator order and the output taps the denominator order.
+            FilterXTap = new double[numOrder+1];
+            FilterYTap = new double[denOrder+1];
         } //Reset
         #endregion
 
@@ -276,9 +275,9 @@ namespace ElvaRo.WinForms.SignalProcessing
                 for (int inx = 0; inx < numOrder; inx++)
                 {
                     FilterXTap[inx] = FilterXTap[inx + 1];
-                    outputFilter += FilterXTap[inx] * factorsB[inx];
+                    outputFilter += FilterXTap[inx] * factorsA[numOrder - inx];
                     FilterYTap[inx] = FilterYTap[inx + 1];
-                    outputFilter -= FilterYTap[inx] * factorsA[inx];
+                    outputFilter -= FilterYTap[inx] * factorsB[denOrder - inx];
                 }
             }
             else
@@ -286,19 +285,19 @@ namespace ElvaRo.WinForms.SignalProcessing
                 for (int inx = 0; inx < numOrder; inx++)
                 {
                     FilterXTap[inx] = FilterXTap[inx + 1];
-                    outputFilter += FilterXTap[inx] * factorsB[inx];
+                    outputFilter += FilterXTap[inx] * factorsA[numOrder - inx];
                 }
                 for (int inx = 0; inx < denOrder; inx++)
                 {
                     FilterYTap[inx] = FilterYTap[inx + 1];
-                    outputFilter -= FilterYTap[inx] * factorsA[inx];
+                    outputFilter -= FilterYTap[inx] * factorsB[denOrder - inx];
                 }
             }
         
             // The input is divided by gain before it is stored. A gain of zero would fill the taps
             // with infinity or NaN.
             FilterXTap[numOrder] = sample / gain;
-            outputFilter += FilterXTap[numOrder] * factorsB[numOrder];
+            outputFilter += FilterXTap[numOrder] * factorsA[0];
 
             // The output is stored as the newest y history for the next sample. outputFloor and
             // outputCeil are not applied here.

@@ -9,6 +9,9 @@ using System.ComponentModel.Design;
 
 namespace ElvaRo.WinForms.SignalProcessing
 {
+    // ElvaRo.Core holds a global LicenseManager; this name means the framework's one.
+    using LicenseManager = System.ComponentModel.LicenseManager;
+
     /// <summary>
     /// Spectrum calculator.
     /// </summary>

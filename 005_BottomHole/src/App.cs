@@ -1,0 +1,19 @@
+using System;
+using System.Windows;
+
+namespace BottomHole
+{
+    /// <summary>
+    /// The program start. DMS launches BottomHole with its switches (-dmsconfig=, -primaryserver=,
+    /// …), which MainWindow reads from the command line itself.
+    /// </summary>
+    public class App : Application
+    {
+        [STAThread]
+        public static void Main()
+        {
+            App app = new App();
+            app.Run(new MainWindow());
+        }
+    }
+}

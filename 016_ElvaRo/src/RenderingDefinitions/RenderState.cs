@@ -1,0 +1,37 @@
+namespace ElvaRo.RenderingDefinitions
+{
+    /// <summary>
+    /// The render states an engine sets through SetRenderState; each engine maps them to its device's states.
+    /// </summary>
+    internal enum RenderState
+    {
+        ZEnable,
+        FillMode,
+        ShadeMode,
+        ZWriteEnable,
+        SourceBlend,
+        DestinationBlend,
+        CullMode,
+        AlphaBlendEnable,
+        SpecularEnable,
+        StencilEnable,
+        StencilFail,
+        StencilZFail,
+        StencilPass,
+        StencilFunc,
+        StencilRef,
+        StencilMask,
+        StencilWriteMask,
+        ClipPlaneEnable,
+        Lighting,
+        NormalizeNormals,
+        MultisampleAntialias,
+        ScissorTestEnable,
+        AntialiasedLineEnable,
+        SeparateAlphaBlendEnable,
+        SourceBlendAlpha,
+        DestinationBlendAlpha,
+        BlendOperation,
+        BlendOperationAlpha
+    }
+}

@@ -1,0 +1,27 @@
+using ElvaRo.RenderingDefinitions;
+
+namespace ElvaRo.WPF.BindableCharting
+{
+    /// <summary>
+    /// The DPI factors the engines scale text and lines by. SetDpiFactor of an engine writes the
+    /// effective factor; the real factor is the system's DPI over 96.
+    /// </summary>
+    internal static class DpiHelper
+    {
+        public static PointFloat DpiFactorEffective = new PointFloat(1, 1);
+
+        public static PointFloat SystemDPIReal = new PointFloat(96, 96);
+
+        public static bool DpiAware;
+
+        public static PointFloat DpiFactorReal
+        {
+            get { return new PointFloat(SystemDPIReal.X / 96f, SystemDPIReal.Y / 96f); }
+        }
+
+        public static float DpiXFactor
+        {
+            get { return DpiFactorEffective.X; }
+        }
+    }
+}
