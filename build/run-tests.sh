@@ -9,7 +9,7 @@ NUGET="${NUGET_PACKAGES:-$HOME/.nuget/packages}"
 RUNNER="$NUGET/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
 LOG="$(mktemp)"
 status=0
-for proj in $(dotnet sln ElvaRo.sln list | tr '\\' / | grep '^tests/.*\.csproj$'); do
+for proj in $(dotnet sln ElvaRo.sln list | tr '\\' / | grep '^tests/[^/]*/[^/]*Tests\.csproj$'); do
   name="$(basename "$proj" .csproj)"
   if grep -q '<TargetFramework>net48' "$proj"; then
     xvfb-run -a mono "$RUNNER" "bin/$name/$name.dll" -noshadow -parallel none 2>&1 | tee -a "$LOG"

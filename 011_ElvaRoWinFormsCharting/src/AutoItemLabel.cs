@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using System.Xml.Serialization;
 using System.ComponentModel;
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.WinForms.Charting.PieLegend;
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.Views.ViewXY;
 using ElvaRo.WinForms.Charting.SeriesXY;

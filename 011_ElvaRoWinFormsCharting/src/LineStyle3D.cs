@@ -3,7 +3,6 @@ using System.Drawing;
 using ElvaRo.WinForms.Charting.TypeConverters;
 using System.ComponentModel;
 using System.Runtime.Serialization;
-using ElvaRo.DirectX;
 
 namespace ElvaRo.WinForms.Charting
 {

@@ -10,13 +10,11 @@ using System.ComponentModel.Design;
 
 using System.ComponentModel.Design.Serialization;
 
-using System.ComponentModel.Design.ObjectModel;
 
 
 
 
 
-using ElvaRo.WinForms.Definitions;
 
 using ElvaRo.WinForms.Charting.TypeConverters;
 

@@ -10,7 +10,6 @@ using System.Windows.Forms;
 using System.Xml;
 using maps = ElvaRo.WinForms.Charting.Maps;
 using tcx = ElvaRo.WinForms.Charting.TypeConverters;
-using tn = ElvaRo.WinForms.Charting.TypeNames;
 namespace ElvaRo.WinForms.Charting
 {
 	#region ShapeFileReader class

@@ -38,10 +38,10 @@ namespace ElvaRo.WPF.SignalProcessing
     private void OnStarted(StartedEventArgs e)
     {
       if (Started != null)
-        Started(new StartedEventArgs(_audioOutput.SamplesPerSecond, _audioOutput.BytesPerSample, _audioOutput.StereoFlag ? 2 : 1));
+        Started(new StartedEventArgs(_audioOutput.m_iSamplesPerSecond, _audioOutput.m_iBitsPerSample, _audioOutput.m_bIsStereo ? 2 : 1));
     }
 
-    private AudioOutputWin _audioOutput;
+    private AudioOutputM _audioOutput;
 
     IDataSource dataSource;
 
@@ -52,7 +52,7 @@ namespace ElvaRo.WPF.SignalProcessing
     {
       // _audioOutput must exist before PlaybackDevice is set, because the coerce and changed
       // callbacks dereference it.
-      _audioOutput = new AudioOutputWin();
+      _audioOutput = new AudioOutputM();
       _audioOutput.Started += OnStarted;
       _audioOutput.Stopped += OnStopped;
       this.DataContextChanged += AudioOutput_DataContextChanged;
@@ -209,7 +209,7 @@ namespace ElvaRo.WPF.SignalProcessing
     /// <param name="deploymentKey">License Deployment Key</param>
     public static void SetDeploymentKey(string deploymentKey)
     {
-      AudioOutputWin.SetDeploymentKey(deploymentKey);
+      AudioOutputM.SetDeploymentKey(deploymentKey);
     }
 
     #endregion
@@ -220,7 +220,7 @@ namespace ElvaRo.WPF.SignalProcessing
     private static void PropertyChangedCallback_DeviceProperty(DependencyObject d, DependencyPropertyChangedEventArgs e)
     {
       var ao = d as AudioOutput;
-      ao._audioOutput.Device = e.NewValue as PlaybackDeviceInfo;
+      ao._audioOutput.m_playbackDevice = e.NewValue as PlaybackDeviceInfo;
     }
     /// <summary>
     /// While playback is locked, a device change is rejected and the current device is returned.
@@ -231,8 +231,8 @@ namespace ElvaRo.WPF.SignalProcessing
     private static object DevicePropertyCallback(DependencyObject d, object baseValue)
     {
       var ao = d as AudioOutput;
-      if(ao._audioOutput.Locked)
-        return ao._audioOutput.Device;
+      if(ao._audioOutput.m_bIsOutputEnabled)
+        return ao._audioOutput.m_playbackDevice;
       var guid = Guid.Empty;
       if( baseValue != null)
         guid = (baseValue as PlaybackDeviceInfo).DriverGuid;
@@ -246,7 +246,7 @@ namespace ElvaRo.WPF.SignalProcessing
         }
       }
       if (device == null)
-        return ao._audioOutput.Device;//fallback
+        return ao._audioOutput.m_playbackDevice;//fallback
       return device;
     }
 
@@ -295,8 +295,8 @@ namespace ElvaRo.WPF.SignalProcessing
     private static void PropertyChangedCallback_Balance(DependencyObject d, DependencyPropertyChangedEventArgs e)
     {
       var ao = d as AudioOutput;
-      ao._audioOutput.m_iBalance = (int)e.NewValue;
-      ao._audioOutput.m_lBalance = AudioOutputWin.AdjustBalanceFids((int)e.NewValue);
+      ao._audioOutput.m_iPan = (int)e.NewValue;
+      ao._audioOutput.m_iPanDirectSound = AudioOutputM.ConvertBalance((int)e.NewValue);
     }
 
     /// <summary>
@@ -319,7 +319,7 @@ namespace ElvaRo.WPF.SignalProcessing
     {
       var ao = d as AudioOutput;
       ao._audioOutput.m_iVolume = (int)e.NewValue;
-      ao._audioOutput.m_lVolume = AudioOutputWin.AdjustVolumeFids((int)e.NewValue);
+      ao._audioOutput.m_iVolumeDirectSound = AudioOutputM.ConvertVolume((int)e.NewValue);
     }
 
     /// <summary>
@@ -337,7 +337,7 @@ namespace ElvaRo.WPF.SignalProcessing
     private static void PropertyChangedCallback_SampleFrequency(DependencyObject d, DependencyPropertyChangedEventArgs e)
     {
       var ao = d as AudioOutput;
-      ao._audioOutput.SamplesPerSecond = (int)e.NewValue;
+      ao._audioOutput.m_iSamplesPerSecond = (int)e.NewValue;
     }
     /// <summary>
     /// While locked, the current rate is kept. Negative values become 0. There is no upper bound,
@@ -346,8 +346,8 @@ namespace ElvaRo.WPF.SignalProcessing
     private static object SampleFrequencyCoerce(DependencyObject d, object baseValue)
     {
       var ao = d as AudioOutput;
-      if (ao._audioOutput.Locked)
-        return ao._audioOutput.SamplesPerSecond;
+      if (ao._audioOutput.m_bIsOutputEnabled)
+        return ao._audioOutput.m_iSamplesPerSecond;
       int value = (int)baseValue;
       if (value < 0)
         return 0;
@@ -357,7 +357,7 @@ namespace ElvaRo.WPF.SignalProcessing
     private static void PropertyChangedCallback_Stereo(DependencyObject d, DependencyPropertyChangedEventArgs e)
     {
       var ao = d as AudioOutput;
-      ao._audioOutput.StereoFlag = (bool)e.NewValue;
+      ao._audioOutput.m_bIsStereo = (bool)e.NewValue;
     }
 
     /// <summary>
@@ -366,14 +366,14 @@ namespace ElvaRo.WPF.SignalProcessing
     private static object StereoCoerce(DependencyObject d, object baseValue)
     {
       var ao = d as AudioOutput;
-      if (ao._audioOutput.Locked)
-        return ao._audioOutput.StereoFlag;
+      if (ao._audioOutput.m_bIsOutputEnabled)
+        return ao._audioOutput.m_bIsStereo;
       return baseValue;
     }
     private static void PropertyChangedCallback_SampleResolution(DependencyObject d, DependencyPropertyChangedEventArgs e)
     {
       var ao = d as AudioOutput;
-      ao._audioOutput.BytesPerSample = (int)e.NewValue;
+      ao._audioOutput.m_iBitsPerSample = (int)e.NewValue;
     }
 
     /// <summary>
@@ -383,8 +383,8 @@ namespace ElvaRo.WPF.SignalProcessing
     private static object SampleResolutionCoerce(DependencyObject d, object baseValue)
     {
       var ao = d as AudioOutput;
-      if (ao._audioOutput.Locked)
-        return ao._audioOutput.BytesPerSample;
+      if (ao._audioOutput.m_bIsOutputEnabled)
+        return ao._audioOutput.m_iBitsPerSample;
       int bits = (int)baseValue;
       if (bits != 16 && bits != 8)
         return 16;
@@ -404,8 +404,8 @@ namespace ElvaRo.WPF.SignalProcessing
     {
       var ao = d as AudioOutput;
       bool isOutput = (bool)e.NewValue;
-      ao._audioOutput.Locked = isOutput;
-      ao._audioOutput.Unlocked = !isOutput;
+      ao._audioOutput.m_bIsOutputEnabled = isOutput;
+      ao._audioOutput.m_bShouldThreadStop = !isOutput;
     }
 
     /// <summary>

@@ -116,7 +116,7 @@ namespace ElvaRo.WPF.SignalProcessing
         /// back by position.
         /// </summary>
         private Dictionary<object, List<System.Delegate>> m_mtargets;
-        private yrumk m_backend;
+        private SignalGeneratorM m_backend;
 
         #endregion
 
@@ -127,12 +127,12 @@ namespace ElvaRo.WPF.SignalProcessing
             m_mtargets = new Dictionary<object, List<System.Delegate>>();
             // The backend must exist before the collections below are assigned. Each assignment
             // goes through SetValue, and its change callback writes into m_backend.
-            m_backend = new yrumk();
+            m_backend = new SignalGeneratorM();
             // Backend events are forwarded to this control's own events through these three
             // handlers.
-            m_backend.buxsu += Backend_DataGenerated;
-            m_backend.buxsv += Backend_Started;
-            m_backend.buxsw += Backend_Stopped;
+            m_backend.DataGenerated += Backend_DataGenerated;
+            m_backend.Started += Backend_Started;
+            m_backend.Stopped += Backend_Stopped;
 
             // Assigning through the property runs OnWaveformRandomNoisesChanged, which sets the
             // backend list from this empty collection. The CollectionChanged hook is then attached
@@ -170,9 +170,9 @@ namespace ElvaRo.WPF.SignalProcessing
             }
             if (m_backend != null)
             {
-                m_backend.buxsu -= Backend_DataGenerated;
-                m_backend.buxsv -= Backend_Started;
-                m_backend.buxsw -= Backend_Stopped;
+                m_backend.DataGenerated -= Backend_DataGenerated;
+                m_backend.Started -= Backend_Started;
+                m_backend.Stopped -= Backend_Stopped;
                 m_backend = null;
             }
 
@@ -249,7 +249,7 @@ namespace ElvaRo.WPF.SignalProcessing
         {
             // The block comes straight from the backend, and none of DataGenerated, Started or
             // Stopped is raised for it.
-            return m_backend.vblim(sampleCount);
+            return m_backend.GenerateBlock(sampleCount);
         }
 
         #endregion
@@ -260,14 +260,14 @@ namespace ElvaRo.WPF.SignalProcessing
         {
             // This is static: it hands the key to yrumk directly, apart from any SignalGenerator
             // instance.
-            yrumk.vbldo(deploymentKey);
+            SignalGeneratorM.SetDeploymentKey(deploymentKey);
         }
 
         /// <include file='SignalGenerator.xml' path='//Class[@name=\"SignalGenerator\"]/SetUwpDeveloperKeyMethod/*' />  
         public static void SetUwpDeveloperKey(string uwpdeveloperkey)
         {
             // This is static as well and passes the key to yrumk.
-            yrumk.vblhz(uwpdeveloperkey);
+            SignalGeneratorM.SetUwpDeveloperKey(uwpdeveloperkey);
         }
         #region DependencyProperty event handlers and callbacks
 
@@ -286,14 +286,14 @@ namespace ElvaRo.WPF.SignalProcessing
                         if (pm != null)
                         {
                             // Backend list edits in the collection handlers and
-                            // Component_PropertyChanged are made under m_backend.vblhl.
-                            lock (m_backend.vblhl)
+                            // Component_PropertyChanged are made under m_backend.m_lockComps.
+                            lock (m_backend.m_lockComps)
                             {
                                 // The backend gets a separate instance built from pm, not pm
                                 // itself. Later edits to pm reach the backend only through
                                 // Component_PropertyChanged, hooked on the next line for that
                                 // reason.
-                                m_backend.vblhw.Add(new FrequencySineSweepComponent(pm));
+                                m_backend.m_listFrequencySweepSineComponents.Add(new FrequencySineSweepComponent(pm));
                             }
                             pm.PropertyChanged += Component_PropertyChanged;
                         }
@@ -305,9 +305,9 @@ namespace ElvaRo.WPF.SignalProcessing
                         var component = item as FrequencySineSweepComponent;
                         if (component != null)
                         {
-                            lock (m_backend.vblhl)
+                            lock (m_backend.m_lockComps)
                             {
-                                var list = m_backend.vblhw;
+                                var list = m_backend.m_listFrequencySweepSineComponents;
                                 int count = list.Count;
                                 // Items are matched by Id, not by reference, because the backend
                                 // holds separate instances. The break also matters because
@@ -333,9 +333,9 @@ namespace ElvaRo.WPF.SignalProcessing
                     }
 
                     // A Reset empties this backend list entirely.
-                    lock (m_backend.vblhl)
+                    lock (m_backend.m_lockComps)
                     {
-                        m_backend.vblhw.Clear();
+                        m_backend.m_listFrequencySweepSineComponents.Clear();
                     }
                     break;
                 case NotifyCollectionChangedAction.Replace:
@@ -361,9 +361,9 @@ namespace ElvaRo.WPF.SignalProcessing
                         if (pm != null)
                         {
                             // The backend gets an instance built from pm, not pm itself.
-                            lock (m_backend.vblhl)
+                            lock (m_backend.m_lockComps)
                             {
-                                m_backend.vblhx.Add(new AmplitudeSineSweepComponent(pm));
+                                m_backend.m_listAmplitudeSweepSineComponents.Add(new AmplitudeSineSweepComponent(pm));
                             }
                             pm.PropertyChanged += Component_PropertyChanged;
                         }
@@ -375,9 +375,9 @@ namespace ElvaRo.WPF.SignalProcessing
                         var component = item as AmplitudeSineSweepComponent;
                         if (component != null)
                         {
-                            lock (m_backend.vblhl)
+                            lock (m_backend.m_lockComps)
                             {
-                                var list = m_backend.vblhx;
+                                var list = m_backend.m_listAmplitudeSweepSineComponents;
                                 int count = list.Count;
                                 // Items are matched by Id, and the break keeps the cached count
                                 // valid after RemoveAt.
@@ -400,9 +400,9 @@ namespace ElvaRo.WPF.SignalProcessing
                         pm.PropertyChanged -= Component_PropertyChanged;
                     }
 
-                    lock (m_backend.vblhl)
+                    lock (m_backend.m_lockComps)
                     {
-                        m_backend.vblhx.Clear();
+                        m_backend.m_listAmplitudeSweepSineComponents.Clear();
                     }
                     break;
                 case NotifyCollectionChangedAction.Replace:
@@ -426,9 +426,9 @@ namespace ElvaRo.WPF.SignalProcessing
                         if (pm != null)
                         {
                             // The backend gets an instance built from pm, not pm itself.
-                            lock (m_backend.vblhl)
+                            lock (m_backend.m_lockComps)
                             {
-                                m_backend.vblhs.Add(new RandomNoiseComponent(pm));
+                                m_backend.m_listWaveFormRandomNoiseComponents.Add(new RandomNoiseComponent(pm));
                             }
                             pm.PropertyChanged += Component_PropertyChanged;
                         }
@@ -440,9 +440,9 @@ namespace ElvaRo.WPF.SignalProcessing
                         var component = item as RandomNoiseComponent;
                         if (component != null)
                         {
-                            lock (m_backend.vblhl)
+                            lock (m_backend.m_lockComps)
                             {
-                                var list = m_backend.vblhs;
+                                var list = m_backend.m_listWaveFormRandomNoiseComponents;
                                 int count = list.Count;
                                 // Items are matched by Id, and the break keeps the cached count
                                 // valid after RemoveAt.
@@ -465,9 +465,9 @@ namespace ElvaRo.WPF.SignalProcessing
                         pm.PropertyChanged -= Component_PropertyChanged;
                     }
 
-                    lock (m_backend.vblhl)
+                    lock (m_backend.m_lockComps)
                     {
-                        m_backend.vblhs.Clear();
+                        m_backend.m_listWaveFormRandomNoiseComponents.Clear();
                     }
                     break;
                 case NotifyCollectionChangedAction.Replace:
@@ -491,9 +491,9 @@ namespace ElvaRo.WPF.SignalProcessing
                         if (pm != null)
                         {
                             // The backend gets an instance built from pm, not pm itself.
-                            lock (m_backend.vblhl)
+                            lock (m_backend.m_lockComps)
                             {
-                                m_backend.vblhu.Add(new SineComponent(pm));
+                                m_backend.m_listWaveFormSineComponents.Add(new SineComponent(pm));
                             }
                             pm.PropertyChanged += Component_PropertyChanged;
                         }
@@ -505,9 +505,9 @@ namespace ElvaRo.WPF.SignalProcessing
                         var component = item as SineComponent;
                         if (component != null)
                         {
-                            lock (m_backend.vblhl)
+                            lock (m_backend.m_lockComps)
                             {
-                                var list = m_backend.vblhu;
+                                var list = m_backend.m_listWaveFormSineComponents;
                                 int count = list.Count;
                                 // Items are matched by Id, and the break keeps the cached count
                                 // valid after RemoveAt.
@@ -531,9 +531,9 @@ namespace ElvaRo.WPF.SignalProcessing
                         pm.PropertyChanged -= Component_PropertyChanged;
                     }
 
-                    lock (m_backend.vblhl)
+                    lock (m_backend.m_lockComps)
                     {
-                        m_backend.vblhu.Clear();
+                        m_backend.m_listWaveFormSineComponents.Clear();
                     }
                     break;
                 case NotifyCollectionChangedAction.Replace:
@@ -557,9 +557,9 @@ namespace ElvaRo.WPF.SignalProcessing
                         if (pm != null)
                         {
                             // The backend gets an instance built from pm, not pm itself.
-                            lock (m_backend.vblhl)
+                            lock (m_backend.m_lockComps)
                             {
-                                m_backend.vblht.Add(new SquareComponent(pm));
+                                m_backend.m_listWaveFormSquareComponents.Add(new SquareComponent(pm));
                             }
                             pm.PropertyChanged += Component_PropertyChanged;
                         }
@@ -571,9 +571,9 @@ namespace ElvaRo.WPF.SignalProcessing
                         var component = item as SquareComponent;
                         if (component != null)
                         {
-                            lock (m_backend.vblhl)
+                            lock (m_backend.m_lockComps)
                             {
-                                var list = m_backend.vblht;
+                                var list = m_backend.m_listWaveFormSquareComponents;
                                 int count = list.Count;
                                 // Items are matched by Id, and the break keeps the cached count
                                 // valid after RemoveAt.
@@ -596,9 +596,9 @@ namespace ElvaRo.WPF.SignalProcessing
                         pm.PropertyChanged -= Component_PropertyChanged;
                     }
 
-                    lock (m_backend.vblhl)
+                    lock (m_backend.m_lockComps)
                     {
-                        m_backend.vblht.Clear();
+                        m_backend.m_listWaveFormSquareComponents.Clear();
                     }
                     break;
                 case NotifyCollectionChangedAction.Replace:
@@ -622,9 +622,9 @@ namespace ElvaRo.WPF.SignalProcessing
                         if (pm != null)
                         {
                             // The backend gets an instance built from pm, not pm itself.
-                            lock (m_backend.vblhl)
+                            lock (m_backend.m_lockComps)
                             {
-                                m_backend.vblhv.Add(new TriangleComponent(pm));
+                                m_backend.m_listWaveFormTriangleComponents.Add(new TriangleComponent(pm));
                             }
                             pm.PropertyChanged += Component_PropertyChanged;
                         }
@@ -636,9 +636,9 @@ namespace ElvaRo.WPF.SignalProcessing
                         var component = item as TriangleComponent;
                         if (component != null)
                         {
-                            lock (m_backend.vblhl)
+                            lock (m_backend.m_lockComps)
                             {
-                                List<TriangleComponent> list = m_backend.vblhv;
+                                List<TriangleComponent> list = m_backend.m_listWaveFormTriangleComponents;
                                 int count = list.Count;
                                 // Items are matched by Id, and the break keeps the cached count
                                 // valid after RemoveAt.
@@ -661,9 +661,9 @@ namespace ElvaRo.WPF.SignalProcessing
                         pm.PropertyChanged -= Component_PropertyChanged;
                     }
 
-                    lock (m_backend.vblhl)
+                    lock (m_backend.m_lockComps)
                     {
-                        m_backend.vblhv.Clear();
+                        m_backend.m_listWaveFormTriangleComponents.Clear();
                     }
                     break;
                 case NotifyCollectionChangedAction.Replace:
@@ -694,9 +694,9 @@ namespace ElvaRo.WPF.SignalProcessing
                 }
                 // The old list is replaced, not edited. Code still holding the previous reference
                 // keeps seeing the previous components.
-                lock (m_backend.vblhl)
+                lock (m_backend.m_lockComps)
                 {
-                    m_backend.vblhu = list;
+                    m_backend.m_listWaveFormSineComponents = list;
                 }
             }
             else if (sender is SquareComponent)
@@ -711,9 +711,9 @@ namespace ElvaRo.WPF.SignalProcessing
                         list.Add(new SquareComponent(comp));
                 }
                 // The reference swap for squares happens under the lock, as above.
-                lock (m_backend.vblhl)
+                lock (m_backend.m_lockComps)
                 {
-                    m_backend.vblht = list;
+                    m_backend.m_listWaveFormSquareComponents = list;
                 }
             }
             else if (sender is TriangleComponent)
@@ -728,9 +728,9 @@ namespace ElvaRo.WPF.SignalProcessing
                         list.Add(new TriangleComponent(comp));
                 }
                 // The reference swap for triangles happens under the lock, as above.
-                lock (m_backend.vblhl)
+                lock (m_backend.m_lockComps)
                 {
-                    m_backend.vblhv = list;
+                    m_backend.m_listWaveFormTriangleComponents = list;
                 }
             }
             else if (sender is RandomNoiseComponent)
@@ -745,9 +745,9 @@ namespace ElvaRo.WPF.SignalProcessing
                         list.Add(new RandomNoiseComponent(comp));
                 }
                 // The reference swap for random noise happens under the lock, as above.
-                lock (m_backend.vblhl)
+                lock (m_backend.m_lockComps)
                 {
-                    m_backend.vblhs = list;
+                    m_backend.m_listWaveFormRandomNoiseComponents = list;
                 }
             }
             else if (sender is AmplitudeSineSweepComponent)
@@ -762,9 +762,9 @@ namespace ElvaRo.WPF.SignalProcessing
                         list.Add(new AmplitudeSineSweepComponent(comp));
                 }
                 // The reference swap for amplitude sweeps happens under the lock, as above.
-                lock (m_backend.vblhl)
+                lock (m_backend.m_lockComps)
                 {
-                    m_backend.vblhx = list;
+                    m_backend.m_listAmplitudeSweepSineComponents = list;
                 }
             }
             else if (sender is FrequencySineSweepComponent)
@@ -779,9 +779,9 @@ namespace ElvaRo.WPF.SignalProcessing
                         list.Add(new FrequencySineSweepComponent(comp));
                 }
                 // The reference swap for frequency sweeps happens under the lock, as above.
-                lock (m_backend.vblhl)
+                lock (m_backend.m_lockComps)
                 {
-                    m_backend.vblhw = list;
+                    m_backend.m_listFrequencySweepSineComponents = list;
                 }
             }
         }
@@ -804,12 +804,12 @@ namespace ElvaRo.WPF.SignalProcessing
         private void Backend_DataGenerated(DataGeneratedEventArgs args)
         {
             int state;
-            m_backend.vbldk(this,out state);
+            m_backend.CheckLicense(this,out state);
 
             // If any of these three checks holds, consumers still get a block on this tick, but it
             // is zero-filled instead of generated. vbldk receives this control and fills state
             // before the checks read it.
-            if (!m_backend.vblcv || state > 0 || m_backend.vblcu[14] == 0)
+            if (!m_backend.m_bLicenseOk || state > 0 || m_backend.m_featureNumbers[14] == 0)
             { 
                 // The shape comes from channel 0, so every replacement channel gets channel 0's
                 // length. Samples must hold at least one channel, or indexing [0] throws. Example:
@@ -830,7 +830,7 @@ namespace ElvaRo.WPF.SignalProcessing
                 // vblcp mirrors ThreadInvoking. When it is set, Dispatcher.Invoke runs the
                 // handlers on this element's UI thread and blocks the raising thread until they
                 // return. Otherwise the handlers run on whatever thread raised the backend event.
-                if (m_backend.vblcp)
+                if (m_backend.m_bThreadInvoking)
                 {
                     Dispatcher.Invoke(DataGenerated, args);
                 }
@@ -854,18 +854,18 @@ namespace ElvaRo.WPF.SignalProcessing
                 var master = e.NewValue as SignalGenerator;
                 if (master != null)
                 {
-                    master.m_backend.vblia(obj.m_backend);
+                    master.m_backend.AddSlave(obj.m_backend);
                 }
                 else
                 {
                     master = e.OldValue as SignalGenerator;
                     if (master != null)
                     {
-                        master.m_backend.vblib(obj.m_backend);
+                        master.m_backend.RemoveSlave(obj.m_backend);
                     }
                 }
 
-                obj.m_backend.vblhm = master;
+                obj.m_backend.m_masterGenerator = master;
             }
         }
         /// <summary>
@@ -883,7 +883,7 @@ namespace ElvaRo.WPF.SignalProcessing
                 {
                     rt.Add(new AmplitudeSineSweepComponent(comp));
                 }
-                obj.m_backend.vblhx = rt;
+                obj.m_backend.m_listAmplitudeSweepSineComponents = rt;
             }
         }
         /// <summary>
@@ -900,7 +900,7 @@ namespace ElvaRo.WPF.SignalProcessing
                 {
                     rt.Add(new FrequencySineSweepComponent(comp));
                 }
-                obj.m_backend.vblhw = rt;
+                obj.m_backend.m_listFrequencySweepSineComponents = rt;
             }
         }
         /// <summary>
@@ -917,7 +917,7 @@ namespace ElvaRo.WPF.SignalProcessing
                 {
                     rt.Add(new SquareComponent(comp));
                 }
-                obj.m_backend.vblht = rt;
+                obj.m_backend.m_listWaveFormSquareComponents = rt;
             }
         }
         /// <summary>
@@ -934,7 +934,7 @@ namespace ElvaRo.WPF.SignalProcessing
                 {
                     rt.Add(new TriangleComponent(comp));
                 }
-                obj.m_backend.vblhv = rt;
+                obj.m_backend.m_listWaveFormTriangleComponents = rt;
             }
         }
         /// <summary>
@@ -951,7 +951,7 @@ namespace ElvaRo.WPF.SignalProcessing
                 {
                     rt.Add(new RandomNoiseComponent(comp));
                 }
-                obj.m_backend.vblhs = rt;
+                obj.m_backend.m_listWaveFormRandomNoiseComponents = rt;
             }
         }
         /// <summary>
@@ -968,7 +968,7 @@ namespace ElvaRo.WPF.SignalProcessing
                 {
                     rt.Add(new SineComponent(comp));
                 }
-                obj.m_backend.vblhu = rt;
+                obj.m_backend.m_listWaveFormSineComponents = rt;
             }
         }
         private static void OnMultiCoreProcessingChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -977,7 +977,7 @@ namespace ElvaRo.WPF.SignalProcessing
             if (obj != null)
             {
                 // The flag is passed to the backend as set.
-                obj.m_backend.vblho = (bool)e.NewValue;
+                obj.m_backend.m_bMultiCoreProcessing = (bool)e.NewValue;
             }
         }
         private static void OnThreadInvokingChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -987,7 +987,7 @@ namespace ElvaRo.WPF.SignalProcessing
             {
                 // Backend_DataGenerated checks vblcp before deciding whether to marshal
                 // DataGenerated to the UI thread.
-                obj.m_backend.vblcp = (bool)e.NewValue;
+                obj.m_backend.m_bThreadInvoking = (bool)e.NewValue;
             }
         }
         private static void OnGeneratorNameChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -995,7 +995,7 @@ namespace ElvaRo.WPF.SignalProcessing
             var obj = d as SignalGenerator;
             if (obj != null)
             {
-                obj.m_backend.vblhn = e.NewValue as string;
+                obj.m_backend.m_strGeneratorName = e.NewValue as string;
             }
         }
         private static void OnOutputIntervalChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -1005,7 +1005,7 @@ namespace ElvaRo.WPF.SignalProcessing
             {
                 // The boxed int is unboxed, then converted to uint. In the default unchecked
                 // context a negative interval wraps, e.g. -1 becomes 4294967295. The default is 1.
-                obj.m_backend.vblhp = (uint)(int)e.NewValue;
+                obj.m_backend.m_uiOutputInterval = (uint)(int)e.NewValue;
             }
         }
         private static void OnSamplingFrequencyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -1015,7 +1015,7 @@ namespace ElvaRo.WPF.SignalProcessing
             {
                 // The same conversion applies to the sampling frequency, whose default is 10000. A
                 // negative value wraps the same way.
-                obj.m_backend.vblhq = (uint)(int)e.NewValue;
+                obj.m_backend.m_uiSamplingFrequency = (uint)(int)e.NewValue;
             }
         }
         private static void OnIsGeneratorEnabledChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -1026,11 +1026,11 @@ namespace ElvaRo.WPF.SignalProcessing
                 // NewValue is a bool? as registered. Null and false both take the stop branch.
                 if (((bool?)(e.NewValue) == true))
                 {
-                    obj.m_backend.vbldm();
+                    obj.m_backend.StartMe();
                 }
                 else
                 {
-                    obj.m_backend.vblih();
+                    obj.m_backend.RequestStop();
                 }
             }
         }
@@ -1046,7 +1046,7 @@ namespace ElvaRo.WPF.SignalProcessing
             {
                 // ThreadType's description names a worker thread or a UI-thread timer. The chosen
                 // value is passed to the backend unchanged.
-                obj.m_backend.vblhr= (ThreadType)e.NewValue;
+                obj.m_backend.m_threadType= (ThreadType)e.NewValue;
             }
         }
         private static void OnFactorChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)

@@ -17,7 +17,7 @@ namespace ElvaRo.WPF.SignalProcessing
         public event StoppedEventHandler Stopped;
 
         private ICommand m_FileDialogButtonCommand;
-        private SignalReaderCore m_Core;
+        private SignalReaderM m_Core;
 
         #region Dependency properties
         /// <summary>
@@ -134,7 +134,7 @@ namespace ElvaRo.WPF.SignalProcessing
             // WPF does not call property changed callbacks for default values. The core keeps its
             // own initial settings until each property is set to something other than its default,
             // for example the 10 ms OutputInterval.
-            m_Core = new SignalReaderCore();
+            m_Core = new SignalReaderM();
             m_Core.DataGenerated += new DataGeneratedEventHandler(RaiseSomethingGeneratedEvent);
             m_Core.EndOfFile += new EndOfFileEventHandler(RaiseEndOfFileEventEvent);
             m_Core.MarkerRead += new MarkerReadEventHandler(RaiseMarkerReadEvent);
@@ -154,7 +154,7 @@ namespace ElvaRo.WPF.SignalProcessing
         {
             get
             {
-                return SignalReaderCore.FileFilterString;
+                return SignalReaderM.FileFilterString;
             }
         }
         /// <summary>
@@ -309,7 +309,7 @@ namespace ElvaRo.WPF.SignalProcessing
         {
             get
             {
-                return m_Core.Channels;
+                return m_Core.ChannelCount;
             }
         }
         /// <summary>
@@ -360,7 +360,7 @@ namespace ElvaRo.WPF.SignalProcessing
         {
             // Get filename
             Microsoft.Win32.OpenFileDialog ofd = new Microsoft.Win32.OpenFileDialog();
-            ofd.Filter = SignalReaderCore.FileFilterString;
+            ofd.Filter = SignalReaderM.FileFilterString;
             bool? rb = ofd.ShowDialog();
             // ShowDialog returns bool?, and only true means a file was chosen. Cancel or closing
             // the dialog leaves FileName unchanged.
@@ -380,7 +380,7 @@ namespace ElvaRo.WPF.SignalProcessing
         /// </summary>
         public static void SetDeploymentKey(string deploymentKey)
         {
-            SignalReaderCore.SetDeploymentKey(deploymentKey);
+            SignalReaderM.SetDeploymentKey(deploymentKey);
         }
 
         //Interface methods for signal generator pipeline
@@ -501,12 +501,12 @@ namespace ElvaRo.WPF.SignalProcessing
         private void RaiseMarkerReadEvent(MarkerReadEventArgs e)
         {
             if (MarkerRead != null)
-                Helpers.Invoke(this, m_Core.ThreadInvoking, MarkerRead, e);
+                StaticTools.FireEvent(this, m_Core.m_bThreadInvoking, MarkerRead, e);
         }
         private void RaiseEndOfFileEventEvent()
         {
             if (EndOfFile != null)
-                Helpers.Invoke(this, m_Core.ThreadInvoking, EndOfFile);
+                StaticTools.FireEvent(this, m_Core.m_bThreadInvoking, EndOfFile);
         }
         private void RaiseStoppedEvent()
         {
@@ -518,7 +518,7 @@ namespace ElvaRo.WPF.SignalProcessing
                 // already false, as after StopRequest, no change callback fires and no second stop
                 // flag is set.
                 Dispatcher.Invoke(new Action(IsReaderDisable));
-                Helpers.Invoke(this, m_Core.ThreadInvoking, Stopped);
+                StaticTools.FireEvent(this, m_Core.m_bThreadInvoking, Stopped);
             }
         }
         private void RaiseStartedEvent(StartedEventArgs e)
@@ -529,14 +529,14 @@ namespace ElvaRo.WPF.SignalProcessing
                 // true, so IsReaderEnabledChanged does not run and StartCommand is not called a
                 // second time.
                 Dispatcher.Invoke(new Action(IsReaderEnable));
-                Helpers.Invoke(this, m_Core.ThreadInvoking, Started, e);
+                StaticTools.FireEvent(this, m_Core.m_bThreadInvoking, Started, e);
             }
         }
         private void RaiseSomethingGeneratedEvent(DataGeneratedEventArgs e)
         {
             int channelCount;
-            m_Core.GetChannelCount(this, out channelCount);
-            if (!m_Core.ChannelCountUserSet || channelCount > 0 || m_Core.PropertiesSet[14] == 0)
+            m_Core.CheckLicense(this, out channelCount);
+            if (!m_Core.m_bLicenseOk || channelCount > 0 || m_Core.m_featureNumbers[14] == 0)
             {
                 // If channel count editor was not used or the count was catalog based
                 // or the bits per sample property was not set (by user or file reading),
@@ -551,7 +551,7 @@ namespace ElvaRo.WPF.SignalProcessing
                     e.Samples[i] = new double[len];
             }
 
-            Helpers.Invoke(this, m_Core.ThreadInvoking, DataGenerated, e);
+            StaticTools.FireEvent(this, m_Core.m_bThreadInvoking, DataGenerated, e);
         }
         #region Dependency property event handlers
         private static object ThreadTypePropertyCoerceValue(DependencyObject d, object baseValue)
@@ -571,20 +571,20 @@ namespace ElvaRo.WPF.SignalProcessing
         {
             SignalReader reader = d as SignalReader;
             if (reader != null)
-                reader.m_Core.ThreadType = (ThreadType)e.NewValue;
+                reader.m_Core.m_threadType = (ThreadType)e.NewValue;
         }
         private static void OutputIntervalPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            (d as SignalReader).m_Core.ActualOutputInterval = (uint)e.NewValue;
+            (d as SignalReader).m_Core.m_uiOutputInterval = (uint)e.NewValue;
         }
         private static void IsReaderEnabledChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             // Only an explicit true starts. False, or null on this bool? property, sets a stop
             // request on the core instead of stopping it directly.
             if ((e.NewValue as bool?) == true)
-                (d as SignalReader).m_Core.StartCommand();
+                (d as SignalReader).m_Core.StartMe();
             else
-                (d as SignalReader).m_Core.StopCommand = true;
+                (d as SignalReader).m_Core.m_bShouldReaderStop = true;
         }
         private void IsReaderDisable()
         {
@@ -602,19 +602,19 @@ namespace ElvaRo.WPF.SignalProcessing
         {
             SignalReader reader = d as SignalReader;
             if (reader != null)
-                reader.m_Core.IsLooping = (bool)e.NewValue;
+                reader.m_Core.m_bIsLooping = (bool)e.NewValue;
         }
         private static void FileNameChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             SignalReader reader = d as SignalReader;
             if (reader != null)
-                reader.m_Core.FileName = e.NewValue as string;
+                reader.m_Core.m_strFileName = e.NewValue as string;
         }
         private static void ThreadInvokingPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             SignalReader reader = d as SignalReader;
             if (reader != null)
-                reader.m_Core.ThreadInvoking = (bool)e.NewValue;
+                reader.m_Core.m_bThreadInvoking = (bool)e.NewValue;
         }
         private static void FactorPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {

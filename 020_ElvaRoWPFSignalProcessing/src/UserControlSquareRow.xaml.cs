@@ -41,11 +41,11 @@ namespace ElvaRo.WPF.SignalProcessing
                 // - component values to the table controls.
                 checkBoxEnabled.Checked -= CheckBoxEnabled_Checked;
                 checkBoxEnabled.Unchecked -= CheckBoxEnabled_Checked;
-                textBoxExAmplitude.TextBoxChanged -= TextBoxAmplitude_TextBoxChanged;
-                textBoxExOffset.TextBoxChanged -= TextBoxExOffset_TextBoxChanged;
-                textBoxExFrequency.TextBoxChanged -= TextBoxExFrequency_TextBoxChanged;
-                textBoxExDelayMs.TextBoxChanged -= TextBoxExDelayMs_TextBoxChanged;
-                textBoxExSymmetry.TextBoxChanged -= TextBoxExSymmetry_TextBoxChanged;
+                textBoxExAmplitude.TextChanged -= TextBoxAmplitude_TextBoxChanged;
+                textBoxExOffset.TextChanged -= TextBoxExOffset_TextBoxChanged;
+                textBoxExFrequency.TextChanged -= TextBoxExFrequency_TextBoxChanged;
+                textBoxExDelayMs.TextChanged -= TextBoxExDelayMs_TextBoxChanged;
+                textBoxExSymmetry.TextChanged -= TextBoxExSymmetry_TextBoxChanged;
 
                 // Reads the fields directly; the values are shown with the current culture's
                 // ToString, while Str2Double accepts both comma and point as the decimal mark.
@@ -58,11 +58,11 @@ namespace ElvaRo.WPF.SignalProcessing
 
                 checkBoxEnabled.Checked += CheckBoxEnabled_Checked;
                 checkBoxEnabled.Unchecked += CheckBoxEnabled_Checked;
-                textBoxExAmplitude.TextBoxChanged += TextBoxAmplitude_TextBoxChanged;
-                textBoxExOffset.TextBoxChanged += TextBoxExOffset_TextBoxChanged;
-                textBoxExFrequency.TextBoxChanged += TextBoxExFrequency_TextBoxChanged;
-                textBoxExDelayMs.TextBoxChanged += TextBoxExDelayMs_TextBoxChanged;
-                textBoxExSymmetry.TextBoxChanged += TextBoxExSymmetry_TextBoxChanged;
+                textBoxExAmplitude.TextChanged += TextBoxAmplitude_TextBoxChanged;
+                textBoxExOffset.TextChanged += TextBoxExOffset_TextBoxChanged;
+                textBoxExFrequency.TextChanged += TextBoxExFrequency_TextBoxChanged;
+                textBoxExDelayMs.TextChanged += TextBoxExDelayMs_TextBoxChanged;
+                textBoxExSymmetry.TextChanged += TextBoxExSymmetry_TextBoxChanged;
 
                 // The new component is stored only after handlers are reattached; no handler fires
                 // in between, so later edits go to this component.
@@ -79,11 +79,11 @@ namespace ElvaRo.WPF.SignalProcessing
             // - GUI event handling.
             checkBoxEnabled.Checked += CheckBoxEnabled_Checked;
             checkBoxEnabled.Unchecked += CheckBoxEnabled_Checked;
-            textBoxExAmplitude.TextBoxChanged += TextBoxAmplitude_TextBoxChanged;
-            textBoxExOffset.TextBoxChanged += TextBoxExOffset_TextBoxChanged;
-            textBoxExFrequency.TextBoxChanged += TextBoxExFrequency_TextBoxChanged;
-            textBoxExDelayMs.TextBoxChanged += TextBoxExDelayMs_TextBoxChanged;
-            textBoxExSymmetry.TextBoxChanged += TextBoxExSymmetry_TextBoxChanged;
+            textBoxExAmplitude.TextChanged += TextBoxAmplitude_TextBoxChanged;
+            textBoxExOffset.TextChanged += TextBoxExOffset_TextBoxChanged;
+            textBoxExFrequency.TextChanged += TextBoxExFrequency_TextBoxChanged;
+            textBoxExDelayMs.TextChanged += TextBoxExDelayMs_TextBoxChanged;
+            textBoxExSymmetry.TextChanged += TextBoxExSymmetry_TextBoxChanged;
         }
 
 

@@ -20,6 +20,7 @@ using UHPC_Plot.ViewModels;
 using System.Windows.Shapes;
 using ElvaRo.WPF.Charting.SeriesXY;
 using UHPC_Plot.Commands;
+using UHPC_Plot.Filters;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using UHPC_Plot.Services;

@@ -58,9 +58,7 @@ namespace UHPC_Plot
             InitializeComponent();
             groupingUtils = new GroupingUtils(FileListView);
             BindCommands();
-            initializeLock = true;
             CreateGraphs();
-            initializeLock = false;
         }
 
         public bool GradientChecked => GradientCB.IsChecked == true;
@@ -125,7 +123,7 @@ namespace UHPC_Plot
             Bind(PlotCommands.BatchColour, () => CustomColorPicker.SelectNewColour(SelectedFiles), true);
             Bind(PlotCommands.CopyFilesToNewLocation, CopyFilesToNewLocation, true);
             Bind(PlotCommands.ResetZoom, () => ResetGraphZoom(false));
-            Bind(PlotCommands.CopyToClipBoard, () => CopyGraphToClipboard());
+            Bind(PlotCommands.CopyToClipBoard, CopyGraphToClipboard);
             Bind(PlotCommands.RemoveFromList, RemoveSelectedFiles, true);
             Bind(PlotCommands.ShowCycles, ShowCycles, true);
             Bind(PlotCommands.DisplayOrHideSelected, () => SetChecked(SelectedFiles, null), true);
@@ -579,6 +577,19 @@ namespace UHPC_Plot
             RefreshGraphs();
         }
 
+        /// <summary>
+        /// Copies the graphs shown, the single graph or all four, to the clipboard as an image.
+        /// </summary>
+        private void CopyGraphToClipboard()
+        {
+            FrameworkElement shown = IsSinglePanel ? (FrameworkElement)HomeGrid : MultiGraphHost;
+            if (shown.ActualWidth < 1 || shown.ActualHeight < 1)
+                return;
+            var bitmap = new System.Windows.Media.Imaging.RenderTargetBitmap((int)shown.ActualWidth, (int)shown.ActualHeight, 96, 96, PixelFormats.Pbgra32);
+            bitmap.Render(shown);
+            Clipboard.SetImage(bitmap);
+        }
+
         public void MultiGraphViewBtn_Click(object sender, RoutedEventArgs e)
         {
             if (ChartSettings.LoadedSettings.SingleGraphOnly)
@@ -600,7 +611,6 @@ namespace UHPC_Plot
         partial void RefreshGraphs();
         partial void ResetGraphZoom(bool groupStatisticsOnly);
         partial void ShowGraphPanel(bool single);
-        partial void CopyGraphToClipboard();
         partial void CollectGraphDetails(List<GraphDetails> graphDetails);
         partial void ApplyUserView(UserView view);
         partial void SaveFileListAndPreset();

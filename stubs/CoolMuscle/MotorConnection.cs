@@ -87,7 +87,7 @@ namespace CoolMuscle.Communication
             }
             info.MotorSerialNo = serialNo;
             connected = true;
-            Status = 0x8;
+            Status = CoolMuscle.Constants.MotorStatus.InPosition;
         }
 
         public void Disconnect()

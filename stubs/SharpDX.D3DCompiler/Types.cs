@@ -12,6 +12,11 @@ namespace SharpDX.D3DCompiler
         protected override void Dispose(bool disposing) { }
     }
 
+    public class CompilationResult : DisposeBase
+    {
+        protected override void Dispose(bool disposing) { }
+    }
+
     [System.Flags]
     public enum ShaderFlags { None = 0 }
 }

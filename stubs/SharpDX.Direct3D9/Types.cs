@@ -12,6 +12,14 @@ namespace SharpDX.Direct3D9
         protected override void Dispose(bool disposing) { }
     }
 
+    public class DeviceEx : Device { }
+    public class Direct3DEx : Direct3D { }
+    public class VertexDeclaration : Resource { }
+    public class VertexShader : Resource { }
+    public class PixelShader : Resource { }
+    public class PresentParameters { }
+    public struct Light { }
+
     public class Resource : DisposeBase
     {
         protected override void Dispose(bool disposing) { }
@@ -41,5 +49,7 @@ namespace SharpDX.Direct3D9
     public enum MultisampleType { None = 0 }
     [System.Flags]
     public enum VertexFormat { None = 0, Position = 1, PositionRhw = 2, Normal = 4, Diffuse = 8, Texture1 = 16 }
+    [System.Flags]
+    public enum LockFlags { None = 0, ReadOnly = 16, Discard = 8192, NoOverwrite = 4096 }
     public enum ImageFileFormat { Bmp = 0, Jpg = 1, Png = 2 }
 }

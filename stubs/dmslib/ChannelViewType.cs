@@ -21,6 +21,13 @@ namespace dmslib
     public float B0 = 0;
     public float A1 = 1;
     public float B1 = 0;
+    public bool show = true;
+    public bool isBinary = false;
+    public int yAxisId = 0;
+    public int orderIndex = 0;
+    public int unitNumber = 0;
+    /// <summary>Extra settings of the channel as "key=value;" pairs, for instance its colour.</summary>
+    public string Parameters = "";
 
     /// <summary>Runs of neighbouring channels that share a unit connection.</summary>
     public static int GetNumberOfUnits(List<ChannelViewType> channels)

@@ -18,6 +18,12 @@ namespace dmslib
     /// <summary>Significant digits of exported values.</summary>
     public int DigitsExport = 6;
     public string Separator = ";";
+    public string DecimalSeparator = ".";
+    public string DateTimeFormat = "yyyy-MM-dd HH:mm:ss.fff";
+    /// <summary>Rows read into the data table are also written out as they come.</summary>
+    public bool exportCSV = false;
+    public bool exportTXT = false;
+    public bool copyClipboard = false;
 
     public DataExportOptionsType() { }
 
@@ -33,6 +39,11 @@ namespace dmslib
         DigitsPrograms = saved.DigitsPrograms;
         DigitsExport = saved.DigitsExport;
         Separator = saved.Separator;
+        DecimalSeparator = saved.DecimalSeparator;
+        DateTimeFormat = saved.DateTimeFormat;
+        exportCSV = saved.exportCSV;
+        exportTXT = saved.exportTXT;
+        copyClipboard = saved.copyClipboard;
       }
     }
 

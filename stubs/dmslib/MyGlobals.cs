@@ -1,10 +1,66 @@
-// Stand-in for dmslib.MyGlobals (outside DMS code, not in the repo): the members that the DMS programs call.
-using System;
-using System.Collections.Generic;
+// Stand-in for dmslib.MyGlobals (outside DMS code, not in the repo): defaults shared by the DMS view
+// programs. Colour arrays hold one colour per colour theme (0 light, 1 dark, 2 blue).
+using System.Windows.Media;
 
 namespace dmslib
 {
-  public class MyGlobals
+  public static class MyGlobals
   {
+    public enum EventAnnotationStyle { Short, ShortWithList, Horizontal, Vertical }
+
+    public const int ColorThemeCount = 3;
+    public const int DefaultColorTheme = 0;
+    public const string defaultSettingsFile = "DataViewerDefault.xml";
+    public const int defaultWindowFrameStyle = 0;
+
+    public const bool defaultShowTitle = true;
+    public const double defaultTitleFontSize = 14;
+    public const float defaultAnnotationFontSize = 9;
+
+    public const int defaultDigitalViewStyle = 0;
+    public const int DefaultAxesStyle = 0;
+    public const int DefaultAxesAutoPlacementMode = 0;
+    public const int defaultAxisXFormat = 0;
+    public const double defaultAxisXTitleFontSize = 11;
+    public const double defaultAxisXLabelsFontSize = 10;
+    public const double defaultAxesYTitleFontSize = 11;
+    public const double defaultAxesYLabelsFontSize = 10;
+    public const double defaultLegendLabelsFontSize = 10;
+    public const int defaultLegendNumberOfColumn = 1;
+    public const int defaultLegendPosition = 0;
+    public const bool defaultShowLegend = true;
+    public const bool defaultShowEvents = true;
+    public const EventAnnotationStyle defaultEventAnnotationStyle = EventAnnotationStyle.Short;
+    public const bool defaultShowAxisXName = true;
+    public const bool defaultShowXGrid = true;
+    public const bool defaultShowYGrid = true;
+    public const bool defaultShowGritStrips = false;
+    public const bool defaultAxisXAutoScaling = true;
+    public const double defaultAxisXShowLast = 3600;
+
+    public const double DefaultLineThickness = 1;
+    public const bool DefaultIsAutoScalingEnabled = true;
+    public const double DefaultAxisYScaleRangeMin = 0;
+    public const double DefaultAxisYScaleRangeMax = 100;
+    public const bool DefaultIsMajorDivManual = false;
+    public const double DefaultMajorDiv = 10;
+
+    public const bool defaultShowLabels = true;
+    public const double defaultLabelsFontSize = 12;
+    public const int defaultRecordPeriodFilterIndex = 0;
+    public const int defaultNrOfRecordsFilterIndex = 0;
+
+    public static readonly SerializedColor defaultValueBoxBackgroundColor = (SerializedColor)Colors.WhiteSmoke;
+
+    public static readonly Color[] defaultLineColors = { Colors.Blue, Colors.Red, Colors.Green, Colors.Orange, Colors.Purple, Colors.Brown, Colors.Teal, Colors.Magenta };
+    public static readonly Color[] defaultAxisXTitleColor = { Colors.Black, Colors.White, Colors.Navy };
+    public static readonly Color[] defaultAxisXLabelsColor = { Colors.Black, Colors.White, Colors.Navy };
+    public static readonly Color[] defaultAxesYTitleColor = { Colors.Black, Colors.White, Colors.Navy };
+    public static readonly Color[] defaultAxesYLabelsColor = { Colors.Black, Colors.White, Colors.Navy };
+    public static readonly Color[] defaultLegendLabelsColor = { Colors.Black, Colors.White, Colors.Navy };
+    public static readonly Color[] defaultLabelsColor = { Colors.Black, Colors.White, Colors.Navy };
+    public static readonly Color[] defaultGridsColor = { Colors.LightGray, Colors.DimGray, Colors.LightSteelBlue };
+    public static readonly Color[] defaultdGrapfBorderColor = { Colors.Gray, Colors.Silver, Colors.SteelBlue };
+    public static readonly Color[] defaultZoomRectColor = { Colors.DarkGray, Colors.LightGray, Colors.SteelBlue };
   }
 }

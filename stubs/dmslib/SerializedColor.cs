@@ -11,7 +11,7 @@ namespace dmslib
     public byte G;
     public byte B;
 
-    public static explicit operator SerializedColor(Color c) { return new SerializedColor { A = c.A, R = c.R, G = c.G, B = c.B }; }
-    public static explicit operator Color(SerializedColor c) { return Color.FromArgb(c.A, c.R, c.G, c.B); }
+    public static implicit operator SerializedColor(Color c) { return new SerializedColor { A = c.A, R = c.R, G = c.G, B = c.B }; }
+    public static implicit operator Color(SerializedColor c) { return Color.FromArgb(c.A, c.R, c.G, c.B); }
   }
 }

@@ -13,6 +13,8 @@ namespace dmslib
       public string nameUser = "";
       public double factor = 1;
       public double offset = 0;
+      /// <summary>What the unit measures, for instance "volume" or "text list".</summary>
+      public string physicalSize = "";
     }
 
     private readonly Dictionary<string, unitType> units = new Dictionary<string, unitType>();
@@ -23,10 +25,10 @@ namespace dmslib
       using (NpgsqlConnection conn = new NpgsqlConnection(csb.ConnectionString))
       {
         conn.Open();
-        using (NpgsqlCommand cmd = new NpgsqlCommand("SELECT name, nameuser, factor, \"offset\" FROM " + DB.Quote(tableName.ToLowerInvariant()), conn))
+        using (NpgsqlCommand cmd = new NpgsqlCommand("SELECT name, nameuser, factor, \"offset\", physicalsize FROM " + DB.Quote(tableName.ToLowerInvariant()), conn))
         using (NpgsqlDataReader r = cmd.ExecuteReader())
           while (r.Read())
-            units[r.GetString(0)] = new unitType { name = r.GetString(0), nameUser = r.GetString(1), factor = r.GetDouble(2), offset = r.GetDouble(3) };
+            units[r.GetString(0)] = new unitType { name = r.GetString(0), nameUser = r.GetString(1), factor = r.GetDouble(2), offset = r.GetDouble(3), physicalSize = r.GetString(4) };
       }
     }
 
@@ -36,6 +38,11 @@ namespace dmslib
     public unitType GetUnitParameters(string unitName)
     {
       return units.TryGetValue(unitName ?? "", out unitType u) ? u : new unitType { name = unitName ?? "", nameUser = "" };
+    }
+
+    public bool TryGetUnitParameters(string unitName, out unitType parameters)
+    {
+      return units.TryGetValue(unitName ?? "", out parameters);
     }
 
     public static double CalculateValue(double value, double factorOrigin, double offsetOrigin, double factorTarget, double offsetTarget)

@@ -30,27 +30,27 @@ CREATE TABLE IF NOT EXISTS unitconverter (
   name text PRIMARY KEY,
   nameuser text NOT NULL DEFAULT '',
   factor double precision NOT NULL,
-  "offset" double precision NOT NULL DEFAULT 0
+  "offset" double precision NOT NULL DEFAULT 0,
+  physicalsize text NOT NULL DEFAULT ''
 );
 
 CREATE TABLE IF NOT EXISTS events (
   id serial PRIMARY KEY,
   identifier text NOT NULL REFERENCES joblist (identifier) ON DELETE CASCADE,
-  server text NOT NULL DEFAULT '',
   datetime timestamp NOT NULL,
   typeofevent integer NOT NULL,
   eventstate integer NOT NULL,
-  eventid integer NOT NULL DEFAULT 0,
   text text NOT NULL DEFAULT '',
-  summary text NOT NULL DEFAULT '',
+  sendername text NOT NULL DEFAULT '',
+  modificationdatetimeutc timestamp NOT NULL,
   isreadonly boolean NOT NULL DEFAULT false,
   deleted boolean NOT NULL DEFAULT false
 );
 
 -- Volume units: the base unit is the cubic metre.
-INSERT INTO unitconverter (name, nameuser, factor, "offset") VALUES
-  ('m³', 'en-US:m³,', 1, 0),
-  ('l', 'en-US:l,', 0.001, 0),
-  ('bbl', 'en-US:bbl,', 0.158987294928, 0),
-  ('gal', 'en-US:gal,', 0.003785411784, 0)
+INSERT INTO unitconverter (name, nameuser, factor, "offset", physicalsize) VALUES
+  ('m³', 'en-US:m³,', 1, 0, 'volume'),
+  ('l', 'en-US:l,', 0.001, 0, 'volume'),
+  ('bbl', 'en-US:bbl,', 0.158987294928, 0, 'volume'),
+  ('gal', 'en-US:gal,', 0.003785411784, 0, 'volume')
 ON CONFLICT (name) DO NOTHING;

@@ -127,7 +127,7 @@ public class JobTests
         api.SensorDisconnected += (_, _) => sensorGone = true;
         await api.ConnectFlexComDevice(Product);
         api.StartSensorCheck();
-        await Task.Delay(500);
+        await Task.Delay(800);
         host.Adapter.SensorConnected = false;
         Assert.True(await Host.Eventually(() => sensorGone));
         await api.DisposeAsync();

@@ -6,7 +6,6 @@ using ElvaRo.WinForms.Charting;
 using ElvaRo.WinForms.Charting.Views;
 using ElvaRo.WinForms.Charting.TypeConverters;
 using ElvaRo.WinForms.Charting.Axes;
-using ElvaRo.WinForms.Charting.EventArguments;
 using ElvaRo.WinForms.Charting.Views.ViewSmith;
 
 using Float = System.Single;

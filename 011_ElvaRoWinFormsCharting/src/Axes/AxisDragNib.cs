@@ -5,8 +5,6 @@ using System.Runtime.Serialization;
 using System.Linq.Expressions;
 using ElvaRo.WinForms.Charting;
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.WinForms.Charting.Extensions;
-using ElvaRo.WinForms.Charting.PolarAxisStyles;
 
 using ElvaRo.WinForms.Charting.TypeConverters;
 

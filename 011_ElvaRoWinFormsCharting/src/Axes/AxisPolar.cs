@@ -5,13 +5,9 @@ using System.Drawing.Design;
 using System.Linq.Expressions;
 using ElvaRo.WinForms.Charting;
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.WinForms.Charting.Extensions;
-using ElvaRo.WinForms.Charting.TickMarkStyles;
 using ElvaRo.WinForms.Charting.Views.ViewPolar;
 using System.Collections.Generic;
 using System.Linq;
-using ElvaRo.WinForms.Charting.PolarAxisStyles;
-using ElvaRo.WinForms.Charting.Controls;
 
 using ElvaRo.WinForms.Charting.TypeConverters;
 

@@ -1,7 +1,5 @@
-using ElvaRo.WinForms.Charting.GDIOptimization;
 using ElvaRo.WinForms.Charting.SeriesXY;
 using ElvaRo.WinForms.Charting.TypeConverters;
-using ElvaRo.WinForms.Charting.Views.ViewPie;
 using ElvaRo.WinForms.Charting.Views.ViewXY;
 using System;
 using System.Collections;
@@ -12,17 +10,8 @@ using System.Runtime.Serialization;
 using System.Linq;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WinForms.Charting.Titles;
-using ElvaRo.WinForms.Charting.Extensions;
 using ElvaRo.WinForms.Charting.EventMarkers;
-using ElvaRo.WinForms.Charting.Instruments;
 using System.Threading.Tasks;
-using LightningChart.DirectX.Base;
-using LightningChart.DirectX;
-using LightningChart.DirectX.Text;
-using LightningChart.DirectX.Rendering.Common;
-using LightningChart.DirectX.Rendering.Primitives;
-using LightningChart.DirectX.Rendering;
-using LightningChart.DirectX.Rendering.Text;
 
 namespace ElvaRo.WinForms.Charting.Axes
 {

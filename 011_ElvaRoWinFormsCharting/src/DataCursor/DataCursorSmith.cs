@@ -1,5 +1,4 @@
 using ElvaRo.WinForms.Charting.Axes;
-using ElvaRo.WinForms.Charting.Extensions;
 using ElvaRo.WinForms.Charting.SeriesSmith;
 using ElvaRo.WinForms.Charting.TypeConverters;
 using System;

@@ -4,7 +4,6 @@ using System.Drawing.Drawing2D;
 using System.Linq;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WinForms.Charting.Axes;
-using ElvaRo.WinForms.Charting.Extensions;
 using ElvaRo.WinForms.Charting.SeriesRound;
 using ElvaRo.WinForms.Charting.Titles;
 using ElvaRo.WinForms.Charting.Views.ViewPolar;

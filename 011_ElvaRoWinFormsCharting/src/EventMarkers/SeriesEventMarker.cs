@@ -4,14 +4,12 @@ using System.Drawing;
 using System.Runtime.Serialization;
 using System.Xml.Serialization;
 using ElvaRo.WinForms.Charting.Axes;
-using ElvaRo.WinForms.Charting.ChartFX;
 using ElvaRo.WinForms.Charting.SeriesXY;
 using ElvaRo.WinForms.Charting.TypeConverters;
 using ElvaRo.WinForms.Charting.Views.ViewXY;
 using System.Windows.Forms;
 using ElvaRo.WinForms.Charting.Titles;
 using ElvaRo.RenderingDefinitions;
-using LanneRen;
 
 namespace ElvaRo.WinForms.Charting.EventMarkers
 {

@@ -9,7 +9,6 @@ using ElvaRo.WinForms.Charting.Views.ViewRound;
 using ElvaRo.WinForms.Charting.Views.ViewSmith;
 using System.Diagnostics;
 using System.Diagnostics.CodeAnalysis;
-using ElvaRo.WinForms.Controls.Canvas;
 using ElvaRo.WinForms.Charting.DataCursor;
 
 namespace ElvaRo.WinForms.Charting.SeriesSmith

@@ -1,9 +1,6 @@
 using System.Collections.Generic;
 using ElvaRo.WinForms.Charting.Views.ViewXY;
-using ElvaRo.WinForms.Charting.CustomStyle;
-using ElvaRo.WinForms.Charting.Database;
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.WinForms.Charting.Events;
 using ElvaRo.WinForms.Charting.Internal;
 
 namespace ElvaRo.WinForms.Charting.SeriesXY

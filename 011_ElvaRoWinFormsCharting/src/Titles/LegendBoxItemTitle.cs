@@ -2,15 +2,8 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.WinForms.Charting.AxisDrawingData;
 using ElvaRo.WinForms.Charting.Axes;
-using ElvaRo.WinForms.Charting.ChartDrawingData;
 using ElvaRo.WinForms.Charting.Collections;
-using ElvaRo.WinForms.Charting.Events;
-using ElvaRo.WinForms.Charting.ModuleDrawingData;
-using ElvaRo.WinForms.Charting.PlotModules;
-using ElvaRo.WinForms.Charting.SeriesDrawingData;
-using ElvaRo.WinForms.Charting.SeriesFormats;
 using ElvaRo.WinForms.Charting.TypeConverters;
 using System.Runtime.Serialization;
 

@@ -1,16 +1,9 @@
 using System;
 using System.Drawing.Drawing2D;
 using System.ComponentModel;
-using ElvaRo.WinForms.Charting.AxisDrawingData;
 using ElvaRo.WinForms.Charting.Axes;
-using ElvaRo.WinForms.Charting.ChartDrawingData;
 using ElvaRo.WinForms.Charting.Collections;
-using ElvaRo.WinForms.Charting.Events;
-using ElvaRo.WinForms.Charting.ModuleDrawingData;
-using ElvaRo.WinForms.Charting.PlotModules;
-using ElvaRo.WinForms.Charting.SeriesDrawingData;
 using ElvaRo.WinForms.Charting.TypeConverters;
-using ElvaRo.WinForms.Charting.SeriesFormats;
 using ElvaRo.RenderingDefinitions;
 
 namespace ElvaRo.WinForms.Charting.Titles

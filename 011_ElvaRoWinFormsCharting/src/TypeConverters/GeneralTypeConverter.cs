@@ -5,7 +5,6 @@ using System.Xml.Serialization;
 using System.Reflection;
 using System.ComponentModel;
 using System.Diagnostics;
-using ElvaRo.WinForms.Charting.Serialization;
 namespace ElvaRo.WinForms.Charting.TypeConverters
 {
 	/// <summary>

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using static System.Math;
 using ElvaRo.Common;
-using ElvaRo.Common.InternalExtensions;
 using SDXColor=SharpDX.Color;
 using System.Windows.Controls;
 using SharpDX;

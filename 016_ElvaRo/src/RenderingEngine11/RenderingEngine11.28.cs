@@ -10,7 +10,6 @@ using System.Runtime.InteropServices;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingDefinitions.InternalExtensions;
 using ElvaRo.RenderingEngine;
-using ElvaRo.RenderingEngine.Extensions;
 using System.Windows.Media.Effects;
 
 using System.Windows.Media.TextFormatting;
@@ -21,7 +20,6 @@ using SharpDX.Direct3D;
 using SharpDX.DXGI;
 using D2DBrush = SharpDX.Direct2D1.Brush;
 using Buffer = SharpDX.Direct3D11.Buffer;
-using FormatConverter = ElvaRo.RenderingEngine.Tools.FormatConverter;
 
 #pragma warning disable IDE1006 // Naming Styles
 namespace ElvaRo.RenderingEngine11

@@ -73,10 +73,6 @@ namespace ElvaRo.RenderingEngine11
 		[NonSerialized]
 		private BlendStateDescription m_blendStateDescBeforeOIT;
 		RectangleRD m_rectOIT;
-		bool m_bBlendStateChanged;
-		private bool m_bRasterizerStateChanged;
-		[NonSerialized]
-		private bool m_bOITInit;
 
 		/// <summary>
 		/// Draws each series' rectangles as two triangles per rectangle into a dynamic vertex

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using ElvaRo.RenderingEngine;
 using ElvaRo.WPF.BindableCharting;
-using ElvaRo.WPF.BindableCharting.Config;
 using ElvaRo.RenderingDefinitions;
 using System.ComponentModel.Design;
 using System.Drawing.Imaging;

@@ -18,7 +18,7 @@ namespace ElvaRo.WPF.SignalProcessing
     /// </summary>
     public AudioInput()
     {
-      m_oInputController = new InputController();
+      m_oInputController = new AudioInputM();
       m_oInputController.DataGenerated += notifyDataGenerated;
       m_oInputController.Started += notifyStarted;
       m_oInputController.Stopped += notifyStopped;
@@ -113,7 +113,7 @@ namespace ElvaRo.WPF.SignalProcessing
     private void notifyStopped()
     {
       if (Stopped != null) {
-        Utils.InvokeDelegates(this, m_oInputController.ThreadInvoking, Stopped);
+        StaticTools.FireEvent(this, m_oInputController.m_bThreadInvoking, Stopped);
       }
     }
 
@@ -121,7 +121,7 @@ namespace ElvaRo.WPF.SignalProcessing
     private void notifyStarted(StartedEventArgs args)
     {
       if (Started != null) {
-        Utils.InvokeDelegates(this, m_oInputController.ThreadInvoking, Started, args);
+        StaticTools.FireEvent(this, m_oInputController.m_bThreadInvoking, Started, args);
       }
     }
 
@@ -131,11 +131,11 @@ namespace ElvaRo.WPF.SignalProcessing
       // Blanking keeps the channel count and uses the first channel's length for every channel, so
       // at least one channel is expected.
       int status;
-      m_oInputController.licenseValidate(this, out status);
+      m_oInputController.CheckLicense(this, out status);
 
       // Samples are zeroed when the licence is invalid, status is positive, or byte 14 of the
       // public key is zero. Subscribers are still notified afterwards.
-      if (!m_oInputController.m_bLicenseValid || status > 0 || m_oInputController.pubKey[14] == 0) {
+      if (!m_oInputController.m_bLicenseOk || status > 0 || m_oInputController.m_featureNumbers[14] == 0) {
         int channels = args.Samples.Length;
         int samples = args.Samples[0].Length;
         args.Samples = new double[channels][];
@@ -145,7 +145,7 @@ namespace ElvaRo.WPF.SignalProcessing
       }
 
       if (DataGenerated != null) {
-        Utils.InvokeDelegates(this, m_oInputController.ThreadInvoking, DataGenerated, args);
+        StaticTools.FireEvent(this, m_oInputController.m_bThreadInvoking, DataGenerated, args);
       }
     }
 
@@ -218,7 +218,7 @@ namespace ElvaRo.WPF.SignalProcessing
     public static void SetDeploymentKey(string deploymentKey)
     {
       // The key is held by the controller, separately from SpectrumCalculator's key.
-      InputController.SetDeploymentKey(deploymentKey);
+      AudioInputM.SetDeploymentKey(deploymentKey);
     }
 
     /// <summary>
@@ -246,7 +246,7 @@ namespace ElvaRo.WPF.SignalProcessing
       // changes have no effect during capture. Otherwise negative rates become 0.
       AudioInput disc = o as AudioInput;
       if (disc.IsInputEnabled) {
-        return disc.m_oInputController.m_iSampleRate;
+        return disc.m_oInputController.m_iSamplesPerSecond;
       } else {
         if ((int)value < 0) {
           return 0;
@@ -262,14 +262,14 @@ namespace ElvaRo.WPF.SignalProcessing
     /// </summary>
     private static void OnSamplesPerSecondPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
     {
-      (d as AudioInput).m_oInputController.m_iSampleRate = (int)e.NewValue;
+      (d as AudioInput).m_oInputController.m_iSamplesPerSecond = (int)e.NewValue;
     }
 
     private static void OnThreadInvokingPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
     {
       AudioInput controller = d as AudioInput;
       if (controller != null) {
-        controller.m_oInputController.ThreadInvoking = (bool)e.NewValue;
+        controller.m_oInputController.m_bThreadInvoking = (bool)e.NewValue;
       }
     }
 
@@ -299,7 +299,7 @@ namespace ElvaRo.WPF.SignalProcessing
       // Only 8 or 16 bits are accepted. Any other value is coerced to 16.
       AudioInput disc = o as AudioInput;
       if (disc.IsInputEnabled) {
-        return disc.m_oInputController.m_iSampleSize;
+        return disc.m_oInputController.m_iBitsPerSample;
       } else {
         int bits = (int)value;
         if (bits == 8 || bits == 16) {
@@ -312,7 +312,7 @@ namespace ElvaRo.WPF.SignalProcessing
 
     private static void OnBitsPerSamplePropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
     {
-      (d as AudioInput).m_oInputController.m_iSampleSize = (int)e.NewValue;
+      (d as AudioInput).m_oInputController.m_iBitsPerSample = (int)e.NewValue;
     }
 
     //// Enabled
@@ -323,9 +323,9 @@ namespace ElvaRo.WPF.SignalProcessing
         if ((bool)e.NewValue) {
           // Enabling starts the controller directly. Disabling only sets the stop flag, so capture
           // may still deliver data afterwards.
-          disc.m_oInputController.Start();
+          disc.m_oInputController.StartMe();
         } else {
-          disc.m_oInputController.m_bIsStopSensor = true;
+          disc.m_oInputController.m_bShouldAudioInputStop = true;
         }
       }
     }
@@ -370,7 +370,7 @@ namespace ElvaRo.WPF.SignalProcessing
       // value or an unknown device keeps the controller's current device.
       AudioInput disc = o as AudioInput;
       if (disc.IsInputEnabled) {
-        return disc.m_oInputController.m_oCurrentDevice;
+        return disc.m_oInputController.m_recordingDevice;
       }
 
       Guid deviceGuid = Guid.Empty;
@@ -393,12 +393,12 @@ namespace ElvaRo.WPF.SignalProcessing
       }
 
       //// Return the old value
-      return disc.m_oInputController.m_oCurrentDevice;
+      return disc.m_oInputController.m_recordingDevice;
     }
 
     private static void OnRecordingDevicePropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
     {
-      (d as AudioInput).m_oInputController.m_oCurrentDevice = e.NewValue as RecordingDeviceInfo;
+      (d as AudioInput).m_oInputController.m_recordingDevice = e.NewValue as RecordingDeviceInfo;
     }
 
     /// <summary>
@@ -430,7 +430,7 @@ namespace ElvaRo.WPF.SignalProcessing
     /// </summary>
     public event StoppedEventHandler Stopped;
 
-    InputController m_oInputController;
+    AudioInputM m_oInputController;
     Dictionary<object, List<Delegate>> m_oSubscribers;
   }
 }

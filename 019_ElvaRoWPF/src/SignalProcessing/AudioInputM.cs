@@ -161,7 +161,7 @@ namespace ElvaRo.WPF.SignalProcessing
             // changes.
             if (!m_bLicenseOk || HasDeploymentKeyChanged)
             {
-                bool deploymentTime = LicenseManager.UsageMode == LicenseUsageMode.Designtime;
+                bool deploymentTime = System.ComponentModel.LicenseManager.UsageMode == LicenseUsageMode.Designtime;
                 CustomLicense customLicense = null;
                 try
                 {

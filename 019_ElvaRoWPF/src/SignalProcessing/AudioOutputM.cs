@@ -78,7 +78,7 @@ namespace ElvaRo.WPF.SignalProcessing
         /// </summary>
         private static readonly bool IsDirectXInitialized = DirectXInit.InitDirectX(
             out string _,
-            DirectXInit.DxVersion.Minimum);
+            DirectXInit.DxVersion.None);
         /// <summary>
         /// Lock object used to set the DeploymentKey in thread-safe manner.
         /// </summary>
@@ -607,7 +607,7 @@ namespace ElvaRo.WPF.SignalProcessing
             // the key as changed.
             if (!m_bLicenseOk || HasDeploymentKeyChanged)
             {
-                bool inDesigner = LicenseManager.UsageMode == LicenseUsageMode.Designtime;
+                bool inDesigner = System.ComponentModel.LicenseManager.UsageMode == LicenseUsageMode.Designtime;
 
                 CustomLicense license = null;
                 try

@@ -12,7 +12,7 @@ namespace ElvaRo.WPF.SignalProcessing
 	public class FilterRoutines
 	{
 		[NonSerialized]
-		private byte[] licenseState = global::rrtyu.idenr();
+		private byte[] licenseState = StaticTools.CreateFeatureNumbersArray();
 
 		[NonSerialized]
 		private volatile int licenseType = int.MinValue;
@@ -55,11 +55,11 @@ namespace ElvaRo.WPF.SignalProcessing
 			// key; otherwise the cached result returns at once.
 			if (!isLicensed || deploymentKeyChanged)
 			{
-				bool isDesignTime = LicenseManager.UsageMode == LicenseUsageMode.Designtime;
+				bool isDesignTime = System.ComponentModel.LicenseManager.UsageMode == LicenseUsageMode.Designtime;
 				CustomLicense customLicense = null;
 				try
 				{
-					string resourceName = global::rrtyu.idenq + global::rrtza.idezd(31949);
+					string resourceName = StaticTools.AssemblySimpleName + global::rrtza.idezd(31949);
 					byte[] licenseData;
 					using (Stream manifestResourceStream = Assembly.GetExecutingAssembly().GetManifestResourceStream(resourceName))
 					{

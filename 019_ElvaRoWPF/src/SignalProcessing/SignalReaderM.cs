@@ -546,7 +546,7 @@ namespace ElvaRo.WPF.SignalProcessing
             if (!m_bLicenseOk || HasDeploymentKeyChanged)
             {
                 bool designTime;
-                designTime = LicenseManager.UsageMode == LicenseUsageMode.Designtime;
+                designTime = System.ComponentModel.LicenseManager.UsageMode == LicenseUsageMode.Designtime;
 
                 CustomLicense license = null;
                 // Any failure while loading the embedded resource or validating leaves license

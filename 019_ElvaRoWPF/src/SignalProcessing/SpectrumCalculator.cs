@@ -102,13 +102,13 @@ namespace ElvaRo.WPF.SignalProcessing
       // Validation runs on first use, after a failed result, or after a key change. Once it
       // succeeds, later calls reuse the cached result.
       if (!m_bLicenseValid || s_bDeploymentKeyChanged) {
-        bool designMode = (LicenseManager.UsageMode == LicenseUsageMode.Designtime);
+        bool designMode = (System.ComponentModel.LicenseManager.UsageMode == LicenseUsageMode.Designtime);
         CustomLicense license = null;
 
         // Any exception while reading the resource or validating is swallowed. The licence then
         // stays null and the result below is false.
         try {
-          string resource = FrameworkId.Id + FrameworkId.id;
+          string resource = StaticTools.AssemblySimpleName + ".Resources.DoNotRemove.plh";
 
           byte[] data;
           using (Stream stream = Assembly.GetExecutingAssembly().GetManifestResourceStream(resource)) {
@@ -199,7 +199,7 @@ namespace ElvaRo.WPF.SignalProcessing
 
         // A failed window clears result but the loop goes on, so later windows are still
         // accumulated.
-        if (m_oMKLObject.Math().FFTCalculateForward(sampleIn, out sampleOut) != MathCore.MathCore.FFTStatus.FFT_SUCCESS) {
+        if (m_oMKLObject.Math().FFTCalculateForward(sampleIn, out sampleOut) != MathCore.MathCore.FFTStatus.FFTStatus_OK) {
           result = false;
         }
 
@@ -277,7 +277,7 @@ namespace ElvaRo.WPF.SignalProcessing
 
         Array.Copy(samples, o, sampleIn, 0, fftLen);
 
-        if (m_oMKLObject.Math().FFTCalculateForward(sampleIn, out sampleOut) != MathCore.MathCore.FFTStatus.FFT_SUCCESS) {
+        if (m_oMKLObject.Math().FFTCalculateForward(sampleIn, out sampleOut) != MathCore.MathCore.FFTStatus.FFTStatus_OK) {
           result = false;
         }
 
@@ -311,7 +311,7 @@ namespace ElvaRo.WPF.SignalProcessing
     /// <returns>true if successfully calculated, false otherwise</returns>
     public bool CalculateForward(double[] samples, out double[] fftData)
     {
-      if (m_oMKLObject.Math().FFTCalculateForward(samples, out fftData) != MathCore.MathCore.FFTStatus.FFT_SUCCESS) {
+      if (m_oMKLObject.Math().FFTCalculateForward(samples, out fftData) != MathCore.MathCore.FFTStatus.FFTStatus_OK) {
         fftData = new double[0];
         return false;
       }
@@ -342,7 +342,7 @@ namespace ElvaRo.WPF.SignalProcessing
     /// <returns>true if successfully calculated, false otherwise</returns>
     public bool CalculateForward(float[] samples, out float[] fftData)
     {
-      if (m_oMKLObject.Math().FFTCalculateForward(samples, out fftData) != MathCore.MathCore.FFTStatus.FFT_SUCCESS) {
+      if (m_oMKLObject.Math().FFTCalculateForward(samples, out fftData) != MathCore.MathCore.FFTStatus.FFTStatus_OK) {
         fftData = new float[0];
         return false;
       }
@@ -371,7 +371,7 @@ namespace ElvaRo.WPF.SignalProcessing
     /// <returns>true if successfully calculated, false otherwise</returns>
     public bool CalculateBackward(double[] fftData, out double[] samples)
     {
-      if (m_oMKLObject.Math().FFTCalculateBackward(fftData, out samples) != MathCore.MathCore.FFTStatus.FFT_SUCCESS) {
+      if (m_oMKLObject.Math().FFTCalculateBackward(fftData, out samples) != MathCore.MathCore.FFTStatus.FFTStatus_OK) {
         samples = new double[0];
         return false;
       }
@@ -400,7 +400,7 @@ namespace ElvaRo.WPF.SignalProcessing
     /// <returns>true if successfully calculated, false otherwise</returns>
     public bool CalculateBackward(float[] fftData, out float[] samples)
     {
-      if (m_oMKLObject.Math().FFTCalculateBackward(fftData, out samples) != MathCore.MathCore.FFTStatus.FFT_SUCCESS) {
+      if (m_oMKLObject.Math().FFTCalculateBackward(fftData, out samples) != MathCore.MathCore.FFTStatus.FFTStatus_OK) {
         samples = new float[0];
         return false;
       }
@@ -429,7 +429,7 @@ namespace ElvaRo.WPF.SignalProcessing
     /// <returns>true if successfully calculated, false otherwise</returns>
     public bool PowerSpectrum(double[] samples, out double[] fftData)
     {
-      if (m_oMKLObject.Math().FFTCalculateForward(samples, out fftData) != MathCore.MathCore.FFTStatus.FFT_SUCCESS) {
+      if (m_oMKLObject.Math().FFTCalculateForward(samples, out fftData) != MathCore.MathCore.FFTStatus.FFTStatus_OK) {
         fftData = new double[0];
         return false;
       }
@@ -463,7 +463,7 @@ namespace ElvaRo.WPF.SignalProcessing
     /// <returns>true if successfully calculated, false otherwise</returns>
     public bool PowerSpectrum(float[] samples, out float[] fftData)
     {
-      if (m_oMKLObject.Math().FFTCalculateForward(samples, out fftData) != MathCore.MathCore.FFTStatus.FFT_SUCCESS) {
+      if (m_oMKLObject.Math().FFTCalculateForward(samples, out fftData) != MathCore.MathCore.FFTStatus.FFTStatus_OK) {
         fftData = new float[0];
         return false;
       }
@@ -507,6 +507,6 @@ namespace ElvaRo.WPF.SignalProcessing
     /// Dispose or finalization.
     /// </summary>
     MKLObject m_oMKLObject = new MKLObject();
-    [NonSerialized] byte[] pubKey = FrameworkId.GetPublicKey();
+    [NonSerialized] byte[] pubKey = StaticTools.CreateFeatureNumbersArray();
   };
 }

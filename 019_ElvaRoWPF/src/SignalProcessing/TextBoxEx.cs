@@ -27,10 +27,10 @@ namespace ElvaRo.WPF.SignalProcessing
 
         #region Event delegates and event fields for each event
 
-        internal delegate void TextChangedEventHandler(string textPrevious);
+        internal delegate void TextChangedHandler(string textPrevious);
         internal delegate void CommittedEventHandler();
 
-        internal event TextChangedEventHandler TextChanged;
+        internal event TextChangedHandler TextChanged;
         internal event CommittedEventHandler Committed;
 
         #endregion

@@ -21,6 +21,7 @@ using UHPC_Plot.Services;
 using UHPC_Plot.UHPC_File;
 using UHPC_Plot.UserControls;
 using UHPC_Plot.Utils;
+using UHPC_Plot.Filters;
 
 namespace UHPC_Plot.ViewModels
 {
@@ -1831,7 +1832,7 @@ namespace UHPC_Plot.ViewModels
                 }
             }
 
-            if (pVMModel.showGroupStatistics)
+            if (pVMModel.ShowGroupStatistics)
             {
                 ClearAllGroupSeries();
             }

@@ -3,10 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using ElvaRo.WinForms.Charting;
 using ElvaRo.WinForms.Charting.Axes;
-using ElvaRo.WinForms.Charting.Extensions;
 using RPointFloat = ElvaRo.RenderingDefinitions.PointFloat;
 using RRectangleRD = ElvaRo.RenderingDefinitions.RectangleRD;
-using ChartExtensions = ElvaRo.WinForms.Charting.Extensions.Extensions;
 
 namespace ElvaRo.PrivateExtensions
 {

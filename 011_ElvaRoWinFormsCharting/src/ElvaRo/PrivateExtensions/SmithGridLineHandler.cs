@@ -3,12 +3,10 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 
 using ElvaRo.WinForms.Charting;
-using ElvaRo.WinForms.Charting.Extensions;
 using ElvaRo.WinForms.Charting.Axes;
 using static System.Math;
 using RRectangleRD = ElvaRo.RenderingDefinitions.RectangleRD;
 using RPointFloat = ElvaRo.RenderingDefinitions.PointFloat;
-using ChartExtensions = ElvaRo.WinForms.Charting.Extensions.Extensions;
 
 namespace ElvaRo.PrivateExtensions
 {

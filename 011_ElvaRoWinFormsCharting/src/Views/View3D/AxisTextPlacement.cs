@@ -1,8 +1,6 @@
 using System;
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.Internal;
-using ElvaRo.WinForms.Charting.Events;
-using ElvaRo.WinForms.Charting.Internal3D;
 using ElvaRo.WinForms.Charting.Views.ViewXY;
 using ElvaRo.RenderingDefinitions;
 

@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.ComponentModel;
 using ElvaRo.WinForms.Charting;
-using ElvaRo.WinForms.Charting.Themes;
 using SharpDX.Direct3D9;
 using SharpDX;
 

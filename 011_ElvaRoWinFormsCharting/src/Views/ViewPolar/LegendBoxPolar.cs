@@ -2,10 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using ElvaRo.WinForms.Charting.Axes;
-using ElvaRo.WinForms.Charting.Lology;
 using ElvaRo.WinForms.Charting.SeriesPolar;
-using ElvaRo.WinForms.Charting.Toolboxing;
-using ElvaRo.WinForms.Charting.Tsw;
 using ElvaRo.WinForms.Charting.TypeConverters;
 using ElvaRo.WinForms.Charting.Views.ViewRound;
 

@@ -5,8 +5,6 @@ using ElvaRo.WinForms.Charting.Annotations;
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.DataCursor;
 using ElvaRo.WinForms.Charting.EventMarkers;
-using ElvaRo.WinForms.Charting.Lology;
-using ElvaRo.WinForms.Charting.PlatformSpecific;
 using ElvaRo.WinForms.Charting.SeriesRound;
 using ElvaRo.WinForms.Charting.SeriesSmith;
 using ElvaRo.WinForms.Charting.TypeConverters;

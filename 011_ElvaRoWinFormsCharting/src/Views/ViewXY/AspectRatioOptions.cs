@@ -4,13 +4,9 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 
 using ElvaRo.WinForms.Charting.Views;
-using ElvaRo.WinForms.Charting.Interactivity;
 using ElvaRo.WinForms.Charting.Annotations;
 using ElvaRo.WinForms.Charting.Axes;
-using ElvaRo.WinForms.Charting.Zooming;
 using ElvaRo.WinForms.Charting.SeriesXY;
-using ElvaRo.WinForms.Charting.RenderEngine2D;
-using ElvaRo.WinForms.Charting.TouchInteractivity;
 
 
 namespace ElvaRo.WinForms.Charting.Views.ViewXY 

@@ -9,7 +9,6 @@ using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.SeriesXY;
 using ElvaRo.WinForms.Charting.Titles;
 using ElvaRo.WinForms.Charting.TypeConverters;
-using ElvaRo.WinForms.Charting.RenderOptions;
 
 namespace ElvaRo.WinForms.Charting.Views.ViewXY
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using ElvaRo.FrameWorks.Dock;
 using ElvaRo.WinForms.Charting.Views.ViewXY;
 using ElvaRo.WinForms.Charting.Views.ViewPie3D;
 using ElvaRo.WinForms.Charting.Views.View3D;
@@ -8,13 +7,8 @@ using ElvaRo.WinForms.Charting.Views.ViewPolar;
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.SeriesXY;
 using ElvaRo.WinForms.Charting.SeriesPolar;
-using ElvaRo.WinForms.Charting.SeriesPolarXY;
-using ElvaRo.WinForms.Charting.SeriesPie3D;
 using ElvaRo.WinForms.Charting.Internal;
-using ElvaRo.WinForms.Charting.Internal3D;
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.WinForms.Charting.Database;
-using ElvaRo.WinForms.Charting.Events;
 
 namespace ElvaRo.WinForms.Charting.Views.ViewXY
 {

@@ -6,7 +6,6 @@ using System.Runtime.InteropServices;
 using System.Windows;
 using ElvaRo;
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.WPF.Charting;
 using SharpDX;
 using SharpDX.Direct2D1;
 using SharpDX.Direct3D11;

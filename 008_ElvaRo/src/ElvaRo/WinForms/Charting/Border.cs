@@ -3,7 +3,6 @@ using System.Runtime.Serialization;
 using ElvaRo.RenderingEngine;
 using System.Drawing;
 using System.Drawing.Imaging;
-using ElvaRo.ErrorHandling;
 using System.ComponentModel;
 
 using ElvaRo.RenderingDefinitions;

@@ -1,5 +1,4 @@
 using System;
-using ElvaRo.ErrorHandling;
 using System.ComponentModel;
 
 using ElvaRo.RenderingDefinitions;

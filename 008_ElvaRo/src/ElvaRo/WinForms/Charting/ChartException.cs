@@ -1,5 +1,4 @@
 using System;
-using ElvaRo.MetaData;
 
 namespace ElvaRo.WinForms.Charting
 {

@@ -8,7 +8,6 @@ using System.Threading.Tasks;
 
 using ElvaRo.WinForms.Charting;
 using ElvaRo.WinForms.Charting.SeriesXY;
-using ElvaRo.WinForms.Charting.Sources;
 using ElvaRo.WinForms.Charting.Views;
 using ElvaRo.RenderingDefinitions;
 

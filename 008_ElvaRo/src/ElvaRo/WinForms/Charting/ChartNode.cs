@@ -1,9 +1,6 @@
 using ElvaRo.RenderingEngine;
 using System.Drawing.Imaging;
-using ElvaRo.ErrorHandling;
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.RenderingInterfaces;
-using ElvaRo.MetaData;
 
 namespace ElvaRo.WinForms.Charting
 {

@@ -17,26 +17,9 @@ using System.Security.Permissions;
 
 using ElvaRo.RenderingEngine;
 
-using ElvaRo.BaseTypes;
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.BaseTypes.Controls;
 
 using ElvaRo.WinForms.Charting.Axes;
-using ElvaRo.WinForms.Charting.Axes.Options;
-using ElvaRo.WinForms.Charting.Cursors;
-using ElvaRo.WinForms.Charting.Bitmaps;
-using ElvaRo.WinForms.Charting.Charts;
-using ElvaRo.WinForms.Charting.Watermarking;
-using ElvaRo.WinForms.Charting.Events;
-using ElvaRo.WinForms.Charting.Events.Args;
-using ElvaRo.WinForms.Charting.ImageExport;
-using ElvaRo.WinForms.Charting.Legends;
-using ElvaRo.WinForms.Charting.Palettes;
-using ElvaRo.WinForms.Charting.Plotting;
-using ElvaRo.WinForms.Charting.Plotting.Implementation.XY;
-using ElvaRo.WinForms.Charting.PostAnnotations;
-using ElvaRo.WinForms.Charting.SerialData;
-using ElvaRo.WinForms.Charting.TitlesAndLabels;
 
 namespace ElvaRo.WinForms.Charting
 {

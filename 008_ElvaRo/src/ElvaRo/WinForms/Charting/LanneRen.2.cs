@@ -19,7 +19,6 @@ using ElvaRo.WinForms.Charting.Views.ViewXY;
 using ElvaRo.WinForms.Charting.Views.ViewPolar;
 using ElvaRo.WinForms.Charting.Views.ViewSmith;
 using ElvaRo.WinForms.Charting.Views.ViewPie3D;
-using ElvaRo.WinForms.Charting.Themes;
 using ElvaRo.WinForms.Charting.Views.ViewRound;
 
 namespace ElvaRo.WinForms.Charting

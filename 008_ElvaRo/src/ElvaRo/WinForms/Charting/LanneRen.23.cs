@@ -13,23 +13,12 @@ using System.Security.Permissions;
 using System.Linq;
 using ElvaRo.RenderingEngine;
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.DirectX;
-using ElvaRo.DirectX.Titles;
-using ElvaRo.DirectX.Views;
-using ElvaRo.DirectX.Axes;
-using ElvaRo.DirectX.SeriesXY;
-using ElvaRo.DirectX.Markers;
-using ElvaRo.DirectX.Constants;
-using ElvaRo.WinForms.Charting.PolygonTriangulation;
 using ElvaRo.WinForms.Charting.Titles;
 using ElvaRo.WinForms.Charting.Views;
-using ElvaRo.WinForms.Charting.Views.View2D;
 using ElvaRo.WinForms.Charting.Views.ViewXY;
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.Maps;
-using ElvaRo.WinForms.Charting.Constants;
 using ElvaRo.WinForms.Charting.SeriesXY;
-using ElvaRo.WinForms.Charting.Markers;
 using ElvaRo.WinForms.Charting.Annotations;
 
 

@@ -1,13 +1,8 @@
 using System;
 using System.Windows.Forms;
-using ElvaRo.WinForms.Charting.Axis;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WinForms.Charting.EventMarkers;
 using ElvaRo.WinForms.Charting.SeriesXY;
-using ElvaRo.PointLineDataStructure;
-using ElvaRo.WinForms.Charting.LineStyling;
-using ElvaRo.WinForms.Charting.Tools;
-using ElvaRo.WinForms.Charting.Interfaces;
 using ElvaRo.WinForms.Charting;
 
 namespace ElvaRo.WinForms.Charting {

@@ -4,14 +4,11 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Windows.Forms;
 
-using ElvaRo.DataTransports;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WinForms.Charting.Titles;
 using ElvaRo.WinForms.Charting.Views.ViewXY;
 using ElvaRo.WinForms.Charting.Axes;
-using ElvaRo.WinForms.Charting.Legends;
 using ElvaRo.WinForms.Charting.SeriesXY;
-using ElvaRo.WinForms.Charting.CursorTools;
 using WMF = System.Windows.Media;
 
 namespace ElvaRo.WinForms.Charting

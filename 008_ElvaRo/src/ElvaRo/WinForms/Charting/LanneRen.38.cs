@@ -8,16 +8,10 @@ using ElvaRo.WinForms.Charting;
 using ElvaRo.WinForms.Charting.Views;
 using ElvaRo.WinForms.Charting.EventMarkers;
 using ElvaRo.WinForms.Charting.Views.ViewXY;
-using ElvaRo.WinForms.Charting.Views.ViewXYZ;
-using ElvaRo.WinForms.Charting.Views.ViewPie;
 using ElvaRo.WinForms.Charting.Axes;
-using ElvaRo.WinForms.Charting.Labels;
 using ElvaRo.WinForms.Charting.Titles;
-using ElvaRo.WinForms.Charting.Palettes;
 using ElvaRo.WinForms.Charting.Annotations;
-using ElvaRo.WinForms.Charting.SeriesXYZ;
 using ElvaRo.WinForms.Charting.SeriesXY;
-using ElvaRo.WinForms.Charting.SeriesPie;
 
 
 namespace ElvaRo.WinForms.Charting

@@ -1,18 +1,8 @@
-using LanneRen.DirectX;
 using ElvaRo;
-using ElvaRo.ExportLib;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WinForms.Charting.Axes;
-using ElvaRo.WinForms.Charting.CustomPrimitives;
-using ElvaRo.WinForms.Charting.Data;
-using ElvaRo.WinForms.Charting.DataLabeling;
 using ElvaRo.WinForms.Charting.SeriesXY;
-using ElvaRo.WinForms.Charting.SeriesXY.Cursors;
-using ElvaRo.WinForms.Charting.SeriesXY.Cursors.Linking;
-using ElvaRo.WinForms.Charting.Styles;
-using ElvaRo.WinForms.Charting.Tools;
 using System;
-using System.Buffers;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -21,8 +11,6 @@ using System.IO;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Windows.Forms;
-using WinFormsCharting.Classes;
-using static ElvaRo.DebugRoutines;
 
 namespace ElvaRo.WinForms.Charting
 {

@@ -8,30 +8,12 @@ using System.Security.Permissions;
 using System.ComponentModel;
 using ElvaRo.WinForms.Charting.Annotations;
 using ElvaRo.WinForms.Charting.Axes;
-using ElvaRo.WinForms.Charting.CustomTools;
-using ElvaRo.WinForms.Charting.Series;
-using ElvaRo.WinForms.Charting.Series.OHLC;
-using ElvaRo.WinForms.Charting.SeriesElements;
-using ElvaRo.WinForms.Charting.Skins;
-using ElvaRo.WinForms.Charting.ToolBoxes;
 using ElvaRo.WinForms.Charting.Views;
-using ElvaRo.WinForms.Charting.Views.Styles;
 using System.IO;
-using System.Text.Json;
-using ElvaRo.WinForms.Charting.ColorPalettes;
 using System.Windows.Forms;
-using ElvaRo.WinForms.Charting.SeriesPointRenderers;
-using ElvaRo.WinForms.Charting.SeriesStyles;
 using System.Threading;
 using System.Collections.Concurrent;
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.Tools;
-using ElvaRo.WinForms.Charting.DataRendering;
-using ElvaRo.WinForms.Charting.CustomAnnotations;
-using ElvaRo.WinForms.Charting.Helpers;
-using ElvaRo.WinForms.Charting.Localizers;
-using ElvaRo.WinForms.Charting.Views.Texts;
-using ElvaRo.WinForms.Charting.Views.ViewsXY;
 
 namespace ElvaRo.WinForms.Charting
 {

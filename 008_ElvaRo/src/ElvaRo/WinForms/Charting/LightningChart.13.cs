@@ -2,14 +2,11 @@ using System;
 using System.Drawing.Drawing2D;
 using System.Text;
 using System.Windows.Forms;
-using ElvaRo.WinForms.Charting.ChartTools;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.SeriesXY;
 using ElvaRo.WinForms.Charting.Views.ViewXY;
-using ElvaRo.WinForms.Charting.Legends;
 using ElvaRo.WinForms.Charting.Titles;
-using ElvaRo.WinForms.ChartingIndexCursor;
 using System.Collections.Generic;
 
 using ElvaRo.RenderingEngine;

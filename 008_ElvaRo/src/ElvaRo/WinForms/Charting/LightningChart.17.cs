@@ -8,7 +8,6 @@ using ElvaRo.RenderingEngine;
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.SeriesXY;
 using ElvaRo.WinForms.Charting.Views.ViewXY;
-using ElvaRo.WinForms.PanelXY.Stats;
 
 namespace ElvaRo.WinForms.Charting
 {

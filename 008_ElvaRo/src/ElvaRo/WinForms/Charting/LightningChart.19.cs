@@ -7,34 +7,17 @@ using System.Resources;
 
 using ElvaRo;
 using ElvaRo.WinForms.Charting;
-using ElvaRo.WinForms.Charting.ChartAxis;
-using ElvaRo.WinForms.Charting.Legend;
 using ElvaRo.WinForms.Charting.SeriesXY;
-using ElvaRo.WinForms.Charting.SeriesXY.ToSingleSeries;
-using ElvaRo.WinForms.Charting.Palettes;
-using ElvaRo.WinForms.Charting.ImageProcessing;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
-using ElvaRo.TextureCache;
-using ElvaRo.Data;
-using ElvaRo.RenderingResources;
 using System.Xml.Serialization;
 
 #region for Sharepoint compatibility
-using ElvaRo.WinForms.Charting.Linear;
-using ElvaRo.WinForms.Charting.Ternary;
-using ElvaRo.WinForms.Charting.Polar;
-using ElvaRo.WinForms.Charting.PolarMappingFunctions;
 #endregion for Sharepoint compatibility
 
 using ElvaRo.WinForms.Charting.Views.ViewXY;
-using ElvaRo.WinForms.Charting.Views.ViewLinear;
 using ElvaRo.WinForms.Charting.Views.ViewPolar;
-using ElvaRo.WinForms.Charting.Views.ViewTernary;
 using ElvaRo.WinForms.Charting.Views.View3D;
-using ElvaRo.WinForms.Charting.Views.ViewRadar;
-using ElvaRo.WinForms.Charting.Views.ViewBarChart;
-using ElvaRo.WinForms.Charting.Views.ViewGanttChart;
 
 namespace ElvaRo.WinForms.Charting
 {

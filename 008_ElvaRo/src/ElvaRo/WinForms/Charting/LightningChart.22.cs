@@ -8,19 +8,14 @@ using System.Windows.Forms;
 using Microsoft.Win32;
 
 using ElvaRo;
-using ElvaRo.LegendRenderingHandler;
 using ElvaRo.WinForms.Charting.SeriesXY;
 using ElvaRo.WinForms.Charting;
 using ElvaRo.WinForms.Charting.Views;
 using ElvaRo.WinForms.Charting.Views.ViewXY;
 using ElvaRo.WinForms.Charting.Axes;
-using ElvaRo.WinForms.Licensing.Windows;
 
-using ElvaRo.DirectX;
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.SeriesSourceHandler;
 using ElvaRo.RenderingEngine;
-using ElvaRo.WinForms.Charting.ColorPaletteXY;
 
 namespace ElvaRo.WinForms.Charting
 {

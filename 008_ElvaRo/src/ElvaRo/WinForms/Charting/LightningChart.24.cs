@@ -12,7 +12,6 @@ using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.Titles;
 using ElvaRo.WinForms.Charting.SeriesXY;
 
-using System.Text.Json;
 
 namespace ElvaRo.WinForms.Charting
 {

@@ -6,11 +6,8 @@ using System.Drawing.Imaging;
 using System.Linq;
 using System.Windows.Forms;
 using ElvaRo.WinForms.Charting.Axes;
-using ElvaRo.WinForms.Charting.Series;
 using ElvaRo.WinForms.Charting.Series3D;
 using ElvaRo.WinForms.Charting.Views;
-using ElvaRo.WinForms.Charting.Views.ViewPie;
-using ElvaRo.WinForms.Charting.Views.ViewPyramid;
 using ElvaRo.WinForms.Charting.Views.ViewXY;
 
 namespace ElvaRo.WinForms.Charting

@@ -5,12 +5,9 @@ using System.Drawing;
 using System.Drawing.Design;
 
 
-using ElvaRo.Rendering;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WinForms;
 using ElvaRo.WinForms.Charting;
-using ElvaRo.WinForms.Charting.Dialogs;
-using ElvaRo.WinForms.Charting.Demo;
 
 using System.Runtime.Serialization;
 

@@ -5,7 +5,6 @@ using ElvaRo.RenderingEngine;
 
 
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.RenderingInterfaces;
 
 namespace ElvaRo.WinForms.Charting
 {

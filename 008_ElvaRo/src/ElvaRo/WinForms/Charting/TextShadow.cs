@@ -1,6 +1,5 @@
 namespace ElvaRo.WinForms.Charting
 {
-    using ElvaRo.WinForms.Charting.EventArguments;
     using ElvaRo.WinForms.Charting.Titles;
     using System;
     using System.ComponentModel;

@@ -4,21 +4,6 @@ using System.ComponentModel;
 using System.Runtime.Serialization;
 using RD=ElvaRo.RenderingDefinitions;
 using RInt=ElvaRo.RenderingEngine;
-using RenderItem = gtanv;
-using RenderPath = gtawc;
-using RenderCache = gtatd;
-using ConvertTools = gtawl;
-using GeometryTools = gtazh;
-using FreeReason = gtawy;
-using FontObject = gtato;
-using FontTools = gtayr;
-using NibShape = gtatn;
-using NibShapeStyle = gtarw;
-using RenderAntialias = gtasa;
-using RenderArrowStyle = gtark;
-using InteractionSource = gtaws;
-using InteractionModifiers = gtawt;
-using FontDefaults = gtaxp;
 
 namespace ElvaRo.WinForms.Charting.Annotations
 {

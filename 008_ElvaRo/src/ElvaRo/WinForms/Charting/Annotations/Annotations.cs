@@ -1,5 +1,4 @@
 using System;
-using ElvaRo.WinForms.Charting.EventHandlerArguments;
 
 
 namespace ElvaRo.WinForms.Charting.Annotations

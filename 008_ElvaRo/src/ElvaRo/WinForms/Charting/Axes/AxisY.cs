@@ -8,7 +8,6 @@ using ElvaRo.WinForms.Charting.SeriesXY;
 using ElvaRo.WinForms.Charting.Views.ViewXY;
 using ElvaRo.WinForms.Charting.Titles;
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.WinForms.Charting.Extensions;
 
 namespace ElvaRo.WinForms.Charting.Axes
 {

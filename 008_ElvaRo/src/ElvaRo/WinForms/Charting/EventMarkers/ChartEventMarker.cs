@@ -5,7 +5,6 @@ using System.Drawing;
 using ElvaRo.WinForms.Charting.Views.ViewXY;
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.Titles;
-using ElvaRo.WinForms.Charting.Markers;
 
 namespace ElvaRo.WinForms.Charting.EventMarkers
 {

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Text.Json.Serialization;
 
 namespace ElvaRo.WinForms.Charting.Maps
 {

@@ -1,7 +1,6 @@
 using System;
 
 
-using System.Text.Json;
 using System.IO;
 using System.Reflection;
 using System.Drawing;

@@ -9,7 +9,6 @@ using System.Drawing.Imaging;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WinForms.Charting;
 using ElvaRo.WinForms.Charting.DataCursor;
-using ElvaRo.WinForms.Charting.Models;
 using ElvaRo.WinForms.Charting.Views;
 using ElvaRo.WinForms.Charting.Views.View3D;
 using ElvaRo.RenderingEngine;
@@ -19,7 +18,6 @@ using System.Globalization;
 using System.Collections.Generic;
 
 using SharpDX;
-using ElvaRo.WinForms.UserInteraction;
 
 namespace ElvaRo.WinForms.Charting.Series3D
 {

@@ -1,10 +1,6 @@
-using ElvaRo.DirectX.Geometries;
-using ElvaRo.DirectX.Materials;
 using ElvaRo.RenderingEngine;
 using ElvaRo.WinForms.Charting.Annotations;
-using ElvaRo.WinForms.Charting.Palettes;
 using ElvaRo.WinForms.Charting.Views.View3D;
-using SlimDX;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

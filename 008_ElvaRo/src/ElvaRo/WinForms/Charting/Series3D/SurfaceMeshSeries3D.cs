@@ -1,7 +1,5 @@
 using ElvaRo.WinForms.Charting.Annotations;
-using ElvaRo.WinForms.Charting.Palettes;
 using ElvaRo.WinForms.Charting.Views.View3D;
-using SlimDX;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -10,12 +10,10 @@ using ElvaRo.WinForms.Charting;
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.Views;
 using ElvaRo.WinForms.Charting.SeriesXY;	//to get description info.
-using ElvaRo.WinForms.Charting.Editor;
 using ElvaRo.WinForms.Charting.Titles;
 
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
-using ElvaRo.WinForms.Charting.ExportFormats;
 
 using LanneRen = ElvaRo.WinForms.Charting.LanneRen;
 

@@ -7,7 +7,6 @@ using ElvaRo.WinForms.Charting.DataCursor;
 using ElvaRo.WinForms.Charting.Axes;
 using System;
 using System.ComponentModel;
-using ElvaRo.WinForms.Charting.Extensions;
 namespace ElvaRo.WinForms.Charting.SeriesPolar
 {
 	/// <summary>

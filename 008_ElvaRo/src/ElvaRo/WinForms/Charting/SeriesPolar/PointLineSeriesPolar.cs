@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using System.Drawing;
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.DataCursor;
-using ElvaRo.WinForms.Charting.MouseAndKeys;
 using ElvaRo.WinForms.Charting.Views.ViewPolar;
 using ElvaRo.RenderingDefinitions;
 namespace ElvaRo.WinForms.Charting.SeriesPolar

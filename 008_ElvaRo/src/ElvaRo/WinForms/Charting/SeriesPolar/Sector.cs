@@ -8,15 +8,12 @@ using System.Linq;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
 using ElvaRo.WinForms.Charting;
-using ElvaRo.WinForms.Charting.Series;
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.Titles;
-using ElvaRo.WinForms.Charting.Sampling;
 using ElvaRo.WinForms.Charting.SeriesXY;
 using ElvaRo.WinForms.Charting.SeriesPolar;
 using ElvaRo.WinForms.Charting.Views;
 using ElvaRo.WinForms.Charting.Views.ViewPolar;
-using ElvaRo.DataGridLib;
 namespace ElvaRo.WinForms.Charting.SeriesPolar
 {
     /// <summary>

@@ -9,10 +9,8 @@ using System.Globalization;
 
 using ElvaRo.WinForms.Charting;
 using ElvaRo.WinForms.Charting.Axes;
-using ElvaRo.WinForms.Charting.Axes.Grids;
 using ElvaRo.WinForms.Charting.Titles;
 using ElvaRo.WinForms.Charting.Views;
-using ElvaRo.WinForms.Charting.Editor;
 using ElvaRo.WinForms.Charting.SeriesPolar;
 
 using ElvaRo.RenderingDefinitions;
@@ -20,7 +18,6 @@ using ElvaRo.RenderingEngine;
 using ElvaRo.WinForms.Charting.Views.ViewRound;
 
 using LanneRen = ElvaRo.WinForms.Charting.LanneRen;
-using BarSeriesReferencePlaceTypeEnum = ElvaRo.WinForms.Charting.SeriesXY.BarSeriesReferencePlaceTypeEnum;
 
 namespace ElvaRo.WinForms.Charting.SeriesRound
 {

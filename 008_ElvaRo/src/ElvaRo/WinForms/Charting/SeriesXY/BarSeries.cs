@@ -4,7 +4,6 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
     using ElvaRo.RenderingEngine.DrawBuffers;
     using ElvaRo.WinForms.Charting.Axes;
     using ElvaRo.WinForms.Charting.DataCursor;
-    using ElvaRo.WinForms.Charting.RenderingHelpers;
     using ElvaRo.WinForms.Charting.Titles;
     using ElvaRo.WinForms.Charting.Views;
     using ElvaRo.WinForms.Charting.Views.ViewXY;

@@ -7,9 +7,6 @@ using System.Runtime.InteropServices;
 using System.Threading;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WinForms.Charting.Axes;
-using ElvaRo.WinForms.Charting.FillPatterns;
-using ElvaRo.WinForms.Charting.PointMarkers;
-using ElvaRo.WinForms.Charting.Tools;
 using ElvaRo.WinForms.Charting.Views.ViewXY;
 
 namespace ElvaRo.WinForms.Charting.SeriesXY;

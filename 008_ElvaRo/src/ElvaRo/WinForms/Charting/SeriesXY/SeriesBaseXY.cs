@@ -16,7 +16,6 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
     using ElvaRo.WinForms.Charting.Titles;
     using ElvaRo.WinForms.Charting.Views;
     using ElvaRo.WinForms.Charting.Views.ViewXY;
-    using ElvaRo.WinForms.GChart;
 
     /// <summary>
     /// Base class of all series having assigned x- and y-axes.

@@ -2,7 +2,6 @@ namespace ElvaRo.WinForms.Charting.Titles
 {
     using ElvaRo.RenderingDefinitions;
     using ElvaRo.WinForms.Charting.Axes;
-    using ElvaRo.WinForms.Charting.CustomAxes;
     using System;
     using System.ComponentModel;
 

@@ -2,8 +2,6 @@ using System;
 using System.ComponentModel;
 
 using ElvaRo.WinForms.Charting;
-using ElvaRo.WinForms.Charting.Colorings;
-using ElvaRo.WinForms.Customizing;
 using ElvaRo.RenderingDefinitions;
 
 namespace ElvaRo.WinForms.Charting.Titles

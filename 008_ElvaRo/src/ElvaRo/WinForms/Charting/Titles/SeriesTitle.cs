@@ -3,13 +3,7 @@ using System.ComponentModel;
 
 using ElvaRo.WinForms.Charting;
 using ElvaRo.WinForms.Charting.Axes;
-using ElvaRo.WinForms.Charting.Colorings;
 using ElvaRo.WinForms.Charting.SeriesXY;
-using ElvaRo.WinForms.Charting.ViewPie3D;
-using ElvaRo.WinForms.Charting.ViewPolar;
-using ElvaRo.WinForms.Charting.ViewXY;
-using ElvaRo.WinForms.Charting.ViewXY3D;
-using ElvaRo.WinForms.Customizing;
 using ElvaRo.RenderingDefinitions;
 
 

@@ -1,8 +1,6 @@
 using System;
 using System.ComponentModel;
 using ElvaRo.WinForms.Charting;
-using ElvaRo.WinForms.Charting.ViewXY;
-using ElvaRo.WinForms.Customizing;
 
 namespace ElvaRo.WinForms.Charting.Titles
 {

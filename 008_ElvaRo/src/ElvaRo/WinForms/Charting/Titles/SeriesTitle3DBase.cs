@@ -1,9 +1,6 @@
 using System;
 using System.ComponentModel;
 using ElvaRo.WinForms.Charting;
-using ElvaRo.WinForms.Charting.Colorings;
-using ElvaRo.WinForms.Charting.ViewXY;
-using ElvaRo.WinForms.Customizing;
 using ElvaRo.RenderingDefinitions;
 
 

@@ -10,7 +10,6 @@ using ElvaRo.WinForms.Charting.Annotations;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WinForms.Charting.Views;
 using ElvaRo.WinForms.Charting.Views.View3D;
-using ElvaRo.WinForms.Charting.Dashings;
 
 
 namespace ElvaRo.WinForms.Charting.Views.View3D {

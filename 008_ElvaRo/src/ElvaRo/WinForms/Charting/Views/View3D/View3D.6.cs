@@ -7,16 +7,10 @@ using SharpDX;
 using ElvaRo.RenderingEngine;
 using ElvaRo.RenderingDefinitions;
 using System.Windows.Forms;
-using ElvaRo.WinForms.Charting.Series;
 using ElvaRo.WinForms.Charting.SeriesXY;
 using ElvaRo.WinForms.Charting.Series3D;
-using ElvaRo.WinForms.Charting.Events;
 using ElvaRo.WinForms.Charting.Annotations;
-using ElvaRo.WinForms.Charting.CustomTick;
 using ElvaRo.WinForms.Charting.Axes;
-using ElvaRo.WinForms.Charting.SeriesPoints;
-using ElvaRo.WinForms.Charting.Colorings;
-using ElvaRo.WinForms.Charting.Legend;
 using System.Reflection;
 
 namespace ElvaRo.WinForms.Charting.Views.View3D

@@ -1,24 +1,11 @@
 namespace ElvaRo.WinForms.Charting.Views.View3D
 {
-    using ElvaRo.SharpDX.Color;
-    using ElvaRo.SharpDX.Device3D;
-    using ElvaRo.SharpDX.Lighting;
-    using ElvaRo.SharpDX.Mesh;
-    using ElvaRo.SharpDX.Surface;
-    using ElvaRo.SharpDX.TextShapes.DX11;
-    using ElvaRo.SharpDX.Volume;
     using ElvaRo.WinForms.Charting;
     using ElvaRo.WinForms.Charting.Annotations;
     using ElvaRo.WinForms.Charting.Axes;
     using ElvaRo.WinForms.Charting.DataCursor;
-    using ElvaRo.WinForms.Charting.Fonts;
-    using ElvaRo.WinForms.Charting.Graphics;
-    using ElvaRo.WinForms.Charting.Graphics.Images;
-    using ElvaRo.WinForms.Charting.Panels;
-    using ElvaRo.WinForms.Charting.Plottables;
     using ElvaRo.WinForms.Charting.Series3D;
     using ElvaRo.WinForms.Charting.Views;
-    using ElvaRo.WinForms.Charting.Views.View3D.SharpDXRenderingR;
     using SharpDX;
     using SharpDX.D3DCompiler;
     using SharpDX.Direct3D11;

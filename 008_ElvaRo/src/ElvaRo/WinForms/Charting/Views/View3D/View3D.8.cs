@@ -3,9 +3,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.ComponentModel;
 using ElvaRo;
-using ElvaRo.WinForms.Charting.Private;
 using ElvaRo.WinForms.Charting.Views;
-using ElvaRo.WinForms.Charting.Views.View2D;
 using ElvaRo.WinForms.Charting.Series3D;
 using SharpDX;
 

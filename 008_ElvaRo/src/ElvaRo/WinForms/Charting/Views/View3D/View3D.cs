@@ -8,7 +8,6 @@ using System.Windows.Forms;
 using System.Xml.XPath;
 using ElvaRo.WinForms.Charting.DataCursor;
 using ElvaRo.WinForms.Charting.Series3D;
-using ElvaRo.WinForms.Charting.Series;
 using SharpDX;
 
 namespace ElvaRo.WinForms.Charting.Views.View3D

@@ -6,9 +6,7 @@ using System.Runtime.Serialization;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
 using ElvaRo.RenderingDefinitions.Conv;
-using ElvaRo.Conv;
 using ElvaRo.WinForms.Charting.Titles;
-using ElvaRo.WinForms.Charting.Views.ViewPieSunburst;
 using System.ComponentModel;
 
 namespace ElvaRo.WinForms.Charting.Views.ViewPie3D

@@ -9,12 +9,8 @@ using ElvaRo.WinForms.Charting.SeriesPolar;
 using ElvaRo.WinForms.Charting.EventMarkers;
 using ElvaRo.WinForms.Charting.Views.ViewRound;
 using ElvaRo.WinForms.Charting.DataCursor;
-using ElvaRo.WinForms.Charting.PropertyTreeClasses;
-using ElvaRo.Serializing.ViewListReference;
-using ElvaRo.Serializing.Enums;
 using ElvaRo.RenderingDefinitions;
 
-using LcUtilNet.MathUtil;
 using Axis = ElvaRo.WinForms.Charting.Axes.AxisPolar;
 
 

@@ -1,7 +1,5 @@
 using System;
 using System.Runtime.Serialization;
-using System.Text.Json;
-using System.Text.Json.Serialization;
 
 using System.ComponentModel;
 
@@ -21,8 +19,6 @@ using ElvaRo.RenderingEngine;
 using System.Drawing.Drawing2D;
 
 
-using ElvaRo.DirectX;
-using ElvaRo.DirectX.Graphics2D;
 
 namespace ElvaRo.WinForms.Charting.Views.ViewRound
 {

@@ -3,7 +3,6 @@ using ElvaRo.RenderingEngine;
 using ElvaRo.WinForms.Charting.Annotations;
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.EventMarkers;
-using ElvaRo.WinForms.Charting.Legends;
 using ElvaRo.WinForms.Charting.SeriesPolar;
 using ElvaRo.WinForms.Charting.SeriesRound;
 using ElvaRo.WinForms.Charting.SeriesSmith;

@@ -9,7 +9,6 @@ using System.Runtime.Serialization;
 using System.Collections.Generic;
 using ElvaRo.WinForms.Charting;
 using ElvaRo.WinForms.Charting.Views.ViewXY;
-using ElvaRo.Rendering3D;
 using ElvaRo.WinForms.Charting.SeriesXY;
 
 namespace ElvaRo.WinForms.Charting.Views.ViewXY

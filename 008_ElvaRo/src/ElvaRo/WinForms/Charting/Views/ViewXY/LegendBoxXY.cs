@@ -3,19 +3,9 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.Runtime.Serialization;
-using ElvaRo.WinForms.Charting.LineStyling;
-using ElvaRo.WinForms.Charting.LineStyling.Enumerations;
 using ElvaRo.WinForms.Charting.Views;
 using ElvaRo.WinForms.Charting.Views.ViewXY;
-using ElvaRo.Charting;
-using ElvaRo.WinForms.Integration.dotNetCore.CoreCompatibility;
-using ElvaRo.WinForms.Charting.RenderTargetOptimization;
 using ElvaRo.WinForms.Charting.SeriesXY;
-using ElvaRo.WinForms.Charting.SeriesXY.CaptureProcessing;
-using ElvaRo.WinForms.Charting.SeriesXY.CaptureProcessing.Svg;
-using ElvaRo.WinForms.Charting.SeriesXY.ImageProcessing.SvgComponents;
-using ElvaRo.WinForms.Charting.SeriesXY.ImageProcessing.SvgComponents.PrimitiveComponents;
-using ElvaRo.WinForms.Shapes;
 
 namespace ElvaRo.WinForms.Charting.Views.ViewXY
 {

@@ -1,4 +1,3 @@
-using LightningChart;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
 using ElvaRo.WinForms.Charting.Axes;

@@ -1,16 +1,5 @@
-using ElvaRo.WinForms.Charting.AxesXY;
 using ElvaRo.WinForms.Charting.Collections;
-using ElvaRo.WinForms.Charting.ColorPalettes;
-using ElvaRo.WinForms.Charting.Cursors;
-using ElvaRo.WinForms.Charting.Interactivity;
-using ElvaRo.WinForms.Charting.LiteAxes;
-using ElvaRo.WinForms.Charting.Patterns;
 using ElvaRo.WinForms.Charting.SeriesXY;
-using ElvaRo.WinForms.Charting.Tools;
-using ElvaRo.WinForms.Charting.TMS;
-using ElvaRo.WinForms.Charting.UICustomization;
-using ElvaRo.WinForms.Charting.UIElements;
-using ElvaRo.WinForms.Charting.UIElementsXY;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -8,9 +8,7 @@ using System.Windows.Forms;
 using System.Windows.Forms.Design;
 
 using ElvaRo.WinForms.Charting.SeriesXY;
-using ElvaRo.WinForms.Charting.InstantCmd;
 using ElvaRo.WinForms.Charting.Axes;
-using ElvaRo.WinForms.Charting.Interaction;
 
 
 namespace ElvaRo.WinForms.Charting.Views.ViewXY

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 
-using CoordLib;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.Maps;

@@ -3,21 +3,14 @@ using ElvaRo.WinForms.Charting;
 using ElvaRo.WinForms.Charting.Annotations;
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.EventMarkers;
-using ElvaRo.WinForms.Charting.Legends;
 using ElvaRo.WinForms.Charting.Maps;
 using ElvaRo.WinForms.Charting.SeriesXY;
-using ElvaRo.WinForms.Charting.Tools;
 using ElvaRo.WinForms.Charting.Titles;
 using System.Collections;
 using System.Collections.Generic;
 using System.Drawing.Drawing2D;
 using System.Linq;
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.Transformation;
-using ElvaRo.WinForms.Charting.Dynamism;
-using ElvaRo.WinForms.Charting.ScrollableContent;
-using ElvaRo.WinForms.Charting.TextCustomization;
-using static ElvaRo.WinForms.Charting.Axes.AxisXYBase;
 
 namespace ElvaRo.WinForms.Charting.Views.ViewXY
 {

@@ -5,23 +5,14 @@ using System.Windows.Forms;
 using System.ComponentModel;
 using System.ComponentModel.Design;
 using System.Xml.Schema;
-using ElvaRo.WinForms.Charting.Interfaces;
-using ElvaRo.WinForms.Charting.Map;
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.WinForms.Charting.Clipping;
-using ElvaRo.WinForms.Charting.Series;
 using ElvaRo.WinForms.Charting.Axes;
-using ElvaRo.WinForms.Charting.SeriesCursor;
-using ElvaRo.WinForms.Charting.Entities;
 using ElvaRo.WinForms.Charting.Annotations;
-using ElvaRo.WinForms.ChartingDesign.Forms;
-using ElvaRo.WinForms.Charting.Views.ViewXY.AxisBreaking;
 using System.Collections;
 using System.Diagnostics.Eventing.Reader;
 using System.Security.Cryptography;
 using System.Media;
 using System.Net.Http.Headers;
-using ElvaRo.WinForms.Charting.ChartTools;
 
 namespace ElvaRo.WinForms.Charting.Views.ViewXY
 {

@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WinForms.Charting.Axes;
-using ElvaRo.WinForms.Charting.Series.LineSeries;
-using ElvaRo.WinForms.Charting.Series;
 using ElvaRo.WinForms.Charting.Maps;
 using System.Linq;
 

@@ -1,0 +1,16 @@
+// AfterRenderingEventArgs: joined from 018_ElvaRoWPFChartingMVVM/src/AfterRenderingEventArgs.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
+
+
+namespace ElvaRo.WinForms.Charting
+{
+    /// <summary>
+    /// Arguments for event raised after the <see cref="LightningChart"/> has been rendered.
+    /// </summary>
+    public class AfterRenderingEventArgs : ChartEventArgs
+    {
+        /// <summary>
+        /// Public field with no initializer; null until the raiser assigns it.
+        /// </summary>
+        public LightningChart Chart;
+    }
+}

@@ -1,0 +1,42 @@
+// SupplyCustomAngleStringEventArgs: joined from 018_ElvaRoWPFChartingMVVM/src/Axes/SupplyCustomAngleStringEventArgs.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
+
+
+namespace ElvaRo.WinForms.Charting.Axes
+{
+    /// <summary>
+    /// This event is fired, when getting new text data
+    /// </summary>
+    public class SupplyCustomAngleStringEventArgs : ChartEventArgs
+    {
+        #region Fields
+
+        /// <summary>
+        /// The angle
+        /// </summary>
+        public double Angle;
+
+        /// <summary>
+        /// The angle text
+        /// </summary>
+        public string AngleAsString;
+
+        /// <summary>
+        /// The label angle
+        /// </summary>
+        public double LabelAngle;
+        #endregion
+        /// <summary>
+        /// Both angles start as NaN and the text as empty. All three fields are public and
+        /// writable.
+        /// </summary>
+        public SupplyCustomAngleStringEventArgs()
+        {
+            Angle = double.NaN;
+            AngleAsString = "";
+            LabelAngle = double.NaN;
+        }
+
+
+
+    }
+}

@@ -1,0 +1,32 @@
+// CoordPostfix: joined from 018_ElvaRoWPFChartingMVVM/src/CoordPostfix.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
+using System.ComponentModel;
+
+namespace ElvaRo.WinForms.Charting
+{
+	/// <summary>
+	/// Coordinates for map, North, East, South, West
+	/// </summary>
+	public enum CoordPostfix
+	{
+		/// <summary>
+		/// North.
+		/// </summary>
+		[DescriptionAttribute("North.")]
+		N = 0,
+		/// <summary>
+		/// East.
+		/// </summary>
+		[DescriptionAttribute("East.")]
+		E = 1,
+		/// <summary>
+		/// South.
+		/// </summary>
+		[DescriptionAttribute("South.")]
+		S = 2,
+		/// <summary>
+		/// West.
+		/// </summary>
+		[DescriptionAttribute("West.")]
+		W = 3
+	}
+}

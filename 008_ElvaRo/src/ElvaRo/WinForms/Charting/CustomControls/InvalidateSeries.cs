@@ -1,0 +1,33 @@
+// InvalidateSeries: joined from 018_ElvaRoWPFChartingMVVM/src/CustomControls/LegendBox_Enums.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
+
+
+namespace ElvaRo.WinForms.Charting.CustomControls
+{
+    /// <summary>
+    /// Invalidated series type.
+    /// </summary>
+    public enum InvalidateSeries
+    {
+        /// <summary>
+        /// Implicit numbering from 0; AllSeries is last, so adding a series kind before it shifts
+        /// its value.
+        /// </summary>
+        PointlineSeries,
+        AreaSeries,
+        HighlowSeries,
+        FreeformPointlineSeries,
+        ChartEventMarker,
+        LineCollections,
+        SampleDataBlockSeries,
+        SampleDataSeries,
+        DigitallineSeries,
+        StockSeries,
+        BarSeries,
+        IntensityGridSeries,
+        IntensityMeshSeries,
+        PolygonSeries,
+        LiteFreeFormLineSeries,
+        LiteLineSeries,
+        AllSeries
+    }
+}

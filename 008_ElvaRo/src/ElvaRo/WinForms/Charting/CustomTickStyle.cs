@@ -1,0 +1,31 @@
+// CustomTickStyle: joined from 018_ElvaRoWPFChartingMVVM/src/CustomTickStyle.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
+using System.ComponentModel;
+using System.Windows.Resources;
+using System.Windows;
+
+namespace ElvaRo.WinForms.Charting
+{
+    /// <summary>
+    /// Tick style.
+    /// </summary>
+    public enum CustomTickStyle
+    {
+        /// <summary>
+        /// Tick and grid line.
+        /// </summary>
+        [Description("Tick and grid line.")]
+        TickAndGrid,
+
+        /// <summary>
+        /// Tick only.
+        /// </summary>
+        [Description("Tick only.")]
+        Tick,
+
+        /// <summary>
+        /// Grid line only.
+        /// </summary>
+        [Description("Grid line only.")]
+        Grid,
+    }
+}

@@ -1,0 +1,13 @@
+// HighlightedStateEventHandler: joined from 018_ElvaRoWPFChartingMVVM/src/HighlightedState.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
+using System.ComponentModel;
+using System;
+
+namespace ElvaRo.WinForms.Charting
+{
+    /// <summary>
+    /// Delegate for item highlighted state changed event.
+    /// </summary>
+    /// <param name="sender">Event sender object.</param>
+    /// <param name="e">Event data.</param>
+    public delegate void HighlightedStateEventHandler(object sender, HighlightedStateEventArgs e);
+}

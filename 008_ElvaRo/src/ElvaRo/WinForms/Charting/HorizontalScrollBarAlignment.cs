@@ -1,0 +1,34 @@
+// HorizontalScrollBarAlignment: joined from 018_ElvaRoWPFChartingMVVM/src/HorizontalScrollBarAlignment.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
+using System.ComponentModel;
+using System.Windows;
+
+namespace ElvaRo.WinForms.Charting
+{
+    /// <summary>
+    /// Horizontal scroll bar alignment.
+    /// </summary>
+    [Description("Horizontal scroll bar alignment.")]
+    public enum HorizontalScrollBarAlignment
+    {
+        /// <summary>
+        /// No alignment.
+        /// </summary>
+        [Description("No alignment.")]
+        None,
+        /// <summary>
+        /// Scrollbar is horizontally aligned below the graph area.
+        /// </summary>
+        [Description("Scrollbar is horizontally aligned below the graph area.")]
+        BelowGraph,
+        /// <summary>
+        /// Scrollbar is horizontally aligned to the center of the graph area.
+        /// </summary>
+        [Description("Scrollbar is horizontally aligned to the center of the graph area.")]
+        GraphCenter,
+        /// <summary>
+        /// Scrollbar is horizontally aligned above the graph area.
+        /// </summary>
+        [Description("Scrollbar is horizontally aligned above the graph area.")]
+        AboveGraph,
+    }
+}

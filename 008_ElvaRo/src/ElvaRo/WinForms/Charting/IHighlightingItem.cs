@@ -1,0 +1,37 @@
+// IHighlightingItem: joined from 018_ElvaRoWPFChartingMVVM/src/IHighlightingItem.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
+using System.ComponentModel;
+
+namespace ElvaRo.WinForms.Charting
+{
+    /// <summary>
+    /// Highlighting item that reports to user when highlight on/off.
+    /// </summary>
+    public interface IHighlightingItem
+    {
+        /// <summary>
+        /// User sets item highlighting to on.
+        /// </summary>
+        void SetHighlight();
+
+        /// <summary>
+        /// User sets item highlighting to off.
+        /// </summary>
+        void RemoveHighlight();
+
+        /// <summary>
+        /// Return true if item is highlighted.
+        /// </summary>
+        bool IsHighlighted();
+
+        /// <summary>
+        /// Highlight behavior (None, Light, Blink...).
+        /// </summary>
+        Highlight Highlight { get; set; }
+
+        /// <summary>
+        /// Item highlighted state is changed.
+        /// </summary>
+        [Description("Item highlighted state is changed.")]
+        event HighlightedStateEventHandler HighlightedStateChanged;
+    }
+}

@@ -1,0 +1,20 @@
+// ImageLayerRenderingOrder: joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/LCEnums.cs (the 017_ElvaRo flavour's copy); 008 and 011 hold none.
+using System;
+
+namespace ElvaRo.WinForms.Charting
+{
+    /// <summary>
+    /// Image layer rendering order.
+    /// </summary>
+    public enum ImageLayerRenderingOrder
+    {
+        /// <summary>
+        /// Render behind axis grid.
+        /// </summary>
+        BeforeAxisGrid = 0,
+        /// <summary>
+        /// Render after axis grid, over the series.
+        /// </summary>
+        AfterAxisGrid = 1
+    }
+}

@@ -1,0 +1,316 @@
+// CityOptions: joined from 018_ElvaRoWPFChartingMVVM/src/Maps/T.CWAttachment.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
+using ElvaRo.RenderingDefinitions;
+using ElvaRo.WPF;
+using ElvaRo.WinForms.Charting;
+using ElvaRo;
+using System.ComponentModel;
+using System.IO;
+using System.Runtime.InteropServices;
+using System.Runtime.Serialization;
+using System.Windows.Controls;
+using System.Windows.Media;
+using System.Windows;
+using System;
+
+namespace ElvaRo.WinForms.Charting.Maps
+{
+	[Serializable]
+	[Description( "CityOptions." )]
+	public class CityOptions : ChartNode
+	{
+		#region Clear memory
+
+		void ClearPopulationCategoryList()
+		{
+			if( m_listPopulationCategories != null )
+			{
+				foreach( PopulationCategory pc in m_listPopulationCategories )
+				{
+					if( pc != null ) pc.Dispose();
+				}
+				m_listPopulationCategories.Clear();
+			}
+		}
+		protected override void Dispose( bool disposing )
+		{
+			if( disposing )
+			{
+				// Each category is disposed before the list is cleared, because the collection
+				// owns its categories.
+				if( m_listPopulationCategories != null ) ClearPopulationCategoryList();
+			}
+
+			base.Dispose( disposing );
+		}
+
+		#endregion
+		#region Member fields
+
+		internal CityType m_cityType = CityType.Off;
+		internal PopulationCategoryCollection m_listPopulationCategories = null;
+		internal uint m_uiMajorCityPopulation = 1000000;
+
+		#endregion
+
+		#region Constructors
+
+		public CityOptions()
+			: base()
+		{
+			construct();
+		}
+
+		public CityOptions( Map mapData )
+			: base( mapData )
+		{
+			construct();
+		}
+
+		private void construct()
+		{
+			PopulationCategories = new PopulationCategoryCollection();
+		}
+
+		#endregion
+		#region Methods
+
+		/// <summary>
+		/// Returns a string describing this object.
+		/// </summary>
+		/// <returns>Object description as a string.</returns>
+		public override string ToString()
+		{
+			return "";
+		}
+
+
+		/// <summary>
+		/// Propagates node owner to all child nodes.
+		/// </summary>
+		/// <param name="owner">New node owner</param>
+		/// <returns>True if modified anything</returns>
+		internal override bool NodeSetOwner( IChartNodeInt owner )
+		{
+			bool mod = base.NodeSetOwner( owner );
+
+			int pc = ( m_listPopulationCategories != null ? m_listPopulationCategories.Count : 0 );
+			for( int i = 0; i < pc; i++ )
+			{
+				if( m_listPopulationCategories[i] != null )
+				{
+					mod |= m_listPopulationCategories[i].NodeSetOwner( this );
+				}
+			}
+			return mod;
+		}
+
+		#endregion
+		/// <summary>
+		/// Creates default population categories.
+		/// </summary>
+		/// <returns></returns>
+		public static PopulationCategoryCollection CreateDefaultPopulationCategories()
+		{
+			PopulationCategoryCollection cpc = new PopulationCategoryCollection();
+
+			FontProperty[] fp = new FontProperty[]{
+												new FontProperty(T.L(43158), 8, true, false),
+												new FontProperty(T.L(43158), 8, true, false),
+												new FontProperty(T.L(43158), 9, true, false),
+												new FontProperty(T.L(43158), 10, true, false),
+												new FontProperty(T.L(43158), 11, true, false),
+												new FontProperty(T.L(43158), 12, true, false)
+												};
+
+			Color white = Colors.White;
+			Color cyan = Colors.Cyan;
+			Color green = Colors.Green;
+			Color lime = Colors.Lime;
+			Color skyBlue = Colors.SkyBlue;
+			Color red = Colors.Red;
+
+			PointShapeStyle[] pss = new PointShapeStyle[]{
+												new PointShapeStyle(null, Shape.Rectangle, 
+															Color.FromArgb(200, white.R, white.G, white.B), Colors.Black, 
+															Colors.Black, Color.FromArgb(128, white.R, white.G, white.B),
+															3, 3, 0, 45, 1, GradientFillPoint.Edge, Direction.None, null),
+												new PointShapeStyle(null, Shape.Rectangle, 
+															Color.FromArgb(200, cyan.R, cyan.G, cyan.B), Colors.Black, 
+															Colors.Black, Color.FromArgb(128, white.R, white.G, white.B),
+															5, 5, 0, 45, 1, GradientFillPoint.Edge, Direction.None, null),
+												new PointShapeStyle(null, Shape.Rectangle, 
+															Color.FromArgb(200, green.R, green.G, green.B), Colors.Black, 
+															Colors.Green, Color.FromArgb(128, white.R, white.G, white.B),
+															5, 5, 0, 45, 1, GradientFillPoint.Edge, Direction.None, null),
+												new PointShapeStyle(null, Shape.Rectangle, 
+															Color.FromArgb(200, lime.R, lime.G, lime.B), Colors.Black, 
+															Colors.Blue, Color.FromArgb(128, white.R, white.G, white.B),
+															7, 7, 0, 0, 1, GradientFillPoint.Edge, Direction.None, null),
+												new PointShapeStyle(null, Shape.Rectangle, 
+															Color.FromArgb(200, red.R, red.G, red.B), Colors.Black, 
+															Colors.Orange, Color.FromArgb(128, white.R, white.G, white.B),
+															9, 9, 0, 0, 1, GradientFillPoint.Edge, Direction.None, null),
+												new PointShapeStyle(null, Shape.Rectangle, 
+															Color.FromArgb(200, skyBlue.R, skyBlue.G, skyBlue.B), Colors.Black, 
+															Colors.Red, Color.FromArgb(128, white.R, white.G, white.B),
+															11, 11, 0, 0, 1, GradientFillPoint.Edge, Direction.None, null),
+												};
+			uint[] p = new uint[]{ 0, 10000, 100000, 500000, 1000000, 10000000 };
+
+			for( int i = 0; i < 6; i++ )
+			{
+				PopulationCategory pc = new PopulationCategory( null, p[i] );
+				pc.m_cityTitle.FromRaw( fp[i] );
+				// The default point style made by the category is disposed before the shared
+				// default style replaces it.
+				if( pc.m_pointStyle != null ) pc.m_pointStyle.Dispose();
+				pc.SetCurrentValue( PopulationCategory.PointStyleProperty, pss[i] );
+				cpc.Add( pc );
+			}
+
+			return cpc;
+		}
+
+		/// <summary>
+		/// Swapping collections detaches the old one from these options and removes its children,
+		/// then attaches the new one and reparents its categories. Nothing happens when the same
+		/// instance is assigned again.
+		/// </summary>
+		internal static void OnPopulationCategoryProp( DependencyObject d, DependencyPropertyChangedEventArgs e )
+		{
+			CityOptions cityOpts = d as CityOptions;
+			PopulationCategoryCollection pcColNew = e.NewValue as PopulationCategoryCollection;
+			PopulationCategoryCollection pcColOld = e.OldValue as PopulationCategoryCollection;
+
+			if( pcColOld != pcColNew )
+			{
+				cityOpts.m_listPopulationCategories = pcColNew;
+
+				if( pcColOld != null )
+				{
+					pcColOld.m_cityOptions.Target = null;
+					pcColOld.RemoveAllChildren();
+				}
+				if( pcColNew != null )
+				{
+					pcColNew.m_cityOptions.Target = cityOpts;
+					pcColNew.AddToPopulationCategoryList();
+					foreach( PopulationCategory pc in pcColNew ) pc.NodeSetOwner( cityOpts );
+				}
+				cityOpts.CityOptPropChangedNodeChanged( 0, null );
+			}
+		}
+
+		/// <summary>
+		/// Compares the incoming value with the cached field, so re-setting the same threshold
+		/// triggers no refresh.
+		/// </summary>
+		internal static void OnPropMajorCity( DependencyObject d, DependencyPropertyChangedEventArgs e )
+		{
+			CityOptions cityOpts = (CityOptions)d;
+			uint old = (uint)e.NewValue;
+			if( cityOpts.m_uiMajorCityPopulation == old ) return;
+
+			cityOpts.m_uiMajorCityPopulation = old;
+			cityOpts.CityOptPropChangedNodeChanged( 16384, null );
+		}
+
+		internal static void OnPropShowCities( DependencyObject d, DependencyPropertyChangedEventArgs e )
+		{
+			CityOptions cityOpts = (CityOptions)d;
+			CityType old = (CityType)e.NewValue;
+			if( cityOpts.m_cityType == old ) return;
+
+			cityOpts.m_cityType = old;
+			cityOpts.CityOptPropChangedNodeChanged( 16384, null );
+		}
+
+		#region Dependency Property definitions.
+
+		/// <summary>
+		/// Identifies the <see cref="PopulationCategories"/> dependency property.
+		/// </summary>
+		public static readonly DependencyProperty PopulationCategoriesProperty =
+			DependencyProperty.Register( T.L(43143),
+			typeof( PopulationCategoryCollection ), typeof( CityOptions ),
+			new PropertyMetadata( null, new PropertyChangedCallback( OnPopulationCategoryProp ) ) );
+
+
+		/// <summary>
+		/// Gets or sets population categories. This is a dependency property.
+		/// </summary>
+		[Description( "Gets or sets population categories. This is a dependency property." )]
+		public PopulationCategoryCollection PopulationCategories
+		{
+			get { return GetValue( PopulationCategoriesProperty ) as PopulationCategoryCollection; }
+			set { SetValue( PopulationCategoriesProperty, value ); }
+		}
+
+
+		/// <summary>
+		/// Identifies the <see cref="MajorCityPopulation"/> dependency property.
+		/// </summary>
+		public static readonly DependencyProperty MajorCityPopulationProperty =
+			DependencyProperty.Register( T.L(43196),
+			typeof( uint ), typeof( CityOptions ),
+			new PropertyMetadata( (uint)1000000, new PropertyChangedCallback( OnPropMajorCity ) ) );
+
+
+		/// <summary>
+		/// Gets or sets major city population. City is considered major if its population is
+		/// same or exceeds this value. This is a dependency property.
+		/// </summary>
+		[Description( "Gets or sets major city population. City is considered major if its population is same or exceeds this value. This is a dependency property." )]
+		[DefaultValue( 1000000u )]
+		public uint MajorCityPopulation
+		{
+			get { return (uint)GetValue( MajorCityPopulationProperty ); }
+			set { SetValue( MajorCityPopulationProperty, value ); }
+		}
+
+
+		/// <summary>
+		/// Identifies the <see cref="ShowCities"/> dependency property.
+		/// </summary>
+		public static readonly DependencyProperty ShowCitiesProperty =
+			DependencyProperty.Register( T.L(43176),
+			typeof( CityType ), typeof( CityOptions ),
+			new PropertyMetadata( CityType.Off, new PropertyChangedCallback( OnPropShowCities ) ) );
+
+
+		/// <summary>
+		/// Gets or sets show cities. This is a dependency property.
+		/// </summary>
+		[Description( "Gets or sets show cities. This is a dependency property." )]
+		[DefaultValue( CityType.Off )]
+		public CityType ShowCities
+		{
+			get { return (CityType)GetValue( ShowCitiesProperty ); }
+			set { SetValue( ShowCitiesProperty, value ); }
+		}
+
+		#endregion
+		#region Type Enumerations
+
+		/// <summary>
+		/// Cities type.
+		/// </summary>
+		[Description( "Cities type." )]
+		public enum CityType
+		{
+			Off,
+			Major,
+			All
+		};
+	#endregion
+
+		/// <summary>
+		/// Creates a new instance of the Freezable derived class. (Overrides Freezable.CreateInstanceCore.)
+		/// </summary>
+		/// <returns>The new instance.</returns>
+		protected override Freezable CreateInstanceCore()
+		{
+			return new CityOptions();
+		}
+	}
+}

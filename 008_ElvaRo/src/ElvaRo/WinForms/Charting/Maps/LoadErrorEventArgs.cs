@@ -1,0 +1,23 @@
+// LoadErrorEventArgs: joined from 018_ElvaRoWPFChartingMVVM/src/Maps/T.CWAttachment.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
+using ElvaRo.RenderingDefinitions;
+using ElvaRo.WPF;
+using ElvaRo.WinForms.Charting;
+using ElvaRo;
+using System.ComponentModel;
+using System.IO;
+using System.Runtime.InteropServices;
+using System.Runtime.Serialization;
+using System.Windows.Controls;
+using System.Windows.Media;
+using System.Windows;
+using System;
+
+namespace ElvaRo.WinForms.Charting.Maps
+{
+	public class LoadErrorEventArgs : ChartEventArgs
+	{
+		public string ShortError = "";
+		public string Description = "";
+		public string MapName = "";
+	}
+}

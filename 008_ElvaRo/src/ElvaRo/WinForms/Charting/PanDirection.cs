@@ -1,0 +1,42 @@
+// PanDirection: joined from 018_ElvaRoWPFChartingMVVM/src/Enums.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
+using DrawingColor = System.Drawing.Color;
+using ElvaRo.WinForms.Charting.Annotations;
+using ElvaRo.WinForms.Charting.Axes;
+using Microsoft.Win32;
+using PointF = System.Windows.Point;
+using RectangleF = System.Windows.Rect;
+using SizeF = System.Windows.Size;
+using System.ComponentModel;
+using System.Linq;
+using System.Reflection;
+using System.Resources;
+using System.Runtime.InteropServices;
+using System;
+
+namespace ElvaRo.WinForms.Charting
+{
+    /// <summary>
+    /// Pan direction.
+    /// </summary>
+    [Description("Pan direction.")]
+    public enum PanDirection
+    {
+        /// <summary>
+        /// Horizontal pan only.
+        /// </summary>
+        [Description("Horizontal pan only.")]
+        Horizontal,
+
+        /// <summary>
+        /// Vertical pan only.
+        /// </summary>
+        [Description("Vertical pan only.")]
+        Vertical,
+
+        /// <summary>
+        /// Pan in horizontal and vertical direction.
+        /// </summary>
+        [Description("Pan in horizontal and vertical direction.")]
+        Both
+    }
+}

@@ -1,0 +1,36 @@
+// PlaneYAxis3D: joined from 018_ElvaRoWPFChartingMVVM/src/Enums.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
+using DrawingColor = System.Drawing.Color;
+using ElvaRo.WinForms.Charting.Annotations;
+using ElvaRo.WinForms.Charting.Axes;
+using Microsoft.Win32;
+using PointF = System.Windows.Point;
+using RectangleF = System.Windows.Rect;
+using SizeF = System.Windows.Size;
+using System.ComponentModel;
+using System.Linq;
+using System.Reflection;
+using System.Resources;
+using System.Runtime.InteropServices;
+using System;
+
+namespace ElvaRo.WinForms.Charting
+{
+    /// <summary>
+    /// 3D plane orientation for Y-axis.
+    /// </summary>
+    [Description("3D plane orientation for Y-axis.")]
+    public enum PlaneYAxis3D
+    {
+        /// <summary>
+        /// Plane in X - Y direction.
+        /// </summary>
+        [Description("Plane in X - Y direction.")]
+        XY,
+
+        /// <summary>
+        /// Plane in Y - Z direction.
+        /// </summary>
+        [Description("Plane in Y - Z direction.")]
+        YZ
+    }
+}

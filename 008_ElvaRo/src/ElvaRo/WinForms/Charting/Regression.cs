@@ -1,0 +1,42 @@
+// Regression: joined from 018_ElvaRoWPFChartingMVVM/src/Enums.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
+using DrawingColor = System.Drawing.Color;
+using ElvaRo.WinForms.Charting.Annotations;
+using ElvaRo.WinForms.Charting.Axes;
+using Microsoft.Win32;
+using PointF = System.Windows.Point;
+using RectangleF = System.Windows.Rect;
+using SizeF = System.Windows.Size;
+using System.ComponentModel;
+using System.Linq;
+using System.Reflection;
+using System.Resources;
+using System.Runtime.InteropServices;
+using System;
+
+namespace ElvaRo.WinForms.Charting
+{
+    /// <summary>
+    /// Regression type.
+    /// </summary>
+    [Description("Regression type.")]
+    public enum Regression
+    {
+        /// <summary>
+        /// No regression.
+        /// </summary>
+        [Description("No regression.")]
+        None,
+
+        /// <summary>
+        /// Line fit.
+        /// </summary>
+        [Description("Line fit.")]
+        LineFit,
+
+        /// <summary>
+        /// Polynomial fit.
+        /// </summary>
+        [Description("Polynomial fit.")]
+        PolynomialFit
+    }
+}

@@ -1,0 +1,36 @@
+// ScaleMultipleFlags: joined from 018_ElvaRoWPFChartingMVVM/src/Enums.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
+using DrawingColor = System.Drawing.Color;
+using ElvaRo.WinForms.Charting.Annotations;
+using ElvaRo.WinForms.Charting.Axes;
+using Microsoft.Win32;
+using PointF = System.Windows.Point;
+using RectangleF = System.Windows.Rect;
+using SizeF = System.Windows.Size;
+using System.ComponentModel;
+using System.Linq;
+using System.Reflection;
+using System.Resources;
+using System.Runtime.InteropServices;
+using System;
+
+namespace ElvaRo.WinForms.Charting
+{
+    /// <summary>
+    /// Scale multiple flags.
+    /// </summary>
+    [Description("Scale multiple flags.")]
+    public enum ScaleMultipleFlags
+    {
+        /// <summary>
+        /// Allow values that are 2-based, like 2, 0.2, 0.02...
+        /// </summary>
+        [Description("Allow values that are 2-based, like 2, 0.2, 0.02...")]
+        Allow2 = 1,
+
+        /// <summary>
+        /// Allow values that are 5-based, like 5, 0.5, 0.05...
+        /// </summary>
+        [Description("Allow values that are 5-based, like 5, 0.5, 0.05...")]
+        Allow5 = 2
+    }
+}

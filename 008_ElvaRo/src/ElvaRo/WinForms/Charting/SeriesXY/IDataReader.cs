@@ -1,0 +1,20 @@
+// IDataReader: joined from 018_ElvaRoWPFChartingMVVM/src/SeriesXY/RenderingDefinitions.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
+using ElvaRo.WinForms.Charting.Annotations;
+using ElvaRo.WinForms.Charting.SeriesXY;
+using ElvaRo.WinForms.Charting.Views;
+using System.ComponentModel;
+using System.Linq;
+
+namespace ElvaRo.WinForms.Charting.SeriesXY
+{
+    interface IDataReader
+    {
+        /// <summary>
+        /// Index i is taken to run from 0 to getPointCount() - 1; getX and getY are read as a pair
+        /// for the same i.
+        /// </summary>
+        double getX(int i);
+        double getY(int i);
+        int getPointCount();
+    }
+}

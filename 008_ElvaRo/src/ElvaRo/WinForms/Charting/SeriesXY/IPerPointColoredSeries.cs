@@ -1,0 +1,18 @@
+// IPerPointColoredSeries: joined from 018_ElvaRoWPFChartingMVVM/src/SeriesXY/RenderingDefinitions.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
+using ElvaRo.WinForms.Charting.Annotations;
+using ElvaRo.WinForms.Charting.SeriesXY;
+using ElvaRo.WinForms.Charting.Views;
+using System.ComponentModel;
+using System.Linq;
+
+namespace ElvaRo.WinForms.Charting.SeriesXY
+{
+    /// <summary>
+    /// Only has a getter, so callers read the coloring target but cannot change it through this
+    /// interface.
+    /// </summary>
+    interface IPerPointColoredSeries
+    {
+        PointColoringTarget PointColoringTaget { get;  }
+    }
+}

@@ -1,0 +1,13 @@
+// OldDataDroppedBarSeriesEventArgs: joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/SeriesXY/OldDataDroppedBarSeriesEventArgs.cs (the 017_ElvaRo flavour's copy); 008 and 011 hold none.
+
+
+namespace ElvaRo.WinForms.Charting.SeriesXY
+{
+/// <summary>
+/// Old-data-dropped arguments for a BarSeries.
+/// </summary>
+public class OldDataDroppedBarSeriesEventArgs : OldDataDroppedEventArgs
+{
+	public BarSeries Series;
+}
+}

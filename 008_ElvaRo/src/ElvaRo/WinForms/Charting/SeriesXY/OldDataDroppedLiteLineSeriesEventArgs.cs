@@ -1,0 +1,13 @@
+// OldDataDroppedLiteLineSeriesEventArgs: joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/SeriesXY/OldDataDroppedLiteLineSeriesEventArgs.cs (the 017_ElvaRo flavour's copy); 008 and 011 hold none.
+
+
+namespace ElvaRo.WinForms.Charting.SeriesXY
+{
+/// <summary>
+/// Old-data-dropped arguments for a LiteLineSeries.
+/// </summary>
+public class OldDataDroppedLiteLineSeriesEventArgs : OldDataDroppedEventArgs
+{
+	public LiteLineSeries Series;
+}
+}

@@ -1,0 +1,13 @@
+// OldDataDroppedPointLineSeriesEventArgs: joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/SeriesXY/OldDataDroppedPointLineSeriesEventArgs.cs (the 017_ElvaRo flavour's copy); 008 and 011 hold none.
+
+
+namespace ElvaRo.WinForms.Charting.SeriesXY
+{
+/// <summary>
+/// Old-data-dropped arguments for a PointLineSeries.
+/// </summary>
+public class OldDataDroppedPointLineSeriesEventArgs : OldDataDroppedEventArgs
+{
+	public PointLineSeries Series;
+}
+}

@@ -1,0 +1,13 @@
+// OldDataDroppedSampleDataBlockSeriesEventArgs: joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/SeriesXY/OldDataDroppedSampleDataBlockSeriesEventArgs.cs (the 017_ElvaRo flavour's copy); 008 and 011 hold none.
+
+
+namespace ElvaRo.WinForms.Charting.SeriesXY
+{
+/// <summary>
+/// Old-data-dropped arguments for a SampleDataBlockSeries.
+/// </summary>
+public class OldDataDroppedSampleDataBlockSeriesEventArgs : OldDataDroppedEventArgs
+{
+	public SampleDataBlockSeries Series;
+}
+}

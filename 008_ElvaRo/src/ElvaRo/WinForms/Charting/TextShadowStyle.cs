@@ -1,0 +1,22 @@
+// TextShadowStyle: joined from 018_ElvaRoWPFChartingMVVM/src/Enums.2.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
+using System;
+
+namespace ElvaRo.WinForms.Charting
+{
+    /// <summary>
+    /// Text shadow style.
+    /// </summary>
+    [Description("Text shadow style.")]
+    public enum TextShadowStyle : int
+    {
+        [Description("No shadow.")]
+        Off = 0,
+        [Description("Drop shadow with offset control.")]
+        DropShadow = 1,
+        [Description("High-contrast shading all around the text.")]
+        HighContrast = 2
+    }
+}

@@ -1,0 +1,14 @@
+// CheckBoxStateChangedEventArgs: joined from 018_ElvaRoWPFChartingMVVM/src/Views/CheckBoxStateChangedEventArgs.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
+
+
+namespace ElvaRo.WinForms.Charting.Views
+{
+    /// <summary>
+    /// Plain public fields filled by the code raising the event; nothing validates them.
+    /// </summary>
+    public class CheckBoxStateChangedEventArgs : ChartEventArgs
+    {
+        public bool IsChecked;
+        public UserInteractiveObject Series;
+    }
+}

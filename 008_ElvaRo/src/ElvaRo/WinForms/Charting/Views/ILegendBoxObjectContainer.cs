@@ -1,0 +1,17 @@
+// ILegendBoxObjectContainer: joined from 018_ElvaRoWPFChartingMVVM/src/Views/ILegendBoxObjectContainer.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
+using ElvaRo.WinForms.Charting.Annotations;
+using ElvaRo.WinForms.Charting.SeriesXY;
+
+namespace ElvaRo.WinForms.Charting.Views
+{
+    /// <summary>
+    /// Interface for LegendBox Boxes.
+    /// </summary>
+    interface ILegendBoxObjectContainer
+    {
+        /// <summary>
+        /// Each container supplies the LegendBoxObject that represents it in the legend box.
+        /// </summary>
+        LegendBoxObject getLegendBoxObject();
+    }
+}

@@ -1,0 +1,150 @@
+// ThinBorder: joined from 018_ElvaRoWPFChartingMVVM/src/Views/ThinBorder.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
+using ElvaRo.WinForms.Charting.TypeConverters;
+using Media = System.Windows.Media;
+using System.ComponentModel;
+using System.Runtime.Serialization;
+using System.Windows;
+using System;
+
+namespace ElvaRo.WinForms.Charting.Views
+{
+	[Serializable]
+	[TypeConverter( typeof( GeneralTypeConverter ) )]
+	[Description( "Border rendered around graph area." )]
+	public class ThinBorder : ChartNode
+	{
+		internal Media.Color m_ColorUI;
+		
+
+
+		#region Dependency Properties
+		public static readonly DependencyProperty ColorProperty = DependencyProperty.Register( @"Color", typeof( Media.Color ), typeof( ThinBorder ), 
+			new PropertyMetadata( DefaultColors.amytl, new PropertyChangedCallback( OnColorChanged ) ) );
+
+		
+
+		// OnPropertyChanged notifications
+		internal static void OnColorChanged(DependencyObject d, DependencyPropertyChangedEventArgs e )
+		{
+			Media.Color NewValue = (Media.Color)e.NewValue;
+			ThinBorder This = (ThinBorder)d;
+			// Returns early when the colour is unchanged so that no render colour is rebuilt and
+			// no update is requested.
+			if ( This.m_ColorUI == NewValue )
+				return;
+
+			// Keeps m_ColorUI and the render colour anaba in step; both must change together.
+			ChartTools.amypp( ref This.m_ColorUI, NewValue, ref This.anaba );
+            
+			This.amxoy( 0, null );
+		}
+
+		// Properties
+		[Category( "Chart" )]
+		[Description( "Gets or sets Color Values View. This is a dependency property." )]
+		public Media.Color Color
+		{
+			get
+			{
+				return (Media.Color)GetValue( ColorProperty );
+			}
+
+			set
+			{
+				SetValue( ColorProperty, value );
+			}
+
+		}
+		#endregion
+
+
+		internal virtual bool anglv()
+		{
+			return false;
+		}
+
+		/// <summary>
+		/// Reports the cached m_Visible field rather than reading the dependency property.
+		/// </summary>
+		internal virtual bool anglw()
+		{
+			return m_Visible;
+		}
+
+
+		#region Dependency Properties
+		public static readonly DependencyProperty VisibleProperty = DependencyProperty.Register( @"Visible", typeof( bool ), typeof( ThinBorder ), 
+			new PropertyMetadata( true, new PropertyChangedCallback( OnVisibleChanged ) ) );
+
+		/// <summary>
+		/// Cached copy of VisibleProperty read by anglw; it is written only by the constructor and
+		/// the change callback.
+		/// </summary>
+		internal bool m_Visible = true;
+
+		// OnPropertyChanged notifications
+		internal static void OnVisibleChanged(DependencyObject d, DependencyPropertyChangedEventArgs e )
+		{
+			bool NewValue = (bool)e.NewValue;
+			ThinBorder This = (ThinBorder)d;
+			// Skips the update when the value already matches the cached field.
+			if ( This.m_Visible == NewValue )
+				return;
+
+			This.m_Visible = NewValue;
+			This.amxoy( 0, null );
+		}
+
+		// Properties
+		[Category( "Chart" )]
+		[Description( "Gets or sets Visible Values View. This is a dependency property." )]
+		public bool Visible
+		{
+			get
+			{
+				return (bool)GetValue( VisibleProperty );
+			}
+
+			set
+			{
+				SetValue( VisibleProperty, value );
+			}
+
+		}
+		#endregion
+
+
+		[NonSerialized]
+		internal ElvaRo.RenderingDefinitions.ColorRD anaba = tasnc.amwga( DefaultColors.amytl );
+
+
+		public ThinBorder()
+			: this( null, true )
+		{
+		}
+
+		/// <summary>
+		/// The Visible argument sets only the cached field, not the dependency property, so the
+		/// Visible getter still returns the registered default of true.
+		/// </summary>
+		public ThinBorder( IChartNode Owner, bool Visible = true )
+			: base( Owner )
+		{
+			m_Visible = Visible;
+			ChartTools.amypp( ref m_ColorUI, DefaultColors.amytl, ref anaba );
+		}
+
+		[OnDeserialized]
+		void OnDeserialized( StreamingContext context )
+		{
+			// Rebuilds the non-serialized render colour from the serialized UI colour, since anaba
+			// is skipped by serialization and would otherwise keep its field-initializer default.
+			anaba = tasnc.amwga( m_ColorUI );
+		}
+
+		public override string ToString()
+		{
+			return tastd.anfys( 84895 );
+		}
+	}
+}

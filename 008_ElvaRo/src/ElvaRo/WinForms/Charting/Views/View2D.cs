@@ -1,0 +1,310 @@
+// View2D: joined from 018_ElvaRoWPFChartingMVVM/src/Views/View2D.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
+using Drawing = System.Drawing;
+using ElvaRo.WinForms.Charting.TypeConverters;
+using Media = System.Windows.Media;
+using SWF = System.Windows.Forms;
+using System.ComponentModel;
+using System.Windows.Interop;
+using System.Windows;
+using System;
+
+namespace ElvaRo.WinForms.Charting.Views
+{
+	[Serializable]
+	[TypeConverter( typeof( GeneralTypeConverter ) )]
+	[Description( "XY graph view. Allows super-fast data visualization in XY graph." )]
+	public abstract class View2D : ViewBase
+	{
+		#region Dependency Properties
+		public static readonly DependencyProperty GraphBackgroundProperty = DependencyProperty.Register( @"GraphBackground", typeof( Fill ), typeof( View2D ), 
+			new PropertyMetadata( null, new PropertyChangedCallback( OnGraphBackgroundChanged ) ) );
+
+		internal Fill m_fillGraph = null;
+
+		// OnPropertyChanged notifications
+		internal static void OnGraphBackgroundChanged(DependencyObject d, DependencyPropertyChangedEventArgs e )
+		{
+			View2D This = (View2D)d;
+			Fill NewValue = (Fill)e.NewValue;
+
+			if ( This.m_fillGraph == NewValue )
+				return;
+
+			This.SetGraphBackground( NewValue );
+
+			This.amxoy( 0, null );
+		}
+
+		// Properties
+		[Category( "Chart" )]
+		[Description( "Gets or sets graph background fill. This is a dependency property." )]
+		public Fill GraphBackground
+		{
+			get
+			{
+				return (Fill)GetValue( GraphBackgroundProperty );
+			}
+
+			set
+			{
+				SetValue( GraphBackgroundProperty, value );
+			}
+
+		}
+		#endregion
+
+
+		protected override void ClonePrivates( Freezable sourceFreezable )
+		{
+			base.ClonePrivates( sourceFreezable );
+		}
+
+
+		public enum ObjectType
+		{
+			Axis,
+			Series,
+			LegendBox,
+			Sectors
+		};
+
+
+		internal enum trkou
+		{
+			amwmd,
+			anabj,
+			anabk,
+			anabl,
+			anabm,
+			anabn,
+			anabo,
+			anabp
+		}
+
+
+		private trkou m_ZoomPanStateInternal
+		{ get; set; }
+
+		internal trkou anabi
+		{
+			get
+			{ return m_ZoomPanStateInternal; }
+
+			set
+			{
+				// Assigning the current state again is a no-op, so the draw data is not freed
+				// twice.
+				if ( m_ZoomPanStateInternal != value )
+				{
+					// Free ZoomPan data
+					if ( m_ZoomPanStateInternal == trkou.anabk )
+						FreeZoomDrawData();
+
+					m_ZoomPanStateInternal = value;
+				}
+			}
+		}
+
+
+		internal Drawing.Bitmap m_bitmapForm = null;
+		internal bool m_bResizing = false;
+		internal bool m_bLastRenderGDI = false;
+
+		[NonSerialized]
+		internal ElvaRo.RenderingDefinitions.RectangleRD anabb;
+
+		[NonSerialized]
+		internal ElvaRo.RenderingDefinitions.RectangleRD anabc;
+
+		[NonSerialized]
+		internal tasog anabd;
+
+		[NonSerialized]
+		internal tasog anabe;
+
+
+		public View2D()
+			: base()
+		{
+			Initialize();
+		}
+
+		public View2D( LightningChart owner )
+			: base( owner )
+		{
+			Initialize();
+		}
+
+		private void Initialize()
+		{
+			CreateGraphBackground();
+            CreateZoomPanOptions(); 
+		}
+
+		private void CreateGraphBackground()
+		{
+			if ( m_fillGraph != null )
+				m_fillGraph.Dispose();
+
+			m_fillGraph = new Fill( this );
+			ChartTools.amypp( ref m_fillGraph.m_colorUI, DefaultColors.amytm, ref m_fillGraph.amvlw );
+			ChartTools.amypp( ref m_fillGraph.m_colorGradientUI, DefaultColors.amytn, ref m_fillGraph.amyxs );
+			m_fillGraph.m_enumGradientFillType = GradientFill.Linear;
+			// Pushes the defaults into the fill's dependency properties with SetCurrentValue so
+			// that existing bindings are not overwritten.
+			m_fillGraph.SetCurrentValue( Fill.ColorProperty, m_fillGraph.m_colorUI );
+			m_fillGraph.SetCurrentValue( Fill.GradientColorProperty, m_fillGraph.m_colorGradientUI );
+			m_fillGraph.SetCurrentValue( Fill.GradientFillProperty, m_fillGraph.m_enumGradientFillType );
+			// SetCurrentValue triggers OnGraphBackgroundChanged, but SetGraphBackground returns at
+			// once because the field already holds this fill.
+			SetCurrentValue( GraphBackgroundProperty, m_fillGraph );
+		}
+
+		protected abstract void CreateZoomPanOptions();
+
+		protected override void Dispose( bool disposing )
+		{
+			if ( disposing )
+			{
+				if ( m_bitmapForm != null )
+					m_bitmapForm.Dispose();
+
+				if ( m_fillGraph != null )
+					m_fillGraph.Dispose();
+                FreeZoomDrawData();
+            }
+
+			// Fields are nulled even when not disposing, so no disposed object stays referenced.
+			m_bitmapForm = null;
+			m_fillGraph = null;            
+
+			base.Dispose( disposing );
+		}
+
+		internal override void anglx()
+		{
+			// Only anabo falls back to amwmd; every other state is kept.
+			if ( anabi == trkou.anabo )
+				anabi = trkou.amwmd;
+		}
+
+		protected void SetGraphBackground( Fill value )
+		{
+			if ( value == m_fillGraph )
+				return;
+            
+			// The previous fill is disposed when it is replaced, so a Fill assigned here becomes
+			// owned by this view and must not be shared with another view.
+			m_fillGraph?.Dispose();
+            m_fillGraph = value;
+            // The new fill is re-parented to this view; null clears the background without error.
+            m_fillGraph?.anglb( this );
+		}
+
+		[Description( "Gets a rectangle defining the area inside margins in DIPs." )]
+		public System.Windows.Rect GetMarginsRect( bool useDIP = true )
+		{
+			Rect rect = new Rect();
+			if ( useDIP )
+			{
+				// Without a usable amtbt only the origin is known, so the rectangle keeps zero
+				// size.
+				if ( tasnc.amwhn( amtbt, false ) )
+				{
+					// Margins are divided by the scale factors for DIPs, e.g. a left margin of 60
+					// with factor 1.5 gives X = 40. Values are truncated to whole units.
+					rect.X = (int)( m_iMarginLeft / amtbt.amxbu );
+					rect.Y = (int)( m_iMarginTop / amtbt.amxbv );
+                    // Size is the client extent minus both margins, clamped at zero when the
+                    // margins exceed it.
+                    rect.Height =  Math.Max( (int)((amtbt.amwzc - m_iMarginTop - m_iMarginBottom) / amtbt.amxbv), 0 );
+					rect.Width =  Math.Max( (int)((amtbt.amwzb - m_iMarginLeft - m_iMarginRight) / amtbt.amxbu), 0 );                    
+				}
+				else
+				{
+					// Falls back to the system DPI factors for the origin only.
+					rect = new Rect(  (int)(m_iMarginLeft / DpiHelper.DpiXFactor), (int)(m_iMarginTop / DpiHelper.DpiYFactor), 0, 0 );
+				}
+			}
+			else
+			{
+				rect.X = m_iMarginLeft;
+				rect.Y = m_iMarginTop;
+				if ( tasnc.amwhn( amtbt, false ) )
+				{
+                    rect.Height =  Math.Max( amtbt.amwzc - m_iMarginTop - m_iMarginBottom, 0 );
+					rect.Width =  Math.Max( amtbt.amwzb - m_iMarginLeft - m_iMarginRight, 0 );                    
+				}
+			}
+			return rect;
+		}
+
+		/// <summary>
+		/// Same area as GetMarginsRect(false), returned as a render rectangle.
+		/// </summary>
+		internal ElvaRo.RenderingDefinitions.RectangleRD anabg()
+		{
+			ElvaRo.RenderingDefinitions.RectangleRD rc = new ElvaRo.RenderingDefinitions.RectangleRD();
+
+			rc.X = m_iMarginLeft;
+			rc.Y = m_iMarginTop;
+			if ( tasnc.amwhn( amtbt, false ) )
+			{
+                rc.Height =  Math.Max( amtbt.amwzc - m_iMarginTop - m_iMarginBottom, 0 );
+				rc.Width =  Math.Max( amtbt.amwzb - m_iMarginLeft - m_iMarginRight, 0 );                
+			}
+
+			return rc;
+		}
+
+		internal override void FreeDrawData()
+		{
+			if ( m_fillGraph != null )
+				m_fillGraph.amyxu();
+
+			// The base class data is released last, after this view's own fill and zoom resources.
+			amxmd( false );
+			amxmc();
+			FreeZoomDrawData();
+
+			base.FreeDrawData();
+		}
+
+		protected virtual void FreeZoomDrawData()
+		{
+			tasnc.amwho( anabd );
+			anabd = null;
+
+			tasnc.amwho( anabe );
+			anabe = null;
+		}
+
+		internal virtual void amwle()
+		{
+			if ( m_bitmapForm != null )
+			{
+				m_bitmapForm.Dispose();
+				m_bitmapForm = null;
+			}
+
+			// Dropping the cached bitmap and setting m_bResizing makes the next render rebuild it
+			// at the new size.
+			m_bResizing = true;
+		}
+
+
+		internal override bool anglb( IChartNodeInt Owner )
+		{
+			bool b = base.anglb( Owner );
+			if ( m_fillGraph != null )
+				b |= m_fillGraph.anglb( this );
+			return b;
+		}
+
+		internal virtual void anbcg()
+		{
+			if ( m_fillGraph != null && m_fillGraph.m_bitmapFill != null )
+				m_fillGraph.m_bitmapFill.amwhv();
+		}
+	}
+}

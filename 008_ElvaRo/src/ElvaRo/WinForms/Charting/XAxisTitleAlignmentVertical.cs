@@ -1,0 +1,26 @@
+// XAxisTitleAlignmentVertical: joined from 018_ElvaRoWPFChartingMVVM/src/Enums.2.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
+using System;
+
+namespace ElvaRo.WinForms.Charting
+{
+    /// <summary>
+    /// Vertical alignment of X-axis title.
+    /// </summary>
+    [Description("Vertical alignment of X-axis title.")]
+    public enum XAxisTitleAlignmentVertical
+    {
+        /// <summary>
+        /// Numbers run in reverse order of the names: Top is 3 and Bottom is 1. Code that compares
+        /// them numerically must allow for this.
+        /// </summary>
+        [Description("Align top.")]
+        Top = 3,
+        [Description("Align center.")]
+        Center = 2,
+        [Description("Align bottom.")]
+        Bottom = 1
+    }
+}

@@ -1,0 +1,25 @@
+// YAxesLayout: joined from 018_ElvaRoWPFChartingMVVM/src/Enums.2.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
+using System;
+
+namespace ElvaRo.WinForms.Charting
+{
+    /// <summary>
+    /// Y-axis arrangement mode, when there's several Y-axes defined.
+    /// </summary>
+    [Description("Y-axis arrangement mode, when there's several Y-axes defined.")]
+    public enum YAxesLayout
+    {
+        /// <summary>
+        /// Starts at 1, so default(YAxesLayout) is 0 and not a named layout.
+        /// </summary>
+        [Description("Stack Y-axes.")]
+        Stacked = 1,
+        [Description("Layered Y-axes.")]
+        Layered = 2,
+        [Description("Segmented Y-axes.")]
+        Segmented = 3
+    }
+}

@@ -1,0 +1,18 @@
+// YAxisExplicitAutoPlacementSide: joined from 018_ElvaRoWPFChartingMVVM/src/Enums.2.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
+using System;
+
+namespace ElvaRo.WinForms.Charting
+{
+    /// <summary>
+    /// Y-axis explicit automatic location.
+    /// </summary>
+    [Description("Y-axis explicit automatic location.")]
+    public enum YAxisExplicitAutoPlacementSide
+    {
+        Left,
+        Right
+    }
+}

@@ -1,0 +1,22 @@
+// YAxisTitleAlignmentHorizontal: joined from 018_ElvaRoWPFChartingMVVM/src/Enums.2.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
+using System;
+
+namespace ElvaRo.WinForms.Charting
+{
+    /// <summary>
+    /// Horizontal alignment of Y-axis title.
+    /// </summary>
+    [Description("Horizontal alignment of Y-axis title.")]
+    public enum YAxisTitleAlignmentHorizontal
+    {
+        [Description("Align left.")]
+        Left = 1,
+        [Description("Align center.")]
+        Center = 2,
+        [Description("Align right.")]
+        Right = 3
+    }
+}

@@ -1,0 +1,28 @@
+// YAxisTitleAlignmentVertical: joined from 018_ElvaRoWPFChartingMVVM/src/Enums.2.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
+using System;
+
+namespace ElvaRo.WinForms.Charting
+{
+    /// <summary>
+    /// Vertical alignment of Y-axis title.
+    /// </summary>
+    [Description("Vertical alignment of Y-axis title.")]
+    public enum YAxisTitleAlignmentVertical
+    {
+        /// <summary>
+        /// As with the X-axis vertical alignment, Top is 3 and Bottom is 1; ToValue (4) sits here
+        /// instead of on the horizontal alignment.
+        /// </summary>
+        [Description("Align top.")]
+        Top = 3,
+        [Description("Align center.")]
+        Center = 2,
+        [Description("Align bottom.")]
+        Bottom = 1,
+        [Description("Center to axis value.")]
+        ToValue = 4
+    }
+}

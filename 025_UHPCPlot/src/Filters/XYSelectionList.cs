@@ -1,6 +1,0 @@
-namespace UHPC_Plot.Filters
-{
-    public class XYSelectionList
-    {
-    }
-}
