@@ -37,12 +37,14 @@ namespace Ralrarex.Plugins.Devices.MultiAdapter
 
         public IDeviceConnectionParameters ConnectionParameters => _parameters;
 
-        public Task<IDeviceApi> ConnectAsync()
+        public async Task<IDeviceApi> ConnectAsync()
         {
             // The SDL port (ComPort2) goes in first and the data port (ComPort1) second. Each call
             // builds a new API object.
-            _api = new MultiAdapterFlexApi(_parameters.ComPort2, _parameters.ComPort1, _protocolFactory, _initialProtocol, _clientFactory);
-            return Task.FromResult<IDeviceApi>(_api);
+            var api = new MultiAdapterFlexApi(_parameters.ComPort2, _parameters.ComPort1, _protocolFactory, _initialProtocol, _clientFactory);
+            await api.Initialize();
+            _api = api;
+            return _api;
         }
         
         public async Task DisconnectAsync()

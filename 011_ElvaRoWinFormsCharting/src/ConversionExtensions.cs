@@ -570,7 +570,7 @@ internal static class ConversionExtensions
 	/// Only checks for null. The second parameter is ignored.
 	/// </summary>
 	[DebuggerStepThrough]
-	internal static bool IsAvailable(this LanneRen chart, bool unused = false)
+	internal static bool IsAvailable(this LightningChart chart, bool unused = false)
 	{
 		return chart != null;
 	}
@@ -643,7 +643,7 @@ internal static class ConversionExtensions
 	/// keep the count balanced.
 	/// </summary>
 	[DebuggerStepThrough]
-	internal static void IncrementCounter(this LanneRen chart)
+	internal static void IncrementCounter(this LightningChart chart)
 	{
 		if (chart != null)
 		{
@@ -652,7 +652,7 @@ internal static class ConversionExtensions
 	}
 
 	[DebuggerStepThrough]
-	internal static void DecrementCounter(this LanneRen chart)
+	internal static void DecrementCounter(this LightningChart chart)
 	{
 		if (chart != null)
 		{
@@ -681,7 +681,7 @@ internal static class ConversionExtensions
 	/// to -1, which makes a second call do nothing.
 	/// </summary>
 	[DebuggerStepThrough]
-	internal static void ReleaseResource(this LanneRen chart, ref int handle)
+	internal static void ReleaseResource(this LightningChart chart, ref int handle)
 	{
 		if (0 <= handle && chart != null && chart.m_rd != null)
 		{

@@ -20,7 +20,7 @@ namespace ElvaRo.WinForms.Charting
 		/// Delegate for event OnTrigPosChanged.
 		/// </summary>
 		[Description( "Delegate for event OnTrigPosChanged." )]
-		public delegate void TrigPositionChangedHandler( bool trigPosFound, double trigLevel, double triggeredXPosition, ILevelTriggable triggerSeries, LanneRen chart );
+		public delegate void TrigPositionChangedHandler( bool trigPosFound, double trigLevel, double triggeredXPosition, ILevelTriggable triggerSeries, LightningChart chart );
 
 		/// <summary>
 		/// The triggering position has been changed.

@@ -30,7 +30,7 @@ namespace ElvaRo.WinForms.Charting
 		/// <summary>
 		/// Create an instance of VerticalScrollBar class and assign an owner.
 		/// </summary>
-		public VerticalScrollBar( LanneRen owner ) : base( owner )
+		public VerticalScrollBar( LightningChart owner ) : base( owner )
 		{
 			Init();
 		}

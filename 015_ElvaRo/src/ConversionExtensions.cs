@@ -559,7 +559,7 @@ internal static class ConversionExtensions
 
 
   [SuppressMessage("Microsoft.Design", "CA1062:Validate arguments of public methods", MessageId = "0")]
-  internal static bool IsValid(this LanneRen lcj, bool checkConfiguration = false)
+  internal static bool IsValid(this LightningChart lcj, bool checkConfiguration = false)
   {
     return lcj != null;
   }
@@ -626,12 +626,12 @@ internal static class ConversionExtensions
     return new PointFloat(p.X, p.Y);
   }
 
-  internal static void AddNewChart(this LanneRen lcj)
+  internal static void AddNewChart(this LightningChart lcj)
   {
     if (lcj != null) lcj.rbjbh++;
   }
 
-  internal static void RemoveChart(this LanneRen lcj)
+  internal static void RemoveChart(this LightningChart lcj)
   {
     if (lcj != null) lcj.rbjbh--;
   }
@@ -652,7 +652,7 @@ internal static class ConversionExtensions
     return false;
   }
 
-  internal static void Remove(this LanneRen lcj, ref int lindex)
+  internal static void Remove(this LightningChart lcj, ref int lindex)
   {
     // Only a non-negative index is released, but the index is always reset to -1 afterwards so it
     // cannot be released twice.

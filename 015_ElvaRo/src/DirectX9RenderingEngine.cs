@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 
 
 /// <summary>
-/// DirectX9 Rendering engine for LanneRen.
+/// DirectX9 Rendering engine for LightningChart.
 /// </summary>
 internal partial class DirectX9RenderingEngine : global::ElvaRo.RenderingEngine.RenderingEngineBase
 {

@@ -13,7 +13,7 @@ using PixelFormat = System.Drawing.Imaging.PixelFormat;
 
 /// <summary>
 /// <para>Title: Image Processors</para>
-/// <para>Description: Set of image processors for the LanneRen charting product.</para>
+/// <para>Description: Set of image processors for the LightningChart charting product.</para>
 /// </summary>
 internal class ImageData : IImageData
 {

@@ -44,13 +44,13 @@ internal class tawae : IDisposable
     private const float rbhlw = 1E+06f;
     private ColorRD[] rbhlz;
     private float[][] rbhma;
-    private ElvaRo.WPF.Charting.LanneRen rbemg;
+    private ElvaRo.WPF.Charting.LightningChart rbemg;
 
     /// <summary>
     /// Reads the owner's output mode and target path through rbhmd, so the drawing surface exists
     /// as soon as construction returns.
     /// </summary>
-    public tawae(tawaa owner, ElvaRo.WPF.Charting.LanneRen chart)
+    public tawae(tawaa owner, ElvaRo.WPF.Charting.LightningChart chart)
     {
         rbhli = owner;
         rbemg = chart;

@@ -34,7 +34,7 @@ namespace ElvaRo.WPF.Charting
 		[NonSerialized]
 		internal IChartNodeInt m_Parent;
 		[NonSerialized]
-		internal LanneRen m_Chart;
+		internal LightningChart m_Chart;
 		internal delegate object CoerceChartNodeCallback(DependencyObject obj, object val);
 		#endregion
 
@@ -125,7 +125,7 @@ namespace ElvaRo.WPF.Charting
 			// True only for a real change of parent. Reassigning the same parent still refreshes
 			// the chart from it but returns false.
 			bool res = false;
-			LanneRen chart = this.m_Chart;
+			LightningChart chart = this.m_Chart;
             // A node cannot become its own parent; in that case parent and chart are left
             // unchanged.
             if (newParent != this) {
@@ -159,7 +159,7 @@ namespace ElvaRo.WPF.Charting
 		}
 
 		/// <summary>
-		/// Calls LanneRen.OnChartMessage(MessageSeverity severity, MessageType type, string text, string stackTrace, bool rethrow, Exception e, object sender).
+		/// Calls LightningChart.OnChartMessage(MessageSeverity severity, MessageType type, string text, string stackTrace, bool rethrow, Exception e, object sender).
 		/// </summary>
 		/// <returns>Returns true if the chart reference was non-null and false if null.</returns>
 		internal bool OnChartMessage(MessageSeverity severity, MessageType type, string text = "", string stackTrace = null, bool rethrow = false, Exception e = null, object sender = null) {
@@ -268,7 +268,7 @@ namespace ElvaRo.WPF.Charting
 			if(chartNodeToBeUpated != null && sharedParent != null) {
 				IChartNodeInt parent = chartNodeToBeUpated.Parent;
 				if(parent != sharedParent && parent != null) {
-                    LanneRen lc = null;
+                    LightningChart lc = null;
                     if (lc == null) lc = chartNodeToBeUpated.Chart;
                     if (lc == null) lc = sharedParent.Chart;
                     if(lc != null) {
@@ -283,7 +283,7 @@ namespace ElvaRo.WPF.Charting
 
 		#region IChartNode Members
 
-		LanneRen IChartNodeInt.Chart {
+		LightningChart IChartNodeInt.Chart {
             get { return m_Chart; }
 		}
 
@@ -296,16 +296,16 @@ namespace ElvaRo.WPF.Charting
 		/// </summary>
 		/// <param name="chartNode">Chart node for finding its chart guardian.</param>
 		/// <returns>Returns chart guardian.</returns>
-		internal static LanneRen FindChartGuardian(object chartNode) {
+		internal static LightningChart FindChartGuardian(object chartNode) {
             // Uses the node's own chart if set; otherwise follows m_Parent through ChartNode
-            // ancestors. The walk ends at a LanneRen root, or gives null at any other object or at
+            // ancestors. The walk ends at a LightningChart root, or gives null at any other object or at
             // null.
             if ((chartNode is IChartNodeInt) && (chartNode as IChartNodeInt).Chart != null)
                 return (chartNode as IChartNodeInt).Chart;
             while (chartNode is ChartNode)
                 chartNode = (chartNode as ChartNode).m_Parent;
-            if (chartNode is LanneRen) 
-                return chartNode as LanneRen;
+            if (chartNode is LightningChart) 
+                return chartNode as LightningChart;
             return null;
 		}
 		#endregion

@@ -128,11 +128,11 @@ namespace ElvaRo.WPF.Charting
             // Tokens without digits are matched on their first two characters, case-insensitively.
             // Unknown prefixes throw. Tokens shorter than two characters are ignored.
             string sTrimmedStr2 = sTrimmedStr.Substring(0, 2);
-            if (sTrimmedStr2.Equals(LanneRen.CS2VB_STR(58398), StringComparison.InvariantCultureIgnoreCase))
+            if (sTrimmedStr2.Equals(LightningChart.CS2VB_STR(58398), StringComparison.InvariantCultureIgnoreCase))
               bBold = true;
-            else if (sTrimmedStr2.Equals(LanneRen.CS2VB_STR(58371), StringComparison.InvariantCultureIgnoreCase))
+            else if (sTrimmedStr2.Equals(LightningChart.CS2VB_STR(58371), StringComparison.InvariantCultureIgnoreCase))
               bItalic = true;
-            else throw new NotSupportedException(LanneRen.CS2VB_STR(58368) + sTrimmedStr2 + LanneRen.CS2VB_STR(58483));
+            else throw new NotSupportedException(LightningChart.CS2VB_STR(58368) + sTrimmedStr2 + LightningChart.CS2VB_STR(58483));
           }
         }
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Configuration;
 using System.IO;
 using System.Linq;
-using UHPC_Plot.Services;
 
 namespace UHPC_Plot
 {
@@ -125,6 +124,7 @@ namespace UHPC_Plot
                 case "mWh":
                 case "mV":
                 case "mAh/V":
+                case "mV/Ah":
                     return value * 1000;
                 case "μAh":
                 case "μA":
@@ -143,8 +143,6 @@ namespace UHPC_Plot
                     return value * 1000000 / perGram;
                 case "Wh/kg":
                     return value / (perGram / 1000);
-                case "mV/Ah":
-                    return value * 1000;
                 case "V/(Ah/g)":
                     return value * perGram;
                 case "mV/(Ah/g)":

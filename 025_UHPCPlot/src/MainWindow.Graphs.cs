@@ -80,6 +80,7 @@ namespace UHPC_Plot
         /// <param name="resetZoom">Whether the enlarged graph is fitted to its data</param>
         public void ShowSingleGraphPanel(bool resetZoom, GraphControl graph, PlotViewModel pvm)
         {
+            (singleGraph?.DataContext as PlotViewModel)?.Dispose();
             var copy = pvm.Copy(new PlotViewModel(), pvm.UHPCFile);
             copy.pVMModel.XAxisUnit = pvm.pVMModel.XAxisUnit;
             copy.pVMModel.YAxisUnit = pvm.pVMModel.YAxisUnit;
@@ -133,6 +134,7 @@ namespace UHPC_Plot
                 return;
 
             UHPCFileList.Clear();
+            RefreshGraphs();
             LoadFiles(configuration.UHPCFileModelList.Select(m => m.FullFileName).ToList(), configuration.UHPCFileModelList);
             DefaultConfigModel graphs = configuration.DefaultConfigModel;
             if (graphs == null)

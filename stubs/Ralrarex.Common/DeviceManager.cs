@@ -66,7 +66,6 @@ namespace Ralrarex.Common.Devices
                     device = new IoLinkMasterDevice(connection, ioLink);
                     break;
                 case IFlexApi flex:
-                    await flex.Initialize();
                     device = new FlexMasterDevice(connection, flex);
                     break;
                 default:

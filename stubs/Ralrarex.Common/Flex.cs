@@ -139,8 +139,6 @@ namespace Ralrarex.Common.Flex.Devices
         Interfaces.DeviceInfo DeviceInfo { get; }
         IEnumerable<IApiExtension> Extensions { get; }
         event EventHandler Disconnected;
-        /// <summary>Called by the host once after ConnectAsync, before any Connect call.</summary>
-        Task Initialize();
         Task<IFlexComApplicationLayer> ConnectFlexComDevice(FlexDeviceDescription product);
         Task<IConfigBusApplicationLayer> ConnectConfigBusDevice(FlexDeviceDescription product);
         Task<ISlimProtocol> ConnectSlimDevice(FlexDeviceDescription product);

@@ -28,9 +28,25 @@ namespace dmslib
     public DB(string connectionString, MainData mainData)
     {
       this.mainData = mainData;
-      NpgsqlConnectionStringBuilder csb = new NpgsqlConnectionStringBuilder(connectionString);
+      NpgsqlConnectionStringBuilder csb = ToNpgsql(connectionString);
       if (!string.IsNullOrEmpty(mainData?.SQLDatabaseName)) csb.Database = mainData.SQLDatabaseName;
       this.connectionString = csb.ConnectionString;
+    }
+
+    /// <summary>
+    /// Also takes the SQL Server form that the programs build themselves
+    /// ("Server=host\\instance;User=...;Password=..."), whose instance slot holds the port here.
+    /// </summary>
+    private static NpgsqlConnectionStringBuilder ToNpgsql(string connectionString)
+    {
+      System.Data.Common.DbConnectionStringBuilder any = new System.Data.Common.DbConnectionStringBuilder { ConnectionString = connectionString };
+      if (!any.ContainsKey("Server") || any.ContainsKey("Host")) return new NpgsqlConnectionStringBuilder(connectionString);
+      string[] server = ((string)any["Server"]).Split('\\');
+      NpgsqlConnectionStringBuilder csb = new NpgsqlConnectionStringBuilder { Host = server[0], Timeout = 5 };
+      csb.Port = server.Length > 1 && int.TryParse(server[1], out int port) ? port : 5432;
+      if (any.TryGetValue("User", out object user)) csb.Username = (string)user;
+      if (any.TryGetValue("Password", out object password)) csb.Password = (string)password;
+      return csb;
     }
 
     #region names and connection strings
@@ -400,6 +416,204 @@ namespace dmslib
       selectedDbIndex = 0;
       selectedJobIndex = jobIndex;
       return true;
+    }
+
+    #endregion
+
+    #region servers, saved channels and readers of the chart, digital and table views
+
+    /// <summary>This computer first, then the primary and secondary servers and the other known servers, each once.</summary>
+    public static List<ServerIpAndPortType> GetServerList(string machineName, string primaryServer, string secondaryServer, List<string> serverIpList, string port)
+    {
+      return new[] { machineName, primaryServer, secondaryServer }.Concat(serverIpList ?? new List<string>())
+        .Where(s => !string.IsNullOrEmpty(s)).Distinct(StringComparer.OrdinalIgnoreCase)
+        .Select(s => new ServerIpAndPortType { ip = s, port = port }).ToList();
+    }
+
+    public static void RenameServerAndJobIdInChannelList(List<ChannelViewType> channels, string server, string port, string identifier)
+    {
+      foreach (ChannelViewType ch in channels)
+      {
+        if (!string.IsNullOrEmpty(server)) { ch.serverIp = server; ch.serverPort = port; }
+        if (!string.IsNullOrEmpty(identifier)) ch.identifier = identifier;
+      }
+    }
+
+    /// <summary>Whether the channel's job has the channel in its unit's data table.</summary>
+    public static bool CheckIfChannelExists(ChannelViewType channel, MainData mainData)
+    {
+      DB db = new DB(GetConnectionString(channel.serverIp, mainData), mainData);
+      return db.ReadColumnNames(GetDataTableName(channel.identifier, channel.unitConnection)).Contains(channel.channelName);
+    }
+
+    /// <summary>
+    /// The servers of the channels with their jobs, units and channels; dbIndex and jobIndex point
+    /// at the first channel's job. Channels whose column is missing are dropped from the list.
+    /// </summary>
+    public static List<DatabaseType> ReadDatabases(List<ChannelViewType> channels, MainData mainData, MyLog myLog, LngDictionary dictionary, ref int dbIndex, ref int jobIndex)
+    {
+      List<DatabaseType> databases = new List<DatabaseType>();
+      dbIndex = -1;
+      jobIndex = -1;
+      channels.RemoveAll(ch => !CheckIfChannelExists(ch, mainData));
+      foreach (string ip in channels.Select(c => c.serverIp).Distinct())
+      {
+        DB db = new DB(GetConnectionString(ip, mainData), mainData);
+        DatabaseType database = new DatabaseType { ip = ip, port = mainData.SQLServerName, jobList = db.ReadJobList() };
+        foreach (JobType job in database.jobList.Where(j => channels.Any(c => c.serverIp == ip && c.identifier == j.identifier)))
+        {
+          job.unitList = db.ReadUnitList(job.identifier, dictionary);
+          foreach (UnitType unit in job.unitList) unit.channelList = db.ReadChannelList(job.identifier, unit.connection, dictionary) ?? new List<ChannelType>();
+        }
+        databases.Add(database);
+      }
+      if (channels.Count > 0)
+      {
+        dbIndex = databases.FindIndex(d => d.ip == channels[0].serverIp);
+        jobIndex = dbIndex == -1 ? -1 : databases[dbIndex].jobList.FindIndex(j => j.identifier == channels[0].identifier);
+      }
+      myLog?.Save("ReadDatabases: " + databases.Count + " server(s), " + channels.Count + " channel(s)");
+      return databases;
+    }
+
+    /// <summary>Puts the names of the channels and their units in the current language.</summary>
+    public static void RenameChannelAcordingLanguage(List<ChannelViewType> channels, List<DatabaseType> databases, MainData mainData, LngDictionary dictionary)
+    {
+      foreach (ChannelViewType ch in channels)
+      {
+        UnitType unit = databases.Where(d => d.ip == ch.serverIp).SelectMany(d => d.jobList).Where(j => j.identifier == ch.identifier)
+          .SelectMany(j => j.unitList).FirstOrDefault(u => u.connection == ch.unitConnection);
+        ChannelType channel = unit?.channelList.FirstOrDefault(c => c.name == ch.channelName);
+        if (unit != null) ch.unitNameUser = unit.nameUser;
+        if (channel != null) ch.channelNameUser = dictionary.ExcludeTranslation(channel.channelTranslations, channel.name);
+      }
+    }
+
+    /// <summary>The ids of the records between start and stop.</summary>
+    public List<int> ReadFilteredIds(string tableName, DateTime start, DateTime stop)
+    {
+      return Ids("SELECT id FROM " + Quote(tableName) + " WHERE datetime >= @p0 AND datetime <= @p1 ORDER BY id", start, stop);
+    }
+
+    /// <summary>The first record of each period of the given length between start and stop.</summary>
+    public List<int> ReadFilteredIds(string tableName, DateTime start, DateTime stop, int hours, int minutes, int seconds)
+    {
+      double period = Math.Max(1, hours * 3600 + minutes * 60 + seconds);
+      return Ids("SELECT MIN(id) FROM " + Quote(tableName) + " WHERE datetime >= @p0 AND datetime <= @p1 "
+        + "GROUP BY floor(extract(epoch FROM datetime - @p0) / @p2) ORDER BY 1", start, stop, period);
+    }
+
+    /// <summary>At most count records between start and stop, evenly spread.</summary>
+    public List<int> ReadFilteredIds(string tableName, DateTime start, DateTime stop, int count)
+    {
+      List<int> all = ReadFilteredIds(tableName, start, stop);
+      if (count <= 0 || all.Count <= count) return all;
+      return Enumerable.Range(0, count).Select(i => all[(int)((long)i * all.Count / count)]).ToList();
+    }
+
+    private List<int> Ids(string sql, params object[] values)
+    {
+      List<int> ids = new List<int>();
+      Try(() => ids = Rows(sql, r => r.GetInt32(0), values), "ReadFilteredIds");
+      return ids;
+    }
+
+    /// <summary>The record's time as days since Constants.refDateTime.</summary>
+    public double CalcDaysFromReferential(int id, string tableName)
+    {
+      object dt = null;
+      Try(() => dt = Scalar("SELECT datetime FROM " + Quote(tableName) + " WHERE id = @p0", id), "CalcDaysFromReferential");
+      return dt == null ? 0 : ((DateTime)dt - Constants.refDateTime).TotalDays;
+    }
+
+    /// <summary>
+    /// The recorded value of the record id (or, when it is missing, the latest one at or before
+    /// dateTime) in the unit's table. The callers name no channel, so this is the table's first
+    /// channel column.
+    /// </summary>
+    public float GetValueOfChannel(int id, DateTime dateTime, string identifier, string unitConnection)
+    {
+      string table = GetDataTableName(identifier, unitConnection);
+      string column = ReadColumnNames(table).Skip(2).FirstOrDefault();
+      if (column == null) return 0;
+      object v = null;
+      Try(() => v = Scalar("SELECT " + Quote(column) + " FROM " + Quote(table) + " WHERE id = @p0 OR datetime <= @p1 ORDER BY (id = @p0) DESC, datetime DESC LIMIT 1", id, dateTime), "GetValueOfChannel");
+      return v == null ? 0 : Convert.ToSingle(v);
+    }
+
+    /// <summary>The modified value of the record (the recorded one where none is set), first channel column as above.</summary>
+    public T ReadModifiedData<T>(string identifier, string unitConnection, int id)
+    {
+      string table = GetDataTableName(identifier, unitConnection);
+      string column = ReadColumnNames(table).Skip(2).FirstOrDefault();
+      if (column == null) return default(T);
+      object v = null;
+      Try(() => v = Scalar("SELECT COALESCE(" + Quote(ModifiedColumn(column)) + ", " + Quote(column) + ") FROM " + Quote(table) + " WHERE id = @p0", id), "ReadModifiedData");
+      return v == null ? default(T) : (T)Convert.ChangeType(v, typeof(T));
+    }
+
+    /// <summary>Sets column to value for the records from id from to id to.</summary>
+    public static bool UpdateInTable(string connectionString, string databaseName, string tableName, string column, string value, int from, int to)
+    {
+      if (!double.TryParse(value, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out double number)) return false;
+      DB db = new DB(connectionString, new MainData { SQLDatabaseName = databaseName });
+      return db.Try(() => db.Execute("UPDATE " + Quote(tableName) + " SET " + Quote(column) + " = @p0 WHERE id >= @p1 AND id <= @p2", (float)number, from, to), "UpdateInTable");
+    }
+
+    /// <summary>The highest record id of each channel's table.</summary>
+    public bool TryReadTopIdsAllChannels(List<ChannelViewType> channels, out List<int> topIds)
+    {
+      return TopIds(channels, null, out topIds);
+    }
+
+    /// <summary>The highest record id at or before the job's end of each channel's table.</summary>
+    public bool TryReadTopIdsAllChannels(List<ChannelViewType> channels, DateTime jobEnd, out List<int> topIds)
+    {
+      return TopIds(channels, jobEnd, out topIds);
+    }
+
+    private bool TopIds(List<ChannelViewType> channels, DateTime? jobEnd, out List<int> topIds)
+    {
+      List<int> ids = new List<int>();
+      bool ok = Try(() =>
+      {
+        foreach (ChannelViewType ch in channels)
+          ids.Add(Convert.ToInt32(Scalar("SELECT COALESCE(MAX(id), 0) FROM " + Quote(GetDataTableName(ch.identifier, ch.unitConnection))
+            + (jobEnd.HasValue ? " WHERE datetime <= @p0" : ""), jobEnd.HasValue ? new object[] { jobEnd.Value } : new object[0])));
+      }, "TryReadTopIdsAllChannels");
+      topIds = ids;
+      return ok;
+    }
+
+    /// <summary>
+    /// For each channel the records after startIds[i] up to id limitId, from its own table;
+    /// startIds moves on to the last id read. EOJ tells that the read went through for all
+    /// channels, so the points can be drawn.
+    /// </summary>
+    public bool ReadDataAllChannelsIndependent(List<int> startIds, List<ChannelViewType> channels, bool showModifiedData, int limitId, out bool EOJ, out List<List<DataPoint>> data)
+    {
+      List<List<DataPoint>> read = new List<List<DataPoint>>();
+      bool ok = Try(() =>
+      {
+        for (int i = 0; i < channels.Count; i++)
+        {
+          ChannelViewType ch = channels[i];
+          string column = showModifiedData ? "COALESCE(" + Quote(ModifiedColumn(ch.channelName)) + ", " + Quote(ch.channelName) + ")" : Quote(ch.channelName);
+          int start = i < startIds.Count ? startIds[i] : 0;
+          List<DataPoint> points = Rows("SELECT id, datetime, " + column + " FROM " + Quote(GetDataTableName(ch.identifier, ch.unitConnection))
+            + " WHERE id > @p0 AND id <= @p1 ORDER BY id", r => new DataPoint { recordId = r.GetInt32(0), dateTime = r.GetDateTime(1), value = r.IsDBNull(2) ? 0 : Convert.ToSingle(r.GetValue(2)) },
+            start, limitId);
+          read.Add(points);
+          if (points.Count > 0)
+          {
+            if (i < startIds.Count) startIds[i] = points.Last().recordId;
+            else startIds.Add(points.Last().recordId);
+          }
+        }
+      }, "ReadDataAllChannelsIndependent");
+      EOJ = ok;
+      data = ok ? read : null;
+      return ok;
     }
 
     #endregion

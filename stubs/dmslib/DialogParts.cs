@@ -16,6 +16,14 @@ namespace dmslib
       return dialog;
     }
 
+    /// <summary>Calls a public method of the owning view window by name, when it has one.</summary>
+    public static void CallOwner(Window owner, string method, params object[] args)
+    {
+      if (owner == null) return;
+      Type[] types = Array.ConvertAll(args, a => a.GetType());
+      owner.GetType().GetMethod(method, types)?.Invoke(owner, args);
+    }
+
     public static StackPanel Row(string label, UIElement element)
     {
       StackPanel row = new StackPanel { Orientation = Orientation.Horizontal, Margin = new Thickness(4) };

@@ -13,7 +13,7 @@ namespace dmslib
     public int gaugeSize = 1;
     public bool showLabels = true;
     public Color labelsColor = Colors.Black;
-    public double labelsFontSize = 0;
+    public int labelsFontSize = 0;
     public List<ValueBoxViewType> valueBoxes = new List<ValueBoxViewType>();
   }
 }

@@ -20,7 +20,7 @@ namespace dmslib
     public ConvertDataGrid.DataGridProperties dataGridProperties = null;
     public string WindowTitle = "";
     public bool showTitle = true;
-    public double titleFontSize = 0;
+    public int titleFontSize = 0;
     /// <summary>The title colour of each colour theme.</summary>
     public SerializedColor[] _titleColor = null;
     public int colorTheme = 0;

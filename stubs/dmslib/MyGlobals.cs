@@ -6,7 +6,14 @@ namespace dmslib
 {
   public static class MyGlobals
   {
-    public enum EventAnnotationStyle { Short, ShortWithList, Horizontal, Vertical }
+    /// <summary>How events are drawn on the chart (ChartViewSettingsType.EventAnnotationStyle).</summary>
+    public static class EventAnnotationStyle
+    {
+      public const int Short = 0;
+      public const int ShortWithList = 1;
+      public const int Horizontal = 2;
+      public const int Vertical = 3;
+    }
 
     public const int ColorThemeCount = 3;
     public const int DefaultColorTheme = 0;
@@ -14,23 +21,23 @@ namespace dmslib
     public const int defaultWindowFrameStyle = 0;
 
     public const bool defaultShowTitle = true;
-    public const double defaultTitleFontSize = 14;
-    public const float defaultAnnotationFontSize = 9;
+    public const int defaultTitleFontSize = 14;
+    public const int defaultAnnotationFontSize = (int)AnnotationFontSize.NORMAL;
 
     public const int defaultDigitalViewStyle = 0;
     public const int DefaultAxesStyle = 0;
     public const int DefaultAxesAutoPlacementMode = 0;
     public const int defaultAxisXFormat = 0;
-    public const double defaultAxisXTitleFontSize = 11;
-    public const double defaultAxisXLabelsFontSize = 10;
-    public const double defaultAxesYTitleFontSize = 11;
-    public const double defaultAxesYLabelsFontSize = 10;
-    public const double defaultLegendLabelsFontSize = 10;
+    public const int defaultAxisXTitleFontSize = 11;
+    public const int defaultAxisXLabelsFontSize = 10;
+    public const int defaultAxesYTitleFontSize = 11;
+    public const int defaultAxesYLabelsFontSize = 10;
+    public const int defaultLegendLabelsFontSize = 10;
     public const int defaultLegendNumberOfColumn = 1;
     public const int defaultLegendPosition = 0;
     public const bool defaultShowLegend = true;
     public const bool defaultShowEvents = true;
-    public const EventAnnotationStyle defaultEventAnnotationStyle = EventAnnotationStyle.Short;
+    public const int defaultEventAnnotationStyle = EventAnnotationStyle.Short;
     public const bool defaultShowAxisXName = true;
     public const bool defaultShowXGrid = true;
     public const bool defaultShowYGrid = true;
@@ -46,7 +53,7 @@ namespace dmslib
     public const double DefaultMajorDiv = 10;
 
     public const bool defaultShowLabels = true;
-    public const double defaultLabelsFontSize = 12;
+    public const int defaultLabelsFontSize = 12;
     public const int defaultRecordPeriodFilterIndex = 0;
     public const int defaultNrOfRecordsFilterIndex = 0;
 

@@ -1,10 +1,9 @@
-// Stand-in for dmslib.ServerIpAndPortType (outside DMS code, not in the repo): the members that the DMS programs call.
-using System;
-using System.Collections.Generic;
-
+// Stand-in for dmslib (outside DMS code, not in the repo): a database server the programs can read from.
 namespace dmslib
 {
   public class ServerIpAndPortType
   {
+    public string ip = "";
+    public string port = "";
   }
 }

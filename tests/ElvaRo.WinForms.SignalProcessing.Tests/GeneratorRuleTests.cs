@@ -14,9 +14,12 @@ namespace ElvaRo.WinForms.SignalProcessing.Tests
     {
         private static double[] Generate(int samplingFrequency, int count, Action<SignalGenerator> add)
         {
-            var generator = new SignalGenerator { SamplingFrequency = samplingFrequency };
-            add(generator);
-            return generator.GenerateBlock(count)[0];
+            // disposed, so its table refresh timer does not tick in a later test
+            using (var generator = new SignalGenerator { SamplingFrequency = samplingFrequency })
+            {
+                add(generator);
+                return generator.GenerateBlock(count)[0];
+            }
         }
 
         [Fact]
@@ -105,7 +108,8 @@ namespace ElvaRo.WinForms.SignalProcessing.Tests
             master.WaveFormSines.Add(new SineComponent { Amplitude = 1, Frequency = 7 });
             slave.WaveFormTriangles.Add(new TriangleComponent { Amplitude = 1, Frequency = 20 });
             slave.MasterGenerator = master;
-            Assert.Throws<Exception>(() => master.MasterGenerator = new SignalGenerator());
+            using (var other = new SignalGenerator())
+                Assert.Throws<Exception>(() => master.MasterGenerator = other);
 
             double[][] block = master.GenerateBlock(50);
             Assert.Equal(2, block.Length);

@@ -97,7 +97,6 @@ public class JobTests
         using var host = new Host();
         var connection = host.Factory(DeviceTypeTag.Flex).CreateConnection(Host.Ports);
         var api = (IFlexApi)await connection.ConnectAsync();
-        await api.Initialize();
         Assert.Equal(("USB-C Flex Adapter - Flex", "1.14.10"), (api.DeviceInfo.Name, api.DeviceInfo.FirmwareVersion));
         var product = new FlexDeviceDescription
         {
@@ -122,7 +121,6 @@ public class JobTests
     {
         using var host = new Host();
         var api = (MultiAdapterFlexApi)await host.Factory(DeviceTypeTag.Flex).CreateConnection(Host.Ports).ConnectAsync();
-        await api.Initialize();
         var sensorGone = false;
         api.SensorDisconnected += (_, _) => sensorGone = true;
         await api.ConnectFlexComDevice(Product);
@@ -139,7 +137,6 @@ public class JobTests
         using var host = new Host();
         host.Adapter.CurrentReadoutAvailable = false;
         var api = (MultiAdapterFlexApi)await host.Factory(DeviceTypeTag.Flex).CreateConnection(Host.Ports).ConnectAsync();
-        await api.Initialize();
         bool adapterGone = false, sensorGone = false;
         api.Disconnected += (_, _) => adapterGone = true;
         api.SensorDisconnected += (_, _) => sensorGone = true;

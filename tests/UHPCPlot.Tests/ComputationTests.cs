@@ -12,13 +12,11 @@ namespace UHPCPlot.Tests
     /// </summary>
     public class ComputationTests
     {
-        private static readonly string DefaultSystemDirectory = GlobalVariables.UHPCSystemDirectory;
-
         [Fact]
         public void SettingsFiles_LieUnderTheUserProfileFolderOfTheSetting()
         {
             string profile = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile);
-            Assert.Equal(Path.Combine(profile, "Valtelin", "UHPC System"), DefaultSystemDirectory);
+            Assert.Equal(Path.Combine(profile, "Valtelin", "UHPC System"), GlobalVariables.UHPCSystemDirectory);
             Assert.StartsWith(GlobalVariables.UHPCSystemDirectory, GlobalVariables.DefaultUHPCPlotSettingsFilePath);
             Assert.StartsWith(GlobalVariables.UHPCSystemDirectory, GlobalVariables.DefaultUHPCPlotErrorLogFilePath);
         }

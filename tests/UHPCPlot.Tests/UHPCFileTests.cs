@@ -18,6 +18,7 @@ namespace UHPCPlot.Tests
     public class UHPCFileTests : IDisposable
     {
         private readonly string folder = Path.Combine(Path.GetTempPath(), "uhpc-tests-" + Guid.NewGuid().ToString("N"));
+        private readonly string systemDirectory = GlobalVariables.UHPCSystemDirectory;
 
         public UHPCFileTests()
         {
@@ -28,6 +29,7 @@ namespace UHPCPlot.Tests
 
         public void Dispose()
         {
+            GlobalVariables.UHPCSystemDirectory = systemDirectory;
             ResetConfiguration();
             UHPCFile.MaxDataPoints = 100000;
             MainWindow.yesToAllTrimData = false;

@@ -351,7 +351,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 		}
 		internal override bool ysrit(IChartNodeInt owner)
 		{
-			LanneRen chartBefore = nvjeq;
+			LightningChart chartBefore = nvjeq;
 			bool bChanged = base.ysrit(owner);
 			// Buffers made for one chart's renderer are marked for rebuild when the axis moves to
 			// another chart.

@@ -14,7 +14,7 @@ namespace ElvaRo.WinForms.Charting.CustomControls
     /// <summary>
     /// Creates a HalfDonut User Control.
     /// </summary>
-    [ToolboxBitmap(typeof(LanneRen), "HalfDonut.bmp")]
+    [ToolboxBitmap(typeof(LightningChart), "HalfDonut.bmp")]
     public partial class HalfDonut : UserControl
     {
         /// <summary>
@@ -43,7 +43,7 @@ namespace ElvaRo.WinForms.Charting.CustomControls
         /// Object of LanneRen type which is the underlying control used by the HalfDonut.
         /// Does not need to be called upon external use of the control.
         /// </summary>
-        private LanneRen HDChart = null;
+        private LightningChart HDChart = null;
 
         /// <summary>
         /// List of Slices used to store the SectorSeries in a Polar Chart.
@@ -358,7 +358,7 @@ namespace ElvaRo.WinForms.Charting.CustomControls
         /// Gets the inner LanneRen reference used for HalfDonut.
         /// </summary>
         /// <returns></returns>
-        public LanneRen GetInternalChart()
+        public LightningChart GetInternalChart()
         {
             return HDChart;
         }
@@ -775,7 +775,7 @@ namespace ElvaRo.WinForms.Charting.CustomControls
             /***************************************************************/
             /**********************   Create Chart   ***********************/
             /***************************************************************/
-            HDChart = new LanneRen();
+            HDChart = new LightningChart();
 
             HDChart.Title.Text = HDTitle;
 

@@ -241,7 +241,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             // only for the other passes.
             if (forHdrColor)
             {
-                List<Polygon3DcontourData> matrixes = LanneRen.GetTransforms(m_view3D);
+                List<Polygon3DcontourData> matrixes = LightningChart.GetTransforms(m_view3D);
                 renderingEngine.BindBasicEffectConstantBufferMatrixData(matrixes, m_view3D.m_camera.m_vecPosition);
             }
 

@@ -6,7 +6,7 @@ namespace WelveLio
 #nullable enable
 
 /// <summary>
-/// Exception that is thrown when a LanneRen .NET feature fails.
+/// Exception that is thrown when a LightningChart .NET feature fails.
 /// </summary>
 internal class ChartGenericException : Exception
 {

@@ -26,5 +26,29 @@ namespace ElvaRo.RenderingEngine
         public RayFunction m_rayFunction = RayFunction.Accumulation;
         public bool m_bUseOITRendering;
         public SamplingRateManager m_samplingRateManager = new SamplingRateManager(200, 1, 1000);
+
+        /// <summary>
+        /// The bounding cube, corners at -1 and 1 on each axis; the slice range scales it.
+        /// </summary>
+        public Vector3ColorInt[] m_boundaries =
+        {
+            new Vector3ColorInt(-1, -1, -1, 0), new Vector3ColorInt(1, -1, -1, 0),
+            new Vector3ColorInt(1, 1, -1, 0), new Vector3ColorInt(-1, 1, -1, 0),
+            new Vector3ColorInt(-1, -1, 1, 0), new Vector3ColorInt(1, -1, 1, 0),
+            new Vector3ColorInt(1, 1, 1, 0), new Vector3ColorInt(-1, 1, 1, 0)
+        };
+
+        /// <summary>
+        /// The cube's twelve triangles, two a face.
+        /// </summary>
+        public int[] m_index =
+        {
+            0, 2, 1, 0, 3, 2,
+            4, 5, 6, 4, 6, 7,
+            0, 1, 5, 0, 5, 4,
+            3, 7, 6, 3, 6, 2,
+            0, 4, 7, 0, 7, 3,
+            1, 2, 6, 1, 6, 5
+        };
     }
 }

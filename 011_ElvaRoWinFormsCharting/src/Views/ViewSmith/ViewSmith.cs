@@ -61,7 +61,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
 
 		/// <summary>Constructor.</summary>
 		/// <param name="owner">Control that owns this object.</param>
-		public ViewSmith(LanneRen owner)
+		public ViewSmith(LightningChart owner)
 			: base(owner)
 		{
 		}
@@ -146,7 +146,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
 		{
 			// The owner is recorded first so the view geometry is recomputed only when the chart
 			// actually changes, not on every re-attach.
-			LanneRen previousChart = OwnerChart;
+			LightningChart previousChart = OwnerChart;
 			var construct = base.Construct(owner);
 			bool chartChanged = !ReferenceEquals(previousChart, OwnerChart);
 
@@ -700,10 +700,10 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
 			base.HandleMarginsChanged();
 		}
 
-		internal GlyphCreation ArangeLegendBox(float fScaleFactor, LanneRen.IChartDevice ot)
+		internal GlyphCreation ArangeLegendBox(float fScaleFactor, LightningChart.IChartDevice ot)
 		{
 			GlyphCreation glyphCreation = new GlyphCreation((LegendBoxBase) m_legendBox, ot, fScaleFactor);
-			LanneRen chart = Owner as LanneRen;
+			LightningChart chart = Owner as LightningChart;
 			// Returns null when the owner is not a LanneRen, even though a GlyphCreation has
 			// already been built.
 			if (chart == null)

@@ -148,7 +148,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         {
             if (m_ownerView != null && Tools.IsOk(m_ownerView.m_owner, false) && m_ownerView.m_owner.m_rd != null)
             {
-                LanneRen chart = m_ownerView.m_owner;
+                LightningChart chart = m_ownerView.m_owner;
                 ElvaRo.RenderingEngine.IRenderingEngine rd = chart.m_rd;
                 // Engines that can redirect output clear the texture in place and then restore the
                 // previous destination. Other engines drop the texture instead.

@@ -59,7 +59,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 		#endregion
 
 		#region Initialize
-		public ViewPie3D(LanneRen owner) : base(owner)
+		public ViewPie3D(LightningChart owner) : base(owner)
 		{
 			InitializeView();
 		}
@@ -541,7 +541,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 		protected override bool UserInteractiveDeviceMoved(
 			UserInteractiveDeviceEventArgs eventArguments,
 			UserInteractiveDeviceEventType eventType,
-			LanneRen chart
+			LightningChart chart
 		)
 		{
 			if (rjqpt == null)
@@ -819,7 +819,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 			}
 		}
 
-		protected override bool DeviceButtonDown(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LanneRen chart)
+		protected override bool DeviceButtonDown(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart)
 		{
 			if (rjqpt == null)
 			{
@@ -985,7 +985,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 			return true;
 		}
 
-		protected override bool DeviceButtonClicked(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LanneRen chart)
+		protected override bool DeviceButtonClicked(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart)
 		{
 			base.DeviceButtonClicked(eventArguments, eventType, chart);
 
@@ -1137,7 +1137,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 			return false;
 		}
 
-		protected override bool DeviceButtonUp(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LanneRen chart)
+		protected override bool DeviceButtonUp(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart)
 		{
 			if (rjqpt == null)
 			{
@@ -1285,7 +1285,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 			return userInteractiveObjectWasActive;
 		}
 
-		public override bool WheelScrolled(UserInteractiveDeviceEventArgs eventArguments, LanneRen chart)
+		public override bool WheelScrolled(UserInteractiveDeviceEventArgs eventArguments, LightningChart chart)
 		{
 			bool isChartFocused = !m_bUserInteractiveDeviceIsOverGraph;
 
@@ -1549,7 +1549,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 		/// <param name="view">Current view</param>
 		/// <param name="chart">Current chart</param>
 		[Description("Delegate for CameraViewChanged event")]
-		public delegate void CameraViewChangedHandler(Camera3D newCameraViewPoint, ViewPie3D view, LanneRen chart);
+		public delegate void CameraViewChangedHandler(Camera3D newCameraViewPoint, ViewPie3D view, LightningChart chart);
 
 		/// <summary>
 		/// Camera viewpoint has changed.
@@ -1595,7 +1595,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 		/// <param name="view">Current view</param>
 		/// <param name="chart">Current chart</param>
 		[Description("Delegate for DimensionsChanged event")]
-		public delegate void DimensionsChangedHandler(double newWidth, double newHeight, double newDepth, ViewPie3D view, LanneRen chart);
+		public delegate void DimensionsChangedHandler(double newWidth, double newHeight, double newDepth, ViewPie3D view, LightningChart chart);
 
 		/// <summary>
 		/// Dimensions have changed.
@@ -1765,9 +1765,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 			FreePieDrawData();
 		}
 
-		internal FindShare CalculateLegendBoxLayout(float scale, LanneRen.FontDescriptor font)
+		internal FindShare CalculateLegendBoxLayout(float scale, LightningChart.FontDescriptor font)
 		{
-			LanneRen chart = rjqpt as LanneRen;
+			LightningChart chart = rjqpt as LightningChart;
 			if (chart == null)
 			{
 				return null;

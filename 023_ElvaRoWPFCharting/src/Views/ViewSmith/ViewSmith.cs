@@ -91,7 +91,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewSmith
         /// Constructor.
         /// </summary>
         /// <param name="owner"></param>
-        public ViewSmith(LanneRen owner)
+        public ViewSmith(LightningChart owner)
             : base(owner)
         {
         }
@@ -719,10 +719,10 @@ namespace ElvaRo.WPF.Charting.Views.ViewSmith
         #endregion
 
         #region Legend boxes
-        internal LegendBoxItemInfo MakeLegendBoxItemInfoOld(float forcedWidth, LanneRen.GraphicsContext gr)
+        internal LegendBoxItemInfo MakeLegendBoxItemInfoOld(float forcedWidth, LightningChart.GraphicsContext gr)
         {
 
-            var chart = OwnerNode as LanneRen;
+            var chart = OwnerNode as LightningChart;
             if (chart == null)
                 return null;  // never should happen
 

@@ -191,7 +191,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         {
             if (this.m_ownerView != null && m_ownerView.m_chart.IsOnline(false) && m_ownerView.m_chart.m_rd != null)
             {
-                LanneRen view = this.m_ownerView.m_chart;
+                LightningChart view = this.m_ownerView.m_chart;
                 IRenderingEngine rd = view.m_rd;
                 bool engine3D = rd.Flip3DYAxis();
                 // Only the 3D engine path clears in place, by activating the clip texture, filling

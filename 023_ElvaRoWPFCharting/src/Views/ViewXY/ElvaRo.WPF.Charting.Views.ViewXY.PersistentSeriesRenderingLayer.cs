@@ -94,7 +94,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             this.m_fAlphaFactor = (float)factor;
             // Texture work only happens when the chart uses GDIPlus; otherwise only the factor is
             // stored.
-            if (this.m_chart != null && this.m_chart.m_useGDI != LanneRen.WelveLio.GDIPlus) return;
+            if (this.m_chart != null && this.m_chart.m_useGDI != LightningChart.WelveLio.GDIPlus) return;
             if (0 <= this.m_oldDataClipRect 
                 && this.m_ownerView != null
                 && m_ownerView.m_chart.IsOnline(false)

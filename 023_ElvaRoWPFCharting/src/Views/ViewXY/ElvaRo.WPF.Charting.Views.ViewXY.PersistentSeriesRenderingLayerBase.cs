@@ -166,7 +166,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         internal PersistentRenderingResult RenderSeriesList(List<PointLineSeriesBase> seriesList)
         {
             // Rendering is skipped and reported as Ok when GDIPlus is not in use.
-            if (this.m_chart != null && this.m_chart.m_useGDI != LanneRen.WelveLio.GDIPlus) {
+            if (this.m_chart != null && this.m_chart.m_useGDI != LightningChart.WelveLio.GDIPlus) {
                 return PersistentRenderingResult.Ok;
             }
             PersistentRenderingResult result = PersistentRenderingResult.Ok;

@@ -1166,7 +1166,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 						// the last column when ReverseY is set.
 						if ((false == this.ReverseY && i == 0) || (true == this.ReverseY && i == this.ColumnCount - 1))
 						{
-							v->Y += LanneRen.VertexOffset;
+							v->Y += LightningChart.VertexOffset;
 						}
 
 						// Per-point data colors take precedence over the fixed color. When neither
@@ -1248,7 +1248,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
 					if ((false == this.ReverseY && i == 0) || (true == this.ReverseY && i == this.ColumnCount - 1))
 					{
-						this.Vertices[row][i].Y += LanneRen.VertexOffset;
+						this.Vertices[row][i].Y += LightningChart.VertexOffset;
 					}
 				}
 			}
@@ -1338,7 +1338,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
 					if ((false == this.Builder.ReverseY && i == 0) || (true == this.Builder.ReverseY && i == this.Builder.ColumnCount - 1))
 					{
-						this.Builder.Vertices[row][i].Y += LanneRen.VertexOffset;
+						this.Builder.Vertices[row][i].Y += LightningChart.VertexOffset;
 					}
 				}
 			}

@@ -154,7 +154,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         /// </summary>
         /// <param name="eventArguments">Arguments.</param>
         /// <param name="eventType">Press/Release.</param>
-        protected override bool DeviceButtonClicked(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LanneRen chart)
+        protected override bool DeviceButtonClicked(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart)
         {
             if (rjleg == null)   // Safety
                 return false;

@@ -19,7 +19,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY {
 		/// <param name="eventType">Event type</param>
 		/// <param name="chart"></param>
 		/// <returns></returns>
-		protected override bool DeviceButtonUp(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LanneRen chart) {
+		protected override bool DeviceButtonUp(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart) {
 			// Without rjleg nothing can be routed, so the release is reported as not handled.
 			if(rjleg == null) {
 				return false;

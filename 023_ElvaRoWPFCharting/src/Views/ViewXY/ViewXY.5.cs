@@ -128,7 +128,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         // *               MouseWheeled                  *
         // *                                             *
         // ***********************************************
-        public override bool WheelScrolled(UserInteractiveDeviceEventArgs eventArguments, LanneRen chart)
+        public override bool WheelScrolled(UserInteractiveDeviceEventArgs eventArguments, LightningChart chart)
         {
             if (m_rectangleArea == null || m_zoomPanOptions == null)
                 return false;

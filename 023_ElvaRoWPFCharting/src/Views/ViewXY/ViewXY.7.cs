@@ -97,9 +97,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 {
                     m_chart.m_iLockCount--;
 
-                    if (m_chart.m_lockWaitState == LanneRen.LockWaitState.Waiting)
+                    if (m_chart.m_lockWaitState == LightningChart.LockWaitState.Waiting)
                     {
-                        m_chart.m_lockWaitState = LanneRen.LockWaitState.None;
+                        m_chart.m_lockWaitState = LightningChart.LockWaitState.None;
                     }
                 }
             }                

@@ -565,7 +565,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 xMax = AnonObj.rjskg.rjwdi.rjnik;
             }
             AnonObj.rjsjx = left;
-            AnonObj.rjskb = LanneRen.rjpfd;
+            AnonObj.rjskb = LightningChart.rjpfd;
             if (AnonObj.rjskg.m_bReversed)
             {
                 AnonObj.rjsjx = right;

@@ -43,7 +43,7 @@ namespace ElvaRo.WinForms.Charting
         }
 
         internal static ExceptionInfo GatherApplicationInformation(ExceptionInfo exceptionInfo,
-            GatherDataOptions queryOptions, LanneRen chart = null)
+            GatherDataOptions queryOptions, LightningChart chart = null)
         {
             try
             {
@@ -80,7 +80,7 @@ namespace ElvaRo.WinForms.Charting
 #if !NETFRAMEWORK
         [System.Security.SecurityCritical]
 #endif
-        public static string GatherApplicationInformation(GatherDataOptions options, LanneRen chart = null, string path = null, string fileName = null)
+        public static string GatherApplicationInformation(GatherDataOptions options, LightningChart chart = null, string path = null, string fileName = null)
         {
             string retValue = "";
             if (options.HasFlag(GatherDataOptions.GetSystemInfo))
@@ -297,7 +297,7 @@ namespace ElvaRo.WinForms.Charting
         /// Zooms the active view of the chart to fit data and labels area before next rendering.
         /// </summary>
         /// <param name="chart"></param>
-        public static void ZoomToDataAndLabelsArea(LanneRen chart)
+        public static void ZoomToDataAndLabelsArea(LightningChart chart)
         {
             if (chart is null)
                 return;
@@ -309,7 +309,7 @@ namespace ElvaRo.WinForms.Charting
 
         private static void Chart_BeforeRenderingZoomToFit(object sender, BeforeRenderingEventArgs e)
         {
-            LanneRen chart = sender as LanneRen;
+            LightningChart chart = sender as LightningChart;
             if (chart is null)
                 return;
             // Unsubscribes first, so the zoom runs only on the next rendering pass.

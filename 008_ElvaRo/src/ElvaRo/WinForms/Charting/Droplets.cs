@@ -605,7 +605,7 @@ namespace ElvaRo.WinForms.Charting
 		/// <summary>
 		/// Null unless assigned. DeviceType and HeadlessMode take their type defaults.
 		/// </summary>
-		public LanneRen.ChartMessageHandler ChartMessageDelegate;
+		public LightningChart.ChartMessageHandler ChartMessageDelegate;
 		public RendererDeviceType DeviceType;
 		public bool HeadlessMode;
 		/// <summary>
@@ -720,7 +720,7 @@ internal class LegendBoxLayout
 	/// legendBox must be non-null. measureText is invoked only when textHeight is negative, and
 	/// zero or more is used as given.
 	/// </summary>
-	public LegendBoxLayout(ElvaRo.WinForms.Charting.Views.LegendBoxBase legendBox, int margin, ElvaRo.WinForms.Charting.LanneRen.dgjsu measureText, int textHeight)
+	public LegendBoxLayout(ElvaRo.WinForms.Charting.Views.LegendBoxBase legendBox, int margin, ElvaRo.WinForms.Charting.LightningChart.dgjsu measureText, int textHeight)
 	{
 		if (textHeight < 0)
 		{
@@ -745,7 +745,7 @@ internal class LegendBoxLayout
 	/// <summary>
 	/// The int cast truncates a fractional measured height, so 14.8 becomes 14.
 	/// </summary>
-	internal static int MeasureTextHeight(gtato font, ElvaRo.WinForms.Charting.LanneRen.dgjsu measureText)
+	internal static int MeasureTextHeight(gtato font, ElvaRo.WinForms.Charting.LightningChart.dgjsu measureText)
 	{
 		return (int)measureText(gtbbp.ljpln(31776), font).Height;
 	}

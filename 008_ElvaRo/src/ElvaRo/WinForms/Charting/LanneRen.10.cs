@@ -9,7 +9,7 @@ using ElvaRo.WinForms.Charting.Views.View3D;
 
 namespace ElvaRo.WinForms.Charting
 {
-	public sealed partial class LanneRen : UserControl, IChartNode, IChartNodeInt, IDisposable
+	public sealed partial class LightningChart : UserControl, IChartNode, IChartNodeInt, IDisposable
 	{
 		private void RenderZoomBox3D()
 		{
@@ -21,7 +21,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 			if (m_view3D.natxj != null)
 			{
-				RDLight3DList lightList = LanneRen.CreateLightList(m_view3D);
+				RDLight3DList lightList = LightningChart.CreateLightList(m_view3D);
 				m_rd.xwzig(lightList, m_view3D.m_camera.natug);
 				m_rd.xwziu(gtare.oghrl, m_view3D.m_camera.natue);
 				m_rd.xwziu(gtare.oghrm, m_view3D.m_camera.natuh);
@@ -108,7 +108,7 @@ namespace ElvaRo.WinForms.Charting
 			{
 				return;
 			}
-			RDLight3DList lightList = LanneRen.CreateLightList(this.m_view3D);
+			RDLight3DList lightList = LightningChart.CreateLightList(this.m_view3D);
 			this.m_rd.xwzig(lightList, this.m_view3D.m_camera.natug);
 			this.m_rd.xwziu(gtare.oghrl, this.m_view3D.m_camera.natue);
 			this.m_rd.xwziu(gtare.oghrm, this.m_view3D.m_camera.natuh);
@@ -300,7 +300,7 @@ namespace ElvaRo.WinForms.Charting
 			{
 				return;
 			}
-			RDLight3DList lightList = LanneRen.CreateLightList(this.m_view3D);
+			RDLight3DList lightList = LightningChart.CreateLightList(this.m_view3D);
 			this.m_rd.xwzig(lightList, this.m_view3D.m_camera.natug);
 			this.m_rd.xwziu(gtare.oghrl, this.m_view3D.m_camera.natue);
 			this.m_rd.xwziu(gtare.oghrm, this.m_view3D.m_camera.natuh);
@@ -544,7 +544,7 @@ namespace ElvaRo.WinForms.Charting
 			{
 				this.lmtbs.natyd = this.m_rd.xwzfn(2f, 2f, 2f, new SharpDX.Vector3((float)this.lmtbs.m_camera.m_target.m_dX, (float)this.lmtbs.m_camera.m_target.m_dY, (float)this.lmtbs.m_camera.m_target.m_dZ), ColorRD.Red);
 			}
-			RDLight3DList lightList = LanneRen.CreateLightList(this.lmtbs);
+			RDLight3DList lightList = LightningChart.CreateLightList(this.lmtbs);
 			this.m_rd.xwzig(lightList, this.lmtbs.m_camera.natug);
 			this.m_rd.xwziu(gtare.oghrl, this.lmtbs.m_camera.natue);
 			this.m_rd.xwziu(gtare.oghrm, this.lmtbs.m_camera.natuh);
@@ -568,7 +568,7 @@ namespace ElvaRo.WinForms.Charting
 			{
 				return;
 			}
-			RDLight3DList lightList = LanneRen.CreateLightList(this.m_view3D);
+			RDLight3DList lightList = LightningChart.CreateLightList(this.m_view3D);
 			this.m_rd.xwzig(lightList, this.m_view3D.m_camera.natug);
 			this.m_rd.xwzim(gtaqz.kexwd, true);
 			foreach (WallBase wallBase in this.m_view3D.natwz)

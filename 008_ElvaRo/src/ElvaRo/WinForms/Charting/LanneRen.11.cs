@@ -62,7 +62,7 @@ using ElvaRo.RenderingEngine.ObjectRenderings.Bins;
 
 namespace ElvaRo.WinForms.Charting;
 
-public sealed partial class LanneRen : UserControl, IChartNode, IChartNodeInt, IDisposable
+public sealed partial class LightningChart : UserControl, IChartNode, IChartNodeInt, IDisposable
 {
         /// <summary>
         /// Draws one 3D surface series in order: fill, wireframe, contours with labels, then the

@@ -8,7 +8,7 @@ namespace ElvaRo.WinForms.Charting
 	/// <summary>
 	/// Chart control.
 	/// </summary>
-	public sealed partial class LanneRen : UserControl, IChartNode, IChartNodeInt
+	public sealed partial class LightningChart : UserControl, IChartNode, IChartNodeInt
 	{
 		#region Rendering private methods
 		/// <summary>

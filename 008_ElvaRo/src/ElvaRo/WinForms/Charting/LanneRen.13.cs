@@ -13,7 +13,7 @@ namespace ElvaRo.WinForms.Charting
     /// <summary>
     /// Chart control.
     /// </summary>
-    public sealed partial class LanneRen : System.Windows.Forms.UserControl, IChartNode, IChartNodeInt, IDisposable
+    public sealed partial class LightningChart : System.Windows.Forms.UserControl, IChartNode, IChartNodeInt, IDisposable
     {
         #region Private 3D-Engine functions
 

@@ -26,7 +26,7 @@ namespace ElvaRo.WinForms.Charting
     /// <summary>
     /// Chart control.
     /// </summary>
-    public sealed partial class LanneRen : System.Windows.Forms.UserControl, IChartNode, IChartNodeInt, IDisposable
+    public sealed partial class LightningChart : System.Windows.Forms.UserControl, IChartNode, IChartNodeInt, IDisposable
     {
         void DrawPaletteTonesHorizontal(int x, int y, int labelOffsetY, ILegendBoxItem item, ElvaRo.WinForms.Charting.Views.LegendBoxBase legendBox, List<gtayc> textRects, List<gtatd> textLabels, bool useOverlayRenderer)
         {

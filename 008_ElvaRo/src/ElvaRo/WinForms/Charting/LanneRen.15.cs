@@ -8,7 +8,7 @@ namespace ElvaRo.WinForms.Charting
     /// <summary>
     /// Chart control.
     /// </summary>
-    public sealed partial class LanneRen : UserControl, IChartNode, IChartNodeInt
+    public sealed partial class LightningChart : UserControl, IChartNode, IChartNodeInt
     {
         /// <summary>
         /// Lays out the title lines of a legend box item and sets its inner box rectangle.

@@ -18,7 +18,7 @@ namespace ElvaRo.WinForms.Charting {
 	/// <summary>
 	/// Chart control.
 	/// </summary>
-	public sealed partial class LanneRen : UserControl, IChartNode, IChartNodeInt
+	public sealed partial class LightningChart : UserControl, IChartNode, IChartNodeInt
 	{
 		#region METHODS
 
@@ -397,7 +397,7 @@ namespace ElvaRo.WinForms.Charting {
 		/// <summary>
 		/// Draws a fill sample of a legend box item.
 		/// </summary>
-		internal static void DrawLegendFillSample(LanneRen chart, int x,
+		internal static void DrawLegendFillSample(LightningChart chart, int x,
 			int y, int width,
 			int height,
 			Fill fill, bool bUnused,

@@ -16,7 +16,7 @@ using System.Linq;
 using System.Windows.Forms;
 namespace ElvaRo.WinForms.Charting
 {
-    public sealed partial class LanneRen : UserControl
+    public sealed partial class LightningChart : UserControl
     {
         /// <summary>
         /// Draws each visible polar axis: title, units, scale handles, diameter needle and grid,

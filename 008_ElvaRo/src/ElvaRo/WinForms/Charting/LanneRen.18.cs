@@ -17,7 +17,7 @@ using ElvaRo.WinForms.Charting.Views.ViewRound;
 using ElvaRo.WinForms.Charting.Views.ViewSmith;
 namespace ElvaRo.WinForms.Charting
 {
-    public sealed partial class LanneRen : UserControl, IChartNode
+    public sealed partial class LightningChart : UserControl, IChartNode
     {
         /// <summary>
         /// Fills the circular graph area of a round view.

@@ -13,7 +13,7 @@ namespace ElvaRo.WinForms.Charting
 	/// <summary>
 	/// Chart control.
 	/// </summary>
-	public sealed partial class LanneRen : UserControl, IChartNode, IChartNodeInt, IDisposable
+	public sealed partial class LightningChart : UserControl, IChartNode, IChartNodeInt, IDisposable
 	{
 		#region Rendering
 

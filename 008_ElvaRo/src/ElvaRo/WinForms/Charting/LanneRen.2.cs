@@ -23,7 +23,7 @@ using ElvaRo.WinForms.Charting.Views.ViewRound;
 
 namespace ElvaRo.WinForms.Charting
 {
-	public sealed partial class LanneRen : UserControl, IChartNode, IChartNodeInt
+	public sealed partial class LightningChart : UserControl, IChartNode, IChartNodeInt
 	{
         internal static int ibifk() { return lmthd; }
 

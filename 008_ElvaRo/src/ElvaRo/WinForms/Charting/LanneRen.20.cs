@@ -18,7 +18,7 @@ using System.Text;
 
 namespace ElvaRo.WinForms.Charting
 {
-    public sealed partial class LanneRen : UserControl, IChartNode, IChartNodeInt
+    public sealed partial class LightningChart : UserControl, IChartNode, IChartNodeInt
     {
         /// <summary>
         /// Renders the view of the given X axis, handling the sweeping gap.

@@ -21,7 +21,7 @@ using System.Windows.Forms;
 
 namespace ElvaRo.WinForms.Charting
 {
-	public sealed partial class LanneRen : UserControl, IChartNode, IChartNodeInt
+	public sealed partial class LightningChart : UserControl, IChartNode, IChartNodeInt
 	{
 		#region Method - RenderDigitalLineSeries
 		/// <summary>

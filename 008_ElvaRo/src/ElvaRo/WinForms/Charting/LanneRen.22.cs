@@ -4,7 +4,7 @@ namespace ElvaRo.WinForms.Charting {
     using System.Collections.Generic;
     #endregion
 
-    public sealed partial class LanneRen : global::System.Windows.Forms.UserControl, ElvaRo.WinForms.Charting.IChartNode, ElvaRo.WinForms.Charting.IChartNodeInt {
+    public sealed partial class LightningChart : global::System.Windows.Forms.UserControl, ElvaRo.WinForms.Charting.IChartNode, ElvaRo.WinForms.Charting.IChartNodeInt {
         /// <summary>
         /// Works out the top and bottom margins and the Y position of every visible X axis. Returns
         /// true if any visible X axis reports navbp. Margins are passed by reference and get the

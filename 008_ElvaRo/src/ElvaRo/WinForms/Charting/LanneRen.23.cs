@@ -29,7 +29,7 @@ namespace ElvaRo.WinForms.Charting
 	/// <summary>
 	/// Advanced WinForms chart control with modern data visualization techniques.
 	/// </summary>
-	public sealed partial class LanneRen : UserControl, IChartNode, IChartNodeInt
+	public sealed partial class LightningChart : UserControl, IChartNode, IChartNodeInt
 	{
         /// <summary>
         /// Sets zoom of the chart based on the specified <see cref="ZoomPanOptions.m_aspectRatio">settings</see>.

@@ -6,7 +6,7 @@ using ElvaRo.WinForms.Charting.SeriesXY;
 using ElvaRo.WinForms.Charting;
 
 namespace ElvaRo.WinForms.Charting {
-	public sealed partial class LanneRen : System.Windows.Forms.UserControl, IChartNode, IChartNodeInt, IDisposable	{
+	public sealed partial class LightningChart : System.Windows.Forms.UserControl, IChartNode, IChartNodeInt, IDisposable	{
 
         /// <summary>
         /// Paints one rectangle in order: fill, then the bitmap, then color over the bitmap, then

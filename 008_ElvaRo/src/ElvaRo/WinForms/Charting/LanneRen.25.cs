@@ -10,7 +10,7 @@ namespace ElvaRo.WinForms.Charting
 	/// <summary>
 	/// Chart control.
 	/// </summary>
-	public sealed partial class LanneRen : UserControl, IChartNode, IChartNodeInt
+	public sealed partial class LightningChart : UserControl, IChartNode, IChartNodeInt
 	{
 		private void RenderSeriesTitlesXY()
 		{

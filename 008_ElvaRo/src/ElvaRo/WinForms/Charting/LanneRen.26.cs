@@ -21,7 +21,7 @@ namespace ElvaRo.WinForms.Charting
 	/// <summary>
 	/// Component for adding Chart to the C# Win Forms application.
 	/// </summary>
-    public sealed partial class LanneRen : System.Windows.Forms.UserControl, IChartNode, IChartNodeInt
+    public sealed partial class LightningChart : System.Windows.Forms.UserControl, IChartNode, IChartNodeInt
     {
         /// <summary>
         /// Draws the chart title for the given view. The rectangle returned by m_rd.xwzea is saved
@@ -130,7 +130,7 @@ namespace ElvaRo.WinForms.Charting
                 return title.natja.ivhfx( lmtby, 50.0 );
             }
             // Near-grey means each pair of channels differs by less than 5.
-            if (Math.Abs(num - num2) < 5 && Math.Abs(num - num3) < 5 && Math.Abs(num - LanneRen.SWP_HIDEWINDOW) < LanneRen.WM_ENABLE)
+            if (Math.Abs(num - num2) < 5 && Math.Abs(num - num3) < 5 && Math.Abs(num - LightningChart.SWP_HIDEWINDOW) < LightningChart.WM_ENABLE)
             {
                 return ColorRD.White;
             }

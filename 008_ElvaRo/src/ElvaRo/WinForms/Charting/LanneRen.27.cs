@@ -17,7 +17,7 @@ namespace ElvaRo.WinForms.Charting
     /// <summary>
     /// Chart control.
     /// </summary>
-    public sealed partial class LanneRen : System.Windows.Forms.UserControl, IChartNode, IChartNodeInt
+    public sealed partial class LightningChart : System.Windows.Forms.UserControl, IChartNode, IChartNodeInt
     {
         void RenderXAxes(bool useRenderingEngine = true)
         {

@@ -13,7 +13,7 @@ using System.Windows.Forms;
 
 namespace ElvaRo.WinForms.Charting
 {
-	public sealed partial class LanneRen : UserControl, IChartNode, IChartNodeInt, IDisposable
+	public sealed partial class LightningChart : UserControl, IChartNode, IChartNodeInt, IDisposable
 	{
 		/// <summary>
 		/// Tick length counted for layout: full for Far, half for Center (integer, so 7 gives 3),

@@ -1,6 +1,6 @@
 namespace ElvaRo.WinForms.Charting {
 
-	public sealed partial class LanneRen {
+	public sealed partial class LightningChart {
 
 		/// <summary>
 		/// Draws every intensity series bound to axisX for pass 0 or 1. Nothing is drawn when this
@@ -246,7 +246,7 @@ namespace ElvaRo.WinForms.Charting {
 									}
 
 									// Stays iyneb when no fill style branch matches.
-									LanneRen.dgjtf oRebuildNeeded = LanneRen.dgjtf.iyneb;
+									LightningChart.dgjtf oRebuildNeeded = LightningChart.dgjtf.iyneb;
 									// Pixel rendering: Toned and FromSurfacePoints switch to
 									// aggressive rect clipping, and None skips the fill. Paletted
 									// picks its technique from the palette type. naufg and naufh
@@ -271,10 +271,10 @@ namespace ElvaRo.WinForms.Charting {
 										else
 											if (intensityGridSeries.m_fillStyle == IntensityFillStyle.Paletted) {
 											if (intensityGridSeries.m_palette.m_type == PaletteType.Steps) {
-												oRebuildNeeded = LanneRen.dgjtf.iyneu;
+												oRebuildNeeded = LightningChart.dgjtf.iyneu;
 											}
 											else {
-												oRebuildNeeded = LanneRen.dgjtf.iynev;
+												oRebuildNeeded = LightningChart.dgjtf.iynev;
 											}
 										}
 										if (bRebuildSurfaceDrawData) {
@@ -291,71 +291,71 @@ namespace ElvaRo.WinForms.Charting {
 										// types, because those zones are drawn by it.
 										if (intensityGridSeries.m_fillStyle == IntensityFillStyle.FromSurfacePoints) {
 											if (k == 0) {
-												oRebuildNeeded = LanneRen.dgjtf.iynef;
+												oRebuildNeeded = LightningChart.dgjtf.iynef;
 												if (intensityGridSeries.m_contourLineType == ContourLineTypeXY.FastColorZones) {
-													oRebuildNeeded = LanneRen.dgjtf.iyneg;
+													oRebuildNeeded = LightningChart.dgjtf.iyneg;
 												}
 												else
 													if (intensityGridSeries.m_contourLineType == ContourLineTypeXY.FastPalettedZones) {
-													oRebuildNeeded = LanneRen.dgjtf.iyneh;
+													oRebuildNeeded = LightningChart.dgjtf.iyneh;
 												}
 											}
 											else {
-												oRebuildNeeded = LanneRen.dgjtf.iynei;
+												oRebuildNeeded = LightningChart.dgjtf.iynei;
 												if (intensityGridSeries.m_contourLineType == ContourLineTypeXY.FastColorZones) {
-													oRebuildNeeded = LanneRen.dgjtf.iynej;
+													oRebuildNeeded = LightningChart.dgjtf.iynej;
 												}
 												else
 													if (intensityGridSeries.m_contourLineType == ContourLineTypeXY.FastPalettedZones) {
-													oRebuildNeeded = LanneRen.dgjtf.iynek;
+													oRebuildNeeded = LightningChart.dgjtf.iynek;
 												}
 											}
 										}
 										else
 											if (intensityGridSeries.m_fillStyle == IntensityFillStyle.Paletted) {
 											if (intensityGridSeries.m_palette.m_type == PaletteType.Gradient) {
-												oRebuildNeeded = LanneRen.dgjtf.iyner;
+												oRebuildNeeded = LightningChart.dgjtf.iyner;
 												if (intensityGridSeries.m_contourLineType == ContourLineTypeXY.FastColorZones) {
-													oRebuildNeeded = LanneRen.dgjtf.iynes;
+													oRebuildNeeded = LightningChart.dgjtf.iynes;
 												}
 												else
 													if (intensityGridSeries.m_contourLineType == ContourLineTypeXY.FastPalettedZones) {
-													oRebuildNeeded = LanneRen.dgjtf.iynet;
+													oRebuildNeeded = LightningChart.dgjtf.iynet;
 												}
 											}
 											else {
-												oRebuildNeeded = LanneRen.dgjtf.iyneo;
+												oRebuildNeeded = LightningChart.dgjtf.iyneo;
 												if (intensityGridSeries.m_contourLineType == ContourLineTypeXY.FastColorZones) {
-													oRebuildNeeded = LanneRen.dgjtf.iynep;
+													oRebuildNeeded = LightningChart.dgjtf.iynep;
 												}
 												else
 													if (intensityGridSeries.m_contourLineType == ContourLineTypeXY.FastPalettedZones) {
-													oRebuildNeeded = LanneRen.dgjtf.iyneq;
+													oRebuildNeeded = LightningChart.dgjtf.iyneq;
 												}
 											}
 										}
 										else
 											if (intensityGridSeries.m_fillStyle == IntensityFillStyle.Toned) {
-											oRebuildNeeded = LanneRen.dgjtf.iynel;
+											oRebuildNeeded = LightningChart.dgjtf.iynel;
 											if (intensityGridSeries.m_contourLineType == ContourLineTypeXY.FastColorZones) {
-												oRebuildNeeded = LanneRen.dgjtf.iynem;
+												oRebuildNeeded = LightningChart.dgjtf.iynem;
 											}
 											else
 												if (intensityGridSeries.m_contourLineType == ContourLineTypeXY.FastPalettedZones) {
-												oRebuildNeeded = LanneRen.dgjtf.iynen;
+												oRebuildNeeded = LightningChart.dgjtf.iynen;
 											}
 										}
 										else
 											if (intensityGridSeries.m_fillStyle == IntensityFillStyle.None) {
-											oRebuildNeeded = LanneRen.dgjtf.iynec;
+											oRebuildNeeded = LightningChart.dgjtf.iynec;
 											bSkipFill = true;
 											if (intensityGridSeries.m_contourLineType == ContourLineTypeXY.FastColorZones) {
-												oRebuildNeeded = LanneRen.dgjtf.iyned;
+												oRebuildNeeded = LightningChart.dgjtf.iyned;
 												bSkipFill = false;
 											}
 											else
 												if (intensityGridSeries.m_contourLineType == ContourLineTypeXY.FastPalettedZones) {
-												oRebuildNeeded = LanneRen.dgjtf.iynee;
+												oRebuildNeeded = LightningChart.dgjtf.iynee;
 												bSkipFill = false;
 											}
 										}

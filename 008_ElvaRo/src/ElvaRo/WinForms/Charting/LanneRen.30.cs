@@ -17,7 +17,7 @@ using ElvaRo.RenderingEngine;
 
 namespace ElvaRo.WinForms.Charting
 {
-    public sealed partial class LanneRen
+    public sealed partial class LightningChart
     {
         private void DrawLineSeriesOfAxisX(AxisX axisX, double xMin, double xMax, int areaIndex, int layer)
         {

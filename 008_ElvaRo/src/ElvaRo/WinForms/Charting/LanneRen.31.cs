@@ -13,7 +13,7 @@ using ElvaRo.WinForms.Charting.Views.ViewXY;
 
 namespace ElvaRo.WinForms.Charting
 {
-	public sealed partial class LanneRen : System.Windows.Forms.UserControl, IChartNode, IChartNodeInt, IDisposable
+	public sealed partial class LightningChart : System.Windows.Forms.UserControl, IChartNode, IChartNodeInt, IDisposable
 	{
 		internal void ibixo(PersistentSeriesRenderingLayerBase layer)
 		{

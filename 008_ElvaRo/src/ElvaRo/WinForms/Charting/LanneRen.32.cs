@@ -31,7 +31,7 @@ using ElvaRo.WinForms.Charting.SeriesPolar;
 
 namespace ElvaRo.WinForms.Charting
 {
-	public sealed partial class LanneRen : System.Windows.Forms.UserControl, IChartNode, IChartNodeInt
+	public sealed partial class LightningChart : System.Windows.Forms.UserControl, IChartNode, IChartNodeInt
 	{
 		/// <summary>
 		/// For the given X axis, this walks every Y axis and draws the bar series mapped to that

@@ -16,7 +16,7 @@ namespace ElvaRo.WinForms.Charting
     /// <summary>
     /// Chart control.
     /// </summary>
-    public sealed partial class LanneRen : UserControl, IChartNode, IChartNodeInt
+    public sealed partial class LightningChart : UserControl, IChartNode, IChartNodeInt
     {
         // Draw bars
         private void DrawBars(AxisX axis_x, RectangleRD paneR_inner, Boolean bPrepareCoords, WindowXYAxisesMinMax windowXYaxisesMinMax = null)

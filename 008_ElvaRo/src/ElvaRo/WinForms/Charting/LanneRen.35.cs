@@ -15,7 +15,7 @@ namespace ElvaRo.WinForms.Charting
     /// <summary>
     ///	LanneRens core control.
     /// </summary>
-    public sealed partial class LanneRen : System.Windows.Forms.UserControl, IChartNode, IChartNodeInt, IDisposable
+    public sealed partial class LightningChart : System.Windows.Forms.UserControl, IChartNode, IChartNodeInt, IDisposable
     {
         private void m_renderSurface(RenderingDevice _re)
         {

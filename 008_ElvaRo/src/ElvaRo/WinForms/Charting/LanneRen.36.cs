@@ -16,7 +16,7 @@ namespace ElvaRo.WinForms.Charting
 	/// <summary>
 	/// Chart control.
 	/// </summary>
-	public sealed partial class LanneRen : UserControl
+	public sealed partial class LightningChart : UserControl
 	{
 		/// <summary>
 		/// Measure and locate automatic series titles

@@ -6,7 +6,7 @@ using System.Drawing.Drawing2D;
 
 namespace ElvaRo.WinForms.Charting
 {
-	public sealed partial class LanneRen
+	public sealed partial class LightningChart
 	{
 		#region Event marker rendering
 		private void ibjae(ElvaRo.WinForms.Charting.Axes.AxisX axisX, double rangeMin, double rangeMax, bool behind, int segmentIndex)
@@ -667,7 +667,7 @@ namespace ElvaRo.WinForms.Charting
 						bitmapFill, (float)symbol.ifikq, 0f);
 					bitmapFill.Dispose();
 				}
-				else if (marker.natjo != ElvaRo.WinForms.Charting.LanneRen.gtawd.cmgoz)
+				else if (marker.natjo != ElvaRo.WinForms.Charting.LightningChart.gtawd.cmgoz)
 				{
 					// Symbol colors are mixed 50% with the highlight color for drawing, and
 					// restored once the series marker part is drawn too.

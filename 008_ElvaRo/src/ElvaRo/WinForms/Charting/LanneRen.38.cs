@@ -19,7 +19,7 @@ namespace ElvaRo.WinForms.Charting
 	/// <summary>
 	/// Chart control.
 	/// </summary>
-	public sealed partial class LanneRen : UserControl, IChartNode
+	public sealed partial class LightningChart : UserControl, IChartNode
 	{
 
 		private void DrawSeriesEventMarker(SeriesEventMarker marker, gtayz markerData, Axes.AxisY axisY, int axisIndex)

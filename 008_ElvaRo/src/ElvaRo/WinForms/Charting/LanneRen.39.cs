@@ -10,7 +10,7 @@ using ElvaRo.WinForms.Charting.Views.ViewXY;
 
 namespace ElvaRo.WinForms.Charting
 {
-    public sealed partial class LanneRen : UserControl, IChartNode, IChartNodeInt, IDisposable
+    public sealed partial class LightningChart : UserControl, IChartNode, IChartNodeInt, IDisposable
     {
         /// <summary>
         /// Builds error bar geometries for PointLineSeries and FreeformPointLineSeries only. Any
@@ -213,7 +213,7 @@ namespace ElvaRo.WinForms.Charting
             IList<SeriesEventMarker> eventMarkers = new List<SeriesEventMarker>();
             // valueResolver stays null for a PointLineSeriesBase that is neither high-low nor
             // progressive single-line, and kyphc then gets null.
-            LanneRen.dgjti valueResolver = null;
+            LightningChart.dgjti valueResolver = null;
             bool fillGraphOnly = false;
             if (series is PointLineSeriesBase)
             {
@@ -224,13 +224,13 @@ namespace ElvaRo.WinForms.Charting
                 }
                 if (series is HighLowSeriesBase)
                 {
-                    valueResolver = new LanneRen.dgjti((series as HighLowSeriesBase).atntf);
+                    valueResolver = new LightningChart.dgjti((series as HighLowSeriesBase).atntf);
                 }
                 else
                 {
                     if (series is ProgressiveSingleLineSeriesBase)
                     {
-                        valueResolver = new LanneRen.dgjti((series as ProgressiveSingleLineSeriesBase).qglmd);
+                        valueResolver = new LightningChart.dgjti((series as ProgressiveSingleLineSeriesBase).qglmd);
                     }
                 }
                 // Only point-line and block series set fillGraphOnly; stock series keep false.
@@ -245,7 +245,7 @@ namespace ElvaRo.WinForms.Charting
                     {
                         eventMarkers = blockSeriesBase.m_listSeriesEventMarkers;
                     }
-                    valueResolver = new LanneRen.dgjti(blockSeriesBase.inhwc);
+                    valueResolver = new LightningChart.dgjti(blockSeriesBase.inhwc);
                     fillGraphOnly = blockSeriesBase.nauco;
                 }
                 else
@@ -257,7 +257,7 @@ namespace ElvaRo.WinForms.Charting
                         {
                             eventMarkers = stockSeries.m_listSeriesEventMarkers;
                         }
-                        valueResolver = new LanneRen.dgjti(stockSeries.evlxd);
+                        valueResolver = new LightningChart.dgjti(stockSeries.evlxd);
                     }
                 }
             }

@@ -27,7 +27,7 @@ using System.Collections.Concurrent;
 
 namespace ElvaRo.WinForms.Charting
 {
-    public sealed partial class LanneRen
+    public sealed partial class LightningChart
     {
         public void HighqualityFontConflictCheck()
         {

@@ -12,7 +12,7 @@ namespace ElvaRo.WinForms.Charting
     /// <summary>
     /// LanneRen serves as a .NET platform for all the charting requirements.
     /// </summary>
-    public sealed partial class LanneRen : UserControl, IChartNode
+    public sealed partial class LightningChart : UserControl, IChartNode
     {
         #region Methods
 

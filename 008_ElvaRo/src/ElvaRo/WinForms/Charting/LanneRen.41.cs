@@ -22,9 +22,9 @@ using ElvaRo.WinForms.Charting.Views.View2D.Full2DRenderings;
 
 namespace ElvaRo.WinForms.Charting
 {
-    #region LanneRen
+    #region LightningChart
 
-	public sealed partial class LanneRen : System.Windows.Forms.UserControl, IChartNode, IChartNodeInt, IDisposable
+	public sealed partial class LightningChart : System.Windows.Forms.UserControl, IChartNode, IChartNodeInt, IDisposable
 	{
         #region Private members
 

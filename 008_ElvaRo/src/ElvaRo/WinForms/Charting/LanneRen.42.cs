@@ -17,8 +17,8 @@ namespace ElvaRo.WinForms.Charting
 {
     [DefaultProperty("Background")]
     [Description("Chart control.")]
-    [ToolboxBitmap(typeof(LanneRen), "LanneRen")]
-    public sealed partial class LanneRen : UserControl, IChartNode, IChartNodeInt, IDisposable
+    [ToolboxBitmap(typeof(LightningChart), "LanneRen")]
+    public sealed partial class LightningChart : UserControl, IChartNode, IChartNodeInt, IDisposable
     {
         /// <summary>
         /// Draws one overlay label in this order: the box shadow, the filled and bordered box, then

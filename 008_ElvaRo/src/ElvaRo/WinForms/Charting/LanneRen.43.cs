@@ -18,7 +18,7 @@ namespace ElvaRo.WinForms.Charting
     using ElvaRo.WinForms.Charting.Views.ViewPie3D;
     using ElvaRo.WinForms.Charting.SeriesXY;
 
-    public sealed partial class LanneRen : UserControl, IChartNode, IChartNodeInt, IDisposable
+    public sealed partial class LightningChart : UserControl, IChartNode, IChartNodeInt, IDisposable
     {
         /// <summary>
         /// Color theme.
@@ -720,9 +720,9 @@ namespace ElvaRo.WinForms.Charting
         {
             // The state moves forward only from this one value, so repeated calls invalidate at
             // most once.
-            if (lmtfr == LanneRen.dgjsz.phltp)
+            if (lmtfr == LightningChart.dgjsz.phltp)
             {
-                lmtfr = LanneRen.dgjsz.phlto;
+                lmtfr = LightningChart.dgjsz.phlto;
                 lmtfq = true;
                 this.Invalidate();
             }
@@ -906,7 +906,7 @@ namespace ElvaRo.WinForms.Charting
 
         private struct dgjta
         {
-            public LanneRen.dgjsx tqafn;
+            public LightningChart.dgjsx tqafn;
             public bool tqafo;
 
             /// <summary>
@@ -916,11 +916,11 @@ namespace ElvaRo.WinForms.Charting
             {
                 get
                 {
-                    if (tqafn == LanneRen.dgjsx.xhkuy)
+                    if (tqafn == LightningChart.dgjsx.xhkuy)
                     {
                         return 9;
                     }
-                    if (tqafn == LanneRen.dgjsx.xhkux)
+                    if (tqafn == LightningChart.dgjsx.xhkux)
                     {
                         return 11;
                     }
@@ -938,13 +938,13 @@ namespace ElvaRo.WinForms.Charting
                 // the same kind.
                 switch (tqafn)
                 {
-                    case LanneRen.dgjsx.xhkuy:
+                    case LightningChart.dgjsx.xhkuy:
                         if (tqafo)
                         {
                             return RendererDeviceType.HardwareOnlyD9;
                         }
                         return RendererDeviceType.SoftwareOnlyD9;
-                    case LanneRen.dgjsx.xhkux:
+                    case LightningChart.dgjsx.xhkux:
                         if (tqafo)
                         {
                             return RendererDeviceType.HardwareOnlyD11;

@@ -11,8 +11,8 @@ using ElvaRo.WinForms.Charting.Maps;
 
 namespace ElvaRo.WinForms.Charting
 {
-	#region public class LanneRen : System.Windows.Forms.UserControl
-	public sealed partial class LanneRen : System.Windows.Forms.UserControl, IChartNode, IChartNodeInt, IDisposable
+	#region public class LightningChart : System.Windows.Forms.UserControl
+	public sealed partial class LightningChart : System.Windows.Forms.UserControl, IChartNode, IChartNodeInt, IDisposable
 	{
 		#region Callbacks
 		/// <summary>

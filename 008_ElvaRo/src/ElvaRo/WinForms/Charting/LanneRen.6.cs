@@ -16,7 +16,7 @@ using ElvaRo.WinForms.Charting.Views.ViewPie3D;
 
 namespace ElvaRo.WinForms.Charting
 {
-    public sealed partial class LanneRen :
+    public sealed partial class LightningChart :
         UserControl, IChartNode, IChartNodeInt, IDisposable
     {
         /// <summary>

@@ -21,7 +21,7 @@ namespace ElvaRo.WinForms.Charting
     /// <summary>
     /// Chart control.
     /// </summary>
-    public sealed partial class LanneRen : System.Windows.Forms.UserControl, IChartNode, IChartNodeInt
+    public sealed partial class LightningChart : System.Windows.Forms.UserControl, IChartNode, IChartNodeInt
     {
         /// <summary>
         /// Recolours every view this control currently holds from the given theme. Each view block

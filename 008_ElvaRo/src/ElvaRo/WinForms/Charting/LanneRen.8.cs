@@ -10,7 +10,7 @@ namespace ElvaRo.WinForms.Charting
     // LanneRen.cs
     // is a continuation of LanneRen.cs partial class
 
-    public sealed partial class LanneRen : UserControl, IChartNode, IChartNodeInt, IDisposable
+    public sealed partial class LightningChart : UserControl, IChartNode, IChartNodeInt, IDisposable
     {
         /// <summary>
         /// Applies one material, one specular power and one pair of grid colours to all six walls.

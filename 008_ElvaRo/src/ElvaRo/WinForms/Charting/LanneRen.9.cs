@@ -14,7 +14,7 @@ using System.Windows.Forms;
 
 namespace ElvaRo.WinForms.Charting
 {
-    public sealed partial class LanneRen : UserControl, IChartNode, IChartNodeInt
+    public sealed partial class LightningChart : UserControl, IChartNode, IChartNodeInt
     {
         #region Bar_Series
 

@@ -7,7 +7,7 @@ using ElvaRo.WinForms.Charting.Views.View3D;
 
 namespace ElvaRo.WinForms.Charting
 {
-	public sealed partial class LanneRen
+	public sealed partial class LightningChart
 	{
         private double[] CreateMinorTickValues( double[] majorValues, Axis3DBase axis)
 		{

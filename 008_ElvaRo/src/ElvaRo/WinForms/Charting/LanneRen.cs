@@ -17,8 +17,8 @@ using Point = System.Drawing.Point;
 
 namespace ElvaRo.WinForms.Charting
 {
-	#region LanneRen
-	public sealed partial class LanneRen : System.Windows.Forms.UserControl, IChartNode, IChartNodeInt, IDisposable
+	#region LightningChart
+	public sealed partial class LightningChart : System.Windows.Forms.UserControl, IChartNode, IChartNodeInt, IDisposable
 	{
 		[NonSerialized]
 		private bool m_bAllowRender = true;
@@ -599,7 +599,7 @@ namespace ElvaRo.WinForms.Charting
 		internal HorizontalScrollBarList m_listHorizontalScrollBars = new HorizontalScrollBarList();
 		internal VerticalScrollBarList m_listVerticalScrollBars = new VerticalScrollBarList();
 
-		public LanneRen(RenderingSettings renderingSettings)
+		public LightningChart(RenderingSettings renderingSettings)
 		{
 			// This flag is set only while _LanneRen runs and is cleared once it returns, so code
 			// reached during construction can tell it is running inside initialization.

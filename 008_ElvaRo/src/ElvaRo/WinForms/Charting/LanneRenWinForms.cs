@@ -17,7 +17,7 @@ using ElvaRo.RenderingDefinitions;
 
 namespace ElvaRo.WinForms.Charting
 {
-    public sealed partial class LanneRen : UserControl, IChartNode, IChartNodeInt
+    public sealed partial class LightningChart : UserControl, IChartNode, IChartNodeInt
     {
         #region Major Rendering
 

@@ -262,7 +262,7 @@ namespace ElvaRo.WinForms.Charting
 		/// groups. Because the results are written back, this must run before UpdateLegendMargins
 		/// and CalculatePosition read natnk.
 		/// </summary>
-		internal bool MeasureLegendBox(LanneRen.dgjsu measureText, double availableWidth, double availableHeight, int gap, ViewBase view, LegendBoxBase legendBox, int viewIndex)
+		internal bool MeasureLegendBox(LightningChart.dgjsu measureText, double availableWidth, double availableHeight, int gap, ViewBase view, LegendBoxBase legendBox, int viewIndex)
 		{
 			if (legendBox == null || !legendBox.m_bVisible)
 			{
@@ -531,7 +531,7 @@ namespace ElvaRo.WinForms.Charting
 		/// Horizontal layouts put all items in a single row unless RowSpan wraps them. Vertical
 		/// layouts use one column unless ColumnSpan splits them.
 		/// </summary>
-		private void CalculateColumnsAndRows(LegendBoxBase legendBox, ViewBase view, int maxWidth, int maxHeight, List<gtayq> groups, LanneRen.dgjsu measureText, float itemWidth, gtato font, gtato categoryFont, float rowHeight, int viewIndex, int gap, ref int columns, ref int rows, ref float columnWidth)
+		private void CalculateColumnsAndRows(LegendBoxBase legendBox, ViewBase view, int maxWidth, int maxHeight, List<gtayq> groups, LightningChart.dgjsu measureText, float itemWidth, gtato font, gtato categoryFont, float rowHeight, int viewIndex, int gap, ref int columns, ref int rows, ref float columnWidth)
 		{
 			int itemCount = 0;
 			float totalHeight = 0f;
@@ -608,7 +608,7 @@ namespace ElvaRo.WinForms.Charting
 		/// units, labels, item width and height. Those values combine across all scale items, so
 		/// the order of the calls does not change the result.
 		/// </summary>
-		private void MeasureScaleItem(LegendBoxBase legendBox, int gap, gtato titleFont, gtato unitsFont, gtato labelFont, int borderSize, ILegendBoxItem item, LanneRen.dgjsu measureText, ref float titleWidth, ref float titleHeight, ref float unitsWidth, ref float unitsHeight, ref float firstLabelWidth, ref float labelHeight, ref float lastLabelWidth, ref float itemWidth, ref float itemHeight)
+		private void MeasureScaleItem(LegendBoxBase legendBox, int gap, gtato titleFont, gtato unitsFont, gtato labelFont, int borderSize, ILegendBoxItem item, LightningChart.dgjsu measureText, ref float titleWidth, ref float titleHeight, ref float unitsWidth, ref float unitsHeight, ref float firstLabelWidth, ref float labelHeight, ref float lastLabelWidth, ref float itemWidth, ref float itemHeight)
 		{
 			LegendBoxSurfaces surfaces = legendBox.xycih();
 			BorderedFilledTitle title = item.Title;
@@ -868,7 +868,7 @@ namespace ElvaRo.WinForms.Charting
 			int y = 0;
 			int titleOffset = 0;
 
-			LanneRen chart = legendBox.natiy;
+			LightningChart chart = legendBox.natiy;
 			if (chart != null && chart.m_title != null && chart.m_title.m_bVisible && view.m_bAutoSizeMargins)
 			{
 				ChartTitle title = chart.m_title;
@@ -1097,7 +1097,7 @@ namespace ElvaRo.WinForms.Charting
 		/// of the end labels sticking out past it, and the units text. The result depends on
 		/// whether the title is at the side or on top, and on the orientation.
 		/// </summary>
-		private void MeasureScaleItemWidth(LegendBoxBase legendBox, int gap, LanneRen.dgjsu measureText, ref float itemWidth, ILegendBoxItem item, ref RectangleRD titleBounds)
+		private void MeasureScaleItemWidth(LegendBoxBase legendBox, int gap, LightningChart.dgjsu measureText, ref float itemWidth, ILegendBoxItem item, ref RectangleRD titleBounds)
 		{
 			LegendBoxSurfaces surfaces = legendBox.xycih();
 			ValueRangePalette palette = item.Palette;
@@ -1197,7 +1197,7 @@ namespace ElvaRo.WinForms.Charting
 		/// labels overhang the bar, and every shown label feeds the maximum width. The last step is
 		/// measured apart from the loop and does not count toward maxLabelHeight.
 		/// </summary>
-		private bool MeasurePaletteLabels(LanneRen.dgjsu measureText, ILegendBoxItem item, ValueRangePalette palette, gtato labelFont, ref float firstLabelWidth, ref float lastLabelWidth, ref float maxLabelWidth, ref float maxLabelHeight)
+		private bool MeasurePaletteLabels(LightningChart.dgjsu measureText, ILegendBoxItem item, ValueRangePalette palette, gtato labelFont, ref float firstLabelWidth, ref float lastLabelWidth, ref float maxLabelWidth, ref float maxLabelHeight)
 		{
 			bool hasLabels = HasPaletteLabels(palette);
 			if (hasLabels && palette != null && 0 < palette.natme.Count)
@@ -1368,7 +1368,7 @@ namespace ElvaRo.WinForms.Charting
 		/// changed, docked boxes are placed again, and manually placed boxes go back to their
 		/// stored position.
 		/// </summary>
-		internal void UpdatePosition(LanneRen chart, LegendBoxBase legendBox, int margin)
+		internal void UpdatePosition(LightningChart chart, LegendBoxBase legendBox, int margin)
 		{
 			if (!legendBox.m_bVisible)
 			{

@@ -35,7 +35,7 @@ namespace ElvaRo.WinForms.Charting
 		/// Constructor.
 		/// </summary>
 		/// <param name="owner">Owner.</param>
-		public ScrollBarBase(LanneRen owner) :
+		public ScrollBarBase(LightningChart owner) :
 			base(owner)
 		{
 			Initialize();

@@ -166,7 +166,7 @@ namespace ElvaRo.WPF.Charting {
 			}
 		}
 		[Category("Chart")]
-		[Description("Enable LanneRen resizing / repositioning")]
+		[Description("Enable LightningChart resizing / repositioning")]
 		[DefaultValue(false)]
 		public bool AllowDPIChangeInduceWindowResize {
 			get {

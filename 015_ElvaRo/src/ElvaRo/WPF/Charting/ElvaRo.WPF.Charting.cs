@@ -10,7 +10,7 @@ using WindowsColor = System.Windows.Media.Color;
 
 namespace ElvaRo.WPF.Charting
 {
-	public sealed partial class LanneRen : ContentControl, global::System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, global::System.IDisposable
+	public sealed partial class LightningChart : ContentControl, global::System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, global::System.IDisposable
 	{
 		/// <summary>
 		/// Nothing is drawn without a renderer, a pie legend box, or when that box is hidden; rbhnn

@@ -35,7 +35,7 @@ namespace ElvaRo.WPF.Charting
     public struct ChartMessageInfo
 
     {
-        public LanneRen Chart;
+        public LightningChart Chart;
 
         public object Source;
 
@@ -489,15 +489,15 @@ FinalizationSurvivors: {this.FinalizationSurvivors}", this);
         /// The counters and process-wide flags are always gathered, while the chart fields are
         /// gathered only for a non-null chart.
         /// </summary>
-        public void GatherChartInfo(LanneRen chart)
+        public void GatherChartInfo(LightningChart chart)
         {
-            createdCount = LanneRen.GetCreatedChartCount();
-            aliveCount = LanneRen.GetTotalChartCount();
-            disposedCount = LanneRen.GetDisposedChartCount();
+            createdCount = LightningChart.GetCreatedChartCount();
+            aliveCount = LightningChart.GetTotalChartCount();
+            disposedCount = LightningChart.GetDisposedChartCount();
             undisposedCount = CreatedCount - AliveCount - DisposedCount;
             debuggerAttached = Debugger.IsAttached;
             isDPIAware = DpiHelper.IsWindowDPIAwarenessEnabled();
-            deploymentKeyChanged = LanneRen.DeploymentKeyChanged();
+            deploymentKeyChanged = LightningChart.DeploymentKeyChanged();
 
             if (chart != null)
             {

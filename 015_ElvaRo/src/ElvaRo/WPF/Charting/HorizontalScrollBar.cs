@@ -21,8 +21,8 @@ namespace ElvaRo.WPF.Charting
         /// <summary>
         /// HorizontalScrollBar constructor.
         /// </summary>
-        /// <param name="owner">LanneRen</param>
-        public HorizontalScrollBar( LanneRen owner ) : base( owner )
+        /// <param name="owner">LightningChart</param>
+        public HorizontalScrollBar( LightningChart owner ) : base( owner )
         {
             InitializeDefaults( );
         }

@@ -24,7 +24,7 @@ namespace ElvaRo.WPF.Charting
 
 	public sealed partial 
 
-class LanneRen : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
+class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
 	{
 		/// <summary>
 		/// Renders the icon, caption and check box of a 3D series legend box item.

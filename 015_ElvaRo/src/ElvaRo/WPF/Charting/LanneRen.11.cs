@@ -36,7 +36,7 @@ using Matrix = SharpDX.Matrix;
 
 namespace ElvaRo.WPF.Charting
 {
-	public sealed partial class LanneRen : System.Windows.Controls.ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, System.IDisposable
+	public sealed partial class LightningChart : System.Windows.Controls.ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, System.IDisposable
 	{
 		/// <summary>
 		/// Draws one 3D surface series: rebuild if needed, highlight, lighting, fill, wireframe,

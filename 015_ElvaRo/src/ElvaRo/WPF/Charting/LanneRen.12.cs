@@ -25,7 +25,7 @@ using System.Windows.Controls;
 
 namespace ElvaRo.WPF.Charting {
     /// <summary>Chart control.</summary>
-    public sealed partial class LanneRen : ContentControl, IChartNodeInt, IWeakEventListener, IChartNode, IDisposable {
+    public sealed partial class LightningChart : ContentControl, IChartNodeInt, IWeakEventListener, IChartNode, IDisposable {
 
         /// <summary>
         /// Renders a 3D point line series.

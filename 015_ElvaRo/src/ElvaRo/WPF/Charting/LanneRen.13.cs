@@ -5,7 +5,7 @@ namespace ElvaRo.WPF.Charting
     using System.Collections.Generic;
     using System.Linq;
 
-    public sealed partial class LanneRen : global::System.Windows.Controls.ContentControl, global::System.Windows.IWeakEventListener, global::ElvaRo.WPF.Charting.IChartNode, global::ElvaRo.WPF.Charting.IChartNodeInt, global::System.IDisposable
+    public sealed partial class LightningChart : global::System.Windows.Controls.ContentControl, global::System.Windows.IWeakEventListener, global::ElvaRo.WPF.Charting.IChartNode, global::ElvaRo.WPF.Charting.IChartNodeInt, global::System.IDisposable
     {
         /// <summary>
         /// Builds the legend entry list for the chosen categorization, lays it out row-major or

@@ -20,11 +20,11 @@ using ElvaRo.RenderingDefinitions;
 
 namespace ElvaRo.WPF.Charting
 {
-	#region LanneRen control
+	#region LightningChart control
 	/// <summary>
-	/// The LanneRen control
+	/// The LightningChart control
 	/// </summary>
-	public sealed partial class LanneRen : System.Windows.Controls.ContentControl,IWeakEventListener,IChartNode,IChartNodeInt, IDisposable
+	public sealed partial class LightningChart : System.Windows.Controls.ContentControl,IWeakEventListener,IChartNode,IChartNodeInt, IDisposable
 	{
         #region Private methods of render
         private void DrawLegendBoxItem(LegendBoxBase legendBox, Object series, String itemName, ElvaRo.RenderingDefinitions.ColorRD color, global::tavxo font, Int32 checkBoxX, Int32 checkBoxY, Int32 checkBoxSize, Int32 iconX, Int32 iconY, Int32 iconWidth, Int32 iconHeight, Int32 textX, Int32 textY, Boolean drawCheckBox, ref List<global::tavxd> allElements)

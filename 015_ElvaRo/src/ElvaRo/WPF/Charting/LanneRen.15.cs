@@ -24,7 +24,7 @@ using ElvaRo.WPF.Charting.Views.ViewXY;
 
 namespace ElvaRo.WPF.Charting;
 
-public sealed partial class LanneRen : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
+public sealed partial class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
 {
     private void UpdateViewXYState(ref bool hasLogarithmicAxis, ref bool layoutChanged, int previousXAxisCount, int previousYAxisCount, out YAxesLayout yAxesLayout, out AxisLayout axisLayout, out bool autoAdjustMargins, out bool autoAdjustMarginsState)
     {

@@ -14,7 +14,7 @@ namespace ElvaRo.WPF.Charting
   using ElvaRo.WPF.Charting.SeriesXY;
   using ElvaRo.WPF.Charting.Views.ViewXY;
 
-  public sealed partial class LanneRen : ContentControl, IChartNode, IChartNodeInt, IWeakEventListener
+  public sealed partial class LightningChart : ContentControl, IChartNode, IChartNodeInt, IWeakEventListener
   {	
     private void rbjtx(int dir, int phase, bool renderExtras, bool axisAlreadyRendered, int xAxisIndex, double yMinView, double yMaxView, double viewValue, RectangleRD renderRect, AxisX xAxis, int rangeIndex)
     {
@@ -25,7 +25,7 @@ namespace ElvaRo.WPF.Charting
       int savedMarginLeft = this.rbjex;
       int savedMarginRight = this.rbjez;
       bool axisFlag = xAxis.rbqjp(dir);
-      tawdw rangeInfo = LanneRen.rbjty(dir, xAxis, rangeIndex);
+      tawdw rangeInfo = LightningChart.rbjty(dir, xAxis, rangeIndex);
       if (!axisAlreadyRendered)
       {
         // Axis drawing is skipped when the caller has already drawn this axis, so a second call

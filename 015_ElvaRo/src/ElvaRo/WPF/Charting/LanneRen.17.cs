@@ -12,7 +12,7 @@ using ElvaRo.WPF.Charting.Views.ViewXY;
 
 namespace ElvaRo.WPF.Charting
 {
-    public sealed partial class LanneRen : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
+    public sealed partial class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
     {
         #region Private
 

@@ -17,7 +17,7 @@ namespace ElvaRo.WPF.Charting
     /// <summary>
     /// Chart control.
     /// </summary>
-    public sealed partial class LanneRen : System.Windows.Controls.ContentControl, System.Windows.IWeakEventListener
+    public sealed partial class LightningChart : System.Windows.Controls.ContentControl, System.Windows.IWeakEventListener
         , IChartNode, IChartNodeInt, IDisposable
     {
         #region private methods

@@ -17,7 +17,7 @@ using ElvaRo.WPF.Charting.Axes;
 using ElvaRo.WPF.Charting.Views.ViewXY;
 using ElvaRo.Common;
 namespace ElvaRo.WPF.Charting {
-    public sealed partial class LanneRen : System.Windows.Controls.ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, System.IDisposable {
+    public sealed partial class LightningChart : System.Windows.Controls.ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, System.IDisposable {
         /**
          * 	<summary>
          * 		Updates the cached stock series geometry for a viewport.

@@ -1,5 +1,5 @@
 namespace ElvaRo.WPF.Charting {
-    public sealed partial class LanneRen : System.Windows.Controls.ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, System.IDisposable {
+    public sealed partial class LightningChart : System.Windows.Controls.ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, System.IDisposable {
         /// <summary>
         /// Builds the mask rectangles that hide parts of an annotation and may adjust clipRect and
         /// textClipRect for sweep passes. Returns null when no mask rectangle was collected, so

@@ -14,7 +14,7 @@ namespace ElvaRo.WPF.Charting
 	/// <summary>
 	/// Chart control.
 	/// </summary>
-	public sealed partial class LanneRen : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
+	public sealed partial class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
 	{
 		/// <summary>
 		/// For each vertical axis, collects the visible bar series that sit on axisXSecondary and

@@ -11,7 +11,7 @@ using RectangleD = ElvaRo.RenderingDefinitions.RectangleRD;
 
 namespace ElvaRo.WPF.Charting
 {
-    public sealed partial class LanneRen : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
+    public sealed partial class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
     {
 	    /// <summary>
 	    /// Fills items with legend texts and objects with the matching chart objects, one series

@@ -9,7 +9,7 @@ using System.Windows.Controls;
 
 namespace ElvaRo.WPF.Charting
 {
-    public sealed partial class LanneRen : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
+    public sealed partial class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
     {
         /// <summary>
         /// Draws the legend entry for one series: a type-specific icon when the legend shows icons,

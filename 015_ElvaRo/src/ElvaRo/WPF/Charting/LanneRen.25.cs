@@ -8,7 +8,7 @@ using ElvaRo.WPF.Charting.Maps;
 namespace ElvaRo.WPF.Charting
 {
 
-	public sealed partial class LanneRen : ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
+	public sealed partial class LightningChart : ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
 	{
 
 		/// <summary>

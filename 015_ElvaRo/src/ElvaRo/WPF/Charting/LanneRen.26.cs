@@ -6,7 +6,7 @@ using ElvaRo.RenderingDefinitions;
 
 namespace ElvaRo.WPF.Charting
 {
-	public sealed partial class LanneRen : ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
+	public sealed partial class LightningChart : ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
 	{
 		/// <summary>
 		/// Works out where each visible series title of the XY view goes, registers it with the

@@ -44,7 +44,7 @@ using ElvaRo.EpsTools;
 
 namespace ElvaRo.WPF.Charting
 {	
-    public sealed partial class LanneRen : ContentControl, IWeakEventListener, IChartNode
+    public sealed partial class LightningChart : ContentControl, IWeakEventListener, IChartNode
 	{
         #region Internal auxiliary rendering functions
         void rbkan(SeriesEventMarker eventMarker, BaseChartData seriesData, AxisY axisY, int index)

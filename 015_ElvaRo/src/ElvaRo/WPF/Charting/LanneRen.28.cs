@@ -14,7 +14,7 @@ namespace ElvaRo.WPF.Charting
     /// <summary>
     /// Chart control.
     /// </summary>
-    public sealed partial class LanneRen : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
+    public sealed partial class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
     {
         /// <summary>
         /// Collects error bar line primitives for a PointLineSeries or FreeformPointLineSeries; any
@@ -228,7 +228,7 @@ namespace ElvaRo.WPF.Charting
             IList<SeriesEventMarker> markers = new List<SeriesEventMarker>();
             // dataResolver stays null for point line series that are neither high-low nor
             // progressive single line series.
-            LanneRen.dkame dataResolver = null;
+            LightningChart.dkame dataResolver = null;
             bool seriesFlag = false;
             if (series is PointLineSeriesBase)
             {
@@ -239,11 +239,11 @@ namespace ElvaRo.WPF.Charting
                 }
                 if (series is HighLowSeriesBase)
                 {
-                    dataResolver = new LanneRen.dkame((series as HighLowSeriesBase).rbnev);
+                    dataResolver = new LightningChart.dkame((series as HighLowSeriesBase).rbnev);
                 }
                 else if (series is ProgressiveSingleLineSeriesBase)
                 {
-                    dataResolver = new LanneRen.dkame((series as ProgressiveSingleLineSeriesBase).rbnev);
+                    dataResolver = new LightningChart.dkame((series as ProgressiveSingleLineSeriesBase).rbnev);
                 }
                 // StockSeries does not set seriesFlag, so it stays false.
                 seriesFlag = pointLineSeriesBase.rbnen;
@@ -255,7 +255,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     markers = blockSeriesBase.m_listSeriesEventMarkers;
                 }
-                dataResolver = new LanneRen.dkame(blockSeriesBase.rbnev);
+                dataResolver = new LightningChart.dkame(blockSeriesBase.rbnev);
                 seriesFlag = blockSeriesBase.rbnen;
             }
             else if (series is StockSeries)
@@ -265,7 +265,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     markers = stockSeries.m_listSeriesEventMarkers;
                 }
-                dataResolver = new LanneRen.dkame(stockSeries.rbnev);
+                dataResolver = new LightningChart.dkame(stockSeries.rbnev);
             }
             if (markers.Count <= 0)
             {

@@ -19,7 +19,7 @@ namespace ElvaRo.WPF.Charting
     /// <summary>
     ///  Chart control.
     /// </summary>
-    public sealed partial class LanneRen :
+    public sealed partial class LightningChart :
         ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
     {
         //--------------------------------------------------------------------

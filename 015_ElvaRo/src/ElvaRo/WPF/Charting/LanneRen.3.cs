@@ -14,7 +14,7 @@ namespace ElvaRo.WPF.Charting
     /// <summary>
     /// Chart control.
     /// </summary>
-    public sealed partial class LanneRen : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
+    public sealed partial class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
     {
         /// <summary>
         /// Computes pixel positions for one legend cell at the given row and column, shifted back

@@ -18,9 +18,9 @@ using System.Windows.Media.Media3D;
 namespace ElvaRo.WPF.Charting
 {
 	/// <summary>
-	/// LanneRen control.
+	/// LightningChart control.
 	/// </summary>
-    public sealed partial class LanneRen : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
+    public sealed partial class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
 	{
         private void rbkcb(int index)
         {

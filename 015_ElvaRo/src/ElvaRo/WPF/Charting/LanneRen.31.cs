@@ -14,7 +14,7 @@ using ElvaRo.WPF.Charting.Titles;
 
 namespace ElvaRo.WPF.Charting
 {
-    public sealed partial class LanneRen : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
+    public sealed partial class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
     {
         /// <summary>
         /// Lays out one series' entry in the surface legend for a horizontal scale: wrapped title,

@@ -14,7 +14,7 @@ namespace ElvaRo.WPF.Charting
     /// <br />3) Mouse interaction setup: rubberband zoom, viewport etc.
     /// <br />Chart node hierarchy: chart-(axes,series,annotations) - scale-(axis breaks,grid,tick marks, axis scrollbars) - axis-(title,value ranges, ticks, axis breakes) - axis marker
     /// </summary>
-    public sealed partial class LanneRen : System.Windows.Controls.ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
+    public sealed partial class LightningChart : System.Windows.Controls.ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
     {
         /// <summary>
         /// Lays out a horizontal gradient colour scale for one palette series. It fills the scale

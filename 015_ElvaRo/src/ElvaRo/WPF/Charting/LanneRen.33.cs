@@ -14,7 +14,7 @@ using Color = ElvaRo.RenderingDefinitions.ColorRD;
 
 namespace ElvaRo.WPF.Charting
 {
-    public sealed partial class LanneRen : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
+    public sealed partial class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
     {
         #region NonPublic methods
         /// <summary>

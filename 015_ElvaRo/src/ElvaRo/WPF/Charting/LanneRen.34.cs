@@ -15,7 +15,7 @@ using System.Windows;
 using System.Windows.Controls;
 namespace ElvaRo.WPF.Charting;
 
-public sealed partial class LanneRen : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
+public sealed partial class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
 {
 	private struct RendererDeviceInfo
 	{

@@ -12,7 +12,7 @@ namespace ElvaRo.WPF.Charting
 	/// Chart control.
 	/// </summary>
 	public
-		sealed partial class LanneRen
+		sealed partial class LightningChart
 		: ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
 	{
 		/// <summary>

@@ -23,7 +23,7 @@ namespace ElvaRo.WPF.Charting {
     /// <summary>
     /// Chart control.
     /// </summary>
-    public sealed partial class LanneRen : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, System.IDisposable {
+    public sealed partial class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, System.IDisposable {
 
         /// <summary>
         /// Pushes one theme's colours into the background, each view that exists, its series, axes,

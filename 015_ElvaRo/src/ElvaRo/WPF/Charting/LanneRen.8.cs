@@ -17,7 +17,7 @@ using ElvaRo.WPF.Charting.Views.ViewRound;
 
 namespace ElvaRo.WPF.Charting
 {
-	public sealed partial class LanneRen : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
+	public sealed partial class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
 	{
 		#region Horizontal bars
 
@@ -813,7 +813,7 @@ namespace ElvaRo.WPF.Charting
 
 		private static void OnHeadlessSizeChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
 		{
-			LanneRen chart = sender as LanneRen;
+			LightningChart chart = sender as LightningChart;
 			if (chart != null && chart.m_bHeadlessMode)
 			{
 				// An automatic size of NaN cannot be converted to pixels, so resizing waits until

@@ -17,7 +17,7 @@ namespace ElvaRo.WPF.Charting
 	using ElvaRo.WPF.Charting.SColor;
 	using ItemInfo = ElvaRo.WPF.Charting.Drawing.ItemInfo;
 
-	public sealed partial class LanneRen : ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
+	public sealed partial class LightningChart : ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
 	{
 		#region rbjqp
 

@@ -10,7 +10,7 @@ using ElvaRo.WPF.Charting.Maps;
 
 namespace ElvaRo.WPF.Charting
 {
-	public sealed partial class LanneRen : ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
+	public sealed partial class LightningChart : ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
 	{
 
 		
@@ -1092,7 +1092,7 @@ namespace ElvaRo.WPF.Charting
       // Other formats always pass.
       if( imageFormat == TargetImageFormat.Svg && m_bShowSVGExportDialogs == true && m_bSVGStatusExportInQuestion == false )
       {
-        System.Windows.Forms.DialogResult dialogResult = System.Windows.Forms.MessageBox.Show( "Exporting this LanneRen view needs the chart to be resized. Do you want to export with re-sized chart? You may permanently abandon this dialog by turning invalidation testing on or off.", "Confirm export", System.Windows.Forms.MessageBoxButtons.YesNoCancel );
+        System.Windows.Forms.DialogResult dialogResult = System.Windows.Forms.MessageBox.Show( "Exporting this LightningChart view needs the chart to be resized. Do you want to export with re-sized chart? You may permanently abandon this dialog by turning invalidation testing on or off.", "Confirm export", System.Windows.Forms.MessageBoxButtons.YesNoCancel );
         if( dialogResult == System.Windows.Forms.DialogResult.Yes )
         {
           m_bEnableReducedSVGExport = false;

@@ -12,7 +12,7 @@ namespace ElvaRo.WPF.Charting
     using ElvaRo.WPF.Charting.Legends;
     using ElvaRo.WPF.Charting.Axes;
 
-    public sealed partial class LanneRen : System.Windows.Controls.ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, System.IDisposable
+    public sealed partial class LightningChart : System.Windows.Controls.ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, System.IDisposable
     {
         //called during 3D drawing, draws 3D figures (rectangles)
         private void DrawRectangles3D()

@@ -6,7 +6,7 @@ namespace ElvaRo.WPF.Charting
 {
     
     
-    public sealed partial class LanneRen
+    public sealed partial class LightningChart
     {
         
         /// <summary>

@@ -8,7 +8,7 @@ namespace ElvaRo.WPF.Charting
     using global::System.ComponentModel;
     using global::System.Windows.Input;
 
-    public sealed partial class LanneRen : ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, global::System.IDisposable
+    public sealed partial class LightningChart : ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, global::System.IDisposable
     {
         /// <summary>
         /// Renders a chart frame, or schedules one when the frame interval has not yet elapsed.
@@ -22,10 +22,10 @@ namespace ElvaRo.WPF.Charting
             // are not turned away, and a Null status also recreates the device.
             if (m_lockRender.IsHeld)
             {
-                if (m_status != LanneRen.ChartStatus.Running)
+                if (m_status != LightningChart.ChartStatus.Running)
                 {
                     m_lockRender.Exit();
-                    if (m_status == LanneRen.ChartStatus.Null)
+                    if (m_status == LightningChart.ChartStatus.Null)
                         RecreateRenderDevice();
                 }
                 return;
@@ -53,7 +53,7 @@ namespace ElvaRo.WPF.Charting
                 // Renders only when the device is usable, no m_chartDrawingAboutToStart handler is
                 // running, and no frame is already rendering. A timer-scheduled frame also blocks
                 // this unless an immediate render was asked for.
-                if (!m_bDeviceLost && m_iNoWaitCount == 0 && (!m_bRenderScheduled || m_bImmediateRender) && m_viewXYRenderState != LanneRen.ViewXYRenderState.Rendering)
+                if (!m_bDeviceLost && m_iNoWaitCount == 0 && (!m_bRenderScheduled || m_bImmediateRender) && m_viewXYRenderState != LightningChart.ViewXYRenderState.Rendering)
                 {
                     // A false return comes only after RenderFrameLocked has released the lock and
                     // done its own cleanup, on the capture or failed-immediate-render paths.
@@ -65,8 +65,8 @@ namespace ElvaRo.WPF.Charting
             // Reached after a rendered frame, a skipped one or a disposed chart; it ends the frame
             // and frees the lock for the next call.
             m_bWaitingForFrame = false;
-            if (m_viewXYRenderState == LanneRen.ViewXYRenderState.Rendering)
-                m_viewXYRenderState = LanneRen.ViewXYRenderState.Idle;
+            if (m_viewXYRenderState == LightningChart.ViewXYRenderState.Rendering)
+                m_viewXYRenderState = LightningChart.ViewXYRenderState.Idle;
             if (m_lockRender.IsHeld)
                 m_lockRender.Exit();
 
@@ -81,7 +81,7 @@ namespace ElvaRo.WPF.Charting
         private bool RenderFrameLocked()
         {
             m_swMeasureRenderTime.Restart();
-            if (m_bUpdateRenderOptions || m_status == LanneRen.ChartStatus.Null)
+            if (m_bUpdateRenderOptions || m_status == LightningChart.ChartStatus.Null)
             {
                 HandleRenderOptionsChange();
                 m_bRenderOptionsChanged = true;
@@ -199,7 +199,7 @@ namespace ElvaRo.WPF.Charting
                             m_bTriggerGDIRender = false;
                             lock (m_renderStateLock)
                             {
-                                m_viewXYRenderState = LanneRen.ViewXYRenderState.Idle;
+                                m_viewXYRenderState = LightningChart.ViewXYRenderState.Idle;
                             }
                             m_iPendingRenderCount = 0;
                             if (m_bEnableChartUpdatedCallback && m_outerChartUpdatedChartCallback != null)
@@ -235,7 +235,7 @@ namespace ElvaRo.WPF.Charting
                             ChartTools.CancelExport(m_iChartIndex);
                             lock (m_renderStateLock)
                             {
-                                m_viewXYRenderState = LanneRen.ViewXYRenderState.Idle;
+                                m_viewXYRenderState = LightningChart.ViewXYRenderState.Idle;
                             }
                             m_iPendingRenderCount = 0;
                             return true;
@@ -307,17 +307,17 @@ namespace ElvaRo.WPF.Charting
             {
                 // Waits 10 ms and checks the device. A non-zero code keeps the reset pending and
                 // returns, to be checked again on the next call.
-                if (m_status == LanneRen.ChartStatus.DeviceResetPending)
+                if (m_status == LightningChart.ChartStatus.DeviceResetPending)
                 {
                     ChartTools.Sleep(10);
                     if (m_rd != null)
                     {
                         if (m_rd.CheckDeviceState().Code != 0)
                             return true;
-                        m_status = LanneRen.ChartStatus.Running;
+                        m_status = LightningChart.ChartStatus.Running;
                     }
                 }
-                if (m_status == LanneRen.ChartStatus.RecreatePending)
+                if (m_status == LightningChart.ChartStatus.RecreatePending)
                 {
                     // Recreation is left to a 500 ms timer, and frames are skipped while the
                     // status stays RecreatePending.
@@ -376,11 +376,11 @@ namespace ElvaRo.WPF.Charting
 
                 // && binds tighter than ||, so the last term reads (m_rd != null &&
                 // m_rd.IsDisposing) || 0 < m_iNoWaitCount.
-                if (m_viewXYRenderState == LanneRen.ViewXYRenderState.Stopped
-                    || m_viewXYRenderState == LanneRen.ViewXYRenderState.Rendering
-                    || m_viewXYRenderState == LanneRen.ViewXYRenderState.Suspended
-                    || m_status == LanneRen.ChartStatus.Disposed
-                    || m_status == LanneRen.ChartStatus.DeviceLost
+                if (m_viewXYRenderState == LightningChart.ViewXYRenderState.Stopped
+                    || m_viewXYRenderState == LightningChart.ViewXYRenderState.Rendering
+                    || m_viewXYRenderState == LightningChart.ViewXYRenderState.Suspended
+                    || m_status == LightningChart.ChartStatus.Disposed
+                    || m_status == LightningChart.ChartStatus.DeviceLost
                     || m_renderOptions == null
                     || m_renderOptions.m_deviceType == RendererDeviceType.None
                     || (m_rd != null && m_rd.IsDisposing || 0 < m_iNoWaitCount))
@@ -391,7 +391,7 @@ namespace ElvaRo.WPF.Charting
                 }
 
                 OnFrameStarted();
-                m_viewXYRenderState = LanneRen.ViewXYRenderState.Rendering;
+                m_viewXYRenderState = LightningChart.ViewXYRenderState.Rendering;
             }
 
             // Stays true until Clear opens a scene, so the catch ends rendering only for a scene
@@ -407,7 +407,7 @@ namespace ElvaRo.WPF.Charting
 
                     lock (m_renderStateLock)
                     {
-                        m_viewXYRenderState = LanneRen.ViewXYRenderState.Idle;
+                        m_viewXYRenderState = LightningChart.ViewXYRenderState.Idle;
                         m_iPendingRenderCount = 0;
                     }
                     if (m_bEnableChartUpdatedCallback && m_outerChartUpdatedChartCallback != null)
@@ -423,7 +423,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     lock (m_renderStateLock)
                     {
-                        m_viewXYRenderState = LanneRen.ViewXYRenderState.Idle;
+                        m_viewXYRenderState = LightningChart.ViewXYRenderState.Idle;
                     }
                     m_iPendingRenderCount = 0;
                     return true;
@@ -433,7 +433,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     lock (m_renderStateLock)
                     {
-                        m_viewXYRenderState = LanneRen.ViewXYRenderState.Idle;
+                        m_viewXYRenderState = LightningChart.ViewXYRenderState.Idle;
                     }
                     return true;
                 }
@@ -449,7 +449,7 @@ namespace ElvaRo.WPF.Charting
 
                     lock (m_renderStateLock)
                     {
-                        m_viewXYRenderState = LanneRen.ViewXYRenderState.Idle;
+                        m_viewXYRenderState = LightningChart.ViewXYRenderState.Idle;
                     }
                     return true;
                 }
@@ -511,7 +511,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     lock (m_renderStateLock)
                     {
-                        m_viewXYRenderState = LanneRen.ViewXYRenderState.Idle;
+                        m_viewXYRenderState = LightningChart.ViewXYRenderState.Idle;
                     }
                     return true;
                 }
@@ -701,7 +701,7 @@ namespace ElvaRo.WPF.Charting
 
                 if (ereo == ElvaRo.RenderingDefinitions.RESULT.DEVICE_LOST)
                 {
-                    m_status = LanneRen.ChartStatus.DeviceLost;
+                    m_status = LightningChart.ChartStatus.DeviceLost;
                     RecreateRenderDevice();
                 }
                 else if (ereo == ElvaRo.RenderingDefinitions.RESULT.DEVICE_HUNG)
@@ -714,28 +714,28 @@ namespace ElvaRo.WPF.Charting
                 }
                 else if (ereo == ElvaRo.RenderingDefinitions.RESULT.DEVICE_REMOVED)
                 {
-                    m_status = LanneRen.ChartStatus.DeviceReset;
+                    m_status = LightningChart.ChartStatus.DeviceReset;
                     RecreateRenderDevice();
                 }
                 else if (ereo == ElvaRo.RenderingDefinitions.RESULT.DEVICE_NOT_RESET)
                 {
-                    m_status = LanneRen.ChartStatus.DeviceResetPending;
+                    m_status = LightningChart.ChartStatus.DeviceResetPending;
                 }
                 else if (ereo == ElvaRo.RenderingDefinitions.RESULT.TEXTURE_SIZE_LIMITED)
                 {
-                    m_status = LanneRen.ChartStatus.RecreatePending;
+                    m_status = LightningChart.ChartStatus.RecreatePending;
                     OnChartSizeChanged(ActualWidth, ActualHeight, true);
                     // Set again so that RecreateRenderDevice starts from RecreatePending whatever
                     // OnChartSizeChanged left.
-                    m_status = LanneRen.ChartStatus.RecreatePending;
+                    m_status = LightningChart.ChartStatus.RecreatePending;
                     RecreateRenderDevice();
                 }
                 else if (ereo == ElvaRo.RenderingDefinitions.RESULT.DEVICE_RESET)
                 {
                     if (m_rd == null)
-                        m_status = LanneRen.ChartStatus.DeviceReset;
+                        m_status = LightningChart.ChartStatus.DeviceReset;
                     else
-                        m_status = LanneRen.ChartStatus.DeviceLost;
+                        m_status = LightningChart.ChartStatus.DeviceLost;
                     RecreateRenderDevice();
                 }
                 else if (ereo != ElvaRo.RenderingDefinitions.RESULT.OK)
@@ -800,7 +800,7 @@ namespace ElvaRo.WPF.Charting
                         m_lastMessageType = MessageType.Unknown;
                     else if (ex1 is SharpDX.SharpDXException)
                         RecreateRenderDevice();
-                    else if (m_status != LanneRen.ChartStatus.RecreatePending)
+                    else if (m_status != LightningChart.ChartStatus.RecreatePending)
                         RecreateRenderDevice();
                 }
             }
@@ -851,7 +851,7 @@ namespace ElvaRo.WPF.Charting
                         // The barrier is posted after all handlers, and WPF runs same-priority
                         // BeginInvoke calls in order, so its signal means every posted handler has
                         // run. No signal within 10000 ms throws.
-                        LanneRen.DispatcherBarrier barrier = new LanneRen.DispatcherBarrier();
+                        LightningChart.DispatcherBarrier barrier = new LightningChart.DispatcherBarrier();
                         barrier.m_mre = new global::System.Threading.ManualResetEvent(false);
                         Dispatcher.BeginInvoke((Delegate)new Action(barrier.Signal), new object[0]);
                         if (!barrier.m_mre.WaitOne(10000))
@@ -870,9 +870,9 @@ namespace ElvaRo.WPF.Charting
 
             lock (m_renderStateLock)
             {
-                if (m_viewXYRenderState == LanneRen.ViewXYRenderState.Rendering)
+                if (m_viewXYRenderState == LightningChart.ViewXYRenderState.Rendering)
                 {
-                    m_viewXYRenderState = LanneRen.ViewXYRenderState.Idle;
+                    m_viewXYRenderState = LightningChart.ViewXYRenderState.Idle;
                 }
             }
 
@@ -898,8 +898,8 @@ namespace ElvaRo.WPF.Charting
                     m_lockRender.Exit();
                 m_bWaitingForFrame = false;
 
-                if (m_viewXYRenderState == LanneRen.ViewXYRenderState.Rendering)
-                    m_viewXYRenderState = LanneRen.ViewXYRenderState.Idle;
+                if (m_viewXYRenderState == LightningChart.ViewXYRenderState.Rendering)
+                    m_viewXYRenderState = LightningChart.ViewXYRenderState.Idle;
 
                 bool bReportedSuccess = true;
                 if (m_captureRequest.SaveFile)

@@ -30,7 +30,7 @@ namespace ElvaRo.WPF.Charting
     ///<summary>Chart control.</summary>
 	[Description("Chart control.")]
 	[DefaultProperty("ChartBackground")]
-	public sealed partial class LanneRen : ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
+	public sealed partial class LightningChart : ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
 	{
         /// <summary>
         /// Draws the cursor tracking mark for one series: a hair-cross line across the graph width,

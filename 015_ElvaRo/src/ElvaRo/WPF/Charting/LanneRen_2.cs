@@ -2,7 +2,7 @@ using System.Linq;
 
 namespace ElvaRo.WPF.Charting
 {
-    public sealed partial class LanneRen : System.Windows.Controls.ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, System.IDisposable
+    public sealed partial class LightningChart : System.Windows.Controls.ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, System.IDisposable
     {
         #region private
 
@@ -130,7 +130,7 @@ namespace ElvaRo.WPF.Charting
                     }
                     if (series.rbnwt != null && series.rbnwt.Length > 0)
                     {
-                        if (series.m_fill.Style != LanneRen.efh.rbiqn)
+                        if (series.m_fill.Style != LightningChart.efh.rbiqn)
                         {
                             // With the rbiqn fill style, no fill is drawn; the border may still be
                             // drawn.

@@ -59,7 +59,7 @@ using Label = ElvaRo.WPF.Charting.Annotations.Label;
 
 namespace ElvaRo.WPF.Charting
 {
-	public sealed partial class LanneRen : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
+	public sealed partial class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
 	{
 		/// <summary>
 		/// Draws a box of at least the legend minimum size, with an optional drop shadow, and
@@ -329,20 +329,20 @@ namespace ElvaRo.WPF.Charting
 					// moved to rbken here.
 					lock (obj)
 					{
-						bool flag4 = this.rbizv == LanneRen.dkalv.rbkeq;
+						bool flag4 = this.rbizv == LightningChart.dkalv.rbkeq;
 						if (flag4)
 						{
-							this.rbizv = LanneRen.dkalv.rbken;
+							this.rbizv = LightningChart.dkalv.rbken;
 						}
 					}
 					this.rbjiw();
 					// rbkdt is queued on the dispatcher at most once until rbjac leaves rbkev
 					// again, and the flag is set right after the queueing.
-					bool flag5 = this.rbjac == LanneRen.dkalw.rbkev;
+					bool flag5 = this.rbjac == LightningChart.dkalw.rbkev;
 					if (!flag5)
 					{
 						this.Dispatcher.BeginInvoke(new Action(this.rbkdt));
-						this.rbjac = LanneRen.dkalw.rbkev;
+						this.rbjac = LightningChart.dkalw.rbkev;
 					}
 				}
 			}

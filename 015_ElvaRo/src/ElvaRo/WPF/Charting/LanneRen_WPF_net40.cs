@@ -21,7 +21,7 @@ using System.Runtime.CompilerServices;
 
 namespace ElvaRo.WPF.Charting
 {
-	public sealed partial class LanneRen : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
+	public sealed partial class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
 	{
 		#region "Internal Routines"
 		#pragma warning disable 1591

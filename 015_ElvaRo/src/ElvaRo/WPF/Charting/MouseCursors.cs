@@ -3,13 +3,13 @@ using System.ComponentModel;
 namespace ElvaRo.WPF.Charting
 {
 	/// <summary>
-	/// LanneRen specific mouse cursors.
+	/// LightningChart specific mouse cursors.
 	/// </summary>
 	/// <remarks>
 	/// <para>Note: Some of these cursors are loaded from .CUR files embedded as resources in this library.
 	/// If such a resource cannot be loaded, the cursor is null.</para>
 	/// </remarks>
-	[Description("LanneRen specific mouse cursors.")]
+	[Description("LightningChart specific mouse cursors.")]
 	public class MouseCursors
 	{
 		#region Fields (12) 

@@ -231,7 +231,7 @@ namespace ElvaRo.WPF.Charting
 		// Allow use of Direct2D
 		public bool D2DEnabled = true;
 
-		public LanneRen.ChartMessageHandler ChartMessageDelegate;
+		public LightningChart.ChartMessageHandler ChartMessageDelegate;
 
 		public RendererDeviceType DeviceType;
 

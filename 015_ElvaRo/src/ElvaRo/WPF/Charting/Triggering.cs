@@ -14,7 +14,7 @@ namespace ElvaRo.WPF.Charting {
 
 		/// <summary> Delegate for event OnTrigPosChanged. </summary>
 		[Description("Delegate for event OnTrigPosChanged.")]
-		public delegate void TrigPositionChangedHandler(bool trigPosFound, double trigLevel, double triggeredXPosition, ILevelTriggable triggerSeries, LanneRen chart);
+		public delegate void TrigPositionChangedHandler(bool trigPosFound, double trigLevel, double triggeredXPosition, ILevelTriggable triggerSeries, LightningChart chart);
 
 		/// <summary> The triggering position has been changed. </summary>
 		[field: NonSerialized]

@@ -39,7 +39,7 @@ namespace ElvaRo.WPF.Charting {
 		}
 
 		/// <summary> Local chart constructor. </summary>
-		public VerticalScrollBar( LanneRen owner ) : base( owner ) {
+		public VerticalScrollBar( LightningChart owner ) : base( owner ) {
 
 			Init();
 		}

@@ -126,8 +126,8 @@ namespace ElvaRo.WPF.Charting
 				else if (title is Titles.ChartTitle)
 				{
 					Titles.ChartTitle chartTitle = title as Titles.ChartTitle;
-					if (chartTitle.rbiko is LanneRen)
-						(chartTitle.rbiko as LanneRen).rbiyg = null;
+					if (chartTitle.rbiko is LightningChart)
+						(chartTitle.rbiko as LightningChart).rbiyg = null;
 				}
 			}
 			else if (font.rbiko is Axes.AxisBase)

@@ -8,7 +8,7 @@ using CoreUInt16 = System.UInt16;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.TypeConverters;
-using LanneRen = ElvaRo.WinForms.Charting.LanneRen;
+using LightningChart = ElvaRo.WinForms.Charting.LightningChart;
 using System.Collections;
 using System.ComponentModel;
 using System.Drawing.Imaging;
@@ -286,7 +286,7 @@ namespace ElvaRo.WinForms.Charting.Maps
         {
             if (m_bitmapId >= 0)
             {
-                LanneRen rcOwner = m_tileLayer != null ? m_tileLayer.m_lanneRen : null;
+                LightningChart rcOwner = m_tileLayer != null ? m_tileLayer.m_lanneRen : null;
                 if (rcOwner != null)
                     ChartHelper.FreeBitmap(rcOwner, ref m_bitmapId);
             }
@@ -352,7 +352,7 @@ namespace ElvaRo.WinForms.Charting.Maps
         }
 
         //{{IChartNodeInt
-        LanneRen
+        LightningChart
             IChartNodeInt.Chart
         {
             get

@@ -613,7 +613,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 			return false;
 		}
 
-		LanneRen IChartNodeInt.Chart
+		LightningChart IChartNodeInt.Chart
 		{
 			get
 			{

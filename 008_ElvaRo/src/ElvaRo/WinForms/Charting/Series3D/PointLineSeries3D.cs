@@ -3216,7 +3216,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
         RenderingDefinitions.RectangleRD rectTotal = new RenderingDefinitions.RectangleRD(x, y - width / 2,
           width, height);
 
-        if (LanneRen.ibiqq(legendBox, ref rectTotal, false) == true)
+        if (LightningChart.ibiqq(legendBox, ref rectTotal, false) == true)
         {
           RenderingDefinitions.RectangleRD rcClipOrig = renderingEngine.xwzea();
           renderingEngine.xwzic(rectTotal);
@@ -3243,7 +3243,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
         RenderingDefinitions.RectangleRD rectTotal = new RenderingDefinitions.RectangleRD(x, y - width / 2,
           width, height);
 
-        if (LanneRen.ibiqq(legendBox, ref rectTotal, false) == true)
+        if (LightningChart.ibiqq(legendBox, ref rectTotal, false) == true)
         {
           RenderingDefinitions.RectangleRD rcClipOrig = renderingEngine.xwzea();
 

@@ -15,7 +15,7 @@ using ElvaRo.WinForms.Charting.Titles;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
 
-using LanneRen = ElvaRo.WinForms.Charting.LanneRen;
+using LightningChart = ElvaRo.WinForms.Charting.LightningChart;
 
 using System.Drawing.Imaging;
 
@@ -137,7 +137,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 			}
 			// render
 			var rect = new RectangleRD(x, y - height / 2, width, height);
-			if (LanneRen.ClipRectToLegendBox(lightningGauge, ref rect, false))
+			if (LightningChart.ClipRectToLegendBox(lightningGauge, ref rect, false))
 			{
 				var prev = renderingEngine.GetClipRect();
 				renderingEngine.SetClipRect(rect);

@@ -1010,7 +1010,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
             RectangleRD rec = new RectangleRD(x1, y1 - height / 2, width, height);
 
 
-            if (LanneRen.TranslateCoordinates(legendBase, ref rec, false))
+            if (LightningChart.TranslateCoordinates(legendBase, ref rec, false))
             {
                 // The icon rectangle is inset by 3 pixels on each side horizontally.
                 m_viewPolar.Rendering_DrawBrushRectangle(new RectangleRD(x1 + 3, (int)rec.Y, width - 6, height), m_fillLegendIcon, true, rec, false, false);

@@ -17,7 +17,7 @@ using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
 using ElvaRo.WinForms.Charting.Views.ViewRound;
 
-using LanneRen = ElvaRo.WinForms.Charting.LanneRen;
+using LightningChart = ElvaRo.WinForms.Charting.LightningChart;
 
 namespace ElvaRo.WinForms.Charting.SeriesRound
 {
@@ -831,7 +831,7 @@ namespace ElvaRo.WinForms.Charting.SeriesRound
 				}
 				// The clip rectangle is centred vertically on y: x, y−height/2, width, height.
 				var rect = new RectangleRD(x, y - height / 2, width, height);
-				if (LanneRen.ClipRectToLegendBox(lightningGauge, ref rect, false))
+				if (LightningChart.ClipRectToLegendBox(lightningGauge, ref rect, false))
 				{
 					var prev = renderingEngine.GetClipRect();
 					// render
@@ -881,7 +881,7 @@ namespace ElvaRo.WinForms.Charting.SeriesRound
 					m_pointStyle.m_dHeight = h;
 				}
 				var rect = new RectangleRD(x, y - height / 2, width, height);
-				if (LanneRen.ClipRectToLegendBox(lightningGauge, ref rect, false))
+				if (LightningChart.ClipRectToLegendBox(lightningGauge, ref rect, false))
 				{
 					var prev = renderingEngine.GetClipRect();
 					renderingEngine.SetClipRect(rect);

@@ -1289,12 +1289,12 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
         void ILegendBoxItem.LegendBoxItemRender(int x, int y, int width, int height, bool draw, ElvaRo.RenderingEngine.IRenderingEngine gs, ElvaRo.WinForms.Charting.Views.LegendBoxBase legendBox)
         {
-            LanneRen.RenderLegendBoxFillIcon(m_chart, x, y, width, height, this.m_fill, draw, gs, legendBox, false);
+            LightningChart.RenderLegendBoxFillIcon(m_chart, x, y, width, height, this.m_fill, draw, gs, legendBox, false);
         }
 
         void ILegendBoxItem.LegendBoxItemRenderEx(int x, int y, int width, int height, GraphicsContext gs, ElvaRo.WinForms.Charting.Views.LegendBoxBase legendBox)
         {
-            LanneRen.RenderLegendBoxFillIcon(m_chart, x, y, width, height, this.m_fill, true, null, legendBox, true);
+            LightningChart.RenderLegendBoxFillIcon(m_chart, x, y, width, height, this.m_fill, true, null, legendBox, true);
         }
         #endregion
 

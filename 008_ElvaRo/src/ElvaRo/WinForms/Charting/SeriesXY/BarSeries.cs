@@ -1258,10 +1258,10 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             bForDX = dxCustomLegendBox != null;
             // The icon is drawn only when the fill rectangle survives clipping to the legend box;
             // otherwise nothing, not even the base line, is drawn.
-            if (LanneRen.ClipToLegendBox(legendBox, ref rectFill, bForDX))
+            if (LightningChart.ClipToLegendBox(legendBox, ref rectFill, bForDX))
             {
                 // Get legend PLOT area, which has already been retrieved in calculations.
-                RectangleRD rectLegendPlot = LanneRen.GetLegendPlotArea(legendBox, bForDX);
+                RectangleRD rectLegendPlot = LightningChart.GetLegendPlotArea(legendBox, bForDX);
 
                 #region Paint symbol
 

@@ -2045,7 +2045,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                         new PointFloat(x + width, y)
                     }, false, (float)m_dLineWidth, gtarz.wsovu, gtasa.bvrat, natja.ivhfw(), gtasd.nkutr, true, false);
                 }
-                RectangleRD clientRD = LanneRen.ibiqr(legendBox, false);
+                RectangleRD clientRD = LightningChart.ibiqr(legendBox, false);
                 if (0 < clientRD.Width && 0 < clientRD.Height)
                 {
                     RectangleRD previousClip = engine.xwzea();
@@ -2072,7 +2072,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     new PointFloat(x, y),
                     new PointFloat(x + width, y)
                 }, lineStyle);
-                RectangleRD clientRD = LanneRen.ibiqr(legendBox, true);
+                RectangleRD clientRD = LightningChart.ibiqr(legendBox, true);
                 if (0 < clientRD.Width && 0 < clientRD.Height)
                 {
                     RectangleRD previousClip = graphics.dyckz();

@@ -476,7 +476,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             }
             else if (IsFillOrLineD2DPathInUse())
             {
-                LanneRen.ThrowPropertyAccessException(1, true);
+                LightningChart.ThrowPropertyAccessException(1, true);
             }
             ReleaseRenderingRegisteredResourcesFromFillAndLineStructures();
 
@@ -2353,7 +2353,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			
 			RectangleRD legendRect = new RectangleRD(left, yTop, width + 2, height + 2);
 
-			if (LanneRen.IsSeriesLegendVisible(ownerLegendBox, ref legendRect, false))
+			if (LightningChart.IsSeriesLegendVisible(ownerLegendBox, ref legendRect, false))
 			{
 				RectangleRD clipRectOriginal = rd.xwzea();
 				rd.xwzic(legendRect);
@@ -2626,7 +2626,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
 			RectangleRD legendRect = new RectangleRD(x1, yTop, width + 2, height + 2);
 
-			if (LanneRen.IsSeriesLegendVisible(ownerLegendBox, ref legendRect, true))
+			if (LightningChart.IsSeriesLegendVisible(ownerLegendBox, ref legendRect, true))
 			{
                 // The legend clip rectangle is replaced while exporting and restored at the end.
                 RectangleRD oldLp = new RectangleRD(chartView.m_rectLegendClipRect.Location.X, chartView.m_rectLegendClipRect.Location.Y, chartView.m_rectLegendClipRect.Width, chartView.m_rectLegendClipRect.Height);

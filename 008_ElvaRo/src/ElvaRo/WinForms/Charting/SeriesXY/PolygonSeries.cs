@@ -1694,7 +1694,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 					zeroLine = topH + h;
 
 			RectangleRD rcArea = new RectangleRD(x, topH, w + 2, h + 2);
-			if (LanneRen.ibiqq(lbbParent, ref rcArea, false))
+			if (LightningChart.ibiqq(lbbParent, ref rcArea, false))
 			{
 				RectangleRD pb = rd.xwzea();
 				rd.xwzic(rcArea);
@@ -1766,7 +1766,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			int topH = y - h / 2;
 
 			RectangleRD area = new RectangleRD(x, topH, w + 2, h + 2);
-			if (LanneRen.ibiqq(parent, ref area, true))
+			if (LightningChart.ibiqq(parent, ref area, true))
 			{
 				PointFloat[] pts = GetLegendFillTriangles(x, y, w, h);
 

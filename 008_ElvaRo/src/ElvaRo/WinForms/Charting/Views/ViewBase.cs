@@ -313,7 +313,7 @@ namespace ElvaRo.WinForms.Charting.Views
         /// Construct default ViewBase
         /// </summary>
         /// <param name="owner">Owner LanneRen</param>
-        public ViewBase(LanneRen owner)
+        public ViewBase(LightningChart owner)
             : base(owner)
         {
             this.m_iViewID = m_iViewItemsCount++;
@@ -526,7 +526,7 @@ namespace ElvaRo.WinForms.Charting.Views
         }
 
         [Browsable(false)]
-        public LanneRen OwnerChart
+        public LightningChart OwnerChart
         {
             get
             {
@@ -719,10 +719,10 @@ namespace ElvaRo.WinForms.Charting.Views
         /// <param name="eventType">eventType</param>
         /// <param name="chart">chart</param>
         /// <returns>True if event's been handled; otherwise false.</returns>
-        internal virtual bool HandleDeviceMove(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LanneRen chart)
+        internal virtual bool HandleDeviceMove(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart)
         {
             // Events are ignored while the chart is in any state other than Normal.
-            if (Common.FnIsChartValid(this.m_chart, false) && this.m_chart.m_eChartState != LanneRen.ChartState.Normal)
+            if (Common.FnIsChartValid(this.m_chart, false) && this.m_chart.m_eChartState != LightningChart.ChartState.Normal)
                 return false;
 
             bool bDevicehandled = false;
@@ -1273,7 +1273,7 @@ namespace ElvaRo.WinForms.Charting.Views
         /// <param name="eventType">eventType</param>
         /// <param name="chart">chart</param>
         /// <returns>True if event's been handled; otherwise false.</returns>
-        protected virtual bool UserInteractiveDeviceMoved(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LanneRen chart)
+        protected virtual bool UserInteractiveDeviceMoved(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart)
         {
             return false;
         }
@@ -1536,7 +1536,7 @@ namespace ElvaRo.WinForms.Charting.Views
         /// <param name="eventType">eventType</param>
         /// <param name="chart">chart</param>
         /// <returns>True if event's been handled; otherwise false.</returns>
-        protected virtual bool DeviceButtonDown(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LanneRen chart)
+        protected virtual bool DeviceButtonDown(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart)
         {
             //  This is for mouse clicking feature
             this.m_pnMouseDownCoord = Common.FnToPointInt(this.m_chart.m_ptLastMousePosition, RoundingMode.Round);
@@ -1544,7 +1544,7 @@ namespace ElvaRo.WinForms.Charting.Views
             return false;
         }
 
-        protected virtual bool DeviceButtonUp(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LanneRen chart)
+        protected virtual bool DeviceButtonUp(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart)
         {
             return false;
         }
@@ -1624,7 +1624,7 @@ namespace ElvaRo.WinForms.Charting.Views
             }
         }
 
-        protected virtual bool DeviceButtonClicked(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LanneRen chart)
+        protected virtual bool DeviceButtonClicked(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart)
         {
             //  This is for mouse clicking feature
             this.m_pnMouseClickedCoord = Common.FnToPointInt(chart.m_ptLastMousePosition, RoundingMode.Round);
@@ -1743,12 +1743,12 @@ namespace ElvaRo.WinForms.Charting.Views
             return false;
         }
 
-        protected virtual bool DeviceButtonDoubleClicked(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LanneRen chart)
+        protected virtual bool DeviceButtonDoubleClicked(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart)
         {
             return DeviceButtonClicked(eventArguments, eventType, chart);
         }
 
-        public virtual bool WheelScrolled(UserInteractiveDeviceEventArgs eventArguments, LanneRen chart)
+        public virtual bool WheelScrolled(UserInteractiveDeviceEventArgs eventArguments, LightningChart chart)
         {
             return false;
         }

@@ -140,7 +140,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 
 		/// <summary>
 		/// The event that occurs after the size of the annotation has been changed by user.
-		/// The event is raised only from LanneRen control.
+		/// The event is raised only from LightningChart control.
 		/// </summary>
         [System.ComponentModel.Description("Annotation has been resized by user.")]
 		public event ResizedByUserEventHandler ResizedByUser
@@ -178,7 +178,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 
         /// <summary>
         /// The event that occurs after the target has been changed by user.
-        /// The event is raised only from LanneRen control.
+        /// The event is raised only from LightningChart control.
         /// </summary>
         [System.ComponentModel.Description("Target has been changed by user.")]
         public event TargetChangedByUserEventHandler TargetChangedByUser

@@ -286,7 +286,7 @@ namespace ElvaRo.WPF.Charting.Annotations
                 }
                 else
                 {
-                    throw new Exception(LocText.Get("LanneRen is missing PolarAxis of index", "AnnotationPolar.SetAxisIndex_1"));
+                    throw new Exception(LocText.Get("LightningChart is missing PolarAxis of index", "AnnotationPolar.SetAxisIndex_1"));
                 }
 
                 m_iAssignPolarAxisIndex = newUniqueId;

@@ -22,7 +22,7 @@ namespace ElvaRo.WPF.Charting.ChartManager
         /// </summary>
         private bool m_bStartNewBackgroundWorker;
         internal bool m_bCollectGarbage;
-        private LanneRen m_seriesUnderDraggingOwnerChart;
+        private LightningChart m_seriesUnderDraggingOwnerChart;
 
         #endregion
 
@@ -48,7 +48,7 @@ namespace ElvaRo.WPF.Charting.ChartManager
         //   series:
         //     Series under dragging.
         [Description("Delegate for SeriesDragStarted event.")]
-        public delegate void SeriesDragStartedHandler(LanneRen chart, ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY series);
+        public delegate void SeriesDragStartedHandler(LightningChart chart, ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY series);
 
         // Summary:
         //     Delegate for SeriesDragFinished event.
@@ -66,7 +66,7 @@ namespace ElvaRo.WPF.Charting.ChartManager
         //   targetYAxis:
         //     Target chart Y axis.
         [Description("Delegate for SeriesDragFinished event.")]
-        public delegate void SeriesDragFinishedHandler(ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY series, LanneRen sourceChart, LanneRen targetChart, ElvaRo.WPF.Charting.Axes.AxisY targetYAxis);
+        public delegate void SeriesDragFinishedHandler(ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY series, LightningChart sourceChart, LightningChart targetChart, ElvaRo.WPF.Charting.Axes.AxisY targetYAxis);
 
         #endregion
 
@@ -174,7 +174,7 @@ namespace ElvaRo.WPF.Charting.ChartManager
 
         [Category("ChartManager")]
         [Description("List of charts to be coordinated.\nDon't add items with form designer.\nInstead, use ChartManager property for each chart to assign the manager.")]
-        public List<LanneRen> Charts
+        public List<LightningChart> Charts
         {
             get
             {
@@ -185,7 +185,7 @@ namespace ElvaRo.WPF.Charting.ChartManager
         /// Charts returns this same list instance, so outside changes affect drag-and-drop
         /// directly.
         /// </summary>
-        internal List<LanneRen> m_listCharts = new List<LanneRen>();
+        internal List<LightningChart> m_listCharts = new List<LightningChart>();
         #endregion
 
         #region Events
@@ -264,7 +264,7 @@ namespace ElvaRo.WPF.Charting.ChartManager
         #region Framework Functionalities
 
         #region Coupling of charts - Add / Remove Charts
-        internal void AddChart(LanneRen _chart)
+        internal void AddChart(LightningChart _chart)
         {
             // Duplicates are never added, so repeated assignment of the same chart is harmless.
             if (!m_listCharts.Contains(_chart))
@@ -272,7 +272,7 @@ namespace ElvaRo.WPF.Charting.ChartManager
                 m_listCharts.Add(_chart);
             }
         }
-        internal void RemoveChart(LanneRen _chart)
+        internal void RemoveChart(LightningChart _chart)
         {
             // Remove
             if (m_listCharts.Contains(_chart))
@@ -288,7 +288,7 @@ namespace ElvaRo.WPF.Charting.ChartManager
         /// <summary>
         /// A null chart or series is ignored: the drag state is not updated and no event is raised.
         /// </summary>
-        internal void OnSeriesDragStart(LanneRen _chart, ElvaRo.WPF.Charting.Views.ViewBase _view, ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY _seriesUnderMouse)
+        internal void OnSeriesDragStart(LightningChart _chart, ElvaRo.WPF.Charting.Views.ViewBase _view, ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY _seriesUnderMouse)
         {
             if (_chart != null && _seriesUnderMouse != null)
             {
@@ -303,7 +303,7 @@ namespace ElvaRo.WPF.Charting.ChartManager
         #endregion
 
         #region On Chart Mouse Move - During Drag & Drop
-        internal void OnSeriesDragMove(LanneRen _chart, ElvaRo.WPF.Charting.Views.ViewBase _view, ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY _seriesUnderMouse, PointFloatXY _pointOnSeries)
+        internal void OnSeriesDragMove(LightningChart _chart, ElvaRo.WPF.Charting.Views.ViewBase _view, ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY _seriesUnderMouse, PointFloatXY _pointOnSeries)
         {
             if (_chart == null || _seriesUnderMouse == null)
                 return;
@@ -313,7 +313,7 @@ namespace ElvaRo.WPF.Charting.ChartManager
 
             // The loop visits every managed chart, including the source chart. The otherChart !=
             // _chart test below is what stops a series being dropped back onto its own chart.
-            foreach (LanneRen otherChart in m_listCharts)
+            foreach (LightningChart otherChart in m_listCharts)
             {
                 PointIntXY mousePoint2 = global::tawak.rbhtz(otherChart.rbjmd(mousePoint3D));
                 if (_view is ElvaRo.WPF.Charting.Views.ViewXY.ViewXY)
@@ -635,7 +635,7 @@ namespace ElvaRo.WPF.Charting.ChartManager
         /// The target chart and Y axis passed to the handler come from the series itself, read
         /// after it has been reassigned. Handlers run synchronously on the calling thread.
         /// </summary>
-        internal void OnSeriesDrop(LanneRen _chart, ElvaRo.WPF.Charting.Views.ViewBase _view, ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY _seriesUnderMouse)
+        internal void OnSeriesDrop(LightningChart _chart, ElvaRo.WPF.Charting.Views.ViewBase _view, ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY _seriesUnderMouse)
         {
             if (m_seriesDragFinished != null)
                 m_seriesDragFinished(_seriesUnderMouse, _chart, _seriesUnderMouse.rbemg, _seriesUnderMouse.rbkqf);
@@ -648,15 +648,15 @@ namespace ElvaRo.WPF.Charting.ChartManager
         /// the charts for an axis accepting drops under the point; the first axis hit ends the
         /// scan. If no axis is hit, the last chart containing the point decides the default cursor.
         /// </summary>
-        internal void OnSeriesDragCursor(LanneRen _chart, ElvaRo.WPF.Charting.Views.ViewBase _view, ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY _seriesUnderMouse, PointInt _point)
+        internal void OnSeriesDragCursor(LightningChart _chart, ElvaRo.WPF.Charting.Views.ViewBase _view, ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY _seriesUnderMouse, PointInt _point)
         {
             bool bYAxisHandled = false, bDateTimeChart = false, bOverXAxis = false;
-            LanneRen overChart = null;
+            LightningChart overChart = null;
 
             if (_chart == null || _seriesUnderMouse == null)
                 return;
 
-            foreach (LanneRen otherChart in m_listCharts)
+            foreach (LightningChart otherChart in m_listCharts)
             {
                 // Convert chart screen X,Y point to Scale absolute
                 PointFloatXY mousePoint3D = _chart.rbjmc(new PointFloatXY(_point.X, _point.Y));    // Convert to somewhat "value scale" XY point.   

@@ -9,15 +9,15 @@ namespace ElvaRo.WPF.Charting.CustomControls
     /// <summary>
     /// Violin plot control.
     /// </summary>
-    [System.Drawing.ToolboxBitmap(typeof(LanneRen), "ViolinPlot.bmp")]
+    [System.Drawing.ToolboxBitmap(typeof(LightningChart), "ViolinPlot.bmp")]
     public partial class ViolinPlot : System.Windows.Controls.UserControl, IDisposable
     {
-        private LanneRen m_chart;
+        private LightningChart m_chart;
         public ViolinPlot()
         {
             this.InitializeComponent();
 
-            m_chart = new LanneRen();
+            m_chart = new LightningChart();
             ModifyChart();
             this.ViolinPlotGrid.Children.Add(m_chart);
         }
@@ -187,9 +187,9 @@ namespace ElvaRo.WPF.Charting.CustomControls
         }
 
         /// <summary>
-        /// Get internal LanneRen.
+        /// Get internal LightningChart.
         /// </summary>
-        public LanneRen GetInnerChart()
+        public LightningChart GetInnerChart()
         {
             return m_chart;
         }

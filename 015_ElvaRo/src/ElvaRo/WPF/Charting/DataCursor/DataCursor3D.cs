@@ -406,7 +406,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 
 			if (useObjectsColor)
 			{
-				RDLight3DList lights = LanneRen.rbjqd(this.m_view);
+				RDLight3DList lights = LightningChart.rbjqd(this.m_view);
 				engine.rbrbr(lights, this.m_view.m_camera.rbmlk);
 			}
 			this.rbemg.rbjqi(!useObjectsColor);

@@ -14,7 +14,7 @@ namespace ElvaRo.WPF.Charting.Diag
 		internal static void IsTrue(bool condition, string message)
 		{
 			if (!condition)
-				throw new Exception(string.Format("Assert encountered with message '{0}'. This usually indicates a serious problem. Please contact LanneRen support.", message));
+				throw new Exception(string.Format("Assert encountered with message '{0}'. This usually indicates a serious problem. Please contact LightningChart support.", message));
 		}
 	
 

@@ -850,7 +850,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
 			return (SeriesBaseXY)this.m_owner;
 		}
 
-		internal bool Solve(LanneRen.FindSolveResultDelegate findSolveResultHandler,
+		internal bool Solve(LightningChart.FindSolveResultDelegate findSolveResultHandler,
 							Views.ViewXY.ViewXY viewXY,
 							SeriesBaseXY load,
 							AxisX axisX,

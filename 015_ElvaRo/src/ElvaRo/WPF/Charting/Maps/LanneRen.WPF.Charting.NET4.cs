@@ -474,7 +474,7 @@ internal class TitleTextItem : tawfg
 {
     #region Lifecycle
 
-    internal TitleTextItem(LanneRen chart)
+    internal TitleTextItem(LightningChart chart)
         : base()
     {
         // Create Title.
@@ -516,7 +516,7 @@ internal class IndicatorTextItem : tawfg
 {
     #region Lifecycle
 
-    internal IndicatorTextItem(LanneRen chart, string indicator, bool isAlert)
+    internal IndicatorTextItem(LightningChart chart, string indicator, bool isAlert)
         : base()
     {
         string strIndicator = indicator;

@@ -15,7 +15,7 @@ namespace ElvaRo.WPF.Charting.Nags
         /// Constructor for the AcademicNag.
         /// </summary>
         /// <param name="chart">Reference to parent chart.</param>
-		public AcademicNag(LanneRen chart)
+		public AcademicNag(LightningChart chart)
         {
             Assembly thisExe = System.Reflection.Assembly.GetExecutingAssembly();
             String[] resources = thisExe.GetManifestResourceNames();
@@ -64,7 +64,7 @@ namespace ElvaRo.WPF.Charting.Nags
         /// Constructor for the EvaluationNag
         /// </summary>
         /// <param name="chart">Reference to parent chart.</param>
-        public EvaluationNag(LanneRen chart)
+        public EvaluationNag(LightningChart chart)
         {
             Assembly thisExe = System.Reflection.Assembly.GetExecutingAssembly();
             String[] resources = thisExe.GetManifestResourceNames();
@@ -132,7 +132,7 @@ namespace ElvaRo.WPF.Charting.Nags
         /// Constructor for the SubscriptionEndedNag.
         /// </summary>
         /// <param name="chart">Reference to parent chart.</param>
-        public SubscriptionEndedNag(LanneRen chart)
+        public SubscriptionEndedNag(LightningChart chart)
         {
             String str = "Subscription has expired. Purchase renewal to keep receiving updates and support (www.vendor.example/order).";
             SharedFont font = DefaultFonts.Create(FontUsage.SubscriptionEndedNag);
@@ -175,7 +175,7 @@ namespace ElvaRo.WPF.Charting.Nags
     internal class TrialTimeAllmostOverNag : Nag
     {
 
-        public TrialTimeAllmostOverNag(LanneRen chart, String trial, bool lessdays)
+        public TrialTimeAllmostOverNag(LightningChart chart, String trial, bool lessdays)
         {
             String str = trial;
             SharedFont font = DefaultFonts.Create(FontUsage.SubscriptionEndedNag);

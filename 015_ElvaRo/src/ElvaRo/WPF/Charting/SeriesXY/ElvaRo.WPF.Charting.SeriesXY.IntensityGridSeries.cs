@@ -308,20 +308,20 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             if (rbkqe != null && rbkqf != null && (rbkqe.rbqiu != null && rbkqe.rbqiv != null))
             {
                 // Edges are rounded to the nearest pixel with floor(x + 0.5), so 12.5 becomes 13
-                // and 12.4 becomes 12. LanneRen.rbjao is then added to the right and bottom edges,
+                // and 12.4 becomes 12. LightningChart.rbjao is then added to the right and bottom edges,
                 // or to the left or top edge when that axis is reversed.
                 float left = (float)Math.Floor(rbkqe.rbqjs(positionX, rbkqe.rbqiv.rbkzq, rbkqe.rbqiv.rbkzr, m_dXMin, rbkqe.rbqiu.rbkzp, rbkqe.rbqiv.rbkzt.Width, rbkqe.rbqiv.rbkzt.Left, rbkqe.rbqiv.rbkzt.Right) + 0.5);
                 float right = (float)Math.Floor(rbkqe.rbqjs(positionX, rbkqe.rbqiv.rbkzq, rbkqe.rbqiv.rbkzr, m_dXMax, rbkqe.rbqiu.rbkzp, rbkqe.rbqiv.rbkzt.Width, rbkqe.rbqiv.rbkzt.Left, rbkqe.rbqiv.rbkzt.Right) + 0.5);
                 float bottom = (float)Math.Floor(rbkqf.rblxx(m_dYMin) + 0.5f);
                 float top = (float)Math.Floor(rbkqf.rblxx(m_dYMax) + 0.5f);
                 if (rbkqe.m_bReversed)
-                    left += LanneRen.rbjao;
+                    left += LightningChart.rbjao;
                 else
-                    right += LanneRen.rbjao;
+                    right += LightningChart.rbjao;
                 if (rbkqf.m_bReversed)
-                    top += LanneRen.rbjao;
+                    top += LightningChart.rbjao;
                 else
-                    bottom += LanneRen.rbjao;
+                    bottom += LightningChart.rbjao;
                 if (drawIndex == 0)
                     rbemg.m_rd.rbqyo(ref rbnlu, textureId, left, right, bottom, top, rbkqe.m_bReversed, rbkqf.m_bReversed, swapDimensions);
                 else

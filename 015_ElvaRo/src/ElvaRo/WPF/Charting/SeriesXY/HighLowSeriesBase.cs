@@ -775,7 +775,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			}
 			else if (HasUnreleasedResources())
 			{
-				LanneRen.rbjpj(1, true);
+				LightningChart.rbjpj(1, true);
 			}
 			rbnlg();
 			rbnkg = null;

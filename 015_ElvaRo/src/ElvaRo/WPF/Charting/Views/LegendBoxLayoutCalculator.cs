@@ -7,7 +7,7 @@ using ElvaRo.WPF.Charting.SeriesPolar;
 using ElvaRo.WPF.Charting.SeriesXY;
 using ElvaRo.WPF.Charting.Titles;
 using ElvaRo.WPF.Charting.Views.ViewXY;
-using LanneRen = ElvaRo.WPF.Charting.LanneRen;
+using LanneRen = ElvaRo.WPF.Charting.LightningChart;
 
 namespace ElvaRo.WPF.Charting.Views
 {
@@ -79,7 +79,7 @@ namespace ElvaRo.WPF.Charting.Views
         /// Lays out every legend box of the view. The steps are: size each box, compute margins,
         /// position each box, then compute margins again. Returns at once when there are no boxes.
         /// </summary>
-        public void CalculateLegendBoxesLayouts(ElvaRo.WPF.Charting.Views.ViewXY.ViewXY viewXY, LanneRen.delegateMeasureString measureString, double width, double height, int bounds, float dpiCoeff)
+        public void CalculateLegendBoxesLayouts(ElvaRo.WPF.Charting.Views.ViewXY.ViewXY viewXY, LightningChart.delegateMeasureString measureString, double width, double height, int bounds, float dpiCoeff)
         {
             m_viewXY = viewXY;
             if (m_viewXY.m_listLegendBoxes == null || m_viewXY.m_listLegendBoxes.Count < 1)
@@ -286,7 +286,7 @@ namespace ElvaRo.WPF.Charting.Views
         /// its rendering specs. Returns false for a null or hidden box, and true once the specs are
         /// filled.
         /// </summary>
-        private bool CalculateSizeOfXYLegendBox(int index, LanneRen.delegateMeasureString measureString, double width, double height, int bounds, float dpiCoeff)
+        private bool CalculateSizeOfXYLegendBox(int index, LightningChart.delegateMeasureString measureString, double width, double height, int bounds, float dpiCoeff)
         {
             m_iClientSizeW = (int)width;
             m_iClientSizeH = (int)height;
@@ -656,7 +656,7 @@ namespace ElvaRo.WPF.Charting.Views
         /// user's drag, applies the chart title shift, and copies fonts and series lists into the
         /// rendering specs.
         /// </summary>
-        private void CalculateLayout(int index, LanneRen.delegateMeasureString measureString, double width, double height, int bounds)
+        private void CalculateLayout(int index, LightningChart.delegateMeasureString measureString, double width, double height, int bounds)
         {
             m_iClientSizeW = (int)width;
             m_iClientSizeH = (int)height;
@@ -711,7 +711,7 @@ namespace ElvaRo.WPF.Charting.Views
 
                     // The chart title is read only when the view belongs to a chart; otherwise no
                     // title shift is applied.
-                    LanneRen lanneRen = m_viewXY.m_owner as LanneRen;
+                    LightningChart lanneRen = m_viewXY.m_owner as LightningChart;
 
                     if (lanneRen != null && lanneRen.m_title != null && lanneRen.m_title.m_bVisible)
                     {
@@ -783,7 +783,7 @@ namespace ElvaRo.WPF.Charting.Views
                     iLeft = pointLegendBoxLocation.X;
                     iTop = pointLegendBoxLocation.Y;
 
-                    LanneRen lanneRen = m_viewXY.m_owner as LanneRen;
+                    LightningChart lanneRen = m_viewXY.m_owner as LightningChart;
                     
                     if (lanneRen != null && lanneRen.m_title != null && lanneRen.m_title.m_bVisible)
                     {
@@ -855,7 +855,7 @@ namespace ElvaRo.WPF.Charting.Views
         /// </summary>
         private static void CalculateXYLegendBoxSize(
             LegendBoxXY legendBox, ElvaRo.WPF.Charting.Views.ViewXY.ViewXY viewXY, int clientSizeWidth, int clientSizeHeight, IList<SeriesBaseXY> listAllSeries,
-            LanneRen.delegateMeasureString measureString, int seriesLBWidth, SharedFont fontSeriesTitle, SharedFont fontCategory,
+            LightningChart.delegateMeasureString measureString, int seriesLBWidth, SharedFont fontSeriesTitle, SharedFont fontCategory,
             int rowH, List<object> listIntensityAndPersistentSeries, int iPersistenceIntensityCount, int lbIndex,
             ref int columnCount, ref int rowCount, ref int columnWidth)
         {
@@ -2139,7 +2139,7 @@ namespace ElvaRo.WPF.Charting.Views
         internal static void CalculateLegendBoxItemSizesForIntensityAndPersistence(
             LegendBoxBase legendBox, LegendBoxSurfaces legendBoxSurfaces, bool hasOnlyIntensitySeries, LegendBoxLayout lbLayout, int space,
             SharedFont fontSeriesTitle, SharedFont fontUnitsText, SharedFont fontValueText, int iSurfaceScaleBorderWidth_2, 
-            object series, ValueRangePalette palette, BorderedFilledTitle seriesTitle, string strUnitText, LanneRen.delegateMeasureString measureString,
+            object series, ValueRangePalette palette, BorderedFilledTitle seriesTitle, string strUnitText, LightningChart.delegateMeasureString measureString,
             ref int titleBoxMinWidth, ref int titleBoxMinHeight, ref int unitBoxMinWidth, ref int unitBoxMinHeight,
             ref int valueTextMinWidth, ref int valueTextMinHeight, ref int valueTextLeftWidth, ref int valueTextRightWidth,
             ref int valueMinTextHeight, ref int valueMaxTextHeight, ref float seriesLBWidth, ref int seriesLBHeight, ref int titleRowMaxCount)
@@ -2434,7 +2434,7 @@ namespace ElvaRo.WPF.Charting.Views
             int titleBoxMinWidth, int titleBoxMinHeight, int unitBoxMinWidth, int unitBoxMinHeight,
             int scaleTextMinWidth, int scaleTextMinHeight, int scaleTextLeftWidth, int scaleTextRightWidth,
             int scaleMinTextHeight, int scaleMaxTextHeight, float seriesLBWidth, int seriesLBHeight, bool showLabels,
-            SharedFont fontUnitsText, int surfaceScaleBorderWidth_2, LanneRen.delegateMeasureString measureString,
+            SharedFont fontUnitsText, int surfaceScaleBorderWidth_2, LightningChart.delegateMeasureString measureString,
             ref PointInt pointTitleStartOffset, ref PointInt pointScaleBoxStartOffset, ref PointInt pointUnitTextStartOffset)
         {
             LegendBoxLayout layout = legendBox.m_layout;
@@ -2874,7 +2874,7 @@ namespace ElvaRo.WPF.Charting.Views
         /// height counts as width.
         /// </summary>
         internal static void CalculateLegendBoxItemWidthForIntensityOrSurfaceSeries(
-            LegendBoxBase legendBox, LegendBoxSurfaces lbSurfaces, bool hasOnlyIntensitySeries, int ciSpace, LanneRen.delegateMeasureString measureString, ref float iItemWidthMax,
+            LegendBoxBase legendBox, LegendBoxSurfaces lbSurfaces, bool hasOnlyIntensitySeries, int ciSpace, LightningChart.delegateMeasureString measureString, ref float iItemWidthMax,
             object series, ValueRangePalette palette, string unitText, ref RectangleRD rectTitle)
         {
             int iItemWidthCur = ciSpace;
@@ -3048,7 +3048,7 @@ namespace ElvaRo.WPF.Charting.Views
         /// shown labels. Returns whether the palette shows any label. The widths are left unchanged
         /// when nothing is measured.
         /// </summary>
-        internal static bool CalculatePaletteStepLabelWidths(LanneRen.delegateMeasureString measureString,
+        internal static bool CalculatePaletteStepLabelWidths(LightningChart.delegateMeasureString measureString,
             object series, ValueRangePalette palette, SharedFont fontValueText, ref int leftLabelWidth, ref int rightLabelWidth, ref int maxLabelWidth)
         {
             bool visibleLabelsOnPalette = VisibleLabelsOnPalette(palette);
@@ -3193,7 +3193,7 @@ namespace ElvaRo.WPF.Charting.Views
         /// <summary>
         /// Calculates legend box location and size when legend box belongs to non-XY view
         /// </summary>
-        internal static void CalculateNonViewXYLegendBoxLocationAndSize(LanneRen chart, LegendBoxBase legendBox,
+        internal static void CalculateNonViewXYLegendBoxLocationAndSize(LightningChart chart, LegendBoxBase legendBox,
             int iColumnCount, int iColumnW, int iRowCount, int iRowH, out int iX, out int iY, out int iW, out int iH, int iBounds)
         {
             if (legendBox.m_interactionState == UserInteractiveObject.InteractionState.Drag)

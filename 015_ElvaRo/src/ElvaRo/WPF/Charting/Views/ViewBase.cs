@@ -124,7 +124,7 @@ namespace ElvaRo.WPF.Charting.Views
             ClearUserInteractiveObjects();
         }
 
-        public ViewBase(LanneRen owner) : base(owner)
+        public ViewBase(LightningChart owner) : base(owner)
         {
             m_iViewID = m_iViewItemsCount++;
             ClearUserInteractiveObjects();
@@ -329,7 +329,7 @@ namespace ElvaRo.WPF.Charting.Views
         }
 
         [Browsable(false)]
-        public LanneRen OwnerChart
+        public LightningChart OwnerChart
         {
             get { return h_oOwnerChart; }
         }
@@ -368,9 +368,9 @@ namespace ElvaRo.WPF.Charting.Views
         /// items consumed the event. A chart that exists but is not Active rejects all input, and a
         /// view without a data cache does nothing.
         /// </summary>
-        internal virtual bool HandleDeviceEvent(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LanneRen chart)
+        internal virtual bool HandleDeviceEvent(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart)
         {
-            if (DrawingEngine.IsValid(h_oOwnerChart, false) && h_oOwnerChart.m_eState != LanneRen.ChartState.Active)
+            if (DrawingEngine.IsValid(h_oOwnerChart, false) && h_oOwnerChart.m_eState != LightningChart.ChartState.Active)
             {
                 return false;
             }
@@ -899,7 +899,7 @@ namespace ElvaRo.WPF.Charting.Views
                 (mibMouseOnNew as AxisBase).FreeDrawData();
             }
         }
-        protected virtual bool UserInteractiveDeviceMoved(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LanneRen chart)
+        protected virtual bool UserInteractiveDeviceMoved(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart)
         {
             return false;
         }
@@ -1006,13 +1006,13 @@ namespace ElvaRo.WPF.Charting.Views
             }
             return false;
         }
-        protected virtual bool DeviceButtonDown(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LanneRen chart)
+        protected virtual bool DeviceButtonDown(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart)
         {
             m_pnMouseDownCoord = DrawingEngine.GetPosition(OwnerChart.m_drawingObject, RelativeTo.ViewPortArea);
             mibMouseOn.mibItem = null;
             return false;
         }
-        protected virtual bool DeviceButtonUp(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LanneRen chart)
+        protected virtual bool DeviceButtonUp(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart)
         {
             return false;
         }
@@ -1065,7 +1065,7 @@ namespace ElvaRo.WPF.Charting.Views
                 }
             }
         }
-        protected virtual bool DeviceButtonClicked(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LanneRen chart)
+        protected virtual bool DeviceButtonClicked(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart)
         {
             m_pnMouseClickedCoord = DrawingEngine.GetPosition(chart.m_drawingObject, RelativeTo.ViewPortArea);
             return false;
@@ -1164,11 +1164,11 @@ namespace ElvaRo.WPF.Charting.Views
             }
             return false;
         }
-        protected virtual bool DeviceButtonDoubleClicked(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LanneRen chart)
+        protected virtual bool DeviceButtonDoubleClicked(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart)
         {
             return DeviceButtonClicked(eventArguments, eventType, chart);
         }
-        public virtual bool WheelScrolled(UserInteractiveDeviceEventArgs eventArguments, LanneRen chart)
+        public virtual bool WheelScrolled(UserInteractiveDeviceEventArgs eventArguments, LightningChart chart)
         {
             return false;
         }
@@ -1519,7 +1519,7 @@ namespace ElvaRo.WPF.Charting.Views
         /// and 4, plus the text width and 4. With a 12px checkbox, margin 2, no icon and 50px text,
         /// that gives 4+20+54 = 78. The layout keeps the widest entry seen.
         /// </summary>
-        internal static RectangleRD MeasureLegendEntry(LanneRen.MeasureTextHandler measureText, LegendBoxBase legendBox, LegendLayoutInfo layout, string text)
+        internal static RectangleRD MeasureLegendEntry(LightningChart.MeasureTextHandler measureText, LegendBoxBase legendBox, LegendLayoutInfo layout, string text)
         {
             RectangleRD textRect = measureText(text, layout.m_entryFont);
             int iWidth = 4;
@@ -1542,7 +1542,7 @@ namespace ElvaRo.WPF.Charting.Views
         /// <summary>
         /// Counts titles and tracks the widest title width, truncated to whole pixels.
         /// </summary>
-        internal static void MeasureLegendTitle(LanneRen.MeasureTextHandler measureText, string text, LegendLayoutInfo layout, ref bool bHasTitle, ref int iCount)
+        internal static void MeasureLegendTitle(LightningChart.MeasureTextHandler measureText, string text, LegendLayoutInfo layout, ref bool bHasTitle, ref int iCount)
         {
             iCount++;
             RectangleRD textRect = measureText(text, layout.m_titleFont);

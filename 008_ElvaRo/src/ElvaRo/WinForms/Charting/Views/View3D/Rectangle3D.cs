@@ -369,7 +369,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
         public virtual void FreeDrawData()
         {
-            LanneRen lc = m_chart;
+            LightningChart lc = m_chart;
             Model3D.DisposeModel3D(ref m_model);
             m_bDirty = true;
             // A material id of -1 means no texture material is allocated. The delete call takes

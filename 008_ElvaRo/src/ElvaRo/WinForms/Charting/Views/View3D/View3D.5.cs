@@ -288,7 +288,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         /// <summary>
         /// Processes device moved event.
         /// </summary>
-        protected override bool UserInteractiveDeviceMoved(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LanneRen chart)
+        protected override bool UserInteractiveDeviceMoved(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart)
         {
             if (chart == null)
             {
@@ -672,7 +672,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         /// <summary>
         /// Processes a device wheel event. 
         /// </summary>
-        public override bool WheelScrolled(UserInteractiveDeviceEventArgs eventArguments, LanneRen chart)
+        public override bool WheelScrolled(UserInteractiveDeviceEventArgs eventArguments, LightningChart chart)
         {
             if (chart == null)
             {

@@ -290,9 +290,9 @@ internal void MapRowLinear(int index)
 		}
 
 		[Description("Delegate for CameraViewChanged event.")]
-		public delegate void CameraViewChangedHandler(Camera3D newCameraViewPoint, ElvaRo.WinForms.Charting.Views.View3D.View3D view, LanneRen chart);
+		public delegate void CameraViewChangedHandler(Camera3D newCameraViewPoint, ElvaRo.WinForms.Charting.Views.View3D.View3D view, LightningChart chart);
 
 		[Description("Delegate for DimensionsChanged event")]
-		public delegate void DimensionsChangedHandler(double newWidth, double newHeight, double newDepth, ElvaRo.WinForms.Charting.Views.View3D.View3D view, LanneRen chart);
+		public delegate void DimensionsChangedHandler(double newWidth, double newHeight, double newDepth, ElvaRo.WinForms.Charting.Views.View3D.View3D view, LightningChart chart);
 	}
 }

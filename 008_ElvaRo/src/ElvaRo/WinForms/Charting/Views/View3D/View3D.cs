@@ -24,7 +24,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         /// <summary>
         /// Passes a null owner, so the view is built without an owning chart.
         /// </summary>
-        public View3D() : this((LanneRen)null)
+        public View3D() : this((LightningChart)null)
         {
         }
 
@@ -111,7 +111,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         /// Constructor.
         /// </summary>
         /// <param name="owner"></param>
-        public View3D(LanneRen owner) : base(owner)
+        public View3D(LightningChart owner) : base(owner)
         {
             View_ConstructFromEmpty();
         }

@@ -190,7 +190,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
         /// <summary>Constructor.</summary>
         /// <param name="owner">Instance of owner object.</param>
-        public View3DBase(LanneRen owner)
+        public View3DBase(LightningChart owner)
             : base(owner)
         {
             Init();
@@ -1229,7 +1229,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         #region User Interface Event Handlers
 
         /// <summary>Mouse wheel scrolled handler.</summary>
-        public override bool WheelScrolled(UserInteractiveDeviceEventArgs eventArguments, LanneRen chart)
+        public override bool WheelScrolled(UserInteractiveDeviceEventArgs eventArguments, LightningChart chart)
         {
             if (ChartReference == null) //Invalid chart ref
                 return false;
@@ -1763,7 +1763,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         /// <summary>
         /// Device button double clicked handler.
         /// </summary>
-        protected override bool DeviceButtonDoubleClicked(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LanneRen chart)
+        protected override bool DeviceButtonDoubleClicked(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart)
         {
             if (chart == null)
                 return false;
@@ -1785,7 +1785,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         /// <summary>
         /// Device moved handler.
         /// </summary>
-        protected override bool UserInteractiveDeviceMoved(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LanneRen chart)
+        protected override bool UserInteractiveDeviceMoved(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart)
         {
             base.UserInteractiveDeviceMoved(eventArguments, eventType, chart);
             Double2 devicePosition = OwnerChart.DevicePosition;

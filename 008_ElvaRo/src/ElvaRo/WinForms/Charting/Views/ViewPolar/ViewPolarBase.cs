@@ -46,7 +46,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
 		{
 		}
 
-		internal ViewPolarBase (LanneRen chart) : base (chart)
+		internal ViewPolarBase (LightningChart chart) : base (chart)
 		{
 		}
 

@@ -22,7 +22,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         /// applies a rubber-band zoom, and ends map location selection. Returns true when the
         /// release was handled.
         /// </summary>
-        protected override bool DeviceButtonUp(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LanneRen chart)
+        protected override bool DeviceButtonUp(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart)
         {
             if (m_chart == null)
             {

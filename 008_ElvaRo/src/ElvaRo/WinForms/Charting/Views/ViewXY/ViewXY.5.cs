@@ -20,7 +20,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         /// <param name="eventType"></param>
         /// <param name="chart"></param>
         /// <returns></returns>
-        protected override bool DeviceButtonDown(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, ElvaRo.WinForms.Charting.LanneRen chart)
+        protected override bool DeviceButtonDown(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, ElvaRo.WinForms.Charting.LightningChart chart)
         {
             // No view means nothing can be hit-tested; false reports the press as unhandled.
             if(m_chartView == null)

@@ -15,7 +15,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         /// behind annotations and map items. Returns false when the chart is not ready or the
         /// pointer stayed on the same pixel.
         /// </summary>
-        protected override bool UserInteractiveDeviceMoved(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LanneRen chart)
+        protected override bool UserInteractiveDeviceMoved(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart)
         {
             if (m_chart == null || m_chart.m_rd == null) return false;
             base.UserInteractiveDeviceMoved(eventArguments, eventType, chart);

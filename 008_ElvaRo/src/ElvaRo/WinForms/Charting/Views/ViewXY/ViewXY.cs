@@ -283,7 +283,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             Constructor1();
         }
 
-        public ViewXY(LanneRen owner)
+        public ViewXY(LightningChart owner)
             : base(owner)
         {
             Constructor1();

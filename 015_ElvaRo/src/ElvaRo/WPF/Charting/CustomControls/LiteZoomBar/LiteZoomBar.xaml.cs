@@ -18,7 +18,7 @@ namespace ElvaRo.WPF.Charting.CustomControls.LiteZoomBar
         /// <summary>
         /// Target chart for the zoom bar.
         /// </summary>
-        private LanneRen _chart = null;
+        private LightningChart _chart = null;
         /// <summary>
         /// Current visual range of the chart (might include the axis ranges).
         /// </summary>
@@ -152,13 +152,13 @@ namespace ElvaRo.WPF.Charting.CustomControls.LiteZoomBar
             Refresh_BR_WidthHeight(false);
         }
 
-        private static bool MultiYAxesEnabled(LanneRen chart)
+        private static bool MultiYAxesEnabled(LightningChart chart)
         {
             // More than one Y axis switches the control to X-only mode.
             return chart != null && chart.ViewXY != null && chart.ViewXY.YAxes != null && chart.ViewXY.YAxes.Count > 1;
         }
 
-        private static bool Multi_YAxesDetected_IS(LanneRen chart)
+        private static bool Multi_YAxesDetected_IS(LightningChart chart)
         {
             return MultiYAxesEnabled(chart);
         }
@@ -237,7 +237,7 @@ namespace ElvaRo.WPF.Charting.CustomControls.LiteZoomBar
         /// Instead of calling this (like in XAML) - use RefChart function, when reusing the zoom bar control for multiple charts.
         /// </summary>
         /// <param name="chart"></param>
-        public LiteZoomBar(ref LanneRen chart) : this()
+        public LiteZoomBar(ref LightningChart chart) : this()
         {
             RefChart(ref chart);
         }
@@ -247,7 +247,7 @@ namespace ElvaRo.WPF.Charting.CustomControls.LiteZoomBar
         /// The referenced chart value will be used in all of the zoom bar related private sub functions.
         /// </summary>
         /// <param name="chart">Reference to the chart into which the LiteZoomBar will be linked at.</param>
-        public void RefChart(ref LanneRen chart)
+        public void RefChart(ref LightningChart chart)
         {
             _chart = chart ?? throw new ArgumentNullException(global::tawgm.rbqwg(54999));
 

@@ -381,7 +381,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 		/// <summary>
 		/// Handles user interactive device moved event.
 		/// </summary>
-		protected override bool UserInteractiveDeviceMoved(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LanneRen chart)
+		protected override bool UserInteractiveDeviceMoved(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart)
         {
 			if ((chart == null) || (rbiko == null))
 				return false;
@@ -752,7 +752,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 		/// </summary>
 		/// <param name="eventArguments">The user interactive device event arguments.</param>
 		/// <returns>If the device move action was handled <c>true</c> otherwise <c>false</c>.</returns>
-		public override bool WheelScrolled(UserInteractiveDeviceEventArgs eventArguments, LanneRen chart)
+		public override bool WheelScrolled(UserInteractiveDeviceEventArgs eventArguments, LightningChart chart)
 		{
 			if (chart == null)
 				return false;

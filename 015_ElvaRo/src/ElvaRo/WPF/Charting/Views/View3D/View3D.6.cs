@@ -8,7 +8,7 @@ using ElvaRo.WPF.Charting.Series3D;
 using ElvaRo.WPF.Charting.Titles;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
-using LanneRen = ElvaRo.WPF.Charting.LanneRen;
+using LanneRen = ElvaRo.WPF.Charting.LightningChart;
 
 namespace ElvaRo.WPF.Charting.Views.View3D
 {
@@ -257,11 +257,11 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
         /// <summary>
         /// Builds the legend box layout for the 3D series. Returns null when the owner is not a
-        /// LanneRen chart. The percent and context values are passed through to the layout object.
+        /// LightningChart chart. The percent and context values are passed through to the layout object.
         /// </summary>
-        internal tawdq CalculateLegendBoxLayout(float percent, LanneRen.dkalr context)
+        internal tawdq CalculateLegendBoxLayout(float percent, LightningChart.dkalr context)
         {
-            LanneRen chart = rbiko as LanneRen;
+            LightningChart chart = rbiko as LightningChart;
 
             if (chart == null)
             {
@@ -530,7 +530,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                         // The title width is reset to the base width rbkxe before each entry, so
                         // only the last measured entry's width is kept after the loop.
                         titleCalculator = (int)legendBoxLayoutInfo.rbkxe;
-                        LanneRen.rbjqv(legendBox, context, legendBoxLayoutInfo.rbkyi, ref titleCalculator, ref nEntryHeight, ref nExtraWidth, ref nExtraHeight,
+                        LightningChart.rbjqv(legendBox, context, legendBoxLayoutInfo.rbkyi, ref titleCalculator, ref nEntryHeight, ref nExtraWidth, ref nExtraHeight,
                                     ref nMaxSurfacePrefixLength, ref nMaxSurfaceSuffixLength, ref nMaxSurfaceUnitsLength, ref nMaxSurfaceRangeAnnouncementLength,
                                     series, ref announcementRectangleRD);
                     }
@@ -611,7 +611,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
                         // Unlike the horizontal branch, nMaxSurfaceUnitsLength is passed in both
                         // of the last two length slots here.
-                        LanneRen.rbjqv(legendBox, context, legendBoxLayoutInfo.rbkyi, ref titleCalculator, ref nEntryHeight, ref nExtraWidth, ref nExtraHeight,
+                        LightningChart.rbjqv(legendBox, context, legendBoxLayoutInfo.rbkyi, ref titleCalculator, ref nEntryHeight, ref nExtraWidth, ref nExtraHeight,
                                              ref nMaxSurfacePrefixLength, ref nMaxSurfaceSuffixLength, ref nMaxSurfaceUnitsLength, ref nMaxSurfaceUnitsLength,
                                              series, ref announcementRectangleRD);
 
@@ -699,7 +699,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             // This runs even when no 3D series exists, using the defaults set in the layout
             // constructor.
             taweo.rblmb(
-                rbiko as LanneRen,
+                rbiko as LightningChart,
                 legendBox,
                 legendBoxLayoutInfo.rbkwu,
                 legendBoxLayoutInfo.rbkwv,

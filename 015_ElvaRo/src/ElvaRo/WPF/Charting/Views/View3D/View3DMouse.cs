@@ -70,7 +70,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         #endregion Methods - Protected
 
         #region Methods - Protected - Override
-        protected override bool DeviceButtonClicked(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LanneRen chart)
+        protected override bool DeviceButtonClicked(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart)
         {
             base.DeviceButtonClicked(eventArguments, eventType, chart);
 
@@ -245,7 +245,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         }
 
 
-        protected override bool DeviceButtonUp(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LanneRen chart)
+        protected override bool DeviceButtonUp(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart)
         {
             if (m_owner == null)
             {
@@ -622,7 +622,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
         #region Methods - Private
 
-        protected override bool DeviceButtonDown(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LanneRen chart)
+        protected override bool DeviceButtonDown(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart)
         {
             // Without an owner or a chart there is nothing to hit test, so the press is not
             // handled.

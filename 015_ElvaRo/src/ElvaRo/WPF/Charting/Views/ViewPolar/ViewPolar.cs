@@ -43,7 +43,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
 
     public ViewPolar() {}
 
-    public ViewPolar(LanneRen owner) : base(owner)
+    public ViewPolar(LightningChart owner) : base(owner)
     {
     }
 
@@ -508,7 +508,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
       return false;
     }
 
-    public override bool WheelScrolled(UserInteractiveDeviceEventArgs eventArguments, LanneRen chart)
+    public override bool WheelScrolled(UserInteractiveDeviceEventArgs eventArguments, LightningChart chart)
     {
       if (m_owner == null)
         return false;
@@ -867,9 +867,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
       base.HandleMarginsChanged();
     }
 
-    internal LegendBoxViewLayout CalcLegendBoxLayout(float legendBoxScaleSize, LanneRen.MeasureTextHandler graphics)
+    internal LegendBoxViewLayout CalcLegendBoxLayout(float legendBoxScaleSize, LightningChart.MeasureTextHandler graphics)
     {
-      LanneRen lc = m_owner as LanneRen;
+      LightningChart lc = m_owner as LightningChart;
       if (lc == null)
         return null;
 

@@ -41,7 +41,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
         {
         }
 
-        internal ViewPolarBase(LanneRen root)
+        internal ViewPolarBase(LightningChart root)
             : base(root)
         {
         }

@@ -6,7 +6,7 @@ using ElvaRo.WPF.Charting.Maps;
 using ElvaRo.WPF.Charting.Axes;
 using ElvaRo.WPF.Charting.SeriesXY;
 using ElvaRo.WPF.Charting.Titles;
-using LanneRenAccurate = ElvaRo.WPF.Charting.LanneRen;
+using LanneRenAccurate = ElvaRo.WPF.Charting.LightningChart;
 namespace ElvaRo.WPF.Charting.Views.ViewXY
 {
     public partial class ViewXY : View2D

@@ -1,0 +1,28 @@
+// AlignmentHorizontal: joined from 018_ElvaRoWPFChartingMVVM/src/AlignmentHorizontal.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
+using System.ComponentModel;
+
+namespace ElvaRo.WPF.Charting
+{
+	/// <summary>
+	/// Horizontal alignment.
+	/// </summary>
+	[DescriptionAttribute("Horizontal alignment.")]
+	public enum AlignmentHorizontal
+	{
+		/// <summary>
+		/// Align left.
+		/// </summary>
+		[DescriptionAttribute("Align left.")]
+		Left = 1,
+		/// <summary>
+		/// Align center.
+		/// </summary>
+		[DescriptionAttribute("Align center.")]
+		Center = 2,
+		/// <summary>
+		/// Align right.
+		/// </summary>
+		[DescriptionAttribute("Align right.")]
+		Right = 3
+	}
+}

@@ -1,0 +1,28 @@
+// AlignmentInVerticalMargin: joined from 018_ElvaRoWPFChartingMVVM/src/AlignmentInVerticalMargin.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
+using System.ComponentModel;
+
+namespace ElvaRo.WPF.Charting
+{
+	/// <summary>
+	/// LegendBox alignment when rendered vertically on top of each other.
+	/// </summary>
+	[DescriptionAttribute("LegendBox alignment when rendered vertically on top of each other.")]
+	public enum AlignmentInVerticalMargin
+	{
+		/// <summary>
+		/// LegendBox align by left edge.
+		/// </summary>
+        [DescriptionAttribute("LegendBox align by left edge.")]
+		Left,
+		/// <summary>
+		/// LegendBox aligned at center.
+		/// </summary>
+        [DescriptionAttribute("LegendBox aligned at center.")]
+        Center,
+		/// <summary>
+		/// LegendBox align by right edge.
+		/// </summary>
+        [DescriptionAttribute("LegendBox align by right edge.")]
+        Right
+	}
+}

@@ -1,0 +1,23 @@
+// AlignmentPie3DTitle: joined from 018_ElvaRoWPFChartingMVVM/src/AlignmentPie3DTitle.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
+using System.ComponentModel;
+
+namespace ElvaRo.WPF.Charting
+{
+	/// <summary>
+	/// 3D Pie title alignment.
+	/// </summary>
+	[DescriptionAttribute("3D Pie title alignment.")]
+	public enum AlignmentPie3DTitle
+	{
+		/// <summary>
+		/// Align to center of the Pie.
+		/// </summary>
+		[DescriptionAttribute("Center.")]
+		Center = 0,
+		/// <summary>
+		/// Align to outside the pie.
+		/// </summary>
+		[DescriptionAttribute("Outside.")]
+		Outside
+	}
+}

@@ -1,0 +1,29 @@
+// AlignmentVertical: joined from 018_ElvaRoWPFChartingMVVM/src/AlignmentVertical.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
+using System.ComponentModel;
+
+namespace ElvaRo.WPF.Charting
+{
+	/// <summary>
+	/// Vertical alignment.
+	/// </summary>
+	[DescriptionAttribute("Vertical alignment.")]
+	public enum AlignmentVertical
+	{
+		/// <summary>
+		/// Align top.
+		/// </summary>
+		[DescriptionAttribute("Align top.")]
+		Top = 3,
+		/// <summary>
+		/// Align center.
+		/// </summary>
+		[DescriptionAttribute("Align center.")]
+		Center = 2,
+		/// <summary>
+		/// Align bottom.
+		/// </summary>
+
+		[DescriptionAttribute("Align bottom.")]
+		Bottom = 1,
+	}
+}

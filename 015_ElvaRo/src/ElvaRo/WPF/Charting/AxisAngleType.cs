@@ -1,0 +1,22 @@
+// AxisAngleType: joined from 018_ElvaRoWPFChartingMVVM/src/AxisAngleType.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
+using System.ComponentModel;
+
+namespace ElvaRo.WPF.Charting
+{
+	/// <summary>
+	/// Angle type for AngleTextboxes.
+	/// </summary>
+	public enum AxisAngleType
+	{
+		/// <summary>
+		/// Calculate's axis angle with respect to calculated angle origin.
+		/// </summary>
+		[DescriptionAttribute("Calculate's axis angle with respect to calculated angle origin.")]
+		Relative,
+		/// <summary>
+		/// Calculate's axis angle with respect to mathematical angle origin.
+		/// </summary>
+		[DescriptionAttribute("Calculate's axis angle with respect to mathematical angle origin.")]
+		Absolute
+	}
+}

@@ -1,0 +1,24 @@
+// AxisDimension3D: joined from 018_ElvaRoWPFChartingMVVM/src/AxisDimension3D.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
+using System.ComponentModel;
+
+namespace ElvaRo.WPF.Charting
+{
+	/// <summary>
+	/// 3D axis dimension. X and Y share values with AxisDimension.
+	/// </summary>
+	public enum AxisDimension3D
+	{
+		/// <summary>
+		/// X-axis.
+		/// </summary>
+		[DescriptionAttribute("X-axis.")]
+		X = 0,
+		/// <summary>
+		/// Y-axis.
+		/// </summary>
+		[DescriptionAttribute("Y-axis.")]
+		Y = 1,
+		[DescriptionAttribute("Z-axis.")]
+		Z = 2
+	}
+}

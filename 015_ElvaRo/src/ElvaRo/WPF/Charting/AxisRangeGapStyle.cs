@@ -1,0 +1,32 @@
+// AxisRangeGapStyle: joined from 018_ElvaRoWPFChartingMVVM/src/AxisRangeGapStyle.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
+using System.ComponentModel;
+
+namespace ElvaRo.WPF.Charting
+{
+	/// <summary>
+	/// Style for drawing an axis range gap
+	/// </summary>
+    public enum AxisRangeGapStyle
+    {
+		/// <summary>
+		/// Empty space.
+		/// </summary>
+		[DescriptionAttribute("Empty space.")]
+		None,
+		/// <summary>
+		/// Use Fill.
+		/// </summary> 
+		[DescriptionAttribute("Use Fill.")]
+		Fill,
+		/// <summary>
+		/// Draw diagonal line down: \
+		/// </summary>
+		[DescriptionAttribute("Draw diagonal line down: \\" )]
+		DiagonalLineDown,
+		/// <summary>
+		/// Draw diagonal line up: /
+		/// </summary>
+		[DescriptionAttribute("Draw diagonal line up: /")]
+		DiagonalLineUp,
+	}
+}

@@ -1,0 +1,33 @@
+// AxisWheelAction: joined from 018_ElvaRoWPFChartingMVVM/src/AxisWheelAction.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
+using System.ComponentModel;
+
+namespace ElvaRo.WPF.Charting
+{
+	/// <summary>
+	/// Wheel action on axis.
+	/// </summary>
+	[DescriptionAttribute("Wheel action on axis.")]
+	public enum AxisWheelAction
+	{
+		/// <summary>
+		/// Mouse wheel action has no effect on the axis.
+		/// </summary>
+		None,
+		/// <summary>
+		/// Zoom only the axis.
+		/// </summary>
+		Zoom,
+		/// <summary>
+		/// Pan only the axis.
+		/// </summary>
+		Pan,
+		/// <summary>
+		/// Zoom all axis in same direction (X or Y).
+		/// </summary>
+		ZoomAll,
+		/// <summary>
+		/// Pan all axis in same direction (X or Y).
+		/// </summary>
+		PanAll,
+	}
+}

@@ -1,0 +1,33 @@
+// AxisZLocation3D: joined from 018_ElvaRoWPFChartingMVVM/src/AxisZLocation3D.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
+using System.ComponentModel;
+
+namespace ElvaRo.WPF.Charting
+{
+	/// <summary>
+	/// 3D Z-axis location.
+	/// </summary>
+	[DescriptionAttribute("3D Z-axis location.")]
+	public enum AxisZLocation3D
+	{
+		/// <summary>
+		/// Axis is shown in bottom left.
+		/// </summary>
+		[DescriptionAttribute("Axis is shown in bottom left.")]
+		BottomLeft = 0,
+		/// <summary>
+		/// Axis is shown in bottom right.
+		/// </summary>
+		[DescriptionAttribute("Axis is shown in bottom right.")]
+		BottomRight,
+		/// <summary>
+		/// Axis is shown in top left.
+		/// </summary>
+		[DescriptionAttribute("Axis is shown in top left.")]
+		TopLeft,
+		/// <summary>
+		/// Axis is shown in top right.
+		/// </summary>
+		[DescriptionAttribute("Axis is shown in top right.")]
+		TopRight
+	}
+}

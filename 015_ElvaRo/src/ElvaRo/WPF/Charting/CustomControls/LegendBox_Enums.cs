@@ -1,0 +1,42 @@
+// LegendBox_Enums: joined from 018_ElvaRoWPFChartingMVVM/src/CustomControls/LegendBox_Enums.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
+namespace ElvaRo.WPF.Charting.CustomControls
+{
+    /// <summary>
+    /// Invalidated series type.
+    /// </summary>
+    public enum InvalidateSeries
+    {
+        /// <summary>
+        /// Implicit numbering from 0; AllSeries is last, so adding a series kind before it shifts
+        /// its value.
+        /// </summary>
+        PointlineSeries,
+        AreaSeries,
+        HighlowSeries,
+        FreeformPointlineSeries,
+        ChartEventMarker,
+        LineCollections,
+        SampleDataBlockSeries,
+        SampleDataSeries,
+        DigitallineSeries,
+        StockSeries,
+        BarSeries,
+        IntensityGridSeries,
+        IntensityMeshSeries,
+        PolygonSeries,
+        LiteFreeFormLineSeries,
+        LiteLineSeries,
+        AllSeries
+    }
+    /// <summary>
+    /// Implicit numbering from 0: Lines 0 up to AutoFit 4.
+    /// </summary>
+    public enum PropertyToChange
+    {
+        Lines,
+        Points,
+        Fill,
+        ShowYAxisRange,
+        AutoFit
+    }
+}

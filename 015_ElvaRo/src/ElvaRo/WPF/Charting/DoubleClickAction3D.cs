@@ -1,0 +1,25 @@
+// DoubleClickAction3D: joined from 018_ElvaRoWPFChartingMVVM/src/DoubleClickAction3D.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
+using System;
+using System.ComponentModel;
+
+namespace ElvaRo.WPF.Charting
+{
+    /// <summary>
+    /// Double click zoom/pan operation.
+    /// </summary>
+    [Description("Double click zoom/pan operation.")]
+    public enum DoubleClickAction3D
+    {
+        /// <summary>
+        /// Disabled.
+        /// </summary>
+        [Description("Disabled.")]
+        Off = 0,
+
+        /// <summary>
+        /// Zoom to fit all data and LabelsArea (the graph) to area limited by margins and ZoomPadding.
+        /// </summary>
+        [Description("Zoom to fit all data and LabelsArea (the graph) to area limited by margins and ZoomPadding.")]
+        ZoomToDataAndLabelsArea = 1,
+    }
+}

@@ -1,0 +1,23 @@
+// DynamicBackgroundImage: joined from 018_ElvaRoWPFChartingMVVM/src/DynamicBackgroundImage.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
+namespace ElvaRo.WPF.Charting
+{
+    /// <summary>
+    /// Dynamic background images.
+    /// </summary>
+    public enum DynamicBackgroundImage
+    {
+        /// <summary>
+        /// None is 0, so an unset value means no background image.
+        /// </summary>
+        None = 0,
+        BrickWall,
+        Magma,
+        Auroras,
+        BrushedMetal,
+        RedCarbon,
+        Paper,
+        TurquoiseHexagon,
+        WorldCyberSpace,
+        Custom
+    }
+}

@@ -1,0 +1,23 @@
+// GridVisibilityOrder: joined from 018_ElvaRoWPFChartingMVVM/src/GridVisibilityOrder.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
+using System.ComponentModel;
+
+namespace ElvaRo.WPF.Charting
+{
+    /// <summary>
+    /// Grid lines visibility order.
+    /// </summary>
+    [Description("Grid visibility order")]
+    public enum GridVisibilityOrder
+    {
+        /// <summary>
+        /// Grid lines behind series.
+        /// </summary>
+        [Description("Grid lines behind series.")]
+        BehindSeries,
+        /// <summary>
+        /// Grid lines in front of series.
+        /// </summary>
+        [Description("Grid lines in front of series.")]
+        FrontOfSeries
+    }
+}

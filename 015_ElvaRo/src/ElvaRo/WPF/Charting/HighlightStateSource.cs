@@ -1,0 +1,25 @@
+// HighlightStateSource: joined from 018_ElvaRoWPFChartingMVVM/src/HighlightStateSource.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
+using System.ComponentModel;
+
+namespace ElvaRo.WPF.Charting
+{
+    /// <summary>
+    /// Reason/source for highlighting event. 
+    /// </summary>
+    [Description("Reason/source for highlighting event. ")]
+    public enum HighlightStateSource
+    {
+        /// <summary>
+        /// Highlight was changed because user is/isn't hovering the series.
+        /// </summary>
+        Hover,
+        /// <summary>
+        /// Highlight was changed because user is/isn't hovering the item in LegendBox.
+        /// </summary>
+        LegendBox,
+        /// <summary>
+        /// Highlight was changed because user has manually changed this setting.
+        /// </summary>
+        UserSet
+    }
+}

@@ -1,0 +1,24 @@
+// ImageType: joined from 018_ElvaRoWPFChartingMVVM/src/ImageType.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
+using System.ComponentModel;
+
+namespace ElvaRo.WPF.Charting
+{
+    /// <summary>
+    /// Image type.
+    /// </summary>
+    [Description("Image type.")]
+    public enum ImageType
+    {
+        /// <summary>
+        /// Raster image, composed from pixels, e.g. Windows bitmap.
+        /// </summary>
+        [Description("Raster image, composed from pixels, e.g. Windows bitmap.")]
+        Raster,
+
+        /// <summary>
+        /// Vector image, elements composed from graphics instructions, e.g. Enhanced metafile.
+        /// </summary>
+        [Description("Vector image, elements composed from graphics instructions, e.g. Enhanced metafile.")]
+        Vector
+    }
+}

@@ -1,0 +1,29 @@
+// LegendBoxCategorization: joined from 018_ElvaRoWPFChartingMVVM/src/LegendBoxCategorization.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
+using System.ComponentModel;
+
+namespace ElvaRo.WPF.Charting
+{
+    /// <summary>
+    /// Legend box items categorization.
+    /// </summary>
+    [Description("Legend box items categorization.")]
+    public enum LegendBoxCategorization
+    {
+        /// <summary>
+        /// No categorization.
+        /// </summary>
+        [Description("No categorization.")]
+        None,
+
+        /// <summary>
+        /// Categorization by Y -axes.
+        /// </summary>
+        [Description("Categorization by Y -axes.")]
+        YAxes,
+        /// <summary>
+        /// Categorization by series type.
+        /// </summary>
+        [Description("Categorization by series type.")]
+        SeriesType
+    }
+}

@@ -1,0 +1,24 @@
+// LightedSide: joined from 018_ElvaRoWPFChartingMVVM/src/LightedSide.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
+using System.ComponentModel;
+
+namespace ElvaRo.WPF.Charting
+{
+    /// <summary>
+    /// Side which is being lit correctly.
+    /// </summary>
+    [Description("Side which is being lit correctly.")]
+    public enum LightedSide
+    {
+        /// <summary>
+        /// Front side is lit.
+        /// </summary>
+        [Description("Front side is lit.")]
+        Front,
+
+        /// <summary>
+        /// Back side is lit.
+        /// </summary>
+        [Description("Back side is lit.")]
+        Back
+    }
+}

@@ -1,0 +1,24 @@
+// LightedSurfaceSide: joined from 018_ElvaRoWPFChartingMVVM/src/LightedSurfaceSide.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
+using System.ComponentModel;
+
+namespace ElvaRo.WPF.Charting
+{
+    /// <summary>
+    /// Surface side which is being lit correctly.
+    /// </summary>
+    [Description("Surface side which is being lit correctly.")]
+    public enum LightedSurfaceSide
+    {
+        /// <summary>
+        /// Top surface is lit.
+        /// </summary>
+        [Description("Top surface is lit.")]
+        Top,
+
+        /// <summary>
+        /// Bottom surface is lit.
+        /// </summary>
+        [Description("Bottom surface is lit.")]
+        Bottom
+    }
+}

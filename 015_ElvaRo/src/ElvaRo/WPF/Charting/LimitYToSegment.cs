@@ -1,0 +1,23 @@
+// LimitYToSegment: joined from 018_ElvaRoWPFChartingMVVM/src/LimitYToSegment.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
+namespace ElvaRo.WPF.Charting
+{
+    /// <summary>
+    /// Requires that measurements have been made for screen segments...
+    /// </summary>
+    public enum LimitYToSegment
+    {
+        /// <summary>
+        /// No limiting by segment is made.
+        /// </summary>
+        None,
+        /// <summary>
+        /// Points are clipped at the limits of the segment.
+        /// </summary>
+        Clip,
+        /// <summary>
+        /// Points are clamped to the segment limits visually, the points won't be visible.
+        /// </summary>
+        ClampToSegment
+    }
+
+}

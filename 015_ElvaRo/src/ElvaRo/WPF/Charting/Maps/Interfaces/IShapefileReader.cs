@@ -1,0 +1,16 @@
+// IShapefileReader: joined from 016_ElvaRo/src/WPF/BindableCharting/Maps/Interfaces/IShapefileReader.cs (the 016_ElvaRo flavour's copy); 015 and 023 hold none.
+using System.Collections.Generic;
+using System.Text;
+
+namespace ElvaRo.WPF.Charting.Maps.Interfaces
+{
+    internal interface IShapefileReader
+    {
+        List<SHPRecord> ReadDBFData(string file);
+
+        /// <summary>
+        /// Settable per reader, so one reader's encoding choice does not affect another.
+        /// </summary>
+        Encoding TextEncoding { get; set; }
+    }
+}

@@ -1,0 +1,21 @@
+// MeshModelRenderingOrder: joined from 018_ElvaRoWPFChartingMVVM/src/MeshModelRenderingOrder.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
+using System.ComponentModel;
+
+namespace ElvaRo.WPF.Charting
+{
+    /// <summary>
+    /// MeshModel rendering order.
+    /// </summary>
+    [Description("MeshModel rendering order.")]
+    public enum MeshModelRenderingOrder
+    {
+        /// <summary>
+        /// Render before other series. Doesn't cover MeshModels rendered after this.
+        /// </summary>
+        BeforeSeries,
+        /// <summary>
+        /// Render before last series (series rendered before this can be rendered after). Covers MeshModels rendered before this.
+        /// </summary>
+        AfterSeries
+    }
+}

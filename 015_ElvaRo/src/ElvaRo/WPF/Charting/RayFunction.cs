@@ -1,0 +1,18 @@
+// RayFunction: joined from 016_ElvaRo/src/RenderingEngine/RayFunction.cs (the 016_ElvaRo flavour's copy); 015 and 023 hold none.
+using System.ComponentModel;
+
+namespace ElvaRo.WPF.Charting
+{
+    [Description("Volume rendering ray function.")]
+    public enum RayFunction
+    {
+        [Description("Accumulation function combines the data from entire dataset and provides an opportunity to control the opacity of the model.")]
+        Accumulation,
+
+        [Description("Isosurface rendering extracts normals from the dataset according to threshold settings and visualize the surface of desirable tissue.")]
+        Isosurface,
+
+        [Description("MaximalIntensity rendering shows the most bright structures inside the dataset.")]
+        MaximalIntensity
+    }
+}

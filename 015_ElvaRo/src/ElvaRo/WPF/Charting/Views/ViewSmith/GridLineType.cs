@@ -1,0 +1,18 @@
+// GridLineType: joined from 016_ElvaRo/src/WPF/BindableCharting/Views/ViewSmith/GridLineType.cs (the 016_ElvaRo flavour's copy); 015 and 023 hold none.
+using ElvaRo.RenderingDefinitions;
+using ElvaRo.WPF.Charting.Views;
+using ElvaRo.WPF.Charting.Graphics;
+using ElvaRo.WPF.Charting.MainSupport;
+using ElvaRo.WPF.Charting.Views.View2D;
+
+namespace ElvaRo.WPF.Charting.Views.ViewSmith
+{
+	internal enum GridLineType
+	{
+		/// <summary>
+		/// Real is 0, the default for an unset field.
+		/// </summary>
+		Real,
+		Img
+	}
+}
