@@ -13,6 +13,7 @@ namespace BottomHole
         public static void Main()
         {
             App app = new App();
+            app.Resources.MergedDictionaries.Add(new ResourceDictionary { Source = new Uri("pack://application:,,,/BottomHole;component/Strings.xaml") });
             app.Run(new MainWindow());
         }
     }

@@ -1,10 +1,15 @@
 using System;
-using System.Windows;
-using System.Windows.Controls;
+using System.Collections.Generic;
+using ElvaRo.WPF.Charting.Annotations;
 
 namespace DataViewer
 {
-    public class HorizontalceOrVerticalAnnotations : UserControl
+    /// <summary>
+    /// The annotations that draw one event as a horizontal or vertical region (event annotation
+    /// styles Horizontal and Vertical).
+    /// </summary>
+    public class HorizontalceOrVerticalAnnotations
     {
+        public List<AnnotationXY> annotations = new List<AnnotationXY>();
     }
 }

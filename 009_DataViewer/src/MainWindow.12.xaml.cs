@@ -23,6 +23,7 @@ using System.Net.NetworkInformation;
 using System.Windows.Interop;
 using System.Data.SqlClient;
 using WindowResizeBar;
+using DMS;
 
 namespace DataViewer
 {

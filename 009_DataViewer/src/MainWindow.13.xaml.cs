@@ -914,6 +914,7 @@ namespace DataViewer
             public int period_sec { get; set; }
             public int period_min { get; set; }
             public int period_hour { get; set; }
+            public int period_year { get; set; }
             public String description { get; set; }
         }
 

@@ -19,6 +19,7 @@ using ElvaRo.WPF.Charting.SeriesXY;
 using WindowResizeBar;
 using System.Windows.Shapes;
 using System.ComponentModel.Design;
+using DMS;
 
 namespace DataViewer
 {

@@ -1,7 +1,6 @@
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.Charting;
 using ElvaRo.WPF.Charting.SeriesXY;
-using ElvaRo.WPF.Charting.SeriesXY.Algorithms;
 using System.Collections.Generic;
 
 /// <summary>

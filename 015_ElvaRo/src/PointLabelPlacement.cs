@@ -1,6 +1,5 @@
 using ElvaRo.WPF.Charting;
 using ElvaRo.WPF.Charting.SeriesXY;
-using ElvaRo.WPF.Charting.SeriesXY.Algorithms;
 using System;
 
 /// <summary>

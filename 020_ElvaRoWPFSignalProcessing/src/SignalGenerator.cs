@@ -865,7 +865,7 @@ namespace ElvaRo.WPF.SignalProcessing
                     }
                 }
 
-                obj.m_backend.m_masterGenerator = master;
+                obj.m_backend.m_masterGenerator = e.NewValue as SignalGenerator;
             }
         }
         /// <summary>

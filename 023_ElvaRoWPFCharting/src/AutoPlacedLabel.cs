@@ -1,7 +1,6 @@
 using System;
 using ElvaRo.WPF.Charting.Titles;
 using ElvaRo.WPF.Charting.Axes;
-using ElvaRo.WPF.Charting.Series;
 using ElvaRo.WPF.Charting.SeriesXY;
 using ElvaRo.WPF.Charting.Views.ViewXY;
 using ElvaRo.WPF.Charting.TypeConverters;

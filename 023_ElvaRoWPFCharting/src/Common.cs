@@ -10,7 +10,6 @@ using System.Windows.Media;
 using ElvaRo.RenderingDefinitions;
 using SharpDX.Direct3D;
 using SharpDX;
-using ElvaRo.WPF.Charting.Editors;
 using Colors = System.Windows.Media.Colors;
 
 

@@ -4,7 +4,6 @@ using System.Windows;
 using System.Collections.Generic;
 using System.Linq;
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.WPF.Charting.Cursors;
 namespace ElvaRo.WPF.Charting {
    public sealed partial class LanneRen : System.Windows.Controls.ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, IDisposable, System.Windows.Markup.IComponentConnector {
       /* Methods */

@@ -1,4 +1,3 @@
-using ElvaRo.WPF.Charting.Series_Visual;
 using ElvaRo.WPF.Charting.TypeConverters;
 using System;
 using System.ComponentModel;

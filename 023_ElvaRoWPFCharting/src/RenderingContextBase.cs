@@ -1,6 +1,4 @@
 using ElvaRo.RenderingEngine;
-using ElvaRo.WPF.Charting.Views._3D.Basic;
-using ElvaRo.WPF.Charting.WinAPI.Methods;
 
 namespace ElvaRo.WPF.Charting
 {

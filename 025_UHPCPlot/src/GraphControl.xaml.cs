@@ -459,7 +459,7 @@ namespace UHPC_Plot
             List<int> parsedCycleList = pvm.GetParsedCycleString(UHPCFile);
 
             // Cycle numbers, used to find the summary data index of each cycle
-            List<double> fullCycleList = pvm.GetxData(true, (int)Enums.CycleSummaryAxisType.Cycle, UHPCFile);
+            List<double> fullCycleList = pvm.GetxData(true, (int)Enums.CycleSummaryAxisType.Cyclenumber, UHPCFile);
 
             foreach (var cycle in parsedCycleList)
             {
@@ -1620,7 +1620,7 @@ namespace UHPC_Plot
                             foreach (var file in groupDetails)
                             {
                                 List<int> uhpcParsedCycleList = pvm.GetParsedCycleString(file);
-                                List<double> fullCycleList = pvm.GetxData(true, (int)Enums.CycleSummaryAxisType.Cycle, file);
+                                List<double> fullCycleList = pvm.GetxData(true, (int)Enums.CycleSummaryAxisType.Cyclenumber, file);
                                 // A cycle only counts for this file if it also appears in the
                                 // file's summary cycle column.
                                 var currentCycles = new HashSet<int>(uhpcParsedCycleList.Where(c => fullCycleList.Contains(c)));
@@ -1671,7 +1671,7 @@ namespace UHPC_Plot
 
                         foreach (var file in groupDetails)
                         {
-                            List<double> fullCycleList = pvm.GetxData(true, (int)Enums.CycleSummaryAxisType.Cycle, file);
+                            List<double> fullCycleList = pvm.GetxData(true, (int)Enums.CycleSummaryAxisType.Cyclenumber, file);
                             List<double> xAxisDataArray = pvm.GetxData(true, cycleNumberIndex, file);
                             List<double> yAxisDataArray = pvm.GetyData(true, yAxisIndex, file);
                             

@@ -1,6 +1,6 @@
 // Stand-in for dct.MyStyles (outside DMS code, not in the repo): switches the application's colour
-// theme. SetResource(theme) puts the theme's brushes under the keys Background, Foreground and
-// BorderBrush of the application resources.
+// theme (0 dark, 1 light gray, 2 blue, 3 print view). SetResource(theme) puts the theme's brushes
+// under the keys Background, Foreground and BorderBrush of the application resources.
 using System.Windows;
 using System.Windows.Media;
 
@@ -8,8 +8,8 @@ namespace dct
 {
   public class MyStyles
   {
-    private static readonly Color[] backgrounds = { Colors.White, Color.FromRgb(0x20, 0x20, 0x20), Color.FromRgb(0xE8, 0xEE, 0xF4) };
-    private static readonly Color[] foregrounds = { Colors.Black, Colors.White, Colors.Black };
+    private static readonly Color[] backgrounds = { Color.FromRgb(0x20, 0x20, 0x20), Colors.Gainsboro, Color.FromRgb(0x1F, 0x3A, 0x5F), Colors.White };
+    private static readonly Color[] foregrounds = { Colors.White, Colors.Black, Colors.White, Colors.Black };
 
     private readonly ResourceDictionary resources;
 

@@ -81,7 +81,7 @@ namespace dmslib
       return "ch_" + Clean(identifier) + "_" + Clean(unitConnection);
     }
 
-    internal static string Quote(string name)
+    public static string Quote(string name)
     {
       return "\"" + name.Replace("\"", "\"\"") + "\"";
     }

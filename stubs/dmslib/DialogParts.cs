@@ -24,6 +24,12 @@ namespace dmslib
       owner.GetType().GetMethod(method, types)?.Invoke(owner, args);
     }
 
+    /// <summary>A public field of the owning view window (for instance its mainData), or null.</summary>
+    public static T OwnerField<T>(Window owner, string field) where T : class
+    {
+      return owner?.GetType().GetField(field)?.GetValue(owner) as T;
+    }
+
     public static StackPanel Row(string label, UIElement element)
     {
       StackPanel row = new StackPanel { Orientation = Orientation.Horizontal, Margin = new Thickness(4) };

@@ -1,5 +1,6 @@
 // Stand-in for dmslib.MyGlobals (outside DMS code, not in the repo): defaults shared by the DMS view
-// programs. Colour arrays hold one colour per colour theme (0 light, 1 dark, 2 blue).
+// programs. Colour arrays hold one colour per colour theme (0 dark, 1 light gray, 2 blue, 3 print
+// view: black on white).
 using System.Windows.Media;
 
 namespace dmslib
@@ -15,7 +16,7 @@ namespace dmslib
       public const int Vertical = 3;
     }
 
-    public const int ColorThemeCount = 3;
+    public const int ColorThemeCount = 4;
     public const int DefaultColorTheme = 0;
     public const string defaultSettingsFile = "DataViewerDefault.xml";
     public const int defaultWindowFrameStyle = 0;
@@ -60,14 +61,14 @@ namespace dmslib
     public static readonly SerializedColor defaultValueBoxBackgroundColor = (SerializedColor)Colors.WhiteSmoke;
 
     public static readonly Color[] defaultLineColors = { Colors.Blue, Colors.Red, Colors.Green, Colors.Orange, Colors.Purple, Colors.Brown, Colors.Teal, Colors.Magenta };
-    public static readonly Color[] defaultAxisXTitleColor = { Colors.Black, Colors.White, Colors.Navy };
-    public static readonly Color[] defaultAxisXLabelsColor = { Colors.Black, Colors.White, Colors.Navy };
-    public static readonly Color[] defaultAxesYTitleColor = { Colors.Black, Colors.White, Colors.Navy };
-    public static readonly Color[] defaultAxesYLabelsColor = { Colors.Black, Colors.White, Colors.Navy };
-    public static readonly Color[] defaultLegendLabelsColor = { Colors.Black, Colors.White, Colors.Navy };
-    public static readonly Color[] defaultLabelsColor = { Colors.Black, Colors.White, Colors.Navy };
-    public static readonly Color[] defaultGridsColor = { Colors.LightGray, Colors.DimGray, Colors.LightSteelBlue };
-    public static readonly Color[] defaultdGrapfBorderColor = { Colors.Gray, Colors.Silver, Colors.SteelBlue };
-    public static readonly Color[] defaultZoomRectColor = { Colors.DarkGray, Colors.LightGray, Colors.SteelBlue };
+    public static readonly Color[] defaultAxisXTitleColor = { Colors.White, Colors.Black, Colors.White, Colors.Black };
+    public static readonly Color[] defaultAxisXLabelsColor = { Colors.White, Colors.Black, Colors.White, Colors.Black };
+    public static readonly Color[] defaultAxesYTitleColor = { Colors.White, Colors.Black, Colors.White, Colors.Black };
+    public static readonly Color[] defaultAxesYLabelsColor = { Colors.White, Colors.Black, Colors.White, Colors.Black };
+    public static readonly Color[] defaultLegendLabelsColor = { Colors.White, Colors.Black, Colors.White, Colors.Black };
+    public static readonly Color[] defaultLabelsColor = { Colors.White, Colors.Black, Colors.White, Colors.Black };
+    public static readonly Color[] defaultGridsColor = { Colors.DimGray, Colors.DarkGray, Colors.LightSteelBlue, Colors.LightGray };
+    public static readonly Color[] defaultdGrapfBorderColor = { Colors.Silver, Colors.Gray, Colors.SteelBlue, Colors.Black };
+    public static readonly Color[] defaultZoomRectColor = { Colors.LightGray, Colors.DimGray, Colors.White, Colors.DimGray };
   }
 }

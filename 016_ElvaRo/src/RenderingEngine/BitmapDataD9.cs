@@ -14,6 +14,7 @@ using PixelFormat = System.Drawing.Imaging.PixelFormat;
 using SharpDX.Direct3D9;
 using Image = System.Drawing.Image;
 using SharpDX;
+using TextureFilter = SharpDX.Direct3D9.TextureFilter;
 
 namespace ElvaRo.RenderingEngine
 {

@@ -5,6 +5,7 @@ using SharpDX;
 using SharpDX.DXGI;
 using SharpDX.Direct3D;
 using SharpDX.Direct3D11;
+using MapFlags = SharpDX.Direct3D11.MapFlags;
 
 namespace ElvaRo.RenderingEngine11
 {

@@ -15,6 +15,7 @@ using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
 using ElvaRo.Common;
 using ElvaRo.Shaders11;
+using SamplerState = SharpDX.Direct3D11.SamplerState;
 
 namespace ElvaRo.RenderingEngine11
 {

@@ -26,6 +26,7 @@ using System.Windows.Media;
 using System.Windows;
 using System.Threading;
 using System.Windows.Controls;
+using MapFlags = SharpDX.Direct3D11.MapFlags;
 
 namespace ElvaRo.RenderingEngine11
 {

@@ -22,6 +22,7 @@ using SharpDX.Direct3D;
 using D3DMatrix = SharpDX.Matrix;
 using BindableCharting = ElvaRo.WPF.BindableCharting;
 using System.Runtime.ExceptionServices;
+using Device = SharpDX.Direct3D11.Device;
 
 #pragma warning disable 169
 

@@ -17,6 +17,7 @@ using System.Windows.Media.Media3D;
 using System.Linq;
 using System.Collections.Concurrent;
 using System.Threading.Tasks;
+using MessageSeverity = ElvaRo.WPF.BindableCharting.MessageSeverity;
 
 namespace ElvaRo.RenderingEngine11
 {

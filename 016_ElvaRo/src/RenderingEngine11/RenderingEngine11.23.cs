@@ -11,6 +11,8 @@ using SharpDX.D3DCompiler;
 using SharpDX.Direct3D;
 using SharpDX.Direct3D11;
 using SharpDX.DXGI;
+using BlendOption = SharpDX.Direct3D11.BlendOption;
+using BlendOperation = SharpDX.Direct3D11.BlendOperation;
 
 namespace ElvaRo.RenderingEngine11
 {

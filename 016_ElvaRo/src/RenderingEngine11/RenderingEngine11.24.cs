@@ -10,6 +10,7 @@ using BlendOperation = SharpDX.Direct3D11.BlendOperation;
 using CullMode = SharpDX.Direct3D11.CullMode;
 using FillMode = SharpDX.Direct3D11.FillMode;
 using System.Globalization;
+using BlendOption = SharpDX.Direct3D11.BlendOption;
 
 namespace ElvaRo.RenderingEngine11
 {

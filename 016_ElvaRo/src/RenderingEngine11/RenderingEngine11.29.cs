@@ -11,6 +11,8 @@ using ElvaRo.RenderingEngine;
 using ElvaRo.RenderingEngine11;
 using RawVector2 = SharpDX.Vector2;
 using RawBool = SharpDX.Mathematics.Interop.RawBool;
+using BlendOption = SharpDX.Direct3D11.BlendOption;
+using BlendOperation = SharpDX.Direct3D11.BlendOperation;
 
 
 namespace ElvaRo.RenderingEngine11

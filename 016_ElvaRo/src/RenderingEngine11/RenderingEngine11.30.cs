@@ -27,6 +27,8 @@ using RectangleF = System.Drawing.RectangleF;
 using Resource = SharpDX.Direct3D11.Resource;
 using Texture2D = SharpDX.Direct3D11.Texture2D;
 using Texture2Description = SharpDX.Direct3D11.Texture2DDescription;
+using BlendOption = SharpDX.Direct3D11.BlendOption;
+using BlendOperation = SharpDX.Direct3D11.BlendOperation;
 #endregion
 namespace ElvaRo.RenderingEngine11
 {

@@ -10,6 +10,7 @@ using SolidColorBrush = System.Windows.Media.SolidColorBrush;
 using ElvaRo.RenderingEngine;
 using SharpDX;
 using RenderState = ElvaRo.RenderingDefinitions.RenderState;
+using BlendOption = SharpDX.Direct3D11.BlendOption;
 
 namespace ElvaRo.RenderingEngine11
 {

@@ -22,6 +22,9 @@ using Ellipse = SharpDX.Direct2D1.Ellipse;
 using GlyphRun = SharpDX.DirectWrite.GlyphRun;
 using WinDrawing = System.Drawing;
 using WinForms = System.Windows.Forms;
+using PixelFormat = SharpDX.Direct2D1.PixelFormat;
+using MessageSeverity = ElvaRo.WPF.BindableCharting.MessageSeverity;
+using BlendOption = SharpDX.Direct3D11.BlendOption;
 
 namespace ElvaRo.RenderingEngine11
 {

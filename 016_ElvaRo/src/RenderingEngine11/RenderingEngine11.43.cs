@@ -140,6 +140,9 @@ namespace ElvaRo.RenderingEngine11
 
         private SortData[] m_aTriangleSortDataSrc = null;
 
+        [Description("Transparent Color A=0, R=255, G=255, B=255.")]
+        private const int TransparentColor = 0xffffff;
+
         private SharpDX.Direct2D1.Factory m_d2Factory = null;
 
         private SharpDX.DirectWrite.Factory m_dwFactory = null;

@@ -14,6 +14,7 @@ namespace ElvaRo.RenderingEngine11
     using PrimitiveTopologies= SharpDX.Direct3D.PrimitiveTopology;
     using SharpDX = global::SharpDX;
     using SamplerState = ElvaRo.RenderingDefinitions.SamplerState;
+    using BlendOperation = SharpDX.Direct3D11.BlendOperation;
 
     internal partial class RenderingEngine11 : RenderingEngine.RenderingEngineBase, IDebugRE
     {

@@ -17,6 +17,7 @@ using SharpDX.Direct3D11;
 using SharpDX.DXGI;
 using SharpDX.Mathematics.Interop;
 using BufferD3D = SharpDX.Direct3D11.Buffer;
+using MessageSeverity = ElvaRo.WPF.BindableCharting.MessageSeverity;
 #endregion
 
 namespace ElvaRo.RenderingEngine11

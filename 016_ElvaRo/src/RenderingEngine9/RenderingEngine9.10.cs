@@ -10,6 +10,7 @@ using SharpDX.Direct3D9;
 using Cull = ElvaRo.RenderingDefinitions.Cull;
 using RenderState = ElvaRo.RenderingDefinitions.RenderState;
 using ShadeMode = ElvaRo.RenderingDefinitions.ShadeMode;
+using TextureFilter = SharpDX.Direct3D9.TextureFilter;
 
 namespace ElvaRo.RenderingEngine9
 {

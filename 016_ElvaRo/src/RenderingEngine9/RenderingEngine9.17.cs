@@ -16,6 +16,7 @@ using ERT = ElvaRo.WPF.BindableCharting.EngineMessageType;
 using PointF = ElvaRo.RenderingDefinitions.PointFloat;
 using RectangleF = ElvaRo.RenderingDefinitions.RectangleRD;
 using SizeF = ElvaRo.RenderingDefinitions.SizeFloat;
+using TextureFilter = SharpDX.Direct3D9.TextureFilter;
 
 
 

@@ -5,6 +5,7 @@ using SharpDX;
 using SharpDX.Direct3D9;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
+using RenderState = SharpDX.Direct3D9.RenderState;
 namespace ElvaRo.RenderingEngine9
 {
 	internal partial class RenderingEngine9 : RenderingEngineBase

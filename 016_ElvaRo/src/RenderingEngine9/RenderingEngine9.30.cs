@@ -17,6 +17,8 @@ using Vector2 = SharpDX.Vector2;
 using Vector3 = SharpDX.Vector3;
 using DataStream = SharpDX.DataStream;
 using DataRectangle = SharpDX.DataRectangle;
+using RenderState = SharpDX.Direct3D9.RenderState;
+using PixelFormat = System.Drawing.Imaging.PixelFormat;
 
 namespace ElvaRo.RenderingEngine9
 {

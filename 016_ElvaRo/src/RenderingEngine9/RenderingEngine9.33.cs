@@ -21,6 +21,9 @@ using System.Drawing.Imaging;
 using System.Runtime.CompilerServices;
 using SharpDX.Direct3D;
 using D11 = SharpDX.Direct3D11;
+using TextureFilter = SharpDX.Direct3D9.TextureFilter;
+using SamplerState = SharpDX.Direct3D9.SamplerState;
+using RenderState = SharpDX.Direct3D9.RenderState;
 
 namespace ElvaRo.RenderingEngine9
 {

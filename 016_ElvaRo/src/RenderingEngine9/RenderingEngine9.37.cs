@@ -13,11 +13,20 @@ namespace ElvaRo.RenderingEngine9
 {
     internal partial class RenderingEngine9
     {
+        [NonSerialized()]
+        Matrix m_matrixView;
+
         bool m_bVMSet = false;
+
+        [NonSerialized()]
+        Matrix m_matrixProjection;
 
         bool m_bPMSet = false;
 
         bool m_bWTSet = false;
+
+        [NonSerialized()]
+        string m_strAdapterDescription;
 
         [NonSerialized]
         UserControl m_parentControlWinForms = null;
@@ -32,6 +41,9 @@ namespace ElvaRo.RenderingEngine9
         /// </summary>
         static bool m_bDirectXDLLsInitialized = false;
 
+        [NonSerialized()]
+        RenderingEngine.TextRenderingTextureCollection m_textRenderingTextureCollection;
+
         [NonSerialized]
         DirectXFontBuffers m_fontBuffers = null;
 
@@ -39,6 +51,9 @@ namespace ElvaRo.RenderingEngine9
         /// Whether this device support fast vertices
         /// </summary>
         internal bool m_bFastVerticesSupported = true;
+
+        [NonSerialized()]
+        DeviceType m_deviceType = DeviceType.Hardware;
 
         internal bool m_bStencilTestOnRenderTargetTextureNeedsDepthStencilSurface = false;
 
@@ -117,9 +132,27 @@ namespace ElvaRo.RenderingEngine9
         /// </summary>
         Texture m_paletteTexture = null;
 
+        /// <summary>
+        /// Default source blend.
+        /// </summary>
+        [Description("Default source blend.")]
+        public const int DefaultSourceBlend = 5;
+
+        /// <summary>
+        /// Default destination blend.
+        /// </summary>
+        [Description("Default destination blend.")]
+        public const int DefaultDestinationBlend = 6;
+
         int m_iSourceBlend = DefaultSourceBlend;
 
         int m_iDestBlend = DefaultDestinationBlend;
+
+        /// <summary>
+        /// Alpha is zero and the color channels are white.
+        /// </summary>
+        [Description("Transparent Color A=0, R=255, G=255, B=255.")]
+        const int TransparentColor = 0x00FFFFFF;
 
         int m_iAntiAliasLevelCount = 0;
 
@@ -218,6 +251,9 @@ namespace ElvaRo.RenderingEngine9
 
         int m_iMaxVertexBufferPrimitiveCount = 0;
 
+        [NonSerialized()]
+        internal int m_iIndexBufferMaxSize = 0;
+
         VertexShader m_vsIntensityPolar = null;
 
         Surface m_surfaceAuxRenderTarget = null;
@@ -243,7 +279,19 @@ namespace ElvaRo.RenderingEngine9
 
         object m_lockListDeviceIndexBuffers = new object();
 
+        [NonSerialized()]
+        List<RenderingEngine.TextureUVBase> m_listDevicesTextures = new List<RenderingEngine.TextureUVBase>();
+
+        [NonSerialized()]
+        List<IndexBufferExt> m_listDeviceIndexBuffers = new List<IndexBufferExt>();
+
+        [NonSerialized()]
+        List<VertexBufferExt> m_listDeviceVertexBuffers = new List<VertexBufferExt>();
+
         List<Light> m_listLights = new List<Light>();
+
+        [NonSerialized()]
+        private bool m_bCreating = false;
 
         private int m_iEnabledDirectionalLightCount;
 

@@ -10,6 +10,7 @@ using SharpDX.Direct3D9;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.BindableCharting;
 using ElvaRo.RenderingEngine;
+using RenderState = SharpDX.Direct3D9.RenderState;
 
 namespace ElvaRo.RenderingEngine9 {
 	internal partial class RenderingEngine9 : RenderingEngineBase {

@@ -11,7 +11,11 @@ namespace ElvaRo.WPF.SignalProcessing.Gui
   public partial class AudioInput : UserControl
   {
     /// <summary>Constructs AudioInput.</summary>
-    public AudioInput() => this.InitializeComponent();
+    public AudioInput()
+    {
+      this.InitializeComponent();
+      this.comboBoxRecordingDevices.ItemsSource = ElvaRo.WPF.SignalProcessing.AudioInput.GetRecordingDevices();
+    }
 
     /// <summary>Gets or sets the input.</summary>
     [Browsable(true)]

@@ -16,6 +16,7 @@ namespace ElvaRo.WPF.SignalProcessing.Gui
     public AudioOutput()
     {
       this.InitializeComponent();
+      this.comboBoxPlaybackDevices.ItemsSource = ElvaRo.WPF.SignalProcessing.AudioOutput.GetPlaybackDevices();
       this.sliderBalance.ValueChanged += sliderBalance_ValueChanged;
       this.sliderBalance.SmallChange = 1.0;
       this.sliderBalance.LargeChange = 10.0;

@@ -10,8 +10,6 @@ namespace ElvaRo.WPF.Charting.CustomControls
 	using ElvaRo.WPF.Charting.Annotations;
 	using ElvaRo.WPF.Charting.Axes;
 	using ElvaRo.WPF.Charting.EventMarkers;
-	using ElvaRo.WPF.Charting.Fonts;
-	using ElvaRo.WPF.Charting.Series;
 	using ElvaRo.WPF.Charting.SeriesXY;
 	using ElvaRo.WPF.Charting.Titles;
 	using ElvaRo.WPF.Charting.Views.ViewXY;

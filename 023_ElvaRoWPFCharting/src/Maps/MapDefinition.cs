@@ -1,10 +1,8 @@
 using System.Collections.Generic;
 using ElvaRo.WPF.Charting;
 using ElvaRo.WPF.Charting.Maps;
-using ElvaRo.WPF.Charting.Views._3D;
 using System.Windows;
 using System.Windows.Controls;
-using ElvaRo.WPF.Charting.Views._2D;
 using System.Windows.Media.Animation;
 
 namespace ElvaRo.WPF.Charting.Maps

@@ -7,10 +7,7 @@ using ElvaRo.WPF.Charting.Axes;
 using ElvaRo.WPF.Charting.TypeConverters;
 using ElvaRo.WPF.Charting.Views.ViewPolar;
 using ElvaRo.WPF.Charting.Views.ViewXY;
-using ElvaRo.WPF.Charting.Views.ViewChartBI;
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.WPF.Charting.Cursors;
-using ElvaRo.WPF.Charting.Events;
 
 
 namespace ElvaRo.WPF.Charting.SeriesXY

@@ -5,11 +5,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
   using ElvaRo.WPF.Charting;
   using ElvaRo.WPF.Charting.Views;
   using ElvaRo.WPF.Charting.Axes;
-  using ElvaRo.WPF.Charting.Fonts;
-  using ElvaRo.WPF.Charting.Series;
   using ElvaRo.WPF.Charting.Maps;
   using ElvaRo.WPF.Charting.SeriesXY;
-  using ElvaRo.WPF.Charting.WPFConverters;
   using ElvaRo.WPF.Charting.TypeConverters;
 
   /// <summary>

@@ -1,10 +1,7 @@
 using System;
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.WPF.Charting.Series;
 using ElvaRo.WPF.Charting.Axes;
 using ElvaRo.WPF.Charting.SeriesXY;
-using ElvaRo.WPF.Charting.Views.View3D.Axes;
-using ElvaRo.WPF.Charting.Geometries;
 using ElvaRo.WPF.Charting.TypeConverters;
 using System.ComponentModel;
 using System.Runtime.Serialization;

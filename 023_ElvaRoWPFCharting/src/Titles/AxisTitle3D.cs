@@ -1,10 +1,7 @@
 using System;
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.WPF.Charting.Series;
 using System.ComponentModel;
 using ElvaRo.WPF.Charting.TypeConverters;
-using ElvaRo.WPF.Charting.Views.View3D.Axes;
-using ElvaRo.WPF.Charting.Designer;
 using System.Windows;
 using ElvaRo.WPF.Charting.Views.View3D;
 

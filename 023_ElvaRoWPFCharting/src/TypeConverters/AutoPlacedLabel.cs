@@ -4,22 +4,17 @@ using System.Windows;
 
 using ElvaRo.WPF.Charting;
 using ElvaRo.WPF.Charting.Axes;
-using ElvaRo.WPF.Charting.DataGrid;
-using ElvaRo.WPF.Charting.Legends;
-using ElvaRo.WPF.Charting.LFC3D;
 using ElvaRo.WPF.Charting.Markers;
 using ElvaRo.WPF.Charting.Tools;
 using ElvaRo.WPF.Charting.Titles;
 using ElvaRo.WPF.Charting.TypeConverters;
 using ElvaRo.WPF.Charting.SeriesPolar;
-using ElvaRo.WPF.Charting.SeriesXYZ;
 using ElvaRo.WPF.Charting.SeriesXY;
 using ElvaRo.WPF.Charting.EventMarkersXY;
 using ElvaRo.WPF.Charting.Views.View3D;
 using ElvaRo.WPF.Charting.Views.ViewXY;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF;
-using ElvaRo.DirectX.PolyLine;
 
 namespace ElvaRo.WPF.Charting.TypeConverters
 {

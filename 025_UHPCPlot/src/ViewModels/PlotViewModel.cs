@@ -2666,7 +2666,7 @@ namespace UHPC_Plot.ViewModels
         {
             try
             {
-                List<double> cycleRunTimes = getCycleSummaryData((int)Enums.CycleSummaryAxisType.CyclingCapacityEfficiency, UHPCFile);
+                List<double> cycleRunTimes = getCycleSummaryData((int)Enums.CycleSummaryAxisType.RunTime, UHPCFile);
                 if (cycleNumIndex == 0)
                 {
                     return cycleRunTimes[0];
@@ -2743,38 +2743,36 @@ namespace UHPC_Plot.ViewModels
                 {
                     switch (dataTypeNumber)
                     {
-                        case ((int)Enums.xDetails.TestTime):
-                            return UHPCFile.RawColumns[4].DoubleData(); //Test Time
+                        case ((int)Enums.xDetails.RunTime):
+                            return UHPCFile.RawColumns[4].DoubleData(); //Run Time
                         case ((int)Enums.xDetails.StepTime):
                             return UHPCFile.RawColumns[5].DoubleData(); //Step Time
-                        case ((int)Enums.xDetails.CumulativeCapacity):
+                        case ((int)Enums.xDetails.Capacity):
                             return UHPCFile.RawColumns[8].DoubleData(); //Cumulative Capacity
+                        case ((int)Enums.xDetails.Energy):
+                            return UHPCFile.RawColumns[14].DoubleData(); //Energy
                         case ((int)Enums.xDetails.CumulativeEnergy):
-                            return UHPCFile.RawColumns[14].DoubleData(); //Cumulative energy
-                        case ((int)Enums.xDetails.CumulativeGroupEnergy):
                             return GetCumulativeEnergies(UHPCFile.RawColumns[14].DoubleData(), UHPCFile.RawColumns[17].IntegerData());
                         case ((int)Enums.xDetails.Voltage):
-                            return UHPCFile.RawColumns[9].DoubleData(); //Voltage
-                        case ((int)Enums.xDetails.Energy):
-                            return UHPCFile.RawColumns[18].DoubleData(); //Energy
-                        case ((int)Enums.xDetails.AbsoluteTime):
-                            return UHPCFile.RawColumns[6].DoubleData(); //Absolute Time
-                        case ((int)Enums.xDetails.StepNumber):
-                            return UHPCFile.RawColumns[11].DoubleData(); //AUX0 (steps)
-                        case ((int)Enums.xDetails.CycleTime):
-                            return UHPCFile.RawColumns[10].DoubleData(); //Cycle Time
-                        case ((int)Enums.xDetails.TestNumber):
-                            return UHPCFile.RawColumns[7].DoubleData(); //Cycle (tests)
-                        case ((int)Enums.xDetails.ZeroedCapacity):
-                            return UHPCFile.RawColumns[8].DoubleDataZeroed; // Zeroed-Capacity
+                            return UHPCFile.RawColumns[7].DoubleData(); //Voltage
+                        case ((int)Enums.xDetails.CrossEnergy):
+                            return UHPCFile.RawColumns[18].DoubleData(); //Cross Energy
                         case ((int)Enums.xDetails.Current):
-                            return UHPCFile.RawColumns[12].DoubleData(); //Current
+                            return UHPCFile.RawColumns[6].DoubleData(); //Current
+                        case ((int)Enums.xDetails.CrossCapacity):
+                            return UHPCFile.RawColumns[9].DoubleData(); //Cross Capacity
+                        case ((int)Enums.xDetails.dVdQ):
+                            return UHPCFile.RawColumns[10].DoubleData(); //dV/dQ
+                        case ((int)Enums.xDetails.dQdV):
+                            return UHPCFile.RawColumns[11].DoubleData(); //dQ/dV
+                        case ((int)Enums.xDetails.MinCapacity):
+                            return UHPCFile.RawColumns[8].DoubleDataZeroed; // Zeroed-Capacity
                         case ((int)Enums.xDetails.Temperature):
-                            return UHPCFile.RawColumns[13].DoubleData(); // Primary Temperature
-                        case ((int)Enums.xDetails.CycleLetter):
-                            return UHPCFile.RawColumns[16].DoubleData();
-                        case ((int)Enums.xDetails.CurrentPoints):
-                            return null;
+                            return UHPCFile.RawColumns[12].DoubleData(); // Primary Temperature
+                        case ((int)Enums.xDetails.LocalTemperature):
+                            return UHPCFile.RawColumns[13].DoubleData(); // Circuit Temperature
+                        case ((int)Enums.xDetails.ChamberTemperature):
+                            return UHPCFile.RawColumns[16].DoubleData(); // Chamber Temperature
                         default:
                             return null;
                     }
@@ -2858,73 +2856,74 @@ namespace UHPC_Plot.ViewModels
         {
             switch (dataTypeNumber)
             {
-                case ((int)Enums.CycleSummaryAxisType.CycleCount1):
-                    return UHPCFile.SumColumns[17].DoubleData(); //Cycle Counter 1  
-                case ((int)Enums.CycleSummaryAxisType.TestTime):
-                    return UHPCFile.SumColumns[4].DoubleData(); //Test Time
+                case ((int)Enums.CycleSummaryAxisType.Cyclenumber):
+                    return UHPCFile.SumColumns[0].DoubleData(); //cycle number
 
                 case ((int)Enums.CycleSummaryAxisType.RunTime):
-                    return UHPCFile.SumColumns[5].DoubleData(); //Run Time
+                    return UHPCFile.SumColumns[1].DoubleData(); //Run Time at the cycle end
 
-                case ((int)Enums.CycleSummaryAxisType.Energy):
-                    return UHPCFile.SumColumns[18].DoubleData(); //Energy
+                case ((int)Enums.CycleSummaryAxisType.ChargeCap):
+                    return UHPCFile.SumColumns[2].DoubleData(); //Charge capacity
 
-                case ((int)Enums.CycleSummaryAxisType.EnergyThroughput):
-                    return GetCumulativeCycleThroughputData(UHPCFile.SumColumns[18].DoubleData());
+                case ((int)Enums.CycleSummaryAxisType.DischargeCap):
+                    return UHPCFile.SumColumns[3].DoubleData(); //Discharge capacity
 
-                case ((int)Enums.CycleSummaryAxisType.CrossEnergy):
-                    return UHPCFile.SumColumns[19].DoubleData(); //Cross Energy
+                case ((int)Enums.CycleSummaryAxisType.CE):
+                    return UHPCFile.SumColumns[4].DoubleData(); //Coulombic efficiency
 
-                case ((int)Enums.CycleSummaryAxisType.CrossEnergyThroughput):
-                    return GetCumulativeCycleThroughputData(UHPCFile.SumColumns[19].DoubleData());
+                case ((int)Enums.CycleSummaryAxisType.CIE):
+                    return UHPCFile.SumColumns[5].DoubleData(); //Coulombic inefficiency
 
-                case ((int)Enums.CycleSummaryAxisType.ChargeEnergy):
-                    return UHPCFile.SumColumns[2].DoubleData(); //Charge energy
+                case ((int)Enums.CycleSummaryAxisType.ChargeEndPt):
+                    return UHPCFile.SumColumns[7].DoubleData(); //Charge endpoint capacity
+
+                case ((int)Enums.CycleSummaryAxisType.ChargeSlippage):
+                    return UHPCFile.SumColumns[8].DoubleData(); //Charge slippage
+
+                case ((int)Enums.CycleSummaryAxisType.DischargeEndPt):
+                    return UHPCFile.SumColumns[10].DoubleData(); //Discharge endpoint capacity
+
+                case ((int)Enums.CycleSummaryAxisType.DischargeSlippage):
+                    return UHPCFile.SumColumns[11].DoubleData(); //Discharge slippage
+
+                case ((int)Enums.CycleSummaryAxisType.IntraCycleFade):
+                    return UHPCFile.SumColumns[13].DoubleData(); //Intra cycle capacity fade
+
+                case ((int)Enums.CycleSummaryAxisType.AverageChargeV):
+                    return UHPCFile.SumColumns[14].DoubleData(); //Average charge voltage
+
+                case ((int)Enums.CycleSummaryAxisType.AverageDischargeV):
+                    return UHPCFile.SumColumns[15].DoubleData(); //Average discharge voltage
+
+                case ((int)Enums.CycleSummaryAxisType.DeltaV):
+                    return UHPCFile.SumColumns[16].DoubleData(); //ΔV
+
+                case ((int)Enums.CycleSummaryAxisType.EE):
+                    return UHPCFile.SumColumns[17].DoubleData(); //Energy efficiency
+
+                case ((int)Enums.CycleSummaryAxisType.ChargeE):
+                    return UHPCFile.SumColumns[18].DoubleData(); //Charge energy
 
                 case ((int)Enums.CycleSummaryAxisType.ChargeEnergyThroughput):
-                    return GetCumulativeCycleThroughputData(UHPCFile.SumColumns[2].DoubleData());
+                    return GetCumulativeCycleThroughputData(UHPCFile.SumColumns[18].DoubleData());
 
-                case ((int)Enums.CycleSummaryAxisType.DischargeEnergy):
-                    return UHPCFile.SumColumns[3].DoubleData(); //Discharge energy
+                case ((int)Enums.CycleSummaryAxisType.DischargeE):
+                    return UHPCFile.SumColumns[19].DoubleData(); //Discharge energy
 
                 case ((int)Enums.CycleSummaryAxisType.DischargeEnergyThroughput):
+                    return GetCumulativeCycleThroughputData(UHPCFile.SumColumns[19].DoubleData());
+
+                case ((int)Enums.CycleSummaryAxisType.ChargeCapacityThroughput):
+                    return GetCumulativeCycleThroughputData(UHPCFile.SumColumns[2].DoubleData());
+
+                case ((int)Enums.CycleSummaryAxisType.DischargeCapacityThroughput):
                     return GetCumulativeCycleThroughputData(UHPCFile.SumColumns[3].DoubleData());
 
-                case ((int)Enums.CycleSummaryAxisType.Voltage):
-                    return UHPCFile.SumColumns[7].DoubleData(); //Ending Voltage
+                case ((int)Enums.CycleSummaryAxisType.ChargeFade):
+                    return UHPCFile.SumColumns[29].DoubleData(); //Charge capacity fade
 
-                case ((int)Enums.CycleSummaryAxisType.EnergyEfficiency):
-                    return UHPCFile.SumColumns[8].DoubleData(); //EfficiencyEnergy
-
-                case ((int)Enums.CycleSummaryAxisType.Temperature):
-                    return UHPCFile.SumColumns[10].DoubleData(); //Starting temperature
-
-                case ((int)Enums.CycleSummaryAxisType.Capacity):
-                    return UHPCFile.SumColumns[11].DoubleData(); //Ending-capacity
-
-                case ((int)Enums.CycleSummaryAxisType.CrossCapacity):
-                    return UHPCFile.SumColumns[13].DoubleData(); //Cross Capacity
-
-                case ((int)Enums.CycleSummaryAxisType.CycleNumber):
-                    return UHPCFile.SumColumns[29].DoubleData(); //cycle number
-
-                case ((int)Enums.CycleSummaryAxisType.StepNumber):
-                    return UHPCFile.SumColumns[30].DoubleData(); //step number
-
-                case ((int)Enums.CycleSummaryAxisType.ChargeCapacity):
-                    return UHPCFile.SumColumns[14].DoubleData(); //Charge capacity
-
-                case ((int)Enums.CycleSummaryAxisType.DischargeCapacity):
-                    return UHPCFile.SumColumns[15].DoubleData(); //Discharge capacity
-
-                case ((int)Enums.CycleSummaryAxisType.ChargeEnergyEfficiency):
-                    return UHPCFile.SumColumns[16].DoubleData(); //Coulombic energy efficiency
-
-                case ((int)Enums.CycleSummaryAxisType.CyclingEnergyEfficiency):
-                    return UHPCFile.SumColumns[0].DoubleData(); //cycle energy efficiency
-
-                case ((int)Enums.CycleSummaryAxisType.CyclingCapacityEfficiency):
-                    return UHPCFile.SumColumns[1].DoubleData(); //cycle coulombic efficiency
+                case ((int)Enums.CycleSummaryAxisType.DischargeFade):
+                    return UHPCFile.SumColumns[30].DoubleData(); //Discharge capacity fade
 
                 case ((int)Enums.CycleSummaryAxisType.DischargeCapacityRetention):
                     return UHPCFile.SumColumns[31].DoubleData();
@@ -2942,38 +2941,36 @@ namespace UHPC_Plot.ViewModels
             }
             switch (dataTypeNumber)
             {
-                case ((int)Enums.yDetails.TestTime):
-                    return UHPCFile.RawColumns[4].DoubleData(); //Test Time
+                case ((int)Enums.yDetails.RunTime):
+                    return UHPCFile.RawColumns[4].DoubleData(); //Run Time
                 case ((int)Enums.yDetails.StepTime):
                     return UHPCFile.RawColumns[5].DoubleData(); //Step Time
-                case ((int)Enums.yDetails.CumulativeCapacity):
+                case ((int)Enums.yDetails.Capacity):
                     return UHPCFile.RawColumns[8].DoubleData(); //Cumulative Capacity
+                case ((int)Enums.yDetails.Energy):
+                    return UHPCFile.RawColumns[14].DoubleData(); //Energy
                 case ((int)Enums.yDetails.CumulativeEnergy):
-                    return UHPCFile.RawColumns[14].DoubleData(); //Cumulative energy
-                case ((int)Enums.yDetails.CumulativeGroupEnergy):
                     return GetCumulativeEnergies(UHPCFile.RawColumns[14].DoubleData(), UHPCFile.RawColumns[17].IntegerData());
                 case ((int)Enums.yDetails.Voltage):
-                    return UHPCFile.RawColumns[9].DoubleData(); //Voltage
-                case ((int)Enums.yDetails.Energy):
-                    return UHPCFile.RawColumns[18].DoubleData(); //Energy
-                case ((int)Enums.yDetails.AbsoluteTime):
-                    return UHPCFile.RawColumns[6].DoubleData(); //Absolute Time
-                case ((int)Enums.yDetails.StepNumber):
-                    return UHPCFile.RawColumns[11].DoubleData(); //AUX0 (steps)
-                case ((int)Enums.yDetails.CycleTime):
-                    return UHPCFile.RawColumns[10].DoubleData(); //Cycle Time
-                case ((int)Enums.yDetails.TestNumber):
-                    return UHPCFile.RawColumns[7].DoubleData(); //Cycle (tests)
-                case ((int)Enums.yDetails.ZeroedCapacity):
-                    return UHPCFile.RawColumns[8].DoubleDataZeroed; // Zeroed-Capacity
+                    return UHPCFile.RawColumns[7].DoubleData(); //Voltage
+                case ((int)Enums.yDetails.CrossEnergy):
+                    return UHPCFile.RawColumns[18].DoubleData(); //Cross Energy
                 case ((int)Enums.yDetails.Current):
-                    return UHPCFile.RawColumns[12].DoubleData(); //Current
+                    return UHPCFile.RawColumns[6].DoubleData(); //Current
+                case ((int)Enums.yDetails.CrossCapacity):
+                    return UHPCFile.RawColumns[9].DoubleData(); //Cross Capacity
+                case ((int)Enums.yDetails.dVdQ):
+                    return UHPCFile.RawColumns[10].DoubleData(); //dV/dQ
+                case ((int)Enums.yDetails.dQdV):
+                    return UHPCFile.RawColumns[11].DoubleData(); //dQ/dV
+                case ((int)Enums.yDetails.MinCapacity):
+                    return UHPCFile.RawColumns[8].DoubleDataZeroed; // Zeroed-Capacity
                 case ((int)Enums.yDetails.Temperature):
-                    return UHPCFile.RawColumns[13].DoubleData(); // Primary Temperature
-                case ((int)Enums.yDetails.CycleLetter):
-                    return UHPCFile.RawColumns[16].DoubleData();
-                case ((int)Enums.yDetails.CurrentPoints):
-                    return null;
+                    return UHPCFile.RawColumns[12].DoubleData(); // Primary Temperature
+                case ((int)Enums.yDetails.LocalTemperature):
+                    return UHPCFile.RawColumns[13].DoubleData(); // Circuit Temperature
+                case ((int)Enums.yDetails.ChamberTemperature):
+                    return UHPCFile.RawColumns[16].DoubleData(); // Chamber Temperature
                 default:
                     return null;
             }

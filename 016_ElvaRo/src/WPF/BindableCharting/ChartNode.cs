@@ -62,7 +62,7 @@ namespace ElvaRo.WPF.BindableCharting
         [NonSerialized]
         internal IChartNodeInt m_owner;
         [NonSerialized]
-        internal LanneRen m_chart;
+        internal LightningChart m_chart;
 
         #endregion
 
@@ -136,7 +136,7 @@ namespace ElvaRo.WPF.BindableCharting
             // Reports true only when the owner reference itself changed; a chart change under the
             // same owner returns false.
             bool bChanged = false;
-            LanneRen newChart = m_chart;
+            LightningChart newChart = m_chart;
             // A node passed as its own owner is ignored, so it never becomes its own parent and
             // the owner chain cannot loop on itself.
             if (ownerNode != this) //just checking / coding some defences
@@ -309,7 +309,7 @@ namespace ElvaRo.WPF.BindableCharting
                 IChartNodeInt prevoiusOwner = target.Parent;
                 if (prevoiusOwner != NewParent && prevoiusOwner != null)
                 {
-                    LanneRen obj = null;
+                    LightningChart obj = null;
                     // The message goes through the target's chart, or else the new parent's chart.
                     // With neither, nothing is reported and false is returned.
                     if (obj == null)
@@ -330,7 +330,7 @@ namespace ElvaRo.WPF.BindableCharting
 
 
 
-        LanneRen IChartNodeInt.Chart
+        LightningChart IChartNodeInt.Chart
         {
             get { return this.m_chart; }
         }
@@ -341,7 +341,7 @@ namespace ElvaRo.WPF.BindableCharting
         }
 
         //Get chart from node
-        internal static LanneRen GetChartFromOwner(object item)
+        internal static LightningChart GetChartFromOwner(object item)
         {
             // Prefers a chart cached on the node; otherwise it walks m_owner links up to a
             // non-ChartNode owner, which counts only if it is the chart itself.
@@ -351,8 +351,8 @@ namespace ElvaRo.WPF.BindableCharting
             {
                 item = (item as ChartNode).m_owner;
             }
-            if (item != null && item is LanneRen)
-                return item as LanneRen;
+            if (item != null && item is LightningChart)
+                return item as LightningChart;
             return null;
         }
 
@@ -391,7 +391,7 @@ namespace ElvaRo.WPF.BindableCharting
         {
             // The chart is looked up through the owner chain, so a node whose own m_chart is not
             // yet set can still find it.
-            LanneRen Chart = BindableCharting.ChartNode.GetChartFromOwner(this);
+            LightningChart Chart = BindableCharting.ChartNode.GetChartFromOwner(this);
             if (Chart != null && !m_bIsDisposed && !Chart.m_bDisposing)
             {
                 lock (Chart.m_renderingStateLock)

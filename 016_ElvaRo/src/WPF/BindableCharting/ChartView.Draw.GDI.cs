@@ -19,7 +19,7 @@ using Rectangle = ElvaRo.RenderingDefinitions.Rectangle;
 
 namespace ElvaRo.WPF.BindableCharting
 {
-    partial class LanneRen
+    partial class LightningChart
     {
         #region SeriesEventMarker
 

@@ -45,7 +45,7 @@ namespace ElvaRo.WPF.BindableCharting
 {
     [Description("Chart control.")]
     [DefaultProperty("ChartBackground")]
-    public sealed partial class LanneRen : ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
+    public sealed partial class LightningChart : ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
     {
         // Internal field
 
@@ -143,7 +143,7 @@ namespace ElvaRo.WPF.BindableCharting
 
         // static field
         public static readonly DependencyProperty ColorThemeProperty =
-            DependencyProperty.Register("ColorTheme", typeof(ColorTheme), typeof(LanneRen),
+            DependencyProperty.Register("ColorTheme", typeof(ColorTheme), typeof(LightningChart),
             new PropertyMetadata(ColorTheme.Dark, new PropertyChangedCallback(ColorThemeChanged)));
 
         /// <summary>
@@ -151,47 +151,47 @@ namespace ElvaRo.WPF.BindableCharting
         /// setting the value back to null, so every handler must allow a null new or old value.
         /// </summary>
         public static readonly DependencyProperty ChartNameProperty =
-            DependencyProperty.Register("ChartName", typeof(string), typeof(LanneRen), new PropertyMetadata(null, new PropertyChangedCallback(ChartNameChanged)));
+            DependencyProperty.Register("ChartName", typeof(string), typeof(LightningChart), new PropertyMetadata(null, new PropertyChangedCallback(ChartNameChanged)));
 
         public static readonly DependencyProperty BackgroundProperty =
-            DependencyProperty.Register("Background", typeof(Brush), typeof(LanneRen), new PropertyMetadata(null, new PropertyChangedCallback(BackgroundChanged)));
+            DependencyProperty.Register("Background", typeof(Brush), typeof(LightningChart), new PropertyMetadata(null, new PropertyChangedCallback(BackgroundChanged)));
 
         public static readonly DependencyProperty HorizontalScrollBarsProperty =
-            DependencyProperty.Register("HorizontalScrollBars", typeof(HorizontalScrollBarCollection), typeof(LanneRen), new PropertyMetadata(null, new PropertyChangedCallback(HorizontalScrollBarsChanged)));
+            DependencyProperty.Register("HorizontalScrollBars", typeof(HorizontalScrollBarCollection), typeof(LightningChart), new PropertyMetadata(null, new PropertyChangedCallback(HorizontalScrollBarsChanged)));
 
         public static readonly DependencyProperty VerticalScrollBarsProperty =
-            DependencyProperty.Register("VerticalScrollBars", typeof(VerticalScrollBarCollection), typeof(LanneRen), new PropertyMetadata(null, new PropertyChangedCallback(VerticalScrollBarsChanged)));
+            DependencyProperty.Register("VerticalScrollBars", typeof(VerticalScrollBarCollection), typeof(LightningChart), new PropertyMetadata(null, new PropertyChangedCallback(VerticalScrollBarsChanged)));
 
         public static readonly DependencyProperty ChartManagerProperty =
-            DependencyProperty.Register("ChartManager", typeof(ChartManager.ChartManager), typeof(LanneRen), new PropertyMetadata(null, new PropertyChangedCallback(ChartManagerChanged)));
+            DependencyProperty.Register("ChartManager", typeof(ChartManager.ChartManager), typeof(LightningChart), new PropertyMetadata(null, new PropertyChangedCallback(ChartManagerChanged)));
 
         public static readonly DependencyProperty ChartBackgroundProperty =
-            DependencyProperty.Register("ChartBackground", typeof(Fill), typeof(LanneRen), new PropertyMetadata(null, new PropertyChangedCallback(ChartBackgroundChanged)));
+            DependencyProperty.Register("ChartBackground", typeof(Fill), typeof(LightningChart), new PropertyMetadata(null, new PropertyChangedCallback(ChartBackgroundChanged)));
         
         public static readonly DependencyProperty TitleProperty =
-            DependencyProperty.Register("Title", typeof(ChartTitle), typeof(LanneRen), new PropertyMetadata(null, new PropertyChangedCallback(TitleChanged)));
+            DependencyProperty.Register("Title", typeof(ChartTitle), typeof(LightningChart), new PropertyMetadata(null, new PropertyChangedCallback(TitleChanged)));
 
         public static readonly DependencyProperty View3DProperty =
-            DependencyProperty.Register("View3D", typeof(View3D), typeof(LanneRen), new PropertyMetadata(null, new PropertyChangedCallback(View3DChanged)));
+            DependencyProperty.Register("View3D", typeof(View3D), typeof(LightningChart), new PropertyMetadata(null, new PropertyChangedCallback(View3DChanged)));
 
         public static readonly DependencyProperty ViewXYProperty =
-            DependencyProperty.Register("ViewXY", typeof(ViewXY), typeof(LanneRen), new PropertyMetadata(null, new PropertyChangedCallback(ViewXYChanged)));
+            DependencyProperty.Register("ViewXY", typeof(ViewXY), typeof(LightningChart), new PropertyMetadata(null, new PropertyChangedCallback(ViewXYChanged)));
 
         public static readonly DependencyProperty ViewPolarProperty =
-            DependencyProperty.Register("ViewPolar", typeof(ViewPolar), typeof(LanneRen), new PropertyMetadata(null, new PropertyChangedCallback(ViewPolarChanged)));
+            DependencyProperty.Register("ViewPolar", typeof(ViewPolar), typeof(LightningChart), new PropertyMetadata(null, new PropertyChangedCallback(ViewPolarChanged)));
 
         public static readonly DependencyProperty ViewSmithProperty =
-            DependencyProperty.Register("ViewSmith", typeof(ViewSmith), typeof(LanneRen), new PropertyMetadata(null, new PropertyChangedCallback(ViewSmithChanged)));
+            DependencyProperty.Register("ViewSmith", typeof(ViewSmith), typeof(LightningChart), new PropertyMetadata(null, new PropertyChangedCallback(ViewSmithChanged)));
 
         public static readonly DependencyProperty ViewPie3DProperty =
-            DependencyProperty.Register("ViewPie3D", typeof(ViewPie3D), typeof(LanneRen), new PropertyMetadata(null, new PropertyChangedCallback(ViewPie3DChanged)));
+            DependencyProperty.Register("ViewPie3D", typeof(ViewPie3D), typeof(LightningChart), new PropertyMetadata(null, new PropertyChangedCallback(ViewPie3DChanged)));
 
         /// <summary>
         /// ActiveView defaults to ViewXY. Until it is set, the XY view is the one selected, even
         /// when another view object is assigned.
         /// </summary>
         public static readonly DependencyProperty ActiveViewProperty =
-            DependencyProperty.Register("ActiveView", typeof(ActiveView), typeof(LanneRen), new PropertyMetadata(ActiveView.ViewXY, new PropertyChangedCallback(ActiveViewChanged)));
+            DependencyProperty.Register("ActiveView", typeof(ActiveView), typeof(LightningChart), new PropertyMetadata(ActiveView.ViewXY, new PropertyChangedCallback(ActiveViewChanged)));
 
         /// <summary>
         /// EffectAnimator holds a DispatcherTimer, whose ticks run on the dispatcher thread it
@@ -199,13 +199,13 @@ namespace ElvaRo.WPF.BindableCharting
         /// </summary>
         public static readonly DependencyProperty EffectAnimatorProperty =
             DependencyProperty.Register("EffectAnimator", typeof(System.Windows.Threading.DispatcherTimer),
-                typeof(LanneRen), new PropertyMetadata(null, new PropertyChangedCallback(EffectAnimatorChanged)));
+                typeof(LightningChart), new PropertyMetadata(null, new PropertyChangedCallback(EffectAnimatorChanged)));
 
         public static readonly DependencyProperty ChartRenderOptionsProperty =
-            DependencyProperty.Register("ChartRenderOptions", typeof(RenderOptionsCommon), typeof(LanneRen), new PropertyMetadata(null, new PropertyChangedCallback(ChartRenderOptionsChanged)));
+            DependencyProperty.Register("ChartRenderOptions", typeof(RenderOptionsCommon), typeof(LightningChart), new PropertyMetadata(null, new PropertyChangedCallback(ChartRenderOptionsChanged)));
 
         public static readonly DependencyProperty OptionsProperty =
-            DependencyProperty.Register("Options", typeof(ChartOptions), typeof(LanneRen), new PropertyMetadata(null, new PropertyChangedCallback(OptionsChanged)));
+            DependencyProperty.Register("Options", typeof(ChartOptions), typeof(LightningChart), new PropertyMetadata(null, new PropertyChangedCallback(OptionsChanged)));
 
         /// <summary>
         /// OutputStream is stored by reference as the given Stream object. Opening and closing it
@@ -213,7 +213,7 @@ namespace ElvaRo.WPF.BindableCharting
         /// </summary>
         public static readonly DependencyProperty OutputStreamProperty =
             DependencyProperty.Register("OutputStream", typeof(System.IO.Stream),
-                typeof(LanneRen), new PropertyMetadata(null, new PropertyChangedCallback(OutputStreamChanged)));
+                typeof(LightningChart), new PropertyMetadata(null, new PropertyChangedCallback(OutputStreamChanged)));
 
 
         // public properties
@@ -327,13 +327,13 @@ namespace ElvaRo.WPF.BindableCharting
 
         // event
         public static readonly RoutedEvent MouseDownEvent = EventManager.RegisterRoutedEvent(
-            "MouseDown", RoutingStrategy.Bubble, typeof(System.Windows.Input.MouseButtonEventHandler), typeof(LanneRen));
+            "MouseDown", RoutingStrategy.Bubble, typeof(System.Windows.Input.MouseButtonEventHandler), typeof(LightningChart));
         /// <summary>
         /// Both routed events bubble, so handlers on parent elements also receive them unless a
         /// handler marks the event as handled.
         /// </summary>
         public static readonly RoutedEvent MouseUpEvent = EventManager.RegisterRoutedEvent(
-            "MouseUp", RoutingStrategy.Bubble, typeof(System.Windows.Input.MouseButtonEventHandler), typeof(LanneRen));
+            "MouseUp", RoutingStrategy.Bubble, typeof(System.Windows.Input.MouseButtonEventHandler), typeof(LightningChart));
 
 
 
@@ -341,7 +341,7 @@ namespace ElvaRo.WPF.BindableCharting
         /// The static constructor runs once per AppDomain, before the first instance is built and
         /// before any static member of this class is used.
         /// </summary>
-        static LanneRen()
+        static LightningChart()
         {
             // The shared TotalChartCountChanged handler starts empty, so no listener is attached
             // before client code subscribes.
@@ -349,21 +349,21 @@ namespace ElvaRo.WPF.BindableCharting
             // This replaces the spectrum set in the field initialiser with a new array holding the
             // same five colours, Red through Violet in that order. Code that indexes it by
             // position depends on that order.
-            LanneRen.ColorSpectrumArray = new ColorRD[] { ColorRD.Red, ColorRD.Yellow, ColorRD.Green, ColorRD.Blue, ColorRD.Violet };
+            LightningChart.ColorSpectrumArray = new ColorRD[] { ColorRD.Red, ColorRD.Yellow, ColorRD.Green, ColorRD.Blue, ColorRD.Violet };
             // Width and Height on this type both route to SizePropertyChanged, so every size
             // change, from layout or set directly, reaches the same handler. OverrideMetadata must
             // run in the static constructor, before any instance exists, or WPF rejects it.
-            System.Windows.FrameworkElement.WidthProperty.OverrideMetadata(typeof(LanneRen),
-                (PropertyMetadata)new FrameworkPropertyMetadata(new PropertyChangedCallback(LanneRen.SizePropertyChanged)));
-            System.Windows.FrameworkElement.HeightProperty.OverrideMetadata(typeof(LanneRen),
-                (PropertyMetadata)new FrameworkPropertyMetadata(new PropertyChangedCallback(LanneRen.SizePropertyChanged)));
+            System.Windows.FrameworkElement.WidthProperty.OverrideMetadata(typeof(LightningChart),
+                (PropertyMetadata)new FrameworkPropertyMetadata(new PropertyChangedCallback(LightningChart.SizePropertyChanged)));
+            System.Windows.FrameworkElement.HeightProperty.OverrideMetadata(typeof(LightningChart),
+                (PropertyMetadata)new FrameworkPropertyMetadata(new PropertyChangedCallback(LightningChart.SizePropertyChanged)));
         }
 
         /// <summary>
         /// The parameterless constructor lets XAML create the control. It passes null to the
         /// one-argument constructor, so that constructor must accept null.
         /// </summary>
-        public LanneRen()
+        public LightningChart()
             : this(null)
         {
 

@@ -28,7 +28,7 @@ namespace ElvaRo.WPF.BindableCharting
         /// Constructor
         /// </summary>
         /// <param name="owner">owner</param>
-        public HorizontalScrollBar(LanneRen owner)
+        public HorizontalScrollBar(LightningChart owner)
             : base(owner)
         {
             Construct();

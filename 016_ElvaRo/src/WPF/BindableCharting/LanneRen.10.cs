@@ -44,7 +44,7 @@ using Rectangle = System.Windows.Shapes.Rectangle;
 
 namespace ElvaRo.WPF.BindableCharting
 {
-    public sealed partial class LanneRen : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt
+    public sealed partial class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt
     {
         /// <summary>
         /// Returns the label center placed so that the text ellipse, inscribed in rectText and

@@ -47,7 +47,7 @@ using ElvaRo.WPF.BindableCharting.Views.ViewPolar;
 
 namespace ElvaRo.WPF.BindableCharting
 {   
-    public sealed partial class LanneRen : ContentControl, IWeakEventListener
+    public sealed partial class LightningChart : ContentControl, IWeakEventListener
     {
         #region Polar drawing
         private void DrawPolarChartAxisEventMarkers()

@@ -37,7 +37,7 @@ namespace ElvaRo.WPF.BindableCharting
     /// </summary>
     [Description("Chart control.")]
     [DefaultProperty("ChartBackground")]
-    public sealed class LanneRen : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
+    public sealed class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
     {
         #region Fields
 

@@ -1,4 +1,4 @@
-using LanneRen.RenderingEngine.DirectX;
+using LightningChart.RenderingEngine.DirectX;
 using ElvaRo.Annotations;
 using ElvaRo.Common;
 using ElvaRo.Common.InternalEnums;
@@ -25,7 +25,7 @@ using ElvaRo.WPF.BindableCharting.Interactions;
 
 namespace ElvaRo.WPF.BindableCharting
 {
-    public sealed partial class LanneRen : System.Windows.Controls.ContentControl
+    public sealed partial class LightningChart : System.Windows.Controls.ContentControl
         , System.Windows.IWeakEventListener
         , IChartNode, IChartNodeInt
         , IDisposable

@@ -9,7 +9,7 @@ using ElvaRo.WPF.BindableCharting.Axes;
 
 namespace ElvaRo.WPF.BindableCharting
 {
-	public sealed partial class LanneRen :  System.Windows.Controls.ContentControl , System.Windows.IWeakEventListener, ElvaRo.WPF.BindableCharting.IChartNode, ElvaRo.WPF.BindableCharting.IChartNodeInt, IDisposable
+	public sealed partial class LightningChart :  System.Windows.Controls.ContentControl , System.Windows.IWeakEventListener, ElvaRo.WPF.BindableCharting.IChartNode, ElvaRo.WPF.BindableCharting.IChartNodeInt, IDisposable
 	{
         private void RenderPages(bool bDrawIntensitySeries, bool bDrawAllXGridsInBackgroundOrFront, int iXIndex, AxisX axisX, bool bSweep, bool justRenderAnnotationsOnFront = false)
         {

@@ -7,7 +7,7 @@ using ElvaRo.WPF.BindableCharting.Views.ViewXY;
 
 namespace ElvaRo.WPF.BindableCharting
 {
-    public sealed partial class LanneRen : System.Windows.Controls.ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, System.IDisposable
+    public sealed partial class LightningChart : System.Windows.Controls.ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, System.IDisposable
     {
         /// <summary>
         /// Recomputes the chart's four margins and every visible axis position from the current

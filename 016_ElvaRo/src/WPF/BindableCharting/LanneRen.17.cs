@@ -41,7 +41,7 @@ namespace ElvaRo.WPF.BindableCharting
     /// Chart control.
     /// </summary>
     /// <seealso cref="SeriesCollection" />
-    public sealed partial class LanneRen : System.Windows.Controls.ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
+    public sealed partial class LightningChart : System.Windows.Controls.ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
     {
         /// <summary>
         /// Method draws Polygon series title

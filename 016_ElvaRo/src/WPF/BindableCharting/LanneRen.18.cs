@@ -17,7 +17,7 @@ namespace ElvaRo.WPF.BindableCharting
     using Line = ElvaRo.WPF.BindableCharting.Maps.Line;
     using Region = ElvaRo.WPF.BindableCharting.Maps.Region;
 
-    public sealed partial class LanneRen : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, System.IDisposable
+    public sealed partial class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, System.IDisposable
     {
         /// <summary>
         /// Returns true if any point after the first is inside the rectangle or a segment crosses

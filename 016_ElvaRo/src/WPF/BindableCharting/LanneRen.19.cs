@@ -4,13 +4,13 @@ using System.Drawing;
 using System.Windows.Controls;
 
 
-#region NameSpace LanneRen.BarChart.WPF
+#region NameSpace LightningChart.BarChart.WPF
 namespace ElvaRo.WPF.BindableCharting
 {
 	/// <summary>
 	/// Chart control. 
 	/// </summary>
-    public sealed partial class LanneRen : ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, System.IDisposable
+    public sealed partial class LightningChart : ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, System.IDisposable
     {
         #region Invalidated Render
         private void DrawRegion(

@@ -33,7 +33,7 @@ namespace ElvaRo.WPF.BindableCharting
     /// <summary>
     /// Chart control.
     /// </summary>
-    public sealed partial class LanneRen : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
+    public sealed partial class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
     {
         void CheckGDIEngine()
         {
@@ -714,7 +714,7 @@ namespace ElvaRo.WPF.BindableCharting
                         {
                             strbld.AppendLine();
                         }
-                        strbld.Append(LanneRen.m_strLimitedFrameRate);
+                        strbld.Append(LightningChart.m_strLimitedFrameRate);
                     }
 
                     // Only one notice is drawn. A combined licence message takes priority over

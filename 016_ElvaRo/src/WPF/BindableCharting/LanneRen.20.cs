@@ -18,7 +18,7 @@ using ElvaRo.UiThreadMarshalling;
 
 namespace ElvaRo.WPF.BindableCharting
 {
-    public sealed partial class LanneRen : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
+    public sealed partial class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
     {
         #region static Methods
 

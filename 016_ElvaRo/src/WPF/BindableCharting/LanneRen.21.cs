@@ -23,7 +23,7 @@ using ElvaRo.WPF.BindableCharting.GLOG;
 
 namespace ElvaRo.WPF.BindableCharting
 {
-  public sealed partial class LanneRen : System.Windows.Controls.ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
+  public sealed partial class LightningChart : System.Windows.Controls.ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
   {
     #region drawimplementation
 

@@ -44,7 +44,7 @@ using ElvaRo.WPF.BindableCharting.Shapes.Polar;
 
 namespace ElvaRo.WPF.BindableCharting
 {
-    public sealed partial class LanneRen : System.Windows.Controls.ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, System.IDisposable
+    public sealed partial class LightningChart : System.Windows.Controls.ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, System.IDisposable
     {
         #region Annotation rendering
 

@@ -19,7 +19,7 @@ using System.Windows.Shapes;
 
 namespace ElvaRo.WPF.BindableCharting
 {
-	public sealed partial class LanneRen : ContentControl, System.Windows.IWeakEventListener, ElvaRo.WPF.BindableCharting.IChartNode, ElvaRo.WPF.BindableCharting.IChartNodeInt, System.IDisposable
+	public sealed partial class LightningChart : ContentControl, System.Windows.IWeakEventListener, ElvaRo.WPF.BindableCharting.IChartNode, ElvaRo.WPF.BindableCharting.IChartNodeInt, System.IDisposable
 	{
 		#region Rendering support methods
 

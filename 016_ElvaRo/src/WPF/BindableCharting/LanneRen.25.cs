@@ -57,7 +57,7 @@ namespace ElvaRo.WPF.BindableCharting
     /// <summary>
     /// Chart control.
     /// </summary>
-    public sealed partial class LanneRen : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
+    public sealed partial class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
     {
         #region internal renderers
 

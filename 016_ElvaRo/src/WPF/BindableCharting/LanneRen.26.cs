@@ -9,7 +9,7 @@ using ElvaRo.WPF.BindableCharting.Views;
 
 namespace ElvaRo.WPF.BindableCharting
 {
-    public sealed partial class LanneRen : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
+    public sealed partial class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
     {
         private void DrawXAxesGDI()
         {

@@ -17,7 +17,7 @@ using ElvaRo.WPF.BindableCharting.Views.ViewXY;
 
 namespace ElvaRo.WPF.BindableCharting
 {
-    public sealed partial class LanneRen : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
+    public sealed partial class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
     {
         //
         // Methods

@@ -23,7 +23,7 @@ using ElvaRo.RenderingEngine;
 
 namespace ElvaRo.WPF.BindableCharting
 {
-    public sealed partial class LanneRen : System.Windows.Controls.ContentControl, IWeakEventListener, IChartNode, IChartNodeInt ,IDisposable
+    public sealed partial class LightningChart : System.Windows.Controls.ContentControl, IWeakEventListener, IChartNode, IChartNodeInt ,IDisposable
     {
         /// <summary>
         /// Draws every visible band bound to this x-axis (X-bound) or to any y-axis (Y-bound) that

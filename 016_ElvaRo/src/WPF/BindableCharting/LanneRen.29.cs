@@ -16,7 +16,7 @@ namespace ElvaRo.WPF.BindableCharting
     /// <summary>
     /// Chart control.
     /// </summary>
-    public sealed partial class LanneRen : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
+    public sealed partial class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
     {
         /// <summary>
         /// Draws the horizontal colour scale of a surface, waterfall or intensity legend. Each

@@ -70,12 +70,12 @@ using System.Xml.Schema;
 
 namespace ElvaRo.WPF.BindableCharting
 {
-    #region LanneRen
+    #region LightningChart
 
     /// <summary>
     /// Chart control. 
     /// </summary>
-    public sealed partial class LanneRen : ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
+    public sealed partial class LightningChart : ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
     {
         /// <summary>
         /// Actual code for drawing chart... is split to multiple methods based on view type.

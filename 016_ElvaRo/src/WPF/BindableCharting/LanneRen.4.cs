@@ -18,7 +18,7 @@ using ElvaRo.WPF.BindableCharting.Views.ViewXY;
 
 namespace ElvaRo.WPF.BindableCharting
 {
-    public sealed partial class LanneRen
+    public sealed partial class LightningChart
     {
         /// <summary>
         /// Gets the title color of the given series.

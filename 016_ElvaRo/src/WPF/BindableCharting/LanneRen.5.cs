@@ -39,7 +39,7 @@ namespace ElvaRo.WPF.BindableCharting
 	/// <summary>
 	/// Class to create control that draws the chart.
 	/// </summary>
-	public sealed partial class LanneRen : System.Windows.Controls.ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
+	public sealed partial class LightningChart : System.Windows.Controls.ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
 	{
 		#region Non-viewXY Annotation rendering
 

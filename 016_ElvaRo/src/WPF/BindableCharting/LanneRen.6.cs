@@ -39,7 +39,7 @@ using System.Windows.Media.Media3D;
 using System.Windows.Threading;
 namespace ElvaRo.WPF.BindableCharting
 {
-	public sealed partial class LanneRen : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
+	public sealed partial class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
 	{
 		private void LanneRen_MouseWheel(object sender, System.Windows.Input.MouseWheelEventArgs eventArgs)
 		{

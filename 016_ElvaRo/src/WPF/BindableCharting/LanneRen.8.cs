@@ -20,7 +20,7 @@ namespace ElvaRo.WPF.BindableCharting
     /// Chart control.
     /// </summary>
     public sealed partial class
-        LanneRen : ContentControl,
+        LightningChart : ContentControl,
                         System.Windows.IWeakEventListener,
                         IChartNode,
                         IChartNodeInt,
@@ -115,7 +115,7 @@ namespace ElvaRo.WPF.BindableCharting
 
         static void SizePropertyChanged(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
         {
-            LanneRen instance = d as LanneRen;
+            LightningChart instance = d as LightningChart;
             if (instance != null && instance.m_bHeadlessMode)
             {
                 // An auto (NaN) width or height has no pixel size, so a headless resize is skipped

@@ -24,7 +24,7 @@ namespace ElvaRo.WPF.BindableCharting
     /// <summary>
     /// Chart control.
     /// </summary>
-    public sealed partial class LanneRen : ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
+    public sealed partial class LightningChart : ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
     {
         #region Internal methods
 

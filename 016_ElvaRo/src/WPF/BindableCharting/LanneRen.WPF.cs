@@ -30,7 +30,7 @@ using ElvaRo.WPF.BindableCharting.Views.ViewMap;
 
 namespace ElvaRo.WPF.BindableCharting
 {
-    public sealed partial class LanneRen : System.Windows.Controls.ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
+    public sealed partial class LightningChart : System.Windows.Controls.ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
 	{	
         /// <summary>
         /// Draws the chart title and its shadow copies in one text batch, fills and borders its
@@ -469,7 +469,7 @@ namespace ElvaRo.WPF.BindableCharting
 		/// Any other value centres the title vertically. The result is clamped so the text stays
 		/// inside the client height.
 		/// </summary>
-		private ChartTitlePosition CalculateTitlePosition(ElvaRo.WPF.BindableCharting.Views.ViewBase view, LanneRen.delegateMeasureString measureString)
+		private ChartTitlePosition CalculateTitlePosition(ElvaRo.WPF.BindableCharting.Views.ViewBase view, LightningChart.delegateMeasureString measureString)
         {
             ChartTitlePosition position = new ChartTitlePosition();
 

@@ -7,7 +7,7 @@ namespace ElvaRo.WPF.BindableCharting
     /// <summary>
     /// Chart control.
     /// </summary>
-    public sealed partial class LanneRen : System.Windows.Controls.ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
+    public sealed partial class LightningChart : System.Windows.Controls.ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
     {
         #region Public methods
 

@@ -22,7 +22,7 @@ using ElvaRo.WPF.BindableCharting.Views.View3D;
 
 namespace ElvaRo.WPF.BindableCharting
 {
-    public sealed partial class LanneRen : System.Windows.Controls.ContentControl
+    public sealed partial class LightningChart : System.Windows.Controls.ContentControl
     {
         [NonSerialized]
         internal Views.View3D.View3DBase m_activeView3D;

@@ -12,7 +12,7 @@ using ElvaRo.RenderingEngine;
 
 namespace ElvaRo.WPF.BindableCharting
 {
-	public sealed partial class LanneRen
+	public sealed partial class LightningChart
 	{
 		#region private-method
 

@@ -14,7 +14,7 @@ using ElvaRo.Common.InternalExtensions;
 
 namespace ElvaRo.WPF.BindableCharting
 {
-    public partial class LanneRen : System.Windows.Controls.ContentControl
+    public partial class LightningChart : System.Windows.Controls.ContentControl
     {
         #region Methods
 
@@ -325,7 +325,7 @@ namespace ElvaRo.WPF.BindableCharting
                                             this.SetIntensityPaletteToShaderByFill(isb.m_palette, (jx == 1));
                                         }
 
-                                        LanneRen.IntensityEffectShaderIndex sh = LanneRen.IntensityEffectShaderIndex.Original;
+                                        LightningChart.IntensityEffectShaderIndex sh = LightningChart.IntensityEffectShaderIndex.Original;
                                         // Pixel map rendering takes its colors from the map or
                                         // palette. Toned and FromSurfacePoints use the map colors
                                         // directly, so no min/max range is sent; Transparent skips

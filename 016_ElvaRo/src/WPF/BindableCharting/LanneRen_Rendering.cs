@@ -21,7 +21,7 @@ using ElvaRo.WPF.BindableCharting.SeriesXY.Spectrogram;
 
 namespace ElvaRo.WPF.BindableCharting
 {
-    public sealed partial class LanneRen : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt
+    public sealed partial class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt
 	{
 		private void DrawCursors ( AxisX axisX, double xAxisMin, double xAxisMax, bool behind, int sweepPage )
 		{

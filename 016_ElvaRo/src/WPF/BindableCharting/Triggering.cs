@@ -63,7 +63,7 @@ namespace ElvaRo.WPF.BindableCharting
         /// </summary>
         [Description("Delegate for event OnTrigPosChanged.")]
         public delegate void TrigPositionChangedHandler(bool trigPosFound, double trigLevel, 
-            double triggeredXPosition, ILevelTriggable triggerSeries, LanneRen chart);
+            double triggeredXPosition, ILevelTriggable triggerSeries, LightningChart chart);
 
         internal StaticXGrid m_staticXGridMajorOptions;
         internal StaticXGrid m_staticXGridMinorOptions;

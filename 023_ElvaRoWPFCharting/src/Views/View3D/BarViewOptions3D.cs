@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Drawing.Design;
 using ElvaRo.WPF.Charting.TypeConverters;
 using ElvaRo.WPF.Charting.Views.ViewXY;
-using ElvaRo.WPF.Charting.Editors;
 
 namespace ElvaRo.WPF.Charting.Views.View3D
 {

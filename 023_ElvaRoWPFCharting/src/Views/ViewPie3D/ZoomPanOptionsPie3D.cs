@@ -6,9 +6,7 @@ using System.ComponentModel;
 using System.Windows;
 using ElvaRo.WPF.Charting.TypeConverters;
 using ElvaRo.WPF.Charting.Views.ViewXY;
-using ElvaRo.WPF.Charting.Editors;
 using ElvaRo.WPF.Charting.Views.View3D;
-using ElvaRo.WPF.Charting.Views.ViewCommon;
 
 namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 {

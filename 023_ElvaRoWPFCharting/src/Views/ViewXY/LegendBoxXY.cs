@@ -4,7 +4,6 @@ using System.Runtime.Serialization;
 using System.Windows.Media;
 
 using ElvaRo.WPF.Charting.TypeConverters;
-using ElvaRo.WPF.Charting.ToolPanels;
 using ElvaRo.WPF.Charting.SeriesXY;
 using ElvaRo.RenderingDefinitions;
 

@@ -8,28 +8,13 @@ using System.Windows.Media;
 using System.Xaml;
 
 using ElvaRo.WPF.Charting.Annotations;
-using ElvaRo.WPF.Charting.Customization;
-using ElvaRo.WPF.Charting.Histograms;
 using ElvaRo.WPF.Charting.Maps;
-using ElvaRo.WPF.Charting.Laps;
 using ElvaRo.WPF.Charting.DataCursor;
 using ElvaRo.WPF.Charting.EventMarkers;
-using ElvaRo.WPF.Charting.FunctionBars;
-using ElvaRo.WPF.Charting.FunctionLines;
-using ElvaRo.WPF.Charting.Indicators.Individual;
-using ElvaRo.WPF.Charting.Indicators.Financial;
-using ElvaRo.WPF.Charting.Indicators.Oscillators;
-using ElvaRo.WPF.Charting.Indicators.Volume;
-using ElvaRo.WPF.Charting.RectangularObjects;
 using ElvaRo.WPF.Charting.Series3D;
-using ElvaRo.WPF.Charting.Shapes;
-using ElvaRo.WPF.Charting.SeriesPaletteColors;
 using ElvaRo.WPF.Charting.SeriesXY;
-using ElvaRo.WPF.Charting.Spreadsheet;
-using ElvaRo.WPF.Charting.Title;
 using ElvaRo.WPF.Charting.TypeConverters;
 using ElvaRo.WPF.Charting.Views;
-using ElvaRo.WPF.Charting.Views.ViewBar;
 using ElvaRo.WPF.Charting.Views.ViewXY;
 using ElvaRo.WPF.Charting.Axes;
 

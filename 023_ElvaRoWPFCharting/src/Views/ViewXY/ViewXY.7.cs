@@ -7,14 +7,10 @@ using System.ComponentModel;
 using System.Threading;
 using System.Windows.Controls;
 using System.Windows;
-using ElvaRo.WPF.Charting.Series.Heatmaps;
 using ElvaRo.WPF.Charting;
-using ElvaRo.PdfRendering;
 using System.Collections;
 using System.Windows.Media.Media3D;
 using System.Windows.Media.Effects;
-using ElvaRo.WPF.Charting.Axes.ValueTypes;
-using ElvaRo.WPF.Charting.Editor;
 using System.Windows.Documents;
 using System.Windows.Ink;
 using System.Windows.Controls.Primitives;
@@ -23,14 +19,8 @@ using ElvaRo.WPF.Charting.Annotations;
 using System.ComponentModel.Design;
 using System.Linq;
 using ElvaRo.WPF.Charting.Markers;
-using ElvaRo.WPF.Charting.Views.ViewXY.HitTest;
-using ElvaRo.WPF.Charting.Series;
-using ElvaRo.WPF.Charting.Series.XY;
-using ElvaRo.WPF.Charting.Tools.Custom;
 using ElvaRo.WPF.Charting.Views.ViewPolar;
-using ElvaRo.WPF.Charting.Layouts;
 using System.Xml.Linq;
-using ElvaRo.WPF.Charting.BitmapScaling;
 
 namespace ElvaRo.WPF.Charting.Views.ViewXY
 {

@@ -10,7 +10,6 @@ using ElvaRo.RenderingEngine;
 using ElvaRo.WPF.Charting.Annotations;
 using ElvaRo.WPF.Charting.Axes;
 using ElvaRo.WPF.Charting.EventMarkers;
-using ElvaRo.WPF.Charting.Legends;
 using ElvaRo.WPF.Charting.Maps;
 using ElvaRo.WPF.Charting.SeriesXY;
 using ElvaRo.WPF.Charting.TypeConverters;

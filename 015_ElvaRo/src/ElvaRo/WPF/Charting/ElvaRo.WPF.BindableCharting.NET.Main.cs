@@ -11,15 +11,11 @@ using System.Runtime.CompilerServices;
 using ElvaRo.WPF.Charting.CoordinateConverters;
 using ElvaRo.WPF.Charting;
 using ElvaRo.WPF.Charting.Axes;
-using ElvaRo.WPF.Charting.GeneralType;
 using ElvaRo.WPF.Charting.SeriesXY;
 using ElvaRo.WPF.Charting.Tools;
-using ElvaRo.WPF.Charting.AxisLib;
 using ElvaRo.WPF.Charting.Maps;
 using ElvaRo.WPF.Charting.Views;
 using ElvaRo.WPF.Charting.Views.View3D;
-using ElvaRo.WPF.Charting.Texts;
-using ElvaRo.WPF.Charting.Base3D;
 
 namespace ElvaRo.WPF.Charting
 {

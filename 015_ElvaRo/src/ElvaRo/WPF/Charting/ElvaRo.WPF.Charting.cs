@@ -4,8 +4,6 @@ using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
-using LanneRen.DirectX;
-using LanneRen.DirectX.Common;
 using WindowsColor = System.Windows.Media.Color;
 
 namespace ElvaRo.WPF.Charting

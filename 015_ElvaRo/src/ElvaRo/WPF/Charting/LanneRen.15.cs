@@ -11,15 +11,12 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Markup;
 using System.Windows.Media.Animation;
 using System.Windows.Resources;
-using ElvaRo.RenderingBase;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
 using ElvaRo.WPF.Charting.Annotations;
 using ElvaRo.WPF.Charting.Axes;
-using ElvaRo.WPF.Charting.Images;
 using ElvaRo.WPF.Charting.SeriesXY;
 using ElvaRo.WPF.Charting.Titles;
-using ElvaRo.WPF.Charting.Utils;
 using ElvaRo.WPF.Charting.Views.ViewXY;
 
 namespace ElvaRo.WPF.Charting;

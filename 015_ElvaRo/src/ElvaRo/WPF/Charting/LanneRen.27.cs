@@ -21,24 +21,15 @@ using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.Charting;
 using ElvaRo.WPF.Charting.Annotations;
 using ElvaRo.WPF.Charting.Axes;
-using ElvaRo.WPF.Charting.Colorizing;
 using ElvaRo.WPF.Charting.SeriesXY;
-using ElvaRo.WPF.Charting.Cursors;
 using ElvaRo.WPF.Charting.EventMarkers;
-using ElvaRo.WPF.Charting.GridContainer;
 using ElvaRo.WPF.Charting.Markers;
-using ElvaRo.WPF.Charting.Status;
 using ElvaRo.WPF.Charting.Views;
-using ElvaRo.WPF.Charting.Views.ViewPie;
 using ElvaRo.WPF.Charting.Views.ViewXY;
-using ElvaRo.WPF.Charting.Views.ViewMap;
 using ElvaRo.WPF.Charting.Views.View3D;
-using ElvaRo.WPF.Charting.Legends;
 using ElvaRo.WPF.Charting.Titles;
 using ElvaRo.WPF.Charting.Primitives;
-using ElvaRo.WPF.Charting.Cleanup;
 using ElvaRo.Licensing;
-using ElvaRo.EpsTools;
 
 #endregion
 

@@ -1,6 +1,5 @@
 using ElvaRo.WPF.Charting.Axes;
 using ElvaRo.WPF.Charting.SeriesXY;
-using ElvaRo.WPF.Diagnostics;
 using ElvaRo.RenderingDefinitions;
 using System;
 using System.Collections.Generic;

@@ -12,9 +12,6 @@ namespace ElvaRo.WPF.Charting
 	using SharpDX.Direct3D11;
 	using SharpDX.DXGI;
 	using SharpDX.Windows;
-	using ElvaRo.WPF.Drawing;
-	using ElvaRo.WPF.GDIPlus;
-	using ElvaRo.WPF.Charting.SColor;
 	using ItemInfo = ElvaRo.WPF.Charting.Drawing.ItemInfo;
 
 	public sealed partial class LightningChart : ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, IDisposable

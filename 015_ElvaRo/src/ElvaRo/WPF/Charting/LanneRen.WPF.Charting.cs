@@ -9,7 +9,6 @@ namespace ElvaRo.WPF.Charting
     using ElvaRo.WPF.Charting.Views;
     using ElvaRo.WPF.Charting.Views.ViewXY;
     using ElvaRo.WPF.Charting.Views.View3D;
-    using ElvaRo.WPF.Charting.Legends;
     using ElvaRo.WPF.Charting.Axes;
 
     public sealed partial class LightningChart : System.Windows.Controls.ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, System.IDisposable

@@ -11,9 +11,7 @@ namespace ElvaRo.WPF.Charting
     using ElvaRo.WPF.Charting.Axes;
     using ElvaRo.WPF.Charting.Views.ViewXY;
     using ElvaRo.RenderingDefinitions;
-    using ElvaRo.WPF.Charting.Views.Themes;
     using Views;
-    using ElvaRo.WPF.Charting.Legending;
     using System.Windows.Threading;
     using Microsoft.Win32;
     using Newtonsoft.Json;

@@ -7,15 +7,12 @@ using System.Windows.Documents;
 using System.Windows.Interop;
 using ElvaRo.WPF.Charting.SeriesXY;
 using ElvaRo.WPF.Charting.Axes;
-using ElvaRo.Advanced;
 using ElvaRo.WPF.Charting.Titles;
 using System.Windows.Threading;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.Charting.EventMarkers;
-using ElvaRo.WPF.Charting.Grids;
 using ElvaRo.WPF.Charting.Views.ViewXY;
 using ElvaRo.WPF.Charting.Views;
-using ElvaRo.WPF.Events;
 using Newtonsoft.Json;
 using System.Runtime.CompilerServices;
 

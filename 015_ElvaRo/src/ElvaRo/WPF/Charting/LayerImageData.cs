@@ -6,23 +6,9 @@ using ElvaRo.WPF.Charting;
 using ElvaRo.WPF.Charting.Axes;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
-using ElvaRo.NumericalKernels;
-using ElvaRo.WPF.Charting.ChartModifiers;
 using ElvaRo.WPF.Charting.Views;
-using ElvaRo.Interactions;
-using ElvaRo.Annotations;
-using ElvaRo.WPF.Profiling;
-using ElvaRo.DataProcessing;
-using ElvaRo.WPF.Charting.DPI;
-using ElvaRo.WPF.Charting.MathTools;
-using ElvaRo.WPF.Charting.RenderingDefinitions;
 using ElvaRo.WPF.Charting.SeriesXY;
-using ElvaRo.WPF.Charting.SeriesXYZ;
-using ElvaRo.WPF.Charting.Templating;
-using ElvaRo.WPF.Exceptions;
-using ElvaRo.WPF.Charting.GraphicsEngines;
 using System.Windows.Media.Imaging;
-using ElvaRo.WPF.Charting.MarkerScatter;
 
 namespace ElvaRo.WPF.Charting{
     /// <summary>

@@ -1,6 +1,5 @@
 using System;
 
-using ElvaRo.Tools;
 
 using System.Linq;
 using System.Security;
@@ -9,26 +8,14 @@ using System.Windows.Controls;
 using System.Windows.Media.Animation;
 
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.PixelMath;
 using ElvaRo.RenderingEngine;
 using ElvaRo.WPF.Charting.Annotations;
 using ElvaRo.WPF.Charting.Axes;
-using ElvaRo.WPF.Charting.Backgrounds;
-using ElvaRo.WPF.Charting.Borders;
-using ElvaRo.WPF.Charting.CursorRelated;
-using ElvaRo.WPF.Charting.DirectXContent;
-using ElvaRo.WPF.Charting.DirectXContent.FillPatterns;
-using ElvaRo.WPF.Charting.ImageExport;
-using ElvaRo.WPF.Charting.Instruments;
-using ElvaRo.WPF.Charting.PropertyEditorWindows;
 using ElvaRo.WPF.Charting.SeriesXY;
 using ElvaRo.WPF.Charting.SeriesXY.PointLineSeries;
 using ElvaRo.WPF.Charting.Titles;
 using ElvaRo.WPF.Charting.Tools;
-using ElvaRo.WPF.Charting.ToolTips;
 using ElvaRo.WPF.Charting.Views;
-using ElvaRo.WPF.Charting.Views.ViewBar3D;
-using ElvaRo.WPF.Charting.Views.ViewPie;
 using ElvaRo.WPF.Charting.Views.ViewPie3D;
 using ElvaRo.WPF.Charting.Views.ViewXY;
 

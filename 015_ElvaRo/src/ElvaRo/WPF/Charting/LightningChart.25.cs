@@ -3,18 +3,11 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using System.Linq;
-using ElvaRo.WPF.Charting.Series;
 using ElvaRo.WPF.Charting.Axes;
-using ElvaRo.WPF.Charting.Export;
-using ElvaRo.WPF.Charting.Labels;
-using ElvaRo.WPF.Charting.Legends;
-using ElvaRo.WPF.Charting.Patterns;
-using ElvaRo.WPF.Charting.Seriation;
 using ElvaRo.WPF.Charting.SeriesXY;
 using ElvaRo.WPF.Charting.Views;
 using ElvaRo.WPF.Charting.Views.ViewXY;
 using ElvaRo.WPF.Charting.Tools;
-using ElvaRo.WPF.Charting.AxesInt;
 using ElvaRo.RenderingDefinitions;
 
 namespace ElvaRo.WPF.Charting

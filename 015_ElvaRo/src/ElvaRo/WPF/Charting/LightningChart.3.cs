@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using System.Windows.Markup;
 using System.Windows.Input;
 using System.Windows.Media;
-using Utils;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
 using ElvaRo.WPF.Charting.Titles;

@@ -22,9 +22,7 @@ using ElvaRo.WPF.Charting.Views.ViewSmith;
 using ElvaRo.WPF.Charting.Views.ViewPie3D;
 using ElvaRo.WPF.Charting.SeriesXY;
 using ElvaRo.WPF.Charting.Axes;
-using ElvaRo.WPF.Charting.Numerics;
 using ElvaRo;
-using ElvaRo.WPF.Charting.Inspector;
 using ElvaRo.Licensing;
 using ElvaRo.WPF.Charting.Annotations;
 

@@ -10,15 +10,10 @@ using System.Globalization;
 using Microsoft.Win32;
 using System.Xml.Serialization;
 using ElvaRo.WPF.Charting.Views;
-using ElvaRo.WPF.Charting.Events;
-using ElvaRo.WPF.Charting.Gauges;
 using ElvaRo.WPF.Charting.SeriesXY;
-using ElvaRo.WPF.Charting.Views._3D;
 using ElvaRo.WPF.Charting.Axes;
-using ElvaRo.WPF.Charting.Utils;
 using System.Windows.Threading;
 using ElvaRo.WPF.Charting.Markers;
-using ElvaRo.WPF.Charting.Editor;
 using ElvaRo.WPF.Charting.Annotations;
 using ElvaRo.WPF.Charting.Tools;
 

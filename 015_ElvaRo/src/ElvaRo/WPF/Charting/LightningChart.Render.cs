@@ -5,17 +5,14 @@ using System.Windows.Controls;
 
 using System.Windows.Media;
 
-using ElvaRo.WPF.Charting.Charts.Histograms;
 using ElvaRo.WPF.Charting.Views;
 using ElvaRo.WPF.Charting.Axes;
 using ElvaRo.WPF.Charting.SeriesXY;
 using ElvaRo.WPF.Charting.Series3D;
-using ElvaRo.WPF.Charting.Digitals;
 using ElvaRo.WPF.Charting.Titles;
 using ElvaRo.WPF.Charting.Views.ViewXY;
 using ElvaRo.WPF.Charting.Views.View3D;
 using ElvaRo.WPF.Charting.Views.ViewPie3D;
-using ElvaRo.WPF.Charting.Templates;
 
 using ElvaRo.RenderingEngine;
 using ElvaRo.RenderingDefinitions;

@@ -1,5 +1,4 @@
 using ElvaRo.WPF.Charting.SeriesXY;
-using ElvaRo.WPF.Charting.SeriesXY.Algorithms;
 using System.Windows;
 
 /// <summary>

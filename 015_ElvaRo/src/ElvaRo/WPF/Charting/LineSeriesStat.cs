@@ -1,6 +1,5 @@
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.Charting.SeriesXY;
-using ElvaRo.WPF.Charting.SeriesXY.Algorithms;
 using System;
 
 namespace ElvaRo.WPF.Charting

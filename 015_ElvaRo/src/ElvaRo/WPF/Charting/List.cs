@@ -12,7 +12,6 @@ using System.Windows.Media;
 using ElvaRo.WPF.Charting.Annotations;
 using ElvaRo.WPF.Charting.SeriesSmith;
 using ElvaRo.WPF.Charting.Series3D;
-using ElvaRo.WPF.Charting.Series3D.ModelSeries;
 
 namespace ElvaRo.WPF.Charting {
 	#region Lists

@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using ElvaRo.RenderingDefinitions;
 using SharpDX;
-using ElvaRo.RenderingEngine.Managed;
 
 namespace ElvaRo.WPF.Charting
 {

@@ -632,7 +632,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
         /// <summary>
         /// Calculates AutoTicks. Returns array of ticks and autoLabelsFormat. 
         /// </summary>
-        internal double[] CalculateAutoMajorTicks(float graphSegmentHeight, out string autoLabelsFormat, LanneRen.delegateMeasureString measureString)
+        internal double[] CalculateAutoMajorTicks(float graphSegmentHeight, out string autoLabelsFormat, LightningChart.delegateMeasureString measureString)
         {
             int dummy = 1; // Legacy dummy
             double dInterval = CalculateAutoTickInterval(graphSegmentHeight, out dummy, measureString);
@@ -669,7 +669,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             string strMin = "";
             float height = 0;
             float top = 0;
-            LanneRen.delegateMeasureString measureString = m_chart.m_measureString;
+            LightningChart.delegateMeasureString measureString = m_chart.m_measureString;
             GetGraphSegmentTopAndHeight(out top, out height);
 
             string strTickTextFormat = "0";
@@ -808,7 +808,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
         /// <summary>
         /// Calculates good interval. Code taken from ViewXY.CalculateAxisWidth.
         /// </summary>
-        internal double CalculateAutoTickInterval(float graphSegmentHeight, out int tickCount, LanneRen.delegateMeasureString measureString)
+        internal double CalculateAutoTickInterval(float graphSegmentHeight, out int tickCount, LightningChart.delegateMeasureString measureString)
         {
             // The label extent along the axis is measured only once, while it is still unset (zero
             // or less), and is then reused for every interval calculation.
@@ -1927,7 +1927,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
         /// <summary>
         /// Calculates axis width without actually updating it.
         /// </summary>
-        internal float CalculateAxisWidth(Views.ViewXY.AxisLayout axisLayout, LanneRen.delegateMeasureString measureString, out double Division)
+        internal float CalculateAxisWidth(Views.ViewXY.AxisLayout axisLayout, LightningChart.delegateMeasureString measureString, out double Division)
         {
             Alignment titleAlign= BindableCharting.Alignment.Center;
             Alignment unitsAlign = BindableCharting.Alignment.Center;
@@ -2092,7 +2092,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
         /// <summary>
         /// Updates valueLabelMaxSize value
         /// </summary>
-        private void UpdateValueLabelMaxSize(ref float valueLabelMaxSize, float graphSegmentHeight, LanneRen.delegateMeasureString measureString)
+        private void UpdateValueLabelMaxSize(ref float valueLabelMaxSize, float graphSegmentHeight, LightningChart.delegateMeasureString measureString)
         {
             // The labels font must have an owner before it is measured.
             if (null == m_labelsFontRef.m_owner)
@@ -2167,7 +2167,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
         /// <summary>
         /// Calculates the major grid values and the label formats, caching the result.
         /// </summary>
-        internal double[] CalculateLabelTextFormatAndMajorGridValues(float segmentHeight, ref string strTickTextFormat, ref string strTimeFormat, ref string strAutoLabelsFormat, LanneRen.delegateMeasureString measureString)
+        internal double[] CalculateLabelTextFormatAndMajorGridValues(float segmentHeight, ref string strTickTextFormat, ref string strTimeFormat, ref string strAutoLabelsFormat, LightningChart.delegateMeasureString measureString)
         {
             // The cache counts as valid only while both the grid and the label format are present.
             // ClearMajorGridAndLabelFormat nulls the formats, which forces the next call to

@@ -1,4 +1,4 @@
-using LanneRen;
+using LightningChart;
 using ElvaRo.Common.InternalEnums;
 using ElvaRo.Common.InternalExtensions;
 using ElvaRo.RenderingDefinitions;

@@ -194,7 +194,7 @@ namespace ElvaRo.WPF.BindableCharting.Maps
 			//Expected to be called from multiple locations.
 			ClearDrawData();
 
-			LanneRen lcharts = null;
+			LightningChart lcharts = null;
 			Map map = null;
 			if (m_ownerISS != null && m_ownerISS.m_ownerISB != null)
 			{

@@ -214,7 +214,7 @@ namespace ElvaRo.WPF.BindableCharting.Maps
             // only while the layer still references a chart.
             if (0 <= m_texture)
             {
-                LanneRen chart = m_tileLayer != null ? m_tileLayer.m_chart : null;
+                LightningChart chart = m_tileLayer != null ? m_tileLayer.m_chart : null;
                 if (chart != null)
                 {
                     LCIExtensions.DisposeTexture(chart, ref m_texture);
@@ -283,7 +283,7 @@ namespace ElvaRo.WPF.BindableCharting.Maps
 
         #region Interface IChartNodeInt
 
-        LanneRen IChartNodeInt.Chart
+        LightningChart IChartNodeInt.Chart
         {
             get
             {

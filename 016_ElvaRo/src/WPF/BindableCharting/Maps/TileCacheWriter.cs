@@ -661,7 +661,7 @@ namespace ElvaRo.WPF.BindableCharting.Maps
             return false;
         }
 
-        LanneRen IChartNodeInt.Chart
+        LightningChart IChartNodeInt.Chart
         {
             get { return null; }
         }

@@ -845,7 +845,7 @@ namespace ElvaRo.WPF.BindableCharting.Maps
 			// is smaller, with a minimum of 1. For example, 8 cores with affinity 4 give 4
 			// providers.
 			m_iTileProviderCount = System.Environment.ProcessorCount - 1;
-			var procCoresFromAffinity = LanneRen.GetProcessorCountFromAffinity();
+			var procCoresFromAffinity = LightningChart.GetProcessorCountFromAffinity();
 			if (0 < procCoresFromAffinity && procCoresFromAffinity < m_iTileProviderCount)
 			{
 				m_iTileProviderCount = procCoresFromAffinity;
@@ -1552,7 +1552,7 @@ namespace ElvaRo.WPF.BindableCharting.Maps
 			}
 			
 			RectangleRD rect = new RectangleRD();
-			LanneRen lc = m_map.m_ownerView.m_chart;
+			LightningChart lc = m_map.m_ownerView.m_chart;
 			
 			int iZoomLevel = m_iZoomLevel;
 			LayerType layerType = m_layerType;
@@ -1960,7 +1960,7 @@ namespace ElvaRo.WPF.BindableCharting.Maps
 			}
 		}
 
-		private void DrawGDIBitmap(RectangleRD rectTarget, LanneRen lc, bool bXReversed, bool bYReversed, IBitmapData bitmapData)
+		private void DrawGDIBitmap(RectangleRD rectTarget, LightningChart lc, bool bXReversed, bool bYReversed, IBitmapData bitmapData)
 		{
 			if (lc != null) {
 				if (lc.m_rdGDI != null) {
@@ -2044,7 +2044,7 @@ namespace ElvaRo.WPF.BindableCharting.Maps
 			if (m_map != null && m_map.m_owner != null && m_map.m_ownerView.m_chart.IsValidRef(false)) {
 
 				lock (m_map.m_ownerView.m_chart.m_renderingStateLock) {
-					if (m_map.m_ownerView.m_chart.m_renderingState == LanneRen.RenderingState.Drawing)
+					if (m_map.m_ownerView.m_chart.m_renderingState == LightningChart.RenderingState.Drawing)
 					{
 						lock (m_oIsInCPC) {
 							m_bIsInCPC = false;

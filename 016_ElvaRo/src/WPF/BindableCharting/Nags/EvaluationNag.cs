@@ -16,7 +16,7 @@ namespace ElvaRo.WPF.BindableCharting.Nags
 		private string m_strResourceStream;
 		#region construction
 
-		public EvaluationNag(LanneRen chart)
+		public EvaluationNag(LightningChart chart)
 			: base()
 		{
 			Assembly assembly = Assembly.GetExecutingAssembly();

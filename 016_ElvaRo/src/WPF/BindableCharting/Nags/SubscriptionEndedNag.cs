@@ -9,7 +9,7 @@ namespace ElvaRo.WPF.BindableCharting.Nags
 	{
 		#region construction
 
-		public SubscriptionEndedNag(LanneRen chart)
+		public SubscriptionEndedNag(LightningChart chart)
 			: base()
 		{
 			string strText = "Subscription has expired. Purchase renewal to keep receiving updates and support (www.vendor.example/order).";

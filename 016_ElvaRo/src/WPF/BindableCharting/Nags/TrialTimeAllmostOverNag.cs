@@ -15,7 +15,7 @@ namespace ElvaRo.WPF.BindableCharting.Nags
 		/// trial is shown as given. lessdays picks red text; otherwise the text is a
 		/// semi-transparent amber.
 		/// </summary>
-		public TrialTimeAllmostOverNag(LanneRen chart, string trial, bool lessdays)
+		public TrialTimeAllmostOverNag(LightningChart chart, string trial, bool lessdays)
 			: base()
 		{
 			string strText = trial;

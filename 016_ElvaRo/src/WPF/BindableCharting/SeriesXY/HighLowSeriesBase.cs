@@ -733,7 +733,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
       {
         if(ContainsFillPageOrTempDrawData())
         {
-          LanneRen.WarnNotDiposed(1, true);
+          LightningChart.WarnNotDiposed(1, true);
         }
       }
 

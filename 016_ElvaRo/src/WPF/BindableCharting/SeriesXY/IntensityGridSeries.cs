@@ -402,14 +402,14 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY {
 				// The triangle edge increment is added to the far edge in the drawing direction,
 				// which depends on whether each axis is reversed.
 				if( m_axisX.m_bReversed == true ) {
-					left += LanneRen.m_fTriangleEdgeInc;
+					left += LightningChart.m_fTriangleEdgeInc;
 				} else {
-					right += LanneRen.m_fTriangleEdgeInc;
+					right += LightningChart.m_fTriangleEdgeInc;
 				}
 				if( m_axisY.m_bReversed == true ) {
-					bottom += LanneRen.m_fTriangleEdgeInc;
+					bottom += LightningChart.m_fTriangleEdgeInc;
 				} else {
-					top += LanneRen.m_fTriangleEdgeInc;
+					top += LightningChart.m_fTriangleEdgeInc;
 				}
 
 				if( sweepPageIndex == 0 ) {

@@ -143,7 +143,7 @@ namespace ElvaRo.WPF.BindableCharting.Views
         /// Prepares DXEngine resources and variables for using this object.
         /// </summary>
         ///<param name="owner">The graph this object belongs to.</param>
-        public ViewBase(LanneRen owner)
+        public ViewBase(LightningChart owner)
             : base(owner)
         {
             this.m_iViewID = ViewBase.m_iViewItemsCount++;
@@ -331,7 +331,7 @@ namespace ElvaRo.WPF.BindableCharting.Views
         /// Gets the instance of LanneRen object which owns this View.
         /// </summary>
         [Browsable(false)]
-        public LanneRen OwnerChart
+        public LightningChart OwnerChart
         {
             get { return m_chart; }
         }
@@ -392,11 +392,11 @@ namespace ElvaRo.WPF.BindableCharting.Views
         }
         internal virtual bool InteractiveDeviceStateChanged(
             UserInteractiveDeviceEventArgs eventArguments,
-            UserInteractiveDeviceEventType eventType, LanneRen chart)
+            UserInteractiveDeviceEventType eventType, LightningChart chart)
         {
             // Input is ignored while the rendering device is not available. The update counter is
             // not touched on this path.
-            if (this.m_chart.IsValidRef() && this.m_chart.m_deviceState != LanneRen.DeviceState.DeviceAvailable)
+            if (this.m_chart.IsValidRef() && this.m_chart.m_deviceState != LightningChart.DeviceState.DeviceAvailable)
                 return false;
 
             bool bRetVal = false;
@@ -1030,7 +1030,7 @@ namespace ElvaRo.WPF.BindableCharting.Views
         /// <returns>True if redraw is requested for the graph.</returns>
         protected virtual bool UserInteractiveDeviceMoved(
             UserInteractiveDeviceEventArgs eventArguments,
-            UserInteractiveDeviceEventType eventType, LanneRen chart)
+            UserInteractiveDeviceEventType eventType, LightningChart chart)
         {
             return false;
         }
@@ -1172,7 +1172,7 @@ namespace ElvaRo.WPF.BindableCharting.Views
         /// </summary>
         protected virtual bool DeviceButtonDown(UserInteractiveDeviceEventArgs eventArguments,
             UserInteractiveDeviceEventType eventType,
-            LanneRen chart)
+            LightningChart chart)
         {
             this.m_pnMouseDownCoord = this.m_chart.m_d2UserInteractiveDeviceEventCoord.ToPointInt();
 
@@ -1186,7 +1186,7 @@ namespace ElvaRo.WPF.BindableCharting.Views
         /// </summary>
         protected virtual bool DeviceButtonUp(UserInteractiveDeviceEventArgs eventArguments,
             UserInteractiveDeviceEventType eventType,
-            LanneRen chart)
+            LightningChart chart)
         {
             return false;
         }
@@ -1253,7 +1253,7 @@ namespace ElvaRo.WPF.BindableCharting.Views
         /// </summary>
         protected virtual bool DeviceButtonClicked(UserInteractiveDeviceEventArgs eventArguments,
             UserInteractiveDeviceEventType eventType,
-            LanneRen chart)
+            LightningChart chart)
         {
             this.m_pnMouseClickedCoord = chart.m_d2UserInteractiveDeviceEventCoord.ToPointInt();
 
@@ -1401,7 +1401,7 @@ namespace ElvaRo.WPF.BindableCharting.Views
         protected virtual bool DeviceButtonDoubleClicked(
             UserInteractiveDeviceEventArgs eventArguments,
             UserInteractiveDeviceEventType eventType,
-            LanneRen chart)
+            LightningChart chart)
         {
             // A double click is handled as a click unless a derived view overrides this.
             return this.DeviceButtonClicked(eventArguments, eventType, chart);
@@ -1410,7 +1410,7 @@ namespace ElvaRo.WPF.BindableCharting.Views
         /// <summary>
         /// Handles device wheel scrolled status.
         /// </summary>
-        public virtual bool WheelScrolled(UserInteractiveDeviceEventArgs eventArguments, LanneRen chart)
+        public virtual bool WheelScrolled(UserInteractiveDeviceEventArgs eventArguments, LightningChart chart)
         {
             return false;
         }
@@ -1909,7 +1909,7 @@ namespace ElvaRo.WPF.BindableCharting.Views
 
         #region INTERNAL METHODS
 
-        internal static RectangleRD UpdateRenderingSpecsForSeriesLBWidthFromSeriesTitle(LanneRen.delegateMeasureString measureString, LegendBoxBase legendBox, LegendBoxRenderingSpecsBase specs, string text)
+        internal static RectangleRD UpdateRenderingSpecsForSeriesLBWidthFromSeriesTitle(LightningChart.delegateMeasureString measureString, LegendBoxBase legendBox, LegendBoxRenderingSpecsBase specs, string text)
         {
             RectangleRD drawnRect = measureString(text, specs.fontSeriesTitle);
 
@@ -1938,7 +1938,7 @@ namespace ElvaRo.WPF.BindableCharting.Views
             return drawnRect;
         }
 
-        internal static void UpdateCategoryWidthMax(LanneRen.delegateMeasureString measureString, string text, LegendBoxRenderingSpecsBase specs, ref bool showCategory, ref int iTextCount)
+        internal static void UpdateCategoryWidthMax(LightningChart.delegateMeasureString measureString, string text, LegendBoxRenderingSpecsBase specs, ref bool showCategory, ref int iTextCount)
         {
             // The counter is incremented for every call, whether or not the width changes.
             iTextCount++;

@@ -1,7 +1,6 @@
 namespace ElvaRo.WPF.Charting.Annotations
 {
     using ElvaRo.RenderingDefinitions;
-    using ElvaRo.Serialization;
     using ElvaRo.WPF.Charting;
     using ElvaRo.WPF.Charting.Axes;
     using ElvaRo.WPF.Charting.Views.View3D;

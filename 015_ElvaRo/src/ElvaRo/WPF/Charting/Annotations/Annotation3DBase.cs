@@ -9,7 +9,6 @@ using Matrix = SharpDX.Matrix;
 using ElvaRo.WPF.Charting.Views;
 using ElvaRo.WPF.Charting.Views.View3D;
 
-using ElvaRo.SharpDX3D;
 using ElvaRo.RenderingDefinitions;
 
 namespace ElvaRo.WPF.Charting.Annotations

@@ -6,7 +6,6 @@ using SharpDX;
 using ElvaRo.WPF.Charting.Views;
 using ElvaRo.WPF.Charting.Views.ViewPie3D;
 
-using ElvaRo.SharpDX3D;
 using ElvaRo.RenderingDefinitions;
 
 namespace ElvaRo.WPF.Charting.Annotations

@@ -1,7 +1,4 @@
 // AnnotationBase: joined from 018_ElvaRoWPFChartingMVVM/src/Annotations/AnnotationBase.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
-using ElvaRo.WPF.Charting.Annotations.StyleData;
-using ElvaRo.WPF.Charting.Charting.Animation;
-using ElvaRo.WPF.Charting.DB;
 using ElvaRo.WPF.Charting.TypeConverters;
 using SharpDX;
 using System;

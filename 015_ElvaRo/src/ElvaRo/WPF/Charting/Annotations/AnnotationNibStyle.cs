@@ -4,7 +4,6 @@ using System.Runtime.Serialization;
 using ElvaRo.WPF.Charting.Axes;
 
 using ElvaRo.WPF.Charting.Views;
-using ElvaRo.WPF.Charting.Series2D;
 using ElvaRo.WPF.Charting.Views.ViewXY;
 using System.ComponentModel;
 using ElvaRo.RenderingDefinitions;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using ElvaRo.WPF.Charting.Axes;
 using ElvaRo.WPF.Charting.Views;
-using ElvaRo.WPF.Charting.Series2D;
 
 using ElvaRo.WPF.Charting.Views.ViewPolar;
 using System.ComponentModel;

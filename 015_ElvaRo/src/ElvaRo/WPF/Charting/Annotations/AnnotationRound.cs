@@ -1,7 +1,6 @@
 using System;
 using ElvaRo.WPF.Charting.Axes;
 using ElvaRo.WPF.Charting.Views;
-using ElvaRo.WPF.Charting.Series2D;
 using ElvaRo.WPF.Charting.Views.ViewXY;
 using ElvaRo.WPF.Charting.Views.ViewPolar;
 using ElvaRo.WPF.Charting.Views.ViewSmith;

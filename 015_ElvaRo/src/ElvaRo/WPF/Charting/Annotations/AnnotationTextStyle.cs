@@ -1,7 +1,6 @@
 namespace ElvaRo.WPF.Charting.Annotations
 {
     using ElvaRo.RenderingDefinitions;
-    using ElvaRo.WPF.Charting.MiscLight;
     using System;
     using System.ComponentModel;
     using System.Runtime.Serialization;

@@ -1,13 +1,6 @@
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.Charting.Axes;
-using ElvaRo.WPF.Charting.Colors;
-using ElvaRo.WPF.Charting.Events;
-using ElvaRo.WPF.Charting.Performance;
-using ElvaRo.WPF.Charting.ShapeSets;
-using ElvaRo.WPF.Charting.Styling;
-using ElvaRo.WPF.Charting.UILayout;
 using ElvaRo.WPF.Charting.Views.ViewXY;
-using ElvaRo.WPF.Charting.WpfFirst;
 using SharpDX;
 using System;
 using System.Diagnostics;

@@ -6,10 +6,7 @@ using System.Linq;
 using System.Windows;
 using Forms = System.Windows.Forms;
 using ElvaRo.WPF.Charting.Views.ViewPolar;
-using ElvaRo.WPF.Charting.Comp.CEL;
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.WPF.Charting.Comp.CoordSystems;
-using ElvaRo.WPF.Charting.Comp.BufferedRendering;
 
 namespace ElvaRo.WPF.Charting.Axes
 {

@@ -1,6 +1,5 @@
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.Charting.Extensions;
-using ElvaRo.WPF.Charting.GDIPlus;
 using ElvaRo.WPF.Charting.Titles;
 using ElvaRo.WPF.Charting.Views.ViewRound;
 using ElvaRo.WPF.Charting.Views.ViewXY;

@@ -1,6 +1,5 @@
 using System;
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.WPF.Charting.Series2D;
 using System.ComponentModel;
 using System.Xml.Serialization;
 using System.Runtime.Serialization;

@@ -8,7 +8,6 @@ using ElvaRo.WPF.Charting.Axes;
 using ElvaRo.WPF.Charting.SeriesXY;
 using System.Windows;
 using System.Windows.Media.Imaging;
-using ElvaRo.WPF.Charting.SeriesXYZ;
 
 namespace ElvaRo.WPF.Charting.DataCursor
 {

@@ -6,8 +6,6 @@ using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
 using ElvaRo.WPF.Charting.Axes;
 using ElvaRo.WPF.Charting.Extensions;
-using ElvaRo.WPF.Charting.Views.ViewXY.LineStyles;
-using ElvaRo.WPF.Charting.Series;
 using ElvaRo.WPF.Charting.SeriesXY;
 using ElvaRo.WPF.Charting.SeriesPolar;
 using System.Collections;

@@ -4,12 +4,6 @@ using System.Drawing;
 using System.Windows;
 using ElvaRo;
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.Resources;
-using ElvaRo.WPF.Charting.Legends;
-using ElvaRo.WPF.ChartingInit;
-using ElvaRo.WPF.Compatibility;
-using ElvaRo.WPF.GDIMapping;
-using ElvaRo.WPF.Utils;
 using System.Windows.Media;
 using System.ComponentModel;
 

@@ -1,5 +1,4 @@
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.WPF.Charting.Views.C2D;
 using System;
 using System.ComponentModel;
 using System.Runtime.Serialization;

@@ -4,7 +4,6 @@ using ElvaRo.WPF.Charting.Views.ViewPolar;
 using ElvaRo.WPF.Charting.Views.ViewSmith;
 using ElvaRo.WPF.Charting.Views.View3D;
 using ElvaRo.WPF.Charting.Views.ViewPie3D;
-using ElvaRo.WPF.Charting.Views.ViewScope;
 using ElvaRo.WPF.Charting.Views.ViewRound;
 using System.Windows;
 using System.Windows.Controls;
@@ -14,7 +13,6 @@ using System;
 using ElvaRo.WPF.Charting.OverlayElements;
 using ElvaRo.WPF.Charting.Titles;
 using System.Windows.Threading;
-using g3;
 
 
 namespace ElvaRo.WPF.Charting.OverlayElements

@@ -7,7 +7,6 @@ using System.Linq;
 using System.Runtime.Serialization;
 using System.Windows.Forms;
 using SharpDX;
-using ElvaRo.DirectX.Tools;
 using ElvaRo.WPF.Charting.DataCursor;
 using ElvaRo.WPF.Charting.Titles;
 using ElvaRo.WPF.Charting.Views.View3D;

@@ -5,7 +5,6 @@ using System.Globalization;
 using System.Runtime.Serialization;
 using System.Threading.Tasks;
 using ElvaRo.WPF.Charting.DataCursor;
-using ElvaRo.WPF.Charting.Drawings;
 using ElvaRo.WPF.Charting.Titles;
 using ElvaRo.WPF.Charting.Views.View3D;
 using ElvaRo.RenderingDefinitions;

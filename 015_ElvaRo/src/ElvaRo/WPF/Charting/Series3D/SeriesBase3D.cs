@@ -6,12 +6,10 @@ using System.Collections;
 using System.Xml.Linq;
 using System.Windows;
 using ElvaRo.WPF.Charting.Views.View3D;
-using ElvaRo.WPF.Charting.Series;
 using ElvaRo.WPF.Charting.DataCursor;
 using System.Runtime.Serialization;
 
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.ReferenceCounting;
 using ElvaRo.WPF.Charting.Axes;
 using ElvaRo.WPF.Charting.Views;
 

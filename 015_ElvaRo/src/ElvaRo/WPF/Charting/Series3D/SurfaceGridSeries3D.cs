@@ -10,7 +10,6 @@ using System.ComponentModel;
 
 using System.Threading.Tasks;
 
-using ElvaRo.WPF.Charting.Series;
 using ElvaRo.WPF.Charting.Views;
 using ElvaRo.WPF.Charting.Views.View3D;
 

@@ -8,7 +8,6 @@ using System.Windows.Media.Media3D;
 using System.ComponentModel;
 
 
-using ElvaRo.WPF.Charting.Series;
 using ElvaRo.WPF.Charting.Views;
 using ElvaRo.WPF.Charting.Views.View3D;
 

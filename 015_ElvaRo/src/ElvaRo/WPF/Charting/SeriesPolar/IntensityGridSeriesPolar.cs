@@ -1,8 +1,6 @@
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.Charting.Axes;
-using ElvaRo.WPF.Charting.Drawing;
 using ElvaRo.WPF.Charting.Extensions;
-using ElvaRo.WPF.Charting.LegendBox;
 using ElvaRo.WPF.Charting.Titles;
 using ElvaRo.WPF.Charting.Views.ViewPolar;
 using ElvaRo.WPF.Charting.Views.ViewRound;

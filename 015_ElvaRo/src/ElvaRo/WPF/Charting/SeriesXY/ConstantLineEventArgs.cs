@@ -1,4 +1,3 @@
-using ElvaRo.WPF.Charting.Shapes;
 using System.Windows;
 using System.Windows.Media.TextFormatting;
 

@@ -5,11 +5,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
     using System.ComponentModel;
     using System.Runtime.CompilerServices;
     using ElvaRo.WPF.Charting;
-    using ElvaRo.WPF.Charting.Internal;
     using ElvaRo.WPF.Charting.DataCursor;
     using ElvaRo.WPF.Charting.Views.ViewXY;
     using ElvaRo.WPF.Charting.Axes;
-    using ElvaRo.WPF.Charting.Internal.Series;
     using ElvaRo.RenderingDefinitions;
 
     /// <summary>

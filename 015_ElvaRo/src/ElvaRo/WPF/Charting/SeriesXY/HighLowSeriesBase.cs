@@ -4,17 +4,11 @@ using System.ComponentModel;
 using System.Linq;
 using System.Runtime.Serialization;
 using System.Windows.Media;
-using ElvaRo.PlugIns;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.Charting.Axes;
 using ElvaRo.WPF.Charting.DataCursor;
 using ElvaRo.WPF.Charting.EventMarkers;
-using ElvaRo.WPF.Charting.LightningMaps;
-using ElvaRo.WPF.Charting.Optimizations;
-using ElvaRo.WPF.Charting.Palettes;
 using ElvaRo.WPF.Charting.Views;
-using ElvaRo.WPF.Charting.Views.ViewMap;
-using ElvaRo.WPF.Charting.Views.ViewPie;
 using ElvaRo.WPF.Charting.Views.ViewXY;
 
 namespace ElvaRo.WPF.Charting.SeriesXY

@@ -4,7 +4,6 @@ using ElvaRo.RenderingDefinitions;
 using System.Xml.Serialization;
 using System.Windows;
 using ElvaRo.WPF.Charting.Axes;
-using ElvaRo.WPF.Charting.WindowsFormsInterop;
 using ElvaRo.WPF.Charting.Titles;
 using ElvaRo.RenderingEngine;
 

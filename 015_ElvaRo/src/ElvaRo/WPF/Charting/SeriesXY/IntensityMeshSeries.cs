@@ -11,12 +11,7 @@ using ElvaRo.WPF.Charting;
 using ElvaRo.WPF.Charting.Views.ViewXY;
 using ElvaRo.WPF.Charting.Axes;
 using ElvaRo.WPF.Charting.DataCursor;
-using ElvaRo.WPF.Charting.Icons;
-using ElvaRo.WPF.Charting.Labels;
 using ElvaRo.WPF.Charting.Titles;
-using ElvaRo.WPF.Charting.Legend;
-using ElvaRo.DirectXInit;
-using ElvaRo.DirectXInit.XY;
 using System.Threading.Tasks;
 
 namespace ElvaRo.WPF.Charting.SeriesXY

@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Media; // Color
 using System.Drawing; //Bitmap
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.DirectX.Context2D;
 using ElvaRo.WPF.Charting;
 using System.Threading.Tasks;
 using ElvaRo.WPF.Charting.DataCursor;

@@ -1,8 +1,5 @@
 using ElvaRo.WPF.Charting.Axes;
 using ElvaRo.WPF.Charting.DataCursor;
-using ElvaRo.WPF.Charting.Editor;
-using ElvaRo.WPF.Charting.Events;
-using ElvaRo.WPF.Charting.Series;
 using ElvaRo.WPF.Charting.Views.ViewXY;
 using ElvaRo.RenderingDefinitions;
 using System;

@@ -1,19 +1,11 @@
 using System;
 using System.Collections.Generic;
 using ElvaRo.WPF.Charting.Axes;
-using ElvaRo.WPF.Charting.GDIWinforms;
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.WPF.Runtimelicensing;
-using ElvaRo.WPF.Charting.Views.ViewXY.Annotations;
-using ElvaRo.WPF.ChartingRD.Core;
-using ElvaRo.WPF.Charting.Internal;
-using ElvaRo.WPF.Charting.Interfaces;
 using System.Linq;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
-using ElvaRo.WPF.Charting.Preconditions;
 using ElvaRo.WPF.Charting.Views.ViewXY;
-using ElvaRo.WPF.Charting.Internal.DataInternal;
 
 namespace ElvaRo.WPF.Charting.SeriesXY
 {

@@ -9,7 +9,6 @@ using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.Charting.Axes;
 using ElvaRo.WPF.Charting.DataCursor;
 using ElvaRo.WPF.Charting.EventMarkers;
-using ElvaRo.WPF.Charting.Palettes;
 using ElvaRo.WPF.Charting.Titles;
 using ElvaRo.WPF.Charting.Views.ViewXY;
 

@@ -7,8 +7,6 @@ using System.Runtime.Serialization;
 using ElvaRo.WPF;
 using ElvaRo.WPF.Charting;
 using ElvaRo.WPF.Charting.Axes;
-using ElvaRo.WPF.Charting.ExcelExport;
-using ElvaRo.WPF.Charting.ExportSeries;
 using ElvaRo.WPF.Charting.Views;
 using ElvaRo.WPF.Charting.Views.ViewXY;
 using ElvaRo.WPF.Charting.Titles;

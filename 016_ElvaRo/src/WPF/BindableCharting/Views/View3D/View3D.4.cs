@@ -768,7 +768,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
             return false;
         }
 
-        protected override bool DeviceButtonClicked(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LanneRen chart)
+        protected override bool DeviceButtonClicked(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart)
         {
             // Dispatch order sets the priority: chart title, scroll bars, legend box, annotations,
             // axis titles, then 3D picking. The first item that leaves Unspecified takes the click

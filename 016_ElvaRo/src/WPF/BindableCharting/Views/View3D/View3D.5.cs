@@ -31,7 +31,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
 	{
 		#region One Device Up
 
-		protected override bool DeviceButtonUp(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LanneRen chart)
+		protected override bool DeviceButtonUp(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart)
 		{
 			if (m_owner == null) return false;
 
@@ -462,7 +462,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
 
 		#region One Device Down
 
-		protected override bool DeviceButtonDown(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LanneRen chart)
+		protected override bool DeviceButtonDown(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart)
 		{
 			// Important: do NOT grab the mouse on every mouse down.
 

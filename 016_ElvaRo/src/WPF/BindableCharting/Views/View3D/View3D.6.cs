@@ -399,7 +399,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
 		/// series, models, axis titles, walls and rectangles. The first handler that returns true
 		/// ends the pass.
 		/// </summary>
-		protected override bool UserInteractiveDeviceMoved(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LanneRen chart)
+		protected override bool UserInteractiveDeviceMoved(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart)
 		{
 			if (chart == null || m_owner == null)
 			{

@@ -28,7 +28,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
         /// <param name="eventArguments">Event arguments.</param>
         /// <param name="chart">LanneRen control.</param>
         /// <returns>Was the rendering required.</returns>
-        public override bool WheelScrolled(UserInteractiveDeviceEventArgs eventArguments, LanneRen chart)
+        public override bool WheelScrolled(UserInteractiveDeviceEventArgs eventArguments, LightningChart chart)
         {
             if (chart == null)
                 return false;

@@ -177,7 +177,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
         /// <remarks>
         /// This is the 3D extension to the <see cref="T:System.Windows.DependencyObject"/> class.
         /// </remarks>
-        public View3D(LanneRen owner)
+        public View3D(LightningChart owner)
             : base(owner)
         {
             Construct();

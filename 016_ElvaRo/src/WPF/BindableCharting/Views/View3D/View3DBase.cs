@@ -88,7 +88,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
             Construct();
         }
 
-        public View3DBase(LanneRen owner) : base(owner)
+        public View3DBase(LightningChart owner) : base(owner)
         {
             Construct();
         }
@@ -1095,7 +1095,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
             m_chart.DrawChart();
         }
     
-        public override bool WheelScrolled(UserInteractiveDeviceEventArgs eventArguments, LanneRen chart)
+        public override bool WheelScrolled(UserInteractiveDeviceEventArgs eventArguments, LightningChart chart)
         {
             // Without an owner, the wheel is never handled.
             if (m_owner == null)
@@ -1726,7 +1726,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
         /// Handles mouse double clicks against the 3D view.
         /// </summary>
         protected override bool DeviceButtonDoubleClicked(UserInteractiveDeviceEventArgs eventArguments,
-                                                          UserInteractiveDeviceEventType eventType, LanneRen chart)
+                                                          UserInteractiveDeviceEventType eventType, LightningChart chart)
         {
             if (chart == null)
                 return false;
@@ -1757,7 +1757,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
         /// Handles mouse moves against the 3D view.
         /// </summary>
         protected override bool UserInteractiveDeviceMoved(UserInteractiveDeviceEventArgs eventArguments,
-                                                           UserInteractiveDeviceEventType eventType, LanneRen chart)
+                                                           UserInteractiveDeviceEventType eventType, LightningChart chart)
         {
             base.UserInteractiveDeviceMoved(eventArguments, eventType, chart);
 

@@ -250,7 +250,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
         /// LanneRenLC.WPF.Charting.Views.View3D.VolumeModel constructor with chart
         /// </summary>
         /// <param name="chart">Chart object that contains the VolumeModel</param>
-        public VolumeModel(LanneRen chart)
+        public VolumeModel(LightningChart chart)
         {
             m_chart = chart;
             Construct();
@@ -261,7 +261,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
         /// </summary>
         /// <param name="chart"> Chart object</param>
         /// <param name="folderPath">Folder path of image slices</param>
-        public VolumeModel(LanneRen chart, string folderPath)
+        public VolumeModel(LightningChart chart, string folderPath)
         {
             m_chart = chart;
             Construct();
@@ -284,7 +284,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
         /// </summary>
         /// <param name="chart"> Chart object</param>
         /// <param name="imgs">Image slices of the model</param>
-        public VolumeModel(LanneRen chart, BitmapFrameCollection imgs)
+        public VolumeModel(LightningChart chart, BitmapFrameCollection imgs)
         {
             m_chart = chart;
             Construct();
@@ -306,7 +306,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
         /// </summary>
         /// <param name="chart"> Chart object</param>
         /// <param name="filePath">Sliced volume image path</param>
-        public VolumeModel(LanneRen chart, string filePath, int amountOfSlices)
+        public VolumeModel(LightningChart chart, string filePath, int amountOfSlices)
         {
             m_chart = chart;
             Construct();
@@ -319,7 +319,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
         /// <param name="chart"> Chart object</param>
         /// <param name="img">BitmapFrame image to be the source of the check texture</param>
         /// <param name="amountOfSlices">Amount of slices if the img is a tiled map</param>
-        public VolumeModel(LanneRen chart, System.Windows.Media.Imaging.BitmapFrame img, int amountOfSlices)
+        public VolumeModel(LightningChart chart, System.Windows.Media.Imaging.BitmapFrame img, int amountOfSlices)
         {
             m_chart = chart;
             Construct();
@@ -331,7 +331,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
         /// </summary>
         /// <param name="data">Data as byte array. Must contain all information in BGRA order from "bottom left corner" one row at a time</param>
         /// <param name="slicesAmount">Slices amount must be bigger than 1</param>
-        public VolumeModel(LanneRen chart, byte[] data, int width, int height, int slicesAmount)
+        public VolumeModel(LightningChart chart, byte[] data, int width, int height, int slicesAmount)
         {
             m_chart = chart;
             Construct();
@@ -470,7 +470,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
             }
         }
 
-        public void SetChart(LanneRen chart)
+        public void SetChart(LightningChart chart)
         {
             this.m_chart = chart;
         }

@@ -174,7 +174,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewPie3D
         #region Construction and destruction
 
         /// <param name="owner">Owner chart.</param>
-        public ViewPie3D(LanneRen owner)
+        public ViewPie3D(LightningChart owner)
             : base(owner)
         {
             Construct();
@@ -510,7 +510,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewPie3D
         /// Delegate for <c>CameraViewChanged</c> event.
         /// </summary>
         [Description("Delegate for CameraViewChanged event")]
-        public delegate void CameraViewChangedHandler(Camera3D newCameraViewPoint, ViewPie3D view, LanneRen chart);
+        public delegate void CameraViewChangedHandler(Camera3D newCameraViewPoint, ViewPie3D view, LightningChart chart);
 
         /// <summary>
         /// Occurs when camera viewpoint has changed.
@@ -523,7 +523,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewPie3D
         /// Delegate for <c>DimensionsChanged</c> event.
         /// </summary>
         [Description("Delegate for DimensionsChanged event")]
-        public delegate void DimensionsChangedHandler(double newWidth, double newHeight, double newDepth, ViewPie3D view, LanneRen chart);
+        public delegate void DimensionsChangedHandler(double newWidth, double newHeight, double newDepth, ViewPie3D view, LightningChart chart);
 
         /// <summary>
         /// Occurs when size of the chart has changed.
@@ -660,7 +660,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewPie3D
         protected override void HandleMarginsChanged()
             => base.HandleMarginsChanged();
 
-        protected override bool UserInteractiveDeviceMoved(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LanneRen chart)
+        protected override bool UserInteractiveDeviceMoved(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart)
         {
             if (m_owner == null)
                 return false;
@@ -921,7 +921,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewPie3D
             }
         }
 
-        protected override bool DeviceButtonDown(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LanneRen chart)
+        protected override bool DeviceButtonDown(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart)
         {
             if (m_owner == null)
                 return false;
@@ -1086,7 +1086,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewPie3D
             return false;
         }
 
-        protected override bool DeviceButtonClicked(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LanneRen chart)
+        protected override bool DeviceButtonClicked(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart)
         {
             base.DeviceButtonClicked(eventArguments, eventType, chart);
 
@@ -1245,7 +1245,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewPie3D
             return false;
         }
 
-        protected override bool DeviceButtonUp(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LanneRen chart)
+        protected override bool DeviceButtonUp(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart)
         {
             if (m_owner == null)
                 return false;
@@ -1390,7 +1390,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewPie3D
             return bObjectFound;
         }
 
-        public override bool WheelScrolled(UserInteractiveDeviceEventArgs eventArguments, LanneRen chart)
+        public override bool WheelScrolled(UserInteractiveDeviceEventArgs eventArguments, LightningChart chart)
         {
             bool bIsMouseSimulated = !m_bUserInteractiveDeviceIsOverGraph;
 
@@ -1777,11 +1777,11 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewPie3D
 
         #region Public methods
 
-        internal LegendBoxPie3DRenderingSpecs CalculateLegendBoxRenderingSpecs(float dpiCoeff, LanneRen.delegateMeasureString measureString)
+        internal LegendBoxPie3DRenderingSpecs CalculateLegendBoxRenderingSpecs(float dpiCoeff, LightningChart.delegateMeasureString measureString)
         {            
             // Layout needs the owner chart's client size, so with no LanneRen owner no specs are
             // produced.
-            if (!(m_owner is LanneRen chart)) return null;
+            if (!(m_owner is LightningChart chart)) return null;
 
             LegendBoxBase lb = m_legendBox3DPie;
             int iTitleH = 0;

@@ -40,7 +40,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewPolar
         {
         }
 
-        public ViewPolar(LanneRen owner)
+        public ViewPolar(LightningChart owner)
             : base(owner)
         {
         }
@@ -521,7 +521,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewPolar
         /// Otherwise the base view handles it. Rotation by the circumference takes priority over
         /// pan or zoom on the axis itself.
         /// </summary>
-        public override bool WheelScrolled(UserInteractiveDeviceEventArgs eventArguments, LanneRen chart)
+        public override bool WheelScrolled(UserInteractiveDeviceEventArgs eventArguments, LightningChart chart)
         {
             if (m_owner == null)
             {
@@ -974,9 +974,9 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewPolar
         /// Lays out the legend for the polar view. It returns null when the view is not owned by a
         /// chart. It assumes the legend box is a LegendBoxPolar.
         /// </summary>
-        internal LegendBoxPolarRenderingSpecs CalculateLegendBoxRenderingSpecs(float dpiCoeff, LanneRen.delegateMeasureString measureString)
+        internal LegendBoxPolarRenderingSpecs CalculateLegendBoxRenderingSpecs(float dpiCoeff, LightningChart.delegateMeasureString measureString)
         {
-            var chart = m_owner as LanneRen;
+            var chart = m_owner as LightningChart;
             if (chart == null)
             {
                 return null;

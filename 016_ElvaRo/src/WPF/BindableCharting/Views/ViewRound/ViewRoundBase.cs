@@ -158,7 +158,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewRound {
 		/// Initializes a new instance of the ViewRoundBase class to belong to the specified owner.
 		/// </summary>
 		/// <param name="owner">The XChart object that this view belongs to</param>
-		internal ViewRoundBase(LanneRen owner) : base(owner) {
+		internal ViewRoundBase(LightningChart owner) : base(owner) {
 			Construct();
 		}
 		/// <summary>
@@ -172,7 +172,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewRound {
 			}
 
 			if(m_chart != null) {
-				m_chart.RenderingEngineChanged += new LanneRen.RenderingEngineChangedHandler(HandleRenderDeviceChange);
+				m_chart.RenderingEngineChanged += new LightningChart.RenderingEngineChangedHandler(HandleRenderDeviceChange);
 			}
 			m_pucZoomCenter = new PointUnitCircle(0, 0, this);
 			Margins = new Thickness(10, 30, 10, 10);
@@ -257,7 +257,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewRound {
 				// Unsubscribes from the rendering-engine event so the chart no longer holds this
 				// view alive.
 				if(m_chart.IsValidRef(false)) {
-					m_chart.RenderingEngineChanged -= new LanneRen.RenderingEngineChangedHandler(HandleRenderDeviceChange);
+					m_chart.RenderingEngineChanged -= new LightningChart.RenderingEngineChangedHandler(HandleRenderDeviceChange);
 				}
 
 				foreach(AnnotationRound item in GetAnnotations(false)) {
@@ -384,13 +384,13 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewRound {
 			// Unsubscribe from the current chart before the owner may change, so a chart swap does
 			// not leave a handler on the old chart or subscribe twice.
 			if(m_chart.IsValidRef(false)) {
-				m_chart.RenderingEngineChanged -= new LanneRen.RenderingEngineChangedHandler(HandleRenderDeviceChange);
+				m_chart.RenderingEngineChanged -= new LightningChart.RenderingEngineChangedHandler(HandleRenderDeviceChange);
 			}
 
 			bool ret = base.SetSubNodeOwners(ownerNode);
 
 			if(m_chart.IsValidRef(false)) {
-				m_chart.RenderingEngineChanged += new LanneRen.RenderingEngineChangedHandler(HandleRenderDeviceChange);
+				m_chart.RenderingEngineChanged += new LightningChart.RenderingEngineChangedHandler(HandleRenderDeviceChange);
 				if(bTemp) {
 					// First attachment: recompute the layout from the chart's client size and
 					// reset zoom without firing events.
@@ -599,7 +599,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewRound {
 
 		#region --- Notifications ---
 
-		private void HandleRenderDeviceChange(RendererDeviceType rendererDevice, RenderDeviceInfo info, LanneRen chart, DateTime timeStamp) {
+		private void HandleRenderDeviceChange(RendererDeviceType rendererDevice, RenderDeviceInfo info, LightningChart chart, DateTime timeStamp) {
 			HandleViewChanged();
 		}
 		#endregion
@@ -1006,7 +1006,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewRound {
 		/// <param name="eventType">The type of mouse event. Possible values are MouseDown, MouseMove, and MouseUp</param>
 		/// <returns>True if event should not be processed futher by other event handlers.</returns>
 		/// <remarks>The chart does not call this directly from the input device. Derived charts must implement this to call methods that need input event.</remarks>
-		protected override bool DeviceButtonDown(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LanneRen chart) {
+		protected override bool DeviceButtonDown(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart) {
 			if(m_chart == null) {
 				return false;
 			}
@@ -1173,7 +1173,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewRound {
 
 					// The modifier key held back here keeps the previous pan start center instead
 					// of capturing the current one.
-					if(m_chart.GetModifierKeys() != LanneRen.m_KeyDebugZoom) {
+					if(m_chart.GetModifierKeys() != LightningChart.m_KeyDebugZoom) {
 						m_PanStartZP = m_pfDrawCenter;
 					}
 
@@ -1200,7 +1200,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewRound {
 		/// <param name="eventType">The type of mouse event. Possible values are wheel up, wheel down and click</param>
 		/// <returns>True if event should not be processed futher by other event handlers.</returns>
 		/// <remarks>The chart does not call this directly from the input device. Derived charts must implement this to call methods that need input event.</remarks>
-		protected override bool DeviceButtonUp(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LanneRen chart) {
+		protected override bool DeviceButtonUp(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart) {
 			if(m_owner == null) {
 				return false;
 			}
@@ -1325,7 +1325,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewRound {
 		/// </summary>
 		/// <param name="eventArguments">The user interactive device event arguments</param>
 		/// <param name="chart">Reference to the chart that raised the event</param>.
-		public override bool WheelScrolled(UserInteractiveDeviceEventArgs eventArguments, LanneRen chart) {
+		public override bool WheelScrolled(UserInteractiveDeviceEventArgs eventArguments, LightningChart chart) {
 			ZoomPanOptionsRound zpo = GetZoomPanOptions();
 			if(m_chart == null || zpo == null) {
 				return false;
@@ -1401,7 +1401,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewRound {
 		/// <param name="eventType">The type of the event that occured</param>
 		/// <param name="chart">Reference to the chart that raised the event</param>
 		/// <returns></returns>
-		protected override bool DeviceButtonClicked(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LanneRen chart) {
+		protected override bool DeviceButtonClicked(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart) {
 			UserDeviceCheckStarting();
 			if(m_chart == null) {
 				return false;
@@ -1569,7 +1569,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewRound {
 		/// <remarks>
 		/// The chart does not call this directly from the input device. Derived charts must implement this to call methods that need input event.
 		/// </remarks>
-		protected override bool UserInteractiveDeviceMoved(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LanneRen chart) {
+		protected override bool UserInteractiveDeviceMoved(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart) {
 			UserDeviceCheckStarting();
 			if(m_owner == null) {
 				return false;

@@ -172,7 +172,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewSmith
         {
         }
 
-        public ViewSmith(LanneRen owner) : base(owner)
+        public ViewSmith(LightningChart owner) : base(owner)
         {
         }
 
@@ -241,7 +241,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewSmith
         /// </summary>
         internal override bool SetSubNodeOwners(IChartNodeInt ownerNode)
         {
-            LanneRen oldOwner = m_chart;
+            LightningChart oldOwner = m_chart;
             bool req = base.SetSubNodeOwners(ownerNode);
             bool isNewOwner = oldOwner != m_chart;
             if (m_Axis != null)
@@ -751,9 +751,9 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewSmith
             base.HandleMarginsChanged();
         }
 
-        internal LegendBoxRenderingSpecsBase CalculateLegendBoxRenderingSpecs(float dpiCoeff, LanneRen.delegateMeasureString measureString)
+        internal LegendBoxRenderingSpecsBase CalculateLegendBoxRenderingSpecs(float dpiCoeff, LightningChart.delegateMeasureString measureString)
         {
-            LanneRen chart = m_owner as LanneRen;
+            LightningChart chart = m_owner as LightningChart;
             if (chart == null)
             {
                 return null;

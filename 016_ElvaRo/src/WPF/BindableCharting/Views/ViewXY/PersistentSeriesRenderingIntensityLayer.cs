@@ -324,7 +324,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
             // The caller's render target is saved and restored around the clear.
             if (m_ownerView != null && m_ownerView.m_chart.IsValidRef() && m_ownerView.m_chart.m_rd != null)
             {
-                LanneRen chart = m_ownerView.m_chart;
+                LightningChart chart = m_ownerView.m_chart;
                 IRenderingEngine engine = chart.m_rd;
                 if (engine.IsValidDevice())
                 {

@@ -103,7 +103,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
             m_fAlphaFactor = (float)factor;
 
             // With no available device the factor is kept, but no texture work or redraw happens.
-            if (m_chart != null && m_chart.m_deviceState != LanneRen.DeviceState.DeviceAvailable)
+            if (m_chart != null && m_chart.m_deviceState != LightningChart.DeviceState.DeviceAvailable)
             {
                 return;
             }

@@ -171,7 +171,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
         internal PersistentRenderingResult RenderSeriesList(List<PointLineSeriesBase> seriesList)
         {
             // When the device is unavailable, nothing is drawn and Ok is still returned.
-            if (m_chart != null && m_chart.m_deviceState != LanneRen.DeviceState.DeviceAvailable)
+            if (m_chart != null && m_chart.m_deviceState != LightningChart.DeviceState.DeviceAvailable)
             {
                 return PersistentRenderingResult.Ok;
             }

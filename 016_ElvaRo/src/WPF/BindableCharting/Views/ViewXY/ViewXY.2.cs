@@ -305,7 +305,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
                 coord.Y <= m_chart.m_iClientSizeH - m_iMarginBottom;
         }
 
-        protected override bool DeviceButtonClicked(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LanneRen chart)
+        protected override bool DeviceButtonClicked(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart)
         {
             if (m_chart == null) { return false; }
             base.DeviceButtonClicked(eventArguments, eventType, chart);

@@ -13,7 +13,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY {
 		/// <param name="eventType">Event type.</param>
 		/// <param name="chart">Chart.</param>
 		/// <returns>True if this object handled the button down event, False otherwise.</returns>
-		protected override bool DeviceButtonDown(ElvaRo.RenderingDefinitions.UserInteractiveDeviceEventArgs eventArguments, ElvaRo.RenderingDefinitions.UserInteractiveDeviceEventType eventType, LanneRen chart) {
+		protected override bool DeviceButtonDown(ElvaRo.RenderingDefinitions.UserInteractiveDeviceEventArgs eventArguments, ElvaRo.RenderingDefinitions.UserInteractiveDeviceEventType eventType, LightningChart chart) {
 			#region Validate
 			// Without a chart there is nothing to hit-test, so the press is reported as unhandled.
 			if (m_chart == null) {

@@ -214,7 +214,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
 
         #region Implementation of abstract View2D methods
 
-        public override bool WheelScrolled(UserInteractiveDeviceEventArgs eventArguments, LanneRen chart)
+        public override bool WheelScrolled(UserInteractiveDeviceEventArgs eventArguments, LightningChart chart)
         {
             if (m_chart == null || m_zoomPanOptions == null)
                 return false;

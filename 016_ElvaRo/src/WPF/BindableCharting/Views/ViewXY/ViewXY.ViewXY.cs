@@ -661,7 +661,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
 				}
 			}
 
-			float edgeInc = LanneRen.m_fTriangleEdgeInc;
+			float edgeInc = LightningChart.m_fTriangleEdgeInc;
 			if (xAxis.m_bReversed == true)
 			{
 				renderXPosition = renderYPosition;
@@ -711,7 +711,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
 							// is row 0 normally and the last row when Y is reversed.
 							if ((yAxisReversed == false && row == 0) || (yAxisReversed == true && row == rowCount - 1))
 							{
-								result->Y += LanneRen.m_fTriangleEdgeInc;
+								result->Y += LightningChart.m_fTriangleEdgeInc;
 							}
 							if (useSourcePointColors == true)
 							{
@@ -848,7 +848,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
 						mRenderingPoints[col][row].Y = renderYAtYMin + (float)((value - yAxisMin) * (widthValueFactor));
 						if ((yAxisReversed == false && row == 0) || (yAxisReversed == true && row == rowCount - 1))
 						{
-							mRenderingPoints[col][row].Y += LanneRen.m_fTriangleEdgeInc;
+							mRenderingPoints[col][row].Y += LightningChart.m_fTriangleEdgeInc;
 						}
 					} // row
 				} // col
@@ -892,7 +892,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
 						mRenderingPoints[col][row].Y = renderYAtYMin + (float)((yAxis.LogClamp(value) - tmpMinLogValue) * renderingHeight / yLogDiff);
 						if ((yAxisReversed == false && row == 0) || (yAxisReversed == true && row == rowCount - 1))
 						{
-							mRenderingPoints[col][row].Y += LanneRen.m_fTriangleEdgeInc;
+							mRenderingPoints[col][row].Y += LightningChart.m_fTriangleEdgeInc;
 						}
 					} // row
 				} // col

@@ -277,7 +277,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
         /// <summary>
         /// Creates graph view instance.
         /// </summary>
-        public ViewXY(LanneRen owner)
+        public ViewXY(LightningChart owner)
             : base(owner)
         {
             Construct();

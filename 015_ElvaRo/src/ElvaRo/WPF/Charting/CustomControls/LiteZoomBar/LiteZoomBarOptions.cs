@@ -3,15 +3,9 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Media.Effects;
-using ElvaRo.WPF.Charting.AxisAdvanced;
-using ElvaRo.WPF.Charting.Charts;
 using ElvaRo.WPF.Charting.CustomControls;
-using ElvaRo.WPF.Charting.Legend;
 using ElvaRo.WPF.Charting.Views;
 using ElvaRo.WPF.Charting.Views.ViewXY;
-using ElvaRo.WPF.Charting.Visuals;
-using ElvaRo.WPF.Charting.Events;
-using ElvaRo.WPF.Charting.Charting3D;
 
 namespace ElvaRo.WPF.Charting.CustomControls.LiteZoomBar
 {

@@ -1,8 +1,6 @@
 using ElvaRo;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.Charting.Axes;
-using ElvaRo.WPF.Charting.Customization;
-using ElvaRo.WPF.Charting.Encodables;
 using ElvaRo.WPF.Charting.Extensions;
 using ElvaRo.WPF.Charting.Views.View2D;
 using ElvaRo.WPF.Charting.Views.View3D;

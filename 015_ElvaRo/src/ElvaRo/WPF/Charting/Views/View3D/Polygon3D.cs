@@ -7,7 +7,6 @@ using ElvaRo.RenderingEngine.RenderingEngineBase;
 using ElvaRo.WPF.Charting.Axes;
 using ElvaRo.WPF.Charting.DataCursor;
 using SharpDX;
-using ElvaRo.WPF.Charting.Events;
 
 namespace ElvaRo.WPF.Charting.Views.View3D
 {

@@ -1,20 +1,14 @@
 using System;
 using SharpDX;
 using SharpDX.Mathematics.Interop;
-using ElvaRo.PublicEnums;
 using System.Runtime.CompilerServices;
 using System.Windows.Media.Imaging;
-using ElvaRo.WPF.Charting.Visual;
 using ElvaRo.WPF.Charting.Axes;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.Licensing;
 using System.ComponentModel;
-using ElvaRo.Managed;
 using System.Collections.Generic;
 using System.Runtime.Serialization;
-using ElvaRo.PublicEnums.Axes;
-using ElvaRo.CrossPlatform;
-using ElvaRo.Functions.Reflection;
 
 namespace ElvaRo.WPF.Charting.Views.View3D
 {

@@ -1,14 +1,11 @@
 using System;
 using SharpDX;
 using SharpDX.Mathematics.Interop;
-using ElvaRo.PublicEnums;
-using ElvaRo.WPF.Charting.Visual;
 using ElvaRo.RenderingDefinitions;
 using System.Windows.Media.Imaging;
 using ElvaRo.Licensing;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
-using ElvaRo.PublicEnums.Axes;
 
 namespace ElvaRo.WPF.Charting.Views.View3D
 {

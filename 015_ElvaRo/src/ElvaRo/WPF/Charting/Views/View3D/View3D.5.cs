@@ -1,15 +1,11 @@
 using System;
 using System.Collections.Generic;
-using ElvaRo.WPF.Charting.Util3D;
 using SharpDX;
 using ElvaRo.WPF.Charting.Views.View3D;
-using ElvaRo.WPF.Charting.Marks3D;
 using ElvaRo.WPF.Charting.Series3D;
 using System.Windows;
 using System.Runtime.Serialization;
-using ElvaRo.WPF.Charting.Configuration;
 using ElvaRo.WPF.Charting.Views.View2D;
-using ElvaRo.WPF.Charting.Marks;
 using ElvaRo.WPF.Charting.Annotations;
 using ElvaRo.WPF.Charting.Axes;
 

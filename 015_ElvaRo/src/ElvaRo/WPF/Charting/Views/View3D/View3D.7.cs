@@ -4,30 +4,17 @@ using System.Drawing;
 using System.Windows;
 using System.Windows.Threading;
 using ElvaRo.WPF.Charting.Annotations;
-using ElvaRo.WPF.Charting.Annotations.Axis3D;
 using ElvaRo.WPF.Charting.Axes;
-using ElvaRo.WPF.Charting.Data;
-using ElvaRo.WPF.Charting.Events3D;
-using ElvaRo.WPF.Charting.Groups;
-using ElvaRo.WPF.Charting.Labels;
-using ElvaRo.WPF.Charting.Legends;
 using ElvaRo.WPF.Charting.Series3D;
-using ElvaRo.DirectXWrapper;
-using ElvaRo.WPF.Charting.Annotations3D;
-using ElvaRo.WpfInterop;
 using ElvaRo.RenderingDefinitions;
 using SharpDX.Direct3D;
 using DXMatrix = SharpDX.Matrix;
 using System.Windows.Media.Media3D;
 using System.Windows.Media;
-using ElvaRo.WPF.Charting.Views.View3D.CoordinateConversion;
-using ElvaRo.WPF.Charting.Util;
-using ElvaRo.ServerLicensing;
 using ElvaRo.WPF.Charting.Views.ViewXY;
 using Vector = SharpDX.Vector3;
 using Vector4 = SharpDX.Vector4;
 using Rectangle = SharpDX.Rectangle;
-using ElvaRo.WPF.Charting.Interaction;
 
 namespace ElvaRo.WPF.Charting.Views.View3D
 {

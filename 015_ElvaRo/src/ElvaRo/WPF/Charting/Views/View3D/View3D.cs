@@ -6,8 +6,6 @@ using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.Charting.Annotations;
 using ElvaRo.WPF.Charting.Axes;
 using ElvaRo.WPF.Charting.DataCursor;
-using ElvaRo.WPF.Charting.Events;
-using ElvaRo.WPF.Charting.Legending;
 using ElvaRo.WPF.Charting.Series3D;
 
 using SharpDX;

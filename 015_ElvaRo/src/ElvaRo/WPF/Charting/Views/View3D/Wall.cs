@@ -4,13 +4,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
     using System.ComponentModel;
     using SharpDX;
     using Axes;
-    using KeyPoints;
-    using GraphPoints;
     using Views;
-    using Styles;
-    using Palettes;
-    using Fonts;
-    using ElvaRo.WPF.Charting.Utils;
 
     // WallXY
     [Serializable]

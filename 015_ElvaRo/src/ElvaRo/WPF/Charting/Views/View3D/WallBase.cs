@@ -8,14 +8,8 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
 	using ElvaRo.WPF.Charting;
 	using ElvaRo.WPF.Charting.Axes;
-	using ElvaRo.WPF.Charting.Customization;
-	using ElvaRo.WPF.Charting.Events;
-	using ElvaRo.WPF.Charting.Legend;
-	using ElvaRo.WPF.Charting.RenderingAssets;
 	using ElvaRo.WPF.Charting.Tools;
 	using ElvaRo.WPF.Charting.Annotations;
-	using ElvaRo.WPF.Charting.View;
-	using ElvaRo.WPF.Charting.View.View3D;
 
 	using ElvaRo.RenderingDefinitions;
 

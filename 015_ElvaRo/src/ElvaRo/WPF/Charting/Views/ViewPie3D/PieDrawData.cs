@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Windows.Controls;
 using ElvaRo.RenderingEngine;
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.WPF.Charting.Series;
 
 
 namespace ElvaRo.WPF.Charting.Views.ViewPie3D

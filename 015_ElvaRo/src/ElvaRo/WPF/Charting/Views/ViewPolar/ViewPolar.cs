@@ -12,7 +12,6 @@ using ElvaRo.WPF.Charting.Annotations;
 using ElvaRo.WPF.Charting.Titles;
 using ElvaRo.WPF.Charting.SeriesPolar;
 using ElvaRo.WPF.Charting.EventMarkers;
-using ElvaRo.WPF.Charting.Instruments;
 using ElvaRo.WPF.Charting.DataCursor;
 
 namespace ElvaRo.WPF.Charting.Views.ViewPolar

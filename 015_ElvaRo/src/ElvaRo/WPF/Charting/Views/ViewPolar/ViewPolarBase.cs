@@ -5,7 +5,6 @@ using ElvaRo;
 using ElvaRo.WPF.Charting.Annotations;
 using ElvaRo.WPF.Charting.Axes;
 using ElvaRo.WPF.Charting.EventMarkers;
-using ElvaRo.WPF.Charting.IntensityGridSeries;
 using ElvaRo.WPF.Charting.SeriesPolar;
 using ElvaRo.WPF.Charting.Views;
 using ElvaRo.WPF.Charting.Views.ViewRound;
@@ -13,7 +12,6 @@ using ElvaRo.WPF.Charting.Views.View2D;
 using System.ComponentModel;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.DirectX;
-using ElvaRo.Validation;
 using System.Windows;
 using ElvaRo.WPF.Charting.SeriesRound;
 

@@ -1,8 +1,6 @@
 // GridLineType: joined from 016_ElvaRo/src/WPF/BindableCharting/Views/ViewSmith/GridLineType.cs (the 016_ElvaRo flavour's copy); 015 and 023 hold none.
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.Charting.Views;
-using ElvaRo.WPF.Charting.Graphics;
-using ElvaRo.WPF.Charting.MainSupport;
 using ElvaRo.WPF.Charting.Views.View2D;
 
 namespace ElvaRo.WPF.Charting.Views.ViewSmith

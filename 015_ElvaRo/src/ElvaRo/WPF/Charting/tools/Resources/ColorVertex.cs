@@ -3,7 +3,6 @@ using System.Windows.Media;
 using System.Windows;
 
 using ElvaRo.WPF.Charting.tools.Resources;
-using ElvaRo.WPF.Charting.tools.D3DImageAdapter;
 
 using System.Windows.Media.Effects;
 

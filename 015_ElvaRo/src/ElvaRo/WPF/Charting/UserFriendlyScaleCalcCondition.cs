@@ -1,0 +1,26 @@
+// UserFriendlyScaleCalcCondition: joined from 008_ElvaRo/src/ElvaRo/WinForms/Charting/UserFriendlyScaleCalcCondition.cs (the 008_ElvaRo flavour's copy); 015 and 023 hold none.
+// UserFriendlyScaleCalcCondition: joined from 018_ElvaRoWPFChartingMVVM/src/Enums.2.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
+using System;
+
+namespace ElvaRo.WPF.Charting
+{
+    /// <summary>
+    /// Friendly scale calculation conditions.
+    /// </summary>
+    [Description("Friendly scale calculation conditions.")]
+    public enum UserFriendlyScaleCalcCondition : int
+    {
+        /// <summary>
+        /// NearestBigger is 0 and is the default condition.
+        /// </summary>
+        [Description("Find nearest bigger.")]
+        NearestBigger = 0,
+        [Description("Find nearest.")]
+        Nearest = 1,
+        [Description("Find nearest smaller.")]
+        NearestSmaller = 2
+    }
+}

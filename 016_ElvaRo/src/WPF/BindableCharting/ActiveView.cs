@@ -1,0 +1,38 @@
+// Joined from 018_ElvaRoWPFChartingMVVM/src/ActiveView.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+using System.ComponentModel;
+
+namespace ElvaRo.WPF.BindableCharting
+{
+	/// <summary>
+	/// Active view.
+	/// </summary>
+	[DescriptionAttribute("Active view.")]
+	public enum ActiveView
+	{
+		/// <summary>
+		/// XY chart view.
+		/// </summary>
+		[DescriptionAttribute("XY chart view.")]
+		ViewXY,
+		/// <summary>
+		/// 3D chart view.
+		/// </summary>
+		[DescriptionAttribute("3D chart view.")]
+		View3D,
+		/// <summary>
+		/// Polar chart view.
+		/// </summary>
+		[DescriptionAttribute("Polar chart view.")]
+		ViewPolar,
+		/// <summary>
+		/// Smith chart view.
+		/// </summary>
+		[DescriptionAttribute("Smith chart view.")]
+		ViewSmith,
+		/// <summary>
+		/// 3D pie chart view.
+		/// </summary>
+		[DescriptionAttribute("3D pie chart view.")]
+		ViewPie3D
+	}
+}

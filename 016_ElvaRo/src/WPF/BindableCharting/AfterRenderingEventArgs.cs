@@ -1,0 +1,14 @@
+// Joined from 018_ElvaRoWPFChartingMVVM/src/AfterRenderingEventArgs.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+namespace ElvaRo.WPF.BindableCharting
+{
+    /// <summary>
+    /// Arguments for event raised after the <see cref="LightningChart"/> has been rendered.
+    /// </summary>
+    public class AfterRenderingEventArgs : ChartEventArgs
+    {
+        /// <summary>
+        /// Public field with no initializer; null until the raiser assigns it.
+        /// </summary>
+        public LightningChart Chart;
+    }
+}

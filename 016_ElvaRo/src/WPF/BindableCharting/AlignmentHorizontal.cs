@@ -1,0 +1,28 @@
+// Joined from 018_ElvaRoWPFChartingMVVM/src/AlignmentHorizontal.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+using System.ComponentModel;
+
+namespace ElvaRo.WPF.BindableCharting
+{
+	/// <summary>
+	/// Horizontal alignment.
+	/// </summary>
+	[DescriptionAttribute("Horizontal alignment.")]
+	public enum AlignmentHorizontal
+	{
+		/// <summary>
+		/// Align left.
+		/// </summary>
+		[DescriptionAttribute("Align left.")]
+		Left = 1,
+		/// <summary>
+		/// Align center.
+		/// </summary>
+		[DescriptionAttribute("Align center.")]
+		Center = 2,
+		/// <summary>
+		/// Align right.
+		/// </summary>
+		[DescriptionAttribute("Align right.")]
+		Right = 3
+	}
+}

@@ -1,0 +1,23 @@
+// Joined from 018_ElvaRoWPFChartingMVVM/src/AlignmentPie3DTitle.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+using System.ComponentModel;
+
+namespace ElvaRo.WPF.BindableCharting
+{
+	/// <summary>
+	/// 3D Pie title alignment.
+	/// </summary>
+	[DescriptionAttribute("3D Pie title alignment.")]
+	public enum AlignmentPie3DTitle
+	{
+		/// <summary>
+		/// Align to center of the Pie.
+		/// </summary>
+		[DescriptionAttribute("Center.")]
+		Center = 0,
+		/// <summary>
+		/// Align to outside the pie.
+		/// </summary>
+		[DescriptionAttribute("Outside.")]
+		Outside
+	}
+}

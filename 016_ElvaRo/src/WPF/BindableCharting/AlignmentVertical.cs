@@ -1,0 +1,29 @@
+// Joined from 018_ElvaRoWPFChartingMVVM/src/AlignmentVertical.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+using System.ComponentModel;
+
+namespace ElvaRo.WPF.BindableCharting
+{
+	/// <summary>
+	/// Vertical alignment.
+	/// </summary>
+	[DescriptionAttribute("Vertical alignment.")]
+	public enum AlignmentVertical
+	{
+		/// <summary>
+		/// Align top.
+		/// </summary>
+		[DescriptionAttribute("Align top.")]
+		Top = 3,
+		/// <summary>
+		/// Align center.
+		/// </summary>
+		[DescriptionAttribute("Align center.")]
+		Center = 2,
+		/// <summary>
+		/// Align bottom.
+		/// </summary>
+
+		[DescriptionAttribute("Align bottom.")]
+		Bottom = 1,
+	}
+}

@@ -1,0 +1,23 @@
+// Joined from 018_ElvaRoWPFChartingMVVM/src/Annotation3DSizing.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+using System.ComponentModel;
+
+namespace ElvaRo.WPF.BindableCharting
+{
+	/// <summary>
+	/// Annotation3D sizing type.
+	/// </summary>
+	[DescriptionAttribute("Annotation3D sizing type.")]
+	public enum Annotation3DSizing
+	{
+		/// <summary>
+		/// Automatic size by text content.
+		/// </summary>
+		[DescriptionAttribute("Automatic size by text content.")]
+		Automatic,
+		/// <summary>
+		/// Manual size in screen coordinates.
+		/// </summary>
+		[DescriptionAttribute("Manual size in screen coordinates.")]
+		ScreenCoordinates
+	}
+}

@@ -1,0 +1,22 @@
+// Joined from 018_ElvaRoWPFChartingMVVM/src/AnnotationTargetCoordinates.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+using System.ComponentModel;
+
+namespace ElvaRo.WPF.BindableCharting
+{
+	/// <summary>
+	/// Annotation target coordinate system.
+	/// </summary>
+	public enum AnnotationTargetCoordinates
+	{
+		/// <summary>
+		/// Use screen coordinates.
+		/// </summary>
+		[DescriptionAttribute("Use screen coordinates.")]
+		ScreenCoordinates,
+		/// <summary>
+		/// Use axis values.
+		/// </summary>
+		[DescriptionAttribute("Use axis values.")]
+		AxisValues
+	}
+}

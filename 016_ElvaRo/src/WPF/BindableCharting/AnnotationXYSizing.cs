@@ -1,0 +1,29 @@
+// Joined from 018_ElvaRoWPFChartingMVVM/src/AnnotationXYSizing.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+using System.ComponentModel;
+using System.Linq;
+
+namespace ElvaRo.WPF.BindableCharting
+{
+	/// <summary>
+	/// AnnotationXY sizing type.
+	/// </summary>
+	[DescriptionAttribute("AnnotationXY sizing type.")]
+	public enum AnnotationXYSizing
+	{
+		/// <summary>
+		/// Automatic size by text content.
+		/// </summary>
+		[DescriptionAttribute("Automatic size by text content.")]
+		Automatic,
+		/// <summary>
+		/// Manual size in screen coordinates.
+		/// </summary>
+		[DescriptionAttribute("Manual size in screen coordinates.")]
+		ScreenCoordinates,
+		/// <summary>
+		/// Manual size from axis boundaries values.
+		/// </summary>
+		[DescriptionAttribute("Manual size from axis boundaries values.")]
+		AxisValuesBoundaries
+	}
+}

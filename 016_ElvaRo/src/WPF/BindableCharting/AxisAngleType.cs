@@ -1,0 +1,22 @@
+// Joined from 018_ElvaRoWPFChartingMVVM/src/AxisAngleType.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+using System.ComponentModel;
+
+namespace ElvaRo.WPF.BindableCharting
+{
+	/// <summary>
+	/// Angle type for AngleTextboxes.
+	/// </summary>
+	public enum AxisAngleType
+	{
+		/// <summary>
+		/// Calculate's axis angle with respect to calculated angle origin.
+		/// </summary>
+		[DescriptionAttribute("Calculate's axis angle with respect to calculated angle origin.")]
+		Relative,
+		/// <summary>
+		/// Calculate's axis angle with respect to mathematical angle origin.
+		/// </summary>
+		[DescriptionAttribute("Calculate's axis angle with respect to mathematical angle origin.")]
+		Absolute
+	}
+}

@@ -1,0 +1,33 @@
+// Joined from 018_ElvaRoWPFChartingMVVM/src/AxisWheelAction.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+using System.ComponentModel;
+
+namespace ElvaRo.WPF.BindableCharting
+{
+	/// <summary>
+	/// Wheel action on axis.
+	/// </summary>
+	[DescriptionAttribute("Wheel action on axis.")]
+	public enum AxisWheelAction
+	{
+		/// <summary>
+		/// Mouse wheel action has no effect on the axis.
+		/// </summary>
+		None,
+		/// <summary>
+		/// Zoom only the axis.
+		/// </summary>
+		Zoom,
+		/// <summary>
+		/// Pan only the axis.
+		/// </summary>
+		Pan,
+		/// <summary>
+		/// Zoom all axis in same direction (X or Y).
+		/// </summary>
+		ZoomAll,
+		/// <summary>
+		/// Pan all axis in same direction (X or Y).
+		/// </summary>
+		PanAll,
+	}
+}

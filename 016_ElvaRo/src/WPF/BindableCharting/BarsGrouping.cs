@@ -1,0 +1,28 @@
+// Joined from 018_ElvaRoWPFChartingMVVM/src/BarsGrouping.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+using System.ComponentModel;
+
+namespace ElvaRo.WPF.BindableCharting
+{
+	/// <summary>
+	/// Bars grouping.
+	/// </summary>
+	[DescriptionAttribute("Bars grouping.")]
+	public enum BarsGrouping
+	{
+		/// <summary>
+		/// Bars are drawn grouped by their indices.
+		/// </summary>
+		[DescriptionAttribute("Bars are drawn grouped by their indices.")]
+		ByIndex,
+		/// <summary>
+		/// Bars are drawn grouped by their indices. Fit bar widths.
+		/// </summary>
+		[DescriptionAttribute("Bars are drawn grouped by their indices. Fit bar widths.")]
+		ByIndexFitWidth,
+		/// <summary>
+		/// Bars are drawn grouped by their X values.
+		/// </summary>
+		[DescriptionAttribute("Bars are drawn grouped by their X values.")]
+		ByLocation
+	}
+}

@@ -1,0 +1,18 @@
+// Joined from 018_ElvaRoWPFChartingMVVM/src/BeforeRenderingEventArgs.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+namespace ElvaRo.WPF.BindableCharting
+{
+	/// <summary>
+	/// Arguments for event raised before <see cref="LightningChart"/> has been rendered.
+	/// </summary>
+	public class BeforeRenderingEventArgs : ChartEventArgs
+	{
+		/// <summary>
+		/// Public field with no initializer; null until the raiser assigns it.
+		/// </summary>
+		public LightningChart Chart;
+
+		public int Height;
+
+		public int Width;
+	}
+}

@@ -1,0 +1,38 @@
+// Joined from 018_ElvaRoWPFChartingMVVM/src/ChartEventMarkerVerticalPosition.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+using System.ComponentModel;
+
+namespace ElvaRo.WPF.BindableCharting
+{
+	/// <summary>
+	/// Chart event marker vertical position.
+	/// </summary>
+	[DescriptionAttribute("Chart event marker vertical position.")]
+	public enum ChartEventMarkerVerticalPosition
+	{
+		/// <summary>
+		/// Top.
+		/// </summary>
+		[DescriptionAttribute("Top.")]
+		Top,
+		/// <summary>
+		/// Graph top.
+		/// </summary>
+		[DescriptionAttribute("Graph top.")]
+		GraphTop,
+		/// <summary>
+		/// Graph center.
+		/// </summary>
+		[DescriptionAttribute("Graph center.")]
+		GraphCenter,
+		/// <summary>
+		/// Graph bottom.
+		/// </summary>
+		[DescriptionAttribute("Graph bottom.")]
+		GraphBottom,
+		/// <summary>
+		/// Bottom.
+		/// </summary>
+		[DescriptionAttribute("Bottom.")]
+		Bottom
+	}
+}

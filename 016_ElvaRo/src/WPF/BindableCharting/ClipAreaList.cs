@@ -1,0 +1,13 @@
+// Joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/ClipAreaList.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+using System.Collections.Generic;
+
+namespace ElvaRo.WPF.BindableCharting
+{
+    /// <summary>
+    /// Each ClipArea element must be serializable, or saving this list fails.
+    /// </summary>
+    [System.Serializable]
+    public class ClipAreaList : List<ClipArea>
+    {
+    }
+}

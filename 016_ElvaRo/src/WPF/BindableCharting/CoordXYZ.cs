@@ -1,0 +1,47 @@
+// Joined from 008_ElvaRo/src/ElvaRo/WinForms/Charting/CoordXYZ.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+// CoordXYZ: joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/VisualObjects.cs (the 017_ElvaRo flavour's copy); 008 and 011 hold none.
+using ElvaRo.RenderingDefinitions;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.Windows.Media;
+using System.Windows;
+using System;
+
+namespace ElvaRo.WPF.BindableCharting
+{
+	/// <summary>
+	/// 3D coordinate in float format.
+	/// </summary>
+	[Serializable]
+	public struct CoordXYZ
+	{
+		/// <summary>
+		/// X value.
+		/// </summary>
+		[Description("X value.")]
+		public float X;
+		/// <summary>
+		/// Y value.
+		/// </summary>
+		[Description("Y value.")]
+		public float Y;
+		/// <summary>
+		/// Z value.
+		/// </summary>
+		[Description("Z value.")]
+		public float Z;
+
+		/// <summary>
+		/// Constructor.
+		/// </summary>
+		/// <param name="x"></param>
+		/// <param name="y"></param>
+		/// <param name="z"></param>
+		public CoordXYZ(float x, float y, float z)
+		{
+			X = x;
+			Y = y;
+			Z = z;
+		}
+	}
+}

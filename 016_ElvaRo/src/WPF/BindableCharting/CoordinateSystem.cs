@@ -1,0 +1,28 @@
+// Joined from 018_ElvaRoWPFChartingMVVM/src/CoordinateSystem.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+using System.ComponentModel;
+
+namespace ElvaRo.WPF.BindableCharting
+{
+	/// <summary>
+	/// Coordinate system selector.
+	/// </summary>
+	[DescriptionAttribute("Coordinate system selector.")]
+	public enum CoordinateSystem
+	{
+		/// <summary>
+		/// Use screen coordinates.
+		/// </summary>
+		[DescriptionAttribute("Use screen coordinates.")]
+		ScreenCoordinates = 0,
+		/// <summary>
+		/// Use relative screen coordinates to target.
+		/// </summary>
+		[DescriptionAttribute("Use relative screen coordinates to target.")]
+		RelativeCoordinatesToTarget,
+		/// <summary>
+		/// Use axis values.
+		/// </summary>
+		[DescriptionAttribute("Use axis values.")]
+		AxisValues
+	}
+}

@@ -1,0 +1,31 @@
+// Joined from 018_ElvaRoWPFChartingMVVM/src/CustomTickStyle.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+using System.Windows.Resources;
+using System.Windows;
+using System.ComponentModel;
+
+namespace ElvaRo.WPF.BindableCharting
+{
+    /// <summary>
+    /// Tick style.
+    /// </summary>
+    public enum CustomTickStyle
+    {
+        /// <summary>
+        /// Tick and grid line.
+        /// </summary>
+        [Description("Tick and grid line.")]
+        TickAndGrid,
+
+        /// <summary>
+        /// Tick only.
+        /// </summary>
+        [Description("Tick only.")]
+        Tick,
+
+        /// <summary>
+        /// Grid line only.
+        /// </summary>
+        [Description("Grid line only.")]
+        Grid,
+    }
+}

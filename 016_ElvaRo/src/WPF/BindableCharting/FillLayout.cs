@@ -1,0 +1,24 @@
+// Joined from 018_ElvaRoWPFChartingMVVM/src/FillLayout.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+using System.ComponentModel;
+
+namespace ElvaRo.WPF.BindableCharting
+{
+    /// <summary>
+    /// Fill layout.
+    /// </summary>
+    [Description("Fill layout.")]
+    public enum FillLayout
+    {
+        /// <summary>
+        /// Stretch layout. Image is stretched to rectangle draw area.
+        /// </summary>
+        [Description("Stretch layout. Image is stretched to rectangle draw area.")]
+        Stretch,
+
+        /// <summary>
+        /// Tile. Use also tile count properties.
+        /// </summary>
+        [Description("Tile. Use also tile count properties.")]
+        Tile
+    }
+}

@@ -1,0 +1,30 @@
+// Joined from 018_ElvaRoWPFChartingMVVM/src/GridAxis.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+using System.ComponentModel;
+
+namespace ElvaRo.WPF.BindableCharting
+{
+    /// <summary>
+    /// Grid source axis for wall.
+    /// </summary>
+    [Description("Grid source axis for wall.")]
+    public enum GridAxis
+    {
+        /// <summary>
+        /// No grid.
+        /// </summary>
+        [Description("No grid.")]
+        None,
+
+        /// <summary>
+        /// Primary axis.
+        /// </summary>
+        [Description("Primary axis.")]
+        Primary,
+
+        /// <summary>
+        /// Secondary axis.
+        /// </summary>
+        [Description("Secondary axis.")]
+        Secondary
+    }
+}

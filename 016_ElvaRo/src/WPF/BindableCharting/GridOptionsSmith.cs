@@ -1,0 +1,297 @@
+// Joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/GridOptionsSmith.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Windows;
+using ElvaRo.WPF.BindableCharting.Axes;
+
+namespace ElvaRo.WPF.BindableCharting
+{
+    /// <summary>
+    /// Grid options of Smith view.
+    /// </summary>
+    [Serializable]
+    [System.ComponentModel.Description("Grid options of Smith view.")]
+    public class GridOptionsSmith : GridOptionsRound
+    {
+        #region data
+        /// <summary>
+        /// Null means no custom lines; GetGridLines then adds no indicators.
+        /// </summary>
+        protected GridOptionsSmithExtraLineCollection m_CustomGridVals = null;
+        /// <summary>
+        /// Set by every change and by collection edits. It is read and rewritten by
+        /// IsCompletelyTranslated.
+        /// </summary>
+        internal bool m_bIsGridlineSettingsDirty = true;
+        internal GridLineSource m_GridSource = GridLineSource.Both;
+        internal bool m_bLabelsVisible = true;
+        #endregion
+
+        #region Constructor
+        public GridOptionsSmith() : base()
+        {
+            // NOP
+        }
+        public GridOptionsSmith(IChartNode owner) : base(owner)
+        {
+            InitializeComponent();
+        }
+        #endregion
+      
+        #region Desturctor
+        /// <summary>
+        /// The collection is cleared only on explicit disposal, but the reference is dropped in
+        /// both cases.
+        /// </summary>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                if (m_CustomGridVals != null)
+                    m_CustomGridVals.Clear();
+            }
+            m_CustomGridVals = null;
+
+            base.Dispose(disposing);
+        }
+        #endregion
+
+        #region Translation support
+
+        #region internal override bool IsCompletelyTranslated()
+        /// <summary>
+        /// Check is style completely translated.
+        /// </summary>
+        /// <param name="xData">Communication handle.</param>
+        /// <returns>True if style is completely translated, false if not.</returns>
+        internal override bool IsCompletelyTranslated(IChartNodeInt xData)
+        {
+            // The result is true when the settings were dirty or any custom line reports true. The
+            // result is also stored back as the new dirty flag.
+            bool bRetVal = m_bIsGridlineSettingsDirty;
+            m_bIsGridlineSettingsDirty |= base.IsCompletelyTranslated(xData);
+
+            if (m_CustomGridVals != null)
+            {
+                foreach (GridOptionsSmithExtraLine d in this.m_CustomGridVals)
+                {
+                    // Null entries in the collection are skipped.
+                    if (d != null)
+                        bRetVal |= d.IsCompletelyTranslated(this);
+                }
+            }
+            m_bIsGridlineSettingsDirty = bRetVal;
+            return bRetVal;
+        }
+        #endregion
+        #region internal override void DependencyChanged(object sender, object e, uint change_type, string additionalData)
+        internal override void DependencyChanged(object sender, object e, uint change_type, string additionalData)
+        {
+            // Any change from this object or its children marks the grid lines for rebuilding
+            // before it is forwarded.
+            m_bIsGridlineSettingsDirty = true;
+            base.DependencyChanged(this, e, change_type, additionalData);
+        }
+        #endregion
+
+        /// <summary>
+        /// Builds a new Subgrid on every call and adds one indicator per custom line for the given
+        /// drawing pass. Each indicator is positioned at cOwner.NormImg of the line value.
+        /// </summary>
+        internal List<AxisIndicator> GetGridLines(AxisSmith cOwner, DrawingPass enOutput, ElvaRo.RenderingDefinitions.RectangleRD rOutput)
+        {
+
+            Subgrid subgrid = new Subgrid(cOwner, 0.0);
+
+            if (m_CustomGridVals != null)
+            {
+                subgrid.m_indicators = new AxisIndicator[m_CustomGridVals.Count];
+                foreach (GridOptionsSmithExtraLine oVal in m_CustomGridVals)
+                {
+
+                    AxisIndicator ind = new AxisIndicator(subgrid, enOutput, null, cOwner.NormImg(oVal.Value));
+                    subgrid.m_oIndicatorList[(uint)enOutput].Add(ind);
+                    ind.Repaint();
+
+                    // The indicator keeps its source line so later drawing can reach that line's
+                    // settings.
+                    ind.m_oOption = oVal;
+
+                }
+            }
+            else
+            {
+                subgrid.m_indicators = new AxisIndicator[0];
+            }
+
+     
+
+            return subgrid.m_oIndicatorList[(uint)enOutput];
+        }
+        #endregion
+
+        #region private methods
+
+        /// <summary>
+        /// Notifies only when the source actually differs.
+        /// </summary>
+        void SetGridSource(GridLineSource source)
+        {
+            if (m_GridSource != source)
+            {
+                m_GridSource = source;
+                DependencyChanged(this, this, (uint)ChangeType.Change, "");
+            }
+        }
+
+        void InitializeComponent()
+        {
+        }
+
+
+        #endregion
+        #region Public dependancy properties
+
+        #region CustomGridLines Property
+
+        private static void CustomGridLinesPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            GridOptionsSmith gos = (d as GridOptionsSmith);
+            GridOptionsSmithExtraLineCollection newVals = e.NewValue as GridOptionsSmithExtraLineCollection;
+            GridOptionsSmithExtraLineCollection oldVals = e.OldValue as GridOptionsSmithExtraLineCollection;
+
+            // Reference comparison: assigning the same collection instance again does nothing.
+            if (oldVals != newVals)
+            {
+                // The old collection is detached first, so later edits to it no longer reach this
+                // grid or mark it dirty.
+                if (oldVals != null)
+                {
+                    oldVals.m_ownerNode.Target = null;
+                    oldVals.DisableNotifications();
+                }
+
+                gos.m_CustomGridVals = newVals;
+
+                if (newVals != null)
+                {
+                    // The owner must be set before notifications are enabled. The collection's
+                    // OnCollectionChanged dereferences m_ownerNode.Target as a GridOptionsSmith.
+                    newVals.m_ownerNode.Target = gos;
+                    newVals.EnableNotifications();
+                    foreach (GridOptionsSmithExtraLine val in newVals)
+                    {
+                        // Each line is checked against this grid right after attaching.
+                        val.IsCompletelyTranslated(gos);
+                    }
+
+
+                }
+
+                gos.m_bIsGridlineSettingsDirty = true;
+                // Replacing the list is reported as Change_Translation, not as a plain Change.
+                gos.DependencyChanged((uint)ChangeType.Change_Translation, null);
+            }
+
+
+        }
+
+        /// <summary>
+        /// List of manually defined gridlines.
+        /// </summary>
+        [System.ComponentModel.Description("List of manually defined gridlines.")]
+        [Category("Chart")]
+        public GridOptionsSmithExtraLineCollection CustomGridLines
+        {
+            get { return (GridOptionsSmithExtraLineCollection)GetValue(GridOptionsSmith.CustomGridLinesProperty); }
+            set { SetValue(GridOptionsSmith.CustomGridLinesProperty, value); }
+        }
+        /// <summary>
+        /// Custom gridlines dependency glbproperty
+        /// </summary>
+        public static readonly DependencyProperty CustomGridLinesProperty = DependencyProperty.Register(
+            "CustomGridLines",
+                typeof(GridOptionsSmithExtraLineCollection),
+                typeof(GridOptionsSmith), new PropertyMetadata(null, GridOptionsSmith.CustomGridLinesPropertyChanged));
+
+
+        #endregion
+
+        #region Source Property
+
+        private static void SourcePropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            GridOptionsSmith gos = d as GridOptionsSmith;
+            GridLineSource newVal = (GridLineSource)e.NewValue;
+            GridLineSource oldVal = (GridLineSource)e.OldValue;
+
+            // The as-cast yields null for other types, and then nothing is set.
+            if (gos != null)
+                gos.SetGridSource(newVal);
+        }
+
+        /// <summary>
+        /// Source of the rendered gridlines.
+        /// </summary>
+        [System.ComponentModel.Description("Source of the rendered gridlines.")]
+        [Category("Chart")]
+        public GridLineSource Source
+        {
+            get { return (GridLineSource)GetValue(GridOptionsSmith.SourceProperty); }
+            set { SetValue(GridOptionsSmith.SourceProperty, value); }
+        }
+
+        /// <summary>
+        /// Source of grid gines dependency glbproperty
+        /// </summary>
+        public static readonly DependencyProperty SourceProperty = DependencyProperty.Register(
+            "Source",
+                typeof(GridLineSource),
+                typeof(GridOptionsSmith), new PropertyMetadata(GridLineSource.Both, SourcePropertyChanged));
+
+        #endregion
+
+        #region LabelsVisible Property
+
+        private static void LabelsVisiblePropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            GridOptionsSmith options = (GridOptionsSmith)d;
+            bool lVisible = (bool)e.NewValue;
+            if (options.m_bLabelsVisible == lVisible)
+                return;
+
+            options.m_bLabelsVisible = lVisible;
+            // Label visibility is reported as Change_Translation, unlike the plain Change used for
+            // line styling.
+            options.DependencyChanged((uint)ChangeType.Change_Translation, null);
+        }
+
+        /// <summary>
+        /// Grid labels visible.
+        /// </summary>
+        [Description("Grid labels visible.")]
+        [Category("Chart")]
+        public bool LabelsVisible
+        {
+            get { return (bool)GetValue(GridOptionsSmith.LabelsVisibleProperty); }
+            set { SetValue(GridOptionsSmith.LabelsVisibleProperty, value); }
+        }
+
+        /// <summary>
+        /// Labels visibility for grids.
+        /// </summary>
+        public static readonly DependencyProperty LabelsVisibleProperty = DependencyProperty.Register
+            (
+                "LabelsVisible",
+                typeof(bool),
+                typeof(GridOptionsSmith),
+                new PropertyMetadata(true, GridOptionsSmith.LabelsVisiblePropertyChanged)
+            );
+
+        #endregion
+        #endregion
+
+    }
+
+}

@@ -1,0 +1,19 @@
+// Joined from 018_ElvaRoWPFChartingMVVM/src/GridTypeSmith.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+namespace ElvaRo.WPF.BindableCharting
+{
+    /// <summary>
+    /// How to count smith grid lines.
+    /// </summary>
+
+    public enum GridTypeSmith
+    {
+        /// <summary>
+        /// Find best grid distance with given line count.
+        /// </summary>
+        Distance,
+        /// <summary>
+        /// Set gird line counts.
+        /// </summary>
+        DivCount
+    }
+}

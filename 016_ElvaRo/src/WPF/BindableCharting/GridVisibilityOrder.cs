@@ -1,0 +1,23 @@
+// Joined from 018_ElvaRoWPFChartingMVVM/src/GridVisibilityOrder.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+using System.ComponentModel;
+
+namespace ElvaRo.WPF.BindableCharting
+{
+    /// <summary>
+    /// Grid lines visibility order.
+    /// </summary>
+    [Description("Grid visibility order")]
+    public enum GridVisibilityOrder
+    {
+        /// <summary>
+        /// Grid lines behind series.
+        /// </summary>
+        [Description("Grid lines behind series.")]
+        BehindSeries,
+        /// <summary>
+        /// Grid lines in front of series.
+        /// </summary>
+        [Description("Grid lines in front of series.")]
+        FrontOfSeries
+    }
+}

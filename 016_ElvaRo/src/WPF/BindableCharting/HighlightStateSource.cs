@@ -1,0 +1,25 @@
+// Joined from 018_ElvaRoWPFChartingMVVM/src/HighlightStateSource.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+using System.ComponentModel;
+
+namespace ElvaRo.WPF.BindableCharting
+{
+    /// <summary>
+    /// Reason/source for highlighting event. 
+    /// </summary>
+    [Description("Reason/source for highlighting event. ")]
+    public enum HighlightStateSource
+    {
+        /// <summary>
+        /// Highlight was changed because user is/isn't hovering the series.
+        /// </summary>
+        Hover,
+        /// <summary>
+        /// Highlight was changed because user is/isn't hovering the item in LegendBox.
+        /// </summary>
+        LegendBox,
+        /// <summary>
+        /// Highlight was changed because user has manually changed this setting.
+        /// </summary>
+        UserSet
+    }
+}

@@ -1,0 +1,12 @@
+// Joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/IChartNode.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+namespace ElvaRo.WPF.BindableCharting
+{
+    /// <summary>
+    /// Public face of a node in the chart's object tree. The chart, its views and their parts
+    /// implement it; ChartNode constructors take the owner as an IChartNode and reach the tree
+    /// through its internal side, IChartNodeInt.
+    /// </summary>
+    public interface IChartNode
+    {
+    }
+}

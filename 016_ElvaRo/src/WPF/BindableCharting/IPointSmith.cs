@@ -1,0 +1,23 @@
+// Joined from 018_ElvaRoWPFChartingMVVM/src/IPointSmith.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+using System.ComponentModel;
+
+namespace ElvaRo.WPF.BindableCharting
+{
+    ///<summary>
+    /// Point with Angle and Amplitude values.
+    ///</summary>
+    public interface IPointSmith : IPointRound
+    {
+        /// <summary>
+        /// Imaginary component.
+        /// </summary>
+        [Description("Imaginary component.")]
+        double ImgValue { get; set; }
+
+        /// <summary>
+        /// RealValue component.
+        /// </summary>
+        [Description("RealValue component.")]
+        double RealValue { get; set; }
+    }
+}

@@ -1,0 +1,14 @@
+// Joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/IntensityGridSeriesPolarList.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+using ElvaRo.WPF.BindableCharting.SeriesPolar;
+using System.Collections.Generic;
+
+namespace ElvaRo.WPF.BindableCharting
+{
+	/// <summary>
+	/// The attribute must be repeated here because subclasses do not inherit it.
+	/// </summary>
+	[System.Serializable]
+	public class IntensityGridSeriesPolarList : List<IntensityGridSeriesPolar>
+	{
+	}
+}

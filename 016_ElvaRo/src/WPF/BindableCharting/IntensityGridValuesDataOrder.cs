@@ -1,0 +1,24 @@
+// Joined from 018_ElvaRoWPFChartingMVVM/src/IntensityGridValuesDataOrder.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+using System.ComponentModel;
+
+namespace ElvaRo.WPF.BindableCharting
+{
+    /// <summary>
+    /// IntensityGridSeries values data order in jagged array.
+    /// </summary>
+    [Description("IntensityGridSeries values data order in jagged array.")]
+    public enum IntensityGridValuesDataOrder
+    {
+        /// <summary>
+        /// First dimension is columns, second rows.
+        /// </summary>
+        [Description("First dimension is columns, second rows.")]
+        ColumnsRows,
+
+        /// <summary>
+        /// First dimension is rows, second columns.
+        /// </summary>
+        [Description("First dimension is rows, second columns.")]
+        RowsColumns
+    }
+}

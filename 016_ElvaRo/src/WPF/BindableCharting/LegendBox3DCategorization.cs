@@ -1,0 +1,24 @@
+// Joined from 018_ElvaRoWPFChartingMVVM/src/LegendBox3DCategorization.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+using System.ComponentModel;
+
+namespace ElvaRo.WPF.BindableCharting
+{
+    /// <summary>
+    /// 3D legend box items categorization.
+    /// </summary>
+    [Description("3D legend box items categorization.")]
+    public enum LegendBox3DCategorization
+    {
+        /// <summary>
+        /// No categorization.
+        /// </summary>
+        [Description("No categorization.")]
+        None,
+
+        /// <summary>
+        /// Categorization by series type.
+        /// </summary>
+        [Description("Categorization by series type.")]
+        SeriesType
+    }
+}

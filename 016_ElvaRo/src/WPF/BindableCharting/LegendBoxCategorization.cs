@@ -1,0 +1,29 @@
+// Joined from 018_ElvaRoWPFChartingMVVM/src/LegendBoxCategorization.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+using System.ComponentModel;
+
+namespace ElvaRo.WPF.BindableCharting
+{
+    /// <summary>
+    /// Legend box items categorization.
+    /// </summary>
+    [Description("Legend box items categorization.")]
+    public enum LegendBoxCategorization
+    {
+        /// <summary>
+        /// No categorization.
+        /// </summary>
+        [Description("No categorization.")]
+        None,
+
+        /// <summary>
+        /// Categorization by Y -axes.
+        /// </summary>
+        [Description("Categorization by Y -axes.")]
+        YAxes,
+        /// <summary>
+        /// Categorization by series type.
+        /// </summary>
+        [Description("Categorization by series type.")]
+        SeriesType
+    }
+}

@@ -1,0 +1,36 @@
+// Joined from 018_ElvaRoWPFChartingMVVM/src/LegendBoxLayout.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+using System.ComponentModel;
+
+namespace ElvaRo.WPF.BindableCharting
+{
+    /// <summary>
+    /// Legend box layout.
+    /// </summary>
+    [Description("Legend box layout.")]
+    public enum LegendBoxLayout
+    {
+        /// <summary>
+        /// Horizontal.
+        /// </summary>
+        [Description("Horizontal.")]
+        Horizontal,
+
+        /// <summary>
+        /// Horizontal, allow row spanning.
+        /// </summary>
+        [Description("Horizontal, allow row spanning.")]
+        HorizontalRowSpan,
+
+        /// <summary>
+        /// Vertical.
+        /// </summary>
+        [Description("Vertical.")]
+        Vertical,
+
+        /// <summary>
+        /// Vertical, allow row spanning.
+        /// </summary>
+        [Description("Vertical, allow row spanning.")]
+        VerticalColumnSpan,
+    }
+}

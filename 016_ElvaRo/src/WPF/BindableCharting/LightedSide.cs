@@ -1,0 +1,24 @@
+// Joined from 018_ElvaRoWPFChartingMVVM/src/LightedSide.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+using System.ComponentModel;
+
+namespace ElvaRo.WPF.BindableCharting
+{
+    /// <summary>
+    /// Side which is being lit correctly.
+    /// </summary>
+    [Description("Side which is being lit correctly.")]
+    public enum LightedSide
+    {
+        /// <summary>
+        /// Front side is lit.
+        /// </summary>
+        [Description("Front side is lit.")]
+        Front,
+
+        /// <summary>
+        /// Back side is lit.
+        /// </summary>
+        [Description("Back side is lit.")]
+        Back
+    }
+}

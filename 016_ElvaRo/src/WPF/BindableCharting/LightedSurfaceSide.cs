@@ -1,0 +1,24 @@
+// Joined from 018_ElvaRoWPFChartingMVVM/src/LightedSurfaceSide.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+using System.ComponentModel;
+
+namespace ElvaRo.WPF.BindableCharting
+{
+    /// <summary>
+    /// Surface side which is being lit correctly.
+    /// </summary>
+    [Description("Surface side which is being lit correctly.")]
+    public enum LightedSurfaceSide
+    {
+        /// <summary>
+        /// Top surface is lit.
+        /// </summary>
+        [Description("Top surface is lit.")]
+        Top,
+
+        /// <summary>
+        /// Bottom surface is lit.
+        /// </summary>
+        [Description("Bottom surface is lit.")]
+        Bottom
+    }
+}

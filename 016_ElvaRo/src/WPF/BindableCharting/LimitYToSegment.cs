@@ -1,0 +1,23 @@
+// Joined from 018_ElvaRoWPFChartingMVVM/src/LimitYToSegment.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+namespace ElvaRo.WPF.BindableCharting
+{
+    /// <summary>
+    /// Requires that measurements have been made for screen segments...
+    /// </summary>
+    public enum LimitYToSegment
+    {
+        /// <summary>
+        /// No limiting by segment is made.
+        /// </summary>
+        None,
+        /// <summary>
+        /// Points are clipped at the limits of the segment.
+        /// </summary>
+        Clip,
+        /// <summary>
+        /// Points are clamped to the segment limits visually, the points won't be visible.
+        /// </summary>
+        ClampToSegment
+    }
+
+}

@@ -1,0 +1,21 @@
+// Joined from 018_ElvaRoWPFChartingMVVM/src/LineAntiAliasingType.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+using System.ComponentModel;
+
+namespace ElvaRo.WPF.BindableCharting
+{
+    /// <summary>
+    /// Line anti-aliasing type.
+    /// </summary>
+    [Description("Line anti-aliasing type.")]
+    public enum LineAntiAliasingType
+    {
+        /// <summary>
+        /// Normal QLAA.
+        /// </summary>
+        QLAA,
+       /// <summary>
+        /// Alternative LAA.
+        /// </summary>
+        ALAA,
+    }
+}

@@ -1,0 +1,28 @@
+// Joined from 018_ElvaRoWPFChartingMVVM/src/LogLabelsType.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+using System.ComponentModel;
+
+namespace ElvaRo.WPF.BindableCharting
+{
+    /// <summary>
+    /// Logarithmic axis labels type.
+    /// </summary>
+    [Description("Logarithmic axis labels type.")]
+    public enum LogLabelsType
+    {
+        /// <summary>
+        /// No special formatting.
+        /// </summary>
+        [Description("No special formatting.")]
+        Regular,
+        /// <summary>
+        /// When LogBase is 10, shows the labels like 1.0E-3, 1.0E-2 1.0E-1, 1.0E0, 1.0E1, 1.0E2 etc. 
+        /// </summary>
+        [Description("When LogBase is 10, shows the labels like 1.0E-3, 1.0E-2 1.0E-1, 1.0E0, 1.0E1, 1.0E2 etc. ")]
+        Log10Exponential,
+        /// <summary>
+        /// When LogBase is Math.E (neper), shows the labels like 1e, 2e, 3e...
+        /// </summary>
+        [Description("When LogBase is Math.E (neper), shows the labels like 1e, 2e, 3e...")]
+        LogE_MultiplesOfNeper
+    }
+}

@@ -1,0 +1,21 @@
+// Joined from 018_ElvaRoWPFChartingMVVM/src/MeshModelRenderingOrder.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+using System.ComponentModel;
+
+namespace ElvaRo.WPF.BindableCharting
+{
+    /// <summary>
+    /// MeshModel rendering order.
+    /// </summary>
+    [Description("MeshModel rendering order.")]
+    public enum MeshModelRenderingOrder
+    {
+        /// <summary>
+        /// Render before other series. Doesn't cover MeshModels rendered after this.
+        /// </summary>
+        BeforeSeries,
+        /// <summary>
+        /// Render before last series (series rendered before this can be rendered after). Covers MeshModels rendered before this.
+        /// </summary>
+        AfterSeries
+    }
+}

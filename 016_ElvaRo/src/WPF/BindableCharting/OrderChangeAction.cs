@@ -1,0 +1,49 @@
+// Joined from 008_ElvaRo/src/ElvaRo/WinForms/Charting/OrderChangeAction.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+// OrderChangeAction: joined from 018_ElvaRoWPFChartingMVVM/src/Enums.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
+using DrawingColor = System.Drawing.Color;
+using ElvaRo.WPF.BindableCharting.Annotations;
+using ElvaRo.WPF.BindableCharting.Axes;
+using Microsoft.Win32;
+using PointF = System.Windows.Point;
+using RectangleF = System.Windows.Rect;
+using SizeF = System.Windows.Size;
+using System.ComponentModel;
+using System.Linq;
+using System.Reflection;
+using System.Resources;
+using System.Runtime.InteropServices;
+using System;
+
+namespace ElvaRo.WPF.BindableCharting
+{
+    /// <summary>
+    /// Order change action.
+    /// </summary>
+    [Description("Order change action.")]
+    public enum OrderChangeAction
+    {
+        /// <summary>
+        /// Bring object to front.
+        /// </summary>
+        [Description("Bring object to front.")]
+        BringToFront,
+
+        /// <summary>
+        /// Send to back.
+        /// </summary>
+        [Description("Send to back.")]
+        SendToBack,
+
+        /// <summary>
+        /// Move one step backwards.
+        /// </summary>
+        [Description("Move one step backwards.")]
+        MoveBack,
+
+        /// <summary>
+        /// Move one step forward.
+        /// </summary>
+        [Description("Move one step forward.")]
+        MoveFront
+    }
+}

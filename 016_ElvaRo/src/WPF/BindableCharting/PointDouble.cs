@@ -1,0 +1,35 @@
+// Joined from 008_ElvaRo/src/ElvaRo/WinForms/Charting/PointDouble.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+// PointDouble: joined from 023_ElvaRoWPFCharting/src/Common.cs (the 023_ElvaRoWPFCharting flavour's copy); 008 and 011 hold none.
+using Colors = System.Windows.Media.Colors;
+using ElvaRo.RenderingDefinitions;
+using SharpDX.Direct3D;
+using SharpDX;
+using System.ComponentModel;
+using System.Drawing;
+using System.Globalization;
+using System.Linq;
+using System.Windows.Markup;
+using System.Windows.Media.Media3D;
+using System.Windows.Media;
+using System.Windows;
+using System;
+
+namespace ElvaRo.WPF.BindableCharting
+{
+    /// <summary>PointDouble (double x, double y) is used to store double coordinates.</summary>
+    public struct PointDouble
+    {
+        /// <summary>Double X coordinate</summary>
+        public double X;
+
+        /// <summary>Double Y coordinate</summary>
+        public double Y;
+
+        /// <summary>Initializes a new instance of the PointDouble structure.</summary>
+        public PointDouble(double x, double y)
+        {
+            X = x;
+            Y = y;
+        }
+    }
+}

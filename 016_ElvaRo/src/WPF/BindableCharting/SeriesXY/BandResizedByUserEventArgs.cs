@@ -1,0 +1,16 @@
+// Joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/SeriesXY/BandResizedByUserEventArgs.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+namespace ElvaRo.WPF.BindableCharting.SeriesXY;
+
+/// <summary>
+/// Arguments for a band resize by the user. Values default to NaN.
+/// </summary>
+public class BandResizedByUserEventArgs : ChartEventArgs
+{
+	public bool CancelRendering;
+
+	public Band Band;
+
+	public double ValueBegin = double.NaN;
+
+	public double ValueEnd = double.NaN;
+}

@@ -1,0 +1,1634 @@
+// Joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/SeriesXY/LineCollection.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media;
+using System.Windows.Shapes;
+using System.Runtime.Serialization;
+using System.ComponentModel;
+using System.Collections.Generic;
+
+using ElvaRo.WPF.BindableCharting.Titles;
+
+using ElvaRo.WPF.BindableCharting.Views.ViewXY;
+using ElvaRo.WPF.BindableCharting.Axes;
+using ElvaRo.WPF.BindableCharting.DataCursor;
+using ElvaRo.WPF.BindableCharting.EditorsCommand;
+using ElvaRo.RenderingDefinitions;
+using ElvaRo.WPF.BindableCharting.XYData;
+using System.IO;
+using System.Threading.Tasks;
+
+using VariableBuffer = global::jjksk;
+using VariableBufferGroup = global::jjkuv;
+using SegmentMarkerCollection = global::jjkqy;
+using RenderHelper = global::jjkrh;
+using Pattern = global::jjkmw;
+using AntiAliasing = global::jjkmx;
+using AxisSegmentRange = global::jjkut;
+using ParallelSettings = global::jjkim;
+
+namespace ElvaRo.WPF.BindableCharting.SeriesXY
+{
+    /// <summary>
+    /// Line collection. Just a bunch of lines, going from point A to B. This is not a polyline.
+    /// </summary>
+    [Serializable]
+    [Description("Line collection. Just a bunch of lines, going from point A to B. This is not a polyline. ")]
+    public class LineCollection
+      : SeriesBaseXY, IDataCursor<PointDouble2D>
+    {
+        #region Dependency properties
+
+        /// <summary>
+        /// Dependency property for Title.
+        /// </summary>
+        public static readonly DependencyProperty TitleProperty =
+            DependencyProperty.Register("Title", typeof(SeriesTitle), typeof(LineCollection),
+            new PropertyMetadata(null,
+            new PropertyChangedCallback(Title_Changed)));
+
+        /// <summary>
+        /// Gets or sets series title. This is a dependency property.
+        /// </summary>
+        [Description("Gets or sets series title. This is a dependency property.")]
+        public SeriesTitle Title
+        {
+            get
+            {
+                return (SeriesTitle)GetValue(TitleProperty);
+            }
+            set
+            {
+                SetValue(TitleProperty, value);
+            }
+        }
+
+        /// <summary>
+        /// Dependency property for LineStyle.
+        /// </summary>
+        public static readonly DependencyProperty LineStyleProperty =
+            DependencyProperty.Register("LineStyle", typeof(LineStyle), typeof(LineCollection),
+            new PropertyMetadata(null,
+            new PropertyChangedCallback(LineStyle_Changed)));
+
+        /// <summary>
+        /// Gets or sets line style. This is a dependency property.
+        /// </summary>
+        [Description("Gets or sets line style. This is a dependency property.")]
+        public virtual LineStyle LineStyle
+        {
+            get
+            {
+                return (LineStyle)GetValue(LineStyleProperty);
+            }
+            set
+            {
+                SetValue(LineStyleProperty, value);
+            }
+        }
+
+        /// <summary>
+        /// Dependency property for Lines.
+        /// </summary>
+        public static readonly DependencyProperty LinesProperty =
+            DependencyProperty.Register("Lines", typeof(SegmentLine[]), typeof(LineCollection),
+            new PropertyMetadata(null,
+            new PropertyChangedCallback(Lines_Changed)));
+
+        /// <summary>
+        /// Gets or sets line segments. This is a dependency property.
+        /// </summary>
+        [Description("Gets or sets line segments. This is a dependency property.")]
+        public SegmentLine[] Lines
+        {
+            get
+            {
+                return GetValue(LinesProperty) as SegmentLine[];
+            }
+            set
+            {
+                SetValue(LinesProperty, value);
+            }
+        }
+
+        /// <summary>
+        /// Dependency property for Statistics.
+        /// </summary>
+        public static readonly DependencyProperty StatisticsProperty =
+            DependencyProperty.Register("Statistics", typeof(LineSeriesStat), typeof(LineCollection),
+            new PropertyMetadata(default(LineSeriesStat),
+            new PropertyChangedCallback(UserInteractiveObject.mtwms)));
+
+        /// <summary>
+        /// Gets statistics of the series. This is a dependency property.
+        /// </summary>
+        [Description("Gets statistics of the series. This is a dependency property.")]
+        public LineSeriesStat Statistics
+        {
+            get
+            {
+                return (LineSeriesStat)GetValue(StatisticsProperty);
+            }
+        }
+
+        /// <summary>
+        /// Dependency property for Behind.
+        /// </summary>
+        public static readonly DependencyProperty BehindProperty =
+            DependencyProperty.Register("Behind", typeof(bool), typeof(LineCollection),
+            new PropertyMetadata(false,
+            new PropertyChangedCallback(Behind_Changed)));
+
+        /// <summary>
+        /// LineCollection will be drawn behind bars.
+        /// </summary>
+        [Description("LineCollection will be drawn behind bars.")]
+        public bool Behind
+        {
+            get
+            {
+                return (bool)GetValue(BehindProperty);
+            }
+            set
+            {
+                SetValue(BehindProperty, value);
+            }
+        }
+
+        /// <summary>
+        /// Dependency property for CursorTrackEnabled property.
+        /// </summary>
+        public static readonly DependencyProperty CursorTrackEnabledProperty =
+            ChartNode.mtucz<bool, LineCollection>("CursorTrackEnabled", true, new PropertyChangedCallback(UserInteractiveObject.mtwmr), null, null);
+
+        /// <summary>
+        /// Cursor tracking enabled. This is a dependency property.
+        /// </summary>
+        [Description("Cursor tracking enabled. This is a dependency property.")]
+        public bool CursorTrackEnabled
+        {
+            get { return (bool)GetValue(CursorTrackEnabledProperty); }
+            set { SetValue(CursorTrackEnabledProperty, value); }
+        }
+
+        #endregion
+
+        #region Data members
+
+        /// <summary>
+        /// Point count limit below which the cached point arrays are reused.
+        /// </summary>
+        [NonSerialized]
+        private static readonly int MaxCachedPointCount = 8;
+
+        [NonSerialized]
+        internal VariableBuffer muafv;
+        [NonSerialized]
+        internal VariableBuffer muafw;
+        [NonSerialized]
+        internal SegmentMarkerCollection muafx;
+        [NonSerialized]
+        internal SegmentMarkerCollection muafy;
+        [NonSerialized]
+        internal VariableBuffer mtztl;
+        [NonSerialized]
+        internal VariableBuffer muafz;
+
+        /// <summary>
+        /// Title.
+        /// </summary>
+        internal SeriesTitle m_title;
+        /// <summary>
+        /// Line style.
+        /// </summary>
+        internal LineStyle m_lineStyle;
+        /// <summary>
+        /// Series statistics.
+        /// </summary>
+        internal LineSeriesStat m_stat;
+        /// <summary>
+        /// Will be drawn behind bars.
+        /// </summary>
+        internal bool m_bBehind;
+        /// <summary>
+        /// Point segments must be property assigned before using this property.
+        /// </summary>
+        internal SegmentLine[] m_aLineSegments =
+            new SegmentLine[0];
+        /// <summary>
+        /// Object for locking line segments.
+        /// </summary>
+        [NonSerialized]
+        private object m_lineSegmentsLock = new object();
+        /// <summary>
+        /// Line draw data. Not serializable.
+        /// </summary>
+        [NonSerialized]
+        internal List<VariableBufferGroup> muafu =
+            new List<VariableBufferGroup>();
+        /// <summary>
+        /// Line draw data is invalidated.
+        /// </summary>
+        [NonSerialized]
+        internal bool muaga = true;
+        /// <summary>
+        /// Marker draw data is invalidated.
+        /// </summary>
+        [NonSerialized]
+        internal bool muagb = true;
+
+        //Make sure you set this value every time new pointsarr is used
+        private int m_iCachePointCount = MaxCachedPointCount;
+
+        [NonSerialized]
+        private PointDouble2D[] m_aCachePoints =
+          new PointDouble2D[MaxCachedPointCount];
+
+        [NonSerialized]
+        private PointFloat[] m_aCachePointCoords =
+          new PointFloat[MaxCachedPointCount];
+
+        #endregion
+
+        #region Construct and dispose
+
+        /// <summary>
+        /// Initializes a new instance of the LineCollection class.
+        /// </summary>
+        /// <param name="owner">Owner chart.</param>
+        /// <param name="axisX">Reference to the X axis that will be used by this series.</param>
+        /// <param name="axisY">Reference to the Y axis that will be used by this series.</param>
+        public LineCollection(ViewXY owner, AxisX axisX, AxisY axisY)
+          : base(owner)
+        {
+            mtwmw = axisY;
+            mtwmv = axisX;
+
+            muans(owner);
+
+            Construct();
+        }
+
+        /// <summary>
+        /// Initializes a new instance of the LineCollection class.
+        /// </summary>
+        public LineCollection()
+        {
+            Construct();
+        }
+
+        /// <summary>
+        /// Recreates the non-serialized members after deserialization.
+        /// </summary>
+        /// <param name="context">Streaming context.</param>
+        [OnDeserialized]
+        protected void OnDeserialized(StreamingContext context)
+        {
+            // Non-serialized fields are not restored, so the buffer list and the lock are rebuilt
+            // here. Without them, drawing and Lines_Changed would hit null.
+            muafu = new List<VariableBufferGroup>();
+            m_lineSegmentsLock = new object();
+        }
+
+        internal override void muegk(ChartNode source)
+        {
+            // Removes the source from the view's line collection list only when mtqxf is set and
+            // the chain to that list exists.
+            if (mtqxf && mtucu != null && mtucu.Chart != null && mtucu.Chart.m_viewXY.m_listLineCollections != null)
+            {
+                mtucu.Chart.m_viewXY.m_listLineCollections.Remove((LineCollection)source);
+            }
+        }
+
+        /// <summary>
+        /// Dispose managed and unmanaged resources.
+        /// </summary>
+        /// <param name="disposing">If true, managed resources should be disposed.</param>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                if (m_title != null)
+                {
+                    m_title.Dispose();
+                }
+                if (m_lineStyle != null)
+                {
+                    m_lineStyle.Dispose();
+                }
+
+                // Disposes the buffers first, then nulls every field in both paths, so that a
+                // finalizer-path call leaves no references behind.
+                VariableBuffer.mttrk(ref mtztl);
+                VariableBuffer.mttrk(ref muafz);
+                muafu.DisposeAllAndClear();
+                RenderHelper.mttkg(muafv);
+                VariableBuffer.mttrk(ref muafw);
+                if (muafx != null)
+                {
+                    muafx.Dispose();
+                }
+                if (muafy != null)
+                {
+                    muafy.Dispose();
+                }
+            }
+
+            m_title = null;
+            m_lineStyle = null;
+            mtztl = null;
+            muafz = null;
+            muafu = null;
+            muafv = null;
+            muafw = null;
+            muafx = null;
+            muafy = null;
+
+            base.Dispose(disposing);
+        }
+
+        /// <summary>
+        /// Constructor initialization routine, which is automatically called by constructors.
+        /// </summary>
+        protected override void Construct()
+        {
+            // Style and title are created after base construction, so that the defaults here
+            // replace any set by the base. The statistics start invalid until segments are
+            // assigned.
+            base.Construct();
+
+            CreateLineStyle();
+
+            CreateTitle();
+
+            m_stat.StatDataValid = false;
+            SetCurrentValue(StatisticsProperty, m_stat);
+        }
+
+        /// <summary>
+        /// Create and configure series title.
+        /// </summary>
+        protected override void CreateTitle()
+        {
+            base.CreateTitle();
+            if (m_title != null)
+            {
+                m_title.Dispose();
+            }
+            m_title = new SeriesTitle(this);
+            m_title.m_shadow.muegn(m_title);
+            m_title.m_bLimitInsideGraphMargins = true;
+            SetCurrentValue(TitleProperty, m_title);
+        }
+
+        /// <summary>
+        /// Create and configure line style.
+        /// </summary>
+        private void CreateLineStyle()
+        {
+            if (m_lineStyle != null)
+            {
+                m_lineStyle.Dispose();
+            }
+            m_lineStyle = new LineStyle(this);
+
+            // Defaults: black color, width 2, normal anti-aliasing. They are pushed to the
+            // dependency properties with SetCurrentValue, so that local values set later still
+            // win.
+            ChartTools.mtufq(ref m_lineStyle.mtsnw, ColorRD.Black, ref m_lineStyle.m_colorUI);
+            m_lineStyle.m_dWidth = 2;
+            m_lineStyle.m_enumAntiAliasing = LineAntialias.Normal;
+            m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, RenderHelper.mttmc(m_lineStyle.mtsnw));
+            m_lineStyle.SetCurrentValue(LineStyle.WidthProperty, m_lineStyle.m_dWidth);
+            m_lineStyle.SetCurrentValue(LineStyle.AntiAliasingProperty, m_lineStyle.m_enumAntiAliasing);
+
+            SetCurrentValue(LineStyleProperty, m_lineStyle);
+        }
+
+        /// <summary>
+        /// Creates a new instance of the LineCollection class.
+        /// </summary>
+        /// <returns>New instance.</returns>
+        protected override Freezable CreateInstanceCore()
+        {
+            return new LineCollection();
+        }
+
+        #endregion
+
+        #region Series Interface Implementation
+
+        /// <summary>
+        /// The matching series title will be set as output. 
+        /// </summary>
+        /// <returns>True if the series is showing in the legend box, false otherwise.</returns>
+        internal override bool muehn(out string strTitle)
+        {
+            strTitle = m_title.m_strTitleText;
+            return m_bShowInLegendBox;
+        }
+
+        /// <summary>
+        /// Gets legend box series title color.
+        /// </summary>
+        /// <returns>Color used for drawing the series title.</returns>
+        internal override ColorRD mueie()
+        {
+            return m_title.mtsnw;
+        }
+
+        internal override SeriesTitle mueif()
+        {
+            return m_title;
+        }
+
+        /// <summary>
+        /// Gets the series title text.
+        /// </summary>
+        /// <returns>Title text, or empty string if there is no title.</returns>
+        internal override string mueig()
+        {
+            if (m_title == null)
+            {
+                return "";
+            }
+            return m_title.m_strTitleText;
+        }
+
+        /// <summary>
+        /// Gets the series line color.
+        /// </summary>
+        /// <returns>Line color.</returns>
+        internal override ColorRD mueih()
+        {
+            return m_lineStyle.mtsnw;
+        }
+
+        #endregion
+
+        /// <summary>
+        /// Finds the Y range of the parts of all segments that fall inside [startX, endX], clipping
+        /// the segments that cross either limit. If no segment falls inside, min stays
+        /// double.MaxValue and max stays double.MinValue, but the method still returns true.
+        /// </summary>
+        internal bool muagf(out double min, out double max, double startX, double endX, bool onlyVisible)
+        {
+            // Start values chosen so that the first value compared replaces them.
+            min = double.MaxValue;
+            max = double.MinValue;
+
+            foreach (SegmentLine line in m_aLineSegments)
+            {
+
+                // Each end point at or past startX adds 1 when it is not past endX and 3 when it
+                // is, so the sum tells where the segment lies. Example: A inside and B past the
+                // end gives 1 + 3 = 4; both inside gives 2; both before startX gives 0; both past
+                // endX gives 6. Sums 0 and 6 match no case, so those segments do not change the
+                // range.
+                int lineHitStatus = 0; // each point adds 1 when inside the X range, 3 when past its end
+
+                if (line.AX >= startX)
+                {
+
+                    lineHitStatus += (line.AX > endX) ? 3 : 1;
+                }
+                if (line.BX >= startX)
+                {
+                    lineHitStatus += (line.BX > endX) ? 3 : 1;
+                }
+
+                switch (lineHitStatus)
+                {
+                    case 2: // whole line inside the range
+                        {
+                            if (line.AY < min)
+                            {
+                                min = line.AY;
+                            }
+                            if (line.AY > max)
+                            {
+                                max = line.AY;
+                            }
+                            if (line.BY < min)
+                            {
+                                min = line.BY;
+                            }
+                            if (line.BY > max)
+                            {
+                                max = line.BY;
+                            }
+                            break;
+                        }
+                    case 1: // line crosses the range start
+                        {
+                            // Slope of the line through both end points. When AX equals BX the
+                            // division gives infinity or NaN, and that value goes on into min and
+                            // max.
+                            double a = (line.AY - line.BY) / (line.AX - line.BX);
+                            // Intercept, so that value = a * x + b. Example: A(0,0), B(10,20)
+                            // gives a = 2, b = 0, and at startX = 5 the value is 10.
+                            double b = line.AY - a * line.AX;
+                            // X holds the Y value of the line at startX, not an X coordinate. It
+                            // is the clipped end of the segment at the range start.
+                            double X = startX * a + b;
+                            // The end point that lies inside the range is the one with the larger
+                            // X, since the other one is before startX.
+                            double Y = line.AX > line.BX ? line.AY : line.BY;
+
+                            if (X < min)
+                            {
+                                min = X;
+                            }
+                            if (X > max)
+                            {
+                                max = X;
+                            }
+                            if (Y < min)
+                            {
+                                min = Y;
+                            }
+
+                            if (Y > max)
+                            {
+                                max = Y;
+                            }
+                            break;
+                        }
+
+                    case 4: // line crosses the range end
+                        {
+                            double a = (line.AY - line.BY) / (line.AX - line.BX);
+                            double b = line.AY - a * line.AX;
+                            double X = endX * a + b;
+                            // Here the end point inside the range is the one with the smaller X,
+                            // since the other one is past endX.
+                            double Y = line.AX < line.BX ? line.AY : line.BY;
+
+                            if (X < min)
+                            {
+                                min = X;
+                            }
+                            if (X > max)
+                            {
+                                max = X;
+                            }
+                            if (Y < min)
+                            {
+                                min = Y;
+                            }
+
+                            if (Y > max)
+                            {
+                                max = Y;
+                            }
+                            break;
+                        }
+
+                    // Sum 3 means one end point is before startX and the other is past endX. Both
+                    // ends are outside, so only the clipped values at startX and endX count.
+                    case 3: // line crosses both the range start and end
+                        {
+                            double a = (line.AY - line.BY) / (line.AX - line.BX);
+                            double b = line.AY - a * line.AX;
+                            double X1 = startX * a + b;
+                            double X2 = endX * a + b;
+
+                            if (X1 < min)
+                            {
+                                min = X1;
+                            }
+                            if (X1 > max)
+                            {
+                                max = X1;
+                            }
+                            if (X2 < min)
+                            {
+                                min = X2;
+                            }
+                            if (X2 > max)
+                            {
+                                max = X2;
+                            }
+                            break;
+                        }
+                }
+            }
+
+            return true;
+        }
+
+        #region Property changed
+
+        private void UpdateTitle(SeriesTitle m)
+        {
+            mtvbr(ref m_title, m);
+        }
+
+        private void UpdateLineStyle(LineStyle o)
+        {
+            // Disposes the old style only when it is being replaced. A null value makes a new
+            // default style, so LineStyle is never left empty.
+            if (m_lineStyle != null && m_lineStyle != o)
+            {
+                m_lineStyle.Dispose();
+            }
+
+            m_lineStyle = o;
+            if (m_lineStyle != null)
+            {
+                m_lineStyle.muegn(this);
+            }
+            else
+            {
+                CreateLineStyle();
+            }
+        }
+
+        /// <summary>
+        /// Title property changed.
+        /// </summary>
+        internal static void Title_Changed(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            LineCollection series = (LineCollection)d;
+            SeriesTitle title = (SeriesTitle)e.NewValue;
+            // The change callback returns early when the field already holds the value, which
+            // stops the repeat that SetCurrentValue in CreateTitle would cause.
+            if (series.m_title == title)
+            {
+                return;
+            }
+            series.UpdateTitle(title);
+            series.mtvhe(0, null);
+        }
+
+        /// <summary>
+        /// LineStyle property changed.
+        /// </summary>
+        internal static void LineStyle_Changed(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            LineCollection series = (LineCollection)d;
+            LineStyle lineStyle = (LineStyle)e.NewValue;
+            if (series.m_lineStyle == lineStyle)
+            {
+                return;
+            }
+            series.UpdateLineStyle(lineStyle);
+            series.mtvhe(32, null);
+        }
+
+        /// <summary>
+        /// Lines property changed.
+        /// </summary>
+        internal static void Lines_Changed(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            LineCollection series = (LineCollection)d;
+            SegmentLine[] lines = (SegmentLine[])e.NewValue;
+            // The lock guards the swap and the recount of statistics. Setting the same array again
+            // does nothing, so changing elements in place needs InvalidateData.
+            lock (series.m_lineSegmentsLock)
+            {
+                if (series.m_aLineSegments == lines)
+                {
+                    return;
+                }
+                series.m_aLineSegments = lines;
+                series.muagi();
+            }
+            series.mtvhe(32, null);
+        }
+
+        /// <summary>
+        /// Behind property changed.
+        /// </summary>
+        internal static void Behind_Changed(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            LineCollection series = (LineCollection)d;
+            bool behind = (bool)e.NewValue;
+            if (series.m_bBehind == behind)
+            {
+                return;
+            }
+            series.m_bBehind = behind;
+            series.mtvhe(0, null);
+        }
+
+        #endregion
+
+        #region Cursor interface implementation
+
+        public override bool IsPositionOver(int x, int y, bool useDIP = false)
+        {
+            if (mtqcj == null)
+            {
+                return false;
+            }
+
+            if (!base.IsPositionOver(x, y, useDIP))
+            {
+                return false;
+            }
+
+            if (useDIP)
+            {
+                mtwmo(ref x, ref y);
+            }
+
+            // Detect if pointer is over line segments.
+            foreach (VariableBufferGroup value in muafu)
+            {
+                if (value.mtwti(x, y, mtqcj.m_rd))
+                {
+                    return true;
+                }
+            }
+
+            // Detect if pointer is over marker (only center annotation point).
+            if (mtqcj.m_rd.mueay(muafw, x, y))
+            {
+                return true;
+            }
+
+            return false;
+        }
+
+        /// <summary>
+        /// Finds the data point nearest to the given position.
+        /// </summary>
+        PointDouble2D IDataCursor<PointDouble2D>.muehy(PointFloat position, DataCursor.DataCursor cursor, out PointFloat nearestCoord, out float distance)
+        {
+            // Snaps either to the nearest end point in pixels or, through muaoj, to the nearest
+            // point along a segment. Both results stay NaN when no segment qualifies.
+            distance = float.MaxValue;
+            int count = m_aLineSegments != null ? m_aLineSegments.Length : 0;
+            if (!m_bVisible || count < 1)
+            {
+                nearestCoord = new PointFloat(float.NaN, float.NaN);
+                return new PointDouble2D(double.NaN, double.NaN);
+            }
+
+            // Only segments inside the X range of the axis segment under the pointer are
+            // considered. Without such a range the cursor gets NaN, just as it does for an empty
+            // or hidden series.
+            int segmentIndex = mtwmv.muddq(position.X);
+            AxisSegmentRange range = mtwmv.mudej((int)position.X, (int)position.Y, segmentIndex, false);
+            if (range == null)
+            {
+                nearestCoord = new PointFloat(float.NaN, float.NaN);
+                return new PointDouble2D(double.NaN, double.NaN);
+            }
+
+            float minDistance = float.MaxValue;
+            PointFloat nearest = new PointFloat(float.NaN, float.NaN);
+            PointDouble2D nearestValue = new PointDouble2D(double.NaN, double.NaN);
+            for (int i = 0; i < count; i++)
+            {
+                SegmentLine segment = m_aLineSegments[i];
+                double ax = segment.AX;
+                double ay = segment.AY;
+                double bx = segment.BX;
+                double by = segment.BY;
+
+                // Skip segments lying completely outside the X range.
+                if ((ax < range.mtsha && bx < range.mtsha) ||
+                    (range.mtshb < ax && range.mtshb < bx))
+                {
+                    continue;
+                }
+
+                if (cursor.m_bSnapToNearestDataPoint)
+                {
+                    // Adds 0.5 and truncates to round the value to the nearest pixel column. On a
+                    // reversed axis one pixel is taken off so the pixel matches the drawn line.
+                    float coordX = mtwmv.mtyav(ax, false, range) + 0.5f;
+                    if (mtwmv.m_bReversed)
+                    {
+                        coordX -= 1f;
+                    }
+                    // A NaN coordinate means the end point cannot be mapped onto the axis, so it
+                    // is skipped rather than compared.
+                    if (!float.IsNaN(coordX))
+                    {
+                        PointFloat pointA;
+                        pointA.X = (int)coordX;
+                        pointA.Y = (float)Math.Floor(mtwmw.mtyav(ay) + 0.5);
+                        float distA = MathRoutines.mtwka(position, pointA);
+                        // Uses <= so that when distances tie, the later end point wins. B is
+                        // tested after A, so B wins over A of the same segment.
+                        if (distA <= minDistance)
+                        {
+                            minDistance = distA;
+                            nearestValue.m_X = ax;
+                            nearestValue.m_Y = ay;
+                            nearest = pointA;
+                        }
+                    }
+
+                    coordX = mtwmv.mtyav(bx, false, range) + 0.5f;
+                    if (mtwmv.m_bReversed)
+                    {
+                        coordX -= 1f;
+                    }
+                    if (!float.IsNaN(coordX))
+                    {
+                        PointFloat pointB;
+                        pointB.X = (int)coordX;
+                        pointB.Y = (float)Math.Floor(mtwmw.mtyav(by) + 0.5);
+                        float distB = MathRoutines.mtwka(position, pointB);
+                        if (distB <= minDistance)
+                        {
+                            minDistance = distB;
+                            nearestValue.m_X = bx;
+                            nearestValue.m_Y = by;
+                            nearest = pointB;
+                        }
+                    }
+                }
+                else
+                {
+                    bool isOver;
+                    muaoj(position, ref minDistance, ref nearest, ref nearestValue, ax, ay, bx, by, range, m_bLimitYToStackSegment, out isOver, false);
+                }
+            }
+
+            nearestCoord = nearest;
+            return nearestValue;
+        }
+
+        #endregion
+
+        /// <summary>
+        /// Builds line draw buffers for the segments within [minX, maxX] for the given Y axis
+        /// index. Index 0 keeps its buffers in muafu and muafv, other indexes in muafw.
+        /// </summary>
+        internal void mtyqa(double minX, double maxX, int yAxisIndex)
+        {
+            if (mtqcj == null || mtqcj.m_rd == null || mtwmv == null || mtwmw == null)
+            {
+                return;
+            }
+            if (m_aLineSegments == null)
+            {
+                return;
+            }
+
+            int iSegs = m_aLineSegments.Length;
+            int iAllPointCount = iSegs * 2;
+
+            PointDouble2D[] aPoints = null;
+            PointFloat[] aPointsCoords = null;
+            // Point arrays are reused only while the point count is unchanged, or new cached
+            // arrays are made when the count is below MaxCachedPointCount. Larger arrays are
+            // allocated on every call so that big buffers are not kept alive. m_iCachePointCount
+            // must always match the length of the cached arrays.
+            if (iAllPointCount == m_iCachePointCount)
+            {
+                aPoints = m_aCachePoints;
+                aPointsCoords = m_aCachePointCoords;
+            }
+            else if (iAllPointCount < MaxCachedPointCount)
+            {
+                m_aCachePoints = new PointDouble2D[iAllPointCount];
+                m_aCachePointCoords = new PointFloat[iAllPointCount];
+                m_iCachePointCount = iAllPointCount;
+
+                aPoints = m_aCachePoints;
+                aPointsCoords = m_aCachePointCoords;
+            }
+            else
+            {
+                aPoints = new PointDouble2D[iAllPointCount];
+                aPointsCoords = new PointFloat[iAllPointCount];
+            }
+
+            int n = 0;
+            for (int i = 0; i < iSegs; i++)
+            {
+                // With Y limited to the stack segment, segments that are entirely left of, right
+                // of, below or above the visible axis ranges are skipped, and so are zero-length
+                // segments. Points are written in A,B pairs, so the pairing holds even after
+                // skips.
+                if (m_bLimitYToStackSegment &&
+                    ((m_aLineSegments[i].AX < minX && m_aLineSegments[i].BX <= minX) ||
+                    (maxX < m_aLineSegments[i].AX && maxX < m_aLineSegments[i].BX) ||
+                    (m_aLineSegments[i].AY < mtwmw.m_dMinimum && m_aLineSegments[i].BY < mtwmw.m_dMinimum) ||
+                    (mtwmw.m_dMaximum < m_aLineSegments[i].AY && mtwmw.m_dMaximum < m_aLineSegments[i].BY) ||
+                    ((m_aLineSegments[i].AX == m_aLineSegments[i].BX) &&
+                     (m_aLineSegments[i].AY == m_aLineSegments[i].BY))))
+                {
+                    continue;
+                }
+
+                aPoints[n].m_X = m_aLineSegments[i].AX;
+                aPoints[n].m_Y = m_aLineSegments[i].AY;
+                // Tag keeps the source segment index. CalculateSegmentAngles uses it to look back
+                // at the data values when the two pixels coincide.
+                aPoints[n++].Tag = i;
+
+                aPoints[n].m_X = m_aLineSegments[i].BX;
+                aPoints[n].m_Y = m_aLineSegments[i].BY;
+                aPoints[n++].Tag = i;
+            }
+
+            // Nothing to draw when every segment was filtered out, and the draw-data flags are
+            // left as they were.
+            if (n == 0)
+            {
+                return;
+            }
+
+            // Trims the array so that later code sees only the n points that were filled. Only
+            // aPoints is resized, and mtyay takes aPointsCoords by ref.
+            if (n != iAllPointCount)
+            {
+                Array.Resize(ref aPoints, n);
+            }
+
+            ViewXY ev = (ViewXY)mtucu;
+
+            // draw line
+            float topDIP = 0;
+            float heightDIP = 0;
+            mtwmw.GetGraphSegmentTopAndHeight(out topDIP, out heightDIP);
+
+            ev.mtyay(yAxisIndex, aPoints, topDIP, heightDIP,
+              minX, maxX, mtwmv, mtwmw, ref aPointsCoords);
+
+            // Finds the buffer group for the current X axis segment, or creates one. Each X axis
+            // segment keeps its own group of line buffers.
+            int index = -1;
+            if (0 < muafu.Count)
+            {
+                for (int i = 0; i < muafu.Count; i++)
+                {
+                    if (muafu[i].mtsnh(mtwmv.mudcy))
+                    {
+                        index = i;
+                        break;
+                    }
+                }
+            }
+
+            if (index < 0)
+            {
+                muafu.Add(new VariableBufferGroup(mtwmv.mudcy));
+                index = muafu.Count - 1;
+            }
+
+            float[] angele = CalculateSegmentAngles(aPointsCoords, aPoints);
+
+            // draw line
+            if (IsHighlighted())
+            {
+                RenderHelper.mttis(DefaultColors.mtujj);
+
+                // Highlighted segments are drawn 2 units wider than the line style width.
+                float dx = 0;
+                if (m_mouseHighlight == Highlight.Blink)
+                {
+                    dx = 2;
+                }
+                else
+                {
+                    RenderHelper.mttis(DefaultColors.mtujj);
+                    dx = 2;
+                }
+
+                if (yAxisIndex == 0)
+                {
+                    // A buffer flagged by mttro is dropped and not reused, so a new one is created
+                    // by mudwc.
+                    if (muafv != null && muafv.mttro)
+                    {
+                        muafv = null;
+                    }
+                    // Only the first group reuses the buffer kept in muafv. Other groups always
+                    // get a fresh buffer.
+                    VariableBuffer first = (index == 0) ? muafv : null;
+                    mtqcj.m_rd.mudwc(ref first, aPointsCoords, angele,
+                      (float)(m_lineStyle.m_dWidth + dx),
+                      (Pattern)m_lineStyle.m_enumPattern,
+                      m_lineStyle.m_iPatternScale,
+                      (AntiAliasing)m_lineStyle.m_enumAntiAliasing,
+                      m_lineStyle.mtsnw.mtssf());
+
+                    muafu[index].mtwyz(first);
+                    if (index == 0)
+                    {
+                        muafv = first;
+                    }
+                }
+                else
+                {
+                    if (muafw != null && muafw.mttro)
+                    {
+                        muafw = null;
+                    }
+                    mtqcj.m_rd.mudwc(ref muafw, aPointsCoords, angele,
+                      (float)(m_lineStyle.m_dWidth + dx),
+                      (Pattern)m_lineStyle.m_enumPattern,
+                      m_lineStyle.m_iPatternScale,
+                      (AntiAliasing)m_lineStyle.m_enumAntiAliasing,
+                      m_lineStyle.mtsnw.mtssf());
+                }
+            }
+            else
+            {
+                if (yAxisIndex == 0)
+                {
+                    if (muafv != null && muafv.mttro)
+                    {
+                        muafv = null;
+                    }
+                    VariableBuffer first = (index == 0) ? muafv : null;
+                    mtqcj.m_rd.mudwc(ref first, aPointsCoords, angele,
+                      (float)m_lineStyle.m_dWidth,
+                      (Pattern)m_lineStyle.m_enumPattern,
+                      m_lineStyle.m_iPatternScale,
+                      (AntiAliasing)m_lineStyle.m_enumAntiAliasing,
+                      m_lineStyle.mtsnw.mtssf());
+
+                    muafu[index].mtwyz(first);
+                    if (index == 0)
+                    {
+                        muafv = first;
+                    }
+                }
+                else
+                {
+                    if (muafw != null && muafw.mttro)
+                    {
+                        muafw = null;
+                    }
+                    mtqcj.m_rd.mudwc(ref muafw, aPointsCoords, angele,
+                      (float)m_lineStyle.m_dWidth,
+                      (Pattern)m_lineStyle.m_enumPattern,
+                      m_lineStyle.m_iPatternScale,
+                      (AntiAliasing)m_lineStyle.m_enumAntiAliasing,
+                      m_lineStyle.mtsnw.mtssf());
+                }
+            }
+
+            // Invalidated nothing remains to be invalidated.
+            if (yAxisIndex == 0)
+            {
+                muaga = false;
+            }
+            else
+            {
+                muagb = false;
+            }
+
+            muagi();
+        }
+
+
+        /// <summary>
+        /// Returns the indexes of the segments whose drawn line lies within about half the line
+        /// width of the point. It returns null without axes or a ViewXY owner. Index order is not
+        /// defined when the parallel path runs.
+        /// </summary>
+        public IntList GetSegmentsAtPoint(double x, double y, bool useDIP = true)
+        {
+            if (mtwmv == null || mtwmw == null)
+            {
+                return null;
+            }
+            ViewXY ev = mtucu as ViewXY;
+            if (ev == null)
+            {
+                return null;
+            }
+
+            // Convert point coord to value, to prevent convert segments coord to points.
+            double dx = 0;
+            mtwmv.CoordToValue((int)x, out dx, false, useDIP);
+            double dy = 0;
+            mtwmw.CoordToValue((float)y, out dy, useDIP);
+
+            int count = m_aLineSegments.Length;
+            float topDIP;
+            float heightDIP;
+            mtwmw.GetGraphSegmentTopAndHeight(out topDIP, out heightDIP);
+            IntList indexHits = new IntList();
+            PointFloat po = new PointFloat((float)x, (float)y);
+            if (useDIP)
+            {
+                // The point is scaled to device pixels so that it matches the segment coordinates
+                // given by mtyav.
+                po.X *= DpiHelper.DpiXFactor;
+                po.Y *= DpiHelper.DpiYFactor;
+            }
+            // Hit tolerance is half the line width plus one pixel. Example: width 2 gives D = 2,
+            // so even a thin line gets a target about 3 px wide or more.
+            float D = (float)(m_lineStyle.m_dWidth / 2d) + 1; //thin line is not clickable -> set minimum width 3
+
+            #region PLINQ implementation
+            // Small sets are tested on one thread. From 100000 segments up, Parallel.For fills a
+            // list per thread and merges the lists under a lock on indexHits.
+            if (count < 100000)
+            {
+                for (int i = 0; i < count; i++)
+                {
+                    double ax = m_aLineSegments[i].AX;
+                    double ay = m_aLineSegments[i].AY;
+                    double bx = m_aLineSegments[i].BX;
+                    double by = m_aLineSegments[i].BY;
+                    PointFloat aCoord = ev.mtyav(ax, ay, topDIP, heightDIP, mtwmv, mtwmw);
+                    PointFloat bCoord = ev.mtyav(bx, by, topDIP, heightDIP, mtwmv, mtwmw);
+                    // optimized filtering
+                    if ((po.X < aCoord.X - D && po.X < bCoord.X - D) ||
+                        (aCoord.X + D < po.X && bCoord.X + D < po.X) ||
+                        (po.Y < aCoord.Y - D && po.Y < bCoord.Y - D) ||
+                        (aCoord.Y + D < po.Y && bCoord.Y + D < po.Y))
+                    {
+                        continue;
+                    }
+                    // just an optimization
+                    PointFloat a;
+                    a.X = aCoord.X;
+                    a.Y = aCoord.Y;
+                    PointFloat b;
+                    b.X = bCoord.X;
+                    b.Y = bCoord.Y;
+                    if (MathRoutines.PointDistanceFromLine(a, b, po) <= D)
+                    {
+                        indexHits.Add(i);
+                    }
+                }
+            }
+            else
+            {
+                Parallel.For(0, count, ParallelSettings.mtpwk, () =>
+                {
+                    return (new List<int>());
+                }, (i, loop, hits) =>
+                {
+                    double ax = m_aLineSegments[i].AX;
+                    double ay = m_aLineSegments[i].AY;
+                    double bx = m_aLineSegments[i].BX;
+                    double by = m_aLineSegments[i].BY;
+                    PointFloat aCoord = ev.mtyav(ax, ay, topDIP, heightDIP, mtwmv, mtwmw);
+                    PointFloat bCoord = ev.mtyav(bx, by, topDIP, heightDIP, mtwmv, mtwmw);
+                    // optimized filtering
+                    if ((po.X < aCoord.X - D && po.X < bCoord.X - D) ||
+                        (aCoord.X + D < po.X && bCoord.X + D < po.X) ||
+                        (po.Y < aCoord.Y - D && po.Y < bCoord.Y - D) ||
+                        (aCoord.Y + D < po.Y && bCoord.Y + D < po.Y))
+                    {
+                        return hits;
+                    }
+                    // just an optimization
+                    PointFloat a;
+                    a.X = aCoord.X;
+                    a.Y = aCoord.Y;
+                    PointFloat b;
+                    b.X = bCoord.X;
+                    b.Y = bCoord.Y;
+                    if (MathRoutines.PointDistanceFromLine(a, b, po) <= D)
+                    {
+                        hits.Add(i);
+                    }
+                    return hits;
+
+                },
+                (hits) =>
+                {
+                    lock (indexHits)
+                    {
+                        indexHits.AddRange(hits);
+                    }
+                }
+                );
+            }
+            #endregion
+
+            return indexHits;
+        }
+
+        /// <summary>
+        /// Calculates the angle of each line segment.
+        /// </summary>
+        /// <param name="aPoints">Segment end point coordinates.</param>
+        /// <param name="datas">Segment end point values, tagged with the segment index.</param>
+        /// <returns>Angle per segment.</returns>
+        private float[] CalculateSegmentAngles(PointFloat[] aPoints, PointDouble2D[] datas)
+        {
+            // Expects coordinates in A,B pairs, one pair per segment, and gives one angle per
+            // pair.
+            int n = aPoints.Length / 2;
+            float[] angels = new float[n];
+            for (int i = 0; i < n; i++)
+            {
+                // When both ends map to the same pixel, the pixel angle would be undefined. The
+                // angle is then taken from the data values of the segment: vertical gives pi/2,
+                // horizontal gives 0, and any other segment uses its value slope.
+                if ((aPoints[i * 2 + 1].Y == aPoints[i * 2].Y) &&
+                    (aPoints[i * 2 + 1].X == aPoints[i * 2].X))
+                {
+                    int index = (int)datas[i * 2].Tag;
+                    if (m_aLineSegments[index].AX == m_aLineSegments[index].BX)
+                    {
+                        angels[i] = (float)(Math.PI / 2);
+                    }
+                    else if (m_aLineSegments[index].AY == m_aLineSegments[index].BY)
+                    {
+                        angels[i] = 0;
+                    }
+                    else
+                    {
+                        angels[i] = ChartTools.mtufi((float)(m_aLineSegments[index].BY - m_aLineSegments[index].AY),
+                          (float)(m_aLineSegments[index].BX - m_aLineSegments[index].AX));
+                    }
+                }
+                else
+                {
+                    angels[i] = ChartTools.mtufi(aPoints[i * 2 + 1].Y - aPoints[i * 2].Y,
+                      aPoints[i * 2 + 1].X - aPoints[i * 2].X);
+                }
+            }
+            return angels;
+        }
+
+        #region Rendering core
+
+        public override void InvalidateData()
+        {
+            muagi();
+            base.InvalidateData();
+        }
+
+        /// <summary>
+        /// Builds segment marker collections from every segment, with no filtering. A highlighted
+        /// series uses a temporary style with a 50-blended color and extra width for Blink and
+        /// Simple. That style is disposed right after mttdo uses it.
+        /// </summary>
+        internal void muagh(double minX, double maxX, int yAxisIndex)
+        {
+            mtuov(yAxisIndex, true);
+            if (mtqcj == null || mtqcj.m_rd == null)
+            {
+                return;
+            }
+            if (m_aLineSegments == null)
+            {
+                return;
+            }
+
+            int iSeg = m_aLineSegments.Length;
+            // Two points per segment, A then B, as mttdo expects in pairs.
+            PointDouble2D[] aPoints = new PointDouble2D[iSeg * 2];
+            int n = 0;
+            for (int i = 0; i < iSeg; i++)
+            {
+                aPoints[n].m_X = m_aLineSegments[i].AX;
+                aPoints[n++].m_Y = m_aLineSegments[i].AY;
+                aPoints[n].m_X = m_aLineSegments[i].BX;
+                aPoints[n++].m_Y = m_aLineSegments[i].BY;
+            }
+
+            ViewXY ev = (ViewXY)mtucu;
+            float topDIP = 0;
+            float heightDIP = 0;
+            mtwmw.GetGraphSegmentTopAndHeight(out topDIP, out heightDIP);
+            PointFloat[] aPointsCoords = new PointFloat[aPoints.Length];
+            ev.mtyay(yAxisIndex, aPoints, topDIP, heightDIP,
+              minX, maxX, mtwmv, mtwmw, ref aPointsCoords);
+
+            // Create segment marker collection.
+            if (IsHighlighted())
+            {
+                ColorRD c = RenderHelper.mttis(DefaultColors.mtujj);
+                float extraThickness = 0;
+
+                if (m_mouseHighlight == Highlight.Blink)
+                {
+                    c = mtqcj.mtuqh;
+                    extraThickness = 2;
+                }
+                else if (m_mouseHighlight == Highlight.Simple)
+                {
+                    c = RenderHelper.mttis(DefaultColors.mtujj);
+                    extraThickness = 2;
+                }
+                else
+                {
+                    c = m_lineStyle.mtsnw;
+                }
+
+                // Make a custom linestyle for cursor over effect
+                LineStyle highlight = new LineStyle(null);
+                highlight.m_dWidth = m_lineStyle.m_dWidth + extraThickness;
+                highlight.m_enumPattern = m_lineStyle.m_enumPattern;
+                highlight.m_iPatternScale = m_lineStyle.m_iPatternScale;
+                highlight.mtwja = m_lineStyle.mtwja;
+                highlight.mtsnw = m_lineStyle.mtsnw.mtssg(c, 50);
+                highlight.m_enumAntiAliasing = m_lineStyle.m_enumAntiAliasing;
+
+                if (yAxisIndex == 0)
+                {
+                    muafx = mtqcj.mtuzw.mttdo(
+                      aPointsCoords, true, highlight, true);
+                }
+                else
+                {
+                    muafy = mtqcj.mtuzw.mttdo(
+                      aPointsCoords, true, highlight, true);
+                }
+                // The temporary style is owned here and disposed once the markers are built.
+                highlight.Dispose();
+            }
+            else
+            {
+                if (yAxisIndex == 0)
+                {
+                    muafx = mtqcj.mtuzw.mttdo(
+                      aPointsCoords, true, m_lineStyle, true);
+                }
+                else
+                {
+                    muafy = mtqcj.mtuzw.mttdo(
+                      aPointsCoords, true, m_lineStyle, true);
+                }
+            }
+        }
+
+        #endregion
+
+        #region API base
+
+        /// <summary>
+        /// Remove all points from the serie, and data mining fails if used after all points have been cleared.
+        /// </summary>
+
+        public override void Clear()
+        {
+            FreeDrawData(true);
+            // After Clear, m_aLineSegments is null. Readers that take Length without checking for
+            // null, such as GetSegmentsAtPoint and muagf, will throw.
+            m_aLineSegments = null;
+
+            muegl(this, this, 0, "");
+        }
+
+        /// <param name="axisIndex">Y-axis index [0,1].</param>
+        /// <param name="userCleared">Resources will be disposed if the statement is true.</param>
+        internal void mtuov(int axisIndex, bool userCleared = false)
+        {
+            base.FreeDrawData(false);
+            if (m_title != null)
+            {
+                m_title.FreeDrawData();
+            }
+
+            if (axisIndex == 0)
+            {
+                if (userCleared)
+                {
+                    muafu.DisposeAllAndClear();
+                    VariableBuffer.mttrk(ref muafv);
+                }
+                else
+                {
+                    foreach (VariableBufferGroup buffers in muafu)
+                    {
+                        foreach (object buffer in buffers.mtwzb)
+                        {
+                            VariableBuffer vb = buffer as VariableBuffer;
+                            if (vb != null && vb != muafv)
+                            {
+                                vb.Dispose();
+                            }
+                        }
+                    }
+                    muafu.Clear();
+                }
+                muaga = true;
+            }
+            else
+            {
+                if (userCleared)
+                {
+                    VariableBuffer.mttrk(ref muafw);
+                }
+                muagb = true;
+            }
+        }
+
+        internal override void FreeDrawData(bool disposing = false)
+        {
+            mtuov(0, disposing);
+            mtuov(1, disposing);
+            if (m_title != null)
+            {
+                m_title.mtznt = RectangleRD.Empty;
+                m_title.mtsnr = RectangleRD.Empty;
+            }
+        }
+
+        internal override void muatd()
+        {
+            VariableBuffer.mttrk(ref mtztl);
+            VariableBuffer.mttrk(ref muafz);
+            base.muatd();
+        }
+
+        public override String ToString()
+        {
+            String result = "";
+
+            return result;
+        }
+
+        #endregion
+
+        /// <summary>
+        /// Updates the series statistics.
+        /// </summary>
+        internal void muagi()
+        {
+            m_stat.PointCount = 0;
+            m_stat.StatDataValid = false;
+            m_stat.VisiblePointCount = 0;
+            if (m_aLineSegments != null)
+            {
+                int nLineModelCount = m_aLineSegments.Length;
+                m_stat.PointCount = nLineModelCount * 2; // Every Data Model has 2 points.
+
+                // Search min and max X values
+                double minX = double.MaxValue;
+                double maxX = double.MinValue;
+                // Search min and max Y values
+                double minY = double.MaxValue;
+                double maxY = double.MinValue;
+                for (int i = 0; i < nLineModelCount; i++)
+                {
+                    if (m_aLineSegments[i].AX < minX)
+                    {
+                        minX = m_aLineSegments[i].AX;
+                    }
+                    if (m_aLineSegments[i].AX > maxX)
+                    {
+                        maxX = m_aLineSegments[i].AX;
+                    }
+                    if (m_aLineSegments[i].BX < minX)
+                    {
+                        minX = m_aLineSegments[i].BX;
+                    }
+                    if (m_aLineSegments[i].BX > maxX)
+                    {
+                        maxX = m_aLineSegments[i].BX;
+                    }
+
+                    if (m_aLineSegments[i].AY < minY)
+                    {
+                        minY = m_aLineSegments[i].AY;
+                    }
+                    if (m_aLineSegments[i].AY > maxY)
+                    {
+                        maxY = m_aLineSegments[i].AY;
+                    }
+                    if (m_aLineSegments[i].BY < minY)
+                    {
+                        minY = m_aLineSegments[i].BY;
+                    }
+                    if (m_aLineSegments[i].BY > maxY)
+                    {
+                        maxY = m_aLineSegments[i].BY;
+                    }
+                }
+                m_stat.VisibleXMin = minX;
+                m_stat.VisibleXMax = maxX;
+                m_stat.VisibleYMin = minY;
+                m_stat.VisibleYMax = maxY;
+                m_stat.XMin = minX;
+                m_stat.XMax = maxX;
+                m_stat.VisiblePointCount = nLineModelCount;
+                m_stat.StatDataValid = true;
+            }
+
+            // Publishes the struct copy so that bindings on Statistics see the new values.
+            SetCurrentValue(StatisticsProperty, m_stat);
+        }
+
+        internal override bool muegn(IChartNodeInt chart)
+        {
+            // Reattaches the style and title to this series, creating defaults for any that are
+            // missing. It reports whether any attach changed something.
+            bool changed = base.muegn(chart);
+
+            if (m_lineStyle != null)
+            {
+                changed |= m_lineStyle.muegn(this);
+            }
+            else
+            {
+                CreateLineStyle();
+            }
+
+            if (m_title != null)
+            {
+                changed |= m_title.muegn(this);
+            }
+            else
+            {
+                CreateTitle();
+            }
+
+            return changed;
+        }
+
+        #region IDataManipulator implementation.
+
+        #region CSV file i/o
+
+        public override bool LoadFromCSV(string file, SeparatorCSV separator)
+        {
+            if (!ChartTools.mtuex(file))
+            {
+                return false;
+            }
+
+            List<SegmentLine> listSegments = new List<SegmentLine>();
+
+            char sepChar;
+            char sepCharDot;
+            ChartTools.mtueh(separator, out sepChar, out sepCharDot);
+            // Every line must hold exactly four fields: x1, y1, x2, y2. A false return for any
+            // line fails the whole load, and Lines is then left unchanged.
+            bool bSuccess = ChartTools.mtufa(file, separator, (line) =>
+            {
+                // line is separated by the custom divider
+                string[] pieces = line.Split(sepChar);
+                // for this serie: "x1 ; y1 ; x2 ; y2"
+                if (pieces.Length != 4)
+                {
+                    return false;
+                }
+                SegmentLine segment = new SegmentLine();
+                segment.AX = muaoc(pieces[0]);
+                segment.AY = muaoc(pieces[1]);
+                segment.BX = muaoc(pieces[2]);
+                segment.BY = muaoc(pieces[3]);
+                listSegments.Add(segment);
+                return true;
+            }).Item1;
+
+            if (bSuccess)
+            {
+                // Assigned through the dependency property, so that Lines_Changed updates the
+                // statistics and redraws.
+                Lines = listSegments.ToArray();
+                return true;
+            }
+
+            return false;
+        }
+
+        public override bool SaveToCSV(string file, SeparatorCSV separator)
+        {
+            // This may fail, but the outcome doesn't matter
+            ChartTools.mtuey(file);
+
+            // Open file
+            bool result = false;
+            using (StreamWriter writer = File.CreateText(file))
+            {
+                if (m_aLineSegments != null)
+                {
+                    char sepChar;
+                    char sepCharDot;
+                    ChartTools.mtueh(separator, out sepChar, out sepCharDot);
+
+                    // Write column headers
+                    writer.WriteLine("x1" + sepChar.ToString() + "y1" + sepChar.ToString() +
+                    "x2" + sepChar.ToString() + "y2" + sepChar.ToString());
+
+                    // Write data
+                    int n = m_aLineSegments.Length;
+                    for (int i = 0; i < n; i++)
+                    {
+                        SegmentLine segment = m_aLineSegments[i];
+                        var strSegment = string.Format("{0}" + sepChar.ToString() + "{1}" + sepChar.ToString() + "{2}" + sepChar.ToString() + "{3}",
+                          ChartTools.mtuei(segment.AX, sepCharDot),
+                          ChartTools.mtuei(segment.AY, sepCharDot),
+                          ChartTools.mtuei(segment.BX, sepCharDot),
+                          ChartTools.mtuei(segment.BY, sepCharDot));
+
+                        writer.WriteLine(strSegment);
+                    }
+                }
+                // True even when there are no segments, in which case the file is left empty with
+                // no header.
+                result = true;
+            }
+
+            return result;
+        }
+
+        #endregion
+
+        #endregion
+
+    }
+}

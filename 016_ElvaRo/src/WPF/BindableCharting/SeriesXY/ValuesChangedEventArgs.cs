@@ -1,0 +1,16 @@
+// Joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/SeriesXY/ValuesChangedEventArgs.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+namespace ElvaRo.WPF.BindableCharting.SeriesXY;
+
+/// <summary>
+/// Arguments for a band's new begin and end values. Both default to NaN.
+/// </summary>
+public class ValuesChangedEventArgs : ChartEventArgs
+{
+	public bool CancelRendering;
+
+	public Band Band;
+
+	public double NewBeginValue = double.NaN;
+
+	public double NewEndValue = double.NaN;
+}

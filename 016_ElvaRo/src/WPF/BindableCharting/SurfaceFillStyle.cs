@@ -1,0 +1,33 @@
+// Joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/SurfaceFillStyle.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+// SurfaceFillStyle: joined from 008_ElvaRo/src/ElvaRo/WinForms/Charting/SurfaceFillStyle.cs (the 008_ElvaRo flavour's copy); 015 and 023 hold none.
+// SurfaceFillStyle: joined from 018_ElvaRoWPFChartingMVVM/src/Enums.2.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
+using System;
+
+namespace ElvaRo.WPF.BindableCharting
+{
+    /// <summary>
+    /// Surface series fill style.
+    /// </summary>
+    [Description("Surface series fill style.")]
+    public enum SurfaceFillStyle : int
+    {
+        /// <summary>
+        /// None is 0, so a zero-initialised setting draws no fill.
+        /// </summary>
+        [Description("No fill.")]
+        None = 0,
+        [Description("Coloring is made from surface data point array colors.")]
+        FromSurfacePoints = 1,
+        [Description("Single color tone applied over base color.")]
+        Toned = 2,
+        [Description("Paletted by Y (height), various colors set by the palette, applied over base color.")]
+        PalettedByY = 3,
+        [Description("Paletted by Value field, various colors set by the palette.")]
+        PalettedByValue = 4,
+        [Description("Fill with bitmap.")]
+        Bitmap = 5
+    }
+}

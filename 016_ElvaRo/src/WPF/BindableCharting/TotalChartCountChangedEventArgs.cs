@@ -1,0 +1,15 @@
+// Joined from 018_ElvaRoWPFChartingMVVM/src/TotalChartCountChangedEventArgs.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+namespace ElvaRo.WPF.BindableCharting
+{
+	/// <summary>
+	/// Arguments for event that is raised when <see cref="LightningChart.TotalChartCount"/> property value is changed. 
+	/// With this different objects can be size based on amount of <see cref="LightningChart"/> in the app.
+	/// </summary>
+	public class TotalChartCountChangedEventArgs : ChartEventArgs
+	{
+		/// <summary>
+		/// Amount of charts in memory.
+		/// </summary>
+		public int Count;
+	}
+}

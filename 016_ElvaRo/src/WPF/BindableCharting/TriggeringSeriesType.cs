@@ -1,0 +1,31 @@
+// Joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/TriggeringSeriesType.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+// TriggeringSeriesType: joined from 008_ElvaRo/src/ElvaRo/WinForms/Charting/TriggeringSeriesType.cs (the 008_ElvaRo flavour's copy); 015 and 023 hold none.
+// TriggeringSeriesType: joined from 018_ElvaRoWPFChartingMVVM/src/Enums.2.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
+using System;
+
+namespace ElvaRo.WPF.BindableCharting
+{
+    /// <summary>
+    /// Triggering series type.
+    /// </summary>
+    [Description("Triggering series type.")]
+    public enum TriggeringSeriesType : int
+    {
+        /// <summary>
+        /// Names the series kinds that SeekTriggerPos is expected to be used with for triggering.
+        /// </summary>
+        [Description("A PointLineSeries is used for triggering.")]
+        PointLineSeries = 0,
+        [Description("A SampleDataSeries is used for triggering.")]
+        SampleDataSeries = 1,
+        [Description("A SampleDataBlockSeries is used for triggering.")]
+        SampleDataBlockSeries = 2,
+        [Description("A LiteLineSeries is used for triggering.")]
+        LiteLineSeries = 3,
+        [Description("A DigitalLineSeries is used for triggering.")]
+        DigitalLineSeries = 4
+    }
+}

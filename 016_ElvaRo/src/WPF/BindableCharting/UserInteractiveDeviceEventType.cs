@@ -1,0 +1,34 @@
+// Joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/UserInteractiveDeviceEventType.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+// UserInteractiveDeviceEventType: joined from 008_ElvaRo/src/ElvaRo/WinForms/Charting/UserInteractiveDeviceEventType.cs (the 008_ElvaRo flavour's copy); 015 and 023 hold none.
+// UserInteractiveDeviceEventType: joined from 018_ElvaRoWPFChartingMVVM/src/Enums.2.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
+using System;
+
+namespace ElvaRo.WPF.BindableCharting
+{
+    /// <summary>
+    /// User interactive device event types.
+    /// </summary>
+    [Description("User interactive device event types.")]
+    public enum UserInteractiveDeviceEventType : int
+    {        
+        /// <summary>
+        /// ButtonClicked and ButtonDoubleClicked are listed as event types of their own next to
+        /// ButtonDown and ButtonUp.
+        /// </summary>
+        [Description("Button has been pressed down.")]
+        ButtonDown = 0,        
+        [Description("Device has been moved.")]
+        Moved = 1,        
+        [Description("Button has been released.")]
+        ButtonUp = 2,        
+        [Description("Button has been pressed down and released.")]
+        ButtonClicked = 3,        
+        [Description("Button has been clicked twice.")]
+        ButtonDoubleClicked = 4,        
+        [Description("Wheel was scrolled.")]
+        WheelScrolled = 5
+    }
+}

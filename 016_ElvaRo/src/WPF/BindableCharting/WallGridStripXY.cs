@@ -1,0 +1,30 @@
+// Joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/WallGridStripXY.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+// WallGridStripXY: joined from 008_ElvaRo/src/ElvaRo/WinForms/Charting/WallGridStripXY.cs (the 008_ElvaRo flavour's copy); 015 and 023 hold none.
+// WallGridStripXY: joined from 018_ElvaRoWPFChartingMVVM/src/Enums.2.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
+using System;
+
+namespace ElvaRo.WPF.BindableCharting
+{
+    /// <summary>
+    /// Grid bands in between major grid lines.
+    /// </summary>
+    [Description("Grid bands in between major grid lines.")]
+    public enum WallGridStripXY
+    {
+        /// <summary>
+        /// Both (3) equals X | Y (1 | 2), but the enum is not marked [Flags], so compare with ==
+        /// rather than as bits.
+        /// </summary>
+        [Description("None.")]
+        None = 0,
+        [Description("X.")]
+        X = 1,
+        [Description("Y.")]
+        Y = 2,
+        [Description("Both.")]
+        Both = 3
+    }
+}

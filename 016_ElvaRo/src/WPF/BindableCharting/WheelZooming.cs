@@ -1,0 +1,26 @@
+// Joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/WheelZooming.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+// WheelZooming: joined from 008_ElvaRo/src/ElvaRo/WinForms/Charting/WheelZooming.cs (the 008_ElvaRo flavour's copy); 015 and 023 hold none.
+// WheelZooming: joined from 018_ElvaRoWPFChartingMVVM/src/Enums.2.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
+using System;
+
+namespace ElvaRo.WPF.BindableCharting
+{
+    /// <summary>
+    /// Wheel zooming.
+    /// </summary>
+    [Description("Wheel zooming.")]
+    public enum WheelZooming
+    {
+        [Description("Wheel zoom is disabled")]
+        Off = 0,
+        [Description("Horizontal zoom only.")]
+        Horizontal = 1,
+        [Description("Vertical zoom only.")]
+        Vertical = 2,
+        [Description("Zoom in horizontal and vertical direction.")]
+        HorizontalAndVertical = 3
+    }
+}
