@@ -62,7 +62,7 @@ namespace SharpDX.Direct3D9
         SpecularEnable, StencilEnable, StencilFail, StencilZFail, StencilPass, StencilFunc, StencilRef,
         StencilMask, StencilWriteMask, ClipPlaneEnable, Lighting, NormalizeNormals, MultisampleAntialias,
         ScissorTestEnable, AntialiasedLineEnable, SeparateAlphaBlendEnable, SourceBlendAlpha,
-        DestinationBlendAlpha, BlendOperation, BlendOperationAlpha
+        DestinationBlendAlpha, BlendOperation, BlendOperationAlpha, Clipping
     }
 
     /// <summary>

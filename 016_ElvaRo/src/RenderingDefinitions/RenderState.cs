@@ -32,6 +32,9 @@ namespace ElvaRo.RenderingDefinitions
         SourceBlendAlpha,
         DestinationBlendAlpha,
         BlendOperation,
-        BlendOperationAlpha
+        BlendOperationAlpha,
+
+        // Names the engines use.
+        Clipping
     }
 }

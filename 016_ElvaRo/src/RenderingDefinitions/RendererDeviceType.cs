@@ -16,6 +16,11 @@ namespace ElvaRo.RenderingDefinitions
         /// <summary>
         /// No device created yet.
         /// </summary>
-        NONE = -1
+        NONE = -1,
+
+        // Names the engines use.
+        DX11 = HardwareOnlyD11,
+        DX11_WARP = SoftwareOnlyD11,
+        Hardware = HardwareOnlyD9
     }
 }

@@ -563,7 +563,11 @@ namespace ElvaRo.RenderingDefinitions
         /// <summary>
         /// The reference rasterizer is used.
         /// </summary>
-        Software
+        Software,
+
+        // Names the engines use.
+        D3D11Hardware,
+        D3D11WARP
     }
 
     /// <summary>
@@ -608,6 +612,9 @@ namespace ElvaRo.RenderingDefinitions
         /// </summary>
         [Description("Horizontal (down).")]
         Horizontal,
+
+        // Names the engines use.
+        Undefined = None
     }
 
     /// <summary>
@@ -640,6 +647,10 @@ namespace ElvaRo.RenderingDefinitions
         Dots,
         DotsValue,
         Mesh,
+
+        // Names the engines use.
+        LinePatternVertexPrimitivesVariableWidth,
+        LinePatternVertexPrimitivesVariableWidthColor
     }
 
     /// <summary>
@@ -655,7 +666,11 @@ namespace ElvaRo.RenderingDefinitions
         BlurEffect = 1 << 3,
         MultiColorLineEffect = 1 << 4,
         PersistentIntensityEffect = 1 << 5,
-        VolumeEffect = 1 << 6
+        VolumeEffect = 1 << 6,
+
+        // Names the engines use.
+        None = 0,
+        NONE = 0
     }
 
     /// <summary>
@@ -754,6 +769,8 @@ namespace ElvaRo.RenderingDefinitions
         [Description("Gradient is shaded from color1 to color2 and back to color1..")]
         Cylindrical,
 
+        // Names the engines use.
+        Not = Solid
     }
 
     /// <summary>
@@ -783,7 +800,12 @@ namespace ElvaRo.RenderingDefinitions
         // Names the engines use for the same fills.
         None = Solid,
         Center = Edge,
-        MiddleToEdge = Edge
+        MiddleToEdge = Edge,
+
+        // Names the engines use.
+        Point = 3,
+        Wall = 4,
+        Discrete = 5
     }
 
     /// <summary>
@@ -995,6 +1017,10 @@ namespace ElvaRo.RenderingDefinitions
         /// </summary>
         [Description("Line as shaded with specified width.")]
         NormalWithShading,
+
+        // Names the engines use.
+        None = Normal,
+        PerformanceWithDxLine = 3
     }
 
     /// <summary>

@@ -47,5 +47,10 @@ namespace ElvaRo.RenderingDefinitions
         /// </summary>
         [Description("Bitmap graphics.")]
         Bitmap = 14,
+
+        // Names the engines use.
+        Basic,
+        None_Active,
+        UserCursorActive
     }
 }

@@ -9,6 +9,11 @@ namespace ElvaRo.RenderingDefinitions
         /// </summary>
         DontUseZBuffer = 0,
         UseZBuffer = 1,
-        UseWBuffer = 2
+        UseWBuffer = 2,
+
+        // Names the engines use.
+        None = DontUseZBuffer,
+        Write = UseZBuffer,
+        NoZBufferWrite = 3
     }
 }

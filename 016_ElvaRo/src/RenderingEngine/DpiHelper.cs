@@ -23,5 +23,10 @@ namespace ElvaRo.WPF.BindableCharting
         {
             get { return DpiFactorEffective.X; }
         }
+
+        public static float DpiYFactor
+        {
+            get { return DpiFactorEffective.Y; }
+        }
     }
 }

@@ -81,7 +81,11 @@ namespace ElvaRo.RenderingEngine
 			/// Fill with bitmap.
 			/// </summary>
 			[Description("Fill with bitmap.")]
-			Bitmap
+			Bitmap,
+
+			// Names the engines use.
+			SolidColor,
+			Standard
 		}
 		#endregion
 
@@ -341,7 +345,15 @@ namespace ElvaRo.RenderingEngine
 		{
 			NotSet,
 			Enabled,
-			Disabled
+			Disabled,
+
+			// Names the engines use.
+			Off = Disabled,
+			AntialiasOff = Disabled,
+			AntialiasOn = Enabled,
+			Multisample = Enabled,
+			NeedsToBeSet = NotSet,
+			Uninitialized = NotSet
 		}
 
 		#endregion

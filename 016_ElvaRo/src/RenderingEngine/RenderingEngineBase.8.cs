@@ -38,62 +38,76 @@ namespace ElvaRo.RenderingEngine
         /// The low and high border lines of a high-low area, from its columns, as the GDI device
         /// builds them: each column adds its first value, its minimum and maximum when they lie 2
         /// or more pixels apart (the high maximum one pixel further), and its last value when it
-        /// differs from the first. The first coordsSkipCountFromBeginning columns are left out;
-        /// with dataBreaking, an empty column ends a line and the next column starts a new one.
-        /// The list holds the low lines first, then the high lines, and always at least two
-        /// entries: low then high, with null for a line that is not drawn.
+        /// differs from the first. The first coordsSkipCountFromBeginning columns are left out.
+        /// With dataBreaking, an empty column breaks the line: it is then drawn as separate
+        /// segments. The list holds two entries, low then high, with null for a line that is not
+        /// drawn.
         /// </summary>
         protected List<DrawData> MakeHighLowLineDrawData(DrawColumnForArea[] aCoords, bool drawMin, bool drawMax, bool dataBreaking, float widthLow, LinePattern linePatternLow, int patternScaleLow, LineAntialias aaLow, LineJointMitering joinMiteringLow, int colorLow, float widthHigh, LinePattern linePatternHigh, int patternScaleHigh, LineAntialias aaHigh, LineJointMitering joinMiteringHigh, int colorHigh, int coordsSkipCountFromBeginning)
         {
-            var lows = new List<List<PointFloat>>();
-            var highs = new List<List<PointFloat>>();
+            var min = new List<List<PointFloat>>();
+            var max = new List<List<PointFloat>>();
             bool low = drawMin && 0 < widthLow;
             bool high = drawMax && 0 < widthHigh;
-            List<PointFloat> min = null, max = null;
-            int start = Math.Max(0, coordsSkipCountFromBeginning);
-            for (int i = start; aCoords != null && i < aCoords.Length; i++)
+            bool newPiece = true;
+            for (int i = Math.Max(0, coordsSkipCountFromBeginning); aCoords != null && i < aCoords.Length; i++)
             {
                 DrawColumnForArea c = aCoords[i];
                 if (dataBreaking && c.iPointsInColumn == 0)
                 {
-                    min = max = null;
+                    newPiece = true;
                     continue;
                 }
-                if (low)
+                if (newPiece)
                 {
-                    if (min == null) lows.Add(min = new List<PointFloat>());
-                    min.Add(new PointFloat(c.iX, c.fFirstLowY));
-                    if (2 <= c.fLowMaxY - c.fLowMinY)
-                    {
-                        min.Add(new PointFloat(c.iX, c.fLowMinY));
-                        min.Add(new PointFloat(c.iX, c.fLowMaxY));
-                    }
-                    if (c.fLastLowY != c.fFirstLowY)
-                        min.Add(new PointFloat(c.iX, c.fLastLowY));
+                    min.Add(new List<PointFloat>());
+                    max.Add(new List<PointFloat>());
+                    newPiece = false;
                 }
-                if (high)
+                List<PointFloat> l = min[min.Count - 1], h = max[max.Count - 1];
+                l.Add(new PointFloat(c.iX, c.fFirstLowY));
+                if (2 <= c.fLowMaxY - c.fLowMinY)
                 {
-                    if (max == null) highs.Add(max = new List<PointFloat>());
-                    max.Add(new PointFloat(c.iX, c.fFirstHighY));
-                    if (2 <= c.fHighMaxY - c.fHighMinY)
-                    {
-                        max.Add(new PointFloat(c.iX, c.fHighMinY));
-                        max.Add(new PointFloat(c.iX, c.fHighMaxY + 1f));
-                    }
-                    if (c.fLastHighY != c.fFirstHighY)
-                        max.Add(new PointFloat(c.iX, c.fLastHighY));
+                    l.Add(new PointFloat(c.iX, c.fLowMinY));
+                    l.Add(new PointFloat(c.iX, c.fLowMaxY));
+                }
+                if (c.fLastLowY != c.fFirstLowY)
+                    l.Add(new PointFloat(c.iX, c.fLastLowY));
+                h.Add(new PointFloat(c.iX, c.fFirstHighY));
+                if (2 <= c.fHighMaxY - c.fHighMinY)
+                {
+                    h.Add(new PointFloat(c.iX, c.fHighMinY));
+                    h.Add(new PointFloat(c.iX, c.fHighMaxY + 1f));
+                }
+                if (c.fLastHighY != c.fFirstHighY)
+                    h.Add(new PointFloat(c.iX, c.fLastHighY));
+            }
+            return new List<DrawData>
+            {
+                low ? MakePiecesLineDrawData(min, widthLow, linePatternLow, patternScaleLow, aaLow, colorLow, joinMiteringLow) : null,
+                high ? MakePiecesLineDrawData(max, widthHigh, linePatternHigh, patternScaleHigh, aaHigh, colorHigh, joinMiteringHigh) : null
+            };
+        }
+
+        /// <summary>
+        /// One piece is drawn as a polyline; several as the separate segments of each piece.
+        /// </summary>
+        private DrawData MakePiecesLineDrawData(List<List<PointFloat>> pieces, float width, LinePattern linePattern, int patternScale, LineAntialias aa, int color, LineJointMitering jointMitering)
+        {
+            if (pieces.Count == 0)
+                return null;
+            if (pieces.Count == 1)
+                return MakeLineDrawData(pieces[0].ToArray(), false, width, linePattern, patternScale, aa, color, jointMitering, true, false);
+            var segments = new List<PointFloat>();
+            foreach (List<PointFloat> piece in pieces)
+            {
+                for (int i = 1; i < piece.Count; i++)
+                {
+                    segments.Add(piece[i - 1]);
+                    segments.Add(piece[i]);
                 }
             }
-            var result = new List<DrawData>();
-            foreach (List<PointFloat> line in lows)
-                result.Add(MakeLineDrawData(line.ToArray(), false, widthLow, linePatternLow, patternScaleLow, aaLow, colorLow, joinMiteringLow, true, false));
-            if (lows.Count == 0)
-                result.Add(null);
-            foreach (List<PointFloat> line in highs)
-                result.Add(MakeLineDrawData(line.ToArray(), false, widthHigh, linePatternHigh, patternScaleHigh, aaHigh, colorHigh, joinMiteringHigh, true, false));
-            if (highs.Count == 0)
-                result.Add(null);
-            return result;
+            return segments.Count == 0 ? null : MakeLineDrawData(segments.ToArray(), true, width, linePattern, patternScale, aa, color, jointMitering, true, false);
         }
     }
 }

@@ -32,7 +32,8 @@ namespace ElvaRo.RenderingEngine11
             V3CI,
             V3V,
             Hairline,
-            VR
+            VR,
+            NONE = None
         }
 
         internal RenderingEngine11 m_re;

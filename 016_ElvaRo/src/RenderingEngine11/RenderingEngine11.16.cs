@@ -19,6 +19,7 @@ namespace ElvaRo.RenderingEngine11
 {
     using Buffer = SharpDX.Direct3D11.Buffer;
     using Stream = System.IO.Stream;
+    using PrimitiveTopologyEx = SharpDX.Direct3D.PrimitiveTopology;
 
 
     /// <summary>

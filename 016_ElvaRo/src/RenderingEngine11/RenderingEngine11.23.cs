@@ -13,6 +13,7 @@ using SharpDX.Direct3D11;
 using SharpDX.DXGI;
 using BlendOption = SharpDX.Direct3D11.BlendOption;
 using BlendOperation = SharpDX.Direct3D11.BlendOperation;
+using Light3DType = ElvaRo.RenderingDefinitions.LightType;
 
 namespace ElvaRo.RenderingEngine11
 {

@@ -18,6 +18,7 @@ using SharpDX.DXGI;
 using SharpDX.Mathematics.Interop;
 using BufferD3D = SharpDX.Direct3D11.Buffer;
 using MessageSeverity = ElvaRo.WPF.BindableCharting.MessageSeverity;
+using EMatrixType = ElvaRo.RenderingEngine11.DrawData11.VectorSource;
 #endregion
 
 namespace ElvaRo.RenderingEngine11

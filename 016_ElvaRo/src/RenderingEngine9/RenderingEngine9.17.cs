@@ -17,6 +17,7 @@ using PointF = ElvaRo.RenderingDefinitions.PointFloat;
 using RectangleF = ElvaRo.RenderingDefinitions.RectangleRD;
 using SizeF = ElvaRo.RenderingDefinitions.SizeFloat;
 using TextureFilter = SharpDX.Direct3D9.TextureFilter;
+using Direct3D9 = SharpDX.Direct3D9;
 
 
 

@@ -11,6 +11,7 @@ using System.Windows.Interop;
 using System.Windows.Media;
 using ElvaRo.RenderingEngine;
 using ElvaRo.WPF.BindableCharting;
+using ShaderFlags = SharpDX.D3DCompiler.ShaderFlags;
 
 
 

@@ -11,6 +11,7 @@ using SharpDX.Direct3D9;
 using SharpDX.Mathematics.Interop;
 
 using System.Reflection;
+using ShaderFlags = SharpDX.D3DCompiler.ShaderFlags;
 
 
 

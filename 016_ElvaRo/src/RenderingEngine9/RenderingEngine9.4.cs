@@ -10,6 +10,7 @@ namespace ElvaRo.RenderingEngine9
     using SharpDX.Direct3D9;
     using SharpDX.Mathematics.Interop;
     using Buffer = System.Buffer;
+    using RenderingEngineStatics = ElvaRo.SM;
 
     /// <summary>
     /// RenderingEngine using the SharpDX and DirectX 9.

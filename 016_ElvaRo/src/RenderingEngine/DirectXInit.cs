@@ -1,0 +1,46 @@
+using System;
+using System.IO;
+using System.Runtime.InteropServices;
+
+namespace ElvaRo
+{
+    /// <summary>
+    /// Checks that the system's Direct3D runtime of a version can be loaded, before an engine
+    /// creates its device.
+    /// </summary>
+    internal static class DirectXInit
+    {
+        internal enum DxVersion
+        {
+            Version9,
+            DX11
+        }
+
+        [DllImport("kernel32", SetLastError = true, CharSet = CharSet.Unicode)]
+        private static extern IntPtr LoadLibrary(string fileName);
+
+        /// <summary>
+        /// Loads the runtime library of the version. True when it loads, with its path in
+        /// dllPathOrError; false otherwise, with the reason in dllPathOrError.
+        /// </summary>
+        internal static bool InitDirectX(out string dllPathOrError, DxVersion version)
+        {
+            string dll = version == DxVersion.Version9 ? "d3d9.dll" : "d3d11.dll";
+            try
+            {
+                if (LoadLibrary(dll) == IntPtr.Zero)
+                {
+                    dllPathOrError = dll + " could not be loaded (error " + Marshal.GetLastWin32Error() + ").";
+                    return false;
+                }
+                dllPathOrError = Path.Combine(Environment.SystemDirectory, dll);
+                return true;
+            }
+            catch (Exception ex) when (ex is DllNotFoundException || ex is EntryPointNotFoundException)
+            {
+                dllPathOrError = dll + " is not available on this system: " + ex.Message;
+                return false;
+            }
+        }
+    }
+}

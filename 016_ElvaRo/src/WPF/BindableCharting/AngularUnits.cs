@@ -1,0 +1,28 @@
+// Joined from 018_ElvaRoWPFChartingMVVM/src/AngularUnits.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+using System.ComponentModel;
+
+namespace ElvaRo.WPF.BindableCharting
+{
+	/// <summary>
+	/// Angular units.
+	/// </summary>
+	[DescriptionAttribute("Angular units.")]
+	public enum AngularUnits
+	{
+		/// <summary>
+		/// In degrees, circle is divided int 360 units
+		/// </summary>
+		[DescriptionAttribute("In degrees, circle is divided int 360 units")]
+		Degrees,
+		/// <summary>
+		/// In radian, circle is divided into 2xPI units
+		/// </summary>
+		[DescriptionAttribute("In radian, circle is divided into 2xPI units")]
+		Radians,
+		/// <summary>
+		/// In gradian, circle is divided into 400 units 
+		/// </summary>
+		[DescriptionAttribute("In gradian, circle is divided into 400 units")]
+		Gradians
+	}
+}

@@ -1,0 +1,23 @@
+// Joined from 018_ElvaRoWPFChartingMVVM/src/AnnotationRoundSizing.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+using System.ComponentModel;
+
+namespace ElvaRo.WPF.BindableCharting
+{
+	/// <summary>
+	/// AnnotationPolar sizing type.
+	/// </summary>
+	[DescriptionAttribute("AnnotationPolar sizing type.")]
+	public enum AnnotationRoundSizing
+	{
+		/// <summary>
+		/// Automatic size by text content.
+		/// </summary>
+		[DescriptionAttribute("Automatic size by text content.")]
+		Automatic,
+		/// <summary>
+		/// Manual size in screen coordinates.
+		/// </summary>
+		[DescriptionAttribute("Manual size in screen coordinates.")]
+		ScreenCoordinates
+	}
+}

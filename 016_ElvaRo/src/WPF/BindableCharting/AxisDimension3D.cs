@@ -1,0 +1,24 @@
+// Joined from 018_ElvaRoWPFChartingMVVM/src/AxisDimension3D.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+using System.ComponentModel;
+
+namespace ElvaRo.WPF.BindableCharting
+{
+	/// <summary>
+	/// 3D axis dimension. X and Y share values with AxisDimension.
+	/// </summary>
+	public enum AxisDimension3D
+	{
+		/// <summary>
+		/// X-axis.
+		/// </summary>
+		[DescriptionAttribute("X-axis.")]
+		X = 0,
+		/// <summary>
+		/// Y-axis.
+		/// </summary>
+		[DescriptionAttribute("Y-axis.")]
+		Y = 1,
+		[DescriptionAttribute("Z-axis.")]
+		Z = 2
+	}
+}

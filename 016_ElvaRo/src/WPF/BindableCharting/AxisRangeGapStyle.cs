@@ -1,0 +1,32 @@
+// Joined from 018_ElvaRoWPFChartingMVVM/src/AxisRangeGapStyle.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+using System.ComponentModel;
+
+namespace ElvaRo.WPF.BindableCharting
+{
+	/// <summary>
+	/// Style for drawing an axis range gap
+	/// </summary>
+    public enum AxisRangeGapStyle
+    {
+		/// <summary>
+		/// Empty space.
+		/// </summary>
+		[DescriptionAttribute("Empty space.")]
+		None,
+		/// <summary>
+		/// Use Fill.
+		/// </summary> 
+		[DescriptionAttribute("Use Fill.")]
+		Fill,
+		/// <summary>
+		/// Draw diagonal line down: \
+		/// </summary>
+		[DescriptionAttribute("Draw diagonal line down: \\" )]
+		DiagonalLineDown,
+		/// <summary>
+		/// Draw diagonal line up: /
+		/// </summary>
+		[DescriptionAttribute("Draw diagonal line up: /")]
+		DiagonalLineUp,
+	}
+}

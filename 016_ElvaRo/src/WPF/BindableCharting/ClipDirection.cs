@@ -1,0 +1,28 @@
+// Joined from 018_ElvaRoWPFChartingMVVM/src/ClipDirection.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+using System.ComponentModel;
+
+namespace ElvaRo.WPF.BindableCharting
+{
+	/// <summary>
+	/// Clip direction.
+	/// </summary>
+	[DescriptionAttribute("Clip direction.")]
+	public enum ClipDirection
+	{
+		/// <summary>
+		/// None. Don't clip, disabled.
+		/// </summary>
+		[DescriptionAttribute("None. Don't clip, disabled.")]
+		None = 0,
+		/// <summary>
+		/// Clip in X direction.
+		/// </summary>
+        [DescriptionAttribute("Clip in X direction.")]
+		X = 1,
+	    /// <summary>
+		/// Clip in Y direction.
+		/// </summary>
+        [DescriptionAttribute("Clip in Y direction.")]
+		Y = 2,
+	}
+}

@@ -1,0 +1,25 @@
+// Joined from 018_ElvaRoWPFChartingMVVM/src/DoubleClickAction3D.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+using System;
+using System.ComponentModel;
+
+namespace ElvaRo.WPF.BindableCharting
+{
+    /// <summary>
+    /// Double click zoom/pan operation.
+    /// </summary>
+    [Description("Double click zoom/pan operation.")]
+    public enum DoubleClickAction3D
+    {
+        /// <summary>
+        /// Disabled.
+        /// </summary>
+        [Description("Disabled.")]
+        Off = 0,
+
+        /// <summary>
+        /// Zoom to fit all data and LabelsArea (the graph) to area limited by margins and ZoomPadding.
+        /// </summary>
+        [Description("Zoom to fit all data and LabelsArea (the graph) to area limited by margins and ZoomPadding.")]
+        ZoomToDataAndLabelsArea = 1,
+    }
+}

@@ -1,0 +1,31 @@
+// Joined from 018_ElvaRoWPFChartingMVVM/src/GridLineSource.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+using System;
+using System.ComponentModel;
+
+namespace ElvaRo.WPF.BindableCharting
+{
+    /// <summary>
+    /// Grid line source items.
+    /// </summary>
+    [Flags]
+    public enum GridLineSource
+    {
+        /// <summary>
+        /// Rendering both custom and normal items.
+        /// </summary>
+        [Description("Rendering both custom and normal items.")]
+        Both = 3,
+
+        /// <summary>
+        /// Custom items are rendered.
+        /// </summary>
+        [Description("Custom items are rendered.")]
+        Custom = 1,
+
+        /// <summary>
+        /// Normal items are rendered.
+        /// </summary>
+        [Description("Normal items are rendered.")]
+        Normal = 2
+    }
+}

@@ -1,0 +1,27 @@
+// Joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/GridOptionsAngular.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+using System;
+
+namespace ElvaRo.WPF.BindableCharting
+{
+    /// <summary>
+    /// Grid options for angular grid.
+    /// </summary>
+    [Serializable]
+    [System.ComponentModel.Description("Grid options for angular grid.")]
+    public class GridOptionsAngular : GridOptionsRound
+    {
+        #region Constructor
+        /// <summary>
+        /// Both constructors only forward to GridOptionsRound; this type adds no settings.
+        /// </summary>
+        public GridOptionsAngular() : base()
+        {
+            // NOP
+        }
+        public GridOptionsAngular(IChartNode owner) : base(owner)
+        {
+            // NOP
+        }
+        #endregion
+    }
+}

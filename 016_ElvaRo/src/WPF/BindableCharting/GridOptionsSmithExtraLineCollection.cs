@@ -1,0 +1,26 @@
+// Joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/GridOptionsSmithExtraLineCollection.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+using System.Collections.Specialized;
+
+namespace ElvaRo.WPF.BindableCharting
+{
+    public class GridOptionsSmithExtraLineCollection : ChildObjectCollection<GridOptionsSmithExtraLine>
+    {
+        #region Constructor
+        public GridOptionsSmithExtraLineCollection() : base()
+        {
+            // Edits to the list are reported with Change_Translation.
+            m_change_type = (uint)ChangeType.Change_Translation;
+        }
+        #endregion
+
+        /// <summary>
+        /// Requires m_ownerNode.Target to be a GridOptionsSmith; the grid's CustomGridLines
+        /// callback sets it before enabling notifications.
+        /// </summary>
+        internal override void OnCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            (this.m_ownerNode.Target as GridOptionsSmith).m_bIsGridlineSettingsDirty = true;
+            base.OnCollectionChanged(sender, e);
+        }
+    }
+}

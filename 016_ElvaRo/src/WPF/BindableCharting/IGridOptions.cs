@@ -1,0 +1,42 @@
+// Joined from 018_ElvaRoWPFChartingMVVM/src/IGridOptions.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+using System.ComponentModel;
+using System.Windows.Media;
+
+namespace ElvaRo.WPF.BindableCharting
+{
+    /// <summary>
+    /// Grid options.
+    /// </summary>
+    [Description("Grid options.")]
+    public interface IGridOptions
+    {
+        /// <summary>
+        /// Grid color.
+        /// </summary>
+        [Description("Grid color.")]
+        Color Color { get; set; }
+
+        /// <summary>
+        /// Grid pattern.
+        /// </summary>
+        [Description("Grid pattern.")]
+        LinePattern Pattern { get; set; }
+
+        /// <summary>
+        /// Pattern scale.
+        /// </summary>
+        [Description("Pattern scale.")]
+        int PatternScale { get; set; }
+
+        /// <summary>
+        /// Text presentation of the options.
+        /// </summary>
+        string ToString();
+
+        /// <summary>
+        /// Grid visible.
+        /// </summary>
+        [Description("Grid visible.")]
+        bool Visible { get; set; }
+    }
+}

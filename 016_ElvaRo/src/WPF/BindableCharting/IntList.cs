@@ -1,0 +1,13 @@
+// Joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/IntList.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+using System.Collections.Generic;
+
+namespace ElvaRo.WPF.BindableCharting
+{
+    /// <summary>
+    /// This list holds int values, which serialize directly once the attribute is present.
+    /// </summary>
+    [System.Serializable]
+    public class IntList : List<int>
+    {
+    }
+}

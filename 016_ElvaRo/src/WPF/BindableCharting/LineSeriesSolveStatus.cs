@@ -1,0 +1,25 @@
+// Joined from 018_ElvaRoWPFChartingMVVM/src/LineSeriesSolveStatus.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+using System.ComponentModel;
+
+namespace ElvaRo.WPF.BindableCharting
+{
+    /// <summary>
+    /// Line series value solver status.
+    /// </summary>
+    [Description("Line series value solver status.")]
+    public enum LineSeriesSolveStatus
+    {
+        /// <summary>
+        /// Point found.
+        /// </summary>
+        [Description("Point found.")]
+        OK,
+
+        /// <summary>
+        /// Matching point not found. Empty series?
+        /// </summary>
+        [Description("Matching point not found. Empty series?")]
+        NoPointsFound,
+    }
+
+}

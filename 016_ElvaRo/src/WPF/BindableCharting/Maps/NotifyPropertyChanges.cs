@@ -1,0 +1,23 @@
+// Joined from 023_ElvaRoWPFCharting/src/Maps/NotifyPropertyChanges.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+using System;
+using System.ComponentModel;
+
+namespace ElvaRo.WPF.BindableCharting.Maps
+{
+    public class NotifyPropertyChanges : INotifyPropertyChanged
+    {
+        /// <summary>
+        /// The empty delegate means the event is never null, so the check below always passes. A
+        /// handler is invoked even when no subscriber has been added.
+        /// </summary>
+        public event PropertyChangedEventHandler PropertyChanged = delegate { };
+
+        public void NotifyPropertyChanged( String propertyName = "" )
+        {
+            if( this.PropertyChanged != null )
+            {
+                this.PropertyChanged( this, new PropertyChangedEventArgs( propertyName ) );
+            }
+        }
+    }
+}

@@ -1,0 +1,13 @@
+// Joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/PaletteStepList.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+using System.Collections.Generic;
+
+namespace ElvaRo.WPF.BindableCharting
+{
+  /// <summary>
+  /// Every PaletteStep element must also be serializable for the list to save.
+  /// </summary>
+  [System.Serializable]
+  public class PaletteStepList: List<PaletteStep>
+  {
+  }
+}

@@ -1,0 +1,13 @@
+// Joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/PointDouble2DList.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+using System.Collections.Generic;
+
+namespace ElvaRo.WPF.BindableCharting
+{
+    /// <summary>
+    /// Every PointDouble2D element must be serializable for this list to save.
+    /// </summary>
+    [System.Serializable]
+    public class PointDouble2DList : List<PointDouble2D>
+    {
+    }
+}

@@ -1,0 +1,16 @@
+// Joined from 018_ElvaRoWPFChartingMVVM/src/ScrollEventArgs.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+namespace ElvaRo.WPF.BindableCharting
+{
+	/// <summary>
+	/// Event args for scroll events.
+	/// </summary>
+	public class ScrollEventArgs : ChartEventArgs
+	{
+		/// <summary>
+		/// Defaults to SmallIncrement when the raiser does not assign a scroll type.
+		/// </summary>
+		public ScrollBarScrollType Type = ScrollBarScrollType.SmallIncrement;
+
+		public double NewValue, OldValue;
+	}
+}

@@ -1,0 +1,14 @@
+// Joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/SeriesEventMarkerList.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+using ElvaRo.WPF.BindableCharting.EventMarkers;
+using System.Collections.Generic;
+
+namespace ElvaRo.WPF.BindableCharting
+{
+	/// <summary>
+	/// List&lt;T&gt; subclasses must declare Serializable themselves, as this one does.
+	/// </summary>
+	[System.Serializable]
+	public class SeriesEventMarkerList : List<SeriesEventMarker>
+	{
+	}
+}
