@@ -10,6 +10,7 @@ using ElvaRo.WinForms.Charting;
 using ElvaRo.WinForms.Charting.SeriesXY;
 using ElvaRo.WinForms.Charting.Views;
 using ElvaRo.WinForms.Charting.Views.View3D;
+using ElvaRo.WPF.BindableCharting;
 using ChartButtonState = ElvaRo.WinForms.Charting.ButtonState;
 using ChartPointDouble2D = ElvaRo.WinForms.Charting.PointDouble2D;
 using ChartSizeFloat = ElvaRo.WinForms.Charting.SizeFloat;

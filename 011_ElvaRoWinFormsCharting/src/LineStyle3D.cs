@@ -3,6 +3,7 @@ using System.Drawing;
 using ElvaRo.WinForms.Charting.TypeConverters;
 using System.ComponentModel;
 using System.Runtime.Serialization;
+using ElvaRo.RenderingDefinitions;
 
 namespace ElvaRo.WinForms.Charting
 {

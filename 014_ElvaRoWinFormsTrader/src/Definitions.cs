@@ -1,5 +1,3 @@
-using ElvaRo.WinForms.Charting.SeriesXY;
-using ElvaRo.WinForms.Charting.Views.ViewXY;
 using System;
 using System.Drawing;
 using System.Linq;
@@ -40,7 +38,46 @@ namespace ElvaRo.WinForms.Trader
         /// Static, so every chart shares one cache.
         /// </summary>
         internal static OhlcData[] cachedData = null;
+
+        /// <summary>
+        /// Key of the web data provider's service, set by SetRestApiKey or UnlockService.
+        /// </summary>
+        internal static string sApiKey = "";
+
+        /// <summary>
+        /// Addresses of the web data providers. The program's .config file (appSettings under these
+        /// names) may point them at another host, such as the stand-in of stubs/PriceDataServer.
+        /// </summary>
+        internal static string AlphaVantageUrl = Setting("AlphaVantageUrl", "https://www.alphavantage.co/");
+        internal static string MarketStackUrl = Setting("MarketStackUrl", "http://api.marketstack.com/v1/");
+        internal static string WorldTradingDataUrl = Setting("WorldTradingDataUrl", "http://api.worldtradingdata.com/api/v1/");
         #endregion
+
+        #region Column names and date formats of price data files
+        // Column names are compared with the upper-cased header line. A name that holds OPEN is
+        // taken for the open price first, so the open interest column is found as OI or INT.
+        internal const string dtDate = "DATE";
+        internal const string dtTime = "TIME";
+        internal const string dtTimestamp = "TIMESTAMP";
+        internal const string dtOpen = "OPEN";
+        internal const string dtHigh = "HIGH";
+        internal const string dtLow = "LOW";
+        internal const string dtClose = "CLOSE";
+        internal const string dtLast = "LAST";
+        internal const string dtVolume = "VOLUME";
+        internal const string dtVol = "VOL";
+        internal const string dtOpenInterest = "OI";
+        internal const string dtInt = "INT";
+        internal const string dtPM = "PM";
+
+        internal const string formatYMD = "YMD";
+        internal const string formatDMY = "DMY";
+        #endregion
+
+        static string Setting(string name, string defaultValue)
+        {
+            return System.Configuration.ConfigurationManager.AppSettings[name] ?? defaultValue;
+        }
 
     }
     public class SearchGridSelectionChangedEventArgs

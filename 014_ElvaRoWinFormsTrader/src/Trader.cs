@@ -1,6 +1,5 @@
 using System;
 using System.Drawing;
-using ElvaRo.WinForms.Charting.SeriesXY;
 
 internal enum TimeResolution
 {
@@ -20,16 +19,6 @@ internal enum TimeResolution
 internal struct IndexHolder
 {
     internal int Index;
-}
-
-internal struct SeriesInfo
-{
-    internal PointLineSeries Series;
-    internal bool IsVisible;
-    internal int Index;
-    internal double MinValue;
-    internal double MaxValue;
-    internal int PointCount;
 }
 
 internal struct DateRangeInfo
@@ -55,7 +44,7 @@ internal interface ILegendItem
     float GetLineWidth();
     void SetColor(Color color, string name);
     bool IsVisible();
-    TraderObject GetOwner();
+    ElvaRo.WinForms.Trader.VisualObject GetOwner();
 }
 
 /// <summary>

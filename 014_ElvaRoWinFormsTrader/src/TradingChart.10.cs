@@ -260,7 +260,7 @@ namespace ElvaRo.WinForms.Trader
         /// <param name="restApiKey">The API key used for IEX Cloud services.</param>
         public void SetRestApiKey(string restApiKey)
         {
-            Definitions.wrddx = restApiKey;
+            Definitions.sApiKey = restApiKey;
         }
 
         private void processPriceData(OhlcData[] data)
@@ -439,7 +439,7 @@ namespace ElvaRo.WinForms.Trader
                 }
             }
 
-            Definitions.wrddx = Encoding.ASCII.GetString(result);
+            Definitions.sApiKey = Encoding.ASCII.GetString(result);
         }
 
         /// <summary>

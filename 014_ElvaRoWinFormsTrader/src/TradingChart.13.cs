@@ -138,7 +138,7 @@ namespace ElvaRo.WinForms.Trader
                 _dataRequestType = value;
                 // The format is kept both here and in Definitions; assigning it does not request
                 // data.
-                Definitions.requestType = value;
+                Definitions.dataRequestType = value;
             }
         }
 

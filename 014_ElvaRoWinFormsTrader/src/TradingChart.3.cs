@@ -509,9 +509,9 @@ namespace ElvaRo.WinForms.Trader
                 open = null;
                 close = null;
                 m_OHLC = null;
-                // The shared Definitions.m_OHLC is cleared along with the instance copy, so both
+                // The shared Definitions.cachedData is cleared along with the instance copy, so both
                 // stay in step.
-                Definitions.m_OHLC = null;
+                Definitions.cachedData = null;
                 if (clearIndicators)
                 {
                     DisposeAllIndicators();

@@ -668,7 +668,7 @@ namespace ElvaRo.WinForms.Trader
             // in.
             data = _currentData;
 
-            Definitions._prepereddata_copy = _currentData;
+            Definitions.cachedData = _currentData;
 
 
             if (PriceChartType == PriceChartType.CandleSticks || PriceChartType == PriceChartType.Bars)
@@ -856,7 +856,7 @@ namespace ElvaRo.WinForms.Trader
             double[] data2 = new double[data.Length];
             Array.Copy(_visibleVolumes, _visibleVolumes.Length - data.Length, data2, 0, data.Length);
 
-            Definitions._prepereddata_copy = _currentData;
+            Definitions.cachedData = _currentData;
 
             if (PriceChartType == PriceChartType.CandleSticks || PriceChartType == PriceChartType.Bars)
             {

@@ -1,6 +1,7 @@
 using ElvaRo.WPF.Charting;
 using ElvaRo.WPF.Charting.OverlayElements;
 using System;
+using ElvaRo.RenderingEngine;
 
 internal class CenteredOverlayTextContainer : IDDContainer, IDisposable
 {

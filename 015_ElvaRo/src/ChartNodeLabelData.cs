@@ -1,4 +1,5 @@
 using ElvaRo.WPF.Charting;
+using ElvaRo.RenderingDefinitions;
 
  
 class ChartNodeLabelData : ChartNodeRenderData

@@ -4,6 +4,8 @@ using System.Diagnostics;
 using System.Diagnostics.CodeAnalysis;
 using System.Threading.Tasks;
 using ElvaRo.WPF.Charting;
+using ElvaRo.RenderingDefinitions;
+using ElvaRo.RenderingEngine;
 
 using ColorRD = ElvaRo.RenderingDefinitions.ColorRD;
 using Double2 = ElvaRo.RenderingDefinitions.Double2;
@@ -1717,7 +1719,7 @@ internal static class ConversionExtensions
     // Divides by 0.75 to turn points back into the 96 DPI unit: 12 pt becomes 16.
     var ret = new WpfFont(font.rbhbr, font.rbegt / 0.75f,
       font.rbhbt == EFontWeight.rbhch, font.rbhbs == EFontStyle.rbhbx);
-    if (owner != null) ret.rbrjb(owner);
+    if (owner != null) ret.SetNewParent(owner);
     return ret;
   }
 

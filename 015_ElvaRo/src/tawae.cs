@@ -8,6 +8,8 @@ using System.Drawing.Imaging;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Threading.Tasks;
+using ElvaRo.WPF.Charting.Axes;
+using ElvaRo.WPF.Charting.Primitives;
 using Brush = System.Drawing.Brush;
 using Matrix = System.Drawing.Drawing2D.Matrix;
 using PointF = System.Drawing.PointF;

@@ -104,7 +104,7 @@ internal class taweo
         {
             if (((object)view.m_listLegendBoxes[i]) != null)
             {
-                view.m_listLegendBoxes[i].rbrjb(view);
+                view.m_listLegendBoxes[i].SetNewParent(view);
             }
             // The check box size is rescaled on every layout, so a DPI change takes effect without
             // rebuilding the box.

@@ -27,6 +27,7 @@ namespace ElvaRo
         /// strides are presumably computed from it.
         /// </summary>
         public const int Size = 28;
+        public const int SizeInBytes = Size;
 
         public float valueX { get { return Position.X; } set { Position.X = value; } }
 
@@ -140,6 +141,8 @@ namespace ElvaRo
         public int Color;
 
         public const int Size = 12;
+        public const int SizeInBytes = Size;
+        public const int SIZE = Size;
 
         float RenderingEngineBase.IXYColorContainer.X { get { return X; } set { X = value; } }
         float RenderingEngineBase.IXYColorContainer.Y { get { return Y; } set { Y = value; } }

@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Windows.Media.Imaging;
 using System.Windows.Media;
+using ElvaRo.RenderingDefinitions;
 using cfrnx = ElvaRo.RenderingDefinitions;
 
 namespace ElvaRo.WPF.Charting

@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Windows.Media;
+using ElvaRo.RenderingDefinitions;
 using cfrnx = ElvaRo.RenderingDefinitions;
 
 namespace ElvaRo.WPF.Charting

@@ -1,5 +1,6 @@
 using System.Windows.Media;
 using ElvaRo.WPF.Charting;
+using ElvaRo.RenderingDefinitions;
 using PointFloat = ElvaRo.WPF.Charting.PointFloat;
 using PointInt = ElvaRo.WPF.Charting.PointInt;
 using SizeInt = ElvaRo.WPF.Charting.SizeInt;

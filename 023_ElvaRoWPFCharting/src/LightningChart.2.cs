@@ -11,6 +11,7 @@ using ElvaRo.WPF.Charting.Views.View3D;
 using ElvaRo.WPF.Charting.Axes;
 using ElvaRo.WPF.Charting.Annotations;
 using ElvaRo.WPF.Charting.EventMarkers;
+using ElvaRo.RenderingDefinitions;
 
 namespace ElvaRo.WPF.Charting
 {

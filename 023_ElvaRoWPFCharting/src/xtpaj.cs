@@ -1,4 +1,5 @@
 using ElvaRo.WPF.Charting;
+using ElvaRo.RenderingEngine;
 
 internal abstract class xtpaj : ChartNode, xtpai, IDDContainer {
 private IUiSettings m_uiSettings;

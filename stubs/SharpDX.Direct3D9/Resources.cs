@@ -214,6 +214,10 @@ namespace SharpDX.Direct3D9
             description = new SurfaceDescription { Width = width, Height = height, Format = format, Usage = usage, Pool = pool };
         }
 
+        public Texture(Device device, int width, int height, int levelCount, Usage usage, Format format, Pool pool, ref IntPtr sharedHandle) : this(device, width, height, levelCount, usage, format, pool)
+        {
+        }
+
         public static Texture FromStream(Device device, System.IO.Stream stream)
         {
             using (var bitmap = new System.Drawing.Bitmap(stream))
@@ -323,6 +327,26 @@ namespace SharpDX.Direct3D9
         public void SetValue<T>(EffectHandle parameter, T[] value) where T : struct { values[parameter.Name] = value; }
     }
 
+    /// <summary>
+    /// No effect compiler is at hand: creating one fails.
+    /// </summary>
+    public class EffectCompiler : DisposeBase
+    {
+        public static EffectCompiler FromStream(System.IO.Stream stream, Macro[] macros, object includeFile, SharpDX.D3DCompiler.ShaderFlags flags)
+        {
+            throw new SharpDXException(ResultCode.InvalidCall, "Direct3D 9 effects cannot be compiled here.");
+        }
+
+        public DataStream CompileEffect(SharpDX.D3DCompiler.ShaderFlags flags)
+        {
+            throw new SharpDXException(ResultCode.InvalidCall, "Direct3D 9 effects cannot be compiled here.");
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+        }
+    }
+
     public class Line : Resource
     {
         public Line(Device device) : base(device) { }
@@ -364,5 +388,15 @@ namespace SharpDX.Direct3D9
         /// Measures nothing: with no font rasterizer the text takes no room.
         /// </summary>
         public RawRectangle MeasureText(Sprite sprite, string text, FontDrawFlags flags) { return new RawRectangle(); }
+    }
+}
+
+namespace SharpDX.Direct3D9
+{
+    public class Mesh : Resource
+    {
+        public Mesh(Device device) : base(device)
+        {
+        }
     }
 }

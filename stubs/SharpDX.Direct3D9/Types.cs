@@ -155,6 +155,16 @@ namespace SharpDX.Direct3D9
         public int Height;
         public float MinDepth;
         public float MaxDepth;
+
+        public static implicit operator Viewport(RawViewport viewport)
+        {
+            return new Viewport { X = viewport.X, Y = viewport.Y, Width = viewport.Width, Height = viewport.Height, MinDepth = viewport.MinDepth, MaxDepth = viewport.MaxDepth };
+        }
+
+        public static implicit operator RawViewport(Viewport viewport)
+        {
+            return new RawViewport { X = viewport.X, Y = viewport.Y, Width = viewport.Width, Height = viewport.Height, MinDepth = viewport.MinDepth, MaxDepth = viewport.MaxDepth };
+        }
     }
 
     public struct DisplayMode
@@ -216,8 +226,8 @@ namespace SharpDX.Direct3D9
         public int MaxSimultaneousTextures;
         public int MaxStreams;
         public int MaxUserClipPlanes;
-        public int VertexShaderVersion;
-        public int PixelShaderVersion;
+        public Version VertexShaderVersion = new Version(0, 0);
+        public Version PixelShaderVersion = new Version(0, 0);
     }
 
     public class PresentParameters

@@ -25,6 +25,9 @@ namespace SharpDX.DirectSound
     [Flags]
     public enum PlayFlags { None = 0, Looping = 1 }
 
+    [Flags]
+    public enum BufferStatus { None = 0, Playing = 1, BufferLost = 2, Looping = 4 }
+
     public class SoundBufferDescription
     {
         public WaveFormat Format { get; set; }
@@ -114,7 +117,7 @@ namespace SharpDX.DirectSound
             firstPart.Dispose();
         }
 
-        public void Play(int priority, PlayFlags flags) { Status = 1 | ((flags & PlayFlags.Looping) != 0 ? 4 : 0); }
+        public void Play(int priority, PlayFlags flags) { Status = (int)(BufferStatus.Playing | ((flags & PlayFlags.Looping) != 0 ? BufferStatus.Looping : BufferStatus.None)); }
 
         public void Stop() { Status = 0; }
 

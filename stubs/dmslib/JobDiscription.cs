@@ -1,10 +1,8 @@
-// Stand-in for dmslib.JobDiscription (outside DMS code, not in the repo): the members that the DMS programs call.
-using System;
-using System.Collections.Generic;
-
+// Stand-in for dmslib.JobDiscription (outside DMS code, not in the repo). DataViewer imports its
+// static members and uses none of them, so it is empty.
 namespace dmslib
 {
-  public class JobDiscription
+  public static class JobDiscription
   {
   }
 }

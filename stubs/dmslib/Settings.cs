@@ -35,8 +35,8 @@ namespace dmslib
       ldData.WindowTitle = tbTitle.Text;
       ldData.showTitle = chkShowTitle.IsChecked == true;
       ldData.colorTheme = cbTheme.SelectedIndex < 0 ? 0 : cbTheme.SelectedIndex;
-      foreach (string method in new[] { "UpdateTitle", "UpdateWindow" })
-        Owner?.GetType().GetMethod(method, System.Type.EmptyTypes)?.Invoke(Owner, null);
+      DialogParts.CallOwner(Owner, "UpdateTitle");
+      DialogParts.CallOwner(Owner, "UpdateWindow");
       return true;
     }
   }

@@ -5,6 +5,7 @@ using System.Drawing.Drawing2D;
 using System.Linq;
 using ElvaRo.WinForms.Charting.SeriesRound;
 using ElvaRo.WinForms.Charting.Views.ViewRound;
+using ElvaRo.RenderingDefinitions;
 
 namespace ElvaRo.WinForms.Charting.EventMarkers
 {

@@ -3,9 +3,7 @@ using System.Linq;
 using System.Drawing;
 using System.Collections.Generic;
 
-using Globals;
 using Microsoft.Win32;
-using DataTypeEnums;
 using System.Net;
 
 namespace ElvaRo.WinForms.Trader.DataProviders
@@ -27,7 +25,7 @@ namespace ElvaRo.WinForms.Trader.DataProviders
             string keyPart = searchText;
             // The reply is requested as CSV, which is what ParseSearchResponse splits by lines and
             // commas.
-            string urlSearchSecurities = "https://www.alphavantage.co/query?function=" + functionPart + "&keywords=" + keyPart + "&apikey=" + Definitions.sApiKey + "&datatype=csv";
+            string urlSearchSecurities = Definitions.AlphaVantageUrl + "query?function=" + functionPart + "&keywords=" + keyPart + "&apikey=" + Definitions.sApiKey + "&datatype=csv";
             string result = "";
             string errorMessage = "";
 
@@ -236,8 +234,8 @@ namespace ElvaRo.WinForms.Trader.DataProviders
                 outputSize = "full";
             }
 
-            string drUrl = "https://www.alphavantage.co/query?function=" + functionInterval + "&symbol=" + symbol 
-                + "&outputsize=" + outputSize + "&apikey=" + Definitions.sApiKey + "&datatype=" + Definitions.dataTypeRequest.ToString().ToLower();
+            string drUrl = Definitions.AlphaVantageUrl + "query?function=" + functionInterval + "&symbol=" + symbol 
+                + "&outputsize=" + outputSize + "&apikey=" + Definitions.sApiKey + "&datatype=" + Definitions.dataRequestType.ToString().ToLower();
 
             if (sInterval != "")
             {
@@ -256,7 +254,7 @@ namespace ElvaRo.WinForms.Trader.DataProviders
                 // output size. A compact request that hits the limit is parsed as it came.
                 if (data2.Contains("Information") && outputSize == "full")
                 {
-                    drUrl = "https://www.alphavantage.co/query?function=TIME_SERIES_DAILY&symbol=" + symbol + "&apikey=" + Definitions.sApiKey + "&datatype=" + Definitions.dataTypeRequest.ToString().ToLower();
+                    drUrl = Definitions.AlphaVantageUrl + "query?function=TIME_SERIES_DAILY&symbol=" + symbol + "&apikey=" + Definitions.sApiKey + "&datatype=" + Definitions.dataRequestType.ToString().ToLower();
 
                     if (!QueryWebPage(drUrl, out data2, out errorEx))
                     {
@@ -305,7 +303,7 @@ namespace ElvaRo.WinForms.Trader.DataProviders
 
 
         /// <summary>
-        /// The format branch follows Definitions.dataTypeRequest, not the content of the reply. The
+        /// The format branch follows Definitions.dataRequestType, not the content of the reply. The
         /// setting must match what GetDataForRange requested.
         /// </summary>
         public override DataParseStatus ParseStringData(string data, out OhlcData[] ohlcData,
@@ -326,7 +324,7 @@ namespace ElvaRo.WinForms.Trader.DataProviders
                 return DataParseStatus.DataContainsErrorMessage;
             }
 
-            if (Definitions.dataTypeRequest == DataRequestType.Csv)
+            if (Definitions.dataRequestType == DataRequestType.Csv)
             {
                 string[] tokens = data.Split('\n');
                 if (tokens == null)

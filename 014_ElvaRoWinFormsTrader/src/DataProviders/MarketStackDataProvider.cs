@@ -1,4 +1,3 @@
-using Globals;
 using Microsoft.Win32;
 using System;
 using System.Collections.Generic;
@@ -20,7 +19,7 @@ namespace ElvaRo.WinForms.Trader.DataProviders
         public override SecurityInfo[] SearchSecurity(string searchText)
         {
             SecurityInfo[] securityInfo = null;
-            string urlSearchSecurities = "http://api.marketstack.com/v1/tickers?access_key=" + Definitions.sApiKey + "&search=" + searchText;
+            string urlSearchSecurities = Definitions.MarketStackUrl + "tickers?access_key=" + Definitions.sApiKey + "&search=" + searchText;
             string result = "";
             string errorMessage = "";
             
@@ -178,7 +177,7 @@ namespace ElvaRo.WinForms.Trader.DataProviders
             _beginTime = begin;
             _endTime = end;
 
-            string drUrl = "http://api.marketstack.com/v1/" + functionInterval + "?access_key=" + Definitions.sApiKey + "&symbols=" + symbol
+            string drUrl = Definitions.MarketStackUrl + functionInterval + "?access_key=" + Definitions.sApiKey + "&symbols=" + symbol
                 + "&date_from=" + begin.ToString("yyyy-MM-dd") + "&date_to=" + end.ToString("yyyy-MM-dd");
 
             if (sInterval != "")
@@ -206,7 +205,7 @@ namespace ElvaRo.WinForms.Trader.DataProviders
                     string errorTemp = "";
                     for (int w = 1; w < n; w++)
                     {
-                        drUrl = "http://api.marketstack.com/v1/" + functionInterval + "?access_key=" + Definitions.sApiKey + "&symbols=" + symbol
+                        drUrl = Definitions.MarketStackUrl + functionInterval + "?access_key=" + Definitions.sApiKey + "&symbols=" + symbol
                         + "&offset=" + (1000 * w).ToString() + "&date_from=" + begin.ToString("yyyy-MM-dd") + "&date_to=" + end.ToString("yyyy-MM-dd");
 
                         if (QueryWebPage(drUrl, out strChunckdd, out errorTemp))

@@ -2,8 +2,6 @@ using System;
 using System.IO;
 using System.Net;
 using System.Collections.Generic;
-using ElvaRo.WinForms.Charting;
-using ElvaRo.WinForms.Charting.Axes;
 using System.Linq;
 
 namespace ElvaRo.WinForms.Trader.DataProviders
@@ -221,8 +219,8 @@ namespace ElvaRo.WinForms.Trader.DataProviders
             string strOffset = "0";
             string strLimit = "10";
             string strScore = "score";
-            string searchPath = "http://api.worldtradingdata.com/api/v1/search?" + strHistoricalSymbol + "_begins_with(\"" + strSearchText + "\"),search_by(" + strSearchby + "),sort_by(" + strScore + "),offset(" + strOffset + "),limit(" + strLimit + ")" +
-                                "&api_token=" + Definitions.ApiToken;
+            string searchPath = Definitions.WorldTradingDataUrl + "search?" + strHistoricalSymbol + "_begins_with(\"" + strSearchText + "\"),search_by(" + strSearchby + "),sort_by(" + strScore + "),offset(" + strOffset + "),limit(" + strLimit + ")" +
+                                "&api_token=" + Definitions.sApiKey;
             if (strSortOrder != "default")
                 searchPath = searchPath + "&sort_order=" + strSortOrder;
             if (strSortBy != "default")
@@ -320,7 +318,7 @@ namespace ElvaRo.WinForms.Trader.DataProviders
                 nDays = 1;
             }
 
-            string requestPath = "1/" + resolution + "?symbol=" + symbol + "&format=" + resolutionString + "&range=" + nDays + "&api_token=" + Definitions.ApiToken;
+            string requestPath = "1/" + resolution + "?symbol=" + symbol + "&format=" + resolutionString + "&range=" + nDays + "&api_token=" + Definitions.sApiKey;
             if (resolution == "history")
             {
                 // The history endpoint gets explicit dates formatted as yyyy-MM-dd.
@@ -337,6 +335,7 @@ namespace ElvaRo.WinForms.Trader.DataProviders
             string sErrorMessage = "";
             IntradayInfo ii;
             string sData = "";
+            _wc.BaseAddress = Definitions.WorldTradingDataUrl;
             if (WebCommunicationAvailable(requestPath, out sData, out sErrorMessage))
             {
                 dps = ParseStringData(sData, out data, out sErrorMessage, out ii);

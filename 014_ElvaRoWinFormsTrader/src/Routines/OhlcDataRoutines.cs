@@ -1,5 +1,3 @@
-using ElvaRo.WinForms.Charting;
-using ElvaRo.WinForms.Charting.Axes;
 using System;
 using System.Globalization;
 using System.Linq;
@@ -10,7 +8,7 @@ namespace ElvaRo.WinForms.Trader.Routines
     /// <summary>
     /// Various routines used for working with OHLC data
     /// </summary>
-    public class OhlcDataRoutines
+    public partial class OhlcDataRoutines
     {
         /// <summary>
         /// Returns array of Close-values of specified data
@@ -110,40 +108,6 @@ namespace ElvaRo.WinForms.Trader.Routines
         }
 
         /// <summary>
-        /// Returns array of X-values of specified data as X-axis values
-        /// </summary>
-        /// <param name="data"></param>
-        /// <param name="startIndex"></param>
-        /// <param name="count"></param>
-        /// <returns></returns>
-        public static double[] GetXValuesAsXAxisValues(OhlcData[] data, AxisX xAxis, int startIndex, int count)
-        {
-            // count is clipped so that reading stops at the end of data.
-            int maxValues = data.Length;
-            if (startIndex + count > maxValues)
-                count = maxValues - startIndex;
-            double[] values = new double[count];
-            // Each iteration writes only its own slot, so the parallel loop needs no locking. The
-            // results keep the input order.
-            Parallel.For(0, count, i => { values[i] = xAxis.DateTimeToAxisValue(data[startIndex + i].DateTime); });                
-            return values;
-        }
-
-        /// <summary>
-        /// Any field other than Open, High or Low returns Close.
-        /// </summary>
-        internal static double GetOhlcValue(ref StockSeriesData point, PriceChartOhlcField field)
-        {
-            if (field == PriceChartOhlcField.Open)
-                return point.Open;
-            else if (field == PriceChartOhlcField.High)
-                return point.High;
-            else if (field == PriceChartOhlcField.Low)
-                return point.Low;
-            else return point.Close;
-        }
-
-        /// <summary>
         /// As above, any unlisted field falls back to Close.
         /// </summary>
         internal static double GetOhlcValue(ref OhlcData point, OhlcField field)
@@ -197,7 +161,7 @@ namespace ElvaRo.WinForms.Trader.Routines
                 // keywords from several groups is assigned to the earliest group.
                 string s = ss[i].ToUpper();
                 if (s.Contains(Definitions.dtDate) || s.Contains(Definitions.dtTime) || s.Contains(Definitions.dtTimestamp))
-                    idxOpenInterest = i;
+                    idxDateTime = i;
                 else if (s.Contains(Definitions.dtVolume) || s.Contains(Definitions.dtVol))
                     idxVolume = i;
                 else if (s.Contains(Definitions.dtOpen))
@@ -209,7 +173,7 @@ namespace ElvaRo.WinForms.Trader.Routines
                 else if (s.Contains(Definitions.dtLow))
                     idxLow = i;
                 else if (s.Contains(Definitions.dtOpenInterest) || s.Contains(Definitions.dtInt))
-                    idxDateTime = i;
+                    idxOpenInterest = i;
             }
             // count2 is the number of lines after the header, minus blank lines found from the end
             // down to the second data line. Rows are then read as the first count2 lines after the
@@ -226,8 +190,8 @@ namespace ElvaRo.WinForms.Trader.Routines
             // the first data row. All rows must share that layout.
             string[] tt = lines[dataLineIdx + 1].Split(delimiter);
             if (!char.IsDigit(tt[idxDateTime][2]) && char.IsDigit(tt[idxDateTime][8]))
-                dateFormat = Definitions.formatYMD;
-            else dateFormat = Definitions.formatMDY;
+                dateFormat = Definitions.formatDMY;
+            else dateFormat = Definitions.formatYMD;
 
             for (int i = dataLineIdx + 1; i < count2 + dataLineIdx + 1; i++)
             {    

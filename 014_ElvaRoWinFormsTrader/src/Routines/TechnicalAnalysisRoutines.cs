@@ -5102,7 +5102,7 @@ namespace ElvaRo.WinForms.Trader.Routines
                     break;
                 case MovingAverageType.VolumeWeightedMovingAverage:
                     // When no volumes are passed, volumes come from the shared analysis data.
-                    double[] tempVolumes = volumes == null ? OhlcDataRoutines.GetVolumeValuesFromOhlcData(Definitions._analysisOhlcValues) : volumes;
+                    double[] tempVolumes = volumes == null ? OhlcDataRoutines.GetVolumeValuesFromOhlcData(Definitions.cachedData) : volumes;
 
                     // Volumes shorter than the values cannot be aligned, so the result is null.
                     // Longer volumes are trimmed to their tail.

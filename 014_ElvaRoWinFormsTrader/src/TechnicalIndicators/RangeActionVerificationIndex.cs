@@ -160,22 +160,22 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 var data = _owner.GetCurrentData();
                 switch (_sourceField)
                 {
-                    case Definitions.OhlcField.Open:
+                    case OhlcField.Open:
                         dataSource = OhlcDataRoutines.GetOpenValuesFromOhlcData(data);
                         break;
-                    case Definitions.OhlcField.High:
+                    case OhlcField.High:
                         dataSource = OhlcDataRoutines.GetHighValuesFromOhlcData(data);
                         break;
-                    case Definitions.OhlcField.Low:
+                    case OhlcField.Low:
                         dataSource = OhlcDataRoutines.GetLowValuesFromOhlcData(data);
                         break;
-                    case Definitions.OhlcField.Close:
+                    case OhlcField.Close:
                         dataSource = OhlcDataRoutines.GetCloseValuesFromOhlcData(data);
                         break;
-                    case Definitions.OhlcField.Volume:
+                    case OhlcField.Volume:
                         dataSource = OhlcDataRoutines.GetVolumeValuesFromOhlcData(data);
                         break;
-                    case Definitions.OhlcField.OpenInterest:
+                    case OhlcField.OpenInterest:
                         dataSource = OhlcDataRoutines.GetOpenInterestValuesFromOhlcData(data);
                         break;
                 }

@@ -1,5 +1,6 @@
 using System.Runtime.InteropServices;
 using SharpDX;
+using Graphics;
 namespace ElvaRo
 {
 	/// <summary>

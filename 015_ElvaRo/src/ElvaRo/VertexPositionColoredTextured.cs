@@ -1,5 +1,6 @@
 using System.Runtime.InteropServices;
 using SharpDX.Mathematics.Interop;
+using Graphics;
 namespace ElvaRo
 {
 	/// <summary>

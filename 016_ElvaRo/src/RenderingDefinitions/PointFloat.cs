@@ -27,5 +27,30 @@ namespace ElvaRo.RenderingDefinitions
             this.X = x;
             this.Y = y;
         }
+
+        public static bool operator ==(PointFloat a, PointFloat b)
+        {
+            return a.X == b.X && a.Y == b.Y;
+        }
+
+        public static bool operator !=(PointFloat a, PointFloat b)
+        {
+            return !(a == b);
+        }
+
+        public static PointFloat operator /(PointFloat point, float divisor)
+        {
+            return new PointFloat(point.X / divisor, point.Y / divisor);
+        }
+
+        public override bool Equals(object obj)
+        {
+            return obj is PointFloat && this == (PointFloat)obj;
+        }
+
+        public override int GetHashCode()
+        {
+            return X.GetHashCode() ^ (Y.GetHashCode() * 397);
+        }
     }
 }

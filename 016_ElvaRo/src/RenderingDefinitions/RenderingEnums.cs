@@ -614,7 +614,8 @@ namespace ElvaRo.RenderingDefinitions
         Horizontal,
 
         // Names the engines use.
-        Undefined = None
+        Undefined = None,
+        Center
     }
 
     /// <summary>

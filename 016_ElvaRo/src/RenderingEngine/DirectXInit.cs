@@ -13,7 +13,9 @@ namespace ElvaRo
         internal enum DxVersion
         {
             Version9,
-            DX11
+            DX11,
+            /// <summary> no graphics version: the sound runtime alone </summary>
+            None
         }
 
         [DllImport("kernel32", SetLastError = true, CharSet = CharSet.Unicode)]
@@ -25,7 +27,7 @@ namespace ElvaRo
         /// </summary>
         internal static bool InitDirectX(out string dllPathOrError, DxVersion version)
         {
-            string dll = version == DxVersion.Version9 ? "d3d9.dll" : "d3d11.dll";
+            string dll = version == DxVersion.Version9 ? "d3d9.dll" : version == DxVersion.None ? "dsound.dll" : "d3d11.dll";
             try
             {
                 if (LoadLibrary(dll) == IntPtr.Zero)

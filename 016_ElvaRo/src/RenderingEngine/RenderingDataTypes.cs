@@ -13,6 +13,7 @@ namespace ElvaRo.RenderingEngine
         /// Size of instance in bytes - 4 * 4. XMFLOAT3, int.
         /// </summary>
         public const int Size = (4 * 4);
+        public const int SizeInBytes = Size;
 
         public Vector3ColorInt(float xvalue, float yvalue, float zvalue, int color)
         {

@@ -50,10 +50,10 @@ namespace ElvaRo.RenderingEngine
 
         private object m_texturedisposeLock = new object();
 
-        private object m_lockListDeviceTextures = new object();
+        protected object m_lockListDeviceTextures = new object();
 
         [NonSerialized]
-        private object m_lockCreate = new object();
+        protected object m_lockCreate = new object();
 
         protected bool m_bVSync = true;
 

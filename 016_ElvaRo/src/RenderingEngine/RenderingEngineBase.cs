@@ -696,7 +696,7 @@ namespace ElvaRo.RenderingEngine
 		/// lock. Runtime-only state is left out of serialization.
 		/// </summary>
 		[NonSerialized]
-		private volatile bool m_bDisposing = false;
+		protected volatile bool m_bDisposing = false;
 		[NonSerialized]
 		protected SharpDX.Vector3 m_eyePosition;
 		/// <summary>

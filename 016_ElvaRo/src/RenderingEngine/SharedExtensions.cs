@@ -11,9 +11,9 @@ namespace ElvaRo.WPF.BindableCharting
         /// <summary>
         /// The value's Description attribute, or its name when it has none.
         /// </summary>
-        public static string ToString(EngineMessageType messageType)
+        public static string ToString<T>(this T messageType) where T : struct, System.Enum
         {
-            FieldInfo field = typeof(EngineMessageType).GetField(messageType.ToString());
+            FieldInfo field = typeof(T).GetField(messageType.ToString());
             DescriptionAttribute description = field == null ? null : field.GetCustomAttribute<DescriptionAttribute>();
             return description != null ? description.Description : messageType.ToString();
         }

@@ -41,7 +41,7 @@ namespace ElvaRo.RenderingEngine
         /// <summary>
         /// The cube's twelve triangles, two a face.
         /// </summary>
-        public int[] m_index =
+        public uint[] m_index =
         {
             0, 2, 1, 0, 3, 2,
             4, 5, 6, 4, 6, 7,

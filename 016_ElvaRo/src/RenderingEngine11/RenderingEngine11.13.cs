@@ -699,9 +699,9 @@ namespace ElvaRo.RenderingEngine11
                             //next triangle optimization
                             if (hasNdex)
                             {
-                                vNdex0 = dd.Index[vNdex];
-                                vNdex1 = dd.Index[vNdex + 1];
-                                vNdex2 = dd.Index[vNdex + 2];
+                                vNdex0 = (int)dd.Index[vNdex];
+                                vNdex1 = (int)dd.Index[vNdex + 1];
+                                vNdex2 = (int)dd.Index[vNdex + 2];
                             }
 
                             // This is a cheap rejection test. When all three corners lie strictly
@@ -760,9 +760,9 @@ namespace ElvaRo.RenderingEngine11
                                 //next triangle optimization
                                 if (hasNdex)
                                 {
-                                    vNdex0 = dd.Index[vNdex];
-                                    vNdex1 = dd.Index[vNdex + 1];
-                                    vNdex2 = dd.Index[vNdex + 2];
+                                    vNdex0 = (int)dd.Index[vNdex];
+                                    vNdex1 = (int)dd.Index[vNdex + 1];
+                                    vNdex2 = (int)dd.Index[vNdex + 2];
                                 }
 
                                 pt0.X = localV2CI[vNdex0].X + shiftX;

@@ -32,7 +32,7 @@ namespace ElvaRo.RenderingEngine11
             // Geometry-shader path: one point-list vertex per coordinate, which the shader expands
             // to a psd.width by psd.height rectangle. A 2D rectangle with no per-point sizes also
             // takes this path, because every marker has the same size.
-            if (useGeometryShader || (psd.ShapeType == RenderingDefinitions.PointShapeType_e.Shape2D && psd.shape == RenderingDefinitions.Shape.Rectangle && sizes2D == null))
+            if (useGeometryShader || (psd.ShapeType == RenderingDefinitions.ShapeType.Shape2D && psd.shape == RenderingDefinitions.Shape.Rectangle && sizes2D == null))
             {
                 int length = coordsW.Length;
                 // Only a missing or wrong-length V3CI array is reallocated. If the existing
@@ -77,7 +77,7 @@ namespace ElvaRo.RenderingEngine11
             // Instanced path: build one marker mesh, then draw it once per coordinate using the
             // per-instance position, color and size arrays.
             DrawData d = null;
-            if (psd.ShapeType == RenderingDefinitions.PointShapeType_e.Shape2D)
+            if (psd.ShapeType == RenderingDefinitions.ShapeType.Shape2D)
             {
                 d = new DrawData11(this);
                 // UpdatePointShapeDrawData can set d to null. When a Bitmap shape fails, it is
@@ -178,7 +178,7 @@ namespace ElvaRo.RenderingEngine11
             }
             // 2D markers use a unit instance scale, because their mesh is already in pixel size.
             // 3D markers scale by psd.Size3D.
-            if (psd.ShapeType == RenderingDefinitions.PointShapeType_e.Shape2D)
+            if (psd.ShapeType == RenderingDefinitions.ShapeType.Shape2D)
             {
                 dd3.PointWidth = 1.0f;
                 dd3.PointHeight = 1.0f;
@@ -282,7 +282,7 @@ namespace ElvaRo.RenderingEngine11
             
             // The normals are computed from each triangle's winding. The copy below is taken after
             // this step, so it inherits them before flipping.
-            this.CalculateNormalsForNonIndexedTriangles(dd.V3NCI, true, dd.PrimitiveTopology == PrimitiveTopology.TriangleList);
+            CalculateNormalsForNonIndexedTriangles(dd.V3NCI, true, dd.PrimitiveTopology == PrimitiveTopology.TriangleList);
 
             // An alpha below 255 means the back faces can show through, and they need normals
             // facing the other way.
@@ -384,7 +384,7 @@ namespace ElvaRo.RenderingEngine11
             dd.CurrentVectorSource = DrawData11.VectorSource.V3NCI;
             // The normals are computed after all 18 vertices are written, because each normal
             // comes from its whole triangle.
-            this.CalculateNormalsForNonIndexedTriangles(dd.V3NCI, true, dd.PrimitiveTopology == PrimitiveTopology.TriangleList);
+            CalculateNormalsForNonIndexedTriangles(dd.V3NCI, true, dd.PrimitiveTopology == PrimitiveTopology.TriangleList);
             return dd;
         }
 

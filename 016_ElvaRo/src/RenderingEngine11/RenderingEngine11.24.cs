@@ -353,7 +353,7 @@ namespace ElvaRo.RenderingEngine11
                 if (description.AddressV != textureAddressMode)
                 {
                     DisposeItem(ref m_sampler);
-                    description.AddressV = value;
+                    description.AddressV = textureAddressMode;
                     if (description.AddressU == 0)
                         description.AddressU = SharpDX.Direct3D11.TextureAddressMode.Clamp;
                     if (description.AddressW == 0)
@@ -372,7 +372,7 @@ namespace ElvaRo.RenderingEngine11
                 if (description.AddressW != textureAddressMode)
                 {
                     DisposeItem(ref m_sampler);
-                    description.AddressW = value;
+                    description.AddressW = textureAddressMode;
                     if (description.AddressU == 0)
                         description.AddressU = SharpDX.Direct3D11.TextureAddressMode.Clamp;
                     if (description.AddressV == 0)

@@ -583,7 +583,7 @@ namespace ElvaRo.RenderingEngine11
 
             // if RenderTargetWriteMask state is not set, then make sure to set it!
             // just in need - we write default (all colors enabled).
-            if (bssd.RenderTarget[0].RenderTargetWriteMask == ColorWriteMaskFlags.None)
+            if (bssd.RenderTarget[0].RenderTargetWriteMask == (ColorWriteMaskFlags)0)
                 bssd.RenderTarget[0].RenderTargetWriteMask = ColorWriteMaskFlags.All;
 
             // if SourceAlphaBlend state is not set, then make sure to set it!

@@ -571,7 +571,7 @@ namespace ElvaRo.RenderingEngine11
                     // it finds no layout.
                     buf.RemoveAfterUse = true;
                 }
-                if (buf.ErrorState != TextBuffer.BufferState.OK)
+                if (buf.ErrorState != TextBufferError.OK)
                 {
                     EmitEngineMessage(MessageSeverity.Warning, EngineMessageType.InvalidPropertySetting,
                     "Bad rendering output produced",

@@ -37,8 +37,8 @@ namespace ElvaRo.RenderingEngine11
             textFormat = new SharpDX.DirectWrite.TextFormat(factory,
                     font.Family,
                     null,
-                    font.Weight,
-                    font.Style,
+                    (SharpDX.DirectWrite.FontWeight)font.Weight,
+                    (SharpDX.DirectWrite.FontStyle)font.Style,
                     SharpDX.DirectWrite.FontStretch.Normal,
                     font.Size * c_fFontSizeFactor, // NOTE: chart font size is in pixels, DW font size in points (1/72 inch)
                     ""); // default locale

@@ -133,7 +133,7 @@ namespace ElvaRo.RenderingEngine11
                 {
                     flags |= ShaderFlags.Debug;
                 }
-                return ShaderBytecode.Compile(source, entryPoint, profile, flags, SharpDX.D3DCompiler.EffectFlags.None, macros, null, fileName);
+                return ShaderBytecode.Compile(source, entryPoint, profile, flags, macros, fileName);
             }
         }
 
@@ -169,7 +169,7 @@ namespace ElvaRo.RenderingEngine11
 
         private static int SortAdapterByIncreasingDedicatedVideoMemory(Adapter a, Adapter b)
         {
-            return a.Description.DedicatedVideoMemory.CompareTo(b.Description.DedicatedVideoMemory);
+            return ((long)a.Description.DedicatedVideoMemory).CompareTo((long)b.Description.DedicatedVideoMemory);
         }
 
         /// <summary>

@@ -778,7 +778,7 @@ namespace ElvaRo.RenderingEngine11
                         int[] offsets = new int[count];
 
                         int pos = 0;
-                        bindings[pos] = dd.VertexBuffer as BufferD3D;
+                        bindings[pos] = dd.VertexBuffer?.Buffer;
                         vertexStrides[pos] = dd.VertexStride;
                         ++pos;
 
@@ -826,7 +826,7 @@ namespace ElvaRo.RenderingEngine11
                     }
                     else
                     {
-                        m_context.InputAssembler.SetVertexBuffers(0, new VertexBufferBinding(dd.VertexBuffer as BufferD3D, dd.VertexStride, 0));
+                        m_context.InputAssembler.SetVertexBuffers(0, new VertexBufferBinding(dd.VertexBuffer?.Buffer, dd.VertexStride, 0));
                     }
                 }
             }
@@ -845,13 +845,13 @@ namespace ElvaRo.RenderingEngine11
                     offsets[0] = 0;
                     offsets[1] = 0;
                     BufferD3D[] bindings = new BufferD3D[2];
-                    bindings[0] = dd.VertexBuffer as BufferD3D;
+                    bindings[0] = dd.VertexBuffer?.Buffer;
                     bindings[1] = dd.InstancePosBuffer;
                     m_context.InputAssembler.SetVertexBuffers(0, bindings, vertexStrides, offsets);
                 }
                 else
                 {
-                    m_context.InputAssembler.SetVertexBuffers(0, new VertexBufferBinding(dd.VertexBuffer as BufferD3D, dd.VertexStride, 0));
+                    m_context.InputAssembler.SetVertexBuffers(0, new VertexBufferBinding(dd.VertexBuffer?.Buffer, dd.VertexStride, 0));
                 }
             }
             // Marks the vertex buffer as used by a draw after it has been bound.

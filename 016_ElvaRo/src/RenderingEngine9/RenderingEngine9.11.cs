@@ -6,6 +6,7 @@ using SharpDX.DXGI;
 using D3D = SharpDX.Direct3D9;
 using ElvaRo.RenderingEngine;
 using ElvaRo.RenderingDefinitions;
+using TextureAddress = SharpDX.Direct3D9.TextureAddress;
 
 namespace ElvaRo.RenderingEngine9
 {

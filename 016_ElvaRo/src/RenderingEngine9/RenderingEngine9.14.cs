@@ -751,7 +751,7 @@ internal partial class RenderingEngine9 : RenderingEngineBase
 			DrawDataDirectX drawDataDirectX = listDatum as DrawDataDirectX;
 			if (drawDataDirectX != null)
 			{
-				if (drawDataDirectX.IsValid(compareToEmpty: false))
+				if (drawDataDirectX.IsValid(false))
 				{
 					list.Add(drawDataDirectX);
 				}
@@ -814,7 +814,7 @@ internal partial class RenderingEngine9 : RenderingEngineBase
 		// A zero shift returns the data unchanged, avoiding a pass over every vertex.
 		if (oldShiftX == 0f)
 		{
-			if (drawDataDirectX.IsValid(compareToEmpty: false))
+			if (drawDataDirectX.IsValid(false))
 			{
 				return drawDataDirectX;
 			}
@@ -823,7 +823,7 @@ internal partial class RenderingEngine9 : RenderingEngineBase
 		}
 		if (drawDataDirectX != null)
 		{
-			if (!drawDataDirectX.IsValid(compareToEmpty: false))
+			if (!drawDataDirectX.IsValid(false))
 			{
 				drawDataDirectX.Dispose();
 				return null;

@@ -6,6 +6,9 @@ using SharpDX.Direct3D9;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
 using RenderState = SharpDX.Direct3D9.RenderState;
+using Cull = SharpDX.Direct3D9.Cull;
+using ShadeMode = SharpDX.Direct3D9.ShadeMode;
+using DeviceType = SharpDX.Direct3D9.DeviceType;
 namespace ElvaRo.RenderingEngine9
 {
 	internal partial class RenderingEngine9 : RenderingEngineBase
@@ -550,7 +553,7 @@ namespace ElvaRo.RenderingEngine9
 		public override void SetTransform(ElvaRo.RenderingDefinitions.TransformState transformstate, Matrix matrix)
 		{
 			// TransformState.Texture1 / TransformState.Texture.7 are texture-related, so they are not handled here
-			SharpDX.Direct3D9.TransformState ts = transformstate;
+			SharpDX.Direct3D9.TransformState ts = (SharpDX.Direct3D9.TransformState)transformstate;
 
 			// The fixed-function device transform is always set; the effect variables below are
 			// only updated once view, projection and world have all been set.

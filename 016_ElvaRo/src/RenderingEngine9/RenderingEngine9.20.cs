@@ -9,6 +9,7 @@ using SharpDX.Direct3D9;
 using SharpDX.Mathematics.Interop;
 using Color = System.Drawing.Color;
 using PointColoringTarget = ElvaRo.WPF.BindableCharting.PointColoringTarget;
+using DeviceType = SharpDX.Direct3D9.DeviceType;
 
 
 namespace ElvaRo.RenderingEngine9

@@ -19,6 +19,7 @@ using DataStream = SharpDX.DataStream;
 using DataRectangle = SharpDX.DataRectangle;
 using RenderState = SharpDX.Direct3D9.RenderState;
 using PixelFormat = System.Drawing.Imaging.PixelFormat;
+using BlendOperation = SharpDX.Direct3D9.BlendOperation;
 
 namespace ElvaRo.RenderingEngine9
 {

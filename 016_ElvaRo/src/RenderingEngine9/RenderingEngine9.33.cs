@@ -24,6 +24,7 @@ using D11 = SharpDX.Direct3D11;
 using TextureFilter = SharpDX.Direct3D9.TextureFilter;
 using SamplerState = SharpDX.Direct3D9.SamplerState;
 using RenderState = SharpDX.Direct3D9.RenderState;
+using TextureAddress = SharpDX.Direct3D9.TextureAddress;
 
 namespace ElvaRo.RenderingEngine9
 {
@@ -647,14 +648,14 @@ namespace ElvaRo.RenderingEngine9
             // The result replaces ddEdge completely. The edge object prepared above is not the one
             // returned.
             ddEdge = (DrawData3DDirectX)MakeLineDrawData3D(edgeV, 
-                isClosed: true,
-                width: 1f,
-                lineOpt: LineOptimization.Hairline,
-                linePattern: linePattern,
-                patternScale: patternScale,
-                aa: lineAA,
-                colorLine: (ColorRD)colorEdge,
-                jointMitering: LineJointMitering.Mitered);
+                true,
+                1f,
+                LineOptimization.Hairline,
+                linePattern,
+                patternScale,
+                lineAA,
+                (ColorRD)colorEdge,
+                LineJointMitering.Mitered);
         }
 
         /// <summary>

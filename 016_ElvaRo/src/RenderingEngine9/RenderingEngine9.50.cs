@@ -7,6 +7,7 @@ using SharpDX.Direct3D9;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
 using RenderState = SharpDX.Direct3D9.RenderState;
+using System.Threading.Tasks;
 
 namespace ElvaRo.RenderingEngine9
 {
@@ -21,6 +22,11 @@ namespace ElvaRo.RenderingEngine9
         /// The chart that owns the engine; effect resources are looked up in its namespace.
         /// </summary>
         internal object m_chart;
+
+        /// <summary>
+        /// Presents that returned no result, counted for the debug messages.
+        /// </summary>
+        internal uint m_uiCounterPresentAlwaysNull;
 
         public override void SetRenderState<T>(RenderingDefinitions.RenderState state, T value)
         {
@@ -160,6 +166,175 @@ namespace ElvaRo.RenderingEngine9
         internal static void ConvertFastVerticesToVertices(FastColored2DVertexDirectX[] vertices, ref Colored2DVertexDirectX[] result)
         {
             result = ConvertFastVerticesToVertices(vertices);
+        }
+
+        /// <summary>
+        /// Turns rectangle markers into triangles using four corner offsets that the caller has
+        /// already computed. Returns null for a null or empty point array.
+        /// </summary>
+        private static FastColored2DVertexDirectX[] TriangulateRectListInner(
+      ElvaRo.RenderingDefinitions.PointFloat[] centerPoints,
+      ElvaRo.RenderingDefinitions.ArgbColorArray color1,
+      ElvaRo.RenderingDefinitions.ArgbColorArray color2,
+      ElvaRo.RenderingDefinitions.GradientFillPoint gradientFill,
+      ElvaRo.RenderingDefinitions.Direction gradientDirection,
+      SharpDX.Vector2[] aSectorVectors)
+        {
+            if (centerPoints == null || centerPoints.Length < 1)
+                return null;
+            ElvaRo.RenderingDefinitions.ArgbColorArray aiColorCenter = color1;
+            ElvaRo.RenderingDefinitions.ArgbColorArray aiColorEdge = color2;
+
+            int iMaxCenterPoints = centerPoints.Length;
+            int iSectorCount = 4;
+            FastColored2DVertexDirectX[] aPrimitiveVertices = null;
+
+            // A linear gradient toward the center, and any solid fill, both draw with one color.
+            // In that case the edge color becomes the center color.
+            if (gradientFill == ElvaRo.RenderingDefinitions.GradientFillPoint.Linear && gradientDirection == ElvaRo.RenderingDefinitions.Direction.Center
+                || gradientFill == ElvaRo.RenderingDefinitions.GradientFillPoint.Solid)
+            {
+                aiColorEdge = aiColorCenter;
+            }
+
+            // When a two-triangle split can show the color (a linear or solid fill, or both color
+            // arrays equal), each rectangle uses 6 vertices. Otherwise it becomes a 4-sector fan
+            // of 12 vertices, so a radial gradient can meet at the middle.
+            if (gradientFill == ElvaRo.RenderingDefinitions.GradientFillPoint.Linear
+                || gradientFill == ElvaRo.RenderingDefinitions.GradientFillPoint.Solid
+                || color1 == color2)
+            {
+                // These defaults apply for any direction not listed below: center color on one
+                // side and edge color on the other, the same as Down.
+                ElvaRo.RenderingDefinitions.ArgbColorArray aiColorTL = aiColorCenter;
+                ElvaRo.RenderingDefinitions.ArgbColorArray aiColorBL = aiColorEdge;
+                ElvaRo.RenderingDefinitions.ArgbColorArray aiColorTR = aiColorCenter;
+                ElvaRo.RenderingDefinitions.ArgbColorArray aiColorBR = aiColorEdge;
+                // Down and Vertical give the same layout, as do Right and Horizontal. Up and Left
+                // are the mirrored layouts.
+                if (gradientDirection == ElvaRo.RenderingDefinitions.Direction.Down ||
+                    gradientDirection == ElvaRo.RenderingDefinitions.Direction.Vertical)
+                {
+                    aiColorTL = aiColorCenter;
+                    aiColorBL = aiColorEdge;
+                    aiColorTR = aiColorCenter;
+                    aiColorBR = aiColorEdge;
+                }
+                else if (gradientDirection == ElvaRo.RenderingDefinitions.Direction.Up)
+                {
+                    aiColorTL = aiColorEdge;
+                    aiColorBL = aiColorCenter;
+                    aiColorTR = aiColorEdge;
+                    aiColorBR = aiColorCenter;
+                }
+                else if (gradientDirection == ElvaRo.RenderingDefinitions.Direction.Right ||
+                    gradientDirection == ElvaRo.RenderingDefinitions.Direction.Horizontal)
+                {
+                    aiColorTL = aiColorCenter;
+                    aiColorBL = aiColorCenter;
+                    aiColorTR = aiColorEdge;
+                    aiColorBR = aiColorEdge;
+                }
+                else if (gradientDirection == ElvaRo.RenderingDefinitions.Direction.Left)
+                {
+                    aiColorTL = aiColorEdge;
+                    aiColorBL = aiColorEdge;
+                    aiColorTR = aiColorCenter;
+                    aiColorBR = aiColorCenter;
+                }
+                // Triangle 1 uses corner offsets 3, 0, 2 and triangle 2 uses 0, 1, 2. The two
+                // triangles share the diagonal from corner 0 to corner 2, so together they cover
+                // the quad.
+                float fTr1DeltaX1 = aSectorVectors[3].X;
+                float fTr1DeltaX2 = aSectorVectors[0].X;
+                float fTr1DeltaX3 = aSectorVectors[2].X;
+                float fTr1DeltaY1 = aSectorVectors[3].Y;
+                float fTr1DeltaY2 = aSectorVectors[0].Y;
+                float fTr1DeltaY3 = aSectorVectors[2].Y;
+                float fTr2DeltaX1 = aSectorVectors[0].X;
+                float fTr2DeltaX2 = aSectorVectors[1].X;
+                float fTr2DeltaX3 = aSectorVectors[2].X;
+                float fTr2DeltaY1 = aSectorVectors[0].Y;
+                float fTr2DeltaY2 = aSectorVectors[1].Y;
+                float fTr2DeltaY3 = aSectorVectors[2].Y;
+                int iTrianglesPerRect = 2;
+                int iCornersPerTriangle = 3;
+                int iMaxPrimitiveVertices = centerPoints.Length * iTrianglesPerRect * iCornersPerTriangle;
+
+                aPrimitiveVertices = new FastColored2DVertexDirectX[iMaxPrimitiveVertices];
+                // This is always 6 here. It is derived so the stride follows the allocation if the
+                // counts change.
+                int iVertexCountPerPoint = iMaxPrimitiveVertices / iMaxCenterPoints;
+                Parallel.For(0, iMaxCenterPoints, SM.DefaultParallelOptions, iCenterPoint =>
+                {
+                    int iVertexPos = iCenterPoint * iVertexCountPerPoint;
+                    // The color names assume a corner order in aSectorVectors. The caller must
+                    // build the offsets in that same order, or the gradient will face the wrong
+                    // way.
+                    aPrimitiveVertices[iVertexPos].X = centerPoints[iCenterPoint].X + fTr1DeltaX1;
+                    aPrimitiveVertices[iVertexPos].Y = centerPoints[iCenterPoint].Y + fTr1DeltaY1;
+                    aPrimitiveVertices[iVertexPos].Color = aiColorTL[iCenterPoint];
+                    iVertexPos++;
+
+                    aPrimitiveVertices[iVertexPos].X = centerPoints[iCenterPoint].X + fTr1DeltaX2;
+                    aPrimitiveVertices[iVertexPos].Y = centerPoints[iCenterPoint].Y + fTr1DeltaY2;
+                    aPrimitiveVertices[iVertexPos].Color = aiColorTR[iCenterPoint];
+                    iVertexPos++;
+
+                    aPrimitiveVertices[iVertexPos].X = centerPoints[iCenterPoint].X + fTr1DeltaX3;
+                    aPrimitiveVertices[iVertexPos].Y = centerPoints[iCenterPoint].Y + fTr1DeltaY3;
+                    aPrimitiveVertices[iVertexPos].Color = aiColorBL[iCenterPoint];
+                    iVertexPos++;
+
+                    aPrimitiveVertices[iVertexPos].X = centerPoints[iCenterPoint].X + fTr2DeltaX1;
+                    aPrimitiveVertices[iVertexPos].Y = centerPoints[iCenterPoint].Y + fTr2DeltaY1;
+                    aPrimitiveVertices[iVertexPos].Color = aiColorTR[iCenterPoint];
+                    iVertexPos++;
+
+                    aPrimitiveVertices[iVertexPos].X = centerPoints[iCenterPoint].X + fTr2DeltaX2;
+                    aPrimitiveVertices[iVertexPos].Y = centerPoints[iCenterPoint].Y + fTr2DeltaY2;
+                    aPrimitiveVertices[iVertexPos].Color = aiColorBR[iCenterPoint];
+                    iVertexPos++;
+
+                    aPrimitiveVertices[iVertexPos].X = centerPoints[iCenterPoint].X + fTr2DeltaX3;
+                    aPrimitiveVertices[iVertexPos].Y = centerPoints[iCenterPoint].Y + fTr2DeltaY3;
+                    aPrimitiveVertices[iVertexPos].Color = aiColorBL[iCenterPoint];
+                    iVertexPos++;
+                });
+            }
+            else
+            {
+                // 4 sectors * 3 vertices = 12 vertices per rectangle. Example: 100 points give
+                // 1200 vertices.
+                int iMaxPrimitiveVertices = iMaxCenterPoints * iSectorCount * 3; 
+                aPrimitiveVertices = new FastColored2DVertexDirectX[iMaxPrimitiveVertices];
+                int iVertexCountPerPoint = iMaxPrimitiveVertices / iMaxCenterPoints;
+                Parallel.For(0, iMaxCenterPoints, SM.DefaultParallelOptions, iCenterPoint =>
+                {
+                    int iVertexPos = iCenterPoint * iVertexCountPerPoint;
+                    for (int j = 0; j < iSectorCount; j++)
+                    {
+                        aPrimitiveVertices[iVertexPos].X = centerPoints[iCenterPoint].X;
+                        aPrimitiveVertices[iVertexPos].Y = centerPoints[iCenterPoint].Y;
+                        aPrimitiveVertices[iVertexPos].Color = aiColorCenter[iCenterPoint];
+                        iVertexPos++;
+                        aPrimitiveVertices[iVertexPos].X = centerPoints[iCenterPoint].X + aSectorVectors[j].X;
+                        aPrimitiveVertices[iVertexPos].Y = centerPoints[iCenterPoint].Y + aSectorVectors[j].Y;
+                        aPrimitiveVertices[iVertexPos].Color = aiColorEdge[iCenterPoint];
+                        iVertexPos++;
+                        // The last sector wraps to corner 0, closing the rectangle.
+                        int j2 = j + 1;
+                        if (j == iSectorCount - 1)
+                            j2 = 0;
+                        aPrimitiveVertices[iVertexPos].X = centerPoints[iCenterPoint].X + aSectorVectors[j2].X;
+                        aPrimitiveVertices[iVertexPos].Y = centerPoints[iCenterPoint].Y + aSectorVectors[j2].Y;
+                        aPrimitiveVertices[iVertexPos].Color = aiColorEdge[iCenterPoint];
+                        iVertexPos++;
+                    }
+                });
+            }
+
+            return aPrimitiveVertices;
         }
     }
 }

@@ -11,6 +11,7 @@ using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.BindableCharting;
 using ElvaRo.RenderingEngine;
 using RenderState = SharpDX.Direct3D9.RenderState;
+using DeviceType = SharpDX.Direct3D9.DeviceType;
 
 namespace ElvaRo.RenderingEngine9 {
 	internal partial class RenderingEngine9 : RenderingEngineBase {

@@ -10,6 +10,7 @@ using SharpDX.Mathematics.Interop;
 using System.Windows;
 
 using ElvaRo.RenderingEngine11;
+using ShaderReflection = SharpDX.D3DCompiler.ShaderReflection;
 
 namespace ElvaRo.Shaders11
 {

@@ -412,7 +412,7 @@ namespace ElvaRo.WPF.Charting.Maps
 
 			this.m_cityOptions = options;
 			// The new options are attached to this map so their changes notify it.
-			if(this.m_cityOptions != null) this.m_cityOptions.rjxjy(this);
+			if(this.m_cityOptions != null) this.m_cityOptions.SetNewParent(this);
 			else CreateDefaultCityOptions();
 		}
 
@@ -426,7 +426,7 @@ namespace ElvaRo.WPF.Charting.Maps
 			if(this.m_landOptions != null && this.m_landOptions != options) this.m_landOptions.Dispose();
 
 			this.m_landOptions = options;
-			if(this.m_landOptions != null) this.m_landOptions.rjxjy(this);
+			if(this.m_landOptions != null) this.m_landOptions.SetNewParent(this);
 			else CreateDefaultLandOptions();
 		}
 
@@ -440,7 +440,7 @@ namespace ElvaRo.WPF.Charting.Maps
 			if(this.m_lakeOptions != null && this.m_lakeOptions != options) this.m_lakeOptions.Dispose();
 
 			this.m_lakeOptions = options;
-			if(this.m_lakeOptions != null) this.m_lakeOptions.rjxjy(this);
+			if(this.m_lakeOptions != null) this.m_lakeOptions.SetNewParent(this);
 			else CreateDefaultLakeOptions();
 		}
 
@@ -454,7 +454,7 @@ namespace ElvaRo.WPF.Charting.Maps
 			if(this.m_riverOptions != null && this.m_riverOptions != options) this.m_riverOptions.Dispose();
 
 			this.m_riverOptions = options;
-			if(this.m_riverOptions != null) this.m_riverOptions.rjxjy(this);
+			if(this.m_riverOptions != null) this.m_riverOptions.SetNewParent(this);
 			else CreateDefaultRiverOptions();
 		}
 
@@ -468,7 +468,7 @@ namespace ElvaRo.WPF.Charting.Maps
 			if(this.m_roadOptions != null && this.m_roadOptions != options) this.m_roadOptions.Dispose();
 
 			this.m_roadOptions = options;
-			if(this.m_roadOptions != null) this.m_roadOptions.rjxjy(this);
+			if(this.m_roadOptions != null) this.m_roadOptions.SetNewParent(this);
 			else CreateDefaultRoadOptions();
 		}
 
@@ -482,7 +482,7 @@ namespace ElvaRo.WPF.Charting.Maps
 			if(this.m_otherOptions != null && this.m_otherOptions != options) this.m_otherOptions.Dispose();
 
 			this.m_otherOptions = options;
-			if(this.m_otherOptions != null) this.m_otherOptions.rjxjy(this);
+			if(this.m_otherOptions != null) this.m_otherOptions.SetNewParent(this);
 			else CreateDefaultOtherOptions();
 		}
 
@@ -1987,7 +1987,7 @@ namespace ElvaRo.WPF.Charting.Maps
 				((City)mapItem).m_dictValues.Clear();
 
 			// Detaching the owner stops a freed item from notifying the map.
-			mapItem.rjxjy(null);
+			mapItem.SetNewParent(null);
 		}
 
 		/// <summary>
@@ -2265,9 +2265,9 @@ namespace ElvaRo.WPF.Charting.Maps
 		/// <summary>
 		/// Sets the owner and updates the child nodes of the map.
 		/// </summary>
-		internal override bool rjxjy(IChartNodeInt owner)
+		internal override bool SetNewParent(IChartNodeInt owner)
 		{
-			bool changed = base.rjxjy(owner);
+			bool changed = base.SetNewParent(owner);
 			if(changed)
 			{
 				m_ownerView = rjqpt as ViewXY;
@@ -2294,13 +2294,13 @@ namespace ElvaRo.WPF.Charting.Maps
 			if(m_roadOptions == null) m_roadOptions = new LineOptions(this);
 			if(m_otherOptions == null) m_otherOptions = new RegionOptions(this);
 
-			changed |= m_cityOptions.rjxjy(this);
-			changed |= m_landOptions.rjxjy(this);
-			changed |= m_lakeOptions.rjxjy(this);
-			changed |= m_riverOptions.rjxjy(this);
-			changed |= m_roadOptions.rjxjy(this);
-			changed |= m_otherOptions.rjxjy(this);
-			if(m_listBackground != null) foreach(MapBackground background in m_listBackground) changed |= background.rjxjy(this);
+			changed |= m_cityOptions.SetNewParent(this);
+			changed |= m_landOptions.SetNewParent(this);
+			changed |= m_lakeOptions.SetNewParent(this);
+			changed |= m_riverOptions.SetNewParent(this);
+			changed |= m_roadOptions.SetNewParent(this);
+			changed |= m_otherOptions.SetNewParent(this);
+			if(m_listBackground != null) foreach(MapBackground background in m_listBackground) changed |= background.SetNewParent(this);
 
 			// The pending-import list is created on first attach. Imports queued before the attach
 			// are applied as soon as the owner is set again.
@@ -2309,9 +2309,9 @@ namespace ElvaRo.WPF.Charting.Maps
 
 			if(m_aLayers != null)
 				for(int count = m_aLayers.Length, index = 0; index < count; index++)
-					m_aLayers[index].rjxjy(this);
+					m_aLayers[index].SetNewParent(this);
 
-			if(m_listTileLayers != null) foreach(TileLayer tileLayer in m_listTileLayers) changed |= tileLayer.rjxjy(this);
+			if(m_listTileLayers != null) foreach(TileLayer tileLayer in m_listTileLayers) changed |= tileLayer.SetNewParent(this);
             
 			// Any child whose owner changed marks the map for update.
 			m_bNeedsUpdate |= changed;
@@ -2718,7 +2718,7 @@ namespace ElvaRo.WPF.Charting.Maps
 				if(m_listBackground != null)
 				{
 					foreach(MapBackground background in m_listBackground)
-						if(background != null) background.rjxjy(this);
+						if(background != null) background.SetNewParent(this);
 				}
 				else m_listBackground = new MapBackgroundList();
 				rjxjx(this, this, 16384u, "");
@@ -2739,7 +2739,7 @@ namespace ElvaRo.WPF.Charting.Maps
 				if(m_listTileLayers != null)
 				{
 					foreach(TileLayer tileLayer in m_listTileLayers)
-						if(tileLayer != null) tileLayer.rjxjy(this);
+						if(tileLayer != null) tileLayer.SetNewParent(this);
 				}
 				else m_listTileLayers = new TileLayerList();
 				rjxjx(this, this, 0, "");

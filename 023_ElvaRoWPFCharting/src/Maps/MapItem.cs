@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Collections.Generic;
 using System.Runtime.Serialization;
 using ElvaRo.WPF.Charting.TypeConverters;
+using ElvaRo.RenderingEngine;
 
 namespace ElvaRo.WPF.Charting.Maps
 {

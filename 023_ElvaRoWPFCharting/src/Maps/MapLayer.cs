@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using ElvaRo.WPF.Charting.TypeConverters;
+using ElvaRo.RenderingEngine;
 
 namespace ElvaRo.WPF.Charting.Maps
 {
@@ -158,9 +159,9 @@ namespace ElvaRo.WPF.Charting.Maps
         /// Re-parenting cascades to every item. The result is true if the base or any item reports
         /// a reallocation. m_map becomes null when the new owner is not a Map.
         /// </summary>
-        internal override Boolean SetOwner( IChartNodeInt owner )
+        internal override Boolean SetNewParent( IChartNodeInt owner )
         {
-            Boolean bReallocated = base.SetOwner( owner );
+            Boolean bReallocated = base.SetNewParent( owner );
 
             m_map = m_owner as Map;
 
@@ -169,7 +170,7 @@ namespace ElvaRo.WPF.Charting.Maps
                 for( int i = 0; i < m_aMapItems.Length; i++ )
                 {
                     // Assumes that no entry of a non-null item array is null.
-                    bReallocated |= m_aMapItems[ i ].SetOwner( this );
+                    bReallocated |= m_aMapItems[ i ].SetNewParent( this );
                 }
             }
 

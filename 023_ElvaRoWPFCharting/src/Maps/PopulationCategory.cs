@@ -154,7 +154,7 @@ namespace ElvaRo.WPF.Charting.Maps
 
             if( m_cityTitle != null )
             {
-                m_cityTitle.SetOwner( this );
+                m_cityTitle.SetNewParent( this );
                 return;
             }
 
@@ -174,7 +174,7 @@ namespace ElvaRo.WPF.Charting.Maps
 
             if( m_pointStyle != null )
             {
-                m_pointStyle.SetOwner( this );
+                m_pointStyle.SetNewParent( this );
                 return;
             }
 
@@ -203,20 +203,20 @@ namespace ElvaRo.WPF.Charting.Maps
         /// Propagates the new owner to both styles. m_cityOptions becomes null if the owner is not
         /// a CityOptions, while m_ownerCOTemp keeps the old value.
         /// </summary>
-        internal override Boolean SetOwner( IChartNodeInt owner )
+        internal override Boolean SetNewParent( IChartNodeInt owner )
         {
-            Boolean bReallocated = base.SetOwner( owner );
+            Boolean bReallocated = base.SetNewParent( owner );
 
             m_cityOptions = m_owner as CityOptions;
 
             if( m_pointStyle != null )
             {
-                bReallocated |= m_pointStyle.SetOwner( this );
+                bReallocated |= m_pointStyle.SetNewParent( this );
             }
 
             if( m_cityTitle != null )
             {
-                bReallocated |= m_cityTitle.SetOwner( this );
+                bReallocated |= m_cityTitle.SetNewParent( this );
             }
 
             return (bReallocated);

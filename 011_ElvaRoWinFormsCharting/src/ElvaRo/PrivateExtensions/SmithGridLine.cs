@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using ElvaRo.WinForms.Charting;
 using ElvaRo.WinForms.Charting.Axes;
+using ElvaRo.RenderingDefinitions;
 using RPointFloat = ElvaRo.RenderingDefinitions.PointFloat;
 using RRectangleRD = ElvaRo.RenderingDefinitions.RectangleRD;
 

@@ -7,6 +7,7 @@ using ElvaRo.WinForms.Charting;
 using SharpDX;
 using SharpDX.Direct3D;
 using SharpDX.Direct3D9;
+using ElvaRo.RenderingDefinitions;
 
 namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 {

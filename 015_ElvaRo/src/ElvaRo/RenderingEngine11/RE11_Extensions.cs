@@ -6,6 +6,7 @@ using System.Runtime.InteropServices;
 using System.Windows;
 using ElvaRo;
 using ElvaRo.RenderingDefinitions;
+using ElvaRo.WPF.BindableCharting;
 using SharpDX;
 using SharpDX.Direct2D1;
 using SharpDX.Direct3D11;
@@ -110,18 +111,18 @@ namespace ElvaRo.RenderingEngine11
 
         public static RectangleRD ToDip(this RectangleRD src, PointFloat DpiFactor) {
             return new RectangleRD(
-                x: src.X / DpiFactor.X,
-                y: src.Y / DpiFactor.Y,
-                Width: src.Width / DpiFactor.X,
-                Height: src.Height / DpiFactor.Y);
+                src.X / DpiFactor.X,
+                src.Y / DpiFactor.Y,
+                src.Width / DpiFactor.X,
+                src.Height / DpiFactor.Y);
         }
 
         public static RectangleRD ToPix(this RectangleRD src, PointFloat DpiFactor) {
             return new RectangleRD(
-                x: src.X * DpiFactor.X,
-                y: src.Y * DpiFactor.Y,
-                Width: src.Width * DpiFactor.X,
-                Height: src.Height * DpiFactor.Y);
+                src.X * DpiFactor.X,
+                src.Y * DpiFactor.Y,
+                src.Width * DpiFactor.X,
+                src.Height * DpiFactor.Y);
         }
 
         /// <param name="X">true - use X DPI factor, false - use Y DPI factor</param>

@@ -1,7 +1,6 @@
 using ElvaRo.Common.InternalExtensions;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
-using ElvaRo.SvgNet.SvgGdi;
 using ElvaRo.WPF.BindableCharting;
 using System;
 using System.Collections.Generic;

@@ -10,7 +10,6 @@ using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
 using SharpDX;
 using SharpDX.Mathematics.Interop;
-using SVGLib;
 using BindableCharting = ElvaRo.WPF.BindableCharting;
 
 

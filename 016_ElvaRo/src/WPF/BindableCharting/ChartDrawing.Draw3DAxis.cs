@@ -4,10 +4,7 @@ using SharpDX;
 using ElvaRo.RenderingEngine;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.BindableCharting.Axes;
-using ElvaRo.WPF.BindableCharting.Series;
-using ElvaRo.WPF.BindableCharting.Series.SeriesHistory;
 using ElvaRo.Common.InternalExtensions;
-using ElvaRo.WPF.BindableCharting.Shapes;
 
 namespace ElvaRo.WPF.BindableCharting
 {

@@ -6,11 +6,9 @@ using System.Collections.Generic;
 using Microsoft.Win32;
 
 using ElvaRo.WPF;
-using ElvaRo.WPF.ChartingForWPF;
 using ElvaRo.WPF.BindableCharting;
 
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.Windows.Win32;
 using ElvaRo.RenderingEngine;
 using ElvaRo.WPF.BindableCharting.Views.ViewXY;
 using ElvaRo.WPF.BindableCharting.Views.View3D;

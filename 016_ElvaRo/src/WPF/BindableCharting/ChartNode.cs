@@ -8,8 +8,6 @@ using System.Windows.Threading;
 using System.Diagnostics.CodeAnalysis;
 using ElvaRo.WPF.BindableCharting.Diag;
 using ElvaRo.WPF.BindableCharting.TypeConverters;
-using ElvaRo.WPF.BindableCharting.Markers;
-using ElvaRo.WPF.BindableCharting.Series;
 
 [assembly: CLSCompliant(true)]
 

@@ -10,8 +10,6 @@ using System.Windows.Media;
 using ElvaRo.Common.InternalExtensions;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngines.Gdi;
-using ElvaRo.WPF.BindableCharting.Base.DXcompatibleTypes;
-using ElvaRo.WPF.BindableCharting.ValriVan;
 using ElvaRo.WPF.BindableCharting.Series3D;
 using ElvaRo.WPF.BindableCharting.SeriesXY;
 using ElvaRo.WPF.BindableCharting.Views;

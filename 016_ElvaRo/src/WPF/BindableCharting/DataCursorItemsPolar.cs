@@ -1,3 +1,4 @@
+using ElvaRo.RenderingDefinitions;
 namespace ElvaRo.WPF.BindableCharting
 {
     /// <summary>

@@ -10,15 +10,10 @@ using System.Runtime.CompilerServices;
 using ElvaRo.WPF.BindableCharting.CoordinateConverters;
 using ElvaRo.WPF.BindableCharting;
 using ElvaRo.WPF.BindableCharting.Axes;
-using ElvaRo.WPF.BindableCharting.GeneralType;
 using ElvaRo.WPF.BindableCharting.SeriesXY;
-using ElvaRo.WPF.BindableCharting.Tools;
-using ElvaRo.WPF.BindableCharting.AxisLib;
 using ElvaRo.WPF.BindableCharting.Maps;
 using ElvaRo.WPF.BindableCharting.Views;
 using ElvaRo.WPF.BindableCharting.Views.View3D;
-using ElvaRo.WPF.BindableCharting.Texts;
-using ElvaRo.WPF.BindableCharting.Base3D;
 
 namespace ElvaRo.WPF.BindableCharting
 {

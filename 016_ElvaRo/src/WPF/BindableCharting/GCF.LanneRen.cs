@@ -13,11 +13,9 @@ using System.Timers;
 using System.Runtime.Versioning;
 
 using System.Windows.Input;
-using ElvaRo.WPF.BindableCharting.Views.View2D;
 using ElvaRo.WPF.BindableCharting.Views;
 using ElvaRo.WPF.BindableCharting.ChartManager;
 using ElvaRo.WPF.BindableCharting.Titles;
-using ElvaRo.WPF.BindableCharting.Visuals;
 using ElvaRo.WPF.BindableCharting.Views.ViewXY;
 using ElvaRo.WPF.BindableCharting.Views.ViewPie3D;
 using ElvaRo.WPF.BindableCharting.Views.View3D;
@@ -25,12 +23,7 @@ using ElvaRo.WPF.BindableCharting.Views.ViewPolar;
 using ElvaRo.WPF.BindableCharting.Views.ViewSmith;
 
 using ElvaRo.Common;
-using ElvaRo.Common.ChartD2D;
-using ElvaRo.Common.VisualsD2D;
-using ElvaRo.Common.ViewXYD2D;
-using ElvaRo.Common.ChartWin32;
 using ElvaRo.Common.InternalEnums;
-using ElvaRo.DirectInit2D;
 
 using RectangleD = ElvaRo.RenderingDefinitions.RectangleD;
 using PointD = ElvaRo.RenderingDefinitions.PointD;

@@ -3,15 +3,10 @@ namespace ElvaRo.WPF.BindableCharting
     using Annotations;
     using Axes;
     using Common;
-    using Common.Extensions;
     using Common.InternalEnums;
     using Common.InternalExtensions;
-    using Common.InternalStructures;
-    using Log;
-    using LogResource;
     using RenderingDefinitions;
     using RenderingEngine;
-    using Series;
     using SeriesPolar;
     using SeriesRound;
     using System;

@@ -1,16 +1,9 @@
-using LightningChart.RenderingEngine.DirectX;
-using ElvaRo.Annotations;
 using ElvaRo.Common;
 using ElvaRo.Common.InternalEnums;
-using ElvaRo.DataPointCursor;
-using ElvaRo.Indicators;
-using ElvaRo.MapFiles;
 using ElvaRo.RenderingEngine;
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.Telerik;
 using ElvaRo.WPF.BindableCharting.Axes;
 using ElvaRo.WPF.BindableCharting.Titles;
-using ElvaRo.WPF.BindableCharting.Utilities;
 using ElvaRo.WPF.BindableCharting.Views;
 using ElvaRo.WPF.BindableCharting.Views.ViewXY;
 using System;
@@ -21,7 +14,6 @@ using System.Windows;
 using ElvaRo.WPF.BindableCharting.SeriesXY;
 using ElvaRo.Licensing;
 using ElvaRo.WPF.BindableCharting.Annotations;
-using ElvaRo.WPF.BindableCharting.Interactions;
 
 namespace ElvaRo.WPF.BindableCharting
 {

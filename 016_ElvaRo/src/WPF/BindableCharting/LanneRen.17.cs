@@ -10,29 +10,13 @@ using ElvaRo.RenderingEngine;
 using ElvaRo.WPF.BindableCharting;
 using ElvaRo.WPF.BindableCharting.Axes;
 using ElvaRo.WPF.BindableCharting.Titles;
-using ElvaRo.WPF.BindableCharting.Legends;
-using ElvaRo.WPF.BindableCharting.ToolTips;
-using ElvaRo.WPF.BindableCharting.Monitoring;
 using ElvaRo.WPF.BindableCharting.SeriesXY;
-using ElvaRo.WPF.BindableCharting.Grids;
-using ElvaRo.WPF.BindableCharting.Shapes;
 using ElvaRo.WPF.BindableCharting.Annotations;
-using ElvaRo.WPF.BindableCharting.Tickmarks;
-using ElvaRo.WPF.BindableCharting.Layouts;
 
-using ElvaRo.WPF.BindableCharting.Views.View2D;
 using ElvaRo.WPF.BindableCharting.Views.ViewXY;
-using ElvaRo.WPF.BindableCharting.DrawLogic;
-using ElvaRo.WPF.BindableCharting.Tools;
 using ElvaRo.WPF.BindableCharting.Views;
-using ElvaRo.WPF.BindableCharting.ColorPalettes;
 using ElvaRo.WPF.BindableCharting.Maps;
-using ElvaRo.WPF.BindableCharting.ContextMenu;
-using ElvaRo.WPF.BindableCharting.AreaSeries;
-using ElvaRo.WPF.BindableCharting.SeriesXYZBase;
-using ElvaRo.WPF.BindableCharting.Bitmaps;
 using ElvaRo.Common.InternalExtensions;
-using ElvaRo.Errors;
 using ElvaRo.Common;
 
 namespace ElvaRo.WPF.BindableCharting

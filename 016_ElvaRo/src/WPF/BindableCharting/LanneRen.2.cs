@@ -11,21 +11,15 @@ using System.Windows.Threading;
 using System.Xml.Serialization;
 using System.Windows.Controls;
 using ElvaRo.WPF.BindableCharting.Titles;
-using ElvaRo.WPF.BindableCharting.Views.ViewBlank;
-using ElvaRo.WPF.BindableCharting.Views.ViewCartesianLogAndLin;
-using ElvaRo.WPF.BindableCharting.Views.ViewPie;
 using ElvaRo.WPF.BindableCharting.Views.ViewPolar;
-using ElvaRo.WPF.BindableCharting.Views.ViewRadar;
 using ElvaRo.WPF.BindableCharting.Views.ViewRound;
 using ElvaRo.WPF.BindableCharting.Views.ViewXY;
 using ElvaRo.Common;
 using ElvaRo.Common.InternalEnums;
 using ElvaRo.Common.InternalExtensions;
-using ElvaRo.Common.InternalUtilities;
 using ElvaRo.Licensing;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
-using ElvaRo.RenderingEngine11;
 using ElvaRo.RenderingEngines.Gdi;
 
 namespace ElvaRo.WPF.BindableCharting

@@ -1,3 +1,4 @@
+using ElvaRo.WPF.BindableCharting.Axes;
 using System;
 using System.Collections.Generic;
 using System.Windows;
@@ -5,15 +6,12 @@ using System.Windows.Controls;
 
 using Microsoft.Win32;
 
-using ElvaRo.Drawing.Generic;
-using ElvaRo.Math;
 using ElvaRo.RenderingEngine;
 using System.Windows.Threading;
 using ElvaRo.RenderingDefinitions;
 
 
 using System.Xml.Serialization;
-using ElvaRo.UiThreadMarshalling;
 
 
 namespace ElvaRo.WPF.BindableCharting

@@ -14,12 +14,10 @@ using ElvaRo.WPF.BindableCharting.Axes;
 using ElvaRo.WPF.BindableCharting.Views.ViewXY;
 using ElvaRo.WPF.BindableCharting.Titles;
 using ElvaRo.WPF.BindableCharting.SeriesXY;
-using ElvaRo.WPF.DXInit;
 using Font = ElvaRo.RenderingDefinitions.SharedFont;
 using Matrix = SharpDX.Matrix;
 using FontStyle = ElvaRo.RenderingDefinitions.FontStyle;
 using Alignment = ElvaRo.RenderingDefinitions.Alignment;
-using ElvaRo.WPF.BindableCharting.GLOG;
 
 namespace ElvaRo.WPF.BindableCharting
 {

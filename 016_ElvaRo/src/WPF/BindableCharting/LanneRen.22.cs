@@ -13,34 +13,10 @@ using ElvaRo.Common.InternalExtensions;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.BindableCharting.Annotations;
 using ElvaRo.WPF.BindableCharting.Axes;
-using ElvaRo.WPF.BindableCharting.Interaction;
-using ElvaRo.WPF.BindableCharting.ResourceDictionaries;
-using ElvaRo.WPF.BindableCharting.ResourceDictionaries.Enums;
-using ElvaRo.WPF.BindableCharting.Series;
-using ElvaRo.WPF.BindableCharting.Series.Streaming;
-using ElvaRo.WPF.BindableCharting.Series.Streaming.ConnectedSuper;
-using ElvaRo.WPF.BindableCharting.Series.Streaming.PointSuper;
-using ElvaRo.WPF.BindableCharting.Series.Streaming.ScatterPointSuper;
-using ElvaRo.WPF.BindableCharting.Series.Streaming.SimpleSuper;
-using ElvaRo.WPF.BindableCharting.Series.Streaming.SingleXSuper;
-using ElvaRo.WPF.BindableCharting.Series.Streaming.XYIntensity;
-using ElvaRo.WPF.BindableCharting.Series.Streaming.XYSuper;
-using ElvaRo.WPF.BindableCharting.Series.Streaming.Stairs;
-using ElvaRo.WPF.BindableCharting.Sheets;
-using ElvaRo.WPF.BindableCharting.Sheets.Sheets2D;
 using ElvaRo.WPF.BindableCharting.Views.View3D;
 using ElvaRo.WPF.BindableCharting.Views.ViewXY;
-using ElvaRo.WPF.BindableCharting.Views.ViewXY.Series;
 using ElvaRo.RenderingEngine;
 using ElvaRo.RenderingEngines.Gdi;
-using ElvaRo.RenderingEngines.D2D;
-using ElvaRo.WPF.BindableCharting.Series.Streaming.XYZSuper;
-using ElvaRo.WPF.BindableCharting.Series.Streaming.Trail;
-using ElvaRo.WPF.BindableCharting.Series.Phased;
-using ElvaRo.WPF.BindableCharting.Series.Phased.DotPlot;
-using ElvaRo.WPF.BindableCharting.Views.LinearGauges;
-using ElvaRo.RenderingEngines.DX;
-using ElvaRo.WPF.BindableCharting.Shapes.Polar;
 
 namespace ElvaRo.WPF.BindableCharting
 {

@@ -18,13 +18,10 @@ using ElvaRo.Common.InternalExtensions;
 using ElvaRo.WPF.BindableCharting.SeriesXY;
 using ElvaRo.WPF.BindableCharting.Views;
 using ElvaRo.WPF.BindableCharting.Views.ViewXY;
-using ElvaRo.WPF.UserGraphics;
 using L = ElvaRo.WPF;
 using M = ElvaRo.RenderingDefinitions;
 using REs = ElvaRo.RenderingEngine;
-using ElvaRo.WPF.BindableCharting.Views.ViewPie;
 using ElvaRo.WPF.BindableCharting.Views.View3D;
-using ElvaRo.WPF.BindableCharting.SeriesXY.Annotations;
 
 namespace ElvaRo.WPF.BindableCharting
 {

@@ -16,41 +16,14 @@ namespace ElvaRo.WPF.BindableCharting
     using ElvaRo.Common;
     using ElvaRo.Common.InternalEnums;
     using ElvaRo.Common.InternalExtensions;
-    using ElvaRo.Computation;
     using ElvaRo.Licensing;
     using ElvaRo.RenderingEngines.Gdi;
     using ElvaRo.WPF.BindableCharting.Annotations;
     using ElvaRo.WPF.BindableCharting.Axes;
     using ElvaRo.WPF.BindableCharting.Maps;
-    using ElvaRo.WPF.BindableCharting.Series;
-    using ElvaRo.WPF.BindableCharting.Series.BaseClasses;
-    using ElvaRo.WPF.BindableCharting.Series.FastLine;
-    using ElvaRo.WPF.BindableCharting.Series.LineSeriesProperties;
-    using ElvaRo.WPF.BindableCharting.Series.SampleData;
-    using ElvaRo.WPF.BindableCharting.Series.Volume;
     using ElvaRo.WPF.BindableCharting.Views.ViewXY;
-    using ElvaRo.WPF.BindableCharting.Cursors;
-    using ElvaRo.WPF.BindableCharting.Maps.ReferenceObjects;
-    using ElvaRo.WPF.BindableCharting.Interfaces;
-    using ElvaRo.WPF.BindableCharting.StackedChart;
-    using Interactivity;
-    using ElvaRo.WPF.BindableCharting.Axes.Ticks;
-    using ElvaRo.WPF.BindableCharting.Axes.Ticks.StyleData;
-    using ElvaRo.WPF.BindableCharting.FillPatterns;
-    using ElvaRo.WPF.BindableCharting.Series.BlockSeries.OHLCV;
-    using ElvaRo.WPF.BindableCharting.Series.BlockSeries.CandleStick;
-    using ElvaRo.WPF.BindableCharting.Series.BlockSeries.CandleVolume;
-    using ElvaRo.WPF.BindableCharting.Series.BlockSeries.TpoChart;
-    using ElvaRo.WPF.BindableCharting.Series.BlockSeries.VolumeProfile;
-    using ElvaRo.WPF.BindableCharting.Series.PointLine;
-    using ElvaRo.WPF.BindableCharting.Series.DigitalLine;
-    using ElvaRo.WPF.BindableCharting.Series.BoxPlotSeriesFolder;
     using System.Windows.Threading;
-    using ElvaRo.WPF.BindableCharting.Series.Texts;
-    using ElvaRo.WPF.BindableCharting.Series.BandSeries;
     using ElvaRo.WPF.BindableCharting.Titles;
-    using ElvaRo.WPF.BindableCharting.Axes.ScaleBreaks;
-    using ElvaRo.WPF.BindableCharting.Maps.Geometries;
 
     #region chart-class-start
 

@@ -7,12 +7,8 @@ using ElvaRo.Common.InternalExtensions;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngines.Gdi;
 using ElvaRo.WPF.BindableCharting.Axes;
-using ElvaRo.WPF.BindableCharting.Enums;
 using ElvaRo.WPF.BindableCharting.EventMarkers;
-using ElvaRo.WPF.BindableCharting.GDIPlus;
-using ElvaRo.WPF.BindableCharting.Series;
 using ElvaRo.WPF.BindableCharting.SeriesXY;
-using ElvaRo.WPF.BindableCharting.Software;
 using ElvaRo.WPF.BindableCharting.Views.ViewXY;
 
 namespace ElvaRo.WPF.BindableCharting

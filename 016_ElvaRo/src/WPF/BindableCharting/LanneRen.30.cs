@@ -2,7 +2,6 @@ using ElvaRo.Common.InternalExtensions;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
 using ElvaRo.WPF.BindableCharting.Maps;
-using ElvaRo.WPF.BindableCharting.Views.View2D;
 using ElvaRo.WPF.BindableCharting.Views.ViewRound;
 using System;
 using System.IO;

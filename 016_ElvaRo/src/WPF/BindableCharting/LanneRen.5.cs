@@ -18,21 +18,14 @@ using ElvaRo;
 using ElvaRo.Common;
 using ElvaRo.Common.InternalEnums;
 using ElvaRo.Common.InternalExtensions;
-using ElvaRo.Common.InternalInterfaces;
-using ElvaRo.Common.InternalPools;
 using ElvaRo.Licensing;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
-using ElvaRo.ToolsInternal;
-using ElvaRo.ToolsInternal.ChartUtilLib;
 using ElvaRo.WPF.BindableCharting.Annotations;
 using ElvaRo.WPF.BindableCharting.Axes;
 using ElvaRo.WPF.BindableCharting.Maps;
-using ElvaRo.WPF.BindableCharting.Variables;
 using ElvaRo.WPF.BindableCharting.Views;
-using ElvaRo.WPF.GDI.Rendering;
 using Microsoft.Win32;
-using WPF_ColorPicker.Colors;
 
 namespace ElvaRo.WPF.BindableCharting
 {

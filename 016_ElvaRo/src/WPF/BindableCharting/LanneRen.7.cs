@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Media;
 using ElvaRo.Common.InternalExtensions; // ToPlatColor, ToColorRD
 using ElvaRo.WPF.BindableCharting.Views.ViewRound;
-using ElvaRo.WPF.BindableCharting.Core.Settings;
 using ElvaRo.WPF.BindableCharting.Axes;
 using ColorRD = ElvaRo.RenderingDefinitions.ColorRD;
 

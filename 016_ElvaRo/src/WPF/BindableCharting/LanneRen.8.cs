@@ -10,8 +10,6 @@ using System.Threading;
 using System.ComponentModel.Design;
 using ElvaRo.GDILink; // For TextRenderingHint.
 using ElvaRo.WPF.BindableCharting.Nags;
-using ElvaRo.WPF.BindableCharting.Diagnostics;
-using ElvaRo.WPF.BindableCharting.Mouse;
 using ElvaRo.Common.InternalExtensions;
 
 namespace ElvaRo.WPF.BindableCharting

@@ -6,26 +6,16 @@ using System.Drawing;
 using System.Drawing.Printing;
 using System.Windows;
 using System.Windows.Controls;
-using LanneRenNetLicense;
 using ElvaRo.Common;
 using ElvaRo.Common.InternalEnums;
-using ElvaRo.Common.InternalFunctions;
-using ElvaRo.Legal;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
-using ElvaRo.RenderingEngine.DirectX;
-using ElvaRo.RenderingEngine.GDI;
-using ElvaRo.RenderingEngine.UPF;
 using ElvaRo.WPF.BindableCharting.Annotations;
-using ElvaRo.WPF.BindableCharting.AreaXY;
-using ElvaRo.WPF.BindableCharting.LegendBoxScopedGroups;
 using ElvaRo.WPF.BindableCharting.OverlayElements;
 using ElvaRo.WPF.BindableCharting.SeriesXY;
-using ElvaRo.WPF.BindableCharting.Views.ViewPie;
 using ElvaRo.WPF.BindableCharting.Views.ViewPolar;
 using ElvaRo.WPF.BindableCharting.Views.ViewXY;
 using ElvaRo.WPF.BindableCharting.Views.ViewSmith;
-using ElvaRo.WPF.BindableCharting.Views.ViewMap;
 #endregion
 
 namespace ElvaRo.WPF.BindableCharting

@@ -12,8 +12,6 @@ using ElvaRo.WPF;
 
 using ElvaRo.RenderingEngine;
 using static ElvaRo.WPF.BindableCharting.Views.View3D.View3DBase;
-using ElvaRo.WPF.BindableCharting.Zooming;
-using ElvaRo.WPF.BindableCharting.Tools;
 
 using Color4F = System.Drawing.Color;
 using Rectangle4F = ElvaRo.RenderingDefinitions.RectangleRD;

@@ -9,15 +9,11 @@ using ElvaRo.RenderingEngine;
 using ElvaRo.WPF.BindableCharting.Axes;
 using ElvaRo.WPF.BindableCharting.Views;
 using ElvaRo.WPF.BindableCharting.Views.ViewXY;
-using ElvaRo.WPF.BindableCharting.Tools;
 using System.Xml.Serialization;
 using System.Linq;
-using ElvaRo.WPF.BindableCharting.Enum;
-using ElvaRo.WPF.BindableCharting.SystemTools;
 using System.Runtime.CompilerServices;
 using System.Windows.Input;
 using ElvaRo.WPF.BindableCharting.SeriesXY;
-using ElvaRo.WPF.BindableCharting.SeriesXY.Spectrogram;
 
 namespace ElvaRo.WPF.BindableCharting
 {

@@ -4,8 +4,6 @@ using System.Windows.Interop;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using ElvaRo.WPF.BindableCharting.Charts;
-using ElvaRo.WPF.BindableCharting.Common;
 using ElvaRo.WPF.BindableCharting.Annotations;
 using ElvaRo.WPF.BindableCharting.Views.View3D;
 using ElvaRo.WPF.BindableCharting.Axes;
@@ -13,9 +11,7 @@ using ElvaRo.WPF.BindableCharting.Views.ViewXY;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
 using SharpDX;
-using ModularDirectX.Rendering.RenderingEngine;
 using ElvaRo.WPF.BindableCharting.Views.ViewPie3D;
-using ElvaRo.WPF.BindableCharting.Axes.Ticks;
 
 namespace ElvaRo.WPF.BindableCharting
 {

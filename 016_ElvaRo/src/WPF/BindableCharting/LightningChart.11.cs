@@ -1,12 +1,11 @@
+using ElvaRo.RenderingDefinitions;
 using System;
 using System.Linq.Expressions;
 using System.Windows;
 using System.Windows.Controls;
 using ElvaRo.WPF.BindableCharting.Axes;
-using ElvaRo.WPF.BindableCharting.Charts.Components;
 using ElvaRo.WPF.BindableCharting.Views.View3D;
 using System.Xml.Linq;
-using ElvaRo.WPF.BindableCharting.DataProcessing;
 using SharpDX;
 using SharpDX.Direct2D1;
 using System.Windows.Interop;
@@ -14,8 +13,6 @@ using SharpDX.Direct3D11;
 using SharpDX.Mathematics.Interop;
 using SharpDX.DirectWrite;
 using SharpDX.DXGI;
-using ElvaRo.WPF.BindableCharting.Charts;
-using ElvaRo.WPF.BindableCharting.Charts.Components.Automotive;
 
 namespace ElvaRo.WPF.BindableCharting
 {

@@ -4,8 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Threading;
 using System.Xml.Serialization;
 using ElvaRo.WPF.BindableCharting.Annotations;
-using ElvaRo.WPF.BindableCharting.PluginsPublic;
-using ElvaRo.WPF.BindableCharting.Series;
 using ElvaRo.WPF.BindableCharting.Axes;
 using ElvaRo.WPF.BindableCharting.Series3D;
 using ElvaRo.WPF.BindableCharting.Titles;

@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using ElvaRo.RenderingEngine;
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.WPF.BindableCharting.Views.View2D;
 using ElvaRo.WPF.BindableCharting.Views.View3D;
 
 namespace ElvaRo.WPF.BindableCharting 

@@ -8,15 +8,9 @@ using System.Windows.Controls;
 using System.Linq;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
-using ElvaRo.DomainDefinitions;
 using ElvaRo.WPF.BindableCharting;
-using ElvaRo.WPF.BindableCharting.Views.View2D;
 using ElvaRo.WPF.BindableCharting.Views.View3D;
-using ElvaRo.WPF.BindableCharting.Series2D;
 using ElvaRo.WPF.BindableCharting.Series3D;
-using ElvaRo.WPF.BindableCharting.DataGenerators;
-using ElvaRo.WPF.BindableCharting.Predefines;
-using ElvaRo.WPF.ChartingMT.StyleDefines;
 using SharpDX;
 
 namespace ElvaRo.WPF.BindableCharting

@@ -1,3 +1,4 @@
+using ElvaRo.RenderingDefinitions;
 using ElvaRo.Common.InternalExtensions;
 using ElvaRo.RenderingDefinitions.InternalExtensions;
 using ElvaRo.WPF.BindableCharting.Series3D;

@@ -8,45 +8,21 @@ using System.Windows.Interop;
 using Microsoft.Win32;
 using ElvaRo.WPF.BindableCharting.Annotations;
 using ElvaRo.WPF.BindableCharting.Axes;
-using ElvaRo.WPF.BindableCharting.BarChart;
-using ElvaRo.WPF.BindableCharting.BoxPlot;
-using ElvaRo.WPF.BindableCharting.Exceptions;
-using ElvaRo.WPF.BindableCharting.Geomaps;
 using ElvaRo.WPF.BindableCharting.Maps;
-using ElvaRo.WPF.BindableCharting.Misc;
-using ElvaRo.WPF.BindableCharting.GroupedBarChart;
-using ElvaRo.WPF.BindableCharting.Pens;
-using ElvaRo.WPF.BindableCharting.PieChart;
-using ElvaRo.WPF.BindableCharting.PointAndFigureChart;
-using ElvaRo.WPF.BindableCharting.PointLines;
-using ElvaRo.WPF.BindableCharting.SeriesBox;
 using ElvaRo.WPF.BindableCharting.SeriesXY;
 using ElvaRo.WPF.BindableCharting.Titles;
-using ElvaRo.WPF.BindableCharting.Views.ViewMap;
-using ElvaRo.WPF.BindableCharting.Views.View2D;
-using ElvaRo.WPF.BindableCharting.Views.ViewPie;
 using ElvaRo.WPF.BindableCharting.Views.ViewXY;
 using ElvaRo.Common;
-using ElvaRo.Common.Design;
-using ElvaRo.Common.Enums;
-using ElvaRo.Common.InternalDefinitions;
 using ElvaRo.Common.InternalEnums;
 using ElvaRo.Common.InternalExtensions;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
-using ElvaRo.WPF.Internal;
 using UserInteractiveDeviceEventArgs = ElvaRo.WPF.BindableCharting.Misc.UserInteractiveDeviceEventArgs;
 using ChartCoordinateTooltip = ElvaRo.WPF.BindableCharting.Misc.ChartCoordinateTooltip;
 #if !ULTIMATE_LC
-using ElvaRo.WPF.LifecycleManagement;
 #endif
-using ElvaRo.WPF.BindableCharting.Lines;
-using ElvaRo.WPF.BindableCharting.SeriesTriBox;
-using ElvaRo.WPF.BindableCharting.Legend;
 using WinForms = System.Windows.Forms;
-using ElvaRo.DirectX;
 using System.Windows.Threading;
-using ElvaRo.WPF.Events;
 
 namespace ElvaRo.WPF.BindableCharting
 {

@@ -1,3 +1,4 @@
+using ElvaRo.RenderingDefinitions;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Windows;

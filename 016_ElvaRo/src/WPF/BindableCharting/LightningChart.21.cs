@@ -5,15 +5,9 @@ using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
 using System.Windows;
 using ElvaRo.WPF.BindableCharting.Axes;
-using ElvaRo.WPF.BindableCharting.Common;
 using ElvaRo.WPF.BindableCharting.Views;
-using ElvaRo.WindowsFormsCharting.Common;
-using ElvaRo.Common.ExceptionHandling;
 using ElvaRo.Common;
 using ElvaRo.WPF.BindableCharting.Series3D;
-using ElvaRo.WPF.BindableCharting.Series;
-using ElvaRo.WPF.BindableCharting.Series.Line2D;
-using ElvaRo.WPF.BindableCharting.Series.Area2D;
 using ElvaRo.Common.InternalExtensions;
 
 namespace ElvaRo.WPF.BindableCharting

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Windows;
 using System.Windows.Controls;
-using LightningChart.DirectXInit;
 using ElvaRo.RenderingEngine;
 using ElvaRo.RenderingDefinitions;
 using System.Collections.Generic;
@@ -10,8 +9,6 @@ using System.Security.Permissions;
 using ElvaRo.WPF.BindableCharting.Axes;
 using ElvaRo.WPF.BindableCharting.SeriesXY;
 using ElvaRo.WPF.BindableCharting.Views;
-using ElvaRo.WPF.BindableCharting.PolarAxes;
-using ElvaRo.WPF.BindableCharting.PolarSeries;
 using SystemWPF = System.Windows;
 
 namespace ElvaRo.WPF.BindableCharting

@@ -10,25 +10,15 @@ namespace ElvaRo.WPF.BindableCharting {
 
   using ElvaRo.WPF.BindableCharting.Annotations;
   using ElvaRo.WPF.BindableCharting.Axes;
-  using ElvaRo.WPF.BindableCharting.Common;
-  using ElvaRo.WPF.BindableCharting.Forms;
-  using ElvaRo.WPF.BindableCharting.Legends;
   using ElvaRo.WPF.BindableCharting.SeriesXY;
-  using ElvaRo.WPF.BindableCharting.SeriesXYZ;
   using ElvaRo.WPF.BindableCharting.Titles;
-  using ElvaRo.WPF.BindableCharting.ToolTips;
   using ElvaRo.WPF.BindableCharting.Views;
   using ElvaRo.WPF.BindableCharting.Views.ViewXY;
-  using ElvaRo.WPF.BindableCharting.Win32;
   using ElvaRo.Common;
   using ElvaRo.Common.InternalEnums;
-  using ElvaRo.Common.Licensing.LCAPI_NET40;
-  using ElvaRo.Common.Licensing.LCAPI_NET4;
   using ElvaRo.RenderingDefinitions;
   using ElvaRo.RenderingEngine;
-  using ElvaRo.RenderingEngines.Direct2D;
   using ElvaRo.RenderingEngines.Gdi;
-  using ElvaRo.WPF.BindableCharting.Shapes;
   #endregion Using
 
   public sealed partial class LightningChart : ContentControl, System.Windows.IWeakEventListener, IChartNodeInt {

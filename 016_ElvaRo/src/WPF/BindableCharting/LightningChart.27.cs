@@ -1,12 +1,8 @@
 using ElvaRo.WPF.BindableCharting.Axes;
-using ElvaRo.WPF.BindableCharting.Definitions;
 using ElvaRo.WPF.BindableCharting.SeriesXY;
 using ElvaRo.WPF.BindableCharting.Titles;
 using ElvaRo.WPF.BindableCharting.Views.ViewXY;
-using ElvaRo.Common.InternalDefinitions;
 using ElvaRo.Common.InternalExtensions;
-using ElvaRo.Framework;
-using ElvaRo.Framework.Exceptions;
 using ElvaRo.RenderingDefinitions;
 using System;
 using System.Collections.Generic;
@@ -24,7 +20,6 @@ using SmoothLineFittingType = ElvaRo.Common.Enums.SmoothLineFittingType;
 using SysColor = System.Drawing.Color;
 using System.Windows.Media;
 using System.Linq.Expressions;
-using ElvaRo.WPF.BindableCharting.InternalExtensions;
 
 namespace ElvaRo.WPF.BindableCharting
 {

@@ -14,9 +14,6 @@ using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.BindableCharting.Axes;
 using ElvaRo.WPF.BindableCharting.SeriesXY;
 using ElvaRo.WPF.BindableCharting.Annotations;
-using ElvaRo.WPF.BindableCharting.Annotations.AdvancedAnnotations;
-using ElvaRo.WPF.BindableCharting.Annotations.TextLegendAnnotations;
-using ElvaRo.WPF.BindableCharting.Annotations.Abstract;
 
 
 namespace ElvaRo.WPF.BindableCharting

@@ -1,14 +1,7 @@
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
-using ElvaRo.WPF.BindableCharting.CentralProcessorUnitSupport;
-using ElvaRo.WPF.BindableCharting.ExternalDataObject;
-using ElvaRo.WPF.BindableCharting.Series2D;
 using ElvaRo.WPF.BindableCharting.Series3D;
-using ElvaRo.WPF.BindableCharting.SeriesData;
 using ElvaRo.WPF.BindableCharting.SeriesXY;
-using ElvaRo.WPF.BindableCharting.Supporting;
-using ElvaRo.WPF.BindableCharting.SurfaceColorPalettes;
-using ElvaRo.WPF.BindableCharting.XYData;
 using System;
 using System.Collections.Generic;
 using System.Drawing;

@@ -9,22 +9,14 @@ using System.Windows.Media.Effects;
 
 using ElvaRo.WPF.BindableCharting.Views.ViewXY;
 using ElvaRo.Common.InternalExtensions;
-using ElvaRo.WPF.BindableCharting.Views.ViewXY.Events;
 using ElvaRo.WPF.BindableCharting.SeriesXY;
-using ElvaRo.WPF.BindableCharting.Views.ViewXYZ;
 using ElvaRo.WPF.BindableCharting.Axes;
 using ElvaRo.WPF.BindableCharting.EventMarkers;
 
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.DirectXToolKit;
 
 using ElvaRo.RenderingEngine;
-using ElvaRo.RenderingEngine.DirectX9;
-using ElvaRo.RenderingEngine.DirectX10;
-using ElvaRo.RenderingEngine.GDIPlus;
-using ElvaRo.RenderingEngine.Remote;
 
-using ElvaRo.WPF.BindableCharting.LegendBox;
 
 namespace ElvaRo.WPF.BindableCharting
 {

@@ -10,8 +10,6 @@ using System.Windows.Controls;
 using ElvaRo.Common.InternalEnums;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.BindableCharting.Axes;
-using ElvaRo.WPF.BindableCharting.Series;
-using ElvaRo.WPF.BindableCharting.Skins;
 using ElvaRo.WPF.BindableCharting.Views;
 using ElvaRo.WPF.BindableCharting.Views.ViewXY;
 

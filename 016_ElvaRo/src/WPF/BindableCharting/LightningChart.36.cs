@@ -12,15 +12,11 @@ using SharpDX;
 using SharpDX.Direct3D11;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
-using ElvaRo.RenderingEngines.Direct2D;
-using ElvaRo.RenderingEngines.Direct3D;
 using ElvaRo.RenderingEngines.Gdi;
 using ElvaRo.WPF.BindableCharting.Annotations;
 using ElvaRo.WPF.BindableCharting.Axes;
-using ElvaRo.WPF.BindableCharting.Graphics;
 using ElvaRo.WPF.BindableCharting.SeriesXY;
 using ElvaRo.WPF.BindableCharting.Titles;
-using ElvaRo.WPF.BindableCharting.Tools;
 using ElvaRo.WPF.BindableCharting.Views.ViewXY;
 
 namespace ElvaRo.WPF.BindableCharting

@@ -6,25 +6,19 @@ using System.Windows.Threading;
 using System.Windows.Controls;
 using System.Windows.Media;
 using Microsoft.Win32;
-using ElvaRo.WPF.BindableCharting.WPFExtensions;
 
 namespace ElvaRo.WPF.BindableCharting
 {
     using ElvaRo.RenderingDefinitions;
     using ElvaRo.Common;
     using ElvaRo.Common.InternalEnums;
-    using ElvaRo.Common.InternalAttributes;
     using ElvaRo.Common.InternalExtensions;
 
     using ElvaRo.RenderingEngines.Gdi;
-    using ElvaRo.RenderingEngines.DirectX;
 
-    using WPF.BindableCharting.Data;
-    using WPF.BindableCharting.WPFExtensions;
 
     using ElvaRo.WPF.BindableCharting.Titles;
     using ElvaRo.WPF.BindableCharting.Axes;
-    using ElvaRo.WPF.BindableCharting.Axes.AutoScaler;
     using ElvaRo.WPF.BindableCharting.SeriesXY;
     using ElvaRo.WPF.BindableCharting.Views.ViewXY;
 

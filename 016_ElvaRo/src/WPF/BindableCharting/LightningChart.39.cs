@@ -17,7 +17,6 @@ using ElvaRo.RenderingDefinitions;
 using ElvaRo.Common.InternalEnums;
 using ElvaRo.Common.InternalExtensions;
 using Common = ElvaRo.Common;
-using ElvaRo.Common.InternalClasses;
 using ElvaRo.WPF.BindableCharting.Axes;
 using ElvaRo.WPF.BindableCharting.SeriesXY;
 using ElvaRo.WPF.BindableCharting.Views.ViewPolar;

@@ -6,11 +6,8 @@ using System.Windows.Controls;
 using System.Windows.Threading;
 
 using ElvaRo.WPF.BindableCharting.Axes;
-using ElvaRo.WPF.BindableCharting.Enums;
-using ElvaRo.WPF.BindableCharting.Series;
 using ElvaRo.WPF.BindableCharting.Views;
 
-using RedComponents;
 
 using GDI = ElvaRo.RenderingEngines.Gdi;
 using DX = ElvaRo.RenderingEngines.DirectX;
@@ -20,11 +17,8 @@ using RE = ElvaRo.RenderingEngine;
 using RD = ElvaRo.RenderingDefinitions;
 using ElvaRo.Common.InternalExtensions;
 using ElvaRo.RenderingDefinitions; // Alignment, MiniScaleElementType, TextStyleEx
-using ElvaRo.RenderingDefinitions.Enums;
 using ElvaRo.RenderingEngine;
 using ElvaRo.WPF.BindableCharting.Collections; // FasterLinkedNode
-using ElvaRo.WPF.BindableCharting.ComponentsInternal.Framework;
-using ElvaRo.WPF.BindableCharting.ComponentsInternal.Framework.EventDataItems;
 namespace ElvaRo.WPF.BindableCharting
 {
   #region class LightningChart

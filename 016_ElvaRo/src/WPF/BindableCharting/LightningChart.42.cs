@@ -13,13 +13,11 @@ using ElvaRo;
 using ElvaRo.WPF.BindableCharting;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngines.Gdi;
-using ElvaRo.LicenseManagement;
 using ElvaRo.WPF;
 using ElvaRo.WPF.BindableCharting.Axes;
 using ElvaRo.WPF.BindableCharting.Titles;
 using ElvaRo.WPF.BindableCharting.Views.ViewXY;
 using ElvaRo.WPF.BindableCharting.SeriesXY;
-using ElvaRo.WPF.LicenseManagement;
 
 namespace ElvaRo.WPF.BindableCharting
 {

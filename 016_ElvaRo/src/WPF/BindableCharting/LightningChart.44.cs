@@ -14,12 +14,8 @@ using ElvaRo.Common.InternalExtensions;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngines;
 using ElvaRo.RenderingEngines.Gdi;
-using ElvaRo.SnippetsLib.MapProviders;
-using ElvaRo.Utility;
-using ElvaRo.WPF.BindableCharting.MapTiles;
 using ElvaRo.WPF.BindableCharting.Series3D;
 using ElvaRo.WPF.BindableCharting.SeriesXY;
-using ElvaRo.WpfControls;
 using static ElvaRo.Common.InternalExtensions.InternalExtensions;
 
 namespace ElvaRo.WPF.BindableCharting

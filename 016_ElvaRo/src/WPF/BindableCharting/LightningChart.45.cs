@@ -4,7 +4,6 @@ using ElvaRo.Common.InternalExtensions;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngines.Gdi;
 using ElvaRo.WPF.BindableCharting.SeriesXY;
-using ElvaRo.WPF.BindableCharting.Shapes;
 using ElvaRo.WPF.BindableCharting.Views;
 
 namespace ElvaRo.WPF.BindableCharting
@@ -15,7 +14,6 @@ namespace ElvaRo.WPF.BindableCharting
     using System.Windows.Shapes;
     using System.Windows.Interop;
     using System.ComponentModel.Design.Serialization;
-    using ElvaRo.WPF.InternalResources;
     using ElvaRo.WPF.BindableCharting.Views;
 
     public sealed partial class LightningChart : System.Windows.Controls.ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable

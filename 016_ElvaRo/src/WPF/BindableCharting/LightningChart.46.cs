@@ -12,10 +12,8 @@ using ElvaRo.Common;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.BindableCharting.Axes;
 using ElvaRo.Common.InternalExtensions;
-using ElvaRo.LCIntensityGrid;
 using Microsoft.Win32;
 using System.ComponentModel;
-using ElvaRo.WPF.BindableCharting.Axes.Implementation;
 
 namespace ElvaRo.WPF.BindableCharting {
     public sealed partial class LightningChart : System.Windows.Controls.ContentControl, System.Windows.IWeakEventListener, ElvaRo.WPF.BindableCharting.IChartNode, ElvaRo.WPF.BindableCharting.IChartNodeInt, System.IDisposable

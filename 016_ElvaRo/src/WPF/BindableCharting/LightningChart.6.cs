@@ -8,10 +8,7 @@ using System.Windows.Threading;
 using ElvaRo.Common.InternalEnums;
 using ElvaRo.Common.InternalExtensions;
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.WPF.BindableCharting.Configurations;
-using ElvaRo.WPF.BindableCharting.Exceptions;
 using ElvaRo.WPF.BindableCharting.Printing;
-using ElvaRo.WPF.BindableCharting.Resources;
 using ElvaRo.WPF.BindableCharting.Views;
 using ElvaRo.WPF.BindableCharting.Views.ViewXY;
 

@@ -1,7 +1,6 @@
 using ElvaRo.Common.InternalExtensions;
 using ElvaRo.RenderingDefinitions.InternalExtensions;
 using ElvaRo.RenderingEngine;
-using ElvaRo.WPF.BindableCharting.Axes.Axis;
 using ElvaRo.WPF.BindableCharting.Views.View3D;
 using RenderingDefinitions_Extensions = ElvaRo.RenderingDefinitions.InternalExtensions.Extensions;
 

@@ -11,14 +11,10 @@ using System.Windows.Threading;
 using System.Xaml;
 using System.Xml.Serialization;
 using ElvaRo.WPF.BindableCharting;
-using ElvaRo.WPF.BindableCharting.Core;
 using ElvaRo.WPF.BindableCharting.Axes;
-using ElvaRo.WPF.BindableCharting.Palettes;
-using ElvaRo.WPF.BindableCharting.ScaleDivisions;
 using ElvaRo.WPF.BindableCharting.Series3D;
 using ElvaRo.WPF.BindableCharting.SeriesXY;
 using ElvaRo.WPF.BindableCharting.Views;
-using ElvaRo.WPF.BindableCharting.Views.LicenseReminder;
 using ElvaRo.WPF.BindableCharting.Views.View3D;
 using ElvaRo.WPF.BindableCharting.Views.ViewRound;
 using ElvaRo.WPF.BindableCharting.Views.ViewSmith;
@@ -27,7 +23,6 @@ using ElvaRo.WPF.BindableCharting.Annotations;
 using ElvaRo.Common.InternalExtensions;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
-using ElvaRo.RenderingEngine.D3D11;
 using ColorD = ElvaRo.RenderingDefinitions.ColorRD;
 
 namespace ElvaRo.WPF.BindableCharting 

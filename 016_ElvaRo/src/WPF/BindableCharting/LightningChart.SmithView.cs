@@ -1,17 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing.Drawing2D;
-using ElvaRo.Properties;
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.RenderingSupplies;
 using ElvaRo.RenderingEngine;
 using ElvaRo.WPF.BindableCharting.EventMarkers;
 using ElvaRo.WPF.BindableCharting.Annotations;
 using ElvaRo.WPF.BindableCharting.Axes;
 using ElvaRo.WPF.BindableCharting.Views.ViewRound;
 using ElvaRo.WPF.BindableCharting.Views.ViewSmith;
-using ElvaRo.WPF.BindableCharting.Animation;
-using ElvaRo.WPF.BindableCharting.ChartModifiers;
 using System.Xml.Serialization;
 using ElvaRo.WPF.BindableCharting.Titles;
 using ElvaRo.WPF.BindableCharting.SeriesSmith;

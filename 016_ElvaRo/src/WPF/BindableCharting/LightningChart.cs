@@ -13,7 +13,6 @@ using System.Windows.Media;
 using System.Xml.Serialization;
 
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.RenderingEngine.Shared;
 using ElvaRo.WPF.BindableCharting.Views.ViewXY;
 
 using ElvaRo.Common;

@@ -13,12 +13,9 @@ using System.Windows.Media.Animation;
 
 using LightningChart = ElvaRo.WPF.BindableCharting.LightningChart;
 using ElvaRo.WPF;
-using ElvaRo.Common.Drawing;
-using ElvaRo.Common.OpenGL;
 using ElvaRo.Common;
 using ElvaRo.Common.InternalExtensions;
 
-using ElvaRo.RenderingInputDefinitions;
 using ElvaRo.RenderingDefinitions;
 			
 

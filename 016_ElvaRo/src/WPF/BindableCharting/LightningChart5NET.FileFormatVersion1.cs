@@ -16,8 +16,6 @@ using ElvaRo.WPF.BindableCharting.Axes;
 using ElvaRo.WPF.BindableCharting.OverlayElements;
 using ElvaRo.WPF.BindableCharting.Annotations;
 using ElvaRo.WPF.BindableCharting.Titles;
-using ElvaRo.WPF.BindableCharting.Shapes;
-using ElvaRo.WPF.BindableCharting.Dials;
 
 namespace ElvaRo.WPF.BindableCharting
 {

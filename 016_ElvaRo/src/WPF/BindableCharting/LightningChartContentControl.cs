@@ -7,14 +7,10 @@ using System.Windows.Forms;
 using System.Windows.Input;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
-using ElvaRo.RenderingEngines.DirectX;
 using ElvaRo.RenderingEngines.Gdi;
 using ElvaRo.WPF.BindableCharting.Axes;
-using ElvaRo.WPF.BindableCharting.Styles;
 using ElvaRo.WPF.BindableCharting.Titles;
 using ElvaRo.WPF.BindableCharting.Views.ViewXY;
-using ElvaRo.WPF.BindableCharting.Tools;
-using ElvaRo.Exceptions;
 using ElvaRo.WPF.BindableCharting.SeriesXY;
 using MouseEventArgs = System.Windows.Forms.MouseEventArgs;
 

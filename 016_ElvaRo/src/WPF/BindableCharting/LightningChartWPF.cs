@@ -10,16 +10,10 @@ using System.Windows.Threading;
 using System.Xml.Serialization;
 using ElvaRo.Common.InternalExtensions;
 using ElvaRo.RenderingEngine;
-using ElvaRo.RenderingEngine11;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.BindableCharting.Annotations;
 using ElvaRo.WPF.BindableCharting.Axes;
-using ElvaRo.WPF.BindableCharting.Common;
-using ElvaRo.WPF.BindableCharting.Palettes;
-using ElvaRo.WPF.BindableCharting.Services;
-using ElvaRo.WPF.BindableCharting.Title;
 using ElvaRo.WPF.BindableCharting.SeriesXY;
-using ElvaRo.WPF.BindableCharting.Editors;
 using Point = System.Windows.Point;
 
 namespace ElvaRo.WPF.BindableCharting

@@ -3,15 +3,12 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows;
 using ElvaRo.WPF.BindableCharting.Extensions;
-using ElvaRo.WPF.BindableCharting.Chart2D;
 using ElvaRo.RenderingDefinitions;
 using SharpDX;
-using ElvaRo.Common.Rendering;
 using ElvaRo.Common.InternalExtensions;
 using Vector3 = SharpDX.Vector3;
 using ElvaRo.WPF.BindableCharting.Diag;
 using Ray = SharpDX.Ray;
-using ElvaRo.Common.ChartConstructors;
 
 namespace ElvaRo.WPF.BindableCharting
 {

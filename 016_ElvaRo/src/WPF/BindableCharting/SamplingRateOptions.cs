@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Media.Media3D;
 using ElvaRo.WPF.BindableCharting.TypeConverters;
 using System.ComponentModel;
-using System.ComponentModel.DataAnnotations;
 
 namespace ElvaRo.WPF.BindableCharting
 {

@@ -7,10 +7,7 @@ namespace ElvaRo.WPF.BindableCharting
     using System.Windows.Media.Imaging;
     using System.ComponentModel;
 
-    using InternalInterfaces;
     using RenderingDefinitions;
-    using XYeahs;
-    using Properties;
     using TypeConverters;
 
     /// <summary>

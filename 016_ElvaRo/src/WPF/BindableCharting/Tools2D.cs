@@ -2,7 +2,6 @@ namespace ElvaRo.WPF.BindableCharting {
     using System;
     using IMCLightningChartSeriesXY = ElvaRo.WPF.BindableCharting.ChartingSeriesXY.ISeriesXY;
     using LCDefinitions = ElvaRo.RenderingDefinitions;
-    using ElvaRo.WPF.BindableCharting.ChartingSeriesXY;
     using ElvaRo.WPF.BindableCharting.SeriesXY;
 
     /// <summary>

@@ -7,7 +7,6 @@ using ElvaRo.Common.InternalEnums;
 using ElvaRo.Common.InternalExtensions;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.BindableCharting.TypeConverters;
-using ElvaRo.WPF.ChartingMVC;
 
 namespace ElvaRo.WPF.BindableCharting
 {

@@ -9,6 +9,7 @@ using ElvaRo.WPF.Charting.TypeConverters;
 using ElvaRo.WPF.Charting.Titles;
 using ElvaRo.WPF.Charting.Views.View3D;
 using SharpDX;
+using ElvaRo.RenderingEngine;
 namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 {
 	/// <summary>
@@ -181,7 +182,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 
 			if (m_material != null)
 			{
-				m_material.rjxjy(this);
+				m_material.SetNewParent(this);
 			}
 			else
 			{
@@ -195,7 +196,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 
 			if (m_legendBox3DPie != null)
 			{
-				m_legendBox3DPie.rjxjy(this);
+				m_legendBox3DPie.SetNewParent(this);
 			}
 		}
 
@@ -205,7 +206,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 
 			if (m_zoomPanOptions != null)
 			{
-				m_zoomPanOptions.rjxjy(this);
+				m_zoomPanOptions.SetNewParent(this);
 			}
 			else
 			{
@@ -277,7 +278,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 					{
 						if (slice != null)
 						{
-							slice.rjxjy(this);
+							slice.SetNewParent(this);
 						}
 					}
 				}
@@ -377,7 +378,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 					{
 						if (annotation != null)
 						{
-							annotation.rjxjy(this);
+							annotation.SetNewParent(this);
 						}
 					}
 				}
@@ -441,7 +442,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 					{
 						if (slice != null)
 						{
-							slice.rjxjy(this);
+							slice.SetNewParent(this);
 							flag = true;
 
 							if (!double.IsNaN(slice.m_dValue))
@@ -1655,23 +1656,23 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 			base.rjxjx(this, data, flags, propertyName);
 		}
 
-		internal override bool rjxjy(IChartNodeInt owner)
+		internal override bool SetNewParent(IChartNodeInt owner)
 		{
-			bool flag = base.rjxjy(owner);
+			bool flag = base.SetNewParent(owner);
 
 			if (m_zoomPanOptions != null)
 			{
-				flag |= m_zoomPanOptions.rjxjy(this);
+				flag |= m_zoomPanOptions.SetNewParent(this);
 			}
 
 			if (m_material != null)
 			{
-				flag |= m_material.rjxjy(this);
+				flag |= m_material.SetNewParent(this);
 			}
 
 			if (m_legendBox3DPie != null)
 			{
-				flag |= m_legendBox3DPie.rjxjy(this);
+				flag |= m_legendBox3DPie.SetNewParent(this);
 			}
 
 			if (m_listPieItems != null)
@@ -1681,7 +1682,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 				{
 					if (slice != null)
 					{
-						flag |= slice.rjxjy(this);
+						flag |= slice.SetNewParent(this);
 					}
 				}
 			}
@@ -1693,7 +1694,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 				{
 					if (annotation != null)
 					{
-						flag |= annotation.rjxjy(this);
+						flag |= annotation.SetNewParent(this);
 					}
 				}
 			}

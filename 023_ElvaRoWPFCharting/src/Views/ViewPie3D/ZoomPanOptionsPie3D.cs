@@ -7,6 +7,7 @@ using System.Windows;
 using ElvaRo.WPF.Charting.TypeConverters;
 using ElvaRo.WPF.Charting.Views.ViewXY;
 using ElvaRo.WPF.Charting.Views.View3D;
+using ElvaRo.RenderingDefinitions;
 
 namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 {

@@ -212,7 +212,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			this.m_palette = palette;
 			if (this.m_palette != null)
 			{
-				this.m_palette.SetOwner(this);
+				this.m_palette.SetNewParent(this);
 			}
 			else
 			{

@@ -34,9 +34,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 		}
 
 		[Description("Set subnode owners.")]
-		internal override bool rjxjy(IChartNodeInt owner)
+		internal override bool SetNewParent(IChartNodeInt owner)
 		{
-			return base.rjxjy(owner);
+			return base.SetNewParent(owner);
 		}
 
 		protected override void Dispose(bool disposing)

@@ -201,7 +201,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 								{
 									// Axis owners are refreshed before their visibility and scale
 									// type are read.
-									axisX.rjxjy(viewOwnerXY);
+									axisX.SetNewParent(viewOwnerXY);
 								}
 								if (axisX.m_bVisible)
 								{
@@ -216,7 +216,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 							{
 								if (axisY != null)
 								{
-									axisY.rjxjy(viewOwnerXY);
+									axisY.SetNewParent(viewOwnerXY);
 								}
 
 								if (axisY.m_bVisible)
@@ -316,9 +316,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 		/// <param name="owner">Owner of the object.</param>
 		/// <returns>True, if owner was updated.</returns>
 		[DescriptionAttribute("Set subnode owners.")]
-		internal override bool rjxjy(IChartNodeInt owner)
+		internal override bool SetNewParent(IChartNodeInt owner)
 		{
-			bool bOwnerUpdated = base.rjxjy(owner);
+			bool bOwnerUpdated = base.SetNewParent(owner);
 			// A non-ZoomPanOptions owner sets the back-reference to null.
 			rjsah = owner as ZoomPanOptions;
 

@@ -132,7 +132,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             // Set
             m_preferredSize = objectMember;
             // Put owner
-            if (m_preferredSize != null) m_preferredSize.SetOwner(this);
+            if (m_preferredSize != null) m_preferredSize.SetNewParent(this);
             else CreatePreferredSize();
         }
 
@@ -449,7 +449,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             // Set
             m_labelX = objectMember;
             // Put owner
-            if (m_labelX != null) m_labelX.SetOwner(this);
+            if (m_labelX != null) m_labelX.SetNewParent(this);
         }
 
         // Will put this member. Will dispose old.
@@ -463,7 +463,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             // Set
             m_labelY = objectMember;
             // Put owner
-            if (m_labelY != null) m_labelY.SetOwner(this);
+            if (m_labelY != null) m_labelY.SetNewParent(this);
         }
 
         // Will put this member. Will dispose old.
@@ -477,7 +477,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             // Set
             m_offset = objectMember;
             // Put owner
-            if (m_offset != null) m_offset.SetOwner(this);
+            if (m_offset != null) m_offset.SetNewParent(this);
             else InitOffset();
         }
 
@@ -490,18 +490,18 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         /// Set subnode owners.
         /// </summary>
         [Description("Set subnode owners.")]
-        internal override bool SetOwner(IChartNodeInt owner)
+        internal override bool SetNewParent(IChartNodeInt owner)
         {
             // Missing subnodes are recreated here, so a null label set earlier is restored when
             // the owner changes.
-            bool changed = base.SetOwner(owner);
+            bool changed = base.SetNewParent(owner);
             // Subobjects
            
-                if (this.m_labelX != null) changed |= m_labelX.SetOwner(this);
+                if (this.m_labelX != null) changed |= m_labelX.SetNewParent(this);
                 else InitLabelX();
-                if (this.m_labelY != null) changed |= m_labelY.SetOwner(this);
+                if (this.m_labelY != null) changed |= m_labelY.SetNewParent(this);
                 else InitLabelY();
-                if (this.m_offset != null) changed |= m_offset.SetOwner(this);
+                if (this.m_offset != null) changed |= m_offset.SetNewParent(this);
                 else InitOffset();
             
             // Reports true when the base node or any existing subnode changed owner; newly created

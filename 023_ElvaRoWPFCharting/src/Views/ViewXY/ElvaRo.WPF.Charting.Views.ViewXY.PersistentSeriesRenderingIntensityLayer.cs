@@ -140,7 +140,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             // Set
             m_palette = objectMember;
             // Put owner
-            if (m_palette != null) m_palette.SetOwner(this);
+            if (m_palette != null) m_palette.SetNewParent(this);
                 else CreatePalette();
             // Non-null in every path, because a null argument led to CreatePalette.
             m_palette.EnsureValueRangeIsUpdated();
@@ -180,7 +180,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             m_titleItem = objectMember;
             // Put owner
             if (m_titleItem == null) InitTitleItem();
-            else m_titleItem.SetOwner(this);
+            else m_titleItem.SetNewParent(this);
         }
 
 
@@ -261,7 +261,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 new PaletteStep(m_palette, ColorRD.FromArgb(255, 255, 255, 0).ToColor(), 60.0));
             m_palette.m_listSteps.Add(
                 new PaletteStep(m_palette, ColorRD.FromArgb(255, 255, 0, 0).ToColor(), 100.0));
-            m_palette.SetOwner(this);
+            m_palette.SetNewParent(this);
         }
 
         private void InitTitleItem()
@@ -290,7 +290,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         /// <summary>
         /// Set subnode owners.
         /// </summary>
-        internal override bool SetOwner(IChartNodeInt owner)
+        internal override bool SetNewParent(IChartNodeInt owner)
         {
             // Only makes sure the title exists; ownership is not propagated and the result is
             // always false.

@@ -254,9 +254,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         /// <summary>
         /// Set subnode owners.
         /// </summary>
-        internal override bool SetOwner(IChartNodeInt owner)
+        internal override bool SetNewParent(IChartNodeInt owner)
         {
-            base.SetOwner(owner);
+            base.SetNewParent(owner);
             return false;
         }
 

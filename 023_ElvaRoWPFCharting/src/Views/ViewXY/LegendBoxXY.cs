@@ -188,7 +188,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 			m_legendBoxIntensityScale = intensityScales;
 			if (m_legendBoxIntensityScale != null)
 			{
-				m_legendBoxIntensityScale.rjxjy(this);
+				m_legendBoxIntensityScale.SetNewParent(this);
 			}
 			else 
 			{

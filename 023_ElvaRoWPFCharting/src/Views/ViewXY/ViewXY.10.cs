@@ -507,7 +507,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             // positions can be computed and the method returns false.
             if (null == this.rjleg)
             {
-                this.rjxjy(this);
+                this.SetNewParent(this);
             }
 
             if (null == this.rjleg)
@@ -857,7 +857,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             this.m_dataCursor = value;
             if (null != this.m_dataCursor)
             {
-                this.m_dataCursor.rjxjy(this);
+                this.m_dataCursor.SetNewParent(this);
             }
         }
 

@@ -182,7 +182,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 					{
 						if (axis != null)
 						{
-							axis.SetOwner(this);
+							axis.SetNewParent(this);
 						}
 					}
 
@@ -217,7 +217,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 					{
 						if (axis != null)
 						{
-							axis.SetOwner(this);
+							axis.SetNewParent(this);
 						}
 					}
 
@@ -265,7 +265,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 					{
 						if (annotation != null)
 						{
-							annotation.SetOwner(this);
+							annotation.SetNewParent(this);
 						}
 					}
 				}
@@ -343,7 +343,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 					{
 						if (series != null)
 						{
-							series.SetOwner(this);
+							series.SetNewParent(this);
 						}
 					}
 				}
@@ -373,7 +373,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 					{
 						if (series != null)
 						{
-							series.SetOwner(this);
+							series.SetNewParent(this);
 						}
 					}
 				}
@@ -403,7 +403,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 					{
 						if (series != null)
 						{
-							series.SetOwner(this);
+							series.SetNewParent(this);
 						}
 					}
 				}
@@ -433,7 +433,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 					{
 						if (series != null)
 						{
-							series.SetOwner(this);
+							series.SetNewParent(this);
 						}
 					}
 				}
@@ -463,7 +463,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 					{
 						if (series != null)
 						{
-							series.SetOwner(this);
+							series.SetNewParent(this);
 						}
 					}
 				}
@@ -493,7 +493,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 					{
 						if (series != null)
 						{
-							series.SetOwner(this);
+							series.SetNewParent(this);
 						}
 					}
 				}
@@ -523,7 +523,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 					{
 						if (series != null)
 						{
-							series.SetOwner(this);
+							series.SetNewParent(this);
 						}
 					}
 				}
@@ -553,7 +553,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 					{
 						if (series != null)
 						{
-							series.SetOwner(this);
+							series.SetNewParent(this);
 						}
 					}
 				}
@@ -583,7 +583,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 					{
 						if (collection != null)
 						{
-							collection.SetOwner(this);
+							collection.SetNewParent(this);
 						}
 					}
 				}
@@ -613,7 +613,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 					{
 						if (series != null)
 						{
-							series.SetOwner(this);
+							series.SetNewParent(this);
 						}
 					}
 				}
@@ -643,7 +643,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 					{
 						if (series != null)
 						{
-							series.SetOwner(this);
+							series.SetNewParent(this);
 						}
 					}
 				}
@@ -673,7 +673,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 					{
 						if (series != null)
 						{
-							series.SetOwner(this);
+							series.SetNewParent(this);
 						}
 					}
 				}
@@ -703,7 +703,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 					{
 						if (series != null)
 						{
-							series.SetOwner(this);
+							series.SetNewParent(this);
 						}
 					}
 				}
@@ -733,7 +733,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 					{
 						if (series != null)
 						{
-							series.SetOwner(this);
+							series.SetNewParent(this);
 						}
 					}
 				}
@@ -763,7 +763,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 					{
 						if (series != null)
 						{
-							series.SetOwner(this);
+							series.SetNewParent(this);
 						}
 					}
 				}
@@ -793,7 +793,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 					{
 						if (series != null)
 						{
-							series.SetOwner(this);
+							series.SetNewParent(this);
 						}
 					}
 				}
@@ -823,7 +823,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 					{
 						if (series != null)
 						{
-							series.SetOwner(this);
+							series.SetNewParent(this);
 						}
 					}
 				}
@@ -853,7 +853,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 					{
 						if (cursor != null)
 						{
-							cursor.SetOwner(this);
+							cursor.SetNewParent(this);
 						}
 					}
 				}
@@ -883,7 +883,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 					{
 						if (marker != null)
 						{
-							marker.SetOwner(this);
+							marker.SetNewParent(this);
 						}
 					}
 				}
@@ -919,7 +919,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
 				if (this.m_map != null)
 				{
-					this.m_map.SetOwner(this);
+					this.m_map.SetNewParent(this);
 				}
 				else
 				{
@@ -977,7 +977,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 					{
 						if (legendBoxXY != null)
 						{
-							legendBoxXY.SetOwner(this);
+							legendBoxXY.SetNewParent(this);
 						}
 					}
 				}
@@ -1007,7 +1007,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 					{
 						if (imageLayer != null)
 						{
-							imageLayer.SetOwner(this);
+							imageLayer.SetNewParent(this);
 						}
 					}
 				}

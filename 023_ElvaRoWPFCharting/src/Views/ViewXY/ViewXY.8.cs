@@ -196,7 +196,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 {
                     if (ax.chartSafe == null)
                     {
-                        ax.rjxjy(this);
+                        ax.SetNewParent(this);
                     }
                     bool bUpdated;
                     ax.Fit(out bUpdated, false);
@@ -211,7 +211,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
                     if (ay.chartSafe == null)
                     {
-                        ay.rjxjy(this);
+                        ay.SetNewParent(this);
                     }
                     ay.rjwig(true, 0, m_zoomPanOptions.m_iViewFitYMarginPixels, out bUpdated, false, igzl, false, 0, 0);
                 }
@@ -646,7 +646,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 {
                     if (s.rjrdx == null)
                     {
-                        s.rjxjy(this);
+                        s.SetNewParent(this);
                     }
                     if (s.rjrdx == axisY)
                     {
@@ -670,7 +670,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 {
                     if (s.rjrdw == null)
                     {
-                        s.rjxjy(this);
+                        s.SetNewParent(this);
                     }
                     if (s.rjrdw == axisX)
                     {

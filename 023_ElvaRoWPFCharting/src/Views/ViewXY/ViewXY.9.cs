@@ -620,7 +620,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 					// Runs an update round on the series first if it needs one, so the axis
 					// references checked next match the current indexes.
 					if (!sobx.rjufe(this))
-						sobx.rjxjy(this);
+						sobx.SetNewParent(this);
 
 					if (!rjsja(sobx))
 					{
@@ -656,7 +656,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 							// zero, even when no block transform applied.
 							bres |= (sobx.m_bVisible && 0 < sobx.rjxly());
 							if (sobx != null)
-								sobx.rjxjy(this);
+								sobx.SetNewParent(this);
 						}
 					}
 				}
@@ -667,11 +667,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 			return bres;
 		}
 
-		internal override bool rjxjy(IChartNodeInt oAdvisor)
+		internal override bool SetNewParent(IChartNodeInt oAdvisor)
 		{
 			// Returns true when any child or count changed during this update round, so callers
 			// can tell that a redraw is needed.
-			bool bRes = base.rjxjy(oAdvisor);
+			bool bRes = base.SetNewParent(oAdvisor);
 
 			// The label locator is created lazily on the first round, and creating it counts as a
 			// change.
@@ -683,19 +683,19 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
 			if (m_barViewOptions != null)
 			{
-				bRes |= m_barViewOptions.rjxjy(this);
+				bRes |= m_barViewOptions.SetNewParent(this);
 			}
 
 			if (m_zoomPanOptions != null)
 			{
-				bRes |= m_zoomPanOptions.rjxjy(this);
+				bRes |= m_zoomPanOptions.SetNewParent(this);
 			}
 
 			foreach (LegendBoxXY lbx in m_listLegendBoxes ?? Enumerable.Empty<LegendBoxXY>())
 			{
 				if (lbx != null)
 				{
-					bRes |= lbx.rjxjy(this);
+					bRes |= lbx.SetNewParent(this);
 				}
 			}
 
@@ -703,7 +703,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 			{
 				if (ay != null)
 				{
-					bRes |= ay.rjxjy(this);
+					bRes |= ay.SetNewParent(this);
 				}
 			}
 
@@ -711,7 +711,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 			{
 				if (ax != null)
 				{
-					bRes |= ax.rjxjy(this);
+					bRes |= ax.SetNewParent(this);
 				}
 			}
 
@@ -726,13 +726,13 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 			{
 				if (ann != null)
 				{
-					bRes |= ann.rjxjy(this);
+					bRes |= ann.SetNewParent(this);
 				}
 			}
 
 			if (m_autoLabelLocator != null)
 			{
-				bRes |= m_autoLabelLocator.rjxjy(this);
+				bRes |= m_autoLabelLocator.SetNewParent(this);
 			}
 
 			int yAxCount = m_listYAxes != null ? m_listYAxes.Count : 0;
@@ -762,7 +762,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 			{
 				if (ser != null)
 				{
-					bRes |= ser.rjxjy(this);
+					bRes |= ser.SetNewParent(this);
 
 					// With no resolved axis, assigning the index to itself makes the series look
 					// up its axis again. A series whose axis was removed from the list is unbound
@@ -831,7 +831,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 			{
 				if (cur != null)
 				{
-					bRes |= cur.rjxjy(this);
+					bRes |= cur.SetNewParent(this);
 				}
 			}
 
@@ -846,18 +846,18 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 			{
 				if (mark != null)
 				{
-					bRes |= mark.rjxjy(this);
+					bRes |= mark.SetNewParent(this);
 				}
 			}
 
 			if (this.m_map != null)
 			{
-				bRes |= m_map.rjxjy(this);
+				bRes |= m_map.SetNewParent(this);
 			}
 
 			if (this.m_axisLayout != null)
 			{
-				bRes |= this.m_axisLayout.rjxjy(this);
+				bRes |= this.m_axisLayout.SetNewParent(this);
 			}
 
 			return bRes;

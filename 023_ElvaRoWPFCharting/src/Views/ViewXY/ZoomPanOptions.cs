@@ -98,14 +98,14 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 		/// Set subnode owners.
 		/// </summary>
 		[Description("Set subnode owners.")]
-		internal override bool SetOwner(IChartNodeInt owner)
+		internal override bool SetNewParent(IChartNodeInt owner)
 		{
 			// The result is true if the base owner, either sub-node's owner, or a replaced default
 			// changed. A null sub-node is rebuilt here rather than left null.
-			bool flag = base.SetOwner(owner);
+			bool flag = base.SetNewParent(owner);
 			if (this.m_autoYFit != null)
 			{
-				flag |= this.m_autoYFit.SetOwner(this);
+				flag |= this.m_autoYFit.SetNewParent(this);
 			}
 			else
 			{
@@ -116,7 +116,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 			}
 			if (this.m_aspectRatio != null)
 			{
-				flag |= this.m_aspectRatio.SetOwner(this);
+				flag |= this.m_aspectRatio.SetNewParent(this);
 			}
 			else
 			{
@@ -196,7 +196,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 			this.m_autoYFit = autoYFit;
 			if (this.m_autoYFit != null)
 			{
-				this.m_autoYFit.SetOwner(this);
+				this.m_autoYFit.SetNewParent(this);
 				return;
 			}
 			// A null value becomes a fresh default, so the property never stays null after a set.
@@ -215,7 +215,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 			this.m_aspectRatio = aspectRatio;
 			if (this.m_aspectRatio != null)
 			{
-				this.m_aspectRatio.SetOwner(this);
+				this.m_aspectRatio.SetNewParent(this);
 				return;
 			}
 			this.CreateDefaultAspectRatio();

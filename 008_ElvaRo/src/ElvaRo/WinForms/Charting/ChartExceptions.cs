@@ -4,6 +4,8 @@ using System.Text;
 using System.Reflection;
 using RD = ElvaRo.RenderingDefinitions;
 using ElvaRo.WinForms.Charting.Views;
+using ElvaRo.RenderingDefinitions;
+using ElvaRo.WPF.BindableCharting;
 
 namespace ElvaRo.WinForms.Charting 
 {

@@ -12,6 +12,7 @@ using ElvaRo.WinForms.Charting.Views;
 using ElvaRo.RenderingDefinitions;
 
 using SharpDX;
+using ElvaRo.WPF.BindableCharting;
 
 namespace ElvaRo.WinForms.Charting
     {

@@ -2,6 +2,7 @@ using ElvaRo.RenderingEngine;
 
 using System;
 using System.ComponentModel;
+using ElvaRo.WPF.BindableCharting;
 
 namespace ElvaRo.WinForms.Charting
 {

@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using ElvaRo.WPF.BindableCharting;
 
 namespace ElvaRo.WinForms.Charting
 {

@@ -11,6 +11,7 @@ using System.Windows.Media.Imaging;
 using System.Windows.Media;
 using System.Windows;
 using System;
+using ElvaRo.WPF.BindableCharting;
 
 namespace ElvaRo.WinForms.Charting
 {

@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WinForms.Charting;
+using ElvaRo.WPF.BindableCharting;
 
 // ReSharper disable CheckNamespace
 

@@ -1,40 +1,30 @@
-// IChartNodeInt: joined from 018_ElvaRoWPFChartingMVVM/src/IChartNodeInt.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
-using System.Linq;
-
+// IChartNodeInt: declared nowhere in 008 or 011 (018's interface of that name has other members);
+// written from its implementer ChartNode (ChartNode.2.cs) and its callers.
 namespace ElvaRo.WinForms.Charting
 {
-    /// <summary>
-    /// Internal tree node; Parent links each chart object up toward the LightningChart.
-    /// OnChartObjectPropertyChanged carries an eventNumber so a change passed between parent and
-    /// child can be recognised and not re-sent in a loop, and IsCallFromChild lets a node tell
-    /// whether a call came up from its own child.
-    /// </summary>
-    interface IChartNodeInt
-    {
-        /// <summary>
-        /// Ref to parent object.
-        /// </summary>
-        IChartNodeInt Parent { get; }
+	/// <summary>
+	/// Internal link of a chart object to its parent and to the chart.
+	/// </summary>
+	internal interface IChartNodeInt
+	{
+		/// <summary>
+		/// Parent object.
+		/// </summary>
+		IChartNodeInt Parent { get; }
 
-        /// <summary>
-        /// Ref to LightningChart control.
-        /// </summary>
-        LightningChart Chart { get; }
+		/// <summary>
+		/// Chart that holds the object.
+		/// </summary>
+		LightningChart Chart { get; }
 
-        /// <summary>
-        /// On this chartObject's PropertyChanged event.
-        /// </summary>
-        /// <param name="sender">Event sender object.</param>
-        /// <param name="e">Event arguments.</param>
-        /// <param name="eventNumber">Avoid event looping.</param>
-        /// <param name="ownerMessageInfo">Event source name (object name), useful for error messages.</param>
-        void OnChartObjectPropertyChanged(object sender, object e, uint eventNumber, string ownerMessageInfo);
+		/// <summary>
+		/// A property of the object or of a child changed.
+		/// </summary>
+		void ExecPropertyChanged(object sender, object tag, uint childid, string propertyname);
 
-        /// <summary>
-        /// To restrict infinite message loops that might cause deadlocks:
-        /// Check if we are calling from the child.
-        /// </summary>
-        /// <param name="chartObject">Chart object that made the call.</param>
-        bool IsCallFromChild(IChartNodeInt chartObject);
-    }
+		/// <summary>
+		/// Moves the object under a new parent.
+		/// </summary>
+		bool ChangeParentChartNode(IChartNodeInt intnewparent);
+	}
 }

@@ -1,6 +1,7 @@
 // IGridOptions: joined from 018_ElvaRoWPFChartingMVVM/src/IGridOptions.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
 using System.ComponentModel;
 using System.Windows.Media;
+using ElvaRo.RenderingDefinitions;
 
 namespace ElvaRo.WinForms.Charting
 {

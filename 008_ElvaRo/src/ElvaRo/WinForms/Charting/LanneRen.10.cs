@@ -6,6 +6,7 @@ using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
 using ElvaRo.WinForms.Charting.Annotations;
 using ElvaRo.WinForms.Charting.Views.View3D;
+using ElvaRo.WPF.BindableCharting;
 
 namespace ElvaRo.WinForms.Charting
 {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using ElvaRo.WinForms.Charting.Titles;
 using ElvaRo.WinForms.Charting.Views;
+using ElvaRo.RenderingDefinitions;
 namespace ElvaRo.WinForms.Charting
 {
     /// <summary>

@@ -11,6 +11,7 @@ using ElvaRo.WinForms.Charting.Views.ViewXY;
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.Titles;
 using ElvaRo.WinForms.Charting.SeriesXY;
+using ElvaRo.RenderingDefinitions;
 
 
 namespace ElvaRo.WinForms.Charting

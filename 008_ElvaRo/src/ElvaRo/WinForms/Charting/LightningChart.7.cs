@@ -14,6 +14,7 @@ using ElvaRo.WinForms.Charting.Titles;
 using ElvaRo.WinForms.Charting.Views;
 using ElvaRo.WinForms.Charting.Views.View3D;
 using ElvaRo.WinForms.Charting.Annotations;
+using ElvaRo.RenderingDefinitions;
 
 using Alignment = System.Drawing.StringAlignment;
 using LineCap = System.Drawing.Drawing2D.LineCap;

@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using RD = ElvaRo.RenderingDefinitions;
 using System.ComponentModel;
+using ElvaRo.RenderingDefinitions;
 
 namespace ElvaRo.WinForms.Charting
 {

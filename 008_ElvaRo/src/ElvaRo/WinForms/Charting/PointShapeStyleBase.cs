@@ -3,6 +3,7 @@ using System.Drawing;
 using RD = ElvaRo.RenderingDefinitions;
 using System.Runtime.Serialization;
 using System.ComponentModel;
+using ElvaRo.RenderingDefinitions;
 
 namespace ElvaRo.WinForms.Charting
 {

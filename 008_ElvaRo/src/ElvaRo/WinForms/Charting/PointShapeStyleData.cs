@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using ElvaRo.RenderingDefinitions;
 using RD = ElvaRo.RenderingDefinitions;
 
 namespace ElvaRo.WinForms.Charting

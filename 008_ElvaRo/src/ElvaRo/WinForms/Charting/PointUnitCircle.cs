@@ -1,6 +1,7 @@
 using System;
 using RD = ElvaRo.RenderingDefinitions;
 using System.ComponentModel;
+using ElvaRo.RenderingDefinitions;
 
 namespace ElvaRo.WinForms.Charting
 {

@@ -11,6 +11,7 @@ using System.Threading.Tasks;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
 using ElvaRo.WinForms.Charting.Views;
+using ElvaRo.WPF.BindableCharting;
 using PointFloatRD = ElvaRo.RenderingDefinitions.PointFloat;
 
 namespace ElvaRo.WinForms.Charting

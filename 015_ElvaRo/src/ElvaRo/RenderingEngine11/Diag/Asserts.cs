@@ -6,6 +6,16 @@ namespace ElvaRo.RenderingEngine11.Diag
     static class Asserts
     {
         /// <summary>
+        /// Compiled in only when QA_CHECKS is defined, like the other checks.
+        /// </summary>
+        [Conditional("QA_CHECKS")]
+        internal static void IsTrue(bool condition, string message)
+        {
+            if (!condition)
+                throw new RenderingEngine.EngineException(WPF.BindableCharting.EngineMessageType.ResourceHandlingError, message, DateTime.Now);
+        }
+
+        /// <summary>
         /// Compiled in only when QA_CHECKS is defined; otherwise every call is removed along with
         /// its argument evaluation.
         /// </summary>
@@ -26,14 +36,14 @@ namespace ElvaRo.RenderingEngine11.Diag
                 {
                     string item_devEng = item.Device != null ? item.Device.NativePointer.ToString() : "NULL";
                     string correct_devEng = correct.Device != null ? correct.Device.NativePointer.ToString() : "NULL";
-                    throw new RenderingEngine.EngineException(WPF.Charting.EngineMessageType.ResourceHandlingError,
+                    throw new RenderingEngine.EngineException(WPF.BindableCharting.EngineMessageType.ResourceHandlingError,
                         string.Format("{0} object has different DX device from {1} object. {2} != {3}. Using the object could have caused random AccessViolationExceptions or SEH exceptions.", item.GetType().Name, correct.GetType().Name, item_devEng, correct_devEng),
                         DateTime.Now);
                 }
             }
             catch (System.NullReferenceException ex)
             {
-                throw new RenderingEngine.EngineException(WPF.Charting.EngineMessageType.ResourceHandlingError,
+                throw new RenderingEngine.EngineException(WPF.BindableCharting.EngineMessageType.ResourceHandlingError,
                         string.Format("Graphical item with null device encountered. This would have caused null-ref exception"),
                         DateTime.Now,ex);
 

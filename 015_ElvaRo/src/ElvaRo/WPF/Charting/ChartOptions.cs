@@ -106,7 +106,7 @@ namespace ElvaRo.WPF.Charting {
 			// Only a repaint is requested; the stored flag is read at draw time.
 			set {
 				m_bShowDebugData = value;
-				rbriz(this, this, NotificationType.UiRepaint);
+				OnPropertyChanged(this, this, NotificationType.UiRepaint);
 			}
 		}
 
@@ -123,7 +123,7 @@ namespace ElvaRo.WPF.Charting {
 				m_ShowHints = value;
 				if (rbemg != null)
 					rbemg.rbjkt();
-				rbriz(this, this, NotificationType.UiRepaint);
+				OnPropertyChanged(this, this, NotificationType.UiRepaint);
 			}
 		}
 		[Category("Chart")]
@@ -149,7 +149,7 @@ namespace ElvaRo.WPF.Charting {
 				m_bAllowUserInteractionWithInteractionDevice = value;
 				if(!m_bAllowUserInteractionWithInteractionDevice && rbemg != null && rbemg.m_viewXY != null && rbemg.m_viewXY.m_map != null)
 					rbemg.m_viewXY.m_map.rbosm = null;
-				rbriz(this, this, NotificationType.UiRepaint);
+				OnPropertyChanged(this, this, NotificationType.UiRepaint);
 			}
 		}
 
@@ -162,7 +162,7 @@ namespace ElvaRo.WPF.Charting {
 			}
 			set {
 				m_bRaiseEventsAfterDraw = value;
-				rbriz(this, this, NotificationType.UiRepaint);
+				OnPropertyChanged(this, this, NotificationType.UiRepaint);
 			}
 		}
 		[Category("Chart")]

@@ -84,7 +84,7 @@ namespace ElvaRo.WPF.Charting
 			}
 			set {
 				_foregroundColor = value;
-				rbriz(this, this, 0, "");
+				OnPropertyChanged(this, this, 0, "");
 			}
 		}
 
@@ -98,7 +98,7 @@ namespace ElvaRo.WPF.Charting
 			}
 			set {
 				_backgroundColor = value;
-				rbriz(this, this, 0, "");
+				OnPropertyChanged(this, this, 0, "");
 			}
 		}
 
@@ -117,10 +117,10 @@ namespace ElvaRo.WPF.Charting
 				if (m_font != null)
 				{
 					m_fontData = global::tawak.rbhuz(m_font);
-					m_font.rbrjb(this);
+					m_font.SetNewParent(this);
 				}
-				// Font changes pass 524288 to rbriz, where the other setters pass 0.
-				rbriz(this, this, 524288, "");
+				// Font changes pass 524288 to OnPropertyChanged, where the other setters pass 0.
+				OnPropertyChanged(this, this, 524288, "");
 			}
 		}
 
@@ -135,7 +135,7 @@ namespace ElvaRo.WPF.Charting
 			set
 			{
 				_SetChartMessageAsCustomMessage = value;
-				rbriz(this, this, 0, "");
+				OnPropertyChanged(this, this, 0, "");
 			}
 		}
 
@@ -150,7 +150,7 @@ namespace ElvaRo.WPF.Charting
 			}
 			set
 			{
-				// Unlike the other setters, this one makes no rbriz call.
+				// Unlike the other setters, this one makes no OnPropertyChanged call.
 				_customMessageSeverity = value;
 			}
 		}
@@ -169,7 +169,7 @@ namespace ElvaRo.WPF.Charting
 			set
 			{
 				m_offset = value;
-				rbriz(this, this, 0, "");
+				OnPropertyChanged(this, this, 0, "");
 			}
 		}
 

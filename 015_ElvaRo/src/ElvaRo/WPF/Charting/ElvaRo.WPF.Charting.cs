@@ -26,7 +26,7 @@ namespace ElvaRo.WPF.Charting
 			global::ElvaRo.WPF.Charting.Views.LegendBoxBase legendBox = m_viewPie3D.m_legendBox3DPie;
 			if (legendBox != null)
 			{
-				legendBox.rbrjb(m_viewPie3D);
+				legendBox.SetNewParent(m_viewPie3D);
 			}
 			// The legend box frame is drawn before any item, so checkboxes, icons and texts land
 			// on top of it.
@@ -223,7 +223,7 @@ namespace ElvaRo.WPF.Charting
 			{
 				return;
 			}
-			m_viewPolar.rbrjb(this);
+			m_viewPolar.SetNewParent(this);
 			m_viewPolar.rbmer();
 			if (((global::System.Enum)m_viewPolar.rbloj).HasFlag((global::System.Enum)global::tawaw.rbhwj))
 			{
@@ -268,7 +268,7 @@ namespace ElvaRo.WPF.Charting
 				if (m_rd != null && m_rd.rbqxi() && m_viewPolar != null && m_viewPolar.m_dataCursor != null && m_viewPolar.m_dataCursor.m_bVisible && rbjdj)
 				{
 					global::ElvaRo.RenderingDefinitions.PointFloat cursorPosition = new global::ElvaRo.RenderingDefinitions.PointFloat((float)rbizo.X, (float)rbizo.Y);
-					m_viewPolar.m_dataCursor.rbrjb(m_viewPolar);
+					m_viewPolar.m_dataCursor.SetNewParent(m_viewPolar);
 					rbjpq(m_viewPolar.m_dataCursor, cursorPosition, false);
 				}
 				m_viewPolar.rbfis();
@@ -399,7 +399,7 @@ namespace ElvaRo.WPF.Charting
 				}
 				if (axis != null)
 				{
-					axis.rbrjb(view);
+					axis.SetNewParent(view);
 				}
 				List<tavxd> texts = new List<tavxd>();
 				double dAmplitudeAxisRenderedAngleRad = axis.m_dAmplitudeAxisRenderedAngleRad;

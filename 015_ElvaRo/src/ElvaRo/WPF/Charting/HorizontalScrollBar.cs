@@ -80,9 +80,9 @@ namespace ElvaRo.WPF.Charting
             set
             {
                 m_alignment = value;
-                // Every assignment triggers rbriz with flag 512, even when the new alignment
+                // Every assignment triggers OnPropertyChanged with flag 512, even when the new alignment
                 // equals the old one.
-                rbriz( this, this, 512u, "" );
+                OnPropertyChanged( this, this, 512u, "" );
             }
         }
 

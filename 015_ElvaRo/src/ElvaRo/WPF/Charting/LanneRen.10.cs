@@ -376,7 +376,7 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 					}
 
 					if (m.rbiko != m_view3D)
-						m.rbrjb(m_view3D);
+						m.SetNewParent(m_view3D);
 
 					// Rebuilding geometry counts as a state change so the render step below is
 					// told to refresh even when the camera did not move.
@@ -436,7 +436,7 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 				return;
 
 			if (m_wall.rbiko == null)
-				m_wall.rbrjb(m_view3D);
+				m_wall.SetNewParent(m_view3D);
 
 			if (m_wall.m_bGeometryModified)
 			{
@@ -456,7 +456,7 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 				return;
 
 			if (m_wall.rbiko == null)
-				m_wall.rbrjb(m_view3D);
+				m_wall.SetNewParent(m_view3D);
 
 			if (m_wall.m_bGeometryModified)
 			{
@@ -564,7 +564,7 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 
 			foreach (ElvaRo.WPF.Charting.Series3D.SeriesBase3D a in m_seriesList)
 			{
-				a.rbrjb(m_view3D);
+				a.SetNewParent(m_view3D);
 				m_rd.rbrbr(l, m_view3D.m_camera.rbmlk);
 				// Depth buffering is re-enabled for each series because earlier series may have
 				// changed it.

@@ -53,7 +53,7 @@ namespace ElvaRo.WPF.Charting
 				{
 					if ((object)series != null)
 					{
-						series.rbrjb(m_view3D);
+						series.SetNewParent(m_view3D);
 					}
 					series.rbmkd();
 					// Clearing the title rectangle makes the title be measured again further down

@@ -26,7 +26,7 @@ namespace ElvaRo.WPF.Charting {
                 // A flagged series is rebuilt before any drawing, so the buffers, joint matrices
                 // and title size used below belong to the current data.
                 if (series.rbmdm) {
-                    series?.rbrjb(this.m_view3D);
+                    series?.SetNewParent(this.m_view3D);
                     series.rbmkd();
                     series.m_title.rbgwz = RectangleRD.Empty;
                 }
@@ -406,7 +406,7 @@ namespace ElvaRo.WPF.Charting {
             foreach (ElvaRo.WPF.Charting.Series3D.BarSeries3D barSeries in barSeriesList) {
                 if (barSeries.m_bVisible) {
                     if (barSeries.rbmdm) {
-                        barSeries?.rbrjb(m_view3D);
+                        barSeries?.SetNewParent(m_view3D);
                         barSeries.rbmkd();
                     }
                     bars.AddRange(barSeries.rbocb);
@@ -549,7 +549,7 @@ namespace ElvaRo.WPF.Charting {
                     continue;
                 }
                 if (model.rbmdm || model.rbmox == null || model.rbmox.rbgjc == null) {
-                    model.rbrjb(m_view3D);
+                    model.SetNewParent(m_view3D);
                     model.rbmkd();
                 }
                 count++;

@@ -30,7 +30,7 @@ namespace ElvaRo.WPF.Charting
             polar.rbljo = (int)(polar.m_iLegendBoxCheckBoxSizeBase * this.rbjaj);
             if ((object)polar != null)
             {
-                polar.rbrjb(this.m_viewPolar);
+                polar.SetNewParent(this.m_viewPolar);
             }
             // Fixed 5-pixel margin shared by the frame and every cell position below; changing it
             // shifts both together.

@@ -303,7 +303,7 @@ namespace ElvaRo.WPF.Charting
             {
                 return;
             }
-            m_viewSmith.rbrjb(this);
+            m_viewSmith.SetNewParent(this);
             m_viewSmith.rbmer();
             if (m_viewSmith.rbloj.HasFlag(global::tawaw.rbhwj))
             {
@@ -353,7 +353,7 @@ namespace ElvaRo.WPF.Charting
                 if (m_rd != null && m_rd.rbqxi() && m_viewSmith != null && m_viewSmith.m_dataCursor != null && m_viewSmith.m_dataCursor.m_bVisible && rbjdj)
                 {
                     ElvaRo.RenderingDefinitions.PointFloat cursorPosition = new ElvaRo.RenderingDefinitions.PointFloat((float)rbizo.X, (float)rbizo.Y);
-                    m_viewSmith.m_dataCursor.rbrjb(m_viewSmith);
+                    m_viewSmith.m_dataCursor.SetNewParent(m_viewSmith);
                     rbjpq(m_viewSmith.m_dataCursor, cursorPosition, false);
                 }
                 m_viewSmith.rbfis();
@@ -485,7 +485,7 @@ namespace ElvaRo.WPF.Charting
             Double startAngle = rotation;
             if (axis != null)
             {
-                axis.rbrjb(view);
+                axis.SetNewParent(view);
             }
             view.rbmed.Clear();
             List<global::tavxd> titleElements = new List<global::tavxd>();

@@ -41,7 +41,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
             {
                 if (axisX != null)
                 {
-                    axisX.rbrjb(this.m_viewXY);
+                    axisX.SetNewParent(this.m_viewXY);
                 }
                 if (axisX.m_bVisible)
                 {
@@ -76,7 +76,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
             {
                 if (yAxis != null)
                 {
-                    yAxis.rbrjb(this.m_viewXY);
+                    yAxis.SetNewParent(this.m_viewXY);
                     if (axisLayout != null)
                     {
                         _ = axisLayout.m_YAxisAutoPlacement;
@@ -185,7 +185,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         autoAdjustMarginsState = false;
         if (axisLayout != null)
         {
-            axisLayout.rbrjb(this.m_viewXY);
+            axisLayout.SetNewParent(this.m_viewXY);
             autoAdjustMargins = axisLayout.m_bAutoAdjustMargins;
             autoAdjustMarginsState = axisLayout.rblrm;
         }

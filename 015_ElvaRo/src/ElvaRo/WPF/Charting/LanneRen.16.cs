@@ -876,7 +876,7 @@ namespace ElvaRo.WPF.Charting
         // that entry.
         if (annotationXY != null)
         {
-          annotationXY.rbrjb(this.m_viewXY);
+          annotationXY.SetNewParent(this.m_viewXY);
         }
         if (annotationXY.m_bVisible && ReferenceEquals(annotationXY.rbkqe, xAxis) && annotationXY.m_bBehind == behind && annotationXY.m_bRenderBehindAxes == renderBehindAxes)
         {

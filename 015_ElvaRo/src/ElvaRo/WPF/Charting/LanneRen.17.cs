@@ -65,7 +65,7 @@ namespace ElvaRo.WPF.Charting
                         {
                             //validate axisXIndex and axisYIndex
                             if (!series.rbnxq(this.m_viewXY))//check if series needs to be attached 
-                                series.rbrjb(this.m_viewXY);
+                                series.SetNewParent(this.m_viewXY);
 
                             // A negative index means the series could not be attached to an axis.
                             // Such a series is skipped silently, and its title is neither drawn

@@ -32,7 +32,7 @@ namespace ElvaRo.WPF.Charting
             {
                 if (m_title != null)
                 {
-                    m_title.rbrjb(this);
+                    m_title.SetNewParent(this);
                 }
                 // Saves the current drawing area so it can be restored once the title commands
                 // have been rendered.

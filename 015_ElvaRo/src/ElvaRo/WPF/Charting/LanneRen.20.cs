@@ -41,7 +41,7 @@ namespace ElvaRo.WPF.Charting {
             // Both axis references are resolved lazily from the view; if they still cannot be
             // resolved after one attempt, the series has nothing to map against and no geometry is
             // updated.
-            if (series.rbkqe == null || series.rbkqf == null) series.rbrjb(m_viewXY);
+            if (series.rbkqe == null || series.rbkqf == null) series.SetNewParent(m_viewXY);
             if (series.rbkqe == null || series.rbkqf == null) return;
             bool shiftOnly = false;
             float shift = 0;
@@ -327,7 +327,7 @@ namespace ElvaRo.WPF.Charting {
             // changed.
             foreach (ElvaRo.WPF.Charting.SeriesXY.ConstantLine line in (m_viewXY.m_bApplyZIndex ? m_viewXY.m_listConstantLineSeries.OrderBy(item => item.m_iZIndex).ToList() : m_viewXY.m_listConstantLineSeries)) {
                 if (line.m_iAssignXAxisIndex >= 0 && line.m_iAssignYAxisIndex >= 0 && line.m_bVisible) {
-                    if (!line.rbnxq(m_viewXY)) line.rbrjb(m_viewXY);
+                    if (!line.rbnxq(m_viewXY)) line.SetNewParent(m_viewXY);
                     // Axis indices are validated before the X axis match, so an invalid assignment
                     // throws even for lines that belong to another X axis.
                     if (!m_viewXY.rblyt(line)) throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, ElvaRo.Res.AtLeastOneAssignedAxisIndexOfConstantLineIsInvalid, false);
@@ -496,7 +496,7 @@ namespace ElvaRo.WPF.Charting {
                         // only in layer First.
                         if (band.m_bIsBehind && layer == ElvaRo.RenderingDefinitions.AxisIndex.First) continue;
                         else if (!band.m_bIsBehind && layer == ElvaRo.RenderingDefinitions.AxisIndex.Zero) continue;
-                        if ((band.rbkqe == null && band.m_enumBinding == AxisBinding.XAxis) || (band.rbkqf == null && band.m_enumBinding == AxisBinding.YAxis)) band.rbrjb(m_viewXY);
+                        if ((band.rbkqe == null && band.m_enumBinding == AxisBinding.XAxis) || (band.rbkqf == null && band.m_enumBinding == AxisBinding.YAxis)) band.SetNewParent(m_viewXY);
                         if (object.ReferenceEquals(band.rbkqe, xAxis)) {
                             if (band.m_enumBinding == AxisBinding.XAxis && !m_viewXY.rblyt(band)) {
                                 rbixd = savedWidth;

@@ -62,7 +62,7 @@ namespace ElvaRo.WPF.Charting
 					BarSeries barSeries = m_viewXY.m_listBarSeries[iBar];
 					if (!barSeries.m_bVisible) continue; // Skip invisible series.
 					if (!barSeries.rbnxq(m_viewXY))
-						barSeries.rbrjb(m_viewXY);
+						barSeries.SetNewParent(m_viewXY);
 					// Both checks throw rather than skip, so a series bound to an invalid axis
 					// stops the render.
 					if (!m_viewXY.rblyt(barSeries))

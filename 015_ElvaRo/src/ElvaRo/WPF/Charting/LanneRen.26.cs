@@ -48,7 +48,7 @@ namespace ElvaRo.WPF.Charting
 							// isn't ready, before any axis is used below.
 							if (!seriesBaseXY.rbnxq(this.m_viewXY))
 							{
-								seriesBaseXY.rbrjb(this.m_viewXY);
+								seriesBaseXY.SetNewParent(this.m_viewXY);
 							}
 							// Both axis checks throw rather than skip, so one series bound to a
 							// missing axis stops the whole title pass for this frame.

@@ -433,7 +433,7 @@ namespace ElvaRo.WPF.Charting
                             // called first. Validation then follows.
                             if (!pointLineSeriesBase.rbnxq(m_viewXY))
                             {
-                                pointLineSeriesBase.rbrjb(m_viewXY);
+                                pointLineSeriesBase.SetNewParent(m_viewXY);
                             }
                             if (!m_viewXY.rblyt((SeriesBaseXY)pointLineSeriesBase))
                             {

@@ -7,6 +7,7 @@ using ElvaRo.WPF.Charting.Axes;
 using ElvaRo.WPF.Charting.EventMarkers;
 using ElvaRo.WPF.Charting.SeriesXY;
 using ElvaRo.WPF.Charting.Views.ViewXY;
+using ElvaRo.WPF.Charting.Primitives;
 
 
 namespace ElvaRo.WPF.Charting
@@ -204,7 +205,7 @@ namespace ElvaRo.WPF.Charting
             // the axis checks below run against this view.
             if (!series.rbnxq(this.m_viewXY))
             {
-                series.rbrjb(this.m_viewXY);
+                series.SetNewParent(this.m_viewXY);
             }
             if (!this.m_viewXY.rblyt(series))
             {
@@ -296,7 +297,7 @@ namespace ElvaRo.WPF.Charting
                 SeriesEventMarker seriesEventMarker = markers[j];
                 if (seriesEventMarker != null)
                 {
-                    seriesEventMarker.rbrjb(series);
+                    seriesEventMarker.SetNewParent(series);
                 }
                 float markerX;
                 float markerY;
@@ -388,7 +389,7 @@ namespace ElvaRo.WPF.Charting
             {
                 if (highLowSeriesBase != null)
                 {
-                    highLowSeriesBase.rbrjb(this.m_viewXY);
+                    highLowSeriesBase.SetNewParent(this.m_viewXY);
                 }
                 if (highLowSeriesBase.m_bVisible || drawHidden)
                 {
@@ -396,7 +397,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         if (!highLowSeriesBase.rbnxq(this.m_viewXY))
                         {
-                            highLowSeriesBase.rbrjb(this.m_viewXY);
+                            highLowSeriesBase.SetNewParent(this.m_viewXY);
                         }
                         if (!this.m_viewXY.rblyt(highLowSeriesBase))
                         {

@@ -68,7 +68,7 @@ namespace ElvaRo.WPF.Charting
                             // the series' axis bindings are checked.
                             if (!barSeries.rbnxq(m_viewXY))
                             {
-                                barSeries.rbrjb(m_viewXY);
+                                barSeries.SetNewParent(m_viewXY);
                             }
                             // A visible bar series that fails rblyt stops the whole draw with an
                             // exception. It is not skipped.

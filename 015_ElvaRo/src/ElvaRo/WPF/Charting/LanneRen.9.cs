@@ -12,6 +12,7 @@ namespace ElvaRo.WPF.Charting
 	using SharpDX.Direct3D11;
 	using SharpDX.DXGI;
 	using SharpDX.Windows;
+using ElvaRo.RenderingDefinitions;
 	using ItemInfo = ElvaRo.WPF.Charting.Drawing.ItemInfo;
 
 	public sealed partial class LightningChart : ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, IDisposable

@@ -42,7 +42,7 @@ namespace ElvaRo.WPF.Charting
                         {
                             if (item != null)
                             {
-                                item.rbrjb(m_view3D);
+                                item.SetNewParent(m_view3D);
                             }
                             item.rbmkd();
                         }
@@ -634,7 +634,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     if (m_view3D.m_listAnnotations[index] != null)
                     {
-                        m_view3D.m_listAnnotations[index].rbrjb(m_view3D);
+                        m_view3D.m_listAnnotations[index].SetNewParent(m_view3D);
                     }
                     // A null entry passes the null check above but is then dereferenced here.
                     if (m_view3D.m_listAnnotations[index].m_bVisible)
@@ -649,7 +649,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     if (m_viewPie3D.m_listAnnotations[index] != null)
                     {
-                        m_viewPie3D.m_listAnnotations[index].rbrjb(m_viewPie3D);
+                        m_viewPie3D.m_listAnnotations[index].SetNewParent(m_viewPie3D);
                     }
                     if (m_viewPie3D.m_listAnnotations[index].m_bVisible)
                     {
@@ -678,7 +678,7 @@ namespace ElvaRo.WPF.Charting
             {
                 if (item != null)
                 {
-                    item.rbrjb(view);
+                    item.SetNewParent(view);
                 }
 
                 // Selected annotations and those with the crosshair forced on drop their cached

@@ -37,7 +37,7 @@ namespace ElvaRo.WPF.Charting
                     // range check, so a null entry in the list would fail before it gets here.
                     if (lineSeriesCursor != null)
                     {
-                        lineSeriesCursor.rbrjb(this.m_viewXY);
+                        lineSeriesCursor.SetNewParent(this.m_viewXY);
                     }
                     // The axis is looked up once from m_iAssignXAxisIndex and cached in rbkqe. A
                     // negative index or one at or past the axis count leaves the cursor unbound,

@@ -628,7 +628,7 @@ namespace ElvaRo.WPF.Charting
             }
             // This runs before the axis check below, so it runs even when there is nothing to
             // draw.
-            m_viewXY.rbrjb(this);
+            m_viewXY.SetNewParent(this);
             if (m_viewXY.m_listXAxes == null || m_viewXY.m_listXAxes.Count < 1 || m_viewXY.m_listYAxes == null || m_viewXY.m_listYAxes.Count < 1)
             {
                 return;
@@ -901,7 +901,7 @@ namespace ElvaRo.WPF.Charting
                     // The null check covers only rbrjb; the lines below still read the axis.
                     if (axis != null)
                     {
-                        axis.rbrjb(m_viewXY);
+                        axis.SetNewParent(m_viewXY);
                     }
                     bool sweeping = axis.m_enumScrollMode == XAxisScrollMode.Sweeping;
                     rbjzr(intensityRendered, noSweeping, index, axis, sweeping, false);

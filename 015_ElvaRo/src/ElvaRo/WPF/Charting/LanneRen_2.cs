@@ -41,7 +41,7 @@ namespace ElvaRo.WPF.Charting
                 // they are checked.
                 if (!series.rbnxq(m_viewXY))
                 {
-                    series.rbrjb(m_viewXY);
+                    series.SetNewParent(m_viewXY);
                 }
                 if (!m_viewXY.rblyt(series))
                 {
@@ -500,7 +500,7 @@ namespace ElvaRo.WPF.Charting
                 if (collection != null)
                 {
                     // Axes are assigned again for every collection on every call.
-                    collection.rbrjb(m_viewXY);
+                    collection.SetNewParent(m_viewXY);
                 }
                 // Only collections whose m_bBehind matches the requested layer are drawn.
                 if (collection.m_bBehind != behind)
@@ -523,7 +523,7 @@ namespace ElvaRo.WPF.Charting
                 }
                 if (collection.rbkqe == null || collection.rbkqf == null)
                 {
-                    collection.rbrjb(m_viewXY);
+                    collection.SetNewParent(m_viewXY);
                 }
                 if (collection.rbkqe != axisX && !allAxes)
                 {

@@ -1,5 +1,6 @@
 using ElvaRo.WPF.Charting.Views.View3D;
 using System.Collections.Generic;
+using ElvaRo.RenderingDefinitions;
 
 namespace ElvaRo.WPF.Charting
 {

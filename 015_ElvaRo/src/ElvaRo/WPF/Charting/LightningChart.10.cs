@@ -40,7 +40,7 @@ namespace ElvaRo.WPF.Charting
                 if (smithLineSeries.m_bVisible && smithLineSeries.rbkqh == axis)
                 {
                     if (smithLineSeries != null)
-                        smithLineSeries.rbrjb(this.m_viewSmith);
+                        smithLineSeries.SetNewParent(this.m_viewSmith);
                     bool markDirty = false;
                     ColorRD originalColor = ColorRD.Violet;
                     bool isHighlighted = smithLineSeries.IsHighlighted();
@@ -96,7 +96,7 @@ namespace ElvaRo.WPF.Charting
                     if (smithLineSeries.m_title.m_bVisible)
                     {
                         if (smithLineSeries.m_title != null)
-                            smithLineSeries.m_title.rbrjb(smithLineSeries);
+                            smithLineSeries.m_title.SetNewParent(smithLineSeries);
                         this.rbjsx(axis, smithLineSeries);
                     }
                     // Restores the colour saved before blending. This must come after every draw
@@ -132,7 +132,7 @@ namespace ElvaRo.WPF.Charting
             foreach (RoundEventMarkerBase eventMarker in this.m_viewSmith.m_listEventMarkers)
             {
                 if (eventMarker != null)
-                    eventMarker.rbrjb(this.m_viewSmith);
+                    eventMarker.SetNewParent(this.m_viewSmith);
                 if (eventMarker.m_bVisible)
                 {
                     List<tavxd> markerShapes = new List<tavxd>();
@@ -175,7 +175,7 @@ namespace ElvaRo.WPF.Charting
             foreach (AnnotationBase listAnnotation in this.m_viewSmith.m_listAnnotations)
             {
                 if (listAnnotation != null)
-                    listAnnotation.rbrjb(this.m_viewSmith);
+                    listAnnotation.SetNewParent(this.m_viewSmith);
                 // Annotations without an axis are skipped even when visible.
                 if (listAnnotation.m_bVisible && listAnnotation.rbkqh != null)
                     this.rbjsy(listAnnotation, ref shapes);
@@ -193,7 +193,7 @@ namespace ElvaRo.WPF.Charting
             this.m_rd.rbhnn(false);
             LegendBoxRound legendBox = this.m_viewSmith.m_legendBox;
             if (legendBox != null)
-                legendBox.rbrjb(this.m_viewSmith);
+                legendBox.SetNewParent(this.m_viewSmith);
             this.rbjkf(legendBox, layout.rbklp, layout.rbkwo, layout.rbkwp, layout.rbkwq, layout.rbkwr, false);
             int seriesIndex = 0;
             List<tawda> items = new List<tawda>();
@@ -350,7 +350,7 @@ namespace ElvaRo.WPF.Charting
                 return;
             // Re-attaches the view when its owner reference points to a different chart.
             if (this.m_viewXY.OwnerChart != this)
-                this.m_viewXY.rbrjb(this);
+                this.m_viewXY.SetNewParent(this);
             // Both axis lists must exist and hold at least one axis. Otherwise nothing in the XY
             // view is drawn.
             if (this.m_viewXY.m_listXAxes == null || this.m_viewXY.m_listXAxes.Count < 1 || this.m_viewXY.m_listYAxes == null || this.m_viewXY.m_listYAxes.Count < 1)
@@ -634,7 +634,7 @@ namespace ElvaRo.WPF.Charting
                         if (this.m_rd != null && this.m_rd.rbqxi() && this.m_viewXY != null && this.m_viewXY.m_dataCursor != null && this.m_viewXY.m_dataCursor.m_bVisible && this.rbjdj)
                         {
                             PointFloat mouse = new PointFloat((float) this.rbizo.X, (float) this.rbizo.Y);
-                            this.m_viewXY.m_dataCursor.rbrjb(this.m_viewXY);
+                            this.m_viewXY.m_dataCursor.SetNewParent(this.m_viewXY);
                             this.rbjpq(this.m_viewXY.m_dataCursor, mouse, true);
                         }
                         this.rbjne(this.m_viewXY);

@@ -427,7 +427,7 @@ namespace ElvaRo.WPF.Charting
 			float fAutoAdjustAxisGap = 5;
 			if (axisLayout != null)
 			{
-				axisLayout.rbrjb(m_viewXY);
+				axisLayout.SetNewParent(m_viewXY);
 
 				fAutoAdjustAxisGap = (float)axisLayout.m_dAutoAdjustAxisGap;
 				bAutoAdjustMargins = axisLayout.m_bAutoAdjustMargins;

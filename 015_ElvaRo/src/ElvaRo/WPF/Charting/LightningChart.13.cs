@@ -33,7 +33,7 @@ namespace ElvaRo.WPF.Charting
 				{
 					if (!series.rbnxq(this.m_viewXY))
 					{
-						series.rbrjb(this.m_viewXY);
+						series.SetNewParent(this.m_viewXY);
 					}
 					if (!this.m_viewXY.rblyt(series))
 					{
@@ -490,7 +490,7 @@ namespace ElvaRo.WPF.Charting
 				{
 					// The axes are resolved before the index checks and again if either axis is
 					// still null after them.
-					collection.rbrjb(this.m_viewXY);
+					collection.SetNewParent(this.m_viewXY);
 					if (collection.m_iAssignXAxisIndex >= 0 && collection.m_iAssignYAxisIndex >= 0)
 					{
 						if (!this.m_viewXY.rblyt(collection))
@@ -503,7 +503,7 @@ namespace ElvaRo.WPF.Charting
 						}
 						if (collection.rbkqe == null || collection.rbkqf == null)
 						{
-							collection.rbrjb(this.m_viewXY);
+							collection.SetNewParent(this.m_viewXY);
 						}
 						// Non-short-circuit OR: the body is skipped if the collection is bound to
 						// another X axis or if an earlier collection set skipSeries. skipSeries is

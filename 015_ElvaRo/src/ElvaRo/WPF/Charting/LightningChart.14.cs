@@ -31,7 +31,7 @@ namespace ElvaRo.WPF.Charting
             {
                 // Called before the map-off test so the map sees the view even when nothing is
                 // drawn.
-                map.rbrjb(m_viewXY);
+                map.SetNewParent(m_viewXY);
             }
 
             if (map == null || map.m_mapType == MapType.Off)
@@ -192,7 +192,7 @@ namespace ElvaRo.WPF.Charting
                             if (categories[categoryIndex].MinPopulation <= city2.Population)
                             {
                                 mapItemTitle = categories[categoryIndex].m_cityTitle;
-                                mapItemTitle.rbrjb(map.m_cityOptions.m_listPopulationCategories[categoryIndex]);
+                                mapItemTitle.SetNewParent(map.m_cityOptions.m_listPopulationCategories[categoryIndex]);
                                 break;
                             }
                         }

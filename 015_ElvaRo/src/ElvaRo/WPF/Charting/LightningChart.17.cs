@@ -68,7 +68,7 @@ namespace ElvaRo.WPF.Charting
                 float axisPosition = rbjfk[axisIndex];
                 if (axisX != null)
                 {
-                    axisX.rbrjb(m_viewXY);
+                    axisX.SetNewParent(m_viewXY);
                 }
                 bool axisState = axisX.rbqmj(m_viewXY);
                 // In sweeping mode new data overwrites old data from left to right, leaving a gap

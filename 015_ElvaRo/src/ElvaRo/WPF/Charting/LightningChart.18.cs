@@ -96,7 +96,7 @@ namespace ElvaRo.WPF.Charting
 
                         // rbrjb runs for every visible paletted series before the effect is
                         // created, and rbnqa decides whether any of them needs the effect at all.
-                        paletteSeries.rbrjb(m_viewXY);
+                        paletteSeries.SetNewParent(m_viewXY);
 
                         if (paletteSeries.rbnqa())
                         {

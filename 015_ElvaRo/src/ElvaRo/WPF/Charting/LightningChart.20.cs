@@ -24,7 +24,7 @@ namespace ElvaRo.WPF.Charting
         {
             if (!series.rbnxq(m_viewXY))
             {
-                series.rbrjb(m_viewXY);
+                series.SetNewParent(m_viewXY);
             }
             if (!m_viewXY.rblyt(series))
             {

@@ -54,7 +54,7 @@ namespace ElvaRo.WPF.Charting
                         continue;
                     }
 
-                    value?.rbrjb(m_viewXY);
+                    value?.SetNewParent(m_viewXY);
 
                     // The first check applies to every visible series. The second applies only to
                     // series bound to this X axis.

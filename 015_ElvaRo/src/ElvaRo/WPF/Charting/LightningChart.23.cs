@@ -22,7 +22,7 @@ namespace ElvaRo.WPF.Charting
 			ElvaRo.RenderingDefinitions.RectangleRD graphClip = ElvaRo.RenderingDefinitions.RectangleRD.rbgwu(m_viewXY.rblup, originalClip);
 			if (m_viewXY.m_listChartEventMarkers != null) {
 				foreach (ElvaRo.WPF.Charting.EventMarkers.ChartEventMarker item in m_viewXY.m_listChartEventMarkers) {
-					if (item.rbkqe == null && item.m_bBindToXAxis) { item.rbrjb(m_viewXY); }
+					if (item.rbkqe == null && item.m_bBindToXAxis) { item.SetNewParent(m_viewXY); }
 					if (item.m_bVisible) {
 						if (item.m_bBindToXAxis) {
 							// A marker bound to another X axis is skipped, so each marker is drawn
@@ -165,7 +165,7 @@ namespace ElvaRo.WPF.Charting
 		/// X or Y axis.
 		/// </summary>
 		private void RenderSeriesEventMarkers(double minimum, double maximum, ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY series, int renderPass, int seriesIndex) {
-			if (!series.rbnxq(m_viewXY)) { series.rbrjb(m_viewXY); }
+			if (!series.rbnxq(m_viewXY)) { series.SetNewParent(m_viewXY); }
 			if (!m_viewXY.rblyt(series)) { throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, tawgm.rbqwg(79111), false); }
 			if (!m_viewXY.rblyu(series)) { throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, tawgm.rbqwg(79049), false); }
 			if (series.rbkqf == null || series.rbkqe == null) { return; }
@@ -226,7 +226,7 @@ namespace ElvaRo.WPF.Charting
 				foreach (ElvaRo.WPF.Charting.EventMarkers.SeriesEventMarker item in markers) {
 					if (item != null) {
 						bool hasSecondPosition = false;
-						item.rbrjb(series);
+						item.SetNewParent(series);
 						float markerX;
 						float markerY;
 						float secondMarkerY;

@@ -707,7 +707,7 @@ namespace ElvaRo.WPF.Charting
 			foreach (ElvaRo.WPF.Charting.Annotations.AnnotationXY annotation in listAnnotations)
 			{
 				// Each annotation gets the view before its flags are tested.
-				if (annotation != null) annotation.rbrjb(this.m_viewXY);
+				if (annotation != null) annotation.SetNewParent(this.m_viewXY);
                 if (annotation.m_bVisible == true && annotation.rbkqe == axis && annotation.m_bBehind == behind && annotation.m_bRenderBehindAxes == behindAxes)
                 {
 					annotation.rbqsb.Clear();

@@ -37,7 +37,7 @@ namespace ElvaRo.WPF.Charting
 				ElvaRo.WPF.Charting.Views.ViewXY.LineSeriesCursor lineSeriesCursor = this.m_viewXY.m_listCursors[cursorIndex];
 				if (lineSeriesCursor.m_bBehind == behind)
 				{
-					lineSeriesCursor?.rbrjb(this.m_viewXY);
+					lineSeriesCursor?.SetNewParent(this.m_viewXY);
 					// The cursor is bound to an X axis through its assigned index only when it has
 					// none yet and the index is inside the axis list. An out-of-range index leaves
 					// it unbound, and an unbound cursor matches no axis and is not drawn.
@@ -501,7 +501,7 @@ namespace ElvaRo.WPF.Charting
 					// first.
 					if (chartEventMarker.rbkqe == null && chartEventMarker.m_bBindToXAxis)
 					{
-						chartEventMarker.rbrjb(this.m_viewXY);
+						chartEventMarker.SetNewParent(this.m_viewXY);
 					}
 					if (chartEventMarker.m_bVisible)
 					{

@@ -5,6 +5,7 @@ using ElvaRo.WPF.Charting.Views;
 using ElvaRo.WPF.Charting.Views.ViewXY;
 using System;
 using System.Collections.Generic;
+using ElvaRo.WPF.Charting.Primitives;
 
 namespace ElvaRo.WPF.Charting
 {

@@ -923,7 +923,7 @@ namespace ElvaRo.WPF.Charting
 				cursor.rbiko = this;
 			}
 
-			cursor.rbrjb(cursor.rbiko);
+			cursor.SetNewParent(cursor.rbiko);
 			cursor.rbrlg(this.m_rd, pMouse);
 			cursor.rbngi(this.m_rd);
 		}

@@ -42,7 +42,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     RoundItemBase item = items[i];
                     if (item != null)
-                        item.rbrjb(this.m_viewPolar);
+                        item.SetNewParent(this.m_viewPolar);
                     if (item.m_bVisible && item.rbkqg == axis)
                     {
                         bool highlighted = false;
@@ -242,7 +242,7 @@ namespace ElvaRo.WPF.Charting
                         {
 
                             if (item.m_title != null)
-                                item.m_title.rbrjb(item);
+                                item.m_title.SetNewParent(item);
                             rbjsx(axis, item);
                         }
                         // Restores the colour saved before drawing, so the blended highlight
@@ -300,7 +300,7 @@ namespace ElvaRo.WPF.Charting
                     foreach (Sector sector in this.m_viewPolar.m_listSectors)
                     {
                         if (sector != null)
-                            sector.rbrjb(this.m_viewPolar);
+                            sector.SetNewParent(this.m_viewPolar);
 
 
                         // A sector without an axis is bound lazily to the axis at
@@ -480,7 +480,7 @@ namespace ElvaRo.WPF.Charting
                 foreach (PolarEventMarker marker in this.m_viewPolar.m_listEventMarkers)
                 {
                     if (marker != null)
-                        marker.rbrjb(this.m_viewPolar);
+                        marker.SetNewParent(this.m_viewPolar);
                     if (marker.rbkqg == axis && marker.m_bVisible)
                     {
                         List<global::tavxd> markerTexts = new List<global::tavxd>();
@@ -540,7 +540,7 @@ namespace ElvaRo.WPF.Charting
             foreach (AnnotationBase annotation in this.m_viewPolar.m_listAnnotations)
             {
                 if (annotation != null)
-                    annotation.rbrjb(this.m_viewPolar);
+                    annotation.SetNewParent(this.m_viewPolar);
                 // Annotations without an assigned axis are never drawn.
                 if (annotation.m_bVisible && annotation.rbkqg != null)
                     this.rbjsy(annotation, ref texts);

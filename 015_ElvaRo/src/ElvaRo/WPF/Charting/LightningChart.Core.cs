@@ -54,7 +54,7 @@ namespace ElvaRo.WPF.Charting
             // checks below rely on them.
             if (!series.rbnxq(m_viewXY))
             {
-                series.rbrjb(m_viewXY);
+                series.SetNewParent(m_viewXY);
             }
             if (!m_viewXY.rblyt(series))
             {
@@ -1012,7 +1012,7 @@ namespace ElvaRo.WPF.Charting
         {
             if (!series.rbnxq(m_viewXY))
             {
-                series.rbrjb(m_viewXY);
+                series.SetNewParent(m_viewXY);
             }
 
             // The X axis reference is taken from the view's list when it is missing and the index

@@ -191,7 +191,7 @@ namespace ElvaRo.WPF.Charting
 				if (bs.m_bVisible)
 				{
 					if (bs != null)
-					{ bs.rbrjb(this.m_view3D); }
+					{ bs.SetNewParent(this.m_view3D); }
 
 
 					m_view3D.m_barViewOptions.m_iBarSeriesVisibleCount++;
@@ -716,7 +716,7 @@ namespace ElvaRo.WPF.Charting
 
 			// Prepare Render Data
 			if (m_viewPie3D != null)
-			{ m_viewPie3D.rbrjb(this); }
+			{ m_viewPie3D.SetNewParent(this); }
 
 
 			// Determine chart view's rectangle
@@ -816,7 +816,7 @@ namespace ElvaRo.WPF.Charting
 				PieSlice itemPie = m_viewPie3D.m_listPieItems[i];
 
 				if (itemPie != null)
-				{ itemPie.rbrjb(m_viewPie3D); }
+				{ itemPie.SetNewParent(m_viewPie3D); }
 
 				// This check dereferences the item even when it is null; only the preparation call
 				// above is guarded.

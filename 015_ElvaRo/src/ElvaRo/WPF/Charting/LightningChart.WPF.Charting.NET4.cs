@@ -8,6 +8,7 @@ using ElvaRo.WPF.Charting.Annotations;
 using ElvaRo.WPF.Charting.Axes;
 using ElvaRo.WPF.Charting.SeriesXY;
 using ElvaRo.WPF.Charting.Views.ViewXY;
+using ElvaRo.WPF.Charting.Primitives;
 
 namespace ElvaRo.WPF.Charting {
 public sealed partial class LightningChart : System.Windows.Controls.ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, System.IDisposable {
@@ -39,7 +40,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
             // error.
             if (constantLine.m_iAssignXAxisIndex >= 0 && constantLine.m_iAssignYAxisIndex >= 0 && constantLine.m_bVisible) {
                 if (!constantLine.rbnxq(this.m_viewXY)) {
-                    constantLine.rbrjb(this.m_viewXY);
+                    constantLine.SetNewParent(this.m_viewXY);
                 }
 
                 // An assigned axis index that cannot be resolved is a hard error and stops
@@ -235,10 +236,10 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
         // test and the later layout read them.
         if (!annotation.rbqtn(this.m_viewXY))
             {
-                annotation.rbrjb(this.m_viewXY);
+                annotation.SetNewParent(this.m_viewXY);
             }
             if (annotation.m_textStyle != null) {
-                annotation.m_textStyle.rbrjb(annotation);
+                annotation.m_textStyle.SetNewParent(annotation);
             }
 
             if (annotation.rbkqe == null) {

@@ -46,7 +46,7 @@ namespace ElvaRo.WPF.Charting
 				return;
 
 			// Prepare cube parameters
-			m_view3D.rbrjb(this);
+			m_view3D.SetNewParent(this);
 			if ((m_view3D.rbloj & global::tawaw.rbhwj) == global::tawaw.rbhwj)
 			{
 				m_view3D.rbrjr();
@@ -96,7 +96,7 @@ namespace ElvaRo.WPF.Charting
 				foreach (ElvaRo.WPF.Charting.Series3D.PointLineSeries3D series3D in m_view3D.m_listPointLineSeries3D)
 				{
 					if (series3D.rbiko == null || series3D.rbemg == null)
-					series3D.rbrjb(m_view3D);
+					series3D.SetNewParent(m_view3D);
 					if (series3D.m_pointsType == PointsType3D.CompactPointsColor)
 					{
 						bEffectEnabled = true;
@@ -130,7 +130,7 @@ namespace ElvaRo.WPF.Charting
 					{
 						if (light != null)
 						{
-							light.rbrjb(m_view3D);
+							light.SetNewParent(m_view3D);
 						}
 
 						if (light.m_type == LightType.DirectionalLight)
@@ -240,7 +240,7 @@ namespace ElvaRo.WPF.Charting
 				List<ElvaRo.WPF.Charting.Views.View3D.WallBase> listBoxCandidates = new List<ElvaRo.WPF.Charting.Views.View3D.WallBase>();
 				if (m_view3D.m_wallBack != null && m_view3D.m_wallBack.m_bVisible)
 				{
-					m_view3D.m_wallBack.rbrjb(m_view3D);
+					m_view3D.m_wallBack.SetNewParent(m_view3D);
 					listBoxCandidates.Add(m_view3D.m_wallBack);
 					if (m_view3D.m_wallBack.rbmdm)
 					{
@@ -249,7 +249,7 @@ namespace ElvaRo.WPF.Charting
 				}
 				if (m_view3D.m_wallFront != null && m_view3D.m_wallFront.m_bVisible)
 				{
-					m_view3D.m_wallFront.rbrjb(m_view3D);
+					m_view3D.m_wallFront.SetNewParent(m_view3D);
 					listBoxCandidates.Add(m_view3D.m_wallFront);
 					if (m_view3D.m_wallFront.rbmdm)
 					{
@@ -258,7 +258,7 @@ namespace ElvaRo.WPF.Charting
 				}
 				if (m_view3D.m_wallBottom != null && m_view3D.m_wallBottom.m_bVisible)
 				{
-					m_view3D.m_wallBottom.rbrjb(m_view3D);
+					m_view3D.m_wallBottom.SetNewParent(m_view3D);
 					listBoxCandidates.Add(m_view3D.m_wallBottom);
 					if (m_view3D.m_wallBottom.rbmdm)
 					{
@@ -267,7 +267,7 @@ namespace ElvaRo.WPF.Charting
 				}
 				if (m_view3D.m_wallTop != null && m_view3D.m_wallTop.m_bVisible)
 				{
-					m_view3D.m_wallTop.rbrjb(m_view3D);
+					m_view3D.m_wallTop.SetNewParent(m_view3D);
 					listBoxCandidates.Add(m_view3D.m_wallTop);
 					if (m_view3D.m_wallTop.rbmdm)
 					{
@@ -276,7 +276,7 @@ namespace ElvaRo.WPF.Charting
 				}
 				if (m_view3D.m_wallLeft != null && m_view3D.m_wallLeft.m_bVisible)
 				{
-					m_view3D.m_wallLeft.rbrjb(m_view3D);
+					m_view3D.m_wallLeft.SetNewParent(m_view3D);
 					listBoxCandidates.Add(m_view3D.m_wallLeft);
 					if (m_view3D.m_wallLeft.rbmdm)
 					{
@@ -285,7 +285,7 @@ namespace ElvaRo.WPF.Charting
 				}
 				if (m_view3D.m_wallRight != null && m_view3D.m_wallRight.m_bVisible)
 				{
-					m_view3D.m_wallRight.rbrjb(m_view3D);
+					m_view3D.m_wallRight.SetNewParent(m_view3D);
 					listBoxCandidates.Add(m_view3D.m_wallRight);
 					if (m_view3D.m_wallRight.rbmdm)
 					{

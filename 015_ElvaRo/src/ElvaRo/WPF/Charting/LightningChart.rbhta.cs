@@ -22,7 +22,7 @@ namespace ElvaRo.WPF.Charting
    {
     if ((listPLS[i].m_bVisible && listPLS[i].rbrmf()) || rbjxe(listPLS[i]))
      listPLS2.Add(listPLS[i]);
-    listPLS[i]?.rbrjb(this.m_viewXY);
+    listPLS[i]?.SetNewParent(this.m_viewXY);
    }
    if (0 < listPLS2.Count) RenderPointLineSeries(listPLS2, pass, graphY, mode, y0, y1, bypassInvisibility);
   }
@@ -41,7 +41,7 @@ namespace ElvaRo.WPF.Charting
    {
     if ((listPLS[i].m_bVisible && listPLS[i].rbrmf()) || rbjxe(listPLS[i]))
      plsTobeDrawn.Add(listPLS[i]);
-    listPLS[i]?.rbrjb(this.m_viewXY);
+    listPLS[i]?.SetNewParent(this.m_viewXY);
    }
    if (plsTobeDrawn.Count < 1) return;
    // The blur path is taken only when enhanced anti-aliasing is None, or when it is
@@ -274,7 +274,7 @@ namespace ElvaRo.WPF.Charting
     if (pls.m_iAssignXAxisIndex < 0 || pls.m_iAssignYAxisIndex < 0)
      continue;
     if (!pls.rbnxq(m_viewXY))
-     pls.rbrjb(m_viewXY);
+     pls.SetNewParent(m_viewXY);
     // Axis indexes that cannot be resolved are treated as a configuration error and stop
     // rendering. Negative indexes were already skipped above.
     if (!m_viewXY.rblyt(pls))

@@ -545,11 +545,11 @@ namespace ElvaRo.WPF.Charting
         private ElvaRo.RenderingDefinitions.RectangleRD rbjyl(double xCoord, double yCoord, int partIndex, int drawPass, ElvaRo.RenderingDefinitions.RectangleRD bounds, ElvaRo.WPF.Charting.Annotations.AnnotationXY annotation, tawdw segment = null)
         {
             if (!annotation.rbqtn(m_viewXY))
-                annotation.rbrjb(m_viewXY);
+                annotation.SetNewParent(m_viewXY);
 
             if (annotation.m_textStyle != null)
             {
-                annotation.m_textStyle.rbrjb(annotation);
+                annotation.m_textStyle.SetNewParent(annotation);
             }
             if (annotation.rbkqe == null)
             {

@@ -33,7 +33,7 @@ namespace ElvaRo.WPF.Charting
 
 				// Each setter stores the value first and then makes this call with 48u, so the new
 				// value is already in place when the call runs.
-				rbriz(this, this, 48u, "");
+				OnPropertyChanged(this, this, 48u, "");
 			}
 		}
 		internal double m_dWidth = 1.0;
@@ -49,7 +49,7 @@ namespace ElvaRo.WPF.Charting
 			{
 				m_enumPattern = value;
 
-				rbriz(this, this, 48u, "");
+				OnPropertyChanged(this, this, 48u, "");
 			}
 		}
 		internal LinePattern m_enumPattern = LinePattern.Solid;
@@ -68,7 +68,7 @@ namespace ElvaRo.WPF.Charting
 				if (m_iPatternScale < 1)
 					m_iPatternScale = 1;
 
-				rbriz(this, this, 48u, "");
+				OnPropertyChanged(this, this, 48u, "");
 			}
 		}
 		internal int m_iPatternScale = 1;
@@ -84,7 +84,7 @@ namespace ElvaRo.WPF.Charting
 			{
 				m_enumAntiAliasing = value;
 
-				rbriz(this, this, 48u, "");
+				OnPropertyChanged(this, this, 48u, "");
 			}
 		}
 		internal LineAntialias m_enumAntiAliasing;
@@ -102,7 +102,7 @@ namespace ElvaRo.WPF.Charting
 			set
 			{
 				SetColor(value);
-				rbriz(this, this, 48u, "");
+				OnPropertyChanged(this, this, 48u, "");
 			}
 		}
 		/// <summary>

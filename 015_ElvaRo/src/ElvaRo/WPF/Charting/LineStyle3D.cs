@@ -31,7 +31,7 @@ namespace ElvaRo.WPF.Charting
 				else
 					m_dWidth = value;
 
-				rbriz(this, this, 48u, "");
+				OnPropertyChanged(this, this, 48u, "");
 			}
 		}
 		internal double m_dWidth = 1.0;
@@ -47,7 +47,7 @@ namespace ElvaRo.WPF.Charting
 			{
 				m_enumPattern = value;
 
-				rbriz(this, this, 48u, "");
+				OnPropertyChanged(this, this, 48u, "");
 			}
 		}
 		internal LinePattern m_enumPattern = LinePattern.Solid;
@@ -65,7 +65,7 @@ namespace ElvaRo.WPF.Charting
 				if (m_iPatternScale < 1)
 					m_iPatternScale = 1;
 
-				rbriz(this, this, 48u, "");
+				OnPropertyChanged(this, this, 48u, "");
 			}
 		}
 		internal int m_iPatternScale = 1;
@@ -81,7 +81,7 @@ namespace ElvaRo.WPF.Charting
 			{
 				m_enumAntiAliasing = value;
 
-				rbriz(this, this, 48u, "");
+				OnPropertyChanged(this, this, 48u, "");
 			}
 		}
 		internal LineAntialias m_enumAntiAliasing;
@@ -99,7 +99,7 @@ namespace ElvaRo.WPF.Charting
 			set
 			{
 				SetColor(value);
-				rbriz(this, this, 48u, "");
+				OnPropertyChanged(this, this, 48u, "");
 			}
 		}
 		[NonSerialized()]
@@ -118,7 +118,7 @@ namespace ElvaRo.WPF.Charting
 				m_enumLineOptimization = value;
 
 				// This setter passes 32u, while the other setters here pass 48u.
-				rbriz(this, this, 32u, "");
+				OnPropertyChanged(this, this, 32u, "");
 			}
 		}
 		internal LineOptimization m_enumLineOptimization = LineOptimization.Normal;

@@ -51,11 +51,11 @@ namespace ElvaRo.WPF.Charting
     /// Passes the owner to the base node, then makes this node the range's owner; returns true if
     /// either call reports true.
     /// </summary>
-    internal override bool rbrjb(IChartNodeInt owner)
+    internal override bool SetNewParent(IChartNodeInt owner)
     {
-      bool flag = base.rbrjb(owner);
+      bool flag = base.SetNewParent(owner);
       if (this.m_samplingRateRange != null)
-        flag |= this.m_samplingRateRange.rbrjb((IChartNodeInt) this);
+        flag |= this.m_samplingRateRange.SetNewParent((IChartNodeInt) this);
       return flag;
     }
 
@@ -70,7 +70,7 @@ namespace ElvaRo.WPF.Charting
         this.m_enabled = value;
         // Every setter stores the value without range checks, then raises the same change
         // notification from this node.
-        this.rbriz((IChartNodeInt) this, (IChartNodeInt) this, 0U, "");
+        this.OnPropertyChanged((IChartNodeInt) this, (IChartNodeInt) this, 0U, "");
       }
     }
 
@@ -81,7 +81,7 @@ namespace ElvaRo.WPF.Charting
       set
       {
         this.m_manualSamplingRate = value;
-        this.rbriz((IChartNodeInt) this, (IChartNodeInt) this, 0U, "");
+        this.OnPropertyChanged((IChartNodeInt) this, (IChartNodeInt) this, 0U, "");
       }
     }
 
@@ -92,7 +92,7 @@ namespace ElvaRo.WPF.Charting
       set
       {
         this.m_targetFPS = value;
-        this.rbriz((IChartNodeInt) this, (IChartNodeInt) this, 0U, "");
+        this.OnPropertyChanged((IChartNodeInt) this, (IChartNodeInt) this, 0U, "");
       }
     }
 
@@ -106,8 +106,8 @@ namespace ElvaRo.WPF.Charting
         // A new range is given this node as owner before the change is announced; null is accepted
         // and skips that step.
         if (this.m_samplingRateRange != null)
-          this.m_samplingRateRange.rbrjb((IChartNodeInt) this);
-        this.rbriz((IChartNodeInt) this, (IChartNodeInt) this, 0U, "");
+          this.m_samplingRateRange.SetNewParent((IChartNodeInt) this);
+        this.OnPropertyChanged((IChartNodeInt) this, (IChartNodeInt) this, 0U, "");
       }
     }
 
@@ -118,7 +118,7 @@ namespace ElvaRo.WPF.Charting
       set
       {
         this.m_inerthness = value;
-        this.rbriz((IChartNodeInt) this, (IChartNodeInt) this, 0U, "");
+        this.OnPropertyChanged((IChartNodeInt) this, (IChartNodeInt) this, 0U, "");
       }
     }
   }

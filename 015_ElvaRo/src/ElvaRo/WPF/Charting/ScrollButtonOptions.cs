@@ -48,12 +48,12 @@ namespace ElvaRo.WPF.Charting
         /// Re-parents the icon along with the base button shape. The result is true if either call
         /// returned true.
         /// </summary>
-        internal override bool rbrjb(IChartNodeInt owner)
+        internal override bool SetNewParent(IChartNodeInt owner)
         {
-            bool flag = base.rbrjb(owner);
+            bool flag = base.SetNewParent(owner);
             if (m_symbol != null)
             {
-                flag |= m_symbol.rbrjb(this);
+                flag |= m_symbol.SetNewParent(this);
             }
             return flag;
         }
@@ -92,7 +92,7 @@ namespace ElvaRo.WPF.Charting
             m_symbol = symbol;
             if (m_symbol != null)
             {
-                m_symbol.rbrjb((IChartNode)this);
+                m_symbol.SetNewParent((IChartNode)this);
             }
             else
             {
@@ -134,7 +134,7 @@ namespace ElvaRo.WPF.Charting
                     m_buttonShape.m_dWidth = (float)m_dWidth;
                     m_buttonShape.m_dHeight = (float)m_dHeight;
                 }
-                rbriz(this, (IChartNode)this, 0U, "");
+                OnPropertyChanged(this, (IChartNode)this, 0U, "");
             }
         }
 
@@ -164,7 +164,7 @@ namespace ElvaRo.WPF.Charting
                         m_buttonShape.m_dWidth = m_dWidth;
                     }
                 }
-                rbriz(this, (IChartNode)this, 0U, "");
+                OnPropertyChanged(this, (IChartNode)this, 0U, "");
             }
         }
 
@@ -178,7 +178,7 @@ namespace ElvaRo.WPF.Charting
             set
             {
                 SetSymbol(value);
-                rbriz(this, (IChartNode)this, 0U, "");
+                OnPropertyChanged(this, (IChartNode)this, 0U, "");
             }
         }
 

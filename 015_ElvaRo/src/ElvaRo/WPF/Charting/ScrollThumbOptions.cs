@@ -112,16 +112,16 @@ namespace ElvaRo.WPF.Charting
         /// and any other bar sets the height from the bar height. The other dimension keeps its
         /// current value.
         /// </summary>
-        internal override bool rbrjb(IChartNodeInt owner)
+        internal override bool SetNewParent(IChartNodeInt owner)
         {
-            bool flag = base.rbrjb(owner);
+            bool flag = base.SetNewParent(owner);
             m_scrollBar = rbiko as ScrollBarBase;
             bool flag2 = false;
             if (rbiko is VerticalScrollBar)
             {
                 flag2 = true;
             }
-            flag |= m_buttonShape.rbrjb(this);
+            flag |= m_buttonShape.SetNewParent(this);
             if (m_bAutoSize && m_scrollBar != null)
             {
                 if (flag2)
@@ -152,7 +152,7 @@ namespace ElvaRo.WPF.Charting
             set
             {
                 SetAutoSize(value);
-                rbriz(this, (IChartNode)this, 0U, "");
+                OnPropertyChanged(this, (IChartNode)this, 0U, "");
             }
         }
 
@@ -180,7 +180,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     m_buttonShape.m_dHeight = m_dHeight;
                 }
-                rbriz(this, (IChartNode)this, 0U, "");
+                OnPropertyChanged(this, (IChartNode)this, 0U, "");
             }
         }
 
@@ -197,7 +197,7 @@ namespace ElvaRo.WPF.Charting
                 // rendering color, converted back.
                 m_buttonShape.m_color1UI = value;
                 m_buttonShape.m_color1 = tawak.ToColorRD(value);
-                rbriz(this, (IChartNode)this, 0U, "");
+                OnPropertyChanged(this, (IChartNode)this, 0U, "");
             }
         }
 
@@ -212,7 +212,7 @@ namespace ElvaRo.WPF.Charting
             {
                 m_buttonShape.m_color2UI = value;
                 m_buttonShape.m_color2 = tawak.ToColorRD(value);
-                rbriz(this, (IChartNode)this, 0U, "");
+                OnPropertyChanged(this, (IChartNode)this, 0U, "");
             }
         }
 
@@ -226,7 +226,7 @@ namespace ElvaRo.WPF.Charting
             set
             {
                 m_buttonShape.m_enumGradientFill = value;
-                rbriz(this, (IChartNode)this, 0U, "");
+                OnPropertyChanged(this, (IChartNode)this, 0U, "");
             }
         }
 
@@ -240,7 +240,7 @@ namespace ElvaRo.WPF.Charting
             set
             {
                 m_buttonShape.m_enumLinearGradientDirection = value;
-                rbriz(this, (IChartNode)this, 0U, "");
+                OnPropertyChanged(this, (IChartNode)this, 0U, "");
             }
         }
 
@@ -259,7 +259,7 @@ namespace ElvaRo.WPF.Charting
                     value = 0.0;
                 }
                 m_buttonShape.m_dBorderWidth = value;
-                rbriz(this, (IChartNode)this, 0U, "");
+                OnPropertyChanged(this, (IChartNode)this, 0U, "");
             }
         }
 
@@ -276,7 +276,7 @@ namespace ElvaRo.WPF.Charting
                 // rbkqy.
                 m_buttonShape.m_colorBorderUI = value;
                 m_buttonShape.rbkqy = tawak.ToColorRD(value);
-                rbriz(this, (IChartNode)this, 0U, "");
+                OnPropertyChanged(this, (IChartNode)this, 0U, "");
             }
         }
 
@@ -290,7 +290,7 @@ namespace ElvaRo.WPF.Charting
             set
             {
                 SetStyle(value);
-                rbriz(this, (IChartNode)this, 0U, "");
+                OnPropertyChanged(this, (IChartNode)this, 0U, "");
             }
         }
 

@@ -58,7 +58,7 @@ namespace ElvaRo.WPF.Charting
             m_offset = offset;
             if (m_offset != null)
             {
-                m_offset.rbrjb((IChartNode)this);
+                m_offset.SetNewParent((IChartNode)this);
             }
             else
             {
@@ -81,12 +81,12 @@ namespace ElvaRo.WPF.Charting
         /// <summary>
         /// Re-parents the offset together with the shadow. Returns true if either call did.
         /// </summary>
-        internal override bool rbrjb(IChartNodeInt owner)
+        internal override bool SetNewParent(IChartNodeInt owner)
         {
-            bool flag = base.rbrjb(owner);
+            bool flag = base.SetNewParent(owner);
             if (m_offset != null)
             {
-                flag |= m_offset.rbrjb((IChartNode)this);
+                flag |= m_offset.SetNewParent((IChartNode)this);
             }
             return flag;
         }
@@ -106,7 +106,7 @@ namespace ElvaRo.WPF.Charting
             set
             {
                 SetColor(value);
-                rbriz(this, (IChartNode)this, 0U, "");
+                OnPropertyChanged(this, (IChartNode)this, 0U, "");
             }
         }
 
@@ -120,7 +120,7 @@ namespace ElvaRo.WPF.Charting
             set
             {
                 m_bVisible = value;
-                rbriz(this, (IChartNode)this, 0U, "");
+                OnPropertyChanged(this, (IChartNode)this, 0U, "");
             }
         }
 
@@ -134,7 +134,7 @@ namespace ElvaRo.WPF.Charting
             set
             {
                 SetOffset(value);
-                rbriz(this, (IChartNode)this, 0U, "");
+                OnPropertyChanged(this, (IChartNode)this, 0U, "");
             }
         }
 

@@ -57,7 +57,7 @@ namespace ElvaRo.WPF.Charting
         }
 
         /// <summary>
-        /// Sets both values and calls rbriz once, instead of once per property setter.
+        /// Sets both values and calls OnPropertyChanged once, instead of once per property setter.
         /// </summary>
         public void SetValues(double width,
                               double height)
@@ -74,7 +74,7 @@ namespace ElvaRo.WPF.Charting
             }
             m_dHeight = height;
 
-            rbriz(this, (IChartNode)this, 0U, "");
+            OnPropertyChanged(this, (IChartNode)this, 0U, "");
         }
 
         public override string ToString()
@@ -91,13 +91,13 @@ namespace ElvaRo.WPF.Charting
             }
             set
             {
-                // Negatives become 0 before the value is stored and rbriz runs.
+                // Negatives become 0 before the value is stored and OnPropertyChanged runs.
                 if (value < 0.0)
                 {
                     value = 0.0;
                 }
                 m_dWidth = value;
-                rbriz(this, (IChartNode)this, 0U, "");
+                OnPropertyChanged(this, (IChartNode)this, 0U, "");
             }
         }
 
@@ -110,13 +110,13 @@ namespace ElvaRo.WPF.Charting
             }
             set
             {
-                // Negatives become 0 before the value is stored and rbriz runs.
+                // Negatives become 0 before the value is stored and OnPropertyChanged runs.
                 if (value < 0.0)
                 {
                     value = 0.0;
                 }
                 m_dHeight = value;
-                rbriz(this, (IChartNode)this, 0U, "");
+                OnPropertyChanged(this, (IChartNode)this, 0U, "");
             }
         }
 

@@ -62,7 +62,7 @@ namespace ElvaRo.WPF.Charting
         }
 
         /// <summary>
-        /// Sets all three values and calls rbriz once, instead of once per property setter.
+        /// Sets all three values and calls OnPropertyChanged once, instead of once per property setter.
         /// </summary>
         public void SetValues(double width,
                               double height,
@@ -86,7 +86,7 @@ namespace ElvaRo.WPF.Charting
             }
             m_dDepth = depth;
 
-            rbriz(this, (IChartNode)this, 0U, "");
+            OnPropertyChanged(this, (IChartNode)this, 0U, "");
         }
 
         public override string ToString()
@@ -103,13 +103,13 @@ namespace ElvaRo.WPF.Charting
             }
             set
             {
-                // Negatives become 0 before the value is stored and rbriz runs.
+                // Negatives become 0 before the value is stored and OnPropertyChanged runs.
                 if (value < 0.0)
                 {
                     value = 0.0;
                 }
                 m_dWidth = value;
-                rbriz(this, (IChartNode)this, 0U, "");
+                OnPropertyChanged(this, (IChartNode)this, 0U, "");
             }
         }
 
@@ -122,13 +122,13 @@ namespace ElvaRo.WPF.Charting
             }
             set
             {
-                // Negatives become 0 before the value is stored and rbriz runs.
+                // Negatives become 0 before the value is stored and OnPropertyChanged runs.
                 if (value < 0.0)
                 {
                     value = 0.0;
                 }
                 m_dHeight = value;
-                rbriz(this, (IChartNode)this, 0U, "");
+                OnPropertyChanged(this, (IChartNode)this, 0U, "");
             }
         }
 
@@ -141,13 +141,13 @@ namespace ElvaRo.WPF.Charting
             }
             set
             {
-                // Negatives become 0 before the value is stored and rbriz runs.
+                // Negatives become 0 before the value is stored and OnPropertyChanged runs.
                 if (value < 0.0)
                 {
                     value = 0.0;
                 }
                 m_dDepth = value;
-                rbriz(this, (IChartNode)this, 0U, "");
+                OnPropertyChanged(this, (IChartNode)this, 0U, "");
             }
         }
 

@@ -61,11 +61,11 @@ namespace ElvaRo.WPF.Charting
                 height = 0.0f;
             }
 
-            // Both values are stored only after both clamps, then rbriz is called once.
+            // Both values are stored only after both clamps, then OnPropertyChanged is called once.
             m_fWidth = width;
             m_fHeight = height;
 
-            rbriz(this, (IChartNode)this, 0U, "");
+            OnPropertyChanged(this, (IChartNode)this, 0U, "");
         }
 
         public override string ToString()
@@ -82,13 +82,13 @@ namespace ElvaRo.WPF.Charting
             }
             set
             {
-                // Negatives become 0 before the value is stored and rbriz runs.
+                // Negatives become 0 before the value is stored and OnPropertyChanged runs.
                 if (value < 0.0f)
                 {
                     value = 0.0f;
                 }
                 m_fWidth = value;
-                rbriz(this, (IChartNode)this, 0U, "");
+                OnPropertyChanged(this, (IChartNode)this, 0U, "");
             }
         }
 
@@ -101,13 +101,13 @@ namespace ElvaRo.WPF.Charting
             }
             set
             {
-                // Negatives become 0 before the value is stored and rbriz runs.
+                // Negatives become 0 before the value is stored and OnPropertyChanged runs.
                 if (value < 0.0f)
                 {
                     value = 0.0f;
                 }
                 m_fHeight = value;
-                rbriz(this, (IChartNode)this, 0U, "");
+                OnPropertyChanged(this, (IChartNode)this, 0U, "");
             }
         }
 

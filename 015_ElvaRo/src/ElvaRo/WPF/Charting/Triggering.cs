@@ -203,7 +203,7 @@ namespace ElvaRo.WPF.Charting {
 				// The change is raised only when the resolved series object actually differs.
 				// Raising it on every set could loop back through the owner's change handling.
 				if(rblgx != oldLineSeries) //Prevent circular changed bug
-					rbriz(this, this, 0, "");
+					OnPropertyChanged(this, this, 0, "");
 			}
 
 			// The index is stored even without an owner or view. The series is resolved later, for
@@ -219,7 +219,7 @@ namespace ElvaRo.WPF.Charting {
 		private void SetMajorGridOptions(StaticXGrid grid) {
 			m_staticXGridMajorOptions = grid;
 			if( m_staticXGridMajorOptions != null ) {
-				m_staticXGridMajorOptions.rbrjb(this);
+				m_staticXGridMajorOptions.SetNewParent(this);
 			}
 			else {
 				// Assigning null does not leave the grid empty: default options are recreated.
@@ -230,7 +230,7 @@ namespace ElvaRo.WPF.Charting {
 		private void SetMinorGridOptions(StaticXGrid grid) {
 			m_staticXGridMinorOptions = grid;
 			if( m_staticXGridMinorOptions != null ) {
-				m_staticXGridMinorOptions.rbrjb(this);
+				m_staticXGridMinorOptions.SetNewParent(this);
 			}
 			else {
 				CreateMinorGridOptions();
@@ -309,7 +309,7 @@ namespace ElvaRo.WPF.Charting {
 
 		#region Methods, internal
 
-		internal override void rbriz(object sender, object source, uint changeFlags, string info) {
+		internal override void OnPropertyChanged(object sender, object source, uint changeFlags, string info) {
 			if( source == m_staticXGridMajorOptions ) {
 				if( rblgw != null ) { rblgw.Dispose(); }
 				rblgw = null;
@@ -322,19 +322,19 @@ namespace ElvaRo.WPF.Charting {
 				rblgv = null;
 			}
 
-			if( rblgu != null ) { rblgu.rbriz(this, source, changeFlags, info); }
+			if( rblgu != null ) { rblgu.OnPropertyChanged(this, source, changeFlags, info); }
 		}
 
-		internal override bool rbrjb(IChartNodeInt owner) {
-			bool flag = base.rbrjb(owner);
+		internal override bool SetNewParent(IChartNodeInt owner) {
+			bool flag = base.SetNewParent(owner);
 			// Only the first non-self owner is taken as the AxisX. A later owner does not replace
 			// it.
 			if( (owner != this) && (rblgu == null) ) {
 				rblgu = (AxisX)owner;
 				flag = true;
 			}
-			if( m_staticXGridMajorOptions != null ) { flag |= m_staticXGridMajorOptions.rbrjb(this); }
-			if( m_staticXGridMinorOptions != null ) { flag |= m_staticXGridMinorOptions.rbrjb(this); }
+			if( m_staticXGridMajorOptions != null ) { flag |= m_staticXGridMajorOptions.SetNewParent(this); }
+			if( m_staticXGridMinorOptions != null ) { flag |= m_staticXGridMinorOptions.SetNewParent(this); }
 			return flag;
 		}
 
@@ -410,7 +410,7 @@ namespace ElvaRo.WPF.Charting {
 			get { return m_bTriggeringActive; }
 			set { m_bTriggeringActive = value;
 				SeekIfActive();
-				rbriz(this, this, 0, "");}
+				OnPropertyChanged(this, this, 0, "");}
 		}
 
 		/// <summary> Triggering edge. </summary>
@@ -419,7 +419,7 @@ namespace ElvaRo.WPF.Charting {
 			get { return m_enumEdge; }
 			set { m_enumEdge = value;
 				SeekIfActive();
-				rbriz(this, this, 0, "");}
+				OnPropertyChanged(this, this, 0, "");}
 		}
 
 		/// <summary> Percents of graph width where the triggered position is drawn. </summary>
@@ -432,7 +432,7 @@ namespace ElvaRo.WPF.Charting {
 				if( value > 100 ) { value = 100; }
 				m_dTrigXPos = value;
 				SeekIfActive();
-				rbriz(this, this, 0, "");}
+				OnPropertyChanged(this, this, 0, "");}
 		}
 
 		/// <summary> Trigger level in units of Y axis of triggering line series. </summary>
@@ -441,7 +441,7 @@ namespace ElvaRo.WPF.Charting {
 			get { return m_dTrigLevel; }
 			set { m_dTrigLevel = value;
 				SeekIfActive();
-				rbriz(this, this, 0, "");}
+				OnPropertyChanged(this, this, 0, "");}
 		}
 
 		/// <summary> Major grid options for static X major grid. </summary>
@@ -449,7 +449,7 @@ namespace ElvaRo.WPF.Charting {
 		public StaticXGrid StaticMajorXGridOptions {
 			get { return m_staticXGridMajorOptions; }
 			set { SetMajorGridOptions(value);
-				rbriz(this, this, 0, "");}
+				OnPropertyChanged(this, this, 0, "");}
 		}
 
 		/// <summary> Major grid options for static X minor grid. </summary>
@@ -457,7 +457,7 @@ namespace ElvaRo.WPF.Charting {
 		public StaticXGrid StaticMinorXGridOptions {
 			get { return m_staticXGridMinorOptions; }
 			set { SetMinorGridOptions(value);
-				rbriz(this, this, 0, "");}
+				OnPropertyChanged(this, this, 0, "");}
 		}
 		#endregion
 	}

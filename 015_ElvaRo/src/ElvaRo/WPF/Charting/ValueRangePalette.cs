@@ -118,7 +118,7 @@ namespace ElvaRo.WPF.Charting {
 				foreach( PaletteStep ps in m_listSteps ) {
 					if (ps != null)
 					{
-						ps.rbrjb(this);
+						ps.SetNewParent(this);
 					}
 					// Each step limit is copied into a new PaletteStep. On surfaces the copy holds
 					// the limit mapped through the 3D view, otherwise the raw limit. The user's
@@ -289,10 +289,10 @@ namespace ElvaRo.WPF.Charting {
 
 		#region Methods, internal
 
-		internal override bool rbrjb(IChartNodeInt owner) {
-			bool flag = base.rbrjb(owner);
+		internal override bool SetNewParent(IChartNodeInt owner) {
+			bool flag = base.SetNewParent(owner);
 			if( m_listSteps != null ) {
-				foreach( PaletteStep ps in m_listSteps ) { if( ps != null ) { flag |= ps.rbrjb(this); } }
+				foreach( PaletteStep ps in m_listSteps ) { if( ps != null ) { flag |= ps.SetNewParent(this); } }
 			}
 
 			int listStepsCount = m_listSteps != null ? m_listSteps.Count : 0;
@@ -306,12 +306,12 @@ namespace ElvaRo.WPF.Charting {
 			return flag;
 		}
 
-		internal override void rbriz(object sender, object source, uint changeFlags, string info) {
+		internal override void OnPropertyChanged(object sender, object source, uint changeFlags, string info) {
 			if (source is PaletteStep) {
 				rblhk();
 			}
 
-			base.rbriz(this, source, changeFlags, info);
+			base.OnPropertyChanged(this, source, changeFlags, info);
 		}
 
 
@@ -359,11 +359,11 @@ namespace ElvaRo.WPF.Charting {
 				rblhj();
 				m_listSteps = value;
 				if (m_listSteps != null){
-					foreach( PaletteStep ps in m_listSteps ) { if( ps != null ) { ps.rbrjb(this); } }
+					foreach( PaletteStep ps in m_listSteps ) { if( ps != null ) { ps.SetNewParent(this); } }
 				}
 				else { CreateDefaultStepList(); }
 				rblhk();
-				rbriz(this, this, 0, "");
+				OnPropertyChanged(this, this, 0, "");
 			}
 		}
 
@@ -380,7 +380,7 @@ namespace ElvaRo.WPF.Charting {
 				} else {
 					m_dMinValue = value;
 					UpdateSortedSteps();
-					rbriz(this, this, 0, "");
+					OnPropertyChanged(this, this, 0, "");
 				}
 			}
 		}
@@ -390,7 +390,7 @@ namespace ElvaRo.WPF.Charting {
 		public PaletteType Type {
 			get { return m_type; }
 			set { m_type = value;
-				rbriz(this, this, 0, "");}
+				OnPropertyChanged(this, this, 0, "");}
 		}
 
 		/// <summary> Show palette step minimum label. </summary>
@@ -398,7 +398,7 @@ namespace ElvaRo.WPF.Charting {
 		public bool ShowMinValueLegendLabel {
 			get { return m_bShowMinValueLegendLabel; }
 			set { m_bShowMinValueLegendLabel = value;
-				rbriz(this, this, 0, "");}
+				OnPropertyChanged(this, this, 0, "");}
 		}
 
 		/// <summary> Label show mode in legend. </summary>
@@ -410,7 +410,7 @@ namespace ElvaRo.WPF.Charting {
 					rbemg.rbikp( MessageSeverity.Warning, MessageType.InvalidPropertySetting, tawgm.rbqwg(49051), tawgm.rbqwg(48994), "", false, null );
 				} else {
 					m_LegendLabelShowMode = value;
-					rbriz(this, this, 0, "");
+					OnPropertyChanged(this, this, 0, "");
 				}
 			}
 		}

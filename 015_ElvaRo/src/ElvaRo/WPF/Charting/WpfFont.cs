@@ -205,7 +205,7 @@ namespace ElvaRo.WPF.Charting
 			set
 			{
 				SetValue(FamilyProperty, value);
-				rbriz(this, this, 65536u, "");
+				OnPropertyChanged(this, this, 65536u, "");
 			}
 		}
 
@@ -266,7 +266,7 @@ namespace ElvaRo.WPF.Charting
 				this.SetCurrentValue(SizeProperty, value);
 
 				UpdateOwnerFonts(this);
-				rbriz(this, this, 65536u, "");
+				OnPropertyChanged(this, this, 65536u, "");
 			}
 		}
 
@@ -276,7 +276,7 @@ namespace ElvaRo.WPF.Charting
 		public bool Bold
 		{
 			get { return (bool)GetValue(BoldProperty); }
-			set { SetValue(BoldProperty, value); rbriz(this, this, 65536u, ""); }
+			set { SetValue(BoldProperty, value); OnPropertyChanged(this, this, 65536u, ""); }
 		}
 
 		/// <summary>
@@ -305,7 +305,7 @@ namespace ElvaRo.WPF.Charting
 		public bool Italic
 		{
 			get { return (bool)GetValue(ItalicProperty); }
-			set { SetValue(ItalicProperty, value); rbriz(this, this, 65536u, ""); }
+			set { SetValue(ItalicProperty, value); OnPropertyChanged(this, this, 65536u, ""); }
 		}
 
 		internal bool m_bItalic = false;

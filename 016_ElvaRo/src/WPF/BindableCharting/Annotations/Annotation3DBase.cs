@@ -1,5 +1,5 @@
+using ElvaRo.RenderingDefinitions;
 using ElvaRo.Common.InternalExtensions;
-using ElvaRo.WPF.BindableCharting.Exceptions;
 using System;
 using System.ComponentModel;
 using System.Windows;

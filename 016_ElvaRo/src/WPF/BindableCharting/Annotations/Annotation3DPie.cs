@@ -4,9 +4,7 @@ using System.Windows;
 using ElvaRo.Common.InternalEnums;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
-using ElvaRo.WPF.BindableCharting.ResourceData.MessageData;
 using ElvaRo.WPF.BindableCharting.Views.View3D;
-using ElvaRo.WPF.BindableCharting.Views.ViewPie;
 using ElvaRo.WPF.BindableCharting.Views.ViewPie3D;
 
 using SharpDX;

@@ -11,11 +11,8 @@ using ElvaRo.WPF.BindableCharting.Axes;
 using ElvaRo.WPF.BindableCharting.Views;
 using ElvaRo.Common.InternalExtensions;
 using ElvaRo.Common.InternalEnums;
-using ElvaRo.Common.InternalTools;
 using ElvaRo.Common;
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.RenderingDefinitions.RenderingTools;
-using ElvaRo.RenderingDefinitions.Styles;
 using ElvaRo.RenderingEngine;
 
 // SharpDX

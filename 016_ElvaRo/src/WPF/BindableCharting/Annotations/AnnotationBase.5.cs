@@ -1,3 +1,4 @@
+using ElvaRo.RenderingEngine;
 using System;
 using System.Windows;
 using System.Windows.Media;

@@ -5,7 +5,6 @@ using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
 using ElvaRo.WPF.BindableCharting;
 using ElvaRo.WPF.BindableCharting.Axes;
-using ElvaRo.WPF.BindableCharting.Enums;
 using ElvaRo.WPF.BindableCharting.TypeConverters;
 using Vector2 = SharpDX.Vector2;
 namespace ElvaRo.WPF.BindableCharting.Annotations

@@ -1,12 +1,8 @@
 using ElvaRo;
 using ElvaRo.Common;
 using ElvaRo.Common.InternalExtensions;
-using ElvaRo.PrivateTools.Geometry.QuadEdge;
-using ElvaRo.RenderingBackendGDI;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
-using ElvaRo.WPF.BindableCharting.Annotations.Internals;
-using ElvaRo.WPF.BindableCharting.ChartBase;
 using ElvaRo.WPF.BindableCharting.TypeConverters;
 using SharpDX;
 using System;

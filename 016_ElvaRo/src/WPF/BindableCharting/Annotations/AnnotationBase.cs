@@ -6,16 +6,12 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
     using System.Windows;
     using ElvaRo;
     using ElvaRo.WPF.BindableCharting.Views;
-    using ExtendedNameSpaces;
     using ElvaRo.RenderingEngine;
     using ElvaRo.RenderingDefinitions;
     using ElvaRo.WPF.BindableCharting.TypeConverters;
     using ElvaRo.WPF.BindableCharting.Annotations;
-    using ElvaRo.WPF.BindableCharting.Editors;
     using System.Windows.Controls;
     using ElvaRo.RenderingEngines.Gdi;
-    using ElvaRo.WPF.BindableCharting.EventArgsClasses;
-    using ElvaRo.WPF.BindableCharting.Controls;
     using ElvaRo.Common.InternalExtensions;
 
     [Serializable]

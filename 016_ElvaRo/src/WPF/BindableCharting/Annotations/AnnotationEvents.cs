@@ -1,4 +1,4 @@
-using ElvaRo.WPF.BindableCharting.Implementation;
+using ElvaRo.RenderingDefinitions;
 
 namespace ElvaRo.WPF.BindableCharting.Annotations
 {

@@ -7,7 +7,6 @@ using ElvaRo.WPF.BindableCharting.SeriesXY;
 using ElvaRo.WPF.BindableCharting.TypeConverters;
 using ElvaRo.WPF.BindableCharting.Views.ViewXY;
 using ElvaRo.WPF.BindableCharting.Views;
-using ElvaRo.WPF.BindableCharting.Interfaces;
 using System.Collections.Generic;
 
 namespace ElvaRo.WPF.BindableCharting.Annotations

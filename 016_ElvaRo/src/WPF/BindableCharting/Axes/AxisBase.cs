@@ -1,3 +1,5 @@
+using ElvaRo.RenderingDefinitions;
+using ElvaRo.RenderingEngine;
 namespace ElvaRo.WPF.BindableCharting.Axes
 {
     using ElvaRo.Common;

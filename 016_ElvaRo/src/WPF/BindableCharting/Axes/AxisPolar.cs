@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using ElvaRo.Common.InternalExtensions;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
-using ElvaRo.WPF.BindableCharting.ChartView;
 using ElvaRo.WPF.BindableCharting.Extensions;
 using ElvaRo.WPF.BindableCharting.TypeConverters;
 

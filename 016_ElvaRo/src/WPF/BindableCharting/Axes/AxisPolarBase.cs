@@ -1,4 +1,3 @@
-using ElvaRo.WPF.BindableCharting.ChartWrapper;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

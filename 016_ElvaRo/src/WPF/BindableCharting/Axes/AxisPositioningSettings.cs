@@ -1,3 +1,4 @@
+using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.BindableCharting;
 
 namespace ElvaRo.WPF.BindableCharting.Axes

@@ -7,7 +7,6 @@ using System.ComponentModel;
 using System.Drawing;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
-using ElvaRo.RenderingContext;
 using ElvaRo.WPF.BindableCharting.Extensions;
 using DWM = ElvaRo.RenderingDefinitions.DisposableWrapperManager;
 using PointFloatRD = ElvaRo.RenderingDefinitions.PointFloat;

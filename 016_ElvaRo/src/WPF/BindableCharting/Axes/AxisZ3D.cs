@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using System.Windows;
-using ElvaRo.WPF.BindableCharting.Axes.Ticks;
 using ElvaRo.WPF.BindableCharting.Views.View3D;
 
 namespace ElvaRo.WPF.BindableCharting.Axes

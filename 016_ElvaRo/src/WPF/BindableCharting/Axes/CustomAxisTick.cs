@@ -6,7 +6,6 @@ using System.Windows.Media;
 using ElvaRo.Common.InternalExtensions;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.BindableCharting.Views;
-using ElvaRo.WPF.BindableCharting.Views.View2D;
 
 namespace ElvaRo.WPF.BindableCharting.Axes
 {

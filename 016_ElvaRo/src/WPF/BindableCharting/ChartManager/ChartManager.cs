@@ -1,3 +1,4 @@
+using ElvaRo.RenderingDefinitions;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -6,7 +7,6 @@ using System.Windows;
 using ElvaRo.WPF.BindableCharting.Axes;
 using ElvaRo.WPF.BindableCharting.SeriesXY;
 using ElvaRo.WPF.BindableCharting.Views;
-using ElvaRo.WPF.BindableCharting.Views.ViewPie;
 using ElvaRo.WPF.BindableCharting.Views.ViewXY;
 using ElvaRo.Common.InternalExtensions;
 namespace ElvaRo.WPF.BindableCharting.ChartManager

@@ -1,3 +1,4 @@
+using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.BindableCharting.Series3D;
 
 namespace ElvaRo.WPF.BindableCharting.CoordinateConverters

@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using ElvaRo.WPF.BindableCharting.Configuration;
 using System.Windows.Media;
 using ElvaRo.Common.InternalExtensions;
 using ElvaRo.RenderingDefinitions;

@@ -1,10 +1,6 @@
 using ElvaRo.Common.InternalExtensions;
 using ElvaRo.Common.InternalEnums;
-using ElvaRo.Common.Serialisation;
-using ElvaRo.Core.Serialisation;
-using ElvaRo.Core.Serialisation.Indexing;
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.WPF.BindableCharting.Serialisation;
 using ElvaRo.WPF.BindableCharting.TypeConverters;
 using System;
 using System.ComponentModel;

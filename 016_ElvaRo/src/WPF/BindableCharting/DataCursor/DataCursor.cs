@@ -11,7 +11,6 @@ using ElvaRo.RenderingEngine;
 using ElvaRo.RenderingEngines.Gdi;
 using ElvaRo.WPF.BindableCharting.Axes;
 using ElvaRo.WPF.BindableCharting.TypeConverters;
-using ElvaRo.WPF.BindableCharting.InternalChartLogic.LayeredArrangement;
 using BorderType = ElvaRo.RenderingDefinitions.BorderType;
 using Direction = ElvaRo.RenderingDefinitions.Direction;
 

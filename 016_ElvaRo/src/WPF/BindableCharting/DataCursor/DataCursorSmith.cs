@@ -7,7 +7,6 @@ using System.Windows.Media;
 using ElvaRo.Common;
 using ElvaRo.Common.InternalExtensions;
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.RenderingDefinitions.Utilities;
 using ElvaRo.RenderingEngine;
 using ElvaRo.WPF.BindableCharting.Axes;
 using ChartExtensions = ElvaRo.WPF.BindableCharting.Extensions.Extensions;

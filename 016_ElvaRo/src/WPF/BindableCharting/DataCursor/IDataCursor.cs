@@ -1,13 +1,6 @@
-using ElvaRo.WPF.BindableCharting.MainSupport.Legacy.Axes;
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.WPF.BindableCharting.Graphics;
-using ElvaRo.WPF.BindableCharting.AxisLib;
-using ElvaRo.WPF.BindableCharting.Axes.Interfaces;
 using ElvaRo.WPF.BindableCharting.Views;
-using ElvaRo.WPF.BindableCharting.Views.View2D;
 using ElvaRo.WPF.BindableCharting.SeriesXY;
-using ElvaRo.WPF.BindableCharting.SeriesXYZ;
-using ElvaRo.WPF.BindableCharting.DataCursor.BasicTracer;
 using System.ComponentModel;
 
 namespace ElvaRo.WPF.BindableCharting.DataCursor

@@ -1,23 +1,16 @@
+using ElvaRo.RenderingDefinitions;
 namespace ElvaRo.WPF.BindableCharting.EventMarkers
 {
     using System;
-    using ElvaRo.Common.Enums;
     using ElvaRo.Common.InternalEnums;
     using ElvaRo.Common.InternalExtensions;
-    using ElvaRo.WPF.BindableCharting.Annotations.MarkerTool;
     using ElvaRo.WPF.BindableCharting.Axes;
     using ElvaRo.WPF.BindableCharting.SeriesXY;
-    using ElvaRo.WPF.BindableCharting.StyleClasses;
-    using ElvaRo.WPF.BindableCharting.StyleClasses.ColorPalette;
     using ElvaRo.WPF.BindableCharting.Titles;
     using ElvaRo.WPF.BindableCharting.TypeConverters;
-    using ElvaRo.WPF.BindableCharting.ViewPolar;
-    using ElvaRo.WPF.BindableCharting.ViewSmith;
-    using RenderHelper;
     using System.ComponentModel;
     using System.Windows;
     using System.Windows.Media;
-    using WPF.DrawingPrimitives;
 
     /// <summary>
     /// Chart event marker class.

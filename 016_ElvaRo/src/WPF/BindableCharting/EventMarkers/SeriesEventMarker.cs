@@ -1,10 +1,8 @@
-using LightningChart;
 using ElvaRo.Common.InternalEnums;
 using ElvaRo.Common.InternalExtensions;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
 using ElvaRo.WPF.BindableCharting.Axes;
-using ElvaRo.WPF.BindableCharting.Render;
 using ElvaRo.WPF.BindableCharting.SeriesXY;
 using ElvaRo.WPF.BindableCharting.Titles;
 using ElvaRo.WPF.BindableCharting.TypeConverters;

@@ -2,9 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Drawing.Drawing2D;
 using ElvaRo.WPF.BindableCharting.SeriesRound;
-using ElvaRo.Common.InternalDefinitions;
 using ElvaRo.Common.InternalExtensions;
-using ElvaRo.WPF.BindableCharting.Configuration;
 using ElvaRo.WPF.BindableCharting.Titles;
  
 namespace ElvaRo.WPF.BindableCharting.EventMarkers

@@ -7,7 +7,6 @@ namespace ElvaRo.WPF.BindableCharting.Maps
 
 	using ElvaRo.RenderingDefinitions;
 	using ElvaRo.WPF.BindableCharting;
-	using ElvaRo.WPF.BindableCharting.Textures;
 	using ElvaRo.WPF.BindableCharting.TypeConverters;
 
 	/// <summary>

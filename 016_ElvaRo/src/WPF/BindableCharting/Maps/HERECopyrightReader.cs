@@ -1,6 +1,5 @@
 // Joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/Maps/HERECopyrightReader.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
 using ElvaRo.RenderingDefinitions;
-using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;

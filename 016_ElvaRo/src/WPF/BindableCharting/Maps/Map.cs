@@ -1,4 +1,5 @@
 // Joined from 023_ElvaRoWPFCharting/src/Maps/Map.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+using ElvaRo.RenderingDefinitions;
 namespace ElvaRo.WPF.BindableCharting.Maps
 {
 	using ElvaRo.WPF.BindableCharting.Axes;

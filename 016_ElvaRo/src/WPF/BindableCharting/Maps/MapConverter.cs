@@ -1,4 +1,5 @@
 // Joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/Maps/MapConverter.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+using ElvaRo.WPF.BindableCharting.SeriesXY;
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -8,9 +9,6 @@ using System.Threading;
 using System.Globalization;
 using System.Windows.Forms;
 using System.ComponentModel;
-using ElvaRo.xGeom;
-using ElvaRo.xGeom.xGfx;
-using ElvaRo.xGeom.xGfxWp;
 using System.Xml;
 using System.IO.Compression;
  

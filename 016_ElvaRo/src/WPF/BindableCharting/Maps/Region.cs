@@ -6,7 +6,6 @@ using System.ComponentModel;
 using System.Windows;
 using ElvaRo.RenderingDefinitions.InternalExtensions;
 using ElvaRo.RenderingEngine;
-using ElvaRo.Render.RenderBuffers;
 
 namespace ElvaRo.WPF.BindableCharting.Maps
 {

@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Windows;
 using ElvaRo.RenderingEngine;
-using ElvaRo.Render.RenderBuffers;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingDefinitions.InternalExtensions;
 

@@ -1,4 +1,5 @@
 // Joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/Maps/RegionOptions.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+using ElvaRo.RenderingEngine;
 using System;
 using System.ComponentModel;
 using ElvaRo.RenderingDefinitions;

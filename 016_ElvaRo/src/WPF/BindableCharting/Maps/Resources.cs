@@ -1,5 +1,4 @@
 // Joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/Maps/Resources.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
-using Newtonsoft.Json;
 using System.Collections.Generic;
 
 namespace ElvaRo.WPF.BindableCharting.Maps

@@ -1,19 +1,12 @@
 using System;
 using System.ComponentModel;
 using System.Windows;
-using WelveLio.Common.EqCompare;
 using ElvaRo.Common.InternalExtensions;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
-using ElvaRo.Resources;
 using ElvaRo.WPF.BindableCharting.Axes;
 using ElvaRo.WPF.BindableCharting.SeriesXY;
 using ElvaRo.WPF.BindableCharting.TypeConverters;
-using ElvaRoLegacy.Graphics.Controls.Charts;
-using ElvaRoLegacy.Graphics.Controls.ChartSurfaces;
-using ElvaRoLegacy.Graphics.DisplayObjects.Maps;
-using ElvaRoLegacy.TypeConvert.Maptypes.SerializableTypes;
-using ElvaRoLegacy.MultiTreeChartBase.ChartNodes;
 
 
 namespace ElvaRo.WPF.BindableCharting.Maps

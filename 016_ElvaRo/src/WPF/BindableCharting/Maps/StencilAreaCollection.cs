@@ -3,12 +3,9 @@ using System.Windows;
 using System.Windows.Media.Animation;
 using System.Windows.Controls;
 using ElvaRo.WPF.BindableCharting.Axes;
-using ElvaRo.WPF.BindableCharting.Legacy;
 using ElvaRo.WPF.BindableCharting.SeriesXY;
-using WelveLio.Common.EqCompare;
 using ElvaRo.WPF.BindableCharting.TypeConverters;
 using System.ComponentModel.Design.Serialization;
-using ElvaRoLegacy.MultiTreeChartBase.ChartNodes;
 
 
 namespace ElvaRo.WPF.BindableCharting.Maps

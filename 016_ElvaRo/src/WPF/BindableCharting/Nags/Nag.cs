@@ -1,3 +1,4 @@
+using ElvaRo.RenderingEngine;
 #region disable StyleCop doc warnings
 // disable StyleCop warnings for documentation
 #pragma warning disable 1591

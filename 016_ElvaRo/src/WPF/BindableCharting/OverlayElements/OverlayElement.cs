@@ -1,8 +1,8 @@
+using ElvaRo.RenderingEngine;
 using System;
 using System.ComponentModel;
 using System.Drawing;
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.Support;
 using ElvaRo.WPF.BindableCharting.Titles;
 using ElvaRo.WPF.BindableCharting.TypeConverters;
 

@@ -1,5 +1,4 @@
 using System;
-using ElvaRo.Common.DllWrapper;
 using ElvaRo.RenderingDefinitions;
 using System.Windows.Controls;
 using System.Windows.Forms;
@@ -12,7 +11,6 @@ using ElvaRo.Common.InternalExtensions;
 namespace ElvaRo.WPF.BindableCharting.Printing
 {
     using Diag;
-    using Printing.Printers.PrintingActions;
     using Views;
 
     internal class Printer : IDisposable

@@ -9,7 +9,6 @@ using System.Windows;
 using ElvaRo.WPF.BindableCharting;
 using ElvaRo.WPF.BindableCharting.Titles;
 using ElvaRo.WPF.BindableCharting.Views.View3D;
-using ElvaRo.WPF.BindableCharting.DataBinding;
 using ElvaRo.WPF.BindableCharting.DataCursor;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;

@@ -11,8 +11,6 @@ using ElvaRo.RenderingEngine;
 using ElvaRo.WPF.BindableCharting;
 using ElvaRo.WPF.BindableCharting.Axes;
 using ElvaRo.WPF.BindableCharting.DataCursor;
-using ElvaRo.WPF.BindableCharting.Measurement;
-using ElvaRo.WPF.BindableCharting.Tools;
 using ElvaRo.WPF.BindableCharting.TypeConverters;
 using ElvaRo.WPF.BindableCharting.Views;
 using ElvaRo.WPF.BindableCharting.Views.View3D;

@@ -5,10 +5,8 @@ using System.Windows;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
 using ElvaRo.WPF.BindableCharting.Axes;
-using ElvaRo.WPF.BindableCharting.Refreshing;
 using ElvaRo.WPF.BindableCharting.Titles;
 using ElvaRo.WPF.BindableCharting.Views.View3D;
-using ElvaRo.WPF.BindableCharting.Views.View3D.Slice;
 
 namespace ElvaRo.WPF.BindableCharting.Series3D
 {

@@ -4,7 +4,6 @@ using System.Windows;
 
 using SharpDX;
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.RenderingEngine.RenderingEngineBase;
 
 namespace ElvaRo.WPF.BindableCharting.Series3D
 {

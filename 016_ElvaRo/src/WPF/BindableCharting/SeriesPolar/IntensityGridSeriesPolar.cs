@@ -7,8 +7,6 @@ using ElvaRo.WPF.BindableCharting.Extensions;
 using ElvaRo.WPF.BindableCharting.DataCursor;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
-using ElvaRo.RenderingEngine11;
-using ElvaRo.RenderingEngine.FrameRendering;
 
 namespace ElvaRo.WPF.BindableCharting.SeriesPolar
 {

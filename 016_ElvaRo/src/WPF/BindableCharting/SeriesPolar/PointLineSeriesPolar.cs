@@ -2,10 +2,8 @@ using System;
 using System.ComponentModel;
 using System.Windows;
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.WPF.BindableCharting.Palettes;
 using ElvaRo.WPF.BindableCharting.Titles;
 using ElvaRo.WPF.BindableCharting.DataCursor;
-using ElvaRo.WPF.BindableCharting.Annotation;
 #if WPFDOTNET4
 using System.Linq;
 #endif

@@ -1,7 +1,5 @@
 using System.Windows;
 using System.Windows.Media;
-using ElvaRo.WPF.BindableCharting.Palettes;
-using ElvaRo.WPF.BindableCharting.Series;
 using ElvaRo.WPF.BindableCharting.Titles;
 
 

@@ -7,8 +7,6 @@ using System.Windows.Media;
 
 using ElvaRo.WPF.BindableCharting.Axes;
 using ElvaRo.WPF.BindableCharting.DataCursor;
-using ElvaRo.WPF.BindableCharting.OverlayText;
-using ElvaRo.WPF.BindableCharting.Toolbar;
 using ElvaRo.WPF.BindableCharting.Views.View3D;
 using ElvaRo.WPF.BindableCharting.Views.ViewPolar;
 using ElvaRo.WPF.BindableCharting.Views.ViewRound;

@@ -1,4 +1,5 @@
 // Joined from 018_ElvaRoWPFChartingMVVM/src/SeriesRound/SeriesBaseRound.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+using ElvaRo.RenderingEngine;
 namespace ElvaRo.WPF.BindableCharting.SeriesRound
 {
 	using System;
@@ -6,7 +7,6 @@ namespace ElvaRo.WPF.BindableCharting.SeriesRound
 	using System.Windows.Media;
 	using System.Windows;
 
-	using ElvaRo.WPF.BindableCharting.SeriesCyclic;
 	using ElvaRo.WPF.BindableCharting.Titles;
 	using ElvaRo.WPF.BindableCharting.Views;
 	using ElvaRo.WPF.BindableCharting.Views.ViewRound;

@@ -4,26 +4,17 @@ using System.Windows;
 
 using System.Xml.Serialization;
  
-using ElvaRo.BasicDataTypes;
 using ElvaRo.RenderingEngine;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.BindableCharting.DataCursor;
 using ElvaRo.WPF.BindableCharting.Axes;
-using ElvaRo.WPF.BindableCharting.Effects;
-using ElvaRo.WPF.BindableCharting.Points;
-using ElvaRo.WPF.BindableCharting.Styles;
-using ElvaRo.WPF.BindableCharting.InternalClasses;
-using ElvaRo.WPF.BindableCharting.Views.ViewsReduced;
 using ElvaRo.WPF.BindableCharting.SeriesXY;
 using ElvaRo.WPF.BindableCharting.Views.ViewPolar;
-using ElvaRo.WPF.BindableCharting.MarkersAndTitles;
-using ElvaRo.WPF.BindableCharting.Effects.HighlightEffect;
 using ElvaRo.WPF.BindableCharting.SeriesPolar;
 using ElvaRo.WPF.BindableCharting.Views.ViewSmith;
 using ElvaRo.Common.InternalExtensions;
 using System.Windows.Media.Media3D;
 using ElvaRo.WPF.BindableCharting.SeriesRound;
-using ElvaRo.WPF.BindableCharting.Effects.AreaFillEffect;
 
 namespace ElvaRo.WPF.BindableCharting.SeriesSmith
 {

@@ -1,3 +1,4 @@
+using ElvaRo.WPF.BindableCharting.SeriesRound;
 using System;
 using System.ComponentModel;
 using System.Linq;
@@ -7,20 +8,12 @@ using System.Windows.Controls;
 using System.Xml.Serialization;
 using System.Windows.Media.Media3D;
 
-using ElvaRo.BasicDataTypes;
 using ElvaRo.RenderingEngine;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.BindableCharting.DataCursor;
 using ElvaRo.WPF.BindableCharting.Axes;
-using ElvaRo.WPF.BindableCharting.Effects;
-using ElvaRo.WPF.BindableCharting.Points;
-using ElvaRo.WPF.BindableCharting.Styles;
-using ElvaRo.WPF.BindableCharting.InternalClasses;
-using ElvaRo.WPF.BindableCharting.Views.ViewsReduced;
 using ElvaRo.WPF.BindableCharting.SeriesXY;
 using ElvaRo.WPF.BindableCharting.Views.ViewPolar;
-using ElvaRo.WPF.BindableCharting.MarkersAndTitles;
-using ElvaRo.WPF.BindableCharting.Effects.HighlightEffect;
 using ElvaRo.WPF.BindableCharting.SeriesPolar;
 using ElvaRo.WPF.BindableCharting.Views.ViewSmith;
 using ElvaRo.Common.InternalExtensions;

@@ -1,12 +1,6 @@
 using System.Windows;
 
-using ElvaRo.BasicDataTypes;
-using ElvaRo.WPF.BindableCharting.Effects;
-using ElvaRo.WPF.BindableCharting.Styles;
-using ElvaRo.WPF.BindableCharting.InternalClasses;
-using ElvaRo.WPF.BindableCharting.Effects.HighlightEffect;
 using ElvaRo.WPF.BindableCharting.SeriesPolar;
-using ElvaRo.WPF.BindableCharting.Points;
 
 
 namespace ElvaRo.WPF.BindableCharting.SeriesSmith

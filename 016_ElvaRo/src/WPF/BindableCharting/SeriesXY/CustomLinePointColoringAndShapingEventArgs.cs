@@ -1,5 +1,4 @@
 // Joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/SeriesXY/CustomLinePointColoringAndShapingEventArgs.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
-using ElvaRo.WPF.BindableCharting.Shapes;
 
 namespace ElvaRo.WPF.BindableCharting.SeriesXY;
 

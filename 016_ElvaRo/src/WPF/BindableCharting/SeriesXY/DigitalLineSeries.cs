@@ -7,7 +7,6 @@ using System.Runtime.CompilerServices;
 using System.Windows;
 using ElvaRo.Common.InternalExtensions;
 using ElvaRo.WPF.BindableCharting.DataCursor;
-using ElvaRo.WPF.BindableCharting.Drawing;
 using ElvaRo.WPF.BindableCharting.Axes;
 using ElvaRo.WPF.BindableCharting.Views.ViewXY;
 using ElvaRo.RenderingDefinitions;

@@ -1,10 +1,8 @@
 using ElvaRo.Common.InternalExtensions;
-using ElvaRo.Internal.Bindables.ChartingBindableRemotableObjects;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
 using ElvaRo.WPF.BindableCharting.Axes;
 using ElvaRo.WPF.BindableCharting.DataCursor;
-using ElvaRo.WPF.BindableCharting.Events;
 using ElvaRo.WPF.BindableCharting.Views.ViewXY;
 using System;
 using System.Collections;

@@ -3,19 +3,15 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Media;
 
-using ElvaRo.WPF.BindableCharting.ChartEnums;
 using ElvaRo.WPF.BindableCharting.TypeConverters;
 using HoverIndicator = ElvaRo.WPF.BindableCharting.HoverIndicator;
 using ElvaRo.RenderingEngine;
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.WPF.BindableCharting.LineFFT.SpectrumData;
 
 using System.Collections.Generic;
 using ElvaRo.WPF.BindableCharting.Views.ViewXY;
 using ElvaRo.WPF.BindableCharting.Titles;
 using ElvaRo.WPF.BindableCharting.Axes;
-using ElvaRo.WPF.BindableCharting.SeriesPalettes;
-using ElvaRo.WPF.BindableCharting.LineMarker;
 using ElvaRo.Common.InternalExtensions;
 using System.Runtime.Serialization;
 using ElvaRo.WPF.BindableCharting.DataCursor;

@@ -10,7 +10,6 @@ using ElvaRo.Common.InternalExtensions;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
 using ElvaRo.RenderingEngines.Gdi;
-using ElvaRo.WPF.BindableCharting.Appearances;
 using ElvaRo.WPF.BindableCharting.Axes;
 using ElvaRo.WPF.BindableCharting.DataCursor;
 using ElvaRo.WPF.BindableCharting.Titles;

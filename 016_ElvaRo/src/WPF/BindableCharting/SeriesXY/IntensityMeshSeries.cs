@@ -10,11 +10,7 @@ using ElvaRo.WPF.BindableCharting;
 using ElvaRo.WPF.BindableCharting.Views.ViewXY;
 using ElvaRo.WPF.BindableCharting.Axes;
 using ElvaRo.WPF.BindableCharting.DataCursor;
-using ElvaRo.WPF.BindableCharting.Icons;
-using ElvaRo.WPF.BindableCharting.Labels;
 using ElvaRo.WPF.BindableCharting.Titles;
-using ElvaRo.WPF.BindableCharting.Legend;
-using ElvaRo.DirectXInit;
 using ElvaRo.DirectXInit.XY;
 using System.Threading.Tasks;
 

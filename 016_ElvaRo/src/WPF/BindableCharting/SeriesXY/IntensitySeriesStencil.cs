@@ -3,7 +3,6 @@ using System.Windows;
 using System.ComponentModel;
 
 using ElvaRo.WPF.BindableCharting.Maps;
-using ElvaRo.WPF.BindableCharting.NodeProps.GeneralProperties;
 using ElvaRo.WPF.BindableCharting.TypeConverters;
 using ElvaRo.Common.InternalExtensions;
 

@@ -13,9 +13,7 @@ using ElvaRo.WPF.BindableCharting.Titles;
 using ElvaRo.WPF.BindableCharting.Views.ViewXY;
 using ElvaRo.WPF.BindableCharting.Axes;
 using ElvaRo.WPF.BindableCharting.DataCursor;
-using ElvaRo.WPF.BindableCharting.EditorsCommand;
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.WPF.BindableCharting.XYData;
 using System.IO;
 using System.Threading.Tasks;
 

@@ -9,8 +9,6 @@ using ElvaRo.RenderingEngine;
 using ElvaRo.WPF.BindableCharting.Axes;
 using RC = ElvaRo.RenderingDefinitions;
 using System.Windows;
-using LwMath;
-using ElvaRo.WPF.BindableCharting.Events;
 using ElvaRo.WPF.BindableCharting.DataCursor;
 using CommonInternalExtension = ElvaRo.Common.InternalExtensions.InternalExtensions;
 

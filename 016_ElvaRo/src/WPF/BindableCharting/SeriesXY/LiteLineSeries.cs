@@ -6,7 +6,6 @@ using System.Windows;
 
 using ElvaRo.Common.InternalExtensions;
 using ElvaRo.WPF.BindableCharting.Axes;
-using ElvaRo.WPF.BindableCharting.Events;
 using ElvaRo.WPF.BindableCharting.Views.ViewXY;
 
 using LCRD = ElvaRo.RenderingDefinitions;

@@ -4,18 +4,11 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Threading;
-using Arction.Common.Collections;
-using Arction.Common.Utils;
 using ElvaRo.Common.InternalExtensions;
 using ElvaRo.WPF.BindableCharting.Axes;
-using ElvaRo.WPF.BindableCharting.Collections;
 using ElvaRo.WPF.BindableCharting.DataCursor;
-using ElvaRo.WPF.BindableCharting.Drawing;
-using ElvaRo.WPF.BindableCharting.EventArguments;
 using ElvaRo.WPF.BindableCharting.Views.ViewXY;
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.WPF.BindableCharting.Rendering;
-using ElvaRo.RenderingDefinitions.DirectX.D2D1;
 
 namespace ElvaRo.WPF.BindableCharting.SeriesXY
 {

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
-using Arction.Common.Collections;
-using Arction.Common.Utils;
 using ElvaRo.Common.InternalExtensions;
 
 namespace ElvaRo.WPF.BindableCharting.SeriesXY

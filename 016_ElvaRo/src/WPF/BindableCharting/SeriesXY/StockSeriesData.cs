@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
  
-using ElvaRo.BasicDataTypes;
 
  
 namespace ElvaRo.WPF.BindableCharting.SeriesXY

@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Media;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.BindableCharting.TypeConverters;
-using ElvaRo.WPF.BindableCharting.Charting;
 
 namespace ElvaRo.WPF.BindableCharting.Titles
 {

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows;
 using ElvaRo.WPF.BindableCharting.TypeConverters;
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.WPF.BindableCharting.Charting;
 
 namespace ElvaRo.WPF.BindableCharting.Titles
 {

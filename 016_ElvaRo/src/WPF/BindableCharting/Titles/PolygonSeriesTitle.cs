@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Security;
 using ElvaRo.WPF.BindableCharting;
 using ElvaRo.WPF.BindableCharting.Axes;
-using ElvaRo.WPF.BindableCharting.Borders;
 using ElvaRo.WPF.BindableCharting.SeriesXY;
 using ElvaRo.WPF.BindableCharting.TypeConverters;
 using ElvaRo.RenderingDefinitions;

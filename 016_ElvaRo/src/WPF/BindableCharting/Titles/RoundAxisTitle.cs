@@ -2,7 +2,6 @@
 using System.ComponentModel;
 using ElvaRo.WPF.BindableCharting;
 using ElvaRo.WPF.BindableCharting.Axes;
-using ElvaRo.WPF.BindableCharting.Borders;
 using ElvaRo.WPF.BindableCharting.SeriesXY;
 using ElvaRo.WPF.BindableCharting.TypeConverters;
 using ElvaRo.RenderingDefinitions;

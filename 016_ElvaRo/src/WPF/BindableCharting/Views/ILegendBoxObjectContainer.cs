@@ -1,5 +1,4 @@
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.WPF.BindableCharting.Graphics;
 
 namespace ElvaRo.WPF.BindableCharting.Views
 {

@@ -9,7 +9,6 @@ using ElvaRo.WPF.BindableCharting.TypeConverters;
 using ElvaRo.Common.InternalExtensions;
 using ElvaRo.WPF.BindableCharting.Titles;
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.RenderingEngine11;
 using ElvaRo.Common.InternalEnums;
 
 namespace ElvaRo.WPF.BindableCharting.Views

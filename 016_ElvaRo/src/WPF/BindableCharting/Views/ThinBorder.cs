@@ -8,8 +8,6 @@ namespace ElvaRo.WPF.BindableCharting.Views
     using ElvaRo.Common.InternalEnums;
     using ElvaRo.Common.InternalExtensions;
     using ElvaRo.RenderingDefinitions;
-    using ElvaRo.RenderingEngine.RenderItems;
-    using ElvaRo.WPF.BindableCharting.EnumsAndTypes;
     using ElvaRo.WPF.BindableCharting.TypeConverters;
 
 	/// <summary>

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Runtime.Serialization;
+using ElvaRo.RenderingDefinitions;
 using RD=ElvaRo.RenderingDefinitions;
 using RInt=ElvaRo.RenderingEngine;
 

@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Windows.Media;
 using System.Windows;
 using System;
+using ElvaRo.RenderingDefinitions;
 
 namespace ElvaRo.WinForms.Charting.Axes
 {

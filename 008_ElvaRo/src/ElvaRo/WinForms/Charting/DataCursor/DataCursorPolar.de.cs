@@ -1,3 +1,4 @@
+using ElvaRo.RenderingDefinitions;
 namespace ElvaRo.WinForms.Charting.DataCursor
 {
     using System;

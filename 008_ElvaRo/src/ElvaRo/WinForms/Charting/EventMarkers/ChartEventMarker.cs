@@ -5,6 +5,7 @@ using System.Drawing;
 using ElvaRo.WinForms.Charting.Views.ViewXY;
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.Titles;
+using ElvaRo.RenderingDefinitions;
 
 namespace ElvaRo.WinForms.Charting.EventMarkers
 {

@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Threading.Tasks;
+using ElvaRo.RenderingDefinitions;
 
 namespace ElvaRo.WinForms.Charting.Series3D
 {

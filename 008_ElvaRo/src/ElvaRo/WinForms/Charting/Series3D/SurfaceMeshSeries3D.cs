@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
+using ElvaRo.RenderingDefinitions;
 
 namespace ElvaRo.WinForms.Charting.Series3D
 {

@@ -8,6 +8,7 @@ using ElvaRo.WinForms.Charting;
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.DataCursor;
 using ElvaRo.WinForms.Charting.Views.ViewXY;
+using ElvaRo.WPF.BindableCharting;
 
 namespace ElvaRo.WinForms.Charting.SeriesXY
 {

@@ -8,6 +8,7 @@ using ElvaRo.RenderingEngine;
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.EventMarkers;
 using ElvaRo.WinForms.Charting.Views;
+using ElvaRo.WPF.BindableCharting;
 
 namespace ElvaRo.WinForms.Charting.SeriesXY
 {

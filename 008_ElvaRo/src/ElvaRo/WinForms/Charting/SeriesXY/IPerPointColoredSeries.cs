@@ -4,6 +4,7 @@ using ElvaRo.WinForms.Charting.SeriesXY;
 using ElvaRo.WinForms.Charting.Views;
 using System.ComponentModel;
 using System.Linq;
+using ElvaRo.WPF.BindableCharting;
 
 namespace ElvaRo.WinForms.Charting.SeriesXY
 {

@@ -9,6 +9,7 @@ using System.Runtime.Serialization;
 using System.Windows.Input;
 using System.Windows;
 using System;
+using ElvaRo.WPF.BindableCharting;
 
 namespace ElvaRo.WinForms.Charting.SeriesXY
 {

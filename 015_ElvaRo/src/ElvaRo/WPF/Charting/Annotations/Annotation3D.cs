@@ -113,7 +113,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 
             if (this.m_locationAxisValues != null)
             {
-                this.m_locationAxisValues.SetOwner(this);
+                this.m_locationAxisValues.SetNewParent(this);
             }
             else
             {
@@ -494,9 +494,9 @@ namespace ElvaRo.WPF.Charting.Annotations
         /// The axes are re-resolved even when SetOwner fails, so the cached axes always reflect the
         /// current owner.
         /// </summary>
-        internal override bool SetOwner(IChartNodeInt owner)
+        internal override bool SetNewParent(IChartNodeInt owner)
         {
-            bool fRet = base.SetOwner(owner);
+            bool fRet = base.SetNewParent(owner);
 
             if (fRet)
             {

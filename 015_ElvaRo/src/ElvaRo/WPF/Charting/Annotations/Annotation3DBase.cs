@@ -338,7 +338,7 @@ namespace ElvaRo.WPF.Charting.Annotations
             {
                 // The assigned point becomes a child of this annotation, so its changes are
                 // reported here and it is disposed with it.
-                m_pnTargetAxisValues.SetOwner(this);
+                m_pnTargetAxisValues.SetNewParent(this);
             }
             else
             {
@@ -357,7 +357,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 
             if (null != m_lineStyleTargetCrosshair)
             {
-                m_lineStyleTargetCrosshair.SetOwner(this);
+                m_lineStyleTargetCrosshair.SetNewParent(this);
             }
             else
             {
@@ -667,16 +667,16 @@ namespace ElvaRo.WPF.Charting.Annotations
             return Annotation3DSizing.Automatic == m_sizing;
         }
 
-        internal override bool SetOwner(IChartNodeInt iOwner)
+        internal override bool SetNewParent(IChartNodeInt iOwner)
         {
-            bool bDirty = base.SetOwner(iOwner);
+            bool bDirty = base.SetNewParent(iOwner);
 
             if (m_pnTargetAxisValues != null)
-                bDirty |= m_pnTargetAxisValues.SetOwner(this);
+                bDirty |= m_pnTargetAxisValues.SetNewParent(this);
             if (m_lineStyleTargetCrosshair != null)
-                bDirty |= m_lineStyleTargetCrosshair.SetOwner(this);
+                bDirty |= m_lineStyleTargetCrosshair.SetNewParent(this);
             if (m_pnLocationScreenCoords != null)
-                bDirty |= m_pnLocationScreenCoords.SetOwner(this);
+                bDirty |= m_pnLocationScreenCoords.SetNewParent(this);
 
             // Only the first owner is stored here; a later SetOwner call does not replace an
             // existing m_owner.

@@ -287,9 +287,9 @@ namespace ElvaRo.WPF.Charting.Annotations
 
         #region Internal methods
 
-        internal override bool SetOwner(IChartNodeInt iOwner)
+        internal override bool SetNewParent(IChartNodeInt iOwner)
         {
-            bool bDirty = base.SetOwner(iOwner);
+            bool bDirty = base.SetNewParent(iOwner);
 
             if (bDirty)
             {

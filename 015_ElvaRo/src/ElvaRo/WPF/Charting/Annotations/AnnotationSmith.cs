@@ -62,14 +62,14 @@ namespace ElvaRo.WPF.Charting.Annotations
             base.Dispose(disposing);
         }
 
-        internal override bool SetOwner(IChartNodeInt owner)
+        internal override bool SetNewParent(IChartNodeInt owner)
         {
             // Once the pool index is valid the owner is not reassigned and false is returned.
             if (this.m_poolIndexValid)
             {
                 return false;
             }
-            bool flag = base.SetOwner(owner);
+            bool flag = base.SetNewParent(owner);
             // The axis is taken from the Smith view only when none was given to the constructor,
             // so an explicit axis wins.
             if ((this.m_axisScreenCoordSys == null) && ChartExtensions.IsAlive(this.m_views, false))
@@ -78,7 +78,7 @@ namespace ElvaRo.WPF.Charting.Annotations
             }
             // Non-short-circuit OR so the target point is always re-owned even when the base call
             // already reported a change.
-            return (flag | this.m_pnTargetAxisValues.SetOwner(this));
+            return (flag | this.m_pnTargetAxisValues.SetNewParent(this));
         }
 
         internal override PointFloat GetTargetRenderCoord(double width, double height, int sweepPageIndex = 0)
@@ -142,7 +142,7 @@ namespace ElvaRo.WPF.Charting.Annotations
             this.m_locationAxisValues = value;
             if (this.m_locationAxisValues != null)
             {
-                this.m_locationAxisValues.SetOwner(this);
+                this.m_locationAxisValues.SetNewParent(this);
             }
             else
             {
@@ -161,7 +161,7 @@ namespace ElvaRo.WPF.Charting.Annotations
             this.m_pnTargetAxisValues = value;
             if (this.m_pnTargetAxisValues != null)
             {
-                this.m_pnTargetAxisValues.SetOwner(this);
+                this.m_pnTargetAxisValues.SetNewParent(this);
             }
             else
             {

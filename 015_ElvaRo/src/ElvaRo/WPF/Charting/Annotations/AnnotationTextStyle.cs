@@ -38,7 +38,7 @@ namespace ElvaRo.WPF.Charting.Annotations
                 // Keeping the font owned by this style lets its changes reach this node.
                 if (this.m_ifontRef != null)
                 {
-                    this.m_ifontRef.SetOwner(this);
+                    this.m_ifontRef.SetNewParent(this);
                 }
             }
         }
@@ -145,7 +145,7 @@ namespace ElvaRo.WPF.Charting.Annotations
             this.m_shadow = shadow;
             if (this.m_shadow != null)
             {
-                this.m_shadow.SetOwner(this);
+                this.m_shadow.SetNewParent(this);
             }
             else
             {
@@ -163,14 +163,14 @@ namespace ElvaRo.WPF.Charting.Annotations
             this.m_fontConstruction = this.FontInternal.ToFontConstruction();
         }
 
-        internal override bool SetOwner(IChartNodeInt owner)
+        internal override bool SetNewParent(IChartNodeInt owner)
         {
-            bool flag = base.SetOwner(owner);
+            bool flag = base.SetNewParent(owner);
             if (this.m_shadow != null)
             {
                 // Shadow ownership follows this style's owner change, and its result joins the
                 // return value.
-                flag |= this.m_shadow.SetOwner(this);
+                flag |= this.m_shadow.SetNewParent(this);
             }
             return flag;
         }

@@ -98,7 +98,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 				// Notifies only when the resolved axis object actually changed.
 				if (rbnxr(value))
 				{
-					rbriz(this, this, 0u, "");
+					OnPropertyChanged(this, this, 0u, "");
 				}
 			}
 		}
@@ -118,7 +118,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 			{
 				if (rbnxs(value))
 				{
-					rbriz(this, this, 0u, "");
+					OnPropertyChanged(this, this, 0u, "");
 				}
 			}
 		}
@@ -133,7 +133,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 			set
 			{
 				SetLocationAxisValues(value);
-				rbriz(this, this, 0u, "");
+				OnPropertyChanged(this, this, 0u, "");
 			}
 		}
 
@@ -147,7 +147,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 			set
 			{
 				SetBoundsAxisValues(value);
-				rbriz(this, this, 0u, "");
+				OnPropertyChanged(this, this, 0u, "");
 			}
 		}
 
@@ -161,7 +161,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 			set
 			{
 				SetTargetAxisValues(value);
-				rbriz(this, this, 0u, "");
+				OnPropertyChanged(this, this, 0u, "");
 			}
 		}
 
@@ -186,7 +186,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 						rbemg.rbikp(MessageSeverity.Warning, MessageType.InvalidPropertySetting, this, tawgm.rbqwg(76033), "", useDispatcher: false);
 					}
 				}
-				rbriz(this, this, 0u, "");
+				OnPropertyChanged(this, this, 0u, "");
 			}
 		}
 
@@ -200,7 +200,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 			set
 			{
 				m_bLimitInsideGraphMargins = value;
-				rbriz(this, this, 0u, "");
+				OnPropertyChanged(this, this, 0u, "");
 			}
 		}
 
@@ -214,7 +214,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 			set
 			{
 				m_bClipWhenXAxisSweeping = value;
-				rbriz(this, this, 0u, "");
+				OnPropertyChanged(this, this, 0u, "");
 			}
 		}
 
@@ -228,7 +228,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 			set
 			{
 				m_bBehind = value;
-				rbriz(this, this, 0u, "");
+				OnPropertyChanged(this, this, 0u, "");
 			}
 		}
 
@@ -242,7 +242,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 			set
 			{
 				m_bKeepVisible = value;
-				rbriz(this, this, 0u, "");
+				OnPropertyChanged(this, this, 0u, "");
 			}
 		}
 
@@ -256,7 +256,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 			set
 			{
 				m_bClipOnScaleBreak = value;
-				rbriz(this, this, 0u, "");
+				OnPropertyChanged(this, this, 0u, "");
 			}
 		}
 
@@ -274,7 +274,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 				// the axes changes the draw pass.
 				rbqqp[0] = true;
 				rbqqp[1] = true;
-				rbriz(this, this, 0u, "");
+				OnPropertyChanged(this, this, 0u, "");
 			}
 		}
 
@@ -516,7 +516,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 			m_locationAxisValues = value;
 			if (m_locationAxisValues != null)
 			{
-				m_locationAxisValues.rbrjb(this);
+				m_locationAxisValues.SetNewParent(this);
 			}
 			else
 			{
@@ -533,7 +533,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 			m_boundsAxisValues = value;
 			if (m_boundsAxisValues != null)
 			{
-				m_boundsAxisValues.rbrjb(this);
+				m_boundsAxisValues.SetNewParent(this);
 			}
 			else
 			{
@@ -550,7 +550,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 			m_pnTargetAxisValues = value;
 			if (m_pnTargetAxisValues != null)
 			{
-				m_pnTargetAxisValues.rbrjb(this);
+				m_pnTargetAxisValues.SetNewParent(this);
 			}
 			else
 			{
@@ -669,7 +669,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 			{
 				flags |= 0x8000u;
 			}
-			rbriz(this, this, flags, "");
+			OnPropertyChanged(this, this, flags, "");
 		}
 
 		internal override PointFloat rbrnn(double minimum, double maximum, int sweepPageIndex = 0)
@@ -1074,7 +1074,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 			{
 				if (rbemg != null)
 				{
-					rbrjb(rbemg.m_viewXY);
+					SetNewParent(rbemg.m_viewXY);
 				}
 				else
 				{
@@ -1087,7 +1087,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 			}
 			if (rbkqe == null)
 			{
-				rbrjb(rbemg.ViewXY);
+				SetNewParent(rbemg.ViewXY);
 			}
 			if (rbltd == null)
 			{
@@ -1397,24 +1397,24 @@ namespace ElvaRo.WPF.Charting.Annotations
 			return result;
 		}
 
-		internal override bool rbrjb(IChartNodeInt parent)
+		internal override bool SetNewParent(IChartNodeInt parent)
 		{
-			bool changed = base.rbrjb(parent);
+			bool changed = base.SetNewParent(parent);
 			if (m_locationAxisValues != null)
 			{
-				changed |= m_locationAxisValues.rbrjb(this);
+				changed |= m_locationAxisValues.SetNewParent(this);
 			}
 			if (m_boundsAxisValues != null)
 			{
-				changed |= m_boundsAxisValues.rbrjb(this);
+				changed |= m_boundsAxisValues.SetNewParent(this);
 			}
 			if (m_pnTargetAxisValues != null)
 			{
-				changed |= m_pnTargetAxisValues.rbrjb(this);
+				changed |= m_pnTargetAxisValues.SetNewParent(this);
 			}
 			if (m_textStyle != null)
 			{
-				m_textStyle.rbrjb(this);
+				m_textStyle.SetNewParent(this);
 			}
 			// Axes are resolved again after attaching to a parent. A stored index restores a
 			// missing axis, and an axis no longer in the chart's list resets the index to -1.

@@ -290,9 +290,9 @@ namespace ElvaRo.WPF.Charting.Axes
 
         #region Internal Methods
 
-        internal override bool rbrjb(IChartNodeInt node)
+        internal override bool SetNewParent(IChartNodeInt node)
         {
-            bool bRet = base.rbrjb(node);
+            bool bRet = base.SetNewParent(node);
 
             //External resources
             if (m_drawDataBackgroundMajors == null)
@@ -302,22 +302,22 @@ namespace ElvaRo.WPF.Charting.Axes
 
             if (this.m_material != null)
             {
-                bRet |= this.m_material.rbrjb(this);
+                bRet |= this.m_material.SetNewParent(this);
             }
 
             if (this.m_title != null)
             {
-                bRet |= this.m_title.rbrjb(this);
+                bRet |= this.m_title.SetNewParent(this);
             }
 
             if (this.m_units != null)
             {
-                bRet |= this.m_units.rbrjb(this);
+                bRet |= this.m_units.SetNewParent(this);
             }
 
             if (this.m_axisDragNib != null)
             {
-                bRet |= this.m_axisDragNib.rbrjb(this);
+                bRet |= this.m_axisDragNib.SetNewParent(this);
             }
 
             return bRet;
@@ -327,12 +327,12 @@ namespace ElvaRo.WPF.Charting.Axes
         /// Any change notification drops the cached draw data first, so the base sees stale
         /// geometry gone.
         /// </summary>
-        internal override void rbriz(object source, object sender, uint eventMask, string eventSource)
+        internal override void OnPropertyChanged(object source, object sender, uint eventMask, string eventSource)
         {
             // Free draw data so that it gets recreated on the next redraw.
             FreeDrawData();
 
-            base.rbriz(this, sender, eventMask, eventSource);
+            base.OnPropertyChanged(this, sender, eventMask, eventSource);
         }
 
         #endregion
@@ -544,7 +544,7 @@ namespace ElvaRo.WPF.Charting.Axes
             {
                 this.m_alignment = value;
                 this.FreeDrawData();
-                this.rbriz(this, this, 0, "");
+                this.OnPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -561,7 +561,7 @@ namespace ElvaRo.WPF.Charting.Axes
             set
             {
                 this.SetTitle(value);
-                this.rbriz(this, this, 0, "");
+                this.OnPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -578,7 +578,7 @@ namespace ElvaRo.WPF.Charting.Axes
             set
             {
                 this.SetUnits(value);
-                this.rbriz(this, this, 0, "");
+                this.OnPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -595,7 +595,7 @@ namespace ElvaRo.WPF.Charting.Axes
             set
             {
                 this.m_bReversed = value;
-                this.rbriz(this, this, 2048, "");
+                this.OnPropertyChanged(this, this, 2048, "");
             }
         }
 
@@ -612,7 +612,7 @@ namespace ElvaRo.WPF.Charting.Axes
             set
             {
                 this.SetMaterial(value);
-                this.rbriz(this, this, 0, "");
+                this.OnPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -629,7 +629,7 @@ namespace ElvaRo.WPF.Charting.Axes
             set
             {
                 this.SetDragNib(value);
-                this.rbriz(this, this, 0, "");
+                this.OnPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -646,7 +646,7 @@ namespace ElvaRo.WPF.Charting.Axes
             set
             {
                 this.m_bAllowMouseScaling = value;
-                rbriz(this, this, 0, "");
+                OnPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -663,7 +663,7 @@ namespace ElvaRo.WPF.Charting.Axes
             set
             {
                 this.m_bAllowMouseScrolling = value;
-                this.rbriz(this, this, 0, "");
+                this.OnPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -689,7 +689,7 @@ namespace ElvaRo.WPF.Charting.Axes
 					this.m_dLabelTickGap = 0;
 				}
 
-				rbriz(this, this, 2, "");
+				OnPropertyChanged(this, this, 2, "");
 			}
 		}
 
@@ -714,7 +714,7 @@ namespace ElvaRo.WPF.Charting.Axes
                     this.KeepDivCountOnRangeChange = false;
                 }
 
-                this.rbriz(this, this, 0, "");
+                this.OnPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -2120,7 +2120,7 @@ namespace ElvaRo.WPF.Charting.Axes
             m_title = value;
             if (m_title != null)
             {
-                m_title.rbrjb(this);
+                m_title.SetNewParent(this);
             }
         }
         void SetUnits(ElvaRo.WPF.Charting.Titles.AxisTitle3D value)
@@ -2128,7 +2128,7 @@ namespace ElvaRo.WPF.Charting.Axes
             m_units = value;
             if (m_units != null)
             {
-                m_units.rbrjb(this);
+                m_units.SetNewParent(this);
             }
 
         }
@@ -2137,7 +2137,7 @@ namespace ElvaRo.WPF.Charting.Axes
 			m_material = value;
 			if (m_material != null)
 			{
-				m_material.rbrjb(this);
+				m_material.SetNewParent(this);
 			}
 			else //m_material == null
 			{
@@ -2150,7 +2150,7 @@ namespace ElvaRo.WPF.Charting.Axes
 			m_axisDragNib = value;
 			if (m_axisDragNib != null)
 			{
-                m_axisDragNib.rbrjb(this);
+                m_axisDragNib.SetNewParent(this);
 			}
 			else //m_axisDragNib == null
 			{

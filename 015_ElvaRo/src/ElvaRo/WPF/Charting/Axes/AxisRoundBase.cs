@@ -207,13 +207,13 @@ namespace ElvaRo.WPF.Charting.Axes
 
         #region Other methods
 
-        internal override bool rbrjb(IChartNodeInt owner)
+        internal override bool SetNewParent(IChartNodeInt owner)
         {
             // The value of rbemg is captured before the base call so a change caused by
             // re-parenting can be detected afterwards.
             var e = rbemg;
 
-            bool needUpdate = base.rbrjb(owner);
+            bool needUpdate = base.SetNewParent(owner);
             var ch = rbemg != e;
 
             if (owner != null)
@@ -336,7 +336,7 @@ namespace ElvaRo.WPF.Charting.Axes
             m_gridOptionsAngular = gridOptions;
 
             if (m_gridOptionsAngular != null)
-                m_gridOptionsAngular.rbrjb(this);
+                m_gridOptionsAngular.SetNewParent(this);
         }
 
         private void SetTitle(RoundAxisTitle title)
@@ -350,7 +350,7 @@ namespace ElvaRo.WPF.Charting.Axes
             m_title = title;
 
             if (m_title != null)
-                m_title.rbrjb(this);
+                m_title.SetNewParent(this);
         }
 
         private void SetUnits(RoundAxisTitle units)
@@ -361,7 +361,7 @@ namespace ElvaRo.WPF.Charting.Axes
             m_units = units;
 
             if (m_units != null)
-                m_units.rbrjb(this);
+                m_units.SetNewParent(this);
         }
 
         private bool SetMarginOuter(int margin)
@@ -390,7 +390,7 @@ namespace ElvaRo.WPF.Charting.Axes
 
             // Assigning null creates a default nib, so the axis always has one.
             if (m_scaleNib != null)
-                m_scaleNib.rbrjb(this);
+                m_scaleNib.SetNewParent(this);
             else
                 CreateScaleNib();
 
@@ -478,7 +478,7 @@ namespace ElvaRo.WPF.Charting.Axes
             set
             {
                 SetColor(value);
-                rbriz(this, this, 0x400, "");
+                OnPropertyChanged(this, this, 0x400, "");
             }
         }
 
@@ -493,7 +493,7 @@ namespace ElvaRo.WPF.Charting.Axes
             {
                 if (SetMarginOuter(value))
                 {
-                    rbriz(this, this, 0x400, null);
+                    OnPropertyChanged(this, this, 0x400, null);
                 }
             }
         }
@@ -523,7 +523,7 @@ namespace ElvaRo.WPF.Charting.Axes
             {
                 if (SetTickMarkLocation(value))
                 {
-                    rbriz(this, this, 0u, null);
+                    OnPropertyChanged(this, this, 0u, null);
                 }
             }
         }
@@ -550,7 +550,7 @@ namespace ElvaRo.WPF.Charting.Axes
                     m_units.m_strTitleText = tawgm.rbqwg(53396);
                 }
 
-                rbriz(this, this, 0x400, "");
+                OnPropertyChanged(this, this, 0x400, "");
 
             }
         }
@@ -563,7 +563,7 @@ namespace ElvaRo.WPF.Charting.Axes
             {
                 SetGridOptionsAngular(value);
                 m_bUpdateMeshedGrid = true;
-                rbriz(this, this, 0, "");
+                OnPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -576,7 +576,7 @@ namespace ElvaRo.WPF.Charting.Axes
             set
             {
                 m_bAntialiasing = value;
-                rbriz(this, this, 0, "");
+                OnPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -587,7 +587,7 @@ namespace ElvaRo.WPF.Charting.Axes
             set
             {
                 m_bVisible = value;
-                rbriz(this, this, 0x400, "");
+                OnPropertyChanged(this, this, 0x400, "");
             }
         }
 
@@ -599,7 +599,7 @@ namespace ElvaRo.WPF.Charting.Axes
             {
 
                 m_gridVisibilityOrder = value;
-                rbriz(this, this, 0, null);
+                OnPropertyChanged(this, this, 0, null);
             }
         }
 
@@ -610,7 +610,7 @@ namespace ElvaRo.WPF.Charting.Axes
             set
             {
                 m_bAutoFormatLabels = value;
-                rbriz(this, this, 0x400, "");
+                OnPropertyChanged(this, this, 0x400, "");
             }
         }
 
@@ -622,7 +622,7 @@ namespace ElvaRo.WPF.Charting.Axes
             set
             {
                 SetTitle(value);
-                rbriz(this, this, 0x400, "");
+                OnPropertyChanged(this, this, 0x400, "");
             }
         }
 
@@ -633,7 +633,7 @@ namespace ElvaRo.WPF.Charting.Axes
             set
             {
                 SetUnits(value);
-                rbriz(this, this, 0x400, "");
+                OnPropertyChanged(this, this, 0x400, "");
             }
         }
 
@@ -648,7 +648,7 @@ namespace ElvaRo.WPF.Charting.Axes
                     value = 1;
 
                 if (SetAxisThickness(value))
-                    rbriz(this, this, 0x000, "");
+                    OnPropertyChanged(this, this, 0x000, "");
 
             }
         }
@@ -661,7 +661,7 @@ namespace ElvaRo.WPF.Charting.Axes
             {
                 // Negative gaps are clamped to 0.
                 m_dLabelTickGap = (value >= 0) ? value : 0;
-                rbriz(this, this, 0x400, "");
+                OnPropertyChanged(this, this, 0x400, "");
             }
         }
 
@@ -675,7 +675,7 @@ namespace ElvaRo.WPF.Charting.Axes
             set
             {
                 m_bAngularLabelsVisible = value;
-                rbriz(this, this, 0x400, "");
+                OnPropertyChanged(this, this, 0x400, "");
             }
         }
 
@@ -686,7 +686,7 @@ namespace ElvaRo.WPF.Charting.Axes
             set
             {
                 m_bAllowMouseScaling = value;
-                rbriz(this, this, 0x000, "");
+                OnPropertyChanged(this, this, 0x000, "");
             }
         }
 
@@ -700,7 +700,7 @@ namespace ElvaRo.WPF.Charting.Axes
             set
             {
                 SetScaleNib(value);
-                rbriz(this, this, 0x000, "");
+                OnPropertyChanged(this, this, 0x000, "");
             }
         }
 
@@ -716,7 +716,7 @@ namespace ElvaRo.WPF.Charting.Axes
             set
             {
                 m_bAngularAxisCircleVisible = value;
-                rbriz(this, this, 0x400, "");
+                OnPropertyChanged(this, this, 0x400, "");
             }
 
         }
@@ -731,7 +731,7 @@ namespace ElvaRo.WPF.Charting.Axes
             set
             {
                 m_bAngularAxisAutoDivSpacing = value;
-                rbriz(this, this, 0x400, null);
+                OnPropertyChanged(this, this, 0x400, null);
             }
         }
 
@@ -754,7 +754,7 @@ namespace ElvaRo.WPF.Charting.Axes
                     m_iAngularAxisMajorDivCount = value;
                 }
 
-                rbriz(this, this, 0x400, null);
+                OnPropertyChanged(this, this, 0x400, null);
 
             }
         }
@@ -848,7 +848,7 @@ namespace ElvaRo.WPF.Charting.Axes
                     this.rbemg.rbjbe != null)
                     m_iLabelsHeight = (int)this.rbemg.rbjbe(tawgm.rbqwg(53376), m_labelsFont).Height;
 
-                rbriz(this, this, 0x400, "");
+                OnPropertyChanged(this, this, 0x400, "");
             }
         }
 
@@ -1172,7 +1172,7 @@ namespace ElvaRo.WPF.Charting.Axes
 
         #region Serialization
         #region BinaryRead
-        internal override void rbriz(object source, object changedObject, uint flags, string info)
+        internal override void OnPropertyChanged(object source, object changedObject, uint flags, string info)
         {
             // Tick style changes add flag 0x002 before the change is passed up to the base.
             if (changedObject is AxisTickStyle)
@@ -1190,7 +1190,7 @@ namespace ElvaRo.WPF.Charting.Axes
             }
 
             // The source is always forwarded as this axis, whatever source was passed in.
-            base.rbriz(this, changedObject, flags, info);
+            base.OnPropertyChanged(this, changedObject, flags, info);
         }
 
         internal void UpdateLabelsHeight()

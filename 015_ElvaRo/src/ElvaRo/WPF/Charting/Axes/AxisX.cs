@@ -358,7 +358,7 @@ namespace ElvaRo.WPF.Charting.Axes
             m_triggering = t;
             if (m_triggering != null)
             {
-                m_triggering.rbrjb(this);
+                m_triggering.SetNewParent(this);
             }
             else
             {
@@ -380,7 +380,7 @@ namespace ElvaRo.WPF.Charting.Axes
             m_title = t;
             if (m_title != null)
             {
-                m_title.rbrjb(this);
+                m_title.SetNewParent(this);
             }
 
         }
@@ -399,7 +399,7 @@ namespace ElvaRo.WPF.Charting.Axes
             m_units = t;
             if (m_units != null)
             {
-                m_units.rbrjb(this);
+                m_units.SetNewParent(this);
             }
         }
 
@@ -2420,7 +2420,7 @@ namespace ElvaRo.WPF.Charting.Axes
             }
             if (m_labelsFontRef.rbiko == null)
             {
-                m_labelsFontRef.rbrjb(this);
+                m_labelsFontRef.SetNewParent(this);
             }
             global::tavxo labelsFont = rbqch;
             float labelsHeight = 0f;
@@ -2882,21 +2882,21 @@ namespace ElvaRo.WPF.Charting.Axes
         /// Reattaches the owner of all child objects, including each scale break. The result is
         /// true if any of them changed.
         /// </summary>
-        internal override bool rbrjb(IChartNodeInt owner)
+        internal override bool SetNewParent(IChartNodeInt owner)
         {
-            bool flag = base.rbrjb(owner);
+            bool flag = base.SetNewParent(owner);
             if (m_title != null)
             {
-                flag |= m_title.rbrjb(this);
+                flag |= m_title.SetNewParent(this);
             }
             if (m_units != null)
             {
-                flag |= m_units.rbrjb(this);
+                flag |= m_units.SetNewParent(this);
             }
 
             if (m_triggering != null)
             {
-                flag |= m_triggering.rbrjb(this);
+                flag |= m_triggering.SetNewParent(this);
             }
             if (m_listScaleBreaks != null)
             {
@@ -2906,7 +2906,7 @@ namespace ElvaRo.WPF.Charting.Axes
                     {
                         if (scaleBreak != null)
                         {
-                            flag |= scaleBreak.rbrjb(this);
+                            flag |= scaleBreak.SetNewParent(this);
                         }
                     }
                 }
@@ -3109,7 +3109,7 @@ namespace ElvaRo.WPF.Charting.Axes
                 {
                     if (scaleBreak != null)
                     {
-                        scaleBreak.rbrjb(this);
+                        scaleBreak.SetNewParent(this);
                     }
                 }
             }
@@ -3518,7 +3518,7 @@ namespace ElvaRo.WPF.Charting.Axes
                     ScaleBreak scaleBreak = m_listScaleBreaksFromUser[i];
                     if (scaleBreak != null)
                     {
-                        scaleBreak.rbrjb(this);
+                        scaleBreak.SetNewParent(this);
                     }
                     if (scaleBreak.m_bEnabled && scaleBreak.m_dBegin < scaleBreak.m_dEnd && 0.0 < scaleBreak.m_dGap && !(scaleBreak.m_dEnd <= minimum) && !(maximum <= scaleBreak.m_dBegin))
                     {
@@ -4294,7 +4294,7 @@ namespace ElvaRo.WPF.Charting.Axes
             set
             {
                 SetTitle(value);
-                rbriz(this, this, 0u, "");
+                OnPropertyChanged(this, this, 0u, "");
             }
         }
         #endregion
@@ -4312,7 +4312,7 @@ namespace ElvaRo.WPF.Charting.Axes
             set
             {
                 SetUnits(value);
-                rbriz(this, this, 0u, "");
+                OnPropertyChanged(this, this, 0u, "");
             }
         }
         #endregion
@@ -4330,7 +4330,7 @@ namespace ElvaRo.WPF.Charting.Axes
             set
             {
                 SetTriggering(value);
-                rbriz(this, this, 0u, "");
+                OnPropertyChanged(this, this, 0u, "");
             }
         }
         #endregion
@@ -4370,7 +4370,7 @@ namespace ElvaRo.WPF.Charting.Axes
                 // Assigning the scroll position again moves the range to match the new mode at
                 // once.
                 ScrollPosition = m_dScrollPos;
-                rbriz(this, this, flags, "");
+                OnPropertyChanged(this, this, flags, "");
             }
         }
         #endregion
@@ -4395,7 +4395,7 @@ namespace ElvaRo.WPF.Charting.Axes
                 }
 
                 m_bAllowMouseScaling = value;
-                rbriz(this, this, 0u, "");
+                OnPropertyChanged(this, this, 0u, "");
             }
         }
         #endregion
@@ -4449,7 +4449,7 @@ namespace ElvaRo.WPF.Charting.Axes
                                     flags |= 262144u;
                                 }
                                 m_bScrolled = true;
-                                rbriz(this, this, flags, "");
+                                OnPropertyChanged(this, this, flags, "");
                             }
                             else if (m_dScrollPos < m_dMinimum + gap)
                             {
@@ -4470,7 +4470,7 @@ namespace ElvaRo.WPF.Charting.Axes
                                     flags |= 262144u;
                                 }
                                 m_bScrolled = true;
-                                rbriz(this, this, flags, "");
+                                OnPropertyChanged(this, this, flags, "");
                             }
                             break;
                         }
@@ -4501,7 +4501,7 @@ namespace ElvaRo.WPF.Charting.Axes
                                     flags |= 32768;
                                 }
                                 flags |= 128u;
-                                rbriz(this, this, flags, "");
+                                OnPropertyChanged(this, this, flags, "");
                             }
                             else if (m_dScrollPos < m_dMinimum)
                             {
@@ -4514,7 +4514,7 @@ namespace ElvaRo.WPF.Charting.Axes
                                     flags |= 32768;
                                 }
                                 flags |= 128u;
-                                rbriz(this, this, flags, "");
+                                OnPropertyChanged(this, this, flags, "");
                             }
                             break;
                         }
@@ -4539,7 +4539,7 @@ namespace ElvaRo.WPF.Charting.Axes
                                     flags |= 32768;
                                 }
                                 flags |= 128u;
-                                rbriz(this, this, flags, "");
+                                OnPropertyChanged(this, this, flags, "");
                             }
                             break;
                         }
@@ -4567,7 +4567,7 @@ namespace ElvaRo.WPF.Charting.Axes
                             {
                                 flags |= 32768;
                             }
-                            rbriz(this, this, flags, "");
+                            OnPropertyChanged(this, this, flags, "");
                             break;
                         }
                     default:
@@ -4618,7 +4618,7 @@ namespace ElvaRo.WPF.Charting.Axes
                         return;
                     }
                 }
-                rbriz(this, this, 131200u, "");
+                OnPropertyChanged(this, this, 131200u, "");
             }
         }
         #endregion
@@ -4636,7 +4636,7 @@ namespace ElvaRo.WPF.Charting.Axes
             set
             {
                 m_dSteppingInterval = value;
-                rbriz(this, this, 131200u, "");
+                OnPropertyChanged(this, this, 131200u, "");
             }
         }
         #endregion
@@ -4683,7 +4683,7 @@ namespace ElvaRo.WPF.Charting.Axes
             set
             {
                 m_dPositionInPercents = value;
-                rbriz(this, this, 0u, "");
+                OnPropertyChanged(this, this, 0u, "");
             }
         }
         #endregion
@@ -4701,7 +4701,7 @@ namespace ElvaRo.WPF.Charting.Axes
             set
             {
                 m_enumAlignment = value;
-                rbriz(this, this, 0u, "");
+                OnPropertyChanged(this, this, 0u, "");
             }
         }
         #endregion
@@ -4719,7 +4719,7 @@ namespace ElvaRo.WPF.Charting.Axes
             set
             {
                 m_enumLabelsPos = value;
-                rbriz(this, this, 2u, "");
+                OnPropertyChanged(this, this, 2u, "");
             }
         }
 
@@ -4769,7 +4769,7 @@ namespace ElvaRo.WPF.Charting.Axes
                     m_iGridSegmentIndex = value;
                 }
 
-                rbriz(this, this, 0u, "");
+                OnPropertyChanged(this, this, 0u, "");
             }
         }
         #endregion
@@ -4822,7 +4822,7 @@ namespace ElvaRo.WPF.Charting.Axes
                     {
                         if (item != null)
                         {
-                            item.rbrjb(this);
+                            item.SetNewParent(this);
                         }
                     }
                 }
@@ -4830,7 +4830,7 @@ namespace ElvaRo.WPF.Charting.Axes
                 // The breaks are merged over the whole double range, so every user break gets an
                 // index that segments can refer to.
                 m_listScaleBreaks = MergeScaleBreaks(double.MinValue, double.MaxValue, out limit, out limit, true);
-                rbriz(this, this, 128u, "");
+                OnPropertyChanged(this, this, 128u, "");
             }
         }
         #endregion
@@ -4851,7 +4851,7 @@ namespace ElvaRo.WPF.Charting.Axes
                 if (value != m_eExplicitAutoPlacementSide)
                 {
                     m_eExplicitAutoPlacementSide = value;
-                    rbriz(this, this, 1024u, "");
+                    OnPropertyChanged(this, this, 1024u, "");
                 }
             }
         }

@@ -342,7 +342,7 @@ namespace ElvaRo.WPF.Charting.ChartManager
                                     _seriesUnderMouse.FreeDrawData(false);
 
                                     // Initialize coordinates.
-                                    _seriesUnderMouse.rbrjb(vOther);
+                                    _seriesUnderMouse.SetNewParent(vOther);
 
                                     // i is the target axis's position in the target view's Y axis
                                     // list.
@@ -363,13 +363,13 @@ namespace ElvaRo.WPF.Charting.ChartManager
 
 
                                     // Update charts.
-                                    ((IChartNodeInt)_chart).rbriz(this, this, 0x10, "");
+                                    ((IChartNodeInt)_chart).OnPropertyChanged(this, this, 0x10, "");
                                     // The drop event fires after the series has been moved and its
                                     // axis indexes set, and between the updates of the source and
                                     // target charts.
                                     OnSeriesDrop(_chart, _chart.m_viewXY, _seriesUnderMouse);
 
-                                    ((IChartNodeInt)otherChart).rbriz(this, this, 0x10, "");                                    
+                                    ((IChartNodeInt)otherChart).OnPropertyChanged(this, this, 0x10, "");                                    
                                     // The method returns after the first successful drop, so one
                                     // mouse move relocates the series at most once.
                                     return;
@@ -396,7 +396,7 @@ namespace ElvaRo.WPF.Charting.ChartManager
                                     _seriesUnderMouse.FreeDrawData(false);
 
                                     // Initialize coordinates.
-                                    _seriesUnderMouse.rbrjb(vOther);
+                                    _seriesUnderMouse.SetNewParent(vOther);
 
                                     // i is the target axis's position in the target view's X axis
                                     // list.
@@ -414,10 +414,10 @@ namespace ElvaRo.WPF.Charting.ChartManager
 
 
                                     // Update charts.
-                                    ((IChartNodeInt)_chart).rbriz(this, this, 0x10, "");
+                                    ((IChartNodeInt)_chart).OnPropertyChanged(this, this, 0x10, "");
                                     OnSeriesDrop(_chart, _chart.m_viewXY, _seriesUnderMouse);
 
-                                    ((IChartNodeInt)otherChart).rbriz(this, this, 0x10, "");
+                                    ((IChartNodeInt)otherChart).OnPropertyChanged(this, this, 0x10, "");
                                     // The method returns after the first successful drop, as in
                                     // the Y axis case.
                                     return;

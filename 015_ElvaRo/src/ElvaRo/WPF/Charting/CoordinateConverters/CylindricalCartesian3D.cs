@@ -1,4 +1,5 @@
 using System;
+using ElvaRo.RenderingDefinitions;
 
 namespace ElvaRo.WPF.Charting.CoordinateConverters
 {

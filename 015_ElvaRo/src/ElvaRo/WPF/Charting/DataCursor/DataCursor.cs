@@ -76,12 +76,12 @@ namespace ElvaRo.WPF.Charting.DataCursor
 		}
 		#endregion
 		#region Update
-		internal override bool rbrjb(ElvaRo.WPF.Charting.IChartNodeInt node)
+		internal override bool SetNewParent(ElvaRo.WPF.Charting.IChartNodeInt node)
 		{
-			bool changed = base.rbrjb(node);
+			bool changed = base.SetNewParent(node);
 			if (null != m_results)
 			{
-                changed |= m_results.rbrjb(this);
+                changed |= m_results.SetNewParent(this);
             }
             return changed;
         }
@@ -100,7 +100,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 			bool wasVisible = m_bVisible;
 			m_bVisible = visible;
 			if (visible != wasVisible)
-				rbriz(this, this, 0, tawgm.rbqwg(55136));
+				OnPropertyChanged(this, this, 0, tawgm.rbqwg(55136));
 		}
 		internal virtual void UpdateVisibility(bool visible) { }
 		internal virtual ElvaRo.RenderingDefinitions.ColorRD GetColorIndicatorColor(ChartNode node)
@@ -256,7 +256,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 			if (!m_bShowResultTable)
 				return;
 
-            m_results.rbrjb(this);
+            m_results.SetNewParent(this);
             m_results.rbpnb(engine, this);
 
 			var resultSize = m_results.rbhyp;
@@ -772,43 +772,43 @@ namespace ElvaRo.WPF.Charting.DataCursor
 		public bool ShowLabels
 		{
 			get { return m_bShowLabels; }
-			set { m_bShowLabels = value; rbriz(this, this, 0, tawgm.rbqwg(54953)); }
+			set { m_bShowLabels = value; OnPropertyChanged(this, this, 0, tawgm.rbqwg(54953)); }
 		}
 		[Description("Shows or hides the color indicator above the result table.")]
 		public bool ShowColorIndicator
 		{
 			get { return m_bShowColorIndicator; }
-			set { m_bShowColorIndicator = value; rbriz(this, this, 0, tawgm.rbqwg(54956)); }
+			set { m_bShowColorIndicator = value; OnPropertyChanged(this, this, 0, tawgm.rbqwg(54956)); }
 		}
 		[Description("Shows or hides Tag indicator in the result table.")]
 		public bool ShowTag
 		{
 			get { return m_bShowTag; }
-			set { m_bShowTag = value; rbriz(this, this, 0, tawgm.rbqwg(54716)); }
+			set { m_bShowTag = value; OnPropertyChanged(this, this, 0, tawgm.rbqwg(54716)); }
 		}
 		[Description("Tag field name in the result table if ShowTag is enabled.")]
 		public string StrTag
 		{
 			get { return m_strTag; }
-			set { m_strTag = value; rbriz(this, this, 0, tawgm.rbqwg(54718)); }
+			set { m_strTag = value; OnPropertyChanged(this, this, 0, tawgm.rbqwg(54718)); }
 		}
 		[Description("Shows or hides the tracking point.")]
 		public bool ShowTrackingPoint
 		{
 			get { return m_bShowTrackingPoint; }
-			set { m_bShowTrackingPoint = value; rbriz(this, this, 0, tawgm.rbqwg(54985)); }
+			set { m_bShowTrackingPoint = value; OnPropertyChanged(this, this, 0, tawgm.rbqwg(54985)); }
 		}
 		[Description("Shows or hides the haircross lines.")]
 		public bool ShowHaircrossLines
 		{
 			get { return m_bShowHaircross; }
-			set { m_bShowHaircross = value; rbriz(this, this, 0, tawgm.rbqwg(54990)); }
+			set { m_bShowHaircross = value; OnPropertyChanged(this, this, 0, tawgm.rbqwg(54990)); }
 		}
 		[Description("Shows or hides the result table.")]
 		public bool ShowResultTable
 		{
 			get { return m_bShowResultTable; }
-			set { m_bShowResultTable = value; rbriz(this, this, 0, tawgm.rbqwg(55014)); }
+			set { m_bShowResultTable = value; OnPropertyChanged(this, this, 0, tawgm.rbqwg(55014)); }
 		}
 		[Description("Label font.")]
 		public WpfFont LabelFont
@@ -820,7 +820,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 			set
 			{
 				SetLabelFont(value);
-				rbriz(this, this, 0, tawgm.rbqwg(55084));
+				OnPropertyChanged(this, this, 0, tawgm.rbqwg(55084));
 			}
 		}
 		[Description("Customization options for the result table.")]
@@ -830,7 +830,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 			set
 			{
 				SetResults(value);
-				rbriz(this, this, 0, tawgm.rbqwg(54710)); ;
+				OnPropertyChanged(this, this, 0, tawgm.rbqwg(54710)); ;
 			}
 		}
 		[Description("DataCursor Visible state.")]

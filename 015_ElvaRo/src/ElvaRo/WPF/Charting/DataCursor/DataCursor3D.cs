@@ -32,14 +32,14 @@ namespace ElvaRo.WPF.Charting.DataCursor
 
 		#region Initialization
 
-		internal override bool rbrjb(IChartNodeInt owner)
+		internal override bool SetNewParent(IChartNodeInt owner)
 		{
-			bool changed = base.rbrjb(owner);
+			bool changed = base.SetNewParent(owner);
 
 			if (rbiko is View3D) this.m_view = (rbiko as View3D);
-			if (this.m_results != null) changed |= this.m_results.rbrjb(this);
-			if (this.m_trackingPointStyle != null) changed |= this.m_trackingPointStyle.rbrjb(this);
-			if (this.rbpjq != null) changed |= this.rbpjq.rbrjb(this);
+			if (this.m_results != null) changed |= this.m_results.SetNewParent(this);
+			if (this.m_trackingPointStyle != null) changed |= this.m_trackingPointStyle.SetNewParent(this);
+			if (this.rbpjq != null) changed |= this.rbpjq.SetNewParent(this);
 			return changed;
 		}
 
@@ -147,7 +147,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 			{
 				if (rbikw(ref this.m_dAxisIndicatorLength, value))
 				{
-					this.rbriz(this, this, 0, "");
+					this.OnPropertyChanged(this, this, 0, "");
 				}
 			}
 		}
@@ -162,7 +162,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 			{
 				if (rbikw(ref this.m_dAxisIndicatorWidth, value))
 				{
-					this.rbriz(this, this, 0, "");
+					this.OnPropertyChanged(this, this, 0, "");
 				}
 			}
 		}
@@ -178,7 +178,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 			{
 				if (rbikw(ref this.m_bLabelIndicatorInside, value))
 				{
-					this.rbriz(this, this, 0, "");
+					this.OnPropertyChanged(this, this, 0, "");
 				}
 			}
 		}
@@ -194,7 +194,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 			{
 				if (rbikw(ref this.m_bTrackSeries, value))
 				{
-					this.rbriz(this, this, 0, "");
+					this.OnPropertyChanged(this, this, 0, "");
 				}
 			}
 		}
@@ -210,7 +210,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 			{
 				if (rbikw(ref this.m_dPixelToleranceForTracking, value))
 				{
-					this.rbriz(this, this, 0, "");
+					this.OnPropertyChanged(this, this, 0, "");
 				}
 			}
 		}
@@ -226,7 +226,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 			{
 				if (rbikw(ref this.m_trackingPointStyle, value))
 				{
-					this.rbriz(this, this, 0, "");
+					this.OnPropertyChanged(this, this, 0, "");
 				}
 			}
 		}
@@ -242,7 +242,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 			{
 				if (rbikw(ref this.m_lineStyle, value))
 				{
-					this.rbriz(this, this, 0, "");
+					this.OnPropertyChanged(this, this, 0, "");
 				}
 			}
 		}
@@ -258,7 +258,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 			set
 			{
 				this.m_configure = value;
-				this.rbriz(this, this, 0, "");
+				this.OnPropertyChanged(this, this, 0, "");
 			}
 		}
 		#endregion
@@ -736,7 +736,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 			if (!this.m_bShowHaircross && !this.m_configure.m_bXAxisLineVisible && !this.m_configure.m_bYAxisLineVisible && !this.m_configure.m_bZAxisLineVisible)
 				return;
 			PointDouble3D cursorValue = this.rbpjl.rblcz;
-			this.rbpjq.rbrjb(this);
+			this.rbpjq.SetNewParent(this);
 			// Reset clears the per-index cache, so each point is computed at most once per frame
 			// even when it is shared by several segments.
 			this.rbpjq.Reset(cursorValue, length: this.m_dAxisIndicatorLength, width: this.m_dAxisIndicatorWidth);
@@ -1326,7 +1326,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 		#region Overrides
 
 		/// <inheritdoc/>
-		internal override void rbriz(object sender, object e, uint _flags, string _propertyName)
+		internal override void OnPropertyChanged(object sender, object e, uint _flags, string _propertyName)
 		{
 			// When the line style changes, the cached guide line buffer is released so it is
 			// rebuilt with the new style.
@@ -1337,7 +1337,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 			}
 
 			// Send the event upward...
-			base.rbriz(this, e, _flags, _propertyName);
+			base.OnPropertyChanged(this, e, _flags, _propertyName);
 		}
 		/// <inheritdoc/>
 		public override string ToString()
@@ -1433,9 +1433,9 @@ namespace ElvaRo.WPF.Charting.DataCursor
 			}
 
 			#endregion Constructors
-			internal override bool rbrjb(IChartNodeInt owner)
+			internal override bool SetNewParent(IChartNodeInt owner)
 			{
-				bool changed = base.rbrjb(owner);
+				bool changed = base.SetNewParent(owner);
 				this.SetView(((DataCursor3D)rbiko).rbiko as View3D);
 				return changed;
 			}

@@ -39,7 +39,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
             {
                 if (rbikw(ref this.m_bShowPolarAxisIndicator, value))
                 {
-                    rbriz(this, this, 0u, "");
+                    OnPropertyChanged(this, this, 0u, "");
                 }
             }
         }
@@ -51,7 +51,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
         public new ConfigurePolar Configuration
         {
             get => m_Configure;
-            set { m_Configure = value; rbriz(this, this, 0u, ""); }
+            set { m_Configure = value; OnPropertyChanged(this, this, 0u, ""); }
         }
 		/// <summary>
 		/// Tracking point style.
@@ -63,7 +63,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 			set
 			{
 				rbpjc(value);
-				rbriz(this, this, 0u, "");
+				OnPropertyChanged(this, this, 0u, "");
 			}
 		}
 
@@ -152,24 +152,24 @@ namespace ElvaRo.WPF.Charting.DataCursor
             this.m_bShowResultTable = false;
         }
 
-        internal override bool rbrjb(IChartNodeInt parent)
+        internal override bool SetNewParent(IChartNodeInt parent)
         {
             // The result is true if the base or any child reports true. Each child is still
             // called, because |= does not short-circuit.
-            bool result = base.rbrjb(parent);
+            bool result = base.SetNewParent(parent);
             if (m_results != null)
             {
-				result |= this.m_results.rbrjb(this);
+				result |= this.m_results.SetNewParent(this);
 			}
 
 			if (m_Configure != null)
             {
-				result |= m_Configure.rbrjb(this);
+				result |= m_Configure.SetNewParent(this);
 			}
 
 			if (m_trackingPointStyle != null)
             {
-				result |= m_trackingPointStyle.rbrjb(this);
+				result |= m_trackingPointStyle.SetNewParent(this);
 			}
 
 			return result;

@@ -108,7 +108,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
             set
             {
                 SetBackground(value);
-                this.rbriz(this, this, 0, "");
+                this.OnPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -131,7 +131,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
             set
             {
                 SetBorder(value);
-                this.rbriz(this, this, 0, "");
+                this.OnPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -150,7 +150,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
             set
             {
                 SetPadding(value);
-                this.rbriz(this, this, 0, "");
+                this.OnPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -179,7 +179,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
             set
             {
                 SetFont(value, ref m_titleFont, ref m_titleRenderFont);
-                this.rbriz(this, this, 0, "");
+                this.OnPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -193,7 +193,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
             set
             {
                 SetFont(value, ref m_dataRowFont, ref m_dataRowRenderFont);
-                this.rbriz(this, this, 0, "");
+                this.OnPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -211,7 +211,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
                 if (value != m_dRotateAngle)
                 {
                     m_dRotateAngle = value;
-                    this.rbriz(this, this, 0, "");
+                    this.OnPropertyChanged(this, this, 0, "");
                 }
             }
         }
@@ -228,7 +228,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
                 if (value != m_bUseSeriesTitleColor)
                 {
                     m_bUseSeriesTitleColor = value;
-                    this.rbriz(this, this, 0, "");
+                    this.OnPropertyChanged(this, this, 0, "");
                 }
             }
         }
@@ -253,7 +253,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
                 if (value != m_textColorUI)
                 {
                     SetTextColor(value);
-                    this.rbriz(this, this, 0, "");
+                    this.OnPropertyChanged(this, this, 0, "");
                 }
             }
         }

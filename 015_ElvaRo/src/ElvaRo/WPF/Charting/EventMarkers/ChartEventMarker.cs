@@ -6,6 +6,7 @@ using System.Windows.Media;
 using ElvaRo.WPF.Charting.Titles;
 using ElvaRo.WPF.Charting.Views.ViewXY;
 using ElvaRo.WPF.Charting.Axes;
+using ElvaRo.RenderingDefinitions;
 
 namespace ElvaRo.WPF.Charting.EventMarkers
 {
@@ -78,7 +79,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
             set
             {
                 this.m_bBindToXAxis = value;
-                this.rbriz(this, this, 0u, "");
+                this.OnPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -96,7 +97,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
             set
             {
                 this.m_bClipInsideXRange = value;
-                this.rbriz(this, this, 0u, "");
+                this.OnPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -126,7 +127,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
                 if (tawak.rbhtb(this.rbemg, false))
                 {
                     AxisX axisX = this.rbkqe;
-                    // -1 clears the axis, and other values outside 0..Count-1 throw. rbriz is only
+                    // -1 clears the axis, and other values outside 0..Count-1 throw. OnPropertyChanged is only
                     // called when the axis object actually changes.
                     if (value == -1)
                     {
@@ -143,7 +144,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
                     this.m_iAssignXAxisIndex = value;
                     if (this.rbkqe != axisX)
                     {
-                        this.rbriz(this, this, 0u, "");
+                        this.OnPropertyChanged(this, this, 0u, "");
                     }
                     return;
                 }
@@ -165,7 +166,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
             set
             {
                 this.m_enumVertPosition = value;
-                this.rbriz(this, this, 0u, "");
+                this.OnPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -182,11 +183,11 @@ namespace ElvaRo.WPF.Charting.EventMarkers
 
             set
             {
-                // Assigning the same value does nothing: no event and no rbriz call.
+                // Assigning the same value does nothing: no event and no OnPropertyChanged call.
                 if (m_dXValue != value)
                 {
                     m_dXValue = value;
-                    // PositionChanged fires before rbriz, and only when rbhtb passes.
+                    // PositionChanged fires before OnPropertyChanged, and only when rbhtb passes.
                     if (tawak.rbhtb(rbemg, false) && PositionChanged != null)
                     {
                         PositionChangedChartEventMarkerEventArgs positionChangedChartEventMarkerEventArgs = new PositionChangedChartEventMarkerEventArgs();
@@ -196,7 +197,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
                     }
                     uint iDataDirtyFlags = 0u;
                     rbkqd = false;
-                    rbriz(this, this, iDataDirtyFlags, "");
+                    OnPropertyChanged(this, this, iDataDirtyFlags, "");
                 }
             }
         }
@@ -397,9 +398,9 @@ namespace ElvaRo.WPF.Charting.EventMarkers
             }
             return result;
         }
-        internal override bool rbrjb(IChartNodeInt avwyh)
+        internal override bool SetNewParent(IChartNodeInt avwyh)
         {
-            bool result = base.rbrjb(avwyh);
+            bool result = base.SetNewParent(avwyh);
             // After base handling, the stored index becomes an axis only when bound to X, no axis
             // is held, and the index is in range.
             if (this.rbkqe == null && this.m_bBindToXAxis && tawak.rbhtb(this.rbemg, false) && this.rbemg.m_viewXY != null && this.rbemg.m_viewXY.m_listXAxes != null && this.m_iAssignXAxisIndex >= 0 && this.m_iAssignXAxisIndex < this.rbemg.m_viewXY.m_listXAxes.Count)

@@ -4,6 +4,8 @@ using System.Runtime.Serialization;
 using System.ComponentModel;
 using System.Windows.Input;
 using ElvaRo.WPF.Charting.Titles;
+using ElvaRo.RenderingDefinitions;
+using ElvaRo.RenderingEngine;
 namespace ElvaRo.WPF.Charting.EventMarkers
 {
 	/// <summary>
@@ -244,7 +246,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
 
             m_label = label;
             if (m_label != null)
-                m_label.rbrjb(this);
+                m_label.SetNewParent(this);
             else
                 CreateLabel();
         }
@@ -260,7 +262,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
 
             m_symbol = symbol;
             if (m_symbol != null)
-                m_symbol.rbrjb(this);
+                m_symbol.SetNewParent(this);
             else
                 CreateSymbol();
         }
@@ -275,7 +277,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
 
             m_offset = offset;
             if (m_offset != null)
-                m_offset.rbrjb(this);
+                m_offset.SetNewParent(this);
             else
                 CreateOffset();
         }
@@ -396,29 +398,29 @@ namespace ElvaRo.WPF.Charting.EventMarkers
             base.SetItemDragPosition(x + rbnat, y + rbnau, FinalPosition);
         }
 
-        internal override bool rbrjb(IChartNodeInt owner)
+        internal override bool SetNewParent(IChartNodeInt owner)
         {
-            bool changed = base.rbrjb(owner);
+            bool changed = base.SetNewParent(owner);
             if (m_label != null)
-                changed |= m_label.rbrjb(this);
+                changed |= m_label.SetNewParent(this);
 
             if (m_symbol != null)
-                changed |= m_symbol.rbrjb(this);
+                changed |= m_symbol.SetNewParent(this);
             else
                 CreateSymbol();
 
             if (m_offset != null)
-               changed |= m_offset.rbrjb(this);
+               changed |= m_offset.SetNewParent(this);
 
             return changed;
         }
 
-		internal override void rbriz(object sender, object changedObject, uint changeFlags, string info)
+		internal override void OnPropertyChanged(object sender, object changedObject, uint changeFlags, string info)
 		{
 			// Any change makes the cached binding data invalid before the change is passed on.
 			if (rbfid != null)
 				rbfid.rbrfh();
-			base.rbriz(this,changedObject, changeFlags, info);
+			base.OnPropertyChanged(this,changedObject, changeFlags, info);
 		}
 
         /// <summary>
@@ -431,7 +433,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
             set
             {
                 m_bVisible = value;
-				rbriz(this, this, 0u, "");
+				OnPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -445,7 +447,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
             set
             {
                 rbpic(value);
-				rbriz(this, this, 0u, "");
+				OnPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -459,7 +461,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
             set
             {
                 rbpid(value);
-				rbriz(this, this, 0u, "");
+				OnPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -473,7 +475,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
             set
             {
                 rbktf(value);
-				rbriz(this, this, 0u, "");
+				OnPropertyChanged(this, this, 0u, "");
             }
         }
         
@@ -482,7 +484,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
         {
             get { return m_bClipInsideGraph; }
             // Notifies only when the clipping value actually changes.
-            set { if (rbobx(value)) rbriz(this, this, 0u, ""); }
+            set { if (rbobx(value)) OnPropertyChanged(this, this, 0u, ""); }
         }
     }
 

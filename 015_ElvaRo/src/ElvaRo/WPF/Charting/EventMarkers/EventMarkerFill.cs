@@ -112,7 +112,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
             m_bitmapFill = bitmapFill;
 
             if (m_bitmapFill != null)
-                m_bitmapFill.rbrjb(this);
+                m_bitmapFill.SetNewParent(this);
             else
                 CreateBitmapFill();
         }
@@ -129,11 +129,11 @@ namespace ElvaRo.WPF.Charting.EventMarkers
             m_colorGradient = tawak.ToColorRD(m_colorGradientUI);
         }
 
-        internal override bool rbrjb(IChartNodeInt owner)
+        internal override bool SetNewParent(IChartNodeInt owner)
         {
-            bool changed = base.rbrjb(owner);
+            bool changed = base.SetNewParent(owner);
             if (m_bitmapFill != null)
-                changed |= m_bitmapFill.rbrjb(this);
+                changed |= m_bitmapFill.SetNewParent(this);
             return changed;
         }
 
@@ -157,7 +157,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
             set
             {
                 m_enumStyle = value;
-                rbriz(this, this, 0u, "");
+                OnPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -173,7 +173,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
             set
             {
                 SetColor(value);
-                rbriz(this, this, 0u, "");
+                OnPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -187,7 +187,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
             set
             {
                 SetGradientColor(value);
-                rbriz(this, this, 0u, "");
+                OnPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -201,7 +201,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
             set
             {
                 m_enumGradientDirection = value;
-                rbriz(this, this, 0u, "");
+                OnPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -215,7 +215,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
             set
             {
                 m_enumGradientFillType = value;
-                rbriz(this, this, 0u, "");
+                OnPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -229,7 +229,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
             set
             {
                 SetBitmapFill(value);
-                rbriz(this, this, 0u, "");
+                OnPropertyChanged(this, this, 0u, "");
             }
         }
 

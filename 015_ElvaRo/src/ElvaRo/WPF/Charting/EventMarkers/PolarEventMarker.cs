@@ -87,9 +87,9 @@ namespace ElvaRo.WPF.Charting.EventMarkers
                 rbiko.Chart.m_viewPolar.m_listEventMarkers.Remove((PolarEventMarker)node);
         }
 
-        internal override bool rbrjb(IChartNodeInt owner)
+        internal override bool SetNewParent(IChartNodeInt owner)
         {
-            bool changed = base.rbrjb(owner);
+            bool changed = base.SetNewParent(owner);
             if (tawak.rbhtb(rbemg, false) && 0<rbemg.m_viewPolar.m_listAxesPolar.Count)
             {
                 // An index that is out of range falls back to the first axis. A negative stored
@@ -235,7 +235,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
                     else
                         throw new Exception(tawgm.rbqwg(55213));
                     if (rbkqg != axisOld)
-                        rbriz(this, this, 0x60, "");
+                        OnPropertyChanged(this, this, 0x60, "");
                 }
                 m_iAssignPolarAxisIndex = value;
             }
@@ -281,7 +281,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
         public CenterClipping CenterClipping
         {
             get { return m_CenterClipping; }
-            set { if (rboby(value)) rbriz(this, this, 0u, ""); }
+            set { if (rboby(value)) OnPropertyChanged(this, this, 0u, ""); }
         }
     }
 }

@@ -117,9 +117,9 @@ namespace ElvaRo.WPF.Charting.EventMarkers
             return (float)m_symbol.m_dHeight;
         }
 
-        internal override bool rbrjb(IChartNodeInt owner)
+        internal override bool SetNewParent(IChartNodeInt owner)
         {
-            return base.rbrjb(owner);
+            return base.SetNewParent(owner);
         }
 
         private void SetSnapMode(MarkerSnapToType mode)
@@ -183,7 +183,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
             uint flags = 32;
             if (rbemg != null && emitEvent && EmitPositionChanged())
                 flags |= 32768u;
-            rbriz(this, this, flags, "");
+            OnPropertyChanged(this, this, flags, "");
         }
 
         #region Mouse interaction

@@ -89,7 +89,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
 			this.m_label = label; 
 			if (m_label != null)
 			{
-				m_label.SetOwner(this);
+				m_label.SetNewParent(this);
 			}
 			if (m_symbol != null && m_symbol != symbol)
 			{
@@ -98,7 +98,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
 			this.m_symbol = symbol;
 			if (m_symbol != null)
 			{
-				this.m_symbol.SetOwner(this);
+				this.m_symbol.SetNewParent(this);
 			}
 		}
 

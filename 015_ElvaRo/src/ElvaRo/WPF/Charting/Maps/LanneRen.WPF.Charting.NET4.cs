@@ -42,7 +42,7 @@ namespace ElvaRo.WPF.Charting.Maps
                 m_strLicenseKey = value;
                 // Raises a change notification so that dependent map state is refreshed after the
                 // key changes.
-                rbriz(this, this, 0, "");
+                OnPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -204,7 +204,7 @@ namespace ElvaRo.WPF.Charting.Maps
                     {
                         // Null entries are allowed in the list and are skipped here and in the
                         // other loops.
-                        pc.rbrjb(this);
+                        pc.SetNewParent(this);
                     }
                 }
             }            
@@ -285,7 +285,7 @@ namespace ElvaRo.WPF.Charting.Maps
                 pc.m_pointStyle = arPointStyle[i];
                 // The style is reparented to its category so that changes to it reach the right
                 // owner.
-                pc.m_pointStyle.rbrjb(pc);
+                pc.m_pointStyle.SetNewParent(pc);
                 m_listPopulationCategories.Add(pc);                
             }            
         }
@@ -299,15 +299,15 @@ namespace ElvaRo.WPF.Charting.Maps
         /// Passes the new parent down so every category stays attached to this node. The result is
         /// true if this node or any category reported a change.
         /// </summary>
-        internal override bool rbrjb(IChartNodeInt value)
+        internal override bool SetNewParent(IChartNodeInt value)
         {
-            bool bSet = base.rbrjb(value);
+            bool bSet = base.SetNewParent(value);
             int iCount = m_listPopulationCategories != null ? m_listPopulationCategories.Count : 0;
             for (int i = 0; i < iCount; i++)
             {
                 if (m_listPopulationCategories[i] != null)
                 {
-                    bSet |= m_listPopulationCategories[i].rbrjb(this);
+                    bSet |= m_listPopulationCategories[i].SetNewParent(this);
                 }
             }
             return bSet;
@@ -362,7 +362,7 @@ namespace ElvaRo.WPF.Charting.Maps
                     pc.m_pointStyle.Dispose();
                 }
                 pc.m_pointStyle = arPointStyle[i];
-                pc.m_pointStyle.rbrjb(pc);
+                pc.m_pointStyle.SetNewParent(pc);
                 list.Add(pc);
             }
             return list;
@@ -380,7 +380,7 @@ namespace ElvaRo.WPF.Charting.Maps
             {
                 // The setter takes ownership of the list and disposes the categories it replaces.
                 SetPopulationCategories(value);
-                rbriz(this, this, 0, "");
+                OnPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -391,7 +391,7 @@ namespace ElvaRo.WPF.Charting.Maps
             set
             {
                 m_uiMajorCityPopulation = value;
-                rbriz(this, this, 16384, "");
+                OnPropertyChanged(this, this, 16384, "");
             }
         }
 
@@ -402,7 +402,7 @@ namespace ElvaRo.WPF.Charting.Maps
             set
             {
                 m_cityType = value;
-                rbriz(this, this, 16384, "");
+                OnPropertyChanged(this, this, 16384, "");
             }
         }
 

@@ -27,7 +27,7 @@ namespace ElvaRo.WPF.Charting.Maps
 			set
 			{
 				this.SetLineStyle(value);
-				this.rbriz(this, this, 16384U, "");
+				this.OnPropertyChanged(this, this, 16384U, "");
 			}
 		}
 
@@ -118,7 +118,7 @@ namespace ElvaRo.WPF.Charting.Maps
 			// Assigning null does not clear the style: a new default style is created instead.
 			if (this.m_lineStyle != null)
 			{
-				this.m_lineStyle.rbrjb(this);
+				this.m_lineStyle.SetNewParent(this);
 			}
 			else
 			{
@@ -251,7 +251,7 @@ namespace ElvaRo.WPF.Charting.Maps
 			return count;
 		}
 
-		internal override void rbriz(object sender, object source, uint flags, string propertyName)
+		internal override void OnPropertyChanged(object sender, object source, uint flags, string propertyName)
 		{
 			// A change coming from this item's own line style gets an extra flag before it goes up
 			// to the base.
@@ -261,12 +261,12 @@ namespace ElvaRo.WPF.Charting.Maps
 			}
 
 			// This item is passed on as the sender, whatever the original sender was.
-			base.rbriz(this, source, flags, propertyName);
+			base.OnPropertyChanged(this, source, flags, propertyName);
 		}
 
-		internal override bool rbrjb(global::ElvaRo.WPF.Charting.Maps.IChartNodeInt owner)
+		internal override bool SetNewParent(global::ElvaRo.WPF.Charting.Maps.IChartNodeInt owner)
 		{
-			bool bChanged = base.rbrjb(owner);
+			bool bChanged = base.SetNewParent(owner);
 			// After deserialization or detachment the style may be missing, so it is rebuilt
 			// before the owner is set.
 			if (this.m_lineStyle == null)
@@ -274,7 +274,7 @@ namespace ElvaRo.WPF.Charting.Maps
 				this.m_lineStyle = new ElvaRo.WPF.Charting.Maps.LineStyle((ElvaRo.WPF.Charting.Maps.IChartNode) this);
 			}
 
-			bChanged = bChanged | this.m_lineStyle.rbrjb(this);
+			bChanged = bChanged | this.m_lineStyle.SetNewParent(this);
 			return bChanged;
 		}
 	}

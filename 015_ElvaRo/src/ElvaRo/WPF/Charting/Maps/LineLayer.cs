@@ -35,7 +35,7 @@ namespace ElvaRo.WPF.Charting.Maps
 			set
 			{
 				this.m_bAutoAdjustLineWidth = value;
-				this.rbriz(this, this, 16384U, "");
+				this.OnPropertyChanged(this, this, 16384U, "");
 			}
 		}
 
@@ -53,7 +53,7 @@ namespace ElvaRo.WPF.Charting.Maps
 			set
 			{
 				this.m_dLineWidthCoeff = value;
-				this.rbriz(this, this, 16384U, "");
+				this.OnPropertyChanged(this, this, 16384U, "");
 			}
 		}
 
@@ -71,7 +71,7 @@ namespace ElvaRo.WPF.Charting.Maps
 			set
 			{
 				this.m_lineDrawStyle = value;
-				this.rbriz(this, this, 16384U, "");
+				this.OnPropertyChanged(this, this, 16384U, "");
 			}
 		}
 

@@ -34,7 +34,7 @@ namespace ElvaRo.WPF.Charting.Maps
 			set
 			{
 				this.SetLineStyle(value);
-				this.rbriz(this, this, 16384U, "");
+				this.OnPropertyChanged(this, this, 16384U, "");
 			}
 		}
 
@@ -54,7 +54,7 @@ namespace ElvaRo.WPF.Charting.Maps
 			set
 			{
 				this.SetLabelStyle(value);
-				this.rbriz(this, this, 16384U, "");
+				this.OnPropertyChanged(this, this, 16384U, "");
 			}
 		}
 
@@ -114,7 +114,7 @@ namespace ElvaRo.WPF.Charting.Maps
 			this.m_lineStyle = lineStyle;
 			if (this.m_lineStyle != null)
 			{
-				this.m_lineStyle.rbrjb(this);
+				this.m_lineStyle.SetNewParent(this);
 			}
 			else
 			{
@@ -127,7 +127,7 @@ namespace ElvaRo.WPF.Charting.Maps
 			this.m_itemNameTextStyle = labelStyle;
 			if (this.m_itemNameTextStyle != null)
 			{
-				this.m_itemNameTextStyle.rbrjb(this);
+				this.m_itemNameTextStyle.SetNewParent(this);
 			}
 			else
 			{
@@ -154,9 +154,9 @@ namespace ElvaRo.WPF.Charting.Maps
 		/// Recreates any missing style, for example after deserialization, then re-parents both.
 		/// Reports a change if the base or either style changed.
 		/// </summary>
-		internal override bool rbrjb(global::ElvaRo.WPF.Charting.Maps.IChartNodeInt owner)
+		internal override bool SetNewParent(global::ElvaRo.WPF.Charting.Maps.IChartNodeInt owner)
 		{
-			bool bChg = base.rbrjb(owner);
+			bool bChg = base.SetNewParent(owner);
 			if (this.m_lineStyle == null)
 			{
 				this.m_lineStyle = new ElvaRo.WPF.Charting.Maps.LineStyle((ElvaRo.WPF.Charting.Maps.IChartNode) this);
@@ -168,7 +168,7 @@ namespace ElvaRo.WPF.Charting.Maps
 			}
 
 			// Uses the non-short-circuit | so both styles are always re-parented.
-			bChg = bChg | this.m_lineStyle.rbrjb(this) | this.m_itemNameTextStyle.rbrjb(this);
+			bChg = bChg | this.m_lineStyle.SetNewParent(this) | this.m_itemNameTextStyle.SetNewParent(this);
 			return bChg;
 		}
 	}

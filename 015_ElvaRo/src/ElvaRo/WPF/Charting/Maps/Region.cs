@@ -76,7 +76,7 @@ namespace ElvaRo.WPF.Charting.Maps
             m_lineStyleBorder = value;
             // A null value is never stored; a new default line style is created in its place.
             if (m_lineStyleBorder != null)
-                m_lineStyleBorder.rbrjb(this);
+                m_lineStyleBorder.SetNewParent(this);
             else CreateBorderLineStyle();
         }    
     
@@ -89,7 +89,7 @@ namespace ElvaRo.WPF.Charting.Maps
             m_fillArea = value;
             // A null fill is replaced by a new radial-gradient fill, so Fill never stays null.
             if (m_fillArea != null)
-                m_fillArea.rbrjb(this);
+                m_fillArea.SetNewParent(this);
             else
                 CreateFill();
         }
@@ -433,26 +433,26 @@ namespace ElvaRo.WPF.Charting.Maps
 
         #region IChartNode members.
 
-        internal override void rbriz(object sender, object node, uint flags, string propertyName)
+        internal override void OnPropertyChanged(object sender, object node, uint flags, string propertyName)
         {
             // Changes coming from the border line style get the extra 1024 flag before they are
             // passed to the base class.
             if (node == m_lineStyleBorder) flags |= 1024u;
-            base.rbriz(this, node, flags, propertyName);
+            base.OnPropertyChanged(this, node, flags, propertyName);
         }
 
         /// <summary>
         /// Attaches this region as the owner of its fill and border style. Uses | rather than ||,
         /// so every child is attached even when an earlier one already reported a change.
         /// </summary>
-        internal override bool rbrjb(IChartNodeInt owner)
+        internal override bool SetNewParent(IChartNodeInt owner)
         {
-            bool bStyleChanged = base.rbrjb(owner);
+            bool bStyleChanged = base.SetNewParent(owner);
 
             if (m_fillArea != null)
-                bStyleChanged |= m_fillArea.rbrjb(this);
+                bStyleChanged |= m_fillArea.SetNewParent(this);
             if (m_lineStyleBorder != null)
-                bStyleChanged |= m_lineStyleBorder.rbrjb(this);
+                bStyleChanged |= m_lineStyleBorder.SetNewParent(this);
 
             return bStyleChanged;
         }
@@ -470,7 +470,7 @@ namespace ElvaRo.WPF.Charting.Maps
             get
             { return m_lineStyleBorder; }
             set
-            { SetBorderLineStyle(value); rbriz(this, this, 16384u, ""); }
+            { SetBorderLineStyle(value); OnPropertyChanged(this, this, 16384u, ""); }
         }
 
         /// <summary>
@@ -482,7 +482,7 @@ namespace ElvaRo.WPF.Charting.Maps
             get
             { return m_fillArea; }
             set
-            { SetFill(value); rbriz(this, this, 16384u, ""); }
+            { SetFill(value); OnPropertyChanged(this, this, 16384u, ""); }
         }
 
         #endregion  

@@ -33,7 +33,7 @@ namespace ElvaRo.WPF.Charting.Maps
             get { return m_drawStyleRegion; }
             // Every setter raises a change with flag 16384 and no property name, even when the
             // value is the same as before.
-            set { m_drawStyleRegion = value; rbriz(this, this, 16384u, ""); }
+            set { m_drawStyleRegion = value; OnPropertyChanged(this, this, 16384u, ""); }
         }
 
         /// <summary>
@@ -43,7 +43,7 @@ namespace ElvaRo.WPF.Charting.Maps
         public Map.DrawStyle BorderDrawStyle
         {
             get { return m_lineDrawStyle; }
-            set { m_lineDrawStyle = value; rbriz(this, this, 16384u, ""); }
+            set { m_lineDrawStyle = value; OnPropertyChanged(this, this, 16384u, ""); }
         }
 
         #region Constructors.

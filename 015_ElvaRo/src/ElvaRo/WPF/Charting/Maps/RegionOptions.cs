@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.Charting.Maps;
+using ElvaRo.RenderingEngine;
 
 
 namespace ElvaRo.WPF.Charting.Maps
@@ -57,7 +58,7 @@ namespace ElvaRo.WPF.Charting.Maps
             get
             { return m_lineStyle; }
             set
-            { SetLineStyle(value); rbriz(this, this, 16384u, ""); }
+            { SetLineStyle(value); OnPropertyChanged(this, this, 16384u, ""); }
         }
 
         /// <summary>
@@ -69,7 +70,7 @@ namespace ElvaRo.WPF.Charting.Maps
             get
             { return m_bShowLine; }
             set
-            { m_bShowLine = value; rbriz(this, this, 16384u, ""); }
+            { m_bShowLine = value; OnPropertyChanged(this, this, 16384u, ""); }
         }
 
         /// <summary>
@@ -81,7 +82,7 @@ namespace ElvaRo.WPF.Charting.Maps
             get
             { return m_fill; }
             set
-            { SetFill(value); rbriz(this, this, 16384u, ""); }
+            { SetFill(value); OnPropertyChanged(this, this, 16384u, ""); }
         }
 
         /// <summary>
@@ -93,7 +94,7 @@ namespace ElvaRo.WPF.Charting.Maps
             get
             { return m_itemNameTextStyle; }
             set
-            { SetLabelStyle(value); rbriz(this, this, 16384u, ""); }
+            { SetLabelStyle(value); OnPropertyChanged(this, this, 16384u, ""); }
         }
 
         /// <summary>
@@ -105,7 +106,7 @@ namespace ElvaRo.WPF.Charting.Maps
             get
             { return m_bFillVisible; }
             set
-            { m_bFillVisible = value; rbriz(this, this, 16384u, ""); }
+            { m_bFillVisible = value; OnPropertyChanged(this, this, 16384u, ""); }
         }
 
         /// <summary>
@@ -117,7 +118,7 @@ namespace ElvaRo.WPF.Charting.Maps
             get
             { return m_bAntialiasFill; }
             set
-            { m_bAntialiasFill = value; rbriz(this, this, 16384u, ""); }
+            { m_bAntialiasFill = value; OnPropertyChanged(this, this, 16384u, ""); }
         }
 
 
@@ -201,7 +202,7 @@ namespace ElvaRo.WPF.Charting.Maps
         {
             m_lineStyle = value;
             if (m_lineStyle != null)
-                m_lineStyle.rbrjb(this);
+                m_lineStyle.SetNewParent(this);
             else CreateLineStyle();
         }
 
@@ -214,7 +215,7 @@ namespace ElvaRo.WPF.Charting.Maps
             if (value == m_fill) return;
             if (m_fill != null) m_fill.Dispose();
             m_fill = value;
-            if (m_fill != null) m_fill.rbrjb(this);
+            if (m_fill != null) m_fill.SetNewParent(this);
         }
 
         /// <summary>
@@ -226,7 +227,7 @@ namespace ElvaRo.WPF.Charting.Maps
             if (m_itemNameTextStyle != null) m_itemNameTextStyle.Dispose();
             m_itemNameTextStyle = value;
             if (m_itemNameTextStyle != null)
-                m_itemNameTextStyle.rbrjb(this);
+                m_itemNameTextStyle.SetNewParent(this);
         }
 
         void CreateLineStyle()
@@ -256,26 +257,26 @@ namespace ElvaRo.WPF.Charting.Maps
 
         #region IChartNode members.
 
-        internal override void rbriz(object sender, object node, uint flags, string propertyName)
+        internal override void OnPropertyChanged(object sender, object node, uint flags, string propertyName)
         {
             // Changes coming from the fill always carry the redraw flag 16384.
             if (sender == m_fill) flags |= 16384u;
-            base.rbriz(this, node, flags, propertyName);
+            base.OnPropertyChanged(this, node, flags, propertyName);
         }
 
         /// <summary>
         /// Recreates any child that was set to null, then attaches all three. The | operator
         /// ensures that every child's rbrjb runs.
         /// </summary>
-        internal override bool rbrjb(IChartNodeInt owner)
+        internal override bool SetNewParent(IChartNodeInt owner)
         {
-            bool bStyleChanged = base.rbrjb(owner);
+            bool bStyleChanged = base.SetNewParent(owner);
             if (m_lineStyle == null) m_lineStyle = new LineStyle(this);
             if (m_itemNameTextStyle == null) m_itemNameTextStyle = new MapItemTitle(this, tawcm.rbiuc);
             if (m_fill == null) m_fill = new Fill(this);
-            return bStyleChanged | m_lineStyle.rbrjb(this)
-                                  | m_itemNameTextStyle.rbrjb(this)
-                                  | m_fill.rbrjb(this);
+            return bStyleChanged | m_lineStyle.SetNewParent(this)
+                                  | m_itemNameTextStyle.SetNewParent(this)
+                                  | m_fill.SetNewParent(this);
         }
 
         #endregion

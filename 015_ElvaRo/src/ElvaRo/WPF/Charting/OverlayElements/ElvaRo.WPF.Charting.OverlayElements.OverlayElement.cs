@@ -13,6 +13,7 @@ using System;
 using ElvaRo.WPF.Charting.OverlayElements;
 using ElvaRo.WPF.Charting.Titles;
 using System.Windows.Threading;
+using ElvaRo.RenderingEngine;
 
 
 namespace ElvaRo.WPF.Charting.OverlayElements
@@ -136,7 +137,7 @@ namespace ElvaRo.WPF.Charting.OverlayElements
 			set
 			{
 				this.m_dAngle = value;
-				this.rbriz(this, this, 0U, "");
+				this.OnPropertyChanged(this, this, 0U, "");
 			}
 		}
 
@@ -156,7 +157,7 @@ namespace ElvaRo.WPF.Charting.OverlayElements
 					this.m_pnAnchor.Dispose();
 				}
 				this.m_pnAnchor = value;
-				this.rbriz(this, this, 0U, "");
+				this.OnPropertyChanged(this, this, 0U, "");
 			}
 		}
 
@@ -174,7 +175,7 @@ namespace ElvaRo.WPF.Charting.OverlayElements
 					this.m_pnLocation.Dispose();
 				}
 				this.m_pnLocation = value;
-				this.rbriz(this, this, 0U, "");
+				this.OnPropertyChanged(this, this, 0U, "");
 			}
 		}
 
@@ -192,7 +193,7 @@ namespace ElvaRo.WPF.Charting.OverlayElements
 					this.m_size.Dispose();
 				}
 				this.m_size = value;
-				this.rbriz(this, this, 0U, "");
+				this.OnPropertyChanged(this, this, 0U, "");
 			}
 		}
 
@@ -206,7 +207,7 @@ namespace ElvaRo.WPF.Charting.OverlayElements
 			set
 			{
 				this.m_bLimitInsideGraphMargins = value;
-				this.rbriz(this, this, 0U, "");
+				this.OnPropertyChanged(this, this, 0U, "");
 			}
 		}
 
@@ -220,7 +221,7 @@ namespace ElvaRo.WPF.Charting.OverlayElements
 			set
 			{
 				this.m_bVisible = value;
-				this.rbriz(this, this, 0U, "");
+				this.OnPropertyChanged(this, this, 0U, "");
 			}
 		}
 
@@ -238,7 +239,7 @@ namespace ElvaRo.WPF.Charting.OverlayElements
 					this.m_shadow.Dispose();
 				}
 				this.m_shadow = value;
-				this.rbriz(this, this, 0U, "");
+				this.OnPropertyChanged(this, this, 0U, "");
 			}
 		}
 
@@ -256,7 +257,7 @@ namespace ElvaRo.WPF.Charting.OverlayElements
 					this.m_border.Dispose();
 				}
 				this.m_border = value;
-				this.rbriz(this, this, 0U, "");
+				this.OnPropertyChanged(this, this, 0U, "");
 			}
 		}
 
@@ -278,46 +279,46 @@ namespace ElvaRo.WPF.Charting.OverlayElements
 						this.m_fill.Dispose();
 					}
 					this.m_fill = value;
-					this.m_fill.rbrjb(this);
+					this.m_fill.SetNewParent(this);
 				}
-				this.rbriz(this, this, 0U, "");
+				this.OnPropertyChanged(this, this, 0U, "");
 			}
 		}
 
-		internal override void rbriz(object sender, object target, uint flags, string info)
+		internal override void OnPropertyChanged(object sender, object target, uint flags, string info)
 		{
-			base.rbriz(sender, target, flags, info);
+			base.OnPropertyChanged(sender, target, flags, info);
 		}
 
 		/// <summary>
 		/// Sets the owner of every sub-object; the result is true if any of them changed owner.
 		/// </summary>
-		internal override bool rbrjb(IChartNodeInt owner)
+		internal override bool SetNewParent(IChartNodeInt owner)
 		{
-			bool changed = base.rbrjb(owner);
+			bool changed = base.SetNewParent(owner);
 			if (this.m_shadow != null)
 			{
-				changed |= this.m_shadow.rbrjb(this);
+				changed |= this.m_shadow.SetNewParent(this);
 			}
 			if (this.m_fill != null)
 			{
-				changed |= this.m_fill.rbrjb(this);
+				changed |= this.m_fill.SetNewParent(this);
 			}
 			if (this.m_border != null)
 			{
-				changed |= this.m_border.rbrjb(this);
+				changed |= this.m_border.SetNewParent(this);
 			}
 			if (this.m_pnLocation != null)
 			{
-				changed |= this.m_pnLocation.rbrjb(this);
+				changed |= this.m_pnLocation.SetNewParent(this);
 			}
 			if (this.m_size != null)
 			{
-				changed |= this.m_size.rbrjb(this);
+				changed |= this.m_size.SetNewParent(this);
 			}
 			if (this.m_pnAnchor != null)
 			{
-				changed |= this.m_pnAnchor.rbrjb(this);
+				changed |= this.m_pnAnchor.SetNewParent(this);
 			}
 			return changed;
 		}

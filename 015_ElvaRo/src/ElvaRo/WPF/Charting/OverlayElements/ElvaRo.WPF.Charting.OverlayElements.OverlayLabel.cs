@@ -71,7 +71,7 @@ namespace ElvaRo.WPF.Charting.OverlayElements
 					this.m_textStyle.Dispose();
 				}
 				this.m_textStyle = value;
-				this.rbriz(this, this, 0U, "");
+				this.OnPropertyChanged(this, this, 0U, "");
 			}
 		}
 
@@ -87,17 +87,17 @@ namespace ElvaRo.WPF.Charting.OverlayElements
 				this.m_strText = value;
 				// Clears the cached text bounds so they are measured again for the new text.
 				this.m_textStyle.rbgwz = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
-				this.rbriz(this, this, 0U, "");
+				this.OnPropertyChanged(this, this, 0U, "");
 			}
 		}
 
-		internal override bool rbrjb(IChartNodeInt owner)
+		internal override bool SetNewParent(IChartNodeInt owner)
 		{
 			bool changed = false;
-			changed |= base.rbrjb(owner);
+			changed |= base.SetNewParent(owner);
 			if (this.m_textStyle != null)
 			{
-				changed |= this.m_textStyle.rbrjb(this);
+				changed |= this.m_textStyle.SetNewParent(this);
 			}
 			return changed;
 		}

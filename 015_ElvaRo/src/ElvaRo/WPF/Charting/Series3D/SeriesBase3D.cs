@@ -56,7 +56,7 @@ namespace ElvaRo.WPF.Charting.Series3D
         public Material3D Material
         {
             get { return m_material; }
-            set { SetMaterial(value); rbriz(this, this, 0, ""); }
+            set { SetMaterial(value); OnPropertyChanged(this, this, 0, ""); }
         }
         internal Material3D m_material = null;
 
@@ -69,7 +69,7 @@ namespace ElvaRo.WPF.Charting.Series3D
         public Axis3DBinding XAxisBinding
         {
             get { return m_xAxisBinding; }
-            set { SetXAxisBinding(value); rbriz(this, this, 96, ""); }
+            set { SetXAxisBinding(value); OnPropertyChanged(this, this, 96, ""); }
         }
         internal Axis3DBinding m_xAxisBinding;
 
@@ -82,7 +82,7 @@ namespace ElvaRo.WPF.Charting.Series3D
         public Axis3DBinding YAxisBinding
         {
             get { return m_yAxisBinding; }
-            set { SetYAxisBinding(value); rbriz(this, this, 4192, ""); }
+            set { SetYAxisBinding(value); OnPropertyChanged(this, this, 4192, ""); }
         }
         internal Axis3DBinding m_yAxisBinding;
 
@@ -95,7 +95,7 @@ namespace ElvaRo.WPF.Charting.Series3D
         public Axis3DBinding ZAxisBinding
         {
             get { return m_zAxisBinding; }
-            set { SetZAxisBinding(value); rbriz(this, this, 96, ""); }
+            set { SetZAxisBinding(value); OnPropertyChanged(this, this, 96, ""); }
         }
         internal Axis3DBinding m_zAxisBinding;
 
@@ -107,7 +107,7 @@ namespace ElvaRo.WPF.Charting.Series3D
         public bool IncludeInAutoFit
         {
             get { return m_bIncludeInAutoFit; }
-            set { m_bIncludeInAutoFit = value; rbriz(this, this, 0, ""); }
+            set { m_bIncludeInAutoFit = value; OnPropertyChanged(this, this, 0, ""); }
         }
         internal bool m_bIncludeInAutoFit;
 
@@ -119,7 +119,7 @@ namespace ElvaRo.WPF.Charting.Series3D
         public bool Visible
         {
             get { return m_bVisible; }
-            set { m_bVisible = value; rbriz(this, this, 0, ""); }
+            set { m_bVisible = value; OnPropertyChanged(this, this, 0, ""); }
         }
 
 
@@ -130,7 +130,7 @@ namespace ElvaRo.WPF.Charting.Series3D
         public bool ShowInLegendBox
         {
             get { return m_bShowInLegendBox; }
-            set { m_bShowInLegendBox = value; rbriz(this, this, 16, ""); }
+            set { m_bShowInLegendBox = value; OnPropertyChanged(this, this, 16, ""); }
         }
         internal bool m_bShowInLegendBox = true;
 
@@ -142,7 +142,7 @@ namespace ElvaRo.WPF.Charting.Series3D
         public bool CursorTrackEnabled
         {
             get { return m_bEnableCursorTracking; }
-            set { if (ChartNode.rbikw(ref m_bEnableCursorTracking, value) == true) { rbriz(this, this, 0, ""); } }
+            set { if (ChartNode.rbikw(ref m_bEnableCursorTracking, value) == true) { OnPropertyChanged(this, this, 0, ""); } }
         }
 
 
@@ -154,7 +154,7 @@ namespace ElvaRo.WPF.Charting.Series3D
         public int LegendBoxOrderIndex
         {
             get { return m_iLegendBoxOrderIndex; }
-            set { m_iLegendBoxOrderIndex = value; rbriz(this, this, 16, ""); }
+            set { m_iLegendBoxOrderIndex = value; OnPropertyChanged(this, this, 16, ""); }
         }
         internal int m_iLegendBoxOrderIndex = -1;
 
@@ -378,7 +378,7 @@ namespace ElvaRo.WPF.Charting.Series3D
             m_material = material;
             if (m_material != null)
             {                
-                m_material.rbrjb(this);
+                m_material.SetNewParent(this);
             }
             else
             {
@@ -637,7 +637,7 @@ namespace ElvaRo.WPF.Charting.Series3D
         public virtual void InvalidateData()
         {
             m_bMinMaxCalculated = false;
-            rbriz(this, this, 32, "");
+            OnPropertyChanged(this, this, 32, "");
         }
 
 
@@ -813,9 +813,9 @@ namespace ElvaRo.WPF.Charting.Series3D
         /// The source is always replaced by this series before the change is passed to the base
         /// class.
         /// </summary>
-        internal override void rbriz(Object source, Object origin, UInt32 flags, string extraBrief)
+        internal override void OnPropertyChanged(Object source, Object origin, UInt32 flags, string extraBrief)
         {
-            base.rbriz(this, origin, flags, extraBrief);
+            base.OnPropertyChanged(this, origin, flags, extraBrief);
         }
 
 
@@ -825,9 +825,9 @@ namespace ElvaRo.WPF.Charting.Series3D
         /// data and render rectangles are then dropped, because they were built against the old
         /// axes.
         /// </summary>
-        internal override bool rbrjb(IChartNodeInt owner)
+        internal override bool SetNewParent(IChartNodeInt owner)
         {
-            bool changed = base.rbrjb(owner);
+            bool changed = base.SetNewParent(owner);
 
             if (m_axisX == null || m_axisY == null || m_axisZ == null)
             {
@@ -840,7 +840,7 @@ namespace ElvaRo.WPF.Charting.Series3D
             // returned flag.
             if (m_material != null)
             {
-                changed |= m_material.rbrjb(this);
+                changed |= m_material.SetNewParent(this);
             }
 
             return changed;

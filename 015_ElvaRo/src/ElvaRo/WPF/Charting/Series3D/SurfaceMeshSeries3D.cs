@@ -12,6 +12,7 @@ using ElvaRo.WPF.Charting.Views;
 using ElvaRo.WPF.Charting.Views.View3D;
 
 using ElvaRo.WPF.Charting.Axes;
+using ElvaRo.RenderingDefinitions;
 
 namespace ElvaRo.WPF.Charting.Series3D
 {

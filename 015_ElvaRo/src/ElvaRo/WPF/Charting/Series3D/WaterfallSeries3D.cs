@@ -146,7 +146,7 @@ namespace ElvaRo.WPF.Charting.Series3D
             // The base helpers are rebuilt from the owning view only when one of the three is
             // missing.
             if (rbmou == null || rbmov == null || rbmow == null)
-                this.rbrjb(this.rbemg.m_view3D);
+                this.SetNewParent(this.rbemg.m_view3D);
 
             //create the triangle buffer for the waterfall chart.
             if (this.m_data == null || this.m_data.GetLength(0) == 0 || this.m_data.GetLength(1) == 0)
@@ -308,7 +308,7 @@ namespace ElvaRo.WPF.Charting.Series3D
                 this.rbofr = (value == LightedSide.Front) ? true : false;
                 // Lighting and base level raise the same change flag, since both reshape the built
                 // geometry.
-                this.rbriz(this, this, 0x00000020, "");
+                this.OnPropertyChanged(this, this, 0x00000020, "");
                }
             get 
             {
@@ -325,7 +325,7 @@ namespace ElvaRo.WPF.Charting.Series3D
             set
             {
                 this.m_dBaseLevel = value;
-                this.rbriz(this, this, 0x00000020, "");
+                this.OnPropertyChanged(this, this, 0x00000020, "");
             }
             get { return this.m_dBaseLevel; }
         }
@@ -341,7 +341,7 @@ namespace ElvaRo.WPF.Charting.Series3D
                 this.m_contourLineStyle = value;
                 // Contour and wireframe styles share one flag; they change which streams and lines
                 // are built.
-                this.rbriz(this, this, 0x00000040, "");    
+                this.OnPropertyChanged(this, this, 0x00000040, "");    
             }
             get { return this.m_contourLineStyle; }
         }
@@ -357,7 +357,7 @@ namespace ElvaRo.WPF.Charting.Series3D
             set
             {
                 this.m_wireframeStyle = value;
-                this.rbriz(this, this, 0x00000040, "");    
+                this.OnPropertyChanged(this, this, 0x00000040, "");    
             }
             get { return this.m_wireframeStyle; }
         }
@@ -376,7 +376,7 @@ namespace ElvaRo.WPF.Charting.Series3D
             {
                 this.m_fillStyle = rbogl(value);
                 // Fill raises a flag that covers both of the bits used above.
-                this.rbriz(this, this, 0x00000060, "");
+                this.OnPropertyChanged(this, this, 0x00000060, "");
             }
         }
 

@@ -74,7 +74,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 			set
 			{
 				SetFillColor(value);
-				rbriz(this, this, 48u, "");
+				OnPropertyChanged(this, this, 48u, "");
 			}
 		}
 	}

@@ -97,7 +97,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 				// The draw data is patched with the incoming block only, using the stored grid's
 				// dimensions for the wrap.
 				rbemg.m_rd.rbrej(ref m_drawData, data, (uint)angleStart, (uint)amplitudeStart, num, num2);
-				rbriz(this, this);
+				OnPropertyChanged(this, this);
 			}
 		}
 		internal override void rbriy(ChartNode node)
@@ -198,13 +198,13 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 			base.Dispose(disposing);
 		}
 		[Description("Set subnode owners.")]
-		internal override bool rbrjb(IChartNodeInt owner)
+		internal override bool SetNewParent(IChartNodeInt owner)
 		{
 			if (rbfhb)
 			{
 				return false;
 			}
-			bool flag = base.rbrjb(owner);
+			bool flag = base.SetNewParent(owner);
 			ViewPolar viewPolar = owner as ViewPolar;
 			// Binds to the polar axis by index only once, and only while no axis is assigned yet.
 			if (viewPolar != null && rbkqg == null && rbemg.rbhtb(false) && 0 <= m_iAssignPolarAxisIndex)
@@ -307,7 +307,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 				// The radian copy is what cursor tracking and rendering read. Set angles only
 				// through this property so both stay consistent.
 				m_dBeginAngleRad = m_dBeginAngleUI.DegToRad();
-				rbriz(this, this);
+				OnPropertyChanged(this, this);
 			}
 		}
 		[Description("End angle of data in degrees.")]
@@ -321,7 +321,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 			{
 				m_dEndAngleUI = value;
 				m_dEndAngleRad = m_dEndAngleUI.DegToRad();
-				rbriz(this, this);
+				OnPropertyChanged(this, this);
 			}
 		}
 		[Description("Minimum amplitude  of data.")]
@@ -334,7 +334,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 			set
 			{
 				m_dMinAmplitude = value;
-				rbriz(this, this);
+				OnPropertyChanged(this, this);
 			}
 		}
 		[Description("Maximum amplitude  of data.")]
@@ -347,7 +347,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 			set
 			{
 				m_dMaxAmplitude = value;
-				rbriz(this, this);
+				OnPropertyChanged(this, this);
 			}
 		}
 		[Description("Intensity data in format: [Angle, Amplitude].")]
@@ -364,7 +364,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 				// partial changes instead.
 				m_data = value;
 				rbmdm = true;
-				rbriz(this, this, 32u);
+				OnPropertyChanged(this, this, 32u);
 			}
 		}
 		[Description("Show series in LegendBox.")]
@@ -377,7 +377,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 			set
 			{
 				m_bShowInLegendBox = value;
-				rbriz(this, this);
+				OnPropertyChanged(this, this);
 			}
 		}
 		[Description("Legend box value format.")]
@@ -391,7 +391,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 			set
 			{
 				m_strLegendBoxValuesFormat = value;
-				rbriz(this, this);
+				OnPropertyChanged(this, this);
 			}
 		}
 		[Description("Units texts, shown in legend box.")]
@@ -404,7 +404,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 			set
 			{
 				m_strUnitsText = value;
-				rbriz(this, this);
+				OnPropertyChanged(this, this);
 			}
 		}
 		[Description("Palette colors for values.")]
@@ -417,7 +417,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 			set
 			{
 				m_palette = value;
-				rbriz(this, this);
+				OnPropertyChanged(this, this);
 			}
 		}
 		[Description("Palette value LegendBox format string.")]
@@ -430,7 +430,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 			set
 			{
 				m_strLegendBoxValuesFormat = value;
-				rbriz(this, this);
+				OnPropertyChanged(this, this);
 			}
 		}
 		[Description("Gets or sets title.")]
@@ -445,7 +445,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 				if (value != m_title)
 				{
 					rbjht(value);
-					rbriz(this, this);
+					OnPropertyChanged(this, this);
 				}
 			}
 		}

@@ -150,7 +150,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 				m_bClosedLine = value;
 				// Closing the line changes geometry, so this uses the same change code as a data
 				// change.
-				rbriz(this, this, 32u);
+				OnPropertyChanged(this, this, 32u);
 			}
 		}
 		[Description("Palette value units texts.")]
@@ -163,7 +163,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 			set
 			{
 				m_strUnitsText = value;
-				rbriz(this, this);
+				OnPropertyChanged(this, this);
 			}
 		}
 		[Description("Palette value LegendBox format string.")]
@@ -176,7 +176,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 			set
 			{
 				m_strLegendBoxValuesFormat = value;
-				rbriz(this, this);
+				OnPropertyChanged(this, this);
 			}
 		}
 	}

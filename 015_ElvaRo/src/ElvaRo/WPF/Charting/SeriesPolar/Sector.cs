@@ -10,6 +10,7 @@ using ElvaRo.WPF.Charting.Titles;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.Charting.Views;
 using ElvaRo.WPF.Charting.Views.ViewPolar;
+using ElvaRo.RenderingEngine;
 
 
 namespace ElvaRo.WPF.Charting.SeriesPolar

@@ -11,6 +11,7 @@ using ElvaRo.WPF.Charting.Titles;
 using ElvaRo.WPF.Charting.Views;
 using ElvaRo.WPF.Charting.Views.ViewPolar;
 using ElvaRo.WPF.Charting.Views.ViewRound;
+using ElvaRo.RenderingEngine;
 using MessageType = ElvaRo.WPF.Charting.MessageType;
 
 namespace ElvaRo.WPF.Charting.SeriesRound
@@ -208,7 +209,7 @@ namespace ElvaRo.WPF.Charting.SeriesRound
         {
             m_lineStyle = lineStyle;
             if (m_lineStyle != null)
-                m_lineStyle.rbrjb(this);
+                m_lineStyle.SetNewParent(this);
             else
                 CreateDefaultLineStyle();
         }
@@ -229,7 +230,7 @@ namespace ElvaRo.WPF.Charting.SeriesRound
         {
             m_pointStyle = pointStyle;
             if (m_pointStyle != null)
-                m_pointStyle.rbrjb(this);
+                m_pointStyle.SetNewParent(this);
             else
                 CreateDefaultPointStyle();
         }
@@ -238,7 +239,7 @@ namespace ElvaRo.WPF.Charting.SeriesRound
         {
             m_title = title;
             if (m_title != null)
-                m_title.rbrjb(this);
+                m_title.SetNewParent(this);
             else
                 CreateDefaultTitle();
         }
@@ -266,7 +267,7 @@ namespace ElvaRo.WPF.Charting.SeriesRound
                 }
                 this.rbmdm = true;
                 FreeDrawData(false);
-                rbriz(this, this, 0u, "");
+                OnPropertyChanged(this, this, 0u, "");
             }
         }
         #endregion
@@ -383,7 +384,7 @@ namespace ElvaRo.WPF.Charting.SeriesRound
         /// Style, palette and color changes set flags 32 and 64; an axis title change sets only
         /// flag 2.
         /// </summary>
-        internal override void rbriz(object sender, object source, uint flags, string propertyName)
+        internal override void OnPropertyChanged(object sender, object source, uint flags, string propertyName)
         {
 
             if (rbiko != null)
@@ -414,7 +415,7 @@ namespace ElvaRo.WPF.Charting.SeriesRound
                 }
             }
 
-            base.rbriz(this, source, flags, propertyName);
+            base.OnPropertyChanged(this, source, flags, propertyName);
         }
         #endregion
 
@@ -423,19 +424,19 @@ namespace ElvaRo.WPF.Charting.SeriesRound
         /// Reparents the owned styles and title too, and marks the drawing out of date when any of
         /// them changed.
         /// </summary>
-        internal override bool rbrjb(IChartNodeInt parent)
+        internal override bool SetNewParent(IChartNodeInt parent)
         {
             IChartNodeInt previousParent = rbiko;
-            bool changed = base.rbrjb(parent);
+            bool changed = base.SetNewParent(parent);
 
             if (m_lineStyle != null)
-                changed |= m_lineStyle.rbrjb(this);
+                changed |= m_lineStyle.SetNewParent(this);
 
             if (m_pointStyle != null)
-                changed |= m_pointStyle.rbrjb(this);
+                changed |= m_pointStyle.SetNewParent(this);
 
             if (m_title != null)
-                changed |= m_title.rbrjb(this);
+                changed |= m_title.SetNewParent(this);
 
             rbmdm |= changed;
             return changed;
@@ -455,7 +456,7 @@ namespace ElvaRo.WPF.Charting.SeriesRound
             // Cached coordinates are refreshed before the rebuild request so the next draw uses
             // them.
             rboba();
-            rbriz(this, this, 32u, "");
+            OnPropertyChanged(this, this, 32u, "");
         }
         #endregion
 
@@ -492,7 +493,7 @@ namespace ElvaRo.WPF.Charting.SeriesRound
             set
             {
                 this.m_bLineVisible = value;
-                rbriz(this, this, 48u, "");
+                OnPropertyChanged(this, this, 48u, "");
             }
             get { return this.m_bLineVisible; }
         }
@@ -508,7 +509,7 @@ namespace ElvaRo.WPF.Charting.SeriesRound
             set
             {
                 this.SetLineStyle(value);
-                rbriz(this, this, 48u, "");
+                OnPropertyChanged(this, this, 48u, "");
             }
             get { return this.m_lineStyle; }
         }
@@ -524,7 +525,7 @@ namespace ElvaRo.WPF.Charting.SeriesRound
             set
             {
                 this.m_bPointsVisible = value;
-                rbriz(this, this, 48u, "");
+                OnPropertyChanged(this, this, 48u, "");
             }
             get { return this.m_bPointsVisible; }
         }
@@ -539,7 +540,7 @@ namespace ElvaRo.WPF.Charting.SeriesRound
             set
             {
                 this.SetPointStyle(value);
-                rbriz(this, this, 48u, "");
+                OnPropertyChanged(this, this, 48u, "");
             }
             get { return this.m_pointStyle; }
         }
@@ -567,7 +568,7 @@ namespace ElvaRo.WPF.Charting.SeriesRound
             set
             {
                 this.SetTitle(value);
-                rbriz(this, this, 0u, "");
+                OnPropertyChanged(this, this, 0u, "");
             }
             get { return m_title; }
         }
@@ -595,7 +596,7 @@ namespace ElvaRo.WPF.Charting.SeriesRound
             set
             {
                 this.m_bVisible = value;
-                rbriz(this, this, 0u, "");
+                OnPropertyChanged(this, this, 0u, "");
             }
             get { return this.m_bVisible; }
         }
@@ -610,10 +611,10 @@ namespace ElvaRo.WPF.Charting.SeriesRound
         {
             set
             {
-                // rbriz is called only when rbmdq reports a change; the stored flag means draw
+                // OnPropertyChanged is called only when rbmdq reports a change; the stored flag means draw
                 // outside, the opposite of the property.
                 if (this.rbmdq(!value))
-                    rbriz(this, this, 32u, "");
+                    OnPropertyChanged(this, this, 32u, "");
             }
             get
             {
@@ -645,7 +646,7 @@ namespace ElvaRo.WPF.Charting.SeriesRound
             if (this.m_bIncludeInAutoFit != include)
             {
                 this.m_bIncludeInAutoFit = include;
-                rbriz(this, this, 32u, "");
+                OnPropertyChanged(this, this, 32u, "");
                 return true;
             }
             return false;
@@ -664,7 +665,7 @@ namespace ElvaRo.WPF.Charting.SeriesRound
                 this.m_bShowInLegendBox = value;
                 // Flag 16 is used for changes that touch the legend or markers, not the plotted
                 // data.
-                rbriz(this, this, 16u, "");
+                OnPropertyChanged(this, this, 16u, "");
             }
             get
             {
@@ -689,7 +690,7 @@ namespace ElvaRo.WPF.Charting.SeriesRound
             set
             {
                 if (SetAllowMarkerSnapping(value))
-                    rbriz(this, this, 16u, "");
+                    OnPropertyChanged(this, this, 16u, "");
             }
         }
 
@@ -712,7 +713,7 @@ namespace ElvaRo.WPF.Charting.SeriesRound
             set
             {
                 m_bEnableCursorTracking = value;
-                rbriz(this, this, 0u, "");
+                OnPropertyChanged(this, this, 0u, "");
             }
             get { return m_bEnableCursorTracking; }
         }
@@ -730,7 +731,7 @@ namespace ElvaRo.WPF.Charting.SeriesRound
             set
             {
                 this.m_palette = value;
-                rbriz(this, this, 48u, "");
+                OnPropertyChanged(this, this, 48u, "");
             }
             get
             {
@@ -750,7 +751,7 @@ namespace ElvaRo.WPF.Charting.SeriesRound
             set
             {
                 this.m_ColorStyle = value;
-                rbriz(this, this, 48u, "");
+                OnPropertyChanged(this, this, 48u, "");
             }
             get
             {

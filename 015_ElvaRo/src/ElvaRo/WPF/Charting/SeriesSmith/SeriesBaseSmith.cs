@@ -57,10 +57,10 @@ namespace ElvaRo.WPF.Charting.SeriesSmith
         /// Also picks up the axis from the new parent when the parent changes or no axis is set
         /// yet.
         /// </summary>
-        internal override bool rbrjb(IChartNodeInt parent)
+        internal override bool SetNewParent(IChartNodeInt parent)
         {
             IChartNodeInt previousParent = rbiko;
-            bool changed = base.rbrjb(parent);
+            bool changed = base.SetNewParent(parent);
 
             // The base call may already have replaced rbiko, so the parent from before the call is
             // compared with the one after it.
@@ -215,7 +215,7 @@ namespace ElvaRo.WPF.Charting.SeriesSmith
                     rbflq = this.m_aPoints.Length;
                 }
                 // Flag 32 asks the chart to rebuild the series data.
-                rbriz(this, this, 32u, "");
+                OnPropertyChanged(this, this, 32u, "");
             }
             get { return m_aPoints; }
         }
@@ -290,7 +290,7 @@ namespace ElvaRo.WPF.Charting.SeriesSmith
             // With false, appending leaves the chart as it is, so a batch of adds can be followed
             // by one redraw.
             if (invalidateChart)
-                rbriz(this, this, 0u, "");
+                OnPropertyChanged(this, this, 0u, "");
 
             // Read outside the lock, so another thread may have changed it in between.
             return this.rbflq;
@@ -310,7 +310,7 @@ namespace ElvaRo.WPF.Charting.SeriesSmith
                 m_aPoints = new SmithSeriesPoint[0];
                 rbflq = 0;
             }
-            rbriz(this, this, 32u, "");
+            OnPropertyChanged(this, this, 32u, "");
         }
 
         /// <summary>

@@ -148,7 +148,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			m_axisX = axisX;
 			m_axisY = axisY;
 
-			SetOwner(owner);
+			SetNewParent(owner);
 
 			Construct();
 		}

@@ -1983,7 +1983,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 // The X maximum follows from the first stamp, the count and the frequency. For
                 // example, 0 + (100-1)/50 gives 1.98.
                 rbnej.XMax = m_dFirstSampleTimeStamp + (rbflq - 1) / m_dSamplingFrequency;
-                rbriz(this, this, 32u, "");
+                OnPropertyChanged(this, this, 32u, "");
             }
         }
 
@@ -2001,7 +2001,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 if (rbfhb) throw new ObjectDisposedException("Series is disposed.", c_szSeriesDisposedErrorMessage);
                 m_dFirstSampleTimeStamp = value;
                 rbnej.XMax = m_dFirstSampleTimeStamp + (rbflq - 1) / m_dSamplingFrequency;
-                rbriz(this, this, 32u, "");
+                OnPropertyChanged(this, this, 32u, "");
             }
         }
 
@@ -2020,7 +2020,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 if (value != m_dDigitalLow)
                 {
                     m_dDigitalLow = value;
-                    rbriz(this, this, 32u, "");
+                    OnPropertyChanged(this, this, 32u, "");
                 }
             }
         }
@@ -2040,7 +2040,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 if (value != m_dDigitalHigh)
                 {
                     m_dDigitalHigh = value;
-                    rbriz(this, this, 32u, "");
+                    OnPropertyChanged(this, this, 32u, "");
                 }
             }
         }
@@ -2054,7 +2054,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             {
                 if (rbfhb) throw new ObjectDisposedException("Series is disposed.", c_szSeriesDisposedErrorMessage);
                 rbnfg(value, false);
-                rbriz(this, this, 32u, "");
+                OnPropertyChanged(this, this, 32u, "");
             }
         }
 

@@ -6,6 +6,7 @@ using System.ComponentModel;
 using System.Runtime.InteropServices;
 using System.Runtime.Serialization;
 using System.Threading.Tasks;
+using ElvaRo.WPF.Charting.Primitives;
 
 namespace ElvaRo.WPF.Charting.SeriesXY
 {
@@ -120,7 +121,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             // cells from the ranges directly.
             if (!m_bPixelRendering)
                 rbnmf();
-            rbriz(this, this, 32U, "");
+            OnPropertyChanged(this, this, 32U, "");
         }
 
         public override bool GetMinimumsAndMaximums(out double minX, out double maxX, out double minY, out double maxY, out double minValue, out double maxValue)
@@ -815,7 +816,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     rbnmf();
                 rbnem[0] = true;
                 rbnem[1] = true;
-                rbriz(this, this, 32U, "");
+                OnPropertyChanged(this, this, 32U, "");
             }
         }
 
@@ -833,7 +834,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     return;
                 if (!m_bPixelRendering)
                     rbnmf();
-                rbriz(this, this, 32U, "");
+                OnPropertyChanged(this, this, 32U, "");
             }
         }
 
@@ -851,7 +852,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     return;
                 if (!m_bPixelRendering)
                     rbnmf();
-                rbriz(this, this, 32U, "");
+                OnPropertyChanged(this, this, 32U, "");
             }
         }
 
@@ -869,7 +870,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     return;
                 if (!m_bPixelRendering)
                     rbnmf();
-                rbriz(this, this, 32U, "");
+                OnPropertyChanged(this, this, 32U, "");
             }
         }
 
@@ -888,7 +889,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 rbnoz = value != m_bPixelRendering;
                 m_bPixelRendering = value;
                 rbnlt = true;
-                rbriz(this, this, 32U, "");
+                OnPropertyChanged(this, this, 32U, "");
             }
         }
 

@@ -221,7 +221,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			set
 			{
 				m_bAntialias = value;
-				rbriz(this, this, 32u, "");
+				OnPropertyChanged(this, this, 32u, "");
 			}
 		}
 
@@ -239,7 +239,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				m_bScrollModeShiftPixelRounding = value;
 				if (oldValue != m_bScrollModeShiftPixelRounding)
 				{
-					rbriz(this, this, 32u, "");
+					OnPropertyChanged(this, this, 32u, "");
 				}
 			}
 		}
@@ -254,7 +254,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			set
 			{
 				SetFill(value);
-				rbriz(this, this, 32u, "");
+				OnPropertyChanged(this, this, 32u, "");
 			}
 		}
 
@@ -268,7 +268,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			set
 			{
 				SetExceedColor(value);
-				rbriz(this, this, 32u, "");
+				OnPropertyChanged(this, this, 32u, "");
 			}
 		}
 
@@ -282,7 +282,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			set
 			{
 				SetDeceedColor(value);
-				rbriz(this, this, 32u, "");
+				OnPropertyChanged(this, this, 32u, "");
 			}
 		}
 
@@ -296,7 +296,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			set
 			{
 				SetSimpleHighlightColor(value);
-				rbriz(this, this, 1024u, "");
+				OnPropertyChanged(this, this, 1024u, "");
 			}
 		}
 
@@ -310,7 +310,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			set
 			{
 				m_bUseLimits = value;
-				rbriz(this, this, 32u, "");
+				OnPropertyChanged(this, this, 32u, "");
 			}
 		}
 
@@ -324,7 +324,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			set
 			{
 				m_dExceedLimit = value;
-				rbriz(this, this, 32u, "");
+				OnPropertyChanged(this, this, 32u, "");
 			}
 		}
 
@@ -338,7 +338,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			set
 			{
 				m_dDeceedLimit = value;
-				rbriz(this, this, 32u, "");
+				OnPropertyChanged(this, this, 32u, "");
 			}
 		}
 
@@ -375,7 +375,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			set
 			{
 				m_bEnableCursorTracking = value;
-				rbriz(this, this, 0u, "");
+				OnPropertyChanged(this, this, 0u, "");
 			}
 		}
 
@@ -388,7 +388,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			set
 			{
 				rbnky = value;
-				rbriz(this, this, 0u, null);
+				OnPropertyChanged(this, this, 0u, null);
 			}
 		}
 
@@ -404,7 +404,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				if (m_bContinuousOverScaleBreak != value)
 				{
 					m_bContinuousOverScaleBreak = value;
-					rbriz(this, this, 0u, null);
+					OnPropertyChanged(this, this, 0u, null);
 				}
 			}
 		}
@@ -705,7 +705,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			m_fill = fill;
 			if (m_fill != null)
 			{
-				m_fill.rbrjb(this);
+				m_fill.SetNewParent(this);
 			}
 			else
 			{
@@ -2135,32 +2135,32 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			UpdateRenderColors();
 		}
 
-		internal override bool rbrjb(IChartNodeInt owner)
+		internal override bool SetNewParent(IChartNodeInt owner)
 		{
 			if (rbfhb)
 			{
 				return false;
 			}
-			var changed = base.rbrjb(owner);
+			var changed = base.SetNewParent(owner);
 			if (m_pointStyleHigh != null)
 			{
-				changed |= m_pointStyleHigh.rbrjb(this);
+				changed |= m_pointStyleHigh.SetNewParent(this);
 			}
 			if (m_pointStyleLow != null)
 			{
-				changed |= m_pointStyleLow.rbrjb(this);
+				changed |= m_pointStyleLow.SetNewParent(this);
 			}
 			if (m_title != null)
 			{
-				changed |= m_title.rbrjb(this);
+				changed |= m_title.SetNewParent(this);
 			}
 			if (m_fill != null)
 			{
-				changed |= m_fill.rbrjb(this);
+				changed |= m_fill.SetNewParent(this);
 			}
 			if (m_fillReverse != null)
 			{
-				changed |= m_fillReverse.rbrjb(this);
+				changed |= m_fillReverse.SetNewParent(this);
 			}
 			if (m_listSeriesEventMarkers != null)
 			{
@@ -2168,7 +2168,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				{
 					if (seriesEventMarker != null)
 					{
-						changed |= seriesEventMarker.rbrjb(this);
+						changed |= seriesEventMarker.SetNewParent(this);
 					}
 				}
 			}
@@ -2736,7 +2736,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			rbnkl.Clear();
 			rbnkm.Clear();
 			rbnkn.Clear();
-			rbriz(this, this, 0u, "");
+			OnPropertyChanged(this, this, 0u, "");
 		}
 	}
 }

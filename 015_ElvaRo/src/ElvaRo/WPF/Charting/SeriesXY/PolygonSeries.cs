@@ -306,7 +306,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 		m_title = new PolygonSeriesTitle(this);
 
-		m_title.m_shadow.rbrjb(m_title);
+		m_title.m_shadow.SetNewParent(m_title);
 		m_title.m_bLimitInsideGraphMargins = true;
 	}
 
@@ -366,7 +366,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 		if (m_title != null)
 		{
-			m_title.rbrjb(this);
+			m_title.SetNewParent(this);
 		}
 		else
 		{
@@ -386,7 +386,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 		if (m_fill != null)
 		{
-			m_fill.rbrjb(this);
+			m_fill.SetNewParent(this);
 		}
 		else
 		{
@@ -405,7 +405,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 		if (m_lineStyle != null)
 		{
-			m_lineStyle.rbrjb(this);
+			m_lineStyle.SetNewParent(this);
 		}
 		else
 		{
@@ -789,7 +789,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 	/// <param name="flags">Bitmap of flags</param>
 	/// <param name="memberName"></param>
 	[Description("Child object property has changed.")]
-	internal override void rbriz(object modifiedNode, object baseNode, uint flags, string memberName)
+	internal override void OnPropertyChanged(object modifiedNode, object baseNode, uint flags, string memberName)
 	{
 		if (baseNode == this.m_lineStyle)
 		{
@@ -803,7 +803,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			flags |= 32u;
 		}
 
-		base.rbriz(this, baseNode, flags, memberName);
+		base.OnPropertyChanged(this, baseNode, flags, memberName);
 	}
 
 	/// <summary>
@@ -812,9 +812,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 	/// <param name="indicator"></param>
 	/// <returns></returns>
 	[Description("Set subnode owners.")]
-	internal override bool rbrjb(IChartNodeInt indicator)
+	internal override bool SetNewParent(IChartNodeInt indicator)
 	{
-		bool flag = base.rbrjb(indicator);
+		bool flag = base.SetNewParent(indicator);
 
 		// A series without a title has not been constructed yet, so the full construction runs and
 		// reports that a change happened.
@@ -825,16 +825,16 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		}
 		else
 		{
-			flag |= this.m_title.rbrjb(this);
+			flag |= this.m_title.SetNewParent(this);
 		}
 
 		if (this.m_fill != null)
 		{
-			flag |= this.m_fill.rbrjb(this);
+			flag |= this.m_fill.SetNewParent(this);
 		}
 		if (this.m_lineStyle != null)
 		{
-			flag |= this.m_lineStyle.rbrjb(this);
+			flag |= this.m_lineStyle.SetNewParent(this);
 		}
 
 		return flag;
@@ -851,7 +851,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 	{
 		m_bPointsChanged = true;
 
-		rbriz(this, this, 32u, "");
+		OnPropertyChanged(this, this, 32u, "");
 	}
 	#endregion
 
@@ -1659,7 +1659,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		set
 		{
 			m_bAntialias = value;
-			rbriz(this, this, 32u, "");
+			OnPropertyChanged(this, this, 32u, "");
 		}
 	}
 
@@ -1673,7 +1673,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		set
 		{
 			SetTitle(value);
-			rbriz(this, this, 0u, "");
+			OnPropertyChanged(this, this, 0u, "");
 		}
 	}
 
@@ -1687,7 +1687,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		set
 		{
 			SetFill(value);
-			rbriz(this, this, 32u, "");
+			OnPropertyChanged(this, this, 32u, "");
 		}
 	}
 
@@ -1701,7 +1701,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		set
 		{
 			SetBorder(value);
-			rbriz(this, this, 32u, "");
+			OnPropertyChanged(this, this, 32u, "");
 		}
 	}
 
@@ -1715,7 +1715,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		set
 		{
 			m_bBorderVisible = value;
-			rbriz(this, this, 32u, "");
+			OnPropertyChanged(this, this, 32u, "");
 		}
 	}
 
@@ -1730,7 +1730,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		set
 		{
 			SetPoints(value);
-			rbriz(this, this, 32u, "");
+			OnPropertyChanged(this, this, 32u, "");
 		}
 	}
 
@@ -1744,7 +1744,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		set
 		{
 			SetStartColor(value);
-			rbriz(this, this, 32u, "");
+			OnPropertyChanged(this, this, 32u, "");
 		}
 	}
 
@@ -1755,7 +1755,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 	public bool Behind
 	{
 		get { return m_bBehind; }
-		set { m_bBehind = value; rbriz(this, this, 0u, ""); }
+		set { m_bBehind = value; OnPropertyChanged(this, this, 0u, ""); }
 	}
 
 	/// <summary>
@@ -1777,7 +1777,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		set
 		{
 			this.m_intersectionsAllowed = value;
-			this.rbriz(this, this, 32u, "");
+			this.OnPropertyChanged(this, this, 32u, "");
 		}
 	}
 
@@ -1788,7 +1788,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 	public bool CursorTrackEnabled
 	{
 		get { return m_bEnableCursorTracking; }
-		set { m_bEnableCursorTracking = value; rbriz(this, this, 0u, ""); }
+		set { m_bEnableCursorTracking = value; OnPropertyChanged(this, this, 0u, ""); }
 	}
 	#endregion
 

@@ -320,7 +320,7 @@ public class LegendBoxBase : DraggableObject
     set
       {
       m_bVisible = value;
-      rbriz(this, this, 16u, "");
+      OnPropertyChanged(this, this, 16u, "");
       }
     }
   #endregion
@@ -337,7 +337,7 @@ public class LegendBoxBase : DraggableObject
     set
       {
       SetOffset(value);
-      rbriz(this, this, 16u, "");
+      OnPropertyChanged(this, this, 16u, "");
       }
     }
 
@@ -362,7 +362,7 @@ public class LegendBoxBase : DraggableObject
     set
       {
       m_iCheckBoxBorderWidth = value;
-      rbriz(this, this, 16u, "");
+      OnPropertyChanged(this, this, 16u, "");
       }
     }
   #endregion
@@ -379,7 +379,7 @@ public class LegendBoxBase : DraggableObject
     set
       {
       m_checkMarkStyle = value;
-      rbriz(this, this, 16u, "");
+      OnPropertyChanged(this, this, 16u, "");
       }
   }
   #endregion
@@ -409,7 +409,7 @@ public class LegendBoxBase : DraggableObject
       }
 
       m_layout = value;
-      rbriz(this, this, 16u, "");
+      OnPropertyChanged(this, this, 16u, "");
     }
   }
   #endregion
@@ -426,7 +426,7 @@ public class LegendBoxBase : DraggableObject
     set
       {
       m_bShowCheckboxes = value;
-      rbriz(this, this, 16u, "");
+      OnPropertyChanged(this, this, 16u, "");
       }
     }
   #endregion
@@ -443,7 +443,7 @@ public class LegendBoxBase : DraggableObject
     set
       {
       ChartTools.SetColor(ref m_colorCheckBoxUI, value, ref m_colorCheckBox);
-      rbriz(this, this, 16u, "");
+      OnPropertyChanged(this, this, 16u, "");
       }
     }
   #endregion
@@ -460,7 +460,7 @@ public class LegendBoxBase : DraggableObject
     set 
       {
       ChartTools.SetColor(ref m_colorCheckMarkUI, value, ref m_colorCheckMark);
-      rbriz(this, this, 16u, "");
+      OnPropertyChanged(this, this, 16u, "");
       }
   }
   #endregion
@@ -480,7 +480,7 @@ public class LegendBoxBase : DraggableObject
     set
       {
         SetFont(value, ref m_fontSeriesTitleRef, ref m_fontSeriesTitle);
-        rbriz(this, this, 16u, "");
+        OnPropertyChanged(this, this, 16u, "");
       }
     }
 
@@ -503,7 +503,7 @@ public class LegendBoxBase : DraggableObject
     set
       {
       ChartTools.SetColor(ref m_colorSeriesTitleUI, value, ref m_colorSeriesTitle);
-      rbriz(this, this, 16u, "");
+      OnPropertyChanged(this, this, 16u, "");
       }
   }
   #endregion
@@ -523,7 +523,7 @@ public class LegendBoxBase : DraggableObject
     set
     {
       SetFont(value, ref m_fontValueTextRef, ref m_fontValueText);
-      rbriz(this, this, 16u, "");
+      OnPropertyChanged(this, this, 16u, "");
     }
   }
 
@@ -546,7 +546,7 @@ public class LegendBoxBase : DraggableObject
     set
       {
       ChartTools.SetColor(ref m_colorSeriesValueUI, value, ref m_colorSeriesValue);
-      rbriz(this, this, 16u, "");
+      OnPropertyChanged(this, this, 16u, "");
       }
   }
   #endregion
@@ -566,7 +566,7 @@ public class LegendBoxBase : DraggableObject
     set
       {
       SetFont(value, ref m_fontUnitsTextRef, ref m_fontUnitsText);
-      rbriz(this, this, 16u, "");
+      OnPropertyChanged(this, this, 16u, "");
       }
     }
 
@@ -589,7 +589,7 @@ public class LegendBoxBase : DraggableObject
     set
       {
       ChartTools.SetColor(ref m_colorUnitsUI, value, ref m_colorUnits);
-      rbriz(this, this, 16u, "");
+      OnPropertyChanged(this, this, 16u, "");
       }
   }
   #endregion
@@ -606,7 +606,7 @@ public class LegendBoxBase : DraggableObject
     set
       {
       m_bUseSeriesTitlesColors = value;
-      rbriz(this, this, 16u, "");
+      OnPropertyChanged(this, this, 16u, "");
       }
     }
   #endregion
@@ -623,7 +623,7 @@ public class LegendBoxBase : DraggableObject
     set
       {
       SetFill(value);
-      rbriz(this, this, 96u, "");
+      OnPropertyChanged(this, this, 96u, "");
       }
     }
 
@@ -650,7 +650,7 @@ public class LegendBoxBase : DraggableObject
     set
       {
       SetShadow(value);
-      rbriz(this, this, 16u, "");
+      OnPropertyChanged(this, this, 16u, "");
       }
     }
 
@@ -683,7 +683,7 @@ public class LegendBoxBase : DraggableObject
       // test.
       if (value < 0) value= 0;
       m_iBorderWidth= value;
-      rbriz(this, this, 16u, "");
+      OnPropertyChanged(this, this, 16u, "");
       }
     }
   #endregion
@@ -700,7 +700,7 @@ public class LegendBoxBase : DraggableObject
     set
       {
       ChartTools.SetColor(ref m_colorBorderUI, value, ref m_colorBorder);
-      rbriz(this, this, 16u, "");
+      OnPropertyChanged(this, this, 16u, "");
       }
     }
 
@@ -747,7 +747,7 @@ public class LegendBoxBase : DraggableObject
     set
       {
       m_bHighlightSeriesWhenMouseOverTitle= value;
-      rbriz(this, this, 0u, "");
+      OnPropertyChanged(this, this, 0u, "");
     }
   }
   #endregion
@@ -764,7 +764,7 @@ public class LegendBoxBase : DraggableObject
     set
       {
       ChartTools.SetColor(ref m_colorHighlightSeriesTitleUI, value, ref m_colorHighlightSeriesTitle);
-      rbriz(this, this, 0u, "");
+      OnPropertyChanged(this, this, 0u, "");
     }
   }
   #endregion
@@ -781,7 +781,7 @@ public class LegendBoxBase : DraggableObject
     set
       {
       m_bShowIcons= value;
-      rbriz(this, this, 0u, "");
+      OnPropertyChanged(this, this, 0u, "");
       }
     }
   #endregion
@@ -798,7 +798,7 @@ public class LegendBoxBase : DraggableObject
     set
       {
       m_bAllowMouseResize= value;
-      rbriz(this, this, 0u, "");
+      OnPropertyChanged(this, this, 0u, "");
     }
   }
   #endregion
@@ -825,7 +825,7 @@ public class LegendBoxBase : DraggableObject
         CreateScrollBars();
         }
 
-      rbriz(this, this, 0u, "");
+      OnPropertyChanged(this, this, 0u, "");
       }
     }
   #endregion
@@ -850,7 +850,7 @@ public class LegendBoxBase : DraggableObject
         CreateScrollBars();
         }
 
-      rbriz(this, this, 0u, "");
+      OnPropertyChanged(this, this, 0u, "");
       }
     }
   #endregion
@@ -882,7 +882,7 @@ public class LegendBoxBase : DraggableObject
       else
         DisposeScrollBars();
 
-      rbriz(this, this, 0u, "");
+      OnPropertyChanged(this, this, 0u, "");
       }
     }
 
@@ -931,7 +931,7 @@ public class LegendBoxBase : DraggableObject
     // Large change is set above the range, so the thumb is hidden until content sizes update the
     // range.
     m_horizontalScrollBar.m_dLargeChange= m_horizontalScrollBar.m_dMaximum + 1;
-    m_horizontalScrollBar.rbrjb(this);
+    m_horizontalScrollBar.SetNewParent(this);
 
     m_verticalScrollBar= new VerticalScrollBar();
     m_verticalScrollBar.m_size.Width= 8;
@@ -954,7 +954,7 @@ public class LegendBoxBase : DraggableObject
     m_verticalScrollBar.m_backgroundFill.m_enumGradientFillType= GradientFill.Solid;
     ChartTools.rbimz(ref m_verticalScrollBar.m_backgroundFill.m_color, ColorRD.Transparent, ref m_verticalScrollBar.m_backgroundFill.m_colorUI);
     m_verticalScrollBar.m_dLargeChange= m_verticalScrollBar.m_dMaximum + 1;
-    m_verticalScrollBar.rbrjb(this);
+    m_verticalScrollBar.SetNewParent(this);
     }
 
   /// <summary>This is called every time when scrollbar colors might need to be updated.</summary> 
@@ -991,7 +991,7 @@ public class LegendBoxBase : DraggableObject
     set
       {
       m_scrollBarVisibility= value;
-      rbriz(this, this, 0u, "");
+      OnPropertyChanged(this, this, 0u, "");
       }
   }
   #endregion
@@ -1013,7 +1013,7 @@ public class LegendBoxBase : DraggableObject
       else
         m_iCheckBoxSize = m_iLegendBoxCheckBoxSizeBase = value;
 
-      rbriz(this, this, 16u, "");
+      OnPropertyChanged(this, this, 16u, "");
     }
   }
 
@@ -1092,7 +1092,7 @@ public class LegendBoxBase : DraggableObject
     fontRef = font;
 
     if (fontRef != null)
-      fontRef.rbrjb(this);
+      fontRef.SetNewParent(this);
 
     // The render font data is rebuilt from the new font each time, including when it is null.
     fontData = global::tawak.rbhuz(fontRef);
@@ -1190,7 +1190,7 @@ void SetOffset(PointIntXY offset) {
 
     if (m_offset != null)
 	{
-		m_offset.rbrjb(this);
+		m_offset.SetNewParent(this);
 		return;
 	}
 
@@ -1214,7 +1214,7 @@ void SetFill(Fill fill) {
   
   if (m_fill != null)
 		{
-		m_fill.rbrjb(this);
+		m_fill.SetNewParent(this);
 		return;
 		}
 
@@ -1230,7 +1230,7 @@ void SetShadow(Shadow shadow) {
 
     if (m_shadow != null)
 	{
-		m_shadow.rbrjb(this);
+		m_shadow.SetNewParent(this);
 		return;
 	}
 
@@ -1425,7 +1425,7 @@ internal bool RaiseSeriesTitleEvent(UserInteractiveDeviceEventType eventType, Us
     {
     double   dX= x,
             dY= y;
-    // Marks a drag in progress; rbriz then copies the offset into the stored position.
+    // Marks a drag in progress; OnPropertyChanged then copies the offset into the stored position.
     rbkqd= true;
 
     if (global::tawak.rbhtb(rbemg, false))
@@ -1523,10 +1523,10 @@ private void OnLegendBoxDeserialized(System.Runtime.Serialization.StreamingConte
 }
   #endregion
 
-  internal override bool rbrjb(IChartNodeInt owner)
+  internal override bool SetNewParent(IChartNodeInt owner)
     {
     var prevChart= rbemg;
-      bool h= base.rbrjb(owner);
+      bool h= base.SetNewParent(owner);
 
     // Parked routed handlers are moved onto the chart only when the owning chart actually changes,
     // so reattaching to the same chart does not add them twice.
@@ -1547,22 +1547,22 @@ private void OnLegendBoxDeserialized(System.Runtime.Serialization.StreamingConte
 			h= true;
 		}
 		else
-			h|= m_fill.rbrjb(this);
+			h|= m_fill.SetNewParent(this);
 
 		if (m_shadow != null)
-			h|= m_shadow.rbrjb(this);
+			h|= m_shadow.SetNewParent(this);
 		if (m_offset != null)
-			h|= m_offset.rbrjb(this);
+			h|= m_offset.SetNewParent(this);
 
 		if (m_horizontalScrollBar != null)
-			h|= m_horizontalScrollBar.rbrjb(this);
+			h|= m_horizontalScrollBar.SetNewParent(this);
 		if (m_verticalScrollBar != null)
-			h|= m_verticalScrollBar.rbrjb(this);
+			h|= m_verticalScrollBar.SetNewParent(this);
 	return h;
   }
 
   // call inherited method
-  internal override void rbriz(object sender, object e, uint code, string text) {
+  internal override void OnPropertyChanged(object sender, object e, uint code, string text) {
 
     // Without an owner there is nothing to notify, so the scroll bar color sync and position copy
     // are skipped.
@@ -1585,7 +1585,7 @@ private void OnLegendBoxDeserialized(System.Runtime.Serialization.StreamingConte
       }
     }
 
-  base.rbriz(this, e, code, text);
+  base.OnPropertyChanged(this, e, code, text);
   }
 
   #region IsOverHorizontalScrollBar

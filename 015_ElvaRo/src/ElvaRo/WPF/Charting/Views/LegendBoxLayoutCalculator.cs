@@ -87,7 +87,7 @@ namespace ElvaRo.WPF.Charting.Views
             for (int i = 0; i < m_viewXY.m_listLegendBoxes.Count; i++)
             {
                 if (m_viewXY.m_listLegendBoxes[i] != null)
-                    m_viewXY.m_listLegendBoxes[i].SetSubNodeOwners(m_viewXY);
+                    m_viewXY.m_listLegendBoxes[i].SetNewParent(m_viewXY);
 
                 // The checkbox size is scaled to DPI and truncated; for example, a base of 16 at
                 // 1.5 gives 24 px.

@@ -7,6 +7,7 @@ using System.Reflection;
 
 using ElvaRo.WPF.Charting.Titles;
 using ElvaRo.WPF.Charting.Views.ViewXY;
+using ElvaRo.RenderingDefinitions;
 namespace ElvaRo.WPF.Charting.Views
 {
 	/// <summary>

@@ -335,7 +335,7 @@ namespace ElvaRo.WPF.Charting.Views
 			// Assigning null restores the default style, so the property never stays null.
 			if (m_zoomRectLine != null)
 			{
-				m_zoomRectLine.SetOwner(this);
+				m_zoomRectLine.SetNewParent(this);
 			}
 			else { InitZoomRectLine(); }
 		}
@@ -369,7 +369,7 @@ namespace ElvaRo.WPF.Charting.Views
 			m_zoomRectFill = value;
 			if (value != null)
 			{
-				m_zoomRectFill.SetOwner(this);
+				m_zoomRectFill.SetNewParent(this);
 			}
 			else { InitZoomRectFill(); }
 		}
@@ -402,7 +402,7 @@ namespace ElvaRo.WPF.Charting.Views
 			m_zoomOutRectFill = value;
 			if (value != null)
 			{
-				m_zoomOutRectFill.SetOwner(this);
+				m_zoomOutRectFill.SetNewParent(this);
 			}
 			else { InitZoomOutRectFill(); }
 		}
@@ -431,7 +431,7 @@ namespace ElvaRo.WPF.Charting.Views
 			m_rectangleZoomingThreshold = value;
 			if (value != null)
 			{
-				m_rectangleZoomingThreshold.SetOwner(this);
+				m_rectangleZoomingThreshold.SetNewParent(this);
 			}
 			else { InitRectangleZoomingThreshold(); }
 		}
@@ -460,7 +460,7 @@ namespace ElvaRo.WPF.Charting.Views
 			m_zoomOutRectLine = value;
 			if (value != null)
 			{
-				m_zoomOutRectLine.SetOwner(this);
+				m_zoomOutRectLine.SetNewParent(this);
 			}
 			else { InitZoomOutRectLine(); }
 		}
@@ -470,16 +470,16 @@ namespace ElvaRo.WPF.Charting.Views
 		/// Set subnode owners.
 		/// </summary>
 		[System.ComponentModel.Description("Set subnode owners.")]
-		internal override bool SetOwner(IChartNodeInt owner)
+		internal override bool SetNewParent(IChartNodeInt owner)
 		{
 			// A null zoom rectangle line is taken as a sign that the sub nodes are missing, so all
 			// of them are rebuilt with defaults. Otherwise the existing children are re-owned. The
 			// result is true if the base or any child reports true.
-			bool bReturn = base.SetOwner(owner);
+			bool bReturn = base.SetNewParent(owner);
 			if (m_zoomRectLine == null) { InitializeSubNodes(); }
-			else { bReturn |= m_zoomRectLine.SetOwner(this); }
-			if (m_zoomOutRectFill != null) { bReturn |= m_zoomOutRectFill.SetOwner(this); }
-			if (m_zoomRectFill != null) { bReturn |= m_zoomRectFill.SetOwner(this); }
+			else { bReturn |= m_zoomRectLine.SetNewParent(this); }
+			if (m_zoomOutRectFill != null) { bReturn |= m_zoomOutRectFill.SetNewParent(this); }
+			if (m_zoomRectFill != null) { bReturn |= m_zoomRectFill.SetNewParent(this); }
 			return bReturn;
 		}
 

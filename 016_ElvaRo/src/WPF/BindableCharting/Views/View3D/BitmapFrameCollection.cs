@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Media.Animation;
 using System.Windows.Media.Imaging;
 
-using ElvaRo.Common.BasicCharting;
 
 namespace ElvaRo.WPF.BindableCharting.Views.View3D
 {

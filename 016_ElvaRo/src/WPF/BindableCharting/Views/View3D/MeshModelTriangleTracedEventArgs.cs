@@ -2,9 +2,7 @@
 using System.Linq.Expressions;
 using System.Windows;
 using System.Windows.Media.Media3D;
-using ElvaRo.DirectX;
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.WPF.BindableCharting.Charts.Chart3D;
 
 namespace ElvaRo.WPF.BindableCharting.Views.View3D
 {

@@ -1,7 +1,6 @@
 using ElvaRo.Common;
 using ElvaRo.Common.InternalExtensions;
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.WPF.BindableCharting.Analysis3D;
 using ElvaRo.WPF.BindableCharting.Annotations;
 using ElvaRo.WPF.BindableCharting.Axes;
 using ElvaRo.WPF.BindableCharting.Series3D;

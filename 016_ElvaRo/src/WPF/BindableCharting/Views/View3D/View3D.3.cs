@@ -7,7 +7,6 @@ using ElvaRo.Common;
 
 
 using ElvaRo.WPF.BindableCharting.Axes;
-using ElvaRo.WPF.BindableCharting.Core;
 using WBB = ElvaRo.WPF.BindableCharting;
 
 namespace ElvaRo.WPF.BindableCharting.Views.View3D

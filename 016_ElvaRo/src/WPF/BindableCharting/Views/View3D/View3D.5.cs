@@ -16,7 +16,6 @@ using ElvaRo.WPF.BindableCharting.TypeConverters;
 using ElvaRo.Common.InternalEnums;
 using ElvaRo.Common.InternalExtensions;
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.RenderingVariables;
 
 #endregion  //  Using
 

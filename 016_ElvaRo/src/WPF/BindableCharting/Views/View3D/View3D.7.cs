@@ -10,8 +10,6 @@ using System.Drawing.Drawing2D;
 
 using ElvaRo.WPF.BindableCharting.Annotations;
 using ElvaRo.WPF.BindableCharting.Axes;
-using ElvaRo.WPF.BindableCharting.Indicators;
-using ElvaRo.WPF.BindableCharting.Series;
 using ElvaRo.WPF.BindableCharting.Series3D;
 using ElvaRo.WPF.BindableCharting.TypeConverters;
 

@@ -1,24 +1,12 @@
 using System;
 using System.Collections.Generic;
 using ElvaRo.Common.InternalExtensions;
-using ElvaRo.Core;
-using ElvaRo.Design;
-using ElvaRo.DirectX;
-using ElvaRo.RenderingData;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
 using ElvaRo.WPF.BindableCharting.Annotations;
 using ElvaRo.WPF.BindableCharting.Axes;
-using ElvaRo.WPF.BindableCharting.Charts.Chart3D;
-using ElvaRo.WPF.BindableCharting.Modifiers;
-using ElvaRo.WPF.BindableCharting.Plottables;
 using ElvaRo.WPF.BindableCharting.Series3D;
-using ElvaRo.WPF.BindableCharting.Shapes;
-using ElvaRo.WPF.BindableCharting.Surfaces;
 using ElvaRo.WPF.BindableCharting.TypeConverters;
-using ElvaRo.WPF.BindableCharting.ValueAxes;
-using ElvaRo.WPF.BindableCharting.Views.Views;
-using ElvaRo.WPF.BindableCharting.Views.XAxesValueHelpers;
 using SharpDX;
 
 namespace ElvaRo.WPF.BindableCharting.Views.View3D

@@ -6,9 +6,7 @@ using System.Windows;
 using System.Windows.Controls;
 using ElvaRo.Common;
 using ElvaRo.Common.InternalEnums;
-using ElvaRo.Common.InternalClasses;
 using ElvaRo.Common.InternalExtensions;
-using ElvaRo.Common.InternalHelpers;
 using ElvaRo.WPF.BindableCharting.Annotations;
 using ElvaRo.WPF.BindableCharting.Axes;
 using ElvaRo.WPF.BindableCharting.Series3D;
@@ -16,12 +14,9 @@ using ElvaRo.WPF.BindableCharting.TypeConverters;
 using ElvaRo.WPF.BindableCharting.Titles;
 using ElvaRo.RenderingEngine;
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.WPF.BindableCharting.Views.View2D;
 using GDI = System.Drawing;
 using ElvaRo.WPF.BindableCharting.DataCursor;
 using SharpDX;
-using ElvaRo.WPF.BindableCharting.Annotations._3D;
-using ElvaRo.WPF.BindableCharting.Series3D._3D;
 using static ElvaRo.RenderingProcess;
 #endregion // Using Directives
 

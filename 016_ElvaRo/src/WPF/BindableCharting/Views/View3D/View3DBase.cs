@@ -13,13 +13,9 @@ using ElvaRo.WPF.BindableCharting.Axes;
 using ElvaRo.WPF.BindableCharting.Diag;
 using ElvaRo.RenderingEngine;
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.RenderingEngine.Primitives;
 using ElvaRo.Common.InternalExtensions;
-using ElvaRo.Common.CoreEnums;
 using ElvaRo.Common.InternalEnums;
-using ElvaRo.WPF.BindableCharting.Diag.Profiling;
 using ElvaRo.WPF.BindableCharting.Annotations;
-using ElvaRo.WPF.BindableCharting.Resources;
 using SharpDX;
 using ElvaRo.WPF.BindableCharting.Views.ViewPie3D;
 

@@ -12,9 +12,7 @@ using System.Windows.Interop;
 using SharpDX;
 using ElvaRo.Common.InternalExtensions;
 using ElvaRo.WPF.BindableCharting.Axes;
-using ElvaRo.WPF.BindableCharting.Views.View3D.RenderItems;
 using ElvaRo.WPF.BindableCharting.TypeConverters;
-using ElvaRo.WPF.BindableCharting.RenderingEngine;
 using ElvaRo.RenderingEngine;
 
 

@@ -4,7 +4,6 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
 {
     using Axes;
     using Common;
-    using Primitives;
     using RenderingDefinitions;
     using TypeConverters;
     using System;

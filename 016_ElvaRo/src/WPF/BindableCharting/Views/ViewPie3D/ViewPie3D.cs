@@ -7,7 +7,6 @@ using ElvaRo.Common.InternalEnums;
 using ElvaRo.Common.InternalExtensions;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.BindableCharting.Annotations;
-using ElvaRo.WPF.BindableCharting.Charting3DDirectX;
 using ElvaRo.WPF.BindableCharting.TypeConverters;
 using ElvaRo.WPF.BindableCharting.Views.View3D;
 using SharpDX;

@@ -11,7 +11,6 @@ using ElvaRo.Common.InternalExtensions;
 using LCI = ElvaRo.Common.InternalEnums;
 using LC = ElvaRo.Common.InternalEnums.CommonEnums;
 using ElvaRo.WPF.BindableCharting.Titles;
-using ElvaRo.WPF.BindableCharting.Properties;
 using ElvaRo.WPF.BindableCharting.TypeConverters;
 
 namespace ElvaRo.WPF.BindableCharting.Views.ViewPie3D

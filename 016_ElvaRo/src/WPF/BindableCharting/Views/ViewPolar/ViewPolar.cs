@@ -1,6 +1,5 @@
 using ElvaRo.Common.InternalEnums;
 using ElvaRo.Common.InternalExtensions;
-using ElvaRo.Drawing;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.BindableCharting;
 using ElvaRo.WPF.BindableCharting.Annotations;

@@ -1,14 +1,13 @@
+using ElvaRo.WPF.BindableCharting.SeriesRound;
 using System;
 using System.Windows;
 using System.Collections.Generic;
 using ElvaRo.Common.InternalEnums;
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.Common.InternalStructs;
 using ElvaRo.Common.InternalExtensions;
 using ElvaRo.WPF.BindableCharting.SeriesPolar;
 using ElvaRo.WPF.BindableCharting.EventMarkers;
 using ElvaRo.WPF.BindableCharting.Views.ViewRound;
-using ElvaRo.WPF.BindableCharting.Views.ViewRound.CollectionObjects;
 using ElvaRo.WPF.BindableCharting.Axes;
 using ElvaRo.WPF.BindableCharting.Annotations;
 using System.ComponentModel;

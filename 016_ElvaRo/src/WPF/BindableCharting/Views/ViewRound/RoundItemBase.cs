@@ -16,17 +16,8 @@ using System.Xml.Serialization;
 using System.Runtime.Serialization;
 
 using ElvaRo.WPF.BindableCharting.Axes;
-using ElvaRo.WPF.BindableCharting.Fonts;
 using ElvaRo.WPF.BindableCharting.TypeConverters;
-using ElvaRo.WPF.BindableCharting.Collections;
-using ElvaRo.WPF.BindableCharting.Palettes;
-using ElvaRo.WPF.BindableCharting.TickStrategies;
-using ElvaRo.WPF.BindableCharting.Data;
-using ElvaRo.WPF.BindableCharting.Tools;
 using ElvaRo.WPF.BindableCharting.Titles;
-using ElvaRo.WPF.BindableCharting.Markers;
-using ElvaRo.WPF.BindableCharting.Drawings;
-using ElvaRo.WPF.BindableCharting.Areas;
 
 using ElvaRo.WPF.BindableCharting.Views.ViewXY;
 

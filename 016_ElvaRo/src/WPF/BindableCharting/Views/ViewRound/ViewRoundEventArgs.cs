@@ -1,5 +1,4 @@
 using System;
-using ElvaRo.Integration.DirectX;
 
 namespace ElvaRo.WPF.BindableCharting.Views.ViewRound
 {

@@ -11,10 +11,8 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewRound
   using ElvaRo.WPF.BindableCharting.EventMarkers;
   using ElvaRo.WPF.BindableCharting.TypeConverters;
   using ElvaRo.WPF.BindableCharting.Annotations;
-  using ElvaRo.WPF.BindableCharting.SeriesCartesian;
   using ElvaRo.WPF.BindableCharting.SeriesPolar;
   using ElvaRo.Common.InternalExtensions;
-  using ElvaRo.Properties;
   using ElvaRo.RenderingDefinitions;
 
 

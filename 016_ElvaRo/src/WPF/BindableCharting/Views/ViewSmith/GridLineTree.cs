@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System;
 using ElvaRo.WPF.BindableCharting.Axes;
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.WPF.BindableCharting.Common;
 using System.Threading.Tasks;
 using ElvaRo.Common.InternalExtensions;
 using ElvaRo.WPF.BindableCharting.Extensions;

@@ -1,8 +1,5 @@
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.BindableCharting.Views;
-using ElvaRo.WPF.BindableCharting.Graphics;
-using ElvaRo.WPF.BindableCharting.MainSupport;
-using ElvaRo.WPF.BindableCharting.Views.View2D;
 
 namespace ElvaRo.WPF.BindableCharting.Views.ViewSmith
 {

@@ -6,18 +6,11 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewSmith
 
   using ElvaRo.WPF.BindableCharting;
   using ElvaRo.WPF.BindableCharting.TypeConverters;
-  using ElvaRo.WPF.BindableCharting.LegendBoxObjectContainers;
-  using ElvaRo.WPF.BindableCharting.SeriesCartesian;
   using ElvaRo.WPF.BindableCharting.SeriesPolar;
-  using ElvaRo.WPF.BindableChartingSettings.ThemeFactory.DefaultClass;
-  using ElvaRo.WPF.BindableCharting.Converters.ElvaRo.Core.Converters;
-  using ElvaRo.WPF.BindableCharting.Symbol;
   using ElvaRo.WPF.BindableCharting.SeriesSmith;
-  using ElvaRo.WPF.BindableCharting.SeriesSmithContainers;
   using ElvaRo.Common.InternalExtensions;
   using ElvaRo.Common.InternalEnums;
   using ElvaRo.WPF.BindableCharting.Views.ViewRound;
-  using ElvaRo.Properties;
 
   /// <summary>
   /// LegendBox shows the series names and line/point styles in a box.

@@ -10,16 +10,11 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewSmith
 
   using ElvaRo.Common.InternalExtensions;
   using ElvaRo.Common.InternalEnums;
-  using ElvaRo.Properties;
   using ElvaRo.RenderingDefinitions;
   using ElvaRo.WPF.BindableCharting;
   using ElvaRo.WPF.BindableCharting.Annotations;
-  using ElvaRo.WPF.BindableCharting.Converters;
   using ElvaRo.WPF.BindableCharting.EventMarkers;
-  using ElvaRo.WPF.BindableCharting.PlottingImplementations;
   using ElvaRo.WPF.BindableCharting.SeriesSmith;
-  using ElvaRo.WPF.BindableCharting.Settings;
-  using ElvaRo.WPF.BindableCharting.Symbol;
   using ElvaRo.WPF.BindableCharting.SeriesRound;
   using ElvaRo.WPF.BindableCharting.Views.ViewRound;
   using ElvaRo.WPF.BindableCharting.TypeConverters;

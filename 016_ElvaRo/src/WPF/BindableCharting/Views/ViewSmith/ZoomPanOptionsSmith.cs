@@ -8,11 +8,9 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewSmith
   using ElvaRo.WPF.BindableCharting.EventMarkers;
   using ElvaRo.WPF.BindableCharting.TypeConverters;
   using ElvaRo.WPF.BindableCharting.Annotations;
-  using ElvaRo.WPF.BindableCharting.SeriesCartesian;
   using ElvaRo.WPF.BindableCharting.SeriesSmith;
   using ElvaRo.WPF.BindableCharting.Views.ViewRound;
   using ElvaRo.Common.InternalExtensions;
-  using ElvaRo.Properties;
   using ElvaRo.RenderingDefinitions;
 
   /// <summary>

@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using ElvaRo.Common.InternalExtensions;
 using ElvaRo.WPF.BindableCharting.Axes;
-using ElvaRo.WPF.BindableCharting.Configurators;
 using ElvaRo.WPF.BindableCharting.TypeConverters;
 
 namespace ElvaRo.WPF.BindableCharting.Views.ViewXY

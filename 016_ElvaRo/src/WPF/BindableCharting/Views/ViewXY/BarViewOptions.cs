@@ -1,5 +1,4 @@
 using ElvaRo.WPF.BindableCharting.TypeConverters;
-using ElvaRo.WPF.BindableCharting.Tools;
 using System.ComponentModel;
 using System.Windows;
 

@@ -1,7 +1,6 @@
 using ElvaRo.Common.InternalExtensions;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.BindableCharting.TypeConverters;
-using ElvaRo.WPF.BindableCharting.Tools;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Media;

@@ -2,10 +2,6 @@ using System;
 using System.Windows;
 using System.ComponentModel;
 using ElvaRo.WPF.BindableCharting.TypeConverters;
-using ElvaRo.WPF.BindableCharting.EffectStyles;
-using ElvaRo.WPF.BindableCharting.Structures;
-using ElvaRo.WPF.BindableCharting.CoordinateTransformationsXY;
-using ElvaRo.WPF.BindableCharting.LocalTypes;
 using ElvaRo.WPF.BindableCharting.SeriesXY;
 
 namespace ElvaRo.WPF.BindableCharting.Views.ViewXY

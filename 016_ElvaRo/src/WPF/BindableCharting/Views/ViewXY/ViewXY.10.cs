@@ -11,14 +11,11 @@ using System.ComponentModel;
 using ElvaRo.WPF.BindableCharting.Annotations;
 using System.Drawing.Drawing2D;
 using ElvaRo.WPF.BindableCharting.Titles;
-using ElvaRo.WPF.BindableCharting.Themes;
 using ElvaRo.WPF.BindableCharting.Maps;
 using ElvaRo.Common.InternalExtensions;
-using ElvaRo.Common.CommonDeclarations;
 using ElvaRo.WPF.BindableCharting.TypeConverters;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.Common;
-using ElvaRo.WPF.BindableCharting.Actions;
 using System.Runtime.InteropServices;
 using System.Security;
 

@@ -11,7 +11,6 @@ using ElvaRo.WPF.BindableCharting.Maps;
 using ElvaRo.WPF.BindableCharting.SeriesXY;
 using ElvaRo.WPF.BindableCharting.Annotations;
 using ElvaRo.WPF.BindableCharting.EventMarkers;
-using ElvaRo.WPF.BindableCharting.Watermarks;
 using ElvaRo.WPF.BindableCharting.TypeConverters;
 
 namespace ElvaRo.WPF.BindableCharting.Views.ViewXY

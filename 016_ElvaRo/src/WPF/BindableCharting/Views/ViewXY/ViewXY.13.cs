@@ -7,7 +7,6 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
     using System.ComponentModel;
     using System.Windows.Markup;
 
-    using ElvaRo.DataCapture;
     using ElvaRo.WPF.BindableCharting.Axes;
     using ElvaRo.WPF.BindableCharting.DataCursor;
     using ElvaRo.WPF.BindableCharting.EventMarkers;

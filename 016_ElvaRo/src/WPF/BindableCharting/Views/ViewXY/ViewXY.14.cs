@@ -1,15 +1,13 @@
+using ElvaRo.RenderingDefinitions;
 #pragma warning disable 1591
 
 #region referenced namespaces
 using System.Windows;
 using System.ComponentModel;
 using System.Windows.Controls;
-using DirectX;
 using System.Runtime.CompilerServices;
 using ElvaRo.WPF.BindableCharting.Axes;
-using ElvaRo.WPF.BindableCharting.Markers;
 using ElvaRo.WPF.BindableCharting.TypeConverters;
-using ElvaRo.WPF.BindableCharting.Formatters;
 #endregion referenced namespaces
 
 namespace ElvaRo.WPF.BindableCharting.Views.ViewXY

@@ -11,39 +11,19 @@ using System.Collections;
 
 using ElvaRo;
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.Common.InternalAttributes;
 using ElvaRo.Common.InternalEnums;
-using ElvaRo.DirectXSharp;
 
 using ElvaRo.WPF.BindableCharting.Axes;
-using ElvaRo.WPF.BindableCharting.GeoSeries;
-using ElvaRo.WPF.BindableCharting.GeoPoints;
 using ElvaRo.WPF.BindableCharting.Titles;
-using ElvaRo.WPF.BindableCharting.Markers;
-using ElvaRo.WPF.BindableCharting.LineStyles;
-using ElvaRo.WPF.BindableCharting.FillStyles;
-using ElvaRo.WPF.BindableCharting.BorderStyles;
-using ElvaRo.WPF.BindableCharting.Colors;
-using ElvaRo.WPF.BindableCharting.Strings;
-using ElvaRo.WPF.BindableCharting.Points.Types;
-using ElvaRo.WPF.BindableCharting.Points;
 using ElvaRo.WPF.BindableCharting.Maps;
 using ElvaRo.WPF.BindableCharting.Views;
-using ElvaRo.WPF.BindableCharting.Scrollbars;
-using ElvaRo.WPF.BindableCharting.Scrollbars.ScrollbarXYs;
-using ElvaRo.WPF.BindableCharting.DataSources;
-using ElvaRo.WPF.BindableCharting.DataSources.Types;
-using ElvaRo.WPF.BindableCharting.DataSources.Blocks;
 using ElvaRo.Common.InternalExtensions;
 using System.Windows.Input;
-using ElvaRo.WPF.BindableCharting.Views.Listeners;
 using ElvaRo.WPF.BindableCharting;
 using System.Windows.Forms;
 using ElvaRo.WPF.BindableCharting.TypeConverters;
 using ElvaRo.WPF.BindableCharting.Annotations;
-using ElvaRo.WPF.BindableCharting.Images;
 using ElvaRo.WPF.BindableCharting.SeriesXY;
-using ElvaRo.WPF.BindableCharting.FreeGridSeries;
 using ElvaRo.WPF.BindableCharting.EventMarkers;
 
 namespace ElvaRo.WPF.BindableCharting.Views.ViewXY

@@ -1,7 +1,4 @@
 using System.Collections.Generic;
-using ElvaRo.WPF.BindableCharting.ChartCursors;
-using ElvaRo.WPF.BindableCharting.ConstantLines;
-using ElvaRo.WPF.BindableCharting.CustomTicks;
 using ElvaRo.WPF.BindableCharting.Axes;
 using ElvaRo.WPF.BindableCharting.SeriesXY;
 using ElvaRo.RenderingDefinitions;

@@ -1,3 +1,4 @@
+using ElvaRo.RenderingDefinitions;
 using System;
 using System.Collections.Generic;
 

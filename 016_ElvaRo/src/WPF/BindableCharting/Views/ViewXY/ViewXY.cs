@@ -17,9 +17,6 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
 	using ElvaRo.WPF.BindableCharting;
 	using ElvaRo.WPF.BindableCharting.Axes;
     using ElvaRo.WPF.BindableCharting.DataCursor;
-    using ElvaRo.WPF.BindableCharting.Events;
-	using ElvaRo.WPF.BindableCharting.Indicators;
-	using ElvaRo.WPF.BindableCharting.Legend;
 	using ElvaRo.WPF.BindableCharting.SeriesXY;
 	using ElvaRo.WPF.BindableCharting.Titles;
 	using ElvaRo.WPF.BindableCharting.TypeConverters;

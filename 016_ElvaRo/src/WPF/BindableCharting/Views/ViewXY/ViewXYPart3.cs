@@ -3,11 +3,8 @@ using ElvaRo.WPF.BindableCharting.SeriesXY;
 using ElvaRo.WPF.BindableCharting.Titles;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.BindableCharting.Axes;
-using ElvaRo.WPF.BindableCharting.Cursors;
-using ElvaRo.WPF.BindableCharting.ChartObject;
 using ElvaRo.WPF.BindableCharting.Annotations;
 using ElvaRo.WPF.BindableCharting.TypeConverters;
-using ElvaRo.WPF.BindableCharting.ComplexArithmetic;
 using ElvaRo.WPF.BindableCharting.Maps;
 using System.Windows;
 

@@ -3,7 +3,6 @@
 #region referenced namespaces
 using System;
 using System.Windows;
-using DirectX;
 using ElvaRo.WPF.BindableCharting.TypeConverters;
 using System.ComponentModel;
 #endregion referenced namespaces

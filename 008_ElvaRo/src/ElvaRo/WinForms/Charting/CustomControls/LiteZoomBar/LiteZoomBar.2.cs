@@ -11,9 +11,9 @@ namespace ElvaRo.WinForms.Charting.CustomControls.LiteZoomBar
     /// Overlay drawn on top of a PictureBox: redraws the parent's image as its own background, then
     /// tints it, frames it and can draw an error cross.
     /// </summary>
-    internal sealed class LiteZoomBar : Control
+    internal sealed class LiteControlPanel : Control
     {
-         public LiteZoomBar() 
+         public LiteControlPanel() 
         {
             // Double buffering plus painting everything in WM_PAINT avoids flicker when the
             // overlay moves over the image.

@@ -3,6 +3,7 @@ using ElvaRo.WinForms.Charting.TypeConverters;
 using System.ComponentModel;
 using System.Windows;
 using System;
+using ElvaRo.RenderingDefinitions;
 
 namespace ElvaRo.WinForms.Charting.Views.View3D
 {

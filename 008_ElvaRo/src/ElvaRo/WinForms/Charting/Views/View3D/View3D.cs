@@ -9,6 +9,7 @@ using System.Xml.XPath;
 using ElvaRo.WinForms.Charting.DataCursor;
 using ElvaRo.WinForms.Charting.Series3D;
 using SharpDX;
+using ElvaRo.RenderingDefinitions;
 
 namespace ElvaRo.WinForms.Charting.Views.View3D
 {

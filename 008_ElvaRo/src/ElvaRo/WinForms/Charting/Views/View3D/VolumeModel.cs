@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Numerics;
 using System.Windows;
 using System;
+using ElvaRo.WPF.BindableCharting;
 
 namespace ElvaRo.WinForms.Charting.Views.View3D
 {

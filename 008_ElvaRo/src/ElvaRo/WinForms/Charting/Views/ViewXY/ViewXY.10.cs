@@ -4,6 +4,7 @@ using System.ComponentModel;
 
 using ElvaRo.WinForms.Charting;
 using ElvaRo.WinForms.Charting.Axes;
+using ElvaRo.RenderingDefinitions;
 
 
 #pragma warning disable CS1591

@@ -8,6 +8,7 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
+using ElvaRo.RenderingDefinitions;
 
 namespace ElvaRo.WinForms.Charting.Views.ViewXY {
     public partial class ViewXY : View2D {

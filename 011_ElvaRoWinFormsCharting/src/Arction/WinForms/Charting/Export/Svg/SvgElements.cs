@@ -1,3 +1,5 @@
+using ElvaRo.SvgNet.SvgElements;
+using ElvaRo.SvgNet.SvgTypes;
 namespace Arction.WinForms.Charting.Export.Svg
 {
 	/// <summary>

@@ -23,7 +23,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             set
             {
                 this.m_bAntialias = value;
-                this.rbriz(this, this, 0, "");
+                this.OnPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -54,7 +54,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             {
                 this.SetImage(value);
                 this.rbjnf(0, null);
-                this.rbriz(this, this, 0, "");
+                this.OnPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -167,7 +167,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 // Alpha is baked into the cached resource, so an alpha change has to drop it as
                 // well as notify.
                 global::tawak.rbhtj(this.rbemg, ref this.m_resourceIndex);
-                this.rbriz(this, this, 0, "");
+                this.OnPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -178,7 +178,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             {
                 this.m_bMirrorHorizontal = mirror;
 
-                this.rbriz(this, this, 0, "");
+                this.OnPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -188,7 +188,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             {
                 this.m_bMirrorVertical = mirror;
 
-                this.rbriz(this, this, 0, "");
+                this.OnPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -210,13 +210,13 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             this.m_resourceIndex = -1;
         }
 
-        internal override void rbriz(object avwyh, object avwyi, uint avwyj, string avwyk)
+        internal override void OnPropertyChanged(object avwyh, object avwyi, uint avwyj, string avwyk)
         {
             // Every change notification raised from this fill carries flags 32 and 64 in addition
             // to whatever the caller passed, and is always sent with this fill as its source.
             avwyj |= 32;
             avwyj |= 64;
-            base.rbriz(this, avwyi, avwyj, avwyk);
+            base.OnPropertyChanged(this, avwyi, avwyj, avwyk);
         }
 
         public override string ToString()

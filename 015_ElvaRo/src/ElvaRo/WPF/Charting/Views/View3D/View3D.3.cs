@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using System.Collections.Generic;
 
 using System.ComponentModel;
+using ElvaRo.RenderingDefinitions;
 
 
 namespace ElvaRo.WPF.Charting.Views.View3D

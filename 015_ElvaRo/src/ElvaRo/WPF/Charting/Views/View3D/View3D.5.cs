@@ -161,68 +161,68 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
             // Each wall gets this view passed back through rbrjb, as rbrjb does for every child on
             // each pass.
-            m_wallBottom.rbrjb( this );
-            m_wallTop.rbrjb( this );
-            m_wallLeft.rbrjb( this );
-            m_wallRight.rbrjb( this );
-            m_wallFront.rbrjb( this );
-            m_wallBack.rbrjb( this );
+            m_wallBottom.SetNewParent( this );
+            m_wallTop.SetNewParent( this );
+            m_wallLeft.SetNewParent( this );
+            m_wallRight.SetNewParent( this );
+            m_wallFront.SetNewParent( this );
+            m_wallBack.SetNewParent( this );
         }
 
-        internal override bool rbrjb(IChartNodeInt parent)
+        internal override bool SetNewParent(IChartNodeInt parent)
         {
             // Each child is combined with the non-short-circuit |=, so every rbrjb call below
             // still runs after an earlier one has reported a change. Rewriting these as || would
             // skip the later calls.
-            bool changed = base.rbrjb(parent);
+            bool changed = base.SetNewParent(parent);
 
             if (m_zoomPanOptions != null)
-                changed |= m_zoomPanOptions.rbrjb(this);
+                changed |= m_zoomPanOptions.SetNewParent(this);
 
             if (m_XAxisPrimary3D != null)
-                changed |= m_XAxisPrimary3D.rbrjb(this);
+                changed |= m_XAxisPrimary3D.SetNewParent(this);
 
             if (m_XAxisSecondary3D != null)
-                changed |= m_XAxisSecondary3D.rbrjb(this);
+                changed |= m_XAxisSecondary3D.SetNewParent(this);
 
             if (m_YAxisPrimary3D != null)
-                changed |= m_YAxisPrimary3D.rbrjb(this);
+                changed |= m_YAxisPrimary3D.SetNewParent(this);
 
             if (m_YAxisSecondary3D != null)
-                changed |= m_YAxisSecondary3D.rbrjb(this);
+                changed |= m_YAxisSecondary3D.SetNewParent(this);
 
             if (m_ZAxisPrimary3D != null)
-                changed |= m_ZAxisPrimary3D.rbrjb(this);
+                changed |= m_ZAxisPrimary3D.SetNewParent(this);
 
             if (m_ZAxisSecondary3D != null)
-                changed |= m_ZAxisSecondary3D.rbrjb(this);
+                changed |= m_ZAxisSecondary3D.SetNewParent(this);
 
             if (m_wallBottom != null)
-                changed |= m_wallBottom.rbrjb(this);
+                changed |= m_wallBottom.SetNewParent(this);
 
             if (m_wallTop != null)
-                changed |= m_wallTop.rbrjb(this);
+                changed |= m_wallTop.SetNewParent(this);
 
             if (m_wallLeft != null)
-                changed |= m_wallLeft.rbrjb(this);
+                changed |= m_wallLeft.SetNewParent(this);
 
             if (m_wallRight != null)
-                changed |= m_wallRight.rbrjb(this);
+                changed |= m_wallRight.SetNewParent(this);
 
             if (m_wallFront != null)
-                changed |= m_wallFront.rbrjb(this);
+                changed |= m_wallFront.SetNewParent(this);
 
             if (m_wallBack != null)
-                changed |= m_wallBack.rbrjb(this);
+                changed |= m_wallBack.SetNewParent(this);
 
             if (rbmrz != null)
-                changed |= rbmrz.rbrjb(this);
+                changed |= rbmrz.SetNewParent(this);
 
             List<SeriesBase3D> list_series = GetAll3DSeries();
 
             foreach (SeriesBase3D series in list_series)
             {
-                changed |= series.rbrjb(this);
+                changed |= series.SetNewParent(this);
             }
 
             // Only the count is compared, so removing one model and adding another between calls
@@ -239,7 +239,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 foreach (MeshModel model in m_listMeshModels)
                 {
                     if (model != null)
-                        changed |= model.rbrjb(this);
+                        changed |= model.SetNewParent(this);
                 }
             }
 
@@ -255,7 +255,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 foreach (VolumeModel model in m_listVolumeModels)
                 {
                     if (model != null)
-                        changed |= model.rbrjb(this);
+                        changed |= model.SetNewParent(this);
                 }
             }
 
@@ -271,7 +271,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 foreach (Rectangle3D rect in m_listRectangles)
                 {
                     if (rect != null)
-                        changed |= rect.rbrjb(this);
+                        changed |= rect.SetNewParent(this);
                 }
             }
 
@@ -280,7 +280,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 				foreach (Annotation3D b in m_listAnnotations)
 				{
 					if (b != null)
-						changed |= b.rbrjb(this);
+						changed |= b.SetNewParent(this);
 				}
 			}
 
@@ -289,12 +289,12 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 				foreach (Polygon3D b in m_listPolygons)
 				{
 					if (b != null)
-						changed |= b.rbrjb(this);
+						changed |= b.SetNewParent(this);
 				}
 			}
 
 			if (m_legendBox3D != null)
-                changed |= m_legendBox3D.rbrjb(this);
+                changed |= m_legendBox3D.SetNewParent(this);
 
 
             // A change in the series count refreshes the legend, when it is visible, and calls

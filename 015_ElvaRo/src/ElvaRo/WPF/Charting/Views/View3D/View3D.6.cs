@@ -741,11 +741,11 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 return m_XAxisPrimary3D;
             }
             // Each setter here passes the new value to its helper and then raises the change
-            // notification through rbriz.
+            // notification through OnPropertyChanged.
             set
             {
                 rbmss(value);
-                rbriz(this, this, 0u, "");
+                OnPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -763,7 +763,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             set
             {
                 rbmst(value);
-                rbriz(this, this, 0u, "");
+                OnPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -781,7 +781,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             set
             {
                 rbmsu(value);
-                rbriz(this, this, 0u, "");
+                OnPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -799,7 +799,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             set
             {
                 rbmsv(value);
-                rbriz(this, this, 0u, "");
+                OnPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -817,7 +817,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             set
             {
                 rbmsw(value);
-                rbriz(this, this, 0u, "");
+                OnPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -835,7 +835,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             set
             {
                 rbmsx(value);
-                rbriz(this, this, 0u, "");
+                OnPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -857,7 +857,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             set
             {
                 rbmsz(value);
-                rbriz(this, this, 0u, "");
+                OnPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -875,7 +875,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             set
             {
                 rbmta(value);
-                rbriz(this, this, 0u, "");
+                OnPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -893,7 +893,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             set
             {
                 rbmtb(value);
-                rbriz(this, this, 0u, "");
+                OnPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -911,7 +911,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             set
             {
                 rbmtc(value);
-                rbriz(this, this, 0u, "");
+                OnPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -929,7 +929,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             set
             {
                 rbmtd(value);
-                rbriz(this, this, 0u, "");
+                OnPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -947,7 +947,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             set
             {
                 rbmte(value);
-                rbriz(this, this, 0u, "");
+                OnPropertyChanged(this, this, 0u, "");
             }
         }
         #endregion Fix walls style
@@ -967,7 +967,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             {
                 m_bClipDrawingOnAxesRange = value;
                 rbmtu();
-                rbriz(this, this, 0u, "");
+                OnPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -994,7 +994,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                     {
                         if (series is SurfaceMeshSeries3D)
                         {
-                            series.rbrjb(this);
+                            series.SetNewParent(this);
                         }
                     }
                 }
@@ -1003,7 +1003,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                     m_listSurfaceMeshSeries3D = new SurfaceMeshSeries3DList();
                 }
 
-                rbriz(this, this, 0u, "");
+                OnPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -1027,7 +1027,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                     {
                         if (series is SurfaceGridSeries3D)
                         {
-                            series.rbrjb(this);
+                            series.SetNewParent(this);
                         }
                     }
                 }
@@ -1036,7 +1036,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                     m_listSurfaceGridSeries3D = new SurfaceGridSeries3DList();
                 }
 
-                rbriz(this, this, 0u, "");
+                OnPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -1060,7 +1060,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                     {
                         if (series is WaterfallSeries3D)
                         {
-                            series.rbrjb(this);
+                            series.SetNewParent(this);
                         }
                     }
                 }
@@ -1069,7 +1069,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                     m_listWaterfallSeries3D = new WaterfallSeries3DList();
                 }
 
-                rbriz(this, this, 0u, "");
+                OnPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -1093,7 +1093,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                     {
                         if (series is PointLineSeries3D)
                         {
-                            series.rbrjb(this);
+                            series.SetNewParent(this);
                         }
                     }
                 }
@@ -1102,7 +1102,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                     m_listPointLineSeries3D = new PointLineSeries3DList();
                 }
 
-                rbriz(this, this, 0u, "");
+                OnPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -1126,7 +1126,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                     {
                         if (series is BarSeries3D)
                         {
-                            series.rbrjb(this);
+                            series.SetNewParent(this);
                         }
                     }
                 }
@@ -1135,7 +1135,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                     m_listBarSeries3D = new BarSeries3DList();
                 }
 
-                rbriz(this, this, 0u, "");
+                OnPropertyChanged(this, this, 0u, "");
             }
 
         }
@@ -1160,7 +1160,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                     {
                         if (model is MeshModel)
                         {
-                            model.rbrjb(this);
+                            model.SetNewParent(this);
                         }
                     }
                 }
@@ -1169,7 +1169,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                     m_listMeshModels = new MeshModelList();
                 }
 
-                rbriz(this, this, 0u, "");
+                OnPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -1193,7 +1193,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                     {
                         if (rectangle is Rectangle3D)
                         {
-                            rectangle.rbrjb(this);
+                            rectangle.SetNewParent(this);
                         }
                     }
                 }
@@ -1202,7 +1202,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                     m_listRectangles = new Rectangle3DList();
                 }
 
-                rbriz(this, this, 0u, "");
+                OnPropertyChanged(this, this, 0u, "");
             }
         }
         #endregion 3D series collections
@@ -1227,7 +1227,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                     {
                         if (annotation is Annotation3D)
                         {
-                            annotation.rbrjb(this);
+                            annotation.SetNewParent(this);
                         }
                     }
                 }
@@ -1236,9 +1236,9 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                     m_listAnnotations = new Annotation3DList();
                 }
 
-                // Annotation and polygon setters pass 0 as the second rbriz argument where other
+                // Annotation and polygon setters pass 0 as the second OnPropertyChanged argument where other
                 // setters pass this.
-                rbriz(this, 0, 0u, "");
+                OnPropertyChanged(this, 0, 0u, "");
             }
         }
         #endregion All annotations
@@ -1265,7 +1265,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                         // test, which also skips null entries.
                         if (polygon != null)
                         {
-                            polygon.rbrjb(this);
+                            polygon.SetNewParent(this);
                         }
                     }
                 }
@@ -1274,7 +1274,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                     m_listPolygons = new Polygon3DList();
                 }
 
-                rbriz(this, 0, 0u, "");
+                OnPropertyChanged(this, 0, 0u, "");
             }
         }
         #endregion 3D polygon
@@ -1296,7 +1296,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             {
                 rblvt(value);
                 rbjki(false);
-                rbriz(this, this, 0u, "");
+                OnPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -1314,7 +1314,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             {
                 rbmtf(value);
                 rbjki(false);
-                rbriz(this, this, 0u, "");
+                OnPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -1332,7 +1332,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             set
             {
                 rbmtg(value);
-                rbriz(this, this, 0u, "");
+                OnPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -1349,7 +1349,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             set
             {
                 rblvw(value);
-                rbriz(this, this, 0u, "");
+                OnPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -1391,7 +1391,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                     {
                         if (volumeModel is VolumeModel)
                         {
-                            volumeModel.rbrjb(this);
+                            volumeModel.SetNewParent(this);
                         }
                     }
                 }
@@ -1400,7 +1400,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                     m_listVolumeModels = new VolumeModelList();
                 }
 
-                rbriz(this, this, 0u, "");
+                OnPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -1418,7 +1418,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             set
             {
                 rblzc(value);
-                rbriz(this, this, 0u, "");
+                OnPropertyChanged(this, this, 0u, "");
             }
         }
     }

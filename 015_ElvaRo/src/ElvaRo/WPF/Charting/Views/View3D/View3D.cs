@@ -80,7 +80,7 @@ Vector3 _mouseDownPointWorld = new Vector3();
             m_dataCursor = dataCursor;
 
             if( m_dataCursor != null ) {
-                m_dataCursor.rbrjb(this);
+                m_dataCursor.SetNewParent(this);
             }
         }
 
@@ -599,7 +599,7 @@ Vector3 _mouseDownPointWorld = new Vector3();
             m_XAxisPrimary3D = axis;
 
             if( m_XAxisPrimary3D != null ) {
-                m_XAxisPrimary3D.rbrjb(this);
+                m_XAxisPrimary3D.SetNewParent(this);
             }
             else {
                 this.CreateXAxisPrimary();
@@ -618,7 +618,7 @@ Vector3 _mouseDownPointWorld = new Vector3();
             m_XAxisSecondary3D = axis;
 
             if( m_XAxisSecondary3D != null ) {
-                m_XAxisSecondary3D.rbrjb(this);
+                m_XAxisSecondary3D.SetNewParent(this);
             }
             else {
                 this.CreateXAxisSecondary();
@@ -637,7 +637,7 @@ Vector3 _mouseDownPointWorld = new Vector3();
             m_YAxisPrimary3D = axis;
 
             if( m_YAxisPrimary3D != null ) {
-                m_YAxisPrimary3D.rbrjb(this);
+                m_YAxisPrimary3D.SetNewParent(this);
             }
             else {
                 this.CreateYAxisPrimary();
@@ -656,7 +656,7 @@ Vector3 _mouseDownPointWorld = new Vector3();
             m_YAxisSecondary3D = axis;
 
             if( m_YAxisSecondary3D != null ) {
-                m_YAxisSecondary3D.rbrjb(this);
+                m_YAxisSecondary3D.SetNewParent(this);
             }
             else {
                 this.CreateYAxisSecondary();
@@ -675,7 +675,7 @@ Vector3 _mouseDownPointWorld = new Vector3();
             m_ZAxisPrimary3D = axis;
 
             if( m_ZAxisPrimary3D != null ) {
-                m_ZAxisPrimary3D.rbrjb(this);
+                m_ZAxisPrimary3D.SetNewParent(this);
             }
             else {
                 this.CreateZAxisPrimary();
@@ -694,7 +694,7 @@ Vector3 _mouseDownPointWorld = new Vector3();
             m_ZAxisSecondary3D = axis;
 
             if( m_ZAxisSecondary3D != null ) {
-                m_ZAxisSecondary3D.rbrjb(this);
+                m_ZAxisSecondary3D.SetNewParent(this);
             }
             else {
                 this.CreateZAxisSecondary();
@@ -729,7 +729,7 @@ Vector3 _mouseDownPointWorld = new Vector3();
                 m_wallLeft.rbmzd.X = -1;
                 m_wallLeft.rbmzd.Y = 0;
                 m_wallLeft.rbmzd.Z = 0;
-                m_wallLeft.rbrjb(this);
+                m_wallLeft.SetNewParent(this);
             }
 
             rbmym = true;
@@ -744,7 +744,7 @@ Vector3 _mouseDownPointWorld = new Vector3();
                 m_wallRight.rbmzd.X = 1;
                 m_wallRight.rbmzd.Y = 0;
                 m_wallRight.rbmzd.Z = 0;
-                m_wallRight.rbrjb(this);
+                m_wallRight.SetNewParent(this);
             }
 
             rbmym = true;
@@ -759,7 +759,7 @@ Vector3 _mouseDownPointWorld = new Vector3();
                 m_wallBack.rbmzd.X = 0;
                 m_wallBack.rbmzd.Y = 0;
                 m_wallBack.rbmzd.Z = 1;
-                m_wallBack.rbrjb(this);
+                m_wallBack.SetNewParent(this);
             }
 
             rbmym = true;
@@ -774,7 +774,7 @@ Vector3 _mouseDownPointWorld = new Vector3();
                 m_wallFront.rbmzd.X = 0;
                 m_wallFront.rbmzd.Y = 0;
                 m_wallFront.rbmzd.Z = -1;
-                m_wallFront.rbrjb(this);
+                m_wallFront.SetNewParent(this);
             }
 
             rbmym = true;
@@ -789,7 +789,7 @@ Vector3 _mouseDownPointWorld = new Vector3();
                 m_wallTop.rbmzd.X = 0;
                 m_wallTop.rbmzd.Y = 1;
                 m_wallTop.rbmzd.Z = 0;
-                m_wallTop.rbrjb(this);
+                m_wallTop.SetNewParent(this);
             }
             rbmym = true;
         }
@@ -803,7 +803,7 @@ Vector3 _mouseDownPointWorld = new Vector3();
                 m_wallBottom.rbmzd.X = 0;
                 m_wallBottom.rbmzd.Y = -1;
                 m_wallBottom.rbmzd.Z = 0;
-                m_wallBottom.rbrjb(this);
+                m_wallBottom.SetNewParent(this);
             }
             rbmym = true;
         }
@@ -817,7 +817,7 @@ Vector3 _mouseDownPointWorld = new Vector3();
             m_barViewOptions = options;
 
             if( m_barViewOptions != null ) {
-                m_barViewOptions.rbrjb(this);
+                m_barViewOptions.SetNewParent(this);
             }
             else {
                 this.CreateBarViewOptions();
@@ -829,7 +829,7 @@ Vector3 _mouseDownPointWorld = new Vector3();
             m_orientationArrowsOptions = options;
 
             if( m_orientationArrowsOptions != null ) {
-                m_orientationArrowsOptions.rbrjb(this);
+                m_orientationArrowsOptions.SetNewParent(this);
             }
             else {
                 this.CreateOrientationArrowsOptions();
@@ -852,7 +852,7 @@ Vector3 _mouseDownPointWorld = new Vector3();
             m_legendBox3D = legendBox;
 
             if( m_legendBox3D != null ) {
-                m_legendBox3D.rbrjb(this);
+                m_legendBox3D.SetNewParent(this);
             }
         }
 
@@ -864,7 +864,7 @@ Vector3 _mouseDownPointWorld = new Vector3();
             m_zoomPanOptions = options;
 
             if( m_zoomPanOptions != null ) {
-                m_zoomPanOptions.rbrjb(this);
+                m_zoomPanOptions.SetNewParent(this);
             }
             else {
                 this.CreateZoomPanOptions();

@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Runtime.Serialization;
 using System.Windows.Media;
 using ElvaRo.WPF.Charting.Series3D;
+using ElvaRo.RenderingDefinitions;
 
 namespace ElvaRo.WPF.Charting.Views.View3D
 {

@@ -104,7 +104,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
             m_scale = scales;
             if (m_scale != null)
             {
-                m_scale.rbrjb(this);
+                m_scale.SetNewParent(this);
             }
             else
             {
@@ -131,7 +131,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
                 m_enumCategorization = value;
                 // Categorization and the category font pass 16 to the change notification, while
                 // the colour and palette setters pass 0.
-                rbriz(this, this, (uint)16, tawgm.rbqwg(44205)); 
+                OnPropertyChanged(this, this, (uint)16, tawgm.rbqwg(44205)); 
             }
         }
  
@@ -149,7 +149,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
                 // so the property stays usable.
                 if (rblru == null) CreateDefaultCategoryFont();
 
-                rbriz(this, this, (uint)16, tawgm.rbqwg(44205)); 
+                OnPropertyChanged(this, this, (uint)16, tawgm.rbqwg(44205)); 
             }
         }
  
@@ -163,7 +163,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
             set
             {
                 ChartTools.SetColor(ref m_colorCategoryUI, value, ref rblrq); 
-                rbriz(this, this, (uint)0, tawgm.rbqwg(44205)); 
+                OnPropertyChanged(this, this, (uint)0, tawgm.rbqwg(44205)); 
             }
         }
  
@@ -177,7 +177,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
             set
             {
                 SetPaletteScales(value);
-                rbriz(this, this, (uint)0, tawgm.rbqwg(44205)); 
+                OnPropertyChanged(this, this, (uint)0, tawgm.rbqwg(44205)); 
             }
         }
 

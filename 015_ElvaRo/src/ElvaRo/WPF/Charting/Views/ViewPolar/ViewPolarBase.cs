@@ -67,23 +67,23 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
         /// Re-binds this view to the zoom options and every series, sector and marker. The results
         /// are OR-ed so that any single change is reported.
         /// </summary>
-        internal override bool rbrjb(IChartNodeInt root)
+        internal override bool SetNewParent(IChartNodeInt root)
         {
-            bool b = base.rbrjb(root);
+            bool b = base.SetNewParent(root);
             if (m_zoomPanOptions != null)
             {
-                b |= m_zoomPanOptions.rbrjb(this);
+                b |= m_zoomPanOptions.SetNewParent(this);
             }
             foreach (AreaSeriesPolar pls in m_listAreaSeriesPolar)
                 if (pls != null)
-                    b |= pls.rbrjb(this);
+                    b |= pls.SetNewParent(this);
             foreach (PointLineSeriesPolar pls in m_listPolarLineSeries)
                 if (pls != null)
-                    b |= pls.rbrjb(this);
+                    b |= pls.SetNewParent(this);
             if (m_listSectors != null)
                 foreach (Sector s in m_listSectors)
                     if (s != null)
-                        b |= s.rbrjb(this);
+                        b |= s.SetNewParent(this);
             // A change in sector count since the last pass triggers rbjki and a legend refresh.
             // The stored count is updated only after that work, so each change is handled once.
             if (m_listSectors != null)
@@ -96,7 +96,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
             if (m_listEventMarkers != null)
                 foreach (PolarEventMarker em in m_listEventMarkers)
                     if (em != null)
-                        b |= em.rbrjb(this);
+                        b |= em.SetNewParent(this);
             return b;
         }
 
@@ -161,7 +161,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
                 if (m_zoomPanOptions != null) m_zoomPanOptions.Dispose();
 
                 m_zoomPanOptions = value;
-                if (m_zoomPanOptions != null) m_zoomPanOptions.rbrjb(this);
+                if (m_zoomPanOptions != null) m_zoomPanOptions.SetNewParent(this);
             }
         }
 
@@ -171,7 +171,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
         /// position change on a sector calls rbivg on that sector. The base handling still runs
         /// afterwards.
         /// </summary>
-        internal override void rbriz(object eventGenerator, object caller, uint dwMsgCode, string strDescription)
+        internal override void OnPropertyChanged(object eventGenerator, object caller, uint dwMsgCode, string strDescription)
         {
             // The flags are tested as bit masks, so one message code can carry several of these
             // changes at once.
@@ -188,7 +188,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
             if (eventGenerator is Sector &&
                 ((dwMsgCode & (uint)ChartMessageCode.Element_PositionChange) == (uint)ChartMessageCode.Element_PositionChange))
                 ((Sector)eventGenerator).rbivg();
-            base.rbriz(eventGenerator, caller, dwMsgCode, strDescription);
+            base.OnPropertyChanged(eventGenerator, caller, dwMsgCode, strDescription);
         }
 
         /// <summary>
@@ -710,11 +710,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
                 if (m_listPolarLineSeries != null)
                 {
                     foreach (PointLineSeriesPolar scr in m_listPolarLineSeries)
-                        if (scr != null) scr.rbrjb(this);
+                        if (scr != null) scr.SetNewParent(this);
                 }
                 else m_listPolarLineSeries = new PointLineSeriesPolarList();
                 rbjki(false);
-                rbriz(this, this, 0u, "");
+                OnPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -733,11 +733,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
                 if (m_listAreaSeriesPolar != null)
                 {
                     foreach (AreaSeriesPolar scr in m_listAreaSeriesPolar)
-                        if (scr != null) scr.rbrjb(this);
+                        if (scr != null) scr.SetNewParent(this);
                 }
                 else m_listAreaSeriesPolar = new AreaSeriesPolarList();
                 rbjki(false);
-                rbriz(this, this, 0u, "");
+                OnPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -756,11 +756,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
                 if (m_listIntensityGridSeries != null)
                 {
                     foreach (IntensityGridSeriesPolar scr in m_listIntensityGridSeries)
-                        if (scr != null) scr.rbrjb(this);
+                        if (scr != null) scr.SetNewParent(this);
                 }
                 else m_listIntensityGridSeries = new IntensityGridSeriesPolarList();
                 rbjki(false);
-                rbriz(this, this, 0u, "");
+                OnPropertyChanged(this, this, 0u, "");
             }
         }
         [Category("Polar chart")]
@@ -778,11 +778,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
                 if (m_listEventMarkers != null)
                 {
                     foreach (PolarEventMarker scr in m_listEventMarkers)
-                        if (scr != null) scr.rbrjb(this);
+                        if (scr != null) scr.SetNewParent(this);
                 }
                 else m_listEventMarkers = new PolarEventMarkerList();
                 rbjki(false);
-                rbriz(this, this, 0u, "");
+                OnPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -801,12 +801,12 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
                 if (m_listAnnotations != null)
                 {
                     foreach (AnnotationPolar pla in m_listAnnotations)
-                        if (pla != null) pla.rbrjb(this);
+                        if (pla != null) pla.SetNewParent(this);
                 }
                 else m_listAnnotations = new AnnotationPolarList();
                 // Unlike the series setters, the annotation, legend and sector setters skip rbjki
                 // and only send the change notification.
-                rbriz(this, this, 0u, "");
+                OnPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -822,7 +822,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
             set
             {
                 SetLegendBox(value);
-                rbriz(this, this, 0u, "");
+                OnPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -857,10 +857,10 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
                 if (m_listSectors != null)
                 {
                     foreach (Sector scr in m_listSectors)
-                        if (scr != null) scr.rbrjb(this);
+                        if (scr != null) scr.SetNewParent(this);
                 }
                 else m_listSectors = new SectorList();
-                rbriz(this, this, 0u, "");
+                OnPropertyChanged(this, this, 0u, "");
             }
         }
         #endregion

@@ -140,9 +140,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         #region methods
 
         [Description("Set subnode owners.")]
-        internal override bool SetSubNodeOwners(IChartNodeInt ownerChart)
+        internal override bool SetNewParent(IChartNodeInt ownerChart)
         {
-            bool okay = base.SetSubNodeOwners(ownerChart);
+            bool okay = base.SetNewParent(ownerChart);
             if (m_listItems == null)
                 Init();
             return okay;

@@ -1,4 +1,4 @@
-// Joined from 008_ElvaRo/src/ElvaRo/WinForms/Charting/ILegendBoxItem.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+// ILegendBoxItem: joined from 008_ElvaRo/src/ElvaRo/WinForms/Charting/ILegendBoxItem.cs (the 008_ElvaRo flavour's copy); 015 and 023 hold none.
 // ILegendBoxItem: declared nowhere in the repository; written from its implementers' explicit members
 // in 008_ElvaRo and 011_ElvaRoWinFormsCharting.
 using System;
@@ -6,7 +6,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using ElvaRo.RenderingDefinitions;
 
-namespace ElvaRo.WPF.BindableCharting
+namespace ElvaRo.WPF.Charting
 {
 	internal interface ILegendBoxItem
 	{
@@ -28,8 +28,8 @@ namespace ElvaRo.WPF.BindableCharting
 		bool IsValid { get; }
 		bool IsVisible { get; }
 		int LegendBoxIndex { get; }
-		void LegendBoxItemRender(int x, int y, int width, int height, bool draw, ElvaRo.RenderingEngine.IRenderingEngine gs, ElvaRo.WPF.BindableCharting.Views.LegendBoxBase legendBox);
-		void LegendBoxItemRenderEx(int x, int y, int width, int height, GraphicsContext gs, ElvaRo.WPF.BindableCharting.Views.LegendBoxBase legendBox);
+		void LegendBoxItemRender(int x, int y, int width, int height, bool draw, ElvaRo.RenderingEngine.IRenderingEngine gs, ElvaRo.WPF.Charting.Views.LegendBoxBase legendBox);
+		void LegendBoxItemRenderEx(int x, int y, int width, int height, GraphicsContext gs, ElvaRo.WPF.Charting.Views.LegendBoxBase legendBox);
 		int LegendBoxOrderIndex { get; }
 		void Legend_Draw(int left, int top, int width, int height, bool bAllowUpdateDrawData, IRenderingEngine rd, LegendBoxBase ownerLegendBox);
 		void Legend_DrawSymbol(int x1, int y1, int width, int height, bool bDirtyLook, IRenderingEngine rd, LegendBoxBase legendBase);
@@ -58,7 +58,7 @@ namespace ElvaRo.WPF.BindableCharting
 		void SetTitleRect(RectangleRD T0);
 		void SetUnitsRect(RectangleRD T0);
 		SurfaceFillStyle SurfaceFillStyle { get; }
-		ElvaRo.WPF.BindableCharting.Titles.BorderedFilledTitle Title { get; }
+		ElvaRo.WPF.Charting.Titles.BorderedFilledTitle Title { get; }
 		ColorRD ToneColor { get; }
 		string UnitsText { get; }
 		void UpdateLegendPositionData(int x0, int y0, int x, int y, CoordTransformer ctrans, LegendBoxBase legend);
@@ -66,7 +66,7 @@ namespace ElvaRo.WPF.BindableCharting
 		LinePattern WireframeLinePattern { get; set; }
 		double WireframeLineWidth { get; }
 		SurfaceWireframeType3D WireframeType3D { get; }
-		ElvaRo.WPF.BindableCharting.Titles.BorderedFilledTitle YAxisUnits { get; }
+		ElvaRo.WPF.Charting.Titles.BorderedFilledTitle YAxisUnits { get; }
 		void whdex(int x, int y, int width, int height, bool forceRecalculate, IRenderingEngine renderingEngine, LegendBoxBase legendBox);
 		void whdey(int x, int y, int width, int height, gtawf graphics, Views.LegendBoxBase legendBox);
 	}

@@ -1,0 +1,11 @@
+// IChartNode: declared nowhere in the repository; written from its callers, which take it as the
+// owner of a chart object and reach the owner's parent and chart through IChartNodeInt.
+namespace ElvaRo.WinForms.Charting
+{
+	/// <summary>
+	/// An object of the chart's object tree (the chart itself or one of its settings objects).
+	/// </summary>
+	public interface IChartNode
+	{
+	}
+}

@@ -1,0 +1,12 @@
+// IUiSettingsListener: declared nowhere in the repository; written from its implementer
+// SettingsChartNode (ChartNode.cs).
+namespace ElvaRo.WinForms.Charting
+{
+	/// <summary>
+	/// Receives the changes of the UI settings it registered to.
+	/// </summary>
+	internal interface IUiSettingsListener
+	{
+		void UiSettingsChanged(IUiSettings uiSettings);
+	}
+}

@@ -1,0 +1,14 @@
+// AfterRenderingEventArgs: joined from 018_ElvaRoWPFChartingMVVM/src/AfterRenderingEventArgs.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
+namespace ElvaRo.WPF.Charting
+{
+    /// <summary>
+    /// Arguments for event raised after the <see cref="LightningChart"/> has been rendered.
+    /// </summary>
+    public class AfterRenderingEventArgs : ChartEventArgs
+    {
+        /// <summary>
+        /// Public field with no initializer; null until the raiser assigns it.
+        /// </summary>
+        public LightningChart Chart;
+    }
+}

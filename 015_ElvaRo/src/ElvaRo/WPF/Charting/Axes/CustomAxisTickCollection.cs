@@ -1,0 +1,19 @@
+// CustomAxisTickCollection: joined from 018_ElvaRoWPFChartingMVVM/src/Axes/CustomAxisTickCollection.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
+using ElvaRo.WPF.Charting.observablecollection_fix.element;
+
+namespace ElvaRo.WPF.Charting.Axes;
+
+/// <summary>
+/// Specifies Custom Tick that may be added to a user-defined axis.<br/>
+/// </summary>
+public class CustomAxisTickCollection : ChildObjectCollection<CustomAxisTick>
+{
+    /// <summary>
+    /// Parameterless constructor with no setup; all collection behaviour comes from
+    /// ChildObjectCollection.
+    /// </summary>
+    public CustomAxisTickCollection()
+    {
+
+    }
+}

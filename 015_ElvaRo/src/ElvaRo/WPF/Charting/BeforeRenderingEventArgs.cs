@@ -1,0 +1,18 @@
+// BeforeRenderingEventArgs: joined from 018_ElvaRoWPFChartingMVVM/src/BeforeRenderingEventArgs.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
+namespace ElvaRo.WPF.Charting
+{
+	/// <summary>
+	/// Arguments for event raised before <see cref="LightningChart"/> has been rendered.
+	/// </summary>
+	public class BeforeRenderingEventArgs : ChartEventArgs
+	{
+		/// <summary>
+		/// Public field with no initializer; null until the raiser assigns it.
+		/// </summary>
+		public LightningChart Chart;
+
+		public int Height;
+
+		public int Width;
+	}
+}

@@ -1,0 +1,42 @@
+// IGridOptions: joined from 018_ElvaRoWPFChartingMVVM/src/IGridOptions.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
+using System.ComponentModel;
+using System.Windows.Media;
+
+namespace ElvaRo.WPF.Charting
+{
+    /// <summary>
+    /// Grid options.
+    /// </summary>
+    [Description("Grid options.")]
+    public interface IGridOptions
+    {
+        /// <summary>
+        /// Grid color.
+        /// </summary>
+        [Description("Grid color.")]
+        Color Color { get; set; }
+
+        /// <summary>
+        /// Grid pattern.
+        /// </summary>
+        [Description("Grid pattern.")]
+        LinePattern Pattern { get; set; }
+
+        /// <summary>
+        /// Pattern scale.
+        /// </summary>
+        [Description("Pattern scale.")]
+        int PatternScale { get; set; }
+
+        /// <summary>
+        /// Text presentation of the options.
+        /// </summary>
+        string ToString();
+
+        /// <summary>
+        /// Grid visible.
+        /// </summary>
+        [Description("Grid visible.")]
+        bool Visible { get; set; }
+    }
+}

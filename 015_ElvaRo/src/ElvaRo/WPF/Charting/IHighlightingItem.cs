@@ -1,0 +1,60 @@
+// IHighlightingItem: joined from 018_ElvaRoWPFChartingMVVM/src/IHighlightingItem.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
+using System.ComponentModel;
+
+namespace ElvaRo.WPF.Charting
+{
+    /// <summary>
+    /// Highlighting item that reports to user when highlight on/off.
+    /// </summary>
+    public interface IHighlightingItem
+    {
+        /// <summary>
+        /// User sets item highlighting to on.
+        /// </summary>
+        void SetHighlight();
+
+        /// <summary>
+        /// User sets item highlighting to off.
+        /// </summary>
+        void RemoveHighlight();
+
+        /// <summary>
+        /// Return true if item is highlighted.
+        /// </summary>
+        bool IsHighlighted();
+
+        /// <summary>
+        /// Highlight behavior (None, Light, Blink...).
+        /// </summary>
+        Highlight Highlight { get; set; }
+
+        /// <summary>
+        /// Item highlighted state is changed.
+        /// </summary>
+        [Description("Item highlighted state is changed.")]
+        event HighlightedStateEventHandler HighlightedStateChanged;
+    }
+
+    /// <summary>
+    /// Highlighting item that reports to user when highlight on/off.
+    /// </summary>
+    interface IHighlightingItemInt
+    {
+        /// <summary>
+        /// Call user's event HighlightStateChanged.
+        /// </summary>
+        /// <param name="reason">Reason for changing highlight state.</param>
+        bool InvokeHighlightedStateChangedEvent(HighlightStateSource reason);
+
+        /// <summary>
+        /// forceUnhighlight asks for the highlight to be cleared unconditionally rather than left
+        /// to the normal reset rules.
+        /// </summary>
+        void ResetHighlight(bool forceUnhighlight);
+        /// <summary>
+        /// Turns highlighting permission on or off for the item, which is separate from its
+        /// Highlight style and from its current highlighted state.
+        /// </summary>
+        void SetHighlightingAllowed(bool allowHighlighting);
+    }
+}

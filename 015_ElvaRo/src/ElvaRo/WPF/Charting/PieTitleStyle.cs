@@ -1,0 +1,45 @@
+// PieTitleStyle: joined from 016_ElvaRo/src/WPF/BindableCharting/PieTitleStyle.cs (the 016_ElvaRo flavour's copy); 015 and 023 hold none.
+// Joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/PieTitleStyle.cs (this flavour holds no copy), adapted to ElvaRo.WPF.Charting.
+// PieTitleStyle: joined from 008_ElvaRo/src/ElvaRo/WinForms/Charting/PieTitleStyle.cs (the 008_ElvaRo flavour's copy); 015 and 023 hold none.
+// PieTitleStyle: joined from 018_ElvaRoWPFChartingMVVM/src/Enums.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
+using DrawingColor = System.Drawing.Color;
+using ElvaRo.WPF.Charting.Annotations;
+using ElvaRo.WPF.Charting.Axes;
+using Microsoft.Win32;
+using PointF = System.Windows.Point;
+using RectangleF = System.Windows.Rect;
+using SizeF = System.Windows.Size;
+using System.ComponentModel;
+using System.Linq;
+using System.Reflection;
+using System.Resources;
+using System.Runtime.InteropServices;
+using System;
+
+namespace ElvaRo.WPF.Charting
+{
+    /// <summary>
+    /// Pie titles style.
+    /// </summary>
+    [Description("Pie titles style.")]
+    public enum PieTitleStyle
+    {
+        /// <summary>
+        /// Titles are on shown on top of the pie slices.
+        /// </summary>
+        [Description("Titles are on shown on top of the pie slices.")]
+        Titles,
+
+        /// <summary>
+        /// Values are on shown on top of the pie slices.
+        /// </summary>
+        [Description("Values are on shown on top of the pie slices.")]
+        Values,
+
+        /// <summary>
+        /// Percents are on shown on top of the pie slices.
+        /// </summary>
+        [Description("Percents are on shown on top of the pie slices.")]
+        Percents
+    }
+}

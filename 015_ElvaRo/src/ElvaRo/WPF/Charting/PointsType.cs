@@ -1,0 +1,38 @@
+// PointsType: joined from 016_ElvaRo/src/WPF/BindableCharting/PointsType.cs (the 016_ElvaRo flavour's copy); 015 and 023 hold none.
+// Joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/PointsType.cs (this flavour holds no copy), adapted to ElvaRo.WPF.Charting.
+// PointsType: joined from 008_ElvaRo/src/ElvaRo/WinForms/Charting/PointsType.cs (the 008_ElvaRo flavour's copy); 015 and 023 hold none.
+// PointsType: joined from 018_ElvaRoWPFChartingMVVM/src/Enums.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
+using DrawingColor = System.Drawing.Color;
+using ElvaRo.WPF.Charting.Annotations;
+using ElvaRo.WPF.Charting.Axes;
+using Microsoft.Win32;
+using PointF = System.Windows.Point;
+using RectangleF = System.Windows.Rect;
+using SizeF = System.Windows.Size;
+using System.ComponentModel;
+using System.Linq;
+using System.Reflection;
+using System.Resources;
+using System.Runtime.InteropServices;
+using System;
+
+namespace ElvaRo.WPF.Charting
+{
+    /// <summary>
+    /// 2D point kinds. Points is value 0 and is what an unset field holds. ErrorPoints is 1.
+    /// </summary>
+    public enum PointsType
+    {
+        /// <summary>
+        /// X-Y points.
+        /// </summary>
+        [Description("X-Y points.")]
+        Points,
+
+        /// <summary>
+        /// X-Y points with error tolerance indicator.
+        /// </summary>
+        [Description("X-Y points with error tolerance indicator.")]
+        ErrorPoints
+    }
+}

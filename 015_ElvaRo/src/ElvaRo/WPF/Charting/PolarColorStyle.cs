@@ -1,0 +1,49 @@
+// PolarColorStyle: joined from 008_ElvaRo/src/ElvaRo/WinForms/Charting/PolarColorStyle.cs (the 008_ElvaRo flavour's copy); 015 and 023 hold none.
+// PolarColorStyle: joined from 018_ElvaRoWPFChartingMVVM/src/Enums.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
+using DrawingColor = System.Drawing.Color;
+using ElvaRo.WPF.Charting.Annotations;
+using ElvaRo.WPF.Charting.Axes;
+using Microsoft.Win32;
+using PointF = System.Windows.Point;
+using RectangleF = System.Windows.Rect;
+using SizeF = System.Windows.Size;
+using System.ComponentModel;
+using System.Linq;
+using System.Reflection;
+using System.Resources;
+using System.Runtime.InteropServices;
+using System;
+
+namespace ElvaRo.WPF.Charting
+{
+    /// <summary>
+    /// Polar line coloring style.
+    /// </summary>
+    [Description("Polar line coloring style.")]
+    public enum PolarColorStyle
+    {
+        /// <summary>
+        /// Colored by color from line style.
+        /// </summary>
+        [Description("Colored by color from line style.")]
+        LineStyle,
+
+        /// <summary>
+        /// Paletted by Angle, various colors set by the palette, applied over base color.
+        /// </summary>
+        [Description("Paletted by Angle, various colors set by the palette, applied over base color.")]
+        PalettedByAngle,
+
+        /// <summary>
+        /// Paletted by Amplitude, various colors set by the palette, applied over base color.
+        /// </summary>
+        [Description("Paletted by Amplitude, various colors set by the palette, applied over base color.")]
+        PalettedByAmplitude,
+
+        /// <summary>
+        /// Paletted by Value, various colors set by the palette, applied over base color.
+        /// </summary>
+        [Description("Paletted by Value, various colors set by the palette, applied over base color.")]
+        PalettedByValue
+    }
+}

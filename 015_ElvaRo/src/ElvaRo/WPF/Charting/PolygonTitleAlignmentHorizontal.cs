@@ -1,0 +1,49 @@
+// PolygonTitleAlignmentHorizontal: joined from 008_ElvaRo/src/ElvaRo/WinForms/Charting/PolygonTitleAlignmentHorizontal.cs (the 008_ElvaRo flavour's copy); 015 and 023 hold none.
+// PolygonTitleAlignmentHorizontal: joined from 018_ElvaRoWPFChartingMVVM/src/Enums.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
+using DrawingColor = System.Drawing.Color;
+using ElvaRo.WPF.Charting.Annotations;
+using ElvaRo.WPF.Charting.Axes;
+using Microsoft.Win32;
+using PointF = System.Windows.Point;
+using RectangleF = System.Windows.Rect;
+using SizeF = System.Windows.Size;
+using System.ComponentModel;
+using System.Linq;
+using System.Reflection;
+using System.Resources;
+using System.Runtime.InteropServices;
+using System;
+
+namespace ElvaRo.WPF.Charting
+{
+    /// <summary>
+    /// Polygon title horizontal alignment.
+    /// </summary>
+    [Description("Polygon title horizontal alignment.")]
+    public enum PolygonTitleAlignmentHorizontal
+    {
+        /// <summary>
+        /// Align left.
+        /// </summary>
+        [Description("Align left.")]
+        Left = 1,
+
+        /// <summary>
+        /// Align center.
+        /// </summary>
+        [Description("Align center.")]
+        Center = 2,
+
+        /// <summary>
+        /// Align to center of gravity.
+        /// </summary>
+        [Description("Align to center of gravity.")]
+        CenterOfGravity = 5,
+
+        /// <summary>
+        /// Align right.
+        /// </summary>
+        [Description("Align right.")]
+        Right = 3
+    }
+}

@@ -1,0 +1,49 @@
+// PolygonTitleAlignmentVertical: joined from 008_ElvaRo/src/ElvaRo/WinForms/Charting/PolygonTitleAlignmentVertical.cs (the 008_ElvaRo flavour's copy); 015 and 023 hold none.
+// PolygonTitleAlignmentVertical: joined from 018_ElvaRoWPFChartingMVVM/src/Enums.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
+using DrawingColor = System.Drawing.Color;
+using ElvaRo.WPF.Charting.Annotations;
+using ElvaRo.WPF.Charting.Axes;
+using Microsoft.Win32;
+using PointF = System.Windows.Point;
+using RectangleF = System.Windows.Rect;
+using SizeF = System.Windows.Size;
+using System.ComponentModel;
+using System.Linq;
+using System.Reflection;
+using System.Resources;
+using System.Runtime.InteropServices;
+using System;
+
+namespace ElvaRo.WPF.Charting
+{
+    /// <summary>
+    /// Polygon title vertical alignment.
+    /// </summary>
+    [Description("Polygon title vertical alignment.")]
+    public enum PolygonTitleAlignmentVertical
+    {
+        /// <summary>
+        /// Align top.
+        /// </summary>
+        [Description("Align top.")]
+        Top = 3,
+
+        /// <summary>
+        /// Align center.
+        /// </summary>
+        [Description("Align center.")]
+        Center = 2,
+
+        /// <summary>
+        /// Align to center of gravity.
+        /// </summary>
+        [Description("Align to center of gravity.")]
+        CenterOfGravity = 5,
+
+        /// <summary>
+        /// Align bottom.
+        /// </summary>
+        [Description("Align bottom.")]
+        Bottom = 1
+    }
+}

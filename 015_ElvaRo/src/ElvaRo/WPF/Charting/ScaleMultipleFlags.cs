@@ -1,0 +1,39 @@
+// ScaleMultipleFlags: joined from 016_ElvaRo/src/WPF/BindableCharting/ScaleMultipleFlags.cs (the 016_ElvaRo flavour's copy); 015 and 023 hold none.
+// Joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/ScaleMultipleFlags.cs (this flavour holds no copy), adapted to ElvaRo.WPF.Charting.
+// ScaleMultipleFlags: joined from 008_ElvaRo/src/ElvaRo/WinForms/Charting/ScaleMultipleFlags.cs (the 008_ElvaRo flavour's copy); 015 and 023 hold none.
+// ScaleMultipleFlags: joined from 018_ElvaRoWPFChartingMVVM/src/Enums.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
+using DrawingColor = System.Drawing.Color;
+using ElvaRo.WPF.Charting.Annotations;
+using ElvaRo.WPF.Charting.Axes;
+using Microsoft.Win32;
+using PointF = System.Windows.Point;
+using RectangleF = System.Windows.Rect;
+using SizeF = System.Windows.Size;
+using System.ComponentModel;
+using System.Linq;
+using System.Reflection;
+using System.Resources;
+using System.Runtime.InteropServices;
+using System;
+
+namespace ElvaRo.WPF.Charting
+{
+    /// <summary>
+    /// Scale multiple flags.
+    /// </summary>
+    [Description("Scale multiple flags.")]
+    public enum ScaleMultipleFlags
+    {
+        /// <summary>
+        /// Allow values that are 2-based, like 2, 0.2, 0.02...
+        /// </summary>
+        [Description("Allow values that are 2-based, like 2, 0.2, 0.02...")]
+        Allow2 = 1,
+
+        /// <summary>
+        /// Allow values that are 5-based, like 5, 0.5, 0.05...
+        /// </summary>
+        [Description("Allow values that are 5-based, like 5, 0.5, 0.05...")]
+        Allow5 = 2
+    }
+}

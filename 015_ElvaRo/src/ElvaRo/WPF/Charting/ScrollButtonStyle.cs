@@ -1,0 +1,37 @@
+// ScrollButtonStyle: joined from 008_ElvaRo/src/ElvaRo/WinForms/Charting/ScrollButtonStyle.cs (the 008_ElvaRo flavour's copy); 015 and 023 hold none.
+// ScrollButtonStyle: joined from 018_ElvaRoWPFChartingMVVM/src/Enums.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
+using DrawingColor = System.Drawing.Color;
+using ElvaRo.WPF.Charting.Annotations;
+using ElvaRo.WPF.Charting.Axes;
+using Microsoft.Win32;
+using PointF = System.Windows.Point;
+using RectangleF = System.Windows.Rect;
+using SizeF = System.Windows.Size;
+using System.ComponentModel;
+using System.Linq;
+using System.Reflection;
+using System.Resources;
+using System.Runtime.InteropServices;
+using System;
+
+namespace ElvaRo.WPF.Charting
+{
+    /// <summary>
+    /// Scroll bar button style.
+    /// </summary>
+    [Description("Scroll bar button style.")]
+    public enum ScrollButtonStyle
+    {
+        /// <summary>
+        /// Rectangular shape.
+        /// </summary>
+        [Description("Rectangular shape.")]
+        Rectangle,
+
+        /// <summary>
+        /// Oval shape.
+        /// </summary>
+        [Description("Oval shape.")]
+        Oval
+    }
+}

@@ -1,0 +1,16 @@
+// ScrollEventArgs: joined from 018_ElvaRoWPFChartingMVVM/src/ScrollEventArgs.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
+namespace ElvaRo.WPF.Charting
+{
+	/// <summary>
+	/// Event args for scroll events.
+	/// </summary>
+	public class ScrollEventArgs : ChartEventArgs
+	{
+		/// <summary>
+		/// Defaults to SmallIncrement when the raiser does not assign a scroll type.
+		/// </summary>
+		public ScrollBarScrollType Type = ScrollBarScrollType.SmallIncrement;
+
+		public double NewValue, OldValue;
+	}
+}

@@ -1,0 +1,46 @@
+// SeparatorCSV: joined from 016_ElvaRo/src/WPF/BindableCharting/SeparatorCSV.cs (the 016_ElvaRo flavour's copy); 015 and 023 hold none.
+// Joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/SeparatorCSV.cs (this flavour holds no copy), adapted to ElvaRo.WPF.Charting.
+// SeparatorCSV: joined from 008_ElvaRo/src/ElvaRo/WinForms/Charting/SeparatorCSV.cs (the 008_ElvaRo flavour's copy); 015 and 023 hold none.
+// SeparatorCSV: joined from 018_ElvaRoWPFChartingMVVM/src/Enums.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
+using DrawingColor = System.Drawing.Color;
+using ElvaRo.WPF.Charting.Annotations;
+using ElvaRo.WPF.Charting.Axes;
+using Microsoft.Win32;
+using PointF = System.Windows.Point;
+using RectangleF = System.Windows.Rect;
+using SizeF = System.Windows.Size;
+using System.ComponentModel;
+using System.Linq;
+using System.Reflection;
+using System.Resources;
+using System.Runtime.InteropServices;
+using System;
+
+namespace ElvaRo.WPF.Charting
+{
+    /// <summary>
+    /// CSV file export separator.
+    /// </summary>
+    [Description("CSV file export separator.")]
+    public enum SeparatorCSV
+    {
+        /// <summary>
+        /// Use comma as value separator, and point as decimal separator.
+        /// </summary>
+        [Description("Use comma as value separator, and point as decimal separator.")]
+        Comma,
+
+        /// <summary>
+        /// Use semicolon as value separator, and comma as decimal separator.
+        /// </summary>
+        [Description("Use semicolon as value separator, and comma as decimal separator.")]
+        Semicolon,
+
+        /// <summary>
+        /// Decimal separator is detected from system settings. If it's comma, a semicolon
+        /// is used as value separator. Else a comma is used as value separator.
+        /// </summary>
+        [Description("Decimal separator is detected from system settings. If it's comma, a semicolon is used as value separator. Else a comma is used as value separator.")]
+        Auto
+    }
+}

@@ -1,0 +1,63 @@
+// SeriesEventMarkerVerticalPosition: joined from 016_ElvaRo/src/WPF/BindableCharting/SeriesEventMarkerVerticalPosition.cs (the 016_ElvaRo flavour's copy); 015 and 023 hold none.
+// Joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/SeriesEventMarkerVerticalPosition.cs (this flavour holds no copy), adapted to ElvaRo.WPF.Charting.
+// SeriesEventMarkerVerticalPosition: joined from 008_ElvaRo/src/ElvaRo/WinForms/Charting/SeriesEventMarkerVerticalPosition.cs (the 008_ElvaRo flavour's copy); 015 and 023 hold none.
+// SeriesEventMarkerVerticalPosition: joined from 018_ElvaRoWPFChartingMVVM/src/Enums.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
+using DrawingColor = System.Drawing.Color;
+using ElvaRo.WPF.Charting.Annotations;
+using ElvaRo.WPF.Charting.Axes;
+using Microsoft.Win32;
+using PointF = System.Windows.Point;
+using RectangleF = System.Windows.Rect;
+using SizeF = System.Windows.Size;
+using System.ComponentModel;
+using System.Linq;
+using System.Reflection;
+using System.Resources;
+using System.Runtime.InteropServices;
+using System;
+
+namespace ElvaRo.WPF.Charting
+{
+    /// <summary>
+    /// Series event marker vertical position.
+    /// </summary>
+    [Description("Series event marker vertical position.")]
+    public enum SeriesEventMarkerVerticalPosition
+    {
+        /// <summary>
+        /// Track the series. The Y value is solved from X value.
+        /// </summary>
+        [Description("Track the series. The Y value is solved from X value.")]
+        TrackSeries,
+
+        /// <summary>
+        /// Position at given Y value (series value, not coordinate).
+        /// </summary>
+        [Description("Position at given Y value (series value, not coordinate).")]
+        AtYValue,
+
+        /// <summary>
+        /// Position at zero level.
+        /// </summary>
+        [Description("Position at zero level.")]
+        ZeroLevel,
+
+        /// <summary>
+        /// Position at Y-axis top.
+        /// </summary>
+        [Description("Position at Y-axis top.")]
+        YAxisTop,
+
+        /// <summary>
+        /// Position at Y-axis center.
+        /// </summary>
+        [Description("Position at Y-axis center.")]
+        YAxisCenter,
+
+        /// <summary>
+        /// Position at Y-axis bottom.
+        /// </summary>
+        [Description("Position at Y-axis bottom.")]
+        YAxisBottom
+    }
+}

@@ -1,0 +1,10 @@
+// OldDataDroppedBarSeriesEventArgs: joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/SeriesXY/OldDataDroppedBarSeriesEventArgs.cs (the 017_ElvaRo flavour's copy); 015 and 023 hold none.
+namespace ElvaRo.WPF.Charting.SeriesXY;
+
+/// <summary>
+/// Old-data-dropped arguments for a BarSeries.
+/// </summary>
+public class OldDataDroppedBarSeriesEventArgs : OldDataDroppedEventArgs
+{
+	public BarSeries Series;
+}

@@ -1,0 +1,305 @@
+// LegendBoxItemTitle: joined from 018_ElvaRoWPFChartingMVVM/src/Titles/LegendBoxItemTitle.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
+using System;
+using System.Linq;
+using System.Windows;
+using System.Windows.Media;
+using ElvaRo.WPF.Charting.TypeConverters;
+using ElvaRo.RenderingDefinitions;
+using ElvaRo.WPF.Charting.Charting;
+
+namespace ElvaRo.WPF.Charting.Titles
+{
+    //LegendBox item title.
+    [Serializable]
+    [System.ComponentModel.TypeConverter(typeof(GeneralTypeConverter))]
+    [System.ComponentModel.Description("LegendBox item title.")]
+    public class LegendBoxItemTitle : ChartNode
+    {
+        #region DP FontProperty
+        public static readonly DependencyProperty FontProperty =
+            DependencyProperty.Register("Font", typeof(WpfFont), typeof(LegendBoxItemTitle),
+            new PropertyMetadata(null,
+            new PropertyChangedCallback(OnFontPropertyChanged)));
+        #endregion
+
+        #region DP ColorProperty
+        public static readonly DependencyProperty ColorProperty =
+            DependencyProperty.Register("Color", typeof(Color), typeof(LegendBoxItemTitle),
+            new PropertyMetadata(Colors.White,
+            new PropertyChangedCallback(OnColorPropertyChanged)));
+
+        /// <summary>
+        /// This is the WPF color exposed through Color, and it is serialized. m_color is the
+        /// rendering color derived from it.
+        /// </summary>
+        internal Color m_colorUI;
+        #endregion
+
+        #region DP TextProperty
+        public static readonly DependencyProperty TextProperty =
+            DependencyProperty.Register("Text", typeof(string), typeof(LegendBoxItemTitle),
+            new PropertyMetadata("Title",
+            new PropertyChangedCallback(OnTextPropertyChanged)));
+
+        /// <summary>
+        /// Starts equal to the registered default, because the text callback compares new values
+        /// against this field.
+        /// </summary>
+        internal string m_strTitleText = "Title";
+        #endregion
+
+        #region Variables
+        /// <summary>
+        /// Not serialized. Construct builds it, and it mirrors this node's text, font and color.
+        /// </summary>
+        [NonSerialized]
+        internal BorderedFilledTitle m_titleInternal;
+
+        //Font
+        [NonSerialized]
+        internal FontRectD m_fontUI;
+        internal WpfFont m_fontRef = null;
+
+        //Colors
+        [NonSerialized]
+        internal ColorRD m_color = ColorRD.White;
+
+        //Drawing position
+        [NonSerialized]
+        internal RectangleRD m_drawPosRD = RectangleRD.Empty;
+        #endregion
+
+        #region Serialization
+        //LegendBoxItemTitle is serializable.
+        #endregion
+
+        #region Constructors, destructor
+        //Constructor. Parameterless
+        public LegendBoxItemTitle()
+            : this(null)
+        {
+        }
+
+        //Constructor
+        public LegendBoxItemTitle(IChartNode owner)
+            : base(owner)
+        {
+            Construct();
+        }
+
+        //Destructor
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                if (m_fontRef != null)
+                    m_fontRef.Dispose();
+
+                if (m_titleInternal != null)
+                    m_titleInternal.Dispose();
+            }
+
+            m_fontRef = null;
+            m_fontUI = null;
+            m_titleInternal = null;
+            base.Dispose(disposing);
+        }
+
+        //Recreate all underlying elements
+        protected virtual void Construct()
+        {
+            // The font is created first because the internal title copies m_fontUI below.
+            // CreateFont runs while m_titleInternal is still null.
+            CreateFont();
+            // m_colorUI is derived from m_color, which is white by default, so the SetCurrentValue
+            // below matches and the color callback returns early.
+            m_colorUI = ChartTools.CalcColor(m_color);
+
+            // The internal title is a plain BorderedFilledTitle owned by this node. Its existing
+            // font is disposed and rebuilt from this node's m_fontUI.
+            m_titleInternal = new BorderedFilledTitle(this);
+            m_titleInternal.m_strTitleText = this.m_strTitleText;
+            m_titleInternal.m_fontUI = m_fontUI;
+            if (m_titleInternal.m_fontRef != null)
+                m_titleInternal.m_fontRef.Dispose();
+            m_titleInternal.m_fontRef = ChartTools.CreateFont(m_fontUI, m_titleInternal);
+            // The internal title takes m_color directly and derives its own m_colorUI from it.
+            ChartTools.CalcUIColor(ref m_titleInternal.m_color, m_color, ref m_titleInternal.m_colorUI);
+
+            //Do not remove
+            SetCurrentValue(ColorProperty, m_colorUI);
+            //Do not remove
+        }
+
+        //Create title font
+        protected virtual void CreateFont()
+        {
+            //In order for us to recreate
+            m_fontUI = FontRectD.FromLogFont(PredefinedFonts.LegendBoxTitleFont);
+            // m_fontUI comes from PredefinedFonts.LegendBoxTitleFont. The previous font is
+            // disposed before a new one replaces it.
+            if(m_fontRef != null)
+                m_fontRef.Dispose();//Free memory
+
+            // The following SetCurrentValue fires OnFontPropertyChanged. That callback returns
+            // early only because m_fontRef already equals the value, and past that check it uses
+            // m_titleInternal.
+            m_fontRef = ChartTools.CreateFont(m_fontUI, this);
+
+            //Do not remove
+            SetCurrentValue(FontProperty, m_fontRef);
+            //Do not remove
+        }
+
+        //Internal function
+        //Sets color
+        private void SetColorInternal(Color color)
+        {
+            // m_colorUI is the source here, and m_color is recomputed from it.
+            m_colorUI = color;
+            m_color = ChartTools.CalcColor(m_colorUI);
+        }
+
+        //Query changes
+        internal override bool ProcessChanges(IChartNodeInt sender)
+        {
+            bool b = base.ProcessChanges(sender);
+
+            // A null m_fontUI triggers a full rebuild, including a new m_titleInternal, and forces
+            // a change.
+            if (m_fontUI == null)
+            {
+                Construct();
+                b = true;
+            }
+
+            if (m_fontRef != null)
+                b |= m_fontRef.ProcessChanges(this);
+
+            return b;
+        }
+
+        //Called after deserializing color structure
+        [System.Runtime.Serialization.OnDeserialized]
+        protected void OnDeserialized(System.Runtime.Serialization.StreamingContext context)
+        {
+            // m_color and m_fontUI are not serialized. Both are rebuilt from the serialized
+            // m_colorUI and m_fontRef.
+            SetColorInternal(m_colorUI);
+            m_fontUI = ChartTools.CalcUIFont(m_fontRef);
+        }
+        #endregion
+
+        #region Callbacks
+        //OnFontPropertyChanged
+        //Invoked when Font DP has changed
+        internal static void OnFontPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            LegendBoxItemTitle _this = (LegendBoxItemTitle)d;
+            WpfFont value = (WpfFont)e.NewValue;
+
+            //We need to call this function when value==null because the internal
+            //font may need to be recreated
+            if (_this.m_fontRef == value && value != null) return;
+
+            // From here on the internal title holds the same font object as this node, not one
+            // created separately as in Construct. Its previous font is disposed first.
+            _this.m_fontRef = value;
+            _this.m_fontUI = ChartTools.CalcUIFont(_this.m_fontRef);
+            if (_this.m_titleInternal.m_fontRef != null)
+                _this.m_titleInternal.m_fontRef.Dispose();
+            _this.m_titleInternal.m_fontUI = _this.m_fontUI;
+            _this.m_titleInternal.m_fontRef = _this.m_fontRef;
+
+            // Font and text changes clear the cached draw position. Color changes leave it as is.
+            _this.m_drawPosRD = RectangleRD.Empty;//Redraw
+
+            // A font change reports All, a text change reports Draw and a color change reports OK.
+            _this.ChangeReport(ProcessStatus.All, null);
+        }
+
+        //OnColorPropertyChanged
+        //Invoked when Color DP property has changed
+        internal static void OnColorPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            LegendBoxItemTitle _this = (LegendBoxItemTitle)d;
+            Color value = (Color)e.NewValue;
+
+            if (_this.m_colorUI == value) return;
+
+            _this.SetColorInternal(value);
+            // Only the rendering color is passed on to the internal title.
+            _this.m_titleInternal.m_color = _this.m_color;
+
+            _this.ChangeReport(ProcessStatus.OK, null);
+        }
+
+        //OnTextPropertyChanged
+        //Invoked when Text DP property has changed
+        internal static void OnTextPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            LegendBoxItemTitle _this = (LegendBoxItemTitle)d;
+            string value = (string)e.NewValue;
+
+            // String == compares by value, so reassigning equal text reports nothing.
+            if (_this.m_strTitleText == value) return;
+
+            _this.m_strTitleText = value;
+            _this.m_titleInternal.m_strTitleText = _this.m_strTitleText;
+
+            _this.m_drawPosRD = RectangleRD.Empty;//Redraw
+
+            _this.ChangeReport(ProcessStatus.Draw, null);
+        }
+        #endregion
+
+        #region Properties
+        //Title font. This is a dependency property.
+        [System.ComponentModel.Description("Gets or sets title font. This is a dependency property.")]
+        public WpfFont Font
+        {
+            get { return (WpfFont)GetValue(FontProperty); }
+            set { SetValue(FontProperty, value); }
+        }
+
+        //Title color. This is a dependency property.
+        [System.ComponentModel.Description("Gets or sets color. This is a dependency property..")]
+        [System.ComponentModel.DefaultValue(typeof(Color), "White")]
+        public Color Color
+        {
+            get { return (Color)GetValue(ColorProperty); }
+            set { SetValue(ColorProperty, value); }
+        }
+
+        //Title text. This is a dependency property.
+        [System.ComponentModel.Description("Gets or sets title text. This is a dependency property.")]
+        [System.ComponentModel.DefaultValue("Title")]
+        public string Text
+        {
+            get { return (string)GetValue(TextProperty); }
+            set { SetValue(TextProperty, value); }
+        }
+        #endregion
+
+        #region CreateInstanceCore, ClonePrivates
+        //From Freezable. Must be implemented for all underlying objects.
+        protected override Freezable CreateInstanceCore()
+        {
+            return new LegendBoxItemTitle();
+        }
+
+        //From Freezable.
+        //Freezable.Clone copies DPs and direct references. The non-DPs must be cloned here.
+        protected override void ClonePrivates(Freezable sourceFreezable)
+        {
+            base.ClonePrivates(sourceFreezable);
+            LegendBoxItemTitle source = sourceFreezable as LegendBoxItemTitle;
+
+            // This is a reference assignment, so the clone and its source share one internal
+            // title.
+            this.m_titleInternal = source.m_titleInternal;
+            this.m_drawPosRD = source.m_drawPosRD;
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,15 @@
+// TotalChartCountChangedEventArgs: joined from 018_ElvaRoWPFChartingMVVM/src/TotalChartCountChangedEventArgs.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
+namespace ElvaRo.WPF.Charting
+{
+	/// <summary>
+	/// Arguments for event that is raised when <see cref="LightningChart.TotalChartCount"/> property value is changed. 
+	/// With this different objects can be size based on amount of <see cref="LightningChart"/> in the app.
+	/// </summary>
+	public class TotalChartCountChangedEventArgs : ChartEventArgs
+	{
+		/// <summary>
+		/// Amount of charts in memory.
+		/// </summary>
+		public int Count;
+	}
+}

@@ -1,0 +1,90 @@
+// LegendBox3DBase: joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/Views/View3D/LegendBox3DBase.cs (the 017_ElvaRo flavour's copy); 015 and 023 hold none.
+using System;
+using System.ComponentModel;
+using System.Windows;
+
+namespace ElvaRo.WPF.Charting.Views.View3D
+{
+    /// <summary>
+    /// LegendBox shows the series names and draw styles in a box.
+    /// </summary>
+    [Serializable()]
+    [Description("LegendBox shows the series names and draw styles in a box.")]
+    public class LegendBox3DBase : LegendBoxBase
+    {
+        #region Construction & Destruction
+
+        /// <summary>
+        /// Constructor.
+        /// </summary>
+        public LegendBox3DBase()
+        {
+            _initialize();
+
+        }
+
+        /// <summary>
+        /// Constructor.
+        /// </summary>
+        public LegendBox3DBase(IChartNode owner)
+                : base(owner)
+        {   
+            _initialize();
+        }
+
+        private void _initialize()
+        {            
+        }
+
+        #endregion
+
+        #region IDisposable
+
+        /// <summary>
+        /// Releases resources.
+        /// </summary>
+        /// <param name="disposing">True when called from Dispose.</param>
+        protected override void Dispose(bool disposing)
+        {
+            base.Dispose(disposing);
+        }
+
+        #endregion
+
+        /// <summary>
+        /// Sets the position and updates the Position dependency property without using the cache.
+        /// </summary>
+        internal override void setPositionUncached(LegendBoxPosition value)
+        {
+            // The flag is set only around SetCurrentValue, so the shared position callback can
+            // tell this update apart from a user set.
+            base.setPositionUncached(value);
+
+            m_setPosIgnoreCache = true;
+            this.SetCurrentValue(LegendBox3DBase.PositionProperty, value);
+            m_setPosIgnoreCache = false;
+        }
+
+        /// <summary>
+        /// This is a dependency property.
+        /// </summary>
+        [Description("Gets or sets position. This is a dependency property.")]
+        public new LegendBoxPosition Position
+        {
+            // Hides the base Position with a property registered on LegendBox3DBase. It still uses
+            // the base class change callback.
+            get { return (LegendBoxPosition)GetValue(PositionProperty); }
+            set { SetValue(PositionProperty, value); }
+        }
+
+        #region property position
+
+        /// <summary>
+        /// This is a dependency property.
+        /// </summary>
+        public new static readonly DependencyProperty PositionProperty =
+            DependencyProperty.Register("Position", typeof(LegendBoxPosition), typeof(LegendBox3DBase), new PropertyMetadata(LegendBoxPosition.BottomRight, LegendBoxBase.PositionPropertyChangedCallback));
+
+        #endregion
+    }
+}

@@ -1,0 +1,21 @@
+// SeriesTitleUserInteractiveDeviceMovedEventArgs: joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/Views/View3D/SeriesTitleUserInteractiveDeviceMovedEventArgs.cs (the 017_ElvaRo flavour's copy); 015 and 023 hold none.
+namespace ElvaRo.WPF.Charting.Views.View3D
+{
+    /// <summary>
+    /// Arguments of the series title mouse move over events.
+    /// </summary>
+    public class SeriesTitleUserInteractiveDeviceMovedEventArgs : ChartEventArgs
+    {
+        /// <summary>
+        /// Series whose title the event concerns.
+        /// </summary>
+        public ElvaRo.WPF.Charting.Series3D.SeriesBase3D Series;
+
+        /// <summary>
+        /// Constructor.
+        /// </summary>
+        public SeriesTitleUserInteractiveDeviceMovedEventArgs()
+        {
+        }
+    }
+}

@@ -1,0 +1,2144 @@
+// View3DBase: joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/Views/View3D/View3DBase.cs (the 017_ElvaRo flavour's copy); 015 and 023 hold none.
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows;
+using ElvaRo.RenderingDefinitions;
+using ElvaRo.RenderingEngine;
+using ElvaRo.WPF.Charting.Annotations;
+using ElvaRo.WPF.Charting.Axes;
+using ElvaRo.WPF.Charting.Models3D;
+using ElvaRo.WPF.Charting.Objects3D;
+using ElvaRo.WPF.Charting.Series3D;
+using SharpDX;
+
+namespace ElvaRo.WPF.Charting.Views.View3D
+{
+    /// <summary>
+    /// 3D view base class.
+    /// </summary>
+    [Serializable, Description("3D view base class.")]
+    public abstract class View3DBase : ViewBase
+    {
+        /// <summary>
+        /// Width of 3D view.
+        /// </summary>
+        internal const double DimensionsX = 100d;
+        /// <summary>
+        /// Height of 3D view.
+        /// </summary>
+        internal const double DimensionsY = 50d;
+        /// <summary>
+        /// Depth of 3D view.
+        /// </summary>
+        internal const double DimensionsZ = 100d;
+
+        #region Properties
+
+        #region Real Properties
+
+        /// <summary>
+        /// Gets or sets dimensions (size) of the 3D chart view. This is a dependency property.
+        /// </summary>
+        /// <remarks>Width = X, Height = Y, Depth = Z.</remarks>
+        [Description("Gets or sets dimensions (size) of the 3D chart view. This is a dependency property.")]
+        public virtual SizeDoubleXYZ Dimensions
+        {
+            get { return (SizeDoubleXYZ)GetValue(DimensionsProperty); }
+            set { SetValue(DimensionsProperty, value); }
+        }
+
+        /// <summary>
+        /// Gets or sets Border of the 3D chart view. This is a dependency property.
+        /// </summary>
+        [Description("Gets or sets Border of the 3D chart view. This is a dependency property.")]
+        public virtual ThinBorder Border
+        {
+            set { SetValue(BorderProperty, value); }
+            get { return (ThinBorder)GetValue(BorderProperty); }
+        }
+
+        /// <summary>
+        /// Gets or sets camera (point of view). This is a dependency property.
+        /// </summary>
+        [Description("Gets or sets camera (point of view). This is a dependency property.")]
+        public Camera3D Camera
+        {
+            set { SetValue(CameraProperty, value); }
+            get { return (Camera3D)GetValue(CameraProperty); }
+        }
+
+        /// <summary>
+        /// Automatically size margins based on LegendBox position and size. This is a dependency property.
+        /// </summary>
+        /// <remarks>Margins are made wide enough to fit all LegendBoxes that are inside of this chart.</remarks>
+        [Description("Automatically size margins based on LegendBox position and size. This is a dependency property.")]
+        public bool AutoSizeMargins
+        {
+            get { return (bool)GetValue(AutoSizeMarginsProperty); }
+            set { SetValue(AutoSizeMarginsProperty, value); }
+        }
+
+        #endregion
+
+        #endregion
+
+        #region Variables
+        
+        internal SizeDoubleXYZ m_dimensions;
+        internal Camera3D m_camera;
+
+        /// <summary>
+        /// Count of lights created by the last predefined lighting scheme.
+        /// </summary>
+        [NonSerialized]
+        internal int m_iLightCount;
+
+        [NonSerialized]
+        internal SortedObjectsCache m_sortedObjectsCache;
+
+        [NonSerialized]
+        internal PointInt m_userInteractiveDeviceLastPositionForTouch;
+
+        [NonSerialized]
+        internal UserInteractiveDeviceButtonAction3D m_userInteractiveDeviceAction, m_userInteractiveDeviceActionStart;
+
+        /// <summary>
+        /// Start camera target when camera is panning or zooming.
+        /// </summary>
+        [NonSerialized]
+        protected Vector3 m_vPanZoomStartCamTarget;
+
+        /// <summary>
+        /// Start camera location when camera is panning or zooming.
+        /// </summary>
+        [NonSerialized]
+        protected Vector3 m_vPanZoomStartCamLocation;
+
+        /// <summary>
+        /// Start camera view matrix when camera is panning or zooming.
+        /// </summary>
+        [NonSerialized]
+        internal Matrix m_matPanZoomStartCamRotation;
+        
+        /// <summary>
+        /// Start projection matrix when camera is panning or zooming.
+        /// </summary>
+        [NonSerialized]
+        internal Matrix m_matPanZoomStartProjection;
+
+        /// <summary>
+        /// Camera rotation X coordinate when mouse button was pressed first time
+        /// </summary>
+        [NonSerialized]
+        protected double m_dCamRotationXOnStart;
+
+        /// <summary>
+        /// Camera rotation Y coordinate when mouse button was pressed first time.
+        /// </summary>
+        [NonSerialized]
+        protected double m_dCamRotationYOnStart;
+
+        /// <summary>
+        /// Camera rotation Z coordinate when mouse button was pressed first time.
+        /// </summary>
+        [NonSerialized]
+        protected double m_dCamRotationZOnStart;
+
+        [NonSerialized]
+        internal bool m_bRotationInProgress;
+
+        [NonSerialized]
+        internal Ray m_pickRay;
+
+        #endregion
+
+        #region Private fields
+
+        [NonSerialized]
+        internal RenderingEngineBase.Material m_materialDefault;
+
+        [NonSerialized]
+        internal RenderingEngineBase.Material m_materialSpecular;
+
+        [NonSerialized]
+        internal RenderingEngineBase.Material m_materialDiffuse;
+
+        internal Light3DCollection m_listLights;
+
+        [NonSerialized]
+        private bool m_bSortingDirty = true;
+
+        [NonSerialized]
+        internal bool m_bSortingDirtySortElements = true;
+
+        #endregion
+
+        /// <summary>
+        /// Returns the zoom and pan options of the view.
+        /// </summary>
+        internal abstract ZoomPanOptions3DBase GetZoomPanOptions();
+
+        #region Constructors and destructors
+
+        /// <summary>Default constructor.</summary>
+        public View3DBase()
+            : base()
+        {
+            Init();
+        }
+
+        /// <summary>Constructor.</summary>
+        /// <param name="owner">Instance of owner object.</param>
+        public View3DBase(LanneRen owner)
+            : base(owner)
+        {
+            Init();
+        }
+
+        #endregion
+
+        #region Methods
+
+        private void Init()
+        {
+            m_materialSpecular = new RenderingEngineBase.Material();
+            m_materialSpecular.Ambient = ColorRD.FromArgb(0);
+            m_materialSpecular.Emissive = ColorRD.FromArgb(0);
+            m_materialSpecular.Diffuse = ColorRD.FromArgb(255, 255, 255, 255);
+            m_materialSpecular.Specular = ColorRD.FromArgb(255, 255, 255, 255);
+            m_materialSpecular.Power = 1f;
+
+            m_materialDiffuse.Diffuse = ColorRD.White;
+
+            //Default settings
+            Margins = new Thickness(0, 0, 0, 0);
+
+            CreateDimensions();
+            CreateCamera();
+            CreateDefaultMarginBorder();
+        }
+
+        private void CreateDefaultMarginBorder()
+        {
+            // The old border is disposed, and the new one is made hidden by default.
+            if (m_tbMarginBorder != null)
+                m_tbMarginBorder.Dispose();
+            m_tbMarginBorder = new ThinBorder(this, false);
+            SetCurrentValue(BorderProperty, m_tbMarginBorder);
+            m_tbMarginBorder.SetCurrentValue(ThinBorder.VisibleProperty, false);
+        }
+
+        /// <summary>
+        /// Event method which is called when items list is changed.
+        /// </summary>
+        /// <param name="sender">Source list.</param>
+        /// <param name="e">List change event arguments.</param>
+        protected virtual void LightsListChanged(object sender, ListChangedEventArgs e)
+        {
+            //When lights list is changed, remove default lights
+            RemoveDefaultLights();
+
+            ItemListChanged(sender, e);
+        }
+
+        private void RemoveDefaultLights()
+        {
+            if (m_listLights != null)
+            {
+                //Check that there is at least one user defined light
+                bool bUserDefinedLightCreated = false;
+                foreach (Light3D light in m_listLights)
+                {
+                    // A light counts as user-defined only when neither the constructor nor user
+                    // code flagged it. Default lights are removed only once such a light exists.
+                    if (!light.m_bIsCreatedByContructor && !light.m_bIsCreatedByUserCode)
+                    {
+                        bUserDefinedLightCreated = true;
+                        break;
+                    }
+                }
+
+                //Remove all default lights
+                if (bUserDefinedLightCreated)
+                {
+                    // The loop walks backwards so RemoveAt does not shift unvisited items. Each
+                    // removed light is disposed first.
+                    for (int i = m_listLights.Count - 1; i >= 0; i--)
+                    {
+                        if (m_listLights[i].m_bIsCreatedByContructor)
+                        {
+                            m_listLights[i].Dispose();
+                            m_listLights.RemoveAt(i);
+                        }
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Creates new dimensions object.
+        /// </summary>
+        protected virtual void CreateDimensions()
+        {
+            m_dimensions = new SizeDoubleXYZ(this, DimensionsX, DimensionsY, DimensionsZ);
+            SetCurrentValue(DimensionsProperty, m_dimensions);
+        }
+
+        /// <summary>
+        /// Create a new camera.
+        /// </summary>
+        protected virtual void CreateCamera()
+        {
+            // The previous camera is disposed before it is replaced, so this view owns exactly one
+            // camera.
+            if (m_camera != null)
+                m_camera.Dispose();
+            m_camera = new Camera3D(this);
+            m_camera.ResetToLegacy3DPreset(PredefinedCamera.Default);
+            SetCurrentValue(CameraProperty, m_camera);
+        }
+
+        /// <summary>
+        /// Disposes all native objects contained inside this instance.
+        /// The instance is useless after disposing.
+        /// </summary>
+        /// <param name="disposing">Tells, if managed objects should be released, if disposing is true.</param>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                if (m_dimensions != null)
+                    m_dimensions.Dispose();
+                if (m_listLights != null)
+                    Utils.Dispose<Light3D>(m_listLights);
+                if (m_camera != null)
+                    m_camera.Dispose();
+            }
+            m_dimensions = null;
+            m_camera = null;
+            m_listLights = null;
+            base.Dispose(disposing);
+        }
+
+        /// <summary>
+        /// Sets new Dimensions.
+        /// </summary>
+        /// <param name="value">Property's new value.</param>
+        private void SetDimensions(SizeDoubleXYZ value)
+        {
+            // Assigning null creates fresh default dimensions; that path sets the property again
+            // and re-enters the callback.
+            m_dimensions = value;
+            if (m_dimensions != null)
+                m_dimensions.SetParent(this);
+            else
+                CreateDimensions();
+            m_bSortingDirtyInternal = true;
+        }
+
+        internal void SetMarginBorder(ThinBorder value)
+        {
+            //Free old
+            if (m_tbMarginBorder != null && m_tbMarginBorder != value)
+                m_tbMarginBorder.Dispose();
+            //Set new
+            m_tbMarginBorder = value;
+            //Set or create default if null
+            if (m_tbMarginBorder != null)
+                m_tbMarginBorder.SetParent(this);
+            else
+                CreateDefaultMarginBorder();
+        }
+
+        /// <summary>
+        /// Sets new value for camera.
+        /// </summary>
+        /// <param name="value">Property's new value.</param>
+        private void SetCamera(Camera3D value)
+        {
+            // Assigning null creates a new default camera instead of leaving the view without one.
+            m_camera = value;
+            if (m_camera != null)
+                m_camera.SetParent(this);
+            else
+                CreateCamera();
+        }
+
+        internal bool m_bSortingDirtyInternal
+        {
+            get { return m_bSortingDirty; }
+            // Any assignment, even of the same value, calls SortingDirty.
+            set { m_bSortingDirty = value; SortingDirty(); }
+        }
+
+        internal void RotateCamera(Double2 delta, uint pointerIntPtr)
+        {
+            if (m_camera != null) m_camera.RotateCameraDelta(delta * GetRotationRate(), pointerIntPtr);
+            m_bRotationInProgress = true;
+        }
+
+        /// <summary>
+        /// Virtual method for setting sorting dirty.
+        /// </summary>
+        protected virtual void SortingDirty()
+        {
+        }
+
+        internal void CalcCameraProjectionScaling()
+        {
+            // Projection scaling needs positive heights for the chart, back area and zoom area.
+            // Otherwise the camera keeps its previous scaling.
+            if (m_camera != null && OwnerChart != null && 0 < OwnerChart.PixelHeight && 0 < m_areaBackRectangle.Height && 0 < m_zoomAreaRectangle.Height)
+            {
+                float fRenderControlAspectRatio = 1f;
+                if (OwnerChart != null && OwnerChart.PixelHeight > 0)
+                    fRenderControlAspectRatio = OwnerChart.PixelWidth / (float)OwnerChart.PixelHeight;
+
+                float fAreaBackAspectRatio = 1;
+                if (m_areaBackRectangle.Height > 0f)
+                    fAreaBackAspectRatio = m_areaBackRectangle.Width / m_areaBackRectangle.Height;
+
+                float fGridScreenAspectRatio = 1;
+                if (m_zoomAreaRectangle.Height > 0f)
+                    fGridScreenAspectRatio = m_zoomAreaRectangle.Width / m_zoomAreaRectangle.Height;
+
+                m_camera.CalcCameraProjectionScaling(fRenderControlAspectRatio, fAreaBackAspectRatio, fGridScreenAspectRatio);
+            }
+        }
+
+        /// <summary>
+        /// Returns whether the given wall is visible on the screen. Does not check if the walls are enabled or not.
+        /// </summary>
+        /// <param name="wall">Wall instance.</param>
+        /// <returns>If wall is visible on the screen, returns true.</returns>
+        internal bool IsWallVisible(WallBase wall)
+        {
+            if (wall == null)
+                return false;
+            if (m_camera == null)
+                return false;
+            return (wall.m_bVisible && !wall.IsHiddenFrom(m_camera.CameraPosition));
+        }
+
+        #region Point/Vector Utilities
+
+        /// <summary>
+        /// Converts axis values to 3D world coordinate.
+        /// </summary>
+        /// <param name="x">X axis value.</param>
+        /// <param name="y">Y axis value.</param>
+        /// <param name="z">Z axis value.</param>
+        /// <param name="xAxis">X axis.</param>
+        /// <param name="yAxis">Y axis.</param>
+        /// <param name="zAxis">Z axis.</param>
+        protected Vector3 Point3DToCoordW(double x, double y, double z, Axis3DBase xAxis, Axis3DBase yAxis, Axis3DBase zAxis)
+        {
+            Vector3 tVector3f = new Vector3();
+
+            double dWidthFactor = 0, dHeigthFactor = 0, dDepthFactor = 0;
+
+            // Linear mapping puts the axis minimum at -half size and the maximum at +half size,
+            // and reversed axes flip the sign. Example: width 100, axis 0..10, x = 5 gives factor
+            // 10 and X = -50 + 50 = 0; x = 10 gives 50, or -50 when reversed. A zero axis range
+            // leaves the factor at 0, so every value lands on the -half edge (+half when
+            // reversed).
+            if (xAxis.m_scaleType == ScaleType.Linear)
+            {
+                if ((xAxis.m_dMaximum - xAxis.m_dMinimum) != 0)
+                    dWidthFactor = m_dimensions.m_dWidth / (xAxis.m_dMaximum - xAxis.m_dMinimum);
+                //Check if axis is reversed
+                if (xAxis.m_bReversed)
+                    tVector3f.X = (float)(m_dimensions.m_dWidth / 2d - ((x - xAxis.m_dMinimum) * dWidthFactor));
+                else
+                    tVector3f.X = (float)(-m_dimensions.m_dWidth / 2d + ((x - xAxis.m_dMinimum) * dWidthFactor));
+            }
+            else
+            {
+                tVector3f.X = xAxis.ValueToCoordW(x, m_dimensions.m_dWidth);
+            }
+            
+            if (yAxis.m_scaleType == ScaleType.Linear)
+            {
+                if ((yAxis.m_dMaximum - yAxis.m_dMinimum) != 0)
+                    dHeigthFactor = m_dimensions.m_dHeight / (yAxis.m_dMaximum - yAxis.m_dMinimum);
+                //Check if axis is reversed
+                if (yAxis.m_bReversed)
+                    tVector3f.Y = (float)(m_dimensions.m_dHeight / 2d - ((y - yAxis.m_dMinimum) * dHeigthFactor));
+                else
+                    tVector3f.Y = (float)(-m_dimensions.m_dHeight / 2d + ((y - yAxis.m_dMinimum) * dHeigthFactor));
+            }
+            else
+            {
+                tVector3f.Y = yAxis.ValueToCoordW(y, m_dimensions.m_dHeight);
+            }
+            
+            if (zAxis.m_scaleType == ScaleType.Linear)
+            {
+                if ((zAxis.m_dMaximum - zAxis.m_dMinimum) != 0)
+                    dDepthFactor = m_dimensions.m_dDepth / (zAxis.m_dMaximum - zAxis.m_dMinimum);
+                //Check if axis is reversed
+                if (zAxis.m_bReversed)
+                    tVector3f.Z = (float)(m_dimensions.m_dDepth / 2d - ((z - zAxis.m_dMinimum) * dDepthFactor));
+                else
+                    tVector3f.Z = (float)(-m_dimensions.m_dDepth / 2d + ((z - zAxis.m_dMinimum) * dDepthFactor));
+            }
+            else
+            {
+                tVector3f.Z = zAxis.ValueToCoordW(z, m_dimensions.m_dDepth);
+            }
+
+            return tVector3f;
+        }
+
+        internal Vector3[] PointArrayDoubleToCoordW(PointDouble3D[] points, Axis3DBase xAxis, Axis3DBase yAxis, Axis3DBase zAxis, int maxCount)
+        {
+            int iMaxCount = points.Length;
+            if (maxCount < iMaxCount)
+                iMaxCount = maxCount;
+
+            Vector3[] result = new Vector3[iMaxCount];
+
+            double dXAxisFactor = 0;
+            if (xAxis.m_dMaximum - xAxis.m_dMinimum != 0)
+                dXAxisFactor = m_dimensions.m_dWidth / (xAxis.m_dMaximum - xAxis.m_dMinimum);
+            double dYAxisFactor = 0;
+            if (yAxis.m_dMaximum - yAxis.m_dMinimum != 0)
+                dYAxisFactor = m_dimensions.m_dHeight / (yAxis.m_dMaximum - yAxis.m_dMinimum);
+            double dZAxisFactor = 0;
+            if (zAxis.m_dMaximum - zAxis.m_dMinimum != 0)
+                dZAxisFactor = m_dimensions.m_dDepth / (zAxis.m_dMaximum - zAxis.m_dMinimum);
+
+            // Each iteration writes only result[pointIndex]. The axis factors are computed once
+            // before the loop, so the lambda only reads shared state.
+            Parallel.For(0, iMaxCount, ParallelSettings.Options, pointIndex =>
+            {
+                //X
+                if (xAxis.m_scaleType == ScaleType.Linear)
+                {
+                    if (xAxis.m_bReversed)
+                        result[pointIndex].X = (float)(m_dimensions.m_dWidth / 2d - ((points[pointIndex].X - xAxis.m_dMinimum) * dXAxisFactor));
+                    else
+                        result[pointIndex].X = (float)(-m_dimensions.m_dWidth / 2d + ((points[pointIndex].X - xAxis.m_dMinimum) * dXAxisFactor));
+                }
+                else
+                {
+                    result[pointIndex].X = xAxis.ValueToCoordW(points[pointIndex].X, m_dimensions.m_dWidth);
+                }
+                //Y
+                if (yAxis.m_scaleType == ScaleType.Linear)
+                {
+                    if (yAxis.m_bReversed)
+                        result[pointIndex].Y = (float)(m_dimensions.m_dHeight / 2d - ((points[pointIndex].Y - yAxis.m_dMinimum) * dYAxisFactor));
+                    else
+                        result[pointIndex].Y = (float)(-m_dimensions.m_dHeight / 2d + ((points[pointIndex].Y - yAxis.m_dMinimum) * dYAxisFactor));
+                }
+                else
+                {
+                    result[pointIndex].Y = yAxis.ValueToCoordW(points[pointIndex].Y, m_dimensions.m_dHeight);
+                }
+                //Z
+                if (zAxis.m_scaleType == ScaleType.Linear)
+                {
+                    if (zAxis.m_bReversed)
+                        result[pointIndex].Z = (float)(m_dimensions.m_dDepth / 2d - ((points[pointIndex].Z - zAxis.m_dMinimum) * dZAxisFactor));
+                    else
+                        result[pointIndex].Z = (float)(-m_dimensions.m_dDepth / 2d + ((points[pointIndex].Z - zAxis.m_dMinimum) * dZAxisFactor));
+                }
+                else
+                {
+                    result[pointIndex].Z = zAxis.ValueToCoordW(points[pointIndex].Z, m_dimensions.m_dDepth);
+                }
+            });
+
+            return result;
+        }
+
+        internal PointFloat3DWithIndex[] PointAxesValuesObjectToCoordW(PointLineSeries3D series)
+        {
+            if (series == null)
+                return null; //Series not added to chart --> can't calculate
+
+            Axis3DBase xAxis = series.m_xAxis;
+            Axis3DBase yAxis = series.m_yAxis;
+            Axis3DBase zAxis = series.m_zAxis;
+
+            bool bIsDataBreaking = series.IsDataBreakingEnabled();
+            bool bIsDataBreakingModeNan = false;
+            double dDataBreakingValue = 0;
+            if (bIsDataBreaking)
+            {
+                bIsDataBreakingModeNan = series.m_dataBreaking.IsNaNMode;
+                dDataBreakingValue = series.m_dataBreaking.m_dValue;
+            }
+
+            // A series with no points returns null, not an empty array. Callers must handle both
+            // null cases.
+            if (series.PointCount < 1)
+                return null;
+
+            double dXAxisFactor = 0d;
+            if ((xAxis.m_dMaximum - xAxis.m_dMinimum) != 0d)
+                dXAxisFactor = m_dimensions.m_dWidth / (xAxis.m_dMaximum - xAxis.m_dMinimum);
+
+            double dYAxisFactor = 0;
+            if (yAxis.m_dMaximum - yAxis.m_dMinimum != 0)
+                dYAxisFactor = m_dimensions.m_dHeight / (yAxis.m_dMaximum - yAxis.m_dMinimum);
+
+            double dZAxisFactor = 0;
+            if (zAxis.m_dMaximum - zAxis.m_dMinimum != 0)
+                dZAxisFactor = m_dimensions.m_dDepth / (zAxis.m_dMaximum - zAxis.m_dMinimum);
+
+            int iMaxCount = series.PointCount;
+
+            int iClosedSeriesPointToAdd;
+            if (series.m_bClosedLine && 3 <= iMaxCount)
+                iClosedSeriesPointToAdd = 1;
+            else
+                iClosedSeriesPointToAdd = 0;
+
+            // The array is sized for every point plus one closing point. With data breaking,
+            // skipped points leave unused slots, and those are trimmed at the end.
+            PointFloat3DWithIndex[] result = new PointFloat3DWithIndex[iMaxCount + iClosedSeriesPointToAdd];
+
+            if (bIsDataBreaking)
+            {
+                int iVoroinoiI = 0;
+
+                #region Calc points with data breaking
+                //Loop all points
+                for (int pointIndex = 0; pointIndex < iMaxCount; pointIndex++)
+                {
+                    double dTempX = 0, dTempY = 0, dTempZ = 0;
+
+                    switch (series.m_pointsType)
+                    {
+                        case PointsType3D.Points:
+                            if (series.m_points != null && series.m_points.Length > pointIndex)
+                            {
+                                dTempX = series.m_points[pointIndex].X;
+                                dTempY = series.m_points[pointIndex].Y;
+                                dTempZ = series.m_points[pointIndex].Z;
+                            }
+                            break;
+                        case PointsType3D.CompactPoints:
+                            if (series.m_pointsCompact != null && series.m_pointsCompact.Length > pointIndex)
+                            {
+                                dTempX = series.m_pointsCompact[pointIndex].X;
+                                dTempY = series.m_pointsCompact[pointIndex].Y;
+                                dTempZ = series.m_pointsCompact[pointIndex].Z;
+                            }
+                            break;
+                        case PointsType3D.CompactPointsColor:
+                            if (series.m_pointsCompactColored != null && series.m_pointsCompactColored.Length > pointIndex)
+                            {
+                                dTempX = series.m_pointsCompactColored[pointIndex].X;
+                                dTempY = series.m_pointsCompactColored[pointIndex].Y;
+                                dTempZ = series.m_pointsCompactColored[pointIndex].Z;
+                            }
+                            break;
+                    }
+
+                    if (
+                        ((bIsDataBreakingModeNan && ChartTools.IsNaN(dTempX) == true)
+                        || (bIsDataBreakingModeNan && ChartTools.IsNaN(dTempY) == true)
+                        || (bIsDataBreakingModeNan && ChartTools.IsNaN(dTempZ) == true))
+                        || ((bIsDataBreakingModeNan == false && dTempX == dDataBreakingValue) || (bIsDataBreakingModeNan == false && dTempY == dDataBreakingValue) || (bIsDataBreakingModeNan == false && dTempZ == dDataBreakingValue))
+                        )
+                    {
+                        // The closing point is added only when both the first and last points are
+                        // drawn. If either is a break value, the line strip is open at that end,
+                        // so nothing is appended.
+                        if (0 < iClosedSeriesPointToAdd && (pointIndex == 0 || pointIndex == iMaxCount - 1))
+                            iClosedSeriesPointToAdd = 0; //Do not add anymore index points, because this is the end or origin of linestrip which is breaking data
+                    }
+                    else
+                    {
+                        //X
+                        if (xAxis.m_scaleType == ScaleType.Linear)
+                        {
+                            //Check if axis is reversed 
+                            if (xAxis.m_bReversed)
+                                result[iVoroinoiI].X = (float)(m_dimensions.m_dWidth / 2d - ((dTempX - xAxis.m_dMinimum) * dXAxisFactor));
+                            else
+                                result[iVoroinoiI].X = (float)(-m_dimensions.m_dWidth / 2d + ((dTempX - xAxis.m_dMinimum) * dXAxisFactor));
+                        }
+                        else
+                        {
+                            result[iVoroinoiI].X = xAxis.ValueToCoordW(dTempX, m_dimensions.m_dWidth);
+                        }
+                        //Y
+                        if (yAxis.m_scaleType == ScaleType.Linear)
+                        {
+                            if (yAxis.m_bReversed)
+                                result[iVoroinoiI].Y = (float)(m_dimensions.m_dHeight / 2d - ((dTempY - yAxis.m_dMinimum) * dYAxisFactor));
+                            else
+                                result[iVoroinoiI].Y = (float)(-m_dimensions.m_dHeight / 2d + ((dTempY - yAxis.m_dMinimum) * dYAxisFactor));
+                        }
+                        else
+                        {
+                            result[iVoroinoiI].Y = yAxis.ValueToCoordW(dTempY, m_dimensions.m_dHeight);
+                        }
+                        //Z
+                        if (zAxis.m_scaleType == ScaleType.Linear)
+                        {
+                            if (zAxis.m_bReversed)
+                                result[iVoroinoiI].Z = (float)(m_dimensions.m_dDepth / 2d - ((dTempZ - zAxis.m_dMinimum) * dZAxisFactor));
+                            else
+                                result[iVoroinoiI].Z = (float)(-m_dimensions.m_dDepth / 2d + ((dTempZ - zAxis.m_dMinimum) * dZAxisFactor));
+                        }
+                        else
+                        {
+                            result[iVoroinoiI].Z = zAxis.ValueToCoordW(dTempZ, m_dimensions.m_dDepth);
+                        }
+
+                        result[iVoroinoiI].Index = pointIndex;
+                        iVoroinoiI++;
+                    }
+                }
+
+                if (0 < iClosedSeriesPointToAdd)
+                {
+                    // The closing point copies result[0], the first point that was kept, not
+                    // necessarily source point 0. Closing points carry Index 0 from default
+                    // initialisation.
+                    result[iVoroinoiI].X = result[0].X;
+                    result[iVoroinoiI].Y = result[0].Y;
+                    result[iVoroinoiI].Z = result[0].Z;
+                    iVoroinoiI++;
+                }
+
+                // Example: 5 points, closed line, one break in the middle. The array holds 6
+                // slots, 4 points are kept and 1 closing point is added, so it is resized to 5.
+                if (result.Length != iVoroinoiI)
+                    Array.Resize(ref result, iVoroinoiI);
+
+                return result;
+                #endregion
+            }
+
+            //No data breaking, every point is converted
+            Action<int> calcPoint = pointIndex =>
+            {
+                result[pointIndex].Index = pointIndex;
+
+                double dTempX = 0, dTempY = 0, dTempZ = 0;
+
+                switch (series.m_pointsType)
+                {
+                    case PointsType3D.Points:
+                        if (series.m_points != null && series.m_points.Length > pointIndex)
+                        {
+                            dTempX = series.m_points[pointIndex].X;
+                            dTempY = series.m_points[pointIndex].Y;
+                            dTempZ = series.m_points[pointIndex].Z;
+                        }
+                        break;
+                    case PointsType3D.CompactPoints:
+                        if (series.m_pointsCompact != null && series.m_pointsCompact.Length > pointIndex)
+                        {
+                            dTempX = series.m_pointsCompact[pointIndex].X;
+                            dTempY = series.m_pointsCompact[pointIndex].Y;
+                            dTempZ = series.m_pointsCompact[pointIndex].Z;
+                        }
+                        break;
+                    case PointsType3D.CompactPointsColor:
+                        if (series.m_pointsCompactColored != null && series.m_pointsCompactColored.Length > pointIndex)
+                        {
+                            dTempX = series.m_pointsCompactColored[pointIndex].X;
+                            dTempY = series.m_pointsCompactColored[pointIndex].Y;
+                            dTempZ = series.m_pointsCompactColored[pointIndex].Z;
+                        }
+                        break;
+                }
+
+                //X
+                if (xAxis.m_scaleType == ScaleType.Linear)
+                {
+                    if (xAxis.m_bReversed)
+                        result[pointIndex].X = (float)(m_dimensions.m_dWidth / 2d - ((dTempX - xAxis.m_dMinimum) * dXAxisFactor));
+                    else
+                        result[pointIndex].X = (float)(-m_dimensions.m_dWidth / 2d + ((dTempX - xAxis.m_dMinimum) * dXAxisFactor));
+                }
+                else
+                {
+                    result[pointIndex].X = xAxis.ValueToCoordW(dTempX, m_dimensions.m_dWidth);
+                }
+                //Y
+                if (yAxis.m_scaleType == ScaleType.Linear)
+                {
+                    if (yAxis.m_bReversed)
+                        result[pointIndex].Y = (float)(m_dimensions.m_dHeight / 2d - ((dTempY - yAxis.m_dMinimum) * dYAxisFactor));
+                    else
+                        result[pointIndex].Y = (float)(-m_dimensions.m_dHeight / 2d + ((dTempY - yAxis.m_dMinimum) * dYAxisFactor));
+                }
+                else
+                {
+                    result[pointIndex].Y = yAxis.ValueToCoordW(dTempY, m_dimensions.m_dHeight);
+                }
+                //Z
+                if (zAxis.m_scaleType == ScaleType.Linear)
+                {
+                    if (zAxis.m_bReversed)
+                        result[pointIndex].Z = (float)(m_dimensions.m_dDepth / 2d - ((dTempZ - zAxis.m_dMinimum) * dZAxisFactor));
+                    else
+                        result[pointIndex].Z = (float)(-m_dimensions.m_dDepth / 2d + ((dTempZ - zAxis.m_dMinimum) * dZAxisFactor));
+                }
+                else
+                {
+                    result[pointIndex].Z = zAxis.ValueToCoordW(dTempZ, m_dimensions.m_dDepth);
+                }
+
+                result[pointIndex].Index = pointIndex;
+            };
+
+            // Parallel.For is used only above 100000 points, where the work outweighs thread
+            // scheduling. Each index writes only its own slot, so no locking is needed.
+            if (100000 < iMaxCount)
+                Parallel.For(0, iMaxCount, ParallelSettings.Options, calcPoint);
+            else
+                for (int i = 0; i < iMaxCount; ++i)
+                    calcPoint.Invoke(i);
+
+            if (0 < iClosedSeriesPointToAdd)
+            {
+                result[result.Length - 1].X = result[0].X;
+                result[result.Length - 1].Y = result[0].Y;
+                result[result.Length - 1].Z = result[0].Z;
+            }
+
+            return result;
+        }
+
+        /// <summary>Returns the point moved towards the camera by the given distance.</summary>
+        internal Vector3 MoveTowardsCamera(Vector3 point, float distance)
+        {
+            // The result is moved along the unit direction to the camera, so the distance is in
+            // world units whatever the camera distance.
+            Vector3 tVector = m_camera.CameraPosition - point;
+            tVector.Normalize();
+            return point + tVector * distance;
+        }
+
+        /// <summary>Returns the point moved towards the camera by the given distance.</summary>
+        internal PointFloat3D MoveTowardsCamera(PointFloat3D point, float distance)
+        {
+            Vector3 tVector = m_camera.CameraPosition - Utils.ToVector3(point);
+            tVector.Normalize();
+            return point + Utils.ToPointFloat3D(tVector * distance);
+        }
+
+        /// <summary>Returns the points moved towards the camera by the given distance.</summary>
+        internal Vector3[] MoveTowardsCamera(Vector3[] points, float distance)
+        {
+            int iMaxCount = points.Length;
+            Vector3[] tVectorArray = new Vector3[iMaxCount];
+            for (int i = 0; i < iMaxCount; ++i)
+            {
+                Vector3 tVector = m_camera.CameraPosition - points[i];
+                tVector.Normalize();
+                tVectorArray[i] = points[i] + tVector * distance;
+            }
+            return tVectorArray;
+        }
+
+        /// <summary>Returns a box which contains the 3D world coordinates of each corner in view.</summary>
+        internal BoundBox3D GetViewBoundBox()
+        {
+            BoundBox3D tBox3D = new BoundBox3D();
+            // The corners sit at ± half of each dimension. With the default 100×50×100 size, that
+            // is ±50, ±25 and ±50.
+            tBox3D.LeftTopNear = new Vector3((float)(-m_dimensions.m_dWidth / 2d), (float)(m_dimensions.m_dHeight / 2d), (float)(-m_dimensions.m_dDepth / 2d));
+            tBox3D.RightTopNear = new Vector3((float)(m_dimensions.m_dWidth / 2d), (float)(m_dimensions.m_dHeight / 2d), (float)(-m_dimensions.m_dDepth / 2d));
+            tBox3D.LeftBottomNear = new Vector3((float)(-m_dimensions.m_dWidth / 2d), (float)(-m_dimensions.m_dHeight / 2d), (float)(-m_dimensions.m_dDepth / 2d));
+            tBox3D.RightBottomNear = new Vector3((float)(m_dimensions.m_dWidth / 2d), -(float)(m_dimensions.m_dHeight / 2d), (float)(-m_dimensions.m_dDepth / 2d));
+            tBox3D.LeftTopFar = new Vector3((float)(-m_dimensions.m_dWidth / 2d), (float)(m_dimensions.m_dHeight / 2d), (float)(m_dimensions.m_dDepth / 2d));
+            tBox3D.RightTopFar = new Vector3((float)(m_dimensions.m_dWidth / 2d), (float)(m_dimensions.m_dHeight / 2d), (float)(m_dimensions.m_dDepth / 2d));
+            tBox3D.LeftBottomFar = new Vector3((float)(-m_dimensions.m_dWidth / 2d), (float)(-m_dimensions.m_dHeight / 2d), (float)(m_dimensions.m_dDepth / 2d));
+            tBox3D.RightBottomFar = new Vector3((float)(m_dimensions.m_dWidth / 2d), (float)(-m_dimensions.m_dHeight / 2d), (float)(m_dimensions.m_dDepth / 2d));
+            return tBox3D;
+        }
+
+        /// <summary>
+        /// Converts 3D world coordinate to 2D screen coordinate.
+        /// </summary>
+        /// <param name="x">X 3D world coordinate.</param>
+        /// <param name="y">Y 3D world coordinate.</param>
+        /// <param name="z">Z 3D world coordinate.</param>
+        /// <returns>Point on screen.</returns>
+        public PointInt Convert3DWorldCoordToScreenCoord(double x, double y, double z)
+        {
+            // The result is converted to device independent pixels and rounded to whole units.
+            Vector2 vScreenPoint = Convert3DWorldCoordToScreenCoordVector(new Vector3((float)x, (float)y, (float)z), true);
+            return new PointInt(MathRoutines.RoundToInt(vScreenPoint.X), MathRoutines.RoundToInt(vScreenPoint.Y));
+        }
+
+        /// <summary>
+        /// Converts 3D world coordinate to 2D screen coordinate.
+        /// </summary>
+        /// <param name="vPosition">3D world coordinate.</param>
+        /// <param name="bToDip">Convert the result from pixels to device independent pixels.</param>
+        /// <returns>Point on screen.</returns>
+        internal Vector2 Convert3DWorldCoordToScreenCoordVector(Vector3 vPosition, bool bToDip = false)
+        {
+            Vector2 vScreenPoint;
+            float fGraphAreaWidth = OwnerChart.PixelWidth - m_iMarginLeft - m_iMarginRight;
+            float fGraphAreaHeight = OwnerChart.PixelHeight - m_iMarginTop - m_iMarginBottom;
+            float fMarginLeft = m_iMarginLeft;
+            float fMarginTop = m_iMarginTop;
+            Vector3 transformedWorldPos = Vector3.TransformCoordinate(vPosition, m_camera.m_matViewProjection);
+            float fGraphAreaLeft = fMarginLeft + fGraphAreaWidth / 2f;
+            float fGraphAreaTop = fMarginTop + fGraphAreaHeight / 2f;
+            // This maps normalized device coordinates in the range -1..1 into the graph area
+            // inside the margins, with Y flipped. Example: width 800, left margin 50, ndc X 0.5
+            // gives 50 + 400 + 200 = 650.
+            vScreenPoint = new Vector2(fGraphAreaLeft + (fGraphAreaWidth / 2f) * transformedWorldPos.X, fGraphAreaTop - transformedWorldPos.Y * fGraphAreaHeight / 2f);
+
+            if (bToDip)
+            {
+                vScreenPoint.X = DpiHelper.PxToDip(vScreenPoint.X, true);
+                vScreenPoint.Y = DpiHelper.PxToDip(vScreenPoint.Y, false);
+            }
+
+            return vScreenPoint;
+        }
+
+        /// <summary>
+        /// Converts 3D world coordinate to 2D coordinate of the whole chart area.
+        /// </summary>
+        internal Vector2 Convert3DWorldCoordToChartCoordVector(Vector3 vPosition, bool bToDip = false)
+        {
+            Vector2 tVector2f;
+            Vector3 vTransformed;
+            Vector3.TransformCoordinate(ref vPosition, ref m_camera.m_matViewProjection, out vTransformed);
+            float fHalfWidth = OwnerChart.PixelWidth / 2f;
+            float fHalfHeight = OwnerChart.PixelHeight / 2f;
+            // Unlike the screen conversion, this ignores the margins and maps onto the whole chart
+            // pixel size.
+            tVector2f = new Vector2(fHalfWidth + fHalfWidth * vTransformed.X, fHalfHeight - (vTransformed.Y * fHalfHeight));
+
+            if (bToDip)
+            {
+                tVector2f.X = DpiHelper.PxToDip(tVector2f.X, true);
+                tVector2f.Y = DpiHelper.PxToDip(tVector2f.Y, false);
+            }
+
+            return tVector2f;
+        }
+
+        #endregion
+
+        #region Lights
+
+        /// <summary>
+        /// Set predefined lighting scheme without refresh.
+        /// </summary>
+        /// <remarks>Method does not refresh chart after operation</remarks>
+        [Description("Set predefined lighting scheme without refresh.")]
+        protected void SetPredefinedLightingSchemeWithoutRefresh(LightingScheme scheme)
+        {
+            if (m_listLights == null)
+                return;
+
+            Utils.Dispose<Light3D>(m_listLights);
+
+            // Lights are enabled at creation only when there is no chart or the chart is
+            // initialized. Otherwise chart updates are suspended under the draw lock while the
+            // lights are added.
+            bool bEnableCreatedLights = OwnerChart == null || (OwnerChart != null && OwnerChart.IsInitialized);
+
+            if (!bEnableCreatedLights && OwnerChart != null)
+            {
+                object oDrawLock = OwnerChart.DrawLock;
+                bool bLocked = false;
+                try
+                {
+                    // The counter is changed only under the draw lock, so rendering never sees a
+                    // half-updated count.
+                    Monitor.Enter(oDrawLock, ref bLocked);
+                    OwnerChart.m_iSuspendUpdateCount++;
+                }
+                finally
+                {
+                    if (bLocked)
+                        Monitor.Exit(oDrawLock);
+                }
+            }
+
+            if (scheme == LightingScheme.DirectionalAndPointOfLight)
+            {
+                Light3D dl1 = new Light3D(this, bEnableCreatedLights);
+                dl1.m_type = LightType.Directional;
+                dl1.m_location.SetValues(-m_dimensions.m_dWidth / 4d, m_dimensions.m_dHeight, -m_dimensions.m_dDepth * 2d);
+                dl1.m_target.SetValues(0, 0, 0);
+                dl1.m_bEnabled = true;
+                dl1.SetCurrentValue(Light3D.TypeProperty, dl1.m_type);
+                dl1.SetCurrentValue(Light3D.EnabledProperty, dl1.m_bEnabled);
+                m_listLights.Add(dl1);
+
+                Light3D l1 = new Light3D(this, bEnableCreatedLights);
+                l1.m_type = LightType.PointOfLight;
+                l1.m_location.SetValues(0, DimensionsY, -60);
+                l1.m_bLocationFromCamera = false;
+                l1.m_bEnabled = true;
+                l1.m_dAttn0 = 0.5;
+                l1.m_dAttn1 = 0.001;
+                l1.m_dAttn2 = 0.0003;
+                l1.SetCurrentValue(Light3D.TypeProperty, l1.m_type);
+                l1.SetCurrentValue(Light3D.LocationFromCameraProperty, l1.m_bLocationFromCamera);
+                l1.SetCurrentValue(Light3D.EnabledProperty, l1.m_bEnabled);
+                l1.SetCurrentValue(Light3D.AttenuationConstantProperty, l1.m_dAttn0);
+                l1.SetCurrentValue(Light3D.AttenuationLinearProperty, l1.m_dAttn1);
+                l1.SetCurrentValue(Light3D.AttenuationQuadraticProperty, l1.m_dAttn2);
+                m_listLights.Add(l1);
+            }
+            else if (scheme == LightingScheme.DarkPointOfLightAndDirectionalFromCamera)
+            {
+                Light3D dl2 = new Light3D(this, bEnableCreatedLights);
+                dl2.m_type = LightType.Directional;
+                dl2.m_location.SetValues(-m_dimensions.m_dWidth / 4d, m_dimensions.m_dHeight, -m_dimensions.m_dDepth * 2d);
+                dl2.m_target.SetValues(0, 0, 0);
+                dl2.m_bEnabled = true;
+                dl2.SetCurrentValue(Light3D.TypeProperty, dl2.m_type);
+                dl2.SetCurrentValue(Light3D.EnabledProperty, dl2.m_bEnabled);
+                m_listLights.Add(dl2);
+
+                Light3D l3 = new Light3D(this, bEnableCreatedLights);
+                l3.m_type = LightType.PointOfLight;
+                l3.m_location.SetValues(0, DimensionsY, -60);
+                // The attenuation terms are the new light's own values multiplied by 10, which
+                // makes this point light fall off faster than in the plain scheme.
+                l3.m_dAttn0 *= 10;
+                l3.m_dAttn1 *= 10;
+                l3.m_dAttn2 *= 10;
+                l3.m_bLocationFromCamera = false;
+                l3.m_bEnabled = true;
+                l3.SetCurrentValue(Light3D.TypeProperty, l3.m_type);
+                l3.SetCurrentValue(Light3D.LocationFromCameraProperty, l3.m_bLocationFromCamera);
+                l3.SetCurrentValue(Light3D.EnabledProperty, l3.m_bEnabled);
+                l3.SetCurrentValue(Light3D.AttenuationConstantProperty, l3.m_dAttn0);
+                l3.SetCurrentValue(Light3D.AttenuationLinearProperty, l3.m_dAttn1);
+                l3.SetCurrentValue(Light3D.AttenuationQuadraticProperty, l3.m_dAttn2);
+                m_listLights.Add(l3);
+            }
+            else if (scheme == LightingScheme.DirectionalFromCamera)
+            {
+                Light3D l4 = new Light3D(this, bEnableCreatedLights);
+                l4.m_type = LightType.Directional;
+                l4.m_location.SetValues(-m_dimensions.m_dWidth / 4d, m_dimensions.m_dHeight, -m_dimensions.m_dDepth * 2d);
+                l4.m_target.SetValues(0, 0, 0);
+                l4.m_colDiffuseColor = ColorRD.FromArgb(224, 224, 224);
+                l4.m_colAmbientColor = ColorRD.Black;
+                l4.m_bEnabled = true;
+                l4.SetCurrentValue(Light3D.TypeProperty, l4.m_type);
+                l4.SetCurrentValue(Light3D.DiffuseColorProperty, Utils.ToMediaColor(l4.m_colDiffuseColor));
+                l4.SetCurrentValue(Light3D.AmbientColorProperty, Utils.ToMediaColor(l4.m_colAmbientColor));
+                l4.SetCurrentValue(Light3D.EnabledProperty, l4.m_bEnabled);
+                m_listLights.Add(l4);
+            }
+            else if (scheme == LightingScheme.DiscoCMY)
+            {
+                double dAttn0 = 0.01, dAttn1 = 0.03, dAttn2 = 0.0001;
+                Light3D l5 = new Light3D(this, bEnableCreatedLights);
+                l5.m_type = LightType.PointOfLight;
+                l5.m_location.SetValues(-30, DimensionsY, -30);
+                l5.m_bLocationFromCamera = false;
+                l5.m_bEnabled = true;
+                l5.m_colDiffuseColor = ColorRD.Cyan;
+                l5.m_colSpecularColor = ColorRD.Cyan;
+                l5.m_dAttn0 = dAttn0;
+                l5.m_dAttn1 = dAttn1;
+                l5.m_dAttn2 = dAttn2;
+                l5.SetCurrentValue(Light3D.TypeProperty, l5.m_type);
+                l5.SetCurrentValue(Light3D.LocationFromCameraProperty, l5.m_bLocationFromCamera);
+                l5.SetCurrentValue(Light3D.EnabledProperty, l5.m_bEnabled);
+                l5.SetCurrentValue(Light3D.DiffuseColorProperty, Utils.ToMediaColor(l5.m_colDiffuseColor));
+                l5.SetCurrentValue(Light3D.SpecularColorProperty, Utils.ToMediaColor(l5.m_colSpecularColor));
+                l5.SetCurrentValue(Light3D.AttenuationConstantProperty, l5.m_dAttn0);
+                l5.SetCurrentValue(Light3D.AttenuationLinearProperty, l5.m_dAttn1);
+                l5.SetCurrentValue(Light3D.AttenuationQuadraticProperty, l5.m_dAttn2);
+                m_listLights.Add(l5);
+
+                Light3D l6 = new Light3D(this, bEnableCreatedLights);
+                l6.m_type = LightType.PointOfLight;
+                l6.m_location.SetValues(30, DimensionsY, -30);
+                l6.m_bLocationFromCamera = false;
+                l6.m_bEnabled = true;
+                l6.m_colDiffuseColor = ColorRD.Magenta;
+                l6.m_colSpecularColor = ColorRD.Magenta;
+                l6.m_dAttn0 = dAttn0;
+                l6.m_dAttn1 = dAttn1;
+                l6.m_dAttn2 = dAttn2;
+                l6.SetCurrentValue(Light3D.TypeProperty, l6.m_type);
+                l6.SetCurrentValue(Light3D.LocationFromCameraProperty, l6.m_bLocationFromCamera);
+                l6.SetCurrentValue(Light3D.EnabledProperty, l6.m_bEnabled);
+                l6.SetCurrentValue(Light3D.DiffuseColorProperty, Utils.ToMediaColor(l6.m_colDiffuseColor));
+                l6.SetCurrentValue(Light3D.SpecularColorProperty, Utils.ToMediaColor(l6.m_colSpecularColor));
+                l6.SetCurrentValue(Light3D.AttenuationConstantProperty, l6.m_dAttn0);
+                l6.SetCurrentValue(Light3D.AttenuationLinearProperty, l6.m_dAttn1);
+                l6.SetCurrentValue(Light3D.AttenuationQuadraticProperty, l6.m_dAttn2);
+                m_listLights.Add(l6);
+
+                Light3D l7 = new Light3D(this, bEnableCreatedLights);
+                l7.m_type = LightType.PointOfLight;
+                l7.m_location.SetValues(0, DimensionsY, 30);
+                l7.m_bLocationFromCamera = false;
+                l7.m_bEnabled = true;
+                l7.m_colDiffuseColor = ColorRD.Yellow;
+                l7.m_colSpecularColor = ColorRD.Yellow;
+                l7.m_dAttn0 = dAttn0;
+                l7.m_dAttn1 = dAttn1;
+                l7.m_dAttn2 = dAttn2;
+                l7.SetCurrentValue(Light3D.TypeProperty, l7.m_type);
+                l7.SetCurrentValue(Light3D.LocationFromCameraProperty, l7.m_bLocationFromCamera);
+                l7.SetCurrentValue(Light3D.EnabledProperty, l7.m_bEnabled);
+                l7.SetCurrentValue(Light3D.DiffuseColorProperty, Utils.ToMediaColor(l7.m_colDiffuseColor));
+                l7.SetCurrentValue(Light3D.SpecularColorProperty, Utils.ToMediaColor(l7.m_colSpecularColor));
+                l7.SetCurrentValue(Light3D.AttenuationConstantProperty, l7.m_dAttn0);
+                l7.SetCurrentValue(Light3D.AttenuationLinearProperty, l7.m_dAttn1);
+                l7.SetCurrentValue(Light3D.AttenuationQuadraticProperty, l7.m_dAttn2);
+                m_listLights.Add(l7);
+            }
+            else if (scheme == LightingScheme.DiscoRGB)
+            {
+                double dAttn0 = 0.3, dAttn1 = 0.005, dAttn2 = 0.0001;
+                Light3D l8 = new Light3D(this, bEnableCreatedLights);
+                l8.m_type = LightType.PointOfLight;
+                l8.m_location.SetValues(-30, DimensionsY, -30);
+                l8.m_bLocationFromCamera = false;
+                l8.m_bEnabled = true;
+                l8.m_colDiffuseColor = ColorRD.Red;
+                l8.m_colSpecularColor = ColorRD.Red;
+                l8.m_dAttn0 = dAttn0;
+                l8.m_dAttn1 = dAttn1;
+                l8.m_dAttn2 = dAttn2;
+                l8.SetCurrentValue(Light3D.TypeProperty, l8.m_type);
+                l8.SetCurrentValue(Light3D.LocationFromCameraProperty, l8.m_bLocationFromCamera);
+                l8.SetCurrentValue(Light3D.EnabledProperty, l8.m_bEnabled);
+                l8.SetCurrentValue(Light3D.DiffuseColorProperty, Utils.ToMediaColor(l8.m_colDiffuseColor));
+                l8.SetCurrentValue(Light3D.SpecularColorProperty, Utils.ToMediaColor(l8.m_colSpecularColor));
+                l8.SetCurrentValue(Light3D.AttenuationConstantProperty, l8.m_dAttn0);
+                l8.SetCurrentValue(Light3D.AttenuationLinearProperty, l8.m_dAttn1);
+                l8.SetCurrentValue(Light3D.AttenuationQuadraticProperty, l8.m_dAttn2);
+                m_listLights.Add(l8);
+
+                Light3D l9 = new Light3D(this, bEnableCreatedLights);
+                l9.m_type = LightType.PointOfLight;
+                l9.m_location.SetValues(30, DimensionsY, -30);
+                l9.m_bLocationFromCamera = false;
+                l9.m_bEnabled = true;
+                l9.m_colDiffuseColor = ColorRD.Green;
+                l9.m_colSpecularColor = ColorRD.Green;
+                l9.m_dAttn0 = dAttn0;
+                l9.m_dAttn1 = dAttn1;
+                l9.m_dAttn2 = dAttn2;
+                l9.SetCurrentValue(Light3D.TypeProperty, l9.m_type);
+                l9.SetCurrentValue(Light3D.LocationFromCameraProperty, l9.m_bLocationFromCamera);
+                l9.SetCurrentValue(Light3D.EnabledProperty, l9.m_bEnabled);
+                l9.SetCurrentValue(Light3D.DiffuseColorProperty, Utils.ToMediaColor(l9.m_colDiffuseColor));
+                l9.SetCurrentValue(Light3D.SpecularColorProperty, Utils.ToMediaColor(l9.m_colSpecularColor));
+                l9.SetCurrentValue(Light3D.AttenuationConstantProperty, l9.m_dAttn0);
+                l9.SetCurrentValue(Light3D.AttenuationLinearProperty, l9.m_dAttn1);
+                l9.SetCurrentValue(Light3D.AttenuationQuadraticProperty, l9.m_dAttn2);
+                m_listLights.Add(l9);
+
+                Light3D l10 = new Light3D(this, bEnableCreatedLights);
+                l10.m_type = LightType.PointOfLight;
+                l10.m_location.SetValues(0, DimensionsY, 30);
+                l10.m_bLocationFromCamera = false;
+                l10.m_bEnabled = true;
+                l10.m_colDiffuseColor = ColorRD.Blue;
+                l10.m_colSpecularColor = ColorRD.Blue;
+                l10.m_dAttn0 = dAttn0;
+                l10.m_dAttn1 = dAttn1;
+                l10.m_dAttn2 = dAttn2;
+                l10.SetCurrentValue(Light3D.TypeProperty, l10.m_type);
+                l10.SetCurrentValue(Light3D.LocationFromCameraProperty, l10.m_bLocationFromCamera);
+                l10.SetCurrentValue(Light3D.EnabledProperty, l10.m_bEnabled);
+                l10.SetCurrentValue(Light3D.DiffuseColorProperty, Utils.ToMediaColor(l10.m_colDiffuseColor));
+                l10.SetCurrentValue(Light3D.SpecularColorProperty, Utils.ToMediaColor(l10.m_colSpecularColor));
+                l10.SetCurrentValue(Light3D.AttenuationConstantProperty, l10.m_dAttn0);
+                l10.SetCurrentValue(Light3D.AttenuationLinearProperty, l10.m_dAttn1);
+                l10.SetCurrentValue(Light3D.AttenuationQuadraticProperty, l10.m_dAttn2);
+                m_listLights.Add(l10);
+            }
+            // This records how many lights the scheme produced. It is 0 when the scheme matches
+            // none of the branches.
+            m_iLightCount = m_listLights.Count;
+
+            if (!bEnableCreatedLights && OwnerChart != null)
+            {
+                object oDrawLock = OwnerChart.DrawLock;
+                bool bLocked = false;
+                try
+                {
+                    Monitor.Enter(oDrawLock, ref bLocked);
+                    // This undoes the increment made before the lights were created. The two must
+                    // stay paired.
+                    OwnerChart.m_iSuspendUpdateCount--;
+                }
+                finally
+                {
+                    if (bLocked)
+                        Monitor.Exit(oDrawLock);
+                }
+            }
+        }
+
+        /// <summary>Set predefined lights.</summary>
+        /// <param name="scheme">Lighting scheme.</param>
+        /// <remarks>Chart is refreshed afterwards, if AutoRefresh is enabled.</remarks>
+        public void SetPredefinedLightingScheme(LightingScheme scheme)
+        {
+            SetPredefinedLightingSchemeWithoutRefresh(scheme);
+            if (OwnerChart == null)
+                return;
+            // A refresh is requested only when the view has an owner chart.
+            OwnerChart.RequestRefresh();
+        }
+
+        /// <summary>
+        /// Creates the default lights.
+        /// </summary>
+        /// <returns>Collection of default lights.</returns>
+        public static Light3DCollection CreateDefaultLights()
+        {
+            Light3DCollection lights = new Light3DCollection();
+            // These lights are created without an owner view. They are returned in a new
+            // collection each call.
+            Light3D directionalLight = new Light3D();
+            directionalLight.Enabled = true;
+            directionalLight.m_location.X = -25d;
+            directionalLight.m_location.Y = DimensionsY;
+            directionalLight.m_location.Z = -200d;
+            directionalLight.Type = LightType.Directional;
+            Light3D pointLight = new Light3D();
+            pointLight.AttenuationConstant = 0.5;
+            pointLight.AttenuationLinear = 0.001;
+            pointLight.AttenuationQuadratic = 0.0003;
+            pointLight.Enabled = true;
+            pointLight.LocationFromCamera = false;
+            pointLight.Type = LightType.PointOfLight;
+            lights.Add(directionalLight);
+            lights.Add(pointLight);
+            return lights;
+        }
+
+        #endregion
+
+        #region User Interface Event Handlers
+
+        /// <summary>Mouse wheel scrolled handler.</summary>
+        public override bool WheelScrolled(UserInteractiveDeviceEventArgs eventArguments, LanneRen chart)
+        {
+            if (ChartReference == null) //Invalid chart ref
+                return false;
+
+            bool bAllowHandling = false;
+            double dMouseScaleFactor = 1;
+            // Only View3D and ViewPie3D expose zoom options here; for any other view the wheel is
+            // not handled.
+            if (this is View3D)
+            {
+                View3D view3D = this as View3D;
+                bAllowHandling = view3D.m_zoomPanOptions.m_bAllowZoom;
+                dMouseScaleFactor = view3D.m_zoomPanOptions.m_dZoomFactor;
+            }
+            else if (this is ElvaRo.WPF.Charting.Views.ViewPie3D.ViewPie3D)
+            {
+                ElvaRo.WPF.Charting.Views.ViewPie3D.ViewPie3D viewPie3d = this as ElvaRo.WPF.Charting.Views.ViewPie3D.ViewPie3D;
+                bAllowHandling = viewPie3d.m_zoomPanOptions.m_bAllowZoom;
+                dMouseScaleFactor = viewPie3d.m_zoomPanOptions.m_dZoomFactor;
+            }
+
+            if (bAllowHandling)
+            {
+                // Dirty objects are cleaned before zooming so the new view is built from current
+                // data.
+                CleanDirtyObjectList(DirtyObjectListMode.All);
+
+                if (ZoomCameraDistance(dMouseScaleFactor, (int)eventArguments.Delta))
+                    return true;
+            }
+            return false;
+        }
+
+        internal bool ZoomCameraDistance(double scaleFactorParam, int zoomDeltaValue)
+        {
+            bool bReturn = false;
+            // The legacy orthographic projection zooms by scaling the dimensions. The other
+            // projections change the view distance instead.
+            if (m_camera.m_eProjection == ProjectionType.OrthographicLegacy)
+                bReturn = ZoomByDimensions(scaleFactorParam, zoomDeltaValue);
+            else
+            {
+                // A negative delta multiplies the distance, moving away when the factor is above
+                // 1; a positive delta divides it. A zero delta changes nothing and returns false.
+                if (zoomDeltaValue < 0)
+                    m_camera.ViewDistance = m_camera.m_dViewDistance * scaleFactorParam;
+                else if (zoomDeltaValue > 0)
+                    m_camera.ViewDistance = m_camera.m_dViewDistance / scaleFactorParam;
+                if (zoomDeltaValue != 0)
+                    bReturn = true;
+            }
+            return bReturn;
+        }
+
+        private bool ZoomByDimensions(double scaleFactor, int zoomDirection)
+        {
+            bool bReturn = false;
+            // A positive direction enlarges the dimensions and the View3D rectangles by the
+            // factor, and a negative one shrinks them. Depth is set through its property, so the
+            // change notification runs after width and height are already stored.
+            if (zoomDirection > 0)
+            {
+                if (this is View3D)
+                {
+                    View3D view3D = this as View3D;
+                    if (view3D.m_listRectangles != null)
+                    {
+                        foreach (Rectangle3D rectangle in view3D.m_listRectangles)
+                        {
+                            rectangle.m_size.SetValues(rectangle.m_size.m_dWidth * scaleFactor, rectangle.m_size.m_dHeight * scaleFactor);
+                            rectangle.m_bSizeChanged = true;
+                        }
+                    }
+                }
+                // Width and height are written to the fields first and then mirrored to the
+                // dependency properties, so the property values match the fields.
+                m_dimensions.m_dWidth *= scaleFactor;
+                m_dimensions.m_dHeight *= scaleFactor;
+                m_dimensions.SetCurrentValue(SizeDoubleXYZ.WidthProperty, m_dimensions.m_dWidth);
+                m_dimensions.SetCurrentValue(SizeDoubleXYZ.HeightProperty, m_dimensions.m_dHeight);
+                m_dimensions.Depth *= scaleFactor;
+            }
+            else if (zoomDirection < 0)
+            {
+                if (this is View3D)
+                {
+                    View3D view3D = this as View3D;
+                    if (view3D.m_listRectangles != null)
+                    {
+                        foreach (Rectangle3D rectangle in view3D.m_listRectangles)
+                        {
+                            rectangle.m_size.m_dWidth /= scaleFactor;
+                            rectangle.m_size.m_dHeight /= scaleFactor;
+                            rectangle.m_bSizeChanged = true;
+                        }
+                    }
+                }
+                m_dimensions.m_dWidth /= scaleFactor;
+                m_dimensions.m_dHeight /= scaleFactor;
+                m_dimensions.SetCurrentValue(SizeDoubleXYZ.WidthProperty, m_dimensions.m_dWidth);
+                m_dimensions.SetCurrentValue(SizeDoubleXYZ.HeightProperty, m_dimensions.m_dHeight);
+                m_dimensions.Depth /= scaleFactor;
+            }
+            // The camera-changed event is raised even when the direction is 0.
+            RaiseCameraViewChangedEvent();
+            if (zoomDirection != 0)
+                bReturn = true;
+            return bReturn;
+        }
+
+        internal Ray CreatePickRay(Vector2 screenPoint)
+        {
+            RectangleRD tRectangle = m_areaBackRectangle;
+            Vector3 vPointA = new Vector3(screenPoint.X, screenPoint.Y, 0);
+            Vector3 vPointB = new Vector3(screenPoint.X, screenPoint.Y, 1.0f);
+
+            Vector3 vUnprojectedPointA;
+            // Screen depth 0 maps to the near plane and 1 to the far plane. The ray direction
+            // below is the near-to-far vector and is not normalized.
+            Vector3.Unproject(ref vPointA, tRectangle.Left, tRectangle.Top, tRectangle.Width, tRectangle.Height, 0, 1, ref m_camera.m_matViewProjection, out vUnprojectedPointA);
+
+            Vector3 vUnprojectedPointB;
+            Vector3.Unproject(ref vPointB, tRectangle.Left, tRectangle.Top, tRectangle.Width, tRectangle.Height, 0, 1, ref m_camera.m_matViewProjection, out vUnprojectedPointB);
+
+            return new Ray(vUnprojectedPointA, vUnprojectedPointB - vUnprojectedPointA);
+        }
+
+        #region View interactions
+
+        /// <summary>
+        /// Changes the view to fit to given area.
+        /// </summary>
+        public void ZoomToFit(ZoomArea3D area = ZoomArea3D.DataAndLabelsArea)
+        {
+            if (area == ZoomArea3D.DataAndLabelsArea)
+                ZoomToDataAndLabels();
+            else
+            {
+                DebugLog.Write(StringTable.Get(44579));
+
+                AddWarningError(
+                    MessageSeverity.Warning,
+                    MessageType.MissingImplementation,
+                    StringTable.Get(44566),
+                    null,
+                    false,
+                    null,
+                    null
+                    );
+            }
+        }
+
+        private void ZoomToDataAndLabels()
+        {
+            if (CheckIfInvalidRefAndComplain(m_camera))
+                return;
+
+            ProjectionType projection = m_camera.m_eProjection;
+            switch (projection)
+            {
+                case ProjectionType.Orthographic:
+                case ProjectionType.OrthographicLegacy:
+                    ZoomToFitOrthographic();
+                    break;
+                case ProjectionType.Perspective:
+                    ZoomToFitPerspective();
+                    break;
+                default:
+                    AddWarningError(MessageSeverity.Warning, MessageType.MissingImplementation, StringTable.Get(44725), null, false, null, null);
+                    DebugLog.Write(StringTable.Get(44725));
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// With no points to fit, this returns false and an empty array, and the callers warn and
+        /// leave the camera as it is.
+        /// </summary>
+        private bool TryCalcHitDistances(Vector3[] directions, out float[] tHitDistances)
+        {
+            List<Vector3> points = GetZoomToFitPoints();
+            if (points.Count == 0)
+            {
+                tHitDistances = new float[0];
+                return false;
+            }
+
+            float[] result = MathRoutines.MaxProjectionDistances(directions, points);
+
+            tHitDistances = result;
+            return true;
+        }
+
+        private void ZoomToFitOrthographic()
+        {
+            if (CheckIfInvalidRefAndComplain(m_camera))
+                return;
+
+            Matrix tViewMatrix = m_camera.ViewMatrix;
+            Vector3 vRight = Utils.AsVector3(tViewMatrix.Column1);
+            Vector3 vUp = Utils.AsVector3(tViewMatrix.Column2);
+            Vector3 vForward = Utils.AsVector3(tViewMatrix.Column3);
+
+            Vector3[] directions =
+            {
+                -vRight,
+                 vUp,
+                 vRight,
+                -vUp
+            };
+
+            Vector3 vTarget = Utils.ToVector3(m_camera.m_target);
+
+            float[] fResult;
+            if (!TryCalcHitDistances(directions, out fResult))
+            {
+                AddWarningError(MessageSeverity.Warning, MessageType.CantCompleteOperation, StringTable.Get(53572), null, false, null, null);
+                return;
+            }
+
+            DebugLog.AssertEqual(fResult.Length, 4, StringTable.Get(53249));
+
+            // The view area spans from the farthest point on the left to the farthest on the
+            // right, and from top to bottom. Example: distances 10 left and 30 right give a width
+            // of 40.
+            PointFloat vViewArea = new PointFloat(fResult[0] + fResult[2], fResult[1] + fResult[3]);
+            PointFloat vPaddingShift = new PointFloat();
+
+            Thickness zoomPadding = GetZoomPadding();
+            PointFloat zoomMarginsF = Utils.ThicknessSums(zoomPadding);
+
+            if (zoomMarginsF.Y > 0 || zoomMarginsF.X > 0)
+            {
+                //Resize view area by the zoom padding
+                PointFloat vOriginal = vViewArea;
+                // The area is enlarged by the back-area to zoom-area size ratio, so that after
+                // padding the data still fills the smaller zoom area.
+                vViewArea /= Utils.GetSize(m_zoomAreaRectangle) / Utils.GetSize(m_areaBackRectangle);
+
+                PointFloat vPaddingRatio = new PointFloat((float)(zoomMarginsF.X == 0 ? 0 : zoomPadding.Right / zoomMarginsF.X), (float)(zoomMarginsF.Y == 0 ? 0 : zoomPadding.Top / zoomMarginsF.Y));
+                // The target is shifted by the share of the growth belonging to the right and top
+                // padding. With equal padding on both sides, the shift is half the growth.
+                vPaddingShift = (vViewArea - vOriginal) * vPaddingRatio;
+            }
+
+            // The offset recentres the target between the extremes. Example: left 10, right 30,
+            // width 40 gives an offset of 30 - 20 = 10 along the right axis.
+            Vector3 vOffsetHorizontal = vRight * (fResult[2] - vViewArea.X / 2f + vPaddingShift.X);
+            Vector3 vOffsetVertical = vUp * (fResult[1] - vViewArea.Y / 2f + vPaddingShift.Y);
+
+            // Calculate view distance from goal view area (the orthographic projection clip area)
+            float workVDistance = m_camera.OrthographicViewAreaToDistance(new SizeFloat(vViewArea.X, vViewArea.Y));
+
+            // Only the target's component in the screen plane is kept from the old target. Depth
+            // along the forward axis is replaced by the computed view distance.
+            Vector3 newTarget = vOffsetHorizontal + vOffsetVertical + Utils.ProjectOnPlane(vTarget, vForward);
+            Vector3 newPos = newTarget + vForward * -workVDistance;
+            m_camera.SetCameraView(newPos, newTarget, new Vector3());
+
+            if (m_camera.m_eProjection == ProjectionType.OrthographicLegacy)
+            {
+                // Also zoom it to pixel scale
+                float fMinimumMarginPixels = Utils.GetMinSide(m_areaBackRectangle);
+                // The target scale is 200 units multiplied by the smaller side of the back area in
+                // pixels. Legacy orthographic zoom works on the dimensions, so it is applied on
+                // top of the camera move.
+                PointFloat vTargetPixelScale = new PointFloat(200f, 200f);
+                MathRoutines.Scale(ref vTargetPixelScale, fMinimumMarginPixels);
+
+                PointFloat zoomRatio = vTargetPixelScale / vViewArea;
+                float fbyScale = Math.Min(zoomRatio.X, zoomRatio.Y);
+                // The direction is positive for any positive ratio, so the dimensions are
+                // multiplied by the ratio.
+                ZoomByDimensions(fbyScale, fbyScale > 0 ? 1 : -1);
+            }
+        }
+
+        private void ZoomToFitPerspective()
+        {
+            if (CheckIfInvalidRefAndComplain(m_camera))
+                return;
+
+            // The field of view comes from the projection scale: fov = 2·atan(1/M11). Example: M11
+            // = 1 gives 2·45° = 90°.
+            float fHorizontalFov = (float)(2d * Math.Atan(1f / m_camera.ProjectionMatrix.M11));
+            float fVerticalFov = (float)(2d * Math.Atan(1f / m_camera.ProjectionMatrix.M22));
+
+            Vector3 vForward = (Vector3)m_camera.ViewMatrix.Column3;
+            Vector3 vUp = (Vector3)m_camera.ViewMatrix.Column2;
+            Vector3 vRight = (Vector3)m_camera.ViewMatrix.Column1;
+
+            Quaternion qLeft = Quaternion.RotationAxis(vUp, -fHorizontalFov / 2f);
+            Quaternion qRight = Quaternion.RotationAxis(vUp, fHorizontalFov / 2f);
+            Quaternion qTop = Quaternion.RotationAxis(vRight, -fVerticalFov / 2f);
+            Quaternion qBottom = Quaternion.RotationAxis(vRight, fVerticalFov / 2f);
+
+            // Normals of the frustum side planes
+            Vector3 vNormalLeft = Vector3.Cross(Utils.Normalize(Vector3.Transform(vForward, qLeft)), vUp);
+            Vector3 vDirRight = Utils.Normalize(Vector3.Transform(vForward, qRight));
+            Vector3 vNormalRight = Vector3.Cross(vDirRight, -vUp);
+            Vector3 vDirTop = Utils.Normalize(Vector3.Transform(vForward, qTop));
+            Vector3 vNormalTop = Vector3.Cross(vDirTop, vRight);
+            Vector3 vNormalBottom = Vector3.Cross(Utils.Normalize(Vector3.Transform(vForward, qBottom)), -vRight);
+
+            float[] result;
+            if (!TryCalcHitDistances(new Vector3[] { vNormalLeft, vNormalTop, vNormalRight, vNormalBottom }, out result))
+            {
+                AddWarningError(MessageSeverity.Warning, MessageType.CantCompleteOperation, StringTable.Get(53417), null, false, null, null);
+                return;
+            }
+
+            float fDistLeft = result[0];
+            float fDistTop = result[1];
+            float fDistRight = result[2];
+            float fDistBottom = result[3];
+
+            Vector3 vTarget = Utils.ToVector3(m_camera.m_target);
+
+            Vector3 vPointRight, vPointLeft, vPointTop, vPointBottom;
+            Thickness zoomPadding = GetZoomPadding();
+            PointFloat zoomMarginsF = Utils.ThicknessSums(zoomPadding);
+            if (zoomMarginsF.X > 0 || zoomMarginsF.Y > 0)
+            {
+                // Padding is applied in pixels. The extreme point is projected to the screen,
+                // shifted by the padding, and cast back onto a plane through the point facing the
+                // camera.
+                vPointRight = OffsetPointOnScreen(vNormalRight * fDistRight, vForward, new Vector2((float)zoomPadding.Right, 0f));
+                vPointLeft = OffsetPointOnScreen(vNormalLeft * fDistLeft, vForward, new Vector2(-(float)zoomPadding.Left, 0f));
+                vPointTop = OffsetPointOnScreen(vNormalTop * fDistTop, vForward, new Vector2(0f, -(float)zoomPadding.Top));
+                vPointBottom = OffsetPointOnScreen(vNormalBottom * fDistBottom, vForward, new Vector2(0f, (float)zoomPadding.Bottom));
+            }
+            else
+            {
+                vPointRight = vNormalRight * fDistRight;
+                vPointLeft = vNormalLeft * fDistLeft;
+                vPointTop = vNormalTop * fDistTop;
+                vPointBottom = vNormalBottom * fDistBottom;
+            }
+
+            float fHorizontalParam, fVerticalParam;
+            Vector3 vHorizontalIntersection = MathRoutines.IntersectLines(-vDirRight, vPointRight, vNormalLeft, vPointLeft, out fHorizontalParam);
+            Vector3 vVerticalIntersection = MathRoutines.IntersectLines(-vDirTop, vPointTop, vNormalBottom, vPointBottom, out fVerticalParam);
+
+            Vector3 vCorrection, vNewPosition;
+            // The intersection farther from the origin is the position that fits the extent
+            // needing the larger distance. Only its component along the other screen axis is
+            // corrected, so both extents stay inside the frustum.
+            if (vHorizontalIntersection.LengthSquared() > vVerticalIntersection.LengthSquared())
+            {
+                vCorrection = Vector3.Dot(vVerticalIntersection - vHorizontalIntersection, Utils.Normalize(vUp)) * vUp;
+                vNewPosition = vHorizontalIntersection + vCorrection;
+            }
+            else
+            {
+                vCorrection = Vector3.Dot(vHorizontalIntersection - vVerticalIntersection, Utils.Normalize(vRight)) * vRight;
+                vNewPosition = vVerticalIntersection + vCorrection;
+            }
+
+            float fTargetParam;
+            // The new target is where the forward line through the new position meets the forward
+            // line through the old target. The view direction is kept unchanged.
+            Vector3 vNewTarget = MathRoutines.IntersectLines(vForward, vNewPosition, vForward, vTarget, out fTargetParam);
+            m_camera.SetCameraView(vNewPosition, vNewTarget, new Vector3());
+        }
+
+        private Vector3 OffsetPointOnScreen(Vector3 point, Vector3 planeNormal, Vector2 screenOffset)
+        {
+            Vector2 vScreenPoint = Convert3DWorldCoordToScreenCoordVector(point, false) + screenOffset;
+            Ray ray = CreatePickRay(vScreenPoint);
+            Vector3 vIntersection;
+            Plane plane = new Plane(point, planeNormal);
+            ray.Intersects(ref plane, out vIntersection);
+            return vIntersection;
+        }
+
+        #endregion
+
+        /// <summary>
+        /// Adjusts the Z target of the selected annotation by mouse wheel input.
+        /// </summary>
+        /// <param name="actionType">Device action type.</param>
+        /// <param name="inputKind">Device input kind.</param>
+        /// <param name="inputState">Device input state.</param>
+        internal void HandleDeviceWheelInput(DeviceActionType actionType, DeviceInputKind inputKind, DeviceInputState inputState)
+        {
+            // Wheel input adjusting an annotation is ignored while rotating.
+            if (m_bRotationInProgress)
+                return;
+            if (inputKind == DeviceInputKind.MouseWheel)
+            {
+                #region MouseWheel
+                if (actionType == DeviceActionType.WheelUp)
+                {
+                    AdjustSelectedAnnotationTargetZ(1);
+                }
+                else if (actionType == DeviceActionType.WheelDown)
+                {
+                    AdjustSelectedAnnotationTargetZ(-1);
+                }
+
+                #endregion
+            }
+        }
+
+        protected void AdjustSelectedAnnotationTargetZ(int zChange)
+        {
+            if (m_selectedObject != null && m_selectedObject is Annotation3DBase && this is View3D)
+            {
+                Annotation3DBase anno = m_selectedObject as Annotation3DBase;
+                if (anno.m_bShown)
+                {
+                    // Only a shown annotation that is hovered or selected is moved in Z.
+                    if (anno.CurrentState == UserInteractiveObject.InteractionState.IdleOver || anno.CurrentState == UserInteractiveObject.InteractionState.Selected)
+                    {
+                        anno.AdjustSelectedAnnotationTargetZ(zChange);
+                        ChildPropertyChanged(anno, anno, 0, "");
+                    }
+                }
+            }
+        }
+
+        /// <summary>Raised when camera is changed</summary>
+        protected virtual void RaiseCameraViewChangedEvent()
+        {
+        }
+
+        /// <summary>Raised when dimensions are changed</summary>
+        protected virtual void RaiseDimensionsChangedEvent()
+        {
+        }
+
+        internal virtual void CleanDirtyObjectList(DirtyObjectListMode mode = DirtyObjectListMode.All)
+        {
+        }
+
+        internal override bool SetParent(IChartNodeInt parent)
+        {
+            // All owned lights, dimensions and camera are reparented. The result is true if any of
+            // them changed parent.
+            bool bChanged = base.SetParent(parent);
+            if (m_listLights != null)
+            {
+                foreach (Light3D light in m_listLights)
+                    bChanged |= light.SetParent(this);
+            }
+            if (m_dimensions != null)
+                bChanged |= m_dimensions.SetParent(this);
+            if (m_camera != null)
+                bChanged |= m_camera.SetParent(this);
+            return bChanged;
+        }
+
+        internal override void ChildPropertyChanged(object sender, object source, uint flags, string propertyName)
+        {
+            // Children report upward with this view as the sender.
+            base.ChildPropertyChanged(this, source, flags, propertyName);
+            // Camera or dimension changes invalidate the depth-sorting cache, because draw order
+            // depends on the view.
+            if (sender is Camera3D)
+            {
+                m_sortedObjectsCache = null;
+                m_bSortingDirtyInternal = true;
+                RaiseCameraViewChangedEvent();
+            }
+            if (source == (object)m_dimensions)
+            {
+                m_sortedObjectsCache = null;
+                m_bSortingDirtyInternal = true;
+                RaiseDimensionsChangedEvent();
+            }
+        }
+
+        internal virtual void StartPanZoom(int x, int y, UserInteractiveDeviceButtonAction3D action)
+        {
+            m_userInteractiveDeviceAction = action;
+            m_userInteractiveDeviceActionStart = action;
+            m_userInteractiveDeviceLastPositionForTouch = new PointInt(x, y);
+            // The camera state is captured at drag start. Pan deltas are applied relative to this
+            // snapshot, not cumulatively.
+            m_vPanZoomStartCamTarget = new Vector3((float)m_camera.m_target.m_dX, (float)m_camera.m_target.m_dY, (float)m_camera.m_target.m_dZ);
+            m_vPanZoomStartCamLocation = m_camera.CameraPosition;
+            m_matPanZoomStartCamRotation = m_camera.ViewMatrix;
+            m_matPanZoomStartProjection = m_camera.ProjectionMatrix;
+        }
+
+        /// <summary>
+        /// Returns the rotation sensitivity of zoom and pan options.
+        /// </summary>
+        protected double GetRotationSensitivity()
+        {
+            ZoomPanOptions3DBase options = GetZoomPanOptions();
+            if (options != null)
+                return options.m_dRotationSensitivity;
+            return 1d;
+        }
+
+        /// <summary>
+        /// The rate is 360° per chart pixel height, times the sensitivity, converted to radians.
+        /// The fallback 0.00785... equals π/400, the rate for a 400-pixel height at sensitivity 1.
+        /// </summary>
+        private double GetRotationRate()
+        {
+            if (OwnerChart != null)
+                return 360d / OwnerChart.PixelHeight * GetRotationSensitivity() * Math.PI / 180d;
+            // This fallback is used only when there is no owner chart.
+            return 0.007853981633974483;
+        }
+
+        /// <summary>
+        /// Returns the pan sensitivity of zoom and pan options.
+        /// </summary>
+        protected double GetPanSensitivity()
+        {
+            ZoomPanOptions3DBase options = GetZoomPanOptions();
+            if (options != null)
+                return options.m_dPanSensitivity;
+            return 1d;
+        }
+
+        /// <summary>
+        /// Checks whether the given position is over the graph.
+        /// </summary>
+        protected override bool PositionOverGraph(CoordXY coord)
+        {
+            if (ChartReference == null)
+                return false;
+            // Bounds are inclusive, so a position on the chart edge counts as over the graph.
+            return 0d <= coord.X && coord.X <= OwnerChart.PixelWidth && 0d <= coord.Y && coord.Y <= OwnerChart.PixelHeight;
+        }
+
+        /// <summary>
+        /// Device button double clicked handler.
+        /// </summary>
+        protected override bool DeviceButtonDoubleClicked(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LanneRen chart)
+        {
+            if (chart == null)
+                return false;
+            bool bHandled = base.DeviceButtonDoubleClicked(eventArguments, eventType, chart);
+            // The zoom-to-fit double click applies only when the base handler did not consume the
+            // event and the primary button was used.
+            if (!bHandled && eventArguments.IsButton(UserInteractiveDeviceButton.Primary))
+            {
+                ZoomPanOptions3DBase options = GetZoomPanOptions();
+                if (options != null && options.m_leftDoubleClickAction == DoubleClickAction3D.ZoomToDataAndLabelsArea)
+                {
+                    ZoomToFit(ZoomArea3D.DataAndLabelsArea);
+                    bHandled = true;
+                }
+            }
+            return bHandled;
+        }
+
+        /// <summary>
+        /// Device moved handler.
+        /// </summary>
+        protected override bool UserInteractiveDeviceMoved(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LanneRen chart)
+        {
+            base.UserInteractiveDeviceMoved(eventArguments, eventType, chart);
+            Double2 devicePosition = OwnerChart.DevicePosition;
+            int x = (int)devicePosition.X;
+            int y = (int)devicePosition.Y;
+            // A move event at an unchanged coordinate is consumed without doing anything.
+            if (MoveOnSameCoordinate(x, y))
+                return true;
+
+            // Rotation takes precedence over pan and zoom. The last position is still updated so a
+            // following pan starts from the current point.
+            if (m_bRotationInProgress)
+            {
+                m_camera.RotateCameraFromDevice(chart.DevicePosition * GetRotationRate(), eventArguments.PointerId);
+                m_userInteractiveDeviceLastPositionForTouch.X = x;
+                m_userInteractiveDeviceLastPositionForTouch.Y = y;
+                return true;
+            }
+
+            if (m_userInteractiveDeviceAction != UserInteractiveDeviceButtonAction3D.None)
+            {
+                CleanDirtyObjectList(DirtyObjectListMode.All);
+                HandlePanZoomMove(x, y);
+                return true;
+            }
+            return false;
+        }
+
+        internal void HandlePanZoomMove(int x, int y)
+        {
+            Vector3 vCurrent = new Vector3();
+            float fLeft = m_iMarginLeft;
+            float fTop = m_iMarginTop;
+            float fWidth = OwnerChart.PixelWidth - fLeft - m_iMarginRight;
+            float fHeight = OwnerChart.PixelHeight - fTop - m_iMarginBottom;
+
+            if (m_camera.m_eProjection == ProjectionType.Orthographic || m_camera.m_eProjection == ProjectionType.OrthographicLegacy)
+            {
+                // Both positions are unprojected with the matrices captured at pan start. The
+                // delta therefore does not drift as the camera moves during the drag.
+                Vector3 vStart = Vector3.Unproject(new Vector3(m_userInteractiveDeviceLastPositionForTouch.X, m_userInteractiveDeviceLastPositionForTouch.Y, 0f), fLeft, fTop, fWidth, fHeight, 0f, 1f, m_matPanZoomStartCamRotation * m_matPanZoomStartProjection);
+                vCurrent = Vector3.Unproject(new Vector3(x, y, 0f), fLeft, fTop, fWidth, fHeight, 0f, 1f, m_matPanZoomStartCamRotation * m_matPanZoomStartProjection);
+                if (m_userInteractiveDeviceAction != UserInteractiveDeviceButtonAction3D.None)
+                {
+                    Vector3 vDelta = vCurrent - vStart;
+                    // The delta is negated so the scene follows the pointer while the target moves
+                    // the other way.
+                    vDelta *= -1f;
+                    if (m_userInteractiveDeviceAction == UserInteractiveDeviceButtonAction3D.Pan || m_userInteractiveDeviceAction == UserInteractiveDeviceButtonAction3D.PanPrimaryXY
+                        || m_userInteractiveDeviceAction == UserInteractiveDeviceButtonAction3D.PanPrimaryXZ || m_userInteractiveDeviceAction == UserInteractiveDeviceButtonAction3D.PanPrimaryYZ)
+                    {
+                        PanCamera(vDelta, x, y);
+                        return;
+                    }
+                    if (m_userInteractiveDeviceAction == UserInteractiveDeviceButtonAction3D.ZoomXY || m_userInteractiveDeviceAction == UserInteractiveDeviceButtonAction3D.ZoomXZ
+                        || m_userInteractiveDeviceAction == UserInteractiveDeviceButtonAction3D.ZoomYZ || m_userInteractiveDeviceAction == UserInteractiveDeviceButtonAction3D.ZoomX
+                        || m_userInteractiveDeviceAction == UserInteractiveDeviceButtonAction3D.ZoomY || m_userInteractiveDeviceAction == UserInteractiveDeviceButtonAction3D.ZoomZ)
+                    {
+                        ZoomCamera(x, y);
+                        return;
+                    }
+                }
+            }
+            else if (m_camera.m_eProjection == ProjectionType.Perspective)
+            {
+                if (m_userInteractiveDeviceAction == UserInteractiveDeviceButtonAction3D.Pan || m_userInteractiveDeviceAction == UserInteractiveDeviceButtonAction3D.PanPrimaryXY
+                    || m_userInteractiveDeviceAction == UserInteractiveDeviceButtonAction3D.PanPrimaryXZ || m_userInteractiveDeviceAction == UserInteractiveDeviceButtonAction3D.PanPrimaryYZ)
+                {
+                    // The positions are converted by hand to the range -1..1 and unprojected with
+                    // a 1×1 viewport. Dividing by 2 below halves the pan speed.
+                    float fStartX = 2f * m_userInteractiveDeviceLastPositionForTouch.X / fWidth - 1f;
+                    float fStartY = -2f * m_userInteractiveDeviceLastPositionForTouch.Y / fHeight + 1f;
+                    Vector3 vStart = Vector3.Unproject(new Vector3(fStartX, fStartY, 0f), m_userInteractiveDeviceLastPositionForTouch.X, m_userInteractiveDeviceLastPositionForTouch.Y, 1f, 1f, 0f, 1f, m_matPanZoomStartCamRotation * m_matPanZoomStartProjection);
+                    float fCurrentX = 2f * x / fWidth - 1f;
+                    float fCurrentY = -2f * y / fHeight + 1f;
+                    vCurrent = Vector3.Unproject(new Vector3(fCurrentX, fCurrentY, 0f), x, y, 1f, 1f, 0f, 1f, m_matPanZoomStartCamRotation * m_matPanZoomStartProjection);
+                    Vector3 vDelta = (vCurrent - vStart) * (float)GetPanSensitivity() / 2f;
+                    PanCamera(vDelta, x, y);
+                    return;
+                }
+                if (m_userInteractiveDeviceAction == UserInteractiveDeviceButtonAction3D.ZoomXY || m_userInteractiveDeviceAction == UserInteractiveDeviceButtonAction3D.ZoomXZ
+                    || m_userInteractiveDeviceAction == UserInteractiveDeviceButtonAction3D.ZoomYZ || m_userInteractiveDeviceAction == UserInteractiveDeviceButtonAction3D.ZoomX
+                    || m_userInteractiveDeviceAction == UserInteractiveDeviceButtonAction3D.ZoomY || m_userInteractiveDeviceAction == UserInteractiveDeviceButtonAction3D.ZoomZ)
+                {
+                    ZoomCamera(x, y);
+                    return;
+                }
+            }
+            else
+            {
+                // Only orthographic, legacy orthographic and perspective projections are supported
+                // while dragging; any other projection throws.
+                throw new ChartException(this, MessageType.MissingImplementation, StringTable.Get(54161), true);
+            }
+        }
+
+        private Vector3 GetDominantAxisVector(Vector3 vector)
+        {
+            Vector3 result;
+            if (vector.X > vector.Y && vector.X > vector.Z)
+                result = Vector3.UnitX * vector.X;
+            else if (vector.Y > vector.X && vector.Y > vector.Z)
+                result = Vector3.UnitY * vector.Y;
+            else
+                result = Vector3.UnitZ * vector.Z;
+            return result;
+        }
+
+        internal virtual void PanCamera(Vector3 delta, int x, int y)
+        {
+            // The target is set to the start target plus the delta measured since the drag began.
+            Vector3 vNewTarget = m_vPanZoomStartCamTarget + delta;
+            m_camera.m_target.m_dX = vNewTarget.X;
+            m_camera.m_target.m_dY = vNewTarget.Y;
+            m_camera.m_target.Z = vNewTarget.Z;
+        }
+
+        internal virtual void ZoomCamera(int x, int y)
+        {
+        }
+
+        internal virtual bool HandleDeviceMoveAction(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, UserInteractiveObject interactiveObject, DeviceMoveContext context)
+        {
+            bool bHandled = false;
+            if (interactiveObject is Axis3DBase)
+                (interactiveObject as Axis3DBase).HandleDeviceMove(eventArguments, eventType, m_pickRay, context);
+            else if (interactiveObject is WallBase)
+                (interactiveObject as WallBase).HandleDeviceMove(eventArguments, eventType, m_pickRay, context);
+            else if (interactiveObject is SeriesBase3D)
+                (interactiveObject as SeriesBase3D).HandleDeviceMove(eventArguments, eventType, m_pickRay, context);
+            else if (interactiveObject is MeshModel)
+                (interactiveObject as MeshModel).HandleDeviceMove(eventArguments, eventType, m_pickRay, context);
+            else if (interactiveObject is VolumeModel)
+                (interactiveObject as VolumeModel).HandleDeviceMove(eventArguments, eventType, m_pickRay, context);
+            else if (interactiveObject is Rectangle3D)
+                (interactiveObject as Rectangle3D).HandleDeviceMove(eventArguments, eventType, m_pickRay, context);
+            else if (interactiveObject is Polygon3D)
+                (interactiveObject as Polygon3D).HandleDeviceMove(eventArguments, eventType, m_pickRay, context);
+            else
+                return base.HandleDeviceMoveAction(eventArguments, false, interactiveObject);
+
+            // Dragging, resizing or rotating marks the object as moved by the user. Any listed
+            // state, or an always-handled object, counts as handled.
+            if (interactiveObject.CurrentState == UserInteractiveObject.InteractionState.IdleOver
+                || interactiveObject.CurrentState == UserInteractiveObject.InteractionState.Drag
+                || interactiveObject.CurrentState == UserInteractiveObject.InteractionState.Resize
+                || interactiveObject.CurrentState == UserInteractiveObject.InteractionState.Rotate
+                || interactiveObject.CurrentState == UserInteractiveObject.InteractionState.Selecting
+                || interactiveObject.CurrentState == UserInteractiveObject.InteractionState.ContextMenuSelecting
+                || interactiveObject.CurrentState == UserInteractiveObject.InteractionState.OtherUserInteractiveDeviceButtonSelecting
+                || interactiveObject.CurrentState == UserInteractiveObject.InteractionState.Selected)
+            {
+                if (interactiveObject.CurrentState == UserInteractiveObject.InteractionState.Drag
+                    || interactiveObject.CurrentState == UserInteractiveObject.InteractionState.Resize
+                    || interactiveObject.CurrentState == UserInteractiveObject.InteractionState.Rotate)
+                {
+                    interactiveObject.m_bMovedByUser = true;
+                }
+                bHandled = true;
+            }
+            else if (interactiveObject.m_bAlwaysHandled)
+            {
+                bHandled = true;
+            }
+
+            // The first handled object becomes the active one; an existing active object is kept.
+            if (bHandled && m_userInteraction.ActiveObject == null)
+                m_userInteraction.ActiveObject = interactiveObject;
+
+            return bHandled;
+        }
+
+        internal override void ResetUserInteraction()
+        {
+            base.ResetUserInteraction();
+            m_userInteractiveDeviceAction = UserInteractiveDeviceButtonAction3D.None;
+            m_bRotationInProgress = false;
+        }
+
+        internal override bool IsUserInteractionInProgress()
+        {
+            // An interaction is in progress while either a pan/zoom action or a rotation is
+            // active.
+            return m_userInteractiveDeviceAction != UserInteractiveDeviceButtonAction3D.None || m_bRotationInProgress;
+        }
+
+        internal virtual List<SeriesBase3D> GetAllSeries()
+        {
+            return new List<SeriesBase3D>(10);
+        }
+
+        internal virtual List<Vector3> GetZoomToFitPoints()
+        {
+            return new List<Vector3>();
+        }
+
+        /// <summary>
+        /// Calculates the effects of the margins.
+        /// </summary>
+        protected override void CalcMarginEffects()
+        {
+            base.CalcMarginEffects();
+            // Without zoom options, the zoom area stays empty, which disables projection scaling.
+            m_zoomAreaRectangle = default(RectangleRD);
+            ZoomPanOptions3DBase options = GetZoomPanOptions();
+            if (options != null)
+            {
+                // The zoom area is the render size minus the margins and minus the zoom padding on
+                // each side.
+                m_zoomAreaRectangle = new RectangleRD(
+                    (float)(m_margins.Left + options.m_ppZoomPadding.Left),
+                    (float)(m_margins.Top + options.m_ppZoomPadding.Top),
+                    (float)(m_renderSize.X - m_margins.Right - m_margins.Left - options.m_ppZoomPadding.Left - options.m_ppZoomPadding.Right),
+                    (float)(m_renderSize.Y - m_margins.Bottom - m_margins.Top - options.m_ppZoomPadding.Top - options.m_ppZoomPadding.Bottom));
+            }
+        }
+
+        /// <summary>
+        /// Returns the zoom padding.
+        /// </summary>
+        protected override Thickness GetZoomPadding()
+        {
+            ZoomPanOptions3DBase options = GetZoomPanOptions();
+            if (options == null)
+                return default(Thickness);
+            return options.m_ppZoomPadding;
+        }
+
+        #endregion
+
+        #endregion
+
+        #region Serialization
+
+        /// <summary>
+        /// Method which is called when this instance is deserialized.
+        /// </summary>
+        /// <param name="context">Serialization context.</param>
+        [System.Runtime.Serialization.OnDeserialized]
+        protected void OnDeserialized(System.Runtime.Serialization.StreamingContext context)
+        {
+            //Add missing objects if not deserialized.
+            m_bSortingDirty = true;
+            m_bSortingDirtySortElements = true;
+            m_userInteractiveDeviceLastPositionForTouch = new PointInt();
+            m_userInteractiveDeviceActionStart = UserInteractiveDeviceButtonAction3D.None;
+            m_userInteractiveDeviceAction = UserInteractiveDeviceButtonAction3D.None;
+            m_materialDefault = new RenderingEngineBase.Material();
+            m_materialSpecular = new RenderingEngineBase.Material();
+            m_materialSpecular.Ambient = ColorRD.FromArgb(0);
+            m_materialSpecular.Emissive = ColorRD.FromArgb(0);
+            m_materialSpecular.Diffuse = ColorRD.FromArgb(255, 255, 255, 255);
+            m_materialSpecular.Specular = ColorRD.FromArgb(255, 255, 255, 255);
+            m_materialSpecular.Power = 1f;
+            m_materialDiffuse = new RenderingEngineBase.Material();
+            m_materialDiffuse.Diffuse = ColorRD.White;
+        }
+
+        #endregion
+
+        #region DependencyProperties
+
+        /// <summary>
+        /// Identifies the Dimensions dependency property.
+        /// </summary>
+        /// <returns>
+        /// The identifier for the Dimensions dependency property.
+        /// </returns>
+        public static readonly DependencyProperty DimensionsProperty = DependencyProperty.Register(
+            StringTable.Get(53808), typeof(SizeDoubleXYZ), typeof(View3DBase),
+            new PropertyMetadata(null, DimensionsPropertyChangedCallback));
+
+        /// <summary>
+        /// Identifies the Border dependency property.
+        /// </summary>
+        /// <returns>
+        /// The identifier for the Border dependency property.
+        /// </returns>
+        public static readonly DependencyProperty BorderProperty = DependencyProperty.Register(
+            StringTable.Get(53771), typeof(ThinBorder), typeof(View3DBase),
+            new PropertyMetadata(null, BorderPropertyChangedCallback));
+
+        /// <summary>
+        /// Identifies the Camera dependency property.
+        /// </summary>
+        /// <returns>
+        /// The identifier for the Camera dependency property.
+        /// </returns>
+        public static readonly DependencyProperty CameraProperty = DependencyProperty.Register(
+            StringTable.Get(53762), typeof(Camera3D), typeof(View3DBase),
+            new PropertyMetadata(null, CameraPropertyChangedCallback));
+
+        /// <summary>
+        /// Identifies the AutoSizeMargins dependency property.
+        /// </summary>
+        /// <returns>
+        /// The identifier for the AutoSizeMargins dependency property.
+        /// </returns>
+        public static readonly DependencyProperty AutoSizeMarginsProperty = DependencyProperty.Register(
+            StringTable.Get(53785), typeof(bool), typeof(View3DBase),
+            new PropertyMetadata(false, AutoSizeMarginsPropertyChangedCallback));
+
+        internal static void DimensionsPropertyChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            View3DBase view3DBase = (View3DBase)d;
+            SizeDoubleXYZ newValue = (SizeDoubleXYZ)e.NewValue;
+            // The same-instance check stops re-entry. CreateDimensions and CreateCamera call
+            // SetCurrentValue, which runs this callback again with the object just stored in the
+            // field, and the early return prevents a second reparent and a second dirty signal.
+            if (view3DBase.m_dimensions == newValue)
+                return;
+            view3DBase.SetDimensions(newValue);
+            view3DBase.SetDirtySource(1024u, null);
+        }
+
+        internal static void BorderPropertyChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            View3DBase view3DBase = (View3DBase)d;
+            ThinBorder newValue = (ThinBorder)e.NewValue;
+            if (view3DBase.m_tbMarginBorder == newValue)
+                return;
+            view3DBase.SetMarginBorder(newValue);
+            // A border change marks the same dirtiness as a dimension change.
+            view3DBase.SetDirtySource(1024u, null);
+        }
+
+        internal static void CameraPropertyChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            View3DBase view3DBase = (View3DBase)d;
+            Camera3D newValue = (Camera3D)e.NewValue;
+            if (view3DBase.m_camera == newValue)
+                return;
+            view3DBase.SetCamera((Camera3D)e.NewValue);
+            view3DBase.SetDirtySource(0u, null);
+        }
+
+        private static void AutoSizeMarginsPropertyChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            View3DBase view3DBase = (View3DBase)d;
+            bool newValue = (bool)e.NewValue;
+            uint dirtiness = 0u;
+            // The dirty source is signalled even when nothing changed, but with dirtiness 0.
+            if (newValue != view3DBase.m_bAutoSizeMargins)
+            {
+                view3DBase.m_bAutoSizeMargins = newValue;
+                view3DBase.HandleMarginsChanged();
+                dirtiness = 1024u;
+            }
+            view3DBase.SetDirtySource(dirtiness, null);
+        }
+
+        #endregion
+    }
+}

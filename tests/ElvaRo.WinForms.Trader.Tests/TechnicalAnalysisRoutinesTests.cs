@@ -1,0 +1,83 @@
+using System;
+using ElvaRo.WinForms.Trader;
+using ElvaRo.WinForms.Trader.Routines;
+using Xunit;
+
+namespace ElvaRo.WinForms.Trader.Tests
+{
+    /// <summary>
+    /// The indicator maths of Routines/TechnicalAnalysisRoutines.cs on short series worked out by
+    /// hand. Each result is aligned with the end of its input.
+    /// </summary>
+    public class TechnicalAnalysisRoutinesTests
+    {
+        static void Near(double[] expected, double[] actual)
+        {
+            Assert.Equal(expected.Length, actual.Length);
+            for (int i = 0; i < expected.Length; i++)
+                Assert.Equal(expected[i], actual[i], 6);
+        }
+
+        [Fact]
+        public void MovingAverages()
+        {
+            double[] values = { 1, 2, 3, 4, 5, 10 };
+            Near(new[] { 2, 3, 4, 19 / 3.0 }, TechnicalAnalysisRoutines.CalculateSimpleMovingAverage(values, 3));
+            // Seeded with the first window's mean, then weighted 2 / (n + 1).
+            Near(new double[] { 2, 3, 4, 7 }, TechnicalAnalysisRoutines.CalculateExponentialMovingAverage(values, 3));
+            // The EMA needs one value more than its period; the SMA none.
+            Assert.Null(TechnicalAnalysisRoutines.CalculateExponentialMovingAverage(new double[] { 1, 2, 3 }, 3));
+            Assert.Null(TechnicalAnalysisRoutines.CalculateSimpleMovingAverage(values, 7));
+            // The least-squares line through each window, read at the window's last bar.
+            Near(new[] { 23 / 6.0 }, TechnicalAnalysisRoutines.CalculateTimeSeriesMovingAverage(new double[] { 1, 2, 4 }, 3));
+        }
+
+        [Fact]
+        public void RelativeStrengthIndexUsesWilderSmoothing()
+        {
+            // Gains 1, 1, loss 1, then gain 1: RS 2, then (2/3*2+1)/(1/3*2) = 3.5.
+            Near(new[] { 200 / 3.0, 700 / 9.0 }, TechnicalAnalysisRoutines.CalculateRelativeStrengthIndex(new double[] { 1, 2, 3, 2, 3 }, 3));
+        }
+
+        [Fact]
+        public void BollingerBandsLieTwoPopulationDeviationsAroundTheAverage()
+        {
+            double[] v = { 1, 2, 3, 4, 5 };
+            TechnicalAnalysisRoutines.CalculateBollingerBand(v, v, v, 2, 3, out double[] avg, out double[] upper, out double[] lower);
+            double d = 2 * Math.Sqrt(2 / 3.0);
+            Near(new double[] { 2, 3, 4 }, avg);
+            Near(new[] { 2 + d, 3 + d, 4 + d }, upper);
+            Near(new[] { 2 - d, 3 - d, 4 - d }, lower);
+        }
+
+        [Fact]
+        public void MacdAlignsTheAveragesAtTheirEnds()
+        {
+            double[] v = { 1, 4, 9, 16, 25, 36, 49, 64 };
+            TechnicalAnalysisRoutines.CalculateMACD(v, 2, 4, 3,
+                MovingAverageType.SimpleMovingAverage, MovingAverageType.SimpleMovingAverage, MovingAverageType.SimpleMovingAverage,
+                out double[] macd, out double[] signal, out double[] histogram);
+            Near(new double[] { 5, 7, 9, 11, 13 }, macd);
+            Near(new double[] { 7, 9, 11 }, signal);
+            Near(new double[] { 2, 2, 2 }, histogram);
+        }
+
+        [Fact]
+        public void StochasticOscillatorPlacesTheCloseInTheWindowsRange()
+        {
+            TechnicalAnalysisRoutines.CalculateStochasticOscillator(
+                new double[] { 2, 3, 5, 4 }, new double[] { 3, 4, 5, 6 }, new double[] { 1, 2, 3, 2 }, 3, 2,
+                out double[] k, out double[] d);
+            Near(new double[] { 100, 50 }, k);
+            Near(new double[] { 75 }, d);
+        }
+
+        [Fact]
+        public void AverageTrueRangeCountsGapsFromThePreviousClose()
+        {
+            // True ranges 2, 2 and 5 (a gap up from close 10 to high 15).
+            Near(new[] { 2, 3.5 }, TechnicalAnalysisRoutines.CalculateAverageTrueRange(
+                new double[] { 9, 10, 14 }, new double[] { 10, 11, 15 }, new double[] { 8, 9, 13 }, 2));
+        }
+    }
+}
