@@ -239,7 +239,7 @@ namespace ElvaRo.WinForms.Charting
 				if( m_triggerLineSeries != previousSeries )
 				{
 					// raise pos changed event
-					OnChildChanged( this, this, 0x00, "" );
+					ExecPropertyChanged( this, this, 0x00, "" );
 				}
 			}
 
@@ -349,7 +349,7 @@ namespace ElvaRo.WinForms.Charting
 		/// <summary>
 		/// OnChildChanged.
 		/// </summary>
-		internal override void OnChildChanged( object objSource, object objChild, uint iMessage, string strMessage )
+		internal override void ExecPropertyChanged( object objSource, object objChild, uint iMessage, string strMessage )
 		{
 			// clear grid refs
 			if( objChild == m_staticXGridMajorOptions )
@@ -371,13 +371,13 @@ namespace ElvaRo.WinForms.Charting
 
 			// call axis owner
 			if( m_axisX != null )
-				m_axisX.OnChildChanged( this, objChild, iMessage, strMessage );
+				m_axisX.ExecPropertyChanged( this, objChild, iMessage, strMessage );
 		}
 
 		/// <summary>
 		/// OnParentChanged of triggering. PArameter is the new owner.
 		/// </summary>
-		internal override bool OnParentChanged( IChartNodeInt newOwner )
+		internal override bool ChangeParentChartNode( IChartNodeInt newOwner )
 		{
 			bool bRet = base.OnParentChanged( newOwner );
 
@@ -471,7 +471,7 @@ namespace ElvaRo.WinForms.Charting
 				SeekIfTriggeringActive();
 
 				// raise pos changed event
-				OnChildChanged( this, this, 0x00, "" );
+				ExecPropertyChanged( this, this, 0x00, "" );
 			}
 		}
 
@@ -489,7 +489,7 @@ namespace ElvaRo.WinForms.Charting
 				SeekIfTriggeringActive();
 
 				// raise pos changed event
-				OnChildChanged( this, this, 0x00, "" );
+				ExecPropertyChanged( this, this, 0x00, "" );
 			}
 		}
 
@@ -514,7 +514,7 @@ namespace ElvaRo.WinForms.Charting
 				SeekIfTriggeringActive();
 
 				// raise pos changed event
-				OnChildChanged( this, this, 0x00, "" );
+				ExecPropertyChanged( this, this, 0x00, "" );
 			}
 		}
 
@@ -532,7 +532,7 @@ namespace ElvaRo.WinForms.Charting
 				SeekIfTriggeringActive();
 
 				// raise pos changed event
-				OnChildChanged( this, this, 0x00, "" );
+				ExecPropertyChanged( this, this, 0x00, "" );
 			}
 		}
 
@@ -548,7 +548,7 @@ namespace ElvaRo.WinForms.Charting
 				SetStaticXGridMajorOptions( value );
 
 				// raise pos changed event
-				OnChildChanged( this, this, 0x00, "" );
+				ExecPropertyChanged( this, this, 0x00, "" );
 			}
 		}
 
@@ -564,7 +564,7 @@ namespace ElvaRo.WinForms.Charting
 				SetStaticXGridMinorOptions( value );
 
 				// raise pos changed event
-				OnChildChanged( this, this, 0x00, "" );
+				ExecPropertyChanged( this, this, 0x00, "" );
 			}
 		}
 

@@ -376,7 +376,7 @@ namespace ElvaRo.WinForms.Charting
 		/// OnParentChanged method.
 		/// </summary>
 		/// <returns>true - ok, false - fail</returns>
-		internal override bool OnParentChanged( IChartNodeInt newOwner )
+		internal override bool ChangeParentChartNode( IChartNodeInt newOwner )
 		{
 			bool bRet = base.OnParentChanged( newOwner );
 
@@ -403,13 +403,13 @@ namespace ElvaRo.WinForms.Charting
 		/// <summary>
 		/// OnChildChanged
 		/// </summary>
-		internal override void OnChildChanged( object objSource, object objChild, uint iMessage, string strMessage )
+		internal override void ExecPropertyChanged( object objSource, object objChild, uint iMessage, string strMessage )
 		{
 			if( objChild is PaletteStep )
 				UpdateStepsActual();
 
 			// call parent
-			base.OnChildChanged( this, objChild, iMessage, strMessage );
+			base.ExecPropertyChanged( this, objChild, iMessage, strMessage );
 		}
 
 		[OnDeserialized]
@@ -473,7 +473,7 @@ namespace ElvaRo.WinForms.Charting
 				}
 
 				UpdateStepsActual();
-				OnChildChanged( this, this, 0x00, "" );
+				ExecPropertyChanged( this, this, 0x00, "" );
 			}
 		}
 		
@@ -491,7 +491,7 @@ namespace ElvaRo.WinForms.Charting
 
 				// Only the filtered list is refreshed here; the actual list is not rebuilt.
 				UpdateStepsPassThroughPalette();
-				OnChildChanged( this, this, 0x00, "" );			
+				ExecPropertyChanged( this, this, 0x00, "" );			
 			}
 		}
 
@@ -507,7 +507,7 @@ namespace ElvaRo.WinForms.Charting
 			set
 			{
 				m_type = value;
-				OnChildChanged( this, this, 0x00, "" );
+				ExecPropertyChanged( this, this, 0x00, "" );
 			}
 		}
 
@@ -521,7 +521,7 @@ namespace ElvaRo.WinForms.Charting
 			get{ return m_bShowMinValueLegendLabel; }
 			set{ m_bShowMinValueLegendLabel = value; 
 
-				OnChildChanged( this, this, 0x00, "" );
+				ExecPropertyChanged( this, this, 0x00, "" );
 			}
 		}
 		#endregion

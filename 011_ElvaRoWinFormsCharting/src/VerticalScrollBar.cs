@@ -85,7 +85,7 @@ namespace ElvaRo.WinForms.Charting
 				m_alignment = value;
 
 				// call parent
-				OnChildChanged( this, this, 0x200, "" );
+				ExecPropertyChanged( this, this, 0x200, "" );
 			}
 		}
 		#endregion

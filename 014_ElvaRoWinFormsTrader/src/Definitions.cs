@@ -74,6 +74,30 @@ namespace ElvaRo.WinForms.Trader
         internal const string formatDMY = "DMY";
         #endregion
 
+        #region Formats of large values: billions, millions, thousands, plain, and their suffixes
+        internal const string dblU1D1S = "0,,,.#B";
+        internal const string dblK1D1S = "0,,.#M";
+        internal const string dblK1S = "0,K";
+        internal const string dblK1D0S = "0.##";
+        internal const string StrU1D1 = "B";
+        internal const string StrK1D1 = "M";
+        internal const string StrK1 = "K";
+        internal const string StrK1D0 = "";
+        #endregion
+
+        #region Titles and labels of chart objects
+        internal const string SimpleMovingAverage = "Simple Moving Average";
+        internal const string Plus = "+";
+        internal const string SizeChangeLine = "Segment size";
+        internal const string SizeResetLine = "Segment size reset";
+        internal const string SegmentValueLine = "Segment value";
+        internal const string GridlineTitle = "Zero line";
+        internal const string Fibonacci382 = "38.2%";
+        internal const string Fibonacci500 = "50.0%";
+        internal const string Fibonacci618 = "61.8%";
+        internal const string Fibonacci764 = "76.4%";
+        #endregion
+
         static string Setting(string name, string defaultValue)
         {
             return System.Configuration.ConfigurationManager.AppSettings[name] ?? defaultValue;

@@ -32,8 +32,8 @@ namespace ElvaRo.WinForms.Trader
         {
             // X axes come before Y axes in the returned list.
             System.Collections.Generic.List<AxisBase> lstAxes = new System.Collections.Generic.List<AxisBase>();
-            lstAxes.AddRange(edvvi.XAxes);
-            lstAxes.AddRange(edvvi.YAxes);
+            lstAxes.AddRange(_viewXY.XAxes);
+            lstAxes.AddRange(_viewXY.YAxes);
             return lstAxes;
         }
         #endregion
@@ -43,7 +43,7 @@ namespace ElvaRo.WinForms.Trader
         /// </summary>
         public void SetPositiveBodyColor(Color color)
         {
-            edvvm.FillUp.Color = color;
+            _stockSeries.FillUp.Color = color;
         }
 
         /// <summary>
@@ -51,7 +51,7 @@ namespace ElvaRo.WinForms.Trader
         /// </summary>
         public void SetPositiveWickColor(Color color)
         {
-            edvvm.ColorStickUp = color;
+            _stockSeries.ColorStickUp = color;
         }
 
         /// <summary>
@@ -59,7 +59,7 @@ namespace ElvaRo.WinForms.Trader
         /// </summary>
         public void SetNegativeBodyColor(Color color)
         {
-            edvvm.FillDown.Color = color;
+            _stockSeries.FillDown.Color = color;
         }
 
         /// <summary>
@@ -67,7 +67,7 @@ namespace ElvaRo.WinForms.Trader
         /// </summary>
         public void SetNegativeWickColor(Color color)
         {
-            edvvm.ColorStickDown = color;
+            _stockSeries.ColorStickDown = color;
         }
 
         /// <summary>
@@ -75,13 +75,13 @@ namespace ElvaRo.WinForms.Trader
         /// </summary>
         public void SetLineColor(Color color)
         {
-            edvvo.LineStyle.Color = color;
-            edvvo.PointStyle.Color1 = color;
-            edvvn.LineStyleHigh.Color = color;
-            edvvn.PointStyleHigh.Color1 = color;
+            _lineSeries.LineStyle.Color = color;
+            _lineSeries.PointStyle.Color1 = color;
+            _highLowSeries.LineStyleHigh.Color = color;
+            _highLowSeries.PointStyleHigh.Color1 = color;
             // The area fill uses the line colour at alpha 100 of 255, so the series beneath stays
             // visible.
-            edvvn.Fill.Color = Color.FromArgb(100, color);
+            _highLowSeries.Fill.Color = Color.FromArgb(100, color);
         }
 
         #region Internal Members
@@ -89,51 +89,51 @@ namespace ElvaRo.WinForms.Trader
         internal void setChartType(PriceChartType priceChartType)
         {
             // Does nothing once the chart has been disposed.
-            if (edvvh == null)
+            if (_chart == null)
                 return;
 
-            edvvh.BeginUpdate();
+            _chart.BeginUpdate();
             // All three series are hidden first so only the ones picked below remain visible; an
             // unknown type leaves all hidden and the title set to candlestick.
-            edvvo.Visible = false;
-            edvvn.Visible = false;
-            edvvm.Visible = false;
+            _lineSeries.Visible = false;
+            _highLowSeries.Visible = false;
+            _stockSeries.Visible = false;
 
-            String chartTypeStr = Translation.CandlestickChart;
+            String chartTypeStr = Localization.Strings.CandlestickChart;
             if (priceChartType == PriceChartType.Candlestick)
             {
-                edvvm.Visible = true;
-                edvvm.Style = StockStyle.CandleStick;
+                _stockSeries.Visible = true;
+                _stockSeries.Style = StockStyle.CandleStick;
             }
             else if (priceChartType == PriceChartType.Bars)
             {
-                edvvm.Visible = true;
-                edvvm.Style = StockStyle.Bars;
-                chartTypeStr = Translation.BarChart;
+                _stockSeries.Visible = true;
+                _stockSeries.Style = StockStyle.Bars;
+                chartTypeStr = Localization.Strings.BarChart;
             }
             else if (priceChartType == PriceChartType.Line)
             {
-                edvvo.Visible = true;
-                chartTypeStr = Translation.LineChart;
+                _lineSeries.Visible = true;
+                chartTypeStr = Localization.Strings.LineChart;
             }
             else if (priceChartType == PriceChartType.Mountain)
             {
-                edvvn.Visible = true;
+                _highLowSeries.Visible = true;
                 // Mountain shows the area series together with the line series drawn over it.
-                edvvo.Visible = true;
-                chartTypeStr = Translation.MountainChart;
+                _lineSeries.Visible = true;
+                chartTypeStr = Localization.Strings.MountainChart;
             }
 
-            if (edvvs != null)
+            if (_visibleOhlcData != null)
             {
                 // Data is reset so the newly visible series gets filled.
-                setData(edvvs, true, false);
+                setData(_visibleOhlcData, true, false);
             }
 
             if (_dataCursor != null)
                 _dataCursor.shtuz(this.PointToClient(MousePosition));
 
-            edvvh.EndUpdate();
+            _chart.EndUpdate();
 
             //Select the corresponding chart-type menu item
             foreach (var item in ChartTypeMenu.DropDownItems)
@@ -168,19 +168,19 @@ namespace ElvaRo.WinForms.Trader
             BeginUpdate();
             if (axisType == AxisType.Linear)
             {
-                edvvk.ScaleType = ScaleType.Linear;
+                _priceAxis.ScaleType = ScaleType.Linear;
                 // Linear and logarithmic both show absolute values; only percentage switches the Y
                 // axis to relative values.
                 changeYAxisValueType(false);
             }
             else if (axisType == AxisType.Percentage)
             {
-                edvvk.ScaleType = ScaleType.Linear;
+                _priceAxis.ScaleType = ScaleType.Linear;
                 changeYAxisValueType(true);
             }
             else if (axisType == AxisType.Logarithmic)
             {
-                edvvk.ScaleType = ScaleType.Logarithmic;
+                _priceAxis.ScaleType = ScaleType.Logarithmic;
                 changeYAxisValueType(false);
             }
             EndUpdate();
@@ -192,7 +192,7 @@ namespace ElvaRo.WinForms.Trader
             DateTime end)
         {
             // Shows a loading title until onStockDataReceived handles the result.
-            showErrorTitle(Translation.LoadingData);
+            showErrorTitle(Localization.Strings.LoadingData);
 
             getDataFromIEX(symbol,
                 start,
@@ -204,14 +204,14 @@ namespace ElvaRo.WinForms.Trader
         {
             // Both an empty symbol and the no-data marker reload the given data and redraw the
             // stored range; any other symbol is shown as an error title.
-            if (symbol == "" || symbol == Translation.NoData)
+            if (symbol == "" || symbol == Localization.Strings.NoData)
             {
-                if (symbol == Translation.NoData)
+                if (symbol == Localization.Strings.NoData)
                     showErrorTitle(symbol);
 
-                edvvw = data;
-                // Redraws only the samples between edvwh and edvwi, not the whole set just stored.
-                setData(takeElemsBetweenDates(edvwh, edvwi, null), false, true);
+                _ohlcData = data;
+                // Redraws only the samples between _rangeStart and _rangeEnd, not the whole set just stored.
+                setData(takeElemsBetweenDates(_rangeStart, _rangeEnd, null), false, true);
                 return;
             }
 
@@ -228,10 +228,10 @@ namespace ElvaRo.WinForms.Trader
             string errorMessage = "";
             bool complete = true;
 
-            showErrorTitle(Translation.LoadingData);
+            showErrorTitle(Localization.Strings.LoadingData);
             getDataFromIEX(symbol,
-                edvwh,
-                edvwi,
+                _rangeStart,
+                _rangeEnd,
                 (_, type, message) =>
                 {
                     // Only a non-empty message replaces the error text, so a call with no message
@@ -266,18 +266,18 @@ namespace ElvaRo.WinForms.Trader
         private void processPriceData(OhlcData[] data)
         {
             int dataSize = data.Length;
-            edvvu = new DateTime[dataSize];
-            edvvt = new OhlcData[dataSize];
-            edvvv = new double[dataSize];
+            _timeStamps = new DateTime[dataSize];
+            _aggregatedOhlcData = new OhlcData[dataSize];
+            _values = new double[dataSize];
 
             // Each index writes only its own slot in the three arrays, so the parallel loop needs
             // no locking.
             Parallel.For(0, dataSize, i =>
             {
-                edvvu[i] = data[i].DateTime;
-                edvvt[i] = data[i];
+                _timeStamps[i] = data[i].DateTime;
+                _aggregatedOhlcData[i] = data[i];
                 // The open price of each sample is kept as the single value for that time.
-                edvvv[i] = data[i].Open;
+                _values[i] = data[i].Open;
             });
         }
 
@@ -288,44 +288,44 @@ namespace ElvaRo.WinForms.Trader
             TimeSpan ts = TimeSpan.Zero;
             string symbol = Symbol;
 
-            if (sender == edvxg)
+            if (sender == _toolbarButton17)
                 ts = TimeSpan.FromDays(50 * 365);
-            else if (sender == edvxf)
+            else if (sender == _toolbarButton16)
                 ts = TimeSpan.FromDays(20 * 365);
-            else if (sender == edvxe)
+            else if (sender == _toolbarButton15)
                 ts = TimeSpan.FromDays(10 * 365);
-            else if (sender == edvxd)
+            else if (sender == _toolbarButton14)
                 ts = TimeSpan.FromDays(5 * 365);
-            else if (sender == edvxc)
+            else if (sender == _toolbarButton13)
                 ts = TimeSpan.FromDays(3 * 365);
-            else if (sender == edvxb)
+            else if (sender == _toolbarButton12)
                 ts = TimeSpan.FromDays(365);
-            else if (sender == edvxa)
+            else if (sender == _toolbarButton11)
                 ts = TimeSpan.FromDays(90);
-            else if (sender == edvwz)
+            else if (sender == _toolbarButton10)
                 ts = TimeSpan.FromDays(30);
-            else if (sender == edvwy)
+            else if (sender == _toolbarButton9)
                 ts = TimeSpan.FromDays(10);
-            else if (sender == edvwx)
+            else if (sender == _toolbarButton8)
                 ts = TimeSpan.FromDays(5);
-            else if (sender == edvww)
+            else if (sender == _toolbarButton7)
                 ts = TimeSpan.FromDays(1);
-            else if (sender == edvwv)
+            else if (sender == _toolbarButton6)
                 ts = TimeSpan.FromHours(12);
-            else if (sender == edvwu)
+            else if (sender == _toolbarButton5)
                 ts = TimeSpan.FromHours(3);
-            else if (sender == edvwt)
+            else if (sender == _toolbarButton4)
                 ts = TimeSpan.FromHours(1);
-            else if (sender == edvws)
+            else if (sender == _toolbarButton3)
                 ts = TimeSpan.FromMinutes(10);
-            else if (sender == edvwr)
+            else if (sender == _toolbarButton2)
                 ts = TimeSpan.FromMinutes(1);
 
             if (AutoClearDrawingTools == ClearDrawingTools.EnabledForTimeRange)
             {
                 // Drawing tools survive only when the same range button is clicked again while it
                 // is already active; any other button clears them.
-                if (edvwq != (ToggleButton)sender || !edvwq.uuupy)
+                if (_toolbarButton1 != (ToggleButton)sender || !_toolbarButton1.IsChecked)
                 {
                     DisposeAllDrawingTools();
                 }
@@ -333,11 +333,11 @@ namespace ElvaRo.WinForms.Trader
 
             if (edvxk)
             {
-                // Bounds are checked before edvwh and edvwi are overwritten, so the check sees the
+                // Bounds are checked before _rangeStart and _rangeEnd are overwritten, so the check sees the
                 // old range.
                 bool rangeOutOfBounds = checkTimeRangesBounds(today - ts, today);
-                edvwh = today - ts;
-                edvwi = today;
+                _rangeStart = today - ts;
+                _rangeEnd = today;
 
                 // A fresh fetch is made when edvxl is set or the new range falls outside the
                 // loaded data; otherwise the loaded data is filtered locally.
@@ -347,17 +347,17 @@ namespace ElvaRo.WinForms.Trader
                 }
                 else
                 {
-                    setData(takeElemsBetweenDates(edvwh, edvwi, null), false, true);
+                    setData(takeElemsBetweenDates(_rangeStart, _rangeEnd, null), false, true);
                 }
             }
-            else if (edvvw != null && edvvw.Length > 0)
+            else if (_ohlcData != null && _ohlcData.Length > 0)
             {
                 // The window is measured back from the last loaded sample, not from now, so older
                 // data still fills the chosen span. For example, with 30 days and a last sample on
                 // day 100, samples after day 70 are kept.
-                DateTime lastTime = edvvw[edvvw.Length - 1].DateTime - ts;
+                DateTime lastTime = _ohlcData[_ohlcData.Length - 1].DateTime - ts;
                 List<OhlcData> newData = new List<OhlcData>();
-                foreach (OhlcData dat in edvvw)
+                foreach (OhlcData dat in _ohlcData)
                 {
                     if (dat.DateTime > lastTime)
                         newData.Add(dat);
@@ -365,34 +365,34 @@ namespace ElvaRo.WinForms.Trader
 
                 // The newest sample is always later than lastTime, so newData holds at least one
                 // item here.
-                edvwh = newData[0].DateTime;
-                edvwi = newData[newData.Count - 1].DateTime;
+                _rangeStart = newData[0].DateTime;
+                _rangeEnd = newData[newData.Count - 1].DateTime;
 
                 setData(newData.ToArray(), false, true);
             }
             else
             {
                 // With no loaded data only the range is recorded; nothing is redrawn.
-                edvwh = today - ts;
-                edvwi = today;
+                _rangeStart = today - ts;
+                _rangeEnd = today;
             }
 
             // Every range button is reset first, so only the sender ends up bold and marked
             // active.
             foreach (ToggleButton button in GetAllRangeButtons())
             {
-                button.uuupy = false;
+                button.IsChecked = false;
                 button.Font = new Font(button.Font, FontStyle.Regular);
-                button.BackColor = edvwm[(int)edvwf].MenuBackground;
+                button.BackColor = _appearanceSettings[(int)_appearance].MenuBackground;
             }
 
-            edvwq = (ToggleButton)sender;
+            _toolbarButton1 = (ToggleButton)sender;
 
-            edvwq.Font = new Font(edvwq.Font, FontStyle.Bold);
-            edvwq.uuupy = true;
-            edvwq.BackColor = ChartTools.CalcGradient(
-                    edvwm[(int)edvwf].MenuForeground,
-                    edvwm[(int)edvwf].MenuBackground,
+            _toolbarButton1.Font = new Font(_toolbarButton1.Font, FontStyle.Bold);
+            _toolbarButton1.IsChecked = true;
+            _toolbarButton1.BackColor = ChartTools.CalcGradient(
+                    _appearanceSettings[(int)_appearance].MenuForeground,
+                    _appearanceSettings[(int)_appearance].MenuBackground,
                     80);
 
             // Shows the chosen range's text on the range menu button.
@@ -402,23 +402,23 @@ namespace ElvaRo.WinForms.Trader
 
         #region Public Members
 
-        public LightningChart GetInternalChart() => edvvh;
+        public LightningChart GetInternalChart() => _chart;
 
         internal void UnlockService(string code)
         {
-            var auxKey = edvvh.RTK(code);
+            var auxKey = _chart.RTK(code);
             // An empty result from RTK means the code was rejected; the stored service key is left
             // unchanged.
             if (auxKey == "")
             {
-                showErrorTitle(Translation.InvalidCode);
+                showErrorTitle(Localization.Strings.InvalidCode);
                 return;
             }
             // This marker string is checked before the length test; without that order it would be
             // shifted and stored as a key like any other string over five characters.
             if (auxKey == "GENERATE_PASSWORD")
             {
-                showErrorTitle(Translation.GenerateSerial);
+                showErrorTitle(Localization.Strings.GenerateSerial);
                 return;
             }
 
@@ -450,8 +450,8 @@ namespace ElvaRo.WinForms.Trader
             DisposeAllDrawingTools();
             List<Indicator> indicatorList = new List<Indicator>();
             // Indicators are copied to a separate list first, because removing them while looping
-            // over edvxw would change the collection being enumerated.
-            foreach (var indicator in edvxw)
+            // over _indicators would change the collection being enumerated.
+            foreach (var indicator in _indicators)
             {
                 indicatorList.Add(indicator);
             }
@@ -461,32 +461,32 @@ namespace ElvaRo.WinForms.Trader
             }
             // The chart is detached from its parent before disposal and then set to null, which
             // makes setChartType return early afterwards.
-            edvvh.Parent = null;
-            edvvh.Dispose();
-            edvvh = null;
+            _chart.Parent = null;
+            _chart.Dispose();
+            _chart = null;
         }
 
         #region Indicators
 
         public void RemoveAndDisposeIndicator(Indicator indicator)
         {
-            edvvh.BeginUpdate();
+            _chart.BeginUpdate();
 
             // Removal is skipped when the list is empty.
-            if (edvxw.Count > 0)
+            if (_indicators.Count > 0)
             {
-                edvxw.Remove(indicator);
+                _indicators.Remove(indicator);
             }
-            edvvh.EndUpdate();
+            _chart.EndUpdate();
         }
 
         private Indicator GetIndicator(string indicatorId)
         {
             // Returns null both when there is no indicator list and when no ID matches.
-            if (edvxw == null)
+            if (_indicators == null)
                 return null;
 
-            foreach (var indicator in edvxw)
+            foreach (var indicator in _indicators)
             {
                 if (indicator.ID == indicatorId)
                     return indicator;

@@ -25,16 +25,16 @@ namespace ElvaRo.WinForms.Trader
         /// </summary>
         private void Chart_InitializeChartProperties()
         {
-            edvwc = 1;
-            edvwd = 1;
-            edvwe = new DateTime(1970, 1, 1);
-            edvwg = new DateTime(0);
-            edvwh = new DateTime(1970, 1, 1);
-            edvwi = new DateTime(1970, 1, 2);
-            edvwf = Appearance.Dark;
-            edvwl = Color.Gray;
-            edvxh = new SymbolSearch();
-            edvxm = true;
+            _firstVisibleIndex = 1;
+            _lastVisibleIndex = 1;
+            _startTime = new DateTime(1970, 1, 1);
+            _endTime = new DateTime(0);
+            _rangeStart = new DateTime(1970, 1, 1);
+            _rangeEnd = new DateTime(1970, 1, 2);
+            _appearance = Appearance.Dark;
+            _penColor = Color.Gray;
+            _symbolSearch = new SymbolSearch();
+            _initialized = true;
         }
         #endregion PUBLIC FUNCTION
 
@@ -47,14 +47,14 @@ namespace ElvaRo.WinForms.Trader
         {
             get
             {
-                return edvxw;
+                return _indicators;
             }
             set
             {
                 // Replacing the collection updates every indicator in it, both its appearance and
                 // its data. The new value must not be null, because ToList is called on it.
-                edvxw = value;
-                UpdateIndicators(edvxw.ToList(), IndicatorUpdateFlags.Appearance | IndicatorUpdateFlags.Data);
+                _indicators = value;
+                UpdateIndicators(_indicators.ToList(), IndicatorUpdateFlags.Appearance | IndicatorUpdateFlags.Data);
             }
         }
 
@@ -66,14 +66,14 @@ namespace ElvaRo.WinForms.Trader
         {
             get
             {
-                return edvxx;
+                return _drawingTools;
             }
             set
             {
                 // Replacing the collection reruns the calculations for every drawing tool in it.
                 // The new value must not be null.
-                edvxx = value;
-                UpdateDrawingTools(edvxx.ToList(), DrawingToolsUpdateFlags.Calculations);
+                _drawingTools = value;
+                UpdateDrawingTools(_drawingTools.ToList(), DrawingToolsUpdateFlags.Calculations);
             }
         }
 
@@ -85,12 +85,12 @@ namespace ElvaRo.WinForms.Trader
         {
             get
             {
-                return edvxy;
+                return _heatmaps;
             }
             set
             {
                 // Unlike Indicators and DrawingTools, replacing this collection starts no update.
-                edvxy = value;
+                _heatmaps = value;
             }
         }
         #endregion SERIALIZATION
@@ -154,7 +154,7 @@ namespace ElvaRo.WinForms.Trader
                     ToolMenuStrip.Visible = true;
                     ChartTypeMenuStrip.Visible = true;
                     ColorMenuStrip.Visible = true;
-                    edvvq.Text = symbol;
+                    _primaryAnnotation.Text = symbol;
                     edvvl.Visible = true;
                 }
                 else
@@ -163,7 +163,7 @@ namespace ElvaRo.WinForms.Trader
                     // The search bar is hidden and its flag cleared along with the button, so that
                     // a later toggle starts from the closed state instead of assuming the bar is
                     // open.
-                    edvxh.Visible = false;
+                    _symbolSearch.Visible = false;
                     _searchBarVisible = false;
                     TimeRangeButton.Visible = false;
                     edvxt = false;
@@ -175,7 +175,7 @@ namespace ElvaRo.WinForms.Trader
                     ToolMenuStrip.Visible = false;
                     ChartTypeMenuStrip.Visible = false;
                     ColorMenuStrip.Visible = false;
-                    edvvq.Text = "";
+                    _primaryAnnotation.Text = "";
                     edvvl.Visible = false;
                 }
             }
@@ -221,7 +221,7 @@ namespace ElvaRo.WinForms.Trader
                     ChartTypeMenuStrip.Location = new Point(2, 98);
                     ColorMenuStrip.Location = new Point(2, 130);
                     TimeRangeBar.Location = new Point(34, 2);
-                    edvxh.Visible = false;
+                    _symbolSearch.Visible = false;
                     _searchBarVisible = false;
                 }
             }
@@ -243,11 +243,11 @@ namespace ElvaRo.WinForms.Trader
                 _showWeekNumbers = value;
                 if (value)
                 {
-                    edvxv.AllowUserInteraction = true;
+                    _timeScaleAxis.AllowUserInteraction = true;
                 }
                 else
                 {
-                    edvxv.AllowUserInteraction = false;
+                    _timeScaleAxis.AllowUserInteraction = false;
                 }
                 SetXAxisSettings(true);
             }
@@ -289,7 +289,7 @@ namespace ElvaRo.WinForms.Trader
                 // Only SegmentIndicator entries have splitters. Their splitter title is cleared
                 // and the splitter-and-title flag is reset every time, whether the splitters are
                 // being shown or hidden.
-                foreach (Indicator indic in edvxw)
+                foreach (Indicator indic in _indicators)
                 {
                     if (indic is SegmentIndicator)
                     {
@@ -346,9 +346,9 @@ namespace ElvaRo.WinForms.Trader
                 _showErrorMessages = value;
                 // Only an error message that is already set is shown again, so the new setting
                 // takes effect at once. An empty message is never passed on.
-                if (edvvr.Text != "")
+                if (_secondaryAnnotation.Text != "")
                 {
-                    Chart_SetErrorMessage(edvvr.Text);
+                    Chart_SetErrorMessage(_secondaryAnnotation.Text);
                 }
             }
         }
@@ -367,7 +367,7 @@ namespace ElvaRo.WinForms.Trader
             set
             {
                 _axisOnright = value;
-                edvvh.BeginUpdate();
+                _chart.BeginUpdate();
 
                 if (value)
                 {
@@ -375,18 +375,18 @@ namespace ElvaRo.WinForms.Trader
                     // anchor are mirrored between the two branches. On the right, the label is
                     // anchored at its left edge (0.0) and pushed 10 px outward. On the left, it is
                     // anchored at its right edge (1.0) and moved -10 px.
-                    edvvh.ViewXY.AxisLayout.YAxisAutoPlacement = YAxisAutoPlacement.RightThenLeft;
-                    edvvk.Title.HorizontalAlign = YAxisTitleAlignmentHorizontal.Right;
-                    edvvk.Units.HorizontalAlign = YAxisTitleAlignmentHorizontal.Left;
+                    _chart.ViewXY.AxisLayout.YAxisAutoPlacement = YAxisAutoPlacement.RightThenLeft;
+                    _priceAxis.Title.HorizontalAlign = YAxisTitleAlignmentHorizontal.Right;
+                    _priceAxis.Units.HorizontalAlign = YAxisTitleAlignmentHorizontal.Left;
                     _dataCursor._yLabel.Anchor.SetValues(0.0, 0.5);
                     _dataCursor._yLabel.LocationRelativeOffset.SetValues(10, 0.0);
                 }
                 else
                 {
-                    edvvh.ViewXY.AxisLayout.YAxisAutoPlacement = YAxisAutoPlacement.AllLeft;
+                    _chart.ViewXY.AxisLayout.YAxisAutoPlacement = YAxisAutoPlacement.AllLeft;
 
-                    edvvk.Title.HorizontalAlign = YAxisTitleAlignmentHorizontal.Left;
-                    edvvk.Units.HorizontalAlign = YAxisTitleAlignmentHorizontal.Right;
+                    _priceAxis.Title.HorizontalAlign = YAxisTitleAlignmentHorizontal.Left;
+                    _priceAxis.Units.HorizontalAlign = YAxisTitleAlignmentHorizontal.Right;
                     _dataCursor._yLabel.Anchor.SetValues(1.0, 0.5);
                     _dataCursor._yLabel.LocationRelativeOffset.SetValues(-10, 0.0);
                 }
@@ -405,7 +405,7 @@ namespace ElvaRo.WinForms.Trader
                 PositionRightSideOfTheAxesManually();
                 AdjustChartMargins();
 
-                edvvh.EndUpdate();
+                _chart.EndUpdate();
             }
         }
 
@@ -425,7 +425,7 @@ namespace ElvaRo.WinForms.Trader
                 _zoomPanLeftButtonAction = value;
                 // Stored locally and passed to the chart's zoom/pan options, so the getter reports
                 // the value that was last set.
-                edvvi.ZoomPanOptions.DevicePrimaryButtonAction = value;
+                _viewXY.ZoomPanOptions.DevicePrimaryButtonAction = value;
             }
         }
 
@@ -443,7 +443,7 @@ namespace ElvaRo.WinForms.Trader
             set
             {
                 _zoomPanRightButtonAction = value;
-                edvvi.ZoomPanOptions.DeviceSecondaryButtonAction = value;
+                _viewXY.ZoomPanOptions.DeviceSecondaryButtonAction = value;
             }
         }
         #endregion DEFAULT PROPERTIES
@@ -691,13 +691,13 @@ namespace ElvaRo.WinForms.Trader
             if (_searchBarVisible)
             {
                 _searchBarVisible = false;
-                edvxh.Visible = false;
+                _symbolSearch.Visible = false;
             }
             else
             {
                 _searchBarVisible = true;
-                edvxh.BringToFront();
-                edvxh.Visible = true;
+                _symbolSearch.BringToFront();
+                _symbolSearch.Visible = true;
             }
         }
 

@@ -37,21 +37,21 @@ namespace ElvaRo.WinForms.Trader
                 // pan keeps panning when zooming is turned off.
                 if (!value)
                 {
-                    edvvi.ZoomPanOptions.WheelZooming = Charting.WheelZooming.None;
+                    _viewXY.ZoomPanOptions.WheelZooming = Charting.WheelZooming.None;
                     if (ZoomPanLeftButtonAction == ZoomPanMouseButtonAction.Zoom)
-                        edvvi.ZoomPanOptions.DevicePrimaryButtonAction = Charting.UserInteractiveDeviceButtonAction.None;
+                        _viewXY.ZoomPanOptions.DevicePrimaryButtonAction = Charting.UserInteractiveDeviceButtonAction.None;
                     if (ZoomPanRightButtonAction == ZoomPanMouseButtonAction.Zoom)
-                        edvvi.ZoomPanOptions.DeviceSecondaryButtonAction = Charting.UserInteractiveDeviceButtonAction.None;
+                        _viewXY.ZoomPanOptions.DeviceSecondaryButtonAction = Charting.UserInteractiveDeviceButtonAction.None;
                 }
                 else
                 {
                     // Re-enabling restores horizontal wheel zoom and gives rectangle zoom back to
                     // the buttons mapped to Zoom.
-                    edvvi.ZoomPanOptions.WheelZooming = Charting.WheelZooming.DefaultHorizontal;
+                    _viewXY.ZoomPanOptions.WheelZooming = Charting.WheelZooming.DefaultHorizontal;
                     if (ZoomPanLeftButtonAction == ZoomPanMouseButtonAction.Zoom)
-                        edvvi.ZoomPanOptions.DevicePrimaryButtonAction = Charting.UserInteractiveDeviceButtonAction.ZoomRectangle;
+                        _viewXY.ZoomPanOptions.DevicePrimaryButtonAction = Charting.UserInteractiveDeviceButtonAction.ZoomRectangle;
                     if (ZoomPanRightButtonAction == ZoomPanMouseButtonAction.Zoom)
-                        edvvi.ZoomPanOptions.DeviceSecondaryButtonAction = Charting.UserInteractiveDeviceButtonAction.ZoomRectangle;
+                        _viewXY.ZoomPanOptions.DeviceSecondaryButtonAction = Charting.UserInteractiveDeviceButtonAction.ZoomRectangle;
                 }
             }
         }
@@ -212,7 +212,7 @@ namespace ElvaRo.WinForms.Trader
                 // Bases of 1 or less are replaced with 1.1, because a logarithm base must be
                 // greater than 1. For example, 0.5 and 1 both become 1.1, while 2 stays 2.
                 _logarithmicBase = (value <= 1) ? 1.1 : value;
-                edvvk.LogBase = _logarithmicBase;
+                _priceAxis.LogBase = _logarithmicBase;
             }
         }
 
@@ -233,7 +233,7 @@ namespace ElvaRo.WinForms.Trader
                 // The update calls around this edit let the chart apply the label change as one
                 // update.
                 this.BeginUpdate();
-                this.edvvp.SetLatestCloseLabel(value);
+                this._mainIndicatorPane.SetLatestCloseLabel(value);
                 this.EndUpdate();
             }
         }
@@ -270,7 +270,7 @@ namespace ElvaRo.WinForms.Trader
             set
             {
                 this._dataPacking = value;
-                this.edvvm.Packing = _dataPacking ? Charting.StockSeriesPacking.Disabled : Charting.StockSeriesPacking.PointsYToDrawingPixelsYSurjection;
+                this._stockSeries.Packing = _dataPacking ? Charting.StockSeriesPacking.Disabled : Charting.StockSeriesPacking.PointsYToDrawingPixelsYSurjection;
             }
         }
 
@@ -293,10 +293,10 @@ namespace ElvaRo.WinForms.Trader
                 // together.
                 this.BeginUpdate();
                 // This chained assignment gives the same value to all three series.
-                edvvn.LimitYToStackSegment =
-                edvvm.LimitYToStackSegment =
-                edvvo.LimitYToStackSegment = value;
-                this.edvvp.SetLimitToStackSegment(value);
+                _highLowSeries.LimitYToStackSegment =
+                _stockSeries.LimitYToStackSegment =
+                _lineSeries.LimitYToStackSegment = value;
+                this._mainIndicatorPane.SetLimitToStackSegment(value);
                 this.EndUpdate();
             }
         }
@@ -320,7 +320,7 @@ namespace ElvaRo.WinForms.Trader
                 // The update calls around these edits let the chart apply the cursor changes
                 // together.
                 this.BeginUpdate();
-                this.edvvo.CursorTrackEnabled = value;
+                this._lineSeries.CursorTrackEnabled = value;
                 this.DataCursor._trackOhlc = value;
                 // The cursor is moved to the current mouse location so the change shows without
                 // waiting for the next mouse move. PointToClient turns screen coordinates into

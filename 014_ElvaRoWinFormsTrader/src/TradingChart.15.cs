@@ -27,7 +27,7 @@ namespace ElvaRo.WinForms.Trader
         #region Obsolete methods
 
         /// <summary>
-        /// Keeps edvxi pointing at the details for the chart's own Symbol. A null array is reported
+        /// Keeps _securityInfo pointing at the details for the chart's own Symbol. A null array is reported
         /// through cjunf and changes nothing.
         /// </summary>
         private void UpdateChartSecurityInfo(SecurityInfo[] securityInfoArr)
@@ -35,11 +35,11 @@ namespace ElvaRo.WinForms.Trader
             if (securityInfoArr != null)
             {
                 // Scans the whole array without breaking, so when several entries share the
-                // chart's Symbol the last one wins. An empty array leaves edvxi unchanged.
+                // chart's Symbol the last one wins. An empty array leaves _securityInfo unchanged.
                 for (var i = 0; i < securityInfoArr.Length; i++)
                     if (Symbol == securityInfoArr[i].Symbol)
                     {
-                        edvxi = securityInfoArr[i];
+                        _securityInfo = securityInfoArr[i];
                     }
             }
             else
@@ -59,7 +59,7 @@ namespace ElvaRo.WinForms.Trader
                 for (var i = 0; i < securityInfoArr.Length; i++)
                     if (Symbol == securityInfoArr[i].Symbol)
                     {
-                        edvxi = securityInfoArr[i];
+                        _securityInfo = securityInfoArr[i];
                     }
             }
             else
@@ -77,12 +77,12 @@ namespace ElvaRo.WinForms.Trader
         {
             // Invoke blocks the calling thread until cjuow has run on the UI thread. It throws if
             // the control's handle has not been created yet. The arguments are passed in the order
-            // the delegate declares: symbol, data, then the two times taken from edvwh and edvwi.
+            // the delegate declares: symbol, data, then the two times taken from _rangeStart and _rangeEnd.
             this.Invoke(
                 new PopulateDataObsolete(cjuow),
                 new object[]
                 {
-                    dataSentFeedSymbol, data, edvwh, edvwi
+                    dataSentFeedSymbol, data, _rangeStart, _rangeEnd
                 });
         }
 

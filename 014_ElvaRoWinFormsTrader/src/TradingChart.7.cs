@@ -22,26 +22,26 @@ namespace ElvaRo.WinForms.Trader
 		/// <param name="dataPoint">The data point that will replace the last data point.</param>
 		public void UpdateLastDataPoint(OhlcData dataPoint)
 		{
-			// The guard checks only edvvw, yet edvvs and edvvt are also indexed at Length - 1
-			// below, so all three arrays must hold at least one element whenever edvvw does.
-			if (edvvw == null || edvvw.Length == 0)
+			// The guard checks only _ohlcData, yet _visibleOhlcData and _aggregatedOhlcData are also indexed at Length - 1
+			// below, so all three arrays must hold at least one element whenever _ohlcData does.
+			if (_ohlcData == null || _ohlcData.Length == 0)
 			{
-				ExceptionNoDataHeld(Strings.OhlcDataOperation);
+				ExceptionNoDataHeld(Localization.Strings.OhlcDataOperation);
 				return;
 			}
 
 			// Every replacement and indicator recalculation below happens inside this update block
 			// so the chart redraws once, at EndUpdate, rather than after each series change.
-			edvvh.BeginUpdate();
+			_chart.BeginUpdate();
 
 			// Keep the time stamp of the last data point.
-			dataPoint.DateTime = edvvs[edvvs.Length - 1].DateTime;
+			dataPoint.DateTime = _visibleOhlcData[_visibleOhlcData.Length - 1].DateTime;
 			// Replace in user provided array.
-			edvvw[edvvw.Length - 1] = dataPoint;
+			_ohlcData[_ohlcData.Length - 1] = dataPoint;
 			// Replace in modified array.
-			edvvs[edvvs.Length - 1] = dataPoint;
+			_visibleOhlcData[_visibleOhlcData.Length - 1] = dataPoint;
 			// Replace in chart's data source array.
-			edvvt[edvvt.Length - 1] = dataPoint;
+			_aggregatedOhlcData[_aggregatedOhlcData.Length - 1] = dataPoint;
 
 			// Replace last datapoint in Main OHLC series. 
 			if (PriceChartType == ElvaRo.WinForms.Trader.PriceChartType.Candlestick || PriceChartType == ElvaRo.WinForms.Trader.PriceChartType.Bars)
@@ -49,42 +49,42 @@ namespace ElvaRo.WinForms.Trader
 				// The converter takes an array, so the single point is wrapped and element 0 taken
 				// back out.
 				StockSeriesData[] ssData2 = OhlcDataToStockSeries(new OhlcData[] { dataPoint });
-				edvvm.DataPoints[edvvm.DataCount - 1] = ssData2[0];
+				_stockSeries.DataPoints[_stockSeries.DataCount - 1] = ssData2[0];
 
-				edvvm.InvalidateData();
+				_stockSeries.InvalidateData();
 			}
 			// Replace last datapoint in support Line series.
 			else if (PriceChartType == ElvaRo.WinForms.Trader.PriceChartType.Line)
 			{
 				// A line chart shows only closes, so only Y changes. For chart types not listed
 				// here, only the arrays are updated.
-				edvvo.Points[edvvo.PointCount - 1].Y = dataPoint.Close;
+				_lineSeries.Points[_lineSeries.PointCount - 1].Y = dataPoint.Close;
 
-				edvvo.InvalidateData();
+				_lineSeries.InvalidateData();
 			}
 			// Replace last datapoint in support Line series and support High-low series.
 			else if (PriceChartType == ElvaRo.WinForms.Trader.PriceChartType.Mountain)
 			{
 				// The mountain fill's upper edge and the line both track the close and must move
 				// together.
-				edvvn.Points[edvvn.PointCount - 1].YHigh = dataPoint.Close;
-				edvvo.Points[edvvo.PointCount - 1].Y = dataPoint.Close;
+				_highLowSeries.Points[_highLowSeries.PointCount - 1].YHigh = dataPoint.Close;
+				_lineSeries.Points[_lineSeries.PointCount - 1].Y = dataPoint.Close;
 
-				edvvn.InvalidateData();
-				edvvo.InvalidateData();
+				_highLowSeries.InvalidateData();
+				_lineSeries.InvalidateData();
 			}
 
 			// Re-calculate all the indicators.
-			ModifyIndicators(edvxw.ToList(), IndicatorUpdateFlags.Appearance | IndicatorUpdateFlags.Data);
+			ModifyIndicators(_indicators.ToList(), IndicatorUpdateFlags.Appearance | IndicatorUpdateFlags.Data);
 			// Re-calculate all the drawing tools.
-			ModifyDrawingTools(edvxx.ToList(), DrawingToolsUpdateFlags.Appearance | DrawingToolsUpdateFlags.Calculations);
+			ModifyDrawingTools(_drawingTools.ToList(), DrawingToolsUpdateFlags.Appearance | DrawingToolsUpdateFlags.Calculations);
 
-			edvvh.EndUpdate();
+			_chart.EndUpdate();
 
 			// Update the price tracker to the last data point.
-			edvvp.SetPriceValue(LastDataPointY());
+			_mainIndicatorPane.SetPriceValue(LastDataPointY());
 			// Up or down colour follows the new bar's close against its open.
-			edvvp.SetPriceColor(LastCandleColor());
+			_mainIndicatorPane.SetPriceColor(LastCandleColor());
 
 			// Raised last, once all data and visuals agree. With no subscribers nothing happens.
 			OhlcDataModified?.Invoke();
@@ -115,13 +115,13 @@ namespace ElvaRo.WinForms.Trader
 		{
 			// The flag selects which of the two X arrays callers get. Both must align with the
 			// same data points.
-			if (edvvx)
+			if (_dataPacking)
 			{
-				return edvwb;
+				return _segmentPositions;
 			}
 			else
 			{
-				return edvvv;
+				return _values;
 			}
 		}
 
@@ -130,13 +130,13 @@ namespace ElvaRo.WinForms.Trader
 		/// </summary>
 		internal double LastDataPointY()
 		{
-			if (edvvt == null || edvvt.Length < 1)
+			if (_aggregatedOhlcData == null || _aggregatedOhlcData.Length < 1)
 			{
 				// With no data the close is reported as 0.
 				return 0;
 			}
 
-			return edvvt[edvvt.Length - 1].Close;
+			return _aggregatedOhlcData[_aggregatedOhlcData.Length - 1].Close;
 		}
 
 		/// <summary>
@@ -144,14 +144,14 @@ namespace ElvaRo.WinForms.Trader
 		/// </summary>
 		internal Color LastCandleColor()
 		{
-			if (edvvt == null || edvvt.Length < 1)
+			if (_aggregatedOhlcData == null || _aggregatedOhlcData.Length < 1)
 			{
 				// With no data the up colour is the default.
 				return Definitions.AppearanceSettings.CandleUpColor;
 			}
 
 			// A close equal to the open counts as an up candle.
-			if (edvvt[edvvt.Length - 1].Close >= edvvt[edvvt.Length - 1].Open)
+			if (_aggregatedOhlcData[_aggregatedOhlcData.Length - 1].Close >= _aggregatedOhlcData[_aggregatedOhlcData.Length - 1].Open)
 			{
 				return Definitions.AppearanceSettings.CandleUpColor;
 			}
@@ -169,37 +169,37 @@ namespace ElvaRo.WinForms.Trader
 			// Aligned OHLC data must be known.
 			double retVal = 0;
 
-			// Min and Max throw on an empty sequence, so edvvu must hold data. Dates outside its
+			// Min and Max throw on an empty sequence, so _timeStamps must hold data. Dates outside its
 			// range clamp to the first or last X.
-			if (dateTime < edvvu.Min())
+			if (dateTime < _timeStamps.Min())
 			{
-				return edvvv.Min();
+				return _values.Min();
 			}
 
-			if (dateTime > edvvu.Max())
+			if (dateTime > _timeStamps.Max())
 			{
-				return edvvv.Max();
+				return _values.Max();
 			}
 
-			// edvvu and edvvv are parallel arrays, and interpolation assumes edvvu is ascending.
+			// _timeStamps and _values are parallel arrays, and interpolation assumes _timeStamps is ascending.
 			// Example: times 10:00 and 10:10 at X 4 and 5 map 10:03 to 4 + 1 × 0.3 = 4.3. If no
 			// exact match or bracketing pair is found, 0 is returned.
-			for (var i = 0; i < edvvu.Length; i++)
+			for (var i = 0; i < _timeStamps.Length; i++)
 			{
 				// Have matching records.
-				if (dateTime == edvvu[i])
+				if (dateTime == _timeStamps[i])
 				{
-					retVal = edvvv[i];
+					retVal = _values[i];
 					break;
 				}
 				else if (i > 0)
 				{
 					// Interpolate between given values.
-					if (dateTime > edvvu[i - 1] && dateTime < edvvu[i])
+					if (dateTime > _timeStamps[i - 1] && dateTime < _timeStamps[i])
 					{
 						// The cast to double keeps the tick division from truncating to 0.
-						var ratio = (double)(dateTime.Ticks - edvvu[i - 1].Ticks) / (edvvu[i].Ticks - edvvu[i - 1].Ticks);
-						retVal = edvvv[i - 1] + (edvvv[i] - edvvv[i - 1]) * ratio;
+						var ratio = (double)(dateTime.Ticks - _timeStamps[i - 1].Ticks) / (_timeStamps[i].Ticks - _timeStamps[i - 1].Ticks);
+						retVal = _values[i - 1] + (_values[i] - _values[i - 1]) * ratio;
 					}
 				}
 			}
@@ -223,21 +223,21 @@ namespace ElvaRo.WinForms.Trader
 
 			if (itemWidth < 5)
 			{
-				edvvm.StickWidth = 1;
+				_stockSeries.StickWidth = 1;
 			}
 			else
 			{
-				edvvm.StickWidth = 2;
+				_stockSeries.StickWidth = 2;
 			}
 
-			edvvm.ItemWidth = itemWidth;
+			_stockSeries.ItemWidth = itemWidth;
 		}
 		private int CalculateItemWidth()
 		{
 			// item width calc
-			var min = (int)Math.Ceiling(edvvj.Maximum - edvvj.Minimum);
+			var min = (int)Math.Ceiling(_xAxis.Maximum - _xAxis.Minimum);
 			// The cast truncates, so the width rounds down and items never overlap.
-			var itesmSpace = (int)(double)(edvvi.GetMarginsRect(true).Width / min);
+			var itesmSpace = (int)(double)(_viewXY.GetMarginsRect(true).Width / min);
 
 			return itesmSpace;
 		}
@@ -610,7 +610,7 @@ namespace ElvaRo.WinForms.Trader
 
 			// The array order is not the creation order: a theme is picked by its index here, so
 			// reordering changes which theme each index selects. There are 18 entries.
-			edvwm = new AppearanceSettings[]
+			_appearanceSettings = new AppearanceSettings[]
 			{
 				s11, s12, s13, s14, s15, s16, s17, s18,
 				s2, s1, s3, s4, s5, s6, s7, s8, s9, s10

@@ -161,87 +161,87 @@ namespace ElvaRo.WinForms.Trader
         /// </summary>
         private void CreateTimeRangeButtons()
         {
-            edvxg = new ToggleButton();
-            edvxg.Parent = TimeRangeBar;
-            edvxg.TrueText = "1H";
-            edvxg.Click += OnTimeRangeButtonClick;
-            edvxf = new ToggleButton();
-            edvxf.Parent = TimeRangeBar;
-            edvxf.Left = 29;
-            edvxf.TrueText = "1D";
-            edvxf.Click += OnTimeRangeButtonClick;
-            edvxe = new ToggleButton();
-            edvxe.Parent = TimeRangeBar;
-            edvxe.Left = 58;
-            edvxe.TrueText = "1M";
-            edvxe.Click += OnTimeRangeButtonClick;
-            edvxd = new ToggleButton();
-            edvxd.Parent = TimeRangeBar;
-            edvxd.Left = 87;
-            edvxd.TrueText = "5m";
-            edvxd.Click += OnTimeRangeButtonClick;
-            edvxc = new ToggleButton();
-            edvxc.Parent = TimeRangeBar;
-            edvxc.Left = 116;
-            edvxc.TrueText = "15m";
-            edvxc.Click += OnTimeRangeButtonClick;
-            edvxb = new ToggleButton();
-            edvxb.Parent = TimeRangeBar;
-            edvxb.Left = 145;
-            edvxb.TrueText = "30m";
+            _toolbarButton17 = new ToggleButton();
+            _toolbarButton17.Parent = TimeRangeBar;
+            _toolbarButton17.TrueText = "1H";
+            _toolbarButton17.Click += OnTimeRangeButtonClick;
+            _toolbarButton16 = new ToggleButton();
+            _toolbarButton16.Parent = TimeRangeBar;
+            _toolbarButton16.Left = 29;
+            _toolbarButton16.TrueText = "1D";
+            _toolbarButton16.Click += OnTimeRangeButtonClick;
+            _toolbarButton15 = new ToggleButton();
+            _toolbarButton15.Parent = TimeRangeBar;
+            _toolbarButton15.Left = 58;
+            _toolbarButton15.TrueText = "1M";
+            _toolbarButton15.Click += OnTimeRangeButtonClick;
+            _toolbarButton14 = new ToggleButton();
+            _toolbarButton14.Parent = TimeRangeBar;
+            _toolbarButton14.Left = 87;
+            _toolbarButton14.TrueText = "5m";
+            _toolbarButton14.Click += OnTimeRangeButtonClick;
+            _toolbarButton13 = new ToggleButton();
+            _toolbarButton13.Parent = TimeRangeBar;
+            _toolbarButton13.Left = 116;
+            _toolbarButton13.TrueText = "15m";
+            _toolbarButton13.Click += OnTimeRangeButtonClick;
+            _toolbarButton12 = new ToggleButton();
+            _toolbarButton12.Parent = TimeRangeBar;
+            _toolbarButton12.Left = 145;
+            _toolbarButton12.TrueText = "30m";
             // "30m" is the only button checked at creation, so it is the initial time range.
-            edvxb.IsChecked = true;
-            edvxb.Click += OnTimeRangeButtonClick;
-            edvxa = new ToggleButton();
-            edvxa.Parent = TimeRangeBar;
-            edvxa.Left = 174;
-            edvxa.TrueText = "45m";
-            edvxa.Click += OnTimeRangeButtonClick;
-            edvwz = new ToggleButton();
-            edvwz.Parent = TimeRangeBar;
-            edvwz.Left = 203;
-            edvwz.TrueText = "60m";
-            edvwz.Click += OnTimeRangeButtonClick;
-            edvwy = new ToggleButton();
-            edvwy.Parent = TimeRangeBar;
-            edvwy.Left = 232;
-            edvwy.TrueText = "1s";
-            edvwy.Click += OnTimeRangeButtonClick;
-            edvwx = new ToggleButton();
-            edvwx.Parent = TimeRangeBar;
-            edvwx.Left = 261;
-            edvwx.TrueText = "5s";
-            edvwx.Click += OnTimeRangeButtonClick;
-            edvww = new ToggleButton();
-            edvww.Parent = TimeRangeBar;
-            edvww.Left = 290;
-            edvww.TrueText = "10s";
-            edvww.Click += OnTimeRangeButtonClick;
-            edvwv = new ToggleButton();
-            edvwv.Parent = TimeRangeBar;
-            edvwv.Left = 319;
-            edvwv.TrueText = "15s";
-            edvwv.Click += OnTimeRangeButtonClick;
-            edvwu = new ToggleButton();
-            edvwu.Parent = TimeRangeBar;
-            edvwu.Left = 348;
-            edvwu.TrueText = "30s";
-            edvwu.Click += OnTimeRangeButtonClick;
-            edvwt = new ToggleButton();
-            edvwt.Parent = TimeRangeBar;
-            edvwt.Left = 377;
-            edvwt.TrueText = "45s";
-            edvwt.Click += OnTimeRangeButtonClick;
-            edvws = new ToggleButton();
-            edvws.Parent = TimeRangeBar;
-            edvws.Left = 406;
-            edvws.TrueText = "50s";
-            edvws.Click += OnTimeRangeButtonClick;
-            edvwr = new ToggleButton();
-            edvwr.Parent = TimeRangeBar;
-            edvwr.Left = 435;
-            edvwr.TrueText = "60s";
-            edvwr.Click += OnTimeRangeButtonClick;
+            _toolbarButton12.IsChecked = true;
+            _toolbarButton12.Click += OnTimeRangeButtonClick;
+            _toolbarButton11 = new ToggleButton();
+            _toolbarButton11.Parent = TimeRangeBar;
+            _toolbarButton11.Left = 174;
+            _toolbarButton11.TrueText = "45m";
+            _toolbarButton11.Click += OnTimeRangeButtonClick;
+            _toolbarButton10 = new ToggleButton();
+            _toolbarButton10.Parent = TimeRangeBar;
+            _toolbarButton10.Left = 203;
+            _toolbarButton10.TrueText = "60m";
+            _toolbarButton10.Click += OnTimeRangeButtonClick;
+            _toolbarButton9 = new ToggleButton();
+            _toolbarButton9.Parent = TimeRangeBar;
+            _toolbarButton9.Left = 232;
+            _toolbarButton9.TrueText = "1s";
+            _toolbarButton9.Click += OnTimeRangeButtonClick;
+            _toolbarButton8 = new ToggleButton();
+            _toolbarButton8.Parent = TimeRangeBar;
+            _toolbarButton8.Left = 261;
+            _toolbarButton8.TrueText = "5s";
+            _toolbarButton8.Click += OnTimeRangeButtonClick;
+            _toolbarButton7 = new ToggleButton();
+            _toolbarButton7.Parent = TimeRangeBar;
+            _toolbarButton7.Left = 290;
+            _toolbarButton7.TrueText = "10s";
+            _toolbarButton7.Click += OnTimeRangeButtonClick;
+            _toolbarButton6 = new ToggleButton();
+            _toolbarButton6.Parent = TimeRangeBar;
+            _toolbarButton6.Left = 319;
+            _toolbarButton6.TrueText = "15s";
+            _toolbarButton6.Click += OnTimeRangeButtonClick;
+            _toolbarButton5 = new ToggleButton();
+            _toolbarButton5.Parent = TimeRangeBar;
+            _toolbarButton5.Left = 348;
+            _toolbarButton5.TrueText = "30s";
+            _toolbarButton5.Click += OnTimeRangeButtonClick;
+            _toolbarButton4 = new ToggleButton();
+            _toolbarButton4.Parent = TimeRangeBar;
+            _toolbarButton4.Left = 377;
+            _toolbarButton4.TrueText = "45s";
+            _toolbarButton4.Click += OnTimeRangeButtonClick;
+            _toolbarButton3 = new ToggleButton();
+            _toolbarButton3.Parent = TimeRangeBar;
+            _toolbarButton3.Left = 406;
+            _toolbarButton3.TrueText = "50s";
+            _toolbarButton3.Click += OnTimeRangeButtonClick;
+            _toolbarButton2 = new ToggleButton();
+            _toolbarButton2.Parent = TimeRangeBar;
+            _toolbarButton2.Left = 435;
+            _toolbarButton2.TrueText = "60s";
+            _toolbarButton2.Click += OnTimeRangeButtonClick;
         }
 
         /// <summary>
@@ -254,8 +254,8 @@ namespace ElvaRo.WinForms.Trader
             // null until CreateTimeRangeButtons has run.
             return new List<ToggleButton>
             {
-                edvwr, edvws, edvwt, edvwu, edvwv, edvww, edvwx, edvwy, edvwz, edvxa, edvxb, edvxc, edvxd, edvxe, edvxf,
-                edvxg,
+                _toolbarButton2, _toolbarButton3, _toolbarButton4, _toolbarButton5, _toolbarButton6, _toolbarButton7, _toolbarButton8, _toolbarButton9, _toolbarButton10, _toolbarButton11, _toolbarButton12, _toolbarButton13, _toolbarButton14, _toolbarButton15, _toolbarButton16,
+                _toolbarButton17,
             };
         }
 

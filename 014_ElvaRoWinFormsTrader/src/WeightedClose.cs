@@ -138,13 +138,13 @@ namespace ElvaRo.WinForms.Trader
       {
         // Assigned through the property while no series exists yet, so this only stores the color.
         LineColor = Definitions.AppearanceSettings.OverlayPale;
-        Title = Resources.TitleWeightedClose;
+        Title = Localization.Strings.TitleWeightedClose;
       }
 
       // run indicator specific construction
-      internal override void ConstructIndicator(TradingChart parentView)
+      internal override void AttachToChart(TradingChart parentView)
       {
-        base.ConstructIndicator(parentView);
+        base.AttachToChart(parentView);
         _xAxis = _owner.xAxisMain; // default to main axes
         _yAxis = _owner.GetYAxis(this); // get input axis
 
@@ -175,7 +175,7 @@ namespace ElvaRo.WinForms.Trader
         // Only a right-click that the user confirms with Yes removes the indicator.
         if (e.Button == MouseButtons.Right)
         {
-          if (MessageBox.Show(Resources.RemoveIndicatorConfirm1 + Title + Resources.RemoveIndicatorConfirm2, 
+          if (MessageBox.Show(Localization.Strings.RemoveIndicatorConfirm1 + Title + Localization.Strings.RemoveIndicatorConfirm2, 
             Title, MessageBoxButtons.YesNo) == DialogResult.Yes)
           {
             UserRemove();
@@ -189,12 +189,12 @@ namespace ElvaRo.WinForms.Trader
         return _view.YAxes.FindIndex(axis => axis == _yAxis);
       }
 
-      internal override string GetSeriesName(SeriesBaseXY series)
+      internal override string GetCursorTitle(SeriesBaseXY series)
       {
-        return Resources.TitleWeightedClose;
+        return Localization.Strings.TitleWeightedClose;
       }
 
-      internal override int GetIndicatorValuesOffset(SeriesBaseXY series = null)
+      internal override int GetBufferSize(SeriesBaseXY series = null)
       {
         return _calculatedStartIndex;
       }
@@ -212,12 +212,12 @@ namespace ElvaRo.WinForms.Trader
       /// The series is taken out of the view before it is disposed, and the label removed, before
       /// the base removal runs.
       /// </summary>
-      internal override void UserRemove()
+      internal override void RemoveIndicator()
       {
         _view.PointLineSeries.Remove(_series);
         _series.Dispose();
         _valueLabel.RemoveObject();
-        base.UserRemove();
+        base.RemoveIndicator();
       }
 
       // calculate Weighted Close line
@@ -317,7 +317,7 @@ namespace ElvaRo.WinForms.Trader
       }
 
       // set value label type
-      internal override void SetValueLabelType(ValueLabelType type)
+      internal override void ApplyValueLabelStyle(ValueLabelType type)
       {
         _valueLabel.SetType(type);
       }

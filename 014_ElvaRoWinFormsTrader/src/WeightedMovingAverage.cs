@@ -20,14 +20,14 @@ namespace ElvaRo.WinForms.Trader
       public WeightedMovingAverage() :
         base()
       {
-        Title = Resources.TitleWeightedMovingAverage;
+        Title = Localization.Strings.TitleWeightedMovingAverage;
         Color = Definitions.AppearanceSettings.MovingAverageCyan;
       }
 
       // run indicator specific construction
-      internal override void ConstructIndicator(TradingChart parentView)
+      internal override void AttachToChart(TradingChart parentView)
       {
-        base.ConstructIndicator(parentView);
+        base.AttachToChart(parentView);
 
         // The base constructs the series and axes first; the value label needs them to exist.
         setupVisuals();
@@ -46,7 +46,7 @@ namespace ElvaRo.WinForms.Trader
       }
 
       // calculate Weighted Moving Average line
-      internal override double[] DoSmaCalculations(double[] closePriceValues, int period)
+      internal override double[] CalculateMovingAverage(double[] closePriceValues, int period)
       {
         double[] calculationSource = closePriceValues;
         // determine previous length

@@ -32,23 +32,23 @@ namespace ElvaRo.WinForms.Trader
       public WellesWilderSmoothingAverage() :
         base()
       {
-        Title = Resources.TitleWellesWilderSmoothingAverage;
+        Title = Localization.Strings.TitleWellesWilderSmoothingAverage;
         Color = Definitions.AppearanceSettings.MovingAverageBlue;
       }
       
       // run indicator specific construction
-      internal override void ConstructIndicator(TradingChart parentView)
+      internal override void AttachToChart(TradingChart parentView)
       {
         // The series and axes come from the base construction, and the value label is created
         // against them afterwards.
-        base.ConstructIndicator(parentView);
+        base.AttachToChart(parentView);
         
         // visuals and calculations
         setupVisuals();
       }
 
       // calculate Welles-Wilder's Smoothing Average line
-      internal override double[] DoSmaCalculations(double[] closePriceValues, int period)
+      internal override double[] CalculateMovingAverage(double[] closePriceValues, int period)
       {
         double[] calculationSource = closePriceValues;
         // determine previous length

@@ -126,7 +126,7 @@ namespace ElvaRo.WinForms.Trader
       public WilliamsAccumulationDistribution() : 
         base()
       {
-        Title = Resources.TitleWilliamsAccumulationDistribution;
+        Title = Localization.Strings.TitleWilliamsAccumulationDistribution;
         LineColor = Definitions.AppearanceSettings.IndicatorGreen;
       }
 
@@ -158,9 +158,9 @@ namespace ElvaRo.WinForms.Trader
       }
 
       // run indicator specific construction
-      internal override void ConstructIndicator(TradingChart parentView)
+      internal override void AttachToChart(TradingChart parentView)
       {
-        base.ConstructIndicator(parentView);
+        base.AttachToChart(parentView);
         _xAxis = _owner.xAxisMain; // default to main axes
         
         // visuals and calculations
@@ -168,7 +168,7 @@ namespace ElvaRo.WinForms.Trader
       }
 
       // run indicator specific destruction
-      internal override void UserRemove()
+      internal override void RemoveIndicator()
       {
         // Detaching the handler first stops the removed indicator from still reacting to range
         // changes.
@@ -176,15 +176,15 @@ namespace ElvaRo.WinForms.Trader
         _view.PointLineSeries.Remove(_series);
         _series.Dispose();
         _valueLabel.RemoveObject();
-        base.UserRemove();
+        base.RemoveIndicator();
       }
 
-      internal override string GetSeriesName(SeriesBaseXY series)
+      internal override string GetCursorTitle(SeriesBaseXY series)
       {
         return Title;
       }
 
-      internal override int GetIndicatorValuesOffset(SeriesBaseXY series = null)
+      internal override int GetBufferSize(SeriesBaseXY series = null)
       {
         return _calculatedStartIndex;
       }
@@ -303,7 +303,7 @@ namespace ElvaRo.WinForms.Trader
       }
 
       // set value label type
-      internal override void SetValueLabelType(ValueLabelType type)
+      internal override void ApplyValueLabelStyle(ValueLabelType type)
       {
         _valueLabel.SetType(type);
       }

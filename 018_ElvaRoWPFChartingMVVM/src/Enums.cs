@@ -13,17 +13,6 @@ namespace ElvaRo.WPF.ChartingMVVM
     using DrawingColor = System.Drawing.Color;
     using ElvaRo.WPF.ChartingMVVM.Annotations;
     using ElvaRo.WPF.ChartingMVVM.Axes;
-    using ElvaRo.WPF.ChartingMVVM.Data;
-    using ElvaRo.WPF.ChartingMVVM.Fonts;
-    using ElvaRo.WPF.ChartingMVVM.Lab3D;
-    using ElvaRo.WPF.ChartingMVVM.Licensing;
-    using ElvaRo.WPF.ChartingMVVM.NativeGraphics;
-    using ElvaRo.WPF.ChartingMVVM.Primitives;
-    using ElvaRo.WPF.ChartingMVVM.Styles;
-    using ElvaRo.WPF.ChartingMVVM.Template;
-    using ElvaRo.WPF.ChartingMVVM.Utilities;
-    using ElvaRo.WPF.ChartingMVVM.Visuals3D;
-    using ElvaRo.WPF.ChartingMVVM.Visuals3D.ModelGeneration;
     using Microsoft.Win32;
 
 

@@ -56,7 +56,7 @@ internal class GdiRenderer : IDisposable
   private RectangleRD m_clipRect;
   private tasnm m_targetType;
   internal bool m_pending;
-  private LanneRen m_chart;
+  private LightningChart m_chart;
   private string m_tempFilePath;
   internal bool m_disposed;
   private ColorRD[] m_paletteColors;
@@ -69,7 +69,7 @@ internal class GdiRenderer : IDisposable
   [NonSerialized]
   private GraphicsPath m_excludeClipPath = new GraphicsPath(FillMode.Winding);
 
-  public GdiRenderer(tasmt settings, LanneRen chart)
+  public GdiRenderer(tasmt settings, LightningChart chart)
   {
     m_settings = settings;
     m_chart = chart;

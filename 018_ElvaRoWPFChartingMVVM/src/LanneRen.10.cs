@@ -17,8 +17,6 @@ using PointD = ElvaRo.RenderingDefinitions.PointFloat;
 using Point3D = ElvaRo.RenderingDefinitions.Point3DFloat;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
-using ElvaRo.WPF.ChartingMVVM.Series;
-using ElvaRo.WPF.ChartingMVVM.Series.XY;
 using System.Xml.Serialization;
 using ElvaRo.WPF.ChartingMVVM.DataCursor;
 using ElvaRo.WPF.ChartingMVVM.Annotations;
@@ -31,7 +29,7 @@ using System.Windows.Media.TextFormatting;
 
 namespace ElvaRo.WPF.ChartingMVVM
 {
-    public sealed partial class LanneRen : ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
+    public sealed partial class LightningChart : ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
     {
         /// <summary>
         /// Checks if system supports hardware accelerated (D3D) rendering.
@@ -113,7 +111,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // missing.
             if (m_renderOptions == null)
             {
-                throw new ArgumentException("Internal Error: This cannot be null. LanneRen.m_renderOption not initialized(?)");
+                throw new ArgumentException("Internal Error: This cannot be null. LightningChart.m_renderOption not initialized(?)");
             }
 
             // A new parameter set is built from the options every frame, and the fields below are
@@ -664,15 +662,15 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // even when the same key is set again.
                 if (DeploymentKey != deploymentKey)
                 {
-                    System.Threading.Interlocked.Increment(ref LanneRen.amxcz);
+                    System.Threading.Interlocked.Increment(ref LightningChart.amxcz);
                 }
                 DeploymentKey = deploymentKey;
-                LanneRen.HasDeploymentKeyChanged = true;
+                LightningChart.HasDeploymentKeyChanged = true;
             }
         }
         internal static bool HasDeploymentKeyNeverChanged()
         {
-            return LanneRen.amxcz > 0;
+            return LightningChart.amxcz > 0;
         }
 
         internal int GetLicenseStatus()

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Linq;
 using ElvaRo.WPF.ChartingMVVM.Views.View2D;
-using ElvaRo.WPF.ChartingMVVM.Series2D;
 using ElvaRo.WPF.ChartingMVVM.Views.View3D;
 using ElvaRo.WPF.ChartingMVVM.Series3D;
 using ElvaRo.WPF.ChartingMVVM.Views;
@@ -14,7 +13,7 @@ using SharpDX.Mathematics.Interop;
 
 namespace ElvaRo.WPF.ChartingMVVM
 {
-  public sealed partial class LanneRen : IWeakEventListener, IChartNode, IChartNodeInt
+  public sealed partial class LightningChart : IWeakEventListener, IChartNode, IChartNodeInt
 
   {
     #region private-methods

@@ -28,7 +28,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 	/// <summary>
 	/// Chart control.
 	/// </summary>
-	public sealed partial class LanneRen : System.Windows.Controls.ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, IDisposable, System.Windows.Markup.IComponentConnector
+	public sealed partial class LightningChart : System.Windows.Controls.ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, IDisposable, System.Windows.Markup.IComponentConnector
 	{
 		#region Methods
 

@@ -19,12 +19,12 @@ using Vector3 = SharpDX.Vector3;
 
 namespace ElvaRo.WPF.ChartingMVVM
 {
-    #region Concrete classes: LanneRen
+    #region Concrete classes: LightningChart
 
     /// <summary>
     /// Chart control class in WPF.
     /// </summary>
-    public sealed partial class LanneRen : ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
+    public sealed partial class LightningChart : ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
     {
         #region Methods: Internal: makeMinorAndMajorCells
 

@@ -13,32 +13,13 @@ using System.Runtime.CompilerServices;
 using System.Collections.Concurrent;
 using ElvaRo.WPF.ChartingMVVM.Series3D;
 using ElvaRo.WPF.ChartingMVVM.Annotations;
-using ElvaRo.WPF.ChartingMVVM.BarCharts;
-using ElvaRo.WPF.ChartingMVVM.Bars3D;
-using ElvaRo.WPF.ChartingMVVM.BoxSeries;
-using ElvaRo.WPF.ChartingMVVM.Circular;
-using ElvaRo.WPF.ChartingMVVM.Data;
-using ElvaRo.WPF.ChartingMVVM.Dialogs;
-using ElvaRo.WPF.ChartingMVVM.Events;
-using ElvaRo.WPF.ChartingMVVM.GeoMap;
-using ElvaRo.WPF.ChartingMVVM.MarkerTools;
-using ElvaRo.WPF.ChartingMVVM.ParallelCoordinates;
-using ElvaRo.WPF.ChartingMVVM.PieCharts;
-using ElvaRo.WPF.ChartingMVVM.PointLineSeries;
-using ElvaRo.WPF.ChartingMVVM.Primitives;
-using ElvaRo.WPF.ChartingMVVM.Rendering;
-using ElvaRo.WPF.ChartingMVVM.Series3D.Rendering;
-using ElvaRo.WPF.ChartingMVVM.SmithChart;
-using ElvaRo.WPF.ChartingMVVM.StripCharts;
 using SharpDX.Mathematics.Interop;
-using ElvaRo.WPF.ChartingMVVM.DataGridWPF;
-using ElvaRo.WPF.ChartingMVVM.SpiderCharts;
 
 namespace ElvaRo.WPF.ChartingMVVM {
 	/// <summary>
 	/// Chart control.
 	/// </summary>
-	public sealed partial class LanneRen : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable {
+	public sealed partial class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable {
 		/// <summary>
 		/// Renders one surface series and returns its title's text draw parameters. The list is
 		/// never null: it stays empty when the series or its title is hidden. The cleanup at the

@@ -10,10 +10,7 @@ using System.Windows.Threading;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
 using ElvaRo.WPF.ChartingMVVM.Axes;
-using ElvaRo.WPF.ChartingMVVM.External;
 using ElvaRo.WPF.ChartingMVVM.Extensions;
-using ElvaRo.WPF.ChartingMVVM.Miscellaneous;
-using ElvaRo.WPF.ChartingMVVM.Policies;
 using ElvaRo.WPF.ChartingMVVM.SeriesPolar;
 using ElvaRo.WPF.ChartingMVVM.Titles;
 using ElvaRo.WPF.ChartingMVVM.Views;
@@ -34,7 +31,7 @@ using TextAlignment = tasim;
 
 namespace ElvaRo.WPF.ChartingMVVM
 {
-    public sealed partial class LanneRen : UserControl, IWeakEventListener, IChartNode
+    public sealed partial class LightningChart : UserControl, IWeakEventListener, IChartNode
     {
         #region private methods
 

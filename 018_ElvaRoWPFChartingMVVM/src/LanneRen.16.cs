@@ -7,19 +7,9 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
-using ElvaRo.WPF.ChartingMVVM.Animations;
 using ElvaRo.WPF.ChartingMVVM.Axes;
-using ElvaRo.WPF.ChartingMVVM.Exporting;
-using ElvaRo.WPF.ChartingMVVM.GDI;
-using ElvaRo.WPF.ChartingMVVM.Series;
 using ElvaRo.WPF.ChartingMVVM.Series3D;
 using ElvaRo.WPF.ChartingMVVM.SeriesXY;
-using ElvaRo.WPF.ChartingMVVM.Shapes;
-using ElvaRo.WPF.ChartingMVVM.Spans;
-using ElvaRo.WPF.ChartingMVVM.ViewPie;
-using ElvaRo.WPF.ChartingMVVM.ViewPie.ConcretePie;
-using ElvaRo.WPF.ChartingMVVM.ViewPie3D;
-using ElvaRo.WPF.ChartingMVVM.ViewPie3D.ConcretePie3D;
 using ElvaRo.WPF.ChartingMVVM.Views;
 using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
 
@@ -29,7 +19,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 	/// <summary>
 	/// WPF chart control.
 	/// </summary>
-	public sealed partial class LanneRen : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
+	public sealed partial class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
 	{
 		/// <summary>
 		/// Recomputes all four plot margins and the positions of the visible X and Y axes. It

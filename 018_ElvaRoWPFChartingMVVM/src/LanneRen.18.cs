@@ -7,20 +7,18 @@ using System.Collections.Generic;
 using ElvaRo.RenderingDefinitions;
 using System.Linq;
 using System.Windows.Markup;
-using ElvaRo.WPF.ChartingMVVM.Annotation;
-using ElvaRo.WPF.ChartingMVVM.Series;
 
 namespace ElvaRo.WPF.ChartingMVVM
 {
-    public sealed partial class LanneRen : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable, IComponentConnector
+    public sealed partial class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable, IComponentConnector
     {
         /// <summary> Draw Y axes that are different from the 'master' Y axis.</summary>
         /// <param name="bDrawAnnotations">Indicates whether annotations should be drawn.</param>
         /// <param name="bUpdateAxisGrid">Indicates whether axis grid should be updated.</param>
         void amxwz(bool bDrawAnnotations, bool bUpdateAxisGrid)
         {
-            LanneRen.dcnes labelState = default;
-            LanneRen.dcner drawState = default;
+            LightningChart.dcnes labelState = default;
+            LightningChart.dcner drawState = default;
             // Labels, body, titles, units and mini scales are all drawn only when drawState.amyjr
             // is set. Grid work depends on bUpdateAxisGrid instead.
             drawState.amyjr = bDrawAnnotations;
@@ -108,7 +106,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
                 for (int iY = 0; iY < amxgy; iY++)
                 {
-                    var axisState = new LanneRen.dcnet();
+                    var axisState = new LightningChart.dcnet();
                     axisState.amykj = amxgw[iY];
                     // Hidden or null entries in amxgw are skipped. iY also indexes amxgz and is
                     // compared with iYGridAxisIndex.

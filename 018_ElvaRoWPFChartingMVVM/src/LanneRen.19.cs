@@ -1,46 +1,18 @@
-using ElvaRo.RenderingEngine.Factory;
-using ElvaRo.WPF.ChartingMVVM.Customization;
-using ElvaRo.WPF.ChartingMVVM.Dashboard;
-using ElvaRo.WPF.ChartingMVVM.TitleBox;
 using SharpDX.Direct2D1;
 using SharpDX.DirectWrite;
 using SharpDX;
-using ElvaRo.WPF.ChartingMVVM.DashboardMVVM;
 using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
 using ElvaRo.WPF.ChartingMVVM.Annotations;
-using ElvaRo.WPF.ChartingMVVM.Grids;
 using ElvaRo.WPF.ChartingMVVM.Titles;
-using ElvaRo.WPF.ChartingMVVM.Views.ViewPie;
-using ElvaRo.WPF.ChartingMVVM.Views.Orbit;
-using ElvaRo.WPF.ChartingMVVM.Templates;
-using ElvaRo.Logic;
 using System.Windows;
 using System.Windows.Threading;
 using System.Windows.Media;
 using System.Windows.Controls;
-using ElvaRo.Legacy;
-using ElvaRo.Logic.Alignment;
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.Localization;
-using ElvaRo.Charting;
-using ElvaRo.LCChartEnums;
 using System.Windows.Media.Animation;
-using ElvaRo.WPF.ChartingMVVM.Application;
 using ElvaRo.WPF.ChartingMVVM.Axes;
-using ElvaRo.WPF.ChartingMVVM.Data;
-using ElvaRo.WPF.ChartingMVVM.Exceptions;
-using ElvaRo.WPF.ChartingMVVM.Grids.Args;
-using ElvaRo.WPF.ChartingMVVM.Light;
-using ElvaRo.WPF.ChartingMVVM.Light.Features.Axis;
-using ElvaRo.WPF.ChartingMVVM.Light.Features.Axis.ScaleBreaks;
-using ElvaRo.WPF.ChartingMVVM.Light.Features.Axis.Strips;
-using ElvaRo.WPF.ChartingMVVM.Light.Features.Axis.Ticks;
-using ElvaRo.WPF.ChartingMVVM.Light.Features.TextBox;
-using ElvaRo.WPF.ChartingMVVM.Light.Other;
-using ElvaRo.WPF.ChartingMVVM.Light.Utils;
 using ElvaRo.WPF.ChartingMVVM.Views;
 using ElvaRo.WPF.ChartingMVVM.Views.ViewPolar;
-using ElvaRo.WPF.ChartingMVVM.Zoombar;
 using ElvaRo.WPF;
 using System.Collections.Generic;
 using System;
@@ -50,9 +22,7 @@ using System.Security.Cryptography;
 using System.Windows.Markup;
 using System.Security;
 using System.Drawing;
-using System.Windows.Data.LCPersistence;
 using SharpDX.Mathematics.Interop;
-using ElvaRo.WPF.ChartingMVVM.Collections;
 
 using Color = System.Windows.Media.Color;
 using Colors = System.Windows.Media.Colors;
@@ -74,9 +44,9 @@ using Brush = ElvaRo.WPF.ChartingMVVM.Fill.Brush;
 namespace ElvaRo.WPF.ChartingMVVM
 {
     /// <summary>
-    /// Class which represents LanneRen control.
+    /// Class which represents LightningChart control.
     /// </summary>
-    public sealed partial class LanneRen : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
+    public sealed partial class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
     {
         #region Methods
 
@@ -184,7 +154,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// tallest rotated extent.
         /// </summary>
         private int amxxd(ElvaRo.WPF.ChartingMVVM.Axes.AxisBase axis, double min, double max, string customFormat, string format, double[] values, int valueCount, taskh font,
-            LanneRen.dcndu measureText,
+            LightningChart.dcndu measureText,
             float availableSpace, ref int maxTextLength, ref int maxTextHeight)
         {
             int step = 1;

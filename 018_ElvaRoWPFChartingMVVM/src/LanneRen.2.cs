@@ -5,7 +5,7 @@ using System.Windows.Media.Animation;
 using ElvaRo.RenderingDefinitions;
 
 namespace ElvaRo.WPF.ChartingMVVM {
-  public sealed partial class LanneRen : System.Windows.Controls.ContentControl, System.Windows.IWeakEventListener, ElvaRo.WPF.ChartingMVVM.IChartNode, ElvaRo.WPF.ChartingMVVM.IChartNodeInt, System.IDisposable, System.Windows.Markup.IComponentConnector {
+  public sealed partial class LightningChart : System.Windows.Controls.ContentControl, System.Windows.IWeakEventListener, ElvaRo.WPF.ChartingMVVM.IChartNode, ElvaRo.WPF.ChartingMVVM.IChartNodeInt, System.IDisposable, System.Windows.Markup.IComponentConnector {
     /// <summary>
     /// Lays out the legend title, then the palette bar and units text when the scale box is
     /// visible, then the checkbox. It also records the title rectangle on the series.

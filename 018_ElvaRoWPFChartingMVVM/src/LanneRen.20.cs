@@ -8,25 +8,12 @@ using System.IO.Packaging;
 
 using ElvaRo.RenderingEngine;
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.WPF.ChartingMVVM.Series;
-using ElvaRo.WPF.ChartingMVVM.Series.SeriesBase;
-using ElvaRo.WPF.ChartingMVVM.TextRendering;
 using ElvaRo.WPF.ChartingMVVM.Titles;
 using ElvaRo.WPF.ChartingMVVM.Axes;
-using ElvaRo.WPF.ChartingMVVM.BackgroundBase;
-using ElvaRo.WPF.ChartingMVVM.Shapes;
-using ElvaRo.WPF.ChartingMVVM.Shapes.Shapes3D.ShapeContainers3D;
-using ElvaRo.WPF.ChartingMVVM.CursorBase;
-using ElvaRo.WPF.ChartingMVVM.SeriesHatching;
-using ElvaRo.WPF.ChartingMVVM.Reference;
-using ElvaRo.WPF.ChartingMVVM.Reference.SerializerBase;
-using ElvaRo.WPF.ChartingMVVM.Reference.StructureSynchronizerBase;
-using ElvaRo.WPF.ChartingMVVM.Reference.ResourcesManager;
-using ElvaRo.WPF.ChartingMVVM.SeriesGallery;
 
 namespace ElvaRo.WPF.ChartingMVVM
 {
-    public sealed partial class LanneRen: ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
+    public sealed partial class LightningChart: ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
     {
         private void AddEndPointLabel(string valueFormat, ElvaRo.RenderingDefinitions.PointFloat labelPosition, taskh font, ColorRD color, RectangleRD bounds, int divisor, PointFloat[] tickPositions, PointFloat[] labelPositions, double[] labelValues, List<tasjw> labels, ElvaRo.WPF.ChartingMVVM.Axes.AxisBase axis, ElvaRo.WPF.ChartingMVVM.Titles.AxisTitle axisTitle, tasim firstLayout, tasim secondLayout)
         {

@@ -5,7 +5,7 @@ using ElvaRo.WPF.ChartingMVVM.Axes;
 
 namespace ElvaRo.WPF.ChartingMVVM
 {
-	public sealed partial class LanneRen
+	public sealed partial class LightningChart
 	{
 		#region PRIVATE METHODS
 

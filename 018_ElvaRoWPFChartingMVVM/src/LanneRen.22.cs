@@ -8,7 +8,7 @@ using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
 
 namespace ElvaRo.WPF.ChartingMVVM
 {
-public partial class LanneRen : IWeakEventListener
+public partial class LightningChart : IWeakEventListener
 {
     #region Methods
     private void RenderIntensity(ElvaRo.WPF.ChartingMVVM.Axes.AxisX axisX, 

@@ -23,7 +23,7 @@ using ElvaRo.WPF.ChartingMVVM.Views;
 
 namespace ElvaRo.WPF.ChartingMVVM
 {
-	public sealed partial class LanneRen : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt
+	public sealed partial class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt
 	{
 		///////////////////////////////////////////////////////////////////
 		#region Private fields, methods, properties

@@ -15,22 +15,18 @@ using System.Security.Cryptography;
 using BindingFlags = System.Reflection.BindingFlags;
 
 using ElvaRo.WPF.ChartingMVVM.Axes;
-using ElvaRo.WPF.ChartingMVVM.PieChart;
-using ElvaRo.WPF.ChartingMVVM.PointLine3DChart;
-using ElvaRo.WPF.ChartingMVVM.SurfaceScroll3DChart;
 using ElvaRo.WPF.ChartingMVVM.SeriesXY;
 using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
 
 using ElvaRo.RenderingEngine;
 using ElvaRo.RenderingDefinitions;
 
-using ElvaRo.WPF.ChartingMVVM.Views.ViewPieChart;
 using System.Runtime.Versioning;
 
 
 namespace ElvaRo.WPF.ChartingMVVM
 {
-    public sealed partial class LanneRen : System.Windows.Controls.ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
+    public sealed partial class LightningChart : System.Windows.Controls.ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
     {
         /// <summary>
         /// Builds cached fill, line and point rendering data for one data set of a high/low series.

@@ -4,7 +4,7 @@ using ElvaRo.RenderingDefinitions;
 
 namespace ElvaRo.WPF.ChartingMVVM
 {
-	public sealed partial class LanneRen : System.Windows.Controls.ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, System.IDisposable, System.Windows.Markup.IComponentConnector
+	public sealed partial class LightningChart : System.Windows.Controls.ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, System.IDisposable, System.Windows.Markup.IComponentConnector
 	{
 		/// <summary>
 		///     Renders the visible legend boxes of the XY view.

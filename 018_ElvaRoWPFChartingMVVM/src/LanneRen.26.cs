@@ -12,7 +12,6 @@ using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.ChartingMVVM.SeriesXY;
 using ElvaRo.WPF.ChartingMVVM.Views;
 using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
-using ElvaRo.WPF.DXWrap;
 using SharpDX;
 using SharpDX.Direct2D1;
 using SharpDX.DirectWrite;
@@ -22,7 +21,7 @@ using SweepDirection = ElvaRo.RenderingDefinitions.SweepDirection;
 
 namespace ElvaRo.WPF.ChartingMVVM
 {
-    public sealed partial class LanneRen : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
+    public sealed partial class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
     {
         /// <summary>
         /// Draws one legend entry: the series icon (when amxzt and the clip allow it), the title

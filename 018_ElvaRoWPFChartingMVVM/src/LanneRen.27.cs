@@ -12,9 +12,9 @@ using ElvaRo.RenderingDefinitions;
 namespace ElvaRo.WPF.ChartingMVVM
 {
     /// <summary>
-    /// WPF LanneRen control.
+    /// WPF LightningChart control.
     /// </summary>
-    public sealed partial class LanneRen {
+    public sealed partial class LightningChart {
         #region internal methods
         /// <summary>
         /// Draws the tracking line, or collects the tracking point, where a cursor meets one

@@ -6,7 +6,7 @@ using ElvaRo.WPF.ChartingMVVM.SeriesXY;
 
 namespace ElvaRo.WPF.ChartingMVVM
 {
-    public sealed partial class LanneRen
+    public sealed partial class LightningChart
     {
         /// <summary>
         /// Main rendering routine.

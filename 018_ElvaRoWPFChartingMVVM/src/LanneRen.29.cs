@@ -1,15 +1,9 @@
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.ChartingMVVM.Annotations;
 using ElvaRo.WPF.ChartingMVVM.Axes;
-using ElvaRo.WPF.ChartingMVVM.Legend;
-using ElvaRo.WPF.ChartingMVVM.Pies;
-using ElvaRo.WPF.ChartingMVVM.Scene2DNS;
 using ElvaRo.WPF.ChartingMVVM.SeriesXY;
-using ElvaRo.WPF.ChartingMVVM.Spectograms;
-using ElvaRo.WPF.ChartingMVVM.Spline;
 using ElvaRo.WPF.ChartingMVVM.Titles;
 using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
-using ElvaRo.WPF.ChartingMVVM.Waterfalls;
 using System;
 using System.Collections;
 using System.Collections.Concurrent;
@@ -25,7 +19,7 @@ using System.Windows.Threading;
 
 namespace ElvaRo.WPF.ChartingMVVM
 {
-    public sealed partial class LanneRen : ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, IDisposable, System.Windows.Markup.IComponentConnector
+    public sealed partial class LightningChart : ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, IDisposable, System.Windows.Markup.IComponentConnector
     {
         /// <summary>
         /// Drawing methods.

@@ -11,7 +11,7 @@ namespace ElvaRo.WPF.ChartingMVVM
     /// <summary>
     /// Chart control.
     /// </summary>
-    public sealed partial class LanneRen
+    public sealed partial class LightningChart
     {
         private void DrawEventMarker(AxisX pAxisX, double viewPortXMin, double viewPortXMax, int idx)
         {

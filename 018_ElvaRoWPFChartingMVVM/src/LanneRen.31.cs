@@ -7,7 +7,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 {
 	[Description("Chart control.")]
 	[DefaultProperty("ChartBackground")]
-	public sealed partial class LanneRen : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable, global::System.Windows.Markup.IComponentConnector
+	public sealed partial class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable, global::System.Windows.Markup.IComponentConnector
 	{
 
 		/// <summary>

@@ -16,10 +16,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 	using ElvaRo.WPF.ChartingMVVM.Views.ViewSmith;
 	using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
     using ElvaRo.RenderingDefinitions;
-    using ElvaRo.WPF.ChartingMVVM.ConvertFrom;
     using ElvaRo.WPF.ChartingMVVM.ChartManager;
-    using ElvaRo.WPF.ChartingMVVM.CustomObjects;
-    using ElvaRo.WPF.ChartingMVVM.Toolbars;
     using ElvaRo.WPF.ChartingMVVM.Titles;
     using ElvaRo.WPF.ChartingMVVM.SeriesXY;
     using ElvaRo.WPF.ChartingMVVM.OverlayElements;
@@ -27,7 +24,6 @@ namespace ElvaRo.WPF.ChartingMVVM
     using ElvaRo.WPF.ChartingMVVM.Annotations;
 	using System.Runtime.CompilerServices;
 	using System.Linq;
-    using ElvaRo.WPF.ChartingMVVM.ConvertTo;
     using System.Windows.Interop;
     using static ElvaRo.WPF.ChartingMVVM.ToolBarNavigation;
 
@@ -41,7 +37,7 @@ namespace ElvaRo.WPF.ChartingMVVM
     /// <summary>
     /// Chart control.
     /// </summary>
-    public sealed partial class LanneRen : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable, IComponentConnector
+    public sealed partial class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable, IComponentConnector
 	{
 		void RenderOverlayLabel( OverlayLabel oOveralyLabel )
 		{
@@ -638,7 +634,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 		internal static void OnColorThemeChanged( DependencyObject sender, DependencyPropertyChangedEventArgs e )
 		{
-			LanneRen oLanneRen = ( LanneRen )sender;
+			LightningChart oLanneRen = ( LightningChart )sender;
 			ColorTheme theme = ( ColorTheme )e.NewValue;
 
 			// The new value is unboxed and compared with the cached theme, so setting the same
@@ -662,7 +658,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (e.NewValue == e.OldValue)
                 return;
 
-            LanneRen oLanneRen = (LanneRen)sender;
+            LightningChart oLanneRen = (LightningChart)sender;
             oLanneRen.m_strChartName = (string)e.NewValue;
         }
 
@@ -671,7 +667,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			if( e.NewValue == e.OldValue )// Check for identity.
 				return;
 
-			LanneRen oLanneRen = ( LanneRen )sender;
+			LightningChart oLanneRen = ( LightningChart )sender;
 			// A value that is not a Brush is cached as null, and that null is also passed to the
 			// panel below.
 			oLanneRen.m_backgroundBrush = e.NewValue as Brush; // Set cached valued.
@@ -683,7 +679,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 		static void OnHorizontalScrollBarCollectionChanged( DependencyObject sender, DependencyPropertyChangedEventArgs e )
 		{
-			LanneRen oLanneRen = sender as LanneRen;
+			LightningChart oLanneRen = sender as LightningChart;
 
 			// Unhook from previous "collection"
 			HorizontalScrollBarCollection collOld = e.OldValue as HorizontalScrollBarCollection;
@@ -720,7 +716,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 		static void OnVerticalScrollBarCollectionChanged( DependencyObject sender, DependencyPropertyChangedEventArgs e )
 		{
-			LanneRen oLanneRen = sender as LanneRen;
+			LightningChart oLanneRen = sender as LightningChart;
 
 			// Unhook from previous "collection"
 			VerticalScrollBarCollection collOld = e.OldValue as VerticalScrollBarCollection;
@@ -753,7 +749,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (e.NewValue == e.OldValue)
                 return;
 
-            LanneRen oLanneRen = (LanneRen)sender;
+            LightningChart oLanneRen = (LightningChart)sender;
             ElvaRo.WPF.ChartingMVVM.ChartManager.ChartManager oController = (ElvaRo.WPF.ChartingMVVM.ChartManager.ChartManager)e.NewValue;
             // A non-null manager is cached and aneus is called with this chart. Setting null calls
             // aneut on the cached manager before the field is cleared.
@@ -777,7 +773,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			if( e.NewValue == e.OldValue )// Check for identity.
 				return;
 
-			LanneRen oLanneRen = ( LanneRen )sender;
+			LightningChart oLanneRen = ( LightningChart )sender;
 
 			// equality() and still not null
 			if( oLanneRen.m_fillBackground == e.NewValue as Fill && e.NewValue as Fill != null )
@@ -795,7 +791,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			if( e.NewValue == e.OldValue )// Check for identity.
 				return;
 
-			LanneRen oLanneRen = ( LanneRen )sender;
+			LightningChart oLanneRen = ( LightningChart )sender;
 
 			// if equal and new chart title is not null then return
 			if( oLanneRen.m_title == e.NewValue as ElvaRo.WPF.ChartingMVVM.Titles.ChartTitle && e.NewValue as ElvaRo.WPF.ChartingMVVM.Titles.ChartTitle != null )
@@ -814,7 +810,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 		internal static void OnView3DChanged( DependencyObject sender, DependencyPropertyChangedEventArgs e )
 		{
-			LanneRen oLanneRen = sender as LanneRen;
+			LightningChart oLanneRen = sender as LightningChart;
 			ElvaRo.WPF.ChartingMVVM.Views.View3D.View3D oldValue = e.OldValue as ElvaRo.WPF.ChartingMVVM.Views.View3D.View3D;
 			ElvaRo.WPF.ChartingMVVM.Views.View3D.View3D newValue = e.NewValue as ElvaRo.WPF.ChartingMVVM.Views.View3D.View3D;
 
@@ -830,7 +826,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 		internal static void OnViewXYChanged( DependencyObject sender, DependencyPropertyChangedEventArgs e )
 		{
-			LanneRen oLanneRen = sender as LanneRen;
+			LightningChart oLanneRen = sender as LightningChart;
 			ElvaRo.WPF.ChartingMVVM.Views.ViewXY.ViewXY oldValue = e.OldValue as ElvaRo.WPF.ChartingMVVM.Views.ViewXY.ViewXY;
 			ElvaRo.WPF.ChartingMVVM.Views.ViewXY.ViewXY newValue = e.NewValue as ElvaRo.WPF.ChartingMVVM.Views.ViewXY.ViewXY;
 
@@ -846,7 +842,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 		internal static void OnViewPolarChanged( DependencyObject sender, DependencyPropertyChangedEventArgs e )
 		{
-			LanneRen oLanneRen = sender as LanneRen;
+			LightningChart oLanneRen = sender as LightningChart;
 			ElvaRo.WPF.ChartingMVVM.Views.ViewPolar.ViewPolar oldValue = e.OldValue as ElvaRo.WPF.ChartingMVVM.Views.ViewPolar.ViewPolar;
 			ElvaRo.WPF.ChartingMVVM.Views.ViewPolar.ViewPolar newValue = e.NewValue as ElvaRo.WPF.ChartingMVVM.Views.ViewPolar.ViewPolar;
 
@@ -865,7 +861,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			if( e.NewValue == e.OldValue )// Check for identity.
 				return;
 
-			LanneRen oLanneRen = ( LanneRen )sender;
+			LightningChart oLanneRen = ( LightningChart )sender;
 			ElvaRo.WPF.ChartingMVVM.Views.ViewSmith.ViewSmith oSmithView = e.NewValue as ElvaRo.WPF.ChartingMVVM.Views.ViewSmith.ViewSmith;
 
 			// if smith view is equal to new value and new value is not null
@@ -884,7 +880,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			if( e.NewValue == e.OldValue )// Check for identity.
 				return;
 
-			LanneRen oLanneRen = ( LanneRen )sender;
+			LightningChart oLanneRen = ( LightningChart )sender;
 			ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D.ViewPie3D oViewPie3D = e.NewValue as ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D.ViewPie3D;
 
 			// if viewpie3d is equal to new value and new value is not null
@@ -902,7 +898,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			if( e.NewValue == e.OldValue )// Check for identity.
 				return;
 
-			LanneRen oLanneRen = ( LanneRen )sender;
+			LightningChart oLanneRen = ( LightningChart )sender;
 			ActiveView type = ( ActiveView )e.NewValue;
 
 			// The identity test above compares boxed objects by reference, so two boxed values of
@@ -922,7 +918,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			if( e.NewValue == e.OldValue )// Check for identity.
 				return;
 
-			LanneRen oLanneRen = ( LanneRen )sender;
+			LightningChart oLanneRen = ( LightningChart )sender;
 			DispatcherTimer effectControllerTimer = ( DispatcherTimer )e.NewValue;
 
 			// If the current timer equals the new one then return

@@ -27,7 +27,7 @@ namespace ElvaRo.WPF.ChartingMVVM
     /// <summary>
     /// Chart control.
     /// </summary>
-    public sealed partial class LanneRen : ContentControl, IChartNode, IChartNodeInt, IDisposable, IWeakEventListener, IComponentConnector
+    public sealed partial class LightningChart : ContentControl, IChartNode, IChartNodeInt, IDisposable, IWeakEventListener, IComponentConnector
     {
         #region Events
         #region BT
@@ -882,8 +882,8 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 return;
             }
-            LanneRen chart =
-              (LanneRen)d;
+            LightningChart chart =
+              (LightningChart)d;
             var tat = (RenderOptionsCommon)e.NewValue;
             // Setting the same non-null object again is ignored. Null always passes through to
             // amxjv, so clearing the options takes effect.
@@ -911,8 +911,8 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 return;
             }
-            LanneRen chart =
-                (LanneRen)d;
+            LightningChart chart =
+                (LightningChart)d;
             var tat = (ChartOptions)e.NewValue;
             // As above, null is still forwarded to amxju, while a repeat of the current options
             // object is ignored.
@@ -951,8 +951,8 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 return;
             }
-            LanneRen chart =
-            (LanneRen)d;
+            LightningChart chart =
+            (LightningChart)d;
             var tat = e.NewValue as Stream;
             // A null stream is always passed to amxqw, while a repeat of the current stream is
             // ignored.

@@ -1,16 +1,13 @@
 using global::ElvaRo.RenderingDefinitions;
 using global::ElvaRo.RenderingEngine;
 using global::ElvaRo.WPF.ChartingMVVM.Axes;
-using global::ElvaRo.WPF.ChartingMVVM.Legends;
 using global::ElvaRo.WPF.ChartingMVVM.Maps;
-using global::ElvaRo.WPF.ChartingMVVM.Model3D.Optimization;
 using global::ElvaRo.WPF.ChartingMVVM.Titles;
 using global::ElvaRo.WPF.ChartingMVVM.Views;
 using global::ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D;
 using global::ElvaRo.WPF.ChartingMVVM.Views.ViewRound;
 using global::ElvaRo.WPF.ChartingMVVM.Views.ViewSmith;
 using global::ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
-using global::ElvaRo.WPF.ChartingMVVM.Views.XYView.XYObjects;
 using global::System;
 using global::System.Collections.Generic;
 using global::System.ComponentModel;
@@ -31,7 +28,7 @@ using global::System.Windows.Threading;
 
 namespace ElvaRo.WPF.ChartingMVVM
 {
-	public sealed partial class LanneRen : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable, IComponentConnector
+	public sealed partial class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable, IComponentConnector
 	{
 		private void OnKeyUp(object o, KeyEventArgs e)
 		{
@@ -876,7 +873,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 		{
 			if (m_bDisposed)
 			{
-				throw new ChartException(this, MessageType.DisposedObjectAction, "LanneRen.OnResizeInternal()", true);
+				throw new ChartException(this, MessageType.DisposedObjectAction, "LightningChart.OnResizeInternal()", true);
 			}
 			UpdateLocalExpirableTransformCopy();
 			if (UpdateControlSizeMetricsIfChanged(wControl, hControl, bTranslateUnits))
@@ -1008,7 +1005,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			// Overwrites any earlier resize flag with the failure state. The method returns true
 			// only after a successful rebuild while the update thread is consuming a resize.
 			m_bChartControlResized = flag;
-			return !flag && m_renUpdateThreadState == LanneRen.RenderingUpdateThreadState.ResizeEventConsumptionRedepiction;
+			return !flag && m_renUpdateThreadState == LightningChart.RenderingUpdateThreadState.ResizeEventConsumptionRedepiction;
 		}
 
 		private void NotifySizeChanged()
@@ -1025,7 +1022,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			global::ElvaRo.RenderingDefinitions.RectangleRD rectangleRD = new global::ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, (float)wControl, (float)hControl);
 			if (m_rd != null)
 			{
-				if (m_renUpdateThreadState == LanneRen.RenderingUpdateThreadState.ResizeEventConsumptionRedepiction || m_renUpdateThreadState == LanneRen.RenderingUpdateThreadState.InitialResizeEventConsumptionRedepiction)
+				if (m_renUpdateThreadState == LightningChart.RenderingUpdateThreadState.ResizeEventConsumptionRedepiction || m_renUpdateThreadState == LightningChart.RenderingUpdateThreadState.InitialResizeEventConsumptionRedepiction)
 				{
 					m_rd.DrawFilledRectangle(rectangleRD, 0.0, ColorRD.White, ColorRD.White, ref m_ridImageHandle);
 				}

@@ -12,7 +12,7 @@ namespace ElvaRo.WPF.ChartingMVVM
     using global::ElvaRo.RenderingEngine;
     using global::ElvaRo.WPF.ChartingMVVM.Views;
 
-    public sealed partial class LanneRen : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable, IComponentConnector
+    public sealed partial class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable, IComponentConnector
     {
         /// <summary>
         /// HRESULT for out of memory; unchecked is needed because 0x8007000E does not fit in a
@@ -21,7 +21,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// </summary>
         private const int E_OUTOFMEMORY = unchecked((int)0x8007000E);
 
-        public LanneRen.ThemeBasics CustomDynamicTheme
+        public LightningChart.ThemeBasics CustomDynamicTheme
         {
             get { return m_CustomDynamicTheme; }
             set
@@ -48,7 +48,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// <summary>
         /// Gets a copy of the magma color theme.
         /// </summary>
-        public LanneRen.ThemeBasics GetThemeMagma()
+        public LightningChart.ThemeBasics GetThemeMagma()
         {
             // Returns a rebuilt copy, so editing it leaves the built-in theme unchanged.
             return getDynamicTheme(RedMagmaTheme);
@@ -57,7 +57,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// <summary>
         /// Gets a copy of the turquoise hexagon color theme.
         /// </summary>
-        public LanneRen.ThemeBasics GetThemeTurquoiseHexagon()
+        public LightningChart.ThemeBasics GetThemeTurquoiseHexagon()
         {
             return getDynamicTheme(TurquoiseHexagon);
         }
@@ -65,7 +65,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// <summary>
         /// Gets a copy of the auroras color theme.
         /// </summary>
-        public LanneRen.ThemeBasics GetThemeAuroras()
+        public LightningChart.ThemeBasics GetThemeAuroras()
         {
             return getDynamicTheme(Auroras);
         }
@@ -73,7 +73,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// <summary>
         /// Gets a copy of the paper sheet color theme.
         /// </summary>
-        public LanneRen.ThemeBasics GetThemePaper()
+        public LightningChart.ThemeBasics GetThemePaper()
         {
             return getDynamicTheme(Paper);
         }
@@ -81,7 +81,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// <summary>
         /// Gets a copy of the red carbon color theme.
         /// </summary>
-        public LanneRen.ThemeBasics GetThemeRedCarbon()
+        public LightningChart.ThemeBasics GetThemeRedCarbon()
         {
             return getDynamicTheme(RedCarbon);
         }
@@ -89,7 +89,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// <summary>
         /// Gets a copy of the brushed metal color theme.
         /// </summary>
-        public LanneRen.ThemeBasics GetThemeBrushedMetal()
+        public LightningChart.ThemeBasics GetThemeBrushedMetal()
         {
             return getDynamicTheme(BrushedMetal);
         }
@@ -97,7 +97,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// <summary>
         /// Gets a copy of the cyber space world color theme.
         /// </summary>
-        public LanneRen.ThemeBasics GetThemeWorldCyberSpace()
+        public LightningChart.ThemeBasics GetThemeWorldCyberSpace()
         {
             return getDynamicTheme(WorldCyberSpace);
         }
@@ -112,7 +112,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // Only CustomPalette and View3DWallsColoring are rebuilt as new objects; every other
             // member is assigned as is. A ThemeBasics member that is not listed here keeps its
             // default in the copy. A null theme or palette throws.
-            LanneRen.ThemeBasics theme = new LanneRen.ThemeBasics
+            LightningChart.ThemeBasics theme = new LightningChart.ThemeBasics
             {
                 AnnotationBorderColor = themeToDuplicate.AnnotationBorderColor,
                 AnnotationTextColor = themeToDuplicate.AnnotationTextColor,
@@ -158,7 +158,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// </summary>
         internal Wall3DColors duplicateWall3DColors(Wall3DColors wall3DColors)
         {
-            LanneRen.Wall3DColors column = new LanneRen.Wall3DColors
+            LightningChart.Wall3DColors column = new LightningChart.Wall3DColors
             {
                 Ambient = wall3DColors.Ambient,
                 Diffuse = wall3DColors.Diffuse,

@@ -16,7 +16,7 @@ using ElvaRo.WPF.ChartingMVVM.Views.ViewSmith;
 
 namespace ElvaRo.WPF.ChartingMVVM
 {
-    public sealed partial class LanneRen : System.Windows.Controls.ContentControl, IChartNode, IChartNodeInt, IWeakEventListener
+    public sealed partial class LightningChart : System.Windows.Controls.ContentControl, IChartNode, IChartNodeInt, IWeakEventListener
     {
         #region Color Theme
 

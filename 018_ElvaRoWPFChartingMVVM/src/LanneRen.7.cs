@@ -20,7 +20,7 @@ using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
 
 namespace ElvaRo.WPF.ChartingMVVM;
 
-public sealed partial class LanneRen : System.Windows.Controls.ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable, IComponentConnector
+public sealed partial class LightningChart : System.Windows.Controls.ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable, IComponentConnector
 {
     /// <summary>
     /// Pushes the theme's colours into every part of the chart: the control's title and background,

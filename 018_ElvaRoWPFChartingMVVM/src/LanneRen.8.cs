@@ -1,14 +1,8 @@
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.View2D;
-using ElvaRo.View2D.Shapes;
 using ElvaRo.WPF.ChartingMVVM.Axes;
-using ElvaRo.WPF.ChartingMVVM.Charts;
-using ElvaRo.WPF.ChartingMVVM.Shapes;
-using ElvaRo.WPF.ChartingMVVM.Styling;
-using ElvaRo.WPF.ChartingMVVM.Subchart;
 namespace ElvaRo.WPF.ChartingMVVM
 {
-    public sealed partial class LanneRen : System.Windows.Controls.ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, System.IDisposable, System.Windows.Markup.IComponentConnector
+    public sealed partial class LightningChart : System.Windows.Controls.ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, System.IDisposable, System.Windows.Markup.IComponentConnector
     {
         /// <summary>
         /// Every wall gets the same five material values. The primary strip colour goes to X on the
@@ -63,7 +57,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             view.m_wallBottom.SetCurrentValue(Views.View3D.WallXZ.GridStripColorZProperty, secondaryStripColor.ToCurrentPlat());
             view.m_wallBottom.SetCurrentValue(Views.View3D.WallXZ.GridStripColorXProperty, primaryStripColor.ToCurrentPlat());
         }
-        internal ElvaRo.RenderingDefinitions.PointFloat GetLabelPosition(global::tasjw label, LanneRen.dcndu measureText)
+        internal ElvaRo.RenderingDefinitions.PointFloat GetLabelPosition(global::tasjw label, LightningChart.dcndu measureText)
         {
             // The size is measured lazily and cached on the label, so the measureText callback
             // only runs while amvma is still Empty.

@@ -1,4 +1,3 @@
-using WelveLioLicenceDecoder;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -13,14 +12,13 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 
 using ElvaRo.RenderingEngine;
-using ElvaRo.WPF.ChartingMVVM.Tools;
 
 namespace ElvaRo.WPF.ChartingMVVM
 {
 	/// <summary>
-	/// User control for LanneRen's base type.
+	/// User control for LightningChart's base type.
 	/// </summary>
-	public sealed partial class LanneRen : ContentControl, IWeakEventListener, IChartNode
+	public sealed partial class LightningChart : ContentControl, IWeakEventListener, IChartNode
 	{
 		private void setSeriesStackedHorizAxis(Axes.AxisX axisX, Axes.AxisY axisY, int nBarPositions, float minX, List<BarSeriesData> stackItems, int nTotalItemThickness, TempListRectangleRD tempListRects = null)
 		{
@@ -1125,7 +1123,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 		private static void onHeadlessSizeChanged(DependencyObject o, DependencyPropertyChangedEventArgs e)
 		{
-			if (o is LanneRen lc && lc.isInHeadlessMode)
+			if (o is LightningChart lc && lc.isInHeadlessMode)
 			{
 				// Automatic width or height leaves no pixel size to apply, so the change is
 				// ignored.

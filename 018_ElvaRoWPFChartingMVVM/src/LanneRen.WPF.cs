@@ -6,15 +6,8 @@ using System.Windows.Controls;
 
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
-using ElvaRo.RenderingEngine.Shared;
-using ElvaRo.WPF.ChartingMVVM.Database;
-using ElvaRo.WPF.ChartingMVVM.Events;
-using ElvaRo.WPF.ChartingMVVM.Events.Shared;
-using ElvaRo.WPF.ChartingMVVM.Markers;
-using ElvaRo.WPF.ChartingMVVM.Performance;
 using ElvaRo.WPF.ChartingMVVM.Series3D;
 using ElvaRo.WPF.ChartingMVVM.SeriesXY;
-using ElvaRo.WPF.ChartingMVVM.SeriesXY.Shared;
 using ElvaRo.WPF.ChartingMVVM.Titles;
 using ElvaRo.WPF.ChartingMVVM.Views;
 using ElvaRo.WPF.ChartingMVVM.Views.View3D;
@@ -25,7 +18,7 @@ using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
 
 namespace ElvaRo.WPF.ChartingMVVM
 {
-	public sealed partial class LanneRen : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
+	public sealed partial class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
 	{
         #region private methods
 

@@ -20,30 +20,12 @@ using System.Drawing.Drawing2D;
 
 using ElvaRo.WPF.ChartingMVVM.Annotations;
 using ElvaRo.WPF.ChartingMVVM.Axes;
-using ElvaRo.WPF.ChartingMVVM.Events;
-using ElvaRo.WPF.ChartingMVVM.Markers;
-using ElvaRo.WPF.ChartingMVVM.Series;
 using ElvaRo.WPF.ChartingMVVM.Views;
-using ElvaRo.WPF.ChartingMVVM.Tools;
-using ElvaRo.WPF.ChartingMVVM.Tools.Interpolation;
-using ElvaRo.WPF.ChartingMVVM.Series.Points;
-using ElvaRo.WPF.ChartingMVVM.Series.OHLC;
-using ElvaRo.WPF.ChartingMVVM.Series.RangeRects;
-using ElvaRo.WPF.ChartingMVVM.Series.WaveformBox;
-using ElvaRo.WPF.ChartingMVVM.Series.Spectrograms;
-using ElvaRo.WPF.ChartingMVVM.Lines;
-using ElvaRo.WPF.ChartingMVVM.Rectangles;
-using ElvaRo.WPF.ChartingMVVM.Ellipses;
-using ElvaRo.WPF.ChartingMVVM.ExtraComponents;
-using ElvaRo.WPF.ChartingMVVM.Helpers;
 using ElvaRo;
-using ElvaRo.WPF.ChartingMVVM.Series.Radar;
-using ElvaRo.WPF.ChartingMVVM.Exceptions;
 using System.Threading;
 using System.Diagnostics;
 using System.Windows.Automation;
 using System.Windows.Automation.Peers;
-using ElvaRo.WPF.ChartingMVVM.Tools.AutomationPeers;
 using System.ComponentModel.Design;
 using System.Windows.Automation.Provider;
 using IContainer = System.ComponentModel.IContainer;
@@ -53,7 +35,7 @@ using ElvaRo.WPF.ChartingMVVM.Maps;
 
 namespace ElvaRo.WPF.ChartingMVVM
 {
-    public sealed partial class LanneRen : ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
+    public sealed partial class LightningChart : ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
     {
         #region Private fields & properties
 
@@ -244,7 +226,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// construction. A change to one chart's theme object does not reach another chart's. All
         /// the colour strings are converted again for every new chart.
         /// </summary>
-        internal LanneRen.ThemeBasics RedMagmaTheme = new LanneRen.ThemeBasics()
+        internal LightningChart.ThemeBasics RedMagmaTheme = new LightningChart.ThemeBasics()
         {
 
             MasterHueDeg = 0,
@@ -285,7 +267,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             customPaletteSteps = new System.Windows.Media.Color[] { ChartTools.ColorHSVA(60,0.8,0.9,1), ChartTools.ColorHSVA(1, 0, 1, 1), ChartTools.ColorHSVA(30, 1.0, 1.0, 1.0) }
 
         };
-        internal LanneRen.ThemeBasics TurquoiseHexagon = new LanneRen.ThemeBasics()
+        internal LightningChart.ThemeBasics TurquoiseHexagon = new LightningChart.ThemeBasics()
         {
             MasterHueDeg = 180,
             SliceHueStep = 54,
@@ -334,7 +316,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
         };
 
-        internal LanneRen.ThemeBasics Auroras = new LanneRen.ThemeBasics()
+        internal LightningChart.ThemeBasics Auroras = new LightningChart.ThemeBasics()
         {
 
             MasterHueDeg = 140,
@@ -384,7 +366,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
         };
 
-        internal LanneRen.ThemeBasics BrushedMetal = new LanneRen.ThemeBasics()
+        internal LightningChart.ThemeBasics BrushedMetal = new LightningChart.ThemeBasics()
         {
             MasterHueDeg = 0,
             SliceHueStep = 67,
@@ -423,7 +405,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
             }
         };
-        internal LanneRen.ThemeBasics Paper = new LanneRen.ThemeBasics()
+        internal LightningChart.ThemeBasics Paper = new LightningChart.ThemeBasics()
         {
             MasterHueDeg = 45,
             SliceHueStep = 67,
@@ -466,7 +448,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
             }
         };
-        internal LanneRen.ThemeBasics RedCarbon = new LanneRen.ThemeBasics()
+        internal LightningChart.ThemeBasics RedCarbon = new LightningChart.ThemeBasics()
         {
             MasterHueDeg = -10,
             SliceHueStep = 82,
@@ -512,7 +494,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             customPaletteSteps = new System.Windows.Media.Color[] { ChartTools.ColorHSVA(-5, 0.8, 1.0, 1.0), ChartTools.ColorHSVA(90, 0, 1, 1), ChartTools.ColorHSVA(60, 1.0, 1, 1.0) }
 
         };
-        internal LanneRen.ThemeBasics WorldCyberSpace = new LanneRen.ThemeBasics()
+        internal LightningChart.ThemeBasics WorldCyberSpace = new LightningChart.ThemeBasics()
         {
             MasterHueDeg = 280,
             SliceHueStep = 62,
@@ -653,7 +635,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
         #endregion
 
-        public LanneRen(RenderingSettings renderingSettings)
+        public LightningChart(RenderingSettings renderingSettings)
         {
             // amxbq is true while InitializeChart runs and is cleared only once InitializeChart
             // returns.

@@ -9,8 +9,8 @@ using System.Windows.Markup;
 
 namespace ElvaRo.WPF.ChartingMVVM
 {
-    #region LanneRen Class
-    public sealed partial class LanneRen : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable, IComponentConnector
+    #region LightningChart Class
+    public sealed partial class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable, IComponentConnector
     {
         /// <summary>
         /// Draws points, then the line, then the title box. Title texts are only collected in

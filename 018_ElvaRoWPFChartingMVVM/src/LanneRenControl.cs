@@ -12,7 +12,7 @@ namespace ElvaRo.WPF.ChartingMVVM
     /// <summary>
     /// Represents the chart control.
     /// </summary>
-    public sealed partial class LanneRen : System.Windows.Controls.ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
+    public sealed partial class LightningChart : System.Windows.Controls.ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
     {
         /// <summary>
         /// Renders the high/low bar series of one X axis. a_dataIndex 0 uses the vertical layout

@@ -1,17 +1,9 @@
-using ElvaRo.LicenseSystem;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
-using ElvaRo.WPF.ChartingMVVM.Action;
 using ElvaRo.WPF.ChartingMVVM.Axes;
-using ElvaRo.WPF.ChartingMVVM.AxesLayout;
-using ElvaRo.WPF.ChartingMVVM.Data;
-using ElvaRo.WPF.ChartingMVVM.Export;
-using ElvaRo.WPF.ChartingMVVM.Export.NET;
 using ElvaRo.WPF.ChartingMVVM.SeriesXY;
 using ElvaRo.WPF.ChartingMVVM.Titles;
-using ElvaRo.WPF.ChartingMVVM.Views.MapView;
 using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
-using ElvaRo.WPF.ChartingMVVM.Views.ViewXYZ;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -21,7 +13,7 @@ using pointf = ElvaRo.RenderingDefinitions.PointFloat;
 using pointdd = ElvaRo.RenderingDefinitions.PointDouble2D;
 namespace ElvaRo.WPF.ChartingMVVM
 {
-    public sealed partial class LanneRen : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
+    public sealed partial class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
     {
         #region "Updated draw mvdb"
         /// <summary>

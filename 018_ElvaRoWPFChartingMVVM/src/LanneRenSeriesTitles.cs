@@ -5,7 +5,7 @@ using ElvaRo.WPF.ChartingMVVM.Titles;
 
 namespace ElvaRo.WPF.ChartingMVVM
 {
-    public sealed partial class LanneRen
+    public sealed partial class LightningChart
     {
         /// <summary>
         /// Places the titles of the visible XY series and renders them, clipped to the graph or to the series' stack segment.

@@ -4,12 +4,9 @@ using System.Linq;
 using System.Drawing;
 using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
 using ElvaRo;
-using ElvaRo.WPF.ChartingMVVM.Charts;
 using ElvaRo.WPF.ChartingMVVM.Annotations;
-using ElvaRo.WPF.ChartingMVVM.Series;
 using ElvaRo.WPF.ChartingMVVM.Axes;
 using ElvaRo.WPF.ChartingMVVM;
-using ElvaRo.WPF.ChartingMVVM.Utility;
 using System.Windows.Media.Imaging;
 using System.Windows;
 using System.Windows.Controls;
@@ -24,7 +21,7 @@ namespace ElvaRo.WPF.ChartingMVVM
     /// <summary>
     /// Chart control.
     /// </summary>
-    public sealed partial class LanneRen : ContentControl, System.Windows.IWeakEventListener, ElvaRo.WPF.ChartingMVVM.IChartNode, ElvaRo.WPF.ChartingMVVM.IChartNodeInt
+    public sealed partial class LightningChart : ContentControl, System.Windows.IWeakEventListener, ElvaRo.WPF.ChartingMVVM.IChartNode, ElvaRo.WPF.ChartingMVVM.IChartNodeInt
     {
         #region xy render
 

@@ -14,25 +14,11 @@ using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.ChartingMVVM.SeriesRound;
 using ElvaRo.WPF.ChartingMVVM.Titles;
 using ElvaRo.WPF.ChartingMVVM.Axes;
-using ElvaRo.WPF.ChartingMVVM.ConstantLines;
 using ElvaRo.WPF.ChartingMVVM.Views;
-using ElvaRo.WPF.ChartingMVVM.ToolTips;
-using ElvaRo.WPF.ChartingMVVM.PointMarkers;
-using ElvaRo.WPF.ChartingMVVM.GridStrips;
-using ElvaRo.WPF.ChartingMVVM.GridStripsRadar;
-using ElvaRo.WPF.ChartingMVVM.GridStripsSmith;
 using ElvaRo.WPF.ChartingMVVM.EventMarkers;
-using ElvaRo.WPF.ChartingMVVM.SeriesXy;
-using ElvaRo.WPF.ChartingMVVM.SeriesRadar;
 using ElvaRo.WPF.ChartingMVVM.SeriesSmith;
-using ElvaRo.WPF.ChartingMVVM.Animations;
 using ElvaRo.WPF.ChartingMVVM.Annotations;
-using ElvaRo.WPF.ChartingMVVM.SeriesStyles;
-using ElvaRo.WPF.ChartingMVVM.LinearGauges;
-using ElvaRo.WPF.ChartingMVVM.RadialGauges;
 
-using ElvaRo.WPF.ChartingMVVM.SeriesXyzSmith;
-using ElvaRo.WPF.ChartingMVVM.SeriesXyzRadar;
 using ElvaRo.WPF.ChartingMVVM.Views.ViewRound;
 using ElvaRo.WPF.ChartingMVVM.Views.ViewSmith;
 using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
@@ -40,7 +26,6 @@ using System.Windows.Input;
 
 using Mouse = System.Windows.Input.Mouse;
 using Point = System.Windows.Point;
-using ElvaRo.WPF.ChartingMVVM.Controls;
 
 namespace ElvaRo.WPF.ChartingMVVM
 {

@@ -6,17 +6,12 @@ using Drawing = System.Drawing;
 
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
-using LightningChart.DirectX;
 
 using ElvaRo.WPF.ChartingMVVM.Axes;
-using ElvaRo.WPF.ChartingMVVM.AxesNotifying;
 using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
-using ElvaRo.WPF.ChartingMVVM.Views.ViewSurface3D;
 using ElvaRo.WPF.ChartingMVVM.Views.ViewSmith;
 using ElvaRo.WPF.ChartingMVVM.Views.View2D;
 using ElvaRo.WPF.ChartingMVVM.Views.ViewPolar;
-using ElvaRo.WPF.ChartingMVVM.Resources;
-using ElvaRo.WPF.ChartingMVVM.SeriesNotifying;
 using ElvaRo.WPF.ChartingMVVM.SeriesXY;
 using ElvaRo.WPF.ChartingMVVM.SeriesPolar;
 using ElvaRo.WPF.ChartingMVVM.SeriesSmith;

@@ -8,25 +8,13 @@ using System.Security.Cryptography.X509Certificates;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
-using DirectXAttribute;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
 using ElvaRo.WPF.ChartingMVVM.Annotations;
-using ElvaRo.WPF.ChartingMVVM.AreaSeries;
 using ElvaRo.WPF.ChartingMVVM.Axes;
-using ElvaRo.WPF.ChartingMVVM.Bindings;
-using ElvaRo.WPF.ChartingMVVM.Lifetime;
 using ElvaRo.WPF.ChartingMVVM.SeriesXY;
-using ElvaRo.WPF.ChartingMVVM.Shared;
-using ElvaRo.WPF.ChartingMVVM.SpiderChart;
 using ElvaRo.WPF.ChartingMVVM.Titles;
-using ElvaRo.WPF.ChartingMVVM.TreeMap;
-using ElvaRo.WPF.ChartingMVVM.UI;
-using ElvaRo.WPF.ChartingMVVM.Undo;
-using ElvaRo.WPF.ChartingMVVM.Views.ViewPie;
 using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
-using ElvaRo.WPF.ChartingMVVM.Views.ViewXYZ;
-using ElvaRo.WPF.ChartingMVVM.XAxisScrollPanel;
 
 namespace ElvaRo.WPF.ChartingMVVM;
 

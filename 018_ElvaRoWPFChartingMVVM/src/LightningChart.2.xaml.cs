@@ -7,21 +7,15 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 	using ElvaRo.RenderingEngine;
 	using ElvaRo.RenderingDefinitions;
-	using ElvaRo.Shared;
-	using ElvaRo.WPF.ChartingMVVM.Dependencies;
 	using ElvaRo.WPF.ChartingMVVM.Views;
-	using ElvaRo.WPF.ChartingMVVM.Views.ModelXY;
 	using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
 	using ElvaRo.WPF.ChartingMVVM.Axes;
 	using ElvaRo.WPF.ChartingMVVM.EventMarkers;
-	using ElvaRo.WPF.ChartingMVVM.MiscFuncts;
-	using ElvaRo.WPF.ChartingMVVM.Memory;
 	using System.Windows.Markup;
 	using ElvaRo.WPF.ChartingMVVM.SeriesXY;
 	using static ElvaRo.WPF.ChartingMVVM.Views.ViewXY.ViewXY;
 	using Microsoft.Win32;
 
-	using ElvaRo.RenderingDefinitions.ExceptionTracking;
 
 	/// <summary>
 	///  Chart control.

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
-using ElvaRo.PaintEngine;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
 using ElvaRo.WPF.ChartingMVVM;
@@ -12,7 +11,6 @@ using ElvaRo.WPF.ChartingMVVM.Axes;
 using ElvaRo.WPF.ChartingMVVM.SeriesXY;
 using ElvaRo.WPF.ChartingMVVM.Views;
 using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
-using ElvaRo.WPF.ChartingMVVM.Zooming;
 
 namespace ElvaRo.WPF.ChartingMVVM
 {

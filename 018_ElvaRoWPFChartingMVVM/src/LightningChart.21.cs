@@ -3,12 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.ChartingMVVM.Annotations;
-using ElvaRo.WPF.ChartingMVVM.Events;
-using ElvaRo.WPF.ChartingMVVM.Math;
 using ElvaRo.WPF.ChartingMVVM.Views;
-using ElvaRo.WPF.ChartingMVVM.Views.Axes;
-using ElvaRo.WPF.ChartingMVVM.Views.SeriesCollection;
-using ElvaRo.WPF.ChartingMVVM.Views.ToolTips;
 
 namespace ElvaRo.WPF.ChartingMVVM
 {

@@ -23,7 +23,6 @@ using ElvaRo.WPF.ChartingMVVM.Axes;
 using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
 using System.Windows.Threading;
 using ElvaRo.WPF.ChartingMVVM.Views;
-using ElvaRo.SlimDX;
 #region public
 namespace ElvaRo.WPF.ChartingMVVM
 {

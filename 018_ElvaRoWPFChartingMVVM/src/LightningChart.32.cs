@@ -19,18 +19,8 @@ using System.Collections.Concurrent;
 using ElvaRo.WPF.ChartingMVVM.Views;
 using ElvaRo.WPF.ChartingMVVM.SeriesXY;
 using ElvaRo.WPF.ChartingMVVM.Axes;
-using ElvaRo.WPF.ChartingMVVM.State;
 using ElvaRo.WPF.ChartingMVVM.Series3D;
-using ElvaRo.WPF.ChartingMVVM.Effects3D;
-using ElvaRo.WPF.ChartingMVVM.Charting;
-using ElvaRo.WPF.ChartingMVVM.Legends;
-using ElvaRo.WPF.ChartingMVVM.Computation;
-using ElvaRo.WPF.ChartingMVVM.ComputationPrivate;
-using ElvaRo.WPF.ChartingMVVM.ComputationPrivateOptimized;
-using ElvaRo.WPF.ChartingMVVM.Tools;
-using ElvaRo.WPF.ChartingMVVM.Drawing;
 using ElvaRo.WPF.ChartingMVVM.Maps;
-using ElvaRo.WPF.ChartingMVVM.Information;
 using ElvaRo.RenderingDefinitions;
 
 namespace ElvaRo.WPF.ChartingMVVM

@@ -8,26 +8,14 @@ using System.Windows.Controls;
 using System.Windows.Markup;
 using System.Windows.Media;
 using System.Windows.Resources;
-using ElvaRo.MultiTouchLogic;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
-using ElvaRo.RenderingEngineDirectX;
 using ElvaRo.WPF.ChartingMVVM;
-using ElvaRo.WPF.ChartingMVVM.ChartComponents;
-using ElvaRo.WPF.ChartingMVVM.ChartComponents.MouseRouting;
-using ElvaRo.WPF.ChartingMVVM.ChartComponents.ToolTips;
-using ElvaRo.WPF.ChartingMVVM.Series;
-using ElvaRo.WPF.ChartingMVVM.Series.SeriesData;
-using ElvaRo.WPF.ChartingMVVM.Series.SeriesProperties;
 using ElvaRo.WPF.ChartingMVVM.Series3D;
-using ElvaRo.WPF.ChartingMVVM.Series3D.SeriesParts;
-using ElvaRo.WPF.ChartingMVVM.Series3D.SeriesParts.Surface3D;
 using ElvaRo.WPF.ChartingMVVM.Titles;
 using ElvaRo.WPF.ChartingMVVM.Views;
 using ElvaRo.WPF.ChartingMVVM.Views.View3D;
 using ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D;
-using ElvaRo.WPF.MouseEvents;
-using LightningChartShared;
 using SharpDX;
 
 #nullable enable

@@ -11,22 +11,12 @@ using ElvaRo.RenderingEngine;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.ChartingMVVM.SeriesXY;
 using ElvaRo.WPF.ChartingMVVM.Titles;
-using ElvaRo.WPF.ChartingMVVM.Bands;
 using ElvaRo.WPF.ChartingMVVM.Annotations;
 using ElvaRo.WPF.ChartingMVVM.Axes;
-using ElvaRo.WPF.ChartingMVVM.Legends;
-using ElvaRo.WPF.ChartingMVVM.BarCharting;
-using ElvaRo.WPF.ChartingMVVM.FastTrackAxes;
-using ElvaRo.WPF.ChartingMVVM.CursorGui;
-using ElvaRo.WPF.ChartingMVVM.Views.ViewBarChart3D;
-using ElvaRo.WPF.ChartingMVVM.Views.ViewPie;
 using ElvaRo.WPF.ChartingMVVM.Views.ViewPolar;
 using ElvaRo.WPF.ChartingMVVM.Views;
 using ElvaRo.WPF.ChartingMVVM.Views.ViewSmith;
 using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
-using ElvaRo.WPF.ChartingMVVM.Views.ViewBarChart;
-using ElvaRo.WPF.ChartingMVVM.Views.ViewPyramid;
-using ElvaRo.WPF.ChartingMVVM.Views.ViewFunnel;
 
 namespace ElvaRo.WPF.ChartingMVVM
 {

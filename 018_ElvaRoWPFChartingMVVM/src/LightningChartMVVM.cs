@@ -1,14 +1,9 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using ElvaRo.CommonUtilities;
-using ElvaRo.Rendering;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
-using ElvaRo.TextureAtlasUtilities;
-using ElvaRo.WPF.Charting.Axes;
 using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
-using ElvaRo.WPF.Util;
 
 namespace ElvaRo.WPF.ChartingMVVM
 {

@@ -1,14 +1,10 @@
 namespace ElvaRo.WPF.ChartingMVVM
 {
-    using ElvaRo.InternalUsage;
     using ElvaRo.Licensing;
     using ElvaRo.RenderingEngine;
     using ElvaRo.RenderingEngine.RenderingEngineBase;
     using ElvaRo.WPF.ChartingMVVM;
     using ElvaRo.WPF.ChartingMVVM.Axes;
-    using ElvaRo.WPF.ChartingMVVM.Geometry;
-    using ElvaRo.WPF.ChartingMVVM.MarkBacks;
-    using ElvaRo.WPF.ChartingMVVM.Periphery.DataHandlers;
     using ElvaRo.WPF.ChartingMVVM.Titles;
     using ElvaRo.WPF.ChartingMVVM.Views;
     using ElvaRo.WPF.ChartingMVVM.Views.View3D;
@@ -16,7 +12,6 @@ namespace ElvaRo.WPF.ChartingMVVM
     using ElvaRo.WPF.ChartingMVVM.Views.ViewPolar;
     using ElvaRo.WPF.ChartingMVVM.Views.ViewSmith;
     using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
-    using ElvaRo.WPF.ChartingMVVM.Indicators;
     using System;
     using System.ComponentModel;
     using System.Windows;

@@ -7,8 +7,6 @@ namespace ElvaRo.WPF.ChartingMVVM
     using ElvaRo.WPF;
     using ElvaRo.WPF.ChartingMVVM;
     using ElvaRo.WPF.ChartingMVVM.Axes;
-    using ElvaRo.WPF.ChartingMVVM.Fonts;
-    using ElvaRo.WPF.ChartingMVVM.Internal;
     using ElvaRo.WPF.ChartingMVVM.SeriesXY;
     using ElvaRo.WPF.ChartingMVVM.Titles;
     using ElvaRo.WPF.ChartingMVVM.Views;

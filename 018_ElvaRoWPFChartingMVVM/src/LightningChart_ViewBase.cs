@@ -5,11 +5,7 @@ using System.Windows.Ink;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.ChartingMVVM.Annotations;
 using ElvaRo.WPF.ChartingMVVM.SeriesXY;
-using ElvaRo.WPF.ChartingMVVM.PointLine;
 using System.Windows.Media.TextFormatting;
-using ElvaRo.PulseTools;
-using ElvaRo.WPF.Charting_shared;
-using ElvaRo.WPF.ChartingMVVM.SeriesXY.Special;
 
 namespace ElvaRo.WPF.ChartingMVVM
 {

@@ -7,8 +7,6 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.WPF.ChartingMVVM.Internal;
-using ElvaRo.WPF.ChartingMVVM.Themes;
 using ElvaRo.WPF.ChartingMVVM.TypeConverters;
 
 

@@ -5,10 +5,7 @@ namespace ElvaRo.WPF.ChartingMVVM
     using System.ComponentModel;
     using System.Runtime.Serialization;
 
-    using InternalInterfaces;
     using RenderingDefinitions;
-    using XYeahs;
-    using Properties;
     using TypeConverters;
 
     /// <summary>
@@ -29,9 +26,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 
         #region Dependency properties
 
-        public static readonly DependencyProperty WidthProperty = ChartNode.Register<double, ScrollButtonOptions>("Width", 0.0,
+        public static readonly DependencyProperty WidthProperty = ChartNode.RegisterDependencyProperty<double, ScrollButtonOptions>("Width", 0.0,
             new PropertyChangedCallback(OnWidthChanged),
-            new ChartNode.ValidateValueCallbackEvents(OnWidthValidateValue));
+            new ChartNode.CoerceValueDelegate(OnWidthValidateValue));
 
         [Description("Width.")]
         [DefaultValue(20)]

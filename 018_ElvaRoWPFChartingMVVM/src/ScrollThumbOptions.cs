@@ -6,10 +6,7 @@ namespace ElvaRo.WPF.ChartingMVVM
     using System.ComponentModel;
     using System.Runtime.Serialization;
 
-    using InternalInterfaces;
     using RenderingDefinitions;
-    using XYeahs;
-    using Properties;
     using TypeConverters;
 
     /// <summary>
@@ -73,9 +70,9 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// Values below 1 are raised to 1 by OnHeightValidateValue. The getter truncates, so 7.9
         /// reads back as 7.
         /// </summary>
-        public static readonly DependencyProperty HeightProperty = ChartNode.Register<double, ScrollThumbOptions>("Height", 20.0, 
+        public static readonly DependencyProperty HeightProperty = ChartNode.RegisterDependencyProperty<double, ScrollThumbOptions>("Height", 20.0, 
             new PropertyChangedCallback(OnHeightChanged),
-            new ChartNode.ValidateValueCallbackEvents(OnHeightValidateValue));
+            new ChartNode.CoerceValueDelegate(OnHeightValidateValue));
 
         [Description("Gets or sets height. This is a dependency property.")]
         [DefaultValue(20)]
@@ -164,9 +161,9 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// <summary>
         /// Negative widths are raised to 0. The constructor sets the width to 1.
         /// </summary>
-        public static readonly DependencyProperty BorderWidthProperty = ChartNode.Register<double, ScrollThumbOptions>("BorderWidth", 0.0,
+        public static readonly DependencyProperty BorderWidthProperty = ChartNode.RegisterDependencyProperty<double, ScrollThumbOptions>("BorderWidth", 0.0,
             new PropertyChangedCallback(OnBorderWidthChanged), 
-            new ChartNode.ValidateValueCallbackEvents(OnBorderWidthValidateValue));
+            new ChartNode.CoerceValueDelegate(OnBorderWidthValidateValue));
 
         [Description("Gets or sets border width. This is a dependency property.")]
         [DefaultValue(typeof(System.Double), "0")]

@@ -6,10 +6,7 @@ namespace ElvaRo.WPF.ChartingMVVM
     using System.Windows.Media;
     using System.Runtime.Serialization;
 
-    using InternalInterfaces;
     using RenderingDefinitions;
-    using XYeahs;
-    using Properties;
     using TypeConverters;
 
     /// <summary>

@@ -3,10 +3,8 @@ using System.Windows;
 using System.ComponentModel;
 using System.Linq;
 
-using ElvaRo.WPF.ChartingMVVM.Painters;
 using ElvaRo.WPF.ChartingMVVM.Axes;
 using ElvaRo.WPF.ChartingMVVM.SeriesXY;
-using ElvaRo.WPF.ChartingMVVM.SeriesBitmaps;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.ChartingMVVM.TypeConverters;
 using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
@@ -616,7 +614,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 		#region TriggeringXPosition
 		#region DependencyProperty Implementation
 
-		public static readonly DependencyProperty TriggeringXPositionProperty = ChartNode.ConstructProperty<double, Triggering>("TriggeringXPosition", 30, TriggeringXPositionPropertyChanged, CoerceTriggeringXPosition, null);
+		public static readonly DependencyProperty TriggeringXPositionProperty = ChartNode.RegisterDependencyProperty<double, Triggering>("TriggeringXPosition", 30, TriggeringXPositionPropertyChanged, CoerceTriggeringXPosition, null);
 
 		// .NET Property wrapper
 		[Description("Percents of graph width where the triggered position is drawn.")]

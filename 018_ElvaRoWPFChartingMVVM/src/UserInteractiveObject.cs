@@ -4,7 +4,6 @@ using System.Runtime.Serialization;
 using System.Windows;
 using System.Windows.Input;
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.StringDefinitions;
 using ElvaRo.WPF.ChartingMVVM.TypeConverters;
 
 namespace ElvaRo.WPF.ChartingMVVM
@@ -650,7 +649,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             UserInteractiveObject userInteractiveObject = (UserInteractiveObject)d;
             // Keeps the serialized field in step with the cursor tracking value.
-            ElvaRo.WPF.ChartingMVVM.ChartNode.SetValueIfChanged<bool>(ref userInteractiveObject.m_bEnableCursorTracking, (bool)e.NewValue);
+            ElvaRo.WPF.ChartingMVVM.ChartNode.UpdateValue<bool>(ref userInteractiveObject.m_bEnableCursorTracking, (bool)e.NewValue);
         }
 
         internal static void VisibleChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)

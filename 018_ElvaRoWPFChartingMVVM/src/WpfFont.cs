@@ -343,9 +343,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
                 else if (title is Titles.ChartTitle)
                 {
-                    if ((title as Titles.ChartTitle).Parent is LanneRen)
+                    if ((title as Titles.ChartTitle).Parent is LightningChart)
                     {
-                        LanneRen chart = (title as Titles.ChartTitle).Parent as LanneRen;
+                        LightningChart chart = (title as Titles.ChartTitle).Parent as LightningChart;
                         // Dropping the cached bitmap makes the axes, titles and ticks render again
                         // with the new font.
                         chart.m_spBitmapAxesTitlesTicks = null;

@@ -415,7 +415,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             base.FreeDrawData(vooav);
         }
 
-        internal override void ysris(object vooav, object vooaw, uint vooax, string vooay)
+        internal override void ExecPropertyChanged(object vooav, object vooaw, uint vooax, string vooay)
         {
             // A change coming from the crosshair line style drops the crosshair, so it is rebuilt
             // with the new style. The base always receives this annotation as the sender.
@@ -430,7 +430,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
         /// Axes are read again from the owner even when the base call fails, so the axis references
         /// always match the current owner.
         /// </summary>
-        internal override bool ysrit(IChartNodeInt vooav)
+        internal override bool ChangeParentChartNode(IChartNodeInt vooav)
         {
             bool result = base.ysrit(vooav);
             if (result)

@@ -239,7 +239,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             m_pnTargetAxisValues = pnTargetAxisValues;
             if (m_pnTargetAxisValues != null)
             {
-                m_pnTargetAxisValues.HandleAttach(this);
+                m_pnTargetAxisValues.ChangeParentChartNode(this);
             }
             else initTarget();
         }
@@ -255,7 +255,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             m_lineStyleTargetCrosshair = value;
             if (m_lineStyleTargetCrosshair != null)
             {
-                m_lineStyleTargetCrosshair.HandleAttach(this);
+                m_lineStyleTargetCrosshair.ChangeParentChartNode(this);
             }
             else initLineStyleTargetCrosshair();
         }
@@ -307,7 +307,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             PointFloat ptRst = new PointFloat();
             return ptRst;
         }
-        internal override SizeFloat getAutoAnnotationRenderSizeGeneric(double vWidthDest, double vHeightDest, int zOrderType = 0)
+        internal override SizeFloat svdgl(double vWidthDest, double vHeightDest, int zOrderType = 0)
         {
             SizeFloat szFloatTot = new SizeFloat();
             szFloatTot.Width = 0;
@@ -407,7 +407,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
         {
         }
 
-        internal override void UpdateSize(PointFloat vptLocationCoord, PointFloat[] vptTargetCoords,
+        internal override void svdgm(PointFloat vptLocationCoord, PointFloat[] vptTargetCoords,
                                           SizeFloat vRenderSize, PointFloat vNewRenderSize, PointFloat vptNewLocationCoord,
                                           float pixYUp, float pixXLeft, float pixYDown, float pixXRight, bool shouldProcessAutomatic = true)
         {
@@ -464,7 +464,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             if (m_pnValueOverTargetCenter == null) this.m_pnValueOverTargetCenter = new PointDoubleXYZ(this, 0, 0, 0);
             if (m_sizing == Annotation3DSizing.Automatic)
             {
-                SizeFloat szFloatTot = this.getAutoAnnotationRenderSizeGeneric(-1, -1);
+                SizeFloat szFloatTot = this.svdgl(-1, -1);
                 m_sizeScreenCoords.Width = szFloatTot.Width;
                 m_sizeScreenCoords.Height = szFloatTot.Height;
                 m_sizing = Annotation3DSizing.ScreenCoordinates;
@@ -495,13 +495,13 @@ namespace ElvaRo.WinForms.Charting.Annotations
             return (this.m_sizing == Annotation3DSizing.Automatic);
         }
 
-        internal override bool HandleAttach(IChartNodeInt newParentNode)
+        internal override bool ChangeParentChartNode(IChartNodeInt newParentNode)
         {
-            bool rst = base.HandleAttach(newParentNode);
+            bool rst = base.ChangeParentChartNode(newParentNode);
 
-            if (m_pnTargetAxisValues != null) rst |= m_pnTargetAxisValues.HandleAttach(this);
-            if (m_lineStyleTargetCrosshair != null) rst |= m_lineStyleTargetCrosshair.HandleAttach(this);
-            if (m_pnLocationScreenCoords != null) rst |= m_pnLocationScreenCoords.HandleAttach(this);
+            if (m_pnTargetAxisValues != null) rst |= m_pnTargetAxisValues.ChangeParentChartNode(this);
+            if (m_lineStyleTargetCrosshair != null) rst |= m_lineStyleTargetCrosshair.ChangeParentChartNode(this);
+            if (m_pnLocationScreenCoords != null) rst |= m_pnLocationScreenCoords.ChangeParentChartNode(this);
             if (m_owner == null)
             {
                 m_owner = newParentNode as View3DBase;
@@ -732,9 +732,9 @@ namespace ElvaRo.WinForms.Charting.Annotations
 
             base.FreeDrawData(vType);
         }
-        internal override bool HandleAttach(IChartNodeInt newParentNode)
+        internal override bool ChangeParentChartNode(IChartNodeInt newParentNode)
         {
-            bool rst = base.HandleAttach(newParentNode);
+            bool rst = base.ChangeParentChartNode(newParentNode);
             if (rst)
             {
                 if (AnnotationParameterSetListRD != null) AnnotationParameterSetListRD[0] = true;

@@ -160,14 +160,14 @@ namespace ElvaRo.WinForms.Charting.Annotations
 		///<summary>
 		/// Initialize when annotation is moving from one view to another.
 		///</summary>
-		internal override bool ViewsInitialize(IChartNodeInt owner)
+		internal override bool ChangeParentChartNode(IChartNodeInt owner)
 		{
 			if (m_bDisposed)
 			{
 				return false;
 			}
 
-			bool Changed = base.ViewsInitialize(owner);
+			bool Changed = base.ChangeParentChartNode(owner);
 
 			if(m_firstAxis == null && Funcs.IsValidObject(m_viewOwner, false))
 			{
@@ -176,7 +176,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
 
 			// The target point is re-owned by this annotation on every move; the location point is
 			// not re-initialized here.
-			return Changed | m_pnTargetAxisValues.ViewsInitialize(this);
+			return Changed | m_pnTargetAxisValues.ChangeParentChartNode(this);
 		}
 
 		internal override PointFloat GetTargetAbsoluteLocationOnScreenByValues(double dTargetX, double dTargetY, int iFirstPointSearchIndex=0)
@@ -248,7 +248,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
 			m_locationAxisValues = location;
 			if(m_locationAxisValues != null)
 			{
-				m_locationAxisValues.ViewsInitialize(this);
+				m_locationAxisValues.ChangeParentChartNode(this);
 			}
 			else
 			{
@@ -267,7 +267,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
 			m_pnTargetAxisValues = target;
 			if(m_pnTargetAxisValues != null)
 			{
-				m_pnTargetAxisValues.ViewsInitialize(this);
+				m_pnTargetAxisValues.ChangeParentChartNode(this);
 			}
 			else
 			{

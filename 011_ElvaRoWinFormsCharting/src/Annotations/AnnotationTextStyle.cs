@@ -266,7 +266,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
 			m_shadow = shadow;
 			if(m_shadow != null)
 			{
-				m_shadow.ViewsInitialize(this);
+				m_shadow.ChangeParentChartNode(this);
 			}
 			else
 			{
@@ -296,13 +296,13 @@ namespace ElvaRo.WinForms.Charting.Annotations
 		///<summary>
 		/// Initialize when annotation is moving from one view to another.
 		///</summary>
-		internal override bool ViewsInitialize(IChartNodeInt owner)
+		internal override bool ChangeParentChartNode(IChartNodeInt owner)
 		{
-			bool Changed = base.ViewsInitialize(owner);
+			bool Changed = base.ChangeParentChartNode(owner);
 
 			if(m_shadow != null)
 			{
-				Changed |= m_shadow.ViewsInitialize(this);
+				Changed |= m_shadow.ChangeParentChartNode(this);
 			}
 
 			return Changed;

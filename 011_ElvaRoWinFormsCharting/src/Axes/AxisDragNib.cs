@@ -76,14 +76,14 @@ namespace ElvaRo.WinForms.Charting.Axes
 			CreateColor(this.m_colorUI);
 		}
 
-		internal override bool ApplyValues2Node(IChartNodeInt src)
+		internal override bool ChangeParentChartNode(IChartNodeInt src)
 		{
 			bool bValuesChanged =
-				base.ApplyValues2Node(src);
+				base.ChangeParentChartNode(src);
 
 			// A change in the size node also counts as a change of this nib.
 			if (m_size != null)
-				bValuesChanged |= m_size.ApplyValues2Node(this);
+				bValuesChanged |= m_size.ChangeParentChartNode(this);
 
 			return
 				bValuesChanged;
@@ -96,9 +96,9 @@ namespace ElvaRo.WinForms.Charting.Axes
 			return myString;
 		}
 
-		internal override void FireValueChangedEvent(object sender, object e, uint propertyID, string first2RefPathSymbols)
+		internal override void ExecPropertyChanged(object sender, object e, uint propertyID, string first2RefPathSymbols)
 		{
-			base.FireValueChangedEvent(this, e, propertyID, first2RefPathSymbols);
+			base.ExecPropertyChanged(this, e, propertyID, first2RefPathSymbols);
 		}
 
 		internal SizeDoubleXY m_size;
@@ -120,7 +120,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 				if (Width < 0)
 					Width = 0;
 				m_size = new SizeDoubleXY(this, Width, Height);
-				FireValueChangedEvent(this, this, 0u, "");
+				ExecPropertyChanged(this, this, 0u, "");
 			}
 		}
 
@@ -135,7 +135,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			set
 			{
 				m_bReversed = value;
-				FireValueChangedEvent(this, this, 0u, "");
+				ExecPropertyChanged(this, this, 0u, "");
 			}
 		}
 
@@ -150,7 +150,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			set
 			{
 				CreateColor(value);
-				FireValueChangedEvent(this, this, 0u, "");
+				ExecPropertyChanged(this, this, 0u, "");
 			}
 		}
 	}
@@ -202,7 +202,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 					m_size.m_dHeight = 0;
 				if (m_size.m_dWidth < 0)
 					m_size.m_dWidth = 0;
-				m_size.ApplyValues2Node(this);
+				m_size.ChangeParentChartNode(this);
 			}
 			else
 			{
@@ -245,7 +245,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			set
 			{
 				InternalSetSize(value);
-				FireValueChangedEvent(this, this, 0u, "");
+				ExecPropertyChanged(this, this, 0u, "");
 			}
 		}
 
@@ -260,7 +260,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			set
 			{
 				m_bReversed = value;
-				FireValueChangedEvent(this, this, 0u, "");
+				ExecPropertyChanged(this, this, 0u, "");
 			}
 		}
 
@@ -275,7 +275,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			set
 			{
 				CreateColor(value);
-				FireValueChangedEvent(this, this, 0u, "");
+				ExecPropertyChanged(this, this, 0u, "");
 			}
 		}
 	}

@@ -63,7 +63,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
                 m_originalScreenCoordinates = new Vector3[iCount];
                 m_currentScreenCoordinateStatus = new bool[iCount];
             }
-            internal override bool PreSerialize(IChartNodeInt owner)
+            internal override bool ChangeParentChartNode(IChartNodeInt owner)
             {
                 bool bDirty = base.PreSerialize(owner);
 

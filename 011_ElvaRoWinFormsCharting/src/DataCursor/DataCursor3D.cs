@@ -80,7 +80,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             m_trackingPointStyle.m_size = new SizeDoubleXYZ(Size, Size, Size);
             InitializeExtra();
         }
-        internal override bool PreSerialize(IChartNodeInt owner)
+        internal override bool ChangeParentChartNode(IChartNodeInt owner)
         {
             bool bDirty = base.PreSerialize(owner);
 
@@ -400,7 +400,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             OnAfterCursorRendering(renderingEngine);
         }
 
-        internal override PointFloat FindHitTestInfo(IRenderingEngine renderingEngine
+        internal override PointFloat GetNearestPointRD(IRenderingEngine renderingEngine
             , PointFloat ptDevice, bool bFindDataPointByCursor)
         {
             // FreeDrawResources leaves this null, so it is recreated here on demand.
@@ -1052,7 +1052,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             base.Dispose(disposing);
         }
 
-        internal override void InvokeOnPropertyChange(object sender, object obj, uint childID, string propertyName)
+        internal override void ExecPropertyChanged(object sender, object obj, uint childID, string propertyName)
         {
             // Hair-cross vertex data built with the previous line style is discarded.
             if (obj == this.m_lineStyle)
@@ -1060,7 +1060,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
                 VertexDrawUtilities.FreeVertexData(m_vd_HairCross);
                 m_vd_HairCross = null;
             }
-            base.InvokeOnPropertyChange(this, obj, childID, propertyName);
+            base.ExecPropertyChanged(this, obj, childID, propertyName);
         }
 
         public override string ToString()
@@ -1083,7 +1083,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
                 // Listeners are notified only when SetField reports a changed value.
                 if (ChartNode.SetField<double>(ref m_dAxisIndicatorLength, value))
                 {
-                    InvokeOnPropertyChange(this, this, 0u, "");
+                    ExecPropertyChanged(this, this, 0u, "");
                 }
             }
         }
@@ -1102,7 +1102,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             {
                 if (ChartNode.SetField<double>(ref m_dAxisIndicatorWidth, value))
                 {
-                    InvokeOnPropertyChange(this, this, 0u, "");
+                    ExecPropertyChanged(this, this, 0u, "");
                 }
             }
         }
@@ -1121,7 +1121,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             {
                 if (ChartNode.SetField<bool>(ref m_bLabelIndicatorInside, value))
                 {
-                    InvokeOnPropertyChange(this, this, 0u, "");
+                    ExecPropertyChanged(this, this, 0u, "");
                 }
             }
         }
@@ -1140,7 +1140,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             {
                 if (ChartNode.SetField<bool>(ref m_bTrackSeries, value))
                 {
-                    InvokeOnPropertyChange(this, this, 0u, "");
+                    ExecPropertyChanged(this, this, 0u, "");
                 }
             }
         }
@@ -1159,7 +1159,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             {
                 if (ChartNode.SetField<double>(ref m_dPixelToleranceForTracking, value))
                 {
-                    InvokeOnPropertyChange(this, this, 0u, "");
+                    ExecPropertyChanged(this, this, 0u, "");
                 }
             }
         }
@@ -1178,7 +1178,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             {
                 if (ChartNode.SetField<Views.View3D.PointStyleBasic3D>(ref m_trackingPointStyle, value))
                 {
-                    InvokeOnPropertyChange(this, this, 0u, "");
+                    ExecPropertyChanged(this, this, 0u, "");
                 }
             }
         }
@@ -1198,7 +1198,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             {
                 if (ChartNode.SetField<LineStyle>(ref m_lineStyle, value))
                 {
-                    InvokeOnPropertyChange(this, this, 0u, "");
+                    ExecPropertyChanged(this, this, 0u, "");
                 }
             }
         }

@@ -138,16 +138,16 @@ namespace ElvaRo.WinForms.Charting.DataCursor
         /// <summary>
         /// Bind other objects that need to be referenced by this object.
         /// </summary>
-        internal override bool Bind(IChartNodeInt ownerChartElement)
+        internal override bool ChangeParentChartNode(IChartNodeInt ownerChartElement)
         {
-            var b = base.Bind(ownerChartElement);
+            var b = base.ChangeParentChartNode(ownerChartElement);
 
             if (m_results != null)
-                b |= m_results.Bind(this);
+                b |= m_results.ChangeParentChartNode(this);
             if (m_Configure != null)
-                b |= m_Configure.Bind(this);
+                b |= m_Configure.ChangeParentChartNode(this);
             if (m_trackingPointStyle != null)
-                b |= m_trackingPointStyle.Bind(this);
+                b |= m_trackingPointStyle.ChangeParentChartNode(this);
 
             return b;
         }
@@ -378,7 +378,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
         }
 
 
-        internal override PointFloat FindAndCreatePointCursor(IRenderingEngine engine, PointFloat ptMouse, bool bActualCursor)
+        internal override PointFloat GetNearestPointRD(IRenderingEngine engine, PointFloat ptMouse, bool bActualCursor)
         {
             //Create needed "cleaning" tools at first call
             if (mData == null)

@@ -367,7 +367,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
         #endregion
 
         #region --ChildrenToChain
-        internal override bool ChainChildren(IChartNodeInt parent)
+        internal override bool ChangeParentChartNode(IChartNodeInt parent)
         {
             bool result = base.ChainChildren(parent);
             if (m_label != null)
@@ -383,11 +383,11 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
         #endregion
         #region --Dirtying
 
-        internal override void Dirtyijp(object e, object m, uint e1, string st = "")
+        internal override void ExecPropertyChanged(object e, object m, uint e1, string st = "")
         {
             // Any dirtying clears cached draw points so they are rebuilt on the next render.
             if (m_drawPoints != null) { m_drawPoints.xblck(); }
-            base.Dirtyijp(this, m, e1, st);
+            base.ExecPropertyChanged(this, m, e1, st);
         }
 
         #endregion
@@ -396,20 +396,20 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
         /// <summary>Defines if event marker is visible or not.</summary>
         [DefaultValue(true)]
         [Description("Defines if event marker is visible or not.")]
-        public bool Visible { get { return m_bVisible; } set { m_bVisible = value; Dirtyijp(this, this, 0); } }
+        public bool Visible { get { return m_bVisible; } set { m_bVisible = value; ExecPropertyChanged(this, this, 0); } }
         /// <summary>Event marker title label.</summary>
         [Description("Event marker title label.")]
-        public EventMarkerTitle Label { get { return m_label; } set { SetLabel(value); Dirtyijp(this, this, 0); } }
+        public EventMarkerTitle Label { get { return m_label; } set { SetLabel(value); ExecPropertyChanged(this, this, 0); } }
         /// <summary>Marker symbol.</summary>
         [Description("Marker symbol.")]
-        public SYMBOL Symbol { get { return m_symbol; } set { SetSymbol(value); Dirtyijp(this, this, 0); } }
+        public SYMBOL Symbol { get { return m_symbol; } set { SetSymbol(value); ExecPropertyChanged(this, this, 0); } }
         /// <summary>Symbol offset from it's designated position.</summary>
         [Description("Symbol offset from it's designated position.")]
-        public PointIntXY Offset { get { return m_offset; } set { SetOffset(value); Dirtyijp(this, this, 0); } }
+        public PointIntXY Offset { get { return m_offset; } set { SetOffset(value); ExecPropertyChanged(this, this, 0); } }
         /// <summary>Marker is clipped inside graph area.</summary>
         [DefaultValue(true)]
         [Description("Marker is clipped inside graph area.")]
-        public bool ClipInsideGraph { get { return m_bClipInsideGraph; } set { if (SetMarkerToBeClippedInsideViewXY(value)) { Dirtyijp(this, this, 0); } } }
+        public bool ClipInsideGraph { get { return m_bClipInsideGraph; } set { if (SetMarkerToBeClippedInsideViewXY(value)) { ExecPropertyChanged(this, this, 0); } } }
         #endregion
     }
     #region --Event marker fill class.
@@ -516,7 +516,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
             m_colorGradientRD = tcwxo.hqdsx(m_colorGradientUI);
         }
 
-        internal override bool ChainChildren(IChartNodeInt parent)
+        internal override bool ChangeParentChartNode(IChartNodeInt parent)
         {
             bool result = base.ChainChildren(parent);
             if (m_bitmapFill != null) { result |= m_bitmapFill.ChainChildren(this); }
@@ -536,25 +536,25 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
         /// <summary>Fill style.</summary>
         [DefaultValue(RectFillStyle.ColorOnly)]
         [Description("Fill style.")]
-        public RectFillStyle Style { get { return m_enumStyle; } set { m_enumStyle = value; Dirtyijp(this, this, 0); } }
+        public RectFillStyle Style { get { return m_enumStyle; } set { m_enumStyle = value; ExecPropertyChanged(this, this, 0); } }
         /// <summary>Fill color.</summary>
         [DefaultValue(typeof(Color), "White")]
         [Description("Fill color.")]
-        public System.Drawing.Color Color { get { return (System.Drawing.Color)m_colorRD; } set { setc(value); Dirtyijp(this, this, 0); } }
+        public System.Drawing.Color Color { get { return (System.Drawing.Color)m_colorRD; } set { setc(value); ExecPropertyChanged(this, this, 0); } }
         /// <summary>Gradient color.</summary>
         [Description("Gradient color.")]
-        public System.Drawing.Color GradientColor { get { return m_colorGradientUI; } set { setr(value); Dirtyijp(this, this, 0); } }
+        public System.Drawing.Color GradientColor { get { return m_colorGradientUI; } set { setr(value); ExecPropertyChanged(this, this, 0); } }
         /// <summary>Gradient direction.</summary>
         [DefaultValue(Direction.None)]
         [Description("Gradient direction.")]
-        public Direction GradientDirection { get { return m_enumGradientDirection; } set { m_enumGradientDirection = value; Dirtyijp(this, this, 0); } }
+        public Direction GradientDirection { get { return m_enumGradientDirection; } set { m_enumGradientDirection = value; ExecPropertyChanged(this, this, 0); } }
         /// <summary>Gradient fill type.</summary>
         [DefaultValue(GradientFill.Linear)]
         [Description("Gradient fill type.")]
-        public GradientFill GradientFill { get { return m_enumGradientFillType; } set { m_enumGradientFillType = value; Dirtyijp(this, this, 0); } }
+        public GradientFill GradientFill { get { return m_enumGradientFillType; } set { m_enumGradientFillType = value; ExecPropertyChanged(this, this, 0); } }
         /// <summary>Bitmap fill options.</summary>
         [Description("Bitmap fill options.")]
-        public BitmapFill Bitmap { get { return m_bitmapFill; } set { SetBitmapFill(value); Dirtyijp(this, this, 0); } }
+        public BitmapFill Bitmap { get { return m_bitmapFill; } set { SetBitmapFill(value); ExecPropertyChanged(this, this, 0); } }
         #endregion
     }
     #endregion

@@ -228,7 +228,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                     else { throw new System.Exception(tcxcn.pwimw(53516)); }
                     // Marks the view dirty only when the assigned axis instance changes; -1
                     // unassigns the axis, and values outside the list throw.
-                    if (nvjgb != a) { Dirtyijp(this, this, 96); }
+                    if (nvjgb != a) { ExecPropertyChanged(this, this, 96); }
                 }
                 // Stored even when there is no owning view, so it can be used when the marker is
                 // chained later.
@@ -281,7 +281,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
         public CenterClipping CenterClipping
         {
             get { return m_CenterClipping; }
-            set { if (SetCenterClipping(value)) { Dirtyijp(this, this, 0); } }
+            set { if (SetCenterClipping(value)) { ExecPropertyChanged(this, this, 0); } }
         }
         #endregion
     }

@@ -85,7 +85,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
         internal override float GetShapeWidth() { return (float)m_symbol.m_dWidth; }
         internal override float GetShapeHeight() { return (float)m_symbol.m_dHeight; }
 
-        internal override bool ChainChildren(IChartNodeInt parent)
+        internal override bool ChangeParentChartNode(IChartNodeInt parent)
         {
             return base.ChainChildren(parent);
         }
@@ -140,7 +140,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
             // Position handlers run only when the marker is attached; if a handler cancels
             // rendering, flag 32768 is added to the dirty flags.
             if (nvjeq != null && emitPositionChanged && EmitPositionChanged()) { dirtyFlags |= 32768; }
-            Dirtyijp(this, this, dirtyFlags);
+            ExecPropertyChanged(this, this, dirtyFlags);
         }
         #endregion
 

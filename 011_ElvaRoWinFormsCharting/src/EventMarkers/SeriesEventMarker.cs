@@ -211,7 +211,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                 nvkmv.qmgum = m_symbol.m_dWidth;
                 nvkmv.qmgvi = m_symbol.nvjgh;
                 nvkmv.qmgvj = m_symbol.nvjgi;
-                nvkmv.qmgva = ycjup();
+                nvkmv.qmgva = GetShapeShape();
                 return nvkmv;
             }
         }
@@ -219,7 +219,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
         /// The Y-axis hollow shapes reuse the basic hollow drawings, and any shape not listed is
         /// drawn as a rectangle.
         /// </summary>
-        internal override Shape ycjup()
+        internal override Shape GetShapeShape()
         {
             switch (m_symbol.m_enumShape)
             {

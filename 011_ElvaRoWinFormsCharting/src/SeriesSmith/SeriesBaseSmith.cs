@@ -55,10 +55,10 @@ namespace ElvaRo.WinForms.Charting.SeriesSmith
 
         #region Handling parent change and axis change
 
-        internal override bool MarkDependencyAndUpdateParentHeadership(IChartNodeInt newParent)
+        internal override bool ChangeParentChartNode(IChartNodeInt newParent)
         {
             var oldParent = m_parent;
-            bool bRes = base.MarkDependencyAndUpdateParentHeadership(newParent);
+            bool bRes = base.ChangeParentChartNode(newParent);
 
             // Re-reads the axis when the parent changed or no axis is set yet, so a series built
             // with the parameterless constructor picks up its view's axis once attached.
@@ -96,7 +96,7 @@ namespace ElvaRo.WinForms.Charting.SeriesSmith
         /// Generates precalculated draw data for this series
         /// </summary>
         /// <param name="yOffset">Series title image total height offset</param>
-        internal override void PolarCalculateIfNeeded(double yOffset = 0)
+        internal override void OnRangeChanged(double yOffset = 0)
         {
             if (m_axisSmith == null)
             {

@@ -87,9 +87,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
 
         #region IChartNode
-        internal override bool SetChartNode( IChartNodeInt oNewPropNode )
+        internal override bool ChangeParentChartNode( IChartNodeInt oNewPropNode )
         {
-            bool bModified = base.SetChartNode( oNewPropNode );
+            bool bModified = base.ChangeParentChartNode( oNewPropNode );
             // The owner reference is rederived from the new node after base.SetChartNode; if the
             // new parent is not an IntensitySeriesBase the field becomes null rather than keeping
             // the old owner.
@@ -103,14 +103,14 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 // the stencil as their parent; any area reporting a change sets the overall result
                 // to true.
                 for ( int n = 0; n < nCount; n++ )
-                    bModified |= m_listAdditiveStencilData[n].SetChartNode( this );
+                    bModified |= m_listAdditiveStencilData[n].ChangeParentChartNode( this );
             }
 
             if ( m_listSubtractiveStencilData != null )
             {
                 int nCount = m_listSubtractiveStencilData.Count;
                 for ( int n = 0; n < nCount; n++ )
-                    bModified |= m_listSubtractiveStencilData[n].SetChartNode( this );
+                    bModified |= m_listSubtractiveStencilData[n].ChangeParentChartNode( this );
             }
 
             return bModified;
@@ -158,7 +158,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 {
                     foreach ( StencilArea oArea in m_listAdditiveStencilData )
                     {
-                        oArea.SetChartNode( this );
+                        oArea.ChangeParentChartNode( this );
                     }
                 }
                 // The modified event is raised even when the list is null or the same one.
@@ -177,7 +177,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 {
                     foreach ( StencilArea oArea in m_listSubtractiveStencilData )
                     {
-                        oArea.SetChartNode( this );
+                        oArea.ChangeParentChartNode( this );
                     }
                 }
                 OnNodePropertyModifiedEvent( this, this, 0, "" );

@@ -100,7 +100,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 			nvjes = ChartTools.hqdsx(m_colorUI);
 		}
 
-		internal override bool ysrit(IChartNodeInt o)
+		internal override bool ChangeParentChartNode(IChartNodeInt o)
 		{
 			bool bUpdate = base.ysrit(o);
 			// A null rendering font means Construct has not run for this instance, so everything

@@ -128,7 +128,7 @@ namespace ElvaRo.WinForms.Charting.Titles
                 // A new offset is linked to this title so its changes reach the chart. A null
                 // value is replaced by a fresh zero offset instead of being stored.
                 if (m_offset != null)
-                    m_offset.OnLinked(this);
+                    m_offset.ChangeParentChartNode(this);
                 else
                     OverlayDefaultOffset();
                 Change(this, this, 0u, ""); 
@@ -159,10 +159,10 @@ namespace ElvaRo.WinForms.Charting.Titles
         /// The offset is relinked with the title, and the result is true when either the base link
         /// or the offset link reports true.
         /// </summary>
-        internal override bool OnLinked(IChartNodeInt owner)
+        internal override bool ChangeParentChartNode(IChartNodeInt owner)
         {
-            bool b = base.OnLinked(owner);
-            if (m_offset != null) b |= m_offset.OnLinked(this);
+            bool b = base.ChangeParentChartNode(owner);
+            if (m_offset != null) b |= m_offset.ChangeParentChartNode(this);
 
             return b;
         }

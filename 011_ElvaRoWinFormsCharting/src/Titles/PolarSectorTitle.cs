@@ -63,18 +63,18 @@ namespace ElvaRo.WinForms.Charting.Titles
             if (m_pointOffset != null && m_pointOffset != v) m_pointOffset.Dispose();
             m_pointOffset = v;
             if (m_pointOffset != null)
-                m_pointOffset.OnLinked(this);
+                m_pointOffset.ChangeParentChartNode(this);
             else
                 DefaultOffset();
         }
         /// <summary>
         /// Relinking the title also relinks its offset, and the results are combined with OR.
         /// </summary>
-        internal override bool OnLinked(IChartNodeInt owner)
+        internal override bool ChangeParentChartNode(IChartNodeInt owner)
         {
-            bool b = base.OnLinked(owner);
+            bool b = base.ChangeParentChartNode(owner);
             if (m_pointOffset != null)
-                b |= m_pointOffset.OnLinked(this);
+                b |= m_pointOffset.ChangeParentChartNode(this);
 
             return b;
         }

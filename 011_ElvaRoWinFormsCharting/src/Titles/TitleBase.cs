@@ -271,7 +271,7 @@ namespace ElvaRo.WinForms.Charting.Titles
         /// <summary>
         /// Adjusts title color, font.
         /// </summary>
-        internal override bool ysrit(IChartNodeInt node)
+        internal override bool ChangeParentChartNode(IChartNodeInt node)
         {
             bool modified = base.ysrit(node);
             // Without a shadow the object is rebuilt in full and reported as modified. When the

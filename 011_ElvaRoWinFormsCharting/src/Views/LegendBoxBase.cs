@@ -1372,7 +1372,7 @@ namespace ElvaRo.WinForms.Charting.Views
         /// Before notifying, scroll bar colours are kept in line with the box and the drag position
         /// is updated. The base call always happens.
         /// </summary>
-        internal override void ysris(object sender, object source, uint changeFlags, string
+        internal override void ExecPropertyChanged(object sender, object source, uint changeFlags, string
         propertyName)
         {
             if (nvjep != null)
@@ -1402,7 +1402,7 @@ namespace ElvaRo.WinForms.Charting.Views
             base.ysris(this, source, changeFlags, propertyName);
         }
 
-        internal override bool ysrit(IChartNodeInt owner)
+        internal override bool ChangeParentChartNode(IChartNodeInt owner)
         {
             bool changed = base.ysrit(owner);
 

@@ -497,7 +497,7 @@ namespace ElvaRo.WinForms.Charting.Views
 			// constructed in its place.
 			if(this.m_zoomRectLine != null) 
 			{
-				this.m_zoomRectLine.SetValidOwners(this);
+				this.m_zoomRectLine.ChangeParentChartNode(this);
 			}
 			else 
 			{
@@ -522,7 +522,7 @@ namespace ElvaRo.WinForms.Charting.Views
 			this.m_zoomRectFill = value;
 			if(value != null) 
 			{
-				this.m_zoomRectFill.SetValidOwners(this);
+				this.m_zoomRectFill.ChangeParentChartNode(this);
 			}
 			else 
 			{
@@ -545,7 +545,7 @@ namespace ElvaRo.WinForms.Charting.Views
 			this.m_zoomOutRectFill = value;
 			if(value != null) 
 			{
-				this.m_zoomOutRectFill.SetValidOwners(this);
+				this.m_zoomOutRectFill.ChangeParentChartNode(this);
 			}
 			else 
 			{
@@ -564,7 +564,7 @@ namespace ElvaRo.WinForms.Charting.Views
 			// Accept new.
 			if(value != null) 
 			{
-				this.m_rectangleZoomingThreshold.SetValidOwners(this);
+				this.m_rectangleZoomingThreshold.ChangeParentChartNode(this);
 			}
 			else 
 			{
@@ -583,7 +583,7 @@ namespace ElvaRo.WinForms.Charting.Views
 			// Accept new.
 			if(this.m_zoomOutRectLine != null) 
 			{
-				this.m_zoomOutRectLine.SetValidOwners(this);
+				this.m_zoomOutRectLine.ChangeParentChartNode(this);
 			}
 			else
 			{
@@ -602,9 +602,9 @@ namespace ElvaRo.WinForms.Charting.Views
 		#region Set subnode owners.
 		// Sets(ensures) all subnodes have the owner they should have.
         [Description("Set subnode owners.")]
-		internal override bool SetValidOwners(IChartNodeInt owner) 
+		internal override bool ChangeParentChartNode(IChartNodeInt owner) 
 		{
-			bool bReturn = base.SetValidOwners(owner);
+			bool bReturn = base.ChangeParentChartNode(owner);
 			// Line styles.
 			if(this.m_zoomRectLine == null) 
 			{
@@ -614,17 +614,17 @@ namespace ElvaRo.WinForms.Charting.Views
 			}
 			else 
 			{
-				bReturn |= this.m_zoomRectLine.SetValidOwners(this);
+				bReturn |= this.m_zoomRectLine.ChangeParentChartNode(this);
 			}
 			// The result is true when the base or any child reports an owner change, as the
 			// results are combined with OR.
 			if(this.m_zoomOutRectFill != null) 
 			{
-				bReturn |= this.m_zoomOutRectFill.SetValidOwners(this);
+				bReturn |= this.m_zoomOutRectFill.ChangeParentChartNode(this);
 			}
 			if(this.m_zoomRectFill != null) 
 			{
-				bReturn |= this.m_zoomRectFill.SetValidOwners(this);
+				bReturn |= this.m_zoomRectFill.ChangeParentChartNode(this);
 			}
 			return  bReturn;
 		}

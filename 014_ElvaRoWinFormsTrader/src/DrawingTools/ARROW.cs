@@ -101,9 +101,9 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         /// <summary>
         /// The base Init runs first because _owner and _view are used straight after it.
         /// </summary>
-        internal override void Init(TradingChart owner)
+        internal override void _addTo(TradingChart owner)
         {
-            base.Init(owner);
+            base._addTo(owner);
             _xAxis = _owner.XAxisBack;
 
             _yAxis = _owner.GetYAxis(this);
@@ -111,7 +111,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             CreateUIEntities();
         }
 
-        internal override List<SeriesEventMarker> GetControlPointMarkers()
+        internal override List<SeriesEventMarker> GetEventMarkers()
         {
             return _arrowPointSeries.SeriesEventMarkers;
         }
@@ -120,7 +120,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         /// The series markers are cleared before the series is removed and disposed. Each reference
         /// is nulled, so a second call skips the work.
         /// </summary>
-        internal override void DestroyDrawingToolInstance()
+        internal override void _dispose()
         {
             
                 if (_arrowPointSeries != null)
@@ -139,10 +139,10 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 }
             
 
-            base.DestroyDrawingToolInstance();
+            base._dispose();
         }
 
-        internal override void InitiateCalculation()
+        internal override void _updateLayout()
         {
             ExecuteActionAndUpdateAxisBinding(() => this.Calculate());
         }

@@ -89,9 +89,9 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             ChartRoutines.UpdateLineAndControlPointStyle(_lineSeries, LineWidth, LineColor);
         }
 
-        internal override void AssignChart(TradingChart chart)
+        internal override void _addTo(TradingChart chart)
         {
-            base.AssignChart(chart);
+            base._addTo(chart);
             // The axes are set before CreateSeries because both series are constructed against
             // them.
             _xAxis = _owner._masterXAxis;
@@ -99,7 +99,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             CreateSeries();
         }
 
-        internal override List<ElvaRo.WinForms.Charting.EventMarkers.SeriesEventMarker> GetEventMarkerCollection()
+        internal override List<ElvaRo.WinForms.Charting.EventMarkers.SeriesEventMarker> GetEventMarkers()
         {
             return _lineSeries.SeriesEventMarkers;
         }
@@ -109,7 +109,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         /// Each series is removed from the view before it is disposed, and each field is nulled so
         /// the property setters skip the series from then on.
         /// </summary>
-        internal override void DisposeNode()
+        internal override void _dispose()
         {
             if (_constantLine != null)
             {
@@ -125,10 +125,10 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 _lineSeries.Dispose();
                 _lineSeries = null;
             }
-            base.DisposeNode();
+            base._dispose();
         }
 
-        internal override void UpdateControlPointVisualPosition()
+        internal override void _updateLayout()
         {
             DoInLock(UpdateControlPointsVisualAreaBorders);
         }

@@ -90,20 +90,20 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             ChartRoutines.UpdateLineAndControlPointStyle(_lineSeries, (float)LineWidth, LineColor);
         }
 
-        internal override void AssignChart(TradingChart chart)
+        internal override void _addTo(TradingChart chart)
         {
-            base.AssignChart(chart);
+            base._addTo(chart);
             _xAxis = _owner._masterXAxis;
             _yAxis = _owner.GetYAxisForDrawingTool(this);
             CreateSeries();
         }
 
-        internal override List<ElvaRo.WinForms.Charting.EventMarkers.SeriesEventMarker> GetEventMarkerCollection()
+        internal override List<ElvaRo.WinForms.Charting.EventMarkers.SeriesEventMarker> GetEventMarkers()
         {
             return _lineSeries.SeriesEventMarkers;
         }
 
-        internal override void DisposeNode()
+        internal override void _dispose()
         {
             if (_lineSeries != null)
             {
@@ -134,10 +134,10 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 }
                 _verticalLines = null;
             }
-            base.DisposeNode();
+            base._dispose();
         }
 
-        internal override void UpdateControlPointVisualPosition()
+        internal override void _updateLayout()
         {
             DoInLock(UpdateControlPointsVisualAreaBorders);
         }

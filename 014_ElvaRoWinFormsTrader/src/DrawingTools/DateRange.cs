@@ -89,7 +89,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             ElvaRo.WinForms.Trader.ControlPoint startPoint, endPoint;
             startPoint = new ElvaRo.WinForms.Trader.ControlPoint();
             // Both control points are bound with the start line, which also holds the event
-            // markers returned by yqeea.
+            // markers returned by GetEventMarkers.
             startPoint.xitvi(this, this._startLine);
             endPoint = new ElvaRo.WinForms.Trader.ControlPoint();
             endPoint.xitvi(this, this._startLine);
@@ -100,23 +100,23 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             ElvaRo.WinForms.Trader.Routines.ChartRoutines.UpdateLineAndControlPointStyle(this._endLine, (float)this.LineWidth, this.LineColor);
         }
 
-        internal override void yxhai(ElvaRo.WinForms.Trader.TradingChart chart)
+        internal override void _addTo(ElvaRo.WinForms.Trader.TradingChart chart)
         {
-            base.yxhai(chart);
+            base._addTo(chart);
             // The axes must be assigned before CreateSeries, because every series and the label
             // are created on them.
-            this._xAxis = this._owner.edvvj;
+            this._xAxis = this._owner._xAxis;
             this._yAxis = this._owner.cjunq(this);
             this.CreateSeries();
         }
 
-        internal override System.Collections.Generic.List<ElvaRo.WinForms.Charting.EventMarkers.SeriesEventMarker> yqeea()
+        internal override System.Collections.Generic.List<ElvaRo.WinForms.Charting.EventMarkers.SeriesEventMarker> GetEventMarkers()
         {
             // The tool's event markers are stored on the start line only.
             return this._startLine.SeriesEventMarkers;
         }
 
-        internal override void yqeeb()
+        internal override void _dispose()
         {
             if (this._startLine != null)
             {
@@ -148,10 +148,10 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
 
             // The base cleanup runs last, after this tool's own series have been removed from the
             // view.
-            base.yqeeb();
+            base._dispose();
         }
 
-        internal override void yqeec()
+        internal override void _updateLayout()
         {
             this.ubdif(new System.Action(this.UpdateVisibility));
         }

@@ -166,16 +166,16 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         /// The axes are read after base setup and before InitializeInteractionComponents, which
         /// needs them.
         /// </summary>
-        internal override void SetupDrawingTool(TradingChart view)
+        internal override void _addTo(TradingChart view)
         {
-            base.SetupDrawingTool(view);
+            base._addTo(view);
             _xAxis = _owner.MainXAxis;
             _yAxis = _owner.GetYAxis(this);
 
             InitializeInteractionComponents();
         }
 
-        internal override List<ElvaRo.WinForms.Charting.EventMarkers.SeriesEventMarker> GetAttachedEventMarkers()
+        internal override List<ElvaRo.WinForms.Charting.EventMarkers.SeriesEventMarker> GetEventMarkers()
         {
             return _pointLineSeries.SeriesEventMarkers;
         }
@@ -184,7 +184,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         /// Markers are cleared and the series is removed from the view before it is disposed. The
         /// field is set to null so a second call skips this block.
         /// </summary>
-        internal override void Dispose()
+        internal override void _dispose()
         {
             if (_pointLineSeries != null)
             {
@@ -193,10 +193,10 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 _pointLineSeries.Dispose();
                 _pointLineSeries = null;
             }
-            base.Dispose();
+            base._dispose();
         }
 
-        internal override void RecalculateLocation()
+        internal override void _updateLayout()
         {
             // UpdateState runs through Invoke.
             Invoke(UpdateState);

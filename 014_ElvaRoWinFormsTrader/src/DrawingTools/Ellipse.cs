@@ -65,9 +65,9 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             _view.Annotations.Add(_annotation);
         }
 
-        internal override void InternalInitialize(TradingChart owner)
+        internal override void _addTo(TradingChart owner)
         {
-            base.InternalInitialize(owner);
+            base._addTo(owner);
 
             // X follows the OHLC chart's value axis and Y follows the axis that the owner gives
             // for this tool. Both must be set before _prepareAnnotation builds the annotation on
@@ -78,13 +78,13 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             _prepareAnnotation();
         }
 
-        internal override List<SeriesEventMarker> InternalGetEventMarkers()
+        internal override List<SeriesEventMarker> GetEventMarkers()
         {
             // This tool adds no event markers to series.
             return null;
         }
 
-        internal override void InternalDispose()
+        internal override void _dispose()
         {
             if (_annotation != null)
             {
@@ -95,10 +95,10 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 _annotation.Dispose();
                 _annotation = null;
             }
-            base.InternalDispose();
+            base._dispose();
         }
 
-        internal override void InternalUpdate()
+        internal override void _updateLayout()
         {
             _InvokeUpdateVisuals(_updateVisuals);
         }

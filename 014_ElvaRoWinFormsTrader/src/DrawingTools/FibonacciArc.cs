@@ -502,7 +502,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         /// Called when tool is added to the owner chart.
         /// </summary>
         /// <param name="ownerChart">Owner chart.</param>
-        internal override void OnTradingChartAdded(TradingChart ownerChart)
+        internal override void _addTo(TradingChart ownerChart)
         {
             // Without an X axis, nothing is created, not even the base registration. The property
             // setters then keep skipping their series updates.
@@ -514,7 +514,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             //
             // Call basic implementation
             //
-            base.OnTradingChartAdded(ownerChart);
+            base._addTo(ownerChart);
 
             _xAxis = _owner._xAxis;
             _yAxis = _owner.CommonAxisY(this);
@@ -539,7 +539,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         /// <summary>
         /// Clears resources.
         /// </summary>
-        internal override void OnClear()
+        internal override void _dispose()
         {
             // Markers are removed from _trendLineHidden before that series is disposed below.
             if (_markerFibonacci382 != null)
@@ -639,13 +639,13 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             //
             // Call basic implementation
             //
-            base.OnClear();
+            base._dispose();
         }
 
         /// <summary>
         /// Updates visual components using startPoint and finishPoint.
         /// </summary>
-        internal override void OnUpdateForm()
+        internal override void _updateLayout()
         {
             // Goes through SafeInvoke so that the update runs via the tool's invocation path.
             // Property setters call this from inside their own SafeInvoke too.

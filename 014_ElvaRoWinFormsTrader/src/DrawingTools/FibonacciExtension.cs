@@ -55,7 +55,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
 
     /// <summary>
     /// Builds all series, control points and labels. Relies on _view, _xAxis and _yAxis being set,
-    /// so it runs from yxhai after the axes are assigned.
+    /// so it runs from AttachToChart after the axes are assigned.
     /// </summary>
     private void InitSeries()
     {
@@ -187,15 +187,15 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
     #endregion init serie
 
     #region virtual functions    
-    internal override void yxhai(TradingChart chart) // InitAdditional
+    internal override void _addTo(TradingChart chart) // InitAdditional
     {
-      base.yxhai(chart);
-      _xAxis = _owner.edvvj;
+      base._addTo(chart);
+      _xAxis = _owner._xAxis;
       _yAxis = _owner.cjunq(this);
       this.InitSeries();
     }
 
-    internal override List<SeriesEventMarker> yqeea() // GetLabels
+    internal override List<SeriesEventMarker> GetEventMarkers() // GetLabels
     {
       return _fiboBase.SeriesEventMarkers;
     }
@@ -205,7 +205,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
     /// view before their own Dispose. Fields are nulled so the setters' null guards skip work after
     /// disposal.
     /// </summary>
-    internal override void yqeeb() // Dispose
+    internal override void _dispose() // Dispose
     {
       if (_label0 != null) { _autoFitSeries.SeriesEventMarkers.Remove(_label0); _label0.Dispose(); _label0 = null; }
       if (_label236 != null) { _autoFitSeries.SeriesEventMarkers.Remove(_label236); _label236.Dispose(); _label236 = null; }
@@ -237,14 +237,14 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         _autoFitSeries.Dispose();
         _autoFitSeries = null;
       }
-      base.yqeeb();
+      base._dispose();
     }
 
     /// <summary>
     /// Runs the refresh through ubdif, which every property setter here also uses for its chart
     /// changes.
     /// </summary>
-    internal override void yqeec() // Update series after properties have been updated
+    internal override void _updateLayout() // Update series after properties have been updated
     {
       ubdif(UpdateControlPoints);
     }
@@ -466,7 +466,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         {
           ubdif(() =>
           {
-            // Plain texts are set only when prices are turned off. When they are turned on, yqeec
+            // Plain texts are set only when prices are turned off. When they are turned on, _updateLayout
             // and the later label placement fill in the prices.
             if (!ohiip)
             {
@@ -480,7 +480,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
               _label1618.Label.Text = xwjxh.xbuyj(9320);
               _label2618.Label.Text = xwjxh.xbuyj(9330);
             }
-            yqeec(); // update again
+            _updateLayout(); // update again
           });
         }
       }
@@ -591,7 +591,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             _label0.Offset.Y = _label236.Offset.Y = _label382.Offset.Y = _label500.Offset.Y = _label618.Offset.Y = _label786.Offset.Y = _label1000.Offset.Y = _label1618.Offset.Y = _label2618.Offset.Y = -value;
             // Label positions are refreshed at once after the offset change, rather than waiting
             // for the next move.
-            yqeec();
+            _updateLayout();
           });
         }
       }
@@ -697,12 +697,12 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
       // the extended edge.
       this.UpdateBands(_controlPoints[0].X, _controlPoints[1].X, _controlPoints[2].X,
         _controlPoints[0].Y, _controlPoints[1].Y, _controlPoints[2].Y);
-      yqeec();
+      _updateLayout();
     }
 
     private void UpdateMagnetic()
     {
-      yqeec();
+      _updateLayout();
     }
     #endregion helper
   }

@@ -217,9 +217,9 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         /// The axes must be assigned before InitializeSeries, because every series is constructed
         /// against _xAxis and _yAxis.
         /// </summary>
-        internal override void SetOwner(TradingChart owner)
+        internal override void _addTo(TradingChart owner)
         {
-            base.SetOwner(owner);
+            base._addTo(owner);
 
             // The drawing uses the owner's main X axis and the stock Y axis the owner assigns to
             // this tool.
@@ -229,7 +229,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             this.InitializeSeries();
         }
 
-        internal override List<SeriesEventMarker> GetSeriesEventMarkersXY()
+        internal override List<SeriesEventMarker> GetEventMarkers()
         {
             return this.fanLine1.SeriesEventMarkers;
         }
@@ -239,7 +239,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         /// field is nulled so that a repeated Clear skips objects already released, and base.Clear
         /// runs last.
         /// </summary>
-        internal override void Clear()
+        internal override void _dispose()
         {
             if (this.fanLabel1 != null)
             {
@@ -335,10 +335,10 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 this.fanDataPointSeries = null;
             }
 
-            base.Clear();
+            base._dispose();
         }
 
-        internal override void UpdateArea()
+        internal override void _updateLayout()
         {
             this.UIThreadInvoke(delegate()
             {

@@ -399,15 +399,15 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
 		/// <summary>
 		/// The axes must be assigned before CreateSeries, because every series is built on them.
 		/// </summary>
-		internal override void yxhai(TradingChart chart)
+		internal override void _addTo(TradingChart chart)
 		{
-			base.yxhai(chart);
-			_xAxis = _owner.edvvj;
+			base._addTo(chart);
+			_xAxis = _owner._xAxis;
 			_yAxis = _owner.cjunq(this);
 			CreateSeries();
 		}
 
-		internal override List<SeriesEventMarker> yqeea()
+		internal override List<SeriesEventMarker> GetEventMarkers()
 		{
 			return ((PointLineSeriesBase)_trendLine).SeriesEventMarkers;
 		}
@@ -417,7 +417,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
 		/// series is removed, and each field is nulled so the property setters stop touching
 		/// disposed objects. Each step is null checked, so a repeated call is harmless.
 		/// </summary>
-		internal override void yqeeb()
+		internal override void _dispose()
 		{
 			if (_label100 != null)
 			{
@@ -505,13 +505,13 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
 				((ChartNode)_labelSeries).Dispose();
 				_labelSeries = null;
 			}
-			base.yqeeb();
+			base._dispose();
 		}
 
 		/// <summary>
 		/// The appearance update runs through ubdif, like the property setters.
 		/// </summary>
-		internal override void yqeec()
+		internal override void _updateLayout()
 		{
 			ubdif(UpdateAppearance);
 		}
@@ -743,12 +743,12 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
 
 		private void OnExtendLinesChanged()
 		{
-			yqeec();
+			_updateLayout();
 		}
 
 		private void OnMagneticChanged()
 		{
-			yqeec();
+			_updateLayout();
 		}
 	}
 }

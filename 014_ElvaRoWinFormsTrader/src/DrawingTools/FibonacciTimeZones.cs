@@ -84,9 +84,9 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         #endregion
 
         #region Overrides
-        internal override void Attach(TradingChart owner)
+        internal override void _addTo(TradingChart owner)
         {
-            base.Attach(owner);
+            base._addTo(owner);
 
             // Every series is tied to the center X axis and the Y axis the owner picks for this
             // tool, so Attach must run before CreateInternals.
@@ -96,12 +96,12 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             this.CreateInternals();
         }
 
-        internal override List<ElvaRo.WinForms.Charting.EventMarkers.SeriesEventMarker> GetSeriesEventMarkerList()
+        internal override List<ElvaRo.WinForms.Charting.EventMarkers.SeriesEventMarker> GetEventMarkers()
         {
             return _leftControlLineSeries.SeriesEventMarkers;
         }
 
-        internal override void DisposeInternals()
+        internal override void _dispose()
         {
             if (_leftControlLineSeries != null)
             {
@@ -131,13 +131,13 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 // Calling UpdateFibTimeZones afterwards would fail.
                 _timeZoneLineSeriesList = null;
             }
-            base.DisposeInternals();
+            base._dispose();
         }
         #endregion
 
         #region Updateinternals
 
-        internal override void UpdateInternals()
+        internal override void _updateLayout()
         {
             UpdateMode(UpdateProperties);
         }

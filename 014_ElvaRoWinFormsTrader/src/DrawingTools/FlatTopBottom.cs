@@ -120,9 +120,9 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         /// main X axis. The graphics are built only here, so property setters before this point
         /// just store their values.
         /// </summary>
-        internal override void SetParentChart(TradingChart tradingChart)
+        internal override void _addTo(TradingChart tradingChart)
         {
-            base.SetParentChart(tradingChart);
+            base._addTo(tradingChart);
             _xAxis = _owner.MainXAxis;
             _yAxis = _owner.GetYAxis(this);
             initGraphics();
@@ -138,7 +138,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         /// handles live on that series. Each field is set to null so that a repeated call, and the
         /// property setters' null checks, skip objects that were already removed.
         /// </summary>
-        internal override void DeleteGraphics()
+        internal override void _dispose()
         {
             if (_fillArea != null)
             {
@@ -162,14 +162,14 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 _polyLine2 = null;
             }
 
-            base.DeleteGraphics();
+            base._dispose();
         }
 
         /// <summary>
         /// Geometry and handle changes go through DoInvoke, like every other graphics update in
         /// this class.
         /// </summary>
-        internal override void ParameterChanged()
+        internal override void _updateLayout()
         {
             DoInvoke(refresh);
         }

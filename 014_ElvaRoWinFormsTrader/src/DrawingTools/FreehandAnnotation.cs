@@ -87,9 +87,9 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         /// <summary>
         /// The axes must be set before Initialize, since both series are created against them.
         /// </summary>
-        internal override void BindTo(TradingChart owner)
+        internal override void _addTo(TradingChart owner)
         {
-            base.BindTo(owner);
+            base._addTo(owner);
             this._xAxis = this._owner.XAxis;
             // The Y axis is chosen by the owner for this tool, which can differ from a fixed main
             // axis.
@@ -97,7 +97,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             this.Initialize();
         }
 
-        internal override System.Collections.Generic.List<ElvaRo.WinForms.Charting.EventMarkers.SeriesEventMarker> _GetSeriesEventMarkers()
+        internal override System.Collections.Generic.List<ElvaRo.WinForms.Charting.EventMarkers.SeriesEventMarker> GetEventMarkers()
         {
             return this._lineSeries.SeriesEventMarkers;
         }
@@ -106,7 +106,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         /// Each series is nulled after disposal, so a second call does nothing and property setters
         /// stop forwarding to the series.
         /// </summary>
-        internal override void Dispose()
+        internal override void _dispose()
         {
             if (this._lineSeries != null)
             {
@@ -126,7 +126,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             }
         }
 
-        internal override void UpdateBounds()
+        internal override void _updateLayout()
         {
             // Series changes made while updating bounds are applied with eventing suppressed.
             this.WithoutEventing(this.OnUpdateBounds);

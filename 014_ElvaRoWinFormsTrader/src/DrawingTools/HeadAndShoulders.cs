@@ -191,9 +191,9 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         /// <summary>
         /// Creates the object
         /// </summary>
-        internal override void Create(TradingChart owner)
+        internal override void _addTo(TradingChart owner)
         {
-            base.Create(owner);
+            base._addTo(owner);
 
             //Chart parts
             _xAxis = _owner._dateTimeXAxis;
@@ -208,7 +208,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         /// <summary>
         /// Gets event markers that can be put on the object (Annotations)
         /// </summary>
-        internal override List<SeriesEventMarker> GetCommonEventMarkers()
+        internal override List<SeriesEventMarker> GetEventMarkers()
         {
             // Annotations attach to the pattern line, so Remove clears them before disposing it.
             return _patternLine.SeriesEventMarkers;
@@ -217,7 +217,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         /// <summary>
         /// Removes object from chart.
         /// </summary>
-        internal override void Remove()
+        internal override void _dispose()
         {
             //Clear annotations
             if (_patternLine != null)
@@ -259,13 +259,13 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             }
 
             //Base component
-            base.Remove();
+            base._dispose();
         }
 
         /// <summary>
         /// Update object styles
         /// </summary>
-        internal override void UpdateStyles()
+        internal override void _updateLayout()
         {
             // Styling is queued rather than done at once, as are all property changes here.
             QueueForAction(UpdateStyle);

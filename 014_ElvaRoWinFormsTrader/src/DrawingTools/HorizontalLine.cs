@@ -73,21 +73,21 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         /// Order matters: the base setup must run first, then the axes are picked, then the line is
         /// built on those axes.
         /// </summary>
-        internal override void Initialize(TradingChart parentChart)
+        internal override void _addTo(TradingChart parentChart)
         {
-            base.Initialize(parentChart);
+            base._addTo(parentChart);
             base._xAxis = _owner.xAxis;
             base._yAxis = _owner.GetYAxis(this);
             _Create();
         }
 
-        internal override System.Collections.Generic.List<ElvaRo.WinForms.Charting.EventMarkers.SeriesEventMarker> GetSeriesMarkers()
+        internal override System.Collections.Generic.List<ElvaRo.WinForms.Charting.EventMarkers.SeriesEventMarker> GetEventMarkers()
         {
             // A horizontal line has no control point, so it supplies no event markers.
             return null;
         }
 
-        internal override void ReleaseResources()
+        internal override void _dispose()
         {
             if (this._ConstantLine != null)
             {
@@ -97,10 +97,10 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 this._ConstantLine.Dispose();
                 this._ConstantLine = null;
             }
-            base.ReleaseResources();
+            base._dispose();
         }
 
-        internal override void UpdateDrawingToolState()
+        internal override void _updateLayout()
         {
             // State changes may arrive off the UI thread, so the visibility update is routed
             // through SetInvokeRequired.

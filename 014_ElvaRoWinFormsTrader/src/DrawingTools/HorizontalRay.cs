@@ -74,9 +74,9 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         #region Internal methods
 
 
-        internal override void Initialize(TradingChart parentChart)
+        internal override void _addTo(TradingChart parentChart)
         {
-            base.Initialize(parentChart);
+            base._addTo(parentChart);
             base._xAxis = _owner.xAxis;
             base._yAxis = _owner.GetYAxis(this);
             _CreateViewElements();
@@ -85,14 +85,14 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
 
 
 
-        internal override System.Collections.Generic.List<ElvaRo.WinForms.Charting.EventMarkers.SeriesEventMarker> GetSeriesMarkers()
+        internal override System.Collections.Generic.List<ElvaRo.WinForms.Charting.EventMarkers.SeriesEventMarker> GetEventMarkers()
         {
             // Unlike HorizontalLine, the ray exposes its series markers, since its control point
             // lives on this series.
             return _PointLineSeries.SeriesEventMarkers;
         }
 
-        internal override void ReleaseResources()
+        internal override void _dispose()
         {
             if (_PointLineSeries != null)
             {
@@ -103,10 +103,10 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 _PointLineSeries.Dispose();
                 _PointLineSeries = null;
             }
-            base.ReleaseResources();
+            base._dispose();
         }
 
-        internal override void UpdateDrawingToolState()
+        internal override void _updateLayout()
         {
             this.SetInvokeRequired(updateState);
         }

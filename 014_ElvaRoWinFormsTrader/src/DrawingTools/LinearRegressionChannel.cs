@@ -380,12 +380,12 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         /// Nothing is created until the owner has an X axis. In that case the series stay null, and
         /// the property setters only store their values.
         /// </summary>
-        internal override void SetOwner(TradingChart owner)
+        internal override void _addTo(TradingChart owner)
         {
             if (owner._xAxis == null)
                 return;
 
-            base.SetOwner(owner);
+            base._addTo(owner);
             _xAxis = _owner._xAxis;
             // The Y axis is chosen per tool, so the channel follows the pane it was placed on.
             _yAxis = _owner.GetYAxis(this);
@@ -395,7 +395,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         /// <summary>
         /// Event markers live on the trend series only, so this needs plot to have run first.
         /// </summary>
-        internal override List<SeriesEventMarker> GetEventMarkerCollection()
+        internal override List<SeriesEventMarker> GetEventMarkers()
         {
             return _lineSeries.SeriesEventMarkers;
         }
@@ -404,7 +404,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         /// Each series is removed from the view before it is disposed, so the view no longer holds
         /// a disposed series. Fields are set to null so a second call does nothing.
         /// </summary>
-        internal override void Dispose()
+        internal override void _dispose()
         {
             if (_lineSeries != null)
             {
@@ -464,10 +464,10 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 _lowerPolygonSeries = null;
             }
 
-            base.Dispose();
+            base._dispose();
         }
 
-        internal override void UpdateCalculations()
+        internal override void _updateLayout()
         {
             Action action = new Action(() =>
             {

@@ -110,22 +110,22 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             ChartRoutines.UpdateLineAndControlPointStyle(line2, (float)LineWidth, LineColor);
         }
 
-        internal override void CreateVisualsSync(TradingChart tradingChart)
+        internal override void _addTo(TradingChart tradingChart)
         {
-            base.CreateVisualsSync(tradingChart);
+            base._addTo(tradingChart);
             // Axes must be assigned before CreateVisuals, which builds every series against them.
             _xAxis = _owner.xAxis;
             _yAxis = _owner.GetYAxisForDrawingTool(this);
             CreateVisuals();
         }
 
-        internal override List<SeriesEventMarker> GetSeriesEventMarkers()
+        internal override List<SeriesEventMarker> GetEventMarkers()
         {
             // Event markers for the handles live on center_line, as set up in CreateVisuals.
             return center_line.SeriesEventMarkers;
         }
 
-        internal override void DestroyVisuals()
+        internal override void _dispose()
         {
             // Each series is removed from the view before disposal and then set to null, which
             // makes the property setters skip visual updates afterwards.
@@ -160,10 +160,10 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 line2 = null;
             }
 
-            base.DestroyVisuals();
+            base._dispose();
         }
 
-        internal override void UpdateVisuals()
+        internal override void _updateLayout()
         {
             // Runs UpdateVisualsPriv through the base update mechanism.
             UpdateVisuals(UpdateVisualsPriv);

@@ -130,16 +130,16 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
 
         #region OVERRIDES
         //OVERRIDES
-        internal override void AddToView(TradingChart view)
+        internal override void _addTo(TradingChart view)
         {
-            base.AddToView(view);
+            base._addTo(view);
             // The axes are resolved after base.AddToView and before InitPitchFork, because the
             // series constructors need them.
-            _xAxis = _owner.edvvj;
+            _xAxis = _owner._xAxis;
             _yAxis = _owner.cjunq(this);
             InitPitchFork();
         }
-        internal override System.Collections.Generic.List<ElvaRo.WinForms.Charting.EventMarkers.SeriesEventMarker> yqeea()
+        internal override System.Collections.Generic.List<ElvaRo.WinForms.Charting.EventMarkers.SeriesEventMarker> GetEventMarkers()
         {
             return _medianLine.SeriesEventMarkers;
         }
@@ -147,12 +147,12 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         /// Each series is removed from the view before it is disposed and then nulled. The null
         /// checks make a second call a no-op.
         /// </summary>
-        internal override void RemoveFromView()
+        internal override void _dispose()
         {
             //Dispose Line
             if (_medianLine != null)
             {
-                // Only the median line carries the event markers (see yqeea), so only its markers
+                // Only the median line carries the event markers (see GetEventMarkers), so only its markers
                 // are cleared.
                 _medianLine.SeriesEventMarkers.Clear();
                 _view.FreeformPointLineSeries.Remove(_medianLine);
@@ -182,9 +182,9 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             }
 
             // Base cleanup runs last, after every owned series has been detached.
-            base.RemoveFromView();
+            base._dispose();
         }
-        internal override void ReDraw()
+        internal override void _updateLayout()
         {
             ubdif(UpdateShape);
         }

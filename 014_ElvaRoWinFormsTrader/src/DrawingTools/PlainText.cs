@@ -71,16 +71,16 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
 
         #region OVERRIDES
         //OVERRIDES
-        internal override void AddToView(TradingChart view)
+        internal override void _addTo(TradingChart view)
         {
-            base.AddToView(view);
+            base._addTo(view);
             // The axes are resolved after base.AddToView and before InitText, which passes them to
             // the annotation.
-            _xAxis = _owner.edvvj;
+            _xAxis = _owner._xAxis;
             _yAxis = _owner.cjunq(this);
             InitText();
         }
-        internal override System.Collections.Generic.List<ElvaRo.WinForms.Charting.EventMarkers.SeriesEventMarker> yqeea()
+        internal override System.Collections.Generic.List<ElvaRo.WinForms.Charting.EventMarkers.SeriesEventMarker> GetEventMarkers()
         {
             // This tool owns no series, so there are no event markers to expose.
             return null;
@@ -89,7 +89,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         /// The annotation is removed from the view before it is disposed. The null check makes a
         /// repeated call a no-op.
         /// </summary>
-        internal override void RemoveFromView()
+        internal override void _dispose()
         {
             //Dispose
             if (_annotationText != null)
@@ -98,9 +98,9 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 _annotationText.Dispose();
                 _annotationText = null;
             }
-            base.RemoveFromView();
+            base._dispose();
         }
-        internal override void ReDraw()
+        internal override void _updateLayout()
         {
             ubdif(UpdateVisibility);
         }

@@ -123,9 +123,9 @@ public class PriceRange : DrawingTool
     /// The axes must be assigned before ConstructorBase, because every series and the annotation
     /// are created against _xAxis and _yAxis.
     /// </summary>
-    internal override void Construct(TradingChart owner)
+    internal override void _addTo(TradingChart owner)
     {
-        base.Construct(owner);
+        base._addTo(owner);
 
         _xAxis = _owner._dateTimeAxis1;
         _yAxis = _owner.PrimaryY(this);
@@ -141,7 +141,7 @@ public class PriceRange : DrawingTool
         return _lineSeries1.SeriesEventMarkers;
     }
 
-    internal override void Destroy()
+    internal override void _dispose()
     {
         // Each part is checked for null, so Destroy can run before Construct or twice without
         // failing. Fields are nulled so the property setters stop touching disposed series.
@@ -182,10 +182,10 @@ public class PriceRange : DrawingTool
             _measure = null;
         }
 
-        base.Destroy();
+        base._dispose();
     }
 
-    internal override void UpdateControlPointPositions()
+    internal override void _updateLayout()
     {
         // Redrawing is deferred through BeginUpdate, and the state-dependent visibility is applied
         // in Update_Appearance.

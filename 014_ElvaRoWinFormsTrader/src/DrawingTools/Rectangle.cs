@@ -84,11 +84,11 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             ChartRoutines.UpdateLineAndControlPointStyle(helperSeries, (float)LineWidth, LineColor);
         }
 
-        internal override void Initialize(TradingChart owner)
+        internal override void _addTo(TradingChart owner)
         {
             // Base initialization runs first because the axes below are read from the owner it
             // sets.
-            base.Initialize(owner);
+            base._addTo(owner);
             _xAxis = _owner.xAxis;
             _yAxis = _owner.GetYAxis(this);
             CreateRectangle();
@@ -98,14 +98,14 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
 
         #region base class implementation
 
-        internal override List<SeriesEventMarker> GetDataMarkers()
+        internal override List<SeriesEventMarker> GetEventMarkers()
         {
             // The data markers are the control points on the helper series, not on the polygon.
             return helperSeries.SeriesEventMarkers;
         }
 
 
-        internal override void Destroy()
+        internal override void _dispose()
         {
             // Dispose polygon series.
             if (series != null)
@@ -128,10 +128,10 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 helperSeries = null;
             }
 
-            base.Destroy();
+            base._dispose();
         }
 
-        internal override void ApplyChartThemeInternal()
+        internal override void _updateLayout()
         {
             // Theme changes rebuild the polygon points and control point visibility within one
             // update.

@@ -67,9 +67,9 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         }
 
 
-        internal override void Initialize(TradingChart owner)
+        internal override void _addTo(TradingChart owner)
         {
-            base.Initialize(owner);
+            base._addTo(owner);
             _xAxis = _owner.xAxis;
             _yAxis = _owner.GetYAxis(this);
             CreateSineWave();
@@ -79,13 +79,13 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
 
         #region base class implementation
 
-        internal override List<SeriesEventMarker> GetDataMarkers()
+        internal override List<SeriesEventMarker> GetEventMarkers()
         {
             return series.SeriesEventMarkers;
         }
 
 
-        internal override void Destroy()
+        internal override void _dispose()
         {
             // Dispose series object.
             if (series != null)
@@ -98,10 +98,10 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 series = null;
             }
 
-            base.Destroy();
+            base._dispose();
         }
 
-        internal override void ApplyChartThemeInternal()
+        internal override void _updateLayout()
         {
             Update(delegate ()
             {

@@ -87,9 +87,9 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         }
 
 
-        internal override void Initialize(TradingChart owner)
+        internal override void _addTo(TradingChart owner)
         {
-            base.Initialize(owner);
+            base._addTo(owner);
             _xAxis = _owner.xAxis;
             _yAxis = _owner.GetYAxis(this);
             CreateTextBox();
@@ -98,14 +98,14 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
 
         #region base class implementation
 
-        internal override List<SeriesEventMarker> GetDataMarkers()
+        internal override List<SeriesEventMarker> GetEventMarkers()
         {
             // A text box has no control points, so callers get null, not an empty list.
             return null;
         }
 
 
-        internal override void Destroy()
+        internal override void _dispose()
         {
             // Dispose annotation object.
             if (annotation != null)
@@ -117,10 +117,10 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 annotation = null;
             }
 
-            base.Destroy();
+            base._dispose();
         }
 
-        internal override void ApplyChartThemeInternal()
+        internal override void _updateLayout()
         {
             Update(delegate ()
             {

@@ -213,9 +213,9 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         /// <summary>
         /// The axes must be assigned before CreateSeries, which passes them to every series.
         /// </summary>
-        internal override void SetOwner(TradingChart owner)
+        internal override void _addTo(TradingChart owner)
         {
-            base.SetOwner(owner);
+            base._addTo(owner);
             _xAxis = _owner._xAxis;
             _yAxis = _owner.GetYAxis(this);
             CreateSeries();
@@ -232,7 +232,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         /// Each series is removed from the view before it is disposed. The field is then set to
         /// null, so a repeated call skips it and the setters stop dispatching.
         /// </summary>
-        internal override void Dispose2()
+        internal override void _dispose()
         {
             if (series2d != null)
             {
@@ -257,10 +257,10 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 rightextender.Dispose();
                 rightextender = null;
             }
-            base.Dispose2();
+            base._dispose();
         }
 
-        internal override void UpdateHistory()
+        internal override void _updateLayout()
         {
             DispatchAction(UpdateFinal);
         }

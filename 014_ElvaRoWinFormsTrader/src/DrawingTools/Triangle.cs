@@ -179,9 +179,9 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
 
         #region Internal properties
 
-        internal override void SetOwner(TradingChart owner)
+        internal override void _addTo(TradingChart owner)
         {
-            base.SetOwner(owner);
+            base._addTo(owner);
             _xAxis = _owner._xAxis;
             // The axes must be set before CreateSeries, which passes them to both series.
             _yAxis = _owner.GetYAxis(this);
@@ -199,7 +199,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         /// Each series is removed from the view before disposal and then nulled. This makes the
         /// property setters no-ops afterwards.
         /// </summary>
-        internal override void Dispose2()
+        internal override void _dispose()
         {
             if (polygonSeries != null)
             {
@@ -215,10 +215,10 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 highLowSeries.Dispose();
                 highLowSeries = null;
             }
-            base.Dispose2();
+            base._dispose();
         }
 
-        internal override void UpdateHistory()
+        internal override void _updateLayout()
         {
             DispatchAction(UpdateFinal);
         }

@@ -68,9 +68,9 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
 
 
         #region DrawingTool overrides
-        internal override void DefineAxes(TradingChart owner)
+        internal override void _addTo(TradingChart owner)
         {
-            base.DefineAxes(owner);
+            base._addTo(owner);
             _xAxis = _owner.m_timeAxis;
             _yAxis = _owner.GetYAxisFor(this);
             // Create needs the view and both axes, so it must run after the axes are assigned;
@@ -84,7 +84,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         {
             return null;
         }
-        internal override void Remove()
+        internal override void _dispose()
         {
             // Null checks let Remove run safely before Create or more than once.
             if (_pointLineSeries != null)
@@ -99,10 +99,10 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 _lineSeriesCursor.Dispose();
                 _lineSeriesCursor = null;
             }
-            base.Remove();
+            base._dispose();
         }
 
-        internal override void UpdateVisibility()
+        internal override void _updateLayout()
         {
             InternalMethodInvoke(UpdateVisibilityInternal);
         }

@@ -191,26 +191,26 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
 
         /// <summary>Internal.</summary>
         /// <exclude />
-        override internal void yxhai(TradingChart ehdmg)
+        override internal void _addTo(TradingChart ehdmg)
         {
-            base.yxhai(ehdmg);
+            base._addTo(ehdmg);
             // The axes must be set before CreateSeries, because every series is constructed on
             // _xAxis and _yAxis.
-            _xAxis = _owner.edvvj;
+            _xAxis = _owner._xAxis;
             _yAxis = _owner.cjunq(this);
             CreateSeries();
         }
 
         /// <summary>Internal.</summary>
         /// <exclude />
-        override internal List<SeriesEventMarker> yqeea()
+        override internal List<SeriesEventMarker> GetEventMarkers()
         {
             return _patternLine.SeriesEventMarkers;
         }
 
         /// <summary>Internal.</summary>
         /// <exclude />
-        override internal void yqeeb()
+        override internal void _dispose()
         {
             // The ratio markers are removed and disposed first, while _patternLine still exists,
             // because they live in its SeriesEventMarkers collection.
@@ -238,7 +238,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 _bdRatioMarker.Dispose();
                 _bdRatioMarker = null;
             }
-            // Clear drops any remaining markers, such as those added through yqeea's list, before
+            // Clear drops any remaining markers, such as those added through GetEventMarkers's list, before
             // the line itself is disposed.
             if (_patternLine != null)
             {
@@ -272,12 +272,12 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 _bcdArea = null;
             }
             // The base teardown runs last, after this class has released the series it created.
-            base.yqeeb();
+            base._dispose();
         }
 
         /// <summary>Internal.</summary>
         /// <exclude />
-        override internal void yqeec()
+        override internal void _updateLayout()
         {
             ubdif(() =>
             {
@@ -492,7 +492,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 if (_patternLine != null && _xdLine != null && _acLine != null)
                     ubdif(() =>
                     {
-                        // Refresh redraws through yqeec. When Magnetic is on, UpdateVisuals skips
+                        // Refresh redraws through _updateLayout. When Magnetic is on, UpdateVisuals skips
                         // SetPoints.
                         Refresh();
                     });
@@ -606,7 +606,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
 
         void Refresh()
         {
-            yqeec();
+            _updateLayout();
         }
     }
 }

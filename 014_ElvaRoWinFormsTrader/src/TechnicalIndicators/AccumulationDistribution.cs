@@ -120,7 +120,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             //  axis
             ohiev.Title.Text = Title;
             ohiev.AutoFormatLabels = false;
-            // Handler is detached in yxhaj; leaving it attached would keep this indicator
+            // Handler is detached in RemoveIndicator; leaving it attached would keep this indicator
             // reachable from the axis.
             ohiev.RangeChanged += ObjectAxis_RangeChanged;
 
@@ -132,16 +132,16 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _objectsConstructed = true;
         }
 
-        internal override void yxhai(TradingChart chart)
+        internal override void AttachToChart(TradingChart chart)
         {
-            base.yxhai(chart);
+            base.AttachToChart(chart);
             // The X axis must be taken from the owner before CreateChartObjects, which passes it
             // to both the series and the tool.
-            ohhqy = _owner.edvvj;
+            ohhqy = _owner._xAxis;
             CreateChartObjects();
         }
 
-        internal override void yxhaj()
+        internal override void RemoveIndicator()
         {
             // The series is removed from the view before it is disposed, so the view never holds a
             // disposed series.
@@ -152,18 +152,18 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 ohhqx.Dispose();
             }
             ohhqz.oterl();
-            base.yxhaj();
+            base.RemoveIndicator();
         }
         #endregion
 
         #region Internal overridden methods
 
-        internal override string yxhak(SeriesBaseXY series)
+        internal override string GetCursorTitle(SeriesBaseXY series)
         {
             return Title;
         }
 
-        internal override int yxhal(SeriesBaseXY series = null)
+        internal override int GetBufferSize(SeriesBaseXY series = null)
         {
             // Number of leading bars with no output, as set by jfmxz.
             return ohhra;
@@ -300,7 +300,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             ajwep();
         }
 
-        internal override void yxham(ValueLabelType labelType)
+        internal override void ApplyValueLabelStyle(ValueLabelType labelType)
         {
             ohhqz.otern(labelType);
         }

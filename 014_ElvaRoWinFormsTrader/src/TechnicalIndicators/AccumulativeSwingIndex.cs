@@ -179,7 +179,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
             //	sub-indicator
             ohhrg = new SwingIndex();
-            // Added to the owner, so yxhaj must remove and dispose it through the owner.
+            // Added to the owner, so RemoveIndicator must remove and dispose it through the owner.
             _owner.Indicators.Add(ohhrg);
             //  tools
             ohhqz = new xwjxb(_owner, ohhqy, ohiev);
@@ -189,14 +189,14 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _objectsConstructed = true;
         }
 
-        internal override void yxhai(TradingChart chart)
+        internal override void AttachToChart(TradingChart chart)
         {
-            base.yxhai(chart);
-            ohhqy = _owner.edvvj;
+            base.AttachToChart(chart);
+            ohhqy = _owner._xAxis;
             CreateChartObjects();
         }
 
-        internal override void yxhaj()
+        internal override void RemoveIndicator()
         {
             if (ohhrf != null)
             {
@@ -210,18 +210,18 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _owner.RemoveAndDisposeIndicator(ohhrg);
             }
             ohhqz.oterl();
-            base.yxhaj();
+            base.RemoveIndicator();
         }
         #endregion
 
         #region Internal overridden methods
 
-        internal override string yxhak(SeriesBaseXY series)
+        internal override string GetCursorTitle(SeriesBaseXY series)
         {
             return Title;
         }
 
-        internal override int yxhal(SeriesBaseXY series = null)
+        internal override int GetBufferSize(SeriesBaseXY series = null)
         {
             return ohhra;
         }
@@ -341,7 +341,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             ajwep();
         }
 
-        internal override void yxham(ValueLabelType labelType)
+        internal override void ApplyValueLabelStyle(ValueLabelType labelType)
         {
             ohhqz.otern(labelType);
         }

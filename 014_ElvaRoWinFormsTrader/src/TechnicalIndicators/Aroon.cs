@@ -101,9 +101,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// The owner's main X axis is taken here, so ConstructObjects must stay after base.SetOwner
         /// and this assignment.
         /// </summary>
-        internal override void SetOwner(TradingChart owner)
+        internal override void AttachToChart(TradingChart owner)
         {
-            base.SetOwner(owner);
+            base.AttachToChart(owner);
             _xAxis = owner.MainXAxis;
             ConstructObjects();
         }
@@ -113,7 +113,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// Removes the series from the view before disposing them, and detaches the markers, before
         /// the base class releases the rest.
         /// </summary>
-        internal override void Unbind()
+        internal override void RemoveIndicator()
         {
             _view.PointLineSeries.Remove(_up);
             _up.Dispose();
@@ -121,10 +121,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _down.Dispose();
             _upDecor.Unbind();
             _downDecor.Unbind();
-            base.Unbind();
+            base.RemoveIndicator();
         }
 
-        internal override string GetSegmentName(SeriesBaseXY series)
+        internal override string GetCursorTitle(SeriesBaseXY series)
         {
             if (series == _up)
                 return "Aroon Up";
@@ -137,7 +137,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// Both lines start the same number of bars in, so the offset does not depend on which
         /// series is asked for.
         /// </summary>
-        internal override int GetSegmentDrawOffset(SeriesBaseXY series = null)
+        internal override int GetBufferSize(SeriesBaseXY series = null)
         {
             return _leadingCount;
         }
@@ -242,7 +242,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             RequestAxisChart();
         }
 
-        internal override void UpdateAxisLabelValueFormat(ValueLabelType type)
+        internal override void ApplyValueLabelStyle(ValueLabelType type)
         {
             _upDecor.UpdateValueFormat(type);
             _downDecor.UpdateValueFormat(type);

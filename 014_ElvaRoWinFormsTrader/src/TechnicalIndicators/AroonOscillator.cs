@@ -67,27 +67,27 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// <summary>
         /// The main X axis must be read before ConstructObjects uses it.
         /// </summary>
-        internal override void SetOwner(TradingChart owner)
+        internal override void AttachToChart(TradingChart owner)
         {
-            base.SetOwner(owner);
+            base.AttachToChart(owner);
             _xAxis = owner.MainXAxis;
             ConstructObjects();
         }
 
-        internal override void Unbind()
+        internal override void RemoveIndicator()
         {
             _view.PointLineSeries.Remove(_points);
             _points.Dispose();
             _oscillatorDecor.Unbind();
-            base.Unbind();
+            base.RemoveIndicator();
         }
 
-        internal override string GetSegmentName(SeriesBaseXY series)
+        internal override string GetCursorTitle(SeriesBaseXY series)
         {
             return Title;
         }
 
-        internal override int GetSegmentDrawOffset(SeriesBaseXY series = null)
+        internal override int GetBufferSize(SeriesBaseXY series = null)
         {
             return _leadingCount;
         }
@@ -188,7 +188,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             RequestAxisChart();
         }
 
-        internal override void UpdateAxisLabelValueFormat(ValueLabelType type)
+        internal override void ApplyValueLabelStyle(ValueLabelType type)
         {
             _oscillatorDecor.UpdateValueFormat(type);
         }

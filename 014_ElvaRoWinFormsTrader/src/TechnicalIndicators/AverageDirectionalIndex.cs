@@ -78,11 +78,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
 
         #region overridden indicator methods
-        internal override void Construct(TradingChart owner)
+        internal override void AttachToChart(TradingChart owner)
         {
             // The base construction runs first because it provides _owner, _view and YAxis, which
             // the series creation below uses.
-            base.Construct(owner);
+            base.AttachToChart(owner);
             this._xAxis = this._owner._barChartXAxis;
             ConstructObjects();
         }
@@ -90,7 +90,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// Each series is removed from the view before it is disposed, and the base teardown runs
         /// last.
         /// </summary>
-        internal override void DeConstruct()
+        internal override void RemoveIndicator()
         {
             ((List<PointLineSeries>)base._view.PointLineSeries).Remove(this._lineSeries);
             this._lineSeries.Dispose();
@@ -101,13 +101,13 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             this._lineLabel.Dispose();
             this._minusDiLabel.Dispose();
             this._plusDiLabel.Dispose();
-            base.DeConstruct();
+            base.RemoveIndicator();
         }
         /// <summary>
         /// Maps a series back to its display title. Any series other than the two DI lines gets the
         /// base title.
         /// </summary>
-        internal override string GetTitle(SeriesBaseXY series)
+        internal override string GetCursorTitle(SeriesBaseXY series)
         {
             if (series == this._minusDiLineSeries)
             {
@@ -119,7 +119,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             }
             return base.Title;
         }
-        internal override int GetIndicatorSegmentIndex(SeriesBaseXY series = null)
+        internal override int GetBufferSize(SeriesBaseXY series = null)
         {
             // For the two DI series this returns PeriodCount; for any other series, or for null,
             // it returns the stored segment index.
@@ -276,7 +276,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
             UpdateDataFinished();
         }
-        internal override void SetValueLabelOffset(ValueLabelType offsetValueLabelType)
+        internal override void ApplyValueLabelStyle(ValueLabelType offsetValueLabelType)
         {
             this._lineLabel.SetOffset(offsetValueLabelType);
             this._plusDiLabel.SetOffset(offsetValueLabelType);

@@ -56,9 +56,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// The base construction runs first because it supplies _owner, _view and YAxis for the
         /// objects built next.
         /// </summary>
-        internal override void Construct(TradingChart owner)
+        internal override void AttachToChart(TradingChart owner)
         {
-            base.Construct(owner);
+            base.AttachToChart(owner);
             this._xAxis = this._owner._barChartXAxis;
             ConstructObjects();
         }
@@ -66,21 +66,21 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// The series is taken out of the view before it is disposed, and the base teardown runs
         /// last.
         /// </summary>
-        internal override void DeConstruct()
+        internal override void RemoveIndicator()
         {
             ((List<PointLineSeries>)base._view.PointLineSeries).Remove(this._lineSeries);
             this._lineSeries.Dispose();
             this._lineLabel.Dispose();
-            base.DeConstruct();
+            base.RemoveIndicator();
         }
-        internal override string GetTitle(SeriesBaseXY series)
+        internal override string GetCursorTitle(SeriesBaseXY series)
         {
             return base.Title;
         }
         /// <summary>
         /// The same segment index is returned for every series, since there is only one.
         /// </summary>
-        internal override int GetIndicatorSegmentIndex(SeriesBaseXY series = null)
+        internal override int GetBufferSize(SeriesBaseXY series = null)
         {
             return this._segmentIndex;
         }
@@ -182,7 +182,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
             UpdateDataFinished();
         }
-        internal override void SetValueLabelOffset(ValueLabelType offsetValueLabelType)
+        internal override void ApplyValueLabelStyle(ValueLabelType offsetValueLabelType)
         {
             this._lineLabel.SetOffset(offsetValueLabelType);
         }

@@ -142,7 +142,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			this._objectsConstructed = true;
 		}
 
-		internal override void RemoveFromView()
+		internal override void RemoveIndicator()
 		{
 			this._view.LineCollections.Remove(this._uplines);
 			this._uplines.Dispose();
@@ -154,23 +154,23 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
 			_axisHelper.Close();
 
-			base.RemoveFromView();
+			base.RemoveIndicator();
 		}
 
-		internal override void AssignOwner(TradingChart owner)
+		internal override void AttachToChart(TradingChart owner)
 		{
-			base.AssignOwner(owner);
+			base.AttachToChart(owner);
 			this._axisX = _owner._valueAxisH;
 
 			InitObjects();
 		}
 
-		internal override string GetValueAxisTitle(SeriesBaseXY series)
+		internal override string GetCursorTitle(SeriesBaseXY series)
 		{
 			return this.Title;
 		}
 
-		internal override int GetValueAxisStartIndex(SeriesBaseXY series = null)
+		internal override int GetBufferSize(SeriesBaseXY series = null)
 		{
 			return _startIndex;
 		}
@@ -396,7 +396,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			return this._srcMap;
 		}
 
-		internal override void SetValueLabelType(ValueLabelType type)
+		internal override void ApplyValueLabelStyle(ValueLabelType type)
 		{
 			_axisHelper.SetValueLabelType(type);
 		}

@@ -46,9 +46,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             Title = "Bollinger Band";
         }
  
-        internal override void Initialize(TradingChart owner)
+        internal override void AttachToChart(TradingChart owner)
         {
-            base.Initialize(owner);
+            base.AttachToChart(owner);
             // The chart objects are created only after the base class has wired the owner, view
             // and axes, because CreateObjects reads _view, _xAxis, _yAxis and _owner.
             CreateObjects();
@@ -115,13 +115,13 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// The band series and the two band markers are torn down here; the average series and its
         /// marker are left to base.Delete.
         /// </summary>
-        internal override void Delete()
+        internal override void RemoveIndicator()
         {
             _view.HighLowSeries.Remove(m_highLowSeries);
             m_highLowSeries.Dispose();
             m_high.Remove();
             m_low.Remove();
-            base.Delete();
+            base.RemoveIndicator();
         }
  
         /// <summary>
@@ -251,7 +251,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             }
         }
  
-        internal override void SetValueLabels(ValueLabelType labelType)
+        internal override void ApplyValueLabelStyle(ValueLabelType labelType)
         {
             m_high.SetToolTip(labelType);
             m_average.SetToolTip(labelType);

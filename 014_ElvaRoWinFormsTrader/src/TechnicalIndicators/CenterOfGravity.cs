@@ -83,16 +83,16 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _objectsConstructed = true;
         }
  
-        internal override void Initialize(TradingChart owner)
+        internal override void AttachToChart(TradingChart owner)
         {
-            base.Initialize(owner);
+            base.AttachToChart(owner);
             // The X axis must be taken from the owner before SetupView, because the series are
             // created on it.
             this.m_xAxis = this._owner.m_segmentXAxis;
             SetupView();
         }
  
-        internal override void Delete()
+        internal override void RemoveIndicator()
         {
             this._view.PointLineSeries.Remove(m_cog_series);
             m_cog_series.Dispose();
@@ -100,16 +100,16 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             m_signal_series.Dispose();
             this.m_cog.Remove();
             this.m_signal.Remove();
-            base.Delete();
+            base.RemoveIndicator();
         }
  
-        internal override string GetSegmentTitle(ElvaRo.WinForms.Charting.SeriesXY.SeriesBaseXY s)
+        internal override string GetCursorTitle(ElvaRo.WinForms.Charting.SeriesXY.SeriesBaseXY s)
         {
             if (s == m_signal_series) return "Signal Line";
             return this.Title;
         }
  
-        internal override int GetTotalLag(ElvaRo.WinForms.Charting.SeriesXY.SeriesBaseXY s = null)
+        internal override int GetBufferSize(ElvaRo.WinForms.Charting.SeriesXY.SeriesBaseXY s = null)
         {
             // The signal line starts SignalPeriodCount - 1 points after the main line. With the
             // default of 3 and a total lag of 9, the signal lag is 11.
@@ -210,7 +210,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             UpdateAvailableRange();
         }
  
-        internal override void SetValueLabels(ValueLabelType labelType)
+        internal override void ApplyValueLabelStyle(ValueLabelType labelType)
         {
             this.m_cog.SetToolTip(labelType);
             this.m_signal.SetToolTip(labelType);

@@ -50,7 +50,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             // The title comes from the shared string resources; the private constant above is not
             // used here.
-            this.Title = StringResources.StringChaikinMoneyFlow;
+            this.Title = Localization.Strings.StringChaikinMoneyFlow;
             // Setting through the property is harmless before construction because the series is
             // still null, so only the field is stored.
             this.LineColor = Definitions.AppearanceSettings.IndicatorBlue;
@@ -102,9 +102,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// <summary>
         /// The base call must run first because it sets the owner that the X axis is read from.
         /// </summary>
-        internal override void ConstructIndicatorObjectsInternal(TradingChart owner)
+        internal override void AttachToChart(TradingChart owner)
         {
-            base.ConstructIndicatorObjectsInternal(owner);
+            base.AttachToChart(owner);
             _xAxis = _owner._xAxis;
             ConstructIndicatorObjects();
         }
@@ -113,7 +113,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// Series are taken out of the view before they are disposed, so the chart never draws a
         /// disposed object.
         /// </summary>
-        internal override void DestroyIndicatorObjects()
+        internal override void RemoveIndicator()
         {
             this._view.PointLineSeries.Remove(this._mainSeries);
             this._mainSeries.Dispose();
@@ -121,10 +121,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             this._constantZerolineSeries.Dispose();
 
             _valueLabel.Clear();
-            base.DestroyIndicatorObjects();
+            base.RemoveIndicator();
         }
 
-        internal override string GetIndicatorTitle(SeriesBaseXY series)
+        internal override string GetCursorTitle(SeriesBaseXY series)
         {
             return Title;
         }
@@ -133,7 +133,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// The source index reported to dependent indicators is the count of leading input points
         /// that have no result.
         /// </summary>
-        internal override int GetSourceIndex(SeriesBaseXY series = null)
+        internal override int GetBufferSize(SeriesBaseXY series = null)
         {
             return _offsetCount;
         }
@@ -254,7 +254,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         #endregion
 
-        internal override void UpdateValueLabelTypeInternal(ValueLabelType type)
+        internal override void ApplyValueLabelStyle(ValueLabelType type)
         {
             _valueLabel.UpdateValueLabelType(type);
         }

@@ -52,7 +52,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             // The title comes from the shared string resources; the private constant above is not
             // used here.
-            this.Title = StringResources.StringChaikinOscillator;
+            this.Title = Localization.Strings.StringChaikinOscillator;
             // Setting through the property before construction only stores the field, because the
             // series is still null.
             this.LineColor = Definitions.AppearanceSettings.IndicatorBlue;
@@ -103,14 +103,14 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// <summary>
         /// The base call sets the owner before the X axis is read from it.
         /// </summary>
-        internal override void ConstructIndicatorObjectsInternal(TradingChart owner)
+        internal override void AttachToChart(TradingChart owner)
         {
-            base.ConstructIndicatorObjectsInternal(owner);
+            base.AttachToChart(owner);
             _xAxis = _owner._xAxis;
             ConstructIndicatorObjects();
         }
 
-        internal override void DestroyIndicatorObjects()
+        internal override void RemoveIndicator()
         {
             // The handler is detached first, before the objects it touches are removed.
             this._yAxis.RangeChanged -= _yAxis_RangeChanged;
@@ -120,15 +120,15 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             this._constantZerolineSeries.Dispose();
 
             _valueLabel.Clear();
-            base.DestroyIndicatorObjects();
+            base.RemoveIndicator();
         }
 
-        internal override string GetIndicatorTitle(SeriesBaseXY series)
+        internal override string GetCursorTitle(SeriesBaseXY series)
         {
             return Title;
         }
 
-        internal override int GetSourceIndex(SeriesBaseXY series = null)
+        internal override int GetBufferSize(SeriesBaseXY series = null)
         {
             return _offsetCount;
         }
@@ -259,7 +259,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         #endregion
 
-        internal override void UpdateValueLabelTypeInternal(ValueLabelType type)
+        internal override void ApplyValueLabelStyle(ValueLabelType type)
         {
             _valueLabel.UpdateValueLabelType(type);
         }

@@ -82,9 +82,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _objectsConstructed = true;
         }
 
-        internal override void _construct(TradingChart owner)
+        internal override void AttachToChart(TradingChart owner)
         {
-            base._construct(owner);
+            base.AttachToChart(owner);
             // The X axis has to be taken from the owner before the objects are built, because
             // every series below is created on it.
             _axisX = _owner._axisXPrice;
@@ -95,7 +95,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// Each series is removed from the view before it is disposed, and the base teardown runs
         /// last, after the objects built on its view and axis.
         /// </summary>
-        internal override void _deconstruct()
+        internal override void RemoveIndicator()
         {
             _view.PointLineSeries.Remove(_valueLine);
             _valueLine.Dispose();
@@ -105,15 +105,15 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
             _label._deconstruct();
 
-            base._deconstruct();
+            base.RemoveIndicator();
         }
 
-        internal override string _getTitle(SeriesBaseXY series)
+        internal override string GetCursorTitle(SeriesBaseXY series)
         {
             return Title;
         }
 
-        internal override int _calculatedValuesOffset(SeriesBaseXY series = null)
+        internal override int GetBufferSize(SeriesBaseXY series = null)
         {
             return _calculatedValuesStart;
         }
@@ -236,7 +236,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _update();
         }
 
-        internal override void _updateValueLabelType(ValueLabelType valueLabel)
+        internal override void ApplyValueLabelStyle(ValueLabelType valueLabel)
         {
             _label._setValueLabel(valueLabel);
         }

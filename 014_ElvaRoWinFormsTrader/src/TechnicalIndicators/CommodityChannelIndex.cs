@@ -86,9 +86,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _objectsConstructed = true;
         }
 
-        internal override void _construct(TradingChart owner)
+        internal override void AttachToChart(TradingChart owner)
         {
-            base._construct(owner);
+            base.AttachToChart(owner);
             // The owner's price X axis must be set before _constructObjects creates the series on
             // it.
             _axisX = _owner._axisXPrice;
@@ -99,7 +99,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// The series and band are removed from the view before disposal, and the base teardown
         /// runs last.
         /// </summary>
-        internal override void _deconstruct()
+        internal override void RemoveIndicator()
         {
             _view.PointLineSeries.Remove(_valueLine);
             _valueLine.Dispose();
@@ -110,15 +110,15 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
             _label._deconstruct();
 
-            base._deconstruct();
+            base.RemoveIndicator();
         }
 
-        internal override string _getTitle(SeriesBaseXY series)
+        internal override string GetCursorTitle(SeriesBaseXY series)
         {
             return Title;
         }
 
-        internal override int _calculatedValuesOffset(SeriesBaseXY series = null)
+        internal override int GetBufferSize(SeriesBaseXY series = null)
         {
             return _calculatedValuesStart;
         }
@@ -244,7 +244,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _update();
         }
 
-        internal override void _updateValueLabelType(ValueLabelType valueLabel)
+        internal override void ApplyValueLabelStyle(ValueLabelType valueLabel)
         {
             _label._setValueLabel(valueLabel);
         }

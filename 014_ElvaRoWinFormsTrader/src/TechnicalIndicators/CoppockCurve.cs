@@ -221,16 +221,16 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             this._objectsConstructed = true;
         }
 
-        internal override void EnableObject(TradingChart owner)
+        internal override void AttachToChart(TradingChart owner)
         {
-            base.EnableObject(owner);
+            base.AttachToChart(owner);
             // The X axis must be taken from the owner before AddSeries runs, because the series
             // and the label are built on it.
             _xAxis = base._owner.TOHLCDataAxis;
             AddSeries();
         }
 
-        internal override void RemoveObject()
+        internal override void RemoveIndicator()
         {
             // The series is detached from the view before it is disposed, so the view never keeps
             // a disposed series.
@@ -238,15 +238,15 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _curveSeries.Dispose();
             _label.Dispose();
 
-            base.RemoveObject();
+            base.RemoveIndicator();
         }
 
-        internal override string GetTextColorLogic(SeriesBaseXY src)
+        internal override string GetCursorTitle(SeriesBaseXY src)
         {
             return Title;
         }
 
-        internal override int GetIndicatorOffset(SeriesBaseXY src = null)
+        internal override int GetBufferSize(SeriesBaseXY src = null)
         {
             return _coppockOffset;
         }
@@ -352,7 +352,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             AsignBrushesToSegment();
         }
 
-        internal override void UpdateValueLabels(ValueLabelType type)
+        internal override void ApplyValueLabelStyle(ValueLabelType type)
         {
             _label.UpdateValueLabelText(type);
         }

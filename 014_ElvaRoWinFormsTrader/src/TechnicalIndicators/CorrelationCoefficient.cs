@@ -211,9 +211,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             this._objectsConstructed = true;
         }
 
-        internal override void EnableObject(TradingChart owner)
+        internal override void AttachToChart(TradingChart owner)
         {
-            base.EnableObject(owner);
+            base.AttachToChart(owner);
             // The owner is focused before the series are built, after the constructor may have
             // shown a modal symbol dialog.
             base._owner.Focus();
@@ -221,7 +221,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             AddSeries();
         }
 
-        internal override void RemoveObject()
+        internal override void RemoveIndicator()
         {
             _view.PointLineSeries.Remove(_curveSeries);
             _curveSeries.Dispose();
@@ -229,15 +229,15 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _centerLine.Dispose();
             _label.Dispose();
 
-            base.RemoveObject();
+            base.RemoveIndicator();
         }
 
-        internal override string GetTextColorLogic(SeriesBaseXY src)
+        internal override string GetCursorTitle(SeriesBaseXY src)
         {
             return Title;
         }
 
-        internal override int GetIndicatorOffset(SeriesBaseXY src = null)
+        internal override int GetBufferSize(SeriesBaseXY src = null)
         {
             return _coppockOffset;
         }
@@ -335,7 +335,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _stackYAxis.SetRange(-1, 1);
         }
 
-        internal override void UpdateValueLabels(ValueLabelType type)
+        internal override void ApplyValueLabelStyle(ValueLabelType type)
         {
             _label.UpdateValueLabelText(type);
         }

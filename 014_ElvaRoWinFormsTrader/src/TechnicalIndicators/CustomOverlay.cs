@@ -136,9 +136,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             Title = "Custom Overlay";
         }
 
-        internal override void EnableObject(TradingChart owner)
+        internal override void AttachToChart(TradingChart owner)
         {
-            base.EnableObject(owner);
+            base.AttachToChart(owner);
             _xAxis = base._owner.TOHLCDataAxis;
             // The Y axis comes from the owner, so the overlay is drawn on the axis the chart
             // chooses for it, usually the price segment.
@@ -178,7 +178,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// <summary>
         /// Returns index of the axis, on which the operation is performed.
         /// </summary>
-        internal override int GetAssyncAxisIndex()
+        internal override int GetYAxisIndex()
         {
             // Returns -1 when the Y axis is no longer in the view.
             return _view.YAxes.FindIndex(t => t == _yAxis);
@@ -186,26 +186,26 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// <summary>
         /// Returns the text color for the given series.
         /// </summary>
-        internal override string GetTextColorLogic(SeriesBaseXY src)
+        internal override string GetCursorTitle(SeriesBaseXY src)
         {
             return "DimGray";
         }
         /// <summary>
         /// Returns the offset of the indicator.
         /// </summary>
-        internal override int GetIndicatorOffset(SeriesBaseXY src = null)
+        internal override int GetBufferSize(SeriesBaseXY src = null)
         {
             return _customOffset;
         }
         /// <summary>
         /// Removes the object from the view.
         /// </summary>
-        internal override void RemoveObject()
+        internal override void RemoveIndicator()
         {
             _view.PointLineSeries.Remove(_lineSeries);
             _lineSeries.Dispose();
             _label.Dispose();
-            base.RemoveObject();
+            base.RemoveIndicator();
         }
 
         /// <summary>
@@ -252,7 +252,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _owner.EndUpdate();
             _owner.ZoomToFit();
         }
-        internal override void UpdateValueLabels(ValueLabelType type)
+        internal override void ApplyValueLabelStyle(ValueLabelType type)
         {
             _label.UpdateValueLabelText(type);
         }

@@ -72,14 +72,14 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// Base initialization must run first because it sets _owner and _view, which CreateObjects
         /// and the axis binding read.
         /// </summary>
-        internal override void Initialize(TradingChart parent)
+        internal override void AttachToChart(TradingChart parent)
         {
-            base.Initialize(parent);
+            base.AttachToChart(parent);
             _xAxisBound = _owner.AxisChart;
             CreateObjects();
         }
 
-        internal override void BaseCleanUp()
+        internal override void RemoveIndicator()
         {
             // Walks backwards so removing from the list never shifts an item that has not been
             // visited yet.
@@ -108,10 +108,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _valueLabels.Remove(item);
                 item.Remove();
             }
-            base.BaseCleanUp();
+            base.RemoveIndicator();
         }
 
-        internal override string GetNameOfSeries(SeriesBaseXY series) 
+        internal override string GetCursorTitle(SeriesBaseXY series) 
         {
             // The index found in a custom list is also the index of its title, because
             // AddDataSeries appends the series and its title in the same step.
@@ -151,7 +151,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// Returns the number of elements from the used BasicData array that is not included in the returned Indicator results.
         /// </summary>
         /// <returns>Returns the number of elements from the used BasicData array that is not included in the returned Indicator results</returns>
-        internal override int GetTrimWidth(SeriesBaseXY series = null) 
+        internal override int GetBufferSize(SeriesBaseXY series = null) 
         {
             return _offsetForLabels;
         }
@@ -311,7 +311,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _owner.EndUpdate();
         }
 
-        internal override void ChangeValueLabels(ValueLabelType newType) 
+        internal override void ApplyValueLabelStyle(ValueLabelType newType) 
         {
             _owner.BeginUpdate();
             foreach (ValueLabel v in _valueLabels) 

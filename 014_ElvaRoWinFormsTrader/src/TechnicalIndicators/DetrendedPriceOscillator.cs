@@ -74,23 +74,23 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// <summary>
         /// Call internally to set up this indicator
         /// </summary>
-        internal override void Initialize(TradingChart parent)
+        internal override void AttachToChart(TradingChart parent)
         {
             // Base initialization must run first because it sets _owner, _view and AxisY.
-            base.Initialize(parent);
+            base.AttachToChart(parent);
             _xAxisBound = _owner.AxisChart;
             CreateObjects();
         }
 
-        internal override void BaseCleanUp()
+        internal override void RemoveIndicator()
         {
             _view.PointLineSeries.Remove(_indicatorSeries);
             _indicatorSeries.Dispose();
             _valueLabel.Remove();
-            base.BaseCleanUp();
+            base.RemoveIndicator();
         }
 
-        internal override string GetNameOfSeries(SeriesBaseXY series) 
+        internal override string GetCursorTitle(SeriesBaseXY series) 
         {
             return Title;        
         }
@@ -99,7 +99,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// Returns the number of elements from the used BasicData array that is not included in the returned Indicator results.
         /// </summary>
         /// <returns>Returns the number of elements from the used BasicData array that is not included in the returned Indicator results</returns>
-        internal override int GetTrimWidth(SeriesBaseXY series = null) 
+        internal override int GetBufferSize(SeriesBaseXY series = null) 
         {
             return _offsetForLabels;
         }
@@ -206,7 +206,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             UpdateVisualizedData();
         }
 
-        internal override void ChangeValueLabels(ValueLabelType newType) 
+        internal override void ApplyValueLabelStyle(ValueLabelType newType) 
         {
             _valueLabel.ApplyTextTypeSetting(newType);
         }

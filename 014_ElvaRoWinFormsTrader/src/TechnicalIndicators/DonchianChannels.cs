@@ -59,9 +59,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         #region Methods
 
-        internal override void Construct(TradingChart owner)
+        internal override void AttachToChart(TradingChart owner)
         {
-            base.Construct(owner);
+            base.AttachToChart(owner);
 
             _xAxis = _owner.XAxis;
             // The Y axis is resolved once at construction. DrawIndicator redirects drawing by axis
@@ -146,18 +146,18 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// <summary>
         /// Returns -1 if _yAxis is no longer in the view's axis list.
         /// </summary>
-        internal override int GetAttachedAxisYIndex()
+        internal override int GetYAxisIndex()
         {
             return _view.YAxes.FindIndex(axis => axis == _yAxis);
         }
 
-        internal override string GetYValueText(SeriesBaseXY series)
+        internal override string GetCursorTitle(SeriesBaseXY series)
         {
             // No Y value text is provided for any series of this indicator.
             return "";
         }
 
-        internal override int GetSignalSeriesDisplayIndex(SeriesBaseXY series = null)
+        internal override int GetBufferSize(SeriesBaseXY series = null)
         {
             return _lookBack;
         }
@@ -194,7 +194,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// Series are removed from the view before being disposed, so the chart never renders a
         /// disposed series. The base cleanup runs last.
         /// </summary>
-        internal override void Remove()
+        internal override void RemoveIndicator()
         {
             _view.HighLowSeries.Remove(hlsDonchianChannels);
             hlsDonchianChannels.Dispose();
@@ -206,7 +206,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             lvlMiddle.RemoveFromChart();
             lvlLower.RemoveFromChart();
 
-            base.Remove();
+            base.RemoveIndicator();
         }
 
         internal void DrawIndicator(
@@ -347,7 +347,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             }
         }
 
-        internal override void SetValueLabelType(ValueLabelType valueType)
+        internal override void ApplyValueLabelStyle(ValueLabelType valueType)
         {
             lvlUpper.SetValueLabelType(valueType);
             lvlMiddle.SetValueLabelType(valueType);

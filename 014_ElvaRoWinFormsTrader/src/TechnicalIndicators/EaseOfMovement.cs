@@ -38,7 +38,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// </summary>
         public EaseOfMovement() : base(null, null)
         {
-            this.Title = Strings.EaseOfMovement;
+            this.Title = Localization.Strings.EaseOfMovement;
             this.lineColor = Definitions.AppearanceSettings.IndicatorPale;
         }
 
@@ -71,9 +71,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _objectsConstructed = true;
         }
 
-        internal override void AssignDrawingObjectsFrom(TradingChart owner)
+        internal override void AttachToChart(TradingChart owner)
         {
-            base.AssignDrawingObjectsFrom(owner);
+            base.AttachToChart(owner);
 
             // The X axis must be fetched before IndicatorConstructObjects, which passes it to the
             // new series and axis.
@@ -82,7 +82,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             this.IndicatorConstructObjects();
         }
 
-        internal override void RemoveDrawingObjectsExplicit()
+        internal override void RemoveIndicator()
         {
             // Series is detached from the view before disposal so the view never holds a disposed
             // series.
@@ -93,15 +93,15 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
             // Base cleanup runs last because the series and axis above still use _view and the
             // owner.
-            base.RemoveDrawingObjectsExplicit();
+            base.RemoveIndicator();
         }
 
-        internal override string FormatDisplayedValue(SeriesBaseXY series)
+        internal override string GetCursorTitle(SeriesBaseXY series)
         {
             return this.Title;
         }
 
-        internal override int GetOffset(SeriesBaseXY series = null)
+        internal override int GetBufferSize(SeriesBaseXY series = null)
         {
             return this.offsetFromStart;
         }
@@ -195,7 +195,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             this.DrawExtraGraphics();
         }
 
-        internal override void ShowValueLabel(ValueLabelType labelType)
+        internal override void ApplyValueLabelStyle(ValueLabelType labelType)
         {
             this.axis.ShowValueLabel(labelType);
         }

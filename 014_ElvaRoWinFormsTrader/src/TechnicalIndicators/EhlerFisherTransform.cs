@@ -41,7 +41,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// </summary>
         public EhlerFisherTransform() : base(null, null)
         {
-            this.Title = Strings.EhlersFisherTransform;
+            this.Title = Localization.Strings.EhlersFisherTransform;
             this.lineColor = Definitions.AppearanceSettings.IndicatorBlue;
             this.signalLineColor = Definitions.AppearanceSettings.IndicatorSignalDark;
         }
@@ -60,7 +60,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             //Signal line
             this.pointLineSeriesSignal = new PointLineSeries(_view, this.axisX, _axisY);
             this.pointLineSeriesSignal.LineStyle.Width = this.lineWidth;
-            this.pointLineSeriesSignal.Title.Text = Strings.EhlersFisherSignal;
+            this.pointLineSeriesSignal.Title.Text = Localization.Strings.EhlersFisherSignal;
             this.pointLineSeriesSignal.Tag = this;
             _view.PointLineSeries.Add(this.pointLineSeriesSignal);
 
@@ -87,9 +87,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _objectsConstructed = true;
         }
 
-        internal override void AssignDrawingObjectsFrom(TradingChart owner)
+        internal override void AttachToChart(TradingChart owner)
         {
-            base.AssignDrawingObjectsFrom(owner);
+            base.AttachToChart(owner);
 
             // The shared X axis must be fetched before the series and axes that use it are
             // constructed.
@@ -98,7 +98,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             this.IndicatorConstructObjects();
         }
 
-        internal override void RemoveDrawingObjectsExplicit()
+        internal override void RemoveIndicator()
         {
             // Each series is removed from the view before it is disposed.
             _view.PointLineSeries.Remove(this.pointLineSeriesIndicator);
@@ -110,17 +110,17 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             this.axisSignal.DestroyColorAssignment();
             
             // Base cleanup runs last because the objects above still use _view and the owner.
-            base.RemoveDrawingObjectsExplicit();
+            base.RemoveIndicator();
         }
 
-        internal override string FormatDisplayedValue(SeriesBaseXY series)
+        internal override string GetCursorTitle(SeriesBaseXY series)
         {
             // Hit series are told apart by reference so the signal line gets its own label.
-            if (series == this.pointLineSeriesSignal) return Strings.EhlersFisherSignal;
+            if (series == this.pointLineSeriesSignal) return Localization.Strings.EhlersFisherSignal;
             return this.Title;
         }
 
-        internal override int GetOffset(SeriesBaseXY series = null)
+        internal override int GetBufferSize(SeriesBaseXY series = null)
         {
             if (series == this.pointLineSeriesSignal)
             {
@@ -237,7 +237,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             this.DrawExtraGraphics();
         }
 
-        internal override void ShowValueLabel(ValueLabelType labelType)
+        internal override void ApplyValueLabelStyle(ValueLabelType labelType)
         {
             this.axisIndicator.ShowValueLabel(labelType);
             this.axisSignal.ShowValueLabel(labelType);

@@ -105,9 +105,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _objectsConstructed = true;
         }
 
-        internal override void TradingChart_Init(TradingChart owner)
+        internal override void AttachToChart(TradingChart owner)
         {
-            base.TradingChart_Init(owner);
+            base.AttachToChart(owner);
 
             // The owner is only known after base init, so the X axis and the series cannot be
             // built in the constructor.
@@ -116,7 +116,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             CreateBarSeries();
         }
 
-        internal override void ProcessRemove()
+        internal override void RemoveIndicator()
         {
             // Each series is taken out of the view before it is disposed, so the view never holds
             // a disposed series.
@@ -129,14 +129,14 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _bullLabel.Remove();
             _bearLabel.Remove();
 
-            base.ProcessRemove();
+            base.RemoveIndicator();
         }
 
         /// <summary>
         /// Gives the prefix shown before a series value; any series other than the two lines gets
         /// the title.
         /// </summary>
-        internal override string OnValues(SeriesBaseXY series)
+        internal override string GetCursorTitle(SeriesBaseXY series)
         {
             if (series == _bullLine)
             {
@@ -151,7 +151,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             return Title;
         }
 
-        internal override int OnOffset(SeriesBaseXY series = null)
+        internal override int GetBufferSize(SeriesBaseXY series = null)
         {
             return _correspondingDataOffset;
         }
@@ -299,7 +299,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             RecalculateSubSegments();
         }
 
-        internal override void SetLabelsPriorityAsAppropriate(ValueLabelType type)
+        internal override void ApplyValueLabelStyle(ValueLabelType type)
         {
             _bullLabel.SetPriorityAsAppropriate(type);
             _bearLabel.SetPriorityAsAppropriate(type);

@@ -82,7 +82,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _objectsConstructed = true;
         }
 
-        internal override void Unload()
+        internal override void RemoveIndicator()
         {
             _view.LineCollections.Remove(LCThermometerBull);
             LCThermometerBull.Dispose();
@@ -95,7 +95,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
             this.TitleLabel.Unload();
 
-            base.Unload();
+            base.RemoveIndicator();
         }
         #endregion HELPER METHODS
 
@@ -113,9 +113,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         #endregion
 
         #region UTILITY METHODS
-        internal override void SetLocalizedFields(TradingChart owner)
+        internal override void AttachToChart(TradingChart owner)
         {
-            base.SetLocalizedFields(owner);
+            base.AttachToChart(owner);
             _y = _owner._yAxisMain;
             // Construction needs the owner's main y-axis, so it happens here rather than in the
             // constructor.
@@ -125,12 +125,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
        
 
-        internal override string GetSeriesNameForLegend(SeriesBaseXY parent)
+        internal override string GetCursorTitle(SeriesBaseXY parent)
         {
             return this.Title;
         }
 
-        internal override int GetPanelNumber(SeriesBaseXY parent = null)
+        internal override int GetBufferSize(SeriesBaseXY parent = null)
         {
             // The lookback count from the last calculation serves as the panel number.
             return _lookbackPeriods;
@@ -366,7 +366,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             return LineArray;
         }
 
-        internal override void SetValueLabelType(ValueLabelType type)
+        internal override void ApplyValueLabelStyle(ValueLabelType type)
         {
             TitleLabel.SetValueLabelType(type);
         }

@@ -104,16 +104,16 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _objectsConstructed = true;
         }
 
-        internal override void TradingChart_Init(TradingChart owner)
+        internal override void AttachToChart(TradingChart owner)
         {
-            base.TradingChart_Init(owner);
+            base.AttachToChart(owner);
 
             _axisX = _owner.priceAxisX;
 
             CreatePowerLineSeries();
         }
 
-        internal override void ProcessRemove()
+        internal override void RemoveIndicator()
         {
             // The handler is removed before teardown so a later range change cannot reach the
             // disposed objects.
@@ -126,15 +126,15 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
             _powerLabel.Remove();
 
-            base.ProcessRemove();
+            base.RemoveIndicator();
         }
 
-        internal override string OnValues(SeriesBaseXY series)
+        internal override string GetCursorTitle(SeriesBaseXY series)
         {
             return Title;
         }
 
-        internal override int OnOffset(SeriesBaseXY series = null)
+        internal override int GetBufferSize(SeriesBaseXY series = null)
         {
             return _correspondingDataOffset;
         }
@@ -274,7 +274,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             RecalculateSubSegments();
         }
 
-        internal override void SetLabelsPriorityAsAppropriate(ValueLabelType type)
+        internal override void ApplyValueLabelStyle(ValueLabelType type)
         {
             _powerLabel.SetPriorityAsAppropriate(type);
         }

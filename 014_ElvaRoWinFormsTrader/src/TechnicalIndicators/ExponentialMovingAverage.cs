@@ -19,9 +19,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         }
 
 
-        internal override void Initialize(TradingChart owner)
+        internal override void AttachToChart(TradingChart owner)
 		{
-			base.Initialize(owner);
+			base.AttachToChart(owner);
 
 			// Custom objects
 			ConstructObjects();
@@ -49,7 +49,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         }
 
 
-        internal override double[] ComputeIndicatorValues(double[] values, int length)
+        internal override double[] CalculateMovingAverage(double[] values, int length)
 		{
 			// The length is taken before values may be replaced by the source's series. The
 			// alignment offset is therefore measured against the values that were passed in.

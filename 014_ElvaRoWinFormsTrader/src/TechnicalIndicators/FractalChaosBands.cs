@@ -59,9 +59,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// The Y axis must be obtained from the owner before the series are created, because every
         /// series and label is bound to it.
         /// </summary>
-        internal override void Initialize(TradingChart owner)
+        internal override void AttachToChart(TradingChart owner)
         {
-            base.Initialize(owner);
+            base.AttachToChart(owner);
             _xAxis = _owner._xAxis;
             _yAxis = _owner.InitializeYAxis(this);
             CreateIndicatorSeries();
@@ -137,7 +137,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             return _view.YAxes.FindIndex(FindYAxis);
         }
-        internal override string GetLegendText(SeriesBaseXY series)
+        internal override string GetCursorTitle(SeriesBaseXY series)
         {
             // Any series other than the upper line, including the fill, is reported as the lower
             // band.
@@ -150,7 +150,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 return "Lower Fractal Chaos Bands";
             }
         }
-        internal override int GetOffset(SeriesBaseXY series = null)
+        internal override int GetBufferSize(SeriesBaseXY series = null)
         {
             if (series == _fractalChaosBandsH)
             {
@@ -171,7 +171,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// Each series is removed from the view before it is disposed, so the chart never holds a
         /// disposed series.
         /// </summary>
-        internal override void Dispose()
+        internal override void RemoveIndicator()
         {
             // Dispose series.
             _view.PointLineSeries.Remove(_fractalChaosBandsH); _fractalChaosBandsH.Dispose();
@@ -179,7 +179,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _view.HighLowSeries.Remove(_fillObject); _fillObject.Dispose();
             _chaosUpperLabel.Dispose();
             _chaosLowerLabel.Dispose();
-            base.Dispose();
+            base.RemoveIndicator();
         }
         internal void PerformCalculations(double[] source, double[] timeStamps, out double[] resultH, out double[] resultL)
         {
@@ -337,7 +337,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 item.SetUpdatePending(this);
             }
         }
-        internal override void SetValueLabelType(ValueLabelType value)
+        internal override void ApplyValueLabelStyle(ValueLabelType value)
         {
             _chaosUpperLabel.SetLabelType(value);
             _chaosLowerLabel.SetLabelType(value);

@@ -58,31 +58,31 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _objectsConstructed = true;
         }
 
-        internal override void ConstructObjects(TradingChart chart)
+        internal override void AttachToChart(TradingChart chart)
         {
             // The base call must run first, because _owner, _view and _axisY are used straight
             // after it.
-            base.ConstructObjects(chart);
+            base.AttachToChart(chart);
             _axisX = _owner.MainAxisX;
             SetupObjects();
         }
 
-        internal override void DestructObjects()
+        internal override void RemoveIndicator()
         {
             // Teardown mirrors setup. The series is removed from the view before it is disposed,
             // and the label is destroyed before the base teardown.
             _view.PointLineSeries.Remove(_pls);
             _pls.Dispose();
             _setLVal.DestructObjects();
-            base.DestructObjects();
+            base.RemoveIndicator();
         }
 
-        internal override string GetTitleFromIndicator(SeriesBaseXY series)
+        internal override string GetCursorTitle(SeriesBaseXY series)
         {
             return Title;
         }
 
-        internal override int GetOffsetFromSeries(SeriesBaseXY series = null)
+        internal override int GetBufferSize(SeriesBaseXY series = null)
         {
             return _offsetLine;
         }
@@ -182,7 +182,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _axisY.SetRange(-1, 1);
         }
 
-        internal override void SetValueLabelDisplayMode(ValueLabelType type)
+        internal override void ApplyValueLabelStyle(ValueLabelType type)
         {
             _setLVal.SetDisplayMode(type);
         }

@@ -54,30 +54,30 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _objectsConstructed = true;
         }
 
-        internal override void ConstructObjects(TradingChart chart)
+        internal override void AttachToChart(TradingChart chart)
         {
             // The base call must run first, because it supplies _owner, _view and _axisY.
-            base.ConstructObjects(chart);
+            base.AttachToChart(chart);
             _axisX = _owner.MainAxisX;
             SetupObjects();
         }
 
-        internal override void DestructObjects()
+        internal override void RemoveIndicator()
         {
             // The series is removed from the view before disposal, and the label is destroyed
             // before the base teardown.
             _view.PointLineSeries.Remove(_pls);
             _pls.Dispose();
             _setLVal.DestructObjects();
-            base.DestructObjects();
+            base.RemoveIndicator();
         }
 
-        internal override string GetTitleFromIndicator(ElvaRo.WinForms.Charting.SeriesXY.SeriesBaseXY series)
+        internal override string GetCursorTitle(ElvaRo.WinForms.Charting.SeriesXY.SeriesBaseXY series)
         {
             return Title;
         }
 
-        internal override int GetOffsetFromSeries(ElvaRo.WinForms.Charting.SeriesXY.SeriesBaseXY series = null)
+        internal override int GetBufferSize(ElvaRo.WinForms.Charting.SeriesXY.SeriesBaseXY series = null)
         {
             return _offsetLine;
         }
@@ -175,7 +175,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             onSourceRangeChanged();
         }
 
-        internal override void SetValueLabelDisplayMode(ValueLabelType type)
+        internal override void ApplyValueLabelStyle(ValueLabelType type)
         {
             _setLVal.SetDisplayMode(type);
         }

@@ -272,10 +272,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// Attaches to the chart: the shared X axis comes from the owner and the Y axis is the one
         /// the owner assigns to this indicator, both needed before series can be created.
         /// </summary>
-        internal override void yxhai(TradingChart chart)
+        internal override void AttachToChart(TradingChart chart)
         {
-            base.yxhai(chart);
-            this._xAxis = base._owner.edvvj;
+            base.AttachToChart(chart);
+            this._xAxis = base._owner._xAxis;
             this._yAxis = base._owner.cjunq(this);
             this.CreateSeries();
         }
@@ -333,18 +333,18 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // leaves the indicator in place.
             if (e.Button == MouseButtons.Right && MessageBox.Show(xwjxh.xbuyj(13891) + this.Title + xwjxh.xbuyj(13914), this.Title, MessageBoxButtons.YesNo) == DialogResult.Yes)
             {
-                this.yxhaj();
+                this.RemoveIndicator();
             }
         }
-        internal override int yxhan()
+        internal override int GetYAxisIndex()
         {
             return this._view.YAxes.FindIndex(axis => axis == this._yAxis);
         }
-        internal override string yxhak(SeriesBaseXY series)
+        internal override string GetCursorTitle(SeriesBaseXY series)
         {
             return xwjxh.xbuyj(13926);
         }
-        internal override int yxhal(SeriesBaseXY series = null)
+        internal override int GetBufferSize(SeriesBaseXY series = null)
         {
             return this._firstValueIndex;
         }
@@ -367,7 +367,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 array2
             };
         }
-        internal override void yxhaj()
+        internal override void RemoveIndicator()
         {
             // Each series is taken out of the view before being disposed, and the labels are
             // released, before the base class finishes detaching.
@@ -378,7 +378,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             this._upperValueLabel.oterl();
             this._middleValueLabel.oterl();
             this._lowerValueLabel.oterl();
-            base.yxhaj();
+            base.RemoveIndicator();
         }
         /// <summary>
         /// Picks the input series, resets axis placement, then computes the three bands. The lag is
@@ -410,11 +410,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 // axis so the bands share its scale.
                 if (this._sourceIndicator is SegmentIndicator)
                 {
-                    this._middleLine.AssignYAxisIndex = this._sourceIndicator.yxhan();
-                    this._bandSeries.AssignYAxisIndex = this._sourceIndicator.yxhan();
-                    this._middleValueLabel.oterm(this._sourceIndicator.yxhan());
-                    this._upperValueLabel.oterm(this._sourceIndicator.yxhan());
-                    this._lowerValueLabel.oterm(this._sourceIndicator.yxhan());
+                    this._middleLine.AssignYAxisIndex = this._sourceIndicator.GetYAxisIndex();
+                    this._bandSeries.AssignYAxisIndex = this._sourceIndicator.GetYAxisIndex();
+                    this._middleValueLabel.oterm(this._sourceIndicator.GetYAxisIndex());
+                    this._upperValueLabel.oterm(this._sourceIndicator.GetYAxisIndex());
+                    this._lowerValueLabel.oterm(this._sourceIndicator.GetYAxisIndex());
                 }
                 // Inherits the source's own X shift so the bands line up with the values they were
                 // derived from.
@@ -504,7 +504,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 indicator.qcipm(this);
             }
         }
-        internal override void yxham(ValueLabelType labelType)
+        internal override void ApplyValueLabelStyle(ValueLabelType labelType)
         {
             this._upperValueLabel.otern(labelType);
             this._middleValueLabel.otern(labelType);

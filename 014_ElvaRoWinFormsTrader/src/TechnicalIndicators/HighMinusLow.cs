@@ -131,24 +131,24 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             }
         }
 
-        internal override void yxhai(TradingChart chart)
+        internal override void AttachToChart(TradingChart chart)
         {
-            base.yxhai(chart);
-            this._xAxis = base._owner.edvvj;
+            base.AttachToChart(chart);
+            this._xAxis = base._owner._xAxis;
             this.CreateSeries();
         }
-        internal override void yxhaj()
+        internal override void RemoveIndicator()
         {
             this._view.PointLineSeries.Remove(this._line);
             this._line.Dispose();
             this._valueLabel.oterl();
-            base.yxhaj();
+            base.RemoveIndicator();
         }
-        internal override string yxhak(SeriesBaseXY series)
+        internal override string GetCursorTitle(SeriesBaseXY series)
         {
             return this.Title;
         }
-        internal override int yxhal(SeriesBaseXY series = null)
+        internal override int GetBufferSize(SeriesBaseXY series = null)
         {
             return this._firstValueIndex;
         }
@@ -250,7 +250,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             }
             base.ajwep();
         }
-        internal override void yxham(ValueLabelType labelType)
+        internal override void ApplyValueLabelStyle(ValueLabelType labelType)
         {
             this._valueLabel.otern(labelType);
         }

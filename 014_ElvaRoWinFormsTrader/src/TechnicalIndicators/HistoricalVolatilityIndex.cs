@@ -85,11 +85,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// Initialize the indicator, add it to chart.
         /// </summary>
         /// <param name="chart">Chart instance.</param>
-        internal override void HandleChartInit(TradingChart chart)
+        internal override void AttachToChart(TradingChart chart)
         {
             // The base call sets up the view, owner and Y axis that the rest of initialization
             // uses.
-            base.HandleChartInit(chart);
+            base.AttachToChart(chart);
 
             // _ax must be taken from the owner before CreateObjects, which builds the series and
             // label on it.
@@ -100,7 +100,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// <summary>
         /// Dispose all chart objects of the indicator and remove it from chart.
         /// </summary>
-        internal override void HandleChartDispose()
+        internal override void RemoveIndicator()
         {
             // The series is removed from the view before disposal so the chart never renders a
             // disposed series.
@@ -110,7 +110,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
             // The base is torn down last because the series and label belong to the view and owner
             // it manages.
-            base.HandleChartDispose();
+            base.RemoveIndicator();
         }
 
         /// <summary>
@@ -118,7 +118,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// </summary>
         /// <param name="segmentBaseXY">Chart segment instance.</param>
         /// <returns>Segment title.</returns>
-        internal override string GetSegmentTitle(SeriesBaseXY segmentBaseXY)
+        internal override string GetCursorTitle(SeriesBaseXY segmentBaseXY)
         {
             return Title;
         }
@@ -126,7 +126,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// <summary>
         /// Gets minimum data point count that is needed before indicator can be counted.
         /// </summary>
-        internal override int GetDataOffset(SeriesBaseXY segmentBaseXY = null)
+        internal override int GetBufferSize(SeriesBaseXY segmentBaseXY = null)
         {
             // Reports how many leading input points produced no value, as found by the last
             // calculation.
@@ -261,7 +261,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// Change the alignment of the axis value label.
         /// </summary>
         /// <param name="alignment">How the value label is placed in relation to the value.</param>
-        internal override void InternalSetValueLabelAlignment(ValueLabelType alignment)
+        internal override void ApplyValueLabelStyle(ValueLabelType alignment)
         {
             _sv.SetValueLabelType(alignment);
         }

@@ -69,13 +69,13 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			Title = Constants.IchimokuCloudTitle;
 		}
 
-		internal override void yxhai(TradingChart chart)
+		internal override void AttachToChart(TradingChart chart)
 		{
-			base.yxhai(chart);
+			base.AttachToChart(chart);
 
 			// Axes are assigned before CreateSeries because every series and label is built on
 			// them.
-			_xAxis = _owner.edvvj;
+			_xAxis = _owner._xAxis;
 			_yAxis = _owner.cjunq(this);
 
 			CreateSeries();
@@ -203,16 +203,16 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 				// leaves it on the chart.
 				if (MessageBox.Show(Constants.RemoveIndicatorQuestionStart + Title + Constants.RemoveIndicatorQuestionEnd,
 					Title, MessageBoxButtons.YesNo) == DialogResult.Yes)
-					yxhaj();
+					RemoveIndicator();
 			}
 		}
 
 		/// <summary>
 		/// FindIndex returns -1 if this indicator's Y axis is no longer in the view.
 		/// </summary>
-		internal override int yxhan() => _view.YAxes.FindIndex(IsOwnYAxis);
+		internal override int GetYAxisIndex() => _view.YAxes.FindIndex(IsOwnYAxis);
 
-		internal override String yxhak(SeriesBaseXY series)
+		internal override String GetCursorTitle(SeriesBaseXY series)
 		{
 			if (series == _tenkanSenSeries) return Constants.TenkanSenName;
 			else if (series == _kijunSenSeries) return Constants.KijunSenName;
@@ -225,7 +225,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			return Constants.IchimokuCloudName;
 		}
 
-		internal override int yxhal(SeriesBaseXY series = null)
+		internal override int GetBufferSize(SeriesBaseXY series = null)
 		{
 			// These start positions mirror the X formulas in SetValues, including the fixed 25-bar
 			// lead of the two Senkou spans. Change both places together.
@@ -247,7 +247,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 		public override double[][] GetIndicatorValues() => new double[][]
 			{ _tenkanSenSeries.GetYValues(), _kijunSenSeries.GetYValues(), _chikouSpanSeries.GetYValues(), _senkouSpanASeries.GetYValues(), _senkouSpanBSeries.GetYValues() };
 
-		internal override void yxhaj()
+		internal override void RemoveIndicator()
 		{
 			// Each series is taken out of the view before it is disposed, so the view never holds
 			// a disposed series.
@@ -269,7 +269,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			_senkouSpanALabel.Remove();
 			_senkouSpanBLabel.Remove();
 			// The base cleanup runs last, after everything this indicator added has been removed.
-			base.yxhaj();
+			base.RemoveIndicator();
 		}
 
 		internal void CalculateValues(double[] values, double[] referenceValues, out double[] lineA, out double[] lineB,
@@ -308,18 +308,18 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 				// labels follow it there.
 				if (_sourceIndicator is SegmentIndicator)
 				{
-					_tenkanSenSeries.AssignYAxisIndex = _sourceIndicator.yxhan();
-					_kijunSenSeries.AssignYAxisIndex = _sourceIndicator.yxhan();
-					_chikouSpanSeries.AssignYAxisIndex = _sourceIndicator.yxhan();
-					_senkouSpanASeries.AssignYAxisIndex = _sourceIndicator.yxhan();
-					_senkouSpanBSeries.AssignYAxisIndex = _sourceIndicator.yxhan();
-					_cloudSeries.AssignYAxisIndex = _sourceIndicator.yxhan();
+					_tenkanSenSeries.AssignYAxisIndex = _sourceIndicator.GetYAxisIndex();
+					_kijunSenSeries.AssignYAxisIndex = _sourceIndicator.GetYAxisIndex();
+					_chikouSpanSeries.AssignYAxisIndex = _sourceIndicator.GetYAxisIndex();
+					_senkouSpanASeries.AssignYAxisIndex = _sourceIndicator.GetYAxisIndex();
+					_senkouSpanBSeries.AssignYAxisIndex = _sourceIndicator.GetYAxisIndex();
+					_cloudSeries.AssignYAxisIndex = _sourceIndicator.GetYAxisIndex();
 
-					_tenkanSenLabel.SetDataYAxisIndex(_sourceIndicator.yxhan());
-					_kijunSenLabel.SetDataYAxisIndex(_sourceIndicator.yxhan());
-					_chikouSpanLabel.SetDataYAxisIndex(_sourceIndicator.yxhan());
-					_senkouSpanALabel.SetDataYAxisIndex(_sourceIndicator.yxhan());
-					_senkouSpanBLabel.SetDataYAxisIndex(_sourceIndicator.yxhan());
+					_tenkanSenLabel.SetDataYAxisIndex(_sourceIndicator.GetYAxisIndex());
+					_kijunSenLabel.SetDataYAxisIndex(_sourceIndicator.GetYAxisIndex());
+					_chikouSpanLabel.SetDataYAxisIndex(_sourceIndicator.GetYAxisIndex());
+					_senkouSpanALabel.SetDataYAxisIndex(_sourceIndicator.GetYAxisIndex());
+					_senkouSpanBLabel.SetDataYAxisIndex(_sourceIndicator.GetYAxisIndex());
 				}
 				// This inherits the source's X offset so the lines start where the source's own
 				// values start.
@@ -424,7 +424,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 				indicator.qcipm(this);
 		}
 
-		internal override void yxham(ValueLabelType labelType)
+		internal override void ApplyValueLabelStyle(ValueLabelType labelType)
 		{
 			_tenkanSenLabel.SetValueLabelType(labelType);
 			_kijunSenLabel.SetValueLabelType(labelType);

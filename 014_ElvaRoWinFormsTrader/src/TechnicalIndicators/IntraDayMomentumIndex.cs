@@ -104,14 +104,14 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			_objectsConstructed = true;
 		}
 		
-		internal override void yxhai(TradingChart chart)
+		internal override void AttachToChart(TradingChart chart)
 		{
-			base.yxhai(chart);
-			_axisX = _owner.edvvj;
+			base.AttachToChart(chart);
+			_axisX = _owner._xAxis;
 			CreateObjects();
 		}
 		
-		internal override void yxhaj()
+		internal override void RemoveIndicator()
 		{
 			// The objects are detached from the view before they are disposed, so the view never
 			// holds disposed objects.
@@ -122,10 +122,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			_topLine.Dispose();
 			_bottomLine.Dispose();
 			ohhqz.oterl();
-			base.yxhaj();
+			base.RemoveIndicator();
 		}
 		
-		internal override string yxhak(SeriesBaseXY series)
+		internal override string GetCursorTitle(SeriesBaseXY series)
 		{
 			return Title;
 		}
@@ -216,7 +216,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			return result;
 		}
 		
-		internal override int yxhal(SeriesBaseXY series = null)
+		internal override int GetBufferSize(SeriesBaseXY series = null)
 		{
 			return ohhra;
 		}
@@ -287,7 +287,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			ohiev.SetRange(0.0, 100.0);
 		}
 		
-		internal override void yxham(ValueLabelType labelType)
+		internal override void ApplyValueLabelStyle(ValueLabelType labelType)
 		{
 			ohhqz.otern(labelType);
 		}

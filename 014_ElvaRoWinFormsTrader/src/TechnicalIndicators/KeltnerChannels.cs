@@ -337,11 +337,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// <summary>
         /// Resolves the axes before CreateSeries, because the series constructors take them.
         /// </summary>
-        internal override void yxhai(TradingChart chart)
+        internal override void AttachToChart(TradingChart chart)
         {
-            base.yxhai(chart);
+            base.AttachToChart(chart);
 
-            _xAxis = _owner.edvvj;
+            _xAxis = _owner._xAxis;
             _yAxis = _owner.cjunq(this);
 
             CreateSeries();
@@ -417,14 +417,14 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             {
                 if (MessageBox.Show(xwjxh.xbuyj(12363) + Title + xwjxh.xbuyj(13248), Title, MessageBoxButtons.YesNo) == DialogResult.Yes)
                 {
-                    yxhaj();
+                    RemoveIndicator();
                 }
             }
         }
 
 
 
-        internal override int yxhan()
+        internal override int GetYAxisIndex()
         {
             return _view.YAxes.FindIndex(IsOwnYAxis);
         }
@@ -434,12 +434,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             return axis == _yAxis;
         }
 
-        internal override String yxhak(SeriesBaseXY series)
+        internal override String GetCursorTitle(SeriesBaseXY series)
         {
             return xwjxh.xbuyj(13260);
         }
 
-        internal override int yxhal(SeriesBaseXY series = null)
+        internal override int GetBufferSize(SeriesBaseXY series = null)
         {
             return ohhra;
         }
@@ -465,7 +465,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// Removes both series from the view and disposes them before the base removal runs.
         /// Callers must not touch ohhsr or ohhup afterwards.
         /// </summary>
-        internal override void yxhaj()
+        internal override void RemoveIndicator()
         {
             _view.HighLowSeries.Remove(this.ohhsr);
             this.ohhsr.Dispose();
@@ -477,7 +477,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             ohhuq.oterl();
             ohhsw.oterl();
 
-            base.yxhaj();
+            base.RemoveIndicator();
         }
 
         /// <summary>
@@ -519,12 +519,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 // segment's Y axis so the bands share its scale.
                 if (_sourceIndicator is SegmentIndicator)
                 {
-                    this.ohhup.AssignYAxisIndex = _sourceIndicator.yxhan();
-                    this.ohhsr.AssignYAxisIndex = _sourceIndicator.yxhan();
+                    this.ohhup.AssignYAxisIndex = _sourceIndicator.GetYAxisIndex();
+                    this.ohhsr.AssignYAxisIndex = _sourceIndicator.GetYAxisIndex();
 
-                    ohhuq.oterm(_sourceIndicator.yxhan());
-                    ohhsv.oterm(_sourceIndicator.yxhan());
-                    ohhsw.oterm(_sourceIndicator.yxhan());
+                    ohhuq.oterm(_sourceIndicator.GetYAxisIndex());
+                    ohhsv.oterm(_sourceIndicator.GetYAxisIndex());
+                    ohhsw.oterm(_sourceIndicator.GetYAxisIndex());
                 }
 
                 // The source's own offset is inherited so that these bands line up in X with the
@@ -621,7 +621,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             }
         }
 
-        internal override void yxham(ValueLabelType labelType)
+        internal override void ApplyValueLabelStyle(ValueLabelType labelType)
         {
             ohhsv.otern(labelType);
             ohhuq.otern(labelType);

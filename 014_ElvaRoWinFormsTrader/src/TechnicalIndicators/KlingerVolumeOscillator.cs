@@ -91,9 +91,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// Initializes indicator setting owner chart
         /// </summary>
         /// <param name="chart"></param>
-        internal override void ConvertChartControlReference(TradingChart chart)
+        internal override void AttachToChart(TradingChart chart)
         {
-            base.ConvertChartControlReference(chart);
+            base.AttachToChart(chart);
             
             //get chart object references
             _pAxisX = _owner.ChartAxisX;
@@ -177,7 +177,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _objectsConstructed = true;
         }
 
-        internal override void DestroyInnerObjects()
+        internal override void RemoveIndicator()
         {
             // The handler is detached first so that no range change reaches series that are being
             // disposed.
@@ -226,7 +226,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _labelSignalValue.DestroyValueLabel();
 
             // The base cleanup runs last, because the removals above still use _view.
-            base.DestroyInnerObjects();
+            base.RemoveIndicator();
         }
 
         
@@ -509,7 +509,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// <summary>
         /// Returns the index offset of the given series. Any other series, or null, gives 0.
         /// </summary>
-        internal override int GetMetaInformationIntValue(SeriesBaseXY sxy = null)
+        internal override int GetBufferSize(SeriesBaseXY sxy = null)
         {
             if (sxy == _lineCollectionHistogram)
               return IndexOffsetHistogram;
@@ -525,7 +525,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// Returns the display title of the given series. Any other series falls back to the
         /// indicator title.
         /// </summary>
-        internal override String GetMetaInformationStringValue(SeriesBaseXY sxy)
+        internal override String GetCursorTitle(SeriesBaseXY sxy)
         {
             if (sxy == _lineCollectionHistogram)
                 return HistogramTitle;
@@ -536,7 +536,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             return Title;
         }
 
-        internal override void SetValueLabelType(ValueLabelType type)
+        internal override void ApplyValueLabelStyle(ValueLabelType type)
         {
             _labelKVOValue.SetIndicatorValueType(type);
             _labelSignalValue.SetIndicatorValueType(type);

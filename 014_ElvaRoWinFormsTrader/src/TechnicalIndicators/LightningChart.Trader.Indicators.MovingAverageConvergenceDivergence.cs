@@ -261,7 +261,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// <summary>
         /// Deconstructs the indicator (called from the base class).
         /// </summary>
-        internal override void DeconstructObjects()
+        internal override void RemoveIndicator()
         {
             // Every series created in ConstructObjects is removed from the view before disposal,
             // so the chart holds no disposed series.
@@ -292,7 +292,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             this._macdLineValueManager.Dispose();
             this._signalLineValueManager.Dispose();
             
-            base.DeconstructObjects();
+            base.RemoveIndicator();
         }
 
         /// <summary>
@@ -534,7 +534,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// <summary>
         /// Both line labels follow the same label-type change.
         /// </summary>
-        internal override void Manipulate(ValueLabelType valueLabelType)
+        internal override void ApplyValueLabelStyle(ValueLabelType valueLabelType)
         {
             this._macdLineValueManager.Manipulate(valueLabelType);
             this._signalLineValueManager.Manipulate(valueLabelType);
@@ -618,7 +618,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// </summary>
         /// <param name="series">The series for which to determine.</param>
         /// <returns>The number of points the indicator has not created yet.</returns>
-        internal override int HiddenValuesCount(ElvaRo.WinForms.Charting.SeriesXY.SeriesBaseXY series = null)
+        internal override int GetBufferSize(ElvaRo.WinForms.Charting.SeriesXY.SeriesBaseXY series = null)
         {
             // HiddenValuesCount gives each series its own leading gap. Any other series, null
             // included, gets 0.
@@ -646,7 +646,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// </summary>
         /// <param name="series">The series.</param>
         /// <returns>The title.</returns>
-        internal override string GetSeriesName(ElvaRo.WinForms.Charting.SeriesXY.SeriesBaseXY series)
+        internal override string GetCursorTitle(ElvaRo.WinForms.Charting.SeriesXY.SeriesBaseXY series)
         {
             // The four histogram collections share one name. Unknown series fall back to the
             // indicator title.

@@ -78,16 +78,16 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _objectsConstructed = true;
         }
 
-        internal override void OnAdd(TradingChart owner)
+        internal override void AttachToChart(TradingChart owner)
         {
-            base.OnAdd(owner);
+            base.AttachToChart(owner);
             // The X axis comes from the owning chart, so it is only known after base.OnAdd has
             // bound _owner.
             _XAxis = _owner.ChartXAxis;
             _ConstructObjects();
         }
 
-        internal override void OnRemove()
+        internal override void RemoveIndicator()
         {
             // Each series is removed from the view before it is disposed, so the view never holds
             // a disposed series.
@@ -101,10 +101,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _lxForecastLabel.Destroy();
 
             // Base cleanup runs last because the removals above still use _view and the labels.
-            base.OnRemove();
+            base.RemoveIndicator();
         }
 
-        internal override string GetDefaultTitle(SeriesBaseXY source)
+        internal override string GetCursorTitle(SeriesBaseXY source)
         {
             // Lets the chart title each line separately; any source other than the forecast
             // series, including null, gets the indicator title.
@@ -119,7 +119,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// The first _period bars have no regression value yet, matching the shift applied to the X
         /// values.
         /// </summary>
-        internal override int GetStartIndex(SeriesBaseXY source = null)
+        internal override int GetBufferSize(SeriesBaseXY source = null)
         {
             return _period;
         }
@@ -168,7 +168,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             OnUpdate_PostProcedures();
         }
 
-        internal override void OnChangeValueLabelYPosition(ValueLabelType _value)
+        internal override void ApplyValueLabelStyle(ValueLabelType _value)
         {
             _lxInterceptLabel.OnChangeValueLabelYPosition(_value);
             _lxForecastLabel.OnChangeValueLabelYPosition(_value);
@@ -322,29 +322,29 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _objectsConstructed = true;
         }
 
-        internal override void OnAdd(TradingChart owner)
+        internal override void AttachToChart(TradingChart owner)
         {
-            base.OnAdd(owner);
+            base.AttachToChart(owner);
             _XAxis = _owner.ChartXAxis;
             _ConstructObjects();
         }
 
-        internal override void OnRemove()
+        internal override void RemoveIndicator()
         {
             _view.PointLineSeries.Remove(_LRSlopeSeries);
             _LRSlopeSeries.Dispose();
 
             _lxSlopeLabel.Destroy();
 
-            base.OnRemove();
+            base.RemoveIndicator();
         }
 
-        internal override string GetDefaultTitle(SeriesBaseXY source)
+        internal override string GetCursorTitle(SeriesBaseXY source)
         {
             return Title;
         }
 
-        internal override int GetStartIndex(SeriesBaseXY source = null)
+        internal override int GetBufferSize(SeriesBaseXY source = null)
         {
             return _period;
         }
@@ -384,7 +384,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             OnUpdate_PostProcedures();
         }
 
-        internal override void OnChangeValueLabelYPosition(ValueLabelType _value)
+        internal override void ApplyValueLabelStyle(ValueLabelType _value)
         {
             _lxSlopeLabel.OnChangeValueLabelYPosition(_value);
         }

@@ -69,15 +69,15 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         }
 
         // Find specific series and axes from chart.
-        internal override void yxhai(TradingChart chart)
+        internal override void AttachToChart(TradingChart chart)
         {
-            base.yxhai(chart);
-            _axisX = _owner.edvvj;
+            base.AttachToChart(chart);
+            _axisX = _owner._xAxis;
             CreateChartObjects();
         }
 
         // Free event handlers, dispose of chart objects.
-        internal override void yxhaj()
+        internal override void RemoveIndicator()
         {
             _view.PointLineSeries.Remove(_r2Series);
             _r2Series.Dispose();
@@ -94,17 +94,17 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _owner.RemoveAndDisposeIndicator(_linearRegressionIF);
             }
 
-            base.yxhaj();
+            base.RemoveIndicator();
         }
 
         // Distinctive indicator name.
-        internal override string yxhak(SeriesBaseXY series)
+        internal override string GetCursorTitle(SeriesBaseXY series)
         {
             return Title;
         }
 
         // Which samples to skip, because of linear regression calculation periods.
-        internal override int yxhal(SeriesBaseXY series = null)
+        internal override int GetBufferSize(SeriesBaseXY series = null)
         {
             return _firstValidIndex;
         }
@@ -214,7 +214,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         }
 
         // Indicator drawing order priority amongst all indicators.
-        internal override void yxham(ValueLabelType labelType)
+        internal override void ApplyValueLabelStyle(ValueLabelType labelType)
         {
             _valueLabel.otern(labelType);
         }

@@ -53,7 +53,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         public MarketFacilitationIndex() : base(null, null)
         {
-            Title = Definitions.Strings.MarketFacilityIndex;
+            Title = Localization.Strings.MarketFacilityIndex;
         }
 
         #region Properties
@@ -141,7 +141,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         }
 
         #region Private methods
-        internal override void DestroyObjects()
+        internal override void RemoveIndicator()
         {
             _view.LineCollections.Remove(_bullLC1);
             _bullLC1.Dispose();
@@ -154,23 +154,23 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _view.BarSeries.Remove(_volumeChart);
             _volumeChart.Dispose();
             _valueLabel.Detach();
-            base.DestroyObjects();
+            base.RemoveIndicator();
         }
         #endregion
 
-        internal override void Attach(TradingChart chart)
+        internal override void AttachToChart(TradingChart chart)
         {
-            base.Attach(chart);
+            base.AttachToChart(chart);
             _dateAxis = _owner._dateAxis;
             CreateObjects();
         }
 
-        internal override string GetLegendItemText(SeriesBaseXY series)
+        internal override string GetCursorTitle(SeriesBaseXY series)
         {
             return Title;
         }
 
-        internal override int GetCalculationOffset(SeriesBaseXY series = null)
+        internal override int GetBufferSize(SeriesBaseXY series = null)
         {
             return _calculationOffset;
         }
@@ -329,7 +329,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _valueAxis.Fit(0, out allowUserInteraction, false, false);
         }
 
-        internal override void UpdateValueLabelType(ValueLabelType valueLabelType)
+        internal override void ApplyValueLabelStyle(ValueLabelType valueLabelType)
         {
             _valueLabel.SetLabelType(valueLabelType);
         }

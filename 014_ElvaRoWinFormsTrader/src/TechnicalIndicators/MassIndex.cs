@@ -31,7 +31,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         public MassIndex() : base(null, null)
         {
-            Title = Definitions.Strings.MassIndex;
+            Title = Localization.Strings.MassIndex;
             LineColor = AppearanceSettings.IndicatorBlue;
         }
 
@@ -56,27 +56,27 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _objectsConstructed = true;
         }
 
-        internal override void Attach(TradingChart chart)
+        internal override void AttachToChart(TradingChart chart)
         {
-            base.Attach(chart);
+            base.AttachToChart(chart);
             _dateAxis = _owner._dateAxis;
             CreateObjects();
         }
 
-        internal override void DestroyObjects()
+        internal override void RemoveIndicator()
         {
             _view.PointLineSeries.Remove(_pointLine);
             _pointLine.Dispose();
             _valueLabel.Detach();
-            base.DestroyObjects();
+            base.RemoveIndicator();
         }
 
-        internal override string GetLegendItemText(SeriesBaseXY series)
+        internal override string GetCursorTitle(SeriesBaseXY series)
         {
             return Title;
         }
 
-        internal override int GetCalculationOffset(SeriesBaseXY series = null)
+        internal override int GetBufferSize(SeriesBaseXY series = null)
         {
             return _calculationOffset;
         }
@@ -171,7 +171,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             FitAxisToLongerData();
         }
 
-        internal override void UpdateValueLabelType(ValueLabelType valueLabelType)
+        internal override void ApplyValueLabelStyle(ValueLabelType valueLabelType)
         {
             _valueLabel.SetLabelType(valueLabelType);
         }

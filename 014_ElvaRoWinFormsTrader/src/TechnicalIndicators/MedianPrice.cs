@@ -72,9 +72,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
 		#region Construct()
 		// Initializes contruction
-		internal override void Construct(TradingChart owner)
+		internal override void AttachToChart(TradingChart owner)
 		{
-            base.Construct(owner);
+            base.AttachToChart(owner);
 
 			_xAxis = _owner._xAxis;
 			// The y-axis is chosen by the owner, so this indicator can be placed on whichever axis
@@ -134,12 +134,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			return _view.YAxes.FindIndex(delegate(AxisY axis) { return axis == _yAxis; });
 		}
 
-		internal override string GetSeriesTitle(SeriesBaseXY series)
+		internal override string GetCursorTitle(SeriesBaseXY series)
 		{
 			return Title;
 		}
 
-		internal override int GetDrawStartIndex(SeriesBaseXY series = null)
+		internal override int GetBufferSize(SeriesBaseXY series = null)
 		{
 			return _drawStartIndex;
 		}
@@ -151,14 +151,14 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 		}
 
 		// Deletes the objects of the Median Price
-		internal override void DeleteObjects()
+		internal override void RemoveIndicator()
 		{
 			_view.PointLineSeries.Remove(_series);
 			_series.Dispose();
 			// The series is removed and disposed before the level, and the base cleanup runs last.
 			_indicatorLevel.Delete();
 
-			base.DeleteObjects();
+			base.RemoveIndicator();
 		}
 		#endregion
 
@@ -271,7 +271,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 ind.QueueCUDUpdate(this);
 		}
         #endregion
-		internal override void SetValueLabelType(ValueLabelType Type)
+		internal override void ApplyValueLabelStyle(ValueLabelType Type)
         {
             _indicatorLevel.SetValueLabelType(Type);
         }

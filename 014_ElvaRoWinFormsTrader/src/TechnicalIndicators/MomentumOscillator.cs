@@ -83,16 +83,16 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 		#endregion
 
 		#region Imlementation of abstract methods
-		internal override void Construct(TradingChart owner)
+		internal override void AttachToChart(TradingChart owner)
 		{
-			base.Construct(owner);
+			base.AttachToChart(owner);
 			_xAxis = _owner._xAxis;
 			// _xAxis has to be set before ConstructObjects creates the series.
 			ConstructObjects();
 		}
 
 		// Deletes the objects of the Momentum Oscillator
-		internal override void DeleteObjects()
+		internal override void RemoveIndicator()
 		{
 			_view.PointLineSeries.Remove(_series);
 			_series.Dispose();
@@ -100,15 +100,15 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // chart.
             _indicatorLevel.Delete();
 
-			base.DeleteObjects();
+			base.RemoveIndicator();
 		}		
 
-		internal override string GetSeriesTitle(SeriesBaseXY series)
+		internal override string GetCursorTitle(SeriesBaseXY series)
 		{
 			return Title;
 		}
 
-		internal override int GetDrawStartIndex(SeriesBaseXY series = null)
+		internal override int GetBufferSize(SeriesBaseXY series = null)
 		{
 			return _drawStartIndex;
 		}
@@ -215,7 +215,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             RefreshOverlayIndicators(); 
 		}
 		#endregion
-        internal override void SetValueLabelType(ValueLabelType Type)
+        internal override void ApplyValueLabelStyle(ValueLabelType Type)
         {
             _indicatorLevel.SetValueLabelType(Type);
         }

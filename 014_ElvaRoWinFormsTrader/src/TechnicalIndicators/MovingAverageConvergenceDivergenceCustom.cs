@@ -228,10 +228,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// Constructs the indicator.
         /// </summary>
         /// <param name="owner"></param>
-        internal override void Construct(TradingChart owner)
+        internal override void AttachToChart(TradingChart owner)
         {
             // The base class sets _owner and _view, which the series creation below depends on.
-            base.Construct(owner);
+            base.AttachToChart(owner);
 
             // _axisX must be assigned before ConstructById, because every series is created on
             // this X axis.
@@ -358,7 +358,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// <summary>
         /// Destructs the indicator.
         /// </summary>
-        internal override void Destruct()
+        internal override void RemoveIndicator()
         {
             // Each object is removed from the view before it is disposed, so the view never holds
             // a disposed series.
@@ -390,7 +390,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             this.valueLabelSignal.Dispose();
 
             // The base class is destructed last, because the removals above still use _view.
-            base.Destruct();
+            base.RemoveIndicator();
         }
         
         /// <summary>
@@ -663,7 +663,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// <summary>
         /// Both cursor labels always share the same label type.
         /// </summary>
-        internal override void SetValueLabelType(ValueLabelType type)
+        internal override void ApplyValueLabelStyle(ValueLabelType type)
         {
             // Set to both.
             valueLabelMacd.SetValueLabelType(type);
@@ -756,7 +756,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// <summary>
         /// Get offset for given series.
         /// </summary>
-        internal override int GetSeriesOffset(SeriesBaseXY series = null)
+        internal override int GetBufferSize(SeriesBaseXY series = null)
         {
             // All four histogram collections share one offset, because together they draw a single
             // series.
@@ -784,7 +784,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// <summary>
         /// Get Y-value title for given series.
         /// </summary>
-        internal override string GetSeriesYValueTitle(SeriesBaseXY series)
+        internal override string GetCursorTitle(SeriesBaseXY series)
         {
             // All four histogram collections share one title.
             if (series == this._lineCollectionPositiveStrong ||

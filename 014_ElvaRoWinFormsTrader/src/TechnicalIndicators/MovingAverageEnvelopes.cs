@@ -65,9 +65,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// Initializes indicator to its default values
         /// </summary>
         /// <param name="owner">TradingChart object that owns this indicator.</param>
-        internal override void InitializeIndicator(TradingChart owner)
+        internal override void AttachToChart(TradingChart owner)
         {
-            base.InitializeIndicator(owner);
+            base.AttachToChart(owner);
             _xAxis = _owner.MainXAxis;
             _yAxis = _owner.GetIndicatorYAxis(this);
 
@@ -142,7 +142,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// Returns the vertical axis to where the indicator is assigned ( 0 for default axis )
         /// </summary>
         /// <returns></returns>
-        internal override int GetVerticalAxisIndex()
+        internal override int GetYAxisIndex()
         {
             // This returns -1 if the indicator's Y axis is no longer in the view.
             return _view.YAxes.FindIndex(IsIndicatorYAxis);
@@ -152,7 +152,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// Returns string value associated with the tick of the given series
         /// </summary>
         /// <param name="series">Series to use</param>
-        internal override string GetTickText(SeriesBaseXY series)
+        internal override string GetCursorTitle(SeriesBaseXY series)
         {
             return this.MovingAverageType.ToString() + " ";
         }
@@ -161,7 +161,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// Returns the origin of indicator series values in relation to the original series values of a TradingChart
         /// </summary>
         /// <returns></returns>
-        internal override int GetValueOrigin(SeriesBaseXY series = null)
+        internal override int GetBufferSize(SeriesBaseXY series = null)
         {
             return _phaseShift;
         }
@@ -187,7 +187,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             return new double[][] { _averageSeries.GetYValues(), upperMAs, lowerMAs };
         }
 
-        internal override void RemoveFromChart()
+        internal override void RemoveIndicator()
         {
             // Series are removed from the view before they are disposed, so the view never holds a
             // disposed series.
@@ -201,7 +201,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _averageCrosshair.RemoveCrosshair();
             _lowerCrosshair.RemoveCrosshair();
 
-            base.RemoveFromChart();
+            base.RemoveIndicator();
         }
 
         internal void CalculateValues(double[] values, out double[] averages, out double[] upperBand, out double[] lowerBand)
@@ -336,7 +336,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             }
         }
 
-        internal override void SetValueLabelType(ValueLabelType labelType)
+        internal override void ApplyValueLabelStyle(ValueLabelType labelType)
         {
             _upperCrosshair.SetValueLabelDisplayType(labelType);
             _averageCrosshair.SetValueLabelDisplayType(labelType);

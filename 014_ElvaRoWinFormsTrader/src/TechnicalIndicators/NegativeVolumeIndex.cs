@@ -73,15 +73,15 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// Initializes indicator to its default values
         /// </summary>
         /// <param name="owner">TradingChart object that owns this indicator.</param>
-		internal override void InitializeIndicator(TradingChart owner)
+		internal override void AttachToChart(TradingChart owner)
         {
-            base.InitializeIndicator(owner);
+            base.AttachToChart(owner);
             _seriesXAxis = _owner.MainXAxis;
 
             CreateSeries();
         }
 
-        internal override void RemoveFromChart()
+        internal override void RemoveIndicator()
         {
             // The crosshair is removed even when no series was created.
             if (_nviSeries != null)
@@ -91,14 +91,14 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             }
 
             _crosshair.RemoveCrosshair();
-            base.RemoveFromChart();
+            base.RemoveIndicator();
         }
 
 		/// <summary>
         /// Returns string value associated with the tick of the given series
         /// </summary>
         /// <param name="series">Series to use</param>
-        internal override string GetTickText(SeriesBaseXY series)
+        internal override string GetCursorTitle(SeriesBaseXY series)
         {
             return Title;
         }
@@ -107,7 +107,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// Returns the origin of indicator series values in relation to the original series values of a TradingChart
         /// </summary>
         /// <returns></returns>
-        internal override int GetValueOrigin(SeriesBaseXY series = null)
+        internal override int GetBufferSize(SeriesBaseXY series = null)
         {
             return _phaseShift;
         }
@@ -214,7 +214,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             UpdateSegment();
         }
 
-        internal override void SetValueLabelType(ValueLabelType labelType)
+        internal override void ApplyValueLabelStyle(ValueLabelType labelType)
         {
             _crosshair.SetValueLabelDisplayType(labelType);
         }

@@ -102,15 +102,15 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 		/// The base call must run first because constructObjects uses the owner, view and axis it
 		/// sets.
 		/// </summary>
-		internal override void AssignToChart(TradingChart chart)
+		internal override void AttachToChart(TradingChart chart)
 		{
-			base.AssignToChart(chart);
+			base.AttachToChart(chart);
 			_xAxis = _owner._xAxis;
 			constructObjects();
 		}
 
 
-		internal override void ClearIndicator()
+		internal override void RemoveIndicator()
 		{
 			// Detached first so no range event reaches this indicator while its series is being
 			// removed.
@@ -127,16 +127,16 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			// has already run.
 			_valueLabel.DisposeObjects();
 
-			base.ClearIndicator();
+			base.RemoveIndicator();
 		}
 
 
-		internal override string GetYAxisTitle(SeriesBaseXY yAxisObject)
+		internal override string GetCursorTitle(SeriesBaseXY yAxisObject)
 		{
 			return Title;
 		}
 
-		internal override int getZeroAxisShift(SeriesBaseXY yAxisObject = null)
+		internal override int GetBufferSize(SeriesBaseXY yAxisObject = null)
 		{
 			return _shift;
 		}
@@ -304,7 +304,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			triggerRecalculationForces();
 		}
 
-		internal override void updateYAxisLabelColor(ValueLabelType value)
+		internal override void ApplyValueLabelStyle(ValueLabelType value)
 		{
 			_valueLabel.SetLabelType(value);
 		}

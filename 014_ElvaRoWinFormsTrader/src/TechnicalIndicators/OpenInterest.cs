@@ -94,7 +94,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // this method to have run first.
             _objectsConstructed = true;
         }
-        internal override void ReleaseChartObjects()
+        internal override void RemoveIndicator()
         {
             // Detaches the handler with a new delegate instance. Removal matches on target and
             // method, so this unhooks the handler that was attached at initialization.
@@ -103,18 +103,18 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _view.PointLineSeries.Remove(m_plsOpenInterest);
             m_plsOpenInterest.Dispose();
             m_lineAnnotation.Release();
-            base.ReleaseChartObjects();
+            base.RemoveIndicator();
         }
 
-        internal override void InitializeData(TradingChart view)
+        internal override void AttachToChart(TradingChart view)
         {
             // The base call must come first because it sets up _owner, which supplies the main X
             // axis read on the next line.
-            base.InitializeData(view);
+            base.AttachToChart(view);
             m_axisX = _owner.MainAxisX;
             InitializeOpenInterest();
         }
-        internal override string GetYaxisTitle(SeriesBaseXY series)
+        internal override string GetCursorTitle(SeriesBaseXY series)
         {
             return Title;
         }
@@ -174,7 +174,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             AxisY.Fit(0, out dummy, false, false);
         }
 
-        internal override void UpdateValueLabelType(ValueLabelType valueLabelType)
+        internal override void ApplyValueLabelStyle(ValueLabelType valueLabelType)
         {
             m_lineAnnotation.UpdateValueLabelType(valueLabelType);
         }

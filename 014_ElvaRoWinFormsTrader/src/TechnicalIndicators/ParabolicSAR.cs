@@ -68,9 +68,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
 		#region methods
 
-		internal override void AssignToChart(TradingChart chart)
+		internal override void AttachToChart(TradingChart chart)
 		{
-			base.AssignToChart(chart);
+			base.AttachToChart(chart);
 			_xAxis = _owner._xAxis;
 			// The y-axis comes from the owner for this indicator, unlike OBV, which relies on the
 			// segment axis from its base class.
@@ -124,7 +124,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 		/// <summary>
 		/// Returns -1 when this indicator's axis is not in the view's list.
 		/// </summary>
-		internal override int getYAxisIndex()
+		internal override int GetYAxisIndex()
 		{
 			return _view.YAxes.FindIndex(
 				delegate(AxisY y)
@@ -134,12 +134,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 				);
 		}
 
-		internal override string GetYAxisTitle(SeriesBaseXY yAxisObject)
+		internal override string GetCursorTitle(SeriesBaseXY yAxisObject)
 		{
 			return "PSAR";
 		}
 
-		internal override int getZeroAxisShift(SeriesBaseXY yAxisObject = null)
+		internal override int GetBufferSize(SeriesBaseXY yAxisObject = null)
 		{
 			return _shift;
 		}
@@ -156,7 +156,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 		/// <summary>
 		/// Nothing here is null-checked, so this assumes AssignToChart has already run.
 		/// </summary>
-		internal override void ClearIndicator()
+		internal override void RemoveIndicator()
 		{
 			// clears all chart objects created by this indicator
 			_view.PointLineSeries.Remove(_parabolicSAR);
@@ -164,7 +164,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
 			_valueLabel.DisposeObjects();
 
-			base.ClearIndicator();
+			base.RemoveIndicator();
 		}
 
 		#endregion
@@ -306,7 +306,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			}
 		}
 
-		internal override void updateYAxisLabelColor(ValueLabelType value)
+		internal override void ApplyValueLabelStyle(ValueLabelType value)
 		{
 			_valueLabel.SetLabelType(value);
 		}

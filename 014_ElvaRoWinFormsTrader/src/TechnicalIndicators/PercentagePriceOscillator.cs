@@ -66,9 +66,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             HistogramColor = Definitions.AppearanceSettings.MacdHistogramPositiveWeak;
         }
 
-        internal override void handleIndicatorAddedToChart(TradingChart chart)
+        internal override void AttachToChart(TradingChart chart)
         {
-            base.handleIndicatorAddedToChart(chart);
+            base.AttachToChart(chart);
 
             // The x axis is taken from the owner chart, so it is available only after the base has
             // attached the chart.
@@ -152,7 +152,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// <summary>
         /// Destroys all the constructed indicator objects
         /// </summary>
-        internal override void destroyConstructedObjects()
+        internal override void RemoveIndicator()
         {
             // Each object is removed from the view before it is disposed, so the view never keeps
             // a disposed series.
@@ -175,7 +175,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _signalLegend.Destroy();
 
             // The base cleanup runs last, after this class's objects are gone.
-            base.destroyConstructedObjects();
+            base.RemoveIndicator();
         }
 
         internal bool calculateOutputValues(
@@ -353,7 +353,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // the new values.
             _axisY.Fit(0, out scaleChanged, false, false);
         }
-        internal override void adjustValueLabel2Type(ValueLabelType tickerType)
+        internal override void ApplyValueLabelStyle(ValueLabelType tickerType)
         {
             _mainLegend.updateValueLabelType(tickerType);
             _signalLegend.updateValueLabelType(tickerType);
@@ -427,7 +427,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// Returns how many source points the given series starts after. Any other series,
         /// including null, gets 0.
         /// </summary>
-        internal override int getNegativeOffsetForSeries(SeriesBaseXY series = null)
+        internal override int GetBufferSize(SeriesBaseXY series = null)
         {
             if (series == _histogramSeries)
             {
@@ -444,7 +444,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             return 0;
         }
 
-        internal override string GetKeyByRelatedObjectProperty(SeriesBaseXY series)
+        internal override string GetCursorTitle(SeriesBaseXY series)
         {
             if (series == _histogramSeries)
                 return HistogramTitle;

@@ -143,9 +143,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         }
 
 
-        internal override void Initialize(TradingChart owner)
+        internal override void AttachToChart(TradingChart owner)
         {
-            base.Initialize(owner);
+            base.AttachToChart(owner);
 
             // The X axis is shared with the owner chart, so indicator points line up with the
             // price bars by index.
@@ -158,23 +158,23 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// <summary>
         /// Removes the series before disposing it, so the chart never holds a disposed series.
         /// </summary>
-        internal override void RemoveObjectsFromChart()
+        internal override void RemoveIndicator()
         {
             _view.PointLineSeries.Remove(pointLine);
             pointLine.Dispose();
             valueIndicator.Dispose();
 
-            base.RemoveObjectsFromChart();
+            base.RemoveIndicator();
         }
 
 
-        internal override string GetTextForValueIndicatorLabel(SeriesBaseXY series)
+        internal override string GetCursorTitle(SeriesBaseXY series)
         {
             return Title;
         }
 
 
-        internal override int GetIndicatorStartIndex(SeriesBaseXY series = null)
+        internal override int GetBufferSize(SeriesBaseXY series = null)
         {
             return indicatorStartIndex;
         }
@@ -300,7 +300,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         }
 
 
-        internal override void UpdateValueIndicatorLocation(ValueLabelType location)
+        internal override void ApplyValueLabelStyle(ValueLabelType location)
         {
             valueIndicator.SetLocation(location);
         }

@@ -143,9 +143,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         }
 
 
-        internal override void Initialize(TradingChart owner)
+        internal override void AttachToChart(TradingChart owner)
         {
-            base.Initialize(owner);
+            base.AttachToChart(owner);
 
             view_axis_X = _owner.baseAxis_X;
 
@@ -154,7 +154,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
 
 
-        internal override void RemoveObjectsFromChart()
+        internal override void RemoveIndicator()
         {
             // The series is checked for null here, so removal also works if InitializeObjects
             // never ran.
@@ -165,17 +165,17 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             }
             valueIndicator.Dispose();
 
-            base.RemoveObjectsFromChart();
+            base.RemoveIndicator();
         }
 
 
-        internal override string GetTextForValueIndicatorLabel(SeriesBaseXY series)
+        internal override string GetCursorTitle(SeriesBaseXY series)
         {
             return Title;
         }
 
 
-        internal override int GetIndicatorStartIndex(SeriesBaseXY series = null)
+        internal override int GetBufferSize(SeriesBaseXY series = null)
         {
             return indicatorStartIndex;
         }
@@ -287,7 +287,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
 
 
-        internal override void UpdateValueIndicatorLocation(ValueLabelType location)
+        internal override void ApplyValueLabelStyle(ValueLabelType location)
         {
             valueIndicator.SetLocation(location);
         }

@@ -221,9 +221,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _objectsConstructed = true;
         }
 
-        internal override void Initialize(TradingChart owner)
+        internal override void AttachToChart(TradingChart owner)
         {
-            base.Initialize(owner);
+            base.AttachToChart(owner);
 
             view_axis_X = _owner.baseAxis_X;
 
@@ -231,23 +231,23 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         }
 
 
-        internal override void RemoveObjectsFromChart()
+        internal override void RemoveIndicator()
         {
             _view.PointLineSeries.Remove(pointLine);
             pointLine.Dispose();
             valueIndicator.Dispose();
 
-            base.RemoveObjectsFromChart();
+            base.RemoveIndicator();
         }
 
 
-        internal override string GetTextForValueIndicatorLabel(SeriesBaseXY series)
+        internal override string GetCursorTitle(SeriesBaseXY series)
         {
             return Title;
         }
 
 
-        internal override int GetIndicatorStartIndex(SeriesBaseXY series = null)
+        internal override int GetBufferSize(SeriesBaseXY series = null)
         {
             return indicatorStartIndex;
         }
@@ -370,7 +370,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             FinalizeValueIndicatorYCoordinates();
         }
 
-        internal override void UpdateValueIndicatorLocation(ValueLabelType location)
+        internal override void ApplyValueLabelStyle(ValueLabelType location)
         {
             valueIndicator.SetLocation(location);
         }

@@ -71,14 +71,14 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
             _objectsConstructed = true;
         }
-        internal override void _CreateIndicatorObject(TradingChart owner)
+        internal override void AttachToChart(TradingChart owner)
         {
-            base._CreateIndicatorObject(owner);
+            base.AttachToChart(owner);
             // The X axis is read from the owner, so the base call must run first to set _owner.
             _xAxis = _owner._mainSegment;
             CreateObjects();
         }
-        internal override void _RemoveIndicatorObject()
+        internal override void RemoveIndicator()
         {
             // Detaching comes before disposal so no range event reaches a disposed series.
             _yAxis.RangeChanged -= YAxis_RangeChanged;
@@ -89,15 +89,15 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _series.Dispose();
             }
             _pointer.DisposeObject();
-            base._RemoveIndicatorObject();
+            base.RemoveIndicator();
         }
 
 
-        internal override string _GetPrefix(SeriesXY ser)
+        internal override string GetCursorTitle(SeriesXY ser)
         {
             return Title;
         }
-        internal override int _GetOffset(SeriesXY ser = null)
+        internal override int GetBufferSize(SeriesXY ser = null)
         {
             return _offsetResults;
         }
@@ -216,7 +216,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         }
 
 
-        internal override void _SetPointerMode(ValueLabelType type)
+        internal override void ApplyValueLabelStyle(ValueLabelType type)
         {
             _pointer.SetPointerMode(type);
         }

@@ -45,9 +45,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// The X axis follows the main segment. The Y axis comes from the owner, so the bands sit
         /// on the axis it picks for this indicator.
         /// </summary>
-        internal override void _CreateIndicatorObject(TradingChart owner)
+        internal override void AttachToChart(TradingChart owner)
         {
-            base._CreateIndicatorObject(owner);
+            base.AttachToChart(owner);
             _xAxis = _owner._mainSegment;
             _yAxis = _owner._MasterYAxisForIndicator(this);
             CreateObjects();
@@ -115,15 +115,15 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// <summary>
         /// Returns -1 when the Y axis is not in the view's axis list.
         /// </summary>
-        internal override int _GetYAxisIndex()
+        internal override int GetYAxisIndex()
         {
             return _view.YAxes.FindIndex(_YAxisMatchesThis);
         }
-        internal override string _GetPrefix(SeriesXY ser)
+        internal override string GetCursorTitle(SeriesXY ser)
         {
             return "PNB";
         }
-        internal override int _GetOffset(SeriesXY ser = null)
+        internal override int GetBufferSize(SeriesXY ser = null)
         {
             return _offsetResults;
         }
@@ -143,7 +143,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
             return new[] { top, bottom };
         }
-        internal override void _RemoveIndicatorObject()
+        internal override void RemoveIndicator()
         {
             // Remove from charting control
             _view.HighLowSeries.Remove(_series);
@@ -151,7 +151,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
             _pointerHigh.DisposeObject();
             _pointerLow.DisposeObject();
-            base._RemoveIndicatorObject();
+            base.RemoveIndicator();
         }
 
         /// <summary>
@@ -268,7 +268,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         }
 
 
-        internal override void _SetPointerMode(ValueLabelType type)
+        internal override void ApplyValueLabelStyle(ValueLabelType type)
         {
             _pointerHigh.SetPointerMode(type);
             _pointerLow.SetPointerMode(type);

@@ -12,7 +12,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 {
     /// <summary>
     /// Indicator drawn in its own chart segment as one line with a zero reference line and a
-    /// last-value label. Chart objects exist only between yxhai and yxhaj, so every setter checks
+    /// last-value label. Chart objects exist only between AttachToChart and RemoveIndicator, so every setter checks
     /// _oscillatorSeries for null before touching them.
     /// </summary>
     public class PrimeNumberOscillator : SegmentIndicator, xwjxf
@@ -79,16 +79,16 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             base._objectsConstructed = true;
         }
 
-        internal override void yxhai(TradingChart chart)
+        internal override void AttachToChart(TradingChart chart)
         {
-            base.yxhai(chart);
-            // _axisX must be read after base.yxhai, which sets _owner, and before
+            base.AttachToChart(chart);
+            // _axisX must be read after base.AttachToChart, which sets _owner, and before
             // CreateChartObjects uses it.
-            _axisX = base._owner.edvvj;
+            _axisX = base._owner._xAxis;
             CreateChartObjects();
         }
 
-        internal override void yxhaj()
+        internal override void RemoveIndicator()
         {
             // Each object is removed from its collection before it is disposed, so the view never
             // holds a disposed series or line.
@@ -97,15 +97,15 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             base._view.ConstantLines.Remove(_zeroLine);
             _zeroLine.Dispose();
             _valueLabel.oterl();
-            base.yxhaj();
+            base.RemoveIndicator();
         }
 
-        internal override string yxhak(SeriesBaseXY series)
+        internal override string GetCursorTitle(SeriesBaseXY series)
         {
             return Title;
         }
 
-        internal override int yxhal(SeriesBaseXY series = null)
+        internal override int GetBufferSize(SeriesBaseXY series = null)
         {
             return _resultOffset;
         }
@@ -213,7 +213,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             ajwep();
         }
 
-        internal override void yxham(ValueLabelType labelType)
+        internal override void ApplyValueLabelStyle(ValueLabelType labelType)
         {
             _valueLabel.otern(labelType);
         }

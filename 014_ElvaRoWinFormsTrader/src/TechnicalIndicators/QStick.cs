@@ -12,7 +12,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 {
     /// <summary>
     /// QStick line drawn in its own segment with a last-value label. The chart objects exist only
-    /// between yxhai and yxhaj, and setters skip the chart work while _qstickSeries is null.
+    /// between AttachToChart and RemoveIndicator, and setters skip the chart work while _qstickSeries is null.
     /// </summary>
     public class QStick : SegmentIndicator, xwjxf
     {
@@ -72,31 +72,31 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             base._objectsConstructed = true;
         }
 
-        internal override void yxhai(TradingChart chart)
+        internal override void AttachToChart(TradingChart chart)
         {
-            base.yxhai(chart);
-            // _owner is only usable after base.yxhai, and CreateChartObjects needs _axisX, so this
+            base.AttachToChart(chart);
+            // _owner is only usable after base.AttachToChart, and CreateChartObjects needs _axisX, so this
             // order is required.
-            _axisX = base._owner.edvvj;
+            _axisX = base._owner._xAxis;
             CreateChartObjects();
         }
 
-        internal override void yxhaj()
+        internal override void RemoveIndicator()
         {
             // The series is removed from the view before it is disposed; the label is released
             // separately through oterl.
             base._view.PointLineSeries.Remove(_qstickSeries);
             _qstickSeries.Dispose();
             _valueLabel.oterl();
-            base.yxhaj();
+            base.RemoveIndicator();
         }
 
-        internal override string yxhak(SeriesBaseXY series)
+        internal override string GetCursorTitle(SeriesBaseXY series)
         {
             return Title;
         }
 
-        internal override int yxhal(SeriesBaseXY series = null)
+        internal override int GetBufferSize(SeriesBaseXY series = null)
         {
             return _resultOffset;
         }
@@ -204,7 +204,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             ajwep();
         }
 
-        internal override void yxham(ValueLabelType labelType)
+        internal override void ApplyValueLabelStyle(ValueLabelType labelType)
         {
             _valueLabel.otern(labelType);
         }

@@ -133,7 +133,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _objectsConstructed = true;
         }
 
-        internal override void RemoveFromView()
+        internal override void RemoveIndicator()
         {
             _view.LineCollections.Remove(_ind);
             _ind.Dispose();
@@ -152,12 +152,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _lastLabelHigh.RemoveFromChart();
 
             // Own series and labels are detached and disposed before the base removal runs.
-            base.RemoveFromView();
+            base.RemoveIndicator();
         }
 
-        internal override void InitializeInternal(TradingChart parent)
+        internal override void AttachToChart(TradingChart parent)
         {
-            base.InitializeInternal(parent);
+            base.AttachToChart(parent);
 
             // The x-axis must be assigned before the chart objects are created, since every series
             // is built on it.
@@ -166,12 +166,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _createObjects();
         }
 
-        internal override string GetTitle(SeriesBaseXY series)
+        internal override string GetCursorTitle(SeriesBaseXY series)
         {
             return Title;
         }
 
-        internal override int GetOffset(SeriesBaseXY series = null)
+        internal override int GetBufferSize(SeriesBaseXY series = null)
         {
             return _dataOffset;
         }
@@ -334,7 +334,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _axisY.Fit(0, out fitted, false, false);
         }
 
-        internal override void GroupValueLabels(ValueLabelType type)
+        internal override void ApplyValueLabelStyle(ValueLabelType type)
         {
             _lastLabel.GroupValueLabels(type);
             _lastLabelHighLow.GroupValueLabels(type);

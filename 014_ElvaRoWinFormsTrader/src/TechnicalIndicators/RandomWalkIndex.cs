@@ -96,9 +96,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _objectsConstructed = true;
         }
 
-        internal override void Initialize(TradingChart owner)
+        internal override void AttachToChart(TradingChart owner)
         {
-            base.Initialize(owner);
+            base.AttachToChart(owner);
             // The X axis is taken from the owner after base.Initialize, because _owner is not
             // available before that call.
             _xAxisTimeBased = _owner._xTime;
@@ -109,7 +109,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// Each series is removed from the view before it is disposed, so the chart never keeps a
         /// reference to a disposed series. Assumes Initialize ran; otherwise the fields are null.
         /// </summary>
-        internal override void Dispose()
+        internal override void RemoveIndicator()
         {
             this._view.PointLineSeries.Remove(_rwiHighLimitSeries);
             _rwiHighLimitSeries.Dispose();
@@ -120,7 +120,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _rwiHighSeriesTextMarker.Dispose();
             _rwiLowSeriesTextMarker.Dispose();
 
-            base.Dispose();
+            base.RemoveIndicator();
         }
 
         #endregion
@@ -132,7 +132,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// </summary>
         /// <param name="series">Series</param>
         /// <returns>Returns the title of the series.</returns>
-        internal override string GetSeriesTitle(SeriesBaseXY series)
+        internal override string GetCursorTitle(SeriesBaseXY series)
         {
             // Compared by reference, because both series can carry the same title text after a
             // user edit.
@@ -152,7 +152,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// </summary>
         /// <param name="series">Series (Not used)</param>
         /// <returns>Returns the number of loaded points.</returns>
-        internal override int GetPointCount(SeriesBaseXY series = null)
+        internal override int GetBufferSize(SeriesBaseXY series = null)
         {
             // This is the count of leading input points that produce no RWI value, not the count
             // of plotted points. Example: 100 input values and 86 RWI values give 14.
@@ -281,7 +281,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             UpdateParentSeriesSelectionEventHandler();
         }
 
-        internal override void UpdateValueLabelTypes(ValueLabelType valueLabelType)
+        internal override void ApplyValueLabelStyle(ValueLabelType valueLabelType)
         {
             _rwiHighSeriesTextMarker.SetValueLabelType(valueLabelType);
             _rwiLowSeriesTextMarker.SetValueLabelType(valueLabelType);

@@ -78,9 +78,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _objectsConstructed = true;
         }
 
-        internal override void Initialize(TradingChart owner)
+        internal override void AttachToChart(TradingChart owner)
         {
-            base.Initialize(owner);
+            base.AttachToChart(owner);
             _xAxisTimeBased = _owner._xTime;
             CreateMainIndicatorObjects();
         }
@@ -88,14 +88,14 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// <summary>
         /// The series is removed from the view before it is disposed. Assumes Initialize has run.
         /// </summary>
-        internal override void Dispose()
+        internal override void RemoveIndicator()
         {
             this._view.PointLineSeries.Remove(_lineSeries);
             _lineSeries.Dispose();
 
             _seriesTextMarker.Dispose();
 
-            base.Dispose();
+            base.RemoveIndicator();
         }
         #endregion
 
@@ -106,7 +106,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// </summary>
         /// <param name="series">Series (Not used)</param>
         /// <returns>Returns the indicator title.</returns>
-        internal override string GetSeriesTitle(SeriesBaseXY series)
+        internal override string GetCursorTitle(SeriesBaseXY series)
         {
             return this.Title;
         }
@@ -116,7 +116,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// </summary>
         /// <param name="series">Series (Not used)</param>
         /// <returns>Returns the number of loaded points.</returns>
-        internal override int GetPointCount(SeriesBaseXY series = null)
+        internal override int GetBufferSize(SeriesBaseXY series = null)
         {
             // This is the count of leading input points that have no RAVI value. Example: 100
             // inputs and 36 results give 64.
@@ -230,7 +230,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             UpdateParentSeriesSelectionEventHandler();
         }
 
-        internal override void UpdateValueLabelTypes(ValueLabelType valueLabelType)
+        internal override void ApplyValueLabelStyle(ValueLabelType valueLabelType)
         {
             _seriesTextMarker.SetValueLabelType(valueLabelType);
         }

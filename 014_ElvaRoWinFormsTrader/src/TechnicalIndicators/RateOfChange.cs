@@ -56,7 +56,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         #region Private methods.
 
         /// <summary>
-        /// Builds the series and value label; runs only after yxhai has set _axisX from the owner
+        /// Builds the series and value label; runs only after AttachToChart has set _axisX from the owner
         /// chart, since both objects are created against that axis.
         /// </summary>
         private void _ctorCode()
@@ -88,18 +88,18 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         #endregion Private methods.
 
-        internal override void yxhai(TradingChart chart)
+        internal override void AttachToChart(TradingChart chart)
         {
-            base.yxhai(chart);
+            base.AttachToChart(chart);
 
             // Must be assigned before _ctorCode, which passes _axisX to both the series and the
             // value label.
-            _axisX = _owner.edvvj;
+            _axisX = _owner._xAxis;
 
             _ctorCode();
         }
 
-        internal override void yxhaj()
+        internal override void RemoveIndicator()
         {
             // Series and label are removed from the view before the base teardown, reversing the
             // construction order.
@@ -108,15 +108,15 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
             _valueLabel.oterl();
 
-            base.yxhaj();
+            base.RemoveIndicator();
         }
 
-        internal override string yxhak(SeriesBaseXY series)
+        internal override string GetCursorTitle(SeriesBaseXY series)
         {
             return Title;
         }
 
-        internal override int yxhal(SeriesBaseXY series = null)
+        internal override int GetBufferSize(SeriesBaseXY series = null)
         {
             return _indexOffset;
         }
@@ -243,7 +243,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             ajwep();
         }
 
-        internal override void yxham(ValueLabelType labelType)
+        internal override void ApplyValueLabelStyle(ValueLabelType labelType)
         {
             _valueLabel.otern(labelType);
         }

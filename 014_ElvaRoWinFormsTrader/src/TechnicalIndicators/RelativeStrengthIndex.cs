@@ -183,13 +183,13 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
             _objectsConstructed = true;
         }
-        internal override void InitializeData(TradingChart view)
+        internal override void AttachToChart(TradingChart view)
         {
-            base.InitializeData(view);
+            base.AttachToChart(view);
             m_axisX = _owner.MainAxisX;
             InitializeRelativeStrengthIndex();
         }
-        internal override void ReleaseChartObjects()
+        internal override void RemoveIndicator()
         {
             _view.ConstantLines.Remove(m_constantLineHighThreshold);
             _view.ConstantLines.Remove(m_constantLineLowThreshold);
@@ -198,9 +198,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             m_constantLineHighThreshold.Dispose();
             m_constantLineLowThreshold.Dispose();
             m_lineAnnotation.Release();
-            base.ReleaseChartObjects();
+            base.RemoveIndicator();
         }
-        internal override string GetYaxisTitle(SeriesBaseXY series)
+        internal override string GetCursorTitle(SeriesBaseXY series)
         {
             return Title;
         }
@@ -279,7 +279,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             return yVals;
         }
 
-        internal override int StartPointOffset(SeriesBaseXY series = null)
+        internal override int GetBufferSize(SeriesBaseXY series = null)
         {
             return m_iStartPointOffset;
         }
@@ -355,7 +355,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             AxisY.SetRange(0.0, 100.0);
         }
 
-        internal override void UpdateValueLabelType(ValueLabelType valueLabelType)
+        internal override void ApplyValueLabelStyle(ValueLabelType valueLabelType)
         {
             m_lineAnnotation.UpdateValueLabelType(valueLabelType);
         }

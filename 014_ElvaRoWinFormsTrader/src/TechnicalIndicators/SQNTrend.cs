@@ -85,7 +85,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// </summary>
         public SQNTrend() : base(null, null)
         {
-            Title = Strings.GetSqnTitle();
+            Title = Localization.Strings.GetSqnTitle();
             // mSerie is still null at this point, so no chart action is queued.
             LineColor = Definitions.AppearanceSettings.IndicatorGreen;
         }
@@ -158,14 +158,14 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _objectsConstructed = true;
         }
 
-        internal override void addToTradingChart(TradingChart owner)
+        internal override void AttachToChart(TradingChart owner)
         {
-            base.addToTradingChart(owner);
+            base.AttachToChart(owner);
             mXAxis = _owner.xAxis;
             constructObjects();
         }
 
-        internal override void removeFromTradingChart()
+        internal override void RemoveIndicator()
         {
             // Each chart object is removed from its view collection before being disposed. Every
             // object created in constructObjects is released here.
@@ -180,15 +180,15 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _view.ConstantLines.Remove(mConstantLine4);
             mConstantLine4.Dispose();
             mMousePointer.Dispose();
-            base.removeFromTradingChart();
+            base.RemoveIndicator();
         }
 
-        internal override string getTitle(SeriesBaseXY graphic)
+        internal override string GetCursorTitle(SeriesBaseXY graphic)
         {
             return Title;
         }
 
-        internal override int GetOffset(SeriesBaseXY graphic = null)
+        internal override int GetBufferSize(SeriesBaseXY graphic = null)
         {
             return offset;
         }
@@ -291,7 +291,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             updateAllChartIndicatorLimits();
         }
 
-        internal override void setMousePointerValueLabelType(ValueLabelType type)
+        internal override void ApplyValueLabelStyle(ValueLabelType type)
         {
             mMousePointer.Type = type;
         }

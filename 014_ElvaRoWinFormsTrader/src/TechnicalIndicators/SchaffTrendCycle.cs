@@ -102,11 +102,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// The X axis must be taken from the owner before _ctorCode, which builds the series and
         /// the label on it.
         /// </summary>
-        internal override void yxhai(TradingChart chart)
+        internal override void AttachToChart(TradingChart chart)
         {
-            base.yxhai(chart);
+            base.AttachToChart(chart);
 
-            _axisX = _owner.edvvj;
+            _axisX = _owner._xAxis;
 
             _ctorCode();
         }
@@ -144,7 +144,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _objectsConstructed = true;
         }
 
-        internal override void yxhaj()
+        internal override void RemoveIndicator()
         {
             // Series and label are removed from the view before the base teardown, reversing the
             // construction order.
@@ -153,7 +153,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
             _valueLabel.oterl();
 
-            base.yxhaj();
+            base.RemoveIndicator();
         }
 
         /// <summary>
@@ -276,17 +276,17 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         #region Internal methods.
 
-        internal override void yxham(ValueLabelType labelType)
+        internal override void ApplyValueLabelStyle(ValueLabelType labelType)
         {
             _valueLabel.otern(labelType);
         }
 
-        internal override int yxhal(SeriesBaseXY series = null)
+        internal override int GetBufferSize(SeriesBaseXY series = null)
         {
             return _indexOffset;
         }
 
-        internal override string yxhak(SeriesBaseXY series)
+        internal override string GetCursorTitle(SeriesBaseXY series)
         {
             return Title;
         }

@@ -635,9 +635,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
 
 		//At chart initialize.
-		internal override void Initialize(TradingChart tChart)
+		internal override void AttachToChart(TradingChart tChart)
 		{
-			base.Initialize(tChart);
+			base.AttachToChart(tChart);
 
 			// The X axis is taken from the owner chart after base initialization, which supplies
 			// the owner, view and Y axis used below.
@@ -686,7 +686,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			_objectsConstructed = true;
 		}
 
-		internal override void CompleteTerminate()
+		internal override void RemoveIndicator()
 		{
 			// The series is removed from the view before it is disposed, so the view never holds a
 			// disposed series.
@@ -698,7 +698,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			// release the shared view and axis.
 			_axisYmanager.Term();
 
-			base.CompleteTerminate();
+			base.RemoveIndicator();
 		}
 
 
@@ -829,7 +829,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			UpdateLinkedIndicator();
 		}
 
-		internal override void FormatValueLabels(ValueLabelType type)
+		internal override void ApplyValueLabelStyle(ValueLabelType type)
 		{
 			_axisYmanager.FormatValueLabels(type);
 		}
@@ -846,13 +846,13 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 		/// </summary>
 		/// <param name="series">Series the start index is requested for. Not used by this indicator.</param>
 		/// <returns>Index of the first value.</returns>
-		internal override int GetStartIndex(SeriesBaseXY series = null)
+		internal override int GetBufferSize(SeriesBaseXY series = null)
 		{
 			//Get data start indice.
 			return _indicatorStartIndex;
 		}
 
-		internal override string GetIndicatorTitle(SeriesBaseXY series)
+		internal override string GetCursorTitle(SeriesBaseXY series)
 		{
 			return Title;
 		}

@@ -56,10 +56,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             }
             LineColor = AppearanceSettings.IndicatorOrange;
         }
-        internal override void yxhai(TradingChart chart)
+        internal override void AttachToChart(TradingChart chart)
         {
-            base.yxhai(chart);
-            _xAxis = _owner.edvvj;
+            base.AttachToChart(chart);
+            _xAxis = _owner._xAxis;
             CreateChartObjects();
         }
         private void CreateChartObjects()
@@ -180,15 +180,15 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 DialogResult result = MessageBox.Show(StringTable.xbuyj(11292) + Title + StringTable.xbuyj(11327), Title, MessageBoxButtons.YesNo);
                 if (result == DialogResult.Yes)
                 {
-                    yxhaj();
+                    RemoveIndicator();
                 }
             }
         }
-        internal override string yxhak(SeriesBaseXY series)
+        internal override string GetCursorTitle(SeriesBaseXY series)
         {
             return Title;
         }
-        internal override int yxhal(SeriesBaseXY series = null)
+        internal override int GetBufferSize(SeriesBaseXY series = null)
         {
             // Always returns 0 for any series passed in.
             return 0;
@@ -211,7 +211,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// <summary>
         /// Removes the indicator and its objects from the chart.
         /// </summary>
-        internal override void yxhaj()
+        internal override void RemoveIndicator()
         {
             // Each series and the axis is taken off the view before it is disposed, and the base
             // removal runs last, after this indicator's own objects are gone.
@@ -224,7 +224,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _view.YAxes.Remove(_yAxis);
             _yAxis.Dispose();
             ohhqz.oterl();
-            base.yxhaj();
+            base.RemoveIndicator();
         }
         internal void lmfci(bool assignOwnAxis)
         {
@@ -256,8 +256,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     // Distances of the main Y axis bounds from edvwj, scaled by ohiby / edvwj so
                     // both scales show the same relative move. Example: main axis 90..110 with
                     // edvwj 100 and ohiby 50 gives factor 0.5 and a range of 45..55.
-                    double i5 = _owner.edvwj - _owner.edvvk.Minimum;
-                    double i6 = _owner.edvvk.Maximum - _owner.edvwj;
+                    double i5 = _owner.edvwj - _owner._priceAxis.Minimum;
+                    double i6 = _owner._priceAxis.Maximum - _owner.edvwj;
                     double factor = ohiby / _owner.edvwj;
                     // ReSharper disable once PossibleLossOfFraction
                     _yAxis.SetRange(ohiby - (i5 * factor), ohiby + (i6 * factor));
@@ -349,7 +349,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             }
             _owner.EndUpdate();
         }
-        internal override void yxham(ValueLabelType labelType)
+        internal override void ApplyValueLabelStyle(ValueLabelType labelType)
         {
             ohhqz.otern(labelType);
         }

@@ -70,9 +70,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
         }
 
-        internal override void yxhai(TradingChart ehdmg)
+        internal override void AttachToChart(TradingChart ehdmg)
         {
-            base.yxhai(ehdmg);
+            base.AttachToChart(ehdmg);
             CreateSegmentObjects();
         }
 
@@ -101,8 +101,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _segmentYAxis.MajorGrid.Pattern = LinePattern.Solid;
             // Colors come from the owner's current theme entry; later theme changes are not
             // applied here.
-            _segmentYAxis.AxisColor = _owner.edvwm[(int)_owner.edvwf].AxisColor;
-            _segmentYAxis.Title.Color = _owner.edvwm[(int)_owner.edvwf].AxisTitleColor;
+            _segmentYAxis.AxisColor = _owner._appearanceSettings[(int)_owner._appearance].AxisColor;
+            _segmentYAxis.Title.Color = _owner._appearanceSettings[(int)_owner._appearance].AxisTitleColor;
 
             _removeButton = new AnnotationXY(_view, _view.XAxes[0], _segmentYAxis);
             _removeButton.KeepVisible = true;
@@ -121,11 +121,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _removeButton.CornerRoundRadius = 2;
             _removeButton.Text = Definitions.Plus;
             _removeButton.Fill.GradientFill = GradientFill.Solid;
-            _removeButton.Fill.Color = _owner.edvwm[(int)_owner.edvwf].UIButtonColor;
+            _removeButton.Fill.Color = _owner._appearanceSettings[(int)_owner._appearance].UIButtonColor;
             _removeButton.BorderLineStyle.Width = 1;
-            _removeButton.BorderLineStyle.Color = _owner.edvwm[(int)_owner.edvwf].GraphBorderColor;
+            _removeButton.BorderLineStyle.Color = _owner._appearanceSettings[(int)_owner._appearance].GraphBorderColor;
             _removeButton.Shadow.Visible = false;
-            _removeButton.TextStyle.Color = _owner.edvwm[(int)_owner.edvwf].UITextColor;
+            _removeButton.TextStyle.Color = _owner._appearanceSettings[(int)_owner._appearance].UITextColor;
             _removeButton.SizeScreenCoords = new SizeDoubleXY(20, 20);
             _removeButton.Sizing = AnnotationXYSizing.FixedSize;
             _view.Annotations.Add(_removeButton);
@@ -139,7 +139,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _sizeLine = new ConstantLine(_view, _view.XAxes[0], _segmentYAxis);
                 _sizeLine.Title.Text = Definitions.SizeChangeLine;
                 _sizeLine.LineStyle.Width = 5;
-                _sizeLine.LineStyle.Color = _owner.edvwm[(int)_owner.edvwf].AxisColor;
+                _sizeLine.LineStyle.Color = _owner._appearanceSettings[(int)_owner._appearance].AxisColor;
                 _sizeLine.ShowInLegendBox = false;
                 _sizeLine.IncludeInAutoFit = false;
                 // The line must be free to move past its own segment, because dragging it sets the
@@ -155,7 +155,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         private void RemoveButton_MouseClick(object sender, MouseEventArgs e)
         {
-            yxhaj();
+            RemoveIndicator();
         }
 
         private void SizeLine_MouseDown(object sender, MouseEventArgs e)
@@ -229,7 +229,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 }
                 // Writes the new heights back through SegmentHeight so each indicator's stored
                 // value matches its segment.
-                foreach (Indicator i in _owner.edvxw)
+                foreach (Indicator i in _owner._indicators)
                 {
                     if (i is SegmentIndicator)
                     {
@@ -299,12 +299,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             }
         }
 
-        internal override int yxhan()
+        internal override int GetYAxisIndex()
         {
             return _view.YAxes.FindIndex(IsSegmentYAxis);
         }
 
-        internal override void yxhaj()
+        internal override void RemoveIndicator()
         {
             _owner.BeginUpdate();
 
@@ -333,7 +333,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _removeButton.MouseClick -= RemoveButton_MouseClick;
             _removeButton.Dispose();
             // Base cleanup runs while the update is still open, so the chart redraws only once.
-            base.yxhaj();
+            base.RemoveIndicator();
 
             _owner.EndUpdate();
         }

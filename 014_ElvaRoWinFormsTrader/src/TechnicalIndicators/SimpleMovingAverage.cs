@@ -26,13 +26,13 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _objectsConstructed = true;
         }
 
-        internal override void yxhai(TradingChart ehdmg)
+        internal override void AttachToChart(TradingChart ehdmg)
         {
-            base.yxhai(ehdmg);
+            base.AttachToChart(ehdmg);
             CreateSeriesObjects();
         }
 
-        internal override double[] xohih(double[] ehdmg, int ehdmh)
+        internal override double[] CalculateMovingAverage(double[] ehdmg, int ehdmh)
         {
             //Get sourcevalues
             int valuesCount = ehdmg.Length;
@@ -55,8 +55,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 // both share a scale.
                 if (_sourceIndicator is SegmentIndicator)
                 {
-                    ohidz.AssignYAxisIndex = _sourceIndicator.yxhan();
-                    ohhqz.oterm(_sourceIndicator.yxhan());
+                    ohidz.AssignYAxisIndex = _sourceIndicator.GetYAxisIndex();
+                    ohhqz.oterm(_sourceIndicator.GetYAxisIndex());
                 }
                 _offset = _sourceIndicator._offset;
             }

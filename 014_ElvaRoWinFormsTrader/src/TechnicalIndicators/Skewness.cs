@@ -76,7 +76,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// </summary>
         public Skewness() : base(null, null)
         {
-            Title = Strings.GetSkewnessTitle();
+            Title = Localization.Strings.GetSkewnessTitle();
             // mSerie is still null here, so this only sets the field and no chart action runs.
             LineColor = Definitions.AppearanceSettings.IndicatorPale;
         }
@@ -105,29 +105,29 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _objectsConstructed = true;
         }
 
-        internal override void addToTradingChart(TradingChart owner)
+        internal override void AttachToChart(TradingChart owner)
         {
-            base.addToTradingChart(owner);
+            base.AttachToChart(owner);
             mXAxis = _owner.xAxis;
             constructObjects();
         }
 
-        internal override void removeFromTradingChart()
+        internal override void RemoveIndicator()
         {
             // Reverses addToTradingChart. The series and value label exist only after
             // construction, so this assumes the indicator was added first.
             _view.PointLineSeries.Remove(mSerie);
             mSerie.Dispose();
             mMousePointer.Dispose();
-            base.removeFromTradingChart();
+            base.RemoveIndicator();
         }
 
-        internal override string getTitle(SeriesBaseXY graphic)
+        internal override string GetCursorTitle(SeriesBaseXY graphic)
         {
             return Title;
         }
 
-        internal override int GetOffset(SeriesBaseXY graphic = null)
+        internal override int GetBufferSize(SeriesBaseXY graphic = null)
         {
             return offset;
         }
@@ -236,7 +236,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             updateAllChartIndicatorLimits();
         }
 
-        internal override void setMousePointerValueLabelType(ValueLabelType type)
+        internal override void ApplyValueLabelStyle(ValueLabelType type)
         {
             mMousePointer.Type = type;
         }

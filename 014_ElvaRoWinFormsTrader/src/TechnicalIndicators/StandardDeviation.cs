@@ -195,7 +195,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _valueLabel = new xwjxb(_owner, _axisX, ohiev);
             _valueLabel.oterp(LineColor);
             _valueLabel.oterq(LimitYToStackSegment);
-            // The label is registered with the owner, and yxhaj releases it again.
+            // The label is registered with the owner, and RemoveIndicator releases it again.
             _owner.edvwn.Add(_valueLabel);
             // The flag marks the graphical parts as ready.
             _objectsConstructed = true;
@@ -206,38 +206,38 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// Called to construct the graphical parts of indicator object.
         /// </summary>
         /// <param name="owner">Owner control which has this indicator.</param>
-        internal override void yxhai(TradingChart owner)
+        internal override void AttachToChart(TradingChart owner)
         {
-            base.yxhai(owner);
-            // The shared X axis must be read after base.yxhai has set _owner.
-            _axisX = _owner.edvvj;
+            base.AttachToChart(owner);
+            // The shared X axis must be read after base.AttachToChart has set _owner.
+            _axisX = _owner._xAxis;
             ConstructObjects();
         }
 
         /// <summary>
         /// Dispose the indicator and all its resources.
         /// </summary>
-        internal override void yxhaj()
+        internal override void RemoveIndicator()
         {
             // The series is removed from the view before it is disposed, so the view never holds a
             // disposed series.
             _view.PointLineSeries.Remove(_series);
             _series.Dispose();
             _valueLabel.oterl();
-            base.yxhaj();
+            base.RemoveIndicator();
         }
 
-        internal override string yxhak(SeriesBaseXY series)
+        internal override string GetCursorTitle(SeriesBaseXY series)
         {
             return Title;
         }
 
-        internal override void yxham(ValueLabelType labelType)
+        internal override void ApplyValueLabelStyle(ValueLabelType labelType)
         {
             _valueLabel.otern(labelType);
         }
 
-        internal override int yxhal(SeriesBaseXY series = null)
+        internal override int GetBufferSize(SeriesBaseXY series = null)
         {
             // Tells callers how many leading bars have no value.
             return _dataOffset;

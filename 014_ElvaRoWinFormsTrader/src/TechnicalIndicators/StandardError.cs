@@ -179,34 +179,34 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         }
 
 
-        internal override void yxhai(TradingChart owner)
+        internal override void AttachToChart(TradingChart owner)
         {
-            base.yxhai(owner);
-            // The X axis is taken from the owner, which base.yxhai has just assigned.
-            _axisX = _owner.edvvj;
+            base.AttachToChart(owner);
+            // The X axis is taken from the owner, which base.AttachToChart has just assigned.
+            _axisX = _owner._xAxis;
             ConstructObjects();
         }
 
-        internal override void yxhaj()
+        internal override void RemoveIndicator()
         {
             // The series is detached from the view before it is disposed.
             _view.PointLineSeries.Remove(_series);
             _series.Dispose();
             _valueLabel.oterl();
-            base.yxhaj();
+            base.RemoveIndicator();
         }
 
-        internal override string yxhak(SeriesBaseXY series)
+        internal override string GetCursorTitle(SeriesBaseXY series)
         {
             return Title;
         }
 
-        internal override void yxham(ValueLabelType labelType)
+        internal override void ApplyValueLabelStyle(ValueLabelType labelType)
         {
             _valueLabel.otern(labelType);
         }
 
-        internal override int yxhal(SeriesBaseXY series = null)
+        internal override int GetBufferSize(SeriesBaseXY series = null)
         {
             // The number of leading bars that have no computed value.
             return _dataOffset;

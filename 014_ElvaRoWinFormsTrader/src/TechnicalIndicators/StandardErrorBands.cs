@@ -306,10 +306,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 		/// The X axis and Y axis must be known before the series are created, because the series
 		/// constructors take both axes.
 		/// </summary>
-		internal override void yxhai(TradingChart owner)
+		internal override void AttachToChart(TradingChart owner)
 		{
-			base.yxhai(owner);
-			_xAxis = _owner.edvvj;
+			base.AttachToChart(owner);
+			_xAxis = _owner._xAxis;
 			_yAxis = _owner.cjunq(this);
 			CreateSeries();
 		}
@@ -340,7 +340,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 				// Right-click asks for confirmation and removes the whole indicator only on Yes.
 				if (e.Button == MouseButtons.Right && MessageBox.Show(xwjxh.xbuyj(11379) + Title + xwjxh.xbuyj(12180), Title, MessageBoxButtons.YesNo) == DialogResult.Yes)
 				{
-					yxhaj();
+					RemoveIndicator();
 				}
 			};
 			_view.HighLowSeries.Add(_upperLowerBand);
@@ -381,12 +381,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 		/// <summary>
 		/// Returns -1 when this indicator's Y axis is not in the view's list.
 		/// </summary>
-		internal override int yxhan()
+		internal override int GetYAxisIndex()
 		{
 			return _view.YAxes.FindIndex((AxisY axisY) => axisY == _yAxis);
 		}
 
-		internal override string yxhak(SeriesBaseXY series)
+		internal override string GetCursorTitle(SeriesBaseXY series)
 		{
 			return xwjxh.xbuyj(12211);
 		}
@@ -395,7 +395,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 		/// The reported size is the number of leading bars that have no indicator value, not the
 		/// number of points.
 		/// </summary>
-		internal override int yxhal(SeriesBaseXY series = null)
+		internal override int GetBufferSize(SeriesBaseXY series = null)
 		{
 			return _trueDataSize;
 		}
@@ -420,7 +420,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 		/// The series are removed from the view before they are disposed, and the markers are
 		/// released before the base cleanup runs.
 		/// </summary>
-		internal override void yxhaj()
+		internal override void RemoveIndicator()
 		{
 			_view.HighLowSeries.Remove(_upperLowerBand);
 			_upperLowerBand.Dispose();
@@ -432,7 +432,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			_markerMiddle.oterl();
 			_markerLower.oterl();
 
-			base.yxhaj();
+			base.RemoveIndicator();
 		}
 
 		#endregion
@@ -468,11 +468,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 				// at the start of every calculation.
 				if (_sourceIndicator is SegmentIndicator)
 				{
-					_upperLowerBand.AssignYAxisIndex = _sourceIndicator.yxhan();
-					_middleLine.AssignYAxisIndex = _sourceIndicator.yxhan();
-					_markerUpper.oterm(_sourceIndicator.yxhan());
-					_markerMiddle.oterm(_sourceIndicator.yxhan());
-					_markerLower.oterm(_sourceIndicator.yxhan());
+					_upperLowerBand.AssignYAxisIndex = _sourceIndicator.GetYAxisIndex();
+					_middleLine.AssignYAxisIndex = _sourceIndicator.GetYAxisIndex();
+					_markerUpper.oterm(_sourceIndicator.GetYAxisIndex());
+					_markerMiddle.oterm(_sourceIndicator.GetYAxisIndex());
+					_markerLower.oterm(_sourceIndicator.GetYAxisIndex());
 				}
 
 				// Offsets add up along a chain of indicators, so this indicator starts from the
@@ -567,7 +567,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			}
 		}
 
-		internal override void yxham(ValueLabelType valueType)
+		internal override void ApplyValueLabelStyle(ValueLabelType valueType)
 		{
 			_markerUpper.otern(valueType);
 			_markerMiddle.otern(valueType);

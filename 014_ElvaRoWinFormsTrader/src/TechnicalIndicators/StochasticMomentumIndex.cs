@@ -110,9 +110,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _axisY.InvalidateCustomTicks();
         }
 
-        internal override void AddToView(TradingChart view)
+        internal override void AttachToChart(TradingChart view)
         {
-            base.AddToView(view);
+            base.AttachToChart(view);
             // The indicator X axis must be taken from the owner before the series are built,
             // because the series are created on that axis.
             _indicatorAxisX = _owner._axisXindicator;
@@ -123,7 +123,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// Series are removed from the view before they are disposed. The base cleanup runs last,
         /// because these objects depend on _view and _owner, which the base manages.
         /// </summary>
-        internal override void RemoveFromView()
+        internal override void RemoveIndicator()
         {
             _view.PointLineSeries.Remove(_oscillatorSeries);
             _oscillatorSeries.Dispose();
@@ -131,12 +131,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _movingAverageSeries.Dispose();
             _oscillatorOverboughtLabel.Dispose();
             _oscillatorOversoldLabel.Dispose();
-            base.RemoveFromView();
+            base.RemoveIndicator();
         }
         #endregion
 
         #region IOscillatorIndicator implementation
-        internal override string SeriesNameString(SeriesBaseXY series)
+        internal override string GetCursorTitle(SeriesBaseXY series)
         {
             // Any series other than the moving average, including null, is treated as the
             // oscillator.
@@ -149,7 +149,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// <summary>
         /// With the default null argument this returns the oscillator offset.
         /// </summary>
-        internal override int SeriesOffset(SeriesBaseXY series = null)
+        internal override int GetBufferSize(SeriesBaseXY series = null)
         {
             if (series == _movingAverageSeries)
                 return _movingAverageOffset;
@@ -275,7 +275,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _axisY.SetRange(-100, 100);
         }
 
-        internal override void SetLabelValueType(ValueLabelType value)
+        internal override void ApplyValueLabelStyle(ValueLabelType value)
         {
             _oscillatorOverboughtLabel.SetValueType(value);
             _oscillatorOversoldLabel.SetValueType(value);

@@ -327,16 +327,16 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
     #endregion
 
-    internal override void Initialize(TradingChart owner)
+    internal override void AttachToChart(TradingChart owner)
     {
-      base.Initialize(owner);
+      base.AttachToChart(owner);
       // The X axis comes from the owner, so base.Initialize must run first to set _owner.
       _xAxis = _owner._xAxis;
 
       ConstructObjects();
     }
 
-    internal override void DeInitialize()
+    internal override void RemoveIndicator()
     {
       // Each series is removed from the view before it is disposed, so the view never holds a
       // disposed series.
@@ -348,10 +348,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
       _rangeOscillator.Dispose();
       _rangeMovingAverage.Dispose();
 
-      base.DeInitialize();
+      base.RemoveIndicator();
     }
 
-    internal override string GetDataSeriesID(SeriesXY series)
+    internal override string GetCursorTitle(SeriesXY series)
     {
       // Any series other than the %D series reports as the oscillator.
       if (series == _dataSeriesMovingAverage)
@@ -359,7 +359,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
       return "Oscillator";
     }
 
-    internal override int GetDataSeriesOffset(SeriesXY series = null)
+    internal override int GetBufferSize(SeriesXY series = null)
     {
       if (series == _dataSeriesMovingAverage)
         return (_calculationOffset + MovingAveragePeriods - 1);
@@ -485,7 +485,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
       _yAxis.SetRange(0, 100);
     }
 
-    internal override void UpdateRangeValueLabel(ValueLabelType labelType)
+    internal override void ApplyValueLabelStyle(ValueLabelType labelType)
     {
       _rangeOscillator.UpdateMarkerLabelType(labelType);
       _rangeMovingAverage.UpdateMarkerLabelType(labelType);

@@ -86,7 +86,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         /// <summary>
         /// Creates the two series, configures the value axis and the two cross lines, and then
-        /// marks the objects as built. It runs from yxhai, after the date-time axis has been taken
+        /// marks the objects as built. It runs from AttachToChart, after the date-time axis has been taken
         /// from the owner.
         /// </summary>
         private void ConstructIndicatorObjects()
@@ -166,10 +166,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// The base call must run first, because it sets _owner, which supplies the date-time axis
         /// used by the construction.
         /// </summary>
-        internal override void yxhai(ElvaRo.WinForms.Trader.TradingChart owner)
+        internal override void AttachToChart(ElvaRo.WinForms.Trader.TradingChart owner)
         {
-            base.yxhai(owner);
-            dateTimeAxis = _owner.edvvj; // The datetime axis
+            base.AttachToChart(owner);
+            dateTimeAxis = _owner._xAxis; // The datetime axis
             ConstructIndicatorObjects();
         }
 
@@ -177,7 +177,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// Series are removed from the view before they are disposed. The base cleanup runs last,
         /// after this indicator's own objects are released.
         /// </summary>
-        internal override void yxhaj()
+        internal override void RemoveIndicator()
         {
             // Delete lines from the view and dispose them
             this._view.PointLineSeries.Remove(oscillatorLine);
@@ -189,13 +189,13 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             this.oscillatorCrossLine.oterl();
             this.maCrossLine.oterl();
 
-            base.yxhaj();
+            base.RemoveIndicator();
         }
 
         /// <summary>
         /// The %D series gets its own legend title. Any other series shows the indicator title.
         /// </summary>
-        internal override string yxhak(SeriesBaseXY owner)
+        internal override string GetCursorTitle(SeriesBaseXY owner)
         {
             if (owner == this.maLine)
                 return MA_TITLE;
@@ -207,7 +207,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// Returns how many leading bars have no value for the given series. %D uses its own larger
         /// offset, and any other series, including null, gets the %K offset.
         /// </summary>
-        internal override int yxhal(SeriesBaseXY owner = null)
+        internal override int GetBufferSize(SeriesBaseXY owner = null)
         {
             if (owner == maLine)
                 return oscillatorIndicatorOffset;
@@ -389,7 +389,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// Value label type is forwarded to both cross lines, so %K and %D labels always share one
         /// style.
         /// </summary>
-        internal override void yxham(ValueLabelType type)
+        internal override void ApplyValueLabelStyle(ValueLabelType type)
         {
             oscillatorCrossLine.otern(type);
             maCrossLine.otern(type);

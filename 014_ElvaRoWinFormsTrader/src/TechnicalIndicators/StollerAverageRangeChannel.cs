@@ -47,10 +47,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         }
         #endregion
         #region Methods directly inherited from base class.
-        internal override void yxhai(TradingChart chart)
+        internal override void AttachToChart(TradingChart chart)
         {
-            base.yxhai(chart);
-            _xAxis = _owner.edvvj;
+            base.AttachToChart(chart);
+            _xAxis = _owner._xAxis;
             _yAxis = _owner.cjunq(this);
             ConstructSeries();
         }
@@ -112,11 +112,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 DialogResult result = MessageBox.Show("Remove \"" + Title + "\" from the chart?", Title, MessageBoxButtons.YesNo);
                 if (result == System.Windows.Forms.DialogResult.Yes)
                 {
-                    yxhaj();
+                    RemoveIndicator();
                 }
             }
         }
-        internal override int yxhan()
+        internal override int GetYAxisIndex()
         {
             return _view.YAxes.FindIndex(IsOwnYAxis);
         }
@@ -124,11 +124,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             return value == _yAxis;
         }
-        internal override string yxhak(SeriesBaseXY series)
+        internal override string GetCursorTitle(SeriesBaseXY series)
         {
             return "Stoller Average Range Channel";
         }
-        internal override int yxhal(SeriesBaseXY series = null)
+        internal override int GetBufferSize(SeriesBaseXY series = null)
         {
             return ohhra;
         }
@@ -153,7 +153,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// Series are taken out of the view's lists before being disposed, so the view never draws
         /// a disposed series.
         /// </summary>
-        internal override void yxhaj()
+        internal override void RemoveIndicator()
         {
             _view.HighLowSeries.Remove(ohhsr);
             ohhsr.Dispose();
@@ -165,7 +165,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             ohhuq.oterl();
             ohhsw.oterl();
             // The base cleanup runs last, after this indicator's own parts are gone.
-            base.yxhaj();
+            base.RemoveIndicator();
             
         }
         /// <summary>
@@ -198,11 +198,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 // segment's Y axis so the channel overlays the source.
                 if (_sourceIndicator is SegmentIndicator)
                 {
-                    ohhup.AssignYAxisIndex = _sourceIndicator.yxhan();
-                    ohhsr.AssignYAxisIndex = _sourceIndicator.yxhan();
-                    ohhuq.oterm(_sourceIndicator.yxhan());
-                    ohhsv.oterm(_sourceIndicator.yxhan());
-                    ohhsw.oterm(_sourceIndicator.yxhan());
+                    ohhup.AssignYAxisIndex = _sourceIndicator.GetYAxisIndex();
+                    ohhsr.AssignYAxisIndex = _sourceIndicator.GetYAxisIndex();
+                    ohhuq.oterm(_sourceIndicator.GetYAxisIndex());
+                    ohhsv.oterm(_sourceIndicator.GetYAxisIndex());
+                    ohhsw.oterm(_sourceIndicator.GetYAxisIndex());
                 }
                 // The source's own shift is inherited so both indicators line up on the X axis.
                 _offset = _sourceIndicator._offset;
@@ -298,7 +298,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 ind.qcipm(this);
             }
         }
-        internal override void yxham(ValueLabelType label)
+        internal override void ApplyValueLabelStyle(ValueLabelType label)
         {
             ohhsv.otern(label);
             ohhuq.otern(label);

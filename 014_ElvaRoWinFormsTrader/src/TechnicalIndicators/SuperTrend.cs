@@ -44,9 +44,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             this.Title = "Super Trend";
         }
 
-        internal override void LinkToTradingChart(TradingChart ownerTradingChart)
+        internal override void AttachToChart(TradingChart ownerTradingChart)
         {
-            base.LinkToTradingChart(ownerTradingChart);
+            base.AttachToChart(ownerTradingChart);
 
             _xAxis = _owner.visibleAxisX;
             _yAxis = _owner.GetIndicatorAssignAxis(this);
@@ -102,17 +102,17 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _objectsConstructed = true;
         }
 
-        internal override int GetDefaultAxisIndex()
+        internal override int GetYAxisIndex()
         {
             // This returns -1 if _yAxis is no longer among the view's Y axes.
             return _view.YAxes.FindIndex(a => a == _yAxis);
         }
-        internal override string GetDefaultOwnerSubChartName(SeriesBaseXY series)
+        internal override string GetCursorTitle(SeriesBaseXY series)
         {
             return "Price";
         }
 
-        internal override int GetSegmentStartOffset(SeriesBaseXY series = null)
+        internal override int GetBufferSize(SeriesBaseXY series = null)
         {
             return segmentStartOffset;
         }
@@ -121,7 +121,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             return new double[][] { segment };
         }
         #region RemoveFromChart
-        internal override void RemoveFromChart()
+        internal override void RemoveIndicator()
         {
             /// Data
             _view.HighLowSeries.Remove(highLowSeries);
@@ -138,7 +138,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             /// Value Label
             l_Last.Dispose();
 
-            base.RemoveFromChart();
+            base.RemoveIndicator();
         }
         #endregion
         internal void CalculateDataCore(double[] sourceValues0, double[] high, double[] low, int numOfPeriods, out double[] result, out double[] sourceValues)
@@ -315,7 +315,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 i.AssignSuperTrendValue(this);
             }
         }
-        internal override void SetValueLabelType(ValueLabelType vlt)
+        internal override void ApplyValueLabelStyle(ValueLabelType vlt)
         {
             l_Last.SetValueType(vlt);
         }

@@ -95,9 +95,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// Base initialization must run first so that _owner, _view and _yAxis exist before the
         /// series is created on them.
         /// </summary>
-        internal override void InitializeIndicator(TradingChart owner)
+        internal override void AttachToChart(TradingChart owner)
         {
-            base.InitializeIndicator(owner);
+            base.AttachToChart(owner);
 
             _xAxis = _owner._mainXAxis;
             InitializeObjects();
@@ -107,7 +107,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// The series is removed from the view before it is disposed, so the chart never holds a
         /// disposed series.
         /// </summary>
-        internal override void DestroyIndicator()
+        internal override void RemoveIndicator()
         {
             if (_pointLineSeries != null)
             {
@@ -118,17 +118,17 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // Called without a null check, so this method must only run after InitializeIndicator.
             _limitYController.DestroyController();
 
-            base.DestroyIndicator();
+            base.RemoveIndicator();
         }
         #endregion
 
         #region ======================== METHODS ========================
-        internal override string GetTitle(SeriesBaseXY series)
+        internal override string GetCursorTitle(SeriesBaseXY series)
         {
             return Title;
         }
 
-        internal override int GetOffset(SeriesBaseXY series = null)
+        internal override int GetBufferSize(SeriesBaseXY series = null)
         {
             return _dataOffset;
         }
@@ -241,7 +241,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             Update(IndicatorUpdateFlags.AnalysisDataAffected);
         }
 
-        internal override void UpdateAxisTitlePlacement(ValueLabelType plotterType)
+        internal override void ApplyValueLabelStyle(ValueLabelType plotterType)
         {
             _limitYController.UpdateAxisTitlePlacement(plotterType);
         }

@@ -46,9 +46,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _objectsConstructed = true;
         }
 
-        internal override void InitializeIndicator(TradingChart owner)
+        internal override void AttachToChart(TradingChart owner)
         {
-            base.InitializeIndicator(owner);
+            base.AttachToChart(owner);
 
             InitializeObjects();
         }
@@ -61,7 +61,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// Reads from the source indicator first, then from the price field, and otherwise from the
         /// given data. It also resets the axis binding to 0 on every call.
         /// </summary>
-        internal override double[] TechnicalCalculate(double[] data, int periodCount)
+        internal override double[] CalculateMovingAverage(double[] data, int periodCount)
         {
             // Measured before substitution, so _dataOffset is the difference between the passed-in
             // bar count and the result length. For example, 100 bars and a result of 76 values

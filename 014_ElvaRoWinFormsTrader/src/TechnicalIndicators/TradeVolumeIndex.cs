@@ -83,15 +83,15 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _objectsConstructed = true;
         }
 
-        internal override void InitializeIndicator(TradingChart owner)
+        internal override void AttachToChart(TradingChart owner)
         {
-            base.InitializeIndicator(owner);
+            base.AttachToChart(owner);
 
             _xAxis = _owner._mainXAxis;
             InitializeObjects();
         }
 
-        internal override void DestroyIndicator()
+        internal override void RemoveIndicator()
         {
             // Unsubscribed first so the axis event cannot reach an indicator whose series has
             // already been disposed.
@@ -106,17 +106,17 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // initialized.
             _limitYController.DestroyController();
 
-            base.DestroyIndicator();
+            base.RemoveIndicator();
         }
         #endregion
 
         #region ======================== METHODS ========================
-        internal override string GetTitle(SeriesBaseXY series)
+        internal override string GetCursorTitle(SeriesBaseXY series)
         {
             return Title;
         }
 
-        internal override int GetOffset(SeriesBaseXY series = null)
+        internal override int GetBufferSize(SeriesBaseXY series = null)
         {
             return _dataOffset;
         }
@@ -240,7 +240,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             Update(IndicatorUpdateFlags.AnalysisDataAffected);
         }
 
-        internal override void UpdateAxisTitlePlacement(ValueLabelType plotterType)
+        internal override void ApplyValueLabelStyle(ValueLabelType plotterType)
         {
             _limitYController.UpdateAxisTitlePlacement(plotterType);
         }

@@ -29,9 +29,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         #endregion
 
         #region ======================== INITIALIZATION =========================
-        internal override void InitializeIndicator(TradingChart owner)
+        internal override void AttachToChart(TradingChart owner)
         {
-            base.InitializeIndicator(owner);
+            base.AttachToChart(owner);
 
             InitializeObjects();
         }
@@ -53,7 +53,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// Source priority is another indicator's output, then a price field, then the given data.
         /// The y-axis binding is reset to 0 on every call.
         /// </summary>
-        internal override double[] TechnicalCalculate(double[] data, int periodCount)
+        internal override double[] CalculateMovingAverage(double[] data, int periodCount)
         {
             // Taken before substitution, so _dataOffset is the passed-in bar count minus the
             // result length. For example, 100 bars and 81 results give an offset of 19.

@@ -126,10 +126,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 		}
 
 
-		internal override void Attach(TradingChart chart)
+		internal override void AttachToChart(TradingChart chart)
 		{
 			// Init
-			base.Attach(chart);
+			base.AttachToChart(chart);
 
 			// Get X axis of the owner chart
 			_axisX = _owner._axisX;
@@ -138,7 +138,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			ConstructObjects();
 		}
 
-		internal override void Detach()
+		internal override void RemoveIndicator()
 		{
 			// Remove series
 			_view.PointLineSeries.Remove(_mainSeries);
@@ -155,10 +155,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
 
 			// Call base
-			base.Detach();
+			base.RemoveIndicator();
 		}
 
-		internal override string GetSeriesTitle(SeriesBaseXY series)
+		internal override string GetCursorTitle(SeriesBaseXY series)
 		{
 			if (series == _signalSeries)
 				return "Signal";
@@ -166,7 +166,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			return Title;
 		}
 
-		internal override int GetSeriesOffset(SeriesBaseXY series = null)
+		internal override int GetBufferSize(SeriesBaseXY series = null)
 		{
 			if (series == _signalSeries)
 				return _valueOffset + 8;
@@ -267,7 +267,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			OnValuesUpdated();
 		}
 
-		internal override void SetValueLabelType(ValueLabelType labelType)
+		internal override void ApplyValueLabelStyle(ValueLabelType labelType)
 		{
 			_mainMarker.SetValueLabelType(labelType);
 			_signalMarker.SetValueLabelType(labelType);

@@ -140,9 +140,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
     #region Add/Remove
 
-    internal override void Add(TradingChart owner)
+    internal override void AttachToChart(TradingChart owner)
     {
-      base.Add(owner);
+      base.AttachToChart(owner);
 
       // The X axis is shared with the owning chart, so this series lines up with the candles. It
       // must be taken after base.Add, which sets _owner.
@@ -151,7 +151,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
       this.InitializeObjects();
     }
 
-    internal override void Remove()
+    internal override void RemoveIndicator()
     {
       // Each series is removed from the view before it is disposed, so the view never holds a
       // disposed series.
@@ -162,12 +162,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
       _signalSeriesLabel.Remove();
 
       // The base class is called last because the removals above still use _view and the labels.
-      base.Remove();
+      base.RemoveIndicator();
     }
 
     #endregion
 
-    internal override string GetSeriesTitle(SeriesBaseXY series = null)
+    internal override string GetCursorTitle(SeriesBaseXY series = null)
     {
       if (series == _signalSeries)
         return "Signal";
@@ -175,7 +175,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         return this.Title;
     }
 
-    internal override int GetWarmupLength(SeriesBaseXY series = null)
+    internal override int GetBufferSize(SeriesBaseXY series = null)
     {
       if (series == _signalSeries)
         return _signalSeriesWarmupLength;
@@ -316,7 +316,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
       this.OnViewRangeChanged();
     }
 
-    internal override void SetValueLabelType(ValueLabelType valueLabelType)
+    internal override void ApplyValueLabelStyle(ValueLabelType valueLabelType)
     {
       _lineSeriesLabel.SetLabelType(valueLabelType);
       _signalSeriesLabel.SetLabelType(valueLabelType);

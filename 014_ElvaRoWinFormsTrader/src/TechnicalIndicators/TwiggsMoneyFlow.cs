@@ -101,9 +101,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
     #region Add/Remove
 
-    internal override void Add(TradingChart owner)
+    internal override void AttachToChart(TradingChart owner)
     {
-      base.Add(owner);
+      base.AttachToChart(owner);
 
       // Shares the owner's X axis so points line up with the candles. It must be read after
       // base.Add has set _owner.
@@ -112,23 +112,23 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
       this.InitializeObjects();
     }
 
-    internal override void Remove()
+    internal override void RemoveIndicator()
     {
       _view.PointLineSeries.Remove(_series); _series.Dispose();
 
       _seriesLabel.Remove();
 
-      base.Remove();
+      base.RemoveIndicator();
     }
 
     #endregion
 
-    internal override string GetSeriesTitle(SeriesBaseXY series = null)
+    internal override string GetCursorTitle(SeriesBaseXY series = null)
     {
       return this.Title;
     }
 
-    internal override int GetWarmupLength(SeriesBaseXY series = null)
+    internal override int GetBufferSize(SeriesBaseXY series = null)
     {
       return _seriesWarmupLength;
     }
@@ -235,7 +235,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
       this.OnViewRangeChanged();
     }
 
-    internal override void SetValueLabelType(ValueLabelType valueLabelType)
+    internal override void ApplyValueLabelStyle(ValueLabelType valueLabelType)
     {
       _seriesLabel.SetLabelType(valueLabelType);
     }

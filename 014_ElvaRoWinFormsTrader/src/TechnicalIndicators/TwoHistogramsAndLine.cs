@@ -137,9 +137,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 		/// The base class sets _owner and the axes before ConstructObjects runs. The X axis is
 		/// taken from the owner's bottom axis.
 		/// </summary>
-		internal override void Initialize(TradingChart owner)
+		internal override void AttachToChart(TradingChart owner)
 		{
-			base.Initialize(owner);
+			base.AttachToChart(owner);
 
 			// Set axes
 			_xAxis = _owner.bottomAxis;
@@ -148,7 +148,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			ConstructObjects();
 		}
 
-        internal override void DeconstructObjects()
+        internal override void RemoveIndicator()
         {
             this._view.PointLineSeries.Remove(this.indicatorLine);
             this.indicatorLine.Dispose();
@@ -162,10 +162,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             this.helperHistogramValues2.Dispose();
 
 
-            base.DeconstructObjects();
+            base.RemoveIndicator();
         }
 
-        internal override string GetTitle(SeriesBaseXY referenceObject)
+        internal override string GetCursorTitle(SeriesBaseXY referenceObject)
         {
             if (referenceObject == indicatorLine)
                 return LineSeriesTitle;
@@ -457,7 +457,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			StartIndicatorCalculations();
 		}
 
-        internal override void HistogramUpdateIndicatorValue(ValueLabelType valueLabelType)
+        internal override void ApplyValueLabelStyle(ValueLabelType valueLabelType)
         {
             helperHistogramValues1.HistogramValueMarkerLabelType = valueLabelType;
             helperHistogramValues2.HistogramValueMarkerLabelType = valueLabelType;

@@ -130,9 +130,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
     }
     #endregion
 
-    internal override void Initialize(TradingChart owner)
+    internal override void AttachToChart(TradingChart owner)
     {
-      base.Initialize(owner);
+      base.AttachToChart(owner);
       _xAxis = _owner._xAxis;
       // The Y axis is looked up by indicator after base.Initialize has set _owner.
       _yAxis = _owner.FindYAxisByIndicator(this);
@@ -187,12 +187,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
     }
 
 
-    internal override string GetDataSeriesID(SeriesXY series)
+    internal override string GetCursorTitle(SeriesXY series)
     {
       return "";
     }
 
-    internal override int GetDataSeriesOffset(SeriesXY series = null)
+    internal override int GetBufferSize(SeriesXY series = null)
     {
       return _calculationOffset;
     }
@@ -205,14 +205,14 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
       return new double[][] { _dataSeries.GetYValues() };
     }
 
-    internal override void DeInitialize()
+    internal override void RemoveIndicator()
     {
       _view.PointLineSeries.Remove(_dataSeries);
       _dataSeries.Dispose();
 
       _range.Dispose();
 
-      base.DeInitialize();
+      base.RemoveIndicator();
     }
 
     internal double[] CalculateIndicatorValues(
@@ -312,7 +312,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         linkedIndicator.UpdateIndicator(this);
     }
 
-    internal override void UpdateRangeValueLabel(ValueLabelType labelType)
+    internal override void ApplyValueLabelStyle(ValueLabelType labelType)
     {
       _range.UpdateMarkerLabelType(labelType);
     }

@@ -86,16 +86,16 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _objectsConstructed = true;
         }
 
-        internal override void yxhai(TradingChart owner)
+        internal override void AttachToChart(TradingChart owner)
         {
             // Base attach runs first; it supplies _owner and _view used below.
-            base.yxhai(owner);
+            base.AttachToChart(owner);
 
-            _ohlcXAxis = _owner.edvvj;
+            _ohlcXAxis = _owner._xAxis;
             ConstructObjects();
         }
 
-        internal override void yxhaj()
+        internal override void RemoveIndicator()
         {
             // Detach in reverse of construction: remove from the view before disposing, then
             // release the marker, then let the base clean up.
@@ -103,16 +103,16 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _lineSeries.Dispose();
             _valueMarker.oterl();
 
-            base.yxhaj();
+            base.RemoveIndicator();
         }
 
-        internal override string yxhak(SeriesBaseXY ser)
+        internal override string GetCursorTitle(SeriesBaseXY ser)
         {
             // Every series of this indicator reports the indicator title.
             return Title;
         }
 
-        internal override int yxhal(SeriesBaseXY ser = null)
+        internal override int GetBufferSize(SeriesBaseXY ser = null)
         {
             return _indexOffset;
         }
@@ -244,7 +244,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             ajwep();
         }
 
-        internal override void yxham(ValueLabelType style)
+        internal override void ApplyValueLabelStyle(ValueLabelType style)
         {
             _valueMarker.otern(style);
         }

@@ -93,16 +93,16 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _objectsConstructed = true;
         }
 
-        internal override void yxhai(TradingChart owner)
+        internal override void AttachToChart(TradingChart owner)
         {
             // Base attach must run first to provide _owner and _view.
-            base.yxhai(owner);
+            base.AttachToChart(owner);
 
-            _ohlcXAxis = _owner.edvvj;
+            _ohlcXAxis = _owner._xAxis;
             ConstructObjects();
         }
 
-        internal override void yxhaj()
+        internal override void RemoveIndicator()
         {
             // Teardown mirrors construction: remove from the view, dispose, release the marker,
             // then base cleanup.
@@ -110,15 +110,15 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _lineSeries.Dispose();
             _valueMarker.oterl();
 
-            base.yxhaj();
+            base.RemoveIndicator();
         }
 
-        internal override string yxhak(SeriesBaseXY ser)
+        internal override string GetCursorTitle(SeriesBaseXY ser)
         {
             return Title;
         }
 
-        internal override int yxhal(SeriesBaseXY ser = null)
+        internal override int GetBufferSize(SeriesBaseXY ser = null)
         {
             return _indexOffset;
         }
@@ -247,7 +247,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             ajwep();
         }
 
-        internal override void yxham(ValueLabelType style)
+        internal override void ApplyValueLabelStyle(ValueLabelType style)
         {
             _valueMarker.otern(style);
         }

@@ -46,9 +46,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// The base must build the line series and axes first, because initObjects reads _xAxis and
         /// _yAxis.
         /// </summary>
-        internal override void initialize(TradingChart parent)
+        internal override void AttachToChart(TradingChart parent)
         {
-            base.initialize(parent);
+            base.AttachToChart(parent);
             this.initObjects();
         }
 
@@ -65,7 +65,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// Every call first resets the Y axis assignment to 0. A previous segment-indicator source
         /// then does not leave the line on that source's axis after the source changes.
         /// </summary>
-        internal override double[] calcIndicator(double[] values, int periodCount)
+        internal override double[] CalculateMovingAverage(double[] values, int periodCount)
         {
             var N = values.Length;
             this.LineSeries.AssignYAxisIndex = 0;

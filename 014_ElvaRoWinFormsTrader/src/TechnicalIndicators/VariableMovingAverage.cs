@@ -38,15 +38,15 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _objectsConstructed = true;
         }
 
-        internal override void yxhai(TradingChart owner)
+        internal override void AttachToChart(TradingChart owner)
         {
             // Base attach first so _owner and the axes exist.
-            base.yxhai(owner);
+            base.AttachToChart(owner);
 
             ConstructObjects();
         }
 
-        internal override double[] xohih(double[] sourceValues, int count)
+        internal override double[] CalculateMovingAverage(double[] sourceValues, int count)
         {
             // Taken from the caller's array before any source substitution, so ohhra is relative
             // to the chart data length.
@@ -72,8 +72,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 // that axis to share its scale.
                 if (_sourceIndicator is SegmentIndicator)
                 {
-                    ohidz.AssignYAxisIndex = _sourceIndicator.yxhan();
-                    ohhqz.oterm(_sourceIndicator.yxhan());
+                    ohidz.AssignYAxisIndex = _sourceIndicator.GetYAxisIndex();
+                    ohhqz.oterm(_sourceIndicator.GetYAxisIndex());
                 }
 
                 // Inherits the source indicator's shift to stay aligned with the bars.

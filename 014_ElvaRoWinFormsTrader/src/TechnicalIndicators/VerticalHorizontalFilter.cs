@@ -72,29 +72,29 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// it. valueAxis must also be set before initObjects, which passes it to the series and the
         /// labels.
         /// </summary>
-        internal override void initialize(TradingChart parent)
+        internal override void AttachToChart(TradingChart parent)
         {
-            base.initialize(parent);
+            base.AttachToChart(parent);
             this.valueAxis = _owner.accessibleXAxis;
             this.initObjects();
         }
 
-        internal override void uninitialize()
+        internal override void RemoveIndicator()
         {
             // The series is detached from the view before it is disposed, so the view never holds
             // a disposed series. The value labels are removed before the base teardown runs.
             this._view.PointLineSeries.Remove(this.pointLineSeries);
             this.pointLineSeries.Dispose();
             this.shapesFunctionality.Remove();
-            base.uninitialize();
+            base.RemoveIndicator();
         }
 
-        internal override string getTitle(SeriesBaseXY series)
+        internal override string GetCursorTitle(SeriesBaseXY series)
         {
             return Title;
         }
 
-        internal override int getVerticalOffset(SeriesBaseXY series = null)
+        internal override int GetBufferSize(SeriesBaseXY series = null)
         {
             return this.offsetInSeries;
         }
@@ -213,7 +213,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             setValuesInNextUpdate();
         }
 
-        internal override void switchInnerAxes(ValueLabelType defaultStrip)
+        internal override void ApplyValueLabelStyle(ValueLabelType defaultStrip)
         {
             this.shapesFunctionality.SetDefaultStrip(defaultStrip);
         }

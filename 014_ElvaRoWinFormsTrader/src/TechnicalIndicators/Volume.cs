@@ -45,9 +45,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         #endregion constructors
 
-        internal override void initialize(TradingChart parent)
+        internal override void AttachToChart(TradingChart parent)
         {
-            base.initialize(parent);
+            base.AttachToChart(parent);
             this._xAxis = _owner.accessibleXAxis;
             this._yAxis = _owner.accessibleYAxis;
             this.initObjects();
@@ -107,19 +107,19 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             }
         }
 
-        internal override int getPipYAxisIndex()
+        internal override int GetYAxisIndex()
         {
             // This returns the index of the Y axis the bars are drawn on, or -1 if it is no longer
             // in the view.
             return this._view.YAxes.FindIndex(isAssignedYAxis);
         }
 
-        internal override string getTitle(SeriesBaseXY series)
+        internal override string GetCursorTitle(SeriesBaseXY series)
         {
             return this.Title;
         }
 
-        internal override int getVerticalOffset(SeriesBaseXY series = null)
+        internal override int GetBufferSize(SeriesBaseXY series = null)
         {
             return this.offsetInSeries;
         }
@@ -129,7 +129,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             return new double[][] { volumes };
         }
 
-        internal override void uninitialize()
+        internal override void RemoveIndicator()
         {
             this._view.LineCollections.Remove(this.lineCollectionUp);
             this.lineCollectionUp.Dispose();
@@ -138,7 +138,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             this._view.BarSeries.Remove(this.emptySeries);
             this.emptySeries.Dispose();
 
-            base.uninitialize();
+            base.RemoveIndicator();
         }
 
         #endregion overridden-dispose

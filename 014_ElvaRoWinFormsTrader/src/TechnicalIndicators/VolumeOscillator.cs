@@ -65,9 +65,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             HistogramColor = Definitions.AppearanceSettings.MacdHistogramPositiveWeak;
         }
 
-        internal override void CreateUIObjects(TradingChart owner)
+        internal override void AttachToChart(TradingChart owner)
         {
-            base.CreateUIObjects(owner);
+            base.AttachToChart(owner);
 
             _axisX = _owner._axisX;
 
@@ -151,7 +151,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _objectsConstructed = true;
         }
 
-        internal override void RemoveUIObjects()
+        internal override void RemoveIndicator()
         {
             // The handler is detached first, so the axis no longer calls into this indicator after
             // its series are disposed.
@@ -179,7 +179,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
             // The base cleanup runs last, because the removals above still use the view and axis
             // that it releases.
-            base.RemoveUIObjects();
+            base.RemoveIndicator();
         }
 
         private void _axisY_RangeChanged(object sender, RangeChangedEventArgs e)
@@ -383,7 +383,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _axisY.Fit(0, out resultIgnored);
         }
 
-        internal override void SetValueLabelType(ValueLabelType pointMarkerType)
+        internal override void ApplyValueLabelStyle(ValueLabelType pointMarkerType)
         {
             _voTrackerMarker.SetValueLabelType(pointMarkerType);
             _signalTrackerMarker.SetValueLabelType(pointMarkerType);
@@ -440,7 +440,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             return new double[][] { _voLine.GetYValues(), _signalLine.GetYValues(), yValues };
         }
 
-        internal override int GetSourceValuesOffset(SeriesBaseXY series = null)
+        internal override int GetBufferSize(SeriesBaseXY series = null)
         {
             // Any series not created by this indicator gets offset 0.
             return (series == _histogramLines) ? _histogramFirstIndex :
@@ -448,7 +448,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 (series == _voLine) ? _VOFirstIndex : 0;
         }
 
-        internal override string GetTitle(SeriesBaseXY activeSeries)
+        internal override string GetCursorTitle(SeriesBaseXY activeSeries)
         {
             return (activeSeries == _histogramLines) ? HistogramTitle :
                 (activeSeries == _signalLine) ? SignalTitle :

@@ -34,7 +34,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// </summary>
         public VolumeRateOfChange() : base(null, null)
         {
-            this.Title = Strings.VolumeRateOfChange_Title;
+            this.Title = Localization.Strings.VolumeRateOfChange_Title;
             this._lineColor = AppearanceSettings.IndicatorCyan;
         }
 
@@ -64,29 +64,29 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _objectsConstructed = true;
         }
 
-        internal override void setChart(TradingChart owner)
+        internal override void AttachToChart(TradingChart owner)
         {
-            base.setChart(owner);
+            base.AttachToChart(owner);
             this._xAxis = _owner._xAxis;
             buildIndicator();
         }
 
-        internal override void unSetChart()
+        internal override void RemoveIndicator()
         {
             // Removes the series from the view before disposing it, and calls base.unSetChart
             // last, after the indicator's own objects are released.
             _view.PointLineSeries.Remove(_volumeRateOfChangeSeries);
             _volumeRateOfChangeSeries.Dispose();
             _valueLabelHelper.Dispose();
-            base.unSetChart();
+            base.RemoveIndicator();
         }
 
-        internal override string getTitle(SeriesBaseXY ser)
+        internal override string GetCursorTitle(SeriesBaseXY ser)
         {
             return this.Title;
         }
 
-        internal override int getValueOffset(SeriesBaseXY series = null)
+        internal override int GetBufferSize(SeriesBaseXY series = null)
         {
             return _indicatorOffset;
         }
@@ -209,7 +209,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             OnDataUpdated();
         }
 
-        internal override void setValueLabelVisibility(ValueLabelType type)
+        internal override void ApplyValueLabelStyle(ValueLabelType type)
         {
             _valueLabelHelper.SetValueLabelType(type);
         }

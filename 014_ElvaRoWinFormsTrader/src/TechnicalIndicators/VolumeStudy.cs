@@ -44,7 +44,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// </summary>
         public VolumeStudy() : base(null, null)
         {
-            this.Title = Strings.Volume_Title;
+            this.Title = Localization.Strings.Volume_Title;
             this._color = AppearanceSettings.VolumeIndicatorColor;
         }
 
@@ -98,7 +98,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             this._objectsConstructed = true;
         }
 
-        internal override void unSetChart()
+        internal override void RemoveIndicator()
         {
             _yAxis.RangeChanged -= volumeValueAxisRangeChanged;
 
@@ -113,17 +113,17 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
             _valueLabelHelper.Dispose();
 
-            base.unSetChart();
+            base.RemoveIndicator();
         }
 
-        internal override void setChart(TradingChart owner)
+        internal override void AttachToChart(TradingChart owner)
         {
-            base.setChart(owner);
+            base.AttachToChart(owner);
             this._xAxis = _owner._xAxis;
             buildIndicator();
         }
 
-        internal override string getTitle(SeriesBaseXY ser)
+        internal override string GetCursorTitle(SeriesBaseXY ser)
         {
             return this.Title;
         }
@@ -228,7 +228,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _yAxis.Fit(0, out fittingRequired, false, false);
         }
 
-        internal override void setValueLabelVisibility(ValueLabelType type)
+        internal override void ApplyValueLabelStyle(ValueLabelType type)
         {
             _valueLabelHelper.SetValueLabelType(type);
         }

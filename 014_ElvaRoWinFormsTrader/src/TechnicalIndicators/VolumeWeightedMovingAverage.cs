@@ -16,15 +16,15 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// </summary>
         public VolumeWeightedMovingAverage() : base(null, null, null, null)
         {
-            this.Title = Strings.VolumeWeightedMovingAverage_Title;
+            this.Title = Localization.Strings.VolumeWeightedMovingAverage_Title;
             // Overrides the base class's period with 20 for this indicator.
             this.PeriodCount = 20;
             this.Color = AppearanceSettings.OverlayPale;
         }
 
-        internal override void setChart(TradingChart owner)
+        internal override void AttachToChart(TradingChart owner)
         {
-            base.setChart(owner);
+            base.AttachToChart(owner);
             buildIndicator();
         }
 
@@ -114,7 +114,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// This overload lacks volume data and always returns null. Values come only from the
         /// overload that takes a volume array.
         /// </summary>
-        internal override double[] calculateIndicator(double[] closeData, int periodCount)
+        internal override double[] CalculateMovingAverage(double[] closeData, int periodCount)
         {
             return null;
         }

@@ -131,37 +131,37 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// <summary>
         /// Attaches the indicator to the chart and creates its chart objects.
         /// </summary> 
-        internal override void yxhai(TradingChart chart)
+        internal override void AttachToChart(TradingChart chart)
         {
-            base.yxhai(chart);
+            base.AttachToChart(chart);
             // The X axis is taken after base attachment, which is what sets the owner that it is
             // read from.
-            _xAxis = _owner.edvvj;
+            _xAxis = _owner._xAxis;
             CreateChartObjects();
         }
         /// <summary>
         /// Removes the indicator.
         /// </summary>
-        internal override void yxhaj()
+        internal override void RemoveIndicator()
         {
             // The series is removed from the view before it is disposed, so the view never holds a
             // disposed series.
             _view.PointLineSeries.Remove(_lineSeries);
             _lineSeries.Dispose();
             _customTickLimits.oterl();
-            base.yxhaj();
+            base.RemoveIndicator();
         }
         /// <summary>
         /// Used to retrieves Id of the series which is used to draw the indicator.
         /// </summary>
-        internal override string yxhak(SeriesBaseXY series)
+        internal override string GetCursorTitle(SeriesBaseXY series)
         {
             return Title;
         }
         /// <summary>
         /// Used to retrieve offset value of the series in the indicator.
         /// </summary>
-        internal override int yxhal(SeriesBaseXY series = null)
+        internal override int GetBufferSize(SeriesBaseXY series = null)
         {
             return _seriesOffset;
         }
@@ -273,7 +273,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // -100..0 whatever happens while the series is refreshed.
             ohiev.SetRange(-100.0, 0.0);
         }        
-        internal override void yxham(ValueLabelType labelType)
+        internal override void ApplyValueLabelStyle(ValueLabelType labelType)
         {
             _customTickLimits.otern(labelType);
         }

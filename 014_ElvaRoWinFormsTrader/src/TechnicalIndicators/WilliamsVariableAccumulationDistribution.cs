@@ -121,7 +121,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // Automatic label formatting is turned off because the RangeChanged handler picks the
             // format for each range.
             ohiev.AutoFormatLabels = false;
-            // This handler must be removed in yxhaj; otherwise the axis would keep a reference to
+            // This handler must be removed in RemoveIndicator; otherwise the axis would keep a reference to
             // a removed indicator.
             ohiev.RangeChanged += AxisY_RangeChanged;
             _customTickLimits = new xwjxb(_owner, _xAxis, ohiev);
@@ -135,16 +135,16 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// <summary>
         /// Attaches the indicator to the chart and creates its chart objects.
         /// </summary>
-        internal override void yxhai(TradingChart chart)
+        internal override void AttachToChart(TradingChart chart)
         {
-            base.yxhai(chart);
-            _xAxis = _owner.edvvj;
+            base.AttachToChart(chart);
+            _xAxis = _owner._xAxis;
             CreateChartObjects();
         }
         /// <summary>
         /// Removes the indicator.
         /// </summary>
-        internal override void yxhaj()
+        internal override void RemoveIndicator()
         {
             // Unsubscribing comes first, so the removal steps below cannot trigger the handler on
             // a half-removed indicator.
@@ -152,19 +152,19 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _view.PointLineSeries.Remove(_lineSeries);
             _lineSeries.Dispose();
             _customTickLimits.oterl();
-            base.yxhaj();
+            base.RemoveIndicator();
         }
         /// <summary>
         /// Used to retrieves Id of the series which is used to draw the indicator.
         /// </summary>
-        internal override string yxhak(SeriesBaseXY series)
+        internal override string GetCursorTitle(SeriesBaseXY series)
         {
             return Title;
         }
         /// <summary>
         /// Used to retrieve offset value of the series in the indicator.
         /// </summary>
-        internal override int yxhal(SeriesBaseXY series = null)
+        internal override int GetBufferSize(SeriesBaseXY series = null)
         {
             return _seriesOffset;
         }
@@ -276,7 +276,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             }
             ajwep();
         }
-        internal override void yxham(ValueLabelType labelType)
+        internal override void ApplyValueLabelStyle(ValueLabelType labelType)
         {
             _customTickLimits.otern(labelType);
         }

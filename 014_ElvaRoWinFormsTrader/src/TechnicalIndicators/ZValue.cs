@@ -71,9 +71,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _objectsConstructed = true;
         }
         
-        internal override void SetOwner(TradingChart pOwner)
+        internal override void AttachToChart(TradingChart pOwner)
         {
-            base.SetOwner(pOwner);
+            base.AttachToChart(pOwner);
             // Must be assigned before ConstructObjects, which passes _segmentAxisX to the series
             // and the label.
             _segmentAxisX = _owner._segmentAxis;
@@ -83,20 +83,20 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// <summary>
         /// Assumes SetOwner ran; _line and _topLabel are dereferenced without null checks.
         /// </summary>
-        internal override void Dispose()
+        internal override void RemoveIndicator()
         {
             _view.PointLineSeries.Remove(_line);
             _line.Dispose();
             _topLabel.Dispose();
 
-            base.Dispose();
+            base.RemoveIndicator();
         }
 
-        internal override string GetSegmentTitle(SeriesBaseXY pSeries)
+        internal override string GetCursorTitle(SeriesBaseXY pSeries)
         {
             return Title;
         }
-        internal override int GetSegmentIndex(SeriesBaseXY pSeries = null)
+        internal override int GetBufferSize(SeriesBaseXY pSeries = null)
         {
             // The segment index reported here is the skipped-point count, so it changes after
             // every recalculation.
@@ -196,7 +196,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // Runs after dependents are refreshed so the Y maximum reflects the new line.
             SetViewAutomaticYMax();
         }
-        internal override void SetValueLabelType(ValueLabelType pType)
+        internal override void ApplyValueLabelStyle(ValueLabelType pType)
         {
             _topLabel.SetLabelType(pType);
         }

@@ -68,31 +68,31 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
       this._objectsConstructed = true;
     }
 
-    internal override void InternalAttachTo(TradingChart owner)
+    internal override void AttachToChart(TradingChart owner)
     {
-      base.InternalAttachTo(owner);
+      base.AttachToChart(owner);
 
       this._axisX = this._owner._axisX;
 
       this.RealConstruct();
     }
 
-    internal override void InternalDetach()
+    internal override void RemoveIndicator()
     {
       // Removes from the view before disposal so the chart never holds a disposed series.
       this._view.PointLineSeries.Remove(this.pls);
       this.pls.Dispose();
       this.ssnl.Dispose();
 
-      base.InternalDetach();
+      base.RemoveIndicator();
     }
 
-    internal override string InternalGetDisplayLabel(SeriesBaseXY referenceSeries)
+    internal override string GetCursorTitle(SeriesBaseXY referenceSeries)
     {
       return this.Title;
     }
 
-    internal override int InternalGetZOrder(SeriesBaseXY referenceSeries = null)
+    internal override int GetBufferSize(SeriesBaseXY referenceSeries = null)
     {
       // Z order follows the number of skipped leading points, so a line starting later gets a
       // higher order.
@@ -205,7 +205,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
       this.UpdateZOrder();
     }
 
-    internal override void SetLabelType(ValueLabelType valueLabelType)
+    internal override void ApplyValueLabelStyle(ValueLabelType valueLabelType)
     {
       this.ssnl.SetValueLabelType(valueLabelType);
     }

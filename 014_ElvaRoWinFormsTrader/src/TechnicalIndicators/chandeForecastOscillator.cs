@@ -75,16 +75,16 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
       this._objectsConstructed = true;
     }
 
-    internal override void InternalAttachTo(TradingChart owner)
+    internal override void AttachToChart(TradingChart owner)
     {
-      base.InternalAttachTo(owner);
+      base.AttachToChart(owner);
 
       this._axisX = this._owner._axisX;
 
       this.RealConstruct();
     }
 
-    internal override void InternalDetach()
+    internal override void RemoveIndicator()
     {
       this._view.PointLineSeries.Remove(this.pls);
       this.pls.Dispose();
@@ -95,15 +95,15 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
       this.ssnl.Dispose();
 
-      base.InternalDetach();
+      base.RemoveIndicator();
     }
 
-    internal override string InternalGetDisplayLabel(SeriesBaseXY referenceSeries)
+    internal override string GetCursorTitle(SeriesBaseXY referenceSeries)
     {
       return this.Title;
     }
 
-    internal override int InternalGetZOrder(SeriesBaseXY referenceSeries = null)
+    internal override int GetBufferSize(SeriesBaseXY referenceSeries = null)
     {
       return this.valuesBeginAt;
     }
@@ -211,7 +211,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
       this.UpdateZOrder();
     }
 
-    internal override void SetLabelType(ValueLabelType valueLabelType)
+    internal override void ApplyValueLabelStyle(ValueLabelType valueLabelType)
     {
       this.ssnl.SetValueLabelType(valueLabelType);
     }

@@ -1292,7 +1292,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		{
 			// The owner chart is captured before the base call, so a change of chart can be
 			// detected and all geometry invalidated.
-			LanneRen chart = OwnerChart;
+			LightningChart chart = OwnerChart;
 			bool updatedAnything = base.SetParentNode(sender);
 			bool bInvalidateAll = chart != OwnerChart;
 

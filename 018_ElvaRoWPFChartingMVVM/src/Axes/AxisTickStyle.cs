@@ -32,10 +32,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		/// DependencyProperty for the LineLength property.
 		/// </summary>
 		public static readonly DependencyProperty LineLengthProperty =
-			ChartNode.amynf<Int32, AxisTickStyle>("LineLength",
+			ChartNode.RegisterDependencyProperty<Int32, AxisTickStyle>("LineLength",
 			5,
 			new PropertyChangedCallback(OnLineLengthChanged),
-			new ChartNode.eiuij(CoerceLineLength),
+			new ChartNode.CoerceValueDelegate(CoerceLineLength),
 			new ValidateValueCallback(ValidateLineLength));
 
 		/// <summary>

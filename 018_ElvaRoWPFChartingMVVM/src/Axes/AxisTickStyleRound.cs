@@ -22,10 +22,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		/// DependencyProperty for the TickMarkWidth property.
 		/// </summary>
 		public static readonly DependencyProperty TickMarkWidthProperty =
-			ChartNode.amynf<Int32, AxisTickStyleRound>("TickMarkWidth",
+			ChartNode.RegisterDependencyProperty<Int32, AxisTickStyleRound>("TickMarkWidth",
 			2,
 			new PropertyChangedCallback(OnTickMarkWidthChanged),
-			new ChartNode.eiuij(CoerceTickMarkWidth),
+			new ChartNode.CoerceValueDelegate(CoerceTickMarkWidth),
 			null);
 
 		/// <summary>

@@ -567,7 +567,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		/// <param name="measureTextRect">Delegate for axis configuration to substitute.</param>
 		/// <returns>Array of division values.</returns>
 		internal double[] GetAutoDivisionValues(
-			float labelsBreadth, out string divFormat, global::LanneRen.dcndu measureTextRect)
+			float labelsBreadth, out string divFormat, global::LightningChart.dcndu measureTextRect)
 		{
 			int DivCount = 1;
 			// Get div value and div count
@@ -742,7 +742,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		/// <returns>Axis division value.</returns>
 		internal double GetDivisionValue(
 			float labelsBreadth, out int totalDivCount,
-			global::LanneRen.dcndu measureTextRect)
+			global::LightningChart.dcndu measureTextRect)
 		{
 			int divCount;
 			double divValue;
@@ -2118,7 +2118,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		/// <param name="anchorRatio">Share of the required width that lies before the axis line.</param>
 		/// <returns>Required width of this control.</returns>
 		internal float CalculateRequiredWidth(
-			global::ElvaRo.WPF.ChartingMVVM.Views.ViewXY.AxisLayout axisLayout, global::LanneRen.dcndu measureTextRect, out double anchorRatio)
+			global::ElvaRo.WPF.ChartingMVVM.Views.ViewXY.AxisLayout axisLayout, global::LightningChart.dcndu measureTextRect, out double anchorRatio)
 		{
 			#region
 
@@ -2392,7 +2392,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		/// <param name="ticksWidth">Resulting maximum label width.</param>
 		/// <param name="height">Height available for the axis.</param>
 		/// <param name="measureTextRect">Delegate for axis configuration to substitute.</param>
-		private void CalculateTickLabelsWidth(ref float ticksWidth, float height, LanneRen.dcndu measureTextRect)
+		private void CalculateTickLabelsWidth(ref float ticksWidth, float height, LightningChart.dcndu measureTextRect)
 		{
 			#region
 
@@ -2539,7 +2539,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		/// <returns>Array of division values.</returns>
 		internal double[] GetTickValues(float labelsBreadth,
 			ref string strFormat, ref string strTimeFormat, ref string strCSharpFormat,
-			LanneRen.dcndu measureTextRect)
+			LightningChart.dcndu measureTextRect)
 		{
 			#region
 

@@ -1,4 +1,3 @@
-using ElvaRo.WPF.ChartingMVVM.observablecollection_fix.element;
 
 namespace ElvaRo.WPF.ChartingMVVM.Axes;
 

@@ -1,6 +1,4 @@
-using ElvaRo.WPF.ChartingMVVM.Charting2D.Drawing;
 
-using PresentationControls.Charting;
 
 
 namespace ElvaRo.WPF.ChartingMVVM.Axes;

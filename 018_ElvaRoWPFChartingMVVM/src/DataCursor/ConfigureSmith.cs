@@ -206,7 +206,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
 
             // SetPropertyValue writes through the ref, so the field is updated before
             // InvalidateProperty triggers rendering.
-            if (ChartNode.SetPropertyValue<bool>(ref c.m_bRealLabelVisible, (bool)e.NewValue))
+            if (ChartNode.UpdateValue<bool>(ref c.m_bRealLabelVisible, (bool)e.NewValue))
                 c.InvalidateProperty(0, null);
 
         }
@@ -237,7 +237,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             var c = (ConfigureSmith)d;
 
 
-            if (ChartNode.SetPropertyValue<bool>(ref c.m_bImgLabelVisible, (bool)e.NewValue))
+            if (ChartNode.UpdateValue<bool>(ref c.m_bImgLabelVisible, (bool)e.NewValue))
                 c.InvalidateProperty(0, null);
 
         }
@@ -265,7 +265,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             var c = (ConfigureSmith)d;
 
 
-            if (ChartNode.SetPropertyValue<bool>(ref c.m_bRealLineVisible, (bool)e.NewValue))
+            if (ChartNode.UpdateValue<bool>(ref c.m_bRealLineVisible, (bool)e.NewValue))
                 c.InvalidateProperty(0, null);
 
         }
@@ -293,7 +293,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             var c = (ConfigureSmith)d;
 
 
-            if (ChartNode.SetPropertyValue<bool>(ref c.m_bImgLineVisible, (bool)e.NewValue))
+            if (ChartNode.UpdateValue<bool>(ref c.m_bImgLineVisible, (bool)e.NewValue))
                 c.InvalidateProperty(0, null);
 
         }
@@ -323,7 +323,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             var c = (ConfigureSmith)d;
 
 
-            if (ChartNode.SetPropertyValue<bool>(ref c.m_bRealLabelDynamicColor, (bool)e.NewValue))
+            if (ChartNode.UpdateValue<bool>(ref c.m_bRealLabelDynamicColor, (bool)e.NewValue))
                 c.InvalidateProperty(0, null);
 
         }
@@ -352,7 +352,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             var c = (ConfigureSmith)d;
 
 
-            if (ChartNode.SetPropertyValue<bool>(ref c.m_bImgLabelDynamicColor, (bool)e.NewValue))
+            if (ChartNode.UpdateValue<bool>(ref c.m_bImgLabelDynamicColor, (bool)e.NewValue))
                 c.InvalidateProperty(0, null);
 
         }

@@ -33,7 +33,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
     public class DataCursor : ChartNode {
         #region Dependency Properties
         public DataCursor() : this(null) { }
-        public static readonly DependencyProperty SnapToNearestDataPointProperty = ChartNode.amynf<bool, DataCursor>("SnapToNearestDataPoint", false, new PropertyChangedCallback(OnSnapToNearestDataPointChanged), null, null);
+        public static readonly DependencyProperty SnapToNearestDataPointProperty = ChartNode.RegisterDependencyProperty<bool, DataCursor>("SnapToNearestDataPoint", false, new PropertyChangedCallback(OnSnapToNearestDataPointChanged), null, null);
         /// <summary>Gets and sets if cursor is snapped to the nearest data point. This is a dependency property.</summary>
         [Description("Gets and sets if cursor is snapped to the nearest data point. This is a dependency property.")]
         public bool SnapToNearestDataPoint {
@@ -41,7 +41,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
             set { SetValue(SnapToNearestDataPointProperty, value); }
         }
 
-        public static readonly DependencyProperty ShowLabelsProperty = ChartNode.amynf<bool, DataCursor>("ShowLabels", true, new PropertyChangedCallback(OnShowLabelsChanged), null, null);
+        public static readonly DependencyProperty ShowLabelsProperty = ChartNode.RegisterDependencyProperty<bool, DataCursor>("ShowLabels", true, new PropertyChangedCallback(OnShowLabelsChanged), null, null);
         /// <summary>Gets and sets if the axis labels are shown. This is a dependency property.</summary>
         [Description("Gets and sets if the axis labels are shown. This is a dependency property.")]
         public bool ShowLabels {
@@ -49,7 +49,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
             set { SetValue(ShowLabelsProperty, value); }
         }
 
-        public static readonly DependencyProperty ShowColorIndicatorProperty = ChartNode.amynf<bool, DataCursor>("ShowColorIndicator", true, new PropertyChangedCallback(OnShowColorIndicatorChanged), null, null);
+        public static readonly DependencyProperty ShowColorIndicatorProperty = ChartNode.RegisterDependencyProperty<bool, DataCursor>("ShowColorIndicator", true, new PropertyChangedCallback(OnShowColorIndicatorChanged), null, null);
         /// <summary>Gets and sets if the Color Indicator is shown above the result table. This is a dependency property.</summary>
         [Description("Gets and sets if the Color Indicator is shown above the result table. This is a dependency property.")]
         public bool ShowColorIndicator {
@@ -57,7 +57,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
             set { SetValue(ShowColorIndicatorProperty, value); }
         }
 
-        public static readonly DependencyProperty ShowTagProperty = ChartNode.amynf<bool, DataCursor>("ShowTag", false, new PropertyChangedCallback(OnShowTagChanged), null, null);
+        public static readonly DependencyProperty ShowTagProperty = ChartNode.RegisterDependencyProperty<bool, DataCursor>("ShowTag", false, new PropertyChangedCallback(OnShowTagChanged), null, null);
         /// <summary>Gets and sets if tag field is shown in the result table. This is a dependency property.</summary>
         [Description("Gets and sets if tag field is shown in the result table. This is a dependency property.")]
         public bool ShowTag {
@@ -75,9 +75,9 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
         /// The metadata default is the literal "strTag". The constructor then sets the current
         /// value from StringTable.anfys(32776), so that string is what the property starts with.
         /// </summary>
-        public static readonly DependencyProperty strTagProperty = ChartNode.amynf<string, DataCursor>("strTag", "strTag", new PropertyChangedCallback(OnTagTextChanged), null, null);
+        public static readonly DependencyProperty strTagProperty = ChartNode.RegisterDependencyProperty<string, DataCursor>("strTag", "strTag", new PropertyChangedCallback(OnTagTextChanged), null, null);
 
-        public static readonly DependencyProperty ShowTrackingPointProperty = ChartNode.amynf<bool, DataCursor>("ShowTrackingPoint", true, new PropertyChangedCallback(OnShowTrackingPointChanged), null, null);
+        public static readonly DependencyProperty ShowTrackingPointProperty = ChartNode.RegisterDependencyProperty<bool, DataCursor>("ShowTrackingPoint", true, new PropertyChangedCallback(OnShowTrackingPointChanged), null, null);
         /// <summary>Gets and sets if tracking point is shown. This is a dependency property.</summary>
         [Description("Gets and sets if tracking point is shown. This is a dependency property.")]
         public bool ShowTrackingPoint {
@@ -85,7 +85,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
             set { SetValue(ShowTrackingPointProperty, value); }
         }
 
-        public static readonly DependencyProperty ShowHaircrossLinesProperty = ChartNode.amynf<bool, DataCursor>("ShowHaircrossLines", true, new PropertyChangedCallback(OnShowHaircrossChanged), null, null);
+        public static readonly DependencyProperty ShowHaircrossLinesProperty = ChartNode.RegisterDependencyProperty<bool, DataCursor>("ShowHaircrossLines", true, new PropertyChangedCallback(OnShowHaircrossChanged), null, null);
         /// <summary>Gets and sets if haircross lines are shown. This is a dependency property.</summary>
         [Description("Gets and sets if haircross lines are shown. This is a dependency property.")]
         public bool ShowHaircrossLines {
@@ -93,7 +93,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
             set { SetValue(ShowHaircrossLinesProperty, value); }
         }
 
-        public static readonly DependencyProperty ShowResultTableProperty = ChartNode.amynf<bool, DataCursor>("ShowResultTable", true, new PropertyChangedCallback(OnShowResultTableChanged), null, null);
+        public static readonly DependencyProperty ShowResultTableProperty = ChartNode.RegisterDependencyProperty<bool, DataCursor>("ShowResultTable", true, new PropertyChangedCallback(OnShowResultTableChanged), null, null);
         /// <summary>Gets and sets if the result table is shown. This is a dependency property.</summary>
         [Description("Gets and sets if the result table is shown. This is a dependency property.")]
         public bool ShowResultTable {
@@ -101,7 +101,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
             set { SetValue(ShowResultTableProperty, value); }
         }
 
-        public static readonly DependencyProperty LabelFontProperty = ChartNode.amynf<WpfFont, DataCursor>("LabelFont", null, new PropertyChangedCallback(OnLabelFontChanged), null, null);
+        public static readonly DependencyProperty LabelFontProperty = ChartNode.RegisterDependencyProperty<WpfFont, DataCursor>("LabelFont", null, new PropertyChangedCallback(OnLabelFontChanged), null, null);
         /// <summary>Gets and sets Label font. This is a dependency property.</summary>
         [Description("Gets and sets Label font. This is a dependency property.")]
         public WpfFont LabelFont {
@@ -109,7 +109,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
             set { SetValue(LabelFontProperty, value); }
         }
 
-        public static readonly DependencyProperty ResultsProperty = ChartNode.amynf<ResultTable, DataCursor>("Results", null, new PropertyChangedCallback(OnResultsChanged), null, null);
+        public static readonly DependencyProperty ResultsProperty = ChartNode.RegisterDependencyProperty<ResultTable, DataCursor>("Results", null, new PropertyChangedCallback(OnResultsChanged), null, null);
         /// <summary>Gets and sets the result table properties. This is a dependency property.</summary>
         [Description("Gets and sets the result table properties. This is a dependency property.")]
         public ResultTable Results {
@@ -120,7 +120,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
         /// <summary>
         /// Defaults to false, so IsActive stays false and nothing shows until Visible is set.
         /// </summary>
-        public static readonly DependencyProperty VisibleProperty = ChartNode.amynf<bool, DataCursor>(StringTable.anfys(33186), false, new PropertyChangedCallback(OnVisibleChanged), null, null);
+        public static readonly DependencyProperty VisibleProperty = ChartNode.RegisterDependencyProperty<bool, DataCursor>(StringTable.anfys(33186), false, new PropertyChangedCallback(OnVisibleChanged), null, null);
         /// <summary>Gets and sets the data cursor's visible state. This is a dependency property.</summary>
         [Description("Gets and sets the data cursor's visible state. This is a dependency property.")]
         public bool Visible {

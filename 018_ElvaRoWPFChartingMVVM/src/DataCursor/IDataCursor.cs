@@ -4,7 +4,6 @@ using System.Linq;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.ChartingMVVM.Annotations;
 using ElvaRo.WPF.ChartingMVVM.SeriesXY;
-using ElvaRo.WPF.ChartingMVVM.Views.Data;
 
 namespace ElvaRo.WPF.ChartingMVVM.DataCursor
 {

@@ -545,7 +545,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Extensions
 			return MathRoutines.Cross(left, right);
 		}
 
-		internal static bool AssertAA(this LanneRen @this, bool logOnlyOnce = false)
+		internal static bool AssertAA(this LightningChart @this, bool logOnlyOnce = false)
 		{
 			// Only checks for null; logOnlyOnce has no effect here.
 			return @this != null;
@@ -588,14 +588,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Extensions
 			return new PointRD(@this.X, @this.Y);
 		}
 
-		internal static void Increase(this LanneRen @this)
+		internal static void Increase(this LightningChart @this)
 		{
 			// A null instance is ignored, so callers do not need to check before counting.
 			if(@this != null)
 				@this.m_iReferenceCounter++;
 		}
 
-		internal static void Decrease(this LanneRen @this)
+		internal static void Decrease(this LightningChart @this)
 		{
 			if(@this != null)
 				@this.m_iReferenceCounter--;
@@ -618,7 +618,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Extensions
 		/// <summary>
 		/// Releases the renderer resource with the given key and resets the key.
 		/// </summary>
-		internal static void ReleaseResource(this LanneRen @this, ref int key)
+		internal static void ReleaseResource(this LightningChart @this, ref int key)
 		{
 			// Negative keys mean that no resource is held. The key is reset to -1 even when
 			// nothing is released, so a second call does nothing.

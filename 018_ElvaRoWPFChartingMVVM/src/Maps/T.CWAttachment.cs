@@ -6,11 +6,8 @@ using System.Windows.Media;
 using System.Windows;
 using ElvaRo;
 using ElvaRo.WPF.ChartingMVVM;
-using ElvaRo.WPF.Charting;
 using ElvaRo.WPF;
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.DrawingDefinitions;
-using ElvaRo.LightningChartWPF;
 
 using System.ComponentModel;
 using System.Windows.Controls;

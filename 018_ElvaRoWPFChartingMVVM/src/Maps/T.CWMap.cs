@@ -1,11 +1,8 @@
 using System.Windows;
 using ElvaRo;
 using ElvaRo.WPF.ChartingMVVM;
-using ElvaRo.WPF.Charting;
 using ElvaRo.WPF;
-using ElvaRo.LightningChartWPF;
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.DrawingDefinitions;
 
 namespace ElvaRo.WPF.ChartingMVVM.Maps
 {

@@ -1,6 +1,5 @@
-using LanneRen = ElvaRo.WPF.ChartingMVVM.LanneRen;
+using LightningChart = ElvaRo.WPF.ChartingMVVM.LightningChart;
 using ElvaRo.WPF.ChartingMVVM.Axes;
-using ElvaRo.WPF.ChartingMVVM.Legends.Interactivity;
 using ElvaRo.RenderingDefinitions;
 using CoreDouble = System.Double;
 using CoreUInt16 = System.UInt16;
@@ -286,7 +285,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
         {
             if (m_bitmapId >= 0)
             {
-                LanneRen rcOwner = m_tileLayer != null ? m_tileLayer.m_lanneRen : null;
+                LightningChart rcOwner = m_tileLayer != null ? m_tileLayer.m_lanneRen : null;
                 if (rcOwner != null)
                     ChartHelper.FreeBitmap(rcOwner, ref m_bitmapId);
             }
@@ -352,7 +351,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
         }
 
         //{{IChartNodeInt
-        LanneRen
+        LightningChart
             IChartNodeInt.Chart
         {
             get

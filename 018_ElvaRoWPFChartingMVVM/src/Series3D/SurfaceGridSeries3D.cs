@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using ElvaRo.RenderingEngine;
 using ElvaRo.WPF.ChartingMVVM.Axes;
-using ElvaRo.WPF.ChartingMVVM.Charting;
 using ElvaRo.WPF.ChartingMVVM.Views.View3D;
 
 namespace ElvaRo.WPF.ChartingMVVM.Series3D

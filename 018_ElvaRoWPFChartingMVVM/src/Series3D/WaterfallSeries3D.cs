@@ -10,7 +10,6 @@ using ElvaRo.WPF.ChartingMVVM.Views.View3D;
 using ElvaRo.WPF.ChartingMVVM.Titles;
 using ElvaRo.RenderingEngine;
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.WPF.ChartingMVVM.ValueRangePalettes;
 
 namespace ElvaRo.WPF.ChartingMVVM.Series3D
 {

@@ -5,7 +5,6 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesRound
 	using System.Windows.Media;
 	using System.Windows;
 
-	using ElvaRo.WPF.ChartingMVVM.SeriesCyclic;
 	using ElvaRo.WPF.ChartingMVVM.Titles;
 	using ElvaRo.WPF.ChartingMVVM.Views;
 	using ElvaRo.WPF.ChartingMVVM.Views.ViewRound;

@@ -6,17 +6,13 @@ using System.Linq;
 using System.Windows;
 using System.Collections.Generic;
 
-using ExtendedPanels;
 
 using ElvaRo.WPF.ChartingMVVM.Axes;
-using ElvaRo.WPF.ChartingMVVM.Legends;
-using ElvaRo.WPF.ChartingMVVM.Tools;
 using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
 
 // Lightning Chart classes
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.ChartingMVVM.Titles;
-using ElvaRo.PublicInterfaces.Data_source_access;
 using ElvaRo.WPF.ChartingMVVM.TypeConverters;
 
 namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
@@ -258,13 +254,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         // Native Set for LineStyleLow property.
         private void SetLineStyleLow(LineStyle value)
         {
-            ChartNode.SetPropertyValue(ref m_lineStyleLow, value, this, CreateLineStyleLow);
+            ChartNode.SetMember(ref m_lineStyleLow, value, this, CreateLineStyleLow);
         }
 
         // Native Set for PointStyleLow property.
         private void SetPointStyleLow(PointShapeStyle value)
         {
-            ChartNode.SetPropertyValue(ref m_pointStyleLow, value, this, CreatePointStyleLow);
+            ChartNode.SetMember(ref m_pointStyleLow, value, this, CreatePointStyleLow);
         }
 
         // Native Set for PointStyleHigh property.
@@ -561,7 +557,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             HighLowSeries obj = (HighLowSeries)d;
             LineStyle value = (LineStyle)e.NewValue;
             if (Object.ReferenceEquals(obj.m_lineStyle, value)) return;
-            ChartNode.SetPropertyValue(ref obj.m_lineStyle, value, obj, obj.CreateLineStyleHigh);
+            ChartNode.SetMember(ref obj.m_lineStyle, value, obj, obj.CreateLineStyleHigh);
             obj.HandlePropertyChanged(BufferSwapWaitTime, null);
         }
 

@@ -9,17 +9,10 @@ using System.Runtime.Serialization;
 using ElvaRo.WPF.ChartingMVVM;
 using ElvaRo.WPF.ChartingMVVM.Views;
 using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
-using ElvaRo.WPF.ChartingMVVM.DataGrids;
 using ElvaRo.WPF.ChartingMVVM.Axes;
-using ElvaRo.WPF.ChartingMVVM.Shapes;
-using ElvaRo.WPF.ChartingMVVM.Periodics;
 using ElvaRo.WPF.ChartingMVVM.SeriesXY;
-using ElvaRo.WPF.ChartingMVVM.Licensing;
-using ElvaRo.WPF.ChartingMVVM.AnimationSupport;
-using ElvaRo.WPF.ChartingMVVM.AnnotationXY;
 using ElvaRo.WPF.ChartingMVVM.DataCursor;
 using ElvaRo.WPF.ChartingMVVM.Titles;
-using ElvaRo.WPF.ChartingMVVM.Utils;
 
 using ElvaRo.RenderingDefinitions;
 

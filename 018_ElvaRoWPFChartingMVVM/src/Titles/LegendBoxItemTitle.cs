@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Media;
 using ElvaRo.WPF.ChartingMVVM.TypeConverters;
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.WPF.ChartingMVVM.Charting;
 
 namespace ElvaRo.WPF.ChartingMVVM.Titles
 {

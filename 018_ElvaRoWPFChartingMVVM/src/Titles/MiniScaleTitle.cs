@@ -3,7 +3,6 @@ using System.Linq;
 using System.Windows;
 using ElvaRo.WPF.ChartingMVVM.TypeConverters;
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.WPF.ChartingMVVM.Charting;
 
 namespace ElvaRo.WPF.ChartingMVVM.Titles
 {

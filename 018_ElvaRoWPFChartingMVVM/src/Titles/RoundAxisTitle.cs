@@ -1,7 +1,6 @@
 using System.ComponentModel;
 using ElvaRo.WPF.ChartingMVVM;
 using ElvaRo.WPF.ChartingMVVM.Axes;
-using ElvaRo.WPF.ChartingMVVM.Borders;
 using ElvaRo.WPF.ChartingMVVM.SeriesXY;
 using ElvaRo.WPF.ChartingMVVM.TypeConverters;
 using ElvaRo.RenderingDefinitions;

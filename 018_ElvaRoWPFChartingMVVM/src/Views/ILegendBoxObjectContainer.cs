@@ -2,7 +2,7 @@ using ElvaRo.WPF.ChartingMVVM.Annotations;
 using ElvaRo.WPF.ChartingMVVM.SeriesXY;
 
 /// <summary>
-/// This namespace provides most rendering components and base tools for LanneRen's charts.
+/// This namespace provides most rendering components and base tools for LightningChart's charts.
 /// </summary>
 namespace ElvaRo.WPF.ChartingMVVM.Views
 {

@@ -322,11 +322,11 @@ public class RenderOptionsCommon : ChartNode
     private bool m_bInService;
 
     /// <summary>
-    /// Defines if the LanneRen expects to have a graphical interface or not.
+    /// Defines if the LightningChart expects to have a graphical interface or not.
     /// It is author's responsibility to take care of the Z-thread synchronization
     /// for rendering tasks in headless mode.
     /// </summary>
-    [Description("Defines if the LanneRen expects to have a graphical interface or not. ")]
+    [Description("Defines if the LightningChart expects to have a graphical interface or not. ")]
     public bool HeadlessMode
     {
         // A process in session 0 is always reported as headless, whatever value was stored.

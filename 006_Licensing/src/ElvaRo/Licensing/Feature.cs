@@ -16,6 +16,10 @@ namespace ElvaRo.Licensing
         SignalTools,
         StockSeries,
         TraderPro,
-        TraderBasic
+        TraderBasic,
+
+        // The names the WPF trader uses for the same features.
+        TradingPro = TraderPro,
+        Trading = TraderBasic
     }
 }

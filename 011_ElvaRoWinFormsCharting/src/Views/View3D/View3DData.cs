@@ -408,7 +408,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 		/// <param name="changeFlags">	Change flags. </param>
 		/// <param name="info">	Change information. </param>
 
-		internal override void ysris(object source, object node, uint changeFlags, string info)
+		internal override void ExecPropertyChanged(object source, object node, uint changeFlags, string info)
 		{
 			// Every notification from this fill has flags 32 and 64 added, and this node is passed
 			// on as the source whatever the caller gave.

@@ -163,7 +163,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             m_lineStyleEdgeZoomIn = newLineStyle;
             if (m_lineStyleEdgeZoomIn != null)
             {
-                m_lineStyleEdgeZoomIn.InitNode(this);
+                m_lineStyleEdgeZoomIn.ChangeParentChartNode(this);
                 return true;
             }
             return false;
@@ -182,7 +182,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             m_lineStyleEdgeZoomOut = newLineStyle;
             if (m_lineStyleEdgeZoomOut != null)
             {
-                m_lineStyleEdgeZoomOut.InitNode(this);
+                m_lineStyleEdgeZoomOut.ChangeParentChartNode(this);
                 return true;
             }
             return false;
@@ -197,7 +197,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             m_rectangleZoomingThreshold = newThreshold;
             if (m_rectangleZoomingThreshold != null)
             {
-                m_rectangleZoomingThreshold.InitNode(this);
+                m_rectangleZoomingThreshold.ChangeParentChartNode(this);
             }
             else
             {
@@ -226,7 +226,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             maximum = new PointDouble3D();
             // Reuses the out parameters as scratch space for each series' own bounds. The combined
             // result is written back after the loop.
-            List<SeriesBase3D> series = m_view3DOwner.GetSeries();
+            List<SeriesBase3D> series = m_view3DOwner.GetSeriesPalAndTitle();
             if (0 < series.Count)
             {
                 double minX = double.MaxValue;
@@ -597,9 +597,9 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         /// Re-links the typed owner when the node is attached. The link is null if the owner is not
         /// a View3DBase.
         /// </summary>
-        internal override bool InitNode(IChartNodeInt ownerNode)
+        internal override bool ChangeParentChartNode(IChartNodeInt ownerNode)
         {
-            bool ok = base.InitNode(ownerNode);
+            bool ok = base.ChangeParentChartNode(ownerNode);
             m_view3DOwner = ownerNode as View3DBase;
             return ok;
         }

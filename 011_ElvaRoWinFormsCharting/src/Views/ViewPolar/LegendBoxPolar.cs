@@ -148,7 +148,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
 			set
 			{
 				m_enumCategorization = value;
-				OnObjectChanged(this, this, 16u, "");
+				ExecPropertyChanged(this, this, 16u, "");
 			}
 		}
 
@@ -167,7 +167,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
 					Construct_ConstructCoordSys();
 				}
 
-				OnObjectChanged(this, this, 16u, "");
+				ExecPropertyChanged(this, this, 16u, "");
 			}
 		}
 
@@ -180,7 +180,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
 			set
 			{
 				ChartTools.SetColor(ref m_colorCategoryUI, value, ref m_colorCategoryLog);
-				OnObjectChanged(this, this, JustDrawType.None, "");
+				ExecPropertyChanged(this, this, JustDrawType.None, "");
 			}
 		}
 
@@ -192,7 +192,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
 			set
 			{
 				SetSurfaces(value);
-				OnObjectChanged(this, this, JustDrawType.None, "");
+				ExecPropertyChanged(this, this, JustDrawType.None, "");
 			}
 		}
 

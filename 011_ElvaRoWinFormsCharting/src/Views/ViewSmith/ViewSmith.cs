@@ -175,7 +175,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
 		/// <param name="args">Event arguments.</param>
 		/// <param name="type">Object-specific argument.</param>
 		/// <param name="description">Textual change description.</param>
-		internal override void OnObjectChanged(object sender, object args, uint type, string description)
+		internal override void ExecPropertyChanged(object sender, object args, uint type, string description)
 		{
 			if (sender == m_Axis)
 			{
@@ -205,7 +205,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
 				}
 			}
 
-			base.OnObjectChanged(sender, args, type, description);
+			base.ExecPropertyChanged(sender, args, type, description);
 		}
 
 		/// <summary>Calculates the radius corresponding with a given zoom factor.</summary>
@@ -809,7 +809,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
 		}
 
 		/// <summary>Gets the DataCursor object.</summary>
-		internal override ElvaRo.WinForms.Charting.DataCursor.DataCursor GetDataCursor()
+		internal override ElvaRo.WinForms.Charting.DataCursor.DataCursor FetchAssociatedDataCursor()
 		{
 			return m_dataCursor;
 		}
@@ -842,7 +842,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
 
 				// Both notifications run on every assignment, so the geometry is always recomputed
 				// against the new axis.
-				OnObjectChanged(this, this, 0, "");
+				ExecPropertyChanged(this, this, 0, "");
 				HandleViewChanged();
 			}
 			get { return m_Axis; }
@@ -866,7 +866,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
 			{
 				SetDataCursor(value);
 				
-				OnObjectChanged(this, this, 0, "");
+				ExecPropertyChanged(this, this, 0, "");
 			}
 			get { return m_dataCursor; }
 		}

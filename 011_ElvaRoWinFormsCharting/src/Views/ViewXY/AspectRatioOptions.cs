@@ -191,7 +191,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 						{
 							if(axisX != null) 
 							{
-								axisX.SetValidOwners(_viewXY);
+								axisX.ChangeParentChartNode(_viewXY);
 							}
 							if(axisX.m_bVisible) {
 								bLogAxis |= axisX.m_scaleType == ScaleType.Logarithmic;
@@ -205,7 +205,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 						{
 							if(axisY != null) 
 							{
-								axisY.SetValidOwners(_viewXY);
+								axisY.ChangeParentChartNode(_viewXY);
 							}
 							if(axisY.m_bVisible) {
 								bLogAxis |= axisY.m_scaleType == ScaleType.Logarithmic;
@@ -250,9 +250,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 		// Interfaces.
 		//====================================================================================================
 		[Description("Set subnode owners.")]
-		internal override bool SetValidOwners(IChartNodeInt owner) 
+		internal override bool ChangeParentChartNode(IChartNodeInt owner) 
 		{
-			bool bReturn = base.SetValidOwners(owner);
+			bool bReturn = base.ChangeParentChartNode(owner);
 			this.m_owner = owner as ZoomPanOptions;
 			return bReturn;
 		}

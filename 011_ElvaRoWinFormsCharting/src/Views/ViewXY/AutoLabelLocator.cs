@@ -124,9 +124,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 		/// </summary>
 		/// <returns>True if succeeds.</returns>
 		[System.ComponentModel.Description("Set subnode owners.")]
-		internal override bool SetNodeOwners(IChartNodeInt iChartNodeInterface)
+		internal override bool ChangeParentChartNode(IChartNodeInt iChartNodeInterface)
 		{
-			bool retOK = base.SetNodeOwners(iChartNodeInterface);
+			bool retOK = base.ChangeParentChartNode(iChartNodeInterface);
 			
 			// Call Initialize again if necessary, for example if object is created by parsing.
 			if (m_seriesTitleLocations == null)

@@ -176,7 +176,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 		/// </summary>
 		[Description( "Set subnode owners." )]
 		internal override
-		bool _UI_SetSubNodeOwners( IChartNodeInt owner )
+		bool ChangeParentChartNode( IChartNodeInt owner )
 		{
 			// bChange accumulates whether this node or either style had its owner changed.
 			bool bChange = base._UI_SetSubNodeOwners( owner );

@@ -251,7 +251,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         /// Automatically called by framework to give parent nodes to child nodes inside an object tree (for example legend box which has a References array).
         /// </summary>
         [System.ComponentModel.Description("Set subnode owners.")]
-        internal override bool SetParent(IChartNodeInt parent)
+        internal override bool ChangeParentChartNode(IChartNodeInt parent)
         {
             // Every child is re-parented, and a missing one is rebuilt. The result reports whether
             // any parent link changed.
@@ -296,78 +296,78 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         /// </summary>
         [System.ComponentModel.DefaultValue(true)]
         [System.ComponentModel.Description("Is miniscale visible or not.")]
-        public bool Visible { get { return m_bVisible; } set { m_bVisible = value; ValueModified(this, this, 0, ""); } }
+        public bool Visible { get { return m_bVisible; } set { m_bVisible = value; ExecPropertyChanged(this, this, 0, ""); } }
 
         /// <summary>
         /// Color.
         /// </summary>
         [System.ComponentModel.Description("Color.")]
-        public System.Drawing.Color Color { get { return m_colorUI; } set { ChartTools.SetColor(ref m_colorUI, value, ref m_c); ValueModified(this, this, 0, ""); } }
+        public System.Drawing.Color Color { get { return m_colorUI; } set { ChartTools.SetColor(ref m_colorUI, value, ref m_c); ExecPropertyChanged(this, this, 0, ""); } }
 
         /// <summary>
         /// Y line direction.
         /// </summary>
         [System.ComponentModel.DefaultValue(VerticalDirection.Up)]
         [System.ComponentModel.Description("Y line direction.")]
-        public VerticalDirection Direction { get { return m_enumDirection; } set { m_enumDirection = value; ValueModified(this, this, 0, ""); } }
+        public VerticalDirection Direction { get { return m_enumDirection; } set { m_enumDirection = value; ExecPropertyChanged(this, this, 0, ""); } }
 
         /// <summary>
         /// Show X dimension.
         /// </summary>
         [System.ComponentModel.DefaultValue(true)]
         [System.ComponentModel.Description("Show X dimension.")]
-        public bool ShowX { get { return m_bShowX; } set { m_bShowX = value; ValueModified(this, this, 0, ""); } }
+        public bool ShowX { get { return m_bShowX; } set { m_bShowX = value; ExecPropertyChanged(this, this, 0, ""); } }
 
         /// <summary>
         /// Show Y dimension.
         /// </summary>
         [System.ComponentModel.DefaultValue(true)]
         [System.ComponentModel.Description("Show Y dimension.")]
-        public bool ShowY { get { return m_bShowY; } set { m_bShowY = value; ValueModified(this, this, 0, ""); } }
+        public bool ShowY { get { return m_bShowY; } set { m_bShowY = value; ExecPropertyChanged(this, this, 0, ""); } }
 
         /// <summary>
         /// Preferred size.
         /// </summary>
         [System.ComponentModel.Description("Preferred size.")]
-        public SizeDoubleXY PreferredSize { get { return m_preferredSize; } set { SetPreferredSize(value); ValueModified(this, this, 0, ""); } }
+        public SizeDoubleXY PreferredSize { get { return m_preferredSize; } set { SetPreferredSize(value); ExecPropertyChanged(this, this, 0, ""); } }
 
         /// <summary>
         /// Dimension lines thickness.
         /// </summary>
         [System.ComponentModel.DefaultValue(4)]
         [System.ComponentModel.Description("Dimension lines thickness.")]
-        public int Thickness { get { return m_iThickness; } set { if (value < 1) { value = 1; } if (value > 20) { value = 20; } m_iThickness = value; ValueModified(this, this, 0, "");} }
+        public int Thickness { get { return m_iThickness; } set { if (value < 1) { value = 1; } if (value > 20) { value = 20; } m_iThickness = value; ExecPropertyChanged(this, this, 0, "");} }
      
         /// <summary>
         /// Vertical alignment.
         /// </summary>
         [System.ComponentModel.DefaultValue(AlignmentVertical.Center)]
         [System.ComponentModel.Description("Vertical alignment.")]
-        public AlignmentVertical VerticalAlign { get { return m_enumVertAlign; } set { m_enumVertAlign = value; ValueModified(this, this, 0, ""); } }
+        public AlignmentVertical VerticalAlign { get { return m_enumVertAlign; } set { m_enumVertAlign = value; ExecPropertyChanged(this, this, 0, ""); } }
 
         /// <summary>
         /// Horizontal alignment.
         /// </summary>
         [System.ComponentModel.DefaultValue(AlignmentHorizontal.Right)]
         [System.ComponentModel.Description("Horizontal alignment.")]
-        public AlignmentHorizontal HorizontalAlign { get { return m_enumHorizAlign; } set { m_enumHorizAlign = value; ValueModified(this, this, 0, ""); } }
+        public AlignmentHorizontal HorizontalAlign { get { return m_enumHorizAlign; } set { m_enumHorizAlign = value; ExecPropertyChanged(this, this, 0, ""); } }
 
         /// <summary>
         /// Offset from position set by HorizontalAlign and VerticalAlign.
         /// </summary>
         [System.ComponentModel.Description("Offset from position set by HorizontalAlign and VerticalAlign.")]
-        public PointIntXY Offset { get { return m_offset; } set { SetOffset(value); ValueModified(this, this, 0, ""); } }
+        public PointIntXY Offset { get { return m_offset; } set { SetOffset(value); ExecPropertyChanged(this, this, 0, ""); } }
 
         /// <summary>
         /// X dimension label style.
         /// </summary>
         [System.ComponentModel.Description("X dimension label style.")]
-        public ElvaRo.WinForms.Charting.Titles.MiniScaleTitle LabelX { get { return m_labelX; } set { SetLabelX(value); ValueModified(this, this, 0, ""); } }
+        public ElvaRo.WinForms.Charting.Titles.MiniScaleTitle LabelX { get { return m_labelX; } set { SetLabelX(value); ExecPropertyChanged(this, this, 0, ""); } }
 
         /// <summary>
         /// Y dimension label style.
         /// </summary>
         [System.ComponentModel.Description("Y dimension label style.")]
-        public ElvaRo.WinForms.Charting.Titles.MiniScaleTitle LabelY { get { return m_labelY; } set { SetLabelY(value); ValueModified(this, this, 0, "");} }
+        public ElvaRo.WinForms.Charting.Titles.MiniScaleTitle LabelY { get { return m_labelY; } set { SetLabelY(value); ExecPropertyChanged(this, this, 0, "");} }
     }
 }

@@ -225,9 +225,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             m_titleItem = new ElvaRo.WinForms.Charting.Titles.LegendBoxItemTitle(this);
         }
 
-        internal override void DisposeGfxStuffInternalIO()
+        internal override void DisposeAllResources()
         {
-            base.DisposeGfxStuffInternalIO();
+            base.DisposeAllResources();
             if (0 <= m_iIntensityPixelBufferIndex)
             {
                 Tools.DestroyTexture(m_owner, ref m_iIntensityPixelBufferIndex);
@@ -242,7 +242,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         /// This does not call the base SetParent and always returns false. It only makes sure a
         /// title exists.
         /// </summary>
-        internal override bool SetParent(IChartNodeInt parent)
+        internal override bool ChangeParentChartNode(IChartNodeInt parent)
         {
             if (m_titleItem == null)
             {
@@ -251,7 +251,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             return false;
         }
 
-        internal override void ValueModified(object targetObject, object sourceObject, uint modificationType, string propertyModified)
+        internal override void ExecPropertyChanged(object targetObject, object sourceObject, uint modificationType, string propertyModified)
         {
             // Bit 4096 marks the palette dirty. Bits 32 and 64 are always added before the change
             // is passed on to the owner view.
@@ -263,7 +263,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             modificationType |= 64u;
             if (m_ownerView != null)
             {
-                m_ownerView.ValueModified(this, sourceObject, modificationType, propertyModified);
+                m_ownerView.ExecPropertyChanged(this, sourceObject, modificationType, propertyModified);
             }
         }
 
@@ -272,38 +272,38 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         /// Color palette for value information.
         /// </summary>
         [System.ComponentModel.Description("Color palette for value information.")]
-        public ValueRangePalette ValueRangePalette { get { return m_palette; } set { SetValueRangePalette(value); ValueModified(this, this, 32u, ""); } }
+        public ValueRangePalette ValueRangePalette { get { return m_palette; } set { SetValueRangePalette(value); ExecPropertyChanged(this, this, 32u, ""); } }
 
         /// <summary>
         /// LegendBox value format. 
         /// </summary>
         [System.ComponentModel.Description("LegendBox value format.")]
-        public string LegendBoxValueFormat { get { return m_strLegendBoxValuesFormat; } set { m_strLegendBoxValuesFormat = value; ValueModified(this, this, 0, ""); } }
+        public string LegendBoxValueFormat { get { return m_strLegendBoxValuesFormat; } set { m_strLegendBoxValuesFormat = value; ExecPropertyChanged(this, this, 0, ""); } }
 
         /// <summary>
         /// Units text.
         /// </summary>
         [System.ComponentModel.Description("Units text.")]
-        public string UnitsText { get { return m_strUnitsText; } set { m_strUnitsText = value; ValueModified(this, this, 0, ""); } }
+        public string UnitsText { get { return m_strUnitsText; } set { m_strUnitsText = value; ExecPropertyChanged(this, this, 0, ""); } }
 
         /// <summary>
         /// Value type: time, numeric or coordinates. Affects legend box value formatting.
         /// </summary>
         [System.ComponentModel.DefaultValue(typeof(AxisValueType), "Number")]
         [System.ComponentModel.Description("Value type: time, numeric or coordinates. Affects legend box value formatting.")]
-        public AxisValueType LegendBoxValueType { get { return m_valueType; } set { m_valueType = value; ValueModified(this, this, 0, ""); } }
+        public AxisValueType LegendBoxValueType { get { return m_valueType; } set { m_valueType = value; ExecPropertyChanged(this, this, 0, ""); } }
 
         /// <summary>
         /// Layer title.
         /// </summary>
         [System.ComponentModel.Description("Layer title.")]
-        public ElvaRo.WinForms.Charting.Titles.LegendBoxItemTitle Title { get { return m_titleItem; } set { SetTitle(value); ValueModified(this, this, 16u, ""); } }
+        public ElvaRo.WinForms.Charting.Titles.LegendBoxItemTitle Title { get { return m_titleItem; } set { SetTitle(value); ExecPropertyChanged(this, this, 16u, ""); } }
 
         /// <summary>
         /// Show text in legend box.
         /// </summary>
         [System.ComponentModel.Description("Show text in legend box.")]
-        public bool ShowTextInLegendBox { get { return m_bShowTextInLegendBox; } set { m_bShowTextInLegendBox = value; ValueModified(this, this, 0, ""); } }
+        public bool ShowTextInLegendBox { get { return m_bShowTextInLegendBox; } set { m_bShowTextInLegendBox = value; ExecPropertyChanged(this, this, 0, ""); } }
         /// <summary>
         /// New trace intensity.
         /// </summary>

@@ -45,9 +45,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         }
 
 
-        internal override void DisposeGfxStuffInternalIO()
+        internal override void DisposeAllResources()
         {
-            base.DisposeGfxStuffInternalIO();
+            base.DisposeAllResources();
             if (0 <= m_oldTexture)
             {
                 Tools.DestroyTexture(m_owner, ref m_oldTexture);

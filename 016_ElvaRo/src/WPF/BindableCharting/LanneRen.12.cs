@@ -1,3 +1,4 @@
+using ViewBase = ElvaRo.WPF.BindableCharting.Views.ViewBase;
 namespace ElvaRo.WPF.BindableCharting
 {
     using Annotations;
@@ -30,9 +31,7 @@ namespace ElvaRo.WPF.BindableCharting
     /// #Rendering#, #Automation#, #ContextMenu#, #Memory#, #EventPropagationAndOverriding#, #InternalState#, #WPFForms#, #Errors#, #Log#, #History#, #Axes#,
     /// #StateHandling#, #WPF3D#, #Pointers#, #Performance#, #Managed#, #DeviceContext#, #GDI#.
     /// </summary>
-    [Description("Chart control.")]
-    [DefaultProperty("ChartBackground")]
-    public sealed class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
+    public sealed partial class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
     {
         #region Fields
 
@@ -130,7 +129,6 @@ namespace ElvaRo.WPF.BindableCharting
         /// <summary>
         /// Smith view.
         /// </summary>
-        public ViewSmith ViewSmith { get; set; }
 
         #region Methods
         #region Other

@@ -26,11 +26,6 @@ namespace ElvaRo.WPF.BindableCharting
         internal Views.View3D.View3DBase m_activeView3D;
         [NonSerialized]
         private bool m_bUsedOITBlending = false;
-        [NonSerialized]
-        internal RenderingDefinitions.Double2 m_d2UserInteractiveDeviceEventCoord;
-        [NonSerialized]
-        internal delegateMeasureString m_measureString;
-        internal IRenderingEngine m_rd = null;
         internal Views.View3D.View3D m_view3D = null;
 
         private byte[] _featureNumbers;
@@ -38,24 +33,9 @@ namespace ElvaRo.WPF.BindableCharting
         #region Accessor methods (Set and Get)
 
         // Accessor for the 3D view
-        public Views.View3D.View3D View3D
-        {
-            get
-            {
-                return this.m_view3D;
-            }
-            set
-            {
-                m_view3D = value;
-                if (value != null)
-                    value.SetSubNodeOwners(this);
-            }
-        }
 
         #endregion
 
-        [NonSerialized]
-        private bool m_bMouseIsOver = false;
 
         [NonSerialized]
         internal bool m_bClipDrawingOnAxesRange = false;
@@ -71,19 +51,9 @@ namespace ElvaRo.WPF.BindableCharting
 		[NonSerialized]
         private LegendBox3DRenderingSpecs m_legendBoxRenderingSpecsForView3D;
         [NonSerialized]
-        internal int m_iMarginLeft = 0;
-        [NonSerialized]
-        internal int m_iMarginTop = 0;
-        [NonSerialized]
-        internal int m_iMarginRight = 0;
-        [NonSerialized]
-        internal int m_iMarginBottom = 0;
-        [NonSerialized]
         internal int m_iClientSizeH = 0;
         [NonSerialized]
         internal int m_iClientSizeW = 0;
-        [NonSerialized]
-        internal float m_fDPIXCoeff;
 
         /// <summary>
         /// Renders one frame of the 3D view. The order is fixed: background, frame and axes, sorted

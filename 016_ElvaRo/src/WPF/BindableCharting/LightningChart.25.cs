@@ -21,9 +21,7 @@ namespace ElvaRo.WPF.BindableCharting {
     /// <summary>
     /// Chart control.
     /// </summary>
-    [DefaultProperty("ChartBackground")]
-    [Description("Chart control.")]
-    public sealed class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable {
+    public sealed partial class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable {
 
         [NonSerialized]
         internal int m_iActiveEffectCount = 0; // How many effects are currently active (Blink)?
@@ -31,18 +29,11 @@ namespace ElvaRo.WPF.BindableCharting {
         internal int m_iOrigMarginLeft;
         [NonSerialized]
         internal int m_iOrigMarginRight;
-        internal RenderingEngine.IRenderingEngine m_rd = null;
         internal Views.ViewXY.ViewXY m_viewXY = null;
         [NonSerialized]
         internal rd.DrawData m_ddFillChartStencil = null;
         [NonSerialized]
-        internal int m_iMarginLeft;
-        [NonSerialized]
-        internal int m_iMarginRight;
-        [NonSerialized]
         internal ColorRD m_colorBlinkGradient;
-        [NonSerialized]
-        internal int m_iClientSizeW;
 
         [NonSerialized]
         private ColorRD m_colorStencilClear = new ColorRD(0, 0, 0, 0);

@@ -1,3 +1,4 @@
+using ViewBase = ElvaRo.WPF.BindableCharting.Views.ViewBase;
 using System;
 using System.Collections.Generic;
 using System.Drawing;

@@ -30,7 +30,7 @@ namespace ElvaRo.WPF.BindableCharting
 	/// Chart control.
 	/// </summary>
 	[Description("Chart control."), DefaultProperty("ChartBackground")]
-	public sealed class LightningChart : System.Windows.Controls.ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
+	public sealed partial class LightningChart : System.Windows.Controls.ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
 	{
 
         internal void DisposeMapData(bool Disposing)

@@ -27,15 +27,9 @@ using ColorD = ElvaRo.RenderingDefinitions.ColorRD;
 
 namespace ElvaRo.WPF.BindableCharting 
 {
-	[Description("Chart control.")]
-	[DefaultProperty("ChartBackground")]
 	public sealed partial class LightningChart : ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
 	{
 		
-		[NonSerialized]
-		internal delegateMeasureString m_measureString;
-		internal IRenderingEngine m_rd;
-		public ViewXY ViewXY { get; set; }
 		#region Legend box constants
 
 		private const int ciSpace = 4;

@@ -1,9 +1,7 @@
 using System.Linq.Expressions;
 using System.Windows;
 using System.Windows.Media.Media3D;
-using ElvaRo.DirectX;
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.WPF.ChartingMVVM.Charts.Chart3D;
 
 namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 {

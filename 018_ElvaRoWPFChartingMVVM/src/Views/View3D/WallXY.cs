@@ -6,10 +6,8 @@ using System.Windows.Media;
 using SharpDX;
 
 using ElvaRo.WPF.ChartingMVVM.Axes;
-using ElvaRo.WPF.ChartingMVVM.Interfaces;
 using ElvaRo.WPF.ChartingMVVM.TypeConverters;
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.SceneProcessing.Primitives;
 
 namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 {

@@ -7,9 +7,7 @@ using SharpDX;
 
 using ElvaRo.WPF.ChartingMVVM.Axes;
 using ElvaRo.WPF.ChartingMVVM.TypeConverters;
-using ElvaRo.WPF.ChartingMVVM.Interfaces;
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.SceneProcessing.Primitives;
 
 namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 {

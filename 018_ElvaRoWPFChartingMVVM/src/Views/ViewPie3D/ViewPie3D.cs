@@ -53,7 +53,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
         internal LightingScheme m_lightingScheme = LightingScheme.DirectionalFromCamera;
 
         #region Constructor
-        public ViewPie3D(LanneRen owner): base(owner)
+        public ViewPie3D(LightningChart owner): base(owner)
         {
             _viewPie3D_Init();
         }
@@ -359,7 +359,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
         }
 
 
-        protected override bool UserInteractiveDeviceMoved(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LanneRen chart)
+        protected override bool UserInteractiveDeviceMoved(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart)
         {
             if (m_owner == null)
             {
@@ -576,7 +576,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
 
 
 
-        protected override bool DeviceButtonDown(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LanneRen chart)
+        protected override bool DeviceButtonDown(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart)
         {
             if (m_owner == null)
             {
@@ -701,7 +701,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
         }
 
 
-        protected override bool DeviceButtonClicked(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LanneRen chart)
+        protected override bool DeviceButtonClicked(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart)
         {
             base.DeviceButtonClicked(eventArguments, eventType, chart);
             bool handleDeviceMoveAction = !m_bUserInteractiveDeviceIsOverGraph;
@@ -824,7 +824,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
         }
 
 
-        protected override bool DeviceButtonUp(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LanneRen chart)
+        protected override bool DeviceButtonUp(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart)
         {
             if (m_owner == null)
             {
@@ -946,7 +946,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
         }
 
 
-        public override bool WheelScrolled(UserInteractiveDeviceEventArgs eventArguments, LanneRen chart)
+        public override bool WheelScrolled(UserInteractiveDeviceEventArgs eventArguments, LightningChart chart)
         {
             bool handleDeviceMoveAction = !m_bUserInteractiveDeviceIsOverGraph;
             if (!m_isDragStarted && m_listener.m_intObjDeviceState is UserInteractiveObject)
@@ -1245,7 +1245,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
 
         #region "CameraViewChanged event"
         [Description("Delegate for CameraViewChanged event")]
-        public delegate void CameraViewChangedHandler(ElvaRo.WPF.ChartingMVVM.Views.View3D.Camera3D newCameraViewPoint, ViewPie3D view, LanneRen chart);
+        public delegate void CameraViewChangedHandler(ElvaRo.WPF.ChartingMVVM.Views.View3D.Camera3D newCameraViewPoint, ViewPie3D view, LightningChart chart);
         [Description("Camera viewpoint has changed")]
         public event CameraViewChangedHandler CameraViewChanged
         {
@@ -1282,7 +1282,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
         #endregion
         #region "DimensionsChanged event"
         [Description("Delegate for DimensionsChanged event")]
-        public delegate void DimensionsChangedHandler(double newWidth, double newHeight, double newDepth, ViewPie3D view, LanneRen chart);
+        public delegate void DimensionsChangedHandler(double newWidth, double newHeight, double newDepth, ViewPie3D view, LightningChart chart);
         [Description("Dimensions have changed")]
         public event DimensionsChangedHandler DimensionsChanged
         {
@@ -1391,13 +1391,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
         }
 
 
-        internal LegendBoxWFH3DLegendItemProcessingArgs _Process3DPieLegendItems(float barsAutoLeftLabelEstimate, LanneRen.PieLegendShowMode ePieLegendShowMode)
+        internal LegendBoxWFH3DLegendItemProcessingArgs _Process3DPieLegendItems(float barsAutoLeftLabelEstimate, LightningChart.PieLegendShowMode ePieLegendShowMode)
         {
             LegendBoxWFH3DLegendItemProcessingArgs legendBoxWFH3DLegendItemProcessingArgs = new LegendBoxWFH3DLegendItemProcessingArgs(m_legendBox3DPie, ePieLegendShowMode, barsAutoLeftLabelEstimate);
-            LanneRen lanneRen = m_owner as LanneRen;
+            LightningChart lanneRen = m_owner as LightningChart;
             if (lanneRen == null)
             {
-                // Without a LanneRen owner there are no legend limits to lay out against, so null
+                // Without a LightningChart owner there are no legend limits to lay out against, so null
                 // is returned and the caller must handle it.
                 return null;
             }

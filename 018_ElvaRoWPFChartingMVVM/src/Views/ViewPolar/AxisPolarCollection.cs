@@ -1,7 +1,6 @@
 using System.Windows;
 
 using ElvaRo.WPF.ChartingMVVM.Axes;
-using ElvaRo.WPF.ChartingMVVM.Views.ViewCartesian;
 using System.Windows.Markup;
 
 namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar

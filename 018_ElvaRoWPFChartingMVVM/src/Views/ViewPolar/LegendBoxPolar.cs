@@ -33,11 +33,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
         /// non-serialized strings are set again in OnDeserialized.
         /// </summary>
         [NonSerialized]
-        internal string s_namespaceName = "LanneRen.UI.WPF.ChartingMVVM.Views.ViewRect"; 
+        internal string s_namespaceName = "LightningChart.UI.WPF.ChartingMVVM.Views.ViewRect"; 
         [NonSerialized]
         internal string s_className = "LegendBoxPolar";
         [NonSerialized]
-        internal string s_dllName = "LanneRen.WPF.ChartingMVVM.dll";
+        internal string s_dllName = "LightningChart.WPF.ChartingMVVM.dll";
 
         #endregion
         
@@ -58,9 +58,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
         protected void OnDeserialized(StreamingContext context)
         {
             m_fontFamilyCategoryRef = FontTools.ToFontData(m_fontCategoryRef);
-            s_namespaceName = "LanneRen.UI.WPF.ChartingMVVM.Views.ViewRect";
+            s_namespaceName = "LightningChart.UI.WPF.ChartingMVVM.Views.ViewRect";
             s_className = "LegendBoxPolar";
-            s_dllName = "LanneRen.WPF.ChartingMVVM.dll";
+            s_dllName = "LightningChart.WPF.ChartingMVVM.dll";
         }
 
         /// <summary>
@@ -68,9 +68,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
         /// </summary>
         public LegendBoxPolar()
         {            
-            s_namespaceName = "LanneRen.UI.WPF.ChartingMVVM.Views.ViewRect";
+            s_namespaceName = "LightningChart.UI.WPF.ChartingMVVM.Views.ViewRect";
             s_className = "LegendBoxPolar";
-            s_dllName = "LanneRen.WPF.ChartingMVVM.dll";
+            s_dllName = "LightningChart.WPF.ChartingMVVM.dll";
             Construct();
         }
 

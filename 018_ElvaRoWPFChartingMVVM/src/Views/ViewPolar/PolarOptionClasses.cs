@@ -6,11 +6,8 @@ using System.Windows;
 using ElvaRo.WPF.ChartingMVVM.Annotations;
 using ElvaRo.WPF.ChartingMVVM.Axes;
 using ElvaRo.WPF.ChartingMVVM.SeriesPolar;
-using ElvaRo.WPF.ChartingMVVM.SeriesPolar.Data;
 using ElvaRo.WPF.ChartingMVVM.TypeConverters;
-using ElvaRo.WPF.ChartingMVVM.Views.ViewCartesian;
 using ElvaRo.WPF.ChartingMVVM.Views.ViewRound;
-using ElvaRo.WPF.ChartingMVVM.Tools;
 using System.Collections.ObjectModel;
 using System;
 

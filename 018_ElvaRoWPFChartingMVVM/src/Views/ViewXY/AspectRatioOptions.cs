@@ -91,7 +91,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         /// Name of the dependency property backed up by XAxisIndex property.
         /// </summary>
         public static readonly DependencyProperty XAxisIndexProperty =
-                                ChartNode.DependencyPropRegis<int, AspectRatioOptions>(
+                                ChartNode.RegisterDependencyProperty<int, AspectRatioOptions>(
                                     "XAxisIndex", 0,
                                     (DependencyObject depobj, DependencyPropertyChangedEventArgs eva) =>
                                     {
@@ -127,7 +127,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         /// Name of the dependency property backed up by YAxisIndex property.
         /// </summary>
         public static readonly DependencyProperty YAxisIndexProperty =
-                                ChartNode.DependencyPropRegis<int, AspectRatioOptions>(
+                                ChartNode.RegisterDependencyProperty<int, AspectRatioOptions>(
                                     "YAxisIndex", 0,
                                     (DependencyObject depobj, DependencyPropertyChangedEventArgs eva) =>
                                     {

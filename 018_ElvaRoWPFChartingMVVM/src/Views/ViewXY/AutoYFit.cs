@@ -71,7 +71,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         /// <summary>
         /// Margins in percents of min...max range.
         /// </summary>
-        public static readonly DependencyProperty MarginPercentsProperty = ChartNode.Register<double, AutoYFit>(
+        public static readonly DependencyProperty MarginPercentsProperty = ChartNode.RegisterDependencyProperty<double, AutoYFit>(
             "MarginPercents",
             5,
             MarginPercentsPropertyChanged,

@@ -667,7 +667,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
     /// <summary>Identifies the YAxesLayout dependency property.</summary>
     public static readonly DependencyProperty YAxesLayoutProperty = DependencyProperty.Register(nameof(YAxesLayout), typeof(YAxesLayout), typeof(AxisLayout), new PropertyMetadata(YAxesLayout.Layered, new PropertyChangedCallback(HasChanged_YAxesLayout)));
     /// <summary>Identifies the SegmentsGap dependency property.</summary>
-    public static readonly DependencyProperty SegmentsGapProperty = ChartNode.RegisterProperty<int, AxisLayout>(nameof(SegmentsGap), 20, new PropertyChangedCallback(HasChanged_SegmentsGap), new ChartNode.CoerceValueHandler(Coerce_SegmentsGap), null);
+    public static readonly DependencyProperty SegmentsGapProperty = ChartNode.RegisterDependencyProperty<int, AxisLayout>(nameof(SegmentsGap), 20, new PropertyChangedCallback(HasChanged_SegmentsGap), new ChartNode.CoerceValueDelegate(Coerce_SegmentsGap), null);
     /// <summary>Identifies the AutoShrinkSegmentsGap dependency property.</summary>
     public static readonly DependencyProperty AutoShrinkSegmentsGapProperty = DependencyProperty.Register(nameof(AutoShrinkSegmentsGap), typeof(bool), typeof(AxisLayout), new PropertyMetadata(true, new PropertyChangedCallback(HasChanged_AutoShrinkSegmentsGap)));
     /// <summary>Identifies the YGridStripAxisIndexLayered dependency property.</summary>

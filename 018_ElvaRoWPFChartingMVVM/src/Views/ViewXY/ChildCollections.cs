@@ -1,7 +1,6 @@
 namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 {
     using ElvaRo.WPF.ChartingMVVM.EventMarkers;
-    using ElvaRo.WPF.ChartingMVVM.MapChart;
     using ElvaRo.WPF.ChartingMVVM.SeriesXY;
     using System.Collections.Generic;
 

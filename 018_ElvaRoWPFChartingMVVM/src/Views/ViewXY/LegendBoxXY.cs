@@ -1,9 +1,5 @@
-using ElvaRo.WPF.ChartingMVVM.Events;
-using ElvaRo.WPF.ChartingMVVM.LibraryInitializationXY;
 using ElvaRo.WPF.ChartingMVVM.SeriesXY;
 using ElvaRo.WPF.ChartingMVVM.TypeConverters;
-using ElvaRo.WPF.ChartingMVVM.ViewXY;
-using ElvaRo.WPF.ChartingMVVM.ViewXY.Axes;
 using System;
 using System.ComponentModel;
 using System.Runtime.Serialization;

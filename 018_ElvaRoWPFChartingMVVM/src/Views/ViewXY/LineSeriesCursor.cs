@@ -1252,7 +1252,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         /// Identifies the GrabPadding dependency property
         /// </summary>
         public static readonly DependencyProperty GrabPaddingProperty =
-            ChartNode.CreateDependencyProperty<double, LineSeriesCursor>("GrabPadding", 1.0, OnGrabPaddingChanged, OnGrabPaddingCoerce, null);
+            ChartNode.RegisterDependencyProperty<double, LineSeriesCursor>("GrabPadding", 1.0, OnGrabPaddingChanged, OnGrabPaddingCoerce, null);
 
         #endregion property dependency backers
     }

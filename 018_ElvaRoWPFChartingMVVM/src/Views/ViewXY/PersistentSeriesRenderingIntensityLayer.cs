@@ -371,7 +371,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 		/// bound. With the default palette (steps at 0 to 100), -3 becomes 0 and the default 5 lies
 		/// in the transparent-to-blue band.
 		/// </summary>
-		public static readonly DependencyProperty NewTraceIntensityProperty = ChartNode.RegisterDependencyProperty<double, PersistentSeriesRenderingIntensityLayer>("NewTraceIntensity", 5.0, new PropertyChangedCallback(OnNewTraceIntensityChanged), new ChartNode.MakeValueValidCallback(MakeValidNewTraceIntensity), null);
+		public static readonly DependencyProperty NewTraceIntensityProperty = ChartNode.RegisterDependencyProperty<double, PersistentSeriesRenderingIntensityLayer>("NewTraceIntensity", 5.0, new PropertyChangedCallback(OnNewTraceIntensityChanged), new ChartNode.CoerceValueDelegate(MakeValidNewTraceIntensity), null);
 		internal double m_dNewTraceIntensity = 5.0;
 		internal static void OnNewTraceIntensityChanged(DependencyObject owner, DependencyPropertyChangedEventArgs args)
 		{
@@ -410,7 +410,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 		/// Only negatives are clamped (to 0). A factor above 1 is kept as given. Like
 		/// NewTraceIntensity, a change only updates the cached field.
 		/// </summary>
-		public static readonly DependencyProperty HistoryIntensityFactorProperty = ChartNode.RegisterDependencyProperty<double, PersistentSeriesRenderingIntensityLayer>("HistoryIntensityFactor", 0.9, new PropertyChangedCallback(OnHistoryIntensityFactorChanged), new ChartNode.MakeValueValidCallback(MakeValidHistoryIntensityFactor), null);
+		public static readonly DependencyProperty HistoryIntensityFactorProperty = ChartNode.RegisterDependencyProperty<double, PersistentSeriesRenderingIntensityLayer>("HistoryIntensityFactor", 0.9, new PropertyChangedCallback(OnHistoryIntensityFactorChanged), new ChartNode.CoerceValueDelegate(MakeValidHistoryIntensityFactor), null);
 		internal double m_dHistoryIntensityFactor = 0.9;
 		internal static void OnHistoryIntensityFactorChanged(DependencyObject owner, DependencyPropertyChangedEventArgs args)
 		{
@@ -452,7 +452,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             ViewXY ownerView = m_ownerViewXY;
             if (ownerView != null && ChartContainment.ContainedAndEnabled(ownerView.m_chart, false))
             {
-                LanneRen chart = ownerView.m_chart;
+                LightningChart chart = ownerView.m_chart;
                 if (chart.m_rd != null)
                 {
                     IRenderingEngine rd = chart.m_rd;

@@ -88,7 +88,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
 
             m_fAlphaFactor = (float)factor;
-            if (null != m_chart && m_chart.m_renderStatus != LanneRen.RenderStatus.Stopped)
+            if (null != m_chart && m_chart.m_renderStatus != LightningChart.RenderStatus.Stopped)
             {
                 return;
             }

@@ -160,7 +160,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 			#region Operation mode check
 			// While the chart's render status is anything but Stopped, calls return Ok without
 			// rendering. The data is dropped, not queued.
-			if(null != m_chart && m_chart.m_renderStatus != LanneRen.RenderStatus.Stopped)
+			if(null != m_chart && m_chart.m_renderStatus != LightningChart.RenderStatus.Stopped)
 			{
 				return PersistentRenderingResult.Ok;
 			}

@@ -1,13 +1,9 @@
 using System;
 using System.Windows;
-using ElvaRo.WPF.ChartingMVVM.Charts;
-using ElvaRo.WPF.ChartingMVVM.GDIPlus;
 using ElvaRo.WPF.ChartingMVVM.TypeConverters;
 using ElvaRo.WPF.ChartingMVVM.Axes;
 using ElvaRo.WPF.ChartingMVVM.DataCursor;
-using ElvaRo.WPF.ChartingMVVM.Internal;
 using ElvaRo.WPF.ChartingMVVM.Maps;
-using ElvaRo.WPF.ChartingMVVM.Views.ViewOptions;
 using ElvaRo.WPF.ChartingMVVM.SeriesXY;
 
 namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
@@ -471,11 +467,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
         #region DigitalLineSeriesProperty
         /// <summary>
-        /// Registered through ChartNode.amynf instead of DependencyProperty.Register. Its default
+        /// Registered through ChartNode.RegisterDependencyProperty instead of DependencyProperty.Register. Its default
         /// and callback are given as the second and third arguments.
         /// </summary>
         public static readonly DependencyProperty DigitalLineSeriesProperty =
-            ChartNode.amynf<DigitalLineSeriesCollection, ViewXY>(
+            ChartNode.RegisterDependencyProperty<DigitalLineSeriesCollection, ViewXY>(
                 "DigitalLineSeries",
                 null,
                 new PropertyChangedCallback(anaqw),
@@ -642,7 +638,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         /// Registered the same way as DigitalLineSeriesProperty, with a null default.
         /// </summary>
         public static readonly DependencyProperty DataCursorProperty =
-            ChartNode.amynf<DataCursor.DataCursor, ViewXY>(
+            ChartNode.RegisterDependencyProperty<DataCursor.DataCursor, ViewXY>(
                 "DataCursor",
                 null,
                 new PropertyChangedCallback(anaro),

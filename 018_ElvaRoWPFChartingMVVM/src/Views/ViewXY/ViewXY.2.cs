@@ -205,7 +205,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         /// behind cursors, then annotations with both behind flags. Moving a block changes which of
         /// two overlapping elements wins. Returns true when an element handled the click.
         /// </summary>
-        protected override bool DeviceButtonClicked(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LanneRen chart)
+        protected override bool DeviceButtonClicked(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart)
         {
             if (amtbt == null)
                 return false;

@@ -1,17 +1,10 @@
 using System.Windows;
 using ElvaRo.WPF.ChartingMVVM.Annotations;
 using ElvaRo.WPF.ChartingMVVM.Axes;
-using ElvaRo.WPF.ChartingMVVM.Cursors;
-using ElvaRo.WPF.ChartingMVVM.Databases;
 using ElvaRo.WPF.ChartingMVVM.EventMarkers;
-using ElvaRo.WPF.ChartingMVVM.Grids;
-using ElvaRo.WPF.ChartingMVVM.LegendBoxes;
 using ElvaRo.WPF.ChartingMVVM.Maps;
-using ElvaRo.WPF.ChartingMVVM.ScrollBars;
-using ElvaRo.WPF.ChartingMVVM.Series;
 using ElvaRo.WPF.ChartingMVVM.SeriesXY;
 using ElvaRo.WPF.ChartingMVVM.Titles;
-using ElvaRo.WPF.ChartingMVVM.Tools;
 using ElvaRo.WPF.ChartingMVVM.TypeConverters;
 using ElvaRo.WPF.ChartingMVVM.Views;
 using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;

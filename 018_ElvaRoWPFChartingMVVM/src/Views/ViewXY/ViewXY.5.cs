@@ -124,7 +124,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         /// <returns>
         /// If there is need to re-render all, returns true, otherwise false.
         /// </returns>
-        public override bool WheelScrolled(UserInteractiveDeviceEventArgs eventArguments, LanneRen chart)
+        public override bool WheelScrolled(UserInteractiveDeviceEventArgs eventArguments, LightningChart chart)
         {
             if (amtbt == null || m_zoomPanOptions == null)
             {

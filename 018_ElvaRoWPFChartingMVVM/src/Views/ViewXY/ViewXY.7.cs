@@ -6,19 +6,7 @@ using System.Linq;
 
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.ChartingMVVM.Axes;
-using ElvaRo.WPF.ChartingMVVM.LegendBoxes;
-using ElvaRo.WPF.ChartingMVVM.LineStyles;
-using ElvaRo.WPF.ChartingMVVM.Misc;
-using ElvaRo.WPF.ChartingMVVM.PaletteColoring;
-using ElvaRo.WPF.ChartingMVVM.PointMarkers;
 using ElvaRo.WPF.ChartingMVVM.SeriesXY;
-using ElvaRo.WPF.ChartingMVVM.SubTypes;
-using ElvaRo.WPF.ChartingMVVM.Tools;
-using ElvaRo.WPF.ChartingMVVM.Tools.RectangleTools;
-using ElvaRo.WPF.ChartingMVVM.Tools.LineTools;
-using ElvaRo.WPF.ChartingMVVM.Tools.TextTools;
-using ElvaRo.WPF.ChartingMVVM.Tools.MiscTools;
-using ElvaRo.WPF.ChartingMVVM.Legend;
 using ElvaRo.WPF.ChartingMVVM.TypeConverters;
 using System.Security;
 
@@ -649,7 +637,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 linearState.anasp = startPointX;
                 // Both the start and the scale are negated for a reversed X axis, so columns run
                 // right to left.
-                linearState.anass = LanneRen.amxbz;
+                linearState.anass = LightningChart.amxbz;
                 //if origin of X is Right, switch around sides and invert scaling
                 if (axisX.m_bReversed)
                 {

@@ -7,22 +7,16 @@ using System.Collections.Generic;
 using System.Windows.Threading;
 using System.ComponentModel;
 using ElvaRo.RenderingEngine;
-using ElvaRo.WPF.ChartingMVVM.Managers.InfoManagers;
 using ElvaRo.WPF.ChartingMVVM.Axes;
 using ElvaRo.WPF.ChartingMVVM.SeriesXY;
 using ElvaRo.WPF.ChartingMVVM.TypeConverters;
 using ElvaRo.WPF.ChartingMVVM.Annotations;
 using ElvaRo.WPF.ChartingMVVM.EventMarkers;
 using ElvaRo.WPF.ChartingMVVM.Maps;
-using ElvaRo.WPF.ChartingMVVM.Miscellaneous;
-using ElvaRo.WPF.ChartingMVVM.Managers.ZoomPan;
 
  
-using ElvaRo.WPF.ChartingMVVM.DataCursors;
 using System.Windows;
 using System.Windows.Markup;
-using ElvaRo.WPF.ChartingMVVM.Managers.InfoManagers;
-using ElvaRo.WPF.ChartingMVVM.ViewOptions;
 
  
 

@@ -1,58 +1,20 @@
-using tasac;
-using tasac.tas;
-using tasac.tas.tas;
-using tasau;
 using System;
-using tasav.tasau;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
-using tasaw.tasax;
-using tasax.tasry;
-using tasay.tasry;
 using ElvaRo.WPF.ChartingMVVM.Annotations;
 using ElvaRo.WPF.ChartingMVVM.Axes;
 using ElvaRo.WPF.ChartingMVVM.EventMarkers;
 using ElvaRo.WPF.ChartingMVVM.SeriesXY;
-using tasaz;
-using tasbb;
-using tasbc.tasbd;
 using System.ComponentModel;
-using tasbe.task;
 using System.Diagnostics;
-using tasbf;
-using tasbg;
-using tasbh;
 using System.Linq;
 using System.Windows.Threading;
-using tasbi;
-using tasau.tasrn;
-using tasaz.tasbj;
-using tasah.tasrn;
-using tasbk;
-using tasbl;
-using tasbm;
-using tasq.tasbn;
-using tasaz.tastx;
-using tasq.tasbo;
-using tasbp;
-using tasbq;
-using tasbr.tasam;
-using tasbr;
 using System.Windows;
-using tasbs;
-using tasbt;
-using tasbu;
-using tasbv;
 using ElvaRo.WPF.ChartingMVVM.Titles;
-using tasbw.tasy;
-using tasz;
-using tasbx;
 using System.Security;
 using System.Runtime.ExceptionServices;
-using tasbw.tasr;
 using System.Xml.Serialization;
 using System.Xml.Schema;
-using tasbw;
 
 namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 {
@@ -61,7 +23,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 	/// </summary>
 	public partial class ViewXY : View2D
 	{
-		#region LanneRen internal
+		#region LightningChart internal
 
 		#region ChartNode internal 
 

@@ -3,18 +3,10 @@ using System.Collections.Generic;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.ChartingMVVM.Annotations;
 using ElvaRo.WPF.ChartingMVVM.Axes;
-using ElvaRo.WPF.ChartingMVVM.Cursors;
-using ElvaRo.WPF.ChartingMVVM.DataStructure;
-using ElvaRo.WPF.ChartingMVVM.Drawing;
 using ElvaRo.WPF.ChartingMVVM.EventMarkers;
-using ElvaRo.WPF.ChartingMVVM.JoinedValueIdentifiers;
-using ElvaRo.WPF.ChartingMVVM.Labels;
-using ElvaRo.WPF.ChartingMVVM.LeadLines;
 using ElvaRo.WPF.ChartingMVVM.Maps;
-using ElvaRo.WPF.ChartingMVVM.Rendering;
 using ElvaRo.WPF.ChartingMVVM.SeriesXY;
 using ElvaRo.WPF.ChartingMVVM.Titles;
-using ElvaRo.WPF.ChartingMVVM.Tools;
 
 namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 {

@@ -746,7 +746,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             m_listYAxes[i].m_internalHeightUpdated = true;
             return bChanges;
         }
-        internal void CalculateXAxesWidths(int iWidth, LanneRen.RenderDevice comp)
+        internal void CalculateXAxesWidths(int iWidth, LightningChart.RenderDevice comp)
         {
             m_fAllXAxesHeight = 0;
             if (m_listXAxes != null && 0 < m_listXAxes.Count)
@@ -768,7 +768,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 }
             }
         }
-        internal void CalculateYAxesWidths(int iWidth, LanneRen.RenderDevice comp)
+        internal void CalculateYAxesWidths(int iWidth, LightningChart.RenderDevice comp)
         {
             if (m_listYAxes != null && 0 < m_listYAxes.Count)
             {

@@ -18,8 +18,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         /// </summary>
         /// <param name="eventArguments">Instance of UserInteractiveDeviceEventArgs class including the information of the mouse/touch presses occurred.</param>
         /// <param name="eventType">Type of device move event.</param>
-        /// <param name="chart">LanneRen.</param>
-        protected override bool UserInteractiveDeviceMoved(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LanneRen chart)
+        /// <param name="chart">LightningChart.</param>
+        protected override bool UserInteractiveDeviceMoved(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart)
         {
             // A missing view or rendering definition gives false before the base class is called.
             if (m_viewProperties == null || m_viewProperties.m_rd == null)

@@ -151,7 +151,7 @@ namespace ElvaRo.WinForms.Charting
             this.m_bitmapFill = value;
 			if (this.m_bitmapFill != null) 
 			{
-				this.m_bitmapFill.InvokeChangedNodeEvent(this);	
+				this.m_bitmapFill.ChangeParentChartNode(this);	
 			}
 			else 
 			{
@@ -177,9 +177,9 @@ namespace ElvaRo.WinForms.Charting
 		
 
 		#region InternalIndexed
-		internal override bool InvokeChangedNodeEvent(IChartNodeInt owner)
+		internal override bool ChangeParentChartNode(IChartNodeInt owner)
 		{
-			bool returnValue = base.InvokeChangedNodeEvent(owner);
+			bool returnValue = base.ChangeParentChartNode(owner);
 			// Restores a missing bitmap fill, so later code can rely on it not being null.
 			if (null == m_bitmapFill) 
 			{
@@ -187,7 +187,7 @@ namespace ElvaRo.WinForms.Charting
 			} 
 			else 
 			{
-				returnValue |= m_bitmapFill.InvokeChangedNodeEvent(this);
+				returnValue |= m_bitmapFill.ChangeParentChartNode(this);
 			}
 			return returnValue;
 		}
@@ -224,7 +224,7 @@ namespace ElvaRo.WinForms.Charting
             set 
 			{ 
 				m_enumStyle = value;
-				this.InvokeChartChangedEvent(this, this , 0, "");
+				this.ExecPropertyChanged(this, this , 0, "");
             }
         }
 
@@ -239,7 +239,7 @@ namespace ElvaRo.WinForms.Charting
             {
 				// Sets the UI colour and the rendering colour together.
 				ChartTools.SetNode(ref m_colorUI, value, ref m_color);
-                this.InvokeChartChangedEvent(this, this , 0, "");
+                this.ExecPropertyChanged(this, this , 0, "");
             }
         }
         
@@ -253,7 +253,7 @@ namespace ElvaRo.WinForms.Charting
             set 
 			{ 
 				ChartTools.SetNode(ref m_colorGradientUI, value, ref m_colorGradient);
-                this.InvokeChartChangedEvent(this, this , 0, "");
+                this.ExecPropertyChanged(this, this , 0, "");
             }
         }
 		
@@ -268,7 +268,7 @@ namespace ElvaRo.WinForms.Charting
 				// Stored as given, with no range limit. For example, 450 is kept as 450, not
 				// reduced to 90.
 				m_dGradientDirection = value;
-                this.InvokeChartChangedEvent(this, this , 0, "");
+                this.ExecPropertyChanged(this, this , 0, "");
             }
 		}
 		/// <summary>
@@ -280,7 +280,7 @@ namespace ElvaRo.WinForms.Charting
 			get {return m_enumGradientFillType;}
 			set {
 				m_enumGradientFillType = value;
-                this.InvokeChartChangedEvent(this, this , 0, "");
+                this.ExecPropertyChanged(this, this , 0, "");
             }
 		}
 
@@ -295,7 +295,7 @@ namespace ElvaRo.WinForms.Charting
             set
             {
                 this.InternalSetBitmapFill(value);
-                this.InvokeChartChangedEvent(this, this , 0, "");
+                this.ExecPropertyChanged(this, this , 0, "");
             }
         }
 
@@ -305,7 +305,7 @@ namespace ElvaRo.WinForms.Charting
             set
             {
                 m_bitmapSmoothingFilter = value;
-                this.InvokeChartChangedEvent(this, this , 0, "");
+                this.ExecPropertyChanged(this, this , 0, "");
             }
         }
         #endregion

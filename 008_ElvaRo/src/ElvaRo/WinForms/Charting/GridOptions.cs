@@ -85,7 +85,7 @@ namespace ElvaRo.WinForms.Charting
 		}
 		#endregion
 		#region internal indexed implementations
-        internal override void InvokeChartChangedEvent(object sender, object node, uint chng, string info)
+        internal override void ExecPropertyChanged(object sender, object node, uint chng, string info)
         {
 
 			// A polar axis owner drops its cached parameters on any grid change, so they are
@@ -95,7 +95,7 @@ namespace ElvaRo.WinForms.Charting
 				(m_internalOwner as ElvaRo.WinForms.Charting.Axes.AxisPolarBase).ClearParameters();
 			}
 		
-			base.InvokeChartChangedEvent(this, node, chng, info);
+			base.ExecPropertyChanged(this, node, chng, info);
         }
 
 		#endregion
@@ -121,7 +121,7 @@ namespace ElvaRo.WinForms.Charting
             set
             {
                 m_bVisible = value;
-                this.InvokeChartChangedEvent(this, this, 0, "");
+                this.ExecPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -136,7 +136,7 @@ namespace ElvaRo.WinForms.Charting
 			set 
 			{
 				this.InternalSetColor(value);
-				this.InvokeChartChangedEvent(this, this, 0, "");
+				this.ExecPropertyChanged(this, this, 0, "");
 			}
 		}
        
@@ -150,7 +150,7 @@ namespace ElvaRo.WinForms.Charting
             set
             {
                 m_enumPattern = value;
-                this.InvokeChartChangedEvent(this, this, 0, "");
+                this.ExecPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -165,7 +165,7 @@ namespace ElvaRo.WinForms.Charting
             {
                 // Values below 1 are raised to 1. For example, 0 or -3 becomes 1.
                 m_iPatternScale = Math.Max(value, 1);
-                this.InvokeChartChangedEvent(this, this, 0, "");
+                this.ExecPropertyChanged(this, this, 0, "");
             }
         }
             
@@ -295,7 +295,7 @@ namespace ElvaRo.WinForms.Charting
 					m_dLineWidth = value;
 				}
 
-				this.InvokeChartChangedEvent(this, this, 0, "");
+				this.ExecPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -310,7 +310,7 @@ namespace ElvaRo.WinForms.Charting
 			{
 				if (this.SetLabelsColor(value))
 				{
-					this.InvokeChartChangedEvent(this, this, 0, null);
+					this.ExecPropertyChanged(this, this, 0, null);
 				}
 			}
 		}
@@ -362,13 +362,13 @@ namespace ElvaRo.WinForms.Charting
 		}
 
 		
-		internal override bool InvokeChangedNodeEvent(IChartNodeInt owner)
+		internal override bool ChangeParentChartNode(IChartNodeInt owner)
 		{
 			// Keeps the dirty flag from before the base call; the result of the base call is then
 			// overwritten at 989 unless a child reports a change.
 			bool couldBeTrue = this.m_bIsGridlineSettingsDirty;
 
-			this.m_bIsGridlineSettingsDirty |= base.InvokeChangedNodeEvent(owner);
+			this.m_bIsGridlineSettingsDirty |= base.ChangeParentChartNode(owner);
 			
 		
 			if (m_CustomGridVals != null)
@@ -378,7 +378,7 @@ namespace ElvaRo.WinForms.Charting
 				foreach (GridOptionsSmithExtraLine item in m_CustomGridVals)
 				{
 					if (item != null)
-						couldBeTrue |= item.InvokeChangedNodeEvent(this);
+						couldBeTrue |= item.ChangeParentChartNode(this);
 				}
 			}
 
@@ -387,11 +387,11 @@ namespace ElvaRo.WinForms.Charting
 			return couldBeTrue;
 		}
 
-        internal override void InvokeChartChangedEvent(object sender, object node, uint chng, string info)
+        internal override void ExecPropertyChanged(object sender, object node, uint chng, string info)
         {
 			// Any change invalidates the cached gridlines, so they are rebuilt on the next use.
 			this.m_bIsGridlineSettingsDirty = true; //invalidate grid line caches
-            base.InvokeChartChangedEvent(this, node, chng, info);
+            base.ExecPropertyChanged(this, node, chng, info);
         }
 
 
@@ -423,7 +423,7 @@ namespace ElvaRo.WinForms.Charting
 				this.m_GridSource = value;
 				// An event is raised only when the value changes; the Source setter raises another
 				// one anyway.
-				this.InvokeChartChangedEvent(this, this, 0, "");
+				this.ExecPropertyChanged(this, this, 0, "");
 			}
 		}
 
@@ -482,7 +482,7 @@ namespace ElvaRo.WinForms.Charting
 			set 
 			{
 				this.SetCustomGridVals(value);
-                this.InvokeChartChangedEvent(this, this, (uint)ChartChangeFlags.SmithViewCustomGridValues, "");
+                this.ExecPropertyChanged(this, this, (uint)ChartChangeFlags.SmithViewCustomGridValues, "");
 			}
 		}
 
@@ -497,7 +497,7 @@ namespace ElvaRo.WinForms.Charting
 			set 
 			{
 				this.InternalSetGridLineSource(value);
-				this.InvokeChartChangedEvent(this, this, 0, "");
+				this.ExecPropertyChanged(this, this, 0, "");
 			}
 		}
 
@@ -514,7 +514,7 @@ namespace ElvaRo.WinForms.Charting
 			{
 				this.m_bLabelsVisible = value;
 
-				this.InvokeChartChangedEvent(this, this, (uint)ChartChangeFlags.SmithViewCustomGridValues, null);
+				this.ExecPropertyChanged(this, this, (uint)ChartChangeFlags.SmithViewCustomGridValues, null);
 			}
 		}
 

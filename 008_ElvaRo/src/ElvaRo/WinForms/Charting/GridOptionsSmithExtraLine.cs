@@ -28,9 +28,9 @@ namespace ElvaRo.WinForms.Charting
 
 		public GridOptionsSmithExtraLine() : base() { }
 		public GridOptionsSmithExtraLine( IChartNode Owner ) : base( Owner ) { }
-        internal override bool OwnerHandleChildDataModified(IChartNodeInt child)
+        internal override bool ChangeParentChartNode(IChartNodeInt child)
         {
-            return base.OwnerHandleChildDataModified(child);
+            return base.ChangeParentChartNode(child);
         }
         #region De/Serialization
 
@@ -54,7 +54,7 @@ namespace ElvaRo.WinForms.Charting
         {
             // Every assignment sends a change notification, even when the value is the same, and
             // it passes null as the text argument where other nodes pass an empty string.
-            set { m_Value = value; OwnerHandleChildDataModified(this, this, 0, null); }
+            set { m_Value = value; ChangeParentChartNode(this, this, 0, null); }
             get { return m_Value; }
         }
 

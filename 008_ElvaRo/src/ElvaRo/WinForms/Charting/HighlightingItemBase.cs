@@ -122,7 +122,7 @@ namespace ElvaRo.WinForms.Charting
                 // The highlight event is raised before the chart-changed notification, so handlers
                 // see the new state before any redraw.
                 InvokeHighlightedStateChangedEvent(HighlightStateSource.UserSet);
-                this.InvokeChartChangedEvent(this, this, (uint)ChartChangeFlags.HighlightState, ""); 
+                this.ExecPropertyChanged(this, this, (uint)ChartChangeFlags.HighlightState, ""); 
             }
 
         }
@@ -143,7 +143,7 @@ namespace ElvaRo.WinForms.Charting
             if (IsHighlighted() != currBool) 
             {
                 InvokeHighlightedStateChangedEvent(HighlightStateSource.UserSet);
-                this.InvokeChartChangedEvent(this, this, (uint)ChartChangeFlags.HighlightState, "");
+                this.ExecPropertyChanged(this, this, (uint)ChartChangeFlags.HighlightState, "");
             }
         }
 
@@ -199,7 +199,7 @@ namespace ElvaRo.WinForms.Charting
             if (IsHighlighted() != currBool) 
             {
                 InvokeHighlightedStateChangedEvent(HighlightStateSource.LegendBox);
-                this.InvokeChartChangedEvent(this, this, (uint)ChartChangeFlags.HighlightState, "");
+                this.ExecPropertyChanged(this, this, (uint)ChartChangeFlags.HighlightState, "");
             }
         }
 
@@ -227,7 +227,7 @@ namespace ElvaRo.WinForms.Charting
             get { return m_mouseHighlight; }
             // Setting Disabled masks only the mouse and legend-box sources; a highlight set
             // through SetHighlight stays on.
-            set { m_mouseHighlight = value; this.InvokeChartChangedEvent(this, this, 0, ""); }
+            set { m_mouseHighlight = value; this.ExecPropertyChanged(this, this, 0, ""); }
         }
 
        

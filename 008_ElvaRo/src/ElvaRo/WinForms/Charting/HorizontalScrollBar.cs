@@ -45,7 +45,7 @@ namespace ElvaRo.WinForms.Charting
 		{
 			base.Dispose(disposing);
 		}
-		internal override void RemoveFromOwnerCollection(ChartNode node)
+		internal override void ImplDispose(ChartNode node)
         {
             LightningChart ownr = this.m_internalOwner as LightningChart;
             // The scroll bar is removed from the owner list only when the owner is a
@@ -81,7 +81,7 @@ namespace ElvaRo.WinForms.Charting
                 m_alignment = value;
 				// Alignment moves the bar, so both the graphic flag and the position flag are
 				// raised.
-				this.InvokeChartChangedEvent(this, this, (uint)(ChartChangeFlags.Graphic | ChartChangeFlags.ScrollBarPositionChanged), "");
+				this.ExecPropertyChanged(this, this, (uint)(ChartChangeFlags.Graphic | ChartChangeFlags.ScrollBarPositionChanged), "");
             }
         }
         

@@ -384,7 +384,7 @@ namespace ElvaRo.WinForms.Charting
 			// the size the user sets is not recalculated away.
 			if (legendBox.natjo == UserInteractiveObject.InteractionState.Drag)
 			{
-				legendBox.xycik(LegendBoxPosition.Manual);
+				legendBox.wugeu(LegendBoxPosition.Manual);
 			}
 			else if (legendBox.m_bAllowMouseResize && legendBox.natjo == UserInteractiveObject.InteractionState.Resize && legendBox.m_bAutoSize)
 			{
@@ -1379,7 +1379,7 @@ namespace ElvaRo.WinForms.Charting
 
 			if (legendBox.natjo == UserInteractiveObject.InteractionState.Drag)
 			{
-				legendBox.xycik(LegendBoxPosition.Manual);
+				legendBox.wugeu(LegendBoxPosition.Manual);
 			}
 			else if (legendBox.m_bAllowMouseResize && legendBox.natjo == UserInteractiveObject.InteractionState.Resize && legendBox.m_bAutoSize)
 			{

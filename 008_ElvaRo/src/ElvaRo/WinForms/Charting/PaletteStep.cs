@@ -154,7 +154,7 @@ namespace ElvaRo.WinForms.Charting
         #endregion
    
 
-        internal override void onBeforeRemove(ChartNode param_node)
+        internal override void ImplDispose(ChartNode param_node)
         {
             // Only a placed step whose palette and step list exist is taken out of the list. The
             // cast requires param_node to be a PaletteStep.
@@ -194,9 +194,9 @@ namespace ElvaRo.WinForms.Charting
             oResultPalette = null;
         }
 
-        internal override bool ExposeChartNodeInt(IChartNodeInt param_node)
+        internal override bool ChangeParentChartNode(IChartNodeInt param_node)
         {
-            bool bRet= base.ExposeChartNodeInt(param_node);
+            bool bRet= base.ChangeParentChartNode(param_node);
 
             // Becomes null when the parent is not a ValueRangePalette.
             oResultPalette = base.parent as ElvaRo.WinForms.Charting.ValueRangePalette;

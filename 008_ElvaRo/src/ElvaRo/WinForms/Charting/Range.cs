@@ -47,16 +47,16 @@ namespace ElvaRo.WinForms.Charting
         /// Registers the range as a client of both ends when they are chart nodes, so changes
         /// inside Min or Max reach the range. The result is true if any registration returned true.
         /// </summary>
-        internal override bool AddClient(IChartNodeInt client_)
+        internal override bool ChangeParentChartNode(IChartNodeInt client_)
         {
-            var ret = base.AddClient(client_);
+            var ret = base.ChangeParentChartNode(client_);
             if (m_max is ChartNode)
             {
-                ret |= (m_max as ChartNode).AddClient(this);
+                ret |= (m_max as ChartNode).ChangeParentChartNode(this);
             }
             if (m_min is ChartNode)
             {
-                ret |= (m_min as ChartNode).AddClient(this);
+                ret |= (m_min as ChartNode).ChangeParentChartNode(this);
             }
             return ret;
         }
@@ -102,7 +102,7 @@ namespace ElvaRo.WinForms.Charting
             // subscribed.
             if (value is IChartNode)
             {
-                (value as ChartNode).AddClient(pt);
+                (value as ChartNode).ChangeParentChartNode(pt);
             }
             pt.m_min = value;
             pt.UpdateRender(0u, null);
@@ -118,7 +118,7 @@ namespace ElvaRo.WinForms.Charting
             }
             if (value is IChartNode)
             {
-                (value as ChartNode).AddClient(pt);
+                (value as ChartNode).ChangeParentChartNode(pt);
             }
             pt.m_max = value;
             pt.UpdateRender(0u, null);

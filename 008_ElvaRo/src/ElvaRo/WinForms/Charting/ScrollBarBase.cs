@@ -88,7 +88,7 @@ namespace ElvaRo.WinForms.Charting
 			m_size = value;
 
 			if (m_size != null)
-				m_size.TrackOwner(this);
+				m_size.ChangeParentChartNode(this);
 			else
 			{
 				// A null is replaced with defaults only in design-time mode. At runtime the field
@@ -151,7 +151,7 @@ namespace ElvaRo.WinForms.Charting
 		{
 			if (m_buttonOptions != null && m_buttonOptions != value) m_buttonOptions.Dispose();
 			m_buttonOptions = value;
-			if (m_buttonOptions != null) m_buttonOptions.TrackOwner(this);
+			if (m_buttonOptions != null) m_buttonOptions.ChangeParentChartNode(this);
 			else
 			{
 				if (m_designTimeMode) InitializeButtonOptions();
@@ -161,7 +161,7 @@ namespace ElvaRo.WinForms.Charting
 		{
             if (m_scrollThumbOptions != null && m_scrollThumbOptions != value) m_scrollThumbOptions.Dispose();
 			m_scrollThumbOptions = value;
-			if (m_scrollThumbOptions != null) m_scrollThumbOptions.TrackOwner(this);
+			if (m_scrollThumbOptions != null) m_scrollThumbOptions.ChangeParentChartNode(this);
 			else
 			{ 
 				if (m_designTimeMode) InitializeScrollThumbOptions();
@@ -197,7 +197,7 @@ namespace ElvaRo.WinForms.Charting
 			if (m_backgroundFill == value) return;
 			if (m_backgroundFill != null) m_backgroundFill.Dispose();
 			m_backgroundFill = value;
-			if (m_backgroundFill != null) m_backgroundFill.TrackOwner(this);
+			if (m_backgroundFill != null) m_backgroundFill.ChangeParentChartNode(this);
 			else
 			{
 				if (m_designTimeMode) InitializeBackgroundFill();
@@ -207,7 +207,7 @@ namespace ElvaRo.WinForms.Charting
 		{
 			if (m_lineStyle != null && m_lineStyle != value) m_lineStyle.Dispose();
 			m_lineStyle = value;
-			if (m_lineStyle != null) m_lineStyle.TrackOwner(this);
+			if (m_lineStyle != null) m_lineStyle.ChangeParentChartNode(this);
 			else
 			{
 				if (m_designTimeMode) InitializeLineStyle();
@@ -217,7 +217,7 @@ namespace ElvaRo.WinForms.Charting
 		{
 			if (m_offset != null && m_offset != value) m_offset.Dispose();
 			m_offset = value;
-			if (m_offset != null) m_offset.TrackOwner(this);
+			if (m_offset != null) m_offset.ChangeParentChartNode(this);
 			else
 			{
 				if (m_designTimeMode) InitializeOffset();
@@ -227,7 +227,7 @@ namespace ElvaRo.WinForms.Charting
 		{
 			if (m_border != null && m_border != value) m_border.Dispose();
 			m_border = value;
-			if (m_border != null) m_border.TrackOwner(this);
+			if (m_border != null) m_border.ChangeParentChartNode(this);
 			else
 			{ 
 				if (m_designTimeMode) InitializeBorder();
@@ -397,7 +397,7 @@ namespace ElvaRo.WinForms.Charting
 			set
 			{
 				SetButtonOptions(value);
-				NotifyChanged(this, this, 512u, "");
+				ExecPropertyChanged(this, this, 512u, "");
 			}
 		}
 
@@ -414,7 +414,7 @@ namespace ElvaRo.WinForms.Charting
             set
             {
                 SetScrollThumbOptions(value);
-				NotifyChanged(this, this, 512u, "");
+				ExecPropertyChanged(this, this, 512u, "");
             }
         }
 
@@ -431,7 +431,7 @@ namespace ElvaRo.WinForms.Charting
 			set
 			{
                 m_bVisible = value;
-				NotifyChanged(this, this, 512u, "");
+				ExecPropertyChanged(this, this, 512u, "");
 			}
 		}
 		/// <summary>
@@ -447,7 +447,7 @@ namespace ElvaRo.WinForms.Charting
 			set
 			{
 				m_bEnabled = value;
-				NotifyChanged(this, this, 512u, "");
+				ExecPropertyChanged(this, this, 512u, "");
 			}
 		}
 		/// <summary>
@@ -488,7 +488,7 @@ namespace ElvaRo.WinForms.Charting
 				// Control value
 				if (m_dMinimum > m_dValue) m_dValue = m_dMinimum;
 				// Update
-				if (dOld != m_dMinimum) NotifyChanged(this, this, 512u, "");
+				if (dOld != m_dMinimum) ExecPropertyChanged(this, this, 512u, "");
 			}
 		}
 
@@ -510,7 +510,7 @@ namespace ElvaRo.WinForms.Charting
 				// Set new value
 				m_dMaximum = value;
 				// Update
-				if (dOld != m_dMaximum) NotifyChanged(this, this, 512u, "");
+				if (dOld != m_dMaximum) ExecPropertyChanged(this, this, 512u, "");
 			}
 		}
 		/// <summary>
@@ -535,7 +535,7 @@ namespace ElvaRo.WinForms.Charting
 				if (m_dValue != dOld && ChartUtils.CalculateIfNeeded(m_owner, false))
 				{
 					m_owner.InvokeEvent(ValueChanged, new Object[] { this, null });
-                    NotifyChanged(this, this, 512u, "");
+                    ExecPropertyChanged(this, this, 512u, "");
 				}
 			}
 		}
@@ -556,7 +556,7 @@ namespace ElvaRo.WinForms.Charting
 				// Set new value
 				m_dSmallChange = value;
 				// Update
-				NotifyChanged(this, this, 512u, "");
+				ExecPropertyChanged(this, this, 512u, "");
 			}
 		}
 		/// <summary>
@@ -578,7 +578,7 @@ namespace ElvaRo.WinForms.Charting
 				// Set new value
 				m_dLargeChange = value;
 				// Update
-				NotifyChanged(this, this, 512u, "");
+				ExecPropertyChanged(this, this, 512u, "");
 			}
 		}
 		/// <summary>
@@ -609,7 +609,7 @@ namespace ElvaRo.WinForms.Charting
 			set
 			{
                 SetBackgroundFill(value);
-				NotifyChanged(this, this, 512u, "");
+				ExecPropertyChanged(this, this, 512u, "");
 			}
 		}
 
@@ -630,7 +630,7 @@ namespace ElvaRo.WinForms.Charting
 				if (!m_bKeyControlEnabled)
 				{
 					m_bDrawKeyControlBorder = false;
-					NotifyChanged(this, this, 512u, "");
+					ExecPropertyChanged(this, this, 512u, "");
 				}
 			}
 		}
@@ -648,7 +648,7 @@ namespace ElvaRo.WinForms.Charting
 			set
 			{
                 SetLineStyle(value);
-				NotifyChanged(this, this, 512u, "");
+				ExecPropertyChanged(this, this, 512u, "");
 			}
 		}
 		#endregion
@@ -667,7 +667,7 @@ namespace ElvaRo.WinForms.Charting
 			set
 			{
                 SetSize(value);
-                NotifyChanged(this, this, 512u, "");
+                ExecPropertyChanged(this, this, 512u, "");
 			}
 		}
 		/// <summary>
@@ -683,7 +683,7 @@ namespace ElvaRo.WinForms.Charting
 			set
 			{
 				SetOffset(value);
-				NotifyChanged(this, this, 512u, "");
+				ExecPropertyChanged(this, this, 512u, "");
 			}
 		}
 		#endregion
@@ -702,7 +702,7 @@ namespace ElvaRo.WinForms.Charting
 			set
 			{
 				SetBorder(value);
-                NotifyChanged(this, this, 512u, "");
+                ExecPropertyChanged(this, this, 512u, "");
 			}
 		}
 		#endregion
@@ -737,18 +737,18 @@ namespace ElvaRo.WinForms.Charting
 		/// Tracks this object and its sub-objects to the owner.
 		/// </summary>
 		/// <param name="owner">Owner node.</param>
-	    internal override bool TrackOwner(IChartNodeInt owner)
+	    internal override bool ChangeParentChartNode(IChartNodeInt owner)
 		{
-			bool bRetVal = base.TrackOwner(owner);
-			if (m_backgroundFill != null) bRetVal |= m_backgroundFill.TrackOwner(this);
-            if (m_border != null) bRetVal |= m_border.TrackOwner(this);
-			if (m_lineStyle != null) bRetVal |= m_lineStyle.TrackOwner(this);
-            if (m_offset != null) bRetVal |= m_offset.TrackOwner(this);
-            if (m_scrollThumbOptions != null) bRetVal |= m_scrollThumbOptions.TrackOwner(this);
-            if (m_buttonOptions != null) bRetVal |= m_buttonOptions.TrackOwner(this);
+			bool bRetVal = base.ChangeParentChartNode(owner);
+			if (m_backgroundFill != null) bRetVal |= m_backgroundFill.ChangeParentChartNode(this);
+            if (m_border != null) bRetVal |= m_border.ChangeParentChartNode(this);
+			if (m_lineStyle != null) bRetVal |= m_lineStyle.ChangeParentChartNode(this);
+            if (m_offset != null) bRetVal |= m_offset.ChangeParentChartNode(this);
+            if (m_scrollThumbOptions != null) bRetVal |= m_scrollThumbOptions.ChangeParentChartNode(this);
+            if (m_buttonOptions != null) bRetVal |= m_buttonOptions.ChangeParentChartNode(this);
 			return bRetVal;
 		}
-		internal override void NotifyChanged(object saSender, object saTrackableSender, uint dwTrackingFlags, string szVariableName)
+		internal override void ExecPropertyChanged(object saSender, object saTrackableSender, uint dwTrackingFlags, string szVariableName)
 		{ 
    		    // Any change in a sub-object is raised with flag 512 and reported with this bar as the
    		    // sender.
@@ -756,7 +756,7 @@ namespace ElvaRo.WinForms.Charting
 		    {
 				dwTrackingFlags |= 512u;
 		    }
-		    base.NotifyChanged(this, saTrackableSender, dwTrackingFlags, szVariableName);
+		    base.ExecPropertyChanged(this, saTrackableSender, dwTrackingFlags, szVariableName);
 		}
 		#endregion
 
@@ -1297,7 +1297,7 @@ namespace ElvaRo.WinForms.Charting
             InteractionObjectHandleInteraction(e2, UserInteractiveDeviceEventType.ButtonDown, ModifiedByComponent.MODIFIEROWNER, true, false, false);
             if (m_eScrollType != ScrollAction.eNone)
             {
-                NotifyChanged(this, this, 512u, "");
+                ExecPropertyChanged(this, this, 512u, "");
             }
             // The interval is set after the first tick so that only the initial delay uses 300 ms.
             m_timer.Interval = m_iRepeatIntervalMs;
@@ -1394,7 +1394,7 @@ namespace ElvaRo.WinForms.Charting
                     bTriggered = true;
                 }
             }
-            if (bTriggered) NotifyChanged(this, this, 512u, "");
+            if (bTriggered) ExecPropertyChanged(this, this, 512u, "");
         }
 				
 		#region Value

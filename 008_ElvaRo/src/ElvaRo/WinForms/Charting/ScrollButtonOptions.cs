@@ -75,13 +75,13 @@ namespace ElvaRo.WinForms.Charting
         /// Passes the change on to the base first, then to the icon, and ORs the results so either
         /// one can report that the owner's data changed.
         /// </summary>
-        internal override bool OwnerHandleChildDataModified(IChartNodeInt child)
+        internal override bool ChangeParentChartNode(IChartNodeInt child)
         {
-            bool bOwnerDataModified = base.OwnerHandleChildDataModified(child);
+            bool bOwnerDataModified = base.ChangeParentChartNode(child);
 
             if (m_symbol != null)
             {
-                bOwnerDataModified |= m_symbol.OwnerHandleChildDataModified(this);
+                bOwnerDataModified |= m_symbol.ChangeParentChartNode(this);
             }
 
             return bOwnerDataModified;
@@ -137,7 +137,7 @@ namespace ElvaRo.WinForms.Charting
 
             if (m_symbol != null)
             {
-                m_symbol.OwnerHandleChildDataModified(this);
+                m_symbol.ChangeParentChartNode(this);
             }
             else
             {
@@ -197,7 +197,7 @@ namespace ElvaRo.WinForms.Charting
                     m_buttonShape.m_dHeight = (float)m_dHeight;
                 }
 
-                OwnerHandleChildDataModified(this, this, 0, "");
+                ChangeParentChartNode(this, this, 0, "");
             }
         }
 
@@ -232,7 +232,7 @@ namespace ElvaRo.WinForms.Charting
                     }
                 }
 
-                OwnerHandleChildDataModified(this, this, 0, "");
+                ChangeParentChartNode(this, this, 0, "");
             }
         }
 
@@ -246,7 +246,7 @@ namespace ElvaRo.WinForms.Charting
             set
             {
                 SetIcon(value);
-                OwnerHandleChildDataModified(this, this, 0, "");
+                ChangeParentChartNode(this, this, 0, "");
             }
         }
         #endregion

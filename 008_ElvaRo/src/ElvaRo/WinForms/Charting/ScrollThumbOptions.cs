@@ -170,9 +170,9 @@ namespace ElvaRo.WinForms.Charting
         /// Picks up the owning scroll bar from ownerNode on every notification, because the field
         /// is not serialized.
         /// </summary>
-        internal override bool OwnerHandleChildDataModified(IChartNodeInt child)
+        internal override bool ChangeParentChartNode(IChartNodeInt child)
         {
-            bool bOwnerDataModified = base.OwnerHandleChildDataModified(child);
+            bool bOwnerDataModified = base.ChangeParentChartNode(child);
 
             ownerScrollBar = ownerNode as ScrollBarBase;
 
@@ -182,7 +182,7 @@ namespace ElvaRo.WinForms.Charting
                 bIsVertical = true;
             }
 
-            bOwnerDataModified |= m_buttonShape.OwnerHandleChildDataModified(this);
+            bOwnerDataModified |= m_buttonShape.ChangeParentChartNode(this);
             // Auto-size adjusts the cross-bar size: the width on a vertical bar, the height on a
             // horizontal one.
             if (m_bAutoSize == true && ownerScrollBar != null)
@@ -219,7 +219,7 @@ namespace ElvaRo.WinForms.Charting
             {
                 SetAutoSize(value);
 
-                OwnerHandleChildDataModified(this, this, 0, "");
+                ChangeParentChartNode(this, this, 0, "");
             }
         }
 
@@ -249,7 +249,7 @@ namespace ElvaRo.WinForms.Charting
                 }
 
 
-                OwnerHandleChildDataModified(this, this, 0, "");
+                ChangeParentChartNode(this, this, 0, "");
             }
         }
 
@@ -265,7 +265,7 @@ namespace ElvaRo.WinForms.Charting
                 m_buttonShape.m_color1UI = value;
                 m_buttonShape.color1 = ColorConversions.ToColorRD(m_buttonShape.m_color1UI);
 
-                OwnerHandleChildDataModified(this, this, 0, "");
+                ChangeParentChartNode(this, this, 0, "");
             }
         }
 
@@ -281,7 +281,7 @@ namespace ElvaRo.WinForms.Charting
                 m_buttonShape.m_color2UI = value;
                 m_buttonShape.color2 = ColorConversions.ToColorRD(m_buttonShape.m_color2UI);
 
-                OwnerHandleChildDataModified(this, this, 0, "");
+                ChangeParentChartNode(this, this, 0, "");
             }
         }
 
@@ -296,7 +296,7 @@ namespace ElvaRo.WinForms.Charting
             { 
                 m_buttonShape.m_enumGradientFill = value;
 
-                OwnerHandleChildDataModified(this, this, 0, "");
+                ChangeParentChartNode(this, this, 0, "");
             }
         }
 
@@ -311,7 +311,7 @@ namespace ElvaRo.WinForms.Charting
             { 
                 m_buttonShape.m_enumLinearGradientDirection = value;
 
-                OwnerHandleChildDataModified(this, this, 0, "");
+                ChangeParentChartNode(this, this, 0, "");
             }
         }
 
@@ -331,7 +331,7 @@ namespace ElvaRo.WinForms.Charting
                 }
                 m_buttonShape.m_dBorderWidth = value;
 
-                OwnerHandleChildDataModified(this, this, 0, "");
+                ChangeParentChartNode(this, this, 0, "");
             }
         }
 
@@ -349,7 +349,7 @@ namespace ElvaRo.WinForms.Charting
                 m_buttonShape.m_colorBorderUI = value;
                 m_buttonShape.colorBorder = ColorConversions.ToColorRD(m_buttonShape.m_colorBorderUI);
                 
-                OwnerHandleChildDataModified(this, this, 0, "");
+                ChangeParentChartNode(this, this, 0, "");
             }
         }
 
@@ -364,7 +364,7 @@ namespace ElvaRo.WinForms.Charting
             {
                 SetStyle(value);
 
-                OwnerHandleChildDataModified(this, this, 0, "");
+                ChangeParentChartNode(this, this, 0, "");
             }
         }
         #endregion

@@ -101,7 +101,7 @@ namespace ElvaRo.WinForms.Charting
 
             if (m_offset != null)
             {
-                m_offset.OwnerHandleChildDataModified(this);
+                m_offset.ChangeParentChartNode(this);
             }
             else
             {
@@ -136,13 +136,13 @@ namespace ElvaRo.WinForms.Charting
         /// <summary>
         /// Also passes the notification on to the offset node, which links it back to this owner.
         /// </summary>
-        internal override bool OwnerHandleChildDataModified(IChartNodeInt child)
+        internal override bool ChangeParentChartNode(IChartNodeInt child)
         {
-            bool bOwnerDataModified = base.OwnerHandleChildDataModified(child);
+            bool bOwnerDataModified = base.ChangeParentChartNode(child);
 
             if (m_offset != null)
             {
-                bOwnerDataModified |= m_offset.OwnerHandleChildDataModified(this);
+                bOwnerDataModified |= m_offset.ChangeParentChartNode(this);
             }
 
             return bOwnerDataModified;
@@ -172,7 +172,7 @@ namespace ElvaRo.WinForms.Charting
             {
                 SetColor(value);
 
-                OwnerHandleChildDataModified(this, this, 0, "");
+                ChangeParentChartNode(this, this, 0, "");
             }
         }
 
@@ -187,7 +187,7 @@ namespace ElvaRo.WinForms.Charting
             {
                 m_bVisible = value;
 
-                OwnerHandleChildDataModified(this, this, 0, "");
+                ChangeParentChartNode(this, this, 0, "");
             }
         }
 
@@ -202,7 +202,7 @@ namespace ElvaRo.WinForms.Charting
             {
                 SetOffset(value);
 
-                OwnerHandleChildDataModified(this, this, 0, "");
+                ChangeParentChartNode(this, this, 0, "");
             }
         }
         #endregion

@@ -86,7 +86,7 @@ namespace ElvaRo.WinForms.Charting
             }
             m_dHeight = height;
 
-            OwnerHandleChildDataModified(this, this, 0, "");
+            ChangeParentChartNode(this, this, 0, "");
         }
 
         /// <summary>
@@ -117,7 +117,7 @@ namespace ElvaRo.WinForms.Charting
                 }
                 m_dWidth = value;
 
-                OwnerHandleChildDataModified(this, this, 0, "");
+                ChangeParentChartNode(this, this, 0, "");
             }
         }
 
@@ -136,7 +136,7 @@ namespace ElvaRo.WinForms.Charting
                 }
                 m_dHeight = value;
 
-                OwnerHandleChildDataModified(this, this, 0, "");
+                ChangeParentChartNode(this, this, 0, "");
             }
         }
         #endregion

@@ -78,7 +78,7 @@ namespace ElvaRo.WinForms.Charting
             m_fWidth = width;
             m_fHeight = height;
 
-            OwnerHandleChildDataModified(this, this, 0, "");
+            ChangeParentChartNode(this, this, 0, "");
         }
 
         /// <summary>
@@ -109,7 +109,7 @@ namespace ElvaRo.WinForms.Charting
                 }
                 m_fWidth = value;
 
-                OwnerHandleChildDataModified(this, this, 0, "");
+                ChangeParentChartNode(this, this, 0, "");
             }
         }
 
@@ -128,7 +128,7 @@ namespace ElvaRo.WinForms.Charting
                 }
                 m_fHeight = value;
 
-                OwnerHandleChildDataModified(this, this, 0, "");
+                ChangeParentChartNode(this, this, 0, "");
             }
         }
         #endregion

@@ -138,7 +138,7 @@ namespace ElvaRo.WinForms.Charting
         /// The offset node goes along with this shadow. The result is true if either call reports a
         /// change.
         /// </summary>
-        internal override bool yyekc(IChartNodeInt parent)
+        internal override bool ChangeParentChartNode(IChartNodeInt parent)
         {
             bool baseChanged = base.yyekc(parent);
             if (m_offset != null) baseChanged |= m_offset.yyekc(this);

@@ -600,7 +600,7 @@ namespace ElvaRo.WinForms.Charting
         /// input in the same state does not refire them. Double click is the exception. Returns
         /// true if an event was raised.
         /// </summary>
-        internal override bool xycid()
+        internal override bool IsItemActive()
         {
             bool eventHandled = false;
             switch (this.m_eInteraction)

@@ -280,7 +280,7 @@ namespace ElvaRo.WinForms.Charting
                 font.UpdateHeight();
 
                 UpdateParentFonts(font);
-                font.NotifyChanged(0u, null);
+                font.ExecPropertyChanged(0u, null);
             }
         }
 
@@ -307,7 +307,7 @@ namespace ElvaRo.WinForms.Charting
             x.m_strSizeDescriptor = newsize.ToString("F2");
 
             UpdateParentFonts(x);
-            x.NotifyChanged(0u, null);
+            x.ExecPropertyChanged(0u, null);
         }
 
         /// <summary>
@@ -449,7 +449,7 @@ namespace ElvaRo.WinForms.Charting
             x.UpdateHeight();
 
             UpdateParentFonts(x);
-            x.NotifyChanged(0u, null);
+            x.ExecPropertyChanged(0u, null);
         }
 
         /// <summary>
@@ -470,7 +470,7 @@ namespace ElvaRo.WinForms.Charting
             x.UpdateHeight();
 
             UpdateParentFonts(x);
-            x.NotifyChanged(0u, null);
+            x.ExecPropertyChanged(0u, null);
         }
 
         /// <summary>

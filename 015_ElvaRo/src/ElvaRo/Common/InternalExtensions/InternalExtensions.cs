@@ -569,7 +569,7 @@ namespace ElvaRo.Common.InternalExtensions
 
         #endregion VectorRoutines
 
-        static internal bool IsValidRef(this LanneRen chart, bool IgnoreProblems = false)
+        static internal bool IsValidRef(this LightningChart chart, bool IgnoreProblems = false)
         {
             return chart != null;
         }
@@ -632,13 +632,13 @@ namespace ElvaRo.Common.InternalExtensions
         /// Each call increments a nesting counter on the chart. It has to be paired with
         /// EndUpdateInternal, and a null chart is ignored.
         /// </summary>
-        static internal void BeginUpdateInternal(this LanneRen chart)
+        static internal void BeginUpdateInternal(this LightningChart chart)
         {
             if (chart != null)
                 chart.m_iBeginEndUpdateCount++;
         }
 
-        static internal void EndUpdateInternal(this LanneRen chart)
+        static internal void EndUpdateInternal(this LightningChart chart)
         {
             if (chart != null)
             {
@@ -674,7 +674,7 @@ namespace ElvaRo.Common.InternalExtensions
         #endregion Array Extensions
 
         #region RDExt
-        static internal void DisposeTexture(this LanneRen chart, ref int texture)
+        static internal void DisposeTexture(this LightningChart chart, ref int texture)
         {
             // Texture handles are non-negative, and -1 means "none". The reference is always reset
             // to -1, even when the chart or renderer is gone, so a second call never disposes the

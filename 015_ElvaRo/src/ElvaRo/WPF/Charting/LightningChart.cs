@@ -27,6 +27,7 @@ using System.Windows.Forms;
 using System.Windows.Media;
 using System.Windows.Threading;
 using System.Xml.Serialization;
+using ElvaRo.WPF.Charting;
 using IDataErrorInfo = System.ComponentModel.IDataErrorInfo;
 using Matrix = System.Windows.Media.Matrix;
 using ObjectStateEventArgs = ElvaRo.WPF.Charting.Associations.ObjectStateEventArgs;

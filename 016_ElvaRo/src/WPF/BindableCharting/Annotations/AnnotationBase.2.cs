@@ -26,7 +26,7 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
 	[Serializable]
 	[TypeConverter(typeof(GeneralTypeConverter))]
 	[Description("Annotation base class.")]
-	public abstract class AnnotationBase: DraggableObject, IDDContainer
+	public abstract partial class AnnotationBase: DraggableObject, IDDContainer
 	{
 
 		/// <summary>

@@ -1,3 +1,4 @@
+using ViewBase = ElvaRo.WPF.BindableCharting.Views.ViewBase;
 namespace ElvaRo.WPF.BindableCharting.Annotations
 {
     using System;
@@ -14,9 +15,6 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
     using ElvaRo.RenderingEngines.Gdi;
     using ElvaRo.Common.InternalExtensions;
 
-    [Serializable]
-    [TypeConverter(typeof(GeneralTypeConverter))]
-    [Description("Annotation base class.")]
     public abstract partial class AnnotationBase : DraggableObject, IDDContainer
     {
         [NonSerialized]

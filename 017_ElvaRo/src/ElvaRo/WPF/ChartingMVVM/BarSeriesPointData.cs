@@ -3,9 +3,6 @@ using System.Collections.Generic;
 using ElvaRo.WPF.ChartingMVVM.Axes;
 using ElvaRo.WPF.ChartingMVVM.SeriesXY;
 using ElvaRo.RenderingEngine;
-using ElvaRo.WPF.ChartingMVVM.Styles;
-using ElvaRo.WPF.ChartingMVVM.Designer;
-using ElvaRo.WPF.ChartingMVVM.Palettes;
 using ElvaRo.RenderingDefinitions;
 
 namespace ElvaRo.WPF.ChartingMVVM

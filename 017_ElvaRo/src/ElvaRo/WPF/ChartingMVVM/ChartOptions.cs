@@ -247,7 +247,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         public static readonly DependencyProperty AllowDPIChangeInduceWindowResizeProperty = DependencyProperty.Register(global::jjkxj.mudtt(20259), typeof(bool), typeof(ChartOptions),
     new PropertyMetadata(false, new PropertyChangedCallback(OnAllowDPIChangeInduceWindowResizeChanged)));
         [Category("Chart")]
-        [Description("Allow/don't allow LanneRen automatic resize")]
+        [Description("Allow/don't allow LightningChart automatic resize")]
         [DefaultValue(false)]
         public bool AllowDPIChangeInduceWindowResize
         {

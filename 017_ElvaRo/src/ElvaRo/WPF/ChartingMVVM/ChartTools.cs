@@ -2446,7 +2446,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             #region Other
 
-            internal static ExceptionInfo GatherExceptionInfo(ExceptionInfo exceptionInfo, GatherDataOptions options, LanneRen chart = null)
+            internal static ExceptionInfo GatherExceptionInfo(ExceptionInfo exceptionInfo, GatherDataOptions options, LightningChart chart = null)
             {
                 try
                 {
@@ -2481,7 +2481,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             /// <param name="fileName">File name to which the data will be saved to. If fileName.EndsWith(".txt"), fileName is used as is, otherwise string.Format("Process {0}.txt") is appended.</param>
             /// <returns>Returns gathered info.</returns>
             [System.Security.SecurityCritical]
-            public static string GatherApplicationInformation(GatherDataOptions options, LanneRen chart = null, string path = null, string fileName = null)
+            public static string GatherApplicationInformation(GatherDataOptions options, LightningChart chart = null, string path = null, string fileName = null)
             {
                 string mesage = "";
 
@@ -2695,7 +2695,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             /// Zoom to data and label area.
             /// </summary>
             /// <param name="chart">Chart to perform zoom to.</param>
-            public static void ZoomToDataAndLabelsArea(LanneRen chart)
+            public static void ZoomToDataAndLabelsArea(LightningChart chart)
             {
                 if (chart == null) return;
                 // The zoom is performed just before the next rendering.
@@ -2707,7 +2707,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             private static void ChartBeforeRenderingZoom(object sender, BeforeRenderingEventArgs e)
             {
-                var chart = sender as LanneRen;
+                var chart = sender as LightningChart;
                 if (chart == null) return;
                 // The handler removes itself, so the zoom runs only on the next rendering.
                 chart.BeforeRendering -= ChartBeforeRenderingZoom;
@@ -3094,7 +3094,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 return node != null && node.m_bSetTransposedQuaternion;
             }
 
-            internal static float GetWidthOfLabelRotated(string text, ILabelOwner parentForLabelLayouting, double rotation, LanneRen.MeasureLabelDelegate measureLabelMethod)
+            internal static float GetWidthOfLabelRotated(string text, ILabelOwner parentForLabelLayouting, double rotation, LightningChart.MeasureLabelDelegate measureLabelMethod)
             {
                 ElvaRo.RenderingDefinitions.RectangleRD sizeO = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
                 if (measureLabelMethod != null)

@@ -28,7 +28,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// All three constructors run InitializeComponent, so every instance starts with the same
         /// size and button angle.
         /// </summary>
-        public HorizontalScrollBar(LanneRen owner) : base(owner)
+        public HorizontalScrollBar(LightningChart owner) : base(owner)
         {
             InitializeComponent();
         }

@@ -2,9 +2,6 @@ using System.Collections.Generic;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.ChartingMVVM.Axes;
 using ElvaRo.WPF.ChartingMVVM.SeriesXY;
-using ElvaRo.WPF.ChartingMVVM.Utilities;
-using ElvaRo.WPF.ChartingMVVM.Geometries;
-using ElvaRo.WPF.ChartingMVVM.Shapes;
 using System.ComponentModel.Design;
 
 

@@ -300,7 +300,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// <summary>
         /// Width of line in pixels. A dependency property.
         /// </summary>
-        public static readonly DependencyProperty WidthProperty = ChartNode.mtucz<double, LineStyle>(
+        public static readonly DependencyProperty WidthProperty = ChartNode.RegisterDependencyProperty<double, LineStyle>(
             "Width",
             1.0,
             OnWidthChanged,
@@ -320,7 +320,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// <summary>
         /// Pattern scale. A dependency property.
         /// </summary>
-        public static readonly DependencyProperty PatternScaleProperty = ChartNode.mtucz<int, LineStyle>(
+        public static readonly DependencyProperty PatternScaleProperty = ChartNode.RegisterDependencyProperty<int, LineStyle>(
             "PatternScale",
             1,
             OnPatternScaleChanged,

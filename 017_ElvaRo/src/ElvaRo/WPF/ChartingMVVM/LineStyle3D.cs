@@ -300,7 +300,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// <summary>
         /// Pattern scale. A dependency property.
         /// </summary>
-        public static readonly DependencyProperty PatternScaleProperty = ChartNode.mtucz<int, LineStyle3D>(
+        public static readonly DependencyProperty PatternScaleProperty = ChartNode.RegisterDependencyProperty<int, LineStyle3D>(
             "PatternScale",
             1,
             OnPatternScaleChanged,

@@ -204,7 +204,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// <summary>
         /// Pattern scale. A dependency property.
         /// </summary>
-        public static readonly DependencyProperty PatternScaleProperty = ChartNode.mtucz<int, LineStyle3DZoomBox>(
+        public static readonly DependencyProperty PatternScaleProperty = ChartNode.RegisterDependencyProperty<int, LineStyle3DZoomBox>(
             "PatternScale",
             1,
             OnPatternScaleChanged,

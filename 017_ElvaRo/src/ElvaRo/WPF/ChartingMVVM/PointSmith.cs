@@ -1,4 +1,3 @@
-using ElvaRo.WPF.ChartingMVVM.InternalExtensions;
 using System;
 using System.Windows;
 using static StringTable;

@@ -1,6 +1,5 @@
 using System;
 
-using ElvaRo.WPF.ChartingMVVM.InternalExtensions;
 using static StringTable;
 using System.ComponentModel;
 using System.Windows;

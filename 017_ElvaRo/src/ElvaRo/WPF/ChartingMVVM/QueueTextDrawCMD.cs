@@ -1,5 +1,4 @@
 using System;
-using ElvaRo.DirectX.Graphics2D.RenderQueue;
 using ElvaRo.RenderingDefinitions;
 using SharpDX.DirectWrite;
 using SharpDX;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
-using ElvaRo.WPF.ChartingMVVM.Styles;
 
 namespace ElvaRo.WPF.ChartingMVVM
 {

@@ -1,6 +1,5 @@
 using System;
 using SharpDX.Direct3D11;
-using ElvaRo.DirectX.Graphics2D.Engine;
 using System.IO;
 using System.Runtime.InteropServices;
 using SharpDX;

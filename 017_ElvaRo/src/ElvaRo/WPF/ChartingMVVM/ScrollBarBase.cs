@@ -280,7 +280,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// Dependency object that is used to register RepeatIntervalMsProperty and callbacks.
         /// </summary>
         public static readonly System.Windows.DependencyProperty RepeatIntervalMsProperty =
-            ChartNode.mtucz<int, ScrollBarBase>(
+            ChartNode.RegisterDependencyProperty<int, ScrollBarBase>(
             "RepeatIntervalMs",
             100,
             OnRepeatIntervalMsChanged,
@@ -348,7 +348,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// Dependency object that is used to register MinimumProperty and callbacks.
         /// </summary>
         public static readonly System.Windows.DependencyProperty MinimumProperty =
-            ChartNode.mtucz<double, ScrollBarBase>(
+            ChartNode.RegisterDependencyProperty<double, ScrollBarBase>(
             "Minimum",
             0.0,
             OnMinimumChanged,
@@ -403,7 +403,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// Dependency object that is used to register MaximumProperty and callbacks.
         /// </summary>
         public static readonly System.Windows.DependencyProperty MaximumProperty =
-            ChartNode.mtucz<double, ScrollBarBase>(
+            ChartNode.RegisterDependencyProperty<double, ScrollBarBase>(
             "Maximum",
             100.0,
             OnMaximumChanged,
@@ -446,7 +446,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// Dependency object that is used to register ValueProperty and callbacks.
         /// </summary>
         public static readonly System.Windows.DependencyProperty ValueProperty =
-            ChartNode.mtucz<double, ScrollBarBase>(
+            ChartNode.RegisterDependencyProperty<double, ScrollBarBase>(
             "Value",
             0.0,
             OnValueChanged,
@@ -496,7 +496,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// Dependency object that is used to register SmallChangeProperty and callbacks.
         /// </summary>
         public static readonly System.Windows.DependencyProperty SmallChangeProperty =
-            ChartNode.mtucz<double, ScrollBarBase>(
+            ChartNode.RegisterDependencyProperty<double, ScrollBarBase>(
             "SmallChange",
             1.0,
             OnSmallChangeChanged,
@@ -536,7 +536,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// Dependency object that is used to register LargeChangeProperty and callbacks.
         /// </summary>
         public static readonly System.Windows.DependencyProperty LargeChangeProperty =
-            ChartNode.mtucz<double, ScrollBarBase>(
+            ChartNode.RegisterDependencyProperty<double, ScrollBarBase>(
             "LargeChange",
             10.0,
             OnLargeChangeChanged,
@@ -893,7 +893,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// <summary>
         /// Constructs a new instance of ScrollBar class.
         /// </summary>
-        public ScrollBarBase(LanneRen owner) : base(owner)
+        public ScrollBarBase(LightningChart owner) : base(owner)
         {
             InitializeDefaults();
         }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using ElvaRo.RenderingDefinitions;
 using SharpDX;
 using SharpDX.DirectWrite;
-using ElvaRo.DirectX.Graphics2D.Engine;
 using ElvaRo.WPF.ChartingMVVM;
 
 namespace ElvaRo.WPF.ChartingMVVM

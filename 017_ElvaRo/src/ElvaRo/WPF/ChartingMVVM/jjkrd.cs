@@ -10,7 +10,7 @@ using System.Linq;
 
 namespace ElvaRo.WPF.ChartingMVVM
 {
-    [Description("GDI Rendering engine for LanneRen.")]
+    [Description("GDI Rendering engine for LightningChart.")]
     internal class jjkrd : IRenderingEngine, IDisposable
     {
         #region Members
@@ -63,7 +63,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// The context must exist before the root, because the root is built from it. m_initialized
         /// is set last, so mtthh reports ready only once both exist.
         /// </summary>
-        internal jjkrd(LanneRen chart, jjkrr mode, string name)
+        internal jjkrd(LightningChart chart, jjkrr mode, string name)
         {
             m_antialiasing = true;
 

@@ -3,14 +3,10 @@ using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
 using System.Windows.Media;
 using System.Drawing;
-using ElvaRo.WPF.ChartingMVVM.Geometries;
-using ElvaRo.WPF.ChartingMVVM.Shapes;
 using ElvaRo.WPF.ChartingMVVM.Axes;
 using ElvaRo.WPF.ChartingMVVM.SeriesXY;
-using ElvaRo.WPF.ChartingMVVM.Utilities;
 using ElvaRo.WPF.ChartingMVVM.Views;
 using System.Collections.Concurrent;
-using ElvaRo.WPF.ChartingMVVM.StringPresentation;
 
 namespace ElvaRo.WPF.ChartingMVVM
 {

@@ -5217,7 +5217,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             return false;
         }
 
-        internal override bool yyekc(IChartNodeInt owner)
+        internal override bool ChangeParentChartNode(IChartNodeInt owner)
         {
             bool changed = base.yyekc(owner);
             if (m_sizeScreenCoords != null)
@@ -5275,7 +5275,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
         /// A change coming from the text style clears the cached text rectangle, so it is measured
         /// again before the next hit-test.
         /// </summary>
-        internal override void yyekb(object sender, object source, uint flags, string info)
+        internal override void ExecPropertyChanged(object sender, object source, uint flags, string info)
         {
             if (sender == m_textStyle)
             {

@@ -184,7 +184,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
         /// Returns true early when the chart has no polar view, so the caller still counts the
         /// owner update as applied even though no axis can be resolved.
         /// </summary>
-        internal override bool UpdateOwner(IChartNodeInt owner)
+        internal override bool ChangeParentChartNode(IChartNodeInt owner)
         {
             if (IsDisposed)
             {
@@ -192,7 +192,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             }
             // The base call must come first because OwnerChart, used below, depends on the owner
             // being set.
-            bool result = base.UpdateOwner(owner);
+            bool result = base.ChangeParentChartNode(owner);
             bool bAxisAssigned = false;
             if (OwnerChart.m_viewPolar == null || OwnerChart.m_viewPolar.m_listAxesPolar == null)
             {
@@ -218,7 +218,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             {
                 // The target point is re-parented so its change notifications reach this
                 // annotation.
-                result |= m_pnTargetAxisValues.UpdateOwner(this);
+                result |= m_pnTargetAxisValues.ChangeParentChartNode(this);
             }
             return result;
         }
@@ -304,7 +304,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             m_locationAxisValues = value;
             if (m_locationAxisValues != null)
             {
-                m_locationAxisValues.UpdateOwner(this);
+                m_locationAxisValues.ChangeParentChartNode(this);
             }
             else
             {
@@ -324,7 +324,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             m_pnTargetAxisValues = value;
             if (m_pnTargetAxisValues != null)
             {
-                m_pnTargetAxisValues.UpdateOwner(this);
+                m_pnTargetAxisValues.ChangeParentChartNode(this);
             }
             else
             {
@@ -544,7 +544,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             base.HandleUserOverResizeNib();
             if (m_sizing == AnnotationRoundSizing.Automatic)
             {
-                SizeFloat size = GetRenderSize(-1, -1, 0);
+                SizeFloat size = svdgl(-1, -1, 0);
                 m_sizeScreenCoords.m_dWidth = size.Width;
                 m_sizeScreenCoords.m_dHeight = size.Height;
                 m_sizing = AnnotationRoundSizing.ScreenCoordinates;

@@ -97,7 +97,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
         /// Width, height and page are ignored. With sizing other than screen coordinates or
         /// automatic, the size stays 0 by 0.
         /// </summary>
-        internal override SizeFloat GetRenderSize(double chartWidth, double chartHeight, int pageIndex = 0)
+        internal override SizeFloat svdgl(double chartWidth, double chartHeight, int pageIndex = 0)
         {
             SizeFloat size;
             size.Width = 0;
@@ -192,7 +192,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             return size;
         }
 
-        internal override void ApplyUserResize(PointFloat locationRenderCoord, PointFloat[] corners, SizeFloat oldSize, PointFloat targetCoord, PointFloat locationScreenCoord, float deltaTop, float deltaRight, float deltaBottom, float deltaLeft, bool finished = true)
+        internal override void svdgm(PointFloat locationRenderCoord, PointFloat[] corners, SizeFloat oldSize, PointFloat targetCoord, PointFloat locationScreenCoord, float deltaTop, float deltaRight, float deltaBottom, float deltaLeft, bool finished = true)
         {
             double dAngleMin = 0; double dAngleMax = 0; double dRadiusMin = 0; double dRadiusMax = 0;
 
@@ -278,9 +278,9 @@ namespace ElvaRo.WinForms.Charting.Annotations
             NotifyChange(this, this, iChange, "");
         }
 
-        internal override bool UpdateOwner(IChartNodeInt owner)
+        internal override bool ChangeParentChartNode(IChartNodeInt owner)
         {
-            return base.UpdateOwner(owner);
+            return base.ChangeParentChartNode(owner);
         }
 
         internal static void OnChange_Sizing(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs e)

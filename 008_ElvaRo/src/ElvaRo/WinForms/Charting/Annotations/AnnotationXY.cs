@@ -359,7 +359,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 m_locationAxisValues.Dispose();
             m_locationAxisValues = value;
             if (m_locationAxisValues != null)
-                m_locationAxisValues.anglb(this);
+                m_locationAxisValues.ChangeParentChartNode(this);
             else
                 CreateLocationAxisValues();
         }
@@ -369,7 +369,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 m_boundsAxisValues.Dispose();
             m_boundsAxisValues = value;
             if (m_boundsAxisValues != null)
-                m_boundsAxisValues.anglb(this);
+                m_boundsAxisValues.ChangeParentChartNode(this);
             else
                 CreateAxisValuesBoundaries();
         }
@@ -379,7 +379,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 m_pnTargetAxisValues.Dispose();
             m_pnTargetAxisValues = value;
             if (m_pnTargetAxisValues != null)
-                m_pnTargetAxisValues.anglb(this);
+                m_pnTargetAxisValues.ChangeParentChartNode(this);
             else
                 CreateTargetAxisValues();
         }
@@ -389,7 +389,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
         /// the new size is old size plus left+right and top+bottom. Example: width 100 with
         /// deltaLeft 5 and deltaRight 10 gives 115.
         /// </summary>
-        internal override void angpy(PointFloat locationCoord, PointFloat[] corners, SizeFloat oldSize, PointFloat referenceCoord, PointFloat screenLocation, float deltaTop, float deltaRight, float deltaBottom, float deltaLeft, bool raiseEvent = true)
+        internal override void svdgm(PointFloat locationCoord, PointFloat[] corners, SizeFloat oldSize, PointFloat referenceCoord, PointFloat screenLocation, float deltaTop, float deltaRight, float deltaBottom, float deltaLeft, bool raiseEvent = true)
         {
             float lower = 0;
             float upper = 0;
@@ -507,7 +507,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             {
                 nStateFlags |= 0x00008000u;
             }
-            angla(this, this, nStateFlags, "");
+            ExecPropertyChanged(this, this, nStateFlags, "");
         }
         /// <summary>
         /// Returns the target point in screen pixels. In axis-value mode it returns (0,0) when
@@ -633,7 +633,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             // pixel gap from each margin.
             if (m_bKeepVisible && tasnc.amwhn(amtbt, false) && amtbt.m_viewXY != null)
             {
-                SizeFloat size = angpv(minimum, maximum, sweepPageIndex);
+                SizeFloat size = svdgl(minimum, maximum, sweepPageIndex);
                 float x0 = -size.Width / 2, y0 = -size.Height / 2,
                     x1 = x0 + size.Width, y1 = y0 + size.Height,
                     width = size.Width, height = size.Height;
@@ -796,7 +796,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
         /// Returns the box size in pixels for the given X range. Automatic size is the text bounds
         /// plus padding on both sides plus the shadow size.
         /// </summary>
-        internal override SizeFloat angpv(double minimum, double maximum, int sweepPageIndex = 0)
+        internal override SizeFloat svdgl(double minimum, double maximum, int sweepPageIndex = 0)
         {
             SizeFloat size;
             size.Width = 0;
@@ -912,13 +912,13 @@ namespace ElvaRo.WinForms.Charting.Annotations
         {
             if (anakm == null)
             {
-                if (amtbt != null) anglb(amtbt.m_viewXY);
+                if (amtbt != null) ChangeParentChartNode(amtbt.m_viewXY);
                 else return false;
                 if (anakm == null)
                     anakm = amtbt.m_viewXY;
             }
             if (amzcp == null)
-                anglb(amtbt.ViewXY);
+                ChangeParentChartNode(amtbt.ViewXY);
             if (anakm == null)
                 return false;
             float a = anakm.m_iMarginLeft, b = anakm.m_iMarginTop,
@@ -964,7 +964,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             SharpDX.Vector2[] r = new SharpDX.Vector2[4];
             PointFloat[] abs = new PointFloat[4];
             PointFloat apn = angpt(p, q, sweepPageIndex);
-            SizeFloat octf = angpv(p, q, sweepPageIndex);
+            SizeFloat octf = svdgl(p, q, sweepPageIndex);
             anful(apn, octf, r, abs, out SharpDX.Vector2 x0,
                 out SharpDX.Matrix x2, out SharpDX.Vector2 x3, out SharpDX.Vector2 x4,
                 out SharpDX.Vector2 x5);
@@ -1058,7 +1058,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             base.HandleUserOverResizeNib();
             if (m_sizing == AnnotationXYSizing.Automatic)
             {
-                SizeFloat sz = angpv(amzcp.m_dMinimum, amzcp.m_dMaximum, 0);
+                SizeFloat sz = svdgl(amzcp.m_dMinimum, amzcp.m_dMaximum, 0);
                 m_sizeScreenCoords.m_dWidth = sz.Width;
                 m_sizeScreenCoords.m_dHeight = sz.Height;
                 m_sizing = AnnotationXYSizing.ScreenCoordinates;
@@ -1161,18 +1161,18 @@ namespace ElvaRo.WinForms.Charting.Annotations
         /// Connects the annotation and its value objects to an owner, then assigns axes again. An
         /// axis no longer in the view's list makes its index -1.
         /// </summary>
-        internal override bool anglb(IChartNodeInt owner)
+        internal override bool ChangeParentChartNode(IChartNodeInt owner)
         {
-            bool visiBle = base.anglb(owner);
+            bool visiBle = base.ChangeParentChartNode(owner);
             if (m_locationAxisValues != null)
-                visiBle |= m_locationAxisValues.anglb(this);
+                visiBle |= m_locationAxisValues.ChangeParentChartNode(this);
             if (m_boundsAxisValues != null)
-                visiBle |= m_boundsAxisValues.anglb(this);
+                visiBle |= m_boundsAxisValues.ChangeParentChartNode(this);
             if (m_pnTargetAxisValues != null)
-                visiBle |= m_pnTargetAxisValues.anglb(this);
+                visiBle |= m_pnTargetAxisValues.ChangeParentChartNode(this);
 
             if (m_textStyle != null)
-                m_textStyle.anglb(this);
+                m_textStyle.ChangeParentChartNode(this);
 
             if (amzcq == null)
             {
@@ -1399,11 +1399,11 @@ namespace ElvaRo.WinForms.Charting.Annotations
         /// When restore is true, they are mapped back to pixels so the annotation follows axis
         /// changes.
         /// </summary>
-        internal override void angqc(double minimum, double maximum, int sweepPageIndex, out PointFloat target, out PointFloat location, out SizeFloat size, out SizeFloat renderSize, bool restore = false)
+        internal override void pabmy(double minimum, double maximum, int sweepPageIndex, out PointFloat target, out PointFloat location, out SizeFloat size, out SizeFloat renderSize, bool restore = false)
         {
             target = angps(minimum, maximum, sweepPageIndex);
             location = angpt(minimum, maximum, sweepPageIndex);
-            size = angpv(minimum, maximum, sweepPageIndex);
+            size = svdgl(minimum, maximum, sweepPageIndex);
             renderSize = size;
             if (amzcp == null || amzcq == null)
                 return;

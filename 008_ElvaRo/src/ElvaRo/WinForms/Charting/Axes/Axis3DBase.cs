@@ -561,7 +561,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			m_title = title;
 			if (m_title != null)
 			{
-				m_title.muegn(this);
+				m_title.ChangeParentChartNode(this);
 			}
 		}
 
@@ -570,7 +570,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			m_units = units;
 			if (m_units != null)
 			{
-				m_units.muegn(this);
+				m_units.ChangeParentChartNode(this);
 			}
 		}
 
@@ -583,7 +583,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			m_material = material;
 			if (m_material != null)
 			{
-				m_material.muegn(this);
+				m_material.ChangeParentChartNode(this);
 				return;
 			}
 			CreateMaterial();
@@ -594,7 +594,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			m_axisDragNib = dragNib;
 			if (m_axisDragNib != null)
 			{
-				m_axisDragNib.muegn(this);
+				m_axisDragNib.ChangeParentChartNode(this);
 				return;
 			}
 			CreateDragNib();
@@ -1652,29 +1652,29 @@ namespace ElvaRo.WinForms.Charting.Axes
             return -1;
         }
 
-        internal override bool muegn(IChartNodeInt owner)
+        internal override bool ChangeParentChartNode(IChartNodeInt owner)
         {
-            bool flag = base.muegn(owner);
+            bool flag = base.ChangeParentChartNode(owner);
             if (m_drawItems == null)
             {
                 m_drawItems = new List<jjkoa>();
             }
             if (m_material != null)
             {
-                flag |= m_material.muegn(this);
+                flag |= m_material.ChangeParentChartNode(this);
             }
 
             if (m_title != null)
             {
-                flag |= m_title.muegn(this);
+                flag |= m_title.ChangeParentChartNode(this);
             }
             if (m_units != null)
             {
-                flag |= m_units.muegn(this);
+                flag |= m_units.ChangeParentChartNode(this);
             }
             if (m_axisDragNib != null)
             {
-                flag |= m_axisDragNib.muegn(this);
+                flag |= m_axisDragNib.ChangeParentChartNode(this);
             }
             return flag;
         }
@@ -1683,10 +1683,10 @@ namespace ElvaRo.WinForms.Charting.Axes
 		/// Any child property change frees the draw data before it is passed upward, so the next
 		/// render rebuilds it.
 		/// </summary>
-		internal override void muegl(object sender, object item, uint reason, string propertyName)
+		internal override void ExecPropertyChanged(object sender, object item, uint reason, string propertyName)
 		{
 			FreeDrawData();
-			base.muegl(this, item, reason, propertyName);
+			base.ExecPropertyChanged(this, item, reason, propertyName);
 		}
 
         static Axis3DBase()

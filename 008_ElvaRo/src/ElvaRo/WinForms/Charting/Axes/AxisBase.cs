@@ -2253,7 +2253,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             if (this is AxisX)
             {
                 flags |= 128u;
-                this.ChildPropertyChanged(this, this, flags, "");
+                this.ExecPropertyChanged(this, this, flags, "");
                 if (dropOldData)
                 {
                     ((AxisX)this).DropOldData();
@@ -2262,12 +2262,12 @@ namespace ElvaRo.WinForms.Charting.Axes
             else if (this is AxisY)
             {
                 flags |= 128u;
-                this.ChildPropertyChanged(this, this, flags, "");
+                this.ExecPropertyChanged(this, this, flags, "");
             }
             else if (this is Axis3DBase)
             {
                 flags |= 2048u;
-                this.ChildPropertyChanged(this, this, flags, "");
+                this.ExecPropertyChanged(this, this, flags, "");
             }
         }
 
@@ -2477,7 +2477,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             this.m_iDateOriginMonths = date.Month;
             this.m_iDateOriginYears = date.Year;
             this.UpdateDateOrigin();
-            this.ChildPropertyChanged(this, this, 0, "");
+            this.ExecPropertyChanged(this, this, 0, "");
         }
 
         private void UpdateDateOrigin()
@@ -2670,7 +2670,7 @@ namespace ElvaRo.WinForms.Charting.Axes
         /// Any custom tick change marks the sorted lists stale. Tick style changes also add flag
         /// 2u. The change is passed up with this axis as the relayer.
         /// </summary>
-        internal override void ChildPropertyChanged(object relayer, object source, uint flags, string param)
+        internal override void ExecPropertyChanged(object relayer, object source, uint flags, string param)
         {
             if (relayer is AxisTickStyle)
             {
@@ -2687,7 +2687,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                 this.FreeDrawData();
             }
 
-            base.ChildPropertyChanged(this, source, flags, param);
+            base.ExecPropertyChanged(this, source, flags, param);
         }
 
         #endregion
@@ -2696,7 +2696,7 @@ namespace ElvaRo.WinForms.Charting.Axes
         /// sorted lists are rebuilt when anything was re-owned or their count differs from the
         /// collection, which also covers the empty lists left by deserialization.
         /// </summary>
-        internal override bool SetSubNodeOwners(IChartNodeInt ownerNode)
+        internal override bool ChangeParentChartNode(IChartNodeInt ownerNode)
         {
             bool flag = base.SetSubNodeOwners(ownerNode);
             if (this.m_majorTickStyle != null)

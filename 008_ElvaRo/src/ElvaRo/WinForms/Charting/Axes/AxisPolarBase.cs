@@ -1060,7 +1060,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 		/// <param name="relayer">Owner of this object</param>
 		/// <param name = "source">Object that has been changed</param>
 		/// <param name = "flags">InvalidateFlags value specified here are used for invalidating whole chart</param>
-		internal override void ChildPropertyChanged(object relayer, object source, uint flags, string param)
+		internal override void ExecPropertyChanged(object relayer, object source, uint flags, string param)
 		{
 			// The child member classes are in ownership of these PolarAxis instances so this catch is correct
 			if (relayer == m_majorGrid || relayer == m_minorGrid || relayer == m_majorTickStyle)
@@ -1068,7 +1068,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 				m_bIsGridDrawDataDirty = true;
 			}
 
-			base.ChildPropertyChanged(this, source, flags, param);
+			base.ExecPropertyChanged(this, source, flags, param);
 		}
 		#endregion
 
@@ -1128,7 +1128,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 				// Invalidation is automatic if the change was not done using the API e.g. UI
 				if (!cancelRendering)
 				{
-					ChildPropertyChanged(this, this, (uint) InvalidateChartFlags.Layout, "");
+					ExecPropertyChanged(this, this, (uint) InvalidateChartFlags.Layout, "");
 				}
 			}
 		}
@@ -1676,7 +1676,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			return new AxisPolarBase();
 		}
 
-		internal override bool SetSubNodeOwners(IChartNodeInt ownerNode)
+		internal override bool ChangeParentChartNode(IChartNodeInt ownerNode)
 		{
 			bool returnValue = false;
 			if (m_View != ownerNode)

@@ -346,7 +346,7 @@ namespace ElvaRo.WinForms.Charting.Axes
         }
 
 
-        internal override void angla(object sender, object changedObject, uint changeFlags, string propertyName)
+        internal override void ExecPropertyChanged(object sender, object changedObject, uint changeFlags, string propertyName)
         {
             // A change in the angular tick style drops the cached anfdn so that the ticks are
             // rebuilt.
@@ -357,7 +357,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                 anfdn = null; 
             } 
             if (sender == m_scaleNib) { anfdj = true; }
-            base.angla(this, changedObject, changeFlags, propertyName);
+            base.ExecPropertyChanged(this, changedObject, changeFlags, propertyName);
             return;
         }
         
@@ -399,7 +399,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                 aneyz(ref flag);
                 // angla runs only when the handled flag is still false after the RangeChanged
                 // notification. The event is always raised before the axis is marked changed.
-                if (!flag) { angla(this, this, 128u, ""); }            
+                if (!flag) { ExecPropertyChanged(this, this, 128u, ""); }            
             }
         }
 
@@ -431,7 +431,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                     }
                 
                     m_GridOptionsReal = options;
-                    if (m_GridOptionsReal != null) { m_GridOptionsReal.anglb(this); }
+                    if (m_GridOptionsReal != null) { m_GridOptionsReal.ChangeParentChartNode(this); }
                 }
                 return true;
             }
@@ -454,7 +454,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                     }
 
                     m_GridOptionsImg = options;         
-                    if (m_GridOptionsImg != null) { m_GridOptionsImg.anglb(this); }
+                    if (m_GridOptionsImg != null) { m_GridOptionsImg.ChangeParentChartNode(this); }
                 }
                 return true;
             }
@@ -471,7 +471,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             m_AngularTickStyle = tickStyle;
             if (m_AngularTickStyle != null)
             {
-                m_AngularTickStyle.anglb(this);
+                m_AngularTickStyle.ChangeParentChartNode(this);
                 return true;
             }
             return false;
@@ -536,9 +536,9 @@ namespace ElvaRo.WinForms.Charting.Axes
             }
         }
 
-        internal override bool anglb(IChartNodeInt owner)
+        internal override bool ChangeParentChartNode(IChartNodeInt owner)
         {
-            bool flag = base.anglb(owner);
+            bool flag = base.ChangeParentChartNode(owner);
             ViewSmithBase viewSmith = owner as ViewSmithBase;
             // An owner that is not null and not a ViewSmithBase is rejected. A null owner detaches
             // the axis from its view.
@@ -547,11 +547,11 @@ namespace ElvaRo.WinForms.Charting.Axes
 
             bool flag2 = false;
 
-            if (m_AngularTickStyle != null) { flag |= m_AngularTickStyle.anglb(this); }
-            if (m_title != null) { flag |= m_title.anglb(this); }
-            if (m_units != null) { flag |= m_units.anglb(this); }
-            if (m_GridOptionsReal != null) { flag2 |= m_GridOptionsReal.anglb(this); }
-            if (m_GridOptionsImg != null) { flag2 |= m_GridOptionsImg.anglb(this); }
+            if (m_AngularTickStyle != null) { flag |= m_AngularTickStyle.ChangeParentChartNode(this); }
+            if (m_title != null) { flag |= m_title.ChangeParentChartNode(this); }
+            if (m_units != null) { flag |= m_units.ChangeParentChartNode(this); }
+            if (m_GridOptionsReal != null) { flag2 |= m_GridOptionsReal.ChangeParentChartNode(this); }
+            if (m_GridOptionsImg != null) { flag2 |= m_GridOptionsImg.ChangeParentChartNode(this); }
 
             flag |= flag2;
             // Reattaching either grid options object forces the grid to be rebuilt, in addition to
@@ -559,7 +559,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             if (flag2) { anfdk = true; }
 
 
-            if (m_scaleNib != null) { flag |= m_scaleNib.anglb(this); }
+            if (m_scaleNib != null) { flag |= m_scaleNib.ChangeParentChartNode(this); }
 
             
             return flag;

@@ -140,13 +140,13 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 		}
 
 		#region internal initialisation
-		internal override bool InitializeNodeReferences(IChartNodeInt owner)
+		internal override bool ChangeParentChartNode(IChartNodeInt owner)
 		{
-			bool ready = base.InitializeNodeReferences(owner);
+			bool ready = base.ChangeParentChartNode(owner);
 			// Readiness is ORed, so one node becoming ready is enough for the result to be true.
 			if (this.m_results != null)
 			{
-				ready |= this.m_results.InitializeNodeReferences(this);
+				ready |= this.m_results.ChangeParentChartNode(this);
 			}
 			return ready;
 		}
@@ -349,7 +349,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 			}
 			// Node references and the measured size are refreshed before m_resultBookSizeRD is
 			// read, because the rectangle is built from that size.
-			m_results.InitializeNodeReferences(this);
+			m_results.ChangeParentChartNode(this);
 			m_results.UpdateResultBookSize(iRenderer, this);
 			SizeFloat sizeRD = m_results.m_resultBookSizeRD;
 			// The table sits above the given point: its bottom edge is at locationRD_LT.Y. For

@@ -101,7 +101,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             this.InitializeHandlers();
         }
 
-        internal override bool yyekc(IChartNodeInt mode)
+        internal override bool ChangeParentChartNode(IChartNodeInt mode)
         {
             bool modified = base.yyekc(mode);
             if (this.m_results != null)
@@ -355,7 +355,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             gtawl.cwndv(this.m_Configure.m_AngleLineStyle.m_enumPattern), this.m_Configure.m_AngleLineStyle.m_iPatternScale, (gtasa)this.m_Configure.m_AngleLineStyle.m_enumAntiAliasing, this.m_Configure.m_AngleLineStyle.natjm, gtasd.nkutr, false, false, true);
         }
 
-        internal override RD.PointFloat ywedz(IRenderingEngine engine, RD.PointFloat coord, bool bExternalTrigger)
+        internal override RD.PointFloat GetNearestPointRD(IRenderingEngine engine, RD.PointFloat coord, bool bExternalTrigger)
         {
             if (this.m_target == null)
                 this.m_target = new gtaze();

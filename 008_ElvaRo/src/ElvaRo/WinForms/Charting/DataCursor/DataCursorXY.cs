@@ -102,13 +102,13 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             dataCursor.InvalidateView(0u, null);
         }
 
-        internal override bool CreateView(IChartNodeInt view)
+        internal override bool ChangeParentChartNode(IChartNodeInt view)
         {
-            bool changed = base.CreateView(view);
+            bool changed = base.ChangeParentChartNode(view);
 
             m_viewXY = view as ViewXY;
             if (m_results != null) {
-                changed |= m_results.CreateView(this);
+                changed |= m_results.ChangeParentChartNode(this);
             }
             return changed;
         }
@@ -226,7 +226,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
     /// Finds the closest tracking point over all series that allow cursor tracking, fills the
     /// result tables and draws the cursor. Returns NaN coordinates when nothing matched.
     /// </summary>
-    internal override PointFloat TrackPoint(IRenderingEngine engine, PointFloat cursorPoint, bool mouseMove)
+    internal override PointFloat GetNearestPointRD(IRenderingEngine engine, PointFloat cursorPoint, bool mouseMove)
     {
         // pdb may have been released by FreeFrameMemory, so it is recreated on demand.
         if (pdb == null) {

@@ -73,7 +73,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
 
         #region internal override void DereferenceObject(ChartNode childNode)
 
-        internal override void DereferenceObject(ChartNode childNode)
+        internal override void ImplDispose(ChartNode childNode)
         {
             ViewXY view = m_chartOwner as ViewXY;
 
@@ -159,7 +159,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
         /// Returns Rectangle when there is no symbol, which matches the default shape CreateSymbol
         /// assigns.
         /// </summary>
-        internal override Shape ShapeType()
+        internal override Shape GetShapeShape()
         {
             if (m_symbol != null)
                 return m_symbol.m_enumShape;
@@ -356,7 +356,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
 
         #region internal override bool CheckAssignedXY(IChartNodeInt parentNode)
 
-        internal override bool CheckAssignedXY(IChartNodeInt parentNode)
+        internal override bool ChangeParentChartNode(IChartNodeInt parentNode)
         {
             bool bRet = base.CheckAssignedXY(parentNode);
 

@@ -107,14 +107,14 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
         /// view has replaced its axis, the marker adopts the new axis and recomputes its pixel
         /// position from the stored values.
         /// </summary>
-        internal override bool HandleRefresh(IChartNodeInt sender)
+        internal override bool ChangeParentChartNode(IChartNodeInt sender)
         {
             if (!m_bValid)
             {
                 return false;
             }
 
-            bool ret = base.HandleRefresh(sender);
+            bool ret = base.ChangeParentChartNode(sender);
 
             if (Global.Exists(m_chart, false))
             {
@@ -134,7 +134,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
         /// A marker leaves the owning view's list only once it has been invalidated. A removal
         /// notice for a marker that is still valid leaves the list unchanged.
         /// </summary>
-        internal override void HandleRemoved(ChartNode sender)
+        internal override void ImplDispose(ChartNode sender)
         {
             var viewSmith = m_owner as ViewSmith;
             if (!m_bValid && viewSmith != null)

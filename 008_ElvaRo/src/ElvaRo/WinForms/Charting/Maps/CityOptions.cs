@@ -89,16 +89,16 @@ namespace ElvaRo.WinForms.Charting.Maps
 		/// </summary>
 		/// <param name="owner">New node owner</param>
 		/// <returns>True if modified anything</returns>
-		internal override bool NodeSetOwner( IChartNodeInt owner )
+		internal override bool ChangeParentChartNode( IChartNodeInt owner )
 		{
-			bool mod = base.NodeSetOwner( owner );
+			bool mod = base.ChangeParentChartNode( owner );
 
 			int pc = ( m_listPopulationCategories != null ? m_listPopulationCategories.Count : 0 );
 			for( int i = 0; i < pc; i++ )
 			{
 				if( m_listPopulationCategories[i] != null )
 				{
-					mod |= m_listPopulationCategories[i].NodeSetOwner( this );
+					mod |= m_listPopulationCategories[i].ChangeParentChartNode( this );
 				}
 			}
 			return mod;
@@ -195,7 +195,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 				{
 					pcColNew.m_cityOptions.Target = cityOpts;
 					pcColNew.AddToPopulationCategoryList();
-					foreach( PopulationCategory pc in pcColNew ) pc.NodeSetOwner( cityOpts );
+					foreach( PopulationCategory pc in pcColNew ) pc.ChangeParentChartNode( cityOpts );
 				}
 				cityOpts.CityOptPropChangedNodeChanged( 0, null );
 			}

@@ -316,7 +316,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 
         #region ==================================== Хихецы для синхронизации редактирования свойств ====================================
 
-        internal override void yyekb(object dxsxw, object dxsxx, uint dxsxy, string dxsxz)
+        internal override void ExecPropertyChanged(object dxsxw, object dxsxx, uint dxsxy, string dxsxz)
         {
             if (dxsxx == m_lineStyle)
             {
@@ -327,7 +327,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             base.yyekb(this, dxsxx, dxsxy, dxsxz);
         }
 
-        internal override bool yyekc(IChartNodeInt dxsxw)
+        internal override bool ChangeParentChartNode(IChartNodeInt dxsxw)
         {
             bool flag = base.yyekc(dxsxw);
 

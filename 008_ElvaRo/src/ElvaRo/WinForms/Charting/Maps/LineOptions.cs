@@ -167,7 +167,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 
         #region ==================================== Хихецы для синхронизации редактирования свойств ====================================
 
-        internal override bool yyekc(IChartNodeInt dxsxw)
+        internal override bool ChangeParentChartNode(IChartNodeInt dxsxw)
         {
             bool flag = base.yyekc(dxsxw);
             // Missing styles are recreated before they are attached, so both are never null after

@@ -384,7 +384,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             }
         }
 
-        internal override void ChildPropertyChanged(object relayer, object source, uint flags, string param)
+        internal override void ExecPropertyChanged(object relayer, object source, uint flags, string param)
         {
             if (source == m_lineStyleBorder)
             {
@@ -393,11 +393,11 @@ namespace ElvaRo.WinForms.Charting.Maps
                 flags |= 1024u;
             }
 
-            base.ChildPropertyChanged(this, source, flags, param);
+            base.ExecPropertyChanged(this, source, flags, param);
         }
 
 
-        internal override bool SetSubNodeOwners(IChartNodeInt ownerNode)
+        internal override bool ChangeParentChartNode(IChartNodeInt ownerNode)
         {
             // Uses |= rather than ||, so the fill and the border are always re-owned. The result
             // is true if any of the three calls reports true.

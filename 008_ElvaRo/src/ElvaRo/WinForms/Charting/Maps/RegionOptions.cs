@@ -57,7 +57,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             get
             { return m_lineStyle; }
             set
-            { SetLineStyle(value); rbriz(this, this, 16384u, ""); }
+            { SetLineStyle(value); ExecPropertyChanged(this, this, 16384u, ""); }
         }
 
         /// <summary>
@@ -69,7 +69,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             get
             { return m_bShowLine; }
             set
-            { m_bShowLine = value; rbriz(this, this, 16384u, ""); }
+            { m_bShowLine = value; ExecPropertyChanged(this, this, 16384u, ""); }
         }
 
         /// <summary>
@@ -81,7 +81,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             get
             { return m_fill; }
             set
-            { SetFill(value); rbriz(this, this, 16384u, ""); }
+            { SetFill(value); ExecPropertyChanged(this, this, 16384u, ""); }
         }
 
         /// <summary>
@@ -93,7 +93,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             get
             { return m_itemNameTextStyle; }
             set
-            { SetLabelStyle(value); rbriz(this, this, 16384u, ""); }
+            { SetLabelStyle(value); ExecPropertyChanged(this, this, 16384u, ""); }
         }
 
         /// <summary>
@@ -105,7 +105,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             get
             { return m_bFillVisible; }
             set
-            { m_bFillVisible = value; rbriz(this, this, 16384u, ""); }
+            { m_bFillVisible = value; ExecPropertyChanged(this, this, 16384u, ""); }
         }
 
         /// <summary>
@@ -117,7 +117,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             get
             { return m_bAntialiasFill; }
             set
-            { m_bAntialiasFill = value; rbriz(this, this, 16384u, ""); }
+            { m_bAntialiasFill = value; ExecPropertyChanged(this, this, 16384u, ""); }
         }
 
 
@@ -201,7 +201,7 @@ namespace ElvaRo.WinForms.Charting.Maps
         {
             m_lineStyle = value;
             if (m_lineStyle != null)
-                m_lineStyle.rbrjb(this);
+                m_lineStyle.ChangeParentChartNode(this);
             else CreateLineStyle();
         }
 
@@ -214,7 +214,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             if (value == m_fill) return;
             if (m_fill != null) m_fill.Dispose();
             m_fill = value;
-            if (m_fill != null) m_fill.rbrjb(this);
+            if (m_fill != null) m_fill.ChangeParentChartNode(this);
         }
 
         /// <summary>
@@ -226,7 +226,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             if (m_itemNameTextStyle != null) m_itemNameTextStyle.Dispose();
             m_itemNameTextStyle = value;
             if (m_itemNameTextStyle != null)
-                m_itemNameTextStyle.rbrjb(this);
+                m_itemNameTextStyle.ChangeParentChartNode(this);
         }
 
         void CreateLineStyle()
@@ -256,26 +256,26 @@ namespace ElvaRo.WinForms.Charting.Maps
 
         #region IChartNode members.
 
-        internal override void rbriz(object sender, object node, uint flags, string propertyName)
+        internal override void ExecPropertyChanged(object sender, object node, uint flags, string propertyName)
         {
             // Changes coming from the fill always carry the redraw flag 16384.
             if (sender == m_fill) flags |= 16384u;
-            base.rbriz(this, node, flags, propertyName);
+            base.ExecPropertyChanged(this, node, flags, propertyName);
         }
 
         /// <summary>
         /// Recreates any child that was set to null, then attaches all three. The | operator
         /// ensures that every child's rbrjb runs.
         /// </summary>
-        internal override bool rbrjb(IChartNodeInt owner)
+        internal override bool ChangeParentChartNode(IChartNodeInt owner)
         {
-            bool bStyleChanged = base.rbrjb(owner);
+            bool bStyleChanged = base.ChangeParentChartNode(owner);
             if (m_lineStyle == null) m_lineStyle = new LineStyle(this);
             if (m_itemNameTextStyle == null) m_itemNameTextStyle = new MapItemTitle(this, tawcm.rbiuc);
             if (m_fill == null) m_fill = new Fill(this);
-            return bStyleChanged | m_lineStyle.rbrjb(this)
-                                  | m_itemNameTextStyle.rbrjb(this)
-                                  | m_fill.rbrjb(this);
+            return bStyleChanged | m_lineStyle.ChangeParentChartNode(this)
+                                  | m_itemNameTextStyle.ChangeParentChartNode(this)
+                                  | m_fill.ChangeParentChartNode(this);
         }
 
         #endregion

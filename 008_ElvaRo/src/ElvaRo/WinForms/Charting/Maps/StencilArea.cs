@@ -425,7 +425,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             return "";
         }
 
-        internal override bool SetOwner(IChartNodeInt owner)
+        internal override bool ChangeParentChartNode(IChartNodeInt owner)
         {
             bool result = base.SetOwner(owner);
             m_intensityStencil = owner as IntensitySeriesStencil;

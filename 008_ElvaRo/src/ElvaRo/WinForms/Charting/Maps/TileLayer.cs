@@ -1513,7 +1513,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                 }
                 this.m_bRedrawing = true;
             }
-            this.OnChartPropertyChanged(this, this, 0, "");
+            this.ExecPropertyChanged(this, this, 0, "");
             this.m_bRedrawing = false;
         }
 
@@ -2064,7 +2064,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 
             if (force)
             {
-                OnChartPropertyChanged(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
             else
             {
@@ -2167,7 +2167,7 @@ namespace ElvaRo.WinForms.Charting.Maps
         /// A re-entrancy guard makes nested change notifications from the same layer return at
         /// once. The guard is cleared on every path, including the disposing return.
         /// </summary>
-        internal override void OnChartPropertyChanged(object sender, object source, uint changeFlags, string propertyName)
+        internal override void ExecPropertyChanged(object sender, object source, uint changeFlags, string propertyName)
         {
             lock (m_oIsInCPC)
             {
@@ -2209,13 +2209,13 @@ namespace ElvaRo.WinForms.Charting.Maps
                     {
                         if (m_map != null)
                         {
-                            m_map.OnChartPropertyChanged(sender, source, changeFlags, propertyName);
+                            m_map.ExecPropertyChanged(sender, source, changeFlags, propertyName);
                         }
                     }));
                 }
                 else
                 {
-                    m_map.OnChartPropertyChanged(sender, source, changeFlags, propertyName);
+                    m_map.ExecPropertyChanged(sender, source, changeFlags, propertyName);
                 }
             }
 
@@ -2225,9 +2225,9 @@ namespace ElvaRo.WinForms.Charting.Maps
             }
         }
 
-        internal override bool UpdateOwner(IChartNodeInt parent)
+        internal override bool ChangeParentChartNode(IChartNodeInt parent)
         {
-            bool hasChanged = base.UpdateOwner(parent);
+            bool hasChanged = base.ChangeParentChartNode(parent);
             if (parent != this && this.m_map == null)
             {
                 hasChanged = true;
@@ -2242,7 +2242,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             // NullReferenceException.
             if (m_bingOptions == null)
             {
-                hasChanged |= m_bingOptions.UpdateOwner(this);
+                hasChanged |= m_bingOptions.ChangeParentChartNode(this);
             }
 
             hasChanged |= SetFetcherOwners();
@@ -2254,7 +2254,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                     IChartNodeInt node = (de.Value as IChartNodeInt);
                     if (node != null)
                     {
-                        hasChanged |= node.UpdateOwner(this);
+                        hasChanged |= node.ChangeParentChartNode(this);
                     }
                 }
             }
@@ -2265,7 +2265,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                     IChartNodeInt node = (de.Value as IChartNodeInt);
                     if (node != null)
                     {
-                        hasChanged |= node.UpdateOwner(this);
+                        hasChanged |= node.ChangeParentChartNode(this);
                     }
                 }
             }

@@ -115,7 +115,7 @@ namespace ElvaRo.WinForms.Charting.OverlayElements
       set
       {
         m_dAngle = value;
-        OnDataChanged(this, this, 0, "");
+        ExecPropertyChanged(this, this, 0, "");
       }
     }
 
@@ -130,7 +130,7 @@ namespace ElvaRo.WinForms.Charting.OverlayElements
         // again keeps it alive.
         if (m_pnAnchor != null && m_pnAnchor != value)
           m_pnAnchor.Dispose();
-        m_pnAnchor = value; OnDataChanged(this, this, 0, "");
+        m_pnAnchor = value; ExecPropertyChanged(this, this, 0, "");
       }
     }
 
@@ -143,7 +143,7 @@ namespace ElvaRo.WinForms.Charting.OverlayElements
       {
         if (m_pnLocation != null && m_pnLocation != value)
           m_pnLocation.Dispose();
-        m_pnLocation = value; OnDataChanged(this, this, 0, "");
+        m_pnLocation = value; ExecPropertyChanged(this, this, 0, "");
       }
     }
     /// <summary>
@@ -158,7 +158,7 @@ namespace ElvaRo.WinForms.Charting.OverlayElements
         if (m_size != null && m_size != value)
           m_size.Dispose();
         m_size = value;
-        OnDataChanged(this, this, 0, "");
+        ExecPropertyChanged(this, this, 0, "");
       }
     }
 
@@ -168,7 +168,7 @@ namespace ElvaRo.WinForms.Charting.OverlayElements
     public bool LimitInsideGraphMargins
     {
       get { return m_bLimitInsideGraphMargins; }
-      set { m_bLimitInsideGraphMargins = value; OnDataChanged(this, this, 0, ""); }
+      set { m_bLimitInsideGraphMargins = value; ExecPropertyChanged(this, this, 0, ""); }
     }
 
     /// <see cref="Visible"/>
@@ -177,7 +177,7 @@ namespace ElvaRo.WinForms.Charting.OverlayElements
     public bool Visible
     {
       get {  return m_bVisible; }
-      set { m_bVisible = value; OnDataChanged(this, this, 0, ""); }
+      set { m_bVisible = value; ExecPropertyChanged(this, this, 0, ""); }
     }
 
     /// <see cref="Shadow"/>
@@ -190,7 +190,7 @@ namespace ElvaRo.WinForms.Charting.OverlayElements
         if (m_shadow != null && m_shadow != value)
           m_shadow.Dispose();
         m_shadow = value;
-        OnDataChanged(this, this, 0, "");
+        ExecPropertyChanged(this, this, 0, "");
       }
     }
 
@@ -202,7 +202,7 @@ namespace ElvaRo.WinForms.Charting.OverlayElements
       set { if (m_border != null && m_border != value)
           m_border.Dispose();
         m_border = value;
-                OnDataChanged(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
       }
     }
 
@@ -220,37 +220,37 @@ namespace ElvaRo.WinForms.Charting.OverlayElements
           if (m_fill != null)
             m_fill.Dispose();
           m_fill = value;
-          m_fill.SetHash(this);
+          m_fill.ChangeParentChartNode(this);
         }
-        OnDataChanged(this, this, 0, "");
+        ExecPropertyChanged(this, this, 0, "");
       }
     }
 
     /// <see cref="ChartNode.OnDataChanged"/>
-    internal override void OnDataChanged(object sender, object data, uint info, string e)
+    internal override void ExecPropertyChanged(object sender, object data, uint info, string e)
     {
-      base.OnDataChanged(sender, data, info, e);
+      base.ExecPropertyChanged(sender, data, info, e);
     }
 
     /// <summary>
     /// Inform chart background fill to update
     /// </summary>
     /// <returns></returns>
-    internal override bool SetHash(IChartNodeInt chart)
+    internal override bool ChangeParentChartNode(IChartNodeInt chart)
     {
-      bool bRet = base.SetHash(chart);
+      bool bRet = base.ChangeParentChartNode(chart);
       if (m_shadow != null)
-        bRet |= m_shadow.SetHash(this);
+        bRet |= m_shadow.ChangeParentChartNode(this);
       if (m_fill != null)
-        bRet |= m_fill.SetHash(this);
+        bRet |= m_fill.ChangeParentChartNode(this);
       if (m_border != null)
-        bRet |= m_border.SetHash(this);
+        bRet |= m_border.ChangeParentChartNode(this);
       if (m_pnLocation != null)
-        bRet |= m_pnLocation.SetHash(this);
+        bRet |= m_pnLocation.ChangeParentChartNode(this);
       if (m_size != null)
-        bRet |= m_size.SetHash(this);
+        bRet |= m_size.ChangeParentChartNode(this);
       if (m_pnAnchor != null)
-        bRet |= m_pnAnchor.SetHash(this);
+        bRet |= m_pnAnchor.ChangeParentChartNode(this);
       return bRet;
     }
 

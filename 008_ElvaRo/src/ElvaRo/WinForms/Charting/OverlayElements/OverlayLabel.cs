@@ -76,7 +76,7 @@ namespace ElvaRo.WinForms.Charting.OverlayElements
         if (m_textStyle != null && m_textStyle != value)
           m_textStyle.Dispose();
         m_textStyle = value;
-        OnDataChanged(this, this, 0, "");
+        ExecPropertyChanged(this, this, 0, "");
       }
     }
 
@@ -92,7 +92,7 @@ namespace ElvaRo.WinForms.Charting.OverlayElements
         // A new text clears the cached text bounds, so the size is measured again on the next
         // draw.
         m_textStyle.m_rectLastSeenGeometry = RectangleRD.Empty;
-        OnDataChanged(this, this, 0, "");
+        ExecPropertyChanged(this, this, 0, "");
       }
     }
 
@@ -100,12 +100,12 @@ namespace ElvaRo.WinForms.Charting.OverlayElements
     /// Hash to update background and border
     /// </summary>
     /// <returns></returns>
-    internal override bool SetHash(IChartNodeInt chart)
+    internal override bool ChangeParentChartNode(IChartNodeInt chart)
     {
       bool bRet = false;
-      bRet |= base.SetHash(chart);
+      bRet |= base.ChangeParentChartNode(chart);
       if (m_textStyle != null)
-        bRet |= m_textStyle.SetHash(this);
+        bRet |= m_textStyle.ChangeParentChartNode(this);
       return bRet;
     }
   }

@@ -454,7 +454,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             m_valueLabelStyle = new ValueTitle3DBar(this, global::taspf.amyvw);
             // The shadow is attached to m_title, which at construction time is still null because
             // CreateTitle runs after this method in Initialize.
-            m_valueLabelStyle.m_shadow.anglb(m_title);
+            m_valueLabelStyle.m_shadow.ChangeParentChartNode(m_title);
             m_valueLabelStyle.m_bVisible = false;
             m_valueLabelStyle.m_strTitleText = "";
             m_valueLabelStyle.m_dAngle = 0.0;
@@ -518,7 +518,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             m_valueLabelStyle = valueLabelStyle;
             if (m_valueLabelStyle != null)
             {
-                m_valueLabelStyle.anglb(this);
+                m_valueLabelStyle.ChangeParentChartNode(this);
             }
             else
             {
@@ -539,7 +539,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             m_title = title;
             if (m_title != null)
             {
-                m_title.anglb(this);
+                m_title.ChangeParentChartNode(this);
             }
             else
             {
@@ -647,7 +647,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             SetCurrentValue(ValueCountProperty, m_iActualPointCount);
             if (invalidateChart)
             {
-                angla(this, this, 0u, "");
+                ExecPropertyChanged(this, this, 0u, "");
             }
             return m_iActualPointCount;
         }
@@ -1168,7 +1168,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
                 SetCurrentValue(ValuesProperty, m_aValues);
                 SetCurrentValue(ValueCountProperty, m_iActualPointCount);
             }
-            angla(this, this, 0u, "");
+            ExecPropertyChanged(this, this, 0u, "");
         }
 
         /// <summary>
@@ -1227,7 +1227,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             base.Dispose(disposing);
         }
 
-        internal override int angnd()
+        internal override int GetDataPointCount()
         {
             return m_iActualPointCount;
         }
@@ -1246,7 +1246,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             return new PointDouble3D(double.MinValue, double.MinValue, double.MinValue);
         }
 
-        internal override string angmz()
+        internal override string GetTitleText()
         {
             if (m_title == null)
             {
@@ -1311,20 +1311,20 @@ namespace ElvaRo.WinForms.Charting.Series3D
         /// Any change invalidation frees draw data first so the next draw rebuilds meshes for the
         /// new state.
         /// </summary>
-        internal override void angla(object sender, object source, uint flags, string reason)
+        internal override void ExecPropertyChanged(object sender, object source, uint flags, string reason)
         {
             FreeDrawData();
             andbq();
-            base.angla(this, source, flags, reason);
+            base.ExecPropertyChanged(this, source, flags, reason);
         }
 
         /// <summary>
         /// On attach, every stored value, including spare slots past the count, is pointed back at
         /// this series, and the material is attached too.
         /// </summary>
-        internal override bool anglb(IChartNodeInt owner)
+        internal override bool ChangeParentChartNode(IChartNodeInt owner)
         {
-            bool num = base.anglb(owner);
+            bool num = base.ChangeParentChartNode(owner);
             if (m_aValues != null)
             {
                 for (int i = m_aValues.Length, j = 0; j < i; j++)
@@ -1337,7 +1337,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             }
             if (m_material != null)
             {
-                num |= m_material.anglb(this);
+                num |= m_material.ChangeParentChartNode(this);
             }
             return num;
         }

@@ -1640,7 +1640,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
     /// <summary>
     /// Removes the series from the owner view's series list.
     /// </summary>
-    internal override void ywnjt(ChartNode node)
+    internal override void ImplDispose(ChartNode node)
     {
       View3D owner = natiw as View3D;
       if (dwjyf && owner != null && owner.m_listPointLineSeries3D != null)
@@ -2167,7 +2167,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
     /// Gives the amount of points.
     /// </summary>
     /// <returns></returns>
-    internal override int whdff()
+    internal override int GetDataPointCount()
     {
       return m_iPointCount;
     }

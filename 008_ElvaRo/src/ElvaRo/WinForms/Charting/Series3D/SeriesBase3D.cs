@@ -243,7 +243,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 			set 
 			{
 				SetMaterial( value );
-				NotifyObservers( InvalidateReason.SettingsChanged, ""  );
+				ExecPropertyChanged( InvalidateReason.SettingsChanged, ""  );
 			}
 		}
 
@@ -276,7 +276,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 				SetXAxisBinding( value );
 				// Only the X and Z setters send ResourceAssigned alone. The Y setter also sends
 				// SubcomponentInvalidated.
-				NotifyObservers( InvalidateReason.ResourceAssigned, "" );
+				ExecPropertyChanged( InvalidateReason.ResourceAssigned, "" );
 			}
 		}
 
@@ -309,7 +309,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 			set 
 			{
 				SetYAxisBinding( value );
-				NotifyObservers( InvalidateReason.ResourceAssigned | InvalidateReason.SubcomponentInvalidated, "" );
+				ExecPropertyChanged( InvalidateReason.ResourceAssigned | InvalidateReason.SubcomponentInvalidated, "" );
 				
 			}
 		}
@@ -341,7 +341,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 			set 
 			{
 				SetZAxisBinding( value );
-				NotifyObservers( InvalidateReason.ResourceAssigned, "" );
+				ExecPropertyChanged( InvalidateReason.ResourceAssigned, "" );
 			}
 		}
 
@@ -367,7 +367,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 			set
 			{
 				m_bIncludeInAutoFit = value;
-				NotifyObservers( InvalidateReason.SettingsChanged, "" );
+				ExecPropertyChanged( InvalidateReason.SettingsChanged, "" );
 			}
 			get
 			{
@@ -384,7 +384,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 			set
 			{
 				m_bVisible = value;
-				NotifyObservers( InvalidateReason.SettingsChanged, "" );
+				ExecPropertyChanged( InvalidateReason.SettingsChanged, "" );
 			}
 			get
 			{
@@ -401,7 +401,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 			set
 			{
 				m_bShowInLegendBox = value;
-				NotifyObservers( InvalidateReason.UnInvalidatedChanges, "" );
+				ExecPropertyChanged( InvalidateReason.UnInvalidatedChanges, "" );
 			}
 			get
 			{
@@ -432,7 +432,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 			{
 				// The notification is sent only when the value actually changes.
 				if ( SetVariableValue<bool>( ref this.m_bEnableCursorTracking, value ) )
-					NotifyObservers( InvalidateReason.SettingsChanged, "" );
+					ExecPropertyChanged( InvalidateReason.SettingsChanged, "" );
 			}
 			get
 			{
@@ -452,7 +452,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 			set
 			{
 				m_iLegendBoxOrderIndex = value;
-				NotifyObservers( InvalidateReason.UnInvalidatedChanges, "" );
+				ExecPropertyChanged( InvalidateReason.UnInvalidatedChanges, "" );
 			}
 			get
 			{
@@ -633,7 +633,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 		{
 			// Clearing this flag forces GetMinMaxValues to scan the points again on its next call.
 			this.m_bDataMinMaxValid = false;
-			this.NotifyObservers( InvalidateReason.DataChanged, "" );
+			this.ExecPropertyChanged( InvalidateReason.DataChanged, "" );
 		}
 	
 		#endregion	// invalidation
@@ -846,12 +846,12 @@ namespace ElvaRo.WinForms.Charting.Series3D
 		/// <summary>
 		/// The sender argument is ignored, and observers always see this series as the sender.
 		/// </summary>
-		internal override void NotifyObservers( object sender, object context, uint invalidateReason, string component )
+		internal override void ExecPropertyChanged( object sender, object context, uint invalidateReason, string component )
 		{
-			base.NotifyObservers( this, context, invalidateReason, component );
+			base.ExecPropertyChanged( this, context, invalidateReason, component );
 		}
 
-		internal override bool PullChartNodes( IChartNodeInt newOwner )
+		internal override bool ChangeParentChartNode( IChartNodeInt newOwner )
 		{
 			bool somethingDirty = base.PullChartNodes( newOwner );
 			// If any axis is missing, the axes are bound again and the drawing and legend data are

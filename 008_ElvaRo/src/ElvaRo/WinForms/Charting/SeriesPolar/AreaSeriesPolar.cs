@@ -116,7 +116,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 		/// <summary>
 		/// Removes the series from the owner view's area series list when it has been destroyed.
 		/// </summary>
-		internal override void DestroyOwnObject(ChartNode refNode)
+		internal override void ImplDispose(ChartNode refNode)
 		{
 			ViewPolar.ViewPolar view = this.m_owner as ViewPolar.ViewPolar;
 			// Removes the series from the view's area list only once it is marked destroyed. The

@@ -72,13 +72,13 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 		}
 
 		[Description("Set subnode owners.")]
-		internal override bool SetOwnerview(IChartNodeInt node)
+		internal override bool ChangeParentChartNode(IChartNodeInt node)
 		{
 			if (DisposeInProgress)
 			{
 				return false;
 			}
-			bool result = base.SetOwnerview(node);
+			bool result = base.ChangeParentChartNode(node);
 			ViewPolar viewPolar = node as ViewPolar;
 			// The axis is resolved from m_iAssignPolarAxisIndex only once, when no axis is
 			// assigned yet and the owner view has active graphics.
@@ -129,7 +129,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 			}
 		}
 
-		internal override void RemoveFromViewOwnerLists(ChartNode chartNode)
+		internal override void ImplDispose(ChartNode chartNode)
 		{
 			ViewPolar viewPolar = (object)m_refOwner as ViewPolar;
 			if (DisposeInProgress && viewPolar != null && viewPolar.m_listIntensityGridSeries != null)
@@ -184,7 +184,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 			}
 		}
 
-		internal override void MarkChanges(double fts)
+		internal override void OnRangeChanged(double fts)
 		{
 			// Skips work until the axis has been rendered at least one pixel wide.
 			if (m_refAssignedAxisPolar == null || m_refDxOwnerview == null || m_refAssignedAxisPolar.RenderedDiameter < 1.0)

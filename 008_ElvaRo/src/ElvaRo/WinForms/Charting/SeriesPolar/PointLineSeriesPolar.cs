@@ -76,7 +76,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 		/// units and colours prefilled with the line colour. The handler may return a different
 		/// number of points. Returns null when there are no coordinates or no subscriber.
 		/// </summary>
-		internal override int[] PopulateCustomLineCoordsAndColors(ref PointFloat[] coords, bool bAllowManipulateCoords, bool bAllowManipulateColors, ref int[] rgnDataPointIndices)
+		internal override int[] MakeCustomLinePointColorAndShaping(ref PointFloat[] coords, bool bAllowManipulateCoords, bool bAllowManipulateColors, ref int[] rgnDataPointIndices)
 		{
 			if (coords == null || coords.Length == 0)
 			{
@@ -146,7 +146,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 			return base.ManipulateLineColorForColorStyle();
 		}
 
-		internal override void RemoveFromViewOwnerLists(ChartNode chartNode)
+		internal override void ImplDispose(ChartNode chartNode)
 		{
 			ViewPolar viewPolar = (object)m_refOwner as ViewPolar;
 			if (DisposeInProgress && viewPolar != null && viewPolar.m_listPolarLineSeries != null)

@@ -147,9 +147,9 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
             m_legendBoxObject = new LegendBoxObject(this);
         }
 
-        internal override bool Inspect(IChartNodeInt parent)
+        internal override bool ChangeParentChartNode(IChartNodeInt parent)
         {
-            bool changed = base.Inspect(parent);
+            bool changed = base.ChangeParentChartNode(parent);
             // Rebind the axis from its stored index, which is set after construction or
             // deserialization when the axis reference is not yet known. Without a view the
             // inspection stops and reports no change.
@@ -165,21 +165,21 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
             // A missing title, fill or border is recreated with defaults, and the change is
             // reported so the owner redraws.
             if (m_title != null)
-                changed |= m_title.Inspect(this);
+                changed |= m_title.ChangeParentChartNode(this);
             else
             {
                 CreateTitle();
                 changed = true;
             }
             if (m_fill != null)
-                changed |= m_fill.Inspect(this);
+                changed |= m_fill.ChangeParentChartNode(this);
             else
             {
                 CreateFill();
                 changed = true;
             }
             if (m_lineStyleBorder != null)
-                changed |= m_lineStyleBorder.Inspect(this);
+                changed |= m_lineStyleBorder.ChangeParentChartNode(this);
             else
             {
                 CreateBorderStyle();
@@ -281,7 +281,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
         }
 
 
-        internal override void OnObjectRemoval(ChartNode obj)
+        internal override void ImplDispose(ChartNode obj)
         {
             ViewPolar viewPolar = m_chartInt as ViewPolar;
             // Removes from the view's sector list only while this sector is being disposed.
@@ -302,7 +302,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
                 m_title.Dispose();
             m_title = value;
             if (m_title != null)
-                m_title.Inspect(this);
+                m_title.ChangeParentChartNode(this);
         }
 
         #endregion Title
@@ -320,7 +320,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
                 m_fill.Dispose();
             m_fill = value;
             if (m_fill != null)
-                m_fill.Inspect(this);
+                m_fill.ChangeParentChartNode(this);
 
         }
         #endregion Fill
@@ -332,7 +332,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
                 m_lineStyleBorder.Dispose();
             m_lineStyleBorder = value;
             if (m_lineStyleBorder != null)
-                m_lineStyleBorder.Inspect(this);
+                m_lineStyleBorder.ChangeParentChartNode(this);
         }
         #endregion LineStyle
 
@@ -383,7 +383,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
                 m_title.Dispose();
            
             m_title = new PolarSectorTitle(this, AlignmentHorizontal.Center);
-            m_title.m_shadow.Inspect(m_title);
+            m_title.m_shadow.ChangeParentChartNode(m_title);
             m_title.m_bVisible = false;
             m_title.m_strTitleText = LocalizationManager.m_definitionFillProperties;
             m_title.m_dAngle = 0.0;
@@ -410,7 +410,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
             m_fill.m_enumGradientFillType = GradientFill.Solid;
         }
 
-        internal override void OnSomethingChanged(object sender, object param, uint actionCode, string strPropertyName)
+        internal override void ExecPropertyChanged(object sender, object param, uint actionCode, string strPropertyName)
         {
             if (m_chartInt != null)
             {
@@ -422,7 +422,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
                     actionCode |= Const.ACTION_REDRAW_DATA;
                 }
             }
-            base.OnSomethingChanged(this, param, actionCode, strPropertyName);
+            base.ExecPropertyChanged(this, param, actionCode, strPropertyName);
         }
 
         #region | ** Properties ** |
@@ -1042,7 +1042,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
         public BorderStyle BorderLocation
         {
             get { return m_edgeStyle; }
-            set { m_edgeStyle = value; OnSomethingChanged(this, this, Const.ACTION_REPOSITION_OBJECTS, ""); }
+            set { m_edgeStyle = value; ExecPropertyChanged(this, this, Const.ACTION_REPOSITION_OBJECTS, ""); }
         }
 
 
@@ -1069,7 +1069,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
                         throw (new Exception(LocalizationManager.m_polarView_IndexError));
                     }
                     if (m_axisPolar != axisPrev)
-                        OnSomethingChanged(this, this, Const.ACTION_REPOSITION_OBJECTS | Const.ACTION_REDRAW_DATA, "");
+                        ExecPropertyChanged(this, this, Const.ACTION_REPOSITION_OBJECTS | Const.ACTION_REDRAW_DATA, "");
                     // The stored index becomes -1 whenever no axis ends up assigned.
                     m_iAssignPolarAxisIndex = m_axisPolar != null ? value : -1;
                 }
@@ -1083,7 +1083,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
         public PolarSectorTitle Title
         {
             get { return m_title; }
-            set { Title_DataChanged(value); OnSomethingChanged(this, this, 0, ""); }
+            set { Title_DataChanged(value); ExecPropertyChanged(this, this, 0, ""); }
         }
 
         /// <summary>
@@ -1093,7 +1093,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
         public Fill Fill
         {
             get { return m_fill; }
-            set { Fill_DataChanged(value); OnSomethingChanged(this, this, Const.ACTION_REDRAW_DATA | Const.ACTION_REPOSITION_OBJECTS, ""); }
+            set { Fill_DataChanged(value); ExecPropertyChanged(this, this, Const.ACTION_REDRAW_DATA | Const.ACTION_REPOSITION_OBJECTS, ""); }
         }
 
         /// <summary>
@@ -1103,7 +1103,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
         public LineStyle BorderlineStyle
         {
             get { return m_lineStyleBorder; }
-            set { LineStyle_DataChanged(value); OnSomethingChanged(this, this, Const.ACTION_REPOSITION_OBJECTS, ""); }
+            set { LineStyle_DataChanged(value); ExecPropertyChanged(this, this, Const.ACTION_REPOSITION_OBJECTS, ""); }
         }
 
         /// <summary>
@@ -1119,7 +1119,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
                 // Each angle is stored twice, in degrees for the UI and in radians for drawing,
                 // and the setter updates both.
                 m_dBeginAngle = MathRoutines.DegreesAsRadians(value);
-                OnSomethingChanged(this, this, Const.ACTION_REPOSITION_OBJECTS, ""); 
+                ExecPropertyChanged(this, this, Const.ACTION_REPOSITION_OBJECTS, ""); 
 
             }
         }
@@ -1135,7 +1135,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
             {
                 m_dEndAngleUI = value;
                 m_dEndAngle = MathRoutines.DegreesAsRadians(value);
-                OnSomethingChanged(this, this, Const.ACTION_REPOSITION_OBJECTS, ""); 
+                ExecPropertyChanged(this, this, Const.ACTION_REPOSITION_OBJECTS, ""); 
             }
 
         }
@@ -1147,7 +1147,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
         public double MinAmplitude
         {
             get { return m_dMinAmplitude; }
-            set { m_dMinAmplitude = value; OnSomethingChanged(this, this, Const.ACTION_REPOSITION_OBJECTS, ""); }
+            set { m_dMinAmplitude = value; ExecPropertyChanged(this, this, Const.ACTION_REPOSITION_OBJECTS, ""); }
         }
 
         /// <summary>
@@ -1157,7 +1157,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
         public double MaxAmplitude
         {
             get { return m_dMaxAmplitude; }
-            set { m_dMaxAmplitude = value; OnSomethingChanged(this, this, Const.ACTION_REPOSITION_OBJECTS, ""); }
+            set { m_dMaxAmplitude = value; ExecPropertyChanged(this, this, Const.ACTION_REPOSITION_OBJECTS, ""); }
         }
 
         /// <summary>
@@ -1167,7 +1167,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
         public bool Behind
         {
             get { return m_bIsBehind; }
-            set { m_bIsBehind = value; OnSomethingChanged(this, this, 0, ""); }
+            set { m_bIsBehind = value; ExecPropertyChanged(this, this, 0, ""); }
         }
 
         /// <summary>
@@ -1177,7 +1177,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
         public bool Visible
         {
             get { return m_bVisible; }
-            set { m_bVisible = value; OnSomethingChanged(this, this, 0, ""); }
+            set { m_bVisible = value; ExecPropertyChanged(this, this, 0, ""); }
         }
 
         /// <summary>
@@ -1187,7 +1187,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
         public bool ShowInLegendBox
         {
             get { return m_bShowInLegendBox; }
-            set { m_bShowInLegendBox = value; OnSomethingChanged(this, this, Const.ACTION_SHOW_IN_LEGEND_BOX_STATE_CHANGED, ""); }
+            set { m_bShowInLegendBox = value; ExecPropertyChanged(this, this, Const.ACTION_SHOW_IN_LEGEND_BOX_STATE_CHANGED, ""); }
         }
 
         /// <summary>
@@ -1200,7 +1200,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
             set
             {
                 if (ClipInsideGraph_Changed(value))
-                    OnSomethingChanged(this, this, 0, "");
+                    ExecPropertyChanged(this, this, 0, "");
             }
 
         }
@@ -1215,7 +1215,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
             set
             {
                 if (CenterClipping_Changed(value))
-                    OnSomethingChanged(this, this, 0, "");
+                    ExecPropertyChanged(this, this, 0, "");
             }
 
         }
@@ -1229,7 +1229,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
         {
             get { return m_iLegendBoxOrderIndex; }
             // Reordering requires an attached view, because the legend box is modified through it.
-            set { m_iLegendBoxOrderIndex = value; m_viewPolar.m_viewPolar.m_legendBox.Modify(); OnSomethingChanged(this, this, Const.ACTION_SHOW_IN_LEGEND_BOX_STATE_CHANGED, ""); }
+            set { m_iLegendBoxOrderIndex = value; m_viewPolar.m_viewPolar.m_legendBox.Modify(); ExecPropertyChanged(this, this, Const.ACTION_SHOW_IN_LEGEND_BOX_STATE_CHANGED, ""); }
         }
 
 

@@ -72,9 +72,9 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
         /// <summary>
         /// Used to check whether all relevant axes exist before rendering is invoked.
         /// </summary>
-        internal override bool CheckAxes(IChartNodeInt owner)
+        internal override bool ChangeParentChartNode(IChartNodeInt owner)
         {
-            bool bAxisCheckOK = base.CheckAxes(owner);
+            bool bAxisCheckOK = base.ChangeParentChartNode(owner);
 
             // Lazily binds the axis from the owner view when no axis reference exists yet. An
             // index of -1 means the series is deliberately unassigned.
@@ -144,7 +144,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
         /// Converts the points to screen coordinates and rebuilds the area, line and point
         /// graphics. It also fills m_PreCalculatedPF, which the data cursor reads.
         /// </summary>
-        internal override void MakeChart(double zoomLevel)
+        internal override void OnRangeChanged(double zoomLevel)
         {
             // Without an axis or styles nothing can be drawn. In that case the previous graphics
             // and m_PreCalculatedPF are left untouched.

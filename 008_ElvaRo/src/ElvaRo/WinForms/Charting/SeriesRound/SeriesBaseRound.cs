@@ -254,7 +254,7 @@ namespace ElvaRo.WinForms.Charting.SeriesRound
 			m_lineStyle = value;
 			if (m_lineStyle != null)
 			{
-				m_lineStyle.ProcessTheme(this);
+				m_lineStyle.ChangeParentChartNode(this);
 				return;
 			}
 			if (m_bRecreateDefaults)
@@ -269,7 +269,7 @@ namespace ElvaRo.WinForms.Charting.SeriesRound
 			m_pointStyle = value;
 			if (m_pointStyle != null)
 			{
-				m_pointStyle.ProcessTheme(this);
+				m_pointStyle.ChangeParentChartNode(this);
 				return;
 			}
 			if (m_bRecreateDefaults)
@@ -284,7 +284,7 @@ namespace ElvaRo.WinForms.Charting.SeriesRound
 			m_title = value;
 			if (m_title != null)
 			{
-				m_title.ProcessTheme(this);
+				m_title.ChangeParentChartNode(this);
 				return;
 			}
 			if (m_bRecreateDefaults)
@@ -726,7 +726,7 @@ namespace ElvaRo.WinForms.Charting.SeriesRound
 		/// Changes coming from style, colour or palette children also need a data and view rebuild.
 		/// A title change repaints the whole chart.
 		/// </summary>
-		internal override void OnPropertyChanged(object sender, object obj, uint value, string name)
+		internal override void ExecPropertyChanged(object sender, object obj, uint value, string name)
 		{
 			if (m_owner != null)
 			{
@@ -755,16 +755,16 @@ namespace ElvaRo.WinForms.Charting.SeriesRound
 			base.OnPropertyChanged(this, obj, value, name);
 		}
 
-		internal override bool ProcessTheme(IChartNodeInt refNode)
+		internal override bool ChangeParentChartNode(IChartNodeInt refNode)
 		{
-			bool bFlag = base.ProcessTheme(refNode);
+			bool bFlag = base.ChangeParentChartNode(refNode);
 
 			if (m_lineStyle != null)
-				bFlag |= m_lineStyle.ProcessTheme(this);
+				bFlag |= m_lineStyle.ChangeParentChartNode(this);
 			if (m_pointStyle != null)
-				bFlag |= m_pointStyle.ProcessTheme(this);
+				bFlag |= m_pointStyle.ChangeParentChartNode(this);
 			if (m_title != null)
-				bFlag |= m_title.ProcessTheme(this);
+				bFlag |= m_title.ChangeParentChartNode(this);
 
 			// Any theme change also makes the legend bounds stale.
 			m_bLegendBoxUpdateRequired |= bFlag;

@@ -44,7 +44,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         #endregion
 
         #region inherited
-        internal override void DetachFromParent(ChartNode node)
+        internal override void ImplDispose(ChartNode node)
         {
             // Removes the band from its view's band list only when automatic removal is on and the
             // parent is a ViewXY.
@@ -109,7 +109,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         /// Returns false with null text when there is no title. Otherwise the title text is
         /// returned and ShowInLegendBox decides visibility.
         /// </summary>
-        internal override bool d_ShowLegendBoxItem(out string strText)
+        internal override bool GetSeriesName(out string strText)
         {
             if (m_title != null)
             {
@@ -253,7 +253,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         }
 
         /// <inheritdoc/>
-        internal override bool SetOwner(IChartNodeInt node)
+        internal override bool ChangeParentChartNode(IChartNodeInt node)
         {
             bool ret = base.SetOwner(node);
 
@@ -331,7 +331,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 }
 
                 // set changed components, only data is changed (values)
-                this.NotifyChanged(this, this, changedComponents, "");
+                this.ExecPropertyChanged(this, this, changedComponents, "");
             }
         }
 
@@ -1352,7 +1352,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             set
             {
                 this.SetTitle(value);
-                NotifyChanged(this, this, ChangedData, "");
+                ExecPropertyChanged(this, this, ChangedData, "");
             }
         }
         internal AxisBinding m_enumBinding;
@@ -1369,7 +1369,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             set
             {
                 m_enumBinding = value;
-                NotifyChanged(this, this, ChangedData, "");
+                ExecPropertyChanged(this, this, ChangedData, "");
             }
         }
 
@@ -1447,7 +1447,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 }
                 // Unlike MinLimit, this setter always sends a notification with no change bits,
                 // even when the limits are off.
-                NotifyChanged(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
         internal Fill m_fill;
@@ -1464,7 +1464,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             set
             {
                 this.SetFill(value);
-                NotifyChanged(this, this, ChangedDataAndAppearance, "");
+                ExecPropertyChanged(this, this, ChangedDataAndAppearance, "");
             }
         }
 
@@ -1487,7 +1487,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     value = 0.0;
                 }
                 m_dBorderWidth = value;
-                NotifyChanged(this, this, ChangedDataAndAppearance, "");
+                ExecPropertyChanged(this, this, ChangedDataAndAppearance, "");
             }
         }
 
@@ -1504,7 +1504,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             set
             {
                 this.SetBorderColor(value);
-                NotifyChanged(this, this, ChangedDataAndAppearance, "");
+                ExecPropertyChanged(this, this, ChangedDataAndAppearance, "");
             }
         }
 
@@ -1521,7 +1521,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 if (value != m_borderType)
                 {
                     m_borderType = value;
-                    NotifyChanged(this, this, 0, "");
+                    ExecPropertyChanged(this, this, 0, "");
                 }
             }
         }
@@ -1620,7 +1620,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             set
             {
                 m_bIsBehind = value;
-                NotifyChanged(this, this, ChangedData, "");
+                ExecPropertyChanged(this, this, ChangedData, "");
             }
         }
 
@@ -1638,7 +1638,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             set
             {
                 m_iResizeBorderWidth = value;
-                NotifyChanged(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
         #endregion

@@ -100,7 +100,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             Construct();
         }
 
-        internal override void RemoveFromOwnerList(ChartNode obj)
+        internal override void ImplDispose(ChartNode obj)
         {
             ViewXY objOwner = m_OwnerView as ViewXY;
             // The series is removed from the view's bar list only while it is part of the chart
@@ -227,13 +227,13 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             SetBorderColor(m_colorBorderUI);
         }
 
-        internal override bool GetLegendBoxText(out string str)
+        internal override bool GetSeriesName(out string str)
         {
             str = m_title.m_strTitleText;
             return m_bShowInLegendBox;
         }
 
-        internal override ColorRD GetTitleColor()
+        internal override ColorRD GetToneColor()
         {
             return m_title.m_hsvStyleColor;
         }
@@ -243,9 +243,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             return m_title;
         }
 
-        internal override bool SetParentNode(IChartNodeInt objProperties)
+        internal override bool ChangeParentChartNode(IChartNodeInt objProperties)
         {
-            bool bRes = base.SetParentNode(objProperties);
+            bool bRes = base.ChangeParentChartNode(objProperties);
 
             // A missing shadow serves as the sign that the child objects were never built, as
             // after deserialising an incomplete object, so everything is constructed. Otherwise
@@ -258,19 +258,19 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             {
                 if (m_shadow != null)
                 {
-                    bRes |= m_shadow.SetParentNode(this);
+                    bRes |= m_shadow.ChangeParentChartNode(this);
                 }
                 if (m_fill != null)
                 {
-                    bRes |= m_fill.SetParentNode(this);
+                    bRes |= m_fill.ChangeParentChartNode(this);
                 }
                 if (m_labelStyle != null)
                 {
-                    bRes |= m_labelStyle.SetParentNode(this);
+                    bRes |= m_labelStyle.ChangeParentChartNode(this);
                 }
                 if (m_title != null)
                 {
-                    bRes |= m_title.SetParentNode(this);
+                    bRes |= m_title.ChangeParentChartNode(this);
                 }
             }
 
@@ -298,7 +298,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             m_fill = value;
             if (m_fill != null)
             {
-                m_fill.SetParentNode(this);
+                m_fill.ChangeParentChartNode(this);
             }
             else
             {
@@ -322,7 +322,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             m_labelStyle = value;
             if (m_labelStyle != null)
             {
-                m_labelStyle.SetParentNode(this);
+                m_labelStyle.ChangeParentChartNode(this);
             }
             else
             {
@@ -339,7 +339,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             m_shadow = value;
             if (m_shadow != null)
             {
-                m_shadow.SetParentNode(this);
+                m_shadow.ChangeParentChartNode(this);
             }
             else
             {

@@ -674,7 +674,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         }
         internal double m_dOffset;
 
-        internal override bool ycqvj(out string titleText)
+        internal override bool GetSeriesName(out string titleText)
         {
             if (m_title == null)
             {
@@ -687,11 +687,11 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             }
             return m_bShowInLegendBox;
         }
-        internal override SeriesTitle tionz()
+        internal override SeriesTitle GetSeriesTitle()
         {
             return m_title;
         }
-        internal override int whdff()
+        internal override int GetPointCount()
         {
             return natwq;
         }
@@ -708,7 +708,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             }
             return n;
         }
-        internal override PointDouble2D uqrxl(int index)
+        internal override PointDouble2D GetPoint(int index)
         {
             PointDouble2D pt;
             if (0 <= index && index < whdff() && uwnvk(index, out pt))
@@ -1679,7 +1679,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             naucn[1] = true;
             FreeDrawData(reset);
         }
-        internal override long opkac()
+        internal override long GetPointCountLongComplementary()
         {
             return natwq;
         }

@@ -165,7 +165,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		}
 		#endregion
 
-		internal override void RemoveFromParent(ChartNode AController)
+		internal override void ImplDispose(ChartNode AController)
 		{
 			ElvaRo.WinForms.Charting.Views.ViewXY.ViewXY owner = this.m_owner as ElvaRo.WinForms.Charting.Views.ViewXY.ViewXY;
 			// The series removes itself from the owner's list only if it was actually added.
@@ -1756,7 +1756,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             });
         }
 
-        internal override List<ElvaRo.RenderingDefinitions.PointFloat[]> p_exportAsScreenCoordinatesSegments(double fXMin, double fXMax, int iWidth, int iLeftMargin, int iRightMargin, int iPass, double dStackOffset, int iOffsetY, double dOffsetX, out int[] sourceIndices, bool storeDataPointIndices, out List<int[]> pointCoordinatesSourceIndices, out List<int[]> pointCoordinatesSourceIndicesLength, bool fillIndicesArray = true)
+        internal override List<ElvaRo.RenderingDefinitions.PointFloat[]> CreateContinuousSeriesRenderData(double fXMin, double fXMax, int iWidth, int iLeftMargin, int iRightMargin, int iPass, double dStackOffset, int iOffsetY, double dOffsetX, out int[] sourceIndices, bool storeDataPointIndices, out List<int[]> pointCoordinatesSourceIndices, out List<int[]> pointCoordinatesSourceIndicesLength, bool fillIndicesArray = true)
         {
             sourceIndices = new int [0];
             m_pointCoordinates = null;
@@ -2260,7 +2260,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             return returnedSegments;
         }
 
-        internal override ElvaRo.RenderingDefinitions.PointFloat[] p_exportAsScreenCoordinates(double xMin, double xMax, int width, int leftMargin, int rightMargin, int pass, double stackOffset, int offsetY, double offsetX, out int[] sourceIndices)
+        internal override ElvaRo.RenderingDefinitions.PointFloat[] GetRenderData(double xMin, double xMax, int width, int leftMargin, int rightMargin, int pass, double stackOffset, int offsetY, double offsetX, out int[] sourceIndices)
         {
             sourceIndices = new int [0];
 
@@ -2783,7 +2783,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             return aSeriesErrorPoint;
         }
 
-        internal override PointDouble2D p_getPointAsPointDouble2D(int iIndex)
+        internal override PointDouble2D GetPoint(int iIndex)
         {
             if (this.m_pointsType == PointsType.NormalPoints)
             {
@@ -2796,7 +2796,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     return new PointDouble2D(this.m_aPointsWithErrors[iIndex].X, this.m_aPointsWithErrors[iIndex].Y, m_aPointsWithErrors[iIndex].Tag);
             }
 
-            return base.p_getPointAsPointDouble2D(iIndex);
+            return base.GetPoint(iIndex);
         }
 
 		internal override int p_getCoordAngleFromData(ref float xCoord, bool storePointCoordAndIndex, LineSeriesCoordinateSolveResult lsrLineCoordSolve, DigitalLineSeriesCoordinateSolveResult digitalLineCoordSolve, bool interpolate, double xRangeMin, double xRangeMax, XAxisSegment segment = null)
@@ -2835,8 +2835,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                         coordResultIndex = MathRoutines.RoundToInt((lsrLineCoordSolve.CoordTop + lsrLineCoordSolve.CoordBottom)/2f);
                     } else 
                     {
-                        p0 = p_getPointAsPointDouble2D(lsrLineCoordSolve.MinIndex - 1);
-                        p1 = p_getPointAsPointDouble2D(lsrLineCoordSolve.MinIndex);
+                        p0 = GetPoint(lsrLineCoordSolve.MinIndex - 1);
+                        p1 = GetPoint(lsrLineCoordSolve.MinIndex);
 
                         p_calculateXYCoords(p0, p1, m_bContinuousOverScaleBreak, out dAngle, out y2_y1Zoomed, out x1, out x2, out y2_Zoomed, out y1_Zoomed, segment);
                         
@@ -2863,8 +2863,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     // the final point, that point's own Y is used.
                     if (ii < segmentpoints - 1)
                     {
-                        p0 = p_getPointAsPointDouble2D(ii);
-                        p1 = p_getPointAsPointDouble2D(ii + 1);
+                        p0 = GetPoint(ii);
+                        p1 = GetPoint(ii + 1);
 
                         p_calculateXYCoords(p0, p1, m_bContinuousOverScaleBreak, out dAngle, out y2_y1Zoomed, out x1, out x2, out y2_Zoomed, out y1_Zoomed, segment);
                         if ((-1f < dAngle && dAngle < 1f))
@@ -2877,7 +2877,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     }else 
                     {
                         xCoord = lsrLineCoordSolve.NearestX;
-                        PointDouble2D p = p_getPointAsPointDouble2D(lsrLineCoordSolve.MinIndex + lsrLineCoordSolve.PointCount - 1);
+                        PointDouble2D p = GetPoint(lsrLineCoordSolve.MinIndex + lsrLineCoordSolve.PointCount - 1);
                         coordResultIndex = (int)m_axisY.ValueToCoordL(p.m_Y);
                     }
 				}
@@ -3191,7 +3191,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
         #region Implementation for IDataPointCursorTracked
 
-        internal override PointDouble2D p_getNearestPointData(int xCoordinate, int yCoordinate, out ElvaRo.RenderingDefinitions.PointFloat outputPoint)
+        internal override PointDouble2D SolveNearestDataPoint(int xCoordinate, int yCoordinate, out ElvaRo.RenderingDefinitions.PointFloat outputPoint)
         {
             ElvaRo.RenderingDefinitions.PointFloat mousePoint = new ElvaRo.RenderingDefinitions.PointFloat(xCoordinate, yCoordinate);
             float minDist = float.MaxValue;
@@ -3204,7 +3204,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             bool reverseX = m_axisX.m_bReversed;
             for (int i = 0; i < m_iPointCount; i++)
             {
-                PointDouble2D point = p_getPointAsPointDouble2D(i);
+                PointDouble2D point = GetPoint(i);
                 // When Y is limited to the stack segment, points outside the Y axis range are not
                 // candidates.
                 if (!m_bLimitYToStackSegment || !(point.m_Y < yMinimum) && !(yMaximum < point.m_Y))
@@ -3243,7 +3243,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             // Snapping, or a hidden line, tracks only data points. Otherwise the nearest position
             // along the line segments is used.
             if (dc.m_bSnapToNearestDataPoint || !m_bLineVisible)
-                return this.p_getNearestPointData((int)startPoint.X, (int)startPoint.Y, out output_pt);
+                return this.SolveNearestDataPoint((int)startPoint.X, (int)startPoint.Y, out output_pt);
 
             int segmentIndex = m_axisX.CoordToSegmentIndex(startPoint.X);
             XAxisSegment segment = m_axisX.GetSegmentAtCoord((int)startPoint.X, (int)startPoint.Y, segmentIndex, false);
@@ -3252,7 +3252,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 output_pt = new ElvaRo.RenderingDefinitions.PointFloat(float.NaN, float.NaN);
                 return new PointDouble2D(double.NaN, double.NaN);
             }
-            PointDouble2D firstPoint = p_getPointAsPointDouble2D(0);
+            PointDouble2D firstPoint = GetPoint(0);
             double prevX = firstPoint.m_X;
             double prevY = firstPoint.m_Y;
             float minDist = float.MaxValue;
@@ -3267,7 +3267,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             // loop starts at 1.
             for (int i = 1; i < m_iPointCount; i++)
             {
-                PointDouble2D point = p_getPointAsPointDouble2D(i);
+                PointDouble2D point = GetPoint(i);
                 double currX = point.m_X;
                 double currY = point.m_Y;
                 if (this.m_bLimitYToStackSegment)

@@ -224,7 +224,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			ChartTools.SetupFillColor(ref m_title.m_colorRD, ColorRD.Black, ref m_title.m_colorUI);
 		}
 
-		internal override bool Legend_isVisibleItem(out string strLegendText)
+		internal override bool GetSeriesName(out string strLegendText)
 		{
 			strLegendText = m_title.m_strTitleText;
 			return m_bShowInLegendBox;
@@ -413,7 +413,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             
             // A null fill is replaced with a new default only when auto-creation is enabled.
             if(m_fill != null)
-                m_fill.SeriesCommonGotMerged(this);
+                m_fill.ChangeParentChartNode(this);
             else if (m_bAutoCreateFill)
                 CreateFill();
         }
@@ -1686,32 +1686,32 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			RecalculateGenericColors();
 		}
 
-		internal override bool SeriesCommonGotMerged(IChartNodeInt parentObject)
+		internal override bool ChangeParentChartNode(IChartNodeInt parentObject)
 		{
 			if (m_bIsRemoved)
 			{
 				return false;
 			}
-			bool flag = base.SeriesCommonGotMerged(parentObject);
+			bool flag = base.ChangeParentChartNode(parentObject);
 			if (m_pointStyleHigh != null)
 			{
-				flag |= m_pointStyleHigh.SeriesCommonGotMerged(this);
+				flag |= m_pointStyleHigh.ChangeParentChartNode(this);
 			}
 			if (m_pointStyleLow != null)
 			{
-				flag |= m_pointStyleLow.SeriesCommonGotMerged(this);
+				flag |= m_pointStyleLow.ChangeParentChartNode(this);
 			}
 			if (m_title != null)
 			{
-                flag |= m_title.SeriesCommonGotMerged(this);
+                flag |= m_title.ChangeParentChartNode(this);
 			}
 			if (m_fill != null)
 			{
-				flag |= m_fill.SeriesCommonGotMerged(this);
+				flag |= m_fill.ChangeParentChartNode(this);
 			}
             if (m_fillReverse != null)
             {
-                flag |= m_fillReverse.SeriesCommonGotMerged(this);
+                flag |= m_fillReverse.ChangeParentChartNode(this);
             }
 			
 			if (m_listSeriesEventMarkers != null)
@@ -1720,7 +1720,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 				{
 					if (c != null)
 					{
-						flag |= c.SeriesCommonGotMerged(this);
+						flag |= c.ChangeParentChartNode(this);
 					}
 				}
 			}

@@ -208,7 +208,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 UpdateDataPointCoordinates();
             }
 
-            angla(this, this, (uint)(WhyNotValidEvents.MustReconstruct | WhyNotValidEvents.ValuesChanged), "");
+            ExecPropertyChanged(this, this, (uint)(WhyNotValidEvents.MustReconstruct | WhyNotValidEvents.ValuesChanged), "");
         }
 
         #region --- IntensityBaseSeries abstract methods ---

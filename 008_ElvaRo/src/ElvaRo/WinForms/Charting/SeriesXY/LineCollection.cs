@@ -278,7 +278,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             m_lineSegmentsLock = new object();
         }
 
-        internal override void muegk(ChartNode source)
+        internal override void ImplDispose(ChartNode source)
         {
             // Removes the source from the view's line collection list only when mtqxf is set and
             // the chain to that list exists.
@@ -364,7 +364,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 m_title.Dispose();
             }
             m_title = new SeriesTitle(this);
-            m_title.m_shadow.muegn(m_title);
+            m_title.m_shadow.ChangeParentChartNode(m_title);
             m_title.m_bLimitInsideGraphMargins = true;
             SetCurrentValue(TitleProperty, m_title);
         }
@@ -410,7 +410,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         /// The matching series title will be set as output. 
         /// </summary>
         /// <returns>True if the series is showing in the legend box, false otherwise.</returns>
-        internal override bool muehn(out string strTitle)
+        internal override bool GetSeriesName(out string strTitle)
         {
             strTitle = m_title.m_strTitleText;
             return m_bShowInLegendBox;
@@ -425,7 +425,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             return m_title.mtsnw;
         }
 
-        internal override SeriesTitle mueif()
+        internal override SeriesTitle GetSeriesTitle()
         {
             return m_title;
         }
@@ -624,7 +624,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             m_lineStyle = o;
             if (m_lineStyle != null)
             {
-                m_lineStyle.muegn(this);
+                m_lineStyle.ChangeParentChartNode(this);
             }
             else
             {
@@ -1355,7 +1355,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             // null, such as GetSegmentsAtPoint and muagf, will throw.
             m_aLineSegments = null;
 
-            muegl(this, this, 0, "");
+            ExecPropertyChanged(this, this, 0, "");
         }
 
         /// <param name="axisIndex">Y-axis index [0,1].</param>
@@ -1498,15 +1498,15 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             SetCurrentValue(StatisticsProperty, m_stat);
         }
 
-        internal override bool muegn(IChartNodeInt chart)
+        internal override bool ChangeParentChartNode(IChartNodeInt chart)
         {
             // Reattaches the style and title to this series, creating defaults for any that are
             // missing. It reports whether any attach changed something.
-            bool changed = base.muegn(chart);
+            bool changed = base.ChangeParentChartNode(chart);
 
             if (m_lineStyle != null)
             {
-                changed |= m_lineStyle.muegn(this);
+                changed |= m_lineStyle.ChangeParentChartNode(this);
             }
             else
             {
@@ -1515,7 +1515,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
             if (m_title != null)
             {
-                changed |= m_title.muegn(this);
+                changed |= m_title.ChangeParentChartNode(this);
             }
             else
             {

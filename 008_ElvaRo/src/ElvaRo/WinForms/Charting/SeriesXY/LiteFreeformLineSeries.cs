@@ -184,7 +184,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			}
 			if (invalidateChart)
 			{
-				NotifyChanged(this, this, 0u, "");
+				ExecPropertyChanged(this, this, 0u, "");
 			}
 			return m_iTotalPointCount;
 		}

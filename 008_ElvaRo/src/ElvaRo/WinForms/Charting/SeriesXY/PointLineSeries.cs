@@ -534,7 +534,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             SetOwner(owner);
             Construct();
         }
-        internal override void RemoveFromOwner(ChartNode prop)
+        internal override void ImplDispose(ChartNode prop)
         {
             if (OwnerAlive
                 && m_owner.Chart != null
@@ -2145,7 +2145,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             }
             return m_pointsWithErrors[index].Y;
         }
-        internal override PointDouble2D GetDataPointValue(int index)
+        internal override PointDouble2D GetPoint(int index)
         {
             bool bBreakingEnabled = m_dataBreaking != null && m_dataBreaking.m_bEnabled;
             // With data breaking on, a point that is a break value is returned as NaN, NaN. A NaN
@@ -2187,7 +2187,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 }
                 return new PointDouble2D(m_pointsWithErrors[index].X, m_pointsWithErrors[index].Y);
             }
-            return base.GetDataPointValue(index);
+            return base.GetPoint(index);
         }
         #endregion
 
@@ -2408,7 +2408,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         /// it records so the next call can continue from there. callId 1 uses the second index set.
         /// Only callId 0 uses scale-break segments.
         /// </summary>
-        internal override PointFloat[] GetDrawData(double beginView, double endView, int totalWidth, int marginLeft,
+        internal override PointFloat[] GetRenderData(double beginView, double endView, int totalWidth, int marginLeft,
             int marginRight, int callId, double drawFromX, int pointsBefore, double xOffset, out int[] pointColors)
         {
             pointColors = new int[0];
@@ -3064,7 +3064,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             return aResult;
         }
 
-        internal override PointDouble2D SolveNearestDataPointForCursor(int clientX, int clientY, out PointFloat coordinates)
+        internal override PointDouble2D SolveNearestDataPoint(int clientX, int clientY, out PointFloat coordinates)
         {
             double dX;
             double dY;
@@ -3075,7 +3075,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 coordinates.Y = m_axisY.ValueToCoord(dY);
                 return new PointDouble2D(dX, dY);
             }
-            return base.SolveNearestDataPointForCursor(clientX, clientY, out coordinates);
+            return base.SolveNearestDataPoint(clientX, clientY, out coordinates);
         }
         #endregion
 

@@ -538,7 +538,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		/// Returns false with an empty name when there is no title. Otherwise the result tells
 		/// whether the series appears in the legend.
 		/// </summary>
-		internal override bool GetDisplayName(out string pSeriesName)
+		internal override bool GetSeriesName(out string pSeriesName)
 		{
 			if (m_title == null)
 			{
@@ -555,7 +555,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			return m_title.m_color;
 		}
 
-		internal override SeriesTitle GetTitle()
+		internal override SeriesTitle GetSeriesTitle()
 		{
 			return m_title;
 		}
@@ -581,7 +581,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
 			m_lineStyle = pLineStyle;
 			if (m_lineStyle != null)
-				m_lineStyle.AttachTo(this);
+				m_lineStyle.ChangeParentChartNode(this);
 			else
 			{
 				if (m_bLicensed)
@@ -600,7 +600,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
 			this.m_pointStyle = pPointStyle;
 			if (this.m_pointStyle != null)
-				this.m_pointStyle.AttachTo(this);
+				this.m_pointStyle.ChangeParentChartNode(this);
 			else
 			{
 				if (this.m_bLicensed)
@@ -633,7 +633,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			m_palette = pPalette;
 			if (m_palette != null)
 			{
-				m_palette.AttachTo(this);
+				m_palette.ChangeParentChartNode(this);
 				m_palette.UpdateSteps();
 			}
 			else
@@ -661,7 +661,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
 			m_dataBreaking = pData_breaking_options;
 			if (m_dataBreaking != null)
-				m_dataBreaking.AttachTo(this);
+				m_dataBreaking.ChangeParentChartNode(this);
 			else
 			{
 				if (m_bLicensed)
@@ -1976,7 +1976,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			set
 			{
 				SetLineStyle(value);
-				Notify(this, this, 64u, "");
+				ExecPropertyChanged(this, this, 64u, "");
 			}
 		}
 
@@ -1987,7 +1987,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			set
 			{
 				m_bPointsVisible = value;
-				Notify(this, this, 32u, "");
+				ExecPropertyChanged(this, this, 32u, "");
 			}
 		}
 
@@ -1998,7 +1998,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			set
 			{
 				SetPointStyle(value);
-				Notify(this, this, 32u, "");
+				ExecPropertyChanged(this, this, 32u, "");
 			}
 		}
 		
@@ -2008,7 +2008,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			get { return m_pointsOptimization; }
 			set {
 				m_pointsOptimization = value;
-				Notify(this, this, 32u, "");
+				ExecPropertyChanged(this, this, 32u, "");
 			}
 		}
 
@@ -2019,7 +2019,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			set
 			{
 				m_bLineVisible = value;
-				Notify(this, this, 32u, "");
+				ExecPropertyChanged(this, this, 32u, "");
 			}
 		}
 
@@ -2036,7 +2036,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			set
 			{
 				SetTitle(value);
-				Notify(this, this, 0u, "");
+				ExecPropertyChanged(this, this, 0u, "");
 			}
 		}
 
@@ -2060,13 +2060,13 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 					foreach (SeriesEventMarker ptSeriesEventMarker in m_listSeriesEventMarkers)
 					{
 						if (ptSeriesEventMarker != null)
-							ptSeriesEventMarker.AttachTo(this);
+							ptSeriesEventMarker.ChangeParentChartNode(this);
 					}
 				}
 				else
 					m_listSeriesEventMarkers = new SeriesEventMarkerList();
 
-				Notify(this, this, 0u, "");
+				ExecPropertyChanged(this, this, 0u, "");
 			}
 		}
 
@@ -2077,7 +2077,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			set
 			{
 				SetPalette(value);
-				Notify(this, this, 32u, "");
+				ExecPropertyChanged(this, this, 32u, "");
 			}
 		}
 
@@ -2088,7 +2088,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			set
 			{
 				m_bUsePalette = value;
-				Notify(this, this, 0u, "");
+				ExecPropertyChanged(this, this, 0u, "");
 			}
 		}
 
@@ -2102,7 +2102,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			set
 			{
 				SetDataBreaking(value);
-				Notify(this, this, 0u, "");
+				ExecPropertyChanged(this, this, 0u, "");
 			}
 		}
 
@@ -2309,65 +2309,65 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
 		protected virtual void ItemListChanged(object sender, ListChangedEventArgs e)
 		{
-			Notify(this, sender, 0u, "");
+			ExecPropertyChanged(this, sender, 0u, "");
 		}
 
 		/// <summary>
 		/// Any change reported by the data-breaking options invalidates the drawn geometry, because
 		/// gaps change which points connect.
 		/// </summary>
-		internal override void Notify(object pSender, object pWhat, uint nYourData, string strYourData)
+		internal override void ExecPropertyChanged(object pSender, object pWhat, uint nYourData, string strYourData)
 		{
 			if (pWhat == m_dataBreaking)
 			{
 				FreeDrawData(false);
 			}
 
-			base.Notify(pSender, pWhat, nYourData, strYourData);
+			base.ExecPropertyChanged(pSender, pWhat, nYourData, strYourData);
 		}
 
-		#region AttachTo(...)
+		#region ChangeParentChartNode(...)
 
 		/// <summary>
 		/// Ensures every owned sub-object exists and points back to this series. A change in the
 		/// event marker count also counts as a change, so the caller refreshes even when no marker
 		/// reported one.
 		/// </summary>
-		internal override bool AttachTo(IChartNodeInt pParent)
+		internal override bool ChangeParentChartNode(IChartNodeInt pParent)
 		{
-			bool bRes = base.AttachTo(pParent);
+			bool bRes = base.ChangeParentChartNode(pParent);
 
 			if (m_lineStyle == null)
 				CreateLineStyle();
 			else
-				bRes |= m_lineStyle.AttachTo(this);
+				bRes |= m_lineStyle.ChangeParentChartNode(this);
 
 			if (m_pointStyle == null)
 				CreatePointStyle();
 			else
-				bRes |= m_pointStyle.AttachTo(this);
+				bRes |= m_pointStyle.ChangeParentChartNode(this);
 
 			if (m_title == null)
 				CreateTitle();
 			else
-				bRes |= m_title.AttachTo(this);
+				bRes |= m_title.ChangeParentChartNode(this);
 
 			if (m_palette == null)
 				CreatePalette();
 			else
-				bRes |= m_palette.AttachTo(this);
+				bRes |= m_palette.ChangeParentChartNode(this);
 
 			if (m_dataBreaking == null)
 				CreateDataBreaking();
 			else
-				bRes |= m_dataBreaking.AttachTo(this);
+				bRes |= m_dataBreaking.ChangeParentChartNode(this);
 
 			if (m_listSeriesEventMarkers != null)
 			{
 				foreach (SeriesEventMarker ptSeriesEventMarker in m_listSeriesEventMarkers)
 				{
 					if (ptSeriesEventMarker != null)
-						bRes |= ptSeriesEventMarker.AttachTo(this);
+						bRes |= ptSeriesEventMarker.ChangeParentChartNode(this);
 				}
 
 				int nNewSeriesEventMarkerCount = m_listSeriesEventMarkers.Count;

@@ -279,7 +279,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			Construct();
 		}
 
-		internal override void ywnjt(ChartNode parentNode)
+		internal override void ImplDispose(ChartNode parentNode)
 		{
 			Views.ViewXY.ViewXY view = natiw as Views.ViewXY.ViewXY;
 			if (dwjyf && view != null)
@@ -409,7 +409,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
 		#region implementation of ILegendBoxItem
 
-		internal override bool ycqvj(out string title)
+		internal override bool GetSeriesName(out string title)
 		{
 			title = m_title.m_strTitleText;
 			return m_bShowInLegendBox;
@@ -864,7 +864,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		/// <param name="eInvalidateFlags">Level of changes.</param>
 		/// <param name="sPropertyName">Name of the changed property, if available.</param>
 		[Description("Child object property has changed.")]
-		internal override void yyekb(object sender, object whatObject, uint eInvalidateFlags, string sPropertyName)
+		internal override void ExecPropertyChanged(object sender, object whatObject, uint eInvalidateFlags, string sPropertyName)
 		{
 			if (whatObject == m_lineStyle)
 			{
@@ -885,7 +885,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		/// </summary>
 		/// <param name="owner">ISubnodeOwner interface.</param>
 		[Description("Set subnode owners.")]
-		internal override bool yyekc(IChartNodeInt owner)
+		internal override bool ChangeParentChartNode(IChartNodeInt owner)
 		{
 			bool bSubnodeReplaced = base.yyekc(owner);
 

@@ -668,7 +668,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
             if (series_title != null)
             {
-                series_title.NotifyPropertyChange(this);
+                series_title.ChangeParentChartNode(this);
             }
             else if (isValidObject)
             {
@@ -1556,9 +1556,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         /// the stored index, and a present one has its stored index refreshed from its list
         /// position.
         /// </summary>
-        internal override bool NotifyPropertyChange(IChartNodeInt notingOwner)
+        internal override bool ChangeParentChartNode(IChartNodeInt notingOwner)
         {
-            bool b = base.NotifyPropertyChange(notingOwner);
+            bool b = base.ChangeParentChartNode(notingOwner);
 
             if (this.xAxis == null)
             {

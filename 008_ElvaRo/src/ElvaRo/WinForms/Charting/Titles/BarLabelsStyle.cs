@@ -117,7 +117,7 @@ namespace ElvaRo.WinForms.Charting.Titles
         /// Attaches the base members and the offset to this node. The result is true if any of them
         /// reports a change.
         /// </summary>
-        internal override bool yyekc(IChartNodeInt parent)
+        internal override bool ChangeParentChartNode(IChartNodeInt parent)
         {
             bool flag = base.yyekc(parent);
             if (this.m_offset != null)

@@ -178,7 +178,7 @@ namespace ElvaRo.WinForms.Charting.Titles
         /// change is reported. When the border exists, the fill may still be null and is then
         /// skipped.
         /// </summary>
-        internal override bool yyekc(IChartNodeInt parent)
+        internal override bool ChangeParentChartNode(IChartNodeInt parent)
         {
             bool flag = base.yyekc(parent);
             if (this.m_border == null)

@@ -113,7 +113,7 @@ namespace ElvaRo.WinForms.Charting.Titles
             return "";
         }
 
-        internal override bool yyekc(IChartNodeInt parent)
+        internal override bool ChangeParentChartNode(IChartNodeInt parent)
         {
             bool flag = base.yyekc(parent);
             if (this.m_offset != null)

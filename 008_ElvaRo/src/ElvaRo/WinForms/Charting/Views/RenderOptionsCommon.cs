@@ -368,7 +368,7 @@ namespace ElvaRo.WinForms.Charting.Views
         /// Set subnode owners.
         /// </summary>
         [Description("Set subnode owners.")]
-        internal override bool SetOwner(IChartNodeInt newOwner)
+        internal override bool ChangeParentChartNode(IChartNodeInt newOwner)
         {
             // Re-reads the session, because ownership can change after the options are built, for
             // example when an instance is deserialized.

@@ -198,7 +198,7 @@ namespace ElvaRo.WinForms.Charting.Views
 			m_fillGraph?.Dispose();
             m_fillGraph = value;
             // The new fill is re-parented to this view; null clears the background without error.
-            m_fillGraph?.anglb( this );
+            m_fillGraph?.ChangeParentChartNode( this );
 		}
 
 		[Description( "Gets a rectangle defining the area inside margins in DIPs." )]
@@ -293,11 +293,11 @@ namespace ElvaRo.WinForms.Charting.Views
 		}
 
 
-		internal override bool anglb( IChartNodeInt Owner )
+		internal override bool ChangeParentChartNode( IChartNodeInt Owner )
 		{
-			bool b = base.anglb( Owner );
+			bool b = base.ChangeParentChartNode( Owner );
 			if ( m_fillGraph != null )
-				b |= m_fillGraph.anglb( this );
+				b |= m_fillGraph.ChangeParentChartNode( this );
 			return b;
 		}
 

@@ -19,7 +19,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
 	[Serializable]
 	[TypeConverter(typeof(GeneralTypeConverter))]
 	[Description("3D view class.")]
-	public class View3D : View3DBase
+	public partial class View3D : View3DBase
     {
 
         #region Delegate definitions

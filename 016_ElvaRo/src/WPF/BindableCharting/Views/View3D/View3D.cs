@@ -28,9 +28,6 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
     /// <remarks>
     /// This is the 3D extension to the <see cref="T:System.Windows.DependencyObject"/> class.
     /// </remarks>
-    [Serializable]
-    [TypeConverter(typeof(GeneralTypeConverter))]
-    [Description("3D view class.")]
     public partial class View3D : View3DBase
     {
         internal AxisX3D m_XAxisPrimary3D;
@@ -72,10 +69,6 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
         /// </summary>
         internal float m_fSeriesBoundingBoxClosestDistanceSq = float.MaxValue;
 
-        internal OrientationArrowsOptions3D m_orientationArrowsOptions;
-        internal BarViewOptions3D m_barViewOptions;
-        internal LegendBox3D m_legendBox3D;
-        internal ZoomPanOptions3D m_zoomPanOptions;
 
         [NonSerialized]
         int m_iSurfaceMeshSeriesCount = 0;
@@ -93,8 +86,6 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
         int m_iVolumeModelCount = 0;
         [NonSerialized]
         int m_iRectanglesCount = 0;
-        [NonSerialized]
-        int m_iAnnotationCount = 0;
 
         //Range Pan or zoom starting values
         internal double m_rangePanOrZoomStartAMin = 0;
@@ -149,7 +140,6 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
         internal BarSeries3DCollection m_listBarSeries3D;
         internal PointLineSeries3DCollection m_listPointLineSeries3D;
         internal MeshModelCollection m_listMeshModels;
-        internal VolumeModelCollection m_listVolumeModels;
         internal Rectangle3DCollection m_listRectangles;
         internal Polygon3DCollection m_listPolygons;
         FrameBox m_frameBoxInt = new FrameBox();
@@ -164,7 +154,6 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
 
         [NonSerialized]
         List<UserInteractiveObjectHitInfo3D> m_listNearestMousedObjects;
-        internal DataCursor3D m_dataCursor;
 
         /// <summary>
         /// Constructor for 3D view class.

@@ -1699,9 +1699,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             AllowScalingProperty = DependencyProperty.Register("AllowScaling", typeof(bool), typeof(Axis3DBase), new PropertyMetadata(true, OnAllowScalingChanged));
             AllowScrollingProperty = DependencyProperty.Register("AllowScrolling", typeof(bool), typeof(Axis3DBase), new PropertyMetadata(true, OnAllowScrollingChanged));
             DragSnapToDivProperty = DependencyProperty.Register("DragSnapToDiv", typeof(bool), typeof(Axis3DBase), new PropertyMetadata(false, OnDragSnapToDivChanged));
-            LabelTicksGapProperty = ChartNode.mtucz<double, Axis3DBase>("LabelTicksGap", 0.5, AxisBase.mucux, AxisBase.mucwc, AxisBase.mucvv);
-            MaximumProperty.OverrideMetadata(typeof(Axis3DBase), new FrameworkPropertyMetadata(100.0, FrameworkPropertyMetadataOptions.AffectsRender, AxisBase.mtwrk, new ChartNode.cxqgz(AxisBase.mtwry).Invoke));
-            AxisThicknessProperty.OverrideMetadata(typeof(Axis3DBase), new PropertyMetadata(0.5, AxisBase.mucuw, new ChartNode.cxqgz(AxisBase.mucwb).Invoke));
+            LabelTicksGapProperty = ChartNode.RegisterDependencyProperty<double, Axis3DBase>("LabelTicksGap", 0.5, AxisBase.mucux, AxisBase.mucwc, AxisBase.mucvv);
+            MaximumProperty.OverrideMetadata(typeof(Axis3DBase), new FrameworkPropertyMetadata(100.0, FrameworkPropertyMetadataOptions.AffectsRender, AxisBase.mtwrk, new ChartNode.CoerceValueDelegate(AxisBase.mtwry).Invoke));
+            AxisThicknessProperty.OverrideMetadata(typeof(Axis3DBase), new PropertyMetadata(0.5, AxisBase.mucuw, new ChartNode.CoerceValueDelegate(AxisBase.mucwb).Invoke));
         }
 
 		internal static void OnCornerAlignmentChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)

@@ -307,11 +307,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
     
     #region Dependency property registrations
     
-    public static readonly DependencyProperty SizeProperty = ChartNode.RegisterNodeProperty<SizeDoubleXY, AxisDragNib>(
+    public static readonly DependencyProperty SizeProperty = ChartNode.RegisterDependencyProperty<SizeDoubleXY, AxisDragNib>(
             "Size",
             null,
             new PropertyChangedCallback(OnSizeChanged), 
-            new ChartNode.NodeCoerceValueCallback(AxisDragNib.CoerceSize), null
+            new ChartNode.CoerceValueDelegate(AxisDragNib.CoerceSize), null
             );
     
     public static readonly DependencyProperty ReversedProperty = DependencyProperty.Register(

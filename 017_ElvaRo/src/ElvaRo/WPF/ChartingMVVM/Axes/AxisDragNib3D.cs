@@ -301,11 +301,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
     
     #region Dependency property registrations
     
-    public static readonly DependencyProperty SizeProperty = ChartNode.RegisterNodeProperty<SizeDoubleXY, AxisDragNib3D>(
+    public static readonly DependencyProperty SizeProperty = ChartNode.RegisterDependencyProperty<SizeDoubleXY, AxisDragNib3D>(
             "Size",
             null,
             new PropertyChangedCallback(OnSizeChanged), 
-            new ChartNode.NodeCoerceValueCallback(AxisDragNib3D.CoerceSize), null
+            new ChartNode.CoerceValueDelegate(AxisDragNib3D.CoerceSize), null
             );
     
     public static readonly DependencyProperty ReversedProperty = DependencyProperty.Register(

@@ -1,5 +1,4 @@
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.WPF.ChartingMVVM.Data;
 using ElvaRo.WPF.ChartingMVVM.Titles;
 using ElvaRo.WPF.ChartingMVVM.Views;
 using ElvaRo.WPF.ChartingMVVM.Views.ViewSmith;

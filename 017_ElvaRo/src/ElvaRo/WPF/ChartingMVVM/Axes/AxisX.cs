@@ -2295,7 +2295,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			}
 		}
 
-		internal float muddz(AxisLayout layout, int axisIndex, double minimum, double maximum, LanneRen.wjugf measureText, int graphWidth)
+		internal float muddz(AxisLayout layout, int axisIndex, double minimum, double maximum, LightningChart.wjugf measureText, int graphWidth)
 		{
 			// The cached axis height is reused while it is set and the labels are hidden, or while
 			// they are visible with a known height. The segment layout resets both caches to -1 to
@@ -4992,11 +4992,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 		public static readonly DependencyProperty ScrollPositionProperty = DependencyProperty.Register("ScrollPosition", typeof(double), typeof(AxisX), new PropertyMetadata(0.0, OnScrollPositionChanged));
 
-		public static readonly DependencyProperty ScrollingGapProperty = ChartNode.mtucz<double, AxisX>("ScrollingGapPercents", 0.0, OnScrollingGapChanged, CoerceScrollingGap, IsValidScrollingGap);
+		public static readonly DependencyProperty ScrollingGapProperty = ChartNode.RegisterDependencyProperty<double, AxisX>("ScrollingGapPercents", 0.0, OnScrollingGapChanged, CoerceScrollingGap, IsValidScrollingGap);
 
 		public static readonly DependencyProperty SteppingIntervalProperty = DependencyProperty.Register("SteppingInterval", typeof(double), typeof(AxisX), new PropertyMetadata(1.0, OnSteppingIntervalChanged));
 
-		public static readonly DependencyProperty SweepingGapProperty = ChartNode.mtucz<double, AxisX>("SweepingGapPercents", 5.0, OnSweepingGapChanged, CoerceSweepingGap, IsValidSweepingGap);
+		public static readonly DependencyProperty SweepingGapProperty = ChartNode.RegisterDependencyProperty<double, AxisX>("SweepingGapPercents", 5.0, OnSweepingGapChanged, CoerceSweepingGap, IsValidSweepingGap);
 
 		public static readonly DependencyProperty PositionProperty = DependencyProperty.Register("Position", typeof(double), typeof(AxisX), new PropertyMetadata(100.0, OnPositionChanged));
 
@@ -5014,7 +5014,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 		public static readonly DependencyProperty XAxisExplicitAutoPlacementSideProperty = DependencyProperty.Register("ExplicitAutoPlacementSide", typeof(XAxisExplicitAutoPlacementSide), typeof(AxisX), new PropertyMetadata(XAxisExplicitAutoPlacementSide.Bottom, OnExplicitAutoPlacementSideChanged));
 
-		private float MeasureLabel(string text, LanneRen.wjugf measureText, global::jjkol font)
+		private float MeasureLabel(string text, LightningChart.wjugf measureText, global::jjkol font)
 		{
 			// At 0 or 180 degrees the height is the label's text height. At ±90 or 270 width and
 			// height swap. Other angles use the rotated bounding size from mucuh.

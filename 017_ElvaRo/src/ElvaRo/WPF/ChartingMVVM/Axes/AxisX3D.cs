@@ -3,7 +3,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
     using System;
     using System.ComponentModel;
     using System.Windows;
-    using ElvaRo.WPF.ChartingMVVM.Internal;
     using ElvaRo.WPF.ChartingMVVM.Views.View3D;
 
     /// <summary>

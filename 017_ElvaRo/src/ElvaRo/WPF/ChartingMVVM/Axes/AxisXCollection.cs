@@ -2,7 +2,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 {
     using System.Collections.Specialized;
     using System.Windows;
-    using ElvaRo.WPF.ChartingMVVM.Internal;
     using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
 
     /// <summary>

@@ -6,9 +6,7 @@ using System.ComponentModel;
 
 using ElvaRo.WPF.ChartingMVVM.Views;
 using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
-using ElvaRo.Internal.Dec;
 using ElvaRo.WPF.ChartingMVVM.Views.View3D;
-using ElvaRo.WPF.ChartingMVVM.Model3d.Shapes3d;
 
 namespace ElvaRo.WPF.ChartingMVVM.Axes
 {

@@ -2,16 +2,11 @@ using System;
 using System.Windows.Forms;
 using System.ComponentModel;
 
-using ElvaRo.WPF.ChartingMVVM.Fills;
-using ElvaRo.WPF.ChartingMVVM.Shapes;
 using ElvaRo.WPF.ChartingMVVM.SeriesXY;
 using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
 using ElvaRo.WPF.ChartingMVVM.Views;
 using ElvaRo.WPF.ChartingMVVM.Axes;
-using ElvaRo.WPF.ChartingMVVM.RenderModes;
-using ElvaRo.WPF.ChartingMVVM.Fills.FillPatterns;
 
-using ElvaRo.DirectX.Series3D;
 
 namespace ElvaRo.WPF.ChartingMVVM.ChartManager
 {
@@ -27,7 +22,7 @@ namespace ElvaRo.WPF.ChartingMVVM.ChartManager
 		/// <param name="chart">Source Chart on which the drag/drop operation take place.</param>
 		/// <param name="series">Series which is being dragged/moved.</param>
 		[Description("Delegate for SeriesDragStarted event.")]
-		public delegate void SeriesDragStartedHandler(LanneRen chart, SeriesBaseXY series);
+		public delegate void SeriesDragStartedHandler(LightningChart chart, SeriesBaseXY series);
 		
 		/// <summary>
 		/// Delegate for SeriesDragFinished event.
@@ -37,7 +32,7 @@ namespace ElvaRo.WPF.ChartingMVVM.ChartManager
 		/// <param name="targetChart">Target Chart on which the series has been dropped.</param>
 		/// <param name="targetYAxis">Optional parameter. YAxis on which the series has been dropped.</param>
 		[Description("Delegate for SeriesDragFinished event.")]
-		public delegate void SeriesDragFinishedHandler(SeriesBaseXY series, LanneRen sourceChart, LanneRen targetChart, AxisY targetYAxis);
+		public delegate void SeriesDragFinishedHandler(SeriesBaseXY series, LightningChart sourceChart, LightningChart targetChart, AxisY targetYAxis);
 		
 		#endregion
 

@@ -2,13 +2,10 @@ using System;
 using System.Windows.Forms;
 using System.ComponentModel;
 using System.Collections.Generic;
-using ElvaRo.WPF.ChartingMVVM.Fills;
 using ElvaRo.WPF.ChartingMVVM.SeriesXY;
 using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
 using ElvaRo.WPF.ChartingMVVM.Views;
 using ElvaRo.WPF.ChartingMVVM.Axes;
-using ElvaRo.WPF.ChartingMVVM.APIInterfaces;
-using ElvaRo.DirectX.Series3D;
 
 namespace ElvaRo.WPF.ChartingMVVM.ChartManager
 {
@@ -45,7 +42,7 @@ namespace ElvaRo.WPF.ChartingMVVM.ChartManager
 		/// <summary>
 		/// Source chart where the series being dragged is drawn.
 		/// </summary>
-		private LanneRen m_seriesUnderDraggingOwnerChart = null;
+		private LightningChart m_seriesUnderDraggingOwnerChart = null;
 
 		#endregion
 
@@ -54,7 +51,7 @@ namespace ElvaRo.WPF.ChartingMVVM.ChartManager
 		/// <summary>
 		/// List of charts to be coordinated.
 		/// </summary>
-		internal List<LanneRen> m_listCharts = new List<LanneRen>();
+		internal List<LightningChart> m_listCharts = new List<LightningChart>();
 
 
 		#endregion

@@ -4,16 +4,11 @@ using System.ComponentModel;
 using System.Collections.Generic;
 using System.Threading;
 
-using ElvaRo.WPF.ChartingMVVM.Fills;
-using ElvaRo.WPF.ChartingMVVM.Shapes;
 using ElvaRo.WPF.ChartingMVVM.SeriesXY;
 using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
 using ElvaRo.WPF.ChartingMVVM.Views;
 using ElvaRo.WPF.ChartingMVVM.Axes;
-using ElvaRo.WPF.ChartingMVVM.APIInterfaces;
-using ElvaRo.WPF.ChartingMVVM.Fills.FillPatterns;
 
-using ElvaRo.DirectX.Series3D;
 
 namespace ElvaRo.WPF.ChartingMVVM.ChartManager
 {
@@ -145,7 +140,7 @@ namespace ElvaRo.WPF.ChartingMVVM.ChartManager
 		/// </summary>
 		[Category("ChartManager")]
 		[Description("List of charts to be coordinated.\nDon't add items with form designer.\nInstead, use ChartManager property for each chart to assign the manager.")]
-		public List<LanneRen> Charts
+		public List<LightningChart> Charts
 		{
 			get
 			{
@@ -186,14 +181,14 @@ namespace ElvaRo.WPF.ChartingMVVM.ChartManager
 		/// <summary>
 		/// Duplicate adds are ignored, so each chart appears at most once in the list.
 		/// </summary>
-		internal void AddChart(LanneRen chart)
+		internal void AddChart(LightningChart chart)
 		{
 			if ((m_listCharts.Contains(chart)) == false)
 			{
 				m_listCharts.Add(chart);
 			}
 		}
-		internal void RemoveChart(LanneRen chart)
+		internal void RemoveChart(LightningChart chart)
 		{
 			if (m_listCharts.Contains(chart) == true)
 			{
@@ -209,7 +204,7 @@ namespace ElvaRo.WPF.ChartingMVVM.ChartManager
 		/// Records the source chart and series for the drag in progress; a null chart or series is
 		/// ignored and raises no event.
 		/// </summary>
-		internal void ChartManager_OnSeriesDragStarted(LanneRen ownerChart, ViewBase viewBase, SeriesBaseXY series)
+		internal void ChartManager_OnSeriesDragStarted(LightningChart ownerChart, ViewBase viewBase, SeriesBaseXY series)
 		{
 			if (ownerChart == null)
 				return;
@@ -227,7 +222,7 @@ namespace ElvaRo.WPF.ChartingMVVM.ChartManager
 		/// chart's axes in turn and moves the series to the first other chart whose drag-enabled
 		/// axis lies under that point.
 		/// </summary>
-		internal void ChartManager_OnSeriesDragFinished(LanneRen ownerChart, ViewBase viewBase, SeriesBaseXY series, PointFloatXY dropPos)
+		internal void ChartManager_OnSeriesDragFinished(LightningChart ownerChart, ViewBase viewBase, SeriesBaseXY series, PointFloatXY dropPos)
 		{
 			if (ownerChart == null)
 				return;
@@ -238,7 +233,7 @@ namespace ElvaRo.WPF.ChartingMVVM.ChartManager
 			// each target chart map it back into its own coordinates.
 			PointFloatXY _dropPos = ownerChart.GetPosAbsolute(dropPos);
 			
-			foreach (LanneRen _targetChart in m_listCharts)
+			foreach (LightningChart _targetChart in m_listCharts)
 			{
 				PointIntXY _targetChartPos = Operators.FloatXYIntXY(_targetChart.GetPosRelative(_dropPos));
 				// Only XY views take part; a drop on any other view type moves nothing and raises
@@ -513,7 +508,7 @@ namespace ElvaRo.WPF.ChartingMVVM.ChartManager
 		/// The target chart and Y axis are read from the series after the move, so this must be
 		/// called only once the series sits in the target view.
 		/// </summary>
-		internal void ChartManager_OnSeriesDragFinished(LanneRen ownerChart, ViewBase viewBase, SeriesBaseXY series)
+		internal void ChartManager_OnSeriesDragFinished(LightningChart ownerChart, ViewBase viewBase, SeriesBaseXY series)
 		{
 			if (SeriesDragFinished != null)
 				SeriesDragFinished(series, ownerChart, series.ownerView.ownerChart, series.YAxis);
@@ -524,19 +519,19 @@ namespace ElvaRo.WPF.ChartingMVVM.ChartManager
 		/// "No" over a chart that does not accept the series, and a move cursor over the owner
 		/// chart.
 		/// </summary>
-		internal void ChartManager_OnAppropriateDragPositionAssigned(LanneRen ownerChart, ViewBase viewBase, SeriesBaseXY series, PointInt absolutePosMouse)
+		internal void ChartManager_OnAppropriateDragPositionAssigned(LightningChart ownerChart, ViewBase viewBase, SeriesBaseXY series, PointInt absolutePosMouse)
 		{
 			bool _bMouseIsOverTargetYAxis = false;
 			bool _bMouseIsOverTargetXAxis = false;
 			bool _bMouseIsOverSomeChart = false;
-			LanneRen _mouseOverChart = null;
+			LightningChart _mouseOverChart = null;
 
 			if (ownerChart == null)
 				return;
 			if (series == null)
 				return;
 			
-            foreach (LanneRen _targetChart in m_listCharts)
+            foreach (LightningChart _targetChart in m_listCharts)
 			{
 				// The mouse position arrives relative to the owner chart and is converted to
 				// absolute once per target chart.

@@ -21,12 +21,12 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
         /// <summary>
         /// The overview chart is created and disposed by this control.
         /// </summary>
-        private LanneRen m_chartSmaller;
+        private LightningChart m_chartSmaller;
         /// <summary>
         /// The main chart is set by the caller; this control hooks its axes but does not dispose
         /// it.
         /// </summary>
-        private LanneRen m_chartLarger;
+        private LightningChart m_chartLarger;
 
         internal ZoomBarOptions m_zoomOptions;
         /// <summary>
@@ -239,7 +239,7 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
         /// overview through Invalidate or the AddDataTo methods. The chart must have at least one X
         /// axis.
         /// </summary>
-        public ZoomBar(ref LanneRen chart)
+        public ZoomBar(ref LightningChart chart)
         {
             m_chartLarger = chart;
             m_zoomOptions = new ZoomBarOptions();
@@ -289,7 +289,7 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
         /// The caller's options object is hooked as it is, not copied; later changes to it drive
         /// this control through the handlers.
         /// </summary>
-        public ZoomBar(ref LanneRen chart, ZoomBarOptions zoom)
+        public ZoomBar(ref LightningChart chart, ZoomBarOptions zoom)
         {
             m_zoomOptions = zoom;
             m_chartLarger = chart;
@@ -484,8 +484,8 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
         /// <summary>
         /// Function to update reference to larger chart, after instatiating ZoomBar
         /// </summary>
-        /// <param name="chart">new reference to larger LanneRen</param>
-        public void UpdateReference(ref LanneRen chart)
+        /// <param name="chart">new reference to larger LightningChart</param>
+        public void UpdateReference(ref LightningChart chart)
         {
             // Dispose detaches every handler and drops the overview and both references, so the
             // calls below rebuild everything against the new chart.
@@ -501,9 +501,9 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
         /// <summary>
         /// Function to update reference to larger chart, after instatiating ZoomBar
         /// </summary>
-        /// <param name="chart">new reference to larger LanneRen</param>
+        /// <param name="chart">new reference to larger LightningChart</param>
         /// <param name="options">new options for zoomBar</param>
-        public void UpdateReference(ref LanneRen chart, ZoomBarOptions options)
+        public void UpdateReference(ref LightningChart chart, ZoomBarOptions options)
         {
             Dispose();
             m_chartLarger = chart;
@@ -580,7 +580,7 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
         /// </summary>
         private void CreateInnerLanneRen()
         {
-            m_chartSmaller = new LanneRen
+            m_chartSmaller = new LightningChart
             {
                 ChartName = StringTable.ZoomBarChartName,
             };
@@ -869,7 +869,7 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
             EndUpdate();
         }
 
-        private void OnColorThemeChanged(object sender, LanneRen.ColorThemeChangedEvent e)
+        private void OnColorThemeChanged(object sender, LightningChart.ColorThemeChangedEvent e)
         {
             colorThemeChanged(sender, e);
         }
@@ -879,7 +879,7 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
         /// changes while overrideThemeChanges is false. Neither sender nor e is read, which is why
         /// the ThemeForced setter can pass null.
         /// </summary>
-        private void colorThemeChanged(object sender, LanneRen.ColorThemeChangedEvent e)
+        private void colorThemeChanged(object sender, LightningChart.ColorThemeChangedEvent e)
         {
             if (overrideThemeChanges)
             {
@@ -2250,7 +2250,7 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
         /// Returns the overview chart itself; it stays owned by this control and is disposed in
         /// Dispose.
         /// </summary>
-        public LanneRen GetInnerChart()
+        public LightningChart GetInnerChart()
         {
             return m_chartSmaller;
         }

@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Media;
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.WPF.ChartingMVVM.Utils;
 
 namespace ElvaRo.WPF.ChartingMVVM.DataCursor
 {
@@ -395,22 +394,22 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         /// Each registration's default, callback and name key must match its property. These names
         /// come from the string table.
         /// </summary>
-        public static readonly DependencyProperty XAxisArrowBackgroundProperty = ChartNode.RegisterProperty<Color, Configure3D>(StringTable.Get(80654), Colors.White, new PropertyChangedCallback(OnXAxisArrowBackgroundChanged), null, null);
+        public static readonly DependencyProperty XAxisArrowBackgroundProperty = ChartNode.RegisterDependencyProperty<Color, Configure3D>(StringTable.Get(80654), Colors.White, new PropertyChangedCallback(OnXAxisArrowBackgroundChanged), null, null);
         /// <summary>
         /// The registered default is Black, which differs from the White that Init sets, so the
         /// value set at construction wins.
         /// </summary>
-        public static readonly DependencyProperty YAxisArrowBackgroundProperty = ChartNode.RegisterProperty<Color, Configure3D>(StringTable.Get(80756), Colors.Black, new PropertyChangedCallback(OnYAxisArrowBackgroundChanged), null, null);
-        public static readonly DependencyProperty ZAxisArrowBackgroundProperty = ChartNode.RegisterProperty<Color, Configure3D>(StringTable.Get(80729), Colors.Black, new PropertyChangedCallback(OnZAxisArrowBackgroundChanged), null, null);
-        public static readonly DependencyProperty XAxisArrowUseSeriesColorProperty = ChartNode.RegisterProperty<Boolean, Configure3D>(StringTable.Get(80814), true, new PropertyChangedCallback(OnXAxisArrowUseSeriesColorChanged), null, null);
-        public static readonly DependencyProperty YAxisArrowUseSeriesColorProperty = ChartNode.RegisterProperty<Boolean, Configure3D>(StringTable.Get(80823), true, new PropertyChangedCallback(OnYAxisArrowUseSeriesColorChanged), null, null);
-        public static readonly DependencyProperty ZAxisArrowUseSeriesColorProperty = ChartNode.RegisterProperty<Boolean, Configure3D>(StringTable.Get(80784), true, new PropertyChangedCallback(OnZAxisArrowUseSeriesColorChanged), null, null);
-        public static readonly DependencyProperty XAxisArrowVisibleProperty = ChartNode.RegisterProperty<Boolean, Configure3D>(StringTable.Get(80889), true, new PropertyChangedCallback(OnXAxisArrowVisibleChanged), null, null);
-        public static readonly DependencyProperty YAxisArrowVisibleProperty = ChartNode.RegisterProperty<Boolean, Configure3D>(StringTable.Get(80843), true, new PropertyChangedCallback(OnYAxisArrowVisibleChanged), null, null);
-        public static readonly DependencyProperty ZAxisArrowVisibleProperty = ChartNode.RegisterProperty<Boolean, Configure3D>(StringTable.Get(80861), true, new PropertyChangedCallback(OnZAxisArrowVisibleChanged), null, null);
-        public static readonly DependencyProperty YAxisLineVisibleProperty = ChartNode.RegisterProperty<Boolean, Configure3D>(StringTable.Get(80431), true, new PropertyChangedCallback(OnYAxisLineVisibleChanged), null, null);
-        public static readonly DependencyProperty XAxisLineVisibleProperty = ChartNode.RegisterProperty<Boolean, Configure3D>(StringTable.Get(80432), true, new PropertyChangedCallback(OnXAxisLineVisibleChanged), null, null);
-        public static readonly DependencyProperty ZAxisLineVisibleProperty = ChartNode.RegisterProperty<Boolean, Configure3D>(StringTable.Get(80385), true, new PropertyChangedCallback(OnZAxisLineVisibleChanged), null, null);
+        public static readonly DependencyProperty YAxisArrowBackgroundProperty = ChartNode.RegisterDependencyProperty<Color, Configure3D>(StringTable.Get(80756), Colors.Black, new PropertyChangedCallback(OnYAxisArrowBackgroundChanged), null, null);
+        public static readonly DependencyProperty ZAxisArrowBackgroundProperty = ChartNode.RegisterDependencyProperty<Color, Configure3D>(StringTable.Get(80729), Colors.Black, new PropertyChangedCallback(OnZAxisArrowBackgroundChanged), null, null);
+        public static readonly DependencyProperty XAxisArrowUseSeriesColorProperty = ChartNode.RegisterDependencyProperty<Boolean, Configure3D>(StringTable.Get(80814), true, new PropertyChangedCallback(OnXAxisArrowUseSeriesColorChanged), null, null);
+        public static readonly DependencyProperty YAxisArrowUseSeriesColorProperty = ChartNode.RegisterDependencyProperty<Boolean, Configure3D>(StringTable.Get(80823), true, new PropertyChangedCallback(OnYAxisArrowUseSeriesColorChanged), null, null);
+        public static readonly DependencyProperty ZAxisArrowUseSeriesColorProperty = ChartNode.RegisterDependencyProperty<Boolean, Configure3D>(StringTable.Get(80784), true, new PropertyChangedCallback(OnZAxisArrowUseSeriesColorChanged), null, null);
+        public static readonly DependencyProperty XAxisArrowVisibleProperty = ChartNode.RegisterDependencyProperty<Boolean, Configure3D>(StringTable.Get(80889), true, new PropertyChangedCallback(OnXAxisArrowVisibleChanged), null, null);
+        public static readonly DependencyProperty YAxisArrowVisibleProperty = ChartNode.RegisterDependencyProperty<Boolean, Configure3D>(StringTable.Get(80843), true, new PropertyChangedCallback(OnYAxisArrowVisibleChanged), null, null);
+        public static readonly DependencyProperty ZAxisArrowVisibleProperty = ChartNode.RegisterDependencyProperty<Boolean, Configure3D>(StringTable.Get(80861), true, new PropertyChangedCallback(OnZAxisArrowVisibleChanged), null, null);
+        public static readonly DependencyProperty YAxisLineVisibleProperty = ChartNode.RegisterDependencyProperty<Boolean, Configure3D>(StringTable.Get(80431), true, new PropertyChangedCallback(OnYAxisLineVisibleChanged), null, null);
+        public static readonly DependencyProperty XAxisLineVisibleProperty = ChartNode.RegisterDependencyProperty<Boolean, Configure3D>(StringTable.Get(80432), true, new PropertyChangedCallback(OnXAxisLineVisibleChanged), null, null);
+        public static readonly DependencyProperty ZAxisLineVisibleProperty = ChartNode.RegisterDependencyProperty<Boolean, Configure3D>(StringTable.Get(80385), true, new PropertyChangedCallback(OnZAxisLineVisibleChanged), null, null);
         #endregion --- dependencies ---
     }
 }

@@ -8,7 +8,6 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
 	using System.ComponentModel;
 	using System.Dynamic;
 	using Newtonsoft.Json;
-	using ElvaRo.WPF.ChartingMVVM.ChartSerializing.ComponentModel;
 	using ElvaRo.RenderingDefinitions;
 	using System.Runtime.Serialization;
 
@@ -166,9 +165,9 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         internal static void OnAngleLabelVisibleChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             ConfigurePolar polar = (ConfigurePolar)d;
-            // The field is updated by reference through ChartNode.mtudc. mtvhe(0u, null) runs only
+            // The field is updated by reference through ChartNode.UpdateValue. mtvhe(0u, null) runs only
             // when mtudc returns true, so a value equal to the field triggers nothing further.
-            if (ChartNode.mtudc<bool>(ref polar.m_bAngleLabelVisible, (bool)e.NewValue)) { polar.mtvhe(0u, null); }
+            if (ChartNode.UpdateValue<bool>(ref polar.m_bAngleLabelVisible, (bool)e.NewValue)) { polar.mtvhe(0u, null); }
         }
 
 		/// <summary>
@@ -190,7 +189,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         internal static void OnAmplitudeLabelVisibleChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             ConfigurePolar polar = (ConfigurePolar)d;
-            if (ChartNode.mtudc<bool>(ref polar.m_bAmplitudeLabelVisible, (bool)e.NewValue)) { polar.mtvhe(0u, null); }
+            if (ChartNode.UpdateValue<bool>(ref polar.m_bAmplitudeLabelVisible, (bool)e.NewValue)) { polar.mtvhe(0u, null); }
         }
 
 		/// <summary>
@@ -212,7 +211,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         internal static void OnAngleLineVisibleChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             ConfigurePolar polar = (ConfigurePolar)d;
-            if (ChartNode.mtudc<bool>(ref polar.m_bAngleLineVisible, (bool)e.NewValue)) { polar.mtvhe(0u, null); }
+            if (ChartNode.UpdateValue<bool>(ref polar.m_bAngleLineVisible, (bool)e.NewValue)) { polar.mtvhe(0u, null); }
         }
 
 		/// <summary>
@@ -234,7 +233,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         internal static void OnAmplitudeLineVisibleChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             ConfigurePolar polar = (ConfigurePolar)d;
-            if (ChartNode.mtudc<bool>(ref polar.m_bAmplitudeLineVisible, (bool)e.NewValue)) { polar.mtvhe(0u, null); }
+            if (ChartNode.UpdateValue<bool>(ref polar.m_bAmplitudeLineVisible, (bool)e.NewValue)) { polar.mtvhe(0u, null); }
         }
 
 		/// <summary>
@@ -256,7 +255,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         internal static void OnAngleLabelUseSeriesColorChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             ConfigurePolar polar = (ConfigurePolar)d;
-            if (ChartNode.mtudc<bool>(ref polar.m_bAngleLabelUseSeriesColor, (bool)e.NewValue)) { polar.mtvhe(0u, null); }
+            if (ChartNode.UpdateValue<bool>(ref polar.m_bAngleLabelUseSeriesColor, (bool)e.NewValue)) { polar.mtvhe(0u, null); }
         }
 
 		/// <summary>
@@ -278,7 +277,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         internal static void OnAmplitudeLabelUseSeriesColorChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             ConfigurePolar polar = (ConfigurePolar)d;
-            if (ChartNode.mtudc<bool>(ref polar.m_bAmplitudeLabelUseSeriesColor, (bool)e.NewValue)) { polar.mtvhe(0u, null); }
+            if (ChartNode.UpdateValue<bool>(ref polar.m_bAmplitudeLabelUseSeriesColor, (bool)e.NewValue)) { polar.mtvhe(0u, null); }
         }
 
 		/// <summary>
@@ -495,33 +494,33 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         #region DependencyProperties
 
         /// <summary>AngleLabelVisible. This is a dependency property.</summary>
-        public static readonly DependencyProperty AngleLabelVisibleProperty = ChartNode.mtucz<bool, ConfigurePolar>("AngleLabelVisible", true, new PropertyChangedCallback(ConfigurePolar.OnAngleLabelVisibleChanged), null, null);
+        public static readonly DependencyProperty AngleLabelVisibleProperty = ChartNode.RegisterDependencyProperty<bool, ConfigurePolar>("AngleLabelVisible", true, new PropertyChangedCallback(ConfigurePolar.OnAngleLabelVisibleChanged), null, null);
         /// <summary>AmplitudeLabelVisible. This is a dependency property.</summary>
-        public static readonly DependencyProperty AmplitudeLabelVisibleProperty = ChartNode.mtucz<bool, ConfigurePolar>("AmplitudeLabelVisible", true, new PropertyChangedCallback(ConfigurePolar.OnAmplitudeLabelVisibleChanged), null, null);
+        public static readonly DependencyProperty AmplitudeLabelVisibleProperty = ChartNode.RegisterDependencyProperty<bool, ConfigurePolar>("AmplitudeLabelVisible", true, new PropertyChangedCallback(ConfigurePolar.OnAmplitudeLabelVisibleChanged), null, null);
         /// <summary>AngleLineVisible. This is a dependency property.</summary>
-        public static readonly DependencyProperty AngleLineVisibleProperty = ChartNode.mtucz<bool, ConfigurePolar>("AngleLineVisible", true, new PropertyChangedCallback(ConfigurePolar.OnAngleLineVisibleChanged), null, null);
+        public static readonly DependencyProperty AngleLineVisibleProperty = ChartNode.RegisterDependencyProperty<bool, ConfigurePolar>("AngleLineVisible", true, new PropertyChangedCallback(ConfigurePolar.OnAngleLineVisibleChanged), null, null);
         /// <summary>AmplitudeLineVisible. This is a dependency property.</summary>
-        public static readonly DependencyProperty AmplitudeLineVisibleProperty = ChartNode.mtucz<bool, ConfigurePolar>("AmplitudeLineVisible", true, new PropertyChangedCallback(ConfigurePolar.OnAmplitudeLineVisibleChanged), null, null);
+        public static readonly DependencyProperty AmplitudeLineVisibleProperty = ChartNode.RegisterDependencyProperty<bool, ConfigurePolar>("AmplitudeLineVisible", true, new PropertyChangedCallback(ConfigurePolar.OnAmplitudeLineVisibleChanged), null, null);
         /// <summary>AngleLabelUseSeriesColor. This is a dependency property.</summary>
-        public static readonly DependencyProperty AngleLabelUseSeriesColorProperty = ChartNode.mtucz<bool, ConfigurePolar>("AngleLabelUseSeriesColor", true, new PropertyChangedCallback(ConfigurePolar.OnAngleLabelUseSeriesColorChanged), null, null);
+        public static readonly DependencyProperty AngleLabelUseSeriesColorProperty = ChartNode.RegisterDependencyProperty<bool, ConfigurePolar>("AngleLabelUseSeriesColor", true, new PropertyChangedCallback(ConfigurePolar.OnAngleLabelUseSeriesColorChanged), null, null);
         /// <summary>AmplitudeLabelUseSeriesColor. This is a dependency property.</summary>
-        public static readonly DependencyProperty AmplitudeLabelUseSeriesColorProperty = ChartNode.mtucz<bool, ConfigurePolar>("AmplitudeLabelUseSeriesColor", false, new PropertyChangedCallback(ConfigurePolar.OnAmplitudeLabelUseSeriesColorChanged), null, null);
+        public static readonly DependencyProperty AmplitudeLabelUseSeriesColorProperty = ChartNode.RegisterDependencyProperty<bool, ConfigurePolar>("AmplitudeLabelUseSeriesColor", false, new PropertyChangedCallback(ConfigurePolar.OnAmplitudeLabelUseSeriesColorChanged), null, null);
         /// <summary>AmplitudeLineStyle. This is a dependency property.</summary>
-        public static readonly DependencyProperty AmplitudeLineStyleProperty = ChartNode.mtucz<LineStyle, ConfigurePolar>("AmplitudeLineStyle", null, new PropertyChangedCallback(ConfigurePolar.OnAmplitudeLineStyleChanged), null, null);
+        public static readonly DependencyProperty AmplitudeLineStyleProperty = ChartNode.RegisterDependencyProperty<LineStyle, ConfigurePolar>("AmplitudeLineStyle", null, new PropertyChangedCallback(ConfigurePolar.OnAmplitudeLineStyleChanged), null, null);
         /// <summary>AngleLineStyle. This is a dependency property.</summary>
-        public static readonly DependencyProperty AngleLineStyleProperty = ChartNode.mtucz<LineStyle, ConfigurePolar>("AngleLineStyle", null, new PropertyChangedCallback(ConfigurePolar.OnAngleLineStyleChanged), null, null);
+        public static readonly DependencyProperty AngleLineStyleProperty = ChartNode.RegisterDependencyProperty<LineStyle, ConfigurePolar>("AngleLineStyle", null, new PropertyChangedCallback(ConfigurePolar.OnAngleLineStyleChanged), null, null);
         /// <summary>AmplitudeLabelBackground. This is a dependency property.</summary>
-        public static readonly DependencyProperty AmplitudeLabelBackgroundProperty = ChartNode.mtucz<Color, ConfigurePolar>("AmplitudeLabelBackground", Colors.Black, new PropertyChangedCallback(ConfigurePolar.OnAmplitudeLabelBackgroundChanged), null, null);
+        public static readonly DependencyProperty AmplitudeLabelBackgroundProperty = ChartNode.RegisterDependencyProperty<Color, ConfigurePolar>("AmplitudeLabelBackground", Colors.Black, new PropertyChangedCallback(ConfigurePolar.OnAmplitudeLabelBackgroundChanged), null, null);
         /// <summary>AmplitudeLabelForeground. This is a dependency property.</summary>
-        public static readonly DependencyProperty AmplitudeLabelForegroundProperty = ChartNode.mtucz<Color, ConfigurePolar>("AmplitudeLabelForeground", Colors.Yellow, new PropertyChangedCallback(ConfigurePolar.OnAmplitudeLabelForegroundChanged), null, null);
+        public static readonly DependencyProperty AmplitudeLabelForegroundProperty = ChartNode.RegisterDependencyProperty<Color, ConfigurePolar>("AmplitudeLabelForeground", Colors.Yellow, new PropertyChangedCallback(ConfigurePolar.OnAmplitudeLabelForegroundChanged), null, null);
         /// <summary>AngleLabelBackground. This is a dependency property.</summary>
-        public static readonly DependencyProperty AngleLabelBackgroundProperty = ChartNode.mtucz<Color, ConfigurePolar>("AngleLabelBackground", Colors.Black, new PropertyChangedCallback(ConfigurePolar.OnAngleLabelBackgroundChanged), null, null);
+        public static readonly DependencyProperty AngleLabelBackgroundProperty = ChartNode.RegisterDependencyProperty<Color, ConfigurePolar>("AngleLabelBackground", Colors.Black, new PropertyChangedCallback(ConfigurePolar.OnAngleLabelBackgroundChanged), null, null);
         /// <summary>AngleLabelForeground. This is a dependency property.</summary>
-        public static readonly DependencyProperty AngleLabelForegroundProperty = ChartNode.mtucz<Color, ConfigurePolar>("AngleLabelForeground", Colors.Yellow, new PropertyChangedCallback(ConfigurePolar.OnAngleLabelForegroundChanged), null, null);
+        public static readonly DependencyProperty AngleLabelForegroundProperty = ChartNode.RegisterDependencyProperty<Color, ConfigurePolar>("AngleLabelForeground", Colors.Yellow, new PropertyChangedCallback(ConfigurePolar.OnAngleLabelForegroundChanged), null, null);
         /// <summary>AngleLabelBorderColor. This is a dependency property.</summary>
-        public static readonly DependencyProperty AngleLabelBorderColorProperty = ChartNode.mtucz<Color, ConfigurePolar>("AngleLabelBorderColor", Colors.White, new PropertyChangedCallback(ConfigurePolar.OnAngleLabelBorderColorChanged), null, null);
+        public static readonly DependencyProperty AngleLabelBorderColorProperty = ChartNode.RegisterDependencyProperty<Color, ConfigurePolar>("AngleLabelBorderColor", Colors.White, new PropertyChangedCallback(ConfigurePolar.OnAngleLabelBorderColorChanged), null, null);
         /// <summary>AmplitudeLabelBorderColor. This is a dependency property.</summary>
-        public static readonly DependencyProperty AmplitudeLabelBorderColorProperty = ChartNode.mtucz<Color, ConfigurePolar>("AmplitudeLabelBorderColor", Colors.White, new PropertyChangedCallback(ConfigurePolar.OnAmplitudeLabelBorderColorChanged), null, null);
+        public static readonly DependencyProperty AmplitudeLabelBorderColorProperty = ChartNode.RegisterDependencyProperty<Color, ConfigurePolar>("AmplitudeLabelBorderColor", Colors.White, new PropertyChangedCallback(ConfigurePolar.OnAmplitudeLabelBorderColorChanged), null, null);
 
         #endregion
 

@@ -1,7 +1,6 @@
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
 using ElvaRo.WPF.ChartingMVVM.Axes;
-using ElvaRo.WPF.ChartingMVVM.Database;
 using ElvaRo.WPF.ChartingMVVM.Series3D;
 using ElvaRo.WPF.ChartingMVVM.Views.View3D;
 using System;
@@ -300,7 +299,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
 
             if (opaquePass)
             {
-                RDLight3DList lights3D = LanneRen.PrepareLightsForAction(m_view3D);
+                RDLight3DList lights3D = LightningChart.PrepareLightsForAction(m_view3D);
                 rEngine.SetLighting(lights3D, m_view3D.m_camera.m_VectorCameraPosition);
             }
 
@@ -1353,7 +1352,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
 
         #region private/protected fields, methods
         public static readonly DependencyProperty IndicatorLengthProperty =
-           ChartNode.DependencyRegister<double, DataCursor3D>("IndicatorLength", 5.0,
+           ChartNode.RegisterDependencyProperty<double, DataCursor3D>("IndicatorLength", 5.0,
            OnIndicatorLengthChanged);
         [Description("Axis value indicator length. This is a dependency property.")]
         public double IndicatorLength
@@ -1363,7 +1362,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         }
 
         public static readonly DependencyProperty IndicatorWidthProperty =
-           ChartNode.DependencyRegister<double, DataCursor3D>("IndicatorWidth", 2.5,
+           ChartNode.RegisterDependencyProperty<double, DataCursor3D>("IndicatorWidth", 2.5,
            OnIndicatorWidthChanged);
         [Description("Axis value indicator width. This is a dependency property.")]
         public double IndicatorWidth
@@ -1373,7 +1372,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         }
 
         public static readonly DependencyProperty TrackSeriesProperty =
-           ChartNode.DependencyRegister<bool, DataCursor3D>("TrackSeries", true,
+           ChartNode.RegisterDependencyProperty<bool, DataCursor3D>("TrackSeries", true,
            OnTrackSeriesChanged);
         [Description("Track series following its line. Applicable to LineSeries. This is a dependency property.")]
         public bool TrackSeries
@@ -1383,7 +1382,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         }
 
         public static readonly DependencyProperty TrackSeriesPixelToleranceProperty =
-           ChartNode.DependencyRegister<double, DataCursor3D>("TrackSeriesPixelTolerance", 20.0,
+           ChartNode.RegisterDependencyProperty<double, DataCursor3D>("TrackSeriesPixelTolerance", 20.0,
            OnTrackSeriesPixelToleranceChanged);
         [Description("Pixel tolerance for series line tracking. This is a dependency property.")]
         public double TrackSeriesPixelTolerance
@@ -1393,7 +1392,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         }
 
         public static readonly DependencyProperty TrackingPointStyleProperty =
-           ChartNode.DependencyRegister<PointStyleBasic3D, DataCursor3D>("TrackingPointStyle", null,
+           ChartNode.RegisterDependencyProperty<PointStyleBasic3D, DataCursor3D>("TrackingPointStyle", null,
           OnPointStyleChanged);
 
         /// <summary>
@@ -1403,7 +1402,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         internal static void OnIndicatorLengthChanged(DependencyObject depObj, DependencyPropertyChangedEventArgs ev)
         {
             DataCursor3D dataCursor3d = (DataCursor3D)depObj;
-            if (ChartNode.SetIfNew(ref dataCursor3d.m_dAxisIndicatorLength, (double)ev.NewValue))
+            if (ChartNode.UpdateValue(ref dataCursor3d.m_dAxisIndicatorLength, (double)ev.NewValue))
             {
                 dataCursor3d.OnPropertyChanged(0);
             }
@@ -1412,7 +1411,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         internal static void OnIndicatorWidthChanged(DependencyObject depObj, DependencyPropertyChangedEventArgs ev)
         {
             DataCursor3D dataCursor3d = (DataCursor3D)depObj;
-            if (ChartNode.SetIfNew(ref dataCursor3d.m_dAxisIndicatorWidth, (double)ev.NewValue))
+            if (ChartNode.UpdateValue(ref dataCursor3d.m_dAxisIndicatorWidth, (double)ev.NewValue))
             {
                 dataCursor3d.OnPropertyChanged(0);
             }
@@ -1421,7 +1420,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         internal static void OnTrackSeriesChanged(DependencyObject depObj, DependencyPropertyChangedEventArgs ev)
         {
             DataCursor3D dataCursor3d = (DataCursor3D)depObj;
-            if (ChartNode.SetIfNew(ref dataCursor3d.m_bTrackSeries, (bool)ev.NewValue))
+            if (ChartNode.UpdateValue(ref dataCursor3d.m_bTrackSeries, (bool)ev.NewValue))
             {
                 dataCursor3d.OnPropertyChanged(0);
             }
@@ -1430,7 +1429,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         internal static void OnTrackSeriesPixelToleranceChanged(DependencyObject depObj, DependencyPropertyChangedEventArgs ev)
         {
             DataCursor3D dataCursor3d = (DataCursor3D)depObj;
-            if (ChartNode.SetIfNew(ref dataCursor3d.m_dPixelToleranceForTracking, (double)ev.NewValue))
+            if (ChartNode.UpdateValue(ref dataCursor3d.m_dPixelToleranceForTracking, (double)ev.NewValue))
             {
                 dataCursor3d.OnPropertyChanged(0);
             }
@@ -1439,7 +1438,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         internal static void OnPointStyleChanged(DependencyObject depObj, DependencyPropertyChangedEventArgs ev)
         {
             DataCursor3D dataCursor3d = (DataCursor3D)depObj;
-            if (ChartNode.SetIfNew(ref dataCursor3d.m_trackingPointStyle, (PointStyleBasic3D)ev.NewValue))
+            if (ChartNode.UpdateValue(ref dataCursor3d.m_trackingPointStyle, (PointStyleBasic3D)ev.NewValue))
             {
                 dataCursor3d.OnPropertyChanged(0);
             }
@@ -1489,10 +1488,10 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         }
 
         public static readonly DependencyProperty ConfigureProperty =
-           ChartNode.DependencyRegister<Configure3D, DataCursor>("Configure", null,
+           ChartNode.RegisterDependencyProperty<Configure3D, DataCursor>("Configure", null,
              OnConfigurationChanged);
         public static readonly DependencyProperty LineStyleProperty =
-          ChartNode.DependencyRegister<LineStyle, DataCursor>("LineStyle", null,
+          ChartNode.RegisterDependencyProperty<LineStyle, DataCursor>("LineStyle", null,
              OnLineSetStyleChanged);
 
         /// <summary>

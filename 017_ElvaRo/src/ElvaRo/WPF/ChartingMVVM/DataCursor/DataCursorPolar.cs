@@ -835,7 +835,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             }
         }
         public static readonly System.Windows.DependencyProperty ShowPolarAxisIndicatorProperty =
-            ChartNode.mtucz<bool, DataCursor>(jjkxj.mudtt(89351), false, mucjv);
+            ChartNode.RegisterDependencyProperty<bool, DataCursor>(jjkxj.mudtt(89351), false, mucjv);
         /// <summary>
         /// Called when ShowPolarAxisIndicatorProperty changes.
         /// </summary>
@@ -843,7 +843,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         {
             var cursor = (DataCursorPolar)d;
             // A redraw is requested only when the stored value actually changed.
-            if (ChartNode.mtudc(ref cursor.m_bShowPolarAxisIndicator, (bool)e.NewValue) == true)
+            if (ChartNode.UpdateValue(ref cursor.m_bShowPolarAxisIndicator, (bool)e.NewValue) == true)
                 cursor.mtvhe(0, null);
         }
 
@@ -863,7 +863,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             }
         }
         public static readonly System.Windows.DependencyProperty ConfigureProperty =
-            ChartNode.mtucz<ConfigurePolar, DataCursorPolar>(jjkxj.mudtt(89454), null, mucia);
+            ChartNode.RegisterDependencyProperty<ConfigurePolar, DataCursorPolar>(jjkxj.mudtt(89454), null, mucia);
         /// <summary>
         /// Called when ConfigureProperty changes.
         /// </summary>
@@ -895,7 +895,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             }
         }
         public static readonly System.Windows.DependencyProperty TrackingPointStyleProperty =
-            ChartNode.mtucz<PointShapeStyle, DataCursorPolar>(jjkxj.mudtt(89468), null, DataCursor.mucgz);
+            ChartNode.RegisterDependencyProperty<PointShapeStyle, DataCursorPolar>(jjkxj.mudtt(89468), null, DataCursor.mucgz);
 
         #endregion
     }

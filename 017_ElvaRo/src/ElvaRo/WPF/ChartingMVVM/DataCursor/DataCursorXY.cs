@@ -8,7 +8,6 @@ using ElvaRo.RenderingEngine;
 using ElvaRo.WPF.ChartingMVVM.Annotations;
 using ElvaRo.WPF.ChartingMVVM.Axes;
 using ElvaRo.WPF.ChartingMVVM.SeriesXY;
-using ElvaRo.WPF.ChartingMVVM.Utility;
 using ElvaRo.WPF.ChartingMVVM.Views;
 using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
 
@@ -118,13 +117,13 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
 
 
         /// <summary> Identifies the TrackingPointStyle dependency property. </summary>
-        public static readonly DependencyProperty TrackingPointStyleProperty = ChartNode.mtucz<PointShapeStyle, DataCursorXY>(jjkxj.mudtt(74049), null, new PropertyChangedCallback(DataCursor.mucgz), null, null);
+        public static readonly DependencyProperty TrackingPointStyleProperty = ChartNode.RegisterDependencyProperty<PointShapeStyle, DataCursorXY>(jjkxj.mudtt(74049), null, new PropertyChangedCallback(DataCursor.mucgz), null, null);
 
         /// <summary> Identifies the LineStyle dependency property. </summary>
-        public static readonly DependencyProperty LineStyleProperty = ChartNode.mtucz<LineStyle, DataCursorXY>(jjkxj.mudtt(73827), null, new PropertyChangedCallback(OnLineStyleChanged), null, null);
+        public static readonly DependencyProperty LineStyleProperty = ChartNode.RegisterDependencyProperty<LineStyle, DataCursorXY>(jjkxj.mudtt(73827), null, new PropertyChangedCallback(OnLineStyleChanged), null, null);
 
         /// <summary> Identifies the Configuration dependency property. </summary>
-        public static readonly DependencyProperty ConfigureProperty = ChartNode.mtucz<ConfigureXY, DataCursorXY>(jjkxj.mudtt(73842), null, new PropertyChangedCallback(OnConfigureChanged), null, null);
+        public static readonly DependencyProperty ConfigureProperty = ChartNode.RegisterDependencyProperty<ConfigureXY, DataCursorXY>(jjkxj.mudtt(73842), null, new PropertyChangedCallback(OnConfigureChanged), null, null);
 
         /// <summary> Gets and sets tracking point style. This is a dependency property. </summary>
         [System.ComponentModel.Description("Gets and sets tracking point style. This is a dependency property.")]

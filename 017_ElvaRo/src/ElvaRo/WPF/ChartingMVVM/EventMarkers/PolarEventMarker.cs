@@ -1,6 +1,5 @@
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.ChartingMVVM.Axes;
-using ElvaRo.WPF.ChartingMVVM.Cursors;
 using ElvaRo.WPF.ChartingMVVM.Extensions;
 using ElvaRo.WPF.ChartingMVVM.Titles;
 using ElvaRo.WPF.ChartingMVVM.Views.ViewPolar;

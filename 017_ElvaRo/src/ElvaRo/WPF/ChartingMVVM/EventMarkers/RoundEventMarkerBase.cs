@@ -1,13 +1,9 @@
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.Utils;
 using ElvaRo.WPF.ChartingMVVM.Axes;
-using ElvaRo.WPF.ChartingMVVM.Cursors;
 using ElvaRo.WPF.ChartingMVVM.Extensions;
 using ElvaRo.WPF.ChartingMVVM.SeriesRound;
 using ElvaRo.WPF.ChartingMVVM.Titles;
-using ElvaRo.WPF.ChartingMVVM.Tools;
 using ElvaRo.WPF.ChartingMVVM.Views.ViewRound;
-using ElvaRo.WPF.DirectX.LCExceptions.BaseExceptions;
 using System;
 using System.ComponentModel;
 using System.Windows;

@@ -8,7 +8,6 @@ using ElvaRo.WPF.ChartingMVVM.SeriesXY;
 using ElvaRo.WPF.ChartingMVVM.Maps;
 
 using System.Collections.Generic;
-using ElvaRo.WPF.ChartingMVVM.Charting3D;
 
 namespace ElvaRo.WPF.ChartingMVVM.Maps
 {
@@ -138,7 +137,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
             // Old draw data is freed first so that repeated calls never leak or duplicate entries.
             _DestroyRenderingData();
 
-            LanneRen control = null;
+            LightningChart control = null;
             Map map = null;
 
             if (m_ownerIntensitySeriesStencil != null && m_ownerIntensitySeriesStencil.m_ownerChart != null)

@@ -613,7 +613,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 			return false;
 		}
 
-		LanneRen IChartNodeInt.Chart
+		LightningChart IChartNodeInt.Chart
 		{
 			get
 			{

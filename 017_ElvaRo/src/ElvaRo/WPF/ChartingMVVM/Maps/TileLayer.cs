@@ -880,7 +880,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
             // gives 4 fetchers.
             m_iActiveFetcherCount = Environment.ProcessorCount - 1;
 
-            int n = LanneRen.GetMaxTileFetcherCount();
+            int n = LightningChart.GetMaxTileFetcherCount();
             if (0 < n && n < m_iActiveFetcherCount)
                 m_iActiveFetcherCount = n;
             if (m_iActiveFetcherCount < 1)
@@ -1587,7 +1587,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                 }
 
                 RectangleRD rd = new RectangleRD();
-                LanneRen chart = m_map.OwnerView.Chart;
+                LightningChart chart = m_map.OwnerView.Chart;
                 int tileZoomLevel = m_iZoomLevel;
                 LayerType layerType = m_layerType;
 
@@ -2004,7 +2004,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
         /// drawn to the metafile renderer for EMF exports (only while exporting) or to the export
         /// Graphics. It is always disposed afterwards.
         /// </summary>
-        private void DrawBitmap(RectangleRD rd, LanneRen chart, bool invertedX, bool invertedY, ImageBuffer imageBuffer)
+        private void DrawBitmap(RectangleRD rd, LightningChart chart, bool invertedX, bool invertedY, ImageBuffer imageBuffer)
         {
             if (chart != null && chart.ExportTarget != null && imageBuffer != null)
             {
@@ -2192,7 +2192,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
             {
                 lock (m_map.OwnerView.Chart.StateLock)
                 {
-                    if (m_map.OwnerView.Chart.State == LanneRen.ChartState.Disposing)
+                    if (m_map.OwnerView.Chart.State == LightningChart.ChartState.Disposing)
                     {
                         lock (this.m_oIsInCPC)
                         {

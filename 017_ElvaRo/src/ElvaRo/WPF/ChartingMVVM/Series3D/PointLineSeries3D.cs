@@ -8,7 +8,6 @@ using System.Windows;
 using ElvaRo.WPF.ChartingMVVM;
 using ElvaRo.WPF.ChartingMVVM.Titles;
 using ElvaRo.WPF.ChartingMVVM.Views.View3D;
-using ElvaRo.WPF.ChartingMVVM.DataBinding;
 using ElvaRo.WPF.ChartingMVVM.DataCursor;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
@@ -670,7 +669,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             set { this.SetValue(DataBreakingProperty, value); }
         }
 
-        public static readonly DependencyProperty TransparencyRenderModeProperty = ChartNode.Register<TransparencyRenderMode, PointLineSeries3D>(nameof(TransparencyRenderMode), TransparencyRenderMode.Unordered, OnTransparencyRenderModeChanged, null, null);
+        public static readonly DependencyProperty TransparencyRenderModeProperty = ChartNode.RegisterDependencyProperty<TransparencyRenderMode, PointLineSeries3D>(nameof(TransparencyRenderMode), TransparencyRenderMode.Unordered, OnTransparencyRenderModeChanged, null, null);
 
         /// <summary>
         /// Transparency render mode. This is a dependency property.

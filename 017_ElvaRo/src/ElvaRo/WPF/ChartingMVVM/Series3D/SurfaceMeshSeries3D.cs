@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Windows;
 
 using ElvaRo.WPF.ChartingMVVM.Titles;
-using ElvaRo.WPF.ChartingMVVM.Geometries3D;
 using ElvaRo.WPF.ChartingMVVM.Views.View3D;
 
 namespace ElvaRo.WPF.ChartingMVVM.Series3D

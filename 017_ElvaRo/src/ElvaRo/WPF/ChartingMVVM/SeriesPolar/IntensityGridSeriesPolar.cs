@@ -548,19 +548,19 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 		/// The defaults registered here must stay equal to the field initializers at the top of the
 		/// class.
 		/// </summary>
-		public static readonly System.Windows.DependencyProperty BeginAngleProperty = ElvaRo.WPF.ChartingMVVM.ChartNode.mtucz<double, IntensityGridSeriesPolar>(global::jjkxj.mudtt(58540),
+		public static readonly System.Windows.DependencyProperty BeginAngleProperty = ElvaRo.WPF.ChartingMVVM.ChartNode.RegisterDependencyProperty<double, IntensityGridSeriesPolar>(global::jjkxj.mudtt(58540),
 			0.0,
 			new System.Windows.PropertyChangedCallback(OnBeginAngleChanged), null, null);
 
-		public static readonly System.Windows.DependencyProperty EndAngleProperty = ElvaRo.WPF.ChartingMVVM.ChartNode.mtucz<double, IntensityGridSeriesPolar>(global::jjkxj.mudtt(58535),
+		public static readonly System.Windows.DependencyProperty EndAngleProperty = ElvaRo.WPF.ChartingMVVM.ChartNode.RegisterDependencyProperty<double, IntensityGridSeriesPolar>(global::jjkxj.mudtt(58535),
 			360.0,
 			new System.Windows.PropertyChangedCallback(OnEndAngleChanged), null, null);
 
-		public static readonly System.Windows.DependencyProperty MinimumAmplitudeProperty = ElvaRo.WPF.ChartingMVVM.ChartNode.mtucz<double, IntensityGridSeriesPolar>(global::jjkxj.mudtt(58544),
+		public static readonly System.Windows.DependencyProperty MinimumAmplitudeProperty = ElvaRo.WPF.ChartingMVVM.ChartNode.RegisterDependencyProperty<double, IntensityGridSeriesPolar>(global::jjkxj.mudtt(58544),
 			0.0,
 			new System.Windows.PropertyChangedCallback(OnMinimumAmplitudeChanged), null, null);
 
-		public static readonly System.Windows.DependencyProperty MaximumAmplitudeProperty = ElvaRo.WPF.ChartingMVVM.ChartNode.mtucz<double, IntensityGridSeriesPolar>(global::jjkxj.mudtt(58497),
+		public static readonly System.Windows.DependencyProperty MaximumAmplitudeProperty = ElvaRo.WPF.ChartingMVVM.ChartNode.RegisterDependencyProperty<double, IntensityGridSeriesPolar>(global::jjkxj.mudtt(58497),
 			100.0,
 			new System.Windows.PropertyChangedCallback(OnMaximumAmplitudeChanged), null, null);
 
@@ -568,27 +568,27 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 		/// WPF raises the change callback only for a different array instance. Editing the current
 		/// array and assigning it again does not rebuild, so assign a new array or use UpdateData.
 		/// </summary>
-		public static readonly System.Windows.DependencyProperty DataProperty = ElvaRo.WPF.ChartingMVVM.ChartNode.mtucz<double[,], IntensityGridSeriesPolar>(global::jjkxj.mudtt(58514),
+		public static readonly System.Windows.DependencyProperty DataProperty = ElvaRo.WPF.ChartingMVVM.ChartNode.RegisterDependencyProperty<double[,], IntensityGridSeriesPolar>(global::jjkxj.mudtt(58514),
 			null,
 			new System.Windows.PropertyChangedCallback(OnDataChanged), null, null);
 
-		public static readonly System.Windows.DependencyProperty ShowInLegendBoxProperty = ElvaRo.WPF.ChartingMVVM.ChartNode.mtucz<bool, IntensityGridSeriesPolar>(global::jjkxj.mudtt(58561),
+		public static readonly System.Windows.DependencyProperty ShowInLegendBoxProperty = ElvaRo.WPF.ChartingMVVM.ChartNode.RegisterDependencyProperty<bool, IntensityGridSeriesPolar>(global::jjkxj.mudtt(58561),
 			true,
 			new System.Windows.PropertyChangedCallback(OnShowInLegendBoxChanged), null, null);
 
-		public static readonly System.Windows.DependencyProperty LegendBoxValueFormatProperty = ElvaRo.WPF.ChartingMVVM.ChartNode.mtucz<string, IntensityGridSeriesPolar>(global::jjkxj.mudtt(58577),
+		public static readonly System.Windows.DependencyProperty LegendBoxValueFormatProperty = ElvaRo.WPF.ChartingMVVM.ChartNode.RegisterDependencyProperty<string, IntensityGridSeriesPolar>(global::jjkxj.mudtt(58577),
 			null,
 			new System.Windows.PropertyChangedCallback(OnLegendBoxValueFormatChanged), null, null);
 
-		public static readonly System.Windows.DependencyProperty LegendBoxUnitsProperty = ElvaRo.WPF.ChartingMVVM.ChartNode.mtucz<string, IntensityGridSeriesPolar>(global::jjkxj.mudtt(59174),
+		public static readonly System.Windows.DependencyProperty LegendBoxUnitsProperty = ElvaRo.WPF.ChartingMVVM.ChartNode.RegisterDependencyProperty<string, IntensityGridSeriesPolar>(global::jjkxj.mudtt(59174),
 			null,
 			new System.Windows.PropertyChangedCallback(OnLegendBoxUnitsChanged), null, null);
 
-		public static readonly System.Windows.DependencyProperty PaletteValueFormatProperty = ElvaRo.WPF.ChartingMVVM.ChartNode.mtucz<string, IntensityGridSeriesPolar>(global::jjkxj.mudtt(59189),
+		public static readonly System.Windows.DependencyProperty PaletteValueFormatProperty = ElvaRo.WPF.ChartingMVVM.ChartNode.RegisterDependencyProperty<string, IntensityGridSeriesPolar>(global::jjkxj.mudtt(59189),
 			null,
 			new System.Windows.PropertyChangedCallback(OnPaletteValueFormatChanged), null, null);
 
-		public static readonly System.Windows.DependencyProperty TitleProperty = ElvaRo.WPF.ChartingMVVM.ChartNode.mtucz<ElvaRo.WPF.ChartingMVVM.Titles.RoundSeriesTitle, IntensityGridSeriesPolar>(global::jjkxj.mudtt(59160),
+		public static readonly System.Windows.DependencyProperty TitleProperty = ElvaRo.WPF.ChartingMVVM.ChartNode.RegisterDependencyProperty<ElvaRo.WPF.ChartingMVVM.Titles.RoundSeriesTitle, IntensityGridSeriesPolar>(global::jjkxj.mudtt(59160),
 			null,
 			new System.Windows.PropertyChangedCallback(OnTitleChanged), null, null);
 

@@ -4,7 +4,6 @@ using System.Windows;
 using System.ComponentModel;
 using System.Runtime.Serialization;
 using System.Linq;
-using ElvaRo.DirectX;
 using ElvaRo.WPF.ChartingMVVM.Views.ViewPolar;
 using ElvaRo.WPF.ChartingMVVM.Views;
 using ElvaRo.RenderingDefinitions;

@@ -1225,9 +1225,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         }
 
         public static readonly DependencyProperty BorderWidthProperty =
-           ChartNode.mtucz<double, BarSeries>("BorderWidth",
+           ChartNode.RegisterDependencyProperty<double, BarSeries>("BorderWidth",
                        1.0d, new PropertyChangedCallback(BarSeries.mtwoq),
-                       new ChartNode.cxqgz(BarSeries.mtwoy), null);
+                       new ChartNode.CoerceValueDelegate(BarSeries.mtwoy), null);
 
         [System.ComponentModel.Description("Gets or sets border width. This is a dependency property.")]
         public double BorderWidth
@@ -1275,9 +1275,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         }
 
         public static readonly DependencyProperty BarThicknessProperty =
-           ChartNode.mtucz<int, BarSeries>("BarThickness",
+           ChartNode.RegisterDependencyProperty<int, BarSeries>("BarThickness",
                        40, new PropertyChangedCallback(BarSeries.mtzpr),
-                       new ChartNode.cxqgz(BarSeries.mtzpt), null);
+                       new ChartNode.CoerceValueDelegate(BarSeries.mtzpt), null);
 
         [System.ComponentModel.Description("Gets or sets bar width in pixels. This is a dependency property.")]
         public int BarThickness
@@ -1299,7 +1299,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         }
 
         public static readonly DependencyProperty CursorTrackEnabledProperty =
-        ChartNode.mtucz<bool, BarSeries>("CursorTrackEnabled",
+        ChartNode.RegisterDependencyProperty<bool, BarSeries>("CursorTrackEnabled",
             true, new PropertyChangedCallback(UserInteractiveObject.mtwmr), null, null);
 
         [System.ComponentModel.Description("Gets or sets if cursor tracking is enabled. This is a dependency property.")]

@@ -1,4 +1,3 @@
-using ElvaRo.WPF.ChartingMVVM.Shapes;
 
 namespace ElvaRo.WPF.ChartingMVVM.SeriesXY;
 

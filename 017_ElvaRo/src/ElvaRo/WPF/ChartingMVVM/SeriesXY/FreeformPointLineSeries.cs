@@ -100,11 +100,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		[Description("Gets or sets point count limit. This is a dependency property.")]
 		public int PointCountLimit { get { return (int)this.GetValue(PointCountLimitProperty); } set { this.SetValue(PointCountLimitProperty, value); } }
 		public static readonly DependencyProperty PointCountLimitProperty =
-			ChartNode.mtucz<int, FreeformPointLineSeries>(
+			ChartNode.RegisterDependencyProperty<int, FreeformPointLineSeries>(
 				"PointCountLimit", // Name
 				100, // Default value
 				new PropertyChangedCallback(FreeformPointLineSeries.PointCountLimitChangedCallback), // Callback
-				new ChartNode.cxqgz(FreeformPointLineSeries.PointCountMinValueCoerce), // Coerce callback
+				new ChartNode.CoerceValueDelegate(FreeformPointLineSeries.PointCountMinValueCoerce), // Coerce callback
 				null // Validate callback
 			);
 
@@ -137,7 +137,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		[Description("Cursor tracking enabled. This is a dependency property.")]
 		public bool CursorTrackEnabled { get { return (bool)this.GetValue(CursorTrackEnabledProperty); } set { this.SetValue(CursorTrackEnabledProperty, value); } }
 		public static readonly DependencyProperty CursorTrackEnabledProperty =
-			ChartNode.mtucz<bool, FreeformPointLineSeries>(
+			ChartNode.RegisterDependencyProperty<bool, FreeformPointLineSeries>(
 				"CursorTrackEnabled", // Name
 				true, // Default value
 				new PropertyChangedCallback(UserInteractiveObject.mtwmr), // Callback

@@ -3126,7 +3126,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// <summary>
         /// The default 5 matches m_iScrollModePointsKeepLevel.
         /// </summary>
-        public static readonly System.Windows.DependencyProperty ScrollModePointsKeepLevelProperty = ChartNode.mtucz<int, HighLowSeriesBase>(jjkxj.mudtt(57090), 5, new System.Windows.PropertyChangedCallback(mtzso), new ChartNode.cxqgz(CoerceScrollModePointsKeepLevel), null);
+        public static readonly System.Windows.DependencyProperty ScrollModePointsKeepLevelProperty = ChartNode.RegisterDependencyProperty<int, HighLowSeriesBase>(jjkxj.mudtt(57090), 5, new System.Windows.PropertyChangedCallback(mtzso), new ChartNode.CoerceValueDelegate(CoerceScrollModePointsKeepLevel), null);
 
         /// <summary>
         ///   Gets or sets how often the draw data is cleared when using X axis scroll mode. This is a dependency property.</summary>

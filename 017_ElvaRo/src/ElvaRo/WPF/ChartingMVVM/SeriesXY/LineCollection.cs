@@ -12,9 +12,7 @@ using ElvaRo.WPF.ChartingMVVM.Titles;
 using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
 using ElvaRo.WPF.ChartingMVVM.Axes;
 using ElvaRo.WPF.ChartingMVVM.DataCursor;
-using ElvaRo.WPF.ChartingMVVM.EditorsCommand;
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.WPF.ChartingMVVM.XYData;
 using System.IO;
 using System.Threading.Tasks;
 
@@ -159,7 +157,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// Dependency property for CursorTrackEnabled property.
         /// </summary>
         public static readonly DependencyProperty CursorTrackEnabledProperty =
-            ChartNode.mtucz<bool, LineCollection>("CursorTrackEnabled", true, new PropertyChangedCallback(UserInteractiveObject.mtwmr), null, null);
+            ChartNode.RegisterDependencyProperty<bool, LineCollection>("CursorTrackEnabled", true, new PropertyChangedCallback(UserInteractiveObject.mtwmr), null, null);
 
         /// <summary>
         /// Cursor tracking enabled. This is a dependency property.

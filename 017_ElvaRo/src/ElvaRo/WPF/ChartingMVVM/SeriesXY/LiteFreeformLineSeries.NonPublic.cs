@@ -1,13 +1,8 @@
 namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 {
-	using ElvaRo.DataProcessing.Statistics.Calculation;
 	using ElvaRo.WPF.ChartingMVVM.Axes;
 	using ElvaRo.WPF.ChartingMVVM.DataCursor;
-	using ElvaRo.WPF.ChartingMVVM.DataStructures;
-	using ElvaRo.WPF.ChartingMVVM.Internal;
-	using ElvaRo.WPF.ChartingMVVM.RenderStructures;
 	using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
-	using ElvaRo.WPF.GPUAccelerator;
 	using System;
 	using System.Collections.Generic;
 	using System.Runtime.CompilerServices;
@@ -76,19 +71,19 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		/// The DependencyProperty for the PointCountLimit property.
 		/// </summary>
 		public static readonly DependencyProperty PointCountLimitProperty =
-			ChartNode.RegisterProperty<int, LiteFreeformLineSeries>(nameof(PointCountLimit), 10000,
+			ChartNode.RegisterDependencyProperty<int, LiteFreeformLineSeries>(nameof(PointCountLimit), 10000,
 				OnPointCountLimitPropertyChanged, null, null);
 
 		/// <summary>
 		/// The DependencyProperty for the PointCountLimitEnabled property.
 		/// </summary>
 		public static readonly DependencyProperty PointCountLimitEnabledProperty =
-			ChartNode.RegisterProperty<bool, LiteFreeformLineSeries>(nameof(PointCountLimitEnabled), false,
+			ChartNode.RegisterDependencyProperty<bool, LiteFreeformLineSeries>(nameof(PointCountLimitEnabled), false,
 				OnPointCountLimitEnabledPropertyChanged, null, null);
 
 		/// DependencyProperty for the LimitYToStackSegment property.
 		public static readonly DependencyProperty LimitYToStackSegmentProperty =
-			ChartNode.RegisterProperty<LimitYToSegment, LiteFreeformLineSeries>(nameof(LimitYToStackSegment),
+			ChartNode.RegisterDependencyProperty<LimitYToSegment, LiteFreeformLineSeries>(nameof(LimitYToStackSegment),
 				LimitYToSegment.None, OnLimitYToStackSegmentPropertyChanged, null, null);
 
 		/// <see cref="BlockSeriesBase&lt;PointDouble2D&gt;.UpdatePointAndCountProperties()" />.

@@ -5,15 +5,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 	using System.ComponentModel;
 	using System.Windows;
 
-	using ElvaRo.DataProcessing.Statistics.Calculation;
 	using ElvaRo.RenderingDefinitions;
 	using ElvaRo.WPF.ChartingMVVM.Axes;
 	using ElvaRo.WPF.ChartingMVVM.DataCursor;
-	using ElvaRo.WPF.ChartingMVVM.DataStructures;
-	using ElvaRo.WPF.ChartingMVVM.Internal;
-	using ElvaRo.WPF.ChartingMVVM.RenderStructures;
 	using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
-	using ElvaRo.WPF.GPUAccelerator;
 
 	/// <summary>
 	/// Lite freeform line series.

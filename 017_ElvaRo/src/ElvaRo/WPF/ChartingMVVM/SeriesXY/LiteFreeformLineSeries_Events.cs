@@ -1,14 +1,9 @@
 namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 {
-	using ElvaRo.DataProcessing.Statistics.Calculation;
 	using ElvaRo.RenderingDefinitions;
 	using ElvaRo.WPF.ChartingMVVM.Axes;
 	using ElvaRo.WPF.ChartingMVVM.DataCursor;
-	using ElvaRo.WPF.ChartingMVVM.DataStructures;
-	using ElvaRo.WPF.ChartingMVVM.Internal;
-	using ElvaRo.WPF.ChartingMVVM.RenderStructures;
 	using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
-	using ElvaRo.WPF.GPUAccelerator;
 	using System.Windows;
 
 	public partial class LiteFreeformLineSeries : IDataCursor<PointDouble2D>

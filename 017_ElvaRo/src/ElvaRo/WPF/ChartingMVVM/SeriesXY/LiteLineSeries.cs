@@ -11,8 +11,6 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
   using ElvaRo.RenderingDefinitions;
   using ElvaRo.WPF.ChartingMVVM;
   using ElvaRo.WPF.ChartingMVVM.Axes;
-  using ElvaRo.WPF.ChartingMVVM.Charts;
-  using ElvaRo.WPF.ChartingMVVM.Shapes3D;
   using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
 
   [Serializable]

@@ -1941,7 +1941,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// Dependency property. Enables plot series' cursor tracking.
         /// </summary>
         public static readonly DependencyProperty CursorTrackEnabledProperty =
-            ChartNode.InitializeDependencyProperty<bool, PolygonSeries>("CursorTrackEnabled",
+            ChartNode.RegisterDependencyProperty<bool, PolygonSeries>("CursorTrackEnabled",
                 true, UserInteractiveObject.OnPropertyChanged_InvalidateLegend, null, null);
 
         /// <summary>

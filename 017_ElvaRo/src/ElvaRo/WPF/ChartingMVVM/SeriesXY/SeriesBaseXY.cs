@@ -373,8 +373,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
 		static SeriesBaseXY()
 		{
-			AssignYAxisIndexProperty = ChartNode.mtucz<int, SeriesBaseXY>(jjkxj.mudtt(57767), 0, new PropertyChangedCallback(mtxpm), null, new ValidateValueCallback(muaot));
-			AssignXAxisIndexProperty = ChartNode.mtucz<int, SeriesBaseXY>(jjkxj.mudtt(57736), 0, new PropertyChangedCallback(mtxpl), null, new ValidateValueCallback(muaot));
+			AssignYAxisIndexProperty = ChartNode.RegisterDependencyProperty<int, SeriesBaseXY>(jjkxj.mudtt(57767), 0, new PropertyChangedCallback(mtxpm), null, new ValidateValueCallback(muaot));
+			AssignXAxisIndexProperty = ChartNode.RegisterDependencyProperty<int, SeriesBaseXY>(jjkxj.mudtt(57736), 0, new PropertyChangedCallback(mtxpl), null, new ValidateValueCallback(muaot));
 			DisableDragToAnotherAxisProperty = DependencyProperty.Register(jjkxj.mudtt(57753), typeof(bool), typeof(SeriesBaseXY), new PropertyMetadata(true, new PropertyChangedCallback(muaom)));
 			VisibleProperty = DependencyProperty.Register(jjkxj.mudtt(57826), typeof(bool), typeof(SeriesBaseXY), new PropertyMetadata(true, new PropertyChangedCallback(mtuhs)));
 			ShowInLegendBoxProperty = DependencyProperty.Register(jjkxj.mudtt(57850), typeof(bool), typeof(SeriesBaseXY), new PropertyMetadata(true, new PropertyChangedCallback(mtyqd)));

@@ -1,4 +1,3 @@
-using ElvaRo.RenderingRD;
 using System;
 using System.ComponentModel;
 using System.Windows;

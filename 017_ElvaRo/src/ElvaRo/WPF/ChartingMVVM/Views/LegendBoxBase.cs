@@ -211,7 +211,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
         /// <summary>
         /// LayoutCoerceValue rejects the span layouts while AutoSize is off.
         /// </summary>
-        public static readonly DependencyProperty LayoutProperty = ChartNode.mtucz<LegendBoxLayout, LegendBoxBase>(global::jjkxj.mudtt(34822), LegendBoxLayout.Horizontal, new PropertyChangedCallback(mtxhj), new ChartNode.cxqgz(LayoutCoerceValue), null);
+        public static readonly DependencyProperty LayoutProperty = ChartNode.RegisterDependencyProperty<LegendBoxLayout, LegendBoxBase>(global::jjkxj.mudtt(34822), LegendBoxLayout.Horizontal, new PropertyChangedCallback(mtxhj), new ChartNode.CoerceValueDelegate(LayoutCoerceValue), null);
         public static readonly DependencyProperty ShowCheckboxesProperty = DependencyProperty.Register(global::jjkxj.mudtt(34845), typeof(bool), typeof(LegendBoxBase), new PropertyMetadata(true, new PropertyChangedCallback(mtxhk)));
         public static readonly DependencyProperty CheckBoxColorProperty = DependencyProperty.Register(global::jjkxj.mudtt(34924), typeof(Color), typeof(LegendBoxBase), new PropertyMetadata(DefaultColors.mtujy, new PropertyChangedCallback(mtxhn)));
         /// <summary>
@@ -222,7 +222,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
         /// Coercion by mtxhm keeps the size at 0 or above. The default of 15 matches
         /// m_iLegendBoxCheckBoxSizeBase.
         /// </summary>
-        public static readonly DependencyProperty CheckBoxSizeProperty = ChartNode.mtucz<int, LegendBoxBase>(global::jjkxj.mudtt(34894), 15, new PropertyChangedCallback(mtxhl), new ChartNode.cxqgz(mtxhm), null);
+        public static readonly DependencyProperty CheckBoxSizeProperty = ChartNode.RegisterDependencyProperty<int, LegendBoxBase>(global::jjkxj.mudtt(34894), 15, new PropertyChangedCallback(mtxhl), new ChartNode.CoerceValueDelegate(mtxhm), null);
         public static readonly DependencyProperty CheckMarkColorProperty = DependencyProperty.Register(global::jjkxj.mudtt(34907), typeof(Color), typeof(LegendBoxBase), new PropertyMetadata(DefaultColors.mtujz, new PropertyChangedCallback(mtxhp)));
         public static readonly DependencyProperty SeriesTitleFontProperty = DependencyProperty.Register(global::jjkxj.mudtt(34986), typeof(WpfFont), typeof(LegendBoxBase), new PropertyMetadata(null, new PropertyChangedCallback(mtxhq)));
         public static readonly DependencyProperty SeriesTitleColorProperty = DependencyProperty.Register(global::jjkxj.mudtt(35002), typeof(Color), typeof(LegendBoxBase), new PropertyMetadata(DefaultColors.mtukb, new PropertyChangedCallback(mtxhr)));
@@ -236,7 +236,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
         /// <summary>
         /// Coercion by mtwoy keeps the border width at 0 or above.
         /// </summary>
-        public static readonly DependencyProperty BorderWidthProperty = ChartNode.mtucz<int, LegendBoxBase>(global::jjkxj.mudtt(35025), 1, new PropertyChangedCallback(mtwoq), new ChartNode.cxqgz(mtwoy), null);
+        public static readonly DependencyProperty BorderWidthProperty = ChartNode.RegisterDependencyProperty<int, LegendBoxBase>(global::jjkxj.mudtt(35025), 1, new PropertyChangedCallback(mtwoq), new ChartNode.CoerceValueDelegate(mtwoy), null);
         public static readonly DependencyProperty BorderColorProperty = DependencyProperty.Register(global::jjkxj.mudtt(35629), typeof(Color), typeof(LegendBoxBase), new PropertyMetadata(DefaultColors.mtuka, new PropertyChangedCallback(mtwos)));
         public static readonly DependencyProperty MoveFromSeriesTitleProperty = DependencyProperty.Register(global::jjkxj.mudtt(35641), typeof(bool), typeof(LegendBoxBase), new PropertyMetadata(true, new PropertyChangedCallback(mtxhz)));
         public static readonly DependencyProperty ShowIconsProperty = DependencyProperty.Register(global::jjkxj.mudtt(35703), typeof(bool), typeof(LegendBoxBase), new PropertyMetadata(true, new PropertyChangedCallback(mtxia)));

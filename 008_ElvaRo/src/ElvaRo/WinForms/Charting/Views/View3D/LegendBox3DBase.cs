@@ -59,9 +59,9 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 		#region Internal and Private Methods
 
 		/// <param name="ePosition"></param>
-		internal override void FinalTest_set_Position(LegendBoxPosition ePosition)
+		internal override void wugeu(LegendBoxPosition ePosition)
 		{
-			base.FinalTest_set_Position(ePosition);
+			base.wugeu(ePosition);
 		}
 		#endregion
 

@@ -131,7 +131,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 		}
 
 		/// <param name="nodeToBeRemoved"></param>
-		internal override void FinalTest_OnRemove(ChartNode nodeToBeRemoved)
+		internal override void ImplDispose(ChartNode nodeToBeRemoved)
 		{
 			// The light is taken out of the owner's light list for either a View3D or a ViewPie3D
 			// owner, and only while a removal is in progress.
@@ -229,7 +229,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 		/// Sets the owner of this node and its child nodes.
 		/// </summary>
 		/// <param name="objThis"></param>
-		internal override bool SetOwner(IChartNodeInt objThis)
+		internal override bool ChangeParentChartNode(IChartNodeInt objThis)
 		{
 			bool bRet = base.SetOwner (objThis);
 			// Returns true if the owner of the light or of either point changed.

@@ -729,7 +729,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 m_size.SetSubNodeOwners(this);
             else
                 CreateSize();
-            ChildPropertyChanged(this, this, 0u, "");
+            ExecPropertyChanged(this, this, 0u, "");
         }
 
         /// <summary>
@@ -743,7 +743,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 m_rotation.SetSubNodeOwners(this);
             else
                 CreateRotation();
-            ChildPropertyChanged(this, this, 0u, "");
+            ExecPropertyChanged(this, this, 0u, "");
         }
 
         /// <summary>
@@ -757,7 +757,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 m_position.SetSubNodeOwners(this);
             else
                 CreatePosition();
-            ChildPropertyChanged(this, this, 0u, "");
+            ExecPropertyChanged(this, this, 0u, "");
         }
 
         /// <summary>
@@ -777,7 +777,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 m_xAxis = o.m_XAxisPrimary3D;
             else
                 m_xAxis = o.m_XAxisSecondary3D;
-            ChildPropertyChanged(this, this, 96u, "");
+            ExecPropertyChanged(this, this, 96u, "");
         }
 
         /// <summary>
@@ -794,7 +794,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 m_yAxis = o.m_YAxisPrimary3D;
             else
                 m_yAxis = o.m_YAxisSecondary3D;
-            ChildPropertyChanged(this, this,
+            ExecPropertyChanged(this, this,
                 4192u,
                 "");
         }
@@ -813,7 +813,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 m_zAxis = o.m_ZAxisPrimary3D;
             else
                 m_zAxis = o.m_ZAxisSecondary3D;
-            ChildPropertyChanged(this, this, 96u, "");
+            ExecPropertyChanged(this, this, 96u, "");
         }
 
         private void SetModelFileName(string value) => m_strModelFileName = value;
@@ -864,7 +864,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             m_bIsDrawDataDirty = true;
             // ChildPropertyChanged runs RebuildDrawData, so the mesh is rebuilt from the new bytes
             // right away when a chart is attached.
-            ChildPropertyChanged(this, this, 1024u, "");
+            ExecPropertyChanged(this, this, 1024u, "");
         }
 
         /// <summary>
@@ -1738,13 +1738,13 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         /// Draw data is rebuilt before notifying the base, so listeners see the updated transform
         /// and mesh. This model is passed on as relayer.
         /// </summary>
-        internal override void ChildPropertyChanged(object relayer, object source, uint flags, string param)
+        internal override void ExecPropertyChanged(object relayer, object source, uint flags, string param)
         {
             this.RebuildDrawData();
-            base.ChildPropertyChanged(this, source, flags, param);
+            base.ExecPropertyChanged(this, source, flags, param);
         }
 
-        internal override bool SetSubNodeOwners(IChartNodeInt ownerNode)
+        internal override bool ChangeParentChartNode(IChartNodeInt ownerNode)
         {
             bool r = base.SetSubNodeOwners(ownerNode);
             // A changed owner invalidates draw data. The axes are then taken from the new owner,

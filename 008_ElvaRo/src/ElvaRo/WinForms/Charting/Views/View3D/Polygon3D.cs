@@ -184,7 +184,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             m_rotation = rotation;
             if (m_rotation != null)
             {
-                m_rotation.muegn(this);
+                m_rotation.ChangeParentChartNode(this);
             }
             else
             {
@@ -230,7 +230,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 mtywz = owner.m_YAxisSecondary3D;
             }
         }
-        internal override void muegk(ChartNode node)
+        internal override void ImplDispose(ChartNode node)
         {
             if (mtqxf && mtucu != null && mtucu.Chart != null && mtucu.Chart.m_view3D.m_listPolygons != null)
             {
@@ -267,7 +267,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             m_material = material;
             if (m_material != null)
             {
-                m_material.muegn(this);
+                m_material.ChangeParentChartNode(this);
             }
             else
             {
@@ -763,25 +763,25 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         /// reported by the material invalidates the mesh. The notification is then passed on with
         /// this polygon as sender.
         /// </summary>
-        internal override void muegl(object sender, object value, uint changeFlags, string propertyName)
+        internal override void ExecPropertyChanged(object sender, object value, uint changeFlags, string propertyName)
         {
             if (sender is Material3D)
             {
                 mtuov();
             }
-            base.muegl(this, value, changeFlags, propertyName);
+            base.ExecPropertyChanged(this, value, changeFlags, propertyName);
         }
 
         /// <param name="owner">New owner node.</param>
         /// <returns><b>True</b> if changes were made.</returns>
-        internal override bool muegn(IChartNodeInt owner)
+        internal override bool ChangeParentChartNode(IChartNodeInt owner)
         {
             // A change of owner, or of the rotation's owner, marks the mesh for rebuild. Axes are
             // re-resolved every time because they are taken from the owning view.
-            bool retVal = base.muegn(owner);
+            bool retVal = base.ChangeParentChartNode(owner);
             if (m_rotation != null)
             {
-                retVal |= m_rotation.muegn(this);
+                retVal |= m_rotation.ChangeParentChartNode(this);
             }
             if (retVal)
             {

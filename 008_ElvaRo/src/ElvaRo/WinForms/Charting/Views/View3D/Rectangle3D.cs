@@ -35,7 +35,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 if (m_bIgnoreDepth != value)
                 {
                     m_bIgnoreDepth = value;
-                    ChildPropertyChanged(this, this, 0, "");
+                    ExecPropertyChanged(this, this, 0, "");
                 }
             }
         }
@@ -51,7 +51,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             set
             {
                 SetCenter(value);
-                ChildPropertyChanged(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -66,7 +66,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             set
             {
                 SetRotation(value);
-                ChildPropertyChanged(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -81,7 +81,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             set
             {
                 SetRectangleFill(value);
-                ChildPropertyChanged(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -96,7 +96,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             set
             {
                 SetSize(value);
-                ChildPropertyChanged(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -113,7 +113,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 SetXAxisBinding(value);
                 // The X and Z bindings raise event category 96 and Y raises 4192, so that
                 // listeners can tell the Y axis change apart from the others.
-                ChildPropertyChanged(this, this, 96, "");
+                ExecPropertyChanged(this, this, 96, "");
             }
         }
 
@@ -128,7 +128,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             set
             {
                 SetYAxisBinding(value);
-                ChildPropertyChanged(this, this, 4192, "");
+                ExecPropertyChanged(this, this, 4192, "");
             }
         }
 
@@ -143,7 +143,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             set
             {
                 SetZAxisBinding(value);
-                ChildPropertyChanged(this, this, 96, "");
+                ExecPropertyChanged(this, this, 96, "");
             }
         }
 
@@ -159,7 +159,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             {
                 // Unlike IgnoreDepth, Visible always notifies, even when the value is unchanged.
                 m_bVisible = value;
-                ChildPropertyChanged(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
         #endregion PUBLIC_PROPERTIES
@@ -266,7 +266,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             m_center = pValue;
             if (m_center != null)
             {
-                m_center.ChildParentObject(this);
+                m_center.ChangeParentChartNode(this);
             }
             else if (m_bCreateDefaultOnNull)
             {
@@ -279,7 +279,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             m_rotation = pValue;
             if (m_rotation != null)
             {
-                m_rotation.ChildParentObject(this);
+                m_rotation.ChangeParentChartNode(this);
             }
             else if (m_bCreateDefaultOnNull)
             {
@@ -287,7 +287,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
         }
 
-        internal override void ClearLinkedBy(ChartNode node)
+        internal override void ImplDispose(ChartNode node)
         {
             View3D owner = m_owner as View3D;
             if (m_bRemoveFromOwnerListOnClear && owner != null && owner.m_listRectangles != null)
@@ -303,7 +303,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             m_rectangleFill = pValue;
             if (m_rectangleFill != null)
             {
-                m_rectangleFill.ChildParentObject(this);
+                m_rectangleFill.ChangeParentChartNode(this);
             }
             else if (m_bCreateDefaultOnNull)
             {
@@ -316,7 +316,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             m_size = pValue;
             if (m_size != null)
             {
-                m_size.ChildParentObject(this);
+                m_size.ChangeParentChartNode(this);
             }
             else if (m_bCreateDefaultOnNull)
             {
@@ -488,7 +488,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         /// <param name="sender">Sender object instance for the event.</param>
         /// <param name="ec">ChartEventCategory based bit-mask integer. Tells what kind of event was generated.</param>
         /// <param name="propName">Optional extra information.</param>
-        internal override void ChildPropertyChanged(object tag, object sender, uint ec, string propName)
+        internal override void ExecPropertyChanged(object tag, object sender, uint ec, string propName)
         {
             // Only a size change forces a model rebuild here. Other children set m_bDirty
             // themselves, such as RectangleFill through its own ChildPropertyChanged.
@@ -496,33 +496,33 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             {
                 m_bDirty =true;
             }
-            base.ChildPropertyChanged(tag, sender, ec, propName);
+            base.ExecPropertyChanged(tag, sender, ec, propName);
         }
         #endregion
 
-        internal override bool ChildParentObject(IChartNodeInt parentObj)
+        internal override bool ChangeParentChartNode(IChartNodeInt parentObj)
         {
             // A new parent means a new chart and render device, so the existing model no longer
             // applies and must be rebuilt.
-            bool ret = base.ChildParentObject(parentObj);
+            bool ret = base.ChangeParentChartNode(parentObj);
             if (ret)
                 m_bDirty = true;
 
             if (m_center != null)
             {
-                ret |= m_center.ChildParentObject(this);
+                ret |= m_center.ChangeParentChartNode(this);
             }
             if (m_rotation != null)
             {
-                ret |= m_rotation.ChildParentObject(this);
+                ret |= m_rotation.ChangeParentChartNode(this);
             }            
             if (m_rectangleFill != null)
             {
-                ret |= m_rectangleFill.ChildParentObject(this);
+                ret |= m_rectangleFill.ChangeParentChartNode(this);
             }
             if (m_size != null)
             {
-                ret |= m_size.ChildParentObject(this);
+                ret |= m_size.ChangeParentChartNode(this);
             }
             // The axis cache is refreshed whenever the rectangle is re-parented, because the
             // primary and secondary axes belong to the new owning view.
@@ -749,7 +749,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             m_material = pValue;
             if (m_material != null)
             {
-                m_material.ChildParentObject(this);
+                m_material.ChangeParentChartNode(this);
             }
             else if (m_bCreateDefaultOnNull)
             {
@@ -788,7 +788,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                     Graphics3D.DeleteTextureMaterial(m_chart, ref m_idMaterialID);
                 }
                 m_bDirty = true;
-                ChildPropertyChanged(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
         #endregion PROPERTY_SETTERS
@@ -813,12 +813,12 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         /// <param name="sender">Sender object instance for the event.</param>
         /// <param name="ec">ChartEventCategory based bit-mask integer. Tells what kind of event was generated.</param>
         /// <param name="propName">Optional extra information.</param>
-        internal override void ChildPropertyChanged(object tag, object sender, uint ec, string propName)
+        internal override void ExecPropertyChanged(object tag, object sender, uint ec, string propName)
         {
             if (m_owner != null)
             {
                 (m_owner as Rectangle3D).m_bDirty |= m_bDirty;
-                base.ChildPropertyChanged(this, sender, ec, propName);
+                base.ExecPropertyChanged(this, sender, ec, propName);
                 m_bDirty = false;
             }
         }
@@ -836,7 +836,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             set
             {
                 SetMaterial(value);
-                ChildPropertyChanged(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
         /// <summary> Image.</summary>
@@ -850,7 +850,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             set
             {
                 SetImage(value);
-                ChildPropertyChanged(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
         /// <summary>
@@ -882,7 +882,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             {
                 m_enumLayout = value;
                 m_bDirty = true;
-                ChildPropertyChanged(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
         /// <summary>Tile count on the height dimension if TiledMaterial is enabled.</summary>
@@ -897,7 +897,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             {
                 m_iTileCountHeight = value;
                 m_bDirty = true;
-                ChildPropertyChanged(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
         /// <summary>Tile count on the width dimension if TiledMaterial is enabled.</summary>
@@ -912,7 +912,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             {
                 m_iTileCountWidth = value;
                 m_bDirty = true;
-                ChildPropertyChanged(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
         /// <summary>
@@ -929,7 +929,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             {
                 m_bUseImage = value;
                 m_bDirty = true;
-                ChildPropertyChanged(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -1027,11 +1027,11 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                     {
                         if (m_transparencyRenderMode == TransparencyRenderMode.OrderingTriangles || old == TransparencyRenderMode.OrderingTriangles)
                         {
-                            ChildPropertyChanged(this, this, 1, ""); // force surfaceseries3dbase to update
+                            ExecPropertyChanged(this, this, 1, ""); // force surfaceseries3dbase to update
                             return;
                         }
                     }
-                    ChildPropertyChanged(this, this, 0, "");
+                    ExecPropertyChanged(this, this, 0, "");
                 }
             }
         }

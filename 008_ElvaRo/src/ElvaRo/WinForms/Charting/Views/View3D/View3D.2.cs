@@ -22,9 +22,9 @@ namespace ElvaRo.WinForms.Charting.Views.View3D {
         /// Starts from the base view's corner points and appends every visible piece of the scene,
         /// so the automatic margin calculation sees everything that can reach the screen edge.
         /// </summary>
-        internal override List<SharpDX.Vector3> GetCornerPointsForCalculatingAutomaticMarginPixels()
+        internal override List<SharpDX.Vector3> GetZoomToFitPoints()
          {
-            List<SharpDX.Vector3> preMarginCornerPoints = base.GetCornerPointsForCalculatingAutomaticMarginPixels();
+            List<SharpDX.Vector3> preMarginCornerPoints = base.GetZoomToFitPoints();
 
 
 
@@ -52,7 +52,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D {
 
                 if ( w.m_bVisible ) {
 
-                    w.GetCornerPointsForCalculatingAutomaticMarginPixels( ref preMarginCornerPoints );
+                    w.GetZoomToFitPoints( ref preMarginCornerPoints );
                 }
             }
 
@@ -92,12 +92,12 @@ namespace ElvaRo.WinForms.Charting.Views.View3D {
                     // series type uses the base implementation.
                     if ( series3D is PointLineSeries3D) {
 
-                        ( series3D as PointLineSeries3D ).GetCornerPointsForCalculatingAutomaticMarginPixels( ref preMarginCornerPoints );
+                        ( series3D as PointLineSeries3D ).GetZoomToFitPoints( ref preMarginCornerPoints );
                     }
 
                     else {
 
-                        series3D.GetCornerPointsForCalculatingAutomaticMarginPixels( ref preMarginCornerPoints );
+                        series3D.GetZoomToFitPoints( ref preMarginCornerPoints );
                     }
                 }
             }
@@ -111,7 +111,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D {
 
                     if ( rectangle3D.m_bVisible && ! m_bClipDrawingOnAxesRange ) {
 
-                        rectangle3D.GetCornerPointsForCalculatingAutomaticMarginPixels( ref preMarginCornerPoints );
+                        rectangle3D.GetZoomToFitPoints( ref preMarginCornerPoints );
                     }
                 }
             }
@@ -124,7 +124,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D {
 
                     if ( polygon3D.m_bVisible && ! m_bClipDrawingOnAxesRange ) {
 
-                        polygon3D.GetCornerPointsForCalculatingAutomaticMarginPixels( ref preMarginCornerPoints );
+                        polygon3D.GetZoomToFitPoints( ref preMarginCornerPoints );
                     }
                 }
             }
@@ -137,7 +137,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D {
 
                     if ( obj3D.m_bVisible && ! m_bClipDrawingOnAxesRange ) {
 
-                        obj3D.GetCornerPointsForCalculatingAutomaticMarginPixels(ref preMarginCornerPoints);
+                        obj3D.GetZoomToFitPoints(ref preMarginCornerPoints);
                     }
                 }
             }
@@ -153,7 +153,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D {
                     if (obj3D.m_bVisible && !m_bClipDrawingOnAxesRange)
                     {
 
-                        obj3D.GetCornerPointsForCalculatingAutomaticMarginPixels(ref preMarginCornerPoints);
+                        obj3D.GetZoomToFitPoints(ref preMarginCornerPoints);
                     }
                 }
             }
@@ -322,7 +322,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D {
             return refs;
         }
 
-        internal override ZoomPanOptions3DBase GetZoomPanOptionsBase() {
+        internal override ZoomPanOptions3DBase GetZoomPanOptions() {
 
             return m_zoomPanOptions;
         }
@@ -442,7 +442,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D {
 
             if ( m_chart != null ) {
 
-                this.HandleScreenSizeChanged();
+                this.SetControlSize();
             }
         }
 
@@ -617,7 +617,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D {
         /// The point-line and bar lists are null-checked, but the surface and waterfall lists are
         /// iterated directly. Those lists must be non-null here.
         /// </summary>
-        internal override List<SeriesBase3D> GetAllAutoFitEnabledSeries() {
+        internal override List<SeriesBase3D> GetAllSeries() {
 
             List<SeriesBase3D> refs = new List<SeriesBase3D>( 10 );
 

@@ -667,7 +667,7 @@ using SCG = System.Collections.Generic;
     /// <param name="changedProperty">Changed property.</param>
     /// <param name="propertyFlags">Property flags.</param>
     /// <param name="callerPropertyName">Name of property that called this method.</param>
-    internal override void yyekb(object sender, object changedProperty, uint propertyFlags, string callerPropertyName)
+    internal override void ExecPropertyChanged(object sender, object changedProperty, uint propertyFlags, string callerPropertyName)
     {
       bool canResetDataCursor = false;
       if (sender is Axis3DBase)

@@ -1079,7 +1079,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         /// Updates the view.
         /// </summary>
         /// <param name="parent">Parent node.</param>
-        internal override bool Update(IChartNodeInt parent)
+        internal override bool ChangeParentChartNode(IChartNodeInt parent)
         {
             // Each child's result is combined with |= rather than ||, so every child's Update
             // always runs even after one has already reported new elements.
@@ -1355,9 +1355,9 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             return seriesChanged;
         }
 
-        internal override void BeginDeviceDrag(int x, int y, UserInteractiveDeviceButtonAction3D action)
+        internal override void StartPanZoom(int x, int y, UserInteractiveDeviceButtonAction3D action)
         {
-            base.BeginDeviceDrag(x, y, action);
+            base.StartPanZoom(x, y, action);
 
             // The switch reads m_currentDragging, which the base call may have set, rather than
             // the action argument. Actions not listed leave the recorded start ranges unchanged.

@@ -20,7 +20,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
         #region - 3D -  MouseAction methods -
 
-        internal override void MouseAction(SharpDX.Vector3 pvMouseDiff, int x, int y)
+        internal override void PanCamera(SharpDX.Vector3 pvMouseDiff, int x, int y)
         {
             // Any zoom area left from a previous rectangle drag is cleared, because a pan never
             // shows one.

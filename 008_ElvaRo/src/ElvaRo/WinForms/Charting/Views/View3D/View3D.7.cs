@@ -790,7 +790,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
         }
 
-        internal override DataCursor GetDataCursor()
+        internal override DataCursor FetchAssociatedDataCursor()
         {
             return m_dataCursor;
         }

@@ -178,7 +178,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         /// independent ifs rather than else-if, so a node matching several types is removed from
         /// each matching list. A null node does nothing.
         /// </summary>
-        internal override void RemoveFromZBuffer(ChartNode node)
+        internal override void ImplDispose(ChartNode node)
         {
             if (node == null)
             {

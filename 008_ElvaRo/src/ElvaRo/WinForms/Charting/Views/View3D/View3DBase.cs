@@ -1645,7 +1645,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                     if (anno.CurrentState == UserInteractiveObject.InteractionState.IdleOver || anno.CurrentState == UserInteractiveObject.InteractionState.Selected)
                     {
                         anno.AdjustSelectedAnnotationTargetZ(zChange);
-                        ChildPropertyChanged(anno, anno, 0, "");
+                        ExecPropertyChanged(anno, anno, 0, "");
                     }
                 }
             }
@@ -1665,7 +1665,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         {
         }
 
-        internal override bool SetParent(IChartNodeInt parent)
+        internal override bool ChangeParentChartNode(IChartNodeInt parent)
         {
             // All owned lights, dimensions and camera are reparented. The result is true if any of
             // them changed parent.
@@ -1682,10 +1682,10 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             return bChanged;
         }
 
-        internal override void ChildPropertyChanged(object sender, object source, uint flags, string propertyName)
+        internal override void ExecPropertyChanged(object sender, object source, uint flags, string propertyName)
         {
             // Children report upward with this view as the sender.
-            base.ChildPropertyChanged(this, source, flags, propertyName);
+            base.ExecPropertyChanged(this, source, flags, propertyName);
             // Camera or dimension changes invalidate the depth-sorting cache, because draw order
             // depends on the view.
             if (sender is Camera3D)
@@ -1965,7 +1965,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             m_bRotationInProgress = false;
         }
 
-        internal override bool IsUserInteractionInProgress()
+        internal override bool UpdateObjectsOnDeviceMovedAllowed()
         {
             // An interaction is in progress while either a pan/zoom action or a rotation is
             // active.

@@ -291,7 +291,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
         /// <summary>
         /// Remove chart node from chart and dispose it
         /// </summary>
-        internal override void DisposeFromOwner(ChartNode node)
+        internal override void ImplDispose(ChartNode node)
         {
             // The slice is removed from the view list only when NeedsDispose is set and the owner
             // is a ViewPie3D.
@@ -538,9 +538,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
         /// Set subnode owners.
         /// </summary>
         [System.ComponentModel.Description("Set subnode owners.")]
-        internal override bool SetOwnerDevice(IChartNodeInt owner)
+        internal override bool ChangeParentChartNode(IChartNodeInt owner)
         {
-            bool bChanged = base.SetOwnerDevice(owner);
+            bool bChanged = base.ChangeParentChartNode(owner);
 
             if (m_pieGraphicData == null)
                 m_pieGraphicData = new PieGraphicData(this);
@@ -555,7 +555,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
             }
 
             if (m_title != null)
-                bChanged |= m_title.SetOwnerDevice(this);
+                bChanged |= m_title.ChangeParentChartNode(this);
 
             // Any owner change marks the slice for a geometry rebuild.
             m_bPropertiesChanged |= bChanged;
@@ -577,7 +577,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
             }
             else
             {
-                s.SetOwnerDevice(this);
+                s.ChangeParentChartNode(this);
             }
         }
 

@@ -397,7 +397,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 			set
 			{
 				this.m_enumPieStyle = value;
-				ChartPropertyChanged(this, this, 1024, "");
+				ExecPropertyChanged(this, this, 1024, "");
 			}
 		}
 
@@ -415,7 +415,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 			{
 				// Explode is clamped to at least 0 but has no upper limit.
 				this.m_dExplodePercent = value < 0.0 ? 0.0 : value;
-				ChartPropertyChanged(this, this, 1024, "");
+				ExecPropertyChanged(this, this, 1024, "");
 			}
 		}
 
@@ -433,7 +433,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 			{
 				// The donut inner percentage is clamped to the range 0 to 100.
 				this.m_dDonutInnerPercent = value < 0.0 ? 0.0 : 100.0 < value ? 100.0 : value;
-				ChartPropertyChanged(this, this, 1024, "");
+				ExecPropertyChanged(this, this, 1024, "");
 			}
 		}
 
@@ -471,7 +471,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 				// The sum is recomputed, which also re-owns every slice and frees their cached
 				// images.
 				UpdateValuesSum();
-				ChartPropertyChanged(this, this, 1024, "");
+				ExecPropertyChanged(this, this, 1024, "");
 			}
 		}
 
@@ -489,7 +489,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 			{
 				// The thickness is the Y dimension and is clamped to at least 0.
 				this.m_dimensions.m_dHeight = value < 0.0 ? 0.0 : value;
-				ChartPropertyChanged(this, this, 1024, "");
+				ExecPropertyChanged(this, this, 1024, "");
 			}
 		}
 
@@ -506,7 +506,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 			set
 			{
 				this.m_titlesStyle = value;
-				ChartPropertyChanged(this, this, 0, "");
+				ExecPropertyChanged(this, this, 0, "");
 			}
 		}
 
@@ -523,7 +523,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 			set
 			{
 				this.m_strTitlesNumberFormat = value;
-				ChartPropertyChanged(this, this, 0, "");
+				ExecPropertyChanged(this, this, 0, "");
 			}
 		}
 
@@ -540,7 +540,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 			set
 			{
 				this.m_dRoundingPercentage = value < 0.0 ? 0.0 : 100.0 < value ? 100.0 : value;
-				ChartPropertyChanged(this, this, 1024, "");
+				ExecPropertyChanged(this, this, 1024, "");
 			}
 		}
 
@@ -557,7 +557,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 			set
 			{
 				this.m_dStartAngle = value;
-				ChartPropertyChanged(this, this, 1024, "");
+				ExecPropertyChanged(this, this, 1024, "");
 			}
 		}
 
@@ -575,7 +575,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 			{
 				this.m_lightingScheme = value;
 				SetPredefinedLightingScheme(this.m_lightingScheme);
-				ChartPropertyChanged(this, this, 1024, "");
+				ExecPropertyChanged(this, this, 1024, "");
 			}
 		}
 
@@ -622,7 +622,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 					this.m_listAnnotations = new Annotation3DPieList();
 				}
 
-				ChartPropertyChanged(this, 0, 0, "");
+				ExecPropertyChanged(this, 0, 0, "");
 			}
 		}
 
@@ -639,7 +639,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 			set
 			{
 				SetMaterial(value);
-				ChartPropertyChanged(this, this, 1024, "");
+				ExecPropertyChanged(this, this, 1024, "");
 			}
 		}
 
@@ -656,7 +656,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 			set
 			{
 				SetLegendBox3DPie(value);
-				ChartPropertyChanged(this, this, 1024, "");
+				ExecPropertyChanged(this, this, 1024, "");
 			}
 		}
 
@@ -673,7 +673,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 			set
 			{
 				SetZoomPanOptions(value);
-				ChartPropertyChanged(this, this, 0, "");
+				ExecPropertyChanged(this, this, 0, "");
 			}
 		}
 
@@ -1150,7 +1150,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 							}
 							if (somethingWasUnselected)
 							{
-								ChartPropertyChanged(this, this, 0, "");
+								ExecPropertyChanged(this, this, 0, "");
 							}
 						}
 						return true;
@@ -1484,7 +1484,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 			m_dimensions.m_dWidth = size;
 			m_dimensions.m_dDepth = size;
 			m_dimensions.m_dHeight *= ratio;
-			ChartPropertyChanged(this, this, 1024, "");
+			ExecPropertyChanged(this, this, 1024, "");
 		}
 
 		/// <summary>
@@ -1497,9 +1497,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 		}
 
 
-		internal override List<SharpDX.Vector3> GetCameraTravelPointsForFitZoom()
+		internal override List<SharpDX.Vector3> GetZoomToFitPoints()
 		{
-			List<SharpDX.Vector3> corners = base.GetCameraTravelPointsForFitZoom();
+			List<SharpDX.Vector3> corners = base.GetZoomToFitPoints();
 
 			float pieAreaWidth = (float)this.m_dimensions.m_dWidth;
 			float pieAreaHeight = (float)this.m_dimensions.m_dHeight;
@@ -1558,7 +1558,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 
 		#endregion
 
-		internal override void ChartPropertyChanged(object sender, object newValue, uint property, string info)
+		internal override void ExecPropertyChanged(object sender, object newValue, uint property, string info)
 		{
 			// Camera moves don't invalidate the slice images; every other property change frees
 			// them before the base class is notified.
@@ -1568,10 +1568,10 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 			}
 
 			// The view, not the original sender, is passed on as the sender.
-			base.ChartPropertyChanged(this, newValue, property, info);
+			base.ExecPropertyChanged(this, newValue, property, info);
 		}
 
-		internal override bool SetOwner(IChartNodeInt owner)
+		internal override bool ChangeParentChartNode(IChartNodeInt owner)
 		{
 			bool changed = base.SetOwner(owner);
 

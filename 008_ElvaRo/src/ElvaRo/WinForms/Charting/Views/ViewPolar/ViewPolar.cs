@@ -104,15 +104,15 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
             base.Dispose(disposing);
         }
 
-        internal override bool CopyGuts(IChartNodeInt cObject)
+        internal override bool ChangeParentChartNode(IChartNodeInt cObject)
         {
-            bool bChange = base.CopyGuts(cObject);
+            bool bChange = base.ChangeParentChartNode(cObject);
             #region --- Axes ---
             if (m_listAxesPolar != null)
             {
                 foreach (Axis ax in m_listAxesPolar)
                 {
-                    bChange |= ax.CopyGuts(this);
+                    bChange |= ax.ChangeParentChartNode(this);
                 }
             }
             // A changed axis count means placements, screen data and legend are stale, so the
@@ -163,9 +163,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
 
 
 
-        internal override void HandleEntityChanged(object cParent, object cChild, uint iMask, string sType)
+        internal override void ExecPropertyChanged(object cParent, object cChild, uint iMask, string sType)
         {
-            base.HandleEntityChanged(cParent, cChild, iMask, sType);
+            base.ExecPropertyChanged(cParent, cChild, iMask, sType);
         } 
 
 
@@ -175,7 +175,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
 
         #region --- Public Methods ---
 
-        internal override DataCursor.DataCursor GetDataCursor()
+        internal override DataCursor.DataCursor FetchAssociatedDataCursor()
         {
             return m_dataCursor;
         }
@@ -292,7 +292,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
                 }
             }
 
-            var sectors = GetRoundItems();
+            var sectors = GetSeriesPalAndTitle();
             if (sectors != null)
             {
                 foreach (RoundItemBase be in sectors)
@@ -935,7 +935,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
                 }
                 PointUnitCircle pu = m_pucZoomCenter;
                 m_pucZoomCenter = zoomCenter;
-                m_pucZoomCenter.CopyGuts(this);
+                m_pucZoomCenter.ChangeParentChartNode(this);
                 // The replaced center object is disposed after the new one is in place; the view
                 // owns its zoom center.
                 pu.Dispose();
@@ -1023,7 +1023,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
                     case PolarLegendBoxCategorization.None:
                         List<ILegendBoxItem> allLbItems = new List<ILegendBoxItem>();
 
-                        IList<RoundItemBase> currentSectors = GetRoundItems();
+                        IList<RoundItemBase> currentSectors = GetSeriesPalAndTitle();
                         if (currentSectors != null)
                         {
                             foreach (ILegendBoxItem lbi in currentSectors.Where(x => x.m_bShowInLegendBox == true).OrderBy(x => x.m_iLegendBoxOrderIndex))
@@ -1081,7 +1081,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
                         {
 
                             List<ILegendBoxItem> axesFilteredItems = new List<ILegendBoxItem>();
-                            IList<RoundItemBase> currentSectors = GetRoundItems();
+                            IList<RoundItemBase> currentSectors = GetSeriesPalAndTitle();
                             if (currentSectors != null)
                             {
                                 foreach (ILegendBoxItem lbi in currentSectors.Where(x => x.m_bShowInLegendBox == true && x.m_iAssignPolarAxisIndex == i))
@@ -1145,7 +1145,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
             m_dataCursor = data;
             if (m_dataCursor != null)
             {
-                m_dataCursor.CopyGuts(this);
+                m_dataCursor.ChangeParentChartNode(this);
             }
         }
 
@@ -1175,7 +1175,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
                     }
                     foreach (AxisPolar pa in m_listAxesPolar)
                     {
-                        pa.CopyGuts(this);
+                        pa.ChangeParentChartNode(this);
                     }
                 }
                 else if (isDeserializing)
@@ -1186,7 +1186,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
                 {
                     m_diRender.UnscreenDataStructures();
                 }
-                HandleEntityChanged(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -1214,7 +1214,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
                 // Placements are recomputed immediately so toggling redistributes or resets axis
                 // offsets.
                 SetAxisPlacements();
-                HandleEntityChanged(this, this, 1024u, null);
+                ExecPropertyChanged(this, this, 1024u, null);
             }
         }
 
@@ -1243,7 +1243,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
             set
             {
                 SetDataCursorPolar(value);
-                HandleEntityChanged(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
         #endregion Properties --------------

@@ -126,27 +126,27 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
 		/// Re-parents zoom options, series, sectors and markers to this view. Returns true if any
 		/// of them reported a change. Null entries in the lists are skipped.
 		/// </summary>
-		internal override bool InitIChartNodeInt(IChartNodeInt pIns)
+		internal override bool ChangeParentChartNode(IChartNodeInt pIns)
 		{
-			bool bChanged = base.InitIChartNodeInt(pIns);
+			bool bChanged = base.ChangeParentChartNode(pIns);
 
 			if (m_zoomPanOptions != null)
-				bChanged |= m_zoomPanOptions.InitIChartNodeInt(this);
+				bChanged |= m_zoomPanOptions.ChangeParentChartNode(this);
 
 			// The area and line lists are enumerated without a null check, so the lists themselves
 			// must not be null here.
 			foreach (AreaSeriesPolar item in m_listAreaSeriesPolar)
 				if (item != null)
-					bChanged |= item.InitIChartNodeInt (this);
+					bChanged |= item.ChangeParentChartNode (this);
 
 			foreach (PointLineSeriesPolar item in m_listPolarLineSeries)
 				if (item != null)
-					bChanged |= item.InitIChartNodeInt (this);
+					bChanged |= item.ChangeParentChartNode (this);
 
 			if (m_listSectors != null)
 				foreach (Sector item in m_listSectors)
 					if (item != null)
-						bChanged |= item.InitIChartNodeInt (this);
+						bChanged |= item.ChangeParentChartNode (this);
 
 			// Compares the sector count, not the contents. Adding one sector and removing another
 			// in the same pass does not trigger a redraw or a legend update.
@@ -162,7 +162,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
 			if (m_listEventMarkers != null)
 				foreach (PolarEventMarker item in m_listEventMarkers)
 					if (item != null)
-						bChanged |= item.InitIChartNodeInt (this);
+						bChanged |= item.ChangeParentChartNode (this);
 
 			return bChanged;
 		}
@@ -229,7 +229,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
 				
 				if (m_zoomPanOptions != null)
 				{
-					m_zoomPanOptions.InitIChartNodeInt(this);
+					m_zoomPanOptions.ChangeParentChartNode(this);
 				}
 			}
 		}
@@ -242,7 +242,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
 		/// Flags 0x10 or 0x40 refresh axis values in every sector. A sector sending 0x20 rebuilds
 		/// its own data. All of this runs before the base notification.
 		/// </summary>
-		internal override void NotifyChanged(object sender, object ownerData, uint propMask, string propertyName)
+		internal override void ExecPropertyChanged(object sender, object ownerData, uint propMask, string propertyName)
 		{
             AxisRoundBase inAxis = sender as AxisRoundBase;
             if (inAxis != null && (propMask & 0x80u) == 0x80u)
@@ -265,7 +265,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
 			if(inSec != null && (propMask & 0x00000020u) == 0x00000020u)
                 inSec.RefreshSectorData();
 
-			base.NotifyChanged(sender, ownerData, propMask, propertyName);
+			base.ExecPropertyChanged(sender, ownerData, propMask, propertyName);
 		}
 		#endregion
 
@@ -461,7 +461,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
             return new TypedListEnumerable<AnnotationRound>();
 		}
 
-		internal override List<RoundItemBase> GetSeries()
+		internal override List<RoundItemBase> GetSeriesPalAndTitle()
 		{
 			return new List<RoundItemBase>(GetRoundSeries());
 		}
@@ -680,7 +680,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
         /// Yields line series, area series, sectors and intensity series in that order. Annotations
         /// and markers are not included.
         /// </summary>
-        internal override IEnumerator GetItemEnumerator()
+        internal override IEnumerator enumSeries()
         {
             return new MultiListEnumerator(new IList[] { m_listPolarLineSeries, m_listAreaSeriesPolar, m_listSectors, m_listIntensityGridSeries }, false);
         }
@@ -747,7 +747,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
             }
         }
 
-    internal override ZoomPanOptionsRound GetZoomPanOptions()
+    internal override ZoomPanOptionsRound GetZoomPanOptionsView()
     {
       return m_zoomPanOptions;
     }
@@ -798,13 +798,13 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
                 {
                     for (int xx = 0; xx < m_listPolarLineSeries.Count; ++xx)
                         if(m_listPolarLineSeries[xx] != null)
-                            m_listPolarLineSeries[xx].InitIChartNodeInt (this);
+                            m_listPolarLineSeries[xx].ChangeParentChartNode (this);
                 }
                 else
                     m_listPolarLineSeries = new PointLineSeriesPolarList();
 
                 Invalidate(false);
-                NotifyChanged(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
 			}
 			
 			get
@@ -830,13 +830,13 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
                 {
                     for (int xx = 0; xx < m_listAreaSeriesPolar.Count; ++xx)
                         if(m_listAreaSeriesPolar[xx] != null)
-							m_listAreaSeriesPolar[xx].InitIChartNodeInt (this);
+							m_listAreaSeriesPolar[xx].ChangeParentChartNode (this);
                 }
                 else
                     m_listAreaSeriesPolar = new AreaSeriesPolarList();
 
                 Invalidate(false);
-                NotifyChanged(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
 			}
 			
 			get
@@ -860,13 +860,13 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
         {
           for (int xx = 0; xx < m_listIntensityGridSeries.Count; ++xx)
             if (m_listIntensityGridSeries[xx] != null)
-              m_listIntensityGridSeries[xx].InitIChartNodeInt(this);
+              m_listIntensityGridSeries[xx].ChangeParentChartNode(this);
         }
         else
           m_listIntensityGridSeries = new IntensityGridSeriesPolarList();
 
         Invalidate(false);
-        NotifyChanged(this, this, 0, "");
+        ExecPropertyChanged(this, this, 0, "");
       }
 
       get
@@ -892,13 +892,13 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
                 {
                     for (int xx = 0; xx < m_listEventMarkers.Count; ++xx)
                         if(m_listEventMarkers[xx] != null)
-                            m_listEventMarkers[xx].InitIChartNodeInt (this);
+                            m_listEventMarkers[xx].ChangeParentChartNode (this);
                 }
                 else
                     m_listEventMarkers = new PolarEventMarkerList();
 
 				Invalidate(false);
-				NotifyChanged(this, this, 0, "");
+				ExecPropertyChanged(this, this, 0, "");
 			}
 			
 			get
@@ -925,12 +925,12 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
                 {
                     for (int xx = 0; xx < m_listAnnotations.Count; ++xx)
                         if(m_listAnnotations[xx] != null)
-                            m_listAnnotations[xx].InitIChartNodeInt (this);
+                            m_listAnnotations[xx].ChangeParentChartNode (this);
                 }
                 else
                     m_listAnnotations = new AnnotationPolarList();
             
-				NotifyChanged(this, this, 0, "");
+				ExecPropertyChanged(this, this, 0, "");
 			}
             get
 			{
@@ -950,7 +950,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
 			{
 				SetLegendBox(value);
 
-				NotifyChanged(this, this, 0, "");
+				ExecPropertyChanged(this, this, 0, "");
 			}
 			
 			get
@@ -995,12 +995,12 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
                 {
                     for (int xx = 0; xx < m_listSectors.Count; ++xx)
                         if(m_listSectors[xx] != null)
-                            m_listSectors[xx].InitIChartNodeInt (this);
+                            m_listSectors[xx].ChangeParentChartNode (this);
                 }
                 else
                     m_listSectors = new SectorList();
 
-                NotifyChanged(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
 
             get

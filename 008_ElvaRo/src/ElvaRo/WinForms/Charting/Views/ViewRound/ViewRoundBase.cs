@@ -114,7 +114,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
 					}
 					if (m_bViewDirty)
 					{
-						HandleAxisChanged(this, this, 0u, null);
+						ExecPropertyChanged(this, this, 0u, null);
 					}
 				}
 			}
@@ -133,7 +133,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
 					HandleMarginsChanged();
 					changedProperties = 1024u;
 				}
-				HandleAxisChanged(this, this, changedProperties, "");
+				ExecPropertyChanged(this, this, changedProperties, "");
 			}
 		}
 
@@ -148,7 +148,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
 			set
 			{
                 ConnectBorder(value);
-				HandleAxisChanged(this, this, 0u, "");
+				ExecPropertyChanged(this, this, 0u, "");
 			}
 		}
 
@@ -229,13 +229,13 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             CreateZoomPanOptions();
             if (m_ocParent != null)
             {
-                HandleScreenSizeChanged(m_ocParent.m_iPixelSizeX, m_ocParent.m_iPixelSizeY);
+                SetControlSize(m_ocParent.m_iPixelSizeX, m_ocParent.m_iPixelSizeY);
             }
             else
             {
                 // Without a parent, a placeholder 100×100 size gives the layout non-zero
                 // dimensions.
-                HandleScreenSizeChanged(100, 100);
+                SetControlSize(100, 100);
             }
             m_fMinDrawDimension = GetMarginMinimum();
             // Events are suppressed so that construction never fires BeforeZooming or
@@ -260,7 +260,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             m_tbMarginBorder = src;
             if (m_tbMarginBorder != null)
             {
-                m_tbMarginBorder.ConnectTo(this);
+                m_tbMarginBorder.ChangeParentChartNode(this);
             }
             else if (m_bLoading)
             {
@@ -414,7 +414,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             base.FreeZoomDrawData();
         }
 
-        internal override bool ConnectTo(IChartNodeInt newParent)
+        internal override bool ChangeParentChartNode(IChartNodeInt newParent)
         {
             // Records the first attachment before the base call changes m_ocParent. Only the first
             // attachment pulls the parent's pixel size.
@@ -423,13 +423,13 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             {
                 m_ocParent.RenderingEngineChanged -= OnRenderingEngineChanged;
             }
-            bool bReturn = base.ConnectTo(newParent);
+            bool bReturn = base.ChangeParentChartNode(newParent);
             if (ChartExtensions.IsNotNull(m_ocParent, false))
             {
                 m_ocParent.RenderingEngineChanged += OnRenderingEngineChanged;
                 if (bFirstParent)
                 {
-                    HandleScreenSizeChanged(m_ocParent.m_iPixelSizeX, m_ocParent.m_iPixelSizeY);
+                    SetControlSize(m_ocParent.m_iPixelSizeX, m_ocParent.m_iPixelSizeY);
                 }
             }
             IEnumerator<RoundEventMarkerBase> enumMarkers = GetEventMarkers(false);
@@ -439,7 +439,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
                 {
                     if (enumMarkers.Current != null)
                     {
-                        bReturn |= enumMarkers.Current.ConnectTo(this);
+                        bReturn |= enumMarkers.Current.ChangeParentChartNode(this);
                     }
                 }
             }
@@ -450,13 +450,13 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
                 {
                     if (annotation != null)
                     {
-                        bReturn |= annotation.ConnectTo(this);
+                        bReturn |= annotation.ChangeParentChartNode(this);
                     }
                 }
             }
             if (m_legendBox != null)
             {
-                bReturn |= m_legendBox.ConnectTo(this);
+                bReturn |= m_legendBox.ChangeParentChartNode(this);
             }
             List<RoundItemBase> seriesPAT = GetSeriesPalAndTitle();
             int count = seriesPAT.Count;
@@ -473,7 +473,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             }
             foreach (RoundItemBase seriesorPal in seriesPAT)
             {
-                bReturn |= seriesorPal.ConnectTo(this);
+                bReturn |= seriesorPal.ChangeParentChartNode(this);
             }
             return bReturn;
         }
@@ -1244,7 +1244,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             return converted;
         }
 
-        internal override void HandleAxisChanged(object objectChanged, object memberChanged, uint flaggedChanges, string affectedProperty)
+        internal override void ExecPropertyChanged(object objectChanged, object memberChanged, uint flaggedChanges, string affectedProperty)
         {
             // Reacts to a zoom-center change by identity. The center's own notifications arrive
             // with it as memberChanged.
@@ -1335,7 +1335,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
                 HandleMarginsModified();
             }
             // Always forwards with this view as the changed object, whatever the original sender.
-            base.HandleAxisChanged(this, memberChanged, flaggedChanges, affectedProperty);
+            base.ExecPropertyChanged(this, memberChanged, flaggedChanges, affectedProperty);
         }
 
         /// <summary>
@@ -1356,13 +1356,13 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             m_bCircleDirty = true;
         }
 
-        internal override void HandleScreenSizeChanged(int width, int height)
+        internal override void SetControlSize(int width, int height)
         {
             // Layout is recalculated before axis records are freed, so that they are rebuilt
             // against the new size.
             RecalculateLayout();
             FreeAxisRecs(false);
-            base.HandleScreenSizeChanged(width, height);
+            base.SetControlSize(width, height);
         }
 
         /// <summary>
@@ -1779,7 +1779,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
                         }
                         if (fireAllAnnVisiblePropChanged)
                         {
-                            HandleAxisChanged(this, this, 0u, "");
+                            ExecPropertyChanged(this, this, 0u, "");
                         }
                     }
                     return true;
@@ -2030,7 +2030,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
                     m_zoomOutRect = RectangleRD.Empty;
                     m_zoomRectPrimitive = m_ocParent.m_rd.CreateRectangle(m_zoomRect, false, (float)zpo.m_zoomRectLine.m_dWidth, ChartExtensions.ToRenderPattern(zpo.m_zoomRectLine.m_enumPattern), zpo.m_zoomRectLine.m_iPatternScale, (RenderLineAntiAliasing)zpo.m_zoomRectLine.m_enumAntiAliasing, zpo.m_zoomRectLine.m_colorCache.ToColorRD(), zpo.m_zoomRectLine.m_lineCaps);
                 }
-                ((IChartNodeInt)m_ocParent).HandleAxisChanged(this, this, 0u, "");
+                ((IChartNodeInt)m_ocParent).ExecPropertyChanged(this, this, 0u, "");
                 return true;
             }
             if (m_zoomPanState == View2D.ZoomPanState.Panning)
@@ -2066,7 +2066,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             m_legendBox = value;
             if (m_legendBox != null)
             {
-                m_legendBox.ConnectTo(this);
+                m_legendBox.ChangeParentChartNode(this);
             }
             HandleMarginsModified();
         }

@@ -49,7 +49,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
         /// Set subnode owners.
         /// </summary>
         [Description("Set subnode owners.")]
-        internal override bool SetOwner(IChartNodeInt node)
+        internal override bool ChangeParentChartNode(IChartNodeInt node)
         {
             return base.SetOwner(node);
         }
@@ -89,7 +89,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
                 }
                 // Notification is sent even when the owner is not a ViewBase, so listeners always
                 // see the padding change.
-                this.NotifyChanged(this, this, 0, null);
+                this.ExecPropertyChanged(this, this, 0, null);
             }
         }
 

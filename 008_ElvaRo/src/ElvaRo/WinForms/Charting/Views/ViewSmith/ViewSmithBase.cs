@@ -93,7 +93,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
         /// Owner links are set for the base members first, then for the zoom/pan options; the
         /// result is true if either step reported a change.
         /// </summary>
-        internal override bool SetOwner(IChartNodeInt node)
+        internal override bool ChangeParentChartNode(IChartNodeInt node)
         {
             bool b = base.SetOwner(node);
             if (m_zoomPanOptions != null)
@@ -143,7 +143,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
         /// Returns a new list on each call, so callers may filter or sort it without touching the
         /// series collection.
         /// </summary>
-        internal override List<RoundItemBase> GetRoundItems()
+        internal override List<RoundItemBase> GetSeriesPalAndTitle()
         {
             List<RoundItemBase> listRoundItems = new List<RoundItemBase>();
 
@@ -162,7 +162,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
         /// Returns null, not an empty enumerator, once the marker list has been cleared by Dispose,
         /// so callers must check for null.
         /// </summary>
-        internal override IEnumerator<RoundEventMarkerBase> GetEventMarkerEnumerator(bool bRemoveNulls = false)
+        internal override IEnumerator<RoundEventMarkerBase> GetEventMarkers(bool bRemoveNulls = false)
         {
             if (m_listEventMarkers == null)
             {
@@ -401,13 +401,13 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
             return resultIndex;
         }
 
-        internal override System.Collections.IEnumerator GetSeriesEnumerator()
+        internal override System.Collections.IEnumerator enumSeries()
         {
             return new ElvaRo.GenericContainers.InnerContainer(
                 new System.Collections.IList[] { m_listSmithLineSeries }, false);
         }
 
-        internal override ZoomPanOptionsRound GetZoomPanOptions()
+        internal override ZoomPanOptionsRound GetZoomPanOptionsView()
         {
             return m_zoomPanOptions;
         }
@@ -453,7 +453,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
                             List<ILegendBoxItem> listSeries = new List<ILegendBoxItem>();
                             // Casting to SeriesBaseSmith assumes GetRoundItems holds only Smith
                             // series, which is true for the item list this class builds.
-                            foreach (SeriesBaseSmith ser in GetRoundItems().Where(x => x.m_bShowInLegendBox).OrderBy(x => x.m_iLegendBoxOrderIndex))
+                            foreach (SeriesBaseSmith ser in GetSeriesPalAndTitle().Where(x => x.m_bShowInLegendBox).OrderBy(x => x.m_iLegendBoxOrderIndex))
                             {
                                 listSeries.Add(ser);
                             }
@@ -541,7 +541,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
                     m_listSmithLineSeries = new PointLineSeriesSmithList();
                 }
 
-                this.NotifyChanged(this, this, 0, "");
+                this.ExecPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -581,7 +581,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
                 // Active markers are refreshed before the change notification so listeners see the
                 // new set.
                 UpdateActiveMarkers(false);
-                this.NotifyChanged(this, this, 0, "");
+                this.ExecPropertyChanged(this, this, 0, "");
             }
         }
         /// <summary>
@@ -612,7 +612,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
                     m_listAnnotations = new AnnotationSmithList();
                 }
 
-                this.NotifyChanged(this, this, 0, "");
+                this.ExecPropertyChanged(this, this, 0, "");
             }
         }
         /// <summary>
@@ -629,7 +629,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
             set
             {
                 SetLegendBox(value);
-                this.NotifyChanged(this, this, 0, "");
+                this.ExecPropertyChanged(this, this, 0, "");
             }
         }
 

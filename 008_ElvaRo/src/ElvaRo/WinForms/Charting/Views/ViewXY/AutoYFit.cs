@@ -442,7 +442,7 @@ public class AxisLayout: ChartNode, IChartNodeInt, IChartNode
 	/// Initializes the base node first, then each segment with this layout as owner. Null entries
 	/// are skipped.
 	/// </summary>
-	internal override bool Init( IChartNodeInt param )
+	internal override bool ChangeParentChartNode( IChartNodeInt param )
 	{
 		bool bAnyChanges = base.Init( param );
 		if (m_listYAxisSegments != null)

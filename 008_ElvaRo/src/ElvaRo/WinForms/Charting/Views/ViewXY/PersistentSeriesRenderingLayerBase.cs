@@ -305,15 +305,15 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             throw new NotImplementedException();
         }
 
-        internal override bool RemoveChild(IChartNodeInt component)
+        internal override bool ChangeParentChartNode(IChartNodeInt component)
         {
             // Always reports that nothing was removed, whatever the base call did.
-            base.RemoveChild(component);
+            base.ChangeParentChartNode(component);
 
             return false;
         }
 
-        internal override void NotifyChanged(object sender, object parent, uint id, string parameter)
+        internal override void ExecPropertyChanged(object sender, object parent, uint id, string parameter)
         {
         }
 
@@ -372,7 +372,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             set
             {
                 m_bGDILineSeriesCompression = value;
-                NotifyChanged(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -383,7 +383,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             set
             {
                 m_enhancedAA = value;
-                NotifyChanged(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
 

@@ -45,7 +45,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             {
                 m_RenderBehindSeries = value;
                 // Notifies listeners so the border is redrawn on the chosen side of the series.
-                base.NotifyChanged(this, this, 0, "");
+                base.ExecPropertyChanged(this, this, 0, "");
             }
         }
     }

@@ -52,7 +52,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     // Not assigned into chart.
                     if (!series.IsInsertedInto(this))
                     {
-                        series.InsertInto(this);
+                        series.ChangeParentChartNode(this);
                     }
                     // InsertInto runs first so the series is attached before its axis lookup. A
                     // failed lookup here is fatal and throws instead of skipping the series.
@@ -85,7 +85,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
                             if (series != null)
                             {
-                                series.InsertInto(this);
+                                series.ChangeParentChartNode(this);
                             }
                         }
                     }
@@ -100,12 +100,12 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
         #region internal methods
 
-        internal override bool InsertInto(IChartNodeInt parent)
+        internal override bool ChangeParentChartNode(IChartNodeInt parent)
         {
-            bool forceUpdate = base.InsertInto(parent);
+            bool forceUpdate = base.ChangeParentChartNode(parent);
             if (m_autoLabelLocator == null) { CreateAutoLabels(); forceUpdate = true; }
-            if (m_barViewOptions != null) { forceUpdate |= m_barViewOptions.InsertInto(this); }
-            if (m_zoomPanOptions != null) { forceUpdate |= m_zoomPanOptions.InsertInto(this); }
+            if (m_barViewOptions != null) { forceUpdate |= m_barViewOptions.ChangeParentChartNode(this); }
+            if (m_zoomPanOptions != null) { forceUpdate |= m_zoomPanOptions.ChangeParentChartNode(this); }
 
             if (m_listLegendBoxes != null) 
             { 
@@ -113,7 +113,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 {
                     if ( legendBox != null )
                     {
-                        forceUpdate |= legendBox.InsertInto(this );
+                        forceUpdate |= legendBox.ChangeParentChartNode(this );
                     }
                 }
             }
@@ -124,7 +124,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                  {
                      if ( axis != null )
                      {
-                         forceUpdate |= axis.InsertInto(this );
+                         forceUpdate |= axis.ChangeParentChartNode(this );
                      }
                  }
             }
@@ -134,7 +134,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                  {
                      if ( axis != null )
                      {
-                         forceUpdate |= axis.InsertInto(this );
+                         forceUpdate |= axis.ChangeParentChartNode(this );
                      }
                  }
             }
@@ -151,12 +151,12 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                  {
                      if ( annotation != null )
                      {
-                         forceUpdate |= annotation.InsertInto(this );
+                         forceUpdate |= annotation.ChangeParentChartNode(this );
                      }
                  }
             }
 
-            if (m_autoLabelLocator != null) { forceUpdate |= m_autoLabelLocator.InsertInto(this); }
+            if (m_autoLabelLocator != null) { forceUpdate |= m_autoLabelLocator.ChangeParentChartNode(this); }
 
             int iYAxesFieldCount = m_listYAxes != null ? m_listYAxes.Count : 0;
             int iXAxesFieldCount = m_listXAxes != null ? m_listXAxes.Count : 0;
@@ -183,7 +183,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             {
                 if (SBXY != null)
                 {
-                    forceUpdate |= SBXY.InsertInto(this);
+                    forceUpdate |= SBXY.ChangeParentChartNode(this);
                     // Writing an assign index back to itself goes through the property setter,
                     // which may resolve the missing axis. When an axis is set but no longer in the
                     // view's list, the index is set to -1.
@@ -250,7 +250,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 {
                     if (LSC != null)
                     {
-                        forceUpdate |= LSC.InsertInto(this);
+                        forceUpdate |= LSC.ChangeParentChartNode(this);
                     }
                 }
             }
@@ -270,19 +270,19 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 {
                     if (CEM != null)
                     {
-                        forceUpdate |= CEM.InsertInto(this);
+                        forceUpdate |= CEM.ChangeParentChartNode(this);
                     }
                 }
             }
 
             if (m_map != null) 
             {
-                forceUpdate |= m_map.InsertInto(this );
+                forceUpdate |= m_map.ChangeParentChartNode(this );
             }
 
             if (m_axisLayout != null)
             {
-                forceUpdate |= m_axisLayout.InsertInto(this);
+                forceUpdate |= m_axisLayout.ChangeParentChartNode(this);
             }
             return forceUpdate;
         }
@@ -991,9 +991,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         #endregion
 
 
-        internal override void PerspectiveWH(int width, int height)
+        internal override void SetControlSize(int width, int height)
         {
-            base.PerspectiveWH( width,height );
+            base.SetControlSize( width,height );
             // The stored size follows every perspective width and height change.
             natrd.Width = width;
             natrd.Height = height;
@@ -1006,7 +1006,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         {
             // Without a chart there are no measured margins or available height. Inserting into
             // this view is tried once, and the method gives up if the chart is still unset.
-            if (m_chart == null){  InsertInto(this); }
+            if (m_chart == null){  ChangeParentChartNode(this); }
             if (m_chart == null) { return false; }
 
             // Layered is the default when there is no axis layout object. Segmented layout is

@@ -301,7 +301,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             }
         }
 
-        internal override Charting.DataCursor.DataCursor GetDataCursor()
+        internal override Charting.DataCursor.DataCursor FetchAssociatedDataCursor()
         {
             return m_dataCursor;
         }

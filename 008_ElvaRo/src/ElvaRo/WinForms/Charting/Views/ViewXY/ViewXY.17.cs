@@ -95,7 +95,7 @@ public partial class ViewXY : View2D
   /// Detaches this segment from the owning axis layout's segment list. Nothing happens when the
   /// layout is absent, the list is null or the flag is false.
   /// </summary>
-  internal override void ywnjt(ChartNode node)
+  internal override void ImplDispose(ChartNode node)
   {
    AxisLayout layout;
    layout = natiw as AxisLayout;
@@ -429,7 +429,7 @@ public partial class ViewXY : View2D
   }
   /// <summary>Set subnode owners.</summary>
   [Description("Set subnode owners.")]
-  internal override bool yyekc(IChartNodeInt owner)
+  internal override bool ChangeParentChartNode(IChartNodeInt owner)
   {
    // Sub-options missing at this point, for example after deserialization, are recreated, and the
    // result reports the change as true. Existing sub-options are re-parented to this node.
@@ -631,9 +631,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
     yyekb(this, this, 16, "");
    }
   }
-  internal override void xycik(LegendBoxPosition oldPosition)
+  internal override void wugeu(LegendBoxPosition oldPosition)
   {
-   base.xycik(oldPosition);
+   base.wugeu(oldPosition);
   }
   /// <summary>Occurs when the mouse pointer moves in over the series title.</summary>
   [Category("Chart")]

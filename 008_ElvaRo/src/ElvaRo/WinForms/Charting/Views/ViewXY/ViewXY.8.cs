@@ -769,7 +769,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         /// <summary>
         /// True whenever cnppr differs from its default value.
         /// </summary>
-        internal override bool ysdbj()
+        internal override bool UpdateObjectsOnDeviceMovedAllowed()
         {
             return (cnppr != default(View2D.ejycc));
         }

@@ -257,7 +257,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         /// <summary>
         /// Static property that defines StackSum property.
         /// </summary>
-        public static readonly DependencyProperty StackSumProperty = ChartNode.Register<double, BarViewOptions3D>(
+        public static readonly DependencyProperty StackSumProperty = ChartNode.RegisterDependencyProperty<double, BarViewOptions3D>(
             "StackSum",
             100.0,
             new PropertyChangedCallback(StackSumChanged),

@@ -1,15 +1,11 @@
 using System;
 using System.Linq;
 using System.Windows;
-using ElvaRo.WPF.ChartingMVVM.ViewModels;
 using System.Diagnostics;
 using SharpDX;
-using ElvaRo.WPF.ChartingMVVM.Charts;
 using ElvaRo.WPF.ChartingMVVM.Views.View2D;
 using ElvaRo.WPF.ChartingMVVM.Extensions;
-using ElvaRo.WPF.ChartingMVVM.XyDataSeries;
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.WPF.ChartingMVVM.Clonability;
 using System.ComponentModel;
 using System.Runtime.Serialization;
 

@@ -98,13 +98,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         /// m_dAttn0, m_dAttn1 and m_dAttn2.
         /// </summary>
         public static readonly DependencyProperty AttenuationConstantProperty =
-                ChartNode.mtucz<double, Light3D>(jjkxj.mudtt(41650), 0.5, (d, e) => OnAttenuationConstantChanged(d, e), (d, dValue) => CoerceAttenuation(d, dValue), null);
+                ChartNode.RegisterDependencyProperty<double, Light3D>(jjkxj.mudtt(41650), 0.5, (d, e) => OnAttenuationConstantChanged(d, e), (d, dValue) => CoerceAttenuation(d, dValue), null);
 
         public static readonly DependencyProperty AttenuationLinearProperty =
-                ChartNode.mtucz<double, Light3D>(jjkxj.mudtt(41618), 0.1, (d, e) => OnAttenuationLinearChanged(d, e), (d, dValue) => CoerceAttenuation(d, dValue), null);
+                ChartNode.RegisterDependencyProperty<double, Light3D>(jjkxj.mudtt(41618), 0.1, (d, e) => OnAttenuationLinearChanged(d, e), (d, dValue) => CoerceAttenuation(d, dValue), null);
 
         public static readonly DependencyProperty AttenuationQuadraticProperty =
-                ChartNode.mtucz<double, Light3D>(jjkxj.mudtt(42273), 0.05, (d, e) => OnAttenuationQuadraticChanged(d, e), (d, dValue) => CoerceAttenuation(d, dValue), null);
+                ChartNode.RegisterDependencyProperty<double, Light3D>(jjkxj.mudtt(42273), 0.05, (d, e) => OnAttenuationQuadraticChanged(d, e), (d, dValue) => CoerceAttenuation(d, dValue), null);
 
         /// <summary>
         /// The public constructors mark the light as created by user code. The internal constructor

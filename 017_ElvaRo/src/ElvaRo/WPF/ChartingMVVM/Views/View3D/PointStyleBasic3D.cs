@@ -12,11 +12,6 @@ global using ElvaRo.WPF.ChartingMVVM.XValueProcessing;
 global using ElvaRo.WPF.ChartingMVVM.CalculationManagers;
 using System.ComponentModel;
 using System.Windows;
-using ElvaRo.WPF.ChartingMVVM.PropertyContainers;
-using ElvaRo.Base.Components;
-using ElvaRo.Base;
-using ElvaRo.WPF.ChartingMVVM.Tools;
-using ElvaRo.RenderingTargets.Primitives;
 
 
 namespace ElvaRo.WPF.ChartingMVVM.Views.View3D

@@ -32,7 +32,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 		/// <summary>
 		/// Constructor with strict owner for this new object.
 		/// </summary>
-		/// <param name="owner"> Object must be attached to some strict owner in LanneRen - or Owner property must be null. </param>
+		/// <param name="owner"> Object must be attached to some strict owner in LightningChart - or Owner property must be null. </param>
 		public Rectangle3D(View3D owner) : base(owner)
 		{
 			m_xAxisBinding = Axis3DBinding.Primary;
@@ -44,7 +44,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 		/// <summary>
 		/// Constructor with strict owner for this new object with a specified bindings.
 		/// </summary>
-		/// <param name="owner"> Object must be attached to some strict owner in LanneRen - or Owner property must be null. </param>
+		/// <param name="owner"> Object must be attached to some strict owner in LightningChart - or Owner property must be null. </param>
 		/// <param name="xAxis"> X axis binding. </param>
 		/// <param name="yAxis"> Y axis binding. </param>
 		/// <param name="zAxis"> Z axis binding. </param>

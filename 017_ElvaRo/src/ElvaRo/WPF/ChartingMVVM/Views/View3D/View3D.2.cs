@@ -9,7 +9,6 @@ using ElvaRo.WPF.ChartingMVVM.Series3D;
 using ElvaRo.WPF.ChartingMVVM.Annotations;
 using SharpDX;
 using GDI = System.Drawing;
-using ElvaRo.WPF.ChartingMVVM.Legends;
 
 namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 {

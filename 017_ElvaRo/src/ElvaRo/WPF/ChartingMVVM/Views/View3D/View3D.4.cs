@@ -1,5 +1,4 @@
 using ElvaRo.WPF.ChartingMVVM.Axes;
-using ElvaRo.WPF.ChartingMVVM.Borders;
 using ElvaRo.WPF.ChartingMVVM.DataCursor;
 using ElvaRo.WPF.ChartingMVVM.Series3D;
 using ElvaRo.WPF.ChartingMVVM.Titles;
@@ -15,9 +14,7 @@ using DXMatrix = SharpDX.Matrix;
 using DXFont = SharpDX.Direct3D9.Font;
 using DXPlane = SharpDX.Plane;
 using DXRay = SharpDX.Ray;
-using ElvaRo.WPF.ChartingMVVM.Functionality;
 using ElvaRo.WPF.ChartingMVVM;
-using ElvaRo.WPF.ChartingMVVM.Constants;
 
 namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 {
@@ -622,9 +619,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         /// </summary>
         /// <param name="eventArguments">An <see cref="UserInteractiveDeviceEventArgs"/> instance defines effects of the event given to the device.</param>
         /// <param name="eventType">An <see cref="UserInteractiveDeviceEventType"/> value that instructs to check if user interaction is enabled before executing user actions.</param>
-        /// <param name="chart">The <see cref="LanneRen"/> object reference related to this event.</param>
+        /// <param name="chart">The <see cref="LightningChart"/> object reference related to this event.</param>
         /// <returns>Returns <b>true</b> if the end results of the user interactive device were consumed in this method. Returns <b>false</b> otherwise.</returns>
-        protected override bool DeviceButtonClicked(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LanneRen chart)
+        protected override bool DeviceButtonClicked(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart)
         {
             base.DeviceButtonClicked(eventArguments, eventType, chart);
 

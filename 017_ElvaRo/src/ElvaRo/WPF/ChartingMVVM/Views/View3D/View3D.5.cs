@@ -1,9 +1,5 @@
 using ElvaRo.WPF.ChartingMVVM.Annotations;
 using ElvaRo.WPF.ChartingMVVM.Axes;
-using ElvaRo.WPF.ChartingMVVM.Colors;
-using ElvaRo.WPF.ChartingMVVM.Fonts;
-using ElvaRo.WPF.ChartingMVVM.LegendBoxes;
-using ElvaRo.WPF.ChartingMVVM.Pies;
 using ElvaRo.WPF.ChartingMVVM.Series3D;
 using ElvaRo.WPF.ChartingMVVM.Titles;
 using SharpDX;
@@ -11,14 +7,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using GDIP = System.Drawing;
-using ElvaRo.WPF.ChartingMVVM.Views.Cameras;
-using ElvaRo.WPF.ChartingMVVM.Fills;
-using ElvaRo.WPF.ChartingMVVM.Models3D;
-using ElvaRo.WPF.ChartingMVVM.CrossCursors3D;
-using ElvaRo.WPF.ChartingMVVM.PointLineSeries3D;
-using ElvaRo.DirectX.Graphics3D;
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.WPF.ChartingMVVM.Background;
 
 namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 {
@@ -147,7 +136,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         /// bars, legend box, annotations, axis titles, hit-tested 3D objects, and then the camera
         /// action mapped to the button. It returns true as soon as one target consumes the press.
         /// </summary>
-        protected override bool DeviceButtonDown(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LanneRen chart)
+        protected override bool DeviceButtonDown(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart)
         {
             if (this.mtucu == null || chart == null)
                 return false;
@@ -342,7 +331,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         /// press, the title, scroll bars, annotations and axis titles are all notified, not just
         /// the first one to respond.
         /// </summary>
-        protected override bool DeviceButtonUp(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LanneRen chart)
+        protected override bool DeviceButtonUp(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart)
         {
             if (mtucu == null)
             {

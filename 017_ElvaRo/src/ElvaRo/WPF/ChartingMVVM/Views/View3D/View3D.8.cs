@@ -8,7 +8,6 @@ using ElvaRo.WPF.ChartingMVVM.Axes;
 using ElvaRo.WPF.ChartingMVVM.DataCursor;
 using ElvaRo.WPF.ChartingMVVM.Series3D;
 using ElvaRo.WPF.ChartingMVVM.Titles;
-using ElvaRo.WPF.ChartingMVVM.Toolbar;
 
 using SharpDX;
 
@@ -109,9 +108,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             base.SortingDirty();
         }
 
-        internal global::jjkun mtynz(float scale, LanneRen.wjugf device)
+        internal global::jjkun mtynz(float scale, LightningChart.wjugf device)
         {
-            LanneRen XView2D = mtucu as LanneRen;
+            LightningChart XView2D = mtucu as LightningChart;
             if (XView2D == null)
             {
                 return null;
@@ -433,7 +432,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                                             // item's, not the tallest.
                                             rowHeight = (int)legendData.mtwvz; // at least the height of one row
 
-                                            LanneRen.mtvkt(XLegendBox3D,
+                                            LightningChart.mtvkt(XLegendBox3D,
                                                            device,
                                                            legendData.mtwxd,
                                                            ref rowHeight, ref itemWidth, ref itemExtentA, ref itemExtentB, ref measure3, ref measure4, ref measure5,
@@ -506,7 +505,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                                             // The same measure variable is passed in two reference
                                             // slots here, so whatever the callee writes last to
                                             // either slot is what remains.
-                                            LanneRen.mtvkt(XLegendBox3D,
+                                            LightningChart.mtvkt(XLegendBox3D,
                                                            device,
                                                            legendData.mtwxd,
                                                            ref rowHeight, ref itemWidth, ref itemExtentA, ref itemExtentB,
@@ -617,7 +616,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
             // Final placement always runs, even when no series are shown, so the legend box
             // position is recomputed on every call.
-            global::jjkvl.mtxjy(mtucu as LanneRen, XLegendBox3D, 
+            global::jjkvl.mtxjy(mtucu as LightningChart, XLegendBox3D, 
                           legendData.mtwvp, legendData.mtwvq, legendData.mtwvn, legendData.mtwvo,
                           out legendData.mtwgg, out legendData.mtwvj,
                           out legendData.mtwvk, out legendData.mtwvl, legendData.mtwvm);

@@ -77,10 +77,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         public static readonly DependencyProperty FrameBoxProperty = DependencyProperty.Register("FrameBox", typeof(FrameBox), typeof(View3D), new PropertyMetadata(null, new PropertyChangedCallback(View3D.OnFrameBoxProperty_Changed)));
 
         /// <summary>
-        /// Registered through ChartNode.Register with a DataCursor3D instance as the default value,
+        /// Registered through ChartNode.RegisterDependencyProperty with a DataCursor3D instance as the default value,
         /// unlike the other properties here, which default to null.
         /// </summary>
-        public static readonly DependencyProperty DataCursorProperty = ChartNode.Register<DataCursor3D, View3D>("DataCursor", new DataCursor3D(), new PropertyChangedCallback(View3D.OnDataCursor3DChanged), null, null);
+        public static readonly DependencyProperty DataCursorProperty = ChartNode.RegisterDependencyProperty<DataCursor3D, View3D>("DataCursor", new DataCursor3D(), new PropertyChangedCallback(View3D.OnDataCursor3DChanged), null, null);
 
         [Description("Gets or sets primary X axis for 3D view. This is a dependency property."), Category("Axes 3D")]
         public virtual AxisX3D XAxisPrimary3D

@@ -2,7 +2,6 @@ using System.Windows;
 using Windows = System.Windows;
 using ElvaRo.WPF.ChartingMVVM.Axes;
 using ElvaRo.WPF.ChartingMVVM.Series3D;
-using ElvaRo.WPF.ChartingMVVM.Texts;
 using ElvaRo.RenderingDefinitions;
 using Microsoft.Win32.SafeHandles;
 using SharpDX;

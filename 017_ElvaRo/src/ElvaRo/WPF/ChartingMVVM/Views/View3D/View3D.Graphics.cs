@@ -1,10 +1,4 @@
 using ElvaRo.WPF.ChartingMVVM.Axes;
-using ElvaRo.WPF.ChartingMVVM.Grids;
-using ElvaRo.WPF.ChartingMVVM.Legends;
-using ElvaRo.WPF.ChartingMVVM.SeriesCursors;
-using ElvaRo.WPF.ChartingMVVM.SeriesMarkers;
-using ElvaRo.WPF.ChartingMVVM.Texts;
-using ElvaRo.WPF.ChartingMVVM.Tools;
 using SharpDX.DXGI;
 using SharpDX;
 using SharpDX.Direct3D;

@@ -1,6 +1,4 @@
 using ElvaRo.WPF.ChartingMVVM.Axes;
-using ElvaRo.WPF.ChartingMVVM.Texts;
-using ElvaRo.WPF.ChartingMVVM.Tools;
 using ElvaRo.RenderingDefinitions;
 using System;
 using System.Collections.Generic;

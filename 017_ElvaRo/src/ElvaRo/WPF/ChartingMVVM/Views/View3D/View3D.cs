@@ -9,7 +9,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
     using ElvaRo.WPF.ChartingMVVM.Annotations;
     using ElvaRo.WPF.ChartingMVVM.Axes;
     using ElvaRo.WPF.ChartingMVVM.DataCursor;
-    using ElvaRo.WPF.ChartingMVVM.Events;
     using ElvaRo.WPF.ChartingMVVM.Series3D;
     using ElvaRo.WPF.ChartingMVVM.Titles;
     using SharpDX;
@@ -198,7 +197,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         /// Constructor for the 3D view class.
         /// </summary>
         /// <param name="owner">Chart control owner of the view.</param>
-        public View3D(LanneRen owner)
+        public View3D(LightningChart owner)
             : base(owner)
         {
             // With the parameterless constructor the owner is null, and the defaults are still

@@ -8,8 +8,6 @@ using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
 using ElvaRo.WPF.ChartingMVVM.Annotations;
 using ElvaRo.WPF.ChartingMVVM.Axes;
-using ElvaRo.WPF.ChartingMVVM.Models3D;
-using ElvaRo.WPF.ChartingMVVM.Objects3D;
 using ElvaRo.WPF.ChartingMVVM.Series3D;
 using SharpDX;
 
@@ -191,7 +189,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
         /// <summary>Constructor.</summary>
         /// <param name="owner">Instance of owner object.</param>
-        public View3DBase(LanneRen owner)
+        public View3DBase(LightningChart owner)
             : base(owner)
         {
             Init();
@@ -1230,7 +1228,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         #region User Interface Event Handlers
 
         /// <summary>Mouse wheel scrolled handler.</summary>
-        public override bool WheelScrolled(UserInteractiveDeviceEventArgs eventArguments, LanneRen chart)
+        public override bool WheelScrolled(UserInteractiveDeviceEventArgs eventArguments, LightningChart chart)
         {
             if (ChartReference == null) //Invalid chart ref
                 return false;
@@ -1764,7 +1762,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         /// <summary>
         /// Device button double clicked handler.
         /// </summary>
-        protected override bool DeviceButtonDoubleClicked(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LanneRen chart)
+        protected override bool DeviceButtonDoubleClicked(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart)
         {
             if (chart == null)
                 return false;
@@ -1786,7 +1784,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         /// <summary>
         /// Device moved handler.
         /// </summary>
-        protected override bool UserInteractiveDeviceMoved(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LanneRen chart)
+        protected override bool UserInteractiveDeviceMoved(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart)
         {
             base.UserInteractiveDeviceMoved(eventArguments, eventType, chart);
             Double2 devicePosition = OwnerChart.DevicePosition;

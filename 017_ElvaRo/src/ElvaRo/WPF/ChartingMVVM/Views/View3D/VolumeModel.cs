@@ -211,7 +211,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D {
     /// Creates a volume model for the given chart.
     /// </summary>
     /// <param name="chart"></param>
-    public VolumeModel(LanneRen chart)
+    public VolumeModel(LightningChart chart)
     {
       Chart = chart;
       Construct();
@@ -222,7 +222,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D {
     /// </summary>
     /// <param name="chart"></param>
     /// <param name="folderPath"></param>
-    public VolumeModel(LanneRen chart, string folderPath)
+    public VolumeModel(LightningChart chart, string folderPath)
     {
       // Chart is set before loading so load errors can be reported and the chart notified of the
       // new data.
@@ -270,7 +270,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D {
     /// <param name="chart"></param>
     /// <param name="filePath"></param>
     /// <param name="amountOfSlices"></param>
-    public VolumeModel(LanneRen chart, string filePath, int amountOfSlices)
+    public VolumeModel(LightningChart chart, string filePath, int amountOfSlices)
     {
       Chart = chart;
       Construct();
@@ -282,7 +282,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D {
     /// </summary>
     /// <param name="chart"></param>
     /// <param name="imgs"></param>
-    public VolumeModel(LanneRen chart, BitmapFrame[] imgs)
+    public VolumeModel(LightningChart chart, BitmapFrame[] imgs)
     {
       Chart = chart;
       Construct();
@@ -295,7 +295,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D {
     /// <param name="chart"></param>
     /// <param name="img"></param>
     /// <param name="amountOfSlices"></param>
-    public VolumeModel(LanneRen chart, BitmapFrame img, int amountOfSlices)
+    public VolumeModel(LightningChart chart, BitmapFrame img, int amountOfSlices)
     {
       Chart = chart;
       Construct();
@@ -310,7 +310,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D {
     /// <param name="width"></param>
     /// <param name="height"></param>
     /// <param name="slicesAmount"></param>
-    public VolumeModel(LanneRen chart, byte[] data, int width, int height, int slicesAmount)
+    public VolumeModel(LightningChart chart, byte[] data, int width, int height, int slicesAmount)
     {
       Chart = chart;
       Construct();
@@ -467,7 +467,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D {
     /// Set chart object. Required for bitmap loading.
     /// </summary>
     /// <param name="chart"></param>
-    public void SetChart(LanneRen chart)
+    public void SetChart(LightningChart chart)
     {
       Chart = chart;
     }

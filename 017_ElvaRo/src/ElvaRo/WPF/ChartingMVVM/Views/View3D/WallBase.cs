@@ -2467,7 +2467,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         /// Identifies the WallBase.Thickness dependency property.
         /// </summary>
         public static readonly DependencyProperty ThicknessProperty =
-            ChartNode.RegisterDependencyPropertyWithCustomValidation<double, WallBase>("Thickness", 2.0d,
+            ChartNode.RegisterDependencyProperty<double, WallBase>("Thickness", 2.0d,
             OnThicknessChanged,
             OnCoerceThicknessChanged,
             null);

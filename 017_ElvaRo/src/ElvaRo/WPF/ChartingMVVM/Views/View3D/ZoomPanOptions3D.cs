@@ -352,7 +352,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
         #region BoxZoomOutFactor
 
-        public static readonly DependencyProperty BoxZoomOutFactorProperty = ChartNode.mtucz<double, ZoomPanOptions3D>(
+        public static readonly DependencyProperty BoxZoomOutFactorProperty = ChartNode.RegisterDependencyProperty<double, ZoomPanOptions3D>(
             nameof(BoxZoomOutFactor), 2.0, (sender, e) =>
             {
                 var zoomPanOptionsObj = (ZoomPanOptions3D)sender;

@@ -10,18 +10,11 @@ using D3D = SharpDX.Direct3D;
 using DXGI = SharpDX.DXGI;
 using D3D11 = SharpDX.Direct3D11;
 
-using ElvaRo.WPF.ChartingMVVM.R1.Charts.ChartData;
 using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
-using ElvaRo.WPF.ChartingMVVM.Views.ViewPie;
-using ElvaRo.WPF.ChartingMVVM.AntiAliasing;
 using ElvaRo.WPF.ChartingMVVM;
-using ElvaRo.WPF.ChartingMVVM.Charting;
 using ElvaRo.WPF.ChartingMVVM.Titles;
-using ElvaRo.WPF.ChartingMVVM.Shapes;
 
-using ElvaRo.WPF.ChartingMVVM.SR.Resources;
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.WPF.ChartingMVVM.R1.Charts.ChartRT;
 
 using Color = System.Windows.Media.Color;
 using Matrix = SharpDX.Matrix;

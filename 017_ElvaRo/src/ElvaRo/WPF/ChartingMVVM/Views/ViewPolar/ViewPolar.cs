@@ -186,7 +186,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
 		/// Identifies the DataCursor dependency property.
 		/// </summary>
 		public static readonly DependencyProperty DataCursorProperty =
-			ChartNode.mtucz<DataCursorPolar, ViewPolar>(jjkxj.mudtt(48475), null, new PropertyChangedCallback(OnDataCursorChanged), null, null);
+			ChartNode.RegisterDependencyProperty<DataCursorPolar, ViewPolar>(jjkxj.mudtt(48475), null, new PropertyChangedCallback(OnDataCursorChanged), null, null);
 
 
 		/// <summary>

@@ -93,7 +93,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 		{
 			// Ownership passes to this item; the title is disposed in Dispose, so callers must not
 			// dispose it themselves.
-			ChartNode.AssignAndOwn<RoundSeriesTitle>(ref m_title, new_object, this, null);
+			ChartNode.SetMember<RoundSeriesTitle>(ref m_title, new_object, this, null);
 		}
 
 		private void FInitTitle()

@@ -1,4 +1,3 @@
-using ElvaRo.WPF.Common.ErrorHandling;
 using ElvaRo.WPF.ChartingMVVM.Axes;
 using ElvaRo.WPF.ChartingMVVM.Titles;
 using ElvaRo.WPF.ChartingMVVM.Annotations;
@@ -49,7 +48,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			ViewBase.MarginsProperty.OverrideMetadata(typeof(ViewRoundBase), new PropertyMetadata(
 				new Thickness(10d, 30d, 10d, 10d),
 				new PropertyChangedCallback(ViewBase.mtxnz),
-				new CoerceValueCallback(new ChartNode.cxqgz(ViewBase.mtxoa).Invoke)));
+				new CoerceValueCallback(new ChartNode.CoerceValueDelegate(ViewBase.mtxoa).Invoke)));
 		}
 
 		/// <summary>

@@ -5,15 +5,9 @@ using System.Runtime.Serialization;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.ChartingMVVM.Annotations;
 using ElvaRo.WPF.ChartingMVVM.Axes;
-using ElvaRo.WPF.ChartingMVVM.GeneralOptions;
 using ElvaRo.WPF.ChartingMVVM.SeriesRound;
 using ElvaRo.WPF.ChartingMVVM.SeriesSmith;
-using ElvaRo.WPF.ChartingMVVM.Shapes;
 using ElvaRo.WPF.ChartingMVVM.EventMarkers;
-using ElvaRo.WPF.ChartingMVVM.Ticks;
-using ElvaRo.WPF.ChartingMVVM.Underlying;
-using ElvaRo.WPF.ChartingMVVM.Utils;
-using ElvaRo.WPF.ChartingMVVM.Orientations;
 using System.Reflection.Emit;
 
 namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound

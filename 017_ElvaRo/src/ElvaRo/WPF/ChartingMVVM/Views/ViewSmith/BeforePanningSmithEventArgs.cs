@@ -1,5 +1,4 @@
 using System.Windows;
-using ElvaRo.WPF.ChartingMVVM.Underlying;
 using ElvaRo.WPF.ChartingMVVM.Views.ViewRound;
 
 namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith

@@ -115,7 +115,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
         /// <summary>
         /// Dependency property declaration for DataCursor.
         /// </summary>
-        public static readonly DependencyProperty DataCursorProperty = ChartNode.ConstructProperty<DataCursor.DataCursorSmith, ViewSmith>(
+        public static readonly DependencyProperty DataCursorProperty = ChartNode.RegisterDependencyProperty<DataCursor.DataCursorSmith, ViewSmith>(
           nameof(DataCursor),
           null,
           new PropertyChangedCallback(DepPropChanged_DataCursor),

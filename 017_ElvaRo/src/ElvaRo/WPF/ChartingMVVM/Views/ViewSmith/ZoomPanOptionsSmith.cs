@@ -6,15 +6,9 @@ using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.ChartingMVVM.Annotations;
 using ElvaRo.WPF.ChartingMVVM.Axes;
 using ElvaRo.WPF.ChartingMVVM.SeriesSmith;
-using ElvaRo.WPF.ChartingMVVM.Ticks;
-using ElvaRo.WPF.ChartingMVVM.Underlying;
-using ElvaRo.WPF.ChartingMVVM.GeneralOptions;
 using ElvaRo.WPF.ChartingMVVM.SeriesRound;
-using ElvaRo.WPF.ChartingMVVM.Shapes;
 using ElvaRo.WPF.ChartingMVVM.EventMarkers;
-using ElvaRo.WPF.ChartingMVVM.Utils;
 using System.Reflection.Emit;
-using ElvaRo.WPF.ChartingMVVM.Orientations;
 using ElvaRo.WPF.ChartingMVVM.Views.ViewRound;
 
 namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith

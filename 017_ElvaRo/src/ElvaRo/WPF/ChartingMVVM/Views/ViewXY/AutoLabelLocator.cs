@@ -2972,12 +2972,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         /// <summary>
         /// Dependency property for maximum number of title location candidates in auto-place.
         /// </summary>
-        public static readonly DependencyProperty MaxLocationCandidatesProperty = ChartNode.NativeGetSetDependencyProperty< UInt32, AutoLabelLocator >
+        public static readonly DependencyProperty MaxLocationCandidatesProperty = ChartNode.RegisterDependencyProperty< UInt32, AutoLabelLocator >
         (
             "MaxLocationCandidates",
             50u,
             new PropertyChangedCallback( onMaxLocationCandidatesChanged ),
-            new ChartNode.CoerceValueHandler( CoerceOffsetX ),
+            new ChartNode.CoerceValueDelegate( CoerceOffsetX ),
             null
         );
 

@@ -1,7 +1,7 @@
 // IntensityPoint: joined from 018_ElvaRoWPFChartingMVVM/src/RenderingDefinitions/RenderingDefinitions.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
 using System.ComponentModel;
 
-namespace ElvaRo.WinForms.Charting.RenderingDefinitions
+namespace ElvaRo.WinForms.Charting
 {
     /// <summary>
     /// Intensity point structure for rendering data constuction purposes

@@ -1,0 +1,28 @@
+// Joined from 018_ElvaRoWPFChartingMVVM/src/Alignment.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+using System.ComponentModel;
+
+namespace ElvaRo.WPF.BindableCharting
+{
+	/// <summary>
+	/// General alignment.
+	/// </summary>
+	[DescriptionAttribute("General alignment.")]
+	public enum Alignment
+	{
+		/// <summary>
+		/// Near.
+		/// </summary>
+		[DescriptionAttribute("Near.")]
+		Near = 1,
+		/// <summary>
+		/// Center.
+		/// </summary>
+		[DescriptionAttribute("Center.")]
+		Center = 2,
+		/// <summary>
+		/// Far.
+		/// </summary>
+		[DescriptionAttribute("Far.")]
+		Far = 3,
+	}
+}

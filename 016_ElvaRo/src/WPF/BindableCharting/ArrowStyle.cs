@@ -1,0 +1,38 @@
+// Joined from 018_ElvaRoWPFChartingMVVM/src/ArrowStyle.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+using System.ComponentModel;
+
+namespace ElvaRo.WPF.BindableCharting
+{
+	/// <summary>
+	/// Arrow style.
+	/// </summary>
+	[DescriptionAttribute("Arrow style.")]
+	public enum ArrowStyle
+	{
+		/// <summary>
+		/// No arrow.
+		/// </summary>
+		[DescriptionAttribute("No arrow.")]
+		None,
+		/// <summary>
+		/// Square.
+		/// </summary>
+		[DescriptionAttribute("Square.")]
+		Square,
+		/// <summary>
+		/// Arrow.
+		/// </summary>
+		[DescriptionAttribute("Arrow.")]
+		Arrow,
+		/// <summary>
+		/// Circle.
+		/// </summary>
+		[DescriptionAttribute("Circle.")]
+		Circle,
+		/// <summary>
+		/// Caliper.
+		/// </summary>
+		[DescriptionAttribute("Caliper.")]
+		Caliper
+	}
+}

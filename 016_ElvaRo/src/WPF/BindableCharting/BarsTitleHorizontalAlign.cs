@@ -1,0 +1,33 @@
+// Joined from 018_ElvaRoWPFChartingMVVM/src/BarsTitleHorizontalAlign.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+using System;
+using System.ComponentModel;
+using System.Collections.Generic;
+using System.Windows;
+using ElvaRo.RenderingDefinitions;
+
+namespace ElvaRo.WPF.BindableCharting
+{
+	/// <summary>
+	/// Bar labels horizontal alignment.
+	/// </summary>
+	[DescriptionAttribute("Bar labels horizontal alignment.")]
+	public enum BarsTitleHorizontalAlign
+	{
+		/// <summary>
+		/// Align to left edge of the bar.
+		/// </summary>
+		[DescriptionAttribute("Align to left edge of the bar.")]
+		BarLeft = 1,
+		/// <summary>
+		/// Align to center of the bar.
+		/// </summary>
+		[DescriptionAttribute("Align to center of the bar.")]
+		BarCenter = 2,
+		/// <summary>
+		/// Align to right edge of the bar.
+		/// </summary>
+		[DescriptionAttribute("Align to right edge of the bar.")]
+		BarRight = 3
+
+	}
+}

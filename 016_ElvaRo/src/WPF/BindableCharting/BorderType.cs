@@ -1,0 +1,28 @@
+// Joined from 018_ElvaRoWPFChartingMVVM/src/BorderType.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+using System.ComponentModel;
+
+namespace ElvaRo.WPF.BindableCharting
+{
+	/// <summary>
+	/// Border type.
+	/// </summary>
+	[DescriptionAttribute("Border type.")]
+	public enum BorderType
+	{
+		/// <summary>
+		/// No border.
+		/// </summary>
+        [DescriptionAttribute("No border.")]
+		None = 0,
+		/// <summary>
+		/// Border is inside the object.
+		/// </summary>
+		[DescriptionAttribute("Border is inside the object.")]
+		Inner = 1,
+		/// <summary>
+		/// Border is outside the object.
+		/// </summary>
+		[DescriptionAttribute("Border is outside the object.")]
+		Outer = 2,
+	}
+}

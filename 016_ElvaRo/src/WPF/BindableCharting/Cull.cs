@@ -1,0 +1,28 @@
+// Joined from 018_ElvaRoWPFChartingMVVM/src/Cull.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+using System.ComponentModel;
+
+namespace ElvaRo.WPF.BindableCharting
+{
+	/// <summary>
+	/// Culling of 3D triangles.
+	/// </summary>
+	[DescriptionAttribute("Culling of 3D triangles.")]
+	public enum Cull
+	{
+		/// <summary>
+		/// No culling, render all triangles regardless of their facing.
+		/// </summary>
+		[DescriptionAttribute("No culling, render all triangles regardless of their facing.")]
+		None = 1,
+		/// <summary>
+		/// Cull clockwise defined triangles.
+		/// </summary>
+		[DescriptionAttribute("Cull clockwise defined triangles.")]
+		Clockwise = 2,
+		/// <summary>
+		/// Cull counterclockwise defined triangles
+		/// </summary>
+		[DescriptionAttribute("Cull counterclockwise defined triangles")]
+		CounterClockwise = 3
+	}
+}

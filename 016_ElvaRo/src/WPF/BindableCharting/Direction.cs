@@ -1,0 +1,51 @@
+// Joined from 018_ElvaRoWPFChartingMVVM/src/Direction.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+using System.Windows;
+using System.ComponentModel;
+
+namespace ElvaRo.WPF.BindableCharting
+{
+    /// <summary>
+    /// Directions.
+    /// </summary>
+    [Description("Directions.")]
+    public enum Direction
+    {
+        /// <summary>
+        /// None.
+        /// </summary>
+        [Description("None.")]
+        None,
+        /// <summary>
+        /// Right.
+        /// </summary>
+        [Description("Right.")]
+        Right,
+        /// <summary>
+        /// Up.
+        /// </summary>
+        [Description("Up.")]
+        Up,
+        /// <summary>
+        /// Left.
+        /// </summary>
+        [Description("Left.")]
+        Left,
+        /// <summary>
+        /// Down.
+        /// </summary>
+        [Description("Down.")]
+        Down,
+
+        /// <summary>
+        /// Vertical (right).
+        /// </summary>
+        [Description("Vertical (right).")]
+        Vertical,
+
+        /// <summary>
+        /// Horizontal (down).
+        /// </summary>
+        [Description("Horizontal (down).")]
+        Horizontal
+    }
+}

@@ -1,0 +1,30 @@
+// Joined from 018_ElvaRoWPFChartingMVVM/src/GradientFillPoint.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+using System.ComponentModel;
+
+namespace ElvaRo.WPF.BindableCharting
+{
+    /// <summary>
+    /// Gradient fill type.
+    /// </summary>
+    [Description("Gradient fill type.")]
+    public enum GradientFillPoint
+    {
+        /// <summary>
+        /// Solid fill, no gradient.
+        /// </summary>
+        [Description("Solid fill, no gradient.")]
+        Solid,
+
+        /// <summary>
+        /// Linear gradient.
+        /// </summary>
+        [Description("Linear gradient.")]
+        Linear,
+
+        /// <summary>
+        /// Gradient is shaded towards area edges like ellipse.
+        /// </summary>
+        [Description("Gradient is shaded towards area edges like ellipse.")]
+        Edge
+    }
+}

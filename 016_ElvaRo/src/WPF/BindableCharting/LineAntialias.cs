@@ -1,0 +1,23 @@
+// Joined from 018_ElvaRoWPFChartingMVVM/src/LineAntialias.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+using System.ComponentModel;
+
+namespace ElvaRo.WPF.BindableCharting
+{
+    /// <summary>
+    /// Line anti-aliasing.
+    /// </summary>
+    [Description("Line anti-aliasing.")]
+    public enum LineAntialias
+    {
+        /// <summary>
+        /// No anti-aliasing.
+        /// </summary>
+        [Description("No anti-aliasing.")]
+        None,
+        /// <summary>
+        /// Normal, suitable for most cases. The smoothing quality is determined by chart's AntiAliasLevel.
+        /// </summary>
+        [Description("Normal, suitable for most cases. The smoothing quality is determined by chart's AntiAliasLevel.")]
+        Normal
+    }
+}

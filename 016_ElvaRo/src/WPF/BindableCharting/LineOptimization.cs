@@ -1,0 +1,30 @@
+// Joined from 018_ElvaRoWPFChartingMVVM/src/LineOptimization.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+using System.ComponentModel;
+
+namespace ElvaRo.WPF.BindableCharting
+{
+    /// <summary>
+    /// Line rendering optimization for 3D lines.
+    /// </summary>
+    [Description("Line rendering optimization for 3D lines.")]
+    public enum LineOptimization
+    {
+        /// <summary>
+        /// Line rendering with one pixel wide line.
+        /// </summary>
+        [Description("Line rendering with one pixel wide line.")]
+        Hairline,
+
+        /// <summary>
+        /// Line rendering as flat with specified width (by world coordinates).
+        /// </summary>
+        [Description("Line rendering as flat with specified width (by world coordinates).")]
+        Normal,
+
+        /// <summary>
+        /// Line as shaded with specified width.
+        /// </summary>
+        [Description("Line as shaded with specified width.")]
+        NormalWithShading
+    }
+}

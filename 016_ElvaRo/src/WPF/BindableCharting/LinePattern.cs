@@ -1,0 +1,42 @@
+// Joined from 018_ElvaRoWPFChartingMVVM/src/LinePattern.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+using System.ComponentModel;
+
+namespace ElvaRo.WPF.BindableCharting
+{
+    /// <summary>
+    /// Line patterns.
+    /// </summary>
+    [Description("Line patterns.")]
+    public enum LinePattern
+    {
+        /// <summary>
+        /// Solid line.
+        /// </summary>
+        [Description("Solid line.")]
+        Solid = unchecked((int)0xffffffff),
+               
+        /// <summary>
+        /// Dot line.
+        /// </summary>
+        [Description("Dot line.")]
+        Dot = 252645135,        
+
+        /// <summary>
+        /// Dash line.
+        /// </summary>
+        [Description("Dash line.")]
+        Dash = 65535,        
+
+        /// <summary>
+        /// Dash-dot line.
+        /// </summary>
+        [Description("Dash-dot line.")]
+        DashDot = 67092528,        
+
+        /// <summary>
+        /// Small dot line.
+        /// </summary>
+        [Description("Small dot line.")]
+        SmallDot = 1431655765,        
+    }
+}

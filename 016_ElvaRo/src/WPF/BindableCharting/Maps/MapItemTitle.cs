@@ -1,0 +1,66 @@
+// Joined from 023_ElvaRoWPFCharting/src/Maps/MapItemTitle.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.Maps.
+using System;
+using System.ComponentModel;
+using System.Collections.Generic;
+using System.Windows;
+using ElvaRo.RenderingDefinitions;
+
+namespace ElvaRo.WPF.BindableCharting.Maps
+{
+    public class MapItemTitle : TitleBase
+    {
+        #region Public Properties
+
+        /// <summary>
+        /// Title text.
+        /// </summary>
+        [ Description( "Title text." ),
+            Browsable( false )
+        ]
+        new public String Text
+        {
+            get { return (m_strTitleText); }
+            // The setter goes through base.Text while the getter reads m_strTitleText, so any
+            // handling in the base setter still applies.
+            set { base.Text = value; }
+        }
+
+        #endregion
+        #region Constructors
+
+        public MapItemTitle()
+            : this(null)
+        { }
+
+        /// <summary>
+        /// The default owner flags are NodeFlags.MA, the same flags PopulationCategory uses when it
+        /// creates its default title.
+        /// </summary>
+        public MapItemTitle( IChartNode owner )
+            : this( owner, sealed_namespace.NodeFlags.MA )
+        { }
+
+        internal MapItemTitle( IChartNode owner, sealed_namespace.NodeFlags flags )
+            : base( owner, flags )
+        {
+            initialise( );
+        }
+
+        #endregion
+        #region Methods
+
+        /// <summary>
+        /// Titles get a high-contrast shadow so that labels stay readable over map fills. The
+        /// colour is set through ChartTools so that the render colour and the UI colour stay in
+        /// step.
+        /// </summary>
+        private void initialise( )
+        {
+            m_shadow.m_style = TextShadowStyle.HighContrast;
+
+            ChartTools.SetColor( ref m_color, sealed_namespace.Library.ToColorRD( DefaultColors.MapItemTitle ), ref m_colorUI );
+        }
+
+        #endregion
+    }
+}

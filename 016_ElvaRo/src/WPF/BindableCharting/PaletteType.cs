@@ -1,0 +1,28 @@
+// Joined from 018_ElvaRoWPFChartingMVVM/src/Enums.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+using System;
+using System.ComponentModel;
+using System.Collections.Generic;
+using System.Windows;
+using ElvaRo.RenderingDefinitions;
+
+namespace ElvaRo.WPF.BindableCharting
+{
+    /// <summary>
+    /// Palette type.
+    /// </summary>
+    [Description("Palette type.")]
+    public enum PaletteType
+    {
+        /// <summary>
+        /// Uniform colored palette, clear steps.
+        /// </summary>
+        [Description("Uniform colored palette, clear steps.")]
+        Uniform,
+
+        /// <summary>
+        /// Gradient palette, smooth steps.
+        /// </summary>
+        [Description("Gradient palette, smooth steps.")]
+        Gradient
+    }
+}

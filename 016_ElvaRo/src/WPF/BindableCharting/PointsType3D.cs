@@ -1,0 +1,34 @@
+// Joined from 018_ElvaRoWPFChartingMVVM/src/Enums.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+using System;
+using System.ComponentModel;
+using System.Collections.Generic;
+using System.Windows;
+using ElvaRo.RenderingDefinitions;
+
+namespace ElvaRo.WPF.BindableCharting
+{
+    /// <summary>
+    /// 3D point storage kinds. Points is value 0 and is the default. The compact kinds follow it,
+    /// so reordering would change which kind unset fields get.
+    /// </summary>
+    public enum PointsType3D
+    {
+        /// <summary>
+        /// Points.
+        /// </summary>
+        [Description("Points.")]
+        Points,
+
+        /// <summary>
+        /// Compact points, to save memory. Not applicable with fully bindable chart.
+        /// </summary>
+        [Description("Compact points, to save memory. Not applicable with fully bindable chart.")]
+        CompactPoints,
+
+        /// <summary>
+        /// Colored compact points, to save memory. Not applicable with fully bindable chart.
+        /// </summary>
+        [Description("Colored compact points, to save memory. Not applicable with fully bindable chart.")]
+        CompactPointsColor
+    }
+}

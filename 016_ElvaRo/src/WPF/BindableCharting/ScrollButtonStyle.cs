@@ -1,0 +1,28 @@
+// Joined from 018_ElvaRoWPFChartingMVVM/src/Enums.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+using System;
+using System.ComponentModel;
+using System.Collections.Generic;
+using System.Windows;
+using ElvaRo.RenderingDefinitions;
+
+namespace ElvaRo.WPF.BindableCharting
+{
+    /// <summary>
+    /// Scroll bar button style.
+    /// </summary>
+    [Description("Scroll bar button style.")]
+    public enum ScrollButtonStyle
+    {
+        /// <summary>
+        /// Rectangular shape.
+        /// </summary>
+        [Description("Rectangular shape.")]
+        Rectangle,
+
+        /// <summary>
+        /// Oval shape.
+        /// </summary>
+        [Description("Oval shape.")]
+        Oval
+    }
+}

@@ -1,0 +1,30 @@
+// Joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/DataTypesXY.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+using System;
+using System.ComponentModel;
+
+namespace ElvaRo.WPF.BindableCharting
+{
+	[Serializable]
+	[global::System.ComponentModel.Description( "Size, float format.")]public struct SizeFloat
+	{
+		[global::System.ComponentModel.Description( "Width.")]public float Width;
+		[global::System.ComponentModel.Description( "Height.")]public float Height;
+		public SizeFloat( float width , float height )
+		{
+			Width = width;
+			Height = height;
+		}
+		/// <summary>
+		/// Copies m_fWidth and m_fHeight from the SizeFloatXY as they are.
+		/// </summary>
+		public SizeFloat( global::ElvaRo.WPF.BindableCharting.SizeFloatXY size )
+		{
+			Width = size.m_fWidth;
+			Height = size.m_fHeight;
+		}
+		public override string ToString( )
+		{
+			return "";
+		}
+	}
+}

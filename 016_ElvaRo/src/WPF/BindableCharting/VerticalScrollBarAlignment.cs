@@ -1,0 +1,25 @@
+// Joined from 018_ElvaRoWPFChartingMVVM/src/Enums.2.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+using System;
+using System.ComponentModel;
+using System.Collections.Generic;
+using System.Windows;
+using ElvaRo.RenderingDefinitions;
+
+namespace ElvaRo.WPF.BindableCharting
+{
+    /// <summary>
+    /// Vertical scroll bar alignment.
+    /// </summary>
+    [Description("Vertical scroll bar alignment.")]
+    public enum VerticalScrollBarAlignment
+    {
+        [Description("No alignment.")]
+        None = 0,
+        [Description("Scrollbar is vertically aligned to the right of the graph area.")]
+        RightToGraph = 1,
+        [Description("Scrollbar is vertically aligned to the center of the graph area.")]
+        GraphCenter = 2,
+        [Description("Scrollbar is vertically aligned to the left of the the graph area.")]
+        LeftToGraph = 3
+    }
+}

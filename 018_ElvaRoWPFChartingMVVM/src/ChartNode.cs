@@ -1,0 +1,228 @@
+// Written after 016_ElvaRo/src/WPF/BindableCharting/ChartNode.cs (this flavour holds no copy),
+// adapted to ElvaRo.WPF.ChartingMVVM and its IChartNodeInt.
+using System;
+using System.ComponentModel;
+using System.Windows;
+using ElvaRo.WPF.ChartingMVVM.TypeConverters;
+
+namespace ElvaRo.WPF.ChartingMVVM
+{
+    /// <summary>
+    /// Base class for all chart's visual elements, with actual content implementation left to subclasses.
+    /// </summary>
+    [Serializable]
+    [TypeConverter(typeof(GeneralTypeConverter))]
+    [Description("Chart base node")]
+    public class ChartNode : Freezable, IChartNode, IDisposable, IChartNodeInt
+    {
+        [NonSerialized]
+        bool m_bIsDisposed;
+
+        [NonSerialized]
+        internal IChartNodeInt m_owner;
+        [NonSerialized]
+        internal LightningChart m_chart;
+
+        public ChartNode()
+            : base()
+        {
+        }
+
+        public ChartNode(IChartNode owner)
+            : this()
+        {
+            // An owner that does not implement IChartNodeInt leaves both the owner and the chart null.
+            m_owner = owner as IChartNodeInt;
+            m_chart = m_owner != null ? m_owner.Chart : null;
+        }
+
+        public void Dispose()
+        {
+            GC.SuppressFinalize(this);
+            Dispose(true);
+        }
+
+        protected virtual void Dispose(bool disposing)
+        {
+            m_bIsDisposed = true;
+            if (this is IDDContainer)
+                (this as IDDContainer).FreeDrawData();
+            m_owner = null;
+            m_chart = null;
+        }
+
+        internal bool IsDisposed
+        {
+            get { return m_bIsDisposed; }
+        }
+
+        #region IChartNodeInt
+
+        IChartNodeInt IChartNodeInt.Parent
+        {
+            get { return m_owner; }
+        }
+
+        LightningChart IChartNodeInt.Chart
+        {
+            get { return m_chart; }
+        }
+
+        void IChartNodeInt.OnChartObjectPropertyChanged(object sender, object e, uint eventNumber, string ownerMessageInfo)
+        {
+            OnChartObjectPropertyChanged(sender, e, eventNumber, ownerMessageInfo);
+        }
+
+        /// <summary>
+        /// Passes a change up to the owner; a node without an owner ends the relay.
+        /// </summary>
+        internal virtual void OnChartObjectPropertyChanged(object sender, object e, uint eventNumber, string ownerMessageInfo)
+        {
+            if (m_bIsDisposed)
+                throw new ObjectDisposedException(ToString(), "Trying to change property on disposed item.");
+            if (m_owner != null)
+                m_owner.OnChartObjectPropertyChanged(sender, e, eventNumber, ownerMessageInfo);
+        }
+
+        bool IChartNodeInt.IsCallFromChild(IChartNodeInt chartObject)
+        {
+            return IsCallFromChild(chartObject);
+        }
+
+        /// <summary>
+        /// True when the given node has this node among its owners.
+        /// </summary>
+        internal virtual bool IsCallFromChild(IChartNodeInt chartObject)
+        {
+            for (IChartNodeInt node = chartObject; node != null; node = node.Parent)
+            {
+                if (node == this)
+                    return true;
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// Sets the owner of this node and takes its chart. Returns true when the owner changed.
+        /// </summary>
+        internal virtual bool anglb(IChartNodeInt ownerNode)
+        {
+            bool bChanged = false;
+            LightningChart newChart = m_chart;
+            if (ownerNode != this)
+            {
+                if (ownerNode != m_owner)
+                {
+                    bChanged = true;
+                    m_owner = ownerNode;
+                }
+                newChart = ownerNode == null ? null : ownerNode.Chart;
+            }
+            if (m_bIsDisposed)
+                return false;
+            if (m_chart != null && m_chart != newChart && this is IDDContainer)
+                (this as IDDContainer).FreeDrawData();
+            m_chart = newChart;
+            return bChanged;
+        }
+
+        #endregion
+
+        #region Helpers for dependency property registration
+
+        /// <summary>
+        /// Coerce callback of the registration helpers; adapted through Invoke when the metadata is built.
+        /// </summary>
+        internal delegate object CoerceValueDelegate(DependencyObject d, object e);
+
+        /// <summary>
+        /// Registers a dependency property of OWNERTYPE.
+        /// </summary>
+        internal static DependencyProperty RegisterDependencyProperty<TYPE, OWNERTYPE>(string name, TYPE defaultValue, PropertyChangedCallback propertyChangedCallback,
+            CoerceValueDelegate coerceValueDelegate = null, ValidateValueCallback validateValueCallback = null)
+        {
+            PropertyMetadata metadata = coerceValueDelegate != null
+                ? new PropertyMetadata(defaultValue, propertyChangedCallback, coerceValueDelegate.Invoke)
+                : new PropertyMetadata(defaultValue, propertyChangedCallback);
+            return DependencyProperty.Register(name, typeof(TYPE), typeof(OWNERTYPE), metadata, validateValueCallback);
+        }
+
+        /// <summary>
+        /// Update value if it is not the same as the current value.
+        /// </summary>
+        /// <returns>True if the value changed.</returns>
+        internal static bool UpdateValue<TYPE>(ref TYPE original, TYPE newValue)
+        {
+            if (Equals(original, newValue))
+                return false;
+            original = newValue;
+            return true;
+        }
+
+        /// <summary>
+        /// Replaces a child node: the old one is disposed, the new one is owned by owner, and a null
+        /// value runs createAction.
+        /// </summary>
+        internal static void SetMember<T>(ref T member, T value, IChartNodeInt owner, Action createAction = null)
+            where T : class, IChartNodeInt
+        {
+            if (member is IDisposable && member != value)
+                (member as IDisposable).Dispose();
+            member = value;
+            if (member is ChartNode)
+                (member as ChartNode).anglb(owner);
+            else if (member == null && createAction != null)
+                createAction();
+        }
+
+        #endregion
+
+        #region Freezable implementations
+
+        protected override Freezable CreateInstanceCore()
+        {
+            return new ChartNode();
+        }
+
+        protected override void CloneCore(Freezable sourceFreezable)
+        {
+            base.CloneCore(sourceFreezable);
+            WritePreamble();
+            ClonePrivates(sourceFreezable);
+            WritePostscript();
+        }
+
+        protected override void CloneCurrentValueCore(Freezable sourceFreezable)
+        {
+            base.CloneCurrentValueCore(sourceFreezable);
+            WritePreamble();
+            ClonePrivates(sourceFreezable);
+            WritePostscript();
+        }
+
+        protected override void GetAsFrozenCore(Freezable sourceFreezable)
+        {
+            WritePreamble();
+            ClonePrivates(sourceFreezable);
+            WritePostscript();
+            base.GetAsFrozenCore(sourceFreezable);
+        }
+
+        protected override void GetCurrentValueAsFrozenCore(Freezable sourceFreezable)
+        {
+            WritePreamble();
+            ClonePrivates(sourceFreezable);
+            WritePostscript();
+            base.GetCurrentValueAsFrozenCore(sourceFreezable);
+        }
+
+        protected virtual void ClonePrivates(Freezable sourceFreezable)
+        {
+            ChartNode source = sourceFreezable as ChartNode;
+            m_owner = source.m_owner;
+            m_chart = source.m_chart;
+        }
+
+        #endregion
+    }
+}
