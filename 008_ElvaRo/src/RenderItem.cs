@@ -7,7 +7,7 @@ using System.Collections.Generic;
 /// </summary>
 internal class RenderItem : gtanv
 {
-    public RenderItem(gtaqm engine)
+    public RenderItem(RenderingEngine11 engine)
     {
         if (engine.fcwaw != null)
         {
@@ -105,7 +105,7 @@ internal class RenderItem : gtanv
     internal ElvaRo.RenderingDefinitions.PointFloat[] points;
 
     [NonSerialized]
-    internal gtaqm engine;
+    internal RenderingEngine11 engine;
 
     [NonSerialized]
     internal WeakReference listNode;

@@ -583,13 +583,13 @@ internal static class ConversionExtensions
 	}
 
 	[DebuggerStepThrough]
-	internal static tcwte ToRenderLinePattern(this LinePattern pattern)
+	internal static LinePattern ToRenderLinePattern(this LinePattern pattern)
 	{
-		return (tcwte)pattern;
+		return (LinePattern)pattern;
 	}
 
 	[DebuggerStepThrough]
-	internal static LinePattern ToLinePattern(this tcwte pattern)
+	internal static LinePattern ToLinePattern(this LinePattern pattern)
 	{
 		return (LinePattern)pattern;
 	}
@@ -648,7 +648,7 @@ internal static class ConversionExtensions
 	{
 		if (chart != null)
 		{
-			++chart.oapfx;
+			++chart.globalTouchFrameCnt;
 		}
 	}
 
@@ -657,7 +657,7 @@ internal static class ConversionExtensions
 	{
 		if (chart != null)
 		{
-			--chart.oapfx;
+			--chart.globalTouchFrameCnt;
 		}
 	}
 
@@ -943,7 +943,7 @@ internal static class ConversionExtensions
 			return other == deviceType;
 		default:
 			// Any device type not listed above throws.
-			throw new ArgumentException(tcxcn.pwimw(2796));
+			throw new ArgumentException(tcxcn.ljpln(2796));
 		}
 	}
 
@@ -970,9 +970,9 @@ internal static class ConversionExtensions
 	/// The font-quality cast relies on both enums sharing the same underlying values.
 	/// </summary>
 	[DebuggerStepThrough]
-	internal static tcwtz ToRenderOptions(this RenderOptionsCommon options)
+	internal static gtasu ToRenderOptions(this RenderOptionsCommon options)
 	{
-		return new tcwtz
+		return new gtasu
 		{
 			xofsb = options.AntiAliasLevel,
 			xofsl = options.m_bD2DEnabled,
@@ -988,15 +988,15 @@ internal static class ConversionExtensions
 	/// Every value other than Flat, including unknown ones, gets the Gouraud result.
 	/// </summary>
 	[DebuggerStepThrough]
-	internal static tcwsf ToRenderShadeMode(this ShadeMode shadeMode)
+	internal static gtara ToRenderShadeMode(this ShadeMode shadeMode)
 	{
 		switch (shadeMode)
 		{
 		case ShadeMode.Flat:
-			return tcwsf.mwtll;
+			return gtara.mwtll;
 		case ShadeMode.Gouraud:
 		default:
-			return tcwsf.mwtlm;
+			return gtara.mwtlm;
 		}
 	}
 
@@ -1042,10 +1042,10 @@ internal static class ConversionExtensions
 	[DebuggerStepThrough]
 	internal static tcwut CloneFontInfo(this tcwut font)
 	{
-		return new tcwut(font.lckis, font.lckit, font.lckiu, font.lckiv, font.lckiy)
+		return new tcwut(font.Family, font.Size, font.Style, font.hhwhu, font.hhwhx)
 		{
-			lckix = font.lckix,
-			lckiw = font.lckiw
+			hhwhw = font.hhwhw,
+			hhwhv = font.hhwhv
 		};
 	}
 
@@ -1064,7 +1064,7 @@ internal static class ConversionExtensions
 		{
 			return true;
 		}
-		return string.Equals(font.lckis, other.lckis) && font.lckiy == other.lckiy && font.lckit == other.lckit && font.lckix == other.lckix && other.lckiu == font.lckiu && other.lckiw == font.lckiw && other.lckiv == font.lckiv;
+		return string.Equals(font.Family, other.Family) && font.hhwhx == other.hhwhx && font.Size == other.Size && font.hhwhw == other.hhwhw && other.Style == font.Style && other.hhwhv == font.hhwhv && other.hhwhu == font.hhwhu;
 	}
 
 	[DebuggerStepThrough]
@@ -1118,7 +1118,7 @@ internal static class ConversionExtensions
 		{
 			return new PointInt((int)Math.Round(value.X), (int)Math.Round(value.Y));
 		}
-		throw new NotImplementedException(tcxcn.pwimw(2934));
+		throw new NotImplementedException(tcxcn.ljpln(2934));
 	}
 
 	[DebuggerStepThrough]
@@ -1132,28 +1132,28 @@ internal static class ConversionExtensions
 	{
 		tcwus style = new tcwus
 		{
-			nqmda = (float)shapeStyle.m_dAngle,
-			nqmcq = shapeStyle.m_bAntialiasing,
-			nqmdc = (float)shapeStyle.m_dBodyThickness,
-			nqmcy = (float)shapeStyle.m_dBorderWidth,
-			nqmct = shapeStyle.nvjel.vhurj(),
-			nqmcu = shapeStyle.nvjem.vhurj(),
-			nqmcv = shapeStyle.nvjgf.vhurj(),
-			nqmdb = shapeStyle.nvjgg.vhurj(),
-			nqmcz = shapeStyle.nvjge.vhurj(),
-			nqmcx = (tcwsx)shapeStyle.m_enumLinearGradientDirection,
-			nqmcw = (tcwta)shapeStyle.m_enumGradientFill,
-			nqmcs = (float)shapeStyle.m_dHeight,
-			nqmco = (tcwtb)shapeStyle.m_enumShape,
-			nqmcp = shapeStyle.nvjej,
-			nqmcr = (float)shapeStyle.m_dWidth
+			wrnxe = (float)shapeStyle.m_dAngle,
+			wrnwu = shapeStyle.m_bAntialiasing,
+			wrnxg = (float)shapeStyle.m_dBodyThickness,
+			wrnxc = (float)shapeStyle.m_dBorderWidth,
+			wrnwx = shapeStyle.natir.ToArgb(),
+			wrnwy = shapeStyle.natis.ToArgb(),
+			wrnwz = shapeStyle.natkv.ToArgb(),
+			wrnxf = shapeStyle.natkw.ToArgb(),
+			wrnxd = shapeStyle.natku.ToArgb(),
+			wrnxb = (tcwsx)shapeStyle.m_enumLinearGradientDirection,
+			wrnxa = (GradientFillPoint)shapeStyle.m_enumGradientFill,
+			wrnww = (float)shapeStyle.m_dHeight,
+			wrnws = (NibShapeStyle)shapeStyle.m_enumShape,
+			wrnwt = shapeStyle.nvjej,
+			wrnwv = (float)shapeStyle.m_dWidth
 		};
 		// When the style asks for the image size and an image index is set (a negative index means
 		// none), the image dimensions replace the configured width and height.
-		if (shapeStyle.m_bUseImageSize && style.nqmcp >= 0)
+		if (shapeStyle.m_bUseImageSize && style.wrnwt >= 0)
 		{
-			style.nqmcr = shapeStyle.nvjgh;
-			style.nqmcs = shapeStyle.nvjgi;
+			style.wrnwv = shapeStyle.natkx;
+			style.wrnww = shapeStyle.natky;
 		}
 		return style;
 	}
@@ -1170,16 +1170,16 @@ internal static class ConversionExtensions
 		{
 			style = pointStyle.m_shape2D.ToRenderPointStyle();
 		}
-		style.nqmdh = pointStyle.m_iDetailLevel;
-		style.nqmdf = (tcwsv)pointStyle.m_shape;
-		style.nqmde = (tcwtc)pointStyle.m_shapeType;
+		style.wrnxl = pointStyle.m_iDetailLevel;
+		style.wrnxj = (gtarq)pointStyle.m_shape;
+		style.wrnxi = (gtarx)pointStyle.m_shapeType;
 		if (pointStyle.m_size != null)
 		{
-			style.nqmdg = new SizeFloat3D((float)pointStyle.m_size.m_dWidth, (float)pointStyle.m_size.m_dHeight, (float)pointStyle.m_size.m_dDepth);
+			style.wrnxk = new SizeFloat3D((float)pointStyle.m_size.m_dWidth, (float)pointStyle.m_size.m_dHeight, (float)pointStyle.m_size.m_dDepth);
 		}
-		style.nqmdi = pointStyle.m_rotation.m_dX;
-		style.nqmdj = pointStyle.m_rotation.m_dY;
-		style.nqmdk = pointStyle.m_rotation.m_dZ;
+		style.wrnxm = pointStyle.m_rotation.m_dX;
+		style.wrnxn = pointStyle.m_rotation.m_dY;
+		style.wrnxo = pointStyle.m_rotation.m_dZ;
 		return style;
 	}
 
@@ -1190,39 +1190,39 @@ internal static class ConversionExtensions
 	internal static tcwus BasicStyle3DToRenderStyle(this PointStyleBasic3D pointStyle)
 	{
 		tcwus style = default(tcwus);
-		style.nqmdh = pointStyle.m_iDetailLevel;
-		style.nqmdf = (tcwsv)pointStyle.m_shape;
-		style.nqmde = tcwtc.ssmaj;
+		style.wrnxl = pointStyle.m_iDetailLevel;
+		style.wrnxj = (gtarq)pointStyle.m_shape;
+		style.wrnxi = gtarx.ssmaj;
 		if (pointStyle.m_size != null)
 		{
-			style.nqmdg = new SizeFloat3D((float)pointStyle.m_size.m_dWidth, (float)pointStyle.m_size.m_dHeight, (float)pointStyle.m_size.m_dDepth);
+			style.wrnxk = new SizeFloat3D((float)pointStyle.m_size.m_dWidth, (float)pointStyle.m_size.m_dHeight, (float)pointStyle.m_size.m_dDepth);
 		}
-		style.nqmdi = pointStyle.m_rotation.m_dX;
-		style.nqmdj = pointStyle.m_rotation.m_dY;
-		style.nqmdk = pointStyle.m_rotation.m_dZ;
+		style.wrnxm = pointStyle.m_rotation.m_dX;
+		style.wrnxn = pointStyle.m_rotation.m_dY;
+		style.wrnxo = pointStyle.m_rotation.m_dZ;
 		return style;
 	}
 
 	[DebuggerStepThrough]
-	internal static tcwus ShapeDataToRenderStyle(this tcxae shapeData, tcwtb shape, int imageIndex)
+	internal static tcwus ShapeDataToRenderStyle(this tcxae shapeData, NibShapeStyle shape, int imageIndex)
 	{
 		return new tcwus
 		{
-			nqmda = (float)shapeData.qmguu,
-			nqmcq = shapeData.qmgvg,
-			nqmdc = (float)shapeData.qmgvh,
-			nqmcy = (float)shapeData.qmgux,
-			nqmct = shapeData.qmguo.vhurj(),
-			nqmcu = shapeData.qmgup.vhurj(),
-			nqmcv = shapeData.qmguq.vhurj(),
-			nqmdb = shapeData.qmgvd.vhurj(),
-			nqmcz = shapeData.qmguy.vhurj(),
-			nqmcx = (tcwsx)shapeData.qmguv,
-			nqmcw = (tcwta)shapeData.qmguw,
-			nqmcs = (float)shapeData.qmgun,
-			nqmco = shape,
-			nqmcp = imageIndex,
-			nqmcr = (float)shapeData.qmgum
+			wrnxe = (float)shapeData.qmguu,
+			wrnwu = shapeData.qmgvg,
+			wrnxg = (float)shapeData.qmgvh,
+			wrnxc = (float)shapeData.qmgux,
+			wrnwx = shapeData.qmguo.ToArgb(),
+			wrnwy = shapeData.qmgup.ToArgb(),
+			wrnwz = shapeData.qmguq.ToArgb(),
+			wrnxf = shapeData.qmgvd.ToArgb(),
+			wrnxd = shapeData.qmguy.ToArgb(),
+			wrnxb = (tcwsx)shapeData.qmguv,
+			wrnxa = (GradientFillPoint)shapeData.qmguw,
+			wrnww = (float)shapeData.m_dHeight,
+			wrnws = shape,
+			wrnwt = imageIndex,
+			wrnwv = (float)shapeData.m_dWidth
 		};
 	}
 
@@ -1338,18 +1338,18 @@ internal static class ConversionExtensions
 			shapeData = new tcxae();
 		}
 		shapeData.qmgvg = shapeStyle.m_bAntialiasing;
-		shapeData.qmgvb = shapeStyle.nvjek;
-		shapeData.qmgvc = shapeStyle.m_iBitmapAlphaLevel;
+		shapeData.m_bitmapImage = shapeStyle.nvjek;
+		shapeData.m_iBitmapAlphaLevel = shapeStyle.m_iBitmapAlphaLevel;
 		shapeData.qmgvf = shapeStyle.m_bUseImageSize;
-		shapeData.qmguo = shapeStyle.nvjel;
+		shapeData.qmguo = shapeStyle.natir;
 		shapeData.qmgur = shapeStyle.m_color1UI;
-		shapeData.qmgup = shapeStyle.nvjem;
+		shapeData.qmgup = shapeStyle.natis;
 		shapeData.qmgus = shapeStyle.m_color2UI;
-		shapeData.qmguq = shapeStyle.nvjgf;
+		shapeData.qmguq = shapeStyle.natkv;
 		shapeData.qmgut = shapeStyle.m_color3UI;
-		shapeData.qmgvd = shapeStyle.nvjgg;
+		shapeData.qmgvd = shapeStyle.natkw;
 		shapeData.qmgve = shapeStyle.m_colorBitmapImageTintUI;
-		shapeData.qmguy = shapeStyle.nvjge;
+		shapeData.qmguy = shapeStyle.natku;
 		shapeData.qmguz = shapeStyle.m_colorBorderUI;
 		shapeData.qmguw = shapeStyle.m_enumGradientFill;
 		shapeData.qmguv = shapeStyle.m_enumLinearGradientDirection;
@@ -1357,10 +1357,10 @@ internal static class ConversionExtensions
 		shapeData.qmguu = shapeStyle.m_dAngle;
 		shapeData.qmgvh = shapeStyle.m_dBodyThickness;
 		shapeData.qmgux = shapeStyle.m_dBorderWidth;
-		shapeData.qmgun = shapeStyle.m_dHeight;
-		shapeData.qmgum = shapeStyle.m_dWidth;
-		shapeData.qmgvi = shapeStyle.nvjgh;
-		shapeData.qmgvj = shapeStyle.nvjgi;
+		shapeData.m_dHeight = shapeStyle.m_dHeight;
+		shapeData.m_dWidth = shapeStyle.m_dWidth;
+		shapeData.qmgvi = shapeStyle.natkx;
+		shapeData.qmgvj = shapeStyle.natky;
 	}
 
 	/// <summary>
@@ -1374,7 +1374,7 @@ internal static class ConversionExtensions
 		if (bytes.Length != 4)
 		{
 			// Any length other than four throws, rather than packing part of the array.
-			throw new ArgumentException(tcxcn.pwimw(2970));
+			throw new ArgumentException(tcxcn.ljpln(2970));
 		}
 		return bytes[0] | (bytes[1] << 8) | (bytes[2] << 16) | (bytes[3] << 24);
 	}
@@ -1473,24 +1473,24 @@ internal static class ConversionExtensions
 	/// result is the empty value.
 	/// </summary>
 	[DebuggerStepThrough]
-	internal static tcwxw ToModifierFlags(this InputModifierKeys modifiers)
+	internal static gtawt ToModifierFlags(this InputModifierKeys modifiers)
 	{
-		tcwxw flags = tcwxw.rbjmn;
+		gtawt flags = gtawt.rbjmn;
 		if (modifiers.HasFlag(InputModifierKeys.Alt))
 		{
-			flags |= tcwxw.rbjmo;
+			flags |= gtawt.rbjmo;
 		}
 		if (modifiers.HasFlag(InputModifierKeys.Control))
 		{
-			flags |= tcwxw.rbjmp;
+			flags |= gtawt.rbjmp;
 		}
 		if (modifiers.HasFlag(InputModifierKeys.Shift))
 		{
-			flags |= tcwxw.rbjmq;
+			flags |= gtawt.rbjmq;
 		}
 		if (modifiers.HasFlag(InputModifierKeys.Windows))
 		{
-			flags |= tcwxw.rbjmr;
+			flags |= gtawt.rbjmr;
 		}
 		return flags;
 	}
@@ -1500,68 +1500,68 @@ internal static class ConversionExtensions
 	/// default value.
 	/// </summary>
 	[DebuggerStepThrough]
-	internal static tcwyc ToChartKey(this InputKey key)
+	internal static gtawz ToChartKey(this InputKey key)
 	{
 		switch (key)
 		{
 		case InputKey.G:
-			return tcwyc.bdpxv;
+			return gtawz.udemh;
 		case InputKey.X:
-			return tcwyc.bdpxw;
+			return gtawz.udemi;
 		case InputKey.Y:
-			return tcwyc.bdpxx;
+			return gtawz.udemj;
 		case InputKey.Left:
-			return tcwyc.bdpxy;
+			return gtawz.udemk;
 		case InputKey.Right:
-			return tcwyc.bdpxz;
+			return gtawz.udeml;
 		case InputKey.PageDown:
-			return tcwyc.bdpyc;
+			return gtawz.udemo;
 		case InputKey.PageUp:
-			return tcwyc.bdpyd;
+			return gtawz.udemp;
 		case InputKey.Up:
-			return tcwyc.bdpya;
+			return gtawz.udemm;
 		case InputKey.Down:
-			return tcwyc.bdpyb;
+			return gtawz.udemn;
 		case InputKey.LeftAlt:
-			return tcwyc.bdpyg;
+			return gtawz.udems;
 		case InputKey.LeftCtrl:
-			return tcwyc.bdpyh;
+			return gtawz.udemt;
 		case InputKey.LeftShift:
-			return tcwyc.bdpyi;
+			return gtawz.udemu;
 		case InputKey.RightAlt:
-			return tcwyc.bdpyg;
+			return gtawz.udems;
 		case InputKey.RightCtrl:
-			return tcwyc.bdpyh;
+			return gtawz.udemt;
 		case InputKey.RightShift:
-			return tcwyc.bdpyi;
+			return gtawz.udemu;
 		case InputKey.F1:
-			return tcwyc.bdpyp;
+			return gtawz.bdpyp;
 		case InputKey.F2:
-			return tcwyc.bdpyq;
+			return gtawz.bdpyq;
 		case InputKey.F3:
-			return tcwyc.bdpyr;
+			return gtawz.bdpyr;
 		case InputKey.F4:
-			return tcwyc.bdpys;
+			return gtawz.bdpys;
 		case InputKey.F5:
-			return tcwyc.bdpyt;
+			return gtawz.bdpyt;
 		case InputKey.F6:
-			return tcwyc.bdpyu;
+			return gtawz.bdpyu;
 		case InputKey.F7:
-			return tcwyc.bdpyv;
+			return gtawz.bdpyv;
 		case InputKey.F8:
-			return tcwyc.bdpyw;
+			return gtawz.bdpyw;
 		case InputKey.F9:
-			return tcwyc.bdpyx;
+			return gtawz.bdpyx;
 		case InputKey.F10:
-			return tcwyc.bdpyy;
+			return gtawz.bdpyy;
 		case InputKey.F11:
-			return tcwyc.bdpyz;
+			return gtawz.bdpyz;
 		case InputKey.F12:
-			return tcwyc.bdpza;
+			return gtawz.bdpza;
 		case InputKey.System:
-			return tcwyc.bdpyf;
+			return gtawz.udemr;
 		default:
-			return tcwyc.bdpxu;
+			return gtawz.bdpxu;
 		}
 	}
 
@@ -1641,7 +1641,7 @@ internal static class ConversionExtensions
 		{
 			return null;
 		}
-		return new tcwut(font.FontFamily.Name, font.Size, font.Italic ? tcwuu.ywjxn : tcwuu.ywjxl, font.Bold ? tcwuv.ctnuk : tcwuv.ctnuj, font.Height);
+		return new tcwut(font.FontFamily.Name, font.Size, font.Italic ? gtatp.ywjxn : gtatp.ywjxl, font.Bold ? gtatq.ctnuk : gtatq.ctnuj, font.Height);
 	}
 
 	/// <summary>
@@ -1650,22 +1650,22 @@ internal static class ConversionExtensions
 	[DebuggerStepThrough]
 	internal static FontStyle ToFontStyle(this tcwut font)
 	{
-		FontStyle fontStyle = font.lckiu switch
+		FontStyle fontStyle = font.Style switch
 		{
-			tcwuu.ywjxn => FontStyle.Italic, 
-			tcwuu.ywjxl => FontStyle.Regular, 
-			tcwuu.ywjxm => FontStyle.Italic, 
+			gtatp.ywjxn => FontStyle.Italic, 
+			gtatp.ywjxl => FontStyle.Regular, 
+			gtatp.ywjxm => FontStyle.Italic, 
 			_ => FontStyle.Regular, 
 		};
-		if (font.lckix)
+		if (font.hhwhw)
 		{
 			fontStyle |= FontStyle.Underline;
 		}
-		if (font.lckiw)
+		if (font.hhwhv)
 		{
 			fontStyle |= FontStyle.Strikeout;
 		}
-		if (font.lckiv == tcwuv.ctnun || font.lckiv == tcwuv.ctnul || font.lckiv == tcwuv.ctnul)
+		if (font.hhwhu == gtatq.ctnun || font.hhwhu == gtatq.ioqlh || font.hhwhu == gtatq.ioqlh)
 		{
 			fontStyle |= FontStyle.Bold;
 		}
@@ -1682,7 +1682,7 @@ internal static class ConversionExtensions
 		{
 			return null;
 		}
-		return new Font(font.lckis, font.lckit, font.ToFontStyle(), GraphicsUnit.Point);
+		return new Font(font.Family, font.Size, font.ToFontStyle(), GraphicsUnit.Point);
 	}
 
 	[DebuggerStepThrough]
@@ -1692,35 +1692,35 @@ internal static class ConversionExtensions
 		{
 			return null;
 		}
-		return new Font(font.lckis, font.lckit, font.ToFontStyle(), GraphicsUnit.Point);
+		return new Font(font.Family, font.Size, font.ToFontStyle(), GraphicsUnit.Point);
 	}
 
 	/// <summary>
 	/// Only the modifier bits are read, so the key code carried in the same value is ignored.
 	/// </summary>
 	[DebuggerStepThrough]
-	internal static tcwxw KeysToModifierFlags(this Keys keys)
+	internal static gtawt KeysToModifierFlags(this Keys keys)
 	{
 		if (keys == Keys.None)
 		{
-			return tcwxw.rbjmn;
+			return gtawt.rbjmn;
 		}
-		tcwxw flags = tcwxw.rbjmn;
+		gtawt flags = gtawt.rbjmn;
 		if (keys.HasFlag(Keys.Alt))
 		{
-			flags |= tcwxw.rbjmo;
+			flags |= gtawt.rbjmo;
 		}
 		if (keys.HasFlag(Keys.Control))
 		{
-			flags |= tcwxw.rbjmp;
+			flags |= gtawt.rbjmp;
 		}
 		if (keys.HasFlag(Keys.Shift))
 		{
-			flags |= tcwxw.rbjmq;
+			flags |= gtawt.rbjmq;
 		}
 		if (keys.HasFlag(Keys.LWin) || keys.HasFlag(Keys.RWin))
 		{
-			flags |= tcwxw.rbjmr;
+			flags |= gtawt.rbjmr;
 		}
 		return flags;
 	}
@@ -1729,62 +1729,62 @@ internal static class ConversionExtensions
 	/// Both Shift and ShiftKey give the same chart key. Keys not listed give the default value.
 	/// </summary>
 	[DebuggerStepThrough]
-	internal static tcwyc ToChartKey(this Keys keys)
+	internal static gtawz ToChartKey(this Keys keys)
 	{
 		switch (keys)
 		{
 		case Keys.G:
-			return tcwyc.bdpxv;
+			return gtawz.udemh;
 		case Keys.X:
-			return tcwyc.bdpxw;
+			return gtawz.udemi;
 		case Keys.Y:
-			return tcwyc.bdpxx;
+			return gtawz.udemj;
 		case Keys.Left:
-			return tcwyc.bdpxy;
+			return gtawz.udemk;
 		case Keys.Right:
-			return tcwyc.bdpxz;
+			return gtawz.udeml;
 		case Keys.PageDown:
-			return tcwyc.bdpyc;
+			return gtawz.udemo;
 		case Keys.PageUp:
-			return tcwyc.bdpyd;
+			return gtawz.udemp;
 		case Keys.Up:
-			return tcwyc.bdpya;
+			return gtawz.udemm;
 		case Keys.Down:
-			return tcwyc.bdpyb;
+			return gtawz.udemn;
 		case Keys.Tab:
-			return tcwyc.bdpye;
+			return gtawz.bdpye;
 		case Keys.F1:
-			return tcwyc.bdpyp;
+			return gtawz.bdpyp;
 		case Keys.F2:
-			return tcwyc.bdpyq;
+			return gtawz.bdpyq;
 		case Keys.F3:
-			return tcwyc.bdpyr;
+			return gtawz.bdpyr;
 		case Keys.F4:
-			return tcwyc.bdpys;
+			return gtawz.bdpys;
 		case Keys.F5:
-			return tcwyc.bdpyt;
+			return gtawz.bdpyt;
 		case Keys.F6:
-			return tcwyc.bdpyu;
+			return gtawz.bdpyu;
 		case Keys.F7:
-			return tcwyc.bdpyv;
+			return gtawz.bdpyv;
 		case Keys.F8:
-			return tcwyc.bdpyw;
+			return gtawz.bdpyw;
 		case Keys.F9:
-			return tcwyc.bdpyx;
+			return gtawz.bdpyx;
 		case Keys.F10:
-			return tcwyc.bdpyy;
+			return gtawz.bdpyy;
 		case Keys.F11:
-			return tcwyc.bdpyz;
+			return gtawz.bdpyz;
 		case Keys.F12:
-			return tcwyc.bdpza;
+			return gtawz.bdpza;
 		case Keys.Oemplus:
-			return tcwyc.bdpzb;
+			return gtawz.bdpzb;
 		case Keys.Shift:
-			return tcwyc.bdpyi;
+			return gtawz.udemu;
 		case Keys.ShiftKey:
-			return tcwyc.bdpyi;
+			return gtawz.udemu;
 		default:
-			return tcwyc.bdpxu;
+			return gtawz.bdpxu;
 		}
 	}
 

@@ -28,7 +28,7 @@ internal static class ConversionHelpers
         return new ElvaRo.WinForms.Charting.SizeInt(value.Width, value.Height);
     }
 
-    internal static ElvaRo.WinForms.Charting.BorderType ToChartBorderType(this tcwtj value)
+    internal static ElvaRo.WinForms.Charting.BorderType ToChartBorderType(this borderType value)
     {
         // The cast keeps the numeric value unchanged, so tcwtj and BorderType must keep the same
         // underlying values in the same order; a value with no matching member passes through as

@@ -156,8 +156,8 @@ internal class LegendBoxXYLayout
 		{
 			// Height counts the border on both edges but width does not. Example: content height
 			// 60 with border 2 reserves 64.
-			int height = legendBox.nvjjy.ixmug + legendBox.m_iBorderWidth * 2;
-			int width = legendBox.nvjjy.ixmuf;
+			int height = legendBox.m_renderingVariables.cyjlg + legendBox.m_iBorderWidth * 2;
+			int width = legendBox.m_renderingVariables.m_iHeight;
 			switch (legendBox.m_position)
 			{
 			case LegendBoxPosition.TopLeft:
@@ -268,7 +268,7 @@ internal class LegendBoxXYLayout
 			return false;
 		}
 		// Replaced on every pass, so everything written below belongs to the current pass only.
-		legendBox.nvjjy = new tcwzu(legendBox, measureText, scale);
+		legendBox.m_renderingVariables = new tcwzu(legendBox, measureText, scale);
 		if (!legendBox.m_bVisible)
 		{
 			return false;
@@ -415,14 +415,14 @@ internal class LegendBoxXYLayout
 		margin = legendBox.m_iBorderWidth + 5;
 		// Dragging a box switches it to manual placement so that the auto-positioning does not
 		// pull it back.
-		if (legendBox.nvjff == UserInteractiveObject.InteractionState.Drag)
+		if (legendBox.natjo == UserInteractiveObject.InteractionState.Drag)
 		{
 			legendBox.wugeu(LegendBoxPosition.Manual);
 		}
-		else if (legendBox.m_bAllowMouseResize && legendBox.nvjff == UserInteractiveObject.InteractionState.Resize && legendBox.m_bAutoSize)
+		else if (legendBox.m_bAllowMouseResize && legendBox.natjo == UserInteractiveObject.InteractionState.Resize && legendBox.m_bAutoSize)
 		{
 			legendBox.m_bAutoSize = false;
-			legendBox.clpmg();
+			legendBox.xychf();
 			if (legendBox.m_layout == LegendBoxLayout.HorizontalRowSpan)
 			{
 				legendBox.m_layout = LegendBoxLayout.Horizontal;
@@ -534,18 +534,18 @@ internal class LegendBoxXYLayout
 		}
 		legendBox.m_iHeight = boxHeight;
 		legendBox.m_iWidth = boxWidth;
-		legendBox.nvjjy.ixmuf = boxWidth;
-		legendBox.nvjjy.ixmug = boxHeight;
-		legendBox.nvjjy.ixmuk = columns;
-		legendBox.nvjjy.ixmui = rows;
-		legendBox.nvjjy.ixmuj = rowHeight;
-		legendBox.nvjjy.ixmul = columnWidth;
-		legendBox.nvjjy.ixmum = itemTextHeight;
-		legendBox.nvjjy.ixmun = titleLineCount;
-		legendBox.nvjjy.ixmup = titleHeight;
-		legendBox.nvjjy.ixmvd = scalePosition;
-		legendBox.nvjjy.ixmvc = titlePosition;
-		legendBox.nvjjy.ixmve = unitsPosition;
+		legendBox.m_renderingVariables.m_iHeight = boxWidth;
+		legendBox.m_renderingVariables.cyjlg = boxHeight;
+		legendBox.m_renderingVariables.ixmuk = columns;
+		legendBox.m_renderingVariables.ixmui = rows;
+		legendBox.m_renderingVariables.ixmuj = rowHeight;
+		legendBox.m_renderingVariables.ixmul = columnWidth;
+		legendBox.m_renderingVariables.ixmum = itemTextHeight;
+		legendBox.m_renderingVariables.ixmun = titleLineCount;
+		legendBox.m_renderingVariables.ixmup = titleHeight;
+		legendBox.m_renderingVariables.ixmvd = scalePosition;
+		legendBox.m_renderingVariables.ixmvc = titlePosition;
+		legendBox.m_renderingVariables.ixmve = unitsPosition;
 		return true;
 	}
 
@@ -592,7 +592,7 @@ internal class LegendBoxXYLayout
 			}
 			else
 			{
-				PointInt position = GetLegendBoxPosition(legendBox.m_position, m_view, 0, 0, 0, legendBox.m_shadow, legendBox.nvjjy.ixmuf, legendBox.nvjjy.ixmug, m_chartWidth, m_chartHeight);
+				PointInt position = GetLegendBoxPosition(legendBox.m_position, m_view, 0, 0, 0, legendBox.m_shadow, legendBox.m_renderingVariables.m_iHeight, legendBox.m_renderingVariables.cyjlg, m_chartWidth, m_chartHeight);
 				x = position.X;
 				y = position.Y;
 				LightningChart chart = m_view.nvjep as LightningChart;
@@ -623,12 +623,12 @@ internal class LegendBoxXYLayout
 		}
 		else if (legendBox.nvjfy)
 		{
-			if (legendBox.nvjff == UserInteractiveObject.InteractionState.Drag)
+			if (legendBox.natjo == UserInteractiveObject.InteractionState.Drag)
 			{
 				// While dragging, the position is the drag origin plus the pointer offset.
 				// Relative fractions against the plot extent and the edge flags are stored so the
 				// box can be anchored after later resizes.
-				PointInt dragPosition = new PointInt(legendBox.nvjfm + legendBox.nvjfo, legendBox.nvjfn + legendBox.nvjfp);
+				PointInt dragPosition = new PointInt(legendBox.natkb + legendBox.natkd, legendBox.natkc + legendBox.natke);
 				legendBox.nvjfq = (float)legendBox.nvjhs.X / (float)(m_chartWidth - m_view.m_iMarginRight);
 				legendBox.nvjfu = (float)legendBox.nvjhs.Y / (float)(m_chartHeight - m_view.m_iMarginBottom);
 				legendBox.nvjfr = (legendBox.nvjhs.X <= m_view.m_iMarginLeft);
@@ -649,7 +649,7 @@ internal class LegendBoxXYLayout
 		{
 			// Uses the box's own view here, whereas the resize branch above uses the layout's
 			// view.
-			PointInt position = GetLegendBoxPosition(legendBox.m_position, legendBox.nvjep as ViewBase, 0, 0, 0, legendBox.m_shadow, legendBox.nvjjy.ixmuf, legendBox.nvjjy.ixmug, m_chartWidth, m_chartHeight);
+			PointInt position = GetLegendBoxPosition(legendBox.m_position, legendBox.nvjep as ViewBase, 0, 0, 0, legendBox.m_shadow, legendBox.m_renderingVariables.m_iHeight, legendBox.m_renderingVariables.cyjlg, m_chartWidth, m_chartHeight);
 			x = position.X;
 			y = position.Y;
 			LightningChart chart = m_view.nvjep as LightningChart;
@@ -675,13 +675,13 @@ internal class LegendBoxXYLayout
 		legendBox.nvjhz = y;
 		// The view is told only when the measured size actually changed, to avoid redundant work
 		// each pass.
-		if (legendBox.nvjjy.ixmuf != legendBox.nvjib || legendBox.nvjjy.ixmug != legendBox.nvjic)
+		if (legendBox.m_renderingVariables.m_iHeight != legendBox.natnb || legendBox.m_renderingVariables.cyjlg != legendBox.natnc)
 		{
 			m_view.sdrmf();
-			legendBox.nvjib = legendBox.nvjjy.ixmuf;
-			legendBox.nvjic = legendBox.nvjjy.ixmug;
+			legendBox.natnb = legendBox.m_renderingVariables.m_iHeight;
+			legendBox.natnc = legendBox.m_renderingVariables.cyjlg;
 		}
-		AxisX axisX = legendBox.nvjfz;
+		AxisX axisX = legendBox.natkp;
 		AxisY axisY = legendBox.nvjga;
 		// Boxes without their own axes fall back to the first X and Y axis.
 		if (axisX == null)
@@ -698,13 +698,13 @@ internal class LegendBoxXYLayout
 		double valueY;
 		axisY.umqdy(y, out valueY);
 		legendBox.nvjfx = new PointDouble2D(valueX, valueY);
-		legendBox.nvjjy.ixmud = x;
-		legendBox.nvjjy.ixmue = y;
-		legendBox.nvjjy.ixmuh = margin;
-		legendBox.nvjjy.ixmvh = seriesList;
-		legendBox.nvjjy.ixmvi = intensityItems;
-		legendBox.nvjjy.ixmuy = categoryFont;
-		legendBox.nvjjy.ixmuz = itemFont;
+		legendBox.m_renderingVariables.m_iPosY = x;
+		legendBox.m_renderingVariables.ixmue = y;
+		legendBox.m_renderingVariables.ixmuh = margin;
+		legendBox.m_renderingVariables.ixmvh = seriesList;
+		legendBox.m_renderingVariables.ixmvi = intensityItems;
+		legendBox.m_renderingVariables.ixmuy = categoryFont;
+		legendBox.m_renderingVariables.ixmuz = itemFont;
 	}
 
 	/// <summary>
@@ -821,65 +821,65 @@ internal class LegendBoxXYLayout
 		{
 			if (HasSeriesInLegendBox(view.m_listFreeformPointLineSeries, legendBoxIndex))
 			{
-				ViewBase.sdrly(measureText, tcxcn.pwimw(44301), legendBox.nvjjy, ref legendBox.nvjjy.ixmvj, ref itemCount);
+				ViewBase.sdrly(measureText, tcxcn.ljpln(44301), legendBox.m_renderingVariables, ref legendBox.m_renderingVariables.ixmvj, ref itemCount);
 			}
 			if (HasSeriesInLegendBox(view.m_listPointLineSeries, legendBoxIndex))
 			{
-				ViewBase.sdrly(measureText, tcxcn.pwimw(44412), legendBox.nvjjy, ref legendBox.nvjjy.ixmvk, ref itemCount);
+				ViewBase.sdrly(measureText, tcxcn.ljpln(44412), legendBox.m_renderingVariables, ref legendBox.m_renderingVariables.ixmvk, ref itemCount);
 			}
 			if (HasSeriesInLegendBox(view.m_listSampleDataSeries, legendBoxIndex))
 			{
-				ViewBase.sdrly(measureText, tcxcn.pwimw(44392), legendBox.nvjjy, ref legendBox.nvjjy.ixmvl, ref itemCount);
+				ViewBase.sdrly(measureText, tcxcn.ljpln(44392), legendBox.m_renderingVariables, ref legendBox.m_renderingVariables.ixmvl, ref itemCount);
 			}
 			if (HasSeriesInLegendBox(view.m_listSampleDataBlockSeries, legendBoxIndex))
 			{
-				ViewBase.sdrly(measureText, tcxcn.pwimw(44388), legendBox.nvjjy, ref legendBox.nvjjy.ixmvm, ref itemCount);
+				ViewBase.sdrly(measureText, tcxcn.ljpln(44388), legendBox.m_renderingVariables, ref legendBox.m_renderingVariables.ixmvm, ref itemCount);
 			}
 			if (HasSeriesInLegendBox(view.m_listConstantLineSeries, legendBoxIndex))
 			{
-				ViewBase.sdrly(measureText, tcxcn.pwimw(44362), legendBox.nvjjy, ref legendBox.nvjjy.ixmvn, ref itemCount);
+				ViewBase.sdrly(measureText, tcxcn.ljpln(44362), legendBox.m_renderingVariables, ref legendBox.m_renderingVariables.ixmvn, ref itemCount);
 			}
 			if (HasSeriesInLegendBox(view.m_listBarSeries, legendBoxIndex))
 			{
-				ViewBase.sdrly(measureText, tcxcn.pwimw(44357), legendBox.nvjjy, ref legendBox.nvjjy.ixmvo, ref itemCount);
+				ViewBase.sdrly(measureText, tcxcn.ljpln(44357), legendBox.m_renderingVariables, ref legendBox.m_renderingVariables.ixmvo, ref itemCount);
 			}
 			if (HasSeriesInLegendBox(view.m_listBands, legendBoxIndex))
 			{
-				ViewBase.sdrly(measureText, tcxcn.pwimw(44478), legendBox.nvjjy, ref legendBox.nvjjy.ixmvp, ref itemCount);
+				ViewBase.sdrly(measureText, tcxcn.ljpln(44478), legendBox.m_renderingVariables, ref legendBox.m_renderingVariables.ixmvp, ref itemCount);
 			}
 			if (HasSeriesInLegendBox(view.m_listAreaSeries, legendBoxIndex))
 			{
-				ViewBase.sdrly(measureText, tcxcn.pwimw(44464), legendBox.nvjjy, ref legendBox.nvjjy.ixmvq, ref itemCount);
+				ViewBase.sdrly(measureText, tcxcn.ljpln(44464), legendBox.m_renderingVariables, ref legendBox.m_renderingVariables.ixmvq, ref itemCount);
 			}
 			if (HasSeriesInLegendBox(view.m_listHighLowSeries, legendBoxIndex))
 			{
-				ViewBase.sdrly(measureText, tcxcn.pwimw(44458), legendBox.nvjjy, ref legendBox.nvjjy.ixmvr, ref itemCount);
+				ViewBase.sdrly(measureText, tcxcn.ljpln(44458), legendBox.m_renderingVariables, ref legendBox.m_renderingVariables.ixmvr, ref itemCount);
 			}
 			if (HasSeriesInLegendBox(view.m_listIntensityGridSeries, legendBoxIndex))
 			{
-				ViewBase.sdrly(measureText, tcxcn.pwimw(44449), legendBox.nvjjy, ref legendBox.nvjjy.ixmvs, ref itemCount);
+				ViewBase.sdrly(measureText, tcxcn.ljpln(44449), legendBox.m_renderingVariables, ref legendBox.m_renderingVariables.ixmvs, ref itemCount);
 			}
 			if (HasSeriesInLegendBox(view.m_listIntensityMeshSeries, legendBoxIndex))
 			{
-				ViewBase.sdrly(measureText, tcxcn.pwimw(44433), legendBox.nvjjy, ref legendBox.nvjjy.ixmvt, ref itemCount);
+				ViewBase.sdrly(measureText, tcxcn.ljpln(44433), legendBox.m_renderingVariables, ref legendBox.m_renderingVariables.ixmvt, ref itemCount);
 			}
 			if (HasSeriesInLegendBox(view.m_listPolygonSeries, legendBoxIndex))
 			{
-				ViewBase.sdrly(measureText, tcxcn.pwimw(44422), legendBox.nvjjy, ref legendBox.nvjjy.ixmvu, ref itemCount);
+				ViewBase.sdrly(measureText, tcxcn.ljpln(44422), legendBox.m_renderingVariables, ref legendBox.m_renderingVariables.ixmvu, ref itemCount);
 			}
 			if (HasSeriesInLegendBox(view.m_listStockStickSeries, legendBoxIndex))
 			{
-				ViewBase.sdrly(measureText, tcxcn.pwimw(44543), legendBox.nvjjy, ref legendBox.nvjjy.ixmvv, ref itemCount);
+				ViewBase.sdrly(measureText, tcxcn.ljpln(44543), legendBox.m_renderingVariables, ref legendBox.m_renderingVariables.ixmvv, ref itemCount);
 			}
 			if (HasSeriesInLegendBox(view.m_listLineCollections, legendBoxIndex))
 			{
-				ViewBase.sdrly(measureText, tcxcn.pwimw(44529), legendBox.nvjjy, ref legendBox.nvjjy.ixmvy, ref itemCount);
+				ViewBase.sdrly(measureText, tcxcn.ljpln(44529), legendBox.m_renderingVariables, ref legendBox.m_renderingVariables.ixmvy, ref itemCount);
 			}
 			foreach (PersistentSeriesRenderingLayerBase layerBase in view.nvjmb)
 			{
 				if (layerBase is PersistentSeriesRenderingIntensityLayer && (layerBase as PersistentSeriesRenderingIntensityLayer).m_bShowTextInLegendBox)
 				{
-					ViewBase.sdrly(measureText, tcxcn.pwimw(44513), legendBox.nvjjy, ref legendBox.nvjjy.ixmvw, ref itemCount);
+					ViewBase.sdrly(measureText, tcxcn.ljpln(44513), legendBox.m_renderingVariables, ref legendBox.m_renderingVariables.ixmvw, ref itemCount);
 					// All persistent intensity layers share one heading, so only the first one
 					// with text adds it.
 					break;
@@ -972,9 +972,9 @@ internal class LegendBoxXYLayout
 			{
 				itemCount += CountYAxisTitles(view, measureText, categoryFont, legendBoxIndex, ref maxTitleWidth);
 			}
-			if (maxTitleWidth < legendBox.nvjjy.ixmux)
+			if (maxTitleWidth < legendBox.m_renderingVariables.ixmux)
 			{
-				maxTitleWidth = legendBox.nvjjy.ixmux;
+				maxTitleWidth = legendBox.m_renderingVariables.ixmux;
 			}
 			// The column must fit the widest item, the widest category title and the colour scale
 			// item.
@@ -1061,18 +1061,18 @@ internal class LegendBoxXYLayout
 					RectangleRD labelRect = measureText(minText, valueFont);
 					int minLabelWidth = (int)labelRect.Width;
 					// Assumes at least one step, since the last step is read after the loop.
-					int stepCount = layer.m_palette.nvjhl.Count;
+					int stepCount = layer.m_palette.natme.Count;
 					// The last step is measured separately below, so this loop covers all steps
 					// but the last.
 					for (int i = 0; i < stepCount - 1; i++)
 					{
-						labelRect = measureText(layer.m_palette.nvjhl[i].m_dMaxValue.ToString(layer.m_strLegendBoxValuesFormat), valueFont);
+						labelRect = measureText(layer.m_palette.natme[i].m_dMaxValue.ToString(layer.m_strLegendBoxValuesFormat), valueFont);
 						if (maxLabelWidth < labelRect.Width)
 						{
 							maxLabelWidth = (int)labelRect.Width;
 						}
 					}
-					labelRect = measureText(layer.m_palette.nvjhl[stepCount - 1].m_dMaxValue.ToString(layer.m_strLegendBoxValuesFormat), valueFont);
+					labelRect = measureText(layer.m_palette.natme[stepCount - 1].m_dMaxValue.ToString(layer.m_strLegendBoxValuesFormat), valueFont);
 					int lastLabelWidth = (int)labelRect.Width;
 					if (maxLabelWidth < minLabelWidth)
 					{
@@ -1198,9 +1198,9 @@ internal class LegendBoxXYLayout
 		{
 			checkBoxWidth = legendBox.nvjij + 4;
 		}
-		if (maxTitleWidth < legendBox.nvjjy.ixmux)
+		if (maxTitleWidth < legendBox.m_renderingVariables.ixmux)
 		{
-			maxTitleWidth = legendBox.nvjjy.ixmux;
+			maxTitleWidth = legendBox.m_renderingVariables.ixmux;
 		}
 		columnWidth = (int)Math.Max((float)columnWidth, maxItemWidth);
 		columnWidth = Math.Max(columnWidth, scaleItemWidth);
@@ -1310,7 +1310,7 @@ internal class LegendBoxXYLayout
 			int stepCount = (palette.m_listSteps != null) ? palette.m_listSteps.Count : 0;
 			// Rebuilds the cached step lists whenever their counts no longer match the steps, so
 			// the indexing below stays in range.
-			if (palette.nvjhk == null || palette.nvjhk.Count != stepCount || palette.nvjhl == null || palette.nvjhl.Count != stepCount)
+			if (palette.natmd == null || palette.natmd.Count != stepCount || palette.natme == null || palette.natme.Count != stepCount)
 			{
 				palette.ysrip();
 			}
@@ -1337,9 +1337,9 @@ internal class LegendBoxXYLayout
 					}
 					minLabelHeight = (int)labelRect.Height;
 				}
-				for (int i = 0; i < palette.nvjhl.Count; i++)
+				for (int i = 0; i < palette.natme.Count; i++)
 				{
-					if (palette.nvjhl[i].m_bShowLegendLabel)
+					if (palette.natme[i].m_bShowLegendLabel)
 					{
 						label = FormatPaletteValue(series, palette, i);
 						labelRect = measureText(label, valueFont);
@@ -1349,7 +1349,7 @@ internal class LegendBoxXYLayout
 						}
 						// Only the last step's label is tracked for width, because it hangs past
 						// the scale end.
-						if (i == palette.nvjhl.Count - 1)
+						if (i == palette.natme.Count - 1)
 						{
 							if (maxLastLabelWidth < labelRect.Width)
 							{
@@ -2096,14 +2096,14 @@ internal class LegendBoxXYLayout
 	internal static bool MeasurePaletteLabels(LightningChart.kerwn measureText, object series, ValueRangePalette palette, tcwut font, ref int minLabelWidth, ref int lastLabelWidth, ref int widestLabel)
 	{
 		bool hasLabels = HasPaletteLabels(palette);
-		if (hasLabels && palette != null && 0 < palette.nvjhl.Count)
+		if (hasLabels && palette != null && 0 < palette.natme.Count)
 		{
-			int count = palette.nvjhl.Count;
+			int count = palette.natme.Count;
 			if (palette.m_bShowMinValueLegendLabel)
 			{
 				minLabelWidth = (int)measureText(FormatPaletteValue(series, palette, -1), font).Width;
 			}
-			if (palette.nvjhl[count - 1].m_bShowLegendLabel)
+			if (palette.natme[count - 1].m_bShowLegendLabel)
 			{
 				lastLabelWidth = (int)measureText(FormatPaletteValue(series, palette, count - 1), font).Width;
 			}
@@ -2117,7 +2117,7 @@ internal class LegendBoxXYLayout
 			}
 			for (int i = 0; i < count - 1; i++)
 			{
-				if (palette.nvjhl[i].m_bShowLegendLabel)
+				if (palette.natme[i].m_bShowLegendLabel)
 				{
 					int labelWidth = (int)measureText(FormatPaletteValue(series, palette, i), font).Width;
 					if (widestLabel < labelWidth)
@@ -2139,11 +2139,11 @@ internal class LegendBoxXYLayout
 		bool result = false;
 		if (palette != null)
 		{
-			int count = palette.nvjhl.Count;
+			int count = palette.natme.Count;
 			result = (palette.m_bShowMinValueLegendLabel && 0 < count);
 			for (int i = 0; i < count; i++)
 			{
-				if (palette.nvjhl[i].m_bShowLegendLabel)
+				if (palette.natme[i].m_bShowLegendLabel)
 				{
 					result = true;
 					break;
@@ -2160,7 +2160,7 @@ internal class LegendBoxXYLayout
 	/// </summary>
 	internal static string FormatPaletteValue(object series, ValueRangePalette palette, int stepIndex)
 	{
-		string text = palette.ysril((stepIndex < 0) ? palette.m_dMinValue : palette.nvjhl[stepIndex].m_dMaxValue);
+		string text = palette.ysril((stepIndex < 0) ? palette.m_dMinValue : palette.natme[stepIndex].m_dMaxValue);
 		if (!string.IsNullOrEmpty(text))
 		{
 			return text;
@@ -2173,10 +2173,10 @@ internal class LegendBoxXYLayout
 			{
 				return null;
 			}
-			double value = (stepIndex < 0) ? palette.m_dMinValue : palette.nvjhl[stepIndex].m_dMaxValue;
+			double value = (stepIndex < 0) ? palette.m_dMinValue : palette.natme[stepIndex].m_dMaxValue;
 			if (series is SurfaceSeries3DBase)
 			{
-				AxisBase axis = (series as SurfaceSeries3DBase).nvjqm;
+				AxisBase axis = (series as SurfaceSeries3DBase).natwb;
 				text = axis.rimyl(value);
 				if (text == null || text.Length == 0)
 				{
@@ -2186,7 +2186,7 @@ internal class LegendBoxXYLayout
 			else
 			{
 				AxisValueType valueType = AxisValueType.Number;
-				string format = tcxcn.pwimw(40615);
+				string format = tcxcn.ljpln(40615);
 				if (series is IntensitySeriesBase)
 				{
 					IntensitySeriesBase intensitySeries = series as IntensitySeriesBase;
@@ -2215,7 +2215,7 @@ internal class LegendBoxXYLayout
 					// DateTime cannot hold negative ticks.
 					if (value < 0.0)
 					{
-						text = tcxcn.pwimw(40584);
+						text = tcxcn.ljpln(40584);
 						value = -value;
 					}
 					// The value is seconds from DateTime's minimum. Example: 90 gives 00:01:30 on
@@ -2243,7 +2243,7 @@ internal class LegendBoxXYLayout
 		}
 		catch (Exception)
 		{
-			text = tcxcn.pwimw(40590);
+			text = tcxcn.ljpln(40590);
 		}
 		return text;
 	}
@@ -2254,14 +2254,14 @@ internal class LegendBoxXYLayout
 	/// </summary>
 	internal static void UpdateChartLegendBox(LightningChart chart, LegendBoxBase legendBox, int columns, int columnWidth, int rows, int rowHeight, out int x, out int y, out int width, out int height, int margin)
 	{
-		if (legendBox.nvjff == UserInteractiveObject.InteractionState.Drag)
+		if (legendBox.natjo == UserInteractiveObject.InteractionState.Drag)
 		{
 			legendBox.wugeu(LegendBoxPosition.Manual);
 		}
-		else if (legendBox.m_bAllowMouseResize && legendBox.nvjff == UserInteractiveObject.InteractionState.Resize && legendBox.m_bAutoSize)
+		else if (legendBox.m_bAllowMouseResize && legendBox.natjo == UserInteractiveObject.InteractionState.Resize && legendBox.m_bAutoSize)
 		{
 			legendBox.m_bAutoSize = false;
-			legendBox.clpmg();
+			legendBox.xychf();
 			if (legendBox.m_layout == LegendBoxLayout.HorizontalRowSpan)
 			{
 				legendBox.m_layout = LegendBoxLayout.Horizontal;
@@ -2370,7 +2370,7 @@ internal class LegendBoxXYLayout
 					int spaceY = height + 8;
 					view.sdrlz(spaceX, spaceY, legendBox);
 				}
-				PointInt position = GetLegendBoxPosition(legendBox.m_position, legendBox.nvjep as ViewBase, legendBox.m_offset.m_iX, legendBox.m_offset.m_iY, 0, legendBox.m_shadow, width, height, chart.oapci, chart.oapch);
+				PointInt position = GetLegendBoxPosition(legendBox.m_position, legendBox.nvjep as ViewBase, legendBox.m_offset.m_iX, legendBox.m_offset.m_iY, 0, legendBox.m_shadow, width, height, chart.lmtct, chart.lmtcs);
 				x = position.X;
 				y = position.Y;
 			}
@@ -2379,12 +2379,12 @@ internal class LegendBoxXYLayout
 		}
 		else if (legendBox.nvjfy)
 		{
-			if (legendBox.nvjff == UserInteractiveObject.InteractionState.Drag)
+			if (legendBox.natjo == UserInteractiveObject.InteractionState.Drag)
 			{
-				PointInt dragPosition = new PointInt(legendBox.nvjfm + legendBox.nvjfo, legendBox.nvjfn + legendBox.nvjfp);
-				if (legendBox.nvjff == UserInteractiveObject.InteractionState.Drag)
+				PointInt dragPosition = new PointInt(legendBox.natkb + legendBox.natkd, legendBox.natkc + legendBox.natke);
+				if (legendBox.natjo == UserInteractiveObject.InteractionState.Drag)
 				{
-					chart.oapcf++;
+					chart.lmtcq++;
 				}
 				x = dragPosition.X;
 				y = dragPosition.Y;
@@ -2406,7 +2406,7 @@ internal class LegendBoxXYLayout
 				int spaceY = height + 8;
 				view.sdrlz(spaceX, spaceY, legendBox);
 			}
-			PointInt position = GetLegendBoxPosition(legendBox.m_position, legendBox.nvjep as ViewBase, legendBox.m_offset.m_iX, legendBox.m_offset.m_iY, 0, legendBox.m_shadow, width, height, chart.oapci, chart.oapch);
+			PointInt position = GetLegendBoxPosition(legendBox.m_position, legendBox.nvjep as ViewBase, legendBox.m_offset.m_iX, legendBox.m_offset.m_iY, 0, legendBox.m_shadow, width, height, chart.lmtct, chart.lmtcs);
 			x = position.X;
 			y = position.Y;
 		}
@@ -2414,11 +2414,11 @@ internal class LegendBoxXYLayout
 		legendBox.nvjhz = y;
 		// The box is notified only when its size changed, and the new size is recorded for the
 		// next comparison.
-		if (width != legendBox.nvjib || height != legendBox.nvjic)
+		if (width != legendBox.natnb || height != legendBox.natnc)
 		{
 			legendBox.clpmm();
-			legendBox.nvjib = width;
-			legendBox.nvjic = height;
+			legendBox.natnb = width;
+			legendBox.natnc = height;
 		}
 	}
 }

@@ -32,7 +32,7 @@ internal class MapLayerXmlInfoBase
 	{
 		// When the list element is absent the reader is not on an element and no indices are
 		// added.
-		reader.ReadToFollowing( Utils.dummy( 61325 ) );
+		reader.ReadToFollowing( Utils.Get( 61325 ) );
 		if ( reader.NodeType == XmlNodeType.Element )
 		{
 			// A subtree reader keeps the loop from reading past the end of the list element.
@@ -40,11 +40,11 @@ internal class MapLayerXmlInfoBase
 			int index = 1;
 			// The first item has a fixed name; later ones have a name with a counter appended
 			// starting at 1, and the loop stops at the first name not found.
-			subReader.ReadToFollowing( Utils.dummy( 61413 ) );
+			subReader.ReadToFollowing( Utils.Get( 61413 ) );
 			while ( subReader.NodeType == XmlNodeType.Element )
 			{
 				m_listIndices.Add( subReader.ReadElementContentAsInt() );
-				string elementName = Utils.dummy( 61400 ) + index.ToString();
+				string elementName = Utils.Get( 61400 ) + index.ToString();
 				subReader.ReadToFollowing( elementName );
 				index++;
 			}
@@ -80,10 +80,10 @@ internal class MapLayerXmlInfoA : MapLayerXmlInfoBase
 	internal void Read( XmlReader reader )
 	{
 		// Order matters because each read only searches forward from the previous element.
-		m_iValueA = ReadInt( reader, Utils.dummy( 61406 ) );
-		m_iId = ReadInt( reader, Utils.dummy( 61392 ) );
-		m_iValueC = ReadInt( reader, Utils.dummy( 61390 ) );
-		m_iValueD = ReadInt( reader, Utils.dummy( 53307 ) );
+		m_iValueA = ReadInt( reader, Utils.Get( 61406 ) );
+		m_iId = ReadInt( reader, Utils.Get( 61392 ) );
+		m_iValueC = ReadInt( reader, Utils.Get( 61390 ) );
+		m_iValueD = ReadInt( reader, Utils.Get( 53307 ) );
 		ReadIndexList( reader );
 		// The reader is closed here, so it cannot be reused after Read.
 		reader.Close();
@@ -113,8 +113,8 @@ internal class MapLayerXmlInfoB : MapLayerXmlInfoBase
 
 	internal void Read( XmlReader reader )
 	{
-		m_iValueA = ReadInt( reader, Utils.dummy( 53291 ) );
-		m_iId = ReadInt( reader, Utils.dummy( 53293 ) );
+		m_iValueA = ReadInt( reader, Utils.Get( 53291 ) );
+		m_iId = ReadInt( reader, Utils.Get( 53293 ) );
 		ReadIndexList( reader );
 		reader.Close();
 	}
@@ -133,11 +133,11 @@ internal class MapLayerXmlInfoC : MapLayerXmlInfoBase
 
 	internal void Read( XmlReader reader )
 	{
-		m_iId = ReadInt( reader, Utils.dummy( 53275 ) );
-		m_iValueB = ReadInt( reader, Utils.dummy( 53265 ) );
-		m_iValueE = ReadInt( reader, Utils.dummy( 53249 ) );
-		m_iValueF = ReadInt( reader, Utils.dummy( 53368 ) );
-		m_iValueG = ReadInt( reader, Utils.dummy( 53363 ) );
+		m_iId = ReadInt( reader, Utils.Get( 53275 ) );
+		m_iValueB = ReadInt( reader, Utils.Get( 53265 ) );
+		m_iValueE = ReadInt( reader, Utils.Get( 53249 ) );
+		m_iValueF = ReadInt( reader, Utils.Get( 53368 ) );
+		m_iValueG = ReadInt( reader, Utils.Get( 53363 ) );
 		ReadIndexList( reader );
 		reader.Close();
 	}

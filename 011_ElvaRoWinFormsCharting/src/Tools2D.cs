@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using ElvaRo.WinForms.Charting;
 using SharpDX;
+using ElvaRo.RenderingDefinitions;
 
 /// <summary>
 /// Static tools for 2D handling.

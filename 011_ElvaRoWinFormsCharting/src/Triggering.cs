@@ -341,8 +341,8 @@ namespace ElvaRo.WinForms.Charting
 		{
 			if( m_bTriggeringActive )
 			{
-				double dummy;
-				SeekToTrigger( out dummy );
+				double Get;
+				SeekToTrigger( out Get );
 			}
 		}
 

@@ -1,26 +1,26 @@
 using System.ComponentModel;
 
     /// <summary> Point2D which has double data type. </summary>
-    internal struct tcwuc {
+    internal struct SeriesPoint {
         #region --- public ---
         /// <summary> 2D-point. </summary>
-        public tcwuc(double x, double y, int color) { this.ppqku = x; this.ppqkv = y; this.ppqkw = color; this.ppqkx = null; }
+        public SeriesPoint(double x, double y, int color) { this.X = x; this.Y = y; this.m_iColor = color; this.Tag = null; }
         /// <summary> 2D-point. </summary>
-        public tcwuc(double x, double y, int color, object tag) { this.ppqku = x; this.ppqkv = y; this.ppqkw = color; this.ppqkx = tag; }
+        public SeriesPoint(double x, double y, int color, object tag) { this.X = x; this.Y = y; this.m_iColor = color; this.Tag = tag; }
         /// <summary> Formats the value of the current instance using the specified format. </summary>
         public override string ToString() { return ""; }
         #endregion
         
         /// <summary> X value. </summary>
         [Description("X value.")]
-        public double ppqku;
+        public double X;
         /// <summary> Y value. </summary>
         [Description("Y value.")]
-        public double ppqkv;
+        public double Y;
         /// <summary> Color value. </summary>
 		[Description("Color value.")]		
-        public int ppqkw;
+        public int m_iColor;
         /// <summary> Tag. Freely assignable object. </summary>
 		[Description("Tag. Freely assignable object.")]		
-        public object ppqkx;
+        public object Tag;
     }

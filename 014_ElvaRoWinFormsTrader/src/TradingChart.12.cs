@@ -112,7 +112,7 @@ namespace ElvaRo.WinForms.Trader
         /// <summary>
         /// The name of the chart
         /// </summary>
-        [Description("The name of the chart")]
+        [Description("The name of the _chart")]
         [DefaultValue("TradingChart")]
         public string ChartName
         {
@@ -129,7 +129,7 @@ namespace ElvaRo.WinForms.Trader
         /// <summary>
         /// Show the the toolbar on the left side of the chart.
         /// </summary>
-        [Description("Show the the toolbar on the left side of the chart.")]
+        [Description("Show the the toolbar on the left side of the _chart.")]
         [DefaultValue(true)]
         public bool ShowToolbar
         {
@@ -230,7 +230,7 @@ namespace ElvaRo.WinForms.Trader
         /// <summary>
         /// Show the week numbers above the chart.
         /// </summary>
-        [Description("Show the week numbers above the chart.")]
+        [Description("Show the week numbers above the _chart.")]
         [DefaultValue(true)]
         public bool ShowWeekNumbers
         {
@@ -256,7 +256,7 @@ namespace ElvaRo.WinForms.Trader
         /// <summary>
         /// Show time labels below the chart..
         /// </summary>
-        [Description("Show time labels below the chart..")]
+        [Description("Show time labels below the _chart..")]
         [DefaultValue(true)]
         public bool ShowTimeLabels
         {
@@ -333,7 +333,7 @@ namespace ElvaRo.WinForms.Trader
         /// <summary>
         /// When enabled, shows error messages above the chart.
         /// </summary>
-        [Description("When enabled, shows error messages above the chart.")]
+        [Description("When enabled, shows error messages above the _chart.")]
         [DefaultValue(true)]
         public bool ShowErrorMessages
         {
@@ -356,7 +356,7 @@ namespace ElvaRo.WinForms.Trader
         /// <summary>
         /// Determines whether the price axis is shown on the right (true) or on the left (false) side of the chart.
         /// </summary>
-        [Description("Determines whether the price axis is shown on the right (true) or on the left (false) side of the chart.")]
+        [Description("Determines whether the price axis is shown on the right (true) or on the left (false) side of the _chart.")]
         [DefaultValue(true)]
         public bool AxisOnRight
         {

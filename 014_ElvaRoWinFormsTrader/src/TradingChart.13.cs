@@ -21,7 +21,7 @@ namespace ElvaRo.WinForms.Trader
         /// Allows zooming the chart.<br />
         /// Applies to left / right mouse button zoom, and mouse wheel.
         /// </summary>
-        [Description("Allows zooming the chart. Applies to left / right mouse button zoom, and mouse wheel.")]
+        [Description("Allows zooming the _chart. Applies to left / right mouse button zoom, and mouse wheel.")]
         [DefaultValue(true)]
         public bool ZoomingEnabled
         {
@@ -163,7 +163,7 @@ namespace ElvaRo.WinForms.Trader
         /// <summary>
         /// Price chart type
         /// </summary>
-        [Description("Price chart type")]
+        [Description("Price _chart type")]
         [DefaultValue(PriceChartType.CandleSticks)]
         public PriceChartType PriceChartType
         {
@@ -233,7 +233,7 @@ namespace ElvaRo.WinForms.Trader
                 // The update calls around this edit let the chart apply the label change as one
                 // update.
                 this.BeginUpdate();
-                this._mainIndicatorPane.SetLatestCloseLabel(value);
+                this._mainIndicatorPane.SetValueLabelType(value);
                 this.EndUpdate();
             }
         }
@@ -241,7 +241,7 @@ namespace ElvaRo.WinForms.Trader
         /// <summary>
         /// Gets or sets if all Drawing Tools should be automatically cleared and disposed when new trading data is loaded to the chart.
         /// </summary>
-        [Description("Gets or sets if all Drawing Tools should be automatically cleared and disposed when new trading data is loaded to the chart.")]
+        [Description("Gets or sets if all Drawing Tools should be automatically cleared and disposed when new trading data is loaded to the _chart.")]
         [DefaultValue(ClearDrawingTools.NewDataAndTimeRange)]
         public ClearDrawingTools AutoClearDrawingTools
         {
@@ -296,7 +296,7 @@ namespace ElvaRo.WinForms.Trader
                 _highLowSeries.LimitYToStackSegment =
                 _stockSeries.LimitYToStackSegment =
                 _lineSeries.LimitYToStackSegment = value;
-                this._mainIndicatorPane.SetLimitToStackSegment(value);
+                this._mainIndicatorPane.SetVisibilityOfYOutofBoundsValue(value);
                 this.EndUpdate();
             }
         }

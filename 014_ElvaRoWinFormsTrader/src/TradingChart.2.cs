@@ -178,9 +178,9 @@ namespace ElvaRo.WinForms.Trader
 
             // The chart is created and docked in mainPanel even under RevokeFreeze, though nothing
             // is built on it then.
-            chart = new LightningChart();
-            chart.Parent = mainPanel;
-            chart.Dock = DockStyle.Fill;
+            _chart = new LightningChart();
+            _chart.Parent = mainPanel;
+            _chart.Dock = DockStyle.Fill;
             // The licence level must be known before the rest of the setup, because it decides
             // whether the chart is built at all.
             CheckLimitations();
@@ -209,65 +209,65 @@ namespace ElvaRo.WinForms.Trader
 
 
                 #endregion
-                chart.BeginUpdate();
-                _view = chart.ViewXY;
+                _chart.BeginUpdate();
+                _viewXY = _chart.ViewXY;
 
 
-                _view.AxisLayout.YAxesLayout = YAxesLayout.StackedWithoutSplitters;
-                _view.AxisLayout.YAxisTitleAutoPlacement = false;
-                _view.AxisLayout.YAxisAutoPlacement = YAxisAutoPlacement.BothSidesAlternately;
+                _viewXY.AxisLayout.YAxesLayout = YAxesLayout.StackedWithoutSplitters;
+                _viewXY.AxisLayout.YAxisTitleAutoPlacement = false;
+                _viewXY.AxisLayout.YAxisAutoPlacement = YAxisAutoPlacement.BothSidesAlternately;
 
                 // Start from an empty segment list so the price segment below is always index 0.
-                while (_view.AxisLayout.Segments.Count > 0)
+                while (_viewXY.AxisLayout.Segments.Count > 0)
                 {
 #pragma warning disable CS0619 // Type or member is obsolete
-                    _view.AxisLayout.Segments.RemoveAndDispose(0);
+                    _viewXY.AxisLayout.Segments.RemoveAndDispose(0);
 #pragma warning restore CS0619 // Type or member is obsolete
                 }
                 // Height is a relative weight against the other stacked segments, so 3 gives the
                 // price pane three times the share of a segment with height 1.
-                YAxisSegment segmentP = new YAxisSegment(_view.AxisLayout)
+                YAxisSegment segmentP = new YAxisSegment(_viewXY.AxisLayout)
                 {
                     Height = 3
                 };
-                _view.AxisLayout.Segments.Add(segmentP);
+                _viewXY.AxisLayout.Segments.Add(segmentP);
                 // The view's built-in first Y axis becomes the price axis, kept in segment 0 with
                 // the new segment.
-                _yFirstAxis = _view.YAxes[0];
-                _yFirstAxis.SegmentIndex = 0;
-                _yFirstAxis.MajorDivTickStyle.LineLength = 8;
-                _yFirstAxis.Units.Visible = true;
-                _yFirstAxis.Units.Text = "";
-                _yFirstAxis.Units.DistanceToAxis = 55;
-                _yFirstAxis.Units.HorizontalAlign = YAxisTitleAlignmentHorizontal.Right;
-                _yFirstAxis.Title.Text = "PRICE";
-                _yFirstAxis.MouseDoubleClick += yFirsAxis_MouseDoubleClick;
-                _yFirstAxis.RangeChanged += yFirstAxis_RangeChanged;
-                _yFirstAxis.Title.VerticalAlign = YAxisTitleAlignmentVertical.Center;
-                _yFirstAxis.Title.HorizontalAlign = YAxisTitleAlignmentHorizontal.Left;
-                _yFirstAxis.Title.Angle = 0;
-                _yFirstAxis.Title.DistanceToAxis = Definitions.YAxisTitleDistanceToAxis;
-                _yFirstAxis.Title.AllowUserInteraction = false;
+                _priceAxis = _viewXY.YAxes[0];
+                _priceAxis.SegmentIndex = 0;
+                _priceAxis.MajorDivTickStyle.LineLength = 8;
+                _priceAxis.Units.Visible = true;
+                _priceAxis.Units.Text = "";
+                _priceAxis.Units.DistanceToAxis = 55;
+                _priceAxis.Units.HorizontalAlign = YAxisTitleAlignmentHorizontal.Right;
+                _priceAxis.Title.Text = "PRICE";
+                _priceAxis.MouseDoubleClick += yFirsAxis_MouseDoubleClick;
+                _priceAxis.RangeChanged += yFirstAxis_RangeChanged;
+                _priceAxis.Title.VerticalAlign = YAxisTitleAlignmentVertical.Center;
+                _priceAxis.Title.HorizontalAlign = YAxisTitleAlignmentHorizontal.Left;
+                _priceAxis.Title.Angle = 0;
+                _priceAxis.Title.DistanceToAxis = Definitions.YAxisTitleDistanceToAxis;
+                _priceAxis.Title.AllowUserInteraction = false;
 
                 // This second axis has no labels, ticks, grid or colour and cannot be scaled; its
                 // 40-pixel thickness only reserves space beside the price axis.
-                _ySecondAxis = new AxisY(_view);
-                _ySecondAxis.SegmentIndex = 0;
-                _ySecondAxis.MajorDivTickStyle.Visible = false;
-                _ySecondAxis.MinorDivTickStyle.Visible = false;
-                _ySecondAxis.Title.Visible = false;
-                _ySecondAxis.AllowUserInteraction = false;
-                _ySecondAxis.AllowScaling = false;
-                _ySecondAxis.AxisColor = Color.Transparent;
-                _ySecondAxis.AxisThickness = 40;
-                _ySecondAxis.LabelsVisible = false;
-                _ySecondAxis.MajorGrid.Visible = false;
-                _ySecondAxis.MinorGrid.Visible = false;
-                _view.YAxes.Add(_ySecondAxis);
+                _secondaryYAxis = new AxisY(_viewXY);
+                _secondaryYAxis.SegmentIndex = 0;
+                _secondaryYAxis.MajorDivTickStyle.Visible = false;
+                _secondaryYAxis.MinorDivTickStyle.Visible = false;
+                _secondaryYAxis.Title.Visible = false;
+                _secondaryYAxis.AllowUserInteraction = false;
+                _secondaryYAxis.AllowScaling = false;
+                _secondaryYAxis.AxisColor = Color.Transparent;
+                _secondaryYAxis.AxisThickness = 40;
+                _secondaryYAxis.LabelsVisible = false;
+                _secondaryYAxis.MajorGrid.Visible = false;
+                _secondaryYAxis.MinorGrid.Visible = false;
+                _viewXY.YAxes.Add(_secondaryYAxis);
 
-                _view.LegendBoxes[0].Visible = false;
+                _viewXY.LegendBoxes[0].Visible = false;
 
-                _xAxis = _view.XAxes[0];
+                _xAxis = _viewXY.XAxes[0];
                 _xAxis.ValueType = AxisValueType.DateTime;
                 _xAxis.AxisThickness = 56;
                 _xAxis.AxisColor = Color.Transparent;
@@ -279,21 +279,21 @@ namespace ElvaRo.WinForms.Trader
 
                 // The top X axis is also invisible and reserves 15 pixels. Its range-change
                 // handler is attached here, the bottom axis's only after the series exist.
-                _xTopAxis = new AxisX(_view);
-                _xTopAxis.AxisColor = Color.Transparent;
-                _xTopAxis.AxisThickness = 15;
-                _xTopAxis.MajorGrid.Visible = false;
-                _xTopAxis.MinorGrid.Visible = false;
-                _xTopAxis.MajorDivTickStyle.Visible = false;
-                _xTopAxis.MinorDivTickStyle.Visible = false;
-                _xTopAxis.LabelsVisible = false;
-                _xTopAxis.MouseDoubleClick += _xTopAxis_MouseDoubleClick;
-                _xTopAxis.RangeChanged += _xTopAxis_RangeChanged;
-                _xTopAxis.AllowScaling = false;
-                _xTopAxis.Highlight = Highlight.None;
-                _view.XAxes.Add(_xTopAxis);
+                _timeScaleAxis = new AxisX(_viewXY);
+                _timeScaleAxis.AxisColor = Color.Transparent;
+                _timeScaleAxis.AxisThickness = 15;
+                _timeScaleAxis.MajorGrid.Visible = false;
+                _timeScaleAxis.MinorGrid.Visible = false;
+                _timeScaleAxis.MajorDivTickStyle.Visible = false;
+                _timeScaleAxis.MinorDivTickStyle.Visible = false;
+                _timeScaleAxis.LabelsVisible = false;
+                _timeScaleAxis.MouseDoubleClick += _xTopAxis_MouseDoubleClick;
+                _timeScaleAxis.RangeChanged += _xTopAxis_RangeChanged;
+                _timeScaleAxis.AllowScaling = false;
+                _timeScaleAxis.Highlight = Highlight.None;
+                _viewXY.XAxes.Add(_timeScaleAxis);
                 //Stock series (for ohlc data)
-                _stockSeries = new StockSeries(_view, _xAxis, _yFirstAxis);
+                _stockSeries = new StockSeries(_viewXY, _xAxis, _priceAxis);
                 _stockSeries.Highlight = Highlight.None;
                 _stockSeries.FillUp.GradientFill = GradientFill.Solid;
                 _stockSeries.FillDown.GradientFill = GradientFill.Solid;
@@ -305,11 +305,11 @@ namespace ElvaRo.WinForms.Trader
                 _stockSeries.Behind = true;
                 // Fixed packing is used when data packing is on, dynamic otherwise.
                 _stockSeries.Packing = _dataPacking ? StockSeriesPacking.Fixed : StockSeriesPacking.Dynamic;
-                _view.StockSeries.Add(_stockSeries);
+                _viewXY.StockSeries.Add(_stockSeries);
 
 
 
-                _highLowSeries = new HighLowSeries(_view, _xAxis, _yFirstAxis);
+                _highLowSeries = new HighLowSeries(_viewXY, _xAxis, _priceAxis);
                 _highLowSeries.Highlight = Highlight.None;
                 // The high-low series is left out of auto fit and cursor tracking, so only the
                 // stock and line series drive the Y range and the cursor.
@@ -318,106 +318,106 @@ namespace ElvaRo.WinForms.Trader
                 _highLowSeries.LimitYToStackSegment = LimitOhlcDataToStackSegment;
                 _highLowSeries.ShowInLegendBox = false;
                 _highLowSeries.AllowUserInteraction = false;
-                _view.HighLowSeries.Add(_highLowSeries);
+                _viewXY.HighLowSeries.Add(_highLowSeries);
 
-                _pointLineSeries = new PointLineSeries(_view, _xAxis, _yFirstAxis);
+                _pointLineSeries = new PointLineSeries(_viewXY, _xAxis, _priceAxis);
                 _pointLineSeries.Highlight = Highlight.None;
                 _pointLineSeries.LimitYToStackSegment = LimitOhlcDataToStackSegment;
                 _pointLineSeries.LineStyle.Width = 2;
                 ChartRoutines.UpdateLineAndPointStyle(_pointLineSeries, _pointLineSeries.LineStyle.Width, _pointLineSeries.LineStyle.Color); //default line style
-                _view.PointLineSeries.Add(_pointLineSeries);
+                _viewXY.PointLineSeries.Add(_pointLineSeries);
 
                 // Chart type is set only after all three price series exist, so candlesticks is
                 // the starting style.
                 SetChartType(PriceChartType.CandleSticks); //default chart style
 
                 //current crosshair axis value background.
-                _priceAxisValueBackground = new TradingChartAxisValueBackground(this, _xAxis, _yFirstAxis);
+                _priceAxisValueBackground = new TradingChartAxisValueBackground(this, _xAxis, _priceAxis);
                 // MaxValue marks the background as having no value yet, until the crosshair moves.
                 _priceAxisValueBackground.SetValue(double.MaxValue);
                 _axisValueBackgrounds.Add(_priceAxisValueBackground);
 
                 // The built-in cursor is hidden because the chart draws its own data cursor.
-                _view.DataCursor.Visible = false;
-                _dataCursor = new TradingDataCursors.DataCursor(this, _view, DataCursorValueChanged, DataCursorVisibleChanged);
+                _viewXY.DataCursor.Visible = false;
+                _dataCursor = new TradingDataCursors.DataCursor(this, _viewXY, DataCursorValueChanged, DataCursorVisibleChanged);
                 _dataCursor._trackOhlc = TrackOhlcData;
 
 
-                _loadingAnnotation = new AnnotationXY(_view, _xAxis, _yFirstAxis);
-                _loadingAnnotation.BorderVisible = false;
-                _loadingAnnotation.Fill.Style = RectFillStyle.None;
-                _loadingAnnotation.Shadow.Visible = false;
-                _loadingAnnotation.Style = AnnotationStyle.None;
-                _loadingAnnotation.Highlight = Highlight.None;
-                _loadingAnnotation.AllowAnchorAdjust = false;
-                _loadingAnnotation.AllowTargetMove = false;
-                _loadingAnnotation.AllowRotate = false;
-                _loadingAnnotation.AllowDragging = false;
-                _loadingAnnotation.AllowResize = false;
-                _loadingAnnotation.ClipInsideGraph = false;
+                _primaryAnnotation = new AnnotationXY(_viewXY, _xAxis, _priceAxis);
+                _primaryAnnotation.BorderVisible = false;
+                _primaryAnnotation.Fill.Style = RectFillStyle.None;
+                _primaryAnnotation.Shadow.Visible = false;
+                _primaryAnnotation.Style = AnnotationStyle.None;
+                _primaryAnnotation.Highlight = Highlight.None;
+                _primaryAnnotation.AllowAnchorAdjust = false;
+                _primaryAnnotation.AllowTargetMove = false;
+                _primaryAnnotation.AllowRotate = false;
+                _primaryAnnotation.AllowDragging = false;
+                _primaryAnnotation.AllowResize = false;
+                _primaryAnnotation.ClipInsideGraph = false;
                 // Both loading annotations are placed in axis values, so they follow the data when
                 // zooming or panning.
-                _loadingAnnotation.LocationCoordinateSystem = CoordinateSystem.AxisValues;
+                _primaryAnnotation.LocationCoordinateSystem = CoordinateSystem.AxisValues;
 
-                _loadingAnnotation.Sizing = AnnotationXYSizing.TextSize;
-                _loadingAnnotation.SizeScreenCoords.SetValues(30, 30);
+                _primaryAnnotation.Sizing = AnnotationXYSizing.TextSize;
+                _primaryAnnotation.SizeScreenCoords.SetValues(30, 30);
 
-                _loadingAnnotation.TextStyle.Font = new Font(_loadingAnnotation.TextStyle.Font.Name, 14);
-                _loadingAnnotation.Text = "LOADING...";
-                _loadingAnnotation.MouseClick += Loading_OnMouseClick;
-                _view.Annotations.Add(_loadingAnnotation);
+                _primaryAnnotation.TextStyle.Font = new Font(_primaryAnnotation.TextStyle.Font.Name, 14);
+                _primaryAnnotation.Text = "LOADING...";
+                _primaryAnnotation.MouseClick += Loading_OnMouseClick;
+                _viewXY.Annotations.Add(_primaryAnnotation);
 
 
-                LoadingAnnotation2 = new AnnotationXY(_view, _xAxis, _yFirstAxis);
-                LoadingAnnotation2.BorderVisible = false;
-                LoadingAnnotation2.Fill.Style = RectFillStyle.None;
-                LoadingAnnotation2.Shadow.Visible = false;
-                LoadingAnnotation2.Style = AnnotationStyle.None;
-                LoadingAnnotation2.LocationCoordinateSystem = CoordinateSystem.AxisValues;
-                LoadingAnnotation2.Highlight = Highlight.None;
-                LoadingAnnotation2.MouseClick += LoadingAnnotation_OnMouseClick;
-                LoadingAnnotation2.AllowAnchorAdjust = false;
-                LoadingAnnotation2.AllowTargetMove = false;
-                LoadingAnnotation2.AllowRotate = false;
-                LoadingAnnotation2.AllowDragging = false;
-                LoadingAnnotation2.AllowResize = false;
-                LoadingAnnotation2.ClipInsideGraph = false;
+                _secondaryAnnotation = new AnnotationXY(_viewXY, _xAxis, _priceAxis);
+                _secondaryAnnotation.BorderVisible = false;
+                _secondaryAnnotation.Fill.Style = RectFillStyle.None;
+                _secondaryAnnotation.Shadow.Visible = false;
+                _secondaryAnnotation.Style = AnnotationStyle.None;
+                _secondaryAnnotation.LocationCoordinateSystem = CoordinateSystem.AxisValues;
+                _secondaryAnnotation.Highlight = Highlight.None;
+                _secondaryAnnotation.MouseClick += LoadingAnnotation_OnMouseClick;
+                _secondaryAnnotation.AllowAnchorAdjust = false;
+                _secondaryAnnotation.AllowTargetMove = false;
+                _secondaryAnnotation.AllowRotate = false;
+                _secondaryAnnotation.AllowDragging = false;
+                _secondaryAnnotation.AllowResize = false;
+                _secondaryAnnotation.ClipInsideGraph = false;
                 // The anchor is 0 horizontally and 0.5 vertically, so the text is positioned by
                 // its left edge at mid height. The text starts empty.
-                LoadingAnnotation2.Anchor.SetValues(0, .5);
-                LoadingAnnotation2.TextStyle.Font = new Font(LoadingAnnotation2.TextStyle.Font.Name, 17);
-                LoadingAnnotation2.Text = "";
-                _view.Annotations.Add(LoadingAnnotation2);
+                _secondaryAnnotation.Anchor.SetValues(0, .5);
+                _secondaryAnnotation.TextStyle.Font = new Font(_secondaryAnnotation.TextStyle.Font.Name, 17);
+                _secondaryAnnotation.Text = "";
+                _viewXY.Annotations.Add(_secondaryAnnotation);
                 // With TopOnly placement both X axes stack at the top; titles are hidden on all of
                 // them.
-                _view.AxisLayout.XAxisAutoPlacement = XAxisAutoPlacement.TopOnly;
-                foreach (AxisX axis in _view.XAxes)
+                _viewXY.AxisLayout.XAxisAutoPlacement = XAxisAutoPlacement.TopOnly;
+                foreach (AxisX axis in _viewXY.XAxes)
                 {
                     axis.Title.Visible = false;
                 }
 
-                chart.Options.ShowHints = HintsVisible.False;
-                chart.Title.Align = ChartTitleAlignment.HorizontalGraphsCenter;
-                chart.Title.AllowDragging = false;
-                chart.Title.Visible = true;
+                _chart.Options.ShowHints = HintsVisible.False;
+                _chart.Title.Align = ChartTitleAlignment.HorizontalGraphsCenter;
+                _chart.Title.AllowDragging = false;
+                _chart.Title.Visible = true;
 
-                _view.ZoomPanOptions.WheelZooming = WheelZooming.XAxis;
+                _viewXY.ZoomPanOptions.WheelZooming = WheelZooming.XAxis;
 
                 // The button actions are taken from the fields before the zoom check, which then
                 // turns off only the buttons set to Zoom; a Pan button stays active.
-                _view.ZoomPanOptions.DevicePrimaryButtonAction = _zoomPanLeftButtonAction;
-                _view.ZoomPanOptions.DeviceSecondaryButtonAction = _zoomPanRightButtonAction;
+                _viewXY.ZoomPanOptions.DevicePrimaryButtonAction = _zoomPanLeftButtonAction;
+                _viewXY.ZoomPanOptions.DeviceSecondaryButtonAction = _zoomPanRightButtonAction;
 
                 if (_zoomingEnabled == false)
                 {
-                    _view.ZoomPanOptions.WheelZooming = WheelZooming.None;
+                    _viewXY.ZoomPanOptions.WheelZooming = WheelZooming.None;
                     if (_zoomPanLeftButtonAction == ZoomPanMouseButtonAction.Zoom)
                     {
-                        _view.ZoomPanOptions.DevicePrimaryButtonAction = UserInteractiveDeviceButtonAction.None;
+                        _viewXY.ZoomPanOptions.DevicePrimaryButtonAction = UserInteractiveDeviceButtonAction.None;
                     }
                     if (_zoomPanRightButtonAction == ZoomPanMouseButtonAction.Zoom)
                     {
-                        _view.ZoomPanOptions.DeviceSecondaryButtonAction = UserInteractiveDeviceButtonAction.None;
+                        _viewXY.ZoomPanOptions.DeviceSecondaryButtonAction = UserInteractiveDeviceButtonAction.None;
                     }
                 }
 
@@ -425,9 +425,9 @@ namespace ElvaRo.WinForms.Trader
                 // reach the handler.
                 _xAxis.RangeChanged += _xAxis_RangeChanged;
 
-                chart.MouseDown += PointPosition;
-                chart.MouseUp += ChartControl_MouseUp;
-                chart.ChartMessage += ChartMessageRecieved;
+                _chart.MouseDown += PointPosition;
+                _chart.MouseUp += ChartControl_MouseUp;
+                _chart.ChartMessage += ChartMessageRecieved;
 
                 // Blocking follows the main block flag from the start.
                 _blockAllDataUpdates = _mainBlockAllDataUpdates;
@@ -445,14 +445,14 @@ namespace ElvaRo.WinForms.Trader
                 // The Blue appearance applied here replaces the Dark default set at the top, and
                 // runs before ThemeColorChanged is hooked, so that handler does not fire for it.
                 SetAppearance(Appearance.Blue);
-                chart.ThemeColorChanged += Chart_ThemeColorChanged;
-                chart.BeforeRendering += _chart_BeforeRendering;
-                chart.AfterRendering += _chart_AfterRendering;
+                _chart.ThemeColorChanged += Chart_ThemeColorChanged;
+                _chart.BeforeRendering += _chart_BeforeRendering;
+                _chart.AfterRendering += _chart_AfterRendering;
 
-                _view.MarginsChanged += _view_MarginsChanged;
+                _viewXY.MarginsChanged += _view_MarginsChanged;
 
                 // Closes the BeginUpdate above; everything between is applied in one refresh.
-                chart.EndUpdate();
+                _chart.EndUpdate();
 
                 // Symbol search events are wired after EndUpdate, but the search box stays hidden
                 // until shown.
@@ -461,10 +461,10 @@ namespace ElvaRo.WinForms.Trader
                 SymbolSearch.textBox.LostFocus += new EventHandler(textBox_LostFocus);
                 this.chart.SizeChanged += ControlWasResized;
 
-                chart.MouseMove += new MouseEventHandler(chart_MouseMove);
-                chart.PreviewKeyDown += Chart_KeyDown;
+                _chart.MouseMove += new MouseEventHandler(chart_MouseMove);
+                _chart.PreviewKeyDown += Chart_KeyDown;
 
-                chart.Options.ShowDebugData = false;
+                _chart.Options.ShowDebugData = false;
 
                 // This sets the protocol for the whole process, not only this control, and affects
                 // every later web request, including those to the data provider.

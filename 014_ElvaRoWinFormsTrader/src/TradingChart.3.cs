@@ -76,20 +76,20 @@ namespace ElvaRo.WinForms.Trader
                 // Matches are collected first and removed afterwards, because removing from
                 // drawingTools while enumerating it would invalidate the foreach.
                 List<DrawingTool> toBeRemoved = new List<DrawingTool>();
-                foreach (DrawingTool drawingTool in drawingTools)
+                foreach (DrawingTool drawingTool in _drawingTools)
                 {
                     if (drawingTool is Arrow)
                     {
                         // The screen cursor position is converted to chart client coordinates
                         // before hit-testing markers and shapes.
-                        Point mousePosition = chart.PointToClient(MousePosition);
+                        Point mousePosition = _chart.PointToClient(MousePosition);
                         if(drawingTool.ControlPoints[0]._marker.IsPositionOver(mousePosition.X, mousePosition.Y))
                             toBeRemoved.Add(drawingTool);
                     }
                     else if(drawingTool is Ellipse)
                     {
                         Ellipse element = drawingTool as Ellipse;
-                        Point mousePosition = chart.PointToClient(MousePosition);
+                        Point mousePosition = _chart.PointToClient(MousePosition);
                         if (element.control.IsPositionOver(mousePosition.X, mousePosition.Y))
                             toBeRemoved.Add(drawingTool);
                     }
@@ -106,14 +106,14 @@ namespace ElvaRo.WinForms.Trader
                     else if (drawingTool is PlainText)
                     {
                         PlainText element = drawingTool as PlainText;
-                        Point mousePosition = chart.PointToClient(MousePosition);
+                        Point mousePosition = _chart.PointToClient(MousePosition);
                         if (element.text.IsPositionOver(mousePosition.X, mousePosition.Y))
                             toBeRemoved.Add(drawingTool);
                     }
                     else if(drawingTool is ElvaRo.WinForms.Trader.DrawingTools.TextBox)
                     {
                         ElvaRo.WinForms.Trader.DrawingTools.TextBox element = drawingTool as ElvaRo.WinForms.Trader.DrawingTools.TextBox;
-                        Point mousePosition = chart.PointToClient(MousePosition);
+                        Point mousePosition = _chart.PointToClient(MousePosition);
                         if (element.rect.IsPositionOver(mousePosition.X, mousePosition.Y))
                             toBeRemoved.Add(drawingTool);
                     }
@@ -135,7 +135,7 @@ namespace ElvaRo.WinForms.Trader
                 }
                 foreach (DrawingTool tool in toBeRemoved)
                 {
-                    drawingTools.Remove(tool);
+                    _drawingTools.Remove(tool);
                 }
             }
         }
@@ -160,19 +160,19 @@ namespace ElvaRo.WinForms.Trader
             {
                 if(_panAmount)
                     AddPanMarker();
-                chart.BeginUpdate();
-                foreach (DrawingTool tool in drawingTools)
+                _chart.BeginUpdate();
+                foreach (DrawingTool tool in _drawingTools)
                 {
                     tool.MouseUpChart(sender, new System.Windows.Point(e.X, e.Y));
                 }
-                foreach (ConstantLine line in chart.ViewXY.ConstantLines)
+                foreach (ConstantLine line in _chart.ViewXY.ConstantLines)
                 {
                     // Releasing the left button switches a current-price line title from its Pos
                     // text to its Neg text.
                     if(line.Title.Text == Localization.Strings.CurrentPricePos)
                         line.Title.Text = Localization.Strings.CurrentPriceNeg;
                 }
-                chart.EndUpdate();
+                _chart.EndUpdate();
             }
             else if (e.Button == MouseButtons.Right)
             {
@@ -193,14 +193,14 @@ namespace ElvaRo.WinForms.Trader
         }
         private void chart_MouseMove(object sender, MouseEventArgs e)
         {
-            chart.BeginUpdate();
+            _chart.BeginUpdate();
             if(_dataCursor != null)
                 DataCursor.MouseMovesChart(e.Location);
-            foreach (DrawingTool tool in drawingTools)
+            foreach (DrawingTool tool in _drawingTools)
             {
                 tool.MouseMovesChart(sender, new System.Windows.Point(e.X, e.Y));
             }
-            chart.EndUpdate();
+            _chart.EndUpdate();
         }
         /// <summary>
         /// Layout changes invalidate positions that depend on pixel sizes. The flags set here are
@@ -208,7 +208,7 @@ namespace ElvaRo.WinForms.Trader
         /// </summary>
         private void chart_AxesLayoutCalculated(object sender, EventArgs e)
         {
-            chart.BeginUpdate();
+            _chart.BeginUpdate();
             ToggleZoomAndPan(true);
             updateIndicatorPositions = false;
             updateDataCursor = true;
@@ -218,7 +218,7 @@ namespace ElvaRo.WinForms.Trader
             // Places the range bar 100 px right of the title's right edge, at 80% of the title
             // height below its top. For example, a title at Y = 10 with height 20 puts the bar at
             // Y = 26.
-            TimeRangeBarAnnotation.LocationScreenCoords.SetValues(chart.Title.DrawRectangle.X + chart.Title.DrawRectangle.Width + 100, chart.Title.DrawRectangle.Y + chart.Title.DrawRectangle.Height * 0.8);
+            TimeRangeBarAnnotation.LocationScreenCoords.SetValues(_chart.Title.DrawRectangle.X + _chart.Title.DrawRectangle.Width + 100, _chart.Title.DrawRectangle.Y + _chart.Title.DrawRectangle.Height * 0.8);
             foreach (Indicator indicator in Indicators)
             {
                 if (indicator is SegmentIndicator)
@@ -229,8 +229,8 @@ namespace ElvaRo.WinForms.Trader
             HandleIndicatorClosingMessages();
             // Status sits 17 px from the left, one time-scale row above the bottom of the margins
             // rectangle.
-            Status.LocationScreenCoords.SetValues(17, chart.ViewXY.GetMarginsRect().Bottom - TimeScaleRowHeight);
-            chart.EndUpdate();
+            Status.LocationScreenCoords.SetValues(17, _chart.ViewXY.GetMarginsRect().Bottom - TimeScaleRowHeight);
+            _chart.EndUpdate();
         }
         private void chart_DoubleClick(object sender, MouseEventArgs e)
         {
@@ -243,19 +243,19 @@ namespace ElvaRo.WinForms.Trader
         /// </summary>
         public void ZoomToFit()
         {
-            chart.BeginUpdate();
-            chart.ViewXY.ZoomToFit();
+            _chart.BeginUpdate();
+            _chart.ViewXY.ZoomToFit();
             bool changed = false;
             // Fits the Y axis using ZoomToFitVerticalPadding after the view fit, then asks for the
             // data cursor labels to be refreshed.
-            axisY.Fit(ZoomToFitVerticalPadding, out changed, true, true);
+            _priceAxis.Fit(ZoomToFitVerticalPadding, out changed, true, true);
             updateDataCursor = true;
-            chart.EndUpdate();
+            _chart.EndUpdate();
         }
 
         private void _indicators_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
-            chart.BeginUpdate();
+            _chart.BeginUpdate();
             _updateIndicatorsCloseButton = true;
             // Licence rules apply only to added items. Removed items are only disposed.
             if (e.Action == NotifyCollectionChangedAction.Add)
@@ -321,7 +321,7 @@ namespace ElvaRo.WinForms.Trader
                     oldIndicator.DisposeIt();
                 }
             }
-            chart.EndUpdate();
+            _chart.EndUpdate();
         }
         /// <summary>
         /// Only requests a recalculation when at least one FibonacciArc exists, because the arcs
@@ -329,7 +329,7 @@ namespace ElvaRo.WinForms.Trader
         /// </summary>
         internal void ToggleIndicatorsXCoords()
         {
-            if (drawingTools.OfType<FibonacciArc>().Any())
+            if (_drawingTools.OfType<FibonacciArc>().Any())
             {
                 updateFibonacciArcsX = true;
             }
@@ -339,7 +339,7 @@ namespace ElvaRo.WinForms.Trader
         /// </summary>
         internal void ToggleStatusTimeRange()
         {
-            foreach (ConstantLine line in chart.ViewXY.ConstantLines)
+            foreach (ConstantLine line in _chart.ViewXY.ConstantLines)
             {
                 if (line.Title.Text == Localization.Strings.NoDataFound)
                 {
@@ -356,7 +356,7 @@ namespace ElvaRo.WinForms.Trader
         {
             // The label length is measured in DIPs and converted to pixels before the vertical
             // offset is added.
-            double height = DpiHelper.DipToPx((float)chart.MeasureText(Localization.Strings.LOGARITHMIC, _dataCursor._xLabel.TextStyle.Font).X) + _dataCursor._xLabel.LocationRelativeOffset.Y;
+            double height = DpiHelper.DipToPx((float)_chart.MeasureText(Localization.Strings.LOGARITHMIC, _dataCursor._xLabel.TextStyle.Font).X) + _dataCursor._xLabel.LocationRelativeOffset.Y;
             // The X axis is only widened past 80 px, never narrowed here.
             if (height > 80)
             {
@@ -367,20 +367,20 @@ namespace ElvaRo.WinForms.Trader
         {
             if (value)
             {
-                chart.ViewXY.ZoomPanOptions.WheelZooming = WheelZooming.Horizontal;
-                chart.ViewXY.ZoomPanOptions.DevicePrimaryButtonAction = UserInteractiveDeviceButtonAction.Pan;
+                _chart.ViewXY.ZoomPanOptions.WheelZooming = WheelZooming.Horizontal;
+                _chart.ViewXY.ZoomPanOptions.DevicePrimaryButtonAction = UserInteractiveDeviceButtonAction.Pan;
                 _dataCursor.SetFocus(true);
             }
             else
             {
-                chart.ViewXY.ZoomPanOptions.WheelZooming = WheelZooming.Off;
-                chart.ViewXY.ZoomPanOptions.DevicePrimaryButtonAction = UserInteractiveDeviceButtonAction.None;
+                _chart.ViewXY.ZoomPanOptions.WheelZooming = WheelZooming.Off;
+                _chart.ViewXY.ZoomPanOptions.DevicePrimaryButtonAction = UserInteractiveDeviceButtonAction.None;
                 _dataCursor.SetFocus(false);
             }
         }
         private void _drawingTools_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
-            chart.BeginUpdate();
+            _chart.BeginUpdate();
             if (e.Action == NotifyCollectionChangedAction.Add)
             {
                 List<DrawingTool> toBeGrabbed = new List<DrawingTool>();
@@ -388,7 +388,7 @@ namespace ElvaRo.WinForms.Trader
                 {
                     // Same Trial rule as for indicators, but counted against drawingTools itself
                     // rather than a separate list.
-                    if (level == LicenseLevel.Trial && drawingTools.Count < _Limiter)
+                    if (level == LicenseLevel.Trial && _drawingTools.Count < _Limiter)
                     {
                         string[] strArr = newDrawingTool.ToString().Split('.');
                         if (!BasicBoth.Contains(strArr[strArr.Length - 1]))
@@ -402,7 +402,7 @@ namespace ElvaRo.WinForms.Trader
                     }
                     // A None licence rejects every drawing tool, and a Trial licence rejects them
                     // once drawingTools holds _Limiter items.
-                    if (level == LicenseLevel.None || (level == LicenseLevel.Trial && drawingTools.Count >= _Limiter))
+                    if (level == LicenseLevel.None || (level == LicenseLevel.Trial && _drawingTools.Count >= _Limiter))
                     {
                         newDrawingTool.SetChart(this);
                         newDrawingTool.RemoveAndDisposeIt();
@@ -425,11 +425,11 @@ namespace ElvaRo.WinForms.Trader
                     ((DrawingTool)drawingTool).RemoveAndDisposeIt();
                 }
             }
-            chart.EndUpdate();
+            _chart.EndUpdate();
         }
         private void Heatmaps_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
-            chart.BeginUpdate();
+            _chart.BeginUpdate();
             if (e.Action == NotifyCollectionChangedAction.Add)
             {
                 foreach (Heatmap newHeatmap in e.NewItems)
@@ -453,16 +453,16 @@ namespace ElvaRo.WinForms.Trader
                     ((Heatmap)heatmap).RemoveIt();
                 }
             }
-            chart.EndUpdate();
+            _chart.EndUpdate();
         }
         /// <summary>
         /// Removes all currently shown indicators from the chart.
         /// </summary>
         public void DisposeAllIndicators()
         {
-            if (chart != null)
+            if (_chart != null)
             {
-                chart.BeginUpdate();
+                _chart.BeginUpdate();
                 // Iterates a copy, because each Remove raises CollectionChanged and changes
                 // Indicators during the loop.
                 foreach (Indicator indicator in Indicators.ToList())
@@ -470,7 +470,7 @@ namespace ElvaRo.WinForms.Trader
                     // Disposal happens in the Remove branch of _indicators_CollectionChanged.
                     Indicators.Remove(indicator);
                 }
-                chart.EndUpdate();
+                _chart.EndUpdate();
             }
         }
         /// <summary>
@@ -478,16 +478,16 @@ namespace ElvaRo.WinForms.Trader
         /// </summary>
         public void DisposeAllDrawingTools()
         {
-            if (chart != null)
+            if (_chart != null)
             {
-                chart.BeginUpdate();
+                _chart.BeginUpdate();
                 // Iterates a copy for the same reason as DisposeAllIndicators. Disposal runs in
                 // _drawingTools_CollectionChanged.
                 foreach (DrawingTool drawingTool in this.DrawingTools.ToList())
                 {
                     this.DrawingTools.Remove(drawingTool);
                 }
-                chart.EndUpdate();
+                _chart.EndUpdate();
             }
         }
         /// <summary>
@@ -499,7 +499,7 @@ namespace ElvaRo.WinForms.Trader
         {
             // Does nothing before the chart exists, including leaving indicators and drawing tools
             // untouched.
-            if (chart != null)
+            if (_chart != null)
             {
                 seriesHighLow.Clear();
                 seriesOpenClose.Clear();
@@ -542,7 +542,7 @@ namespace ElvaRo.WinForms.Trader
                     // Each flag is reset before its work runs, so a render triggered from inside
                     // the block does not repeat the same work.
                     updateIndicatorPositions = true;
-                    foreach (ConstantLine line in chart.ViewXY.ConstantLines)
+                    foreach (ConstantLine line in _chart.ViewXY.ConstantLines)
                     {
                         if (line.Title.Text == Localization.Strings.NoDataFound)
                         {
@@ -554,7 +554,7 @@ namespace ElvaRo.WinForms.Trader
                 {
                     updateFibonacciArcsX = false;
                     List<DrawingTool> toBeGrabbed = new List<DrawingTool>();
-                    foreach (DrawingTool drawingTool in drawingTools)
+                    foreach (DrawingTool drawingTool in _drawingTools)
                     {
                         toBeGrabbed.Add(drawingTool);
                     }
@@ -644,7 +644,7 @@ namespace ElvaRo.WinForms.Trader
         }
         private void Chart_MarginsChanged(object sender, MarginsChangedEventArgs e)
         {
-            chart.BeginUpdate();
+            _chart.BeginUpdate();
             HandleIndicatorClosingMessages();
             foreach (Indicator indicator in Indicators)
             {
@@ -656,11 +656,11 @@ namespace ElvaRo.WinForms.Trader
             // Close buttons were just repositioned here, so the deferred update in Chart_Rendered
             // is cancelled.
             _updateIndicatorsCloseButton = false;
-            chart.EndUpdate();
+            _chart.EndUpdate();
         }
         private void chart_ColorThemeChanged(object sender, LightningChart.ColorThemeChangedEvent e)
         {
-            chart.BeginUpdate();
+            _chart.BeginUpdate();
             // All three X axes get a fully transparent colour, alpha 0, before the theme is
             // applied.
             axisX.AxisColor = Color.FromArgb(0, 255, 255, 255);
@@ -697,7 +697,7 @@ namespace ElvaRo.WinForms.Trader
                     SetAppearance(Appearance.Wall);
                     break;
             }
-            chart.EndUpdate();
+            _chart.EndUpdate();
             // Cleared after EndUpdate so the next setup pass runs again under the new theme.
             initiated = false;
         }
@@ -743,8 +743,8 @@ namespace ElvaRo.WinForms.Trader
         /// <param name="maximum">Gets the Y-axis maximum value.</param>
         public void GetYAxisMinMax(out double minimum, out double maximum)
         {
-            minimum = axisY.Minimum;
-            maximum = axisY.Maximum;
+            minimum = _priceAxis.Minimum;
+            maximum = _priceAxis.Maximum;
         }
 
         /// <summary>
@@ -835,11 +835,11 @@ namespace ElvaRo.WinForms.Trader
                 // custom one.
                 foreach (ToggleButton btn in GetAllRangeButtons())
                 {
-                    btn._btnState = false;
+                    btn.IsChecked = false;
                     btn.Font = new Font(btn.Font, FontStyle.Regular);
                     btn.BackColor = ColorButtons[(int)SystemColors].MenuBackground;
                 }
-                RangeButtonCustom._btnState = false;
+                RangeButtonCustom.IsChecked = false;
             }
         }
 
@@ -855,7 +855,7 @@ namespace ElvaRo.WinForms.Trader
             chartButton = true;
             // When the custom range button is active, its handler does the opening and no progress
             // is started here.
-            if(RangeButtonCustom._btnState)
+            if(RangeButtonCustom.IsChecked)
             {
                 currentChart(RangeButtonCustom, null);
                 return;
@@ -882,11 +882,11 @@ namespace ElvaRo.WinForms.Trader
                 _endTime = endTime;
                 foreach (ToggleButton btn in GetAllRangeButtons())
                 {
-                    btn._btnState = false;
+                    btn.IsChecked = false;
                     btn.Font = new Font(btn.Font, FontStyle.Regular);
                     btn.BackColor = ColorButtons[(int)SystemColors].MenuBackground;
                 }
-                RangeButtonCustom._btnState = false;
+                RangeButtonCustom.IsChecked = false;
                 SetOpeningProgress(Symbol, startTime, endTime);
             }
             else
@@ -907,7 +907,7 @@ namespace ElvaRo.WinForms.Trader
                 chartButton = true;
                 // Same branch as OpenSymbol: the custom range handler takes over when that button
                 // is active.
-                if (RangeButtonCustom._btnState)
+                if (RangeButtonCustom.IsChecked)
                 {
                     currentChart(RangeButtonCustom, null);
                     return;

@@ -37,10 +37,10 @@ namespace ElvaRo.WinForms.Trader
             // Rendering is suppressed for this event and redone at EndUpdate, so all axis, label
             // and indicator changes show up as one frame.
             e.CancelRendering = true;
-            chart.BeginUpdate();
+            _chart.BeginUpdate();
             double Min = e.NewMin;
             double Max = e.NewMax;
-            if (_raw != null && _raw.Length > 0)
+            if (_ohlcData != null && _ohlcData.Length > 0)
             {
                 // When the view reaches the first or last bar, it is widened by 0.2 bar so the
                 // edge candle is not cut off. For example, 0..99 on 100 bars becomes -0.2..99.2.
@@ -48,15 +48,15 @@ namespace ElvaRo.WinForms.Trader
                 {
                     // Detaching the handler stops the range change from raising this event again
                     // on itself.
-                    xAxis.RangeChanged -= XAxisRangeChanged;
+                    _xAxis.RangeChanged -= XAxisRangeChanged;
                     Min = -(0.2);
-                    xAxis.RangeChanged += XAxisRangeChanged;
+                    _xAxis.RangeChanged += XAxisRangeChanged;
                 }
-                if (e.NewMax == _raw.Length - 1)
+                if (e.NewMax == _ohlcData.Length - 1)
                 {
-                    xAxis.RangeChanged -= XAxisRangeChanged;
+                    _xAxis.RangeChanged -= XAxisRangeChanged;
                     Max += (0.2);
-                    xAxis.RangeChanged += XAxisRangeChanged;
+                    _xAxis.RangeChanged += XAxisRangeChanged;
                 }
             }
             UpdateIndicators(_indicators.ToList(), IndicatorUpdateFlags.Appearance);
@@ -76,7 +76,7 @@ namespace ElvaRo.WinForms.Trader
             {
                 SetYAxesToPercentage(true);
             }
-            if (_raw == null || _raw.Length < 1)
+            if (_ohlcData == null || _ohlcData.Length < 1)
             {
                 // Sentinel values are reset so the next auto-scale pass can lower the minimum or
                 // raise the maxima from scratch.
@@ -87,7 +87,7 @@ namespace ElvaRo.WinForms.Trader
                 item.Set(double.MinValue);
             }
 
-            chart.EndUpdate();
+            _chart.EndUpdate();
         }
 
         private void XAxisValueRangeChanged(object sender, RangeChangedEventArgs e)
@@ -98,9 +98,9 @@ namespace ElvaRo.WinForms.Trader
                 SetYAxesToPercentage(true);
             }
             BeginUpdate();
-            double[] open = OhlcDataRoutines.GetOpenValuesFromOhlcData(_raw);
-            double[] close = OhlcDataRoutines.GetCloseValuesFromOhlcData(_raw);
-            double[] volume = OhlcDataRoutines.GetVolumeValuesFromOhlcData(_raw);
+            double[] open = OhlcDataRoutines.GetOpenValuesFromOhlcData(_ohlcData);
+            double[] close = OhlcDataRoutines.GetCloseValuesFromOhlcData(_ohlcData);
+            double[] volume = OhlcDataRoutines.GetVolumeValuesFromOhlcData(_ohlcData);
             double[] openDates = volumeDatesCoords;
             foreach (Indicator item in Indicators)
             {
@@ -143,7 +143,7 @@ namespace ElvaRo.WinForms.Trader
             licenseErrorAnnotation.Text = message;
             // Places the annotation 100 pixels to the right of the chart title, at 80% of the
             // title's height.
-            licenseErrorAnnotation.LocationScreenCoords.SetValues(chart.Title.DrawRectangle.X + chart.Title.DrawRectangle.Width + 100, chart.Title.DrawRectangle.Y + chart.Title.DrawRectangle.Height * 0.8);
+            licenseErrorAnnotation.LocationScreenCoords.SetValues(_chart.Title.DrawRectangle.X + _chart.Title.DrawRectangle.Width + 100, _chart.Title.DrawRectangle.Y + _chart.Title.DrawRectangle.Height * 0.8);
         }
 
         private void UpdateTimeScaleBins(bool forceUpdate = false)
@@ -151,10 +151,10 @@ namespace ElvaRo.WinForms.Trader
             if (_stockSeries == null || volumeDatesCoords == null) return;
             // Compares the first and last loaded timestamps, not the visible range. This flag
             // decides whether the grid ticks follow day labels (under 60 days) or month labels.
-            bool lessThanTwoMonths = (_timeValues[_timeValues.Length - 1] - _timeValues[0]).TotalDays < 60;
+            bool lessThanTwoMonths = (_timeStamps[_timeStamps.Length - 1] - _timeStamps[0]).TotalDays < 60;
 
-            currentMin = xAxis.Minimum;
-            currentMax = xAxis.Maximum;
+            currentMin = _xAxis.Minimum;
+            currentMax = _xAxis.Maximum;
             double range = currentMax - currentMin;
             //Stop update if the drawn range is between the last update +- 10%
             bool update = forceUpdate;
@@ -177,13 +177,13 @@ namespace ElvaRo.WinForms.Trader
             // can run in parallel without locking.
             System.Threading.Tasks.Parallel.For(0, sizeX, bin =>
             {
-                timeScaleBinsCoord[bin] = xAxis.ValueToCoord(datesCoord[bin], true);
+                timeScaleBinsCoord[bin] = _xAxis.ValueToCoord(datesCoord[bin], true);
             });
 
             // All existing markers and custom ticks are disposed before the new set is built, so
             // every marker on the view must come from this method.
-            chartView.ChartEventMarkers.DisposeAllAndClear();
-            xAxis.CustomTicks.DisposeAllAndClear();
+            _viewXY.ChartEventMarkers.DisposeAllAndClear();
+            _xAxis.CustomTicks.DisposeAllAndClear();
 
             List<CustomAxisTick> ticks = new List<CustomAxisTick>();
             List<ChartEventMarker> chartTimeLabels = new List<ChartEventMarker>();
@@ -194,7 +194,7 @@ namespace ElvaRo.WinForms.Trader
             float[] tickMinCoord = new float[sizeX];
             float[] tickMaxCoord = new float[sizeX];
 
-            DateTime prevDate = _timeValues[0];
+            DateTime prevDate = _timeStamps[0];
             int year = prevDate.Year, lastYear, yearBinIndex = 0;
             int month = prevDate.Month, nextMonth, monthBinIndex = 0;
             int day = prevDate.Day, nextDay;
@@ -204,7 +204,7 @@ namespace ElvaRo.WinForms.Trader
             if (ShowTimeLabels)
             {
                 chartTimeLabels.Add(GetEventMarker(year.ToString(), datesCoord[0], 2, true));
-                chartTimeLabels.Add(GetEventMarker(_timeValues[0].ToString("MMM"), datesCoord[0], 1, true));
+                chartTimeLabels.Add(GetEventMarker(_timeStamps[0].ToString("MMM"), datesCoord[0], 1, true));
                 rowLabel = GetEventMarker(day.ToString(), datesCoord[0], 0, true);
                 ticks.Add(GetCustomAxisTick(datesCoord[0]));
                 chartTimeLabels.Add(rowLabel);
@@ -234,9 +234,9 @@ namespace ElvaRo.WinForms.Trader
                     if (hasVisibleLabel[i])
                     {
                         tickMinCoord[i] = timeScaleBinsCoord[i];
-                        tickMaxCoord[i] = tickMinCoord[i] + chart.MeasureText("AA", rowLabel.Label.Font).X + minXStepDistance;
+                        tickMaxCoord[i] = tickMinCoord[i] + _chart.MeasureText("AA", rowLabel.Label.Font).X + minXStepDistance;
                     }
-                    nextDay = _timeValues[i].Day;
+                    nextDay = _timeStamps[i].Day;
                     // A day label is considered only on the first bar of a new calendar day, so
                     // several bars within one day produce at most one label.
                     if (nextDay != day)
@@ -251,8 +251,8 @@ namespace ElvaRo.WinForms.Trader
                             // "AA" stands in for the width of a two-digit day number. A label is
                             // placed only if it starts past the end of the previous day label and
                             // does not overlap any month or year slot in the visible range.
-                            float labelWidth = chart.MeasureText("AA", lastLabel.Label.Font).X;
-                            float lastLabelEndCoord = xAxis.ValueToCoord(lastLabel.XValue, true) + labelWidth;
+                            float labelWidth = _chart.MeasureText("AA", lastLabel.Label.Font).X;
+                            float lastLabelEndCoord = _xAxis.ValueToCoord(lastLabel.XValue, true) + labelWidth;
                             float dayCoord = timeScaleBinsCoord[i];
                             if (lastLabelEndCoord < dayCoord)
                             {
@@ -287,7 +287,7 @@ namespace ElvaRo.WinForms.Trader
                     if (drawLabel)
                     {
                         #region Month
-                        nextMonth = _timeValues[i].Month;
+                        nextMonth = _timeStamps[i].Month;
                         if (nextMonth != month)
                         {
                             month = nextMonth;
@@ -297,14 +297,14 @@ namespace ElvaRo.WinForms.Trader
                             if (timeScaleBinsCoord[i] >= timeScaleBinsCoord[monthBinIndex] + 20)
                             {
                                 monthBinIndex = i;
-                                chartTimeLabels.Add(GetEventMarker(_timeValues[i].ToString("MMM"), datesCoord[i], 1, true));
+                                chartTimeLabels.Add(GetEventMarker(_timeStamps[i].ToString("MMM"), datesCoord[i], 1, true));
                                 if(!lessThanTwoMonths) ticks.Add(GetCustomAxisTick(datesCoord[i]));
                                 hasVisibleLabel[i] = true;
                             }
                         }
                         #endregion
                         #region Year
-                        lastYear = _timeValues[i].Year;
+                        lastYear = _timeStamps[i].Year;
                         if (lastYear > year)
                         {
                             year = lastYear;
@@ -331,9 +331,9 @@ namespace ElvaRo.WinForms.Trader
                     // pixels after the previous week label.
                     if (i - 1 > 0)
                     {
-                        if (_timeValues[i].Day != _timeValues[i - 1].Day)
+                        if (_timeStamps[i].Day != _timeStamps[i - 1].Day)
                         {
-                            currentWeekNum = ChartRoutines.GetIso8601WeekOfYear(_timeValues[i]);
+                            currentWeekNum = ChartRoutines.GetIso8601WeekOfYear(_timeStamps[i]);
                             if (currentWeekNum != lastWeekNum)
                             {
                                 lastWeekNum = currentWeekNum;
@@ -346,9 +346,9 @@ namespace ElvaRo.WinForms.Trader
                 #endregion
             }
 
-            chartView.ChartEventMarkers.AddRange(chartTimeLabels);
-            xAxis.CustomTicks.AddRange(ticks);
-            xAxis.InvalidateCustomTicks();
+            _viewXY.ChartEventMarkers.AddRange(chartTimeLabels);
+            _xAxis.CustomTicks.AddRange(ticks);
+            _xAxis.InvalidateCustomTicks();
             #endregion
         }
 
@@ -388,7 +388,7 @@ namespace ElvaRo.WinForms.Trader
 
         private CustomAxisTick GetCustomAxisTick(double xValue)
         {
-            return new CustomAxisTick(xAxis, xValue, "", 0, true, ElvaRo.WinForms.Trader.Definitions.AppearanceSettings.GridLineColor, CustomTickStyle.Grid);
+            return new CustomAxisTick(_xAxis, xValue, "", 0, true, ElvaRo.WinForms.Trader.Definitions.AppearanceSettings.GridLineColor, CustomTickStyle.Grid);
         }
 
         private void FormattedRangeChanged(object sender, RangeChangedEventArgs e)
@@ -411,16 +411,16 @@ namespace ElvaRo.WinForms.Trader
                 mainPriceAxis.CustomTicksEnabled = true;
                 mainPriceAxis.AutoFormatLabels = false;
                 mainPriceAxis.CustomTicks.Clear();
-                if (_raw.Length != 0)
+                if (_ohlcData.Length != 0)
                 {
-                    double[] close = OhlcDataRoutines.GetCloseValuesFromOhlcData(_raw);
-                    double visibleMin = xAxis.Minimum;
+                    double[] close = OhlcDataRoutines.GetCloseValuesFromOhlcData(_ohlcData);
+                    double visibleMin = _xAxis.Minimum;
                     // The 100% reference is the close of the first bar at or after the left edge
                     // of the view. If the view starts past the data, the last close is used
                     // instead, and if it starts before bar 0, close[0] is used.
                     symbolAutoInitial = close[0];
 
-                    if (visibleMin > _raw.Length - 1)
+                    if (visibleMin > _ohlcData.Length - 1)
                     {
                         symbolAutoInitial = close[close.Length - 1];
                     }
@@ -556,19 +556,19 @@ namespace ElvaRo.WinForms.Trader
             // ReturnOriginalMousePanning runs.
             _gestureCancelProcessing = true;
             _dataCursor.ActivateDataCursor(false);
-            foreach (AxisY item in chartView.YAxes)
+            foreach (AxisY item in _viewXY.YAxes)
             {
                 // All visible Y axes are enabled first. Then the axes in every segment that does
                 // not contain the pointer are disabled, so only the hovered pane pans.
                 if (item.Visible) ((AxisXYBase)item).PanningEnabled = true;
             }
-            GraphSegmentInfo info = chartView.GetGraphSegmentInfo();
+            GraphSegmentInfo info = _viewXY.GetGraphSegmentInfo();
             for (int i = 0; i < info.SegmentCount; i++)
             {
                 if (mouseCoordinates.Y >= info.SegmentTops[i] && mouseCoordinates.Y <= info.SegmentBottoms[i]) { /*PANNING ALLOWED!*/}
                 else
                 {
-                    foreach (AxisY item in chartView.GetYAxesInSegment(i))
+                    foreach (AxisY item in _viewXY.GetYAxesInSegment(i))
                     {
                         ((AxisXYBase)item).PanningEnabled = false;
                     }
@@ -578,7 +578,7 @@ namespace ElvaRo.WinForms.Trader
 
         private void ReturnOriginalMousePanning()
         {
-            foreach (AxisY item in chartView.YAxes)
+            foreach (AxisY item in _viewXY.YAxes)
             {
                 if (item.Visible) ((AxisXYBase)item).PanningEnabled = true;
             }
@@ -588,7 +588,7 @@ namespace ElvaRo.WinForms.Trader
 
         private void Chart2D_MouseDoubleClick(object sender, MouseEventArgs e)
         {
-            xAxis.Fit(out _, true);
+            _xAxis.Fit(out _, true);
         }
 
         private void ScreenCoordinateAxis_MouseDoubleClick(object sender, MouseEventArgs e)
@@ -620,8 +620,8 @@ namespace ElvaRo.WinForms.Trader
         {
             if (AxisOnRight)
             {
-                int textWidth = chart.MeasureText(mainPriceAxis.Title.Text, mainPriceAxis.Title.Font).X;
-                int yAxisWidth = chartView.GetMarginsRect(false).Width;
+                int textWidth = _chart.MeasureText(mainPriceAxis.Title.Text, mainPriceAxis.Title.Font).X;
+                int yAxisWidth = _viewXY.GetMarginsRect(false).Width;
                 // When the axis is on the right, the title is pushed to the outer edge of the
                 // margin, keeping a 5 pixel gap.
                 mainPriceAxis.Title.DistanceToAxis = yAxisWidth - textWidth - 5;
@@ -637,13 +637,13 @@ namespace ElvaRo.WinForms.Trader
             // Only applies with more than one segment. The line moves to the midpoint between the
             // bottom of the previous segment and the top of its own segment, so it assumes the
             // axis is not in segment 0.
-            if (chartView.AxisLayout.Segments.Count > 1)
+            if (_viewXY.AxisLayout.Segments.Count > 1)
             {
-                GraphSegmentInfo info = chartView.GetGraphSegmentInfo();
-                int seg = chartView.YAxes[line.AssignYAxisIndex].SegmentIndex;
+                GraphSegmentInfo info = _viewXY.GetGraphSegmentInfo();
+                int seg = _viewXY.YAxes[line.AssignYAxisIndex].SegmentIndex;
                 float tickValue = (info.SegmentBottoms[seg-1] + info.SegmentTops[seg]) / 2f;               
                 double newValue = 0;
-                chartView.YAxes[line.AssignYAxisIndex].CoordToValue(tickValue, out newValue, false);
+                _viewXY.YAxes[line.AssignYAxisIndex].CoordToValue(tickValue, out newValue, false);
                 line.Value = newValue;
             }
         }

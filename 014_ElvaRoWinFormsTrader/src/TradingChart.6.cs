@@ -31,7 +31,7 @@ namespace ElvaRo.WinForms.Trader
         {
             // All tool updates run inside one BeginUpdate/EndUpdate pair, so the chart redraws
             // once after every tool has been recalculated rather than once per tool.
-            _vChart.BeginUpdate();
+            _chart.BeginUpdate();
             foreach (DrawingTools.DrawingTool tool in tools)
             {
                 if (flags == DrawingToolsUpdateFlags.Calculations)
@@ -213,7 +213,7 @@ namespace ElvaRo.WinForms.Trader
                     #endregion
                 }
             }
-            _vChart.EndUpdate();
+            _chart.EndUpdate();
         }
 
         /// <summary>
@@ -225,9 +225,9 @@ namespace ElvaRo.WinForms.Trader
         public void BeginUpdate()
         {
             // Does nothing until the inner chart exists, so it can be called at any time.
-            if (_vChart != null)
+            if (_chart != null)
             {
-                _vChart.BeginUpdate();
+                _chart.BeginUpdate();
             }
         }
 
@@ -236,9 +236,9 @@ namespace ElvaRo.WinForms.Trader
         /// </summary>
         public void EndUpdate()
         {
-            if (_vChart != null)
+            if (_chart != null)
             {
-                _vChart.EndUpdate();
+                _chart.EndUpdate();
             }
         }
 
@@ -256,9 +256,9 @@ namespace ElvaRo.WinForms.Trader
             // After a successful export the chart is fully repainted, because the export may
             // temporarily change chart dimensions. The method returns false when there is no chart
             // or the export fails.
-            if (_vChart != null && _vChart.SaveToFile(fileName, width, height, AllowScreenCoordinateChanges))
+            if (_chart != null && _chart.SaveToFile(fileName, width, height, AllowScreenCoordinateChanges))
             {
-                _vChart.FullRepaint();
+                _chart.FullRepaint();
                 return true;
             } else
             {
@@ -280,9 +280,9 @@ namespace ElvaRo.WinForms.Trader
         {
             // Repainting after a successful write restores the on-screen chart. Returns false when
             // there is no chart or the write fails.
-            if (_vChart != null && _vChart.SaveToStream(stream, format, width, height, AllowScreenCoordinateChanges))
+            if (_chart != null && _chart.SaveToStream(stream, format, width, height, AllowScreenCoordinateChanges))
             {
-                _vChart.FullRepaint();
+                _chart.FullRepaint();
                 return true;
             } else
             {
@@ -301,12 +301,12 @@ namespace ElvaRo.WinForms.Trader
         /// <returns></returns>
         public bool CopyToClipboard(ClipboardImageFormat format, int width, int height, bool AllowScreenCoordinateChanges = true)
         {
-            if (_vChart != null)
+            if (_chart != null)
             {
                 // The on-screen chart is repainted only after a successful copy.
-                if (_vChart.CopyToClipboard(format, width, height, AllowScreenCoordinateChanges))
+                if (_chart.CopyToClipboard(format, width, height, AllowScreenCoordinateChanges))
                 {
-                    _vChart.FullRepaint();
+                    _chart.FullRepaint();
                     return true;
                 }
                 else
@@ -327,9 +327,9 @@ namespace ElvaRo.WinForms.Trader
         {
             // Bars and candles are drawn fully opaque (alpha 255) while the mouse is over the
             // chart.
-            if (_bars != null && _bars.Visible)
+            if (_stockSeries != null && _stockSeries.Visible)
             {
-                ChangeFillTransparency(_bars, 255);
+                ChangeFillTransparency(_stockSeries, 255);
             }
         }
 
@@ -338,10 +338,10 @@ namespace ElvaRo.WinForms.Trader
         /// </summary>
         void MouseHasExitted(object sender, MouseEventArgs e)
         {
-            if (_bars != null && _bars.Visible)
+            if (_stockSeries != null && _stockSeries.Visible)
             {
                 // When the mouse leaves, they drop back to alpha 150.
-                ChangeFillTransparency(_bars, 150);
+                ChangeFillTransparency(_stockSeries, 150);
             }
         }
 
@@ -350,7 +350,7 @@ namespace ElvaRo.WinForms.Trader
         /// </summary>
         void ChangeFillTransparency(SeriesBaseXY series, byte alpha)
         {
-            _vChart.BeginUpdate();
+            _chart.BeginUpdate();
             // Series other than StockSeries are left unchanged.
             if (series is StockSeries)
             {
@@ -372,7 +372,7 @@ namespace ElvaRo.WinForms.Trader
                 col = bars.ColorStickDown;
                 bars.ColorStickDown = Color.FromArgb(alpha, col.R, col.G, col.B);
             }
-            _vChart.EndUpdate();
+            _chart.EndUpdate();
         }
 
         /// <summary>
@@ -607,16 +607,16 @@ namespace ElvaRo.WinForms.Trader
                 // Currency and title are replaced only when they differ from notUsed, so the
                 // previous legend values can be kept.
                 if (currency != notUsed)
-                    _legend.Currency = currency;
+                    _securityInfo.Currency = currency;
                 if (title != notUsed)
-                    _legend.Name = title;
-                _legend.ExchangeShort = "";
-                _legend.ExchangeLong = "";
-                _legend.Price = 0;
-                _legend.Symbol = "";
-                _legend.Region = "";
-                _legend.TimeZone = "";
-                _legend.Type = "";
+                    _securityInfo.Name = title;
+                _securityInfo.ExchangeShort = "";
+                _securityInfo.ExchangeLong = "";
+                _securityInfo.Price = 0;
+                _securityInfo.Symbol = "";
+                _securityInfo.Region = "";
+                _securityInfo.TimeZone = "";
+                _securityInfo.Type = "";
                 _legendMode_ExternalData = false;
                 _dataUpdated_new = true;
                 // Loading new data clears any pressed range button, because a selected range no
@@ -651,7 +651,7 @@ namespace ElvaRo.WinForms.Trader
 
             MakePrimaryIndicatorsCalculations(data);
 
-            _vChart.BeginUpdate();
+            _chart.BeginUpdate();
 
             if (!updateFromBegin)
             {
@@ -673,7 +673,7 @@ namespace ElvaRo.WinForms.Trader
 
             if (PriceChartType == PriceChartType.CandleSticks || PriceChartType == PriceChartType.Bars)
             {
-                _bars.DataPoints = BarSeriesData_AddOhlcBars(data);
+                _stockSeries.DataPoints = BarSeriesData_AddOhlcBars(data);
             }
             else if (PriceChartType == PriceChartType.Line)
             {
@@ -681,14 +681,14 @@ namespace ElvaRo.WinForms.Trader
             }
             else if (PriceChartType == PriceChartType.Mountain)
             {
-                _mountain.Points = HighLowSeriesData_AddOhlcBars(data, _visibleVolumes);
+                _highLowSeries.Points = HighLowSeriesData_AddOhlcBars(data, _visibleVolumes);
                 _lineSeries.Points = LineSeriesData_AddOhlcBars(data, _visibleVolumes);
             }        
 
             if (!updateFromBegin)
             {
-                _vChart.Title.Text = _legend.ToString();
-                _chart.Title.Text = _legend.Currency == "" ? _legend.Name : _legend.Name + ", " + _legend.Currency;
+                _chart.Title.Text = _securityInfo.ToString();
+                _chart.Title.Text = _securityInfo.Currency == "" ? _securityInfo.Name : _securityInfo.Name + ", " + _securityInfo.Currency;
                 // Downsampling is only redone on a full load; the append path leaves it as is.
                 DownSample();
             }
@@ -728,7 +728,7 @@ namespace ElvaRo.WinForms.Trader
             _infoPanel.UpdateSecondaryValues(GetSecondaryInfoValues());
 
             OhlcDataModified?.Invoke();
-            _vChart.EndUpdate();            
+            _chart.EndUpdate();            
             // The new-data flag is cleared last, after every consumer of it has run.
             _dataUpdated_new = false;
         }
@@ -744,21 +744,21 @@ namespace ElvaRo.WinForms.Trader
                 {
                     if (currency != notUsed)
                     {
-                        _legend.Currency = currency;
+                        _securityInfo.Currency = currency;
                     }
 
                     if (title != notUsed)
                     {
-                        _legend.Name = title;
+                        _securityInfo.Name = title;
                     }
 
-                    _legend.ExchangeShort = "";
-                    _legend.ExchangeLong = "";
-                    _legend.Price = 0;
-                    _legend.Symbol = "";
-                    _legend.Region = "";
-                    _legend.TimeZone = "";
-                    _legend.Type = "";
+                    _securityInfo.ExchangeShort = "";
+                    _securityInfo.ExchangeLong = "";
+                    _securityInfo.Price = 0;
+                    _securityInfo.Symbol = "";
+                    _securityInfo.Region = "";
+                    _securityInfo.TimeZone = "";
+                    _securityInfo.Type = "";
                 }
 
                 foreach (ToggleButton btn in GetAllRangeButtons())
@@ -840,7 +840,7 @@ namespace ElvaRo.WinForms.Trader
         void YourData_Update(OhlcData[] data, bool updateFromBegin, bool zoomtofit = false)
         {
             if (data == null || data.Length < 1) { UpdateXAxisText("No data"); return; }
-            _vChart.BeginUpdate();
+            _chart.BeginUpdate();
 
             if (!updateFromBegin)
             {
@@ -860,7 +860,7 @@ namespace ElvaRo.WinForms.Trader
 
             if (PriceChartType == PriceChartType.CandleSticks || PriceChartType == PriceChartType.Bars)
             {
-                _bars.AddPoints(BarSeriesData_AddOhlcBars(data), false);
+                _stockSeries.AddPoints(BarSeriesData_AddOhlcBars(data), false);
             }
             else if (PriceChartType == PriceChartType.Line)
             {
@@ -868,14 +868,14 @@ namespace ElvaRo.WinForms.Trader
             }
             else if (PriceChartType == PriceChartType.Mountain)
             {
-                _mountain.AddValues(HighLowSeriesData_AddOhlcBars(data, data2));
+                _highLowSeries.AddValues(HighLowSeriesData_AddOhlcBars(data, data2));
                 _lineSeries.AddPoints(LineSeriesData_AddOhlcBars(data, data2), false);
             }            
 
             if (!updateFromBegin)
             {
-                _vChart.Title.Text = _legend.ToString();
-                _chart.Title.Text = _legend.Currency == "" ? _legend.Name : _legend.Name + ", " + _legend.Currency;
+                _chart.Title.Text = _securityInfo.ToString();
+                _chart.Title.Text = _securityInfo.Currency == "" ? _securityInfo.Name : _securityInfo.Name + ", " + _securityInfo.Currency;
             }
 
             // Unlike a full load, an append clears drawing tools whenever automatic clearing is
@@ -910,7 +910,7 @@ namespace ElvaRo.WinForms.Trader
             _infoPanel.UpdatePrimaryValues(GetPrimaryInfoValues());
             _infoPanel.UpdateSecondaryValues(GetSecondaryInfoValues());
             OhlcDataModified?.Invoke();
-            _vChart.EndUpdate();
+            _chart.EndUpdate();
             _dataUpdated_new = false;
         }
 

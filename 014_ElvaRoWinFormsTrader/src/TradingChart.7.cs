@@ -75,16 +75,16 @@ namespace ElvaRo.WinForms.Trader
 			}
 
 			// Re-calculate all the indicators.
-			ModifyIndicators(_indicators.ToList(), IndicatorUpdateFlags.Appearance | IndicatorUpdateFlags.Data);
+			UpdateIndicators(_indicators.ToList(), IndicatorUpdateFlags.Appearance | IndicatorUpdateFlags.Data);
 			// Re-calculate all the drawing tools.
-			ModifyDrawingTools(_drawingTools.ToList(), DrawingToolsUpdateFlags.Appearance | DrawingToolsUpdateFlags.Calculations);
+			UpdateDrawingTools(_drawingTools.ToList(), DrawingToolsUpdateFlags.Appearance | DrawingToolsUpdateFlags.Calculations);
 
 			_chart.EndUpdate();
 
 			// Update the price tracker to the last data point.
-			_mainIndicatorPane.SetPriceValue(LastDataPointY());
+			_mainIndicatorPane.SetValueLabelPositionAndText(LastDataPointY());
 			// Up or down colour follows the new bar's close against its open.
-			_mainIndicatorPane.SetPriceColor(LastCandleColor());
+			_mainIndicatorPane.SetValueLabelColor(LastCandleColor());
 
 			// Raised last, once all data and visuals agree. With no subscribers nothing happens.
 			OhlcDataModified?.Invoke();

@@ -154,20 +154,20 @@ namespace ElvaRo.WinForms.Trader
 
             TimeRangeBar.BackColor = settings.BackgroundColor;
 
-            _candleSeries.ColorStickUp = settings.CandleUpColor;
-            _candleSeries.FillUp.Color = settings.CandleUpColor;
-            _candleSeries.ColorStickDown = settings.CandleDownColor;
-            _candleSeries.FillDown.Color = settings.CandleDownColor;
+            _stockSeries.ColorStickUp = settings.CandleUpColor;
+            _stockSeries.FillUp.Color = settings.CandleUpColor;
+            _stockSeries.ColorStickDown = settings.CandleDownColor;
+            _stockSeries.FillDown.Color = settings.CandleDownColor;
             // The candle border takes the down colour, but width 0 keeps it from drawing over the
             // up and down fills.
-            _candleSeries.FillBorder.Color1 = settings.CandleDownColor;
-            _candleSeries.FillBorder.Width = 0;
+            _stockSeries.FillBorder.Color1 = settings.CandleDownColor;
+            _stockSeries.FillBorder.Width = 0;
 
             // Alpha 100 of 255 keeps the area fill translucent, so the grid and other series stay
             // visible beneath it.
-            _areaSeries.Fill.Color = Color.FromArgb(100, settings.AreaFillColor);
-            _areaSeries.Fill.GradientFill = GradientFill.Solid;
-            _areaSeries.LineVisibleHigh = false;
+            _highLowSeries.Fill.Color = Color.FromArgb(100, settings.AreaFillColor);
+            _highLowSeries.Fill.GradientFill = GradientFill.Solid;
+            _highLowSeries.LineVisibleHigh = false;
 
             _lineSeries.LineStyle.Color = settings.LineSeriesColor;
 

@@ -50,7 +50,7 @@ namespace ElvaRo.WinForms.Trader
 		[NonSerialized]
 		private ElvaRo.WinForms.Charting.SeriesXY.PointLineSeries _lineSeries;
 		[NonSerialized]
-		internal IndicatorPane _mainIndicatorPane;
+		internal ValueLabel _mainIndicatorPane;
 		[NonSerialized]
 		internal AnnotationXY _primaryAnnotation;
 		[NonSerialized]
@@ -110,7 +110,7 @@ namespace ElvaRo.WinForms.Trader
 		[NonSerialized]
 		internal AppearanceSettings[] _appearanceSettings;
 		[NonSerialized]
-		internal List<IndicatorPane> _indicatorPanes;
+		internal List<ValueLabel> _indicatorPanes = new List<ValueLabel>();
 		[NonSerialized]
 		internal List<ElvaRo.WinForms.Trader.TechnicalIndicators.Indicator> _indicatorList = new List<ElvaRo.WinForms.Trader.TechnicalIndicators.Indicator>();
 		[NonSerialized]

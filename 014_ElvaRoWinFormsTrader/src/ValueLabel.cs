@@ -61,7 +61,7 @@ namespace ElvaRo.WinForms.Trader
         internal ValueLabel(TradingChart tc, AxisX axisX, AxisY axisY)
         {
             this.tc = tc;
-            this.view = tc.view;
+            this.view = tc._viewXY;
             this.axisX = axisX;
             this.axisY = axisY;
             Visible = true;
@@ -116,7 +116,7 @@ namespace ElvaRo.WinForms.Trader
         {
             // Unregisters from the chart first. After this call, any setter will throw on the
             // nulled objects.
-            tc.valueLabels.Remove(this);
+            tc._indicatorPanes.Remove(this);
             if (valueLabel != null)
             {
                 view.Annotations.Remove(valueLabel);
@@ -226,7 +226,7 @@ namespace ElvaRo.WinForms.Trader
             {
                 // For light themes the background colour is used as the text colour, to contrast
                 // with dark fills.
-                if (this.tc.appearance == Appearance.BrushedMetal || this.tc.appearance == Appearance.Paper || this.tc.appearance == Appearance.White)
+                if (this.tc._appearance == Appearance.BrushedMetal || this.tc._appearance == Appearance.Paper || this.tc._appearance == Appearance.White)
                 {
                     this.valueLabel.TextStyle.Color = Definitions.AppearanceSettings.BackgroundColor;
                 }

@@ -145,7 +145,7 @@ namespace ElvaRo.WinForms.Trader
       internal override void AttachToChart(TradingChart parentView)
       {
         base.AttachToChart(parentView);
-        _xAxis = _owner.xAxisMain; // default to main axes
+        _xAxis = _owner._xAxis; // default to main axes
         _yAxis = _owner.GetYAxis(this); // get input axis
 
         // visuals and calculations
@@ -166,7 +166,7 @@ namespace ElvaRo.WinForms.Trader
         _valueLabel = new ValueLabel(_owner, _xAxis, _yAxis);
         _valueLabel.SetBackgroundColor(LineColor);
         _valueLabel.LimitYToStackSegment(LimitYToStackSegment);
-        _owner._valueLabels.Add(_valueLabel);
+        _owner._indicatorPanes.Add(_valueLabel);
         _objectsConstructed = true;
       }
 

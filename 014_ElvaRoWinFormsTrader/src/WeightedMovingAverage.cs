@@ -40,7 +40,7 @@ namespace ElvaRo.WinForms.Trader
         _valueLabel = new ValueLabel(_owner, _xAxis, _yAxis);
         _valueLabel.SetBackgroundColor(Color);
         _valueLabel.LimitYToStackSegment(LimitYToStackSegment);
-        _owner._valueLabels.Add(_valueLabel);
+        _owner._indicatorPanes.Add(_valueLabel);
         _objectsConstructed = true;
 
       }

@@ -152,7 +152,7 @@ namespace ElvaRo.WinForms.Trader
         _valueLabel = new ValueLabel(_owner, _xAxis, _yAxisSegment);
         _valueLabel.SetBackgroundColor(LineColor);
         _valueLabel.LimitYToStackSegment(LimitYToStackSegment);
-        _owner._valueLabels.Add(_valueLabel);
+        _owner._indicatorPanes.Add(_valueLabel);
 
         _objectsConstructed = true;
       }
@@ -161,7 +161,7 @@ namespace ElvaRo.WinForms.Trader
       internal override void AttachToChart(TradingChart parentView)
       {
         base.AttachToChart(parentView);
-        _xAxis = _owner.xAxisMain; // default to main axes
+        _xAxis = _owner._xAxis; // default to main axes
         
         // visuals and calculations
         finalizeSetup();

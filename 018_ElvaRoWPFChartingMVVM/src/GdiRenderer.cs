@@ -1165,7 +1165,7 @@ internal class GdiRenderer : IDisposable
     }
   }
 
-  internal void CreateRectangle(RectangleRD rect, double angle, ColorRD color1, ColorRD color2, ref tasog result)
+  internal void CreateRectangle(RectangleRD rect, double angle, ColorRD color1, ColorRD color2, ref global::ElvaRo.RenderingEngine.DrawData result)
   {
     result = CreateRectangle(rect, angle, color1, color2, 0d);
   }
@@ -1271,14 +1271,14 @@ internal class GdiRenderer : IDisposable
     return CreateRectangle(new RectangleRD(left + position.X, top + position.Y, width, height), angle, color1, color2, angle);
   }
 
-  internal void DrawTexts(IEnumerable<tasjw> texts)
+  internal void DrawTexts(IEnumerable<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> texts)
   {
     if (texts == null)
     {
       return;
     }
 
-    foreach (tasjw text in texts)
+    foreach (global::ElvaRo.RenderingDefinitions.BatchTextDrawItem text in texts)
     {
       Brush brush = new SolidBrush(tasnc.amwjk(text.amvlw));
       RectangleRD textBounds = MeasureText(text.amvlq, text.amuxw);
@@ -1324,37 +1324,37 @@ internal class GdiRenderer : IDisposable
       float shiftY = 0f;
       // The alignment shifts the rotated text so that its bounding box ends or starts at the
       // anchor. With the other value it stays centred.
-      if (text.amvlx == tasim.amutu)
+      if (text.amvlx == global::ElvaRo.RenderingDefinitions.Alignment.amutu)
       {
         shiftX = -maxX;
       }
-      else if (text.amvlx == tasim.amutv)
+      else if (text.amvlx == global::ElvaRo.RenderingDefinitions.Alignment.amutv)
       {
         shiftX = -minX;
       }
 
-      if (text.amvly == tasim.amutu)
+      if (text.amvly == global::ElvaRo.RenderingDefinitions.Alignment.amutu)
       {
         shiftY = -maxY;
       }
-      else if (text.amvly == tasim.amutv)
+      else if (text.amvly == global::ElvaRo.RenderingDefinitions.Alignment.amutv)
       {
         shiftY = -minY;
       }
 
-      taskh font = text.amuxw;
+      global::ElvaRo.RenderingDefinitions.SharedFont font = text.amuxw;
       if (m_targetType == tasnm.amwks)
       {
         Matrix saved = m_vectorWriter.amvsf;
         m_vectorWriter.angin();
         m_vectorWriter.angir((float)(-text.amvlz));
         m_vectorWriter.angip(text.amvlv.X + shiftX, text.amvlv.Y + shiftY, MatrixOrder.Append);
-        taskh scaledFont = font;
+        global::ElvaRo.RenderingDefinitions.SharedFont scaledFont = font;
         // Vector output scales the font by the DPI factor and adds the ascent, because the vector
         // writer positions text at the baseline rather than the top of the cell.
         if (DpiHelper.amyxn.Y != 1f)
         {
-          scaledFont = new taskh(font, font.amswc * DpiHelper.amyxn.Y);
+          scaledFont = new global::ElvaRo.RenderingDefinitions.SharedFont(font, font.amswc * DpiHelper.amyxn.Y);
         }
 
         Font gdiFont = tasnc.amwjn(scaledFont);
@@ -2052,7 +2052,7 @@ internal class GdiRenderer : IDisposable
     return result;
   }
 
-  internal void DrawText(string text, PointFloat position, PointFloat origin, taskh font, ColorRD color, double angle, ref RectangleRD bounds)
+  internal void DrawText(string text, PointFloat position, PointFloat origin, global::ElvaRo.RenderingDefinitions.SharedFont font, ColorRD color, double angle, ref RectangleRD bounds)
   {
     RectangleRD textBounds = MeasureText(text, font);
     float x = position.X;
@@ -2069,10 +2069,10 @@ internal class GdiRenderer : IDisposable
       Matrix saved = m_vectorWriter.amvsf;
       m_vectorWriter.angir((float)(-angle));
       m_vectorWriter.angip(x, y, MatrixOrder.Append);
-      taskh scaledFont = font;
+      global::ElvaRo.RenderingDefinitions.SharedFont scaledFont = font;
       if (DpiHelper.amyxn.Y != 1f)
       {
-        scaledFont = new taskh(font, font.amswc * DpiHelper.amyxn.Y);
+        scaledFont = new global::ElvaRo.RenderingDefinitions.SharedFont(font, font.amswc * DpiHelper.amyxn.Y);
       }
 
       Font gdiFont = tasnc.amwjn(scaledFont);
@@ -2344,7 +2344,7 @@ internal class GdiRenderer : IDisposable
     return upList;
   }
 
-  internal void CreateTriangles(ref tasog result, PointFloat[] points, ColorRD color, bool closed)
+  internal void CreateTriangles(ref global::ElvaRo.RenderingEngine.DrawData result, PointFloat[] points, ColorRD color, bool closed)
   {
     tasmu triangles = new tasmu(tasmu.sitfw.amvjl);
     triangles.amvzo = new SolidBrush(tasnc.amwjk(color));
@@ -2355,7 +2355,7 @@ internal class GdiRenderer : IDisposable
 
   internal tasmu CreateTriangles(PointFloat[] points, ColorRD color, bool closed)
   {
-    tasog result = null;
+    global::ElvaRo.RenderingEngine.DrawData result = null;
     CreateTriangles(ref result, points, color, closed);
     return result as tasmu;
   }
@@ -2499,7 +2499,7 @@ internal class GdiRenderer : IDisposable
     }
   }
 
-  internal RectangleRD MeasureText(string text, taskh font)
+  internal RectangleRD MeasureText(string text, global::ElvaRo.RenderingDefinitions.SharedFont font)
   {
     RectangleRD bounds = default(RectangleRD);
     if (text == null || text.Length <= 0)
@@ -3132,7 +3132,7 @@ internal class GdiRenderer : IDisposable
   {
   }
 
-  internal void ExcludeRegion(tasog region)
+  internal void ExcludeRegion(global::ElvaRo.RenderingEngine.DrawData region)
   {
     if (region == null)
     {
@@ -3146,7 +3146,7 @@ internal class GdiRenderer : IDisposable
   {
   }
 
-  internal void DrawClippedSeries(tasog primitive, tasjz data, bool clipFirst, int seriesIndex)
+  internal void DrawClippedSeries(global::ElvaRo.RenderingEngine.DrawData primitive, tasjz data, bool clipFirst, int seriesIndex)
   {
     tasmv seriesLines = primitive as tasmv;
     if (seriesLines == null)
@@ -3189,7 +3189,7 @@ internal class GdiRenderer : IDisposable
     }
   }
 
-  internal void DrawBarSeries(List<double[,]> values, List<ColorRD> colors, List<double[]> transforms, List<tasjf[]> barKinds, List<RectangleRD> clips, List<tasog> excludeRegions, ColorRD backgroundColor, tasog includeRegion, ref tasog cache, bool clipFirst, int seriesIndex)
+  internal void DrawBarSeries(List<double[,]> values, List<ColorRD> colors, List<double[]> transforms, List<tasjf[]> barKinds, List<RectangleRD> clips, List<global::ElvaRo.RenderingEngine.DrawData> excludeRegions, ColorRD backgroundColor, global::ElvaRo.RenderingEngine.DrawData includeRegion, ref global::ElvaRo.RenderingEngine.DrawData cache, bool clipFirst, int seriesIndex)
   {
     if (values == null || values.Count < 1)
     {
@@ -3343,7 +3343,7 @@ internal class GdiRenderer : IDisposable
     }
   }
 
-  internal void BuildSampledSeries(ref tasog primitive, double[][,] pointData, float[][][] sampleBlocks, double[][][,] pointBlocks, tasjz data, tasqv layout)
+  internal void BuildSampledSeries(ref global::ElvaRo.RenderingEngine.DrawData primitive, double[][,] pointData, float[][][] sampleBlocks, double[][][,] pointBlocks, tasjz data, tasqv layout)
   {
     tasmv seriesLines = primitive as tasmv;
     if (seriesLines == null)

@@ -204,7 +204,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
       this.amxrw();
 
-      System.Collections.Generic.List<global::tasjw> tjw;
+      System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> tjw;
       this.amxrz(out tjw);
 
       rd.amwcq(global::tashs.amvaf, global::tashy.amusq);
@@ -332,7 +332,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         rd.amwcq(global::tashs.amvbx, 0);
       }
       
-      System.Collections.Generic.List<global::tasjw> dle = null;
+      System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> dle = null;
 
       rd.amwcq(global::tashs.amvbn, true);
       // Feature 10 gates mesh models, the series pass, rectangles and highlights. Without it dle
@@ -341,7 +341,7 @@ namespace ElvaRo.WPF.ChartingMVVM
       {
         this.amxta(MeshModelRenderingOrder.BeforeSeries);
 
-        dle = new System.Collections.Generic.List<global::tasjw>();
+        dle = new System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
         this.amxss(out dle, i_max, nClassicLights, nDotLights);
 
         this.amxta(MeshModelRenderingOrder.AfterSeries);
@@ -542,27 +542,27 @@ namespace ElvaRo.WPF.ChartingMVVM
       inPoints3[0] = farWorldFixed;
       inPoints3[1] = farWorldFixed + new Vector3(0, 0, arrowWidthClip); //zAxis
 
-      global::tasog model1 = rd.angbk(inPoints, true, arrowHeadLength, global::tasiu.amsyx, global::tasis.amvhf, 1,
+      global::ElvaRo.RenderingEngine.DrawData model1 = rd.angbk(inPoints, true, arrowHeadLength, global::tasiu.amsyx, global::tasis.amvhf, 1,
         global::tasit.amtzx, this.m_view3D.m_orientationArrowsOptions.anbke, global::tasiw.amvim);
-      global::tasog model2 = rd.angbk(inPoints2, true, arrowHeadLength, global::tasiu.amsyx, global::tasis.amvhf, 1,
+      global::ElvaRo.RenderingEngine.DrawData model2 = rd.angbk(inPoints2, true, arrowHeadLength, global::tasiu.amsyx, global::tasis.amvhf, 1,
         global::tasit.amtzx, this.m_view3D.m_orientationArrowsOptions.anbkf, global::tasiw.amvim);
-      global::tasog model3 = rd.angbk(inPoints3, true, arrowHeadLength, global::tasiu.amsyx, global::tasis.amvhf, 1,
+      global::ElvaRo.RenderingEngine.DrawData model3 = rd.angbk(inPoints3, true, arrowHeadLength, global::tasiu.amsyx, global::tasis.amvhf, 1,
         global::tasit.amtzx, this.m_view3D.m_orientationArrowsOptions.anbkg, global::tasiw.amvim);
 
       // The rotation is applied before the translation, so each head is turned to its axis and
       // then moved to the arrow tip. The y head needs no rotation.
       global::SharpDX.Matrix finalRotationArrow1 = global::SharpDX.Matrix.RotationZ((float)-Math.PI / 2) *
                                                   global::SharpDX.Matrix.Translation(inPoints[1]);
-      global::tasog model4 = rd.angbs(arrowHeadLength * 3.0f, arrowWidthClip / 5.0f, 20, finalRotationArrow1,
+      global::ElvaRo.RenderingEngine.DrawData model4 = rd.angbs(arrowHeadLength * 3.0f, arrowWidthClip / 5.0f, 20, finalRotationArrow1,
         this.m_view3D.m_orientationArrowsOptions.anbke);
 
       global::SharpDX.Matrix finalRotationArrow2 = global::SharpDX.Matrix.Translation(inPoints2[1]);
-      global::tasog model5 = rd.angbs(arrowHeadLength * 3.0f, arrowWidthClip / 5.0f, 20, finalRotationArrow2,
+      global::ElvaRo.RenderingEngine.DrawData model5 = rd.angbs(arrowHeadLength * 3.0f, arrowWidthClip / 5.0f, 20, finalRotationArrow2,
         this.m_view3D.m_orientationArrowsOptions.anbkf);
 
       global::SharpDX.Matrix finalRotationArrow3 = global::SharpDX.Matrix.RotationX((float)Math.PI / 2) *
                                                   global::SharpDX.Matrix.Translation(inPoints3[1]);
-      global::tasog model6 = rd.angbs(arrowHeadLength * 3.0f, arrowWidthClip / 5.0f, 20, finalRotationArrow3,
+      global::ElvaRo.RenderingEngine.DrawData model6 = rd.angbs(arrowHeadLength * 3.0f, arrowWidthClip / 5.0f, 20, finalRotationArrow3,
         this.m_view3D.m_orientationArrowsOptions.anbkg);
 
       rd.angdc(model1);
@@ -575,12 +575,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 
       // All six models are built on every call and passed to amwon only after they have been
       // drawn.
-      global::tasog.amwon(ref model1);
-      global::tasog.amwon(ref model2);
-      global::tasog.amwon(ref model3);
-      global::tasog.amwon(ref model4);
-      global::tasog.amwon(ref model5);
-      global::tasog.amwon(ref model6);
+      global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref model1);
+      global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref model2);
+      global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref model3);
+      global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref model4);
+      global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref model5);
+      global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref model6);
 
       rd.angef();
       rd.angat(global::tashx.amvek, savedCameraWorldTransform);
@@ -649,11 +649,11 @@ namespace ElvaRo.WPF.ChartingMVVM
       v[4] = new Vector3(0, 0, 0);
       v[5] = direction * length;
 
-      global::tasog model = this.m_rd.angbk(v, true, lengthHead, global::tasiu.amtyv, global::tasis.amvhf, 1,
+      global::ElvaRo.RenderingEngine.DrawData model = this.m_rd.angbk(v, true, lengthHead, global::tasiu.amtyv, global::tasis.amvhf, 1,
         global::tasit.amtzx, color, global::tasiw.amvim);
       this.m_rd.amwbf(model);
 
-      global::tasog.amuzh(model);
+      global::ElvaRo.RenderingEngine.DrawData.Dispose(model);
     }
 
     private void amxrm()

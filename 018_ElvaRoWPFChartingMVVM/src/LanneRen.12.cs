@@ -463,7 +463,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			else
 				v3d = m_viewPie3D;
 
-			List<tasjw> listAnnoTransformations = new List<tasjw>();
+			List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> listAnnoTransformations = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 
 			foreach (Annotation3DBase ann in listAnnotations)
 			{
@@ -537,7 +537,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// The returned list is grouped by kind across all axes: every major grid first, then minor
         /// grids and guides, then minor and major ticks.
         /// </summary>
-        private void amxrz(out List<global::tasjw> listEngineAxes)
+        private void amxrz(out List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> listEngineAxes)
         {
             m_rd.angef();
             m_rd.angat(tashx.m_mtxView, amwxz.m_camera.m_mtxView);
@@ -546,18 +546,18 @@ namespace ElvaRo.WPF.ChartingMVVM
             m_rd.amwcq(tashs.m_bDepthWrite, eDepthBufferMode.DepthBufferReadOnly);
             m_rd.anbca(amwxz.m_materialBackgound);
 
-            List<tasjw> listEngineAxesAdded = new List<tasjw>();
+            List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> listEngineAxesAdded = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 
-            List<tasjw> listEngineAxesForeground = new List<tasjw>();
-            List<tasjw> listEngineAxesBackground = new List<tasjw>();
+            List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> listEngineAxesForeground = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
+            List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> listEngineAxesBackground = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 
             {
 
-                tasjw gmAxisGuides = null;
-                List<tasjw> listAxesMajorGrids = null;
-                tasjw gmTempTickMajor = null;
-                List<tasjw> listAxesMinorGrids = null;
-                List<tasjw> gmTempTickMinor = null;
+                global::ElvaRo.RenderingDefinitions.BatchTextDrawItem gmAxisGuides = null;
+                List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> listAxesMajorGrids = null;
+                global::ElvaRo.RenderingDefinitions.BatchTextDrawItem gmTempTickMajor = null;
+                List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> listAxesMinorGrids = null;
+                List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> gmTempTickMinor = null;
                 #region Primary X
 
                 // The out values are reassigned for each visible axis. Hidden axes add nothing,
@@ -567,13 +567,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                     amxsd(m_view3D.m_XAxisPrimary3D, out listAxesMajorGrids, out gmAxisGuides, out listAxesMinorGrids, out gmTempTickMajor, out gmTempTickMinor);
 
                     if (listAxesMajorGrids != null)
-                        listEngineAxesAdded.AddRange((IEnumerable<tasjw>)listAxesMajorGrids);
+                        listEngineAxesAdded.AddRange((IEnumerable<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>)listAxesMajorGrids);
                     if (listAxesMinorGrids != null)
-                        listEngineAxesForeground.AddRange((IEnumerable<tasjw>)listAxesMinorGrids);
+                        listEngineAxesForeground.AddRange((IEnumerable<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>)listAxesMinorGrids);
                     if (gmAxisGuides != null)
                         listEngineAxesForeground.Add(gmAxisGuides);
                     if (gmTempTickMinor != null)
-                        listEngineAxesBackground.AddRange((IEnumerable<tasjw>)gmTempTickMinor);
+                        listEngineAxesBackground.AddRange((IEnumerable<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>)gmTempTickMinor);
                     if (gmTempTickMajor != null)
                         listEngineAxesBackground.Add(gmTempTickMajor);
                 }
@@ -587,13 +587,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                     amxsd(m_view3D.m_XAxisSecondary3D, out listAxesMajorGrids, out gmAxisGuides, out listAxesMinorGrids, out gmTempTickMajor, out gmTempTickMinor);
 
                     if (listAxesMajorGrids != null)
-                        listEngineAxesAdded.AddRange((IEnumerable<tasjw>)listAxesMajorGrids);
+                        listEngineAxesAdded.AddRange((IEnumerable<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>)listAxesMajorGrids);
                     if (listAxesMinorGrids != null)
-                        listEngineAxesForeground.AddRange((IEnumerable<tasjw>)listAxesMinorGrids);
+                        listEngineAxesForeground.AddRange((IEnumerable<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>)listAxesMinorGrids);
                     if (gmAxisGuides != null)
                         listEngineAxesForeground.Add(gmAxisGuides);
                     if (gmTempTickMinor != null)
-                        listEngineAxesBackground.AddRange((IEnumerable<tasjw>)gmTempTickMinor);
+                        listEngineAxesBackground.AddRange((IEnumerable<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>)gmTempTickMinor);
                     if (gmTempTickMajor != null)
                         listEngineAxesBackground.Add(gmTempTickMajor);
                 }
@@ -607,13 +607,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                     amxsd(m_view3D.m_YAxisPrimary3D, out listAxesMajorGrids, out gmAxisGuides, out listAxesMinorGrids, out gmTempTickMajor, out gmTempTickMinor);
 
                     if (listAxesMajorGrids != null)
-                        listEngineAxesAdded.AddRange((IEnumerable<tasjw>)listAxesMajorGrids);
+                        listEngineAxesAdded.AddRange((IEnumerable<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>)listAxesMajorGrids);
                     if (listAxesMinorGrids != null)
-                        listEngineAxesForeground.AddRange((IEnumerable<tasjw>)listAxesMinorGrids);
+                        listEngineAxesForeground.AddRange((IEnumerable<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>)listAxesMinorGrids);
                     if (gmAxisGuides != null)
                         listEngineAxesForeground.Add(gmAxisGuides);
                     if (gmTempTickMinor != null)
-                        listEngineAxesBackground.AddRange((IEnumerable<tasjw>)gmTempTickMinor);
+                        listEngineAxesBackground.AddRange((IEnumerable<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>)gmTempTickMinor);
                     if (gmTempTickMajor != null)
                         listEngineAxesBackground.Add(gmTempTickMajor);
                 }
@@ -627,13 +627,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                     amxsd(m_view3D.m_YAxisSecondary3D, out listAxesMajorGrids, out gmAxisGuides, out listAxesMinorGrids, out gmTempTickMajor, out gmTempTickMinor);
 
                     if (listAxesMajorGrids != null)
-                        listEngineAxesAdded.AddRange((IEnumerable<tasjw>)listAxesMajorGrids);
+                        listEngineAxesAdded.AddRange((IEnumerable<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>)listAxesMajorGrids);
                     if (listAxesMinorGrids != null)
-                        listEngineAxesForeground.AddRange((IEnumerable<tasjw>)listAxesMinorGrids);
+                        listEngineAxesForeground.AddRange((IEnumerable<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>)listAxesMinorGrids);
                     if (gmAxisGuides != null)
                         listEngineAxesForeground.Add(gmAxisGuides);
                     if (gmTempTickMinor != null)
-                        listEngineAxesBackground.AddRange((IEnumerable<tasjw>)gmTempTickMinor);
+                        listEngineAxesBackground.AddRange((IEnumerable<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>)gmTempTickMinor);
                     if (gmTempTickMajor != null)
                         listEngineAxesBackground.Add(gmTempTickMajor);
                 }
@@ -647,13 +647,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                     amxsd(m_view3D.m_ZAxisPrimary3D, out listAxesMajorGrids, out gmAxisGuides, out listAxesMinorGrids, out gmTempTickMajor, out gmTempTickMinor);
 
                     if (listAxesMajorGrids != null)
-                        listEngineAxesAdded.AddRange((IEnumerable<tasjw>)listAxesMajorGrids);
+                        listEngineAxesAdded.AddRange((IEnumerable<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>)listAxesMajorGrids);
                     if (listAxesMinorGrids != null)
-                        listEngineAxesForeground.AddRange((IEnumerable<tasjw>)listAxesMinorGrids);
+                        listEngineAxesForeground.AddRange((IEnumerable<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>)listAxesMinorGrids);
                     if (gmAxisGuides != null)
                         listEngineAxesForeground.Add(gmAxisGuides);
                     if (gmTempTickMinor != null)
-                        listEngineAxesBackground.AddRange((IEnumerable<tasjw>)gmTempTickMinor);
+                        listEngineAxesBackground.AddRange((IEnumerable<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>)gmTempTickMinor);
                     if (gmTempTickMajor != null)
                         listEngineAxesBackground.Add(gmTempTickMajor);
                 }
@@ -667,13 +667,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                     amxsd(m_view3D.m_ZAxisSecondary3D, out listAxesMajorGrids, out gmAxisGuides, out listAxesMinorGrids, out gmTempTickMajor, out gmTempTickMinor);
 
                     if (listAxesMajorGrids != null)
-                        listEngineAxesAdded.AddRange((IEnumerable<tasjw>)listAxesMajorGrids);
+                        listEngineAxesAdded.AddRange((IEnumerable<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>)listAxesMajorGrids);
                     if (listAxesMinorGrids != null)
-                        listEngineAxesForeground.AddRange((IEnumerable<tasjw>)listAxesMinorGrids);
+                        listEngineAxesForeground.AddRange((IEnumerable<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>)listAxesMinorGrids);
                     if (gmAxisGuides != null)
                         listEngineAxesForeground.Add(gmAxisGuides);
                     if (gmTempTickMinor != null)
-                        listEngineAxesBackground.AddRange((IEnumerable<tasjw>)gmTempTickMinor);
+                        listEngineAxesBackground.AddRange((IEnumerable<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>)gmTempTickMinor);
                     if (gmTempTickMajor != null)
                         listEngineAxesBackground.Add(gmTempTickMajor);
                 }
@@ -682,9 +682,9 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
 
             if (listEngineAxesForeground != null)
-                listEngineAxesAdded.AddRange((IEnumerable<tasjw>)listEngineAxesForeground);
+                listEngineAxesAdded.AddRange((IEnumerable<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>)listEngineAxesForeground);
             if (listEngineAxesBackground != null)
-                listEngineAxesAdded.AddRange((IEnumerable<tasjw>)listEngineAxesBackground);
+                listEngineAxesAdded.AddRange((IEnumerable<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>)listEngineAxesBackground);
 
             listEngineAxes = listEngineAxesAdded;
             m_rd.amwcq(tashs.m_bDepthWrite, eDepthBufferMode.DepthBufferOn);

@@ -28,7 +28,7 @@ namespace ElvaRo.WPF.ChartingMVVM
     {
         #region Methods: Internal: makeMinorAndMajorCells
 
-        private void MakeMinorAndMajorCells(Axes.Axis3DBase axis, out List<tasjw> labels, out tasjw unitsText, out List<tasjw> unitsShadows, out tasjw titleText, out List<tasjw> titleShadows)
+        private void MakeMinorAndMajorCells(Axes.Axis3DBase axis, out List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> labels, out global::ElvaRo.RenderingDefinitions.BatchTextDrawItem unitsText, out List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> unitsShadows, out global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleText, out List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> titleShadows)
         {
             // Every out value is assigned first so that each early return below leaves them
             // defined.
@@ -92,7 +92,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 axis.anevl = null;
 
 
-                tasog minorTickCell = null, majorTickCell = null, gridMinorCell = null;
+                global::ElvaRo.RenderingEngine.DrawData minorTickCell = null, majorTickCell = null, gridMinorCell = null;
 
                 // The list is cleared in place. It is the same instance that is returned as
                 // labels, so a caller's earlier reference sees the new contents.
@@ -1031,7 +1031,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 String timeFormat = axis.m_strLabelsTimeFormat;
                 bool isLogarithmic = axis.m_scaleType == ScaleType.Logarithmic;
 
-                taskh font = axis.m_labelsFont;
+                global::ElvaRo.RenderingDefinitions.SharedFont font = axis.m_labelsFont;
 
                 double[] _tickValues = null;
                 int[] _tickColors = null;
@@ -1392,8 +1392,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                             PointFloat labelPosition = amxtl(coords, computedAlign, labelSize, labelsOffset);
 
-                            axis.anevf.Add(new tasjw(axis, null, text, labelPosition, font, axis.anexw, 
-                                tasim.amvhe, tasim.amvhe, axis.m_dLabelsAngle, ref labelBounds));
+                            axis.anevf.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(axis, null, text, labelPosition, font, axis.anexw, 
+                                global::ElvaRo.RenderingDefinitions.Alignment.amvhe, global::ElvaRo.RenderingDefinitions.Alignment.amvhe, axis.m_dLabelsAngle, ref labelBounds));
                         }
                     }
                 }
@@ -1419,7 +1419,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             colors[i * 2] = (ColorRD)_tickColors[i];
                             colors[i * 2 + 1] = (ColorRD)_tickColors[i];
                         }
-                        tasog cell = m_rd.angbk(
+                        global::ElvaRo.RenderingEngine.DrawData cell = m_rd.angbk(
                             customVertices, true, 1f,
                             tasiu.amtyv, tasis.amvhf,
                             1, tasit.amsyx, colors, tasiw.amvim);
@@ -1520,8 +1520,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                     Vector2 titleScreen = amwxz.anbtu(titlePos, false);
                     PointFloat anchor = new PointFloat(titleScreen.X, titleScreen.Y);
 
-                    axis.anevi = new tasjw(axis.m_title, axis.m_title, axis.m_title.m_strTitleText, anchor, axis.m_title.amuxw,
-                        axis.m_title.amvlw, tasim.amvhe, tasim.amvhe, adjust, ref axis.m_title.amvlr);
+                    axis.anevi = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(axis.m_title, axis.m_title, axis.m_title.m_strTitleText, anchor, axis.m_title.amuxw,
+                        axis.m_title.amvlw, global::ElvaRo.RenderingDefinitions.Alignment.amvhe, global::ElvaRo.RenderingDefinitions.Alignment.amvhe, adjust, ref axis.m_title.amvlr);
 
                     axis.m_title.anbyg = adjust; //in degree;
                     // The stored rectangle is centred on the anchor, with int casts truncating.
@@ -1532,7 +1532,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     axis.m_title.anbzg.Width = (int)(axis.m_title.amvlr.Width);
                     axis.m_title.anbzg.Height = (int)(axis.m_title.amvlr.Height);
 
-                    axis.anevk = new List<tasjw>();
+                    axis.anevk = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
                     // A new shadow list is made on every rebuild from the freshly built title
                     // text.
                     axis.anevk.AddRange(axis.m_title.m_shadow.amzru(axis.anevi));
@@ -1578,9 +1578,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                     Vector2 unitScreen = amwxz.anbtu(unitPos, false);
                     PointFloat anchor = new PointFloat(unitScreen.X, unitScreen.Y);
 
-                    axis.anevj = new tasjw(axis.m_units, axis.m_units, axis.m_units.m_strTitleText, anchor, axis.m_units.amuxw, axis.m_units.amvlw, tasim.amvhe, tasim.amvhe, adjust, ref axis.m_units.amvlr);
+                    axis.anevj = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(axis.m_units, axis.m_units, axis.m_units.m_strTitleText, anchor, axis.m_units.amuxw, axis.m_units.amvlw, global::ElvaRo.RenderingDefinitions.Alignment.amvhe, global::ElvaRo.RenderingDefinitions.Alignment.amvhe, adjust, ref axis.m_units.amvlr);
 
-                    axis.anevl = new List<tasjw>();
+                    axis.anevl = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
                     axis.anevl.AddRange(axis.m_units.m_shadow.amzru(axis.anevj));
                 }
 
@@ -1590,9 +1590,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 // The old cells are released with amuzh before the axis takes ownership of the new
                 // ones.
-                tasog.amuzh(axis.anevc);
-                tasog.amuzh(axis.aneva);
-                tasog.amuzh(axis.anevb);
+                global::ElvaRo.RenderingEngine.DrawData.Dispose(axis.anevc);
+                global::ElvaRo.RenderingEngine.DrawData.Dispose(axis.aneva);
+                global::ElvaRo.RenderingEngine.DrawData.Dispose(axis.anevb);
 
                 axis.anevc = minorTickCell;
                 axis.aneva = majorTickCell;

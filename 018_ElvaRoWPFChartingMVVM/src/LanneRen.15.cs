@@ -24,10 +24,10 @@ using Grid = System.Windows.Controls.Grid;
 using Size = System.Windows.Size;
 using UserControl = System.Windows.Controls.ContentControl;
 using DirtyFlags = tasno;
-using GraphicsFont = taskh;
+using GraphicsFont = global::ElvaRo.RenderingDefinitions.SharedFont;
 using PieLegendLayoutData = tasqm;
-using PieText = tasjw;
-using TextAlignment = tasim;
+using PieText = global::ElvaRo.RenderingDefinitions.BatchTextDrawItem;
+using TextAlignment = global::ElvaRo.RenderingDefinitions.Alignment;
 
 namespace ElvaRo.WPF.ChartingMVVM
 {
@@ -366,7 +366,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     if (axis.amzso != null)
                     {
-                        foreach (tasog shadowPath in axis.amzso)
+                        foreach (global::ElvaRo.RenderingEngine.DrawData shadowPath in axis.amzso)
                         {
                             m_rd.amwbf(shadowPath
                             );
@@ -376,7 +376,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     if (axis.amzsn != null)
                     {
-                        foreach (tasog shadowPath in axis.amzsn)
+                        foreach (global::ElvaRo.RenderingEngine.DrawData shadowPath in axis.amzsn)
                         {
                             m_rd.amwbf(shadowPath
                             );
@@ -764,7 +764,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         if (series.ClipInsideGraph || series.CenterClipping == CenterClipping.InnerCircle)
                         {
                             m_viewPolar.anavh();
-                            tasog shadowPathClip =
+                            global::ElvaRo.RenderingEngine.DrawData shadowPathClip =
                                 ViewPolar.anavj(ampAxis, series.ClipInsideGraph,
                                     series.CenterClipping == CenterClipping.InnerCircle);
 

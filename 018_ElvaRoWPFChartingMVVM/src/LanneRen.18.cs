@@ -52,10 +52,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                 double[] customValuesDummy = null;
                 int[] customDashStyles = null;
                 double customTickLineLength = 0;
-                labelState.amykh = new List<tasjw>();
-                List<tasjw> listAllNecks = new List<tasjw>();
-                List<tasjw> listBehindNecks = new List<tasjw>();
-                List<tasjw> listUnionNeck = new List<tasjw>();
+                labelState.amykh = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
+                List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> listAllNecks = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
+                List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> listBehindNecks = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
+                List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> listUnionNeck = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
                 int maxPaletteCount = 0;
                 bool usesPalette = false;
 
@@ -393,12 +393,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     }
                                     if (bDraw2)
                                     {
-                                        tasim taso = tasim.amutu;
+                                        global::ElvaRo.RenderingDefinitions.Alignment taso = global::ElvaRo.RenderingDefinitions.Alignment.amutu;
                                         if (axisState.amykj.m_majorTickStyle != null)
                                         {
                                             // The cast maps by numeric value, so Alignment and
-                                            // tasim must keep matching member values.
-                                            taso = (tasim)axisState.amykj.m_majorTickStyle.m_enumAlignment;
+                                            // global::ElvaRo.RenderingDefinitions.Alignment must keep matching member values.
+                                            taso = (global::ElvaRo.RenderingDefinitions.Alignment)axisState.amykj.m_majorTickStyle.m_enumAlignment;
                                         }
                                         if (maxStringLengthOnAxis < labelState.amyjs.Length)
                                         {
@@ -407,8 +407,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         }
                                         // amykb is passed by ref and collects the label bounds of
                                         // this axis across all its labels.
-                                        labelState.amykh.Add(new tasjw(axisState.amyjx, null, labelState.amyjs, axisState.amyjx,
-                                            axisState.amyjz, labelState.amyka, taso, tasim.amvhe, axisState.amykj.m_dLabelsAngle,
+                                        labelState.amykh.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(axisState.amyjx, null, labelState.amyjs, axisState.amyjx,
+                                            axisState.amyjz, labelState.amyka, taso, global::ElvaRo.RenderingDefinitions.Alignment.amvhe, axisState.amykj.m_dLabelsAngle,
                                             ref axisState.amykb));
                                     }
                                 }
@@ -434,7 +434,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             if (nRealVisibleLabels == 0 || yAxisMin < values[0])
                             {
                                 int index = labelState.amykh.Count > 0 ? 0 : -1;
-                                tasjw firstLabel =
+                                global::ElvaRo.RenderingDefinitions.BatchTextDrawItem firstLabel =
                                     index >= 0 ? labelState.amykh[index] : null;
                                 axisState.amykw(yAxisMin, firstLabel, index, new Func<double, double, bool>(axisState.amyku),
                                     ref drawState, ref labelState);
@@ -444,7 +444,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 // Count - 1 is -1 when the list is empty, and lastLabel is then
                                 // null.
                                 int index = labelState.amykh.Count - 1;
-                                tasjw lastLabel =
+                                global::ElvaRo.RenderingDefinitions.BatchTextDrawItem lastLabel =
                                     index >= 0 ? labelState.amykh[index] : null;
                                 axisState.amykw(yAxisMax, lastLabel, index, new Func<double, double, bool>(axisState.amykv),
                                     ref drawState, ref labelState);
@@ -487,10 +487,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                             && labelState.amykh.Count <= axisState.amykj.m_iEndPointMajorTickThreshold &&
                             axisState.amykj.m_bEndPointLabelsVisible)
                         {
-                            tasim taso = tasim.amutu;
+                            global::ElvaRo.RenderingDefinitions.Alignment taso = global::ElvaRo.RenderingDefinitions.Alignment.amutu;
                             if (axisState.amykj.m_majorTickStyle != null)
                             {
-                                taso = (tasim)axisState.amykj.m_majorTickStyle.m_enumAlignment;
+                                taso = (global::ElvaRo.RenderingDefinitions.Alignment)axisState.amykj.m_majorTickStyle.m_enumAlignment;
                             }
                             var iMidAxisThickness = 2;
                             // Dividing by 2 picks the middle minor point. For example, a length of
@@ -499,7 +499,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             amxxj(labelState.amyjt, axisState.amyjx, axisState.amyjz, labelState.amyka, axisState.amykb,
                                 iMidAxisThickness, gridPoints,
                                 axisState.amykj.anfns, values2, labelState.amykh, axisState.amykj, axisState.amykj.m_title,
-                                taso, tasim.amvhe);
+                                taso, global::ElvaRo.RenderingDefinitions.Alignment.amvhe);
                         }
 
                         // Creating grid.
@@ -677,16 +677,16 @@ namespace ElvaRo.WPF.ChartingMVVM
                                             }
                                         }
                                         // The current clip is saved and set to axisArea for the
-                                        // strips, then restored. tasog.amuzh is called on the
+                                        // strips, then restored. global::ElvaRo.RenderingEngine.DrawData.Dispose is called on the
                                         // drawn object once it has been drawn.
                                         if (0 < this.amxfy.Count)
                                         {
                                             RectangleRD rectClippingRectState = this.m_rd.amwbt();
                                             this.m_rd.amwbu(axisArea);
-                                            tasog taso = this.m_rd.angcp(this.amxfy.ToArray(), axisState.amykj.anflq,
+                                            global::ElvaRo.RenderingEngine.DrawData taso = this.m_rd.angcp(this.amxfy.ToArray(), axisState.amykj.anflq,
                                                 axisState.amykj.anflq, tasil.amtzx, 0, axisState.amykj.anflq); // draw gridlines
                                             this.m_rd.amwbf(taso);
-                                            tasog.amuzh(taso);
+                                            global::ElvaRo.RenderingEngine.DrawData.Dispose(taso);
                                             this.m_rd.amwbu(rectClippingRectState);
                                         }
                                     }

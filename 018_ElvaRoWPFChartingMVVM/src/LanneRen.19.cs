@@ -153,7 +153,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// valueCount values. maxTextLength and maxTextHeight report the longest text and the
         /// tallest rotated extent.
         /// </summary>
-        private int amxxd(ElvaRo.WPF.ChartingMVVM.Axes.AxisBase axis, double min, double max, string customFormat, string format, double[] values, int valueCount, taskh font,
+        private int amxxd(ElvaRo.WPF.ChartingMVVM.Axes.AxisBase axis, double min, double max, string customFormat, string format, double[] values, int valueCount, global::ElvaRo.RenderingDefinitions.SharedFont font,
             LightningChart.dcndu measureText,
             float availableSpace, ref int maxTextLength, ref int maxTextHeight)
         {
@@ -234,7 +234,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// Draws the mini scale bar of yAxis, with the horizontal span measured on the first X
         /// axis, and appends its label items to texts. Nothing is drawn when there is no X axis.
         /// </summary>
-        private void amxxe(ElvaRo.WPF.ChartingMVVM.Axes.AxisY yAxis, float top, float bottom, int offsetX, int offsetY, ref System.Collections.Generic.List<tasjw> texts
+        private void amxxe(ElvaRo.WPF.ChartingMVVM.Axes.AxisY yAxis, float top, float bottom, int offsetX, int offsetY, ref System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> texts
 
             )
         {
@@ -388,13 +388,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
                         var yLabelFont = yAxis.m_miniScale.m_labelY.amuxw;
 
-                        tasjw yLabelItem = new tasjw(yAxis.m_miniScale.m_labelY,
+                        global::ElvaRo.RenderingDefinitions.BatchTextDrawItem yLabelItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(yAxis.m_miniScale.m_labelY,
                             null,
                             yLabelString,
                             new PointFloat(yLabelX, yLabelY),
                             yLabelFont,
                             yAxis.m_miniScale.m_labelY.amvlw,
-                            (tasim)yLabelHorizAlign, (tasim)yLabelVertAlign,
+                            (global::ElvaRo.RenderingDefinitions.Alignment)yLabelHorizAlign, (global::ElvaRo.RenderingDefinitions.Alignment)yLabelVertAlign,
                             yAxis.m_miniScale.m_labelY.m_dAngle,
                             ref yAxis.m_miniScale.m_labelY.amvlr);
                         texts.AddRange(yAxis.m_miniScale.m_labelY.m_shadow.amzru(yLabelItem));
@@ -509,13 +509,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                         var xLabelFont = yAxis.m_miniScale.m_labelX.amuxw;
 
-                        tasjw xLabelItem = new tasjw(yAxis.m_miniScale.m_labelX,
+                        global::ElvaRo.RenderingDefinitions.BatchTextDrawItem xLabelItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(yAxis.m_miniScale.m_labelX,
                             null,
                             xLabelString,
                             new PointFloat(xLabelX, xLabelY),
                             xLabelFont,
                             yAxis.m_miniScale.m_labelX.amvlw,
-                            (tasim)xLabelHorizAlign, (tasim)xLabelVertAlign,
+                            (global::ElvaRo.RenderingDefinitions.Alignment)xLabelHorizAlign, (global::ElvaRo.RenderingDefinitions.Alignment)xLabelVertAlign,
                             yAxis.m_miniScale.m_labelX.m_dAngle,
                             ref yAxis.m_miniScale.m_labelX.amvlr);
                         texts.AddRange(yAxis.m_miniScale.m_labelX.m_shadow.amzru
@@ -564,9 +564,9 @@ namespace ElvaRo.WPF.ChartingMVVM
             bool renderLabels = false;
             bool renderGrid = true;
 
-            List<tasjw> items = null;
-            List<tasjw> overlayItems = null;
-            List<tasjw> labelItems = null;
+            List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> items = null;
+            List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> overlayItems = null;
+            List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> labelItems = null;
 
             m_rd.amwcm(true);
             m_rd.amwcm(false);
@@ -597,11 +597,11 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 if (null != axis.anfhs)
                 {
-                    tasog.amwon(ref axis.anfhs);
+                    global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref axis.anfhs);
                 }
                 if (null != axis.anfhu)
                 {
-                    tasog.amwon(ref axis.anfhu);
+                    global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref axis.anfhu);
                 }
             }
         }
@@ -654,9 +654,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     // Each strip geometry is released right after it is passed to amwbh. amwbl is
                     // called only if any strip was used.
-                    tasog geometry = m_rd.angcu(strip.amzod, 0, new ColorRD(255, 255, 255, 255));
+                    global::ElvaRo.RenderingEngine.DrawData geometry = m_rd.angcu(strip.amzod, 0, new ColorRD(255, 255, 255, 255));
                     m_rd.amwbh(geometry);
-                    tasog.amwon(ref geometry);
+                    global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref geometry);
                 }
             }
 
@@ -716,9 +716,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             // Cleared first so analq holds only labels produced in this pass.
             m_viewXY.analq.Clear();
-            List<tasjw> overlayItems = new List<tasjw>();
-            List<tasjw> firstLabelItems = new List<tasjw>();
-            List<tasjw> labelItems = new List<tasjw>();
+            List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> overlayItems = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
+            List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> firstLabelItems = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
+            List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> labelItems = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 
             int titleIndex = 0;
             int unitsIndex = 0;
@@ -760,7 +760,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         m_rd.amwbu(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
 
-                        List<tasjw> lst1 = new List<tasjw>();
+                        List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> lst1 = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 
                         amxxk(
                             xAxis,
@@ -821,7 +821,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                             xAxis.anfhx.Y = 0;
                             xAxis.anfhx.Height = amwyz;
-                            List<tasjw> lst = new List<tasjw>();
+                            List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> lst = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 
                             m_rd.amwbu(xAxis.anfhx);
                             amxxk(
@@ -905,7 +905,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                         if (xAxis.anfhy.Width > 0)
                         {
-                            List<tasjw> lst = new List<tasjw>();
+                            List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> lst = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 
                             xAxis.anfhy.Y = 0;
                             xAxis.anfhy.Height = amwyz;
@@ -973,7 +973,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // A non-sweeping axis uses analy as its clip region.
                     xAxis.anfhx = m_viewXY.analy;
 
-                    List<tasjw> items = new List<tasjw>();
+                    List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> items = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 
                     m_rd.amwbu(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
 
@@ -1088,12 +1088,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                 m_rd.amwbs(overlayItems, false);
             }
 
-            foreach (tasjw item in overlayItems)
+            foreach (global::ElvaRo.RenderingDefinitions.BatchTextDrawItem item in overlayItems)
             {
                 item.Dispose();
             }
 
-            foreach (tasjw item in firstLabelItems)
+            foreach (global::ElvaRo.RenderingDefinitions.BatchTextDrawItem item in firstLabelItems)
             {
                 item.Dispose();
             }

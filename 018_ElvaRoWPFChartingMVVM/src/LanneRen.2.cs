@@ -10,11 +10,11 @@ namespace ElvaRo.WPF.ChartingMVVM {
     /// Lays out the legend title, then the palette bar and units text when the scale box is
     /// visible, then the checkbox. It also records the title rectangle on the series.
     /// </summary>
-    private void amxlf(int left, int top, object series, global::taskh titleFont, int requiredScaleLength, bool topToBottom, int checkboxX, int checkboxY, bool unusedFlag, bool visible, double contourLineWidth, ColorRD baseColor, SurfaceFillStyle fillStyle, ElvaRo.WPF.ChartingMVVM.Titles.BorderedFilledTitle title, ValueRangePalette palette, string unitsText, int gap, int maxLineCount, ref PointInt titleOffset, ref PointInt scaleOffset, ref PointInt unitsOffset, List<global::taspu> textParts, System.Collections.Generic.List<global::tasjw> renderers, ElvaRo.WPF.ChartingMVVM.Views.LegendBoxBase legend) {
+    private void amxlf(int left, int top, object series, global::ElvaRo.RenderingDefinitions.SharedFont titleFont, int requiredScaleLength, bool topToBottom, int checkboxX, int checkboxY, bool unusedFlag, bool visible, double contourLineWidth, ColorRD baseColor, SurfaceFillStyle fillStyle, ElvaRo.WPF.ChartingMVVM.Titles.BorderedFilledTitle title, ValueRangePalette palette, string unitsText, int gap, int maxLineCount, ref PointInt titleOffset, ref PointInt scaleOffset, ref PointInt unitsOffset, List<global::taspu> textParts, System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> renderers, ElvaRo.WPF.ChartingMVVM.Views.LegendBoxBase legend) {
       if (!visible) return;
       ElvaRo.WPF.ChartingMVVM.Views.LegendBoxSurfaces scale = amxli(legend);
       string[] titleLines = title.m_strTitleText.Split('\n');
-      global::taskh unitsFont = legend.m_fontUnitsText;
+      global::ElvaRo.RenderingDefinitions.SharedFont unitsFont = legend.m_fontUnitsText;
       int valueTextHeight;
       RectangleRD lineRect;
       int lineHeight;
@@ -76,7 +76,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
             // The text part must be added before the renderer, because the renderer takes a
             // reference into the last text part.
             textParts.Add(new global::taspu(line, RectangleRD.Empty, false));
-            renderers.Add(new global::tasjw(scale, null, line, new PointFloat(left + titleOffset.X, top + (lineIndex + lineOffset) * lineHeight + titleOffset.Y), titleFont, titleColor, global::tasim.amutv, global::tasim.amutv, 0.0, ref textParts[textParts.Count - 1].amvlr));
+            renderers.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(scale, null, line, new PointFloat(left + titleOffset.X, top + (lineIndex + lineOffset) * lineHeight + titleOffset.Y), titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.amutv, global::ElvaRo.RenderingDefinitions.Alignment.amutv, 0.0, ref textParts[textParts.Count - 1].amvlr));
             titleHeight += lineHeight;
             measureRect = amxcp.Invoke(line, titleFont);
             int width = (int)(measureRect.Width);
@@ -95,7 +95,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
         for (int lineIndex = 0; lineIndex < titleLines.Length; lineIndex++) {
           string line = titleLines[lineIndex];
           textParts.Add(new global::taspu(line, RectangleRD.Empty, false));
-          renderers.Add(new global::tasjw(scale, null, line, new PointFloat(left + (lineIndex + lineOffset) * lineHeight + (int)titleOffset.X - lineHeight / 2, top + (int)titleOffset.Y), titleFont, titleColor, global::tasim.amutv, global::tasim.amutu, 90.0, ref textParts[textParts.Count - 1].amvlr));
+          renderers.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(scale, null, line, new PointFloat(left + (lineIndex + lineOffset) * lineHeight + (int)titleOffset.X - lineHeight / 2, top + (int)titleOffset.Y), titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.amutv, global::ElvaRo.RenderingDefinitions.Alignment.amutu, 90.0, ref textParts[textParts.Count - 1].amvlr));
           RectangleRD lineSize = amxcp.Invoke(line, titleFont);
           // A rotated line is one line height wide, so the widths add up and the height is that of
           // the longest line.
@@ -128,7 +128,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
           for (int index = 0; index < unitLines.Length; index++) {
             string unitLine = unitLines[index];
             textParts.Add(new global::taspu(unitLine, RectangleRD.Empty, false));
-            renderers.Add(new global::tasjw(scale, null, unitLine, new PointFloat(left + unitX, top + unitY), unitsFont, legend.amzvc, global::tasim.amutv, global::tasim.amutv, 0.0, ref textParts[textParts.Count - 1].amvlr));
+            renderers.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(scale, null, unitLine, new PointFloat(left + unitX, top + unitY), unitsFont, legend.amzvc, global::ElvaRo.RenderingDefinitions.Alignment.amutv, global::ElvaRo.RenderingDefinitions.Alignment.amutv, 0.0, ref textParts[textParts.Count - 1].amvlr));
             unitY += unitLineHeight;
           }
         }
@@ -142,11 +142,11 @@ namespace ElvaRo.WPF.ChartingMVVM {
     /// the units get no value-label offset, rotated titles get no half-line shift, and checkboxes
     /// are always placed.
     /// </summary>
-    private void amxlg(int left, int top, int checkboxX, int checkboxY, object series, global::taskh titleFont, bool unusedFlag, bool visible, double contourLineWidth, ColorRD baseColor, SurfaceFillStyle fillStyle, ElvaRo.WPF.ChartingMVVM.Titles.BorderedFilledTitle title, ValueRangePalette palette, string unitsText, int gap, int maxLineCount, ref PointInt titleOffset, ref PointInt scaleOffset, ref PointInt unitsOffset, List<global::taspu> textParts, System.Collections.Generic.List<global::tasjw> renderers, ElvaRo.WPF.ChartingMVVM.Views.LegendBoxBase legend) {
+    private void amxlg(int left, int top, int checkboxX, int checkboxY, object series, global::ElvaRo.RenderingDefinitions.SharedFont titleFont, bool unusedFlag, bool visible, double contourLineWidth, ColorRD baseColor, SurfaceFillStyle fillStyle, ElvaRo.WPF.ChartingMVVM.Titles.BorderedFilledTitle title, ValueRangePalette palette, string unitsText, int gap, int maxLineCount, ref PointInt titleOffset, ref PointInt scaleOffset, ref PointInt unitsOffset, List<global::taspu> textParts, System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> renderers, ElvaRo.WPF.ChartingMVVM.Views.LegendBoxBase legend) {
       if (!visible) return;
       ElvaRo.WPF.ChartingMVVM.Views.LegendBoxSurfaces scale = amxli(legend);
       string[] titleLines = title.m_strTitleText.Split('\n');
-      global::taskh unitsFont = legend.m_fontUnitsText;
+      global::ElvaRo.RenderingDefinitions.SharedFont unitsFont = legend.m_fontUnitsText;
       int lineHeight = (int)(amxcp.Invoke(titleLines[0], titleFont).Height);
       int lineOffset = (int)(maxLineCount - titleLines.Length);
       ColorRD titleColor = legend.m_bUseSeriesTitlesColors ? this.amxlz(series, legend.amzva) : legend.amzva;
@@ -186,7 +186,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
               amxzr(ref line, titleFont, amxcp, ref clipRect, titleX);
             }
             textParts.Add(new global::taspu(line, RectangleRD.Empty, false));
-            renderers.Add(new global::tasjw(scale, null, line, new PointFloat(left + (int)titleOffset.X, top + (lineIndex + lineOffset) * lineHeight + (int)titleOffset.Y), titleFont, titleColor, global::tasim.amutv, global::tasim.amutv, 0.0, ref textParts[textParts.Count - 1].amvlr));
+            renderers.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(scale, null, line, new PointFloat(left + (int)titleOffset.X, top + (lineIndex + lineOffset) * lineHeight + (int)titleOffset.Y), titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.amutv, global::ElvaRo.RenderingDefinitions.Alignment.amutv, 0.0, ref textParts[textParts.Count - 1].amvlr));
             // Width comes from the clipped rectangle, not from measuring the shortened line again.
             int width = (int)(clipRect.Width);
             titleHeight += lineHeight;
@@ -201,7 +201,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
         for (int lineIndex = 0; lineIndex < titleLines.Length; lineIndex++) {
           string line = titleLines[lineIndex];
           textParts.Add(new global::taspu(line, RectangleRD.Empty, false));
-          renderers.Add(new global::tasjw(scale, null, line, new PointFloat(left + (lineIndex + lineOffset) * lineHeight + (int)titleOffset.X, top + (int)titleOffset.Y), titleFont, titleColor, global::tasim.amutv, global::tasim.amutu, 90.0, ref textParts[textParts.Count - 1].amvlr));
+          renderers.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(scale, null, line, new PointFloat(left + (lineIndex + lineOffset) * lineHeight + (int)titleOffset.X, top + (int)titleOffset.Y), titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.amutv, global::ElvaRo.RenderingDefinitions.Alignment.amutu, 90.0, ref textParts[textParts.Count - 1].amvlr));
           RectangleRD lineSize = amxcp.Invoke(line, titleFont);
           titleWidth += (int)(lineSize.Height);
           int width = (int)(lineSize.Width);
@@ -231,7 +231,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
             // 100, 88 and 76.
             string unitLine = unitLines[unitLines.Length - index - 1];
             textParts.Add(new global::taspu(unitLine, RectangleRD.Empty, false));
-            renderers.Add(new global::tasjw(scale, null, unitLine, new PointFloat(left + unitX, top + unitY), unitsFont, legend.amzvc, global::tasim.amutv, global::tasim.amutv, 0.0, ref textParts[textParts.Count - 1].amvlr));
+            renderers.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(scale, null, unitLine, new PointFloat(left + unitX, top + unitY), unitsFont, legend.amzvc, global::ElvaRo.RenderingDefinitions.Alignment.amutv, global::ElvaRo.RenderingDefinitions.Alignment.amutv, 0.0, ref textParts[textParts.Count - 1].amvlr));
             unitY -= unitLineHeight;
           }
         }
@@ -242,10 +242,10 @@ namespace ElvaRo.WPF.ChartingMVVM {
     /// Draws the value-range bar: one fill per palette step, optional separators, value labels at
     /// the boundaries, and a frame. topToBottom puts the minimum at the top instead of the bottom.
     /// </summary>
-    private void amxlh(int left, int top, int gap, object series, bool topToBottom, double contourLineWidth, ColorRD baseColor, SurfaceFillStyle fillStyle, ValueRangePalette palette, ElvaRo.WPF.ChartingMVVM.Views.LegendBoxBase legend, PointInt scaleOffset, List<global::taspu> textParts, System.Collections.Generic.List<global::tasjw> renderers) {
+    private void amxlh(int left, int top, int gap, object series, bool topToBottom, double contourLineWidth, ColorRD baseColor, SurfaceFillStyle fillStyle, ValueRangePalette palette, ElvaRo.WPF.ChartingMVVM.Views.LegendBoxBase legend, PointInt scaleOffset, List<global::taspu> textParts, System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> renderers) {
       ElvaRo.WPF.ChartingMVVM.Views.LegendBoxSurfaces scale = amxli(legend);
       ColorRD valueColor = legend.amzvb;
-      global::taskh valueFont = global::tasnc.amwik(legend.m_fontValueText);
+      global::ElvaRo.RenderingDefinitions.SharedFont valueFont = global::tasnc.amwik(legend.m_fontValueText);
       SizeDoubleXY gridSize = scale.m_sizeGrid;
       float scaleTop = scaleOffset.Y + gap;
       float separatorHeight = 0f;
@@ -366,7 +366,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
         labelRect.Location = new PointFloat((int)labelX, (int)posY);
         if (palette.m_bShowMinValueLegendLabel) {
           textParts.Add(new global::taspu(label, labelRect, false));
-          renderers.Add(new global::tasjw(scale, null, label, new PointFloat(labelX, posY), valueFont, valueColor, global::tasim.amutv, global::tasim.amvhe, 0.0, ref textParts[textParts.Count - 1].amvlr));
+          renderers.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(scale, null, label, new PointFloat(labelX, posY), valueFont, valueColor, global::ElvaRo.RenderingDefinitions.Alignment.amutv, global::ElvaRo.RenderingDefinitions.Alignment.amvhe, 0.0, ref textParts[textParts.Count - 1].amvlr));
         }
       }
       for (int stepIndex = 1; stepIndex < count; stepIndex++) {
@@ -434,7 +434,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
         if (stepIndex < count - 1 && !amvlm(textParts, labelRect)) {
           if (steps[stepIndex - 1].m_bShowLegendLabel) {
             textParts.Add(new global::taspu(label, labelRect, false));
-            renderers.Add(new global::tasjw(scale, null, label, new PointFloat(labelX, posY), valueFont, valueColor, global::tasim.amutv, global::tasim.amvhe, 0.0, ref textParts[textParts.Count - 1].amvlr));
+            renderers.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(scale, null, label, new PointFloat(labelX, posY), valueFont, valueColor, global::ElvaRo.RenderingDefinitions.Alignment.amutv, global::ElvaRo.RenderingDefinitions.Alignment.amvhe, 0.0, ref textParts[textParts.Count - 1].amvlr));
           }
         } else if (stepIndex == count - 1) {
           string lastLabel = global::tasrh.amzyy(series, palette, count - 1);
@@ -449,7 +449,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
           if (steps[stepIndex - 1].m_bShowLegendLabel && !amvlm(textParts, labelRect)) {
             if (!amvlm(new List<global::taspu> { new global::taspu(label, labelRect, false) }, lastLabelRect)) {
               textParts.Add(new global::taspu(label, labelRect, false));
-              renderers.Add(new global::tasjw(scale, null, label, new PointFloat(labelX, posY), valueFont, valueColor, global::tasim.amutv, global::tasim.amvhe, 0.0, ref textParts[textParts.Count - 1].amvlr));
+              renderers.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(scale, null, label, new PointFloat(labelX, posY), valueFont, valueColor, global::ElvaRo.RenderingDefinitions.Alignment.amutv, global::ElvaRo.RenderingDefinitions.Alignment.amvhe, 0.0, ref textParts[textParts.Count - 1].amvlr));
             }
           }
         }
@@ -489,7 +489,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
         label = global::tasrh.amzyy(series, palette, count - 1);
         labelRect = amxcp.Invoke(label, valueFont);
         textParts.Add(new global::taspu(label, RectangleRD.Empty, false));
-        renderers.Add(new global::tasjw(scale, null, label, new PointFloat(labelX, posY), valueFont, valueColor, global::tasim.amutv, global::tasim.amvhe, 0.0, ref textParts[textParts.Count - 1].amvlr));
+        renderers.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(scale, null, label, new PointFloat(labelX, posY), valueFont, valueColor, global::ElvaRo.RenderingDefinitions.Alignment.amutv, global::ElvaRo.RenderingDefinitions.Alignment.amvhe, 0.0, ref textParts[textParts.Count - 1].amvlr));
       }
       borderTop = borderTopY - borderWidth / 2f;
       borderLeft = scaleX - borderWidth / 2f;
@@ -501,9 +501,9 @@ namespace ElvaRo.WPF.ChartingMVVM {
       if (amxzt(legend, ref clipRect, false)) {
         ElvaRo.RenderingDefinitions.RectangleRD savedBorderClip = this.m_rd.amwbt();
         m_rd.amwbu(clipRect);
-        global::tasog border = m_rd.angbd(new PointFloat[] { new PointFloat(borderLeft - borderWidth / 2f, borderTop), new PointFloat(borderRight + borderWidth / 2f, borderTop), new PointFloat(borderRight, borderTop), new PointFloat(borderRight, borderBottom), new PointFloat(borderLeft - borderWidth / 2f, borderBottom), new PointFloat(borderRight + borderWidth / 2f, borderBottom), new PointFloat(borderLeft, borderBottom), new PointFloat(borderLeft, borderTop) }, true, borderWidth, global::tasis.amvhf, 1, global::tasit.amtzx, scale.amzzi.amvqd(), global::tasiw.amvim, true, false);
+        global::ElvaRo.RenderingEngine.DrawData border = m_rd.angbd(new PointFloat[] { new PointFloat(borderLeft - borderWidth / 2f, borderTop), new PointFloat(borderRight + borderWidth / 2f, borderTop), new PointFloat(borderRight, borderTop), new PointFloat(borderRight, borderBottom), new PointFloat(borderLeft - borderWidth / 2f, borderBottom), new PointFloat(borderRight + borderWidth / 2f, borderBottom), new PointFloat(borderLeft, borderBottom), new PointFloat(borderLeft, borderTop) }, true, borderWidth, global::tasis.amvhf, 1, global::tasit.amtzx, scale.amzzi.amvqd(), global::tasiw.amvim, true, false);
         this.m_rd.amwbf(border);
-        global::tasog.amuzh(border);
+        global::ElvaRo.RenderingEngine.DrawData.Dispose(border);
         m_rd.amwbu(savedBorderClip);
       }
     }

@@ -15,7 +15,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 {
     public sealed partial class LightningChart: ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
     {
-        private void AddEndPointLabel(string valueFormat, ElvaRo.RenderingDefinitions.PointFloat labelPosition, taskh font, ColorRD color, RectangleRD bounds, int divisor, PointFloat[] tickPositions, PointFloat[] labelPositions, double[] labelValues, List<tasjw> labels, ElvaRo.WPF.ChartingMVVM.Axes.AxisBase axis, ElvaRo.WPF.ChartingMVVM.Titles.AxisTitle axisTitle, tasim firstLayout, tasim secondLayout)
+        private void AddEndPointLabel(string valueFormat, ElvaRo.RenderingDefinitions.PointFloat labelPosition, global::ElvaRo.RenderingDefinitions.SharedFont font, ColorRD color, RectangleRD bounds, int divisor, PointFloat[] tickPositions, PointFloat[] labelPositions, double[] labelValues, List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> labels, ElvaRo.WPF.ChartingMVVM.Axes.AxisBase axis, ElvaRo.WPF.ChartingMVVM.Titles.AxisTitle axisTitle, global::ElvaRo.RenderingDefinitions.Alignment firstLayout, global::ElvaRo.RenderingDefinitions.Alignment secondLayout)
         {
             // Nothing is added once three labels exist, when end-point labels are turned off on
             // the axis, or when either array is null or empty.
@@ -34,7 +34,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 double value = labelValues[valueIndex];
                 string valueText = axis.anezo(value);
                 string labelText = axis.FormatAxisValue(value, valueFormat, valueText, true);
-                tasjw label = new tasjw(axis.m_majorTickStyle, axisTitle, labelText, labelPosition, font, color, firstLayout, secondLayout, axis.m_dLabelsAngle, ref bounds);
+                global::ElvaRo.RenderingDefinitions.BatchTextDrawItem label = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(axis.m_majorTickStyle, axisTitle, labelText, labelPosition, font, color, firstLayout, secondLayout, axis.m_dLabelsAngle, ref bounds);
                 RectangleRD labelRect = label.amvma;
                 // A label without a size of its own is measured from its text and font instead.
                 if (labelRect.IsEmpty)
@@ -46,7 +46,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 labelRect.X = label.amvlv.X - labelRect.Width / 2f;
                 labelRect.Y = label.amvlv.Y;
                 bool overlaps = false;
-                foreach (tasjw existing in labels)
+                foreach (global::ElvaRo.RenderingDefinitions.BatchTextDrawItem existing in labels)
                 {
                     RectangleRD existingRect = existing.amvma;
                     if (existingRect.IsEmpty)

@@ -254,11 +254,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                             float xOffset = axisX.anapc(pointLineSeries.ancrn, false) - axisX.anapc(xMax, false);
                             // The list is copied before Clear so angdb still gets every piece;
                             // afterwards the list holds only the single object it returns.
-                            tasog errorBars = m_rd.angdb(new List<tasog>(pointLineSeries.ancgf), xOffset);
+                            global::ElvaRo.RenderingEngine.DrawData errorBars = m_rd.angdb(new List<global::ElvaRo.RenderingEngine.DrawData>(pointLineSeries.ancgf), xOffset);
                             pointLineSeries.ancgf.Clear();
                             pointLineSeries.ancgf.Add(errorBars);
 
-                            tasog errorBarsHi = m_rd.angdb(new List<tasog>(pointLineSeries.ancgh), xOffset);
+                            global::ElvaRo.RenderingEngine.DrawData errorBarsHi = m_rd.angdb(new List<global::ElvaRo.RenderingEngine.DrawData>(pointLineSeries.ancgh), xOffset);
                             pointLineSeries.ancgh.Clear();
                             pointLineSeries.ancgh.Add(errorBarsHi);
                         }
@@ -266,11 +266,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                             // Freeform series move error bars with a zero offset, and never store
                             // ancrn, so they are not shifted with the scroll.
-                            tasog errorBars = m_rd.angdb(new List<tasog>(freeformSeries.ancgf), 0);
+                            global::ElvaRo.RenderingEngine.DrawData errorBars = m_rd.angdb(new List<global::ElvaRo.RenderingEngine.DrawData>(freeformSeries.ancgf), 0);
                             freeformSeries.ancgf.Clear();
                             freeformSeries.ancgf.Add(errorBars);
 
-                            tasog errorBarsHi = m_rd.angdb(new List<tasog>(freeformSeries.ancgh), 0);
+                            global::ElvaRo.RenderingEngine.DrawData errorBarsHi = m_rd.angdb(new List<global::ElvaRo.RenderingEngine.DrawData>(freeformSeries.ancgh), 0);
                             freeformSeries.ancgh.Clear();
                             freeformSeries.ancgh.Add(errorBarsHi);
                         }
@@ -298,21 +298,21 @@ namespace ElvaRo.WPF.ChartingMVVM
 					{
                         if (pointLineSeries != null)
                         {
-                            tasog errorBars = m_rd.angdb(new List<tasog>(pointLineSeries.ancgf), errorBarOffset);
+                            global::ElvaRo.RenderingEngine.DrawData errorBars = m_rd.angdb(new List<global::ElvaRo.RenderingEngine.DrawData>(pointLineSeries.ancgf), errorBarOffset);
                             pointLineSeries.ancgf.Clear();
                             pointLineSeries.ancgf.Add(errorBars);
 
-                            tasog errorBarsHi = m_rd.angdb(new List<tasog>(pointLineSeries.ancgh), errorBarOffset);
+                            global::ElvaRo.RenderingEngine.DrawData errorBarsHi = m_rd.angdb(new List<global::ElvaRo.RenderingEngine.DrawData>(pointLineSeries.ancgh), errorBarOffset);
                             pointLineSeries.ancgh.Clear();
                             pointLineSeries.ancgh.Add(errorBarsHi);
                         }
                         else if (freeformSeries != null)
                         {
-                            tasog errorBars = m_rd.angdb(new List<tasog>(freeformSeries.ancgf), errorBarOffset);
+                            global::ElvaRo.RenderingEngine.DrawData errorBars = m_rd.angdb(new List<global::ElvaRo.RenderingEngine.DrawData>(freeformSeries.ancgf), errorBarOffset);
                             freeformSeries.ancgf.Clear();
                             freeformSeries.ancgf.Add(errorBars);
 
-                            tasog errorBarsHi = m_rd.angdb(new List<tasog>(freeformSeries.ancgh), errorBarOffset);
+                            global::ElvaRo.RenderingEngine.DrawData errorBarsHi = m_rd.angdb(new List<global::ElvaRo.RenderingEngine.DrawData>(freeformSeries.ancgh), errorBarOffset);
                             freeformSeries.ancgh.Clear();
                             freeformSeries.ancgh.Add(errorBarsHi);
                         }
@@ -332,7 +332,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 			if ( series.m_bLineVisible )
 			{
-				tasog.amwon(ref series.ancsy);
+				global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref series.ancsy);
 				bool shiftFromVisibleRange = false;
 
 				xValue = series.ancte;
@@ -402,14 +402,14 @@ namespace ElvaRo.WPF.ChartingMVVM
 								{
 									if ( series.ancsw != null && 0 < series.ancsw.Count && 0 < series.ancsw[ lineIndex ].amzoq.Count )
 									{
-										tasog.amwon(ref series.ancsy);
+										global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref series.ancsy);
 									}
 								}
 								else
 								{
 									if ( series.ancsx != null && 0 < series.ancsx.Count )
 									{
-										tasog.amwon(ref series.ancsy);
+										global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref series.ancsy);
 									}
 								}
 
@@ -633,7 +633,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					if ( dataIndex == 0 )
 					{
-						tasog shiftedLine = null;
+						global::ElvaRo.RenderingEngine.DrawData shiftedLine = null;
 						if ( axisX.m_enumScrollMode == XAxisScrollMode.Scrolling )
 						{
 							if ( shiftFromVisibleRange )
@@ -671,7 +671,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							// one page.
 							bool updateLineColor = ( series.m_lineStyle.m_enumPattern == LinePattern.Solid && ( axisX.m_enumScrollMode == XAxisScrollMode.Sweeping && sweepPageCount > 1 ) );
 
-							tasog firstLine = null;
+							global::ElvaRo.RenderingEngine.DrawData firstLine = null;
 							if ( series.ancsw[ lineIndex ].amzoq.Count > 1 )
 							{
 								shiftedLine = m_rd.amtgs(series.ancsw[lineIndex].amzoq, false, true);
@@ -704,7 +704,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					}
 					else
 					{
-						tasog shiftedSecondary = null;
+						global::ElvaRo.RenderingEngine.DrawData shiftedSecondary = null;
 
 						if ( axisX.m_enumScrollMode == XAxisScrollMode.Scrolling )
 						{
@@ -805,7 +805,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 								}
 							}
 
-							tasog.amwon(ref series.ancsz);
+							global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref series.ancsz);
 
 							bool pixelPoints = ( series.m_pointsOptimization == PointsRenderOptimization.Pixels ||
 								( series.m_pointsOptimization == PointsRenderOptimization.LotsOfPixels && axisX.m_enumScrollMode != XAxisScrollMode.None ) );
@@ -937,7 +937,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					if ( dataIndex == 0 )
 					{
-						tasog shiftedPoints = null;
+						global::ElvaRo.RenderingEngine.DrawData shiftedPoints = null;
 						if ( series.ancsz != null )
 						{
 							// The newly built points object joins the list before the list is
@@ -970,7 +970,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						{
 							series.anctb.Add(series.ancsz);
 						}
-						tasog shiftedSecondaryPoints = null;
+						global::ElvaRo.RenderingEngine.DrawData shiftedSecondaryPoints = null;
 						if ( axisX.m_enumScrollMode == XAxisScrollMode.Scrolling )
 						{
 							shiftedSecondaryPoints = m_rd.amtgs(series.anctb, pixelOffset, true);

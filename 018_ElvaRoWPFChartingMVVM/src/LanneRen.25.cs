@@ -68,9 +68,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 			float fX, fY;
 			// Labels are collected per clipping mode and passed to amwbs only after every marker
 			// shape. Each group goes under the same rectangle its markers were drawn with.
-			List<global::tasjw> listSeriesDataFull = new List<global::tasjw>();
-			List<global::tasjw> listSeriesDataClipped = new List<global::tasjw>();
-			List<global::tasjw> listSeriesDataClippedYOver = new List<global::tasjw>(9);
+			List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> listSeriesDataFull = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
+			List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> listSeriesDataClipped = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
+			List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> listSeriesDataClippedYOver = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>(9);
 
 			RectangleRD rectAtmGraphRect = m_rd.amwbt();
 			RectangleRD graphRectYOverride = RectangleRD.amvlm(m_viewXY.analy, rectAtmGraphRect);
@@ -258,8 +258,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 			bool showErrorNoData = false;
 			bool showErrorNotTrackable = false;
 
-			List<global::tasjw> listSeriesDataClipped = new List<global::tasjw>();
-			List<global::tasjw> listSeriesDataClippedYOverride = new List<global::tasjw>();
+			List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> listSeriesDataClipped = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
+			List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> listSeriesDataClippedYOverride = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 			IList<ElvaRo.WPF.ChartingMVVM.EventMarkers.SeriesEventMarker> liSoVi;
 
 
@@ -420,7 +420,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					m_rd.amwbu(RectangleRD.Empty);
 					m_rd.amwbs(listSeriesDataClipped, false);
 					// The label objects are disposed once they have been passed to amwbs.
-					foreach (global::tasjw objTitle in listSeriesDataClipped)
+					foreach (global::ElvaRo.RenderingDefinitions.BatchTextDrawItem objTitle in listSeriesDataClipped)
 					{
 						objTitle.Dispose();
 					}
@@ -430,7 +430,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					m_rd.amwbu(rectAtmGraphRect);
 					m_rd.amwbs(listSeriesDataClippedYOverride, false);
-					foreach (global::tasjw objTitle in listSeriesDataClippedYOverride)
+					foreach (global::ElvaRo.RenderingDefinitions.BatchTextDrawItem objTitle in listSeriesDataClippedYOverride)
 					{
 						objTitle.Dispose();
 					}
@@ -449,7 +449,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				}
 			}
 		}
-		private void RenderEventMarker<TStyle>(float x, float y, ElvaRo.WPF.ChartingMVVM.EventMarkers.EventMarkerCommonBase<TStyle> marker, int renderIndex, ref List<global::tasjw> titleObjects, bool clipToGraphWidth, bool renderImmediately, global::tasqq graphArea = null)
+		private void RenderEventMarker<TStyle>(float x, float y, ElvaRo.WPF.ChartingMVVM.EventMarkers.EventMarkerCommonBase<TStyle> marker, int renderIndex, ref List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> titleObjects, bool clipToGraphWidth, bool renderImmediately, global::tasqq graphArea = null)
 			where TStyle : ChartNode
 		{
 			// An amyov coordinate leaves everything untouched, so anekp, anekq and the label cache
@@ -704,12 +704,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 					fX += iRectFromDX_X;
 				}
 
-				global::tasjw objTitle = new global::tasjw(marker, null, marker.m_label.m_strTitleText
+				global::ElvaRo.RenderingDefinitions.BatchTextDrawItem objTitle = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(marker, null, marker.m_label.m_strTitleText
 																, new PointFloat(fX, fY)
 																, marker.m_label.amuxw
 																, marker.m_label.amvlw
-																, (global::tasim)eVA
-																, (global::tasim)eHA
+																, (global::ElvaRo.RenderingDefinitions.Alignment)eVA
+																, (global::ElvaRo.RenderingDefinitions.Alignment)eHA
 																, marker.m_label.m_dAngle
 																, ref marker.m_label.amvlr);
 
@@ -721,7 +721,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 				titleObjects.Add(objTitle);
 
-				// amvlr is passed by ref to tasjw. If it is still Empty afterwards, it is measured
+				// amvlr is passed by ref to global::ElvaRo.RenderingDefinitions.BatchTextDrawItem. If it is still Empty afterwards, it is measured
 				// with amxcp.
 				if (marker.m_label.amvlr == RectangleRD.Empty)
 				{ // was emptied

@@ -29,7 +29,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// stores the title and check box areas on series.anbaz. It may rebuild and replace cached
         /// icon shapes and fills on the series.
         /// </summary>
-        private void amxzv(ElvaRo.WPF.ChartingMVVM.Views.LegendBoxBase legendBox, ElvaRo.WPF.ChartingMVVM.SeriesXY.SeriesBaseXY series, string title, ElvaRo.RenderingDefinitions.ColorRD titleColor, global::taskh font, int checkBoxX, int checkBoxY, int checkBoxSize, int iconX, int iconCenterY, int iconWidth, int iconHeight, int titleX, int titleY, bool showCheckBox, ref global::System.Collections.Generic.List<global::tasjw> labels)
+        private void amxzv(ElvaRo.WPF.ChartingMVVM.Views.LegendBoxBase legendBox, ElvaRo.WPF.ChartingMVVM.SeriesXY.SeriesBaseXY series, string title, ElvaRo.RenderingDefinitions.ColorRD titleColor, global::ElvaRo.RenderingDefinitions.SharedFont font, int checkBoxX, int checkBoxY, int checkBoxSize, int iconX, int iconCenterY, int iconWidth, int iconHeight, int titleX, int titleY, bool showCheckBox, ref global::System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> labels)
         {
             // With icons turned off, only the title and the check box are handled.
             if (legendBox.m_bShowIcons)
@@ -63,9 +63,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // value.
                             global::tasiw savedMode = pointLineSeriesBase.m_lineStyle.amyyx;
                             pointLineSeriesBase.m_lineStyle.amyyx = global::tasiw.amvim;
-                            // The old shape is passed to tasog.amwon by ref before the assignment,
+                            // The old shape is passed to global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull by ref before the assignment,
                             // since the assignment overwrites the only reference held here.
-                            global::tasog.amwon(ref pointLineSeriesBase.ancde);
+                            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref pointLineSeriesBase.ancde);
                             pointLineSeriesBase.ancde = m_rd.amwck(iconWidth, new ElvaRo.RenderingDefinitions.PointFloat[]
                             {
                                 new ElvaRo.RenderingDefinitions.PointFloat(iconX, iconCenterY),
@@ -174,7 +174,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         if (blockSeriesBase.ancde == null || legendBox.amzco || scrollBarVisible)
                         {
-                            global::tasog.amwon(ref blockSeriesBase.ancde);
+                            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref blockSeriesBase.ancde);
                             blockSeriesBase.ancde = m_rd.amwck(iconWidth, new ElvaRo.RenderingDefinitions.PointFloat[]
                             {
                                 new ElvaRo.RenderingDefinitions.PointFloat(iconX, iconCenterY),
@@ -198,7 +198,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         global::tasiw savedMode = lineCollection.m_lineStyle.amyyx;
                         lineCollection.m_lineStyle.amyyx = global::tasiw.amvim;
-                        global::tasog.amuzh(lineCollection.ancqj);
+                        global::ElvaRo.RenderingEngine.DrawData.Dispose(lineCollection.ancqj);
                         lineCollection.ancqj = m_rd.amwck(iconWidth, new ElvaRo.RenderingDefinitions.PointFloat[]
                         {
                             new ElvaRo.RenderingDefinitions.PointFloat(iconX, iconCenterY),
@@ -227,7 +227,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // width is restored afterwards.
                         constantLine.m_lineStyle.m_dWidth = iconHeight / 4;
                         constantLine.m_lineStyle.amyyx = global::tasiw.amvim;
-                        global::tasog.amwon(ref constantLine.ancde);
+                        global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref constantLine.ancde);
                         constantLine.ancde = m_rd.amwck(iconWidth, new ElvaRo.RenderingDefinitions.PointFloat[]
                         {
                             new ElvaRo.RenderingDefinitions.PointFloat(iconX, iconCenterY),
@@ -390,9 +390,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 m_rd.amwbv(stickRect, stockSeries.ancxx);
                             }
                             // The tick shape is built for this draw only and is released by
-                            // tasog.amuzh right after it is drawn, so nothing is cached for this
+                            // global::ElvaRo.RenderingEngine.DrawData.Dispose right after it is drawn, so nothing is cached for this
                             // style.
-                            global::tasog tick = m_rd.angbd(new ElvaRo.RenderingDefinitions.PointFloat[]
+                            global::ElvaRo.RenderingEngine.DrawData tick = m_rd.angbd(new ElvaRo.RenderingDefinitions.PointFloat[]
                             {
                                 new ElvaRo.RenderingDefinitions.PointFloat(stickX - 3, checkBoxY + iconHeight - 6),
                                 new ElvaRo.RenderingDefinitions.PointFloat(stickX, checkBoxY + iconHeight - 6),
@@ -402,7 +402,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             ElvaRo.RenderingDefinitions.RectangleRD previousClip = m_rd.amwbt();
                             m_rd.amwbu(iconRect);
                             m_rd.amwbf(tick);
-                            global::tasog.amuzh(tick);
+                            global::ElvaRo.RenderingEngine.DrawData.Dispose(tick);
                             m_rd.amwbu(previousClip);
                             stickX = iconX + iconWidth - iconWidth / 4 - 2;
                             stickRect = new ElvaRo.RenderingDefinitions.RectangleRD((float)stickX, (float)(checkBoxY - 2), 2f, (float)(iconHeight - 1));
@@ -422,7 +422,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             previousClip = m_rd.amwbt();
                             m_rd.amwbu(iconRect);
                             m_rd.amwbf(tick);
-                            global::tasog.amuzh(tick);
+                            global::ElvaRo.RenderingEngine.DrawData.Dispose(tick);
                             m_rd.amwbu(previousClip);
                         }
                     }
@@ -499,10 +499,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
                         bool previousState = m_rd.amwcl();
                         m_rd.amwcm(true);
-                        global::tasog fillShape = null;
+                        global::ElvaRo.RenderingEngine.DrawData fillShape = null;
                         m_rd.amwcb(ref fillShape, points, colors, false);
                         m_rd.amwbf(fillShape);
-                        global::tasog.amuzh(fillShape);
+                        global::ElvaRo.RenderingEngine.DrawData.Dispose(fillShape);
                         // The low line is drawn only for HighLowSeries itself; other
                         // HighLowSeriesBase types show just the fill, the main line and the
                         // points.
@@ -520,7 +520,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 {
                                     highLowSeriesBase.m_lineStyleLow.m_dWidth = 2.0;
                                 }
-                                global::tasog.amuzh(highLowSeriesBase.anciz);
+                                global::ElvaRo.RenderingEngine.DrawData.Dispose(highLowSeriesBase.anciz);
                                 highLowSeriesBase.anciz = m_rd.angbd(new ElvaRo.RenderingDefinitions.PointFloat[]
                                 {
                                     new ElvaRo.RenderingDefinitions.PointFloat(left, bottom),
@@ -543,7 +543,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     highLowSeriesBase.m_lineStyle.m_dWidth = 2.0;
                                 }
                                 highLowSeriesBase.m_lineStyle.amyyx = global::tasiw.amvim;
-                                global::tasog.amuzh(highLowSeriesBase.ancde);
+                                global::ElvaRo.RenderingEngine.DrawData.Dispose(highLowSeriesBase.ancde);
                                 highLowSeriesBase.ancde = m_rd.angbd(new ElvaRo.RenderingDefinitions.PointFloat[]
                                 {
                                     new ElvaRo.RenderingDefinitions.PointFloat(left, upperQuarter),
@@ -710,15 +710,15 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
                         bool previousState = m_rd.amwcl();
                         m_rd.amwcm(true);
-                        global::tasog fillShape = null;
+                        global::ElvaRo.RenderingEngine.DrawData fillShape = null;
                         m_rd.amwcb(ref fillShape, points, colors, false);
                         m_rd.amwbf(fillShape);
-                        global::tasog.amuzh(fillShape);
+                        global::ElvaRo.RenderingEngine.DrawData.Dispose(fillShape);
                         if (polygonSeries.m_bBorderVisible)
                         {
                             if (polygonSeries.ancqk == null || legendBox.amzco)
                             {
-                                global::tasog.amuzh(polygonSeries.ancqk);
+                                global::ElvaRo.RenderingEngine.DrawData.Dispose(polygonSeries.ancqk);
                                 global::tasiw savedMode = polygonSeries.m_lineStyle.amyyx;
                                 polygonSeries.m_lineStyle.amyyx = global::tasiw.amvim;
                                 float savedWidth = (float)polygonSeries.m_lineStyle.m_dWidth;
@@ -777,7 +777,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     amxzr(ref title, font, amxcp, ref titleRect, titleX);
                 }
-                labels.Add(new global::tasjw(legendBox, null, title, new ElvaRo.RenderingDefinitions.PointFloat(titleX, titleY), font, titleColor, global::tasim.amutv, global::tasim.amutv, 0.0, ref empty));
+                labels.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendBox, null, title, new ElvaRo.RenderingDefinitions.PointFloat(titleX, titleY), font, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.amutv, global::ElvaRo.RenderingDefinitions.Alignment.amutv, 0.0, ref empty));
                 // The stored title area is truncated to whole pixels toward zero. Example: X 10.7
                 // becomes 10.
                 series.anbaz.amzzb = new ElvaRo.RenderingDefinitions.RectangleRD((float)((int)titleRect.X), (float)((int)titleRect.Y), (float)((int)titleRect.Width), (float)((int)titleRect.Height));

@@ -37,7 +37,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
 		}
 
-		private void DrawHorizontalPaletteScale(int x, int y, int labelOffsetY, object series, double contourLineWidth, ColorRD baseColor, SurfaceFillStyle fillStyle, ValueRangePalette palette, LegendBoxBase legendBox, PointInt origin, List<taspu> labels, List<global::tasjw> texts)
+		private void DrawHorizontalPaletteScale(int x, int y, int labelOffsetY, object series, double contourLineWidth, ColorRD baseColor, SurfaceFillStyle fillStyle, ValueRangePalette palette, LegendBoxBase legendBox, PointInt origin, List<taspu> labels, List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> texts)
 		{
 			LegendBoxSurfaces legendBoxSurfaces = amxli(legendBox);
 			float lineWidth = (float)contourLineWidth;
@@ -47,7 +47,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			float posX = (float)origin.X + borderWidth;
 			float posY = (float)origin.Y + borderWidth;
 			ColorRD textColor = legendBox.amzvb;
-			global::taskh font = legendBox.m_fontValueText;
+			global::ElvaRo.RenderingDefinitions.SharedFont font = legendBox.m_fontValueText;
 			SizeDoubleXY gridSize = legendBoxSurfaces.m_sizeGrid;
 			float scaleLeft = (float)x + posX;
 			float scaleTop = (float)y + posY;
@@ -157,7 +157,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					labels.Add(new taspu(label, labelRect, false));
 					// The text takes the label's amvlr by ref, so every label added here is paired
 					// with a text appended at the same time.
-					texts.Add(new global::tasjw(legendBoxSurfaces, null, label, new PointFloat(labelX, labelY), font, textColor, global::tasim.amutv, global::tasim.amutv, 0.0, ref labels[labels.Count - 1].amvlr));
+					texts.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendBoxSurfaces, null, label, new PointFloat(labelX, labelY), font, textColor, global::ElvaRo.RenderingDefinitions.Alignment.amutv, global::ElvaRo.RenderingDefinitions.Alignment.amutv, 0.0, ref labels[labels.Count - 1].amvlr));
 				}
 			}
 			posX += stepWidth + lineWidth;
@@ -203,7 +203,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					if (steps[i - 1].m_bShowLegendLabel)
 					{
 						labels.Add(new taspu(label, labelRect, false));
-						texts.Add(new global::tasjw(legendBoxSurfaces, null, label, new PointFloat(labelX, labelY), font, textColor, global::tasim.amutv, global::tasim.amutv, 0.0, ref labels[labels.Count - 1].amvlr));
+						texts.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendBoxSurfaces, null, label, new PointFloat(labelX, labelY), font, textColor, global::ElvaRo.RenderingDefinitions.Alignment.amutv, global::ElvaRo.RenderingDefinitions.Alignment.amutv, 0.0, ref labels[labels.Count - 1].amvlr));
 					}
 				}
 				else if (i == count - 1)
@@ -217,7 +217,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					}, nextLabelRect))
 					{
 						labels.Add(new taspu(label, labelRect, false));
-						texts.Add(new global::tasjw(legendBoxSurfaces, null, label, new PointFloat(labelX, labelY), font, textColor, global::tasim.amutv, global::tasim.amutv, 0.0, ref labels[labels.Count - 1].amvlr));
+						texts.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendBoxSurfaces, null, label, new PointFloat(labelX, labelY), font, textColor, global::ElvaRo.RenderingDefinitions.Alignment.amutv, global::ElvaRo.RenderingDefinitions.Alignment.amutv, 0.0, ref labels[labels.Count - 1].amvlr));
 					}
 				}
 				// Separators go between steps only. The closing one after the last step is drawn
@@ -259,7 +259,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				labels.Add(new taspu(label, RectangleRD.Empty, false));
 				int lastLabelX = (int)((float)x + posX - labelRect.Width / 2f);
 				int lastLabelY = (int)(y + origin.Y + labelOffsetY + scaleHeight + labelGap);
-				texts.Add(new global::tasjw(legendBoxSurfaces, null, label, new PointFloat(lastLabelX, lastLabelY), font, textColor, global::tasim.amutv, global::tasim.amutv, 0.0, ref labels[labels.Count - 1].amvlr));
+				texts.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendBoxSurfaces, null, label, new PointFloat(lastLabelX, lastLabelY), font, textColor, global::ElvaRo.RenderingDefinitions.Alignment.amutv, global::ElvaRo.RenderingDefinitions.Alignment.amutv, 0.0, ref labels[labels.Count - 1].amvlr));
 				RectangleRD lastLabelBounds = labelRect;
 				lastLabelBounds.X += lastLabelX;
 				lastLabelBounds.Y += lastLabelY;
@@ -300,7 +300,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				// The eight points pair up as the top, right, bottom and left edges. The top and
 				// bottom pairs reach half a border width past the side lines so the corners are
 				// covered.
-				global::tasog brush = m_rd.angbd(new PointFloat[8]
+				global::ElvaRo.RenderingEngine.DrawData brush = m_rd.angbd(new PointFloat[8]
 				{
 					new PointFloat(frameLeft - borderWidth / 2f, frameTop),
 					new PointFloat(frameRight + borderWidth / 2f, frameTop),
@@ -313,7 +313,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				}, true, borderWidth, global::tasis.amvhf, 1, global::tasit.amtzx, legendBoxSurfaces.amzzi.amvqd(), global::tasiw.amvim, true, false);
 				m_rd.amwbu(clipRect);
 				m_rd.amwbf(brush);
-				global::tasog.amuzh(brush);
+				global::ElvaRo.RenderingEngine.DrawData.Dispose(brush);
 				m_rd.amwbu(scissorRect3);
 			}
 			// Only the last fill created is still alive here; each earlier one was disposed in the
@@ -326,7 +326,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 		private void DrawHorizontalWireframeSample(object series, float x, float y, float gridWidth, float gridHeight, float width, float height, List<PaletteStep> steps, int stepIndex)
 		{
-			List<global::tasog> lines = null;
+			List<global::ElvaRo.RenderingEngine.DrawData> lines = null;
 			if (series is SurfaceGridSeries3D)
 			{
 				SurfaceGridSeries3D surfaceGridSeries = series as SurfaceGridSeries3D;
@@ -364,9 +364,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 			// The lines are batched into one object, drawn and then released.
 			if (lines != null)
 			{
-				global::tasog linesBatch = m_rd.amtgs(lines, false, true);
+				global::ElvaRo.RenderingEngine.DrawData linesBatch = m_rd.amtgs(lines, false, true);
 				m_rd.amwbf(linesBatch);
-				global::tasog.amuzh(linesBatch);
+				global::ElvaRo.RenderingEngine.DrawData.Dispose(linesBatch);
 			}
 		}
 
@@ -385,7 +385,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 		private void DrawVerticalWireframeSample(object series, float x, float y, float gridWidth, float gridHeight, float width, float height, List<PaletteStep> steps, int stepIndex, bool flipped)
 		{
-			List<global::tasog> lines = null;
+			List<global::ElvaRo.RenderingEngine.DrawData> lines = null;
 			if (series is SurfaceGridSeries3D)
 			{
 				SurfaceGridSeries3D surfaceGridSeries = series as SurfaceGridSeries3D;
@@ -422,9 +422,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
 			if (lines != null)
 			{
-				global::tasog linesBatch = m_rd.amtgs(lines, false, true);
+				global::ElvaRo.RenderingEngine.DrawData linesBatch = m_rd.amtgs(lines, false, true);
 				m_rd.amwbf(linesBatch);
-				global::tasog.amuzh(linesBatch);
+				global::ElvaRo.RenderingEngine.DrawData.Dispose(linesBatch);
 			}
 		}
 
@@ -484,7 +484,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
 		}
 
-		private void DrawLegendEntryText(LegendBoxBase legendBox, int left, int top, int column, int row, int columnWidth, int rowHeight, int scrollX, int scrollY, int margin, global::taskh font, ColorRD color, List<taspu> labels, int index, out bool overflowed, List<global::tasjw> texts)
+		private void DrawLegendEntryText(LegendBoxBase legendBox, int left, int top, int column, int row, int columnWidth, int rowHeight, int scrollX, int scrollY, int margin, global::ElvaRo.RenderingDefinitions.SharedFont font, ColorRD color, List<taspu> labels, int index, out bool overflowed, List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> texts)
 		{
 			overflowed = false;
 			if (labels[index].amvlq == null)
@@ -509,11 +509,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					amxzr(ref text, font, amxcp, ref textRect, textX);
 				}
-				texts.Add(new global::tasjw(legendBox, null, text, new PointFloat(textX, textY), font, color, global::tasim.amutv, global::tasim.amutv, 0.0, ref labels[index].amvlr));
+				texts.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendBox, null, text, new PointFloat(textX, textY), font, color, global::ElvaRo.RenderingDefinitions.Alignment.amutv, global::ElvaRo.RenderingDefinitions.Alignment.amutv, 0.0, ref labels[index].amvlr));
 			}
 		}
 
-		private List<global::tasog> CreateVerticalWireframeSample(float x, float y, float width, float height, LineStyle sourceLineStyle, SurfaceWireframeType3D wireframeType, List<PaletteStep> steps, int stepIndex, float gridWidth, float gridHeight, bool gradient, bool flipped)
+		private List<global::ElvaRo.RenderingEngine.DrawData> CreateVerticalWireframeSample(float x, float y, float width, float height, LineStyle sourceLineStyle, SurfaceWireframeType3D wireframeType, List<PaletteStep> steps, int stepIndex, float gridWidth, float gridHeight, bool gradient, bool flipped)
 		{
 			// Work on a copy so the colour override below does not change the series' own
 			// wireframe style. The copy is disposed before returning.
@@ -528,7 +528,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			{
 				lineStyle.amvlw = steps[stepIndex].amvlw;
 			}
-			List<global::tasog> result = null;
+			List<global::ElvaRo.RenderingEngine.DrawData> result = null;
 			switch (wireframeType)
 			{
 			case SurfaceWireframeType3D.Dots:
@@ -558,7 +558,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			return result;
 		}
 
-		private List<global::tasog> CreateVerticalWireframeSample(float x, float y, float width, float height, float gridWidth, float gridHeight, LineStyle sourceLineStyle, WaterfallWireframeType wireframeType, List<PaletteStep> steps, int stepIndex, float cellWidth, float cellHeight, bool gradient, bool flipped)
+		private List<global::ElvaRo.RenderingEngine.DrawData> CreateVerticalWireframeSample(float x, float y, float width, float height, float gridWidth, float gridHeight, LineStyle sourceLineStyle, WaterfallWireframeType wireframeType, List<PaletteStep> steps, int stepIndex, float cellWidth, float cellHeight, bool gradient, bool flipped)
 		{
 			LineStyle lineStyle = new LineStyle(null);
 			lineStyle.amvlw = sourceLineStyle.amvlw;
@@ -569,7 +569,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			{
 				lineStyle.amvlw = steps[stepIndex].amvlw;
 			}
-			List<global::tasog> result = null;
+			List<global::ElvaRo.RenderingEngine.DrawData> result = null;
 			// Only the wireframe kinds are mapped onto the surface types. Any other value returns
 			// null, and nothing is drawn.
 			switch (wireframeType)
@@ -588,7 +588,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			return result;
 		}
 
-		private List<global::tasog> CreateHorizontalWireframeSample(float x, float y, float width, float height, float gridWidth, float gridHeight, LineStyle sourceLineStyle, SurfaceWireframeType3D wireframeType, List<PaletteStep> steps, int stepIndex, bool gradient)
+		private List<global::ElvaRo.RenderingEngine.DrawData> CreateHorizontalWireframeSample(float x, float y, float width, float height, float gridWidth, float gridHeight, LineStyle sourceLineStyle, SurfaceWireframeType3D wireframeType, List<PaletteStep> steps, int stepIndex, bool gradient)
 		{
 			LineStyle lineStyle = new LineStyle(null);
 			lineStyle.amvlw = sourceLineStyle.amvlw;
@@ -597,7 +597,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			lineStyle.m_dWidth = sourceLineStyle.m_dWidth;
 			// Unlike the vertical version, this one keeps the series line colour for
 			// WireframePalettedByY.
-			List<global::tasog> result = null;
+			List<global::ElvaRo.RenderingEngine.DrawData> result = null;
 			switch (wireframeType)
 			{
 			case SurfaceWireframeType3D.Dots:

@@ -50,9 +50,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 				double[] customTickLengths = null;
 				int[] customTickStyles = null;
 				double customTickMaxLength = 0.0;
-				labelState.amykh = new global::System.Collections.Generic.List<tasjw>();
-				global::System.Collections.Generic.List<tasjw> titleLabels = new();
-				global::System.Collections.Generic.List<tasjw> miniScaleLabels = new();
+				labelState.amykh = new global::System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
+				global::System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> titleLabels = new();
+				global::System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> miniScaleLabels = new();
 				int maxPaletteSteps = 0;
 				AxisLayout layout;
 				XYAxisGridStrips gridStrips;
@@ -372,12 +372,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 											}
 											if (addLabel)
 											{
-												tasim labelAlignment = tasim.amutu;
+												global::ElvaRo.RenderingDefinitions.Alignment labelAlignment = global::ElvaRo.RenderingDefinitions.Alignment.amutu;
 												if (axisContext.amykj.m_majorTickStyle is not null)
 												{
-													labelAlignment = (tasim)axisContext.amykj.m_majorTickStyle.m_enumAlignment;
+													labelAlignment = (global::ElvaRo.RenderingDefinitions.Alignment)axisContext.amykj.m_majorTickStyle.m_enumAlignment;
 												}
-												labelState.amykh.Add(new tasjw(axisContext.amyjx, null, labelState.amyjs, axisContext.amyjx, axisContext.amyjz, labelState.amyka, labelAlignment, tasim.amvhe, axisContext.amykj.m_dLabelsAngle, ref axisContext.amykb));
+												labelState.amykh.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(axisContext.amyjx, null, labelState.amyjs, axisContext.amyjx, axisContext.amyjz, labelState.amyka, labelAlignment, global::ElvaRo.RenderingDefinitions.Alignment.amvhe, axisContext.amykj.m_dLabelsAngle, ref axisContext.amykb));
 											}
 										}
 									}
@@ -395,7 +395,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 									if (labelCount == 0 || axisMin < tickValues[0])
 									{
 										int firstIndex = labelState.amykh.Count > 0 ? 0 : -1;
-										tasjw firstLabel = firstIndex >= 0 ? labelState.amykh[firstIndex] : null;
+										global::ElvaRo.RenderingDefinitions.BatchTextDrawItem firstLabel = firstIndex >= 0 ? labelState.amykh[firstIndex] : null;
 										axisContext.amykm(axisMin, firstLabel, firstIndex, axisContext.amykk, ref axisState, ref labelState);
 									}
 									// tickValues[^1] is the last tick. The last label, if any, is
@@ -403,7 +403,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 									if (labelCount == 0 || axisMax > tickValues[^1])
 									{
 										int lastIndex = labelState.amykh.Count - 1;
-										tasjw lastLabel = lastIndex >= 0 ? labelState.amykh[lastIndex] : null;
+										global::ElvaRo.RenderingDefinitions.BatchTextDrawItem lastLabel = lastIndex >= 0 ? labelState.amykh[lastIndex] : null;
 										axisContext.amykm(axisMax, lastLabel, lastIndex, axisContext.amykl, ref axisState, ref labelState);
 									}
 								}
@@ -429,16 +429,16 @@ namespace ElvaRo.WPF.ChartingMVVM
 								// this off, since Count is never negative.
 								if (axisState.amyjr & isLogarithmic && axisContext.amykj.anfns is not null && axisContext.amykj.anfns.Length != 0 && labelState.amykh.Count <= axisContext.amykj.m_iEndPointMajorTickThreshold && axisContext.amykj.m_bEndPointLabelsVisible)
 								{
-									tasim minorLabelAlignment = tasim.amutu;
+									global::ElvaRo.RenderingDefinitions.Alignment minorLabelAlignment = global::ElvaRo.RenderingDefinitions.Alignment.amutu;
 									if (axisContext.amykj.m_majorTickStyle is not null)
 									{
-										minorLabelAlignment = (tasim)axisContext.amykj.m_majorTickStyle.m_enumAlignment;
+										minorLabelAlignment = (global::ElvaRo.RenderingDefinitions.Alignment)axisContext.amykj.m_majorTickStyle.m_enumAlignment;
 									}
 									int divisor = 2;
 									// The middle minor point is the anchor; with 10 points it is
 									// index 5.
 									axisContext.amyjx.Y = axisContext.amykj.anfns[axisContext.amykj.anfns.Length / divisor].Y;
-									amxxj(labelState.amyjt, axisContext.amyjx, axisContext.amyjz, labelState.amyka, axisContext.amykb, divisor, tickPoints, axisContext.amykj.anfns, minorTickValues, labelState.amykh, axisContext.amykj, axisContext.amykj.m_title, minorLabelAlignment, tasim.amvhe);
+									amxxj(labelState.amyjt, axisContext.amyjx, axisContext.amyjz, labelState.amyka, axisContext.amykb, divisor, tickPoints, axisContext.amykj.anfns, minorTickValues, labelState.amykh, axisContext.amykj, axisContext.amykj.m_title, minorLabelAlignment, global::ElvaRo.RenderingDefinitions.Alignment.amvhe);
 								}
 								graphTop = 0f;
 								axisContext.amykj.GetGraphSegmentTopAndHeight(out graphTop, out segmentHeight);
@@ -575,7 +575,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 												amxhg.amwbu(graphRect);
 												tasmu stripShape = amxhg.amwby(amxfy.ToArray(), axisContext.amykj.anflq, axisContext.amykj.anflq, tasil.amtzx, 0f, axisContext.amykj.anflq);
 												amxhg.amwbf(stripShape, true);
-												tasog.amuzh(stripShape);
+												global::ElvaRo.RenderingEngine.DrawData.Dispose(stripShape);
 												amxhg.amwbu(previousClip);
 											}
 										}
@@ -696,7 +696,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 										majorTickLineStyle.m_iPatternScale = 1;
 										majorTickLineStyle.m_dWidth = 1.0;
 										tasmu majorTickShape = null;
-										tasog.amwon(ref axisContext.amykj.anfmx);
+										global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref axisContext.amykj.anfmx);
 										if (axisContext.amykj.m_bCustomTicksEnabled)
 										{
 											majorTickShape = amxhg.amwbq(clippedTickPoints, true, majorTickLineStyle, false, customTickStyles);
@@ -750,14 +750,14 @@ namespace ElvaRo.WPF.ChartingMVVM
 											// title at the computed X, then restored.
 											axisContext.amykj.m_title.m_iDistanceFromAxis = 0;
 										}
-										tasjw titleLabel = amyck(axisContext.amykj, axisContext.amykj.m_title, titleX, segmentTop, segmentTop + segmentHeight, ref titleLabels);
+										global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleLabel = amyck(axisContext.amykj, axisContext.amykj.m_title, titleX, segmentTop, segmentTop + segmentHeight, ref titleLabels);
 										axisContext.amykj.m_title.m_iDistanceFromAxis = titleDistance;
 										titleLabel.amvma = amxcp(axisContext.amykj.m_title.m_strTitleText, axisContext.amykj.m_title.amuxw);
 										global::ElvaRo.RenderingDefinitions.PointFloat titleCenter = amxqe(titleLabel, amxcp);
 										global::ElvaRo.RenderingDefinitions.RectangleRD savedTitleRect = axisContext.amykj.m_title.amvlr;
 										// The title is measured at 90 % of its font size. amvlr is
 										// swapped only for this drawing and then put back.
-										taskh titleFont = new(axisContext.amykj.m_title.amuxw, axisContext.amykj.m_title.amuxw.amswc * 0.9f);
+										global::ElvaRo.RenderingDefinitions.SharedFont titleFont = new(axisContext.amykj.m_title.amuxw, axisContext.amykj.m_title.amuxw.amswc * 0.9f);
 										axisContext.amykj.m_title.amvlr = amxcp(axisContext.amykj.m_title.m_strTitleText, titleFont);
 										global::ElvaRo.RenderingDefinitions.RectangleRD titleRect = new(titleCenter.X - (axisContext.amykj.m_title.amvlr.Width / 2f), titleCenter.Y - (axisContext.amykj.m_title.amvlr.Height / 2f), axisContext.amykj.m_title.amvlr.Width, axisContext.amykj.m_title.amvlr.Height);
 										amyco(titleRect, new global::ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), axisContext.amykj.m_title.m_fill, false, global::ElvaRo.RenderingDefinitions.RectangleRD.Empty, axisContext.amykj.m_title.m_dAngle, axisContext.amykj.m_title.m_border.m_style, (float)axisContext.amykj.m_title.m_border.m_dWidth, axisContext.amykj.m_title.m_border.amyme, axisContext.amykj.m_title.m_border.amymf);
@@ -798,8 +798,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 											}
 											axisContext.amykj.m_units.m_iDistanceFromAxis = 0;
 										}
-										taskh unitsFont = new(axisContext.amykj.m_units.amuxw, axisContext.amykj.m_units.amuxw.amswc * 0.9f);
-										tasjw unitsLabel = amyck(axisContext.amykj, axisContext.amykj.m_units, unitsX, segmentTop, segmentTop + segmentHeight, ref titleLabels);
+										global::ElvaRo.RenderingDefinitions.SharedFont unitsFont = new(axisContext.amykj.m_units.amuxw, axisContext.amykj.m_units.amuxw.amswc * 0.9f);
+										global::ElvaRo.RenderingDefinitions.BatchTextDrawItem unitsLabel = amyck(axisContext.amykj, axisContext.amykj.m_units, unitsX, segmentTop, segmentTop + segmentHeight, ref titleLabels);
 										axisContext.amykj.m_units.m_iDistanceFromAxis = unitsDistance;
 										unitsLabel.amvma = amxcp(axisContext.amykj.m_units.m_strTitleText, unitsFont);
 										global::ElvaRo.RenderingDefinitions.PointFloat unitsCenter = amxqe(unitsLabel, amxcp);

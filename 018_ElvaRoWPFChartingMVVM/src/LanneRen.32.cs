@@ -14,13 +14,13 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// Lays out one series' legend entry with a surface scale: the title lines, the scale via
         /// amycz, the units lines and the checkbox. Nothing happens when the entry is not visible.
         /// </summary>
-        private void amydg(int x, int y, object series, taskh titleFont, int titleSize, bool scaleFlag, int checkboxX, int checkboxY, bool reserved, bool visible, double contourLineWidth, ColorRD color, SurfaceFillStyle fillStyle, Titles.BorderedFilledTitle title, ValueRangePalette palette, string unitsText, int gap, int titleRows, ref PointInt titleOffset, ref PointInt scaleOffset, ref PointInt unitsOffset, List<taspu> labels, List<tasjw> texts, Views.LegendBoxBase legendBox)
+        private void amydg(int x, int y, object series, global::ElvaRo.RenderingDefinitions.SharedFont titleFont, int titleSize, bool scaleFlag, int checkboxX, int checkboxY, bool reserved, bool visible, double contourLineWidth, ColorRD color, SurfaceFillStyle fillStyle, Titles.BorderedFilledTitle title, ValueRangePalette palette, string unitsText, int gap, int titleRows, ref PointInt titleOffset, ref PointInt scaleOffset, ref PointInt unitsOffset, List<taspu> labels, List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> texts, Views.LegendBoxBase legendBox)
         {
             if (!visible)
                 return;
             Views.LegendBoxSurfaces surfaceLegend = amxli(legendBox);
             string[] titleLines = title.m_strTitleText.Split(new char[] { '\n' });
-            taskh unitsFont = legendBox.m_fontUnitsText;
+            global::ElvaRo.RenderingDefinitions.SharedFont unitsFont = legendBox.m_fontUnitsText;
             RectangleRD measured = amxcp.Invoke("", legendBox.m_fontValueText);
             int valueTextHeight = (int)measured.Height;
             measured = amxcp.Invoke(titleLines[0], titleFont);
@@ -73,7 +73,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             amxzr(ref lineText, titleFont, amxcp, ref lineRect, titleLeft);
                         }
                         labels.Add(new taspu(lineText, RectangleRD.Empty, false));
-                        texts.Add(new tasjw(surfaceLegend, null, lineText, new PointFloat((float)(x + titleOffset.X), (float)(y + (line + firstRow) * lineHeight + titleOffset.Y)), titleFont, titleColor, tasim.amutv, tasim.amutv, 0d, ref labels[line].amvlr));
+                        texts.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, lineText, new PointFloat((float)(x + titleOffset.X), (float)(y + (line + firstRow) * lineHeight + titleOffset.Y)), titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.amutv, global::ElvaRo.RenderingDefinitions.Alignment.amutv, 0d, ref labels[line].amvlr));
                         titleHeight += lineHeight;
                         // The text is measured again so the title bounds use the shortened text.
                         measured = amxcp.Invoke(lineText, titleFont);
@@ -98,7 +98,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     string lineText = titleLines[line];
                     labels.Add(new taspu(lineText, RectangleRD.Empty, false));
-                    texts.Add(new tasjw(surfaceLegend, null, lineText, new PointFloat((float)(x + (line + firstRow) * lineHeight + titleOffset.X - lineHeight / 2), (float)(y + titleOffset.Y)), titleFont, titleColor, tasim.amutv, tasim.amutu, 90d, ref labels[line].amvlr));
+                    texts.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, lineText, new PointFloat((float)(x + (line + firstRow) * lineHeight + titleOffset.X - lineHeight / 2), (float)(y + titleOffset.Y)), titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.amutv, global::ElvaRo.RenderingDefinitions.Alignment.amutu, 90d, ref labels[line].amvlr));
                     RectangleRD lineSize = amxcp.Invoke(lineText, titleFont);
                     titleWidth += (int)lineSize.Height;
                     int lineWidth = (int)lineSize.Width;
@@ -136,7 +136,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         string unitsLine = unitsLines[line];
                         labels.Add(new taspu(unitsLine, RectangleRD.Empty, false));
-                        tasjw unitsItem = new tasjw(surfaceLegend, null, unitsLine, new PointFloat((float)(x + unitsX), (float)(y + unitsY)), unitsFont, legendBox.amzvc, tasim.amutv, tasim.amutv, 0d, ref labels[labels.Count - 1].amvlr);
+                        global::ElvaRo.RenderingDefinitions.BatchTextDrawItem unitsItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, unitsLine, new PointFloat((float)(x + unitsX), (float)(y + unitsY)), unitsFont, legendBox.amzvc, global::ElvaRo.RenderingDefinitions.Alignment.amutv, global::ElvaRo.RenderingDefinitions.Alignment.amutv, 0d, ref labels[labels.Count - 1].amvlr);
                         unitsItem.amvma = amxcp.Invoke(unitsLine, unitsFont);
                         texts.Add(unitsItem);
                         unitsY += unitsLineHeight;
@@ -154,13 +154,13 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// In this variant the scale is drawn by amydi with scaleText. It stores no title bounds
         /// and always draws the checkbox.
         /// </summary>
-        private void amydh(int x, int y, int checkboxX, int checkboxY, object series, taskh titleFont, bool reserved, bool visible, double contourLineWidth, ColorRD color, SurfaceFillStyle fillStyle, Titles.BorderedFilledTitle title, ValueRangePalette palette, string scaleText, string unitsText, int gap, int titleRows, ref PointInt titleOffset, ref PointInt scaleOffset, ref PointInt unitsOffset, List<taspu> labels, List<tasjw> texts, Views.LegendBoxBase legendBox)
+        private void amydh(int x, int y, int checkboxX, int checkboxY, object series, global::ElvaRo.RenderingDefinitions.SharedFont titleFont, bool reserved, bool visible, double contourLineWidth, ColorRD color, SurfaceFillStyle fillStyle, Titles.BorderedFilledTitle title, ValueRangePalette palette, string scaleText, string unitsText, int gap, int titleRows, ref PointInt titleOffset, ref PointInt scaleOffset, ref PointInt unitsOffset, List<taspu> labels, List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> texts, Views.LegendBoxBase legendBox)
         {
             if (!visible)
                 return;
             Views.LegendBoxSurfaces surfaceLegend = amxli(legendBox);
             string[] titleLines = title.m_strTitleText.Split(new char[] { '\n' });
-            taskh unitsFont = legendBox.m_fontUnitsText;
+            global::ElvaRo.RenderingDefinitions.SharedFont unitsFont = legendBox.m_fontUnitsText;
             int lineHeight = (int)amxcp.Invoke(titleLines[0], title.amuxw).Height;
             int firstRow = titleRows - titleLines.Length;
             ColorRD titleColor = legendBox.m_bUseSeriesTitlesColors ? amxlz(series, legendBox.amzva) : legendBox.amzva;
@@ -196,7 +196,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     labels.Add(new taspu(lineText, RectangleRD.Empty, false));
                     // labels[line] addresses this line's label only while the title labels are the
                     // first entries in the list.
-                    tasjw lineItem = new tasjw(surfaceLegend, null, lineText, new PointFloat((float)(x + titleOffset.X), (float)(y + (line + firstRow) * lineHeight + titleOffset.Y)), titleFont, titleColor, tasim.amutv, tasim.amutv, 0d, ref labels[line].amvlr);
+                    global::ElvaRo.RenderingDefinitions.BatchTextDrawItem lineItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, lineText, new PointFloat((float)(x + titleOffset.X), (float)(y + (line + firstRow) * lineHeight + titleOffset.Y)), titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.amutv, global::ElvaRo.RenderingDefinitions.Alignment.amutv, 0d, ref labels[line].amvlr);
                     lineItem.amvma = amxcp.Invoke(lineText, titleFont);
                     texts.Add(lineItem);
                 }
@@ -207,7 +207,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     string lineText = titleLines[line];
                     labels.Add(new taspu(lineText, RectangleRD.Empty, false));
-                    texts.Add(new tasjw(surfaceLegend, null, lineText, new PointFloat((float)(x + (line + firstRow) * lineHeight + titleOffset.X), (float)(y + titleOffset.Y)), titleFont, titleColor, tasim.amutv, tasim.amutu, 90d, ref labels[line].amvlr));
+                    texts.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, lineText, new PointFloat((float)(x + (line + firstRow) * lineHeight + titleOffset.X), (float)(y + titleOffset.Y)), titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.amutv, global::ElvaRo.RenderingDefinitions.Alignment.amutu, 90d, ref labels[line].amvlr));
                 }
             }
             if ((surfaceLegend != null) && surfaceLegend.m_bVisible)
@@ -226,7 +226,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // offset Y 100 put lines three, two and one at y+100, y+88 and y+76.
                         string unitsLine = unitsLines[unitsLines.Length - line - 1];
                         labels.Add(new taspu(unitsLine, RectangleRD.Empty, false));
-                        tasjw unitsItem = new tasjw(surfaceLegend, null, unitsLine, new PointFloat((float)(x + unitsX), (float)(y + unitsY)), unitsFont, legendBox.amzvc, tasim.amutv, tasim.amutv, 0d, ref labels[labels.Count - 1].amvlr);
+                        global::ElvaRo.RenderingDefinitions.BatchTextDrawItem unitsItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, unitsLine, new PointFloat((float)(x + unitsX), (float)(y + unitsY)), unitsFont, legendBox.amzvc, global::ElvaRo.RenderingDefinitions.Alignment.amutv, global::ElvaRo.RenderingDefinitions.Alignment.amutv, 0d, ref labels[labels.Count - 1].amvlr);
                         unitsItem.amvma = amxcp.Invoke(unitsLine, unitsFont);
                         texts.Add(unitsItem);
                         unitsY -= unitsLineHeight;
@@ -237,7 +237,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         }
 
         // paletted mode
-        private void amydi(int x, int y, int gap, object series, double contourLineWidth, ColorRD color, SurfaceFillStyle fillStyle, string scaleText, ValueRangePalette palette, Views.LegendBoxBase legendBox, PointInt offset, List<taspu> labels, List<tasjw> texts)
+        private void amydi(int x, int y, int gap, object series, double contourLineWidth, ColorRD color, SurfaceFillStyle fillStyle, string scaleText, ValueRangePalette palette, Views.LegendBoxBase legendBox, PointInt offset, List<taspu> labels, List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> texts)
         {
             // Draws the paletted colour scale from left to right. Each palette step gets one
             // rectangle sized by its value range, with separators between steps, then the border
@@ -250,7 +250,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             float offsetX = (float)offset.X;
             float offsetY = (float)offset.Y;
             ColorRD valueColor = legendBox.amzvb;
-            taskh valueFont = legendBox.m_fontValueText;
+            global::ElvaRo.RenderingDefinitions.SharedFont valueFont = legendBox.m_fontValueText;
             SizeDoubleXY gridSize = surfaceLegend.m_sizeGrid;
             float left = (float)(x + offsetX);
             float top = (float)(y + offsetY);
@@ -399,7 +399,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (palette.m_bShowMinValueLegendLabel)
             {
                 labels.Add(new taspu(labelText, labelRect, false));
-                tasjw minText = new tasjw(surfaceLegend, null, labelText, new PointFloat(labelLeft, labelTop), valueFont, valueColor, tasim.amutv, tasim.amutv, 0d, ref labels[labels.Count - 1].amvlr);
+                global::ElvaRo.RenderingDefinitions.BatchTextDrawItem minText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, labelText, new PointFloat(labelLeft, labelTop), valueFont, valueColor, global::ElvaRo.RenderingDefinitions.Alignment.amutv, global::ElvaRo.RenderingDefinitions.Alignment.amutv, 0d, ref labels[labels.Count - 1].amvlr);
                 minText.amvma = amxcp.Invoke(labelText, valueFont);
                 texts.Add(minText);
             }
@@ -470,7 +470,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if (steps[step - 1].m_bShowLegendLabel)
                     {
                         labels.Add(new taspu(labelText, labelRect, false));
-                        tasjw stepText = new tasjw(surfaceLegend, null, labelText, new PointFloat(labelLeft, labelTop), valueFont, valueColor, tasim.amutv, tasim.amutv, 0d, ref labels[labels.Count - 1].amvlr);
+                        global::ElvaRo.RenderingDefinitions.BatchTextDrawItem stepText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, labelText, new PointFloat(labelLeft, labelTop), valueFont, valueColor, global::ElvaRo.RenderingDefinitions.Alignment.amutv, global::ElvaRo.RenderingDefinitions.Alignment.amutv, 0d, ref labels[labels.Count - 1].amvlr);
                         stepText.amvma = amxcp.Invoke(labelText, valueFont);
                         texts.Add(stepText);
                     }
@@ -489,7 +489,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             if (!amvlm(new List<taspu>() { new taspu(labelText, labelRect, false) }, lastRect))
                             {
                                 labels.Add(new taspu(labelText, labelRect, false));
-                                tasjw stepText = new tasjw(surfaceLegend, null, labelText, new PointFloat(labelLeft, labelTop), valueFont, valueColor, tasim.amutv, tasim.amutv, 0d, ref labels[labels.Count - 1].amvlr);
+                                global::ElvaRo.RenderingDefinitions.BatchTextDrawItem stepText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, labelText, new PointFloat(labelLeft, labelTop), valueFont, valueColor, global::ElvaRo.RenderingDefinitions.Alignment.amutv, global::ElvaRo.RenderingDefinitions.Alignment.amutv, 0d, ref labels[labels.Count - 1].amvlr);
                                 stepText.amvma = amxcp.Invoke(labelText, valueFont);
                                 texts.Add(stepText);
                             }
@@ -505,7 +505,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 labelText = tasrh.amzyy(series, palette, stepCount - 1);
                 labelRect = amxcp.Invoke(labelText, valueFont);
                 labels.Add(new taspu(labelText, RectangleRD.Empty, false));
-                tasjw maxText = new tasjw(surfaceLegend, null, labelText, new PointFloat((float)(stepLeft - labelRect.Width / 2f), (float)(y + offset.Y + gap + scaleThickness + labelGap)), valueFont, valueColor, tasim.amutv, tasim.amutv, 0d, ref labels[labels.Count - 1].amvlr);
+                global::ElvaRo.RenderingDefinitions.BatchTextDrawItem maxText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, labelText, new PointFloat((float)(stepLeft - labelRect.Width / 2f), (float)(y + offset.Y + gap + scaleThickness + labelGap)), valueFont, valueColor, global::ElvaRo.RenderingDefinitions.Alignment.amutv, global::ElvaRo.RenderingDefinitions.Alignment.amutv, 0d, ref labels[labels.Count - 1].amvlr);
                 maxText.amvma = amxcp.Invoke(labelText, valueFont);
                 texts.Add(maxText);
             }

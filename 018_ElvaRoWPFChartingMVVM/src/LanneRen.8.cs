@@ -57,7 +57,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             view.m_wallBottom.SetCurrentValue(Views.View3D.WallXZ.GridStripColorZProperty, secondaryStripColor.ToCurrentPlat());
             view.m_wallBottom.SetCurrentValue(Views.View3D.WallXZ.GridStripColorXProperty, primaryStripColor.ToCurrentPlat());
         }
-        internal ElvaRo.RenderingDefinitions.PointFloat GetLabelPosition(global::tasjw label, LightningChart.dcndu measureText)
+        internal ElvaRo.RenderingDefinitions.PointFloat GetLabelPosition(global::ElvaRo.RenderingDefinitions.BatchTextDrawItem label, LightningChart.dcndu measureText)
         {
             // The size is measured lazily and cached on the label, so the measureText callback
             // only runs while amvma is still Empty.
@@ -71,19 +71,19 @@ namespace ElvaRo.WPF.ChartingMVVM
                 position = new ElvaRo.RenderingDefinitions.PointFloat(label.amvlv.X, label.amvlv.Y);
                 // amutu moves the anchor back by half the size and amutv forward by half. Any
                 // other value leaves the label centered on amvlv.
-                if (label.amvlx == global::tasim.amutu)
+                if (label.amvlx == global::ElvaRo.RenderingDefinitions.Alignment.amutu)
                 {
                     position.X -= label.amvma.Width / 2;
                 }
-                else if (label.amvlx == global::tasim.amutv)
+                else if (label.amvlx == global::ElvaRo.RenderingDefinitions.Alignment.amutv)
                 {
                     position.X += label.amvma.Width / 2;
                 }
-                if (label.amvly == global::tasim.amutu)
+                if (label.amvly == global::ElvaRo.RenderingDefinitions.Alignment.amutu)
                 {
                     position.Y -= label.amvma.Height / 2;
                 }
-                else if (label.amvly == global::tasim.amutv)
+                else if (label.amvly == global::ElvaRo.RenderingDefinitions.Alignment.amutv)
                 {
                     position.Y += label.amvma.Height / 2;
                 }
@@ -136,19 +136,19 @@ namespace ElvaRo.WPF.ChartingMVVM
             // The offset places the chosen edge of the rotated bounding box on the anchor. At 0
             // degrees this equals the half-size shift of the unrotated branch. For example, at 90
             // degrees a 100 × 20 label has a box 20 wide, so amutu gives an offsetX of -10.
-            if (label.amvlx == global::tasim.amutu)
+            if (label.amvlx == global::ElvaRo.RenderingDefinitions.Alignment.amutu)
             {
                 offsetX = -maxX;
             }
-            else if (label.amvlx == global::tasim.amutv)
+            else if (label.amvlx == global::ElvaRo.RenderingDefinitions.Alignment.amutv)
             {
                 offsetX = -minX;
             }
-            if (label.amvly == global::tasim.amutu)
+            if (label.amvly == global::ElvaRo.RenderingDefinitions.Alignment.amutu)
             {
                 offsetY = -maxY;
             }
-            else if (label.amvly == global::tasim.amutv)
+            else if (label.amvly == global::ElvaRo.RenderingDefinitions.Alignment.amutv)
             {
                 offsetY = -minY;
             }

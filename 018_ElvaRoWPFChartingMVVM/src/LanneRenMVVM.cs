@@ -33,13 +33,13 @@ namespace ElvaRo.WPF.ChartingMVVM
             Alignment horizAlignment = Alignment.Center;
             pointf position = new pointf();
             pointf shadowPosition = new pointf();
-            List<global::tasjw> list_polygonSeriesTitlesAtGraphMargins = new List<global::tasjw>();
-            List<global::tasjw> list_titlesInsideGraphMargins = new List<global::tasjw>();
-            List<global::tasjw> list_yLimitedStackSegmentTitles = new List<global::tasjw>();
+            List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> list_polygonSeriesTitlesAtGraphMargins = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
+            List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> list_titlesInsideGraphMargins = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
+            List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> list_yLimitedStackSegmentTitles = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
             // The target list is chosen again for each series, line-collection, block or
             // constant-line title. Band and polygon titles never reassign it, but their label is
             // discarded before any add, so the leftover choice is never used for them.
-            List<global::tasjw> currentCreatedTitlesToDraw = list_polygonSeriesTitlesAtGraphMargins;
+            List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> currentCreatedTitlesToDraw = list_polygonSeriesTitlesAtGraphMargins;
             // Disposing last pass's labels keeps anacc limited to the labels created in this pass.
             // Each label is added back right after it is registered with the locator.
             m_viewXY.anacc.DisposeAllAndClear();
@@ -82,7 +82,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 }
                                 bool isPolygonSeriesTitle = false;
                                 tasnl enumPositioningMethod = tasnl.amwki;
-                                taskh titleFont;
+                                global::ElvaRo.RenderingDefinitions.SharedFont titleFont;
 
                                 #region "Series title"
                                 // series title is in form of line, column & stock
@@ -479,15 +479,15 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                                     // amvlr is passed by ref, so the label works on the title's
                                     // own cached rectangle.
-                                    global::tasjw s = new global::tasjw(
+                                    global::ElvaRo.RenderingDefinitions.BatchTextDrawItem s = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(
                                         currentSeries,
                                         currentTitleToDraw,
                                         currentTitleToDraw.m_strTitleText,
                                         new pointf(position.X, position.Y),
                                         titleFont,
                                         currentTitleToDraw.amvlw,
-                                        (global::tasim)horizAlignment,
-                                        (global::tasim)alignment,
+                                        (global::ElvaRo.RenderingDefinitions.Alignment)horizAlignment,
+                                        (global::ElvaRo.RenderingDefinitions.Alignment)alignment,
                                         currentTitleToDraw.m_dAngle,
                                         ref currentTitleToDraw.amvlr
                                     );
@@ -597,8 +597,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                                             // Text reference bounds are generated.
                                             if (sT.anbyv == null)
                                             {
-                                                sT.anbyv = new global::tasrq(new global::tasjw(currentSeries, sT, sT.m_strTitleText, default(pointf), titleFont,
-                                                    sT.amvlw, global::tasim.amvhe, global::tasim.amvhe, sT.m_dAngle, ref bounds));
+                                                sT.anbyv = new global::tasrq(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(currentSeries, sT, sT.m_strTitleText, default(pointf), titleFont,
+                                                    sT.amvlw, global::ElvaRo.RenderingDefinitions.Alignment.amvhe, global::ElvaRo.RenderingDefinitions.Alignment.amvhe, sT.m_dAngle, ref bounds));
                                             }
                                             else // Optimization - reset reference bounds instead of generating new objects.
                                             {
@@ -624,8 +624,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         {
                                             if (cLTitle.anbyv == null)
                                             {
-                                                cLTitle.anbyv = new global::tasrq(new global::tasjw(currentSeries, cLTitle, cLTitle.m_strTitleText, default(pointf), titleFont,
-                                                    cLTitle.amvlw, global::tasim.amvhe, global::tasim.amvhe, cLTitle.m_dAngle, ref bounds));
+                                                cLTitle.anbyv = new global::tasrq(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(currentSeries, cLTitle, cLTitle.m_strTitleText, default(pointf), titleFont,
+                                                    cLTitle.amvlw, global::ElvaRo.RenderingDefinitions.Alignment.amvhe, global::ElvaRo.RenderingDefinitions.Alignment.amvhe, cLTitle.m_dAngle, ref bounds));
                                             }
                                             else
                                             {
@@ -723,7 +723,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 RectangleRD memento_ = m_rd.amwbt();
                 // Each stack-limited label is clipped to its own series' Y segment across the
                 // view's width. The clip saved before the loop is restored after it.
-                foreach (global::tasjw seriesLabel in list_yLimitedStackSegmentTitles)
+                foreach (global::ElvaRo.RenderingDefinitions.BatchTextDrawItem seriesLabel in list_yLimitedStackSegmentTitles)
                 {
                     // A label whose title's amynb is not a SeriesBaseXY is not drawn, but it is
                     // still disposed with the rest of the list.

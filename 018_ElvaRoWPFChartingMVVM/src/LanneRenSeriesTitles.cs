@@ -22,10 +22,10 @@ namespace ElvaRo.WPF.ChartingMVVM
             Alignment vertAlign = Alignment.Center;
             Alignment horizAlign = Alignment.Center;
             RenderingDefinitions.PointFloat position = new RenderingDefinitions.PointFloat(0f, 0f);
-            List<tasjw> unclippedTexts = new List<tasjw>();
-            List<tasjw> marginTexts = new List<tasjw>();
-            List<tasjw> segmentTexts = new List<tasjw>();
-            List<tasjw> targetTexts = unclippedTexts;
+            List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> unclippedTexts = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
+            List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> marginTexts = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
+            List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> segmentTexts = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
+            List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> targetTexts = unclippedTexts;
 
             // With no Y axes, nothing is placed, registered or drawn.
             if (m_viewXY.m_listYAxes != null)
@@ -65,9 +65,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                             bool independentPlacement = false;
                             tasnl placement = tasnl.amwki;
-                            taskh font;
+                            global::ElvaRo.RenderingDefinitions.SharedFont font;
                             RenderingDefinitions.RectangleRD savedRect;
-                            tasjw titleText;
+                            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleText;
                             RenderingDefinitions.PointFloat center;
                             RenderingDefinitions.RectangleRD bounds;
 
@@ -388,7 +388,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // user offset is added.
                                     if (constantLine.m_bLimitYToStackSegment)
                                     {
-                                        taskh titleFont = title.amuxw;
+                                        global::ElvaRo.RenderingDefinitions.SharedFont titleFont = title.amuxw;
                                         // The cached rectangle is measured only when it is empty.
                                         // The half height therefore comes from the full title
                                         // font, not from the 90% font used for drawing.
@@ -466,7 +466,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 // The title is drawn with a copy of its font at 90% of amswc, so a
                                 // size of 10 becomes 9. This same font goes into the auto-label
                                 // text below.
-                                font = new taskh(title.amuxw, title.amuxw.amswc * 0.9f);
+                                font = new global::ElvaRo.RenderingDefinitions.SharedFont(title.amuxw, title.amuxw.amswc * 0.9f);
                                 // amvlr is replaced by a measurement in the scaled font while the
                                 // text and bounds are built. The saved value is put back once they
                                 // are done, so the stored rectangle ends this pass unchanged.
@@ -489,7 +489,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     vertAlign = Alignment.Center;
                                 }
 
-                                titleText = new tasjw(series, title, title.m_strTitleText, position, font, title.amvlw, (tasim)horizAlign, (tasim)vertAlign, title.m_dAngle, ref title.amvlr);
+                                titleText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series, title, title.m_strTitleText, position, font, title.amvlw, (global::ElvaRo.RenderingDefinitions.Alignment)horizAlign, (global::ElvaRo.RenderingDefinitions.Alignment)vertAlign, title.m_dAngle, ref title.amvlr);
                                 titleText.amvma = amxcp(title.m_strTitleText, font);
                                 center = amxqe(titleText, amxcp);
                                 // The bounds are centred on the text's computed centre. A centre
@@ -575,7 +575,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         // passes.
                                         if (ownTitle.anbyv == null)
                                         {
-                                            ownTitle.anbyv = new tasrq(new tasjw(series, ownTitle, ownTitle.m_strTitleText, default(RenderingDefinitions.PointFloat), font, ownTitle.amvlw, tasim.amvhe, tasim.amvhe, ownTitle.m_dAngle, ref titleRect));
+                                            ownTitle.anbyv = new tasrq(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series, ownTitle, ownTitle.m_strTitleText, default(RenderingDefinitions.PointFloat), font, ownTitle.amvlw, global::ElvaRo.RenderingDefinitions.Alignment.amvhe, global::ElvaRo.RenderingDefinitions.Alignment.amvhe, ownTitle.m_dAngle, ref titleRect));
                                         }
                                         else
                                         {
@@ -604,7 +604,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     {
                                         if (lineTitle.anbyv == null)
                                         {
-                                            lineTitle.anbyv = new tasrq(new tasjw(series, lineTitle, lineTitle.m_strTitleText, default(RenderingDefinitions.PointFloat), font, lineTitle.amvlw, tasim.amvhe, tasim.amvhe, lineTitle.m_dAngle, ref titleRect));
+                                            lineTitle.anbyv = new tasrq(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series, lineTitle, lineTitle.m_strTitleText, default(RenderingDefinitions.PointFloat), font, lineTitle.amvlw, global::ElvaRo.RenderingDefinitions.Alignment.amvhe, global::ElvaRo.RenderingDefinitions.Alignment.amvhe, lineTitle.m_dAngle, ref titleRect));
                                         }
                                         else
                                         {
@@ -701,7 +701,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (segmentTexts.Count > 0)
             {
                 RenderingDefinitions.RectangleRD savedClip = amxhg.amwbt();
-                foreach (tasjw text in segmentTexts)
+                foreach (global::ElvaRo.RenderingDefinitions.BatchTextDrawItem text in segmentTexts)
                 {
                     // Each text is clipped to its owner's Y-axis segment across the graph width
                     // given by analy.

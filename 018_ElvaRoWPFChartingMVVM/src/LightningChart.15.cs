@@ -246,7 +246,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				}
 				if ((line.amzbq != ConstantLine.Selection.None && line.m_mouseHighlight != Highlight.None) || line.amzbq != line.amzbr || line.IsHighlighted())
 				{
-					tasog.amwon(ref line.ancek);
+					global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref line.ancek);
 				}
 				m_rd.amwcm(line.m_lineStyle.m_enumAntiAliasing == LineAntialias.Normal);
 				// The gap stays at -1 when anfig.amzoc is negative.
@@ -266,7 +266,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					if (line.ancek != null)
 					{
-						tasog.amwon(ref line.ancek);
+						global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref line.ancek);
 					}
 					lineY = MathRoutines.RoundToInt(axisY.anfco(line.m_dValue, segmentTop, segmentHeight));
 					if (axisX.anfig != null && rebuild)
@@ -353,9 +353,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 					// the line is drawn.
 					m_rd.amwbi(amxbo, 0);
 					m_rd.amwbh(amxfv);
-					tasog clip = amxvi(line, axisX.m_dMinimum, axisX.m_dMaximum, segmentTop, segmentHeight);
+					global::ElvaRo.RenderingEngine.DrawData clip = amxvi(line, axisX.m_dMinimum, axisX.m_dMaximum, segmentTop, segmentHeight);
 					m_rd.amwcp(clip);
-					tasog.amuzh(clip);
+					global::ElvaRo.RenderingEngine.DrawData.Dispose(clip);
 				}
 				else
 				{
@@ -370,7 +370,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				// never kept in the cache.
 				if (rebuild)
 				{
-					tasog.amwon(ref line.ancek);
+					global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref line.ancek);
 				}
 			}
 			m_rd.amwcm(oldAntialias);

@@ -86,7 +86,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // Rectangle region with chart client area width and height.
             RectangleRD areaXGraphMargins = new RectangleRD(0f, 0f, amwza, amwyz);
             RectangleRD areaGraphMargin = areaXGraphMargins;
-            tasog rgnBase = null;
+            global::ElvaRo.RenderingEngine.DrawData rgnBase = null;
 
             // This is the fast path: the axis area is used as a plain clip rectangle and rgnBase
             // stays null. The other branch may also leave rgnBase null when no clip rectangles are
@@ -98,18 +98,18 @@ namespace ElvaRo.WPF.ChartingMVVM
                 rgnBase = CreateAnnotationClipRegion(iSideIndex, iPassIndex, annotation, pasting, bClipRegion, ref areaXGraphMargins, ref areaGraphMargin, true);
             }
 
-            tasog rgnShadow = null;
-            tasog rgnLine = null;
-            tasog rgnArea_OLD = null;
-            tasog rgnLineBorder = null;
-            tasog rgnBorder_OLD = null;
-            tasog rgnLineMouseHighlight = null;
-            tasog rgnMouseHighlight = null;
-            tasog rgnArea = null;
-            tasog rgnBorder = null;
+            global::ElvaRo.RenderingEngine.DrawData rgnShadow = null;
+            global::ElvaRo.RenderingEngine.DrawData rgnLine = null;
+            global::ElvaRo.RenderingEngine.DrawData rgnArea_OLD = null;
+            global::ElvaRo.RenderingEngine.DrawData rgnLineBorder = null;
+            global::ElvaRo.RenderingEngine.DrawData rgnBorder_OLD = null;
+            global::ElvaRo.RenderingEngine.DrawData rgnLineMouseHighlight = null;
+            global::ElvaRo.RenderingEngine.DrawData rgnMouseHighlight = null;
+            global::ElvaRo.RenderingEngine.DrawData rgnArea = null;
+            global::ElvaRo.RenderingEngine.DrawData rgnBorder = null;
 
-            tasog[] auxiliaryLineArrows = null;
-            tasog auxiliaryCricleMarker = null;
+            global::ElvaRo.RenderingEngine.DrawData[] auxiliaryLineArrows = null;
+            global::ElvaRo.RenderingEngine.DrawData auxiliaryCricleMarker = null;
 
             PointFloat pointPosition;
             SizeFloat sizeRectText;
@@ -367,7 +367,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// passed margin rectangles. It returns null when no rectangle is collected, so callers
         /// must handle null. bRendererRegion chooses whether m_rd or amxhg builds the region.
         /// </summary>
-        private tasog CreateAnnotationClipRegion(int iSideIndex, int iPassIndex, AnnotationXY annotation, tasqq pasting, bool bClipRegion, ref RectangleRD areaXGraphMargins, ref RectangleRD areaGraphMargin, bool bRendererRegion) {
+        private global::ElvaRo.RenderingEngine.DrawData CreateAnnotationClipRegion(int iSideIndex, int iPassIndex, AnnotationXY annotation, tasqq pasting, bool bClipRegion, ref RectangleRD areaXGraphMargins, ref RectangleRD areaGraphMargin, bool bRendererRegion) {
             System.Collections.Generic.List<RectangleRD> listRegions = new System.Collections.Generic.List<RectangleRD>(10);
             if (annotation.m_bLimitInsideGraphMargins) {
                 // Create helper area rectangles from ChartXY margins: screen space pixel dimensions.
@@ -481,7 +481,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// box, and the text is aligned inside that box by ptTextAlignment.
         /// </summary>
         private void DrawAnnotationText(AnnotationBase annotation, PointFloat ptText, PointFloat ptTextAlignment) {
-            taskh oFS = annotation.m_textStyle.amuxw;
+            global::ElvaRo.RenderingDefinitions.SharedFont oFS = annotation.m_textStyle.amuxw;
             // The anchor is truncated to whole pixels, and rotation is applied around this
             // truncated point.
             PointFloat aBBAABBPixelCoordStatic = new PointFloat((int)ptText.X, (int)ptText.Y);
@@ -566,7 +566,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // of drawn now. The shadow loop runs first, so its items come
                                     // before the text items.
                                     if (annotation.m_bLayerGrouping) {
-                                        tasjw oTDO = new tasjw(annotation, null, sText, fptDSOriginAdjusted, oFS, annotation.m_textStyle.amvlw, tasim.amvhe, tasim.amvhe, annotation.m_dAngle, ref oRectTextDS);
+                                        global::ElvaRo.RenderingDefinitions.BatchTextDrawItem oTDO = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, sText, fptDSOriginAdjusted, oFS, annotation.m_textStyle.amvlw, global::ElvaRo.RenderingDefinitions.Alignment.amvhe, global::ElvaRo.RenderingDefinitions.Alignment.amvhe, annotation.m_dAngle, ref oRectTextDS);
                                         oTDO.amvmd = ptAlignmentCenter;
                                         annotation.anfsv.Add(oTDO); // Delayed drawing to save time
                                     } else {
@@ -604,7 +604,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         RectangleRD oRectTextHCS = new RectangleRD(oRectText.X, oRectText.Y, oRectText.Width, oRectText.Height);
                                         PointFloat fptHCSOriginStatic = new PointFloat(oPtTextOriginAdjusted.X + iaOffsetX[iii], oPtTextOriginAdjusted.Y + iaOffsetY[iii]);
                                         if (annotation.m_bLayerGrouping) {
-                                            tasjw oTDO = new tasjw(annotation, null, sText, fptHCSOriginStatic, oFS, annotation.m_textStyle.amvlw, tasim.amvhe, tasim.amvhe, annotation.m_dAngle, ref oRectTextHCS);
+                                            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem oTDO = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, sText, fptHCSOriginStatic, oFS, annotation.m_textStyle.amvlw, global::ElvaRo.RenderingDefinitions.Alignment.amvhe, global::ElvaRo.RenderingDefinitions.Alignment.amvhe, annotation.m_dAngle, ref oRectTextHCS);
                                             oTDO.amvmd = ptAlignmentCenter;
                                             annotation.anfsv.Add(oTDO); // Delayed drawing to save time
                                         } else {
@@ -644,7 +644,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
 
                         if (annotation.m_bLayerGrouping) {
-                            tasjw oTDO = new tasjw(annotation, null, sText, oPtTextOriginAdjusted, oFS, annotation.m_textStyle.amvlw, tasim.amvhe, tasim.amvhe, annotation.m_dAngle, ref oRectText);
+                            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem oTDO = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, sText, oPtTextOriginAdjusted, oFS, annotation.m_textStyle.amvlw, global::ElvaRo.RenderingDefinitions.Alignment.amvhe, global::ElvaRo.RenderingDefinitions.Alignment.amvhe, annotation.m_dAngle, ref oRectText);
                             oTDO.amvmd = ptAlignmentCenter;
                             annotation.anfsv.Add(oTDO); // Delayed drawing to save time
                         } else {

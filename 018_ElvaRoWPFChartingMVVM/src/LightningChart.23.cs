@@ -340,7 +340,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 }
                                 // The mask is released before the markers, which use their own
                                 // clipping.
-                                global::tasog.amuzh(maskGeometry);
+                                global::ElvaRo.RenderingEngine.DrawData.Dispose(maskGeometry);
                                 // Markers are drawn as pass 0, whatever pass this call is for.
                                 RenderSeriesEventMarkers(minX, maxX, series, 0);
                                 amxhg.amwbi();
@@ -403,7 +403,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             double[][][,] valueGridSets = new double[seriesCount][][,];
             global::tasqv segmentInfo = new global::tasqv(seriesCount);
             bool clipBeforeMask;
-            global::tasog batch;
+            global::ElvaRo.RenderingEngine.DrawData batch;
             // This loop runs for every series, visible or not, so the arrays and segment slots
             // keep one entry per list index.
             for (int index = 0; index < seriesCount; index++)
@@ -495,7 +495,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     {
                                         maskGeometry = amyce(series, minX, maxX, top, height);
                                         // In per-series mode the mask is pushed at once, and the
-                                        // mask object is then passed to tasog.amwon by reference.
+                                        // mask object is then passed to global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull by reference.
                                         if (renderPerSeries)
                                         {
                                             amxhg.amwbi(amxbo);
@@ -503,7 +503,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                             amxhg.amwbk(maskGeometry);
                                             amxhg.amwbj();
                                             maskObject = maskGeometry;
-                                            global::tasog.amwon(ref maskObject);
+                                            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref maskObject);
                                         }
                                     }
                                     if (renderPerSeries && !clipBeforeMask)
@@ -766,8 +766,8 @@ namespace ElvaRo.WPF.ChartingMVVM
             series.amzcq.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
             bool invalidResolverData = false;
             bool notTrackable = false;
-            System.Collections.Generic.List<global::tasjw> unclippedMarkers = new System.Collections.Generic.List<global::tasjw>();
-            System.Collections.Generic.List<global::tasjw> clippedMarkers = new System.Collections.Generic.List<global::tasjw>();
+            System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> unclippedMarkers = new System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
+            System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> clippedMarkers = new System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
             System.Collections.Generic.IList<ElvaRo.WPF.ChartingMVVM.EventMarkers.SeriesEventMarker> markers = new System.Collections.Generic.List<ElvaRo.WPF.ChartingMVVM.EventMarkers.SeriesEventMarker>();
             LightningChart.dcneh resolver = null;
             bool seriesOption = false;

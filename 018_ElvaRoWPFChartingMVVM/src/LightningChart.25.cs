@@ -209,7 +209,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // These five lists are parallel and are indexed together by d below. Each accepted
                 // deferred label appends to all of them under the same condition, so their counts
                 // must stay equal.
-                List<List<tasjw>> deferredLabels = new List<List<tasjw>>();
+                List<List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>> deferredLabels = new List<List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>>();
                 List<BarSeries> deferredSeries = new List<BarSeries>();
                 List<RectangleRD> deferredLabelRects = new List<RectangleRD>();
                 List<RectangleRD> deferredClips = new List<RectangleRD>();
@@ -551,14 +551,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 _ = amxhk;
                             }
 
-                            List<tasjw> labelItems = new List<tasjw>();
-                            taskh labelFont = new taskh(series.m_labelStyle.amuxw, series.m_labelStyle.amuxw.amswc * 0.9f);
+                            List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> labelItems = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
+                            global::ElvaRo.RenderingDefinitions.SharedFont labelFont = new global::ElvaRo.RenderingDefinitions.SharedFont(series.m_labelStyle.amuxw, series.m_labelStyle.amuxw.amswc * 0.9f);
                             RectangleRD savedLabelRect = series.m_labelStyle.amvlr;
                             // amvlr is replaced by this label's measured rectangle and passed by
                             // ref into the label; the saved value is put back once the label is
                             // queued or drawn.
                             series.m_labelStyle.amvlr = amxcp(series.m_aValues[valueIndex].Text, labelFont);
-                            tasjw label = new tasjw(series, null, series.m_aValues[valueIndex].Text, new PointFloat(labelX, labelY), labelFont, series.m_labelStyle.amvlw, (tasim)horizontalAlign, (tasim)verticalAlign, series.m_labelStyle.m_dAngle, ref series.m_labelStyle.amvlr);
+                            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem label = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series, null, series.m_aValues[valueIndex].Text, new PointFloat(labelX, labelY), labelFont, series.m_labelStyle.amvlw, (global::ElvaRo.RenderingDefinitions.Alignment)horizontalAlign, (global::ElvaRo.RenderingDefinitions.Alignment)verticalAlign, series.m_labelStyle.m_dAngle, ref series.m_labelStyle.amvlr);
                             label.amvma = amxcp(series.m_aValues[valueIndex].Text, labelFont);
                             PointFloat labelCenter = amxqe(label, amxcp);
                             // Centred on the computed label centre. Example: centre (50, 20), size
@@ -671,7 +671,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // values.
                         series.amzcq?.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
                         RectangleRD labelRect = deferredLabelRects[d];
-                        List<tasjw> labelItems = deferredLabels[d];
+                        List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> labelItems = deferredLabels[d];
                         bool restoreClip = deferredRestoreClip[d];
                         RectangleRD labelClip = deferredClips[d];
                         RectangleRD backgroundClip;

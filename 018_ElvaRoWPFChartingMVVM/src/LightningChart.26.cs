@@ -187,7 +187,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
                 // These five lists are filled side by side under the same deferLabel condition, so
                 // one index addresses the same label in each of them.
-                List<List<global::tasjw>> deferredLabels = new List<List<global::tasjw>>();
+                List<List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>> deferredLabels = new List<List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>>();
                 List<ElvaRo.WPF.ChartingMVVM.SeriesXY.BarSeries> deferredSeries = new List<ElvaRo.WPF.ChartingMVVM.SeriesXY.BarSeries>();
                 List<ElvaRo.RenderingDefinitions.RectangleRD> deferredLabelRects = new List<ElvaRo.RenderingDefinitions.RectangleRD>();
                 List<ElvaRo.RenderingDefinitions.RectangleRD> deferredSavedClips = new List<ElvaRo.RenderingDefinitions.RectangleRD>();
@@ -334,7 +334,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             valueIndex = barIndex;
                         if (barSeries.m_labelStyle.m_bVisible && barSeries.m_aValues[barIndex].Text != null && (barSeries.m_aValues[barIndex].Text.Length > 0))
                         {
-                            global::taskh labelFont = barSeries.m_labelStyle.amuxw;
+                            global::ElvaRo.RenderingDefinitions.SharedFont labelFont = barSeries.m_labelStyle.amuxw;
                             // The text is re-measured only when no size is cached yet or the font
                             // key has changed since the last measurement.
                             if (barSeries.m_aValues[valueIndex].amzis == ElvaRo.RenderingDefinitions.RectangleRD.Empty || barSeries.m_aValues[valueIndex].amzit != labelFont.amswc)
@@ -525,13 +525,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                             }
                             else
                                 amxhg.amwbu(graphRect);
-                            List<global::tasjw> labelTexts = new List<global::tasjw>();
+                            List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> labelTexts = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
                             ElvaRo.RenderingDefinitions.RectangleRD valueTextRect = barSeries.m_aValues[valueIndex].amzis;
                             ElvaRo.RenderingDefinitions.RectangleRD savedLabelRect = barSeries.m_labelStyle.amvlr;
                             // amvlr is overwritten only so it can be handed by ref to the label
                             // text, and it is put back after the label is handled.
                             barSeries.m_labelStyle.amvlr = amxcp(barSeries.m_aValues[valueIndex].Text, labelFont);
-                            global::tasjw labelText = new global::tasjw(barSeries, null, barSeries.m_aValues[valueIndex].Text, new ElvaRo.RenderingDefinitions.PointFloat(labelX, labelY), labelFont, barSeries.m_labelStyle.amvlw, (global::tasim)horizAlign, (global::tasim)vertAlign, barSeries.m_labelStyle.m_dAngle, ref barSeries.m_labelStyle.amvlr)
+                            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem labelText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(barSeries, null, barSeries.m_aValues[valueIndex].Text, new ElvaRo.RenderingDefinitions.PointFloat(labelX, labelY), labelFont, barSeries.m_labelStyle.amvlw, (global::ElvaRo.RenderingDefinitions.Alignment)horizAlign, (global::ElvaRo.RenderingDefinitions.Alignment)vertAlign, barSeries.m_labelStyle.m_dAngle, ref barSeries.m_labelStyle.amvlr)
                             {
                                 amvma = amxcp(barSeries.m_aValues[valueIndex].Text, labelFont)
                             };
@@ -610,7 +610,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         ElvaRo.WPF.ChartingMVVM.SeriesXY.BarSeries labelSeries = deferredSeries[deferredIndex];
                         ElvaRo.RenderingDefinitions.RectangleRD labelRect = deferredLabelRects[deferredIndex];
-                        List<global::tasjw> texts = deferredLabels[deferredIndex];
+                        List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> texts = deferredLabels[deferredIndex];
                         bool restoreClip = deferredRestoreClip[deferredIndex];
                         ElvaRo.RenderingDefinitions.RectangleRD restoredClip = deferredSavedClips[deferredIndex];
                         global::tasmu seriesClip = (global::tasmu)null;
@@ -631,7 +631,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
                         else
                             amxhg.amwbu(labelRect);
-                        global::tasog.amuzh(seriesClip);
+                        global::ElvaRo.RenderingEngine.DrawData.Dispose(seriesClip);
                         amyco(labelRect, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), labelSeries.m_labelStyle.m_fill, !labelSeries.m_labelStyle.m_bOutside, m_viewXY.analy, labelSeries.m_labelStyle.m_dAngle, labelSeries.m_labelStyle.m_border.m_style, (float)labelSeries.m_labelStyle.m_border.m_dWidth, labelSeries.m_labelStyle.m_border.amyme, labelSeries.m_labelStyle.m_border.amymf);
                         if (labelSeries.m_bLimitYToStackSegment && (yAxesLayout == YAxesLayout.Stacked || yAxesLayout == YAxesLayout.Segmented))
                         {

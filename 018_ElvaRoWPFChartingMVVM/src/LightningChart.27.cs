@@ -135,7 +135,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 										tasmu mask = amyce(line, xAxis.m_dMinimum, xAxis.m_dMaximum, segmentTop, segmentHeight);
 										amxhg.amwbk(mask);
 										amxhg.amwbj();
-										tasog.amuzh(mask);
+										global::ElvaRo.RenderingEngine.DrawData.Dispose(mask);
 									}
 									amxhg.amwbu(clipRect);
 									amxhg.amwbf(path, true);
@@ -143,7 +143,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 										amxhg.amwbl();
 									}
 									path.Dispose();
-									tasog.amwon(ref line.ancek);
+									global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref line.ancek);
 								}
 							}
 						}
@@ -488,7 +488,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 			}
 			ElvaRo.RenderingDefinitions.RectangleRD clipRect = new ElvaRo.RenderingDefinitions.RectangleRD(0, 0, amwza, amwyz);
 			ElvaRo.RenderingDefinitions.RectangleRD fillClipRect = clipRect;
-			tasog clipGeometry = null;
+			global::ElvaRo.RenderingEngine.DrawData clipGeometry = null;
 			ElvaRo.RenderingDefinitions.PointFloat anchor, textOrigin;
 			ElvaRo.RenderingDefinitions.SizeFloat size;
 			ElvaRo.RenderingDefinitions.PointFloat textLocation;
@@ -601,7 +601,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 		/// through m_fillBorder inside a block set up with the border path. m_fillBorder's colour
 		/// is overwritten with the border colour on every call.
 		/// </summary>
-		private void amybu(int partIndex, Annotations.AnnotationXY annotation, tasmu borderPath, tasog clipGeometry) {
+		private void amybu(int partIndex, Annotations.AnnotationXY annotation, tasmu borderPath, global::ElvaRo.RenderingEngine.DrawData clipGeometry) {
 			if (annotation.m_lineStyleBorder.amvlw.A == 255) {
 				if (clipGeometry != null) {
 					amxhg.amwbi(amxbo);
@@ -639,7 +639,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 					ElvaRo.RenderingDefinitions.ColorRD.Transparent);
 				amxhg.amwbl();}
 		}
-		private void amybv(tasog shapeGeometry, tasog clipGeometry) {
+		private void amybv(global::ElvaRo.RenderingEngine.DrawData shapeGeometry, global::ElvaRo.RenderingEngine.DrawData clipGeometry) {
 			if (shapeGeometry != null || clipGeometry != null){
 				amxhg.amwbl();
 			}
@@ -648,7 +648,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 		/// Returns true only when it opened the amwbi/amwbj block. The caller then calls amwbl
 		/// exactly once.
 		/// </summary>
-		private bool amybw(Annotations.AnnotationXY annotation, tasog clipGeometry) {
+		private bool amybw(Annotations.AnnotationXY annotation, global::ElvaRo.RenderingEngine.DrawData clipGeometry) {
 			if (clipGeometry != null){
 				amxhg.amwbi(amxbo);
 				if (annotation.m_bLimitInsideGraphMargins) {

@@ -7,10 +7,10 @@ namespace ElvaRo.WPF.ChartingMVVM
             // Truncating to whole pixels keeps rows and the one-pixel outline offsets on the pixel
             // grid.
             ElvaRo.RenderingDefinitions.PointFloat origin = new ElvaRo.RenderingDefinitions.PointFloat((int) location.X, (int) location.Y);
-            taskh font = annotation.m_textStyle.amuxw;
+            global::ElvaRo.RenderingDefinitions.SharedFont font = annotation.m_textStyle.amuxw;
             annotation.anfuj(true);
             ElvaRo.RenderingDefinitions.PointFloat rowPoint;
-            tasjw textItem;
+            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem textItem;
             ElvaRo.RenderingDefinitions.RectangleRD textRect = annotation.amvlr;
             // Alignment (0,0) moves the centre right and down by half the text size, so the text's
             // top-left corner sits at the origin; (1,1) puts its bottom-right corner there.
@@ -78,7 +78,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             ElvaRo.RenderingDefinitions.RectangleRD shadowRect = new ElvaRo.RenderingDefinitions.RectangleRD(rowRect.Location, rowRect.Size);
                             if (annotation.m_bLayerGrouping)
                             {
-                                textItem = new tasjw(annotation, null, rowText, shadowPoint, font, annotation.m_textStyle.amvlw, tasim.amvhe, tasim.amvhe, annotation.m_dAngle, ref shadowRect);
+                                textItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, rowText, shadowPoint, font, annotation.m_textStyle.amvlw, global::ElvaRo.RenderingDefinitions.Alignment.amvhe, global::ElvaRo.RenderingDefinitions.Alignment.amvhe, annotation.m_dAngle, ref shadowRect);
                                 textItem.amvmd = pivot;
                                 annotation.anfsv.Add(textItem);
                             }
@@ -100,7 +100,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 ElvaRo.RenderingDefinitions.PointFloat contrastPoint = new ElvaRo.RenderingDefinitions.PointFloat(rowPoint.X + offsetsX[k], rowPoint.Y + offsetsY[k]);
                                 if (annotation.m_bLayerGrouping)
                                 {
-                                    textItem = new tasjw(annotation, null, rowText, contrastPoint, font, annotation.m_textStyle.amvlw, tasim.amvhe, tasim.amvhe, annotation.m_dAngle, ref contrastRect);
+                                    textItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, rowText, contrastPoint, font, annotation.m_textStyle.amvlw, global::ElvaRo.RenderingDefinitions.Alignment.amvhe, global::ElvaRo.RenderingDefinitions.Alignment.amvhe, annotation.m_dAngle, ref contrastRect);
                                     textItem.amvmd = pivot;
                                     annotation.anfsv.Add(textItem);
                                 }
@@ -150,7 +150,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
                         if (annotation.m_bLayerGrouping)
                         {
-                            textItem = new tasjw(annotation, null, rowText, rowPoint, font, annotation.m_textStyle.amvlw, tasim.amvhe, tasim.amvhe, annotation.m_dAngle, ref rowRect);
+                            textItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, rowText, rowPoint, font, annotation.m_textStyle.amvlw, global::ElvaRo.RenderingDefinitions.Alignment.amvhe, global::ElvaRo.RenderingDefinitions.Alignment.amvhe, annotation.m_dAngle, ref rowRect);
                             textItem.amvmd = pivot;
                             annotation.anfsv.Add(textItem);
                         }
@@ -171,10 +171,10 @@ namespace ElvaRo.WPF.ChartingMVVM
             Alignment horizontalAlignment, verticalAlignment;
             ElvaRo.RenderingDefinitions.PointFloat titlePosition;
             ElvaRo.RenderingDefinitions.RectangleRD bandRect = amxhk;
-            taskh font;
-            System.Collections.Generic.List<tasjw> items;
+            global::ElvaRo.RenderingDefinitions.SharedFont font;
+            System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> items;
             ElvaRo.RenderingDefinitions.RectangleRD savedRect;
-            tasjw titleItem;
+            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleItem;
             ElvaRo.RenderingDefinitions.PointFloat titleCenter;
             ElvaRo.RenderingDefinitions.RectangleRD titleRect, savedClip;
 
@@ -244,13 +244,13 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
 
             // The title is drawn at 90% of its font size.
-            font = new taskh(band.m_title.amuxw, (band.m_title.amuxw.amswc * 0.9f));
-            items = new System.Collections.Generic.List<tasjw>();
+            font = new global::ElvaRo.RenderingDefinitions.SharedFont(band.m_title.amuxw, (band.m_title.amuxw.amswc * 0.9f));
+            items = new System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
             // The title's rectangle is swapped for the measured size while the items are built,
             // then put back before drawing.
             savedRect = band.m_title.amvlr;
             band.m_title.amvlr = amxcp(band.m_title.m_strTitleText, font);
-            titleItem = new tasjw(band.m_title, band.m_title, band.m_title.m_strTitleText, titlePosition, font, band.m_title.amvlw, (tasim) horizontalAlignment, (tasim) verticalAlignment, band.m_title.m_dAngle, ref band.m_title.amvlr);
+            titleItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(band.m_title, band.m_title, band.m_title.m_strTitleText, titlePosition, font, band.m_title.amvlw, (global::ElvaRo.RenderingDefinitions.Alignment) horizontalAlignment, (global::ElvaRo.RenderingDefinitions.Alignment) verticalAlignment, band.m_title.m_dAngle, ref band.m_title.amvlr);
             titleItem.amvma = amxcp(band.m_title.m_strTitleText, font);
             // Shadow items go in ahead of the title so they are drawn beneath it.
             items.AddRange(band.m_title.m_shadow.amzru(titleItem));
@@ -303,9 +303,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                 return;
             }
 
-            System.Collections.Generic.List<tasjw> gridItems = new System.Collections.Generic.List<tasjw>();
-            System.Collections.Generic.List<tasjw> tickItems = new System.Collections.Generic.List<tasjw>();
-            System.Collections.Generic.List<tasjw> labelItems = new System.Collections.Generic.List<tasjw>();
+            System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> gridItems = new System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
+            System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> tickItems = new System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
+            System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> labelItems = new System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
             // Only grid lines are wanted here. The tick and label lists are filled to satisfy the
             // call and are not used afterwards.
             amyca(axis, xStart, xEnd, m_viewXY.m_iMarginTop, m_viewXY.analx.Height, 0, minValue, maxValue, false, false, false, true, false, ref gridItems, ref tickItems, ref labelItems, renderContext);

@@ -185,9 +185,9 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// Adjusts and creates geometry for XAxis title.
         /// </summary>
         /// <returns>Positioned XAxis title geometry.</returns>
-        private tasjw Draw2DAxixTitle(AxisX axisX,
+        private global::ElvaRo.RenderingDefinitions.BatchTextDrawItem Draw2DAxixTitle(AxisX axisX,
             AxisXTitle title, float titleVertPos,
-            ref List<tasjw> shadowGeometryVerts, bool bRowTitle = false)
+            ref List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> shadowGeometryVerts, bool bRowTitle = false)
         {
             // Determine title y-position.
             float titleYPos;
@@ -294,8 +294,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                 titlePt = this.amycl(title, ref titleVAlign, ref titleHAlign);
             }
 
-            tasjw titleGeom = new tasjw(title, title, title.m_strTitleText, titlePt,
-                title.amuxw, title.amvlw, (tasim)titleHAlign, (tasim)titleVAlign, title.m_dAngle, ref title.amvlr);
+            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleGeom = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(title, title, title.m_strTitleText, titlePt,
+                title.amuxw, title.amvlw, (global::ElvaRo.RenderingDefinitions.Alignment)titleHAlign, (global::ElvaRo.RenderingDefinitions.Alignment)titleVAlign, title.m_dAngle, ref title.amvlr);
 
             // Check for mouse highlight.
             if (title == this.m_viewXY.anaby.amuyx)
@@ -605,7 +605,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             titlePt = new PointFloat(x, y);
 
                             // Create general size estimate.
-                            taskh titleFont = title.amuxw;
+                            global::ElvaRo.RenderingDefinitions.SharedFont titleFont = title.amuxw;
                             // The estimate is computed only while amvlr is empty.
                             // Draw2DPolygonTitle resets it after drawing, so it is measured again
                             // each time.
@@ -624,13 +624,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                             }
 
                             // Auto font size not supported.
-                            taskh fScaledFont = new taskh(titleFont, titleFont.amswc * 0.9f);
+                            global::ElvaRo.RenderingDefinitions.SharedFont fScaledFont = new global::ElvaRo.RenderingDefinitions.SharedFont(titleFont, titleFont.amswc * 0.9f);
                             title.anbyu = fScaledFont;
                             title.amvlr = this.amxcp(title.m_strTitleText, fScaledFont);
 
                             // Create geometry.
-                            tasjw titleGeom = new tasjw(ser, title, title.m_strTitleText, titlePt,
-                                fScaledFont, title.amvlw, (tasim)titleHAlign, (tasim)titleVAlign, title.m_dAngle, ref title.amvlr);
+                            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleGeom = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(ser, title, title.m_strTitleText, titlePt,
+                                fScaledFont, title.amvlw, (global::ElvaRo.RenderingDefinitions.Alignment)titleHAlign, (global::ElvaRo.RenderingDefinitions.Alignment)titleVAlign, title.m_dAngle, ref title.amvlr);
                             titleGeom.amvma = this.amxcp(title.m_strTitleText, fScaledFont);
 
                             // Measure release for drop node.
@@ -844,10 +844,10 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// Use this function when drawing titles on screen.
         /// GDI+ rectangles use float-type coordinates for precision.
         /// </summary>
-        private void Draw2DPolygonTitle(RectangleRD shadowParentRect, tasjw pt)
+        private void Draw2DPolygonTitle(RectangleRD shadowParentRect, global::ElvaRo.RenderingDefinitions.BatchTextDrawItem pt)
         {
             // Room for up to eight shadow copies plus the title.
-            List<tasjw> shadowGeoms = new List<tasjw>(9);
+            List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> shadowGeoms = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>(9);
 
             // The geometry must come from a PolygonSeries; for anything else the cast yields null.
             PolygonSeries series = pt.amvmb as PolygonSeries;
@@ -856,8 +856,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                 pt.amvlv;
 
             PolygonSeriesTitle title = series.m_title;
-            tasim hAlignment = pt.amvly;
-            tasim vAlignment = pt.amvlx;
+            global::ElvaRo.RenderingDefinitions.Alignment hAlignment = pt.amvly;
+            global::ElvaRo.RenderingDefinitions.Alignment vAlignment = pt.amvlx;
 
             // The border box uses the whole-pixel rectangle stored while the title was laid out.
             // It is drawn before the shadows and text, so they lie on top.
@@ -866,7 +866,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             float titleCenterX = titlePt.X;
             float titleCenterY = titlePt.Y;
 
-            taskh autofitFont = title.anbyu;
+            global::ElvaRo.RenderingDefinitions.SharedFont autofitFont = title.anbyu;
 
             // Draw a border box for polygon title if such exists.
             this.amyco(
@@ -897,7 +897,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             titlePt.Y + (title.m_shadow.m_offset.m_iY));
                 }
                 RectangleRD measureRect = RectangleRD.Empty;
-                tasjw shadowPt = new tasjw(
+                global::ElvaRo.RenderingDefinitions.BatchTextDrawItem shadowPt = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(
                     series, title, title.m_strTitleText, ptOffset, autofitFont,
                     title.amvlw,
                     vAlignment,
@@ -936,7 +936,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     // HighContrast copies use the shadow color amzrs, while the drop shadow uses
                     // the same amvlw as the title.
-                    tasjw shadowPt = new tasjw(series, title,
+                    global::ElvaRo.RenderingDefinitions.BatchTextDrawItem shadowPt = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series, title,
                         title.m_strTitleText, ptOffset,
                         autofitFont, title.m_shadow.amzrs,
                         vAlignment,

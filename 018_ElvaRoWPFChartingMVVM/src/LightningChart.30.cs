@@ -26,7 +26,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 	/// <summary>   Main chart control. Use this control for adding displayable content into a WPF based interface. </summary>
     public sealed partial class LightningChart : System.Windows.Controls.ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
     {
-        private tasjw CreateYAxisTitleRenderInfo(AxisY axis, AxisYTitle title, int axisPosition, float top, float bottom, ref List<tasjw> renderInfos)
+        private global::ElvaRo.RenderingDefinitions.BatchTextDrawItem CreateYAxisTitleRenderInfo(AxisY axis, AxisYTitle title, int axisPosition, float top, float bottom, ref List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> renderInfos)
 		{
 			float titleY;
 			int titleX;
@@ -82,11 +82,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 				title.amvlr = amxcp(title.m_strTitleText, title.amuxw);
 				position = CalculateTitlePosition(title, ref alignVertical, ref alignHorizontal);
 			}
-			tasjw renderInfo = new tasjw(axis, title, title.m_strTitleText,
+			global::ElvaRo.RenderingDefinitions.BatchTextDrawItem renderInfo = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(axis, title, title.m_strTitleText,
 			position,
 			title.amuxw, title.amvlw,
-			(tasim)alignHorizontal, 
-			(tasim)alignVertical, 
+			(global::ElvaRo.RenderingDefinitions.Alignment)alignHorizontal, 
+			(global::ElvaRo.RenderingDefinitions.Alignment)alignVertical, 
 			title.m_dAngle, ref title.amvlr);
             renderInfo.amvma = amxcp(title.m_strTitleText, title.amuxw);
 			// Shadow entries are appended before the title entry, so the title always follows its
@@ -254,7 +254,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 		
 
-		private void RenderMiniScale(AxisY axisY, float graphTop, float graphBottom, int offsetX, int offsetY, ref List<tasjw> renderInfos)
+		private void RenderMiniScale(AxisY axisY, float graphTop, float graphBottom, int offsetX, int offsetY, ref List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> renderInfos)
 		{
 			AxisX axisX = (m_viewXY.m_listXAxes != null) ? m_viewXY.m_listXAxes[0] : null;
             
@@ -404,10 +404,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 							labelAlignVertical = Alignment.Near;
 							labelY = scaleY + scaleHeight;
 						}
-						taskh labelFont = axisY.m_miniScale.m_labelY.amuxw;
-						tasjw labelInfo = new tasjw(axisY.m_miniScale.m_labelY, null, labelText,
+						global::ElvaRo.RenderingDefinitions.SharedFont labelFont = axisY.m_miniScale.m_labelY.amuxw;
+						global::ElvaRo.RenderingDefinitions.BatchTextDrawItem labelInfo = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(axisY.m_miniScale.m_labelY, null, labelText,
 						                                               new PointFloat(labelX, labelY), labelFont,
-						                                               axisY.m_miniScale.m_labelY.amvlw, (tasim)labelAlignHorizontal, (tasim)labelAlignVertical,
+						                                               axisY.m_miniScale.m_labelY.amvlw, (global::ElvaRo.RenderingDefinitions.Alignment)labelAlignHorizontal, (global::ElvaRo.RenderingDefinitions.Alignment)labelAlignVertical,
 						                                               axisY.m_miniScale.m_labelY.m_dAngle,
 						                                               ref axisY.m_miniScale.m_labelY.amvlr);
 						renderInfos.AddRange(axisY.m_miniScale.m_labelY.m_shadow.amzru(labelInfo));
@@ -483,10 +483,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 			            {
 			                labelY = barY + axisY.m_miniScale.m_iThickness + axisY.m_miniScale.m_labelX.m_iDistance;
 			            }
-			            taskh labelFont = axisY.m_miniScale.m_labelX.amuxw;
-			            tasjw labelInfo = new tasjw(axisY.m_miniScale.m_labelX, null, labelText,
+			            global::ElvaRo.RenderingDefinitions.SharedFont labelFont = axisY.m_miniScale.m_labelX.amuxw;
+			            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem labelInfo = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(axisY.m_miniScale.m_labelX, null, labelText,
 			                                                           new PointFloat(labelX, labelY), labelFont,
-			                                                           axisY.m_miniScale.m_labelX.amvlw, (tasim)labelAlignHorizontal, (tasim)labelAlignVertical,
+			                                                           axisY.m_miniScale.m_labelX.amvlw, (global::ElvaRo.RenderingDefinitions.Alignment)labelAlignHorizontal, (global::ElvaRo.RenderingDefinitions.Alignment)labelAlignVertical,
 			                                                           axisY.m_miniScale.m_labelX.m_dAngle,
 			                                                           ref axisY.m_miniScale.m_labelX.amvlr);
 			            renderInfos.AddRange(axisY.m_miniScale.m_labelX.m_shadow.amzru(labelInfo));

@@ -172,7 +172,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     int horizontalOffsetValue = legendBoxXY.m_horizontalScrollBar != null ? ( int )legendBoxXY.m_horizontalScrollBar.Value : 0;
                     int verticalOffsetValue = legendBoxXY.m_verticalScrollBar != null ? ( int )legendBoxXY.m_verticalScrollBar.Value : 0;
-                    List<global::tasjw> renderItems = new List<global::tasjw>();
+                    List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> renderItems = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
                     // In the vertical layouts the inner index j advances first, which is the
                     // reverse of the nesting used in the horizontal branch.
                     for ( int i = 0; i < legendBoxXY.anahs.amzlg; i++ )
@@ -266,13 +266,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     // renderItems holds disposable items created for this pass only, so they are
                     // released on every path.
-                    ExtensionsClass.DisposeAllAndClear<global::tasjw>( renderItems );
+                    ExtensionsClass.DisposeAllAndClear<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>( renderItems );
                 }
                 else
                 {
                     int horizontalOffsetValue = legendBoxXY.m_horizontalScrollBar != null ? ( int )legendBoxXY.m_horizontalScrollBar.Value : 0;
                     int verticalOffsetValue = legendBoxXY.m_verticalScrollBar != null ? ( int )legendBoxXY.m_verticalScrollBar.Value : 0;
-                    List<global::tasjw> renderItems = new List<global::tasjw>();
+                    List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> renderItems = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
                     // Here k steps along X by amzlj and l steps along Y by amzlh. Because l is the
                     // inner loop, the grid fills column by column.
                     for ( int k = 0; k < legendBoxXY.anahs.amzli; k++ )
@@ -312,13 +312,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         amxzr( ref itemText, legendBoxXY.anahs.amzlw, amxcp.Invoke, ref clippedBounds, textX );
                                     }
 
-                                    global::tasjw textItem = new global::tasjw( legendBoxXY, null,
+                                    global::ElvaRo.RenderingDefinitions.BatchTextDrawItem textItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem( legendBoxXY, null,
                                         itemText,
                                         new PointFloat( textX, textY ),
                                         legendBoxXY.anahs.amzlw,
                                         legendBoxXY.anahr,
-                                        global::tasim.amutv,
-                                        global::tasim.amutv,
+                                        global::ElvaRo.RenderingDefinitions.Alignment.amutv,
+                                        global::ElvaRo.RenderingDefinitions.Alignment.amutv,
                                         0.0,
                                         ref items[ itemIndex ].amvlr );
                                     // The item keeps the full measured size, not the clipped one.
@@ -383,7 +383,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         amxhg.amwbu( previousClip );
                     }
 
-                    ExtensionsClass.DisposeAllAndClear<global::tasjw>( renderItems );
+                    ExtensionsClass.DisposeAllAndClear<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>( renderItems );
                 }
             }
         }

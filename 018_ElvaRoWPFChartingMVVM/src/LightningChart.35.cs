@@ -161,7 +161,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 		private delegate void DispatcherCallback();
 
-		internal delegate RectangleRD TextMeasureHandler(string text, taskh font);
+		internal delegate RectangleRD TextMeasureHandler(string text, global::ElvaRo.RenderingDefinitions.SharedFont font);
 
 		/// <summary>
 		/// A startIndex of -1 is the default when the caller gives no starting point.

@@ -45,7 +45,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // anghq is called on it.
                             if (bDeviceLost)
                             {
-                                global::tasog.amwon(ref emarker.amtxb);
+                                global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref emarker.amtxb);
                             }
                             else
                             {
@@ -87,23 +87,23 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
                 if (amxfv != null)
                 {
-                    global::tasog.amwon(ref amxfv);
+                    global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref amxfv);
                 }
                 if (amxfw != null)
                 {
-                    global::tasog.amwon(ref amxfw);
+                    global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref amxfw);
                 }
             }
 
             if (m_fillBackground != null)
             {
-                global::tasog.amwon(ref m_fillBackground.amyxr);
-                global::tasog.amwon(ref m_fillBackground.amyxt);
+                global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_fillBackground.amyxr);
+                global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_fillBackground.amyxt);
             }
 
             if (amxfg != null)
             {
-                global::tasog.amwon(ref amxfg);
+                global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref amxfg);
             }
         }
 
@@ -440,7 +440,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // its height. Without a logo it sits at the canvas center.
                 location = new PointFloat((float)amxac.andmj.m_pnLocation.m_dX, (float)(amxac.andmj.m_pnLocation.m_dY + (amxac.andmj.Size.Height / 2.0)));
             }
-            m_rd.angdj(amxau, location, amxav, amxaw, global::tasim.amvhe, global::tasim.amutv);
+            m_rd.angdj(amxau, location, amxav, amxaw, global::ElvaRo.RenderingDefinitions.Alignment.amvhe, global::ElvaRo.RenderingDefinitions.Alignment.amutv);
         }
 
         private void RenderDebugData()
@@ -533,7 +533,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // The text is drawn at (2, 0) in light green with alpha 220.
             PointFloat location = new PointFloat(2f, 0f);
             ColorRD foreColor = ColorRD.FromArgb(220, ColorRD.LightGreen);
-            m_rd.angdj(s, location, amxat, foreColor, global::tasim.amutv, global::tasim.amutv);
+            m_rd.angdj(s, location, amxat, foreColor, global::ElvaRo.RenderingDefinitions.Alignment.amutv, global::ElvaRo.RenderingDefinitions.Alignment.amutv);
         }
 
         /// <summary>
@@ -642,17 +642,17 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// and coordinate transformation has been performed if required.
         /// </summary>
         /// <param name="an">Annotation.</param>
-        private void DrawAnnotation(AnnotationBase an, List<global::tasjw> grouping)
+        private void DrawAnnotation(AnnotationBase an, List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> grouping)
         {
-            global::tasog aSeg = an.anfqm;
-            global::tasog bSeg = an.anfqo;
-            global::tasog borderPath = an.ancvg;
-            global::tasog roundedFillPath = an.anfqq;
-            global::tasog fillPath = an.ancve;
-            global::tasog startDragPath = an.anfra;
-            global::tasog bodyDragPath = an.anfqw;
-            global::tasog endDragPath = an.anfqy;
-            global::tasog[] handlePaths = an.anfqu;
+            global::ElvaRo.RenderingEngine.DrawData aSeg = an.anfqm;
+            global::ElvaRo.RenderingEngine.DrawData bSeg = an.anfqo;
+            global::ElvaRo.RenderingEngine.DrawData borderPath = an.ancvg;
+            global::ElvaRo.RenderingEngine.DrawData roundedFillPath = an.anfqq;
+            global::ElvaRo.RenderingEngine.DrawData fillPath = an.ancve;
+            global::ElvaRo.RenderingEngine.DrawData startDragPath = an.anfra;
+            global::ElvaRo.RenderingEngine.DrawData bodyDragPath = an.anfqw;
+            global::ElvaRo.RenderingEngine.DrawData endDragPath = an.anfqy;
+            global::ElvaRo.RenderingEngine.DrawData[] handlePaths = an.anfqu;
             PointFloat lPosition = an.anfsk;
             SizeFloat anSize = an.anfsm;
             PointFloat arrowStartCoord = an.anfrz;
@@ -699,7 +699,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 f.Dispose();
             }
 
-            global::tasog outlineA = an.anfqk;
+            global::ElvaRo.RenderingEngine.DrawData outlineA = an.anfqk;
             if (outlineA != null && an.anfun())
             {
                 bool forceAntialias = an.m_lineStyleArrow.m_enumAntiAliasing != LineAntialias.None;
@@ -856,7 +856,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
         }
 
-        private void DrawAnnotationBorder(int layerNumber, AnnotationBase an, global::tasog parc, global::tasog parc2 = null)
+        private void DrawAnnotationBorder(int layerNumber, AnnotationBase an, global::ElvaRo.RenderingEngine.DrawData parc, global::ElvaRo.RenderingEngine.DrawData parc2 = null)
         {
             // An opaque border color draws the path directly. A partly transparent one instead
             // fills a rectangle with the border color inside the region built from the path.
@@ -900,12 +900,12 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
         }
 
-        private void DrawHandlesDragHighlight(AnnotationBase an, ref global::tasog parc, global::tasog[] paa, double highlightTransparency)
+        private void DrawHandlesDragHighlight(AnnotationBase an, ref global::ElvaRo.RenderingEngine.DrawData parc, global::ElvaRo.RenderingEngine.DrawData[] paa, double highlightTransparency)
         {
             // Annotation drag highlight.
             if (parc != null)
             {
-                global::tasog prarc = null;
+                global::ElvaRo.RenderingEngine.DrawData prarc = null;
                 if (an.anfrk == AnnotationBase.iidxb.anfwr || an.anfro == AnnotationBase.iidxc.anfww)
                 {
                     if (an.m_mouseHighlight == Highlight.Simple)
@@ -923,7 +923,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     m_rd.amwbf(prarc);
                     // The highlighted copy is released with amuzh after drawing; parc itself stays
                     // alive.
-                    global::tasog.amuzh(prarc);
+                    global::ElvaRo.RenderingEngine.DrawData.Dispose(prarc);
                 }
                 else
                 {
@@ -938,9 +938,9 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (paa != null)
             {
                 int num = 0;
-                foreach (global::tasog prarc2 in paa)
+                foreach (global::ElvaRo.RenderingEngine.DrawData prarc2 in paa)
                 {
-                    global::tasog prarc3 = null;
+                    global::ElvaRo.RenderingEngine.DrawData prarc3 = null;
                     // The handle index num is matched against anfrm, so with anfwv only the
                     // dragged handle is highlighted. With anfrk equal to anfwq every handle is
                     // highlighted.
@@ -972,10 +972,10 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
         }
 
-        private void DrawStartDragHighlight(AnnotationBase an, ref global::tasog parc, double highlightTransparency)
+        private void DrawStartDragHighlight(AnnotationBase an, ref global::ElvaRo.RenderingEngine.DrawData parc, double highlightTransparency)
         {
             // Annotation drag highlight.
-            global::tasog prarc = null;
+            global::ElvaRo.RenderingEngine.DrawData prarc = null;
             // Same pattern as the body path, except that parc is never cleared here.
             if (an.anfrk == AnnotationBase.iidxb.anfws || an.anfro == AnnotationBase.iidxc.anfwx)
             {
@@ -992,7 +992,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (prarc != null)
             {
                 m_rd.amwbf(prarc);
-                global::tasog.amuzh(prarc);
+                global::ElvaRo.RenderingEngine.DrawData.Dispose(prarc);
             }
             else
             {
@@ -1000,10 +1000,10 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
         }
 
-        private void DrawEndDragHighlight(AnnotationBase an, ref global::tasog parc, double highlightTransparency)
+        private void DrawEndDragHighlight(AnnotationBase an, ref global::ElvaRo.RenderingEngine.DrawData parc, double highlightTransparency)
         {
             // Annotation drag highlight.
-            global::tasog prarc = null;
+            global::ElvaRo.RenderingEngine.DrawData prarc = null;
             // Same pattern as the start marker: the highlighted copy is released and parc is kept.
             if (an.anfrk == AnnotationBase.iidxb.anfwp || an.anfro == AnnotationBase.iidxc.anfwu)
             {
@@ -1020,7 +1020,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (prarc != null)
             {
                 m_rd.amwbf(prarc);
-                global::tasog.amuzh(prarc);
+                global::ElvaRo.RenderingEngine.DrawData.Dispose(prarc);
             }
             else
             {

@@ -621,7 +621,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// max_stepValueWidth, and all of them raise max_valuePartY. A null palette or one with no
         /// steps leaves every value untouched.
         /// </summary>
-        private static void CalculateValueTextSizes(ValueRangePalette ValueRangePalette, object series, RectangleRD_TextResource Delegate_GetRectOfString, global::taskh Font,
+        private static void CalculateValueTextSizes(ValueRangePalette ValueRangePalette, object series, RectangleRD_TextResource Delegate_GetRectOfString, global::ElvaRo.RenderingDefinitions.SharedFont Font,
             ref int max_valuePartWidth, ref int max_valuePartX, ref int max_stepValueWidth, ref int max_valuePartY)
         {
             if (ValueRangePalette != null)
@@ -774,7 +774,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// <summary>
         /// Draws an icon and a label for a series in given place
         /// </summary>
-        private void DrawSeriesIconAndTitle(LegendBoxBase m_legendBox3D, object series3D, string text, ElvaRo.RenderingDefinitions.ColorRD colorSeriesTitle, global::taskh fontSeriesTitle,
+        private void DrawSeriesIconAndTitle(LegendBoxBase m_legendBox3D, object series3D, string text, ElvaRo.RenderingDefinitions.ColorRD colorSeriesTitle, global::ElvaRo.RenderingDefinitions.SharedFont fontSeriesTitle,
             int x, int y, int iCheckBoxSize,
             int x_rect, int y_rect, int iRectWidth, int iRectHeight,
             int x_text, int linesY_Value, bool IsLegendBoxUsingCheckBoxes,
@@ -840,10 +840,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                             if (ser3d.anctc == null || m_legendBox3D.amzco || scaleChanged)
                             {
-                                // The old point icon goes through tasog.amuzh before being
+                                // The old point icon goes through global::ElvaRo.RenderingEngine.DrawData.Dispose before being
                                 // replaced. The line icon below goes through amwon by ref in the
                                 // same way.
-                                global::tasog.amuzh(ser3d.anctc);
+                                global::ElvaRo.RenderingEngine.DrawData.Dispose(ser3d.anctc);
                                 ser3d.anctc = m_rd.angkv(new PointFloat(x_rect + iRectWidth / 2, y_rect), iRectWidth, iRectHeight, (global::tasij)ser3d.m_pointStyle.m_shape, ser3d.m_material.anbah.amvok);
                             }
 
@@ -862,7 +862,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                             if (ser3d.ancde == null || m_legendBox3D.amzco || scaleChanged)
                             {
-                                global::tasog.amwon(ref ser3d.ancde);
+                                global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref ser3d.ancde);
                                 ser3d.ancde = m_rd.amwck(iRectWidth, new PointFloat[] { new PointFloat(x_rect, y_rect), new PointFloat(x_rect + iRectWidth, y_rect) }, false, (float)ser3d.m_lineStyle.m_dWidth,
                                     (global::tasis)ser3d.m_lineStyle.m_enumPattern, (global::tasit)ser3d.m_lineStyle.m_enumAntiAliasing, ser3d.m_lineStyle.amyyw, ConfigLineSetRD.amvim, true, false);
                             }
@@ -919,7 +919,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 // Titles are not drawn here. They are queued in listToolTipAreas, which the caller
                 // hands to m_rd.amwbs after all entries are placed.
-                listToolTipAreas.Add(new RectUpdateArguments3D(m_legendBox3D, null, text, new PointFloat(x_text, linesY_Value), fontSeriesTitle, colorSeriesTitle, global::tasim.amutv, global::tasim.amutv, 0, ref emptyToolTip));
+                listToolTipAreas.Add(new RectUpdateArguments3D(m_legendBox3D, null, text, new PointFloat(x_text, linesY_Value), fontSeriesTitle, colorSeriesTitle, global::ElvaRo.RenderingDefinitions.Alignment.amutv, global::ElvaRo.RenderingDefinitions.Alignment.amutv, 0, ref emptyToolTip));
                 series.anbaz.amzzb = new RectangleRD((int)checkBoxRect.X, (int)checkBoxRect.Y, (int)checkBoxRect.Width, (int)checkBoxRect.Height);
             }
             else

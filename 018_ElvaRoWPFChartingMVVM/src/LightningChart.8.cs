@@ -616,7 +616,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
           }
         }
       }
-      List<global::tasjw> titleTexts = new List<global::tasjw>();
+      List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> titleTexts = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
       PointInt A = new PointInt();
       if (legendBox.m_layout == LegendBoxLayout.Horizontal || legendBox.m_layout == LegendBoxLayout.HorizontalRowSpan)
       {
@@ -654,7 +654,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         {
           ElvaRo.RenderingDefinitions.RectangleRD min = this.m_rd.amwbt();
           this.m_rd.amwbu(rect);
-          this.m_rd.amwbs((IEnumerable<global::tasjw>) titleTexts, false);
+          this.m_rd.amwbs((IEnumerable<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>) titleTexts, false);
           this.m_rd.amwbu(min);
         }
       }
@@ -688,7 +688,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         {
           ElvaRo.RenderingDefinitions.RectangleRD min = this.m_rd.amwbt();
           this.m_rd.amwbu(rect);
-          this.m_rd.amwbs((IEnumerable<global::tasjw>) titleTexts, false);
+          this.m_rd.amwbs((IEnumerable<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>) titleTexts, false);
           this.m_rd.amwbu(min);
         }
       }

@@ -395,9 +395,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                             {
                                 m_rd.amwbi(amxbo, 0);
                                 m_rd.amwbh(amxfv);
-                                tasog im = amxvi(series, destWidth, destHeight, y, height);
+                                global::ElvaRo.RenderingEngine.DrawData im = amxvi(series, destWidth, destHeight, y, height);
                                 m_rd.amwcp(im);
-                                global::tasog.amwon(ref im);
+                                global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref im);
                             }
                             else
                             {
@@ -449,7 +449,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         }
                                         else
                                         {
-                                            tasog caLineIndex = null;
+                                            global::ElvaRo.RenderingEngine.DrawData caLineIndex = null;
                                             if (series.ancsw[dataIndex].amzoq.Count > 0)
                                               caLineIndex  = series.ancsw[dataIndex].amzoq[0];
                                             if (caLineIndex != null)

@@ -202,12 +202,12 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
 			nextPlacement.amwkk = new RenderingDefinitions.PointFloat(amxab.amwkk.X, amxab.amwkk.Y);
 			nextPlacement.amzkf = amxab.amzkf;
 			nextPlacement.amzke = amxab.amzke;
-			System.Collections.Generic.List<tasjw> textItems = new System.Collections.Generic.List<tasjw>();
-			taskh font = new taskh(m_title.amuxw, m_title.amuxw.amswc * 0.9f);
+			System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> textItems = new System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
+			global::ElvaRo.RenderingDefinitions.SharedFont font = new global::ElvaRo.RenderingDefinitions.SharedFont(m_title.amuxw, m_title.amuxw.amswc * 0.9f);
 			// amvlr is temporarily set to the measured text size and restored after drawing.
 			RenderingDefinitions.RectangleRD savedRect = m_title.amvlr;
 			m_title.amvlr = amxcp.Invoke(m_title.m_strTitleText, font);
-			tasjw titleText = new tasjw(m_title, m_title, m_title.m_strTitleText, amxab.amwkk, font, m_title.amvlw, (tasim)amxab.amzkf, (tasim)amxab.amzke, m_title.m_dAngle, ref m_title.amvlr);
+			global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(m_title, m_title, m_title.m_strTitleText, amxab.amwkk, font, m_title.amvlw, (global::ElvaRo.RenderingDefinitions.Alignment)amxab.amzkf, (global::ElvaRo.RenderingDefinitions.Alignment)amxab.amzke, m_title.m_dAngle, ref m_title.amvlr);
 			titleText.amvma = amxcp.Invoke(m_title.m_strTitleText, font);
 			RenderingDefinitions.PointFloat center = amxqe(titleText, amxcp);
 			RenderingDefinitions.RectangleRD titleRect = new RenderingDefinitions.RectangleRD(center.X - m_title.amvlr.Width / 2f, center.Y - m_title.amvlr.Height / 2f, m_title.amvlr.Width, m_title.amvlr.Height);

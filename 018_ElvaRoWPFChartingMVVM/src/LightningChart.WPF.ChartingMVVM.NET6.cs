@@ -11,13 +11,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 {
     public sealed partial class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable, System.Windows.Markup.IComponentConnector
     {
-		private void amydj(int left, int top, int labelOffset, object series, ElvaRo.WPF.ChartingMVVM.Views.LegendBoxBase legendBox, double lineWidth, string valueFormat, RectangleRD scaleRect, ValueRangePalette palette, List<PaletteStep> steps, PointInt position, List<taspu> labelAreas, List<tasjw> labels, List<RectangleRD> separatorRects, List<Fill> separatorFills)
+		private void amydj(int left, int top, int labelOffset, object series, ElvaRo.WPF.ChartingMVVM.Views.LegendBoxBase legendBox, double lineWidth, string valueFormat, RectangleRD scaleRect, ValueRangePalette palette, List<PaletteStep> steps, PointInt position, List<taspu> labelAreas, List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> labels, List<RectangleRD> separatorRects, List<Fill> separatorFills)
 		{
 			ElvaRo.WPF.ChartingMVVM.Views.LegendBoxSurfaces settings = this.amxli(legendBox);
 			float separatorWidth = (float)lineWidth;
 			float scaleHeight = (float)settings.m_iScaleSizeDim2;
 			ColorRD textColor = legendBox.amzvb;
-			taskh font = legendBox.m_fontValueText;
+			global::ElvaRo.RenderingDefinitions.SharedFont font = legendBox.m_fontValueText;
 			int borderOffset = settings.m_iScaleBorderWidth * 2;
 			if (!(series is WaterfallSeries3D))
 			{
@@ -129,7 +129,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					if ((i != 0 ? steps[i].m_bShowLegendLabel : palette.m_bShowMinValueLegendLabel))
 					{
 						labelAreas.Add(new taspu(text, textRect, false));
-						tasjw label = new tasjw(settings, null, text, new PointFloat(textX, textY), font, textColor, tasim.amutv, tasim.amutv, 0, ref labelAreas[labelAreas.Count - 1].amvlr)
+						global::ElvaRo.RenderingDefinitions.BatchTextDrawItem label = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(settings, null, text, new PointFloat(textX, textY), font, textColor, global::ElvaRo.RenderingDefinitions.Alignment.amutv, global::ElvaRo.RenderingDefinitions.Alignment.amutv, 0, ref labelAreas[labelAreas.Count - 1].amvlr)
 						{
 							amvma = this.amxcp(text, font)
 						};
@@ -153,7 +153,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						}, lastTextRect))
 						{
 							labelAreas.Add(new taspu(text, textRect, false));
-							tasjw lastLabel = new tasjw(settings, null, text, new PointFloat(textX, textY), font, textColor, tasim.amutv, tasim.amutv, 0, ref labelAreas[labelAreas.Count - 1].amvlr)
+							global::ElvaRo.RenderingDefinitions.BatchTextDrawItem lastLabel = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(settings, null, text, new PointFloat(textX, textY), font, textColor, global::ElvaRo.RenderingDefinitions.Alignment.amutv, global::ElvaRo.RenderingDefinitions.Alignment.amutv, 0, ref labelAreas[labelAreas.Count - 1].amvlr)
 							{
 								amvma = this.amxcp(text, font)
 							};
@@ -173,7 +173,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				string maxText = tasrh.amzyy(series, palette, count - 1);
 				RectangleRD maxTextRect = this.amxcp(maxText, font);
 				labelAreas.Add(new taspu(maxText, RectangleRD.Empty, false));
-				tasjw maxLabel = new tasjw(settings, null, maxText, new PointFloat(left + offsetX - maxTextRect.Width / 2f, top + (float)position.Y + (float)labelOffset + scaleHeight + (float)borderOffset), font, textColor, tasim.amutv, tasim.amutv, 0, ref labelAreas[labelAreas.Count - 1].amvlr)
+				global::ElvaRo.RenderingDefinitions.BatchTextDrawItem maxLabel = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(settings, null, maxText, new PointFloat(left + offsetX - maxTextRect.Width / 2f, top + (float)position.Y + (float)labelOffset + scaleHeight + (float)borderOffset), font, textColor, global::ElvaRo.RenderingDefinitions.Alignment.amutv, global::ElvaRo.RenderingDefinitions.Alignment.amutv, 0, ref labelAreas[labelAreas.Count - 1].amvlr)
 				{
 					amvma = this.amxcp(maxText, font)
 				};

@@ -42,14 +42,14 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 		{
 			amxab = CalculateTitlePlacement(view, amxcp);
 		}
-		List<global::tasjw> items = new List<global::tasjw>();
-		global::taskh font = m_title.amuxw;
+		List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> items = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
+		global::ElvaRo.RenderingDefinitions.SharedFont font = m_title.amuxw;
 		// The measured size is cached in amvlr and reused while it is not empty.
 		if (m_title.amvlr == RectangleRD.Empty)
 		{
 			m_title.amvlr = amxcp(m_title.m_strTitleText, font);
 		}
-		global::tasjw titleItem = new global::tasjw(m_title, m_title, m_title.m_strTitleText, amxab.amwkk, font, m_title.amvlw, (global::tasim)amxab.amzkf, (global::tasim)amxab.amzke, m_title.m_dAngle, ref m_title.amvlr);
+		global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(m_title, m_title, m_title.m_strTitleText, amxab.amwkk, font, m_title.amvlw, (global::ElvaRo.RenderingDefinitions.Alignment)amxab.amzkf, (global::ElvaRo.RenderingDefinitions.Alignment)amxab.amzke, m_title.m_dAngle, ref m_title.amvlr);
 		PointFloat point = amxqe(titleItem, amxcp);
 		RectangleRD titleRect = new RectangleRD(point.X - m_title.amvlr.Width / 2f, point.Y - m_title.amvlr.Height / 2f, m_title.amvlr.Width, m_title.amvlr.Height);
 		// anbzg keeps a whole-pixel copy of the bounds, while the fill below uses the unrounded
@@ -91,7 +91,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 		m_rd.amwbu(RectangleRD.Empty);
 		m_rd.amwbs(items, haveBeenSorted: false);
 		// The items are disposed as soon as they have been drawn.
-		foreach (global::tasjw item in items)
+		foreach (global::ElvaRo.RenderingDefinitions.BatchTextDrawItem item in items)
 		{
 			item.Dispose();
 		}
@@ -199,7 +199,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 				}
 			}
 			RectangleRD outRectangle = default(RectangleRD);
-			global::taskh font = label.m_textStyle.amuxw;
+			global::ElvaRo.RenderingDefinitions.SharedFont font = label.m_textStyle.amuxw;
 			// The drop shadow is drawn before the main text so the text covers it.
 			if (label.m_textStyle.m_shadow.m_style == TextShadowStyle.DropShadow)
 			{
@@ -267,7 +267,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 		int axisSpace = 0;
 		int tickSpace = 0;
 		float halfTitleHeight = 0f;
-		global::taskh font = m_title.amuxw;
+		global::ElvaRo.RenderingDefinitions.SharedFont font = m_title.amuxw;
 		// Measures again when the cached size is empty or has zero height.
 		if (m_title.amvlr == RectangleRD.Empty || m_title.amvlr.Height == 0f)
 		{

@@ -501,10 +501,10 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         {
             if (amxfm)
             {
-                map.andtl = new List<tasjw>(count);
+                map.andtl = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>(count);
                 // The capacity allows eight amzru items per label; the list grows past that if
                 // needed.
-                map.andtm = new List<tasjw>(count * 8);
+                map.andtm = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>(count * 8);
                 List<ElvaRo.RenderingDefinitions.RectangleRD> list = new List<ElvaRo.RenderingDefinitions.RectangleRD>(count);
                 List<double> list2 = new List<double>(count);
                 int num = 0;
@@ -513,7 +513,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
                 // angle, intersects a kept one. The cost grows with the square of the label count.
                 for (int i = 0; i < count; i++)
                 {
-                    tasjw item = amxfn[i];
+                    global::ElvaRo.RenderingDefinitions.BatchTextDrawItem item = amxfn[i];
                     // amxfn, amxfo, amxfp, amxfr and amxfq are parallel lists read with the same
                     // index.
                     ElvaRo.RenderingDefinitions.RectangleRD rectangleRD = amxfo[i];
@@ -560,10 +560,10 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         }
         else
         {
-            List<tasjw> list3 = new List<tasjw>(count * 8);
+            List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> list3 = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>(count * 8);
             for (int k = 0; k < count; k++)
             {
-                tasjw item3 = amxfn[k];
+                global::ElvaRo.RenderingDefinitions.BatchTextDrawItem item3 = amxfn[k];
                 _ = amxfo[k];
                 _ = amxfr[k];
                 list3.AddRange(amxfq[k].amzru(item3));
@@ -626,10 +626,10 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         };
         m_rd.amwcm(b_smooth: false);
 
-        tasog r = m_rd.angbd(array, true, 1f, tasis.amvhf, 1, tasit.amtzx, m_viewXY.m_tbMarginBorder.anaba.amvqd(), tasiw.amvil, true, false);
+        global::ElvaRo.RenderingEngine.DrawData r = m_rd.angbd(array, true, 1f, tasis.amvhf, 1, tasit.amtzx, m_viewXY.m_tbMarginBorder.anaba.amvqd(), tasiw.amvil, true, false);
         m_rd.amwbf(r);
         // The line object is built on every call and released right after drawing.
-        tasog.amuzh(r);
+        global::ElvaRo.RenderingEngine.DrawData.Dispose(r);
     }
 
     /// <summary>

@@ -116,7 +116,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
                         lineY += spacing;
                     }
-                    global::tasog lines = this.m_rd.angbd(points, true, (float)scaleBreak.m_lineStyle.m_dWidth, (global::tasis)scaleBreak.m_lineStyle.m_enumPattern, scaleBreak.m_lineStyle.m_iPatternScale, (global::tasit)scaleBreak.m_lineStyle.m_enumAntiAliasing, scaleBreak.m_lineStyle.amyyw, scaleBreak.m_lineStyle.amyyx, false, false);
+                    global::ElvaRo.RenderingEngine.DrawData lines = this.m_rd.angbd(points, true, (float)scaleBreak.m_lineStyle.m_dWidth, (global::tasis)scaleBreak.m_lineStyle.m_enumPattern, scaleBreak.m_lineStyle.m_iPatternScale, (global::tasit)scaleBreak.m_lineStyle.m_enumAntiAliasing, scaleBreak.m_lineStyle.amyyw, scaleBreak.m_lineStyle.amyyx, false, false);
                     // The gap is clamped to the plot area before it becomes the clip rectangle. If
                     // nothing is left, no lines are drawn, but they are still released below.
                     if (this.m_viewXY.analx.Right < right)
@@ -136,7 +136,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         this.m_rd.amwbf(lines);
                         this.m_rd.amwbu(rect2);
                     }
-                    global::tasog.amwon(ref lines);
+                    global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref lines);
                 }
                 else if (scaleBreak.m_style != AxisRangeGapStyle.None)
                 {
@@ -146,7 +146,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             this.m_rd.amwbu(rectangle);
         }
 
-        private int GetXAxisLabelInterval(ElvaRo.WPF.ChartingMVVM.Axes.AxisX axisX, double startValue, double endValue, string tickFormatXBase, string tickFormatXFractional, double[] aMajorTicks, int iMajTick, global::taskh font, LightningChart.MeasureString measureString, ref int labelMaxLength, ref int labelMaxHeight)
+        private int GetXAxisLabelInterval(ElvaRo.WPF.ChartingMVVM.Axes.AxisX axisX, double startValue, double endValue, string tickFormatXBase, string tickFormatXFractional, double[] aMajorTicks, int iMajTick, global::ElvaRo.RenderingDefinitions.SharedFont font, LightningChart.MeasureString measureString, ref int labelMaxLength, ref int labelMaxHeight)
         {
             int interval = 1;
             string text = axisX.FormatAxisValue(endValue, tickFormatXFractional, tickFormatXBase, true);
@@ -221,7 +221,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// Builds the X axis title text and appends its shadow texts and then the title text to
         /// list. The list is only added to.
         /// </summary>
-        private global::tasjw CreateXAxisTitleText(ElvaRo.WPF.ChartingMVVM.Axes.AxisX axis, ElvaRo.WPF.ChartingMVVM.Titles.AxisXTitle title, float axisPosition, ref System.Collections.Generic.List<global::tasjw> list, bool includeBorder = false)
+        private global::ElvaRo.RenderingDefinitions.BatchTextDrawItem CreateXAxisTitleText(ElvaRo.WPF.ChartingMVVM.Axes.AxisX axis, ElvaRo.WPF.ChartingMVVM.Titles.AxisXTitle title, float axisPosition, ref System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> list, bool includeBorder = false)
         {
             float titleY;
             Alignment vertical;
@@ -313,7 +313,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             double valueY;
             axisY.anfjc(location.Y, out valueY);
             title.amzcn = new PointDouble2D(valueX, valueY);
-            global::tasjw titleText = new global::tasjw(title, title, title.m_strTitleText, location, title.amuxw, title.amvlw, (global::tasim)horizontal, (global::tasim)vertical, title.m_dAngle, ref title.amvlr);
+            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(title, title, title.m_strTitleText, location, title.amuxw, title.amvlw, (global::ElvaRo.RenderingDefinitions.Alignment)horizontal, (global::ElvaRo.RenderingDefinitions.Alignment)vertical, title.m_dAngle, ref title.amvlr);
             // The highlight colour replaces amvlw only for the title held in anaby.amuyx, and only
             // when highlighting is enabled.
             if (title == this.m_viewXY.anaby.amuyx && title.m_mouseHighlight != ElvaRo.WPF.ChartingMVVM.TitleMouseHighlight.None)
@@ -329,7 +329,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// <summary>
         /// x is the axis position. Left and Right offset the title from it by m_iDistanceFromAxis.
         /// </summary>
-        private global::tasjw CreateYAxisTitleText(ElvaRo.WPF.ChartingMVVM.Axes.AxisY axis, ElvaRo.WPF.ChartingMVVM.Titles.AxisYTitle title, int x, float top, float bottom, ref System.Collections.Generic.List<global::tasjw> list_isoTitles, ref System.Collections.Generic.List<global::tasjw> list_yAxisTitles)
+        private global::ElvaRo.RenderingDefinitions.BatchTextDrawItem CreateYAxisTitleText(ElvaRo.WPF.ChartingMVVM.Axes.AxisY axis, ElvaRo.WPF.ChartingMVVM.Titles.AxisYTitle title, int x, float top, float bottom, ref System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> list_isoTitles, ref System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> list_yAxisTitles)
         {
             float y;
             Alignment vertical;
@@ -395,7 +395,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             double valueY;
             axisY.anfjc(location.Y, out valueY);
             title.amzcn = new PointDouble2D(valueX, valueY);
-            global::tasjw titleText = new global::tasjw(axis, title, title.m_strTitleText, location, title.amuxw, title.amvlw, (global::tasim)horizontal, (global::tasim)vertical, title.m_dAngle, ref title.amvlr);
+            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(axis, title, title.m_strTitleText, location, title.amuxw, title.amvlw, (global::ElvaRo.RenderingDefinitions.Alignment)horizontal, (global::ElvaRo.RenderingDefinitions.Alignment)vertical, title.m_dAngle, ref title.amvlr);
             // The title goes into both lists. Its shadows go only into list_isoTitles.
             list_yAxisTitles.Add(titleText);
             list_isoTitles.AddRange(title.m_shadow.amzru(titleText));

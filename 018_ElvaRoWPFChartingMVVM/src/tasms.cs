@@ -85,7 +85,7 @@ internal class ChartItemBinding
 	public ChartItemBinding(LightningChart chart, tasnm item) { Item = item; Chart = chart; }
 	public ChartItemBinding(LightningChart chart, tasnm item, string text) { Item = item; Chart = chart; Text = text; }
 }
-internal class RenderPrimitive : tasog
+internal class RenderPrimitive : global::ElvaRo.RenderingEngine.DrawData
 {
 	internal List<PointFloat> Points;
 	internal List<ColorRD> Colors;
@@ -106,7 +106,7 @@ internal class RenderPrimitive : tasog
 	/// Deep copy: lists are copied and the pen, brush and picture are cloned, so disposing the copy
 	/// leaves the source usable.
 	/// </summary>
-	public override tasog amuck()
+	public override global::ElvaRo.RenderingEngine.DrawData amuck()
 	{
 		RenderPrimitive copy = new RenderPrimitive(Kind);
 		copy.Points.AddRange(Points);

@@ -79,11 +79,19 @@ namespace ElvaRo.WPF.Charting
                     (this as IDDContainer).FreeDrawData();
                 }
 				m_bIsDisposedByOwner = true;
+				rbriy(this);
             }
             m_Parent = null;
 			this.m_Chart = null;
 
 			bDisposed = true;
+		}
+
+		/// <summary>
+		/// Removes the disposed node from its owner's list; the nodes that an owner keeps in a list
+		/// override it. It runs while the parent and chart links still stand.
+		/// </summary>
+		internal virtual void rbriy(ChartNode node) {
 		}
 
         void IChartNodeInt.OnPropertyChanged(object sender, object propertyOwner, uint propertyId, string propertyName) {

@@ -75,14 +75,14 @@ namespace ElvaRo.WPF.Charting
         /// <summary>
         /// Update gridlines
         /// </summary>
-        internal override bool UpdateSettings(IChartNodeInt node)
+        internal override bool SetNewParent(IChartNodeInt node)
         {
             // Start from the previous dirty state so a flag set by NotifyPropertyChange since the
             // last update is still reported.
             bool bTmConfigRendered = m_bIsGridlineSettingsDirty;
             // Folds the base result into the flag, but the return value is taken from
             // bTmConfigRendered, so a base change alone does not make this call report true.
-            m_bIsGridlineSettingsDirty |= base.UpdateSettings(node);
+            m_bIsGridlineSettingsDirty |= base.SetNewParent(node);
             // Null entries in the list are skipped rather than failing the whole update.
             if (m_CustomGridVals != null)
                 foreach (var b in m_CustomGridVals)

@@ -56,11 +56,11 @@ namespace ElvaRo.WPF.Charting
         /// <summary>
         /// Update gridlines
         /// </summary>
-        internal override bool UpdateSettings(IChartNodeInt node)
+        internal override bool SetNewParent(IChartNodeInt node)
         {
             // Adds nothing to the base update; the owning GridOptionsSmith combines this result
             // into its own dirty flag.
-            return base.UpdateSettings(node);
+            return base.SetNewParent(node);
         }
 
         #endregion

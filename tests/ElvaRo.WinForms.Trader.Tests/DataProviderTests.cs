@@ -69,6 +69,31 @@ namespace ElvaRo.WinForms.Trader.Tests
             }
         }
 
+        /// <summary>A provider of the program's user: serves one bar for any symbol.</summary>
+        public class OneBarProvider : TradingDataProvider
+        {
+            public override DataFetchStatus GetDataForRange(string symbol, DateTime begin, DateTime end, out OhlcData[] ohlcData, out string errorMessage)
+            {
+                ohlcData = new[] { new OhlcData { DateTime = begin, Close = symbol.Length } };
+                errorMessage = "";
+                return DataFetchStatus.OK;
+            }
+        }
+
+        [Fact]
+        public void UserDefinedProviderIsUsedOnlyWhenOneIsGiven()
+        {
+            var control = new DataAwareControl();
+            control.SetProvider(DataProvider.UserDefined);
+            Fetch(control, "ABC", out OhlcData[] data, out _, out string message);
+            Assert.Null(data);
+            Assert.Equal("Security API has to be specified first.", message);
+
+            control.SetProvider(DataProvider.UserDefined, new OneBarProvider());
+            Fetch(control, "ABC", out data, out _, out message);
+            Assert.Equal(3, data[0].Close);
+        }
+
         [Fact]
         public void AlphaVantageCsvDailyRowsAreScaledByCloseOverAdjustedCloseAndIntradayRowsKeepTheirTime()
         {

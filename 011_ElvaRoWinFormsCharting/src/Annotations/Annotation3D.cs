@@ -16,9 +16,9 @@ namespace ElvaRo.WinForms.Charting.Annotations
         internal Axis3DBinding m_yAxisBinding;
         internal Axis3DBinding m_zAxisBinding;
         [NonSerialized]
-        internal AxisX3D nvjql;
+        internal AxisX3D natwa;
         [NonSerialized]
-        internal AxisY3D nvjqm;
+        internal AxisY3D natwb;
         [NonSerialized]
         internal AxisZ3D nvjqn;
         [NonSerialized]
@@ -59,14 +59,14 @@ namespace ElvaRo.WinForms.Charting.Annotations
         {
             if (disposing)
             {
-                global::tcwpc.fdmrr(ref nvkwn);
+                global::tcwpc.fdmrr(ref navef);
                 if (m_locationAxisValues != null)
                 {
                     m_locationAxisValues.Dispose();
                 }
             }
 
-            nvkwn = null;
+            navef = null;
             m_locationAxisValues = null;
 
             base.Dispose(disposing);
@@ -115,19 +115,19 @@ namespace ElvaRo.WinForms.Charting.Annotations
 
             if (m_xAxisBinding == Axis3DBinding.Primary)
             {
-                nvjql = view3D.m_XAxisPrimary3D;
+                natwa = view3D.m_XAxisPrimary3D;
             }
             else
             {
-                nvjql = view3D.m_XAxisSecondary3D;
+                natwa = view3D.m_XAxisSecondary3D;
             }
             if (m_yAxisBinding == Axis3DBinding.Primary)
             {
-                nvjqm = view3D.m_YAxisPrimary3D;
+                natwb = view3D.m_YAxisPrimary3D;
             }
             else
             {
-                nvjqm = view3D.m_YAxisSecondary3D;
+                natwb = view3D.m_YAxisSecondary3D;
             }
             if (m_zAxisBinding == Axis3DBinding.Primary)
             {
@@ -163,13 +163,13 @@ namespace ElvaRo.WinForms.Charting.Annotations
                     return;
                 }
 
-                var targetX = nvjql.udaui(m_pnTargetAxisValues.m_dX, view3D.m_dimensions.m_dWidth);
-                var targetY = nvjqm.udaui(m_pnTargetAxisValues.m_dY, view3D.m_dimensions.m_dHeight);
+                var targetX = natwa.udaui(m_pnTargetAxisValues.m_dX, view3D.m_dimensions.m_dWidth);
+                var targetY = natwb.udaui(m_pnTargetAxisValues.m_dY, view3D.m_dimensions.m_dHeight);
                 var targetZ = nvjqn.udaui(m_pnTargetAxisValues.m_dZ, view3D.m_dimensions.m_dDepth);
                 var targetPoint = new SharpDX.Vector3(targetX, targetY, targetZ);
-                view3D.kisok();
+                view3D.ysdal();
                 var ray = view3D.kisow(new SharpDX.Vector2(x, y));
-                view3D.kisok();
+                view3D.ysdal();
                 m_dragDirection = new SharpDX.Vector3(ray.Direction.X, ray.Direction.Y, ray.Direction.Z);
                 var distance = SharpDX.Vector3.Distance(targetPoint, view3D.m_camera.nvjor);
                 m_dragDirection.Normalize();
@@ -187,8 +187,8 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 {
                     // The intersection is in render space and is converted back to axis values
                     // through each bound axis and its view dimension.
-                    m_pnTargetAxisValues.m_dX = nvjql.udaug(intersection.X, view3D.m_dimensions.m_dWidth);
-                    m_pnTargetAxisValues.m_dY = nvjqm.udaug(intersection.Y, view3D.m_dimensions.m_dHeight);
+                    m_pnTargetAxisValues.m_dX = natwa.udaug(intersection.X, view3D.m_dimensions.m_dWidth);
+                    m_pnTargetAxisValues.m_dY = natwb.udaug(intersection.Y, view3D.m_dimensions.m_dHeight);
                     m_pnTargetAxisValues.m_dZ = nvjqn.udaug(intersection.Z, view3D.m_dimensions.m_dDepth);
                 }
             }
@@ -241,8 +241,8 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 return;
             }
 
-            var targetX = nvjql.udaui(m_pnTargetAxisValues.m_dX, view3D.m_dimensions.m_dWidth);
-            var targetY = nvjqm.udaui(m_pnTargetAxisValues.m_dY, view3D.m_dimensions.m_dHeight);
+            var targetX = natwa.udaui(m_pnTargetAxisValues.m_dX, view3D.m_dimensions.m_dWidth);
+            var targetY = natwb.udaui(m_pnTargetAxisValues.m_dY, view3D.m_dimensions.m_dHeight);
             var targetZ = nvjqn.udaui(m_pnTargetAxisValues.m_dZ, view3D.m_dimensions.m_dDepth);
 
             // The direction is recomputed from the mouse position on every wheel step, so the
@@ -255,8 +255,8 @@ namespace ElvaRo.WinForms.Charting.Annotations
             var stepY = (float)(m_dragDirection.Y * nvkwm);
             var stepZ = (float)(m_dragDirection.Z * nvkwm);
 
-            m_pnTargetAxisValues.m_dX = nvjql.udaug((targetX + stepX), view3D.m_dimensions.m_dWidth);
-            m_pnTargetAxisValues.m_dY = nvjqm.udaug((targetY + stepY), view3D.m_dimensions.m_dHeight);
+            m_pnTargetAxisValues.m_dX = natwa.udaug((targetX + stepX), view3D.m_dimensions.m_dWidth);
+            m_pnTargetAxisValues.m_dY = natwb.udaug((targetY + stepY), view3D.m_dimensions.m_dHeight);
             m_pnTargetAxisValues.m_dZ = nvjqn.udaug((targetZ + stepZ), view3D.m_dimensions.m_dDepth);
 
             // Raises a change notification after the target has moved.
@@ -279,17 +279,17 @@ namespace ElvaRo.WinForms.Charting.Annotations
         /// Builds the crosshair as three segments through the target, each spanning the full range
         /// of its bound axis in render space.
         /// </summary>
-        internal override void qdxod()
+        internal override void wpahl()
         {
             View3D view3D = nvjep as View3D;
 
-            var targetX = nvjql.udaui(m_pnTargetAxisValues.m_dX, view3D.m_dimensions.m_dWidth);
-            var targetY = nvjqm.udaui(m_pnTargetAxisValues.m_dY, view3D.m_dimensions.m_dHeight);
+            var targetX = natwa.udaui(m_pnTargetAxisValues.m_dX, view3D.m_dimensions.m_dWidth);
+            var targetY = natwb.udaui(m_pnTargetAxisValues.m_dY, view3D.m_dimensions.m_dHeight);
             var targetZ = nvjqn.udaui(m_pnTargetAxisValues.m_dZ, view3D.m_dimensions.m_dDepth);
-            var minX = nvjql.udaui(nvjql.m_dMinimum, view3D.m_dimensions.m_dWidth);
-            var maxX = nvjql.udaui(nvjql.m_dMaximum, view3D.m_dimensions.m_dWidth);
-            var minY = nvjqm.udaui(nvjqm.m_dMinimum, view3D.m_dimensions.m_dHeight);
-            var maxY = nvjqm.udaui(nvjqm.m_dMaximum, view3D.m_dimensions.m_dHeight);
+            var minX = natwa.udaui(natwa.m_dMinimum, view3D.m_dimensions.m_dWidth);
+            var maxX = natwa.udaui(natwa.m_dMaximum, view3D.m_dimensions.m_dWidth);
+            var minY = natwb.udaui(natwb.m_dMinimum, view3D.m_dimensions.m_dHeight);
+            var maxY = natwb.udaui(natwb.m_dMaximum, view3D.m_dimensions.m_dHeight);
             var minZ = nvjqn.udaui(nvjqn.m_dMinimum, view3D.m_dimensions.m_dDepth);
             var maxZ = nvjqn.udaui(nvjqn.m_dMaximum, view3D.m_dimensions.m_dDepth);
 
@@ -305,12 +305,12 @@ namespace ElvaRo.WinForms.Charting.Annotations
 
             // The previous crosshair is released before a new one is created, so each call keeps
             // only one.
-            if (nvkwn != null)
+            if (navef != null)
             {
-                global::tcwpc.fdmrr(ref nvkwn);
+                global::tcwpc.fdmrr(ref navef);
             }
 
-            nvkwn = view3D.nvjeq.m_rd.mcrmi(crosshairPoints, true, (float)m_lineStyleTargetCrosshair.m_dWidth, tcwtg.oxkbg, (tcwte)m_lineStyleTargetCrosshair.m_enumPattern, m_lineStyleTargetCrosshair.m_iPatternScale, (tcwtf)m_lineStyleTargetCrosshair.m_enumAntiAliasing, m_lineStyleTargetCrosshair.nvjes, m_lineStyleTargetCrosshair.nvjfe);
+            navef = view3D.nvjeq.m_rd.mcrmi(crosshairPoints, true, (float)m_lineStyleTargetCrosshair.m_dWidth, tcwtg.oxkbg, (LinePattern)m_lineStyleTargetCrosshair.m_enumPattern, m_lineStyleTargetCrosshair.m_iPatternScale, (tcwtf)m_lineStyleTargetCrosshair.m_enumAntiAliasing, m_lineStyleTargetCrosshair.natja, m_lineStyleTargetCrosshair.natjn);
         }
 
         /// <summary>
@@ -326,10 +326,10 @@ namespace ElvaRo.WinForms.Charting.Annotations
                     return (new PointFloat(0, 0));
                 }
                 View3D view3D = nvjep as View3D;
-                var targetX = nvjql.udaui(m_pnTargetAxisValues.m_dX, view3D.m_dimensions.m_dWidth);
-                var targetY = nvjqm.udaui(m_pnTargetAxisValues.m_dY, view3D.m_dimensions.m_dHeight);
+                var targetX = natwa.udaui(m_pnTargetAxisValues.m_dX, view3D.m_dimensions.m_dWidth);
+                var targetY = natwb.udaui(m_pnTargetAxisValues.m_dY, view3D.m_dimensions.m_dHeight);
                 var targetZ = nvjqn.udaui(m_pnTargetAxisValues.m_dZ, view3D.m_dimensions.m_dDepth);
-                SharpDX.Vector2 screenPoint = view3D.kisos(new SharpDX.Vector3(targetX, targetY, targetZ), false);
+                SharpDX.Vector2 screenPoint = view3D.ysdat(new SharpDX.Vector3(targetX, targetY, targetZ), false);
                 return (new PointFloat(screenPoint.X, screenPoint.Y));
             }
 
@@ -341,7 +341,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
         /// stores the projected point in m_pnLocationScreenCoords, so switching to screen
         /// coordinates later keeps the annotation where it was drawn.
         /// </summary>
-        internal override PointFloat xqmdc(double vooav, double vooaw, int vooax = 0)
+        internal override PointFloat ywnjw(double vooav, double vooaw, int vooax = 0)
         {
             PointFloat result;
             result.X = 0;
@@ -357,10 +357,10 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 if (nvjep is View3DBase)
                 {
                     View3DBase view3DBase = nvjep as View3DBase;
-                    var x = nvjql.udaui(m_locationAxisValues.X, view3DBase.m_dimensions.m_dWidth);
-                    var y = nvjqm.udaui(m_locationAxisValues.Y, view3DBase.m_dimensions.m_dHeight);
+                    var x = natwa.udaui(m_locationAxisValues.X, view3DBase.m_dimensions.m_dWidth);
+                    var y = natwb.udaui(m_locationAxisValues.Y, view3DBase.m_dimensions.m_dHeight);
                     var z = nvjqn.udaui(m_locationAxisValues.Z, view3DBase.m_dimensions.m_dDepth);
-                    SharpDX.Vector2 screenPoint = view3DBase.kisos(new SharpDX.Vector3(x, y, z), false);
+                    SharpDX.Vector2 screenPoint = view3DBase.ysdat(new SharpDX.Vector3(x, y, z), false);
                     m_pnLocationScreenCoords.m_dX = screenPoint.X;
                     m_pnLocationScreenCoords.m_dY = screenPoint.Y;
                     return (new PointFloat(screenPoint.X, screenPoint.Y));
@@ -406,11 +406,11 @@ namespace ElvaRo.WinForms.Charting.Annotations
         /// <summary>
         /// Releases the crosshair before the base data so that it is rebuilt on the next draw.
         /// </summary>
-        internal override void FreeDrawData(global::tcwyb vooav = global::tcwyb.ookmd)
+        internal override void FreeDrawData(global::FreeReason vooav = global::FreeReason.Graphics)
         {
-            if (nvkwn != null)
+            if (navef != null)
             {
-                global::tcwpc.fdmrr(ref nvkwn);
+                global::tcwpc.fdmrr(ref navef);
             }
             base.FreeDrawData(vooav);
         }
@@ -421,7 +421,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             // with the new style. The base always receives this annotation as the sender.
             if (vooav == m_lineStyleTargetCrosshair)
             {
-                global::tcwpc.fdmrr(ref nvkwn);
+                global::tcwpc.fdmrr(ref navef);
             }
             base.ysris(this, vooaw, vooax, vooay);
         }
@@ -493,11 +493,11 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 {
                     if (m_xAxisBinding == Axis3DBinding.Primary)
                     {
-                        nvjql = view3D.m_XAxisPrimary3D;
+                        natwa = view3D.m_XAxisPrimary3D;
                     }
                     else
                     {
-                        nvjql = view3D.m_XAxisSecondary3D;
+                        natwa = view3D.m_XAxisSecondary3D;
                     }
                 }
 
@@ -521,11 +521,11 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 {
                     if (m_yAxisBinding == Axis3DBinding.Primary)
                     {
-                        nvjqm = view3D.m_YAxisPrimary3D;
+                        natwb = view3D.m_YAxisPrimary3D;
                     }
                     else
                     {
-                        nvjqm = view3D.m_YAxisSecondary3D;
+                        natwb = view3D.m_YAxisSecondary3D;
                     }
                 }
 

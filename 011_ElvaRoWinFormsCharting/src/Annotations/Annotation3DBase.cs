@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using ComponentModel = System.ComponentModel;
 using System.Collections.Generic;
 using System.Windows.Forms;
 

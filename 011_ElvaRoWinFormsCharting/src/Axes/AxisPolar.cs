@@ -80,12 +80,12 @@ namespace ElvaRo.WinForms.Charting.Axes
 							// center.
 							if (0 < radius)
 							{
-								PointFloat[] dummy = null;
+								PointFloat[] Get = null;
 								RectangleRD Wrap2 = new RectangleRD();
 								IDisposable ellipseGdiP2 = null;
 
 								m_csRenderer.m_rd.MakeCircleOuterLine(this.m_screenCenter, 0, 2 * Math.PI, 0, 0, radius / 2, this.m_minorGrid.m_ColorRd, this.m_minorGrid.m_ColorRd, this.m_minorGrid.m_dLineWidth,
-																						  false, DasPattern2pattern(m_minorGrid.Pattern), m_minorGrid.m_iPatternScale, out dummy, out Wrap2, out ellipseGdiP2);
+																						  false, DasPattern2pattern(m_minorGrid.Pattern), m_minorGrid.m_iPatternScale, out Get, out Wrap2, out ellipseGdiP2);
 
 								m_minorGridCircles.Add(ellipseGdiP2);
 							}

@@ -278,8 +278,8 @@ namespace ElvaRo.WinForms.Charting.Axes
 			// Render colours are rebuilt from the serialized UI colours, since the render forms
 			// are not kept.
 			DoSetAxisColor(m_axisColorUI);
-			m_units.nvjes = tcwxo.hqdsx(m_units.m_colorUI);
-			m_title.nvjes = tcwxo.hqdsx(m_title.m_colorUI);
+			m_units.natja = tcwxo.cwndp(m_units.m_colorUI);
+			m_title.natja = tcwxo.cwndp(m_title.m_colorUI);
 			m_gridVisibilityOrder = s_gridVisibilityOrderDefault;
 			m_labelsFont=tcwxo.hqdsr(m_labelsFontRef);
 		}
@@ -342,7 +342,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 		{
 			tcwpc.fdmrr(ref m_amplitudeAxisBuffer);
 			tcwpc.fdmrr(ref m_gridLinesBuffer);
-			tcwxo.hqdpt(m_ticksBuffer);
+			tcwxo.cwnai(m_ticksBuffer);
 			tcwpc.fdmrr(ref m_circleBuffer);
 			m_bAngularGridDirty = true;
 			m_bAngularCircleDirty = true;
@@ -362,7 +362,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 				if (view == null)
 				{
 					// Only round views may own this axis.
-					throw new ArgumentException(tcxcn.pwimw(49995));
+					throw new ArgumentException(tcxcn.ljpln(49995));
 				}
 				m_ViewBase = view;
 			}
@@ -452,10 +452,10 @@ namespace ElvaRo.WinForms.Charting.Axes
 			m_title = new ElvaRo.WinForms.Charting.Titles.RoundAxisTitle(this, tcwyr.hjswb);
 			m_title.m_strTitleText = "Axis";
 			m_title.m_dAngle = 0;
-			ChartTools.cyjff(ref m_title.m_colorUI, DefaultColors.AxisTitle, ref m_title.nvjes);
+			ChartTools.cyjff(ref m_title.m_colorUI, DefaultColors.AxisTitle, ref m_title.natja);
 			// The title colour is derived from the default title colour with a dark tint applied.
-			Color cl=tcwxo.hqdsy(m_title.nvjes.vhurk(ColorRD.FromArgb(200, 0, 0, 0), 50));
-			ChartTools.cyjff(ref m_title.m_colorUI,cl, ref m_title.nvjes);
+			Color cl=tcwxo.hqdsy(m_title.natja.vhurk(ColorRD.FromArgb(200, 0, 0, 0), 50));
+			ChartTools.cyjff(ref m_title.m_colorUI,cl, ref m_title.natja);
 			m_title.m_shadow.m_style = TextShadowStyle.Off;
 			m_title.m_shadow.m_offset.m_iX = 1;
 			m_title.m_shadow.m_offset.m_iY = 1;
@@ -471,7 +471,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			m_units = new ElvaRo.WinForms.Charting.Titles.RoundAxisTitle(this, tcwyr.hjswi);
 			m_units.m_strTitleText = "Units";
 			m_units.m_dAngle = 90;
-			ChartTools.cyjfg(ref m_units.nvjes, tcwxo.hqdsx(DefaultColors.PolarAxisUnits), ref m_units.m_colorUI);
+			ChartTools.whyok(ref m_units.natja, tcwxo.cwndp(DefaultColors.PolarAxisUnits), ref m_units.m_colorUI);
 			m_units.m_shadow.m_style = TextShadowStyle.Off;
 			m_units.m_iRadialOffsetPercentage = 100;
 			m_units.m_iRadialOffsetPixels = 25;
@@ -502,7 +502,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			m_gridOptionsAngular = new GridOptionsAngular(this);
 			// The default grid colour is the major tick colour at one third of its alpha.
 			Color cl = tcwxo.hqdsy(ColorRD.FromArgb(DefaultColors.AxisMajorDivTick.A/3, DefaultColors.AxisMajorDivTick.R, DefaultColors.AxisMajorDivTick.G, DefaultColors.AxisMajorDivTick.B));
-			ChartTools.cyjff(ref m_gridOptionsAngular.m_colorUI, cl, ref m_gridOptionsAngular.nvjes);
+			ChartTools.cyjff(ref m_gridOptionsAngular.m_colorUI, cl, ref m_gridOptionsAngular.natja);
 			m_gridOptionsAngular.m_enumPattern = LinePattern.Solid;
 		}
 		#endregion
@@ -512,7 +512,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 		private void DoSetAxisColor(Color newVal)
 		{
 			m_axisColorUI = newVal;
-			m_axisColor = tcwxo.hqdsx(m_axisColorUI);
+			m_axisColor = tcwxo.cwndp(m_axisColorUI);
 		}
 		private void DoSetGridAngular(GridOptionsAngular newVal)
 		{
@@ -720,7 +720,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			{
 				if (m_labelsFont != null && nvjeq.m_rd != null && nvjeq.oapfv != null)
 				{
-					m_rectLabelMeasure = nvjeq.oapfv(tcxcn.pwimw(50070), m_labelsFont);
+					m_rectLabelMeasure = nvjeq.oapfv(tcxcn.ljpln(50070), m_labelsFont);
 				}
 				else
 				{
@@ -765,7 +765,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 
 		internal void UpdateLabelHeight()
 		{
-			m_iLabelHeight = (int)nvjeq.oapfv(tcxcn.pwimw(50068), m_labelsFont).Height;
+			m_iLabelHeight = (int)nvjeq.oapfv(tcxcn.ljpln(50068), m_labelsFont).Height;
 		}
 
         internal void PosAngularTicks(bool forceAngle = false)
@@ -1252,9 +1252,9 @@ namespace ElvaRo.WinForms.Charting.Axes
             if (CheckIfInvalidRefAndComplain(m_ViewBase)) return;
             AngularRenderSettings render = GetAngularRenderingSettings();
 
-			tcwxo.hqdpt(m_gridLinesBuffer);
+			tcwxo.cwnai(m_gridLinesBuffer);
 			m_gridLinesBuffer = null;
-			tcwxo.hqdpt(m_ticksBuffer);
+			tcwxo.cwnai(m_ticksBuffer);
 			m_ticksBuffer = null;
 			double sizeX = m_dAxisDiameter;
 			double sizeR = sizeX / 2.0;
@@ -1264,13 +1264,13 @@ namespace ElvaRo.WinForms.Charting.Axes
 			double circumference = 1;
 
 			tcwut labelsFont = m_labelsFont;
-			RectangleRD textRect = nvjeq.oapfv(tcxcn.pwimw(50063), labelsFont);
+			RectangleRD textRect = nvjeq.oapfv(tcxcn.ljpln(50063), labelsFont);
 			m_rectLabelMeasure = textRect;
 
 			if (m_tickMarkLocation == RoundGridTickmarkLocation.Inside)
 			{
 				m_iDrawRadiusOuterDragArea = (int)sizeR;
-				m_iDrawRadiusInnerDragArea = (int)(sizeR - m_iAxisThickness - thicknessInt - m_labelsFont.lckiy);
+				m_iDrawRadiusInnerDragArea = (int)(sizeR - m_iAxisThickness - thicknessInt - m_labelsFont.hhwhx);
 				circumference = m_iDrawRadiusInnerDragArea * 2f * Math.PI / textRect.Width;
 			}
 			else if (m_tickMarkLocation == RoundGridTickmarkLocation.Outside)
@@ -1280,7 +1280,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 					sizeR += m_iAxisThickness;
 				}
 				m_iDrawRadiusInnerDragArea = (int)sizeR;
-				m_iDrawRadiusOuterDragArea = (int)(sizeR + m_iAxisThickness + thicknessInt + m_labelsFont.lckiy);
+				m_iDrawRadiusOuterDragArea = (int)(sizeR + m_iAxisThickness + thicknessInt + m_labelsFont.hhwhx);
 				circumference = m_iDrawRadiusOuterDragArea * 2f * Math.PI / textRect.Width;
 			}
 
@@ -1416,13 +1416,13 @@ namespace ElvaRo.WinForms.Charting.Axes
 
 			// Labels are centred half a font height plus the label gap beyond the tick end, on
 			// whichever side the ticks are drawn.
-			double dDiam3X = dDiam2X + (m_labelsFont.lckiy / 2f + m_dLabelTickGap) * dInOutOffset;
+			double dDiam3X = dDiam2X + (m_labelsFont.hhwhx / 2f + m_dLabelTickGap) * dInOutOffset;
 
 			double dDotlen = (sizeX * render.GridLengthFactor);
 
 			if (render.TicksVisible || (m_gridOptionsAngular != null && m_gridOptionsAngular.m_bVisible))
 			{
-				RectangleRD viewRect = m_ViewBase.nvjjd;
+				RectangleRD viewRect = m_ViewBase.natog;
 
 			    bool bTmp = true;
 				for (int i = 0; i < circumference; i++)
@@ -1560,7 +1560,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			 			ColorRD col = m_gridOptionsAngular.nvjey;
 						if (bTmp)
 						{
-							tcwui surfText = new tcwui(this, null, strLabel, pt, tcwxo.hqdrg(labelsFont), col, tcwsy.ucyji, tcwsy.ucyji, dAngleTextDegrees, ref textRectSingle);
+							tcwui surfText = new tcwui(this, null, strLabel, pt, tcwxo.hqdrg(labelsFont), col, gtart.dsjjm, gtart.dsjjm, dAngleTextDegrees, ref textRectSingle);
 							m_angularLabels.Add(surfText);
 						}
 					}
@@ -1569,7 +1569,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			}
 			if (render.TicksVisible)
 			{
-				tcwpc _1 = nvjeq.m_rd.mcrmc(ptfBuffForCircle, true, render.TickLineWidth, tcwte.lxdup, 1, tcwtf.qufjx, render.TickColor, tcwti.fjdce, true, false);
+				tcwpc _1 = nvjeq.m_rd.mcrmc(ptfBuffForCircle, true, render.TickLineWidth, LinePattern.Solid, 1, tcwtf.bvras, render.TickColor, gtasd.nkutr, true, false);
 				tcwpc pHandleBackup = _1;
 				if (pHandleBackup == null && _1 != null)
 				{
@@ -1581,11 +1581,11 @@ namespace ElvaRo.WinForms.Charting.Axes
 			{
 				m_gridLinesBuffer = nvjeq.m_rd.mcrmc(ptfBuffForTicks, true,
 					(float)m_gridOptionsAngular.m_dLineWidth,
-					(tcwte)m_gridOptionsAngular.m_enumPattern,
+					(LinePattern)m_gridOptionsAngular.m_enumPattern,
 					m_gridOptionsAngular.m_iPatternScale,
-					tcwtf.qufjx,
-					m_gridOptionsAngular.nvjes.vhurj(),
-					tcwti.fjdce, true, false);
+					tcwtf.bvras,
+					m_gridOptionsAngular.natja.ToArgb(),
+					gtasd.nkutr, true, false);
 			}
 			// The grid is marked clean even when neither ticks nor grid were built, so nothing is
 			// rebuilt until something sets the flag again.

@@ -184,8 +184,8 @@ namespace ElvaRo.WinForms.Charting.Axes
             }
             else
             {
-                m_measureInfo.vumtb.wpasc = Strings.pwimw(50942);
-                m_measureInfo.vumtc.wpasc = Strings.pwimw(50942);
+                m_measureInfo.vumtb.wpasc = Strings.ljpln(50942);
+                m_measureInfo.vumtc.wpasc = Strings.ljpln(50942);
             }
             if (!string.IsNullOrEmpty(m_strLabelsTimeFormat))
             {
@@ -194,8 +194,8 @@ namespace ElvaRo.WinForms.Charting.Axes
             }
             else
             {
-                m_measureInfo.vumtb.wpasd = Strings.pwimw(50930);
-                m_measureInfo.vumtc.wpasd = Strings.pwimw(50930);
+                m_measureInfo.vumtb.wpasd = Strings.ljpln(50930);
+                m_measureInfo.vumtc.wpasd = Strings.ljpln(50930);
             }
         }
 
@@ -250,10 +250,10 @@ namespace ElvaRo.WinForms.Charting.Axes
             // The units caption starts hidden, unrotated, without shadow, bottom-right aligned and
             // 25 pixels from the axis.
             m_units = new AxisXTitle(this, UIElementType.AxisXUnits);
-            m_units.m_strTitleText = Strings.pwimw(50923);
+            m_units.m_strTitleText = Strings.ljpln(50923);
             m_units.m_dAngle = 0.0;
             m_units.m_bVisible = false;
-            ChartTools.cyjff(ref m_units.m_colorUI, DefaultColors.AxisUnits, ref m_units.nvjes);
+            ChartTools.cyjff(ref m_units.m_colorUI, DefaultColors.AxisUnits, ref m_units.natja);
             m_units.m_shadow.m_style = TextShadowStyle.Off;
             m_units.m_enumVertAlign = XAxisTitleAlignmentVertical.Bottom;
             m_units.m_enumHorizAlign = XAxisTitleAlignmentHorizontal.Right;            
@@ -436,10 +436,10 @@ namespace ElvaRo.WinForms.Charting.Axes
             base.FreeDrawData();
             Shape_TextBufferProxy.fdmrp(m_listTextBuffers2);
             Shape_TextBufferProxy.fdmrp(m_listTextBuffers4);
-            tcwxo.hqdpt(m_textBuffer2);
-            tcwxo.hqdpt(m_textBuffer4);
-            tcwxo.hqdpt(m_textBuffer1);
-            tcwxo.hqdpt(m_textBuffer3);
+            tcwxo.cwnai(m_textBuffer2);
+            tcwxo.cwnai(m_textBuffer4);
+            tcwxo.cwnai(m_textBuffer1);
+            tcwxo.cwnai(m_textBuffer3);
             Shape_TextBufferProxy.fdmrp(m_listTextBuffers1);
             Shape_TextBufferProxy.fdmrp(m_listTextBuffers3);
             if (m_title != null)
@@ -509,16 +509,16 @@ namespace ElvaRo.WinForms.Charting.Axes
                     catch
                     {
                     }
-                    text = Strings.pwimw(50885) + dateTime.ToString(format);
+                    text = Strings.ljpln(50885) + dateTime.ToString(format);
                 }
             }
             else if (m_valueType == AxisValueType.Number)
             {
-                text = m_dMaximum.ToString(Strings.pwimw(50956));
+                text = m_dMaximum.ToString(Strings.ljpln(50956));
             }
             else
             {
-                text = FormatAxisValue(m_dMaximum, "", Strings.pwimw(50945), true);
+                text = FormatAxisValue(m_dMaximum, "", Strings.ljpln(50945), true);
             }
             // With no chart owner or renderer there is nothing to measure with, so a fixed 20 px
             // height is returned.
@@ -554,7 +554,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             {
                 return -1;
             }
-            if (coord < nvjeq.m_viewXY.m_iMarginLeft || coord > nvjeq.oapci - nvjeq.m_viewXY.m_iMarginRight)
+            if (coord < nvjeq.m_viewXY.m_iMarginLeft || coord > nvjeq.lmtct - nvjeq.m_viewXY.m_iMarginRight)
             {
                 return -1;
             }
@@ -607,7 +607,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                 xCoord = (int)(xCoord * nvjeq.oapfa);
             }
             int areaLeft = nvjeq.m_viewXY.m_iMarginLeft;
-            int areaRight = nvjeq.oapci - nvjeq.m_viewXY.m_iMarginRight;
+            int areaRight = nvjeq.lmtct - nvjeq.m_viewXY.m_iMarginRight;
             if (rangeValidation)
             {
                 // Out-of-range coordinates still get the nearest end value before false is
@@ -659,13 +659,13 @@ namespace ElvaRo.WinForms.Charting.Axes
             {
                 if (scaleBreakAxisValueLcal != null)
                 {
-                    xMin = scaleBreakAxisValueLcal.esqoj;
-                    xMax = scaleBreakAxisValueLcal.esqok;
-                    width = scaleBreakAxisValueLcal.esqoo.Width - 1;
-                    areaLeft = (int)scaleBreakAxisValueLcal.esqoo.Left;
+                    xMin = scaleBreakAxisValueLcal.oqoio;
+                    xMax = scaleBreakAxisValueLcal.oqoip;
+                    width = scaleBreakAxisValueLcal.oqoit.Width - 1;
+                    areaLeft = (int)scaleBreakAxisValueLcal.oqoit.Left;
                     // Right + 1 keeps the width rule (areaRight - 1 - areaLeft) consistent with
                     // the segment's own width.
-                    areaRight = (int)scaleBreakAxisValueLcal.esqoo.Right + 1;
+                    areaRight = (int)scaleBreakAxisValueLcal.oqoit.Right + 1;
                 }
                 else
                 {
@@ -696,8 +696,8 @@ namespace ElvaRo.WinForms.Charting.Axes
             {
                 // Log scale interpolates the exponents linearly and raises the log base to the
                 // result.
-                double logMin = rimyb(xMin);
-                double logMax = rimyb(xMax);
+                double logMin = nnmeo(xMin);
+                double logMax = nnmeo(xMax);
                 double logWidth = areaRight - 1 - areaLeft;
                 if (m_bReversed)
                 {
@@ -752,12 +752,12 @@ namespace ElvaRo.WinForms.Charting.Axes
                 {
                     if (m_bReversed)
                     {
-                        if (screenCoord < lcalDs[lcalDs.Count - 1].esqoo.X)
+                        if (screenCoord < lcalDs[lcalDs.Count - 1].oqoit.X)
                         {
                             scaleBreakAxisValueLcal = lcalDs[lcalDs.Count - 1];
                             return true;
                         }
-                        if (lcalDs[0].esqoo.Right < screenCoord)
+                        if (lcalDs[0].oqoit.Right < screenCoord)
                         {
                             scaleBreakAxisValueLcal = lcalDs[0];
                             return true;
@@ -765,19 +765,19 @@ namespace ElvaRo.WinForms.Charting.Axes
                     }
                     else
                     {
-                        if (screenCoord < lcalDs[0].esqoo.X)
+                        if (screenCoord < lcalDs[0].oqoit.X)
                         {
                             scaleBreakAxisValueLcal = lcalDs[0];
                             return true;
                         }
-                        if (lcalDs[lcalDs.Count - 1].esqoo.Right < screenCoord)
+                        if (lcalDs[lcalDs.Count - 1].oqoit.Right < screenCoord)
                         {
                             scaleBreakAxisValueLcal = lcalDs[lcalDs.Count - 1];
                             return true;
                         }
                     }
                     foreach (Lcal lcal2 in lcalDs)
-                        if (((int)(lcal2.esqoo.Left - 0.5f) <= screenCoord) && (screenCoord <= ((int)(lcal2.esqoo.Right + 0.5f))))
+                        if (((int)(lcal2.oqoit.Left - 0.5f) <= screenCoord) && (screenCoord <= ((int)(lcal2.oqoit.Right + 0.5f))))
                         {
                             scaleBreakAxisValueLcal = lcal2;
                             return true;
@@ -874,7 +874,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             {
                 double valuePerPixel = 0.0;
                 // Same scale as the single conversion: the drawable width minus one pixel.
-                double xInterval = (nvjeq.oapci - 1 - nvjeq.m_viewXY.m_iMarginLeft - nvjeq.m_viewXY.m_iMarginRight);
+                double xInterval = (nvjeq.lmtct - 1 - nvjeq.m_viewXY.m_iMarginLeft - nvjeq.m_viewXY.m_iMarginRight);
                 if (xInterval != 0.0)
                 {
                     valuePerPixel = (xMax - xMin) / xInterval;
@@ -893,10 +893,10 @@ namespace ElvaRo.WinForms.Charting.Axes
                         {
                             if (lcalScaleBreakBegin != null)
                             {
-                                xMin = lcalScaleBreakBegin.esqoj;
-                                xMax = lcalScaleBreakBegin.esqok;
-                                xInterval = lcalScaleBreakBegin.esqoo.Width;
-                                originX = (int)lcalScaleBreakBegin.esqoo.Left;
+                                xMin = lcalScaleBreakBegin.oqoio;
+                                xMax = lcalScaleBreakBegin.oqoip;
+                                xInterval = lcalScaleBreakBegin.oqoit.Width;
+                                originX = (int)lcalScaleBreakBegin.oqoit.Left;
                                 if (xInterval != 0.0)
                                 {
                                     valuePerPixel = (xMax - xMin) / xInterval;
@@ -957,8 +957,8 @@ namespace ElvaRo.WinForms.Charting.Axes
 
             else // NON-LINEAR
             {
-                double logMin = rimyb(xMin);
-                double logMax = rimyb(xMax);
+                double logMin = nnmeo(xMin);
+                double logMax = nnmeo(xMax);
                 if (brokenAxis)
                 {
                     for (int index = 0; index < valuesCount; index++)
@@ -966,17 +966,17 @@ namespace ElvaRo.WinForms.Charting.Axes
                         Lcal lcalScaleBreakBeginNL = null;
                         // The width is reset for each point so a previous segment's width does not
                         // carry into the next point.
-                        double xInterval = nvjeq.oapci - 1 - nvjeq.m_viewXY.m_iMarginLeft - nvjeq.m_viewXY.m_iMarginRight;
+                        double xInterval = nvjeq.lmtct - 1 - nvjeq.m_viewXY.m_iMarginLeft - nvjeq.m_viewXY.m_iMarginRight;
                         if (ConvertScreenToAxisValue(xCoords[index], indexMask, out lcalScaleBreakBeginNL))
                         {
                             if (lcalScaleBreakBeginNL != null)
                             {
-                                xMin = lcalScaleBreakBeginNL.esqoj;
-                                xMax = lcalScaleBreakBeginNL.esqok;
-                                logMin = rimyb(xMin);
-                                logMax = rimyb(xMax);
-                                originX = (int)lcalScaleBreakBeginNL.esqoo.Left;
-                                xInterval = lcalScaleBreakBeginNL.esqoo.Width - 1;
+                                xMin = lcalScaleBreakBeginNL.oqoio;
+                                xMax = lcalScaleBreakBeginNL.oqoip;
+                                logMin = nnmeo(xMin);
+                                logMax = nnmeo(xMax);
+                                originX = (int)lcalScaleBreakBeginNL.oqoit.Left;
+                                xInterval = lcalScaleBreakBeginNL.oqoit.Width - 1;
                                 if (m_bReversed)
                                 {
                                     double exponent = logMax - (xCoords[index] - (double)originX) * (logMax - logMin) / xInterval;
@@ -1021,7 +1021,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                 else
                 {
                     // without broken scales
-                    double xInterval = nvjeq.oapci - 1 - nvjeq.m_viewXY.m_iMarginLeft - nvjeq.m_viewXY.m_iMarginRight;
+                    double xInterval = nvjeq.lmtct - 1 - nvjeq.m_viewXY.m_iMarginLeft - nvjeq.m_viewXY.m_iMarginRight;
                     if (m_bReversed)
                     {
                         for (int index = 0; index < valuesCount; index++)
@@ -1067,7 +1067,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             }
 
             double pixelsPerValue = 0.0;
-            double interval = nvjeq.oapci - 1 - nvjeq.m_viewXY.m_iMarginLeft - nvjeq.m_viewXY.m_iMarginRight;
+            double interval = nvjeq.lmtct - 1 - nvjeq.m_viewXY.m_iMarginLeft - nvjeq.m_viewXY.m_iMarginRight;
             if (IsBrokenScale(0))
             {
                 if (scaleBreakAxisValueLcal != null)
@@ -1075,17 +1075,17 @@ namespace ElvaRo.WinForms.Charting.Axes
                     // All broken-axis segments share one pixels-per-value scale computed in
                     // CalculateAreas.
                     pixelsPerValue = m_measureInfo.vumtb.wpasf;
-                    interval = scaleBreakAxisValueLcal.esqoo.Width;
+                    interval = scaleBreakAxisValueLcal.oqoit.Width;
 
-                    return (float)ValueToCoordConversion(scaleBreakAxisValueLcal.esqoj, scaleBreakAxisValueLcal.esqol, scaleBreakAxisValueLcal.esqom, xValue, pixelsPerValue, interval, scaleBreakAxisValueLcal.esqoo.Left, scaleBreakAxisValueLcal.esqoo.Right);
+                    return (float)ValueToCoordConversion(scaleBreakAxisValueLcal.oqoio, scaleBreakAxisValueLcal.esqol, scaleBreakAxisValueLcal.esqom, xValue, pixelsPerValue, interval, scaleBreakAxisValueLcal.oqoit.Left, scaleBreakAxisValueLcal.oqoit.Right);
                 }
                 foreach (Lcal lcal in m_measureInfo.vumsz)
                 {
-                    if (lcal.esqoj <= xValue && xValue <= lcal.esqok)
+                    if (lcal.oqoio <= xValue && xValue <= lcal.oqoip)
                     {
                         pixelsPerValue = m_measureInfo.vumtb.wpasf;
-                        interval = lcal.esqoo.Width;
-                        return (float)ValueToCoordConversion(lcal.esqoj, lcal.esqol, lcal.esqom, xValue, pixelsPerValue, interval, lcal.esqoo.Left, lcal.esqoo.Right);
+                        interval = lcal.oqoit.Width;
+                        return (float)ValueToCoordConversion(lcal.oqoio, lcal.esqol, lcal.esqom, xValue, pixelsPerValue, interval, lcal.oqoit.Left, lcal.oqoit.Right);
                     }
                 }
 
@@ -1111,7 +1111,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                             Lcal area = m_measureInfo.vumsz[i];
                             // Looks for the segment that starts right after this break; the
                             // segment before it is the one the break's gap follows.
-                            if ((0 <= area.esqon) && (area.esqon == scaleBreak.nvkwh))
+                            if ((0 <= area.oqois) && (area.oqois == scaleBreak.nvkwh))
                             {
                                 idx = i - 1;
                                 break;
@@ -1120,27 +1120,27 @@ namespace ElvaRo.WinForms.Charting.Axes
                         if (0 <= idx)
                         {
                             Lcal previousArea = m_measureInfo.vumsz[idx];
-                            ScaleBreak scaleBreak2 = m_listScaleBreaks[previousArea.esqon];
+                            ScaleBreak scaleBreak2 = m_listScaleBreaks[previousArea.oqois];
                             // Places the value inside the gap in proportion to how far it is
                             // through the break. Example: a break 10..20 with a 30 px gap puts
                             // value 15 at 15 px after the segment's end.
-                            float offset = (float)(((xValue - previousArea.esqoj) * scaleBreak2.m_dGap) / (scaleBreak2.m_dEnd - scaleBreak2.m_dBegin));
+                            float offset = (float)(((xValue - previousArea.oqoio) * scaleBreak2.m_dGap) / (scaleBreak2.m_dEnd - scaleBreak2.m_dBegin));
                             if (m_bReversed)
                             {
-                                return (float)(previousArea.esqoo.Left - offset);
+                                return (float)(previousArea.oqoit.Left - offset);
                             }
-                            return (float)(previousArea.esqoo.Right + offset);
+                            return (float)(previousArea.oqoit.Right + offset);
                         }
                         // When no preceding segment exists the value is placed before the first
                         // segment, measured back from its edges.
                         Lcal firstArea = m_measureInfo.vumsz[0];
                         if (m_bReversed)
                         {
-                            float offsetReversed = (float)(((firstArea.esqok - xValue) * scaleBreak.m_dGap) / (scaleBreak.m_dEnd - scaleBreak.m_dBegin));
-                            return (float)(firstArea.esqoo.Right + offsetReversed);
+                            float offsetReversed = (float)(((firstArea.oqoip - xValue) * scaleBreak.m_dGap) / (scaleBreak.m_dEnd - scaleBreak.m_dBegin));
+                            return (float)(firstArea.oqoit.Right + offsetReversed);
                         }
-                        float offsetBefore = (float)(((firstArea.esqoj - xValue) * scaleBreak.m_dGap) / (scaleBreak.m_dEnd - scaleBreak.m_dBegin));
-                        return (float)(firstArea.esqoo.Left - offsetBefore);
+                        float offsetBefore = (float)(((firstArea.oqoio - xValue) * scaleBreak.m_dGap) / (scaleBreak.m_dEnd - scaleBreak.m_dBegin));
+                        return (float)(firstArea.oqoit.Left - offsetBefore);
                     }
                     return Single.NaN;
                 }
@@ -1150,8 +1150,8 @@ namespace ElvaRo.WinForms.Charting.Axes
                 if (scaleBreakAxisValueLcal != null)
                 {
                     pixelsPerValue = m_measureInfo.vumtb.wpasf;
-                    interval = scaleBreakAxisValueLcal.esqoo.Width;
-                    return (float)ValueToCoordConversion(scaleBreakAxisValueLcal.esqoj, scaleBreakAxisValueLcal.esqol, scaleBreakAxisValueLcal.esqom, xValue, pixelsPerValue, interval, scaleBreakAxisValueLcal.esqoo.Left, scaleBreakAxisValueLcal.esqoo.Right);
+                    interval = scaleBreakAxisValueLcal.oqoit.Width;
+                    return (float)ValueToCoordConversion(scaleBreakAxisValueLcal.oqoio, scaleBreakAxisValueLcal.esqol, scaleBreakAxisValueLcal.esqom, xValue, pixelsPerValue, interval, scaleBreakAxisValueLcal.oqoit.Left, scaleBreakAxisValueLcal.oqoit.Right);
                 }
                 double range = m_dMaximum - m_dMinimum;
                 // A zero range gives a zero scale, so every value maps to the left edge instead of
@@ -1162,7 +1162,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                 }
             }
 
-            return (float)ValueToCoordConversion(m_dMinimum, nvkrd, nvkrc, xValue, pixelsPerValue, interval, nvjeq.m_viewXY.m_iMarginLeft, nvjeq.oapci - nvjeq.m_viewXY.m_iMarginRight);
+            return (float)ValueToCoordConversion(m_dMinimum, nvkrd, nvkrc, xValue, pixelsPerValue, interval, nvjeq.m_viewXY.m_iMarginLeft, nvjeq.lmtct - nvjeq.m_viewXY.m_iMarginRight);
         }
 
         /// <summary>
@@ -1174,7 +1174,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             double returnVal;
             if (m_scaleType == ElvaRo.WinForms.Charting.ScaleType.Logarithmic)
             {
-                returnVal = (rimyb(xValue) - logMin) * interval / (logMax - logMin);
+                returnVal = (nnmeo(xValue) - logMin) * interval / (logMax - logMin);
                 if (m_bReversed)
                 {
                     return intervalMax - returnVal - 1.0;
@@ -1218,25 +1218,25 @@ namespace ElvaRo.WinForms.Charting.Axes
                 double range = maxVal - minVal;
                 if (range != 0.0)
                 {
-                    pixelsPerValue = (nvjeq.oapci - 1 - nvjeq.m_viewXY.m_iMarginLeft - nvjeq.m_viewXY.m_iMarginRight) / range;
+                    pixelsPerValue = (nvjeq.lmtct - 1 - nvjeq.m_viewXY.m_iMarginLeft - nvjeq.m_viewXY.m_iMarginRight) / range;
                 }
                 float offset = (float)((xValue - minVal) * pixelsPerValue);
                 if (m_bReversed)
                 {
-                    return nvjeq.oapci - nvjeq.m_viewXY.m_iMarginRight - offset - 1f;
+                    return nvjeq.lmtct - nvjeq.m_viewXY.m_iMarginRight - offset - 1f;
                 }
                 return nvjeq.m_viewXY.m_iMarginLeft + offset;
             }
             else
             {
-                double logMin = rimyb(minVal);
-                double logMax = rimyb(maxVal);
+                double logMin = nnmeo(minVal);
+                double logMax = nnmeo(maxVal);
                 // Logarithmic offsets use the fraction of exponents across the drawable width
                 // minus one pixel.
-                float offset = (float)((rimyb(xValue) - logMin) * (float)(nvjeq.oapci - 1 - nvjeq.m_viewXY.m_iMarginLeft - nvjeq.m_viewXY.m_iMarginRight) / (logMax - logMin));
+                float offset = (float)((nnmeo(xValue) - logMin) * (float)(nvjeq.lmtct - 1 - nvjeq.m_viewXY.m_iMarginLeft - nvjeq.m_viewXY.m_iMarginRight) / (logMax - logMin));
                 if (m_bReversed)
                 {
-                    return nvjeq.oapci - nvjeq.m_viewXY.m_iMarginRight - offset - 1f;
+                    return nvjeq.lmtct - nvjeq.m_viewXY.m_iMarginRight - offset - 1f;
                 }
                 return nvjeq.m_viewXY.m_iMarginLeft + offset;
             }
@@ -1278,10 +1278,10 @@ namespace ElvaRo.WinForms.Charting.Axes
                         // stay NaN.
                         foreach (Lcal lcal2 in m_measureInfo.vumsz)
                         {
-                            if (lcal2.esqoj <= value && value <= lcal2.esqok)
+                            if (lcal2.oqoio <= value && value <= lcal2.oqoip)
                             {
-                                double interval = lcal2.esqoo.Width;
-                                coords[i] = (float)ValueToCoordConversion(lcal2.esqoj, lcal2.esqol, lcal2.esqom, value, pixelsPerValue, interval, lcal2.esqoo.Left, lcal2.esqoo.Right);
+                                double interval = lcal2.oqoit.Width;
+                                coords[i] = (float)ValueToCoordConversion(lcal2.oqoio, lcal2.esqol, lcal2.esqom, value, pixelsPerValue, interval, lcal2.oqoit.Left, lcal2.oqoit.Right);
                                 if (!UseDIP)
                                 {
                                     break;
@@ -1304,14 +1304,14 @@ namespace ElvaRo.WinForms.Charting.Axes
                     double range = maxVal - minVal;
                     if (range != 0.0)
                     {
-                        pixelsPerValue = (nvjeq.oapci - 1 - nvjeq.m_viewXY.m_iMarginLeft - nvjeq.m_viewXY.m_iMarginRight) / range;
+                        pixelsPerValue = (nvjeq.lmtct - 1 - nvjeq.m_viewXY.m_iMarginLeft - nvjeq.m_viewXY.m_iMarginRight) / range;
                     }
                     for (int j = 0; j < length; j++)
                     {
                         float value = (float)((xValues[j] - minVal) * pixelsPerValue);
                         if (m_bReversed)
                         {
-                            coords[j] = nvjeq.oapci - nvjeq.m_viewXY.m_iMarginRight - value - 1f;
+                            coords[j] = nvjeq.lmtct - nvjeq.m_viewXY.m_iMarginRight - value - 1f;
                         }
                         else
                         {
@@ -1334,10 +1334,10 @@ namespace ElvaRo.WinForms.Charting.Axes
                         double value = xValues[k];
                         foreach (Lcal lcal2 in m_measureInfo.vumsz)
                         {
-                            if (lcal2.esqoj <= value && value <= lcal2.esqok)
+                            if (lcal2.oqoio <= value && value <= lcal2.oqoip)
                             {
-                                double interval = lcal2.esqoo.Width;
-                                coords[k] = (float)ValueToCoordConversion(lcal2.esqoj, lcal2.esqol, lcal2.esqom, value, pixelsPerValue, interval, lcal2.esqoo.Left, lcal2.esqoo.Right);
+                                double interval = lcal2.oqoit.Width;
+                                coords[k] = (float)ValueToCoordConversion(lcal2.oqoio, lcal2.esqol, lcal2.esqom, value, pixelsPerValue, interval, lcal2.oqoit.Left, lcal2.oqoit.Right);
                                 if (!UseDIP)
                                 {
                                     break;
@@ -1354,14 +1354,14 @@ namespace ElvaRo.WinForms.Charting.Axes
                 }
                 else
                 {
-                    double logMin = rimyb(minVal);
-                    double logMax = rimyb(maxVal);
+                    double logMin = nnmeo(minVal);
+                    double logMax = nnmeo(maxVal);
                     for (int l = 0; l < length; l++)
                     {
-                        float offset = (float)((rimyb(xValues[l]) - logMin) * (float)(nvjeq.oapci - 1 - nvjeq.m_viewXY.m_iMarginLeft - nvjeq.m_viewXY.m_iMarginRight) / (logMax - logMin));
+                        float offset = (float)((nnmeo(xValues[l]) - logMin) * (float)(nvjeq.lmtct - 1 - nvjeq.m_viewXY.m_iMarginLeft - nvjeq.m_viewXY.m_iMarginRight) / (logMax - logMin));
                         if (m_bReversed)
                         {
-                            coords[l] = nvjeq.oapci - nvjeq.m_viewXY.m_iMarginRight - offset - 1f;
+                            coords[l] = nvjeq.lmtct - nvjeq.m_viewXY.m_iMarginRight - offset - 1f;
                         }
                         else
                         {
@@ -1594,10 +1594,10 @@ namespace ElvaRo.WinForms.Charting.Axes
                     if (nvjeq.m_viewXY.m_listYAxes != null)
                     {
                         IList<AxisY> yAxes = nvjeq.m_viewXY.m_listYAxes;
-                        foreach (AxisY yaxis in yAxes ?? Empty<AxisY>.Instance)
+                        foreach (AxisY axis in yAxes ?? Empty<AxisY>.Instance)
                         {
                             bool hasBarsetsInYaxis = false;
-                            foreach (SeriesBaseXY serie in nvjeq.m_viewXY.GetSeriesOfAxisY(yaxis))
+                            foreach (SeriesBaseXY serie in nvjeq.m_viewXY.GetSeriesOfAxisY(axis))
                             {
                                 if (serie is BarSeries && serie.m_bVisible)
                                 {
@@ -1608,32 +1608,32 @@ namespace ElvaRo.WinForms.Charting.Axes
 
                             if (hasBarsetsInYaxis)
                             {
-                                if (yaxis.nvktv != null)
+                                if (axis.nvktv != null)
                                 {
                                     int temp = 0;
                                     if (barOptions.m_enumStacking == BarsStacking.SideBySide)
                                     {
-                                        temp = yaxis.nvktv.yvjxi + (yaxis.nvktv.yvjxe.Count - 1) * barOptions.m_iBarSpacing;
+                                        temp = axis.nvktv.ghbgp + (axis.nvktv.ghbgl.Count - 1) * barOptions.m_iBarSpacing;
                                     }
                                     else
                                     {
-                                        temp = yaxis.nvktv.yvjxi;
+                                        temp = axis.nvktv.ghbgp;
                                     }
                                     if (temp > leftExtent)
                                     {
                                         leftExtent = temp;
                                     }
                                 }
-                                if (yaxis.nvktw != null)
+                                if (axis.nvktw != null)
                                 {
                                     int temp = 0;
                                     if (barOptions.m_enumStacking == BarsStacking.SideBySide)
                                     {
-                                        temp = yaxis.nvktw.yvjxi + (yaxis.nvktw.yvjxe.Count - 1) * barOptions.m_iBarSpacing;
+                                        temp = axis.nvktw.ghbgp + (axis.nvktw.ghbgl.Count - 1) * barOptions.m_iBarSpacing;
                                     }
                                     else
                                     {
-                                        temp = yaxis.nvktw.yvjxi;
+                                        temp = axis.nvktw.ghbgp;
                                     }
                                     if (temp > rightExtent)
                                     {
@@ -1645,8 +1645,8 @@ namespace ElvaRo.WinForms.Charting.Axes
                                 AxisX axisX = new AxisX(null);
                                 axisX.m_dMinimum = barMin;
                                 axisX.m_dMaximum = barMax;
-                                barMin -= nvjeq.m_viewXY.rovox(axisX, leftExtent, 0, -1, -1.0);
-                                barMax += nvjeq.m_viewXY.rovox(axisX, rightExtent, 0, -1, -1.0);
+                                barMin -= nvjeq.m_viewXY.GetDistance(axisX, leftExtent, 0, -1, -1.0);
+                                barMax += nvjeq.m_viewXY.GetDistance(axisX, rightExtent, 0, -1, -1.0);
                                 axisX.Dispose();
                             }
                         }
@@ -1815,7 +1815,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                 for (int index = ((nvjeq.m_viewXY.m_listChartEventMarkers != null) ? nvjeq.m_viewXY.m_listChartEventMarkers.Count : 0) - 1; index >= 0; index--)
                 {
                     ChartEventMarker chartEventMarker = nvjeq.m_viewXY.m_listChartEventMarkers[index];
-                    if (chartEventMarker.nvjfz == this && chartEventMarker.m_dXValue < minValue)
+                    if (chartEventMarker.natkp == this && chartEventMarker.m_dXValue < minValue)
                     {
                         nvjeq.m_viewXY.m_listChartEventMarkers[index].Dispose();
                         nvjeq.m_viewXY.m_listChartEventMarkers.RemoveAt(index);
@@ -1869,10 +1869,10 @@ namespace ElvaRo.WinForms.Charting.Axes
             }
             // A point is taken as off-screen once its coordinate is half a control width past the
             // left edge, or 1.5 widths for a reversed axis.
-            float limitCoord = -(float)nvjeq.oapci / 2f;
+            float limitCoord = -(float)nvjeq.lmtct / 2f;
             if (m_bReversed)
             {
-                limitCoord = 1.5f * nvjeq.oapci;
+                limitCoord = 1.5f * nvjeq.lmtct;
             }
 
             // Series are processed in parallel; each call changes only its own series.
@@ -1896,7 +1896,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                     if (series is PointLineSeries)
                     {
                         PointLineSeries pointLineSeries = series as PointLineSeries;
-                        if (pointLineSeries.nvjrc > 0)
+                        if (pointLineSeries.natwq > 0)
                         {
                             if (pointLineSeries.m_pointsType == PointLineType.Double)
                             {
@@ -1928,7 +1928,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                     {
                         BlockSeriesBase blockSeriesBase = series as BlockSeriesBase;
                         PointDouble2D firstPoint;
-                        if (blockSeriesBase.wiudu(0, out firstPoint) && nvjeq.m_viewXY.m_bDropOldSeriesData && firstPoint.X < m_dMinimum - (m_dMaximum - m_dMinimum) * (blockSeriesBase.m_iScrollModePointsKeepLevel / 10.0))
+                        if (blockSeriesBase.uwnvk(0, out firstPoint) && nvjeq.m_viewXY.m_bDropOldSeriesData && firstPoint.X < m_dMinimum - (m_dMaximum - m_dMinimum) * (blockSeriesBase.m_iScrollModePointsKeepLevel / 10.0))
                         {
                             dropData = true;
                             shiftData = true;
@@ -1937,7 +1937,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                     else if (series is HighLowSeriesBase)
                     {
                         HighLowSeriesBase highLowSeriesBase = series as HighLowSeriesBase;
-                        if (highLowSeriesBase.nvjrc > 0 && highLowSeriesBase.m_points[0].X < m_dMinimum - (m_dMaximum - m_dMinimum) * (highLowSeriesBase.m_iScrollModePointsKeepLevel / 10.0))
+                        if (highLowSeriesBase.natwq > 0 && highLowSeriesBase.m_points[0].X < m_dMinimum - (m_dMaximum - m_dMinimum) * (highLowSeriesBase.m_iScrollModePointsKeepLevel / 10.0))
                         {
                             dropData = true;
                             shiftData = true;
@@ -1946,7 +1946,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                     else if (series is StockSeries)
                     {
                         StockSeries stockSeries = series as StockSeries;
-                        if (0 < stockSeries.nvkej && stockSeries.nvkef[0] < m_dMinimum - (m_dMaximum - m_dMinimum) * stockSeries.m_iScrollModePointsKeepLevel / 10.0)
+                        if (0 < stockSeries.naukq && stockSeries.nvkef[0] < m_dMinimum - (m_dMaximum - m_dMinimum) * stockSeries.m_iScrollModePointsKeepLevel / 10.0)
                         {
                             dropData = true;
                             shiftData = true;
@@ -2009,7 +2009,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                 if (series is PointLineSeries)
                 {
                     PointLineSeries pointLineSeries2 = series as PointLineSeries;
-                    if (pointLineSeries2.nvjrc > 0)
+                    if (pointLineSeries2.natwq > 0)
                     {
                         if (pointLineSeries2.m_pointsType == PointLineType.Double)
                         {
@@ -2043,7 +2043,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                 else if (series is HighLowSeriesBase)
                 {
                     HighLowSeriesBase highLowSeriesBase2 = series as HighLowSeriesBase;
-                    if (highLowSeriesBase2.nvjrc > 0 && highLowSeriesBase2.m_points[0].X < m_dMinimum - (m_dMaximum - m_dMinimum) * 3.0)
+                    if (highLowSeriesBase2.natwq > 0 && highLowSeriesBase2.m_points[0].X < m_dMinimum - (m_dMaximum - m_dMinimum) * 3.0)
                     {
                         dropData = true;
                     }
@@ -2190,7 +2190,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             {
                 // Labels are measured again when the label height is unknown, when no widths are
                 // cached, or when asked to.
-                if ((nvkrq <= 0f || m_listLabelWidths.Count < 1) || recalculate)
+                if ((m_fCachedExtent <= 0f || m_listLabelWidths.Count < 1) || recalculate)
                 {
                     if (recalculate)
                     {
@@ -2232,10 +2232,10 @@ namespace ElvaRo.WinForms.Charting.Axes
                     }
                     else
                     {
-                        nvkrq = 0f;
+                        m_fCachedExtent = 0f;
                     }
                 }
-                labelsSize = nvkrq;
+                labelsSize = m_fCachedExtent;
                 if (m_bCustomTicksEnabled)
                 {
                     labelsSize += rimyp();
@@ -2247,7 +2247,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                 {
                     m_title.nvjuc = AxisBase.rimyq(m_title.m_strTitleText, m_title.nvjet, m_title.m_dAngle, sizeCalculation).Height;
                     // The title gets extra padding that grows with the log of its font size.
-                    m_title.nvjud = (float)Math.Log(m_title.nvjet.lckit, 10.0) * 5f;
+                    m_title.nvjud = (float)Math.Log(m_title.nvjet.Size, 10.0) * 5f;
                     m_title.nvjuc += m_title.nvjud;
                 }
                 m_titleSize = m_title.nvjuc;
@@ -2619,20 +2619,20 @@ namespace ElvaRo.WinForms.Charting.Axes
                     zoomLength = 1.0;
                 }
                 double newRange = range * (panLength / zoomLength);
-                double widthPx = nvjeq.oapci - viewXY.m_iMarginRight - viewXY.m_iMarginLeft - 2.0;
+                double widthPx = nvjeq.lmtct - viewXY.m_iMarginRight - viewXY.m_iMarginLeft - 2.0;
                 if (m_scaleType == ElvaRo.WinForms.Charting.ScaleType.Linear)
                 {
                     double pixelsPerValue = widthPx / newRange;
                     if (m_bReversed)
                     {
-                        double rightEdge = nvjeq.oapci - viewXY.m_iMarginRight - 1.0;
+                        double rightEdge = nvjeq.lmtct - viewXY.m_iMarginRight - 1.0;
                         if (nvkvg)
                         {
-                            nvkrr = (panCurrentPoint.X - rightEdge + pixelsPerValue * nvkvi) / pixelsPerValue;
+                            m_dZoomTo = (panCurrentPoint.X - rightEdge + pixelsPerValue * nvkvi) / pixelsPerValue;
                         }
                         else
                         {
-                            nvkrr = (panStartPoint.X - rightEdge + pixelsPerValue * nvkvh) / pixelsPerValue;
+                            m_dZoomTo = (panStartPoint.X - rightEdge + pixelsPerValue * nvkvh) / pixelsPerValue;
                         }
                     }
                     else
@@ -2640,21 +2640,21 @@ namespace ElvaRo.WinForms.Charting.Axes
                         double leftEdge = viewXY.m_iMarginLeft + 1.0;
                         if (nvkvg)
                         {
-                            nvkrr = (leftEdge + pixelsPerValue * nvkvi - panCurrentPoint.X) / pixelsPerValue;
+                            m_dZoomTo = (leftEdge + pixelsPerValue * nvkvi - panCurrentPoint.X) / pixelsPerValue;
                         }
                         else
                         {
-                            nvkrr = (leftEdge + pixelsPerValue * nvkvh - panStartPoint.X) / pixelsPerValue;
+                            m_dZoomTo = (leftEdge + pixelsPerValue * nvkvh - panStartPoint.X) / pixelsPerValue;
                         }
                     }
-                    nvkrs = nvkrr + newRange;
+                    m_dZoomFrom = m_dZoomTo + newRange;
                 }
                 else
                 {
                     double logMin;
                     if (m_bReversed)
                     {
-                        double rightEdge = nvjeq.oapci - viewXY.m_iMarginRight - 1.0;
+                        double rightEdge = nvjeq.lmtct - viewXY.m_iMarginRight - 1.0;
                         if (nvkvg)
                         {
                             logMin = newRange * (panCurrentPoint.X - rightEdge + widthPx * Math.Log(nvkvi, m_dLogBase) / newRange) / widthPx;
@@ -2676,17 +2676,17 @@ namespace ElvaRo.WinForms.Charting.Axes
                             logMin = newRange * (panStartPoint.X - leftEdge - widthPx * Math.Log(nvkvh, m_dLogBase) / newRange) / (0.0 - widthPx);
                         }
                     }
-                    nvkrr = Math.Pow(m_dLogBase, logMin);
-                    nvkrs = Math.Pow(m_dLogBase, nvkrd + newRange);
+                    m_dZoomTo = Math.Pow(m_dLogBase, logMin);
+                    m_dZoomFrom = Math.Pow(m_dLogBase, nvkrd + newRange);
                 }
                 // A reversed or empty result is widened by the minimum range.
-                if (nvkrs <= nvkrr)
+                if (m_dZoomFrom <= m_dZoomTo)
                 {
-                    nvkrs = nvkrr + cdMinRange;
+                    m_dZoomFrom = m_dZoomTo + cdMinRange;
                 }
-                if (nvkrs == nvkrr)
+                if (m_dZoomFrom == m_dZoomTo)
                 {
-                    AxisBase.rimxj(ref nvkrr, ref nvkrs, true);
+                    AxisBase.rimxj(ref m_dZoomTo, ref m_dZoomFrom, true);
                 }
             }
         }
@@ -2694,7 +2694,7 @@ namespace ElvaRo.WinForms.Charting.Axes
         /// <exclude/>
         public override string ToString()
         {
-            return Strings.pwimw(51008);
+            return Strings.ljpln(51008);
         }
 
         /// <summary>
@@ -2764,7 +2764,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                                 if (minValue <= value && value <= maxValue)
                                 {
                                     values[valueCount++] = value;
-                                    colors[colorIndex] = tickList[i].nvjes.vhurj();
+                                    colors[colorIndex] = tickList[i].natja.ToArgb();
                                     colors[colorIndex + 1] = colors[colorIndex];
                                     colorIndex += 2;
                                 }
@@ -2794,7 +2794,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                         {
                             if (gridList[j].m_style == CustomTickStyle.TickAndGrid || gridList[j].m_style == CustomTickStyle.Grid)
                             {
-                                colors[valueCount] = gridList[j].nvjes.vhurj();
+                                colors[valueCount] = gridList[j].natja.ToArgb();
                                 value = gridList[j].m_dValue;
                                 if (minValue <= value && value <= maxValue)
                                 {
@@ -2923,35 +2923,35 @@ namespace ElvaRo.WinForms.Charting.Axes
                 }
                 m_measureInfo.vumsz.Clear();
                 Lcal area = new Lcal();
-                area.esqoj = m_dMinimum;
-                area.esqok = m_dMaximum;
-                area.esqoo = new RectangleRD(marginLeft, marginTop, width - marginLeft - marginRight, height - marginTop - marginBottom);
-                area.esqol = rimyb(area.esqoj);
-                area.esqom = rimyb(area.esqok);
+                area.oqoio = m_dMinimum;
+                area.oqoip = m_dMaximum;
+                area.oqoit = new RectangleRD(marginLeft, marginTop, width - marginLeft - marginRight, height - marginTop - marginBottom);
+                area.esqol = nnmeo(area.oqoio);
+                area.esqom = nnmeo(area.oqoip);
                 m_measureInfo.vumsz.Add(area);
-                m_listAreaRects.Add(area.esqoo);
+                m_listAreaRects.Add(area.oqoit);
                 m_measureInfo.vumtb.wpasc = m_strLabelsNumberFormat;
                 m_measureInfo.vumtb.wpasd = m_strLabelsTimeFormat;
-                area.esqoq = GetDivLabelValuesByDivSpacing(m_dMinimum, m_dMaximum, 0, (int)area.esqoo.Width);
-                GetClientSize(nvjeq.m_viewXY.m_axisLayout, nvjeq.m_viewXY.m_listXAxes.IndexOf(this), area.esqoj, area.esqok, nvjeq.oapfv, (int)area.esqoo.Width, true);
+                area.esqoq = GetDivLabelValuesByDivSpacing(m_dMinimum, m_dMaximum, 0, (int)area.oqoit.Width);
+                GetClientSize(nvjeq.m_viewXY.m_axisLayout, nvjeq.m_viewXY.m_listXAxes.IndexOf(this), area.oqoio, area.oqoip, nvjeq.oapfv, (int)area.oqoit.Width, true);
                 // The pixel scale uses the width minus one pixel, like the value-to-coordinate
                 // conversions.
                 m_measureInfo.vumtb.wpasf = (width - 1 - marginLeft - marginRight) / range;
                 if (layerCount == 2)
                 {
                     Lcal splitArea = new Lcal();
-                    splitArea.esqoj = m_dMinimum + range;
-                    splitArea.esqok = m_dMaximum + range;
-                    splitArea.esqoo = area.esqoo;
-                    splitArea.esqol = rimyb(splitArea.esqoj);
-                    splitArea.esqom = rimyb(splitArea.esqok);
+                    splitArea.oqoio = m_dMinimum + range;
+                    splitArea.oqoip = m_dMaximum + range;
+                    splitArea.oqoit = area.oqoit;
+                    splitArea.esqol = nnmeo(splitArea.oqoio);
+                    splitArea.esqom = nnmeo(splitArea.oqoip);
                     splitArea.esqop = true;
                     m_measureInfo.vumta.Add(splitArea);
-                    m_listAreaRects.Add(area.esqoo);
-                    splitArea.esqoq = GetDivLabelValuesByDivSpacing(splitArea.esqoj, splitArea.esqok, 1, (int)splitArea.esqoo.Width);
+                    m_listAreaRects.Add(area.oqoit);
+                    splitArea.esqoq = GetDivLabelValuesByDivSpacing(splitArea.oqoio, splitArea.oqoip, 1, (int)splitArea.oqoit.Width);
                     m_clientSize = -1f;
-                    nvkrq = -1f;
-                    GetClientSize(nvjeq.m_viewXY.m_axisLayout, nvjeq.m_viewXY.m_listXAxes.IndexOf(this), area.esqoj, area.esqok, nvjeq.oapfv, (int)area.esqoo.Width, false);
+                    m_fCachedExtent = -1f;
+                    GetClientSize(nvjeq.m_viewXY.m_axisLayout, nvjeq.m_viewXY.m_listXAxes.IndexOf(this), area.oqoio, area.oqoip, nvjeq.oapfv, (int)area.oqoit.Width, false);
                     m_measureInfo.vumtc.wpasc = m_measureInfo.vumtb.wpasc;
                     m_measureInfo.vumtc.wpasd = m_measureInfo.vumtb.wpasd;
                     m_measureInfo.vumtc.wpasf = m_measureInfo.vumtb.wpasf;
@@ -3022,8 +3022,8 @@ namespace ElvaRo.WinForms.Charting.Axes
                 float areaHeight = height;
                 float areaTop = 0f;
                 double currentValue = m_dMinimum;
-                double currentLog = nvkrd = rimyb(m_dMinimum);
-                double maxLog = nvkrc = rimyb(m_dMaximum);
+                double currentLog = nvkrd = nnmeo(m_dMinimum);
+                double maxLog = nvkrc = nnmeo(m_dMaximum);
                 int searchIndex = 0;
                 CalculateAreasForScaleBreaks1(width, ref leftStart, ref rightEnd, areaHeight, areaTop, ref currentValue, ref currentLog, maxLog, ref searchIndex, m_measureInfo.vumtb.wpasf, m_measureInfo.vumsz);
                 // The width left after the leading segment is what the remaining segments divide
@@ -3040,27 +3040,27 @@ namespace ElvaRo.WinForms.Charting.Axes
                     measGroupFormatInfo.wpase = double.MinValue;
                     foreach (Lcal candidate in m_measureInfo.vumsz)
                     {
-                        if (widestArea == null || widestArea.esqoo.Width <= candidate.esqoo.Width)
+                        if (widestArea == null || widestArea.oqoit.Width <= candidate.oqoit.Width)
                         {
                             widestArea = candidate;
                         }
                     }
-                    widestArea.esqoq = GetDivLabelValuesByDivSpacing(widestArea.esqoj, widestArea.esqok, 0, (int)widestArea.esqoo.Width);
+                    widestArea.esqoq = GetDivLabelValuesByDivSpacing(widestArea.oqoio, widestArea.oqoip, 0, (int)widestArea.oqoit.Width);
                     m_clientSize = -1f;
-                    nvkrq = -1f;
-                    GetClientSize(nvjeq.m_viewXY.m_axisLayout, nvjeq.m_viewXY.m_listXAxes.IndexOf(this), widestArea.esqoj, widestArea.esqok, nvjeq.oapfv, (int)widestArea.esqoo.Width, true);
+                    m_fCachedExtent = -1f;
+                    GetClientSize(nvjeq.m_viewXY.m_axisLayout, nvjeq.m_viewXY.m_listXAxes.IndexOf(this), widestArea.oqoio, widestArea.oqoip, nvjeq.oapfv, (int)widestArea.oqoit.Width, true);
                 }
                 foreach (Lcal otherArea in m_measureInfo.vumsz)
                 {
-                    m_listAreaRects.Add(otherArea.esqoo);
+                    m_listAreaRects.Add(otherArea.oqoit);
                     if (otherArea != widestArea)
                     {
                         m_clientSize = -1f;
-                        nvkrq = -1f;
-                        GetClientSize(nvjeq.m_viewXY.m_axisLayout, nvjeq.m_viewXY.m_listXAxes.IndexOf(this), otherArea.esqoj, otherArea.esqok, nvjeq.oapfv, (int)otherArea.esqoo.Width, false);
+                        m_fCachedExtent = -1f;
+                        GetClientSize(nvjeq.m_viewXY.m_axisLayout, nvjeq.m_viewXY.m_listXAxes.IndexOf(this), otherArea.oqoio, otherArea.oqoip, nvjeq.oapfv, (int)otherArea.oqoit.Width, false);
                         if (!m_bCustomTicksEnabled)
                         {
-                            otherArea.esqoq = GetDivLabelValuesByDivSpacing(otherArea.esqoj, otherArea.esqok, 0, (int)otherArea.esqoo.Width);
+                            otherArea.esqoq = GetDivLabelValuesByDivSpacing(otherArea.oqoio, otherArea.oqoip, 0, (int)otherArea.oqoit.Width);
                         }
                         else
                         {
@@ -3073,13 +3073,13 @@ namespace ElvaRo.WinForms.Charting.Axes
             {
                 m_measureInfo.vumsz.Clear();
                 Lcal singleArea = new Lcal();
-                singleArea.esqoj = m_dMinimum;
-                singleArea.esqok = m_dMaximum;
-                singleArea.esqol = rimyb(singleArea.esqoj);
-                singleArea.esqom = rimyb(singleArea.esqok);
+                singleArea.oqoio = m_dMinimum;
+                singleArea.oqoip = m_dMaximum;
+                singleArea.esqol = nnmeo(singleArea.oqoio);
+                singleArea.esqom = nnmeo(singleArea.oqoip);
                 // Fallback when no breaks apply: one area, offset by one pixel inside the margins.
-                singleArea.esqoo = new RectangleRD(marginLeft + 1, marginTop + 1, width - marginRight - marginLeft, height - marginTop - marginBottom);
-                m_listAreaRects.Add(singleArea.esqoo);
+                singleArea.oqoit = new RectangleRD(marginLeft + 1, marginTop + 1, width - marginRight - marginLeft, height - marginTop - marginBottom);
+                m_listAreaRects.Add(singleArea.oqoit);
                 double[] divPositions = GetDivLabelValuesByDivSpacing(m_dMinimum, m_dMaximum, 0, width - marginLeft - marginRight);
                 if (divPositions != null && divPositions.Length != 0)
                 {
@@ -3090,8 +3090,8 @@ namespace ElvaRo.WinForms.Charting.Axes
                     singleArea.esqoq = null;
                 }
                 m_clientSize = -1f;
-                nvkrq = -1f;
-                GetClientSize(nvjeq.m_viewXY.m_axisLayout, nvjeq.m_viewXY.m_listXAxes.IndexOf(this), m_dMinimum, m_dMaximum, nvjeq.oapfv, (int)singleArea.esqoo.Width, true);
+                m_fCachedExtent = -1f;
+                GetClientSize(nvjeq.m_viewXY.m_axisLayout, nvjeq.m_viewXY.m_listXAxes.IndexOf(this), m_dMinimum, m_dMaximum, nvjeq.oapfv, (int)singleArea.oqoit.Width, true);
                 m_measureInfo.vumsz.Add(singleArea);
             }
             if (extraScaleBreaks != null)
@@ -3114,7 +3114,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                 areaRect.Y = areaTop;
                 areaRect.Height = areaHeight;
                 // Widths are rounded to whole pixels so the segments line up on the pixel grid.
-                areaRect.Width = (float)Math.Floor((areas[i].esqok - currentValue) * pixelsPerValue + 0.5);
+                areaRect.Width = (float)Math.Floor((areas[i].oqoip - currentValue) * pixelsPerValue + 0.5);
                 if (m_bReversed)
                 {
                     areaRect.X = right - areaRect.Width;
@@ -3128,21 +3128,21 @@ namespace ElvaRo.WinForms.Charting.Axes
                         areaRect.Width = right - areaRect.X;
                     }
                 }
-                areas[i].esqoo = areaRect;
+                areas[i].oqoit = areaRect;
                 // A segment with no following break is the last, so the layout stops.
-                if (0 > areas[i].esqon)
+                if (0 > areas[i].oqois)
                 {
                     break;
                 }
                 if (m_bReversed)
                 {
-                    right -= (float)m_listScaleBreaks[areas[i].esqon].m_dGap;
+                    right -= (float)m_listScaleBreaks[areas[i].oqois].m_dGap;
                 }
                 else
                 {
-                    left += (float)m_listScaleBreaks[areas[i].esqon].m_dGap + areaRect.Width;
+                    left += (float)m_listScaleBreaks[areas[i].oqois].m_dGap + areaRect.Width;
                 }
-                currentValue = m_listScaleBreaks[areas[i].esqon].m_dEnd;
+                currentValue = m_listScaleBreaks[areas[i].oqois].m_dEnd;
                 lengthPx = (int)(right - left);
             }
         }
@@ -3153,14 +3153,14 @@ namespace ElvaRo.WinForms.Charting.Axes
         /// </summary>
         private void CalculateAreasForScaleBreaks1(int lengthPx, ref float left, ref float right, float areaHeight, float areaTop, ref double currentValue, ref double currentLog, double maxLog, ref int startIndex, double pixelsPerValue, List<Lcal> areas)
         {
-            if (currentValue < areas[0].esqoj)
+            if (currentValue < areas[0].oqoio)
             {
                 startIndex = 1;
                 RectangleRD areaRect;
                 areaRect = default(RectangleRD);
                 areaRect.Y = areaTop;
                 areaRect.Height = areaHeight;
-                areaRect.Width = (float)((areas[0].esqok - areas[0].esqoj) * pixelsPerValue);
+                areaRect.Width = (float)((areas[0].oqoip - areas[0].oqoio) * pixelsPerValue);
                 if (m_bReversed)
                 {
                     areaRect.X = right - areaRect.Width;
@@ -3171,19 +3171,19 @@ namespace ElvaRo.WinForms.Charting.Axes
                     areaRect.X = left;
                     left = areaRect.Right;
                 }
-                areas[0].esqoo = areaRect;
-                if (0 <= areas[0].esqon)
+                areas[0].oqoit = areaRect;
+                if (0 <= areas[0].oqois)
                 {
                     if (m_bReversed)
                     {
-                        right -= (float)m_listScaleBreaks[areas[0].esqon].m_dGap;
+                        right -= (float)m_listScaleBreaks[areas[0].oqois].m_dGap;
                     }
                     else
                     {
-                        left += (float)m_listScaleBreaks[areas[0].esqon].m_dGap;
+                        left += (float)m_listScaleBreaks[areas[0].oqois].m_dGap;
                     }
-                    currentValue = m_listScaleBreaks[areas[0].esqon].m_dEnd;
-                    currentLog = rimyb(currentValue);
+                    currentValue = m_listScaleBreaks[areas[0].oqois].m_dEnd;
+                    currentLog = nnmeo(currentValue);
                     return;
                 }
                 currentValue = m_dMaximum;
@@ -3253,10 +3253,10 @@ namespace ElvaRo.WinForms.Charting.Axes
             {
                 lineOfSight = axisMaxX - axisMinX;
                 Lcal item = new Lcal();
-                item.esqoj = axisMinX;
-                item.esqok = axisMaxX;
-                item.esqol = rimyb(item.esqoj);
-                item.esqom = rimyb(item.esqok);
+                item.oqoio = axisMinX;
+                item.oqoip = axisMaxX;
+                item.esqol = nnmeo(item.oqoio);
+                item.esqom = nnmeo(item.oqoip);
                 item.esqop = true;
                 list.Add(item);
                 return list;
@@ -3270,11 +3270,11 @@ namespace ElvaRo.WinForms.Charting.Axes
                 Lcal item2 = new Lcal();
                 if (value < dBegin)
                 {
-                    item2.esqon = scaleBreak.nvkwh;
-                    item2.esqoj = value;
-                    item2.esqok = dBegin;
-                    item2.esqol = rimyb(item2.esqoj);
-                    item2.esqom = rimyb(item2.esqok);
+                    item2.oqois = scaleBreak.nvkwh;
+                    item2.oqoio = value;
+                    item2.oqoip = dBegin;
+                    item2.esqol = nnmeo(item2.oqoio);
+                    item2.esqom = nnmeo(item2.oqoip);
                     lineOfSight = lineOfSight + (dBegin - value);
                     if (scaleBreak.m_dEnd < axisMaxX)
                     {
@@ -3299,20 +3299,20 @@ namespace ElvaRo.WinForms.Charting.Axes
                     dBegin = scaleBreak.m_dBegin;
                     double dEnd = scaleBreak.m_dEnd;
                     item2 = new Lcal();
-                    item2.esqon = scaleBreak.nvkwh;
-                    item2.esqoj = value;
-                    item2.esqol = rimyb(item2.esqoj);
+                    item2.oqois = scaleBreak.nvkwh;
+                    item2.oqoio = value;
+                    item2.esqol = nnmeo(item2.oqoio);
                     if (dEnd <= axisMaxX)
                     {
-                        item2.esqok = dBegin;
-                        item2.esqom = rimyb(item2.esqok);
+                        item2.oqoip = dBegin;
+                        item2.esqom = nnmeo(item2.oqoip);
                         lineOfSight = lineOfSight + (dBegin - value);
                         divisionGap = divisionGap + m_listScaleBreaks[scaleBreak.nvkwh].m_dGap;
                     }
                     else
                     {
-                        item2.esqok = dBegin;
-                        item2.esqom = rimyb(item2.esqok);
+                        item2.oqoip = dBegin;
+                        item2.esqom = nnmeo(item2.oqoip);
                         lineOfSight = lineOfSight + (dBegin - value);
                         divisionGap = divisionGap + (axisMaxX - dBegin) / (dEnd - dBegin) * scaleBreak.m_dGap;
                         list.Add(item2);
@@ -3325,10 +3325,10 @@ namespace ElvaRo.WinForms.Charting.Axes
                 if (value < axisMaxX)
                 {
                     item2 = new Lcal();
-                    item2.esqoj = value;
-                    item2.esqok = axisMaxX;
-                    item2.esqol = rimyb(item2.esqoj);
-                    item2.esqom = rimyb(item2.esqok);
+                    item2.oqoio = value;
+                    item2.oqoip = axisMaxX;
+                    item2.esqol = nnmeo(item2.oqoio);
+                    item2.esqom = nnmeo(item2.oqoip);
                     lineOfSight = lineOfSight + (axisMaxX - value);
                     list.Add(item2);
                 }
@@ -3337,10 +3337,10 @@ namespace ElvaRo.WinForms.Charting.Axes
             {
                 lineOfSight = axisMaxX - axisMinX;
                 Lcal item3 = new Lcal();
-                item3.esqoj = axisMinX;
-                item3.esqok = axisMaxX;
-                item3.esqol = rimyb(item3.esqoj);
-                item3.esqom = rimyb(item3.esqok);
+                item3.oqoio = axisMinX;
+                item3.oqoip = axisMaxX;
+                item3.esqol = nnmeo(item3.oqoio);
+                item3.esqom = nnmeo(item3.oqoip);
                 list.Add(item3);
             }
             if (list != null && 0 < list.Count)
@@ -3491,13 +3491,13 @@ namespace ElvaRo.WinForms.Charting.Axes
                     {
                         if (scaleBreakOnly)
                         {
-                            if (!(lcal.esqoo.X <= screenX) || !(screenX <= lcal.esqoo.Right))
+                            if (!(lcal.oqoit.X <= screenX) || !(screenX <= lcal.oqoit.Right))
                             {
                                 continue;
                             }
                             return lcal;
                         }
-                        if (lcal.esqoo.jowil(screenX, screenY))
+                        if (lcal.oqoit.jowil(screenX, screenY))
                         {
                             return lcal;
                         }
@@ -3552,7 +3552,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                 GetAreasForYLabelsAndXTicksForBrokenAxis(m_dMinimum, m_dMaximum, out extraScaleBreaks, out visibleRange, out gapsTotal);
                 ExtensionsClass.DisposeAllAndClear(extraScaleBreaks);
                 // The value per pixel excludes the break gaps from the width.
-                nvkuv = view.rovox(this, 100, 100, (int)(nvjeq.ylcyv - gaps), visibleRange) / 100.0;
+                nvkuv = view.GetDistance(this, 100, 100, (int)(nvjeq.ylcyv - gaps), visibleRange) / 100.0;
                 deltaValue = nvkuv * delta;
                 bool beginAdjusted = false;
                 if (beginBreak != null)
@@ -3560,7 +3560,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                     if (!m_measureInfo.vumtd)
                     {
                         m_measureInfo.vumtd = true;
-                        newMinimum = nvkuw + deltaValue;
+                        newMinimum = m_dPanStartMinimum + deltaValue;
                         if (m_bMouseDragSnapToDiv)
                         {
                             newMinimum = ChartTools.RoundToNearestInterval(newMinimum, m_dMajorDivMagnitude);
@@ -3584,7 +3584,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                     // Inside a break, pixels map at break length over gap width instead of the
                     // normal scale.
                     double offset = m_panOffsetBegin + beginBreak.nvkwi / beginBreak.m_dGap * dragPx;
-                    newMinimum = nvkuw + offset;
+                    newMinimum = m_dPanStartMinimum + offset;
                     newMinimum = AdjustScaleBreakMovementByMouse(newMinimum, beginBreak, beginGap);
                     if (m_bMouseDragSnapToDiv)
                     {
@@ -3593,11 +3593,11 @@ namespace ElvaRo.WinForms.Charting.Axes
                     beginAdjusted = true;
                     if (endBreak == null)
                     {
-                        newMaximum = nvkux + deltaValue;
+                        newMaximum = m_dPanStartMaximum + deltaValue;
                         if (beginBreak.m_dEnd < newMinimum || newMaximum < beginBreak.m_dBegin)
                         {
-                            nvkuw = newMinimum;
-                            nvkux = newMaximum;
+                            m_dPanStartMinimum = newMinimum;
+                            m_dPanStartMaximum = newMaximum;
                             m_panOffsetBegin = deltaValue;
                             view.m_pointPanStart.X = panStartCoord = currentCoord;
                             m_measureInfo.vumtd = false;
@@ -3609,8 +3609,8 @@ namespace ElvaRo.WinForms.Charting.Axes
                 {
                     newMinimum = m_dMinimum;
                     newMaximum = m_dMaximum;
-                    nvkuw = newMinimum;
-                    nvkux = newMaximum;
+                    m_dPanStartMinimum = newMinimum;
+                    m_dPanStartMaximum = newMaximum;
                     m_panOffsetBegin = deltaValue;
                     view.m_pointPanStart.X = panStartCoord = currentCoord;
                     m_measureInfo.vumtd = false;
@@ -3626,7 +3626,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                         m_measureInfo.vumte = true;
                         if (!beginAdjusted)
                         {
-                            newMinimum = nvkuw + deltaValue;
+                            newMinimum = m_dPanStartMinimum + deltaValue;
                         }
                         newMaximum = newMinimum + (m_dMaximum - m_dMinimum);
                         if (m_bMouseDragSnapToDiv)
@@ -3643,7 +3643,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                         dragPxEnd = -dragPxEnd;
                     }
                     double offsetEnd = m_panOffsetEnd + endBreak.nvkwi / endBreak.m_dGap * dragPxEnd;
-                    newMaximum = nvkux + offsetEnd;
+                    newMaximum = m_dPanStartMaximum + offsetEnd;
                     newMaximum = AdjustScaleBreakMovementByMouse2(newMaximum, endBreak, endGap);
                     if (m_bMouseDragSnapToDiv)
                     {
@@ -3653,7 +3653,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                     {
                         if (!beginAdjusted)
                         {
-                            newMinimum = nvkuw + deltaValue;
+                            newMinimum = m_dPanStartMinimum + deltaValue;
                         }
                         if (m_bMouseDragSnapToDiv)
                         {
@@ -3661,8 +3661,8 @@ namespace ElvaRo.WinForms.Charting.Axes
                         }
                         if (endBreak.m_dEnd < newMaximum || newMaximum < endBreak.m_dBegin)
                         {
-                            nvkuw = newMinimum;
-                            nvkux = newMaximum;
+                            m_dPanStartMinimum = newMinimum;
+                            m_dPanStartMaximum = newMaximum;
                             m_panOffsetEnd = deltaValue;
                             view.m_pointPanStart.X = panStartCoord = currentCoord;
                             m_measureInfo.vumte = false;
@@ -3672,8 +3672,8 @@ namespace ElvaRo.WinForms.Charting.Axes
                 }
                 else if (m_measureInfo.vumte)
                 {
-                    nvkuw = m_dMinimum;
-                    nvkux = m_dMaximum;
+                    m_dPanStartMinimum = m_dMinimum;
+                    m_dPanStartMaximum = m_dMaximum;
                     panStartCoord = currentCoord;
                     view.m_pointPanStart.X = currentCoord;
                     m_measureInfo.vumte = false;
@@ -3685,14 +3685,14 @@ namespace ElvaRo.WinForms.Charting.Axes
             }
             else
             {
-                nvkuv = view.rovox(this, 100, 100, nvjeq.oapci - 1 - nvjeq.oapjn - nvjeq.oapjp, -1.0) / 100.0;
+                nvkuv = view.GetDistance(this, 100, 100, nvjeq.lmtct - 1 - nvjeq.lmtkp - nvjeq.lmtkr, -1.0) / 100.0;
                 deltaValue = nvkuv * delta;
             }
             if (beginBreak == null && endBreak == null)
             {
                 m_measureInfo.vumtd = false;
                 m_measureInfo.vumte = false;
-                newMinimum = nvkuw + deltaValue;
+                newMinimum = m_dPanStartMinimum + deltaValue;
                 if (m_bMouseDragSnapToDiv)
                 {
                     newMinimum = ChartTools.RoundToNearestInterval(newMinimum, m_dMajorDivMagnitude);
@@ -3764,8 +3764,8 @@ namespace ElvaRo.WinForms.Charting.Axes
         /// </summary>
         internal double CoordToBeginAxisValue2(int coord)
         {
-            int areaStart = nvjeq.oapcr + 1;
-            int areaEnd = nvjeq.oapci - nvjeq.oapcs - 1;
+            int areaStart = nvjeq.lmtde + 1;
+            int areaEnd = nvjeq.lmtct - nvjeq.oapcs - 1;
             int idx = -1;     
             if (areaStart <= coord && coord <= areaEnd)
             {
@@ -3773,18 +3773,18 @@ namespace ElvaRo.WinForms.Charting.Axes
                 for (int i = 0; i < m_measureInfo.vumsz.Count; i++)
                 {
                     Lcal area = m_measureInfo.vumsz[i];
-                    if (coord < area.esqoo.X)
+                    if (coord < area.oqoit.X)
                     {
-                        idx = area.esqon - 1;
+                        idx = area.oqois - 1;
                         break;
                     }
-                    if (area.esqoo.X <= coord && coord <= area.esqoo.Right)
+                    if (area.oqoit.X <= coord && coord <= area.oqoit.Right)
                     {
-                        return area.esqoj + (coord - area.esqoo.X) / m_measureInfo.vumtb.wpasf;
+                        return area.oqoio + (coord - area.oqoit.X) / m_measureInfo.vumtb.wpasf;
                     }
-                    if (area.esqoo.Right < coord && (i == m_measureInfo.vumsz.Count - 1 || (i < m_measureInfo.vumsz.Count - 1 && coord < m_measureInfo.vumsz[i + 1].esqoo.X)))
+                    if (area.oqoit.Right < coord && (i == m_measureInfo.vumsz.Count - 1 || (i < m_measureInfo.vumsz.Count - 1 && coord < m_measureInfo.vumsz[i + 1].oqoit.X)))
                     {
-                        idx = area.esqon;
+                        idx = area.oqois;
                         precedingArea = area;
                         break;
                     }
@@ -3796,23 +3796,23 @@ namespace ElvaRo.WinForms.Charting.Axes
                 ScaleBreak scaleBreak = m_listScaleBreaks[idx];
                 if (precedingArea != null)
                 {
-                    return scaleBreak.m_dBegin + (coord - precedingArea.esqoo.Right) * scaleBreak.nvkwi / scaleBreak.m_dGap;
+                    return scaleBreak.m_dBegin + (coord - precedingArea.oqoit.Right) * scaleBreak.nvkwi / scaleBreak.m_dGap;
                 }
                 // Before the first segment the value runs back through the break that comes before
                 // it.
-                return m_measureInfo.vumsz[0].esqoj - (m_measureInfo.vumsz[0].esqoo.X - coord) * scaleBreak.nvkwi / scaleBreak.m_dGap;
+                return m_measureInfo.vumsz[0].oqoio - (m_measureInfo.vumsz[0].oqoit.X - coord) * scaleBreak.nvkwi / scaleBreak.m_dGap;
             }
             double pixelsPerValue = m_measureInfo.vumtb.wpasf;
             Lcal edgeArea = null;
             if (coord < areaStart)
             {
                 edgeArea = m_measureInfo.vumsz[0];
-                idx = edgeArea.esqon - 1;
+                idx = edgeArea.oqois - 1;
                 if (idx < 0)
                 {
                     for (int i = m_listScaleBreaks.Count - 1; 0 <= i; i--)
                     {
-                        if (m_listScaleBreaks[i].m_dEnd <= edgeArea.esqoj)
+                        if (m_listScaleBreaks[i].m_dEnd <= edgeArea.oqoio)
                         {
                             idx = i;
                             break;
@@ -3820,12 +3820,12 @@ namespace ElvaRo.WinForms.Charting.Axes
                     }
                     if (idx < 0)
                     {
-                        return edgeArea.esqoj - (edgeArea.esqoo.X - coord) / pixelsPerValue;
+                        return edgeArea.oqoio - (edgeArea.oqoit.X - coord) / pixelsPerValue;
                     }
                 }
                 ScaleBreak scaleBreak = m_listScaleBreaks[idx];
-                double position = edgeArea.esqoo.X;
-                position -= (edgeArea.esqoj - scaleBreak.m_dEnd) * pixelsPerValue;
+                double position = edgeArea.oqoit.X;
+                position -= (edgeArea.oqoio - scaleBreak.m_dEnd) * pixelsPerValue;
                 if (position <= coord)
                 {
                     return scaleBreak.m_dEnd + (coord - position) / pixelsPerValue;
@@ -3853,13 +3853,13 @@ namespace ElvaRo.WinForms.Charting.Axes
                 return scaleBreak.m_dBegin - (position - coord) / pixelsPerValue;
             }
             edgeArea = m_measureInfo.vumsz[m_measureInfo.vumsz.Count - 1];
-            idx = edgeArea.esqon;
+            idx = edgeArea.oqois;
             if (idx < 0)
             {
                 for (int i = 0; i < m_listScaleBreaks.Count; i++)
                 {
                     ScaleBreak candidate = m_listScaleBreaks[i];
-                    if (edgeArea.esqok <= candidate.m_dBegin)
+                    if (edgeArea.oqoip <= candidate.m_dBegin)
                     {
                         idx = i;
                         break;
@@ -3868,14 +3868,14 @@ namespace ElvaRo.WinForms.Charting.Axes
             }
             if (idx < 0)
             {
-                return edgeArea.esqok + (coord - edgeArea.esqoo.Right) / pixelsPerValue;
+                return edgeArea.oqoip + (coord - edgeArea.oqoit.Right) / pixelsPerValue;
             }
             ScaleBreak nextBreak = m_listScaleBreaks[idx];
-            double nextPosition = edgeArea.esqoo.Right;
-            nextPosition += (nextBreak.m_dBegin - edgeArea.esqok) * pixelsPerValue;
+            double nextPosition = edgeArea.oqoit.Right;
+            nextPosition += (nextBreak.m_dBegin - edgeArea.oqoip) * pixelsPerValue;
             if (coord < nextPosition)
             {
-                return edgeArea.esqok + (coord - edgeArea.esqoo.Right) / pixelsPerValue;
+                return edgeArea.oqoip + (coord - edgeArea.oqoit.Right) / pixelsPerValue;
             }
             while (nextPosition < coord && idx < m_listScaleBreaks.Count - 1)
             {
@@ -3905,8 +3905,8 @@ namespace ElvaRo.WinForms.Charting.Axes
         /// </summary>
         internal double CoordToEndAxisValue(int coord)
         {
-            int areaStart = nvjeq.oapcr + 1;
-            int areaEnd = nvjeq.oapci - nvjeq.oapcs - 1;
+            int areaStart = nvjeq.lmtde + 1;
+            int areaEnd = nvjeq.lmtct - nvjeq.oapcs - 1;
             double pixelsPerValue = m_measureInfo.vumtb.wpasf;
             int idx = -1;
             if (areaStart <= coord && coord <= areaEnd)
@@ -3915,18 +3915,18 @@ namespace ElvaRo.WinForms.Charting.Axes
                 for (int i = 0; i < m_measureInfo.vumsz.Count; i++)
                 {
                     Lcal area = m_measureInfo.vumsz[i];
-                    if (area.esqoo.X <= coord && coord <= area.esqoo.Right)
+                    if (area.oqoit.X <= coord && coord <= area.oqoit.Right)
                     {
-                        return area.esqoj + (area.esqoo.Right - coord) / pixelsPerValue;
+                        return area.oqoio + (area.oqoit.Right - coord) / pixelsPerValue;
                     }
-                    if (area.esqoo.Right < coord)
+                    if (area.oqoit.Right < coord)
                     {
-                        idx = area.esqon - 1;
+                        idx = area.oqois - 1;
                         if (idx < 0)
                         {
                             for (int j = m_listScaleBreaks.Count - 1; 0 <= j; j--)
                             {
-                                if (m_listScaleBreaks[j].m_dEnd <= area.esqoj)
+                                if (m_listScaleBreaks[j].m_dEnd <= area.oqoio)
                                 {
                                     idx = j;
                                     break;
@@ -3934,30 +3934,30 @@ namespace ElvaRo.WinForms.Charting.Axes
                             }
                         }
                         scaleBreak = m_listScaleBreaks[idx];
-                        return scaleBreak.m_dEnd - (coord - area.esqoo.Right) * scaleBreak.nvkwi / scaleBreak.m_dGap;
+                        return scaleBreak.m_dEnd - (coord - area.oqoit.Right) * scaleBreak.nvkwi / scaleBreak.m_dGap;
                     }
                 }
                 Lcal lastArea = m_measureInfo.vumsz[m_measureInfo.vumsz.Count - 1];
-                idx = lastArea.esqon;
+                idx = lastArea.oqois;
                 if (idx < 0)
                 {
-                    return lastArea.esqok + (coord - lastArea.esqoo.X) / m_measureInfo.vumtb.wpasf;
+                    return lastArea.oqoip + (coord - lastArea.oqoit.X) / m_measureInfo.vumtb.wpasf;
                 }
                 scaleBreak = m_listScaleBreaks[idx];
-                return scaleBreak.m_dBegin + (lastArea.esqoo.Left - coord) * scaleBreak.nvkwi / scaleBreak.m_dGap;
+                return scaleBreak.m_dBegin + (lastArea.oqoit.Left - coord) * scaleBreak.nvkwi / scaleBreak.m_dGap;
             }
             Lcal edgeArea = null;
             if (coord < areaStart)
             {
                 edgeArea = m_measureInfo.vumsz[m_measureInfo.vumsz.Count - 1];
-                idx = edgeArea.esqon;
+                idx = edgeArea.oqois;
                 ScaleBreak scaleBreak2 = null;
-                double position = edgeArea.esqoo.X;
+                double position = edgeArea.oqoit.X;
                 if (idx < 0)
                 {
                     for (int i = 0; i < m_listScaleBreaks.Count; i++)
                     {
-                        if (edgeArea.esqok <= m_listScaleBreaks[i].m_dBegin)
+                        if (edgeArea.oqoip <= m_listScaleBreaks[i].m_dBegin)
                         {
                             idx = i;
                             break;
@@ -3966,13 +3966,13 @@ namespace ElvaRo.WinForms.Charting.Axes
                 }
                 if (idx < 0)
                 {
-                    return edgeArea.esqok + (edgeArea.esqoo.X - coord) / pixelsPerValue;
+                    return edgeArea.oqoip + (edgeArea.oqoit.X - coord) / pixelsPerValue;
                 }
                 scaleBreak2 = m_listScaleBreaks[idx];
-                position -= (scaleBreak2.m_dBegin - edgeArea.esqok) * pixelsPerValue;
+                position -= (scaleBreak2.m_dBegin - edgeArea.oqoip) * pixelsPerValue;
                 if (position <= coord)
                 {
-                    return edgeArea.esqok + (edgeArea.esqoo.X - coord) / pixelsPerValue;
+                    return edgeArea.oqoip + (edgeArea.oqoit.X - coord) / pixelsPerValue;
                 }
                 while (coord < position && idx < m_listScaleBreaks.Count - 1)
                 {
@@ -3998,15 +3998,15 @@ namespace ElvaRo.WinForms.Charting.Axes
             }
             edgeArea = m_measureInfo.vumsz[0];
             idx = -1;
-            if (0 <= edgeArea.esqon)
+            if (0 <= edgeArea.oqois)
             {
-                idx = edgeArea.esqon - 1;
+                idx = edgeArea.oqois - 1;
             }
             if (idx < 0)
             {
                 for (int i = m_listScaleBreaks.Count - 1; 0 <= i; i--)
                 {
-                    if (m_listScaleBreaks[i].m_dEnd <= edgeArea.esqoj)
+                    if (m_listScaleBreaks[i].m_dEnd <= edgeArea.oqoio)
                     {
                         idx = i;
                         break;
@@ -4015,14 +4015,14 @@ namespace ElvaRo.WinForms.Charting.Axes
             }
             if (idx < 0)
             {
-                return edgeArea.esqoj - (coord - edgeArea.esqoo.Right) / pixelsPerValue;
+                return edgeArea.oqoio - (coord - edgeArea.oqoit.Right) / pixelsPerValue;
             }
             ScaleBreak scaleBreak3 = m_listScaleBreaks[idx];
-            double nextPosition = edgeArea.esqoo.Right;
-            nextPosition += (edgeArea.esqoj - scaleBreak3.m_dEnd) * pixelsPerValue;
+            double nextPosition = edgeArea.oqoit.Right;
+            nextPosition += (edgeArea.oqoio - scaleBreak3.m_dEnd) * pixelsPerValue;
             if (coord < nextPosition)
             {
-                return edgeArea.esqoj - (coord - edgeArea.esqoo.Right) / pixelsPerValue;
+                return edgeArea.oqoio - (coord - edgeArea.oqoit.Right) / pixelsPerValue;
             }
             while (nextPosition < coord && 0 < idx)
             {
@@ -4056,14 +4056,14 @@ namespace ElvaRo.WinForms.Charting.Axes
             if (axis.IsBrokenScale(indexMask))
             {
                 foreach (Lcal lcal in axis.m_measureInfo.vumsz)
-                    if (lcal != axis.m_mainArea && lcal.esqoj <= value && value <= lcal.esqok)
+                    if (lcal != axis.m_mainArea && lcal.oqoio <= value && value <= lcal.oqoip)
                     {
                         return false;
                     }
             }
             if (checkMainArea)
             {
-                return axis.m_mainArea.esqoj <= value && value <= axis.m_mainArea.esqok;
+                return axis.m_mainArea.oqoio <= value && value <= axis.m_mainArea.oqoip;
             }
             return true;
         }
@@ -4108,14 +4108,14 @@ namespace ElvaRo.WinForms.Charting.Axes
                 // before any state changes; the mode field stays as it was when this throws.
                 if (value != XAxisScrollMode.None && m_scaleType == ElvaRo.WinForms.Charting.ScaleType.Logarithmic)
                 {
-                    throw new Exception(Strings.pwimw(51113));
+                    throw new Exception(Strings.ljpln(51113));
                 }
                 // Scale breaks and real-time scrolling are mutually exclusive, so switching to any
                 // scroll mode with an enabled break throws instead of silently ignoring the
                 // breaks.
                 if (HasScales() && value != XAxisScrollMode.None)
                 {
-                    throw new Exception(Strings.pwimw(51176));
+                    throw new Exception(Strings.ljpln(51176));
                 }
                 m_enumScrollMode = value;
                 // Re-assigning the current scroll position runs the new mode's scroll logic at
@@ -4143,7 +4143,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                     m_bAllowMouseScaling = false;
                     if (value)
                     {
-                        throw new Exception(Strings.pwimw(51260));
+                        throw new Exception(Strings.ljpln(51260));
                     }
                 }
                 else
@@ -4577,11 +4577,11 @@ namespace ElvaRo.WinForms.Charting.Axes
                 // once.
                 if (m_enumScrollMode != XAxisScrollMode.None)
                 {
-                    throw new Exception(Strings.pwimw(51323));
+                    throw new Exception(Strings.ljpln(51323));
                 }
                 if (m_scaleType != ElvaRo.WinForms.Charting.ScaleType.Linear)
                 {
-                    throw new Exception(Strings.pwimw(51276));
+                    throw new Exception(Strings.ljpln(51276));
                 }
                 m_listScaleBreaksFromUser = value;
                 if (m_listScaleBreaksFromUser != null)
@@ -4634,9 +4634,9 @@ namespace ElvaRo.WinForms.Charting.Axes
                 {
                     rectangleRD = sizeCalculation(text, labelFont);
                 }
-                if (nvkrq < rectangleRD.Height)
+                if (m_fCachedExtent < rectangleRD.Height)
                 {
-                    nvkrq = rectangleRD.Height;
+                    m_fCachedExtent = rectangleRD.Height;
                 }
                 return rectangleRD.Width;
             }
@@ -4647,13 +4647,13 @@ namespace ElvaRo.WinForms.Charting.Axes
                 {
                     rectangleRD = sizeCalculation(text, labelFont);
                 }
-                if (nvkrq < rectangleRD.Width)
+                if (m_fCachedExtent < rectangleRD.Width)
                 {
-                    nvkrq = rectangleRD.Width;
+                    m_fCachedExtent = rectangleRD.Width;
                 }
                 return rectangleRD.Height;
             }
-            nvkrq = Math.Max(nvkrq, AxisBase.rimyq(text, labelFont, m_dLabelsAngle, sizeCalculation).Height);
+            m_fCachedExtent = Math.Max(m_fCachedExtent, AxisBase.rimyq(text, labelFont, m_dLabelsAngle, sizeCalculation).Height);
             return AxisX.CalculateClientWidth(text, labelFont, m_dLabelsAngle, sizeCalculation);
         }
 

@@ -126,7 +126,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
         /// Fallback used when a derived class does not override: reports an informational error and
         /// returns a bitmap shape.
         /// </summary>
-        internal virtual Shape GetShapeShape() { nvjeq.OnError(MessageSeverity.Information, MessageType.MissingImplementation, this, tcxcn.pwimw(53328), new StackTrace().ToString()); return Shape.Bitmap; }
+        internal virtual Shape GetShapeShape() { nvjeq.OnError(MessageSeverity.Information, MessageType.MissingImplementation, this, tcxcn.ljpln(53328), new StackTrace().ToString()); return Shape.Bitmap; }
 
         /// <summary>
         /// Backing index; the round marker override stores it on the symbol instead, so this field
@@ -148,7 +148,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
             // Create object.
             m_label = new EventMarkerTitle(this, tcwyr.hjswa);
             // Defaults the label colour to white and keeps the paired colour field in step.
-            ChartTools.Check(ref m_label.m_colorUI, System.Drawing.Color.White, ref m_label.nvjes);
+            ChartTools.Check(ref m_label.m_colorUI, System.Drawing.Color.White, ref m_label.natja);
             m_label.m_enumHorizAlign = AlignmentHorizontal.Right;
             m_label.m_enumVertAlign = AlignmentVertical.Bottom;
             m_label.m_shadow.m_style = TextShadowStyle.Off;
@@ -201,7 +201,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
             {
                 tcwpc.fdmrr(ref m_drawPoints);
             }
-            else if (m_drawPoints != null) { m_drawPoints.xblck(); }
+            else if (m_drawPoints != null) { m_drawPoints.MarkVertexDataDirty(); }
 
 
             if (m_symbol is IDDContainer) { (m_symbol as IDDContainer).FreeDrawData(); }
@@ -293,7 +293,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
         {
             m_valueRect = new RectangleRD();
             m_amplitudeRect = new RectangleRD();
-            m_label.nvjes = tcwxo.hqdsx(m_label.m_colorUI);
+            m_label.natja = tcwxo.cwndp(m_label.m_colorUI);
         }
         #endregion
 
@@ -303,9 +303,9 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
         /// Fallbacks used when a derived class does not override: each reports an informational
         /// error and returns false or zero.
         /// </summary>
-        internal virtual bool IsUseAmplitudeForScaling() { nvjeq.OnError(MessageSeverity.Information, MessageType.MissingImplementation, this, tcxcn.pwimw(53415), new StackTrace().ToString()); return false; }
-        internal virtual float GetShapeWidth() { nvjeq.OnError(MessageSeverity.Information, MessageType.MissingImplementation, this, tcxcn.pwimw(53482), new StackTrace().ToString()); return 0.0f; }
-        internal virtual float GetShapeHeight() { nvjeq.OnError(MessageSeverity.Information, MessageType.MissingImplementation, this, tcxcn.pwimw(53561), new StackTrace().ToString()); return 0.0f; }
+        internal virtual bool IsUseAmplitudeForScaling() { nvjeq.OnError(MessageSeverity.Information, MessageType.MissingImplementation, this, tcxcn.ljpln(53415), new StackTrace().ToString()); return false; }
+        internal virtual float GetShapeWidth() { nvjeq.OnError(MessageSeverity.Information, MessageType.MissingImplementation, this, tcxcn.ljpln(53482), new StackTrace().ToString()); return 0.0f; }
+        internal virtual float GetShapeHeight() { nvjeq.OnError(MessageSeverity.Information, MessageType.MissingImplementation, this, tcxcn.ljpln(53561), new StackTrace().ToString()); return 0.0f; }
 
         /// <summary>Checks if the given position is over the value or amplitude area of the marker.</summary>
         public override bool IsPositionOver(int x, int y, bool useDIP = false)
@@ -339,21 +339,21 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
             // The drag start offsets are measured from the symbol's anchor. Flag shapes are
             // anchored at the bottom-left, adding the full height; other shapes are anchored at
             // the centre. Example: with a 10x10 rectangle, the centre adds 5 to each offset.
-            nvjfm = nvjfk;
-            nvjfn = nvjfl;
+            natkb = natjz;
+            natkc = natka;
             if (IsUseAmplitudeForScaling())
             {
-                m_iDragOffsetX = m_iSymbolX - nvjfk;
-                m_iDragOffsetY = (int)(m_iSymbolY - nvjfl + GetShapeHeight());
+                m_iDragOffsetX = m_iSymbolX - natjz;
+                m_iDragOffsetY = (int)(m_iSymbolY - natka + GetShapeHeight());
             }
             else
             {
-                m_iDragOffsetX = (int)(m_iSymbolX - nvjfk + GetShapeWidth() / 2.0f);
-                m_iDragOffsetY = (int)(m_iSymbolY - nvjfl + GetShapeHeight() / 2.0f);
+                m_iDragOffsetX = (int)(m_iSymbolX - natjz + GetShapeWidth() / 2.0f);
+                m_iDragOffsetY = (int)(m_iSymbolY - natka + GetShapeHeight() / 2.0f);
             }
 
             // Clears cached points so the first drag frame is redrawn.
-            if (m_drawPoints != null) { m_drawPoints.xblck(); }
+            if (m_drawPoints != null) { m_drawPoints.MarkVertexDataDirty(); }
         }
 
         /// <summary>item DragStart position is relative to Value (shape) now, not reflective of item's [top-left] corner.</summary>
@@ -386,7 +386,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
         internal override void ExecPropertyChanged(object e, object m, uint e1, string st = "")
         {
             // Any dirtying clears cached draw points so they are rebuilt on the next render.
-            if (m_drawPoints != null) { m_drawPoints.xblck(); }
+            if (m_drawPoints != null) { m_drawPoints.MarkVertexDataDirty(); }
             base.ExecPropertyChanged(this, m, e1, st);
         }
 
@@ -486,7 +486,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
             ChartTools.Check(ref fill.m_colorRD, f.m_colorRD, ref fill.m_colorUI);
             // The gradient colour is rebuilt from the source's UI colour, while the main colour is
             // copied from the render colour.
-            ChartTools.Check(ref fill.m_colorGradientRD, tcwxo.hqdsx(f.m_colorGradientUI), ref fill.m_colorGradientUI);
+            ChartTools.Check(ref fill.m_colorGradientRD, tcwxo.cwndp(f.m_colorGradientUI), ref fill.m_colorGradientUI);
             fill.m_enumGradientFillType = f.m_enumGradientFillType;
             fill.m_enumStyle = f.m_enumStyle;
             return fill;
@@ -508,12 +508,12 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
         private void setc(System.Drawing.Color c)
         {
             m_colorUI = c;
-            m_colorRD = tcwxo.hqdsx(m_colorUI);
+            m_colorRD = tcwxo.cwndp(m_colorUI);
         }
         private void setr(System.Drawing.Color c)
         {
             m_colorGradientUI = c;
-            m_colorGradientRD = tcwxo.hqdsx(m_colorGradientUI);
+            m_colorGradientRD = tcwxo.cwndp(m_colorGradientUI);
         }
 
         internal override bool ChangeParentChartNode(IChartNodeInt parent)
@@ -528,8 +528,8 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
         [OnDeserialized]
         protected void OnDeserialized(StreamingContext context)
         {
-            m_colorRD = tcwxo.hqdsx(m_colorUI);
-            m_colorGradientRD = tcwxo.hqdsx(m_colorGradientUI);
+            m_colorRD = tcwxo.cwndp(m_colorUI);
+            m_colorGradientRD = tcwxo.cwndp(m_colorGradientUI);
         }
 
         #region --Public properties.

@@ -47,7 +47,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
         public PolarEventMarker(ViewPolar owner, AxisPolar axis, PointShapeStyle symbol, double angleValue, double amplitude, EventMarkerTitle label, PointInt offset) : base(owner)
         {
             // Set data.
-            nvjgb = axis;
+            natkr = axis;
             if (axis != null && owner != null)
             {
                 // Stores the axis position, so ChainChildren can find the axis again later; this
@@ -88,7 +88,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
         {
             bool result = base.ChainChildren(parent);
 
-            if (tcwxo.hqdps(nvjeq, false))
+            if (tcwxo.ErrorOccuredCheckSkipMany(nvjeq, false))
             {
                 // Update axis reference if needed
                 if (nvjeq.m_viewPolar.m_listAxesPolar.Count > 0)
@@ -97,7 +97,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                     // always reassigned when any axis exists.
                     if (nvjeq.m_viewPolar.m_listAxesPolar.Count <= this.m_iAssignPolarAxisIndex)
                         this.m_iAssignPolarAxisIndex = 0;
-                    nvjgb = nvjeq.m_viewPolar.m_listAxesPolar[m_iAssignPolarAxisIndex];
+                    natkr = nvjeq.m_viewPolar.m_listAxesPolar[m_iAssignPolarAxisIndex];
                 }
             }
 
@@ -108,7 +108,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
         protected override void SetItemDragPosition(int x, int y, bool FinalPosition)
         {
             // A marker with no axis cannot be positioned and is not moved.
-            if (nvjgb == null) { return; }
+            if (natkr == null) { return; }
 
             try
             {
@@ -122,13 +122,13 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                     {
                         // In "All" mode the closest-point search runs twice: first to find the
                         // series, then again on that series' axis after switching to it.
-                        nvjgb.m_ViewBase.FindClosestPoint(new PointFloat(x, y), ref xy);
+                        natkr.m_ViewBase.FindClosestPoint(new PointFloat(x, y), ref xy);
 
                         // update axis from the series found
-                        this.m_iAssignPolarAxisIndex = nvjgb.m_ViewBase.seriesFound.m_iAssignPolarAxisIndex;
-                        nvjgb = nvjgb.m_ViewBase.seriesFound.nvjgb;
+                        this.m_iAssignPolarAxisIndex = natkr.m_ViewBase.seriesFound.m_iAssignPolarAxisIndex;
+                        natkr = natkr.m_ViewBase.seriesFound.natkr;
 
-                        nvjgb.m_ViewBase.FindClosestPoint(new PointFloat(x, y), ref xy);
+                        natkr.m_ViewBase.FindClosestPoint(new PointFloat(x, y), ref xy);
                     }
                     else
                     {
@@ -137,18 +137,18 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                         {
                             // reset AxisPolar
                             this.m_iAssignPolarAxisIndex = series.m_iAssignPolarAxisIndex;
-                            nvjgb = series.nvjgb;
+                            natkr = series.natkr;
 
                             double outPhase;
                             // Snapping happens only when the selected series is alive and allows
                             // snapping; otherwise the dragged point is used unchanged.
-                            xy = nvjgb.m_ViewBase.FindClosestPoint(new PointFloat(x, y), series, out outPhase);
+                            xy = natkr.m_ViewBase.FindClosestPoint(new PointFloat(x, y), series, out outPhase);
                         }
                     }
                 }
 
                 // use cartesian to polar to calc new position
-                nvjgb.CalcAngleAmpFromXY(xy.X, xy.Y, nvjgb.nvksv/2d, out outAngle, out outRadius);
+                natkr.CalcAngleAmpFromXY(xy.X, xy.Y, natkr.nvksv/2d, out outAngle, out outRadius);
 
                 // check if value has changed
                 if (m_dAngleRad != outAngle || m_dAmplitude != outRadius)
@@ -211,7 +211,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
             get
             {
                 ViewPolar view = (ViewPolar)nvjep;
-                if (view != null && nvjgb != null) { return view.m_listAxesPolar.IndexOf(nvjgb); }
+                if (view != null && natkr != null) { return view.m_listAxesPolar.IndexOf(natkr); }
                 return m_iAssignPolarAxisIndex;
             }
             set
@@ -219,16 +219,16 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                 ViewPolar view = (ViewPolar)nvjep;
                 if (view != null)
                 {
-                    AxisPolar a = nvjgb;
-                    if (value == -1) { nvjgb = null; }
+                    AxisPolar a = natkr;
+                    if (value == -1) { natkr = null; }
                     else if (value >= 0 && value < view.m_listAxesPolar.Count)
                     {
-                        nvjgb = view.m_listAxesPolar[value];
+                        natkr = view.m_listAxesPolar[value];
                     }
-                    else { throw new System.Exception(tcxcn.pwimw(53516)); }
+                    else { throw new System.Exception(tcxcn.ljpln(53516)); }
                     // Marks the view dirty only when the assigned axis instance changes; -1
                     // unassigns the axis, and values outside the list throw.
-                    if (nvjgb != a) { ExecPropertyChanged(this, this, 96); }
+                    if (natkr != a) { ExecPropertyChanged(this, this, 96); }
                 }
                 // Stored even when there is no owning view, so it can be used when the marker is
                 // chained later.

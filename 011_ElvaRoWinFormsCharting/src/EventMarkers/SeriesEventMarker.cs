@@ -42,7 +42,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
         /// Tip icon drawing object to handle label hit test.
         /// </summary>
         [NonSerialized()]
-        internal tcwpc luqsf;
+        internal tcwpc sqddz;
 
         /// <summary>
         /// Graphics drawing object.
@@ -69,7 +69,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
             // from the series.
             if (owner != null)
             {
-                nvjfz = owner.nvjfz;
+                natkp = owner.natkp;
                 nvjga = owner.nvjga;
             }
 			InitValues();
@@ -93,7 +93,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
             // them to the base class.
             if(disposing)
             {
-                tcwpc.fdmrp(luqsf);
+                tcwpc.fdmrp(sqddz);
                 tcwpc.fdmrp(luqsg);
             }
             base.Dispose(disposing);
@@ -115,7 +115,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
             // the first layout.
             if (owner != null)
             {
-                nvjfz = owner.nvjfz;
+                natkp = owner.natkp;
                 nvjga = owner.nvjga;
             }
             // The vertical mode is set before InitValues, because InitValues chooses the drag
@@ -189,28 +189,28 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                     nvkmv = new tcxae();
                 }
                 nvkmv.qmgvg = m_symbol.m_bAntialiasing;
-                nvkmv.qmgvb = m_symbol.nvjek;
-                nvkmv.qmgvc = m_symbol.m_iBitmapAlphaLevel;
+                nvkmv.m_bitmapImage = m_symbol.nvjek;
+                nvkmv.m_iBitmapAlphaLevel = m_symbol.m_iBitmapAlphaLevel;
                 nvkmv.qmgvf = m_symbol.m_bUseImageSize;
-                nvkmv.qmguo = m_symbol.nvjel;
+                nvkmv.qmguo = m_symbol.natir;
                 nvkmv.qmgur = m_symbol.m_color1UI;
-                nvkmv.qmgup = m_symbol.nvjem;
+                nvkmv.qmgup = m_symbol.natis;
                 nvkmv.qmgus = m_symbol.m_color2UI;
-                nvkmv.qmguq = m_symbol.nvjgf;
+                nvkmv.qmguq = m_symbol.natkv;
                 nvkmv.qmgut = m_symbol.m_color3UI;
-                nvkmv.qmgvd = m_symbol.nvjgg;
+                nvkmv.qmgvd = m_symbol.natkw;
                 nvkmv.qmgve = m_symbol.m_colorBitmapImageTintUI;
-                nvkmv.qmguy = m_symbol.nvjge;
+                nvkmv.qmguy = m_symbol.natku;
                 nvkmv.qmguz = m_symbol.m_colorBorderUI;
                 nvkmv.qmguw = m_symbol.m_enumGradientFill;
                 nvkmv.qmguv = m_symbol.m_enumLinearGradientDirection;
                 nvkmv.qmguu = m_symbol.m_dAngle;
                 nvkmv.qmgvh = m_symbol.m_dBodyThickness;
                 nvkmv.qmgux = m_symbol.m_dBorderWidth;
-                nvkmv.qmgun = m_symbol.m_dHeight;
-                nvkmv.qmgum = m_symbol.m_dWidth;
-                nvkmv.qmgvi = m_symbol.nvjgh;
-                nvkmv.qmgvj = m_symbol.nvjgi;
+                nvkmv.m_dHeight = m_symbol.m_dHeight;
+                nvkmv.m_dWidth = m_symbol.m_dWidth;
+                nvkmv.qmgvi = m_symbol.natkx;
+                nvkmv.qmgvj = m_symbol.natky;
                 nvkmv.qmgva = GetShapeShape();
                 return nvkmv;
             }
@@ -300,7 +300,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
         /// <summary>
         /// This reads -1 and ignores writes when there is no symbol.
         /// </summary>
-        internal override int yinxy
+        internal override int srxsa
         {
             get
             {
@@ -333,9 +333,9 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
 
 			#region Create symbol
 			m_symbol = new SeriesMarkerPointShapeStyle(this);					
-			ChartTools.cyjff(ref m_symbol.m_color1UI, Color.Red,    ref m_symbol.nvjel);
-			ChartTools.cyjff(ref m_symbol.m_color2UI, Color.Black,  ref m_symbol.nvjem);
-			ChartTools.cyjff(ref m_symbol.m_color3UI, Color.Yellow, ref m_symbol.nvjgf);
+			ChartTools.cyjff(ref m_symbol.m_color1UI, Color.Red,    ref m_symbol.natir);
+			ChartTools.cyjff(ref m_symbol.m_color2UI, Color.Black,  ref m_symbol.natis);
+			ChartTools.cyjff(ref m_symbol.m_color3UI, Color.Yellow, ref m_symbol.natkv);
 			m_symbol.m_enumLinearGradientDirection = Direction.Right;
 			m_symbol.m_enumShape = SeriesMarkerPointShape.Rectangle;
 			m_symbol.m_dHeight = 10;
@@ -351,7 +351,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
             if (releaseObjects)
             {
                 tcwpc.fdmrr(ref luqsg);
-                tcwpc.fdmrr(ref luqsf);
+                tcwpc.fdmrr(ref sqddz);
             }
             base.FreeDrawData(releaseObjects);
 
@@ -421,9 +421,9 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                         return true;
                     }
                 }
-                if (tcwxo.hqdps(nvjeq, false) && (nvjeq.m_rd != null))
+                if (tcwxo.ErrorOccuredCheckSkipMany(nvjeq, false) && (nvjeq.m_rd != null))
                 {
-                    return nvjeq.m_rd.mcrkw(luqsf, x, y);
+                    return nvjeq.m_rd.xwzfa(sqddz, x, y);
                 }
             }
             return false;
@@ -451,17 +451,17 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
             SeriesBaseXY series = (SeriesBaseXY)nvjep;
             // A series without both axes cannot map pixels to values, so the event is treated as
             // unhandled even if the base call handled it.
-            if(series.nvjfz == null || series.nvjga == null)
+            if(series.natkp == null || series.nvjga == null)
             {
                 return false;
             }
-            nvjfz = series.nvjfz;
+            natkp = series.natkp;
             nvjga = series.nvjga;
 
             // When a hollow Y-axis marker first goes from selecting into dragging, the stored
             // pixel offsets are reset. The marker then follows the mouse exactly instead of
             // keeping the grab offset. The X offset is only reset when X is free (AtXValue).
-            if (nvjfg == InteractionState.Selecting && nvjff == InteractionState.Drag
+            if (nvjfg == InteractionState.Selecting && natjo == InteractionState.Drag
                 && rspvp())
             {
                 if (m_enumHorizPosition == SeriesEventMarkerHorizontalPosition.AtXValue)
@@ -471,13 +471,13 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                 nvjtt = 0;
             }
 
-            if (nvjff == InteractionState.Drag)
+            if (natjo == InteractionState.Drag)
             {
                 int x, y;
                 rspvt(out x, out y);
 
                 double xTempValue;
-                nvjfz.ctlmm(x, out xTempValue, m_bClipInsideGraph);
+                natkp.ctlmm(x, out xTempValue, m_bClipInsideGraph);
 
                 double yTempValue;
                 nvjga.umqdy(y, out yTempValue);
@@ -487,32 +487,32 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
 
                 // A sweeping axis can show two data pages. ctlmd tells which one is under the
                 // pointer; otherwise page 0 is used.
-                int iDataNo = nvjfz.m_enumScrollMode == XAxisScrollMode.Sweeping ? nvjfz.ctlmd(x) : 0;
+                int iDataNo = natkp.m_enumScrollMode == XAxisScrollMode.Sweeping ? natkp.ctlmd(x) : 0;
 
                 tcxab xAndYAxes;
                 // If the pointer's page has no axis range, the first stored range for page 0 or
                 // page 1 is used as a fallback. With neither available the drag is ignored and
                 // only a state change triggers a redraw.
-                if (!nvjfz.ctlmf(x, iDataNo, out xAndYAxes))
+                if (!natkp.ctlmf(x, iDataNo, out xAndYAxes))
                 {
-                    if (iDataNo == 0 && 0 < nvjfz.nvkuc.vumsz.Count)
+                    if (iDataNo == 0 && 0 < natkp.nvkuc.vumsz.Count)
                     {
-                        xAndYAxes = nvjfz.nvkuc.vumsz[0];
+                        xAndYAxes = natkp.nvkuc.vumsz[0];
                     }
-                    else if (iDataNo == 1 && 0 < nvjfz.nvkuc.vumta.Count)
+                    else if (iDataNo == 1 && 0 < natkp.nvkuc.vumta.Count)
                     {
-                        xAndYAxes = nvjfz.nvkuc.vumta[0];
+                        xAndYAxes = natkp.nvkuc.vumta[0];
                     }
                 }
 
                 if (xAndYAxes == null)
                 {
-                    nvjfh = nvjfh || nvjfg != nvjff;
+                    natjr = natjr || nvjfg != natjo;
 
                     return result;
                 }
 
-                ApplyDragValues(xAndYAxes.esqoj, xAndYAxes.esqok);
+                ApplyDragValues(xAndYAxes.oqoio, xAndYAxes.oqoip);
 				
                 // The event is raised only for a real change of a visible marker. Value equality
                 // uses Equals, so NaN compared to NaN counts as unchanged.
@@ -532,15 +532,15 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
 
                     // A handler may cancel rendering, but an ongoing drag always redraws so the
                     // marker keeps following the mouse.
-                    nvjfh = nvjfh || !bCancelRendering;
-                    if (nvjff == InteractionState.Drag)
+                    natjr = natjr || !bCancelRendering;
+                    if (natjo == InteractionState.Drag)
                     {
-                        nvjfh = true;
+                        natjr = true;
                     }
                 }
                 else
                 {
-                    nvjfh = nvjfh || nvjfg != nvjff;
+                    natjr = natjr || nvjfg != natjo;
                 }
             }
 
@@ -626,7 +626,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                     {
                         SampleDataSeries sampleDataSeries = nvjep as SampleDataSeries;
                         srcPointIndex = sampleDataSeries.aiyui(nvjfx.X);
-                        if ((srcPointIndex + 1) < sampleDataSeries.nvjrc
+                        if ((srcPointIndex + 1) < sampleDataSeries.natwq
                             && (Math.Abs(nvjfx.X - dataSeries.ycjiy(srcPointIndex + 1))
                                 < Math.Abs(nvjfx.X - dataSeries.ycjiy(srcPointIndex))))
                         {
@@ -680,20 +680,20 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
 			// starts from the marker's own values.
 			if(nvjfy)//interactive
 			{
-				if (!ChartTools.cyjej(nvjfx.X) && !ChartTools.cyjej(nvjfx.Y))
+				if (!ChartTools.whynn(nvjfx.X) && !ChartTools.whynn(nvjfx.Y))
 				{
-					x = (int)series.nvjfz.ctlml(nvjfx.X, xMin, xMax);
+					x = (int)series.natkp.xqrng(nvjfx.X, xMin, xMax);
 					y = (int)series.nvjga.ValueToCoord(nvjfx.Y, false);
 				}
 				else
 				{
-					x = nvjfk + nvjfo;
-					y = nvjfl + nvjfp;
+					x = natjz + natkd;
+					y = natka + natke;
 				}
 			}
 			else
 			{
-				x = (int)series.nvjfz.ctlml(m_dXValue, xMin, xMax);
+				x = (int)series.natkp.xqrng(m_dXValue, xMin, xMax);
 				y = (int)series.nvjga.ValueToCoord(m_dYValue, false);
 			}
 
@@ -702,7 +702,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
             {
                 result.CoordBottom = result.CoordTop = series.nvjga.ValueToCoord(yResult, false);
                 result.MinIndex = index;
-                result.NearestX = series.nvjfz.ctlml(xResult, xMin, xMax);
+                result.NearestX = series.natkp.xqrng(xResult, xMin, xMax);
                 result.PointCount = 1;
                 result.SolveStatus = LineSeriesSolveStatus.OK;
             }
@@ -730,20 +730,20 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
 
             if (nvjfy)//interactive
             {
-                if (!ChartTools.cyjej(nvjfx.X) && !ChartTools.cyjej(nvjfx.Y))
+                if (!ChartTools.whynn(nvjfx.X) && !ChartTools.whynn(nvjfx.Y))
                 {
-                    x = (int)series.nvjfz.ctlml(nvjfx.X, xMin, xMax);
+                    x = (int)series.natkp.xqrng(nvjfx.X, xMin, xMax);
                     y = (int)series.nvjga.ValueToCoord(nvjfx.Y, false);
                 }
                 else
                 {
-                    x = nvjfk + nvjfo;
-                    y = nvjfl + nvjfp;
+                    x = natjz + natkd;
+                    y = natka + natke;
                 }
             }
             else
             {
-                x = (int)series.nvjfz.ctlml(m_dXValue, xMin, xMax);
+                x = (int)series.natkp.xqrng(m_dXValue, xMin, xMax);
                 y = (int)series.nvjga.ValueToCoord(m_dYValue, false);
             }
 
@@ -752,7 +752,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
             {
                 result.CoordBottom = result.CoordTop = series.nvjga.ValueToCoord(yResult, false);
                 result.MinIndex = index;
-                result.NearestX = series.nvjfz.ctlml(xResult, xMin, xMax);
+                result.NearestX = series.natkp.xqrng(xResult, xMin, xMax);
                 result.PointCount = 1;
                 result.SolveStatus = LineSeriesSolveStatus.OK;
             }
@@ -768,13 +768,13 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
         {
             if (nvjfy)
             {
-                x = nvjfk + nvjts + nvjfo;
-                y = nvjfl + nvjtt + nvjfp;
+                x = natjz + nvjts + natkd;
+                y = natka + nvjtt + natke;
             }
             else
             {
-                x = (int)nvjfz.ctlmj(m_dXValue, false);
-                y = (int)nvjga.umqef(m_dYValue);
+                x = (int)natkp.xqrne(m_dXValue, false);
+                y = (int)nvjga.faozf(m_dYValue);
             }
         }
 
@@ -785,23 +785,23 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
         /// </summary>
         protected override void SetItemDragPosition(int x, int y, bool FinalPosition)
         {
-            if(tcwxo.hqdps(nvjeq, false) && nvjeq.m_viewXY != null)
+            if(tcwxo.ErrorOccuredCheckSkipMany(nvjeq, false) && nvjeq.m_viewXY != null)
             {
 
                 //for Y vertical series drag - stay at vertical range
                 double xTempValue;
 
-                AxisX xAxis = nvjfz;
+                AxisX xAxis = natkp;
                 AxisY yAxis = nvjga;
 
                 // Axes missing on the marker are copied from the owning series. If the series also
                 // lacks one, the drag is ignored.
-                if (nvjfz == null || nvjga == null)
+                if (natkp == null || nvjga == null)
                 {
                     if (nvjep is SeriesBaseXY)
                     {
                         SeriesBaseXY series = nvjep as SeriesBaseXY;
-                        nvjfz = xAxis = series.nvjfz;
+                        natkp = xAxis = series.natkp;
                         nvjga = yAxis = series.nvjga;
                         if (xAxis == null)
                         {
@@ -828,9 +828,9 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                         {
                             yTemp = nvjeq.m_viewXY.m_iMarginTop;
                         }
-                        else if (nvjeq.oapch - nvjeq.m_viewXY.m_iMarginBottom < yTemp)
+                        else if (nvjeq.lmtcs - nvjeq.m_viewXY.m_iMarginBottom < yTemp)
                         {
-                            yTemp = nvjeq.oapch - nvjeq.m_viewXY.m_iMarginBottom;
+                            yTemp = nvjeq.lmtcs - nvjeq.m_viewXY.m_iMarginBottom;
                         }
                     }
                     yAxis.umqdy(yTemp, out yTempValue);
@@ -853,7 +853,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
         /// when the marker should not be drawn. trackingUpdated and groupUpdateNeeded are only ever
         /// raised, never cleared, so the caller can collect them across markers.
         /// </summary>
-        internal bool rspvu(kerxa solveByCoord, ViewXY view, SeriesBaseXY xySeries,
+        internal bool rspvu(dgjti solveByCoord, ViewXY view, SeriesBaseXY xySeries,
             AxisX xAxis, double xMin, double xMax, int segmentIndex, int segmentCount, int sweepPageIndex,
             float graphLeft, float graphRight, float graphTop, float graphHeight, double sweepPosition, double rangeStart, double rangeEnd, bool requestTracking,
             ref bool trackingUpdated, ref bool groupUpdateNeeded, out bool showTooltip, out float coordX, out float coordY, out float coordY2)
@@ -868,14 +868,14 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
             }
 
             // Only markers whose series uses this X axis are laid out in this pass.
-            if (xySeries.nvjfz != xAxis)
+            if (xySeries.natkp != xAxis)
             {
                 return false;
             }
 
             // A marker without a usable X is not drawn. A missing Y only matters when the Y is
             // taken from YValue; tracking and fixed positions do not need it.
-            if (ChartTools.cyjej(m_dXValue) || m_enumVertPosition == SeriesEventMarkerVerticalPosition.AtYValue && ChartTools.cyjej(m_dYValue))
+            if (ChartTools.whynn(m_dXValue) || m_enumVertPosition == SeriesEventMarkerVerticalPosition.AtYValue && ChartTools.whynn(m_dYValue))
             {
                 return false;
             }
@@ -887,7 +887,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                 return false;
             }
 
-            nvjfz = xySeries.nvjfz;
+            natkp = xySeries.natkp;
             nvjga = xySeries.nvjga;
 
             LineSeriesCoordinateSolveResult solveResult = new LineSeriesCoordinateSolveResult();
@@ -926,7 +926,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                             // aiyui returns one index. The neighbour to its right is taken when it
                             // is strictly closer. For example, with samples at 1.0 and 2.0, X 1.6
                             // snaps to 2.0, while 1.5 stays at 1.0.
-                            if ((srcPointIndex + 1) < sampleDataSeries.nvjrc)
+                            if ((srcPointIndex + 1) < sampleDataSeries.natwq)
                             {
                                 double xValueNext = dataSeries.ycjiy(srcPointIndex + 1);
                                 if (Math.Abs(m_dXValue - xValueNext)
@@ -944,7 +944,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                         if (0 <= srcPointIndex)
                         {
                             xValue = dataSeries.ycjiy(srcPointIndex);
-                            solveResult.CoordTop = solveResult.CoordBottom = nvjga.umqef(dataSeries.ycjiz(srcPointIndex));
+                            solveResult.CoordTop = solveResult.CoordBottom = nvjga.faozf(dataSeries.ycjiz(srcPointIndex));
                         }
                         else
                         {
@@ -955,7 +955,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                     if (0 <= srcPointIndex)
                     {
                         solveResult.MinIndex = srcPointIndex;
-                        solveResult.NearestX = (float)xAxis.ctlml(xValue, xMin, xMax);
+                        solveResult.NearestX = (float)xAxis.xqrng(xValue, xMin, xMax);
                         solveResult.PointCount = 1;
                         solveResult.SolveStatus = LineSeriesSolveStatus.OK;
                     }
@@ -978,7 +978,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                     // [graphLeft, graphRight) are always kept.
                     if (m_bClipInsideGraph
                         && !(xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling && graphLeft <= coordX && coordX < graphRight)
-                        && (graphLeft > coordX + yinxx.qmgum / 2.0 || coordX - yinxx.qmgum / 2.0 > graphRight))
+                        && (graphLeft > coordX + yinxx.m_dWidth / 2.0 || coordX - yinxx.m_dWidth / 2.0 > graphRight))
                     {
                         return false;
                     }
@@ -1008,12 +1008,12 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                 }
                 else
                 {
-                    coordX = (float)xAxis.ctlmk(xMin, rangeStart, rangeEnd, m_dXValue, sweepPosition, sweepPageIndex, graphLeft, graphRight);
+                    coordX = (float)xAxis.xqrnf(xMin, rangeStart, rangeEnd, m_dXValue, sweepPosition, sweepPageIndex, graphLeft, graphRight);
                 }
             }
             else//not snap to points
             {
-                coordX = (float)xAxis.ctlmk(xMin, rangeStart, rangeEnd, m_dXValue, sweepPosition, sweepPageIndex, graphLeft, graphRight);
+                coordX = (float)xAxis.xqrnf(xMin, rangeStart, rangeEnd, m_dXValue, sweepPosition, sweepPageIndex, graphLeft, graphRight);
             }
 
 			bool isTrackable = xySeries is ITrackable;
@@ -1139,7 +1139,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
 
                             if (xySeries is HighLowSeriesBase)
                             {
-                                (xySeries as HighLowSeriesBase).bdpkt(ref nearestY, solveResult, true, ref coordY, ref coordY2, xMin, xMax);
+                                (xySeries as HighLowSeriesBase).GetActualCoordinateAtCursor(ref nearestY, solveResult, true, ref coordY, ref coordY2, xMin, xMax);
                                 coordY = coordY2;
                                 showTooltip = coordY2 != coordY;
                             }
@@ -1160,11 +1160,11 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
 
 
                 case SeriesEventMarkerVerticalPosition.AtYValue:
-                    coordY = nvjga.umqef(m_dYValue);
+                    coordY = nvjga.faozf(m_dYValue);
                     break;
 
                 case SeriesEventMarkerVerticalPosition.ZeroLevel:
-                    coordY = nvjga.umqef(0);
+                    coordY = nvjga.faozf(0);
                     break;
 
                 case SeriesEventMarkerVerticalPosition.YAxisTop:
@@ -1193,7 +1193,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                 if (!isTrackable && !(xySeries is FreeformPointLineSeries) || m_enumVertPosition == SeriesEventMarkerVerticalPosition.AtYValue)
                 {
                     //if user drags the maker insted of point - drag should keep its y coordinate not jump to track series
-                    coordY = nvjga.umqef(nvjfx.Y);
+                    coordY = nvjga.faozf(nvjfx.Y);
                 }
             }
             else
@@ -1219,7 +1219,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                 coordY2 += m_offset.m_iY;
             }
             // A successful layout clears the pending-redraw flag that ycjuo raises.
-            nvjfh = false;
+            natjr = false;
             return true;
         }
 
@@ -1277,10 +1277,10 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                 if (nvjep != null && !(nvjep is ITrackable) && !(nvjep is FreeformPointLineSeries)
 				    && value == SeriesEventMarkerVerticalPosition.SnapToPoints)
                 {
-					if(tcwxo.hqdps(nvjeq, false))
+					if(tcwxo.ErrorOccuredCheckSkipMany(nvjeq, false))
 					{
                         nvjeq.qbtwo(MessageSeverity.Information, MessageType.InvalidPropertySetting, this,
-                            tcxcn.pwimw(53975));
+                            tcxcn.ljpln(53975));
 					}
                     return;
                 }

@@ -40,12 +40,12 @@ namespace ElvaRo.WinForms.Charting.Internal
       // or removing from the copy's lists leaves the original's lists as they are.
       foreach (tcxab origTool in PrimaryTools)
       {
-        results.PrimaryTools.Add(origTool.tiskf());
+        results.PrimaryTools.Add(origTool.Clone());
       }
 
       foreach (tcxab origTool in SecondaryTools)
       {
-        results.SecondaryTools.Add(origTool.tiskf());
+        results.SecondaryTools.Add(origTool.Clone());
       }
 
       // The options are cloned, so changing the copy's texts, threshold or factor leaves the

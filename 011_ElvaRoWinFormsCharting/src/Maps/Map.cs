@@ -33,19 +33,19 @@ namespace ElvaRo.WinForms.Charting.Maps
 		/// <param name="axisY">Y axis of the map.</param>
 		public Map(IChartNode owner, AxisX axisX, AxisY axisY) : base(owner)
 		{
-			this.nvjqm = axisY;
-			this.nvjql = axisX;
+			this.natwb = axisY;
+			this.natwa = axisX;
 			this.nvjkt = this.nvjep as ViewXY;
 			if (this.nvjkt != null
 				&& this.nvjkt.m_zoomPanOptions != null
 				&& this.m_mapType != MapType.Off
-				&& this.nvjqm != null
-				&& this.nvjql != null)
+				&& this.natwb != null
+				&& this.natwa != null)
 			{
 				// With the view's aspect ratio locked, mouse scaling of the axes is turned off, so
 				// the user cannot distort the map.
-				this.nvjql.m_bAllowMouseScaling = (this.nvjkt.m_zoomPanOptions.m_aspectRatio.m_aspectRatio == ViewAspectRatio.Off);
-				this.nvjqm.m_bAllowMouseScaling = (this.nvjkt.m_zoomPanOptions.m_aspectRatio.m_aspectRatio == ViewAspectRatio.Off);
+				this.natwa.m_bAllowMouseScaling = (this.nvjkt.m_zoomPanOptions.m_aspectRatio.m_aspectRatio == ViewAspectRatio.Off);
+				this.natwb.m_bAllowMouseScaling = (this.nvjkt.m_zoomPanOptions.m_aspectRatio.m_aspectRatio == ViewAspectRatio.Off);
 			}
 			// Initialize runs after the axes are stored. The axes are set again later through
 			// ysrit.
@@ -243,17 +243,17 @@ namespace ElvaRo.WinForms.Charting.Maps
 			if (this.nvjkt != null
 				&& this.nvjkt.m_zoomPanOptions != null
 				&& this.m_mapType != MapType.Off
-				&& this.nvjqm != null
-				&& this.nvjql != null)
+				&& this.natwb != null
+				&& this.natwa != null)
 			{
-				this.nvjql.m_bAllowMouseScaling = (this.nvjkt.m_zoomPanOptions.m_aspectRatio.m_aspectRatio == ViewAspectRatio.Off);
-				this.nvjqm.m_bAllowMouseScaling = (this.nvjkt.m_zoomPanOptions.m_aspectRatio.m_aspectRatio == ViewAspectRatio.Off);
+				this.natwa.m_bAllowMouseScaling = (this.nvjkt.m_zoomPanOptions.m_aspectRatio.m_aspectRatio == ViewAspectRatio.Off);
+				this.natwb.m_bAllowMouseScaling = (this.nvjkt.m_zoomPanOptions.m_aspectRatio.m_aspectRatio == ViewAspectRatio.Off);
 
 				// Content is loaded only when the owner is a ViewXY with zoom options and both
 				// axes are set. Otherwise only the type and name change.
 				this.sqrze(true);
 			}
-			this.nvkjg = true;
+			this.naupz = true;
 			// 1024 is the map-change flag passed to the owner. Other setters use 16384.
 			this.ysris(this, this, 1024u, "");
 
@@ -261,12 +261,12 @@ namespace ElvaRo.WinForms.Charting.Maps
 			// even when the file failed.
 			if (this.m_handlerMapChanged != null)
             {
-                if (global::tcwxo.hqdps(this.nvjeq, false))
+                if (global::tcwxo.ErrorOccuredCheckSkipMany(this.nvjeq, false))
                 {
                     MapChangedEventArgs map_changedEventArgs = new MapChangedEventArgs();
                     map_changedEventArgs.NewMapName = this.m_strFileName;
                     map_changedEventArgs.OldMapName = strFN;
-                    _ = this.nvjeq.qbtua(this.m_handlerMapChanged, new object[] { this, map_changedEventArgs });
+                    _ = this.nvjeq.RuntimeInvoke(this.m_handlerMapChanged, new object[] { this, map_changedEventArgs });
                 }
             }
         }
@@ -375,7 +375,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 			// Any folder and extension are dropped. Only the bare name is kept and used to find
 			// the file under Path.
 			this.m_strFileName = System.IO.Path.GetFileNameWithoutExtension(fileName);
-			this.nvkjg = true;
+			this.naupz = true;
 			// The map type follows the name, so a custom file name switches the type to Other.
 			this.UpdateMapTypeFromFileName();
 
@@ -395,11 +395,11 @@ namespace ElvaRo.WinForms.Charting.Maps
 			if (this.nvjkt != null
 				&& this.nvjkt.m_zoomPanOptions != null
 				&& this.m_mapType != MapType.Off
-				&& this.nvjqm != null
-				&& this.nvjql != null)
+				&& this.natwb != null
+				&& this.natwa != null)
 			{
-				this.nvjql.m_bAllowMouseScaling = (this.nvjkt.m_zoomPanOptions.m_aspectRatio.m_aspectRatio == ViewAspectRatio.Off);
-				this.nvjqm.m_bAllowMouseScaling = (this.nvjkt.m_zoomPanOptions.m_aspectRatio.m_aspectRatio == ViewAspectRatio.Off);
+				this.natwa.m_bAllowMouseScaling = (this.nvjkt.m_zoomPanOptions.m_aspectRatio.m_aspectRatio == ViewAspectRatio.Off);
+				this.natwb.m_bAllowMouseScaling = (this.nvjkt.m_zoomPanOptions.m_aspectRatio.m_aspectRatio == ViewAspectRatio.Off);
 
 				this.sqrze(true);
 			}
@@ -577,9 +577,9 @@ namespace ElvaRo.WinForms.Charting.Maps
 				{
 					this.m_iYAxisIndex = 0;
 				}
-				this.nvjqm = this.nvjkt.m_listYAxes[this.m_iYAxisIndex];
+				this.natwb = this.nvjkt.m_listYAxes[this.m_iYAxisIndex];
 			}
-			this.nvkjg = true;
+			this.naupz = true;
 		}
 		#endregion
 
@@ -601,9 +601,9 @@ namespace ElvaRo.WinForms.Charting.Maps
 				{
 					this.m_iXAxisIndex = 0;
 				}
-				this.nvjql = this.nvjkt.m_listXAxes[this.m_iXAxisIndex];
+				this.natwa = this.nvjkt.m_listXAxes[this.m_iXAxisIndex];
 			}
-			this.nvkjg = true;
+			this.naupz = true;
 		}
 		#endregion
 
@@ -769,7 +769,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 			}
 			set
 			{
-				this.m_colorSimpleHighlight = global::tcwxo.hqdsx(value);
+				this.m_colorSimpleHighlight = global::tcwxo.cwndp(value);
 				this.ysris(this, this, 16384u, "");
 			}
 		}
@@ -813,12 +813,12 @@ namespace ElvaRo.WinForms.Charting.Maps
 				{
 					value = -1;
 				}
-				else if (this.nvkix != null && this.nvkix.Length <= value)
+				else if (this.naupq != null && this.naupq.Length <= value)
 				{
-					value = this.nvkix.Length - 1;
+					value = this.naupq.Length - 1;
 				}
 				this.m_iRenderIntensitySeriesBeforeLayerIndex = value;
-				this.nvkjg = true;
+				this.naupz = true;
 
 				this.ysris(this, this, 16384u, "");
 			}
@@ -871,9 +871,9 @@ namespace ElvaRo.WinForms.Charting.Maps
 		[NonSerialized]
 		internal List<MapHeader> nvkiw;
 		[NonSerialized]
-		internal AxisY nvjqm;
+		internal AxisY natwb;
 		[NonSerialized]
-		internal AxisX nvjql;
+		internal AxisX natwa;
 		internal bool m_bChartHasFaultySize;
 		private int m_iMapItemId;
 		#endregion
@@ -1066,7 +1066,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 		{
 			get
 			{
-				return this.nvkix;
+				return this.naupq;
 			}
 		}
 
@@ -1091,7 +1091,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                     this.m_strPath = this.m_strPath.Substring(0, this.m_strPath.Length - 1);
                 }
 
-                this.nvkjg = true;
+                this.naupz = true;
 				// Changing the folder rereads the list of available map headers.
 				this.RefreshMapList();
 
@@ -1121,12 +1121,12 @@ namespace ElvaRo.WinForms.Charting.Maps
 				// The old name is captured before the change, so MapChanged reports both names.
 				if (this.m_handlerMapChanged != null)
 				{
-                    if (global::tcwxo.hqdps(this.nvjeq, false))
+                    if (global::tcwxo.ErrorOccuredCheckSkipMany(this.nvjeq, false))
                     {
                         MapChangedEventArgs map_changedEventArgs = new MapChangedEventArgs();
                         map_changedEventArgs.NewMapName = this.m_strFileName;
                         map_changedEventArgs.OldMapName = strMapname;
-                        _ = this.nvjeq.qbtua(this.m_handlerMapChanged, new object[] { this, map_changedEventArgs });
+                        _ = this.nvjeq.RuntimeInvoke(this.m_handlerMapChanged, new object[] { this, map_changedEventArgs });
                     }
                 }
             }
@@ -1180,12 +1180,12 @@ namespace ElvaRo.WinForms.Charting.Maps
 			this.nvjkt = this.nvjep as ViewXY;
 			// Fitting needs a ViewXY owner with zoom options and a chart at least 2 pixels wide.
 			// Otherwise the call is only marked with m_bChartHasFaultySize and nothing changes.
-			if (this.nvjkt == null || this.nvjeq == null || this.nvjkt.m_zoomPanOptions == null || this.nvjeq.oapci < 2)
+			if (this.nvjkt == null || this.nvjeq == null || this.nvjkt.m_zoomPanOptions == null || this.nvjeq.lmtct < 2)
 			{
 				this.m_bChartHasFaultySize = true;
 				return;
 			}
-			else if (this.nvjeq.oapci == 1000 && this.firstime)
+			else if (this.nvjeq.lmtct == 1000 && this.firstime)
 			{
 				this.firstime = false;
 				this.m_bChartHasFaultySize = true;
@@ -1205,8 +1205,8 @@ namespace ElvaRo.WinForms.Charting.Maps
 
 				// The plot area is the chart size minus the view margins. A zero plot height makes
 				// the ratio infinite, which the size check above does not rule out.
-				double viewWidth = this.nvjeq.oapci - this.nvjkt.m_iMarginLeft - this.nvjkt.m_iMarginRight;
-				double viewHeight = this.nvjeq.oapch - this.nvjkt.m_iMarginTop - this.nvjkt.m_iMarginBottom;
+				double viewWidth = this.nvjeq.lmtct - this.nvjkt.m_iMarginLeft - this.nvjkt.m_iMarginRight;
+				double viewHeight = this.nvjeq.lmtcs - this.nvjkt.m_iMarginTop - this.nvjkt.m_iMarginBottom;
 
 				double viewAspectRatio = viewWidth / viewHeight;
 
@@ -1241,9 +1241,9 @@ namespace ElvaRo.WinForms.Charting.Maps
 			}
 			// The range changes are bracketed by the owner's begin and end update calls, so both
 			// axes change in one redraw.
-			this.nvjeq.qbtro();
-			this.nvjql.SetRange(xMin, xMax);
-			this.nvjqm.SetRange(yMin, yMax);
+			this.nvjeq.GetPacketScreenshotIfCollectionIsactive();
+			this.natwa.SetRange(xMin, xMax);
+			this.natwb.SetRange(yMin, yMax);
 			// This flag is set after every fit that changes the axes.
 			this.nvkjh = true;
 			this.nvjeq.qbtrp(true);
@@ -1280,12 +1280,12 @@ namespace ElvaRo.WinForms.Charting.Maps
         {
             // Writes the axis fields directly, without SetRange, and then notifies the chart with
             // the map-change flag.
-            double deltaX = (this.nvjql.m_dMaximum + this.nvjql.m_dMinimum) / 2 - longitude;
-            double deltaY = (this.nvjqm.m_dMaximum + this.nvjqm.m_dMinimum) / 2 - latitude;
-            this.nvjql.m_dMaximum -= deltaX;
-            this.nvjql.m_dMinimum -= deltaX;
-            this.nvjqm.m_dMaximum -= deltaY;
-            this.nvjqm.m_dMinimum -= deltaY;
+            double deltaX = (this.natwa.m_dMaximum + this.natwa.m_dMinimum) / 2 - longitude;
+            double deltaY = (this.natwb.m_dMaximum + this.natwb.m_dMinimum) / 2 - latitude;
+            this.natwa.m_dMaximum -= deltaX;
+            this.natwa.m_dMinimum -= deltaX;
+            this.natwb.m_dMaximum -= deltaY;
+            this.natwb.m_dMinimum -= deltaY;
             this.ysris(this, this, 1024u, "");
         }
 
@@ -1296,12 +1296,12 @@ namespace ElvaRo.WinForms.Charting.Maps
         public void Center(MapItem mapItem)
         {
             // Centers on the middle of the item's bounding box. A null item throws.
-            double deltaX = (this.nvjql.m_dMaximum + this.nvjql.m_dMinimum) / 2 - (mapItem.nvkjd + mapItem.nvkjc) / 2;
-            double deltaY = (this.nvjqm.m_dMaximum + this.nvjqm.m_dMinimum) / 2 - (mapItem.nvkjf + mapItem.nvkje) / 2;
-            this.nvjql.m_dMaximum -= deltaX;
-            this.nvjql.m_dMinimum -= deltaX;
-            this.nvjqm.m_dMaximum -= deltaY;
-            this.nvjqm.m_dMinimum -= deltaY;
+            double deltaX = (this.natwa.m_dMaximum + this.natwa.m_dMinimum) / 2 - (mapItem.nvkjd + mapItem.nvkjc) / 2;
+            double deltaY = (this.natwb.m_dMaximum + this.natwb.m_dMinimum) / 2 - (mapItem.nvkjf + mapItem.nvkje) / 2;
+            this.natwa.m_dMaximum -= deltaX;
+            this.natwa.m_dMinimum -= deltaX;
+            this.natwb.m_dMaximum -= deltaY;
+            this.natwb.m_dMinimum -= deltaY;
             this.ysris(this, this, 1024u, "");
         }
 
@@ -1312,18 +1312,18 @@ namespace ElvaRo.WinForms.Charting.Maps
         {
             // Null means no map is loaded. Otherwise the outer array always has one entry per
             // layer.
-            if (this.nvkix == null)
+            if (this.naupq == null)
             {
                 return null;
             }
-            int layers = this.nvkix.Length;
+            int layers = this.naupq.Length;
             var result = new MapItem[layers][];
 
             for (int i = 0; i < layers; i++)
             {
-                if (this.nvkix[i] != null)
+                if (this.naupq[i] != null)
                 {
-                    var items = this.nvkix[i].m_aMapItems;
+                    var items = this.naupq[i].m_aMapItems;
                     if (items != null && items.Length > 0)
                     {
                         int itemsCount = items.Length;
@@ -1373,7 +1373,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 
 		#region Layers
 		[NonSerialized]
-		internal bool nvkjg = false;
+		internal bool naupz = false;
 		#region Sorting
 		/// <summary>
 		/// Comparison for sorting cities by population, largest first. Equal populations keep
@@ -1413,7 +1413,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 			string strFileName = this.m_strPath + @"\Map Files\" + this.m_strFileName + ".mcmf";
 			// nvkjt holds the last file whose content loaded successfully. If the same file is
 			// asked for while layers exist, nothing is reread.
-			if (this.nvkjt == strFileName && this.nvkix != null) { return; } // Already loaded.
+			if (this.nvkjt == strFileName && this.naupq != null) { return; } // Already loaded.
 			// nvkju holds the last file that failed to load. The same name is not retried until a
 			// load succeeds and clears it, so a missing file raises LoadError only once per name.
 			if (this.nvkju == strFileName) { return; }
@@ -1455,7 +1455,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                     this.ReadMap(stream, loadContent, ownsStream);
 					// A null layer array means the version check in ReadMap rejected the file.
 					// Pending imports stay queued in that case.
-					if (this.nvkix == null) { return; }
+					if (this.naupq == null) { return; }
 					if (loadContent)
 					{
 						this.nvkjt = strFileName;
@@ -1510,13 +1510,13 @@ namespace ElvaRo.WinForms.Charting.Maps
 				// passes. Without handlers, the error is swallowed.
 				if (this.m_handlerLoadError != null)
 				{
-					if (global::tcwxo.hqdps(this.nvjeq, false))
+					if (global::tcwxo.ErrorOccuredCheckSkipMany(this.nvjeq, false))
 					{
 						LoadErrorEventArgs args = new LoadErrorEventArgs();
 						args.Description = longError;
 						args.MapName = strFileName;
 						args.ShortError = shortError;
-						_ = this.nvjeq.qbtua(this.m_handlerLoadError, new object[] { this, args });
+						_ = this.nvjeq.RuntimeInvoke(this.m_handlerLoadError, new object[] { this, args });
 					}
 				}
 			}
@@ -1526,7 +1526,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 				// rewound for a later reload.
 				if (ownsStream)
 				{
-                    global::tcwxo.hqdpt(stream);
+                    global::tcwxo.cwnai(stream);
                 }
             }
 		}
@@ -1566,9 +1566,9 @@ namespace ElvaRo.WinForms.Charting.Maps
 		[NonSerialized]
 		internal bool nvkjq = false;
 		[NonSerialized]
-		internal List<Graphics.Geometries.IGPoly> nvkjr = null;
+		internal List<Graphics.Geometries.IGPoly> nauql = null;
 		[NonSerialized]
-		internal List<Graphics.Geometries.IGPoly> nvkjs = null;
+		internal List<Graphics.Geometries.IGPoly> nauqm = null;
 		[NonSerialized]
 		internal string nvkjt = null;
 		[NonSerialized]
@@ -1588,7 +1588,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             }
 
             this.nvkjl = true;
-            this.nvkjg = true;
+            this.naupz = true;
         }
 
         /// <summary>
@@ -1602,7 +1602,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             {
                 global::tcwxo.hqdqd(this.nvjeq, ref this.nvkiv);
             }
-            global::tcwxo.hqdqq(this.nvkix);
+            global::tcwxo.hqdqq(this.naupq);
             global::tcwxo.hqdqq(this.m_listTileLayers);
             if (this.m_landOptions != null)
             {
@@ -1634,7 +1634,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 
             this.sqrzz();
 
-            this.nvkjg = true;
+            this.naupz = true;
             if (this.nvjeq != null)
             {
                 this.nvjeq.oapit = true;
@@ -1649,9 +1649,9 @@ namespace ElvaRo.WinForms.Charting.Maps
         /// </summary>
         private void ClearMapData()
 		{
-			if (this.nvkix != null)
+			if (this.naupq != null)
 			{
-				foreach (MapLayer layer in this.nvkix)
+				foreach (MapLayer layer in this.naupq)
 				{
 					if (layer != null && layer.m_aMapItems != null)
 					{
@@ -1662,7 +1662,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 						layer.m_aMapItems = null;
 					}
 				}
-				this.nvkix = null;
+				this.naupq = null;
 			}
 
 			if (this.nvkjj != null)
@@ -1673,24 +1673,24 @@ namespace ElvaRo.WinForms.Charting.Maps
 				}
 				this.nvkjj = null;
 			}
-            if (this.nvkjr != null)
+            if (this.nauql != null)
             {
-                foreach (var item in this.nvkjr)
+                foreach (var item in this.nauql)
                 {
-                    item.fppvx = null;
+                    item.m_owner = null;
                     item.fppvr = null;
                 }
-                this.nvkjr.Clear();
+                this.nauql.Clear();
             }
 
-            if (this.nvkjs != null)
+            if (this.nauqm != null)
             {
-                foreach (var item in this.nvkjs)
+                foreach (var item in this.nauqm)
                 {
-                    item.fppvx = null;
+                    item.m_owner = null;
                     item.fppvr = null;
                 }
-                this.nvkjs.Clear();
+                this.nauqm.Clear();
             }
             this.m_aBackgroundSnapshot = null;
 		}
@@ -1726,8 +1726,8 @@ namespace ElvaRo.WinForms.Charting.Maps
                 (mapItem as Line).nvkiq = null;
                 (mapItem as Line).nvkir = null;
                 Line line = mapItem as Line;
-                global::tcwpc.fdmrp(line.nvkis);
-                line.nvkis = null;
+                global::tcwpc.fdmrp(line.naupl);
+                line.naupl = null;
             }
             else if (mapItem is City)
             {
@@ -1800,9 +1800,9 @@ namespace ElvaRo.WinForms.Charting.Maps
 				{
 					global::tcwxo.hqdqp(this.nvkjj);
 				}
-				global::tcwxo.hqdqp(this.nvkix);
+				global::tcwxo.hqdqp(this.naupq);
 				// An empty array, not null, is left behind, so later length checks do not throw.
-				this.nvkix = new MapLayer[0];
+				this.naupq = new MapLayer[0];
 
 				if (this.m_cityOptions != null)
 				{
@@ -1840,14 +1840,14 @@ namespace ElvaRo.WinForms.Charting.Maps
 					this.m_listPendingImports.Clear();
 				}
 
-				if (this.nvkjr != null)
+				if (this.nauql != null)
 				{
-					this.nvkjr.DisposeAllAndClear();
+					this.nauql.DisposeAllAndClear();
 				}
 
-				if (this.nvkjs != null)
+				if (this.nauqm != null)
 				{
-					this.nvkjs.DisposeAllAndClear();
+					this.nauqm.DisposeAllAndClear();
 				}
 
 				this.m_listTileLayers.DisposeAllAndClear();
@@ -1888,8 +1888,8 @@ namespace ElvaRo.WinForms.Charting.Maps
 			this.m_riverOptions = null;
 			this.m_roadOptions = null;
 			this.nvkiv = -1;
-			this.nvjql = null;
-			this.nvjqm = null;
+			this.natwa = null;
+			this.natwb = null;
 			#endregion
 			base.Dispose(disposing);
 		}
@@ -1991,7 +1991,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 		internal int m_iYAxisIndex = 0;
 		internal int m_iXAxisIndex = 0;
 		[NonSerialized]
-		internal MapLayer[] nvkix = null;
+		internal MapLayer[] naupq = null;
 
         #region Mouse over item
         [NonSerialized]
@@ -2234,8 +2234,8 @@ namespace ElvaRo.WinForms.Charting.Maps
             }
             this.m_landOptions = new RegionOptions(this);
             this.m_landOptions.m_fill.m_enumGradientFillType = GradientFill.Linear;
-            ChartTools.cyjfg(ref this.m_landOptions.m_fill.nvjes, Map.ColorLandFill1, ref this.m_landOptions.m_fill.m_colorUI);
-            ChartTools.cyjfg(ref this.m_landOptions.m_fill.nvjew, Map.ColorLandFill2, ref this.m_landOptions.m_fill.m_colorGradientUI);
+            ChartTools.whyok(ref this.m_landOptions.m_fill.natja, Map.ColorLandFill1, ref this.m_landOptions.m_fill.m_colorUI);
+            ChartTools.whyok(ref this.m_landOptions.m_fill.natjg, Map.ColorLandFill2, ref this.m_landOptions.m_fill.m_colorGradientUI);
             // The font object is disposed before being rebuilt, so it is not leaked when the
             // defaults are applied again.
             if (this.m_landOptions.m_itemNameTextStyle.m_fontRef != null)
@@ -2243,8 +2243,8 @@ namespace ElvaRo.WinForms.Charting.Maps
                 this.m_landOptions.m_itemNameTextStyle.m_fontRef.Dispose();
             }
             this.m_landOptions.m_itemNameTextStyle.nvjet = global::tcwys.bnqlm(global::tcwyr.hjsxt);
-            this.m_landOptions.m_itemNameTextStyle.m_fontRef = global::tcwxo.hqdst(this.m_landOptions.m_itemNameTextStyle.nvjet, this.m_landOptions.m_itemNameTextStyle);
-            ChartTools.cyjfg(ref this.m_landOptions.m_lineStyle.nvjes, Map.ColorBorder, ref this.m_landOptions.m_lineStyle.m_colorUI);
+            this.m_landOptions.m_itemNameTextStyle.m_fontRef = global::tcwxo.cwndl(this.m_landOptions.m_itemNameTextStyle.nvjet, this.m_landOptions.m_itemNameTextStyle);
+            ChartTools.whyok(ref this.m_landOptions.m_lineStyle.natja, Map.ColorBorder, ref this.m_landOptions.m_lineStyle.m_colorUI);
             this.m_landOptions.m_lineStyle.m_enumAntiAliasing = LineAntialias.Normal;
             // Land borders are 1.8 wide and antialiased. Lake borders are hidden by default.
             this.m_landOptions.m_lineStyle.m_dWidth = 1.8;
@@ -2258,16 +2258,16 @@ namespace ElvaRo.WinForms.Charting.Maps
             }
             this.m_lakeOptions = new RegionOptions(this);
             this.m_lakeOptions.m_fill.m_enumGradientFillType = GradientFill.Radial;
-            ChartTools.cyjfg(ref this.m_lakeOptions.m_fill.nvjes, Map.ColorLakeFill1, ref this.m_lakeOptions.m_fill.m_colorUI);
-            ChartTools.cyjfg(ref this.m_lakeOptions.m_fill.nvjew, Map.ColorLakeFill2, ref this.m_lakeOptions.m_fill.m_colorGradientUI);
+            ChartTools.whyok(ref this.m_lakeOptions.m_fill.natja, Map.ColorLakeFill1, ref this.m_lakeOptions.m_fill.m_colorUI);
+            ChartTools.whyok(ref this.m_lakeOptions.m_fill.natjg, Map.ColorLakeFill2, ref this.m_lakeOptions.m_fill.m_colorGradientUI);
             if (this.m_lakeOptions.m_itemNameTextStyle.m_fontRef != null)
             {
                 this.m_lakeOptions.m_itemNameTextStyle.m_fontRef.Dispose();
             }
             this.m_lakeOptions.m_itemNameTextStyle.nvjet = global::tcwys.bnqlm(global::tcwyr.hjsxu);
-            this.m_lakeOptions.m_itemNameTextStyle.m_fontRef = global::tcwxo.hqdst(this.m_lakeOptions.m_itemNameTextStyle.nvjet, this.m_lakeOptions.m_itemNameTextStyle);
+            this.m_lakeOptions.m_itemNameTextStyle.m_fontRef = global::tcwxo.cwndl(this.m_lakeOptions.m_itemNameTextStyle.nvjet, this.m_lakeOptions.m_itemNameTextStyle);
             this.m_lakeOptions.m_bShowLine = false;
-            ChartTools.cyjfg(ref this.m_lakeOptions.m_lineStyle.nvjes, Map.ColorLakeFill2, ref this.m_lakeOptions.m_lineStyle.m_colorUI);
+            ChartTools.whyok(ref this.m_lakeOptions.m_lineStyle.natja, Map.ColorLakeFill2, ref this.m_lakeOptions.m_lineStyle.m_colorUI);
         }
 
         void CreateDefaultRiverOptions()
@@ -2278,7 +2278,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                 this.m_riverOptions.Dispose();
             }
             this.m_riverOptions = new LineOptions(this);
-            ChartTools.cyjfg(ref this.m_riverOptions.m_lineStyle.nvjes, Map.ColorRiver, ref this.m_riverOptions.m_lineStyle.m_colorUI);
+            ChartTools.whyok(ref this.m_riverOptions.m_lineStyle.natja, Map.ColorRiver, ref this.m_riverOptions.m_lineStyle.m_colorUI);
             this.m_riverOptions.m_lineStyle.m_enumAntiAliasing = LineAntialias.Normal;
             #endregion
 
@@ -2287,7 +2287,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                 this.m_riverOptions.m_itemNameTextStyle.m_fontRef.Dispose();
             }
             this.m_riverOptions.m_itemNameTextStyle.nvjet = global::tcwys.bnqlm(global::tcwyr.hjsxv);
-            this.m_riverOptions.m_itemNameTextStyle.m_fontRef = global::tcwxo.hqdst(this.m_riverOptions.m_itemNameTextStyle.nvjet, this.m_riverOptions.m_itemNameTextStyle);
+            this.m_riverOptions.m_itemNameTextStyle.m_fontRef = global::tcwxo.cwndl(this.m_riverOptions.m_itemNameTextStyle.nvjet, this.m_riverOptions.m_itemNameTextStyle);
         }
 
         void CreateDefaultRoadOptions()
@@ -2298,7 +2298,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                 this.m_roadOptions.Dispose();
             }
             this.m_roadOptions = new LineOptions(this);
-            ChartTools.cyjfg(ref this.m_roadOptions.m_lineStyle.nvjes, Map.ColorRoad, ref this.m_roadOptions.m_lineStyle.m_colorUI);
+            ChartTools.whyok(ref this.m_roadOptions.m_lineStyle.natja, Map.ColorRoad, ref this.m_roadOptions.m_lineStyle.m_colorUI);
             this.m_roadOptions.m_lineStyle.m_enumAntiAliasing = LineAntialias.Normal;
             #endregion
             if (this.m_roadOptions.m_itemNameTextStyle.m_fontRef != null)
@@ -2306,14 +2306,14 @@ namespace ElvaRo.WinForms.Charting.Maps
                 this.m_roadOptions.m_itemNameTextStyle.m_fontRef.Dispose();
             }
             this.m_roadOptions.m_itemNameTextStyle.nvjet = global::tcwys.bnqlm(global::tcwyr.hjsxw);
-            this.m_roadOptions.m_itemNameTextStyle.m_fontRef = global::tcwxo.hqdst(this.m_roadOptions.m_itemNameTextStyle.nvjet, this.m_roadOptions.m_itemNameTextStyle);
+            this.m_roadOptions.m_itemNameTextStyle.m_fontRef = global::tcwxo.cwndl(this.m_roadOptions.m_itemNameTextStyle.nvjet, this.m_roadOptions.m_itemNameTextStyle);
             // The shadow colors are semi-transparent white (alpha 60 and 200) so road labels stay
             // readable over dark lines.
-            ChartTools.cyjfg(
-                ref this.m_roadOptions.m_itemNameTextStyle.m_shadow.nvjes,
+            ChartTools.whyok(
+                ref this.m_roadOptions.m_itemNameTextStyle.m_shadow.natja,
                 ColorRD.FromArgb(60, 255, 255, 255),
                 ref this.m_roadOptions.m_itemNameTextStyle.m_shadow.m_colorUI);
-            ChartTools.cyjfg(
+            ChartTools.whyok(
                 ref this.m_roadOptions.m_itemNameTextStyle.m_shadow.nvjhe,
                 ColorRD.FromArgb(200, 255, 255, 255),
                 ref this.m_roadOptions.m_itemNameTextStyle.m_shadow.m_contrastColorUI);
@@ -2331,11 +2331,11 @@ namespace ElvaRo.WinForms.Charting.Maps
                 this.m_otherOptions.m_itemNameTextStyle.m_fontRef.Dispose();
             }
             this.m_otherOptions.m_itemNameTextStyle.nvjet = global::tcwys.bnqlm(global::tcwyr.hjsxx);
-            this.m_otherOptions.m_itemNameTextStyle.m_fontRef = global::tcwxo.hqdst(this.m_otherOptions.m_itemNameTextStyle.nvjet, this.m_otherOptions.m_itemNameTextStyle);
+            this.m_otherOptions.m_itemNameTextStyle.m_fontRef = global::tcwxo.cwndl(this.m_otherOptions.m_itemNameTextStyle.nvjet, this.m_otherOptions.m_itemNameTextStyle);
             this.m_otherOptions.m_fill.m_enumGradientFillType = GradientFill.Radial;
-            ChartTools.cyjfg(ref this.m_otherOptions.m_fill.nvjes, Map.ColorOthersRegion1, ref this.m_otherOptions.m_fill.m_colorUI);
-            ChartTools.cyjfg(ref this.m_otherOptions.m_fill.nvjew, Map.ColorOthersRegion2, ref this.m_otherOptions.m_fill.m_colorGradientUI);
-            ChartTools.cyjfg(ref this.m_otherOptions.m_lineStyle.nvjes, Map.ColorOthersRegion2, ref this.m_otherOptions.m_lineStyle.m_colorUI);
+            ChartTools.whyok(ref this.m_otherOptions.m_fill.natja, Map.ColorOthersRegion1, ref this.m_otherOptions.m_fill.m_colorUI);
+            ChartTools.whyok(ref this.m_otherOptions.m_fill.natjg, Map.ColorOthersRegion2, ref this.m_otherOptions.m_fill.m_colorGradientUI);
+            ChartTools.whyok(ref this.m_otherOptions.m_lineStyle.natja, Map.ColorOthersRegion2, ref this.m_otherOptions.m_lineStyle.m_colorUI);
         }
 
         #region Internal
@@ -2347,36 +2347,36 @@ namespace ElvaRo.WinForms.Charting.Maps
         internal void sqryz(MapItem mapItem, int layer)
         {
             this.nvjkt = this.nvjep as ViewXY;
-            if (this.m_handlerOverOnMapItem != null && global::tcwxo.hqdps(this.nvjeq, false))
+            if (this.m_handlerOverOnMapItem != null && global::tcwxo.ErrorOccuredCheckSkipMany(this.nvjeq, false))
             {
                 MapItemActionEventArgs a = new MapItemActionEventArgs();
                 a.Layer = layer;
                 a.MapItem = mapItem;
-                _ = this.nvjeq.qbtua(this.m_handlerOverOnMapItem, new object[] { this, a });
+                _ = this.nvjeq.RuntimeInvoke(this.m_handlerOverOnMapItem, new object[] { this, a });
             }
         }
 
         internal void sqrza(MapItem mapItem, int layer)
         {
             this.nvjkt = this.nvjep as ViewXY;
-            if (this.m_handlerOverOffMapItem != null && global::tcwxo.hqdps(this.nvjeq, false))
+            if (this.m_handlerOverOffMapItem != null && global::tcwxo.ErrorOccuredCheckSkipMany(this.nvjeq, false))
             {
                 MapItemActionEventArgs a = new MapItemActionEventArgs();
                 a.Layer = layer;
                 a.MapItem = mapItem;
-                _ = this.nvjeq.qbtua(this.m_handlerOverOffMapItem, new object[] { this, a });
+                _ = this.nvjeq.RuntimeInvoke(this.m_handlerOverOffMapItem, new object[] { this, a });
             }
         }
 
         internal void sqrzb(MapItem mapItem, int layer)
         {
             this.nvjkt = this.nvjep as ViewXY;
-            if (this.m_handlerButtonDownOnMapItem != null && global::tcwxo.hqdps(this.nvjeq, false))
+            if (this.m_handlerButtonDownOnMapItem != null && global::tcwxo.ErrorOccuredCheckSkipMany(this.nvjeq, false))
             {
                 MapItemActionEventArgs a = new MapItemActionEventArgs();
                 a.Layer = layer;
                 a.MapItem = mapItem;
-                _ = this.nvjeq.qbtua(this.m_handlerButtonDownOnMapItem, new object[] { this, a });
+                _ = this.nvjeq.RuntimeInvoke(this.m_handlerButtonDownOnMapItem, new object[] { this, a });
             }
         }
         #endregion
@@ -2434,9 +2434,9 @@ namespace ElvaRo.WinForms.Charting.Maps
         public MapConverter.ConversionResult ImportNewLayer(string shpFilename, int targetLayerIndex)
         {
             // A missing layer array is treated as empty, so the only valid index is then 0.
-            if (this.nvkix == null) { this.nvkix = new MapLayer[0]; }
+            if (this.naupq == null) { this.naupq = new MapLayer[0]; }
             // The index may equal the layer count, which means append.
-            if (targetLayerIndex < 0 || this.nvkix.Length < targetLayerIndex)
+            if (targetLayerIndex < 0 || this.naupq.Length < targetLayerIndex)
             {
                 return MapConverter.ConversionResult.InvalidLayerIndex;
             }
@@ -2489,8 +2489,8 @@ namespace ElvaRo.WinForms.Charting.Maps
         /// <returns>Returns a <see cref="MapConverter.ConversionResult"/>.</returns>
         public MapConverter.ConversionResult ImportNewLayer(string shpFilename, int targetLayerIndex, string configFile)
         {
-            if (this.nvkix == null) { this.nvkix = new MapLayer[0]; }
-            if (targetLayerIndex < 0 || this.nvkix.Length < targetLayerIndex)
+            if (this.naupq == null) { this.naupq = new MapLayer[0]; }
+            if (targetLayerIndex < 0 || this.naupq.Length < targetLayerIndex)
             {
                 return MapConverter.ConversionResult.InvalidLayerIndex;
             }
@@ -2539,7 +2539,7 @@ namespace ElvaRo.WinForms.Charting.Maps
         public MapConverter.ConversionResult ImportReplaceLayer(string shpFilename, int targetLayerIndex, string configFile)
         {
             // Unlike the insert overloads, this one does not create nvkix when it is null.
-            if (targetLayerIndex < 0 || this.nvkix.Length < targetLayerIndex)
+            if (targetLayerIndex < 0 || this.naupq.Length < targetLayerIndex)
             {
                 return MapConverter.ConversionResult.InvalidLayerIndex;
             }
@@ -2587,7 +2587,7 @@ namespace ElvaRo.WinForms.Charting.Maps
         /// <returns>Returns a <see cref="MapConverter.ConversionResult"/>.</returns>
         public MapConverter.ConversionResult ImportReplaceLayer(string shpFilename, int targetLayerIndex)
         {
-            if (targetLayerIndex < 0 || this.nvkix.Length < targetLayerIndex)
+            if (targetLayerIndex < 0 || this.naupq.Length < targetLayerIndex)
             {
                 return MapConverter.ConversionResult.InvalidLayerIndex;
             }
@@ -2611,16 +2611,16 @@ namespace ElvaRo.WinForms.Charting.Maps
             if (streamOut.Length < 1)
             {
                 streamOut.Dispose();
-                if (global::tcwxo.hqdps(this.nvjeq, false))
+                if (global::tcwxo.ErrorOccuredCheckSkipMany(this.nvjeq, false))
                 {
-                    this.nvjeq.qbtro();
-                    this.nvkix[targetLayerIndex] = null;
+                    this.nvjeq.GetPacketScreenshotIfCollectionIsactive();
+                    this.naupq[targetLayerIndex] = null;
                     this.nvjeq.oapit = true;
                     this.nvjeq.qbtrp(true);
                 }
                 else
                 {
-                    this.nvkix[targetLayerIndex] = null;
+                    this.naupq[targetLayerIndex] = null;
                 }
                 return MapConverter.ConversionResult.SHPFileEmpty;
             }
@@ -2643,16 +2643,16 @@ namespace ElvaRo.WinForms.Charting.Maps
         /// </summary>
         private void ClearLayer(int layerIndex)
         {
-            if (global::tcwxo.hqdps(this.nvjeq, false))
+            if (global::tcwxo.ErrorOccuredCheckSkipMany(this.nvjeq, false))
             {
-                this.nvjeq.qbtro();
-                this.nvkix[layerIndex] = null;
+                this.nvjeq.GetPacketScreenshotIfCollectionIsactive();
+                this.naupq[layerIndex] = null;
                 this.nvjeq.oapit = true;
                 this.nvjeq.qbtrp(true);
             }
             else
             {
-                this.nvkix[layerIndex] = null;
+                this.naupq[layerIndex] = null;
             }
         }
 
@@ -2738,31 +2738,31 @@ namespace ElvaRo.WinForms.Charting.Maps
 
                     // One slot longer than before. A target equal to the old length appends at the
                     // end.
-                    int oldNoLayers = this.nvkix.Length + 1;
+                    int oldNoLayers = this.naupq.Length + 1;
                     MapLayer[] newLayers = new MapLayer[oldNoLayers];
                     for (int j = 0; j < targetLayerIndex; j++)
                     {
-                        newLayers[j] = this.nvkix[j];
+                        newLayers[j] = this.naupq[j];
                     }
                     newLayers[targetLayerIndex] = newLayer;
                     for (int j = targetLayerIndex + 1; j < oldNoLayers; j++)
                     {
-                        newLayers[j] = this.nvkix[j - 1];
+                        newLayers[j] = this.naupq[j - 1];
                         newLayers[j].m_iPriority = j;
                     }
 
                     // When the owner check passes, the swap happens inside the owner's update
                     // bracket and forces a redraw.
-                    if (global::tcwxo.hqdps(this.nvjeq, false))
+                    if (global::tcwxo.ErrorOccuredCheckSkipMany(this.nvjeq, false))
                     {
-                        this.nvjeq.qbtro();
-                        this.nvkix = newLayers;
+                        this.nvjeq.GetPacketScreenshotIfCollectionIsactive();
+                        this.naupq = newLayers;
                         this.nvjeq.oapit = true;
                         this.nvjeq.qbtrp(true);
                     }
                     else
                     {
-                        this.nvkix = newLayers;
+                        this.naupq = newLayers;
                     }
 
                     // An empty converted layer is still inserted, but SHPFileEmpty is returned.
@@ -2850,16 +2850,16 @@ namespace ElvaRo.WinForms.Charting.Maps
 
                     newLayer.m_iPriority = a;
 
-                    if (global::tcwxo.hqdps(this.nvjeq, false))
+                    if (global::tcwxo.ErrorOccuredCheckSkipMany(this.nvjeq, false))
                     {
-                        this.nvjeq.qbtro();
-                        this.nvkix[a] = newLayer;
+                        this.nvjeq.GetPacketScreenshotIfCollectionIsactive();
+                        this.naupq[a] = newLayer;
                         this.nvjeq.oapit = true;
                         this.nvjeq.qbtrp(true);
                     }
                     else
                     {
-                        this.nvkix[a] = newLayer;
+                        this.naupq[a] = newLayer;
                     }
 
                     if (newLayer.m_aMapItems == null || newLayer.m_aMapItems.Length < 1)
@@ -2884,7 +2884,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             int nVersion = a.ReadInt32();
             // nvkix is cleared before the version check, so a rejected file leaves no layers
             // behind.
-            this.nvkix = null;
+            this.naupq = null;
             if (1 < nVersion)
             {
                 a.Dispose();
@@ -2905,7 +2905,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 
             using (MemoryStream steam = new MemoryStream(this.Decompress(a, disposeReader)))
             {
-                this.nvkix = this.ReadLayers(steam);
+                this.naupq = this.ReadLayers(steam);
             }
         }
 
@@ -3198,7 +3198,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 			// The "became visible" flag stays set once an item turns from hidden to visible. It is
 			// not cleared here, and it marks the map as needing rebuild.
 			mapItem.nvkkj |= mapItem.nvkki && !tVisible;
-			this.nvkjg |= mapItem.nvkkj;
+			this.naupz |= mapItem.nvkkj;
 			return mapItem.nvkki;
 		}
 
@@ -3342,17 +3342,17 @@ namespace ElvaRo.WinForms.Charting.Maps
             }
             else
             {
-                AxisX axisX = this.nvjql;
-                AxisY axisY = this.nvjqm;
+                AxisX axisX = this.natwa;
+                AxisY axisY = this.natwb;
                 // Missing axes are resolved from the stored indexes when they are in range.
                 if (axisX == null && this.nvjkt.m_listXAxes != null && 0 <= this.m_iXAxisIndex && this.m_iXAxisIndex < this.nvjkt.m_listXAxes.Count)
                 {
-                    axisX = this.nvjql = this.nvjkt.m_listXAxes[this.m_iXAxisIndex];
+                    axisX = this.natwa = this.nvjkt.m_listXAxes[this.m_iXAxisIndex];
                 }
 
                 if (axisY == null && this.nvjkt.m_listYAxes != null && 0 <= this.m_iYAxisIndex && this.m_iYAxisIndex < this.nvjkt.m_listYAxes.Count)
                 {
-                    axisY = this.nvjqm = this.nvjkt.m_listYAxes[this.m_iYAxisIndex];
+                    axisY = this.natwb = this.nvjkt.m_listYAxes[this.m_iYAxisIndex];
                 }
                 if (axisX != null && axisY != null)
                 {
@@ -3397,7 +3397,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                 {
                     foreach (var layer in this.m_listTileLayers)
                     {
-                        value |= (layer.nvjgn == TileLayer.otvtw.okkco) || (layer.nvjgn == TileLayer.otvtw.okkcn) || (0 < layer.nvkme);
+                        value |= (layer.natle == TileLayer.otvtw.okkco) || (layer.natle == TileLayer.otvtw.okkcn) || (0 < layer.nvkme);
                     }
                 }
                 return value;
@@ -3474,7 +3474,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             if (this.m_aBackgroundSnapshot == null && 0 < this.m_listBackground.Count)
             {
                 this.nvjeq.oapit = true;
-                this.nvkjg = true;
+                this.naupz = true;
 
                 this.m_aBackgroundSnapshot = new MapBackground[this.m_listBackground.Count];
                 for (int i = 0; i < this.m_listBackground.Count; i++)
@@ -3487,7 +3487,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             if (this.m_aBackgroundSnapshot == null || this.m_aBackgroundSnapshot.Length != this.m_listBackground.Count)
             {
                 this.nvjeq.oapit = true;
-                this.nvkjg = true;
+                this.naupz = true;
 
                 this.m_aBackgroundSnapshot = new MapBackground[this.m_listBackground.Count];
                 for (int i = 0; i < this.m_listBackground.Count; i++)
@@ -3509,7 +3509,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                 {
                     this.m_aBackgroundSnapshot[i] = this.m_listBackground[i];
                     this.nvjeq.oapit = true;
-                    this.nvkjg = true;
+                    this.naupz = true;
                     changed = true;
                     break;
                 }
@@ -3560,7 +3560,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                     {
                         this.m_iYAxisIndex = 0;
                     }
-                    this.nvjqm = this.nvjkt.m_listYAxes[this.m_iYAxisIndex];
+                    this.natwb = this.nvjkt.m_listYAxes[this.m_iYAxisIndex];
                 }
                 if (this.nvjkt.m_listXAxes != null && this.nvjkt.m_listXAxes.Count > 0)
                 {
@@ -3568,7 +3568,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                     {
                         this.m_iXAxisIndex = 0;
                     }
-                    this.nvjql = this.nvjkt.m_listXAxes[this.m_iXAxisIndex];
+                    this.natwa = this.nvjkt.m_listXAxes[this.m_iXAxisIndex];
                 }
             }
 
@@ -3626,12 +3626,12 @@ namespace ElvaRo.WinForms.Charting.Maps
             #endregion
 
             #region Map
-            if (this.nvkix != null)
+            if (this.naupq != null)
             {
-                for (int count = this.nvkix.Length, i = 0; i < count; i++)
+                for (int count = this.naupq.Length, i = 0; i < count; i++)
                 {
                     // A null layer slot, for example after ClearLayer, throws here.
-                    this.nvkix[i].ysrit(this);
+                    this.naupq[i].ysrit(this);
                 }
             }
             #endregion
@@ -3645,7 +3645,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             }
 
             // The rebuild flag is set whenever anything was reattached.
-            this.nvkjg |= changed;
+            this.naupz |= changed;
             return changed;
         }
         #endregion

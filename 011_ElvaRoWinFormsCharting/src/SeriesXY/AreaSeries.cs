@@ -119,11 +119,11 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             // Null or empty input changes nothing, raises no event and returns the current count.
             if (values == null || values.Length == 0)
             {
-                return nvjrc;
+                return natwq;
             }
 
             m_ioAddPointsToArray(values, true);
-            return nvjrc;
+            return natwq;
         }
         /// <summary>
         /// Copy array from client with some changes
@@ -133,15 +133,15 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             if (val == null || val.Length == 0)
             {
                 // Nothing to add!
-                return nvjrc;
+                return natwq;
             }
 
             lock (nvkeb)
             {
                 // Expand storage size, if needed.
-                if (sendEvent && nvjrc + val.Length > m_points.Length)
+                if (sendEvent && natwq + val.Length > m_points.Length)
                 {
-                    int iNewSize = 6 * (nvjrc + val.Length) / 4;
+                    int iNewSize = 6 * (natwq + val.Length) / 4;
                     HighLowSeriesPoint[] newPoints = null;
                     try
                     {
@@ -162,34 +162,34 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                                     MessageType.MemoryAllocationError, this,
                                     "Out of memory while copying Points arrays: ", e.StackTrace, false, e);
                             }
-                            return nvjrc;
+                            return natwq;
                         }
                     }
-                    System.Array.Copy(m_points, newPoints, nvjrc);
+                    System.Array.Copy(m_points, newPoints, natwq);
                     m_points = newPoints;
                 }
 
                 // Y is stored as YHigh, the field GetPoint, Points and SaveToCSV read back.
-                for (int i = nvjrc, n = val.Length; i < nvjrc + n; i++)
+                for (int i = natwq, n = val.Length; i < natwq + n; i++)
                 {
-                    m_points[i] = HighLowSeriesPoint.eudvc(val[i - nvjrc], 0);
+                    m_points[i] = HighLowSeriesPoint.eudvc(val[i - natwq], 0);
                 }
 
-                nvjrc += val.Length;
-                m_stat.PointCount = nvjrc;
-                if (nvjrc > 0)
+                natwq += val.Length;
+                m_stat.PointCount = natwq;
+                if (natwq > 0)
                 {
                     // XMin and XMax come from the first and last points, so they hold only when
                     // points are in ascending X order.
                     m_stat.XMin = m_points[0].X;
-                    m_stat.XMax = m_points[nvjrc - 1].X;
+                    m_stat.XMax = m_points[natwq - 1].X;
                 }
 
                 bool scrollCorrect = false;
-                if (nvjeq != null && nvjfz != null)
+                if (nvjeq != null && natkp != null)
                 {
-                    scrollCorrect = nvjfz.m_enumScrollMode == XAxisScrollMode.Sweeping
-                               && nvjfz.m_dScrollPos > nvjfz.m_dMaximum;
+                    scrollCorrect = natkp.m_enumScrollMode == XAxisScrollMode.Sweeping
+                               && natkp.m_dScrollPos > natkp.m_dMaximum;
                 }
                 // The first change flag is cleared only in sweeping scroll mode with the scroll
                 // position past the axis maximum; the second is always set.
@@ -200,7 +200,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             // Send event
             ysris(this, this);
 
-            return nvjrc;
+            return natwq;
         }
         /// <summary>
         /// Gets the point at the given index.
@@ -211,7 +211,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         {
             // The out value is always assigned; an invalid index leaves it as a default point.
             point = new AreaSeriesPoint();
-            if (index >= 0 && index < nvjrc)
+            if (index >= 0 && index < natwq)
             {
                 point = AreaSeriesPoint.xvyfh(m_points[index]);
                 return true;
@@ -225,7 +225,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         /// <param name="index">Point index.</param>
         public bool GetPoint(int index, out double xValue, out double yValue)
         {
-            if (index >= 0 && index < nvjrc)
+            if (index >= 0 && index < natwq)
             {
                 xValue = m_points[index].X;
                 yValue = m_points[index].YHigh;
@@ -305,10 +305,10 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     fs.WriteLine("X Value" + cFirst.ToString() + " Y Value");
                     string line;
                     // Only the first nvjrc entries are written, with YHigh as the Y column.
-                    for (int i = 0; i < nvjrc; i++)
+                    for (int i = 0; i < natwq; i++)
                     {
                         pt = m_points[i];
-                        line = string.Format("{0:F15}" + cFirst.ToString() + " {1:F15}", ChartTools.cyjds(pt.X, cRest), ChartTools.cyjds(pt.YHigh, cRest));
+                        line = string.Format("{0:F15}" + cFirst.ToString() + " {1:F15}", ChartTools.whymw(pt.X, cRest), ChartTools.whymw(pt.YHigh, cRest));
                         fs.WriteLine(line);
                     }
                 }
@@ -359,8 +359,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             {
                 // Returns a new copy of the stored points on every read; editing it changes
                 // nothing until it is assigned back.
-                AreaSeriesPoint[] ap = new AreaSeriesPoint[nvjrc];
-                for (int i = 0; i < nvjrc; i++)
+                AreaSeriesPoint[] ap = new AreaSeriesPoint[natwq];
+                for (int i = 0; i < natwq; i++)
                 {
                     ap[i].X = m_points[i].X;
                     ap[i].Y = m_points[i].YHigh;
@@ -382,7 +382,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 }
                 // Resetting the count makes the assignment replace the points instead of
                 // appending.
-                nvjrc = 0;
+                natwq = 0;
                 m_ioAddPointsToArray(value, false);
                 ysris(this, this, 32);
             }

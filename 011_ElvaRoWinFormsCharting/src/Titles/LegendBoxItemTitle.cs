@@ -26,7 +26,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 		internal BorderedFilledTitle nvjtw; //used to utilize already existing functionality
 		
 		[NonSerialized]
-		internal ColorRD nvjes = ColorRD.White; //text color in RD form
+		internal ColorRD natja = ColorRD.White; //text color in RD form
 		internal Color m_colorUI; //color in System.Drawing form
 
 		[NonSerialized]
@@ -65,7 +65,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 		protected virtual void Construct()
 		{
 			CreateFont();
-			m_colorUI = ChartTools.hqdsy(nvjes);
+			m_colorUI = ChartTools.hqdsy(natja);
 
 			// The mirror title copies text, font and color. Every setter must update it as well,
 			// or drawing will use stale values.
@@ -78,9 +78,9 @@ namespace ElvaRo.WinForms.Charting.Titles
 			if((object)nvjtw.m_fontRef != null)
 				nvjtw.m_fontRef.Dispose();
 
-			nvjtw.m_fontRef = ChartTools.hqdst(nvjet, nvjtw);
+			nvjtw.m_fontRef = ChartTools.cwndl(nvjet, nvjtw);
 
-			ChartTools.cyjfg(ref nvjtw.nvjes, nvjes, ref nvjtw.m_colorUI);
+			ChartTools.whyok(ref nvjtw.natja, natja, ref nvjtw.m_colorUI);
 		}
 
 		protected virtual void CreateFont()
@@ -89,7 +89,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 
 			if(m_fontRef != null)
 				m_fontRef.Dispose();
-			m_fontRef = ChartTools.hqdst(nvjet, this);
+			m_fontRef = ChartTools.cwndl(nvjet, this);
 		}
 		
 		//NOTE: DO NOT CALL m_colorUI = value in PROPETIES!!!
@@ -97,7 +97,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 		private void SetColor(Color value)
 		{
 			m_colorUI = value;
-			nvjes = ChartTools.hqdsx(m_colorUI);
+			natja = ChartTools.cwndp(m_colorUI);
 		}
 
 		internal override bool ChangeParentChartNode(IChartNodeInt o)
@@ -158,11 +158,11 @@ namespace ElvaRo.WinForms.Charting.Titles
 		[DefaultValue(typeof(Color), "White")]
 		public Color Color
 		{
-			get {return ChartTools.hqdsy(nvjes);}
+			get {return ChartTools.hqdsy(natja);}
 			set
 			{
 				SetColor(value); 
-				nvjtw.nvjes = nvjes; //extra copies, yes but saves some time when drawing                
+				nvjtw.natja = natja; //extra copies, yes but saves some time when drawing                
 				ysris(this, this, 0, "");
 			}
 		}

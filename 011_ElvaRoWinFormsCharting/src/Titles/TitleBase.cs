@@ -34,7 +34,7 @@ namespace ElvaRo.WinForms.Charting.Titles
         /// <summary>
         /// Title color, from base colors.
         /// </summary>
-        [NonSerialized] internal ColorRD m_color = DefaultColors.Title.hqdsx();
+        [NonSerialized] internal ColorRD m_color = DefaultColors.Title.cwndp();
         /// <summary>
         /// Title color.
         /// </summary>
@@ -141,7 +141,7 @@ namespace ElvaRo.WinForms.Charting.Titles
                 m_fontRef = null;
             }
             m_font = newFont;
-            m_fontRef = m_font.hqdst(this);
+            m_fontRef = m_font.cwndl(this);
         }
         /// <summary>
         /// Sets the given color to member objects.
@@ -149,7 +149,7 @@ namespace ElvaRo.WinForms.Charting.Titles
         private void m_ioSetColor(Color newColor)
         {
             this.m_colorUI = newColor;
-            m_color = m_colorUI.hqdsx();
+            m_color = m_colorUI.cwndp();
         }
         #region IDisposable
         /// <summary>
@@ -262,11 +262,11 @@ namespace ElvaRo.WinForms.Charting.Titles
             // start position is kept.
             if (m_rectDraw != RectangleRD.Empty)
             {
-                nvjfm = (int)m_rectDraw.Left;
-                nvjfn = (int)(m_rectDraw.Top + m_rectDraw.Height / 2);
+                natkb = (int)m_rectDraw.Left;
+                natkc = (int)(m_rectDraw.Top + m_rectDraw.Height / 2);
             }
-            nvjfo = 0;
-            nvjfp = 0;
+            natkd = 0;
+            natke = 0;
         }
         /// <summary>
         /// Adjusts title color, font.
@@ -324,7 +324,7 @@ namespace ElvaRo.WinForms.Charting.Titles
                 // Created from m_font on first read when no Font object is held.
                 if (m_fontRef == null)
                 {
-                    m_fontRef = m_font.hqdst(this);
+                    m_fontRef = m_font.cwndl(this);
                 }
                 return m_fontRef;
             }

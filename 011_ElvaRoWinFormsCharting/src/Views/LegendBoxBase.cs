@@ -42,17 +42,17 @@ namespace ElvaRo.WinForms.Charting.Views
         internal int m_iHeight = 0;
         internal int m_iWidth = 0;
         [NonSerialized]
-        internal ElvaRo.RenderingDefinitions.ColorRD nvjge = global::tcwxo.hqdsx(Charting.DefaultColors.LegendBoxBorder);
+        internal ElvaRo.RenderingDefinitions.ColorRD natku = global::tcwxo.cwndp(Charting.DefaultColors.LegendBoxBorder);
         [NonSerialized]
-        internal ElvaRo.RenderingDefinitions.ColorRD nvjhn = global::tcwxo.hqdsx(Charting.DefaultColors.LegendBoxCheckBox);
+        internal ElvaRo.RenderingDefinitions.ColorRD nvjhn = global::tcwxo.cwndp(Charting.DefaultColors.LegendBoxCheckBox);
         [NonSerialized]
-        internal ElvaRo.RenderingDefinitions.ColorRD nvjho = global::tcwxo.hqdsx(Charting.DefaultColors.LegendBoxCheckMark);
+        internal ElvaRo.RenderingDefinitions.ColorRD nvjho = global::tcwxo.cwndp(Charting.DefaultColors.LegendBoxCheckMark);
         [NonSerialized]
-        internal ElvaRo.RenderingDefinitions.ColorRD nvjhp = global::tcwxo.hqdsx(Charting.DefaultColors.LegendBoxText);
+        internal ElvaRo.RenderingDefinitions.ColorRD nvjhp = global::tcwxo.cwndp(Charting.DefaultColors.LegendBoxText);
         [NonSerialized]
-        internal ElvaRo.RenderingDefinitions.ColorRD nvjhq = global::tcwxo.hqdsx(Charting.DefaultColors.LegendBoxText);
+        internal ElvaRo.RenderingDefinitions.ColorRD nvjhq = global::tcwxo.cwndp(Charting.DefaultColors.LegendBoxText);
         [NonSerialized]
-        internal ElvaRo.RenderingDefinitions.ColorRD nvjhr = global::tcwxo.hqdsx(Charting.DefaultColors.LegendBoxText);
+        internal ElvaRo.RenderingDefinitions.ColorRD nvjhr = global::tcwxo.cwndp(Charting.DefaultColors.LegendBoxText);
         internal System.Drawing.Color m_colorHighlightSeriesTitleUI;
         internal System.Drawing.Color m_colorBorderUI;
         internal System.Drawing.Color m_colorCheckBoxUI;
@@ -80,9 +80,9 @@ namespace ElvaRo.WinForms.Charting.Views
         [NonSerialized]
         internal int nvjia;
         [NonSerialized]
-        internal int nvjib;
+        internal int natnb;
         [NonSerialized]
-        internal int nvjic;
+        internal int natnc;
         [NonSerialized]
         internal bool nvjid = false;
         [NonSerialized]
@@ -316,13 +316,13 @@ namespace ElvaRo.WinForms.Charting.Views
             // creates none.
             if (!m_bAutoSize)
             {
-                clpmg();
+                xychf();
             }
 
             // The UI colour fields are derived from the render colours set where they are
             // declared, so both sets start equal.
             m_colorHighlightSeriesTitleUI = global::tcwxo.hqdsy(nvjhm);
-            m_colorBorderUI = global::tcwxo.hqdsy(nvjge);
+            m_colorBorderUI = global::tcwxo.hqdsy(natku);
             m_colorCheckBoxUI = global::tcwxo.hqdsy(nvjhn);
             m_colorCheckMarkUI = global::tcwxo.hqdsy(nvjho);
             m_colorSeriesTitleUI = global::tcwxo.hqdsy(nvjhp);
@@ -334,7 +334,7 @@ namespace ElvaRo.WinForms.Charting.Views
         /// Builds both scroll bars again from scratch: flat solid buttons, an 8 px thick bar and a
         /// 6 px thumb, with border colour and fill gradient colour. Called when AutoSize turns off.
         /// </summary>
-        internal void clpmg()
+        internal void xychf()
         {
             // Old bars are disposed first, so calling this again does not leak the previous pair.
             DisposeScrollBars();
@@ -342,38 +342,38 @@ namespace ElvaRo.WinForms.Charting.Views
             m_horizontalScrollBar = new HorizontalScrollBar();
             m_horizontalScrollBar.m_size.Height = 8;
             m_horizontalScrollBar.m_border.m_style = BorderType.Outer;
-            ChartTools.cyjfg(ref m_horizontalScrollBar.m_border.nvjel, nvjge,
+            ChartTools.whyok(ref m_horizontalScrollBar.m_border.natir, natku,
             ref m_horizontalScrollBar.m_border.m_color1UI);
-            ChartTools.cyjfg(ref m_horizontalScrollBar.m_border.nvjem, nvjge,
+            ChartTools.whyok(ref m_horizontalScrollBar.m_border.natis, natku,
             ref m_horizontalScrollBar.m_border.m_color2UI);
             m_horizontalScrollBar.m_border.m_dWidth = 1;
             m_horizontalScrollBar.m_buttonOptions.m_buttonShape.m_dBorderWidth = 0;
             m_horizontalScrollBar.m_buttonOptions.m_buttonShape.m_enumGradientFill
             = GradientFillPoint.Solid;
-            ChartTools.cyjfg(
-                ref m_horizontalScrollBar.m_buttonOptions.m_buttonShape.nvjel, nvjge,
+            ChartTools.whyok(
+                ref m_horizontalScrollBar.m_buttonOptions.m_buttonShape.natir, natku,
                 ref m_horizontalScrollBar.m_buttonOptions.m_buttonShape.m_color1UI);
             m_horizontalScrollBar.m_buttonOptions.m_symbol.m_dWidth = 6;
             m_horizontalScrollBar.m_buttonOptions.m_symbol.m_dHeight = 6;
             m_horizontalScrollBar.m_buttonOptions.m_symbol.m_enumGradientFill
             = GradientFillPoint.Solid;
-            ChartTools.cyjfg(
-                ref m_horizontalScrollBar.m_buttonOptions.m_symbol.nvjel, m_fill.nvjew,
+            ChartTools.whyok(
+                ref m_horizontalScrollBar.m_buttonOptions.m_symbol.natir, m_fill.natjg,
                 ref m_horizontalScrollBar.m_buttonOptions.m_symbol.m_color1UI);
             m_horizontalScrollBar.m_scrollThumbOptions.m_bAutoSize = false;
             m_horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_dBorderWidth
             = 0;
             m_horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_enumGradientFill
             = GradientFillPoint.Solid;
-            ChartTools.cyjfg(
-                ref m_horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.nvjel,
-                nvjge, ref
+            ChartTools.whyok(
+                ref m_horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.natir,
+                natku, ref
                 m_horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1UI);
             m_horizontalScrollBar.m_scrollThumbOptions.m_dHeight = 6;
             m_horizontalScrollBar.m_backgroundFill.m_enumGradientFillType =
             GradientFill.Solid;
-            ChartTools.cyjfg(
-                ref m_horizontalScrollBar.m_backgroundFill.nvjes,
+            ChartTools.whyok(
+                ref m_horizontalScrollBar.m_backgroundFill.natja,
                 ElvaRo.RenderingDefinitions.ColorRD.Transparent,
                 ref m_horizontalScrollBar.m_backgroundFill.m_colorUI);
             // LargeChange is one more than Maximum. The draw code then finds LargeChange above the
@@ -386,38 +386,38 @@ namespace ElvaRo.WinForms.Charting.Views
             m_verticalScrollBar = new VerticalScrollBar();
             m_verticalScrollBar.m_size.Width = 8;
             m_verticalScrollBar.m_border.m_style = BorderType.Outer;
-            ChartTools.cyjfg(ref m_verticalScrollBar.m_border.nvjel, nvjge, ref
+            ChartTools.whyok(ref m_verticalScrollBar.m_border.natir, natku, ref
             m_verticalScrollBar.m_border.m_color1UI);
-            ChartTools.cyjfg(ref m_verticalScrollBar.m_border.nvjem, nvjge, ref
+            ChartTools.whyok(ref m_verticalScrollBar.m_border.natis, natku, ref
             m_verticalScrollBar.m_border.m_color2UI);
             m_verticalScrollBar.m_border.m_dWidth = 1;
             m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_dBorderWidth = 0;
             m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_enumGradientFill =
             GradientFillPoint.Solid;
-            ChartTools.cyjfg(
-                ref m_verticalScrollBar.m_buttonOptions.m_buttonShape.nvjel, nvjge,
+            ChartTools.whyok(
+                ref m_verticalScrollBar.m_buttonOptions.m_buttonShape.natir, natku,
                 ref m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1UI);
             m_verticalScrollBar.m_buttonOptions.m_symbol.m_dWidth = 6;
             m_verticalScrollBar.m_buttonOptions.m_symbol.m_dHeight = 6;
             m_verticalScrollBar.m_buttonOptions.m_symbol.m_enumGradientFill =
             GradientFillPoint.Solid;
-            ChartTools.cyjfg(
-                ref m_verticalScrollBar.m_buttonOptions.m_symbol.nvjel, m_fill.nvjew,
+            ChartTools.whyok(
+                ref m_verticalScrollBar.m_buttonOptions.m_symbol.natir, m_fill.natjg,
                 ref m_verticalScrollBar.m_buttonOptions.m_symbol.m_color1UI);
             m_verticalScrollBar.m_scrollThumbOptions.m_bAutoSize = false;
             m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_dBorderWidth =
             0;
             m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_enumGradientFill =
             GradientFillPoint.Solid;
-            ChartTools.cyjfg(
-                ref m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.nvjel,
-                nvjge, ref
+            ChartTools.whyok(
+                ref m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.natir,
+                natku, ref
                 m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1UI);
             m_verticalScrollBar.m_scrollThumbOptions.m_dHeight = 6;
             m_verticalScrollBar.m_backgroundFill.m_enumGradientFillType =
             GradientFill.Solid;
-            ChartTools.cyjfg(
-                ref m_verticalScrollBar.m_backgroundFill.nvjes,
+            ChartTools.whyok(
+                ref m_verticalScrollBar.m_backgroundFill.natja,
                 ElvaRo.RenderingDefinitions.ColorRD.Transparent,
                 ref m_verticalScrollBar.m_backgroundFill.m_colorUI);
             m_verticalScrollBar.m_dLargeChange = m_verticalScrollBar.m_dMaximum + 1;
@@ -446,46 +446,46 @@ namespace ElvaRo.WinForms.Charting.Views
         {
             if (m_horizontalScrollBar != null)
             {
-                ChartTools.cyjfg(ref m_horizontalScrollBar.m_border.nvjel, nvjge, ref
+                ChartTools.whyok(ref m_horizontalScrollBar.m_border.natir, natku, ref
                 m_horizontalScrollBar.m_border.m_color1UI);
-                ChartTools.cyjfg(ref m_horizontalScrollBar.m_border.nvjem, nvjge, ref
+                ChartTools.whyok(ref m_horizontalScrollBar.m_border.natis, natku, ref
                 m_horizontalScrollBar.m_border.m_color2UI);
-                ChartTools.cyjfg(
+                ChartTools.whyok(
                     ref
-                    m_horizontalScrollBar.m_buttonOptions.m_buttonShape.nvjel,
-                    nvjge,
+                    m_horizontalScrollBar.m_buttonOptions.m_buttonShape.natir,
+                    natku,
                     ref
                     m_horizontalScrollBar.m_buttonOptions.m_buttonShape.m_color1UI);
-                ChartTools.cyjfg(
-                    ref m_horizontalScrollBar.m_buttonOptions.m_symbol.nvjel,
-                    m_fill.nvjew,
+                ChartTools.whyok(
+                    ref m_horizontalScrollBar.m_buttonOptions.m_symbol.natir,
+                    m_fill.natjg,
                     ref
                     m_horizontalScrollBar.m_buttonOptions.m_symbol.m_color1UI);
-                ChartTools.cyjfg(
+                ChartTools.whyok(
                     ref
-                    m_horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.nvjel,
-                    nvjge,
+                    m_horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.natir,
+                    natku,
                     ref
                     m_horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1UI);
             }
             if (m_verticalScrollBar != null)
             {
-                ChartTools.cyjfg(ref m_verticalScrollBar.m_border.nvjel, nvjge, ref
+                ChartTools.whyok(ref m_verticalScrollBar.m_border.natir, natku, ref
                 m_verticalScrollBar.m_border.m_color1UI);
-                ChartTools.cyjfg(ref m_verticalScrollBar.m_border.nvjem, nvjge, ref
+                ChartTools.whyok(ref m_verticalScrollBar.m_border.natis, natku, ref
                 m_verticalScrollBar.m_border.m_color2UI);
-                ChartTools.cyjfg(ref m_verticalScrollBar.m_buttonOptions.m_buttonShape.nvjel,
-                nvjge,
+                ChartTools.whyok(ref m_verticalScrollBar.m_buttonOptions.m_buttonShape.natir,
+                natku,
                 ref m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1UI);
-                ChartTools.cyjfg(
-                    ref m_verticalScrollBar.m_buttonOptions.m_symbol.nvjel,
-                    m_fill.nvjew,
+                ChartTools.whyok(
+                    ref m_verticalScrollBar.m_buttonOptions.m_symbol.natir,
+                    m_fill.natjg,
                     ref
                     m_verticalScrollBar.m_buttonOptions.m_symbol.m_color1UI);
-                ChartTools.cyjfg(
+                ChartTools.whyok(
                     ref
-                    m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.nvjel,
-                    nvjge,
+                    m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.natir,
+                    natku,
                     ref
                     m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1UI);
             }
@@ -499,9 +499,9 @@ namespace ElvaRo.WinForms.Charting.Views
             }
             m_fill = new Fill(this);
             ChartTools.cyjff(ref m_fill.m_colorUI, Charting.DefaultColors.LegendBox,
-            ref m_fill.nvjes);
+            ref m_fill.natja);
             ChartTools.cyjff(ref m_fill.m_colorGradientUI,
-            Charting.DefaultColors.LegendBoxGradient, ref m_fill.nvjew);
+            Charting.DefaultColors.LegendBoxGradient, ref m_fill.natjg);
         }
 
         private void CreateShadow()
@@ -511,7 +511,7 @@ namespace ElvaRo.WinForms.Charting.Views
                 m_shadow.Dispose();
             }
             m_shadow = new Shadow(this);
-            ChartTools.cyjff(ref m_shadow.m_colorUI, Charting.DefaultColors.LegendBoxShadow, ref m_shadow.nvjes);
+            ChartTools.cyjff(ref m_shadow.m_colorUI, Charting.DefaultColors.LegendBoxShadow, ref m_shadow.natja);
             m_shadow.m_offset.m_iX = 2;
             m_shadow.m_offset.m_iY = 2;
             m_shadow.m_bVisible = true;
@@ -689,9 +689,9 @@ namespace ElvaRo.WinForms.Charting.Views
             }
             // Resize cursors show only in these states. During a drag or other states the cursor
             // is reset to Default.
-            if (nvjff == InteractionState.IdleOver || nvjff == InteractionState.Resize ||
-            nvjff == InteractionState.Selecting || nvjff == InteractionState.Release ||
-            nvjff == InteractionState.Selected)
+            if (natjo == InteractionState.IdleOver || natjo == InteractionState.Resize ||
+            natjo == InteractionState.Selecting || natjo == InteractionState.Release ||
+            natjo == InteractionState.Selected)
             {
                 switch (nvjif)
                 {
@@ -838,7 +838,7 @@ namespace ElvaRo.WinForms.Charting.Views
         private void CreateSeriesTitleFont()
         {
             nvjip = global::tcwys.bnqlm(global::tcwyr.hjsxh);
-            m_fontSeriesTitleRef = global::tcwxo.hqdst(nvjip, this);
+            m_fontSeriesTitleRef = global::tcwxo.cwndl(nvjip, this);
         }
         [Description("Series title color."), DefaultValue(typeof(System.Drawing.Color), "White")]
         public System.Drawing.Color SeriesTitleColor
@@ -869,7 +869,7 @@ namespace ElvaRo.WinForms.Charting.Views
         private void CreateUnitsFont()
         {
             nvjir = global::tcwys.bnqlm(global::tcwyr.hjsxi);
-            m_fontUnitsTextRef = global::tcwxo.hqdst(nvjir, this);
+            m_fontUnitsTextRef = global::tcwxo.cwndl(nvjir, this);
         }
         [Description("Series value label color."), DefaultValue(typeof(System.Drawing.Color), "White")]
         public System.Drawing.Color ValueLabelColor
@@ -900,7 +900,7 @@ namespace ElvaRo.WinForms.Charting.Views
         private void CreateValueLabelFont()
         {
             nvjiq = global::tcwys.bnqlm(global::tcwyr.hjsxj);
-            m_fontValueTextRef = global::tcwxo.hqdst(nvjiq, this);
+            m_fontValueTextRef = global::tcwxo.cwndl(nvjiq, this);
         }
         [Description("Units text color."), DefaultValue(typeof(System.Drawing.Color), "White")]
         public System.Drawing.Color UnitsColor
@@ -982,7 +982,7 @@ namespace ElvaRo.WinForms.Charting.Views
             }
             set
             {
-                ChartTools.cyjff(ref m_colorBorderUI, value, ref nvjge);
+                ChartTools.cyjff(ref m_colorBorderUI, value, ref natku);
                 ysris(this, this, 16, "");
             }
         }
@@ -1065,7 +1065,7 @@ namespace ElvaRo.WinForms.Charting.Views
                 m_bAutoSize = value;
                 if (!value)
                 {
-                    clpmg();
+                    xychf();
                     if (m_layout == LegendBoxLayout.HorizontalRowSpan)
                     {
                         m_layout = LegendBoxLayout.Horizontal;
@@ -1098,7 +1098,7 @@ namespace ElvaRo.WinForms.Charting.Views
                 if (m_bAutoSize)
                 {
                     m_bAutoSize = false;
-                    clpmg();
+                    xychf();
                 }
                 ysris(this, this, 0, "");
             }
@@ -1117,7 +1117,7 @@ namespace ElvaRo.WinForms.Charting.Views
                 if (m_bAutoSize)
                 {
                     m_bAutoSize = false;
-                    clpmg();
+                    xychf();
                 }
                 ysris(this, this, 0, "");
             }
@@ -1191,7 +1191,7 @@ namespace ElvaRo.WinForms.Charting.Views
             args.Series = nvjhw as UserInteractiveObject;
             // The returned value comes from the owner's dispatch of the handler list, which may be
             // null when no one has subscribed.
-            return nvjeq.qbtua(m_checkBoxStateChanged, new object[] { this, args });
+            return nvjeq.RuntimeInvoke(m_checkBoxStateChanged, new object[] { this, args });
         }
 
         internal bool clpmr(UserInteractiveDeviceEventType eventType)
@@ -1207,19 +1207,19 @@ namespace ElvaRo.WinForms.Charting.Views
             args.Series = nvjhx as UserInteractiveObject;
             if (eventType == UserInteractiveDeviceEventType.ButtonDown)
             {
-                return nvjeq.qbtua(m_seriesTitleMouseDown, new object[] { this, args });
+                return nvjeq.RuntimeInvoke(m_seriesTitleMouseDown, new object[] { this, args });
             }
             else if (eventType == UserInteractiveDeviceEventType.ButtonClicked)
             {
-                return nvjeq.qbtua(m_seriesTitleMouseClick, new object[] { this, args });
+                return nvjeq.RuntimeInvoke(m_seriesTitleMouseClick, new object[] { this, args });
             }
             else if (eventType == UserInteractiveDeviceEventType.ButtonUp)
             {
-                return nvjeq.qbtua(m_seriesTitleMouseUp, new object[] { this, args });
+                return nvjeq.RuntimeInvoke(m_seriesTitleMouseUp, new object[] { this, args });
             }
             else if (eventType == UserInteractiveDeviceEventType.ButtonDoubleClicked)
             {
-                return nvjeq.qbtua(m_seriesTitleMouseDoubleClick, new object[] { this, args });
+                return nvjeq.RuntimeInvoke(m_seriesTitleMouseDoubleClick, new object[] { this, args });
             }
             // Event types not mapped above are ignored and return false.
             return false;
@@ -1265,10 +1265,10 @@ namespace ElvaRo.WinForms.Charting.Views
 
         protected override void SetItemDragStartPosition()
         {
-            nvjfm = (int)nvjhs.Location.X;
-            nvjfn = (int)nvjhs.Location.Y;
-            nvjfo = 0;
-            nvjfp = 0;
+            natkb = (int)nvjhs.Location.X;
+            natkc = (int)nvjhs.Location.Y;
+            natkd = 0;
+            natke = 0;
         }
 
         /// <summary>
@@ -1282,9 +1282,9 @@ namespace ElvaRo.WinForms.Charting.Views
             dAxisY = y;
             // The flag set here makes later property changes take the position from Offset again.
             nvjfy = true;
-            if (global::tcwxo.hqdps(nvjeq, false))
+            if (global::tcwxo.ErrorOccuredCheckSkipMany(nvjeq, false))
             {
-                AxisX axisX = nvjfz;
+                AxisX axisX = natkp;
                 AxisY axisY = nvjga;
                 if (nvjeq.m_chartType == ActiveView.ViewXY)
                 {
@@ -1301,7 +1301,7 @@ namespace ElvaRo.WinForms.Charting.Views
                 }
                 else if (nvjeq.m_chartType == ActiveView.ViewPolar)
                 {
-                    AxisPolar axisPolar = nvjgb;
+                    AxisPolar axisPolar = natkr;
                     if (axisPolar == null)
                     {
                         axisPolar = nvjeq.m_viewPolar.m_listAxesPolar[0];
@@ -1351,13 +1351,13 @@ namespace ElvaRo.WinForms.Charting.Views
             // The rendered rectangle is cleared. Hit tests use an empty rectangle until the next
             // layout.
             nvjhs = default(ElvaRo.RenderingDefinitions.RectangleRD);
-            nvjhm = global::tcwxo.hqdsx(m_colorHighlightSeriesTitleUI);
-            nvjge = global::tcwxo.hqdsx(m_colorBorderUI);
-            nvjhn = global::tcwxo.hqdsx(m_colorCheckBoxUI);
-            nvjho = global::tcwxo.hqdsx(m_colorCheckMarkUI);
-            nvjhp = global::tcwxo.hqdsx(m_colorSeriesTitleUI);
-            nvjhq = global::tcwxo.hqdsx(m_colorSeriesValueUI);
-            nvjhr = global::tcwxo.hqdsx(m_colorUnitsUI);
+            nvjhm = global::tcwxo.cwndp(m_colorHighlightSeriesTitleUI);
+            natku = global::tcwxo.cwndp(m_colorBorderUI);
+            nvjhn = global::tcwxo.cwndp(m_colorCheckBoxUI);
+            nvjho = global::tcwxo.cwndp(m_colorCheckMarkUI);
+            nvjhp = global::tcwxo.cwndp(m_colorSeriesTitleUI);
+            nvjhq = global::tcwxo.cwndp(m_colorSeriesValueUI);
+            nvjhr = global::tcwxo.cwndp(m_colorUnitsUI);
         }
 
         public enum LegendBoxScrollBarVisibility
@@ -1383,9 +1383,9 @@ namespace ElvaRo.WinForms.Charting.Views
                     // gradient fill colour. They are copied again only when either differs from
                     // what the bars hold now. This needs both scroll bars to exist whenever
                     // AutoSize is off.
-                    if (m_fill.nvjew !=
-                    m_horizontalScrollBar.m_buttonOptions.m_symbol.nvjel || nvjge
-                    != m_horizontalScrollBar.m_border.nvjel)
+                    if (m_fill.natjg !=
+                    m_horizontalScrollBar.m_buttonOptions.m_symbol.natir || natku
+                    != m_horizontalScrollBar.m_border.natir)
                     {
                         clpmi();
                     }
@@ -1464,8 +1464,8 @@ namespace ElvaRo.WinForms.Charting.Views
             bool changed = false;
             // Edge detection runs only in these states and is skipped while resizing, so the edge
             // picked at press time stays fixed for the whole resize.
-            if (nvjff == InteractionState.IdleOver || nvjff == InteractionState.Selecting ||
-            nvjff == InteractionState.Release || nvjff == InteractionState.Selected)
+            if (natjo == InteractionState.IdleOver || natjo == InteractionState.Selecting ||
+            natjo == InteractionState.Release || natjo == InteractionState.Selected)
             {
                 pegdv edge = pegdv.None;
                 if (m_bAllowMouseResize)
@@ -1482,8 +1482,8 @@ namespace ElvaRo.WinForms.Charting.Views
                             mouseY = (int)position.Y;
                         }
                         int scrollBarHeight = (int)(m_horizontalScrollBar != null ?
-                        m_horizontalScrollBar.nvjgu.Height : 0);
-                        int scrollBarWidth = (int)(m_verticalScrollBar != null ? m_verticalScrollBar.nvjgu.Width :
+                        m_horizontalScrollBar.natll.Height : 0);
+                        int scrollBarWidth = (int)(m_verticalScrollBar != null ? m_verticalScrollBar.natll.Width :
                         0);
                         // Bottom-right corner is tested first and widened inward by the scroll bar
                         // size, so a press over the corner where both scroll bars meet starts a
@@ -1558,7 +1558,7 @@ namespace ElvaRo.WinForms.Charting.Views
                 // back to None and SetProperCursor falls back to the base cursor.
                 nvjif = edge;
             }
-            else if (nvjff == InteractionState.Resize)
+            else if (natjo == InteractionState.Resize)
             {
                 ElvaRo.RenderingDefinitions.Double2 position = nvjeq.oapef;
                 int mouseX = (int)position.X;
@@ -1626,7 +1626,7 @@ namespace ElvaRo.WinForms.Charting.Views
             {
                 // A drag counts as a change so both scroll bars are refreshed below while the box
                 // moves.
-                if (nvjff == InteractionState.Drag)
+                if (natjo == InteractionState.Drag)
                 {
                     changed = true;
                 }
@@ -1661,8 +1661,8 @@ namespace ElvaRo.WinForms.Charting.Views
         /// </summary>
         protected internal virtual bool LegendBoxTitleStateUpdateEnabled()
         {
-            return m_bHighlightSeriesWhenMouseOverTitle && (nvjff ==
-            InteractionState.IdleOver || nvjff == InteractionState.Selected);
+            return m_bHighlightSeriesWhenMouseOverTitle && (natjo ==
+            InteractionState.IdleOver || natjo == InteractionState.Selected);
         }
 
         /// <summary>
@@ -1759,41 +1759,41 @@ namespace ElvaRo.WinForms.Charting.Views
                 scrollBar.m_scrollThumbOptions.m_buttonShape.m_dHeight = thumbHeight - 2 * thumbBorder;
                 thumbY = top + (height - thumbHeight) / 2;
             }
-            scrollBar.nvjgu = new ElvaRo.RenderingDefinitions.RectangleRD(left, top, width, height);
+            scrollBar.natll = new ElvaRo.RenderingDefinitions.RectangleRD(left, top, width, height);
             // Button shapes are cached and rebuilt only when cleared. Colours are swapped only for
             // the drawn button and then put back, so the shared style is unchanged.
-            if (scrollBar.nvjgo == null || scrollBar.nvjgp == null)
+            if (scrollBar.natlf == null || scrollBar.natlg == null)
             {
-                ElvaRo.RenderingDefinitions.ColorRD color1 = scrollBar.m_buttonOptions.m_buttonShape.nvjel;
-                ElvaRo.RenderingDefinitions.ColorRD color2 = scrollBar.m_buttonOptions.m_buttonShape.nvjem;
-                if (scrollBar.nvjgn == ScrollBarBase.vdeoz.xlacq && scrollBar.nvjgm ==
-                ScrollBarBase.vdeoy.cahmw)
+                ElvaRo.RenderingDefinitions.ColorRD color1 = scrollBar.m_buttonOptions.m_buttonShape.natir;
+                ElvaRo.RenderingDefinitions.ColorRD color2 = scrollBar.m_buttonOptions.m_buttonShape.natis;
+                if (scrollBar.natle == ScrollBarBase.xapax.dtpgo && scrollBar.natld ==
+                ScrollBarBase.xapaw.qamdn)
                 {
-                    scrollBar.m_buttonOptions.m_buttonShape.nvjel = color2;
-                    scrollBar.m_buttonOptions.m_buttonShape.nvjem = color1;
+                    scrollBar.m_buttonOptions.m_buttonShape.natir = color2;
+                    scrollBar.m_buttonOptions.m_buttonShape.natis = color1;
                 }
-                engine.mcrnb(ref scrollBar.nvjgo, new[]
+                engine.MakeShapeListDrawData(ref scrollBar.natlf, new[]
                 {
                 new ElvaRo.RenderingDefinitions.PointFloat(left + buttonWidth / 2f, buttonY + buttonHeight / 2f)
-                }, global::tcwxo.hqdrq(scrollBar.m_buttonOptions.m_buttonShape), false, false,
+                }, global::tcwxo.cwnch(scrollBar.m_buttonOptions.m_buttonShape), false, false,
                 null, PointColoringTarget.Off);
-                scrollBar.m_buttonOptions.m_buttonShape.nvjel = color1;
-                scrollBar.m_buttonOptions.m_buttonShape.nvjem = color2;
-                if (scrollBar.nvjgn == ScrollBarBase.vdeoz.xlacr && scrollBar.nvjgm ==
-                ScrollBarBase.vdeoy.cahmx)
+                scrollBar.m_buttonOptions.m_buttonShape.natir = color1;
+                scrollBar.m_buttonOptions.m_buttonShape.natis = color2;
+                if (scrollBar.natle == ScrollBarBase.xapax.xlacr && scrollBar.natld ==
+                ScrollBarBase.xapaw.cahmx)
                 {
-                    scrollBar.m_buttonOptions.m_buttonShape.nvjel = color2;
-                    scrollBar.m_buttonOptions.m_buttonShape.nvjem = color1;
+                    scrollBar.m_buttonOptions.m_buttonShape.natir = color2;
+                    scrollBar.m_buttonOptions.m_buttonShape.natis = color1;
                 }
-                engine.mcrnb(ref scrollBar.nvjgp, new[]
+                engine.MakeShapeListDrawData(ref scrollBar.natlg, new[]
                 {
                 new ElvaRo.RenderingDefinitions.PointFloat((float)left + (float)width - buttonWidth / 2f, buttonY + buttonHeight / 2f)
-                }, global::tcwxo.hqdrq(scrollBar.m_buttonOptions.m_buttonShape), false, false,
+                }, global::tcwxo.cwnch(scrollBar.m_buttonOptions.m_buttonShape), false, false,
                 null, PointColoringTarget.Off);
-                scrollBar.m_buttonOptions.m_buttonShape.nvjel = color1;
-                scrollBar.m_buttonOptions.m_buttonShape.nvjem = color2;
+                scrollBar.m_buttonOptions.m_buttonShape.natir = color1;
+                scrollBar.m_buttonOptions.m_buttonShape.natis = color2;
             }
-            if (scrollBar.nvjgq == null || scrollBar.nvjgr == null)
+            if (scrollBar.natlh == null || scrollBar.natli == null)
             {
                 float angle = (float)scrollBar.m_buttonOptions.m_symbol.m_dAngle;
                 // The left symbol is turned 180° so both arrows point outward. The angle is put
@@ -1801,7 +1801,7 @@ namespace ElvaRo.WinForms.Charting.Views
                 scrollBar.m_buttonOptions.m_symbol.m_dAngle += 180;
                 int pressOffsetX = 0;
                 int pressOffsetY = 0;
-                if (scrollBar.nvjgn == ScrollBarBase.vdeoz.xlacq)
+                if (scrollBar.natle == ScrollBarBase.xapax.dtpgo)
                 {
                     pressOffsetX = 1;
                     pressOffsetY = 1;
@@ -1812,57 +1812,57 @@ namespace ElvaRo.WinForms.Charting.Views
                     engine.mcrla(scrollBar.m_buttonOptions.m_symbol.nvjej))
                     {
                         scrollBar.m_buttonOptions.m_symbol.nvjej =
-                        engine.mcrhi(scrollBar.m_buttonOptions.m_symbol.nvjek,
+                        engine.CreateTexture(scrollBar.m_buttonOptions.m_symbol.nvjek,
                         scrollBar.m_buttonOptions.m_symbol.m_iBitmapAlphaLevel);
                     }
                 }
-                engine.mcrnb(ref scrollBar.nvjgq, new[]
+                engine.MakeShapeListDrawData(ref scrollBar.natlh, new[]
                 {
                 new ElvaRo.RenderingDefinitions.PointFloat(left + buttonWidth / 2f + pressOffsetX, buttonY + buttonHeight / 2f + pressOffsetY)
-                }, global::tcwxo.hqdrq(scrollBar.m_buttonOptions.m_symbol), false, false, null,
+                }, global::tcwxo.cwnch(scrollBar.m_buttonOptions.m_symbol), false, false, null,
                 PointColoringTarget.Off);
                 scrollBar.m_buttonOptions.m_symbol.m_dAngle = angle;
                 pressOffsetX = 0;
                 pressOffsetY = 0;
-                if (scrollBar.nvjgn == ScrollBarBase.vdeoz.xlacr)
+                if (scrollBar.natle == ScrollBarBase.xapax.xlacr)
                 {
                     pressOffsetX = 1;
                     pressOffsetY = 1;
                 }
-                engine.mcrnb(ref scrollBar.nvjgr, new[]
+                engine.MakeShapeListDrawData(ref scrollBar.natli, new[]
                 {
                 new ElvaRo.RenderingDefinitions.PointFloat((float)left + (float)width - buttonWidth / 2f + pressOffsetX, buttonY + buttonHeight / 2f + pressOffsetY)
-                }, global::tcwxo.hqdrq(scrollBar.m_buttonOptions.m_symbol), false, false, null,
+                }, global::tcwxo.cwnch(scrollBar.m_buttonOptions.m_symbol), false, false, null,
                 PointColoringTarget.Off);
             }
-            if (scrollBar.nvjgs == null)
+            if (scrollBar.natlj == null)
             {
-                ElvaRo.RenderingDefinitions.ColorRD thumbColor1 = scrollBar.m_scrollThumbOptions.m_buttonShape.nvjel;
-                ElvaRo.RenderingDefinitions.ColorRD thumbColor2 = scrollBar.m_scrollThumbOptions.m_buttonShape.nvjem;
-                bool thumbPressed = scrollBar.nvjgn == ScrollBarBase.vdeoz.xlacs ||
-                (scrollBar.nvjff == InteractionState.Selecting &&
-                scrollBar.nvjgm == ScrollBarBase.vdeoy.cahmy);
+                ElvaRo.RenderingDefinitions.ColorRD thumbColor1 = scrollBar.m_scrollThumbOptions.m_buttonShape.natir;
+                ElvaRo.RenderingDefinitions.ColorRD thumbColor2 = scrollBar.m_scrollThumbOptions.m_buttonShape.natis;
+                bool thumbPressed = scrollBar.natle == ScrollBarBase.xapax.dtpgq ||
+                (scrollBar.natjo == InteractionState.Selecting &&
+                scrollBar.natld == ScrollBarBase.xapaw.qamdp);
                 if (thumbPressed)
                 {
-                    scrollBar.m_scrollThumbOptions.m_buttonShape.nvjel = thumbColor2;
-                    scrollBar.m_scrollThumbOptions.m_buttonShape.nvjem = thumbColor1;
+                    scrollBar.m_scrollThumbOptions.m_buttonShape.natir = thumbColor2;
+                    scrollBar.m_scrollThumbOptions.m_buttonShape.natis = thumbColor1;
                 }
-                engine.mcrnb(ref scrollBar.nvjgs, new[]
+                engine.MakeShapeListDrawData(ref scrollBar.natlj, new[]
                 {
                 new ElvaRo.RenderingDefinitions.PointFloat(thumbX + thumbWidth / 2, thumbY + thumbHeight / 2)
-                }, global::tcwxo.hqdrq(scrollBar.m_scrollThumbOptions.m_buttonShape), false, false,
+                }, global::tcwxo.cwnch(scrollBar.m_scrollThumbOptions.m_buttonShape), false, false,
                 null, PointColoringTarget.Off);
                 if (thumbPressed)
                 {
-                    scrollBar.m_scrollThumbOptions.m_buttonShape.nvjel = thumbColor1;
-                    scrollBar.m_scrollThumbOptions.m_buttonShape.nvjem = thumbColor2;
+                    scrollBar.m_scrollThumbOptions.m_buttonShape.natir = thumbColor1;
+                    scrollBar.m_scrollThumbOptions.m_buttonShape.natis = thumbColor2;
                 }
             }
             center = new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f);
             rect = new ElvaRo.RenderingDefinitions.RectangleRD(left, top, width, height);
             nvjeq.qbuej(rect, center, scrollBar.m_backgroundFill, false,
             ElvaRo.RenderingDefinitions.RectangleRD.Empty, 0, scrollBar.m_border.m_style,
-            (float)scrollBar.m_border.m_dWidth, scrollBar.m_border.nvjel, scrollBar.m_border.nvjem, false);
+            (float)scrollBar.m_border.m_dWidth, scrollBar.m_border.natir, scrollBar.m_border.natis, false);
             oval = false;
             if (scrollBar.m_buttonOptions.m_style == ScrollButtonStyle.Oval)
             {
@@ -1872,27 +1872,27 @@ namespace ElvaRo.WinForms.Charting.Views
             // it on only for the symbols. It is always turned off again before the thumb.
             if (oval)
             {
-                engine.mcrjl(true);
+                engine.EnableAntiAlias(true);
             }
-            engine.mcrje(scrollBar.nvjgo);
-            engine.mcrje(scrollBar.nvjgp);
+            engine.DrawWithDrawData(scrollBar.natlf);
+            engine.DrawWithDrawData(scrollBar.natlg);
             if (!oval)
             {
-                engine.mcrjl(true);
+                engine.EnableAntiAlias(true);
             }
-            engine.mcrje(scrollBar.nvjgq);
-            engine.mcrje(scrollBar.nvjgr);
-            engine.mcrjl(false);
+            engine.DrawWithDrawData(scrollBar.natlh);
+            engine.DrawWithDrawData(scrollBar.natli);
+            engine.EnableAntiAlias(false);
             if (thumbVisible)
             {
                 if (scrollBar.m_scrollThumbOptions.m_style == ScrollButtonStyle.Oval)
                 {
-                    engine.mcrjl(true);
+                    engine.EnableAntiAlias(true);
                 }
-                engine.mcrje(scrollBar.nvjgs);
+                engine.DrawWithDrawData(scrollBar.natlj);
                 if (scrollBar.m_scrollThumbOptions.m_style == ScrollButtonStyle.Oval)
                 {
-                    engine.mcrjl(false);
+                    engine.EnableAntiAlias(false);
                 }
             }
             // The computed width is stored back so the hit test in clpmu uses the drawn size.
@@ -1987,12 +1987,12 @@ namespace ElvaRo.WinForms.Charting.Views
                 m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_dHeight = thumbLength - 2 * thumbBorder;
                 thumbX = left;
             }
-            m_verticalScrollBar.nvjgu = new ElvaRo.RenderingDefinitions.RectangleRD(left, top, width, height);
+            m_verticalScrollBar.natll = new ElvaRo.RenderingDefinitions.RectangleRD(left, top, width, height);
             // The outline is drawn only when the flag is set. It is built once and grown by half
             // the line width, and by the border width for Outer borders.
-            if (m_verticalScrollBar.nvjgl)
+            if (m_verticalScrollBar.natlc)
             {
-                if (m_verticalScrollBar.nvjgt == null)
+                if (m_verticalScrollBar.natlk == null)
                 {
                     float halfLine = (float)(m_verticalScrollBar.m_lineStyle.m_dWidth / 2);
                     float borderOffset = 0;
@@ -2001,46 +2001,46 @@ namespace ElvaRo.WinForms.Charting.Views
                         halfLine += (float)m_verticalScrollBar.m_border.m_dWidth;
                         borderOffset = (float)m_verticalScrollBar.m_border.m_dWidth;
                     }
-                    global::tcwpc.fdmrp(m_verticalScrollBar.nvjgt);
-                    m_verticalScrollBar.nvjgt = engine.mcrlk(new ElvaRo.RenderingDefinitions.RectangleRD(left - halfLine, top - halfLine, (float)(width + 2.0 * borderOffset + m_verticalScrollBar.m_lineStyle.m_dWidth), (float)(height + 2.0 * borderOffset + m_verticalScrollBar.m_lineStyle.m_dWidth)), true, (float)m_verticalScrollBar.m_lineStyle.m_dWidth, (global::tcwte)m_verticalScrollBar.m_lineStyle.m_enumPattern, m_verticalScrollBar.m_lineStyle.m_iPatternScale, (global::tcwtf)m_verticalScrollBar.m_lineStyle.m_enumAntiAliasing, m_verticalScrollBar.m_lineStyle.nvjes.vhurj(), m_verticalScrollBar.m_lineStyle.nvjfe);
+                    global::tcwpc.fdmrp(m_verticalScrollBar.natlk);
+                    m_verticalScrollBar.natlk = engine.qodke(new ElvaRo.RenderingDefinitions.RectangleRD(left - halfLine, top - halfLine, (float)(width + 2.0 * borderOffset + m_verticalScrollBar.m_lineStyle.m_dWidth), (float)(height + 2.0 * borderOffset + m_verticalScrollBar.m_lineStyle.m_dWidth)), true, (float)m_verticalScrollBar.m_lineStyle.m_dWidth, (global::LinePattern)m_verticalScrollBar.m_lineStyle.m_enumPattern, m_verticalScrollBar.m_lineStyle.m_iPatternScale, (global::tcwtf)m_verticalScrollBar.m_lineStyle.m_enumAntiAliasing, m_verticalScrollBar.m_lineStyle.natja.ToArgb(), m_verticalScrollBar.m_lineStyle.natjn);
                 }
             }
-            if (m_verticalScrollBar.nvjgo == null || m_verticalScrollBar.nvjgp == null)
+            if (m_verticalScrollBar.natlf == null || m_verticalScrollBar.natlg == null)
             {
-                ElvaRo.RenderingDefinitions.ColorRD color1 = m_verticalScrollBar.m_buttonOptions.m_buttonShape.nvjel;
-                ElvaRo.RenderingDefinitions.ColorRD color2 = m_verticalScrollBar.m_buttonOptions.m_buttonShape.nvjem;
-                if (m_verticalScrollBar.nvjgn == ScrollBarBase.vdeoz.xlacq && m_verticalScrollBar.nvjgm ==
-                ScrollBarBase.vdeoy.cahmw)
+                ElvaRo.RenderingDefinitions.ColorRD color1 = m_verticalScrollBar.m_buttonOptions.m_buttonShape.natir;
+                ElvaRo.RenderingDefinitions.ColorRD color2 = m_verticalScrollBar.m_buttonOptions.m_buttonShape.natis;
+                if (m_verticalScrollBar.natle == ScrollBarBase.xapax.dtpgo && m_verticalScrollBar.natld ==
+                ScrollBarBase.xapaw.qamdn)
                 {
-                    m_verticalScrollBar.m_buttonOptions.m_buttonShape.nvjel = color2;
-                    m_verticalScrollBar.m_buttonOptions.m_buttonShape.nvjem = color1;
+                    m_verticalScrollBar.m_buttonOptions.m_buttonShape.natir = color2;
+                    m_verticalScrollBar.m_buttonOptions.m_buttonShape.natis = color1;
                 }
-                engine.mcrnb(ref m_verticalScrollBar.nvjgo, new[]
+                engine.MakeShapeListDrawData(ref m_verticalScrollBar.natlf, new[]
                 {
                 new ElvaRo.RenderingDefinitions.PointFloat(left + width / 2f, topButtonY + buttonHeight / 2f)
-                }, global::tcwxo.hqdrq(m_verticalScrollBar.m_buttonOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
-                m_verticalScrollBar.m_buttonOptions.m_buttonShape.nvjel = color1;
-                m_verticalScrollBar.m_buttonOptions.m_buttonShape.nvjem = color2;
-                if (m_verticalScrollBar.nvjgn == ScrollBarBase.vdeoz.xlacr && m_verticalScrollBar.nvjgm ==
-                ScrollBarBase.vdeoy.cahmx)
+                }, global::tcwxo.cwnch(m_verticalScrollBar.m_buttonOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
+                m_verticalScrollBar.m_buttonOptions.m_buttonShape.natir = color1;
+                m_verticalScrollBar.m_buttonOptions.m_buttonShape.natis = color2;
+                if (m_verticalScrollBar.natle == ScrollBarBase.xapax.xlacr && m_verticalScrollBar.natld ==
+                ScrollBarBase.xapaw.cahmx)
                 {
-                    m_verticalScrollBar.m_buttonOptions.m_buttonShape.nvjel = color2;
-                    m_verticalScrollBar.m_buttonOptions.m_buttonShape.nvjem = color1;
+                    m_verticalScrollBar.m_buttonOptions.m_buttonShape.natir = color2;
+                    m_verticalScrollBar.m_buttonOptions.m_buttonShape.natis = color1;
                 }
-                engine.mcrnb(ref m_verticalScrollBar.nvjgp, new[]
+                engine.MakeShapeListDrawData(ref m_verticalScrollBar.natlg, new[]
                 {
                 new ElvaRo.RenderingDefinitions.PointFloat(left + width / 2f, bottomButtonY + buttonHeight / 2f)
-                }, global::tcwxo.hqdrq(m_verticalScrollBar.m_buttonOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
-                m_verticalScrollBar.m_buttonOptions.m_buttonShape.nvjel = color1;
-                m_verticalScrollBar.m_buttonOptions.m_buttonShape.nvjem = color2;
+                }, global::tcwxo.cwnch(m_verticalScrollBar.m_buttonOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
+                m_verticalScrollBar.m_buttonOptions.m_buttonShape.natir = color1;
+                m_verticalScrollBar.m_buttonOptions.m_buttonShape.natis = color2;
             }
-            if (m_verticalScrollBar.nvjgq == null || m_verticalScrollBar.nvjgr == null)
+            if (m_verticalScrollBar.natlh == null || m_verticalScrollBar.natli == null)
             {
                 float angle = (float)m_verticalScrollBar.m_buttonOptions.m_symbol.m_dAngle;
                 m_verticalScrollBar.m_buttonOptions.m_symbol.m_dAngle += 180;
                 int pressOffsetX = 0;
                 int pressOffsetY = 0;
-                if (m_verticalScrollBar.nvjgn == ScrollBarBase.vdeoz.xlacq)
+                if (m_verticalScrollBar.natle == ScrollBarBase.xapax.dtpgo)
                 {
                     pressOffsetX = 1;
                     pressOffsetY = 1;
@@ -2049,53 +2049,53 @@ namespace ElvaRo.WinForms.Charting.Views
                 {
                     if (m_verticalScrollBar.m_buttonOptions.m_symbol.nvjej < 0 || engine.mcrla(m_verticalScrollBar.m_buttonOptions.m_symbol.nvjej))
                     {
-                        m_verticalScrollBar.m_buttonOptions.m_symbol.nvjej = engine.mcrhi(m_verticalScrollBar.m_buttonOptions.m_symbol.nvjek, m_verticalScrollBar.m_buttonOptions.m_symbol.m_iBitmapAlphaLevel);
+                        m_verticalScrollBar.m_buttonOptions.m_symbol.nvjej = engine.CreateTexture(m_verticalScrollBar.m_buttonOptions.m_symbol.nvjek, m_verticalScrollBar.m_buttonOptions.m_symbol.m_iBitmapAlphaLevel);
                     }
                 }
-                engine.mcrnb(ref m_verticalScrollBar.nvjgq, new[]
+                engine.MakeShapeListDrawData(ref m_verticalScrollBar.natlh, new[]
                 {
                 new ElvaRo.RenderingDefinitions.PointFloat(left + width / 2f + pressOffsetX, topButtonY + buttonHeight / 2f + pressOffsetY)
-                }, global::tcwxo.hqdrq(m_verticalScrollBar.m_buttonOptions.m_symbol), false, false, null, PointColoringTarget.Off);
+                }, global::tcwxo.cwnch(m_verticalScrollBar.m_buttonOptions.m_symbol), false, false, null, PointColoringTarget.Off);
                 m_verticalScrollBar.m_buttonOptions.m_symbol.m_dAngle = angle;
                 pressOffsetX = 0;
                 pressOffsetY = 0;
-                if (m_verticalScrollBar.nvjgn == ScrollBarBase.vdeoz.xlacr)
+                if (m_verticalScrollBar.natle == ScrollBarBase.xapax.xlacr)
                 {
                     pressOffsetX = 1;
                     pressOffsetY = 1;
                 }
-                engine.mcrnb(ref m_verticalScrollBar.nvjgr, new[]
+                engine.MakeShapeListDrawData(ref m_verticalScrollBar.natli, new[]
                 {
                 new ElvaRo.RenderingDefinitions.PointFloat(left + width / 2f + pressOffsetX, bottomButtonY + buttonHeight / 2f + pressOffsetY)
-                }, global::tcwxo.hqdrq(m_verticalScrollBar.m_buttonOptions.m_symbol), false, false, null, PointColoringTarget.Off);
+                }, global::tcwxo.cwnch(m_verticalScrollBar.m_buttonOptions.m_symbol), false, false, null, PointColoringTarget.Off);
             }
-            if (m_verticalScrollBar.nvjgs == null)
+            if (m_verticalScrollBar.natlj == null)
             {
-                ElvaRo.RenderingDefinitions.ColorRD thumbColor1 = m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.nvjel;
-                ElvaRo.RenderingDefinitions.ColorRD thumbColor2 = m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.nvjem;
-                bool thumbPressed = m_verticalScrollBar.nvjgn == ScrollBarBase.vdeoz.xlacs || m_verticalScrollBar.nvjff == InteractionState.Selecting && m_verticalScrollBar.nvjgm == ScrollBarBase.vdeoy.cahmy;
+                ElvaRo.RenderingDefinitions.ColorRD thumbColor1 = m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.natir;
+                ElvaRo.RenderingDefinitions.ColorRD thumbColor2 = m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.natis;
+                bool thumbPressed = m_verticalScrollBar.natle == ScrollBarBase.xapax.dtpgq || m_verticalScrollBar.natjo == InteractionState.Selecting && m_verticalScrollBar.natld == ScrollBarBase.xapaw.qamdp;
                 if (thumbPressed)
                 {
-                    m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.nvjel = thumbColor2;
-                    m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.nvjem = thumbColor1;
+                    m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.natir = thumbColor2;
+                    m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.natis = thumbColor1;
                 }
-                engine.mcrnb(ref m_verticalScrollBar.nvjgs, new[]
+                engine.MakeShapeListDrawData(ref m_verticalScrollBar.natlj, new[]
                 {
                 new ElvaRo.RenderingDefinitions.PointFloat(thumbX + width / 2f, thumbY + thumbLength / 2)
-                }, global::tcwxo.hqdrq(m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
+                }, global::tcwxo.cwnch(m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
                 if (thumbPressed)
                 {
-                    m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.nvjel = thumbColor1;
-                    m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.nvjem = thumbColor2;
+                    m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.natir = thumbColor1;
+                    m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.natis = thumbColor2;
                 }
             }
-            if (m_verticalScrollBar.nvjgl)
+            if (m_verticalScrollBar.natlc)
             {
-                engine.mcrje(m_verticalScrollBar.nvjgt);
+                engine.DrawWithDrawData(m_verticalScrollBar.natlk);
             }
             center = new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f);
             rect = new ElvaRo.RenderingDefinitions.RectangleRD(left, top, width, height);
-            nvjeq.qbuej(rect, center, m_verticalScrollBar.m_backgroundFill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, 0, m_verticalScrollBar.m_border.m_style, (float)m_verticalScrollBar.m_border.m_dWidth, m_verticalScrollBar.m_border.nvjel, m_verticalScrollBar.m_border.nvjem, false);
+            nvjeq.qbuej(rect, center, m_verticalScrollBar.m_backgroundFill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, 0, m_verticalScrollBar.m_border.m_style, (float)m_verticalScrollBar.m_border.m_dWidth, m_verticalScrollBar.m_border.natir, m_verticalScrollBar.m_border.natis, false);
             oval = false;
             if (m_verticalScrollBar.m_buttonOptions.m_style == ScrollButtonStyle.Oval)
             {
@@ -2103,27 +2103,27 @@ namespace ElvaRo.WinForms.Charting.Views
             }
             if (oval)
             {
-                engine.mcrjl(true);
+                engine.EnableAntiAlias(true);
             }
-            engine.mcrje(m_verticalScrollBar.nvjgo);
-            engine.mcrje(m_verticalScrollBar.nvjgp);
+            engine.DrawWithDrawData(m_verticalScrollBar.natlf);
+            engine.DrawWithDrawData(m_verticalScrollBar.natlg);
             if (!oval)
             {
-                engine.mcrjl(true);
+                engine.EnableAntiAlias(true);
             }
-            engine.mcrje(m_verticalScrollBar.nvjgq);
-            engine.mcrje(m_verticalScrollBar.nvjgr);
-            engine.mcrjl(false);
+            engine.DrawWithDrawData(m_verticalScrollBar.natlh);
+            engine.DrawWithDrawData(m_verticalScrollBar.natli);
+            engine.EnableAntiAlias(false);
             if (thumbVisible)
             {
                 if (m_verticalScrollBar.m_scrollThumbOptions.m_style == ScrollButtonStyle.Oval)
                 {
-                    engine.mcrjl(true);
+                    engine.EnableAntiAlias(true);
                 }
-                engine.mcrje(m_verticalScrollBar.nvjgs);
+                engine.DrawWithDrawData(m_verticalScrollBar.natlj);
                 if (m_verticalScrollBar.m_scrollThumbOptions.m_style == ScrollButtonStyle.Oval)
                 {
-                    engine.mcrjl(false);
+                    engine.EnableAntiAlias(false);
                 }
             }
             m_verticalScrollBar.m_size.Height = height;
@@ -2135,7 +2135,7 @@ namespace ElvaRo.WinForms.Charting.Views
         }
 
         internal static ElvaRo.RenderingDefinitions.ColorRD
-        clpmx(ElvaRo.RenderingDefinitions.ColorRD color)
+        xychw(ElvaRo.RenderingDefinitions.ColorRD color)
         {
             // Returns a highlight colour mixed 50 with white when no channel is full, and with
             // black when any channel is 255, so it stays different from the base.

@@ -104,7 +104,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         internal override void _addTo(TradingChart owner)
         {
             base._addTo(owner);
-            _xAxis = _owner.XAxisBack;
+            _xAxis = _owner._xAxis;
 
             _yAxis = _owner.GetYAxis(this);
 

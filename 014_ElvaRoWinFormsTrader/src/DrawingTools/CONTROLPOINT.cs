@@ -39,7 +39,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             _marker = CreateMarker(_ownerSeries);
             // The marker is added to the owner's list here. The owner is responsible for removing
             // it from that list.
-            _owner.GetControlPointMarkers().Add(_marker);
+            _owner.GetEventMarkers().Add(_marker);
         }
 
         /// <summary>
@@ -91,7 +91,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         {
             if (_owner != null)
             {
-                _owner.InitiateCalculation();
+                _owner._updateLayout();
             }
         }
 

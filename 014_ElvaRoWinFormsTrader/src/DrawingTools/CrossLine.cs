@@ -94,8 +94,8 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             base._addTo(chart);
             // The axes are set before CreateSeries because both series are constructed against
             // them.
-            _xAxis = _owner._masterXAxis;
-            _yAxis = _owner.GetYAxisForDrawingTool(this);
+            _xAxis = _owner._xAxis;
+            _yAxis = _owner.GetYAxis(this);
             CreateSeries();
         }
 

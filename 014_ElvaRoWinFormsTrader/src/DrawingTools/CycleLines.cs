@@ -93,8 +93,8 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         internal override void _addTo(TradingChart chart)
         {
             base._addTo(chart);
-            _xAxis = _owner._masterXAxis;
-            _yAxis = _owner.GetYAxisForDrawingTool(this);
+            _xAxis = _owner._xAxis;
+            _yAxis = _owner.GetYAxis(this);
             CreateSeries();
         }
 

@@ -106,7 +106,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             // The axes must be assigned before CreateSeries, because every series and the label
             // are created on them.
             this._xAxis = this._owner._xAxis;
-            this._yAxis = this._owner.cjunq(this);
+            this._yAxis = this._owner.GetYAxis(this);
             this.CreateSeries();
         }
 

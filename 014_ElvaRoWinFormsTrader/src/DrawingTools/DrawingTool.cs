@@ -513,16 +513,16 @@ namespace ElvaRo.WinForms.Trader.DrawingTools {
 		{
 			// With no ChartView the tool stays unattached. _owner, the axes and _controlPoints
 			// remain null, so later pointer handling would fail.
-			if (owner.ChartView == null)
+			if (owner._viewXY == null)
 			{
 				return;
 			}
 
 			this._owner = owner;
-			this._view = owner.ChartView;
+			this._view = owner._viewXY;
 			// Only the first X axis is used. The Y axis comes from the owner for this tool.
 			this._xAxis = this._view.XAxes[0];
-			this._yAxis = owner.GetAxisY(this);
+			this._yAxis = owner.GetYAxis(this);
 			this._controlPointsInitialize();
 		}
 		/// <summary>
@@ -596,7 +596,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools {
 			// Tools not yet added to a chart are changed silently, with no redraw.
 			if (_owner != null)
 			{
-				_owner.DrawingtoolsChanged(new List<DrawingTool> { this }, flags);
+				_owner.UpdateDrawingTools(new List<DrawingTool> { this }, flags);
 			}
 		}
 	}

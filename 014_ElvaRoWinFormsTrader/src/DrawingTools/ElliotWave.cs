@@ -169,7 +169,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         internal override void _addTo(TradingChart view)
         {
             base._addTo(view);
-            _xAxis = _owner.MainXAxis;
+            _xAxis = _owner._xAxis;
             _yAxis = _owner.GetYAxis(this);
 
             InitializeInteractionComponents();

@@ -72,8 +72,8 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             // X follows the OHLC chart's value axis and Y follows the axis that the owner gives
             // for this tool. Both must be set before _prepareAnnotation builds the annotation on
             // them.
-            _xAxis = _owner.OHLCChart.YfcValueAxisX;
-            _yAxis = _owner.GetAxisY(this);
+            _xAxis = _owner._xAxis;
+            _yAxis = _owner.GetYAxis(this);
 
             _prepareAnnotation();
         }

@@ -517,7 +517,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             base._addTo(ownerChart);
 
             _xAxis = _owner._xAxis;
-            _yAxis = _owner.CommonAxisY(this);
+            _yAxis = _owner.GetYAxis(this);
 
             //
             // Create visual components

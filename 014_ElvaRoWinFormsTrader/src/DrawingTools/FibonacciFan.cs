@@ -223,8 +223,8 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
 
             // The drawing uses the owner's main X axis and the stock Y axis the owner assigns to
             // this tool.
-            _xAxis = _owner.MainXAxis;
-            _yAxis = _owner.GetStockAxis(this);
+            _xAxis = _owner._xAxis;
+            _yAxis = _owner.GetYAxis(this);
 
             this.InitializeSeries();
         }

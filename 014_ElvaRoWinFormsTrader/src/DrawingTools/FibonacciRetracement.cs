@@ -403,7 +403,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
 		{
 			base._addTo(chart);
 			_xAxis = _owner._xAxis;
-			_yAxis = _owner.cjunq(this);
+			_yAxis = _owner.GetYAxis(this);
 			CreateSeries();
 		}
 

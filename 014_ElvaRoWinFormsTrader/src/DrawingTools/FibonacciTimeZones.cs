@@ -90,7 +90,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
 
             // Every series is tied to the center X axis and the Y axis the owner picks for this
             // tool, so Attach must run before CreateInternals.
-            _xAxis = _owner.CenterAxisX;
+            _xAxis = _owner._xAxis;
             _yAxis = _owner.GetYAxis(this);
 
             this.CreateInternals();

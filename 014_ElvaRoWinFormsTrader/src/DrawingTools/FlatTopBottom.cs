@@ -123,7 +123,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         internal override void _addTo(TradingChart tradingChart)
         {
             base._addTo(tradingChart);
-            _xAxis = _owner.MainXAxis;
+            _xAxis = _owner._xAxis;
             _yAxis = _owner.GetYAxis(this);
             initGraphics();
         }

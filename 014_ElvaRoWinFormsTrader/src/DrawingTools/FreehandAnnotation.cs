@@ -90,10 +90,10 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         internal override void _addTo(TradingChart owner)
         {
             base._addTo(owner);
-            this._xAxis = this._owner.XAxis;
+            this._xAxis = this._owner._xAxis;
             // The Y axis is chosen by the owner for this tool, which can differ from a fixed main
             // axis.
-            this._yAxis = this._owner._GetYAxis(this);
+            this._yAxis = this._owner.GetYAxis(this);
             this.Initialize();
         }
 

@@ -196,10 +196,10 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             base._addTo(owner);
 
             //Chart parts
-            _xAxis = _owner._dateTimeXAxis;
+            _xAxis = _owner._xAxis;
             // The Y axis is chosen per tool by the owner, so the drawing follows the segment it
             // was placed on.
-            _yAxis = _owner.GetValueYAxis(this);
+            _yAxis = _owner.GetYAxis(this);
 
             //Create Shape
             CreateShape();

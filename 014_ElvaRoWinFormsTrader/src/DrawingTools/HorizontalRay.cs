@@ -77,7 +77,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         internal override void _addTo(TradingChart parentChart)
         {
             base._addTo(parentChart);
-            base._xAxis = _owner.xAxis;
+            base._xAxis = _owner._xAxis;
             base._yAxis = _owner.GetYAxis(this);
             _CreateViewElements();
         }

@@ -114,8 +114,8 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         {
             base._addTo(tradingChart);
             // Axes must be assigned before CreateVisuals, which builds every series against them.
-            _xAxis = _owner.xAxis;
-            _yAxis = _owner.GetYAxisForDrawingTool(this);
+            _xAxis = _owner._xAxis;
+            _yAxis = _owner.GetYAxis(this);
             CreateVisuals();
         }
 

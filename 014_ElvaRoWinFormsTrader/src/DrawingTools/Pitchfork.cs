@@ -136,7 +136,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             // The axes are resolved after base.AddToView and before InitPitchFork, because the
             // series constructors need them.
             _xAxis = _owner._xAxis;
-            _yAxis = _owner.cjunq(this);
+            _yAxis = _owner.GetYAxis(this);
             InitPitchFork();
         }
         internal override System.Collections.Generic.List<ElvaRo.WinForms.Charting.EventMarkers.SeriesEventMarker> GetEventMarkers()

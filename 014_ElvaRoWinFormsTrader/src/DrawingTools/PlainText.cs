@@ -77,7 +77,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             // The axes are resolved after base.AddToView and before InitText, which passes them to
             // the annotation.
             _xAxis = _owner._xAxis;
-            _yAxis = _owner.cjunq(this);
+            _yAxis = _owner.GetYAxis(this);
             InitText();
         }
         internal override System.Collections.Generic.List<ElvaRo.WinForms.Charting.EventMarkers.SeriesEventMarker> GetEventMarkers()

@@ -127,8 +127,8 @@ public class PriceRange : DrawingTool
     {
         base._addTo(owner);
 
-        _xAxis = _owner._dateTimeAxis1;
-        _yAxis = _owner.PrimaryY(this);
+        _xAxis = _owner._xAxis;
+        _yAxis = _owner.GetYAxis(this);
 
         ConstructorBase();
     }

@@ -89,7 +89,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             // Base initialization runs first because the axes below are read from the owner it
             // sets.
             base._addTo(owner);
-            _xAxis = _owner.xAxis;
+            _xAxis = _owner._xAxis;
             _yAxis = _owner.GetYAxis(this);
             CreateRectangle();
         }

@@ -70,7 +70,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         internal override void _addTo(TradingChart owner)
         {
             base._addTo(owner);
-            _xAxis = _owner.xAxis;
+            _xAxis = _owner._xAxis;
             _yAxis = _owner.GetYAxis(this);
             CreateSineWave();
         }
@@ -297,11 +297,11 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 double xRight = _view.XAxes[0].Maximum + 10;
 
                 // Consider cheater mode - if there's more data points than visible area.
-                if (_owner.GetOHLCDataAtServer() != null && _owner.GetOHLCDataAtServer().Length > 0)
+                if (_owner.GetOhlcData() != null && _owner.GetOhlcData().Length > 0)
                 {
                     // When more data exists than the axis shows, the wave reaches past the last
                     // bar as well.
-                    xRight = Math.Max(_owner.GetOHLCDataAtServer().Length, _view.XAxes[0].Maximum) + 10;
+                    xRight = Math.Max(_owner.GetOhlcData().Length, _view.XAxes[0].Maximum) + 10;
                 }
 
                 // Always draw first wave all the way to far left.

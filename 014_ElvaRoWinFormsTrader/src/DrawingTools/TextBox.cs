@@ -90,7 +90,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         internal override void _addTo(TradingChart owner)
         {
             base._addTo(owner);
-            _xAxis = _owner.xAxis;
+            _xAxis = _owner._xAxis;
             _yAxis = _owner.GetYAxis(this);
             CreateTextBox();
         }

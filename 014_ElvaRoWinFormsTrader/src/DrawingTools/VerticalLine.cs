@@ -71,8 +71,8 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         internal override void _addTo(TradingChart owner)
         {
             base._addTo(owner);
-            _xAxis = _owner.m_timeAxis;
-            _yAxis = _owner.GetYAxisFor(this);
+            _xAxis = _owner._xAxis;
+            _yAxis = _owner.GetYAxis(this);
             // Create needs the view and both axes, so it must run after the axes are assigned;
             // SetLocation and UpdateVisibility throw until this has run.
             Create();

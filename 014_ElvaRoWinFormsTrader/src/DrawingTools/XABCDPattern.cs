@@ -197,7 +197,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             // The axes must be set before CreateSeries, because every series is constructed on
             // _xAxis and _yAxis.
             _xAxis = _owner._xAxis;
-            _yAxis = _owner.cjunq(this);
+            _yAxis = _owner.GetYAxis(this);
             CreateSeries();
         }
 

@@ -32,7 +32,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     qcipl(new System.Action(() =>
                     {
                         ChartRoutines.UpdateLineAndPointStyle(ohhqx, LineWidth, value);
-                        ohhqz.oterp(value);
+                        ohhqz.SetValueLabelColor(value);
                         Update(IndicatorUpdateFlags.Appearance);
                     }));
                 }
@@ -80,7 +80,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     qcipl(new System.Action(() =>
                     {
                         ohhqx.LimitYToStackSegment = value;
-                        ohhqz.oterq(value);
+                        ohhqz.SetVisibilityOfYOutofBoundsValue(value);
                         Update(IndicatorUpdateFlags.Appearance);
                     }));
                 }
@@ -125,10 +125,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             ohiev.RangeChanged += ObjectAxis_RangeChanged;
 
             //  tools
-            ohhqz = new xwjxb(_owner, ohhqy, ohiev);
-            ohhqz.oterp(LineColor);
-            ohhqz.oterq(LimitYToStackSegment);
-            _owner.edvwn.Add(ohhqz);
+            ohhqz = new ValueLabel(_owner, ohhqy, ohiev);
+            ohhqz.SetValueLabelColor(LineColor);
+            ohhqz.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+            _owner._indicatorPanes.Add(ohhqz);
             _objectsConstructed = true;
         }
 
@@ -151,7 +151,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _view.PointLineSeries.Remove(ohhqx);
                 ohhqx.Dispose();
             }
-            ohhqz.oterl();
+            ohhqz.Dispose();
             base.RemoveIndicator();
         }
         #endregion
@@ -284,12 +284,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 ohhqx.AddPoints(xValues, values, false);
                 // An empty non-null array throws here, since the last element is read without a
                 // length check.
-                ohhqz.otero(values[values.Length - 1]);
+                ohhqz.SetValueLabelPositionAndText(values[values.Length - 1]);
             }
             else
             {
                 // double.MaxValue is the value given to the tool when there is no data.
-                ohhqz.otero(double.MaxValue);
+                ohhqz.SetValueLabelPositionAndText(double.MaxValue);
             }
             // Every indicator on the owner is notified, so indicators using this one as a source
             // can recompute.
@@ -302,7 +302,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         internal override void ApplyValueLabelStyle(ValueLabelType labelType)
         {
-            ohhqz.otern(labelType);
+            ohhqz.SetValueLabelType(labelType);
         }
         #endregion
 
@@ -310,7 +310,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         internal PointLineSeries ohhqx;
         internal AxisX ohhqy;
-        internal xwjxb ohhqz;
+        internal ValueLabel ohhqz;
         internal int ohhra;
         const string IndicatorName = "A/D";
         internal Color ohhrc = Definitions.AppearanceSettings.IndicatorOrange;

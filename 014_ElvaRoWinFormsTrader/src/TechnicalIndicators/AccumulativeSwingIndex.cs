@@ -61,7 +61,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     qcipl(new System.Action(() =>
                     {
                         ChartRoutines.UpdateLineAndPointStyle(ohhrf, LineWidth, value);
-                        ohhqz.oterp(value);
+                        ohhqz.SetValueLabelColor(value);
                         Update(IndicatorUpdateFlags.Appearance);
                     }));
                 }
@@ -123,7 +123,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                             ohhrg.ohiey.Visible = false;
                         }
                         // The sub-indicator's value tool is switched along with its segment.
-                        ohhrg.ohhqz.oters(value);
+                        ohhrg.ohhqz.SetVisiblity(value);
                         Update(IndicatorUpdateFlags.Appearance);
                     }));
                 }
@@ -147,7 +147,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     qcipl(new System.Action(() =>
                     {
                         ohhrf.LimitYToStackSegment = value;
-                        ohhqz.oterq(value);
+                        ohhqz.SetVisibilityOfYOutofBoundsValue(value);
                         Update(IndicatorUpdateFlags.Appearance);
                     }));
                 }
@@ -182,10 +182,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // Added to the owner, so RemoveIndicator must remove and dispose it through the owner.
             _owner.Indicators.Add(ohhrg);
             //  tools
-            ohhqz = new xwjxb(_owner, ohhqy, ohiev);
-            ohhqz.oterp(LineColor);
-            ohhqz.oterq(LimitYToStackSegment);
-            _owner.edvwn.Add(ohhqz);
+            ohhqz = new ValueLabel(_owner, ohhqy, ohiev);
+            ohhqz.SetValueLabelColor(LineColor);
+            ohhqz.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+            _owner._indicatorPanes.Add(ohhqz);
             _objectsConstructed = true;
         }
 
@@ -209,7 +209,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 // indicator.
                 _owner.RemoveAndDisposeIndicator(ohhrg);
             }
-            ohhqz.oterl();
+            ohhqz.Dispose();
             base.RemoveIndicator();
         }
         #endregion
@@ -327,11 +327,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 ohhrf.AddPoints(xValues, values, false);
                 // Throws on an empty non-null array, since the last element is read without a
                 // length check.
-                ohhqz.otero(values[values.Length - 1]);
+                ohhqz.SetValueLabelPositionAndText(values[values.Length - 1]);
             }
             else
             {
-                ohhqz.otero(double.MaxValue);
+                ohhqz.SetValueLabelPositionAndText(double.MaxValue);
             }
             // Dependants are notified after the points are replaced, so they read the new values.
             foreach (var indicator in _owner.Indicators)
@@ -343,7 +343,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         internal override void ApplyValueLabelStyle(ValueLabelType labelType)
         {
-            ohhqz.otern(labelType);
+            ohhqz.SetValueLabelType(labelType);
         }
         #endregion
 
@@ -351,7 +351,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         internal PointLineSeries ohhrf;
         internal AxisX ohhqy;
-        internal xwjxb ohhqz;
+        internal ValueLabel ohhqz;
         internal int ohhra;
         private const string IndicatorName = "Accumulative Swing Index";
         /// <summary>

@@ -24,7 +24,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         internal AxisX _xAxis;
 
-        internal AxisYDecorations
+        internal ValueLabel
             _upDecor,
             _downDecor;
 
@@ -85,15 +85,15 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _yAxis.SetRange(0, 100);
             _yAxis.Title.Text = Title;
 
-            _upDecor = new AxisYDecorations(_owner, _xAxis, _yAxis);
-            _upDecor.UpdateColors(AroonUpLineColor);
-            _upDecor.UpdateLimitYToStackSegment(LimitYToStackSegment);
-            _owner._yAxisDecorations.Add(_upDecor);
+            _upDecor = new ValueLabel(_owner, _xAxis, _yAxis);
+            _upDecor.SetValueLabelColor(AroonUpLineColor);
+            _upDecor.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+            _owner._indicatorPanes.Add(_upDecor);
 
-            _downDecor = new AxisYDecorations(_owner, _xAxis, _yAxis);
+            _downDecor = new ValueLabel(_owner, _xAxis, _yAxis);
             _downDecor.UpdateColors(AroonDownLineColor);
             _downDecor.UpdateLimitYToStackSegment(LimitYToStackSegment);
-            _owner._yAxisDecorations.Add(_downDecor);
+            _owner._indicatorPanes.Add(_downDecor);
             _objectsConstructed = true;
         }
 
@@ -104,7 +104,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         internal override void AttachToChart(TradingChart owner)
         {
             base.AttachToChart(owner);
-            _xAxis = owner.MainXAxis;
+            _xAxis = owner._xAxis;
             ConstructObjects();
         }
 
@@ -119,7 +119,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _up.Dispose();
             _view.PointLineSeries.Remove(_down);
             _down.Dispose();
-            _upDecor.Unbind();
+            _upDecor.Dispose();
             _downDecor.Unbind();
             base.RemoveIndicator();
         }
@@ -225,14 +225,14 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _up.AddPoints(x, aroonUp, false);
                 _down.AddPoints(x, aroonDown, false);
                 // The axis markers show the last, newest value of each line.
-                _upDecor.UpdateAxisValue(aroonUp[aroonUp.Length - 1]);
+                _upDecor.SetValueLabelPositionAndText(aroonUp[aroonUp.Length - 1]);
                 _downDecor.UpdateAxisValue(aroonDown[aroonDown.Length - 1]);
             }
             else
             {
                 // With nothing to draw the markers are given double.MaxValue rather than a real
                 // reading.
-                _upDecor.UpdateAxisValue(double.MaxValue);
+                _upDecor.SetValueLabelPositionAndText(double.MaxValue);
                 _downDecor.UpdateAxisValue(double.MaxValue);
             }
             // Every indicator on the chart is notified so any that use this one as a source can
@@ -244,7 +244,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         internal override void ApplyValueLabelStyle(ValueLabelType type)
         {
-            _upDecor.UpdateValueFormat(type);
+            _upDecor.SetValueLabelType(type);
             _downDecor.UpdateValueFormat(type);
         }
 
@@ -284,7 +284,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     RunOnChartUI(() =>
                     {
                         ChartRoutines.UpdateLineAndPointStyle(_up, LineWidth, _upLineColor);
-                        _upDecor.UpdateColors(_upLineColor);
+                        _upDecor.SetValueLabelColor(_upLineColor);
                         Update(IndicatorUpdateFlags.Appearance);
                     });
             }
@@ -348,7 +348,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     RunOnChartUI(() =>
                     {
                         _up.LimitYToStackSegment = _down.LimitYToStackSegment = _limitYToStackSegment;
-                        _upDecor.UpdateLimitYToStackSegment(_limitYToStackSegment);
+                        _upDecor.SetVisibilityOfYOutofBoundsValue(_limitYToStackSegment);
                         _downDecor.UpdateLimitYToStackSegment(_limitYToStackSegment);
                         Update(IndicatorUpdateFlags.Appearance);
                     });

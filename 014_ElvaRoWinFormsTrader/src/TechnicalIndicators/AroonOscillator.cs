@@ -18,7 +18,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// </summary>
         internal PointLineSeries _points;
         internal AxisX _xAxis;
-        internal AxisYDecorations _oscillatorDecor;
+        internal ValueLabel _oscillatorDecor;
 
         internal int _leadingCount;
 
@@ -57,10 +57,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _yAxis.SetRange(-100, 100);
             _yAxis.Title.Text = Title;
 
-            _oscillatorDecor = new AxisYDecorations(_owner, _xAxis, _yAxis);
-            _oscillatorDecor.UpdateColors(LineColor);
-            _oscillatorDecor.UpdateLimitYToStackSegment(LimitYToStackSegment);
-            _owner._yAxisDecorations.Add(_oscillatorDecor);
+            _oscillatorDecor = new ValueLabel(_owner, _xAxis, _yAxis);
+            _oscillatorDecor.SetValueLabelColor(LineColor);
+            _oscillatorDecor.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+            _owner._indicatorPanes.Add(_oscillatorDecor);
             _objectsConstructed = true;
         }
 
@@ -70,7 +70,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         internal override void AttachToChart(TradingChart owner)
         {
             base.AttachToChart(owner);
-            _xAxis = owner.MainXAxis;
+            _xAxis = owner._xAxis;
             ConstructObjects();
         }
 
@@ -78,7 +78,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             _view.PointLineSeries.Remove(_points);
             _points.Dispose();
-            _oscillatorDecor.Unbind();
+            _oscillatorDecor.Dispose();
             base.RemoveIndicator();
         }
 
@@ -175,11 +175,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _points.AddPoints(x, aroonOscillator, false);
                 // The axis marker shows the newest oscillator value; with nothing to draw it is
                 // given double.MaxValue instead.
-                _oscillatorDecor.UpdateAxisValue(aroonOscillator[aroonOscillator.Length - 1]);
+                _oscillatorDecor.SetValueLabelPositionAndText(aroonOscillator[aroonOscillator.Length - 1]);
             }
             else
             {
-                _oscillatorDecor.UpdateAxisValue(double.MaxValue);
+                _oscillatorDecor.SetValueLabelPositionAndText(double.MaxValue);
             }
             // Every indicator on the chart is notified so any that use this one as a source can
             // recalculate.
@@ -190,7 +190,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         internal override void ApplyValueLabelStyle(ValueLabelType type)
         {
-            _oscillatorDecor.UpdateValueFormat(type);
+            _oscillatorDecor.SetValueLabelType(type);
         }
 
         /// <summary>
@@ -228,7 +228,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     RunOnChartUI(() =>
                     {
                         ChartRoutines.UpdateLineAndPointStyle(_points, LineWidth, _lineColor);
-                        _oscillatorDecor.UpdateColors(_lineColor);
+                        _oscillatorDecor.SetValueLabelColor(_lineColor);
                         Update(IndicatorUpdateFlags.Appearance);
                     });
             }
@@ -271,7 +271,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     RunOnChartUI(() =>
                     {
                         _points.LimitYToStackSegment = _limitYToStackSegment;
-                        _oscillatorDecor.UpdateLimitYToStackSegment(_limitYToStackSegment);
+                        _oscillatorDecor.SetVisibilityOfYOutofBoundsValue(_limitYToStackSegment);
                         Update(IndicatorUpdateFlags.Appearance);
                     });
             }

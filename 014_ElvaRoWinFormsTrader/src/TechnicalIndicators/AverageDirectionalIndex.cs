@@ -59,18 +59,18 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // ADX and the DI lines are drawn on a fixed 0 to 100 scale.
             base.YAxis.SetRange(0, 100);
             base.YAxis.Title.Text = string.Concat(Title);
-            this._lineLabel = new SegmentIndicator.SeriesValueLabel(this._owner, this._xAxis, base.YAxis);
-            this._lineLabel.SetBackgroundColor(LineColor);
-            this._lineLabel.SetLimitToSegment(LimitYToStackSegment);
-            this._owner._currentValueLabels.Add(this._lineLabel);
-            this._plusDiLabel = new SegmentIndicator.SeriesValueLabel(this._owner, this._xAxis, base.YAxis);
-            this._plusDiLabel.SetBackgroundColor(DiPlusColor);
-            this._plusDiLabel.SetLimitToSegment(LimitYToStackSegment);
-            this._owner._currentValueLabels.Add(this._plusDiLabel);
-            this._minusDiLabel = new SegmentIndicator.SeriesValueLabel(this._owner, this._xAxis, base.YAxis);
-            this._minusDiLabel.SetBackgroundColor(DiMinusColor);
-            this._minusDiLabel.SetLimitToSegment(LimitYToStackSegment);
-            this._owner._currentValueLabels.Add(this._minusDiLabel);
+            this._lineLabel = new SegmentIndicator.ValueLabel(this._owner, this._xAxis, base.YAxis);
+            this._lineLabel.SetValueLabelColor(LineColor);
+            this._lineLabel.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+            this._owner._indicatorPanes.Add(this._lineLabel);
+            this._plusDiLabel = new SegmentIndicator.ValueLabel(this._owner, this._xAxis, base.YAxis);
+            this._plusDiLabel.SetValueLabelColor(DiPlusColor);
+            this._plusDiLabel.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+            this._owner._indicatorPanes.Add(this._plusDiLabel);
+            this._minusDiLabel = new SegmentIndicator.ValueLabel(this._owner, this._xAxis, base.YAxis);
+            this._minusDiLabel.SetValueLabelColor(DiMinusColor);
+            this._minusDiLabel.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+            this._owner._indicatorPanes.Add(this._minusDiLabel);
 
             this._objectsConstructed = true;
         }
@@ -83,7 +83,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // The base construction runs first because it provides _owner, _view and YAxis, which
             // the series creation below uses.
             base.AttachToChart(owner);
-            this._xAxis = this._owner._barChartXAxis;
+            this._xAxis = this._owner._xAxis;
             ConstructObjects();
         }
         /// <summary>
@@ -256,15 +256,15 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
                 // Each label shows the last value of its own array. Each array must therefore be
                 // non-empty, or indexing at Length - 1 throws.
-                this._lineLabel.SetCurrentValue(lineSeriesYValues[lineSeriesYValues.Length - 1]);
-                this._plusDiLabel.SetCurrentValue(plusDiYValues[plusDiYValues.Length - 1]);
-                this._minusDiLabel.SetCurrentValue(minusDiYValues[minusDiYValues.Length - 1]);
+                this._lineLabel.SetValueLabelPositionAndText(lineSeriesYValues[lineSeriesYValues.Length - 1]);
+                this._plusDiLabel.SetValueLabelPositionAndText(plusDiYValues[plusDiYValues.Length - 1]);
+                this._minusDiLabel.SetValueLabelPositionAndText(minusDiYValues[minusDiYValues.Length - 1]);
             }
             else
             {
-                this._lineLabel.SetCurrentValue(double.MaxValue);
-                this._plusDiLabel.SetCurrentValue(double.MaxValue);
-                this._minusDiLabel.SetCurrentValue(double.MaxValue);
+                this._lineLabel.SetValueLabelPositionAndText(double.MaxValue);
+                this._plusDiLabel.SetValueLabelPositionAndText(double.MaxValue);
+                this._minusDiLabel.SetValueLabelPositionAndText(double.MaxValue);
             }
 
             // Every indicator on the chart is notified, so those that use this one as a source can
@@ -278,9 +278,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         }
         internal override void ApplyValueLabelStyle(ValueLabelType offsetValueLabelType)
         {
-            this._lineLabel.SetOffset(offsetValueLabelType);
-            this._plusDiLabel.SetOffset(offsetValueLabelType);
-            this._minusDiLabel.SetOffset(offsetValueLabelType);
+            this._lineLabel.SetValueLabelType(offsetValueLabelType);
+            this._plusDiLabel.SetValueLabelType(offsetValueLabelType);
+            this._minusDiLabel.SetValueLabelType(offsetValueLabelType);
         }
         #endregion
 
@@ -328,7 +328,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     BeginUpdatingIndicator(delegate()
                     {
                         ChartRoutines.UpdateLineAndPointStyle(this._lineSeries, this.LineWidth, value);
-                        this._lineLabel.SetBackgroundColor(value);
+                        this._lineLabel.SetValueLabelColor(value);
                         this.Update(IndicatorUpdateFlags.Appearance);
                     });
                 }
@@ -349,7 +349,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     BeginUpdatingIndicator(delegate()
                     {
                         ChartRoutines.UpdateLineAndPointStyle(this._minusDiLineSeries, this.LineWidth, value);
-                        this._minusDiLabel.SetBackgroundColor(value);
+                        this._minusDiLabel.SetValueLabelColor(value);
                         this.Update(IndicatorUpdateFlags.Appearance);
                     });
                 }
@@ -370,7 +370,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     BeginUpdatingIndicator(delegate()
                     {
                         ChartRoutines.UpdateLineAndPointStyle(this._plusDiLineSeries, this.LineWidth, value);
-                        this._plusDiLabel.SetBackgroundColor(value);
+                        this._plusDiLabel.SetValueLabelColor(value);
                         this.Update(IndicatorUpdateFlags.Appearance);
                     });
                 }
@@ -418,8 +418,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                         // Hides or shows only the two DI lines and their labels. The ADX line
                         // itself is unaffected.
                         this._minusDiLineSeries.Visible = this._plusDiLineSeries.Visible = (value);
-                        this._minusDiLabel.SetVisibility(value);
-                        this._plusDiLabel.SetVisibility(value);
+                        this._minusDiLabel.SetVisiblity(value);
+                        this._plusDiLabel.SetVisiblity(value);
                         this.Update(IndicatorUpdateFlags.Appearance);
                     });
                 }
@@ -443,9 +443,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                         // The clipping setting is kept identical across all three series and their
                         // labels.
                         this._minusDiLineSeries.LimitYToStackSegment = this._plusDiLineSeries.LimitYToStackSegment = this._lineSeries.LimitYToStackSegment = (value);
-                        this._lineLabel.SetLimitToSegment(value);
-                        this._plusDiLabel.SetLimitToSegment(value);
-                        this._minusDiLabel.SetLimitToSegment(value);
+                        this._lineLabel.SetVisibilityOfYOutofBoundsValue(value);
+                        this._plusDiLabel.SetVisibilityOfYOutofBoundsValue(value);
+                        this._minusDiLabel.SetVisibilityOfYOutofBoundsValue(value);
                         this.Update(IndicatorUpdateFlags.Appearance);
                     });
                 }
@@ -460,9 +460,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         internal PointLineSeries _plusDiLineSeries;
 
         internal AxisX _xAxis;
-        internal SeriesValueLabel _lineLabel;
-        internal SeriesValueLabel _minusDiLabel;
-        internal SeriesValueLabel _plusDiLabel;
+        internal ValueLabel _lineLabel;
+        internal ValueLabel _minusDiLabel;
+        internal ValueLabel _plusDiLabel;
         internal int _segmentIndex = 0;
 
         private const string ShortTitle = "ADX";

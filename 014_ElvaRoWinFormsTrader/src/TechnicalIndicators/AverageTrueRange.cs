@@ -42,10 +42,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // The ATR axis is initialised to a 0 to 100 range.
             base.YAxis.SetRange(0, 100);
             base.YAxis.Title.Text = string.Concat(Title);
-            this._lineLabel = new SegmentIndicator.SeriesValueLabel(this._owner, this._xAxis, base.YAxis);
-            this._lineLabel.SetBackgroundColor(LineColor);
-            this._lineLabel.SetLimitToSegment(LimitYToStackSegment);
-            this._owner._currentValueLabels.Add(this._lineLabel);
+            this._lineLabel = new SegmentIndicator.ValueLabel(this._owner, this._xAxis, base.YAxis);
+            this._lineLabel.SetValueLabelColor(LineColor);
+            this._lineLabel.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+            this._owner._indicatorPanes.Add(this._lineLabel);
             this._objectsConstructed = true;
         }
         #endregion
@@ -59,7 +59,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         internal override void AttachToChart(TradingChart owner)
         {
             base.AttachToChart(owner);
-            this._xAxis = this._owner._barChartXAxis;
+            this._xAxis = this._owner._xAxis;
             ConstructObjects();
         }
         /// <summary>
@@ -167,11 +167,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 }
                 this._lineSeries.AddPoints(newXValues, yValues, false);
                 // The label takes the last ATR value, so yValues must not be empty.
-                this._lineLabel.SetCurrentValue(yValues[yValues.Length - 1]);
+                this._lineLabel.SetValueLabelPositionAndText(yValues[yValues.Length - 1]);
             }
             else
             {
-                this._lineLabel.SetCurrentValue(double.MaxValue);
+                this._lineLabel.SetValueLabelPositionAndText(double.MaxValue);
             }
 
             // Dependent indicators are notified after the line has been replaced.
@@ -184,7 +184,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         }
         internal override void ApplyValueLabelStyle(ValueLabelType offsetValueLabelType)
         {
-            this._lineLabel.SetOffset(offsetValueLabelType);
+            this._lineLabel.SetValueLabelType(offsetValueLabelType);
         }
         #endregion
 
@@ -229,7 +229,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     BeginUpdatingIndicator(delegate()
                     {
                         ChartRoutines.UpdateLineAndPointStyle(this._lineSeries, this.LineWidth, value);
-                        this._lineLabel.SetBackgroundColor(value);
+                        this._lineLabel.SetValueLabelColor(value);
                         this.Update(IndicatorUpdateFlags.Appearance);
                     });
                 }
@@ -272,7 +272,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     BeginUpdatingIndicator(delegate()
                     {
                         this._lineSeries.LimitYToStackSegment = (value);
-                        this._lineLabel.SetLimitToSegment(value);
+                        this._lineLabel.SetVisibilityOfYOutofBoundsValue(value);
                         this.Update(IndicatorUpdateFlags.Appearance);
                     });
                 }
@@ -284,7 +284,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         #region data members and properties
         internal PointLineSeries _lineSeries;
         internal AxisX _xAxis;
-        internal SeriesValueLabel _lineLabel;
+        internal ValueLabel _lineLabel;
         internal int _segmentIndex = 0;
 
         private const string ShortTitle = "ATR";

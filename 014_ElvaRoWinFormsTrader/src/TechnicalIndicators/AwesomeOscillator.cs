@@ -53,7 +53,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 		/// <summary>
 		/// Describes the value axis used for that indicator.
 		/// </summary>
-		internal BaseValueAxisHelper _axisHelper;
+		internal ValueLabel _axisHelper;
 		#endregion
 		/// <summary>
 		/// Values calculated by the indicator need to be stored for later use.
@@ -134,10 +134,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			this._barSeries.AllowUserInteraction = false;
 			this._view.BarSeries.Add(this._barSeries);
 
-			this._axisHelper = new BaseValueAxisHelper(this._owner, this._axisX, this._valueLabelsAxis);
-			this._axisHelper.LabelColor = this.ColorUp;
-			this._axisHelper.LimitYToStackSegment = this.LimitYToStackSegment;
-			_owner.ValueAxes.Add(this._axisHelper);
+			this._axisHelper = new ValueLabel(this._owner, this._axisX, this._valueLabelsAxis);
+			this._axisHelper.SetValueLabelColor(this.ColorUp);
+			this._axisHelper.SetVisibilityOfYOutofBoundsValue(this.LimitYToStackSegment);
+			_owner._indicatorPanes.Add(this._axisHelper);
 
 			this._objectsConstructed = true;
 		}
@@ -152,7 +152,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			this._view.BarSeries.Remove(this._barSeries);
 			this._barSeries.Dispose();
 
-			_axisHelper.Close();
+			_axisHelper.Dispose();
 
 			base.RemoveIndicator();
 		}
@@ -160,7 +160,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 		internal override void AttachToChart(TradingChart owner)
 		{
 			base.AttachToChart(owner);
-			this._axisX = _owner._valueAxisH;
+			this._axisX = _owner._xAxis;
 
 			InitObjects();
 		}
@@ -310,11 +310,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 					{
 						if (colHighs[i] >= colHighs[i - 1])
 						{
-							_axisHelper.LabelColor = ColorUp;
+							_axisHelper.SetValueLabelColor(ColorUp);
 						}
 						else
 						{
-							_axisHelper.LabelColor = ColorDown;
+							_axisHelper.SetValueLabelColor(ColorDown);
 						}
 					}
 				}
@@ -322,7 +322,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 				this._uplines.Lines = linesP.ToArray();
 				this._downlines.Lines = linesN.ToArray();
 
-				_axisHelper.UpdateAnnotationModes(colHighs[colHighs.Length - 1]);
+				_axisHelper.SetValueLabelPositionAndText(colHighs[colHighs.Length - 1]);
 
 				this.Update(IndicatorUpdateFlags.Appearance);
 			}
@@ -330,7 +330,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			{
 				// double.MaxValue is passed when there is nothing to draw, in place of a real last
 				// value.
-				_axisHelper.UpdateAnnotationModes(double.MaxValue);
+				_axisHelper.SetValueLabelPositionAndText(double.MaxValue);
 			}
 
 			// Other indicators may take this one as their source, so each one is asked to refresh
@@ -474,7 +474,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 				// up colour. This keeps the label in step with the current bar direction.
 				if (this._axisHelper != null && this._axisHelper.ValueLine.LineStyle.Color == this._colorPositive)
 				{
-					this._axisHelper.LabelColor = color;
+					this._axisHelper.SetValueLabelColor(color);
 				}
 				this._colorPositive = color;
 
@@ -510,7 +510,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 				// shows the down colour.
 				if (this._axisHelper != null && this._axisHelper.ValueLine.LineStyle.Color == this._colorNegative)
 				{
-					this._axisHelper.LabelColor = color;
+					this._axisHelper.SetValueLabelColor(color);
 				}
 				this._colorNegative = color;
 
@@ -548,7 +548,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 						// Both bar collections and the axis helper are kept at the same clipping
 						// setting.
 						this._uplines.LimitYToStackSegment = this._downlines.LimitYToStackSegment = value;
-						this._axisHelper.LimitYToStackSegment = value;
+						this._axisHelper.SetVisibilityOfYOutofBoundsValue(value);
 
 						this.Update(IndicatorUpdateFlags.Appearance);
 					}));

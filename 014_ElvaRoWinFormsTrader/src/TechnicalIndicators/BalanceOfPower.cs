@@ -31,7 +31,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 		/// <summary>
 		/// Describes the value axis used for that indicator.
 		/// </summary>
-		internal BaseValueAxisHelper _axisHelper;
+		internal ValueLabel _axisHelper;
 
 		/// <summary>
 		/// Contains an integer value with the number of time periods used for smoothing the indicator. Used internally
@@ -94,10 +94,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
 			this._valueLabelsAxis.Title.Text = this.Title;
 
-			_axisHelper = new BaseValueAxisHelper(_owner, _axisX, _valueLabelsAxis);
-			_axisHelper.LabelColor = LineColor;
-			_axisHelper.LimitYToStackSegment = LimitYToStackSegment;
-			_owner.ValueAxes.Add(_axisHelper);
+			_axisHelper = new ValueLabel(_owner, _axisX, _valueLabelsAxis);
+			_axisHelper.SetValueLabelColor(LineColor);
+			_axisHelper.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+			_owner._indicatorPanes.Add(_axisHelper);
 
 			this._objectsConstructed = true;
 		}
@@ -106,7 +106,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 		{
 			base.AttachToChart(owner);
 
-			this._axisX = _owner._valueAxisH;
+			this._axisX = _owner._xAxis;
 
 			InitObjects();
 		}
@@ -115,7 +115,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 		{
 			this._view.PointLineSeries.Remove(this._ownerSeries);
 			_ownerSeries.Dispose();
-			_axisHelper.Close();
+			_axisHelper.Dispose();
 
 			base.RemoveIndicator();
 		}
@@ -224,11 +224,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 				_ownerSeries.AddPoints(valuesX, inputY, false);
 
 				// The last value drives the axis annotation, so this assumes inputY is non-empty.
-				_axisHelper.UpdateAnnotationModes(inputY[inputY.Length - 1]);
+				_axisHelper.SetValueLabelPositionAndText(inputY[inputY.Length - 1]);
 			}
 			else
 			{
-				_axisHelper.UpdateAnnotationModes(double.MaxValue);
+				_axisHelper.SetValueLabelPositionAndText(double.MaxValue);
 			}
 
 			// Indicators that use this one as a source refresh their formula appearance.
@@ -319,7 +319,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 					InvokeOnUIThread(new Action(() =>
 					{
 						ChartRoutines.UpdateLineAndPointStyle(this._ownerSeries, this.LineWidth, color);
-						_axisHelper.LabelColor = color;
+						_axisHelper.SetValueLabelColor(color);
 
 						this.Update(IndicatorUpdateFlags.Appearance);
 					}));
@@ -376,7 +376,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 					InvokeOnUIThread(new Action(() =>
 					{
 						this._ownerSeries.LimitYToStackSegment = value;
-						_axisHelper.LimitYToStackSegment = value;
+						_axisHelper.SetVisibilityOfYOutofBoundsValue(value);
 
 						this.Update(IndicatorUpdateFlags.Appearance);
 					}));

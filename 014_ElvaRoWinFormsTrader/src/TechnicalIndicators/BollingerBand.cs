@@ -26,8 +26,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         const double SETTING_DEFAULT_BORDER_LINE_WIDTH = 1.5;
         const BollingerBandFillType SETTING_DEFAULT_FILL_TYPE = BollingerBandFillType.Solid;
  
-        internal ConstantLine m_high;
-        internal ConstantLine m_low;
+        internal ValueLabel m_average;
+        internal ValueLabel m_high;
+        internal ValueLabel m_low;
         internal BollingerBandFillType m_fillType = SETTING_DEFAULT_FILL_TYPE;
         internal Color m_fillColor = Definitions.AppearanceSettings.BollingerBandFillColor;
         internal Color m_borderLineColor = Definitions.AppearanceSettings.BollingerBandLineColor;
@@ -92,22 +93,21 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             m_highLowSeries.LineStyleLow.Width = (float)BorderLineWidth;
             m_highLowSeries.LimitYToStackSegment = LimitYToStackSegment;
  
-            // m_average is assigned here although it is not declared in this class; it is the
-            // last-value marker for the moving average line.
-            m_average = new ConstantLine(_owner, _xAxis, _yAxis);
-            m_average.SetColor(Color);
-            m_average.SetLimitYToStackSegment(LimitYToStackSegment);
+            // m_average is the last-value marker for the moving average line.
+            m_average = new ValueLabel(_owner, _xAxis, _yAxis);
+            m_average.SetValueLabelColor(Color);
+            m_average.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
             // Each last-value line is registered with the owner chart, which is why Delete must
             // call Remove on each one.
-            _owner.m_indicatorLines.Add(m_average);
-            m_high = new ConstantLine(_owner, _xAxis, _yAxis);
-            m_high.SetColor(BorderLineColor);
-            m_high.SetLimitYToStackSegment(LimitYToStackSegment);
-            _owner.m_indicatorLines.Add(m_high);
-            m_low = new ConstantLine(_owner, _xAxis, _yAxis);
-            m_low.SetColor(BorderLineColor);
-            m_low.SetLimitYToStackSegment(LimitYToStackSegment);
-            _owner.m_indicatorLines.Add(m_low);
+            _owner._indicatorPanes.Add(m_average);
+            m_high = new ValueLabel(_owner, _xAxis, _yAxis);
+            m_high.SetValueLabelColor(BorderLineColor);
+            m_high.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+            _owner._indicatorPanes.Add(m_high);
+            m_low = new ValueLabel(_owner, _xAxis, _yAxis);
+            m_low.SetValueLabelColor(BorderLineColor);
+            m_low.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+            _owner._indicatorPanes.Add(m_low);
             _objectsConstructed = true;
         }
  
@@ -119,8 +119,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             _view.HighLowSeries.Remove(m_highLowSeries);
             m_highLowSeries.Dispose();
-            m_high.Remove();
-            m_low.Remove();
+            m_high.Dispose();
+            m_low.Dispose();
             base.RemoveIndicator();
         }
  
@@ -154,9 +154,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             int valueCount = operatingValues.Length;
             m_average_series.AssignYAxisIndex = 0;
             m_highLowSeries.AssignYAxisIndex = 0;
-            m_average.SetYAxisIndex(0);
-            m_high.SetYAxisIndex(0);
-            m_low.SetYAxisIndex(0);
+            m_average.SetAxis(0);
+            m_high.SetAxis(0);
+            m_low.SetAxis(0);
             _offset = 0;
             if (_sourceIndicator != null)
             {
@@ -172,9 +172,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     // to that indicator's segment so the band overlays it.
                     m_average_series.AssignYAxisIndex = _sourceIndicator.GetSegmentIndex();
                     m_highLowSeries.AssignYAxisIndex = _sourceIndicator.GetSegmentIndex();
-                    m_average.SetYAxisIndex(_sourceIndicator.GetSegmentIndex());
-                    m_high.SetYAxisIndex(_sourceIndicator.GetSegmentIndex());
-                    m_low.SetYAxisIndex(_sourceIndicator.GetSegmentIndex());
+                    m_average.SetAxis(_sourceIndicator.GetSegmentIndex());
+                    m_high.SetAxis(_sourceIndicator.GetSegmentIndex());
+                    m_low.SetAxis(_sourceIndicator.GetSegmentIndex());
                 }
                 // The source's own X offset is carried over so this indicator lines up with the
                 // plotted source values.
@@ -233,17 +233,17 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     pointArray[j].YLow = lowerBandValues[j];
                 }
                 m_highLowSeries.Points = pointArray;
-                m_high.SetValue(upperBandValues[upperBandValues.Length - 1]);
-                m_average.SetValue(averageLine[averageLine.Length - 1]);
-                m_low.SetValue(lowerBandValues[lowerBandValues.Length - 1]);
+                m_high.SetValueLabelPositionAndText(upperBandValues[upperBandValues.Length - 1]);
+                m_average.SetValueLabelPositionAndText(averageLine[averageLine.Length - 1]);
+                m_low.SetValueLabelPositionAndText(lowerBandValues[lowerBandValues.Length - 1]);
             }
             else
             {
                 // Double.MaxValue is used as the value for "no data" on all three markers when any
                 // result array is missing.
-                m_high.SetValue(Double.MaxValue);
-                m_average.SetValue(Double.MaxValue);
-                m_low.SetValue(Double.MaxValue);
+                m_high.SetValueLabelPositionAndText(Double.MaxValue);
+                m_average.SetValueLabelPositionAndText(Double.MaxValue);
+                m_low.SetValueLabelPositionAndText(Double.MaxValue);
             }
             foreach (Indicator ind in _owner.Indicators)
             {
@@ -253,9 +253,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
  
         internal override void ApplyValueLabelStyle(ValueLabelType labelType)
         {
-            m_high.SetToolTip(labelType);
-            m_average.SetToolTip(labelType);
-            m_low.SetToolTip(labelType);
+            m_high.SetValueLabelType(labelType);
+            m_average.SetValueLabelType(labelType);
+            m_low.SetValueLabelType(labelType);
         }
  
         /// <summary>
@@ -335,8 +335,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                         m_highLowSeries.LineStyleLow.Color = m_borderLineColor;
                         // The markers for the upper and lower band share the border color. The
                         // average marker keeps the indicator's own Color.
-                        m_high.SetColor(m_borderLineColor);
-                        m_low.SetColor(m_borderLineColor);
+                        m_high.SetValueLabelColor(m_borderLineColor);
+                        m_low.SetValueLabelColor(m_borderLineColor);
                         Update(IndicatorUpdateFlags.Appearance);
                     }
                         );

@@ -28,8 +28,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         const double SETTING_DEFAULT_LINE_WIDTH = 2.0;
         const bool SETTING_DEFAULT_SHOW_SIGNAL_LINE = true;
  
-        internal ConstantLine m_cog;
-        internal ConstantLine m_signal;
+        internal ValueLabel m_cog;
+        internal ValueLabel m_signal;
         internal ElvaRo.WinForms.Charting.Axes.AxisX m_xAxis;
         internal int m_totalLag;
         internal int m_periodCount = SETTING_DEFAULT_PERIOD_COUNT;
@@ -72,14 +72,14 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             m_yAxis.SetRange(0, 100);
             this.m_yAxis.Title.Text = this.Title;
  
-            this.m_cog = new ConstantLine(this._owner, this.m_xAxis, this.m_yAxis);
-            this.m_cog.SetColor(this.LineColor);
-            this.m_cog.SetLimitYToStackSegment(this.LimitYToStackSegment);
-            this._owner.m_indicatorLines.Add(this.m_cog);
-            this.m_signal = new ConstantLine(this._owner, this.m_xAxis, this.m_yAxis);
-            this.m_signal.SetColor(this.SignalLineColor);
-            this.m_signal.SetLimitYToStackSegment(this.LimitYToStackSegment);
-            this._owner.m_indicatorLines.Add(this.m_signal);
+            this.m_cog = new ValueLabel(this._owner, this.m_xAxis, this.m_yAxis);
+            this.m_cog.SetValueLabelColor(this.LineColor);
+            this.m_cog.SetVisibilityOfYOutofBoundsValue(this.LimitYToStackSegment);
+            this._owner._indicatorPanes.Add(this.m_cog);
+            this.m_signal = new ValueLabel(this._owner, this.m_xAxis, this.m_yAxis);
+            this.m_signal.SetValueLabelColor(this.SignalLineColor);
+            this.m_signal.SetVisibilityOfYOutofBoundsValue(this.LimitYToStackSegment);
+            this._owner._indicatorPanes.Add(this.m_signal);
             _objectsConstructed = true;
         }
  
@@ -88,7 +88,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             base.AttachToChart(owner);
             // The X axis must be taken from the owner before SetupView, because the series are
             // created on it.
-            this.m_xAxis = this._owner.m_segmentXAxis;
+            this.m_xAxis = this._owner._xAxis;
             SetupView();
         }
  
@@ -98,8 +98,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             m_cog_series.Dispose();
             this._view.PointLineSeries.Remove(m_signal_series);
             m_signal_series.Dispose();
-            this.m_cog.Remove();
-            this.m_signal.Remove();
+            this.m_cog.Dispose();
+            this.m_signal.Dispose();
             base.RemoveIndicator();
         }
  
@@ -187,18 +187,18 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     double[] signalX = new double[x.Length - this.SignalPeriodCount + 1];
                     Array.Copy(x, this.SignalPeriodCount - 1, signalX, 0, signalX.Length);
                     m_signal_series.AddPoints(signalX, signalLine, false);
-                    m_signal.SetValue(signalLine[signalLine.Length - 1]);
+                    m_signal.SetValueLabelPositionAndText(signalLine[signalLine.Length - 1]);
                 }
                 else
                 {
-                    m_signal.SetValue(Double.MaxValue);
+                    m_signal.SetValueLabelPositionAndText(Double.MaxValue);
                 }
-                m_cog.SetValue(cog[cog.Length - 1]);
+                m_cog.SetValueLabelPositionAndText(cog[cog.Length - 1]);
             }
             else
             {
-                this.m_cog.SetValue(Double.MaxValue);
-                this.m_signal.SetValue(Double.MaxValue);
+                this.m_cog.SetValueLabelPositionAndText(Double.MaxValue);
+                this.m_signal.SetValueLabelPositionAndText(Double.MaxValue);
             }
             // Every indicator is notified so that any indicator using this one as its source
             // recalculates.
@@ -212,8 +212,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
  
         internal override void ApplyValueLabelStyle(ValueLabelType labelType)
         {
-            this.m_cog.SetToolTip(labelType);
-            this.m_signal.SetToolTip(labelType);
+            this.m_cog.SetValueLabelType(labelType);
+            this.m_signal.SetValueLabelType(labelType);
         }
  
         #region Indicator settings
@@ -268,7 +268,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     BaseChart(delegate
                     {
                         ChartRoutines.UpdateLineAndPointStyle(m_cog_series, LineWidth, m_lineColor);
-                        m_cog.SetColor(m_lineColor);
+                        m_cog.SetValueLabelColor(m_lineColor);
                         Update(IndicatorUpdateFlags.Appearance);
                     }
                         );
@@ -291,7 +291,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     BaseChart(delegate
                     {
                         ChartRoutines.UpdateLineAndPointStyle(m_signal_series, LineWidth, m_signalLineColor);
-                        m_signal.SetColor(m_signalLineColor);
+                        m_signal.SetValueLabelColor(m_signalLineColor);
                         Update(IndicatorUpdateFlags.Appearance);
                     }
                         );
@@ -342,7 +342,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                         // Hiding only affects visibility; the signal line is still calculated and
                         // still returned by GetIndicatorValues.
                         m_signal_series.Visible = m_showSignalLine;
-                        m_signal.SetVisible(m_showSignalLine);
+                        m_signal.SetVisiblity(m_showSignalLine);
                         Update(IndicatorUpdateFlags.Appearance);
                     }
                         );
@@ -369,8 +369,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                         // The signal series is assumed to exist whenever the main series does,
                         // which holds because SetupView creates both together.
                         this.m_signal_series.LimitYToStackSegment = this.m_limitYToStackSegment;
-                        this.m_cog.SetLimitYToStackSegment(this.m_limitYToStackSegment);
-                        this.m_signal.SetLimitYToStackSegment(this.m_limitYToStackSegment);
+                        this.m_cog.SetVisibilityOfYOutofBoundsValue(this.m_limitYToStackSegment);
+                        this.m_signal.SetVisibilityOfYOutofBoundsValue(this.m_limitYToStackSegment);
                         Update(IndicatorUpdateFlags.Appearance);
                     }
                         );

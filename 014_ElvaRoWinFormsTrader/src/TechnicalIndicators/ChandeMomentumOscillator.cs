@@ -76,7 +76,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _label = new ValueLabel(_owner, _axisX, _yAxis);
             _label.SetColor(LineColor);
             _label.SetLimitYToStackSegment(LimitYToStackSegment);
-            _owner.ValueLabels.Add(_label);
+            _owner._indicatorPanes.Add(_label);
 
 
             _objectsConstructed = true;
@@ -87,7 +87,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             base.AttachToChart(owner);
             // The X axis has to be taken from the owner before the objects are built, because
             // every series below is created on it.
-            _axisX = _owner._axisXPrice;
+            _axisX = _owner._xAxis;
             _constructObjects();
         }
 

@@ -81,7 +81,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _label = new ValueLabel(_owner, _axisX, _yAxis);
             _label.SetColor(LineColor);
             _label.SetLimitYToStackSegment(LimitYToStackSegment);
-            _owner.ValueLabels.Add(_label);
+            _owner._indicatorPanes.Add(_label);
 
             _objectsConstructed = true;
         }
@@ -91,7 +91,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             base.AttachToChart(owner);
             // The owner's price X axis must be set before _constructObjects creates the series on
             // it.
-            _axisX = _owner._axisXPrice;
+            _axisX = _owner._xAxis;
             _constructObjects();
         }
 

@@ -215,7 +215,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _label = new ValueLabel(base._owner, _xAxis, _stackYAxis);
             _label.BackColor = LineColor;
             _label.LimitYToStackSegment = LimitYToStackSegment;
-            base._owner.ValueLabels.Add(_label);
+            base._owner._indicatorPanes.Add(_label);
 
             // This is set last, so the flag is true only once the series and the label both exist.
             this._objectsConstructed = true;
@@ -226,7 +226,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             base.AttachToChart(owner);
             // The X axis must be taken from the owner before AddSeries runs, because the series
             // and the label are built on it.
-            _xAxis = base._owner.TOHLCDataAxis;
+            _xAxis = base._owner._xAxis;
             AddSeries();
         }
 

@@ -206,7 +206,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _label = new ValueLabel(base._owner, _xAxis, _stackYAxis);
             _label.BackColor = LineColor;
             _label.LimitYToStackSegment = LimitYToStackSegment;
-            base._owner.ValueLabels.Add(_label);
+            base._owner._indicatorPanes.Add(_label);
 
             this._objectsConstructed = true;
         }
@@ -217,7 +217,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // The owner is focused before the series are built, after the constructor may have
             // shown a modal symbol dialog.
             base._owner.Focus();
-            _xAxis = base._owner.TOHLCDataAxis;
+            _xAxis = base._owner._xAxis;
             AddSeries();
         }
 

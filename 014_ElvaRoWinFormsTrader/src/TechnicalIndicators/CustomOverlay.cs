@@ -139,10 +139,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         internal override void AttachToChart(TradingChart owner)
         {
             base.AttachToChart(owner);
-            _xAxis = base._owner.TOHLCDataAxis;
+            _xAxis = base._owner._xAxis;
             // The Y axis comes from the owner, so the overlay is drawn on the axis the chart
             // chooses for it, usually the price segment.
-            _yAxis = base._owner.GetAxisForIndicator(this);
+            _yAxis = base._owner.GetYAxis(this);
             AddSeries();
         }
 
@@ -161,7 +161,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _label = new ValueLabel(base._owner, _xAxis, _yAxis);
             _label.BackColor = LineColor;
             _label.LimitYToStackSegment = LimitYToStackSegment;
-            base._owner.ValueLabels.Add(_label);
+            base._owner._indicatorPanes.Add(_label);
             this._objectsConstructed = true;
         }
         private void s_ConstantLineMouseDown(object sender, MouseEventArgs e)
@@ -218,14 +218,14 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _lineSeries.Clear();
             // The data is stored so that a later change to Offset can redraw it.
             _indicatorData = dataValues;
-            double[] ohlcTime = _owner.GetOhlcTimeValues();
+            double[] ohlcTime = _owner.GetXValues();
             double startDate = 0;
             if (ohlcTime != null)
             {
                 // Points are placed one time unit apart, starting at the first OHLC time. With no
                 // loaded data they start at 0. Example: a start of 500 and an Offset of 2 place
                 // points at 502, 503, and so on.
-                startDate = _owner.GetOhlcTimeValues()[0];
+                startDate = _owner.GetXValues()[0];
             }
             double[] dates = new double[dataValues.Length];
             for (int i = 0; i < dataValues.Length; i++)

@@ -33,7 +33,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         private List<string> _lineSeriesTitleStrings;
         private List<string> _histogramTitleStrings;
         internal AxisX _xAxisBound;
-        internal List<ValueLabel> _valueLabels;
+        internal List<ValueLabel> _indicatorPanes;
         /// <summary>
         /// Mirrors Offset and is returned as the trim width, so a shift of 3 periods reports 3 as
         /// the trim width.
@@ -60,7 +60,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _customDataHistograms = new List<LineCollection>();
             _lineSeriesTitleStrings = new List<string>();
             _histogramTitleStrings = new List<string>();
-            _valueLabels = new List<ValueLabel>();
+            _indicatorPanes = new List<ValueLabel>();
             // Starting Y range for custom data; values added later are not used to rescale it
             // here.
             AxisY.SetRange(-100, 100);
@@ -75,7 +75,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         internal override void AttachToChart(TradingChart parent)
         {
             base.AttachToChart(parent);
-            _xAxisBound = _owner.AxisChart;
+            _xAxisBound = _owner._xAxis;
             CreateObjects();
         }
 
@@ -102,10 +102,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             }
 
 
-            for (int i = _valueLabels.Count - 1; i >= 0; i--)
+            for (int i = _indicatorPanes.Count - 1; i >= 0; i--)
             {
-                ValueLabel item = _valueLabels[i];
-                _valueLabels.Remove(item);
+                ValueLabel item = _indicatorPanes[i];
+                _indicatorPanes.Remove(item);
                 item.Remove();
             }
             base.RemoveIndicator();
@@ -198,12 +198,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // not after every step.
             _owner.BeginUpdate();
 
-            var times = _owner.GetCurrentTimestamps();
+            var times = _owner.GetXValues();
             // With no timestamps available, the X positions start at zero.
             double start = 0;
             if (times != null)
             {
-                start = _owner.GetCurrentTimestamps()[0];
+                start = _owner.GetXValues()[0];
             }
             
             double[] xValues = new double[dataValues.Length];
@@ -250,8 +250,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // The label shows the last value; an empty dataValues array throws here, after the
             // series has already been added to the view.
             vLabel.Update(dataValues[dataValues.Length - 1]);
-            _valueLabels.Add(vLabel);
-            _owner.ValueLabels.Add(vLabel);
+            _indicatorPanes.Add(vLabel);
+            _owner._indicatorPanes.Add(vLabel);
 
             // Tells every indicator on the chart that this study changed, so indicators that use
             // it as a source can recalculate.
@@ -271,13 +271,13 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         internal void UpdateCrossIndicatorOffset() 
         {
             _owner.BeginUpdate();
-            double[] times = _owner.GetCurrentTimestamps();
+            double[] times = _owner.GetXValues();
             double start = 0;
             if (times != null)
             {
                 // The timestamps are fetched a second time, so both calls must return the same
                 // first value.
-                start = _owner.GetCurrentTimestamps()[0];
+                start = _owner.GetXValues()[0];
             }
             
             //Update offset for plotted value series
@@ -314,7 +314,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         internal override void ApplyValueLabelStyle(ValueLabelType newType) 
         {
             _owner.BeginUpdate();
-            foreach (ValueLabel v in _valueLabels) 
+            foreach (ValueLabel v in _indicatorPanes) 
             {
                 v.ApplyTextTypeSetting(newType);
             }
@@ -402,7 +402,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                         lines.LimitYToStackSegment = _limitYToStackSegment;
                     });
 
-                    foreach (ValueLabel lab in _valueLabels) 
+                    foreach (ValueLabel lab in _indicatorPanes) 
                     {
                         lab.ApplyStackSegmentLimit(_limitYToStackSegment);
                     }

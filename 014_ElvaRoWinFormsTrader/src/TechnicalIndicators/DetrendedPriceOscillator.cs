@@ -66,7 +66,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _valueLabel = new ValueLabel(_owner, _xAxisBound, AxisY);
             _valueLabel.ApplyColorSetting(_lineColor);
             _valueLabel.ApplyStackSegmentLimit(LimitYToStackSegment);
-            _owner.ValueLabels.Add(_valueLabel);
+            _owner._indicatorPanes.Add(_valueLabel);
 
             _objectsConstructed = true;
         }
@@ -78,7 +78,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             // Base initialization must run first because it sets _owner, _view and AxisY.
             base.AttachToChart(parent);
-            _xAxisBound = _owner.AxisChart;
+            _xAxisBound = _owner._xAxis;
             CreateObjects();
         }
 

@@ -20,9 +20,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
     {
         internal HighLowSeries hlsDonchianChannels;
         internal PointLineSeries plsIndicator;
-        internal LineValueLabel lvlUpper;
-        internal LineValueLabel lvlMiddle;
-        internal LineValueLabel lvlLower;
+        internal ValueLabel lvlUpper;
+        internal ValueLabel lvlMiddle;
+        internal ValueLabel lvlLower;
 
         protected AxisX _xAxis;
         protected AxisY _yAxis;
@@ -63,10 +63,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             base.AttachToChart(owner);
 
-            _xAxis = _owner.XAxis;
+            _xAxis = _owner._xAxis;
             // The Y axis is resolved once at construction. DrawIndicator redirects drawing by axis
             // index instead of changing this field.
-            _yAxis = _owner.GetYAxisByIndex(this);
+            _yAxis = _owner.GetYAxis(this);
 
             //Draw indicator.
             ConstructIndicator();
@@ -113,20 +113,20 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             //Limit series in indicator to stack segment and also limit all ValueLabels.
             hlsDonchianChannels.LimitYToStackSegment = plsIndicator.LimitYToStackSegment = LimitYToStackSegment;
 
-            lvlUpper = new LineValueLabel(_owner, _xAxis, _yAxis);
-            lvlUpper.SetColor(UpperLineColor);
-            lvlUpper.LimitYToStackSegment(LimitYToStackSegment);
-            _owner.allValueLabels.Add(lvlUpper);
+            lvlUpper = new ValueLabel(_owner, _xAxis, _yAxis);
+            lvlUpper.SetValueLabelColor(UpperLineColor);
+            lvlUpper.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+            _owner._indicatorPanes.Add(lvlUpper);
 
-            lvlMiddle = new LineValueLabel(_owner, _xAxis, _yAxis);
-            lvlMiddle.SetColor(MidLineColor);
-            lvlMiddle.LimitYToStackSegment(LimitYToStackSegment);
-            _owner.allValueLabels.Add(lvlMiddle);
+            lvlMiddle = new ValueLabel(_owner, _xAxis, _yAxis);
+            lvlMiddle.SetValueLabelColor(MidLineColor);
+            lvlMiddle.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+            _owner._indicatorPanes.Add(lvlMiddle);
 
-            lvlLower = new LineValueLabel(_owner, _xAxis, _yAxis);
-            lvlLower.SetColor(LowerLineColor);
-            lvlLower.LimitYToStackSegment(LimitYToStackSegment);
-            _owner.allValueLabels.Add(lvlLower);
+            lvlLower = new ValueLabel(_owner, _xAxis, _yAxis);
+            lvlLower.SetValueLabelColor(LowerLineColor);
+            lvlLower.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+            _owner._indicatorPanes.Add(lvlLower);
 
             // Marks the chart objects as created; the base class presumably checks this before
             // updating.
@@ -202,9 +202,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _view.PointLineSeries.Remove(plsIndicator);
             plsIndicator.Dispose();
 
-            lvlUpper.RemoveFromChart();
-            lvlMiddle.RemoveFromChart();
-            lvlLower.RemoveFromChart();
+            lvlUpper.Dispose();
+            lvlMiddle.Dispose();
+            lvlLower.Dispose();
 
             base.RemoveIndicator();
         }
@@ -224,9 +224,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // persist after the source changes.
             plsIndicator.AssignYAxisIndex = 0;
             hlsDonchianChannels.AssignYAxisIndex = 0;
-            lvlMiddle.AssignYAxisIndex(0);
-            lvlUpper.AssignYAxisIndex(0);
-            lvlLower.AssignYAxisIndex(0);
+            lvlMiddle.SetAxis(0);
+            lvlUpper.SetAxis(0);
+            lvlLower.SetAxis(0);
 
             // The offset is reset here and inherited only from a source indicator, so a field or
             // price source is never shifted.
@@ -248,9 +248,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 {
                     plsIndicator.AssignYAxisIndex = _sourceIndicator.GetAttachedAxisYIndex();
                     hlsDonchianChannels.AssignYAxisIndex = _sourceIndicator.GetAttachedAxisYIndex();
-                    lvlMiddle.AssignYAxisIndex(_sourceIndicator.GetAttachedAxisYIndex());
-                    lvlUpper.AssignYAxisIndex(_sourceIndicator.GetAttachedAxisYIndex());
-                    lvlLower.AssignYAxisIndex(_sourceIndicator.GetAttachedAxisYIndex());
+                    lvlMiddle.SetAxis(_sourceIndicator.GetAttachedAxisYIndex());
+                    lvlUpper.SetAxis(_sourceIndicator.GetAttachedAxisYIndex());
+                    lvlLower.SetAxis(_sourceIndicator.GetAttachedAxisYIndex());
                 }
                 _offset = _sourceIndicator._offset;
             }
@@ -328,17 +328,17 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 hlsDonchianChannels.Points = points;
 
                 //Update labels.
-                lvlUpper.SetValue(mavUpper[mavUpper.Length - 1]);
-                lvlMiddle.SetValue(indicatorValues[indicatorValues.Length - 1]);
-                lvlLower.SetValue(mavLower[mavLower.Length - 1]);
+                lvlUpper.SetValueLabelPositionAndText(mavUpper[mavUpper.Length - 1]);
+                lvlMiddle.SetValueLabelPositionAndText(indicatorValues[indicatorValues.Length - 1]);
+                lvlLower.SetValueLabelPositionAndText(mavLower[mavLower.Length - 1]);
             }
             else
             {
                 // With no data, labels are given double.MaxValue instead of a real value, so a
                 // stale reading is not left from the previous draw.
-                lvlUpper.SetValue(double.MaxValue);
-                lvlMiddle.SetValue(double.MaxValue);
-                lvlLower.SetValue(double.MaxValue);
+                lvlUpper.SetValueLabelPositionAndText(double.MaxValue);
+                lvlMiddle.SetValueLabelPositionAndText(double.MaxValue);
+                lvlLower.SetValueLabelPositionAndText(double.MaxValue);
             }
             //Update dependent indicators.
             foreach (Indicator ind in _owner.Indicators)
@@ -462,7 +462,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     AsynchronousCall(new Action(() =>
                     {
                         hlsDonchianChannels.LineStyleHigh.Color = _upperColor;
-                        lvlUpper.SetColor(_upperColor);
+                        lvlUpper.SetValueLabelColor(_upperColor);
                         Update(IndicatorUpdateFlags.Appearance);
                     }));
                 }
@@ -486,7 +486,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     AsynchronousCall(new Action(() =>
                     {
                         hlsDonchianChannels.LineStyleLow.Color = _lowerColor;
-                        lvlLower.SetColor(_lowerColor);
+                        lvlLower.SetValueLabelColor(_lowerColor);
                         Update(IndicatorUpdateFlags.Appearance);
                     }));
                 }
@@ -514,7 +514,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                         // The middle line style is rebuilt with the current width and color
                         // together, so MidLineColor and LineWidth must both pass both values.
                         ChartRoutines.UpdateLineAndPointStyle(plsIndicator, LineWidth, _middleColor);
-                        lvlMiddle.SetColor(_middleColor);
+                        lvlMiddle.SetValueLabelColor(_middleColor);
                         Update(IndicatorUpdateFlags.Appearance);
                     }));
                 }
@@ -592,9 +592,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     {
                         hlsDonchianChannels.LimitYToStackSegment = _limitYToStackSegment;
                         plsIndicator.LimitYToStackSegment = _limitYToStackSegment;
-                        lvlUpper.LimitYToStackSegment(_limitYToStackSegment);
-                        lvlMiddle.LimitYToStackSegment(_limitYToStackSegment);
-                        lvlLower.LimitYToStackSegment(_limitYToStackSegment);
+                        lvlUpper.SetVisibilityOfYOutofBoundsValue(_limitYToStackSegment);
+                        lvlMiddle.SetVisibilityOfYOutofBoundsValue(_limitYToStackSegment);
+                        lvlLower.SetVisibilityOfYOutofBoundsValue(_limitYToStackSegment);
                         Update(IndicatorUpdateFlags.Appearance);
                     }));
                 }

@@ -18,7 +18,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
     {
         internal PointLineSeries pointLineSeries;
         internal AxisX axisX;
-        internal XyChartSegmentAxisXY axis;
+        internal ValueLabel axis;
 
         internal int offsetFromStart = 0;
 
@@ -62,10 +62,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
             // The segment axis carries the last-value marker and colour; it is registered with the
             // owner so the chart can lay it out and remove it.
-            this.axis = new XyChartSegmentAxisXY(_owner, this.axisX, _axisY);
-            this.axis.SetColor(this.lineColor);
-            this.axis.SetLimitYToStackSegment(this.limitYToStackSegment);
-            _owner.AllSegmentAxisCollection.Add(this.axis);
+            this.axis = new ValueLabel(_owner, this.axisX, _axisY);
+            this.axis.SetValueLabelColor(this.lineColor);
+            this.axis.SetVisibilityOfYOutofBoundsValue(this.limitYToStackSegment);
+            _owner._indicatorPanes.Add(this.axis);
 
             // Marks construction complete.
             _objectsConstructed = true;
@@ -77,7 +77,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
             // The X axis must be fetched before IndicatorConstructObjects, which passes it to the
             // new series and axis.
-            this.axisX = _owner.SharedAxisX;      //Fetch the new X axis and axis settings
+            this.axisX = _owner._xAxis;      //Fetch the new X axis and axis settings
 
             this.IndicatorConstructObjects();
         }
@@ -89,7 +89,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _view.PointLineSeries.Remove(this.pointLineSeries);
             this.pointLineSeries.Dispose();
 
-            this.axis.DestroyColorAssignment();
+            this.axis.Dispose();
 
             // Base cleanup runs last because the series and axis above still use _view and the
             // owner.
@@ -177,12 +177,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
                 this.pointLineSeries.AddPoints(xFinalValues, yValues, false);
                 // yValues is assumed non-empty here; an empty array would make this index -1.
-                this.axis.SetLastValue(yValues[yValues.Length - 1]);
+                this.axis.SetValueLabelPositionAndText(yValues[yValues.Length - 1]);
             }
             else
             {
                 // double.MaxValue marks that there is no last value to show on the axis.
-                this.axis.SetLastValue(double.MaxValue);
+                this.axis.SetValueLabelPositionAndText(double.MaxValue);
             }
 
             // Every indicator on the chart gets a chance to redraw auxiliary objects that depend
@@ -197,7 +197,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         internal override void ApplyValueLabelStyle(ValueLabelType labelType)
         {
-            this.axis.ShowValueLabel(labelType);
+            this.axis.SetValueLabelType(labelType);
         }
 
         #endregion
@@ -273,7 +273,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 if (this.pointLineSeries != null) { QueueAction(() =>
                 {
                     ChartRoutines.UpdateLineAndPointStyle(this.pointLineSeries, this.lineWidth, value);
-                    this.axis.SetColor(value);
+                    this.axis.SetValueLabelColor(value);
                     Update(IndicatorUpdateFlags.Appearance);
                 }); }
             }
@@ -317,7 +317,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 if (this.pointLineSeries != null) { QueueAction(() =>
                 {
                     this.pointLineSeries.LimitYToStackSegment = value;
-                    this.axis.SetLimitYToStackSegment(value);
+                    this.axis.SetVisibilityOfYOutofBoundsValue(value);
                     Update(IndicatorUpdateFlags.Appearance);
                 }); }
             }

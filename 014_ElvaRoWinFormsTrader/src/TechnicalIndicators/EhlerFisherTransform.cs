@@ -19,8 +19,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         internal PointLineSeries pointLineSeriesIndicator;
         internal PointLineSeries pointLineSeriesSignal;
         internal AxisX axisX;
-        internal XyChartSegmentAxisXY axisIndicator;
-        internal XyChartSegmentAxisXY axisSignal;
+        internal ValueLabel axisIndicator;
+        internal ValueLabel axisSignal;
 
         internal int offsetFromStart = 0;
 
@@ -73,16 +73,16 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _axisY.Title.Text = this.Title;
 
             //Indicator axis
-            this.axisIndicator = new XyChartSegmentAxisXY(_owner, this.axisX, _axisY);
-            this.axisIndicator.SetColor(this.lineColor);
-            this.axisIndicator.SetLimitYToStackSegment(this.limitYToStackSegment);
-            _owner.AllSegmentAxisCollection.Add(this.axisIndicator);
+            this.axisIndicator = new ValueLabel(_owner, this.axisX, _axisY);
+            this.axisIndicator.SetValueLabelColor(this.lineColor);
+            this.axisIndicator.SetVisibilityOfYOutofBoundsValue(this.limitYToStackSegment);
+            _owner._indicatorPanes.Add(this.axisIndicator);
             
             //Signal axis
-            this.axisSignal = new XyChartSegmentAxisXY(_owner, this.axisX, _axisY);
-            this.axisSignal.SetColor(this.signalLineColor);
-            this.axisSignal.SetLimitYToStackSegment(this.limitYToStackSegment);
-            _owner.AllSegmentAxisCollection.Add(this.axisSignal);
+            this.axisSignal = new ValueLabel(_owner, this.axisX, _axisY);
+            this.axisSignal.SetValueLabelColor(this.signalLineColor);
+            this.axisSignal.SetVisibilityOfYOutofBoundsValue(this.limitYToStackSegment);
+            _owner._indicatorPanes.Add(this.axisSignal);
 
             _objectsConstructed = true;
         }
@@ -93,7 +93,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
             // The shared X axis must be fetched before the series and axes that use it are
             // constructed.
-            this.axisX = _owner.SharedAxisX;      //Fetch the new X axis and axis settings
+            this.axisX = _owner._xAxis;      //Fetch the new X axis and axis settings
 
             this.IndicatorConstructObjects();
         }
@@ -106,8 +106,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _view.PointLineSeries.Remove(this.pointLineSeriesSignal);
             this.pointLineSeriesSignal.Dispose();
 
-            this.axisIndicator.DestroyColorAssignment();
-            this.axisSignal.DestroyColorAssignment();
+            this.axisIndicator.Dispose();
+            this.axisSignal.Dispose();
             
             // Base cleanup runs last because the objects above still use _view and the owner.
             base.RemoveIndicator();
@@ -211,21 +211,21 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     Array.Copy(xFinalValues, this.SignalPeriodCount - 1, xFinalValuesSignal, 0, xFinalValuesSignal.Length);
                     this.pointLineSeriesSignal.AddPoints(xFinalValuesSignal, yValuesSignal, false);
                     // Assumes the signal array is non-empty.
-                    this.axisSignal.SetLastValue(yValuesSignal[yValuesSignal.Length - 1]);
+                    this.axisSignal.SetValueLabelPositionAndText(yValuesSignal[yValuesSignal.Length - 1]);
                 }
                 else
                 {
                     // double.MaxValue marks that there is no signal value to show on the axis.
-                    this.axisSignal.SetLastValue(double.MaxValue);
+                    this.axisSignal.SetValueLabelPositionAndText(double.MaxValue);
                 }
 
                 // Assumes the transform array is non-empty.
-                this.axisIndicator.SetLastValue(yValuesIndicator[yValuesIndicator.Length - 1]);
+                this.axisIndicator.SetValueLabelPositionAndText(yValuesIndicator[yValuesIndicator.Length - 1]);
             }
             else
             {
-                this.axisIndicator.SetLastValue(double.MaxValue);
-                this.axisSignal.SetLastValue(double.MaxValue);
+                this.axisIndicator.SetValueLabelPositionAndText(double.MaxValue);
+                this.axisSignal.SetValueLabelPositionAndText(double.MaxValue);
             }
 
             // Every indicator on the chart may redraw auxiliary objects that depend on this one,
@@ -239,8 +239,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         internal override void ApplyValueLabelStyle(ValueLabelType labelType)
         {
-            this.axisIndicator.ShowValueLabel(labelType);
-            this.axisSignal.ShowValueLabel(labelType);
+            this.axisIndicator.SetValueLabelType(labelType);
+            this.axisSignal.SetValueLabelType(labelType);
         }
 
         #endregion
@@ -334,7 +334,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     QueueAction(() =>
                     {
                         ChartRoutines.UpdateLineAndPointStyle(this.pointLineSeriesIndicator, this.lineWidth, value);
-                        this.axisIndicator.SetColor(value);
+                        this.axisIndicator.SetValueLabelColor(value);
                         Update(IndicatorUpdateFlags.Appearance);
                     });
                 }
@@ -354,7 +354,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 if (this.pointLineSeriesSignal is object) { QueueAction(() =>
                 {
                     ChartRoutines.UpdateLineAndPointStyle(this.pointLineSeriesSignal, this.lineWidth, value);
-                    this.axisSignal.SetColor(value);
+                    this.axisSignal.SetValueLabelColor(value);
                     Update(IndicatorUpdateFlags.Appearance);
                 }); }
             }
@@ -402,8 +402,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     this.pointLineSeriesIndicator.LimitYToStackSegment = value;
                     // The signal series is checked separately before its clipping is changed.
                     if (this.pointLineSeriesSignal is object) this.pointLineSeriesSignal.LimitYToStackSegment = value;
-                    this.axisIndicator.SetLimitYToStackSegment(value);
-                    this.axisSignal.SetLimitYToStackSegment(value);
+                    this.axisIndicator.SetVisibilityOfYOutofBoundsValue(value);
+                    this.axisSignal.SetVisibilityOfYOutofBoundsValue(value);
                     Update(IndicatorUpdateFlags.Appearance);
                 }); }
             }

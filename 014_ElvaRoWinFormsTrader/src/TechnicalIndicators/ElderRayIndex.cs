@@ -93,13 +93,13 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
             // Labels are registered with the owner chart, so ProcessRemove must remove them again
             // or they remain on the chart.
-            _owner._effectValueLabels.Add(_bullLabel);
+            _owner._indicatorPanes.Add(_bullLabel);
 
             _bearLabel = new ValueLabel(_owner, _bearBullAxisX, _valueAxisY);
             _bearLabel.LineColor = _bearLineColor;
             _bearLabel.LimitYToStackSegment = _limitYToStackSegment;
 
-            _owner._effectValueLabels.Add(_bearLabel);
+            _owner._indicatorPanes.Add(_bearLabel);
 
             // Set last, after every series and label exists.
             _objectsConstructed = true;
@@ -111,7 +111,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
             // The owner is only known after base init, so the X axis and the series cannot be
             // built in the constructor.
-            _bearBullAxisX = _owner.priceAxisX;
+            _bearBullAxisX = _owner._xAxis;
 
             CreateBarSeries();
         }

@@ -76,7 +76,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             this.TitleLabel = new ValueLabel(base._owner, _y, this.X);
             this.TitleLabel.SetColor(this.BullColor);
             this.TitleLabel.SetLimitToStack(this.LimitYToStackSegment);
-            base._owner.ValueLabels.Add(this.TitleLabel);
+            base._owner._indicatorPanes.Add(this.TitleLabel);
             #endregion
 
             _objectsConstructed = true;
@@ -116,7 +116,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         internal override void AttachToChart(TradingChart owner)
         {
             base.AttachToChart(owner);
-            _y = _owner._yAxisMain;
+            _y = _owner._priceAxis;
             // Construction needs the owner's main y-axis, so it happens here rather than in the
             // constructor.
             Construct();

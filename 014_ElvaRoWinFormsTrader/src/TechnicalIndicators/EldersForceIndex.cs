@@ -99,7 +99,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _powerLabel.LineColor = LineColor;
             _powerLabel.LimitYToStackSegment = _limitYToStackSegment;
 
-            _owner._effectValueLabels.Add(_powerLabel);
+            _owner._indicatorPanes.Add(_powerLabel);
 
             _objectsConstructed = true;
         }
@@ -108,7 +108,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             base.AttachToChart(owner);
 
-            _axisX = _owner.priceAxisX;
+            _axisX = _owner._xAxis;
 
             CreatePowerLineSeries();
         }

@@ -31,10 +31,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 		private void ConstructObjects()
 		{
 			// Helpers
-			this.helperValues = new CustomHighLowAxisBase(_owner, _xAxis, _yAxis);
-			this.helperValues.Color = Color;
-			this.helperValues.LimitYToStackSegment = LimitYToStackSegment;
-			this._owner.helperAxes.Add(this.helperValues);
+			this.helperValues = new ValueLabel(_owner, _xAxis, _yAxis);
+			this.helperValues.SetValueLabelColor(Color);
+			this.helperValues.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+			this._owner._indicatorPanes.Add(this.helperValues);
 
 			_objectsConstructed = true;
 		}
@@ -56,7 +56,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			int valuesLength = values.Length;
 
 			this.indicatorLine.AssignYAxisIndex = 0;
-			helperValues.AssignYAxisIndex = 0;
+			helperValues.SetAxis(0);
 			_offset = 0;
 			if (_sourceIndicator != null)
 			{
@@ -71,7 +71,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 				if (_sourceIndicator is SegmentIndicator)
 				{
 					this.indicatorLine.AssignYAxisIndex = _sourceIndicator.ValueAxisType;
-					helperValues.AssignYAxisIndex = _sourceIndicator.ValueAxisType;
+					helperValues.SetValueLabelType(_sourceIndicator.ValueAxisType);
 				}
 
 				// The offset of the source is inherited, so the average stays aligned with the

@@ -24,8 +24,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         internal PointLineSeries _fractalChaosBandsH;
         internal PointLineSeries _fractalChaosBandsL;
         internal HighLowSeries _fillObject;
-        internal TraceSeriesValueLabel _chaosUpperLabel;
-        internal TraceSeriesValueLabel _chaosLowerLabel;
+        internal ValueLabel _chaosUpperLabel;
+        internal ValueLabel _chaosLowerLabel;
         private const double _lineWidthDef = 1.5;
         // Buffer zone needed for calculations.
         internal int _paddingFront;
@@ -63,7 +63,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             base.AttachToChart(owner);
             _xAxis = _owner._xAxis;
-            _yAxis = _owner.InitializeYAxis(this);
+            _yAxis = _owner.GetYAxis(this);
             CreateIndicatorSeries();
         }
         private void CreateIndicatorSeries()
@@ -106,14 +106,14 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _fillObject.LineVisibleLow = false;
             _fillObject.LimitYToStackSegment = LimitYToStackSegment;
             _view.HighLowSeries.Add(_fillObject);
-            _chaosUpperLabel = new TraceSeriesValueLabel(_owner, _xAxis, _yAxis);
-            _chaosUpperLabel.SetColor(UpperLineColor);
-            _chaosUpperLabel.SetLimitToStackSegment(LimitYToStackSegment);
-            _owner._traceSeriesLabels.Add(_chaosUpperLabel);
-            _chaosLowerLabel = new TraceSeriesValueLabel(_owner, _xAxis, _yAxis);
-            _chaosLowerLabel.SetColor(LowerLineColor);
-            _chaosLowerLabel.SetLimitToStackSegment(LimitYToStackSegment);
-            _owner._traceSeriesLabels.Add(_chaosLowerLabel);
+            _chaosUpperLabel = new ValueLabel(_owner, _xAxis, _yAxis);
+            _chaosUpperLabel.SetValueLabelColor(UpperLineColor);
+            _chaosUpperLabel.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+            _owner._indicatorPanes.Add(_chaosUpperLabel);
+            _chaosLowerLabel = new ValueLabel(_owner, _xAxis, _yAxis);
+            _chaosLowerLabel.SetValueLabelColor(LowerLineColor);
+            _chaosLowerLabel.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+            _owner._indicatorPanes.Add(_chaosLowerLabel);
             // This flag marks that the series and labels now exist.
             _objectsConstructed = true;
             return;
@@ -191,8 +191,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _fractalChaosBandsH.AssignYAxisIndex = 0;
             _fractalChaosBandsL.AssignYAxisIndex = 0;
             _fillObject.AssignYAxisIndex = 0;
-            _chaosUpperLabel.SetYAxisIndex(0);
-            _chaosLowerLabel.SetYAxisIndex(0);
+            _chaosUpperLabel.SetAxis(0);
+            _chaosLowerLabel.SetAxis(0);
             _offset = 0;
             if (_sourceIndicator != null)
             {
@@ -210,8 +210,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     _fractalChaosBandsH.AssignYAxisIndex = _sourceIndicator.GetYAxisIndex();
                     _fractalChaosBandsL.AssignYAxisIndex = _sourceIndicator.GetYAxisIndex();
                     _fillObject.AssignYAxisIndex = _sourceIndicator.GetYAxisIndex();
-                    _chaosUpperLabel.SetYAxisIndex(_sourceIndicator.GetYAxisIndex());
-                    _chaosLowerLabel.SetYAxisIndex(_sourceIndicator.GetYAxisIndex());
+                    _chaosUpperLabel.SetAxis(_sourceIndicator.GetYAxisIndex());
+                    _chaosLowerLabel.SetAxis(_sourceIndicator.GetYAxisIndex());
                 }
                 // The source indicator's own offset is inherited, so bands built on a lagging
                 // indicator stay aligned with it.
@@ -320,15 +320,15 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 }
                 // The value labels show the last value of each band. This assumes both result
                 // arrays are non-empty; an empty array would index at -1 and throw.
-                _chaosUpperLabel.SetValue(resultValuesHigh[resultValuesHigh.Length - 1]);
-                _chaosLowerLabel.SetValue(resultValuesLow[resultValuesLow.Length - 1]);
+                _chaosUpperLabel.SetValueLabelPositionAndText(resultValuesHigh[resultValuesHigh.Length - 1]);
+                _chaosLowerLabel.SetValueLabelPositionAndText(resultValuesLow[resultValuesLow.Length - 1]);
             }
             else
             {
                 // double.MaxValue is passed when no results exist, so that the labels do not keep
                 // showing an old value.
-                _chaosUpperLabel.SetValue(double.MaxValue);
-                _chaosLowerLabel.SetValue(double.MaxValue);
+                _chaosUpperLabel.SetValueLabelPositionAndText(double.MaxValue);
+                _chaosLowerLabel.SetValueLabelPositionAndText(double.MaxValue);
             }
             // Every indicator is told that this one changed, so that indicators using it as their
             // source recalculate.
@@ -339,8 +339,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         }
         internal override void ApplyValueLabelStyle(ValueLabelType value)
         {
-            _chaosUpperLabel.SetLabelType(value);
-            _chaosLowerLabel.SetLabelType(value);
+            _chaosUpperLabel.SetValueLabelType(value);
+            _chaosLowerLabel.SetValueLabelType(value);
         }
         /// <summary>
         /// The number of bars/candles needed to form a fractal. 
@@ -444,7 +444,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                         _fractalChaosBandsH.LineStyle.Color = value;
                         // The value label follows the line color, so it stays readable as
                         // belonging to the upper band.
-                        _chaosUpperLabel.SetColor(value);
+                        _chaosUpperLabel.SetValueLabelColor(value);
                         Update(IndicatorUpdateFlags.Appearance);
                     });
                 }
@@ -469,7 +469,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     ApplyAction(() =>
                     {
                         _fractalChaosBandsL.LineStyle.Color = value;
-                        _chaosLowerLabel.SetColor(value);
+                        _chaosLowerLabel.SetValueLabelColor(value);
                         Update(IndicatorUpdateFlags.Appearance);
                     });
                 }
@@ -551,8 +551,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                         _fractalChaosBandsH.LimitYToStackSegment = value;
                         _fractalChaosBandsL.LimitYToStackSegment = value;
                         _fillObject.LimitYToStackSegment = value;
-                        _chaosUpperLabel.SetLimitToStackSegment(value);
-                        _chaosLowerLabel.SetLimitToStackSegment(value);
+                        _chaosUpperLabel.SetVisibilityOfYOutofBoundsValue(value);
+                        _chaosLowerLabel.SetVisibilityOfYOutofBoundsValue(value);
                         Update(IndicatorUpdateFlags.Appearance);
                     });
                 }

@@ -13,7 +13,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
     {
         internal ElvaRo.WinForms.Charting.SeriesXY.PointLineSeries _pls;
         internal ElvaRo.WinForms.Charting.Axes.AxisX _axisX;
-        internal ColoredLabelIndicator _setLVal;
+        internal ValueLabel _setLVal;
         internal int _offsetLine;
         private const string _sLabelIndicatorName = "FCO";
 
@@ -51,10 +51,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _axisY.Title.Text = Title;
             // The label shares the series axes and is registered with the owner. The owner, not
             // the series, keeps the label list.
-            _setLVal = new ColoredLabelIndicator(_owner, _axisX, _axisY);
-            _setLVal.SetLineColor(_lineColor);
-            _setLVal.SetLimitYToStackSegment(_limitYToStackSegment);
-            _owner._coloredLabels.Add(_setLVal);
+            _setLVal = new ValueLabel(_owner, _axisX, _axisY);
+            _setLVal.SetValueLabelColor(_lineColor);
+            _setLVal.SetVisibilityOfYOutofBoundsValue(_limitYToStackSegment);
+            _owner._indicatorPanes.Add(_setLVal);
             _objectsConstructed = true;
         }
 
@@ -63,7 +63,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // The base call must run first, because _owner, _view and _axisY are used straight
             // after it.
             base.AttachToChart(chart);
-            _axisX = _owner.MainAxisX;
+            _axisX = _owner._xAxis;
             SetupObjects();
         }
 
@@ -73,7 +73,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // and the label is destroyed before the base teardown.
             _view.PointLineSeries.Remove(_pls);
             _pls.Dispose();
-            _setLVal.DestructObjects();
+            _setLVal.Dispose();
             base.RemoveIndicator();
         }
 
@@ -166,11 +166,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 }
                 _pls.AddPoints(actualXVals, y, false);
                 // An empty but non-null y array would make this index -1.
-                _setLVal.SetLastLabelValue(y[y.Length - 1]);
+                _setLVal.SetValueLabelPositionAndText(y[y.Length - 1]);
             }
             else
             {
-                _setLVal.SetLastLabelValue(double.MaxValue);
+                _setLVal.SetValueLabelPositionAndText(double.MaxValue);
             }
             // Every indicator on the owner is notified, because any of them may use this one as
             // its source.
@@ -184,7 +184,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         internal override void ApplyValueLabelStyle(ValueLabelType type)
         {
-            _setLVal.SetDisplayMode(type);
+            _setLVal.SetValueLabelType(type);
         }
 
         [Description("The number of bars/candles needed to form a fractal.\n"
@@ -226,7 +226,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     InvokeIfRequired(() =>
                     {
                         ElvaRo.WinForms.Trader.Routines.ChartRoutines.UpdateLineAndPointStyle(_pls, _lineWidth, value);
-                        _setLVal.SetLineColor(value);
+                        _setLVal.SetValueLabelColor(value);
                         Update(IndicatorUpdateFlags.Appearance);
                     });
                 }
@@ -268,7 +268,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     InvokeIfRequired(() =>
                     {
                         _pls.LimitYToStackSegment = value;
-                        _setLVal.SetLimitYToStackSegment(value);
+                        _setLVal.SetVisibilityOfYOutofBoundsValue(value);
                         Update(IndicatorUpdateFlags.Appearance);
                     });
                 }

@@ -12,7 +12,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
     {
         internal ElvaRo.WinForms.Charting.SeriesXY.PointLineSeries _pls;
         internal ElvaRo.WinForms.Charting.Axes.AxisX _axisX;
-        internal ColoredLabelIndicator _setLVal;
+        internal ValueLabel _setLVal;
         internal int _offsetLine;
         private const string _sLabelIndicatorName = "GAPO";
 
@@ -47,10 +47,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // range instead of a fixed reset.
             _axisY.SetRange(0.0, 100.0);
             _axisY.Title.Text = Title;
-            _setLVal = new ColoredLabelIndicator(_owner, _axisX, _axisY);
-            _setLVal.SetLineColor(_lineColor);
-            _setLVal.SetLimitYToStackSegment(_limitYToStackSegment);
-            _owner._coloredLabels.Add(_setLVal);
+            _setLVal = new ValueLabel(_owner, _axisX, _axisY);
+            _setLVal.SetValueLabelColor(_lineColor);
+            _setLVal.SetVisibilityOfYOutofBoundsValue(_limitYToStackSegment);
+            _owner._indicatorPanes.Add(_setLVal);
             _objectsConstructed = true;
         }
 
@@ -58,7 +58,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             // The base call must run first, because it supplies _owner, _view and _axisY.
             base.AttachToChart(chart);
-            _axisX = _owner.MainAxisX;
+            _axisX = _owner._xAxis;
             SetupObjects();
         }
 
@@ -68,7 +68,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // before the base teardown.
             _view.PointLineSeries.Remove(_pls);
             _pls.Dispose();
-            _setLVal.DestructObjects();
+            _setLVal.Dispose();
             base.RemoveIndicator();
         }
 
@@ -159,11 +159,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 }
                 _pls.AddPoints(actualXVals, y, false);
                 // An empty y array would index -1 here.
-                _setLVal.SetLastLabelValue(y[y.Length - 1]);
+                _setLVal.SetValueLabelPositionAndText(y[y.Length - 1]);
             }
             else
             {
-                _setLVal.SetLastLabelValue(double.MaxValue);
+                _setLVal.SetValueLabelPositionAndText(double.MaxValue);
             }
             // Every owner indicator is invalidated, since any of them may read this indicator's
             // values.
@@ -177,7 +177,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         internal override void ApplyValueLabelStyle(ValueLabelType type)
         {
-            _setLVal.SetDisplayMode(type);
+            _setLVal.SetValueLabelType(type);
         }
 
         [Description("The number of time periods in the Gopalakrishnan Range Index calculations, set to 14 periods by default.")]
@@ -218,7 +218,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     InvokeIfRequired(() =>
                     {
                         ElvaRo.WinForms.Trader.Routines.ChartRoutines.UpdateLineAndPointStyle(_pls, _lineWidth, value);
-                        _setLVal.SetLineColor(value);
+                        _setLVal.SetValueLabelColor(value);
                         Update(IndicatorUpdateFlags.Appearance);
                     });
                 }
@@ -260,7 +260,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     InvokeIfRequired(() =>
                     {
                         _pls.LimitYToStackSegment = value;
-                        _setLVal.SetLimitYToStackSegment(value);
+                        _setLVal.SetVisibilityOfYOutofBoundsValue(value);
                         Update(IndicatorUpdateFlags.Appearance);
                     });
                 }

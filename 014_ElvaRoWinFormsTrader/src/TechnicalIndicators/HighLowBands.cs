@@ -29,7 +29,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
     {
         internal HighLowSeries _bandSeries;
         internal PointLineSeries _middleLine;
-        internal xwjxb _upperValueLabel;
+        internal ValueLabel _upperValueLabel;
         private const double DefaultPercentage = 5d;
         private const double DefaultLineWidth = 1.5;
         /// <summary>
@@ -47,8 +47,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         internal Color _lineColor = AppearanceSettings.BollingerBandLineColor;
         internal double _lineWidth = 1.5;
         internal bool _trackIndicator = true;
-        internal xwjxb _middleValueLabel;
-        internal xwjxb _lowerValueLabel;
+        internal ValueLabel _middleValueLabel;
+        internal ValueLabel _lowerValueLabel;
 
         /// <summary>
         /// Neither a source field nor a source indicator is set here, so until one is assigned the
@@ -185,9 +185,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                         // The middle line takes both width and colour in one call, so the current
                         // LineWidth is passed to keep it unchanged.
                         ChartRoutines.UpdateLineAndPointStyle(this._middleLine, this.LineWidth, value);
-                        this._upperValueLabel.oterp(value);
-                        this._middleValueLabel.oterp(value);
-                        this._lowerValueLabel.oterp(value);
+                        this._upperValueLabel.SetValueLabelColor(value);
+                        this._middleValueLabel.SetValueLabelColor(value);
+                        this._lowerValueLabel.SetValueLabelColor(value);
                         this.Update(IndicatorUpdateFlags.Appearance);
                     }));
                 }
@@ -259,9 +259,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     {
                         this._bandSeries.LimitYToStackSegment = value;
                         this._middleLine.LimitYToStackSegment = value;
-                        this._upperValueLabel.oterq(value);
-                        this._middleValueLabel.oterq(value);
-                        this._lowerValueLabel.oterq(value);
+                        this._upperValueLabel.SetVisibilityOfYOutofBoundsValue(value);
+                        this._middleValueLabel.SetVisibilityOfYOutofBoundsValue(value);
+                        this._lowerValueLabel.SetVisibilityOfYOutofBoundsValue(value);
                         this.Update(IndicatorUpdateFlags.Appearance);
                     }));
                 }
@@ -276,7 +276,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             base.AttachToChart(chart);
             this._xAxis = base._owner._xAxis;
-            this._yAxis = base._owner.cjunq(this);
+            this._yAxis = base._owner.GetYAxis(this);
             this.CreateSeries();
         }
         private void CreateSeries()
@@ -307,20 +307,20 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // Band and middle line share one clipping setting so they never disagree about staying
             // inside the segment.
             this._bandSeries.LimitYToStackSegment = (this._middleLine.LimitYToStackSegment = this.LimitYToStackSegment);
-            this._upperValueLabel = new xwjxb(base._owner, this._xAxis, this._yAxis);
-            this._upperValueLabel.oterp(this.LineColor);
-            this._upperValueLabel.oterq(this.LimitYToStackSegment);
-            this._owner.edvwn.Add(this._upperValueLabel);
+            this._upperValueLabel = new ValueLabel(base._owner, this._xAxis, this._yAxis);
+            this._upperValueLabel.SetValueLabelColor(this.LineColor);
+            this._upperValueLabel.SetVisibilityOfYOutofBoundsValue(this.LimitYToStackSegment);
+            this._owner._indicatorPanes.Add(this._upperValueLabel);
 
-            this._middleValueLabel = new xwjxb(base._owner, this._xAxis, this._yAxis);
-            this._middleValueLabel.oterp(this.LineColor);
-            this._middleValueLabel.oterq(this.LimitYToStackSegment);
-            this._owner.edvwn.Add(this._middleValueLabel);
+            this._middleValueLabel = new ValueLabel(base._owner, this._xAxis, this._yAxis);
+            this._middleValueLabel.SetValueLabelColor(this.LineColor);
+            this._middleValueLabel.SetVisibilityOfYOutofBoundsValue(this.LimitYToStackSegment);
+            this._owner._indicatorPanes.Add(this._middleValueLabel);
 
-            this._lowerValueLabel = new xwjxb(base._owner, this._xAxis, this._yAxis);
-            this._lowerValueLabel.oterp(this.LineColor);
-            this._lowerValueLabel.oterq(this.LimitYToStackSegment);
-            this._owner.edvwn.Add(this._lowerValueLabel);
+            this._lowerValueLabel = new ValueLabel(base._owner, this._xAxis, this._yAxis);
+            this._lowerValueLabel.SetValueLabelColor(this.LineColor);
+            this._lowerValueLabel.SetVisibilityOfYOutofBoundsValue(this.LimitYToStackSegment);
+            this._owner._indicatorPanes.Add(this._lowerValueLabel);
 
             // Set last, after every series and label exists and is registered with the view and
             // owner.
@@ -375,9 +375,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             this._bandSeries.Dispose();
             this._view.PointLineSeries.Remove(this._middleLine);
             this._middleLine.Dispose();
-            this._upperValueLabel.oterl();
-            this._middleValueLabel.oterl();
-            this._lowerValueLabel.oterl();
+            this._upperValueLabel.Dispose();
+            this._middleValueLabel.Dispose();
+            this._lowerValueLabel.Dispose();
             base.RemoveIndicator();
         }
         /// <summary>
@@ -392,9 +392,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // its own segment.
             this._middleLine.AssignYAxisIndex = 0;
             this._bandSeries.AssignYAxisIndex = 0;
-            this._middleValueLabel.oterm(0);
-            this._upperValueLabel.oterm(0);
-            this._lowerValueLabel.oterm(0);
+            this._middleValueLabel.SetAxis(0);
+            this._upperValueLabel.SetAxis(0);
+            this._lowerValueLabel.SetAxis(0);
             this._offset = 0;
             if (this._sourceIndicator != null)
             {
@@ -412,9 +412,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 {
                     this._middleLine.AssignYAxisIndex = this._sourceIndicator.GetYAxisIndex();
                     this._bandSeries.AssignYAxisIndex = this._sourceIndicator.GetYAxisIndex();
-                    this._middleValueLabel.oterm(this._sourceIndicator.GetYAxisIndex());
-                    this._upperValueLabel.oterm(this._sourceIndicator.GetYAxisIndex());
-                    this._lowerValueLabel.oterm(this._sourceIndicator.GetYAxisIndex());
+                    this._middleValueLabel.SetAxis(this._sourceIndicator.GetYAxisIndex());
+                    this._upperValueLabel.SetAxis(this._sourceIndicator.GetYAxisIndex());
+                    this._lowerValueLabel.SetAxis(this._sourceIndicator.GetYAxisIndex());
                 }
                 // Inherits the source's own X shift so the bands line up with the values they were
                 // derived from.
@@ -488,16 +488,16 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 }
                 this._bandSeries.Points = array2;
                 // Each label shows the newest value of its band, taken from the last element.
-                this._upperValueLabel.otero(upperBand[upperBand.Length - 1]);
-                this._middleValueLabel.otero(middleBand[middleBand.Length - 1]);
-                this._lowerValueLabel.otero(lowerBand[lowerBand.Length - 1]);
+                this._upperValueLabel.SetValueLabelPositionAndText(upperBand[upperBand.Length - 1]);
+                this._middleValueLabel.SetValueLabelPositionAndText(middleBand[middleBand.Length - 1]);
+                this._lowerValueLabel.SetValueLabelPositionAndText(lowerBand[lowerBand.Length - 1]);
             }
             else
             {
                 // With no data, the labels get double.MaxValue instead of a real value.
-                this._upperValueLabel.otero(double.MaxValue);
-                this._middleValueLabel.otero(double.MaxValue);
-                this._lowerValueLabel.otero(double.MaxValue);
+                this._upperValueLabel.SetValueLabelPositionAndText(double.MaxValue);
+                this._middleValueLabel.SetValueLabelPositionAndText(double.MaxValue);
+                this._lowerValueLabel.SetValueLabelPositionAndText(double.MaxValue);
             }
             foreach (Indicator indicator in base._owner.Indicators)
             {
@@ -506,9 +506,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         }
         internal override void ApplyValueLabelStyle(ValueLabelType labelType)
         {
-            this._upperValueLabel.otern(labelType);
-            this._middleValueLabel.otern(labelType);
-            this._lowerValueLabel.otern(labelType);
+            this._upperValueLabel.SetValueLabelType(labelType);
+            this._middleValueLabel.SetValueLabelType(labelType);
+            this._lowerValueLabel.SetValueLabelType(labelType);
         }
     }
 }

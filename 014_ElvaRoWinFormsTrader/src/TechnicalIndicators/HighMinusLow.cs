@@ -25,7 +25,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         internal double _lineWidth = 2d;
         internal bool _limitYToStackSegment = true;
         internal AxisX _xAxis;
-        internal xwjxb _valueLabel;
+        internal ValueLabel _valueLabel;
         /// <summary>
         /// Number of leading source bars with no output value; shifts the line so it aligns with
         /// the source bars.
@@ -55,10 +55,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // Starting range of 0 to 100 for the segment axis.
             base.ohiev.SetRange(0d, 100d);
             base.ohiev.Title.Text = this.Title;
-            this._valueLabel = new xwjxb(base._owner, this._xAxis, base.ohiev);
-            this._valueLabel.oterp(this.LineColor);
-            this._valueLabel.oterq(this.LimitYToStackSegment);
-            this._owner.edvwn.Add(this._valueLabel);
+            this._valueLabel = new ValueLabel(base._owner, this._xAxis, base.ohiev);
+            this._valueLabel.SetValueLabelColor(this.LineColor);
+            this._valueLabel.SetVisibilityOfYOutofBoundsValue(this.LimitYToStackSegment);
+            this._owner._indicatorPanes.Add(this._valueLabel);
             this._objectsConstructed = true;
         }
 
@@ -79,7 +79,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     this.qcipl(new Action(() =>
                     {
                         ChartRoutines.UpdateLineAndPointStyle(this._line, this.LineWidth, value);
-                        this._valueLabel.oterp(value);
+                        this._valueLabel.SetValueLabelColor(value);
                         this.Update(IndicatorUpdateFlags.Appearance);
                     }));
                 }
@@ -124,7 +124,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     this.qcipl(new Action(() =>
                     {
                         this._line.LimitYToStackSegment = value;
-                        this._valueLabel.oterq(value);
+                        this._valueLabel.SetVisibilityOfYOutofBoundsValue(value);
                         this.Update(IndicatorUpdateFlags.Appearance);
                     }));
                 }
@@ -141,7 +141,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             this._view.PointLineSeries.Remove(this._line);
             this._line.Dispose();
-            this._valueLabel.oterl();
+            this._valueLabel.Dispose();
             base.RemoveIndicator();
         }
         internal override string GetCursorTitle(SeriesBaseXY series)
@@ -235,12 +235,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     array[i] = xValues[i] + (double)this._firstValueIndex + this._offset;
                 }
                 this._line.AddPoints(array, values, false);
-                this._valueLabel.otero(values[values.Length - 1]);
+                this._valueLabel.SetValueLabelPositionAndText(values[values.Length - 1]);
             }
             else
             {
                 // With no data, the label gets double.MaxValue instead of a real value.
-                this._valueLabel.otero(double.MaxValue);
+                this._valueLabel.SetValueLabelPositionAndText(double.MaxValue);
             }
             // Other indicators are told about the new values so any that use this one as a source
             // can recompute.
@@ -252,7 +252,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         }
         internal override void ApplyValueLabelStyle(ValueLabelType labelType)
         {
-            this._valueLabel.otern(labelType);
+            this._valueLabel.SetValueLabelType(labelType);
         }
     }
 }

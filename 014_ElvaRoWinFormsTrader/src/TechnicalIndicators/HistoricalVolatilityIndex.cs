@@ -22,7 +22,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         #region FIELDS
         internal PointLineSeries _pls;
         internal AxisX _ax;
-        internal SeriesValueLabel _sv;
+        internal ValueLabel _sv;
         internal int _xOffset;
         private const string TITLE_DEFAULT_TEXT = "HVI";
         internal int _periodCount = 14;
@@ -71,11 +71,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _ay.SetRange(0, 100);
             _ay.Title.Text = Title;
 
-            _sv = new SeriesValueLabel(_owner, _ax, _ay);
-            _sv.SetColor(LineColor);
-            _sv.SetLimitYToStackSegment(LimitYToStackSegment);
+            _sv = new ValueLabel(_owner, _ax, _ay);
+            _sv.SetValueLabelColor(LineColor);
+            _sv.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
 
-            _owner.ValueLabels.Add(_sv);
+            _owner._indicatorPanes.Add(_sv);
 
             // Marks the chart objects as built so later updates may touch them.
             _objectsConstructed = true;
@@ -93,7 +93,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
             // _ax must be taken from the owner before CreateObjects, which builds the series and
             // label on it.
-            _ax = _owner._ax1;
+            _ax = _owner._xAxis;
 
             CreateObjects();
         }
@@ -237,13 +237,13 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _pls.AddPoints(newXValues, _y, false);
 
                 // The label shows the most recent value; this assumes _y has at least one element.
-                _sv.SetValue(_y[_y.Length - 1]);
+                _sv.SetValueLabelPositionAndText(_y[_y.Length - 1]);
             }
             else
             {
                 // With no data the label is given double.MaxValue, which the chart uses instead of
                 // a real value.
-                _sv.SetValue(double.MaxValue);
+                _sv.SetValueLabelPositionAndText(double.MaxValue);
             }
 
             //Recalculate all indicators that this one is a source for.
@@ -356,7 +356,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                         // The new value is used directly because the field is already set.
                         ChartRoutines.UpdateLineAndPointStyle(_pls, LineWidth, value);
 
-                        _sv.SetColor(value);
+                        _sv.SetValueLabelColor(value);
 
                         Update(IndicatorUpdateFlags.Appearance);
                     });
@@ -427,7 +427,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                         // shows outside the visible line area.
                         _pls.LimitYToStackSegment = value;
 
-                        _sv.SetLimitYToStackSegment(value);
+                        _sv.SetVisibilityOfYOutofBoundsValue(value);
 
                         Update(IndicatorUpdateFlags.Appearance);
                     });

@@ -23,11 +23,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 		internal PointLineSeries _senkouSpanASeries;
 		internal PointLineSeries _senkouSpanBSeries;
 
-		internal AutoCloudLegendLabelBox _tenkanSenLabel;
-		internal AutoCloudLegendLabelBox _kijunSenLabel;
-		internal AutoCloudLegendLabelBox _chikouSpanLabel;
-		internal AutoCloudLegendLabelBox _senkouSpanALabel;
-		internal AutoCloudLegendLabelBox _senkouSpanBLabel;
+		internal ValueLabel _tenkanSenLabel;
+		internal ValueLabel _kijunSenLabel;
+		internal ValueLabel _chikouSpanLabel;
+		internal ValueLabel _senkouSpanALabel;
+		internal ValueLabel _senkouSpanBLabel;
 
 		protected AxisX _xAxis;
 		protected AxisY _yAxis;
@@ -76,7 +76,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			// Axes are assigned before CreateSeries because every series and label is built on
 			// them.
 			_xAxis = _owner._xAxis;
-			_yAxis = _owner.cjunq(this);
+			_yAxis = _owner.GetYAxis(this);
 
 			CreateSeries();
 		}
@@ -167,30 +167,30 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			_senkouSpanBSeries.LimitYToStackSegment = LimitYToStackSegment;
 			_view.PointLineSeries.Add(_senkouSpanBSeries);
 
-			_tenkanSenLabel = new AutoCloudLegendLabelBox(_owner, _xAxis, _yAxis);
-			_tenkanSenLabel.SetColor(TenkanSenColor);
-			_tenkanSenLabel.SetLimitYToStackSegment(LimitYToStackSegment);
-			_owner.edvwn.Add(_tenkanSenLabel);
+			_tenkanSenLabel = new ValueLabel(_owner, _xAxis, _yAxis);
+			_tenkanSenLabel.SetValueLabelColor(TenkanSenColor);
+			_tenkanSenLabel.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+			_owner._indicatorPanes.Add(_tenkanSenLabel);
 
-			_kijunSenLabel = new AutoCloudLegendLabelBox(_owner, _xAxis, _yAxis);
-			_kijunSenLabel.SetColor(KijunSenColor);
-			_kijunSenLabel.SetLimitYToStackSegment(LimitYToStackSegment);
-			_owner.edvwn.Add(_kijunSenLabel);
+			_kijunSenLabel = new ValueLabel(_owner, _xAxis, _yAxis);
+			_kijunSenLabel.SetValueLabelColor(KijunSenColor);
+			_kijunSenLabel.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+			_owner._indicatorPanes.Add(_kijunSenLabel);
 
-			_chikouSpanLabel = new AutoCloudLegendLabelBox(_owner, _xAxis, _yAxis);
-			_chikouSpanLabel.SetColor(ChikouSpanColor);
-			_chikouSpanLabel.SetLimitYToStackSegment(LimitYToStackSegment);
-			_owner.edvwn.Add(_chikouSpanLabel);
+			_chikouSpanLabel = new ValueLabel(_owner, _xAxis, _yAxis);
+			_chikouSpanLabel.SetValueLabelColor(ChikouSpanColor);
+			_chikouSpanLabel.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+			_owner._indicatorPanes.Add(_chikouSpanLabel);
 
-			_senkouSpanALabel = new AutoCloudLegendLabelBox(_owner, _xAxis, _yAxis);
-			_senkouSpanALabel.SetColor(SenkouSpanAColor);
-			_senkouSpanALabel.SetLimitYToStackSegment(LimitYToStackSegment);
-			_owner.edvwn.Add(_senkouSpanALabel);
+			_senkouSpanALabel = new ValueLabel(_owner, _xAxis, _yAxis);
+			_senkouSpanALabel.SetValueLabelColor(SenkouSpanAColor);
+			_senkouSpanALabel.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+			_owner._indicatorPanes.Add(_senkouSpanALabel);
 
-			_senkouSpanBLabel = new AutoCloudLegendLabelBox(_owner, _xAxis, _yAxis);
-			_senkouSpanBLabel.SetColor(SenkouSpanBColor);
-			_senkouSpanBLabel.SetLimitYToStackSegment(LimitYToStackSegment);
-			_owner.edvwn.Add(_senkouSpanBLabel);
+			_senkouSpanBLabel = new ValueLabel(_owner, _xAxis, _yAxis);
+			_senkouSpanBLabel.SetValueLabelColor(SenkouSpanBColor);
+			_senkouSpanBLabel.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+			_owner._indicatorPanes.Add(_senkouSpanBLabel);
 			// This is set only after every series and label exists and is registered.
 			_objectsConstructed = true;
 		}
@@ -263,11 +263,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			_senkouSpanASeries.Dispose();
 			_view.PointLineSeries.Remove(_senkouSpanBSeries);
 			_senkouSpanBSeries.Dispose();
-			_tenkanSenLabel.Remove();
-			_kijunSenLabel.Remove();
-			_chikouSpanLabel.Remove();
-			_senkouSpanALabel.Remove();
-			_senkouSpanBLabel.Remove();
+			_tenkanSenLabel.Dispose();
+			_kijunSenLabel.Dispose();
+			_chikouSpanLabel.Dispose();
+			_senkouSpanALabel.Dispose();
+			_senkouSpanBLabel.Dispose();
 			// The base cleanup runs last, after everything this indicator added has been removed.
 			base.RemoveIndicator();
 		}
@@ -288,11 +288,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			_senkouSpanBSeries.AssignYAxisIndex = 0;
 			_cloudSeries.AssignYAxisIndex = 0;
 
-			_tenkanSenLabel.SetDataYAxisIndex(0);
-			_kijunSenLabel.SetDataYAxisIndex(0);
-			_chikouSpanLabel.SetDataYAxisIndex(0);
-			_senkouSpanALabel.SetDataYAxisIndex(0);
-			_senkouSpanBLabel.SetDataYAxisIndex(0);
+			_tenkanSenLabel.SetAxis(0);
+			_kijunSenLabel.SetAxis(0);
+			_chikouSpanLabel.SetAxis(0);
+			_senkouSpanALabel.SetAxis(0);
+			_senkouSpanBLabel.SetAxis(0);
 			// The offset is cleared before it may be inherited from a source indicator, so
 			// price-based sources always start at X offset 0.
 			_offset = 0;
@@ -315,11 +315,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 					_senkouSpanBSeries.AssignYAxisIndex = _sourceIndicator.GetYAxisIndex();
 					_cloudSeries.AssignYAxisIndex = _sourceIndicator.GetYAxisIndex();
 
-					_tenkanSenLabel.SetDataYAxisIndex(_sourceIndicator.GetYAxisIndex());
-					_kijunSenLabel.SetDataYAxisIndex(_sourceIndicator.GetYAxisIndex());
-					_chikouSpanLabel.SetDataYAxisIndex(_sourceIndicator.GetYAxisIndex());
-					_senkouSpanALabel.SetDataYAxisIndex(_sourceIndicator.GetYAxisIndex());
-					_senkouSpanBLabel.SetDataYAxisIndex(_sourceIndicator.GetYAxisIndex());
+					_tenkanSenLabel.SetAxis(_sourceIndicator.GetYAxisIndex());
+					_kijunSenLabel.SetAxis(_sourceIndicator.GetYAxisIndex());
+					_chikouSpanLabel.SetAxis(_sourceIndicator.GetYAxisIndex());
+					_senkouSpanALabel.SetAxis(_sourceIndicator.GetYAxisIndex());
+					_senkouSpanBLabel.SetAxis(_sourceIndicator.GetYAxisIndex());
 				}
 				// This inherits the source's X offset so the lines start where the source's own
 				// values start.
@@ -413,11 +413,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			_cloudSeries.Points = highLowPoints;
 
 			// Each label shows the last value of its line, so an empty array here throws.
-			_tenkanSenLabel.SetValue(tenkanSen[tenkanSen.Length - 1]);
-			_kijunSenLabel.SetValue(kijunSen[kijunSen.Length - 1]);
-			_chikouSpanLabel.SetValue(chikouSpan[chikouSpan.Length - 1]);
-			_senkouSpanALabel.SetValue(senkouSpanA[senkouSpanA.Length - 1]);
-			_senkouSpanBLabel.SetValue(senkouSpanB[senkouSpanB.Length - 1]);
+			_tenkanSenLabel.SetValueLabelPositionAndText(tenkanSen[tenkanSen.Length - 1]);
+			_kijunSenLabel.SetValueLabelPositionAndText(kijunSen[kijunSen.Length - 1]);
+			_chikouSpanLabel.SetValueLabelPositionAndText(chikouSpan[chikouSpan.Length - 1]);
+			_senkouSpanALabel.SetValueLabelPositionAndText(senkouSpanA[senkouSpanA.Length - 1]);
+			_senkouSpanBLabel.SetValueLabelPositionAndText(senkouSpanB[senkouSpanB.Length - 1]);
 
 			//Update other dependent indicators
 			foreach (Indicator indicator in _owner.Indicators)
@@ -449,7 +449,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 					qcipl(new Action(delegate ()
 					{
 						_tenkanSenSeries.Visible = value;
-						_tenkanSenLabel.SetVisible(value);
+						_tenkanSenLabel.SetVisiblity(value);
 						Update(IndicatorUpdateFlags.Appearance);
 					}));
 			}
@@ -469,7 +469,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 					qcipl(new Action(delegate ()
 					{
 						_kijunSenSeries.Visible = value;
-						_kijunSenLabel.SetVisible(value);
+						_kijunSenLabel.SetVisiblity(value);
 						Update(IndicatorUpdateFlags.Appearance);
 					}));
 			}
@@ -489,7 +489,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 					qcipl(new Action(delegate ()
 					{
 						_chikouSpanSeries.Visible = value;
-						_chikouSpanLabel.SetVisible(value);
+						_chikouSpanLabel.SetVisiblity(value);
 						Update(IndicatorUpdateFlags.Appearance);
 					}));
 			}
@@ -582,7 +582,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 					qcipl(new Action(delegate ()
 					{
 						_tenkanSenSeries.LineStyle.Color = value;
-						_tenkanSenLabel.SetColor(value);
+						_tenkanSenLabel.SetValueLabelColor(value);
 						Update(IndicatorUpdateFlags.Appearance);
 					}));
 			}
@@ -602,7 +602,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 					qcipl(new Action(delegate ()
 					{
 						_kijunSenSeries.LineStyle.Color = value;
-						_kijunSenLabel.SetColor(value);
+						_kijunSenLabel.SetValueLabelColor(value);
 						Update(IndicatorUpdateFlags.Appearance);
 					}));
 			}
@@ -622,7 +622,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 					qcipl(new Action(delegate ()
 					{
 						_chikouSpanSeries.LineStyle.Color = value;
-						_chikouSpanLabel.SetColor(value);
+						_chikouSpanLabel.SetValueLabelColor(value);
 						Update(IndicatorUpdateFlags.Appearance);
 					}));
 			}
@@ -642,7 +642,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 					qcipl(new Action(delegate ()
 					{
 						_senkouSpanASeries.LineStyle.Color = value;
-						_senkouSpanALabel.SetColor(value);
+						_senkouSpanALabel.SetValueLabelColor(value);
 						Update(IndicatorUpdateFlags.Appearance);
 					}));
 			}
@@ -662,7 +662,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 					qcipl(new Action(delegate ()
 					{
 						_senkouSpanBSeries.LineStyle.Color = value;
-						_senkouSpanBLabel.SetColor(value);
+						_senkouSpanBLabel.SetValueLabelColor(value);
 						Update(IndicatorUpdateFlags.Appearance);
 					}));
 			}
@@ -732,11 +732,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 						// differently from its line.
 						_cloudSeries.LimitYToStackSegment = _tenkanSenSeries.LimitYToStackSegment = _kijunSenSeries.LimitYToStackSegment = _chikouSpanSeries.LimitYToStackSegment
 						= _senkouSpanASeries.LimitYToStackSegment = _senkouSpanBSeries.LimitYToStackSegment = value;
-						_tenkanSenLabel.SetLimitYToStackSegment(value);
-						_kijunSenLabel.SetLimitYToStackSegment(value);
-						_chikouSpanLabel.SetLimitYToStackSegment(value);
-						_senkouSpanALabel.SetLimitYToStackSegment(value);
-						_senkouSpanBLabel.SetLimitYToStackSegment(value);
+						_tenkanSenLabel.SetVisibilityOfYOutofBoundsValue(value);
+						_kijunSenLabel.SetVisibilityOfYOutofBoundsValue(value);
+						_chikouSpanLabel.SetVisibilityOfYOutofBoundsValue(value);
+						_senkouSpanALabel.SetVisibilityOfYOutofBoundsValue(value);
+						_senkouSpanBLabel.SetVisibilityOfYOutofBoundsValue(value);
 						Update(IndicatorUpdateFlags.Appearance);
 					}));
 			}

@@ -48,7 +48,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         internal virtual void AttachToChart(TradingChart owner)
         {
             _owner = owner;
-            _view = owner.MainView;
+            _view = owner._viewXY;
         }
         /// <summary>
         /// Brackets the action in BeginUpdate/EndUpdate when an owner exists, so several chart

@@ -23,7 +23,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 		internal PointLineSeries ohhwz;
 		private ConstantLine _topLine;
 		private ConstantLine _bottomLine;
-		internal xwjxb ohhqz;
+		internal ValueLabel ohhqz;
 		
 		private const double DefaultHighThreshold = 70d;
 		
@@ -97,10 +97,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			_view.PointLineSeries.Add(ohhwz);
 			ChartRoutines.UpdateLineAndPointStyle(ohhwz, LineWidth, Color);
 			bhofh();
-			ohhqz = new xwjxb(_owner, _axisX, ohiev);
-			ohhqz.oterp(Color);
-			ohhqz.oterq(LimitYToStackSegment);
-			_owner.edvwn.Add(ohhqz);
+			ohhqz = new ValueLabel(_owner, _axisX, ohiev);
+			ohhqz.SetValueLabelColor(Color);
+			ohhqz.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+			_owner._indicatorPanes.Add(ohhqz);
 			_objectsConstructed = true;
 		}
 		
@@ -121,7 +121,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			ohhwz.Dispose();
 			_topLine.Dispose();
 			_bottomLine.Dispose();
-			ohhqz.oterl();
+			ohhqz.Dispose();
 			base.RemoveIndicator();
 		}
 		
@@ -269,12 +269,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 				}
 				ohhwz.AddPoints(array, yValues, false);
 				// The label shows the newest value, which is the last element.
-				ohhqz.otero(yValues[yValues.Length - 1]);
+				ohhqz.SetValueLabelPositionAndText(yValues[yValues.Length - 1]);
 			}
 			else
 			{
 				// With no data, the label is given double.MaxValue instead of a real reading.
-				ohhqz.otero(double.MaxValue);
+				ohhqz.SetValueLabelPositionAndText(double.MaxValue);
 			}
 			// Every indicator is told this one changed, since another indicator may use this one
 			// as its source.
@@ -289,7 +289,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 		
 		internal override void ApplyValueLabelStyle(ValueLabelType labelType)
 		{
-			ohhqz.otern(labelType);
+			ohhqz.SetValueLabelType(labelType);
 		}
 		
 [System.ComponentModel.Description("The number of time periods used in IMI calculations, set to 14 periods by default.")]
@@ -415,7 +415,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 					{
 						ChartRoutines.UpdateLineAndPointStyle(this.ohhwz, this.LineWidth, val);
 						this.bhofh();
-						this.ohhqz.oterp(val);
+						this.ohhqz.SetValueLabelColor(val);
 						this.Update(IndicatorUpdateFlags.Appearance);
 					}));
 				}
@@ -475,7 +475,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 						this.ohhwz.LimitYToStackSegment = val;
 						this._topLine.LimitYToStackSegment = val;
 						this._bottomLine.LimitYToStackSegment = val;
-						this.ohhqz.oterq(val);
+						this.ohhqz.SetVisibilityOfYOutofBoundsValue(val);
 						this.Update(IndicatorUpdateFlags.Appearance);
 					}));
 				}

@@ -20,9 +20,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
     {
         internal HighLowSeries ohhsr;
         internal PointLineSeries ohhup;
-        internal xwjxb ohhsv;
-        internal xwjxb ohhuq;
-        internal xwjxb ohhsw;
+        internal ValueLabel ohhsv;
+        internal ValueLabel ohhuq;
+        internal ValueLabel ohhsw;
 
         const double DefaultMultiplier = 2;
         const double DefaultLineWidth = 1.5;
@@ -211,9 +211,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                         // The middle line takes width and colour together, so the width is passed
                         // back in unchanged here.
                         ohhup.UpdateLineAndPointStyle(LineWidth, value);
-                        ohhsv.oterp(value);
-                        ohhuq.oterp(value);
-                        ohhsw.oterp(value);
+                        ohhsv.SetValueLabelColor(value);
+                        ohhuq.SetValueLabelColor(value);
+                        ohhsw.SetValueLabelColor(value);
                         Update(IndicatorUpdateFlags.Appearance);
                     });
                 }
@@ -306,9 +306,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                         // so they clip consistently.
                         ohhsr.LimitYToStackSegment = value;
                         ohhup.LimitYToStackSegment = value;
-                        ohhsv.oterq(value);
-                        ohhuq.oterq(value);
-                        ohhsw.oterq(value);
+                        ohhsv.SetVisibilityOfYOutofBoundsValue(value);
+                        ohhuq.SetVisibilityOfYOutofBoundsValue(value);
+                        ohhsw.SetVisibilityOfYOutofBoundsValue(value);
                         Update(IndicatorUpdateFlags.Appearance);
                     });
                 }
@@ -342,7 +342,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             base.AttachToChart(chart);
 
             _xAxis = _owner._xAxis;
-            _yAxis = _owner.cjunq(this);
+            _yAxis = _owner.GetYAxis(this);
 
             CreateSeries();
         }
@@ -388,20 +388,20 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
             this.ohhsr.LimitYToStackSegment = this.ohhup.LimitYToStackSegment = this.LimitYToStackSegment;
 
-            ohhsv = new xwjxb(_owner, _xAxis, _yAxis);
-            ohhsv.oterp(LineColor);
-            ohhsv.oterq(LimitYToStackSegment);
-            _owner.edvwn.Add(ohhsv);
+            ohhsv = new ValueLabel(_owner, _xAxis, _yAxis);
+            ohhsv.SetValueLabelColor(LineColor);
+            ohhsv.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+            _owner._indicatorPanes.Add(ohhsv);
 
-            ohhuq = new xwjxb(_owner, _xAxis, _yAxis);
-            ohhuq.oterp(LineColor);
-            ohhuq.oterq(LimitYToStackSegment);
-            _owner.edvwn.Add(ohhuq);
+            ohhuq = new ValueLabel(_owner, _xAxis, _yAxis);
+            ohhuq.SetValueLabelColor(LineColor);
+            ohhuq.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+            _owner._indicatorPanes.Add(ohhuq);
 
-            ohhsw = new xwjxb(_owner, _xAxis, _yAxis);
-            ohhsw.oterp(LineColor);
-            ohhsw.oterq(LimitYToStackSegment);
-            _owner.edvwn.Add(ohhsw);
+            ohhsw = new ValueLabel(_owner, _xAxis, _yAxis);
+            ohhsw.SetValueLabelColor(LineColor);
+            ohhsw.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+            _owner._indicatorPanes.Add(ohhsw);
 
             // Marks construction as complete for the base class.
             this._objectsConstructed = true;
@@ -473,9 +473,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _view.PointLineSeries.Remove(ohhup);
             ohhup.Dispose();
 
-            ohhsv.oterl();
-            ohhuq.oterl();
-            ohhsw.oterl();
+            ohhsv.Dispose();
+            ohhuq.Dispose();
+            ohhsw.Dispose();
 
             base.RemoveIndicator();
         }
@@ -497,9 +497,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             this.ohhup.AssignYAxisIndex = 0;
             this.ohhsr.AssignYAxisIndex = 0;
 
-            ohhuq.oterm(0);
-            ohhsv.oterm(0);
-            ohhsw.oterm(0);
+            ohhuq.SetAxis(0);
+            ohhsv.SetAxis(0);
+            ohhsw.SetAxis(0);
 
             _offset = 0;
 
@@ -522,9 +522,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     this.ohhup.AssignYAxisIndex = _sourceIndicator.GetYAxisIndex();
                     this.ohhsr.AssignYAxisIndex = _sourceIndicator.GetYAxisIndex();
 
-                    ohhuq.oterm(_sourceIndicator.GetYAxisIndex());
-                    ohhsv.oterm(_sourceIndicator.GetYAxisIndex());
-                    ohhsw.oterm(_sourceIndicator.GetYAxisIndex());
+                    ohhuq.SetAxis(_sourceIndicator.GetYAxisIndex());
+                    ohhsv.SetAxis(_sourceIndicator.GetYAxisIndex());
+                    ohhsw.SetAxis(_sourceIndicator.GetYAxisIndex());
                 }
 
                 // The source's own offset is inherited so that these bands line up in X with the
@@ -600,17 +600,17 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
                 // Each value label shows the last element of its band, so the arrays must be
                 // non-empty here or indexing at Length - 1 fails.
-                ohhsv.otero(upperValues[upperValues.Length - 1]);
-                ohhuq.otero(middleValues[middleValues.Length - 1]);
-                ohhsw.otero(lowerValues[lowerValues.Length - 1]);
+                ohhsv.SetValueLabelPositionAndText(upperValues[upperValues.Length - 1]);
+                ohhuq.SetValueLabelPositionAndText(middleValues[middleValues.Length - 1]);
+                ohhsw.SetValueLabelPositionAndText(lowerValues[lowerValues.Length - 1]);
             }
             else
             {
                 // When any input array is null, Double.MaxValue is passed to the labels in place
                 // of a value, and the series stay cleared.
-                ohhsv.otero(Double.MaxValue);
-                ohhuq.otero(Double.MaxValue);
-                ohhsw.otero(Double.MaxValue);
+                ohhsv.SetValueLabelPositionAndText(Double.MaxValue);
+                ohhuq.SetValueLabelPositionAndText(Double.MaxValue);
+                ohhsw.SetValueLabelPositionAndText(Double.MaxValue);
             }
 
             // Other indicators are notified after this one is redrawn, so any indicator that uses
@@ -623,9 +623,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         internal override void ApplyValueLabelStyle(ValueLabelType labelType)
         {
-            ohhsv.otern(labelType);
-            ohhuq.otern(labelType);
-            ohhsw.otern(labelType);
+            ohhsv.SetValueLabelType(labelType);
+            ohhuq.SetValueLabelType(labelType);
+            ohhsw.SetValueLabelType(labelType);
         }
 
     }

@@ -44,8 +44,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         BarSeries _barSeriesHistogram;
 
-        internal SegmentIndicatorValueLabel _labelKVOValue;
-        internal SegmentIndicatorValueLabel _labelSignalValue;
+        internal ValueLabel _labelKVOValue;
+        internal ValueLabel _labelSignalValue;
 
 
         const String TITLE = "KVO";
@@ -96,7 +96,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             base.AttachToChart(chart);
             
             //get chart object references
-            _pAxisX = _owner.ChartAxisX;
+            _pAxisX = _owner._xAxis;
             
             // Must run after the base call, which supplies _owner, _view and _pAxisY used to build
             // the series.
@@ -164,15 +164,15 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _pointLineSeriesVolumeOscillator.LimitYToStackSegment = _pointLineSeriesSignal.LimitYToStackSegment = _lineCollectionHistogram.LimitYToStackSegment = _constantLineZero.LimitYToStackSegment = LimitYToStackSegment;
 
 
-            _labelKVOValue = new SegmentIndicatorValueLabel(_owner, _pAxisX, _pAxisY);
-            _labelKVOValue.ChangeValueLabelColor(this.vKVOLineColor);
-            _labelKVOValue.SetIndicatorClipRequirement(LimitYToStackSegment);
-            _owner.CustomizableObjects.Add(_labelKVOValue);
+            _labelKVOValue = new ValueLabel(_owner, _pAxisX, _pAxisY);
+            _labelKVOValue.SetValueLabelColor(this.vKVOLineColor);
+            _labelKVOValue.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+            _owner._indicatorPanes.Add(_labelKVOValue);
 
-            _labelSignalValue = new SegmentIndicatorValueLabel(_owner, _pAxisX, _pAxisY);
-            _labelSignalValue.ChangeValueLabelColor(this.vSignalLineColor);
-            _labelSignalValue.SetIndicatorClipRequirement(LimitYToStackSegment);
-            _owner.CustomizableObjects.Add(_labelSignalValue);
+            _labelSignalValue = new ValueLabel(_owner, _pAxisX, _pAxisY);
+            _labelSignalValue.SetValueLabelColor(this.vSignalLineColor);
+            _labelSignalValue.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+            _owner._indicatorPanes.Add(_labelSignalValue);
 
             _objectsConstructed = true;
         }
@@ -222,8 +222,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
             // The labels are not null-checked and are assumed to have been created with the
             // series.
-            _labelKVOValue.DestroyValueLabel();
-            _labelSignalValue.DestroyValueLabel();
+            _labelKVOValue.Dispose();
+            _labelSignalValue.Dispose();
 
             // The base cleanup runs last, because the removals above still use _view.
             base.RemoveIndicator();
@@ -408,15 +408,15 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
                 //UPDATE LABELS
 
-                _labelKVOValue.UpdateValueLabel(valuesKVO[valuesKVO.Length - 1]);
-                _labelSignalValue.UpdateValueLabel(valuesSignal[valuesSignal.Length - 1]);
+                _labelKVOValue.SetValueLabelPositionAndText(valuesKVO[valuesKVO.Length - 1]);
+                _labelSignalValue.SetValueLabelPositionAndText(valuesSignal[valuesSignal.Length - 1]);
             }
             else
             {
                 //HIDE LABELS
 
-                _labelKVOValue.UpdateValueLabel(Double.MaxValue);
-                _labelSignalValue.UpdateValueLabel(Double.MaxValue);
+                _labelKVOValue.SetValueLabelPositionAndText(Double.MaxValue);
+                _labelSignalValue.SetValueLabelPositionAndText(Double.MaxValue);
             }
 
 
@@ -538,8 +538,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         internal override void ApplyValueLabelStyle(ValueLabelType type)
         {
-            _labelKVOValue.SetIndicatorValueType(type);
-            _labelSignalValue.SetIndicatorValueType(type);
+            _labelKVOValue.SetValueLabelType(type);
+            _labelSignalValue.SetValueLabelType(type);
 
         }
 
@@ -726,7 +726,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     InvokeIfRequired(() =>
                     {
                         ChartRoutines.UpdateLineAndPointStyle(_pointLineSeriesVolumeOscillator, LineWidth, value);
-                        _labelKVOValue.ChangeValueLabelColor(value);
+                        _labelKVOValue.SetValueLabelColor(value);
 
                         Update(IndicatorUpdateFlags.Appearance);
 
@@ -749,7 +749,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     InvokeIfRequired(() =>
                     {
                         ChartRoutines.UpdateLineAndPointStyle(_pointLineSeriesSignal, LineWidth, value);
-                        _labelSignalValue.ChangeValueLabelColor(value);
+                        _labelSignalValue.SetValueLabelColor(value);
 
                         Update(IndicatorUpdateFlags.Appearance);
 
@@ -797,8 +797,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                         // disagree. The labels follow it too.
                         _pointLineSeriesVolumeOscillator.LimitYToStackSegment = _pointLineSeriesSignal.LimitYToStackSegment = _lineCollectionHistogram.LimitYToStackSegment = _constantLineZero.LimitYToStackSegment = value;
 
-                        _labelKVOValue.SetIndicatorClipRequirement(value);
-                        _labelSignalValue.SetIndicatorClipRequirement(value);
+                        _labelKVOValue.SetVisibilityOfYOutofBoundsValue(value);
+                        _labelSignalValue.SetVisibilityOfYOutofBoundsValue(value);
  
                         Update(IndicatorUpdateFlags.Appearance);
 

@@ -15,7 +15,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
     {
         internal PointLineSeries _kurtosisSeries = null;
         internal AxisX _axisX = null;
-        internal xwjxb _valueLabel = null;
+        internal ValueLabel _valueLabel = null;
         internal int _firstValidIndex = 0;
 
         private const string DefaultTitle = "Kurtosis";
@@ -53,10 +53,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             ohiev.SetRange(0.0, 100.0);
             ohiev.Title.Text = Title;
 
-            _valueLabel = new xwjxb(_owner, _axisX, ohiev);
-            _valueLabel.oterp(LineColor);
-            _valueLabel.oterq(LimitYToStackSegment);
-            _owner.edvwn.Add(_valueLabel);
+            _valueLabel = new ValueLabel(_owner, _axisX, ohiev);
+            _valueLabel.SetValueLabelColor(LineColor);
+            _valueLabel.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+            _owner._indicatorPanes.Add(_valueLabel);
 
             // Marks the chart objects as built; disposal touches the series and label
             // unconditionally.
@@ -78,7 +78,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // disposed series.
             _view.PointLineSeries.Remove(_kurtosisSeries);
             _kurtosisSeries.Dispose();
-            _valueLabel.oterl();
+            _valueLabel.Dispose();
 
             base.RemoveIndicator();
         }
@@ -202,13 +202,13 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
                 // The label shows the last value after any excess shift, so it matches the drawn
                 // line; an empty result array would fail here.
-                _valueLabel.otero(yValues[yValues.Length - 1]);
+                _valueLabel.SetValueLabelPositionAndText(yValues[yValues.Length - 1]);
 
             }
             else
             {
                 // With no data the label receives double.MaxValue.
-                _valueLabel.otero(double.MaxValue);
+                _valueLabel.SetValueLabelPositionAndText(double.MaxValue);
             }
 
             // What this does is create a sequence that calls KURTOSIS Update in manner that correct XPos is passed. 
@@ -219,7 +219,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         // Indicator drawing order priority amongst all indicators.
         internal override void ApplyValueLabelStyle(ValueLabelType labelType)
         {
-            _valueLabel.otern(labelType);
+            _valueLabel.SetValueLabelType(labelType);
         }
 
         /// <summary> The number of time periods in the Kurtosis calculations, set to 20 periods by default. </summary>
@@ -276,7 +276,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     qcipl(() =>
                     {
                         _kurtosisSeries.UpdateLineAndPointStyle(LineWidth, value);
-                        _valueLabel.oterp(value);
+                        _valueLabel.SetValueLabelColor(value);
                         Update(IndicatorUpdateFlags.Appearance);
                     });
                 }
@@ -333,7 +333,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     qcipl(() =>
                     {
                         _kurtosisSeries.LimitYToStackSegment = value;
-                        _valueLabel.oterq(value);
+                        _valueLabel.SetVisibilityOfYOutofBoundsValue(value);
                         Update(IndicatorUpdateFlags.Appearance);
                     });
                 }

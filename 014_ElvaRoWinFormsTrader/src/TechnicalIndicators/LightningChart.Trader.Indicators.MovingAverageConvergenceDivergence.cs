@@ -58,9 +58,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         
         private ElvaRo.WinForms.Charting.SeriesXY.BarSeries _histogramColorBar;
         
-        internal ValueDisplayManager _macdLineValueManager;
+        internal ValueLabel _macdLineValueManager;
         
-        internal ValueDisplayManager _signalLineValueManager;
+        internal ValueLabel _signalLineValueManager;
 
         private const string _defaultMacdTitle = "MACD";
 
@@ -127,13 +127,13 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             // Without an X axis the indicator neither attaches nor builds objects. Later property
             // setters then skip updates, because the series stay null.
-            if (owner.axisX == null)
+            if (owner._xAxis == null)
             {
                 return;
             }
             
             base.AttachToChart(owner);
-            this._axisX = this._owner.axisX;
+            this._axisX = this._owner._xAxis;
             this.ConstructObjects();
         }
 
@@ -243,15 +243,15 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             
             // The two value managers are registered with the owner's label manager.
             // DeconstructObjects disposes them.
-            this._macdLineValueManager = new ValueDisplayManager(this._owner, this._axisX, this._axisY);
-            this._macdLineValueManager.SetColors(this.MacdLineColor);
-            this._macdLineValueManager.SetClipping(this.LimitYToStackSegment);
-            this._owner.valueTextLabelManager.Add(this._macdLineValueManager);
+            this._macdLineValueManager = new ValueLabel(this._owner, this._axisX, this._axisY);
+            this._macdLineValueManager.SetValueLabelColor(this.MacdLineColor);
+            this._macdLineValueManager.SetVisibilityOfYOutofBoundsValue(this.LimitYToStackSegment);
+            this._owner._indicatorPanes.Add(this._macdLineValueManager);
             
-            this._signalLineValueManager = new ValueDisplayManager(this._owner, this._axisX, this._axisY);
-            this._signalLineValueManager.SetColors(this.SignalLineColor);
-            this._signalLineValueManager.SetClipping(this.LimitYToStackSegment);
-            this._owner.valueTextLabelManager.Add(this._signalLineValueManager);
+            this._signalLineValueManager = new ValueLabel(this._owner, this._axisX, this._axisY);
+            this._signalLineValueManager.SetValueLabelColor(this.SignalLineColor);
+            this._signalLineValueManager.SetVisibilityOfYOutofBoundsValue(this.LimitYToStackSegment);
+            this._owner._indicatorPanes.Add(this._signalLineValueManager);
             
             this._objectsConstructed = true;
         }
@@ -505,15 +505,15 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 this._histogramNegativeWeakSeries.Lines = ChartRoutines.MakeLineCollectionVerticalBars(0.0, negativeWeakPoints);
                 this._histogramNegativeWeakSeries.LineStyle.Width = (double)barWidthInPixels;
                 
-                this._macdLineValueManager.UpdateLabel(macdRaw[macdRaw.Length - 1]);
-                this._signalLineValueManager.UpdateLabel(signalRaw[signalRaw.Length - 1]);
+                this._macdLineValueManager.SetValueLabelPositionAndText(macdRaw[macdRaw.Length - 1]);
+                this._signalLineValueManager.SetValueLabelPositionAndText(signalRaw[signalRaw.Length - 1]);
             }
             else
             {
                 // double.MaxValue is passed to UpdateLabel when there is no data, in place of a
                 // real MACD or signal value.
-                this._macdLineValueManager.UpdateLabel(double.MaxValue);
-                this._signalLineValueManager.UpdateLabel(double.MaxValue);
+                this._macdLineValueManager.SetValueLabelPositionAndText(double.MaxValue);
+                this._signalLineValueManager.SetValueLabelPositionAndText(double.MaxValue);
             }
 
             this.Update(IndicatorUpdateFlags.Appearance);
@@ -536,8 +536,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// </summary>
         internal override void ApplyValueLabelStyle(ValueLabelType valueLabelType)
         {
-            this._macdLineValueManager.Manipulate(valueLabelType);
-            this._signalLineValueManager.Manipulate(valueLabelType);
+            this._macdLineValueManager.SetValueLabelType(valueLabelType);
+            this._signalLineValueManager.SetValueLabelType(valueLabelType);
         }
 
         void IIntendedBarSeries.SetLineThickness(float newWidth)
@@ -873,7 +873,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     this.TaskDirectRun(() =>
                     {
                         ChartRoutines.UpdateLineAndPointStyle(this._macdLineSeries, this.LineWidth, value);
-                        this._macdLineValueManager.SetColors(value);
+                        this._macdLineValueManager.SetValueLabelColor(value);
                         this.Update(IndicatorUpdateFlags.Appearance);
                     });
                 }
@@ -899,7 +899,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     this.TaskDirectRun(() =>
                     {
                         ChartRoutines.UpdateLineAndPointStyle(this._signalLineSeries, this.LineWidth, value);
-                        this._signalLineValueManager.SetColors(value);
+                        this._signalLineValueManager.SetValueLabelColor(value);
                         this.Update(IndicatorUpdateFlags.Appearance);
                     });
                 }
@@ -1052,8 +1052,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                         this._macdLineSeries.LimitYToStackSegment = this._signalLineSeries.LimitYToStackSegment = this._zeroHistogramLine.LimitYToStackSegment = value;
                         this._histogramPositiveStrongSeries.LimitYToStackSegment = this._histogramPositiveWeakSeries.LimitYToStackSegment = value;
                         this._histogramNegativeStrongSeries.LimitYToStackSegment = this._histogramNegativeWeakSeries.LimitYToStackSegment = value;
-                        this._macdLineValueManager.SetClipping(value);
-                        this._signalLineValueManager.SetClipping(value);
+                        this._macdLineValueManager.SetVisibilityOfYOutofBoundsValue(value);
+                        this._signalLineValueManager.SetVisibilityOfYOutofBoundsValue(value);
                         this.Update(IndicatorUpdateFlags.Appearance);
                     });
                 }

@@ -18,8 +18,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         internal PointLineSeries _LRInterceptSeries;
         internal PointLineSeries _LRForecastSeries;
         internal AxisX _XAxis;
-        internal LabelX _lxInterceptLabel;
-        internal LabelX _lxForecastLabel;
+        internal ValueLabel _lxInterceptLabel;
+        internal ValueLabel _lxForecastLabel;
         internal int _period;
         private const string m_Title = "LR Intercept";
         internal Color _lineColorIntercept = AppearanceSettings.IndicatorCyan;
@@ -64,15 +64,15 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _YAxis.SetRange(0, 100);
             _YAxis.Title.Text = "LR Intercept";
 
-            _lxInterceptLabel = new LabelX(_owner, _XAxis, _YAxis);
-            _lxInterceptLabel.OnChangeValueLabelType(LineColorIntercept);
-            _lxInterceptLabel.OnChangeValueLabelYPosition(LimitYToStackSegment);
-            _owner.UpdatableAppearanceLabels.Add(_lxInterceptLabel);
+            _lxInterceptLabel = new ValueLabel(_owner, _XAxis, _YAxis);
+            _lxInterceptLabel.SetValueLabelColor(LineColorIntercept);
+            _lxInterceptLabel.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+            _owner._indicatorPanes.Add(_lxInterceptLabel);
 
-            _lxForecastLabel = new LabelX(_owner, _XAxis, _YAxis);
-            _lxForecastLabel.OnChangeValueLabelType(LineColorForecast);
-            _lxForecastLabel.OnChangeValueLabelYPosition(LimitYToStackSegment);
-            _owner.UpdatableAppearanceLabels.Add(_lxForecastLabel);
+            _lxForecastLabel = new ValueLabel(_owner, _XAxis, _YAxis);
+            _lxForecastLabel.SetValueLabelColor(LineColorForecast);
+            _lxForecastLabel.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+            _owner._indicatorPanes.Add(_lxForecastLabel);
 
             // Set last, after every series and label exists.
             _objectsConstructed = true;
@@ -83,7 +83,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             base.AttachToChart(owner);
             // The X axis comes from the owning chart, so it is only known after base.OnAdd has
             // bound _owner.
-            _XAxis = _owner.ChartXAxis;
+            _XAxis = _owner._xAxis;
             _ConstructObjects();
         }
 
@@ -97,8 +97,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _view.PointLineSeries.Remove(_LRForecastSeries);
             _LRForecastSeries.Dispose();
 
-            _lxInterceptLabel.Destroy();
-            _lxForecastLabel.Destroy();
+            _lxInterceptLabel.Dispose();
+            _lxForecastLabel.Dispose();
 
             // Base cleanup runs last because the removals above still use _view and the labels.
             base.RemoveIndicator();
@@ -149,15 +149,15 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
                 // Labels show the most recent value. An empty but non-null array makes Length - 1
                 // equal -1 and the index throws.
-                _lxInterceptLabel.OnChangeValueLabelText(yValuesIntercept[yValuesIntercept.Length - 1]);
-                _lxForecastLabel.OnChangeValueLabelText(yValuesForecast[yValuesForecast.Length - 1]);
+                _lxInterceptLabel.SetValueLabelPositionAndText(yValuesIntercept[yValuesIntercept.Length - 1]);
+                _lxForecastLabel.SetValueLabelPositionAndText(yValuesForecast[yValuesForecast.Length - 1]);
             }
             else
             {
                 // double.MaxValue is passed when any input array is null, standing in for "no
                 // value" on both labels.
-                _lxInterceptLabel.OnChangeValueLabelText(double.MaxValue);
-                _lxForecastLabel.OnChangeValueLabelText(double.MaxValue);
+                _lxInterceptLabel.SetValueLabelPositionAndText(double.MaxValue);
+                _lxForecastLabel.SetValueLabelPositionAndText(double.MaxValue);
             }
 
             // Downstream indicators are notified only after both series hold new data, so anything
@@ -170,8 +170,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         internal override void ApplyValueLabelStyle(ValueLabelType _value)
         {
-            _lxInterceptLabel.OnChangeValueLabelYPosition(_value);
-            _lxForecastLabel.OnChangeValueLabelYPosition(_value);
+            _lxInterceptLabel.SetVisibilityOfYOutofBoundsValue(_value);
+            _lxForecastLabel.SetVisibilityOfYOutofBoundsValue(_value);
         }
 
         #region ===================== LR Intercept properties ======================
@@ -193,7 +193,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     _ExecuteLiveUpdate(() =>
                     {
                         ChartRoutines.UpdateLineAndPointStyle(_LRInterceptSeries, LineWidth, value);
-                        _lxInterceptLabel.OnChangeValueLabelType(value);
+                        _lxInterceptLabel.SetValueLabelColor(value);
                         Update(IndicatorUpdateFlags.Appearance);
                     });
                 }
@@ -215,7 +215,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     _ExecuteLiveUpdate(() =>
                     {
                         ChartRoutines.UpdateLineAndPointStyle(_LRForecastSeries, LineWidth, value);
-                        _lxForecastLabel.OnChangeValueLabelType(value);
+                        _lxForecastLabel.SetValueLabelColor(value);
                         Update(IndicatorUpdateFlags.Appearance);
                     });
                 }
@@ -265,8 +265,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     _ExecuteLiveUpdate(() =>
                     {
                         _LRInterceptSeries.LimitYToStackSegment = _LRForecastSeries.LimitYToStackSegment = value;
-                        _lxInterceptLabel.OnChangeValueLabelYPosition(value);
-                        _lxForecastLabel.OnChangeValueLabelYPosition(value);
+                        _lxInterceptLabel.SetVisibilityOfYOutofBoundsValue(value);
+                        _lxForecastLabel.SetVisibilityOfYOutofBoundsValue(value);
                         Update(IndicatorUpdateFlags.Appearance);
                     });
                 }
@@ -283,7 +283,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
     {
         internal PointLineSeries _LRSlopeSeries;
         internal AxisX _XAxis;
-        internal LabelX _lxSlopeLabel;
+        internal ValueLabel _lxSlopeLabel;
         internal int _period;
         private const string m_Title = "LR Slope";
         internal Color _lineColor = AppearanceSettings.IndicatorSignalDark;
@@ -314,10 +314,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _YAxis.SetRange(0, 100);
             _YAxis.Title.Text = Title;
 
-            _lxSlopeLabel = new LabelX(_owner, _XAxis, _YAxis);
-            _lxSlopeLabel.OnChangeValueLabelType(LineColor);
-            _lxSlopeLabel.OnChangeValueLabelYPosition(LimitYToStackSegment);
-            _owner.UpdatableAppearanceLabels.Add(_lxSlopeLabel);
+            _lxSlopeLabel = new ValueLabel(_owner, _XAxis, _YAxis);
+            _lxSlopeLabel.SetValueLabelColor(LineColor);
+            _lxSlopeLabel.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+            _owner._indicatorPanes.Add(_lxSlopeLabel);
 
             _objectsConstructed = true;
         }
@@ -325,7 +325,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         internal override void AttachToChart(TradingChart owner)
         {
             base.AttachToChart(owner);
-            _XAxis = _owner.ChartXAxis;
+            _XAxis = _owner._xAxis;
             _ConstructObjects();
         }
 
@@ -334,7 +334,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _view.PointLineSeries.Remove(_LRSlopeSeries);
             _LRSlopeSeries.Dispose();
 
-            _lxSlopeLabel.Destroy();
+            _lxSlopeLabel.Dispose();
 
             base.RemoveIndicator();
         }
@@ -369,12 +369,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _LRSlopeSeries.AddPoints(xValuesMod, yValues, false);
 
                 // An empty non-null yValues makes this index -1 and it throws.
-                _lxSlopeLabel.OnChangeValueLabelText(yValues[yValues.Length - 1]);
+                _lxSlopeLabel.SetValueLabelPositionAndText(yValues[yValues.Length - 1]);
             }
             else
             {
                 // double.MaxValue stands in for "no value" when either input is null.
-                _lxSlopeLabel.OnChangeValueLabelText(double.MaxValue);
+                _lxSlopeLabel.SetValueLabelPositionAndText(double.MaxValue);
             }
 
             // Downstream indicators are told only after the series holds the new points.
@@ -386,7 +386,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         internal override void ApplyValueLabelStyle(ValueLabelType _value)
         {
-            _lxSlopeLabel.OnChangeValueLabelYPosition(_value);
+            _lxSlopeLabel.SetVisibilityOfYOutofBoundsValue(_value);
         }
 
         #region ===================== LR Slope properties ======================
@@ -408,7 +408,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     _ExecuteLiveUpdate(() =>
                     {
                         ChartRoutines.UpdateLineAndPointStyle(_LRSlopeSeries, LineWidth, value);
-                        _lxSlopeLabel.OnChangeValueLabelType(value);
+                        _lxSlopeLabel.SetValueLabelColor(value);
                         Update(IndicatorUpdateFlags.Appearance);
                     });
                 }
@@ -455,7 +455,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     _ExecuteLiveUpdate(() =>
                     {
                         _LRSlopeSeries.LimitYToStackSegment = value;
-                        _lxSlopeLabel.OnChangeValueLabelYPosition(value);
+                        _lxSlopeLabel.SetVisibilityOfYOutofBoundsValue(value);
                         Update(IndicatorUpdateFlags.Appearance);
                     });
                 }

@@ -15,7 +15,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
     {
         internal PointLineSeries _r2Series = null;
         internal AxisX _axisX = null;
-        internal xwjxb _valueLabel = null;
+        internal ValueLabel _valueLabel = null;
         internal int _firstValidIndex = 0;
         internal LinearRegressionSlope _slopeIndicator = null;
         internal LinearRegressionIF _linearRegressionIF = null;
@@ -60,10 +60,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _linearRegressionIF = new LinearRegressionIF();
             _owner.Indicators.Add(_linearRegressionIF);
 
-            _valueLabel = new xwjxb(_owner, _axisX, ohiev);
-            _valueLabel.oterp(LineColor);
-            _valueLabel.oterq(LimitYToStackSegment);
-            _owner.edvwn.Add(_valueLabel);
+            _valueLabel = new ValueLabel(_owner, _axisX, ohiev);
+            _valueLabel.SetValueLabelColor(LineColor);
+            _valueLabel.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+            _owner._indicatorPanes.Add(_valueLabel);
 
             _objectsConstructed = true;
         }
@@ -81,7 +81,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             _view.PointLineSeries.Remove(_r2Series);
             _r2Series.Dispose();
-            _valueLabel.oterl();
+            _valueLabel.Dispose();
 
             // The helpers are null-checked since they exist only after the chart objects were
             // created.
@@ -200,12 +200,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 }
                 _r2Series.AddPoints(xPositions, yValues);
                 // The label takes the newest R2 value; an empty result array would fail here.
-                _valueLabel.otero(yValues[yValues.Length - 1]);
+                _valueLabel.SetValueLabelPositionAndText(yValues[yValues.Length - 1]);
             }
             else
             {
                 // With no data the label receives double.MaxValue.
-                _valueLabel.otero(double.MaxValue);
+                _valueLabel.SetValueLabelPositionAndText(double.MaxValue);
             }
 
             // What this does is create a sequence that calls LINEARREGRESSION Update in manner that correct XPos is passed. 
@@ -216,7 +216,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         // Indicator drawing order priority amongst all indicators.
         internal override void ApplyValueLabelStyle(ValueLabelType labelType)
         {
-            _valueLabel.otern(labelType);
+            _valueLabel.SetValueLabelType(labelType);
         }
 
         /// <summary> The number of time periods in Linear Regression calculations. </summary>
@@ -254,7 +254,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     qcipl(() =>
                     {
                         _r2Series.UpdateLineAndPointStyle(LineWidth, value);
-                        _valueLabel.oterp(value);
+                        _valueLabel.SetValueLabelColor(value);
                         Update(IndicatorUpdateFlags.Appearance);
                     });
                 }
@@ -295,7 +295,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     qcipl(() =>
                     {
                         _r2Series.LimitYToStackSegment = value;
-                        _valueLabel.oterq(value);
+                        _valueLabel.SetVisibilityOfYOutofBoundsValue(value);
                         Update(IndicatorUpdateFlags.Appearance);
                     });
                 }

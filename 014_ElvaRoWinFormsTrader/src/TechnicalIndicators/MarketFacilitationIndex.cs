@@ -135,7 +135,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _valueLabel.SetStackIndicatorClipping(LimitYToStackSegment);
             // Registered with the owner so the chart can lay out all value labels; DestroyObjects
             // detaches it again.
-            _owner._valueLabels.Add(_valueLabel);
+            _owner._indicatorPanes.Add(_valueLabel);
 
             _objectsConstructed = true;
         }
@@ -161,7 +161,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         internal override void AttachToChart(TradingChart chart)
         {
             base.AttachToChart(chart);
-            _dateAxis = _owner._dateAxis;
+            _dateAxis = _owner._xAxis;
             CreateObjects();
         }
 

@@ -52,14 +52,14 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _valueLabel = new ValueLabel(_owner, _dateAxis, _valueAxis);
             _valueLabel.SetLabelColor(LineColor);
             _valueLabel.SetStackIndicatorClipping(LimitYToStackSegment);
-            _owner._valueLabels.Add(_valueLabel);
+            _owner._indicatorPanes.Add(_valueLabel);
             _objectsConstructed = true;
         }
 
         internal override void AttachToChart(TradingChart chart)
         {
             base.AttachToChart(chart);
-            _dateAxis = _owner._dateAxis;
+            _dateAxis = _owner._xAxis;
             CreateObjects();
         }
 

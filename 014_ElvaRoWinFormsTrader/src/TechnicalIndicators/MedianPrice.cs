@@ -25,10 +25,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 		// Series of the indicator
 		internal PointLineSeries _series;
 		/// <summary>
-		/// Marker that shows the latest indicator value; it is set to double.MaxValue when there is
+		/// ValueLabel that shows the latest indicator value; it is set to double.MaxValue when there is
 		/// nothing to show.
 		/// </summary>
-		internal IndicatorLevel _indicatorLevel;
+		internal ValueLabel _indicatorLevel;
 
 		// Offset of the values of this indicator from the first value in the chart
 		internal int _drawStartIndex;
@@ -79,7 +79,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			_xAxis = _owner._xAxis;
 			// The y-axis is chosen by the owner, so this indicator can be placed on whichever axis
 			// the chart assigns.
-			_yAxis = _owner.GetIndicatorYAxis(this);
+			_yAxis = _owner.GetYAxis(this);
 
 			// Needs _owner, _view and both axes set first, because the series and the level are
 			// created on those axes.
@@ -103,10 +103,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
             ChartRoutines.UpdateLineAndPointStyle(_series, LineWidth, LineColor);
             
-            _indicatorLevel = new IndicatorLevel(_owner, _xAxis, _yAxis);
-            _indicatorLevel.SetLineColor(LineColor);
-            _indicatorLevel.SetUseAxisClip(LimitYToStackSegment);
-            _owner._objects.Add(_indicatorLevel);
+            _indicatorLevel = new ValueLabel(_owner, _xAxis, _yAxis);
+            _indicatorLevel.SetValueLabelColor(LineColor);
+            _indicatorLevel.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+            _owner._indicatorPanes.Add(_indicatorLevel);
 
             // Set last, so the flag is only true once the series and the level exist and have been
             // registered.
@@ -156,7 +156,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			_view.PointLineSeries.Remove(_series);
 			_series.Dispose();
 			// The series is removed and disposed before the level, and the base cleanup runs last.
-			_indicatorLevel.Delete();
+			_indicatorLevel.Dispose();
 
 			base.RemoveIndicator();
 		}
@@ -180,7 +180,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			// Resets to axis 0 on every run, so a source that is no longer a segment indicator
 			// does not keep the previous assignment.
 			_series.AssignYAxisIndex = 0;
-			_indicatorLevel.SetAssignYAxis(0);
+			_indicatorLevel.SetAxis(0);
 
 			_offset = 0;
 
@@ -199,7 +199,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     // A segment source lives on its own y-axis, so the line and the level move
                     // onto that axis to share its scale.
                     _series.AssignYAxisIndex = _sourceIndicator.GetYAxisIndex();
-                    _indicatorLevel.SetAssignYAxis(_sourceIndicator.GetYAxisIndex());
+                    _indicatorLevel.SetAxis(_sourceIndicator.GetYAxisIndex());
                 }
 
                 // Carries over the source's x shift so that chained indicators stay aligned with
@@ -260,10 +260,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 				_series.AddPoints(range, rawValues, false);
 				// The label tracks the last point. calculatedValues must be at least as long as
 				// rawValues.
-				_indicatorLevel.SetValue(rawValues[rawValues.Length - 1]);
+				_indicatorLevel.SetValueLabelPositionAndText(rawValues[rawValues.Length - 1]);
 			}
 			else
-				_indicatorLevel.SetValue(double.MaxValue);
+				_indicatorLevel.SetValueLabelPositionAndText(double.MaxValue);
 
             // Indicators that use this one as their source are queued to update, so they recompute
             // from the new values.
@@ -297,7 +297,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                             // The new value is passed in directly, because the delegate may run
                             // later, after other property changes.
                             ChartRoutines.UpdateLineAndPointStyle(_series, LineWidth, value);
-                            _indicatorLevel.SetLineColor(value);
+                            _indicatorLevel.SetValueLabelColor(value);
 
 							Update(IndicatorUpdateFlags.Appearance);
 						});
@@ -371,7 +371,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 							// Keeps the series clipping and the level clipping in step; leaving
 							// one out would let them disagree.
 							_series.LimitYToStackSegment = value;
-							_indicatorLevel.SetUseAxisClip(value);
+							_indicatorLevel.SetVisibilityOfYOutofBoundsValue(value);
 
 							Update(IndicatorUpdateFlags.Appearance);
 						});

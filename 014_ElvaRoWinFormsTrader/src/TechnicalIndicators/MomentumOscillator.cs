@@ -21,7 +21,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 		#region Class members
 		internal PointLineSeries _series;
         internal AxisX _xAxis;
-        internal IndicatorLevel _indicatorLevel;
+        internal ValueLabel _indicatorLevel;
 
 		// Offset of the values of this indicator from the first value in the chart
 		internal int _drawStartIndex;
@@ -73,10 +73,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
             // The level is added to the owner's objects so the chart owns it until DeleteObjects
             // removes it.
-            _indicatorLevel = new IndicatorLevel(_owner, _xAxis, _yAxis);
-            _indicatorLevel.SetLineColor(LineColor);
-            _indicatorLevel.SetUseAxisClip(LimitYToStackSegment);
-            _owner._objects.Add(_indicatorLevel);
+            _indicatorLevel = new ValueLabel(_owner, _xAxis, _yAxis);
+            _indicatorLevel.SetValueLabelColor(LineColor);
+            _indicatorLevel.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+            _owner._indicatorPanes.Add(_indicatorLevel);
 
             _objectsConstructed = true;
 		}
@@ -98,7 +98,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			_series.Dispose();
             // The level is removed along with the series; otherwise its label would stay on the
             // chart.
-            _indicatorLevel.Delete();
+            _indicatorLevel.Dispose();
 
 			base.RemoveIndicator();
 		}		
@@ -202,10 +202,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 				}
 
 				_series.AddPoints(range, rawValues, false);
-                _indicatorLevel.SetValue(rawValues[rawValues.Length - 1]);
+                _indicatorLevel.SetValueLabelPositionAndText(rawValues[rawValues.Length - 1]);
 			}
 			else
-				_indicatorLevel.SetValue(double.MaxValue);
+				_indicatorLevel.SetValueLabelPositionAndText(double.MaxValue);
 
             foreach(Indicator ind in _owner.Indicators)
                 ind.QueueCUDUpdate(this);
@@ -257,7 +257,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 						delegate
 						{
                             ChartRoutines.UpdateLineAndPointStyle(_series, LineWidth, value);
-                            _indicatorLevel.SetLineColor(value);
+                            _indicatorLevel.SetValueLabelColor(value);
 
 							Update(IndicatorUpdateFlags.Appearance);
 						});
@@ -308,7 +308,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                             // The series and the level clip together, so the value marker hides
                             // whenever the line is clipped.
                             _series.LimitYToStackSegment = value;
-                            _indicatorLevel.SetUseAxisClip(value);
+                            _indicatorLevel.SetVisibilityOfYOutofBoundsValue(value);
 
                             Update(IndicatorUpdateFlags.Appearance);
                         });

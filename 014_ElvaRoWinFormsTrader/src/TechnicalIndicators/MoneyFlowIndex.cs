@@ -18,7 +18,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         #region Variables
         private AxisX _xAxis;
         private PointLineSeries _series;
-        internal IndicatorCursorLabel _cursorLabel;
+        internal ValueLabel _cursorLabel;
 
         internal int _periodCount = 14;
         internal int _bufferSize;
@@ -75,12 +75,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
             UpdateCustomTicks();
 
-            _cursorLabel = new IndicatorCursorLabel(_owner, _xAxis, _yAxis);
-            _cursorLabel.SetColorAndStyle(Color);
-            _cursorLabel.SetLimitToStack(LimitYToStackSegment);
+            _cursorLabel = new ValueLabel(_owner, _xAxis, _yAxis);
+            _cursorLabel.SetValueLabelColor(Color);
+            _cursorLabel.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
             // The owner keeps the label in its own list as well; RemoveIndicator disposes it but
             // does not take it out of that list.
-            _owner._cursorLabels.Add(_cursorLabel);
+            _owner._indicatorPanes.Add(_cursorLabel);
 
             _objectsConstructed = true;
         }
@@ -124,7 +124,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
             // MFI always shares the main X axis so its points line up with the price bars by time
             // index.
-            _xAxis = _owner.MainXAxis;
+            _xAxis = _owner._xAxis;
             CreateObjects();
         }
 
@@ -229,10 +229,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _series.AddPoints(times, indicatorValues, false);
                 // Takes the last element, so an empty non-null array would throw here. With no
                 // data the label receives double.MaxValue.
-                _cursorLabel.SetValue(indicatorValues[indicatorValues.Length - 1]);
+                _cursorLabel.SetValueLabelPositionAndText(indicatorValues[indicatorValues.Length - 1]);
             }
             else
-                _cursorLabel.SetValue(double.MaxValue);
+                _cursorLabel.SetValueLabelPositionAndText(double.MaxValue);
 
             // Tells every indicator that this one changed; only those using it as source
             // recalculate.
@@ -244,7 +244,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         }
         internal override void ApplyValueLabelStyle(ValueLabelType labelStyle)
         {
-            _cursorLabel.SetLabelStyle(labelStyle);
+            _cursorLabel.SetValueLabelType(labelStyle);
         }
         #region Properties
         /// <summary>
@@ -332,7 +332,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 this.ApplyIfConstructed(delegate ()
                 {
                     ChartRoutines.UpdateLineAndPointStyle(_series, LineWidth, value);
-                    _cursorLabel.SetColorAndStyle(value);
+                    _cursorLabel.SetValueLabelColor(value);
 
                     this.Update(IndicatorUpdateFlags.Appearance);
                 });
@@ -423,7 +423,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 this.ApplyIfConstructed(delegate ()
                 {
                     _series.LimitYToStackSegment = value;
-                    _cursorLabel.SetLimitToStack(value);
+                    _cursorLabel.SetVisibilityOfYOutofBoundsValue(value);
                     this.Update(IndicatorUpdateFlags.Appearance);
                 });
             }

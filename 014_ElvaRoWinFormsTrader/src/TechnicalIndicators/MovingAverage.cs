@@ -17,7 +17,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
     {
         #region Variables
         internal PointLineSeries _series = null;
-        internal IndicatorCursorLabel _cursorLabel = null;
+        internal ValueLabel _cursorLabel = null;
         internal int _bufferSize;
 
         private const double DefaultLineWidth = 2;
@@ -109,10 +109,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             base.AttachToChart(owner);
 
-            _xAxis = _owner.MainXAxis;
+            _xAxis = _owner._xAxis;
             // The Y axis comes from the owner, so an overlay can sit on the price axis or another
             // one.
-            _yAxis = _owner.GetYAxisForIndicator(this);
+            _yAxis = _owner.GetYAxis(this);
             CreateSeries();
         }
 
@@ -156,10 +156,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     times[i] = indicatorTimes[i] + this._bufferSize + _offset;
 
                 _series.AddPoints(times, indicatorValues, false);
-                _cursorLabel.SetValue(indicatorValues[indicatorValues.Length - 1]);
+                _cursorLabel.SetValueLabelPositionAndText(indicatorValues[indicatorValues.Length - 1]);
             }
             else
-                _cursorLabel.SetValue(double.MaxValue);
+                _cursorLabel.SetValueLabelPositionAndText(double.MaxValue);
 
             foreach (var ind in _owner.Indicators)
                 ind.OnSourceUpdated(this);
@@ -171,7 +171,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         }
         internal override void ApplyValueLabelStyle(ValueLabelType labelStyle)
         {
-            _cursorLabel.SetLabelStyle(labelStyle);
+            _cursorLabel.SetValueLabelType(labelStyle);
         }
 
         #region Properties
@@ -193,7 +193,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 this.ApplyIfConstructed(delegate ()
                 {
                     ChartRoutines.UpdateLineAndPointStyle(_series, LineWidth, value);
-                    _cursorLabel.SetColorAndStyle(value);
+                    _cursorLabel.SetValueLabelColor(value);
                     this.Update(IndicatorUpdateFlags.Appearance);
                 });
             }
@@ -276,7 +276,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 this.ApplyIfConstructed(delegate ()
                 {
                     _series.LimitYToStackSegment = value;
-                    _cursorLabel.SetLimitToStack(value);
+                    _cursorLabel.SetVisibilityOfYOutofBoundsValue(value);
 
                     // Bollinger bands carry an extra band series and two labels that must be
                     // clipped the same way as the main line.

@@ -134,12 +134,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// <summary>
         /// <see cref="ValueLabel"/> for MacD part
         /// </summary>
-        internal IndicatorCursorLabel valueLabelMacd;
+        internal ValueLabel valueLabelMacd;
 
         /// <summary>
         /// <see cref="ValueLabel"/> for SigD part
         /// </summary>
-        internal IndicatorCursorLabel valueLabelSignal;
+        internal ValueLabel valueLabelSignal;
 
         #endregion
 
@@ -235,7 +235,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
             // _axisX must be assigned before ConstructById, because every series is created on
             // this X axis.
-            _axisX = _owner.axisX;
+            _axisX = _owner._xAxis;
             ConstructById();
         }
 
@@ -339,17 +339,17 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             this._lineCollectionNegativeStrong.LimitYToStackSegment = this._lineCollectionNegativeWeak.LimitYToStackSegment  = this.LimitYToStackSegment;
 
             // Create the value indicator.
-            valueLabelMacd = new IndicatorCursorLabel(_owner, _axisX, _iAxisY);
-            valueLabelMacd.SetSeriesColor(MacdLineColor);
-            valueLabelMacd.SetLimitToSegment(LimitYToStackSegment);    
+            valueLabelMacd = new ValueLabel(_owner, _axisX, _iAxisY);
+            valueLabelMacd.SetValueLabelColor(MacdLineColor);
+            valueLabelMacd.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);    
             // The cursor labels are registered with the owner, so they are disposed in Destruct
             // together with the series.
-            _owner._cursorLabels.Add(valueLabelMacd);
+            _owner._indicatorPanes.Add(valueLabelMacd);
             
-            valueLabelSignal = new IndicatorCursorLabel(_owner, _axisX, _iAxisY);
-            valueLabelSignal.SetSeriesColor(SignalLineColor);
-            valueLabelSignal.SetLimitToSegment(LimitYToStackSegment);
-            _owner._cursorLabels.Add(valueLabelSignal);
+            valueLabelSignal = new ValueLabel(_owner, _axisX, _iAxisY);
+            valueLabelSignal.SetValueLabelColor(SignalLineColor);
+            valueLabelSignal.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+            _owner._indicatorPanes.Add(valueLabelSignal);
             
             // The flag is set last, after every object above exists.
             this._objectsConstructed = true;
@@ -637,14 +637,14 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 }
                 
                 // Set values to value indicator.
-                valueLabelMacd.SetValue(resultMACD[resultMACD.Length - 1]);
-                valueLabelSignal.SetValue(signalMACD[signalMACD.Length - 1]);
+                valueLabelMacd.SetValueLabelPositionAndText(resultMACD[resultMACD.Length - 1]);
+                valueLabelSignal.SetValueLabelPositionAndText(signalMACD[signalMACD.Length - 1]);
             }
             else
             {
                 // Set 'NoData' value.
-                valueLabelMacd.SetValue(double.MaxValue);
-                valueLabelSignal.SetValue(double.MaxValue);
+                valueLabelMacd.SetValueLabelPositionAndText(double.MaxValue);
+                valueLabelSignal.SetValueLabelPositionAndText(double.MaxValue);
             }
             
             // Other indicators are notified only after this indicator has refreshed, because an
@@ -1042,7 +1042,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     InvokeOnUIThread(() =>
                     {
                         ChartRoutines.UpdateLineAndPointStyle(this._pointLineSeriesMACD, this.LineWidth, value);
-                        valueLabelMacd.SetSeriesColor(value);
+                        valueLabelMacd.SetValueLabelColor(value);
                         this.Update(IndicatorUpdateFlags.Appearance);
                     });
                 }
@@ -1065,7 +1065,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     InvokeOnUIThread(() =>
                     {
                         ChartRoutines.UpdateLineAndPointStyle(this._pointLineSeriesSignal, this.LineWidth, value);
-                        valueLabelSignal.SetSeriesColor(value);
+                        valueLabelSignal.SetValueLabelColor(value);
                         this.Update(IndicatorUpdateFlags.Appearance);
                     });
                 }
@@ -1202,8 +1202,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                         this._lineCollectionPositiveWeak.LimitYToStackSegment =
                         this._lineCollectionNegativeStrong.LimitYToStackSegment =
                         this._lineCollectionNegativeWeak.LimitYToStackSegment = value;
-                        valueLabelMacd.SetLimitToSegment(value);
-                        valueLabelSignal.SetLimitToSegment(value);
+                        valueLabelMacd.SetVisibilityOfYOutofBoundsValue(value);
+                        valueLabelSignal.SetVisibilityOfYOutofBoundsValue(value);
                         this.Update(IndicatorUpdateFlags.Appearance);
                     });
                 }

@@ -24,9 +24,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         #region member declarations
         internal HighLowSeries _bandSeries; // area between the bands
         internal PointLineSeries _averageSeries;
-        internal Crosshair _upperCrosshair;
-        internal Crosshair _averageCrosshair;
-        internal Crosshair _lowerCrosshair;
+        internal ValueLabel _upperCrosshair;
+        internal ValueLabel _averageCrosshair;
+        internal ValueLabel _lowerCrosshair;
         internal int _phaseShift; // phase shift
         protected AxisX _xAxis;
         protected AxisY _yAxis;
@@ -68,8 +68,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         internal override void AttachToChart(TradingChart owner)
         {
             base.AttachToChart(owner);
-            _xAxis = _owner.MainXAxis;
-            _yAxis = _owner.GetIndicatorYAxis(this);
+            _xAxis = _owner._xAxis;
+            _yAxis = _owner.GetYAxis(this);
 
             CreateSeries();
         }
@@ -110,20 +110,20 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // between them are always cut at the same segment edge.
             _bandSeries.LimitYToStackSegment = _averageSeries.LimitYToStackSegment = LimitYToStackSegment;
 
-            _upperCrosshair = new Crosshair(_owner, _xAxis, _yAxis);
-            _upperCrosshair.SetLineColor(LineColor);
-            _upperCrosshair.SetLimitYToStackSegmentTo(this.LimitYToStackSegment);
-            _owner._crosshairs.Add(_upperCrosshair);
+            _upperCrosshair = new ValueLabel(_owner, _xAxis, _yAxis);
+            _upperCrosshair.SetValueLabelColor(LineColor);
+            _upperCrosshair.SetVisibilityOfYOutofBoundsValue(this.LimitYToStackSegment);
+            _owner._indicatorPanes.Add(_upperCrosshair);
 
-            _averageCrosshair = new Crosshair(_owner, _xAxis, _yAxis);
-            _averageCrosshair.SetLineColor(LineColor);
-            _averageCrosshair.SetLimitYToStackSegmentTo(this.LimitYToStackSegment);
-            _owner._crosshairs.Add(_averageCrosshair);
+            _averageCrosshair = new ValueLabel(_owner, _xAxis, _yAxis);
+            _averageCrosshair.SetValueLabelColor(LineColor);
+            _averageCrosshair.SetVisibilityOfYOutofBoundsValue(this.LimitYToStackSegment);
+            _owner._indicatorPanes.Add(_averageCrosshair);
 
-            _lowerCrosshair = new Crosshair(_owner, _xAxis, _yAxis);
-            _lowerCrosshair.SetLineColor(LineColor);
-            _lowerCrosshair.SetLimitYToStackSegmentTo(this.LimitYToStackSegment);
-			_owner._crosshairs.Add(_lowerCrosshair);
+            _lowerCrosshair = new ValueLabel(_owner, _xAxis, _yAxis);
+            _lowerCrosshair.SetValueLabelColor(LineColor);
+            _lowerCrosshair.SetVisibilityOfYOutofBoundsValue(this.LimitYToStackSegment);
+			_owner._indicatorPanes.Add(_lowerCrosshair);
 
             _objectsConstructed = true;
         }
@@ -197,9 +197,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _view.PointLineSeries.Remove(_averageSeries);
             _averageSeries.Dispose();
 
-            _upperCrosshair.RemoveCrosshair();
-            _averageCrosshair.RemoveCrosshair();
-            _lowerCrosshair.RemoveCrosshair();
+            _upperCrosshair.Dispose();
+            _averageCrosshair.Dispose();
+            _lowerCrosshair.Dispose();
 
             base.RemoveIndicator();
         }
@@ -212,9 +212,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // segment-indicator source does not leave the series on its pane.
             _averageSeries.AssignYAxisIndex = 0;
             _bandSeries.AssignYAxisIndex = 0;
-            _averageCrosshair.AssignVerticalAxisOfView(0);
-            _upperCrosshair.AssignVerticalAxisOfView(0);
-            _lowerCrosshair.AssignVerticalAxisOfView(0);
+            _averageCrosshair.SetAxis(0);
+            _upperCrosshair.SetAxis(0);
+            _lowerCrosshair.SetAxis(0);
             _offset = 0;
 
             if (_sourceIndicator != null)
@@ -236,9 +236,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 {
                     _averageSeries.AssignYAxisIndex = _sourceIndicator.GetVerticalAxisIndex();
                     _bandSeries.AssignYAxisIndex = _sourceIndicator.GetVerticalAxisIndex();
-                    _averageCrosshair.AssignVerticalAxisOfView(_sourceIndicator.GetVerticalAxisIndex());
-                    _upperCrosshair.AssignVerticalAxisOfView(_sourceIndicator.GetVerticalAxisIndex());
-                    _lowerCrosshair.AssignVerticalAxisOfView(_sourceIndicator.GetVerticalAxisIndex());
+                    _averageCrosshair.SetAxis(_sourceIndicator.GetVerticalAxisIndex());
+                    _upperCrosshair.SetAxis(_sourceIndicator.GetVerticalAxisIndex());
+                    _lowerCrosshair.SetAxis(_sourceIndicator.GetVerticalAxisIndex());
 
                 }
                 // The source's own x offset is inherited, so the envelopes line up with the
@@ -316,17 +316,17 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
                 // Value labels show the most recent value of each line. An empty result array
                 // would throw here.
-                _upperCrosshair.SetValue(upperBand[upperBand.Length - 1]);
-                _averageCrosshair.SetValue(averages[averages.Length - 1]);
-                _lowerCrosshair.SetValue(lowerBand[lowerBand.Length - 1]);
+                _upperCrosshair.SetValueLabelPositionAndText(upperBand[upperBand.Length - 1]);
+                _averageCrosshair.SetValueLabelPositionAndText(averages[averages.Length - 1]);
+                _lowerCrosshair.SetValueLabelPositionAndText(lowerBand[lowerBand.Length - 1]);
             }
             else
             {
                 // double.MaxValue is passed when there is nothing to show, so the labels get no
                 // real value.
-                _upperCrosshair.SetValue(double.MaxValue);
-                _averageCrosshair.SetValue(double.MaxValue);
-                _lowerCrosshair.SetValue(double.MaxValue);
+                _upperCrosshair.SetValueLabelPositionAndText(double.MaxValue);
+                _averageCrosshair.SetValueLabelPositionAndText(double.MaxValue);
+                _lowerCrosshair.SetValueLabelPositionAndText(double.MaxValue);
             }
             // Every indicator on the chart is told about this update, so indicators that use this
             // one as their source can recalculate after it.
@@ -338,9 +338,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         internal override void ApplyValueLabelStyle(ValueLabelType labelType)
         {
-            _upperCrosshair.SetValueLabelDisplayType(labelType);
-            _averageCrosshair.SetValueLabelDisplayType(labelType);
-            _lowerCrosshair.SetValueLabelDisplayType(labelType);
+            _upperCrosshair.SetValueLabelType(labelType);
+            _averageCrosshair.SetValueLabelType(labelType);
+            _lowerCrosshair.SetValueLabelType(labelType);
         }
         #endregion
 
@@ -489,9 +489,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                         _bandSeries.LineStyleHigh.Color = value;
                         _bandSeries.LineStyleLow.Color = value;
                         ChartRoutines.UpdateLineAndPointStyle(_averageSeries, this.LineWidth, value);
-                        _upperCrosshair.SetLineColor(value);
-                        _averageCrosshair.SetLineColor(value);
-                        _lowerCrosshair.SetLineColor(value);
+                        _upperCrosshair.SetValueLabelColor(value);
+                        _averageCrosshair.SetValueLabelColor(value);
+                        _lowerCrosshair.SetValueLabelColor(value);
                         this.Update(IndicatorUpdateFlags.Appearance);
                     };
                     InvokeIfRequired(del);
@@ -573,9 +573,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     {
                         _bandSeries.LimitYToStackSegment = value;
                         _averageSeries.LimitYToStackSegment = value;
-                        _upperCrosshair.SetLimitYToStackSegmentTo(value);
-                        _averageCrosshair.SetLimitYToStackSegmentTo(value);
-                        _lowerCrosshair.SetLimitYToStackSegmentTo(value);
+                        _upperCrosshair.SetVisibilityOfYOutofBoundsValue(value);
+                        _averageCrosshair.SetVisibilityOfYOutofBoundsValue(value);
+                        _lowerCrosshair.SetVisibilityOfYOutofBoundsValue(value);
                         this.Update(IndicatorUpdateFlags.Appearance);
                     };
                     InvokeIfRequired(del);

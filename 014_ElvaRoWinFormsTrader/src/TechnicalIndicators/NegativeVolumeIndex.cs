@@ -21,7 +21,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         #region member declarations
         internal PointLineSeries _nviSeries;
         internal AxisX _seriesXAxis;
-		internal Crosshair _crosshair;
+		internal ValueLabel _crosshair;
 		
 		internal int _phaseShift; // phase shift
         #endregion
@@ -62,10 +62,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // pane.
             _segmentYAxis.Title.Text = Title;
 
-            _crosshair = new Crosshair(_owner, _seriesXAxis, _segmentYAxis);
-            _crosshair.SetLineColor(LineColor);
-            _crosshair.SetLimitYToStackSegmentTo(this.LimitYToStackSegment);
-            _owner._crosshairs.Add(_crosshair);
+            _crosshair = new ValueLabel(_owner, _seriesXAxis, _segmentYAxis);
+            _crosshair.SetValueLabelColor(LineColor);
+            _crosshair.SetVisibilityOfYOutofBoundsValue(this.LimitYToStackSegment);
+            _owner._indicatorPanes.Add(_crosshair);
             _objectsConstructed = true;
         }
 
@@ -76,7 +76,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 		internal override void AttachToChart(TradingChart owner)
         {
             base.AttachToChart(owner);
-            _seriesXAxis = _owner.MainXAxis;
+            _seriesXAxis = _owner._xAxis;
 
             CreateSeries();
         }
@@ -90,7 +90,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _nviSeries.Dispose();
             }
 
-            _crosshair.RemoveCrosshair();
+            _crosshair.Dispose();
             base.RemoveIndicator();
         }
 
@@ -197,13 +197,13 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 }
                 _nviSeries.AddPoints(xs, values, false);
                 // The value label shows the last NVI value. An empty array would throw here.
-                _crosshair.SetValue(values[values.Length - 1]);
+                _crosshair.SetValueLabelPositionAndText(values[values.Length - 1]);
             }
             else
             {
                 // double.MaxValue is passed when there is no result, so the label gets no real
                 // value.
-                _crosshair.SetValue(double.MaxValue);
+                _crosshair.SetValueLabelPositionAndText(double.MaxValue);
             }
             // Dependent indicators are notified before the segment is refreshed.
             foreach (Indicator indicator in _owner.Indicators)
@@ -216,7 +216,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         internal override void ApplyValueLabelStyle(ValueLabelType labelType)
         {
-            _crosshair.SetValueLabelDisplayType(labelType);
+            _crosshair.SetValueLabelType(labelType);
         }
         #endregion
 
@@ -239,7 +239,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     Action del = delegate()
                     {
                         ChartRoutines.UpdateLineAndPointStyle(_nviSeries, LineWidth, value);
-                        _crosshair.SetLineColor(value);
+                        _crosshair.SetValueLabelColor(value);
                         this.Update(IndicatorUpdateFlags.Appearance);
                     };
                     InvokeIfRequired(del);
@@ -291,7 +291,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     Action del = delegate()
                     {
                         _nviSeries.LimitYToStackSegment = value;
-                        _crosshair.SetLimitYToStackSegmentTo(value);
+                        _crosshair.SetVisibilityOfYOutofBoundsValue(value);
                         this.Update(IndicatorUpdateFlags.Appearance);
                     };
 

@@ -27,7 +27,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
 		internal AxisX _xAxis;
 
-		internal ValueLabelIndicator _valueLabel;
+		internal ValueLabel _valueLabel;
 
 		/// <summary>
 		/// Number of leading input points that have no OBV value, so the line starts this many x
@@ -88,11 +88,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			_yAxis.RangeChanged += new AxisBase.RangeChangedEventHandler(_yAxis_RangeChanged);
 
 			// colorful y-axis label
-			_valueLabel = new ValueLabelIndicator(_owner, _xAxis, _yAxis);
-			_valueLabel.SetPointColor(LineColor);
-			_valueLabel.SetLimitYToSegment(LimitYToStackSegment);
+			_valueLabel = new ValueLabel(_owner, _xAxis, _yAxis);
+			_valueLabel.SetValueLabelColor(LineColor);
+			_valueLabel.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
 			// add to list of valueLabel indicators
-			_owner._valueLabelIndicators.Add(_valueLabel);
+			_owner._indicatorPanes.Add(_valueLabel);
 
 			// Marks that chart objects exist, so later updates can reach the series and label.
 			_objectsConstructed = true;
@@ -125,7 +125,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
 			// Unlike the line above, the label is not null-checked, so this assumes AssignToChart
 			// has already run.
-			_valueLabel.DisposeObjects();
+			_valueLabel.Dispose();
 
 			base.RemoveIndicator();
 		}
@@ -283,13 +283,13 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 				_obvLine.AddPoints(xval, values, false);
 
 				// update series label color
-				_valueLabel.UpdateColor(values[values.Length - 1]);
+				_valueLabel.SetValueLabelPositionAndText(values[values.Length - 1]);
 			}
 			else
 			{
 				// With no data, the label gets double.MaxValue as its value in place of a real
 				// last value.
-				_valueLabel.UpdateColor(double.MaxValue);
+				_valueLabel.SetValueLabelPositionAndText(double.MaxValue);
 			}
 
 			// notify children items (they may depend on this indicator values)
@@ -306,7 +306,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
 		internal override void ApplyValueLabelStyle(ValueLabelType value)
 		{
-			_valueLabel.SetLabelType(value);
+			_valueLabel.SetValueLabelType(value);
 		}
 
 		#endregion
@@ -333,7 +333,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 					updateIndicatorSave(delegate
 						{
 							ChartRoutines.UpdateLineAndPointStyle(_obvLine, this.LineWidth, value);
-							_valueLabel.SetPointColor(value);
+							_valueLabel.SetValueLabelColor(value);
 
 							Update(IndicatorUpdateFlags.Appearance);
 						});
@@ -380,7 +380,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 					updateIndicatorSave(delegate
 					{
 						_obvLine.LimitYToStackSegment = value;
-						_valueLabel.SetLimitYToSegment(value);
+						_valueLabel.SetVisibilityOfYOutofBoundsValue(value);
 						Update(IndicatorUpdateFlags.Appearance);
 					});
 				}

@@ -19,7 +19,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         private AxisX m_axisX;
 
         private PointLineSeries m_plsOpenInterest;
-        internal LineAnnotation m_lineAnnotation;
+        internal ValueLabel m_lineAnnotation;
         internal System.Drawing.Color m_color = Definitions.AppearanceSettings.IndicatorPale;
         /// <summary>
         /// Gets or sets the width of the Open Interest line.
@@ -33,14 +33,14 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// Gets or sets the color of the Open Interest line.
         /// </summary>
         [Description("Gets or sets the color of the Open Interest line.")]
-        public System.Drawing.Color Color { get { return m_color; } set { m_color = value; if (m_plsOpenInterest != null) ThreadOper(() => { ChartRoutines.UpdateLineAndPointStyle(m_plsOpenInterest, m_lineWidth, m_color); m_lineAnnotation.SetColor(m_color); Update(IndicatorUpdateFlags.Appearance); }); } }
+        public System.Drawing.Color Color { get { return m_color; } set { m_color = value; if (m_plsOpenInterest != null) ThreadOper(() => { ChartRoutines.UpdateLineAndPointStyle(m_plsOpenInterest, m_lineWidth, m_color); m_lineAnnotation.SetValueLabelColor(m_color); Update(IndicatorUpdateFlags.Appearance); }); } }
 
         /// <summary>
         /// Indicator is clipped outside the segment it belongs to.
         /// </summary>
         [Description("Indicator is clipped outside the segment it belongs to.")]
         [DefaultValue(true)]
-        public bool LimitYToStackSegment { get { return m_limitYToStackSegment; } set { m_limitYToStackSegment = value; if (m_plsOpenInterest != null) ThreadOper(() => { m_plsOpenInterest.LimitYToStackSegment = m_limitYToStackSegment; m_lineAnnotation.SetLimitYToStackSegment(m_limitYToStackSegment); Update(IndicatorUpdateFlags.Appearance); }); } }
+        public bool LimitYToStackSegment { get { return m_limitYToStackSegment; } set { m_limitYToStackSegment = value; if (m_plsOpenInterest != null) ThreadOper(() => { m_plsOpenInterest.LimitYToStackSegment = m_limitYToStackSegment; m_lineAnnotation.SetVisibilityOfYOutofBoundsValue(m_limitYToStackSegment); Update(IndicatorUpdateFlags.Appearance); }); } }
         internal bool m_limitYToStackSegment = true;
 
         private const double DefaultLineWidth = 2.0;
@@ -85,10 +85,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             //Set atleast basic line style for openinterest line
             ChartRoutines.UpdateLineAndPointStyle(m_plsOpenInterest, LineWidth, Color);
 
-            m_lineAnnotation = new LineAnnotation(_owner, m_axisX, AxisY);
-            m_lineAnnotation.SetColor(Color);
-            m_lineAnnotation.SetLimitYToStackSegment(LimitYToStackSegment);
-            _owner.DynamicObjects.Add(m_lineAnnotation);
+            m_lineAnnotation = new ValueLabel(_owner, m_axisX, AxisY);
+            m_lineAnnotation.SetValueLabelColor(Color);
+            m_lineAnnotation.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+            _owner._indicatorPanes.Add(m_lineAnnotation);
 
             // Marks the chart objects as built. ReleaseChartObjects disposes them, so it expects
             // this method to have run first.
@@ -102,7 +102,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
             _view.PointLineSeries.Remove(m_plsOpenInterest);
             m_plsOpenInterest.Dispose();
-            m_lineAnnotation.Release();
+            m_lineAnnotation.Dispose();
             base.RemoveIndicator();
         }
 
@@ -111,7 +111,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // The base call must come first because it sets up _owner, which supplies the main X
             // axis read on the next line.
             base.AttachToChart(view);
-            m_axisX = _owner.MainAxisX;
+            m_axisX = _owner._xAxis;
             InitializeOpenInterest();
         }
         internal override string GetCursorTitle(SeriesBaseXY series)
@@ -162,7 +162,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             m_plsOpenInterest.Clear();
             m_plsOpenInterest.AddPoints(xValues, yValues, false);
             m_plsOpenInterest.LineStyle.Width = lineWidth;
-            m_lineAnnotation.SetValue(yValues[yValues.Length - 1]);
+            m_lineAnnotation.SetValueLabelPositionAndText(yValues[yValues.Length - 1]);
             // Every indicator is notified, including this one, so any indicator that takes this
             // line as its source can recalculate.
             foreach (var item in _owner.Indicators)
@@ -176,7 +176,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         internal override void ApplyValueLabelStyle(ValueLabelType valueLabelType)
         {
-            m_lineAnnotation.UpdateValueLabelType(valueLabelType);
+            m_lineAnnotation.SetValueLabelType(valueLabelType);
         }
     }
 }

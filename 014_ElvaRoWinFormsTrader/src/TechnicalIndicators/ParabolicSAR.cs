@@ -29,7 +29,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 		protected AxisX _xAxis;
 		protected AxisY _yAxis;
 
-		internal ValueLabelIndicator _valueLabel;
+		internal ValueLabel _valueLabel;
 
 		private const double defaultPointSize = 4d;
 
@@ -74,7 +74,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			_xAxis = _owner._xAxis;
 			// The y-axis comes from the owner for this indicator, unlike OBV, which relies on the
 			// segment axis from its base class.
-			_yAxis = _owner.getYAxis(this);
+			_yAxis = _owner.GetYAxis(this);
 			constructObjects();
 		}
 
@@ -101,11 +101,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			_view.PointLineSeries.Add(_parabolicSAR);
 
 			// colorful y-axis label
-			_valueLabel = new ValueLabelIndicator(_owner, _xAxis, _yAxis);
-			_valueLabel.SetPointColor(this.PointColor);
-			_valueLabel.SetLimitYToSegment(LimitYToStackSegment);
+			_valueLabel = new ValueLabel(_owner, _xAxis, _yAxis);
+			_valueLabel.SetValueLabelColor(this.PointColor);
+			_valueLabel.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
 			// add to list of valueLabel indicators
-			_owner._valueLabelIndicators.Add(_valueLabel);
+			_owner._indicatorPanes.Add(_valueLabel);
 
 			_objectsConstructed = true;
 		}
@@ -162,7 +162,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			_view.PointLineSeries.Remove(_parabolicSAR);
 			_parabolicSAR.Dispose();
 
-			_valueLabel.DisposeObjects();
+			_valueLabel.Dispose();
 
 			base.RemoveIndicator();
 		}
@@ -185,7 +185,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
 			// set Y axis
 			_parabolicSAR.AssignYAxisIndex = 0; // main axis
-			_valueLabel.SetBelongYAxis(0);
+			_valueLabel.SetAxis(0);
 
 			// reset offset
 			_offset = 0;
@@ -208,7 +208,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 					// A segment indicator has its own y-axis, so the points and the value label
 					// must follow it or they would be drawn against the price scale.
 					_parabolicSAR.AssignYAxisIndex = _sourceIndicator.getYAxisIndex();
-					_valueLabel.SetBelongYAxis(_sourceIndicator.getYAxisIndex());
+					_valueLabel.SetAxis(_sourceIndicator.getYAxisIndex());
 				}
 
 				// calculate offset
@@ -290,11 +290,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 				_parabolicSAR.AddPoints(xval, values, false);
 
 				// update series label color
-				_valueLabel.UpdateColor(values[values.Length - 1]);
+				_valueLabel.SetValueLabelPositionAndText(values[values.Length - 1]);
 			}
 			else
 			{
-				_valueLabel.UpdateColor(double.MaxValue);
+				_valueLabel.SetValueLabelPositionAndText(double.MaxValue);
 			}
 
 			// notify children items (they may depend on this indicator values)
@@ -308,7 +308,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
 		internal override void ApplyValueLabelStyle(ValueLabelType value)
 		{
-			_valueLabel.SetLabelType(value);
+			_valueLabel.SetValueLabelType(value);
 		}
 
 		#endregion
@@ -375,7 +375,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 							_parabolicSAR.PointStyle.Color1 = value;
 							_parabolicSAR.LineStyle.Color = value;
 
-							_valueLabel.SetPointColor(value);
+							_valueLabel.SetValueLabelColor(value);
 							Update(IndicatorUpdateFlags.Appearance);
 						});
 				}
@@ -444,7 +444,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 					updateIndicatorSave(delegate
 					{
 						_parabolicSAR.LimitYToStackSegment = value;
-						_valueLabel.SetLimitYToSegment(value);
+						_valueLabel.SetVisibilityOfYOutofBoundsValue(value);
 						Update(IndicatorUpdateFlags.Appearance);
 					});
 				}

@@ -33,8 +33,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         private LineCollection _histogramSeries;
         internal ConstantLine _zeroLine;
         private BarSeries _barTitleSeries;
-        internal BaseLegend _mainLegend;
-        internal BaseLegend _signalLegend;
+        internal ValueLabel _mainLegend;
+        internal ValueLabel _signalLegend;
         private const string PpoDefaultTitle = "PPO";
         private const string PpoDefaultSignalTitle = "Signal";
         private const string PpoDefaultHistogramTitle = "Histogram PPO - Signal";
@@ -72,7 +72,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
             // The x axis is taken from the owner chart, so it is available only after the base has
             // attached the chart.
-            _axisX = _owner._axisX;
+            _axisX = _owner._xAxis;
 
             constructIndicatorObjects();
         }
@@ -135,15 +135,15 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _histogramSeries.LimitYToStackSegment = _zeroLine.LimitYToStackSegment = LimitYToStackSegment;
             _signalLineSeries.LimitYToStackSegment = _ppoLineSeries.LimitYToStackSegment = LimitYToStackSegment;
 
-            _mainLegend = new BaseLegend(_owner, this._axisX, this._axisY);
-            _mainLegend.setLegendColor(PPOLineColor);
-            _mainLegend.isLimitYToStackSegment(LimitYToStackSegment);
-            _owner._backTickedLegends.Add(_mainLegend);
+            _mainLegend = new ValueLabel(_owner, this._axisX, this._axisY);
+            _mainLegend.SetValueLabelColor(PPOLineColor);
+            _mainLegend.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+            _owner._indicatorPanes.Add(_mainLegend);
 
-            _signalLegend = new BaseLegend(_owner, this._axisX, this._axisY);
-            _signalLegend.setLegendColor(SignalLineColor);
-            _signalLegend.isLimitYToStackSegment(LimitYToStackSegment);
-            _owner._backTickedLegends.Add(_signalLegend);
+            _signalLegend = new ValueLabel(_owner, this._axisX, this._axisY);
+            _signalLegend.SetValueLabelColor(SignalLineColor);
+            _signalLegend.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+            _owner._indicatorPanes.Add(_signalLegend);
 
             // This is set only after every object exists and is registered with the view.
             _objectsConstructed = true;
@@ -171,8 +171,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _view.ConstantLines.Remove(_zeroLine);
             _zeroLine.Dispose();
 
-            _mainLegend.Destroy();
-            _signalLegend.Destroy();
+            _mainLegend.Dispose();
+            _signalLegend.Dispose();
 
             // The base cleanup runs last, after this class's objects are gone.
             base.RemoveIndicator();
@@ -330,15 +330,15 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 // the point's y value.
                 _histogramSeries.Lines = ChartRoutines.MakeLineCollectionVerticalBars(0d, lines);
                 _histogramSeries.LineStyle.Width = barWidth;
-                _mainLegend.setLegendValue(ppoValues[ppoValues.Length - 1]);
-                _signalLegend.setLegendValue(signalValues[signalValues.Length - 1]);
+                _mainLegend.SetValueLabelPositionAndText(ppoValues[ppoValues.Length - 1]);
+                _signalLegend.SetValueLabelPositionAndText(signalValues[signalValues.Length - 1]);
             }
             else 
             {
                 // double.MaxValue is passed when there is nothing to show, in place of a real
                 // legend value.
-                _mainLegend.setLegendValue(double.MaxValue);
-                _signalLegend.setLegendValue(double.MaxValue);
+                _mainLegend.SetValueLabelPositionAndText(double.MaxValue);
+                _signalLegend.SetValueLabelPositionAndText(double.MaxValue);
             }
 
             Update(IndicatorUpdateFlags.Appearance);
@@ -355,8 +355,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         }
         internal override void ApplyValueLabelStyle(ValueLabelType tickerType)
         {
-            _mainLegend.updateValueLabelType(tickerType);
-            _signalLegend.updateValueLabelType(tickerType);
+            _mainLegend.SetValueLabelType(tickerType);
+            _signalLegend.SetValueLabelType(tickerType);
         }
 
 
@@ -645,7 +645,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     runUpdateAction(() =>
                     {
                         ChartRoutines.UpdateLineAndPointStyle(this._ppoLineSeries, _lineWidth, value);
-                        _mainLegend.setLegendColor(value);
+                        _mainLegend.SetValueLabelColor(value);
 
                         Update(IndicatorUpdateFlags.Appearance);
                     });
@@ -672,7 +672,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     runUpdateAction(() =>
                     {
                         ChartRoutines.UpdateLineAndPointStyle(this._signalLineSeries, _lineWidth, value);
-                        _signalLegend.setLegendColor(value);
+                        _signalLegend.SetValueLabelColor(value);
 
                         Update(IndicatorUpdateFlags.Appearance);
                     });
@@ -726,8 +726,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                         // together, so they are clipped the same way.
                         _signalLineSeries.LimitYToStackSegment = _ppoLineSeries.LimitYToStackSegment = _histogramSeries.LimitYToStackSegment = _zeroLine.LimitYToStackSegment = value;
 
-                        _mainLegend.isLimitYToStackSegment(value);
-                        _signalLegend.isLimitYToStackSegment(value);
+                        _mainLegend.SetVisibilityOfYOutofBoundsValue(value);
+                        _signalLegend.SetVisibilityOfYOutofBoundsValue(value);
 
                         Update(IndicatorUpdateFlags.Appearance);
                     });

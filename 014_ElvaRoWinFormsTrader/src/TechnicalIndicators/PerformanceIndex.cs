@@ -21,7 +21,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         PointLineSeries pointLine;
         AxisX view_axis_X;
-        SegmentValueIndicator valueIndicator;
+        ValueLabel valueIndicator;
         int indicatorStartIndex;
 
         private const string TITLE = "PFI";
@@ -54,7 +54,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     AddChartDataChangeToQueue(() =>
                         {
                             ChartRoutines.UpdateLineAndPointStyle(pointLine, LineWidth, value);
-                            valueIndicator.SetLineColor(value);
+                            valueIndicator.SetValueLabelColor(value);
                             Update(IndicatorUpdateFlags.Appearance);
                         });
                 }
@@ -99,7 +99,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     AddChartDataChangeToQueue(() =>
                         {
                             pointLine.LimitYToStackSegment = value;
-                            valueIndicator.SetLimitToStackSegment(value);
+                            valueIndicator.SetVisibilityOfYOutofBoundsValue(value);
                             Update(IndicatorUpdateFlags.Appearance);
                         });
                 }
@@ -130,12 +130,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             view_axis_Y.Title.Text = Title;
 
 
-            valueIndicator = new SegmentValueIndicator(_owner, view_axis_X, view_axis_Y);
-            valueIndicator.SetLineColor(LineColor);
-            valueIndicator.SetLimitToStackSegment(LimitYToStackSegment);
+            valueIndicator = new ValueLabel(_owner, view_axis_X, view_axis_Y);
+            valueIndicator.SetValueLabelColor(LineColor);
+            valueIndicator.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
             // The label is registered with the owner so the chart can place it together with the
             // other extra value labels.
-            _owner.extraValueIndicators.Add(valueIndicator);
+            _owner._indicatorPanes.Add(valueIndicator);
 
             // Marks construction as done; the base class can check this before touching the
             // series.
@@ -149,7 +149,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
             // The X axis is shared with the owner chart, so indicator points line up with the
             // price bars by index.
-            view_axis_X = _owner.baseAxis_X;
+            view_axis_X = _owner._xAxis;
 
             InitializeObjects();
         }
@@ -282,11 +282,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
                 // The label shows the newest value; an empty yValues array would make this index
                 // -1.
-                valueIndicator.SetValue(yValues[yValues.Length - 1]);
+                valueIndicator.SetValueLabelPositionAndText(yValues[yValues.Length - 1]);
             }
             else
             {
-                valueIndicator.SetValue(double.MaxValue);
+                valueIndicator.SetValueLabelPositionAndText(double.MaxValue);
             }
 
 
@@ -302,7 +302,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         internal override void ApplyValueLabelStyle(ValueLabelType location)
         {
-            valueIndicator.SetLocation(location);
+            valueIndicator.SetValueLabelType(location);
         }
 
     }

@@ -20,7 +20,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         PointLineSeries pointLine;
         AxisX view_axis_X;
-        SegmentValueIndicator valueIndicator;
+        ValueLabel valueIndicator;
         int indicatorStartIndex;
 
         private const string TITLE = "PVI";
@@ -56,7 +56,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     AddChartDataChangeToQueue(() =>
                         {
                             ChartRoutines.UpdateLineAndPointStyle(pointLine, LineWidth, value);
-                            valueIndicator.SetLineColor(value);
+                            valueIndicator.SetValueLabelColor(value);
                             Update(IndicatorUpdateFlags.Appearance);
                         });
                 }
@@ -101,7 +101,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     AddChartDataChangeToQueue(() =>
                         {
                             pointLine.LimitYToStackSegment = value;
-                            valueIndicator.SetLimitToStackSegment(value);
+                            valueIndicator.SetVisibilityOfYOutofBoundsValue(value);
                             Update(IndicatorUpdateFlags.Appearance);
                         });
                 }
@@ -134,10 +134,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
 
 
-            valueIndicator = new SegmentValueIndicator(_owner, view_axis_X, view_axis_Y);
-            valueIndicator.SetLineColor(LineColor);
-            valueIndicator.SetLimitToStackSegment(LimitYToStackSegment);
-            _owner.extraValueIndicators.Add(valueIndicator);
+            valueIndicator = new ValueLabel(_owner, view_axis_X, view_axis_Y);
+            valueIndicator.SetValueLabelColor(LineColor);
+            valueIndicator.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+            _owner._indicatorPanes.Add(valueIndicator);
 
             _objectsConstructed = true;
         }
@@ -147,7 +147,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             base.AttachToChart(owner);
 
-            view_axis_X = _owner.baseAxis_X;
+            view_axis_X = _owner._xAxis;
 
             InitializeObjects();
         }
@@ -269,11 +269,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 pointLine.AddPoints(newXValues, yValues, false);
 
                 // Shows the newest value; null input instead sends double.MaxValue to the label.
-                valueIndicator.SetValue(yValues[yValues.Length - 1]);
+                valueIndicator.SetValueLabelPositionAndText(yValues[yValues.Length - 1]);
             }
             else
             {
-                valueIndicator.SetValue(double.MaxValue);
+                valueIndicator.SetValueLabelPositionAndText(double.MaxValue);
             }
 
 
@@ -289,7 +289,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         internal override void ApplyValueLabelStyle(ValueLabelType location)
         {
-            valueIndicator.SetLocation(location);
+            valueIndicator.SetValueLabelType(location);
         }
 
     }

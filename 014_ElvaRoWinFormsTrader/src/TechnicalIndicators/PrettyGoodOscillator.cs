@@ -19,7 +19,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         PointLineSeries pointLine;
         AxisX view_axis_X;
-        SegmentValueIndicator valueIndicator;
+        ValueLabel valueIndicator;
         int indicatorStartIndex;
 
         private const string TITLE = "PGO";
@@ -137,7 +137,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     AddChartDataChangeToQueue(() =>
                         {
                             ChartRoutines.UpdateLineAndPointStyle(pointLine, LineWidth, value);
-                            valueIndicator.SetLineColor(value);
+                            valueIndicator.SetValueLabelColor(value);
                             Update(IndicatorUpdateFlags.Appearance);
                         });
                 }
@@ -182,7 +182,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     AddChartDataChangeToQueue(() =>
                         {
                             pointLine.LimitYToStackSegment = value;
-                            valueIndicator.SetLimitToStackSegment(value);
+                            valueIndicator.SetVisibilityOfYOutofBoundsValue(value);
                             Update(IndicatorUpdateFlags.Appearance);
                         });
                 }
@@ -212,11 +212,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             view_axis_Y.SetRange(0, 100);
             view_axis_Y.Title.Text = Title;
 
-            valueIndicator = new SegmentValueIndicator(_owner, view_axis_X, view_axis_Y);
-            valueIndicator.SetLineColor(LineColor);
-            valueIndicator.SetLimitToStackSegment(LimitYToStackSegment);
+            valueIndicator = new ValueLabel(_owner, view_axis_X, view_axis_Y);
+            valueIndicator.SetValueLabelColor(LineColor);
+            valueIndicator.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
             // Registered with the owner so the label is positioned with the other extra labels.
-            _owner.extraValueIndicators.Add(valueIndicator);
+            _owner._indicatorPanes.Add(valueIndicator);
 
             _objectsConstructed = true;
         }
@@ -225,7 +225,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             base.AttachToChart(owner);
 
-            view_axis_X = _owner.baseAxis_X;
+            view_axis_X = _owner._xAxis;
 
             InitializeObjects();
         }
@@ -354,11 +354,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 pointLine.AddPoints(newXValues, yValues, false);
 
                 // Shows the newest value; null input sends double.MaxValue to the label instead.
-                valueIndicator.SetValue(yValues[yValues.Length - 1]);
+                valueIndicator.SetValueLabelPositionAndText(yValues[yValues.Length - 1]);
             }
             else
             {
-                valueIndicator.SetValue(double.MaxValue);
+                valueIndicator.SetValueLabelPositionAndText(double.MaxValue);
             }
 
 
@@ -372,7 +372,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         internal override void ApplyValueLabelStyle(ValueLabelType location)
         {
-            valueIndicator.SetLocation(location);
+            valueIndicator.SetValueLabelType(location);
         }
 
 

@@ -22,7 +22,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// </summary>
         internal PointLineSeries _series;
         internal AxisX _xAxis;
-        internal IndicatorPointer _pointer;
+        internal ValueLabel _pointer;
         internal int _offsetResults;
         private const string Prefix = "PVT";
         internal Color _lineColor = AppearanceSettings.IndicatorCyan;
@@ -62,12 +62,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // would keep reacting to axis range changes.
             _yAxis.RangeChanged += YAxis_RangeChanged;
 
-            _pointer = new IndicatorPointer(_owner, _xAxis, _yAxis);
-            _pointer.SetPointerColor(LineColor);
-            _pointer.SetLimitYToStackSegment(LimitYToStackSegment);
+            _pointer = new ValueLabel(_owner, _xAxis, _yAxis);
+            _pointer.SetValueLabelColor(LineColor);
+            _pointer.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
             // The pointer is registered with the owner here, and _RemoveIndicatorObject disposes
             // it.
-            _owner._pointers.Add(_pointer);
+            _owner._indicatorPanes.Add(_pointer);
 
             _objectsConstructed = true;
         }
@@ -75,7 +75,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             base.AttachToChart(owner);
             // The X axis is read from the owner, so the base call must run first to set _owner.
-            _xAxis = _owner._mainSegment;
+            _xAxis = _owner._xAxis;
             CreateObjects();
         }
         internal override void RemoveIndicator()
@@ -88,7 +88,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _view.PointLineSeries.Remove(_series);
                 _series.Dispose();
             }
-            _pointer.DisposeObject();
+            _pointer.Dispose();
             base.RemoveIndicator();
         }
 
@@ -197,12 +197,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _series.AddPoints(offs, yValues, false);
 
                 // Throws on an empty, non-null yValues, since the last index would be -1.
-                _pointer.Update(yValues[yValues.Length - 1]);
+                _pointer.SetValueLabelPositionAndText(yValues[yValues.Length - 1]);
             }
             else
             {
                 // double.MaxValue is passed when there is no data.
-                _pointer.Update(double.MaxValue);
+                _pointer.SetValueLabelPositionAndText(double.MaxValue);
             }
 
             // Every indicator on the chart is asked to refresh after this one changes, so
@@ -218,7 +218,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         internal override void ApplyValueLabelStyle(ValueLabelType type)
         {
-            _pointer.SetPointerMode(type);
+            _pointer.SetValueLabelType(type);
         }
 
 
@@ -238,7 +238,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                         // The new value is captured by the lambda, so the update uses the value
                         // that was set even if the paint request runs later.
                         ChartRoutines.UpdateLineAndPointStyle(_series, LineWidth, value);
-                        _pointer.SetPointerColor(value);
+                        _pointer.SetValueLabelColor(value);
                         Update(IndicatorUpdateFlags.Appearance);
                     });
             }
@@ -279,7 +279,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     _ControlPaintRequest(() =>
                     {
                         _series.LimitYToStackSegment = value;
-                        _pointer.SetLimitYToStackSegment(value);
+                        _pointer.SetVisibilityOfYOutofBoundsValue(value);
                         Update(IndicatorUpdateFlags.Appearance);
                     });
             }

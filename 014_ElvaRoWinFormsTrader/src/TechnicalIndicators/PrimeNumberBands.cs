@@ -17,8 +17,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
     public class PrimeNumberBands : Indicator
     {
         internal HighLowSeries _series;
-        internal IndicatorPointer _pointerHigh;
-        internal IndicatorPointer _pointerLow;
+        internal ValueLabel _pointerHigh;
+        internal ValueLabel _pointerLow;
         private const double DefaultLineWidth = 1.5;
         internal int _offsetResults;
         protected AxisX _xAxis;
@@ -48,8 +48,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         internal override void AttachToChart(TradingChart owner)
         {
             base.AttachToChart(owner);
-            _xAxis = _owner._mainSegment;
-            _yAxis = _owner._MasterYAxisForIndicator(this);
+            _xAxis = _owner._xAxis;
+            _yAxis = _owner.GetYAxis(this);
             CreateObjects();
         }
 
@@ -78,14 +78,14 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _series.MouseDown += _serie_MouseDown;
             _view.HighLowSeries.Add(_series);
 
-            _pointerHigh = new IndicatorPointer(_owner, _xAxis, _yAxis);
-            _pointerHigh.SetPointerColor(LineColor);
-            _pointerHigh.SetLimitYToStackSegment(LimitYToStackSegment);
-            _owner._pointers.Add(_pointerHigh);
-            _pointerLow = new IndicatorPointer(_owner, _xAxis, _yAxis);
-            _pointerLow.SetPointerColor(LineColor);
-            _pointerLow.SetLimitYToStackSegment(LimitYToStackSegment);
-            _owner._pointers.Add(_pointerLow);
+            _pointerHigh = new ValueLabel(_owner, _xAxis, _yAxis);
+            _pointerHigh.SetValueLabelColor(LineColor);
+            _pointerHigh.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+            _owner._indicatorPanes.Add(_pointerHigh);
+            _pointerLow = new ValueLabel(_owner, _xAxis, _yAxis);
+            _pointerLow.SetValueLabelColor(LineColor);
+            _pointerLow.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+            _owner._indicatorPanes.Add(_pointerLow);
 
             _objectsConstructed = true;
         }
@@ -149,8 +149,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _view.HighLowSeries.Remove(_series);
             _series.Dispose();
 
-            _pointerHigh.DisposeObject();
-            _pointerLow.DisposeObject();
+            _pointerHigh.Dispose();
+            _pointerLow.Dispose();
             base.RemoveIndicator();
         }
 
@@ -166,8 +166,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // The axis assignment is reset to 0 on every run, and only a SegmentIndicator source
             // moves it. Switching back to a price source returns the bands to the first Y axis.
             _series.AssignYAxisIndex = 0;
-            _pointerHigh.SetPointerMasterYAxisIndex(0);
-            _pointerLow.SetPointerMasterYAxisIndex(0);
+            _pointerHigh.SetAxis(0);
+            _pointerLow.SetAxis(0);
             _offset = 0;
             if (_sourceIndicator != null)
             {
@@ -183,8 +183,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 {
                     // Source indicator is a SegmentIndicator -> MasterYAxis will be used
                     _series.AssignYAxisIndex = _sourceIndicator._GetYAxisIndex();
-                    _pointerHigh.SetPointerMasterYAxisIndex(_sourceIndicator._GetYAxisIndex());
-                    _pointerLow.SetPointerMasterYAxisIndex(_sourceIndicator._GetYAxisIndex());
+                    _pointerHigh.SetAxis(_sourceIndicator._GetYAxisIndex());
+                    _pointerLow.SetAxis(_sourceIndicator._GetYAxisIndex());
                 }
                 _offset = _sourceIndicator._offset;
             }
@@ -252,13 +252,13 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
                 // Each pointer shows the last value of its band. An empty, non-null array would
                 // throw here.
-                _pointerHigh.Update(yValuesTop[yValuesTop.Length - 1]);
-                _pointerLow.Update(yValuesBottom[yValuesBottom.Length - 1]);
+                _pointerHigh.SetValueLabelPositionAndText(yValuesTop[yValuesTop.Length - 1]);
+                _pointerLow.SetValueLabelPositionAndText(yValuesBottom[yValuesBottom.Length - 1]);
             }
             else
             {
-                _pointerHigh.Update(double.MaxValue);
-                _pointerLow.Update(double.MaxValue);
+                _pointerHigh.SetValueLabelPositionAndText(double.MaxValue);
+                _pointerLow.SetValueLabelPositionAndText(double.MaxValue);
             }
 
             foreach (Indicator ind in _owner.Indicators)
@@ -270,8 +270,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         internal override void ApplyValueLabelStyle(ValueLabelType type)
         {
-            _pointerHigh.SetPointerMode(type);
-            _pointerLow.SetPointerMode(type);
+            _pointerHigh.SetValueLabelType(type);
+            _pointerLow.SetValueLabelType(type);
         }
 
 
@@ -343,8 +343,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     {
                         _series.LineStyleHigh.Color = value;
                         _series.LineStyleLow.Color = value;
-                        _pointerHigh.SetPointerColor(value);
-                        _pointerLow.SetPointerColor(value);
+                        _pointerHigh.SetValueLabelColor(value);
+                        _pointerLow.SetValueLabelColor(value);
                         Update(IndicatorUpdateFlags.Appearance);
                     });
             }
@@ -406,8 +406,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     _ControlPaintRequest(() =>
                     {
                         _series.LimitYToStackSegment = value;
-                        _pointerHigh.SetLimitYToStackSegment(value);
-                        _pointerLow.SetLimitYToStackSegment(value);
+                        _pointerHigh.SetVisibilityOfYOutofBoundsValue(value);
+                        _pointerLow.SetVisibilityOfYOutofBoundsValue(value);
                         Update(IndicatorUpdateFlags.Appearance);
                     });
             }

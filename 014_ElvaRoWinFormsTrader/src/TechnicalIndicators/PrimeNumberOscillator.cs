@@ -23,7 +23,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         internal AxisX _axisX;
 
-        internal xwjxb _valueLabel;
+        internal ValueLabel _valueLabel;
 
         /// <summary>
         /// Number of leading input points the calculation produced no output for; used to shift the
@@ -70,10 +70,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // rescaled.
             ohiev.SetRange(0.0, 100.0);
             ohiev.Title.Text = Title;
-            _valueLabel = new xwjxb(base._owner, _axisX, ohiev);
-            _valueLabel.oterp(LineColor);
-            _valueLabel.oterq(LimitYToStackSegment);
-            base._owner.edvwn.Add(_valueLabel);
+            _valueLabel = new ValueLabel(base._owner, _axisX, ohiev);
+            _valueLabel.SetValueLabelColor(LineColor);
+            _valueLabel.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+            base._owner._indicatorPanes.Add(_valueLabel);
             // Marks the objects as built; set last so it is only true once every object above has
             // been added.
             base._objectsConstructed = true;
@@ -96,7 +96,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _oscillatorSeries.Dispose();
             base._view.ConstantLines.Remove(_zeroLine);
             _zeroLine.Dispose();
-            _valueLabel.oterl();
+            _valueLabel.Dispose();
             base.RemoveIndicator();
         }
 
@@ -197,12 +197,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 }
                 _oscillatorSeries.AddPoints(array, yValues, false);
                 // The label shows the last value, so an empty yValues array would index at -1.
-                _valueLabel.otero(yValues[yValues.Length - 1]);
+                _valueLabel.SetValueLabelPositionAndText(yValues[yValues.Length - 1]);
             }
             else
             {
                 // double.MaxValue is passed when there is no data.
-                _valueLabel.otero(double.MaxValue);
+                _valueLabel.SetValueLabelPositionAndText(double.MaxValue);
             }
             foreach (Indicator indicator in base._owner.Indicators)
             {
@@ -215,7 +215,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         internal override void ApplyValueLabelStyle(ValueLabelType labelType)
         {
-            _valueLabel.otern(labelType);
+            _valueLabel.SetValueLabelType(labelType);
         }
 
         [Description("Gets or sets the color of the Prime Number Oscillator line.")]
@@ -235,7 +235,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     qcipl((Action)delegate
                     {
                         ChartRoutines.UpdateLineAndPointStyle(_oscillatorSeries, LineWidth, value);
-                        _valueLabel.oterp(value);
+                        _valueLabel.SetValueLabelColor(value);
                         Update(IndicatorUpdateFlags.Appearance);
                     });
                 }
@@ -280,7 +280,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     qcipl((Action)delegate
                     {
                         _oscillatorSeries.LimitYToStackSegment = value;
-                        _valueLabel.oterq(value);
+                        _valueLabel.SetVisibilityOfYOutofBoundsValue(value);
                         Update(IndicatorUpdateFlags.Appearance);
                     });
                 }

@@ -20,7 +20,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         internal AxisX _axisX;
 
-        internal xwjxb _valueLabel;
+        internal ValueLabel _valueLabel;
 
         /// <summary>
         /// Number of leading bars that have no QStick value; the plotted X values are shifted by it
@@ -64,10 +64,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // label share.
             ohiev.SetRange(0.0, 100.0);
             ohiev.Title.Text = Title;
-            _valueLabel = new xwjxb(base._owner, _axisX, ohiev);
-            _valueLabel.oterp(LineColor);
-            _valueLabel.oterq(LimitYToStackSegment);
-            base._owner.edvwn.Add(_valueLabel);
+            _valueLabel = new ValueLabel(base._owner, _axisX, ohiev);
+            _valueLabel.SetValueLabelColor(LineColor);
+            _valueLabel.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+            base._owner._indicatorPanes.Add(_valueLabel);
             // Set only after every chart object has been created and added.
             base._objectsConstructed = true;
         }
@@ -87,7 +87,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // separately through oterl.
             base._view.PointLineSeries.Remove(_qstickSeries);
             _qstickSeries.Dispose();
-            _valueLabel.oterl();
+            _valueLabel.Dispose();
             base.RemoveIndicator();
         }
 
@@ -189,12 +189,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _qstickSeries.AddPoints(array, yValues, false);
                 // Uses the last point for the label; an empty but non-null yValues array would
                 // fail here.
-                _valueLabel.otero(yValues[yValues.Length - 1]);
+                _valueLabel.SetValueLabelPositionAndText(yValues[yValues.Length - 1]);
             }
             else
             {
                 // double.MaxValue is given when there is no data.
-                _valueLabel.otero(double.MaxValue);
+                _valueLabel.SetValueLabelPositionAndText(double.MaxValue);
             }
             foreach (Indicator indicator in base._owner.Indicators)
             {
@@ -206,7 +206,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         internal override void ApplyValueLabelStyle(ValueLabelType labelType)
         {
-            _valueLabel.otern(labelType);
+            _valueLabel.SetValueLabelType(labelType);
         }
 
         [Description("The number of time periods in the QStick calculations, set to 14 periods by default.")]
@@ -270,7 +270,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     qcipl((Action)delegate
                     {
                         ChartRoutines.UpdateLineAndPointStyle(_qstickSeries, LineWidth, value);
-                        _valueLabel.oterp(value);
+                        _valueLabel.SetValueLabelColor(value);
                         Update(IndicatorUpdateFlags.Appearance);
                     });
                 }
@@ -315,7 +315,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     qcipl((Action)delegate
                     {
                         _qstickSeries.LimitYToStackSegment = value;
-                        _valueLabel.oterq(value);
+                        _valueLabel.SetVisibilityOfYOutofBoundsValue(value);
                         Update(IndicatorUpdateFlags.Appearance);
                     });
                 }

@@ -28,9 +28,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         internal RealtimeVerticalBarsLevel _barsLevel;
         BarSeries _thermo;
 
-        internal ValueLabelGroup _lastLabel;
-        internal ValueLabelGroup _lastLabelHighLow;
-        internal ValueLabelGroup _lastLabelHigh;
+        internal ValueLabel _lastLabel;
+        internal ValueLabel _lastLabelHighLow;
+        internal ValueLabel _lastLabelHigh;
 
         const string _defTitle = "Rainbow Oscillator";
 
@@ -115,20 +115,20 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _thermo.AllowUserInteraction = false;
             _view.BarSeries.Add(_thermo);
 
-            _lastLabel = new ValueLabelGroup(_owner, _input, _axisY);
-            _lastLabel.SetPatternColor(PositiveColor);
-            _lastLabel.SetLimitToStackSegment(LimitYToStackSegment);
-            _owner._valueLabels.Add(_lastLabel);
+            _lastLabel = new ValueLabel(_owner, _input, _axisY);
+            _lastLabel.SetValueLabelColor(PositiveColor);
+            _lastLabel.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+            _owner._indicatorPanes.Add(_lastLabel);
 
-            _lastLabelHighLow = new ValueLabelGroup(_owner, _input, _axisY);
-            _lastLabelHighLow.SetPatternColor(PositiveColor);
-            _lastLabelHighLow.SetLimitToStackSegment(LimitYToStackSegment);
-            _owner._valueLabels.Add(_lastLabelHighLow);
+            _lastLabelHighLow = new ValueLabel(_owner, _input, _axisY);
+            _lastLabelHighLow.SetValueLabelColor(PositiveColor);
+            _lastLabelHighLow.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+            _owner._indicatorPanes.Add(_lastLabelHighLow);
 
-            _lastLabelHigh = new ValueLabelGroup(_owner, _input, _axisY);
-            _lastLabelHigh.SetPatternColor(NegativeColor);
-            _lastLabelHigh.SetLimitToStackSegment(LimitYToStackSegment);
-            _owner._valueLabels.Add(_lastLabelHigh);
+            _lastLabelHigh = new ValueLabel(_owner, _input, _axisY);
+            _lastLabelHigh.SetValueLabelColor(NegativeColor);
+            _lastLabelHigh.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+            _owner._indicatorPanes.Add(_lastLabelHigh);
 
             _objectsConstructed = true;
         }
@@ -147,9 +147,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _view.BarSeries.Remove(_thermo);
             _thermo.Dispose();
 
-            _lastLabel.RemoveFromChart();
-            _lastLabelHighLow.RemoveFromChart();
-            _lastLabelHigh.RemoveFromChart();
+            _lastLabel.Dispose();
+            _lastLabelHighLow.Dispose();
+            _lastLabelHigh.Dispose();
 
             // Own series and labels are detached and disposed before the base removal runs.
             base.RemoveIndicator();
@@ -161,7 +161,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
             // The x-axis must be assigned before the chart objects are created, since every series
             // is built on it.
-            _input = _owner._axisX;
+            _input = _owner._xAxis;
 
             _createObjects();
         }
@@ -249,9 +249,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             {
                 _highLow.Clear();
 
-                _lastLabelHigh.SetValue(double.MaxValue);
-                _lastLabelHighLow.SetValue(double.MaxValue);
-                _lastLabel.SetValue(double.MaxValue);
+                _lastLabelHigh.SetValueLabelPositionAndText(double.MaxValue);
+                _lastLabelHighLow.SetValueLabelPositionAndText(double.MaxValue);
+                _lastLabel.SetValueLabelPositionAndText(double.MaxValue);
             }
             else
             {
@@ -293,14 +293,14 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                         // The last label takes the colour of the final bar's sign, so it matches
                         // that bar.
                         if (i == xValues.Length - 1)
-                            _lastLabel.SetPatternColor(PositiveColor);
+                            _lastLabel.SetValueLabelColor(PositiveColor);
                     }
                     else
                     {
                         lineListP0.Add(lines[i]);
                         _barsLevel.Dependencies[i] = _indPos;
                         if (i == xValues.Length - 1)
-                            _lastLabel.SetPatternColor(NegativeColor);
+                            _lastLabel.SetValueLabelColor(NegativeColor);
                     }
                 }
 
@@ -317,9 +317,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 }
                 _highLow.Points = (points);
 
-                _lastLabel.SetValue(ro[ro.Length - 1]);
-                _lastLabelHighLow.SetValue(rosh[rosh.Length - 1]);
-                _lastLabelHigh.SetValue(ross[ross.Length - 1]);
+                _lastLabel.SetValueLabelPositionAndText(ro[ro.Length - 1]);
+                _lastLabelHighLow.SetValueLabelPositionAndText(rosh[rosh.Length - 1]);
+                _lastLabelHigh.SetValueLabelPositionAndText(ross[ross.Length - 1]);
 
                 Update(IndicatorUpdateFlags.Appearance);
             }
@@ -336,9 +336,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         internal override void ApplyValueLabelStyle(ValueLabelType type)
         {
-            _lastLabel.GroupValueLabels(type);
-            _lastLabelHighLow.GroupValueLabels(type);
-            _lastLabelHigh.GroupValueLabels(type);
+            _lastLabel.SetValueLabelType(type);
+            _lastLabelHighLow.SetValueLabelType(type);
+            _lastLabelHigh.SetValueLabelType(type);
         }
 
         // Implementation for IThermometerCallback
@@ -510,7 +510,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 // keeps tracking the last bar's sign instead of switching to positive
                 // unconditionally.
                 if ((_lastLabel != null) && (_lastLabel._pattern.LineStyle.Color == _positiveColor))
-                    _lastLabel.SetPatternColor(value);
+                    _lastLabel.SetValueLabelColor(value);
 
                 _positiveColor = value;
 
@@ -520,7 +520,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                         _ind.LineStyle.Color = value;
                         _highLow.LineStyleHigh.Color = value;
                         _highLow.ExceedColor = System.Drawing.Color.FromArgb(50, value.R, value.G, value.B);
-                        _lastLabelHighLow.SetPatternColor(value);
+                        _lastLabelHighLow.SetValueLabelColor(value);
                         Update(IndicatorUpdateFlags.Appearance);
                     });
             }
@@ -538,7 +538,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 // The same rule applies here: only a label currently showing the old negative
                 // colour follows the new one.
                 if ((_lastLabel != null) && (_lastLabel._pattern.LineStyle.Color == _negativeColor))
-                    _lastLabel.SetPatternColor(value);
+                    _lastLabel.SetValueLabelColor(value);
 
                 _negativeColor = value;
 
@@ -549,7 +549,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                         _indPos.LineStyle.Color = value;
                         _highLow.LineStyleLow.Color = value;
                         _highLow.DeceedColor = System.Drawing.Color.FromArgb(50, value.R, value.G, value.B);
-                        _lastLabelHigh.SetPatternColor(value);
+                        _lastLabelHigh.SetValueLabelColor(value);
                         Update(IndicatorUpdateFlags.Appearance);
                     });
                 }
@@ -595,9 +595,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                         _ind.LimitYToStackSegment = _indPos.LimitYToStackSegment =
                         _highLow.LimitYToStackSegment = value;
 
-                        _lastLabel.SetLimitToStackSegment(value);
-                        _lastLabelHighLow.SetLimitToStackSegment(value);
-                        _lastLabelHigh.SetLimitToStackSegment(value);
+                        _lastLabel.SetVisibilityOfYOutofBoundsValue(value);
+                        _lastLabelHighLow.SetVisibilityOfYOutofBoundsValue(value);
+                        _lastLabelHigh.SetVisibilityOfYOutofBoundsValue(value);
                         Update(IndicatorUpdateFlags.Appearance);
                     });
             }

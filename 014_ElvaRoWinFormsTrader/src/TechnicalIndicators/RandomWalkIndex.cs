@@ -27,7 +27,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         internal PointLineSeries _rwiHighLimitSeries, _rwiLowLimitSeries;
         internal Charting.Axes.AxisX _xAxisTimeBased;
-        internal indicatortextfield_level0 _rwiHighSeriesTextMarker, _rwiLowSeriesTextMarker;
+        internal ValueLabel _rwiHighSeriesTextMarker, _rwiLowSeriesTextMarker;
         internal int _dataStartOffset;
 
         private const string _defaultTitle = "RWI";
@@ -81,15 +81,15 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
             _yAxis.Title.Text = this.Title;
 
-            _rwiHighSeriesTextMarker = new indicatortextfield_level0(_owner, _xAxisTimeBased, _yAxis);
-            _rwiHighSeriesTextMarker.SeriesUpAndL_DownColor(this.RWIHighColor);
-            _rwiHighSeriesTextMarker.SetLimitYToStackSegment(this.LimitYToStackSegment);
-            _owner.TextMarkers.Add(_rwiHighSeriesTextMarker);
+            _rwiHighSeriesTextMarker = new ValueLabel(_owner, _xAxisTimeBased, _yAxis);
+            _rwiHighSeriesTextMarker.SetValueLabelColor(this.RWIHighColor);
+            _rwiHighSeriesTextMarker.SetVisibilityOfYOutofBoundsValue(this.LimitYToStackSegment);
+            _owner._indicatorPanes.Add(_rwiHighSeriesTextMarker);
 
-            _rwiLowSeriesTextMarker = new indicatortextfield_level0(_owner, _xAxisTimeBased, _yAxis);
+            _rwiLowSeriesTextMarker = new ValueLabel(_owner, _xAxisTimeBased, _yAxis);
             _rwiLowSeriesTextMarker.SeriesUpAndL_DownColor(this.RWILowColor);
             _rwiLowSeriesTextMarker.SetLimitYToStackSegment(this.LimitYToStackSegment);
-            _owner.TextMarkers.Add(_rwiLowSeriesTextMarker);
+            _owner._indicatorPanes.Add(_rwiLowSeriesTextMarker);
 
             // Set last, so the flag only reports true once every series and marker has been
             // created and added.
@@ -101,7 +101,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             base.AttachToChart(owner);
             // The X axis is taken from the owner after base.Initialize, because _owner is not
             // available before that call.
-            _xAxisTimeBased = _owner._xTime;
+            _xAxisTimeBased = _owner._xAxis;
             CreateMainIndicatorObjects();
         }
 
@@ -262,13 +262,13 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
                 // An empty result array makes these indexers throw. Only null arrays are handled,
                 // in the else branch.
-                _rwiHighSeriesTextMarker.SeriesUpdateLabelText(arrayHighRWI[arrayHighRWI.Length - 1]);
+                _rwiHighSeriesTextMarker.SetValueLabelPositionAndText(arrayHighRWI[arrayHighRWI.Length - 1]);
                 _rwiLowSeriesTextMarker.SeriesUpdateLabelText(arrayLowRWI[arrayLowRWI.Length - 1]);
             }
             else
             {
                 // Double.MaxValue is the value passed when there is no data for the label.
-                _rwiHighSeriesTextMarker.SeriesUpdateLabelText(Double.MaxValue);
+                _rwiHighSeriesTextMarker.SetValueLabelPositionAndText(Double.MaxValue);
                 _rwiLowSeriesTextMarker.SeriesUpdateLabelText(Double.MaxValue);
             }
 
@@ -328,7 +328,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     {
                         ChartRoutines.UpdateLineAndPointStyle(_rwiHighLimitSeries, this.LineWidth, value);
 
-                        _rwiHighSeriesTextMarker.SeriesUpAndL_DownColor(value);
+                        _rwiHighSeriesTextMarker.SetValueLabelColor(value);
 
                         this.Update(IndicatorUpdateFlags.Appearance);
                     } );
@@ -402,7 +402,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     InvokeActionOnCorrectThread(() =>
                     {
                         _rwiHighLimitSeries.LimitYToStackSegment = _rwiLowLimitSeries.LimitYToStackSegment = value;
-                        _rwiHighSeriesTextMarker.SetLimitYToStackSegment(value);
+                        _rwiHighSeriesTextMarker.SetVisibilityOfYOutofBoundsValue(value);
                         _rwiLowSeriesTextMarker.SetLimitYToStackSegment(value);
 
                         this.Update(IndicatorUpdateFlags.Appearance);

@@ -34,7 +34,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         internal PointLineSeries _lineSeries;
         internal Charting.Axes.AxisX _xAxisTimeBased;
-        internal indicatortextfield_level0 _seriesTextMarker;
+        internal ValueLabel _seriesTextMarker;
         internal int _dataStartOffset;
         private const string _defaultTitle = "RAVI";
         internal double _lineWidth = 2;
@@ -70,10 +70,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
             _yAxis.Title.Text = this.Title;
 
-            _seriesTextMarker = new indicatortextfield_level0(_owner, _xAxisTimeBased, _yAxis);
-            _seriesTextMarker.SeriesUpAndL_DownColor(this.LineColor);
-            _seriesTextMarker.SetLimitYToStackSegment(this.LimitYToStackSegment);
-            _owner.TextMarkers.Add(_seriesTextMarker);
+            _seriesTextMarker = new ValueLabel(_owner, _xAxisTimeBased, _yAxis);
+            _seriesTextMarker.SetValueLabelColor(this.LineColor);
+            _seriesTextMarker.SetVisibilityOfYOutofBoundsValue(this.LimitYToStackSegment);
+            _owner._indicatorPanes.Add(_seriesTextMarker);
 
             _objectsConstructed = true;
         }
@@ -81,7 +81,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         internal override void AttachToChart(TradingChart owner)
         {
             base.AttachToChart(owner);
-            _xAxisTimeBased = _owner._xTime;
+            _xAxisTimeBased = _owner._xAxis;
             CreateMainIndicatorObjects();
         }
 
@@ -214,11 +214,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _lineSeries.AddPoints(xValues, arrayData, false);
                 // An empty, non-null array makes this indexer throw. Only null input reaches the
                 // else branch.
-                _seriesTextMarker.SeriesUpdateLabelText(arrayData[arrayData.Length - 1]);
+                _seriesTextMarker.SetValueLabelPositionAndText(arrayData[arrayData.Length - 1]);
             }
             else
             {
-                _seriesTextMarker.SeriesUpdateLabelText(Double.MaxValue);
+                _seriesTextMarker.SetValueLabelPositionAndText(Double.MaxValue);
             }
 
             // Every indicator on the chart is notified, so any indicator built on this one can
@@ -312,7 +312,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     {
                         ChartRoutines.UpdateLineAndPointStyle(_lineSeries, this.LineWidth, value);
 
-                        _seriesTextMarker.SeriesUpAndL_DownColor(value);
+                        _seriesTextMarker.SetValueLabelColor(value);
 
                         this.Update(IndicatorUpdateFlags.Appearance);
                     });
@@ -358,7 +358,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     InvokeActionOnCorrectThread(() =>
                     {
                         _lineSeries.LimitYToStackSegment = value;
-                        _seriesTextMarker.SetLimitYToStackSegment(value);
+                        _seriesTextMarker.SetVisibilityOfYOutofBoundsValue(value);
 
                         this.Update(IndicatorUpdateFlags.Appearance);
                     });

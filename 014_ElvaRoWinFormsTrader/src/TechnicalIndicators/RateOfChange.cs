@@ -20,7 +20,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         internal AxisX _axisX;
 
-        internal xwjxb _valueLabel;
+        internal ValueLabel _valueLabel;
 
         /// <summary>
         /// Number of leading source points with no output value, so the first output point lines up
@@ -75,11 +75,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             ohiev.Title.Text = Title;
 
             //Value label.
-            _valueLabel = new xwjxb(_owner, _axisX, ohiev);
-            _valueLabel.oterp(LineColor);
-            _valueLabel.oterq(LimitYToStackSegment);
+            _valueLabel = new ValueLabel(_owner, _axisX, ohiev);
+            _valueLabel.SetValueLabelColor(LineColor);
+            _valueLabel.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
 
-            _owner.edvwn.Add(_valueLabel);
+            _owner._indicatorPanes.Add(_valueLabel);
 
             // Marks construction done after the label is registered, so anything checking this
             // flag sees both the series and the label in place.
@@ -106,7 +106,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _view.PointLineSeries.Remove(_series);
             ((ChartNode)_series).Dispose();
 
-            _valueLabel.oterl();
+            _valueLabel.Dispose();
 
             base.RemoveIndicator();
         }
@@ -225,12 +225,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _series.AddPoints(array, yValues, false);
 
                 // The label shows the latest value; an empty yValues array would fail here.
-                _valueLabel.otero(yValues[yValues.Length - 1]);
+                _valueLabel.SetValueLabelPositionAndText(yValues[yValues.Length - 1]);
             }
             else
             {
                 // double.MaxValue is the value passed when there is no data.
-                _valueLabel.otero(double.MaxValue);
+                _valueLabel.SetValueLabelPositionAndText(double.MaxValue);
             }
 
             // Every indicator on the chart is told this one changed, so indicators using it as a
@@ -245,7 +245,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         internal override void ApplyValueLabelStyle(ValueLabelType labelType)
         {
-            _valueLabel.otern(labelType);
+            _valueLabel.SetValueLabelType(labelType);
         }
 
         #region Public properties.
@@ -296,7 +296,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     {
                         ChartRoutines.UpdateLineAndPointStyle(_series, LineWidth, value);
 
-                        _valueLabel.oterp(value);
+                        _valueLabel.SetValueLabelColor(value);
 
                         Update(IndicatorUpdateFlags.Appearance);
                     });
@@ -345,7 +345,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     {
                         _series.LimitYToStackSegment = value;
 
-                        _valueLabel.oterq(value);
+                        _valueLabel.SetVisibilityOfYOutofBoundsValue(value);
 
                         Update(IndicatorUpdateFlags.Appearance);
                     });

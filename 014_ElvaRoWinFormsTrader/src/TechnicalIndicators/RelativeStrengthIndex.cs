@@ -28,7 +28,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         internal PointLineSeries m_plsRelativeStrengthIndex;
         private ConstantLine m_constantLineHighThreshold;
         private ConstantLine m_constantLineLowThreshold;
-        internal LineAnnotation m_lineAnnotation;
+        internal ValueLabel m_lineAnnotation;
         /// <summary>
         /// The number of time periods in the RSI calculation, set to 14 periods by default.
         /// </summary>
@@ -66,7 +66,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// Indicator color between the threshold levels
         /// </summary>
         [Description("Indicator color between the threshold levels")]
-        public System.Drawing.Color Color { get { return m_color; } set { m_color = value; if (m_plsRelativeStrengthIndex != null) ThreadOper(() => { ChartRoutines.UpdateLineAndPointStyle(m_plsRelativeStrengthIndex, m_lineWidth, m_color); UpdateAppearance(); m_lineAnnotation.SetColor(m_color); Update(IndicatorUpdateFlags.Appearance); }); } }
+        public System.Drawing.Color Color { get { return m_color; } set { m_color = value; if (m_plsRelativeStrengthIndex != null) ThreadOper(() => { ChartRoutines.UpdateLineAndPointStyle(m_plsRelativeStrengthIndex, m_lineWidth, m_color); UpdateAppearance(); m_lineAnnotation.SetValueLabelColor(m_color); Update(IndicatorUpdateFlags.Appearance); }); } }
         internal System.Drawing.Color m_color = Definitions.AppearanceSettings.IndicatorPale;
 
         private static Color sm_defaultLowColor = Color.Lime;
@@ -89,7 +89,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// </summary>
         [Description("Indicator is clipped outside the segment it belongs to.")]
         [DefaultValue(true)]
-        public bool LimitYToStackSegment { get { return m_limitYToStackSegment; } set { m_limitYToStackSegment = value; if (m_plsRelativeStrengthIndex != null) ThreadOper(() => { m_plsRelativeStrengthIndex.LimitYToStackSegment = m_constantLineHighThreshold.LimitYToStackSegment = m_constantLineLowThreshold.LimitYToStackSegment = value; m_lineAnnotation.SetLimitYToStackSegment(m_limitYToStackSegment); Update(IndicatorUpdateFlags.Appearance); }); } }
+        public bool LimitYToStackSegment { get { return m_limitYToStackSegment; } set { m_limitYToStackSegment = value; if (m_plsRelativeStrengthIndex != null) ThreadOper(() => { m_plsRelativeStrengthIndex.LimitYToStackSegment = m_constantLineHighThreshold.LimitYToStackSegment = m_constantLineLowThreshold.LimitYToStackSegment = value; m_lineAnnotation.SetVisibilityOfYOutofBoundsValue(m_limitYToStackSegment); Update(IndicatorUpdateFlags.Appearance); }); } }
         internal bool m_limitYToStackSegment = true;
         #endregion
 
@@ -176,17 +176,17 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             ChartRoutines.UpdateLineAndPointStyle(m_plsRelativeStrengthIndex, LineWidth, Color);
             UpdateAppearance();
 
-            m_lineAnnotation = new LineAnnotation(_owner, m_axisX, AxisY);
-            m_lineAnnotation.SetColor(Color);
-            m_lineAnnotation.SetLimitYToStackSegment(LimitYToStackSegment);
-            _owner.DynamicObjects.Add(m_lineAnnotation);
+            m_lineAnnotation = new ValueLabel(_owner, m_axisX, AxisY);
+            m_lineAnnotation.SetValueLabelColor(Color);
+            m_lineAnnotation.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+            _owner._indicatorPanes.Add(m_lineAnnotation);
 
             _objectsConstructed = true;
         }
         internal override void AttachToChart(TradingChart view)
         {
             base.AttachToChart(view);
-            m_axisX = _owner.MainAxisX;
+            m_axisX = _owner._xAxis;
             InitializeRelativeStrengthIndex();
         }
         internal override void RemoveIndicator()
@@ -197,7 +197,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             m_plsRelativeStrengthIndex.Dispose();
             m_constantLineHighThreshold.Dispose();
             m_constantLineLowThreshold.Dispose();
-            m_lineAnnotation.Release();
+            m_lineAnnotation.Dispose();
             base.RemoveIndicator();
         }
         internal override string GetCursorTitle(SeriesBaseXY series)
@@ -337,13 +337,13 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 }
                 m_plsRelativeStrengthIndex.AddPoints(shifted, yValues, false);
                 // A non-null yValues must not be empty, or reading the last element throws.
-                m_lineAnnotation.SetValue(yValues[yValues.Length - 1]);
+                m_lineAnnotation.SetValueLabelPositionAndText(yValues[yValues.Length - 1]);
             }                
             else
             {
                 // With no data, the marker is given double.MaxValue, which lies far outside the
                 // 0..100 axis.
-                m_lineAnnotation.SetValue(double.MaxValue);
+                m_lineAnnotation.SetValueLabelPositionAndText(double.MaxValue);
             }
                 
             foreach (var item in _owner.Indicators)
@@ -357,7 +357,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         internal override void ApplyValueLabelStyle(ValueLabelType valueLabelType)
         {
-            m_lineAnnotation.UpdateValueLabelType(valueLabelType);
+            m_lineAnnotation.SetValueLabelType(valueLabelType);
         }
     }
 }

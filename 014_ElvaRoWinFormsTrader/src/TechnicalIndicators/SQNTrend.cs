@@ -22,7 +22,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         internal ConstantLine mConstantLine3;
         internal ConstantLine mConstantLine4;
         internal AxisX mXAxis;
-        internal AxisValueLabelPointer mMousePointer;
+        internal ValueLabel mMousePointer;
         internal int offset = 0;
         /// <summary>
         /// Unlike Skewness, which defaults to no moving average, this defaults to a simple moving
@@ -51,7 +51,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             get { return mLineColor; }
             // Before construction only the field is stored. The value label takes the color when
             // it is created.
-            set { mLineColor = value; if (mSerie != null) invokeChartAction(() => { ChartRoutines.UpdateLineAndPointStyle(mSerie, LineWidth, value); mMousePointer.Color = value; Update(IndicatorUpdateFlags.Appearance); }); }
+            set { mLineColor = value; if (mSerie != null) invokeChartAction(() => { ChartRoutines.UpdateLineAndPointStyle(mSerie, LineWidth, value); mMousePointer.SetValueLabelColor(value); Update(IndicatorUpdateFlags.Appearance); }); }
         }
 
         [Description("Gets or sets the width of the SQN Trend line.")]
@@ -73,7 +73,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     invokeChartAction(() =>
                     {
                         mSerie.LimitYToStackSegment = value;
-                        mMousePointer.StackValueLabels = value;
+                        mMousePointer.SetVisibilityOfYOutofBoundsValue(value);
                         Update(IndicatorUpdateFlags.Appearance);
                     });
             }
@@ -149,10 +149,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _yAxis.SetRange(0, 100);
             _yAxis.Title.Text = Title;
 
-            mMousePointer = new AxisValueLabelPointer(_owner, mXAxis, _yAxis);
-            mMousePointer.Color = LineColor;
-            mMousePointer.StackValueLabels = LimitYToStackSegment;
-            _owner.mPointers.Add(mMousePointer);
+            mMousePointer = new ValueLabel(_owner, mXAxis, _yAxis);
+            mMousePointer.SetValueLabelColor(LineColor);
+            mMousePointer.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+            _owner._indicatorPanes.Add(mMousePointer);
             
             // Set only after the series, reference lines and value label all exist.
             _objectsConstructed = true;
@@ -161,7 +161,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         internal override void AttachToChart(TradingChart owner)
         {
             base.AttachToChart(owner);
-            mXAxis = _owner.xAxis;
+            mXAxis = _owner._xAxis;
             constructObjects();
         }
 
@@ -276,12 +276,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
                 mSerie.AddPoints(newXValues, yValues, false);
                 // An empty yValues array would index -1 here.
-                mMousePointer.setValue(yValues[yValues.Length - 1]);
+                mMousePointer.SetValueLabelPositionAndText(yValues[yValues.Length - 1]);
             }
             else
             {
                 // double.MaxValue is what the label receives when there is no data.
-                mMousePointer.setValue(double.MaxValue);
+                mMousePointer.SetValueLabelPositionAndText(double.MaxValue);
             }
 
             // Indicators that use this one as their source are notified before the chart limits
@@ -293,7 +293,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         internal override void ApplyValueLabelStyle(ValueLabelType type)
         {
-            mMousePointer.Type = type;
+            mMousePointer.SetValueLabelType(type);
         }
     }
 }

@@ -39,7 +39,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         private PointLineSeries _series;
 
-        internal xwjxb _valueLabel;
+        internal ValueLabel _valueLabel;
 
         #endregion Internal variables.
 
@@ -135,11 +135,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             ChartRoutines.UpdateLineAndPointStyle(_series, LineWidth, LineColor);
 
             //Value label.
-            _valueLabel = new xwjxb(_owner, _axisX, ohiev);
-            _valueLabel.oterp(LineColor);
-            _valueLabel.oterq(LimitYToStackSegment);
+            _valueLabel = new ValueLabel(_owner, _axisX, ohiev);
+            _valueLabel.SetValueLabelColor(LineColor);
+            _valueLabel.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
 
-            _owner.edvwn.Add(_valueLabel);
+            _owner._indicatorPanes.Add(_valueLabel);
 
             _objectsConstructed = true;
         }
@@ -151,7 +151,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _view.PointLineSeries.Remove(_series);
             ((ChartNode)_series).Dispose();
 
-            _valueLabel.oterl();
+            _valueLabel.Dispose();
 
             base.RemoveIndicator();
         }
@@ -256,12 +256,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _series.AddPoints(array, yValues, false);
 
                 // The label shows the latest value; an empty yValues array would fail here.
-                _valueLabel.otero(yValues[yValues.Length - 1]);
+                _valueLabel.SetValueLabelPositionAndText(yValues[yValues.Length - 1]);
             }
             else
             {
                 // double.MaxValue is the value passed when there is no data.
-                _valueLabel.otero(double.MaxValue);
+                _valueLabel.SetValueLabelPositionAndText(double.MaxValue);
             }
 
             // Every indicator on the chart is told this one changed, so indicators built on it can
@@ -278,7 +278,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         internal override void ApplyValueLabelStyle(ValueLabelType labelType)
         {
-            _valueLabel.otern(labelType);
+            _valueLabel.SetValueLabelType(labelType);
         }
 
         internal override int GetBufferSize(SeriesBaseXY series = null)
@@ -660,7 +660,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     {
                         ChartRoutines.UpdateLineAndPointStyle(_series, LineWidth, value);
 
-                        _valueLabel.oterp(value);
+                        _valueLabel.SetValueLabelColor(value);
 
                         Update(IndicatorUpdateFlags.Appearance);
                     });
@@ -688,7 +688,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     {
                         _series.LimitYToStackSegment = value;
 
-                        _valueLabel.oterq(value);
+                        _valueLabel.SetVisibilityOfYOutofBoundsValue(value);
 
                         Update(IndicatorUpdateFlags.Appearance);
                     });

@@ -110,7 +110,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 		//Current series data.
 		private AxisX _axisX;
 		private PointLineSeries _schaffLineSeries;
-		internal AxisYBoundsHandler _axisYmanager;
+		internal ValueLabel _axisYmanager;
 
 
 		#endregion
@@ -586,7 +586,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 											  // The axis handler exists whenever the series does,
 											  // because both are created together in
 											  // CreateGraphicalObjects.
-											  _axisYmanager.SetColor(value);
+											  _axisYmanager.SetValueLabelColor(value);
 											  Update(IndicatorUpdateFlags.Appearance);
 										  };
 				_lineColor = value;
@@ -616,7 +616,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 											  // The queued delegate is only added after the null
 											  // check, so the series is non-null when it runs.
 											  _schaffLineSeries.LimitYToStackSegment = value;
-											  _axisYmanager.SetLimitYToStackSegment(value);
+											  _axisYmanager.SetVisibilityOfYOutofBoundsValue(value);
 											  Update(IndicatorUpdateFlags.Appearance);
 										  };
 				_limitYToSegment = value;
@@ -641,7 +641,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
 			// The X axis is taken from the owner chart after base initialization, which supplies
 			// the owner, view and Y axis used below.
-			_axisX = _owner.AxisX;
+			_axisX = _owner._xAxis;
 
 			CreateGraphicalObjects();
 		}
@@ -676,10 +676,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
 			// The bounds handler is registered with the owner so the Y axis range follows the
 			// data. It is terminated in CompleteTerminate.
-			_axisYmanager = new AxisYBoundsHandler(_owner, _axisX, _yAxis);
-			_axisYmanager.SetColor(LineColor);
-			_axisYmanager.SetLimitYToStackSegment(LimitYToStackSegment);
-			_owner.AxisYHandlers.Add(_axisYmanager);
+			_axisYmanager = new ValueLabel(_owner, _axisX, _yAxis);
+			_axisYmanager.SetValueLabelColor(LineColor);
+			_axisYmanager.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+			_owner._indicatorPanes.Add(_axisYmanager);
 
 			// Marks the objects as built so base class logic can tell that the series and axis are
 			// ready.
@@ -696,7 +696,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			_schaffLineSeries.Dispose();
 			// The axis handler's terminate method runs before the base terminate, which may
 			// release the shared view and axis.
-			_axisYmanager.Term();
+			_axisYmanager.Dispose();
 
 			base.RemoveIndicator();
 		}
@@ -810,12 +810,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 				_schaffLineSeries.AddPoints(orderedXValues, yValues, false);
 				// The axis bounds handler receives the latest value, the last element of the
 				// results.
-				_axisYmanager.SetRange(yValues[yValues.Length - 1]);
+				_axisYmanager.SetValueLabelPositionAndText(yValues[yValues.Length - 1]);
 			}
 			else
 			{
 				// double.MaxValue is passed when there is no data at all.
-				_axisYmanager.SetRange(double.MaxValue);
+				_axisYmanager.SetValueLabelPositionAndText(double.MaxValue);
 			}
 
 			//Update indicators.
@@ -831,7 +831,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
 		internal override void ApplyValueLabelStyle(ValueLabelType type)
 		{
-			_axisYmanager.FormatValueLabels(type);
+			_axisYmanager.SetValueLabelType(type);
 		}
 
 

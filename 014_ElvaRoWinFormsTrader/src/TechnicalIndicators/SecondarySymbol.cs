@@ -10,7 +10,7 @@ using static ElvaRo.WinForms.Trader.Definitions;
 
 
 using StringTable=ElvaRo.WinForms.Trader.rynno.ltzxu;
-using AxisValueLabel=ElvaRo.WinForms.Trader.rynno.ixaea;
+using ValueLabel=ElvaRo.WinForms.Trader.rynno.ixaea;
 namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 {
 
@@ -23,7 +23,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         internal ElvaRo.WinForms.Charting.SeriesXY.PointLineSeries ohibv;
         internal AreaSeries ohibw;
         internal StockSeries ohibx;
-        internal AxisValueLabel ohhqz;
+        internal ValueLabel ohhqz;
         internal OhlcData[] ohibz;
         internal bool ohhre;
         double[] _closeValues;
@@ -162,10 +162,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             ohibx.MouseDown += Series_MouseDown;
             _view.StockSeries.Add(ohibx);
 
-            ohhqz = new AxisValueLabel(_owner, _xAxis, _yAxis);
-            ohhqz.oterp(LineColor);
-            ohhqz.oterq(LimitYToStackSegment);
-            _owner.edvwn.Add(ohhqz);
+            ohhqz = new ValueLabel(_owner, _xAxis, _yAxis);
+            ohhqz.SetValueLabelColor(LineColor);
+            ohhqz.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+            _owner._indicatorPanes.Add(ohhqz);
             // Marks the objects as built; the property setters check the series for null so they
             // can run before this point.
             _objectsConstructed = true;
@@ -223,7 +223,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             ohibx.Dispose();
             _view.YAxes.Remove(_yAxis);
             _yAxis.Dispose();
-            ohhqz.oterl();
+            ohhqz.Dispose();
             base.RemoveIndicator();
         }
         internal void lmfci(bool assignOwnAxis)
@@ -321,22 +321,22 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 }
                 ohibx.AddPoints(_owner.cjuob(ohlcValuesWithXAsTime), true);
                 // The label shows the last close; Double.MaxValue is passed when there is no data.
-                ohhqz.otero(yValues[yValues.Length - 1]);
+                ohhqz.SetValueLabelPositionAndText(yValues[yValues.Length - 1]);
                 if ((SeriesType == PriceChartType.CandleStick) || (SeriesType == PriceChartType.Bars))
                 {
                     // An unchanged close (open equal to close) counts as positive.
                     if (ohlcValuesWithXAsTime[ohlcValuesWithXAsTime.Length - 1].Open <= ohlcValuesWithXAsTime[ohlcValuesWithXAsTime.Length - 1].Close)
                     {
-                        ohhqz.oterp(PositiveColor);
+                        ohhqz.SetValueLabelColor(PositiveColor);
                     }
                     else
                     {
-                        ohhqz.oterp(NegativeColor);
+                        ohhqz.SetValueLabelColor(NegativeColor);
                     }
                 }
                 else if ((SeriesType == PriceChartType.Line) || (SeriesType == PriceChartType.Mountain))
                 {
-                    ohhqz.oterp(LineColor);
+                    ohhqz.SetValueLabelColor(LineColor);
                 }
                 // The close values are stored before lmfci runs because lmfci reads them to align
                 // the axis.
@@ -345,13 +345,13 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             }
             else
             {
-                ohhqz.otero(Double.MaxValue);
+                ohhqz.SetValueLabelPositionAndText(Double.MaxValue);
             }
             _owner.EndUpdate();
         }
         internal override void ApplyValueLabelStyle(ValueLabelType labelType)
         {
-            ohhqz.otern(labelType);
+            ohhqz.SetValueLabelType(labelType);
         }
         /// <summary>
         /// Gets or sets the type of the Secondary Symbol (CandleSticks, Bars, Line etc.).
@@ -376,13 +376,13 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                             ohibw.Visible = false;
                             // The label keeps the up or down colour reported by cjuol rather than
                             // recomputing it from the data.
-                            if (_owner.cjuol() == PositiveColor)
+                            if (_owner.LastCandleColor() == PositiveColor)
                             {
-                                ohhqz.oterp(PositiveColor);
+                                ohhqz.SetValueLabelColor(PositiveColor);
                             }
                             else
                             {
-                                ohhqz.oterp(NegativeColor);
+                                ohhqz.SetValueLabelColor(NegativeColor);
                             }
                         }
                         else if (value == PriceChartType.Bars)
@@ -391,13 +391,13 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                             ohibx.Visible = true;
                             ohibv.Visible = false;
                             ohibw.Visible = false;
-                            if (_owner.cjuol() == PositiveColor)
+                            if (_owner.LastCandleColor() == PositiveColor)
                             {
-                                ohhqz.oterp(PositiveColor);
+                                ohhqz.SetValueLabelColor(PositiveColor);
                             }
                             else
                             {
-                                ohhqz.oterp(NegativeColor);
+                                ohhqz.SetValueLabelColor(NegativeColor);
                             }
                         }
                         else if (value == PriceChartType.Line)
@@ -405,14 +405,14 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                             ohibx.Visible = false;
                             ohibv.Visible = true;
                             ohibw.Visible = false;
-                            ohhqz.oterp(LineColor);
+                            ohhqz.SetValueLabelColor(LineColor);
                         }
                         else if (value == PriceChartType.Mountain)
                         {
                             ohibx.Visible = false;
                             ohibv.Visible = true;
                             ohibw.Visible = true;
-                            ohhqz.oterp(LineColor);
+                            ohhqz.SetValueLabelColor(LineColor);
                         }
                     });
                 }
@@ -438,7 +438,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                         ohibw.Fill.Color = Color.FromArgb(100, value);
                         if ((SeriesType == PriceChartType.Line) || (SeriesType == PriceChartType.Mountain))
                         {
-                            ohhqz.oterp(value);
+                            ohhqz.SetValueLabelColor(value);
                         }
                         Update(IndicatorUpdateFlags.Appearance);
                     });
@@ -458,9 +458,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 // needs the old colour to tell whether the label currently shows it.
                 if ((SeriesType == PriceChartType.CandleStick) || (SeriesType == PriceChartType.Bars))
                 {
-                    if (_owner.cjuol() == ohiaw)
+                    if (_owner.LastCandleColor() == ohiaw)
                     {
-                        ohhqz.oterp(value);
+                        ohhqz.SetValueLabelColor(value);
                     }
                 }
                 ohiaw = value;
@@ -487,9 +487,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 // Same order as PositiveColor: compare with the old ohiax first, then store.
                 if ((SeriesType == PriceChartType.CandleStick) || (SeriesType == PriceChartType.Bars))
                 {
-                    if (_owner.cjuol() == ohiax)
+                    if (_owner.LastCandleColor() == ohiax)
                     {
-                        ohhqz.oterp(value);
+                        ohhqz.SetValueLabelColor(value);
                     }
                 }
                 ohiax = value;
@@ -566,7 +566,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                         ohibv.LimitYToStackSegment = value;
                         // The area series is left out and stays clipped whatever this value is.
                         ohibx.LimitYToStackSegment = value;
-                        ohhqz.oterq(value);
+                        ohhqz.SetVisibilityOfYOutofBoundsValue(value);
                         Update(IndicatorUpdateFlags.Appearance);
                     });
                 }

@@ -19,10 +19,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         private void CreateSeriesObjects()
         {
-            ohhqz = new xwjxb(_owner, _xAxis, _yAxis);
-            ohhqz.oterp(Color);
-            ohhqz.oterq(LimitYToStackSegment);
-            _owner.edvwn.Add(ohhqz);
+            ohhqz = new ValueLabel(_owner, _xAxis, _yAxis);
+            ohhqz.SetValueLabelColor(Color);
+            ohhqz.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+            _owner._indicatorPanes.Add(ohhqz);
             _objectsConstructed = true;
         }
 
@@ -40,7 +40,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // Starts from the main Y axis and zero offset each time, so a source that changed
             // since the last run does not leave old settings behind.
             ohidz.AssignYAxisIndex = 0;
-            ohhqz.oterm(0);
+            ohhqz.SetAxis(0);
             _offset = 0;
             if (_sourceIndicator != null)
             {
@@ -56,7 +56,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 if (_sourceIndicator is SegmentIndicator)
                 {
                     ohidz.AssignYAxisIndex = _sourceIndicator.GetYAxisIndex();
-                    ohhqz.oterm(_sourceIndicator.GetYAxisIndex());
+                    ohhqz.SetAxis(_sourceIndicator.GetYAxisIndex());
                 }
                 _offset = _sourceIndicator._offset;
             }

@@ -18,7 +18,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
     {
         internal PointLineSeries mSerie;
         internal AxisX mXAxis;
-        internal AxisValueLabelPointer mMousePointer;
+        internal ValueLabel mMousePointer;
         internal int offset = 0;
         private const MovingAverageType DEFAULT_MOVINGAVERAGETYPE = MovingAverageType.None;
         private const string DEFAULT_TITLE = "Skewness";
@@ -42,7 +42,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             get { return mLineColor; }
             // Before the series exists only the field is stored. constructObjects applies it
             // later, so the value label picks up the color at construction.
-            set { mLineColor = value; if (mSerie != null) invokeChartAction(() => { ChartRoutines.UpdateLineAndPointStyle(mSerie, LineWidth, value); mMousePointer.Color = value; Update(IndicatorUpdateFlags.Appearance); }); }
+            set { mLineColor = value; if (mSerie != null) invokeChartAction(() => { ChartRoutines.UpdateLineAndPointStyle(mSerie, LineWidth, value); mMousePointer.SetValueLabelColor(value); Update(IndicatorUpdateFlags.Appearance); }); }
         }
 
         [Description("Gets or sets the width of the Skewness line.")]
@@ -64,7 +64,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     invokeChartAction(() =>
                     {
                         mSerie.LimitYToStackSegment = value;
-                        mMousePointer.StackValueLabels = value;
+                        mMousePointer.SetVisibilityOfYOutofBoundsValue(value);
                         Update(IndicatorUpdateFlags.Appearance);
                     });
             }
@@ -95,10 +95,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _yAxis.SetRange(0, 100);
             _yAxis.Title.Text = Title;
 
-            mMousePointer = new AxisValueLabelPointer(_owner, mXAxis, _yAxis);
-            mMousePointer.Color = LineColor;
-            mMousePointer.StackValueLabels = LimitYToStackSegment;
-            _owner.mPointers.Add(mMousePointer);
+            mMousePointer = new ValueLabel(_owner, mXAxis, _yAxis);
+            mMousePointer.SetValueLabelColor(LineColor);
+            mMousePointer.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+            _owner._indicatorPanes.Add(mMousePointer);
 
             // Set last so the flag is raised only after the series, axis and value label are all
             // in place.
@@ -108,7 +108,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         internal override void AttachToChart(TradingChart owner)
         {
             base.AttachToChart(owner);
-            mXAxis = _owner.xAxis;
+            mXAxis = _owner._xAxis;
             constructObjects();
         }
 
@@ -221,12 +221,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
                 mSerie.AddPoints(newXValues, yValues, false);
                 // With an empty yValues array this index is -1.
-                mMousePointer.setValue(yValues[yValues.Length - 1]);
+                mMousePointer.SetValueLabelPositionAndText(yValues[yValues.Length - 1]);
             }
             else
             {
                 // With no data the label is given double.MaxValue.
-                mMousePointer.setValue(double.MaxValue);
+                mMousePointer.SetValueLabelPositionAndText(double.MaxValue);
             }
 
             // Every indicator on the chart is notified so those using this one as a source can
@@ -238,7 +238,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         internal override void ApplyValueLabelStyle(ValueLabelType type)
         {
-            mMousePointer.Type = type;
+            mMousePointer.SetValueLabelType(type);
         }
     }
 }

@@ -30,7 +30,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         internal double _lineWidth = 2;
         internal bool _limitYToStackSegment = true;
         internal AxisX _axisX;
-        internal xwjxb _valueLabel;
+        internal ValueLabel _valueLabel;
         internal int _dataOffset;
         #endregion Fields
 
@@ -159,12 +159,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _series.AddPoints(points, yValues, false);
                 // Expects a non-empty yValues and an xValues at least as long; the label shows the
                 // newest reading.
-                _valueLabel.otero(yValues[yValues.Length - 1]);
+                _valueLabel.SetValueLabelPositionAndText(yValues[yValues.Length - 1]);
             }
             else
             {
                 // double.MaxValue is passed when there is no data instead of a real reading.
-                _valueLabel.otero(double.MaxValue);
+                _valueLabel.SetValueLabelPositionAndText(double.MaxValue);
             }
             // Every indicator on the owner is told, so indicators that use this one as a source
             // can recalculate.
@@ -192,11 +192,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // The Y axis starts at a fixed 0 to 100 range until data arrives.
             ohiev.SetRange(0, 100);
             ohiev.Title.Text = Title;
-            _valueLabel = new xwjxb(_owner, _axisX, ohiev);
-            _valueLabel.oterp(LineColor);
-            _valueLabel.oterq(LimitYToStackSegment);
+            _valueLabel = new ValueLabel(_owner, _axisX, ohiev);
+            _valueLabel.SetValueLabelColor(LineColor);
+            _valueLabel.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
             // The label is registered with the owner, and RemoveIndicator releases it again.
-            _owner.edvwn.Add(_valueLabel);
+            _owner._indicatorPanes.Add(_valueLabel);
             // The flag marks the graphical parts as ready.
             _objectsConstructed = true;
         }
@@ -223,7 +223,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // disposed series.
             _view.PointLineSeries.Remove(_series);
             _series.Dispose();
-            _valueLabel.oterl();
+            _valueLabel.Dispose();
             base.RemoveIndicator();
         }
 
@@ -234,7 +234,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         internal override void ApplyValueLabelStyle(ValueLabelType labelType)
         {
-            _valueLabel.otern(labelType);
+            _valueLabel.SetValueLabelType(labelType);
         }
 
         internal override int GetBufferSize(SeriesBaseXY series = null)
@@ -322,7 +322,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     qcipl(() =>
                     {
                         ChartRoutines.UpdateLineAndPointStyle(_series, LineWidth, value);
-                        _valueLabel.oterp(value);
+                        _valueLabel.SetValueLabelColor(value);
                         Update(IndicatorUpdateFlags.Appearance);
                     });
                 }
@@ -379,7 +379,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     qcipl(() =>
                     {
                         _series.LimitYToStackSegment = value;
-                        _valueLabel.oterq(value);
+                        _valueLabel.SetVisibilityOfYOutofBoundsValue(value);
                         Update(IndicatorUpdateFlags.Appearance);
                     });
                 }

@@ -31,7 +31,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         internal double _lineWidth = 2;
         internal bool _limitYToStackSegment = true;
         internal AxisX _axisX;
-        internal xwjxb _valueLabel;
+        internal ValueLabel _valueLabel;
         internal int _dataOffset;
         #endregion Fields
 
@@ -140,10 +140,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // The Y axis starts at a fixed 0 to 100 range until data arrives.
             ohiev.SetRange(0, 100);
             ohiev.Title.Text = Title;
-            _valueLabel = new xwjxb(_owner, _axisX, ohiev);
-            _valueLabel.oterp(LineColor);
-            _valueLabel.oterq(LimitYToStackSegment);
-            _owner.edvwn.Add(_valueLabel);
+            _valueLabel = new ValueLabel(_owner, _axisX, ohiev);
+            _valueLabel.SetValueLabelColor(LineColor);
+            _valueLabel.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+            _owner._indicatorPanes.Add(_valueLabel);
             _objectsConstructed = true;
         }
 
@@ -164,12 +164,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 }
                 _series.AddPoints(points, yValues, false);
                 // Requires at least one y value; the label shows the last one.
-                _valueLabel.otero(yValues[yValues.Length - 1]);
+                _valueLabel.SetValueLabelPositionAndText(yValues[yValues.Length - 1]);
             }
             else
             {
                 // Without data the label receives double.MaxValue.
-                _valueLabel.otero(double.MaxValue);
+                _valueLabel.SetValueLabelPositionAndText(double.MaxValue);
             }
             foreach (Indicator ind in _owner.Indicators)
             {
@@ -192,7 +192,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // The series is detached from the view before it is disposed.
             _view.PointLineSeries.Remove(_series);
             _series.Dispose();
-            _valueLabel.oterl();
+            _valueLabel.Dispose();
             base.RemoveIndicator();
         }
 
@@ -203,7 +203,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         internal override void ApplyValueLabelStyle(ValueLabelType labelType)
         {
-            _valueLabel.otern(labelType);
+            _valueLabel.SetValueLabelType(labelType);
         }
 
         internal override int GetBufferSize(SeriesBaseXY series = null)
@@ -289,7 +289,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     qcipl(() =>
                     {
                         ChartRoutines.UpdateLineAndPointStyle(_series, LineWidth, value);
-                        _valueLabel.oterp(value);
+                        _valueLabel.SetValueLabelColor(value);
                         Update(IndicatorUpdateFlags.Appearance);
                     });
                 }
@@ -344,7 +344,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     qcipl(() =>
                     {
                         _series.LimitYToStackSegment = value;
-                        _valueLabel.oterq(value);
+                        _valueLabel.SetVisibilityOfYOutofBoundsValue(value);
                         Update(IndicatorUpdateFlags.Appearance);
                     });
                 }

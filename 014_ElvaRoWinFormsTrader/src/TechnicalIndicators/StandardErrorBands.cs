@@ -21,9 +21,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 		private PointLineSeries _middleLine;
 
 		// markers
-		internal xwjxb _markerUpper;
-		internal xwjxb _markerMiddle;
-		internal xwjxb _markerLower;
+		internal ValueLabel _markerUpper;
+		internal ValueLabel _markerMiddle;
+		internal ValueLabel _markerLower;
 
 		// definition
 
@@ -197,9 +197,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                         _upperLowerBand.LineStyleHigh.Color = _lineColor;
                         _upperLowerBand.LineStyleLow.Color = _lineColor;
                         ChartRoutines.UpdateLineAndPointStyle(_middleLine, LineWidth, _lineColor);
-                        _markerUpper.oterp(_lineColor);
-                        _markerMiddle.oterp(_lineColor);
-                        _markerLower.oterp(_lineColor);
+                        _markerUpper.SetValueLabelColor(_lineColor);
+                        _markerMiddle.SetValueLabelColor(_lineColor);
+                        _markerLower.SetValueLabelColor(_lineColor);
                         Update(IndicatorUpdateFlags.Appearance);
                     });
                 }
@@ -270,9 +270,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                         _upperLowerBand.LimitYToStackSegment = _limitYToSegment;
                         _middleLine.LimitYToStackSegment = _limitYToSegment;
 
-                        _markerUpper.oterq(_limitYToSegment);
-                        _markerMiddle.oterq(_limitYToSegment);
-                        _markerLower.oterq(_limitYToSegment);
+                        _markerUpper.SetVisibilityOfYOutofBoundsValue(_limitYToSegment);
+                        _markerMiddle.SetVisibilityOfYOutofBoundsValue(_limitYToSegment);
+                        _markerLower.SetVisibilityOfYOutofBoundsValue(_limitYToSegment);
 
                         Update(IndicatorUpdateFlags.Appearance);
                     });
@@ -310,7 +310,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 		{
 			base.AttachToChart(owner);
 			_xAxis = _owner._xAxis;
-			_yAxis = _owner.cjunq(this);
+			_yAxis = _owner.GetYAxis(this);
 			CreateSeries();
 		}
 
@@ -359,20 +359,20 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			_upperLowerBand.LimitYToStackSegment = (_middleLine.LimitYToStackSegment = LimitYToStackSegment);
 
 			// markers
-			_markerUpper = new xwjxb(_owner, _xAxis, _yAxis);
-			_markerUpper.oterp(LineColor);
-			_markerUpper.oterq(LimitYToStackSegment);
-			_owner.edvwn.Add(_markerUpper);
+			_markerUpper = new ValueLabel(_owner, _xAxis, _yAxis);
+			_markerUpper.SetValueLabelColor(LineColor);
+			_markerUpper.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+			_owner._indicatorPanes.Add(_markerUpper);
 
-			_markerMiddle = new xwjxb(_owner, _xAxis, _yAxis);
-			_markerMiddle.oterp(LineColor);
-			_markerMiddle.oterq(LimitYToStackSegment);
-			_owner.edvwn.Add(_markerMiddle);
+			_markerMiddle = new ValueLabel(_owner, _xAxis, _yAxis);
+			_markerMiddle.SetValueLabelColor(LineColor);
+			_markerMiddle.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+			_owner._indicatorPanes.Add(_markerMiddle);
 
-			_markerLower = new xwjxb(_owner, _xAxis, _yAxis);
-			_markerLower.oterp(LineColor);
-			_markerLower.oterq(LimitYToStackSegment);
-			_owner.edvwn.Add(_markerLower);
+			_markerLower = new ValueLabel(_owner, _xAxis, _yAxis);
+			_markerLower.SetValueLabelColor(LineColor);
+			_markerLower.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+			_owner._indicatorPanes.Add(_markerLower);
 
 			// This flag is set only after all series and markers exist.
 			_objectsConstructed = true;
@@ -428,9 +428,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			_view.PointLineSeries.Remove(_middleLine);
 			_middleLine.Dispose();
 
-			_markerUpper.oterl();
-			_markerMiddle.oterl();
-			_markerLower.oterl();
+			_markerUpper.Dispose();
+			_markerMiddle.Dispose();
+			_markerLower.Dispose();
 
 			base.RemoveIndicator();
 		}
@@ -447,9 +447,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			int initialSize = sourceValues.Length;
 			_upperLowerBand.AssignYAxisIndex = 0;
 			_middleLine.AssignYAxisIndex = 0;
-			_markerUpper.oterm(0);
-			_markerMiddle.oterm(0);
-			_markerLower.oterm(0);
+			_markerUpper.SetAxis(0);
+			_markerMiddle.SetAxis(0);
+			_markerLower.SetAxis(0);
 			_offset = 0;
 
 			if (_sourceIndicator != null)
@@ -470,9 +470,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 				{
 					_upperLowerBand.AssignYAxisIndex = _sourceIndicator.GetYAxisIndex();
 					_middleLine.AssignYAxisIndex = _sourceIndicator.GetYAxisIndex();
-					_markerUpper.oterm(_sourceIndicator.GetYAxisIndex());
-					_markerMiddle.oterm(_sourceIndicator.GetYAxisIndex());
-					_markerLower.oterm(_sourceIndicator.GetYAxisIndex());
+					_markerUpper.SetAxis(_sourceIndicator.GetYAxisIndex());
+					_markerMiddle.SetAxis(_sourceIndicator.GetYAxisIndex());
+					_markerLower.SetAxis(_sourceIndicator.GetYAxisIndex());
 				}
 
 				// Offsets add up along a chain of indicators, so this indicator starts from the
@@ -547,17 +547,17 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 				_upperLowerBand.Points = points;
 				// Each marker shows the newest value of its line, which requires the arrays to be
 				// non-empty.
-				_markerUpper.otero(upperLowerSource[upperLowerSource.Length - 1]);
-				_markerMiddle.otero(middleLineValues[middleLineValues.Length - 1]);
-				_markerLower.otero(lowerBandSource[lowerBandSource.Length - 1]);
+				_markerUpper.SetValueLabelPositionAndText(upperLowerSource[upperLowerSource.Length - 1]);
+				_markerMiddle.SetValueLabelPositionAndText(middleLineValues[middleLineValues.Length - 1]);
+				_markerLower.SetValueLabelPositionAndText(lowerBandSource[lowerBandSource.Length - 1]);
 			}
 			else
 			{
 				// With no data the markers are given double.MaxValue rather than being left at an
 				// older value.
-				_markerUpper.otero(double.MaxValue);
-				_markerMiddle.otero(double.MaxValue);
-				_markerLower.otero(double.MaxValue);
+				_markerUpper.SetValueLabelPositionAndText(double.MaxValue);
+				_markerMiddle.SetValueLabelPositionAndText(double.MaxValue);
+				_markerLower.SetValueLabelPositionAndText(double.MaxValue);
 			}
 			// Every indicator on the chart is told that this one changed, so indicators using it
 			// as a source can recalculate.
@@ -569,9 +569,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
 		internal override void ApplyValueLabelStyle(ValueLabelType valueType)
 		{
-			_markerUpper.otern(valueType);
-			_markerMiddle.otern(valueType);
-			_markerLower.otern(valueType);
+			_markerUpper.SetValueLabelType(valueType);
+			_markerMiddle.SetValueLabelType(valueType);
+			_markerLower.SetValueLabelType(valueType);
 		}
 
 		#endregion

@@ -14,7 +14,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         #region Fields
         internal PointLineSeries _oscillatorSeries, _movingAverageSeries;
         internal AxisX _indicatorAxisX;
-        internal OscillatorIndicatorOverboughtOversoldValueLabel _oscillatorOverboughtLabel, _oscillatorOversoldLabel;
+        internal ValueLabel _oscillatorOverboughtLabel, _oscillatorOversoldLabel;
         internal int _oscillatorOffset, _movingAverageOffset;
         private const MovingAverageType DefaultOscillatorMovingAverage = MovingAverageType.ExponentialMovingAverage;
         private const MovingAverageType DefaultMovingAverageMovingAverage = MovingAverageType.ExponentialMovingAverage;
@@ -77,15 +77,15 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
             // Each label's color follows the line whose latest value it shows: %K for this one and
             // %D for the next, not the overbought or oversold colors.
-            _oscillatorOverboughtLabel = new OscillatorIndicatorOverboughtOversoldValueLabel(_owner, _indicatorAxisX, _axisY);
-            _oscillatorOverboughtLabel.SetColor(OscillatorLineColor);
-            _oscillatorOverboughtLabel.SetLimitYToStackSegment(LimitYToStackSegment);
-            _owner._valueLabels.Add(_oscillatorOverboughtLabel);
+            _oscillatorOverboughtLabel = new ValueLabel(_owner, _indicatorAxisX, _axisY);
+            _oscillatorOverboughtLabel.SetValueLabelColor(OscillatorLineColor);
+            _oscillatorOverboughtLabel.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+            _owner._indicatorPanes.Add(_oscillatorOverboughtLabel);
 
-            _oscillatorOversoldLabel = new OscillatorIndicatorOverboughtOversoldValueLabel(_owner, _indicatorAxisX, _axisY);
+            _oscillatorOversoldLabel = new ValueLabel(_owner, _indicatorAxisX, _axisY);
             _oscillatorOversoldLabel.SetColor(MovingAverageLineColor);
             _oscillatorOversoldLabel.SetLimitYToStackSegment(LimitYToStackSegment);
-            _owner._valueLabels.Add(_oscillatorOversoldLabel);
+            _owner._indicatorPanes.Add(_oscillatorOversoldLabel);
 
             // Ticks are built only after _axisY is set up here. Earlier level changes are only
             // stored in fields and reach the axis through this call.
@@ -115,7 +115,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             base.AttachToChart(view);
             // The indicator X axis must be taken from the owner before the series are built,
             // because the series are created on that axis.
-            _indicatorAxisX = _owner._axisXindicator;
+            _indicatorAxisX = _owner._xAxis;
             ConstructObjects();
         }
 
@@ -257,11 +257,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 }
                 else
                     _oscillatorOversoldLabel.SetValue(double.MaxValue);
-                _oscillatorOverboughtLabel.SetValue(osc[osc.Length - 1]);
+                _oscillatorOverboughtLabel.SetValueLabelPositionAndText(osc[osc.Length - 1]);
             }
             else
             {
-                _oscillatorOverboughtLabel.SetValue(double.MaxValue);
+                _oscillatorOverboughtLabel.SetValueLabelPositionAndText(double.MaxValue);
                 _oscillatorOversoldLabel.SetValue(double.MaxValue);
             }
 
@@ -277,7 +277,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         internal override void ApplyValueLabelStyle(ValueLabelType value)
         {
-            _oscillatorOverboughtLabel.SetValueType(value);
+            _oscillatorOverboughtLabel.SetValueLabelType(value);
             _oscillatorOversoldLabel.SetValueType(value);
         }
         #endregion
@@ -389,7 +389,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 // The line and its matching value label are recolored together, and only after
                 // construction. Before that, ConstructObjects picks up the stored field.
                 if (_oscillatorSeries != null)
-                    UpdateValue(delegate() { ElvaRo.WinForms.Trader.Routines.ChartRoutines.UpdateLineAndPointStyle(_oscillatorSeries, LineWidth, value); _oscillatorOverboughtLabel.SetColor(value); Update(IndicatorUpdateFlags.Appearance); });
+                    UpdateValue(delegate() { ElvaRo.WinForms.Trader.Routines.ChartRoutines.UpdateLineAndPointStyle(_oscillatorSeries, LineWidth, value); _oscillatorOverboughtLabel.SetValueLabelColor(value); Update(IndicatorUpdateFlags.Appearance); });
             }
         }
         [Description("Gets or sets the color of the moving average line.")]
@@ -458,7 +458,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     {
                         _oscillatorSeries.LimitYToStackSegment = value;
                         _movingAverageSeries.LimitYToStackSegment = value;
-                        _oscillatorOverboughtLabel.SetLimitYToStackSegment(value);
+                        _oscillatorOverboughtLabel.SetVisibilityOfYOutofBoundsValue(value);
                         _oscillatorOversoldLabel.SetLimitYToStackSegment(value);
                         Update(IndicatorUpdateFlags.Appearance);
                     });

@@ -23,8 +23,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
     internal AxisX _xAxis = null;
 
-    internal RangeConfigurer _rangeOscillator = null;
-    internal RangeConfigurer _rangeMovingAverage = null;
+    internal ValueLabel _rangeOscillator = null;
+    internal ValueLabel _rangeMovingAverage = null;
     #endregion
 
     internal int _calculationOffset = 0;
@@ -133,7 +133,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
           Invoke(() =>
           {
             ChartRoutines.UpdateLineAndPointStyle(_dataSeriesOscillator, LineWidth, _oscillatorLineColor);
-            _rangeOscillator.CreateMarker(_oscillatorLineColor);
+            _rangeOscillator.SetValueLabelColor(_oscillatorLineColor);
             Update(IndicatorUpdateFlags.Appearance);
           });
       }
@@ -154,7 +154,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
           Invoke(() =>
           {
             ChartRoutines.UpdateLineAndPointStyle(_dataSeriesMovingAverage, LineWidth, _movingAverageLineColor);
-            _rangeMovingAverage.CreateMarker(_movingAverageLineColor);
+            _rangeMovingAverage.SetValueLabelColor(_movingAverageLineColor);
             Update(IndicatorUpdateFlags.Appearance);
           });
       }
@@ -237,8 +237,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
           Invoke(() =>
           {
             _dataSeriesOscillator.LimitYToStackSegment = _dataSeriesMovingAverage.LimitYToStackSegment = LimitYToStackSegment;
-            _rangeOscillator.SetClipRangeToSegment(LimitYToStackSegment);
-            _rangeMovingAverage.SetClipRangeToSegment(LimitYToStackSegment);
+            _rangeOscillator.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+            _rangeMovingAverage.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
             Update(IndicatorUpdateFlags.Appearance);
           });
       }
@@ -293,15 +293,15 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
       // the normal ticks.
       _yAxis.CustomTicksEnabled = true;
 
-      _rangeOscillator = new RangeConfigurer(_owner, _xAxis, _yAxis);
-      _rangeOscillator.CreateMarker(OscillatorLineColor);
-      _rangeOscillator.SetClipRangeToSegment(LimitYToStackSegment);
-      _owner._rangeConfigurers.Add(_rangeOscillator);
+      _rangeOscillator = new ValueLabel(_owner, _xAxis, _yAxis);
+      _rangeOscillator.SetValueLabelColor(OscillatorLineColor);
+      _rangeOscillator.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+      _owner._indicatorPanes.Add(_rangeOscillator);
 
-      _rangeMovingAverage = new RangeConfigurer(_owner, _xAxis, _yAxis);
-      _rangeMovingAverage.CreateMarker(MovingAverageLineColor);
-      _rangeMovingAverage.SetClipRangeToSegment(LimitYToStackSegment);
-      _owner._rangeConfigurers.Add(_rangeMovingAverage);
+      _rangeMovingAverage = new ValueLabel(_owner, _xAxis, _yAxis);
+      _rangeMovingAverage.SetValueLabelColor(MovingAverageLineColor);
+      _rangeMovingAverage.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+      _owner._indicatorPanes.Add(_rangeMovingAverage);
 
       ConstructRangeMarks();
 
@@ -458,21 +458,21 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
           _dataSeriesMovingAverage.AddPoints(xValues2, movingAverageValues, false);
 
-          _rangeMovingAverage.UpdateRange(movingAverageValues[movingAverageValues.Length - 1]);
+          _rangeMovingAverage.SetValueLabelPositionAndText(movingAverageValues[movingAverageValues.Length - 1]);
         }
         else
         {
           // double.MaxValue is passed when there is no value for the range marker.
-          _rangeMovingAverage.UpdateRange(double.MaxValue);
+          _rangeMovingAverage.SetValueLabelPositionAndText(double.MaxValue);
         }
         // The range marker follows the most recent %K value; this assumes oscillatorValues is not
         // empty.
-        _rangeOscillator.UpdateRange(oscillatorValues[oscillatorValues.Length - 1]);
+        _rangeOscillator.SetValueLabelPositionAndText(oscillatorValues[oscillatorValues.Length - 1]);
       }
       else
       {
-        _rangeOscillator.UpdateRange(double.MaxValue);
-        _rangeMovingAverage.UpdateRange(double.MaxValue);
+        _rangeOscillator.SetValueLabelPositionAndText(double.MaxValue);
+        _rangeMovingAverage.SetValueLabelPositionAndText(double.MaxValue);
       }
 
       // Every indicator on the chart is told this one changed, so indicators that use it as their
@@ -487,8 +487,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
     internal override void ApplyValueLabelStyle(ValueLabelType labelType)
     {
-      _rangeOscillator.UpdateMarkerLabelType(labelType);
-      _rangeMovingAverage.UpdateMarkerLabelType(labelType);
+      _rangeOscillator.SetValueLabelType(labelType);
+      _rangeMovingAverage.SetValueLabelType(labelType);
     }
   }
 }

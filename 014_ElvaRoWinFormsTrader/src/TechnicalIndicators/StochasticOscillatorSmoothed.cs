@@ -18,8 +18,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         internal PointLineSeries oscillatorLine;
         internal PointLineSeries maLine;
         internal AxisX dateTimeAxis;
-        internal xwjxb oscillatorCrossLine;
-        internal xwjxb maCrossLine;
+        internal ValueLabel oscillatorCrossLine;
+        internal ValueLabel maCrossLine;
 
         internal int oscillatorDataOffset;
         internal int oscillatorIndicatorOffset;
@@ -118,15 +118,15 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
             // Each cross line takes the colour and clipping of its series. The property setters
             // later keep them in sync.
-            oscillatorCrossLine = new xwjxb(this._owner, this.dateTimeAxis, this.ohiev);
-            oscillatorCrossLine.oterp(OscillatorLineColor);
-            oscillatorCrossLine.oterq(LimitYToStackSegment);
-            _owner.edvwn.Add(oscillatorCrossLine);
+            oscillatorCrossLine = new ValueLabel(this._owner, this.dateTimeAxis, this.ohiev);
+            oscillatorCrossLine.SetValueLabelColor(OscillatorLineColor);
+            oscillatorCrossLine.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+            _owner._indicatorPanes.Add(oscillatorCrossLine);
 
-            maCrossLine = new xwjxb(this._owner, this.dateTimeAxis, this.ohiev);
-            maCrossLine.oterp(MovingAverageLineColor);
-            maCrossLine.oterq(LimitYToStackSegment);
-            _owner.edvwn.Add(maCrossLine);
+            maCrossLine = new ValueLabel(this._owner, this.dateTimeAxis, this.ohiev);
+            maCrossLine.SetValueLabelColor(MovingAverageLineColor);
+            maCrossLine.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+            _owner._indicatorPanes.Add(maCrossLine);
 
             this.UpdateCustomTicks();
 
@@ -186,8 +186,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             this._view.PointLineSeries.Remove(maLine);
             maLine.Dispose();
 
-            this.oscillatorCrossLine.oterl();
-            this.maCrossLine.oterl();
+            this.oscillatorCrossLine.Dispose();
+            this.maCrossLine.Dispose();
 
             base.RemoveIndicator();
         }
@@ -358,17 +358,17 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     maLine.AddPoints(maX, maY, false);
                     // The cross line marks the last %D value. Double.MaxValue in the other
                     // branches is passed when there is no last value.
-                    this.maCrossLine.otero(maY[maY.Length - 1]);
+                    this.maCrossLine.SetValueLabelPositionAndText(maY[maY.Length - 1]);
                 }
                 else
-                    this.maCrossLine.otero(Double.MaxValue);
+                    this.maCrossLine.SetValueLabelPositionAndText(Double.MaxValue);
 
-                this.oscillatorCrossLine.otero(oscillatorY[oscillatorY.Length - 1]);
+                this.oscillatorCrossLine.SetValueLabelPositionAndText(oscillatorY[oscillatorY.Length - 1]);
             }
             else
             {
-                this.oscillatorCrossLine.otero(Double.MaxValue);
-                this.maCrossLine.otero(Double.MaxValue);
+                this.oscillatorCrossLine.SetValueLabelPositionAndText(Double.MaxValue);
+                this.maCrossLine.SetValueLabelPositionAndText(Double.MaxValue);
             }
 
             // Update other indicators
@@ -391,8 +391,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// </summary>
         internal override void ApplyValueLabelStyle(ValueLabelType type)
         {
-            oscillatorCrossLine.otern(type);
-            maCrossLine.otern(type);
+            oscillatorCrossLine.SetValueLabelType(type);
+            maCrossLine.SetValueLabelType(type);
         }
 
 
@@ -546,7 +546,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                         // Uses value rather than the field, which gives the same colour since the
                         // field was just set.
                         ChartRoutines.UpdateLineAndPointStyle(oscillatorLine, LineWidth, value);
-                        oscillatorCrossLine.oterp(value);
+                        oscillatorCrossLine.SetValueLabelColor(value);
                         this.Update(IndicatorUpdateFlags.Appearance);
                     }
                    ));
@@ -565,7 +565,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     qcipl(new Action(() =>
                     {
                         ChartRoutines.UpdateLineAndPointStyle(maLine, LineWidth, value);
-                        maCrossLine.oterp(value);
+                        maCrossLine.SetValueLabelColor(value);
                         this.Update(IndicatorUpdateFlags.Appearance);
                     }
                     ));
@@ -638,8 +638,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     qcipl(new Action(() =>
                     {
                         oscillatorLine.LimitYToStackSegment = maLine.LimitYToStackSegment = value;
-                        oscillatorCrossLine.oterq(value);
-                        maCrossLine.oterq(value);
+                        oscillatorCrossLine.SetVisibilityOfYOutofBoundsValue(value);
+                        maCrossLine.SetVisibilityOfYOutofBoundsValue(value);
                         this.Update(IndicatorUpdateFlags.Appearance);
                     }));
                 }

@@ -18,9 +18,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         #region Private fields.
         internal HighLowSeries ohhsr;
         internal PointLineSeries ohhup;
-        internal HighlightingLine ohhsv;
-        internal HighlightingLine ohhuq;
-        internal HighlightingLine ohhsw;
+        internal ValueLabel ohhsv;
+        internal ValueLabel ohhuq;
+        internal ValueLabel ohhsw;
         
         internal int ohhxk = 20;
         internal int ohhxl = 10;
@@ -51,7 +51,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             base.AttachToChart(chart);
             _xAxis = _owner._xAxis;
-            _yAxis = _owner.cjunq(this);
+            _yAxis = _owner.GetYAxis(this);
             ConstructSeries();
         }
         private void ConstructSeries()
@@ -88,18 +88,18 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // Both series share the clipping setting so the band and the middle line are hidden
             // together.
             ohhsr.LimitYToStackSegment = ohhup.LimitYToStackSegment = LimitYToStackSegment; // This is to keep the stack hidden along the series
-            ohhsv = new HighlightingLine(_owner, _xAxis, _yAxis);
-            ohhsv.oterp(LineColor);
-            ohhsv.oterq(LimitYToStackSegment);
-            _owner.edvwn.Add(ohhsv);
-            ohhuq = new HighlightingLine(_owner, _xAxis, _yAxis);
-            ohhuq.oterp(LineColor);
-            ohhuq.oterq(LimitYToStackSegment);
-            _owner.edvwn.Add(ohhuq);
-            ohhsw = new HighlightingLine(_owner, _xAxis, _yAxis);
-            ohhsw.oterp(LineColor);
-            ohhsw.oterq(LimitYToStackSegment);
-            _owner.edvwn.Add(ohhsw);
+            ohhsv = new ValueLabel(_owner, _xAxis, _yAxis);
+            ohhsv.SetValueLabelColor(LineColor);
+            ohhsv.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+            _owner._indicatorPanes.Add(ohhsv);
+            ohhuq = new ValueLabel(_owner, _xAxis, _yAxis);
+            ohhuq.SetValueLabelColor(LineColor);
+            ohhuq.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+            _owner._indicatorPanes.Add(ohhuq);
+            ohhsw = new ValueLabel(_owner, _xAxis, _yAxis);
+            ohhsw.SetValueLabelColor(LineColor);
+            ohhsw.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+            _owner._indicatorPanes.Add(ohhsw);
             // The property setters check the series for null rather than this flag before touching
             // them.
             _objectsConstructed = true;
@@ -161,9 +161,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _view.PointLineSeries.Remove(ohhup);
             ohhup.Dispose();
 
-            ohhsv.oterl();
-            ohhuq.oterl();
-            ohhsw.oterl();
+            ohhsv.Dispose();
+            ohhuq.Dispose();
+            ohhsw.Dispose();
             // The base cleanup runs last, after this indicator's own parts are gone.
             base.RemoveIndicator();
             
@@ -182,9 +182,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // segment source does not stick after the source changes.
             ohhup.AssignYAxisIndex = 0;
             ohhsr.AssignYAxisIndex = 0;
-            ohhuq.oterm(0);
-            ohhsv.oterm(0);
-            ohhsw.oterm(0);
+            ohhuq.SetAxis(0);
+            ohhsv.SetAxis(0);
+            ohhsw.SetAxis(0);
             _offset = 0;
 
             if (_sourceIndicator != null)
@@ -200,9 +200,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 {
                     ohhup.AssignYAxisIndex = _sourceIndicator.GetYAxisIndex();
                     ohhsr.AssignYAxisIndex = _sourceIndicator.GetYAxisIndex();
-                    ohhuq.oterm(_sourceIndicator.GetYAxisIndex());
-                    ohhsv.oterm(_sourceIndicator.GetYAxisIndex());
-                    ohhsw.oterm(_sourceIndicator.GetYAxisIndex());
+                    ohhuq.SetAxis(_sourceIndicator.GetYAxisIndex());
+                    ohhsv.SetAxis(_sourceIndicator.GetYAxisIndex());
+                    ohhsw.SetAxis(_sourceIndicator.GetYAxisIndex());
                 }
                 // The source's own shift is inherited so both indicators line up on the X axis.
                 _offset = _sourceIndicator._offset;
@@ -279,17 +279,17 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 ohhsr.Points = points;
                 // The highlighting lines mark the last value of each band. An empty but non-null
                 // array would fail here, so callers pass either null or at least one value.
-                ohhsv.otero(yUpper[yUpper.Length - 1]);
-                ohhuq.otero(yMiddle[yMiddle.Length - 1]);
-                ohhsw.otero(yLower[yLower.Length - 1]);
+                ohhsv.SetValueLabelPositionAndText(yUpper[yUpper.Length - 1]);
+                ohhuq.SetValueLabelPositionAndText(yMiddle[yMiddle.Length - 1]);
+                ohhsw.SetValueLabelPositionAndText(yLower[yLower.Length - 1]);
             }
             else
             {
                 // MaxValue serves as the "nothing to show" level for the highlighting lines when
                 // there is no data.
-                ohhsv.otero(double.MaxValue);
-                ohhuq.otero(double.MaxValue);
-                ohhsw.otero(double.MaxValue);
+                ohhsv.SetValueLabelPositionAndText(double.MaxValue);
+                ohhuq.SetValueLabelPositionAndText(double.MaxValue);
+                ohhsw.SetValueLabelPositionAndText(double.MaxValue);
             }
             // Every indicator is told this one changed, so indicators using it as a source can
             // recalculate.
@@ -300,9 +300,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         }
         internal override void ApplyValueLabelStyle(ValueLabelType label)
         {
-            ohhsv.otern(label);
-            ohhuq.otern(label);
-            ohhsw.otern(label);
+            ohhsv.SetValueLabelType(label);
+            ohhuq.SetValueLabelType(label);
+            ohhsw.SetValueLabelType(label);
         }
         #endregion
         #region Properties.
@@ -434,9 +434,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     // The middle line's color is changed through the shared routine so its points
                     // match its line.
                     ChartRoutines.UpdateLineAndPointStyle(ohhup, LineWidth, value);
-                    ohhsv.oterp(value);
-                    ohhuq.oterp(value);
-                    ohhsw.oterp(value);
+                    ohhsv.SetValueLabelColor(value);
+                    ohhuq.SetValueLabelColor(value);
+                    ohhsw.SetValueLabelColor(value);
                     Update(IndicatorUpdateFlags.Appearance);
                 }); }
         }
@@ -495,9 +495,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     ohhup.LimitYToStackSegment = value;
                     // The highlighting lines follow the same clipping as the series so markers do
                     // not show outside the segment where the lines are hidden.
-                    ohhsv.oterq(value);
-                    ohhuq.oterq(value);
-                    ohhsw.oterq(value);
+                    ohhsv.SetVisibilityOfYOutofBoundsValue(value);
+                    ohhuq.SetVisibilityOfYOutofBoundsValue(value);
+                    ohhsw.SetVisibilityOfYOutofBoundsValue(value);
                     Update(IndicatorUpdateFlags.Appearance);
                 });
             }

@@ -14,7 +14,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
     public class SuperTrend : Indicator
     {
         internal HighLowSeries highLowSeries;
-        internal IndicatorValueLabel l_Last;
+        internal ValueLabel l_Last;
         internal List<PointLineSeries> pointLineSeries = new List<PointLineSeries>();
 
         internal double[] segment;
@@ -48,8 +48,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             base.AttachToChart(ownerTradingChart);
 
-            _xAxis = _owner.visibleAxisX;
-            _yAxis = _owner.GetIndicatorAssignAxis(this);
+            _xAxis = _owner._xAxis;
+            _yAxis = _owner.GetYAxis(this);
 
             CreateInitialObjects();
         }
@@ -94,10 +94,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             highLowSeries.LimitYToStackSegment = LimitYToStackSegment;
 
             /// Value Label
-            l_Last = new IndicatorValueLabel(_owner, _xAxis, _yAxis);
-            l_Last.SetColor(UpperLineColor);
-            l_Last.SetLimitYToStackSegment(LimitYToStackSegment);
-            _owner.indicatorValueLabels.Add(l_Last);
+            l_Last = new ValueLabel(_owner, _xAxis, _yAxis);
+            l_Last.SetValueLabelColor(UpperLineColor);
+            l_Last.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+            _owner._indicatorPanes.Add(l_Last);
 
             _objectsConstructed = true;
         }
@@ -148,7 +148,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             foreach (PointLineSeries pls in pointLineSeries)
                 pls.AssignYAxisIndex = 0;
             highLowSeries.AssignYAxisIndex = 0;
-            l_Last.SetAxisIndex(0);
+            l_Last.SetAxis(0);
 
             _offset = 0;
             if (_sourceIndicator != null)
@@ -168,7 +168,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                         pls.AssignYAxisIndex = _sourceIndicator.GetDefaultAxisIndex();
 
                     highLowSeries.AssignYAxisIndex = _sourceIndicator.GetDefaultAxisIndex();
-                    l_Last.SetAxisIndex(_sourceIndicator.GetDefaultAxisIndex());
+                    l_Last.SetAxis(_sourceIndicator.GetDefaultAxisIndex());
                 }
 
                 _offset = _sourceIndicator._offset;
@@ -294,18 +294,18 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
                 // This needs at least one value. An empty result array makes both this index and
                 // pointLineSeries[Count - 1] below throw.
-                l_Last.SetValue(allYValues[allYValues.Length-1]);
+                l_Last.SetValueLabelPositionAndText(allYValues[allYValues.Length-1]);
                 // The label colour follows the last series' line colour, not a stored trend flag.
                 // It only works while UpperLineColor and LowerLineColor differ.
                 if (pointLineSeries[pointLineSeries.Count-1].LineStyle.Color == UpperLineColor)
-                    l_Last.SetColor(UpperLineColor);
+                    l_Last.SetValueLabelColor(UpperLineColor);
                 else
-                    l_Last.SetColor(LowerLineColor);
+                    l_Last.SetValueLabelColor(LowerLineColor);
             }
             else
             {
                 // With no data, double.MaxValue is passed to the label in place of a value.
-                l_Last.SetValue(double.MaxValue);
+                l_Last.SetValueLabelPositionAndText(double.MaxValue);
             }
 
             // Every indicator on the chart is given this SuperTrend after each redraw, so code
@@ -317,7 +317,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         }
         internal override void ApplyValueLabelStyle(ValueLabelType vlt)
         {
-            l_Last.SetValueType(vlt);
+            l_Last.SetValueLabelType(vlt);
         }
 
         #region Properties
@@ -412,7 +412,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 // The label only takes the new colour if the last drawn segment currently uses the
                 // old upper colour. This check must run before _upperLineColor is overwritten.
                 if (pointLineSeries.Count > 0 && pointLineSeries[pointLineSeries.Count - 1].LineStyle.Color == _upperLineColor)
-                    l_Last.SetColor(v);
+                    l_Last.SetValueLabelColor(v);
 
                 _upperLineColor = v;
                 if (highLowSeries != null)
@@ -447,7 +447,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 // Same as in UpperLineColor: the label is recoloured only if the last segment used
                 // the old lower colour, so this check runs before the field changes.
                 if (pointLineSeries.Count > 0 && pointLineSeries[pointLineSeries.Count - 1].LineStyle.Color == _lowerLineColor)
-                    l_Last.SetColor(v);
+                    l_Last.SetValueLabelColor(v);
 
                 _lowerLineColor = v;
                 if (highLowSeries != null)
@@ -536,7 +536,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     QueueAction(delegate
                     {
                         highLowSeries.LimitYToStackSegment = value;
-                        l_Last.SetLimitYToStackSegment(value);
+                        l_Last.SetVisibilityOfYOutofBoundsValue(value);
                         Update(IndicatorUpdateFlags.Appearance);
                     });
                 }

@@ -29,7 +29,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// </summary>
         internal PointLineSeries _pointLineSeries;
         internal AxisX _xAxis;
-        internal LimitYToStackSegmentController _limitYController;
+        internal ValueLabel _limitYController;
         /// <summary>
         /// Number of leading input bars that have no Swing Index value, so the first result point
         /// is drawn that many bars to the right.
@@ -83,10 +83,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
             _yAxis.Title.Text = Title;
 
-            _limitYController = new LimitYToStackSegmentController(_owner, _xAxis, _yAxis);
-            _limitYController.SetLineColor(LineColor);
-            _limitYController.SetLimitYToStackSegment(LimitYToStackSegment);
-            _owner.LimitYToStackSegmentObjects.Add(_limitYController);
+            _limitYController = new ValueLabel(_owner, _xAxis, _yAxis);
+            _limitYController.SetValueLabelColor(LineColor);
+            _limitYController.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+            _owner._indicatorPanes.Add(_limitYController);
 
             _objectsConstructed = true;
         }
@@ -99,7 +99,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             base.AttachToChart(owner);
 
-            _xAxis = _owner._mainXAxis;
+            _xAxis = _owner._xAxis;
             InitializeObjects();
         }
 
@@ -116,7 +116,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             }
 
             // Called without a null check, so this method must only run after InitializeIndicator.
-            _limitYController.DestroyController();
+            _limitYController.Dispose();
 
             base.RemoveIndicator();
         }
@@ -225,12 +225,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 }
                 _pointLineSeries.AddPoints(xVals, y, false);
                 // The controller is given the last value. An empty y would fail at this point.
-                _limitYController.Update(y[y.Length - 1]);
+                _limitYController.SetValueLabelPositionAndText(y[y.Length - 1]);
             }
             else
             {
                 // With no data, the controller receives Double.MaxValue as a placeholder value.
-                _limitYController.Update(Double.MaxValue);
+                _limitYController.SetValueLabelPositionAndText(Double.MaxValue);
             }
             // Other indicators are notified before this indicator's own update, so anything fed
             // from this one can recompute from the new values.
@@ -243,7 +243,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         internal override void ApplyValueLabelStyle(ValueLabelType plotterType)
         {
-            _limitYController.UpdateAxisTitlePlacement(plotterType);
+            _limitYController.SetValueLabelType(plotterType);
         }
         #endregion
 
@@ -288,7 +288,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                                             {
                                                 ChartRoutines.UpdateLineAndPointStyle(_pointLineSeries, LineWidth,
                                                     value);
-                                                _limitYController.SetLineColor(value);
+                                                _limitYController.SetValueLabelColor(value);
                                                 Update(IndicatorUpdateFlags.Appearance);
                                             });
                 }
@@ -338,7 +338,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     _owner.InvokeIfRequired(() =>
                                             {
                                                 _pointLineSeries.LimitYToStackSegment = value;
-                                                _limitYController.SetLimitYToStackSegment(value);
+                                                _limitYController.SetVisibilityOfYOutofBoundsValue(value);
                                                 Update(IndicatorUpdateFlags.Appearance);
                                             });
                 }

@@ -39,10 +39,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             // Builds the clipping controller for the line owned by the base class. _xAxis and
             // _yAxis must already be set by base initialization.
-            _limitYController = new LimitYToStackSegmentController(_owner, _xAxis, _yAxis);
-            _limitYController.SetLineColor(Color);
-            _limitYController.SetLimitYToStackSegment(LimitYToStackSegment);
-            _owner.LimitYToStackSegmentObjects.Add(_limitYController);
+            _limitYController = new ValueLabel(_owner, _xAxis, _yAxis);
+            _limitYController.SetValueLabelColor(Color);
+            _limitYController.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+            _owner._indicatorPanes.Add(_limitYController);
             _objectsConstructed = true;
         }
 
@@ -68,7 +68,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // give an offset of 24.
             int yValsCount = data.Length;
             _movingAverageSeries.AssignYAxisIndex = 0;
-            _limitYController.SetBindingIndex(0);
+            _limitYController.SetAxis(0);
             _offset = 0;
             if (_sourceIndicator != null)
             {
@@ -84,7 +84,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 if (_sourceIndicator is SegmentIndicator)
                 {
                     _movingAverageSeries.AssignYAxisIndex = _sourceIndicator.GetBindingIndex();
-                    _limitYController.SetBindingIndex(_sourceIndicator.GetBindingIndex());
+                    _limitYController.SetAxis(_sourceIndicator.GetBindingIndex());
                 }
                 // The source's shift is added so the average lines up with the points it was
                 // computed from.

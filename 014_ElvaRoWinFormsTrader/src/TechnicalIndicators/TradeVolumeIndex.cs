@@ -25,7 +25,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         #region ======================== FIELDS ========================
         internal PointLineSeries _pointLineSeries;
         internal AxisX _xAxis;
-        internal LimitYToStackSegmentController _limitYController;
+        internal ValueLabel _limitYController;
         private const string STANDARD_TITLE = "TVI";
         /// <summary>
         /// Starts at 1 so the first value is drawn one bar to the right before any calculation has
@@ -75,10 +75,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _yAxis.AutoFormatLabels = false;
             _yAxis.RangeChanged += _yAxis_RangeChanged;
 
-            _limitYController = new LimitYToStackSegmentController(_owner, _xAxis, _yAxis);
-            _limitYController.SetLineColor(LineColor);
-            _limitYController.SetLimitYToStackSegment(LimitYToStackSegment);
-            _owner.LimitYToStackSegmentObjects.Add(_limitYController);
+            _limitYController = new ValueLabel(_owner, _xAxis, _yAxis);
+            _limitYController.SetValueLabelColor(LineColor);
+            _limitYController.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+            _owner._indicatorPanes.Add(_limitYController);
 
             _objectsConstructed = true;
         }
@@ -87,7 +87,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             base.AttachToChart(owner);
 
-            _xAxis = _owner._mainXAxis;
+            _xAxis = _owner._xAxis;
             InitializeObjects();
         }
 
@@ -104,7 +104,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
             // No null check here, so destroying the indicator is only valid after it has been
             // initialized.
-            _limitYController.DestroyController();
+            _limitYController.Dispose();
 
             base.RemoveIndicator();
         }
@@ -224,12 +224,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _pointLineSeries.AddPoints(xVals, y, false);
                 // The last value goes to the segment controller. An empty y would fail at this
                 // point.
-                _limitYController.Update(y[y.Length - 1]);
+                _limitYController.SetValueLabelPositionAndText(y[y.Length - 1]);
             }
             else
             {
                 // With no data, Double.MaxValue is sent as a placeholder value.
-                _limitYController.Update(Double.MaxValue);
+                _limitYController.SetValueLabelPositionAndText(Double.MaxValue);
             }
             // Dependent indicators are notified before this indicator's own update so they can
             // recompute from the new output.
@@ -242,7 +242,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         internal override void ApplyValueLabelStyle(ValueLabelType plotterType)
         {
-            _limitYController.UpdateAxisTitlePlacement(plotterType);
+            _limitYController.SetValueLabelType(plotterType);
         }
         #endregion
 
@@ -287,7 +287,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                                             {
                                                 ChartRoutines.UpdateLineAndPointStyle(_pointLineSeries, LineWidth,
                                                     value);
-                                                _limitYController.SetLineColor(value);
+                                                _limitYController.SetValueLabelColor(value);
                                                 Update(IndicatorUpdateFlags.Appearance);
 
                                             });
@@ -339,7 +339,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     _owner.InvokeIfRequired(() =>
                                             {
                                                 _pointLineSeries.LimitYToStackSegment = value;
-                                                _limitYController.SetLimitYToStackSegment(value);
+                                                _limitYController.SetVisibilityOfYOutofBoundsValue(value);
                                                 Update(IndicatorUpdateFlags.Appearance);
                                             });
                 }

@@ -40,10 +40,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             // Controller for the line owned by the base class. It depends on axes that base
             // initialization sets.
-            _limitYController = new LimitYToStackSegmentController(_owner, _xAxis, _yAxis);
-            _limitYController.SetLineColor(Color);
-            _limitYController.SetLimitYToStackSegment(LimitYToStackSegment);
-            _owner.LimitYToStackSegmentObjects.Add(_limitYController);
+            _limitYController = new ValueLabel(_owner, _xAxis, _yAxis);
+            _limitYController.SetValueLabelColor(Color);
+            _limitYController.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+            _owner._indicatorPanes.Add(_limitYController);
             _objectsConstructed = true;
         }
         #endregion
@@ -59,7 +59,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // result length. For example, 100 bars and 81 results give an offset of 19.
             int yValsCount = data.Length;
             _movingAverageSeries.AssignYAxisIndex = 0;
-            _limitYController.SetBindingIndex(0);
+            _limitYController.SetAxis(0);
             _offset = 0;
             if (_sourceIndicator != null)
             {
@@ -75,7 +75,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 if (_sourceIndicator is SegmentIndicator)
                 {
                     _movingAverageSeries.AssignYAxisIndex = _sourceIndicator.GetBindingIndex();
-                    _limitYController.SetBindingIndex(_sourceIndicator.GetBindingIndex());
+                    _limitYController.SetAxis(_sourceIndicator.GetBindingIndex());
                 }
                 // The source's shift is added so the average is drawn under the bars it was
                 // computed from.

@@ -26,7 +26,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 		/// Gets or sets the color of the Triple Exponential Average line.
 		/// </summary>
 		[Description("Gets or sets the color of the Triple Exponential Average line.")]
-		public Color LineColor { get => _lineColor; set { _lineColor = value; if (_mainSeries != null) ExecuteOnChart(() => { ChartRoutines.UpdateLineAndPointStyle(_mainSeries, LineWidth, value); _mainMarker.SetColor(value); Update(IndicatorUpdateFlags.Appearance); }); } }
+		public Color LineColor { get => _lineColor; set { _lineColor = value; if (_mainSeries != null) ExecuteOnChart(() => { ChartRoutines.UpdateLineAndPointStyle(_mainSeries, LineWidth, value); _mainMarker.SetValueLabelColor(value); Update(IndicatorUpdateFlags.Appearance); }); } }
 		/// <summary>
 		/// Gets or sets the width of the Triple Exponential Average line.
 		/// </summary>
@@ -38,19 +38,19 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 		/// </summary>
 		[Description("Show signal line (9-day EMA) based on the Triple Exponential Average line.")]
 		[DefaultValue(true)]
-		public bool ShowSignalLine { get => _showSignalLine; set { _showSignalLine = value; if (_mainSeries != null && _signalSeries != null) ExecuteOnChart(() => { _signalSeries.Visible = value; _signalMarker.SetVisible(value); Update(IndicatorUpdateFlags.Appearance); }); } }
+		public bool ShowSignalLine { get => _showSignalLine; set { _showSignalLine = value; if (_mainSeries != null && _signalSeries != null) ExecuteOnChart(() => { _signalSeries.Visible = value; _signalMarker.SetVisiblity(value); Update(IndicatorUpdateFlags.Appearance); }); } }
 		/// <summary>
 		/// Indicator is clipped outside the segment it belongs to.
 		/// </summary>
 		[Description("Indicator is clipped outside the segment it belongs to.")]
 		[DefaultValue(true)]
-		public bool LimitYToStackSegment { get => _limitYToStackSegment; set { _limitYToStackSegment = value; if (_mainSeries != null) ExecuteOnChart(() => { _mainSeries.LimitYToStackSegment = value; _signalSeries.LimitYToStackSegment = value; _mainMarker.SetLimitYToStackSegment(value); _signalMarker.SetLimitYToStackSegment(value); Update(IndicatorUpdateFlags.Appearance); }); } }
+		public bool LimitYToStackSegment { get => _limitYToStackSegment; set { _limitYToStackSegment = value; if (_mainSeries != null) ExecuteOnChart(() => { _mainSeries.LimitYToStackSegment = value; _signalSeries.LimitYToStackSegment = value; _mainMarker.SetVisibilityOfYOutofBoundsValue(value); _signalMarker.SetVisibilityOfYOutofBoundsValue(value); Update(IndicatorUpdateFlags.Appearance); }); } }
 		internal PointLineSeries _mainSeries;
 		internal PointLineSeries _signalSeries;
 		internal ConstantLine _zeroLine;
 		internal AxisX _axisX;
-		internal IndicatorCursorMarker _mainMarker;
-		internal IndicatorCursorMarker _signalMarker;
+		internal ValueLabel _mainMarker;
+		internal ValueLabel _signalMarker;
 		internal int _valueOffset;
 		internal int _periodCount = 14;
 		internal Color _lineColor = AppearanceSettings.IndicatorBlue;
@@ -109,17 +109,17 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			_axisY.Title.Text = Title;
 
 			// Cursor markers
-			_mainMarker = new IndicatorCursorMarker(_owner, _axisX, _axisY);
-			_mainMarker.SetColor(LineColor);
-			_mainMarker.SetLimitYToStackSegment(LimitYToStackSegment);
+			_mainMarker = new ValueLabel(_owner, _axisX, _axisY);
+			_mainMarker.SetValueLabelColor(LineColor);
+			_mainMarker.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
 			// Markers are registered with the owner chart rather than the view, so Detach removes
 			// them separately.
-			_owner._cursorMarkers.Add(_mainMarker);
+			_owner._indicatorPanes.Add(_mainMarker);
 
-			_signalMarker = new IndicatorCursorMarker(_owner, _axisX, _axisY);
-			_signalMarker.SetColor(AppearanceSettings.IndicatorSignalDark);
-			_signalMarker.SetLimitYToStackSegment(LimitYToStackSegment);
-			_owner._cursorMarkers.Add(_signalMarker);
+			_signalMarker = new ValueLabel(_owner, _axisX, _axisY);
+			_signalMarker.SetValueLabelColor(AppearanceSettings.IndicatorSignalDark);
+			_signalMarker.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+			_owner._indicatorPanes.Add(_signalMarker);
 
 			// Mark constructed
 			_objectsConstructed = true;
@@ -132,7 +132,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			base.AttachToChart(chart);
 
 			// Get X axis of the owner chart
-			_axisX = _owner._axisX;
+			_axisX = _owner._xAxis;
 
 			// Construct
 			ConstructObjects();
@@ -150,8 +150,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			_view.ConstantLines.Remove(_zeroLine);
 			_zeroLine.Dispose();
 
-			_mainMarker.Remove();
-			_signalMarker.Remove();
+			_mainMarker.Dispose();
+			_signalMarker.Dispose();
 
 
 			// Call base
@@ -243,19 +243,19 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 					double[] xs = new double[xo.Length - 8];
 					Array.Copy(xo, 8, xs, 0, xs.Length);
 					_signalSeries.AddPoints(xs, signalValues, false);
-					_signalMarker.SetValue(signalValues[signalValues.Length - 1]);
+					_signalMarker.SetValueLabelPositionAndText(signalValues[signalValues.Length - 1]);
 				}
 				else
-					_signalMarker.SetValue(double.MaxValue);
+					_signalMarker.SetValueLabelPositionAndText(double.MaxValue);
 
-				_mainMarker.SetValue(trixValues[trixValues.Length - 1]);
+				_mainMarker.SetValueLabelPositionAndText(trixValues[trixValues.Length - 1]);
 			}
 			else
 			{
 				// No X or TRIX values: both markers get double.MaxValue and both series stay empty
 				// after the Clear above.
-				_mainMarker.SetValue(double.MaxValue);
-				_signalMarker.SetValue(double.MaxValue);
+				_mainMarker.SetValueLabelPositionAndText(double.MaxValue);
+				_signalMarker.SetValueLabelPositionAndText(double.MaxValue);
 			}
 
 

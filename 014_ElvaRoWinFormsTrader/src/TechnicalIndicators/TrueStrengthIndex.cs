@@ -40,8 +40,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
     internal AxisX _axisX;
 
-    internal IndicatorLabel _lineSeriesLabel;
-    internal IndicatorLabel _signalSeriesLabel;
+    internal ValueLabel _lineSeriesLabel;
+    internal ValueLabel _signalSeriesLabel;
 
     #endregion
 
@@ -119,15 +119,15 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
       #endregion
 
 
-      _lineSeriesLabel = new IndicatorLabel(_owner, _axisX, _axisY);
-      _lineSeriesLabel.SetTextColor(this.LineColor);
-      _lineSeriesLabel.SetAssistXMargins(this.LimitYToStackSegment);
-      _owner.ValueLabels.Add(_lineSeriesLabel);
+      _lineSeriesLabel = new ValueLabel(_owner, _axisX, _axisY);
+      _lineSeriesLabel.SetValueLabelColor(this.LineColor);
+      _lineSeriesLabel.SetVisibilityOfYOutofBoundsValue(this.LimitYToStackSegment);
+      _owner._indicatorPanes.Add(_lineSeriesLabel);
 
-      _signalSeriesLabel = new IndicatorLabel(_owner, _axisX, _axisY);
-      _signalSeriesLabel.SetTextColor(this.SignalLineColor);
-      _signalSeriesLabel.SetAssistXMargins(this.LimitYToStackSegment);
-      _owner.ValueLabels.Add(_signalSeriesLabel);
+      _signalSeriesLabel = new ValueLabel(_owner, _axisX, _axisY);
+      _signalSeriesLabel.SetValueLabelColor(this.SignalLineColor);
+      _signalSeriesLabel.SetVisibilityOfYOutofBoundsValue(this.LimitYToStackSegment);
+      _owner._indicatorPanes.Add(_signalSeriesLabel);
 
 
       // Marks the series and labels as built. Code that checks this flag may then touch them.
@@ -146,7 +146,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
       // The X axis is shared with the owning chart, so this series lines up with the candles. It
       // must be taken after base.Add, which sets _owner.
-      _axisX = _owner._axisX;
+      _axisX = _owner._xAxis;
 
       this.InitializeObjects();
     }
@@ -158,8 +158,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
       _view.PointLineSeries.Remove(_lineSeries); _lineSeries.Dispose();
       _view.PointLineSeries.Remove(_signalSeries); _signalSeries.Dispose();
 
-      _lineSeriesLabel.Remove();
-      _signalSeriesLabel.Remove();
+      _lineSeriesLabel.Dispose();
+      _signalSeriesLabel.Dispose();
 
       // The base class is called last because the removals above still use _view and the labels.
       base.RemoveIndicator();
@@ -288,22 +288,22 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
           _signalSeries.AddPoints(xValues2, signalValues, false);
 
-          _signalSeriesLabel.UpdateValue(signalValues[signalValues.Length - 1]);
+          _signalSeriesLabel.SetValueLabelPositionAndText(signalValues[signalValues.Length - 1]);
         }
         else
         {
           // double.MaxValue is the value passed when a series has no data to show.
-          _signalSeriesLabel.UpdateValue(double.MaxValue);
+          _signalSeriesLabel.SetValueLabelPositionAndText(double.MaxValue);
         }
 
         // This assumes lineValues has at least one element. An empty result would throw here.
-        _lineSeriesLabel.UpdateValue(lineValues[lineValues.Length - 1]);
+        _lineSeriesLabel.SetValueLabelPositionAndText(lineValues[lineValues.Length - 1]);
         #endregion
       }
       else
       {
-        _lineSeriesLabel.UpdateValue(double.MaxValue);
-        _signalSeriesLabel.UpdateValue(double.MaxValue);
+        _lineSeriesLabel.SetValueLabelPositionAndText(double.MaxValue);
+        _signalSeriesLabel.SetValueLabelPositionAndText(double.MaxValue);
       }
 
       // Every indicator in the chart is told that this one changed. Indicators that use this one
@@ -318,8 +318,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
     internal override void ApplyValueLabelStyle(ValueLabelType valueLabelType)
     {
-      _lineSeriesLabel.SetLabelType(valueLabelType);
-      _signalSeriesLabel.SetLabelType(valueLabelType);
+      _lineSeriesLabel.SetValueLabelType(valueLabelType);
+      _signalSeriesLabel.SetValueLabelType(valueLabelType);
     }
 
     #endregion
@@ -447,7 +447,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
           this.SetThreadSafe(() =>
           {
             ChartRoutines.UpdateLineAndPointStyle(_lineSeries, this.LineWidth, _lineColor);
-            _lineSeriesLabel.SetTextColor(_lineColor);
+            _lineSeriesLabel.SetValueLabelColor(_lineColor);
             this.Update(IndicatorUpdateFlags.Appearance);
           });
       }
@@ -465,7 +465,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
           this.SetThreadSafe(() =>
           {
             ChartRoutines.UpdateLineAndPointStyle(_signalSeries, this.LineWidth, _signalLineColor);
-            _signalSeriesLabel.SetTextColor(_signalLineColor);
+            _signalSeriesLabel.SetValueLabelColor(_signalLineColor);
             this.Update(IndicatorUpdateFlags.Appearance);
           });
       }
@@ -505,8 +505,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _lineSeries.LimitYToStackSegment = _limitYToSegmentBounds;
             _signalSeries.LimitYToStackSegment = _limitYToSegmentBounds;
 
-            _lineSeriesLabel.SetAssistXMargins(_limitYToSegmentBounds);
-            _signalSeriesLabel.SetAssistXMargins(_limitYToSegmentBounds);
+            _lineSeriesLabel.SetVisibilityOfYOutofBoundsValue(_limitYToSegmentBounds);
+            _signalSeriesLabel.SetVisibilityOfYOutofBoundsValue(_limitYToSegmentBounds);
 
             this.Update(IndicatorUpdateFlags.Appearance);
           });

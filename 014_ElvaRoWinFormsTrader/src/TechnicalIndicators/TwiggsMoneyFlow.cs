@@ -30,7 +30,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
     internal AxisX _axisX;
 
-    internal IndicatorLabel _seriesLabel;
+    internal ValueLabel _seriesLabel;
 
     #endregion
 
@@ -86,10 +86,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
       #endregion
 
 
-      _seriesLabel = new IndicatorLabel(_owner, _axisX, _axisY);
-      _seriesLabel.SetTextColor(this.LineColor);
-      _seriesLabel.SetAssistXMargins(this.LimitYToStackSegment);
-      _owner.ValueLabels.Add(_seriesLabel);
+      _seriesLabel = new ValueLabel(_owner, _axisX, _axisY);
+      _seriesLabel.SetValueLabelColor(this.LineColor);
+      _seriesLabel.SetVisibilityOfYOutofBoundsValue(this.LimitYToStackSegment);
+      _owner._indicatorPanes.Add(_seriesLabel);
 
 
       _objectsConstructed = true;
@@ -107,7 +107,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
       // Shares the owner's X axis so points line up with the candles. It must be read after
       // base.Add has set _owner.
-      _axisX = _owner._axisX;
+      _axisX = _owner._xAxis;
 
       this.InitializeObjects();
     }
@@ -116,7 +116,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
     {
       _view.PointLineSeries.Remove(_series); _series.Dispose();
 
-      _seriesLabel.Remove();
+      _seriesLabel.Dispose();
 
       base.RemoveIndicator();
     }
@@ -219,11 +219,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         // This assumes a non-empty result. Without data, double.MaxValue is passed as the label
         // value.
-        _seriesLabel.UpdateValue(resultValues[resultValues.Length - 1]);
+        _seriesLabel.SetValueLabelPositionAndText(resultValues[resultValues.Length - 1]);
       }
       else
       {
-        _seriesLabel.UpdateValue(double.MaxValue);
+        _seriesLabel.SetValueLabelPositionAndText(double.MaxValue);
       }
 
       // Lets indicators that take this one as their source recompute from the new values.
@@ -237,7 +237,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
     internal override void ApplyValueLabelStyle(ValueLabelType valueLabelType)
     {
-      _seriesLabel.SetLabelType(valueLabelType);
+      _seriesLabel.SetValueLabelType(valueLabelType);
     }
 
     #endregion
@@ -274,7 +274,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
           this.SetThreadSafe(() =>
           {
             ChartRoutines.UpdateLineAndPointStyle(_series, this.LineWidth, _lineColor);
-            _seriesLabel.SetTextColor(_lineColor);
+            _seriesLabel.SetValueLabelColor(_lineColor);
             this.Update(IndicatorUpdateFlags.Appearance);
           });
       }
@@ -312,7 +312,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
           {
             _series.LimitYToStackSegment = _limitYToSegmentBounds;
 
-            _seriesLabel.SetAssistXMargins(_limitYToSegmentBounds);
+            _seriesLabel.SetVisibilityOfYOutofBoundsValue(_limitYToSegmentBounds);
 
             this.Update(IndicatorUpdateFlags.Appearance);
           });

@@ -26,9 +26,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         LineCollection histogramValues1;
         LineCollection histogramValues2;
 
-		internal CustomHighLowAxisBase helperValues;
-        internal CustomHighLowAxisBase helperHistogramValues1;
-        internal CustomHighLowAxisBase helperHistogramValues2;
+		internal ValueLabel helperValues;
+        internal ValueLabel helperHistogramValues1;
+        internal ValueLabel helperHistogramValues2;
 
 		// XValues
 		internal DateTime[] indicatorLineXValues;
@@ -112,23 +112,23 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			this._view.LineCollections.Add(histogramValues2);
 
 			// CustomHighLowAxes
-			this.helperValues = new CustomHighLowAxisBase(_owner, _xAxis, _yAxis);
-			this.helperValues.Color = LineColor;
-            this.helperValues.LimitYToStackSegment = LimitYToStackSegment;
-            this.helperValues.Visible = false;
-			this._owner.helperAxes.Add(this.helperValues);
+			this.helperValues = new ValueLabel(_owner, _xAxis, _yAxis);
+			this.helperValues.SetValueLabelColor(LineColor);
+            this.helperValues.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+            this.helperValues.SetVisiblity(false);
+			this._owner._indicatorPanes.Add(this.helperValues);
 
-            this.helperHistogramValues1 = new CustomHighLowAxisBase(_owner, _xAxis, _yAxis);
-            this.helperHistogramValues1.Color = LineColor;
-			this.helperHistogramValues1.LimitYToStackSegment = LimitYToStackSegment;
-			this.helperHistogramValues1.Visible = false;
-			this._owner.helperAxes.Add(this.helperHistogramValues1);
+            this.helperHistogramValues1 = new ValueLabel(_owner, _xAxis, _yAxis);
+            this.helperHistogramValues1.SetValueLabelColor(LineColor);
+			this.helperHistogramValues1.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+			this.helperHistogramValues1.SetVisiblity(false);
+			this._owner._indicatorPanes.Add(this.helperHistogramValues1);
 
-            this.helperHistogramValues2 = new CustomHighLowAxisBase(_owner, _xAxis, _yAxis);
-            this.helperHistogramValues2.Color = LineColor;
-			this.helperHistogramValues2.LimitYToStackSegment = LimitYToStackSegment;
-            this.helperHistogramValues2.Visible = false;
-			this._owner.helperAxes.Add(this.helperHistogramValues2);
+            this.helperHistogramValues2 = new ValueLabel(_owner, _xAxis, _yAxis);
+            this.helperHistogramValues2.SetValueLabelColor(LineColor);
+			this.helperHistogramValues2.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+            this.helperHistogramValues2.SetVisiblity(false);
+			this._owner._indicatorPanes.Add(this.helperHistogramValues2);
 
 			_objectsConstructed = true;
 		}
@@ -142,7 +142,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			base.AttachToChart(owner);
 
 			// Set axes
-			_xAxis = _owner.bottomAxis;
+			_xAxis = _owner._xAxis;
 			
 			// Construct objects
 			ConstructObjects();
@@ -199,7 +199,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
 			_owner.BeginUpdate();
 
-			double[] barCenterValues = _owner.GetBarCenterValues();
+			double[] barCenterValues = _owner.GetXValues();
 			var ohlcData = _owner.GetOhlcData();
 			if (barCenterValues != null && ohlcData != null)
 			{
@@ -237,10 +237,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 					histogramValues1.Lines = ChartRoutines.MakeLineCollectionVerticalBars(0, xValuesTmp.ToArray(), yValues);
 					histogramValues1.LineStyle.Width = barWidth;
 					HistogramColor1 = color;
-                    helperHistogramValues1.Visible = true;
+                    helperHistogramValues1.SetVisiblity(true);
                     // An empty yValues throws here, so at least one value is needed.
-                    helperHistogramValues1.ValueY = yValues[yValues.Length - 1];
-                    helperHistogramValues1.Color = color;
+                    helperHistogramValues1.SetValueLabelPositionAndText(yValues[yValues.Length - 1]);
+                    helperHistogramValues1.SetValueLabelColor(color);
 				}
 				else if (histogramIndex == 2)
 				{
@@ -252,9 +252,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 					histogramValues2.Lines = ChartRoutines.MakeLineCollectionVerticalBars(0, xValuesTmp.ToArray(), yValues);
 					histogramValues2.LineStyle.Width = barWidth;
 					HistogramColor2 = color;
-                    helperHistogramValues2.Visible = true;
-                    helperHistogramValues2.ValueY = yValues[yValues.Length - 1];
-                    helperHistogramValues2.Color = color;
+                    helperHistogramValues2.SetVisiblity(true);
+                    helperHistogramValues2.SetValueLabelPositionAndText(yValues[yValues.Length - 1]);
+                    helperHistogramValues2.SetValueLabelColor(color);
                 }
 			}
 			else
@@ -269,9 +269,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 					histogramValues1.Lines = ChartRoutines.MakeLineCollectionVerticalBars(0, xAsDoubleValues, yValues);
 					histogramValues1.LineStyle.Width = barWidth;
 					HistogramColor1 = color;
-                    helperHistogramValues1.Visible = true;
-                    helperHistogramValues1.ValueY = yValues[yValues.Length - 1];
-                    helperHistogramValues1.Color = color;
+                    helperHistogramValues1.SetVisiblity(true);
+                    helperHistogramValues1.SetValueLabelPositionAndText(yValues[yValues.Length - 1]);
+                    helperHistogramValues1.SetValueLabelColor(color);
 				}
 				else if (histogramIndex == 2)
 				{
@@ -280,9 +280,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 					histogramValues2.Lines = ChartRoutines.MakeLineCollectionVerticalBars(0, xAsDoubleValues, yValues);
 					histogramValues2.LineStyle.Width = barWidth;
 					HistogramColor2 = color;
-                    helperHistogramValues2.Visible = true;
-                    helperHistogramValues2.ValueY = yValues[yValues.Length - 1];
-                    helperHistogramValues2.Color = color;
+                    helperHistogramValues2.SetVisiblity(true);
+                    helperHistogramValues2.SetValueLabelPositionAndText(yValues[yValues.Length - 1]);
+                    helperHistogramValues2.SetValueLabelColor(color);
                 }
 			}
 
@@ -308,7 +308,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
 			indicatorLineXValues = xValues;
 
-			var barCenterValues = _owner.GetBarCenterValues();
+			var barCenterValues = _owner.GetXValues();
             var ohlcData = _owner.GetOhlcData();
             if (barCenterValues != null && ohlcData != null)
             {
@@ -349,10 +349,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             
             ChartRoutines.UpdateLineAndPointStyle(indicatorLine, lineWidth, color);
 
-			helperValues.Visible = true;
+			helperValues.SetVisiblity(true);
 			// An empty yValues throws here, so at least one value is needed.
-			helperValues.ValueY = yValues[yValues.Length - 1];
-			helperValues.Color = color;
+			helperValues.SetValueLabelPositionAndText(yValues[yValues.Length - 1]);
+			helperValues.SetValueLabelColor(color);
 
 			StartIndicatorCalculations();
 			_owner.EndUpdate();
@@ -403,16 +403,16 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
 				// Because of stacking, the value marker of histogram 1 shows the top of the
 				// stacked bar rather than its own value.
-				helperHistogramValues1.ValueY = histogramValues1.Lines[histogramValues1.Lines.Length - 1].BY;
-				helperHistogramValues2.ValueY = histogramValues2.Lines[histogramValues2.Lines.Length - 1].BY;
+				helperHistogramValues1.SetValueLabelPositionAndText(histogramValues1.Lines[histogramValues1.Lines.Length - 1].BY);
+				helperHistogramValues2.SetValueLabelPositionAndText(histogramValues2.Lines[histogramValues2.Lines.Length - 1].BY);
 
                 histogramValues1.InvalidateData();
 			}
 			else
 			{
 				// double.MaxValue serves as the "no value" marker when either histogram is empty.
-				helperHistogramValues1.ValueY = double.MaxValue;
-				helperHistogramValues2.ValueY = double.MaxValue;
+				helperHistogramValues1.SetValueLabelPositionAndText(double.MaxValue);
+				helperHistogramValues2.SetValueLabelPositionAndText(double.MaxValue);
 			}
 		}
 
@@ -444,10 +444,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             {
                 indicatorLine.AddPoints(xValues, yValues, false);
 
-				helperValues.ValueY = yValues[yValues.Length - 1];
+				helperValues.SetValueLabelPositionAndText(yValues[yValues.Length - 1]);
             }
 			else
-				helperValues.ValueY = double.MaxValue;
+				helperValues.SetValueLabelPositionAndText(double.MaxValue);
 
 			// Other indicators are notified so that value markers which may depend on this
 			// indicator are refreshed.
@@ -459,9 +459,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         internal override void ApplyValueLabelStyle(ValueLabelType valueLabelType)
         {
-            helperHistogramValues1.HistogramValueMarkerLabelType = valueLabelType;
-            helperHistogramValues2.HistogramValueMarkerLabelType = valueLabelType;
-            helperValues.HistogramValueMarkerLabelType = valueLabelType;
+            helperHistogramValues1.SetValueLabelType(valueLabelType);
+            helperHistogramValues2.SetValueLabelType(valueLabelType);
+            helperValues.SetValueLabelType(valueLabelType);
         }
 
         #region Properties
@@ -502,7 +502,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			                {
 				                ChartRoutines.UpdateLineAndPointStyle(this.indicatorLine, this._lineWidth, value);
 
-								helperValues.Color = value;
+								helperValues.SetValueLabelColor(value);
 
 								Update(IndicatorUpdateFlags.Appearance);
 			                });
@@ -585,7 +585,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			                {
 				                histogramValues1.LineStyle.Color = value;
 
-								this.helperHistogramValues1.Color = value;
+								this.helperHistogramValues1.SetValueLabelColor(value);
 
 								Update(IndicatorUpdateFlags.Appearance);
 			                });
@@ -607,7 +607,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			                {
 				                histogramValues2.LineStyle.Color = value;
 
-				                this.helperHistogramValues2.Color = value;
+				                this.helperHistogramValues2.SetValueLabelColor(value);
 
 				                Update(IndicatorUpdateFlags.Appearance);
 			                });
@@ -684,9 +684,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 									histogramValues1.LimitYToStackSegment = 
 									histogramValues2.LimitYToStackSegment = value;
 				
-				                helperValues.LimitYToStackSegment = value;
-				                helperHistogramValues1.LimitYToStackSegment = value;
-				                helperHistogramValues2.LimitYToStackSegment = value;
+				                helperValues.SetVisibilityOfYOutofBoundsValue(value);
+				                helperHistogramValues1.SetVisibilityOfYOutofBoundsValue(value);
+				                helperHistogramValues2.SetVisibilityOfYOutofBoundsValue(value);
 
 				                Update(IndicatorUpdateFlags.Appearance);
 			                });

@@ -19,7 +19,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
     #region Objects
     internal PointLineSeries _dataSeries = null;
 
-    internal RangeConfigurer _range = null;
+    internal ValueLabel _range = null;
 
     internal int _calculationOffset = 0;
 
@@ -45,7 +45,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
           Invoke(() =>
           {
             ChartRoutines.UpdateLineAndPointStyle(_dataSeries, LineWidth, _lineColor);
-            _range.CreateMarker(_lineColor);
+            _range.SetValueLabelColor(_lineColor);
             Update(IndicatorUpdateFlags.Appearance);
           });
       }
@@ -109,7 +109,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
           Invoke(() =>
           {
             _dataSeries.LimitYToStackSegment = LimitYToStackSegment;
-            _range.SetClipRangeToSegment(LimitYToStackSegment);
+            _range.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
             Update(IndicatorUpdateFlags.Appearance);
           });
       }
@@ -135,7 +135,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
       base.AttachToChart(owner);
       _xAxis = _owner._xAxis;
       // The Y axis is looked up by indicator after base.Initialize has set _owner.
-      _yAxis = _owner.FindYAxisByIndicator(this);
+      _yAxis = _owner.GetYAxis(this);
 
       ConstructObjects();
     }
@@ -155,11 +155,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
       ChartRoutines.UpdateLineAndPointStyle(_dataSeries, LineWidth, LineColor);
 
-      _range = new RangeConfigurer(_owner, _xAxis, _yAxis);
-      _range.CreateMarker(LineColor);
-      _range.SetClipRangeToSegment(LimitYToStackSegment);
+      _range = new ValueLabel(_owner, _xAxis, _yAxis);
+      _range.SetValueLabelColor(LineColor);
+      _range.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
 
-      _owner._rangeConfigurers.Add(_range);
+      _owner._indicatorPanes.Add(_range);
 
       _objectsConstructed = true;
     }
@@ -227,7 +227,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
       // The line goes back on the first Y axis on every calculation unless the source below is a
       // segment indicator.
       _dataSeries.AssignYAxisIndex = 0;
-      _range.SetYAxisIndex(0);
+      _range.SetAxis(0);
       _offset = 0;
       if (_sourceIndicator != null)
       {
@@ -241,7 +241,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         if (_sourceIndicator is SegmentIndicator)
         {
           _dataSeries.AssignYAxisIndex = _sourceIndicator.GetYAxisIndex();
-          _range.SetYAxisIndex(_sourceIndicator.GetYAxisIndex());
+          _range.SetAxis(_sourceIndicator.GetYAxisIndex());
         }
 
         _offset = _sourceIndicator._offset;
@@ -298,12 +298,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         _dataSeries.AddPoints(xValuesWithOffset, output, false);
 
         // The range marker follows the last value; this assumes output is not empty.
-        _range.UpdateRange(output[output.Length - 1]);
+        _range.SetValueLabelPositionAndText(output[output.Length - 1]);
       }
       else
       {
         // double.MaxValue is passed when there is no value for the range marker.
-        _range.UpdateRange(double.MaxValue);
+        _range.SetValueLabelPositionAndText(double.MaxValue);
       }
 
       // Every indicator on the chart is notified so those using this one as a source can
@@ -314,7 +314,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
     internal override void ApplyValueLabelStyle(ValueLabelType labelType)
     {
-      _range.UpdateMarkerLabelType(labelType);
+      _range.SetValueLabelType(labelType);
     }
   }
 }

@@ -22,7 +22,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         internal AxisX _ohlcXAxis;
 
-        internal xwjxb _valueMarker;
+        internal ValueLabel _valueMarker;
 
         /// <summary>
         /// Number of leading source points that produce no oscillator value; used to shift plotted
@@ -77,10 +77,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
             // The marker uses the same X and Y axes as the line so its last-value label lines up
             // with the line's end.
-            _valueMarker = new xwjxb(_owner, _ohlcXAxis, ohiev);
-            _valueMarker.oterp(LineColor);
-            _valueMarker.oterq(LimitYToStackSegment);
-            _owner.edvwn.Add(_valueMarker);
+            _valueMarker = new ValueLabel(_owner, _ohlcXAxis, ohiev);
+            _valueMarker.SetValueLabelColor(LineColor);
+            _valueMarker.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+            _owner._indicatorPanes.Add(_valueMarker);
 
             // Set last so the flag is only true once every object above exists.
             _objectsConstructed = true;
@@ -101,7 +101,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // release the marker, then let the base clean up.
             _view.PointLineSeries.Remove(_lineSeries);
             _lineSeries.Dispose();
-            _valueMarker.oterl();
+            _valueMarker.Dispose();
 
             base.RemoveIndicator();
         }
@@ -225,13 +225,13 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 }
 
                 _lineSeries.AddPoints(xTimeValues, dataValues, false);
-                // Marker shows the newest value; an empty dataValues array would fail here.
-                _valueMarker.otero(dataValues[dataValues.Length - 1]);
+                // ValueLabel shows the newest value; an empty dataValues array would fail here.
+                _valueMarker.SetValueLabelPositionAndText(dataValues[dataValues.Length - 1]);
             }
             else
             {
                 // double.MaxValue is passed when there is nothing to show.
-                _valueMarker.otero(double.MaxValue);
+                _valueMarker.SetValueLabelPositionAndText(double.MaxValue);
             }
 
             // Every indicator on the chart is notified so indicators built on this one can
@@ -246,7 +246,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         internal override void ApplyValueLabelStyle(ValueLabelType style)
         {
-            _valueMarker.otern(style);
+            _valueMarker.SetValueLabelType(style);
         }
 
         /// <summary>
@@ -335,7 +335,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     qcipl(delegate
                     {
                         ChartRoutines.UpdateLineAndPointStyle(_lineSeries, LineWidth, value);
-                        _valueMarker.oterp(value);
+                        _valueMarker.SetValueLabelColor(value);
                         Update(IndicatorUpdateFlags.Appearance);
                     });
                 }
@@ -383,7 +383,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     qcipl(delegate
                     {
                         _lineSeries.LimitYToStackSegment = value;
-                        _valueMarker.oterq(value);
+                        _valueMarker.SetVisibilityOfYOutofBoundsValue(value);
                         Update(IndicatorUpdateFlags.Appearance);
                     });
                 }

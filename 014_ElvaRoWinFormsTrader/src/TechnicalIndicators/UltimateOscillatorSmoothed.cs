@@ -24,7 +24,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         internal AxisX _ohlcXAxis;
 
-        internal xwjxb _valueMarker;
+        internal ValueLabel _valueMarker;
 
         /// <summary>
         /// Count of leading source points with no smoothed value; it shifts plotted X values so the
@@ -83,11 +83,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             ohiev.SetRange(0, 100);
             ohiev.Title.Text = Title;
 
-            // Marker shares the line's axes so the last-value label sits at the end of the line.
-            _valueMarker = new xwjxb(_owner, _ohlcXAxis, ohiev);
-            _valueMarker.oterp(LineColor);
-            _valueMarker.oterq(LimitYToStackSegment);
-            _owner.edvwn.Add(_valueMarker);
+            // ValueLabel shares the line's axes so the last-value label sits at the end of the line.
+            _valueMarker = new ValueLabel(_owner, _ohlcXAxis, ohiev);
+            _valueMarker.SetValueLabelColor(LineColor);
+            _valueMarker.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+            _owner._indicatorPanes.Add(_valueMarker);
 
             // Set only after all objects exist.
             _objectsConstructed = true;
@@ -108,7 +108,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // then base cleanup.
             _view.PointLineSeries.Remove(_lineSeries);
             _lineSeries.Dispose();
-            _valueMarker.oterl();
+            _valueMarker.Dispose();
 
             base.RemoveIndicator();
         }
@@ -230,12 +230,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
                 _lineSeries.AddPoints(xTimeValues, dataValues, false);
                 // Shows the newest value; an empty array would throw here.
-                _valueMarker.otero(dataValues[dataValues.Length - 1]);
+                _valueMarker.SetValueLabelPositionAndText(dataValues[dataValues.Length - 1]);
             }
             else
             {
                 // double.MaxValue is passed when there is no data.
-                _valueMarker.otero(double.MaxValue);
+                _valueMarker.SetValueLabelPositionAndText(double.MaxValue);
             }
 
             // Lets dependent indicators recompute after this one changes.
@@ -249,7 +249,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         internal override void ApplyValueLabelStyle(ValueLabelType style)
         {
-            _valueMarker.otern(style);
+            _valueMarker.SetValueLabelType(style);
         }
 
         /// <summary>
@@ -356,7 +356,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     qcipl(delegate
                     {
                         ChartRoutines.UpdateLineAndPointStyle(_lineSeries, LineWidth, value);
-                        _valueMarker.oterp(value);
+                        _valueMarker.SetValueLabelColor(value);
                         Update(IndicatorUpdateFlags.Appearance);
                     });
                 }
@@ -404,7 +404,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     qcipl(delegate
                     {
                         _lineSeries.LimitYToStackSegment = value;
-                        _valueMarker.oterq(value);
+                        _valueMarker.SetVisibilityOfYOutofBoundsValue(value);
                         Update(IndicatorUpdateFlags.Appearance);
                     });
                 }

@@ -34,10 +34,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             // Only the value labels are built here. The line series itself comes from the
             // MovingAverage base.
-            this.shapesFunctionality = new IShapesFunctionality(_owner, _xAxis, _yAxis);
-            this.shapesFunctionality.SetLineColor(this.Color);
-            this.shapesFunctionality.SetAssignYAxisIndex(this.LimitYToStackSegment);
-            _owner.ValueLabels.Add(this.shapesFunctionality);
+            this.shapesFunctionality = new ValueLabel(_owner, _xAxis, _yAxis);
+            this.shapesFunctionality.SetValueLabelColor(this.Color);
+            this.shapesFunctionality.SetVisibilityOfYOutofBoundsValue(this.LimitYToStackSegment);
+            _owner._indicatorPanes.Add(this.shapesFunctionality);
 
             _objectsConstructed = true;
         }
@@ -69,7 +69,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             var N = values.Length;
             this.LineSeries.AssignYAxisIndex = 0;
-            this.shapesFunctionality.SetAssignYAxisIndex(0);
+            this.shapesFunctionality.SetAxis(0);
             _offset = 0;
 
             if (_sourceIndicator != null)
@@ -85,7 +85,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 if (_sourceIndicator is SegmentIndicator)
                 {
                     this.LineSeries.AssignYAxisIndex = _sourceIndicator.getPipYAxisIndex();
-                    this.shapesFunctionality.SetAssignYAxisIndex(_sourceIndicator.getPipYAxisIndex());
+                    this.shapesFunctionality.SetAxis(_sourceIndicator.getPipYAxisIndex());
                 }
                 _offset = _sourceIndicator._offset;
             }

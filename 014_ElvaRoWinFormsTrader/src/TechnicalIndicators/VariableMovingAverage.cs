@@ -30,10 +30,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         private void ConstructObjects()
         {
             // Only the value marker is built here; the line series comes from the base class.
-            ohhqz = new xwjxb(_owner, _xAxis, _yAxis);
-            ohhqz.oterp(Color);
-            ohhqz.oterq(LimitYToStackSegment);
-            _owner.edvwn.Add(ohhqz);
+            ohhqz = new ValueLabel(_owner, _xAxis, _yAxis);
+            ohhqz.SetValueLabelColor(Color);
+            ohhqz.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+            _owner._indicatorPanes.Add(ohhqz);
 
             _objectsConstructed = true;
         }
@@ -55,7 +55,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // Reset to the first Y axis and marker axis 0 on every calculation; only a segment
             // source indicator moves them.
             ohidz.AssignYAxisIndex = 0;
-            ohhqz.oterm(0);
+            ohhqz.SetAxis(0);
 
             _offset = 0;
 
@@ -73,7 +73,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 if (_sourceIndicator is SegmentIndicator)
                 {
                     ohidz.AssignYAxisIndex = _sourceIndicator.GetYAxisIndex();
-                    ohhqz.oterm(_sourceIndicator.GetYAxisIndex());
+                    ohhqz.SetAxis(_sourceIndicator.GetYAxisIndex());
                 }
 
                 // Inherits the source indicator's shift to stay aligned with the bars.

@@ -18,7 +18,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         internal PointLineSeries pointLineSeries;
         internal AxisX valueAxis;
-        internal IShapesFunctionality shapesFunctionality;
+        internal ValueLabel shapesFunctionality;
         internal int offsetInSeries;
 
         internal int _periodCount = 14;
@@ -55,12 +55,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // Value labels.
             _yAxis.SetRange(0, 100);
             _yAxis.Title.Text = this.Title;
-            this.shapesFunctionality = new IShapesFunctionality(_owner, this.valueAxis, _yAxis);
-            this.shapesFunctionality.SetLineColor(this.LineColor);
-            this.shapesFunctionality.SetAssignYAxisIndex(this.LimitYToStackSegment);
+            this.shapesFunctionality = new ValueLabel(_owner, this.valueAxis, _yAxis);
+            this.shapesFunctionality.SetValueLabelColor(this.LineColor);
+            this.shapesFunctionality.SetVisibilityOfYOutofBoundsValue(this.LimitYToStackSegment);
             // VHF value labels are registered with the owner so they take part in the chart's
             // value-label layout. They are removed again in uninitialize.
-            _owner.ValueLabels.Add(this.shapesFunctionality);
+            _owner._indicatorPanes.Add(this.shapesFunctionality);
 
             // Marks the chart objects as built. Property setters act on the chart only after this
             // point, because they check pointLineSeries for null first.
@@ -75,7 +75,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         internal override void AttachToChart(TradingChart parent)
         {
             base.AttachToChart(parent);
-            this.valueAxis = _owner.accessibleXAxis;
+            this.valueAxis = _owner._xAxis;
             this.initObjects();
         }
 
@@ -85,7 +85,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // a disposed series. The value labels are removed before the base teardown runs.
             this._view.PointLineSeries.Remove(this.pointLineSeries);
             this.pointLineSeries.Dispose();
-            this.shapesFunctionality.Remove();
+            this.shapesFunctionality.Dispose();
             base.RemoveIndicator();
         }
 
@@ -195,13 +195,13 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
                 // The value label shows the most recent VHF value. This needs at least one result,
                 // since an empty array would index -1.
-                this.shapesFunctionality.SetValue(vhfValues[vhfValues.Length - 1]);
+                this.shapesFunctionality.SetValueLabelPositionAndText(vhfValues[vhfValues.Length - 1]);
             }
             else
             {
                 // Double.MaxValue is passed when there is no data. It is used as the "no value"
                 // marker for the label.
-                this.shapesFunctionality.SetValue(Double.MaxValue);
+                this.shapesFunctionality.SetValueLabelPositionAndText(Double.MaxValue);
             }
 
             // Other indicators are told about the change, because they may use this one as their
@@ -215,7 +215,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         internal override void ApplyValueLabelStyle(ValueLabelType defaultStrip)
         {
-            this.shapesFunctionality.SetDefaultStrip(defaultStrip);
+            this.shapesFunctionality.SetValueLabelType(defaultStrip);
         }
 
         #region propertyfunctions
@@ -266,7 +266,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                         // The captured value is used rather than the field. The style matches the
                         // colour set by this call even if the action runs later.
                         ChartRoutines.UpdateLineAndPointStyle(this.pointLineSeries, this.LineWidth, value);
-                        this.shapesFunctionality.SetLineColor(value);
+                        this.shapesFunctionality.SetValueLabelColor(value);
                         Update(IndicatorUpdateFlags.Appearance);
                     };
                     callOnThreadSafe(actuator);
@@ -321,7 +321,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                         // The clipping setting is applied both to the line and to the value
                         // labels, so the two stay on the same Y axis assignment.
                         this.pointLineSeries.LimitYToStackSegment = value;
-                        this.shapesFunctionality.SetAssignYAxisIndex(value);
+                        this.shapesFunctionality.SetVisibilityOfYOutofBoundsValue(value);
                         Update(IndicatorUpdateFlags.Appearance);
                     };
                     callOnThreadSafe(actuator);

@@ -48,8 +48,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         internal override void AttachToChart(TradingChart parent)
         {
             base.AttachToChart(parent);
-            this._xAxis = _owner.accessibleXAxis;
-            this._yAxis = _owner.accessibleYAxis;
+            this._xAxis = _owner._xAxis;
+            this._yAxis = _owner._priceAxis;
             this.initObjects();
         }
 
@@ -61,7 +61,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             this.lineCollectionUp.Highlight = ElvaRo.WinForms.Charting.Highlight.None;
             // Bar colours follow the candle up and down fills, at alpha 150, so volume reads as
             // related to the candles but semi-transparent over them.
-            this.lineCollectionUp.LineStyle.Color = Color.FromArgb(150, _owner.RoundCandleSeries.FillUp.Color.R, _owner.RoundCandleSeries.FillUp.Color.G, _owner.RoundCandleSeries.FillUp.Color.B);
+            this.lineCollectionUp.LineStyle.Color = Color.FromArgb(150, _owner._stockSeries.FillUp.Color.R, _owner._stockSeries.FillUp.Color.G, _owner._stockSeries.FillUp.Color.B);
             this.lineCollectionUp.Title.Text = this.Title;
             this.lineCollectionUp.AllowUserInteraction = false;
             // The bars are excluded from auto-fit because their heights derive from the axis
@@ -74,7 +74,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             this.lineCollectionDown = new LineCollection(_view, _xAxis, _yAxis);
             this.lineCollectionDown.Tag = this;
             this.lineCollectionDown.Highlight = ElvaRo.WinForms.Charting.Highlight.None;
-            this.lineCollectionDown.LineStyle.Color = Color.FromArgb(150, _owner.RoundCandleSeries.FillDown.Color.R, _owner.RoundCandleSeries.FillDown.Color.G, _owner.RoundCandleSeries.FillDown.Color.B);
+            this.lineCollectionDown.LineStyle.Color = Color.FromArgb(150, _owner._stockSeries.FillDown.Color.R, _owner._stockSeries.FillDown.Color.G, _owner._stockSeries.FillDown.Color.B);
             this.lineCollectionDown.Title.Text = this.Title;
             this.lineCollectionDown.AllowUserInteraction = false;
             this.lineCollectionDown.IncludeInAutoFit = false;
@@ -86,7 +86,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             emptySeries = new BarSeries(_view, _xAxis, _yAxis);
             emptySeries.Fill.Style = ElvaRo.WinForms.Charting.RectFillStyle.ColorOnly;
             emptySeries.Fill.GradientFill = ElvaRo.WinForms.Charting.GradientFill.Solid;
-            emptySeries.Fill.Color = _owner.RoundCandleSeries.FillUp.Color;
+            emptySeries.Fill.Color = _owner._stockSeries.FillUp.Color;
             emptySeries.AllowUserInteraction = false;
             emptySeries.Title.Text = DefaultTitle;
             this._view.BarSeries.Add(emptySeries);

@@ -32,8 +32,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         LineCollection _histogramLines;
         internal ConstantLine _zeroLine;
         BarSeries _histogramBar;
-        internal Marker _voTrackerMarker;
-        internal Marker _signalTrackerMarker;
+        internal ValueLabel _voTrackerMarker;
+        internal ValueLabel _signalTrackerMarker;
 
         const string STR_VO = "VO";
         string _signalTitle = STR_SIGNAL;
@@ -69,7 +69,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             base.AttachToChart(owner);
 
-            _axisX = _owner._axisX;
+            _axisX = _owner._xAxis;
 
             createObjectsImpl();
         }
@@ -137,15 +137,15 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     _signalLine.LimitYToStackSegment =
                         _voLine.LimitYToStackSegment = LimitYToStackSegment;
 
-            _voTrackerMarker = new Marker(_owner, _axisX, _axisY);
-            _voTrackerMarker.SetColor(VOLineColor);
-            _voTrackerMarker.SetLimitYToStackSegment(LimitYToStackSegment);
-            _owner._markers.Add(_voTrackerMarker);
+            _voTrackerMarker = new ValueLabel(_owner, _axisX, _axisY);
+            _voTrackerMarker.SetValueLabelColor(VOLineColor);
+            _voTrackerMarker.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+            _owner._indicatorPanes.Add(_voTrackerMarker);
 
-            _signalTrackerMarker = new Marker(_owner, _axisX, _axisY);
-            _signalTrackerMarker.SetColor(SignalLineColor);
-            _signalTrackerMarker.SetLimitYToStackSegment(LimitYToStackSegment);
-            _owner._markers.Add(_signalTrackerMarker);
+            _signalTrackerMarker = new ValueLabel(_owner, _axisX, _axisY);
+            _signalTrackerMarker.SetValueLabelColor(SignalLineColor);
+            _signalTrackerMarker.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+            _owner._indicatorPanes.Add(_signalTrackerMarker);
 
             // This flag is set only after every object has been created and registered.
             _objectsConstructed = true;
@@ -174,8 +174,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
             // Markers are owned by the chart's marker list, so they are removed rather than
             // disposed here.
-            _voTrackerMarker.Remove();
-            _signalTrackerMarker.Remove();
+            _voTrackerMarker.Dispose();
+            _signalTrackerMarker.Dispose();
 
             // The base cleanup runs last, because the removals above still use the view and axis
             // that it releases.
@@ -357,16 +357,16 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 histogramLine.LineStyle.Width = lineWidth;
 
                 // The tracker markers show the last, most recent value of each line.
-                _voTrackerMarker.SetLocatedValue(VOValues[VOValues.Length - 1]);
-                _signalTrackerMarker.SetLocatedValue(signalValues[signalValues.Length - 1]);
+                _voTrackerMarker.SetValueLabelPositionAndText(VOValues[VOValues.Length - 1]);
+                _signalTrackerMarker.SetValueLabelPositionAndText(signalValues[signalValues.Length - 1]);
 
                 #endregion
             }
             else
             {
                 // double.MaxValue is passed to the markers when no values are set.
-                _voTrackerMarker.SetLocatedValue(double.MaxValue);
-                _signalTrackerMarker.SetLocatedValue(double.MaxValue);
+                _voTrackerMarker.SetValueLabelPositionAndText(double.MaxValue);
+                _signalTrackerMarker.SetValueLabelPositionAndText(double.MaxValue);
             }
             // The appearance update runs before other indicators are notified, so they see this
             // indicator's current state.
@@ -596,7 +596,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     this.ExecuteWithoutNotification(() =>
                     {
                         _voLine.UpdateLineAndPointStyle(_lineWidth, _VOLineColor);
-                        _voTrackerMarker.SetColor(_VOLineColor);
+                        _voTrackerMarker.SetValueLabelColor(_VOLineColor);
                         Update(IndicatorUpdateFlags.Appearance);
                     });
                 }
@@ -615,7 +615,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     this.ExecuteWithoutNotification(() =>
                     {
                         _signalLine.UpdateLineAndPointStyle(_lineWidth, _signalLineColor);
-                        _signalTrackerMarker.SetColor(_signalLineColor);
+                        _signalTrackerMarker.SetValueLabelColor(_signalLineColor);
                         Update(IndicatorUpdateFlags.Appearance);
                     });
                 }
@@ -673,8 +673,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                                 _signalLine.LimitYToStackSegment =
                                     _voLine.LimitYToStackSegment = _limitYToStackSegment;
 
-                        _voTrackerMarker.SetLimitYToStackSegment(_limitYToStackSegment);
-                        _signalTrackerMarker.SetLimitYToStackSegment(_limitYToStackSegment);
+                        _voTrackerMarker.SetVisibilityOfYOutofBoundsValue(_limitYToStackSegment);
+                        _signalTrackerMarker.SetVisibilityOfYOutofBoundsValue(_limitYToStackSegment);
                         Update(IndicatorUpdateFlags.Appearance);
                     });
                 }

@@ -19,7 +19,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// </summary>
         internal PointLineSeries _volumeRateOfChangeSeries;
         internal AxisX _xAxis;
-        internal ValuelabelHelper _valueLabelHelper;
+        internal ValueLabel _valueLabelHelper;
         internal int _indicatorOffset;
 
         private const string _defaultTitleText = "VROC";
@@ -54,10 +54,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // a chart.
             _yAxis.SetRange(0, 100);
             _yAxis.Title.Text = this.Title;
-            _valueLabelHelper = new ValuelabelHelper(_owner, _xAxis, _yAxis);
-            _valueLabelHelper.Color = this.LineColor;
-            _valueLabelHelper.LimitYToStackSegment = this.LimitYToStackSegment;
-            _owner._indicatorValueLabels.Add(_valueLabelHelper);
+            _valueLabelHelper = new ValueLabel(_owner, _xAxis, _yAxis);
+            _valueLabelHelper.SetValueLabelColor(this.LineColor);
+            _valueLabelHelper.SetVisibilityOfYOutofBoundsValue(this.LimitYToStackSegment);
+            _owner._indicatorPanes.Add(_valueLabelHelper);
 
             // This is set only after every chart object exists, so it marks the indicator as fully
             // built.
@@ -194,12 +194,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _volumeRateOfChangeSeries.AddPoints(indicatorXValues, yValues, false);
 
                 // The value label tracks the most recent value.
-                _valueLabelHelper.SetY(yValues[yValues.Length - 1]);
+                _valueLabelHelper.SetValueLabelPositionAndText(yValues[yValues.Length - 1]);
             }
             else
             {
                 // When there is no data, the label is given double.MaxValue.
-                _valueLabelHelper.SetY(double.MaxValue);
+                _valueLabelHelper.SetValueLabelPositionAndText(double.MaxValue);
             }
 
             // Update VROC value labels in other indicators, which may be drawing on VROC.
@@ -257,7 +257,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                         {
                             ChartRoutines.UpdateLineAndPointStyle(_volumeRateOfChangeSeries, this.LineWidth, value);
 
-                            _valueLabelHelper.Color = value;
+                            _valueLabelHelper.SetValueLabelColor(value);
 
                             Update(IndicatorUpdateFlags.Appearance);
                         });
@@ -309,7 +309,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     onMainThread(() =>
                     {
                         _volumeRateOfChangeSeries.LimitYToStackSegment = value;
-                        _valueLabelHelper.LimitYToStackSegment = value;
+                        _valueLabelHelper.SetVisibilityOfYOutofBoundsValue(value);
                         Update(IndicatorUpdateFlags.Appearance);
                     });
                 }

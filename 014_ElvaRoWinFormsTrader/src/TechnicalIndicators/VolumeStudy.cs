@@ -24,7 +24,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         AxisX _xAxis;
         internal LineCollection _volumeUpSeries;
         internal LineCollection _volumeDownSeries;
-        internal ValuelabelHelper _valueLabelHelper;
+        internal ValueLabel _valueLabelHelper;
         internal bool _barColorsFromData = true;
         internal Color _color = DEFAULT_VOLUME_INDICATOR_COLOR;
         internal double[] _yValues;
@@ -90,10 +90,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
             this._view.BarSeries.Add(_volumeWidthRef);
 
-            _valueLabelHelper = new ValuelabelHelper(_owner, _xAxis, _yAxis);
-            _valueLabelHelper.Color = this.Color;
-            _valueLabelHelper.LimitYToStackSegment = this.LimitYToStackSegment;
-            _owner._indicatorValueLabels.Add(_valueLabelHelper);
+            _valueLabelHelper = new ValueLabel(_owner, _xAxis, _yAxis);
+            _valueLabelHelper.SetValueLabelColor(this.Color);
+            _valueLabelHelper.SetVisibilityOfYOutofBoundsValue(this.LimitYToStackSegment);
+            _owner._indicatorPanes.Add(_valueLabelHelper);
 
             this._objectsConstructed = true;
         }
@@ -193,14 +193,14 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                         // In two-colour mode the value label takes the colour of the last bar's
                         // direction.
                         if (i == xValues.Length - 1)
-                            _valueLabelHelper.Color = AppearanceSettings.CandleUpColor;
+                            _valueLabelHelper.SetValueLabelColor(AppearanceSettings.CandleUpColor);
                     }
                     else
                     {
                         downLines.Add(lines[i]);
                         this._volumeThisIndicator.upDown[i] = _volumeDownSeries;
                         if (i == xValues.Length - 1)
-                            _valueLabelHelper.Color = AppearanceSettings.CandleDownColor;
+                            _valueLabelHelper.SetValueLabelColor(AppearanceSettings.CandleDownColor);
                     }
                 }
 
@@ -213,9 +213,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 for (int i = 0; i < yValues.Length; i++)
                     this._volumeThisIndicator.upDown[i] = _volumeUpSeries;
 
-                _valueLabelHelper.Color = this.Color;
+                _valueLabelHelper.SetValueLabelColor(this.Color);
             }
-            _valueLabelHelper.SetY(yValues[yValues.Length - 1]);
+            _valueLabelHelper.SetValueLabelPositionAndText(yValues[yValues.Length - 1]);
             this.Update(IndicatorUpdateFlags.Appearance);
 
             // Recalculate value labels
@@ -339,7 +339,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                         // The value label follows Color only in single-colour mode. In two-colour
                         // mode setData colours it by the last bar.
                         if (!TwoColors)
-                            _valueLabelHelper.Color = value;
+                            _valueLabelHelper.SetValueLabelColor(value);
                         Update(IndicatorUpdateFlags.Appearance);
                     });
                 }
@@ -365,7 +365,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                         // Both collections and the label always share one clipping setting.
                         _volumeUpSeries.LimitYToStackSegment = 
                             _volumeDownSeries.LimitYToStackSegment = value;
-                        _valueLabelHelper.LimitYToStackSegment = value;
+                        _valueLabelHelper.SetVisibilityOfYOutofBoundsValue(value);
                         Update(IndicatorUpdateFlags.Appearance);
                     });
                 }

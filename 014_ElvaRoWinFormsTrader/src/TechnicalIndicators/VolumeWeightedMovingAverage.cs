@@ -32,10 +32,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             // The base class creates the moving-average series. This class adds only its own value
             // label after base.setChart.
-            _valueLabelHelper = new ValuelabelHelper(_owner, _xAxis, _yAxis);
-            _valueLabelHelper.Color = this.Color;
-            _valueLabelHelper.LimitYToStackSegment = this.LimitYToStackSegment;
-            _owner._indicatorValueLabels.Add(_valueLabelHelper);
+            _valueLabelHelper = new ValueLabel(_owner, _xAxis, _yAxis);
+            _valueLabelHelper.SetValueLabelColor(this.Color);
+            _valueLabelHelper.SetVisibilityOfYOutofBoundsValue(this.LimitYToStackSegment);
+            _owner._indicatorPanes.Add(_valueLabelHelper);
 
             this._objectsConstructed = true;
         }
@@ -52,7 +52,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // The series and label are reset to y-axis 0 on every calculation. They move to the
             // source's axis only when the source is a SegmentIndicator.
             _movingAverageSeries.AssignYAxisIndex = 0; 
-            _valueLabelHelper.SetYAxisIndex(0);
+            _valueLabelHelper.SetAxis(0);
 
             _offset = 0;
             if (_sourceIndicator != null)
@@ -67,7 +67,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 if (_sourceIndicator is SegmentIndicator)
                 {
                     _movingAverageSeries.AssignYAxisIndex = _sourceIndicator.getYAxisIndex();
-                    _valueLabelHelper.SetYAxisIndex(_sourceIndicator.getYAxisIndex());
+                    _valueLabelHelper.SetAxis(_sourceIndicator.getYAxisIndex());
                 }
 
                 _offset = _sourceIndicator._offset;

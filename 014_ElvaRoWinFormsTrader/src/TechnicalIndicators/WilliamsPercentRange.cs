@@ -60,7 +60,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// <summary>
         /// Custom tick limits used in AxisY.
         /// </summary>
-        internal xwjxb _customTickLimits;
+        internal ValueLabel _customTickLimits;
         /// <summary>
         /// Offset value correlated to this indicator.
         /// </summary>
@@ -100,10 +100,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             ohiev.CustomTicksEnabled = true;
             // The tick limits object is registered with the owner so it follows the chart, and it
             // is released again on removal.
-            _customTickLimits = new xwjxb(_owner, _xAxis, ohiev);
-            _customTickLimits.oterp(LineColor);
-            _customTickLimits.oterq(LimitYToStackSegment);
-            _owner.edvwn.Add(_customTickLimits);
+            _customTickLimits = new ValueLabel(_owner, _xAxis, ohiev);
+            _customTickLimits.SetValueLabelColor(LineColor);
+            _customTickLimits.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+            _owner._indicatorPanes.Add(_customTickLimits);
             // This must run after the axis range is set, because it places ticks at fixed values
             // inside -100..0.
             UpdateCustomTicks();
@@ -148,7 +148,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // disposed series.
             _view.PointLineSeries.Remove(_lineSeries);
             _lineSeries.Dispose();
-            _customTickLimits.oterl();
+            _customTickLimits.Dispose();
             base.RemoveIndicator();
         }
         /// <summary>
@@ -255,12 +255,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _lineSeries.AddPoints(array, yValues, false);
                 // The last value drives the tick limits. An empty yValues array would fail here on
                 // index -1.
-                _customTickLimits.otero(yValues[yValues.Length - 1]);
+                _customTickLimits.SetValueLabelPositionAndText(yValues[yValues.Length - 1]);
             }
             else
             {
                 // double.MaxValue is passed when there is no data, in place of a latest value.
-                _customTickLimits.otero(double.MaxValue);
+                _customTickLimits.SetValueLabelPositionAndText(double.MaxValue);
             }
 
             // Every indicator on the owner is notified, so indicators that use this one as a
@@ -275,7 +275,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         }        
         internal override void ApplyValueLabelStyle(ValueLabelType labelType)
         {
-            _customTickLimits.otern(labelType);
+            _customTickLimits.SetValueLabelType(labelType);
         }
 
         /// <summary>
@@ -358,7 +358,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                         // The setter's value is used here instead of the field. When the delegate
                         // runs, it applies the colour that was set.
                         ChartRoutines.UpdateLineAndPointStyle(_lineSeries, LineWidth, value);
-                        _customTickLimits.oterp(value);
+                        _customTickLimits.SetValueLabelColor(value);
                         Update(IndicatorUpdateFlags.Appearance);
                     });
                 }
@@ -444,7 +444,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                         // Clipping is set in two places, the series and the tick limits, so that
                         // they stay consistent.
                         _lineSeries.LimitYToStackSegment = value;
-                        _customTickLimits.oterq(value);
+                        _customTickLimits.SetVisibilityOfYOutofBoundsValue(value);
                         Update(IndicatorUpdateFlags.Appearance);
                     });
                 }

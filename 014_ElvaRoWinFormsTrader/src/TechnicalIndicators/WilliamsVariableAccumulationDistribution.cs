@@ -56,7 +56,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// <summary>
         /// Custom tick limits used in AxisY.
         /// </summary>
-        internal xwjxb _customTickLimits;
+        internal ValueLabel _customTickLimits;
 
         /// <summary>
         /// Number of time periods in WVAD calculation.
@@ -74,7 +74,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// The color used to render the WVAD line.
         /// </summary>
         [Description("Gets or sets the color of the WVAD line.")]
-        public Color LineColor { get { return _lineColor; } set { _lineColor = value; if (_lineSeries != null) { qcipl(delegate { ChartRoutines.UpdateLineAndPointStyle(_lineSeries, LineWidth, value); _customTickLimits.oterp(value); Update(IndicatorUpdateFlags.Appearance); }); } } }
+        public Color LineColor { get { return _lineColor; } set { _lineColor = value; if (_lineSeries != null) { qcipl(delegate { ChartRoutines.UpdateLineAndPointStyle(_lineSeries, LineWidth, value); _customTickLimits.SetValueLabelColor(value); Update(IndicatorUpdateFlags.Appearance); }); } } }
         /// <summary>
         /// Width in pixels used when drawing the WVAD line. Default value is 2 pixels.
         /// </summary>
@@ -86,7 +86,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// </summary>
         [Description("Indicator is clipped outside the segment it belongs to.")]
         [DefaultValue(true)]
-        public bool LimitYToStackSegment { get { return _limitYToStackSegment; } set { _limitYToStackSegment = value; if (_lineSeries != null) { qcipl(delegate { _lineSeries.LimitYToStackSegment = value; _customTickLimits.oterq(value); Update(IndicatorUpdateFlags.Appearance); }); } } }
+        public bool LimitYToStackSegment { get { return _limitYToStackSegment; } set { _limitYToStackSegment = value; if (_lineSeries != null) { qcipl(delegate { _lineSeries.LimitYToStackSegment = value; _customTickLimits.SetVisibilityOfYOutofBoundsValue(value); Update(IndicatorUpdateFlags.Appearance); }); } } }
 
 
 
@@ -124,10 +124,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // This handler must be removed in RemoveIndicator; otherwise the axis would keep a reference to
             // a removed indicator.
             ohiev.RangeChanged += AxisY_RangeChanged;
-            _customTickLimits = new xwjxb(_owner, _xAxis, ohiev);
-            _customTickLimits.oterp(LineColor);
-            _customTickLimits.oterq(LimitYToStackSegment);
-            _owner.edvwn.Add(_customTickLimits);
+            _customTickLimits = new ValueLabel(_owner, _xAxis, ohiev);
+            _customTickLimits.SetValueLabelColor(LineColor);
+            _customTickLimits.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+            _owner._indicatorPanes.Add(_customTickLimits);
             // No custom ticks are built here, unlike Williams %R; only the tick limits object is
             // registered.
             _objectsConstructed = true;
@@ -151,7 +151,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             ohiev.RangeChanged -= AxisY_RangeChanged;
             _view.PointLineSeries.Remove(_lineSeries);
             _lineSeries.Dispose();
-            _customTickLimits.oterl();
+            _customTickLimits.Dispose();
             base.RemoveIndicator();
         }
         /// <summary>
@@ -262,12 +262,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 }
                 _lineSeries.AddPoints(array, yValues, false);
                 // The last Y value feeds the tick limits; an empty yValues array would fail here.
-                _customTickLimits.otero(yValues[yValues.Length - 1]);
+                _customTickLimits.SetValueLabelPositionAndText(yValues[yValues.Length - 1]);
             }
             else
             {
                 // double.MaxValue stands in for the latest value when there is no data.
-                _customTickLimits.otero(double.MaxValue);
+                _customTickLimits.SetValueLabelPositionAndText(double.MaxValue);
             }
             // All indicators are notified so that those using this one as a source can refresh.
             foreach (var indicator in _owner.Indicators)
@@ -278,7 +278,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         }
         internal override void ApplyValueLabelStyle(ValueLabelType labelType)
         {
-            _customTickLimits.otern(labelType);
+            _customTickLimits.SetValueLabelType(labelType);
         }
     }
 }

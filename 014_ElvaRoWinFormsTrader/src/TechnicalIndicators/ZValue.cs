@@ -19,7 +19,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
     {
         internal PointLineSeries _line;
         internal AxisX _segmentAxisX;
-        internal IndicatorValueLabel _topLabel;
+        internal ValueLabel _topLabel;
 
         /// <summary>
         /// Number of leading inputs with no output, e.g. 100 inputs and 81 results gives 19; used
@@ -63,10 +63,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _segmentAxisY.SetRange(0, 100);
             _segmentAxisY.Title.Text = Title;
 
-            _topLabel = new IndicatorValueLabel(_owner, _segmentAxisX, _segmentAxisY);
-            _topLabel.SetColor(LineColor);
-            _topLabel.SetLimitYToStackSegment(LimitYToStackSegment);
-            _owner._indicatorValueLabels.Add(_topLabel);
+            _topLabel = new ValueLabel(_owner, _segmentAxisX, _segmentAxisY);
+            _topLabel.SetValueLabelColor(LineColor);
+            _topLabel.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+            _owner._indicatorPanes.Add(_topLabel);
 
             _objectsConstructed = true;
         }
@@ -76,7 +76,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             base.AttachToChart(pOwner);
             // Must be assigned before ConstructObjects, which passes _segmentAxisX to the series
             // and the label.
-            _segmentAxisX = _owner._segmentAxis;
+            _segmentAxisX = _owner._xAxis;
             ConstructObjects();
         }
 
@@ -182,12 +182,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _line.AddPoints(xAxisValues, calculatedValues, false);
 
                 // Label shows the newest value; an empty calculatedValues array would fail here.
-                _topLabel.SetPointer(calculatedValues[calculatedValues.Length - 1]);
+                _topLabel.SetValueLabelPositionAndText(calculatedValues[calculatedValues.Length - 1]);
             }
             else
             {
                 // Double.MaxValue is passed when there is no data to show.
-                _topLabel.SetPointer(Double.MaxValue);
+                _topLabel.SetValueLabelPositionAndText(Double.MaxValue);
             }
             // Also update dependent indicators
             foreach (Indicator indicator in _owner.Indicators)
@@ -198,7 +198,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         }
         internal override void ApplyValueLabelStyle(ValueLabelType pType)
         {
-            _topLabel.SetLabelType(pType);
+            _topLabel.SetValueLabelType(pType);
         }
 
         #region Properties
@@ -257,7 +257,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     BeginInvokeOnMainThread(() =>
                     {
                         ChartRoutines.UpdateLineAndPointStyle(_line, LineWidth, _lineColor);
-                        _topLabel.SetColor(_lineColor);
+                        _topLabel.SetValueLabelColor(_lineColor);
                         Update(IndicatorUpdateFlags.Appearance);
                     });
             }
@@ -301,7 +301,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                         // Captures value rather than reading the field, so the queued action
                         // applies the value set in this call.
                         _line.LimitYToStackSegment = value;
-                        _topLabel.SetLimitYToStackSegment(value);
+                        _topLabel.SetVisibilityOfYOutofBoundsValue(value);
                         Update(IndicatorUpdateFlags.Appearance);
                     });
             }

@@ -12,7 +12,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
   {
     internal PointLineSeries pls;
     internal ElvaRo.WinForms.Charting.Axes.AxisX _axisX;
-    internal StackSegmentNameLabel ssnl;
+    internal ValueLabel ssnl;
     internal int valuesBeginAt;
 
     internal int periodCount = 10;
@@ -59,10 +59,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
       this.axisYind.Title.Text = this.Title;
 
       // Setup Name Label.
-      this.ssnl = new StackSegmentNameLabel(_owner, this._axisX, this.axisYind);
-      this.ssnl.SetLineColor(this.LineColor);
-      this.ssnl.SetLimitToStackSegement(this.LimitYToStackSegment);
-      this._owner.stackSegmentNameLabels.Add(this.ssnl);
+      this.ssnl = new ValueLabel(_owner, this._axisX, this.axisYind);
+      this.ssnl.SetValueLabelColor(this.LineColor);
+      this.ssnl.SetVisibilityOfYOutofBoundsValue(this.LimitYToStackSegment);
+      this._owner._indicatorPanes.Add(this.ssnl);
 
       // Marks the series, axis setup and label as ready for later updates.
       this._objectsConstructed = true;
@@ -72,7 +72,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
     {
       base.AttachToChart(owner);
 
-      this._axisX = this._owner._axisX;
+      this._axisX = this._owner._xAxis;
 
       this.RealConstruct();
     }
@@ -188,12 +188,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         }
         this.pls.AddPoints(recalXVals, xVals, false);
         // The name label tracks the last plotted y value.
-        this.ssnl.SetValue(xVals[xVals.Length - 1]);
+        this.ssnl.SetValueLabelPositionAndText(xVals[xVals.Length - 1]);
       }
       else
       {
         // With no data the label gets double.MaxValue, which places it out of the visible range.
-        this.ssnl.SetValue(double.MaxValue);
+        this.ssnl.SetValueLabelPositionAndText(double.MaxValue);
       }
 
       // Every indicator re-evaluates its z order against this one because valuesBeginAt, the value
@@ -322,7 +322,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
           this.RunOnUiThread(() =>
           {
             ChartRoutines.UpdateLineAndPointStyle(this.pls, this.LineWidth, colorVal);
-            this.ssnl.SetLineColor(colorVal);
+            this.ssnl.SetValueLabelColor(colorVal);
             this.Update(IndicatorUpdateFlags.Appearance);
           });
         }
@@ -386,7 +386,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             this.pls.LimitYToStackSegment = valueSet;
 
             // Name label.
-            this.ssnl.SetLimitToStackSegement(valueSet);
+            this.ssnl.SetVisibilityOfYOutofBoundsValue(valueSet);
 
             // Refresh to get rid of disappeared line ends.
             this.Update(IndicatorUpdateFlags.Appearance);

@@ -14,7 +14,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
     internal ConstantLine zeroline;
 
     internal ElvaRo.WinForms.Charting.Axes.AxisX _axisX;
-    internal StackSegmentNameLabel ssnl;
+    internal ValueLabel ssnl;
     internal int valuesBeginAt;
 
     internal int periodCount = 14;
@@ -67,10 +67,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
       this.axisYind.Title.Text = this.Title;
 
       // Setup Name Label.
-      this.ssnl = new StackSegmentNameLabel(_owner, this._axisX, this.axisYind);
-      this.ssnl.SetLineColor(this.LineColor);
-      this.ssnl.SetLimitToStackSegement(this.LimitYToStackSegment);
-      this._owner.stackSegmentNameLabels.Add(this.ssnl);
+      this.ssnl = new ValueLabel(_owner, this._axisX, this.axisYind);
+      this.ssnl.SetValueLabelColor(this.LineColor);
+      this.ssnl.SetVisibilityOfYOutofBoundsValue(this.LimitYToStackSegment);
+      this._owner._indicatorPanes.Add(this.ssnl);
 
       this._objectsConstructed = true;
     }
@@ -79,7 +79,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
     {
       base.AttachToChart(owner);
 
-      this._axisX = this._owner._axisX;
+      this._axisX = this._owner._xAxis;
 
       this.RealConstruct();
     }
@@ -195,12 +195,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
           recalXVals[i] = indVals[i] + this.valuesBeginAt + this._offset;
         }
         this.pls.AddPoints(recalXVals, xVals, false);
-        this.ssnl.SetValue(xVals[xVals.Length - 1]);
+        this.ssnl.SetValueLabelPositionAndText(xVals[xVals.Length - 1]);
       }
       else
       {
         // With no data, double.MaxValue places the label out of view.
-        this.ssnl.SetValue(double.MaxValue);
+        this.ssnl.SetValueLabelPositionAndText(double.MaxValue);
       }
 
       // Every indicator updates its z order because this one's valuesBeginAt may have changed.
@@ -271,7 +271,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
           this.RunOnUiThread(() =>
           {
             ChartRoutines.UpdateLineAndPointStyle(this.pls, this.LineWidth, colorVal);
-            this.ssnl.SetLineColor(colorVal);
+            this.ssnl.SetValueLabelColor(colorVal);
             this.Update(IndicatorUpdateFlags.Appearance);
           });
         }
@@ -333,7 +333,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             this.pls.LimitYToStackSegment = this.zeroline.LimitYToStackSegment = valueSet;
 
             // Name label.
-            this.ssnl.SetLimitToStackSegement(valueSet);
+            this.ssnl.SetVisibilityOfYOutofBoundsValue(valueSet);
 
             // Refresh to get rid of disappeared line ends.
             this.Update(IndicatorUpdateFlags.Appearance);

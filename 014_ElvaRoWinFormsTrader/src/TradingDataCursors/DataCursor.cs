@@ -23,7 +23,7 @@ using System.Windows.Forms;
 namespace ElvaRo.WinForms.Trader.TradingDataCursors
 {
     /// <summary>
-    /// Crosshair for the trading chart: a vertical cursor line, a horizontal constant line, a date
+    /// ValueLabel for the trading chart: a vertical cursor line, a horizontal constant line, a date
     /// label and a value label on the axes, and the view's first legend box reused as a table of
     /// tracked values. It snaps to whichever tracked data point lies nearest the mouse in screen
     /// pixels.

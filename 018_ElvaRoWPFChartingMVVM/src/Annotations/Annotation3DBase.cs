@@ -35,7 +35,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         [NonSerialized]
         internal PointDoubleXYZ    m_pnTargetOnMouseDown = new PointDoubleXYZ( null, 0, 0, 0 );
         [NonSerialized]
-        internal tasog m_vTargetPosition;
+        internal global::ElvaRo.RenderingEngine.DrawData m_vTargetPosition;
         #endregion
 
         #region >--- Event / delegate declarations ---

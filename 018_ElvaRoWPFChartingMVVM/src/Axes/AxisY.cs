@@ -210,13 +210,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		[global::System.NonSerialized]
 		internal global::ElvaRo.WPF.ChartingMVVM.Views.ViewXY.YAxisSegment m_segment = null;
 		[global::System.NonSerialized]
-		internal global::tasog m_drawResource1;
+		internal global::ElvaRo.RenderingEngine.DrawData m_drawResource1;
 		[global::System.NonSerialized]
-		internal global::tasog m_drawResource2;
+		internal global::ElvaRo.RenderingEngine.DrawData m_drawResource2;
 		[global::System.NonSerialized]
-		internal global::tasog m_drawResource3;
+		internal global::ElvaRo.RenderingEngine.DrawData m_drawResource3;
 		[global::System.NonSerialized]
-		internal global::tasog m_drawResource4;
+		internal global::ElvaRo.RenderingEngine.DrawData m_drawResource4;
 		[global::System.NonSerialized]
 		internal global::taspz m_minEdgeBarGroup = null;
 		[global::System.NonSerialized]
@@ -2400,7 +2400,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			{
 				m_labelsFontRef.anglb(this);
 			}
-			global::taskh fontIncludingAppliedStyle = m_labelsFont;
+			global::ElvaRo.RenderingDefinitions.SharedFont fontIncludingAppliedStyle = m_labelsFont;
 
 			string strFormat = m_strLabelsNumberFormat;
 			string strTimeFormat = m_strLabelsTimeFormat;

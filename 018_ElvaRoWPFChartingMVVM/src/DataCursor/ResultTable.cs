@@ -81,10 +81,10 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         internal WpfFont m_dataRowFont;
 
         [NonSerialized]
-        internal global::taskh m_titleFontRD;
+        internal global::ElvaRo.RenderingDefinitions.SharedFont m_titleFontRD;
 
         [NonSerialized]
-        internal global::taskh m_dataRowFontRD;
+        internal global::ElvaRo.RenderingDefinitions.SharedFont m_dataRowFontRD;
 
         /// <summary>
         /// Rebuilt empty after deserialization, because entries reference live series.
@@ -166,7 +166,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         /// Shared by both fonts. It disposes the old font when it is replaced and rebuilds the
         /// cached rendering font, so the font and its cached counterpart always change together.
         /// </summary>
-        internal void SetFont(WpfFont value, ref WpfFont font, ref global::taskh renderFont)
+        internal void SetFont(WpfFont value, ref WpfFont font, ref global::ElvaRo.RenderingDefinitions.SharedFont renderFont)
         {
             if (font != null && font != value)
             {

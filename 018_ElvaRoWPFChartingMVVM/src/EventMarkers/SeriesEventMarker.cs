@@ -61,9 +61,9 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
     [NonSerialized]
     internal int anelg = -1;
     [NonSerialized]
-    internal tasog anele;
+    internal global::ElvaRo.RenderingEngine.DrawData anele;
     [NonSerialized]
-    internal tasog anelf;
+    internal global::ElvaRo.RenderingEngine.DrawData anelf;
     [NonSerialized]
     internal bool anelh = true;
 
@@ -99,8 +99,8 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
     {
       if (disposing)
       {
-        tasog.amuzh(anele);
-        tasog.amuzh(anelf);
+        global::ElvaRo.RenderingEngine.DrawData.Dispose(anele);
+        global::ElvaRo.RenderingEngine.DrawData.Dispose(anelf);
       }
       base.Dispose(disposing);
     }
@@ -360,8 +360,8 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
     {
       if (freeAll)
       {
-        tasog.amwon(ref anelf);
-        tasog.amwon(ref anele);
+        global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref anelf);
+        global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref anele);
       }
       base.FreeDrawData(freeAll);
     }

@@ -72,7 +72,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps {
 		[NonSerialized]
 		internal RectangleRD m_boundingRect;
 		[NonSerialized]
-		internal tasog[] m_drawData = null;
+		internal global::ElvaRo.RenderingEngine.DrawData[] m_drawData = null;
 		[NonSerialized]
 		internal bool m_dataChanged = true;
 		#region Constructors

@@ -886,7 +886,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             anbil = null;
             foreach (global::tasrn item2 in andcf)
             {
-                global::tasog.amuzh(item2.anbap);
+                global::ElvaRo.RenderingEngine.DrawData.Dispose(item2.anbap);
             }
             andcf.Clear();
             if (anbii == null || anbij == null || anbik == null)
@@ -1079,7 +1079,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             anbiq = false;
         }
 
-        private global::tasog CreateSimpleBar(double yValue, double baseLevel, float width, float depth)
+        private global::ElvaRo.RenderingEngine.DrawData CreateSimpleBar(double yValue, double baseLevel, float width, float depth)
         {
             View3D view3D = amynb as View3D;
             double num = anbij.anewg(baseLevel, view3D.m_dimensions.m_dHeight);
@@ -1090,7 +1090,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             return amtbt.m_rd.angbp(width, num3, depth, new SharpDX.Vector3(0f, 0f, 0f), m_material.anbah.amvok);
         }
 
-        private global::tasog CreateBeveledBar(double yValue, double baseLevel, float width, float depth)
+        private global::ElvaRo.RenderingEngine.DrawData CreateBeveledBar(double yValue, double baseLevel, float width, float depth)
         {
             // Bevel size is CornerPercentage of the bar width: 25 percent of width 2 gives 0.5.
             float bevel = (float)m_dCornerPercentage * width / 100f;
@@ -1101,7 +1101,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             return amtbt.m_rd.angbt(width, num3, depth, bevel, new SharpDX.Vector3(0f, 0f, 0f), m_material.anbah.amvok);
         }
 
-        private global::tasog CreateCylinderBar(double yValue, double baseLevel, float width, float depth, int detailLevel)
+        private global::ElvaRo.RenderingEngine.DrawData CreateCylinderBar(double yValue, double baseLevel, float width, float depth, int detailLevel)
         {
             View3D view3D = amynb as View3D;
             double num = anbij.anewg(baseLevel, view3D.m_dimensions.m_dHeight);
@@ -1111,7 +1111,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             return amtbt.m_rd.angbr(width / 2f, num3, detailLevel, new SharpDX.Vector3(0f, 0f, 0f), m_material.anbah.amvok);
         }
 
-        private global::tasog CreateConeBar(double yValue, double baseLevel, float width, float depth, int detailLevel, bool reversed = false)
+        private global::ElvaRo.RenderingEngine.DrawData CreateConeBar(double yValue, double baseLevel, float width, float depth, int detailLevel, bool reversed = false)
         {
             View3D view3D = amynb as View3D;
             double num = anbij.anewg(baseLevel, view3D.m_dimensions.m_dHeight);
@@ -1120,7 +1120,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             return amtbt.m_rd.angbs(width / 2f, num3, detailLevel, new SharpDX.Vector3(0f, 0f, 0f), m_material.anbah.amvok, reversed);
         }
 
-        private global::tasog CreateRoundedCylinderBar(double yValue, double baseLevel, float width, float depth, int detailLevel, int cornerDetailLevel)
+        private global::ElvaRo.RenderingEngine.DrawData CreateRoundedCylinderBar(double yValue, double baseLevel, float width, float depth, int detailLevel, int cornerDetailLevel)
         {
             View3D view3D = amynb as View3D;
             float num = (float)m_dCornerPercentage * width / 100f;
@@ -1130,7 +1130,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             return amtbt.m_rd.angbq(width / 2f, num4, num, detailLevel, cornerDetailLevel, new SharpDX.Vector3(0f, 0f, 0f), m_material.anbah.amvok);
         }
 
-        private global::tasog CreatePyramidBar(double yValue, double baseLevel, float width, float depth, bool reversed = false)
+        private global::ElvaRo.RenderingEngine.DrawData CreatePyramidBar(double yValue, double baseLevel, float width, float depth, bool reversed = false)
         {
             View3D view3D = amynb as View3D;
             double num = anbij.anewg(baseLevel, view3D.m_dimensions.m_dHeight);
@@ -1181,7 +1181,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             m_bMinMaxCalculated = false;
             foreach (global::tasrn item in andcf)
             {
-                global::tasog.amwon(ref item.anbap);
+                global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref item.anbap);
             }
             if (m_title != null)
             {
@@ -1198,7 +1198,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         internal override void andbq()
         {
             base.andbq();
-            global::tasog.amwon(ref anbba);
+            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref anbba);
         }
 
         protected override void Dispose(bool disposing)
@@ -1207,7 +1207,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             {
                 foreach (global::tasrn item in andcf)
                 {
-                    global::tasog.amwon(ref item.anbap);
+                    global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref item.anbap);
                 }
                 andcf.Clear();
                 global::tasnc.amwho(anbil as IDisposable);

@@ -82,7 +82,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
         /// value.
         /// </summary>
         [NonSerialized]
-        internal taskh anbyu;
+        internal global::ElvaRo.RenderingDefinitions.SharedFont anbyu;
         #endregion --- [serialized algorithm variables] ---
 
         #region --- [internal MEMBER VARIABLES] ---

@@ -56,11 +56,10 @@ namespace ElvaRo.WPF.ChartingMVVM.TypeConverters
     private object From_ByteArray(ITypeDescriptorContext context, CultureInfo culture, object value, Type destinationType)
     {
       TreeBinarySerializer serializer = new TreeBinarySerializer();
-      serializer.SerializationSelection = TreeBinarySerializer.SerializationSelectionEnum.AllPublicProperties;
       MemoryStream bin = new MemoryStream(value as byte[]);
 
-      TreeBinarySerializer.ItemDataSet set = TreeBinarySerializer.ItemDataSet.Serialize(bin);
-      object ret = TreeBinarySerializer.Deserialize(set);
+      TreeBinarySerializer.ItemDataSet set = TreeBinarySerializer.ItemDataSet.Load(bin);
+      object ret = serializer.Deserialize(set);
 
       bin.Dispose();
       serializer.Dispose();
@@ -71,7 +70,6 @@ namespace ElvaRo.WPF.ChartingMVVM.TypeConverters
     private byte[] To_ByteArray(ITypeDescriptorContext context, CultureInfo culture, object value, Type destinationType)
     {
       TreeBinarySerializer serializer = new TreeBinarySerializer();
-      serializer.SerializationSelection = TreeBinarySerializer.SerializationSelectionEnum.AllPublicProperties;
       TreeBinarySerializer.ItemDataSet itemSet = serializer.Serialize(value);
 
       MemoryStream stream = new MemoryStream();

@@ -117,10 +117,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 		internal ElvaRo.RenderingDefinitions.RectangleRD anabc;
 
 		[NonSerialized]
-		internal tasog anabd;
+		internal global::ElvaRo.RenderingEngine.DrawData anabd;
 
 		[NonSerialized]
-		internal tasog anabe;
+		internal global::ElvaRo.RenderingEngine.DrawData anabe;
 
 
 		public View2D()

@@ -39,30 +39,6 @@ namespace ElvaRo.WPF.Charting.Axes
     }
 
     /// <summary>
-    /// Angle changed event arguments class.
-    /// </summary>
-    public sealed class AngleChangedEventArgs : ChartEventArgs
-    {
-        /// <summary>
-        /// Axis which angle is changed.
-        /// </summary>
-        public AxisRoundBase Axis;
-
-        /// <summary>
-        /// New angle.
-        /// </summary>
-        public double Angle = double.NaN;
-
-        /// <summary>
-        /// Default constructor.
-        /// </summary>
-        public AngleChangedEventArgs()
-            : base()
-        {
-        }
-    }
-
-    /// <summary>
     /// Angle event arguments class.
     /// </summary>
     public class SupplyCustomAngleStringEventArgs : ChartEventArgs

@@ -2251,7 +2251,7 @@ namespace ElvaRo.WPF.Charting.Maps
 		/// <summary>
 		/// Informs about parent IChartNode state changes.
 		/// </summary>
-		internal override void rjxjx(object sender, object source, uint flags, String propertyName)
+		internal override void OnPropertyChanged(object sender, object source, uint flags, String propertyName)
 		{
 			// Changes coming from layers, items, backgrounds or any options object get flag 16384
 			// added. Every notification is then forwarded with this map as sender.
@@ -2259,7 +2259,7 @@ namespace ElvaRo.WPF.Charting.Maps
 				flags |= 16384u;
 			else if(sender == this.m_listBackground || sender == this.m_cityOptions || sender == this.m_landOptions || sender == this.m_lakeOptions || 
 				sender == this.m_riverOptions || sender == this.m_roadOptions || sender == this.m_otherOptions) flags |= 16384u;
-			base.rjxjx(this, source, flags, propertyName);
+			base.OnPropertyChanged(this, source, flags, propertyName);
 		}
 
 		/// <summary>

@@ -93,9 +93,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
       }
     }
 
-    internal override bool OwnerAdded(IChartNodeInt owner)
+    internal override bool SetNewParent(IChartNodeInt owner)
     {
-      bool result = base.OwnerAdded(owner);
+      bool result = base.SetNewParent(owner);
       // The base call sets m_ownerNode, so the owner cast must come after it; the cast yields null
       // when the owner node is not an IntensitySeriesBase.
       this.m_owner = (object)this.m_ownerNode as IntensitySeriesBase;

@@ -97,7 +97,7 @@ namespace ElvaRo.WPF.BindableCharting
             m_dYMax = yMax;
             UpdateDependencyProperties();
             // A single angla call replaces the four amxoy calls the callbacks skipped.
-            angla(this, this, 0, "");
+            ChildPropertyChanged(this, this, 0, "");
         }
 
         /// <summary>

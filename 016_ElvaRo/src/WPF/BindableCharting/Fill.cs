@@ -153,7 +153,7 @@ namespace ElvaRo.WPF.BindableCharting
             this.m_bitmapFill = value;
 			if (this.m_bitmapFill != null) 
 			{
-				this.m_bitmapFill.InvokeChangedNodeEvent(this);	
+				this.m_bitmapFill.SetSubNodeOwners(this);	
 			}
 			else 
 			{
@@ -179,9 +179,9 @@ namespace ElvaRo.WPF.BindableCharting
 		
 
 		#region InternalIndexed
-		internal override bool InvokeChangedNodeEvent(IChartNodeInt owner)
+		internal override bool SetSubNodeOwners(IChartNodeInt owner)
 		{
-			bool returnValue = base.InvokeChangedNodeEvent(owner);
+			bool returnValue = base.SetSubNodeOwners(owner);
 			// Restores a missing bitmap fill, so later code can rely on it not being null.
 			if (null == m_bitmapFill) 
 			{
@@ -189,7 +189,7 @@ namespace ElvaRo.WPF.BindableCharting
 			} 
 			else 
 			{
-				returnValue |= m_bitmapFill.InvokeChangedNodeEvent(this);
+				returnValue |= m_bitmapFill.SetSubNodeOwners(this);
 			}
 			return returnValue;
 		}

@@ -87,14 +87,14 @@ namespace ElvaRo.WPF.BindableCharting
         /// When the owner is an AxisPolarBase, its mgi flag is set before the change is forwarded.
         /// The change is forwarded with this object as sender, whoever raised it.
         /// </summary>
-        internal override void DependencyChanged(object sender, object e, uint change_type, string additionalData)
+        internal override void ChildPropertyChanged(object sender, object e, uint change_type, string additionalData)
         {
             if (m_ownerNode != null && m_ownerNode is ElvaRo.WPF.BindableCharting.Axes.AxisPolarBase)
             {
                 (m_ownerNode as ElvaRo.WPF.BindableCharting.Axes.AxisPolarBase).mgi = true;
             }
 
-            base.DependencyChanged(this, e, change_type, additionalData);
+            base.ChildPropertyChanged(this, e, change_type, additionalData);
         }
         #endregion
 
@@ -118,7 +118,7 @@ namespace ElvaRo.WPF.BindableCharting
                 return;
 
             options.m_bVisible = value;
-            options.DependencyChanged((uint)ChangeType.Change, null);
+            options.ChildPropertyChanged((uint)ChangeType.Change, null);
         }
 
         /// <summary>
@@ -148,7 +148,7 @@ namespace ElvaRo.WPF.BindableCharting
                 return;
 
             options.SetColorUI(newColor);
-            options.DependencyChanged((uint)ChangeType.Change, null);
+            options.ChildPropertyChanged((uint)ChangeType.Change, null);
         }
 
         /// <summary>
@@ -179,7 +179,7 @@ namespace ElvaRo.WPF.BindableCharting
                 return;
 
             options.m_enumPattern = value;
-            options.DependencyChanged((uint)ChangeType.Change, null);
+            options.ChildPropertyChanged((uint)ChangeType.Change, null);
         }
 
         /// <summary>
@@ -217,7 +217,7 @@ namespace ElvaRo.WPF.BindableCharting
                 return;
 
             options.m_iPatternScale = value;
-            options.DependencyChanged((uint)ChangeType.Change, null);
+            options.ChildPropertyChanged((uint)ChangeType.Change, null);
         }
         /// <summary>
         /// Gets or sets pattern scale. This is a dependency property.

@@ -78,7 +78,7 @@ namespace ElvaRo.WPF.BindableCharting
 
             // The width is stored after a cast to float.
             options.m_dLineWidth = (float)value;
-            options.DependencyChanged((uint)ChangeType.Change, null);
+            options.ChildPropertyChanged((uint)ChangeType.Change, null);
         }
         /// <summary>
         /// Values below double.Epsilon, including zero and negatives, are raised to double.Epsilon,
@@ -112,7 +112,7 @@ namespace ElvaRo.WPF.BindableCharting
             GridOptionsRound options = (GridOptionsRound)d;
             if (options.SetLabelColorUI((System.Windows.Media.Color)e.NewValue))
             {
-                options.DependencyChanged((uint)ChangeType.Change, null);
+                options.ChildPropertyChanged((uint)ChangeType.Change, null);
             }
         }
 

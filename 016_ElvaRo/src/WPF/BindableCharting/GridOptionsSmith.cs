@@ -59,18 +59,18 @@ namespace ElvaRo.WPF.BindableCharting
 
         #region Translation support
 
-        #region internal override bool IsCompletelyTranslated()
+        #region internal override bool SetSubNodeOwners()
         /// <summary>
         /// Check is style completely translated.
         /// </summary>
         /// <param name="xData">Communication handle.</param>
         /// <returns>True if style is completely translated, false if not.</returns>
-        internal override bool IsCompletelyTranslated(IChartNodeInt xData)
+        internal override bool SetSubNodeOwners(IChartNodeInt xData)
         {
             // The result is true when the settings were dirty or any custom line reports true. The
             // result is also stored back as the new dirty flag.
             bool bRetVal = m_bIsGridlineSettingsDirty;
-            m_bIsGridlineSettingsDirty |= base.IsCompletelyTranslated(xData);
+            m_bIsGridlineSettingsDirty |= base.SetSubNodeOwners(xData);
 
             if (m_CustomGridVals != null)
             {
@@ -78,20 +78,20 @@ namespace ElvaRo.WPF.BindableCharting
                 {
                     // Null entries in the collection are skipped.
                     if (d != null)
-                        bRetVal |= d.IsCompletelyTranslated(this);
+                        bRetVal |= d.SetSubNodeOwners(this);
                 }
             }
             m_bIsGridlineSettingsDirty = bRetVal;
             return bRetVal;
         }
         #endregion
-        #region internal override void DependencyChanged(object sender, object e, uint change_type, string additionalData)
-        internal override void DependencyChanged(object sender, object e, uint change_type, string additionalData)
+        #region internal override void ChildPropertyChanged(object sender, object e, uint change_type, string additionalData)
+        internal override void ChildPropertyChanged(object sender, object e, uint change_type, string additionalData)
         {
             // Any change from this object or its children marks the grid lines for rebuilding
             // before it is forwarded.
             m_bIsGridlineSettingsDirty = true;
-            base.DependencyChanged(this, e, change_type, additionalData);
+            base.ChildPropertyChanged(this, e, change_type, additionalData);
         }
         #endregion
 
@@ -141,7 +141,7 @@ namespace ElvaRo.WPF.BindableCharting
             if (m_GridSource != source)
             {
                 m_GridSource = source;
-                DependencyChanged(this, this, (uint)ChangeType.Change, "");
+                ChildPropertyChanged(this, this, (uint)ChangeType.Change, "");
             }
         }
 
@@ -183,7 +183,7 @@ namespace ElvaRo.WPF.BindableCharting
                     foreach (GridOptionsSmithExtraLine val in newVals)
                     {
                         // Each line is checked against this grid right after attaching.
-                        val.IsCompletelyTranslated(gos);
+                        val.SetSubNodeOwners(gos);
                     }
 
 
@@ -191,7 +191,7 @@ namespace ElvaRo.WPF.BindableCharting
 
                 gos.m_bIsGridlineSettingsDirty = true;
                 // Replacing the list is reported as Change_Translation, not as a plain Change.
-                gos.DependencyChanged((uint)ChangeType.Change_Translation, null);
+                gos.ChildPropertyChanged((uint)ChangeType.Change_Translation, null);
             }
 
 
@@ -264,7 +264,7 @@ namespace ElvaRo.WPF.BindableCharting
             options.m_bLabelsVisible = lVisible;
             // Label visibility is reported as Change_Translation, unlike the plain Change used for
             // line styling.
-            options.DependencyChanged((uint)ChangeType.Change_Translation, null);
+            options.ChildPropertyChanged((uint)ChangeType.Change_Translation, null);
         }
 
         /// <summary>

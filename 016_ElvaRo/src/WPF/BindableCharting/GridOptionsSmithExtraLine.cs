@@ -57,11 +57,11 @@ namespace ElvaRo.WPF.BindableCharting
         /// <summary>
         /// Update gridlines
         /// </summary>
-        internal override bool UpdateSettings(IChartNodeInt node)
+        internal override bool SetSubNodeOwners(IChartNodeInt node)
         {
             // Adds nothing to the base update; the owning GridOptionsSmith combines this result
             // into its own dirty flag.
-            return base.UpdateSettings(node);
+            return base.SetSubNodeOwners(node);
         }
 
         #endregion

@@ -1,13 +1,10 @@
-// Joined from 018_ElvaRoWPFChartingMVVM/src/IChartNodeInt.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
-using System.Linq;
-
+// IChartNodeInt of this flavour: the internal chart-tree node. The other flavours name its two
+// methods otherwise (018 OnChartObjectPropertyChanged/IsCallFromChild, 015 OnPropertyChanged/SetNewParent);
+// the members here are those that this flavour's implementers (ChartNode, Tile, TileCacheWriter) write.
 namespace ElvaRo.WPF.BindableCharting
 {
     /// <summary>
-    /// Internal tree node; Parent links each chart object up toward the LightningChart.
-    /// OnChartObjectPropertyChanged carries an eventNumber so a change passed between parent and
-    /// child can be recognised and not re-sent in a loop, and IsCallFromChild lets a node tell
-    /// whether a call came up from its own child.
+    /// Internal tree node; Parent links each chart object up toward the chart.
     /// </summary>
     interface IChartNodeInt
     {
@@ -17,24 +14,23 @@ namespace ElvaRo.WPF.BindableCharting
         IChartNodeInt Parent { get; }
 
         /// <summary>
-        /// Ref to LightningChart control.
+        /// Ref to the chart control.
         /// </summary>
         LightningChart Chart { get; }
 
         /// <summary>
-        /// On this chartObject's PropertyChanged event.
+        /// A child's property changed; relayed up the tree.
         /// </summary>
-        /// <param name="sender">Event sender object.</param>
-        /// <param name="e">Event arguments.</param>
-        /// <param name="eventNumber">Avoid event looping.</param>
-        /// <param name="ownerMessageInfo">Event source name (object name), useful for error messages.</param>
-        void OnChartObjectPropertyChanged(object sender, object e, uint eventNumber, string ownerMessageInfo);
+        /// <param name="relayer">Object that relays the change.</param>
+        /// <param name="source">Object whose property changed.</param>
+        /// <param name="flags">Change flags.</param>
+        /// <param name="param">Property or source name.</param>
+        void ChildPropertyChanged(object relayer, object source, uint flags, string param);
 
         /// <summary>
-        /// To restrict infinite message loops that might cause deadlocks:
-        /// Check if we are calling from the child.
+        /// Sets the owner of this node and of its sub nodes.
         /// </summary>
-        /// <param name="chartObject">Chart object that made the call.</param>
-        bool IsCallFromChild(IChartNodeInt chartObject);
+        /// <param name="ownerNode">New owner.</param>
+        bool SetSubNodeOwners(IChartNodeInt ownerNode);
     }
 }

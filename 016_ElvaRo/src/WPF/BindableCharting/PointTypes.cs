@@ -19,6 +19,18 @@ namespace ElvaRo.WPF.BindableCharting
             X = x;
             Y = y;
         }
+
+        /// <summary>Point with both coordinates NaN: "no point".</summary>
+        public static PointFloat NaN
+        {
+            get { return new PointFloat(float.NaN, float.NaN); }
+        }
+
+        /// <summary>Same as <see cref="NaN"/>.</summary>
+        public static PointFloat NaNPoint
+        {
+            get { return NaN; }
+        }
     }
 
     /// <summary>PointInt (int x, int y) is used to store integer coordinates.

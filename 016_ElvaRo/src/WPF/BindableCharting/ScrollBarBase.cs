@@ -961,7 +961,7 @@ namespace ElvaRo.WPF.BindableCharting
             // A null argument is replaced by a new default, so the field is not left null after a
             // set. The same holds for the other Set methods below.
             if (m_size != null)
-                m_size.muegn(this);
+                m_size.SetSubNodeOwners(this);
             else
                 CreateDefaultSize();
         }
@@ -1047,7 +1047,7 @@ namespace ElvaRo.WPF.BindableCharting
                 m_buttonOptions.Dispose();
             m_buttonOptions = options;
             if (m_buttonOptions != null)
-                m_buttonOptions.muegn(this);
+                m_buttonOptions.SetSubNodeOwners(this);
             else
                 CreateDefaultButtonOptions();
         }
@@ -1058,7 +1058,7 @@ namespace ElvaRo.WPF.BindableCharting
                 m_scrollThumbOptions.Dispose();
             m_scrollThumbOptions = options;
             if (m_scrollThumbOptions != null)
-                m_scrollThumbOptions.muegn(this);
+                m_scrollThumbOptions.SetSubNodeOwners(this);
             else
                 CreateDefaultScrollThumbOptions();
         }
@@ -1110,7 +1110,7 @@ namespace ElvaRo.WPF.BindableCharting
                 m_backgroundFill.Dispose();
             m_backgroundFill = fill;
             if (m_backgroundFill != null)
-                m_backgroundFill.muegn(this);
+                m_backgroundFill.SetSubNodeOwners(this);
             else
                 CreateDefaultBackgroundFill();
         }
@@ -1121,7 +1121,7 @@ namespace ElvaRo.WPF.BindableCharting
                 m_lineStyle.Dispose();
             m_lineStyle = lineStyle;
             if (m_lineStyle != null)
-                m_lineStyle.muegn(this);
+                m_lineStyle.SetSubNodeOwners(this);
             else
                 CreateDefaultKeyControlFocus();
         }
@@ -1132,7 +1132,7 @@ namespace ElvaRo.WPF.BindableCharting
                 m_offset.Dispose();
             m_offset = offset;
             if (m_offset != null)
-                m_offset.muegn(this);
+                m_offset.SetSubNodeOwners(this);
             else
                 CreateDefaultOffset();
         }
@@ -1143,7 +1143,7 @@ namespace ElvaRo.WPF.BindableCharting
                 m_border.Dispose();
             m_border = border;
             if (m_border != null)
-                m_border.muegn(this);
+                m_border.SetSubNodeOwners(this);
             else
                 CreateDefaultBorder();
         }
@@ -1791,7 +1791,7 @@ namespace ElvaRo.WPF.BindableCharting
             muegv(args, UserInteractiveDeviceEventType.ButtonDown, global::jjkro.mttmw, true, false, false);
             // A change notification is sent only while a gesture is still running.
             if (m_changedByUser != ChangedByUser.none)
-                muegl(this, this, 512, "");
+                ChildPropertyChanged(this, this, 512, "");
             m_repeatTimer.Interval = new TimeSpan(0, 0, 0, 0, m_iRepeatIntervalMs);
         }
 
@@ -1910,7 +1910,7 @@ namespace ElvaRo.WPF.BindableCharting
             }
             // A notification is sent only when a key was handled.
             if (handled)
-                muegl(this, this, 512, "");
+                ChildPropertyChanged(this, this, 512, "");
         }
 
         private void SetValueInternal(double value)
@@ -1936,27 +1936,27 @@ namespace ElvaRo.WPF.BindableCharting
 
         #region Internal methods
 
-        internal override bool muegn(IChartNodeInt parent)
+        internal override bool SetSubNodeOwners(IChartNodeInt parent)
         {
             // |= evaluates every call, so each owned object is visited even after one has reported
             // a change.
-            bool changed = base.muegn(parent);
+            bool changed = base.SetSubNodeOwners(parent);
             if (m_backgroundFill != null)
-                changed |= m_backgroundFill.muegn(this);
+                changed |= m_backgroundFill.SetSubNodeOwners(this);
             if (m_border != null)
-                changed |= m_border.muegn(this);
+                changed |= m_border.SetSubNodeOwners(this);
             if (m_lineStyle != null)
-                changed |= m_lineStyle.muegn(this);
+                changed |= m_lineStyle.SetSubNodeOwners(this);
             if (m_offset != null)
-                changed |= m_offset.muegn(this);
+                changed |= m_offset.SetSubNodeOwners(this);
             if (m_scrollThumbOptions != null)
-                changed |= m_scrollThumbOptions.muegn(this);
+                changed |= m_scrollThumbOptions.SetSubNodeOwners(this);
             if (m_buttonOptions != null)
-                changed |= m_buttonOptions.muegn(this);
+                changed |= m_buttonOptions.SetSubNodeOwners(this);
             return changed;
         }
 
-        internal override void muegl(object sender, object source, uint flags, string propertyName)
+        internal override void ChildPropertyChanged(object sender, object source, uint flags, string propertyName)
         {
             // Notifications from the border, button options, thumb options, focus line style and
             // offset get flag 512 added. All notifications go on with this bar as sender.
@@ -1966,7 +1966,7 @@ namespace ElvaRo.WPF.BindableCharting
                 sender == m_lineStyle ||
                 sender == m_offset)
                 flags |= 512;
-            base.muegl(this, source, flags, propertyName);
+            base.ChildPropertyChanged(this, source, flags, propertyName);
         }
 
         #endregion

@@ -144,12 +144,12 @@ namespace ElvaRo.WPF.BindableCharting
         /// Also makes this object the owner of the icon. The result is true if either call reports
         /// a change.
         /// </summary>
-        internal override bool UpdateOwners(IChartNodeInt owner)
+        internal override bool SetSubNodeOwners(IChartNodeInt owner)
         {
-            bool b = base.UpdateOwners(owner);
+            bool b = base.SetSubNodeOwners(owner);
             if (m_symbol != null)
             {
-                b |= m_symbol.UpdateOwners(this);
+                b |= m_symbol.SetSubNodeOwners(this);
             }
             return (b);
         }
@@ -281,7 +281,7 @@ namespace ElvaRo.WPF.BindableCharting
             this.m_symbol = n;
             if (this.m_symbol != null)
             {
-                this.m_symbol.UpdateOwners(this);
+                this.m_symbol.SetSubNodeOwners(this);
                 return;
             }
             this.InitializeProperties();

@@ -222,7 +222,7 @@ namespace ElvaRo.WPF.BindableCharting
             this.m_offset = n;
             if (this.m_offset != null)
             {
-                this.m_offset.UpdateOwners(this);
+                this.m_offset.SetSubNodeOwners(this);
                 return;
             }
             InitializeProperties();
@@ -252,13 +252,13 @@ namespace ElvaRo.WPF.BindableCharting
         /// Also makes this shadow the owner of the offset. The result is true if either call
         /// reports a change.
         /// </summary>
-        internal override bool UpdateOwners(IChartNodeInt owner)   
+        internal override bool SetSubNodeOwners(IChartNodeInt owner)   
         {
             bool flag;
-            flag = base.UpdateOwners(owner);
+            flag = base.SetSubNodeOwners(owner);
             if (this.m_offset != null)
             {
-                flag |= this.m_offset.UpdateOwners(this);
+                flag |= this.m_offset.SetSubNodeOwners(this);
             }
             return (flag);
         }

@@ -119,7 +119,7 @@ namespace ElvaRo.WPF.BindableCharting {
 				foreach( PaletteStep ps in m_listSteps ) {
 					if (ps != null)
 					{
-						ps.rbrjb(this);
+						ps.SetSubNodeOwners(this);
 					}
 					// Each step limit is copied into a new PaletteStep. On surfaces the copy holds
 					// the limit mapped through the 3D view, otherwise the raw limit. The user's
@@ -290,10 +290,10 @@ namespace ElvaRo.WPF.BindableCharting {
 
 		#region Methods, internal
 
-		internal override bool rbrjb(IChartNodeInt owner) {
-			bool flag = base.rbrjb(owner);
+		internal override bool SetSubNodeOwners(IChartNodeInt owner) {
+			bool flag = base.SetSubNodeOwners(owner);
 			if( m_listSteps != null ) {
-				foreach( PaletteStep ps in m_listSteps ) { if( ps != null ) { flag |= ps.rbrjb(this); } }
+				foreach( PaletteStep ps in m_listSteps ) { if( ps != null ) { flag |= ps.SetSubNodeOwners(this); } }
 			}
 
 			int listStepsCount = m_listSteps != null ? m_listSteps.Count : 0;
@@ -307,12 +307,12 @@ namespace ElvaRo.WPF.BindableCharting {
 			return flag;
 		}
 
-		internal override void rbriz(object sender, object source, uint changeFlags, string info) {
+		internal override void ChildPropertyChanged(object sender, object source, uint changeFlags, string info) {
 			if (source is PaletteStep) {
 				rblhk();
 			}
 
-			base.rbriz(this, source, changeFlags, info);
+			base.ChildPropertyChanged(this, source, changeFlags, info);
 		}
 
 
@@ -360,11 +360,11 @@ namespace ElvaRo.WPF.BindableCharting {
 				rblhj();
 				m_listSteps = value;
 				if (m_listSteps != null){
-					foreach( PaletteStep ps in m_listSteps ) { if( ps != null ) { ps.rbrjb(this); } }
+					foreach( PaletteStep ps in m_listSteps ) { if( ps != null ) { ps.SetSubNodeOwners(this); } }
 				}
 				else { CreateDefaultStepList(); }
 				rblhk();
-				rbriz(this, this, 0, "");
+				ChildPropertyChanged(this, this, 0, "");
 			}
 		}
 
@@ -381,7 +381,7 @@ namespace ElvaRo.WPF.BindableCharting {
 				} else {
 					m_dMinValue = value;
 					UpdateSortedSteps();
-					rbriz(this, this, 0, "");
+					ChildPropertyChanged(this, this, 0, "");
 				}
 			}
 		}
@@ -391,7 +391,7 @@ namespace ElvaRo.WPF.BindableCharting {
 		public PaletteType Type {
 			get { return m_type; }
 			set { m_type = value;
-				rbriz(this, this, 0, "");}
+				ChildPropertyChanged(this, this, 0, "");}
 		}
 
 		/// <summary> Show palette step minimum label. </summary>
@@ -399,7 +399,7 @@ namespace ElvaRo.WPF.BindableCharting {
 		public bool ShowMinValueLegendLabel {
 			get { return m_bShowMinValueLegendLabel; }
 			set { m_bShowMinValueLegendLabel = value;
-				rbriz(this, this, 0, "");}
+				ChildPropertyChanged(this, this, 0, "");}
 		}
 
 		/// <summary> Label show mode in legend. </summary>
@@ -411,7 +411,7 @@ namespace ElvaRo.WPF.BindableCharting {
 					rbemg.rbikp( MessageSeverity.Warning, MessageType.InvalidPropertySetting, tawgm.rbqwg(49051), tawgm.rbqwg(48994), "", false, null );
 				} else {
 					m_LegendLabelShowMode = value;
-					rbriz(this, this, 0, "");
+					ChildPropertyChanged(this, this, 0, "");
 				}
 			}
 		}

@@ -340,7 +340,7 @@ internal class PieSliceDrawData
     /// Geometry and the three points are render-time data and are not serialized.
     /// </summary>
     [NonSerialized]
-    internal tasog Geometry;
+    internal global::ElvaRo.RenderingEngine.DrawData Geometry;
     [NonSerialized]
     internal SharpDX.Vector3 ReferencePoint;
     [NonSerialized]
@@ -357,7 +357,7 @@ internal class PieSliceDrawData
     {
         // The field is passed by ref, so the callee can replace the value stored in Geometry
         // itself.
-        tasog.amwon(ref this.Geometry);
+        global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref this.Geometry);
     }
     /// <summary>
     /// Calculate distance to camera.

@@ -729,19 +729,19 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 		internal void anapv()
 		{
 			if (analr is object) analr.DisposeAllAndClear();
-			analr = new List<tasjw>();
+			analr = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 
 			if (analq is object) analq.DisposeAllAndClear();
-			analq = new List<tasjw>();
+			analq = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 
 			if (analp is object) analp.DisposeAllAndClear();
-			analp = new List<tasjw>();
+			analp = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 
 			if (analo is object) analo.DisposeAllAndClear();
-			analo = new List<tasjw>();
+			analo = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 
 			if (anacc is object) anacc.DisposeAllAndClear();
-			anacc = new List<tasjw>();
+			anacc = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 		}
 
 		/// <summary>

@@ -70,7 +70,7 @@ namespace ElvaRo.WPF.ChartingMVVM.tools.Primitives
         private bool
           m_perVertexColors;
 
-        public tasog RenderObject;
+        public global::ElvaRo.RenderingEngine.DrawData RenderObject;
 
 
         public void Update()
@@ -95,7 +95,7 @@ namespace ElvaRo.WPF.ChartingMVVM.tools.Primitives
         {
             if (disposing)
             {
-                tasog.amwon(ref RenderObject);
+                global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref RenderObject);
                 if (Next != null)
                 {
                     Next.Dispose();

@@ -914,9 +914,9 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         /// OR-ed together. Changes in the base class also mark the GPU options dirty, but changes
         /// in the children only reach the return value.
         /// </summary>
-        internal override bool Update(IChartNodeInt pNode)
+        internal override bool SetNewParent(IChartNodeInt pNode)
         {
-            bool bChanged = base.Update(pNode);
+            bool bChanged = base.SetNewParent(pNode);
             m_voluneModelOptionsChanged |= bChanged;
 
             //Matrix needs to be calculated with known axis dimensions to calculate transformation for mouse interaction.

@@ -1482,14 +1482,14 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 			rjxjx(this, this, 1024u, "");
 		}
 
-		internal override ZoomPanOptions3DBase rjxlk()
+		internal override ZoomPanOptions3DBase GetZoomPanOptions()
 		{
 			return m_zoomPanOptions;
 		}
 
-		internal override List<Vector3> rjxll()
+		internal override List<Vector3> GetZoomToFitPoints()
 		{
-			List<Vector3> list = base.rjxll();
+			List<Vector3> list = base.GetZoomToFitPoints();
 
 			float x = (float)m_dimensions.m_dWidth;
 			float y = (float)m_dimensions.m_dHeight;

@@ -113,9 +113,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 		}
 
 		// Set legend box position.
-		internal override void SetPosition(LegendBoxPosition position)
+		internal override void SetPositionValue(LegendBoxPosition position)
 		{
-			base.SetPosition(position);
+			base.SetPositionValue(position);
 		}
 		#endregion
 

@@ -830,7 +830,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewSmith
                 m_dataCursor.Default(this);
         }
 
-        internal override ElvaRo.WPF.Charting.DataCursor.DataCursor GetDataCursor()
+        internal override ElvaRo.WPF.Charting.DataCursor.DataCursor GetActiveDataCursor()
         {
             return m_dataCursor;
         }

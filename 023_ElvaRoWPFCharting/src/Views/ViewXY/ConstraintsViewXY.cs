@@ -352,9 +352,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         /// Passes the legend on to every non-null segment. The result is true if this node or any
         /// segment reported a change.
         /// </summary>
-        internal override bool SetLegend(IChartNodeInt node)
+        internal override bool SetNewParent(IChartNodeInt node)
         {
-            bool bChanged = base.SetLegend(node);
+            bool bChanged = base.SetNewParent(node);
 
             if (m_listYAxisSegments != null)
             {

@@ -263,7 +263,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         /// <summary>
         /// Empty on purpose: the base layer does not pass property changes on to the view.
         /// </summary>
-        internal override void NotifyChange(object sender, object source, uint type, string propertyName)
+        internal override void OnPropertyChanged(object sender, object source, uint type, string propertyName)
         {
         }
         #endregion

@@ -360,9 +360,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
 
 		#region rjswv
-		internal override void rjswv(LegendBoxPosition position)
+		internal override void SetPositionValue(LegendBoxPosition position)
 		{
-			base.rjswv(position);
+			base.SetPositionValue(position);
 		}
 		#endregion
 

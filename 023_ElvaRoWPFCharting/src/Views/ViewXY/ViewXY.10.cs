@@ -463,9 +463,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         /// The stored width is compared before it is overwritten. Reversing the order would hide
         /// width changes, and the line series bitmaps would never be rebuilt.
         /// </summary>
-        internal override void rjrsr(int width, int height)
+        internal override void SetViewSize(int width, int height)
         {
-            base.rjrsr(width, height);
+            base.SetViewSize(width, height);
 
             if (this.rjsfb.Width != width)
             {
@@ -861,7 +861,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             }
         }
 
-        internal override DataCursor rjxkw()
+        internal override DataCursor GetActiveDataCursor()
         {
             return this.m_dataCursor;
         }

@@ -576,20 +576,20 @@ namespace ElvaRo.WinForms.Charting
             if(disposable != null) { disposable.Dispose(); }
             }
 
-        internal static gtarz ToDashStyle(this LinePattern pattern)
+        internal static LinePattern ToDashStyle(this LinePattern pattern)
             {
             return pattern.ToLineDash();
             }
 
-        internal static LinePattern ToLinePattern(this gtarz dash)
+        internal static LinePattern ToLinePattern(this LinePattern dash)
             {
             switch(dash)
                 {
-                case gtarz.wsovu: return LinePattern.Solid;
-                case gtarz.wsovx: return LinePattern.Dash;
-                case gtarz.wsovy: return LinePattern.DashDot;
-                case gtarz.wsovv: return LinePattern.Dot;
-                case gtarz.wsowa: return LinePattern.SmallDot;
+                case LinePattern.Solid: return LinePattern.Solid;
+                case LinePattern.wsovx: return LinePattern.Dash;
+                case LinePattern.wsovy: return LinePattern.DashDot;
+                case LinePattern.wsovv: return LinePattern.Dot;
+                case LinePattern.wsowa: return LinePattern.SmallDot;
                 }
             // Unlisted dash styles fall back to Solid.
             return LinePattern.Solid;
@@ -653,7 +653,7 @@ namespace ElvaRo.WinForms.Charting
             // A negative id means nothing is held, so no release call is made. The id is always
             // reset to -1, even when the chart or its renderer is null, so a second call does
             // nothing.
-            if(0 <= id) { if(chart != null && chart.m_rd != null) { chart.m_rd.xwzco(id); } }
+            if(0 <= id) { if(chart != null && chart.m_rd != null) { chart.m_rd.DisposeTexture(id); } }
             id = -1;
             }
 
@@ -837,7 +837,7 @@ namespace ElvaRo.WinForms.Charting
                 // The cast through dynamic is resolved at run time, so a conversion the element's
                 // runtime type supports is applied. A failed conversion throws, and inside
                 // Parallel.For it surfaces wrapped in an AggregateException.
-                Parallel.For(0, count, gtami.bsasj, (ii) => { result[ii] = (T)(dynamic)list[ii]; });
+                Parallel.For(0, count, SM.DefaultParallelOptions, (ii) => { result[ii] = (T)(dynamic)list[ii]; });
                 }
             else
                 {
@@ -942,7 +942,7 @@ namespace ElvaRo.WinForms.Charting
             // Constructor arguments carry five properties; the two flags set afterwards are copied
             // separately, so a new property must be added in one of these two places to survive a
             // clone.
-            return new gtato(font.hhwhr, font.hhwhs, font.hhwht, font.hhwhu, font.hhwhx)
+            return new gtato(font.Family, font.Size, font.Style, font.hhwhu, font.hhwhx)
                 {
                 hhwhw = font.hhwhw,
                 hhwhv = font.hhwhv
@@ -959,11 +959,11 @@ namespace ElvaRo.WinForms.Charting
 
             // The family name is compared with ordinal, case-sensitive string equality.
             return
-                string.Equals(font.hhwhr, other.hhwhr) &&
+                string.Equals(font.Family, other.Family) &&
                 font.hhwhx == other.hhwhx &&
-                font.hhwhs == other.hhwhs &&
+                font.Size == other.Size &&
                 font.hhwhw == other.hhwhw &&
-                other.hhwht == font.hhwht &&
+                other.Style == font.Style &&
                 font.hhwhv == other.hhwhv &&
                 font.hhwhu == other.hhwhu;
             }
@@ -1021,23 +1021,23 @@ namespace ElvaRo.WinForms.Charting
             return new Vector2((float)point.X, (float)point.Y);
             }
 
-        internal static gtatn ToShapeSettings(this PointShapeStyle style)
+        internal static PointShapeData ToShapeSettings(this PointShapeStyle style)
             {
-            gtatn settings = new gtatn
+            PointShapeData settings = new PointShapeData
                 {
                 wrnxe = (float)style.m_dAngle,
                 wrnwu = style.m_bAntialiasing,
                 wrnxg = (float)style.m_dBodyThickness,
                 wrnxc = (float)style.m_dBorderWidth,
-                wrnwx = style.natir.ivhfw(),
-                wrnwy = style.natis.ivhfw(),
-                wrnwz = style.natkv.ivhfw(),
-                wrnxf = style.natkw.ivhfw(),
-                wrnxd = style.natku.ivhfw(),
-                wrnxb = (gtars)style.m_enumLinearGradientDirection,
-                wrnxa = (gtarv)style.m_enumGradientFill,
+                wrnwx = style.natir.ToArgb(),
+                wrnwy = style.natis.ToArgb(),
+                wrnwz = style.natkv.ToArgb(),
+                wrnxf = style.natkw.ToArgb(),
+                wrnxd = style.natku.ToArgb(),
+                wrnxb = (Direction)style.m_enumLinearGradientDirection,
+                wrnxa = (GradientFillPoint)style.m_enumGradientFill,
                 wrnww = (float)style.m_dHeight,
-                wrnws = (gtarw)style.m_enumShape,
+                wrnws = (Shape)style.m_enumShape,
                 wrnwt = style.natip,
                 wrnwv = (float)style.m_dWidth
                 };
@@ -1051,9 +1051,9 @@ namespace ElvaRo.WinForms.Charting
             return settings;
             }
 
-        internal static gtatn ToShapeSettings3D(this Views.View3D.PointStyle3D style)
+        internal static PointShapeData ToShapeSettings3D(this Views.View3D.PointStyle3D style)
             {
-            gtatn settings = new gtatn();
+            PointShapeData settings = new PointShapeData();
             // When a 2D shape is present, its settings form the base; the 3D fields below are then
             // overwritten on top of them.
             if(style.m_shape2D != null) { settings = style.m_shape2D.ToShapeSettings(); }
@@ -1067,9 +1067,9 @@ namespace ElvaRo.WinForms.Charting
             return settings;
             }
 
-        internal static gtatn BasicToShapeSettings3D(this Views.View3D.PointStyleBasic3D style)
+        internal static PointShapeData BasicToShapeSettings3D(this Views.View3D.PointStyleBasic3D style)
             {
-            gtatn settings = new gtatn();
+            PointShapeData settings = new PointShapeData();
             settings.wrnxl = style.m_iDetailLevel;
             settings.wrnxj = (gtarq)style.m_shape;
             // The basic style always uses the single shape type ybbxz.
@@ -1081,25 +1081,25 @@ namespace ElvaRo.WinForms.Charting
             return settings;
             }
 
-        internal static gtatn ShapeSettingsFrom(this gtayz style, gtarw shape, int imageId)
+        internal static PointShapeData ShapeSettingsFrom(this MarkerSymbolData style, Shape shape, int imageId)
             {
-            return new gtatn
+            return new PointShapeData
                 {
-                wrnxe = (float)style.ifikq,
-                wrnwu = style.ifilc,
-                wrnxg = (float)style.ifild,
-                wrnxc = (float)style.ifikt,
-                wrnwx = style.ifikk.ivhfw(),
-                wrnwy = style.ifikl.ivhfw(),
-                wrnwz = style.ifikm.ivhfw(),
-                wrnxf = style.ifikz.ivhfw(),
-                wrnxd = style.ifiku.ivhfw(),
-                wrnxb = (gtars)style.ifikr,
-                wrnxa = (gtarv)style.ifiks,
-                wrnww = (float)style.ifikj,
+                wrnxe = (float)style.m_dAngle,
+                wrnwu = style.m_bAntialiasing,
+                wrnxg = (float)style.m_dBodyThickness,
+                wrnxc = (float)style.m_dBorderWidth,
+                wrnwx = style.ifikk.ToArgb(),
+                wrnwy = style.m_color2.ToArgb(),
+                wrnwz = style.m_color3.ToArgb(),
+                wrnxf = style.ifikz.ToArgb(),
+                wrnxd = style.m_colorBorder.ToArgb(),
+                wrnxb = (Direction)style.m_enumLinearGradientDirection,
+                wrnxa = (GradientFillPoint)style.m_enumGradientFill,
+                wrnww = (float)style.m_dHeight,
                 wrnws = shape,
                 wrnwt = imageId,
-                wrnwv = (float)style.ifiki
+                wrnwv = (float)style.m_dWidth
                 };
             }
 
@@ -1191,40 +1191,40 @@ namespace ElvaRo.WinForms.Charting
             return System.Drawing.Imaging.ImageFormat.Bmp;
             }
 
-        internal static gtayz ToShapeStyleData(this PointShapeStyle style)
+        internal static MarkerSymbolData ToShapeStyleData(this PointShapeStyle style)
             {
-            gtayz data = new gtayz();
+            MarkerSymbolData data = new MarkerSymbolData();
             style.CopyTo(ref data);
             return data;
             }
 
-        internal static void CopyTo(this PointShapeStyle style, ref gtayz data)
+        internal static void CopyTo(this PointShapeStyle style, ref MarkerSymbolData data)
             {
             // A null target is replaced with a new instance through the ref parameter, so the
             // caller always receives a filled object.
-            if(data == null) { data = new gtayz(); }
-            data.ifilc = style.m_bAntialiasing;
-            data.ifikx = style.natiq;
-            data.ifiky = style.m_iBitmapAlphaLevel;
-            data.ifilb = style.m_bUseImageSize;
+            if(data == null) { data = new MarkerSymbolData(); }
+            data.m_bAntialiasing = style.m_bAntialiasing;
+            data.m_bitmapImage = style.natiq;
+            data.m_iBitmapAlphaLevel = style.m_iBitmapAlphaLevel;
+            data.m_bUseImageSize = style.m_bUseImageSize;
             data.ifikk = style.natir;
             data.ifikn = style.m_color1UI;
-            data.ifikl = style.natis;
+            data.m_color2 = style.natis;
             data.ifiko = style.m_color2UI;
-            data.ifikm = style.natkv;
+            data.m_color3 = style.natkv;
             data.ifikp = style.m_color3UI;
             data.ifikz = style.natkw;
             data.ifila = style.m_colorBitmapImageTintUI;
-            data.ifiku = style.natku;
+            data.m_colorBorder = style.natku;
             data.ifikv = style.m_colorBorderUI;
-            data.ifiks = style.m_enumGradientFill;
-            data.ifikr = style.m_enumLinearGradientDirection;
-            data.ifikw = style.m_enumShape;
-            data.ifikq = style.m_dAngle;
-            data.ifild = style.m_dBodyThickness;
-            data.ifikt = style.m_dBorderWidth;
-            data.ifikj = style.m_dHeight;
-            data.ifiki = style.m_dWidth;
+            data.m_enumGradientFill = style.m_enumGradientFill;
+            data.m_enumLinearGradientDirection = style.m_enumLinearGradientDirection;
+            data.m_enumShape = style.m_enumShape;
+            data.m_dAngle = style.m_dAngle;
+            data.m_dBodyThickness = style.m_dBodyThickness;
+            data.m_dBorderWidth = style.m_dBorderWidth;
+            data.m_dHeight = style.m_dHeight;
+            data.m_dWidth = style.m_dWidth;
             data.ifile = style.natkx;
             data.ifilf = style.natky;
             }
@@ -1366,7 +1366,7 @@ namespace ElvaRo.WinForms.Charting
         internal static gtass ToImageResource(this System.Drawing.Image image)
             {
             // The image must be a Bitmap; any other Image type throws InvalidCastException here.
-            return new gtanp((System.Drawing.Bitmap)image, false);
+            return new BitmapDataWinForms((System.Drawing.Bitmap)image, false);
             }
 
         internal static System.Drawing.Rectangle ToRectangle(this RectangleRD rect)
@@ -1424,7 +1424,7 @@ namespace ElvaRo.WinForms.Charting
 
         internal static System.Drawing.Bitmap ToBitmap(this gtass image)
             {
-            return gtanp.ujcmr(image);
+            return BitmapDataWinForms.ujcmr(image);
             }
 
         internal static gtato ToFontInfo(this System.Drawing.Font font)
@@ -1439,7 +1439,7 @@ namespace ElvaRo.WinForms.Charting
             {
             System.Drawing.FontStyle style;
             // Both cvcct and cvccs map to Italic. Unlisted values fall back to Regular.
-            switch(font.hhwht)
+            switch(font.Style)
                 {
                 case gtatp.cvcct: style = System.Drawing.FontStyle.Italic; break;
                 case gtatp.cvccr: style = System.Drawing.FontStyle.Regular; break;
@@ -1461,7 +1461,7 @@ namespace ElvaRo.WinForms.Charting
 
             // The size is read as points regardless of the control's DPI. A null font passes
             // through as null.
-            return new System.Drawing.Font(font.hhwhr, font.hhwhs, font.ToFontStyle(), System.Drawing.GraphicsUnit.Point);
+            return new System.Drawing.Font(font.Family, font.Size, font.ToFontStyle(), System.Drawing.GraphicsUnit.Point);
             }
 
         internal static System.Drawing.Font ToScaledFont(this gtato font, float scale = 1f)
@@ -1469,7 +1469,7 @@ namespace ElvaRo.WinForms.Charting
             if(font == null) { return null; }
 
             // The scale multiplies the point size, so 10 pt at scale 1.5 gives 15 pt.
-            return new System.Drawing.Font(font.hhwhr, font.hhwhs * scale, font.ToFontStyle(), System.Drawing.GraphicsUnit.Point);
+            return new System.Drawing.Font(font.Family, font.Size * scale, font.ToFontStyle(), System.Drawing.GraphicsUnit.Point);
             }
 
         internal static gtawt KeysToModifiers(this System.Windows.Forms.Keys keys)
@@ -1556,33 +1556,33 @@ namespace ElvaRo.WinForms.Charting
             return new System.Drawing.Rectangle(rect.X, rect.Y, rect.Width, rect.Height);
             }
 
-        internal static gtarz ToLineDash(this LinePattern pattern)
+        internal static LinePattern ToLineDash(this LinePattern pattern)
             {
             switch(pattern)
                 {
-                case LinePattern.Solid: return gtarz.wsovu;
-                case LinePattern.Dash: return gtarz.wsovx;
-                case LinePattern.DashDot: return gtarz.wsovy;
-                case LinePattern.Dot: return gtarz.wsovv;
-                case LinePattern.SmallDot: return gtarz.wsowa;
+                case LinePattern.Solid: return LinePattern.Solid;
+                case LinePattern.Dash: return LinePattern.wsovx;
+                case LinePattern.DashDot: return LinePattern.wsovy;
+                case LinePattern.Dot: return LinePattern.wsovv;
+                case LinePattern.SmallDot: return LinePattern.wsowa;
                 }
             // Unlisted patterns fall back to the solid dash.
-            return gtarz.wsovu;
+            return LinePattern.Solid;
             }
 
-        internal static gtarz ToLineDashAlt(this LinePattern pattern)
+        internal static LinePattern ToLineDashAlt(this LinePattern pattern)
             {
             switch(pattern)
                 {
-                case LinePattern.Solid: return gtarz.wsovu;
-                case LinePattern.Dash: return gtarz.wsovv;
-                case LinePattern.DashDot: return gtarz.wsovz;
-                case LinePattern.Dot: return gtarz.wsovw;
-                case LinePattern.SmallDot: return gtarz.wsowa;
+                case LinePattern.Solid: return LinePattern.Solid;
+                case LinePattern.Dash: return LinePattern.wsovv;
+                case LinePattern.DashDot: return LinePattern.wsovz;
+                case LinePattern.Dot: return LinePattern.wsovw;
+                case LinePattern.SmallDot: return LinePattern.wsowa;
                 }
             // This maps patterns to a different set of dash members than ToLineDash; choose the
             // one the renderer expects.
-            return gtarz.wsovu;
+            return LinePattern.Solid;
             }
 
         internal static gtaxf ToLegendGrouping(this LegendBoxCategorization categorization)
@@ -1618,16 +1618,16 @@ namespace ElvaRo.WinForms.Charting
             return gtaxf.yhsbp;
             }
 
-        internal static gtase ToBorderKind(this BorderType border)
+        internal static BorderType ToBorderKind(this BorderType border)
             {
             switch(border)
                 {
-                case BorderType.None: return gtase.bvpmd;
-                case BorderType.Inner: return gtase.bvpme;
-                case BorderType.Outer: return gtase.bvpmf;
+                case BorderType.None: return BorderType.bvpmd;
+                case BorderType.Inner: return BorderType.Inner;
+                case BorderType.Outer: return BorderType.Outer;
                 }
             // Unlisted border types map to bvpmd, the same as None.
-            return gtase.bvpmd;
+            return BorderType.bvpmd;
             }
         }
 

@@ -28,7 +28,7 @@ namespace ElvaRo.WinForms.Charting
 				m_rd.xwziu(gtare.oghrm, m_view3D.m_camera.natuh);
 				m_rd.xwziu(gtare.oghrv, SharpDX.Matrix.Identity);
 				m_rd.xwzim(gtaqz.kexwd, true);
-				m_rd.xwzim<gtarb>(gtaqz.kexvw, gtarb.dlhnm);
+				m_rd.xwzim<gtarb>(gtaqz.CullMode, gtarb.dlhnm);
 				RenderingEngineBase.pogrb material = default(RenderingEngineBase.pogrb);
 				material.cwyhl = this.m_view3D.m_zoomPanOptions.natzj;
 				this.m_rd.xwzih(material);
@@ -40,10 +40,10 @@ namespace ElvaRo.WinForms.Charting
 				}
 				this.m_rd.xwzdj(this.m_view3D.natxk);
 				this.m_rd.xwzim(gtaqz.kexwd, false);
-				this.m_rd.xwzim(gtaqz.kexxd, ColorRD.Black.ivhfw());
+				this.m_rd.xwzim(gtaqz.kexxd, ColorRD.Black.ToArgb());
 				this.m_rd.xwzih(this.m_view3D.natyp);
 				this.m_rd.xwzcj();
-				this.m_rd.xwzim<gtarb>(gtaqz.kexvw, gtarb.dlhno);
+				this.m_rd.xwzim<gtarb>(gtaqz.CullMode, gtarb.dlhno);
 			}
 		}
 
@@ -61,11 +61,11 @@ namespace ElvaRo.WinForms.Charting
 				default(SharpDX.Vector3),
 				direction * length
 			};
-			gtanv line = this.m_rd.xwzgk(points, true, 1f, gtasb.gnode, gtarz.wsovu, 1, gtasa.bvras, color, gtasd.nkutr);
-			this.m_rd.xwzdk(line);
+			DrawData line = this.m_rd.xwzgk(points, true, 1f, gtasb.gnode, LinePattern.Solid, 1, LineAntialias.bvras, color, gtasd.nkutr);
+			this.m_rd.DrawWithDrawData(line);
 			// The line buffer is created and released on every call, so nothing is kept between
 			// frames.
-			gtanv.cfduk(line);
+			DrawData.Dispose(line);
 		}
 
 		private void RenderRectangles3D()
@@ -114,13 +114,13 @@ namespace ElvaRo.WinForms.Charting
 			this.m_rd.xwziu(gtare.oghrl, this.m_view3D.m_camera.natue);
 			this.m_rd.xwziu(gtare.oghrm, this.m_view3D.m_camera.natuh);
 			this.m_rd.xwzim(gtaqz.kexwd, true);
-			this.m_rd.xwzim<gtarb>(gtaqz.kexvw, gtarb.dlhnm);
-			this.m_rd.xwzip(0, RenderingDefinitions.SamplerState.AddressU, gtard.uoavv);
-			this.m_rd.xwzip(0, RenderingDefinitions.SamplerState.AddressV, gtard.uoavv);
-			this.m_rd.xwzip(0, RenderingDefinitions.SamplerState.AddressW, gtard.uoavv);
-			this.m_rd.xwzip(0, RenderingDefinitions.SamplerState.MinFilter, RenderingDefinitions.TextureFilter.Linear);
-			this.m_rd.xwzip(0, RenderingDefinitions.SamplerState.MagFilter, RenderingDefinitions.TextureFilter.Linear);
-			this.m_rd.xwzdr(true);
+			this.m_rd.xwzim<gtarb>(gtaqz.CullMode, gtarb.dlhnm);
+			this.m_rd.SetSamplerState(0, RenderingDefinitions.SamplerState.AddressU, TextureAddress.Wrap);
+			this.m_rd.SetSamplerState(0, RenderingDefinitions.SamplerState.AddressV, TextureAddress.Wrap);
+			this.m_rd.SetSamplerState(0, RenderingDefinitions.SamplerState.AddressW, TextureAddress.Wrap);
+			this.m_rd.SetSamplerState(0, RenderingDefinitions.SamplerState.MinFilter, RenderingDefinitions.TextureFilter.Linear);
+			this.m_rd.SetSamplerState(0, RenderingDefinitions.SamplerState.MagFilter, RenderingDefinitions.TextureFilter.Linear);
+			this.m_rd.EnableAntiAlias(true);
 			// The comparer returns 1 when the first item is closer to the camera, so Sort puts
 			// items in descending distance and draws the farthest first. Transparent surfaces need
 			// that order to blend over what lies behind them.
@@ -142,7 +142,7 @@ namespace ElvaRo.WinForms.Charting
 				if (rectangle.m_bIgnoreDepth != ignoreDepth)
 				{
 					ignoreDepth = rectangle.m_bIgnoreDepth;
-					m_rd.xwzim<gtarj>(gtaqz.kexvo, ignoreDepth ? gtarj.Disabled : gtarj.Enabled);
+					m_rd.xwzim<ZBufferType>(gtaqz.ZEnable, ignoreDepth ? ZBufferType.Disabled : ZBufferType.Enabled);
 					if (m_rd.xwzbv())
 					{
 						m_rd.xwzbs();
@@ -150,7 +150,7 @@ namespace ElvaRo.WinForms.Charting
 				}
 				rectangle.srrpq(m_view3D);
 				bool stateChanged = false;
-				ibiom(rectangle, ref stateChanged, new gtanv[] { rectangle.natpf }, true);
+				ibiom(rectangle, ref stateChanged, new DrawData[] { rectangle.natpf }, true);
 				m_rd.xwziu(gtare.oghrv, rectangle.natwi);
 				RectangleFill rectangleFill = rectangle.m_rectangleFill;
 				int alpha = 255;
@@ -160,14 +160,14 @@ namespace ElvaRo.WinForms.Charting
 					m_rd.xwzim<gtarf>(gtaqz.kexzk, gtarf.xwmwv);
 					m_rd.xwzim<gtarf>(gtaqz.kexzl, gtarf.xwmww);
 					m_rd.xwzim<gtarh>(gtaqz.kexzm, gtarh.kmmkt);
-					m_rd.xwzip(0, RenderingDefinitions.SamplerState.MinFilter, RenderingDefinitions.TextureFilter.Linear);
-					m_rd.xwzip(0, RenderingDefinitions.SamplerState.MagFilter, RenderingDefinitions.TextureFilter.Linear);
+					m_rd.SetSamplerState(0, RenderingDefinitions.SamplerState.MinFilter, RenderingDefinitions.TextureFilter.Linear);
+					m_rd.SetSamplerState(0, RenderingDefinitions.SamplerState.MagFilter, RenderingDefinitions.TextureFilter.Linear);
 					// A texture is created when none exists yet (a negative handle) or when the
 					// engine check on the current handle succeeds. Otherwise the handle cached in
 					// the fill is reused across frames.
 					if (rectangleFill.m_image != null && (rectangleFill.natip < 0 || m_rd.xwzfe(rectangleFill.natip)))
 					{
-						rectangleFill.natip = m_rd.xwzbp(rectangleFill.natiq, rectangleFill.m_iImageAlpha);
+						rectangleFill.natip = m_rd.CreateTexture(rectangleFill.natiq, rectangleFill.m_iImageAlpha);
 					}
 					m_rd.xwzis(0, rectangleFill.natip);
 					alpha = rectangleFill.m_iImageAlpha;
@@ -221,8 +221,8 @@ namespace ElvaRo.WinForms.Charting
 				// rectangle or pass starts without the Linear filter set above.
 				if (rectangleFill.m_bUseImage)
 				{
-					m_rd.xwzip(0, RenderingDefinitions.SamplerState.MinFilter, RenderingDefinitions.TextureFilter.None);
-					m_rd.xwzip(0, RenderingDefinitions.SamplerState.MagFilter, RenderingDefinitions.TextureFilter.None);
+					m_rd.SetSamplerState(0, RenderingDefinitions.SamplerState.MinFilter, RenderingDefinitions.TextureFilter.None);
+					m_rd.SetSamplerState(0, RenderingDefinitions.SamplerState.MagFilter, RenderingDefinitions.TextureFilter.None);
 				}
 				ibion(stateChanged);
 			}
@@ -230,7 +230,7 @@ namespace ElvaRo.WinForms.Charting
 			// passes are not drawn without it.
 			if (ignoreDepth)
 			{
-				m_rd.xwzim<gtarj>(gtaqz.kexvo, gtarj.techg);
+				m_rd.xwzim<ZBufferType>(gtaqz.ZEnable, ZBufferType.UseZBuffer);
 				if (m_rd.xwzbv())
 				{
 					m_rd.xwzbs();
@@ -239,10 +239,10 @@ namespace ElvaRo.WinForms.Charting
 			m_rd.xwzis(0, -1);
 			m_rd.xwziu(gtare.oghrv, m_mtxIdentity);
 			m_rd.xwzim(gtaqz.kexwd, false);
-			m_rd.xwzim(gtaqz.kexxd, ColorRD.Black.ivhfw());
+			m_rd.xwzim(gtaqz.kexxd, ColorRD.Black.ToArgb());
 			m_rd.xwzih(m_view3D.natyp);
 			m_rd.xwzcj();
-			m_rd.xwzim<gtarb>(gtaqz.kexvw, gtarb.dlhno);
+			m_rd.xwzim<gtarb>(gtaqz.CullMode, gtarb.dlhno);
 		}
 
 		/// <summary>
@@ -306,10 +306,10 @@ namespace ElvaRo.WinForms.Charting
 			this.m_rd.xwziu(gtare.oghrl, this.m_view3D.m_camera.natue);
 			this.m_rd.xwziu(gtare.oghrm, this.m_view3D.m_camera.natuh);
 			this.m_rd.xwzim(gtaqz.kexwd, true);
-			this.m_rd.xwzip(0, RenderingDefinitions.SamplerState.AddressU, gtard.uoavv);
-			this.m_rd.xwzip(0, RenderingDefinitions.SamplerState.AddressV, gtard.uoavv);
-			this.m_rd.xwzip(0, RenderingDefinitions.SamplerState.AddressW, gtard.uoavv);
-			this.m_rd.xwzdr(true);
+			this.m_rd.SetSamplerState(0, RenderingDefinitions.SamplerState.AddressU, TextureAddress.Wrap);
+			this.m_rd.SetSamplerState(0, RenderingDefinitions.SamplerState.AddressV, TextureAddress.Wrap);
+			this.m_rd.SetSamplerState(0, RenderingDefinitions.SamplerState.AddressW, TextureAddress.Wrap);
+			this.m_rd.EnableAntiAlias(true);
 			this.m_rd.xwzis(0, -1);
 			// Pass 0 draws the opaque polygons and pass 1 the transparent ones, so transparent
 			// surfaces blend over finished opaque geometry. The transparent list is not sorted by
@@ -339,7 +339,7 @@ namespace ElvaRo.WinForms.Charting
 						if (polygon3D.natpf != null)
 						{
 							bool stateChanged = false;
-							ibiom(polygon3D, ref stateChanged, new gtanv[] { polygon3D.natpf, polygon3D.natwp }, true);
+							ibiom(polygon3D, ref stateChanged, new DrawData[] { polygon3D.natpf, polygon3D.natwp }, true);
 							polygon3D.uyhpf(this.m_view3D);
 							m_rd.xwziu(gtare.oghrv, polygon3D.natwi);
 							if (polygon3D.IsHighlighted())
@@ -372,12 +372,12 @@ namespace ElvaRo.WinForms.Charting
 							// afterwards.
 							if (polygon3D.natwp != null)
 							{
-								m_rd.xwzim<gtarb>(gtaqz.kexvw, gtarb.dlhnn);
+								m_rd.xwzim<gtarb>(gtaqz.CullMode, gtarb.dlhnn);
 								m_rd.xwzdj(polygon3D.natwp);
 							}
 							if (polygon3D.natpf != null)
 							{
-								m_rd.xwzim<gtarb>(gtaqz.kexvw, gtarb.dlhno);
+								m_rd.xwzim<gtarb>(gtaqz.CullMode, gtarb.dlhno);
 								m_rd.xwzdj(polygon3D.natpf);
 							}
 							ibion(stateChanged);
@@ -387,7 +387,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 			m_rd.xwziu(gtare.oghrv, m_mtxIdentity);
 			m_rd.xwzim(gtaqz.kexwd, false);
-			m_rd.xwzim(gtaqz.kexxd, ColorRD.Black.ivhfw());
+			m_rd.xwzim(gtaqz.kexxd, ColorRD.Black.ToArgb());
 			m_rd.xwzih(m_view3D.natyp);
 			m_rd.xwzcj();
 		}
@@ -469,9 +469,9 @@ namespace ElvaRo.WinForms.Charting
 							// distance does not change the intensity.
 							SharpDX.Vector3 direction = new SharpDX.Vector3((float)light3D.m_target.X - location.X, (float)light3D.m_target.Y - location.Y, (float)light3D.m_target.Z - location.Z);
 							direction.Normalize();
-							m_rd.xwzcf(global::gtbbp.ljpln(83157) + directionalCount.ToString() + global::gtbbp.ljpln(82992), direction);
-							m_rd.xwzcf<SharpDX.Mathematics.Interop.RawColor4>(global::gtbbp.ljpln(82998) + directionalCount.ToString() + global::gtbbp.ljpln(82992), gtatt.asgdw(light3D.natvb));
-							m_rd.xwzcf<SharpDX.Mathematics.Interop.RawColor4>(global::gtbbp.ljpln(82960) + directionalCount.ToString() + global::gtbbp.ljpln(82992), gtatt.asgdw(light3D.natvc));
+							m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(83157) + directionalCount.ToString() + global::gtbbp.ljpln(82992), direction);
+							m_rd.CurrentEffectSetValue<SharpDX.Mathematics.Interop.RawColor4>(global::gtbbp.ljpln(82998) + directionalCount.ToString() + global::gtbbp.ljpln(82992), gtatt.asgdw(light3D.natvb));
+							m_rd.CurrentEffectSetValue<SharpDX.Mathematics.Interop.RawColor4>(global::gtbbp.ljpln(82960) + directionalCount.ToString() + global::gtbbp.ljpln(82992), gtatt.asgdw(light3D.natvc));
 							directionalCount++;
 						}
 						if (light3D.m_type == LightType.PointOfLight)
@@ -481,17 +481,17 @@ namespace ElvaRo.WinForms.Charting
 							{
 								value = view.m_camera.natug;
 							}
-							m_rd.xwzcf(global::gtbbp.ljpln(83059) + pointCount.ToString() + global::gtbbp.ljpln(82992), value);
-							m_rd.xwzcf<SharpDX.Mathematics.Interop.RawColor4>(global::gtbbp.ljpln(83047) + pointCount.ToString() + global::gtbbp.ljpln(82992), gtatt.asgdw(light3D.natvb));
-							m_rd.xwzcf<SharpDX.Mathematics.Interop.RawColor4>(global::gtbbp.ljpln(83039) + pointCount.ToString() + global::gtbbp.ljpln(82992), gtatt.asgdw(light3D.natvc));
-							m_rd.xwzcf(global::gtbbp.ljpln(83892) + pointCount.ToString() + global::gtbbp.ljpln(82992), new SharpDX.Vector3((float)light3D.m_dAttn0, (float)light3D.m_dAttn1, (float)light3D.m_dAttn2));
+							m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(83059) + pointCount.ToString() + global::gtbbp.ljpln(82992), value);
+							m_rd.CurrentEffectSetValue<SharpDX.Mathematics.Interop.RawColor4>(global::gtbbp.ljpln(83047) + pointCount.ToString() + global::gtbbp.ljpln(82992), gtatt.asgdw(light3D.natvb));
+							m_rd.CurrentEffectSetValue<SharpDX.Mathematics.Interop.RawColor4>(global::gtbbp.ljpln(83039) + pointCount.ToString() + global::gtbbp.ljpln(82992), gtatt.asgdw(light3D.natvc));
+							m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(83892) + pointCount.ToString() + global::gtbbp.ljpln(82992), new SharpDX.Vector3((float)light3D.m_dAttn0, (float)light3D.m_dAttn1, (float)light3D.m_dAttn2));
 							pointCount++;
 						}
 					}
 				}
 			}
-			m_rd.xwzcf(global::gtbbp.ljpln(83883), directionalCount);
-			m_rd.xwzcf(global::gtbbp.ljpln(83869), pointCount);
+			m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(83883), directionalCount);
+			m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(83869), pointCount);
 			// The counts are written before this call so the shader sees the arrays and their
 			// lengths together. The member fields are updated only after the upload.
 			m_rd.xwzbs();
@@ -507,7 +507,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 			// The shader flag is the negation of enabled. Nothing is sent when there is no
 			// renderer or the engine check fails.
-			this.m_rd.xwzcf(global::gtbbp.ljpln(83853), !enabled);
+			this.m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(83853), !enabled);
 		}
 
 		/// <summary>
@@ -593,7 +593,7 @@ namespace ElvaRo.WinForms.Charting
 			// loops, so the second loop draws without lighting.
 			this.m_rd.xwzih(this.m_view3D.natyp);
 			this.m_rd.xwzim(gtaqz.kexwd, false);
-			this.m_rd.xwzim(gtaqz.kexxd, ColorRD.Black.ivhfw());
+			this.m_rd.xwzim(gtaqz.kexxd, ColorRD.Black.ToArgb());
 			using (List<WallBase>.Enumerator enumerator = this.m_view3D.natwz.GetEnumerator())
 			{
 				while (enumerator.MoveNext())
@@ -663,7 +663,7 @@ namespace ElvaRo.WinForms.Charting
 				activeView = this.m_view3D;
 			}
 			View3DBase view = activeView;
-			List<gtatd> renderItems = new List<gtatd>();
+			List<BatchTextDrawItem> renderItems = new List<BatchTextDrawItem>();
 			foreach (Annotation3DBase annotation3DBase in annotations)
 			{
 				if (annotation3DBase != null)
@@ -680,7 +680,7 @@ namespace ElvaRo.WinForms.Charting
 				{
 					annotation3DBase.qeljv();
 				}
-				this.m_rd.xwzic(RectangleRD.Empty);
+				this.m_rd.SetClipRect(RectangleRD.Empty);
 				if (annotation3DBase.m_eTargetCrosshair != TargetCrossHair.Off && annotation3DBase.m_targetCoordSystem == AnnotationTargetCoordinates.AxisValues)
 				{
 					if (annotation3DBase.navef == null)
@@ -697,9 +697,9 @@ namespace ElvaRo.WinForms.Charting
 						this.m_rd.xwzhs(false);
 						this.m_rd.qodnp(view.m_camera.natuo);
 						this.m_rd.xwziu(gtare.oghrv, SharpDX.Matrix.Identity);
-						this.m_rd.xwzim(gtaqz.kexvo, true);
+						this.m_rd.xwzim(gtaqz.ZEnable, true);
 						this.m_rd.xwzjw(viewRectangle);
-						this.m_rd.xwzdk(annotation3DBase.navef);
+						this.m_rd.DrawWithDrawData(annotation3DBase.navef);
 						this.m_rd.xwzjw(viewport);
 						view.ysdal();
 						this.m_rd.qodnp(view.m_camera.natuo);
@@ -711,8 +711,8 @@ namespace ElvaRo.WinForms.Charting
 			// All annotation items are drawn in one batch after the loop and then disposed, so
 			// none of them outlive this frame.
 			this.m_rd.xwzdb(renderItems, false);
-			ExtensionsClass.DisposeAllAndClear<gtatd>(renderItems);
-			this.m_rd.xwzim(gtaqz.kexvo, false);
+			ExtensionsClass.DisposeAllAndClear<BatchTextDrawItem>(renderItems);
+			this.m_rd.xwzim(gtaqz.ZEnable, false);
 		}
 	}
 }

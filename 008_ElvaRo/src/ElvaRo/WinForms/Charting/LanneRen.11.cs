@@ -20,45 +20,6 @@ using ElvaRo.WinForms.Charting.Views.View3D;
 using ElvaRo.WinForms.Charting.Maps;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
-using ElvaRo.RenderingEngine.ObjectRenderings.BitmapOrAnimationData;
-using ElvaRo.RenderingEngine.ObjectRenderings.TextRendering;
-using ElvaRo.RenderingEngine.ObjectRenderings.Markers;
-using ElvaRo.RenderingEngine.ObjectRenderings.AnimationRenderings;
-using ElvaRo.RenderingEngine.ObjectRenderings.CursorHitTests;
-using ElvaRo.RenderingEngine.ObjectRenderings.Highlights;
-using ElvaRo.RenderingEngine.ObjectRenderings.Antialiasings;
-using ElvaRo.RenderingEngine.ObjectRenderings.Series.Trace2Ds;
-using ElvaRo.RenderingEngine.ObjectRenderings.Series.Trace2Ds.Horizontal;
-using ElvaRo.RenderingEngine.ObjectRenderings.Series.Trace2Ds.Vertical;
-using ElvaRo.RenderingEngine.ObjectRenderings.Series.Trace2Ds.Base;
-using ElvaRo.RenderingEngine.ObjectRenderings.Series.Trace2Ds.WCircleSectors;
-using ElvaRo.RenderingEngine.ObjectRenderings.Series.Trace2Ds.WContourGrids;
-using ElvaRo.RenderingEngine.ObjectRenderings.Series.Trace2Ds.WHeatMaps;
-using ElvaRo.RenderingEngine.ObjectRenderings.Series.Trace2Ds.WLinearGauges;
-using ElvaRo.RenderingEngine.ObjectRenderings.Series.Trace2Ds.WMeshs;
-using ElvaRo.RenderingEngine.ObjectRenderings.Series.Trace2Ds.WPolarGraphs;
-using ElvaRo.RenderingEngine.ObjectRenderings.Series.Trace2Ds.WSpiderWeb;
-using ElvaRo.RenderingEngine.ObjectRenderings.Series.Trace3Ds;
-using ElvaRo.RenderingEngine.ObjectRenderings.Series.FillGridObjects;
-using ElvaRo.RenderingEngine.ObjectRenderings.Series.LineObjects;
-using ElvaRo.RenderingEngine.ObjectRenderings.Series.PointLineSeries3Ds;
-using ElvaRo.RenderingEngine.ObjectRenderings.Series.PointObjects;
-using ElvaRo.RenderingEngine.ObjectRenderings.Series.RainbowWires;
-using ElvaRo.RenderingEngine.ObjectRenderings.Series.Reorderables;
-using ElvaRo.RenderingEngine.ObjectRenderings.Series.Texts;
-using ElvaRo.RenderingEngine.ObjectRenderings.Series.TexturedTriangleStrips;
-using ElvaRo.RenderingEngine.ObjectRenderings.Series.TitlesAndLegends;
-using ElvaRo.RenderingEngine.ObjectRenderings.Series.BoxObjects;
-using ElvaRo.RenderingEngine.ObjectRenderings.Series.Candlestick;
-using ElvaRo.RenderingEngine.ObjectRenderings.Series.VectorFields;
-using ElvaRo.RenderingEngine.ObjectRenderings.Series.Ohlc;
-using ElvaRo.RenderingEngine.ObjectRenderings.OutputRectangles;
-using ElvaRo.RenderingEngine.ObjectRenderings.Pies;
-using ElvaRo.RenderingEngine.ObjectRenderings.Lights;
-using ElvaRo.RenderingEngine.Utils;
-using ElvaRo.RenderingEngine.Interfaces;
-using ElvaRo.RenderingEngine.ObjectRenderings.Chordgraphs;
-using ElvaRo.RenderingEngine.ObjectRenderings.Bins;
 
 namespace ElvaRo.WinForms.Charting;
 
@@ -68,10 +29,10 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
         /// Draws one 3D surface series in order: fill, wireframe, contours with labels, then the
         /// title. Title texts are returned for the caller to draw later.
         /// </summary>
-        private void ibipv(SurfaceSeries3DBase series, out List<gtatd> titleTexts)
+        private void ibipv(SurfaceSeries3DBase series, out List<BatchTextDrawItem> titleTexts)
         {
             // Always non-null. The list stays empty when the series or its title is hidden.
-            titleTexts = new List<gtatd>();
+            titleTexts = new List<BatchTextDrawItem>();
             bool directX11 = m_rd.xwzbv();
             if (series.m_bVisible)
             {
@@ -126,19 +87,19 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                 m_rd.xwzih(m_view3D.natyp);
                 if (directX11)
                 {
-                    m_rd.xwzcf("AmbientColor", gtatt.asgdw(material.cwyhl));
-                    m_rd.xwzcf("DiffuseColor", gtatt.asgdw(material.cwyhm));
-                    m_rd.xwzcf("SpecularColor", gtatt.asgdw(material.cwyho));
-                    m_rd.xwzcf("SpecularExponent", material.cwyhn);
+                    m_rd.CurrentEffectSetValue("AmbientColor", gtatt.asgdw(material.cwyhl));
+                    m_rd.CurrentEffectSetValue("DiffuseColor", gtatt.asgdw(material.cwyhm));
+                    m_rd.CurrentEffectSetValue("SpecularColor", gtatt.asgdw(material.cwyho));
+                    m_rd.CurrentEffectSetValue("SpecularExponent", material.cwyhn);
                     // These centre the surface on the origin. For example, width 200 gives an
                     // xOffset of -100, and height and depth follow the same rule.
-                    m_rd.xwzcf("xOffset", (float)(-m_view3D.m_dimensions.m_dWidth / 2.0));
-                    m_rd.xwzcf("yOffset", (float)(-m_view3D.m_dimensions.m_dHeight / 2.0));
-                    m_rd.xwzcf("zOffset", (float)(-m_view3D.m_dimensions.m_dDepth / 2.0));
-                    m_rd.xwzcf("fOldLighting", lmtji ? 1 : 0);
+                    m_rd.CurrentEffectSetValue("xOffset", (float)(-m_view3D.m_dimensions.m_dWidth / 2.0));
+                    m_rd.CurrentEffectSetValue("yOffset", (float)(-m_view3D.m_dimensions.m_dHeight / 2.0));
+                    m_rd.CurrentEffectSetValue("zOffset", (float)(-m_view3D.m_dimensions.m_dDepth / 2.0));
+                    m_rd.CurrentEffectSetValue("fOldLighting", lmtji ? 1 : 0);
                     // Starts each series at 0. Branches that need another normals mode set it
                     // themselves, and the end of the method puts 0 back.
-                    m_rd.xwzcf("CalculateSurfaceNormalsOption", 0);
+                    m_rd.CurrentEffectSetValue("CalculateSurfaceNormalsOption", 0);
                     m_rd.xwzbs();
                 }
                 bool showContours = series.ksoht();
@@ -163,7 +124,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                 bool switchBlendParamsToDefault = false;
                 // nauoh is passed as a one-element array. ibiom may set
                 // switchBlendParamsToDefault, and that flag later decides whether xwzkd runs.
-                ibiom(series, ref switchBlendParamsToDefault, new gtanv[1] { series.nauoh }, false);
+                ibiom(series, ref switchBlendParamsToDefault, new DrawData[1] { series.nauoh }, false);
                 // The fill pass also runs for NoFill when contours are shown, so the NoFill branch
                 // below can only be reached with contours on.
                 if (showContours || series.m_fillStyle != SurfaceFillStyle.NoFill)
@@ -179,29 +140,29 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                             // In the shader fill branches, SpecularColor and SpecularExponent are
                             // overwritten with naupd and half the zone height. The material values
                             // set before are replaced for these passes.
-                            m_rd.xwzcf("SpecularColor", gtatt.asgdw(series.naupd));
-                            m_rd.xwzcf("SpecularExponent", (float)(fastContourZoneHeight / 2.0));
+                            m_rd.CurrentEffectSetValue("SpecularColor", gtatt.asgdw(series.naupd));
+                            m_rd.CurrentEffectSetValue("SpecularExponent", (float)(fastContourZoneHeight / 2.0));
                             if (!showContours)
                             {
-                                m_rd.xwzcf("OptionsSCeFC", 16);
+                                m_rd.CurrentEffectSetValue("OptionsSCeFC", 16);
                             }
                             else if (showContours && !paletteContours)
                             {
-                                m_rd.xwzcf("OptionsSCeFC", 17);
+                                m_rd.CurrentEffectSetValue("OptionsSCeFC", 17);
                             }
                             else
                             {
-                                m_rd.xwzcf("OptionsSCeFC", 18);
+                                m_rd.CurrentEffectSetValue("OptionsSCeFC", 18);
                             }
-                            m_rd.xwzcf("CalculateSurfaceNormalsOption", 1);
-                            m_rd.xwzcf("ColorSaturation", (float)(series.m_dColorSaturation / 100.0));
+                            m_rd.CurrentEffectSetValue("CalculateSurfaceNormalsOption", 1);
+                            m_rd.CurrentEffectSetValue("ColorSaturation", (float)(series.m_dColorSaturation / 100.0));
                             BitmapFill3D bitmapFill = series.m_bitmapFill;
                             // A negative natip means no texture has been made yet. The texture is
                             // also rebuilt whenever xwzfe(natip) returns true, and the new handle
                             // is kept on the fill.
                             if (bitmapFill.natip < 0 || m_rd.xwzfe(bitmapFill.natip))
                             {
-                                bitmapFill.natip = m_rd.xwzbp(bitmapFill.natiq, bitmapFill.m_iImageAlpha);
+                                bitmapFill.natip = m_rd.CreateTexture(bitmapFill.natiq, bitmapFill.m_iImageAlpha);
                             }
                             m_rd.xwzby("SpecularTexture", bitmapFill.natip);
                             m_rd.xwzbs();
@@ -211,20 +172,20 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                             m_rd.xwzih(material);
                             // All three address modes are set the same way for sampler slot 0,
                             // which the bitmap texture uses.
-                            m_rd.xwzip(0, SamplerState.AddressU, gtard.uoavw);
-                            m_rd.xwzip(0, SamplerState.AddressV, gtard.uoavw);
-                            m_rd.xwzip(0, SamplerState.AddressW, gtard.uoavw);
+                            m_rd.SetSamplerState(0, SamplerState.AddressU, TextureAddress.uoavw);
+                            m_rd.SetSamplerState(0, SamplerState.AddressV, TextureAddress.uoavw);
+                            m_rd.SetSamplerState(0, SamplerState.AddressW, TextureAddress.uoavw);
                             // Antialiasing selects linear filtering. Without it, filtering is
                             // None, so texels show unsmoothed.
                             if (bitmapFill.m_bAntialias)
                             {
-                                m_rd.xwzip(0, SamplerState.MinFilter, TextureFilter.Linear);
-                                m_rd.xwzip(0, SamplerState.MagFilter, TextureFilter.Linear);
+                                m_rd.SetSamplerState(0, SamplerState.MinFilter, TextureFilter.Linear);
+                                m_rd.SetSamplerState(0, SamplerState.MagFilter, TextureFilter.Linear);
                             }
                             else
                             {
-                                m_rd.xwzip(0, SamplerState.MinFilter, TextureFilter.None);
-                                m_rd.xwzip(0, SamplerState.MagFilter, TextureFilter.None);
+                                m_rd.SetSamplerState(0, SamplerState.MinFilter, TextureFilter.None);
+                                m_rd.SetSamplerState(0, SamplerState.MagFilter, TextureFilter.None);
                             }
                             m_rd.xwzbq();
                             m_rd.xwzbr(0);
@@ -247,11 +208,11 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                         if (directX11)
                         {
                             m_rd.xwzbw("LightPointSCe_UVInGrid");
-                            m_rd.xwzcf("ReflectedVectorInHG", gtatt.asgdw(series.naufy));
-                            m_rd.xwzcf("SpecularColor", gtatt.asgdw(series.naupd));
-                            m_rd.xwzcf("SpecularExponent", (float)(fastContourZoneHeight / 2.0));
+                            m_rd.CurrentEffectSetValue("ReflectedVectorInHG", gtatt.asgdw(series.naufy));
+                            m_rd.CurrentEffectSetValue("SpecularColor", gtatt.asgdw(series.naupd));
+                            m_rd.CurrentEffectSetValue("SpecularExponent", (float)(fastContourZoneHeight / 2.0));
                             ibipq(series.m_palette);
-                            m_rd.xwzcf("ColorSaturation", (float)(series.m_dColorSaturation / 100.0));
+                            m_rd.CurrentEffectSetValue("ColorSaturation", (float)(series.m_dColorSaturation / 100.0));
                             // Contours change the option here only when the palette has steps.
                             // With an empty palette, option 7 is used even if contours were asked
                             // for.
@@ -259,16 +220,16 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                             {
                                 if (!paletteContours)
                                 {
-                                    m_rd.xwzcf("OptionsSCeFC", 8);
+                                    m_rd.CurrentEffectSetValue("OptionsSCeFC", 8);
                                 }
                                 else
                                 {
-                                    m_rd.xwzcf("OptionsSCeFC", 9);
+                                    m_rd.CurrentEffectSetValue("OptionsSCeFC", 9);
                                 }
                             }
                             else
                             {
-                                m_rd.xwzcf("OptionsSCeFC", 7);
+                                m_rd.CurrentEffectSetValue("OptionsSCeFC", 7);
                             }
                             m_rd.xwzbs();
                             m_rd.xwzbq();
@@ -292,24 +253,24 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                         {
                             m_rd.xwzbw("LightPointSCe_UVInGrid");
                             ibipq(series.m_palette);
-                            m_rd.xwzcf("SpecularColor", gtatt.asgdw(series.naupd));
-                            m_rd.xwzcf("SpecularExponent", (float)(fastContourZoneHeight / 2.0));
+                            m_rd.CurrentEffectSetValue("SpecularColor", gtatt.asgdw(series.naupd));
+                            m_rd.CurrentEffectSetValue("SpecularExponent", (float)(fastContourZoneHeight / 2.0));
                             if (showContours)
                             {
                                 if (!paletteContours)
                                 {
-                                    m_rd.xwzcf("OptionsSCeFC", 5);
+                                    m_rd.CurrentEffectSetValue("OptionsSCeFC", 5);
                                 }
                                 else
                                 {
-                                    m_rd.xwzcf("OptionsSCeFC", 6);
+                                    m_rd.CurrentEffectSetValue("OptionsSCeFC", 6);
                                 }
                             }
                             else
                             {
-                                m_rd.xwzcf("OptionsSCeFC", 4);
+                                m_rd.CurrentEffectSetValue("OptionsSCeFC", 4);
                             }
-                            m_rd.xwzcf("ColorSaturation", (float)(series.m_dColorSaturation / 100.0));
+                            m_rd.CurrentEffectSetValue("ColorSaturation", (float)(series.m_dColorSaturation / 100.0));
                             m_rd.xwzbs();
                             m_rd.xwzbq();
                             m_rd.xwzbr(0);
@@ -332,42 +293,42 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                         {
                             m_rd.xwzbw("LightPointSCe_UVInGrid");
                             ibipq(series.m_palette);
-                            m_rd.xwzcf("SpecularColor", gtatt.asgdw(series.naupd));
-                            m_rd.xwzcf("SpecularExponent", (float)(fastContourZoneHeight / 2.0));
+                            m_rd.CurrentEffectSetValue("SpecularColor", gtatt.asgdw(series.naupd));
+                            m_rd.CurrentEffectSetValue("SpecularExponent", (float)(fastContourZoneHeight / 2.0));
                             // With an empty palette, option 1 is used, the same code NoFill uses
                             // without contours. The palette type is checked only when steps exist.
                             if (series.m_palette.natmd.Count <= 0)
                             {
-                                m_rd.xwzcf("OptionsSCeFC", 1);
+                                m_rd.CurrentEffectSetValue("OptionsSCeFC", 1);
                             }
                             else if (series.m_palette.m_type == SurfacePaletteType.Continuous)
                             {
                                 if (!showContours)
                                 {
-                                    m_rd.xwzcf("OptionsSCeFC", 10);
+                                    m_rd.CurrentEffectSetValue("OptionsSCeFC", 10);
                                 }
                                 else if (showContours && !paletteContours)
                                 {
-                                    m_rd.xwzcf("OptionsSCeFC", 11);
+                                    m_rd.CurrentEffectSetValue("OptionsSCeFC", 11);
                                 }
                                 else
                                 {
-                                    m_rd.xwzcf("OptionsSCeFC", 12);
+                                    m_rd.CurrentEffectSetValue("OptionsSCeFC", 12);
                                 }
                             }
                             else if (!showContours)
                             {
-                                m_rd.xwzcf("OptionsSCeFC", 13);
+                                m_rd.CurrentEffectSetValue("OptionsSCeFC", 13);
                             }
                             else if (showContours && !paletteContours)
                             {
-                                m_rd.xwzcf("OptionsSCeFC", 14);
+                                m_rd.CurrentEffectSetValue("OptionsSCeFC", 14);
                             }
                             else
                             {
-                                m_rd.xwzcf("OptionsSCeFC", 15);
+                                m_rd.CurrentEffectSetValue("OptionsSCeFC", 15);
                             }
-                            m_rd.xwzcf("ColorSaturation", (float)(series.m_dColorSaturation / 100.0));
+                            m_rd.CurrentEffectSetValue("ColorSaturation", (float)(series.m_dColorSaturation / 100.0));
                             m_rd.xwzbs();
                             m_rd.xwzbq();
                             m_rd.xwzbr(0);
@@ -390,43 +351,43 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                         {
                             m_rd.xwzbw("LightPointSCe_UVInGrid");
                             ibipq(series.m_palette);
-                            m_rd.xwzcf("SpecularColor", gtatt.asgdw(series.naupd));
-                            m_rd.xwzcf("SpecularExponent", (float)(fastContourZoneHeight / 2.0));
+                            m_rd.CurrentEffectSetValue("SpecularColor", gtatt.asgdw(series.naupd));
+                            m_rd.CurrentEffectSetValue("SpecularExponent", (float)(fastContourZoneHeight / 2.0));
                             // Same option table as PalettedByY. The only difference is
                             // CalculateSurfaceNormalsOption 3.
-                            m_rd.xwzcf("CalculateSurfaceNormalsOption", 3);
+                            m_rd.CurrentEffectSetValue("CalculateSurfaceNormalsOption", 3);
                             if (series.m_palette.natmd.Count <= 0)
                             {
-                                m_rd.xwzcf("OptionsSCeFC", 1);
+                                m_rd.CurrentEffectSetValue("OptionsSCeFC", 1);
                             }
                             else if (series.m_palette.m_type == SurfacePaletteType.Continuous)
                             {
                                 if (!showContours)
                                 {
-                                    m_rd.xwzcf("OptionsSCeFC", 10);
+                                    m_rd.CurrentEffectSetValue("OptionsSCeFC", 10);
                                 }
                                 else if (showContours && !paletteContours)
                                 {
-                                    m_rd.xwzcf("OptionsSCeFC", 11);
+                                    m_rd.CurrentEffectSetValue("OptionsSCeFC", 11);
                                 }
                                 else
                                 {
-                                    m_rd.xwzcf("OptionsSCeFC", 12);
+                                    m_rd.CurrentEffectSetValue("OptionsSCeFC", 12);
                                 }
                             }
                             else if (!showContours)
                             {
-                                m_rd.xwzcf("OptionsSCeFC", 13);
+                                m_rd.CurrentEffectSetValue("OptionsSCeFC", 13);
                             }
                             else if (showContours && !paletteContours)
                             {
-                                m_rd.xwzcf("OptionsSCeFC", 14);
+                                m_rd.CurrentEffectSetValue("OptionsSCeFC", 14);
                             }
                             else
                             {
-                                m_rd.xwzcf("OptionsSCeFC", 15);
+                                m_rd.CurrentEffectSetValue("OptionsSCeFC", 15);
                             }
-                            m_rd.xwzcf("ColorSaturation", (float)(series.m_dColorSaturation / 100.0));
+                            m_rd.CurrentEffectSetValue("ColorSaturation", (float)(series.m_dColorSaturation / 100.0));
                             m_rd.xwzbs();
                             m_rd.xwzbq();
                             m_rd.xwzbr(0);
@@ -449,21 +410,21 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                         {
                             m_rd.xwzbw("LightPointSCe_UVInGrid");
                             ibipq(series.m_palette);
-                            m_rd.xwzcf("SpecularColor", gtatt.asgdw(series.naupd));
-                            m_rd.xwzcf("SpecularExponent", (float)(fastContourZoneHeight / 2.0));
+                            m_rd.CurrentEffectSetValue("SpecularColor", gtatt.asgdw(series.naupd));
+                            m_rd.CurrentEffectSetValue("SpecularExponent", (float)(fastContourZoneHeight / 2.0));
                             if (!showContours)
                             {
-                                m_rd.xwzcf("OptionsSCeFC", 1);
+                                m_rd.CurrentEffectSetValue("OptionsSCeFC", 1);
                             }
                             else if (showContours && !paletteContours)
                             {
-                                m_rd.xwzcf("OptionsSCeFC", 2);
+                                m_rd.CurrentEffectSetValue("OptionsSCeFC", 2);
                             }
                             else
                             {
-                                m_rd.xwzcf("OptionsSCeFC", 3);
+                                m_rd.CurrentEffectSetValue("OptionsSCeFC", 3);
                             }
-                            m_rd.xwzcf("ColorSaturation", (float)(series.m_dColorSaturation / 100.0));
+                            m_rd.CurrentEffectSetValue("ColorSaturation", (float)(series.m_dColorSaturation / 100.0));
                             m_rd.xwzbs();
                             m_rd.xwzbq();
                             m_rd.xwzbr(0);
@@ -496,10 +457,10 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                         if (directX11)
                         {
                             m_rd.xwzbw("LightPointSCe_UVInGrid");
-                            m_rd.xwzcf("OptionsSCeFC", 19);
-                            m_rd.xwzcf("CalculateSurfaceNormalsOption", 2);
-                            m_rd.xwzcf("WireThickness", (float)series.m_lineStyleWireframe.m_dWidth);
-                            m_rd.xwzcf("WireColor", gtatt.asgdw(series.m_lineStyleWireframe.natja));
+                            m_rd.CurrentEffectSetValue("OptionsSCeFC", 19);
+                            m_rd.CurrentEffectSetValue("CalculateSurfaceNormalsOption", 2);
+                            m_rd.CurrentEffectSetValue("WireThickness", (float)series.m_lineStyleWireframe.m_dWidth);
+                            m_rd.CurrentEffectSetValue("WireColor", gtatt.asgdw(series.m_lineStyleWireframe.natja));
                             // Both camera matrices must be in place before any wire or contour
                             // draw. Every draw path sets them again rather than relying on an
                             // earlier pass.
@@ -510,7 +471,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                             // after, so nauov never leaves techf active for later passes.
                             if (series.nauov)
                             {
-                                m_rd.xwzim(gtaqz.kexvo, gtarj.techf);
+                                m_rd.xwzim(gtaqz.ZEnable, ZBufferType.techf);
                             }
                             ibiqn(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
                             m_rd.xwzbq();
@@ -528,7 +489,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                             m_rd.xwzbt();
                             if (series.nauov)
                             {
-                                m_rd.xwzim(gtaqz.kexvo, gtarj.techg);
+                                m_rd.xwzim(gtaqz.ZEnable, ZBufferType.UseZBuffer);
                             }
                         }
                     }
@@ -538,7 +499,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                         m_rd.xwziu(gtare.oghrm, m_view3D.m_camera.natuh);
                         if (series.nauov)
                         {
-                            m_rd.xwzim(gtaqz.kexvo, gtarj.techf);
+                            m_rd.xwzim(gtaqz.ZEnable, ZBufferType.techf);
                         }
                         ibiqn(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
                         ibipu(series);
@@ -552,7 +513,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                         }
                         if (series.nauov)
                         {
-                            m_rd.xwzim(gtaqz.kexvo, gtarj.techg);
+                            m_rd.xwzim(gtaqz.ZEnable, ZBufferType.UseZBuffer);
                         }
                     }
                 }
@@ -565,15 +526,15 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                             m_rd.xwzbw("LightPointSCe_UVInGrid");
                             // Unlike option 19 above, no WireColor is set here. The shader keeps
                             // whatever value was set last.
-                            m_rd.xwzcf("OptionsSCeFC", 20);
-                            m_rd.xwzcf("CalculateSurfaceNormalsOption", 2);
-                            m_rd.xwzcf("WireThickness", (float)series.m_lineStyleWireframe.m_dWidth);
+                            m_rd.CurrentEffectSetValue("OptionsSCeFC", 20);
+                            m_rd.CurrentEffectSetValue("CalculateSurfaceNormalsOption", 2);
+                            m_rd.CurrentEffectSetValue("WireThickness", (float)series.m_lineStyleWireframe.m_dWidth);
                             m_rd.xwziu(gtare.oghrl, m_view3D.m_camera.natue);
                             m_rd.xwziu(gtare.oghrm, m_view3D.m_camera.natuh);
                             m_rd.xwzbs();
                             if (series.nauov)
                             {
-                                m_rd.xwzim(gtaqz.kexvo, gtarj.techf);
+                                m_rd.xwzim(gtaqz.ZEnable, ZBufferType.techf);
                             }
                             ibiqn(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
                             m_rd.xwzbq();
@@ -591,7 +552,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                             m_rd.xwzbt();
                             if (series.nauov)
                             {
-                                m_rd.xwzim(gtaqz.kexvo, gtarj.techg);
+                                m_rd.xwzim(gtaqz.ZEnable, ZBufferType.UseZBuffer);
                             }
                         }
                     }
@@ -607,7 +568,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                         m_rd.xwziu(gtare.oghrm, m_view3D.m_camera.natuh);
                         if (series.nauov)
                         {
-                            m_rd.xwzim(gtaqz.kexvo, gtarj.techf);
+                            m_rd.xwzim(gtaqz.ZEnable, ZBufferType.techf);
                         }
                         ibiqn(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
                         ibipu(series);
@@ -621,7 +582,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                         }
                         if (series.nauov)
                         {
-                            m_rd.xwzim(gtaqz.kexvo, gtarj.techg);
+                            m_rd.xwzim(gtaqz.ZEnable, ZBufferType.UseZBuffer);
                         }
                     }
                 }
@@ -636,29 +597,29 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                             // for any other type.
                             if (series.m_palette.m_type == SurfacePaletteType.Continuous)
                             {
-                                m_rd.xwzcf("OptionsSCeFC", 21);
+                                m_rd.CurrentEffectSetValue("OptionsSCeFC", 21);
                             }
                             else
                             {
-                                m_rd.xwzcf("OptionsSCeFC", 22);
+                                m_rd.CurrentEffectSetValue("OptionsSCeFC", 22);
                             }
-                            m_rd.xwzcf("CalculateSurfaceNormalsOption", 2);
-                            m_rd.xwzcf("WireThickness", (float)series.m_lineStyleWireframe.m_dWidth);
-                            m_rd.xwzcf("WireColor", gtatt.asgdw(series.m_lineStyleWireframe.natja));
+                            m_rd.CurrentEffectSetValue("CalculateSurfaceNormalsOption", 2);
+                            m_rd.CurrentEffectSetValue("WireThickness", (float)series.m_lineStyleWireframe.m_dWidth);
+                            m_rd.CurrentEffectSetValue("WireColor", gtatt.asgdw(series.m_lineStyleWireframe.natja));
                         }
                         else
                         {
                             // Thin palette wire uses the same option codes as the palette fills
                             // without contours: 10 for continuous, 13 otherwise.
-                            m_rd.xwzcf("ColorSaturation", (float)(series.m_dColorSaturation / 100.0));
-                            m_rd.xwzcf("CalculateSurfaceNormalsOption", 0);
+                            m_rd.CurrentEffectSetValue("ColorSaturation", (float)(series.m_dColorSaturation / 100.0));
+                            m_rd.CurrentEffectSetValue("CalculateSurfaceNormalsOption", 0);
                             if (series.m_palette.m_type == SurfacePaletteType.Continuous)
                             {
-                                m_rd.xwzcf("OptionsSCeFC", 10);
+                                m_rd.CurrentEffectSetValue("OptionsSCeFC", 10);
                             }
                             else
                             {
-                                m_rd.xwzcf("OptionsSCeFC", 13);
+                                m_rd.CurrentEffectSetValue("OptionsSCeFC", 13);
                             }
                         }
                         ibipr(series);
@@ -666,7 +627,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                         m_rd.xwziu(gtare.oghrm, m_view3D.m_camera.natuh);
                         if (series.nauov)
                         {
-                            m_rd.xwzim(gtaqz.kexvo, gtarj.techf);
+                            m_rd.xwzim(gtaqz.ZEnable, ZBufferType.techf);
                         }
                         ibiqn(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
                         m_rd.xwzbs();
@@ -685,7 +646,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                         m_rd.xwzbt();
                         if (series.nauov)
                         {
-                            m_rd.xwzim(gtaqz.kexvo, gtarj.techg);
+                            m_rd.xwzim(gtaqz.ZEnable, ZBufferType.UseZBuffer);
                         }
                     }
                     else
@@ -710,36 +671,36 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                         {
                             if (series.m_palette.m_type == SurfacePaletteType.Continuous)
                             {
-                                m_rd.xwzcf("OptionsSCeFC", 21);
+                                m_rd.CurrentEffectSetValue("OptionsSCeFC", 21);
                             }
                             else
                             {
-                                m_rd.xwzcf("OptionsSCeFC", 22);
+                                m_rd.CurrentEffectSetValue("OptionsSCeFC", 22);
                             }
                             // Thick lines of this kind use normals option 4. Thin lines use 5 with
                             // LineOptimization.Simple and 3 otherwise.
-                            m_rd.xwzcf("CalculateSurfaceNormalsOption", 4);
-                            m_rd.xwzcf("WireThickness", (float)series.m_lineStyleWireframe.m_dWidth);
-                            m_rd.xwzcf("WireColor", gtatt.asgdw(series.m_lineStyleWireframe.natja));
+                            m_rd.CurrentEffectSetValue("CalculateSurfaceNormalsOption", 4);
+                            m_rd.CurrentEffectSetValue("WireThickness", (float)series.m_lineStyleWireframe.m_dWidth);
+                            m_rd.CurrentEffectSetValue("WireColor", gtatt.asgdw(series.m_lineStyleWireframe.natja));
                         }
                         else
                         {
-                            m_rd.xwzcf("ColorSaturation", (float)(series.m_dColorSaturation / 100.0));
+                            m_rd.CurrentEffectSetValue("ColorSaturation", (float)(series.m_dColorSaturation / 100.0));
                             if (series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.Simple)
                             {
-                                m_rd.xwzcf("CalculateSurfaceNormalsOption", 5);
+                                m_rd.CurrentEffectSetValue("CalculateSurfaceNormalsOption", 5);
                             }
                             else
                             {
-                                m_rd.xwzcf("CalculateSurfaceNormalsOption", 3);
+                                m_rd.CurrentEffectSetValue("CalculateSurfaceNormalsOption", 3);
                             }
                             if (series.m_palette.m_type == SurfacePaletteType.Continuous)
                             {
-                                m_rd.xwzcf("OptionsSCeFC", 10);
+                                m_rd.CurrentEffectSetValue("OptionsSCeFC", 10);
                             }
                             else
                             {
-                                m_rd.xwzcf("OptionsSCeFC", 13);
+                                m_rd.CurrentEffectSetValue("OptionsSCeFC", 13);
                             }
                         }
                         ibipr(series);
@@ -747,7 +708,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                         m_rd.xwziu(gtare.oghrm, m_view3D.m_camera.natuh);
                         if (series.nauov)
                         {
-                            m_rd.xwzim(gtaqz.kexvo, gtarj.techf);
+                            m_rd.xwzim(gtaqz.ZEnable, ZBufferType.techf);
                         }
                         ibiqn(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
                         m_rd.xwzbs();
@@ -766,7 +727,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                         m_rd.xwzbt();
                         if (series.nauov)
                         {
-                            m_rd.xwzim(gtaqz.kexvo, gtarj.techg);
+                            m_rd.xwzim(gtaqz.ZEnable, ZBufferType.UseZBuffer);
                         }
                     }
                     else
@@ -802,7 +763,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                     ibipu(series);
                     for (int i = 0; i < series.nauoj.Length; i++)
                     {
-                        gtanv gObject = series.nauoj[i];
+                        DrawData gObject = series.nauoj[i];
                         m_rd.xwzdj(gObject);
                     }
                     var contourLabelObject = series.nauok;
@@ -867,7 +828,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                     {
                         series.m_title.natzp = lmtgt(series.m_title.m_strTitleText, series.m_title.natjb);
                     }
-                    gtatd item = new gtatd(series.m_title, series.m_title, series.m_title.m_strTitleText, new PointFloat(pointInt.X, pointInt.Y), series.m_title.natjb, series.m_title.natja, gtart.dsjjm, gtart.dsjjm, series.m_title.m_dAngle, ref series.m_title.natzp, false);
+                    BatchTextDrawItem item = new BatchTextDrawItem(series.m_title, series.m_title, series.m_title.m_strTitleText, new PointFloat(pointInt.X, pointInt.Y), series.m_title.natjb, series.m_title.natja, gtart.dsjjm, gtart.dsjjm, series.m_title.m_dAngle, ref series.m_title.natzp, false);
                     // The shadow entries are added first and the title entry last, and that order
                     // is kept in the list.
                     titleTexts.AddRange(series.m_title.m_shadow.pchmz(item));
@@ -884,10 +845,10 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
             // so the next series starts from the default.
             if (m_rd != null && directX11)
             {
-                m_rd.xwzcf("CalculateSurfaceNormalsOption", 0);
+                m_rd.CurrentEffectSetValue("CalculateSurfaceNormalsOption", 0);
                 m_rd.xwzbs();
             }
-            m_rd.xwzim(gtaqz.kexvo, val: true);
+            m_rd.xwzim(gtaqz.ZEnable, val: true);
             m_rd.xwzim(gtaqz.kexvr, val: true);
         }
 }

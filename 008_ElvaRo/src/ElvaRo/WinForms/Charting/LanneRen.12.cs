@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using SharpDX.Mathematics.Interop;
+using ElvaRo.RenderingDefinitions;
+using ElvaRo.RenderingEngine;
 
 namespace ElvaRo.WinForms.Charting
 {
@@ -15,11 +17,11 @@ namespace ElvaRo.WinForms.Charting
 		/// Draws points, then lines, then the title quad. Title text and its shadows are returned
 		/// as geometries for the caller to draw.
 		/// </summary>
-		private void RenderPointLineSeries3D(ElvaRo.WinForms.Charting.Series3D.PointLineSeries3D series, out List<gtatd> geometries, int effectParam, int directionalLightCount, int pointLightCount) //PointLineSeries3D
+		private void RenderPointLineSeries3D(ElvaRo.WinForms.Charting.Series3D.PointLineSeries3D series, out List<BatchTextDrawItem> geometries, int effectParam, int directionalLightCount, int pointLightCount) //PointLineSeries3D
 		{
 			// Assigned first, so the caller always gets a list, which is empty when the series is
 			// hidden.
-			geometries = new List<gtatd>();
+			geometries = new List<BatchTextDrawItem>();
 			if (series.m_bVisible)
 			{
 				if (series.natsc)
@@ -36,8 +38,8 @@ namespace ElvaRo.WinForms.Charting
 				m_rd.xwziu(gtare.oghrm, m_view3D.m_camera.natuh);
 				m_rd.xwziu(gtare.oghrv, m_mtxIdentity);
 				m_rd.xwzih(m_view3D.natyp);
-				m_rd.xwzim<gtarj>(gtaqz.kexvo, gtarj.techg);
-				m_rd.xwzim<gtarb>(gtaqz.kexvw, gtarb.dlhno);
+				m_rd.xwzim<ZBufferType>(gtaqz.ZEnable, ZBufferType.UseZBuffer);
+				m_rd.xwzim<gtarb>(gtaqz.CullMode, gtarb.dlhno);
 				ibiox(false);
 
 				ElvaRo.RenderingDefinitions.ColorRD selectionColor;
@@ -110,30 +112,30 @@ namespace ElvaRo.WinForms.Charting
 					{
 						m_rd.xwziu(gtare.oghrv, m_mtxIdentity);
 						m_rd.xwzim(gtaqz.kexwd, false);
-						m_rd.xwzim(gtaqz.kexxd, ElvaRo.RenderingDefinitions.ColorRD.Black.ivhfw());
+						m_rd.xwzim(gtaqz.kexxd, ElvaRo.RenderingDefinitions.ColorRD.Black.ToArgb());
 						if (!series.IsHighlighted())
 							m_rd.xwzih(m_view3D.natyp);
 						if (series.m_pointStyle.m_shape2D.m_enumShape == Shape.Bitmap)
 						{
 							if (series.m_pointStyle.m_shape2D.m_bAntialiasing)
 							{
-								m_rd.xwzip(0, ElvaRo.RenderingDefinitions.SamplerState.MinFilter, ElvaRo.RenderingDefinitions.TextureFilter.Linear);
-								m_rd.xwzip(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, ElvaRo.RenderingDefinitions.TextureFilter.Linear);
+								m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MinFilter, ElvaRo.RenderingDefinitions.TextureFilter.Linear);
+								m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, ElvaRo.RenderingDefinitions.TextureFilter.Linear);
 							}
 							else
 							{
-								m_rd.xwzip(0, ElvaRo.RenderingDefinitions.SamplerState.MinFilter, ElvaRo.RenderingDefinitions.TextureFilter.None);
-								m_rd.xwzip(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, ElvaRo.RenderingDefinitions.TextureFilter.None);
+								m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MinFilter, ElvaRo.RenderingDefinitions.TextureFilter.None);
+								m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, ElvaRo.RenderingDefinitions.TextureFilter.None);
 							}
 						}
-						m_rd.xwzim<gtarb>(gtaqz.kexvw, gtarb.dlhnm);
+						m_rd.xwzim<gtarb>(gtaqz.CullMode, gtarb.dlhnm);
 					}
 					else //3D
 					{
 						m_rd.xwzig(ibios(m_view3D), m_view3D.m_camera.natug);
 						m_rd.xwzim(gtaqz.kexwb, series.naunj);
 						m_rd.xwziu(gtare.oghrv, m_mtxIdentity);
-						m_rd.xwzim<gtarb>(gtaqz.kexvw, gtarb.dlhno);
+						m_rd.xwzim<gtarb>(gtaqz.CullMode, gtarb.dlhno);
 					}
 
 					// The kexwd state is on only for 3D point shapes.
@@ -149,7 +151,7 @@ namespace ElvaRo.WinForms.Charting
 					// ibiom stores the previous fill state here, and ibion must get it back after
 					// the draw so the pair stays balanced.
 					bool prevFillState = false;
-					ibiom(series, ref prevFillState, new gtanv[] { series.naunv }, true);
+					ibiom(series, ref prevFillState, new DrawData[] { series.naunv }, true);
 
 					ibioh(series);
 					m_rd.xwzdj(series.naunv);
@@ -158,11 +160,11 @@ namespace ElvaRo.WinForms.Charting
 					{
 						m_rd.xwzbu();
 						m_rd.xwzbt();
-						m_rd.xwzcf<RawColor4>(gtbbp.ljpln(84350), new RawColor4(0, 0, 0, 0));
+						m_rd.CurrentEffectSetValue<RawColor4>(gtbbp.ljpln(84350), new RawColor4(0, 0, 0, 0));
 					}
 
 					if (bSharedMesh2D)
-						m_rd.xwzim<gtarb>(gtaqz.kexvw, gtarb.dlhno);
+						m_rd.xwzim<gtarb>(gtaqz.CullMode, gtarb.dlhno);
 					else
 					{
 						pc_material.cwyhm = origPointColor;
@@ -200,7 +202,7 @@ namespace ElvaRo.WinForms.Charting
 					if (isSelected)
 						m_rd.xwzar(series.naucv, selectionColor);
 
-					m_rd.xwzdr(series.m_lineStyle.m_enumAntiAliasing == LineAntialias.Normal);
+					m_rd.EnableAntiAlias(series.m_lineStyle.m_enumAntiAliasing == LineAntialias.Normal);
 
 					var pc_material = new ElvaRo.RenderingEngine.RenderingEngineBase.pogrb
 					{
@@ -217,7 +219,7 @@ namespace ElvaRo.WinForms.Charting
 					m_rd.xwzih(m_view3D.natyp);
 
 					bool prevFillState = false;
-					ibiom(series, ref prevFillState, new gtanv[] { series.naucv }, true);
+					ibiom(series, ref prevFillState, new DrawData[] { series.naucv }, true);
 
 					ibioh(series);
 					m_rd.xwzdj(series.naucv);
@@ -284,7 +286,7 @@ namespace ElvaRo.WinForms.Charting
 
 					if (series.m_lineStyle.m_enumAntiAliasing == LineAntialias.Normal)
 					{
-						m_rd.xwzdr(true);
+						m_rd.EnableAntiAlias(true);
 					}
 
 					ibion(prevFillState);
@@ -293,7 +295,7 @@ namespace ElvaRo.WinForms.Charting
 				//RESTORE THE PREVIOUS STATES......
 				m_rd.xwziu(gtare.oghrv, m_mtxIdentity);
 				m_rd.xwzim(gtaqz.kexwd, false);
-				m_rd.xwzim(gtaqz.kexxd, ElvaRo.RenderingDefinitions.ColorRD.Black.ivhfw());
+				m_rd.xwzim(gtaqz.kexxd, ElvaRo.RenderingDefinitions.ColorRD.Black.ToArgb());
 
 				m_rd.xwzih(m_view3D.natyp);
 
@@ -309,7 +311,7 @@ namespace ElvaRo.WinForms.Charting
 						series.m_title.natzp = lmtgt(series.m_title.m_strTitleText, series.m_title.natjb);
 					}
 
-					var title_geom = new gtatd(series.m_title, series.m_title, series.m_title.m_strTitleText,
+					var title_geom = new BatchTextDrawItem(series.m_title, series.m_title, series.m_title.m_strTitleText,
 						new ElvaRo.RenderingDefinitions.PointFloat(pi.X, pi.Y), series.m_title.natjb, series.m_title.natja,
 						gtart.dsjjm, gtart.dsjjm, series.m_title.m_dAngle, ref series.m_title.natzp, false);
 
@@ -318,7 +320,7 @@ namespace ElvaRo.WinForms.Charting
 					geometries.AddRange(series.m_title.m_shadow.pchmz(title_geom));
 					geometries.Add(title_geom);
 
-					m_rd.xwzim<gtarj>(gtaqz.kexvo, gtarj.techg);
+					m_rd.xwzim<ZBufferType>(gtaqz.ZEnable, ZBufferType.UseZBuffer);
 
 					// The quad is centred on the anchor. A 80 by 20 title at (200, 100) gives the
 					// rectangle (160, 90, 80, 20), rotated about its centre.
@@ -348,44 +350,44 @@ namespace ElvaRo.WinForms.Charting
 				var is2D = series.m_pointStyle.m_shapeType == ShapeType.Shape2D;
 
 				m_rd.xwzbw(gtbbp.ljpln(84328));
-				m_rd.xwzcf(gtbbp.ljpln(84308), m_view3D.m_camera.natuo);
-				m_rd.xwzcf(gtbbp.ljpln(84296), m_view3D.m_camera.natug);
+				m_rd.CurrentEffectSetValue(gtbbp.ljpln(84308), m_view3D.m_camera.natuo);
+				m_rd.CurrentEffectSetValue(gtbbp.ljpln(84296), m_view3D.m_camera.natug);
 
 				if (is2D)
 				{
 					if (series.m_pointStyle.m_shape2D.m_enumShape == Shape.Bitmap)
 					{
-						m_rd.xwzcf(gtbbp.ljpln(84148), 16);
-						m_rd.xwzcf(gtbbp.ljpln(84128), 7);
+						m_rd.CurrentEffectSetValue(gtbbp.ljpln(84148), 16);
+						m_rd.CurrentEffectSetValue(gtbbp.ljpln(84128), 7);
 						m_rd.xwzby(gtbbp.ljpln(84114), series.m_pointStyle.m_shape2D.natip);
 					}
 					else
 					{
-						m_rd.xwzcf(gtbbp.ljpln(84148), 0);
-						m_rd.xwzcf(gtbbp.ljpln(84128), 6);
+						m_rd.CurrentEffectSetValue(gtbbp.ljpln(84148), 0);
+						m_rd.CurrentEffectSetValue(gtbbp.ljpln(84128), 6);
 					}
 				}
 				else
 				{
-					m_rd.xwzcf(gtbbp.ljpln(84148), 0);
-					m_rd.xwzcf(gtbbp.ljpln(84128), 0);
-					m_rd.xwzcf<RawColor4>(gtbbp.ljpln(84127), new RawColor4(1.0f, 1.0f, 1.0f, 1.0f));
-					m_rd.xwzcf<RawColor4>(gtbbp.ljpln(84104), gtatt.asgdw(pc_mat.cwyho));
+					m_rd.CurrentEffectSetValue(gtbbp.ljpln(84148), 0);
+					m_rd.CurrentEffectSetValue(gtbbp.ljpln(84128), 0);
+					m_rd.CurrentEffectSetValue<RawColor4>(gtbbp.ljpln(84127), new RawColor4(1.0f, 1.0f, 1.0f, 1.0f));
+					m_rd.CurrentEffectSetValue<RawColor4>(gtbbp.ljpln(84104), gtatt.asgdw(pc_mat.cwyho));
 				}
 
 				// Negative half extents, for example a width of 100 gives -50.
-				m_rd.xwzcf(gtbbp.ljpln(84218), (float)-m_view3D.m_dimensions.m_dWidth / 2.0f);
-				m_rd.xwzcf(gtbbp.ljpln(84223), (float)-m_view3D.m_dimensions.m_dHeight / 2.0f);
-				m_rd.xwzcf(gtbbp.ljpln(84192), (float)-m_view3D.m_dimensions.m_dDepth / 2.0f);
-				m_rd.xwzcf(gtbbp.ljpln(84197), (lmtji ? 1 : 0));
+				m_rd.CurrentEffectSetValue(gtbbp.ljpln(84218), (float)-m_view3D.m_dimensions.m_dWidth / 2.0f);
+				m_rd.CurrentEffectSetValue(gtbbp.ljpln(84223), (float)-m_view3D.m_dimensions.m_dHeight / 2.0f);
+				m_rd.CurrentEffectSetValue(gtbbp.ljpln(84192), (float)-m_view3D.m_dimensions.m_dDepth / 2.0f);
+				m_rd.CurrentEffectSetValue(gtbbp.ljpln(84197), (lmtji ? 1 : 0));
 				// Reciprocal of the drawing size, for example 800 by 600 gives 0.00125 by 0.00167.
 				// A zero size gives infinity.
-				m_rd.xwzcf<SharpDX.Vector2>(gtbbp.ljpln(84176), new SharpDX.Vector2(1.0f / lmtct, 1.0f / lmtcs));
+				m_rd.CurrentEffectSetValue<SharpDX.Vector2>(gtbbp.ljpln(84176), new SharpDX.Vector2(1.0f / lmtct, 1.0f / lmtcs));
 				//selection color
 				if (series.IsHighlighted())
-					m_rd.xwzcf<RawColor4>(gtbbp.ljpln(84181), gtatt.asgdw(pc_mat.cwyhm));
+					m_rd.CurrentEffectSetValue<RawColor4>(gtbbp.ljpln(84181), gtatt.asgdw(pc_mat.cwyhm));
 				else
-					m_rd.xwzcf<RawColor4>(gtbbp.ljpln(84181), new RawColor4(0, 0, 0, 0));
+					m_rd.CurrentEffectSetValue<RawColor4>(gtbbp.ljpln(84181), new RawColor4(0, 0, 0, 0));
 
 				m_rd.xwzbs();
 
@@ -440,7 +442,7 @@ namespace ElvaRo.WinForms.Charting
 			m_view3D.ysdal();
 			var lastRect = m_view3D.natog;
 			// The view is set up once here; lastRect is what each bar restores.
-			m_rd.xwzic(lastRect);
+			m_rd.SetClipRect(lastRect);
 			foreach (var item in allBars)
 			{
 				var series = item.dpxlu;
@@ -479,11 +481,11 @@ namespace ElvaRo.WinForms.Charting
 					}
 					m_rd.xwzih(pmat);
 
-					m_rd.xwzim<gtarj>(gtaqz.kexvo, gtarj.techg);
+					m_rd.xwzim<ZBufferType>(gtaqz.ZEnable, ZBufferType.UseZBuffer);
 					m_rd.xwzim(gtaqz.kexwd, true);
 
 					bool prevFillState = false;
-					ibiom(series, ref prevFillState, new gtanv[] { item.dpxlq }, true);
+					ibiom(series, ref prevFillState, new DrawData[] { item.dpxlq }, true);
 					if (item.dpxlq != null)
 						m_rd.xwzdj(item.dpxlq);
 					ibion(prevFillState);
@@ -548,10 +550,10 @@ namespace ElvaRo.WinForms.Charting
 			if (m_view3D.m_bUseFlatShading)
 				m_rd.xwzim<gtara>(gtaqz.kexvq, gtawl.cwnbp(ShadeMode.Flat));
 
-			m_rd.xwzim<gtarj>(gtaqz.kexvo, gtarj.techg);
+			m_rd.xwzim<ZBufferType>(gtaqz.ZEnable, ZBufferType.UseZBuffer);
 			m_rd.xwziu(gtare.oghrv, m_mtxIdentity);
 			m_rd.xwzim(gtaqz.kexwd, false);
-			m_rd.xwzim(gtaqz.kexxd, ElvaRo.RenderingDefinitions.ColorRD.Black.ivhfw());
+			m_rd.xwzim(gtaqz.kexxd, ElvaRo.RenderingDefinitions.ColorRD.Black.ToArgb());
 			m_rd.xwzih(m_view3D.natyp);
 			m_rd.xwzcj();
 		} //BarSeries3D
@@ -575,7 +577,7 @@ namespace ElvaRo.WinForms.Charting
 				if (item != null && item.m_bVisible && item.m_meshModelRenderingOrder == rendOrder)
 				{
 					// Rebuilt when flagged, or when the mesh or its sclmz is missing.
-					if (item.natsc || item.natwd == null || item.natwd.sclmz == null)
+					if (item.natsc || item.natwd == null || item.natwd.DrawData == null)
 					{
 						item.yyekc(m_view3D);
 						item.rydhl();
@@ -595,7 +597,7 @@ namespace ElvaRo.WinForms.Charting
 					if (m_rd.xwzbv())
 					{
 						m_rd.xwzbw(gtbbp.ljpln(83992));
-						m_rd.xwzcf(gtbbp.ljpln(83972), 23);
+						m_rd.CurrentEffectSetValue(gtbbp.ljpln(83972), 23);
 					}
 				}
 				else
@@ -607,12 +609,12 @@ namespace ElvaRo.WinForms.Charting
 				m_rd.xwziu(gtare.oghrl, m_view3D.m_camera.natue);
 				m_rd.xwziu(gtare.oghrm, m_view3D.m_camera.natuh);
 
-				m_rd.xwzim<gtarj>(gtaqz.kexvo, gtarj.techg);
+				m_rd.xwzim<ZBufferType>(gtaqz.ZEnable, ZBufferType.UseZBuffer);
 
-				m_rd.xwzip(0, ElvaRo.RenderingDefinitions.SamplerState.BorderColor, 0);
-				m_rd.xwzip(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, ElvaRo.RenderingDefinitions.TextureFilter.Anisotropic);
-				m_rd.xwzip(0, ElvaRo.RenderingDefinitions.SamplerState.MinFilter, ElvaRo.RenderingDefinitions.TextureFilter.Anisotropic);
-				m_rd.xwzip(0, ElvaRo.RenderingDefinitions.SamplerState.MipFilter, ElvaRo.RenderingDefinitions.TextureFilter.None);
+				m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.BorderColor, 0);
+				m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, ElvaRo.RenderingDefinitions.TextureFilter.Anisotropic);
+				m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MinFilter, ElvaRo.RenderingDefinitions.TextureFilter.Anisotropic);
+				m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MipFilter, ElvaRo.RenderingDefinitions.TextureFilter.None);
 
 				foreach (var item in models)
 				{
@@ -628,26 +630,26 @@ namespace ElvaRo.WinForms.Charting
 						var highlightMaterialColor = ElvaRo.RenderingDefinitions.ColorRD.Empty;
 						var highlightColor = ElvaRo.RenderingDefinitions.ColorRD.Empty;
 
-						m_rd.xwzip(0, ElvaRo.RenderingDefinitions.SamplerState.AddressU, (gtard)item.natvw);
-						m_rd.xwzip(0, ElvaRo.RenderingDefinitions.SamplerState.AddressV, (gtard)item.natvw);
-						m_rd.xwzip(0, ElvaRo.RenderingDefinitions.SamplerState.AddressW, (gtard)item.natvw);
-						m_rd.xwzim<Cull>(gtaqz.kexvw, item.m_cull);
+						m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressU, (TextureAddress)item.natvw);
+						m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressV, (TextureAddress)item.natvw);
+						m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressW, (TextureAddress)item.natvw);
+						m_rd.xwzim<Cull>(gtaqz.CullMode, item.m_cull);
 
 						if (item.m_bRenderFill && item.natwd != null)
 						{
 							// These are saved so they can be written back once xwzcu has drawn
 							// with highlightMaterialColor. An Empty value means there is nothing
 							// to write back.
-							fillColorM = item.natwd.sclmt.iljyg.cwyhm;
-							fillColorO = item.natwd.sclmt.iljyg.cwyho;
-							fillColorL = item.natwd.sclmt.iljyg.cwyhl;
+							fillColorM = item.natwd.Material.iljyg.cwyhm;
+							fillColorO = item.natwd.Material.iljyg.cwyho;
+							fillColorL = item.natwd.Material.iljyg.cwyhl;
 						}
 
 						if (item.m_bRenderWireframe)
 						{
 							item.rydhp();
 							if (item.natwe != null)
-								wireColorM = item.natwe.sclmt.iljyg.cwyhm;
+								wireColorM = item.natwe.Material.iljyg.cwyhm;
 						}
 
 						if (item.IsHighlighted())
@@ -661,7 +663,7 @@ namespace ElvaRo.WinForms.Charting
 								highlightColor = gtawl.cwndp(DefaultColors.SimpleHighlightGradient);
 
 							if (item.natwd != null)
-								highlightMaterialColor = item.natwd.sclmt.iljyg.cwyhm.ivhfx(highlightColor, 25.0);
+								highlightMaterialColor = item.natwd.Material.iljyg.cwyhm.ivhfx(highlightColor, 25.0);
 						}
 						if (bShaderMode)
 						{
@@ -676,17 +678,17 @@ namespace ElvaRo.WinForms.Charting
 								if (m_rd.xwzbv())
 								{
 									m_rd.xwzbw(gtbbp.ljpln(83992));
-									m_rd.xwzcf(gtbbp.ljpln(83972), 24);
-									m_rd.xwzcf(gtbbp.ljpln(84080), 9);
-									m_rd.xwzcf(gtbbp.ljpln(84066), 1f);
-									m_rd.xwzcf<RawColor4>(gtbbp.ljpln(84068), gtatt.asgdw(fillColorL));
-									m_rd.xwzcf<RawColor4>(gtbbp.ljpln(84049), gtatt.asgdw(fillColorO));
-									m_rd.xwzcf(gtbbp.ljpln(84035), m_view3D.m_camera.natuo);
-									m_rd.xwzcf(gtbbp.ljpln(84919), m_view3D.m_camera.natug);
-									m_rd.xwzcf(gtbbp.ljpln(84899), (float)-m_view3D.m_dimensions.m_dWidth / 2.0f);
-									m_rd.xwzcf(gtbbp.ljpln(84900), (float)-m_view3D.m_dimensions.m_dHeight / 2.0f);
-									m_rd.xwzcf(gtbbp.ljpln(84905), (float)-m_view3D.m_dimensions.m_dDepth / 2.0f);
-									m_rd.xwzcf(gtbbp.ljpln(84882), (lmtji ? 1 : 0));
+									m_rd.CurrentEffectSetValue(gtbbp.ljpln(83972), 24);
+									m_rd.CurrentEffectSetValue(gtbbp.ljpln(84080), 9);
+									m_rd.CurrentEffectSetValue(gtbbp.ljpln(84066), 1f);
+									m_rd.CurrentEffectSetValue<RawColor4>(gtbbp.ljpln(84068), gtatt.asgdw(fillColorL));
+									m_rd.CurrentEffectSetValue<RawColor4>(gtbbp.ljpln(84049), gtatt.asgdw(fillColorO));
+									m_rd.CurrentEffectSetValue(gtbbp.ljpln(84035), m_view3D.m_camera.natuo);
+									m_rd.CurrentEffectSetValue(gtbbp.ljpln(84919), m_view3D.m_camera.natug);
+									m_rd.CurrentEffectSetValue(gtbbp.ljpln(84899), (float)-m_view3D.m_dimensions.m_dWidth / 2.0f);
+									m_rd.CurrentEffectSetValue(gtbbp.ljpln(84900), (float)-m_view3D.m_dimensions.m_dHeight / 2.0f);
+									m_rd.CurrentEffectSetValue(gtbbp.ljpln(84905), (float)-m_view3D.m_dimensions.m_dDepth / 2.0f);
+									m_rd.CurrentEffectSetValue(gtbbp.ljpln(84882), (lmtji ? 1 : 0));
 
 									m_rd.xwzbs();
 
@@ -710,10 +712,10 @@ namespace ElvaRo.WinForms.Charting
 						{
 							m_rd.xwzcu(item.natwd, item.natwe, item.m_bRenderFill, item.m_bRenderWireframe, (gtarb)item.m_cull, gtawl.cwnbp(item.m_shadeMode), highlightMaterialColor);
 							if (!fillColorM.IsEmpty)
-								item.natwd.sclmt.iljyg.cwyhm = fillColorM;
+								item.natwd.Material.iljyg.cwyhm = fillColorM;
 						}
 						if (!wireColorM.IsEmpty && item.natwe != null)
-							item.natwe.sclmt.iljyg.cwyhm = wireColorM;
+							item.natwe.Material.iljyg.cwyhm = wireColorM;
 						ibion(prevFillState);
 					}
 				}
@@ -722,7 +724,7 @@ namespace ElvaRo.WinForms.Charting
 				ibioj();
 				m_rd.xwziu(gtare.oghrv, m_mtxIdentity);
 				m_rd.xwzim<gtara>(gtaqz.kexvq, gtawl.cwnbp(ShadeMode.Gouraud));
-				m_rd.xwzim<gtarb>(gtaqz.kexvw, gtarb.dlhnm);
+				m_rd.xwzim<gtarb>(gtaqz.CullMode, gtarb.dlhnm);
 				m_rd.xwzih(m_view3D.natyp);
 				m_rd.xwzbx(null);
 			}
@@ -732,16 +734,16 @@ namespace ElvaRo.WinForms.Charting
 		/// Walks the natwd chain, then the natwe chain, through sclna, and skips null textures. A
 		/// null item gives an empty array, and duplicates are kept.
 		/// </summary>
-		private static gtanv[] GetMeshModelTextures(ElvaRo.WinForms.Charting.Views.View3D.MeshModel item)
+		private static DrawData[] GetMeshModelTextures(ElvaRo.WinForms.Charting.Views.View3D.MeshModel item)
 		{
-			var texList = new List<gtanv>();
+			var texList = new List<DrawData>();
 
-			for (gtaoa mesh = item != null ? item.natwd : null; mesh != null; mesh = mesh.sclna)
-				if (mesh.sclmz != null)
-					texList.Add(mesh.sclmz);
-			for (gtaoa mesh = item != null ? item.natwe : null; mesh != null; mesh = mesh.sclna)
-				if (mesh.sclmz != null)
-					texList.Add(mesh.sclmz);
+			for (gtaoa mesh = item != null ? item.natwd : null; mesh != null; mesh = mesh.Next)
+				if (mesh.DrawData != null)
+					texList.Add(mesh.DrawData);
+			for (gtaoa mesh = item != null ? item.natwe : null; mesh != null; mesh = mesh.Next)
+				if (mesh.DrawData != null)
+					texList.Add(mesh.DrawData);
 			return texList.ToArray();
 		}
 		#endregion

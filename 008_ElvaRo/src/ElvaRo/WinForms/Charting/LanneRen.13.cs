@@ -61,12 +61,12 @@ namespace ElvaRo.WinForms.Charting
                     lmtgt.Invoke(title.m_strTitleText, title.natjb);
             }
 
-            var texts = new List<gtatd>();
+            var texts = new List<BatchTextDrawItem>();
 
             PointFloat textPosition = new PointFloat(position.X, position.Y);
             // natzp is passed by ref, so the text entry works on the cached size rather than a
             // copy.
-            gtatd text = new gtatd(title, title,
+            BatchTextDrawItem text = new BatchTextDrawItem(title, title,
                 title.m_strTitleText, textPosition,
                 title.natjb,
                 title.natja, gtart.dsjjm, gtart.dsjjm,
@@ -75,7 +75,7 @@ namespace ElvaRo.WinForms.Charting
             if (title == lmtbs.natom.asmbq &&
                 title.m_mouseHighlight != Highlight.None)
             {
-                text.osoux = ibivs(title);
+                text.m_color = ibivs(title);
             }
 
             // Shadow entries go into the list ahead of the title text itself.
@@ -105,7 +105,7 @@ namespace ElvaRo.WinForms.Charting
 
             // The fill and border are drawn with this state switched off. Line 105 switches it
             // back on, so the two calls must stay paired.
-            m_rd.xwzim(gtaqz.kexvo, gtarj.techf);
+            m_rd.xwzim(gtaqz.ZEnable, ZBufferType.techf);
 
             ibivo(bounds, new PointFloat(0.5f, 0.5f),
                 title.m_fill, false, RectangleRD.Empty,
@@ -152,25 +152,25 @@ namespace ElvaRo.WinForms.Charting
             {
                 if (IsFadeAwayEffectEnabled)
                 {
-                    m_rd.xwzcf(gtbbp.ljpln(84889),
+                    m_rd.CurrentEffectSetValue(gtbbp.ljpln(84889),
                         (float) (-m_view3D.m_dimensions.m_dDepth / 2.0d));
-                    m_rd.xwzcf(gtbbp.ljpln(84868), 1f);
-                    m_rd.xwzcf(gtbbp.ljpln(84979),
+                    m_rd.CurrentEffectSetValue(gtbbp.ljpln(84868), 1f);
+                    m_rd.CurrentEffectSetValue(gtbbp.ljpln(84979),
                         (float) (m_view3D.m_dimensions.m_dDepth / 2.0d));
-                    m_rd.xwzcf(gtbbp.ljpln(84990),
+                    m_rd.CurrentEffectSetValue(gtbbp.ljpln(84990),
                         FadeAwayGradientStart);
                     m_rd.xwzbs();
                 }
                 else
                 {
-                    m_rd.xwzcf(gtbbp.ljpln(84889),
+                    m_rd.CurrentEffectSetValue(gtbbp.ljpln(84889),
                         (float) (-m_view3D.m_dimensions.m_dDepth / 2.0d));
-                    m_rd.xwzcf(gtbbp.ljpln(84868), 1f);
-                    m_rd.xwzcf(gtbbp.ljpln(84979),
+                    m_rd.CurrentEffectSetValue(gtbbp.ljpln(84868), 1f);
+                    m_rd.CurrentEffectSetValue(gtbbp.ljpln(84979),
                         (float) (m_view3D.m_dimensions.m_dDepth / 2.0d));
                     // A start of 1 puts the gradient at the far end, which leaves the fade
                     // disabled.
-                    m_rd.xwzcf(gtbbp.ljpln(84990), 1f);
+                    m_rd.CurrentEffectSetValue(gtbbp.ljpln(84990), 1f);
                     m_rd.xwzbs();
                 }
             }
@@ -893,7 +893,7 @@ namespace ElvaRo.WinForms.Charting
                 : 0;
 
             int scrollY = (legendBox.m_verticalScrollBar != null) ? ((int) legendBox.m_verticalScrollBar.Value) : 0;
-            List<gtatd> vertexStorage = new List<gtatd>();
+            List<BatchTextDrawItem> vertexStorage = new List<BatchTextDrawItem>();
             // The row gap applies only when there is more than one row.
             int rowGap = (legendBox.natnk.cyjlh > 1) ? legendBox.natmf : 0;
             int rowHeight = legendBox.natnk.cyjli + rowGap;
@@ -982,9 +982,9 @@ namespace ElvaRo.WinForms.Charting
                 {
                     foreach (var vertexTextured in vertexStorage)
                     {
-                        vertexTextured.osouv =
-                            new PointFloat(vertexTextured.osouv.X,
-                                vertexTextured.osouv.Y + 4f);
+                        vertexTextured.m_pnLocation =
+                            new PointFloat(vertexTextured.m_pnLocation.X,
+                                vertexTextured.m_pnLocation.Y + 4f);
                     }
                 }
 
@@ -998,9 +998,9 @@ namespace ElvaRo.WinForms.Charting
                 }
                 else
                 {
-                    m_rd.xwzic(clipRect);
+                    m_rd.SetClipRect(clipRect);
                     m_rd.xwzdb(vertexStorage, false);
-                    m_rd.xwzic(rctStateScissor);
+                    m_rd.SetClipRect(rctStateScissor);
                 }
             }
 

@@ -28,7 +28,7 @@ namespace ElvaRo.WinForms.Charting
     /// </summary>
     public sealed partial class LightningChart : System.Windows.Forms.UserControl, IChartNode, IChartNodeInt, IDisposable
     {
-        void DrawPaletteTonesHorizontal(int x, int y, int labelOffsetY, ILegendBoxItem item, ElvaRo.WinForms.Charting.Views.LegendBoxBase legendBox, List<gtayc> textRects, List<gtatd> textLabels, bool useOverlayRenderer)
+        void DrawPaletteTonesHorizontal(int x, int y, int labelOffsetY, ILegendBoxItem item, ElvaRo.WinForms.Charting.Views.LegendBoxBase legendBox, List<gtayc> textRects, List<BatchTextDrawItem> textLabels, bool useOverlayRenderer)
         {
             ElvaRo.WinForms.Charting.Views.LegendBoxSurfaces csurf = legendBox.xycih();
             ColorRD clrToneColor = item.ToneColor;
@@ -149,7 +149,7 @@ namespace ElvaRo.WinForms.Charting
                 if (!useOverlayRenderer)
                 {
                     rectClipping = m_rd.xwzea();
-                    m_rd.xwzic(rc);
+                    m_rd.SetClipRect(rc);
                 }
                 else
                 {
@@ -160,7 +160,7 @@ namespace ElvaRo.WinForms.Charting
 
                 if (!useOverlayRenderer)
                 {
-                    m_rd.xwzic(rectClipping);
+                    m_rd.SetClipRect(rectClipping);
                 }
                 else
                 {
@@ -209,7 +209,7 @@ namespace ElvaRo.WinForms.Charting
                 if (vrp.m_bShowMinValueLegendLabel)
                 {
                     textRects.Add(new gtayc(strLabel, rctTextLabel, false));
-                    textLabels.Add(new gtatd(csurf, null, strLabel, new PointFloat(fltX, fltY), flLegendTextLabelFont, clrLegendFrame, gtart.dsjjn, gtart.dsjjn, 0.0, ref textRects[textRects.Count - 1].vfljj, true));
+                    textLabels.Add(new BatchTextDrawItem(csurf, null, strLabel, new PointFloat(fltX, fltY), flLegendTextLabelFont, clrLegendFrame, gtart.Far, gtart.Far, 0.0, ref textRects[textRects.Count - 1].vfljj, true));
                 }
             }
 
@@ -276,7 +276,7 @@ namespace ElvaRo.WinForms.Charting
                     if (!useOverlayRenderer)
                     {
                         rectClipping = m_rd.xwzea();
-                        m_rd.xwzic(rc);
+                        m_rd.SetClipRect(rc);
                     }
                     else
                     {
@@ -287,7 +287,7 @@ namespace ElvaRo.WinForms.Charting
                     if (!useOverlayRenderer)
                     {
                         DrawToneWireframeHorizontal(item, x + fltLocX, y + fltLocY, fltGridWidth, fltGridHeight, fltToneHeight0, fltToneDepth, a, false);
-                        m_rd.xwzic(rectClipping);
+                        m_rd.SetClipRect(rectClipping);
                     }
                     else
                     {
@@ -312,7 +312,7 @@ namespace ElvaRo.WinForms.Charting
                     if (listSteps[a - 1].m_bShowLegendLabel)
                     {
                         textRects.Add(new gtayc(strLabel, rctTextLabel, false));
-                        textLabels.Add(new gtatd(csurf, null, strLabel, new PointFloat(fltX, fltY), flLegendTextLabelFont, clrLegendFrame, gtart.dsjjn, gtart.dsjjn, 0.0, ref textRects[textRects.Count - 1].vfljj, true));
+                        textLabels.Add(new BatchTextDrawItem(csurf, null, strLabel, new PointFloat(fltX, fltY), flLegendTextLabelFont, clrLegendFrame, gtart.Far, gtart.Far, 0.0, ref textRects[textRects.Count - 1].vfljj, true));
                     }
                 }
                 else if (a == iSteps - 1)
@@ -327,7 +327,7 @@ namespace ElvaRo.WinForms.Charting
                         if (!ibiri(new List<gtayc>() { new gtayc(strLabel, rctTextLabel, false) }, rctTextLabel1))
                         {
                             textRects.Add(new gtayc(strLabel, rctTextLabel, false));
-                            textLabels.Add(new gtatd(csurf, null, strLabel, new PointFloat(fltX, fltY), flLegendTextLabelFont, clrLegendFrame, gtart.dsjjn, gtart.dsjjn, 0.0, ref textRects[textRects.Count - 1].vfljj, true));
+                            textLabels.Add(new BatchTextDrawItem(csurf, null, strLabel, new PointFloat(fltX, fltY), flLegendTextLabelFont, clrLegendFrame, gtart.Far, gtart.Far, 0.0, ref textRects[textRects.Count - 1].vfljj, true));
                         }
                     }
                 }
@@ -393,7 +393,7 @@ namespace ElvaRo.WinForms.Charting
                 textRects.Add(new gtayc(strLabel, RectangleRD.Empty, false));
                 int ix = (int)(x + fltLocX - rctTextLabel.Width / 2f);
                 int iy = (int)(y + labelOffsetY + ptiInnerSurfaceOffset.Y + fltToneDepth + iBoxHeightIncrease);
-                textLabels.Add(new gtatd(csurf, null, strLabel, new PointFloat(ix, iy), flLegendTextLabelFont, clrLegendFrame, gtart.dsjjn, gtart.dsjjn, 0.0, ref textRects[textRects.Count - 1].vfljj, true));
+                textLabels.Add(new BatchTextDrawItem(csurf, null, strLabel, new PointFloat(ix, iy), flLegendTextLabelFont, clrLegendFrame, gtart.Far, gtart.Far, 0.0, ref textRects[textRects.Count - 1].vfljj, true));
 
                 RectangleRD rc2 = rctTextLabel;
                 rc2.X += ix;
@@ -445,22 +445,22 @@ namespace ElvaRo.WinForms.Charting
                     RectangleRD rectClipping = m_rd.xwzea();
                     // The horizontal edges extend half a border width past the vertical ones, so
                     // the corners are filled where the thick strokes meet.
-                    global::gtanv tri = m_rd.xwzge(new[] { new PointFloat(xborder1 - fltToneWidth / 2.0f, yborder1), new PointFloat(xborder2 + fltToneWidth / 2.0f, yborder1), new PointFloat(xborder2, yborder1), new PointFloat(xborder2, yborder2), new PointFloat(xborder1 - fltToneWidth / 2.0f, yborder2), new PointFloat(xborder2 + fltToneWidth / 2.0f, yborder2), new PointFloat(xborder1, yborder2), new PointFloat(xborder1, yborder1) }, true, fltToneWidth, global::gtarz.wsovu, 1, global::gtasa.bvras, csurf.natnu.ivhfw(), global::gtasd.nkutr, true, false, true);
-                    m_rd.xwzic(rc);
-                    m_rd.xwzdk(tri);
+                    global::DrawData tri = m_rd.MakeLineDrawData(new[] { new PointFloat(xborder1 - fltToneWidth / 2.0f, yborder1), new PointFloat(xborder2 + fltToneWidth / 2.0f, yborder1), new PointFloat(xborder2, yborder1), new PointFloat(xborder2, yborder2), new PointFloat(xborder1 - fltToneWidth / 2.0f, yborder2), new PointFloat(xborder2 + fltToneWidth / 2.0f, yborder2), new PointFloat(xborder1, yborder2), new PointFloat(xborder1, yborder1) }, true, fltToneWidth, global::LinePattern.Solid, 1, global::LineAntialias.bvras, csurf.natnu.ToArgb(), global::gtasd.nkutr, true, false, true);
+                    m_rd.SetClipRect(rc);
+                    m_rd.DrawWithDrawData(tri);
                     // The border mesh is released right after drawing, and the saved clip is
                     // restored before returning.
-                    global::gtanv.cfduk(tri);
-                    m_rd.xwzic(rectClipping);
+                    global::DrawData.Dispose(tri);
+                    m_rd.SetClipRect(rectClipping);
                     return;
                 }
                 else
                 {
                     RectangleRD rectClipping = lmtlq.dyckz();
-                    global::gtawc tri = lmtlq.dycko(new[] { new PointFloat(xborder1 - fltToneWidth / 2.0f, yborder1), new PointFloat(xborder2 + fltToneWidth / 2.0f, yborder1), new PointFloat(xborder2, yborder1), new PointFloat(xborder2, yborder2), new PointFloat(xborder1 - fltToneWidth / 2.0f, yborder2), new PointFloat(xborder2 + fltToneWidth / 2.0f, yborder2), new PointFloat(xborder1, yborder2), new PointFloat(xborder1, yborder1) }, true, fltToneWidth, global::gtarz.wsovu, 1, global::gtasa.bvras, csurf.natnu.ivhfw(), global::gtasd.nkutr, true, false);
+                    global::DrawDataGdi tri = lmtlq.dycko(new[] { new PointFloat(xborder1 - fltToneWidth / 2.0f, yborder1), new PointFloat(xborder2 + fltToneWidth / 2.0f, yborder1), new PointFloat(xborder2, yborder1), new PointFloat(xborder2, yborder2), new PointFloat(xborder1 - fltToneWidth / 2.0f, yborder2), new PointFloat(xborder2 + fltToneWidth / 2.0f, yborder2), new PointFloat(xborder1, yborder2), new PointFloat(xborder1, yborder1) }, true, fltToneWidth, global::LinePattern.Solid, 1, global::LineAntialias.bvras, csurf.natnu.ToArgb(), global::gtasd.nkutr, true, false);
                     lmtlq.dycla(rc);
                     lmtlq.dyckj(tri, true);
-                    global::gtanv.cfduk(tri);
+                    global::DrawData.Dispose(tri);
                     lmtlq.dycla(rectClipping);
                     return;
                 }
@@ -473,20 +473,20 @@ namespace ElvaRo.WinForms.Charting
             if (!item.HasWireframeEnabled)
                 return;
 
-            List<gtanv> list = CreateWireframeHorizontal(x, y, toneWidth, toneHeight, gridWidth, gridHeight, item.WireframeLineWidth, item.WireframeLinePattern, item.WireframeLineColor, item.WireframeType3D, item.Palette.natme, stepIndex, item.Palette.m_type == PaletteType.Gradient, useOverlayRenderer);
+            List<DrawData> list = CreateWireframeHorizontal(x, y, toneWidth, toneHeight, gridWidth, gridHeight, item.WireframeLineWidth, item.WireframeLinePattern, item.WireframeLineColor, item.WireframeType3D, item.Palette.natme, stepIndex, item.Palette.m_type == PaletteType.Gradient, useOverlayRenderer);
 
             // The overlay renderer draws each mesh separately. The main renderer first merges the
             // list into one mesh, then releases it after drawing.
             if (useOverlayRenderer)
             {
-                    foreach (gtawc tri in list)
+                    foreach (DrawDataGdi tri in list)
                         lmtlq.dyckj(tri, true);
             }
             else
             {
-                gtanv triangles = m_rd.xwzax(list, false, true, false);
-                m_rd.xwzdk(triangles);
-                gtanv.cfduk(triangles);
+                DrawData triangles = m_rd.CombineDrawData(list, false, true, false);
+                m_rd.DrawWithDrawData(triangles);
+                DrawData.Dispose(triangles);
             }
 
         }
@@ -565,18 +565,18 @@ namespace ElvaRo.WinForms.Charting
             if (!item.HasWireframeEnabled)
                 return;
 
-            List<gtanv> list = CreateWireframeVertical(x, y, toneWidth, toneHeight, item.WireframeLineColor, item.WireframeLinePattern, item.WireframeLineWidth, item.WireframeType3D, item.Palette.natme, stepIndex, gridWidth, gridHeight, item.Palette.m_type == PaletteType.Gradient, flip, useOverlayRenderer);
+            List<DrawData> list = CreateWireframeVertical(x, y, toneWidth, toneHeight, item.WireframeLineColor, item.WireframeLinePattern, item.WireframeLineWidth, item.WireframeType3D, item.Palette.natme, stepIndex, gridWidth, gridHeight, item.Palette.m_type == PaletteType.Gradient, flip, useOverlayRenderer);
 
             if (useOverlayRenderer)
             {
-                foreach (gtawc tri in list)
+                foreach (DrawDataGdi tri in list)
                     lmtlq.dyckj(tri, true);
             }
             else
             {
-                gtanv triangles = m_rd.xwzax(list, false, true, false);
-                m_rd.xwzdk(triangles);
-                gtanv.cfduk(triangles);
+                DrawData triangles = m_rd.CombineDrawData(list, false, true, false);
+                m_rd.DrawWithDrawData(triangles);
+                DrawData.Dispose(triangles);
             }
         }
 
@@ -613,12 +613,12 @@ namespace ElvaRo.WinForms.Charting
                     bState = item.IsVisible;
                     item.whdev(rcCheckBox);
                     RectangleRD rectClipping = m_rd.xwzea();
-                    m_rd.xwzic(rcCheckBox);
+                    m_rd.SetClipRect(rcCheckBox);
 
                     //Draw checkbox
                     m_rd.xwzcq(x, y, iBoxDim, iBoxBorderDim, item.IsVisible, legendBox.natmh, legendBox.natmi, legendBox.m_checkMarkStyle);
 
-                    m_rd.xwzic(rectClipping);
+                    m_rd.SetClipRect(rectClipping);
                 }
                 else
                 {
@@ -629,7 +629,7 @@ namespace ElvaRo.WinForms.Charting
             }
         }
 
-        void AddLegendItemTitle(ElvaRo.WinForms.Charting.Views.LegendBoxBase legendBox, int left, int top, int spacing, int offsetX, int offsetY, int column, int row, int columnWidth, int rowHeight, int itemHeight, int toneHeight, bool alignToTone, string text, out bool truncated, List<gtatd> textLabels)
+        void AddLegendItemTitle(ElvaRo.WinForms.Charting.Views.LegendBoxBase legendBox, int left, int top, int spacing, int offsetX, int offsetY, int column, int row, int columnWidth, int rowHeight, int itemHeight, int toneHeight, bool alignToTone, string text, out bool truncated, List<BatchTextDrawItem> textLabels)
         {
             truncated = false;
             if (string.IsNullOrEmpty(text))
@@ -654,11 +654,11 @@ namespace ElvaRo.WinForms.Charting
                 {
                     ibiyv(ref text, gflTextFont, lmtgu, ref rc, ix);
                 }
-                textLabels.Add(new gtatd(legendBox, null, text, new PointFloat(ix, iy), gflTextFont, clrText, gtart.dsjjn, gtart.dsjjm, 0.0, ref rc, true));
+                textLabels.Add(new BatchTextDrawItem(legendBox, null, text, new PointFloat(ix, iy), gflTextFont, clrText, gtart.Far, gtart.dsjjm, 0.0, ref rc, true));
             }
         }
 
-        List<gtanv> CreateWireframeVertical(float x, float y, float toneWidth, float toneHeight, ColorRD lineColor, LinePattern linePattern, double lineWidth, SurfaceWireframeType3D wireframeType, List<PaletteStep> steps, int stepIndex, float gridWidth, float gridHeight, bool gradient, bool flip, bool useOverlayRenderer = false)
+        List<DrawData> CreateWireframeVertical(float x, float y, float toneWidth, float toneHeight, ColorRD lineColor, LinePattern linePattern, double lineWidth, SurfaceWireframeType3D wireframeType, List<PaletteStep> steps, int stepIndex, float gridWidth, float gridHeight, bool gradient, bool flip, bool useOverlayRenderer = false)
         {
             LineStyle ls = new LineStyle((IChartNode)null);
 
@@ -670,7 +670,7 @@ namespace ElvaRo.WinForms.Charting
                 ls.natja = steps[stepIndex].natja;
             }
 
-            List<gtanv> list = null;
+            List<DrawData> list = null;
             switch (wireframeType)
             {
                 case SurfaceWireframeType3D.Dots:
@@ -705,10 +705,10 @@ namespace ElvaRo.WinForms.Charting
             return list;
         }
 
-        List<gtanv> CreateWireframeHorizontal(float x, float y, float toneWidth, float toneHeight, float gridWidth, float gridHeight, double lineWidth, LinePattern linePattern, ColorRD lineColor, SurfaceWireframeType3D wireframeType, List<PaletteStep> steps, int stepIndex, bool gradient, bool useOverlayRenderer = false)
+        List<DrawData> CreateWireframeHorizontal(float x, float y, float toneWidth, float toneHeight, float gridWidth, float gridHeight, double lineWidth, LinePattern linePattern, ColorRD lineColor, SurfaceWireframeType3D wireframeType, List<PaletteStep> steps, int stepIndex, bool gradient, bool useOverlayRenderer = false)
         {
             LineStyle ls = new LineStyle((IChartNode)null);
-            List<gtanv> list = null;
+            List<DrawData> list = null;
             ls.natja = lineColor; ls.m_enumPattern = linePattern; ls.natjn = gtasd.nkutr; ls.m_dWidth = lineWidth;
 
             switch (wireframeType)
@@ -742,7 +742,7 @@ namespace ElvaRo.WinForms.Charting
             return list;
         }
 
-        void DrawPaletteLegendItem(bool horizontal, ElvaRo.WinForms.Charting.Views.LegendBoxBase legendBox, int itemX, int itemY, int x, int y, int checkboxX, int checkboxY, ILegendBoxItem item, int labelOffsetY, List<gtayc> textRects, List<gtatd> textLabels, bool useOverlayRenderer = false)
+        void DrawPaletteLegendItem(bool horizontal, ElvaRo.WinForms.Charting.Views.LegendBoxBase legendBox, int itemX, int itemY, int x, int y, int checkboxX, int checkboxY, ILegendBoxItem item, int labelOffsetY, List<gtayc> textRects, List<BatchTextDrawItem> textLabels, bool useOverlayRenderer = false)
         {
             // The checkbox is drawn last, after the item header, tones and unit texts, so nothing
             // else paints over it.
@@ -757,7 +757,7 @@ namespace ElvaRo.WinForms.Charting
             DrawLegendCheckbox(legendBox, checkboxX, checkboxY, item, useOverlayRenderer);
         }
 
-        void AddUnitsTextLabels(ElvaRo.WinForms.Charting.Views.LegendBoxBase legendBox, int x, int y, ILegendBoxItem item, List<gtayc> textRects, List<gtatd> textLabels, bool useOverlayRenderer)
+        void AddUnitsTextLabels(ElvaRo.WinForms.Charting.Views.LegendBoxBase legendBox, int x, int y, ILegendBoxItem item, List<gtayc> textRects, List<BatchTextDrawItem> textLabels, bool useOverlayRenderer)
         {
             if (!string.IsNullOrEmpty(item.UnitsText))
             {
@@ -777,7 +777,7 @@ namespace ElvaRo.WinForms.Charting
                 {
                     string strText = lines[lines.Length - e - 1];
                     textRects.Add(new gtayc(strText, RectangleRD.Empty, false));
-                    textLabels.Add(new gtatd(csurf, null, strText, new PointFloat(x + ix, y + iy), inkTextFont, legendBox.natml, gtart.dsjjn, gtart.dsjjn, 0.0, ref textRects[textRects.Count - 1].vfljj, true));
+                    textLabels.Add(new BatchTextDrawItem(csurf, null, strText, new PointFloat(x + ix, y + iy), inkTextFont, legendBox.natml, gtart.Far, gtart.Far, 0.0, ref textRects[textRects.Count - 1].vfljj, true));
                     iy -= textLineHeight + 2;
                 }
             }

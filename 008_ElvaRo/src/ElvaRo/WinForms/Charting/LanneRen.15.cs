@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using ElvaRo.WinForms.Charting.Titles;
 using ElvaRo.WinForms.Charting.Views;
 using ElvaRo.RenderingDefinitions;
+using ElvaRo.RenderingEngine;
 namespace ElvaRo.WinForms.Charting
 {
     /// <summary>
@@ -21,7 +22,7 @@ namespace ElvaRo.WinForms.Charting
         /// <param name="nameTextItemList">Name text item list.</param>
         /// <param name="markerList">Marker list.</param>
         /// <param name="isSurface">is Surface item?</param>
-        private void LayoutLegendTitleLines(LegendBoxBase legendBox, int legendBoxXLeft, int legendBoxYTop, ILegendBoxItem series, List<gtayc> nameTextItemList, List<gtatd> markerList, bool isSurface)
+        private void LayoutLegendTitleLines(LegendBoxBase legendBox, int legendBoxXLeft, int legendBoxYTop, ILegendBoxItem series, List<gtayc> nameTextItemList, List<BatchTextDrawItem> markerList, bool isSurface)
         {
             var title = series.Title;
             var titleFont = legendBox.natnr;
@@ -69,10 +70,10 @@ namespace ElvaRo.WinForms.Charting
                         // while every earlier line was accepted.
                         nameTextItemList.Add(new gtayc(text, ElvaRo.RenderingDefinitions.RectangleRD.Empty, false));
 
-                        markerList.Add(new gtatd(
+                        markerList.Add(new BatchTextDrawItem(
                             surfaceScales, null, text,
                             new ElvaRo.RenderingDefinitions.PointFloat(left, top),
-                            titleFont, fontColor, gtart.dsjjn, gtart.dsjjn, 0,
+                            titleFont, fontColor, gtart.Far, gtart.Far, 0,
                             ref nameTextItemList[i].vfljj, true));
 
                         // Each accepted line moves the next one down by its height plus a 2 pixel
@@ -101,10 +102,10 @@ namespace ElvaRo.WinForms.Charting
                     string text = titleStrings[i];
                     nameTextItemList.Add(new gtayc(text, ElvaRo.RenderingDefinitions.RectangleRD.Empty, false));
 
-                    markerList.Add(new gtatd(
+                    markerList.Add(new BatchTextDrawItem(
                         surfaceScales, null, text,
                         new ElvaRo.RenderingDefinitions.PointFloat(left + addToLeft, top),
-                        titleFont, fontColor, gtart.dsjjn, gtart.dsjjl, 90,
+                        titleFont, fontColor, gtart.Far, gtart.dsjjl, 90,
                         ref nameTextItemList[i].vfljj, true));
                     ElvaRo.RenderingDefinitions.RectangleRD titleStringSize = this.lmtgu.Invoke(text, titleFont);
 
@@ -154,9 +155,9 @@ namespace ElvaRo.WinForms.Charting
         /// <param name="line">Line style.</param>
         /// <param name="useCopy">use DX copy?</param>
         /// <returns>List of grid line primtives.</returns>
-        private List<gtanv> CreateSpectrumWireframeRows(float left, float bottom, float width, float height, float wfStepX, float wfStepY, SurfaceWireframeType3D type, LineStyle line, bool useCopy = false)
+        private List<DrawData> CreateSpectrumWireframeRows(float left, float bottom, float width, float height, float wfStepX, float wfStepY, SurfaceWireframeType3D type, LineStyle line, bool useCopy = false)
         {
-            var primitives = new List<gtanv>();
+            var primitives = new List<DrawData>();
             ElvaRo.RenderingDefinitions.ColorRD color1 = ElvaRo.RenderingDefinitions.ColorRD.Red;
             ElvaRo.RenderingDefinitions.ColorRD color2 = ElvaRo.RenderingDefinitions.ColorRD.Violet;
 
@@ -201,14 +202,14 @@ namespace ElvaRo.WinForms.Charting
                     line2.m_enumPattern = line.m_enumPattern;
                     line2.m_dWidth = line.m_dWidth;
                     line2.m_iPatternScale = line.m_iPatternScale;
-                    primitives.Add((gtanv)this.lmtlq.dyckn(points, true, line2, false));
+                    primitives.Add((DrawData)this.lmtlq.dyckn(points, true, line2, false));
                     line2.Dispose();
                 }
                 else
                 {
-                    primitives.Add(this.m_rd.xwzge(points, true, (float)line.m_dWidth,
+                    primitives.Add(this.m_rd.MakeLineDrawData(points, true, (float)line.m_dWidth,
                   gtawl.cwndv(line.m_enumPattern), line.m_iPatternScale,
-                  (gtasa)line.m_enumAntiAliasing, color1.ivhfx(color2, val).ivhfw(),
+                  (LineAntialias)line.m_enumAntiAliasing, color1.ivhfx(color2, val).ToArgb(),
                   line.natjn, true, false, true));
                 }
             }
@@ -247,14 +248,14 @@ namespace ElvaRo.WinForms.Charting
                         line2.m_enumPattern = line.m_enumPattern;
                         line2.m_dWidth = line.m_dWidth;
                         line2.m_iPatternScale = line.m_iPatternScale;
-                        primitives.Add((gtanv)this.lmtlq.dyckn(points, true, line2, false));
+                        primitives.Add((DrawData)this.lmtlq.dyckn(points, true, line2, false));
                         line2.Dispose();
                     }
                     else
                     {
-                        primitives.Add(this.m_rd.xwzge(points, true, (float)line.m_dWidth,
+                        primitives.Add(this.m_rd.MakeLineDrawData(points, true, (float)line.m_dWidth,
                           gtawl.cwndv(line.m_enumPattern), line.m_iPatternScale,
-                          (gtasa)line.m_enumAntiAliasing, color1.ivhfx(color2, val).ivhfw(),
+                          (LineAntialias)line.m_enumAntiAliasing, color1.ivhfx(color2, val).ToArgb(),
                           line.natjn, true, false, true));
                     }
                 }
@@ -279,11 +280,11 @@ namespace ElvaRo.WinForms.Charting
         /// <param name="bottomUp">Rows are drawn from the bottom upwards.</param>
         /// <param name="useCopy">Draw with DX copy?</param>
         /// <returns>Primitive List</returns>
-        private List<gtanv> CreatePalettedDots(bool vertical, float left, float bottom, float wfStepX, float wfStepY, float width, float height,
+        private List<DrawData> CreatePalettedDots(bool vertical, float left, float bottom, float wfStepX, float wfStepY, float width, float height,
             SurfaceWireframeType3D type, ElvaRo.RenderingDefinitions.ColorRD originalColor, List<PaletteStep> values,
             int seriesId, bool colorChange, bool bottomUp, bool useCopy = false)
         {
-            List<gtanv> primitives = new List<gtanv>();
+            List<DrawData> primitives = new List<DrawData>();
             ElvaRo.RenderingDefinitions.ColorRD color1;
             // A seriesId past the end of the palette falls back to opaque red instead of throwing.
             if (values.Count > seriesId)
@@ -387,7 +388,7 @@ namespace ElvaRo.WinForms.Charting
             // All dots go into one primitive, either through the copy renderer or directly.
             if (useCopy)
             {
-                primitives.Add((gtanv)this.lmtlq.dyclw(points, colors));
+                primitives.Add((DrawData)this.lmtlq.dyclw(points, colors));
             }
             else
             {
@@ -407,9 +408,9 @@ namespace ElvaRo.WinForms.Charting
         /// <param name="wfStepY">Grid density Y.</param>
         /// <param name="useCopy">use DX copy?</param>
         /// <returns>List of primitives.</returns>
-        private List<gtanv> CreateSpectrumDots(bool vertical, float left, float bottom, float width, float height, float wfStepX, float wfStepY, bool useCopy = false)
+        private List<DrawData> CreateSpectrumDots(bool vertical, float left, float bottom, float width, float height, float wfStepX, float wfStepY, bool useCopy = false)
         {
-            List<gtanv> primitives = new List<gtanv>();
+            List<DrawData> primitives = new List<DrawData>();
             ElvaRo.RenderingDefinitions.ColorRD color1 = ElvaRo.RenderingDefinitions.ColorRD.Red;
             ElvaRo.RenderingDefinitions.ColorRD color2 = ElvaRo.RenderingDefinitions.ColorRD.Violet;
 
@@ -476,7 +477,7 @@ namespace ElvaRo.WinForms.Charting
 
             if (useCopy)
             {
-                primitives.Add((gtanv)this.lmtlq.dyclw(positions, colors));
+                primitives.Add((DrawData)this.lmtlq.dyclw(positions, colors));
             }
             else
             {
@@ -501,10 +502,10 @@ namespace ElvaRo.WinForms.Charting
         /// <param name="reverseColors">Reverse Colors, used for Wireframe wire paletted by Y.</param>
         /// <param name="useCopy">Use Directx Copy?</param>
         /// <returns>List of primitives</returns>
-        private List<gtanv> CreatePalettedWireframeDownward(float left, float bottom, float width, float height, float wfStepX, float wfStepY,
+        private List<DrawData> CreatePalettedWireframeDownward(float left, float bottom, float width, float height, float wfStepX, float wfStepY,
             SurfaceWireframeType3D type, List<PaletteStep> values, int seriesId, LineStyle line, bool gridRowsWire, bool reverseColors, bool useCopy = false)
         {
-            List<gtanv> primitives = new List<gtanv>();
+            List<DrawData> primitives = new List<DrawData>();
             // A seriesId past the end of the palette falls back to red; color2 uses the previous
             // step so each row blends between neighbouring palette colours.
             ElvaRo.RenderingDefinitions.ColorRD color1 = values.Count <= seriesId ? ElvaRo.RenderingDefinitions.ColorRD.Red : values[seriesId].natja;
@@ -570,14 +571,14 @@ namespace ElvaRo.WinForms.Charting
                             line2.m_enumPattern = line.m_enumPattern;
                             line2.m_dWidth = line.m_dWidth;
                             line2.m_iPatternScale = line.m_iPatternScale;
-                            primitives.Add((gtanv)this.lmtlq.dyckn(points, true, line2, false));
+                            primitives.Add((DrawData)this.lmtlq.dyckn(points, true, line2, false));
                             line2.Dispose();
                         }
                         else
                         {
-                            primitives.Add(this.m_rd.xwzge(points, true, (float)line.m_dWidth,
+                            primitives.Add(this.m_rd.MakeLineDrawData(points, true, (float)line.m_dWidth,
                               gtawl.cwndv(line.m_enumPattern), line.m_iPatternScale,
-                              (gtasa)line.m_enumAntiAliasing, color2.ivhfx(color1, val).ivhfw(),
+                              (LineAntialias)line.m_enumAntiAliasing, color2.ivhfx(color1, val).ToArgb(),
                               line.natjn, true, false, true));
                         }
                         alpha++;
@@ -590,13 +591,13 @@ namespace ElvaRo.WinForms.Charting
 
                     if (useCopy)
                     {
-                        primitives.Add((gtanv)this.lmtlq.dyckn(points, true, line, false));
+                        primitives.Add((DrawData)this.lmtlq.dyckn(points, true, line, false));
                     }
                     else
                     {
-                        primitives.Add(this.m_rd.xwzge(points, true, (float)line.m_dWidth,
+                        primitives.Add(this.m_rd.MakeLineDrawData(points, true, (float)line.m_dWidth,
                              gtawl.cwndv(line.m_enumPattern), line.m_iPatternScale,
-                             (gtasa)line.m_enumAntiAliasing, line.natja.ivhfw(),
+                             (LineAntialias)line.m_enumAntiAliasing, line.natja.ToArgb(),
                              line.natjn, true, false, true));
                     }
                 }
@@ -622,13 +623,13 @@ namespace ElvaRo.WinForms.Charting
                     {
                         double val = 100 * alpha / Steps;
                         line2.natja = color2.ivhfx(color1, val);
-                        primitives.Add((gtanv)this.lmtlq.dyckn(points, true, line2, false));
+                        primitives.Add((DrawData)this.lmtlq.dyckn(points, true, line2, false));
                         alpha++;
                     }
                     else
                     {
                         line2.natja = line.natja;
-                        primitives.Add((gtanv)this.lmtlq.dyckn(points, true, line2, false));
+                        primitives.Add((DrawData)this.lmtlq.dyckn(points, true, line2, false));
                     }
                     line2.Dispose();
                 }
@@ -637,17 +638,17 @@ namespace ElvaRo.WinForms.Charting
                     if (gridRowsWire)
                     {
                         double val = 100 * alpha / Steps;
-                        primitives.Add(this.m_rd.xwzge(points, true, (float)line.m_dWidth,
+                        primitives.Add(this.m_rd.MakeLineDrawData(points, true, (float)line.m_dWidth,
                               gtawl.cwndv(line.m_enumPattern), line.m_iPatternScale,
-                              (gtasa)line.m_enumAntiAliasing, color2.ivhfx(color1, val).ivhfw(),
+                              (LineAntialias)line.m_enumAntiAliasing, color2.ivhfx(color1, val).ToArgb(),
                               line.natjn, true, false, true));
                         alpha++;
                     }
                     else
                     {
-                        primitives.Add(this.m_rd.xwzge(points, true, (float)line.m_dWidth,
+                        primitives.Add(this.m_rd.MakeLineDrawData(points, true, (float)line.m_dWidth,
                                   gtawl.cwndv(line.m_enumPattern), line.m_iPatternScale,
-                                  (gtasa)line.m_enumAntiAliasing, line.natja.ivhfw(),
+                                  (LineAntialias)line.m_enumAntiAliasing, line.natja.ToArgb(),
                                   line.natjn, true, false, true));
                     }
                 }
@@ -670,10 +671,10 @@ namespace ElvaRo.WinForms.Charting
         /// <param name="gridRowsWire">Paint each grid unit with interpolated colors.</param>
         /// <param name="useCopy">Use Directx Copy?</param>
         /// <returns>List of Rendering Definitions</returns>
-        private List<gtanv> CreatePalettedWireframe(float left, float bottom, float width, float height, float wfStepX, float wfStepY,
+        private List<DrawData> CreatePalettedWireframe(float left, float bottom, float width, float height, float wfStepX, float wfStepY,
             SurfaceWireframeType3D type, List<PaletteStep> values, int seriesId, LineStyle line, bool gridRowsWire, bool useCopy = false)
         {
-            List<gtanv> primitives = new List<gtanv>();
+            List<DrawData> primitives = new List<DrawData>();
             ElvaRo.RenderingDefinitions.ColorRD color1 = values.Count <= seriesId ? ElvaRo.RenderingDefinitions.ColorRD.Red : values[seriesId].natja;
             ElvaRo.RenderingDefinitions.ColorRD color2 = 1 <= seriesId ? values[seriesId - 1].natja : color1;
             if (type == SurfaceWireframeType3D.Wireframe)
@@ -721,14 +722,14 @@ namespace ElvaRo.WinForms.Charting
                             line2.m_enumPattern = line.m_enumPattern;
                             line2.m_dWidth = line.m_dWidth;
                             line2.m_iPatternScale = line.m_iPatternScale;
-                            primitives.Add((gtanv)this.lmtlq.dyckn(points, true, line2, false));
+                            primitives.Add((DrawData)this.lmtlq.dyckn(points, true, line2, false));
                             line2.Dispose();
                         }
                         else
                         {
-                            primitives.Add(this.m_rd.xwzge(points, true, (float)line.m_dWidth,
+                            primitives.Add(this.m_rd.MakeLineDrawData(points, true, (float)line.m_dWidth,
                                  gtawl.cwndv(line.m_enumPattern), line.m_iPatternScale,
-                                 (gtasa)line.m_enumAntiAliasing, color2.ivhfx(color1, val).ivhfw(),
+                                 (LineAntialias)line.m_enumAntiAliasing, color2.ivhfx(color1, val).ToArgb(),
                                  line.natjn, true, false, true));
                         }
                         alpha++;
@@ -740,13 +741,13 @@ namespace ElvaRo.WinForms.Charting
                     points[1] = new ElvaRo.RenderingDefinitions.PointFloat(left + width, z);
                     if (useCopy)
                     {
-                        primitives.Add((gtanv)this.lmtlq.dyckn(points, true, line, false));
+                        primitives.Add((DrawData)this.lmtlq.dyckn(points, true, line, false));
                     }
                     else
                     {
-                        primitives.Add(this.m_rd.xwzge(points, true, (float)line.m_dWidth,
+                        primitives.Add(this.m_rd.MakeLineDrawData(points, true, (float)line.m_dWidth,
                              gtawl.cwndv(line.m_enumPattern), line.m_iPatternScale,
-                             (gtasa)line.m_enumAntiAliasing, line.natja.ivhfw(),
+                             (LineAntialias)line.m_enumAntiAliasing, line.natja.ToArgb(),
                              line.natjn, true, false, true));
                     }
                 }
@@ -773,14 +774,14 @@ namespace ElvaRo.WinForms.Charting
                         line2.m_dWidth = line.m_dWidth;
                         line2.m_iPatternScale = line.m_iPatternScale;
                         line2.natja = color2.ivhfx(color1, val);
-                        primitives.Add((gtanv)this.lmtlq.dyckn(points, true, line2, false));
+                        primitives.Add((DrawData)this.lmtlq.dyckn(points, true, line2, false));
                         line2.Dispose();
                     }
                     else
                     {
-                        primitives.Add(this.m_rd.xwzge(points, true, (float)line.m_dWidth,
+                        primitives.Add(this.m_rd.MakeLineDrawData(points, true, (float)line.m_dWidth,
                               gtawl.cwndv(line.m_enumPattern), line.m_iPatternScale,
-                              (gtasa)line.m_enumAntiAliasing, color2.ivhfx(color1, val).ivhfw(),
+                              (LineAntialias)line.m_enumAntiAliasing, color2.ivhfx(color1, val).ToArgb(),
                               line.natjn, true, false, true));
                     }
                     alpha++;
@@ -789,13 +790,13 @@ namespace ElvaRo.WinForms.Charting
                 {
                     if (useCopy)
                     {
-                        primitives.Add((gtanv)this.lmtlq.dyckn(points, true, line, false));
+                        primitives.Add((DrawData)this.lmtlq.dyckn(points, true, line, false));
                     }
                     else
                     {
-                        primitives.Add(this.m_rd.xwzge(points, true, (float)line.m_dWidth,
+                        primitives.Add(this.m_rd.MakeLineDrawData(points, true, (float)line.m_dWidth,
                                gtawl.cwndv(line.m_enumPattern), line.m_iPatternScale,
-                               (gtasa)line.m_enumAntiAliasing, line.natja.ivhfw(),
+                               (LineAntialias)line.m_enumAntiAliasing, line.natja.ToArgb(),
                                line.natjn, true, false, true));
                     }
                 }
@@ -835,9 +836,9 @@ namespace ElvaRo.WinForms.Charting
         /// <param name="line">Line to be painted.</param>
         /// <param name="useCopy">use DX copy?</param>
         /// <returns>List of primitives painted.</returns>
-        private List<gtanv> CreateSpectrumWireframeColumns(float left, float bottom, float width, float height, float wfStepX, float wfStepY, SurfaceWireframeType3D type, LineStyle line, bool useCopy = false)
+        private List<DrawData> CreateSpectrumWireframeColumns(float left, float bottom, float width, float height, float wfStepX, float wfStepY, SurfaceWireframeType3D type, LineStyle line, bool useCopy = false)
         {
-            List<gtanv> primitives = new List<gtanv>();
+            List<DrawData> primitives = new List<DrawData>();
             ElvaRo.RenderingDefinitions.ColorRD color1 = ElvaRo.RenderingDefinitions.ColorRD.Red;
             ElvaRo.RenderingDefinitions.ColorRD color2 = ElvaRo.RenderingDefinitions.ColorRD.Violet;
 
@@ -877,14 +878,14 @@ namespace ElvaRo.WinForms.Charting
                     line2.m_enumPattern = line.m_enumPattern;
                     line2.m_dWidth = line.m_dWidth;
                     line2.m_iPatternScale = line.m_iPatternScale;
-                    primitives.Add((gtanv)this.lmtlq.dyckn(points, true, line2, false));
+                    primitives.Add((DrawData)this.lmtlq.dyckn(points, true, line2, false));
                     line2.Dispose();
                 }
                 else
                 {
-                    primitives.Add(this.m_rd.xwzge(points, true, (float)line.m_dWidth,
+                    primitives.Add(this.m_rd.MakeLineDrawData(points, true, (float)line.m_dWidth,
                           gtawl.cwndv(line.m_enumPattern), line.m_iPatternScale,
-                          (gtasa)line.m_enumAntiAliasing, color1.ivhfx(color2, val).ivhfw(),
+                          (LineAntialias)line.m_enumAntiAliasing, color1.ivhfx(color2, val).ToArgb(),
                           line.natjn, true, false, true));
                 }
             }
@@ -926,14 +927,14 @@ namespace ElvaRo.WinForms.Charting
                         line2.m_enumPattern = line.m_enumPattern;
                         line2.m_dWidth = line.m_dWidth;
                         line2.m_iPatternScale = line.m_iPatternScale;
-                        primitives.Add((gtanv)this.lmtlq.dyckn(points, true, line2, false));
+                        primitives.Add((DrawData)this.lmtlq.dyckn(points, true, line2, false));
                         line2.Dispose();
                     }
                     else
                     {
-                        primitives.Add(this.m_rd.xwzge(points, true, (float)line.m_dWidth,
+                        primitives.Add(this.m_rd.MakeLineDrawData(points, true, (float)line.m_dWidth,
                              gtawl.cwndv(line.m_enumPattern), line.m_iPatternScale,
-                             (gtasa)line.m_enumAntiAliasing, color1.ivhfx(color2, val).ivhfw(),
+                             (LineAntialias)line.m_enumAntiAliasing, color1.ivhfx(color2, val).ToArgb(),
                              line.natjn, true, false, true));
                     }
                 }

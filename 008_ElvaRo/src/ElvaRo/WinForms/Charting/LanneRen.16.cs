@@ -87,7 +87,7 @@ namespace ElvaRo.WinForms.Charting {
 			}
 			else
 			{
-				this.m_rd.xwzic(new RectangleRD(x, y, width,
+				this.m_rd.SetClipRect(new RectangleRD(x, y, width,
 					height));
 			}
 			// This step runs only when auto size is off and the draw is immediate, because it
@@ -178,7 +178,7 @@ namespace ElvaRo.WinForms.Charting {
 			}
 			else
 			{
-				this.m_rd.xwzic(rd);
+				this.m_rd.SetClipRect(rd);
 			}
 
 			//Draw Box
@@ -201,7 +201,7 @@ namespace ElvaRo.WinForms.Charting {
 			}
 			else
 			{
-				this.m_rd.xwzic(rdBox);
+				this.m_rd.SetClipRect(rdBox);
 			}
 		}
 
@@ -440,10 +440,10 @@ namespace ElvaRo.WinForms.Charting {
 				this.m_viewPie3D.ykdpl();
 			}
 			RectangleRD rd = RectangleRD.Empty;
-			m_rd.xwzic(rd);
-			m_rd.xwzim<global::gtarj>(global::gtaqz.kexvo, global::gtarj.techf);
+			m_rd.SetClipRect(rd);
+			m_rd.xwzim<global::ZBufferType>(global::gtaqz.ZEnable, global::ZBufferType.techf);
 			this.ibiis();
-			m_rd.xwzim<global::gtarj>(global::gtaqz.kexvo, global::gtarj.techg);
+			m_rd.xwzim<global::ZBufferType>(global::gtaqz.ZEnable, global::ZBufferType.UseZBuffer);
 			// The legend item count must be known before the legend box is set up and the axes
 			// rectangle is laid out, because both use it for sizing.
 			int aLegendItemCount = this.ibihg();
@@ -472,11 +472,11 @@ namespace ElvaRo.WinForms.Charting {
 			RectangleRD rdlegend = this.m_viewPie3D.natog;
 			rd = m_rd.xwzjw(rdlegend);
 
-			m_rd.xwzic(rdlegend);
+			m_rd.SetClipRect(rdlegend);
 			this.m_viewPie3D.ysdal();
 			m_rd.xwzhs(false);
 			m_rd.qodnp(m_viewPie3D.m_camera.natuo);
-			m_rd.xwzdr(true);
+			m_rd.EnableAntiAlias(true);
 			// Slices are drawn before the legend, so the legend ends up on top.
 			this.DrawPieSlices();
 			m_rd.xwzal();
@@ -649,7 +649,7 @@ namespace ElvaRo.WinForms.Charting {
 			// Dismiss lighting transformations.
 			m_rd.xwziu(global::gtare.oghrv, this.m_mtxIdentity);
 			m_rd.xwzim(global::gtaqz.kexwd, false);
-			m_rd.xwzim(global::gtaqz.kexxd, ColorRD.Black.ivhfw());
+			m_rd.xwzim(global::gtaqz.kexxd, ColorRD.Black.ToArgb());
 			m_rd.xwzih(this.m_viewPie3D.natyp);
 
 			m_rd.xwzcj();
@@ -803,7 +803,7 @@ namespace ElvaRo.WinForms.Charting {
 				this.m_viewPolar.ykdpl();
 
 			// Anti-aliasing is turned on only for levels above 1.
-			m_rd.xwzdr((1u < this.m_renderOptions.m_uiAntiAliasLevel));
+			m_rd.EnableAntiAlias((1u < this.m_renderOptions.m_uiAntiAliasLevel));
 
 			//Check if PixelPointToWorldValue() is ready to work, if not, update axis.
 			if(this.m_viewPolar.ykdpm())
@@ -848,7 +848,7 @@ namespace ElvaRo.WinForms.Charting {
 				this.DrawPolarGrids(true);
 
 				//Update metrics before making drawings, but after drawing the grid lines.
-				m_rd.xwzdr((1u < this.m_renderOptions.m_uiAntiAliasLevel));
+				m_rd.EnableAntiAlias((1u < this.m_renderOptions.m_uiAntiAliasLevel));
 				this.ibish(true);
 				this.ibisf();
 				this.ibisl(this.m_viewPolar);
@@ -890,7 +890,7 @@ namespace ElvaRo.WinForms.Charting {
 					e.StackTrace, false, e);
 			}
 
-			m_rd.xwzdr(false);
+			m_rd.EnableAntiAlias(false);
 			this.m_viewPolar.myxmo();
 
 			this.ibiko(this.m_viewPolar);		
@@ -984,7 +984,7 @@ namespace ElvaRo.WinForms.Charting {
 					//Update metrics of grid items if needed.
 					axisPolar.tytuh(false);
 
-					m_rd.xwzdr(axisPolar.m_bAntialiasing);
+					m_rd.EnableAntiAlias(axisPolar.m_bAntialiasing);
 
 					//Update grid
 
@@ -993,37 +993,37 @@ namespace ElvaRo.WinForms.Charting {
 						&& axisPolar.m_gridOptionsAngular.m_bVisible
 						&& null != axisPolar.navab)
 					{
-						this.m_rd.xwzdk(axisPolar.navab);
+						this.m_rd.DrawWithDrawData(axisPolar.navab);
 					}
 
 					//Unit circle.
 					if(axisPolar.m_bAngularAxisCircleVisible
 						&& null != axisPolar.navad)
 					{
-						this.m_rd.xwzdk(axisPolar.navad);
+						this.m_rd.DrawWithDrawData(axisPolar.navad);
 					}
 
 					//Radial Lines.
 					if(null != axisPolar.natma)
 					{
-						foreach(global::gtanv lineRD in axisPolar.natma)
+						foreach(global::DrawData lineRD in axisPolar.natma)
 						{
-							this.m_rd.xwzdk(lineRD);
+							this.m_rd.DrawWithDrawData(lineRD);
 						}
 					}
 
 					//Axis tick marks.
 					if(null != axisPolar.natlz)
 					{
-						foreach(global::gtanv lineRD in axisPolar.natlz)
+						foreach(global::DrawData lineRD in axisPolar.natlz)
 						{
-							this.m_rd.xwzdk(lineRD);
+							this.m_rd.DrawWithDrawData(lineRD);
 						}
 					}
 
 					if(null != axisPolar.navac)
 					{
-						this.m_rd.xwzdk(axisPolar.navac);
+						this.m_rd.DrawWithDrawData(axisPolar.navac);
 					}
 					if(null != axisPolar.navag)
 					{

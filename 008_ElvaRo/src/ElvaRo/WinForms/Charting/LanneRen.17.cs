@@ -1,6 +1,5 @@
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
-using ElvaRo.RenderingEngine.Direct2DGPU;
 using ElvaRo.WinForms.Charting.Annotations;
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.EventMarkers;
@@ -101,18 +100,18 @@ namespace ElvaRo.WinForms.Charting
 					if (axPolar.m_bDiamAxisLineVisible)
 					{
 						// Draw axes diameter
-						this.m_rd.xwzdr(axPolar.m_bAntialiasing);
+						this.m_rd.EnableAntiAlias(axPolar.m_bAntialiasing);
 						if (axPolar.nauzp != null)
 						{
-							this.m_rd.xwzdk(axPolar.nauzp);
+							this.m_rd.DrawWithDrawData(axPolar.nauzp);
 						}
 						if (axPolar.nauzo != null)
 						{
-							this.m_rd.xwzdk(axPolar.nauzo);
+							this.m_rd.DrawWithDrawData(axPolar.nauzo);
 						}
 						if (axPolar.navae != null)
 						{
-							this.m_rd.xwzdk(axPolar.navae);
+							this.m_rd.DrawWithDrawData(axPolar.navae);
 						}
 						// Draw diameter needle
 						ElvaRo.RenderingDefinitions.PointFloat origin = new PointFloat(0.5f, 0.5f);
@@ -332,7 +331,7 @@ namespace ElvaRo.WinForms.Charting
 						}
 					}
 					// Turn series antialiasing ON
-					this.m_rd.xwzdr(true);
+					this.m_rd.EnableAntiAlias(true);
 					// Palette shading needs at least one step, and for a series also a colour
 					// style other than SeriesColorStyleNone.
 					bool palColorsEnabled = (item.m_palette != null && 0 < item.m_palette.Steps.Count);
@@ -340,7 +339,7 @@ namespace ElvaRo.WinForms.Charting
 					{
 						if (seriesPolar.naulw != null)
 						{
-							this.m_rd.xwzdk(seriesPolar.naulw);
+							this.m_rd.DrawWithDrawData(seriesPolar.naulw);
 						}
 						palColorsEnabled &= seriesPolar.ColorStyle != SeriesColorStyle.SeriesColorStyleNone;
 					}
@@ -363,39 +362,39 @@ namespace ElvaRo.WinForms.Charting
 							m_rd.xwzbw("PolarHeatmap");
 							// Style codes are 0 for gradient and 1 otherwise in the heatmap
 							// effect, and 6 and 7 in the palette effect.
-							m_rd.xwzcf("Style", item.m_palette.m_type == PaletteType.Gradient ? 0 : 1);
+							m_rd.CurrentEffectSetValue("Style", item.m_palette.m_type == PaletteType.Gradient ? 0 : 1);
 							// Left 0, right lmtct, bottom lmtcs and top 0 make Y grow downward, so
 							// shader coordinates match control pixels with the origin at the top
 							// left.
-							m_rd.xwzcf("Matrix", SharpDX.Matrix.OrthoOffCenterLH(0, (float)this.lmtct, (float)this.lmtcs, 0, 0, 1));
+							m_rd.CurrentEffectSetValue("Matrix", SharpDX.Matrix.OrthoOffCenterLH(0, (float)this.lmtct, (float)this.lmtcs, 0, 0, 1));
 							
-							m_rd.xwzcf("Center", new SharpDX.Vector2(iGrid.naumi.X, iGrid.naumi.Y));
-							m_rd.xwzcf("CenterDiameter", iGrid.naumm);
-							m_rd.xwzcf("ThicknessOuter", iGrid.naumn);
-							m_rd.xwzcf("ColorCount", (float)iGrid.naumk);
-							m_rd.xwzcf("SectorInfo", iGrid.naumo);
+							m_rd.CurrentEffectSetValue("Center", new SharpDX.Vector2(iGrid.naumi.X, iGrid.naumi.Y));
+							m_rd.CurrentEffectSetValue("CenterDiameter", iGrid.naumm);
+							m_rd.CurrentEffectSetValue("ThicknessOuter", iGrid.naumn);
+							m_rd.CurrentEffectSetValue("ColorCount", (float)iGrid.naumk);
+							m_rd.CurrentEffectSetValue("SectorInfo", iGrid.naumo);
 						}
 						else
                         {
 							m_rd.xwzbw("PolarPalette");
-							m_rd.xwzcf("Style", item.m_palette.m_type == PaletteType.Gradient ? 6 : 7);
+							m_rd.CurrentEffectSetValue("Style", item.m_palette.m_type == PaletteType.Gradient ? 6 : 7);
 						}
 
 						// One threshold per step, in palette order; the array length equals
 						// natmd.Count, which the loop below relies on.
 						float[] valueThresholds = ibisg(item.m_palette);
-						m_rd.xwzcf("CorrespondingValuesCount", item.m_palette.natmd.Count);
+						m_rd.CurrentEffectSetValue("CorrespondingValuesCount", item.m_palette.natmd.Count);
 						for (int step = 0; step < item.m_palette.natmd.Count; step++)
 						{
 							// Parameter names are built from the step index: step 2 sets
 							// "Value2Threshold" and "Value2Color".
-							m_rd.xwzcf("Value" + step + "Threshold", valueThresholds[step]);
+							m_rd.CurrentEffectSetValue("Value" + step + "Threshold", valueThresholds[step]);
 							ElvaRo.RenderingDefinitions.ColorRD col = item.m_palette.natmd[step].natja;
 							// While highlighted, every palette colour is mixed with the highlight
 							// colour at the weight of 50, not only the line colour.
 							if (bHighlight)
 								col = col.ivhfx(colorItemHightlightBlink, 50);
-							m_rd.xwzcf("Value" + step + "Color", ElvaRo.Core.Extensions.CoreExtensions.asgdw(col));
+							m_rd.CurrentEffectSetValue("Value" + step + "Color", ElvaRo.Core.Extensions.CoreExtensions.asgdw(col));
 						}
 
 						m_rd.xwzbs(); // apply
@@ -404,7 +403,7 @@ namespace ElvaRo.WinForms.Charting
 					}
 					if (seriesPolar != null)
 					{
-						this.m_rd.xwzdr(seriesPolar.m_lineStyle.m_enumAntiAliasing == LineAntialias.Normal);
+						this.m_rd.EnableAntiAlias(seriesPolar.m_lineStyle.m_enumAntiAliasing == LineAntialias.Normal);
 					}
 					double dAmplitudeMin, dAmplitudeMax;
 					item.GetMinMaxFromAngleRange(out dAmplitudeMin, out dAmplitudeMax, double.MinValue, double.MaxValue);
@@ -424,7 +423,7 @@ namespace ElvaRo.WinForms.Charting
                     // palette shading; nauly is drawn after the effect is cleared and does not.
                     if (seriesPolar != null && seriesPolar.naulx != null && bInAmplitudeRange)
 					{
-						this.m_rd.xwzdk(seriesPolar.naulx);
+						this.m_rd.DrawWithDrawData(seriesPolar.naulx);
 					}
 					if (iGrid != null)
 					{
@@ -446,10 +445,10 @@ namespace ElvaRo.WinForms.Charting
 					}
 					if (seriesPolar != null && seriesPolar.nauly != null && bInAmplitudeRange)
 					{
-						this.m_rd.xwzdk(seriesPolar.nauly);
+						this.m_rd.DrawWithDrawData(seriesPolar.nauly);
 					}
 					// Turn series antialiasing OFF
-					this.m_rd.xwzdr(false);
+					this.m_rd.EnableAntiAlias(false);
 					// Draw title
 					if (item.m_title.m_bVisible && bInAmplitudeRange)
 					{
@@ -575,7 +574,7 @@ namespace ElvaRo.WinForms.Charting
 					{
 						// Render the fill
 						bool bUseFastRectFill = (sector.m_fill.m_enumStyle != ElvaRo.RenderingDefinitions.RectFillStyle.Bitmap && sector.m_fill.m_enumGradientFillType == ElvaRo.RenderingDefinitions.GradientFill.Solid);
-						this.m_rd.xwzdr(true);
+						this.m_rd.EnableAntiAlias(true);
 						if (bUseFastRectFill)
 						{
 							if (sector.IsHighlighted())
@@ -586,7 +585,7 @@ namespace ElvaRo.WinForms.Charting
 							{
 								this.m_rd.xwzaq(sector.naumt, sector.m_fill.natja.Color);
 							}
-							this.m_rd.xwzdk(sector.naumt);
+							this.m_rd.DrawWithDrawData(sector.naumt);
 						}
 						else
 						{
@@ -611,7 +610,7 @@ namespace ElvaRo.WinForms.Charting
 					}
 					if (sector.naumu != null)
 					{
-						this.m_rd.xwzdr(sector.m_lineStyleBorder.m_enumAntiAliasing == LineAntialias.Normal);
+						this.m_rd.EnableAntiAlias(sector.m_lineStyleBorder.m_enumAntiAliasing == LineAntialias.Normal);
 						bool bClipInside = sector.ClipInsideGraph;
 						if (bClipInside)
 						{
@@ -622,14 +621,14 @@ namespace ElvaRo.WinForms.Charting
 							this.m_rd.xwzcs(clipArea);
 						}
 
-						this.m_rd.xwzdk(sector.naumu);
+						this.m_rd.DrawWithDrawData(sector.naumu);
 						
 						if (bClipInside)
 						{
 							// Clear clipping
 							this.m_rd.xwzck();
 						}
-						this.m_rd.xwzdr(false);
+						this.m_rd.EnableAntiAlias(false);
 					}
 					// Title rendering
 					ElvaRo.WinForms.Charting.Titles.PolarSectorTitle title = sector.m_title;
@@ -675,7 +674,7 @@ namespace ElvaRo.WinForms.Charting
 
 						if (this.m_viewPolar.natom.asmbq == title && title.m_mouseHighlight != Highlight.None)
 						{
-							textHandle1.osoux = this.ibivs(title);
+							textHandle1.m_color = this.ibivs(title);
 						}
 						listTexts.AddRange(title.m_shadow.pchmz(textHandle1));
 						listTexts.Add(textHandle1);
@@ -798,7 +797,7 @@ namespace ElvaRo.WinForms.Charting
 						this.ibivn(view.natnz, optionsZoomPan.m_zoomRectFill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, false, false);
 					}
 					// Draw a border
-					this.m_rd.xwzdk(view.natob);
+					this.m_rd.DrawWithDrawData(view.natob);
 				}
 				// The zoom-out rectangle is shown only when a right-to-left zoom action is set,
 				// and gets both the natob and natoc borders.
@@ -810,8 +809,8 @@ namespace ElvaRo.WinForms.Charting
 						this.ibivn(view.natoa, optionsZoomPan.m_zoomOutRectFill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, false, false);
 					}
 					// Draw a border
-					this.m_rd.xwzdk(view.natob);
-					this.m_rd.xwzdk(view.natoc);
+					this.m_rd.DrawWithDrawData(view.natob);
+					this.m_rd.DrawWithDrawData(view.natoc);
 				}
 			}
 		}

@@ -203,7 +203,7 @@ namespace ElvaRo.WinForms.Charting
 			m_viewXY.m_autoLabelLocator.wuetk();
 			// The data area is clipped for the background, grid and series drawing. The clip is
 			// reset to empty after the series pass.
-			m_rd.xwzic(m_viewXY.natrc);
+			m_rd.SetClipRect(m_viewXY.natrc);
 
 			#region Draw feature background
 
@@ -318,7 +318,7 @@ namespace ElvaRo.WinForms.Charting
 			// reused across frames.
 			if (lmtke == null)
 			{
-				m_rd.xwzgw(m_viewXY.natrc, 0.0, ColorRD.White, ColorRD.White, ref lmtke);
+				m_rd.MakeRectangle(m_viewXY.natrc, 0.0, ColorRD.White, ColorRD.White, ref lmtke);
 			}
 			bool anyXAxisScrollEnabled = false;
 			// These are the same snapshots ibite takes. Here they are refreshed because ibite may
@@ -366,7 +366,7 @@ namespace ElvaRo.WinForms.Charting
 			ibiwj(true);
 			ibivz(true, false, true);
 
-			m_rd.xwzic(RectangleRD.Empty);
+			m_rd.SetClipRect(RectangleRD.Empty);
 
 			// Per-axis flags are cleared only after ibitk, so they were in effect for the whole
 			// drawing pass.
@@ -381,7 +381,7 @@ namespace ElvaRo.WinForms.Charting
 			RectangleRD fullBounds = m_rd.xwzea();
 			// The clip is widened to the full target for the overlays, which may extend beyond the
 			// graph area.
-			m_rd.xwzic(fullBounds);
+			m_rd.SetClipRect(fullBounds);
 			if (_featureNumbers[1] > 0)
 			{
 				ibivq();
@@ -398,7 +398,7 @@ namespace ElvaRo.WinForms.Charting
 					{
 						ibivn(m_viewXY.natnz, m_viewXY.m_zoomPanOptions.m_zoomRectFill, true, m_viewXY.natrb, false, false);
 					}
-					m_rd.xwzdk(m_viewXY.natob);
+					m_rd.DrawWithDrawData(m_viewXY.natob);
 				}
 				if (m_viewXY.natoa != RectangleRD.Empty && m_viewXY.m_zoomPanOptions.m_rightToLeftZoomAction != RightToLeftZoomAction.Off)
 				{
@@ -406,8 +406,8 @@ namespace ElvaRo.WinForms.Charting
 					{
 						ibivn(m_viewXY.natoa, m_viewXY.m_zoomPanOptions.m_zoomOutRectFill, true, m_viewXY.natrb, false, false);
 					}
-					m_rd.xwzdk(m_viewXY.natob);
-					m_rd.xwzdk(m_viewXY.natoc);
+					m_rd.DrawWithDrawData(m_viewXY.natob);
+					m_rd.DrawWithDrawData(m_viewXY.natoc);
 				}
 			}
 			m_viewXY.natrb = bounds;
@@ -751,9 +751,9 @@ namespace ElvaRo.WinForms.Charting
 			imageLayer.rssno(m_rd);
 			// The clip is applied only for the second call, then reset to empty so later drawing
 			// is not clipped.
-			m_rd.xwzic(m_viewXY.natrc);
+			m_rd.SetClipRect(m_viewXY.natrc);
 			imageLayer.rssnp(m_rd);
-			m_rd.xwzic(RectangleRD.Empty);
+			m_rd.SetClipRect(RectangleRD.Empty);
 		}
 		#endregion
 	}

@@ -171,7 +171,7 @@ namespace ElvaRo.WinForms.Charting
 
             lmtfq = false;
             if (m_rd != null)
-                m_rd.xwzdr(false);
+                m_rd.EnableAntiAlias(false);
 
             ibifx();
 

@@ -1,9 +1,6 @@
 using ElvaRo.Common;
-using ElvaRo.Common.Utilities;
-using ElvaRo.Common.Utilities.Exceptions;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
-using ElvaRo.RenderingEngine.DirectX9;
 using ElvaRo.WinForms.Charting.Annotations;
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.SeriesXY;
@@ -66,13 +63,13 @@ namespace ElvaRo.WinForms.Charting
 			if (bSecondary) {
 				lmtlq.dyclz(bVisibilityConnect: true);
 			} else {
-				m_rd.xwzdr(bVisibilityConnect: true);
+				m_rd.EnableAntiAlias(bVisibilityConnect: true);
 			}
 			int count = m_viewXY.m_listDigitalLineSeries.Count;
 			// The per-series preparation may run in parallel; drawing below always runs
 			// sequentially on this thread.
 			if (m_viewXY.m_bUseMultithreadingForBlockSeries && 0 < count) {
-				Parallel.For(0, count, gtami.bsasj, delegate(int i) {
+				Parallel.For(0, count, SM.DefaultParallelOptions, delegate(int i) {
 					DigitalLineSeries digitalLineSeries = m_viewXY.m_listDigitalLineSeries[i];
 					if (digitalLineSeries.m_bVisible && digitalLineSeries.m_iAssignXAxisIndex >= 0 && digitalLineSeries.m_iAssignYAxisIndex >= 0 && digitalLineSeries.natkq != null && digitalLineSeries.natkp != null && digitalLineSeries.natkp == xAxis) {
 						digitalLineSeries.dijyg(minimum, maximum, iType, iIndex);
@@ -92,9 +89,9 @@ namespace ElvaRo.WinForms.Charting
 			List<double[,]> dataList = new List<double[,]>(count);
 			List<ColorRD> colorList = new List<ColorRD>(count);
 			List<double[]> parameterList = new List<double[]>(count);
-			List<gtasm[]> pointList = new List<gtasm[]>(count);
+			List<RectType[]> pointList = new List<RectType[]>(count);
 			List<RectangleRD> boundsList = new List<RectangleRD>(count);
-			List<gtanv> clipList = new List<gtanv>(count);
+			List<DrawData> clipList = new List<DrawData>(count);
 			bool bSeparateClip = bSecondary && !(lmtlp.botgm == gtawv.amoyb);
 			int seriesIndex = -1;
 			// When Z-ordering is on, series are drawn in ascending ZIndex order from a sorted
@@ -134,24 +131,24 @@ namespace ElvaRo.WinForms.Charting
 					if (bSecondary) {
 						lmtlq.dycla(seriesBounds);
 					} else {
-						m_rd.xwzic(seriesBounds);
+						m_rd.SetClipRect(seriesBounds);
 					}
 				}
 				boundsList.Add(seriesBounds);
 				if (bUsesVisibilityConnect && bSeparateClip) {
 					lmtlq.dycla(seriesBounds);
 				}
-				gtanv clipArea = null;
+				DrawData clipArea = null;
 				if (series.m_aClipAreas != null) {
 					clipArea = ((!bSecondary) ? ibitv(series, minimum, maximum, fTop, fHeight) : ibjbf(series, minimum, maximum, fTop, fHeight));
 					if (bUsesVisibilityConnect) {
 						if (bSecondary) {
 							lmtlq.dycmc(lmtfs);
 							lmtlq.dycka(lmtls);
-							lmtlq.dyckf(clipArea as gtawc);
+							lmtlq.dyckf(clipArea as DrawDataGdi);
 							lmtlq.dycke();
 							object clipObject = clipArea;
-							gtanv.cfdul(ref clipObject);
+							DrawData.cfdul(ref clipObject);
 						} else {
 							m_rd.xwzau(lmtfs, 0);
 							m_rd.xwzcs(lmtke);
@@ -159,7 +156,7 @@ namespace ElvaRo.WinForms.Charting
 						}
 						// The clip area was already handed to the renderer above, so the local
 						// reference is released right after use.
-						gtanv.cfdum(ref clipArea);
+						DrawData.cfdum(ref clipArea);
 					}
 				} else {
 					series.naukf = null;
@@ -209,8 +206,8 @@ namespace ElvaRo.WinForms.Charting
 						}
 					} else {
 						m_rd.qodpe(dataList, colorList, parameterList, pointList, boundsList, clipList, lmtfs, lmtke, ref m_viewXY.natqn, seriesIndex);
-						m_rd.xwzic(clippingBounds);
-						m_rd.xwzdr(bVisibilityConnect: false);
+						m_rd.SetClipRect(clippingBounds);
+						m_rd.EnableAntiAlias(bVisibilityConnect: false);
 						if (series.m_aClipAreas != null) {
 							m_rd.xwzck();
 						}
@@ -245,9 +242,9 @@ namespace ElvaRo.WinForms.Charting
 				lmtlq.dycla(RectangleRD.Empty);
 				lmtlq.dyclz(bVisibilityConnect: false);
 			} else {
-				m_rd.xwzic(RectangleRD.Empty);
-				m_rd.xwzdr(bVisibilityConnect: false);
-				m_rd.xwzim(gtaqz.kexvw, Cull.CounterClockwise);
+				m_rd.SetClipRect(RectangleRD.Empty);
+				m_rd.EnableAntiAlias(bVisibilityConnect: false);
+				m_rd.xwzim(gtaqz.CullMode, Cull.CounterClockwise);
 			}
 		}
 		#endregion
@@ -269,7 +266,7 @@ namespace ElvaRo.WinForms.Charting
 				if (iGridSegmentIndex >= 0 && iGridSegmentIndex < m_viewXY.natqy.SegmentCount) {
 					axisX.navbl = ibitt(axisX);
 					RectangleRD gridBounds = new RectangleRD(axisX.navbl.Left, m_viewXY.natqy.SegmentTops[iGridSegmentIndex], axisX.navbl.Width, m_viewXY.natqy.SegmentBottoms[iGridSegmentIndex] - m_viewXY.natqy.SegmentTops[iGridSegmentIndex]);
-					m_rd.xwzic(gridBounds);
+					m_rd.SetClipRect(gridBounds);
 					bClipped = true;
 				}
 				// Count is never negative, so any non-null segment list takes this branch, and an
@@ -285,7 +282,7 @@ namespace ElvaRo.WinForms.Charting
 					ibiwg(axisX, 0.0, 1.0, axisX.m_dMinimum, axisX.m_dMaximum, i, null);
 				}
 				if (bClipped) {
-					m_rd.xwzic(RectangleRD.Empty);
+					m_rd.SetClipRect(RectangleRD.Empty);
 				}
 			}
 		}
@@ -356,7 +353,7 @@ namespace ElvaRo.WinForms.Charting
 		/// <param name="fTop">Top pixel position.</param>
 		/// <param name="fHeight">Height pixel count.</param>
 		/// <returns>Returns merged clip area array.</returns>
-		private gtanv ibitv(SeriesBaseXY series, double minimum, double maximum, float fTop, float fHeight) {
+		private DrawData ibitv(SeriesBaseXY series, double minimum, double maximum, float fTop, float fHeight) {
 			series.opjyu();
 			if (series.naukf == null || series.natkp == null || series.natkq == null) {
 				return null;
@@ -491,7 +488,7 @@ namespace ElvaRo.WinForms.Charting
 			if (vertices.Length == 0) {
 				return null;
 			}
-			gtanv ttsp = null;
+			DrawData ttsp = null;
 			m_rd.xwzhj(ref ttsp, vertices, -1, bVisibilityConnect: true);
 			return ttsp;
 		}

@@ -37,7 +37,7 @@ namespace ElvaRo.WinForms.Charting
                     m_title.yyekc(this);
                 }
                 RectangleRD rectangleRD = m_rd.xwzea();
-                m_rd.xwzic(RectangleRD.Empty);
+                m_rd.SetClipRect(RectangleRD.Empty);
                 m_title.natzv = RectangleRD.Empty;
                 // The view's natom must exist before natom.asmbq is read below.
                 if (view.natom == null)
@@ -50,7 +50,7 @@ namespace ElvaRo.WinForms.Charting
                 {
                     this.lmtdw = this.ibivx(view, this.lmtgt, false);
                 }
-                List<gtatd> list = new List<gtatd>();
+                List<BatchTextDrawItem> list = new List<BatchTextDrawItem>();
                 gtato     font = this.m_title.natjb;
                 // The measured title size is cached in natzp and only measured when it is still
                 // empty.
@@ -58,7 +58,7 @@ namespace ElvaRo.WinForms.Charting
                 {
                     m_title.natzp = this.lmtgt.Invoke(this.m_title.m_strTitleText, font);
                 }
-                gtatd titleText = new gtatd(m_title, (IChartNodeInt)this.m_title, this.m_title.m_strTitleText, lmtdw.xqvox, font, m_title.natja, (gtart) lmtdw.xqvow, (gtart) lmtdw.xqvov, m_title.m_dAngle, ref m_title.natzp, false);
+                BatchTextDrawItem titleText = new BatchTextDrawItem(m_title, (IChartNodeInt)this.m_title, this.m_title.m_strTitleText, lmtdw.xqvox, font, m_title.natja, (gtart) lmtdw.xqvow, (gtart) lmtdw.xqvov, m_title.m_dAngle, ref m_title.natzp, false);
                 PointFloat pointFloat = ibimb( titleText, lmtgt );
                 // Centres the title box on the placed point. For example, a point of (200, 30) and
                 // a size of 80 x 20 give the box (160, 20, 80, 20).
@@ -74,7 +74,7 @@ namespace ElvaRo.WinForms.Charting
                 // and highlighting is not None.
                 if (view != null && ((object) this.m_title == view.natom.asmbq) && this.m_title.m_mouseHighlight != Highlight.None)
                 {
-                    titleText.osoux = this.ibivs( m_title );
+                    titleText.m_color = this.ibivs( m_title );
                 }
                 if (view != null && (object)view is ViewXY )
                 {
@@ -103,15 +103,15 @@ namespace ElvaRo.WinForms.Charting
                 list.Add(titleText);
                 // xwzic is reset to Empty just before the list is drawn, and the saved rectangle
                 // is put back afterwards.
-                m_rd.xwzic(RectangleRD.Empty);
+                m_rd.SetClipRect(RectangleRD.Empty);
                 m_rd.xwzdb(list, false);
                 // The list owns these items, so every item, the title text included, is disposed
                 // once xwzdb returns.
-                foreach (gtatd item in list)
+                foreach (BatchTextDrawItem item in list)
                 {
                     item.Dispose();
                 }
-                m_rd.xwzic(rectangleRD);
+                m_rd.SetClipRect(rectangleRD);
             }
         }
         /// <summary>
@@ -155,9 +155,9 @@ namespace ElvaRo.WinForms.Charting
                 // wuevd runs with xwzic set to natrc, and the previous rectangle is restored
                 // afterwards.
                 RectangleRD rectangleRD = m_rd.xwzea();
-                m_rd.xwzic(m_viewXY.natrc);
+                m_rd.SetClipRect(m_viewXY.natrc);
                 this.m_viewXY.m_autoLabelLocator.wuevd();
-                m_rd.xwzic(rectangleRD);
+                m_rd.SetClipRect(rectangleRD);
             }
         }
         /// <summary>
@@ -196,7 +196,7 @@ namespace ElvaRo.WinForms.Charting
                 if (label.m_bLimitInsideGraphMargins)
                 {
                     rectangleRD2 = m_rd.xwzea();
-                    m_rd.xwzic(rectangleRD3);
+                    m_rd.SetClipRect(rectangleRD3);
                 }
                 PointFloat anchor = new PointFloat( (float)label.m_pnAnchor.m_dX, (float)label.m_pnAnchor.m_dY );
                 if (label.m_shadow.m_bVisible)
@@ -230,11 +230,11 @@ namespace ElvaRo.WinForms.Charting
                         // with the margin rectangle already set, rather than replacing it.
                         if (label.m_bLimitInsideGraphMargins)
                         {
-                            m_rd.xwzic(RectangleRD.cqfde( m_rd.xwzea(), rectangleRD5 ));
+                            m_rd.SetClipRect(RectangleRD.cqfde( m_rd.xwzea(), rectangleRD5 ));
                         }
                         else
                         {
-                            m_rd.xwzic(rectangleRD5);
+                            m_rd.SetClipRect(rectangleRD5);
                         }
                     }
                     RectangleRD rectangleRD6 = default(RectangleRD);
@@ -244,7 +244,7 @@ namespace ElvaRo.WinForms.Charting
                     if (label.m_textStyle.m_shadow.m_style == TextShadowStyle.DropShadow)
                     {
                         PointFloat pointFloat3 = new PointFloat( pointFloat.X + (float)label.m_textStyle.m_offset.m_iX + (float)label.m_textStyle.m_shadow.m_offset.m_iX, pointFloat.Y + (float)label.m_textStyle.m_offset.m_iY + (float)label.m_textStyle.m_shadow.m_offset.m_iY );
-                        m_rd.xwzda(label.m_strText, pointFloat3, pointFloat2, font, label.m_textStyle.m_shadow.natja, label.m_textStyle.m_dAngle + label.m_dAngle, ref rectangleRD6);
+                        m_rd.DrawRotatedString(label.m_strText, pointFloat3, pointFloat2, font, label.m_textStyle.m_shadow.natja, label.m_textStyle.m_dAngle + label.m_dAngle, ref rectangleRD6);
                     }
                     else if (label.m_textStyle.m_shadow.m_style == TextShadowStyle.HighContrast)
                     {
@@ -276,16 +276,16 @@ namespace ElvaRo.WinForms.Charting
                         for (int i = 0; i < 8; i++)
                         {
                             PointFloat pointFloat4 = new PointFloat( pointFloat.X + (float)label.m_textStyle.m_offset.m_iX + (float)array[i], pointFloat.Y + (float)label.m_textStyle.m_offset.m_iY + (float)array2[i] );
-                            m_rd.xwzda(label.m_strText, pointFloat4, pointFloat2, font, label.m_textStyle.m_shadow.natlw, label.m_textStyle.m_dAngle + label.m_dAngle, ref rectangleRD6);
+                            m_rd.DrawRotatedString(label.m_strText, pointFloat4, pointFloat2, font, label.m_textStyle.m_shadow.natlw, label.m_textStyle.m_dAngle + label.m_dAngle, ref rectangleRD6);
                         }
                     }
                     // The main text is drawn last so that it covers its shadow. Its angle is the
                     // text angle plus the label angle.
-                    m_rd.xwzda(label.m_strText, new PointFloat( pointFloat.X + (float)label.m_textStyle.m_offset.m_iX, pointFloat.Y + (float)label.m_textStyle.m_offset.m_iY ), pointFloat2, font, label.m_textStyle.natja, label.m_textStyle.m_dAngle + label.m_dAngle, ref rectangleRD6);
+                    m_rd.DrawRotatedString(label.m_strText, new PointFloat( pointFloat.X + (float)label.m_textStyle.m_offset.m_iX, pointFloat.Y + (float)label.m_textStyle.m_offset.m_iY ), pointFloat2, font, label.m_textStyle.natja, label.m_textStyle.m_dAngle + label.m_dAngle, ref rectangleRD6);
                 }
                 if (label.m_bLimitInsideGraphMargins | flag)
                 {
-                    m_rd.xwzic(rectangleRD2);
+                    m_rd.SetClipRect(rectangleRD2);
                 }
             }
         }

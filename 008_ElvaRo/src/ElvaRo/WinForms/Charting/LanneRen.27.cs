@@ -10,6 +10,7 @@ using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.Titles;
 using ElvaRo.WinForms.Charting.TypeConverters;
 using ElvaRo.WinForms.Charting.Views.ViewXY;
+using ElvaRo.RenderingDefinitions;
 
 
 namespace ElvaRo.WinForms.Charting
@@ -24,8 +25,8 @@ namespace ElvaRo.WinForms.Charting
             ElvaRo.RenderingDefinitions.RectangleRD renderingBounds = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
             if (useRenderingEngine)
             {
-                m_rd.xwzdr(true);
-                m_rd.xwzdr(false);
+                m_rd.EnableAntiAlias(true);
+                m_rd.EnableAntiAlias(false);
             }
             else
             {
@@ -37,9 +38,9 @@ namespace ElvaRo.WinForms.Charting
             // natqt is rebuilt on every pass, so rectangles from an earlier pass do not carry
             // over.
             m_viewXY.natqt.Clear();
-            List<gtatd> aXLScissorRects = new List<gtatd>();
-            List<gtatd> leftSweepingBackgroundScissorRects = new List<gtatd>();
-            List<gtatd> rightSweepingBackgroundScissorRects = new List<gtatd>();
+            List<BatchTextDrawItem> aXLScissorRects = new List<BatchTextDrawItem>();
+            List<BatchTextDrawItem> leftSweepingBackgroundScissorRects = new List<BatchTextDrawItem>();
+            List<BatchTextDrawItem> rightSweepingBackgroundScissorRects = new List<BatchTextDrawItem>();
             int titleIndex = 0;
             int unitsIndex = 0;
             int majorIndex = 0;
@@ -70,12 +71,12 @@ namespace ElvaRo.WinForms.Charting
                     }
                     if (visible == 1)
                     {
-                        List<gtatd> ls_rd_list = new List<gtatd>();
+                        List<BatchTextDrawItem> ls_rd_list = new List<BatchTextDrawItem>();
                         if (useRenderingEngine)
                         {
                             // A single range is drawn with an Empty clip on the engine path and
                             // with lmtlu on the other path.
-                            m_rd.xwzic(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
+                            m_rd.SetClipRect(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
                         }
                         else
                         {
@@ -97,7 +98,7 @@ namespace ElvaRo.WinForms.Charting
                         {
                             m_viewXY.natqt.AddRange(leftSweepingBackgroundScissorRects);
                         }
-                        ls_rd_list.DisposeAllAndClear<gtatd>();
+                        ls_rd_list.DisposeAllAndClear<BatchTextDrawItem>();
                     }
                     else
                     {
@@ -127,10 +128,10 @@ namespace ElvaRo.WinForms.Charting
                             axisX.navbl.Y = 0;
                             axisX.navbl.Height = lmtcs;
                             // Left background
-                            List<gtatd> ls_rd_list = new List<gtatd>();
+                            List<BatchTextDrawItem> ls_rd_list = new List<BatchTextDrawItem>();
                             if (useRenderingEngine)
                             {
-                                m_rd.xwzic(axisX.navbl);
+                                m_rd.SetClipRect(axisX.navbl);
                             }
                             else
                             {
@@ -161,7 +162,7 @@ namespace ElvaRo.WinForms.Charting
                                 }
                                 if (useRenderingEngine)
                                 {
-                                    m_rd.xwzic(axisX.navbl);
+                                    m_rd.SetClipRect(axisX.navbl);
                                     m_rd.xwzdb(ls_rd_list, false);
                                 }
                                 else
@@ -182,13 +183,13 @@ namespace ElvaRo.WinForms.Charting
                                 }
                                 // The clip goes back to Empty so later drawing is not limited to
                                 // this range.
-                                m_rd.xwzic(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
+                                m_rd.SetClipRect(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
                             }
                             else
                             {
                                 lmtlq.dycla(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
                             }
-                            ls_rd_list.DisposeAllAndClear<gtatd>();
+                            ls_rd_list.DisposeAllAndClear<BatchTextDrawItem>();
                         }
                         // Set when the gap offset would push the second background past the plot
                         // edge. The clip is then not widened into the margin.
@@ -230,13 +231,13 @@ namespace ElvaRo.WinForms.Charting
                         if (axisX.navbm.Width > 0)
                         {
                             // Right background
-                            List<gtatd> ls_rd_list = new List<gtatd>();
+                            List<BatchTextDrawItem> ls_rd_list = new List<BatchTextDrawItem>();
                             axisX.navbm.Y = 0;
                             axisX.navbm.Height = lmtcs;
                             axisX.navbo = 0;
                             if (useRenderingEngine)
                             {
-                                m_rd.xwzic(axisX.navbm);
+                                m_rd.SetClipRect(axisX.navbm);
                             }
                             else
                             {
@@ -274,7 +275,7 @@ namespace ElvaRo.WinForms.Charting
                                 }
                                 if (useRenderingEngine)
                                 {
-                                    m_rd.xwzic(axisX.navbm);
+                                    m_rd.SetClipRect(axisX.navbm);
                                     m_rd.xwzdb(ls_rd_list, false);
                                 }
                                 else
@@ -292,13 +293,13 @@ namespace ElvaRo.WinForms.Charting
                                 {
                                     m_viewXY.natqt.AddRange(rightSweepingBackgroundScissorRects);
                                 }
-                                m_rd.xwzic(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
+                                m_rd.SetClipRect(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
                             }
                             else
                             {
                                 lmtlq.dycla(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
                             }
-                            ls_rd_list.DisposeAllAndClear<gtatd>();
+                            ls_rd_list.DisposeAllAndClear<BatchTextDrawItem>();
                         }
                     }
                 }
@@ -306,11 +307,11 @@ namespace ElvaRo.WinForms.Charting
                 {
                     //Normal mode
                     axisX.navbl = m_viewXY.natrc;
-                    List<gtatd> ls_rd_list = new List<gtatd>();
+                    List<BatchTextDrawItem> ls_rd_list = new List<BatchTextDrawItem>();
                     ElvaRo.RenderingDefinitions.RectangleRD rendBound = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
                     if (useRenderingEngine)
                     {
-                        m_rd.xwzic(rendBound);
+                        m_rd.SetClipRect(rendBound);
                     }
                     else
                     {
@@ -373,7 +374,7 @@ namespace ElvaRo.WinForms.Charting
                     {
                         m_viewXY.natqt.AddRange(rightSweepingBackgroundScissorRects);
                     }
-                    ls_rd_list.DisposeAllAndClear<gtatd>();
+                    ls_rd_list.DisposeAllAndClear<BatchTextDrawItem>();
                 }
 
                 // When lmtld is set, the stored alignments are written back to each axis. Titles,
@@ -428,12 +429,12 @@ namespace ElvaRo.WinForms.Charting
                 // On the engine path the bounds are read here. On the other path they were read
                 // before the loop.
                 renderingBounds = m_rd.xwzea();
-                m_rd.xwzic(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
+                m_rd.SetClipRect(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
                 if (0 < aXLScissorRects.Count)
                 {
                     m_rd.xwzdb(aXLScissorRects, false);
                 }
-                m_rd.xwzic(renderingBounds);
+                m_rd.SetClipRect(renderingBounds);
             }
             else
             {
@@ -445,11 +446,11 @@ namespace ElvaRo.WinForms.Charting
                 lmtlq.dycla(renderingBounds);
             }
             // The collected label objects are disposed once they have been drawn.
-            foreach (gtatd item in aXLScissorRects)
+            foreach (BatchTextDrawItem item in aXLScissorRects)
             {
                 item.Dispose();
             }
-            foreach (gtatd item in leftSweepingBackgroundScissorRects)
+            foreach (BatchTextDrawItem item in leftSweepingBackgroundScissorRects)
             {
                 item.Dispose();
             }
@@ -460,7 +461,7 @@ namespace ElvaRo.WinForms.Charting
         /// tick points and values are both non-empty. The label is dropped if it overlaps any
         /// existing label.
         /// </summary>
-        void AddEndPointLabel(string format, ElvaRo.RenderingDefinitions.PointFloat location, gtato textPosition, ElvaRo.RenderingDefinitions.ColorRD color, ElvaRo.RenderingDefinitions.RectangleRD bounds, int stepCount, ElvaRo.RenderingDefinitions.PointFloat[] linePoints, ElvaRo.RenderingDefinitions.PointFloat[] tickPoints, double[] values, List<gtatd> labels, ElvaRo.WinForms.Charting.Axes.AxisBase axis, ElvaRo.WinForms.Charting.Titles.AxisTitle title, gtart backColor, gtart borderColor)
+        void AddEndPointLabel(string format, ElvaRo.RenderingDefinitions.PointFloat location, gtato textPosition, ElvaRo.RenderingDefinitions.ColorRD color, ElvaRo.RenderingDefinitions.RectangleRD bounds, int stepCount, ElvaRo.RenderingDefinitions.PointFloat[] linePoints, ElvaRo.RenderingDefinitions.PointFloat[] tickPoints, double[] values, List<BatchTextDrawItem> labels, ElvaRo.WinForms.Charting.Axes.AxisBase axis, ElvaRo.WinForms.Charting.Titles.AxisTitle title, gtart backColor, gtart borderColor)
         {
             if (labels != null &&
                 labels.Count < 3 &&
@@ -482,7 +483,7 @@ namespace ElvaRo.WinForms.Charting
                 string valueText = axis.nnmfb(first);
                 string labelText = axis.FormatAxisValue(first, format, valueText, true);
                 // bounds is passed by reference to the label constructor.
-                gtatd label = new gtatd(axis.m_majorTickStyle, title, labelText, location, textPosition, color, backColor, borderColor, axis.m_dLabelsAngle, ref bounds, false);
+                BatchTextDrawItem label = new BatchTextDrawItem(axis.m_majorTickStyle, title, labelText, location, textPosition, color, backColor, borderColor, axis.m_dLabelsAngle, ref bounds, false);
                 ElvaRo.RenderingDefinitions.RectangleRD labelRect = label.osovb;
                 // When the label has no stored rectangle, it is measured from its text.
                 if (labelRect.IsEmpty)
@@ -491,22 +492,22 @@ namespace ElvaRo.WinForms.Charting
                 }
                 // Centres the label rectangle on the tick. Example: tick X 200 and width 40 give a
                 // rectangle from 180 to 220.
-                label.osouv.X = majorTickLocationX;
-                labelRect.X = label.osouv.X - labelRect.Width / 2f;
-                labelRect.Y = label.osouv.Y;
+                label.m_pnLocation.X = majorTickLocationX;
+                labelRect.X = label.m_pnLocation.X - labelRect.Width / 2f;
+                labelRect.Y = label.m_pnLocation.Y;
                 bool overlapping = false;
                 // Check if end point label overlaps an existing label
-                foreach (gtatd existing in labels)
+                foreach (BatchTextDrawItem existing in labels)
                 {
                     ElvaRo.RenderingDefinitions.RectangleRD existingRect = existing.osovb;
                     if (existingRect.IsEmpty)
                     {
                         // An existing label with no stored rectangle is measured from its text,
                         // using the new label's text position.
-                        existingRect = lmtgt(existing.osouu, textPosition);
+                        existingRect = lmtgt(existing.m_strText, textPosition);
                     }
-                    existingRect.X = existing.osouv.X - existingRect.Width / 2f;
-                    existingRect.Y = existing.osouv.Y;
+                    existingRect.X = existing.m_pnLocation.X - existingRect.Width / 2f;
+                    existingRect.Y = existing.m_pnLocation.Y;
                     if (labelRect.cqfdc(existingRect))
                     {
                         overlapping = true;

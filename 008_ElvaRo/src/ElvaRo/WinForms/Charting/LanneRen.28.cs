@@ -64,7 +64,7 @@ namespace ElvaRo.WinForms.Charting
 			// restored at the end, also when an unsupported style is reported.
 			RectangleRD oldClip = this.m_rd.xwzea();
 			RectangleRD clip = new RectangleRD((float)this.lmtde, 0f, (float)(this.lmtct - this.lmtde - this.lmtdf - 2), (float)this.lmtcs);
-			this.m_rd.xwzic(clip);
+			this.m_rd.SetClipRect(clip);
 			// With no segment the break runs from the plot edge to the screen position of m_dEnd,
 			// and that width replaces m_dGap. Reversed axes measure from the right edge minus one
 			// pixel.
@@ -139,7 +139,7 @@ namespace ElvaRo.WinForms.Charting
 					}
 					lineY += spacing;
 				}
-				gtanv line = this.m_rd.xwzge(points, true, (float)scaleBreak.m_lineStyle.m_dWidth, gtawl.cwndv(scaleBreak.m_lineStyle.m_enumPattern), scaleBreak.m_lineStyle.m_iPatternScale, (gtasa)scaleBreak.m_lineStyle.m_enumAntiAliasing, scaleBreak.m_lineStyle.natjm, scaleBreak.m_lineStyle.natjn, false, false, true);
+				DrawData line = this.m_rd.MakeLineDrawData(points, true, (float)scaleBreak.m_lineStyle.m_dWidth, gtawl.cwndv(scaleBreak.m_lineStyle.m_enumPattern), scaleBreak.m_lineStyle.m_iPatternScale, (LineAntialias)scaleBreak.m_lineStyle.m_enumAntiAliasing, scaleBreak.m_lineStyle.natjm, scaleBreak.m_lineStyle.natjn, false, false, true);
 				// Lines span the whole gap, so the clip is narrowed to the part inside the plot
 				// area. Drawing is skipped when nothing is left, but the line is released below in
 				// either case.
@@ -154,11 +154,11 @@ namespace ElvaRo.WinForms.Charting
 				if (left < right)
 				{
 					RectangleRD lineClip = this.m_rd.xwzea();
-					this.m_rd.xwzic(new RectangleRD(left, top, right - left, bottom - top - 1f));
-					this.m_rd.xwzdk(line);
-					this.m_rd.xwzic(lineClip);
+					this.m_rd.SetClipRect(new RectangleRD(left, top, right - left, bottom - top - 1f));
+					this.m_rd.DrawWithDrawData(line);
+					this.m_rd.SetClipRect(lineClip);
 				}
-				gtanv.cfdum(ref line);
+				DrawData.cfdum(ref line);
 			}
 			else if (scaleBreak.m_style != AxisRangeGapStyle.None)
 			{
@@ -166,7 +166,7 @@ namespace ElvaRo.WinForms.Charting
 				// reported as an information message.
 				this.ibikr(MessageSeverity.Information, MessageType.InvalidPropertySetting, this, string.Format(gtbbp.ljpln(85830), scaleBreak.m_style), "", false, null);
 			}
-			this.m_rd.xwzic(oldClip);
+			this.m_rd.SetClipRect(oldClip);
 		}
 
 		private int GetXLabelsStep(AxisX axis, double rangeStart, double rangeEnd, string valueFormat, string formatString, double[] values, int valueCount, gtato font, dgjsu measureText, ref int maxLabelLength, ref int maxLabelWidth)
@@ -228,7 +228,7 @@ namespace ElvaRo.WinForms.Charting
 			return step;
 		}
 
-		private gtatd CreateXAxisTitleItem(AxisX axis, AxisXTitle title, float axisPosition, ref List<gtatd> items, bool useDataPosition, bool includeBorder = false)
+		private BatchTextDrawItem CreateXAxisTitleItem(AxisX axis, AxisXTitle title, float axisPosition, ref List<BatchTextDrawItem> items, bool useDataPosition, bool includeBorder = false)
 		{
 			float y;
 			int x;
@@ -319,10 +319,10 @@ namespace ElvaRo.WinForms.Charting
 				axisY.faoyy(pointFloat.Y, out double dValue2);
 				title.natkn = new PointDouble2D(dValue, dValue2);
 			}
-			gtatd textItem = new gtatd(title, title, title.m_strTitleText, pointFloat, title.natjb, title.natja, (gtart)horizAlign, (gtart)align, title.m_dAngle, ref title.natzp, false);
+			BatchTextDrawItem textItem = new BatchTextDrawItem(title, title, title.m_strTitleText, pointFloat, title.natjb, title.natja, (gtart)horizAlign, (gtart)align, title.m_dAngle, ref title.natzp, false);
 			if ((object)title == this.m_viewXY.natom.asmbq && title.m_mouseHighlight != TitleMouseHighlightMode.None)
 			{
-				textItem.osoux = this.ibivs(title);
+				textItem.m_color = this.ibivs(title);
 			}
 			// Shadow items are added before the text item, so they precede it in the list.
 			items.AddRange(title.m_shadow.pchmz(textItem));
@@ -330,7 +330,7 @@ namespace ElvaRo.WinForms.Charting
 			return textItem;
 		}
 
-		private gtatd CreateYAxisTitleItem(AxisY axis, AxisYTitle title, int axisPosition, float top, float bottom, ref List<gtatd> items, ref List<gtatd> positionedItems, bool useDataPosition)
+		private BatchTextDrawItem CreateYAxisTitleItem(AxisY axis, AxisYTitle title, int axisPosition, float top, float bottom, ref List<BatchTextDrawItem> items, ref List<BatchTextDrawItem> positionedItems, bool useDataPosition)
 		{
 			float y;
 			Alignment align;
@@ -400,7 +400,7 @@ namespace ElvaRo.WinForms.Charting
 				axisY.faoyy(pointFloat.Y, out double dValue2);
 				title.natkn = new PointDouble2D(dValue, dValue2);
 			}
-			gtatd textItem = new gtatd(axis, title, title.m_strTitleText, pointFloat, title.natjb, title.natja, (gtart)alignment, (gtart)align, title.m_dAngle, ref title.natzp, false);
+			BatchTextDrawItem textItem = new BatchTextDrawItem(axis, title, title.m_strTitleText, pointFloat, title.natjb, title.natja, (gtart)alignment, (gtart)align, title.m_dAngle, ref title.natzp, false);
 			// Data-positioned titles are also collected in positionedItems. The others carry their
 			// measured size in osovb.
 			if (useDataPosition)
@@ -500,18 +500,18 @@ namespace ElvaRo.WinForms.Charting
 			}
 			for (int count = palette.natmd.Count, i = 0; i < count; i++)
 			{
-				this.m_rd.xwzcf(gtbbp.ljpln(85648) + i.ToString() + gtbbp.ljpln(85645), (float)palette.natmd[i].m_dMaxValue);
+				this.m_rd.CurrentEffectSetValue(gtbbp.ljpln(85648) + i.ToString() + gtbbp.ljpln(85645), (float)palette.natmd[i].m_dMaxValue);
 				ColorRD value = palette.natmd[i].natja;
 				if (halfTransparent)
 				{
 					// Only alpha is halved, so 255 becomes 127.
 					value = ColorRD.FromArgb(value.A / 2, (int)value.R, (int)value.G, (int)value.B);
 				}
-				this.m_rd.xwzcf<RawColor4>(gtbbp.ljpln(85747) + i.ToString() + gtbbp.ljpln(85645), gtatt.asgdw(value));
+				this.m_rd.CurrentEffectSetValue<RawColor4>(gtbbp.ljpln(85747) + i.ToString() + gtbbp.ljpln(85645), gtatt.asgdw(value));
 				stepCount++;
 			}
 			// The step count is written after every per-step value and before xwzbs.
-			this.m_rd.xwzcf(gtbbp.ljpln(85737), stepCount);
+			this.m_rd.CurrentEffectSetValue(gtbbp.ljpln(85737), stepCount);
 			this.m_rd.xwzbs();
 		}
 
@@ -529,11 +529,11 @@ namespace ElvaRo.WinForms.Charting
 			{
 				for (int count = series.m_palette.natmd.Count, i = 0; i < count; i++)
 				{
-					this.m_rd.xwzcf(gtbbp.ljpln(85702) + i.ToString() + gtbbp.ljpln(85539), (float)series.m_palette.natmd[i].m_dMaxValue);
-					this.m_rd.xwzcf<RawColor4>(gtbbp.ljpln(85537) + i.ToString() + gtbbp.ljpln(85539), gtatt.asgdw(series.m_palette.natmd[i].natja));
+					this.m_rd.CurrentEffectSetValue(gtbbp.ljpln(85702) + i.ToString() + gtbbp.ljpln(85539), (float)series.m_palette.natmd[i].m_dMaxValue);
+					this.m_rd.CurrentEffectSetValue<RawColor4>(gtbbp.ljpln(85537) + i.ToString() + gtbbp.ljpln(85539), gtatt.asgdw(series.m_palette.natmd[i].natja));
 					stepCount++;
 				}
-				this.m_rd.xwzcf(gtbbp.ljpln(85535), stepCount);
+				this.m_rd.CurrentEffectSetValue(gtbbp.ljpln(85535), stepCount);
 				this.m_rd.xwzbs();
 			}
 		}

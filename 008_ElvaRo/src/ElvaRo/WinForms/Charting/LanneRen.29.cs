@@ -83,7 +83,7 @@ namespace ElvaRo.WinForms.Charting {
 			//We must ALWAYS create this mesh, because it is used as STENCIL DATA ALSO.
 			if (lmtke == null) {
 				// Created once and cached in lmtke, then reused in later calls.
-				this.m_rd.xwzgw(m_viewXY.natrc, 0d, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, ref lmtke);
+				this.m_rd.MakeRectangle(m_viewXY.natrc, 0d, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, ref lmtke);
 			}
 			foreach (ElvaRo.WinForms.Charting.SeriesXY.IntensitySeriesBase intensityGridSeries in listIntensityGridSeries) {
 				if (!intensityGridSeries.m_intensityGridIsTooBig) {
@@ -152,12 +152,12 @@ namespace ElvaRo.WinForms.Charting {
 										oLocalGraphArea.cqfdg(oGraphArea);
 									}
 								}
-								this.m_rd.xwzic(oLocalGraphArea);
+								this.m_rd.SetClipRect(oLocalGraphArea);
 								m_rd.xwzau(lmtfs, 0);
 
 								// Paired with the call after the series loop, which runs even when
 								// no series was drawn.
-								this.m_rd.xwzim(global::gtaqz.kexvw, global::gtarb.dlhnm);
+								this.m_rd.xwzim(global::gtaqz.CullMode, global::gtarb.dlhnm);
 
 								// The stencil is invalidated before the masks are applied, so
 								// masks drawn from it below reflect the rebuild.
@@ -180,12 +180,12 @@ namespace ElvaRo.WinForms.Charting {
 								// Without clip areas, naukf is cleared. With clip areas, the mesh
 								// built for them is drawn and released in this same step.
 								if (intensityGridSeries.m_aClipAreas != null && intensityGridSeries.m_aClipAreas.Count > 0) {
-									global::gtanv oMesh = ibitv(intensityGridSeries, dMin, dMax, fTop, fBottom);
+									global::DrawData oMesh = ibitv(intensityGridSeries, dMin, dMax, fTop, fBottom);
 									if (!bDrawedClipEnd) {
 										this.m_rd.xwzcs(lmtke);
 									}
 									this.m_rd.xwzat(oMesh);
-									global::gtanv.cfduk(oMesh);
+									global::DrawData.Dispose(oMesh);
 								}
 								else {
 									intensityGridSeries.naukf = null;
@@ -219,11 +219,11 @@ namespace ElvaRo.WinForms.Charting {
 
 								if (bRebuildSurfaceDrawData) {
 									this.m_rd.xwzbw(global::gtbbp.ljpln(85620));
-									this.m_rd.xwzcf(global::gtbbp.ljpln(85604), global::gtatt.asgdw(intensityGridSeries.naufy));
-									this.m_rd.xwzcf(global::gtbbp.ljpln(85591), global::gtatt.asgdw(intensityGridSeries.m_contourLineStyle.natja));
+									this.m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(85604), global::gtatt.asgdw(intensityGridSeries.naufy));
+									this.m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(85591), global::gtatt.asgdw(intensityGridSeries.m_contourLineStyle.natja));
 									// The shader gets half of the fast contour zone range; a range
 									// of 10 is passed as 5.
-									this.m_rd.xwzcf(global::gtbbp.ljpln(85572), ( float )( intensityGridSeries.m_dFastContourZoneRange / 2.0 ));
+									this.m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(85572), ( float )( intensityGridSeries.m_dFastContourZoneRange / 2.0 ));
 								}
 
 								// Cross triangulation adds a second draw (k = 1). A pixel-rendered
@@ -279,8 +279,8 @@ namespace ElvaRo.WinForms.Charting {
 										}
 										if (bRebuildSurfaceDrawData) {
 											if (bReconstructMesh) {
-												this.m_rd.xwzcf(global::gtbbp.ljpln(86462), cIntensityGridSeries.naufg);
-												this.m_rd.xwzcf(global::gtbbp.ljpln(86447), cIntensityGridSeries.naufh);
+												this.m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(86462), cIntensityGridSeries.naufg);
+												this.m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(86447), cIntensityGridSeries.naufh);
 											}
 										}
 									}
@@ -362,7 +362,7 @@ namespace ElvaRo.WinForms.Charting {
 									}
 
 									if (bRebuildSurfaceDrawData) {
-										this.m_rd.xwzcf(global::gtbbp.ljpln(86428), ( int )oRebuildNeeded);
+										this.m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(86428), ( int )oRebuildNeeded);
 										this.m_rd.xwzbs();
 									}
 
@@ -373,7 +373,7 @@ namespace ElvaRo.WinForms.Charting {
 										bool bOldHL = intensityGridSeries.IsHighlighted();
 										intensityGridSeries.natjj = bOldHL;
 										if (intensityGridSeries is ElvaRo.WinForms.Charting.SeriesXY.IntensityMeshSeries) {
-											m_rd.xwzdr(true);
+											m_rd.EnableAntiAlias(true);
 										}
 
 										// bAggressiveRectClipping is declared outside the draw
@@ -414,8 +414,8 @@ namespace ElvaRo.WinForms.Charting {
 												// lmtcq counts the blink highlight draws.
 												lmtcq++;
 												if (bRebuildSurfaceDrawData) {
-													this.m_rd.xwzcf(global::gtbbp.ljpln(86408), global::gtatt.asgdw(lmtby));
-													this.m_rd.xwzcf(global::gtbbp.ljpln(86517), 0.5f);
+													this.m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(86408), global::gtatt.asgdw(lmtby));
+													this.m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(86517), 0.5f);
 													this.m_rd.xwzbs();
 													this.m_rd.xwzbr(iIndex);
 												}
@@ -427,8 +427,8 @@ namespace ElvaRo.WinForms.Charting {
 											else
 												if (intensityGridSeries.m_mouseHighlight == Highlight.Simple) {
 												if (bRebuildSurfaceDrawData) {
-													this.m_rd.xwzcf(global::gtbbp.ljpln(86408), global::gtatt.asgdw(global::gtawl.cwndp(DefaultColors.SimpleHighlightGradient)));
-													this.m_rd.xwzcf(global::gtbbp.ljpln(86517), 0.5f);
+													this.m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(86408), global::gtatt.asgdw(global::gtawl.cwndp(DefaultColors.SimpleHighlightGradient)));
+													this.m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(86517), 0.5f);
 													this.m_rd.xwzbs();
 													this.m_rd.xwzbr(iIndex);
 												}
@@ -443,7 +443,7 @@ namespace ElvaRo.WinForms.Charting {
 										}
 										// Reset after every fill, whether or not it was turned on
 										// for a mesh series.
-										m_rd.xwzdr(false);
+										m_rd.EnableAntiAlias(false);
 									}
 								}
 
@@ -456,19 +456,19 @@ namespace ElvaRo.WinForms.Charting {
 								}
 								if (intensityGridSeries.m_wireframeType == SurfaceWireframeType.Wireframe || intensityGridSeries.m_wireframeType == SurfaceWireframeType.Dots) {
 									if (iPass == 0 && intensityGridSeries.naugd != null && 0 < intensityGridSeries.naugd.Count && 0 < intensityGridSeries.naugd[iIndx].paodn.Count) {
-										this.m_rd.xwzdk(intensityGridSeries.naugd[iIndx].paodn[0]);
+										this.m_rd.DrawWithDrawData(intensityGridSeries.naugd[iIndx].paodn[0]);
 									}
 									if (iPass == 1 && intensityGridSeries.nauge != null) {
-										this.m_rd.xwzdk(intensityGridSeries.nauge);
+										this.m_rd.DrawWithDrawData(intensityGridSeries.nauge);
 									}
 								}
 								else
 									if (intensityGridSeries.m_wireframeType == SurfaceWireframeType.WireframeSourcePointColored || intensityGridSeries.m_wireframeType == SurfaceWireframeType.DotsSourcePointColored) {
 									if (iPass == 0 && intensityGridSeries.naugd != null && intensityGridSeries.naugd != null && 0 < intensityGridSeries.naugd.Count && 0 < intensityGridSeries.naugd[iIndx].paodn.Count) {
-										this.m_rd.xwzdk(intensityGridSeries.naugd[iIndx].paodn[0]);
+										this.m_rd.DrawWithDrawData(intensityGridSeries.naugd[iIndx].paodn[0]);
 									}
 									if (iPass == 1 && intensityGridSeries.nauge != null) {
-										this.m_rd.xwzdk(intensityGridSeries.nauge);
+										this.m_rd.DrawWithDrawData(intensityGridSeries.nauge);
 									}
 								}
 								else
@@ -479,37 +479,37 @@ namespace ElvaRo.WinForms.Charting {
 										this.m_rd.xwzbw(global::gtbbp.ljpln(85620));
 										// Steps and gradient palettes use different technique ids.
 										if (intensityGridSeries.m_palette.m_type == PaletteType.Steps) {
-											this.m_rd.xwzcf(global::gtbbp.ljpln(86428), WM_GETTEXTLENGTH);
+											this.m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(86428), WM_GETTEXTLENGTH);
 										}
 										else {
-											this.m_rd.xwzcf(global::gtbbp.ljpln(86428), 16);
+											this.m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(86428), 16);
 										}
 										ibiwt(intensityGridSeries);
 										this.m_rd.xwzbq();
 										this.m_rd.xwzbr(0);
 										if (iPass == 0 && intensityGridSeries.naugd.Count > 0 && intensityGridSeries.naugd != null && 0 < intensityGridSeries.naugd.Count && 0 < intensityGridSeries.naugd[iIndx].paodn.Count) {
-											this.m_rd.xwzdk(intensityGridSeries.naugd[iIndx].paodn[0]);
+											this.m_rd.DrawWithDrawData(intensityGridSeries.naugd[iIndx].paodn[0]);
 										}
 										if (iPass == 1 && intensityGridSeries.nauge != null) {
-											this.m_rd.xwzdk(intensityGridSeries.nauge);
+											this.m_rd.DrawWithDrawData(intensityGridSeries.nauge);
 										}
 										this.m_rd.xwzbu();
 										this.m_rd.xwzbt();
 									}
 									else {
 										if (iPass == 0 && intensityGridSeries.naugd.Count > 0 && intensityGridSeries.naugd != null && 0 < intensityGridSeries.naugd.Count && 0 < intensityGridSeries.naugd[iIndx].paodn.Count) {
-											this.m_rd.xwzdk(intensityGridSeries.naugd[iIndx].paodn[0]);
+											this.m_rd.DrawWithDrawData(intensityGridSeries.naugd[iIndx].paodn[0]);
 										}
 										if (iPass == 1 && intensityGridSeries.nauge != null) {
-											this.m_rd.xwzdk(intensityGridSeries.nauge);
+											this.m_rd.DrawWithDrawData(intensityGridSeries.nauge);
 										}
 									}
 								}
 								if (iPass == 0) {
 									iIndx = intensityGridSeries.paqbx();
 									if (0 < intensityGridSeries.naugf.Count) {
-										m_rd.xwzdr(intensityGridSeries.m_contourLineStyle.m_enumAntiAliasing == LineAntialias.Normal);
-										global::gtanv oClippingRegion = null;
+										m_rd.EnableAntiAlias(intensityGridSeries.m_contourLineStyle.m_enumAntiAliasing == LineAntialias.Normal);
+										global::DrawData oClippingRegion = null;
 										int iCount = 0;
 										// With visible labels and no stencil masks, the full-area
 										// mesh is drawn first, so the label rectangles drawn after
@@ -528,12 +528,12 @@ namespace ElvaRo.WinForms.Charting {
 										}
 										for (int i1 = 0; i1 < iCount; i1++) {
 											ElvaRo.RenderingDefinitions.RectangleRD oRect = intensityGridSeries.naugz[i1].osovb;
-											oClippingRegion = m_rd.xwzgy(oRect, intensityGridSeries.naugz[i1].osova, ElvaRo.RenderingDefinitions.ColorRD.White);
+											oClippingRegion = m_rd.xwzgy(oRect, intensityGridSeries.naugz[i1].m_dAngle, ElvaRo.RenderingDefinitions.ColorRD.White);
 											m_rd.xwzat(oClippingRegion);
-											global::gtanv.cfdum(ref oClippingRegion);
+											global::DrawData.cfdum(ref oClippingRegion);
 										}
-										foreach (global::gtanv cList in intensityGridSeries.naugf[iIndx].paodn) {
-											this.m_rd.xwzdk(cList);
+										foreach (global::DrawData cList in intensityGridSeries.naugf[iIndx].paodn) {
+											this.m_rd.DrawWithDrawData(cList);
 										}
 										m_rd.xwzck();
 										// After the contour lines, the stencil masks are applied
@@ -560,13 +560,13 @@ namespace ElvaRo.WinForms.Charting {
 												this.m_rd.xwzdc(intensityGridSeries.naugz, false);
 											}
 										}
-										m_rd.xwzdr(false);
+										m_rd.EnableAntiAlias(false);
 									}
 								}
 								else
 									if (intensityGridSeries.naugg != null) {
-									m_rd.xwzdr(intensityGridSeries.m_contourLineStyle.m_enumAntiAliasing == LineAntialias.Normal);
-									global::gtanv oClippingRegion = null;
+									m_rd.EnableAntiAlias(intensityGridSeries.m_contourLineStyle.m_enumAntiAliasing == LineAntialias.Normal);
+									global::DrawData oClippingRegion = null;
 									int iCount = 0;
 									if (intensityGridSeries.m_contourLabelsOptions.m_bVisible && intensityGridSeries.nauha != null) {
 										iCount = intensityGridSeries.nauha.Count;
@@ -587,13 +587,13 @@ namespace ElvaRo.WinForms.Charting {
 										// = 105 and Height = 10.
 										oRect.Y = oRect.Y + oRect.Height / 4f;
 										oRect.Height = oRect.Height / 2f;
-										oClippingRegion = m_rd.xwzgy(oRect, intensityGridSeries.nauha[i2].osova, ElvaRo.RenderingDefinitions.ColorRD.White);
+										oClippingRegion = m_rd.xwzgy(oRect, intensityGridSeries.nauha[i2].m_dAngle, ElvaRo.RenderingDefinitions.ColorRD.White);
 										m_rd.xwzat(oClippingRegion);
-										global::gtanv.cfduk(oClippingRegion);
+										global::DrawData.Dispose(oClippingRegion);
 									}
-									global::gtanv.cfdum(ref oClippingRegion);
-									foreach (global::gtanv cList in intensityGridSeries.naugg) {
-										this.m_rd.xwzdk(cList);
+									global::DrawData.cfdum(ref oClippingRegion);
+									foreach (global::DrawData cList in intensityGridSeries.naugg) {
+										this.m_rd.DrawWithDrawData(cList);
 									}
 									m_rd.xwzck();
 									if (intensityGridSeries.m_contourLabelsOptions.m_bVisible && intensityGridSeries.nauha != null) {
@@ -617,20 +617,20 @@ namespace ElvaRo.WinForms.Charting {
 											this.m_rd.xwzdc(intensityGridSeries.nauha, false);
 										}
 									}
-									m_rd.xwzdr(false);
+									m_rd.EnableAntiAlias(false);
 								}
 								if (iPass == 0) {
 									if (0 < intensityGridSeries.naugh[iIndx].paodn.Count) {
-										this.m_rd.xwzdr(true);
-										this.m_rd.xwzdk(intensityGridSeries.naugh[iIndx].paodn[0]);
-										this.m_rd.xwzdr(false);
+										this.m_rd.EnableAntiAlias(true);
+										this.m_rd.DrawWithDrawData(intensityGridSeries.naugh[iIndx].paodn[0]);
+										this.m_rd.EnableAntiAlias(false);
 									}
 								}
 								else
 										if (intensityGridSeries.naugi != null) {
-									this.m_rd.xwzdr(true);
-									this.m_rd.xwzdk(intensityGridSeries.naugi);
-									this.m_rd.xwzdr(false);
+									this.m_rd.EnableAntiAlias(true);
+									this.m_rd.DrawWithDrawData(intensityGridSeries.naugi);
+									this.m_rd.EnableAntiAlias(false);
 								}
 								// Closes the drawing of this series before the next one starts.
 								this.m_rd.xwzck();
@@ -640,7 +640,7 @@ namespace ElvaRo.WinForms.Charting {
 				}
 			}
 			// Restores the state set before each series was drawn.
-			m_rd.xwzim(global::gtaqz.kexvw, global::gtarb.dlhno);
+			m_rd.xwzim(global::gtaqz.CullMode, global::gtarb.dlhno);
 		}
 
 		/// <summary>
@@ -658,7 +658,7 @@ namespace ElvaRo.WinForms.Charting {
 					int iPolygonCount = listAdditiveStencilData[iArea].naurp.Count;
 					bool bIgnoreHoles = listAdditiveStencilData[iArea].m_bIgnoreHoles;
 					for (int iPolygon = 0; iPolygon < iPolygonCount; iPolygon++) {
-						global::gtanv[] oMesh = listAdditiveStencilData[iArea].naurp[iPolygon];
+						global::DrawData[] oMesh = listAdditiveStencilData[iArea].naurp[iPolygon];
 						if (oMesh != null && oMesh.Length != 0) {
 							bHasClipped = true;
 							bool[] oAdd = listAdditiveStencilData[iArea].naurq[iPolygon];
@@ -697,7 +697,7 @@ namespace ElvaRo.WinForms.Charting {
 					int iPolygonCount = listSubtractiveStencilData[iArea].naurp.Count;
 					bool bIgnoreHoles = listSubtractiveStencilData[iArea].m_bIgnoreHoles;
 					for (int iPolygon = 0; iPolygon < iPolygonCount; iPolygon++) {
-						global::gtanv[] oMesh = listSubtractiveStencilData[iArea].naurp[iPolygon];
+						global::DrawData[] oMesh = listSubtractiveStencilData[iArea].naurp[iPolygon];
 						if (oMesh != null && oMesh.Length != 0) {
 							bool[] oAdd = listSubtractiveStencilData[iArea].naurq[iPolygon];
 							int iLen = oMesh.Length;
@@ -747,27 +747,27 @@ namespace ElvaRo.WinForms.Charting {
 					if (bPixelRendering) {
 						if (series is ElvaRo.WinForms.Charting.SeriesXY.IntensityGridSeries) {
 							ElvaRo.WinForms.Charting.SeriesXY.IntensityGridSeries cIntensityGridSeries = (ElvaRo.WinForms.Charting.SeriesXY.IntensityGridSeries)series;
-							global::gtard oAddressU_old = global::gtard.uoavv;
-							global::gtard oAddressV_old = global::gtard.uoavv;
+							global::TextureAddress oAddressU_old = global::TextureAddress.Wrap;
+							global::TextureAddress oAddressV_old = global::TextureAddress.Wrap;
 							int iBorderColor_old = 0;
 							// Previous sampler states are read only when xwzjd() allows it.
 							// Otherwise they are restored to uoavv and border color 0.
 							if (this.m_rd.xwzjd()) {
-								oAddressU_old = (global::gtard)this.m_rd.xwzej(0, ElvaRo.RenderingDefinitions.SamplerState.AddressU);
-								oAddressV_old = (global::gtard)this.m_rd.xwzej(0, ElvaRo.RenderingDefinitions.SamplerState.AddressV);
+								oAddressU_old = (global::TextureAddress)this.m_rd.xwzej(0, ElvaRo.RenderingDefinitions.SamplerState.AddressU);
+								oAddressV_old = (global::TextureAddress)this.m_rd.xwzej(0, ElvaRo.RenderingDefinitions.SamplerState.AddressV);
 								iBorderColor_old = this.m_rd.xwzej(0, ElvaRo.RenderingDefinitions.SamplerState.BorderColor);
 							}
 							// Both address modes and the border color of sampler 0 are changed
 							// only for the shading draw and restored right after it. Other draws
 							// that use sampler 0 keep their own settings.
-							this.m_rd.xwzip(0, ElvaRo.RenderingDefinitions.SamplerState.AddressU, global::gtard.uoavy);
-							this.m_rd.xwzip(0, ElvaRo.RenderingDefinitions.SamplerState.AddressV, global::gtard.uoavy);
-							this.m_rd.xwzip(0, ElvaRo.RenderingDefinitions.SamplerState.BorderColor, 0);
-							this.m_rd.xwzdk(cIntensityGridSeries.naufc); // Draw shading
+							this.m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressU, global::TextureAddress.uoavy);
+							this.m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressV, global::TextureAddress.uoavy);
+							this.m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.BorderColor, 0);
+							this.m_rd.DrawWithDrawData(cIntensityGridSeries.naufc); // Draw shading
 
-							this.m_rd.xwzip(0, ElvaRo.RenderingDefinitions.SamplerState.AddressU, oAddressU_old);
-							this.m_rd.xwzip(0, ElvaRo.RenderingDefinitions.SamplerState.AddressV, oAddressV_old);
-							this.m_rd.xwzip(0, ElvaRo.RenderingDefinitions.SamplerState.BorderColor, iBorderColor_old);
+							this.m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressU, oAddressU_old);
+							this.m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressV, oAddressV_old);
+							this.m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.BorderColor, iBorderColor_old);
 						}
 					}
 					else {
@@ -777,7 +777,7 @@ namespace ElvaRo.WinForms.Charting {
 						else {
 							int iIndx = series.paqbx();
 							if (0 < series.naufz[iIndx].paodn.Count) {
-								this.m_rd.xwzdk(series.naufz[iIndx].paodn[0]);
+								this.m_rd.DrawWithDrawData(series.naufz[iIndx].paodn[0]);
 							}
 						}
 					}
@@ -789,7 +789,7 @@ namespace ElvaRo.WinForms.Charting {
 					else {
 						int iIndx = series.paqbx();
 						if (series.naugb[iIndx].paodn.Count > 0) {
-							this.m_rd.xwzdk(series.naugb[iIndx].paodn[0]);
+							this.m_rd.DrawWithDrawData(series.naugb[iIndx].paodn[0]);
 						}
 					}
 				}
@@ -800,22 +800,22 @@ namespace ElvaRo.WinForms.Charting {
 					if (bPixelRendering) { // shading
 						if (series is ElvaRo.WinForms.Charting.SeriesXY.IntensityGridSeries) {
 							ElvaRo.WinForms.Charting.SeriesXY.IntensityGridSeries cIntensityGridSeries = (ElvaRo.WinForms.Charting.SeriesXY.IntensityGridSeries)series;
-							global::gtard oAddressU_old = global::gtard.uoavv;
-							global::gtard oAddressV_old = global::gtard.uoavv;
+							global::TextureAddress oAddressU_old = global::TextureAddress.Wrap;
+							global::TextureAddress oAddressV_old = global::TextureAddress.Wrap;
 							int iBorderColor_old = 0;
 							if (this.m_rd.xwzjd()) {
-								oAddressU_old = (global::gtard)this.m_rd.xwzej(0, ElvaRo.RenderingDefinitions.SamplerState.AddressU);
-								oAddressV_old = (global::gtard)this.m_rd.xwzej(0, ElvaRo.RenderingDefinitions.SamplerState.AddressV);
+								oAddressU_old = (global::TextureAddress)this.m_rd.xwzej(0, ElvaRo.RenderingDefinitions.SamplerState.AddressU);
+								oAddressV_old = (global::TextureAddress)this.m_rd.xwzej(0, ElvaRo.RenderingDefinitions.SamplerState.AddressV);
 								iBorderColor_old = this.m_rd.xwzej(0, ElvaRo.RenderingDefinitions.SamplerState.BorderColor);
 							}
-							this.m_rd.xwzip(0, ElvaRo.RenderingDefinitions.SamplerState.AddressU, global::gtard.uoavy);
-							this.m_rd.xwzip(0, ElvaRo.RenderingDefinitions.SamplerState.AddressV, global::gtard.uoavy);
-							this.m_rd.xwzip(0, ElvaRo.RenderingDefinitions.SamplerState.BorderColor, 0);
-							this.m_rd.xwzdk(cIntensityGridSeries.naufd); // Draw shading
+							this.m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressU, global::TextureAddress.uoavy);
+							this.m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressV, global::TextureAddress.uoavy);
+							this.m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.BorderColor, 0);
+							this.m_rd.DrawWithDrawData(cIntensityGridSeries.naufd); // Draw shading
 
-							this.m_rd.xwzip(0, ElvaRo.RenderingDefinitions.SamplerState.AddressU, oAddressU_old);
-							this.m_rd.xwzip(0, ElvaRo.RenderingDefinitions.SamplerState.AddressV, oAddressV_old);
-							this.m_rd.xwzip(0, ElvaRo.RenderingDefinitions.SamplerState.BorderColor, iBorderColor_old);
+							this.m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressU, oAddressU_old);
+							this.m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressV, oAddressV_old);
+							this.m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.BorderColor, iBorderColor_old);
 						}
 					}
 					else {
@@ -823,7 +823,7 @@ namespace ElvaRo.WinForms.Charting {
 							this.m_rd.xwzdn(series.naugk, series.naugm, series.m_staticSurfaceDrawDataType, series.naugr);
 						}
 						else {
-							this.m_rd.xwzdk(series.nauga);
+							this.m_rd.DrawWithDrawData(series.nauga);
 						}
 					}
 				}
@@ -832,7 +832,7 @@ namespace ElvaRo.WinForms.Charting {
 						this.m_rd.xwzdn(series.naugk, series.naugo, series.m_staticSurfaceDrawDataType, series.naugr);
 					}
 					else {
-						this.m_rd.xwzdk(series.naugc);
+						this.m_rd.DrawWithDrawData(series.naugc);
 					}
 				}
 			}

@@ -277,10 +277,10 @@ namespace ElvaRo.WinForms.Charting
                 rendererType = global::gtawv.amoxw;
             }
 
-            m_iColorRenderDeviceClear = ColorRD.Black.ivhfw();
+            m_iColorRenderDeviceClear = ColorRD.Black.ToArgb();
             if (m_fillBackground != null)
             {
-                m_iColorRenderDeviceClear = m_fillBackground.natja.ivhfw();
+                m_iColorRenderDeviceClear = m_fillBackground.natja.ToArgb();
             }
 
             lmtge = false;
@@ -792,7 +792,7 @@ namespace ElvaRo.WinForms.Charting
                 lmthb = llngDXFrameStart;
                 if (lmtkf == null)
                 {
-                    m_rd.xwzgw(new RectangleRD(0f, 0f, lmtct, lmtcs), 0d, ColorRD.White, ColorRD.White, ref lmtkf);
+                    m_rd.MakeRectangle(new RectangleRD(0f, 0f, lmtct, lmtcs), 0d, ColorRD.White, ColorRD.White, ref lmtkf);
                 }
                 ibikk(lmtct, lmtcs);
                 if (lmtje != null)
@@ -827,7 +827,7 @@ namespace ElvaRo.WinForms.Charting
                 m_rd.qodpm(m_renderOptions.m_bUseShaderForLinePattern);
                 lmtfh = false;
                 m_rd.xwzck();
-                m_rd.xwzim(global::gtaqz.kexvo, false);
+                m_rd.xwzim(global::gtaqz.ZEnable, false);
                 lmtik = true;
                 m_rd.xwziy(true);
                 // From here until present, a failure leaves an open scene that the catch block
@@ -978,7 +978,7 @@ namespace ElvaRo.WinForms.Charting
                                     licensingLine = global::gtbbp.ljpln(44245);
                             }
 
-                            m_rd.xwzdr(false);
+                            m_rd.EnableAntiAlias(false);
                             break;
                     }
                 }
@@ -1002,7 +1002,7 @@ namespace ElvaRo.WinForms.Charting
                 lmten.Restart();
                 // Present is suppressed while lmtcr or m_bTweakPresentsDisabled is set. The kind
                 // it returns drives the recovery switch below.
-                global::gtari kind = m_rd.xwzdu(lmtcr || m_bTweakPresentsDisabled, false);
+                global::EnumEndDrawingFrameResult kind = m_rd.xwzdu(lmtcr || m_bTweakPresentsDisabled, false);
                 lmten.Stop();
                 lmter = lmten.ElapsedTicks;
                 lmten.Restart();
@@ -1010,16 +1010,16 @@ namespace ElvaRo.WinForms.Charting
                 // Second 3D pass, run only after a clean first present. The view area is the
                 // client size less the lmtkp, lmtkq, lmtkr and lmtks margins. Example: width 800
                 // with margins 10 and 20 gives 770.
-                if (lmtcr && m_chartType == ElvaRo.WinForms.Charting.ActiveView.View3D && kind == default(global::gtari))
+                if (lmtcr && m_chartType == ElvaRo.WinForms.Charting.ActiveView.View3D && kind == default(global::EnumEndDrawingFrameResult))
                 {
                     m_rd.xwziy(true);
-                    m_rd.xwzdr(1u < m_renderOptions.m_uiAntiAliasLevel);
+                    m_rd.EnableAntiAlias(1u < m_renderOptions.m_uiAntiAliasLevel);
                     m_rd.xwzkc(new RectangleRD(
                       lmtkp,
                       lmtkq,
                       lmtct - lmtkp - lmtkr,
                       lmtcs - lmtkq - lmtks));
-                    m_rd.xwzdr(false);
+                    m_rd.EnableAntiAlias(false);
                     ibiok();
 
                     ibihf(drawResultsignInRenderingLoop, dwLicensed, state, licensingLine, runCustomDirectXRendererFirst);
@@ -1037,26 +1037,26 @@ namespace ElvaRo.WinForms.Charting
                 // frame without a reset. Any unknown result throws into the catch below.
                 switch (kind) 
                 {
-                case default(global::gtari):
+                case default(global::EnumEndDrawingFrameResult):
                     break;
-                case global::gtari.xmqnf:
+                case global::EnumEndDrawingFrameResult.xmqnf:
                     lmtfr = dgjsz.phltm;
                     ibiib();
                     break;
-                case global::gtari.xmqnh:
+                case global::EnumEndDrawingFrameResult.xmqnh:
                     ibiib();
                     break;
-                case global::gtari.xmqnk:
+                case global::EnumEndDrawingFrameResult.xmqnk:
                     ibiib();
                     break;
-                case global::gtari.xmqng:
+                case global::EnumEndDrawingFrameResult.xmqng:
                     lmtfr = dgjsz.phltj;
                     ibiib();
                     break;
-                case global::gtari.xmqni:
+                case global::EnumEndDrawingFrameResult.xmqni:
                     lmtfr = dgjsz.phltl;
                     break;
-                case global::gtari.xmqnl:
+                case global::EnumEndDrawingFrameResult.xmqnl:
                     if (m_rd == null)
                     {
                         lmtfr = dgjsz.phltj;

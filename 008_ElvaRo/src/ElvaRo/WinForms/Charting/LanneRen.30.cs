@@ -56,14 +56,14 @@ namespace ElvaRo.WinForms.Charting
             if (!(m_renderOptions.m_renderOptionsViewXY.m_enhancedAA == default(EnhancedAntiAliasing) || (m_renderOptions.m_renderOptionsViewXY.m_enhancedAA == EnhancedAntiAliasing.IfNotSupportedByHardware && !m_rd.xwzev())))
             {
                 DrawLineSeriesList(seriesToDraw, areaIndex, axisX, xMin, xMax, bRenderingLegendItem: false, layer, -1);
-                m_rd.xwzdr(false);
+                m_rd.EnableAntiAlias(false);
                 return;
             }
             int textureWidth = lmtct;
             int textureHeight = lmtcs;
             // The current target is kept so it can be restored before the blur pass draws the
             // texture back.
-            int previousTarget = m_rd.xwzei();
+            int previousTarget = m_rd.GetRenderTarget();
             // A handle that fails qodoa for the current size goes through gtawl.cwnas. If lmtds is
             // still non-negative afterwards it is reused, and a negative value makes a new one at
             // the current size.
@@ -93,11 +93,11 @@ namespace ElvaRo.WinForms.Charting
             RectangleRD previousClip = m_rd.xwzea();
             if (areaIndex == 1)
             {
-                m_rd.xwzic(axisX.navbm);
+                m_rd.SetClipRect(axisX.navbm);
             }
             else
             {
-                m_rd.xwzic(axisX.navbl);
+                m_rd.SetClipRect(axisX.navbl);
             }
             m_rd.xwzbx(m_rd.xwzfj(EffectFlags.BlurEffect, null));
             if (!m_rd.xwzbv())
@@ -108,8 +108,8 @@ namespace ElvaRo.WinForms.Charting
             m_rd.xwzbw(gtbbp.ljpln(86503));
             m_rd.xwzbq();
             // These are per-pixel steps, e.g. a width of 1025 gives 1/1024.
-            m_rd.xwzcf(gtbbp.ljpln(86482), 1f / (textureWidth - 1));
-            m_rd.xwzcf(gtbbp.ljpln(86489), 1f / (textureHeight - 1));
+            m_rd.CurrentEffectSetValue(gtbbp.ljpln(86482), 1f / (textureWidth - 1));
+            m_rd.CurrentEffectSetValue(gtbbp.ljpln(86489), 1f / (textureHeight - 1));
             m_rd.xwzbs();
             m_rd.xwzbr(0);
             // When lmtgo is 9 the quad is one pixel smaller in each direction than in the other
@@ -124,8 +124,8 @@ namespace ElvaRo.WinForms.Charting
             }
             m_rd.xwzbu();
             m_rd.xwzbt();
-            m_rd.xwzic(previousClip);
-            m_rd.xwzdr(false);
+            m_rd.SetClipRect(previousClip);
+            m_rd.EnableAntiAlias(false);
         }
 
         /// <summary>
@@ -145,16 +145,16 @@ namespace ElvaRo.WinForms.Charting
                 string text = i.ToString();
                 float value = axisY.faozf(palette.natmd[i].m_dMaxValue);
                 string name = gtbbp.ljpln(86468) + text + gtbbp.ljpln(86304);
-                m_rd.xwzcf(name, value);
+                m_rd.CurrentEffectSetValue(name, value);
                 ColorRD color = palette.natmd[i].natja;
                 if (halfTransparent)
                 {
                     // Integer halving of alpha, e.g. 255 becomes 127 and 1 becomes 0.
                     color = ColorRD.FromArgb(color.A / 2, (int)color.R, (int)color.G, (int)color.B);
                 }
-                m_rd.xwzcf(gtbbp.ljpln(86310) + text + gtbbp.ljpln(86304), gtatt.asgdw(color));
+                m_rd.CurrentEffectSetValue(gtbbp.ljpln(86310) + text + gtbbp.ljpln(86304), gtatt.asgdw(color));
             }
-            m_rd.xwzcf(gtbbp.ljpln(86293), count);
+            m_rd.CurrentEffectSetValue(gtbbp.ljpln(86293), count);
         }
 
         /// <summary>
@@ -171,7 +171,7 @@ namespace ElvaRo.WinForms.Charting
             }
             if (1 < count)
             {
-                Parallel.For(0, count, gtami.bsasj, delegate (int index)
+                Parallel.For(0, count, SM.DefaultParallelOptions, delegate (int index)
                 {
                     ibixh(seriesList[index], layer, xMin, xMax, factor, areaIndex, forceUpdate);
                 });
@@ -195,7 +195,7 @@ namespace ElvaRo.WinForms.Charting
             }
             if (1 < count)
             {
-                Parallel.For(0, count, gtami.bsasj, delegate (int index)
+                Parallel.For(0, count, SM.DefaultParallelOptions, delegate (int index)
                 {
                     ibixk(seriesList[index], layer, xMin, xMax, factor, areaIndex);
                 });
@@ -219,7 +219,7 @@ namespace ElvaRo.WinForms.Charting
             }
             if (1 < count)
             {
-                Parallel.For(0, count, gtami.bsasj, delegate (int index)
+                Parallel.For(0, count, SM.DefaultParallelOptions, delegate (int index)
                 {
                     ibixi(seriesList[index], layer, axisX, xMin, xMax, factor, areaIndex);
                 });
@@ -268,7 +268,7 @@ namespace ElvaRo.WinForms.Charting
             {
                 yAxesLayout = m_viewXY.m_axisLayout.m_YAxesLayout;
             }
-            m_rd.xwzdr(!m_rd.qodet());
+            m_rd.EnableAntiAlias(!m_rd.qodet());
             foreach (PointLineSeriesBase series in seriesList)
             {
                 // Hidden series are still drawn when rendering a legend item. A negative axis
@@ -314,7 +314,7 @@ namespace ElvaRo.WinForms.Charting
                     SetPaletteParameters(axisY, series.m_palette);
                     m_rd.xwzbq();
                 }
-                m_rd.xwzdr(series.m_lineStyle.m_enumAntiAliasing == LineAntialias.Normal);
+                m_rd.EnableAntiAlias(series.m_lineStyle.m_enumAntiAliasing == LineAntialias.Normal);
                 RectangleRD clipRect = areaRect;
                 axisY.GetGraphSegmentTopAndHeight(out var segmentTop, out var segmentHeight);
                 // Limiting to the stack segment applies only in Stacked or Segmented layout. It
@@ -360,15 +360,15 @@ namespace ElvaRo.WinForms.Charting
                     }
                     continue;
                 }
-                m_rd.xwzic(clipRect);
+                m_rd.SetClipRect(clipRect);
                 if (series.m_aClipAreas != null && 0 < series.m_aClipAreas.Count)
                 {
                     m_rd.xwzau(lmtfs, 0);
                     m_rd.xwzcs(lmtke);
-                    gtanv clipGeometry = ibitv(series, xMin, xMax, segmentTop, segmentHeight);
+                    DrawData clipGeometry = ibitv(series, xMin, xMax, segmentTop, segmentHeight);
                     m_rd.xwzat(clipGeometry);
                     // The clip geometry is released by ref right after it is applied.
-                    gtanv.cfdum(ref clipGeometry);
+                    DrawData.cfdum(ref clipGeometry);
                 }
                 else
                 {
@@ -404,12 +404,12 @@ namespace ElvaRo.WinForms.Charting
                         {
                             if (series.nauiq[bufferIndex].paodn.Count > 0)
                             {
-                                m_rd.xwzdk(series.nauiq[bufferIndex].paodn[0]);
+                                m_rd.DrawWithDrawData(series.nauiq[bufferIndex].paodn[0]);
                             }
                         }
                         else
                         {
-                            gtanv lineGeometry = null;
+                            DrawData lineGeometry = null;
                             if (series.nauiq[bufferIndex].paodn.Count > 0)
                             {
                                 lineGeometry = series.nauiq[bufferIndex].paodn[0];
@@ -422,14 +422,14 @@ namespace ElvaRo.WinForms.Charting
                                 }
                                 else
                                 {
-                                    m_rd.xwzdk(lineGeometry);
+                                    m_rd.DrawWithDrawData(lineGeometry);
                                 }
                             }
                         }
                     }
                     else if (series.nauir.Count > 0)
                     {
-                        m_rd.xwzdk(series.nauir[0]);
+                        m_rd.DrawWithDrawData(series.nauir[0]);
                     }
                 }
                 // The palette pass ends before points are drawn, so points never use the palette
@@ -459,17 +459,17 @@ namespace ElvaRo.WinForms.Charting
                     }
                     else
                     {
-                        m_rd.xwzdr(series.m_pointStyle.m_bAntialiasing);
+                        m_rd.EnableAntiAlias(series.m_pointStyle.m_bAntialiasing);
                         if (areaIndex == 0)
                         {
                             if (series.nauiu[bufferIndex].paodn.Count > 0)
                             {
-                                m_rd.xwzdk(series.nauiu[bufferIndex].paodn[0]);
+                                m_rd.DrawWithDrawData(series.nauiu[bufferIndex].paodn[0]);
                             }
                         }
                         else if (series.nauiv.Count > 0)
                         {
-                            m_rd.xwzdk(series.nauiv[0]);
+                            m_rd.DrawWithDrawData(series.nauiv[0]);
                         }
                     }
                 }
@@ -501,11 +501,11 @@ namespace ElvaRo.WinForms.Charting
             if (palette.natmd.Count >= 1)
             {
                 SetPaletteStepParameters(axisY, palette, halfTransparent: false);
-                m_rd.xwzcf(gtbbp.ljpln(86248), (int)paletteMode);
-                m_rd.xwzcf(gtbbp.ljpln(86228), axisY.faozf(palette.m_dMinValue));
+                m_rd.CurrentEffectSetValue(gtbbp.ljpln(86248), (int)paletteMode);
+                m_rd.CurrentEffectSetValue(gtbbp.ljpln(86228), axisY.faozf(palette.m_dMinValue));
                 // The upper limit is the last step's maximum, and the lower limit is m_dMinValue,
                 // both mapped by the y axis.
-                m_rd.xwzcf(gtbbp.ljpln(86222), axisY.faozf(palette.natmd[palette.natmd.Count - 1].m_dMaxValue));
+                m_rd.CurrentEffectSetValue(gtbbp.ljpln(86222), axisY.faozf(palette.natmd[palette.natmd.Count - 1].m_dMaxValue));
                 m_rd.xwzbs();
             }
         }

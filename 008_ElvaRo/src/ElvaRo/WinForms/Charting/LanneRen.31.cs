@@ -59,7 +59,7 @@ namespace ElvaRo.WinForms.Charting
 									gtawl.cwnas(this, ref layer.natpx);
 								}
 							}
-							this.m_rd.xwzic(this.lmtlo);
+							this.m_rd.SetClipRect(this.lmtlo);
 							return;
 						}
 						this.m_rd.xwziq(0, ref persistentSeriesRenderingIntensityLayer.natps, false);
@@ -71,7 +71,7 @@ namespace ElvaRo.WinForms.Charting
 						this.m_rd.xwzby(gtbbp.ljpln(86543), persistentSeriesRenderingIntensityLayer.natip);
 						this.m_rd.xwzby(gtbbp.ljpln(86648), persistentSeriesRenderingIntensityLayer.natpr);
 						this.m_rd.xwzbw(gtbbp.ljpln(86634));
-						this.m_rd.xwzcf(gtbbp.ljpln(86592), (float)persistentSeriesRenderingIntensityLayer.m_dHistoryIntensityFactor);
+						this.m_rd.CurrentEffectSetValue(gtbbp.ljpln(86592), (float)persistentSeriesRenderingIntensityLayer.m_dHistoryIntensityFactor);
 						// natmd must hold at least one entry, because its last entry supplies the
 						// maximum. An empty list throws here.
 						double dMaxValue = persistentSeriesRenderingIntensityLayer.m_palette.natmd[persistentSeriesRenderingIntensityLayer.m_palette.natmd.Count - 1].m_dMaxValue;
@@ -93,7 +93,7 @@ namespace ElvaRo.WinForms.Charting
 						{
 							value = 0.0;
 						}
-						this.m_rd.xwzcf(gtbbp.ljpln(87457), (float)value);
+						this.m_rd.CurrentEffectSetValue(gtbbp.ljpln(87457), (float)value);
 						this.m_rd.xwzbs();
 						this.m_rd.xwzbq();
 						this.m_rd.xwzbr(0);
@@ -143,7 +143,7 @@ namespace ElvaRo.WinForms.Charting
 				{
 					gtawl.cwnas(this, ref layer.natpx);
 				}
-				this.m_rd.xwzic(this.lmtlo);
+				this.m_rd.SetClipRect(this.lmtlo);
 			}
 		}
 		internal void ibixp(List<PointLineSeriesBase> seriesList, AxisX axisX)
@@ -256,7 +256,7 @@ namespace ElvaRo.WinForms.Charting
 					PersistentSeriesRenderingIntensityLayer persistentSeriesRenderingIntensityLayer = (PersistentSeriesRenderingIntensityLayer)layer;
 					if (decodeWithAntiAliasing)
 					{
-						previousTarget = this.m_rd.xwzei();
+						previousTarget = this.m_rd.GetRenderTarget();
 						if (!this.m_rd.qodoa(persistentSeriesRenderingIntensityLayer.natps, this.lmtct, this.lmtcs))
 						{
 							gtawl.cwnas(this, ref persistentSeriesRenderingIntensityLayer.natps);
@@ -279,9 +279,9 @@ namespace ElvaRo.WinForms.Charting
 					{
 						paletteMode = 0;
 					}
-					this.m_rd.xwzcf(gtbbp.ljpln(87549), paletteMode);
-					this.m_rd.xwzcf(gtbbp.ljpln(87507), (float)persistentSeriesRenderingIntensityLayer.m_palette.m_dMinValue);
-					this.m_rd.xwzcf(gtbbp.ljpln(87488), (float)persistentSeriesRenderingIntensityLayer.m_palette.natmd[persistentSeriesRenderingIntensityLayer.m_palette.natmd.Count - 1].m_dMaxValue);
+					this.m_rd.CurrentEffectSetValue(gtbbp.ljpln(87549), paletteMode);
+					this.m_rd.CurrentEffectSetValue(gtbbp.ljpln(87507), (float)persistentSeriesRenderingIntensityLayer.m_palette.m_dMinValue);
+					this.m_rd.CurrentEffectSetValue(gtbbp.ljpln(87488), (float)persistentSeriesRenderingIntensityLayer.m_palette.natmd[persistentSeriesRenderingIntensityLayer.m_palette.natmd.Count - 1].m_dMaxValue);
 					this.m_rd.xwzbs();
 					this.m_rd.xwzbq();
 					this.m_rd.xwzbr(0);
@@ -303,8 +303,8 @@ namespace ElvaRo.WinForms.Charting
 					this.m_rd.xwzbx(this.m_rd.xwzfj(EffectFlags.BlurEffect, null));
 					this.m_rd.xwzbw(gtbbp.ljpln(87345));
 					// Blur step is one pixel in texture units. A width of 800 gives 0.00125.
-					this.m_rd.xwzcf(gtbbp.ljpln(87356), 1f / (float)this.lmtct);
-					this.m_rd.xwzcf(gtbbp.ljpln(87339), 1f / (float)this.lmtcs);
+					this.m_rd.CurrentEffectSetValue(gtbbp.ljpln(87356), 1f / (float)this.lmtct);
+					this.m_rd.CurrentEffectSetValue(gtbbp.ljpln(87339), 1f / (float)this.lmtcs);
 					this.m_rd.xwzbs();
 					this.m_rd.xwzbq();
 					this.m_rd.xwzbr(0);
@@ -391,8 +391,8 @@ namespace ElvaRo.WinForms.Charting
 				FreeformPointLineSeries freeformPointLineSeries = series as FreeformPointLineSeries;
 				bool isErrorPoints = false;
 				ErrorBarSettings errorBarSettings = null;
-				List<gtanv> xErrorGeometries = null;
-				List<gtanv> yErrorGeometries = null;
+				List<DrawData> xErrorGeometries = null;
+				List<DrawData> yErrorGeometries = null;
 				if (pointLineSeries != null)
 				{
 					isErrorPoints = (pointLineSeries.m_pointsType == PointsType.ErrorPoints);
@@ -474,7 +474,7 @@ namespace ElvaRo.WinForms.Charting
 									xColor = errorBarSettings.natoz.ivhfx(gtawl.cwndp(DefaultColors.SimpleHighlightGradient), 50.0);
 								}
 							}
-							xErrorGeometries.Add(this.m_rd.xwzge(xPoints, true, (float)errorBarSettings.m_iXThickness, gtarz.wsovu, 1, gtasa.bvras, xColor.ivhfw(), gtasd.nkutq, false, false, true));
+							xErrorGeometries.Add(this.m_rd.MakeLineDrawData(xPoints, true, (float)errorBarSettings.m_iXThickness, LinePattern.Solid, 1, LineAntialias.bvras, xColor.ToArgb(), gtasd.nkutq, false, false, true));
 						}
 						if (errorBarSettings.m_bShowYError && errorPoints != null && 0 < pointCount)
 						{
@@ -522,7 +522,7 @@ namespace ElvaRo.WinForms.Charting
 							{
 								series.natjj = false;
 							}
-							yErrorGeometries.Add(this.m_rd.xwzge(yPoints, true, (float)errorBarSettings.m_iYThickness, gtarz.wsovu, 1, gtasa.bvras, yColor.ivhfw(), gtasd.nkutq, false, false, true));
+							yErrorGeometries.Add(this.m_rd.MakeLineDrawData(yPoints, true, (float)errorBarSettings.m_iYThickness, LinePattern.Solid, 1, LineAntialias.bvras, yColor.ToArgb(), gtasd.nkutq, false, false, true));
 						}
 					}
 				}
@@ -541,10 +541,10 @@ namespace ElvaRo.WinForms.Charting
 			// The anti-aliasing state is turned off for drawing the error bars and turned back on
 			// at the end only if qodet reported it on.
 			bool useAntiAliasing = this.m_rd.qodet();
-			this.m_rd.xwzdr(false);
-			gtanv geometry = null;
-			List<gtanv> xErrorGeometries = null;
-			List<gtanv> yErrorGeometries = null;
+			this.m_rd.EnableAntiAlias(false);
+			DrawData geometry = null;
+			List<DrawData> xErrorGeometries = null;
+			List<DrawData> yErrorGeometries = null;
 			ErrorBarSettings errorBarSettings = null;
 			if (series is PointLineSeries)
 			{
@@ -576,17 +576,17 @@ namespace ElvaRo.WinForms.Charting
 					}
 					else
 					{
-						geometry = this.m_rd.xwzax(xErrorGeometries, offset, true, false);
+						geometry = this.m_rd.CombineDrawData(xErrorGeometries, offset, true, false);
 					}
 				}
 				else
 				{
-					geometry = this.m_rd.xwzax(xErrorGeometries, false, true, false);
+					geometry = this.m_rd.CombineDrawData(xErrorGeometries, false, true, false);
 				}
 				if (geometry != null)
 				{
 					xErrorGeometries.Add(geometry);
-					this.m_rd.xwzdk(geometry);
+					this.m_rd.DrawWithDrawData(geometry);
 				}
 			}
 			if (errorBarSettings.m_bShowYError && yErrorGeometries != null && 0 < yErrorGeometries.Count)
@@ -599,22 +599,22 @@ namespace ElvaRo.WinForms.Charting
 					}
 					else
 					{
-						geometry = this.m_rd.xwzax(yErrorGeometries, offset, true, false);
+						geometry = this.m_rd.CombineDrawData(yErrorGeometries, offset, true, false);
 					}
 				}
 				else
 				{
-					geometry = this.m_rd.xwzax(yErrorGeometries, false, true, false);
+					geometry = this.m_rd.CombineDrawData(yErrorGeometries, false, true, false);
 				}
 				if (geometry != null)
 				{
 					yErrorGeometries.Add(geometry);
-					this.m_rd.xwzdk(geometry);
+					this.m_rd.DrawWithDrawData(geometry);
 				}
 			}
 			if (useAntiAliasing)
 			{
-				this.m_rd.xwzdr(true);
+				this.m_rd.EnableAntiAlias(true);
 			}
 		}
 		private void ibixy(AxisX axisX, double minimum, double maximum, int pass, double reference, int mode, bool behindLineSeries)
@@ -699,11 +699,11 @@ namespace ElvaRo.WinForms.Charting
 					{
 						clipRect = new RectangleRD(seriesRect.Left, top, seriesRect.Width, height);
 						clipRect.cqfdg(seriesRect);
-						this.m_rd.xwzic(clipRect);
+						this.m_rd.SetClipRect(clipRect);
 					}
 					else
 					{
-						this.m_rd.xwzic(seriesRect);
+						this.m_rd.SetClipRect(seriesRect);
 					}
 					// xwzau, xwzcs and xwzat come before ibiya and are matched by xwzck after it.
 					// The clip geometry is passed to gtanv.cfduk right after it is applied.
@@ -711,9 +711,9 @@ namespace ElvaRo.WinForms.Charting
 					{
 						this.m_rd.xwzau(this.lmtfs, 0);
 						this.m_rd.xwzcs(this.lmtke);
-						gtanv clipGeometry = this.ibitv(stockSeries3, minimum, maximum, top, height);
+						DrawData clipGeometry = this.ibitv(stockSeries3, minimum, maximum, top, height);
 						this.m_rd.xwzat(clipGeometry);
-						gtanv.cfduk(clipGeometry);
+						DrawData.Dispose(clipGeometry);
 					}
 					else
 					{
@@ -726,11 +726,11 @@ namespace ElvaRo.WinForms.Charting
 					}
 					// ibiys gets clipRect, which stays the full graph rectangle unless the series
 					// is limited to its stack segment. The sub-rectangle applies only to ibiya.
-					this.m_rd.xwzic(clipRect);
+					this.m_rd.SetClipRect(clipRect);
 					this.ibiys(minimum, maximum, stockSeries3, pass, mode);
 				}
 			}
-			this.m_rd.xwzic(graphRect);
+			this.m_rd.SetClipRect(graphRect);
 		}
 	}
 }

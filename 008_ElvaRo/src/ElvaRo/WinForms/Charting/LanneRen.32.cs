@@ -15,7 +15,6 @@ using SharpDX;
 using SharpDX.Direct3D11;
 using SharpDX.D3DCompiler;
 using System.Xml.Xsl;
-using ElvaRo.RenderingEngine.OGL;
 using SharpDX.DirectWrite;
 using System.Security.Cryptography;
 using ElvaRo.WinForms.Charting.Views.ViewPolar;
@@ -183,7 +182,7 @@ namespace ElvaRo.WinForms.Charting
 				{
 					serie.rknua(dxsxx);
 
-					gtanv serieClipArea = null;
+					DrawData serieClipArea = null;
 					bool AreaClipHolder = serie.m_aClipAreas != null;
 					if (AreaClipHolder)
 					{
@@ -197,7 +196,7 @@ namespace ElvaRo.WinForms.Charting
 
 					if (serie.m_shadow.m_bVisible)
 					{
-						m_rd.xwzic(dxsxx);
+						m_rd.SetClipRect(dxsxx);
 
 
 						if (serie.nauan == null)
@@ -237,7 +236,7 @@ namespace ElvaRo.WinForms.Charting
 						}
 
 						// Draw shadow
-						gtanv.cfduk(serie.nauam); serie.nauam = m_rd.xwzha(offsetRect, serie.m_shadow.natja, serie.m_shadow.natja, gtars.bouhj, 0, serie.m_shadow.natja);
+						DrawData.Dispose(serie.nauam); serie.nauam = m_rd.xwzha(offsetRect, serie.m_shadow.natja, serie.m_shadow.natja, Direction.None, 0, serie.m_shadow.natja);
 
 
 
@@ -251,51 +250,51 @@ namespace ElvaRo.WinForms.Charting
 								RectangleRD tmpRect = new RectangleRD(dxsxx.Left, SingleSegmentStart, dxsxx.Width, SingleSegmentHeight);
 								tmpRect.cqfdg(dxsxx);
 
-								m_rd.xwzic(tmpRect);
+								m_rd.SetClipRect(tmpRect);
 								if (AreaClipHolder)
 								{
 									// The temporary white primitive is used only to set up the
 									// clip area and is released right after.
-									gtanv InverseClip = m_rd.xwzha(new RectangleRD[] { tmpRect }, ColorRD.White,
-										ColorRD.White, gtars.bouhj, 0, ColorRD.White);
+									DrawData InverseClip = m_rd.xwzha(new RectangleRD[] { tmpRect }, ColorRD.White,
+										ColorRD.White, Direction.None, 0, ColorRD.White);
 									m_rd.xwzcs(InverseClip);
 									m_rd.xwzat(serieClipArea);
-									gtanv.cfduk(InverseClip);
+									DrawData.Dispose(InverseClip);
 								}
 							}
 							else
 							{
-								m_rd.xwzic(dxsxx);
+								m_rd.SetClipRect(dxsxx);
 								if (AreaClipHolder)
 								{
-									gtanv InverseClip = m_rd.xwzha(new RectangleRD[] { dxsxx }, ColorRD.White,
-										ColorRD.White, gtars.bouhj, 0, ColorRD.White);
+									DrawData InverseClip = m_rd.xwzha(new RectangleRD[] { dxsxx }, ColorRD.White,
+										ColorRD.White, Direction.None, 0, ColorRD.White);
 									m_rd.xwzcs(InverseClip);
 									m_rd.xwzat(serieClipArea);
-									gtanv.cfduk(InverseClip);
+									DrawData.Dispose(InverseClip);
 								}
 							}
 
 						}
 						else
 						{
-							m_rd.xwzic(dxsxx);
+							m_rd.SetClipRect(dxsxx);
 							if (AreaClipHolder)
 							{
-								gtanv InverseClip = m_rd.xwzha(new RectangleRD[] { dxsxx }, ColorRD.White,
-										ColorRD.White, gtars.bouhj, 0, ColorRD.White);
+								DrawData InverseClip = m_rd.xwzha(new RectangleRD[] { dxsxx }, ColorRD.White,
+										ColorRD.White, Direction.None, 0, ColorRD.White);
 								m_rd.xwzcs(InverseClip);
 								m_rd.xwzat(serieClipArea);
-								gtanv.cfduk(InverseClip);
+								DrawData.Dispose(InverseClip);
 							}
 						}
 
-						m_rd.xwzdk(serie.nauam);
-						m_rd.xwzic(PrevClipRect);
+						m_rd.DrawWithDrawData(serie.nauam);
+						m_rd.SetClipRect(PrevClipRect);
 					}
 					else
 					{
-						gtanv.cfduk(serie.nauam);
+						DrawData.Dispose(serie.nauam);
 						serie.nauam = null;
 					}
 
@@ -309,12 +308,12 @@ namespace ElvaRo.WinForms.Charting
 
 					// The clip area is rebuilt in each pass and released here, so no pass reuses
 					// another's.
-					gtanv.cfduk(serieClipArea);
+					DrawData.Dispose(serieClipArea);
 				}
 
 
-				List<System.Collections.Generic.List<gtatd>> GradientTextPrimitivesList =
-					new System.Collections.Generic.List<System.Collections.Generic.List<gtatd>>();
+				List<System.Collections.Generic.List<BatchTextDrawItem>> GradientTextPrimitivesList =
+					new System.Collections.Generic.List<System.Collections.Generic.List<BatchTextDrawItem>>();
 				List<BarSeries> VisibleBarsGradient = new List<BarSeries>();
 				List<RectangleRD> GradientTextClipRects = new List<RectangleRD>();
 				List<RectangleRD> ClearClipRects = new List<RectangleRD>();
@@ -322,7 +321,7 @@ namespace ElvaRo.WinForms.Charting
 
 				foreach (BarSeries serie in sorted_BarSeries)
 				{
-					gtanv serieClipArea = null;
+					DrawData serieClipArea = null;
 					bool AreaClipHolder = serie.m_aClipAreas != null;
 					if (AreaClipHolder)
 					{
@@ -343,9 +342,9 @@ namespace ElvaRo.WinForms.Charting
 
 						// A bitmap handle is made when none exists yet (negative) or when xwzfe
 						// reports on the current one.
-						if ((serie.m_fill.m_enumStyle == RectFillStyle.Bitmap || serie.m_fill.m_enumStyle == RectFillStyle.ColorOverBitmap) && null != serie.m_fill.m_bitmapFill.natik && (0 > serie.m_fill.m_bitmapFill.natip || m_rd.xwzfe(serie.m_fill.m_bitmapFill.natip)))
+						if ((serie.m_fill.m_enumStyle == RectFillStyle.Bitmap || serie.m_fill.m_enumStyle == RectFillStyle.ColorOverBitmap) && null != serie.m_fill.m_bitmapFill.m_image && (0 > serie.m_fill.m_bitmapFill.natip || m_rd.xwzfe(serie.m_fill.m_bitmapFill.natip)))
 						{
-							serie.m_fill.m_bitmapFill.natip = m_rd.xwzbp(serie.m_fill.m_bitmapFill.natiq, serie.m_fill.m_bitmapFill.m_iImageAlpha);
+							serie.m_fill.m_bitmapFill.natip = m_rd.CreateTexture(serie.m_fill.m_bitmapFill.natiq, serie.m_fill.m_bitmapFill.m_iImageAlpha);
 						}
 
 
@@ -360,12 +359,12 @@ namespace ElvaRo.WinForms.Charting
 						{
 							if (fill.natjf != null)
 							{
-								fill.natjf.nsotu();
+								fill.natjf.MarkVertexDataDirty();
 							}
 
 							if (fill.natjh != null)
 							{
-								fill.natjh.nsotu();
+								fill.natjh.MarkVertexDataDirty();
 							}
 						}
 
@@ -448,40 +447,40 @@ namespace ElvaRo.WinForms.Charting
 								RectangleRD tmpRect = new RectangleRD(dxsxx.Left, SingleSegmentStart, dxsxx.Width, SingleSegmentHeight);
 								tmpRect.cqfdg(dxsxx);
 
-								m_rd.xwzic(tmpRect);
+								m_rd.SetClipRect(tmpRect);
 
 								if (AreaClipHolder)
 								{
 									m_rd.xwzau(lmtfs, 0);
-									gtanv InverseClip = m_rd.xwzha(serie.nauan.fbhix.ToArray(), ColorRD.White, ColorRD.White, gtars.bouhj, (float)serie.m_dBorderWidth, ColorRD.White);
+									DrawData InverseClip = m_rd.xwzha(serie.nauan.fbhix.ToArray(), ColorRD.White, ColorRD.White, Direction.None, (float)serie.m_dBorderWidth, ColorRD.White);
 									m_rd.xwzcs(InverseClip);
 									m_rd.xwzat(serieClipArea);
-									gtanv.cfduk(InverseClip);
+									DrawData.Dispose(InverseClip);
 								}
 							}
 							else
 							{
-								m_rd.xwzic(dxsxx);
+								m_rd.SetClipRect(dxsxx);
 								if (AreaClipHolder)
 								{
 									m_rd.xwzau(lmtfs, 0);
-									gtanv InverseClip = m_rd.xwzha(serie.nauan.fbhix.ToArray(), ColorRD.White, ColorRD.White, gtars.bouhj, (float)serie.m_dBorderWidth, ColorRD.White);
+									DrawData InverseClip = m_rd.xwzha(serie.nauan.fbhix.ToArray(), ColorRD.White, ColorRD.White, Direction.None, (float)serie.m_dBorderWidth, ColorRD.White);
 									m_rd.xwzcs(InverseClip);
 									m_rd.xwzat(serieClipArea);
-									gtanv.cfduk(InverseClip);
+									DrawData.Dispose(InverseClip);
 								}
 							}
 						}
 						else
 						{
-							m_rd.xwzic(dxsxx);
+							m_rd.SetClipRect(dxsxx);
 							if (AreaClipHolder)
 							{
 								m_rd.xwzau(lmtfs, 0);
-								gtanv InverseClip = m_rd.xwzha(serie.nauan.fbhix.ToArray(), ColorRD.White, ColorRD.White, gtars.bouhj, (float)serie.m_dBorderWidth, ColorRD.White);
+								DrawData InverseClip = m_rd.xwzha(serie.nauan.fbhix.ToArray(), ColorRD.White, ColorRD.White, Direction.None, (float)serie.m_dBorderWidth, ColorRD.White);
 								m_rd.xwzcs(InverseClip);
 								m_rd.xwzat(serieClipArea);
-								gtanv.cfduk(InverseClip);
+								DrawData.Dispose(InverseClip);
 							}
 						}
 
@@ -516,9 +515,9 @@ namespace ElvaRo.WinForms.Charting
 					}
 
 
-					gtanv.cfduk(serieClipArea);
+					DrawData.Dispose(serieClipArea);
 					// The clip is cleared before labels, and each label below sets its own.
-					m_rd.xwzic(RectangleRD.Empty);
+					m_rd.SetClipRect(RectangleRD.Empty);
 					for (int bar_iter = 0; bar_iter < RectCount; ++bar_iter)
 					{
 						RectangleRD rect = serie.nauan.fbhix[bar_iter];
@@ -538,10 +537,10 @@ namespace ElvaRo.WinForms.Charting
 								// The measured label size is cached on the value and measured
 								// again only when the cache is empty or the font key has changed.
 								if (serie.m_aValues[ivalues_iter].uuoqx == RectangleRD.Empty
-								|| serie.m_aValues[ivalues_iter].uuoqy != MeasureFont.hhwhs)
+								|| serie.m_aValues[ivalues_iter].uuoqy != MeasureFont.Size)
 								{
 									serie.m_aValues[ivalues_iter].uuoqx = lmtgt(serie.m_aValues[ivalues_iter].Text, MeasureFont);
-									serie.m_aValues[ivalues_iter].uuoqy = MeasureFont.hhwhs;
+									serie.m_aValues[ivalues_iter].uuoqy = MeasureFont.Size;
 								}
 
 
@@ -781,17 +780,17 @@ namespace ElvaRo.WinForms.Charting
 								if (ForceStackSegmentTop)
 								{
 									PrevClip = m_rd.xwzea();
-									m_rd.xwzic(RectangleRD.Empty);
+									m_rd.SetClipRect(RectangleRD.Empty);
 								}
 								else
 								{
-									m_rd.xwzic(dxsxx);
+									m_rd.SetClipRect(dxsxx);
 								}
 
 
-								List<gtatd> GradientTextList = new List<gtatd>();
+								List<BatchTextDrawItem> GradientTextList = new List<BatchTextDrawItem>();
 								RectangleRD ModifiedMeasuredRectangle = serie.m_aValues[ivalues_iter].uuoqx;
-								gtatd TextPrimitive = new gtatd(serie, null,
+								BatchTextDrawItem TextPrimitive = new BatchTextDrawItem(serie, null,
 									serie.m_aValues[ivalues_iter].Text, new PointFloat(X_ToDraw, Y_ToDraw), MeasureFont, serie.m_labelStyle.natja,
 									(gtart)horizontal_alignment, (gtart)vertical_alignment,
 									serie.m_labelStyle.m_dAngle, ref ModifiedMeasuredRectangle, false);
@@ -808,10 +807,10 @@ namespace ElvaRo.WinForms.Charting
 								|| DrawRect.Bottom < 0
 								|| lmtcs < DrawRect.Top))
 								{
-									TextPrimitive.osouv.X = DrawRect.X + DrawRect.Width / 2;
-									TextPrimitive.osouv.Y = DrawRect.Y + DrawRect.Height / 2;
-									TextPrimitive.osouy = gtart.dsjjm;
-									TextPrimitive.osouz = gtart.dsjjm;
+									TextPrimitive.m_pnLocation.X = DrawRect.X + DrawRect.Width / 2;
+									TextPrimitive.m_pnLocation.Y = DrawRect.Y + DrawRect.Height / 2;
+									TextPrimitive.m_enumHorizontalAlign = gtart.dsjjm;
+									TextPrimitive.m_enumVerticalAlign = gtart.dsjjm;
 
 									// These four lists and GradientTextPrimitivesList are appended
 									// under the same condition. Index k in each must describe the
@@ -831,7 +830,7 @@ namespace ElvaRo.WinForms.Charting
 											if (YAxesLayout.Stacked == ey || YAxesLayout.Segmented == ey)
 											{
 												RectangleRD tmpRect = new RectangleRD(dxsxx.Left, SingleSegmentStart, dxsxx.Width, SingleSegmentHeight);
-												m_rd.xwzic(tmpRect);
+												m_rd.SetClipRect(tmpRect);
 											}
 										}
 
@@ -860,7 +859,7 @@ namespace ElvaRo.WinForms.Charting
 												RectangleRD tmpRect = new RectangleRD(dxsxx.Left, SingleSegmentStart, dxsxx.Width, SingleSegmentHeight);
 												tmpRect.cqfdg(dxsxx);
 
-												m_rd.xwzic(tmpRect);
+												m_rd.SetClipRect(tmpRect);
 											}
 											else
 											{
@@ -868,7 +867,7 @@ namespace ElvaRo.WinForms.Charting
 												// extend past the bar area.
 												if (serie.m_labelStyle.m_bOutside)
 												{
-													m_rd.xwzic(RectangleRD.Empty);
+													m_rd.SetClipRect(RectangleRD.Empty);
 												}
 											}
 										}
@@ -876,7 +875,7 @@ namespace ElvaRo.WinForms.Charting
 										{
 											if (serie.m_labelStyle.m_bOutside)
 											{
-												m_rd.xwzic(RectangleRD.Empty);
+												m_rd.SetClipRect(RectangleRD.Empty);
 											}
 										}
 
@@ -886,14 +885,14 @@ namespace ElvaRo.WinForms.Charting
 
 								if (ForceStackSegmentTop)
 								{
-									m_rd.xwzic(PrevClip);
+									m_rd.SetClipRect(PrevClip);
 								}
 							}
 						}
 					}
 
 
-					m_rd.xwzic(PrevClipRect);
+					m_rd.SetClipRect(PrevClipRect);
 				}
 
 
@@ -909,13 +908,13 @@ namespace ElvaRo.WinForms.Charting
 
 						RectangleRD rect = GradientTextClipRects[bar_iter];
 
-						List<gtatd> gradient_primitive = GradientTextPrimitivesList[bar_iter];
+						List<BatchTextDrawItem> gradient_primitive = GradientTextPrimitivesList[bar_iter];
 
 						bool ForceStackSegmentTop = BarSeriesApplyZIndex[bar_iter];
 
 						RectangleRD prevclip = ClearClipRects[bar_iter];
 
-						gtanv serieClipArea = null;
+						DrawData serieClipArea = null;
 						bool AreaClipHolder = serie.m_aClipAreas != null;
 						if (AreaClipHolder)
 						{
@@ -935,20 +934,20 @@ namespace ElvaRo.WinForms.Charting
 							if (YAxesLayout.Stacked == ey || YAxesLayout.Segmented == ey)
 							{
 								RectangleRD tmpRect = new RectangleRD(dxsxx.Left, SingleSegmentStart, dxsxx.Width, SingleSegmentHeight);
-								m_rd.xwzic(tmpRect);
+								m_rd.SetClipRect(tmpRect);
 							}
 							else
 							{
-								m_rd.xwzic(prevclip);
+								m_rd.SetClipRect(prevclip);
 							}
 						}
 						else
 						{
-							m_rd.xwzic(prevclip);
+							m_rd.SetClipRect(prevclip);
 						}
 
 
-						gtanv.cfduk(serieClipArea);
+						DrawData.Dispose(serieClipArea);
 
 						ibivo(rect, new PointFloat(0.5f, 0.5f), serie.m_labelStyle.m_fill, !serie.m_labelStyle.m_bOutside, m_viewXY.natrc, serie.m_labelStyle.m_dAngle,
 						serie.m_labelStyle.m_border.m_style, (float)serie.m_labelStyle.m_border.m_dWidth,
@@ -966,16 +965,16 @@ namespace ElvaRo.WinForms.Charting
 								RectangleRD tmpRect = new RectangleRD(dxsxx.Left, SingleSegmentStart, dxsxx.Width, SingleSegmentHeight);
 								tmpRect.cqfdg(dxsxx);
 
-								m_rd.xwzic(tmpRect);
+								m_rd.SetClipRect(tmpRect);
 							}
 							else
 							{
-								m_rd.xwzic(dxsxx);
+								m_rd.SetClipRect(dxsxx);
 							}
 						}
 						else
 						{
-							m_rd.xwzic(dxsxx);
+							m_rd.SetClipRect(dxsxx);
 						}
 
 						m_rd.xwzdb(gradient_primitive, false);
@@ -983,7 +982,7 @@ namespace ElvaRo.WinForms.Charting
 						if (ForceStackSegmentTop)
 						{
 							// This restores the clip saved for segment top and bottom labels.
-							m_rd.xwzic(prevclip);
+							m_rd.SetClipRect(prevclip);
 						}
 
 

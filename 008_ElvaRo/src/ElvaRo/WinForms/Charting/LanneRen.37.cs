@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Drawing;
 using System.Drawing.Drawing2D;
+using ElvaRo.RenderingDefinitions;
 
 namespace ElvaRo.WinForms.Charting
 {
@@ -489,9 +490,9 @@ namespace ElvaRo.WinForms.Charting
 			float markerX, markerY;
 			// Labels are gathered per clip mode and drawn after all symbols, so they sit above
 			// every marker. Each group is drawn under the same clip as its symbols.
-			var unclippedLabels = new System.Collections.Generic.List<gtatd>();
-			var rangeClippedLabels = new System.Collections.Generic.List<gtatd>(9);
-			var graphClippedLabels = new System.Collections.Generic.List<gtatd>();
+			var unclippedLabels = new System.Collections.Generic.List<BatchTextDrawItem>();
+			var rangeClippedLabels = new System.Collections.Generic.List<BatchTextDrawItem>(9);
+			var graphClippedLabels = new System.Collections.Generic.List<BatchTextDrawItem>();
 			var savedClip = this.lmtlq.dyckz();
 			// graphClip is built from natrc and the clip current on entry.
 			var graphClip = ElvaRo.RenderingDefinitions.RectangleRD.cqfde(this.m_viewXY.natrc, savedClip);
@@ -639,42 +640,42 @@ namespace ElvaRo.WinForms.Charting
 		}
 
 		private void ibjag<T>(float x, float y, ElvaRo.WinForms.Charting.EventMarkers.EventMarkerCommonBase<T> marker,
-			int layer, ref System.Collections.Generic.List<gtatd> labels, bool clipToXRange) where T : ElvaRo.WinForms.Charting.ChartNode
+			int layer, ref System.Collections.Generic.List<BatchTextDrawItem> labels, bool clipToXRange) where T : ElvaRo.WinForms.Charting.ChartNode
 		{
 			// Returning here leaves the marker's hover rectangle and label untouched.
 			if (ChartTools.whyno(x) || ChartTools.whyno(y))
 				return;
 
 			var symbol = marker.srxrz;
-			var bodyThickness = (float)symbol.ifild;
+			var bodyThickness = (float)symbol.m_dBodyThickness;
 
 			// Only the symbol drawing is limited to the horizontal range. The hover rectangle and
 			// label below are still computed when it lies outside.
-			if (clipToXRange == false || (x + symbol.ifiki / 2.0 >= this.m_viewXY.m_iMarginLeft && x - symbol.ifiki / 2.0 <= this.lmtct - this.m_viewXY.m_iMarginRight))
+			if (clipToXRange == false || (x + symbol.m_dWidth / 2.0 >= this.m_viewXY.m_iMarginLeft && x - symbol.m_dWidth / 2.0 <= this.lmtct - this.m_viewXY.m_iMarginRight))
 			{
 				int symbolX = MathRoutines.RoundToInt(x);
-				if (symbol.ifikw == ElvaRo.WinForms.Charting.Shape.Bitmap && symbol.ifikx != null)
+				if (symbol.m_enumShape == ElvaRo.WinForms.Charting.Shape.Bitmap && symbol.m_bitmapImage != null)
 				{
 					var bitmapFill = new BitmapFill((IChartNode)null);
-					bitmapFill.natiq = symbol.ifikx;
+					bitmapFill.natiq = symbol.m_bitmapImage;
 					bitmapFill.m_enumLayout = BitmapFillLayout.Stretch;
 					bitmapFill.natil = RenderingDefinitions.ColorRD.White;
 					// The bitmap is stretched to the symbol size around its centre, and the
 					// temporary fill is disposed afterwards.
 					this.lmtlq.dyclt(new RenderingDefinitions.PointFloat(0.5f, 0.5f),
 						new RenderingDefinitions.PointFloat(x, y),
-						new RenderingDefinitions.SizeFloat((float)symbol.ifiki, (float)symbol.ifikj),
-						bitmapFill, (float)symbol.ifikq, 0f);
+						new RenderingDefinitions.SizeFloat((float)symbol.m_dWidth, (float)symbol.m_dHeight),
+						bitmapFill, (float)symbol.m_dAngle, 0f);
 					bitmapFill.Dispose();
 				}
-				else if (marker.natjo != ElvaRo.WinForms.Charting.LightningChart.gtawd.cmgoz)
+				else if (marker.natjo != ElvaRo.WinForms.Charting.LightningChart.DrawDataMultiSeriesGdi.cmgoz)
 				{
 					// Symbol colors are mixed 50% with the highlight color for drawing, and
 					// restored once the series marker part is drawn too.
 					var savedColor1 = symbol.ifikk;
-					var savedColor2 = symbol.ifikl;
-					var savedColor3 = symbol.ifikm;
-					var savedColor4 = symbol.ifiku;
+					var savedColor2 = symbol.m_color2;
+					var savedColor3 = symbol.m_color3;
+					var savedColor4 = symbol.m_colorBorder;
 					var savedColor5 = symbol.ifikz;
 
 					var highlightColor = gtawl.cwndp(DefaultColors.SimpleHighlightGradient);
@@ -684,9 +685,9 @@ namespace ElvaRo.WinForms.Charting
 						highlightColor = this.lmtby;
 					}
 					symbol.ifikk = symbol.ifikk.ivhfx(highlightColor, 50);
-					symbol.ifikl = symbol.ifikl.ivhfx(highlightColor, 50);
-					symbol.ifikm = symbol.ifikm.ivhfx(highlightColor, 50);
-					symbol.ifiku = symbol.ifiku.ivhfx(highlightColor, 50);
+					symbol.m_color2 = symbol.m_color2.ivhfx(highlightColor, 50);
+					symbol.m_color3 = symbol.m_color3.ivhfx(highlightColor, 50);
+					symbol.m_colorBorder = symbol.m_colorBorder.ivhfx(highlightColor, 50);
 					symbol.ifikz = symbol.ifikz.ivhfx(highlightColor, 50);
 
 					this.lmtlq.dyclr(symbol, symbolX, MathRoutines.RoundToInt(y));
@@ -698,9 +699,9 @@ namespace ElvaRo.WinForms.Charting
 					}
 
 					symbol.ifikk = savedColor1;
-					symbol.ifikl = savedColor2;
-					symbol.ifikm = savedColor3;
-					symbol.ifiku = savedColor4;
+					symbol.m_color2 = savedColor2;
+					symbol.m_color3 = savedColor3;
+					symbol.m_colorBorder = savedColor4;
 					symbol.ifikz = savedColor5;
 				}
 				else
@@ -715,26 +716,26 @@ namespace ElvaRo.WinForms.Charting
 				}
 			}
 
-			var flagOffsetY = -(int)(symbol.ifikj / 2.0);
-			var flagOffsetX = (int)((symbol.ifiki / 2.0) + (bodyThickness / 2.0));
+			var flagOffsetY = -(int)(symbol.m_dHeight / 2.0);
+			var flagOffsetX = (int)((symbol.m_dWidth / 2.0) + (bodyThickness / 2.0));
 
-			float borderWidth = (float)symbol.ifikt;
+			float borderWidth = (float)symbol.m_dBorderWidth;
 			ElvaRo.RenderingDefinitions.RectangleRD hoverRect;
-			switch (symbol.ifikw)
+			switch (symbol.m_enumShape)
 			{
 				case Shape.Flag:
 				case Shape.FlagLightning:
-					hoverRect = new RenderingDefinitions.RectangleRD((float)(x + flagOffsetX - symbol.ifiki / 2.0 - borderWidth),
-						(float)(y + flagOffsetY - symbol.ifikj / 2.0 - borderWidth),
-						(float)(symbol.ifiki + 2.0 * borderWidth),
-						(float)(symbol.ifikj + 2.0 * borderWidth));
+					hoverRect = new RenderingDefinitions.RectangleRD((float)(x + flagOffsetX - symbol.m_dWidth / 2.0 - borderWidth),
+						(float)(y + flagOffsetY - symbol.m_dHeight / 2.0 - borderWidth),
+						(float)(symbol.m_dWidth + 2.0 * borderWidth),
+						(float)(symbol.m_dHeight + 2.0 * borderWidth));
 					break;
 				case Shape.Bitmap:
 				default:
-					hoverRect = new RenderingDefinitions.RectangleRD((float)(x - symbol.ifiki / 2.0 - borderWidth),
-						(float)(y - symbol.ifikj / 2.0 - borderWidth),
-						(float)(symbol.ifiki + 2.0 * borderWidth),
-						(float)(symbol.ifikj + 2.0 * borderWidth));
+					hoverRect = new RenderingDefinitions.RectangleRD((float)(x - symbol.m_dWidth / 2.0 - borderWidth),
+						(float)(y - symbol.m_dHeight / 2.0 - borderWidth),
+						(float)(symbol.m_dWidth + 2.0 * borderWidth),
+						(float)(symbol.m_dHeight + 2.0 * borderWidth));
 					break;
 			}
 			
@@ -756,7 +757,7 @@ namespace ElvaRo.WinForms.Charting
 				if (marker.m_label.m_enumVertAlign == ElvaRo.WinForms.Charting.AlignmentVertical.Bottom)
 				{
 					vertAlign = Alignment.Far;
-					labelY = (int)(y + symbol.ifikj / 2.0 + distance);
+					labelY = (int)(y + symbol.m_dHeight / 2.0 + distance);
 				}
 				else if (marker.m_label.m_enumVertAlign == ElvaRo.WinForms.Charting.AlignmentVertical.Center)
 				{
@@ -765,13 +766,13 @@ namespace ElvaRo.WinForms.Charting
 				else if (marker.m_label.m_enumVertAlign == ElvaRo.WinForms.Charting.AlignmentVertical.Top)
 				{
 					vertAlign = Alignment.Near;
-					labelY = (int)(y - symbol.ifikj / 2.0 - distance);
+					labelY = (int)(y - symbol.m_dHeight / 2.0 - distance);
 				}
 
 				if (marker.m_label.m_enumHorizAlign == ElvaRo.WinForms.Charting.AlignmentHorizontal.Left)
 				{
 					horizAlign = Alignment.Near;
-					labelX = (int)(x - symbol.ifiki / 2.0 - distance);
+					labelX = (int)(x - symbol.m_dWidth / 2.0 - distance);
 				}
 				else if (marker.m_label.m_enumHorizAlign == ElvaRo.WinForms.Charting.AlignmentHorizontal.Center)
 				{
@@ -782,19 +783,19 @@ namespace ElvaRo.WinForms.Charting
 					// Example: x 100, symbol width 10 and distance 4 put a right-aligned label at
 					// 109.
 					horizAlign = Alignment.Far;
-					labelX = (int)(x + symbol.ifiki / 2.0 + distance);
+					labelX = (int)(x + symbol.m_dWidth / 2.0 + distance);
 				}
 
 				// The flag offsets shift labels the same way as the hover rectangle.
-				if (symbol.ifikw == ElvaRo.WinForms.Charting.Shape.Flag || symbol.ifikw == ElvaRo.WinForms.Charting.Shape.FlagLightning)
+				if (symbol.m_enumShape == ElvaRo.WinForms.Charting.Shape.Flag || symbol.m_enumShape == ElvaRo.WinForms.Charting.Shape.FlagLightning)
 				{
-					flagOffsetY = -(int)(symbol.ifikj / 2.0);
-					flagOffsetX = (int)((symbol.ifiki / 2.0) + (bodyThickness / 2.0));
+					flagOffsetY = -(int)(symbol.m_dHeight / 2.0);
+					flagOffsetX = (int)((symbol.m_dWidth / 2.0) + (bodyThickness / 2.0));
 					labelY += flagOffsetY;
 					labelX += flagOffsetX;
 				}
 
-				var labelRender = new gtatd(marker, null, marker.m_label.m_strTitleText,
+				var labelRender = new BatchTextDrawItem(marker, null, marker.m_label.m_strTitleText,
 					new ElvaRo.RenderingDefinitions.PointFloat(labelX, labelY),
 					marker.m_label.natjb,
 					marker.m_label.natja,
@@ -813,7 +814,7 @@ namespace ElvaRo.WinForms.Charting
 
 				labels.Add(labelRender);
 
-				var measureFont = new gtato(marker.m_label.natjb, marker.m_label.natjb.hhwhs * 0.9f);
+				var measureFont = new gtato(marker.m_label.natjb, marker.m_label.natjb.Size * 0.9f);
 				marker.m_label.natzp = this.lmtgt(marker.m_label.m_strTitleText, measureFont);
 
 				var labelCenter = ibimb(labelRender, this.lmtgt);

@@ -22,7 +22,7 @@ namespace ElvaRo.WinForms.Charting
 	public sealed partial class LightningChart : UserControl, IChartNode
 	{
 
-		private void DrawSeriesEventMarker(SeriesEventMarker marker, gtayz markerData, Axes.AxisY axisY, int axisIndex)
+		private void DrawSeriesEventMarker(SeriesEventMarker marker, MarkerSymbolData markerData, Axes.AxisY axisY, int axisIndex)
 		{
 			// Reset to a sentinel first so a marker that is not drawn (no Y axis or the check
 			// fails) never keeps the axis index from an earlier pass.
@@ -34,18 +34,18 @@ namespace ElvaRo.WinForms.Charting
 				float height;
 				int[] colorIndices;
 				ElvaRo.RenderingDefinitions.PointFloat[] points = this.ibina(markerData, axisY, axisIndex, out top, out height, out colorIndices);
-				gtawc path = null;
+				DrawDataGdi path = null;
                 // A single color index takes the one-color path call; any other case goes through
                 // the per-point colored call, which fills path by ref.
                 if( colorIndices != null && colorIndices.Length == 1 )
                 {
-                    path = this.lmtlq.dycko( points, true, 1.0f, gtarz.wsovu, 1, gtasa.bvras, colorIndices[ 0 ], gtasd.nkutr, false, false );
+                    path = this.lmtlq.dycko( points, true, 1.0f, LinePattern.Solid, 1, LineAntialias.bvras, colorIndices[ 0 ], gtasd.nkutr, false, false );
                 }
                 else
                 {
                     // This branch indexes colorIndices[0] directly, so colorIndices must be
                     // non-null and non-empty whenever it is not exactly one element long.
-                    this.lmtlq.dyckp( points, true, 1.0f, gtarz.wsovu, 1, gtasa.bvras, colorIndices[ 0 ], gtasd.nkutr, false, false, colorIndices, ref path );
+                    this.lmtlq.dyckp( points, true, 1.0f, LinePattern.Solid, 1, LineAntialias.bvras, colorIndices[ 0 ], gtasd.nkutr, false, false, colorIndices, ref path );
                 }
 			    // The current clip is saved here and put back after the path is drawn, so later
 			    // drawing is not limited to this marker's band.
@@ -100,7 +100,7 @@ namespace ElvaRo.WinForms.Charting
 			bool neClipped = axisX.xqrnb( drawIndex );
             // This GDI region is built from the secondary clip and is later combined with each
             // series' clip areas.
-            gtawc neClipGdiRegion = this.lmtlq.dyckt( neSecondaryClipRegion, 0d, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, 0d );
+            DrawDataGdi neClipGdiRegion = this.lmtlq.dyckt( neSecondaryClipRegion, 0d, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, 0d );
             YAxesLayout neYAxesLayout = YAxesLayout.Layered;
             if(this.m_viewXY.m_axisLayout != null)
 		    {
@@ -216,7 +216,7 @@ namespace ElvaRo.WinForms.Charting
                                 }
                             }
 
-                            gtawc neClippingRegion = null;
+                            DrawDataGdi neClippingRegion = null;
                             if ( neSeries.m_aClipAreas != null )
                             {
                                 // A clip-area region is built only when the series defines clip
@@ -231,7 +231,7 @@ namespace ElvaRo.WinForms.Charting
                                 // otherwise the down color.
                                 lineStyle.natja = rgndCoordinates[tick].CloseAboveOpen ? originalUp : originalDown;
                                 lineStyle.m_dWidth = neSeries.m_iStickWidth;
-                                gtawc hlPath = this.lmtlq.dyckn( new ElvaRo.RenderingDefinitions.PointFloat[ 2 ] { pc.High, pc.Low }, true, lineStyle, false );
+                                DrawDataGdi hlPath = this.lmtlq.dyckn( new ElvaRo.RenderingDefinitions.PointFloat[ 2 ] { pc.High, pc.Low }, true, lineStyle, false );
 
                                 // Rectangle clip is set before or after the clip-area region
                                 // depending on clipAfter, so the region setup does not override
@@ -278,7 +278,7 @@ namespace ElvaRo.WinForms.Charting
                                         // The optimized candlestick draws its body with a fixed
                                         // border style and zero width, whatever the series border
                                         // settings are.
-                                        ibjbo(pc.Range, pfBody, fillBody, false, m_viewXY.natrc, 0d, gtase.bvpmd, 0f, neSeries.m_border.natir, neSeries.m_border.natis);
+                                        ibjbo(pc.Range, pfBody, fillBody, false, m_viewXY.natrc, 0d, BorderType.bvpmd, 0f, neSeries.m_border.natir, neSeries.m_border.natis);
                                     }
                                     fillBody.natja = fillBodyColor;
                                     fillBody.natjg = fillBodyBrushColor;
@@ -353,7 +353,7 @@ namespace ElvaRo.WinForms.Charting
 			//render all ticks
 			ElvaRo.RenderingDefinitions.RectangleRD currentClipRegion, secondaryClipArea, segmentArea;
             currentClipRegion = this.lmtlq.dyckz();
-			gtawc neClipGdiRegion = this.lmtlq.dyckt( currentClipRegion, 0d, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, 0d );
+			DrawDataGdi neClipGdiRegion = this.lmtlq.dyckt( currentClipRegion, 0d, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, 0d );
             YAxesLayout neYAxesLayout = YAxesLayout.Layered;
             if(this.m_viewXY.m_axisLayout != null)
 		    {
@@ -440,7 +440,7 @@ namespace ElvaRo.WinForms.Charting
                             }
 
 							//Handle clip areas
-							gtawc neClippingRegion = null;
+							DrawDataGdi neClippingRegion = null;
 							if(series.m_aClipAreas != null)
 							{
 								neClippingRegion = this.ibjbf(series, minimum, maximum, maSegmentTop, maSegmentHeight);
@@ -462,7 +462,7 @@ namespace ElvaRo.WinForms.Charting
                             {
                                 // Error bars are drawn under the same clip as the line; the region
                                 // is reset after drawing when clip areas were applied.
-                                List<gtawc> neErrorBarPaths = ibjal(series, minimum, maximum, 0, minimum, 0);
+                                List<DrawDataGdi> neErrorBarPaths = ibjal(series, minimum, maximum, 0, minimum, 0);
 								if(clipAfter)
 								{
 									this.lmtlq.dycla(secondaryClipArea);
@@ -586,11 +586,11 @@ namespace ElvaRo.WinForms.Charting
                                         // A non-null result means the cluster needs the per-index
                                         // path call; null means a plain line path.
                                         int[] isNanEtc = series.mdmcx(ref newClusterSource, drawIndex, forceOff, forceOn, ref inputIndices, ref inputColorIndices);
-                                        gtawc neNewWLPath = null;
+                                        DrawDataGdi neNewWLPath = null;
 										if(isNanEtc != null)
 										{
 											bool intoNonClearPath = false;
-											this.lmtlq.dyckp(intoNonClearPath ? newClusterSource : gtazh.eekcq(newClusterSource), false, (float)series.m_lineStyle.m_dWidth, gtawl.cwndv(series.m_lineStyle.m_enumPattern), series.m_lineStyle.m_iPatternScale, gtasa.bvrat, series.m_lineStyle.natjm, gtasd.nkutq, false, false, intoNonClearPath ? isNanEtc : gtazh.eekct(isNanEtc), ref neNewWLPath);
+											this.lmtlq.dyckp(intoNonClearPath ? newClusterSource : gtazh.eekcq(newClusterSource), false, (float)series.m_lineStyle.m_dWidth, gtawl.cwndv(series.m_lineStyle.m_enumPattern), series.m_lineStyle.m_iPatternScale, LineAntialias.bvrat, series.m_lineStyle.natjm, gtasd.nkutq, false, false, intoNonClearPath ? isNanEtc : gtazh.eekct(isNanEtc), ref neNewWLPath);
 										}
 										else
 										{
@@ -677,7 +677,7 @@ namespace ElvaRo.WinForms.Charting
 							}
 
 							//Release clip
-							gtanv.cfduk(neClippingRegion);
+							DrawData.Dispose(neClippingRegion);
 
 							//Draw series specific graphs to visible area.
 							ibjam(minimum, maximum, series, 0);
@@ -732,9 +732,9 @@ namespace ElvaRo.WinForms.Charting
 			bool reversed = axisX.m_bReversed;
             int seriesCount = seriesList.Count;
             // Initialize color caches.
-            if ( (this.lmtll == null) || (this.lmtll.npywd.GetLength(0) != seriesCount) )
+            if ( (this.lmtll == null) || (this.lmtll.AllStartIndex.GetLength(0) != seriesCount) )
             {
-                this.lmtll = new gtatg( seriesCount );
+                this.lmtll = new MultiSeriesCommonProperties( seriesCount );
             }
             // Initialize result caches.
             ElvaRo.RenderingDefinitions.ColorRD[] blockColors = new ElvaRo.RenderingDefinitions.ColorRD[ seriesCount ];
@@ -751,13 +751,13 @@ namespace ElvaRo.WinForms.Charting
 				#region multithreaded data generation
 				// Each task writes only its own index in the shared result arrays and caches, so
 				// the parallel writes do not overlap.
-				System.Threading.Tasks.Parallel.For( 0, seriesCount, gtami.bsasj, (int index) =>
+				System.Threading.Tasks.Parallel.For( 0, seriesCount, SM.DefaultParallelOptions, (int index) =>
 				{
 					seriesList[index].naucg = true;
 					seriesList[index].uwnvs( minimum, maximum, drawIndex, rangeMode, ref blockColors, ref blockValues, ref blockRanges, ref blockData, ref blockGrids, ref blockValueGrids, graphWidth, reversed, this.lmtll, true/*gpu drawing*/, index, initialize );
 					float neYAxisPos, neYAxisHeight;
 					seriesList[index].natkq.GetGraphSegmentTopAndHeight( out neYAxisPos, out neYAxisHeight );
-					this.lmtll.npyvu[index] = seriesList[index].natja;
+					this.lmtll.Color[index] = seriesList[index].natja;
 					renderSettings.aobci[index] = seriesList[index].m_eLimitYToSegment;
 					renderSettings.aobcd[index] = neYAxisHeight;
 					renderSettings.aobcc[index] = neYAxisPos;
@@ -777,7 +777,7 @@ namespace ElvaRo.WinForms.Charting
                     seriesList[index].uwnvs( minimum, maximum, drawIndex, rangeMode, ref blockColors, ref blockValues, ref blockRanges, ref blockData, ref blockGrids, ref blockValueGrids, graphWidth, reversed, this.lmtll, true/*gpu drawing*/, index, initialize );
                     float neYAxisPos, neYAxisHeight;
                     seriesList[index].natkq.GetGraphSegmentTopAndHeight( out neYAxisPos, out neYAxisHeight );
-                    this.lmtll.npyvu[index] = seriesList[index].natja;
+                    this.lmtll.Color[index] = seriesList[index].natja;
                     renderSettings.aobci[index] = seriesList[index].m_eLimitYToSegment;
                     renderSettings.aobcd[index] = neYAxisHeight;
                     renderSettings.aobcc[index] = neYAxisPos;
@@ -791,7 +791,7 @@ namespace ElvaRo.WinForms.Charting
             // Define clipping type.
             bool clipAfter = !(this.lmtlp.botgm == gtawv.amoyb);
             // Transfer to GPU and generate rendering.
-            gtanv rendererResult = null;
+            DrawData rendererResult = null;
             // All block data is sent in one batch before the per-series loop, which then only sets
             // clips and widths by index.
             this.lmtlq.dycmh( ref rendererResult, blockRanges, blockData, blockValueGrids, this.lmtll, renderSettings );
@@ -875,7 +875,7 @@ namespace ElvaRo.WinForms.Charting
 									this.lmtlq.dycla(flclip);
 								}
 
-								gtawc neClippingRegion = null;
+								DrawDataGdi neClippingRegion = null;
 								if(ser.m_aClipAreas != null)
 								{
 									neClippingRegion = this.ibjbf( ser, minimum, maximum, maSegmentTop, maSegmentHeight);
@@ -889,7 +889,7 @@ namespace ElvaRo.WinForms.Charting
 										// The region is released here only on the initializing
 										// path; otherwise it is kept in the cache for the final
 										// batched draw.
-										gtanv.cfdul(ref clippingRegionToRelease);
+										DrawData.cfdul(ref clippingRegionToRelease);
 									}
 								}
 								if ( needToInitializeRenderingElements && !clipAfter )
@@ -913,7 +913,7 @@ namespace ElvaRo.WinForms.Charting
 								if ( ser.IsHighlighted() )
 									neGPUBlockLineWidth += 2;
 
-								this.lmtll.npyvv[neIndex] = neGPUBlockLineWidth;
+								this.lmtll.LineWidth[neIndex] = neGPUBlockLineWidth;
 								
 								//Add to gpu render chain
 								if ( needToInitializeRenderingElements )
@@ -923,7 +923,7 @@ namespace ElvaRo.WinForms.Charting
 								else //store values for rendering after all series are processed
 								{
 									this.lmtll.npywj[ neIndex ] = flclip;
-									this.lmtll.npywk[ neIndex ] = neClippingRegion;
+									this.lmtll.ClipAreas[ neIndex ] = neClippingRegion;
 									// In the deferred case the clip and region for each series are
 									// stored so the final single render call can apply them.
 									this.lmtll.npywo = this.lmtke;
@@ -954,7 +954,7 @@ namespace ElvaRo.WinForms.Charting
 			// limited to the last series' clip.
 			this.lmtlq.dycla( neDefaultClip );
 			this.lmtlq.dyclz( false );
-            this.lmtlq.dycme( gtaqz.kexvw, Cull.CounterClockwise );
+            this.lmtlq.dycme( gtaqz.CullMode, Cull.CounterClockwise );
 		}
 	}
 

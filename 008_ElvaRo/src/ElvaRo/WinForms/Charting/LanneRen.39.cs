@@ -558,7 +558,7 @@ namespace ElvaRo.WinForms.Charting
                                 {
                                     // Each geometry gets a new SolidBrush in place of apfop, so
                                     // this path draws the flat m_fill color.
-                                    fillGeometry.apfop = new SolidBrush(RenderConverter.cwndr(highLowSeriesBase.m_fill.natja));
+                                    fillGeometry.m_brush = new SolidBrush(RenderConverter.cwndr(highLowSeriesBase.m_fill.natja));
                                 }
                                 this.lmtlq.dycjx(fillGeometries);
                             }
@@ -599,7 +599,7 @@ namespace ElvaRo.WinForms.Charting
                                 this.lmtlq.dycla(clipRect);
                                 foreach (Geometry reverseFillGeometry in reverseFillGeometries)
                                 {
-                                    reverseFillGeometry.apfop = new SolidBrush(RenderConverter.cwndr(highLowSeriesBase.m_fillReverse.natja));
+                                    reverseFillGeometry.m_brush = new SolidBrush(RenderConverter.cwndr(highLowSeriesBase.m_fillReverse.natja));
                                 }
                                 this.lmtlq.dycjx(reverseFillGeometries);
                             }

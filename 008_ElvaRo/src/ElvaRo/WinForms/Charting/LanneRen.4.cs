@@ -15,7 +15,6 @@ using ElvaRo.RenderingDefinitions;
 using ElvaRo.WinForms.Charting.Views.ViewPolar;
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.Views;
-using ElvaRo.RenderingEngine.RenderingEngineD2D;
 using ElvaRo.WinForms.Charting.Views.View3D;
 using ElvaRo.WinForms.Charting.Series3D;
 using ElvaRo.WinForms.Charting.Views.ViewPie3D;
@@ -199,7 +198,7 @@ namespace ElvaRo.WinForms.Charting
 
                 var focus = new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f);
 
-                global::gtawc dshadow = null;
+                global::DrawDataGdi dshadow = null;
 
                 var dir = bf.m_dGradientDirection % 360;
 
@@ -263,11 +262,11 @@ namespace ElvaRo.WinForms.Charting
                 {
                     if ((((angle % 90) == 0) && focus1.X == 0.5) && focus1.Y == 0.5)
                     {
-                        m_rd.xwzgw(rect, angle, global::ElvaRo.RenderingDefinitions.ColorRD.White, global::ElvaRo.RenderingDefinitions.ColorRD.White, ref bf.natjh);
+                        m_rd.MakeRectangle(rect, angle, global::ElvaRo.RenderingDefinitions.ColorRD.White, global::ElvaRo.RenderingDefinitions.ColorRD.White, ref bf.natjh);
                     }
                     else
                     {
-                        m_rd.xwzgw(focus, center1, rectW, rectH, (float)angle, global::ElvaRo.RenderingDefinitions.ColorRD.White, global::ElvaRo.RenderingDefinitions.ColorRD.White, ref bf.natjh);
+                        m_rd.MakeRectangle(focus, center1, rectW, rectH, (float)angle, global::ElvaRo.RenderingDefinitions.ColorRD.White, global::ElvaRo.RenderingDefinitions.ColorRD.White, ref bf.natjh);
                     }
                 }
                 else
@@ -402,7 +401,7 @@ namespace ElvaRo.WinForms.Charting
                         }
                         else if (bf.m_enumGradientFillType == GradientFill.Linear)
                         {
-                            m_rd.xwzgw(new global::ElvaRo.RenderingDefinitions.PointFloat(focusPoint.X, focusPoint.Y), center1, width, height, (float)teta, bf.natja, bf.natjg, ref bf.natjf);
+                            m_rd.MakeRectangle(new global::ElvaRo.RenderingDefinitions.PointFloat(focusPoint.X, focusPoint.Y), center1, width, height, (float)teta, bf.natja, bf.natjg, ref bf.natjf);
                         }
                         else
                         {
@@ -448,11 +447,11 @@ namespace ElvaRo.WinForms.Charting
                         // only valid for an axis-aligned angle with a centred focus.
                         if ((angle % 90) == 0 && focus1.X == 0.5 && focus1.Y == 0.5)
                         {
-                            m_rd.xwzgw(rect, angle, bf.natja, bf.natja, ref bf.natjf);
+                            m_rd.MakeRectangle(rect, angle, bf.natja, bf.natja, ref bf.natjf);
                         }
                         else
                         {
-                            m_rd.xwzgw(new global::ElvaRo.RenderingDefinitions.PointFloat(focusPoint.X, focusPoint.Y), center1, rectW, rectH, (float)angle, bf.natja, bf.natja, ref bf.natjf);
+                            m_rd.MakeRectangle(new global::ElvaRo.RenderingDefinitions.PointFloat(focusPoint.X, focusPoint.Y), center1, rectW, rectH, (float)angle, bf.natja, bf.natja, ref bf.natjf);
                         }
                         break;
                     }
@@ -460,7 +459,7 @@ namespace ElvaRo.WinForms.Charting
 
             if (bf.natjf != null)
             {
-                m_rd.xwzdk(bf.natjf);
+                m_rd.DrawWithDrawData(bf.natjf);
             }
 
             // Closes the mask pass opened at the start of the method; both must stay paired.
@@ -505,11 +504,11 @@ namespace ElvaRo.WinForms.Charting
                 {
                     if ((angle % 90) == 0)
                     {
-                        m_rd.xwzgw(rect, angle, global::ElvaRo.RenderingDefinitions.ColorRD.White, global::ElvaRo.RenderingDefinitions.ColorRD.White, ref bf.natjh);
+                        m_rd.MakeRectangle(rect, angle, global::ElvaRo.RenderingDefinitions.ColorRD.White, global::ElvaRo.RenderingDefinitions.ColorRD.White, ref bf.natjh);
                     }
                     else
                     {
-                        m_rd.xwzgw(focus, center, rectW, rectH, (float)angle, global::ElvaRo.RenderingDefinitions.ColorRD.White, global::ElvaRo.RenderingDefinitions.ColorRD.White, ref bf.natjh);
+                        m_rd.MakeRectangle(focus, center, rectW, rectH, (float)angle, global::ElvaRo.RenderingDefinitions.ColorRD.White, global::ElvaRo.RenderingDefinitions.ColorRD.White, ref bf.natjh);
                     }
                 }
                 else
@@ -617,7 +616,7 @@ namespace ElvaRo.WinForms.Charting
                         }
                         else if (bf.m_enumGradientFillType == GradientFill.Linear)
                         {
-                            m_rd.xwzgw(temp, center, width, height, (float)teta, bf.natja, bf.natjg, ref bf.natjf);
+                            m_rd.MakeRectangle(temp, center, width, height, (float)teta, bf.natja, bf.natjg, ref bf.natjf);
                         }
                         else
                         {
@@ -659,12 +658,12 @@ namespace ElvaRo.WinForms.Charting
                     {
                         if ((angle % 90) == 0)
                         {
-                            m_rd.xwzgw(rect, angle, bf.natja, bf.natja, ref bf.natjf);
+                            m_rd.MakeRectangle(rect, angle, bf.natja, bf.natja, ref bf.natjf);
                         }
                         else
                         {
                             var temp = new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f);
-                            m_rd.xwzgw(temp, center, rectW, rectH, (float)angle, bf.natja, bf.natja, ref bf.natjf);
+                            m_rd.MakeRectangle(temp, center, rectW, rectH, (float)angle, bf.natja, bf.natja, ref bf.natjf);
                         }
                         break;
                     }
@@ -672,7 +671,7 @@ namespace ElvaRo.WinForms.Charting
 
             if (bf.natjf != null)
             {
-                m_rd.xwzdk(bf.natjf);
+                m_rd.DrawWithDrawData(bf.natjf);
             }
 
             if (bSizeTariConvert)
@@ -770,13 +769,13 @@ namespace ElvaRo.WinForms.Charting
                         {
                             if (reinitResources)
                             {
-                                global::gtanv.cfdum(ref evtMark.natpf);
+                                global::DrawData.cfdum(ref evtMark.natpf);
                             }
                             else
                             {
                                 if (evtMark.natpf != null)
                                 {
-                                    evtMark.natpf.nsotu();
+                                    evtMark.natpf.MarkVertexDataDirty();
                                 }
                             }
                         }
@@ -809,24 +808,24 @@ namespace ElvaRo.WinForms.Charting
                 }
                 if (m_cachedBrush1 != null)
                 {
-                    global::gtanv.cfdum(ref m_cachedBrush1);
+                    global::DrawData.cfdum(ref m_cachedBrush1);
                 }
                 if (m_cachedBrush2 != null)
                 {
-                    global::gtanv.cfdum(ref m_cachedBrush2);
+                    global::DrawData.cfdum(ref m_cachedBrush2);
                 }
             }
 
             // Background fill and resource are freed even when no rendering engine exists.
             if (m_fillBackground != null)
             {
-                global::gtanv.cfdum(ref m_fillBackground.natjf);
-                global::gtanv.cfdum(ref m_fillBackground.natjh);
+                global::DrawData.cfdum(ref m_fillBackground.natjf);
+                global::DrawData.cfdum(ref m_fillBackground.natjh);
             }
 
             if (m_backgroundResource != null)
             {
-                global::gtanv.cfdum(ref m_backgroundResource);
+                global::DrawData.cfdum(ref m_backgroundResource);
             }
 
         }
@@ -957,7 +956,7 @@ namespace ElvaRo.WinForms.Charting
             points[1].Y = 200f;
             points[2].X = 202;
             points[2].Y = 202;
-            m_rd.xwzcv(points, 1f, global::gtarz.wsovu, 1, global::gtasa.bvras, global::ElvaRo.RenderingDefinitions.ColorRD.Black.ivhfw(), global::gtasd.nkutq);
+            m_rd.xwzcv(points, 1f, global::LinePattern.Solid, 1, global::LineAntialias.bvras, global::ElvaRo.RenderingDefinitions.ColorRD.Black.ToArgb(), global::gtasd.nkutq);
         }
 
         void AddPointValueTipToCollection(string strText)

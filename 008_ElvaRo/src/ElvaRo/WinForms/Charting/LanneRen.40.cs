@@ -127,7 +127,7 @@ namespace ElvaRo.WinForms.Charting
                 {
                     int rectCount = series.nauan.fbhix.Count;
                     series.natkq.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
-                    gtawc clipArea = null;
+                    DrawDataGdi clipArea = null;
                     if (series.m_aClipAreas != null)
                     {
                         // The clip area is built from the series clip areas within the current X
@@ -164,7 +164,7 @@ namespace ElvaRo.WinForms.Charting
                         }
 
                         // The shadow colour natja is passed for all three colour arguments.
-                        gtawc shadowData = lmtlq.dyclj(shadowRects, series.m_shadow.natja, series.m_shadow.natja, gtars.bouhj, 0f, series.m_shadow.natja);
+                        DrawDataGdi shadowData = lmtlq.dyclj(shadowRects, series.m_shadow.natja, series.m_shadow.natja, Direction.None, 0f, series.m_shadow.natja);
                         RectangleRD shadowClip;
                         // Shadows use the segment clip only for the Stacked layout. Fills and
                         // labels below also use it for Segmented.
@@ -210,7 +210,7 @@ namespace ElvaRo.WinForms.Charting
                 // These five lists are parallel. Entry i in each belongs to the same deferred
                 // label. The non-text lists are appended at one point and deferredTexts at
                 // another, both only when deferLabel is true, so their counts stay equal.
-                List<List<gtatd>> deferredTexts = new List<List<gtatd>>();
+                List<List<BatchTextDrawItem>> deferredTexts = new List<List<BatchTextDrawItem>>();
                 List<BarSeries> deferredSeries = new List<BarSeries>();
                 List<RectangleRD> deferredBounds = new List<RectangleRD>();
                 List<RectangleRD> deferredClips = new List<RectangleRD>();
@@ -223,7 +223,7 @@ namespace ElvaRo.WinForms.Charting
                     // series in seriesList has natkq == axisY, so it equals the segment of this Y
                     // axis.
                     series.natkq.GetGraphSegmentTopAndHeight(out seriesTop, out segmentHeight);
-                    gtawc clipArea = null;
+                    DrawDataGdi clipArea = null;
                     if (series.m_aClipAreas != null)
                     {
                         clipArea = ibjbf(series, axisX.m_dMinimum, axisX.m_dMaximum, seriesTop, segmentHeight);
@@ -558,15 +558,15 @@ namespace ElvaRo.WinForms.Charting
                             restoreClip = lmtlq.dyckz();
                         }
 
-                        List<gtatd> textItems = new List<gtatd>();
+                        List<BatchTextDrawItem> textItems = new List<BatchTextDrawItem>();
                         // The label font is natjb with hhwhs scaled by 0.9. For example, 10
                         // becomes 9.
-                        gtato labelFont = new gtato(series.m_labelStyle.natjb, series.m_labelStyle.natjb.hhwhs * 0.9f);
+                        gtato labelFont = new gtato(series.m_labelStyle.natjb, series.m_labelStyle.natjb.Size * 0.9f);
                         // natzp is replaced by the measured text size for the bounds computation.
                         // It is put back after the label is queued or drawn.
                         RectangleRD savedBoundingRect = series.m_labelStyle.natzp;
                         series.m_labelStyle.natzp = lmtgt(series.m_aValues[labelIndex].Text, labelFont);
-                        gtatd textItem = new gtatd(series, null, series.m_aValues[labelIndex].Text, new PointFloat(labelX, labelY), labelFont, series.m_labelStyle.natja, (gtart)horizontalAlign, (gtart)verticalAlign, series.m_labelStyle.m_dAngle, ref series.m_labelStyle.natzp, false);
+                        BatchTextDrawItem textItem = new BatchTextDrawItem(series, null, series.m_aValues[labelIndex].Text, new PointFloat(labelX, labelY), labelFont, series.m_labelStyle.natja, (gtart)horizontalAlign, (gtart)verticalAlign, series.m_labelStyle.m_dAngle, ref series.m_labelStyle.natzp, false);
                         textItem.osovb = lmtgt(series.m_aValues[labelIndex].Text, labelFont);
                         PointFloat labelCenter = ibimb(textItem, lmtgt);
                         // The bounds are natzp's size centred on the point that ibimb returns.
@@ -677,7 +677,7 @@ namespace ElvaRo.WinForms.Charting
                     }
 
                     RectangleRD labelBounds = deferredBounds[deferredIndex];
-                    List<gtatd> textItems = deferredTexts[deferredIndex];
+                    List<BatchTextDrawItem> textItems = deferredTexts[deferredIndex];
                     bool restore = deferredRestoreClip[deferredIndex];
                     RectangleRD restoreClip = deferredClips[deferredIndex];
                     if (series.m_bLimitYToStackSegment && (yAxesLayout == YAxesLayout.Stacked || yAxesLayout == YAxesLayout.Segmented))

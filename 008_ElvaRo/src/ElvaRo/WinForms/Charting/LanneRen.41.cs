@@ -233,7 +233,7 @@ namespace ElvaRo.WinForms.Charting
                                         ExtensionsElvaRo.ToPenAlignment(deya_constantLine.m_lineStyle.m_enumPattern),
                                         deya_constantLine.m_lineStyle.m_iPatternScale,
                                         (AntiAliasing)deya_constantLine.m_lineStyle.m_enumAntiAliasing,
-                                        deya_constantLine.m_lineStyle.natja.ivhfx(lerm_color, 50.0).ivhfw(),
+                                        deya_constantLine.m_lineStyle.natja.ivhfx(lerm_color, 50.0).ToArgb(),
                                         deya_constantLine.m_lineStyle.natjn,
                                         true, false);
                                 } else {
@@ -245,7 +245,7 @@ namespace ElvaRo.WinForms.Charting
                                         ExtensionsElvaRo.ToPenAlignment(deya_constantLine.m_lineStyle.m_enumPattern),
                                         deya_constantLine.m_lineStyle.m_iPatternScale,
                                         (AntiAliasing)deya_constantLine.m_lineStyle.m_enumAntiAliasing,
-                                        deya_constantLine.m_lineStyle.natja.ivhfw(),
+                                        deya_constantLine.m_lineStyle.natja.ToArgb(),
                                         deya_constantLine.m_lineStyle.natjn,
                                         true, false);
                                 }
@@ -301,7 +301,7 @@ namespace ElvaRo.WinForms.Charting
                                         dewm_graphSegmentHeight);
                                     lmtlq.ClipRegion_Subtract(r2d);
                                     lmtlq.ClipRegion_End();
-                                    RoutinesBase.cfduk(r2d);
+                                    RoutinesBase.Dispose(r2d);
                                 }
 
                                 lmtlq.ClipRegion_SetClipRectangle(clipRect);

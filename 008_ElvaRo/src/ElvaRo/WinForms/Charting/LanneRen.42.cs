@@ -212,7 +212,7 @@ namespace ElvaRo.WinForms.Charting
 
             // Save the active bitmap and frame position so the renderer can be put back after the
             // off-screen pass. The branch at the end of the method depends on these values.
-            Int32 iRenderingBitmapOld = m_rd.xwzei();
+            Int32 iRenderingBitmapOld = m_rd.GetRenderTarget();
             PointInt iPointOld = m_rd.FramePos(iRenderingBitmapOld);
 
             int iRenderingBitmap = m_rd.GetBitmapID(width, height);
@@ -229,7 +229,7 @@ namespace ElvaRo.WinForms.Charting
             ColorRD colorRd = new ColorRD(0, 0, 0, 0);
             m_rd.ClearBitmap(colorRd, 0);
 
-            m_rd.xwzic(m_viewXY.natrc);
+            m_rd.SetClipRect(m_viewXY.natrc);
             // Drop cached draw data so each series rebuilds it for the new target bitmap.
             foreach (Charting.SeriesXY.IntensitySeriesBase _intSeries in _intensitySeriesListOfAxisX)
                 _intSeries.FreeDrawData(false);
@@ -261,7 +261,7 @@ namespace ElvaRo.WinForms.Charting
                 _intSeries.natkq.navdt = false; //add! highlight of point won't be removed otherwise
             }
 
-            global::gtanv.cfdum(ref lmtke);
+            global::DrawData.cfdum(ref lmtke);
 
             ibiwu(axisX, dX, dY, iIntensityPoint, dIntensity, iIValueIndex, bDrawIntensityMarker, true);
 
@@ -274,7 +274,7 @@ namespace ElvaRo.WinForms.Charting
                 m_rd.FlipGL5Enabled(true, false);
 
 
-            Bitmap _bmp = global::gtanp.ujcmr(m_rd.xwzan(iRenderingBitmap));
+            Bitmap _bmp = global::BitmapDataWinForms.ujcmr(m_rd.xwzan(iRenderingBitmap));
 
             //need to crop 1px on top and left to make "margins" same as in "normal renderer"
             RectangleRD rectClip = new RectangleRD((m_viewXY.m_iMarginLeft + 1), (m_viewXY.m_iMarginTop + 1),

@@ -8,6 +8,7 @@ using System.Windows.Forms;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WinForms.Charting.Annotations;
 using ElvaRo.WinForms.Charting.Maps;
+using ElvaRo.RenderingEngine;
 
 namespace ElvaRo.WinForms.Charting
 {
@@ -49,7 +50,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 
 			m_rd.xwzdf(lmtey, textPosition, lmtez,
-				lmtfa, gtart.dsjjm, gtart.dsjjn);
+				lmtfa, gtart.dsjjm, gtart.Far);
 		}
 
 		/// <summary>
@@ -150,7 +151,7 @@ namespace ElvaRo.WinForms.Charting
 
 			var textColor = ColorRD.FromArgb(220, ColorRD.LightGreen);
 
-			m_rd.xwzdf(text, textPosition, lmtex, textColor, gtart.dsjjn, gtart.dsjjn);
+			m_rd.xwzdf(text, textPosition, lmtex, textColor, gtart.Far, gtart.Far);
 
 		}
 
@@ -223,16 +224,16 @@ namespace ElvaRo.WinForms.Charting
 		/// xwzck, and every xwzdr(true) is matched by xwzdr(false). Keep these pairs balanced when
 		/// adding steps.
 		/// </summary>
-		private void ibiit(AnnotationBase annotation, List<gtatd> layerItems)
+		private void ibiit(AnnotationBase annotation, List<BatchTextDrawItem> layerItems)
 		{
-			gtanv arrowStartPath = annotation.navel;
-			gtanv arrowEndPath = annotation.naven;
-			gtanv borderPath = annotation.naujt;
-			gtanv cornerPath = annotation.navep;
-			gtanv fillPath = annotation.naujr;
-			gtanv firstHandlePath = annotation.navez;
-			gtanv centerHandlePath = annotation.navev;
-			gtanv lastHandlePath = annotation.navex;
+			DrawData arrowStartPath = annotation.navel;
+			DrawData arrowEndPath = annotation.naven;
+			DrawData borderPath = annotation.naujt;
+			DrawData cornerPath = annotation.navep;
+			DrawData fillPath = annotation.naujr;
+			DrawData firstHandlePath = annotation.navez;
+			DrawData centerHandlePath = annotation.navev;
+			DrawData lastHandlePath = annotation.navex;
 			var handlePaths = annotation.navet;
 			var center = annotation.navgj;
 			var size = annotation.navgl;
@@ -246,12 +247,12 @@ namespace ElvaRo.WinForms.Charting
 			bool drawFill = fillPath != null && annotation.pablr();
 
 			var pathShadow = annotation.naver;
-			gtanv arrowPath;
+			DrawData arrowPath;
 			if (annotation.m_shadow.m_bVisible && pathShadow != null &&
 				annotation.m_style != AnnotationStyle.Arrow)
 			{
 				if (!drawBorder)
-					m_rd.xwzdr(true);
+					m_rd.EnableAntiAlias(true);
 
 				m_rd.xwzau(lmtfs, 0);
 				m_rd.xwzcs(pathShadow);
@@ -271,7 +272,7 @@ namespace ElvaRo.WinForms.Charting
 					ColorRD.Transparent, ColorRD.Transparent, true, false);
 
 				m_rd.xwzck();
-				m_rd.xwzdr(false);
+				m_rd.EnableAntiAlias(false);
 				shadowFill.Dispose();
 			}
 
@@ -282,7 +283,7 @@ namespace ElvaRo.WinForms.Charting
 					LineAntialias.None);
 
 				if (arrowAntialiased)
-					m_rd.xwzdr(true);
+					m_rd.EnableAntiAlias(true);
 
 				// When a fill will be drawn, the arrow is drawn inside a clip set up from lmtke
 				// and fillPath.
@@ -293,18 +294,18 @@ namespace ElvaRo.WinForms.Charting
 					m_rd.xwzat(fillPath);
 				}
 
-				m_rd.xwzdk(arrowPath);
+				m_rd.DrawWithDrawData(arrowPath);
 
 				if (arrowStartPath != null)
-					m_rd.xwzdk(arrowStartPath);
+					m_rd.DrawWithDrawData(arrowStartPath);
 				if (arrowEndPath != null)
-					m_rd.xwzdk(arrowEndPath);
+					m_rd.DrawWithDrawData(arrowEndPath);
 
 				if (drawFill)
 					m_rd.xwzck();
 
 				if (arrowAntialiased)
-					m_rd.xwzdr(false);
+					m_rd.EnableAntiAlias(false);
 			}
 
 			if (drawFill)
@@ -314,7 +315,7 @@ namespace ElvaRo.WinForms.Charting
 					LineAntialias.Normal) ||
 					annotation.m_fill.m_bitmapSmoothingFilter != ChartSmoothing.None)
 				{
-					m_rd.xwzdr(true);
+					m_rd.EnableAntiAlias(true);
 				}
 
 				m_rd.xwzau(lmtfs, 0);
@@ -333,7 +334,7 @@ namespace ElvaRo.WinForms.Charting
 				if (!drawBorder || annotation.m_fill.m_bitmapSmoothingFilter ==
 					ChartSmoothing.None)
 				{
-					m_rd.xwzdr(false);
+					m_rd.EnableAntiAlias(false);
 				}
 
 				var fillBounds = new RectangleRD(
@@ -388,13 +389,13 @@ namespace ElvaRo.WinForms.Charting
 				bool borderAntialiased = (annotation.m_lineStyleBorder.m_enumAntiAliasing !=
 					LineAntialias.None);
 				if (borderAntialiased)
-					m_rd.xwzdr(true);
+					m_rd.EnableAntiAlias(true);
 
 				ibiiu(0, annotation, borderPath);
 				borderPath = null;
 
 				if (borderAntialiased)
-					m_rd.xwzdr(false);
+					m_rd.EnableAntiAlias(false);
 			}
 
 			if (annotation.m_textStyle.m_bVisible)
@@ -410,13 +411,13 @@ namespace ElvaRo.WinForms.Charting
 
 			if (annotation.natjs || annotation.navfn != 0)
 			{
-				m_rd.xwzdr(true);
+				m_rd.EnableAntiAlias(true);
 				if (firstHandlePath != null)
 					ibiiw(annotation, ref firstHandlePath, 50);
 				ibiiv(annotation, ref centerHandlePath, handlePaths, 50);
 				if (lastHandlePath != null)
 					ibiix(annotation, ref lastHandlePath, 50);
-				m_rd.xwzdr(false);
+				m_rd.EnableAntiAlias(false);
 			}
 		}
 
@@ -425,8 +426,8 @@ namespace ElvaRo.WinForms.Charting
 		/// filling m_fillBorder, in the border color, clipped to the path. boundsIndex 0 selects
 		/// navge, and any other value selects navgf.
 		/// </summary>
-		private void ibiiu(int boundsIndex, AnnotationBase annotation, gtanv path,
-			gtanv clipPath = null)
+		private void ibiiu(int boundsIndex, AnnotationBase annotation, DrawData path,
+			DrawData clipPath = null)
 		{
 			if (annotation.m_lineStyleBorder.natja.A == 255)
 			{
@@ -436,7 +437,7 @@ namespace ElvaRo.WinForms.Charting
 					m_rd.xwzcs(path);
 					m_rd.xwzat(clipPath);
 				}
-				m_rd.xwzdk(path);
+				m_rd.DrawWithDrawData(path);
 				if (clipPath != null)
 					m_rd.xwzck();
 			}
@@ -469,12 +470,12 @@ namespace ElvaRo.WinForms.Charting
 		/// only for the handle that is hovered or selected, and it is disposed after drawing. When
 		/// no highlight is drawn, the caller's path reference is set to null.
 		/// </summary>
-		private void ibiiv(AnnotationBase annotation, ref gtanv path,
-			gtanv[] paths, double width)
+		private void ibiiv(AnnotationBase annotation, ref DrawData path,
+			DrawData[] paths, double width)
 		{
 			if (path != null)
 			{
-				gtanv highlightPath = null;
+				DrawData highlightPath = null;
 				if (annotation.navfj == AnnotationBase.shtrq.hkqpt ||
 					annotation.navfn == AnnotationBase.shtrr.ludno)
 				{
@@ -489,12 +490,12 @@ namespace ElvaRo.WinForms.Charting
 
 				if (highlightPath != null)
 				{
-					m_rd.xwzdk(highlightPath);
-					gtanv.cfduk(highlightPath);
+					m_rd.DrawWithDrawData(highlightPath);
+					DrawData.Dispose(highlightPath);
 				}
 				else
 				{
-					m_rd.xwzdk(path);
+					m_rd.DrawWithDrawData(path);
 					path = null;
 				}
 			}
@@ -502,9 +503,9 @@ namespace ElvaRo.WinForms.Charting
 			if (paths != null)
 			{
 				int index = 0;
-				foreach (gtanv item in paths)
+				foreach (DrawData item in paths)
 				{
-					gtanv highlightPath = null;
+					DrawData highlightPath = null;
 					// hkqps highlights every handle. Otherwise only the handle at index navfl is
 					// highlighted, and only under ludnn.
 					if (annotation.navfj == AnnotationBase.shtrq.hkqps ||
@@ -522,21 +523,21 @@ namespace ElvaRo.WinForms.Charting
 
 					if (highlightPath != null)
 					{
-						m_rd.xwzdk(highlightPath);
+						m_rd.DrawWithDrawData(highlightPath);
 						highlightPath.Dispose();
 					}
 					else
-						m_rd.xwzdk(item);
+						m_rd.DrawWithDrawData(item);
 
 					index++;
 				}
 			}
 		}
 
-		private void ibiiw(AnnotationBase annotation, ref gtanv path,
+		private void ibiiw(AnnotationBase annotation, ref DrawData path,
 			double width)
 		{
-			gtanv highlightPath = null;
+			DrawData highlightPath = null;
 			if (annotation.navfj == AnnotationBase.shtrq.hkqpu ||
 				annotation.navfn == AnnotationBase.shtrr.ludnp)
 			{
@@ -551,17 +552,17 @@ namespace ElvaRo.WinForms.Charting
 
 			if (highlightPath != null)
 			{
-				m_rd.xwzdk(highlightPath);
-				gtanv.cfduk(highlightPath);
+				m_rd.DrawWithDrawData(highlightPath);
+				DrawData.Dispose(highlightPath);
 			}
 			else
-				m_rd.xwzdk(path);
+				m_rd.DrawWithDrawData(path);
 		}
 
-		private void ibiix(AnnotationBase annotation, ref gtanv path,
+		private void ibiix(AnnotationBase annotation, ref DrawData path,
 			double width)
 		{
-			gtanv highlightPath = null;
+			DrawData highlightPath = null;
 			if (annotation.navfj == AnnotationBase.shtrq.hkqpr ||
 				annotation.navfn == AnnotationBase.shtrr.ludnm)
 			{
@@ -576,11 +577,11 @@ namespace ElvaRo.WinForms.Charting
 
 			if (highlightPath != null)
 			{
-				m_rd.xwzdk(highlightPath);
-				gtanv.cfduk(highlightPath);
+				m_rd.DrawWithDrawData(highlightPath);
+				DrawData.Dispose(highlightPath);
 			}
 			else
-				m_rd.xwzdk(path);
+				m_rd.DrawWithDrawData(path);
 		}
 		#endregion
 

@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.Views.View3D;
+using ElvaRo.RenderingDefinitions;
 
 namespace ElvaRo.WinForms.Charting
 {
@@ -78,12 +79,12 @@ namespace ElvaRo.WinForms.Charting
             ChartTools.whyoj(ref view.m_wallBottom.m_colorWallGridDim1UI, gridColorA, ref view.m_wallBottom.natzh);
         }
 
-        internal RenderingDefinitions.PointFloat ibimb(gtatd label, dgjsu measureText)
+        internal RenderingDefinitions.PointFloat ibimb(BatchTextDrawItem label, dgjsu measureText)
         {
             // The text is measured only while the stored rectangle is empty.
             if (label.osovb == RenderingDefinitions.RectangleRD.Empty)
             {
-                label.osovb = measureText(label.osouu, label.osouw);
+                label.osovb = measureText(label.m_strText, label.m_font);
             }
 
             RenderingDefinitions.PointFloat position;
@@ -91,23 +92,23 @@ namespace ElvaRo.WinForms.Charting
             // puts the far edge on osouv, dsjjn the near edge, and any other value keeps the
             // centre on osouv. Example: anchor X 100 and width 40 give 80 for dsjjl and 120 for
             // dsjjn.
-            if (label.osova == 0)
+            if (label.m_dAngle == 0)
             {
-                position = new RenderingDefinitions.PointFloat(label.osouv.X, label.osouv.Y);
+                position = new RenderingDefinitions.PointFloat(label.m_pnLocation.X, label.m_pnLocation.Y);
 
-                if (label.osouy == gtart.dsjjl)
+                if (label.m_enumHorizontalAlign == gtart.dsjjl)
                 {
                     position.X -= label.osovb.Width / 2;
                 }
-                else if (label.osouy == gtart.dsjjn)
+                else if (label.m_enumHorizontalAlign == gtart.Far)
                 {
                     position.X += label.osovb.Width / 2;
                 }
-                if (label.osouz == gtart.dsjjl)
+                if (label.m_enumVerticalAlign == gtart.dsjjl)
                 {
                     position.Y -= label.osovb.Height / 2;
                 }
-                else if (label.osouz == gtart.dsjjn)
+                else if (label.m_enumVerticalAlign == gtart.Far)
                 {
                     position.Y += label.osovb.Height / 2;
                 }
@@ -119,7 +120,7 @@ namespace ElvaRo.WinForms.Charting
 
             // Degrees are negated and converted to radians. The box corners below are built around
             // the origin, so they turn about the label centre.
-            SharpDX.Matrix rotation = SharpDX.Matrix.RotationZ((float)((Math.PI / 180.0f) * (-label.osova)));
+            SharpDX.Matrix rotation = SharpDX.Matrix.RotationZ((float)((Math.PI / 180.0f) * (-label.m_dAngle)));
 
             int cornerCount = 4;
             SharpDX.Vector2[] corners = new SharpDX.Vector2[cornerCount];
@@ -162,25 +163,25 @@ namespace ElvaRo.WinForms.Charting
 
             float offsetX, offsetY;
             offsetX = offsetY = 0;
-            if (label.osouy == gtart.dsjjl)
+            if (label.m_enumHorizontalAlign == gtart.dsjjl)
             {
                 offsetX = -maxX;
             }
-            else if (label.osouy == gtart.dsjjn)
+            else if (label.m_enumHorizontalAlign == gtart.Far)
             {
                 offsetX = -minX;
             }
 
-            if (label.osouz == gtart.dsjjl)
+            if (label.m_enumVerticalAlign == gtart.dsjjl)
             {
                 offsetY = -maxY;
             }
-            else if (label.osouz == gtart.dsjjn)
+            else if (label.m_enumVerticalAlign == gtart.Far)
             {
                 offsetY = -minY;
             }
 
-            return new RenderingDefinitions.PointFloat(label.osouv.X + offsetX, label.osouv.Y + offsetY);
+            return new RenderingDefinitions.PointFloat(label.m_pnLocation.X + offsetX, label.m_pnLocation.Y + offsetY);
         }
 
         /// <summary>

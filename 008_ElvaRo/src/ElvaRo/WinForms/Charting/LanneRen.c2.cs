@@ -302,12 +302,12 @@ namespace ElvaRo.WinForms.Charting
             
 			for (int i = 0; i < count; i++)
 			{
-				m_rd.xwzcf(global::gtbbp.ljpln(83716) + i.ToString() + global::gtbbp.ljpln(83809), (float)palette.natmd[i].m_dMaxValue);
-				m_rd.xwzcf<SharpDX.Mathematics.Interop.RawColor4>(global::gtbbp.ljpln(83815) + i.ToString() + global::gtbbp.ljpln(83809), global::gtatt.asgdw(palette.natmd[i].natja));
+				m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(83716) + i.ToString() + global::gtbbp.ljpln(83809), (float)palette.natmd[i].m_dMaxValue);
+				m_rd.CurrentEffectSetValue<SharpDX.Mathematics.Interop.RawColor4>(global::gtbbp.ljpln(83815) + i.ToString() + global::gtbbp.ljpln(83809), global::gtatt.asgdw(palette.natmd[i].natja));
 				stepCount++;
 			}
 			// The step count is sent after all steps, then xwzbs is called once.
-			m_rd.xwzcf(global::gtbbp.ljpln(83805), stepCount);
+			m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(83805), stepCount);
 			m_rd.xwzbs();
 		}
 
@@ -346,20 +346,20 @@ namespace ElvaRo.WinForms.Charting
 				int count = series.m_palette.natmd.Count;
 				for (int i = 0; i < count; i++)
 				{
-					m_rd.xwzcf(global::gtbbp.ljpln(83642) + i.ToString() + global::gtbbp.ljpln(83607), (float)series.m_palette.natmd[i].m_dMaxValue);
-					m_rd.xwzcf<SharpDX.Mathematics.Interop.RawColor4>(global::gtbbp.ljpln(83605) + i.ToString() + global::gtbbp.ljpln(83607), global::gtatt.asgdw(series.m_palette.natmd[i].natja));
+					m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(83642) + i.ToString() + global::gtbbp.ljpln(83607), (float)series.m_palette.natmd[i].m_dMaxValue);
+					m_rd.CurrentEffectSetValue<SharpDX.Mathematics.Interop.RawColor4>(global::gtbbp.ljpln(83605) + i.ToString() + global::gtbbp.ljpln(83607), global::gtatt.asgdw(series.m_palette.natmd[i].natja));
 					stepCount++;
 				}
-				m_rd.xwzcf(global::gtbbp.ljpln(83699), stepCount);
+				m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(83699), stepCount);
 			}
 		}
 
-		private void RenderSeries3D(out List<gtatd> renderItems,  int effectFlag0,  int effectFlag1,  int effectFlag2)
+		private void RenderSeries3D(out List<BatchTextDrawItem> renderItems,  int effectFlag0,  int effectFlag1,  int effectFlag2)
 		{
 			List<SeriesBase3D> list = m_view3D.GetAll3DSeries();
-			renderItems = new List<gtatd>();
+			renderItems = new List<BatchTextDrawItem>();
 			RDLight3DList lights = ibios(m_view3D);
-			m_rd.xwzim<gtarj>(gtaqz.kexvo, gtarj.techg);
+			m_rd.xwzim<ZBufferType>(gtaqz.ZEnable, ZBufferType.UseZBuffer);
 			m_rd.xwzim<gtarh>(gtaqz.kexyd, gtarh.kmmkt);
 
             List<BarSeries3D> list2;
@@ -374,16 +374,16 @@ namespace ElvaRo.WinForms.Charting
                     m_rd.xwzbx(null);
                     if (lmtji)
                     {
-                        m_rd.xwzim<gtarb>(gtaqz.kexvw, gtarb.dlhnm);
+                        m_rd.xwzim<gtarb>(gtaqz.CullMode, gtarb.dlhnm);
                     }
-                    m_rd.xwzim<gtarj>(gtaqz.kexvo, gtarj.techg);
+                    m_rd.xwzim<ZBufferType>(gtaqz.ZEnable, ZBufferType.UseZBuffer);
                     ibiox(false);
-                    List<gtatd> list3 = new List<gtatd>();
+                    List<BatchTextDrawItem> list3 = new List<BatchTextDrawItem>();
                     ibipw(series3DBase as PointLineSeries3D, out list3, effectFlag0, effectFlag1, effectFlag2);
                     renderItems.AddRange(list3);
                     if (lmtji)
                     {
-                        m_rd.xwzim<gtarb>(gtaqz.kexvw, gtarb.dlhno);
+                        m_rd.xwzim<gtarb>(gtaqz.CullMode, gtarb.dlhno);
                     }
                 }
                 else if (series3DBase is SurfaceSeries3DBase)
@@ -396,21 +396,21 @@ namespace ElvaRo.WinForms.Charting
                         if (m_rd.xwzbv())
                         {
                             m_rd.xwzbw(global::gtbbp.ljpln(83688));
-                            m_rd.xwzcf(global::gtbbp.ljpln(83668), m_view3D.m_camera.natuo);
-                            m_rd.xwzcf(global::gtbbp.ljpln(83656), m_view3D.m_camera.natug);
-                            m_rd.xwzcf(global::gtbbp.ljpln(83508), 0);
+                            m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(83668), m_view3D.m_camera.natuo);
+                            m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(83656), m_view3D.m_camera.natug);
+                            m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(83508), 0);
                             // Sends negative half dimensions; for example, a width of 200 sends
                             // -100.
-                            m_rd.xwzcf(global::gtbbp.ljpln(83488), (float)(-m_view3D.m_dimensions.m_dWidth / 2.0));
-                            m_rd.xwzcf(global::gtbbp.ljpln(83493), (float)(-m_view3D.m_dimensions.m_dHeight / 2.0));
-                            m_rd.xwzcf(global::gtbbp.ljpln(83502), (float)(-m_view3D.m_dimensions.m_dDepth / 2.0));
-                            m_rd.xwzcf(global::gtbbp.ljpln(83475), lmtji ? 1 : 0);
+                            m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(83488), (float)(-m_view3D.m_dimensions.m_dWidth / 2.0));
+                            m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(83493), (float)(-m_view3D.m_dimensions.m_dHeight / 2.0));
+                            m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(83502), (float)(-m_view3D.m_dimensions.m_dDepth / 2.0));
+                            m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(83475), lmtji ? 1 : 0);
                             m_rd.xwzbs();
                             ibiow(m_view3D);
                         }
                     }
-                    List<gtatd> list4 = new List<gtatd>();
-                    m_rd.xwzim<gtarb>(gtaqz.kexvw, gtarb.dlhnm);
+                    List<BatchTextDrawItem> list4 = new List<BatchTextDrawItem>();
+                    m_rd.xwzim<gtarb>(gtaqz.CullMode, gtarb.dlhnm);
                     // If there is still no effect, a ShaderModel3NotSupported message is raised
                     // and lights, view and projection are set directly.
                     if (!m_rd.xwzbv())
@@ -423,20 +423,20 @@ namespace ElvaRo.WinForms.Charting
                     SurfaceSeries3DBase surfaceSeries = series3DBase as SurfaceSeries3DBase;
                     if (surfaceSeries.m_bDisableZTest)
                     {
-                        m_rd.xwzim<gtarj>(gtaqz.kexvo, gtarj.techf);
+                        m_rd.xwzim<ZBufferType>(gtaqz.ZEnable, ZBufferType.techf);
                     }
                     else
                     {
-                        m_rd.xwzim<gtarj>(gtaqz.kexvo, gtarj.techg);
+                        m_rd.xwzim<ZBufferType>(gtaqz.ZEnable, ZBufferType.UseZBuffer);
                     }
                     ibiox(surfaceSeries.m_bSuppressLighting);
                     ibipv(surfaceSeries, out list4);
-                    m_rd.xwzim<gtarb>(gtaqz.kexvw, gtarb.dlhno);
+                    m_rd.xwzim<gtarb>(gtaqz.CullMode, gtarb.dlhno);
                     renderItems.AddRange(list4);
                 }
                 // Restores defaults after every series so each one starts from the same state.
                 ibioj();
-                m_rd.xwzim<gtarj>(gtaqz.kexvo, gtarj.techg);
+                m_rd.xwzim<ZBufferType>(gtaqz.ZEnable, ZBufferType.UseZBuffer);
                 ibiox(false);
             }
             // Bar series are drawn after all other 3D series.
@@ -445,13 +445,13 @@ namespace ElvaRo.WinForms.Charting
             {
                 if (lmtji)
                 {
-                    m_rd.xwzim<gtarb>(gtaqz.kexvw, gtarb.dlhnm);
+                    m_rd.xwzim<gtarb>(gtaqz.CullMode, gtarb.dlhnm);
                 }
                 ibiqf(list2);
                 ibipy(list2);
                 if (lmtji)
                 {
-                    m_rd.xwzim<gtarb>(gtaqz.kexvw, gtarb.dlhno);
+                    m_rd.xwzim<gtarb>(gtaqz.CullMode, gtarb.dlhno);
                 }
             }
         }

@@ -139,7 +139,7 @@ namespace ElvaRo.WinForms.Charting
                             //if club style line drawing is used (LyrLineStyle = null), anti-alias will be parameterized per style
                             if (lyrLineStyle != null)
                             {
-                                m_rd.xwzdr(lyrLineStyle.m_enumAntiAliasing == LineAntialias.Normal);
+                                m_rd.EnableAntiAlias(lyrLineStyle.m_enumAntiAliasing == LineAntialias.Normal);
                             }
                             int lines = mapLines.Length;
                             for (int tt2 = 0; tt2 < lines; tt2++)
@@ -153,17 +153,17 @@ namespace ElvaRo.WinForms.Charting
                                     if (lineLayer.m_lineDrawStyle == ElvaRo.WinForms.Charting.Maps.Map.DrawStyle.Individual)
                                     {
                                         lyrLineStyle = line.m_lineStyle;
-                                        m_rd.xwzdr(lyrLineStyle.m_enumAntiAliasing == LineAntialias.Normal);
+                                        m_rd.EnableAntiAlias(lyrLineStyle.m_enumAntiAliasing == LineAntialias.Normal);
                                     }
 
                                     int c = line.naupl.Length;
                                     for (int tt3 = 0; tt3 < c; tt3++)
                                     {
-                                        m_rd.xwzdk(line.naupl[tt3]);
+                                        m_rd.DrawWithDrawData(line.naupl[tt3]);
                                     }
                                 }
                             }
-                            m_rd.xwzdr(bAntiAlansEnabledSave);
+                            m_rd.EnableAntiAlias(bAntiAlansEnabledSave);
                         }
                     }
                 }//map layer visible
@@ -208,7 +208,7 @@ namespace ElvaRo.WinForms.Charting
                 //Check if graphics engine has image. If not: try to upload
                 if ((mapBackground.natip < 0) || (m_rd.xwzfe(mapBackground.natip)))
                 {
-                    mapBackground.natip = m_rd.xwzbp(mapBackground.nauqz, mapBackground.m_iImageAlpha);
+                    mapBackground.natip = m_rd.CreateTexture(mapBackground.nauqz, mapBackground.m_iImageAlpha);
                 }
 
                 //Actually drawing the background
@@ -248,8 +248,8 @@ namespace ElvaRo.WinForms.Charting
                 // Linear texture filtering is selected only when anti-aliasing is enabled.
                 if (m_renderOptions.m_uiAntiAliasLevel != 0)
                 {
-                    m_rd.xwzip(0, ElvaRo.RenderingDefinitions.SamplerState.MinFilter, ElvaRo.RenderingDefinitions.TextureFilter.Linear);
-                    m_rd.xwzip(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, ElvaRo.RenderingDefinitions.TextureFilter.Linear);
+                    m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MinFilter, ElvaRo.RenderingDefinitions.TextureFilter.Linear);
+                    m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, ElvaRo.RenderingDefinitions.TextureFilter.Linear);
                 }
 
                 // Records whether the engine holds the image after the upload attempt.
@@ -294,9 +294,9 @@ namespace ElvaRo.WinForms.Charting
                         break;
                 }
 
-                m_rd.xwzdr(antiAlias);
+                m_rd.EnableAntiAlias(antiAlias);
                 m_rd.xwzau(lmtfs, 0);
-                region.naurm.nsotu();
+                region.naurm.MarkVertexDataDirty();
                 m_rd.xwzcs(region.naurm);
                 if ((region.naurl != null) && (0 < region.naurl.Length))
                 {
@@ -313,7 +313,7 @@ namespace ElvaRo.WinForms.Charting
 
                 var rLyr = mapLayer as ElvaRo.WinForms.Charting.Maps.RegionLayer;
                 ElvaRo.RenderingDefinitions.RectangleRD rect = new ElvaRo.RenderingDefinitions.RectangleRD(region.DrawMinX, region.DrawMinY, region.DrawMaxX - region.DrawMinX, region.DrawMaxY - region.DrawMinY);
-                m_rd.xwzdr(antiAlias);
+                m_rd.EnableAntiAlias(antiAlias);
 
                 //Set line/fill color per layer type
                 //Fill
@@ -329,11 +329,11 @@ namespace ElvaRo.WinForms.Charting
                         //Individual region settings                        
                         if (region.m_fillArea.natjf != null)
                         {
-                            region.m_fillArea.natjf.nsotu();
+                            region.m_fillArea.natjf.MarkVertexDataDirty();
                         }
                         if (region.m_fillArea.natjh != null)
                         {
-                            region.m_fillArea.natjh.nsotu();
+                            region.m_fillArea.natjh.MarkVertexDataDirty();
                         }
                         ibivn(rect, region.m_fillArea, false);
                     }
@@ -342,11 +342,11 @@ namespace ElvaRo.WinForms.Charting
                         //General settings by map layer type
                         if (layerFill.natjf != null)
                         {
-                            layerFill.natjf.nsotu();
+                            layerFill.natjf.MarkVertexDataDirty();
                         }
                         if (layerFill.natjh != null)
                         {
-                            layerFill.natjh.nsotu();
+                            layerFill.natjh.MarkVertexDataDirty();
                         }
                         ibivn(rect, layerFill, false);
                     }
@@ -360,11 +360,11 @@ namespace ElvaRo.WinForms.Charting
 
                 if (lmtcm.natjf != null)
                 {
-                    lmtcm.natjf.nsotu();
+                    lmtcm.natjf.MarkVertexDataDirty();
                 }
                 if (lmtcm.natjh != null)
                 {
-                    lmtcm.natjh.nsotu();
+                    lmtcm.natjh.MarkVertexDataDirty();
                 }
                 // The highlight fill is drawn only for the hovered region, with highlighting
                 // enabled and highlight passed as true. The layer loop passes false.
@@ -422,29 +422,29 @@ namespace ElvaRo.WinForms.Charting
                 }
 
                 int iLen = region.naurj.Length;
-                m_rd.xwzdr(bAntiAlias);
+                m_rd.EnableAntiAlias(bAntiAlias);
                 // For the hovered region each outline is drawn in the layer option line colour.
                 // xwzaq sets the colour and returns the previous one, which is put back when it
                 // differed. Other layer types keep the lmtcm colour.
                 if (((object)map.nauqh == (object)region) && (map.m_mouseOverHighLight != ElvaRo.WinForms.Charting.Maps.Map.Highlight.None))
                 {
-                    int col = lmtcm.natja.ivhfw();
+                    int col = lmtcm.natja.ToArgb();
                     if (mapLayer.m_layerType == ElvaRo.WinForms.Charting.Maps.MapLayer.LayerType.Lake)
                     {
-                        col = map.m_lakeOptions.m_lineStyle.natja.ivhfw();
+                        col = map.m_lakeOptions.m_lineStyle.natja.ToArgb();
                     }
                     else if (mapLayer.m_layerType == ElvaRo.WinForms.Charting.Maps.MapLayer.LayerType.Land)
                     {
-                        col = map.m_landOptions.m_lineStyle.natja.ivhfw();
+                        col = map.m_landOptions.m_lineStyle.natja.ToArgb();
                     }
                     else if (mapLayer.m_layerType == ElvaRo.WinForms.Charting.Maps.MapLayer.LayerType.Other)
                     {
-                        col = map.m_otherOptions.m_lineStyle.natja.ivhfw();
+                        col = map.m_otherOptions.m_lineStyle.natja.ToArgb();
                     }
                     for (int tt = 0; tt < iLen; tt++)
                     {
                         int col2 = m_rd.xwzaq(region.naurj[tt], col);//color save
-                        m_rd.xwzdk(region.naurj[tt]);
+                        m_rd.DrawWithDrawData(region.naurj[tt]);
                         if (col2 != col)
                         {
                             m_rd.xwzaq(region.naurj[tt], col2);//restore color
@@ -455,7 +455,7 @@ namespace ElvaRo.WinForms.Charting
                 {
                     for (int tt = 0; tt < iLen; tt++)
                     {
-                        m_rd.xwzdk(region.naurj[tt]);
+                        m_rd.DrawWithDrawData(region.naurj[tt]);
                     }
                 }
             }
@@ -494,17 +494,17 @@ namespace ElvaRo.WinForms.Charting
             // Emphasised regions are drawn without anti-aliasing. It is turned back on only if it
             // was on before.
             bool bAntiAliasSName = m_rd.qodet();//enable DX antialiasing
-            m_rd.xwzdr(false);
+            m_rd.EnableAntiAlias(false);
 
             //draw emphasised regions here
             int lstDraw = lmtkb.Count;
             for (int tt = 0; tt < lstDraw; tt++)
             {
-                m_rd.xwzdk(lmtkb[tt]);
+                m_rd.DrawWithDrawData(lmtkb[tt]);
             }
             if (bAntiAliasSName)
             {
-                m_rd.xwzdr(true);
+                m_rd.EnableAntiAlias(true);
             }
 
             //draw labels
@@ -515,8 +515,8 @@ namespace ElvaRo.WinForms.Charting
                 // pass, kept in nauql and nauqm, are drawn again.
                 if (lmtjv)
                 {
-                    map.nauql = new System.Collections.Generic.List<global::gtatd>(a);
-                    map.nauqm = new System.Collections.Generic.List<global::gtatd>(a * 8);
+                    map.nauql = new System.Collections.Generic.List<global::BatchTextDrawItem>(a);
+                    map.nauqm = new System.Collections.Generic.List<global::BatchTextDrawItem>(a * 8);
 
                     System.Collections.Generic.List<ElvaRo.RenderingDefinitions.RectangleRD> lstRectsLabelsProcessed = new System.Collections.Generic.List<ElvaRo.RenderingDefinitions.RectangleRD>(a);
                     System.Collections.Generic.List<double> lstRectsLabelsProcessed_angles = new System.Collections.Generic.List<double>(a);
@@ -528,7 +528,7 @@ namespace ElvaRo.WinForms.Charting
                     // parallel and must each hold at least a entries.
                     for (int t0 = 0; t0 < a; t0++)
                     {
-                        global::gtatd task = lmtjw[t0];
+                        global::BatchTextDrawItem task = lmtjw[t0];
                         ElvaRo.RenderingDefinitions.RectangleRD rect2 = lmtjx[t0];
                         double dAngle = lmtjy[t0];
 
@@ -573,12 +573,12 @@ namespace ElvaRo.WinForms.Charting
             else
             {
                 //Add all labels to the one list!!!
-                System.Collections.Generic.List<global::gtatd> labelTasks2 = new System.Collections.Generic.List<global::gtatd>(a * 8);
+                System.Collections.Generic.List<global::BatchTextDrawItem> labelTasks2 = new System.Collections.Generic.List<global::BatchTextDrawItem>(a * 8);
                 // When overlapping is allowed, every label and its outline are drawn, without
                 // caching.
                 for (int t0 = 0; t0 < a; t0++)
                 {
-                    global::gtatd task = lmtjw[t0];
+                    global::BatchTextDrawItem task = lmtjw[t0];
                     labelTasks2.AddRange(lmtjz[t0].pchmz(task));
                 }
                 if (0 < labelTasks2.Count)
@@ -595,7 +595,7 @@ namespace ElvaRo.WinForms.Charting
             }
 
             // Anti-aliasing is left off on exit, whatever its state on entry.
-            m_rd.xwzdr(false);
+            m_rd.EnableAntiAlias(false);
         }
 
 
@@ -668,7 +668,7 @@ namespace ElvaRo.WinForms.Charting
                 {
                     // save clipping area
                     clipSubTaskPrev = m_rd.xwzea();
-                    m_rd.xwzic(clipRect);
+                    m_rd.SetClipRect(clipRect);
                 }
                 // For ColorOverBitmap the colour is drawn after the bitmap instead of before, so
                 // it lies on top. For the other styles the colour goes first.
@@ -679,7 +679,7 @@ namespace ElvaRo.WinForms.Charting
                 if (clip)
                 {
                     //restore clipping area
-                    m_rd.xwzic(clipSubTaskPrev);
+                    m_rd.SetClipRect(clipSubTaskPrev);
                 }
                 // draw bitmap ?
                 if ((fill.m_enumStyle == RectFillStyle.Bitmap) || (fill.m_enumStyle == RectFillStyle.ColorOverBitmap))
@@ -689,12 +689,12 @@ namespace ElvaRo.WinForms.Charting
                     {
                         // save clipping area
                         clipSubTaskPrev2 = m_rd.xwzea();
-                        m_rd.xwzic(clipRect);
+                        m_rd.SetClipRect(clipRect);
                     }
                     // check engine image existence update if engine is dx
                     if ((fill.m_bitmapFill.natip < 0) || (m_rd.xwzfe(fill.m_bitmapFill.natip)))
                     {
-                        fill.m_bitmapFill.natip = m_rd.xwzbp(fill.m_bitmapFill.natiq, fill.m_bitmapFill.m_iImageAlpha);
+                        fill.m_bitmapFill.natip = m_rd.CreateTexture(fill.m_bitmapFill.natiq, fill.m_bitmapFill.m_iImageAlpha);
                     }
                     //draw
 
@@ -703,8 +703,8 @@ namespace ElvaRo.WinForms.Charting
                     // reset to None after it.
                     if (m_renderOptions.m_uiAntiAliasLevel != 0)
                     {
-                        m_rd.xwzip(0, ElvaRo.RenderingDefinitions.SamplerState.MinFilter, (ElvaRo.RenderingDefinitions.TextureFilter)fill.m_bitmapSmoothingFilter);
-                        m_rd.xwzip(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, (ElvaRo.RenderingDefinitions.TextureFilter)fill.m_bitmapSmoothingFilter);
+                        m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MinFilter, (ElvaRo.RenderingDefinitions.TextureFilter)fill.m_bitmapSmoothingFilter);
+                        m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, (ElvaRo.RenderingDefinitions.TextureFilter)fill.m_bitmapSmoothingFilter);
                     }
 
                     // lmtfh keeps the result of the bitmap draw.
@@ -712,13 +712,13 @@ namespace ElvaRo.WinForms.Charting
 
                     if (m_renderOptions.m_uiAntiAliasLevel != 0)
                     {
-                        m_rd.xwzip(0, ElvaRo.RenderingDefinitions.SamplerState.MinFilter, ElvaRo.RenderingDefinitions.TextureFilter.None);
-                        m_rd.xwzip(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, ElvaRo.RenderingDefinitions.TextureFilter.None);
+                        m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MinFilter, ElvaRo.RenderingDefinitions.TextureFilter.None);
+                        m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, ElvaRo.RenderingDefinitions.TextureFilter.None);
                     }
                     if (clip)
                     {
                         //restore clipping area
-                        m_rd.xwzic(clipSubTaskPrev2);
+                        m_rd.SetClipRect(clipSubTaskPrev2);
                     }
                 }
                 if (fill.m_enumStyle == RectFillStyle.ColorOverBitmap)

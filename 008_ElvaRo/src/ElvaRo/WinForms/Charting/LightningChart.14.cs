@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
+using ElvaRo.RenderingDefinitions;
 
 namespace ElvaRo.WinForms.Charting
 {
@@ -12,7 +13,7 @@ namespace ElvaRo.WinForms.Charting
 		/// to that segment's bounds. The labels, titleItems and renderedTitles lists are appended
 		/// to here, and the caller draws them later.
 		/// </summary>
-		private void ibiwl(Axes.AxisX axis, int cacheSet, int groupIndex, float graphTop, float graphHeight, int axisIndex, double minimum, double maximum, bool highlightEnabled, bool drawScaleNibs, bool drawAxis, bool drawGrid, bool drawTitles, ref List<gtatd> labels, ref List<gtatd> titleItems, ref List<gtatd> renderedTitles, bool hardwareRendering = true, gtayw segment = null)
+		private void ibiwl(Axes.AxisX axis, int cacheSet, int groupIndex, float graphTop, float graphHeight, int axisIndex, double minimum, double maximum, bool highlightEnabled, bool drawScaleNibs, bool drawAxis, bool drawGrid, bool drawTitles, ref List<BatchTextDrawItem> labels, ref List<BatchTextDrawItem> titleItems, ref List<BatchTextDrawItem> renderedTitles, bool hardwareRendering = true, gtayw segment = null)
 		{
 			var state = new dgjtm();
 			state.pwndr = axis;
@@ -32,7 +33,7 @@ namespace ElvaRo.WinForms.Charting
 			{
 				// The cull mode is set only for the hardware renderer. The software path has no
 				// matching call.
-				m_rd.xwzim<Cull>(gtaqz.kexvw, Cull.CounterClockwise);
+				m_rd.xwzim<Cull>(gtaqz.CullMode, Cull.CounterClockwise);
 			}
 			Views.ViewXY.AxisLayout axisLayout = m_viewXY.m_axisLayout;
 			XAxisAutoPlacement autoPlacement = XAxisAutoPlacement.Off;
@@ -412,7 +413,7 @@ namespace ElvaRo.WinForms.Charting
 										}
 										if (drawLabel)
 										{
-											labels.Add(new gtatd(state.pwndr.m_majorTickStyle, state.pwndr.m_title, state.pwndy, labelState.txyvy, labelState.txyvz, labelState.txywa, gtart.dsjjm, (gtart)state.pwndr.m_enumLabelsPos, state.pwndr.m_dLabelsAngle, ref labelState.txywb, false));
+											labels.Add(new BatchTextDrawItem(state.pwndr.m_majorTickStyle, state.pwndr.m_title, state.pwndy, labelState.txyvy, labelState.txyvz, labelState.txywa, gtart.dsjjm, (gtart)state.pwndr.m_enumLabelsPos, state.pwndr.m_dLabelsAngle, ref labelState.txywb, false));
 											lastLabelRect = labelRect;
 										}
 									}
@@ -593,16 +594,16 @@ namespace ElvaRo.WinForms.Charting
 								var previousClip = m_rd.xwzea();
 								if (segment != null)
 								{
-									m_rd.xwzic(segment.oqoit);
+									m_rd.SetClipRect(segment.oqoit);
 								}
 								else
 								{
-									m_rd.xwzic(new RenderingDefinitions.RectangleRD(lmtkp, lmtkq, state.pwndu, lmtcs - lmtkq - lmtks));
+									m_rd.SetClipRect(new RenderingDefinitions.RectangleRD(lmtkp, lmtkq, state.pwndu, lmtcs - lmtkq - lmtks));
 								}
-								var stripShape = m_rd.xwzha(lmtkg.ToArray(), state.pwndr.navcu, state.pwndr.navcu, gtars.bouhj, 0f, state.pwndr.navcu);
-								m_rd.xwzdk(stripShape);
-								m_rd.xwzic(previousClip);
-								gtanv.cfduk(stripShape);
+								var stripShape = m_rd.xwzha(lmtkg.ToArray(), state.pwndr.navcu, state.pwndr.navcu, Direction.None, 0f, state.pwndr.navcu);
+								m_rd.DrawWithDrawData(stripShape);
+								m_rd.SetClipRect(previousClip);
+								DrawData.Dispose(stripShape);
 							}
 							else
 							{
@@ -615,10 +616,10 @@ namespace ElvaRo.WinForms.Charting
 								{
 									lmtlq.dycla(new RenderingDefinitions.RectangleRD(lmtkp, lmtkq, state.pwndu, lmtcs - lmtkq - lmtks));
 								}
-								var stripShape = lmtlq.dyclj(lmtkg.ToArray(), state.pwndr.navcu, state.pwndr.navcu, gtars.bouhj, 0f, state.pwndr.navcu);
+								var stripShape = lmtlq.dyclj(lmtkg.ToArray(), state.pwndr.navcu, state.pwndr.navcu, Direction.None, 0f, state.pwndr.navcu);
 								lmtlq.dyckj(stripShape, true);
 								lmtlq.dycla(previousClip);
-								gtanv.cfduk(stripShape);
+								DrawData.Dispose(stripShape);
 							}
 						}
 					}
@@ -634,30 +635,30 @@ namespace ElvaRo.WinForms.Charting
 						{
 							if (state.pwndr.xqrnb(cacheSet))
 							{
-								gtanv.cfdum(ref state.pwndr.navbf);
+								DrawData.cfdum(ref state.pwndr.navbf);
 							}
 							if (hardwareRendering)
 							{
 								if (state.pwndr.navbf == null)
 								{
-									m_rd.xwzge(ref state.pwndr.navbf, ibiyz(minorGridPoints, true, state.pwndr.m_minorGrid),
+									m_rd.MakeLineDrawData(ref state.pwndr.navbf, ibiyz(minorGridPoints, true, state.pwndr.m_minorGrid),
 										true, 1f, gtawl.cwndw(state.pwndr.m_minorGrid.m_enumPattern), state.pwndr.m_minorGrid.m_iPatternScale,
-										gtasa.bvras, state.pwndr.m_minorGrid.natja.ivhfw(),
+										LineAntialias.bvras, state.pwndr.m_minorGrid.natja.ToArgb(),
 										gtasd.nkutq, true, false, true);
 								}
 								if (segment != null)
 								{
 									var clipShape = m_rd.xwzgy(segment.oqoit, 0d, RenderingDefinitions.ColorRD.White);
 									m_rd.xwzcs(clipShape);
-									gtanv.cfdum(ref clipShape);
+									DrawData.cfdum(ref clipShape);
 								}
-								m_rd.xwzdk(state.pwndr.navbf);
+								m_rd.DrawWithDrawData(state.pwndr.navbf);
 							}
 							else
 							{
 								var gridShape = lmtlq.dycko(ibiyz(minorGridPoints, true, state.pwndr.m_minorGrid),
-									true, 1f, gtawl.cwndv(state.pwndr.m_minorGrid.m_enumPattern), state.pwndr.m_minorGrid.m_iPatternScale, gtasa.bvras,
-									state.pwndr.m_minorGrid.natja.ivhfw(), gtasd.nkutq, true, false);
+									true, 1f, gtawl.cwndv(state.pwndr.m_minorGrid.m_enumPattern), state.pwndr.m_minorGrid.m_iPatternScale, LineAntialias.bvras,
+									state.pwndr.m_minorGrid.natja.ToArgb(), gtasd.nkutq, true, false);
 								if (segment != null)
 								{
 									var clipShape = lmtlq.dyckt(segment.oqoit, 0d, RenderingDefinitions.ColorRD.White, RenderingDefinitions.ColorRD.White, 0d);
@@ -675,16 +676,16 @@ namespace ElvaRo.WinForms.Charting
 							{
 								if (state.pwndr.navbh == null)
 								{
-									m_rd.xwzge(ref state.pwndr.navbh, ibiyz(minorGridPoints, true, state.pwndr.m_minorGrid), true, 1f, gtawl.cwndw(state.pwndr.m_minorGrid.m_enumPattern), state.pwndr.m_minorGrid.m_iPatternScale,
-										gtasa.bvras, state.pwndr.m_minorGrid.natja.ivhfw(), gtasd.nkutq, true, false, true);
+									m_rd.MakeLineDrawData(ref state.pwndr.navbh, ibiyz(minorGridPoints, true, state.pwndr.m_minorGrid), true, 1f, gtawl.cwndw(state.pwndr.m_minorGrid.m_enumPattern), state.pwndr.m_minorGrid.m_iPatternScale,
+										LineAntialias.bvras, state.pwndr.m_minorGrid.natja.ToArgb(), gtasd.nkutq, true, false, true);
 								}
-								m_rd.xwzdk(state.pwndr.navbh);
+								m_rd.DrawWithDrawData(state.pwndr.navbh);
 							}
 							else
 							{
 								var gridShape = lmtlq.dycko(ibiyz(minorGridPoints, true, state.pwndr.m_minorGrid),
-									true, 1f, gtawl.cwndv(state.pwndr.m_minorGrid.m_enumPattern), state.pwndr.m_minorGrid.m_iPatternScale, gtasa.bvras,
-									state.pwndr.m_minorGrid.natja.ivhfw(), gtasd.nkutq, true, false);
+									true, 1f, gtawl.cwndv(state.pwndr.m_minorGrid.m_enumPattern), state.pwndr.m_minorGrid.m_iPatternScale, LineAntialias.bvras,
+									state.pwndr.m_minorGrid.natja.ToArgb(), gtasd.nkutq, true, false);
 								lmtlq.dyckj(gridShape, true);
 								gridShape.Dispose();
 							}
@@ -712,7 +713,7 @@ namespace ElvaRo.WinForms.Charting
 							{
 								if (state.pwndr.navbg == null)
 								{
-									var gridColor = state.pwndr.m_majorGrid.natja.ivhfw();
+									var gridColor = state.pwndr.m_majorGrid.natja.ToArgb();
 									if (state.pwndr.m_bCustomTicksEnabled)
 									{
 										int[] lineColors = null;
@@ -724,16 +725,16 @@ namespace ElvaRo.WinForms.Charting
 										{
 											lineColors = state.pwndr.hadfu(majorGridPoints, tickColors, tickGridVisible, lmtcs, lmtct, state.pwndr.m_majorGrid);
 										}
-										m_rd.xwzge(ref state.pwndr.navbg,
+										m_rd.MakeLineDrawData(ref state.pwndr.navbg,
 											ibiyz(majorGridPoints, true, state.pwndr.m_majorGrid), true, 1f, gtawl.cwndw(state.pwndr.m_majorGrid.m_enumPattern), state.pwndr.m_majorGrid.m_iPatternScale,
-											gtasa.bvras,
+											LineAntialias.bvras,
 											gridColor, gtasd.nkutq, true, false, lineColors, true);
 									}
 									else
 									{
-										m_rd.xwzge(ref state.pwndr.navbg,
+										m_rd.MakeLineDrawData(ref state.pwndr.navbg,
 											ibiyz(majorGridPoints, true, state.pwndr.m_majorGrid), true, 1f, gtawl.cwndw(state.pwndr.m_majorGrid.m_enumPattern), state.pwndr.m_majorGrid.m_iPatternScale,
-											gtasa.bvras,
+											LineAntialias.bvras,
 											gridColor, gtasd.nkutq, true, false, true);
 									}
 								}
@@ -741,9 +742,9 @@ namespace ElvaRo.WinForms.Charting
 								{
 									var clipShape = m_rd.xwzgy(segment.oqoit, 0d, RenderingDefinitions.ColorRD.White);
 									m_rd.xwzcs(clipShape);
-									gtanv.cfdum(ref clipShape);
+									DrawData.cfdum(ref clipShape);
 								}
-								m_rd.xwzdk(state.pwndr.navbg);
+								m_rd.DrawWithDrawData(state.pwndr.navbg);
 								if (segment != null)
 								{
 									m_rd.xwzck();
@@ -757,7 +758,7 @@ namespace ElvaRo.WinForms.Charting
 								gridLineStyle.m_enumPattern = state.pwndr.m_majorGrid.m_enumPattern;
 								gridLineStyle.m_iPatternScale = state.pwndr.m_majorGrid.m_iPatternScale;
 								gridLineStyle.m_dWidth = 1d;
-								gtawc gridShape;
+								DrawDataGdi gridShape;
 								if (state.pwndr.m_bCustomTicksEnabled)
 								{
 									var lineColors = state.pwndr.hadfu(majorTickPoints, tickColors, tickGridVisible, lmtcs, lmtct, state.pwndr.m_majorGrid);
@@ -789,17 +790,17 @@ namespace ElvaRo.WinForms.Charting
 							{
 								if (state.pwndr.navbi == null)
 								{
-									m_rd.xwzge(ref state.pwndr.navbi, ibiyz(majorGridPoints, true, state.pwndr.m_majorGrid),
-										true, 1f, gtawl.cwndw(state.pwndr.m_majorGrid.m_enumPattern), state.pwndr.m_majorGrid.m_iPatternScale, gtasa.bvras,
-										state.pwndr.m_majorGrid.natja.ivhfw(), gtasd.nkutq, true, false, true);
+									m_rd.MakeLineDrawData(ref state.pwndr.navbi, ibiyz(majorGridPoints, true, state.pwndr.m_majorGrid),
+										true, 1f, gtawl.cwndw(state.pwndr.m_majorGrid.m_enumPattern), state.pwndr.m_majorGrid.m_iPatternScale, LineAntialias.bvras,
+										state.pwndr.m_majorGrid.natja.ToArgb(), gtasd.nkutq, true, false, true);
 								}
 								if (segment != null)
 								{
 									var clipShape = m_rd.xwzgy(segment.oqoit, 0d, RenderingDefinitions.ColorRD.White);
 									m_rd.xwzcs(clipShape);
-									gtanv.cfdum(ref clipShape);
+									DrawData.cfdum(ref clipShape);
 								}
-								m_rd.xwzdk(state.pwndr.navbi);
+								m_rd.DrawWithDrawData(state.pwndr.navbi);
 								if (segment != null)
 								{
 									m_rd.xwzck();
@@ -808,13 +809,13 @@ namespace ElvaRo.WinForms.Charting
 							else
 							{
 								var gridShape = lmtlq.dycko(ibiyz(majorGridPoints, true, state.pwndr.m_majorGrid),
-									true, 1f, gtawl.cwndw(state.pwndr.m_majorGrid.m_enumPattern), state.pwndr.m_majorGrid.m_iPatternScale, gtasa.bvras,
-									state.pwndr.m_majorGrid.natja.ivhfw(), gtasd.nkutq, true, false);
+									true, 1f, gtawl.cwndw(state.pwndr.m_majorGrid.m_enumPattern), state.pwndr.m_majorGrid.m_iPatternScale, LineAntialias.bvras,
+									state.pwndr.m_majorGrid.natja.ToArgb(), gtasd.nkutq, true, false);
 								if (segment != null)
 								{
-									gtanv clipShape = null;
+									DrawData clipShape = null;
 									lmtlq.dycks(segment.oqoit, 0d, RenderingDefinitions.ColorRD.White, RenderingDefinitions.ColorRD.White, ref clipShape);
-									lmtlq.dycka((object)clipShape as gtawc);
+									lmtlq.dycka((object)clipShape as DrawDataGdi);
 								}
 								lmtlq.dyckj(gridShape, true);
 								if (segment != null)
@@ -862,7 +863,7 @@ namespace ElvaRo.WinForms.Charting
 					{
 						var clipShape = m_rd.xwzgy(clipRect, 0d, RenderingDefinitions.ColorRD.White);
 						m_rd.xwzcs(clipShape);
-						gtanv.cfdum(ref clipShape);
+						DrawData.cfdum(ref clipShape);
 					}
 					else
 					{
@@ -910,7 +911,7 @@ namespace ElvaRo.WinForms.Charting
 				{
 					if (hardwareRendering)
 					{
-						List<gtanv> minorTickCache;
+						List<DrawData> minorTickCache;
 						if (cacheSet == 0)
 						{
 							minorTickCache = state.pwndr.navbb;
@@ -932,18 +933,18 @@ namespace ElvaRo.WinForms.Charting
 							var points = ibiwd(minorTickPoints, state.pwndv, state.pwndw);
 							if (minorTickCache[axisIndex] != null)
 							{
-								gtanv.cfduk(minorTickCache[axisIndex]);
+								DrawData.Dispose(minorTickCache[axisIndex]);
 							}
-							minorTickCache[axisIndex] = m_rd.xwzge(points, true, 1f, gtarz.wsovu, 1, gtasa.bvras,
-								state.pwndr.m_minorTickStyle.natja.ivhfw(), gtasd.nkutq, true, false, true);
+							minorTickCache[axisIndex] = m_rd.MakeLineDrawData(points, true, 1f, LinePattern.Solid, 1, LineAntialias.bvras,
+								state.pwndr.m_minorTickStyle.natja.ToArgb(), gtasd.nkutq, true, false, true);
 						}
-						m_rd.xwzdk(minorTickCache[axisIndex]);
+						m_rd.DrawWithDrawData(minorTickCache[axisIndex]);
 					}
 					else
 					{
 						var points = ibiwd(minorTickPoints, state.pwndv, state.pwndw);
-						var shape = lmtlq.dycko(points, true, 1f, gtarz.wsovu, 1, gtasa.bvras,
-							state.pwndr.m_minorTickStyle.natja.ivhfw(), gtasd.nkutq, true, false);
+						var shape = lmtlq.dycko(points, true, 1f, LinePattern.Solid, 1, LineAntialias.bvras,
+							state.pwndr.m_minorTickStyle.natja.ToArgb(), gtasd.nkutq, true, false);
 						lmtlq.dyckj(shape, true);
 						if (shape != null)
 						{
@@ -955,8 +956,8 @@ namespace ElvaRo.WinForms.Charting
 				{
 					if (hardwareRendering)
 					{
-						List<gtanv> majorTickCache;
-						gtanv customTickShape = null;
+						List<DrawData> majorTickCache;
+						DrawData customTickShape = null;
 						if (cacheSet == 0)
 						{
 							majorTickCache = state.pwndr.navbc;
@@ -976,24 +977,24 @@ namespace ElvaRo.WinForms.Charting
 							{
 								// Custom-coloured major ticks are built into a temporary shape
 								// that is released after drawing, not stored in the cache.
-								m_rd.xwzge(ref customTickShape, points, true, 1f, gtarz.wsovu, 1, gtasa.bvras, 0, gtasd.nkutq, true, false,
+								m_rd.MakeLineDrawData(ref customTickShape, points, true, 1f, LinePattern.Solid, 1, LineAntialias.bvras, 0, gtasd.nkutq, true, false,
 									tickColors, true);
 							}
 							else
 							{
-								majorTickCache[axisIndex] = m_rd.xwzge(points, true, 1f, gtarz.wsovu, 1, gtasa.bvras,
-									state.pwndr.m_majorTickStyle.natja.ivhfw(), gtasd.nkutq, true, false, true);
+								majorTickCache[axisIndex] = m_rd.MakeLineDrawData(points, true, 1f, LinePattern.Solid, 1, LineAntialias.bvras,
+									state.pwndr.m_majorTickStyle.natja.ToArgb(), gtasd.nkutq, true, false, true);
 							}
 						}
 						if (state.pwndr.m_bCustomTicksEnabled)
 						{
-							m_rd.xwzdk(customTickShape);
+							m_rd.DrawWithDrawData(customTickShape);
 							gtawl.cwnai(customTickShape);
 						}
 						else
 						{
-							m_rd.xwzdk(majorTickCache[axisIndex]);
-							gtanv.cfduk(majorTickCache);
+							m_rd.DrawWithDrawData(majorTickCache[axisIndex]);
+							DrawData.Dispose(majorTickCache);
 						}
 					}
 					else
@@ -1004,17 +1005,17 @@ namespace ElvaRo.WinForms.Charting
 						tickLineStyle.m_enumPattern = LinePattern.Solid;
 						tickLineStyle.m_iPatternScale = 1;
 						tickLineStyle.m_dWidth = 1;
-						gtawc tickShape = null;
+						DrawDataGdi tickShape = null;
 						var points = ibiwd(majorTickPoints, lmtkp, lmtct - lmtkr);
 						if (state.pwndr.m_bCustomTicksEnabled)
 						{
-							lmtlq.dyckp(points, true, 1f, gtarz.wsovu, 1, gtasa.bvras, 0, gtasd.nkutq, true, false, tickColors,
+							lmtlq.dyckp(points, true, 1f, LinePattern.Solid, 1, LineAntialias.bvras, 0, gtasd.nkutq, true, false, tickColors,
 								ref tickShape);
 						}
 						else
 						{
-							tickShape = lmtlq.dycko(points, true, 1f, gtarz.wsovu, 1, gtasa.bvras,
-								state.pwndr.m_majorTickStyle.natja.ivhfw(), gtasd.nkutq, true, false);
+							tickShape = lmtlq.dycko(points, true, 1f, LinePattern.Solid, 1, LineAntialias.bvras,
+								state.pwndr.m_majorTickStyle.natja.ToArgb(), gtasd.nkutq, true, false);
 						}
 						lmtlq.dyckj(tickShape, true);
 						tickLineStyle.Dispose();
@@ -1216,7 +1217,7 @@ namespace ElvaRo.WinForms.Charting
 					{
 						state.pwndr.m_title.natzp = lmtgt(state.pwndr.m_title.m_strTitleText, state.pwndr.m_title.natjb);
 					}
-					gtatd titleItem;
+					BatchTextDrawItem titleItem;
 					titleItem = ibiwp(state.pwndr, state.pwndr.m_title, titleY, ref titleItems, hardwareRendering, false);
 					if (hardwareRendering)
 					{
@@ -1225,7 +1226,7 @@ namespace ElvaRo.WinForms.Charting
 					state.pwndr.m_title.m_iDistanceFromAxis = savedDistance;
 					if (m_viewXY.natom.asmbq == state.pwndr.m_title && state.pwndr.m_title.m_mouseHighlight != Highlight.None)
 					{
-						titleItem.osoux = ibivs(state.pwndr.m_title);
+						titleItem.m_color = ibivs(state.pwndr.m_title);
 					}
 
 					var titleCenter = ibimb(titleItem, lmtgt);
@@ -1275,7 +1276,7 @@ namespace ElvaRo.WinForms.Charting
 					{
 						state.pwndr.m_units.natzp = lmtgt(state.pwndr.m_units.m_strTitleText, state.pwndr.m_units.natjb);
 					}
-					gtatd unitsItem;
+					BatchTextDrawItem unitsItem;
 					unitsItem = ibiwp(state.pwndr, state.pwndr.m_units, titleY, ref titleItems, hardwareRendering, true);
 					if (hardwareRendering)
 					{
@@ -1286,7 +1287,7 @@ namespace ElvaRo.WinForms.Charting
 					if (hardwareRendering && m_viewXY.natom.asmbq == state.pwndr.m_units 
 						&& state.pwndr.m_units.m_mouseHighlight != Highlight.None)
 					{
-						unitsItem.osoux = ibivs(state.pwndr.m_units);
+						unitsItem.m_color = ibivs(state.pwndr.m_units);
 					}
 					var unitsCenter = ibimb(unitsItem, lmtgt);
 					var unitsRect = new RenderingDefinitions.RectangleRD(unitsCenter.X - state.pwndr.m_units.natzp.Width / 2, unitsCenter.Y -

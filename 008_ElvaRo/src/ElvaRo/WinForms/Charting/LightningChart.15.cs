@@ -207,10 +207,10 @@ namespace ElvaRo.WinForms.Charting
                             float errorShift = xAxis.xqrne(pointLineSeries.nauhu, false, null) - xAxis.xqrne(xMax, false, null);
                             // A copy of the list is passed because the list is cleared and
                             // refilled with the single merged block right after.
-                            gtanv xErrors = this.m_rd.xwziw(new List<gtanv>(pointLineSeries.naudm), errorShift);
+                            DrawData xErrors = this.m_rd.xwziw(new List<DrawData>(pointLineSeries.naudm), errorShift);
                             pointLineSeries.naudm.Clear();
                             pointLineSeries.naudm.Add(xErrors);
-                            gtanv yErrors = this.m_rd.xwziw(new List<gtanv>(pointLineSeries.naudo), errorShift);
+                            DrawData yErrors = this.m_rd.xwziw(new List<DrawData>(pointLineSeries.naudo), errorShift);
                             pointLineSeries.naudo.Clear();
                             pointLineSeries.naudo.Add(yErrors);
                         }
@@ -219,11 +219,11 @@ namespace ElvaRo.WinForms.Charting
                             // Freeform series keep no error-bar end X, so their blocks are only
                             // merged, never moved.
                             float noShift = 0;
-                            gtanv xErrors = this.m_rd.xwziw(new List<gtanv>(freeformSeries.naudm), noShift);
+                            DrawData xErrors = this.m_rd.xwziw(new List<DrawData>(freeformSeries.naudm), noShift);
                             freeformSeries.naudm.Clear();
                             freeformSeries.naudm.Add(xErrors);
 
-                            gtanv yErrors = this.m_rd.xwziw(new List<gtanv>(freeformSeries.naudo), noShift);
+                            DrawData yErrors = this.m_rd.xwziw(new List<DrawData>(freeformSeries.naudo), noShift);
                             freeformSeries.naudo.Clear();
                             freeformSeries.naudo.Add(yErrors);
                         }
@@ -251,19 +251,19 @@ namespace ElvaRo.WinForms.Charting
                     {
                         if (pointLineSeries != null)
                         {
-                            gtanv xErrors = this.m_rd.xwziw(new List<gtanv>(pointLineSeries.naudm), errorShift);
+                            DrawData xErrors = this.m_rd.xwziw(new List<DrawData>(pointLineSeries.naudm), errorShift);
                             pointLineSeries.naudm.Clear();
                             pointLineSeries.naudm.Add(xErrors);
-                            gtanv yErrors = this.m_rd.xwziw(new List<gtanv>(pointLineSeries.naudo), errorShift);
+                            DrawData yErrors = this.m_rd.xwziw(new List<DrawData>(pointLineSeries.naudo), errorShift);
                             pointLineSeries.naudo.Clear();
                             pointLineSeries.naudo.Add(yErrors);
                         }
                         else if (freeformSeries != null)
                         {
-                            gtanv xErrors = this.m_rd.xwziw(new List<gtanv>(freeformSeries.naudm), errorShift);
+                            DrawData xErrors = this.m_rd.xwziw(new List<DrawData>(freeformSeries.naudm), errorShift);
                             freeformSeries.naudm.Clear();
                             freeformSeries.naudm.Add(xErrors);
-                            gtanv yErrors = this.m_rd.xwziw(new List<gtanv>(freeformSeries.naudo), errorShift);
+                            DrawData yErrors = this.m_rd.xwziw(new List<DrawData>(freeformSeries.naudo), errorShift);
                             freeformSeries.naudo.Clear();
                             freeformSeries.naudo.Add(yErrors);
                         }
@@ -285,7 +285,7 @@ namespace ElvaRo.WinForms.Charting
             {
                 // cfdum clears the working block, so stale geometry from an earlier frame is never
                 // appended.
-                gtanv.cfdum(ref series.nauis);
+                DrawData.cfdum(ref series.nauis);
                 bool shiftOnly = false;
 
                 lastX = series.nauiy;
@@ -350,10 +350,10 @@ namespace ElvaRo.WinForms.Charting
                                     if (series.nauiq != null &&
                                         0 < series.nauiq.Count &&
                                         0 < series.nauiq[bufferIndex].paodn.Count)
-                                        gtanv.cfdum(ref series.nauis);
+                                        DrawData.cfdum(ref series.nauis);
                                 }
                                 else if (series.nauir != null && 0 < series.nauir.Count)
-                                    gtanv.cfdum(ref series.nauis);
+                                    DrawData.cfdum(ref series.nauis);
 
                                 if (points != null && 1 < points.Length)
                                 {
@@ -439,7 +439,7 @@ namespace ElvaRo.WinForms.Charting
                                             // Each blinking draw bumps lmtcq, and the colour is a
                                             // 50 blend toward lmtby.
                                             this.lmtcq++;
-                                            lineColor = series.m_lineStyle.natja.ivhfx(this.lmtby, 50).ivhfw();
+                                            lineColor = series.m_lineStyle.natja.ivhfx(this.lmtby, 50).ToArgb();
                                             lineWidth = (float)(series.m_lineStyle.m_dWidth + 2);
                                             // Highlighted lines are drawn 2 units wider than the
                                             // set width; natjj records that highlight styling is
@@ -448,7 +448,7 @@ namespace ElvaRo.WinForms.Charting
                                         }
                                         else if (series.m_mouseHighlight == Highlight.Simple)
                                         {
-                                            lineColor = series.m_lineStyle.natja.ivhfx(gtawl.cwndp(DefaultColors.SimpleHighlightGradient), 50).ivhfw();
+                                            lineColor = series.m_lineStyle.natja.ivhfx(gtawl.cwndp(DefaultColors.SimpleHighlightGradient), 50).ToArgb();
                                             lineWidth = (float)(series.m_lineStyle.m_dWidth + 2);
                                             series.natjj = true;
                                         }
@@ -459,7 +459,7 @@ namespace ElvaRo.WinForms.Charting
                                         series.natjj = false;
 
 
-                                    this.m_rd.xwzge(ref series.nauis, fixLines ? points : gtazh.eekcq(points), false, lineWidth, gtawl.cwndv(series.m_lineStyle.m_enumPattern), series.m_lineStyle.m_iPatternScale, (gtasa)series.m_lineStyle.m_enumAntiAliasing, lineColor, series.m_lineStyle.natjn, false, connectToPrevious, fixLines ? gapIndices : gtazh.eekct(gapIndices), series is FreeformPointLineSeries);
+                                    this.m_rd.MakeLineDrawData(ref series.nauis, fixLines ? points : gtazh.eekcq(points), false, lineWidth, gtawl.cwndv(series.m_lineStyle.m_enumPattern), series.m_lineStyle.m_iPatternScale, (LineAntialias)series.m_lineStyle.m_enumAntiAliasing, lineColor, series.m_lineStyle.natjn, false, connectToPrevious, fixLines ? gapIndices : gtazh.eekct(gapIndices), series is FreeformPointLineSeries);
 
                                     // The palette flag is true only when palette use is on and at
                                     // least one palette entry exists.
@@ -545,7 +545,7 @@ namespace ElvaRo.WinForms.Charting
                 {
                     if (side == 0)
                     {
-                        gtanv merged = null;
+                        DrawData merged = null;
 
                         if (xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling)
                         {
@@ -561,9 +561,9 @@ namespace ElvaRo.WinForms.Charting
                                 // Pattern natjn lines wider than 1 px stay unjoined when data
                                 // breaking is on, so break gaps are not bridged by the merge.
                                 if (series.m_lineStyle.natjn == gtasd.nkutr && series.m_lineStyle.m_dWidth > 1)
-                                    merged = this.m_rd.xwzax(series.nauiq[bufferIndex].paodn, shiftPixels, !series.m_dataBreaking.m_bEnabled, continuous);
+                                    merged = this.m_rd.CombineDrawData(series.nauiq[bufferIndex].paodn, shiftPixels, !series.m_dataBreaking.m_bEnabled, continuous);
                                 else
-                                    merged = this.m_rd.xwzax(series.nauiq[bufferIndex].paodn, shiftPixels, true, continuous);
+                                    merged = this.m_rd.CombineDrawData(series.nauiq[bufferIndex].paodn, shiftPixels, true, continuous);
                                 series.mdmdf(bufferIndex, shiftPixels);
                             }
                             if (merged != null)
@@ -578,13 +578,13 @@ namespace ElvaRo.WinForms.Charting
                             // more than one page.
                             bool useSweepGap = series.m_lineStyle.m_enumPattern == LinePattern.Solid && (xAxis.m_enumScrollMode == XAxisScrollMode.Sweeping && pageCount > 1);
 
-                            gtanv firstBlock = null;
+                            DrawData firstBlock = null;
 
                             // Several blocks are merged into one, so the sweep gap always refers
                             // to a single first block.
                             if (series.nauiq[bufferIndex].paodn.Count > 1)
                             {
-                                merged = this.m_rd.xwzax(series.nauiq[bufferIndex].paodn, false, true, continuous);
+                                merged = this.m_rd.CombineDrawData(series.nauiq[bufferIndex].paodn, false, true, continuous);
                                 series.nauiq[bufferIndex].paodn.Clear();
                                 if (merged != null)
                                 {
@@ -607,19 +607,19 @@ namespace ElvaRo.WinForms.Charting
                             }
                             if (useSweepGap && series.nauiq[bufferIndex].paodn.Count > 0)
                             {
-                                series.naujd = this.m_rd.xwzjc(series.naujd, firstBlock, true, out series.naugr);
+                                series.naujd = this.m_rd.StoreVertexBufferDataFromVertices(series.naujd, firstBlock, true, out series.naugr);
                             }
 
                         }
                     }
                     else
                     {
-                        gtanv mergedSecondary = null;
+                        DrawData mergedSecondary = null;
 
                         if (xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling)
-                            mergedSecondary = this.m_rd.xwzax(series.nauir, shiftPixels, true, continuous);
+                            mergedSecondary = this.m_rd.CombineDrawData(series.nauir, shiftPixels, true, continuous);
                         else
-                            mergedSecondary = this.m_rd.xwzax(series.nauir, false, true, continuous);
+                            mergedSecondary = this.m_rd.CombineDrawData(series.nauir, false, true, continuous);
                         if (mergedSecondary != null)
                             series.nauir.Add(mergedSecondary);
 
@@ -700,10 +700,10 @@ namespace ElvaRo.WinForms.Charting
                                 // The bitmap texture is rebuilt when not yet created or when xwzfe
                                 // reports it for that id.
                                 if (series.m_pointStyle.natip < 0 || this.m_rd.xwzfe(series.m_pointStyle.natip))
-                                    series.m_pointStyle.natip = this.m_rd.xwzbp(series.m_pointStyle.natiq, series.m_pointStyle.m_iBitmapAlphaLevel);
+                                    series.m_pointStyle.natip = this.m_rd.CreateTexture(series.m_pointStyle.natiq, series.m_pointStyle.m_iBitmapAlphaLevel);
                             }
 
-                            gtanv.cfdum(ref series.nauit);
+                            DrawData.cfdum(ref series.nauit);
                             // LotsOfPixels is drawn as plain pixels except on a scrolling axis,
                             // where it uses the bitmap path below.
                             bool asPixels = series.m_pointsOptimization == PointsRenderOptimization.Pixels || (series.m_pointsOptimization == PointsRenderOptimization.LotsOfPixels && xAxis.m_enumScrollMode != XAxisScrollMode.Scrolling);
@@ -728,14 +728,14 @@ namespace ElvaRo.WinForms.Charting
 
                                 if (coloringTarget != PointColoringTarget.Off)
                                 {
-                                    int highlightArgb = highlightColor.ivhfw();
+                                    int highlightArgb = highlightColor.ToArgb();
                                     // Over 100000 colours are blended in parallel; smaller arrays
                                     // stay serial to avoid thread overhead.
                                     if (100000 < pointColors.Length)
                                     {
                                         // Each index writes only its own slot, so the parallel
                                         // loop needs no locking.
-                                        Parallel.For(0, pointColors.Length, gtami.bsasj, k => pointColors[k] = gtawl.cwncw(pointColors[k], highlightArgb, 50));
+                                        Parallel.For(0, pointColors.Length, SM.DefaultParallelOptions, k => pointColors[k] = gtawl.cwncw(pointColors[k], highlightArgb, 50));
                                     }
                                     else
                                     {
@@ -744,11 +744,11 @@ namespace ElvaRo.WinForms.Charting
                                     }
                                 }
 
-                                gtatn pointStyleData = gtawl.cwnch(series.m_pointStyle);
-                                pointStyleData.wrnwx = fillColor.ivhfw();
-                                pointStyleData.wrnwy = borderColor.ivhfw();
-                                pointStyleData.wrnwz = secondFillColor.ivhfw();
-                                this.m_rd.xwzhc(ref series.nauit, pointsToDraw, pointStyleData, !series.m_bUserInteraction, asPixels, pointColors, coloringTarget);
+                                PointShapeData pointStyleData = gtawl.cwnch(series.m_pointStyle);
+                                pointStyleData.wrnwx = fillColor.ToArgb();
+                                pointStyleData.wrnwy = borderColor.ToArgb();
+                                pointStyleData.wrnwz = secondFillColor.ToArgb();
+                                this.m_rd.MakeShapeListDrawData(ref series.nauit, pointsToDraw, pointStyleData, !series.m_bUserInteraction, asPixels, pointColors, coloringTarget);
 
                             }
                             else
@@ -776,12 +776,12 @@ namespace ElvaRo.WinForms.Charting
                                     // The previous bitmap is released first so each redraw does
                                     // not leak a texture.
                                     gtawl.cwnas(this, ref series.naujb);
-                                    series.naujb = this.m_rd.xwzbp(series.nauji, series.m_pointStyle.natir, area);
+                                    series.naujb = this.m_rd.CreateTexture(series.nauji, series.m_pointStyle.natir, area);
                                     series.naujj = (int)area.Width;
                                 }
                                 else
                                 {
-                                    this.m_rd.xwzhc(ref series.nauit, pointsToDraw, gtawl.cwnch(series.m_pointStyle), !series.m_bUserInteraction, asPixels, pointColors, coloringTarget);
+                                    this.m_rd.MakeShapeListDrawData(ref series.nauit, pointsToDraw, gtawl.cwnch(series.m_pointStyle), !series.m_bUserInteraction, asPixels, pointColors, coloringTarget);
                                 }
                             }
                         }
@@ -837,7 +837,7 @@ namespace ElvaRo.WinForms.Charting
                         if (side == 0)
                         {
                             // Update circular buffer or the rewriting tmpPoints array, to start from the beginning
-                            gtanv merged = null;
+                            DrawData merged = null;
                             if (series.nauit != null)
                                 series.nauiu[bufferIndex].jdtsm(series.nauit);
 
@@ -849,11 +849,11 @@ namespace ElvaRo.WinForms.Charting
                                 }
                                 else
                                 {
-                                    merged = this.m_rd.xwzax(series.nauiu[bufferIndex].paodn, shiftPixels, true, false);
+                                    merged = this.m_rd.CombineDrawData(series.nauiu[bufferIndex].paodn, shiftPixels, true, false);
                                 }
                             }
                             else
-                                merged = this.m_rd.xwzax(series.nauiu[bufferIndex].paodn, false, true, false);
+                                merged = this.m_rd.CombineDrawData(series.nauiu[bufferIndex].paodn, false, true, false);
                             if (merged != null)
                                 series.nauiu[bufferIndex].jdtsm(merged);
                         }
@@ -862,13 +862,13 @@ namespace ElvaRo.WinForms.Charting
                             if (series.nauit != null)
                                 series.nauiv.Add(series.nauit);
 
-                            gtanv mergedSecondary = null;
+                            DrawData mergedSecondary = null;
                             if (xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling)
                             {
-                                mergedSecondary = this.m_rd.xwzax(series.nauiv, shiftPixels, true, false);
+                                mergedSecondary = this.m_rd.CombineDrawData(series.nauiv, shiftPixels, true, false);
                             }
                             else
-                                mergedSecondary = this.m_rd.xwzax(series.nauiv, false, true, false);
+                                mergedSecondary = this.m_rd.CombineDrawData(series.nauiv, false, true, false);
                             if (mergedSecondary != null)
                                 series.nauiv.Add(mergedSecondary);
                         }

@@ -185,7 +185,7 @@ namespace ElvaRo.WinForms.Charting
                             // Every draw below for this series is clipped to this rectangle, which
                             // is the plain graph area, the stack segment, or the current
                             // scale-break interval.
-                            m_rd.xwzic(clipRect);
+                            m_rd.SetClipRect(clipRect);
                             // Line color
                             if (series.m_bUsePalette && series.m_palette != null)
                             {
@@ -201,7 +201,7 @@ namespace ElvaRo.WinForms.Charting
                             }
                             if (drawPass == 0)
                             {
-                                gtanv geometry = null;
+                                DrawData geometry = null;
 
                                 int dataIndex = series.atntm();
 
@@ -219,17 +219,17 @@ namespace ElvaRo.WinForms.Charting
                                     }
                                     else
                                     {
-                                        geometry = m_rd.xwzax(series.naued[dataIndex].paodn, series.naueu, true, false);
+                                        geometry = m_rd.CombineDrawData(series.naued[dataIndex].paodn, series.naueu, true, false);
                                     }
                                 }
                                 else
                                 {
                                     if (series.naued[dataIndex].paodn.Count > 0)
                                     {
-                                        geometry = m_rd.xwzax(series.naued[dataIndex].paodn, false, true, false);
+                                        geometry = m_rd.CombineDrawData(series.naued[dataIndex].paodn, false, true, false);
                                     }
                                 }
-                                gtanv clip = null;
+                                DrawData clip = null;
                                 if (series.m_aClipAreas != null)
                                 {
                                     // When the series has no clip areas, its stored clip result is
@@ -249,12 +249,12 @@ namespace ElvaRo.WinForms.Charting
                                 if (geometry != null)
                                 {
                                     series.naued[dataIndex].jdtsm(geometry);
-                                    m_rd.xwzdr(antialias);
+                                    m_rd.EnableAntiAlias(antialias);
 
                                     object clip2 = null;
                                     if (!areaOrLineGradient)
                                     {
-                                        m_rd.xwzdk(geometry);
+                                        m_rd.DrawWithDrawData(geometry);
                                     }
                                     else
                                     {
@@ -298,24 +298,24 @@ namespace ElvaRo.WinForms.Charting
                                 // Fill
                                 if (xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling && 0 < series.nauef.Count)
                                 {
-                                    geometry = m_rd.xwzax(series.nauef[dataIndex].paodn, series.naueu, true, false);
+                                    geometry = m_rd.CombineDrawData(series.nauef[dataIndex].paodn, series.naueu, true, false);
                                 }
                                 else
                                 {
                                     if (series.nauef.Count > 0)
                                     {
-                                        geometry = m_rd.xwzax(series.nauef[dataIndex].paodn, false, true, false);
+                                        geometry = m_rd.CombineDrawData(series.nauef[dataIndex].paodn, false, true, false);
                                     }
                                 }
                                 if (geometry != null)
                                 {
                                     series.nauef[dataIndex].jdtsm(geometry);
-                                    m_rd.xwzdr(antialias);
+                                    m_rd.EnableAntiAlias(antialias);
 
                                     object clip2 = null;
                                     if (!areaOrLineGradient)
                                     {
-                                        m_rd.xwzdk(geometry);
+                                        m_rd.DrawWithDrawData(geometry);
                                     }
                                     else
                                     {
@@ -373,7 +373,7 @@ namespace ElvaRo.WinForms.Charting
                                             }
                                             else
                                             {
-                                                geometry = m_rd.xwzax(series.naudz[dataIndex].paodn, series.naueu, true, series.naujo);
+                                                geometry = m_rd.CombineDrawData(series.naudz[dataIndex].paodn, series.naueu, true, series.naujo);
                                             }
                                             if (clip != null)
                                             {
@@ -386,8 +386,8 @@ namespace ElvaRo.WinForms.Charting
                                             if (geometry != null)
                                             {
                                                 series.naudz[dataIndex].jdtsm(geometry);
-                                                m_rd.xwzdr(lowLineAntialias);
-                                                m_rd.xwzdk(geometry);
+                                                m_rd.EnableAntiAlias(lowLineAntialias);
+                                                m_rd.DrawWithDrawData(geometry);
                                                 geometry = null;
                                             }
                                         }
@@ -400,13 +400,13 @@ namespace ElvaRo.WinForms.Charting
                                             }
                                             else
                                             {
-                                                geometry = m_rd.xwzax(series.naueb[dataIndex].paodn, series.naueu, true, series.naujo);
+                                                geometry = m_rd.CombineDrawData(series.naueb[dataIndex].paodn, series.naueu, true, series.naujo);
                                             }
                                             if (geometry != null)
                                             {
                                                 series.naueb[dataIndex].jdtsm(geometry);
-                                                m_rd.xwzdr(lineAntialias);
-                                                m_rd.xwzdk(geometry);
+                                                m_rd.EnableAntiAlias(lineAntialias);
+                                                m_rd.DrawWithDrawData(geometry);
                                             }
                                         }
                                         if (clip != null)
@@ -423,10 +423,10 @@ namespace ElvaRo.WinForms.Charting
                                             && (xAxis.m_enumScrollMode == XAxisScrollMode.Sweeping && sweepCount > 1);
 
                                         // LOWER 
-                                        gtanv geometryLower = null;
+                                        DrawData geometryLower = null;
                                         if (series.naudz != null && 0 < series.naudz.Count && 0 < series.naudz[dataIndex].paodn.Count)
                                         {
-                                            geometry = m_rd.xwzax(series.naudz[dataIndex].paodn, false, true, series.naujo);
+                                            geometry = m_rd.CombineDrawData(series.naudz[dataIndex].paodn, false, true, series.naujo);
                                             if (geometry != null)
                                             {
                                                 series.naudz[dataIndex].jdtsm(geometry);
@@ -453,7 +453,7 @@ namespace ElvaRo.WinForms.Charting
                                                 // The cache is refreshed from the newest geometry;
                                                 // reuse continues only if a cached object is
                                                 // returned.
-                                                series.naueh = m_rd.xwzjc(series.naueh, geometryLower, true, out series.naugr);
+                                                series.naueh = m_rd.StoreVertexBufferDataFromVertices(series.naueh, geometryLower, true, out series.naugr);
                                                 reuseLinegraphGeometry = series.naueh != null;
                                             }
                                         }
@@ -466,14 +466,14 @@ namespace ElvaRo.WinForms.Charting
                                         }
                                         if (geometryLower != null)
                                         {
-                                            m_rd.xwzdr(lowLineAntialias);
+                                            m_rd.EnableAntiAlias(lowLineAntialias);
                                             if (reuseLinegraphGeometry)
                                             {
                                                 m_rd.xwzdp(series.naueh, geometryLower, series.naugr);
                                             }
                                             else
                                             {
-                                                m_rd.xwzdk(geometryLower);
+                                                m_rd.DrawWithDrawData(geometryLower);
                                             }
                                         }
                                         geometry = null;
@@ -482,7 +482,7 @@ namespace ElvaRo.WinForms.Charting
                                         // UPPER
                                         if (dataIndex < series.naueb.Count && 0 < series.naueb[dataIndex].paodn.Count)
                                         {
-                                            geometry = m_rd.xwzax(series.naueb[dataIndex].paodn, false, true, series.naujo);
+                                            geometry = m_rd.CombineDrawData(series.naueb[dataIndex].paodn, false, true, series.naujo);
                                             if (geometry != null)
                                             {
                                                 series.naueb[dataIndex].jdtsm(geometry);
@@ -510,20 +510,20 @@ namespace ElvaRo.WinForms.Charting
                                             // The upper cache is separate from the lower one but
                                             // both write the same output field, so the value used
                                             // for drawing is the one produced just before it.
-                                            series.nauei = m_rd.xwzjc(series.nauei, geometryLower, true, out series.naugr);
+                                            series.nauei = m_rd.StoreVertexBufferDataFromVertices(series.nauei, geometryLower, true, out series.naugr);
                                             reuseLinegraphGeometry = series.nauei != null;
                                         }
 
                                         if (geometryLower != null)
                                         {
-                                            m_rd.xwzdr(lineAntialias);
+                                            m_rd.EnableAntiAlias(lineAntialias);
                                             if (reuseLinegraphGeometry)
                                             {
                                                 m_rd.xwzdp(series.nauei, geometryLower, series.naugr);
                                             }
                                             else
                                             {
-                                                m_rd.xwzdk(geometryLower);
+                                                m_rd.DrawWithDrawData(geometryLower);
                                             }
                                         }
 
@@ -538,8 +538,8 @@ namespace ElvaRo.WinForms.Charting
                                 if (series.m_bPointsVisibleLow || series.m_bPointsVisibleHigh)
                                 {
 
-                                    gtanv pointsLower = null;
-                                    gtanv pointsUpper = null;
+                                    DrawData pointsLower = null;
+                                    DrawData pointsUpper = null;
 
                                     if (xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling)
                                     {
@@ -558,11 +558,11 @@ namespace ElvaRo.WinForms.Charting
                                         {
                                             if (series.m_bPointsVisibleLow && 0 < series.nauel.Count)
                                             {
-                                                pointsLower = m_rd.xwzax(series.nauel[dataIndex].paodn, series.nauev, true, false);
+                                                pointsLower = m_rd.CombineDrawData(series.nauel[dataIndex].paodn, series.nauev, true, false);
                                             }
                                             if (series.m_bPointsVisibleHigh && 0 < series.nauen.Count)
                                             {
-                                                pointsUpper = m_rd.xwzax(series.nauen[dataIndex].paodn, series.nauev, true, false);
+                                                pointsUpper = m_rd.CombineDrawData(series.nauen[dataIndex].paodn, series.nauev, true, false);
                                             }
                                         }
                                     }
@@ -570,11 +570,11 @@ namespace ElvaRo.WinForms.Charting
                                     {
                                         if (series.m_bPointsVisibleLow && 0 < series.nauel.Count)
                                         {
-                                            pointsLower = m_rd.xwzax(series.nauel[dataIndex].paodn, false, true, false);
+                                            pointsLower = m_rd.CombineDrawData(series.nauel[dataIndex].paodn, false, true, false);
                                         }
                                         if (series.m_bPointsVisibleHigh && 0 < series.nauen.Count)
                                         {
-                                            pointsUpper = m_rd.xwzax(series.nauen[dataIndex].paodn, false, true, false);
+                                            pointsUpper = m_rd.CombineDrawData(series.nauen[dataIndex].paodn, false, true, false);
                                         }
                                     }
 
@@ -583,7 +583,7 @@ namespace ElvaRo.WinForms.Charting
                                     // point style.
                                     if (series.m_pointStyleLow != null)
                                     {
-                                        m_rd.xwzdr(series.m_pointStyleLow.m_bAntialiasing);
+                                        m_rd.EnableAntiAlias(series.m_pointStyleLow.m_bAntialiasing);
                                     }
 
                                     if (clip != null)
@@ -596,21 +596,21 @@ namespace ElvaRo.WinForms.Charting
                                     if (pointsLower != null)
                                     {
                                         series.nauel[dataIndex].jdtsm(pointsLower);
-                                        m_rd.xwzdk(pointsLower);
+                                        m_rd.DrawWithDrawData(pointsLower);
                                     }
                                     if (series.m_pointStyleHigh != null)
                                     {
-                                        m_rd.xwzdr(series.m_pointStyleHigh.m_bAntialiasing);
+                                        m_rd.EnableAntiAlias(series.m_pointStyleHigh.m_bAntialiasing);
                                     }
                                     else if (series.m_pointStyle != null)
                                     {
-                                        m_rd.xwzdr(series.m_pointStyle.m_bAntialiasing);
+                                        m_rd.EnableAntiAlias(series.m_pointStyle.m_bAntialiasing);
                                     }
 
                                     if (pointsUpper != null)
                                     {
                                         series.nauen[dataIndex].jdtsm(pointsUpper);
-                                        m_rd.xwzdk(pointsUpper);
+                                        m_rd.DrawWithDrawData(pointsUpper);
                                     }
 
 
@@ -621,14 +621,14 @@ namespace ElvaRo.WinForms.Charting
                                 }
 
                                 // Releases the clip geometry built for this series in this pass.
-                                gtanv.cfduk(clip);
+                                DrawData.Dispose(clip);
                             }
 
                             else
                             {
                                 // The other pass appends newly built geometry to the flat lists
                                 // instead of indexing chunks.
-                                gtanv lineAnimationClipGeometry = null;
+                                DrawData lineAnimationClipGeometry = null;
                                 if (series.m_aClipAreas != null)
                                 {
                                     lineAnimationClipGeometry = ibitv(series, rangeMin, rangeMax, segmentTop, segmentHeight);
@@ -638,13 +638,13 @@ namespace ElvaRo.WinForms.Charting
                                     series.naukf = null;
                                 }
 
-                                gtanv geometry = null;
+                                DrawData geometry = null;
                                 // Fill.
-                                geometry = m_rd.xwzax(series.nauee, false, true, false);
+                                geometry = m_rd.CombineDrawData(series.nauee, false, true, false);
                                 if (geometry != null)
                                 {
                                     series.nauee.Add(geometry);
-                                    m_rd.xwzdr(antialias);
+                                    m_rd.EnableAntiAlias(antialias);
                                     m_rd.xwzau(lmtfs, 0);
                                     m_rd.xwzcs(geometry);
 
@@ -654,11 +654,11 @@ namespace ElvaRo.WinForms.Charting
                                     }
                                     ibizg(series, false);
                                 }
-                                geometry = m_rd.xwzax(series.naueg, false, true, false);
+                                geometry = m_rd.CombineDrawData(series.naueg, false, true, false);
                                 if (geometry != null)
                                 {
                                     series.naueg.Add(geometry);
-                                    m_rd.xwzdr(antialias);
+                                    m_rd.EnableAntiAlias(antialias);
                                     m_rd.xwzau(lmtfs, 0);
                                     m_rd.xwzcs(geometry);
 
@@ -685,7 +685,7 @@ namespace ElvaRo.WinForms.Charting
 
                                 if (series.m_bLineVisible && 0 < series.nauec.Count || series.m_bLineVisibleLow && 0 < series.nauea.Count)
                                 {
-                                    geometry = m_rd.xwzax(series.nauea, false, true, series.naujo);
+                                    geometry = m_rd.CombineDrawData(series.nauea, false, true, series.naujo);
                                     if (lineAnimationClipGeometry != null)
                                     {
                                         m_rd.xwzau(lmtfs, 0);
@@ -695,15 +695,15 @@ namespace ElvaRo.WinForms.Charting
                                     if (geometry != null)
                                     {
                                         series.nauea.Add(geometry);
-                                        m_rd.xwzdr(lowLineAntialias);
-                                        m_rd.xwzdk(geometry);
+                                        m_rd.EnableAntiAlias(lowLineAntialias);
+                                        m_rd.DrawWithDrawData(geometry);
                                     }
-                                    geometry = m_rd.xwzax(series.nauec, false, true, series.naujo);
+                                    geometry = m_rd.CombineDrawData(series.nauec, false, true, series.naujo);
                                     if (geometry != null)
                                     {
                                         series.nauec.Add(geometry);
-                                        m_rd.xwzdr(lineAntialias);
-                                        m_rd.xwzdk(geometry);
+                                        m_rd.EnableAntiAlias(lineAntialias);
+                                        m_rd.DrawWithDrawData(geometry);
                                     }
 
                                     if (lineAnimationClipGeometry != null)
@@ -721,23 +721,23 @@ namespace ElvaRo.WinForms.Charting
                                         m_rd.xwzat(lineAnimationClipGeometry);
                                     }
 
-                                    geometry = m_rd.xwzax(series.nauem, false, true, false);
+                                    geometry = m_rd.CombineDrawData(series.nauem, false, true, false);
                                     if (geometry != null)
                                     {
                                         series.nauem.Add(geometry);
                                         // These read the low and high point styles without a null
                                         // check, unlike pass 0, so both styles must be set when
                                         // points are visible.
-                                        m_rd.xwzdr(series.m_pointStyleLow.m_bAntialiasing);
-                                        m_rd.xwzdk(geometry);
+                                        m_rd.EnableAntiAlias(series.m_pointStyleLow.m_bAntialiasing);
+                                        m_rd.DrawWithDrawData(geometry);
                                     }
 
-                                    geometry = m_rd.xwzax(series.naueo, false, true, false);
+                                    geometry = m_rd.CombineDrawData(series.naueo, false, true, false);
                                     if (geometry != null)
                                     {
                                         series.naueo.Add(geometry);
-                                        m_rd.xwzdr(series.m_pointStyleHigh.m_bAntialiasing);
-                                        m_rd.xwzdk(geometry);
+                                        m_rd.EnableAntiAlias(series.m_pointStyleHigh.m_bAntialiasing);
+                                        m_rd.DrawWithDrawData(geometry);
                                     }
 
                                     if (lineAnimationClipGeometry != null)
@@ -745,7 +745,7 @@ namespace ElvaRo.WinForms.Charting
                                         m_rd.xwzck();
                                     }
                                 }
-                                gtanv.cfduk(lineAnimationClipGeometry);
+                                DrawData.Dispose(lineAnimationClipGeometry);
                             }
                             // Runs for every drawn series after its fills, lines and points, in
                             // both passes.
@@ -757,8 +757,8 @@ namespace ElvaRo.WinForms.Charting
             // Restores the antialias state read on entry and the full graph rectangle as clip,
             // because each series changes both; the early returns above leave them as the last
             // series set them.
-            m_rd.xwzdr(prevAntialias);
-            m_rd.xwzic(graphRect);
+            m_rd.EnableAntiAlias(prevAntialias);
+            m_rd.SetClipRect(graphRect);
         }
     }
 }

@@ -262,15 +262,15 @@ namespace ElvaRo.WinForms.Charting
                                                 lsHighlightLow.natja = series.m_lineStyleLow.natja.ivhfx(gtawl.cwndp(DefaultColors.SimpleHighlightGradient), 50d);
                                             }
                                         }
-                                        List<gtanv> lpolyHighlights = null;
+                                        List<DrawData> lpolyHighlights = null;
                                         if (lsHighlightLow != null)
                                         {
-                                            lpolyHighlights = m_rd.xwzge(aquadDrawProgress, boLineVisibleLow, boLineVisible, false, (float)lsHighlightLow.m_dWidth, gtawl.cwndv(lsHighlightLow.m_enumPattern), lsHighlightLow.m_iPatternScale, (gtasa)lsHighlightLow.m_enumAntiAliasing, lsHighlightLow.natjn, lsHighlightLow.natja.ivhfw(), (float)lsHighlight.m_dWidth, gtawl.cwndv(lsHighlight.m_enumPattern), lsHighlight.m_iPatternScale, (gtasa)lsHighlight.m_enumAntiAliasing, lsHighlight.natjn, lsHighlight.natja.ivhfw(), iStatTickStorageIndex);
+                                            lpolyHighlights = m_rd.MakeLineDrawData(aquadDrawProgress, boLineVisibleLow, boLineVisible, false, (float)lsHighlightLow.m_dWidth, gtawl.cwndv(lsHighlightLow.m_enumPattern), lsHighlightLow.m_iPatternScale, (LineAntialias)lsHighlightLow.m_enumAntiAliasing, lsHighlightLow.natjn, lsHighlightLow.natja.ToArgb(), (float)lsHighlight.m_dWidth, gtawl.cwndv(lsHighlight.m_enumPattern), lsHighlight.m_iPatternScale, (LineAntialias)lsHighlight.m_enumAntiAliasing, lsHighlight.natjn, lsHighlight.natja.ToArgb(), iStatTickStorageIndex);
                                         }
                                         else
                                         {
                                             // lineseries mode ignore
-                                            lpolyHighlights = m_rd.xwzge(aquadDrawProgress, false, boLineVisible, false, 1f, gtarz.wsovu, 1, gtasa.bvras, gtasd.nkutr, 0, (float)lsHighlight.m_dWidth, gtawl.cwndv(lsHighlight.m_enumPattern), lsHighlight.m_iPatternScale, (gtasa)lsHighlight.m_enumAntiAliasing, lsHighlight.natjn, lsHighlight.natja.ivhfw(), iStatTickStorageIndex);
+                                            lpolyHighlights = m_rd.MakeLineDrawData(aquadDrawProgress, false, boLineVisible, false, 1f, LinePattern.Solid, 1, LineAntialias.bvras, gtasd.nkutr, 0, (float)lsHighlight.m_dWidth, gtawl.cwndv(lsHighlight.m_enumPattern), lsHighlight.m_iPatternScale, (LineAntialias)lsHighlight.m_enumAntiAliasing, lsHighlight.natjn, lsHighlight.natja.ToArgb(), iStatTickStorageIndex);
                                         }
                                         // The temporary styles have no parent node and are
                                         // disposed here once xwzge has built the polylines from
@@ -312,15 +312,15 @@ namespace ElvaRo.WinForms.Charting
                                     else
                                     {
                                         series.natjj = false;
-                                        List<gtanv> lpolyLoadings = null;
+                                        List<DrawData> lpolyLoadings = null;
                                         if (series.m_lineStyleLow != null)
                                         {
-                                            lpolyLoadings = m_rd.xwzge(aquadDrawProgress, boLineVisibleLow, boLineVisible, false, (float)series.m_lineStyleLow.m_dWidth, gtawl.cwndv(series.m_lineStyleLow.m_enumPattern), series.m_lineStyleLow.m_iPatternScale, (gtasa)series.m_lineStyleLow.m_enumAntiAliasing, series.m_lineStyleLow.natjn, series.m_lineStyleLow.natja.ivhfw(), (float)series.m_lineStyle.m_dWidth, gtawl.cwndv(series.m_lineStyle.m_enumPattern), series.m_lineStyle.m_iPatternScale, (gtasa)series.m_lineStyle.m_enumAntiAliasing, series.m_lineStyle.natjn, series.m_lineStyle.natja.ivhfw(), iStatTickStorageIndex);
+                                            lpolyLoadings = m_rd.MakeLineDrawData(aquadDrawProgress, boLineVisibleLow, boLineVisible, false, (float)series.m_lineStyleLow.m_dWidth, gtawl.cwndv(series.m_lineStyleLow.m_enumPattern), series.m_lineStyleLow.m_iPatternScale, (LineAntialias)series.m_lineStyleLow.m_enumAntiAliasing, series.m_lineStyleLow.natjn, series.m_lineStyleLow.natja.ToArgb(), (float)series.m_lineStyle.m_dWidth, gtawl.cwndv(series.m_lineStyle.m_enumPattern), series.m_lineStyle.m_iPatternScale, (LineAntialias)series.m_lineStyle.m_enumAntiAliasing, series.m_lineStyle.natjn, series.m_lineStyle.natja.ToArgb(), iStatTickStorageIndex);
                                         }
                                         else
                                         {
                                             // lineseries mode ignore
-                                            lpolyLoadings = m_rd.xwzge(aquadDrawProgress, false, boLineVisible, false, 1f, gtarz.wsovu, 1, gtasa.bvras, gtasd.nkutr, 0, (float)series.m_lineStyle.m_dWidth, gtawl.cwndv(series.m_lineStyle.m_enumPattern), series.m_lineStyle.m_iPatternScale, (gtasa)series.m_lineStyle.m_enumAntiAliasing, series.m_lineStyle.natjn, series.m_lineStyle.natja.ivhfw(), iStatTickStorageIndex);
+                                            lpolyLoadings = m_rd.MakeLineDrawData(aquadDrawProgress, false, boLineVisible, false, 1f, LinePattern.Solid, 1, LineAntialias.bvras, gtasd.nkutr, 0, (float)series.m_lineStyle.m_dWidth, gtawl.cwndv(series.m_lineStyle.m_enumPattern), series.m_lineStyle.m_iPatternScale, (LineAntialias)series.m_lineStyle.m_enumAntiAliasing, series.m_lineStyle.natjn, series.m_lineStyle.natja.ToArgb(), iStatTickStorageIndex);
                                         }
                                         if (drawDataIndex == 0)
                                         {
@@ -422,14 +422,14 @@ namespace ElvaRo.WinForms.Charting
                                     // reports it.
                                     if (series.m_pointStyleHigh.natip < 0 || m_rd.xwzfe(series.m_pointStyleHigh.natip))
                                     {
-                                        series.m_pointStyleHigh.natip = m_rd.xwzbp(series.m_pointStyleHigh.natiq, series.m_pointStyleHigh.m_iBitmapAlphaLevel);
+                                        series.m_pointStyleHigh.natip = m_rd.CreateTexture(series.m_pointStyleHigh.natiq, series.m_pointStyleHigh.m_iBitmapAlphaLevel);
                                     }
                                 }
                                 if (series.m_bPointsVisibleLow && series.m_pointStyleLow != null && series.m_pointStyleLow.m_enumShape == Shape.Bitmap)
                                 {
                                     if (series.m_pointStyleLow.natip < 0 || m_rd.xwzfe(series.m_pointStyleLow.natip))
                                     {
-                                        series.m_pointStyleLow.natip = m_rd.xwzbp(series.m_pointStyleLow.natiq, series.m_pointStyleLow.m_iBitmapAlphaLevel);
+                                        series.m_pointStyleLow.natip = m_rd.CreateTexture(series.m_pointStyleLow.natiq, series.m_pointStyleLow.m_iBitmapAlphaLevel);
                                     }
                                 }
                                 PointColoringTarget enumPointColoringType = PointColoringTarget.Off;
@@ -449,7 +449,7 @@ namespace ElvaRo.WinForms.Charting
                                     if (series.m_mouseHighlight == Highlight.Blink)
                                     {
                                         lmtcq++;
-                                        highlightColor = lmtby.ivhfw();
+                                        highlightColor = lmtby.ToArgb();
                                     }
                                     PointShapeStyle highlightStyleHigh = null;
                                     if (pstyleHigh != null)
@@ -473,7 +473,7 @@ namespace ElvaRo.WinForms.Charting
                                             // the equivalent serial loop.
                                             if (pointsMeta.Length > 100000)
                                             {
-                                                Parallel.For(0, pointsMeta.Length, gtami.bsasj, highColorUpdater.bpqfl);
+                                                Parallel.For(0, pointsMeta.Length, SM.DefaultParallelOptions, highColorUpdater.bpqfl);
                                             }
                                             else
                                             {
@@ -505,7 +505,7 @@ namespace ElvaRo.WinForms.Charting
                                             lowColorUpdater.iwvtn = highlightColor;
                                             if (pointsMeta.Length > 100000)
                                             {
-                                                Parallel.For(0, pointsMeta.Length, gtami.bsasj, lowColorUpdater.tubkz);
+                                                Parallel.For(0, pointsMeta.Length, SM.DefaultParallelOptions, lowColorUpdater.tubkz);
                                             }
                                             else
                                             {
@@ -526,16 +526,16 @@ namespace ElvaRo.WinForms.Charting
                                     {
                                         if (highlightStyleLow != null)
                                         {
-                                            gtanv lowPoints = null;
+                                            DrawData lowPoints = null;
                                             // Hit data is built only when user interaction is off,
                                             // because the flag is passed negated.
-                                            m_rd.xwzhc(ref lowPoints, lowPointDrawArray, gtawl.cwnch(highlightStyleLow), !series.m_bUserInteraction, false, pointColors.lsouc, enumPointColoringType);
+                                            m_rd.MakeShapeListDrawData(ref lowPoints, lowPointDrawArray, gtawl.cwnch(highlightStyleLow), !series.m_bUserInteraction, false, pointColors.lsouc, enumPointColoringType);
                                             series.nauel[iObjectStatIndex].jdtsm(lowPoints);
                                         }
                                         if (highlightStyleHigh != null)
                                         {
-                                            gtanv highPoints = null;
-                                            m_rd.xwzhc(ref highPoints, pointDrawArray, gtawl.cwnch(highlightStyleHigh), !series.m_bUserInteraction, false, pointColors.lsoud, enumPointColoringType);
+                                            DrawData highPoints = null;
+                                            m_rd.MakeShapeListDrawData(ref highPoints, pointDrawArray, gtawl.cwnch(highlightStyleHigh), !series.m_bUserInteraction, false, pointColors.lsoud, enumPointColoringType);
                                             series.nauen[iObjectStatIndex].jdtsm(highPoints);
                                         }
                                     }
@@ -543,14 +543,14 @@ namespace ElvaRo.WinForms.Charting
                                     {
                                         if (highlightStyleLow != null)
                                         {
-                                            gtanv lowPoints = null;
-                                            m_rd.xwzhc(ref lowPoints, lowPointDrawArray, gtawl.cwnch(highlightStyleLow), !series.m_bUserInteraction, false, pointColors.lsouc, enumPointColoringType);
+                                            DrawData lowPoints = null;
+                                            m_rd.MakeShapeListDrawData(ref lowPoints, lowPointDrawArray, gtawl.cwnch(highlightStyleLow), !series.m_bUserInteraction, false, pointColors.lsouc, enumPointColoringType);
                                             series.nauem.Add(lowPoints);
                                         }
                                         if (highlightStyleHigh != null)
                                         {
-                                            gtanv highPoints = null;
-                                            m_rd.xwzhc(ref highPoints, pointDrawArray, gtawl.cwnch(highlightStyleHigh), !series.m_bUserInteraction, false, pointColors.lsoud, enumPointColoringType);
+                                            DrawData highPoints = null;
+                                            m_rd.MakeShapeListDrawData(ref highPoints, pointDrawArray, gtawl.cwnch(highlightStyleHigh), !series.m_bUserInteraction, false, pointColors.lsoud, enumPointColoringType);
                                             series.naueo.Add(highPoints);
                                         }
                                     }
@@ -571,14 +571,14 @@ namespace ElvaRo.WinForms.Charting
                                     {
                                         if (pstyleLow != null)
                                         {
-                                            gtanv lowPoints = null;
-                                            m_rd.xwzhc(ref lowPoints, lowPointDrawArray, gtawl.cwnch(pstyleLow), !series.m_bUserInteraction, false, pointsMeta, enumPointColoringType);
+                                            DrawData lowPoints = null;
+                                            m_rd.MakeShapeListDrawData(ref lowPoints, lowPointDrawArray, gtawl.cwnch(pstyleLow), !series.m_bUserInteraction, false, pointsMeta, enumPointColoringType);
                                             series.nauel[iObjectStatIndex].jdtsm(lowPoints);
                                         }
                                         if (pstyleHigh != null)
                                         {
-                                            gtanv highPoints = null;
-                                            m_rd.xwzhc(ref highPoints, pointDrawArray, gtawl.cwnch(pstyleHigh), !series.m_bUserInteraction, false, pointsMeta, enumPointColoringType);
+                                            DrawData highPoints = null;
+                                            m_rd.MakeShapeListDrawData(ref highPoints, pointDrawArray, gtawl.cwnch(pstyleHigh), !series.m_bUserInteraction, false, pointsMeta, enumPointColoringType);
                                             series.nauen[iObjectStatIndex].jdtsm(highPoints);
                                         }
                                     }
@@ -586,14 +586,14 @@ namespace ElvaRo.WinForms.Charting
                                     {
                                         if (pstyleLow != null)
                                         {
-                                            gtanv lowPoints = null;
-                                            m_rd.xwzhc(ref lowPoints, lowPointDrawArray, gtawl.cwnch(pstyleLow), !series.m_bUserInteraction, false, pointsMeta, enumPointColoringType);
+                                            DrawData lowPoints = null;
+                                            m_rd.MakeShapeListDrawData(ref lowPoints, lowPointDrawArray, gtawl.cwnch(pstyleLow), !series.m_bUserInteraction, false, pointsMeta, enumPointColoringType);
                                             series.nauem.Add(lowPoints);
                                         }
                                         if (pstyleHigh != null)
                                         {
-                                            gtanv highPoints = null;
-                                            m_rd.xwzhc(ref highPoints, pointDrawArray, gtawl.cwnch(pstyleHigh), !series.m_bUserInteraction, false, pointsMeta, enumPointColoringType);
+                                            DrawData highPoints = null;
+                                            m_rd.MakeShapeListDrawData(ref highPoints, pointDrawArray, gtawl.cwnch(pstyleHigh), !series.m_bUserInteraction, false, pointsMeta, enumPointColoringType);
                                             series.naueo.Add(highPoints);
                                         }
                                     }
@@ -654,7 +654,7 @@ namespace ElvaRo.WinForms.Charting
                 }
                 // lmtlo keeps the value of xwzea read before xwzic is given an empty rectangle.
                 lmtlo = m_rd.xwzea();
-                m_rd.xwzic(RectangleRD.Empty);
+                m_rd.SetClipRect(RectangleRD.Empty);
                 if (layer is PersistentSeriesRenderingLayer)
                 {
                     BeginPersistentSeriesLayerRendering((PersistentSeriesRenderingLayer)layer);
@@ -684,7 +684,7 @@ namespace ElvaRo.WinForms.Charting
             {
                 if (layer.natpx < 0 || m_rd.xwzfe(layer.natpx))
                 {
-                    layer.natpx = m_rd.xwzei();
+                    layer.natpx = m_rd.GetRenderTarget();
                 }
                 m_rd.xwziq(0, ref layer.natip, false);
                 // With lmtgo 9 xwziy(false) is called, and the old texture copies end one pixel
@@ -734,7 +734,7 @@ namespace ElvaRo.WinForms.Charting
                         // frames.
                         m_rd.xwzbw("pvbbn");
                         m_rd.xwzbq();
-                        m_rd.xwzcf("fvbaq", layer.m_fAlphaFactor);
+                        m_rd.CurrentEffectSetValue("fvbaq", layer.m_fAlphaFactor);
                         m_rd.xwzbs();
                         m_rd.xwzbr(0);
                     }
@@ -819,7 +819,7 @@ namespace ElvaRo.WinForms.Charting
             }
             if (layer.natpx == -1 || m_rd.xwzfe(layer.natpx))
             {
-                layer.natpx = m_rd.xwzei();
+                layer.natpx = m_rd.GetRenderTarget();
             }
             m_rd.xwziq(0, ref layer.natpr, false);
             // Stored on the layer so later drawing can tell whether lmtgo was 9 at begin time.

@@ -109,9 +109,9 @@ public sealed partial class LightningChart : UserControl
 			}
 			shiftExisting = true;
 		}
-		gtanv firstGeometry = null;
-		gtanv secondGeometry = null;
-		gtanv bodyGeometry = null;
+		DrawData firstGeometry = null;
+		DrawData secondGeometry = null;
+		DrawData bodyGeometry = null;
 		StockSeriesPointCoordinates[] newCoordinates = null;
 		if (pass == 0)
 		{
@@ -134,18 +134,18 @@ public sealed partial class LightningChart : UserControl
 					{
 						scrollOffset = 0f;
 					}
-					firstGeometry = m_rd.xwzax(series.naukx[bufferIndex].paodn, scrollOffset);
-					secondGeometry = m_rd.xwzax(series.nauky[bufferIndex].paodn, scrollOffset);
-					bodyGeometry = m_rd.xwzax(series.naukz[bufferIndex].paodn, scrollOffset);
+					firstGeometry = m_rd.CombineDrawData(series.naukx[bufferIndex].paodn, scrollOffset);
+					secondGeometry = m_rd.CombineDrawData(series.nauky[bufferIndex].paodn, scrollOffset);
+					bodyGeometry = m_rd.CombineDrawData(series.naukz[bufferIndex].paodn, scrollOffset);
 					newCoordinates = series.evlxn(series.nauld[bufferIndex], scrollOffset);
 				}
 				series.evlxl(scrollOffset);
 			}
 			else
 			{
-				firstGeometry = m_rd.xwzax(series.naukx[bufferIndex].paodn);
-				secondGeometry = m_rd.xwzax(series.nauky[bufferIndex].paodn);
-				bodyGeometry = m_rd.xwzax(series.naukz[bufferIndex].paodn);
+				firstGeometry = m_rd.CombineDrawData(series.naukx[bufferIndex].paodn);
+				secondGeometry = m_rd.CombineDrawData(series.nauky[bufferIndex].paodn);
+				bodyGeometry = m_rd.CombineDrawData(series.naukz[bufferIndex].paodn);
 				newCoordinates = series.evlxn(series.nauld[bufferIndex], scrollOffset);
 			}
 			// A null result keeps the previous geometry in place instead of clearing it.
@@ -170,17 +170,17 @@ public sealed partial class LightningChart : UserControl
 		{
 			if (axisX.m_enumScrollMode == XAxisScrollMode.Scrolling)
 			{
-				firstGeometry = m_rd.xwzax(series.naula, scrollOffset);
-				secondGeometry = m_rd.xwzax(series.naulb, scrollOffset);
-				bodyGeometry = m_rd.xwzax(series.naulc, scrollOffset);
+				firstGeometry = m_rd.CombineDrawData(series.naula, scrollOffset);
+				secondGeometry = m_rd.CombineDrawData(series.naulb, scrollOffset);
+				bodyGeometry = m_rd.CombineDrawData(series.naulc, scrollOffset);
 				series.evlxl(scrollOffset);
 				newCoordinates = series.evlxn(series.naule, scrollOffset);
 			}
 			else
 			{
-				firstGeometry = m_rd.xwzax(series.naula);
-				secondGeometry = m_rd.xwzax(series.naulb);
-				bodyGeometry = m_rd.xwzax(series.naulc);
+				firstGeometry = m_rd.CombineDrawData(series.naula);
+				secondGeometry = m_rd.CombineDrawData(series.naulb);
+				bodyGeometry = m_rd.CombineDrawData(series.naulc);
 				newCoordinates = series.evlxn(series.naule, scrollOffset);
 			}
 			if (firstGeometry != null)
@@ -222,38 +222,38 @@ public sealed partial class LightningChart : UserControl
 			{
 				RectangleRD segmentRect = new RectangleRD(clipRect.Left, topGraphCoord, clipRect.Width, graphHeight);
 				clipRect.cqfdg(segmentRect);
-				m_rd.xwzic(segmentRect);
+				m_rd.SetClipRect(segmentRect);
 			}
 			else
 			{
-				m_rd.xwzic(clipRect);
+				m_rd.SetClipRect(clipRect);
 			}
 		}
 		else
 		{
-			m_rd.xwzic(clipRect);
+			m_rd.SetClipRect(clipRect);
 		}
 		int bufferIndex = series.evlxh();
 		if (pass == 0)
 		{
 			if (0 < series.naukx.Count && 0 < series.naukx[bufferIndex].paodn.Count)
 			{
-				m_rd.xwzdk(series.naukx[bufferIndex].paodn[0]);
+				m_rd.DrawWithDrawData(series.naukx[bufferIndex].paodn[0]);
 			}
 			if (0 < series.nauky.Count && 0 < series.nauky[bufferIndex].paodn.Count)
 			{
-				m_rd.xwzdk(series.nauky[bufferIndex].paodn[0]);
+				m_rd.DrawWithDrawData(series.nauky[bufferIndex].paodn[0]);
 			}
 		}
 		else
 		{
 			if (0 < series.naula.Count)
 			{
-				m_rd.xwzdk(series.naula[0]);
+				m_rd.DrawWithDrawData(series.naula[0]);
 			}
 			if (0 < series.naulb.Count)
 			{
-				m_rd.xwzdk(series.naulb[0]);
+				m_rd.DrawWithDrawData(series.naulb[0]);
 			}
 		}
 		if (series.nauln)
@@ -298,12 +298,12 @@ public sealed partial class LightningChart : UserControl
 				{
 					if (0 < series.naukz.Count && 0 < series.naukz[bufferIndex].paodn.Count)
 					{
-						m_rd.xwzdk(series.naukz[bufferIndex].paodn[0]);
+						m_rd.DrawWithDrawData(series.naukz[bufferIndex].paodn[0]);
 					}
 				}
 				else if (0 < series.naulc.Count)
 				{
-					m_rd.xwzdk(series.naulc[0]);
+					m_rd.DrawWithDrawData(series.naulc[0]);
 				}
 				break;
 			}
@@ -436,9 +436,9 @@ public sealed partial class LightningChart : UserControl
 			// with the new width and colour.
 			if (((int)line.natjo != 0 && line.m_mouseHighlight != Highlight.None) || line.natjo != line.natjq || line.IsHighlighted())
 			{
-				gtanv.cfdum(ref line.naucv);
+				DrawData.cfdum(ref line.naucv);
 			}
-			m_rd.xwzdr((line.m_lineStyle.m_enumAntiAliasing == LineAntialias.Normal) ? true : false);
+			m_rd.EnableAntiAlias((line.m_lineStyle.m_enumAntiAliasing == LineAntialias.Normal) ? true : false);
 			// breakGap stays -1 when the axis has no active break.
 			float breakGap = -1f;
 			bool reversed = axisX.m_bReversed;
@@ -453,7 +453,7 @@ public sealed partial class LightningChart : UserControl
 			{
 				if (line.naucv != null)
 				{
-					gtanv.cfdum(ref line.naucv);
+					DrawData.cfdum(ref line.naucv);
 				}
 				lineY = (float)MathRoutines.npnxn(axisY.faoza(line.m_dValue, segmentTop, segmentHeight));
 				// With a scale break, the line is drawn only up to the break edge plus the gap.
@@ -510,20 +510,20 @@ public sealed partial class LightningChart : UserControl
 						color = gtawl.cwndp(DefaultColors.SimpleHighlightGradient);
 						widthIncrease = 2f;
 					}
-					line.naucv = m_rd.xwzge(new PointFloat[2]
+					line.naucv = m_rd.MakeLineDrawData(new PointFloat[2]
 					{
 						new PointFloat(lmtkp, lineY),
 						new PointFloat(lmtct - lmtkr, lineY)
-					}, close: false, (float)(line.m_lineStyle.m_dWidth + widthIncrease), gtawl.cwndv(line.m_lineStyle.m_enumPattern), line.m_lineStyle.m_iPatternScale, (gtasa)line.m_lineStyle.m_enumAntiAliasing, line.m_lineStyle.natja.ivhfx(color, 50.0).ivhfw(), line.m_lineStyle.natjn, useShadow: true, round: false, intRound: true);
+					}, close: false, (float)(line.m_lineStyle.m_dWidth + widthIncrease), gtawl.cwndv(line.m_lineStyle.m_enumPattern), line.m_lineStyle.m_iPatternScale, (LineAntialias)line.m_lineStyle.m_enumAntiAliasing, line.m_lineStyle.natja.ivhfx(color, 50.0).ToArgb(), line.m_lineStyle.natjn, useShadow: true, round: false, intRound: true);
 				}
 				else
 				{
 					line.natjj = false;
-					line.naucv = m_rd.xwzge(new PointFloat[2]
+					line.naucv = m_rd.MakeLineDrawData(new PointFloat[2]
 					{
 						new PointFloat(lmtkp, lineY),
 						new PointFloat(lmtct - lmtkr, lineY)
-					}, close: false, (float)line.m_lineStyle.m_dWidth, gtawl.cwndv(line.m_lineStyle.m_enumPattern), line.m_lineStyle.m_iPatternScale, (gtasa)line.m_lineStyle.m_enumAntiAliasing, line.m_lineStyle.natja.ivhfw(), line.m_lineStyle.natjn, useShadow: true, round: false, intRound: true);
+					}, close: false, (float)line.m_lineStyle.m_dWidth, gtawl.cwndv(line.m_lineStyle.m_enumPattern), line.m_lineStyle.m_iPatternScale, (LineAntialias)line.m_lineStyle.m_enumAntiAliasing, line.m_lineStyle.natja.ToArgb(), line.m_lineStyle.natjn, useShadow: true, round: false, intRound: true);
 				}
 			}
 			RectangleRD lineClip = clipRect;
@@ -536,16 +536,16 @@ public sealed partial class LightningChart : UserControl
 				{
 					RectangleRD segmentClip = new RectangleRD(lineClip.Left, segmentTop, lineClip.Width, segmentHeight);
 					segmentClip.cqfdg(clipRect);
-					m_rd.xwzic(segmentClip);
+					m_rd.SetClipRect(segmentClip);
 				}
 				else
 				{
-					m_rd.xwzic(lineClip);
+					m_rd.SetClipRect(lineClip);
 				}
 			}
 			else
 			{
-				m_rd.xwzic(lineClip);
+				m_rd.SetClipRect(lineClip);
 			}
 			// The clip area geometry is drawn into the mask and then disposed straight away. The
 			// mask is cleared with xwzck only after the line itself has been drawn.
@@ -553,15 +553,15 @@ public sealed partial class LightningChart : UserControl
 			{
 				m_rd.xwzau(lmtfs, 0);
 				m_rd.xwzcs(lmtke);
-				gtanv clipGeometry = ibitv(line, axisX.m_dMinimum, axisX.m_dMaximum, segmentTop, segmentHeight);
+				DrawData clipGeometry = ibitv(line, axisX.m_dMinimum, axisX.m_dMaximum, segmentTop, segmentHeight);
 				m_rd.xwzat(clipGeometry);
-				gtanv.cfduk(clipGeometry);
+				DrawData.Dispose(clipGeometry);
 			}
 			else
 			{
 				line.naukf = null;
 			}
-			m_rd.xwzdk(line.naucv);
+			m_rd.DrawWithDrawData(line.naucv);
 			if (line.m_aClipAreas != null)
 			{
 				m_rd.xwzck();
@@ -570,11 +570,11 @@ public sealed partial class LightningChart : UserControl
 			// recreated on the next one.
 			if (rebuild)
 			{
-				gtanv.cfdum(ref line.naucv);
+				DrawData.cfdum(ref line.naucv);
 			}
 		}
 		// Restores the antialiasing state that was changed for each line above.
-		m_rd.xwzdr(antialiasWas);
+		m_rd.EnableAntiAlias(antialiasWas);
 	}
 
 	private void ibiyc(bool secondaryPass, ElvaRo.WinForms.Charting.Axes.AxisX axisX, gtawr layer, double rangeMin, double rangeMax, int pass, RectangleRD clipRect, int segmentIndex = -1)

@@ -38,9 +38,9 @@ namespace ElvaRo.WinForms.Charting
 			// graph-clipped markers with the extended viewport, and X-range-clipped markers with
 			// the original viewport. Each list is drawn after the loop with the same viewport its
 			// shapes used.
-			List<gtatd> slowLabels = new List<gtatd>();
-			List<gtatd> slowPoints = new List<gtatd>();
-			List<gtatd> fastItems = new List<gtatd>(9);
+			List<BatchTextDrawItem> slowLabels = new List<BatchTextDrawItem>();
+			List<BatchTextDrawItem> slowPoints = new List<BatchTextDrawItem>();
+			List<BatchTextDrawItem> fastItems = new List<BatchTextDrawItem>(9);
 
 			RectangleRD originalVP = m_rd.xwzea();
 			RectangleRD extendedVP = ElvaRo.RenderingDefinitions.RectangleRD.cqfde(m_viewXY.natrc, originalVP);
@@ -142,30 +142,30 @@ namespace ElvaRo.WinForms.Charting
 							double markerMax = markerX + sweepFullRange;
 							if (scrollPosition >= markerX && scrollPosition <= markerMax)
 							{
-								m_rd.xwzic(extendedVP);
+								m_rd.SetClipRect(extendedVP);
 								RenderMarkerShape(x, y, item, renderPass, ref slowPoints, item.m_bClipInsideXRange || item.m_bClipInsideGraph, false, segment);
-								m_rd.xwzic(originalVP);
+								m_rd.SetClipRect(originalVP);
 
 							}
 						}
 						else
 						{
-							m_rd.xwzic(extendedVP);
+							m_rd.SetClipRect(extendedVP);
 							RenderMarkerShape(x, y, item, renderPass, ref slowPoints, item.m_bClipInsideXRange || item.m_bClipInsideGraph, false, segment);
-							m_rd.xwzic(originalVP);
+							m_rd.SetClipRect(originalVP);
 						}
 					}
 
 
 					else if (item.m_bClipInsideXRange == false)
 					{
-						m_rd.xwzic(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
+						m_rd.SetClipRect(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
 						RenderMarkerShape(x, y, item, renderPass, ref slowLabels, item.m_bClipInsideXRange || item.m_bClipInsideGraph, false, segment);
-						m_rd.xwzic(originalVP);
+						m_rd.SetClipRect(originalVP);
 					}
 					else
 					{
-						m_rd.xwzic(originalVP);
+						m_rd.SetClipRect(originalVP);
 						RenderMarkerShape(x, y, item, renderPass, ref fastItems, item.m_bClipInsideXRange || item.m_bClipInsideGraph, false, segment);
 					}
 
@@ -186,24 +186,24 @@ namespace ElvaRo.WinForms.Charting
 			// creates them anew.
 			if (0 < slowLabels.Count)
 			{
-				m_rd.xwzic(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
+				m_rd.SetClipRect(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
 				m_rd.xwzdb(slowLabels, false);
-				m_rd.xwzic(originalVP);
+				m_rd.SetClipRect(originalVP);
 				foreach (var dispItem in slowLabels)
 					dispItem.Dispose();
 			}
 			if (0 < fastItems.Count)
 			{
-				m_rd.xwzic(originalVP);
+				m_rd.SetClipRect(originalVP);
 				m_rd.xwzdb(fastItems, false);
 				foreach (var dispItem in fastItems)
 					dispItem.Dispose();
 			}
 			if (0 < slowPoints.Count)
 			{
-				m_rd.xwzic(extendedVP);
+				m_rd.SetClipRect(extendedVP);
 				m_rd.xwzdb(slowPoints, false);
-				m_rd.xwzic(originalVP);
+				m_rd.SetClipRect(originalVP);
 				foreach (var dispItem in slowPoints)
 					dispItem.Dispose();
 			}
@@ -232,8 +232,8 @@ namespace ElvaRo.WinForms.Charting
 			bool hovering = false;
 			bool problemFound = false;
 
-			List<gtatd> slowItems = new List<gtatd>();
-			List<gtatd> fastItems = new List<gtatd>();
+			List<BatchTextDrawItem> slowItems = new List<BatchTextDrawItem>();
+			List<BatchTextDrawItem> fastItems = new List<BatchTextDrawItem>();
 
 			IList<ElvaRo.WinForms.Charting.EventMarkers.SeriesEventMarker> markers = new List<ElvaRo.WinForms.Charting.EventMarkers.SeriesEventMarker>();
 			LightningChart.dgjti ratioValue = null;
@@ -326,14 +326,14 @@ namespace ElvaRo.WinForms.Charting
 					{
 						if (markerRender.m_bClipInsideGraph == false)
 						{
-							m_rd.xwzic(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
+							m_rd.SetClipRect(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
 							RenderMarkerShape(x, y, markerRender, renderPass, ref slowItems, markerRender.m_bClipInsideGraph, false, null);
 							if (poorDrawingTwo)
 								RenderMarkerShape(x, yTwo, markerRender, renderPass, ref slowItems, markerRender.m_bClipInsideGraph, false, null);
 						}
 						else
 						{
-							m_rd.xwzic(OriginalArea);
+							m_rd.SetClipRect(OriginalArea);
 							RenderMarkerShape(x, y, markerRender, renderPass, ref fastItems, markerRender.m_bClipInsideGraph, false, null);
 							if (poorDrawingTwo)
 								RenderMarkerShape(x, yTwo, markerRender, renderPass, ref fastItems, markerRender.m_bClipInsideGraph, false, null);
@@ -354,7 +354,7 @@ namespace ElvaRo.WinForms.Charting
 				}
 				if (0 < slowItems.Count)
 				{
-					m_rd.xwzic(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
+					m_rd.SetClipRect(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
 					m_rd.xwzdb(slowItems, false);
 					foreach (var dispItem in slowItems)
 						dispItem.Dispose();
@@ -362,13 +362,13 @@ namespace ElvaRo.WinForms.Charting
 
 				if (0 < fastItems.Count)
 				{
-					m_rd.xwzic(OriginalArea);
+					m_rd.SetClipRect(OriginalArea);
 					m_rd.xwzdb(fastItems, false);
 					foreach (var dispItem in fastItems)
 						dispItem.Dispose();
 				}
 
-				m_rd.xwzic(OriginalArea);
+				m_rd.SetClipRect(OriginalArea);
 
 				// Hover and tracking problems are collected over all markers and reported at most
 				// once per call.
@@ -387,31 +387,31 @@ namespace ElvaRo.WinForms.Charting
 		/// <param name="y">y coordinate</param>
 		/// <param name="marker">event marker</param>
 		/// <param name="items">label item list to be added to</param>
-		private void RenderMarkerShape<f>(float x, float y, ElvaRo.WinForms.Charting.EventMarkers.EventMarkerCommonBase<f> marker, int renderPass, ref List<gtatd> items, bool clipToGraph, bool labelFlag, global::gtayw segment = null) where f: ChartNode
+		private void RenderMarkerShape<f>(float x, float y, ElvaRo.WinForms.Charting.EventMarkers.EventMarkerCommonBase<f> marker, int renderPass, ref List<BatchTextDrawItem> items, bool clipToGraph, bool labelFlag, global::gtayw segment = null) where f: ChartNode
 		{
 			if (ChartTools.whyno(x) || ChartTools.whyno(y))
 				return;
 
 			// Prepare shape and render it.
 
-			global::gtayz style = marker.srxrz;
-			float lineWidth = (float)style.ifild;
-			m_rd.xwzdr(style.ifilc);
-			Shape shape = style.ifikw;
+			global::MarkerSymbolData style = marker.srxrz;
+			float lineWidth = (float)style.m_dBodyThickness;
+			m_rd.EnableAntiAlias(style.m_bAntialiasing);
+			Shape shape = style.m_enumShape;
 			int offsetY, offsetX;
 			float margin;
 			ElvaRo.RenderingDefinitions.RectangleRD bounds;
 			// With clipToGraph, the shape is drawn only when its horizontal extent touches the
 			// graph area between the margins. For example, width 10 and a left margin of 50 need x
 			// >= 45. The bounds and label below are still prepared either way.
-			if (clipToGraph == false || x + style.ifiki / 2 >= m_viewXY.m_iMarginLeft && x - style.ifiki / 2 <= lmtct - m_viewXY.m_iMarginRight)
+			if (clipToGraph == false || x + style.m_dWidth / 2 >= m_viewXY.m_iMarginLeft && x - style.m_dWidth / 2 <= lmtct - m_viewXY.m_iMarginRight)
 			{
 				if (shape == Shape.Bitmap)
 				{
 					if (marker.srxsa < 0 || m_rd.xwzfe(marker.srxsa))
 					{
-						if (style.ifikx != null)
-							marker.srxsa = m_rd.xwzbp(style.ifikx, style.ifiky);
+						if (style.m_bitmapImage != null)
+							marker.srxsa = m_rd.CreateTexture(style.m_bitmapImage, style.m_iBitmapAlphaLevel);
 					}
 				}
 
@@ -421,9 +421,9 @@ namespace ElvaRo.WinForms.Charting
 				if (marker.IsHighlighted())
 				{
 					ColorRD savedColor1 = style.ifikk;
-					ColorRD savedColor2 = style.ifikl;
-					ColorRD savedColor3 = style.ifikm;
-					ColorRD savedColor4 = style.ifiku;
+					ColorRD savedColor2 = style.m_color2;
+					ColorRD savedColor3 = style.m_color3;
+					ColorRD savedColor4 = style.m_colorBorder;
 					ColorRD savedColor5 = style.ifikz;
 					// Blink counts each highlighted draw in lmtcq and blends with lmtby instead of
 					// the default highlight gradient.
@@ -434,12 +434,12 @@ namespace ElvaRo.WinForms.Charting
 						highlightColor = lmtby;
 					}
 					style.ifikk = style.ifikk.ivhfx(highlightColor, 50);
-					style.ifikl = style.ifikl.ivhfx(highlightColor, 50);
-					style.ifikm = style.ifikm.ivhfx(highlightColor, 50);
-					style.ifiku = style.ifiku.ivhfx(highlightColor, 50);
+					style.m_color2 = style.m_color2.ivhfx(highlightColor, 50);
+					style.m_color3 = style.m_color3.ivhfx(highlightColor, 50);
+					style.m_colorBorder = style.m_colorBorder.ivhfx(highlightColor, 50);
 					style.ifikz = style.ifikz.ivhfx(highlightColor, 50);
-					global::gtatn shapeData = gtawl.cwnck(style, (global::gtarw)shape, marker.srxsa);
-					m_rd.xwzes(ref marker.natpf, pixelX, pixelY, shapeData);
+					global::PointShapeData shapeData = gtawl.cwnck(style, (global::Shape)shape, marker.srxsa);
+					m_rd.UpdatePointShapeDrawData(ref marker.natpf, pixelX, pixelY, shapeData);
 					marker.nautu = pixelX;
 					marker.nautv = pixelY;
 					if (marker is ElvaRo.WinForms.Charting.EventMarkers.SeriesEventMarker)
@@ -448,35 +448,35 @@ namespace ElvaRo.WinForms.Charting
 					{
 						if (shape == Shape.Bitmap)
 						{
-							m_rd.xwzip(0, ElvaRo.RenderingDefinitions.SamplerState.MinFilter, ElvaRo.RenderingDefinitions.TextureFilter.Linear);
-							m_rd.xwzip(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, ElvaRo.RenderingDefinitions.TextureFilter.Linear);
-							m_rd.xwzip(0, ElvaRo.RenderingDefinitions.SamplerState.MipFilter, ElvaRo.RenderingDefinitions.TextureFilter.None);
+							m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MinFilter, ElvaRo.RenderingDefinitions.TextureFilter.Linear);
+							m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, ElvaRo.RenderingDefinitions.TextureFilter.Linear);
+							m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MipFilter, ElvaRo.RenderingDefinitions.TextureFilter.None);
 						}
-						m_rd.xwzdk(marker.natpf);
+						m_rd.DrawWithDrawData(marker.natpf);
 					}
 					// Restore the five colors and rebuild natpf with them, so that the cached
 					// shape does not keep the highlight blend into later frames where the marker
 					// is not highlighted.
 					style.ifikk = savedColor1;
-					style.ifikl = savedColor2;
-					style.ifikm = savedColor3;
-					style.ifiku = savedColor4;
+					style.m_color2 = savedColor2;
+					style.m_color3 = savedColor3;
+					style.m_colorBorder = savedColor4;
 					style.ifikz = savedColor5;
-					shapeData.wrnwx = savedColor1.ivhfw();
-					shapeData.wrnwy = savedColor2.ivhfw();
-					shapeData.wrnwz = savedColor3.ivhfw();
-					shapeData.wrnxd = savedColor4.ivhfw();
-					shapeData.wrnxf = savedColor5.ivhfw();
-					m_rd.xwzes(ref marker.natpf, pixelX, pixelY, shapeData);
+					shapeData.wrnwx = savedColor1.ToArgb();
+					shapeData.wrnwy = savedColor2.ToArgb();
+					shapeData.wrnwz = savedColor3.ToArgb();
+					shapeData.wrnxd = savedColor4.ToArgb();
+					shapeData.wrnxf = savedColor5.ToArgb();
+					m_rd.UpdatePointShapeDrawData(ref marker.natpf, pixelX, pixelY, shapeData);
 				}
 				else
 				{
 					// Vertices are rebuilt only when nothing is cached, when the cache is flagged
 					// by wscaf, or when the marker moved to another pixel.
-					if (marker.natpf == null || marker.natpf.wscaf || marker.nautu != pixelX || marker.nautv != pixelY)
+					if (marker.natpf == null || marker.natpf.VertexDataDirty || marker.nautu != pixelX || marker.nautv != pixelY)
 					{
 						// update the vertices for the shape
-						global::gtatn shapeData = gtawl.cwnck(style, (global::gtarw)shape, marker.srxsa);
+						global::PointShapeData shapeData = gtawl.cwnck(style, (global::Shape)shape, marker.srxsa);
 						// Reuse the previous anchor only when the shape data matches the cached
 						// nautt and the old position lies within ±10,000,000 pixels. Otherwise the
 						// shape is anchored at the new pixel.
@@ -492,7 +492,7 @@ namespace ElvaRo.WinForms.Charting
 							shapeData.wrnxh.Y = pixelY;
 						}
 
-						m_rd.xwzes(ref marker.natpf, pixelX, pixelY, shapeData);
+						m_rd.UpdatePointShapeDrawData(ref marker.natpf, pixelX, pixelY, shapeData);
 						marker.nautu = pixelX;
 						marker.nautv = pixelY;
 						marker.nautt = shapeData;
@@ -508,11 +508,11 @@ namespace ElvaRo.WinForms.Charting
 					{
 						if (shape == Shape.Bitmap)
 						{
-							m_rd.xwzip(0, ElvaRo.RenderingDefinitions.SamplerState.MinFilter, ElvaRo.RenderingDefinitions.TextureFilter.Linear);
-							m_rd.xwzip(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, ElvaRo.RenderingDefinitions.TextureFilter.Linear);
-							m_rd.xwzip(0, ElvaRo.RenderingDefinitions.SamplerState.MipFilter, ElvaRo.RenderingDefinitions.TextureFilter.None);
+							m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MinFilter, ElvaRo.RenderingDefinitions.TextureFilter.Linear);
+							m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, ElvaRo.RenderingDefinitions.TextureFilter.Linear);
+							m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MipFilter, ElvaRo.RenderingDefinitions.TextureFilter.None);
 						}
-						m_rd.xwzdk(marker.natpf);
+						m_rd.DrawWithDrawData(marker.natpf);
 						if (shape == Shape.Bitmap)
 						{
 							m_rd.xwzis(0, -1);
@@ -522,25 +522,25 @@ namespace ElvaRo.WinForms.Charting
 			}
 
 			// Prepare label and shadow and render them.
-			offsetY = -(int)(style.ifikj / 2);
-			offsetX = (int)(style.ifiki / 2 + lineWidth / 2);
-			margin = (float)style.ifikt;
+			offsetY = -(int)(style.m_dHeight / 2);
+			offsetX = (int)(style.m_dWidth / 2 + lineWidth / 2);
+			margin = (float)style.m_dBorderWidth;
 			if (shape == Shape.Flag || shape == Shape.FlagLightning)
 			{
 				bounds = new ElvaRo.RenderingDefinitions.RectangleRD(
-					(float)(x + offsetX - style.ifiki / 2 - margin),
-					(float)(y + offsetY - style.ifikj / 2 - margin),
-					(float)(style.ifiki + 2 * margin),
-					(float)(style.ifikj + 2 * margin)
+					(float)(x + offsetX - style.m_dWidth / 2 - margin),
+					(float)(y + offsetY - style.m_dHeight / 2 - margin),
+					(float)(style.m_dWidth + 2 * margin),
+					(float)(style.m_dHeight + 2 * margin)
 					);
 			}
 			else
 			{
 				bounds = new ElvaRo.RenderingDefinitions.RectangleRD(
-					(float)(x - style.ifiki / 2 - margin),
-					(float)(y - style.ifikj / 2 - margin),
-					(float)(style.ifiki + 2 * margin),
-					(float)(style.ifikj + 2 * margin)
+					(float)(x - style.m_dWidth / 2 - margin),
+					(float)(y - style.m_dHeight / 2 - margin),
+					(float)(style.m_dWidth + 2 * margin),
+					(float)(style.m_dHeight + 2 * margin)
 					);
 			}
 
@@ -584,7 +584,7 @@ namespace ElvaRo.WinForms.Charting
 					vertAlignment = Alignment.Far;
 					// For example, y = 100, height 10 and distance 5 put the label at y 110,
 					// aligned from its far edge.
-					labelY = (int)(y + style.ifikj / 2 + distance);
+					labelY = (int)(y + style.m_dHeight / 2 + distance);
 				}
 				else if (marker.m_label.m_enumVertAlign == AlignmentVertical.Center)
 				{
@@ -593,13 +593,13 @@ namespace ElvaRo.WinForms.Charting
 				else if (marker.m_label.m_enumVertAlign == AlignmentVertical.Top)
 				{
 					vertAlignment = Alignment.Near;
-					labelY = (int)(y - style.ifikj / 2 - distance);
+					labelY = (int)(y - style.m_dHeight / 2 - distance);
 				}
 
 				if (marker.m_label.m_enumHorizAlign == AlignmentHorizontal.Left)
 				{
 					horizAlignment = Alignment.Near;
-					labelX = (int)(x - style.ifiki / 2 - distance);
+					labelX = (int)(x - style.m_dWidth / 2 - distance);
 				}
 				else if (marker.m_label.m_enumHorizAlign == AlignmentHorizontal.Center)
 				{
@@ -608,20 +608,20 @@ namespace ElvaRo.WinForms.Charting
 				else if (marker.m_label.m_enumHorizAlign == AlignmentHorizontal.Right)
 				{
 					horizAlignment = Alignment.Far;
-					labelX = (int)(x + style.ifiki / 2 + distance);
+					labelX = (int)(x + style.m_dWidth / 2 + distance);
 				}
 
 				// Flag labels are shifted by the same offsets as the flag bounds, so they follow
 				// the flag rather than the anchor point.
 				if (shape == Shape.Flag || shape == Shape.FlagLightning)
 				{
-					offsetY = -(int)(style.ifikj / 2);
-					offsetX = (int)(style.ifiki / 2 + lineWidth / 2);
+					offsetY = -(int)(style.m_dHeight / 2);
+					offsetX = (int)(style.m_dWidth / 2 + lineWidth / 2);
 					labelY += offsetY;
 					labelX += offsetX;
 				}
 
-				gtatd labelItem = new gtatd(
+				BatchTextDrawItem labelItem = new BatchTextDrawItem(
 					marker,
 					null,
 					marker.m_label.m_strTitleText,
@@ -676,7 +676,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 		}
 
-		private void RenderSeriesMarkerLine(ElvaRo.WinForms.Charting.EventMarkers.SeriesEventMarker marker, global::gtayz style, ElvaRo.WinForms.Charting.Axes.AxisY yAxis, int x)
+		private void RenderSeriesMarkerLine(ElvaRo.WinForms.Charting.EventMarkers.SeriesEventMarker marker, MarkerSymbolData style, ElvaRo.WinForms.Charting.Axes.AxisY yAxis, int x)
 		{
 			// sqdeb stays -1000 when no line is drawn and holds the pixel column when one is.
 			marker.sqdeb = -1000;
@@ -690,11 +690,11 @@ namespace ElvaRo.WinForms.Charting
 				// array.
 				if (indices != null && indices.Length == 1)
 				{
-					m_rd.xwzge(ref marker.sqddz, hLinVertices, true, 1.0f, gtarz.wsovu, 1, gtasa.bvras, indices[0], gtasd.nkutr, false, false, true);
+					m_rd.MakeLineDrawData(ref marker.sqddz, hLinVertices, true, 1.0f, LinePattern.Solid, 1, LineAntialias.bvras, indices[0], gtasd.nkutr, false, false, true);
 				}
 				else
 				{
-					m_rd.xwzge(ref marker.sqddz, hLinVertices, true, 1.0f, gtarz.wsovu, 1, gtasa.bvras, 0, gtasd.nkutr, false, false, indices, true);
+					m_rd.MakeLineDrawData(ref marker.sqddz, hLinVertices, true, 1.0f, LinePattern.Solid, 1, LineAntialias.bvras, 0, gtasd.nkutr, false, false, indices, true);
 				}
 
 
@@ -711,9 +711,9 @@ namespace ElvaRo.WinForms.Charting
 					viewportHorizontal.X = gs.oqoit.Left;
 					viewportHorizontal.Width = gs.oqoit.Width;
 				}
-				m_rd.xwzic(viewportHorizontal);
-				m_rd.xwzdk(marker.sqddz);
-				m_rd.xwzic(originalVP);
+				m_rd.SetClipRect(viewportHorizontal);
+				m_rd.DrawWithDrawData(marker.sqddz);
+				m_rd.SetClipRect(originalVP);
 			}
 		}
 

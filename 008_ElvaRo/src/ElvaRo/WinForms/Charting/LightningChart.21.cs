@@ -250,12 +250,12 @@ namespace ElvaRo.WinForms.Charting
                 titlePosition.xqvox = new ElvaRo.RenderingDefinitions.PointFloat(lmtdw.xqvox.X, lmtdw.xqvox.Y);
                 titlePosition.xqvow = lmtdw.xqvow;
                 titlePosition.xqvov = lmtdw.xqvov;
-                List<gtatd> textItems = new List<gtatd>();
+                List<BatchTextDrawItem> textItems = new List<BatchTextDrawItem>();
                 ElvaRo.RenderingDefinitions.RectangleRD prevTextRect = m_title.natzp;
                 // natzp temporarily holds the measured size of the title text. Its previous value
                 // is put back once the title is drawn.
                 m_title.natzp = lmtgt.Invoke(m_title.m_strTitleText, m_title.natjb);
-                gtatd titleText = new gtatd(m_title, m_title, m_title.m_strTitleText, lmtdw.xqvox, m_title.natjb, m_title.natja, (gtart)lmtdw.xqvow, (gtart)lmtdw.xqvov, m_title.m_dAngle, ref m_title.natzp, false);
+                BatchTextDrawItem titleText = new BatchTextDrawItem(m_title, m_title, m_title.m_strTitleText, lmtdw.xqvox, m_title.natjb, m_title.natja, (gtart)lmtdw.xqvow, (gtart)lmtdw.xqvov, m_title.m_dAngle, ref m_title.natzp, false);
                 titleText.osovb = m_title.natzp;
                 ElvaRo.RenderingDefinitions.PointFloat titleCenter = ibimb(titleText, lmtgt);
                 // The title rectangle is the measured size centred on the computed title centre.

@@ -178,7 +178,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 			return result;
 		}
-		private void DrawYAxisMiniScale(AxisY axis, float top, float bottom, int offsetX, int offsetY, ref List<gtatd> textItems)
+		private void DrawYAxisMiniScale(AxisY axis, float top, float bottom, int offsetX, int offsetY, ref List<BatchTextDrawItem> textItems)
 		{
 			AxisX xAxis = (this.m_viewXY.m_listXAxes != null) ? this.m_viewXY.m_listXAxes[0] : null;
 			// The step values and their format strings are kept on the mini scale. They are worked
@@ -339,8 +339,8 @@ namespace ElvaRo.WinForms.Charting
 							}
 						}
 						gtato font = axis.m_miniScale.m_labelY.natjb;
-						gtatd item = new gtatd(axis.m_miniScale.m_labelY, null, text, new ElvaRo.RenderingDefinitions.PointFloat((float)labelX, labelY), font, axis.m_miniScale.m_labelY.natja, (gtart)horizontalAlignment, (gtart)verticalAlignment, axis.m_miniScale.m_labelY.m_dAngle, ref axis.m_miniScale.m_labelY.natzp, false);
-						textItems.AddRange((IEnumerable<gtatd>)axis.m_miniScale.m_labelY.m_shadow.pchmz(item));
+						BatchTextDrawItem item = new BatchTextDrawItem(axis.m_miniScale.m_labelY, null, text, new ElvaRo.RenderingDefinitions.PointFloat((float)labelX, labelY), font, axis.m_miniScale.m_labelY.natja, (gtart)horizontalAlignment, (gtart)verticalAlignment, axis.m_miniScale.m_labelY.m_dAngle, ref axis.m_miniScale.m_labelY.natzp, false);
+						textItems.AddRange((IEnumerable<BatchTextDrawItem>)axis.m_miniScale.m_labelY.m_shadow.pchmz(item));
 						textItems.Add(item);
 						// The label size is measured again after the text item is built, and the
 						// background box below uses this new size, centred on the point the item
@@ -423,8 +423,8 @@ namespace ElvaRo.WinForms.Charting
 							}
 						}
 						gtato font = axis.m_miniScale.m_labelX.natjb;
-						gtatd item = new gtatd(axis.m_miniScale.m_labelX, null, text, new ElvaRo.RenderingDefinitions.PointFloat((float)labelX, labelY), font, axis.m_miniScale.m_labelX.natja, (gtart)horizontalAlignment, (gtart)verticalAlignment, axis.m_miniScale.m_labelX.m_dAngle, ref axis.m_miniScale.m_labelX.natzp, false);
-						textItems.AddRange((IEnumerable<gtatd>)axis.m_miniScale.m_labelX.m_shadow.pchmz(item));
+						BatchTextDrawItem item = new BatchTextDrawItem(axis.m_miniScale.m_labelX, null, text, new ElvaRo.RenderingDefinitions.PointFloat((float)labelX, labelY), font, axis.m_miniScale.m_labelX.natja, (gtart)horizontalAlignment, (gtart)verticalAlignment, axis.m_miniScale.m_labelX.m_dAngle, ref axis.m_miniScale.m_labelX.natzp, false);
+						textItems.AddRange((IEnumerable<BatchTextDrawItem>)axis.m_miniScale.m_labelX.m_shadow.pchmz(item));
 						textItems.Add(item);
 						axis.m_miniScale.m_labelX.natzp = this.lmtlq.dyclq(text, axis.m_miniScale.m_labelX.natjb);
 						ElvaRo.RenderingDefinitions.PointFloat center = this.ibimb(item, this.lmtgt);
@@ -439,7 +439,7 @@ namespace ElvaRo.WinForms.Charting
 		/// border. The clip is set only around the fill and border, and the earlier clip is
 		/// restored afterwards.
 		/// </summary>
-		internal void RenderRectangle(ElvaRo.RenderingDefinitions.RectangleRD rect, ElvaRo.RenderingDefinitions.PointFloat origin, Fill fill, bool clip, ElvaRo.RenderingDefinitions.RectangleRD clipRect, double angle, gtase borderStyle, float borderWidth, ElvaRo.RenderingDefinitions.ColorRD borderColor, ElvaRo.RenderingDefinitions.ColorRD borderColor2)
+		internal void RenderRectangle(ElvaRo.RenderingDefinitions.RectangleRD rect, ElvaRo.RenderingDefinitions.PointFloat origin, Fill fill, bool clip, ElvaRo.RenderingDefinitions.RectangleRD clipRect, double angle, BorderType borderStyle, float borderWidth, ElvaRo.RenderingDefinitions.ColorRD borderColor, ElvaRo.RenderingDefinitions.ColorRD borderColor2)
 		{
 			if (this.lmtlq == null)
 			{
@@ -447,7 +447,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 			if (fill.m_enumStyle == RectFillStyle.Transparent)
 			{
-				if (borderStyle == default(gtase) || borderWidth <= 0f)
+				if (borderStyle == default(BorderType) || borderWidth <= 0f)
 				{
 					return;
 				}
@@ -466,12 +466,12 @@ namespace ElvaRo.WinForms.Charting
 				this.FillRectangleGradient(rect, origin, (int)angle, fill, true);
 			}
 			ElvaRo.RenderingDefinitions.SizeFloat size = new ElvaRo.RenderingDefinitions.SizeFloat(rect.Width, rect.Height);
-			if (borderStyle != default(gtase) && 0f < borderWidth)
+			if (borderStyle != default(BorderType) && 0f < borderWidth)
 			{
 				this.lmtlq.dyclc(rect, origin, angle, borderStyle, borderWidth, borderColor, borderColor2);
 				// For this border style the bitmap target keeps at least 1 px in each direction.
 				// For example, 0.4 x 30 becomes 1 x 30, and 0.3 x 0.2 becomes 1 x 1.
-				if (borderStyle == gtase.bvpme)
+				if (borderStyle == BorderType.Inner)
 				{
 					if (rect.Width < 1f && rect.Height < 1f)
 					{
@@ -507,7 +507,7 @@ namespace ElvaRo.WinForms.Charting
 					this.lmtlq.dycla(previousClip);
 				}
 				float penWidth = 0f;
-				if (borderStyle == gtase.bvpme)
+				if (borderStyle == BorderType.Inner)
 				{
 					penWidth = borderWidth;
 				}
@@ -633,7 +633,7 @@ namespace ElvaRo.WinForms.Charting
 			center.X += (int)rotatedOffset.X;
 			center.Y -= (int)rotatedOffset.Y;
 			ElvaRo.RenderingDefinitions.PointFloat transformOrigin = new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f);
-			gtawc gradient = null;
+			DrawDataGdi gradient = null;
 			// C# % keeps the sign, so negative angles stay negative. With an angle of 30 and a
 			// direction of 350, the gradient angle is 380 % 360 = 20.
 			double direction = fill.m_dGradientDirection % 360.0;

@@ -262,7 +262,7 @@ namespace ElvaRo.WinForms.Charting
         {
             public string bjjuz;
             public ColorRD bjjva;
-            public List<gtatd> bjjvb;
+            public List<BatchTextDrawItem> bjjvb;
         }
 
         private struct dgjtm
@@ -315,7 +315,7 @@ namespace ElvaRo.WinForms.Charting
             /// previously placed label. Nothing is added unless state.lmwnk is set, the axis labels
             /// are visible and the formatted text is not empty.
             /// </summary>
-            internal void mflik(double value, gtatd previousLabel, int previousIndex, Func<double, double, bool> isTooClose, ref LightningChart.dgjtj state, ref LightningChart.dgjtk labels)
+            internal void mflik(double value, BatchTextDrawItem previousLabel, int previousIndex, Func<double, double, bool> isTooClose, ref LightningChart.dgjtj state, ref LightningChart.dgjtk labels)
             {
                 // Screen position of the value, rounded to whole pixels so the overlap test
                 // compares integers.
@@ -325,7 +325,7 @@ namespace ElvaRo.WinForms.Charting
                     bool overlapsPrevious;
                     if (previousLabel != null)
                     {
-                        overlapsPrevious = isTooClose((double) position, (double) previousLabel.osouv.Y);
+                        overlapsPrevious = isTooClose((double) position, (double) previousLabel.m_pnLocation.Y);
                     }
                     else
                     {
@@ -347,13 +347,13 @@ namespace ElvaRo.WinForms.Charting
                         // time.
                         this.fgvrc.X = (float) this.fgvrd;
                         this.fgvrc.Y = (float) position;
-                        gtatd label = new gtatd(this.fgvrc, null, labels.bjjuz, this.fgvrc, textFormat, labels.bjjva, alignment, gtart.dsjjm, this.fgvra.m_dLabelsAngle, ref this.fgvrf, false);
+                        BatchTextDrawItem label = new BatchTextDrawItem(this.fgvrc, null, labels.bjjuz, this.fgvrc, textFormat, labels.bjjva, alignment, gtart.dsjjm, this.fgvra.m_dLabelsAngle, ref this.fgvrf, false);
                         // The first label is always kept.
                         if (previousLabel == null)
                         {
                             labels.bjjvb.Add(label);
                         }
-                        else if (isTooClose((double) position, (double) previousLabel.osouv.Y))
+                        else if (isTooClose((double) position, (double) previousLabel.m_pnLocation.Y))
                         {
                             // On a clash the new label is dropped, unless the axis prefers
                             // end-point labels, in which case it replaces the previous one in its
@@ -413,7 +413,7 @@ namespace ElvaRo.WinForms.Charting
             /// Places the label for one tick value at its pixel position and keeps or drops it
             /// against the previously placed label.
             /// </summary>
-            internal void rpicx(double value, gtatd previousLabel, int previousIndex, Func<double, double, double, double, bool> overlaps, ref List<gtatd> labels, ref LightningChart.dgjtm state)
+            internal void rpicx(double value, BatchTextDrawItem previousLabel, int previousIndex, Func<double, double, double, double, bool> overlaps, ref List<BatchTextDrawItem> labels, ref LightningChart.dgjtm state)
             {
                 // Maps the value to a pixel position between pwndv and pwndw. It is kept as a
                 // float in txyvt and rounded into txyvv.
@@ -442,7 +442,7 @@ namespace ElvaRo.WinForms.Charting
                         {
                             this.txyvy.X = this.txyvv;
                             this.txyvy.Y = MathRoutines.RoundToInt(state.pwneb);
-                            gtatd label = new gtatd(state.pwndr.m_majorTickStyle, state.pwndr.m_title, state.pwndy, this.txyvy, this.txyvz, this.txywa, gtart.dsjjm, (gtart) state.pwndr.m_enumLabelsPos, state.pwndr.m_dLabelsAngle, ref this.txywb, false);
+                            BatchTextDrawItem label = new BatchTextDrawItem(state.pwndr.m_majorTickStyle, state.pwndr.m_title, state.pwndy, this.txyvy, this.txyvz, this.txywa, gtart.dsjjm, (gtart) state.pwndr.m_enumLabelsPos, state.pwndr.m_dLabelsAngle, ref this.txywb, false);
                             if (previousLabel == null)
                             {
                                 labels.Add(label);
@@ -451,8 +451,8 @@ namespace ElvaRo.WinForms.Charting
                             {
                                 // The previous label's width is estimated from its text with the
                                 // same formula.
-                                int previousWidth = this.rpicy(previousLabel.osouu);
-                                if (overlaps((double) this.txyvv, (double) state.pwnea, (double) previousLabel.osouv.X, (double) previousWidth))
+                                int previousWidth = this.rpicy(previousLabel.m_strText);
+                                if (overlaps((double) this.txyvv, (double) state.pwnea, (double) previousLabel.m_pnLocation.X, (double) previousWidth))
                                 {
                                     // On overlap the axis flag decides whether the new label
                                     // replaces the previous one. Otherwise the new label is
@@ -614,7 +614,7 @@ namespace ElvaRo.WinForms.Charting
                 // The segment top and height are read after uwnvs, so the values copied below
                 // reflect the series state at that point.
                 this.ngelw[index].natkq.GetGraphSegmentTopAndHeight(out top, out height);
-                this.ngemj.lmtll.npyvu[index] = this.ngelw[index].natja;
+                this.ngemj.lmtll.Color[index] = this.ngelw[index].natja;
                 this.ngeml.aobci[index] = this.ngelw[index].m_eLimitYToSegment;
                 this.ngeml.aobcd[index] = height;
                 this.ngeml.aobcc[index] = top;

@@ -102,7 +102,7 @@ namespace ElvaRo.WinForms.Charting
 			// The caller's clip rectangle is saved here and restored at the end, so the bar can
 			// draw outside the plot margins.
 			RectangleRD rectTemp = m_rd.xwzea(); 
-			m_rd.xwzic(new RectangleRD(0, 0, lmtct, lmtcs));
+			m_rd.SetClipRect(new RectangleRD(0, 0, lmtct, lmtcs));
 			scrollBar.natll = new ElvaRo.RenderingDefinitions.RectangleRD(iX, iY, lockowidth, dHeight);
 			// The outline is built once and kept in natlk. It is offset by half the line width,
 			// plus the border width for Outer borders, so the stroke surrounds the bar and its
@@ -114,7 +114,7 @@ namespace ElvaRo.WinForms.Charting
 					lfOffset       += (float)scrollBar.m_border.m_dWidth;
 					lfBorderExtent  = (float)scrollBar.m_border.m_dWidth;
 				}
-				gtanv.cfduk(scrollBar.natlk);
+				DrawData.Dispose(scrollBar.natlk);
 				scrollBar.natlk = m_rd.qodke(new ElvaRo.RenderingDefinitions.RectangleRD(
 					iX - lfOffset,
 					iY - lfOffset, 
@@ -124,8 +124,8 @@ namespace ElvaRo.WinForms.Charting
 					(float)scrollBar.m_lineStyle.m_dWidth,
 					gtawl.cwndv(scrollBar.m_lineStyle.m_enumPattern),
 					scrollBar.m_lineStyle.m_iPatternScale,
-					(gtasa)scrollBar.m_lineStyle.m_enumAntiAliasing,
-					scrollBar.m_lineStyle.natja.ivhfw(),
+					(LineAntialias)scrollBar.m_lineStyle.m_enumAntiAliasing,
+					scrollBar.m_lineStyle.natja.ToArgb(),
 					scrollBar.m_lineStyle.natjn);
 			}
 			if((scrollBar.natlf == null) || (scrollBar.natlg == null)) {
@@ -137,14 +137,14 @@ namespace ElvaRo.WinForms.Charting
 					scrollBar.m_buttonOptions.m_buttonShape.natir = lrgbButtonColor2;
 					scrollBar.m_buttonOptions.m_buttonShape.natis = lrgbButtonColor1;
 				}
-				m_rd.xwzhc(ref scrollBar.natlf, new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat(iX + lbtnWidth / 2f, iButtonY + lbtnHeight / 2f)}, gtawl.cwnch(scrollBar.m_buttonOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
+				m_rd.MakeShapeListDrawData(ref scrollBar.natlf, new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat(iX + lbtnWidth / 2f, iButtonY + lbtnHeight / 2f)}, gtawl.cwnch(scrollBar.m_buttonOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
 				scrollBar.m_buttonOptions.m_buttonShape.natir = lrgbButtonColor1;
 				scrollBar.m_buttonOptions.m_buttonShape.natis = lrgbButtonColor2;				
 				if(scrollBar.natle == ScrollBarBase.xapax.dtpgp && scrollBar.natld == ScrollBarBase.xapaw.qamdo) {
 					scrollBar.m_buttonOptions.m_buttonShape.natir = lrgbButtonColor2;
 					scrollBar.m_buttonOptions.m_buttonShape.natis = lrgbButtonColor1;
 				}
-				m_rd.xwzhc(ref scrollBar.natlg, new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat(iX + lockowidth - lbtnWidth / 2f, iButtonY + lbtnHeight / 2f)}, gtawl.cwnch(scrollBar.m_buttonOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
+				m_rd.MakeShapeListDrawData(ref scrollBar.natlg, new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat(iX + lockowidth - lbtnWidth / 2f, iButtonY + lbtnHeight / 2f)}, gtawl.cwnch(scrollBar.m_buttonOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
 				scrollBar.m_buttonOptions.m_buttonShape.natir = lrgbButtonColor1;
 				scrollBar.m_buttonOptions.m_buttonShape.natis = lrgbButtonColor2;
 								
@@ -165,8 +165,8 @@ namespace ElvaRo.WinForms.Charting
 				// for the current one.
 				if(scrollBar.m_buttonOptions.m_symbol.m_enumShape == Shape.Bitmap)
 					if(scrollBar.m_buttonOptions.m_symbol.natip < 0 || m_rd.xwzfe(scrollBar.m_buttonOptions.m_symbol.natip))
-						scrollBar.m_buttonOptions.m_symbol.natip = m_rd.xwzbp(scrollBar.m_buttonOptions.m_symbol.natiq, scrollBar.m_buttonOptions.m_symbol.m_iBitmapAlphaLevel);
-				m_rd.xwzhc(ref scrollBar.natlh, new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat(iX + lbtnWidth / 2f + offsetX, iButtonY + lbtnHeight / 2f + offsetY)}, gtawl.cwnch(scrollBar.m_buttonOptions.m_symbol), false, false, null, PointColoringTarget.Off);
+						scrollBar.m_buttonOptions.m_symbol.natip = m_rd.CreateTexture(scrollBar.m_buttonOptions.m_symbol.natiq, scrollBar.m_buttonOptions.m_symbol.m_iBitmapAlphaLevel);
+				m_rd.MakeShapeListDrawData(ref scrollBar.natlh, new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat(iX + lbtnWidth / 2f + offsetX, iButtonY + lbtnHeight / 2f + offsetY)}, gtawl.cwnch(scrollBar.m_buttonOptions.m_symbol), false, false, null, PointColoringTarget.Off);
 				scrollBar.m_buttonOptions.m_symbol.m_dAngle = symbolAngle;
 				offsetX = 0;
 				offsetY = 0;
@@ -174,7 +174,7 @@ namespace ElvaRo.WinForms.Charting
 					offsetX = 1;
 					offsetY = 1;
 				}
-				m_rd.xwzhc(ref scrollBar.natli, new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat(iX + lockowidth - lbtnWidth / 2f + offsetX, iButtonY + lbtnHeight / 2f + offsetY)}, gtawl.cwnch(scrollBar.m_buttonOptions.m_symbol), false, false, null, PointColoringTarget.Off);
+				m_rd.MakeShapeListDrawData(ref scrollBar.natli, new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat(iX + lockowidth - lbtnWidth / 2f + offsetX, iButtonY + lbtnHeight / 2f + offsetY)}, gtawl.cwnch(scrollBar.m_buttonOptions.m_symbol), false, false, null, PointColoringTarget.Off);
 			}
 			if(scrollBar.natlj == null) {
 				ColorRD lrgbButtonColor1 = scrollBar.m_scrollThumbOptions.m_buttonShape.natir;
@@ -186,14 +186,14 @@ namespace ElvaRo.WinForms.Charting
 				}
 				// The thumb center uses the drawn length including the 10 px minimum, with integer
 				// halving.
-				m_rd.xwzhc(ref scrollBar.natlj, new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat(iThumbX + iMinThumbWidth / 2, iThumbY + iThumbHeight / 2)}, gtawl.cwnch(scrollBar.m_scrollThumbOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
+				m_rd.MakeShapeListDrawData(ref scrollBar.natlj, new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat(iThumbX + iMinThumbWidth / 2, iThumbY + iThumbHeight / 2)}, gtawl.cwnch(scrollBar.m_scrollThumbOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
 				if(highlightThumb) {
 					scrollBar.m_scrollThumbOptions.m_buttonShape.natir = lrgbButtonColor1;
 					scrollBar.m_scrollThumbOptions.m_buttonShape.natis = lrgbButtonColor2;
 				}				
 			}
 			if(scrollBar.natlc)
-				m_rd.xwzdk(scrollBar.natlk);
+				m_rd.DrawWithDrawData(scrollBar.natlk);
 					
 			PointFloat lptOrg = new PointFloat(0.5f, 0.5f);
 			RectangleRD rectScrollbar = new ElvaRo.RenderingDefinitions.RectangleRD(iX, iY, lockowidth, dHeight);
@@ -208,22 +208,22 @@ namespace ElvaRo.WinForms.Charting
 			// With Oval buttons, xwzdr(true) also covers the button shapes. Otherwise it covers
 			// only the symbols. It is always reset to false before the thumb.
 			if(ltIndependentButtonsEnabled)
-				m_rd.xwzdr(true);
-			m_rd.xwzdk(scrollBar.natlf);
-			m_rd.xwzdk(scrollBar.natlg);
+				m_rd.EnableAntiAlias(true);
+			m_rd.DrawWithDrawData(scrollBar.natlf);
+			m_rd.DrawWithDrawData(scrollBar.natlg);
 			if(!ltIndependentButtonsEnabled)
-				m_rd.xwzdr(true);
-			m_rd.xwzdk(scrollBar.natlh);
-			m_rd.xwzdk(scrollBar.natli);
-			m_rd.xwzdr(false);
+				m_rd.EnableAntiAlias(true);
+			m_rd.DrawWithDrawData(scrollBar.natlh);
+			m_rd.DrawWithDrawData(scrollBar.natli);
+			m_rd.EnableAntiAlias(false);
 			if(iscrollButtonSize) {
 				if(scrollBar.m_scrollThumbOptions.m_style == ScrollButtonStyle.Oval)
-					m_rd.xwzdr(true);
-				m_rd.xwzdk(scrollBar.natlj);
+					m_rd.EnableAntiAlias(true);
+				m_rd.DrawWithDrawData(scrollBar.natlj);
 				if(scrollBar.m_scrollThumbOptions.m_style == ScrollButtonStyle.Oval)
-					m_rd.xwzdr(false);
+					m_rd.EnableAntiAlias(false);
 			}
-			m_rd.xwzic(rectTemp);
+			m_rd.SetClipRect(rectTemp);
 		}
 		private void RenderVerticalScrollBar(VerticalScrollBar scrollBar) {
 			if(!scrollBar.m_bVisible)
@@ -307,7 +307,7 @@ namespace ElvaRo.WinForms.Charting
 				iThumbX        = iX;
 			}
 			RectangleRD rectTemp = m_rd.xwzea(); 
-			m_rd.xwzic(new RectangleRD(0, 0, lmtct, lmtcs));
+			m_rd.SetClipRect(new RectangleRD(0, 0, lmtct, lmtcs));
 			scrollBar.natll = new ElvaRo.RenderingDefinitions.RectangleRD(iX, iY, lockowidth, dHeight);
 			if(scrollBar.natlc && (scrollBar.natlk == null)) {
 				float lfOffset       = (float)(scrollBar.m_lineStyle.m_dWidth / 2);
@@ -316,7 +316,7 @@ namespace ElvaRo.WinForms.Charting
 					lfOffset       += (float)scrollBar.m_border.m_dWidth;
 					lfBorderExtent  = (float)scrollBar.m_border.m_dWidth;
 				}
-				gtanv.cfduk(scrollBar.natlk);
+				DrawData.Dispose(scrollBar.natlk);
 				scrollBar.natlk = m_rd.qodke(new ElvaRo.RenderingDefinitions.RectangleRD(
 					iX - lfOffset,
 					iY - lfOffset, 
@@ -326,8 +326,8 @@ namespace ElvaRo.WinForms.Charting
 					(float)scrollBar.m_lineStyle.m_dWidth,
 					gtawl.cwndv(scrollBar.m_lineStyle.m_enumPattern),
 					scrollBar.m_lineStyle.m_iPatternScale,
-					(gtasa)scrollBar.m_lineStyle.m_enumAntiAliasing,
-					scrollBar.m_lineStyle.natja.ivhfw(),
+					(LineAntialias)scrollBar.m_lineStyle.m_enumAntiAliasing,
+					scrollBar.m_lineStyle.natja.ToArgb(),
 					scrollBar.m_lineStyle.natjn);
 			}
 			if((scrollBar.natlf == null) || (scrollBar.natlg == null)) {
@@ -337,14 +337,14 @@ namespace ElvaRo.WinForms.Charting
 					scrollBar.m_buttonOptions.m_buttonShape.natir = lrgbButtonColor2;
 					scrollBar.m_buttonOptions.m_buttonShape.natis = lrgbButtonColor1;
 				}
-				m_rd.xwzhc(ref scrollBar.natlf, new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat(iX + lockowidth / 2f, iButtonH1 + lbtnHeight / 2f)}, gtawl.cwnch(scrollBar.m_buttonOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
+				m_rd.MakeShapeListDrawData(ref scrollBar.natlf, new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat(iX + lockowidth / 2f, iButtonH1 + lbtnHeight / 2f)}, gtawl.cwnch(scrollBar.m_buttonOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
 				scrollBar.m_buttonOptions.m_buttonShape.natir = lrgbButtonColor1;
 				scrollBar.m_buttonOptions.m_buttonShape.natis = lrgbButtonColor2;				
 				if(scrollBar.natle == ScrollBarBase.xapax.dtpgp && scrollBar.natld == ScrollBarBase.xapaw.qamdo) {
 					scrollBar.m_buttonOptions.m_buttonShape.natir = lrgbButtonColor2;
 					scrollBar.m_buttonOptions.m_buttonShape.natis = lrgbButtonColor1;
 				}
-				m_rd.xwzhc(ref scrollBar.natlg, new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat(iX + lockowidth / 2f, iButtonH2 + lbtnHeight / 2f)}, gtawl.cwnch(scrollBar.m_buttonOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
+				m_rd.MakeShapeListDrawData(ref scrollBar.natlg, new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat(iX + lockowidth / 2f, iButtonH2 + lbtnHeight / 2f)}, gtawl.cwnch(scrollBar.m_buttonOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
 				scrollBar.m_buttonOptions.m_buttonShape.natir = lrgbButtonColor1;
 				scrollBar.m_buttonOptions.m_buttonShape.natis = lrgbButtonColor2;
 			}
@@ -359,8 +359,8 @@ namespace ElvaRo.WinForms.Charting
 				}
 				if(scrollBar.m_buttonOptions.m_symbol.m_enumShape == Shape.Bitmap)
 					if(scrollBar.m_buttonOptions.m_symbol.natip < 0 || m_rd.xwzfe(scrollBar.m_buttonOptions.m_symbol.natip))
-						scrollBar.m_buttonOptions.m_symbol.natip = m_rd.xwzbp(scrollBar.m_buttonOptions.m_symbol.natiq, scrollBar.m_buttonOptions.m_symbol.m_iBitmapAlphaLevel);
-				m_rd.xwzhc(ref scrollBar.natlh, new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat(iX + lockowidth / 2f + offsetX, iButtonH1 + lbtnHeight / 2f + offsetY)}, gtawl.cwnch(scrollBar.m_buttonOptions.m_symbol), false, false, null, PointColoringTarget.Off);
+						scrollBar.m_buttonOptions.m_symbol.natip = m_rd.CreateTexture(scrollBar.m_buttonOptions.m_symbol.natiq, scrollBar.m_buttonOptions.m_symbol.m_iBitmapAlphaLevel);
+				m_rd.MakeShapeListDrawData(ref scrollBar.natlh, new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat(iX + lockowidth / 2f + offsetX, iButtonH1 + lbtnHeight / 2f + offsetY)}, gtawl.cwnch(scrollBar.m_buttonOptions.m_symbol), false, false, null, PointColoringTarget.Off);
 				scrollBar.m_buttonOptions.m_symbol.m_dAngle = symbolAngle;
 				offsetX = 0;
 				offsetY = 0;
@@ -368,7 +368,7 @@ namespace ElvaRo.WinForms.Charting
 					offsetX = 1;
 					offsetY = 1;
 				}
-				m_rd.xwzhc(ref scrollBar.natli, new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat(iX + lockowidth / 2f + offsetX, iButtonH2 + lbtnHeight / 2f + offsetY)}, gtawl.cwnch(scrollBar.m_buttonOptions.m_symbol), false, false, null, PointColoringTarget.Off);
+				m_rd.MakeShapeListDrawData(ref scrollBar.natli, new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat(iX + lockowidth / 2f + offsetX, iButtonH2 + lbtnHeight / 2f + offsetY)}, gtawl.cwnch(scrollBar.m_buttonOptions.m_symbol), false, false, null, PointColoringTarget.Off);
 			}
 			if(scrollBar.natlj == null) {
 				ColorRD lrgbButtonColor1 = scrollBar.m_scrollThumbOptions.m_buttonShape.natir;
@@ -379,14 +379,14 @@ namespace ElvaRo.WinForms.Charting
 					scrollBar.m_scrollThumbOptions.m_buttonShape.natis = lrgbButtonColor1;
 				}
 				// The thumb is centered on the bar's axis whatever its own width is.
-				m_rd.xwzhc(ref scrollBar.natlj, new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat(iThumbX + lockowidth / 2f, iThumbY + iThumbHeight / 2)}, gtawl.cwnch(scrollBar.m_scrollThumbOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
+				m_rd.MakeShapeListDrawData(ref scrollBar.natlj, new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat(iThumbX + lockowidth / 2f, iThumbY + iThumbHeight / 2)}, gtawl.cwnch(scrollBar.m_scrollThumbOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
 				if(highlightThumb) {
 					scrollBar.m_scrollThumbOptions.m_buttonShape.natir = lrgbButtonColor1;
 					scrollBar.m_scrollThumbOptions.m_buttonShape.natis = lrgbButtonColor2;
 				}				
 			}
 			if(scrollBar.natlc)
-				m_rd.xwzdk(scrollBar.natlk);
+				m_rd.DrawWithDrawData(scrollBar.natlk);
 			PointFloat lptOrg = new PointFloat(0.5f, 0.5f);
 			RectangleRD rectScrollbar = new ElvaRo.RenderingDefinitions.RectangleRD(iX, iY, lockowidth, dHeight);
 			ibivo(rectScrollbar, lptOrg, scrollBar.m_backgroundFill, false, 
@@ -398,22 +398,22 @@ namespace ElvaRo.WinForms.Charting
 			if(scrollBar.m_buttonOptions.m_style == ScrollButtonStyle.Oval)
 				ltIndependentButtonsEnabled = true;
 			if(ltIndependentButtonsEnabled)
-				m_rd.xwzdr(true);
-			m_rd.xwzdk(scrollBar.natlf);
-			m_rd.xwzdk(scrollBar.natlg);
+				m_rd.EnableAntiAlias(true);
+			m_rd.DrawWithDrawData(scrollBar.natlf);
+			m_rd.DrawWithDrawData(scrollBar.natlg);
 			if(!ltIndependentButtonsEnabled)
-				m_rd.xwzdr(true);
-			m_rd.xwzdk(scrollBar.natlh);
-			m_rd.xwzdk(scrollBar.natli);
-			m_rd.xwzdr(false);
+				m_rd.EnableAntiAlias(true);
+			m_rd.DrawWithDrawData(scrollBar.natlh);
+			m_rd.DrawWithDrawData(scrollBar.natli);
+			m_rd.EnableAntiAlias(false);
 			if(iscrollButtonSize) {
 				if(scrollBar.m_scrollThumbOptions.m_style == ScrollButtonStyle.Oval)
-					m_rd.xwzdr(true);
-				m_rd.xwzdk(scrollBar.natlj);
+					m_rd.EnableAntiAlias(true);
+				m_rd.DrawWithDrawData(scrollBar.natlj);
 				if(scrollBar.m_scrollThumbOptions.m_style == ScrollButtonStyle.Oval)
-					m_rd.xwzdr(false);
+					m_rd.EnableAntiAlias(false);
 			}
-			m_rd.xwzic(rectTemp);
+			m_rd.SetClipRect(rectTemp);
 		}
 		private void RenderCustomMessage(ViewBase view) {
 			// Nothing is drawn when there are no messages or the first one is blank.
@@ -427,7 +427,7 @@ namespace ElvaRo.WinForms.Charting
 			RectangleRD rt = m_rd.xwzea();
 			try
 			{
-				m_rd.xwzic(rect);
+				m_rd.SetClipRect(rect);
 				string text = string.Empty;
 				if (view.m_chartMessageAdded)
 				{
@@ -457,7 +457,7 @@ namespace ElvaRo.WinForms.Charting
 			finally
 			{
 				// The clip rectangle is restored even if drawing throws.
-				m_rd.xwzic(rt); 
+				m_rd.SetClipRect(rt); 
 			}
 		}
 		internal void RefreshCallback(object state)

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Drawing.Drawing2D;
+using ElvaRo.RenderingDefinitions;
 
 namespace ElvaRo.WinForms.Charting
 {
@@ -12,22 +13,22 @@ namespace ElvaRo.WinForms.Charting
         /// axis's list2 entries, then its text lists and axis item, then its crosshair text and
         /// crosshair item. The result is never null. It is empty when no axis is visible.
         /// </summary>
-        private void ibipe(out System.Collections.Generic.List<global::gtatd> dxsxw)
+        private void ibipe(out System.Collections.Generic.List<BatchTextDrawItem> dxsxw)
         {
             m_rd.xwzcj();
             m_rd.xwziu(global::gtare.oghrl, lmtbs.m_camera.natue);
             m_rd.xwziu(global::gtare.oghrm, lmtbs.m_camera.natuh);
             // The same setting is switched to dlhno at the end of the method, so everything
             // between runs with dlhnm.
-            m_rd.xwzim<global::gtarb>(global::gtaqz.kexvw, global::gtarb.dlhnm);
+            m_rd.xwzim<global::gtarb>(global::gtaqz.CullMode, global::gtarb.dlhnm);
             m_rd.xwzih(lmtbs.natyp);
-            System.Collections.Generic.List<global::gtatd> list1, list2, list3, list4;
-            System.Collections.Generic.List<global::gtatd> textLists, crosshairTextLists;
-            global::gtatd slAxis, slCrosshair;
-            list1 = new System.Collections.Generic.List<global::gtatd>();
-            list2 = new System.Collections.Generic.List<global::gtatd>();
-            list3 = new System.Collections.Generic.List<global::gtatd>();
-            list4 = new System.Collections.Generic.List<global::gtatd>();
+            System.Collections.Generic.List<global::BatchTextDrawItem> list1, list2, list3, list4;
+            System.Collections.Generic.List<global::BatchTextDrawItem> textLists, crosshairTextLists;
+            global::BatchTextDrawItem slAxis, slCrosshair;
+            list1 = new System.Collections.Generic.List<global::BatchTextDrawItem>();
+            list2 = new System.Collections.Generic.List<global::BatchTextDrawItem>();
+            list3 = new System.Collections.Generic.List<global::BatchTextDrawItem>();
+            list4 = new System.Collections.Generic.List<global::BatchTextDrawItem>();
             slAxis = null;
             textLists = null;
             slCrosshair = null;
@@ -146,7 +147,7 @@ namespace ElvaRo.WinForms.Charting
 
             dxsxw = list1;
 
-            m_rd.xwzim<global::gtarb>(global::gtaqz.kexvw, global::gtarb.dlhno);
+            m_rd.xwzim<global::gtarb>(global::gtaqz.CullMode, global::gtarb.dlhno);
         }
 	}
 }

@@ -19,9 +19,9 @@ namespace ElvaRo.WinForms.Charting
         /// <param name="_rectsAxisUnitsShadows"></param>
         /// <param name="_axisTitle"></param>
         /// <param name="_rectsAxisTitleShadows"></param>
-        private void RenderAxis3D(Axis3DBase axis, out List<global::gtatd> _rectsAxisLabels,
-            out global::gtatd _axisUnits, out List<global::gtatd> _rectsAxisUnitsShadows,
-            out global::gtatd _axisTitle, out List<global::gtatd> _rectsAxisTitleShadows)
+        private void RenderAxis3D(Axis3DBase axis, out List<BatchTextDrawItem> _rectsAxisLabels,
+            out BatchTextDrawItem _axisUnits, out List<BatchTextDrawItem> _rectsAxisUnitsShadows,
+            out BatchTextDrawItem _axisTitle, out List<BatchTextDrawItem> _rectsAxisTitleShadows)
         {
             // Builds, caches and draws one 3D axis. Geometry, labels, title and units are rebuilt
             // only when a redraw is forced; otherwise the buffers already cached on the axis are
@@ -83,9 +83,9 @@ namespace ElvaRo.WinForms.Charting
                 axis.nauxf = null;
 
                 //Axisdrawing
-                global::gtanv lrftAxisDrawing = null;
-                global::gtanv lRDclrAxisDrawing = null;
-                global::gtanv lRDrtfRectangle = null;
+                global::DrawData lrftAxisDrawing = null;
+                global::DrawData lRDclrAxisDrawing = null;
+                global::DrawData lRDrtfRectangle = null;
 
                 // Labels are collected afresh on every rebuild into the same list object that is
                 // cached on the axis and returned to the caller.
@@ -93,9 +93,9 @@ namespace ElvaRo.WinForms.Charting
 
                 // Colour 1 is the axis colour. Colours 2 and 3 both start from the drag nib colour
                 // and only differ once a highlight below recolours one of them.
-                int lAxisColor1 = axis.nauyt.ivhfw();
-                int lAxisColor2 = axis.m_axisDragNib.natja.ivhfw();
-                int lAxisColor3 = axis.m_axisDragNib.natja.ivhfw();
+                int lAxisColor1 = axis.nauyt.ToArgb();
+                int lAxisColor2 = axis.m_axisDragNib.natja.ToArgb();
+                int lAxisColor3 = axis.m_axisDragNib.natja.ToArgb();
                 // Six segments are passed to xwzen together with the three colours and the
                 // reversal flag.
                 int lSegmentCount = 6;
@@ -127,12 +127,12 @@ namespace ElvaRo.WinForms.Charting
                         // every call while the axis blinks.
                         lmtcq++;
 
-                        if (matchedX && axis.nauxu != Axis3DBase.enqnr.opbvu) lAxisColor2 = lmtby.ivhfw();
-                        else if (matchedY && axis.nauxu != Axis3DBase.enqnr.opbvu) lAxisColor3 = lmtby.ivhfw();
+                        if (matchedX && axis.nauxu != Axis3DBase.enqnr.opbvu) lAxisColor2 = lmtby.ToArgb();
+                        else if (matchedY && axis.nauxu != Axis3DBase.enqnr.opbvu) lAxisColor3 = lmtby.ToArgb();
 
                         if (matchedZ && (axis.nauxu != Axis3DBase.enqnr.opbvw
                                          && axis.nauxu != Axis3DBase.enqnr.opbvv))
-                        { lAxisColor1 = lmtby.ivhfw(); }
+                        { lAxisColor1 = lmtby.ToArgb(); }
                     }
                     else
                     {
@@ -1432,7 +1432,7 @@ namespace ElvaRo.WinForms.Charting
 
                                 if (axis.m_dMinimum <= lheval && lheval <= axis.m_dMaximum)
                                 {
-                                    lintDivPositionsColors[lheintvisible] = lheTick[lheintdx].natja.ivhfw();
+                                    lintDivPositionsColors[lheintvisible] = lheTick[lheintdx].natja.ToArgb();
                                     ldblDivPositions[lheintvisible++] = lheval;
                                 }
                             }
@@ -1515,7 +1515,7 @@ namespace ElvaRo.WinForms.Charting
                 // regular ticks.
                 if (!axis.m_bCustomTicksEnabled && axis.m_majorTickStyle != null)
                 {
-                    lintForeground = axis.m_majorTickStyle.natja.ivhfw();
+                    lintForeground = axis.m_majorTickStyle.natja.ToArgb();
                 }
 
                 SharpDX.Vector3 bpnt1 = new SharpDX.Vector3();
@@ -1642,11 +1642,11 @@ namespace ElvaRo.WinForms.Charting
                                 // xwzer advances that index, so the two arrays stay index-aligned.
                                 ldrfDivPositionsLvl3[lrftcount] = One;
                                 m_rd.xwzer(ref axis.nauwx, ref lrftcount,
-                                    ref One, lheltc.natja.ivhfw());
+                                    ref One, lheltc.natja.ToArgb());
 
                                 ldrfDivPositionsLvl3[lrftcount] = Two;
                                 m_rd.xwzer(ref axis.nauwx, ref lrftcount,
-                                    ref Two, lheltc.natja.ivhfw());
+                                    ref Two, lheltc.natja.ToArgb());
                             }
                             else
                             {
@@ -1731,7 +1731,7 @@ namespace ElvaRo.WinForms.Charting
                             // the angle in radians.
                             PointFloat labelcenter = ibiqm(pnt2, pnt1, Sizeii, larratan);
 
-                            axis.nauwz.Add(new global::gtatd(axis, null, lstrCurrLabel,
+                            axis.nauwz.Add(new global::BatchTextDrawItem(axis, null, lstrCurrLabel,
                                 labelcenter, lfntLabelsFont, axis.nauyu, global::gtart.dsjjm,
                                 global::gtart.dsjjm, axis.m_dLabelsAngle, ref Size, false));
                         }
@@ -1762,9 +1762,9 @@ namespace ElvaRo.WinForms.Charting
                         tmppixcolors[zz * 2 + 1] = (ColorRD)lintDivPositionsColors[zz];
                     }
 
-                    global::gtanv tmppix = m_rd.xwzgk(ldrfDivPositionsLvl3, true,
-                            1f, global::gtasb.gnode, global::gtarz.wsovu,
-                            1, global::gtasa.bvrat,
+                    global::DrawData tmppix = m_rd.xwzgk(ldrfDivPositionsLvl3, true,
+                            1f, global::gtasb.gnode, global::LinePattern.Solid,
+                            1, global::LineAntialias.bvrat,
                             tmppixcolors, global::gtasd.nkutr);
 
                     global::gtawl.cwnai(axis.nauwx);
@@ -1789,7 +1789,7 @@ namespace ElvaRo.WinForms.Charting
                     double temp;
 
                     lintLength = 0;
-                    lintForeground = axis.m_minorTickStyle.natja.ivhfw();
+                    lintForeground = axis.m_minorTickStyle.natja.ToArgb();
                     for (int linti = 0; linti < lArrayIndex; linti++)
                     {
                         temp = axis.nauxb[linti];
@@ -1839,7 +1839,7 @@ namespace ElvaRo.WinForms.Charting
 
                     // The npnys result is converted to degrees and negated, then the title's own
                     // angle is added. Example: π/2 from npnys and a title angle of 10 give -80.
-                    double angle = (-180 * MathRoutines.npnys(new PointFloat(lfirstpointref.X, lfirstpointref.Y),
+                    double angle = (-180 * MathRoutines.CalcAngleOfLineVectorFloat(new PointFloat(lfirstpointref.X, lfirstpointref.Y),
                             new PointFloat(lsecondpointref.X, lsecondpointref.Y)) / Math.PI) + axis.m_title.m_dAngle;
 
                     // Keeps the text upright. A single +360 brings the angle into 0..360, which is
@@ -1887,7 +1887,7 @@ namespace ElvaRo.WinForms.Charting
 
                     SharpDX.Vector2 center = lmtbs.ysdat(lAxisTitleStartCorner, false);
                     PointFloat lcenter = new PointFloat(center.X, center.Y);
-                    axis.nauxc = new global::gtatd(axis.m_title, axis.m_title, axis.m_title.m_strTitleText,
+                    axis.nauxc = new global::BatchTextDrawItem(axis.m_title, axis.m_title, axis.m_title.m_strTitleText,
                       lcenter, axis.m_title.natjb, axis.m_title.natja, global::gtart.dsjjm,
                       global::gtart.dsjjm, angle, ref axis.m_title.natzp, false);
 
@@ -1906,7 +1906,7 @@ namespace ElvaRo.WinForms.Charting
 
                     // Shadow entries are generated from the title label and kept with it until the
                     // next rebuild.
-                    axis.nauxe = new List<global::gtatd>();
+                    axis.nauxe = new List<global::BatchTextDrawItem>();
 
                     axis.nauxe.AddRange(axis.m_title.m_shadow.pchmz(axis.nauxc));
                 }
@@ -1920,7 +1920,7 @@ namespace ElvaRo.WinForms.Charting
                     SharpDX.Vector2 lfirstpointref = lmtbs.ysdat(lfirstpoint, false);
                     SharpDX.Vector2 lsecondpointref = lmtbs.ysdat(lsecondpoint, false);
 
-                    double angle = (-180 * MathRoutines.npnys(new PointFloat(lfirstpointref.X, lfirstpointref.Y),
+                    double angle = (-180 * MathRoutines.CalcAngleOfLineVectorFloat(new PointFloat(lfirstpointref.X, lfirstpointref.Y),
                      new PointFloat(lsecondpointref.X, lsecondpointref.Y)) / Math.PI) + axis.m_units.m_dAngle;
 
                     // The units always get the upright-angle folding. The title applies it only
@@ -1960,10 +1960,10 @@ namespace ElvaRo.WinForms.Charting
 
                     SharpDX.Vector2 center = lmtbs.ysdat(lAxisUnitsStartCorner, false);
                     PointFloat lcenter = new PointFloat(center.X, center.Y);
-                    axis.nauxd = new global::gtatd(axis.m_units, axis.m_units, axis.m_units.m_strTitleText,
+                    axis.nauxd = new global::BatchTextDrawItem(axis.m_units, axis.m_units, axis.m_units.m_strTitleText,
                       lcenter, axis.m_units.natjb, axis.m_units.natja, global::gtart.dsjjm,
                       global::gtart.dsjjm, angle, ref axis.m_units.natzp, false);
-                    axis.nauxf = new List<global::gtatd>();
+                    axis.nauxf = new List<global::BatchTextDrawItem>();
 
                     axis.nauxf.AddRange(axis.m_units.m_shadow.pchmz(axis.nauxd));
                 }
@@ -1973,11 +1973,11 @@ namespace ElvaRo.WinForms.Charting
 
                 // The previous buffers are released before their references are overwritten. From
                 // here on the axis owns the three new buffers.
-                global::gtanv.cfduk(axis.nauww);
+                global::DrawData.Dispose(axis.nauww);
 
-                global::gtanv.cfduk(axis.nauwu);
+                global::DrawData.Dispose(axis.nauwu);
 
-                global::gtanv.cfduk(axis.nauwv);
+                global::DrawData.Dispose(axis.nauwv);
 
                 axis.nauww = lrftAxisDrawing;
 
@@ -2002,11 +2002,11 @@ namespace ElvaRo.WinForms.Charting
                 {
                     if (axis.m_title.m_mouseHighlight != Highlight.None && m_view3D.natom.asmbq == (object)axis.m_title)
                     {
-                        axis.nauxc.osoux = ibivs(axis.m_title);
+                        axis.nauxc.m_color = ibivs(axis.m_title);
                     }
                     else
                     {
-                        axis.nauxc.osoux = axis.m_title.natja;
+                        axis.nauxc.m_color = axis.m_title.natja;
                     }
                 }
             }
@@ -2014,7 +2014,7 @@ namespace ElvaRo.WinForms.Charting
 
             // Render state for the axis geometry. ibiqn(false) here is paired with ibiqn(true)
             // after the title and units boxes.
-            m_rd.xwzdr(true);
+            m_rd.EnableAntiAlias(true);
             m_rd.xwzim<global::gtarh>(global::gtaqz.kexzm, global::gtarh.kmmkt);
             m_rd.xwzim<global::gtarh>(global::gtaqz.kexyd, global::gtarh.kmmkt);
             m_rd.xwzim<global::gtarf>(global::gtaqz.kexzl, global::gtarf.xwmww);
@@ -2056,12 +2056,12 @@ namespace ElvaRo.WinForms.Charting
 
                 // The box is centred on the label point using the cached text size. Example:
                 // centre (200, 150) and size 80 x 20 give a box starting at (160, 140).
-                RectangleRD h = new RectangleRD(axis.nauxc.osouv.X - axis.m_title.natzp.Width / 2f, axis.nauxc.osouv.Y -
+                RectangleRD h = new RectangleRD(axis.nauxc.m_pnLocation.X - axis.m_title.natzp.Width / 2f, axis.nauxc.m_pnLocation.Y -
                     axis.m_title.natzp.Height / 2f,
                     axis.m_title.natzp.Width, axis.m_title.natzp.Height);
 
                 ibivo(h, new PointFloat(0.5f, 0.5f), axis.m_title.m_fill, false,
-                    RectangleRD.Empty, axis.nauxc.osova, axis.m_title.m_border.m_style,
+                    RectangleRD.Empty, axis.nauxc.m_dAngle, axis.m_title.m_border.m_style,
                     (float)axis.m_title.m_border.m_dWidth, axis.m_title.m_border.natir,
                     axis.m_title.m_border.natis, false, false);
             }
@@ -2075,11 +2075,11 @@ namespace ElvaRo.WinForms.Charting
 
                 lbReturn1 = true;
 
-                RectangleRD h = new RectangleRD(axis.nauxd.osouv.X - axis.m_units.natzp.Width / 2f, axis.nauxd.osouv.Y -
+                RectangleRD h = new RectangleRD(axis.nauxd.m_pnLocation.X - axis.m_units.natzp.Width / 2f, axis.nauxd.m_pnLocation.Y -
                     axis.m_units.natzp.Height / 2f, axis.m_units.natzp.Width, axis.m_units.natzp.Height);
 
                 ibivo(h, new PointFloat(0.5f, 0.5f), axis.m_units.m_fill, false,
-                    RectangleRD.Empty, axis.nauxd.osova, axis.m_units.m_border.m_style,
+                    RectangleRD.Empty, axis.nauxd.m_dAngle, axis.m_units.m_border.m_style,
                     (float)axis.m_units.m_border.m_dWidth, axis.m_units.m_border.natir,
                     axis.m_units.m_border.natis, false, false);
             }
@@ -2089,7 +2089,7 @@ namespace ElvaRo.WinForms.Charting
             {
                 m_rd.xwziu(global::gtare.oghrl, m_view3D.m_camera.natue);
                 m_rd.xwziu(global::gtare.oghrm, m_view3D.m_camera.natuh);
-                m_rd.xwzim<global::gtarj>(global::gtaqz.kexvo, global::gtarj.techg);
+                m_rd.xwzim<global::ZBufferType>(global::gtaqz.ZEnable, global::ZBufferType.UseZBuffer);
                 m_rd.xwzim(global::gtaqz.kexvr, true);
             }
 

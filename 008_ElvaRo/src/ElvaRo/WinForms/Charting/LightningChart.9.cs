@@ -72,7 +72,7 @@ namespace ElvaRo.WinForms.Charting
         /// its checkbox. The text is not drawn here. It is added to texts so the caller can render
         /// all texts in one batch.
         /// </summary>
-        private void ibiqs(LegendBoxBase legendBox, ILegendBoxItem item, string text, ColorRD color, int itemIndex, int checkBoxX, int checkBoxY, int iconX, int iconY, int textX, int textY, ref List<gtatd> texts, bool export = false)
+        private void ibiqs(LegendBoxBase legendBox, ILegendBoxItem item, string text, ColorRD color, int itemIndex, int checkBoxX, int checkBoxY, int iconX, int iconY, int textX, int textY, ref List<BatchTextDrawItem> texts, bool export = false)
         {
             gtato font = legendBox.natnr;
             int iconWidth = legendBox.natms;
@@ -113,11 +113,11 @@ namespace ElvaRo.WinForms.Charting
                     else
                     {
                         RectangleRD previousClip = m_rd.xwzea();
-                        m_rd.xwzic(clip);
+                        m_rd.SetClipRect(clip);
                         // On screen, the icon is told whether scroll bars exist, through natko or
                         // through scrollBarsShown.
                         item.whdex(iconX, iconY, iconWidth, iconHeight, legendBox.natko || scrollBarsShown, m_rd, legendBox);
-                        m_rd.xwzic(previousClip);
+                        m_rd.SetClipRect(previousClip);
                     }
                 }
 
@@ -148,8 +148,8 @@ namespace ElvaRo.WinForms.Charting
                     ibiyv(ref text, font, lmtgt, ref textRect, textX);
                 }
 
-                texts.Add(new gtatd(
-                    legendBox, null, text, new PointFloat((float)textX, (float)textY), font, color, global::gtart.dsjjn, global::gtart.dsjjm, 0D, ref textBounds, true));
+                texts.Add(new BatchTextDrawItem(
+                    legendBox, null, text, new PointFloat((float)textX, (float)textY), font, color, global::gtart.Far, global::gtart.dsjjm, 0D, ref textBounds, true));
 
                 item.whdeu(textRect);
             }
@@ -196,7 +196,7 @@ namespace ElvaRo.WinForms.Charting
             {
                 return;
             }
-            m_rd.xwzdr(false);
+            m_rd.EnableAntiAlias(false);
 
             this.m_viewXY.nihrd(lmtct);
             int drawIndex = ibihg();
@@ -215,7 +215,7 @@ namespace ElvaRo.WinForms.Charting
             }
             else
             {
-                m_rd.xwzic(RectangleRD.Empty);
+                m_rd.SetClipRect(RectangleRD.Empty);
             }
         }
 
@@ -226,7 +226,7 @@ namespace ElvaRo.WinForms.Charting
         /// top. Rows are whole units, and the fractional remainder is carried from row to row so
         /// the total height is kept.
         /// </summary>
-        private void ibiqu(int left, int top, int labelOffset, ILegendBoxItem item, LegendBoxBase legendBox, List<gtayc> labels, List<gtatd> textItems, bool export = false)
+        private void ibiqu(int left, int top, int labelOffset, ILegendBoxItem item, LegendBoxBase legendBox, List<gtayc> labels, List<BatchTextDrawItem> textItems, bool export = false)
         {
             SeriesBase3D series3D = item as SeriesBase3D;
             bool reversed = series3D != null ? series3D.natwb.m_bReversed : false;
@@ -359,9 +359,9 @@ namespace ElvaRo.WinForms.Charting
                 {
                     this.ibiqv(fillStyle, rect, fill, clipRect, false);
                     RectangleRD previousClip = m_rd.xwzea();
-                    m_rd.xwzic(clipRect);
+                    m_rd.SetClipRect(clipRect);
                     ibira(item, barX, top + y + rowHeight, gridWidth, gridHeight, barWidth, rowHeight - 1, 0, reversed, false);
-                    m_rd.xwzic(previousClip);
+                    m_rd.SetClipRect(previousClip);
                 }
             }
 
@@ -419,8 +419,8 @@ namespace ElvaRo.WinForms.Charting
                 if (palette.m_bShowMinValueLegendLabel)
                 {
                     labels.Add(new gtayc(label, labelRect, false));
-                    textItems.Add(new gtatd(
-                        surfaces, null, label, new PointFloat(labelX, labelY), labelFont, textColor, global::gtart.dsjjn, global::gtart.dsjjm, 0, ref labels[labels.Count - 1].vfljj, true));
+                    textItems.Add(new BatchTextDrawItem(
+                        surfaces, null, label, new PointFloat(labelX, labelY), labelFont, textColor, global::gtart.Far, global::gtart.dsjjm, 0, ref labels[labels.Count - 1].vfljj, true));
                 }
             }
 
@@ -491,9 +491,9 @@ namespace ElvaRo.WinForms.Charting
                     {
                         this.ibiqv(fillStyle, rect, fill, clipRect, false);
                         RectangleRD previousClip = m_rd.xwzea();
-                        m_rd.xwzic(clipRect);
+                        m_rd.SetClipRect(clipRect);
                         ibira(item, barX, labelY + rowHeight, gridWidth, gridHeight, barWidth, rowHeight - 1, index, reversed, false);
-                        m_rd.xwzic(previousClip);
+                        m_rd.SetClipRect(previousClip);
                     }
                 }
 
@@ -551,8 +551,8 @@ namespace ElvaRo.WinForms.Charting
                     if (steps[index - 1].m_bShowLegendLabel)
                     {
                         labels.Add(new gtayc(label, labelRect, false));
-                        textItems.Add(new gtatd(
-                            surfaces, null, label, new PointFloat(labelX, labelY), labelFont, textColor, global::gtart.dsjjn, global::gtart.dsjjm, 0, ref labels[labels.Count - 1].vfljj, true));
+                        textItems.Add(new BatchTextDrawItem(
+                            surfaces, null, label, new PointFloat(labelX, labelY), labelFont, textColor, global::gtart.Far, global::gtart.dsjjm, 0, ref labels[labels.Count - 1].vfljj, true));
                     }
                 }
                 else if (index == count - 1)
@@ -581,8 +581,8 @@ namespace ElvaRo.WinForms.Charting
                         if (!ibiri(candidates, lastLabelRect))
                         {
                             labels.Add(new gtayc(label, labelRect, false));
-                            textItems.Add(new gtatd(
-                                surfaces, null, label, new PointFloat(labelX, labelY), labelFont, textColor, global::gtart.dsjjn, global::gtart.dsjjm, 0, ref labels[labels.Count - 1].vfljj, true));
+                            textItems.Add(new BatchTextDrawItem(
+                                surfaces, null, label, new PointFloat(labelX, labelY), labelFont, textColor, global::gtart.Far, global::gtart.dsjjm, 0, ref labels[labels.Count - 1].vfljj, true));
                         }
                     }
                 }
@@ -650,8 +650,8 @@ namespace ElvaRo.WinForms.Charting
                 // The last label is stored with empty bounds, so it is never checked for overlap
                 // against others.
                 labels.Add(new gtayc(label, RectangleRD.Empty, false));
-                textItems.Add(new gtatd(
-                    surfaces, null, label, new PointFloat(labelX, labelY), labelFont, textColor, global::gtart.dsjjn, global::gtart.dsjjm, 0, ref labels[labels.Count - 1].vfljj, true));
+                textItems.Add(new BatchTextDrawItem(
+                    surfaces, null, label, new PointFloat(labelX, labelY), labelFont, textColor, global::gtart.Far, global::gtart.dsjjm, 0, ref labels[labels.Count - 1].vfljj, true));
             }
 
             // A frame is drawn only when the border is at least one unit wide.
@@ -702,9 +702,9 @@ namespace ElvaRo.WinForms.Charting
             else if (ibiqq(legendBox, ref rect, export))
             {
                 RectangleRD previousClip = m_rd.xwzea();
-                m_rd.xwzic(rect);
+                m_rd.SetClipRect(rect);
 
-                global::gtanv frameGeometry = null;
+                global::DrawData frameGeometry = null;
                 // The screen frame is built from pairs of inner and outer corner points, which
                 // form a strip around the bar. The geometry is released after drawing.
                 m_rd.xwzhm(
@@ -722,12 +722,12 @@ namespace ElvaRo.WinForms.Charting
                         new PointFloat(frameLeft + borderWidth, frameTop + borderWidth),
                         new PointFloat(frameLeft, frameTop)
                     },
-                    surfaces.natnu.ivhfw());
+                    surfaces.natnu.ToArgb());
 
-                m_rd.xwzdk(frameGeometry);
-                global::gtanv.cfduk(frameGeometry);
+                m_rd.DrawWithDrawData(frameGeometry);
+                global::DrawData.Dispose(frameGeometry);
 
-                m_rd.xwzic(previousClip);
+                m_rd.SetClipRect(previousClip);
             }
         }
         /// <summary>

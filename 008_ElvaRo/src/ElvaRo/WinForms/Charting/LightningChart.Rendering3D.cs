@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using ElvaRo.RenderingEngine;
 
 namespace ElvaRo.WinForms.Charting
 {
@@ -272,16 +273,16 @@ namespace ElvaRo.WinForms.Charting
             m_view3D.myxmr(m_rd, false);
             m_view3D.ysdal();
 
-            m_rd.xwzic(lmtjk);
+            m_rd.SetClipRect(lmtjk);
             if (lmtjm != null)
             {
                 m_rd.xwzdb(lmtjm, false);
             }
             m_rd.xwzdb(lmtjn, false);
-            ExtensionsClass.DisposeAllAndClear<global::gtatd>(lmtjm);
+            ExtensionsClass.DisposeAllAndClear<global::BatchTextDrawItem>(lmtjm);
 
             m_view3D.ysdal();
-            m_rd.xwzic(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
+            m_rd.SetClipRect(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
             ibipd(lmtjl);
             m_view3D.ysdal();
 
@@ -348,24 +349,24 @@ namespace ElvaRo.WinForms.Charting
             m_view3D.myxne(m_title, m_view3D.m_legendBox3D, ref lmtkp, ref lmtkq, ref lmtkr, ref lmtks);
             lmtil.twwik(this, m_view3D.m_legendBox3D, legendOffset);
 
-            m_rd.xwzim<global::gtarj>(global::gtaqz.kexvo, global::gtarj.techf);
+            m_rd.xwzim<global::ZBufferType>(global::gtaqz.ZEnable, global::ZBufferType.techf);
             m_rd.xwzim<global::gtara>(global::gtaqz.kexvq, global::gtawl.cwnbp(ShadeMode.Gouraud));
 
             ElvaRo.RenderingDefinitions.RectangleRD previousViewport = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
-            m_rd.xwzic(previousViewport);
+            m_rd.SetClipRect(previousViewport);
             ibiis();
             m_rd.qodov(m_view3D.m_iMarginLeft, m_view3D.m_iMarginTop, m_view3D.m_iMarginRight, m_view3D.m_iMarginBottom);
-            m_rd.xwzim<global::gtarj>(global::gtaqz.kexvo, global::gtarj.techg);
+            m_rd.xwzim<global::ZBufferType>(global::gtaqz.ZEnable, global::ZBufferType.UseZBuffer);
 
             ElvaRo.RenderingDefinitions.RectangleRD viewRect = m_view3D.natog;
             previousViewport = m_rd.xwzjw(viewRect);
-            m_rd.xwzic(viewRect);
+            m_rd.SetClipRect(viewRect);
             m_view3D.ysdal();
 
             m_view3D.m_camera.kaymj();
             m_rd.xwzhs(m_view3D.m_bUseFlatShading);
             m_rd.qodnp(m_view3D.m_camera.natuo);
-            m_rd.xwzdr(true);
+            m_rd.EnableAntiAlias(true);
 
             int surfaceGridCount = m_view3D.m_listSurfaceGridSeries3D != null ? m_view3D.m_listSurfaceGridSeries3D.Count : 0;
             int surfaceMeshCount = m_view3D.m_listSurfaceMeshSeries3D != null ? m_view3D.m_listSurfaceMeshSeries3D.Count : 0;
@@ -455,13 +456,13 @@ namespace ElvaRo.WinForms.Charting
                 if (m_rd.xwzbv())
                 {
                     m_rd.xwzbw(global::gtbbp.ljpln(83294));
-                    m_rd.xwzcf(global::gtbbp.ljpln(83274), m_view3D.m_camera.natuo);
-                    m_rd.xwzcf(global::gtbbp.ljpln(83134), m_view3D.m_camera.natug);
-                    m_rd.xwzcf(global::gtbbp.ljpln(83114), 0);
-                    m_rd.xwzcf(global::gtbbp.ljpln(83094), (float)(-m_view3D.m_dimensions.m_dWidth / 2d));
-                    m_rd.xwzcf(global::gtbbp.ljpln(83099), (float)(-m_view3D.m_dimensions.m_dHeight / 2d));
-                    m_rd.xwzcf(global::gtbbp.ljpln(83100), (float)(-m_view3D.m_dimensions.m_dDepth / 2d));
-                    m_rd.xwzcf(global::gtbbp.ljpln(83073), lmtji ? 1 : 0);
+                    m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(83274), m_view3D.m_camera.natuo);
+                    m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(83134), m_view3D.m_camera.natug);
+                    m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(83114), 0);
+                    m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(83094), (float)(-m_view3D.m_dimensions.m_dWidth / 2d));
+                    m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(83099), (float)(-m_view3D.m_dimensions.m_dHeight / 2d));
+                    m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(83100), (float)(-m_view3D.m_dimensions.m_dDepth / 2d));
+                    m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(83073), lmtji ? 1 : 0);
                     m_rd.xwzbs();
                     ibiow(m_view3D);
                 }
@@ -483,7 +484,7 @@ namespace ElvaRo.WinForms.Charting
 
             ibipb();
 
-            List<global::gtatd> overlayPrimitives;
+            List<global::BatchTextDrawItem> overlayPrimitives;
             ibipe(out overlayPrimitives);
 
             m_rd.xwzim<global::gtarf>(global::gtaqz.kexvu, global::gtarf.xwmwv);
@@ -511,29 +512,29 @@ namespace ElvaRo.WinForms.Charting
                 m_rd.xwzim(global::gtaqz.kexxn, 0);
             }
 
-            List<global::gtatd> seriesPrimitives = null;
+            List<global::BatchTextDrawItem> seriesPrimitives = null;
             m_rd.xwzim(global::gtaqz.kexxc, true);
             ibipt();
 
             if (_featureNumbers[3] > 0)
             {
                 ibiqa(MeshModelRenderingOrder.BeforeSeries);
-                seriesPrimitives = new List<global::gtatd>();
+                seriesPrimitives = new List<global::BatchTextDrawItem>();
                 ibips(out seriesPrimitives, maxPaletteSteps, directionalLightCount, pointLightCount);
                 ibiqa(MeshModelRenderingOrder.AfterSeries);
-                m_rd.xwzim<global::gtarj>(global::gtaqz.kexvo, global::gtarj.techg);
+                m_rd.xwzim<global::ZBufferType>(global::gtaqz.ZEnable, global::ZBufferType.UseZBuffer);
             }
 
             if (m_rd.xwzbv())
             {
-                m_rd.xwzcf<SharpDX.Mathematics.Interop.RawColor4>(global::gtbbp.ljpln(83084), new SharpDX.Mathematics.Interop.RawColor4(1f, 1f, 1f, 1f));
-                m_rd.xwzcf<SharpDX.Mathematics.Interop.RawColor4>(global::gtbbp.ljpln(83193), new SharpDX.Mathematics.Interop.RawColor4(0f, 0f, 0f, 1f));
-                m_rd.xwzcf<SharpDX.Mathematics.Interop.RawColor4>(global::gtbbp.ljpln(83179), new SharpDX.Mathematics.Interop.RawColor4(1f, 1f, 1f, 1f));
+                m_rd.CurrentEffectSetValue<SharpDX.Mathematics.Interop.RawColor4>(global::gtbbp.ljpln(83084), new SharpDX.Mathematics.Interop.RawColor4(1f, 1f, 1f, 1f));
+                m_rd.CurrentEffectSetValue<SharpDX.Mathematics.Interop.RawColor4>(global::gtbbp.ljpln(83193), new SharpDX.Mathematics.Interop.RawColor4(0f, 0f, 0f, 1f));
+                m_rd.CurrentEffectSetValue<SharpDX.Mathematics.Interop.RawColor4>(global::gtbbp.ljpln(83179), new SharpDX.Mathematics.Interop.RawColor4(1f, 1f, 1f, 1f));
                 m_rd.xwzbs();
             }
 
             m_rd.xwzjw(viewRect);
-            m_rd.xwzic(viewRect);
+            m_rd.SetClipRect(viewRect);
             m_view3D.ysdal();
             m_rd.qodnp(m_view3D.m_camera.natuo);
 
@@ -559,9 +560,9 @@ namespace ElvaRo.WinForms.Charting
                 ibiop();
             }
 
-            m_rd.xwzim<global::gtarj>(global::gtaqz.kexvo, global::gtarj.techf);
+            m_rd.xwzim<global::ZBufferType>(global::gtaqz.ZEnable, global::ZBufferType.techf);
             m_rd.xwzjw(previousViewport);
-            m_rd.xwzic(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
+            m_rd.SetClipRect(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
 
             if (m_view3D.m_orientationArrowsOptions.m_bArrowVisible)
             {
@@ -569,9 +570,9 @@ namespace ElvaRo.WinForms.Charting
             }
 
             m_rd.xwzjw(viewRect);
-            m_rd.xwzic(viewRect);
+            m_rd.SetClipRect(viewRect);
             m_view3D.ysdal();
-            m_rd.xwzim<global::gtarb>(global::gtaqz.kexvw, global::gtarb.dlhno);
+            m_rd.xwzim<global::gtarb>(global::gtaqz.CullMode, global::gtarb.dlhno);
 
             if (_featureNumbers[16] > 0)
             {
@@ -587,7 +588,7 @@ namespace ElvaRo.WinForms.Charting
             lmtjn = overlayPrimitives;
 
             ibipt();
-            m_rd.xwzim(global::gtaqz.kexvo, false);
+            m_rd.xwzim(global::gtaqz.ZEnable, false);
             m_rd.xwzal();
 
             // When lmtcr is not set, the stored frame is drawn straight away through the cached
@@ -666,7 +667,7 @@ namespace ElvaRo.WinForms.Charting
         /// cleared, so later frames reuse the last order until natwy is set again. Null entries in
         /// the primitive array are skipped.
         /// </summary>
-        private void PrepareTransparency3D(ElvaRo.WinForms.Charting.Views.View3D.TransparencyRenderItem item, ref bool useShaderApproximation, global::gtanv[] primitives, bool applySettings = true)
+        private void PrepareTransparency3D(ElvaRo.WinForms.Charting.Views.View3D.TransparencyRenderItem item, ref bool useShaderApproximation, DrawData[] primitives, bool applySettings = true)
         {
             switch (item.m_transparencyRenderMode)
             {
@@ -679,7 +680,7 @@ namespace ElvaRo.WinForms.Charting
                     // every frame. A camera move does not re-sort unless natwy is set again.
                     if (item.natwy)
                     {
-                        foreach (global::gtanv primitive in primitives)
+                        foreach (global::DrawData primitive in primitives)
                         {
                             if (primitive != null)
                             {
@@ -750,7 +751,7 @@ namespace ElvaRo.WinForms.Charting
             ElvaRo.RenderingDefinitions.RDLight3DList lights = ibios(lmtbs);
             m_rd.xwzig(lights, lmtbs.m_camera.natug);
             ibiqn(false);
-            m_rd.xwzim(global::gtaqz.kexvo, true);
+            m_rd.xwzim(global::gtaqz.ZEnable, true);
 
             float halfUnit = unit / 2f;
             // Each axis gets a 10-unit world segment centred on the origin, projected to screen.
@@ -779,9 +780,9 @@ namespace ElvaRo.WinForms.Charting
             SharpDX.Vector3[] yLine = new SharpDX.Vector3[] { origin, origin + new SharpDX.Vector3(0f, worldLength, 0f) };
             SharpDX.Vector3[] zLine = new SharpDX.Vector3[] { origin, origin + new SharpDX.Vector3(0f, 0f, worldLength) };
 
-            global::gtanv xShaft = m_rd.xwzgk(xLine, true, worldWidth, global::gtasb.gnodf, global::gtarz.wsovu, 1, global::gtasa.bvras, m_view3D.m_orientationArrowsOptions.natwl, global::gtasd.nkutr);
-            global::gtanv yShaft = m_rd.xwzgk(yLine, true, worldWidth, global::gtasb.gnodf, global::gtarz.wsovu, 1, global::gtasa.bvras, m_view3D.m_orientationArrowsOptions.natwm, global::gtasd.nkutr);
-            global::gtanv zShaft = m_rd.xwzgk(zLine, true, worldWidth, global::gtasb.gnodf, global::gtarz.wsovu, 1, global::gtasa.bvras, m_view3D.m_orientationArrowsOptions.natwn, global::gtasd.nkutr);
+            global::DrawData xShaft = m_rd.xwzgk(xLine, true, worldWidth, global::gtasb.gnodf, global::LinePattern.Solid, 1, global::LineAntialias.bvras, m_view3D.m_orientationArrowsOptions.natwl, global::gtasd.nkutr);
+            global::DrawData yShaft = m_rd.xwzgk(yLine, true, worldWidth, global::gtasb.gnodf, global::LinePattern.Solid, 1, global::LineAntialias.bvras, m_view3D.m_orientationArrowsOptions.natwm, global::gtasd.nkutr);
+            global::DrawData zShaft = m_rd.xwzgk(zLine, true, worldWidth, global::gtasb.gnodf, global::LinePattern.Solid, 1, global::LineAntialias.bvras, m_view3D.m_orientationArrowsOptions.natwn, global::gtasd.nkutr);
 
             // Heads are three times the shaft width in radius and one fifth of the shaft length,
             // so they scale with the arrows.
@@ -791,14 +792,14 @@ namespace ElvaRo.WinForms.Charting
             // The Y head uses no rotation, so the cone's default axis is +Y. Rotating by -π/2
             // about Z turns it to +X, and then it is moved to the shaft tip.
             SharpDX.Matrix headTransform = SharpDX.Matrix.RotationZ(-1.5707964f) * SharpDX.Matrix.Translation(xLine[1]);
-            global::gtanv xHead = m_rd.xwzfr(headRadius, headLength, 20, headTransform, m_view3D.m_orientationArrowsOptions.natwl);
+            global::DrawData xHead = m_rd.xwzfr(headRadius, headLength, 20, headTransform, m_view3D.m_orientationArrowsOptions.natwl);
 
             headTransform = SharpDX.Matrix.Translation(yLine[1]);
-            global::gtanv yHead = m_rd.xwzfr(headRadius, headLength, 20, headTransform, m_view3D.m_orientationArrowsOptions.natwm);
+            global::DrawData yHead = m_rd.xwzfr(headRadius, headLength, 20, headTransform, m_view3D.m_orientationArrowsOptions.natwm);
 
             // Rotating by +π/2 about X turns the cone's +Y axis to +Z.
             headTransform = SharpDX.Matrix.RotationX(1.5707964f) * SharpDX.Matrix.Translation(zLine[1]);
-            global::gtanv zHead = m_rd.xwzfr(headRadius, headLength, 20, headTransform, m_view3D.m_orientationArrowsOptions.natwn);
+            global::DrawData zHead = m_rd.xwzfr(headRadius, headLength, 20, headTransform, m_view3D.m_orientationArrowsOptions.natwn);
 
             m_rd.xwzdj(xShaft);
             m_rd.xwzdj(yShaft);
@@ -809,19 +810,19 @@ namespace ElvaRo.WinForms.Charting
 
             // Primitives are rebuilt every frame and released right after drawing, so none outlive
             // this call.
-            global::gtanv.cfdum(ref xShaft);
-            global::gtanv.cfdum(ref yShaft);
-            global::gtanv.cfdum(ref zShaft);
-            global::gtanv.cfdum(ref xHead);
-            global::gtanv.cfdum(ref yHead);
-            global::gtanv.cfdum(ref zHead);
+            global::DrawData.cfdum(ref xShaft);
+            global::DrawData.cfdum(ref yShaft);
+            global::DrawData.cfdum(ref zShaft);
+            global::DrawData.cfdum(ref xHead);
+            global::DrawData.cfdum(ref yHead);
+            global::DrawData.cfdum(ref zHead);
 
             m_rd.xwzcj();
             // Restores the chart view and view-projection saved above. Later passes depend on
             // them.
             m_rd.xwziu(global::gtare.oghrm, savedView);
             m_view3D.m_camera.natuo = savedViewProjection;
-            m_rd.xwzim(global::gtaqz.kexvo, false);
+            m_rd.xwzim(global::gtaqz.ZEnable, false);
         }
     }
 }

@@ -433,7 +433,7 @@ namespace ElvaRo.WinForms.Charting
 
 					if (capturedImage != null)
 					{
-						bitmap = global::gtanp.ujcmr(capturedImage);
+						bitmap = global::BitmapDataWinForms.ujcmr(capturedImage);
 						if (bitmap != null)
 						{
 							// new Bitmap(bitmap) makes an independent copy, so the source can be
@@ -1055,7 +1055,7 @@ namespace ElvaRo.WinForms.Charting
 			{
 				// The converted bitmap is stretched into e.ClipRectangle and disposed by the using
 				// block. With no m_rd, only the base print runs.
-				using (var bitmap = global::gtanp.ujcmr(m_rd.xwzan(-1)))
+				using (var bitmap = global::BitmapDataWinForms.ujcmr(m_rd.xwzan(-1)))
 				{
 					e.Graphics.DrawImage(bitmap, e.ClipRectangle);
 				}

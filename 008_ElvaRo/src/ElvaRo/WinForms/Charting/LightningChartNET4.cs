@@ -6,6 +6,7 @@ using ElvaRo.WinForms.Charting.Annotations;
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.SeriesXY;
 using ElvaRo.WinForms.Charting.Titles;
+using ElvaRo.RenderingEngine;
 
 namespace ElvaRo.WinForms.Charting {
     /// <summary>
@@ -16,7 +17,7 @@ namespace ElvaRo.WinForms.Charting {
         /// Builds the clip region for an annotation drawing pass. It may also change bounds and
         /// clipBounds through ref, so callers must read them again after the call.
         /// </summary>
-        private gtanv ibiyi(int pass, int stage, AnnotationXY annotation, gtayw segment, bool clipSides, ref RectangleRD bounds, ref RectangleRD clipBounds, bool useRenderer) {
+        private DrawData ibiyi(int pass, int stage, AnnotationXY annotation, gtayw segment, bool clipSides, ref RectangleRD bounds, ref RectangleRD clipBounds, bool useRenderer) {
             List<RectangleRD> clipRects = new List<RectangleRD>(WM_ENABLE);
 
             // These four strips cover everything outside the graph area, so the annotation is cut
@@ -118,10 +119,10 @@ namespace ElvaRo.WinForms.Charting {
                     // Two drawing backends use the same rect list; useRenderer chooses which one
                     // builds the clip.
                     if (useRenderer) {
-                        return this.m_rd.xwzha(clipRects.ToArray(), ColorRD.White, ColorRD.White, gtars.bouhj, 0f, ColorRD.White);
+                        return this.m_rd.xwzha(clipRects.ToArray(), ColorRD.White, ColorRD.White, Direction.None, 0f, ColorRD.White);
                     }
 
-                    return this.lmtlq.dyclj(clipRects.ToArray(), ColorRD.White, ColorRD.White, gtars.bouhj, 0f, ColorRD.White);
+                    return this.lmtlq.dyclj(clipRects.ToArray(), ColorRD.White, ColorRD.White, Direction.None, 0f, ColorRD.White);
                 }
             }
 
@@ -197,11 +198,11 @@ namespace ElvaRo.WinForms.Charting {
                                 // of drawn now, so it can be drawn later with the rest of that
                                 // annotation's layer.
                                 if (annotation.m_bLayerGrouping) {
-                                    gtatd shadowText = new gtatd(annotation, null, text, shadowPoint, textFormat, annotation.m_textStyle.natja, global::gtart.dsjjm, global::gtart.dsjjm, annotation.m_dAngle, ref shadowRect, false);
+                                    BatchTextDrawItem shadowText = new BatchTextDrawItem(annotation, null, text, shadowPoint, textFormat, annotation.m_textStyle.natja, global::gtart.dsjjm, global::gtart.dsjjm, annotation.m_dAngle, ref shadowRect, false);
                                     shadowText.osove = textOrigin;
                                     annotation.navgu.Add(shadowText);
                                 } else {
-                                    m_rd.xwzda(text, shadowPoint, textOrigin, textFormat, annotation.m_textStyle.m_shadow.natja, annotation.m_dAngle, ref shadowRect);
+                                    m_rd.DrawRotatedString(text, shadowPoint, textOrigin, textFormat, annotation.m_textStyle.m_shadow.natja, annotation.m_dAngle, ref shadowRect);
                                 }
                             } else if (annotation.m_textStyle.m_shadow.m_style == TextShadowStyle.HighContrast) {
                                 // The two tables pair up into the eight neighbours one pixel away,
@@ -229,11 +230,11 @@ namespace ElvaRo.WinForms.Charting {
                                     RectangleRD contrastRect = new RectangleRD(rect.X, rect.Y, rect.Width, rect.Height);
                                     PointFloat contrastPoint = new PointFloat(rowPoint.X + offsetsX[j], rowPoint.Y + offsetsY[j]);
                                     if (annotation.m_bLayerGrouping) {
-                                        gtatd contrastText = new gtatd(annotation, null, text, contrastPoint, textFormat, annotation.m_textStyle.natja, global::gtart.dsjjm, global::gtart.dsjjm, annotation.m_dAngle, ref contrastRect, false);
+                                        BatchTextDrawItem contrastText = new BatchTextDrawItem(annotation, null, text, contrastPoint, textFormat, annotation.m_textStyle.natja, global::gtart.dsjjm, global::gtart.dsjjm, annotation.m_dAngle, ref contrastRect, false);
                                         contrastText.osove = textOrigin;
                                         annotation.navgu.Add(contrastText);
                                     } else {
-                                        m_rd.xwzda(text, contrastPoint, textOrigin, textFormat, annotation.m_textStyle.m_shadow.natlw, annotation.m_dAngle, ref contrastRect);
+                                        m_rd.DrawRotatedString(text, contrastPoint, textOrigin, textFormat, annotation.m_textStyle.m_shadow.natlw, annotation.m_dAngle, ref contrastRect);
                                     }
                                 }
                             }
@@ -270,11 +271,11 @@ namespace ElvaRo.WinForms.Charting {
                     }
 
                     if (annotation.m_bLayerGrouping) {
-                        gtatd rowText = new gtatd(annotation, null, text2, point, textFormat, annotation.m_textStyle.natja, global::gtart.dsjjm, global::gtart.dsjjm, annotation.m_dAngle, ref rect, false);
+                        BatchTextDrawItem rowText = new BatchTextDrawItem(annotation, null, text2, point, textFormat, annotation.m_textStyle.natja, global::gtart.dsjjm, global::gtart.dsjjm, annotation.m_dAngle, ref rect, false);
                         rowText.osove = textOrigin;
                         annotation.navgu.Add(rowText);
                     } else {
-                        m_rd.xwzda(text2, point, textOrigin, textFormat, annotation.m_textStyle.natja, annotation.m_dAngle, ref rect);
+                        m_rd.DrawRotatedString(text2, point, textOrigin, textFormat, annotation.m_textStyle.natja, annotation.m_dAngle, ref rect);
                     }
                 }
             }
@@ -477,10 +478,10 @@ namespace ElvaRo.WinForms.Charting {
                 point.Y = manualPoint.Y;
             }
 
-            List<gtatd> texts = new List<gtatd>();
-            gtatd titleText = new gtatd(band, m_title, m_title.m_strTitleText, point, textStyle, m_title.natja, (gtart)horizAlign, (gtart)vertAlign, m_title.m_dAngle, ref m_title.natzp, false);
+            List<BatchTextDrawItem> texts = new List<BatchTextDrawItem>();
+            BatchTextDrawItem titleText = new BatchTextDrawItem(band, m_title, m_title.m_strTitleText, point, textStyle, m_title.natja, (gtart)horizAlign, (gtart)vertAlign, m_title.m_dAngle, ref m_title.natzp, false);
             if (object.ReferenceEquals(m_title, this.m_viewXY.natom.asmbq) && m_title.m_mouseHighlight != 0) {
-                titleText.osoux = this.ibivs(m_title);
+                titleText.m_color = this.ibivs(m_title);
             }
 
             PointFloat center = this.ibimb(titleText, this.lmtgt);
@@ -500,7 +501,7 @@ namespace ElvaRo.WinForms.Charting {
                     this.m_viewXY.m_autoLabelLocator.wuevf(m_title);
                 }
 
-                List<gtatd> shadowTexts = m_title.m_shadow.pchmz(titleText);
+                List<BatchTextDrawItem> shadowTexts = m_title.m_shadow.pchmz(titleText);
                 texts.AddRange(shadowTexts);
                 texts.Add(titleText);
                 if (bDraw) {
@@ -511,21 +512,21 @@ namespace ElvaRo.WinForms.Charting {
                     if (m_title.m_bLimitInsideGraphMargins) {
                         RectangleRD graphArea = this.m_viewXY.natrb;
                         if (band.m_enumBinding == AxisBinding.YAxis) {
-                            this.m_rd.xwzic(graphArea);
+                            this.m_rd.SetClipRect(graphArea);
                         } else {
-                            this.m_rd.xwzic(new RectangleRD(clipArea.X, graphArea.Y, clipArea.Width, graphArea.Height));
+                            this.m_rd.SetClipRect(new RectangleRD(clipArea.X, graphArea.Y, clipArea.Width, graphArea.Height));
                         }
                     } else if (band.m_enumBinding == AxisBinding.YAxis) {
-                        this.m_rd.xwzic(new RectangleRD(clipArea.X, 0f, clipArea.Width, (float)this.lmtcs));
+                        this.m_rd.SetClipRect(new RectangleRD(clipArea.X, 0f, clipArea.Width, (float)this.lmtcs));
                     } else {
                         // An empty rect is passed as the clip for X-axis bands that are not held
                         // inside the margins.
-                        this.m_rd.xwzic(RectangleRD.Empty);
+                        this.m_rd.SetClipRect(RectangleRD.Empty);
                     }
 
                     this.m_rd.xwzdb(texts, false);
                     this.m_viewXY.natqu.AddRange(texts);
-                    this.m_rd.xwzic(previousClip);
+                    this.m_rd.SetClipRect(previousClip);
                 } else {
                     this.ibjbo(titleRect, new PointFloat(0.5f, 0.5f), m_title.m_fill, m_title.m_bLimitInsideGraphMargins, this.m_viewXY.natrc, m_title.m_dAngle, gtawl.cwnea(m_title.m_border.m_style), (float)m_title.m_border.m_dWidth, m_title.m_border.natir, m_title.m_border.natis);
                     RectangleRD previousClip2 = this.lmtlq.dyckz();

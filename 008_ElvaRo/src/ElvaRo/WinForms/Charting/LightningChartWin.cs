@@ -213,21 +213,21 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 				// band's clip areas are applied as a second region. Both region objects are
 				// released right after they are used.
 				m_rd.xwzau(lmtfs, 0);
-				gtanv regionContext = m_rd.xwzha(regionRects, ColorRD.White, ColorRD.White, gtars.bouhj, 0f, ColorRD.White);
+				DrawData regionContext = m_rd.xwzha(regionRects, ColorRD.White, ColorRD.White, Direction.None, 0f, ColorRD.White);
 				m_rd.xwzcs(regionContext);
-				gtanv.cfduk(regionContext);
-				gtanv regionContext2 = ibitv(band, minimum, maximum, top, height);
+				DrawData.Dispose(regionContext);
+				DrawData regionContext2 = ibitv(band, minimum, maximum, top, height);
 				m_rd.xwzat(regionContext2);
-				gtanv.cfduk(regionContext2);
+				DrawData.Dispose(regionContext2);
 			}
 			else
 			{
-				gtawc clipPath = ibjbf(band, minimum, maximum, top, height);
+				DrawDataGdi clipPath = ibjbf(band, minimum, maximum, top, height);
 				lmtlq.dyckd();
 				lmtlq.dyckc(lmtls);
 				lmtlq.dyckf(clipPath);
 				lmtlq.dycke();
-				gtanv.cfduk(clipPath);
+				DrawData.Dispose(clipPath);
 			}
 		}
 		else
@@ -272,7 +272,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 		}
 		if (renderDirect)
 		{
-			m_rd.xwzic(clipRect);
+			m_rd.SetClipRect(clipRect);
 		}
 		else
 		{
@@ -393,25 +393,25 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 					}
 				}
 				m_rd.xwzau(lmtfs, 0);
-				gtanv regionContext = m_rd.xwzha(regionRects, ColorRD.White, ColorRD.White, gtars.bouhj, 0f, ColorRD.White);
+				DrawData regionContext = m_rd.xwzha(regionRects, ColorRD.White, ColorRD.White, Direction.None, 0f, ColorRD.White);
 				m_rd.xwzcs(regionContext);
-				gtanv.cfduk(regionContext);
+				DrawData.Dispose(regionContext);
 				// In the clip-area path, the segment limits are recomputed unconditionally, even
 				// for layered layouts, before the clip path is built.
 				ibjcv(band, ref top, ref height);
-				gtanv regionContext2 = ibitv(band, minimum, maximum, top, height);
+				DrawData regionContext2 = ibitv(band, minimum, maximum, top, height);
 				m_rd.xwzat(regionContext2);
-				gtanv.cfduk(regionContext2);
+				DrawData.Dispose(regionContext2);
 			}
 			else
 			{
 				ibjcv(band, ref top, ref height);
-				gtawc clipPath = ibjbf(band, minimum, maximum, top, height);
+				DrawDataGdi clipPath = ibjbf(band, minimum, maximum, top, height);
 				lmtlq.dyckd();
 				lmtlq.dyckc(lmtls);
 				lmtlq.dyckf(clipPath);
 				lmtlq.dycke();
-				gtanv.cfduk(clipPath);
+				DrawData.Dispose(clipPath);
 			}
 		}
 		else
@@ -478,7 +478,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 	/// clipRegion. It returns true only when a clip was pushed, and the caller must then release it
 	/// with xwzck.
 	/// </summary>
-	private bool ApplyAnnotationClip(AnnotationXY annotation, gtanv clipRegion)
+	private bool ApplyAnnotationClip(AnnotationXY annotation, DrawData clipRegion)
 	{
 		if (clipRegion != null)
 		{
@@ -501,7 +501,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 	/// Pops the clip when either region was in use. This matches the arrow path, which pushes a
 	/// clip under either condition.
 	/// </summary>
-	private void ReleaseAnnotationClip(gtanv bodyRegion, gtanv clipRegion)
+	private void ReleaseAnnotationClip(DrawData bodyRegion, DrawData clipRegion)
 	{
 		if (bodyRegion != null || clipRegion != null)
 		{
@@ -588,7 +588,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 		}
 		RectangleRD clipRect = new RectangleRD(0f, 0f, lmtct, lmtcs);
 		RectangleRD arrowClipRect = clipRect;
-		gtanv scaleBreakClip = null;
+		DrawData scaleBreakClip = null;
 		// For unscrolled or scrolling X axes without scale-break clipping, the graph rectangle of
 		// the X axis is enough. Otherwise a clip region is built, which is disposed at the end.
 		if (xAxis != null && (xAxisScrollMode == XAxisScrollMode.None || xAxisScrollMode == XAxisScrollMode.Scrolling) && !clipOnScaleBreak && annotation.m_bLimitInsideGraphMargins)
@@ -600,17 +600,17 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 		{
 			scaleBreakClip = ibiyi(pass, segmentIndex, annotation, segment, clipOnScaleBreak, ref clipRect, ref arrowClipRect, true);
 		}
-		gtanv shadowRegion = null;
-		gtanv arrowLine = null;
-		gtanv arrowHeadBegin = null;
-		gtanv arrowHeadEnd = null;
-		gtanv bodyRegion = null;
-		gtanv borderGeometry = null;
-		gtanv roundedRegion = null;
-		gtanv moveHandle = null;
-		gtanv resizeHandle = null;
-		gtanv[] resizeHandles = null;
-		gtanv rotateHandle = null;
+		DrawData shadowRegion = null;
+		DrawData arrowLine = null;
+		DrawData arrowHeadBegin = null;
+		DrawData arrowHeadEnd = null;
+		DrawData bodyRegion = null;
+		DrawData borderGeometry = null;
+		DrawData roundedRegion = null;
+		DrawData moveHandle = null;
+		DrawData resizeHandle = null;
+		DrawData[] resizeHandles = null;
+		DrawData rotateHandle = null;
 		PointFloat center;
 		SizeFloat size;
 		PointFloat textStart;
@@ -656,8 +656,8 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 		if (annotation.m_style != AnnotationStyle.Arrow && annotation.m_shadow.m_bVisible && shadowRegion != null)
 		{
 			RectangleRD shadowRect = new RectangleRD(center.X - size.Width / 2f + annotation.m_shadow.m_offset.m_iX, center.Y - size.Height / 2f + annotation.m_shadow.m_offset.m_iY, size.Width, size.Height);
-			m_rd.xwzic(clipRect);
-			m_rd.xwzdr(true);
+			m_rd.SetClipRect(clipRect);
+			m_rd.EnableAntiAlias(true);
 			m_rd.xwzau(lmtfs, 0);
 			m_rd.xwzcs(shadowRegion);
 			m_rd.xwzat(scaleBreakClip);
@@ -666,16 +666,16 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 			fill.m_enumGradientFillType = GradientFill.Solid;
 			ibivo(shadowRect, annotation.navgn, fill, false, RectangleRD.Empty, annotation.m_dAngle, BorderType.None, 0f, ColorRD.Transparent, ColorRD.Transparent, true, false);
 			m_rd.xwzck();
-			m_rd.xwzdr(false);
+			m_rd.EnableAntiAlias(false);
 			fill.Dispose();
 		}
 		if (arrowLine != null)
 		{
-			m_rd.xwzic(arrowClipRect);
+			m_rd.SetClipRect(arrowClipRect);
 			bool arrowAntialiased = annotation.m_lineStyleArrow.m_enumAntiAliasing != AntialiasingMode.Off;
 			if (arrowAntialiased)
 			{
-				m_rd.xwzdr(true);
+				m_rd.EnableAntiAlias(true);
 			}
 			if (annotation.pablr() && bodyRegion != null)
 			{
@@ -698,22 +698,22 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 			{
 				ApplyAnnotationClip(annotation, scaleBreakClip);
 			}
-			m_rd.xwzdk(arrowLine);
+			m_rd.DrawWithDrawData(arrowLine);
 			if (arrowHeadBegin != null)
 			{
-				m_rd.xwzdk(arrowHeadBegin);
+				m_rd.DrawWithDrawData(arrowHeadBegin);
 			}
 			if (arrowHeadEnd != null)
 			{
-				m_rd.xwzdk(arrowHeadEnd);
+				m_rd.DrawWithDrawData(arrowHeadEnd);
 			}
 			ReleaseAnnotationClip(bodyRegion, scaleBreakClip);
 			if (arrowAntialiased)
 			{
-				m_rd.xwzdr(false);
+				m_rd.EnableAntiAlias(false);
 			}
 		}
-		m_rd.xwzic(clipRect);
+		m_rd.SetClipRect(clipRect);
 		// With scale-break clipping, the body is drawn only when navhm is set.
 		if (!clipOnScaleBreak || annotation.navhm)
 		{
@@ -722,7 +722,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 				bool drawBorder = annotation.m_bBorderVisible && !(annotation.m_style == AnnotationStyle.Arrow);
 				if (!drawBorder)
 				{
-					m_rd.xwzdr(true);
+					m_rd.EnableAntiAlias(true);
 				}
 				m_rd.xwzau(lmtfs, 0);
 				m_rd.xwzcs(bodyRegion);
@@ -733,7 +733,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 				// drawBorder is false in this block, so the argument passed is true.
 				if (!drawBorder)
 				{
-					m_rd.xwzdr(!drawBorder);
+					m_rd.EnableAntiAlias(!drawBorder);
 				}
 				Fill m_fill = annotation.m_fill;
 				RectFillStyle enumStyle = m_fill.m_enumStyle;
@@ -741,8 +741,8 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 				{
 					if (enumStyle == RectFillStyle.Bitmap)
 					{
-						m_rd.xwzip(0, SamplerState.MinFilter, TextureFilter.Linear);
-						m_rd.xwzip(0, SamplerState.MagFilter, TextureFilter.Linear);
+						m_rd.SetSamplerState(0, SamplerState.MinFilter, TextureFilter.Linear);
+						m_rd.SetSamplerState(0, SamplerState.MagFilter, TextureFilter.Linear);
 					}
 					RectangleRD fillRect = new RectangleRD(center.X - size.Width / 2f, center.Y - size.Height / 2f, size.Width, size.Height);
 					bool centeredBitmap = enumStyle == RectFillStyle.Bitmap && m_fill.m_bitmapFill != null && m_fill.m_bitmapFill.m_enumLayout == BitmapFillLayout.Center;
@@ -763,7 +763,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 						// created yet.
 						if (m_fill.m_bitmapFill.natip < 0)
 						{
-							m_fill.m_bitmapFill.natip = m_rd.xwzbp(m_fill.m_bitmapFill.natiq, m_fill.m_bitmapFill.m_iImageAlpha);
+							m_fill.m_bitmapFill.natip = m_rd.CreateTexture(m_fill.m_bitmapFill.natiq, m_fill.m_bitmapFill.m_iImageAlpha);
 						}
 						lmtfh = m_rd.xwzde(pixelAlignedRect, bitmapRect, m_fill.m_bitmapFill.natip, (gtasc)m_fill.m_bitmapFill.m_enumLayout, m_fill.m_bitmapFill.natim, m_fill.m_bitmapFill.natin, m_fill.m_bitmapFill.natil, annotation.m_dAngle, 0f);
 					}
@@ -802,11 +802,11 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 			if (annotation.m_bBorderVisible && annotation.m_style != AnnotationStyle.Arrow && borderGeometry != null)
 			{
 				bool borderAntialiased = annotation.m_lineStyleBorder.m_enumAntiAliasing != AntialiasingMode.Off;
-				m_rd.xwzdr(borderAntialiased);
+				m_rd.EnableAntiAlias(borderAntialiased);
 				ibiiu(pass, annotation, borderGeometry, scaleBreakClip);
 				if (borderAntialiased)
 				{
-					m_rd.xwzdr(false);
+					m_rd.EnableAntiAlias(false);
 				}
 			}
 			if (annotation.m_textStyle.m_bVisible)
@@ -820,14 +820,14 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 			}
 			if (annotation.natjs || annotation.navfn != gtaxf.jhawe)
 			{
-				m_rd.xwzdr(true);
+				m_rd.EnableAntiAlias(true);
 				bool handlesClipped = ApplyAnnotationClip(annotation, scaleBreakClip);
-				m_rd.xwzic(clipRect);
+				m_rd.SetClipRect(clipRect);
 				if (moveHandle != null)
 				{
 					ibiiw(annotation, ref moveHandle, 50.0);
 				}
-				m_rd.xwzic(clipRect);
+				m_rd.SetClipRect(clipRect);
 				ibiiv(annotation, ref resizeHandle, resizeHandles, 50.0);
 				if (rotateHandle != null)
 				{
@@ -837,14 +837,14 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 				{
 					m_rd.xwzck();
 				}
-				m_rd.xwzdr(false);
+				m_rd.EnableAntiAlias(false);
 			}
 		}
 		// Clears the scissor set for margin-limited annotations so later drawing is not clipped by
 		// it.
 		if (annotation.m_bLimitInsideGraphMargins)
 		{
-			m_rd.xwzic(RectangleRD.Empty);
+			m_rd.SetClipRect(RectangleRD.Empty);
 		}
 		scaleBreakClip?.Dispose();
 		return bounds;

@@ -100,29 +100,29 @@ namespace ElvaRo.WinForms.Charting
         /// eight copies in the contrast colour, each shifted by one pixel to a surrounding
         /// position, e.g. (X+1, Y-1). Any other style yields an empty array.
         /// </summary>
-        internal global::gtatd[] CreateShadowStackItems(global::gtatd item)
+        internal BatchTextDrawItem[] CreateShadowStackItems(BatchTextDrawItem item)
         {
-            global::gtatd[] stackItems;
+            global::BatchTextDrawItem[] stackItems;
             if (m_style == TextShadowStyle.DropShadow)
             {
-                stackItems = new global::gtatd[1];
-                stackItems[0] = new global::gtatd(item, item.osovd as TitleBase, item.osouu, new PointFloat(item.osouv.X + m_offset.m_iX, item.osouv.Y + m_offset.m_iY), item.osouw, m_color, item.osouy, item.osouz, item.osova, ref item.osovb, false);
+                stackItems = new global::BatchTextDrawItem[1];
+                stackItems[0] = new global::BatchTextDrawItem(item, item.osovd as TitleBase, item.m_strText, new PointFloat(item.m_pnLocation.X + m_offset.m_iX, item.m_pnLocation.Y + m_offset.m_iY), item.m_font, m_color, item.m_enumHorizontalAlign, item.m_enumVerticalAlign, item.m_dAngle, ref item.osovb, false);
             }
             else if (m_style == TextShadowStyle.HighContrast)
             {
-                stackItems = new global::gtatd[8];
-                stackItems[0] = new global::gtatd(item, item.osovd as TitleBase, item.osouu, new PointFloat(item.osouv.X + 1, item.osouv.Y + 1), item.osouw, m_contrastColor, item.osouy, item.osouz, item.osova, ref item.osovb, false);
-                stackItems[1] = new global::gtatd(item, item.osovd as TitleBase, item.osouu, new PointFloat(item.osouv.X - 1, item.osouv.Y + 1), item.osouw, m_contrastColor, item.osouy, item.osouz, item.osova, ref item.osovb, false);
-                stackItems[2] = new global::gtatd(item, item.osovd as TitleBase, item.osouu, new PointFloat(item.osouv.X + 1, item.osouv.Y - 1), item.osouw, m_contrastColor, item.osouy, item.osouz, item.osova, ref item.osovb, false);
-                stackItems[3] = new global::gtatd(item, item.osovd as TitleBase, item.osouu, new PointFloat(item.osouv.X - 1, item.osouv.Y - 1), item.osouw, m_contrastColor, item.osouy, item.osouz, item.osova, ref item.osovb, false);
-                stackItems[4] = new global::gtatd(item, item.osovd as TitleBase, item.osouu, new PointFloat(item.osouv.X + 1, item.osouv.Y), item.osouw, m_contrastColor, item.osouy, item.osouz, item.osova, ref item.osovb, false);
-                stackItems[5] = new global::gtatd(item, item.osovd as TitleBase, item.osouu, new PointFloat(item.osouv.X - 1, item.osouv.Y), item.osouw, m_contrastColor, item.osouy, item.osouz, item.osova, ref item.osovb, false);
-                stackItems[6] = new global::gtatd(item, item.osovd as TitleBase, item.osouu, new PointFloat(item.osouv.X, item.osouv.Y + 1), item.osouw, m_contrastColor, item.osouy, item.osouz, item.osova, ref item.osovb, false);
-                stackItems[7] = new global::gtatd(item, item.osovd as TitleBase, item.osouu, new PointFloat(item.osouv.X, item.osouv.Y - 1), item.osouw, m_contrastColor, item.osouy, item.osouz, item.osova, ref item.osovb, false);
+                stackItems = new global::BatchTextDrawItem[8];
+                stackItems[0] = new global::BatchTextDrawItem(item, item.osovd as TitleBase, item.m_strText, new PointFloat(item.m_pnLocation.X + 1, item.m_pnLocation.Y + 1), item.m_font, m_contrastColor, item.m_enumHorizontalAlign, item.m_enumVerticalAlign, item.m_dAngle, ref item.osovb, false);
+                stackItems[1] = new global::BatchTextDrawItem(item, item.osovd as TitleBase, item.m_strText, new PointFloat(item.m_pnLocation.X - 1, item.m_pnLocation.Y + 1), item.m_font, m_contrastColor, item.m_enumHorizontalAlign, item.m_enumVerticalAlign, item.m_dAngle, ref item.osovb, false);
+                stackItems[2] = new global::BatchTextDrawItem(item, item.osovd as TitleBase, item.m_strText, new PointFloat(item.m_pnLocation.X + 1, item.m_pnLocation.Y - 1), item.m_font, m_contrastColor, item.m_enumHorizontalAlign, item.m_enumVerticalAlign, item.m_dAngle, ref item.osovb, false);
+                stackItems[3] = new global::BatchTextDrawItem(item, item.osovd as TitleBase, item.m_strText, new PointFloat(item.m_pnLocation.X - 1, item.m_pnLocation.Y - 1), item.m_font, m_contrastColor, item.m_enumHorizontalAlign, item.m_enumVerticalAlign, item.m_dAngle, ref item.osovb, false);
+                stackItems[4] = new global::BatchTextDrawItem(item, item.osovd as TitleBase, item.m_strText, new PointFloat(item.m_pnLocation.X + 1, item.m_pnLocation.Y), item.m_font, m_contrastColor, item.m_enumHorizontalAlign, item.m_enumVerticalAlign, item.m_dAngle, ref item.osovb, false);
+                stackItems[5] = new global::BatchTextDrawItem(item, item.osovd as TitleBase, item.m_strText, new PointFloat(item.m_pnLocation.X - 1, item.m_pnLocation.Y), item.m_font, m_contrastColor, item.m_enumHorizontalAlign, item.m_enumVerticalAlign, item.m_dAngle, ref item.osovb, false);
+                stackItems[6] = new global::BatchTextDrawItem(item, item.osovd as TitleBase, item.m_strText, new PointFloat(item.m_pnLocation.X, item.m_pnLocation.Y + 1), item.m_font, m_contrastColor, item.m_enumHorizontalAlign, item.m_enumVerticalAlign, item.m_dAngle, ref item.osovb, false);
+                stackItems[7] = new global::BatchTextDrawItem(item, item.osovd as TitleBase, item.m_strText, new PointFloat(item.m_pnLocation.X, item.m_pnLocation.Y - 1), item.m_font, m_contrastColor, item.m_enumHorizontalAlign, item.m_enumVerticalAlign, item.m_dAngle, ref item.osovb, false);
             }
             else
             {
-                stackItems = new global::gtatd[0];
+                stackItems = new global::BatchTextDrawItem[0];
             }
             return stackItems;
         }

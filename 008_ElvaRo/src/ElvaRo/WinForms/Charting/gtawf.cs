@@ -179,7 +179,7 @@ namespace ElvaRo.WinForms.Charting
 				{
 					this.m_bitmap.Dispose();
 				}
-				this.m_bitmap = new Bitmap(this.m_owner.botgn.lmtct, this.m_owner.botgn.lmtcs);
+				this.m_bitmap = new Bitmap(this.m_owner.m_chart.lmtct, this.m_owner.m_chart.lmtcs);
 				this.hjsyz = Graphics.FromImage(this.m_bitmap);
 				break;
 			case gtawv.amoxy:
@@ -193,7 +193,7 @@ namespace ElvaRo.WinForms.Charting
 				{
 					this.m_bitmap.Dispose();
 				}
-				this.m_bitmap = new Bitmap(this.m_owner.botgn.lmtct, this.m_owner.botgn.lmtcs);
+				this.m_bitmap = new Bitmap(this.m_owner.m_chart.lmtct, this.m_owner.m_chart.lmtcs);
 				if (this.m_metafileReferenceGraphics != null)
 				{
 					this.m_metafileReferenceGraphics.ReleaseHdc();
@@ -217,20 +217,20 @@ namespace ElvaRo.WinForms.Charting
 				this.hjsza = new gtaux(this.m_chart.lmtct, this.m_chart.lmtcs);
 				break;
 			case gtawv.amoxw:
-				if (this.m_owner.botgn.lmtbt != null && this.m_owner.botgn.lmtbt is View2D)
+				if (this.m_owner.m_chart.lmtbt != null && this.m_owner.m_chart.lmtbt is View2D)
 				{
-					View2D view2D = this.m_owner.botgn.lmtbt as View2D;
+					View2D view2D = this.m_owner.m_chart.lmtbt as View2D;
 					bool resizing = view2D.m_bResizing;
 					// The form bitmap is reused while its size matches, and only rebuilt on a size
 					// change.
-					if (view2D.m_bitmapForm == null || view2D.m_bitmapForm.Width != this.m_owner.botgn.lmtct || view2D.m_bitmapForm.Height != this.m_owner.botgn.lmtcs)
+					if (view2D.m_bitmapForm == null || view2D.m_bitmapForm.Width != this.m_owner.m_chart.lmtct || view2D.m_bitmapForm.Height != this.m_owner.m_chart.lmtcs)
 					{
 						if (view2D.m_bitmapForm != null)
 						{
 							view2D.m_bitmapForm.Dispose();
 							view2D.m_bitmapForm = null;
 						}
-						view2D.m_bitmapForm = new Bitmap(this.m_owner.botgn.lmtct, this.m_owner.botgn.lmtcs);
+						view2D.m_bitmapForm = new Bitmap(this.m_owner.m_chart.lmtct, this.m_owner.m_chart.lmtcs);
 					}
 					this.hjsyz = Graphics.FromImage(view2D.m_bitmapForm);
 					view2D.m_bResizing = resizing;
@@ -238,7 +238,7 @@ namespace ElvaRo.WinForms.Charting
 				break;
 			case gtawv.amoxx:
 				// The owner supplies this Graphics, so it must not be disposed here.
-				this.hjsyz = this.m_owner.botgn.lmtch;
+				this.hjsyz = this.m_owner.m_chart.lmtch;
 				this.m_ownsGraphics = false;
 				break;
 			default:
@@ -293,10 +293,10 @@ namespace ElvaRo.WinForms.Charting
 			}
 			else if (this.m_target == gtawv.amoxw)
 			{
-				Graphics graphics = this.m_owner.botgn.CreateGraphics();
-				if (graphics != null && this.m_owner != null && gtawl.cwnah(this.m_owner.botgn, false))
+				Graphics graphics = this.m_owner.m_chart.CreateGraphics();
+				if (graphics != null && this.m_owner != null && gtawl.cwnah(this.m_owner.m_chart, false))
 				{
-					View2D view2D = this.m_owner.botgn.lmtbt as View2D;
+					View2D view2D = this.m_owner.m_chart.lmtbt as View2D;
 					Bitmap bitmap = null;
 					if (view2D != null)
 					{
@@ -338,9 +338,9 @@ namespace ElvaRo.WinForms.Charting
 			}
 		}
 
-		internal void dycjx(List<gtawc> geometries)
+		internal void dycjx(List<DrawDataGdi> geometries)
 		{
-			foreach (gtawc geometry in geometries)
+			foreach (DrawDataGdi geometry in geometries)
 			{
 				this.dyckj(geometry, true);
 			}
@@ -351,15 +351,15 @@ namespace ElvaRo.WinForms.Charting
 			gtawf.AddRectangleToPath(this.m_includeClipPath, rect);
 		}
 
-		internal void dycjz(List<gtawc> geometries)
+		internal void dycjz(List<DrawDataGdi> geometries)
 		{
-			foreach (gtawc geometry in geometries)
+			foreach (DrawDataGdi geometry in geometries)
 			{
 				gtawf.AddGeometryToPath(this.m_includeClipPath, geometry);
 			}
 		}
 
-		internal void dycka(gtawc geometry)
+		internal void dycka(DrawDataGdi geometry)
 		{
 			this.dyckc(geometry);
 		}
@@ -369,7 +369,7 @@ namespace ElvaRo.WinForms.Charting
 			this.dycjy(rect);
 		}
 
-		internal void dyckc(gtawc geometry)
+		internal void dyckc(DrawDataGdi geometry)
 		{
 			if (geometry == null)
 			{
@@ -422,7 +422,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 		}
 
-		internal void dyckf(gtawc geometry)
+		internal void dyckf(DrawDataGdi geometry)
 		{
 			if (geometry == null)
 			{
@@ -451,29 +451,29 @@ namespace ElvaRo.WinForms.Charting
 			path.AddRectangle(rectangle);
 		}
 
-		private static void AddGeometryToPath(GraphicsPath path, gtawc geometry)
+		private static void AddGeometryToPath(GraphicsPath path, DrawDataGdi geometry)
 		{
 			if (geometry == null)
 			{
 				return;
 			}
-			int count = geometry.apfoj.Count;
-			switch (geometry.apfon)
+			int count = geometry.m_points.Count;
+			switch (geometry.m_ddType)
 			{
-			case gtawc.gfqyr.gmqvp:
+			case DrawDataGdi.DDType.gmqvp:
 				// GDI+ needs at least three points for a polygon; fewer are ignored rather than
 				// added to the clip.
 				if (3 <= count)
 				{
-					PointF[] polygon = new PointF[geometry.apfoj.Count];
+					PointF[] polygon = new PointF[geometry.m_points.Count];
 					for (int i = 0; i < polygon.Length; i++)
 					{
-						polygon[i] = new PointF(geometry.apfoj[i].X, geometry.apfoj[i].Y);
+						polygon[i] = new PointF(geometry.m_points[i].X, geometry.m_points[i].Y);
 					}
 					path.AddPolygon(polygon);
 				}
 				break;
-			case gtawc.gfqyr.gmqvo:
+			case DrawDataGdi.DDType.RectList:
 				// Rectangle lists store each rectangle as two opposite corners; the corners are
 				// sorted so width and height come out non-negative whatever order they were given
 				// in.
@@ -481,15 +481,15 @@ namespace ElvaRo.WinForms.Charting
 				{
 					float left;
 					float right;
-					if (geometry.apfoj[j + 1].X < geometry.apfoj[j].X)
+					if (geometry.m_points[j + 1].X < geometry.m_points[j].X)
 					{
-						left = geometry.apfoj[j + 1].X;
-						right = geometry.apfoj[j].X;
+						left = geometry.m_points[j + 1].X;
+						right = geometry.m_points[j].X;
 					}
 					else
 					{
-						left = geometry.apfoj[j].X;
-						right = geometry.apfoj[j + 1].X;
+						left = geometry.m_points[j].X;
+						right = geometry.m_points[j + 1].X;
 					}
 					// Coordinates are clamped to plus or minus one million before they go into the
 					// clip path, keeping huge or infinite values out of GDI+ path math.
@@ -504,15 +504,15 @@ namespace ElvaRo.WinForms.Charting
 					float width = right - left;
 					float top;
 					float bottom;
-					if (geometry.apfoj[j + 1].Y < geometry.apfoj[j].Y)
+					if (geometry.m_points[j + 1].Y < geometry.m_points[j].Y)
 					{
-						top = geometry.apfoj[j + 1].Y;
-						bottom = geometry.apfoj[j].Y;
+						top = geometry.m_points[j + 1].Y;
+						bottom = geometry.m_points[j].Y;
 					}
 					else
 					{
-						top = geometry.apfoj[j].Y;
-						bottom = geometry.apfoj[j + 1].Y;
+						top = geometry.m_points[j].Y;
+						bottom = geometry.m_points[j + 1].Y;
 					}
 					if (top < MinCoordinate)
 					{
@@ -527,15 +527,15 @@ namespace ElvaRo.WinForms.Charting
 					path.AddRectangle(rectangleF);
 				}
 				break;
-			case gtawc.gfqyr.gmqvn:
+			case DrawDataGdi.DDType.TriangleList:
 			{
 				PointF[] triangle = new PointF[3];
 				int k = 0;
 				while (k < count)
 				{
-					triangle[0] = new PointF(geometry.apfoj[k].X, geometry.apfoj[k++].Y);
-					triangle[1] = new PointF(geometry.apfoj[k].X, geometry.apfoj[k++].Y);
-					triangle[2] = new PointF(geometry.apfoj[k].X, geometry.apfoj[k++].Y);
+					triangle[0] = new PointF(geometry.m_points[k].X, geometry.m_points[k++].Y);
+					triangle[1] = new PointF(geometry.m_points[k].X, geometry.m_points[k++].Y);
+					triangle[2] = new PointF(geometry.m_points[k].X, geometry.m_points[k++].Y);
 					path.AddPolygon(triangle);
 				}
 				break;
@@ -547,15 +547,15 @@ namespace ElvaRo.WinForms.Charting
 		/// Draws one geometry to the screen Graphics or to the exporter, chosen by target, and by
 		/// default disposes its brush and pen afterwards.
 		/// </summary>
-		internal void dyckj(gtawc geometry, bool disposeAfterDrawing = true)
+		internal void dyckj(DrawDataGdi geometry, bool disposeAfterDrawing = true)
 		{
 			try
 			{
-				if (geometry != null && (0 < geometry.apfoj.Count || 0 < geometry.apfok.Count))
+				if (geometry != null && (0 < geometry.m_points.Count || 0 < geometry.apfok.Count))
 				{
 					bool useGraphics = this.hjsyz != null && this.m_target != gtawv.amoyb;
 					bool useExporter = this.hjsza != null && this.m_target == gtawv.amoyb;
-					int count = geometry.apfoj.Count;
+					int count = geometry.m_points.Count;
 
 					// Draws the gathered run only when it holds at least two points, since a
 					// single point makes no line; a lone point between two NaNs stays in the list
@@ -566,19 +566,19 @@ namespace ElvaRo.WinForms.Charting
 						{
 							if (useGraphics)
 							{
-								this.hjsyz.DrawLines(geometry.apfoo, points.ToArray());
+								this.hjsyz.DrawLines(geometry.m_pen, points.ToArray());
 							}
 							else if (useExporter)
 							{
-								this.hjsza.tqujn(geometry.apfoo, points.ToArray());
+								this.hjsza.tqujn(geometry.m_pen, points.ToArray());
 							}
 							points.Clear();
 						}
 					}
 
-					switch (geometry.apfon)
+					switch (geometry.m_ddType)
 					{
-					case gtawc.gfqyr.gmqvr:
+					case DrawDataGdi.DDType.gmqvr:
 						for (int i = 0; i < count; i++)
 						{
 							if (useGraphics)
@@ -591,33 +591,33 @@ namespace ElvaRo.WinForms.Charting
 								float offsetX = transform.OffsetX;
 								float offsetY = transform.OffsetY;
 								this.hjsyz.Transform = new Matrix();
-								this.hjsyz.RotateTransform(-geometry.apfor);
-								this.hjsyz.TranslateTransform(geometry.apfoj[i].X + offsetX, geometry.apfoj[i].Y + offsetY, MatrixOrder.Append);
-								this.hjsyz.DrawImage(geometry.apfoq, -geometry.apfos / 2f, -geometry.apfot / 2f, geometry.apfos, geometry.apfot);
+								this.hjsyz.RotateTransform(-geometry.m_fBitmapAngle);
+								this.hjsyz.TranslateTransform(geometry.m_points[i].X + offsetX, geometry.m_points[i].Y + offsetY, MatrixOrder.Append);
+								this.hjsyz.DrawImage(geometry.m_bitmap, -geometry.m_fPointWidth / 2f, -geometry.m_fPointHeight / 2f, geometry.m_fPointWidth, geometry.m_fPointHeight);
 								this.hjsyz.Transform = transform;
 							}
 							else if (useExporter)
 							{
-								Matrix exportTransform = this.hjsza.yptby;
+								Matrix exportTransform = this.hjsza.Transform;
 								float exportOffsetX = exportTransform.OffsetX;
 								float exportOffsetY = exportTransform.OffsetY;
-								this.hjsza.yptby = new Matrix();
-								this.hjsza.tquje(-geometry.apfor);
+								this.hjsza.Transform = new Matrix();
+								this.hjsza.RotateTransform(-geometry.m_fBitmapAngle);
 								// The export path positions the bitmap by its top-left corner, so
 								// half its pixel width and height are subtracted to centre it on
 								// the point.
-								this.hjsza.tquja(geometry.apfoj[i].X + exportOffsetX - ((Bitmap)geometry.apfoq).Width / 2, geometry.apfoj[i].Y + exportOffsetY - ((Bitmap)geometry.apfoq).Height / 2, MatrixOrder.Append);
-								this.hjsza.tquii((Bitmap)geometry.apfoq);
-								this.hjsza.yptby = exportTransform;
+								this.hjsza.TranslateTransform(geometry.m_points[i].X + exportOffsetX - ((Bitmap)geometry.m_bitmap).Width / 2, geometry.m_points[i].Y + exportOffsetY - ((Bitmap)geometry.m_bitmap).Height / 2, MatrixOrder.Append);
+								this.hjsza.tquii((Bitmap)geometry.m_bitmap);
+								this.hjsza.Transform = exportTransform;
 							}
 						}
 						break;
-					case gtawc.gfqyr.gmqvi:
+					case DrawDataGdi.DDType.gmqvi:
 					{
 						// Per-point colors apply only when there is exactly one color per point;
 						// otherwise the geometry's own brush fills every ellipse.
-						bool hasPointColors = geometry.apfol.Count == geometry.apfoj.Count;
-						Brush brush = geometry.apfop;
+						bool hasPointColors = geometry.apfol.Count == geometry.m_points.Count;
+						Brush brush = geometry.m_brush;
 						// One SolidBrush is reused for all points and only its Color changes, so a
 						// single GDI+ brush object is created per call instead of one per point.
 						using (SolidBrush solidBrush = new SolidBrush(Color.Red))
@@ -634,17 +634,17 @@ namespace ElvaRo.WinForms.Charting
 								}
 								if (useGraphics)
 								{
-									this.hjsyz.FillEllipse(brush, geometry.apfoj[i].X - geometry.apfos / 2f, geometry.apfoj[i].Y - geometry.apfot / 2f, geometry.apfos, geometry.apfot);
+									this.hjsyz.FillEllipse(brush, geometry.m_points[i].X - geometry.m_fPointWidth / 2f, geometry.m_points[i].Y - geometry.m_fPointHeight / 2f, geometry.m_fPointWidth, geometry.m_fPointHeight);
 								}
 								else if (useExporter)
 								{
-									this.hjsza.tqulm(brush, geometry.apfoj[i].X - geometry.apfos / 2f, geometry.apfoj[i].Y - geometry.apfot / 2f, geometry.apfos, geometry.apfot);
+									this.hjsza.FillEllipse(brush, geometry.m_points[i].X - geometry.m_fPointWidth / 2f, geometry.m_points[i].Y - geometry.m_fPointHeight / 2f, geometry.m_fPointWidth, geometry.m_fPointHeight);
 								}
 							}
 						}
 						break;
 					}
-					case gtawc.gfqyr.gmqvk:
+					case DrawDataGdi.DDType.gmqvk:
 						using (SolidBrush solidBrush = new SolidBrush(gtawl.cwndr(geometry.apfol[0])))
 						{
 							for (int i = 0; i < count; i++)
@@ -652,72 +652,72 @@ namespace ElvaRo.WinForms.Charting
 								solidBrush.Color = gtawl.cwndr(geometry.apfol[i]);
 								if (useGraphics)
 								{
-									this.hjsyz.FillEllipse(solidBrush, geometry.apfoj[i].X - geometry.apfos / 2f, geometry.apfoj[i].Y - geometry.apfot / 2f, geometry.apfos, geometry.apfot);
+									this.hjsyz.FillEllipse(solidBrush, geometry.m_points[i].X - geometry.m_fPointWidth / 2f, geometry.m_points[i].Y - geometry.m_fPointHeight / 2f, geometry.m_fPointWidth, geometry.m_fPointHeight);
 								}
 								else if (useExporter)
 								{
-									this.hjsza.tqulm(solidBrush, geometry.apfoj[i].X - geometry.apfos / 2f, geometry.apfoj[i].Y - geometry.apfot / 2f, geometry.apfos, geometry.apfot);
+									this.hjsza.FillEllipse(solidBrush, geometry.m_points[i].X - geometry.m_fPointWidth / 2f, geometry.m_points[i].Y - geometry.m_fPointHeight / 2f, geometry.m_fPointWidth, geometry.m_fPointHeight);
 								}
 							}
 						}
 						break;
-					case gtawc.gfqyr.gmqvj:
+					case DrawDataGdi.DDType.gmqvj:
 					{
 						// Integer division spreads the color list over the point list: with 200
 						// colors and 100 points each segment takes every second color; if there
 						// are fewer colors than points the step is 0 and every segment uses the
 						// first color.
-						int colorStep = geometry.apfom.Count / count;
-						PointFloatRD[] points = geometry.apfoj.ToArray();
+						int colorStep = geometry.m_customcolors.Count / count;
+						PointFloatRD[] points = geometry.m_points.ToArray();
 						count = points.Length;
 						for (int i = 0; i < count; i += 2)
 						{
-							if (i < geometry.apfom.Count)
+							if (i < geometry.m_customcolors.Count)
 							{
-								geometry.apfoo.Color = gtawl.cwndr(geometry.apfom[i * colorStep]);
+								geometry.m_pen.Color = gtawl.cwndr(geometry.m_customcolors[i * colorStep]);
 								if (useGraphics)
 								{
-									this.hjsyz.DrawLine(geometry.apfoo, new PointF(points[i].X, points[i].Y), new PointF(points[i + 1].X, points[i + 1].Y));
+									this.hjsyz.DrawLine(geometry.m_pen, new PointF(points[i].X, points[i].Y), new PointF(points[i + 1].X, points[i + 1].Y));
 								}
 								else if (useExporter)
 								{
-									this.hjsza.tqujl(geometry.apfoo, new PointF(points[i].X, points[i].Y), new PointF(points[i + 1].X, points[i + 1].Y));
+									this.hjsza.DrawLine(geometry.m_pen, new PointF(points[i].X, points[i].Y), new PointF(points[i + 1].X, points[i + 1].Y));
 								}
 							}
 						}
 						break;
 					}
-					case gtawc.gfqyr.gmqvl:
+					case DrawDataGdi.DDType.LineList:
 					{
 						int index = 0;
-						count = geometry.apfoj.Count;
+						count = geometry.m_points.Count;
 						bool hasLineColors = geometry.apfol.Count > 0;
 						// Line-list mode reads points in pairs; a NaN in the first slot of a pair
 						// shifts the pairing by one, while a NaN in the second slot skips the
 						// whole pair.
 						while (index < count - 1)
 						{
-							PointFloatRD point = geometry.apfoj[index];
+							PointFloatRD point = geometry.m_points[index];
 							if (point.IsNaN)
 							{
 								index++;
 							}
 							else
 							{
-								point = geometry.apfoj[index + 1];
+								point = geometry.m_points[index + 1];
 								if (!point.IsNaN)
 								{
 									if (hasLineColors)
 									{
-										geometry.apfoo.Color = gtawl.cwndr(geometry.apfol[index]);
+										geometry.m_pen.Color = gtawl.cwndr(geometry.apfol[index]);
 									}
 									if (useGraphics)
 									{
-										this.hjsyz.DrawLine(geometry.apfoo, new PointF(geometry.apfoj[index].X, geometry.apfoj[index].Y), new PointF(geometry.apfoj[index + 1].X, geometry.apfoj[index + 1].Y));
+										this.hjsyz.DrawLine(geometry.m_pen, new PointF(geometry.m_points[index].X, geometry.m_points[index].Y), new PointF(geometry.m_points[index + 1].X, geometry.m_points[index + 1].Y));
 									}
 									else if (useExporter)
 									{
-										this.hjsza.tqujl(geometry.apfoo, new PointF(geometry.apfoj[index].X, geometry.apfoj[index].Y), new PointF(geometry.apfoj[index + 1].X, geometry.apfoj[index + 1].Y));
+										this.hjsza.DrawLine(geometry.m_pen, new PointF(geometry.m_points[index].X, geometry.m_points[index].Y), new PointF(geometry.m_points[index + 1].X, geometry.m_points[index + 1].Y));
 									}
 								}
 								index += 2;
@@ -725,14 +725,14 @@ namespace ElvaRo.WinForms.Charting
 						}
 						break;
 					}
-					case gtawc.gfqyr.gmqvm:
+					case DrawDataGdi.DDType.gmqvm:
 					{
 						// Capacity 8000 matches the chunk length below, so the list never grows
 						// while a chunk is collected.
 						List<PointF> points = new List<PointF>(8000);
 						if (8000 < count)
 						{
-							count = geometry.apfoj.Count;
+							count = geometry.m_points.Count;
 							// Each chunk after the first begins at the last point of the previous
 							// chunk (step 7999, length 8000), so consecutive DrawLines calls share
 							// one vertex and the polyline stays joined. Example: 20000 points give
@@ -740,13 +740,13 @@ namespace ElvaRo.WinForms.Charting
 							for (int start = 0; start < count; start += 7999)
 							{
 								int chunkLength = 8000;
-								if (geometry.apfoj.Count - start < 8000)
+								if (geometry.m_points.Count - start < 8000)
 								{
-									chunkLength = geometry.apfoj.Count - start;
+									chunkLength = geometry.m_points.Count - start;
 								}
 								for (int j = 0; j < chunkLength; j++)
 								{
-									PointFloatRD point = geometry.apfoj[j + start];
+									PointFloatRD point = geometry.m_points[j + start];
 									// A NaN point breaks the line: the points gathered so far are
 									// drawn as one polyline and collection restarts after the gap.
 									if (point.IsNaN)
@@ -755,7 +755,7 @@ namespace ElvaRo.WinForms.Charting
 									}
 									else
 									{
-										points.Add(new PointF(geometry.apfoj[j + start].X, geometry.apfoj[j + start].Y));
+										points.Add(new PointF(geometry.m_points[j + start].X, geometry.m_points[j + start].Y));
 									}
 								}
 								FlushPolyline(points);
@@ -765,30 +765,30 @@ namespace ElvaRo.WinForms.Charting
 						{
 							for (int i = 0; i < count; i++)
 							{
-								PointFloatRD point = geometry.apfoj[i];
+								PointFloatRD point = geometry.m_points[i];
 								if (point.IsNaN)
 								{
 									FlushPolyline(points);
 								}
 								else
 								{
-									points.Add(new PointF(geometry.apfoj[i].X, geometry.apfoj[i].Y));
+									points.Add(new PointF(geometry.m_points[i].X, geometry.m_points[i].Y));
 								}
 							}
 							FlushPolyline(points);
 						}
 						break;
 					}
-					case gtawc.gfqyr.gmqvo:
+					case DrawDataGdi.DDType.RectList:
 						for (int i = 0; i < count; i += 2)
 						{
-							float width = (float)Math.Abs(geometry.apfoj[i + 1].X - geometry.apfoj[i].X);
-							float height = (float)Math.Abs(geometry.apfoj[i + 1].Y - geometry.apfoj[i].Y);
+							float width = (float)Math.Abs(geometry.m_points[i + 1].X - geometry.m_points[i].X);
+							float height = (float)Math.Abs(geometry.m_points[i + 1].Y - geometry.m_points[i].Y);
 							// Rejects spans that overflowed to infinity or are NaN, since both
 							// fail the comparison with float.MaxValue.
 							if (width <= float.MaxValue && height <= float.MaxValue)
 							{
-								RectangleF rectangleF = new RectangleF(geometry.apfoj[i].X, geometry.apfoj[i].Y, width, height);
+								RectangleF rectangleF = new RectangleF(geometry.m_points[i].X, geometry.m_points[i].Y, width, height);
 								if (0 < geometry.apfol.Count)
 								{
 									if (useGraphics)
@@ -831,39 +831,39 @@ namespace ElvaRo.WinForms.Charting
 								{
 									if (rectangleF.Width == 1f)
 									{
-										using (Pen pen = new Pen(geometry.apfop))
+										using (Pen pen = new Pen(geometry.m_brush))
 										{
 											this.hjsyz.DrawLine(pen, rectangleF.Location, new PointF(rectangleF.Location.X, rectangleF.Location.Y + rectangleF.Size.Height));
 										}
 									}
 									else if (rectangleF.Height == 1f)
 									{
-										using (Pen pen = new Pen(geometry.apfop))
+										using (Pen pen = new Pen(geometry.m_brush))
 										{
 											this.hjsyz.DrawLine(pen, rectangleF.Location, new PointF(rectangleF.Location.X + rectangleF.Size.Width, rectangleF.Location.Y));
 										}
 									}
 									else
 									{
-										this.hjsyz.FillRectangle(geometry.apfop, rectangleF);
+										this.hjsyz.FillRectangle(geometry.m_brush, rectangleF);
 									}
 								}
 								else if (useExporter)
 								{
-									this.hjsza.tqulc(geometry.apfop, rectangleF);
+									this.hjsza.tqulc(geometry.m_brush, rectangleF);
 								}
 							}
 						}
 						break;
-					case gtawc.gfqyr.gmqvn:
+					case DrawDataGdi.DDType.TriangleList:
 					{
 						PointF[] triangle = new PointF[3];
 						int i = 0;
 						while (i < count)
 						{
-							triangle[0] = new PointF(geometry.apfoj[i].X, geometry.apfoj[i++].Y);
-							triangle[1] = new PointF(geometry.apfoj[i].X, geometry.apfoj[i++].Y);
-							triangle[2] = new PointF(geometry.apfoj[i].X, geometry.apfoj[i++].Y);
+							triangle[0] = new PointF(geometry.m_points[i].X, geometry.m_points[i++].Y);
+							triangle[1] = new PointF(geometry.m_points[i].X, geometry.m_points[i++].Y);
+							triangle[2] = new PointF(geometry.m_points[i].X, geometry.m_points[i++].Y);
 							if (0 < geometry.apfol.Count)
 							{
 								// The colour of a triangle is taken from its last vertex; i has
@@ -882,33 +882,33 @@ namespace ElvaRo.WinForms.Charting
 							}
 							else if (useGraphics)
 							{
-								this.hjsyz.FillPolygon(geometry.apfop, triangle);
+								this.hjsyz.FillPolygon(geometry.m_brush, triangle);
 							}
 							else if (useExporter)
 							{
-								this.hjsza.tquli(geometry.apfop, triangle);
+								this.hjsza.tquli(geometry.m_brush, triangle);
 							}
 						}
 						break;
 					}
-					case gtawc.gfqyr.gmqvp:
+					case DrawDataGdi.DDType.gmqvp:
 						if (useGraphics)
 						{
-							this.hjsyz.FillPolygon(geometry.apfop, gtawl.cwnbl<PointF>(geometry.apfoj));
+							this.hjsyz.FillPolygon(geometry.m_brush, gtawl.cwnbl<PointF>(geometry.m_points));
 						}
 						else if (useExporter)
 						{
-							this.hjsza.tquli(geometry.apfop, gtawl.cwnbl<PointF>(geometry.apfoj));
+							this.hjsza.tquli(geometry.m_brush, gtawl.cwnbl<PointF>(geometry.m_points));
 						}
 						break;
-					case gtawc.gfqyr.gmqvq:
+					case DrawDataGdi.DDType.gmqvq:
 					{
 						// Every polygon has the same vertex count, so the vertex list is cut into
 						// equal runs; a trailing remainder shorter than one polygon is not drawn.
-						int polygonCount = geometry.apfoj.Count / geometry.apfou;
+						int polygonCount = geometry.m_points.Count / geometry.apfou;
 						int offset = 0;
 						PointF[] polygon = new PointF[geometry.apfou];
-						PointF[] allPoints = gtawl.cwnbl<PointF>(geometry.apfoj);
+						PointF[] allPoints = gtawl.cwnbl<PointF>(geometry.m_points);
 						SolidBrush solidBrush = null;
 						Color color = Color.Black;
 						for (int i = 0; i < polygonCount; i++)
@@ -941,25 +941,25 @@ namespace ElvaRo.WinForms.Charting
 							}
 							else if (useGraphics)
 							{
-								this.hjsyz.FillPolygon(geometry.apfop, polygon);
+								this.hjsyz.FillPolygon(geometry.m_brush, polygon);
 							}
 							else if (useExporter)
 							{
-								this.hjsza.tquli(geometry.apfop, polygon);
+								this.hjsza.tquli(geometry.m_brush, polygon);
 							}
 							offset += geometry.apfou;
 						}
 						break;
 					}
-					case gtawc.gfqyr.gmqvs:
+					case DrawDataGdi.DDType.gmqvs:
 					{
 						PointF[] triangle = new PointF[3];
 						int i = 0;
 						while (i < count)
 						{
-							triangle[0] = new PointF(geometry.apfoj[i].X, geometry.apfoj[i++].Y);
-							triangle[1] = new PointF(geometry.apfoj[i].X, geometry.apfoj[i++].Y);
-							triangle[2] = new PointF(geometry.apfoj[i].X, geometry.apfoj[i++].Y);
+							triangle[0] = new PointF(geometry.m_points[i].X, geometry.m_points[i++].Y);
+							triangle[1] = new PointF(geometry.m_points[i].X, geometry.m_points[i++].Y);
+							triangle[2] = new PointF(geometry.m_points[i].X, geometry.m_points[i++].Y);
 							if (0 < geometry.apfol.Count)
 							{
 								using (Brush brush = new SolidBrush(gtawl.cwndr(geometry.apfol[i - 1])))
@@ -976,11 +976,11 @@ namespace ElvaRo.WinForms.Charting
 							}
 							else if (useGraphics)
 							{
-								this.hjsyz.FillPolygon(geometry.apfop, triangle);
+								this.hjsyz.FillPolygon(geometry.m_brush, triangle);
 							}
 							else if (useExporter)
 							{
-								this.hjsza.tquli(geometry.apfop, triangle);
+								this.hjsza.tquli(geometry.m_brush, triangle);
 							}
 						}
 						i = 0;
@@ -994,7 +994,7 @@ namespace ElvaRo.WinForms.Charting
 							{
 								// Triangles of the second vertex list take their colours from the
 								// second colour list, indexed by the last vertex of each triangle.
-								using (Brush brush = new SolidBrush(gtawl.cwndr(geometry.apfom[i - 1])))
+								using (Brush brush = new SolidBrush(gtawl.cwndr(geometry.m_customcolors[i - 1])))
 								{
 									if (useGraphics)
 									{
@@ -1008,11 +1008,11 @@ namespace ElvaRo.WinForms.Charting
 							}
 							else if (useGraphics)
 							{
-								this.hjsyz.FillPolygon(geometry.apfop, triangle);
+								this.hjsyz.FillPolygon(geometry.m_brush, triangle);
 							}
 							else if (useExporter)
 							{
-								this.hjsza.tquli(geometry.apfop, triangle);
+								this.hjsza.tquli(geometry.m_brush, triangle);
 							}
 						}
 						break;
@@ -1041,24 +1041,24 @@ namespace ElvaRo.WinForms.Charting
 			}
 		}
 
-		public static void dyckk(gtawc geometry)
+		public static void dyckk(DrawDataGdi geometry)
 		{
 			if (geometry != null)
 			{
-				if (geometry.apfop != null)
+				if (geometry.m_brush != null)
 				{
-					geometry.apfop.Dispose();
-					geometry.apfop = null;
+					geometry.m_brush.Dispose();
+					geometry.m_brush = null;
 				}
-				if (geometry.apfoo != null)
+				if (geometry.m_pen != null)
 				{
-					geometry.apfoo.Dispose();
-					geometry.apfoo = null;
+					geometry.m_pen.Dispose();
+					geometry.m_pen = null;
 				}
 			}
 		}
 
-		public void dyckl(gtawc geometry)
+		public void dyckl(DrawDataGdi geometry)
 		{
 			gtawf.dyckk(geometry);
 		}
@@ -1230,7 +1230,7 @@ namespace ElvaRo.WinForms.Charting
 			for (int i = 0; i < 4; i++)
 			{
 				PointFloatRD intersection;
-				if (MathRoutines.npnye(startPoint, endPoint, border[i], border[i + 1], out intersection))
+				if (MathRoutines.LineIntersection(startPoint, endPoint, border[i], border[i + 1], out intersection))
 				{
 					intersections.Add(intersection);
 				}
@@ -1238,12 +1238,12 @@ namespace ElvaRo.WinForms.Charting
 			// The direction of the original segment is compared with the clipped one (tolerance
 			// 0.1 rad) to decide whether the two intersection points must be swapped to keep the
 			// drawing direction.
-			double segmentAngle = MathRoutines.npnys(startPoint, endPoint);
+			double segmentAngle = MathRoutines.CalcAngleOfLineVectorFloat(startPoint, endPoint);
 			if (2 == intersections.Count)
 			{
 				if (keepDirection)
 				{
-					double clippedAngle = MathRoutines.npnys(intersections[0], intersections[1]);
+					double clippedAngle = MathRoutines.CalcAngleOfLineVectorFloat(intersections[0], intersections[1]);
 					if (Math.Abs(segmentAngle - clippedAngle) < 0.1)
 					{
 						output.Add(new PointF(intersections[0].X, intersections[0].Y));
@@ -1265,7 +1265,7 @@ namespace ElvaRo.WinForms.Charting
 				PointF intersectionPoint = new PointF(intersections[0].X, intersections[0].Y);
 				if (0f <= start.X && start.X <= (float)width && 0f <= start.Y && start.Y <= (float)height)
 				{
-					double startAngle = MathRoutines.npnys(startPoint, intersections[0]);
+					double startAngle = MathRoutines.CalcAngleOfLineVectorFloat(startPoint, intersections[0]);
 					if (Math.Abs(segmentAngle - startAngle) < 0.1)
 					{
 						output.Add(start);
@@ -1276,7 +1276,7 @@ namespace ElvaRo.WinForms.Charting
 					output.Add(start);
 					return;
 				}
-				double endAngle = MathRoutines.npnys(endPoint, intersections[0]);
+				double endAngle = MathRoutines.CalcAngleOfLineVectorFloat(endPoint, intersections[0]);
 				if (Math.Abs(segmentAngle - endAngle) < 0.1)
 				{
 					output.Add(end);
@@ -1292,15 +1292,15 @@ namespace ElvaRo.WinForms.Charting
 		/// Builds a line geometry; fewer than two points give null. Dash lengths are in multiples
 		/// of the pen width, as GDI+ expects.
 		/// </summary>
-		public gtawc dyckn(PointFloatRD[] points, bool asLineList, LineStyle lineStyle, bool roundCaps)
+		public DrawDataGdi dyckn(PointFloatRD[] points, bool asLineList, LineStyle lineStyle, bool roundCaps)
 		{
 			if (points == null || points.Length < 2)
 			{
 				return null;
 			}
-			gtawc geometry = new gtawc(asLineList ? gtawc.gfqyr.gmqvl : gtawc.gfqyr.gmqvm)
+			DrawDataGdi geometry = new DrawDataGdi(asLineList ? DrawDataGdi.DDType.LineList : DrawDataGdi.DDType.gmqvm)
 			{
-				apfoo = new Pen(gtawl.cwndr(lineStyle.natja))
+				m_pen = new Pen(gtawl.cwndr(lineStyle.natja))
 				{
 					Width = (float)lineStyle.m_dWidth,
 					DashStyle = DashStyle.Custom
@@ -1308,30 +1308,30 @@ namespace ElvaRo.WinForms.Charting
 			};
 			if (roundCaps)
 			{
-				geometry.apfoo.EndCap = LineCap.Round;
-				geometry.apfoo.StartCap = LineCap.Round;
-				geometry.apfoo.LineJoin = LineJoin.Round;
+				geometry.m_pen.EndCap = LineCap.Round;
+				geometry.m_pen.StartCap = LineCap.Round;
+				geometry.m_pen.LineJoin = LineJoin.Round;
 			}
 			else
 			{
-				geometry.apfoo.EndCap = LineCap.Flat;
-				geometry.apfoo.StartCap = LineCap.Flat;
-				geometry.apfoo.LineJoin = LineJoin.MiterClipped;
+				geometry.m_pen.EndCap = LineCap.Flat;
+				geometry.m_pen.StartCap = LineCap.Flat;
+				geometry.m_pen.LineJoin = LineJoin.MiterClipped;
 			}
 			switch (lineStyle.m_enumPattern)
 			{
 			case LinePattern.Solid:
-				geometry.apfoo.DashStyle = DashStyle.Solid;
+				geometry.m_pen.DashStyle = DashStyle.Solid;
 				break;
 			case LinePattern.Dash:
-				geometry.apfoo.DashPattern = new float[]
+				geometry.m_pen.DashPattern = new float[]
 				{
 					(float)(lineStyle.m_iPatternScale * 2),
 					(float)(lineStyle.m_iPatternScale * 2)
 				};
 				break;
 			case LinePattern.DashDot:
-				geometry.apfoo.DashPattern = new float[]
+				geometry.m_pen.DashPattern = new float[]
 				{
 					(float)(lineStyle.m_iPatternScale * 2),
 					(float)lineStyle.m_iPatternScale,
@@ -1340,33 +1340,33 @@ namespace ElvaRo.WinForms.Charting
 				};
 				break;
 			case LinePattern.Dot:
-				geometry.apfoo.DashPattern = new float[]
+				geometry.m_pen.DashPattern = new float[]
 				{
 					(float)lineStyle.m_dWidth,
 					(float)lineStyle.m_dWidth * (float)lineStyle.m_iPatternScale
 				};
 				break;
 			case LinePattern.SmallDot:
-				geometry.apfoo.DashPattern = new float[]
+				geometry.m_pen.DashPattern = new float[]
 				{
 					(float)lineStyle.m_iPatternScale,
 					(float)lineStyle.m_iPatternScale
 				};
 				break;
 			}
-			geometry.bdssn(points);
+			geometry.AddPoints(points);
 			return geometry;
 		}
 
-		public gtawc dycko(PointFloatRD[] points, bool asLineList, float width, gtarz pattern, int patternScale, gtasa gap, int argbColor, gtasd corners, bool dxsye, bool roundCaps)
+		public DrawDataGdi dycko(PointFloatRD[] points, bool asLineList, float width, LinePattern pattern, int patternScale, LineAntialias gap, int argbColor, gtasd corners, bool dxsye, bool roundCaps)
 		{
 			if (points == null || points.Length < 2)
 			{
 				return null;
 			}
-			gtawc geometry = new gtawc(asLineList ? gtawc.gfqyr.gmqvl : gtawc.gfqyr.gmqvm)
+			DrawDataGdi geometry = new DrawDataGdi(asLineList ? DrawDataGdi.DDType.LineList : DrawDataGdi.DDType.gmqvm)
 			{
-				apfoo = new Pen(Color.FromArgb(argbColor))
+				m_pen = new Pen(Color.FromArgb(argbColor))
 				{
 					Width = width,
 					DashStyle = DashStyle.Custom
@@ -1374,30 +1374,30 @@ namespace ElvaRo.WinForms.Charting
 			};
 			if (roundCaps)
 			{
-				geometry.apfoo.EndCap = LineCap.Round;
-				geometry.apfoo.StartCap = LineCap.Round;
-				geometry.apfoo.LineJoin = LineJoin.Round;
+				geometry.m_pen.EndCap = LineCap.Round;
+				geometry.m_pen.StartCap = LineCap.Round;
+				geometry.m_pen.LineJoin = LineJoin.Round;
 			}
 			else
 			{
-				geometry.apfoo.EndCap = LineCap.Flat;
-				geometry.apfoo.StartCap = LineCap.Flat;
-				geometry.apfoo.LineJoin = LineJoin.MiterClipped;
+				geometry.m_pen.EndCap = LineCap.Flat;
+				geometry.m_pen.StartCap = LineCap.Flat;
+				geometry.m_pen.LineJoin = LineJoin.MiterClipped;
 			}
 			switch (pattern)
 			{
-			case gtarz.wsovu:
-				geometry.apfoo.DashStyle = DashStyle.Solid;
+			case LinePattern.Solid:
+				geometry.m_pen.DashStyle = DashStyle.Solid;
 				break;
-			case gtarz.wsovx:
-				geometry.apfoo.DashPattern = new float[]
+			case LinePattern.wsovx:
+				geometry.m_pen.DashPattern = new float[]
 				{
 					(float)(patternScale * 2),
 					(float)(patternScale * 2)
 				};
 				break;
-			case gtarz.wsovy:
-				geometry.apfoo.DashPattern = new float[]
+			case LinePattern.wsovy:
+				geometry.m_pen.DashPattern = new float[]
 				{
 					(float)(patternScale * 2),
 					(float)patternScale,
@@ -1405,34 +1405,34 @@ namespace ElvaRo.WinForms.Charting
 					(float)patternScale
 				};
 				break;
-			case gtarz.wsovv:
-				geometry.apfoo.DashPattern = new float[]
+			case LinePattern.wsovv:
+				geometry.m_pen.DashPattern = new float[]
 				{
 					width,
 					width * (float)patternScale
 				};
 				break;
-			case gtarz.wsowa:
-				geometry.apfoo.DashPattern = new float[]
+			case LinePattern.wsowa:
+				geometry.m_pen.DashPattern = new float[]
 				{
 					(float)patternScale,
 					(float)patternScale
 				};
 				break;
 			}
-			geometry.bdssn(points);
+			geometry.AddPoints(points);
 			return geometry;
 		}
 
-		internal void dyckp(PointFloatRD[] points, bool asLineList, float width, gtarz pattern, int patternScale, gtasa gap, int argbColor, gtasd corners, bool roundCaps, bool dxsyf, int[] argbColors, ref gtawc geometry)
+		internal void dyckp(PointFloatRD[] points, bool asLineList, float width, LinePattern pattern, int patternScale, LineAntialias gap, int argbColor, gtasd corners, bool roundCaps, bool dxsyf, int[] argbColors, ref DrawDataGdi geometry)
 		{
 			if (points == null || points.Length < 2)
 			{
 				return;
 			}
-			geometry = new gtawc(asLineList ? gtawc.gfqyr.gmqvl : gtawc.gfqyr.gmqvm)
+			geometry = new DrawDataGdi(asLineList ? DrawDataGdi.DDType.LineList : DrawDataGdi.DDType.gmqvm)
 			{
-				apfoo = 
+				m_pen = 
 				{
 					Width = width,
 					DashStyle = DashStyle.Custom
@@ -1440,30 +1440,30 @@ namespace ElvaRo.WinForms.Charting
 			};
 			if (roundCaps)
 			{
-				geometry.apfoo.EndCap = LineCap.Round;
-				geometry.apfoo.StartCap = LineCap.Round;
-				geometry.apfoo.LineJoin = LineJoin.Round;
+				geometry.m_pen.EndCap = LineCap.Round;
+				geometry.m_pen.StartCap = LineCap.Round;
+				geometry.m_pen.LineJoin = LineJoin.Round;
 			}
 			else
 			{
-				geometry.apfoo.EndCap = LineCap.Flat;
-				geometry.apfoo.StartCap = LineCap.Flat;
-				geometry.apfoo.LineJoin = LineJoin.MiterClipped;
+				geometry.m_pen.EndCap = LineCap.Flat;
+				geometry.m_pen.StartCap = LineCap.Flat;
+				geometry.m_pen.LineJoin = LineJoin.MiterClipped;
 			}
 			switch (pattern)
 			{
-			case gtarz.wsovu:
-				geometry.apfoo.DashStyle = DashStyle.Solid;
+			case LinePattern.Solid:
+				geometry.m_pen.DashStyle = DashStyle.Solid;
 				break;
-			case gtarz.wsovx:
-				geometry.apfoo.DashPattern = new float[]
+			case LinePattern.wsovx:
+				geometry.m_pen.DashPattern = new float[]
 				{
 					(float)(patternScale * 2),
 					(float)(patternScale * 2)
 				};
 				break;
-			case gtarz.wsovy:
-				geometry.apfoo.DashPattern = new float[]
+			case LinePattern.wsovy:
+				geometry.m_pen.DashPattern = new float[]
 				{
 					(float)(patternScale * 2),
 					(float)patternScale,
@@ -1471,15 +1471,15 @@ namespace ElvaRo.WinForms.Charting
 					(float)patternScale
 				};
 				break;
-			case gtarz.wsovv:
-				geometry.apfoo.DashPattern = new float[]
+			case LinePattern.wsovv:
+				geometry.m_pen.DashPattern = new float[]
 				{
 					width,
 					width * (float)patternScale
 				};
 				break;
-			case gtarz.wsowa:
-				geometry.apfoo.DashPattern = new float[]
+			case LinePattern.wsowa:
+				geometry.m_pen.DashPattern = new float[]
 				{
 					(float)patternScale,
 					(float)patternScale
@@ -1489,26 +1489,26 @@ namespace ElvaRo.WinForms.Charting
 			if (argbColors != null)
 			{
 				int colorCount = argbColors.Length;
-				geometry.apfon = gtawc.gfqyr.gmqvj;
-				geometry.apfom = new List<ColorRD>(colorCount);
+				geometry.m_ddType = DrawDataGdi.DDType.gmqvj;
+				geometry.m_customcolors = new List<ColorRD>(colorCount);
 				for (int i = 0; i < colorCount; i++)
 				{
-					geometry.apfom.Add(ColorRD.FromArgb(argbColors[i]));
+					geometry.m_customcolors.Add(ColorRD.FromArgb(argbColors[i]));
 				}
 			}
 			// When colours are given the geometry switches to per-segment colours.
-			geometry.bdssm(points, geometry.apfom);
+			geometry.bdssm(points, geometry.m_customcolors);
 		}
 
-		internal gtawc dyckq(PointFloatRD[] points, bool asLineList, LineStyle lineStyle, bool roundCaps, int[] argbColors)
+		internal DrawDataGdi dyckq(PointFloatRD[] points, bool asLineList, LineStyle lineStyle, bool roundCaps, int[] argbColors)
 		{
 			if (points == null || points.Length < 2)
 			{
 				return null;
 			}
-			gtawc geometry = new gtawc(asLineList ? gtawc.gfqyr.gmqvl : gtawc.gfqyr.gmqvm)
+			DrawDataGdi geometry = new DrawDataGdi(asLineList ? DrawDataGdi.DDType.LineList : DrawDataGdi.DDType.gmqvm)
 			{
-				apfoo = 
+				m_pen = 
 				{
 					Width = (float)lineStyle.m_dWidth,
 					DashStyle = DashStyle.Custom
@@ -1516,30 +1516,30 @@ namespace ElvaRo.WinForms.Charting
 			};
 			if (roundCaps)
 			{
-				geometry.apfoo.EndCap = LineCap.Round;
-				geometry.apfoo.StartCap = LineCap.Round;
-				geometry.apfoo.LineJoin = LineJoin.Round;
+				geometry.m_pen.EndCap = LineCap.Round;
+				geometry.m_pen.StartCap = LineCap.Round;
+				geometry.m_pen.LineJoin = LineJoin.Round;
 			}
 			else
 			{
-				geometry.apfoo.EndCap = LineCap.Flat;
-				geometry.apfoo.StartCap = LineCap.Flat;
-				geometry.apfoo.LineJoin = LineJoin.MiterClipped;
+				geometry.m_pen.EndCap = LineCap.Flat;
+				geometry.m_pen.StartCap = LineCap.Flat;
+				geometry.m_pen.LineJoin = LineJoin.MiterClipped;
 			}
 			switch (lineStyle.m_enumPattern)
 			{
 			case LinePattern.Solid:
-				geometry.apfoo.DashStyle = DashStyle.Solid;
+				geometry.m_pen.DashStyle = DashStyle.Solid;
 				break;
 			case LinePattern.Dash:
-				geometry.apfoo.DashPattern = new float[]
+				geometry.m_pen.DashPattern = new float[]
 				{
 					(float)(lineStyle.m_iPatternScale * 2),
 					(float)(lineStyle.m_iPatternScale * 2)
 				};
 				break;
 			case LinePattern.DashDot:
-				geometry.apfoo.DashPattern = new float[]
+				geometry.m_pen.DashPattern = new float[]
 				{
 					(float)(lineStyle.m_iPatternScale * 2),
 					(float)lineStyle.m_iPatternScale,
@@ -1548,14 +1548,14 @@ namespace ElvaRo.WinForms.Charting
 				};
 				break;
 			case LinePattern.Dot:
-				geometry.apfoo.DashPattern = new float[]
+				geometry.m_pen.DashPattern = new float[]
 				{
 					(float)lineStyle.m_dWidth,
 					(float)lineStyle.m_dWidth * (float)lineStyle.m_iPatternScale
 				};
 				break;
 			case LinePattern.SmallDot:
-				geometry.apfoo.DashPattern = new float[]
+				geometry.m_pen.DashPattern = new float[]
 				{
 					(float)lineStyle.m_iPatternScale,
 					(float)lineStyle.m_iPatternScale
@@ -1567,21 +1567,21 @@ namespace ElvaRo.WinForms.Charting
 			if (argbColors != null && argbColors.Length != 0)
 			{
 				int colorCount = argbColors.Length;
-				geometry.apfon = gtawc.gfqyr.gmqvj;
-				geometry.apfom = new List<ColorRD>(colorCount);
+				geometry.m_ddType = DrawDataGdi.DDType.gmqvj;
+				geometry.m_customcolors = new List<ColorRD>(colorCount);
 				for (int i = 0; i < colorCount; i++)
 				{
 					ColorRD item = ColorRD.FromArgb(argbColors[i]);
-					geometry.apfom.Add(item);
+					geometry.m_customcolors.Add(item);
 				}
 			}
 			else
 			{
-				geometry.apfoo = new Pen(gtawl.cwndr(lineStyle.natja));
+				geometry.m_pen = new Pen(gtawl.cwndr(lineStyle.natja));
 			}
-			if (geometry.apfom != null)
+			if (geometry.m_customcolors != null)
 			{
-				geometry.bdssm(points, geometry.apfom);
+				geometry.bdssm(points, geometry.m_customcolors);
 				return geometry;
 			}
 			return null;
@@ -1599,19 +1599,19 @@ namespace ElvaRo.WinForms.Charting
 			}
 		}
 
-		internal void dycks(RectangleRD rect, double angle, ColorRD color1, ColorRD color2, ref gtanv geometry)
+		internal void dycks(RectangleRD rect, double angle, ColorRD color1, ColorRD color2, ref DrawData geometry)
 		{
 			geometry = this.dyckt(rect, angle, color1, color2, 0.0);
 		}
 
-		internal gtawc dyckt(RectangleRD rect, double angle, ColorRD color1, ColorRD color2, double gradientAngle)
+		internal DrawDataGdi dyckt(RectangleRD rect, double angle, ColorRD color1, ColorRD color2, double gradientAngle)
 		{
 			if (rect.Width <= 0f || rect.Height <= 0f)
 			{
 				return null;
 			}
-			gtawc geometry = new gtawc(gtawc.gfqyr.gmqvp);
-			geometry.apfoo = null;
+			DrawDataGdi geometry = new DrawDataGdi(DrawDataGdi.DDType.gmqvp);
+			geometry.m_pen = null;
 			// The angle is reduced to one turn; exact multiples of 360 become an axis-aligned
 			// rectangle stored as two corners, any other angle a rotated four-corner polygon.
 			angle %= 360.0;
@@ -1620,7 +1620,7 @@ namespace ElvaRo.WinForms.Charting
 			if (angle % 360.0 == 0.0)
 			{
 				corners = new PointFloatRD[2];
-				geometry.apfon = gtawc.gfqyr.gmqvo;
+				geometry.m_ddType = DrawDataGdi.DDType.RectList;
 				corners[0] = new PointFloatRD(rect.X, rect.Y);
 				corners[1] = new PointFloatRD(rect.Right, rect.Bottom);
 				if (color1 != color2)
@@ -1640,11 +1640,11 @@ namespace ElvaRo.WinForms.Charting
 						1f
 					};
 					linearGradientBrush.InterpolationColors = colorBlend;
-					geometry.apfop = linearGradientBrush;
+					geometry.m_brush = linearGradientBrush;
 				}
 				else
 				{
-					geometry.apfop = new SolidBrush(gtawl.cwndr(color1));
+					geometry.m_brush = new SolidBrush(gtawl.cwndr(color1));
 				}
 			}
 			else
@@ -1698,18 +1698,18 @@ namespace ElvaRo.WinForms.Charting
 						1f
 					};
 					linearGradientBrush.InterpolationColors = colorBlend;
-					geometry.apfop = linearGradientBrush;
+					geometry.m_brush = linearGradientBrush;
 				}
 				else
 				{
-					geometry.apfop = new SolidBrush(gtawl.cwndr(color1));
+					geometry.m_brush = new SolidBrush(gtawl.cwndr(color1));
 				}
 			}
-			geometry.bdssn(corners);
+			geometry.AddPoints(corners);
 			return geometry;
 		}
 
-		internal gtawc dycku(PointFloatRD anchor, PointFloatRD position, float width, float height, float angle, ColorRD color1, ColorRD color2)
+		internal DrawDataGdi dycku(PointFloatRD anchor, PointFloatRD position, float width, float height, float angle, ColorRD color1, ColorRD color2)
 		{
 			// The anchor is a fraction of the size; anchor (0.5, 0.5) gives no offset, anchor (0,
 			// 0) with width 100 shifts the rectangle 50 to the right.
@@ -1720,15 +1720,15 @@ namespace ElvaRo.WinForms.Charting
 			return this.dyckt(new RectangleRD(left + position.X, top + position.Y, width, height), (double)angle, color1, color2, (double)angle);
 		}
 
-		internal void dyckv(IEnumerable<gtatd> labels)
+		internal void dyckv(IEnumerable<BatchTextDrawItem> labels)
 		{
 			if (labels == null)
 			{
 				return;
 			}
-			foreach (gtatd label in labels)
+			foreach (BatchTextDrawItem label in labels)
 			{
-				this.dyckw(label.osouu, label.osouv, label.osove, label.osouy, label.osouz, label.osouw, label.osoux, label.osova, ref label.osovb);
+				this.dyckw(label.m_strText, label.m_pnLocation, label.osove, label.m_enumHorizontalAlign, label.m_enumVerticalAlign, label.m_font, label.m_color, label.m_dAngle, ref label.osovb);
 			}
 		}
 
@@ -1781,7 +1781,7 @@ namespace ElvaRo.WinForms.Charting
 			{
 				alignOffsetX = -maxX;
 			}
-			else if (horizontalAlignment == gtart.dsjjn)
+			else if (horizontalAlignment == gtart.Far)
 			{
 				alignOffsetX = -minX;
 			}
@@ -1789,7 +1789,7 @@ namespace ElvaRo.WinForms.Charting
 			{
 				alignOffsetY = -maxY;
 			}
-			else if (verticalAlignment == gtart.dsjjn)
+			else if (verticalAlignment == gtart.Far)
 			{
 				alignOffsetY = -minY;
 			}
@@ -1806,7 +1806,7 @@ namespace ElvaRo.WinForms.Charting
 			if (this.m_target == gtawv.amoyb)
 			{
 				PointF point = new PointF(0f, (float)descent);
-				Matrix transform = this.hjsza.yptby;
+				Matrix transform = this.hjsza.Transform;
 				using (StringFormat stringFormat = (StringFormat)StringFormat.GenericTypographic.Clone())
 				{
 					stringFormat.FormatFlags |= StringFormatFlags.MeasureTrailingSpaces;
@@ -1835,9 +1835,9 @@ namespace ElvaRo.WinForms.Charting
 					{
 						RectangleRD lineBounds = this.dyclq(lines[k], fontCopy);
 						this.hjsza.tquiw();
-						this.hjsza.tquje((float)(-angle));
+						this.hjsza.RotateTransform((float)(-angle));
 						point.X = -halfMaxWidth;
-						this.hjsza.tquja(position.X + alignOffsetX, position.Y + alignOffsetY, MatrixOrder.Append);
+						this.hjsza.TranslateTransform(position.X + alignOffsetX, position.Y + alignOffsetY, MatrixOrder.Append);
 						if (this.m_clipRect.IsEmpty)
 						{
 							this.hjsza.tquoe();
@@ -1849,7 +1849,7 @@ namespace ElvaRo.WinForms.Charting
 						this.hjsza.tqumd(lines[k], drawFont, brush, point, stringFormat);
 						point.Y += lineBounds.Height * 96f / 72f;
 					}
-					this.hjsza.yptby = transform;
+					this.hjsza.Transform = transform;
 				}
 			}
 			else
@@ -1907,7 +1907,7 @@ namespace ElvaRo.WinForms.Charting
 			gtato fontCopy = gtawl.cwnbx(font);
 			if (this.m_target == gtawv.amoyb)
 			{
-				Matrix transform = this.hjsza.yptby;
+				Matrix transform = this.hjsza.Transform;
 				using (Font drawFont = gtawl.cwndm(fontCopy, 1f))
 				{
 					// The baseline is cell ascent scaled by the font height over the line spacing,
@@ -1925,13 +1925,13 @@ namespace ElvaRo.WinForms.Charting
 						for (int i = 0; i < lines.Length; i++)
 						{
 							this.hjsza.tquiw();
-							this.hjsza.tquje((float)(-angle));
-							this.hjsza.tquja(x, y, MatrixOrder.Append);
+							this.hjsza.RotateTransform((float)(-angle));
+							this.hjsza.TranslateTransform(x, y, MatrixOrder.Append);
 							this.hjsza.tqumd(lines[i], drawFont, brush, location, stringFormat);
 							y += this.dyclq(lines[i], fontCopy).Height;
 						}
 					}
-					this.hjsza.yptby = transform;
+					this.hjsza.Transform = transform;
 				}
 			}
 			else
@@ -2011,7 +2011,7 @@ namespace ElvaRo.WinForms.Charting
 		/// Draws the border band around a rectangle as triangles; without a border nothing is drawn
 		/// and an empty rectangle is returned in every case.
 		/// </summary>
-		internal RectangleRD dyclc(RectangleRD rect, PointFloatRD anchor, double angle, gtase borderMode, float borderWidth, ColorRD borderColor, ColorRD fillColor)
+		internal RectangleRD dyclc(RectangleRD rect, PointFloatRD anchor, double angle, BorderType borderMode, float borderWidth, ColorRD borderColor, ColorRD fillColor)
 		{
 			RectangleRD result = RectangleRD.Empty;
 			if (this.hjsyz == null && this.hjsza == null)
@@ -2048,7 +2048,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 			PointF[] outerCorners = null;
 			PointF[] innerCorners = null;
-			if (borderMode == gtase.bvpme && borderWidth > 0f)
+			if (borderMode == BorderType.Inner && borderWidth > 0f)
 			{
 				innerCorners = new PointF[cornerCount];
 				innerCorners[0].X = corners[0].X + borderWidth;
@@ -2060,7 +2060,7 @@ namespace ElvaRo.WinForms.Charting
 				innerCorners[3].X = corners[3].X + borderWidth;
 				innerCorners[3].Y = corners[3].Y - borderWidth;
 			}
-			else if (borderMode == gtase.bvpmf && borderWidth > 0f)
+			else if (borderMode == BorderType.Outer && borderWidth > 0f)
 			{
 				outerCorners = new PointF[cornerCount];
 				outerCorners[0].X = corners[0].X - borderWidth;
@@ -2085,12 +2085,12 @@ namespace ElvaRo.WinForms.Charting
 			int index = 0;
 			PointF[] inner = null;
 			PointF[] outer = null;
-			if (borderMode == gtase.bvpme && borderWidth > 0f)
+			if (borderMode == BorderType.Inner && borderWidth > 0f)
 			{
 				inner = innerCorners;
 				outer = corners;
 			}
-			else if (borderMode == gtase.bvpmf)
+			else if (borderMode == BorderType.Outer)
 			{
 				inner = corners;
 				outer = outerCorners;
@@ -2156,11 +2156,11 @@ namespace ElvaRo.WinForms.Charting
 			}
 			if (this.m_target == gtawv.amoyb)
 			{
-				Matrix transform = this.hjsza.yptby;
-				this.hjsza.tquje((float)(-angle));
-				this.hjsza.tquja(origin.X, origin.Y, MatrixOrder.Append);
+				Matrix transform = this.hjsza.Transform;
+				this.hjsza.RotateTransform((float)(-angle));
+				this.hjsza.TranslateTransform(origin.X, origin.Y, MatrixOrder.Append);
 				this.dyckj(this.dyclm(vertices, borderColor, true), true);
-				this.hjsza.yptby = transform;
+				this.hjsza.Transform = transform;
 			}
 			else
 			{
@@ -2176,12 +2176,12 @@ namespace ElvaRo.WinForms.Charting
 		/// <summary>
 		/// Turns a point shape style into a geometry placed at every given point.
 		/// </summary>
-		internal gtawc dycld(PointFloatRD[] points, gtayz shape, PointColoringTarget coloringTarget = PointColoringTarget.Off, int[] argbColors = null)
+		internal DrawDataGdi dycld(PointFloatRD[] points, MarkerSymbolData shape, PointColoringTarget coloringTarget = PointColoringTarget.Off, int[] argbColors = null)
 		{
-			gtawc geometry = new gtawc(gtawc.gfqyr.gmqvi);
-			geometry.apfop = new SolidBrush(gtawl.cwndr(shape.ifikk));
+			DrawDataGdi geometry = new DrawDataGdi(DrawDataGdi.DDType.gmqvi);
+			geometry.m_brush = new SolidBrush(gtawl.cwndr(shape.ifikk));
 			gtaqu<ColorRD> fillColors = (gtaqu<ColorRD>)shape.ifikk;
-			gtaqu<ColorRD> borderColors = (gtaqu<ColorRD>)shape.ifiku;
+			gtaqu<ColorRD> borderColors = (gtaqu<ColorRD>)shape.m_colorBorder;
 			bool isHollowShape = false;
 			// Per-point colours apply only when a target is chosen and there is at least one
 			// colour; the conversion runs in parallel because each index writes only its own slot.
@@ -2189,7 +2189,7 @@ namespace ElvaRo.WinForms.Charting
 			if (hasPointColors)
 			{
 				ColorRD[] pointColors = new ColorRD[argbColors.Length];
-				Parallel.For(0, argbColors.Length, gtami.bsasj, index => pointColors[index] = ColorRD.FromArgb(argbColors[index]));
+				Parallel.For(0, argbColors.Length, SM.DefaultParallelOptions, index => pointColors[index] = ColorRD.FromArgb(argbColors[index]));
 				switch (coloringTarget)
 				{
 				case PointColoringTarget.Color1:
@@ -2200,34 +2200,34 @@ namespace ElvaRo.WinForms.Charting
 					break;
 				}
 			}
-			if (shape.ifikw == Shape.Circle)
+			if (shape.m_enumShape == Shape.Circle)
 			{
-				float borderWidth = (float)shape.ifikt;
+				float borderWidth = (float)shape.m_dBorderWidth;
 				if (borderWidth <= 0f)
 				{
-					geometry.apfos = (float)shape.ifiki;
-					geometry.apfot = (float)shape.ifikj;
+					geometry.m_fPointWidth = (float)shape.m_dWidth;
+					geometry.m_fPointHeight = (float)shape.m_dHeight;
 					// Circles without a border become one ellipse per point, sized by the shape
 					// width and height.
-					geometry.bdsso(points, (ColorRD[])fillColors);
+					geometry.AddPoints(points, (ColorRD[])fillColors);
 				}
 				else
 				{
-					geometry.apfon = gtawc.gfqyr.gmqvn;
+					geometry.m_ddType = DrawDataGdi.DDType.TriangleList;
 					PointFloatRD[] origin = new PointFloatRD[]
 					{
 						new PointFloatRD(0f, 0f)
 					};
-					float width = (float)shape.ifiki;
-					float height = (float)shape.ifikj;
-					float angle = (float)shape.ifikq;
+					float width = (float)shape.m_dWidth;
+					float height = (float)shape.m_dHeight;
+					float angle = (float)shape.m_dAngle;
 					ColorRD firstColor = fillColors[0];
 					Vector2Array outline;
-					PointFloatRD[] fillVertices = gtaoj.euyjr(origin, width, height, angle, firstColor.ivhfw(), borderWidth, out outline.Values);
-					gtasy[] borderVertices = gtaoj.euyjs(new PointFloatRD[]
+					PointFloatRD[] fillVertices = Tools.euyjr(origin, width, height, angle, firstColor.ToArgb(), borderWidth, out outline.Values);
+					PointFloatColored[] borderVertices = Tools.euyjs(new PointFloatRD[]
 					{
 						new PointFloatRD(0f, 0f)
-					}, (float)shape.ifiki, (float)shape.ifikj, (float)shape.ifikq, shape.ifikk.ivhfw(), shape.ifikl.ivhfw(), borderWidth, (gtarv)shape.ifiks, outline.Values);
+					}, (float)shape.m_dWidth, (float)shape.m_dHeight, (float)shape.m_dAngle, shape.ifikk.ToArgb(), shape.m_color2.ToArgb(), borderWidth, (GradientFillPoint)shape.m_enumGradientFill, outline.Values);
 					// Each point gets a full copy of the border and fill template, border first,
 					// so the fill is drawn on top of the border.
 					PointFloatRD[] vertices = new PointFloatRD[(fillVertices.Length + borderVertices.Length) * points.Length];
@@ -2237,8 +2237,8 @@ namespace ElvaRo.WinForms.Charting
 					{
 						for (int j = 0; j < borderVertices.Length; j++)
 						{
-							vertices[index].X = borderVertices[j].howhn + points[i].X;
-							vertices[index].Y = borderVertices[j].howho + points[i].Y;
+							vertices[index].X = borderVertices[j].X + points[i].X;
+							vertices[index].Y = borderVertices[j].Y + points[i].Y;
 							colors[index++] = fillColors[i];
 						}
 						for (int k = 0; k < fillVertices.Length; k++)
@@ -2248,20 +2248,20 @@ namespace ElvaRo.WinForms.Charting
 							colors[index++] = borderColors[i];
 						}
 					}
-					geometry.bdsso(vertices, colors);
+					geometry.AddPoints(vertices, colors);
 				}
 			}
-			else if (shape.ifikw == Shape.Rectangle)
+			else if (shape.m_enumShape == Shape.Rectangle)
 			{
 				// Unrotated rectangles are kept as axis-aligned rectangle pairs, which draw faster
 				// than polygons.
-				if (shape.ifikq % 360.0 == 0.0)
+				if (shape.m_dAngle % 360.0 == 0.0)
 				{
-					geometry.apfon = gtawc.gfqyr.gmqvo;
+					geometry.m_ddType = DrawDataGdi.DDType.RectList;
 					int pointCount = points.Length;
-					float halfWidth = (float)(shape.ifiki / 2.0);
-					float halfHeight = (float)(shape.ifikj / 2.0);
-					int border = (int)shape.ifikt;
+					float halfWidth = (float)(shape.m_dWidth / 2.0);
+					float halfHeight = (float)(shape.m_dHeight / 2.0);
+					int border = (int)shape.m_dBorderWidth;
 					for (int l = 0; l < pointCount; l++)
 					{
 						// Coordinates are truncated to integers so the border strips meet the
@@ -2283,7 +2283,7 @@ namespace ElvaRo.WinForms.Charting
 							fillColors[l],
 							fillColors[l]
 						};
-						geometry.bdsso(rectPoints, rectColors);
+						geometry.AddPoints(rectPoints, rectColors);
 						// The border is built as four strips: full-width top and bottom, and left
 						// and right strips between them, so corners are covered once.
 						if (0 < border)
@@ -2299,7 +2299,7 @@ namespace ElvaRo.WinForms.Charting
 								new PointFloatRD(rectangleRD.Left, rectangleRD.Top),
 								new PointFloatRD(rectangleRD.Right, rectangleRD.Bottom)
 							};
-							geometry.bdsso(rectPoints, rectColors);
+							geometry.AddPoints(rectPoints, rectColors);
 							rectangleRD.X = (float)(right - border);
 							rectangleRD.Y = (float)(top + border);
 							rectangleRD.Width = (float)border;
@@ -2309,7 +2309,7 @@ namespace ElvaRo.WinForms.Charting
 								new PointFloatRD(rectangleRD.Left, rectangleRD.Top),
 								new PointFloatRD(rectangleRD.Right, rectangleRD.Bottom)
 							};
-							geometry.bdsso(rectPoints, rectColors);
+							geometry.AddPoints(rectPoints, rectColors);
 							rectangleRD.X = (float)left;
 							rectangleRD.Y = (float)(bottom - border);
 							rectangleRD.Width = (float)outerWidth;
@@ -2319,7 +2319,7 @@ namespace ElvaRo.WinForms.Charting
 								new PointFloatRD(rectangleRD.Left, rectangleRD.Top),
 								new PointFloatRD(rectangleRD.Right, rectangleRD.Bottom)
 							};
-							geometry.bdsso(rectPoints, rectColors);
+							geometry.AddPoints(rectPoints, rectColors);
 							rectangleRD.X = (float)left;
 							rectangleRD.Y = (float)(top + border);
 							rectangleRD.Width = (float)border;
@@ -2329,18 +2329,18 @@ namespace ElvaRo.WinForms.Charting
 								new PointFloatRD(rectangleRD.Left, rectangleRD.Top),
 								new PointFloatRD(rectangleRD.Right, rectangleRD.Bottom)
 							};
-							geometry.bdsso(rectPoints, rectColors);
+							geometry.AddPoints(rectPoints, rectColors);
 						}
 					}
 				}
 				else
 				{
-					geometry.apfon = gtawc.gfqyr.gmqvq;
+					geometry.m_ddType = DrawDataGdi.DDType.gmqvq;
 					int pointCount = points.Length;
-					float halfWidth = (float)(shape.ifiki / 2.0);
-					float halfHeight = (float)(shape.ifikj / 2.0);
-					float border = (float)shape.ifikt;
-					double radians = MathRoutines.DegreesAsRadians(-shape.ifikq);
+					float halfWidth = (float)(shape.m_dWidth / 2.0);
+					float halfHeight = (float)(shape.m_dHeight / 2.0);
+					float border = (float)shape.m_dBorderWidth;
+					double radians = MathRoutines.DegreesAsRadians(-shape.m_dAngle);
 					PointFloat[] corners = new PointFloat[]
 					{
 						MathRoutines.Rotate(new PointFloat(-halfWidth, -halfHeight), radians),
@@ -2402,11 +2402,11 @@ namespace ElvaRo.WinForms.Charting
 						}
 						if (border <= 0f)
 						{
-							geometry.bdssn(quad);
+							geometry.AddPoints(quad);
 						}
 						else
 						{
-							geometry.bdsso(quad, quadColors);
+							geometry.AddPoints(quad, quadColors);
 							borderQuads[0].X = points[m].X + corners[outerTopLeft].X;
 							borderQuads[0].Y = points[m].Y + corners[outerTopLeft].Y;
 							borderQuads[1].X = points[m].X + corners[outerTopRight].X;
@@ -2439,20 +2439,20 @@ namespace ElvaRo.WinForms.Charting
 							borderQuads[14].Y = points[m].Y + corners[innerBottomLeft].Y;
 							borderQuads[15].X = points[m].X + corners[sideBottomLeft].X;
 							borderQuads[15].Y = points[m].Y + corners[sideBottomLeft].Y;
-							geometry.bdsso(borderQuads, borderQuadColors);
+							geometry.AddPoints(borderQuads, borderQuadColors);
 						}
 					}
 				}
 			}
-			else if (shape.ifikw == Shape.Triangle)
+			else if (shape.m_enumShape == Shape.Triangle)
 			{
-				geometry.apfon = gtawc.gfqyr.gmqvn;
+				geometry.m_ddType = DrawDataGdi.DDType.TriangleList;
 				int pointCount = points.Length;
-				if (shape.ifikt <= 0.0)
+				if (shape.m_dBorderWidth <= 0.0)
 				{
-					float halfWidth = (float)(shape.ifiki / 2.0);
-					float halfHeight = (float)(shape.ifikj / 2.0);
-					double radians = MathRoutines.DegreesAsRadians(-shape.ifikq);
+					float halfWidth = (float)(shape.m_dWidth / 2.0);
+					float halfHeight = (float)(shape.m_dHeight / 2.0);
+					double radians = MathRoutines.DegreesAsRadians(-shape.m_dAngle);
 					PointFloat corner1 = MathRoutines.Rotate(new PointFloat(-halfWidth, halfHeight), radians);
 					PointFloat corner2 = MathRoutines.Rotate(new PointFloat(0f, -halfHeight), radians);
 					PointFloat corner3 = MathRoutines.Rotate(new PointFloat(halfWidth, halfHeight), radians);
@@ -2470,20 +2470,20 @@ namespace ElvaRo.WinForms.Charting
 							fillColors[i],
 							fillColors[i]
 						};
-						geometry.bdsso(triangle, triangleColors);
+						geometry.AddPoints(triangle, triangleColors);
 					}
 				}
 				else
 				{
 					int cornerCount = 3;
 					SharpDX.Vector2 up = new SharpDX.Vector2(0f, -1f);
-					float border = (float)shape.ifikt;
+					float border = (float)shape.m_dBorderWidth;
 					// This factor is 2 over pi; it scales the unit circle corners of the triangle
 					// to the requested width and height.
 					float scaleFactor = 0.63661975f;
-					SharpDX.Matrix outerScaling = SharpDX.Matrix.Scaling((float)((shape.ifiki + (double)(border * 2f)) * (double)scaleFactor), (float)((shape.ifikj + (double)(border * 2f)) * (double)scaleFactor), 0f);
-					SharpDX.Matrix innerScaling = SharpDX.Matrix.Scaling((float)(shape.ifiki * (double)scaleFactor), (float)(shape.ifikj * (double)scaleFactor), 0f);
-					SharpDX.Matrix rotation = SharpDX.Matrix.RotationZ((float)(-shape.ifikq * Math.PI / 180.0));
+					SharpDX.Matrix outerScaling = SharpDX.Matrix.Scaling((float)((shape.m_dWidth + (double)(border * 2f)) * (double)scaleFactor), (float)((shape.m_dHeight + (double)(border * 2f)) * (double)scaleFactor), 0f);
+					SharpDX.Matrix innerScaling = SharpDX.Matrix.Scaling((float)(shape.m_dWidth * (double)scaleFactor), (float)(shape.m_dHeight * (double)scaleFactor), 0f);
+					SharpDX.Matrix rotation = SharpDX.Matrix.RotationZ((float)(-shape.m_dAngle * Math.PI / 180.0));
 					SharpDX.Vector2[] outerCorners = new SharpDX.Vector2[cornerCount];
 					SharpDX.Vector2[] innerCorners = new SharpDX.Vector2[cornerCount];
 					for (int i = 0; i < cornerCount; i++)
@@ -2519,11 +2519,11 @@ namespace ElvaRo.WinForms.Charting
 						}
 						if (border <= 0f)
 						{
-							geometry.bdssn(triangle);
+							geometry.AddPoints(triangle);
 						}
 						else
 						{
-							geometry.bdsso(triangle, triangleColors);
+							geometry.AddPoints(triangle, triangleColors);
 							borderTriangles[0].X = points[j].X + outerCorners[0].X;
 							borderTriangles[0].Y = points[j].Y + outerCorners[0].Y;
 							borderTriangles[1].X = points[j].X + innerCorners[1].X;
@@ -2560,7 +2560,7 @@ namespace ElvaRo.WinForms.Charting
 							borderTriangles[16].Y = points[j].Y + outerCorners[1].Y;
 							borderTriangles[17].X = points[j].X + outerCorners[2].X;
 							borderTriangles[17].Y = points[j].Y + outerCorners[2].Y;
-							geometry.bdsso(borderTriangles, borderTriangleColors);
+							geometry.AddPoints(borderTriangles, borderTriangleColors);
 						}
 					}
 				}
@@ -2569,9 +2569,9 @@ namespace ElvaRo.WinForms.Charting
 			{
 				if (!fillColors.qpgwu)
 				{
-					geometry.apfop = new SolidBrush(gtawl.cwndr((ColorRD)fillColors));
+					geometry.m_brush = new SolidBrush(gtawl.cwndr((ColorRD)fillColors));
 				}
-				gtasy[] shapeVertices = null;
+				PointFloatColored[] shapeVertices = null;
 				int pointCount = points.Length;
 				PointFloatRD[] shapePoints = new PointFloatRD[pointCount];
 				for (int i = 0; i < pointCount; i++)
@@ -2579,39 +2579,39 @@ namespace ElvaRo.WinForms.Charting
 					shapePoints[i].X = points[i].X;
 					shapePoints[i].Y = points[i].Y;
 				}
-				gtaqv color1 = (gtaqv)shape.ifikk.ivhfw();
-				gtaqv color2 = (gtaqv)shape.ifikl.ivhfw();
-				gtaqv color3 = (gtaqv)shape.ifikm.ivhfw();
-				gtaqv borderColor = (gtaqv)shape.ifiku.ivhfw();
+				ArgbColorArray color1 = (ArgbColorArray)shape.ifikk.ToArgb();
+				ArgbColorArray color2 = (ArgbColorArray)shape.m_color2.ToArgb();
+				ArgbColorArray color3 = (ArgbColorArray)shape.m_color3.ToArgb();
+				ArgbColorArray borderColor = (ArgbColorArray)shape.m_colorBorder.ToArgb();
 				if (hasPointColors)
 				{
 					switch (coloringTarget)
 					{
 					case PointColoringTarget.Color1:
-						color1 = (gtaqv)argbColors;
+						color1 = (ArgbColorArray)argbColors;
 						break;
 					case PointColoringTarget.Color2:
-						color2 = (gtaqv)argbColors;
+						color2 = (ArgbColorArray)argbColors;
 						break;
 					case PointColoringTarget.Color3:
-						color3 = (gtaqv)argbColors;
+						color3 = (ArgbColorArray)argbColors;
 						break;
 					case PointColoringTarget.BorderColor:
-						borderColor = (gtaqv)argbColors;
+						borderColor = (ArgbColorArray)argbColors;
 						break;
 					}
 				}
-				switch (shape.ifikw)
+				switch (shape.m_enumShape)
 				{
 				case Shape.Cross:
-					shapeVertices = gtaoj.euyjt(shapePoints, (float)shape.ifiki, (float)shape.ifikj, (float)shape.ifikq, color1, color2, borderColor, (float)shape.ifikt, (gtarv)shape.ifiks);
+					shapeVertices = Tools.euyjt(shapePoints, (float)shape.m_dWidth, (float)shape.m_dHeight, (float)shape.m_dAngle, color1, color2, borderColor, (float)shape.m_dBorderWidth, (GradientFillPoint)shape.m_enumGradientFill);
 					break;
 				case Shape.CrossAim:
-					shapeVertices = gtaoj.euyju(shapePoints, (float)shape.ifiki, (float)shape.ifikj, (float)shape.ifikq, color1, color2, borderColor, (float)shape.ifikt, (gtarv)shape.ifiks);
+					shapeVertices = Tools.euyju(shapePoints, (float)shape.m_dWidth, (float)shape.m_dHeight, (float)shape.m_dAngle, color1, color2, borderColor, (float)shape.m_dBorderWidth, (GradientFillPoint)shape.m_enumGradientFill);
 					break;
 				case Shape.Flag:
 				case Shape.FlagLightning:
-					shapeVertices = gtaoj.euyjv(shapePoints, (float)shape.ifiki, (float)shape.ifikj, (float)shape.ifikq, color1, color2, color3, borderColor, (float)shape.ifikt, (float)shape.ifild, (gtarw)shape.ifikw, (gtarv)shape.ifiks);
+					shapeVertices = Tools.euyjv(shapePoints, (float)shape.m_dWidth, (float)shape.m_dHeight, (float)shape.m_dAngle, color1, color2, color3, borderColor, (float)shape.m_dBorderWidth, (float)shape.m_dBodyThickness, (Shape)shape.m_enumShape, (GradientFillPoint)shape.m_enumGradientFill);
 					break;
 				case Shape.HollowBasicActive:
 					gtawf.SetHollowBasicActiveShape(points, shape, geometry);
@@ -2642,7 +2642,7 @@ namespace ElvaRo.WinForms.Charting
 					isHollowShape = true;
 					break;
 				case Shape.Bitmap:
-					if (shape.ifikx == null)
+					if (shape.m_bitmapImage == null)
 					{
 						if (this.m_chart != null)
 						{
@@ -2652,27 +2652,27 @@ namespace ElvaRo.WinForms.Charting
 						// geometry with no points, so nothing is drawn.
 						return geometry;
 					}
-					geometry.apfon = gtawc.gfqyr.gmqvr;
-					geometry.apfoq = ChartTools.ConvertImageToFormat32bppArgb(gtawl.cwndi(shape.ifikx));
-					geometry.apfor = (float)shape.ifikq;
-					geometry.apfos = (float)shape.ifiki;
-					geometry.apfot = (float)shape.ifikj;
-					geometry.bdssn(points);
+					geometry.m_ddType = DrawDataGdi.DDType.gmqvr;
+					geometry.m_bitmap = ChartTools.ConvertImageToFormat32bppArgb(gtawl.cwndi(shape.m_bitmapImage));
+					geometry.m_fBitmapAngle = (float)shape.m_dAngle;
+					geometry.m_fPointWidth = (float)shape.m_dWidth;
+					geometry.m_fPointHeight = (float)shape.m_dHeight;
+					geometry.AddPoints(points);
 					break;
 				case Shape.Hexagon:
 					this.CreateHexagons(points, color1, color2, borderColor, shape, geometry, hasPointColors);
 					break;
 				default:
-					geometry.apfon = gtawc.gfqyr.gmqvi;
-					geometry.apfos = (float)shape.ifiki;
-					geometry.apfot = (float)shape.ifikj;
+					geometry.m_ddType = DrawDataGdi.DDType.gmqvi;
+					geometry.m_fPointWidth = (float)shape.m_dWidth;
+					geometry.m_fPointHeight = (float)shape.m_dHeight;
 					if (fillColors.qpgwu)
 					{
-						geometry.bdsso(points, (ColorRD[])fillColors);
+						geometry.AddPoints(points, (ColorRD[])fillColors);
 					}
 					else
 					{
-						geometry.bdssn(points);
+						geometry.AddPoints(points);
 					}
 					return geometry;
 				}
@@ -2684,17 +2684,17 @@ namespace ElvaRo.WinForms.Charting
 				}
 				if (shapeVertices != null)
 				{
-					geometry.apfon = gtawc.gfqyr.gmqvn;
+					geometry.m_ddType = DrawDataGdi.DDType.TriangleList;
 					int vertexCount = shapeVertices.Length;
 					PointFloatRD[] vertices = new PointFloatRD[vertexCount];
 					ColorRD[] colors = new ColorRD[vertexCount];
 					for (int j = 0; j < vertexCount; j++)
 					{
-						vertices[j].X = shapeVertices[j].howhn;
-						vertices[j].Y = shapeVertices[j].howho;
-						colors[j] = ColorRD.FromArgb(shapeVertices[j].howhp);
+						vertices[j].X = shapeVertices[j].X;
+						vertices[j].Y = shapeVertices[j].Y;
+						colors[j] = ColorRD.FromArgb(shapeVertices[j].Color);
 					}
-					geometry.bdsso(vertices, colors);
+					geometry.AddPoints(vertices, colors);
 				}
 			}
 			return geometry;
@@ -2705,44 +2705,44 @@ namespace ElvaRo.WinForms.Charting
 			public SharpDX.Vector2[] Values;
 		}
 
-		private void CreateHexagons(PointFloatRD[] points, gtaqv color1, gtaqv color2, gtaqv borderColors, gtayz shape, gtawc geometry, bool hasPointColors)
+		private void CreateHexagons(PointFloatRD[] points, ArgbColorArray color1, ArgbColorArray color2, ArgbColorArray borderColors, MarkerSymbolData shape, DrawDataGdi geometry, bool hasPointColors)
 		{
-			geometry.apfon = gtawc.gfqyr.gmqvs;
+			geometry.m_ddType = DrawDataGdi.DDType.gmqvs;
 			uint[] fillIndices = null;
-			gtasy[] fillVertices;
-			gtasy[] borderVertices;
+			PointFloatColored[] fillVertices;
+			PointFloatColored[] borderVertices;
 			uint[] borderIndices;
-			fillVertices = this.CreateHexagonGeometry(new PointFloatRD(0f, 0f), (float)shape.ifiki, (float)shape.ifikj, (float)shape.ifikq, 1, 2, (float)shape.ifikt, 0, (gtarv)shape.ifiks, (gtars)shape.ifikr, out fillIndices, out borderVertices, out borderIndices);
-			gtasy[] fillTriangles = this.Triangulate(fillVertices, fillIndices);
-			gtasy[] borderTriangles = this.Triangulate(borderVertices, borderIndices);
-			gtasy[] template = new gtasy[fillTriangles.Length + borderTriangles.Length];
+			fillVertices = this.CreateHexagonGeometry(new PointFloatRD(0f, 0f), (float)shape.m_dWidth, (float)shape.m_dHeight, (float)shape.m_dAngle, 1, 2, (float)shape.m_dBorderWidth, 0, (GradientFillPoint)shape.m_enumGradientFill, (Direction)shape.m_enumLinearGradientDirection, out fillIndices, out borderVertices, out borderIndices);
+			PointFloatColored[] fillTriangles = this.Triangulate(fillVertices, fillIndices);
+			PointFloatColored[] borderTriangles = this.Triangulate(borderVertices, borderIndices);
+			PointFloatColored[] template = new PointFloatColored[fillTriangles.Length + borderTriangles.Length];
 			Array.Copy(fillTriangles, 0, template, 0, fillTriangles.Length);
 			Array.Copy(borderTriangles, 0, template, fillTriangles.Length, borderTriangles.Length);
-			gtasy[] placed = this.PlaceGeometries(points, color1, color2, borderColors, null, template);
+			PointFloatColored[] placed = this.PlaceGeometries(points, color1, color2, borderColors, null, template);
 			PointFloatRD[] vertices = new PointFloatRD[placed.Length];
 			ColorRD[] colors = new ColorRD[placed.Length];
 			for (int i = 0; i < placed.Length; i++)
 			{
-				vertices[i] = new PointFloatRD(placed[i].howhn, placed[i].howho);
-				colors[i] = (ColorRD)placed[i].howhp;
+				vertices[i] = new PointFloatRD(placed[i].X, placed[i].Y);
+				colors[i] = (ColorRD)placed[i].Color;
 			}
-			geometry.bdsso(vertices, colors);
+			geometry.AddPoints(vertices, colors);
 		}
 
 		/// <summary>
 		/// Returns an empty array when there is nothing to triangulate, so callers can copy without
 		/// null checks.
 		/// </summary>
-		private gtasy[] Triangulate(gtasy[] vertices, uint[] stripIndices)
+		private PointFloatColored[] Triangulate(PointFloatColored[] vertices, uint[] stripIndices)
 		{
 			if (vertices == null || stripIndices == null)
 			{
-				return new gtasy[0];
+				return new PointFloatColored[0];
 			}
 			// Converts a triangle strip to a list; pairs in odd positions are swapped to keep the
 			// winding the same for every triangle, and triangles with repeated indices are dropped
 			// as degenerate.
-			List<gtasy> triangles = new List<gtasy>((stripIndices.Length - 2) * 3);
+			List<PointFloatColored> triangles = new List<PointFloatColored>((stripIndices.Length - 2) * 3);
 			for (int i = 2; i < stripIndices.Length; i++)
 			{
 				uint index1 = stripIndices[i - 2];
@@ -2752,23 +2752,23 @@ namespace ElvaRo.WinForms.Charting
 				{
 					if (i % 2 == 0)
 					{
-						triangles.Add(new gtasy(vertices[(int)index1].howhn, vertices[(int)index1].howho, vertices[(int)index1].howhp));
-						triangles.Add(new gtasy(vertices[(int)index2].howhn, vertices[(int)index2].howho, vertices[(int)index2].howhp));
+						triangles.Add(new PointFloatColored(vertices[(int)index1].X, vertices[(int)index1].Y, vertices[(int)index1].Color));
+						triangles.Add(new PointFloatColored(vertices[(int)index2].X, vertices[(int)index2].Y, vertices[(int)index2].Color));
 					}
 					else
 					{
-						triangles.Add(new gtasy(vertices[(int)index2].howhn, vertices[(int)index2].howho, vertices[(int)index2].howhp));
-						triangles.Add(new gtasy(vertices[(int)index1].howhn, vertices[(int)index1].howho, vertices[(int)index1].howhp));
+						triangles.Add(new PointFloatColored(vertices[(int)index2].X, vertices[(int)index2].Y, vertices[(int)index2].Color));
+						triangles.Add(new PointFloatColored(vertices[(int)index1].X, vertices[(int)index1].Y, vertices[(int)index1].Color));
 					}
-					triangles.Add(new gtasy(vertices[(int)index3].howhn, vertices[(int)index3].howho, vertices[(int)index3].howhp));
+					triangles.Add(new PointFloatColored(vertices[(int)index3].X, vertices[(int)index3].Y, vertices[(int)index3].Color));
 				}
 			}
 			return triangles.ToArray();
 		}
 
-		private gtasy[] PlaceGeometries(PointFloatRD[] points, gtaqv color1, gtaqv color2, gtaqv borderColors, gtasy[] borderTemplate, gtasy[] template)
+		private PointFloatColored[] PlaceGeometries(PointFloatRD[] points, ArgbColorArray color1, ArgbColorArray color2, ArgbColorArray borderColors, PointFloatColored[] borderTemplate, PointFloatColored[] template)
 		{
-			gtasy[] result = new gtasy[points.Length * (((borderTemplate != null) ? borderTemplate.Length : 0) + template.Length)];
+			PointFloatColored[] result = new PointFloatColored[points.Length * (((borderTemplate != null) ? borderTemplate.Length : 0) + template.Length)];
 			int offset = 0;
 			for (int i = 0; i < points.Length; i++)
 			{
@@ -2778,9 +2778,9 @@ namespace ElvaRo.WinForms.Charting
 					borderTemplate.CopyTo(result, offset);
 					for (int j = offset; j < offset + borderTemplate.Length; j++)
 					{
-						result[j].howhn += points[i].X;
-						result[j].howho += points[i].Y;
-						result[j].howhp = borderColor;
+						result[j].X += points[i].X;
+						result[j].Y += points[i].Y;
+						result[j].Color = borderColor;
 					}
 					offset += borderTemplate.Length;
 				}
@@ -2790,24 +2790,24 @@ namespace ElvaRo.WinForms.Charting
 				int defaultColor = color1[0];
 				for (int k = offset; k < offset + template.Length; k++)
 				{
-					result[k].howhn += points[i].X;
-					result[k].howho += points[i].Y;
+					result[k].X += points[i].X;
+					result[k].Y += points[i].Y;
 					// Template vertices carry colour slots instead of colours: 0 is the border, 1
 					// and 2 the two fill colours, anything else the first colour of the first
 					// point.
-					switch (result[k].howhp)
+					switch (result[k].Color)
 					{
 					case 0:
-						result[k].howhp = borderColor;
+						result[k].Color = borderColor;
 						break;
 					case 1:
-						result[k].howhp = firstColor;
+						result[k].Color = firstColor;
 						break;
 					case 2:
-						result[k].howhp = secondColor;
+						result[k].Color = secondColor;
 						break;
 					default:
-						result[k].howhp = defaultColor;
+						result[k].Color = defaultColor;
 						break;
 					}
 				}
@@ -2816,7 +2816,7 @@ namespace ElvaRo.WinForms.Charting
 			return result;
 		}
 
-		private gtasy[] CreateHexagonGeometry(PointFloatRD center, float width, float height, float angle, int fillColorIndex, int edgeColorIndex, float borderWidth, int borderColorIndex, gtarv gradient, gtars direction, out uint[] fillIndices, out gtasy[] borderVertices, out uint[] borderIndices)
+		private PointFloatColored[] CreateHexagonGeometry(PointFloatRD center, float width, float height, float angle, int fillColorIndex, int edgeColorIndex, float borderWidth, int borderColorIndex, GradientFillPoint gradient, Direction direction, out uint[] fillIndices, out PointFloatColored[] borderVertices, out uint[] borderIndices)
 		{
 			float halfWidth = width / 2f;
 			float quarterWidth = width / 4f;
@@ -2833,19 +2833,19 @@ namespace ElvaRo.WinForms.Charting
 			RenderingEngineBase.hnqfj(gradient, direction, centerColor, centerColor, ref centerColor, ref leftColor, ref extraColor1, ref rightColor, ref extraColor2, ref topLeftColor, ref topRightColor, ref bottomRightColor, ref bottomLeftColor);
 			// Fill vertices exist whenever the fill slot is not 0; slot 0 would mean border colour
 			// only.
-			gtasy[] fillVertices = (fillColorIndex != 0 || fillColorIndex != 0) ? new gtasy[7] : null;
+			PointFloatColored[] fillVertices = (fillColorIndex != 0 || fillColorIndex != 0) ? new PointFloatColored[7] : null;
 			fillIndices = null;
 			borderVertices = null;
 			borderIndices = null;
 			if (fillVertices != null)
 			{
-				fillVertices[0] = new gtasy(0f, 0f, centerColor);
-				fillVertices[1] = new gtasy(halfWidth, 0f, rightColor);
-				fillVertices[2] = new gtasy(quarterWidth, -halfHeight, topRightColor);
-				fillVertices[3] = new gtasy(-quarterWidth, -halfHeight, topLeftColor);
-				fillVertices[4] = new gtasy(-halfWidth, 0f, leftColor);
-				fillVertices[5] = new gtasy(-quarterWidth, halfHeight, bottomLeftColor);
-				fillVertices[6] = new gtasy(quarterWidth, halfHeight, bottomRightColor);
+				fillVertices[0] = new PointFloatColored(0f, 0f, centerColor);
+				fillVertices[1] = new PointFloatColored(halfWidth, 0f, rightColor);
+				fillVertices[2] = new PointFloatColored(quarterWidth, -halfHeight, topRightColor);
+				fillVertices[3] = new PointFloatColored(-quarterWidth, -halfHeight, topLeftColor);
+				fillVertices[4] = new PointFloatColored(-halfWidth, 0f, leftColor);
+				fillVertices[5] = new PointFloatColored(-quarterWidth, halfHeight, bottomLeftColor);
+				fillVertices[6] = new PointFloatColored(quarterWidth, halfHeight, bottomRightColor);
 				fillIndices = gtawf.HexagonIndices;
 			}
 			if (0f < borderWidth)
@@ -2855,32 +2855,32 @@ namespace ElvaRo.WinForms.Charting
 				PointFloatRD sideOffset;
 				RenderingEngineBase.hnqfk(width, height, borderWidth, halfWidth, quarterWidth, halfHeight, quarterHeight, out cornerOffset, out sideOffset);
 				int borderColor = borderColorIndex;
-				borderVertices = new gtasy[12];
-				borderVertices[0] = new gtasy(sideOffset.X, 0f, borderColor);
-				borderVertices[1] = new gtasy(halfWidth, 0f, borderColor);
-				borderVertices[2] = new gtasy(quarterWidth, -halfHeight, borderColor);
-				borderVertices[3] = new gtasy(cornerOffset.X, cornerOffset.Y, borderColor);
-				borderVertices[4] = new gtasy(-quarterWidth, -halfHeight, borderColor);
-				borderVertices[5] = new gtasy(-cornerOffset.X, cornerOffset.Y, borderColor);
-				borderVertices[6] = new gtasy(-halfWidth, 0f, borderColor);
-				borderVertices[7] = new gtasy(-sideOffset.X, 0f, borderColor);
-				borderVertices[8] = new gtasy(-quarterWidth, halfHeight, borderColor);
-				borderVertices[9] = new gtasy(-cornerOffset.X, -cornerOffset.Y, borderColor);
-				borderVertices[10] = new gtasy(quarterWidth, halfHeight, borderColor);
-				borderVertices[11] = new gtasy(cornerOffset.X, -cornerOffset.Y, borderColor);
+				borderVertices = new PointFloatColored[12];
+				borderVertices[0] = new PointFloatColored(sideOffset.X, 0f, borderColor);
+				borderVertices[1] = new PointFloatColored(halfWidth, 0f, borderColor);
+				borderVertices[2] = new PointFloatColored(quarterWidth, -halfHeight, borderColor);
+				borderVertices[3] = new PointFloatColored(cornerOffset.X, cornerOffset.Y, borderColor);
+				borderVertices[4] = new PointFloatColored(-quarterWidth, -halfHeight, borderColor);
+				borderVertices[5] = new PointFloatColored(-cornerOffset.X, cornerOffset.Y, borderColor);
+				borderVertices[6] = new PointFloatColored(-halfWidth, 0f, borderColor);
+				borderVertices[7] = new PointFloatColored(-sideOffset.X, 0f, borderColor);
+				borderVertices[8] = new PointFloatColored(-quarterWidth, halfHeight, borderColor);
+				borderVertices[9] = new PointFloatColored(-cornerOffset.X, -cornerOffset.Y, borderColor);
+				borderVertices[10] = new PointFloatColored(quarterWidth, halfHeight, borderColor);
+				borderVertices[11] = new PointFloatColored(cornerOffset.X, -cornerOffset.Y, borderColor);
 				borderIndices = RenderingEngineBase.m_aBorderIndex;
 			}
-			RenderingEngineBase.hnqfm<gtasy>(fillVertices, center, angle);
+			RenderingEngineBase.hnqfm<PointFloatColored>(fillVertices, center, angle);
 			if (borderVertices != null)
 			{
-				RenderingEngineBase.hnqfm<gtasy>(borderVertices, center, angle);
+				RenderingEngineBase.hnqfm<PointFloatColored>(borderVertices, center, angle);
 			}
 			return fillVertices;
 		}
 
-		private void ApplyPerPointColors(ref gtawc geometry, int pointCount, gtaqv colors)
+		private void ApplyPerPointColors(ref DrawDataGdi geometry, int pointCount, ArgbColorArray colors)
 		{
-			int vertexCount = geometry.apfoj.Count;
+			int vertexCount = geometry.m_points.Count;
 			int divisor = pointCount;
 			// Each point owns the same number of vertices, so the vertex index divided by that
 			// count gives the point whose colour is used. Example: 30 vertices over 3 points gives
@@ -2894,10 +2894,10 @@ namespace ElvaRo.WinForms.Charting
 			geometry.apfol = list;
 		}
 
-		internal gtawc dyclj(RectangleRD[] rects, ColorRD fillColor, ColorRD dxsxy, gtars direction, float borderWidth, ColorRD borderColor)
+		internal DrawDataGdi dyclj(RectangleRD[] rects, ColorRD fillColor, ColorRD dxsxy, Direction direction, float borderWidth, ColorRD borderColor)
 		{
-			gtawc geometry = new gtawc(gtawc.gfqyr.gmqvo);
-			geometry.apfop = new SolidBrush(gtawl.cwndr(fillColor));
+			DrawDataGdi geometry = new DrawDataGdi(DrawDataGdi.DDType.RectList);
+			geometry.m_brush = new SolidBrush(gtawl.cwndr(fillColor));
 			int count = rects.Length;
 			for (int i = 0; i < count; i++)
 			{
@@ -2907,22 +2907,22 @@ namespace ElvaRo.WinForms.Charting
 					new PointFloatRD(rectangleRD.Left, rectangleRD.Top),
 					new PointFloatRD(rectangleRD.Right, rectangleRD.Bottom)
 				};
-				geometry.bdssn(corners);
+				geometry.AddPoints(corners);
 			}
 			return geometry;
 		}
 
-		internal List<gtawc> dyclk(gtate[] bars, float dxsxx, float dxsxy, bool reversed, bool monochrome, ColorRD risingColor, ColorRD fallingColor, out List<gtawc> fallingGeometries)
+		internal List<DrawDataGdi> dyclk(gtate[] bars, float dxsxx, float dxsxy, bool reversed, bool monochrome, ColorRD risingColor, ColorRD fallingColor, out List<DrawDataGdi> fallingGeometries)
 		{
-			fallingGeometries = new List<gtawc>();
+			fallingGeometries = new List<DrawDataGdi>();
 			if (bars.Length < 1)
 			{
 				return null;
 			}
 			// One segment lies between each pair of neighbouring bars, and each segment may
 			// produce up to two pieces.
-			List<gtawc> risingList = new List<gtawc>((bars.Length - 1) * 2);
-			List<gtawc> fallingList = new List<gtawc>((bars.Length - 1) * 2);
+			List<DrawDataGdi> risingList = new List<DrawDataGdi>((bars.Length - 1) * 2);
+			List<DrawDataGdi> fallingList = new List<DrawDataGdi>((bars.Length - 1) * 2);
 			PointFloatRD[] quad = new PointFloatRD[6];
 			PointFloatRD[] triangle = new PointFloatRD[3];
 			int segmentCount = bars.Length - 1;
@@ -3056,7 +3056,7 @@ namespace ElvaRo.WinForms.Charting
 					// When the two lines cross, the segment is split at the crossing into a rising
 					// and a falling triangle; if they do not cross the average height on the left
 					// edge is used.
-					if (!MathRoutines.npnye(bottomLeft, topRight, topLeft, bottomRight, out intersection))
+					if (!MathRoutines.LineIntersection(bottomLeft, topRight, topLeft, bottomRight, out intersection))
 					{
 						float averageY = (startMin + startMax + endMin + endMax) / 4f;
 						intersection = new PointFloatRD(x0, averageY);
@@ -3111,7 +3111,7 @@ namespace ElvaRo.WinForms.Charting
 					PointFloatRD bottomRight = new PointFloatRD(x1, endMin);
 					PointFloatRD topRight = new PointFloatRD(x1, endMax);
 					PointFloatRD intersection;
-					if (MathRoutines.npnye(bottomLeft, topRight, topLeft, bottomRight, out intersection))
+					if (MathRoutines.LineIntersection(bottomLeft, topRight, topLeft, bottomRight, out intersection))
 					{
 						triangle[0] = bottomLeft;
 						triangle[1] = topLeft;
@@ -3142,23 +3142,23 @@ namespace ElvaRo.WinForms.Charting
 			return risingList;
 		}
 
-		internal void dycll(ref gtanv result, PointFloatRD[] points, ColorRD color, bool dxsxz)
+		internal void dycll(ref DrawData result, PointFloatRD[] points, ColorRD color, bool dxsxz)
 		{
-			gtawc geometry = new gtawc(gtawc.gfqyr.gmqvn);
-			geometry.apfop = new SolidBrush(gtawl.cwndr(color));
-			geometry.apfoo = null;
-			geometry.bdssn(points);
+			DrawDataGdi geometry = new DrawDataGdi(DrawDataGdi.DDType.TriangleList);
+			geometry.m_brush = new SolidBrush(gtawl.cwndr(color));
+			geometry.m_pen = null;
+			geometry.AddPoints(points);
 			result = geometry;
 		}
 
-		internal gtawc dyclm(PointFloatRD[] points, ColorRD color, bool dxsxy)
+		internal DrawDataGdi dyclm(PointFloatRD[] points, ColorRD color, bool dxsxy)
 		{
-			gtanv result = null;
+			DrawData result = null;
 			this.dycll(ref result, points, color, dxsxy);
-			return result as gtawc;
+			return result as DrawDataGdi;
 		}
 
-		internal List<gtawc> dycln(gtate[] bars, bool drawFirst, bool drawSecond, LineStyle firstStyle, LineStyle secondStyle)
+		internal List<DrawDataGdi> dycln(gtate[] bars, bool drawFirst, bool drawSecond, LineStyle firstStyle, LineStyle secondStyle)
 		{
 			if (!drawFirst && !drawSecond)
 			{
@@ -3212,7 +3212,7 @@ namespace ElvaRo.WinForms.Charting
 					}
 				}
 			}
-			List<gtawc> result = new List<gtawc>();
+			List<DrawDataGdi> result = new List<DrawDataGdi>();
 			if (firstPoints != null)
 			{
 				result.Add(this.dyckn(firstPoints.ToArray(), false, firstStyle, true));
@@ -3443,21 +3443,21 @@ namespace ElvaRo.WinForms.Charting
 			}
 		}
 
-		internal void dyclr(gtayz shape, int x, int y)
+		internal void dyclr(MarkerSymbolData shape, int x, int y)
 		{
-			if (shape.ifikw == Shape.Bitmap)
+			if (shape.m_enumShape == Shape.Bitmap)
 			{
 				Matrix transform = this.hjsyz.Transform;
 				float offsetX = this.hjsyz.Transform.OffsetX;
 				float offsetY = this.hjsyz.Transform.OffsetY;
 				this.hjsyz.Transform = new Matrix();
-				this.hjsyz.RotateTransform((float)(-shape.ifikq));
+				this.hjsyz.RotateTransform((float)(-shape.m_dAngle));
 				this.hjsyz.TranslateTransform((float)x + offsetX, (float)y + offsetY, MatrixOrder.Append);
-				this.hjsyz.DrawImage(gtanp.ujcmr(shape.ifikx), 0, 0, shape.ifile, shape.ifilf);
+				this.hjsyz.DrawImage(BitmapDataWinForms.ujcmr(shape.m_bitmapImage), 0, 0, shape.ifile, shape.ifilf);
 				this.hjsyz.Transform = transform;
 				return;
 			}
-			gtawc geometry = this.dycld(new PointFloatRD[]
+			DrawDataGdi geometry = this.dycld(new PointFloatRD[]
 			{
 				new PointFloatRD((float)x, (float)y)
 			}, shape, PointColoringTarget.Off, null);
@@ -3465,7 +3465,7 @@ namespace ElvaRo.WinForms.Charting
 			geometry.Dispose();
 		}
 
-		internal void dycls(PointFloatRD[] points, LineStyle lineStyle, ArrowStyle startArrow, float startScale, ArrowStyle endArrow, float endScale, double aspectRatio, out List<gtawc> lineGeometries, out List<gtawc> startGeometries, out List<gtawc> endGeometries)
+		internal void dycls(PointFloatRD[] points, LineStyle lineStyle, ArrowStyle startArrow, float startScale, ArrowStyle endArrow, float endScale, double aspectRatio, out List<DrawDataGdi> lineGeometries, out List<DrawDataGdi> startGeometries, out List<DrawDataGdi> endGeometries)
 		{
 			lineGeometries = null;
 			startGeometries = null;
@@ -3489,13 +3489,13 @@ namespace ElvaRo.WinForms.Charting
 				PointFloatRD next = new PointFloatRD(points[1].X, points[1].Y);
 				// The line is shortened by the head length so its end does not poke through the
 				// tip of the arrow.
-				if (ChartTools.whymt(tip, next, arrowLength, out shortened))
+				if (ChartTools.SolvePointBetweenPoints(tip, next, arrowLength, out shortened))
 				{
 					lineStart = shortened;
 					PointFloatRD[] arrow = new PointFloatRD[3];
 					arrow[0].X = 0f;
 					arrow[0].Y = 0f;
-					float direction = MathRoutines.npnys(tip, next);
+					float direction = MathRoutines.CalcAngleOfLineVectorFloat(tip, next);
 					Matrix matrix = new Matrix();
 					// The head is built pointing along +y, so 90 degrees is taken from the line
 					// direction before rotating it onto the line.
@@ -3519,27 +3519,27 @@ namespace ElvaRo.WinForms.Charting
 						new PointFloatRD(transformed[1].X, transformed[1].Y),
 						new PointFloatRD(transformed[2].X, transformed[2].Y)
 					};
-					startGeometries = new List<gtawc>();
+					startGeometries = new List<DrawDataGdi>();
 					startGeometries.Add(this.dyclm(arrowPoints, color, false));
 					if (startArrow == ArrowStyle.Caliper)
 					{
-						gtayz caliper = new gtayz();
-						caliper.ifilc = false;
-						caliper.ifikx = null;
-						caliper.ifiky = byte.MaxValue;
-						caliper.ifilb = false;
+						MarkerSymbolData caliper = new MarkerSymbolData();
+						caliper.m_bAntialiasing = false;
+						caliper.m_bitmapImage = null;
+						caliper.m_iBitmapAlphaLevel = byte.MaxValue;
+						caliper.m_bUseImageSize = false;
 						caliper.ifikk = lineStyle.natja;
-						caliper.ifikl = lineStyle.natja;
-						caliper.ifikm = lineStyle.natja;
-						caliper.ifiku = lineStyle.natja;
-						caliper.ifiks = GradientFillPoint.Solid;
-						caliper.ifikr = Direction.None;
-						caliper.ifikw = Shape.Rectangle;
-						caliper.ifikq = (double)(float)MathRoutines.RadiansAsDegrees(-direction);
-						caliper.ifild = 1.0;
-						caliper.ifikt = 0.0;
-						caliper.ifikj = (double)arrowWidth;
-						caliper.ifiki = 1.0;
+						caliper.m_color2 = lineStyle.natja;
+						caliper.m_color3 = lineStyle.natja;
+						caliper.m_colorBorder = lineStyle.natja;
+						caliper.m_enumGradientFill = GradientFillPoint.Solid;
+						caliper.m_enumLinearGradientDirection = Direction.None;
+						caliper.m_enumShape = Shape.Rectangle;
+						caliper.m_dAngle = (double)(float)MathRoutines.RadiansAsDegrees(-direction);
+						caliper.m_dBodyThickness = 1.0;
+						caliper.m_dBorderWidth = 0.0;
+						caliper.m_dHeight = (double)arrowWidth;
+						caliper.m_dWidth = 1.0;
 						startGeometries.Add(this.dycld(new PointFloatRD[]
 						{
 							points[0]
@@ -3549,24 +3549,24 @@ namespace ElvaRo.WinForms.Charting
 			}
 			else if (startArrow == ArrowStyle.Circle)
 			{
-				gtayz circle = new gtayz();
-				circle.ifilc = false;
-				circle.ifikx = null;
-				circle.ifiky = byte.MaxValue;
-				circle.ifilb = false;
+				MarkerSymbolData circle = new MarkerSymbolData();
+				circle.m_bAntialiasing = false;
+				circle.m_bitmapImage = null;
+				circle.m_iBitmapAlphaLevel = byte.MaxValue;
+				circle.m_bUseImageSize = false;
 				circle.ifikk = lineStyle.natja;
-				circle.ifikl = lineStyle.natja;
-				circle.ifikm = lineStyle.natja;
-				circle.ifiku = lineStyle.natja;
-				circle.ifiks = GradientFillPoint.Solid;
-				circle.ifikr = Direction.None;
-				circle.ifikw = Shape.Circle;
-				circle.ifikq = 0.0;
-				circle.ifild = 1.0;
-				circle.ifikt = 0.0;
-				circle.ifikj = lineStyle.m_dWidth * 3.0;
-				circle.ifiki = lineStyle.m_dWidth * 3.0;
-				startGeometries = new List<gtawc>();
+				circle.m_color2 = lineStyle.natja;
+				circle.m_color3 = lineStyle.natja;
+				circle.m_colorBorder = lineStyle.natja;
+				circle.m_enumGradientFill = GradientFillPoint.Solid;
+				circle.m_enumLinearGradientDirection = Direction.None;
+				circle.m_enumShape = Shape.Circle;
+				circle.m_dAngle = 0.0;
+				circle.m_dBodyThickness = 1.0;
+				circle.m_dBorderWidth = 0.0;
+				circle.m_dHeight = lineStyle.m_dWidth * 3.0;
+				circle.m_dWidth = lineStyle.m_dWidth * 3.0;
+				startGeometries = new List<DrawDataGdi>();
 				startGeometries.Add(this.dycld(new PointFloatRD[]
 				{
 					points[0]
@@ -3574,24 +3574,24 @@ namespace ElvaRo.WinForms.Charting
 			}
 			else if (startArrow == ArrowStyle.Square)
 			{
-				gtayz square = new gtayz();
-				square.ifilc = false;
-				square.ifikx = null;
-				square.ifiky = byte.MaxValue;
-				square.ifilb = false;
+				MarkerSymbolData square = new MarkerSymbolData();
+				square.m_bAntialiasing = false;
+				square.m_bitmapImage = null;
+				square.m_iBitmapAlphaLevel = byte.MaxValue;
+				square.m_bUseImageSize = false;
 				square.ifikk = lineStyle.natja;
-				square.ifikl = lineStyle.natja;
-				square.ifikm = lineStyle.natja;
-				square.ifiku = lineStyle.natja;
-				square.ifiks = GradientFillPoint.Solid;
-				square.ifikr = Direction.None;
-				square.ifikw = Shape.Rectangle;
-				square.ifikq = 0.0;
-				square.ifild = 1.0;
-				square.ifikt = 0.0;
-				square.ifikj = lineStyle.m_dWidth * 3.0;
-				square.ifiki = lineStyle.m_dWidth * 3.0;
-				startGeometries = new List<gtawc>();
+				square.m_color2 = lineStyle.natja;
+				square.m_color3 = lineStyle.natja;
+				square.m_colorBorder = lineStyle.natja;
+				square.m_enumGradientFill = GradientFillPoint.Solid;
+				square.m_enumLinearGradientDirection = Direction.None;
+				square.m_enumShape = Shape.Rectangle;
+				square.m_dAngle = 0.0;
+				square.m_dBodyThickness = 1.0;
+				square.m_dBorderWidth = 0.0;
+				square.m_dHeight = lineStyle.m_dWidth * 3.0;
+				square.m_dWidth = lineStyle.m_dWidth * 3.0;
+				startGeometries = new List<DrawDataGdi>();
 				startGeometries.Add(this.dycld(new PointFloatRD[]
 				{
 					points[0]
@@ -3608,13 +3608,13 @@ namespace ElvaRo.WinForms.Charting
 				PointFloatRD shortened;
 				PointFloatRD tip = new PointFloatRD(points[count - 1].X, points[count - 1].Y);
 				PointFloatRD previous = new PointFloatRD(points[count - 2].X, points[count - 2].Y);
-				if (ChartTools.whymt(tip, previous, arrowLength, out shortened))
+				if (ChartTools.SolvePointBetweenPoints(tip, previous, arrowLength, out shortened))
 				{
 					lineEnd = new PointFloatRD(shortened.X, shortened.Y);
 					PointFloat[] arrow = new PointFloat[3];
 					arrow[0].X = 0f;
 					arrow[0].Y = 0f;
-					float direction = MathRoutines.npnys(tip, previous);
+					float direction = MathRoutines.CalcAngleOfLineVectorFloat(tip, previous);
 					Matrix matrix = new Matrix();
 					matrix.Rotate((float)MathRoutines.RadiansAsDegrees(direction) - 90f);
 					matrix.Translate(points[count - 1].X, points[count - 1].Y, MatrixOrder.Append);
@@ -3636,27 +3636,27 @@ namespace ElvaRo.WinForms.Charting
 						new PointFloatRD(transformed[1].X, transformed[1].Y),
 						new PointFloatRD(transformed[2].X, transformed[2].Y)
 					};
-					endGeometries = new List<gtawc>();
+					endGeometries = new List<DrawDataGdi>();
 					endGeometries.Add(this.dyclm(arrowPoints, color, false));
 					if (endArrow == ArrowStyle.Caliper)
 					{
-						gtayz caliper = new gtayz();
-						caliper.ifilc = false;
-						caliper.ifikx = null;
-						caliper.ifiky = byte.MaxValue;
-						caliper.ifilb = false;
+						MarkerSymbolData caliper = new MarkerSymbolData();
+						caliper.m_bAntialiasing = false;
+						caliper.m_bitmapImage = null;
+						caliper.m_iBitmapAlphaLevel = byte.MaxValue;
+						caliper.m_bUseImageSize = false;
 						caliper.ifikk = lineStyle.natja;
-						caliper.ifikl = lineStyle.natja;
-						caliper.ifikm = lineStyle.natja;
-						caliper.ifiku = lineStyle.natja;
-						caliper.ifiks = GradientFillPoint.Solid;
-						caliper.ifikr = Direction.None;
-						caliper.ifikw = Shape.Rectangle;
-						caliper.ifikq = MathRoutines.RadiansAsDegrees(-direction) + 180.0;
-						caliper.ifild = 1.0;
-						caliper.ifikt = 0.0;
-						caliper.ifikj = (double)arrowWidth;
-						caliper.ifiki = 1.0;
+						caliper.m_color2 = lineStyle.natja;
+						caliper.m_color3 = lineStyle.natja;
+						caliper.m_colorBorder = lineStyle.natja;
+						caliper.m_enumGradientFill = GradientFillPoint.Solid;
+						caliper.m_enumLinearGradientDirection = Direction.None;
+						caliper.m_enumShape = Shape.Rectangle;
+						caliper.m_dAngle = MathRoutines.RadiansAsDegrees(-direction) + 180.0;
+						caliper.m_dBodyThickness = 1.0;
+						caliper.m_dBorderWidth = 0.0;
+						caliper.m_dHeight = (double)arrowWidth;
+						caliper.m_dWidth = 1.0;
 						endGeometries.Add(this.dycld(new PointFloatRD[]
 						{
 							points[count - 1]
@@ -3666,8 +3666,8 @@ namespace ElvaRo.WinForms.Charting
 			}
 			else if (endArrow == ArrowStyle.Circle)
 			{
-				gtayz circle = new gtayz(lineStyle.natja, GradientFillPoint.Solid, Shape.Circle, lineStyle.m_dWidth * 3.0, lineStyle.m_dWidth * 3.0);
-				endGeometries = new List<gtawc>();
+				MarkerSymbolData circle = new MarkerSymbolData(lineStyle.natja, GradientFillPoint.Solid, Shape.Circle, lineStyle.m_dWidth * 3.0, lineStyle.m_dWidth * 3.0);
+				endGeometries = new List<DrawDataGdi>();
 				endGeometries.Add(this.dycld(new PointFloatRD[]
 				{
 					points[count - 1]
@@ -3675,8 +3675,8 @@ namespace ElvaRo.WinForms.Charting
 			}
 			else if (endArrow == ArrowStyle.Square)
 			{
-				gtayz square = new gtayz(lineStyle.natja, GradientFillPoint.Solid, Shape.Rectangle, lineStyle.m_dWidth * 3.0, lineStyle.m_dWidth * 3.0);
-				endGeometries = new List<gtawc>();
+				MarkerSymbolData square = new MarkerSymbolData(lineStyle.natja, GradientFillPoint.Solid, Shape.Rectangle, lineStyle.m_dWidth * 3.0, lineStyle.m_dWidth * 3.0);
+				endGeometries = new List<DrawDataGdi>();
 				endGeometries.Add(this.dycld(new PointFloatRD[]
 				{
 					points[count - 1]
@@ -3688,13 +3688,13 @@ namespace ElvaRo.WinForms.Charting
 			points[0].Y = lineStart.Y;
 			points[count - 1].X = lineEnd.X;
 			points[count - 1].Y = lineEnd.Y;
-			lineGeometries = new List<gtawc>();
+			lineGeometries = new List<DrawDataGdi>();
 			lineGeometries.Add(this.dyckn(points, false, lineStyle, true));
 		}
 
 		internal void dyclt(PointFloatRD anchor, PointFloatRD position, SizeFloat size, BitmapFill fill, double angle, float margin)
 		{
-			if (fill.natik == null || this.m_owner == null || this.m_chart == null)
+			if (fill.m_image == null || this.m_owner == null || this.m_chart == null)
 			{
 				return;
 			}
@@ -3705,8 +3705,8 @@ namespace ElvaRo.WinForms.Charting
 			}
 			float width = size.Width;
 			float height = size.Height;
-			float imageWidth = fill.natik.Width;
-			float imageHeight = fill.natik.Height;
+			float imageWidth = fill.m_image.Width;
+			float imageHeight = fill.m_image.Height;
 			int tileTriangleCount = 0;
 			if (margin < 0f)
 			{
@@ -3722,14 +3722,14 @@ namespace ElvaRo.WinForms.Charting
 				float top = -anchor.Y * drawHeight + margin;
 				if (this.m_target == gtawv.amoyb)
 				{
-					Matrix exportTransform = this.hjsza.yptby;
-					float exportOffsetX = this.hjsza.yptby.OffsetX;
-					float exportOffsetY = this.hjsza.yptby.OffsetY;
-					this.hjsza.yptby = new Matrix();
-					this.hjsza.tquje((float)(-angle));
-					this.hjsza.tquja(position.X + exportOffsetX, position.Y + exportOffsetY, MatrixOrder.Append);
-					this.hjsza.tqunl(fill.natik, left, top, drawWidth, drawHeight);
-					this.hjsza.yptby = exportTransform;
+					Matrix exportTransform = this.hjsza.Transform;
+					float exportOffsetX = this.hjsza.Transform.OffsetX;
+					float exportOffsetY = this.hjsza.Transform.OffsetY;
+					this.hjsza.Transform = new Matrix();
+					this.hjsza.RotateTransform((float)(-angle));
+					this.hjsza.TranslateTransform(position.X + exportOffsetX, position.Y + exportOffsetY, MatrixOrder.Append);
+					this.hjsza.DrawImage(fill.m_image, left, top, drawWidth, drawHeight);
+					this.hjsza.Transform = exportTransform;
 					return;
 				}
 				Matrix transform = this.hjsyz.Transform;
@@ -3738,7 +3738,7 @@ namespace ElvaRo.WinForms.Charting
 				this.hjsyz.Transform = new Matrix();
 				this.hjsyz.RotateTransform((float)(-angle));
 				this.hjsyz.TranslateTransform(position.X + offsetX, position.Y + offsetY, MatrixOrder.Append);
-				this.hjsyz.DrawImage(fill.natik, left, top, drawWidth, drawHeight);
+				this.hjsyz.DrawImage(fill.m_image, left, top, drawWidth, drawHeight);
 				this.hjsyz.Transform = transform;
 				return;
 			}
@@ -3750,22 +3750,22 @@ namespace ElvaRo.WinForms.Charting
 				float top = -anchor.Y * drawHeight + margin;
 				if (this.m_target == gtawv.amoyb)
 				{
-					Matrix exportTransform = this.hjsza.yptby;
-					float exportOffsetX = this.hjsza.yptby.OffsetX;
-					float exportOffsetY = this.hjsza.yptby.OffsetY;
-					this.hjsza.yptby = new Matrix();
-					this.hjsza.tquje((float)(-angle));
-					this.hjsza.tquja(position.X + exportOffsetX, position.Y + exportOffsetY, MatrixOrder.Append);
+					Matrix exportTransform = this.hjsza.Transform;
+					float exportOffsetX = this.hjsza.Transform.OffsetX;
+					float exportOffsetY = this.hjsza.Transform.OffsetY;
+					this.hjsza.Transform = new Matrix();
+					this.hjsza.RotateTransform((float)(-angle));
+					this.hjsza.TranslateTransform(position.X + exportOffsetX, position.Y + exportOffsetY, MatrixOrder.Append);
 					if (imageHeight < height || imageWidth < width)
 					{
-						this.hjsza.tqujc(width / imageWidth, height / imageHeight);
-						this.hjsza.tqunl(fill.natik, left, top, imageWidth, imageHeight);
+						this.hjsza.ScaleTransform(width / imageWidth, height / imageHeight);
+						this.hjsza.DrawImage(fill.m_image, left, top, imageWidth, imageHeight);
 					}
 					else
 					{
-						this.hjsza.tqunl(fill.natik, left, top, width, height);
+						this.hjsza.DrawImage(fill.m_image, left, top, width, height);
 					}
-					this.hjsza.yptby = exportTransform;
+					this.hjsza.Transform = exportTransform;
 					return;
 				}
 				Matrix transform = this.hjsyz.Transform;
@@ -3777,11 +3777,11 @@ namespace ElvaRo.WinForms.Charting
 				if (imageHeight < height || imageWidth < width)
 				{
 					this.hjsyz.ScaleTransform(width / imageWidth, height / imageHeight);
-					this.hjsyz.DrawImage(fill.natik, left, top, imageWidth, imageHeight);
+					this.hjsyz.DrawImage(fill.m_image, left, top, imageWidth, imageHeight);
 				}
 				else
 				{
-					this.hjsyz.DrawImage(fill.natik, left, top, width, height);
+					this.hjsyz.DrawImage(fill.m_image, left, top, width, height);
 				}
 				this.hjsyz.Transform = transform;
 				return;
@@ -3833,19 +3833,19 @@ namespace ElvaRo.WinForms.Charting
 					}
 					if (this.m_target == gtawv.amoyb)
 					{
-						Matrix exportTransform = this.hjsza.yptby;
-						float exportOffsetX = this.hjsza.yptby.OffsetX;
-						float exportOffsetY = this.hjsza.yptby.OffsetY;
-						this.hjsza.yptby = new Matrix();
-						this.hjsza.tquje((float)(-angle));
-						this.hjsza.tquja(position.X + exportOffsetX, position.Y + exportOffsetY, MatrixOrder.Append);
+						Matrix exportTransform = this.hjsza.Transform;
+						float exportOffsetX = this.hjsza.Transform.OffsetX;
+						float exportOffsetY = this.hjsza.Transform.OffsetY;
+						this.hjsza.Transform = new Matrix();
+						this.hjsza.RotateTransform((float)(-angle));
+						this.hjsza.TranslateTransform(position.X + exportOffsetX, position.Y + exportOffsetY, MatrixOrder.Append);
 						for (int k = 0; k < tileCount; k++)
 						{
 							float tileX = tiles[k].X;
 							float tileY = tiles[k].Y;
-							this.hjsza.tqunl(fill.natik, tileX, tileY, imageWidth, imageHeight);
+							this.hjsza.DrawImage(fill.m_image, tileX, tileY, imageWidth, imageHeight);
 						}
-						this.hjsza.yptby = exportTransform;
+						this.hjsza.Transform = exportTransform;
 						return;
 					}
 					Matrix transform = this.hjsyz.Transform;
@@ -3858,7 +3858,7 @@ namespace ElvaRo.WinForms.Charting
 					{
 						float tileX = tiles[l].X;
 						float tileY = tiles[l].Y;
-						this.hjsyz.DrawImage(fill.natik, tileX, tileY, imageWidth, imageHeight);
+						this.hjsyz.DrawImage(fill.m_image, tileX, tileY, imageWidth, imageHeight);
 					}
 					this.hjsyz.Transform = transform;
 				}
@@ -3876,39 +3876,39 @@ namespace ElvaRo.WinForms.Charting
 				float srcBottom = 1f;
 				gtawf.dyclu(width, height, ref srcLeft, ref srcTop, ref srcRight, ref srcBottom, imageWidth, imageHeight);
 				RectangleF srcRect = new RectangleF(srcLeft * imageWidth, srcTop * imageHeight, (srcRight - srcLeft) * imageWidth, (srcBottom - srcTop) * imageHeight);
-				Image image = fill.natik;
+				Image image = fill.m_image;
 				if (this.m_target == gtawv.amoyb)
 				{
-					Matrix exportTransform = this.hjsza.yptby;
-					float exportOffsetX = this.hjsza.yptby.OffsetX;
-					float exportOffsetY = this.hjsza.yptby.OffsetY;
-					this.hjsza.yptby = new Matrix();
-					this.hjsza.tquje((float)(-angle));
-					this.hjsza.tquja(position.X + exportOffsetX, position.Y + exportOffsetY, MatrixOrder.Append);
+					Matrix exportTransform = this.hjsza.Transform;
+					float exportOffsetX = this.hjsza.Transform.OffsetX;
+					float exportOffsetY = this.hjsza.Transform.OffsetY;
+					this.hjsza.Transform = new Matrix();
+					this.hjsza.RotateTransform((float)(-angle));
+					this.hjsza.TranslateTransform(position.X + exportOffsetX, position.Y + exportOffsetY, MatrixOrder.Append);
 					if (imageHeight < height && imageWidth < width)
 					{
-						this.hjsza.tqujc(width / imageWidth, height / imageHeight);
+						this.hjsza.ScaleTransform(width / imageWidth, height / imageHeight);
 						srcRect.Width *= width / imageWidth;
 						srcRect.Height *= height / imageHeight;
-						this.hjsza.tqunl(image, new RectangleF(left, top, width, height), srcRect, GraphicsUnit.Pixel);
+						this.hjsza.DrawImage(image, new RectangleF(left, top, width, height), srcRect, GraphicsUnit.Pixel);
 					}
 					else if (imageHeight < height)
 					{
-						this.hjsza.tqujc(1f, height / imageHeight);
+						this.hjsza.ScaleTransform(1f, height / imageHeight);
 						srcRect.Height *= height / imageHeight;
-						this.hjsza.tqunl(image, new RectangleF(left, top, width, height), srcRect, GraphicsUnit.Pixel);
+						this.hjsza.DrawImage(image, new RectangleF(left, top, width, height), srcRect, GraphicsUnit.Pixel);
 					}
 					else if (imageWidth < width)
 					{
-						this.hjsza.tqujc(width / imageWidth, 1f);
+						this.hjsza.ScaleTransform(width / imageWidth, 1f);
 						srcRect.Width *= width / imageWidth;
-						this.hjsza.tqunl(image, new RectangleF(left, top, width, height), srcRect, GraphicsUnit.Pixel);
+						this.hjsza.DrawImage(image, new RectangleF(left, top, width, height), srcRect, GraphicsUnit.Pixel);
 					}
 					else
 					{
-						this.hjsza.tqunl(image, new RectangleF(left, top, width, height), srcRect, GraphicsUnit.Pixel);
+						this.hjsza.DrawImage(image, new RectangleF(left, top, width, height), srcRect, GraphicsUnit.Pixel);
 					}
-					this.hjsza.yptby = exportTransform;
+					this.hjsza.Transform = exportTransform;
 					return;
 				}
 				Matrix transform = this.hjsyz.Transform;
@@ -3971,12 +3971,12 @@ namespace ElvaRo.WinForms.Charting
 			right = 1f - cropX;
 		}
 
-		internal gtawc dyclv(PointFloatRD[] points, PointShapeStyle style, int[] argbColors)
+		internal DrawDataGdi dyclv(PointFloatRD[] points, PointShapeStyle style, int[] argbColors)
 		{
 			PointFloatRD[] vertices = null;
 			int pointCount = points.Length;
 			int cornerCount = 4;
-			gtawc geometry = new gtawc(gtawc.gfqyr.gmqvn);
+			DrawDataGdi geometry = new DrawDataGdi(DrawDataGdi.DDType.TriangleList);
 			PointFloatRD[] corners = new PointFloatRD[cornerCount];
 			float halfWidth = (float)(style.m_dWidth / 2.0);
 			float halfHeight = (float)(style.m_dHeight / 2.0);
@@ -4059,78 +4059,78 @@ namespace ElvaRo.WinForms.Charting
 					}
 				}
 			}
-			geometry.bdssn(vertices);
+			geometry.AddPoints(vertices);
 			return geometry;
 		}
 
-		internal gtawc dyclw(PointFloatRD[] points, ColorRD[] colors)
+		internal DrawDataGdi dyclw(PointFloatRD[] points, ColorRD[] colors)
 		{
-			gtawc geometry = new gtawc(gtawc.gfqyr.gmqvk);
+			DrawDataGdi geometry = new DrawDataGdi(DrawDataGdi.DDType.gmqvk);
 			if (points != null)
 			{
-				geometry.bdsso(points, colors);
+				geometry.AddPoints(points, colors);
 			}
 			return geometry;
 		}
 
-		internal gtawc dyclx(int length, PointFloatRD[] points, LineStyle lineStyle)
+		internal DrawDataGdi dyclx(int length, PointFloatRD[] points, LineStyle lineStyle)
 		{
 			if (points == null || points.Length < 2)
 			{
 				return null;
 			}
-			gtawc geometry = new gtawc(gtawc.gfqyr.gmqvm);
-			geometry.apfoo = new Pen(gtawl.cwndr(lineStyle.natja));
-			geometry.apfoo.Width = 2f;
-			geometry.apfoo.DashStyle = DashStyle.Custom;
-			geometry.apfoo.EndCap = LineCap.Flat;
-			geometry.apfoo.StartCap = LineCap.Flat;
-			geometry.apfoo.LineJoin = LineJoin.MiterClipped;
+			DrawDataGdi geometry = new DrawDataGdi(DrawDataGdi.DDType.gmqvm);
+			geometry.m_pen = new Pen(gtawl.cwndr(lineStyle.natja));
+			geometry.m_pen.Width = 2f;
+			geometry.m_pen.DashStyle = DashStyle.Custom;
+			geometry.m_pen.EndCap = LineCap.Flat;
+			geometry.m_pen.StartCap = LineCap.Flat;
+			geometry.m_pen.LineJoin = LineJoin.MiterClipped;
 			int dashLength = 0;
 			switch (lineStyle.m_enumPattern)
 			{
 			case LinePattern.Solid:
-				geometry.apfoo.DashStyle = DashStyle.Solid;
+				geometry.m_pen.DashStyle = DashStyle.Solid;
 				break;
 			case LinePattern.Dash:
 				// Dash lengths follow the given length divided by a fixed count and the 2-pixel
 				// pen width, since GDI+ scales dash patterns by pen width. Example: length 60
 				// dashes give 60 / 3 / 2 = 10.
-				dashLength = (int)Math.Round((double)length / 3.0 / (double)geometry.apfoo.Width);
-				geometry.apfoo.DashPattern = new float[]
+				dashLength = (int)Math.Round((double)length / 3.0 / (double)geometry.m_pen.Width);
+				geometry.m_pen.DashPattern = new float[]
 				{
 					(float)dashLength,
 					(float)dashLength
 				};
 				break;
 			case LinePattern.DashDot:
-				dashLength = (int)Math.Round((double)length / 2.4 / (double)geometry.apfoo.Width);
-				geometry.apfoo.DashPattern = new float[]
+				dashLength = (int)Math.Round((double)length / 2.4 / (double)geometry.m_pen.Width);
+				geometry.m_pen.DashPattern = new float[]
 				{
 					(float)dashLength,
 					(float)dashLength,
-					2f / geometry.apfoo.Width,
+					2f / geometry.m_pen.Width,
 					(float)dashLength
 				};
 				break;
 			case LinePattern.Dot:
-				dashLength = (int)Math.Round((double)length / 5.0 / (double)geometry.apfoo.Width);
-				geometry.apfoo.DashPattern = new float[]
+				dashLength = (int)Math.Round((double)length / 5.0 / (double)geometry.m_pen.Width);
+				geometry.m_pen.DashPattern = new float[]
 				{
 					(float)dashLength,
 					(float)dashLength
 				};
 				break;
 			case LinePattern.SmallDot:
-				dashLength = (int)Math.Round((double)length / 7.0 / (double)geometry.apfoo.Width);
-				geometry.apfoo.DashPattern = new float[]
+				dashLength = (int)Math.Round((double)length / 7.0 / (double)geometry.m_pen.Width);
+				geometry.m_pen.DashPattern = new float[]
 				{
 					(float)dashLength,
 					(float)dashLength
 				};
 				break;
 			}
-			geometry.bdssn(points);
+			geometry.AddPoints(points);
 			return geometry;
 		}
 
@@ -4157,27 +4157,27 @@ namespace ElvaRo.WinForms.Charting
 		{
 		}
 
-		internal void dycmd(gtanv geometry)
+		internal void dycmd(DrawData geometry)
 		{
 			if (geometry == null)
 			{
 				return;
 			}
-			gtawf.AddGeometryToPath(this.m_excludeClipPath, geometry as gtawc);
+			gtawf.AddGeometryToPath(this.m_excludeClipPath, geometry as DrawDataGdi);
 		}
 
 		internal void dycme(gtaqz mesh, Cull cull)
 		{
 		}
 
-		internal void dycmf(gtanv geometry, gtatg layout, bool clipBeforeExclude, int segmentIndex)
+		internal void dycmf(DrawData geometry, MultiSeriesCommonProperties layout, bool clipBeforeExclude, int segmentIndex)
 		{
-			gtawd segments = geometry as gtawd;
+			DrawDataMultiSeriesGdi segments = geometry as DrawDataMultiSeriesGdi;
 			if (segments == null)
 			{
 				return;
 			}
-			int count = layout.npyvu.Length;
+			int count = layout.Color.Length;
 			int first = 0;
 			int last = count - 1;
 			// A non-negative segment index draws only that segment; otherwise all segments are
@@ -4196,22 +4196,22 @@ namespace ElvaRo.WinForms.Charting
 				{
 					this.dycla(rectangleRD);
 				}
-				if (layout.npywk != null && layout.npywk[i] != null)
+				if (layout.ClipAreas != null && layout.ClipAreas[i] != null)
 				{
 					this.dycmc(layout.npywp);
-					this.dycka(layout.npywo as gtawc);
-					this.dyckf(layout.npywk[i] as gtawc);
+					this.dycka(layout.npywo as DrawDataGdi);
+					this.dyckf(layout.ClipAreas[i] as DrawDataGdi);
 					this.dycke();
 				}
 				if (!clipBeforeExclude)
 				{
 					this.dycla(rectangleRD);
 				}
-				this.dyckj(segments.apfoz[i], true);
+				this.dyckj(segments.m_aDD[i], true);
 			}
 		}
 
-		internal void dycmg(List<double[,]> dataList, List<ColorRD> colors, List<double[]> parameters, List<gtasm[]> kinds, List<RectangleRD> clipRects, List<gtanv> excludeGeometries, ColorRD dxsyc, gtanv includeGeometry, ref gtanv dxsye, bool clipBeforeExclude, int segmentIndex)
+		internal void dycmg(List<double[,]> dataList, List<ColorRD> colors, List<double[]> parameters, List<RectType[]> kinds, List<RectangleRD> clipRects, List<DrawData> excludeGeometries, ColorRD dxsyc, DrawData includeGeometry, ref DrawData dxsye, bool clipBeforeExclude, int segmentIndex)
 		{
 			if (dataList == null || dataList.Count < 1)
 			{
@@ -4252,14 +4252,14 @@ namespace ElvaRo.WinForms.Charting
 					double y1 = data[index, 1];
 					double x2 = data[index, 2];
 					double y2 = data[index, 3];
-					gtasm kind = kinds[i][index];
+					RectType kind = kinds[i][index];
 					float left;
 					float right;
 					float bottom;
 					float top;
 					switch (kind)
 					{
-					case gtasm.emjka:
+					case RectType.Low:
 						left = (float)((x1 - xMin) * xScale + xOffset);
 						right = (float)((x2 - xMin) * xScale + xOffset);
 						// The sign of the y scale tells whether y grows upwards or downwards, and
@@ -4275,7 +4275,7 @@ namespace ElvaRo.WinForms.Charting
 							top = bottom - minThickness;
 						}
 						break;
-					case gtasm.emjkb:
+					case RectType.High:
 						left = (float)((x1 - xMin) * xScale + xOffset);
 						right = (float)((x2 - xMin) * xScale + xOffset);
 						if (0.0 < yScale)
@@ -4342,8 +4342,8 @@ namespace ElvaRo.WinForms.Charting
 					if (excludeGeometries[i] != null)
 					{
 						this.dyckd();
-						this.dycka(includeGeometry as gtawc);
-						this.dyckf(excludeGeometries[i] as gtawc);
+						this.dycka(includeGeometry as DrawDataGdi);
+						this.dyckf(excludeGeometries[i] as DrawDataGdi);
 						this.dycke();
 					}
 					if (!clipBeforeExclude)
@@ -4359,42 +4359,42 @@ namespace ElvaRo.WinForms.Charting
 		/// Reuses the existing segment object when possible, and otherwise disposes the old target
 		/// before replacing it.
 		/// </summary>
-		internal void dycmh(ref gtanv target, double[][,] pointData, float[][][] sampleData, double[][][,] pointChunks, gtatg layout, gtazb mapping)
+		internal void dycmh(ref DrawData target, double[][,] pointData, float[][][] sampleData, double[][][,] pointChunks, MultiSeriesCommonProperties layout, gtazb mapping)
 		{
-			gtawd segments = target as gtawd;
+			DrawDataMultiSeriesGdi segments = target as DrawDataMultiSeriesGdi;
 			if (segments == null)
 			{
 				if (target != null)
 				{
 					target.Dispose();
 				}
-				segments = new gtawd(pointData, sampleData, pointChunks, layout);
+				segments = new DrawDataMultiSeriesGdi(pointData, sampleData, pointChunks, layout);
 				target = segments;
 			}
 			else
 			{
 				segments.upvrj(pointData, sampleData, pointChunks, layout);
 			}
-			int seriesCount = layout.npyvu.Length;
+			int seriesCount = layout.Color.Length;
 			if (layout.npywn)
 			{
 				float[] widths = new float[seriesCount];
 				for (int i = 0; i < seriesCount; i++)
 				{
-					widths[i] = layout.npyvv[i];
+					widths[i] = layout.LineWidth[i];
 				}
 				for (int j = 0; j < seriesCount; j++)
 				{
-					gtawc line = new gtawc(gtawc.gfqyr.gmqvm);
+					DrawDataGdi line = new DrawDataGdi(DrawDataGdi.DDType.gmqvm);
 					if (sampleData[j] != null)
 					{
-						PointFloat[] samplePoints = new PointFloat[layout.npyvz[j]];
+						PointFloat[] samplePoints = new PointFloat[layout.PointCount[j]];
 						int pointIndex = 0;
-						int chunkIndex = layout.npywd[j];
+						int chunkIndex = layout.AllStartIndex[j];
 						int chunkCapacity = sampleData[j].GetLength(0);
 						// Chunks are read as a ring starting at the given chunk index; the loop
 						// stops at the first missing chunk.
-						int chunkCount = gtaoj.euyjx(chunkIndex, layout.npywf[j], chunkCapacity);
+						int chunkCount = Tools.CalculateCountBetweenIndexes(chunkIndex, layout.NewEndIndex[j], chunkCapacity);
 						double firstTimeStamp = this.m_chart.m_viewXY.m_listSampleDataBlockSeries[j].m_dFirstSampleTimeStamp;
 						double samplingFrequency = this.m_chart.m_viewXY.m_listSampleDataBlockSeries[j].m_dSamplingFrequency;
 						for (int k = 0; k < chunkCount; k++)
@@ -4422,7 +4422,7 @@ namespace ElvaRo.WinForms.Charting
 					}
 					else if (pointData[j] != null)
 					{
-						int pointCount = layout.npywl[j] / 2;
+						int pointCount = layout.RenderCount[j] / 2;
 						PointDouble2D[] dataPoints = new PointDouble2D[pointCount];
 						for (int m = 0; m < pointCount; m++)
 						{
@@ -4433,11 +4433,11 @@ namespace ElvaRo.WinForms.Charting
 					}
 					else if (pointChunks[j] != null)
 					{
-						PointDouble2D[] dataPoints = new PointDouble2D[layout.npyvz[j]];
+						PointDouble2D[] dataPoints = new PointDouble2D[layout.PointCount[j]];
 						int pointIndex = 0;
-						int chunkIndex = layout.npywd[j];
+						int chunkIndex = layout.AllStartIndex[j];
 						int chunkCapacity = pointChunks[j].GetLength(0);
-						int chunkCount = gtaoj.euyjx(chunkIndex, layout.npywf[j], chunkCapacity);
+						int chunkCount = Tools.CalculateCountBetweenIndexes(chunkIndex, layout.NewEndIndex[j], chunkCapacity);
 						for (int n = 0; n < chunkCount; n++)
 						{
 							if (pointChunks[j][n] == null)
@@ -4465,7 +4465,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 		}
 
-		private void SetSampleSeriesLine(gtatg layout, gtazb mapping, gtawd segments, int seriesCount, int seriesIndex, gtawc line, PointFloat[] samplePoints)
+		private void SetSampleSeriesLine(MultiSeriesCommonProperties layout, gtazb mapping, DrawDataMultiSeriesGdi segments, int seriesCount, int seriesIndex, DrawDataGdi line, PointFloat[] samplePoints)
 		{
 			float segmentTop = mapping.aobcc[seriesIndex];
 			float segmentHeight = mapping.aobcd[seriesIndex];
@@ -4473,7 +4473,7 @@ namespace ElvaRo.WinForms.Charting
 			ColorRD[] colors = new ColorRD[screenPoints.Length];
 			for (int i = 0; i < seriesCount; i++)
 			{
-				colors[i] = layout.npyvu[seriesIndex];
+				colors[i] = layout.Color[seriesIndex];
 			}
 			// Clamping keeps the line inside its segment band instead of letting it cross into
 			// other segments.
@@ -4492,13 +4492,13 @@ namespace ElvaRo.WinForms.Charting
 					}
 				}
 			}
-			line.bdssn(screenPoints);
-			line.apfoo = new Pen(Color.FromArgb(layout.npyvu[seriesIndex].Color), (float)layout.npyvv[seriesIndex]);
-			line.apfoo.LineJoin = LineJoin.Round;
-			segments.apfoz[seriesIndex] = line;
+			line.AddPoints(screenPoints);
+			line.m_pen = new Pen(Color.FromArgb(layout.Color[seriesIndex].Color), (float)layout.LineWidth[seriesIndex]);
+			line.m_pen.LineJoin = LineJoin.Round;
+			segments.m_aDD[seriesIndex] = line;
 		}
 
-		private void SetPointSeriesLine(gtatg layout, gtazb mapping, gtawd segments, int seriesCount, int seriesIndex, gtawc line, PointDouble2D[] dataPoints)
+		private void SetPointSeriesLine(MultiSeriesCommonProperties layout, gtazb mapping, DrawDataMultiSeriesGdi segments, int seriesCount, int seriesIndex, DrawDataGdi line, PointDouble2D[] dataPoints)
 		{
 			float segmentTop = mapping.aobcc[seriesIndex];
 			float segmentHeight = mapping.aobcd[seriesIndex];
@@ -4507,7 +4507,7 @@ namespace ElvaRo.WinForms.Charting
 			ColorRD[] colors = new ColorRD[screenPoints.Length];
 			for (int i = 0; i < seriesCount; i++)
 			{
-				colors[i] = layout.npyvu[seriesIndex];
+				colors[i] = layout.Color[seriesIndex];
 			}
 			if (mapping.aobci[seriesIndex] == LimitYToSegment.ClampToSegment)
 			{
@@ -4524,10 +4524,10 @@ namespace ElvaRo.WinForms.Charting
 					}
 				}
 			}
-			line.bdssn(screenPoints);
-			line.apfoo = new Pen(Color.FromArgb(layout.npyvu[seriesIndex].Color), (float)layout.npyvv[seriesIndex]);
-			line.apfoo.LineJoin = LineJoin.Round;
-			segments.apfoz[seriesIndex] = line;
+			line.AddPoints(screenPoints);
+			line.m_pen = new Pen(Color.FromArgb(layout.Color[seriesIndex].Color), (float)layout.LineWidth[seriesIndex]);
+			line.m_pen.LineJoin = LineJoin.Round;
+			segments.m_aDD[seriesIndex] = line;
 		}
 
 		internal void dycmk(gtato font)
@@ -4550,88 +4550,88 @@ namespace ElvaRo.WinForms.Charting
 			}
 		}
 
-		private static void SetHollowSidebandShape(PointFloatRD[] points, gtayz shape, gtawc geometry)
+		private static void SetHollowSidebandShape(PointFloatRD[] points, MarkerSymbolData shape, DrawDataGdi geometry)
 		{
-			geometry.apfop = new SolidBrush(gtawl.cwndr(shape.ifikk));
-			geometry.apfoo = new Pen(gtawl.cwndr(shape.ifikk));
-			geometry.apfon = gtawc.gfqyr.gmqvl;
+			geometry.m_brush = new SolidBrush(gtawl.cwndr(shape.ifikk));
+			geometry.m_pen = new Pen(gtawl.cwndr(shape.ifikk));
+			geometry.m_ddType = DrawDataGdi.DDType.LineList;
 			SharpDX.Vector2[] outline;
 			bool[] visible;
-			RenderingEngineBase.hnqeo((float)shape.ifiki, (float)shape.ifikj, (float)shape.ifikq, out outline, out visible);
+			RenderingEngineBase.hnqeo((float)shape.m_dWidth, (float)shape.m_dHeight, (float)shape.m_dAngle, out outline, out visible);
 			PointFloatRD[] vertices = gtawf.OffsetShapePoints(points, outline, visible);
-			geometry.bdssn(vertices);
+			geometry.AddPoints(vertices);
 		}
 
-		private static void SetHollowActiveSidebandShape(PointFloatRD[] points, gtayz shape, gtawc geometry)
+		private static void SetHollowActiveSidebandShape(PointFloatRD[] points, MarkerSymbolData shape, DrawDataGdi geometry)
 		{
-			geometry.apfop = new SolidBrush(gtawl.cwndr(shape.ifikk));
-			geometry.apfoo = new Pen(gtawl.cwndr(shape.ifikk));
-			geometry.apfon = gtawc.gfqyr.gmqvl;
+			geometry.m_brush = new SolidBrush(gtawl.cwndr(shape.ifikk));
+			geometry.m_pen = new Pen(gtawl.cwndr(shape.ifikk));
+			geometry.m_ddType = DrawDataGdi.DDType.LineList;
 			SharpDX.Vector2[] outline;
 			bool[] visible;
-			RenderingEngineBase.hnqep((float)shape.ifiki, (float)shape.ifikj, (float)shape.ifikq, out outline, out visible);
+			RenderingEngineBase.hnqep((float)shape.m_dWidth, (float)shape.m_dHeight, (float)shape.m_dAngle, out outline, out visible);
 			PointFloatRD[] vertices = gtawf.OffsetShapePoints(points, outline, visible);
-			geometry.bdssn(vertices);
+			geometry.AddPoints(vertices);
 		}
 
-		private void SetHollowHarmonicShape(PointFloatRD[] points, gtayz shape, gtawc geometry)
+		private void SetHollowHarmonicShape(PointFloatRD[] points, MarkerSymbolData shape, DrawDataGdi geometry)
 		{
-			geometry.apfop = new SolidBrush(gtawl.cwndr(shape.ifikk));
-			geometry.apfoo = new Pen(gtawl.cwndr(shape.ifikk));
-			geometry.apfon = gtawc.gfqyr.gmqvl;
+			geometry.m_brush = new SolidBrush(gtawl.cwndr(shape.ifikk));
+			geometry.m_pen = new Pen(gtawl.cwndr(shape.ifikk));
+			geometry.m_ddType = DrawDataGdi.DDType.LineList;
 			SharpDX.Vector2[] outline;
 			bool[] visible;
-			RenderingEngineBase.hnqen((float)shape.ifiki, (float)shape.ifikj, (float)shape.ifikq, out outline, out visible);
+			RenderingEngineBase.hnqen((float)shape.m_dWidth, (float)shape.m_dHeight, (float)shape.m_dAngle, out outline, out visible);
 			PointFloatRD[] vertices = gtawf.OffsetShapePoints(points, outline, visible);
-			geometry.bdssn(vertices.ToArray<PointFloatRD>());
+			geometry.AddPoints(vertices.ToArray<PointFloatRD>());
 		}
 
-		private static void SetHollowBasicShape(PointFloatRD[] points, gtayz shape, gtawc geometry)
+		private static void SetHollowBasicShape(PointFloatRD[] points, MarkerSymbolData shape, DrawDataGdi geometry)
 		{
-			geometry.apfop = new SolidBrush(gtawl.cwndr(shape.ifikk));
-			geometry.apfoo = new Pen(gtawl.cwndr(shape.ifikk));
-			geometry.apfon = gtawc.gfqyr.gmqvl;
+			geometry.m_brush = new SolidBrush(gtawl.cwndr(shape.ifikk));
+			geometry.m_pen = new Pen(gtawl.cwndr(shape.ifikk));
+			geometry.m_ddType = DrawDataGdi.DDType.LineList;
 			SharpDX.Vector2[] outline;
 			bool[] visible;
-			RenderingEngineBase.hnqej((float)shape.ifiki, (float)shape.ifikj, (float)shape.ifikq, out outline, out visible);
+			RenderingEngineBase.hnqej((float)shape.m_dWidth, (float)shape.m_dHeight, (float)shape.m_dAngle, out outline, out visible);
 			PointFloatRD[] vertices = gtawf.OffsetShapePoints(points, outline, visible);
-			geometry.bdssn(vertices);
+			geometry.AddPoints(vertices);
 		}
 
-		private static void SetHollowTailedShape(PointFloatRD[] points, gtayz shape, gtawc geometry)
+		private static void SetHollowTailedShape(PointFloatRD[] points, MarkerSymbolData shape, DrawDataGdi geometry)
 		{
-			geometry.apfop = new SolidBrush(gtawl.cwndr(shape.ifikk));
-			geometry.apfoo = new Pen(gtawl.cwndr(shape.ifikk));
-			geometry.apfon = gtawc.gfqyr.gmqvl;
+			geometry.m_brush = new SolidBrush(gtawl.cwndr(shape.ifikk));
+			geometry.m_pen = new Pen(gtawl.cwndr(shape.ifikk));
+			geometry.m_ddType = DrawDataGdi.DDType.LineList;
 			SharpDX.Vector2[] outline;
 			bool[] visible;
-			RenderingEngineBase.hnqel((float)shape.ifiki, (float)shape.ifikj, (float)shape.ifikq, out outline, out visible);
+			RenderingEngineBase.hnqel((float)shape.m_dWidth, (float)shape.m_dHeight, (float)shape.m_dAngle, out outline, out visible);
 			PointFloatRD[] vertices = gtawf.OffsetShapePoints(points, outline, visible);
-			geometry.bdssn(vertices);
+			geometry.AddPoints(vertices);
 		}
 
-		private static void SetHollowTailedActiveShape(PointFloatRD[] points, gtayz shape, gtawc geometry)
+		private static void SetHollowTailedActiveShape(PointFloatRD[] points, MarkerSymbolData shape, DrawDataGdi geometry)
 		{
-			geometry.apfop = new SolidBrush(gtawl.cwndr(shape.ifikk));
-			geometry.apfoo = new Pen(gtawl.cwndr(shape.ifikk));
-			geometry.apfon = gtawc.gfqyr.gmqvl;
+			geometry.m_brush = new SolidBrush(gtawl.cwndr(shape.ifikk));
+			geometry.m_pen = new Pen(gtawl.cwndr(shape.ifikk));
+			geometry.m_ddType = DrawDataGdi.DDType.LineList;
 			SharpDX.Vector2[] outline;
 			bool[] visible;
-			RenderingEngineBase.hnqem((float)shape.ifiki, (float)shape.ifikj, (float)shape.ifikq, out outline, out visible);
+			RenderingEngineBase.hnqem((float)shape.m_dWidth, (float)shape.m_dHeight, (float)shape.m_dAngle, out outline, out visible);
 			PointFloatRD[] vertices = gtawf.OffsetShapePoints(points, outline, visible);
-			geometry.bdssn(vertices);
+			geometry.AddPoints(vertices);
 		}
 
-		private static void SetHollowBasicActiveShape(PointFloatRD[] points, gtayz shape, gtawc geometry)
+		private static void SetHollowBasicActiveShape(PointFloatRD[] points, MarkerSymbolData shape, DrawDataGdi geometry)
 		{
-			geometry.apfop = new SolidBrush(gtawl.cwndr(shape.ifikk));
-			geometry.apfoo = new Pen(gtawl.cwndr(shape.ifikk));
-			geometry.apfon = gtawc.gfqyr.gmqvl;
+			geometry.m_brush = new SolidBrush(gtawl.cwndr(shape.ifikk));
+			geometry.m_pen = new Pen(gtawl.cwndr(shape.ifikk));
+			geometry.m_ddType = DrawDataGdi.DDType.LineList;
 			SharpDX.Vector2[] outline;
 			bool[] visible;
-			RenderingEngineBase.hnqek((float)shape.ifiki, (float)shape.ifikj, (float)shape.ifikq, out outline, out visible);
+			RenderingEngineBase.hnqek((float)shape.m_dWidth, (float)shape.m_dHeight, (float)shape.m_dAngle, out outline, out visible);
 			PointFloatRD[] vertices = gtawf.OffsetShapePoints(points, outline, visible);
-			geometry.bdssn(vertices);
+			geometry.AddPoints(vertices);
 		}
 
 		private static PointFloatRD[] OffsetShapePoints(PointFloatRD[] points, SharpDX.Vector2[] outline, bool[] visible)

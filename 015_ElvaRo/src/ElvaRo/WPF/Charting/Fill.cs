@@ -180,9 +180,9 @@ namespace ElvaRo.WPF.Charting
 		
 
 		#region InternalIndexed
-		internal override bool InvokeChangedNodeEvent(IChartNodeInt owner)
+		internal override bool SetNewParent(IChartNodeInt owner)
 		{
-			bool returnValue = base.InvokeChangedNodeEvent(owner);
+			bool returnValue = base.SetNewParent(owner);
 			// Restores a missing bitmap fill, so later code can rely on it not being null.
 			if (null == m_bitmapFill) 
 			{

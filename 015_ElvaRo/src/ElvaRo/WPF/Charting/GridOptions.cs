@@ -87,14 +87,14 @@ namespace ElvaRo.WPF.Charting
         /// When the owner is an AxisPolarBase, its mgi flag is set before the change is forwarded.
         /// The change is forwarded with this object as sender, whoever raised it.
         /// </summary>
-        internal override void DependencyChanged(object sender, object e, uint change_type, string additionalData)
+        internal override void OnPropertyChanged(object sender, object e, uint change_type, string additionalData)
         {
             if (m_ownerNode != null && m_ownerNode is ElvaRo.WPF.Charting.Axes.AxisPolarBase)
             {
                 (m_ownerNode as ElvaRo.WPF.Charting.Axes.AxisPolarBase).mgi = true;
             }
 
-            base.DependencyChanged(this, e, change_type, additionalData);
+            base.OnPropertyChanged(this, e, change_type, additionalData);
         }
         #endregion
 

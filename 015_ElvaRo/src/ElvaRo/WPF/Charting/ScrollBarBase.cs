@@ -1956,7 +1956,7 @@ namespace ElvaRo.WPF.Charting
             return changed;
         }
 
-        internal override void muegl(object sender, object source, uint flags, string propertyName)
+        internal override void OnPropertyChanged(object sender, object source, uint flags, string propertyName)
         {
             // Notifications from the border, button options, thumb options, focus line style and
             // offset get flag 512 added. All notifications go on with this bar as sender.
@@ -1966,7 +1966,7 @@ namespace ElvaRo.WPF.Charting
                 sender == m_lineStyle ||
                 sender == m_offset)
                 flags |= 512;
-            base.muegl(this, source, flags, propertyName);
+            base.OnPropertyChanged(this, source, flags, propertyName);
         }
 
         #endregion

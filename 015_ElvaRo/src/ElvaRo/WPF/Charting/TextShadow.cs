@@ -185,9 +185,9 @@ namespace ElvaRo.WPF.Charting
 			SetContrastColor(m_contrastColorUI);
 		}
 
-		internal override bool OnAddToOwner(IChartNodeInt owner)
+		internal override bool SetNewParent(IChartNodeInt owner)
 		{
-			bool bChanged = base.OnAddToOwner(owner);
+			bool bChanged = base.SetNewParent(owner);
 			if ((object)m_offset != null)
 			{
 				// The offset is re-attached together with the shadow, and the changed flags are

@@ -8,6 +8,7 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
     using ElvaRo;
     using ElvaRo.WPF.BindableCharting.Views;
     using ElvaRo.RenderingEngine;
+    using IDDContainer = ElvaRo.WPF.BindableCharting.IDDContainer;
     using ElvaRo.RenderingDefinitions;
     using ElvaRo.WPF.BindableCharting.TypeConverters;
     using ElvaRo.WPF.BindableCharting.Annotations;

@@ -184,7 +184,7 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
         /// Returns true early when the chart has no polar view, so the caller still counts the
         /// owner update as applied even though no axis can be resolved.
         /// </summary>
-        internal override bool UpdateOwner(IChartNodeInt owner)
+        internal override bool SetSubNodeOwners(IChartNodeInt owner)
         {
             if (IsDisposed)
             {
@@ -192,7 +192,7 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
             }
             // The base call must come first because OwnerChart, used below, depends on the owner
             // being set.
-            bool result = base.UpdateOwner(owner);
+            bool result = base.SetSubNodeOwners(owner);
             bool bAxisAssigned = false;
             if (OwnerChart.m_viewPolar == null || OwnerChart.m_viewPolar.m_listAxesPolar == null)
             {
@@ -218,7 +218,7 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
             {
                 // The target point is re-parented so its change notifications reach this
                 // annotation.
-                result |= m_pnTargetAxisValues.UpdateOwner(this);
+                result |= m_pnTargetAxisValues.SetSubNodeOwners(this);
             }
             return result;
         }
@@ -304,7 +304,7 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
             m_locationAxisValues = value;
             if (m_locationAxisValues != null)
             {
-                m_locationAxisValues.UpdateOwner(this);
+                m_locationAxisValues.SetSubNodeOwners(this);
             }
             else
             {
@@ -324,7 +324,7 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
             m_pnTargetAxisValues = value;
             if (m_pnTargetAxisValues != null)
             {
-                m_pnTargetAxisValues.UpdateOwner(this);
+                m_pnTargetAxisValues.SetSubNodeOwners(this);
             }
             else
             {

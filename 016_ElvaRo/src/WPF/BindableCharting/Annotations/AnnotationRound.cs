@@ -278,9 +278,9 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
             NotifyChange(this, this, iChange, "");
         }
 
-        internal override bool UpdateOwner(IChartNodeInt owner)
+        internal override bool SetSubNodeOwners(IChartNodeInt owner)
         {
-            return base.UpdateOwner(owner);
+            return base.SetSubNodeOwners(owner);
         }
 
         internal static void OnChange_Sizing(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs e)

@@ -103,7 +103,7 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
 
         #region offset
                 
-        internal override bool LinkParent(IChartNodeInt sender)
+        internal override bool SetSubNodeOwners(IChartNodeInt sender)
         {
             if (m_isBatchUpdating)
             {
@@ -112,7 +112,7 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
                 return false;//ignore parental events of Batching.
             }
 
-            bool changed = base.LinkParent(sender);
+            bool changed = base.SetSubNodeOwners(sender);
 
             // Resolves the axis lazily for annotations created without one, so the coordinate
             // conversions have something to use.
@@ -124,7 +124,7 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
             // Non-short-circuit OR, so the target point is always re-linked even when the base
             // call already reported a change.
             return (changed 
-                |m_pnTargetAxisValues.LinkParent(this)
+                |m_pnTargetAxisValues.SetSubNodeOwners(this)
                 );
         }
 
@@ -221,7 +221,7 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
 
             if (m_locationAxisValues != null)
             {
-                m_locationAxisValues.LinkParent(this);//Override parental event linkage for more spot control management
+                m_locationAxisValues.SetSubNodeOwners(this);//Override parental event linkage for more spot control management
             }
             else
             {
@@ -244,7 +244,7 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
 
             if (m_pnTargetAxisValues != null)
             {
-                m_pnTargetAxisValues.LinkParent(this);//Override parental event linkage for more spot control management
+                m_pnTargetAxisValues.SetSubNodeOwners(this);//Override parental event linkage for more spot control management
             }
             else
             {

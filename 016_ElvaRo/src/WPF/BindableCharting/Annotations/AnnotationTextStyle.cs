@@ -33,7 +33,7 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
             {
                 m_ifontRef = value;
                 // Each assigned font is linked to this style as its parent.
-                if (m_ifontRef != null) m_ifontRef.LinkParent(this);
+                if (m_ifontRef != null) m_ifontRef.SetSubNodeOwners(this);
             }
         }
         [NonSerialized]
@@ -179,7 +179,7 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
             m_shadow = shadow;
             if (m_shadow != null)
             {
-                m_shadow.LinkParent(this);//Override parental event linkage for more spot control management
+                m_shadow.SetSubNodeOwners(this);//Override parental event linkage for more spot control management
             }
             else
             {
@@ -214,12 +214,12 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
         /// </summary>
         /// <param name="parent">Parent object that caused event.</param>
         /// <returns>TRUE if anything has changed.</returns>
-        internal override bool LinkParent(IChartNodeInt parent)
+        internal override bool SetSubNodeOwners(IChartNodeInt parent)
         {
-            bool changed = base.LinkParent(parent);
+            bool changed = base.SetSubNodeOwners(parent);
 
             // Re-links the owned shadow whenever this style is linked.
-            if (m_shadow != null) changed |= m_shadow.LinkParent(this);
+            if (m_shadow != null) changed |= m_shadow.SetSubNodeOwners(this);
 
             return changed;
         }
@@ -265,7 +265,7 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
             {
                 // Adopts a current font that has no owner, even when the value itself is
                 // unchanged.
-                if (AddThis.FontRef.Owner == null) AddThis.FontRef.LinkParent(AddThis);
+                if (AddThis.FontRef.Owner == null) AddThis.FontRef.SetSubNodeOwners(AddThis);
             }
 
             // A null new value is not short-circuited, so clearing the font still updates the
@@ -276,7 +276,7 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
             }
 
             // The new font is linked here; the old one is neither disposed nor unlinked.
-            if (newValue != null) newValue.LinkParent(AddThis);
+            if (newValue != null) newValue.SetSubNodeOwners(AddThis);
             AddThis.FontRef = newValue;
             AddThis.m_fontIndexer = ChartUtils.ToFontIndexer(AddThis.FontRef);
             AddThis.NotifyChanged(0, null);

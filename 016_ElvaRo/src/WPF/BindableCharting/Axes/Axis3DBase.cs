@@ -562,7 +562,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 			m_title = title;
 			if (m_title != null)
 			{
-				m_title.muegn(this);
+				m_title.SetSubNodeOwners(this);
 			}
 		}
 
@@ -571,7 +571,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 			m_units = units;
 			if (m_units != null)
 			{
-				m_units.muegn(this);
+				m_units.SetSubNodeOwners(this);
 			}
 		}
 
@@ -584,7 +584,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 			m_material = material;
 			if (m_material != null)
 			{
-				m_material.muegn(this);
+				m_material.SetSubNodeOwners(this);
 				return;
 			}
 			CreateMaterial();
@@ -595,7 +595,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 			m_axisDragNib = dragNib;
 			if (m_axisDragNib != null)
 			{
-				m_axisDragNib.muegn(this);
+				m_axisDragNib.SetSubNodeOwners(this);
 				return;
 			}
 			CreateDragNib();
@@ -1653,29 +1653,29 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             return -1;
         }
 
-        internal override bool muegn(IChartNodeInt owner)
+        internal override bool SetSubNodeOwners(IChartNodeInt owner)
         {
-            bool flag = base.muegn(owner);
+            bool flag = base.SetSubNodeOwners(owner);
             if (m_drawItems == null)
             {
                 m_drawItems = new List<jjkoa>();
             }
             if (m_material != null)
             {
-                flag |= m_material.muegn(this);
+                flag |= m_material.SetSubNodeOwners(this);
             }
 
             if (m_title != null)
             {
-                flag |= m_title.muegn(this);
+                flag |= m_title.SetSubNodeOwners(this);
             }
             if (m_units != null)
             {
-                flag |= m_units.muegn(this);
+                flag |= m_units.SetSubNodeOwners(this);
             }
             if (m_axisDragNib != null)
             {
-                flag |= m_axisDragNib.muegn(this);
+                flag |= m_axisDragNib.SetSubNodeOwners(this);
             }
             return flag;
         }
@@ -1684,10 +1684,10 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 		/// Any child property change frees the draw data before it is passed upward, so the next
 		/// render rebuilds it.
 		/// </summary>
-		internal override void muegl(object sender, object item, uint reason, string propertyName)
+		internal override void ChildPropertyChanged(object sender, object item, uint reason, string propertyName)
 		{
 			FreeDrawData();
-			base.muegl(this, item, reason, propertyName);
+			base.ChildPropertyChanged(this, item, reason, propertyName);
 		}
 
         static Axis3DBase()

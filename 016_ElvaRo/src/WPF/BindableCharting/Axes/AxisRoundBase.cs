@@ -1289,12 +1289,12 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 		/// <summary>
 		/// Assigns the parent node of the axis.
 		/// </summary>
-		internal override bool SetParentNode(IChartNodeInt sender)
+		internal override bool SetSubNodeOwners(IChartNodeInt sender)
 		{
 			// The owner chart is captured before the base call, so a change of chart can be
 			// detected and all geometry invalidated.
 			LightningChart chart = OwnerChart;
-			bool updatedAnything = base.SetParentNode(sender);
+			bool updatedAnything = base.SetSubNodeOwners(sender);
 			bool bInvalidateAll = chart != OwnerChart;
 
 			if (sender != null)
@@ -1436,7 +1436,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 				return;
 			}
 			m_gridOptionsAngular = gridAngular;
-			m_gridOptionsAngular?.SetParentNode(this);
+			m_gridOptionsAngular?.SetSubNodeOwners(this);
 		}
 		/// <summary>
 		/// The previous title is disposed only when a different object replaces it.
@@ -1448,7 +1448,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 				m_title.Dispose();
 			}
 			m_title = title;
-			m_title?.SetParentNode(this);
+			m_title?.SetSubNodeOwners(this);
 		}
 		private void SetUnits(RoundAxisTitle units)
 		{
@@ -1457,7 +1457,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 				m_units.Dispose();
 			}
 			m_units = units;
-			m_units?.SetParentNode(this);
+			m_units?.SetSubNodeOwners(this);
 		}
 		/// <summary>
 		/// Returns whether anything changed, so callers can skip notifying. The view re-arranges
@@ -1488,7 +1488,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 			m_scaleNib = nib;
 			if (m_scaleNib != null)
 			{
-				m_scaleNib.SetParentNode(this);
+				m_scaleNib.SetSubNodeOwners(this);
 			}
 			else
 			{
@@ -1658,7 +1658,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 		/// <summary>
 		/// Calls the base class's content change handler and invalidates the angular grid
 		/// </summary>
-		internal override void ContentChangedHandler(object sender, object args, uint flags, string propName)
+		internal override void ChildPropertyChanged(object sender, object args, uint flags, string propName)
 		{
 			// Tick-style changes add flag 2u before forwarding.
 			if (args is AxisTickStyle)
@@ -1677,7 +1677,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 				m_vertexBufferAngularGrid = null;
 			}
 			// Forwarded with this axis as the sender, not the original child.
-			base.ContentChangedHandler(this, args, flags, propName);
+			base.ChildPropertyChanged(this, args, flags, propName);
 		}
 
 		[global::System.ComponentModel.DescriptionAttribute("Event to format angle as a custom string.")]

@@ -317,7 +317,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 			m_triggering = triggering;
 			if (m_triggering != null)
 			{
-				m_triggering.muegn(this);
+				m_triggering.SetSubNodeOwners(this);
 			}
 			else
 			{
@@ -335,7 +335,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 			m_title = title;
 			if (m_title != null)
 			{
-				m_title.muegn(this);
+				m_title.SetSubNodeOwners(this);
 			}
 		}
 
@@ -349,7 +349,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 			m_units = units;
 			if (m_units != null)
 			{
-				m_units.muegn(this);
+				m_units.SetSubNodeOwners(this);
 			}
 		}
 
@@ -2308,7 +2308,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 
 			if (m_labelsFontRef.mtucu == null)
 			{
-				m_labelsFontRef.muegn(this);
+				m_labelsFontRef.SetSubNodeOwners(this);
 			}
 
 			global::jjkol labelsFont = m_labelsFont;
@@ -2716,22 +2716,22 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 			return "AxisX";
 		}
 
-		internal override bool muegn(IChartNodeInt owner)
+		internal override bool SetSubNodeOwners(IChartNodeInt owner)
 		{
-			bool flag = base.muegn(owner);
+			bool flag = base.SetSubNodeOwners(owner);
 			if (m_title != null)
 			{
-				flag |= m_title.muegn(this);
+				flag |= m_title.SetSubNodeOwners(this);
 			}
 
 			if (m_units != null)
 			{
-				flag |= m_units.muegn(this);
+				flag |= m_units.SetSubNodeOwners(this);
 			}
 
 			if (m_triggering != null)
 			{
-				flag |= m_triggering.muegn(this);
+				flag |= m_triggering.SetSubNodeOwners(this);
 			}
 
 			if (muddg != null && muddg.Count > 0)
@@ -2740,7 +2740,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 				{
 					if (scaleBreak != null)
 					{
-						flag |= scaleBreak.muegn(this);
+						flag |= scaleBreak.SetSubNodeOwners(this);
 					}
 				}
 			}
@@ -2948,7 +2948,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 			{
 				foreach (ScaleBreak scaleBreak in muddg)
 				{
-					scaleBreak?.muegn(this);
+					scaleBreak?.SetSubNodeOwners(this);
 				}
 			}
 
@@ -3377,7 +3377,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 					ScaleBreak obj = m_listScaleBreaksFromUser[i];
 					if (obj != null)
 					{
-						obj.muegn(this);
+						obj.SetSubNodeOwners(this);
 					}
 
 					// A user break is used only when it is enabled, has Begin < End and a positive
@@ -4565,7 +4565,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 			AxisXTitle axisXTitle = (AxisXTitle)e.NewValue;
 			if (axisX.m_title == axisXTitle && axisXTitle != null)
 			{
-				axisX.m_title.muegn(axisX.m_title);
+				axisX.m_title.SetSubNodeOwners(axisX.m_title);
 				return;
 			}
 
@@ -4579,7 +4579,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 			AxisXTitle axisXTitle = (AxisXTitle)e.NewValue;
 			if (axisX.m_units == axisXTitle && axisXTitle != null)
 			{
-				axisX.m_units.muegn(axisX.m_units);
+				axisX.m_units.SetSubNodeOwners(axisX.m_units);
 				return;
 			}
 
@@ -4626,7 +4626,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 				scaleBreaksCollection.muego();
 				foreach (ScaleBreak item in scaleBreaksCollection)
 				{
-					item.muegn(axisX);
+					item.SetSubNodeOwners(axisX);
 				}
 			}
 

@@ -243,11 +243,11 @@ namespace ElvaRo.WPF.BindableCharting.DataCursor
         /// <summary>
         /// Updates data series and data cursor visual properties. This method is called automatically by UpdateChartVisualProperties when needed.
         /// </summary>
-        internal override bool anglb(IChartNodeInt node)
+        internal override bool SetSubNodeOwners(IChartNodeInt node)
         {
             bool flag = false;
 
-            flag |= base.anglb(node);
+            flag |= base.SetSubNodeOwners(node);
 
             // The view is looked up again on every update, because the owner can change after
             // construction.
@@ -255,17 +255,17 @@ namespace ElvaRo.WPF.BindableCharting.DataCursor
 
             if (m_results != null)
             {
-                flag |= m_results.anglb(this);
+                flag |= m_results.SetSubNodeOwners(this);
             }
 
             if (m_trackingPointStyle != null)
             {
-                flag |= m_trackingPointStyle.anglb(this);
+                flag |= m_trackingPointStyle.SetSubNodeOwners(this);
             }
 
             if (m_axisTickGrid != null)
             {
-                flag |= m_axisTickGrid.anglb(this);
+                flag |= m_axisTickGrid.SetSubNodeOwners(this);
             }
 
             return flag;
@@ -786,7 +786,7 @@ namespace ElvaRo.WPF.BindableCharting.DataCursor
             PointDouble3D cursorValue = m_cursorData.amzrl;
             // The tick grid's view is refreshed before Reset. Reset clears every cached point so
             // that points from the previous cursor value are not reused.
-            m_axisTickGrid.anglb(this);
+            m_axisTickGrid.SetSubNodeOwners(this);
             m_axisTickGrid.Reset(cursorValue, m_dAxisIndicatorLength, m_dAxisIndicatorWidth);
             AxisX3D axisX;
             AxisY3D axisY;
@@ -1263,7 +1263,7 @@ namespace ElvaRo.WPF.BindableCharting.DataCursor
 
         #region handling of style notifications
 
-        internal override void angla(object sender, object source, uint flags, string propertyName)
+        internal override void ChildPropertyChanged(object sender, object source, uint flags, string propertyName)
         {
             // A change in the line style drops the cached haircross draw data. angpf then rebuilds
             // it with the new width, pattern and color.
@@ -1273,7 +1273,7 @@ namespace ElvaRo.WPF.BindableCharting.DataCursor
                 anena = null;
             }
             // The cursor itself is passed on as the sender, whatever the original sender was.
-            base.angla(this, source, flags, propertyName);
+            base.ChildPropertyChanged(this, source, flags, propertyName);
         }
         #endregion
 
@@ -1339,9 +1339,9 @@ namespace ElvaRo.WPF.BindableCharting.DataCursor
                 m_pointCalculated = new bool[count];
             }
 
-            internal override bool anglb(IChartNodeInt node)
+            internal override bool SetSubNodeOwners(IChartNodeInt node)
             {
-                bool result = base.anglb(node);
+                bool result = base.SetSubNodeOwners(node);
                 SetView(((ChartNode)amynb as DataCursor3D).amynb as View3D);
                 return result;
             }

@@ -102,13 +102,13 @@ namespace ElvaRo.WPF.BindableCharting.DataCursor
             dataCursor.InvalidateView(0u, null);
         }
 
-        internal override bool CreateView(IChartNodeInt view)
+        internal override bool SetSubNodeOwners(IChartNodeInt view)
         {
-            bool changed = base.CreateView(view);
+            bool changed = base.SetSubNodeOwners(view);
 
             m_viewXY = view as ViewXY;
             if (m_results != null) {
-                changed |= m_results.CreateView(this);
+                changed |= m_results.SetSubNodeOwners(this);
             }
             return changed;
         }

@@ -290,7 +290,7 @@ namespace ElvaRo.WPF.BindableCharting.EventMarkers
 			m_bitmapFill = bitmapFill;
 			if (m_bitmapFill != null)
 			{
-				m_bitmapFill.anglb(this);
+				m_bitmapFill.SetSubNodeOwners(this);
 				return;
 			}
 			CreateBitmapFill();
@@ -308,12 +308,12 @@ namespace ElvaRo.WPF.BindableCharting.EventMarkers
 			amyxs = tasnc.amwga(m_colorGradientUI);
 		}
 
-		internal override bool anglb(IChartNodeInt owner)
+		internal override bool SetSubNodeOwners(IChartNodeInt owner)
 		{
-			bool changed = base.anglb(owner);
+			bool changed = base.SetSubNodeOwners(owner);
 			if (m_bitmapFill != null)
 			{
-				changed |= m_bitmapFill.anglb(this);
+				changed |= m_bitmapFill.SetSubNodeOwners(this);
 			}
 			return changed;
 		}

@@ -414,7 +414,7 @@ namespace ElvaRo.WPF.BindableCharting.Maps
 
 			this.m_cityOptions = options;
 			// The new options are attached to this map so their changes notify it.
-			if(this.m_cityOptions != null) this.m_cityOptions.rjxjy(this);
+			if(this.m_cityOptions != null) this.m_cityOptions.SetSubNodeOwners(this);
 			else CreateDefaultCityOptions();
 		}
 
@@ -428,7 +428,7 @@ namespace ElvaRo.WPF.BindableCharting.Maps
 			if(this.m_landOptions != null && this.m_landOptions != options) this.m_landOptions.Dispose();
 
 			this.m_landOptions = options;
-			if(this.m_landOptions != null) this.m_landOptions.rjxjy(this);
+			if(this.m_landOptions != null) this.m_landOptions.SetSubNodeOwners(this);
 			else CreateDefaultLandOptions();
 		}
 
@@ -442,7 +442,7 @@ namespace ElvaRo.WPF.BindableCharting.Maps
 			if(this.m_lakeOptions != null && this.m_lakeOptions != options) this.m_lakeOptions.Dispose();
 
 			this.m_lakeOptions = options;
-			if(this.m_lakeOptions != null) this.m_lakeOptions.rjxjy(this);
+			if(this.m_lakeOptions != null) this.m_lakeOptions.SetSubNodeOwners(this);
 			else CreateDefaultLakeOptions();
 		}
 
@@ -456,7 +456,7 @@ namespace ElvaRo.WPF.BindableCharting.Maps
 			if(this.m_riverOptions != null && this.m_riverOptions != options) this.m_riverOptions.Dispose();
 
 			this.m_riverOptions = options;
-			if(this.m_riverOptions != null) this.m_riverOptions.rjxjy(this);
+			if(this.m_riverOptions != null) this.m_riverOptions.SetSubNodeOwners(this);
 			else CreateDefaultRiverOptions();
 		}
 
@@ -470,7 +470,7 @@ namespace ElvaRo.WPF.BindableCharting.Maps
 			if(this.m_roadOptions != null && this.m_roadOptions != options) this.m_roadOptions.Dispose();
 
 			this.m_roadOptions = options;
-			if(this.m_roadOptions != null) this.m_roadOptions.rjxjy(this);
+			if(this.m_roadOptions != null) this.m_roadOptions.SetSubNodeOwners(this);
 			else CreateDefaultRoadOptions();
 		}
 
@@ -484,7 +484,7 @@ namespace ElvaRo.WPF.BindableCharting.Maps
 			if(this.m_otherOptions != null && this.m_otherOptions != options) this.m_otherOptions.Dispose();
 
 			this.m_otherOptions = options;
-			if(this.m_otherOptions != null) this.m_otherOptions.rjxjy(this);
+			if(this.m_otherOptions != null) this.m_otherOptions.SetSubNodeOwners(this);
 			else CreateDefaultOtherOptions();
 		}
 
@@ -1989,7 +1989,7 @@ namespace ElvaRo.WPF.BindableCharting.Maps
 				((City)mapItem).m_dictValues.Clear();
 
 			// Detaching the owner stops a freed item from notifying the map.
-			mapItem.rjxjy(null);
+			mapItem.SetSubNodeOwners(null);
 		}
 
 		/// <summary>
@@ -2267,9 +2267,9 @@ namespace ElvaRo.WPF.BindableCharting.Maps
 		/// <summary>
 		/// Sets the owner and updates the child nodes of the map.
 		/// </summary>
-		internal override bool rjxjy(IChartNodeInt owner)
+		internal override bool SetSubNodeOwners(IChartNodeInt owner)
 		{
-			bool changed = base.rjxjy(owner);
+			bool changed = base.SetSubNodeOwners(owner);
 			if(changed)
 			{
 				m_ownerView = rjqpt as ViewXY;
@@ -2296,13 +2296,13 @@ namespace ElvaRo.WPF.BindableCharting.Maps
 			if(m_roadOptions == null) m_roadOptions = new LineOptions(this);
 			if(m_otherOptions == null) m_otherOptions = new RegionOptions(this);
 
-			changed |= m_cityOptions.rjxjy(this);
-			changed |= m_landOptions.rjxjy(this);
-			changed |= m_lakeOptions.rjxjy(this);
-			changed |= m_riverOptions.rjxjy(this);
-			changed |= m_roadOptions.rjxjy(this);
-			changed |= m_otherOptions.rjxjy(this);
-			if(m_listBackground != null) foreach(MapBackground background in m_listBackground) changed |= background.rjxjy(this);
+			changed |= m_cityOptions.SetSubNodeOwners(this);
+			changed |= m_landOptions.SetSubNodeOwners(this);
+			changed |= m_lakeOptions.SetSubNodeOwners(this);
+			changed |= m_riverOptions.SetSubNodeOwners(this);
+			changed |= m_roadOptions.SetSubNodeOwners(this);
+			changed |= m_otherOptions.SetSubNodeOwners(this);
+			if(m_listBackground != null) foreach(MapBackground background in m_listBackground) changed |= background.SetSubNodeOwners(this);
 
 			// The pending-import list is created on first attach. Imports queued before the attach
 			// are applied as soon as the owner is set again.
@@ -2311,9 +2311,9 @@ namespace ElvaRo.WPF.BindableCharting.Maps
 
 			if(m_aLayers != null)
 				for(int count = m_aLayers.Length, index = 0; index < count; index++)
-					m_aLayers[index].rjxjy(this);
+					m_aLayers[index].SetSubNodeOwners(this);
 
-			if(m_listTileLayers != null) foreach(TileLayer tileLayer in m_listTileLayers) changed |= tileLayer.rjxjy(this);
+			if(m_listTileLayers != null) foreach(TileLayer tileLayer in m_listTileLayers) changed |= tileLayer.SetSubNodeOwners(this);
             
 			// Any child whose owner changed marks the map for update.
 			m_bNeedsUpdate |= changed;
@@ -2720,7 +2720,7 @@ namespace ElvaRo.WPF.BindableCharting.Maps
 				if(m_listBackground != null)
 				{
 					foreach(MapBackground background in m_listBackground)
-						if(background != null) background.rjxjy(this);
+						if(background != null) background.SetSubNodeOwners(this);
 				}
 				else m_listBackground = new MapBackgroundList();
 				rjxjx(this, this, 16384u, "");
@@ -2741,7 +2741,7 @@ namespace ElvaRo.WPF.BindableCharting.Maps
 				if(m_listTileLayers != null)
 				{
 					foreach(TileLayer tileLayer in m_listTileLayers)
-						if(tileLayer != null) tileLayer.rjxjy(this);
+						if(tileLayer != null) tileLayer.SetSubNodeOwners(this);
 				}
 				else m_listTileLayers = new TileLayerList();
 				rjxjx(this, this, 0, "");

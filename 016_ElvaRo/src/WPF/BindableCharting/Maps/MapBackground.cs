@@ -133,7 +133,7 @@ namespace ElvaRo.WPF.BindableCharting.Maps
         /// owner's backgrounds are reapplied before the event goes up the chain, and this
         /// background is passed on as the sender.
         /// </summary>
-        internal override void OnChartChanged(object sender, object sender2, uint flags, string propertyStr)
+        internal override void ChildPropertyChanged(object sender, object sender2, uint flags, string propertyStr)
         {
             if (Owner != null)
             {
@@ -142,7 +142,7 @@ namespace ElvaRo.WPF.BindableCharting.Maps
                 m_owner = this.Owner as Map;
                 m_owner.ApplyBackgrounds(false);
 
-                base.OnChartChanged(this, sender2, flags, propertyStr);
+                base.ChildPropertyChanged(this, sender2, flags, propertyStr);
             }
         }
 
@@ -150,9 +150,9 @@ namespace ElvaRo.WPF.BindableCharting.Maps
         /// The new owner is cached only when none is cached yet. In that case the method reports
         /// true, whatever the base returned.
         /// </summary>
-        internal override bool OnOwnerChanged(IChartNodeInt owner)
+        internal override bool SetSubNodeOwners(IChartNodeInt owner)
         {
-            bool bRet = base.OnOwnerChanged(owner);
+            bool bRet = base.SetSubNodeOwners(owner);
 
             if (m_owner == null)
             {

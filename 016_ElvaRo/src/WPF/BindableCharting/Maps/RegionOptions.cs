@@ -59,7 +59,7 @@ namespace ElvaRo.WPF.BindableCharting.Maps
             get
             { return m_lineStyle; }
             set
-            { SetLineStyle(value); rbriz(this, this, 16384u, ""); }
+            { SetLineStyle(value); ChildPropertyChanged(this, this, 16384u, ""); }
         }
 
         /// <summary>
@@ -71,7 +71,7 @@ namespace ElvaRo.WPF.BindableCharting.Maps
             get
             { return m_bShowLine; }
             set
-            { m_bShowLine = value; rbriz(this, this, 16384u, ""); }
+            { m_bShowLine = value; ChildPropertyChanged(this, this, 16384u, ""); }
         }
 
         /// <summary>
@@ -83,7 +83,7 @@ namespace ElvaRo.WPF.BindableCharting.Maps
             get
             { return m_fill; }
             set
-            { SetFill(value); rbriz(this, this, 16384u, ""); }
+            { SetFill(value); ChildPropertyChanged(this, this, 16384u, ""); }
         }
 
         /// <summary>
@@ -95,7 +95,7 @@ namespace ElvaRo.WPF.BindableCharting.Maps
             get
             { return m_itemNameTextStyle; }
             set
-            { SetLabelStyle(value); rbriz(this, this, 16384u, ""); }
+            { SetLabelStyle(value); ChildPropertyChanged(this, this, 16384u, ""); }
         }
 
         /// <summary>
@@ -107,7 +107,7 @@ namespace ElvaRo.WPF.BindableCharting.Maps
             get
             { return m_bFillVisible; }
             set
-            { m_bFillVisible = value; rbriz(this, this, 16384u, ""); }
+            { m_bFillVisible = value; ChildPropertyChanged(this, this, 16384u, ""); }
         }
 
         /// <summary>
@@ -119,7 +119,7 @@ namespace ElvaRo.WPF.BindableCharting.Maps
             get
             { return m_bAntialiasFill; }
             set
-            { m_bAntialiasFill = value; rbriz(this, this, 16384u, ""); }
+            { m_bAntialiasFill = value; ChildPropertyChanged(this, this, 16384u, ""); }
         }
 
 
@@ -203,7 +203,7 @@ namespace ElvaRo.WPF.BindableCharting.Maps
         {
             m_lineStyle = value;
             if (m_lineStyle != null)
-                m_lineStyle.rbrjb(this);
+                m_lineStyle.SetSubNodeOwners(this);
             else CreateLineStyle();
         }
 
@@ -216,7 +216,7 @@ namespace ElvaRo.WPF.BindableCharting.Maps
             if (value == m_fill) return;
             if (m_fill != null) m_fill.Dispose();
             m_fill = value;
-            if (m_fill != null) m_fill.rbrjb(this);
+            if (m_fill != null) m_fill.SetSubNodeOwners(this);
         }
 
         /// <summary>
@@ -228,7 +228,7 @@ namespace ElvaRo.WPF.BindableCharting.Maps
             if (m_itemNameTextStyle != null) m_itemNameTextStyle.Dispose();
             m_itemNameTextStyle = value;
             if (m_itemNameTextStyle != null)
-                m_itemNameTextStyle.rbrjb(this);
+                m_itemNameTextStyle.SetSubNodeOwners(this);
         }
 
         void CreateLineStyle()
@@ -258,26 +258,26 @@ namespace ElvaRo.WPF.BindableCharting.Maps
 
         #region IChartNode members.
 
-        internal override void rbriz(object sender, object node, uint flags, string propertyName)
+        internal override void ChildPropertyChanged(object sender, object node, uint flags, string propertyName)
         {
             // Changes coming from the fill always carry the redraw flag 16384.
             if (sender == m_fill) flags |= 16384u;
-            base.rbriz(this, node, flags, propertyName);
+            base.ChildPropertyChanged(this, node, flags, propertyName);
         }
 
         /// <summary>
         /// Recreates any child that was set to null, then attaches all three. The | operator
         /// ensures that every child's rbrjb runs.
         /// </summary>
-        internal override bool rbrjb(IChartNodeInt owner)
+        internal override bool SetSubNodeOwners(IChartNodeInt owner)
         {
-            bool bStyleChanged = base.rbrjb(owner);
+            bool bStyleChanged = base.SetSubNodeOwners(owner);
             if (m_lineStyle == null) m_lineStyle = new LineStyle(this);
             if (m_itemNameTextStyle == null) m_itemNameTextStyle = new MapItemTitle(this, tawcm.rbiuc);
             if (m_fill == null) m_fill = new Fill(this);
-            return bStyleChanged | m_lineStyle.rbrjb(this)
-                                  | m_itemNameTextStyle.rbrjb(this)
-                                  | m_fill.rbrjb(this);
+            return bStyleChanged | m_lineStyle.SetSubNodeOwners(this)
+                                  | m_itemNameTextStyle.SetSubNodeOwners(this)
+                                  | m_fill.SetSubNodeOwners(this);
         }
 
         #endregion

@@ -794,7 +794,7 @@ namespace ElvaRo.WPF.BindableCharting.Series3D
 
             // Notify renderer
             if (invalidateChart)
-                this.Update(this, this, 0, "");
+                this.ChildPropertyChanged(this, this, 0, "");
 
             return nPointCountInside;
         }
@@ -876,7 +876,7 @@ namespace ElvaRo.WPF.BindableCharting.Series3D
 
             // Notify renderer
             if (invalidateChart)
-                this.Update(this, this, 0, "");
+                this.ChildPropertyChanged(this, this, 0, "");
 
             return nPointCountCompact;
         }
@@ -958,7 +958,7 @@ namespace ElvaRo.WPF.BindableCharting.Series3D
 
             // Notify renderer
             if (invalidateChart)
-                this.Update(this, this, 0, "");
+                this.ChildPropertyChanged(this, this, 0, "");
 
             return nPointCountCompactColored;
         }
@@ -1009,7 +1009,7 @@ namespace ElvaRo.WPF.BindableCharting.Series3D
             }
 
             // Notify renderer
-            this.Update(this, this, 0, "");
+            this.ChildPropertyChanged(this, this, 0, "");
         }
 
         #endregion
@@ -2318,7 +2318,7 @@ namespace ElvaRo.WPF.BindableCharting.Series3D
 
         #region Update, Render, Hit test
 
-        internal override void Update(object source, object sender, uint code, string cstring)
+        internal override void ChildPropertyChanged(object source, object sender, uint code, string cstring)
         {
             if (m_pointStyle != null)
             {
@@ -2343,23 +2343,23 @@ namespace ElvaRo.WPF.BindableCharting.Series3D
                 FreeDrawData();
             }
 
-            base.Update(this, sender, code, cstring);
+            base.ChildPropertyChanged(this, sender, code, cstring);
         }
 
         /// <summary>
         /// Registers the child objects to this series.
         /// </summary>
         /// <returns>True if any child object was changed.</returns>
-        internal override bool RegisterToPlotting(IChartNodeInt parent)
+        internal override bool SetSubNodeOwners(IChartNodeInt parent)
         {
-            bool bRetVal = base.RegisterToPlotting(parent);
+            bool bRetVal = base.SetSubNodeOwners(parent);
             // Child objects lost in serialization are recreated. Existing ones are re-registered,
             // and any change they report is returned.
-            if (m_pointStyle == null) _ConstructPointStyle(); else bRetVal |= m_pointStyle.RegisterToPlotting(this);
-            if (m_title == null) _ConstructTitle(); else bRetVal |= m_title.RegisterToPlotting(this);
-            if (m_lineStyle == null) _ConstructLineStyle(); else bRetVal |= m_lineStyle.RegisterToPlotting(this);
-            if (m_material != null) bRetVal |= m_material.RegisterToPlotting(this);
-            if (m_dataBreaking == null) _ConstructDataBreaking(); else bRetVal |= m_dataBreaking.RegisterToPlotting(this);
+            if (m_pointStyle == null) _ConstructPointStyle(); else bRetVal |= m_pointStyle.SetSubNodeOwners(this);
+            if (m_title == null) _ConstructTitle(); else bRetVal |= m_title.SetSubNodeOwners(this);
+            if (m_lineStyle == null) _ConstructLineStyle(); else bRetVal |= m_lineStyle.SetSubNodeOwners(this);
+            if (m_material != null) bRetVal |= m_material.SetSubNodeOwners(this);
+            if (m_dataBreaking == null) _ConstructDataBreaking(); else bRetVal |= m_dataBreaking.SetSubNodeOwners(this);
 
             return bRetVal;
         }
@@ -2482,7 +2482,7 @@ namespace ElvaRo.WPF.BindableCharting.Series3D
             m_pointStyle = value;
 
             if (m_pointStyle != null)
-                m_pointStyle.RegisterToPlotting(this);
+                m_pointStyle.SetSubNodeOwners(this);
             else
                 _ConstructPointStyle();
 
@@ -2503,7 +2503,7 @@ namespace ElvaRo.WPF.BindableCharting.Series3D
             m_lineStyle = value;
 
             if (m_lineStyle != null)
-                m_lineStyle.RegisterToPlotting(this);
+                m_lineStyle.SetSubNodeOwners(this);
             else
                 _ConstructLineStyle();
         }
@@ -2514,7 +2514,7 @@ namespace ElvaRo.WPF.BindableCharting.Series3D
                 m_title.Dispose();
             m_title = value;
             if (m_title != null)
-                m_title.RegisterToPlotting(this);
+                m_title.SetSubNodeOwners(this);
             else
                 _ConstructTitle();
         }
@@ -2525,7 +2525,7 @@ namespace ElvaRo.WPF.BindableCharting.Series3D
                 m_dataBreaking.Dispose();
             m_dataBreaking = value;
             if (m_dataBreaking != null)
-                m_dataBreaking.RegisterToPlotting(this);
+                m_dataBreaking.SetSubNodeOwners(this);
             else
                 _ConstructDataBreaking();
         }

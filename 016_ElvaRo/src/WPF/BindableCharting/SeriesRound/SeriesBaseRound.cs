@@ -243,7 +243,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesRound
 		{
 			this.m_lineStyle = value;
 			if (this.m_lineStyle != null)
-				this.m_lineStyle.setOwner(this);
+				this.m_lineStyle.SetSubNodeOwners(this);
 			else
 				this.constructLineStyle();
 		}
@@ -269,7 +269,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesRound
 		{
 			this.m_pointStyle = value;
 			if (this.m_pointStyle != null)
-				this.m_pointStyle.setOwner(this);
+				this.m_pointStyle.SetSubNodeOwners(this);
 			else
 				this.constructPointStyles();
 		}
@@ -282,7 +282,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesRound
 		{
 			this.m_title = value;
 			if (this.m_title != null)
-				this.m_title.setOwner(this);
+				this.m_title.SetSubNodeOwners(this);
 			else
 				this.constructTitle();
 		}
@@ -309,7 +309,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesRound
 		public virtual void InvalidateData()
 		{
 			this.invalidateDrawData();
-			this.onInvalidated(this, this, 32u, "");
+			this.ChildPropertyChanged(this, this, 32u, "");
 		}
 
 
@@ -437,7 +437,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesRound
 		/// unchanged. The base always receives this series as the sender, whichever child raised
 		/// the event.
 		/// </summary>
-		internal override void onInvalidated(object sender, object subSender, uint invalidateFlags, string strDescription)
+		internal override void ChildPropertyChanged(object sender, object subSender, uint invalidateFlags, string strDescription)
 		{
 			if (this.m_ownerView != null)
 			{
@@ -468,7 +468,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesRound
 					invalidateFlags |= 2u;
 				}
 			}
-			base.onInvalidated(this, subSender, invalidateFlags, strDescription);
+			base.ChildPropertyChanged(this, subSender, invalidateFlags, strDescription);
 		}
 
 
@@ -478,16 +478,16 @@ namespace ElvaRo.WPF.BindableCharting.SeriesRound
 		/// Ownership is passed on to the line style, point style and title. Any change among them,
 		/// or in the base class, flags the legend for update.
 		/// </summary>
-		internal override bool setOwner(IChartNodeInt value)
+		internal override bool SetSubNodeOwners(IChartNodeInt value)
 		{
-			bool bChanged = base.setOwner(value);
+			bool bChanged = base.SetSubNodeOwners(value);
 
 			if (this.m_lineStyle != null)
-				bChanged |= this.m_lineStyle.setOwner(this);
+				bChanged |= this.m_lineStyle.SetSubNodeOwners(this);
 			if (this.m_pointStyle != null)
-				bChanged |= this.m_pointStyle.setOwner(this);
+				bChanged |= this.m_pointStyle.SetSubNodeOwners(this);
 			if (this.m_title != null)
-				bChanged |= this.m_title.setOwner(this);
+				bChanged |= this.m_title.SetSubNodeOwners(this);
 
 			this.m_bLegendBoxUpdateNeeded |= bChanged;
 
@@ -537,7 +537,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesRound
 			if (this.m_bIncludeInAutoFit != value)
 			{
 				this.m_bIncludeInAutoFit = value;
-				this.onInvalidated(this, this, 32u, "");
+				this.ChildPropertyChanged(this, this, 32u, "");
 				return true;
 			}
 			return false;
@@ -910,7 +910,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesRound
 			// the children. Any other value only sends a plain notification.
 			if ((s.m_ownerView == value) && (value != null))
 			{
-				s.setOwner(value);
+				s.SetSubNodeOwners(value);
 			}
 			else
 			{

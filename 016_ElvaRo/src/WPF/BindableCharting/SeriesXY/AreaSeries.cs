@@ -98,7 +98,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             m_pointStyleHigh = newStyle;
             if (m_pointStyleHigh != null)
             {
-                m_pointStyleHigh.ysrit(this);
+                m_pointStyleHigh.SetSubNodeOwners(this);
             }
             else
             {

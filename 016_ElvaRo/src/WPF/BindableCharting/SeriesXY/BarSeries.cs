@@ -305,21 +305,21 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         /// of them. Otherwise each existing child is re-attached, and the method reports whether
         /// any of the calls returned true.
         /// </summary>
-        internal override bool muegn(IChartNodeInt owner)
+        internal override bool SetSubNodeOwners(IChartNodeInt owner)
         {
-            bool changed = base.muegn(owner);
+            bool changed = base.SetSubNodeOwners(owner);
             if (null == m_shadow)
                 Construct();
             else
             {
                 if (null != m_shadow)
-                    changed |= m_shadow.muegn(this);
+                    changed |= m_shadow.SetSubNodeOwners(this);
                 if (null != m_fill)
-                    changed |= m_fill.muegn(this);
+                    changed |= m_fill.SetSubNodeOwners(this);
                 if (null != m_labelStyle)
-                    changed |= m_labelStyle.muegn(this);
+                    changed |= m_labelStyle.SetSubNodeOwners(this);
                 if (null != m_title)
-                    changed |= m_title.muegn(this);
+                    changed |= m_title.SetSubNodeOwners(this);
             }
 
             return changed;
@@ -345,7 +345,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             m_fill = fill;
             
             if (null != m_fill)
-                m_fill.muegn(this);
+                m_fill.SetSubNodeOwners(this);
             else
                 CreateFill();
         }
@@ -362,7 +362,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             m_labelStyle = labelStyle;
             
             if (null != m_labelStyle)
-                m_labelStyle.muegn(this);
+                m_labelStyle.SetSubNodeOwners(this);
             else
                 CreateLabelStyle();
         }
@@ -375,7 +375,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             m_shadow = shadow;
            
             if (null != m_shadow)
-                m_shadow.muegn(this);
+                m_shadow.SetSubNodeOwners(this);
             else
                 CreateShadow();
         }
@@ -403,7 +403,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             {
                 m_aValues = new BarSeriesValue[0];
             }
-            muegl(this, this, 32u, "");
+            ChildPropertyChanged(this, this, 32u, "");
         }
 
         /// <summary>
@@ -680,7 +680,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 
             if (invalidateChart)
             {
-                muegl(this, this, 32u, "");
+                ChildPropertyChanged(this, this, 32u, "");
             }
 
             return fOk;
@@ -963,7 +963,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 
             if (invalidateChart)
             {
-                muegl(this, this, 32u, "");
+                ChildPropertyChanged(this, this, 32u, "");
             }
 
             // The returned index is read after the lock has been released.
@@ -1002,7 +1002,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 
             if (invalidateChart)
             {
-                muegl(this, this, 32u, "");
+                ChildPropertyChanged(this, this, 32u, "");
             }
 
             return fOk;

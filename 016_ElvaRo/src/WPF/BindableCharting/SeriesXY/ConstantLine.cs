@@ -281,16 +281,16 @@ public class ConstantLine : SeriesBaseXY
 	/// A missing style or title is recreated. Axes are resolved from their stored indices only if
 	/// they are unset and the index is 0 or above.
 	/// </summary>
-	internal override bool muegn(IChartNodeInt owner)
+	internal override bool SetSubNodeOwners(IChartNodeInt owner)
 	{
-		bool changed = base.muegn(owner);
+		bool changed = base.SetSubNodeOwners(owner);
 		if (m_lineStyle == null)
 		{
 			CreateLineStyle();
 		}
 		else
 		{
-			changed |= m_lineStyle.muegn(this);
+			changed |= m_lineStyle.SetSubNodeOwners(this);
 		}
 		if (m_title == null)
 		{
@@ -298,7 +298,7 @@ public class ConstantLine : SeriesBaseXY
 		}
 		else
 		{
-			changed |= m_title.muegn(this);
+			changed |= m_title.SetSubNodeOwners(this);
 		}
 		if (jjkrh.mttkf(mtqcj, false))
 		{
@@ -332,7 +332,7 @@ public class ConstantLine : SeriesBaseXY
 		m_lineStyle = lineStyle;
 		if (m_lineStyle != null)
 		{
-			m_lineStyle.muegn(this);
+			m_lineStyle.SetSubNodeOwners(this);
 		}
 		else
 		{

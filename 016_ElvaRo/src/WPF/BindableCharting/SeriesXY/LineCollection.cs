@@ -375,7 +375,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                 m_title.Dispose();
             }
             m_title = new SeriesTitle(this);
-            m_title.m_shadow.muegn(m_title);
+            m_title.m_shadow.SetSubNodeOwners(m_title);
             m_title.m_bLimitInsideGraphMargins = true;
             SetCurrentValue(TitleProperty, m_title);
         }
@@ -635,7 +635,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             m_lineStyle = o;
             if (m_lineStyle != null)
             {
-                m_lineStyle.muegn(this);
+                m_lineStyle.SetSubNodeOwners(this);
             }
             else
             {
@@ -1366,7 +1366,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             // null, such as GetSegmentsAtPoint and muagf, will throw.
             m_aLineSegments = null;
 
-            muegl(this, this, 0, "");
+            ChildPropertyChanged(this, this, 0, "");
         }
 
         /// <param name="axisIndex">Y-axis index [0,1].</param>
@@ -1509,15 +1509,15 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             SetCurrentValue(StatisticsProperty, m_stat);
         }
 
-        internal override bool muegn(IChartNodeInt chart)
+        internal override bool SetSubNodeOwners(IChartNodeInt chart)
         {
             // Reattaches the style and title to this series, creating defaults for any that are
             // missing. It reports whether any attach changed something.
-            bool changed = base.muegn(chart);
+            bool changed = base.SetSubNodeOwners(chart);
 
             if (m_lineStyle != null)
             {
-                changed |= m_lineStyle.muegn(this);
+                changed |= m_lineStyle.SetSubNodeOwners(this);
             }
             else
             {
@@ -1526,7 +1526,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 
             if (m_title != null)
             {
-                changed |= m_title.muegn(this);
+                changed |= m_title.SetSubNodeOwners(this);
             }
             else
             {

@@ -582,7 +582,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 
 			m_lineStyle = pLineStyle;
 			if (m_lineStyle != null)
-				m_lineStyle.AttachTo(this);
+				m_lineStyle.SetSubNodeOwners(this);
 			else
 			{
 				if (m_bLicensed)
@@ -601,7 +601,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 
 			this.m_pointStyle = pPointStyle;
 			if (this.m_pointStyle != null)
-				this.m_pointStyle.AttachTo(this);
+				this.m_pointStyle.SetSubNodeOwners(this);
 			else
 			{
 				if (this.m_bLicensed)
@@ -634,7 +634,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			m_palette = pPalette;
 			if (m_palette != null)
 			{
-				m_palette.AttachTo(this);
+				m_palette.SetSubNodeOwners(this);
 				m_palette.UpdateSteps();
 			}
 			else
@@ -662,7 +662,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 
 			m_dataBreaking = pData_breaking_options;
 			if (m_dataBreaking != null)
-				m_dataBreaking.AttachTo(this);
+				m_dataBreaking.SetSubNodeOwners(this);
 			else
 			{
 				if (m_bLicensed)
@@ -1977,7 +1977,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			set
 			{
 				SetLineStyle(value);
-				Notify(this, this, 64u, "");
+				ChildPropertyChanged(this, this, 64u, "");
 			}
 		}
 
@@ -1988,7 +1988,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			set
 			{
 				m_bPointsVisible = value;
-				Notify(this, this, 32u, "");
+				ChildPropertyChanged(this, this, 32u, "");
 			}
 		}
 
@@ -1999,7 +1999,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			set
 			{
 				SetPointStyle(value);
-				Notify(this, this, 32u, "");
+				ChildPropertyChanged(this, this, 32u, "");
 			}
 		}
 		
@@ -2009,7 +2009,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			get { return m_pointsOptimization; }
 			set {
 				m_pointsOptimization = value;
-				Notify(this, this, 32u, "");
+				ChildPropertyChanged(this, this, 32u, "");
 			}
 		}
 
@@ -2020,7 +2020,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			set
 			{
 				m_bLineVisible = value;
-				Notify(this, this, 32u, "");
+				ChildPropertyChanged(this, this, 32u, "");
 			}
 		}
 
@@ -2037,7 +2037,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			set
 			{
 				SetTitle(value);
-				Notify(this, this, 0u, "");
+				ChildPropertyChanged(this, this, 0u, "");
 			}
 		}
 
@@ -2061,13 +2061,13 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 					foreach (SeriesEventMarker ptSeriesEventMarker in m_listSeriesEventMarkers)
 					{
 						if (ptSeriesEventMarker != null)
-							ptSeriesEventMarker.AttachTo(this);
+							ptSeriesEventMarker.SetSubNodeOwners(this);
 					}
 				}
 				else
 					m_listSeriesEventMarkers = new SeriesEventMarkerList();
 
-				Notify(this, this, 0u, "");
+				ChildPropertyChanged(this, this, 0u, "");
 			}
 		}
 
@@ -2078,7 +2078,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			set
 			{
 				SetPalette(value);
-				Notify(this, this, 32u, "");
+				ChildPropertyChanged(this, this, 32u, "");
 			}
 		}
 
@@ -2089,7 +2089,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			set
 			{
 				m_bUsePalette = value;
-				Notify(this, this, 0u, "");
+				ChildPropertyChanged(this, this, 0u, "");
 			}
 		}
 
@@ -2103,7 +2103,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			set
 			{
 				SetDataBreaking(value);
-				Notify(this, this, 0u, "");
+				ChildPropertyChanged(this, this, 0u, "");
 			}
 		}
 
@@ -2310,65 +2310,65 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 
 		protected virtual void ItemListChanged(object sender, ListChangedEventArgs e)
 		{
-			Notify(this, sender, 0u, "");
+			ChildPropertyChanged(this, sender, 0u, "");
 		}
 
 		/// <summary>
 		/// Any change reported by the data-breaking options invalidates the drawn geometry, because
 		/// gaps change which points connect.
 		/// </summary>
-		internal override void Notify(object pSender, object pWhat, uint nYourData, string strYourData)
+		internal override void ChildPropertyChanged(object pSender, object pWhat, uint nYourData, string strYourData)
 		{
 			if (pWhat == m_dataBreaking)
 			{
 				FreeDrawData(false);
 			}
 
-			base.Notify(pSender, pWhat, nYourData, strYourData);
+			base.ChildPropertyChanged(pSender, pWhat, nYourData, strYourData);
 		}
 
-		#region AttachTo(...)
+		#region SetSubNodeOwners(...)
 
 		/// <summary>
 		/// Ensures every owned sub-object exists and points back to this series. A change in the
 		/// event marker count also counts as a change, so the caller refreshes even when no marker
 		/// reported one.
 		/// </summary>
-		internal override bool AttachTo(IChartNodeInt pParent)
+		internal override bool SetSubNodeOwners(IChartNodeInt pParent)
 		{
-			bool bRes = base.AttachTo(pParent);
+			bool bRes = base.SetSubNodeOwners(pParent);
 
 			if (m_lineStyle == null)
 				CreateLineStyle();
 			else
-				bRes |= m_lineStyle.AttachTo(this);
+				bRes |= m_lineStyle.SetSubNodeOwners(this);
 
 			if (m_pointStyle == null)
 				CreatePointStyle();
 			else
-				bRes |= m_pointStyle.AttachTo(this);
+				bRes |= m_pointStyle.SetSubNodeOwners(this);
 
 			if (m_title == null)
 				CreateTitle();
 			else
-				bRes |= m_title.AttachTo(this);
+				bRes |= m_title.SetSubNodeOwners(this);
 
 			if (m_palette == null)
 				CreatePalette();
 			else
-				bRes |= m_palette.AttachTo(this);
+				bRes |= m_palette.SetSubNodeOwners(this);
 
 			if (m_dataBreaking == null)
 				CreateDataBreaking();
 			else
-				bRes |= m_dataBreaking.AttachTo(this);
+				bRes |= m_dataBreaking.SetSubNodeOwners(this);
 
 			if (m_listSeriesEventMarkers != null)
 			{
 				foreach (SeriesEventMarker ptSeriesEventMarker in m_listSeriesEventMarkers)
 				{
 					if (ptSeriesEventMarker != null)
-						bRes |= ptSeriesEventMarker.AttachTo(this);
+						bRes |= ptSeriesEventMarker.SetSubNodeOwners(this);
 				}
 
 				int nNewSeriesEventMarkerCount = m_listSeriesEventMarkers.Count;

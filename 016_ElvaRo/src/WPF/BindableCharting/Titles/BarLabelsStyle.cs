@@ -129,7 +129,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
 			// kept: a fresh (0, 0) offset replaces it.
 			if (m_offset != null)
 			{
-				m_offset.anglb(this);
+				m_offset.SetSubNodeOwners(this);
 			}
 			else
 			{
@@ -153,14 +153,14 @@ namespace ElvaRo.WPF.BindableCharting.Titles
 		/// <summary>
 		/// Inherited from base class.
 		/// </summary>
-		internal override bool anglb(IChartNodeInt owner)
+		internal override bool SetSubNodeOwners(IChartNodeInt owner)
 		{
 			// The result is true when either the base or the offset reports true for anglb.
-			bool rv = base.anglb(owner);
+			bool rv = base.SetSubNodeOwners(owner);
 
 			if (m_offset != null)
 			{
-				rv |= m_offset.anglb(this);
+				rv |= m_offset.SetSubNodeOwners(this);
 			}
 
 			return rv;

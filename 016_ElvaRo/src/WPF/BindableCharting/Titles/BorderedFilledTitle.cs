@@ -245,9 +245,9 @@ namespace ElvaRo.WPF.BindableCharting.Titles
         }
 
         //Query changes
-        internal override bool ProcessChanges(IChartNodeInt sender)
+        internal override bool SetSubNodeOwners(IChartNodeInt sender)
         {
-            bool b = base.ProcessChanges(sender);
+            bool b = base.SetSubNodeOwners(sender);
 
             // A null border marks an element whose parts were cleared, as Dispose does. Both parts
             // are rebuilt and a change is reported.
@@ -260,9 +260,9 @@ namespace ElvaRo.WPF.BindableCharting.Titles
             {
                 // |= does not short-circuit, so every child is still processed after an earlier
                 // one reports a change.
-                b |= m_border.ProcessChanges(this);
+                b |= m_border.SetSubNodeOwners(this);
                 if (m_fill != null)
-                    b |= m_fill.ProcessChanges(this);
+                    b |= m_fill.SetSubNodeOwners(this);
             }
             return b;
         }

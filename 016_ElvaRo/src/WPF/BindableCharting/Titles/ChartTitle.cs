@@ -163,13 +163,13 @@ namespace ElvaRo.WPF.BindableCharting.Titles
         }
 
         //Query changes
-        internal override bool ProcessChanges(IChartNodeInt sender)
+        internal override bool SetSubNodeOwners(IChartNodeInt sender)
         {
-            bool b = base.ProcessChanges(sender);
+            bool b = base.SetSubNodeOwners(sender);
             // Offset changes count toward the result in addition to the fill and border changes
             // from the base.
             if (m_offset != null)
-                b |= m_offset.ProcessChanges(this);
+                b |= m_offset.SetSubNodeOwners(this);
             return b;
         }
         #endregion

@@ -128,7 +128,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
                 m_enumVertAlign = value;
                 // There is no equality check here, so assigning the current value still calls
                 // angla.
-                angla(this, this, 0, "");
+                ChildPropertyChanged(this, this, 0, "");
             }
         }
         /// <summary>
@@ -145,7 +145,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
             set
             {
                 m_enumHorizAlign = value;
-                angla(this, this, 0, "");
+                ChildPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -169,10 +169,10 @@ namespace ElvaRo.WPF.BindableCharting.Titles
                 // Null is never kept: a fresh (0,0) offset takes its place, so Offset does not
                 // read back as null after a set.
                 if(m_offset != null)
-                    m_offset.anglb(this);
+                    m_offset.SetSubNodeOwners(this);
                 else
                     CreateOfList();
-                angla(this, this, 0, "");
+                ChildPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -191,7 +191,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
             set
             {
                 m_iDistance = value;
-                angla(this, this, 0, "");
+                ChildPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -209,7 +209,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
             set
             {
                 m_bCutOnEdges = value;
-                angla(this, this, 0, "");
+                ChildPropertyChanged(this, this, 0, "");
             }
         }
         
@@ -218,14 +218,14 @@ namespace ElvaRo.WPF.BindableCharting.Titles
 
         #region --- [XML Load/Save] ---
 
-        internal override bool anglb(IChartNodeInt owner)
+        internal override bool SetSubNodeOwners(IChartNodeInt owner)
         {
             // Results are OR-ed, so a change reported by the base or by the offset makes the whole
             // call report a layout change.
-            bool chartLayoutChanged = base.anglb(owner);
+            bool chartLayoutChanged = base.SetSubNodeOwners(owner);
 
             if (m_offset != null)
-                chartLayoutChanged |= m_offset.anglb(this);
+                chartLayoutChanged |= m_offset.SetSubNodeOwners(this);
 
             return chartLayoutChanged;
         }

@@ -124,7 +124,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
             // A null value is replaced by a new (0,0) offset, so the property does not stay null
             // after a change.
             if (m_pointOffset != null)
-                m_pointOffset.anglb(this);
+                m_pointOffset.SetSubNodeOwners(this);
             else
                 CreateOfList();
         }
@@ -150,13 +150,13 @@ namespace ElvaRo.WPF.BindableCharting.Titles
 
         #region --- [XML Load/Save] ---
 
-        internal override bool anglb(IChartNodeInt owner)
+        internal override bool SetSubNodeOwners(IChartNodeInt owner)
         {
             bool chartLayoutChanged;
 
-            chartLayoutChanged = base.anglb(owner);
+            chartLayoutChanged = base.SetSubNodeOwners(owner);
             if (m_pointOffset != null)
-                chartLayoutChanged |= m_pointOffset.anglb(this);
+                chartLayoutChanged |= m_pointOffset.SetSubNodeOwners(this);
 
             return chartLayoutChanged;
         }

@@ -258,7 +258,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
                 m_offset.Dispose();
             m_offset = offset;
             if (m_offset != null)
-                m_offset.anglb(this);
+                m_offset.SetSubNodeOwners(this);
             else
                 CreateOfList();
         }
@@ -349,7 +349,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
         #endregion --- [Public PROPERTIES] ---
 
         #region --- [XML Load/Save] ---
-        internal override bool anglb(IChartNodeInt owner)
+        internal override bool SetSubNodeOwners(IChartNodeInt owner)
         {
             // Any exception makes the method report no layout change instead of propagating.
             // Unlike the other titles, this one also passes m_fontRef through anglb.
@@ -357,11 +357,11 @@ namespace ElvaRo.WPF.BindableCharting.Titles
             {
                 bool chartLayoutChanged;
 
-                chartLayoutChanged = base.anglb(owner);
+                chartLayoutChanged = base.SetSubNodeOwners(owner);
                 if (m_offset != null)
-                    chartLayoutChanged |= m_offset.anglb(this);
+                    chartLayoutChanged |= m_offset.SetSubNodeOwners(this);
                 if (m_fontRef != null)
-                    chartLayoutChanged |= m_fontRef.anglb(this);
+                    chartLayoutChanged |= m_fontRef.SetSubNodeOwners(this);
 
                 return chartLayoutChanged;
             }

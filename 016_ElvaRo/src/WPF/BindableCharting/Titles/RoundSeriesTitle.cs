@@ -104,7 +104,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
             m_pointOffset = offset;
             // Null is replaced by a fresh (0,0) offset, so the property does not stay null.
             if (m_pointOffset != null)
-                m_pointOffset.anglb(this);
+                m_pointOffset.SetSubNodeOwners(this);
             else
                 CreateOfList();
         }
@@ -112,13 +112,13 @@ namespace ElvaRo.WPF.BindableCharting.Titles
 
         #region --- [XML Load/Save] ---
 
-        internal override bool anglb(IChartNodeInt owner)
+        internal override bool SetSubNodeOwners(IChartNodeInt owner)
         {
             bool chartLayoutChanged;
 
-            chartLayoutChanged = base.anglb(owner);
+            chartLayoutChanged = base.SetSubNodeOwners(owner);
             if (m_pointOffset != null)
-                chartLayoutChanged |= m_pointOffset.anglb(this);
+                chartLayoutChanged |= m_pointOffset.SetSubNodeOwners(this);
 
             return chartLayoutChanged;
         }

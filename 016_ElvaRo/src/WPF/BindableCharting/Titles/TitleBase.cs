@@ -194,7 +194,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
             m_shadow = newShadow;
             if (m_shadow != null)
             {
-                m_shadow.ysrit(this);
+                m_shadow.SetSubNodeOwners(this);
             }
             else
             {
@@ -273,9 +273,9 @@ namespace ElvaRo.WPF.BindableCharting.Titles
         /// <summary>
         /// Adjusts title color, font.
         /// </summary>
-        internal override bool ysrit(IChartNodeInt node)
+        internal override bool SetSubNodeOwners(IChartNodeInt node)
         {
-            bool modified = base.ysrit(node);
+            bool modified = base.SetSubNodeOwners(node);
             // Without a shadow the object is rebuilt in full and reported as modified. When the
             // shadow's mtcbd flag is set, false is returned even if the base reported a change.
             if (m_shadow == null)
@@ -289,7 +289,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
             }
             else
             {
-                modified |= m_shadow.ysrit(this);
+                modified |= m_shadow.SetSubNodeOwners(this);
             }
             return modified;
         }

@@ -105,7 +105,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
             m_worldOffset = newOffset;
             if (m_worldOffset != null)
             {
-                m_worldOffset.ysrit(this);
+                m_worldOffset.SetSubNodeOwners(this);
             }
             else
             {

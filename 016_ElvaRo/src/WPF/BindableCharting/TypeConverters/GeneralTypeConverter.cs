@@ -1,4 +1,5 @@
-// Joined from 023_ElvaRoWPFCharting/src/TypeConverters/GeneralTypeConverter.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+// Joined from 023_ElvaRoWPFCharting/src/TypeConverters/GeneralTypeConverter.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting
+// and to this flavour's TreeBinarySerializer (SerializedThings, ItemDataSet.WriteTo/ReadFrom).
 using System;
 using System.ComponentModel;
 using System.Globalization;
@@ -56,10 +57,10 @@ namespace ElvaRo.WPF.BindableCharting.TypeConverters
     private object From_ByteArray(ITypeDescriptorContext context, CultureInfo culture, object value, Type destinationType)
     {
       TreeBinarySerializer serializer = new TreeBinarySerializer();
-      serializer.SerializationSelection = TreeBinarySerializer.SerializationSelectionEnum.AllPublicProperties;
+      serializer.SerializationSelection = TreeBinarySerializer.SerializedThings.Properties;
       MemoryStream bin = new MemoryStream(value as byte[]);
 
-      TreeBinarySerializer.ItemDataSet set = TreeBinarySerializer.ItemDataSet.Serialize(bin);
+      TreeBinarySerializer.ItemDataSet set = TreeBinarySerializer.ItemDataSet.ReadFrom(bin);
       object ret = TreeBinarySerializer.Deserialize(set);
 
       bin.Dispose();
@@ -71,11 +72,11 @@ namespace ElvaRo.WPF.BindableCharting.TypeConverters
     private byte[] To_ByteArray(ITypeDescriptorContext context, CultureInfo culture, object value, Type destinationType)
     {
       TreeBinarySerializer serializer = new TreeBinarySerializer();
-      serializer.SerializationSelection = TreeBinarySerializer.SerializationSelectionEnum.AllPublicProperties;
+      serializer.SerializationSelection = TreeBinarySerializer.SerializedThings.Properties;
       TreeBinarySerializer.ItemDataSet itemSet = serializer.Serialize(value);
 
       MemoryStream stream = new MemoryStream();
-      itemSet.Save(stream);
+      itemSet.WriteTo(stream);
 
       // Rewinds the stream so the whole saved content is copied out.
       stream.Position = 0;

@@ -899,7 +899,7 @@ namespace ElvaRo.WPF.BindableCharting.Views
             // are set.
             m_horizontalScrollBar.m_dLargeChange = m_horizontalScrollBar.m_dMaximum + 1;
             // Parenting the bar to this box makes muegn and change notification reach it.
-            m_horizontalScrollBar.muegn(this);
+            m_horizontalScrollBar.SetSubNodeOwners(this);
 
             m_verticalScrollBar = new VerticalScrollBar();
             m_verticalScrollBar.m_size.Width = 8;
@@ -922,7 +922,7 @@ namespace ElvaRo.WPF.BindableCharting.Views
             m_verticalScrollBar.m_backgroundFill.m_enumGradientFillType = GradientFill.Solid;
             ChartTools.mtufq(ref m_verticalScrollBar.m_backgroundFill.mtsnw, ColorRD.Transparent, ref m_verticalScrollBar.m_backgroundFill.m_colorUI);
             m_verticalScrollBar.m_dLargeChange = m_verticalScrollBar.m_dMaximum + 1;
-            m_verticalScrollBar.muegn(this);
+            m_verticalScrollBar.SetSubNodeOwners(this);
         }
 
         private void DisposeScrollBars()
@@ -1120,7 +1120,7 @@ namespace ElvaRo.WPF.BindableCharting.Views
             m_offset = offset;
             if (m_offset != null)
             {
-                m_offset.muegn(this);
+                m_offset.SetSubNodeOwners(this);
             }
             else
             {
@@ -1146,7 +1146,7 @@ namespace ElvaRo.WPF.BindableCharting.Views
             m_fill = fill;
             if (m_fill != null)
             {
-                m_fill.muegn(this);
+                m_fill.SetSubNodeOwners(this);
             }
             else
             {
@@ -1163,7 +1163,7 @@ namespace ElvaRo.WPF.BindableCharting.Views
             m_shadow = shadow;
             if (m_shadow != null)
             {
-                m_shadow.muegn(this);
+                m_shadow.SetSubNodeOwners(this);
             }
             else
             {
@@ -1474,7 +1474,7 @@ namespace ElvaRo.WPF.BindableCharting.Views
         /// With AutoSize off, mtxgr has created the bars, so they are read without a null check.
         /// They are recoloured only when the fill or border colour no longer matches them.
         /// </summary>
-        internal override void muegl(object source, object target, uint flags, string name)
+        internal override void ChildPropertyChanged(object source, object target, uint flags, string name)
         {
             if (mtucu != null)
             {
@@ -1492,17 +1492,17 @@ namespace ElvaRo.WPF.BindableCharting.Views
                     mtxge = m_offset.Y;
                 }
             }
-            base.muegl(this, target, flags, name);
+            base.ChildPropertyChanged(this, target, flags, name);
         }
 
         /// <summary>
         /// The previous chart is captured first so a change of chart can be detected after the base
         /// call.
         /// </summary>
-        internal override bool muegn(IChartNodeInt parent)
+        internal override bool SetSubNodeOwners(IChartNodeInt parent)
         {
             LightningChart previousChart = mtqcj;
-            bool changed = base.muegn(parent);
+            bool changed = base.SetSubNodeOwners(parent);
 
             // On a new chart, queued event handlers are handed over.
             if (previousChart != mtqcj && mtqcj != null)
@@ -1519,27 +1519,27 @@ namespace ElvaRo.WPF.BindableCharting.Views
             }
             else
             {
-                changed |= m_fill.muegn(this);
+                changed |= m_fill.SetSubNodeOwners(this);
             }
 
             if (m_shadow != null)
             {
-                changed |= m_shadow.muegn(this);
+                changed |= m_shadow.SetSubNodeOwners(this);
             }
 
             if (m_offset != null)
             {
-                changed |= m_offset.muegn(this);
+                changed |= m_offset.SetSubNodeOwners(this);
             }
 
             if (m_horizontalScrollBar != null)
             {
-                changed |= m_horizontalScrollBar.muegn(this);
+                changed |= m_horizontalScrollBar.SetSubNodeOwners(this);
             }
 
             if (m_verticalScrollBar != null)
             {
-                changed |= m_verticalScrollBar.muegn(this);
+                changed |= m_verticalScrollBar.SetSubNodeOwners(this);
             }
 
             return changed;
@@ -2689,7 +2689,7 @@ namespace ElvaRo.WPF.BindableCharting.Views
             // The new font is parented to this box so its changes reach it.
             if (font != null)
             {
-                font.muegn(legendBox);
+                font.SetSubNodeOwners(legendBox);
             }
 
             legendBox.mtvhe(16u, null);
@@ -2729,7 +2729,7 @@ namespace ElvaRo.WPF.BindableCharting.Views
 
             if (font != null)
             {
-                font.muegn(legendBox);
+                font.SetSubNodeOwners(legendBox);
             }
 
             legendBox.mtvhe(16u, null);

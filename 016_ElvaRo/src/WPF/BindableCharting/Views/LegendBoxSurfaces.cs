@@ -157,7 +157,7 @@ namespace ElvaRo.WPF.BindableCharting.Views
 			// value from triggering a relayout.
 			legend.m_iScaleSizeDim1 = value;
 
-			legend.Notify(GenericChartPropertyIds.SizeChange);
+			legend.ChildPropertyChanged(GenericChartPropertyIds.SizeChange);
 		}
 
 		/// <summary>
@@ -186,7 +186,7 @@ namespace ElvaRo.WPF.BindableCharting.Views
 			if(legend.m_iScaleSizeDim2 == value) return;
 			legend.m_iScaleSizeDim2 = value;
 
-			legend.Notify(GenericChartPropertyIds.SizeChange);
+			legend.ChildPropertyChanged(GenericChartPropertyIds.SizeChange);
 		}
 
 
@@ -232,7 +232,7 @@ namespace ElvaRo.WPF.BindableCharting.Views
 			legend.SetColor(value);
 
 			// Only the color changed, so a color notification is sent instead of a size change.
-			legend.Notify(GenericChartPropertyIds.ColorChange);
+			legend.ChildPropertyChanged(GenericChartPropertyIds.ColorChange);
 		}
 
 		/// <summary>
@@ -261,7 +261,7 @@ namespace ElvaRo.WPF.BindableCharting.Views
 			legend.m_iScaleBorderWidth = value;
 
 			// A border width change alters the scale's outer size, so a size change is sent.
-			legend.Notify(GenericChartPropertyIds.SizeChange);
+			legend.ChildPropertyChanged(GenericChartPropertyIds.SizeChange);
 		}
 
 
@@ -308,7 +308,7 @@ namespace ElvaRo.WPF.BindableCharting.Views
 			if(legend.m_sizeGrid == value) return;
 			legend.SetSizeGrid(value);
 
-			legend.Notify(GenericChartPropertyIds.SizeChange);
+			legend.ChildPropertyChanged(GenericChartPropertyIds.SizeChange);
 		}
 
 		/// <summary>
@@ -339,7 +339,7 @@ namespace ElvaRo.WPF.BindableCharting.Views
 
 			// Moving the title changes the layout, so it is reported as a size change, not a
 			// redraw only.
-			legend.Notify(GenericChartPropertyIds.SizeChange);
+			legend.ChildPropertyChanged(GenericChartPropertyIds.SizeChange);
 		}
 
 		/// <summary>
@@ -368,7 +368,7 @@ namespace ElvaRo.WPF.BindableCharting.Views
 			legend.m_bVisible = value;
 
 			// Hiding or showing the scale changes the space it takes, so a size change is sent.
-			legend.Notify(GenericChartPropertyIds.SizeChange);
+			legend.ChildPropertyChanged(GenericChartPropertyIds.SizeChange);
 		}
 		#endregion
         protected override void Dispose(bool disposing)

@@ -336,7 +336,7 @@ namespace ElvaRo.WPF.BindableCharting.Views
 			// Assigning null restores the default style, so the property never stays null.
 			if (m_zoomRectLine != null)
 			{
-				m_zoomRectLine.SetOwner(this);
+				m_zoomRectLine.SetSubNodeOwners(this);
 			}
 			else { InitZoomRectLine(); }
 		}
@@ -370,7 +370,7 @@ namespace ElvaRo.WPF.BindableCharting.Views
 			m_zoomRectFill = value;
 			if (value != null)
 			{
-				m_zoomRectFill.SetOwner(this);
+				m_zoomRectFill.SetSubNodeOwners(this);
 			}
 			else { InitZoomRectFill(); }
 		}
@@ -403,7 +403,7 @@ namespace ElvaRo.WPF.BindableCharting.Views
 			m_zoomOutRectFill = value;
 			if (value != null)
 			{
-				m_zoomOutRectFill.SetOwner(this);
+				m_zoomOutRectFill.SetSubNodeOwners(this);
 			}
 			else { InitZoomOutRectFill(); }
 		}
@@ -432,7 +432,7 @@ namespace ElvaRo.WPF.BindableCharting.Views
 			m_rectangleZoomingThreshold = value;
 			if (value != null)
 			{
-				m_rectangleZoomingThreshold.SetOwner(this);
+				m_rectangleZoomingThreshold.SetSubNodeOwners(this);
 			}
 			else { InitRectangleZoomingThreshold(); }
 		}
@@ -461,7 +461,7 @@ namespace ElvaRo.WPF.BindableCharting.Views
 			m_zoomOutRectLine = value;
 			if (value != null)
 			{
-				m_zoomOutRectLine.SetOwner(this);
+				m_zoomOutRectLine.SetSubNodeOwners(this);
 			}
 			else { InitZoomOutRectLine(); }
 		}
@@ -471,16 +471,16 @@ namespace ElvaRo.WPF.BindableCharting.Views
 		/// Set subnode owners.
 		/// </summary>
 		[System.ComponentModel.Description("Set subnode owners.")]
-		internal override bool SetOwner(IChartNodeInt owner)
+		internal override bool SetSubNodeOwners(IChartNodeInt owner)
 		{
 			// A null zoom rectangle line is taken as a sign that the sub nodes are missing, so all
 			// of them are rebuilt with defaults. Otherwise the existing children are re-owned. The
 			// result is true if the base or any child reports true.
-			bool bReturn = base.SetOwner(owner);
+			bool bReturn = base.SetSubNodeOwners(owner);
 			if (m_zoomRectLine == null) { InitializeSubNodes(); }
-			else { bReturn |= m_zoomRectLine.SetOwner(this); }
-			if (m_zoomOutRectFill != null) { bReturn |= m_zoomOutRectFill.SetOwner(this); }
-			if (m_zoomRectFill != null) { bReturn |= m_zoomRectFill.SetOwner(this); }
+			else { bReturn |= m_zoomRectLine.SetSubNodeOwners(this); }
+			if (m_zoomOutRectFill != null) { bReturn |= m_zoomOutRectFill.SetSubNodeOwners(this); }
+			if (m_zoomRectFill != null) { bReturn |= m_zoomRectFill.SetSubNodeOwners(this); }
 			return bReturn;
 		}
 

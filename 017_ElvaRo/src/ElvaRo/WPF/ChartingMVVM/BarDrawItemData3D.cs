@@ -56,7 +56,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
         internal SeriesTitle3DBar Title;
         internal Matrix WorldTransform = Matrix.Identity;
         internal Matrix NormalTransform = Matrix.Identity;
-        internal jjksk DrawData;
+        internal global::ElvaRo.RenderingEngine.DrawData DrawData;
         internal BoundingBox Bounds;
         internal double DistanceToCamera = double.MaxValue;
         /// <summary>

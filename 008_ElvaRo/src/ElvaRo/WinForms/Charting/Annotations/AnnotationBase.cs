@@ -5,6 +5,21 @@ using System.Runtime.Serialization;
 using ElvaRo.RenderingDefinitions;
 using RD=ElvaRo.RenderingDefinitions;
 using RInt=ElvaRo.RenderingEngine;
+using RenderItem = ElvaRo.RenderingEngine.DrawData;
+using RenderPath = ElvaRo.RenderingEngines.Gdi.DrawDataGdi;
+using RenderCache = ElvaRo.RenderingDefinitions.BatchTextDrawItem;
+using ConvertTools = gtawl;
+using GeometryTools = gtazh;
+using FreeReason = gtawy;
+using FontObject = gtato;
+using FontTools = gtayr;
+using NibShape = ElvaRo.RenderingDefinitions.PointShapeData;
+using NibShapeStyle = ElvaRo.RenderingDefinitions.Shape;
+using RenderAntialias = ElvaRo.RenderingDefinitions.LineAntialias;
+using RenderArrowStyle = ElvaRo.RenderingDefinitions.ArrowStyle;
+using InteractionSource = gtaws;
+using InteractionModifiers = gtawt;
+using FontDefaults = gtaxp;
 
 namespace ElvaRo.WinForms.Charting.Annotations
 {
@@ -178,7 +193,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
         internal List<RenderCache> navgu = new List<RenderCache>();
 
         [NonSerialized]
-        private int m_iGeometryColor = RD.ColorRD.FromArgb(100, RD.ColorRD.Green).ivhfw();
+        private int m_iGeometryColor = RD.ColorRD.FromArgb(100, RD.ColorRD.Green).ToArgb();
 
         [NonSerialized]
         internal AnnotationBase.shtrq navfj;
@@ -549,7 +564,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             navfl = -1;
             m_iResizeNibIndex = -1;
             navgu = new List<RenderCache>();
-            m_iGeometryColor = RD.ColorRD.FromArgb(100, RD.ColorRD.Green).ivhfw();
+            m_iGeometryColor = RD.ColorRD.FromArgb(100, RD.ColorRD.Green).ToArgb();
             natzp = RD.RectangleRD.Empty;
             m_style = AnnotationStyle.RectangleArrow;
             m_targetCoordSystem = AnnotationTargetCoordinates.AxisValues;
@@ -647,7 +662,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             navgp = new RD.PointFloat[4];
             navgq = new RD.PointFloat[4];
             navgr = new RD.PointFloat[4];
-            m_iGeometryColor = RD.ColorRD.FromArgb(100, RD.ColorRD.Green).ivhfw();
+            m_iGeometryColor = RD.ColorRD.FromArgb(100, RD.ColorRD.Green).ToArgb();
             navhc = new PointDoubleXY();
             navhd = new PointDoubleXY();
         }
@@ -1148,7 +1163,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             {
                 if (free)
                 {
-                    RenderItem.cfduk(navet);
+                    RenderItem.Dispose(navet);
                     ConvertTools.cwnai(naujr);
                     ConvertTools.cwnai(naver);
                     ConvertTools.cwnai(navej);
@@ -1189,7 +1204,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             {
                 if (free)
                 {
-                    RenderItem.cfduk(naveu);
+                    RenderItem.Dispose(naveu);
                     ConvertTools.cwnai(naujs);
                     ConvertTools.cwnai(naves);
                     ConvertTools.cwnai(navek);
@@ -1462,7 +1477,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                     m_lineStyleArrow.m_iPatternScale,
                     (RenderAntialias)m_lineStyleArrow.m_enumAntiAliasing,
                     m_lineStyleArrow.natjn,
-                    m_lineStyleArrow.natja.ivhfw(),
+                    m_lineStyleArrow.natja.ToArgb(),
                     (RenderArrowStyle)m_arrowStyleBegin,
                     m_fArrowBeginWidthMultiplicator,
                     (RenderArrowStyle)m_arrowStyleEnd,
@@ -1975,7 +1990,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             {
                 RD.PointFloat[] borderPoints = CreateRectangleBorderPoints(corners, target, calloutStart, calloutEnd, onTop, onBottom, onLeft, onRight, found);
 
-                natiy.m_rd.xwzge(
+                natiy.m_rd.MakeLineDrawData(
                     ref borderItem,
                     borderPoints,
                     false,
@@ -1983,7 +1998,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                     ConvertTools.cwndv(m_lineStyleBorder.m_enumPattern),
                     m_lineStyleBorder.m_iPatternScale,
                     (RenderAntialias)m_lineStyleBorder.m_enumAntiAliasing,
-                    m_lineStyleBorder.natja.ivhfw(),
+                    m_lineStyleBorder.natja.ToArgb(),
                     m_lineStyleBorder.natjn,
                     true,
                     false,
@@ -2281,7 +2296,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 borderPoints[borderIndex++].Y = ellipsePoints[0].Y;
                 borderPoints[borderIndex].X = ellipsePoints[1].X;
                 borderPoints[borderIndex].Y = ellipsePoints[1].Y;
-                natiy.m_rd.xwzge(
+                natiy.m_rd.MakeLineDrawData(
                     ref borderItem,
                     borderPoints,
                     false,
@@ -2289,7 +2304,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                     ConvertTools.cwndv(m_lineStyleBorder.m_enumPattern),
                     m_lineStyleBorder.m_iPatternScale,
                     (RenderAntialias)m_lineStyleBorder.m_enumAntiAliasing,
-                    m_lineStyleBorder.natja.ivhfw(),
+                    m_lineStyleBorder.natja.ToArgb(),
                     m_lineStyleBorder.natjn,
                     true,
                     false,
@@ -2341,7 +2356,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 array3[index++].Y = array[0].Y;
                 array3[index].X = array[0].X;
                 array3[index].Y = array[0].Y;
-                natiy.m_rd.xwzge(
+                natiy.m_rd.MakeLineDrawData(
                     ref borderItem,
                     array3,
                     false,
@@ -2349,7 +2364,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                     ConvertTools.cwndv(m_lineStyleBorder.m_enumPattern),
                     m_lineStyleBorder.m_iPatternScale,
                     (RenderAntialias)m_lineStyleBorder.m_enumAntiAliasing,
-                    m_lineStyleBorder.natja.ivhfw(),
+                    m_lineStyleBorder.natja.ToArgb(),
                     m_lineStyleBorder.natjn,
                     true,
                     false,
@@ -2978,14 +2993,14 @@ namespace ElvaRo.WinForms.Charting.Annotations
             {
                 // The border item is replaced rather than refreshed through ref. The caller frees
                 // the previous item because the reference changes.
-                borderItem = natiy.m_rd.xwzge(
+                borderItem = natiy.m_rd.MakeLineDrawData(
                     borderPoints,
                     false,
                     (float)m_lineStyleBorder.m_dWidth,
                     ConvertTools.cwndv(m_lineStyleBorder.m_enumPattern),
                     m_lineStyleBorder.m_iPatternScale,
                     (RenderAntialias)m_lineStyleBorder.m_enumAntiAliasing,
-                    m_lineStyleBorder.natja.ivhfw(),
+                    m_lineStyleBorder.natja.ToArgb(),
                     m_lineStyleBorder.natjn,
                     true,
                     false,
@@ -3222,17 +3237,17 @@ namespace ElvaRo.WinForms.Charting.Annotations
             }
 
             if (navff != null
-            && navff.apfoj != null
-            && 0 < navff.apfoj.Count)
+            && navff.m_points != null
+            && 0 < navff.m_points.Count)
             {
                 float shadowOffsetX = m_shadow.m_offset.m_iX,
                     shadowOffsetY = m_shadow.m_offset.m_iY;
 
-                int count = navff.apfoj.Count;
+                int count = navff.m_points.Count;
                 RD.PointFloat[] shadowPoints = new RD.PointFloat[count];
                 if (0 < count)
                 {
-                    RD.PointFloat[] fillPoints = navff.apfoj.ToArray();
+                    RD.PointFloat[] fillPoints = navff.m_points.ToArray();
                     for (int i = 0; i < count; i++)
                     {
                         shadowPoints[i].X = fillPoints[i].X + shadowOffsetX;
@@ -4112,32 +4127,32 @@ namespace ElvaRo.WinForms.Charting.Annotations
                     NibShapeStyle.grtam,
                     nibWidth,
                     nibHeight,
-                    nibColor.ivhfw(),
-                    nibLineColor.ivhfw(),
-                    RD.ColorRD.Transparent.ivhfw(),
-                    nibShadowColor.ivhfw(),
+                    nibColor.ToArgb(),
+                    nibLineColor.ToArgb(),
+                    RD.ColorRD.Transparent.ToArgb(),
+                    nibShadowColor.ToArgb(),
                     1f,
                     (float)m_dAngle + 45f,
                     1f);
                 for (int i = 0; i < 4; i++)
                 {
-                    engine.xwzhc(ref resizeNibs[i], new RD.PointFloat[] { cornerPoints[i] }, cornerNib, false, false, null, PointColoringTarget.Off);
+                    engine.MakeShapeListDrawData(ref resizeNibs[i], new RD.PointFloat[] { cornerPoints[i] }, cornerNib, false, false, null, PointColoringTarget.Off);
                 }
                 NibShape edgeNib = new NibShape(
                     NibShapeStyle.grtam,
                     nibWidth,
                     nibHeight,
-                    nibColor.ivhfw(),
-                    nibLineColor.ivhfw(),
-                    RD.ColorRD.Transparent.ivhfw(),
-                    nibShadowColor.ivhfw(),
+                    nibColor.ToArgb(),
+                    nibLineColor.ToArgb(),
+                    RD.ColorRD.Transparent.ToArgb(),
+                    nibShadowColor.ToArgb(),
                     1f,
                     (float)m_dAngle,
                     1f);
-                engine.xwzhc(ref resizeNibs[4], new RD.PointFloat[] { topMiddle }, edgeNib, false, false, null, PointColoringTarget.Off);
-                engine.xwzhc(ref resizeNibs[5], new RD.PointFloat[] { rightMiddle }, edgeNib, false, false, null, PointColoringTarget.Off);
-                engine.xwzhc(ref resizeNibs[6], new RD.PointFloat[] { bottomMiddle }, edgeNib, false, false, null, PointColoringTarget.Off);
-                engine.xwzhc(ref resizeNibs[7], new RD.PointFloat[] { leftMiddle }, edgeNib, false, false, null, PointColoringTarget.Off);
+                engine.MakeShapeListDrawData(ref resizeNibs[4], new RD.PointFloat[] { topMiddle }, edgeNib, false, false, null, PointColoringTarget.Off);
+                engine.MakeShapeListDrawData(ref resizeNibs[5], new RD.PointFloat[] { rightMiddle }, edgeNib, false, false, null, PointColoringTarget.Off);
+                engine.MakeShapeListDrawData(ref resizeNibs[6], new RD.PointFloat[] { bottomMiddle }, edgeNib, false, false, null, PointColoringTarget.Off);
+                engine.MakeShapeListDrawData(ref resizeNibs[7], new RD.PointFloat[] { leftMiddle }, edgeNib, false, false, null, PointColoringTarget.Off);
             }
             if (m_bAllowRotateByMouse)
             {
@@ -4147,14 +4162,14 @@ namespace ElvaRo.WinForms.Charting.Annotations
                     NibShapeStyle.grtap,
                     rotateWidth,
                     rotateHeight,
-                    nibColor.ivhfw(),
-                    nibLineColor.ivhfw(),
-                    nibLineColor.ivhfw(),
-                    nibLineColor.ivhfw(),
+                    nibColor.ToArgb(),
+                    nibLineColor.ToArgb(),
+                    nibLineColor.ToArgb(),
+                    nibLineColor.ToArgb(),
                     1f,
                     (float)m_dAngle,
                     1f);
-                engine.xwzhc(ref rotateNib, new RD.PointFloat[] { topMiddle }, rotateShape, false, false, null, PointColoringTarget.Off);
+                engine.MakeShapeListDrawData(ref rotateNib, new RD.PointFloat[] { topMiddle }, rotateShape, false, false, null, PointColoringTarget.Off);
             }
             if (m_bAllowAnchorAdjustByMouse)
             {
@@ -4164,14 +4179,14 @@ namespace ElvaRo.WinForms.Charting.Annotations
                     NibShapeStyle.grtao,
                     anchorWidth,
                     anchorHeight,
-                    nibColor.ivhfw(),
-                    nibLineColor.ivhfw(),
-                    RD.ColorRD.Transparent.ivhfw(),
-                    nibShadowColor.ivhfw(),
+                    nibColor.ToArgb(),
+                    nibLineColor.ToArgb(),
+                    RD.ColorRD.Transparent.ToArgb(),
+                    nibShadowColor.ToArgb(),
                     1f,
                     (float)m_dAngle,
                     1f);
-                engine.xwzhc(
+                engine.MakeShapeListDrawData(
                     ref anchorNib,
                     new RD.PointFloat[]
                     {
@@ -4191,14 +4206,14 @@ namespace ElvaRo.WinForms.Charting.Annotations
                     NibShapeStyle.grtar,
                     targetWidth,
                     targetHeight,
-                    nibColor.ivhfw(),
-                    nibLineColor.ivhfw(),
-                    RD.ColorRD.Transparent.ivhfw(),
-                    nibShadowColor.ivhfw(),
+                    nibColor.ToArgb(),
+                    nibLineColor.ToArgb(),
+                    RD.ColorRD.Transparent.ToArgb(),
+                    nibShadowColor.ToArgb(),
                     1f,
                     0f,
                     3f);
-                engine.xwzhc(
+                engine.MakeShapeListDrawData(
                     ref targetNib,
                     new RD.PointFloat[]
                     {

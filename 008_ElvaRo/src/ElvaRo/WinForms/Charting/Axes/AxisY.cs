@@ -8,6 +8,7 @@ using ElvaRo.WinForms.Charting.SeriesXY;
 using ElvaRo.WinForms.Charting.Views.ViewXY;
 using ElvaRo.WinForms.Charting.Titles;
 using ElvaRo.RenderingDefinitions;
+using ElvaRo.RenderingEngine;
 
 namespace ElvaRo.WinForms.Charting.Axes
 {
@@ -562,10 +563,10 @@ namespace ElvaRo.WinForms.Charting.Axes
             // Returns the cached label extents when the renderer hash, font, position, text style,
             // value type and label angle all match the last measurement, and a width has already
             // been computed. Any one change forces a remeasure.
-            if (lastGapTextRendererHash == nauzl.hhwhr &&
+            if (lastGapTextRendererHash == nauzl.Family &&
                 lastGapGridFont == (int)nauzl.hhwhx &&
-                lastGapGridStrPosition == nauzl.hhwhs &&
-                lastGapTextStyle == nauzl.hhwht &&
+                lastGapGridStrPosition == nauzl.Size &&
+                lastGapTextStyle == nauzl.Style &&
                 lastGapAxisValueType == m_valueType &&
                 lastGapMajorAxisAngle == m_dLabelsAngle &&
                 nauyw > 0)
@@ -667,9 +668,9 @@ namespace ElvaRo.WinForms.Charting.Axes
 
             // The cache keys are stored only after a full measurement. The early returns above
             // leave the previous keys in place.
-            lastGapTextRendererHash = nauzl.hhwhr;
-            lastGapTextStyle = nauzl.hhwht;
-            lastGapGridStrPosition = nauzl.hhwhs;
+            lastGapTextRendererHash = nauzl.Family;
+            lastGapTextStyle = nauzl.Style;
+            lastGapGridStrPosition = nauzl.Size;
             lastGapGridFont = (int)nauzl.hhwhx;
             lastGapAxisValueType = m_valueType;
             lastGapMajorAxisAngle = m_dLabelsAngle;
@@ -1117,7 +1118,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             bool barsResult = false;
             // Each bound series is examined in parallel. Each call writes only its own arrStat
             // slot, so no locking is needed.
-            Parallel.For(0, seriesCount, global::gtami.bsasj, ParallelMethod);
+            Parallel.For(0, seriesCount, global::SM.DefaultParallelOptions, ParallelMethod);
 
             #region Bars information:
             double barsMax = Double.MinValue;
@@ -2536,7 +2537,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                             if (m_dMinimum <= value && value <= m_dMaximum)
                             {
                                 tickValues[found++] = value;
-                                colors[colorIndex] = customTicks[i].natja.ivhfw();
+                                colors[colorIndex] = customTicks[i].natja.ToArgb();
                                 colors[colorIndex + 1] = colors[colorIndex];
                                 colorIndex += 2;
                             }
@@ -2568,7 +2569,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                         if (m_dMinimum <= value && value <= m_dMaximum)
                         {
                             if (visibilities[i] && (customTicks[i].m_style == CustomTickStyle.TickAndGrid || customTicks[i].m_style == CustomTickStyle.Grid))
-                                colors[found] = customTicks[i].natja.ivhfw();
+                                colors[found] = customTicks[i].natja.ToArgb();
                             gridValues[found++] = customTicks[i].m_dValue;
                         }
                     }
@@ -2699,13 +2700,13 @@ namespace ElvaRo.WinForms.Charting.Axes
 
         #region Render pipeline variables.
         [NonSerialized()]
-        internal global::gtanv lastGapTextRendererInstance;
+        internal DrawData lastGapTextRendererInstance;
         [NonSerialized()]
-        internal global::gtanv gridTextRenderer;
+        internal DrawData gridTextRenderer;
         [NonSerialized()]
-        internal global::gtanv gridTextRendererFontHash;
+        internal DrawData gridTextRendererFontHash;
         [NonSerialized()]
-        internal global::gtanv m_renderData;
+        internal DrawData m_renderData;
         #endregion
 
         [NonSerialized()]

@@ -23,22 +23,22 @@ namespace ElvaRo.WinForms.Charting.DataCursor
         internal bool m_bShowPolarAxisIndicator;
 
         [NonSerialized]
-        private gtanv m_angleLabelConnector;
+        private DrawData m_angleLabelConnector;
 
         [NonSerialized]
-        private gtanv m_amplitudeLabelConnector;
+        private DrawData m_amplitudeLabelConnector;
 
         [NonSerialized]
-        private gtanv m_angleLine;
+        private DrawData m_angleLine;
 
         [NonSerialized]
-        private gtanv m_amplitudeCircle;
+        private DrawData m_amplitudeCircle;
 
         [NonSerialized]
-        internal gtatd m_angleLabel;
+        internal BatchTextDrawItem m_angleLabel;
 
         [NonSerialized]
-        internal gtatd m_amplitudeLabel;
+        internal BatchTextDrawItem m_amplitudeLabel;
 
         [NonSerialized]
         private RD.PointFloat m_amplitudeLabelPosition;
@@ -65,7 +65,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 
         internal gtato GetLabelTextStyle()
         {
-            return new gtato(nautw.hhwhr, nautw.hhwhs, m_labelFont.Bold, m_labelFont.Italic);
+            return new gtato(nautw.Family, nautw.Size, m_labelFont.Bold, m_labelFont.Italic);
         }
 
         /// <summary> 
@@ -249,7 +249,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
                                     (angle + polarAxis.m_dAngularAxisRenderedAngleRad * 180.0d / Math.PI) % 360.0d);
 
 
-            this.m_angleLabel = new gtatd(this, null,
+            this.m_angleLabel = new BatchTextDrawItem(this, null,
                                  sAngle, this.m_angleLabelPosition, this.GetLabelTextStyle(),
                                  this.m_Configure.m_bAngleLabelUseSeriesColor ? this.m_seriesColor : this.m_Configure.m_AngleLabelForeground,
                                  gtart.dsjjm, gtart.dsjjm,
@@ -283,7 +283,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 
 
 
-            this.m_amplitudeLabel = new gtatd(this, null,
+            this.m_amplitudeLabel = new BatchTextDrawItem(this, null,
                                 strAmpl, this.m_amplitudeLabelPosition, this.GetLabelTextStyle(),
                                 this.m_Configure.m_bAmplitudeLabelUseSeriesColor ? this.m_seriesColor : this.m_Configure.m_AmplitudeLabelForeground,
                                 gtart.dsjjm, gtart.dsjjm,
@@ -350,9 +350,9 @@ namespace ElvaRo.WinForms.Charting.DataCursor
                 ref this.m_amplitudeCircle);
 
 
-            engine.xwzge(ref this.m_angleLine,
+            engine.MakeLineDrawData(ref this.m_angleLine,
             new RD.PointFloat[] { new RD.PointFloat(coord.X, coord.Y), zeroCoord }, true, (float)this.m_Configure.m_AngleLineStyle.m_dWidth,
-            gtawl.cwndv(this.m_Configure.m_AngleLineStyle.m_enumPattern), this.m_Configure.m_AngleLineStyle.m_iPatternScale, (gtasa)this.m_Configure.m_AngleLineStyle.m_enumAntiAliasing, this.m_Configure.m_AngleLineStyle.natjm, gtasd.nkutr, false, false, true);
+            gtawl.cwndv(this.m_Configure.m_AngleLineStyle.m_enumPattern), this.m_Configure.m_AngleLineStyle.m_iPatternScale, (LineAntialias)this.m_Configure.m_AngleLineStyle.m_enumAntiAliasing, this.m_Configure.m_AngleLineStyle.natjm, gtasd.nkutr, false, false, true);
         }
 
         internal override RD.PointFloat GetNearestPointRD(IRenderingEngine engine, RD.PointFloat coord, bool bExternalTrigger)
@@ -679,10 +679,10 @@ namespace ElvaRo.WinForms.Charting.DataCursor
                 if (ShowHaircrossLines)
                 {
                     if (this.m_Configure.m_bAmplitudeLineVisible)
-                        engine.xwzdk(this.m_amplitudeCircle);
+                        engine.DrawWithDrawData(this.m_amplitudeCircle);
 
                     if (this.m_Configure.m_bAngleLineVisible)
-                        engine.xwzdk(this.m_angleLine);
+                        engine.DrawWithDrawData(this.m_angleLine);
                 }
 
                 if (ShowLabels)
@@ -693,24 +693,24 @@ namespace ElvaRo.WinForms.Charting.DataCursor
                         // the centred corners computed by GetRotatedRectangle.
                         engine.xwzcy(new RD.PointFloat() { X = 0.5f, Y = 0.5f },
                                     this.m_angleLabelPosition,
-                                    this.m_angleLabelSize, angleLabelBackground, angleLabelBackground, gtars.bouhp, this.m_angleLabelRotation,
-                                            gtase.bvpmf,
+                                    this.m_angleLabelSize, angleLabelBackground, angleLabelBackground, Direction.bouhp, this.m_angleLabelRotation,
+                                            BorderType.Outer,
                                             2.0f, this.m_Configure.m_AngleLabelBorderColor, this.m_Configure.m_AngleLabelBorderColor);
 
                         if (this.m_angleLabel != null)
-                            engine.xwzda(this.m_angleLabel);
-                        engine.xwzdk(this.m_angleLabelConnector);
+                            engine.DrawRotatedString(this.m_angleLabel);
+                        engine.DrawWithDrawData(this.m_angleLabelConnector);
                     }
 
                     if (this.m_Configure.m_bAmplitudeLabelVisible)
                     {
                         engine.xwzcy(new RD.PointFloat() { X = 0.5f, Y = 0.5f },
                                     this.m_amplitudeLabelPosition,
-                                    this.m_amplitudeLabelSize, amplLabelBackground, amplLabelBackground, gtars.bouhp, this.m_amplitudeLabelRotation,
-                                            gtase.bvpmf,
+                                    this.m_amplitudeLabelSize, amplLabelBackground, amplLabelBackground, Direction.bouhp, this.m_amplitudeLabelRotation,
+                                            BorderType.Outer,
                                             2.0f, this.m_Configure.m_AmplitudeLabelBorderColor, this.m_Configure.m_AmplitudeLabelBorderColor);
 
-                        engine.xwzda(this.m_amplitudeLabel);
+                        engine.DrawRotatedString(this.m_amplitudeLabel);
                     }
 
                 }

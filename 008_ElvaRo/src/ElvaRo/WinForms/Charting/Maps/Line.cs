@@ -6,6 +6,7 @@ using System.Runtime.Serialization;
 
 using ElvaRo.WinForms.Charting;
 using ElvaRo.RenderingDefinitions;
+using ElvaRo.RenderingEngine;
 
 namespace ElvaRo.WinForms.Charting.Maps
 {
@@ -167,7 +168,7 @@ namespace ElvaRo.WinForms.Charting.Maps
         internal RectangleRD naupg;
 
         [NonSerialized()]
-        internal gtanv[] naupl;
+        internal DrawData[] naupl;
 
         #endregion
 

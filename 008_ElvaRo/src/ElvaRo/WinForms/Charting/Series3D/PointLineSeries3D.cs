@@ -114,7 +114,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
     /// Auxiliary graphics object, released with the draw data.
     /// </summary>
     [NonSerialized()]
-    internal gtanv m_auxiliaryGraphics;
+    internal DrawData m_auxiliaryGraphics;
 
     /// <summary>
     /// Each point can have different color.
@@ -157,21 +157,21 @@ namespace ElvaRo.WinForms.Charting.Series3D
     [NonSerialized()]
     internal SharpDX.Matrix[] m_lineTransforms;
     [NonSerialized()]
-    internal gtanv m_lineGraphics;
+    internal DrawData m_lineGraphics;
     [NonSerialized()]
-    internal gtanv m_pointGraphics;
+    internal DrawData m_pointGraphics;
 
     /// <summary>
     /// Legend box line graphics.
     /// </summary>
     [NonSerialized()]
-    internal gtanv m_legendLineGraphics;
+    internal DrawData m_legendLineGraphics;
 
     /// <summary>
     /// Legend box point graphics.
     /// </summary>
     [NonSerialized()]
-    internal gtanv m_legendPointGraphics;
+    internal DrawData m_legendPointGraphics;
 
     [NonSerialized()]
     internal object[] m_pointModels; // Model for each point
@@ -1212,8 +1212,8 @@ namespace ElvaRo.WinForms.Charting.Series3D
       // leave the series with no graphics rather than stale ones.
       natiy.m_rd.xwzcm(ref m_lineGraphicsData);
 
-      global::gtanv.cfdum(ref m_lineGraphics);
-      global::gtanv.cfdum(ref m_pointGraphics);
+      global::DrawData.cfdum(ref m_lineGraphics);
+      global::DrawData.cfdum(ref m_pointGraphics);
 
       m_pointTransforms = null;
       m_lineTransforms = null;
@@ -1354,14 +1354,14 @@ namespace ElvaRo.WinForms.Charting.Series3D
             }
 
             // render engine call
-            gtatn pargs = global::gtawl.cwnci(this.m_pointStyle);
+            PointShapeData pargs = global::gtawl.cwnci(this.m_pointStyle);
             if (m_pointStyle.m_shapeType == ShapeType.Shape3D)
             {
-              pargs.wrnwx = this.m_material.natti.cwyhl.ivhfw();
+              pargs.wrnwx = this.m_material.natti.cwyhl.ToArgb();
             }
             else if (m_pointStyle.m_shape2D != null && m_pointStyle.m_shape2D.m_enumShape == Shape.Bitmap)
             {
-              pargs.wrnwt = natiy.m_rd.xwzbp(m_pointStyle.m_shape2D.natiq, m_pointStyle.m_shape2D.m_iBitmapAlphaLevel);
+              pargs.wrnwt = natiy.m_rd.CreateTexture(m_pointStyle.m_shape2D.natiq, m_pointStyle.m_shape2D.m_iBitmapAlphaLevel);
               m_pointStyle.m_shape2D.natip = pargs.wrnwt;
             }
 
@@ -1394,7 +1394,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 
           if (this.m_lineStyle.m_enumLineOptimization != LineOptimization.Off && this.m_lineStyle.m_enumPattern == LinePattern.Solid)
           {
-            global::gtanv.cfdul(ref m_lineSegmentModel);
+            global::DrawData.cfdul(ref m_lineSegmentModel);
 
             // The segment model detail scales with the line width, at 20 subdivisions per width
             // unit and never fewer than 3. Example: width 0.1 gives 2, which is raised to 3; width
@@ -1507,14 +1507,14 @@ namespace ElvaRo.WinForms.Charting.Series3D
           if (m_bMultiColorLine)
           {
             m_lineGraphics = natiy.m_rd.xwzgk(verticesArray, bBuildColors,
-              (float)m_lineStyle.m_dWidth, (gtasb)m_lineStyle.m_enumLineOptimization, (gtarz)m_lineStyle.m_enumPattern, m_lineStyle.m_iPatternScale,
-              (gtasa)m_lineStyle.m_enumAntiAliasing, m_renderColors, m_lineStyle.natjn);
+              (float)m_lineStyle.m_dWidth, (gtasb)m_lineStyle.m_enumLineOptimization, (LinePattern)m_lineStyle.m_enumPattern, m_lineStyle.m_iPatternScale,
+              (LineAntialias)m_lineStyle.m_enumAntiAliasing, m_renderColors, m_lineStyle.natjn);
           }
           else
           {
             m_lineGraphics = natiy.m_rd.xwzgk(verticesArray, bBuildColors,
-              (float)m_lineStyle.m_dWidth, (gtasb)m_lineStyle.m_enumLineOptimization, (gtarz)m_lineStyle.m_enumPattern, m_lineStyle.m_iPatternScale,
-              (gtasa)m_lineStyle.m_enumAntiAliasing, m_lineStyle.natja, m_lineStyle.natjn);
+              (float)m_lineStyle.m_dWidth, (gtasb)m_lineStyle.m_enumLineOptimization, (LinePattern)m_lineStyle.m_enumPattern, m_lineStyle.m_iPatternScale,
+              (LineAntialias)m_lineStyle.m_enumAntiAliasing, m_lineStyle.natja, m_lineStyle.natjn);
           }
 
           // Restore line data
@@ -1599,9 +1599,9 @@ namespace ElvaRo.WinForms.Charting.Series3D
     {
       base.whdfa();
 
-      global::gtanv.cfdum(ref this.nattm);
-      global::gtanv.cfdum(ref this.m_legendPointGraphics);
-      global::gtanv.cfdum(ref this.m_legendLineGraphics);
+      global::DrawData.cfdum(ref this.nattm);
+      global::DrawData.cfdum(ref this.m_legendPointGraphics);
+      global::DrawData.cfdum(ref this.m_legendLineGraphics);
     }
 
     /// <summary>
@@ -1615,9 +1615,9 @@ namespace ElvaRo.WinForms.Charting.Series3D
       global::gtawl.cwnai(m_lineSegmentModel as IDisposable);
       m_lineSegmentModel = null;
 
-      global::gtanv.cfdum(ref m_lineGraphics);
-      global::gtanv.cfdum(ref m_pointGraphics);
-      global::gtanv.cfdum(ref m_auxiliaryGraphics);
+      global::DrawData.cfdum(ref m_lineGraphics);
+      global::DrawData.cfdum(ref m_pointGraphics);
+      global::DrawData.cfdum(ref m_auxiliaryGraphics);
 
       // A non-negative natip marks a 2D bitmap handle held by the engine. It is released here so
       // it can be recreated on the next build.
@@ -3195,7 +3195,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
     /// <param name="forceRecalculate">Forces the object to recalculate visual items without depending on internal update mechanism.</param>
     /// <param name="renderingEngine">Instance of current rendering engine.</param>
     /// <param name="legendBox">Reference to legend box.</param>
-    void ElvaRo.WinForms.Charting.Models.ILegendBoxItem.whdex(int x, int y, int width, int height, bool forceRecalculate, IRenderingEngine renderingEngine, LegendBoxBase legendBox)
+    void ILegendBoxItem.whdex(int x, int y, int width, int height, bool forceRecalculate, IRenderingEngine renderingEngine, LegendBoxBase legendBox)
     {
       if (this.m_bPointsVisible == true)
       {
@@ -3203,7 +3203,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
         {
           // The previous legend marker is released before the new one is built when the forced
           // recalculation path runs.
-          global::gtanv.cfduk(m_legendPointGraphics);
+          global::DrawData.Dispose(m_legendPointGraphics);
 
           m_legendPointGraphics = renderingEngine.qodlu(new RenderingDefinitions.PointFloat(x + width / 2, y),
             width,
@@ -3219,9 +3219,9 @@ namespace ElvaRo.WinForms.Charting.Series3D
         if (LightningChart.ibiqq(legendBox, ref rectTotal, false) == true)
         {
           RenderingDefinitions.RectangleRD rcClipOrig = renderingEngine.xwzea();
-          renderingEngine.xwzic(rectTotal);
-          renderingEngine.xwzdk(m_legendPointGraphics);
-          renderingEngine.xwzic(rcClipOrig);
+          renderingEngine.SetClipRect(rectTotal);
+          renderingEngine.DrawWithDrawData(m_legendPointGraphics);
+          renderingEngine.SetClipRect(rcClipOrig);
         }
       }
 
@@ -3229,12 +3229,12 @@ namespace ElvaRo.WinForms.Charting.Series3D
       {
         if (m_legendLineGraphics == null || forceRecalculate == true)
         {
-          global::gtanv.cfdum(ref m_legendLineGraphics);
+          global::DrawData.cfdum(ref m_legendLineGraphics);
 
           m_legendLineGraphics = renderingEngine.xwzgf(width, new PointFloat[] { new PointFloat(x, y), 
           new PointFloat(x + width, y) },
             false, (float)m_lineStyle.m_dWidth, global::gtawl.cwndv(m_lineStyle.m_enumPattern),
-            (gtasa)m_lineStyle.m_enumAntiAliasing, m_lineStyle.natjm,
+            (LineAntialias)m_lineStyle.m_enumAntiAliasing, m_lineStyle.natjm,
             gtasd.nkutr, true, false);
 
         }
@@ -3247,9 +3247,9 @@ namespace ElvaRo.WinForms.Charting.Series3D
         {
           RenderingDefinitions.RectangleRD rcClipOrig = renderingEngine.xwzea();
 
-          renderingEngine.xwzic(rectTotal);
-          renderingEngine.xwzdk(m_legendLineGraphics);
-          renderingEngine.xwzic(rcClipOrig);
+          renderingEngine.SetClipRect(rectTotal);
+          renderingEngine.DrawWithDrawData(m_legendLineGraphics);
+          renderingEngine.SetClipRect(rcClipOrig);
         }
       }
     }

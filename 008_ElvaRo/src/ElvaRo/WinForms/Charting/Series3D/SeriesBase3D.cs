@@ -5,6 +5,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 	using System.Collections;
 	using System.Collections.Generic;
 	using System.ComponentModel;
+	using ComponentModel = System.ComponentModel;
 	using System.Runtime.Serialization;
 	using System.Runtime.Serialization.Formatters.Binary;
 	using RenderingDefinitions;
@@ -904,19 +905,19 @@ namespace ElvaRo.WinForms.Charting.Series3D
 
 		#region ILegendBoxItem Members
 
-		void ILegendBoxItem.SetLegendBoxSampleRect( RectangleRD rect )
+		void ILegendBoxItem.whdew( RectangleRD rect )
 		{
 			if ( m_legendBoxObject != null )
 				m_legendBoxObject.GetLegendBoxSample = rect;
 		}
 
-		void ILegendBoxItem.SetLegendBoxTextRect( RectangleRD rect )
+		void ILegendBoxItem.whdeu( RectangleRD rect )
 		{
 			if ( m_legendBoxObject != null )
 				m_legendBoxObject.GetLegendBoxText = rect;
 		}
 
-		void ILegendBoxItem.SetLegendBoxBoundsRect( RectangleRD rect )
+		void ILegendBoxItem.whdev( RectangleRD rect )
 		{
 			if ( m_legendBoxObject != null )
 				m_legendBoxObject.GetLegendBoxBounds = rect;

@@ -127,7 +127,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 
 		#region ILegendBoxItem Members
 
-		void ILegendBoxItem.OnRenderLegendBox(int x, int y, int width, int height, bool seriesTypeChanged, IRenderingEngine renderingEngine, LegendBoxBase lightningGauge)
+		void ILegendBoxItem.whdex(int x, int y, int width, int height, bool seriesTypeChanged, IRenderingEngine renderingEngine, LegendBoxBase lightningGauge)
 		{
 			if (m_legendAreaData == null || seriesTypeChanged)
 			{

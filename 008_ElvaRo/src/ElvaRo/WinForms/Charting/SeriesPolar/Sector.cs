@@ -979,20 +979,20 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
             get { return default(LinePattern); }
         }
 
-        void ILegendBoxItem.Legend_SetRecGraphAreaFloat(RectangleRD rec)
+        void ILegendBoxItem.whdew(RectangleRD rec)
         {
             m_legendBoxObject.m_rectSymbol = rec;
         }
-        void ILegendBoxItem.Legend_SetRectTitle(RectangleRD rec)
+        void ILegendBoxItem.whdeu(RectangleRD rec)
         {
             m_legendBoxObject.m_rectText = rec;
         }
-        void ILegendBoxItem.SetLegendBorderDimensions(RectangleRD rec)
+        void ILegendBoxItem.whdev(RectangleRD rec)
         {
             if (m_legendBoxObject != null)
                 m_legendBoxObject.m_rectBorder = rec;
         }
-        void ILegendBoxItem.Legend_DrawSymbol(int x1, int y1, int width, int height, bool bDirtyLook, IRenderingEngine rd, LegendBoxBase legendBase)
+        void ILegendBoxItem.whdex(int x1, int y1, int width, int height, bool bDirtyLook, IRenderingEngine rd, LegendBoxBase legendBase)
         {
 
             // The legend icon fill is rebuilt when it is missing or the legend is marked dirty;
@@ -1016,7 +1016,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
                 m_viewPolar.Rendering_DrawBrushRectangle(new RectangleRD(x1 + 3, (int)rec.Y, width - 6, height), m_fillLegendIcon, true, rec, false, false);
             }
         }
-        void ILegendBoxItem.Legend_DrawTitle(int x1, int y1, int width, int height, HorizontalAlignmentRD halign, LegendBoxBase legendBase)
+        void ILegendBoxItem.whdey(int x1, int y1, int width, int height, gtawf halign, LegendBoxBase legendBase)
         {
         }
         

@@ -895,7 +895,7 @@ namespace ElvaRo.WinForms.Charting.SeriesRound
 			}
 		}
 
-		void ILegendBoxItem.OnRenderLegendBox(int x, int y, int width, int height, bool seriesTypeChanged, IRenderingEngine renderingEngine, LegendBoxBase lightningGauge)
+		void ILegendBoxItem.whdex(int x, int y, int width, int height, bool seriesTypeChanged, IRenderingEngine renderingEngine, LegendBoxBase lightningGauge)
 		{
 			OnRenderLegendBox(x, y, width, height, seriesTypeChanged, renderingEngine, lightningGauge);
 		}

@@ -1288,12 +1288,12 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             }
         }
 
-        void ILegendBoxItem.LegendBoxItemRender(int x, int y, int width, int height, bool draw, ElvaRo.RenderingEngine.IRenderingEngine gs, ElvaRo.WinForms.Charting.Views.LegendBoxBase legendBox)
+        void ILegendBoxItem.whdex(int x, int y, int width, int height, bool draw, ElvaRo.RenderingEngine.IRenderingEngine gs, ElvaRo.WinForms.Charting.Views.LegendBoxBase legendBox)
         {
             LightningChart.RenderLegendBoxFillIcon(m_chart, x, y, width, height, this.m_fill, draw, gs, legendBox, false);
         }
 
-        void ILegendBoxItem.LegendBoxItemRenderEx(int x, int y, int width, int height, GraphicsContext gs, ElvaRo.WinForms.Charting.Views.LegendBoxBase legendBox)
+        void ILegendBoxItem.whdey(int x, int y, int width, int height, gtawf gs, ElvaRo.WinForms.Charting.Views.LegendBoxBase legendBox)
         {
             LightningChart.RenderLegendBoxFillIcon(m_chart, x, y, width, height, this.m_fill, true, null, legendBox, true);
         }

@@ -1,7 +1,6 @@
 namespace ElvaRo.WinForms.Charting.SeriesXY
 {
     using ElvaRo.RenderingDefinitions;
-    using ElvaRo.RenderingEngine.DrawBuffers;
     using ElvaRo.WinForms.Charting.Axes;
     using ElvaRo.WinForms.Charting.DataCursor;
     using ElvaRo.WinForms.Charting.Titles;
@@ -1324,12 +1323,12 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         /// <param name="iconsHeight">Height available for the item legend icon.</param>
         /// <param name="resetStoredData">If true, in class stored drawing data should be resetted.</param>
         /// <param name="renderingEngine">Rendering engine to use for the item.</param>
-        void ILegendBoxItem.DrawLegendIcon(int x, int centerY, int legendTextsWidth, int iconsHeight, bool resetStoredData, ElvaRo.RenderingEngine.IRenderingEngine renderingEngine, LegendBoxBase legendBox)
+        void ILegendBoxItem.whdex(int x, int centerY, int legendTextsWidth, int iconsHeight, bool resetStoredData, ElvaRo.RenderingEngine.IRenderingEngine renderingEngine, LegendBoxBase legendBox)
         {
             DrawLegendData(x, centerY, legendTextsWidth, iconsHeight, resetStoredData, legendBox, renderingEngine, null);
         }
 
-        void ILegendBoxItem.DrawLegendIconCustom(int x, int centerY, int legendTextsWidth, int iconsHeight, CustomLegendBoxRenderer xCustomLegendBox, LegendBoxBase legendBox)
+        void ILegendBoxItem.whdey(int x, int centerY, int legendTextsWidth, int iconsHeight, gtawf xCustomLegendBox, LegendBoxBase legendBox)
         {
             DrawLegendData(x, centerY, legendTextsWidth, iconsHeight, true, legendBox, null, xCustomLegendBox);
         }

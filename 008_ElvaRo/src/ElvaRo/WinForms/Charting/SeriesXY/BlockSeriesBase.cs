@@ -1301,7 +1301,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         internal virtual void uwnvs(double minX, double maxX, int refreshLevel,
             int renderPass, ref ColorRD[] colors, ref float[][] transforms, ref double[][,] bins,
             ref float[][][] data, ref float[][][,] data2, ref double[][][,] data3,
-            int graphWidth, bool reversedY, gtatg renderData, bool forceUpdate, int seriesIndex, bool grabVisible)
+            int graphWidth, bool reversedY, MultiSeriesCommonProperties renderData, bool forceUpdate, int seriesIndex, bool grabVisible)
         {
             naubc = false;
             if (natiy == null || natiy.m_viewXY == null || natkp == null || natkq == null)
@@ -1365,28 +1365,28 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             {
                 bins[seriesIndex] = naubk;
                 renderData.npywh[seriesIndex] = false;
-                renderData.npyvz[seriesIndex] = naubo * 2;
+                renderData.PointCount[seriesIndex] = naubo * 2;
                 renderData.npywi[seriesIndex] = false;
-                renderData.npywd[seriesIndex] = naubj;
+                renderData.AllStartIndex[seriesIndex] = naubj;
                 renderData.npywe[seriesIndex] = naubj;
-                renderData.npywf[seriesIndex] = naubn;
+                renderData.NewEndIndex[seriesIndex] = naubn;
                 renderData.npyvx[seriesIndex, 0] = ((naubk != null) ? naubk[naubj, 0] : minX);
                 renderData.npywm[seriesIndex] = 0;
-                renderData.npywl[seriesIndex] = renderData.npyvz[seriesIndex];
+                renderData.RenderCount[seriesIndex] = renderData.PointCount[seriesIndex];
                 renderData.npywn = true;
             }
             else
             {
                 bins[seriesIndex] = null;
                 renderData.npywh[seriesIndex] = (this is SampleDataBlockSeries);
-                renderData.npyvz[seriesIndex] = natwq;
+                renderData.PointCount[seriesIndex] = natwq;
                 renderData.npywi[seriesIndex] = grabVisible;
-                renderData.npywd[seriesIndex] = nauaw;
+                renderData.AllStartIndex[seriesIndex] = nauaw;
                 renderData.npywe[seriesIndex] = nauau;
-                renderData.npywf[seriesIndex] = nauav;
+                renderData.NewEndIndex[seriesIndex] = nauav;
                 renderData.npyvx[seriesIndex, 0] = minX;
                 renderData.npywm[seriesIndex] = nauax;
-                renderData.npywl[seriesIndex] = nauaz;
+                renderData.RenderCount[seriesIndex] = nauaz;
                 renderData.npywn = naucg;
                 // In raw mode the render state is consumed here: the upload position catches up to
                 // the write position and the pending-change flags clear, so the next frame only
@@ -1397,8 +1397,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 naubc = true;
             }
             renderData.npyvx[seriesIndex, 1] = natkq.m_dMinimum;
-            renderData.npyvy[seriesIndex, 0] = nauce;
-            renderData.npyvy[seriesIndex, 1] = naucf;
+            renderData.AxisFactor[seriesIndex, 0] = nauce;
+            renderData.AxisFactor[seriesIndex, 1] = naucf;
             // With clamping, the limits are the Y axis range; in raw sample mode they stay in axis
             // units, otherwise they are scaled to pixels relative to the offset.
             if (m_eLimitYToSegment == LimitYToSegment.ClampToSegment)
@@ -1954,9 +1954,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         [System.NonSerialized]
         internal bool naucg = true;
         [System.NonSerialized]
-        internal gtanv naucl;
+        internal DrawData naucl;
         [System.NonSerialized]
-        internal gtanv naucm;
+        internal DrawData naucm;
         [System.NonSerialized]
         internal bool[] naucn = new bool[2] { true, true };
         [System.NonSerialized]
@@ -2038,20 +2038,20 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             {
                 if (naucl == null || rebuild)
                 {
-                    gtanv.cfdum(ref naucl);
+                    DrawData.cfdum(ref naucl);
                     naucl = engine.xwzgf(width, new PointFloat[2]
                     {
                         new PointFloat(x, y),
                         new PointFloat(x + width, y)
-                    }, false, (float)m_dLineWidth, gtarz.wsovu, gtasa.bvrat, natja.ivhfw(), gtasd.nkutr, true, false);
+                    }, false, (float)m_dLineWidth, LinePattern.Solid, LineAntialias.bvrat, natja.ToArgb(), gtasd.nkutr, true, false);
                 }
                 RectangleRD clientRD = LightningChart.ibiqr(legendBox, false);
                 if (0 < clientRD.Width && 0 < clientRD.Height)
                 {
                     RectangleRD previousClip = engine.xwzea();
-                    engine.xwzic(clientRD);
-                    engine.xwzdk(naucl);
-                    engine.xwzic(previousClip);
+                    engine.SetClipRect(clientRD);
+                    engine.DrawWithDrawData(naucl);
+                    engine.SetClipRect(previousClip);
                 }
             }
         }
@@ -2067,7 +2067,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 lineStyle.Color = (System.Drawing.Color)natja;
                 lineStyle.AntiAliasing = LineAntialias.Normal;
                 lineStyle.natjn = gtasd.nkutr;
-                gtawc line = graphics.dyclx(width, new PointFloat[2]
+                DrawDataGdi line = graphics.dyclx(width, new PointFloat[2]
                 {
                     new PointFloat(x, y),
                     new PointFloat(x + width, y)

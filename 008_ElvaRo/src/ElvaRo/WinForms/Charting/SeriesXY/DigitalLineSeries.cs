@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
+using ElvaRo.RenderingDefinitions;
 
 namespace ElvaRo.WinForms.Charting.SeriesXY
 {
@@ -30,13 +31,13 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		[NonSerialized] internal ElvaRo.RenderingDefinitions.ColorRD m_colorOverlay = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(128, ElvaRo.RenderingDefinitions.ColorRD.White);
 		[NonSerialized] private double m_dTickStartX = double.NaN;
 		[NonSerialized] private double m_dLastMarkX = double.NaN;
-		[NonSerialized] private gtasm m_currentKind = gtasm.emjkc;
+		[NonSerialized] private RectType m_currentKind = RectType.emjkc;
 		[NonSerialized] private double m_dLastBitX = double.NaN;
 		[NonSerialized] private int m_iLastSegmentIndex = -1;
 		[NonSerialized] private int m_iLastValueIndex = -1;
 		[NonSerialized] private int m_iLastBitIndex = -1;
 		[NonSerialized] private int m_iLastGroupWidth = -1;
-		[NonSerialized] internal gtasm[] m_segmentKinds;
+		[NonSerialized] internal RectType[] m_segmentKinds;
 		[NonSerialized] private double m_dLastPointGain = double.NaN;
 		[NonSerialized] private double m_dLastRealtimeX = double.MinValue;
 		[NonSerialized] internal long m_lLastBitOut = -1;
@@ -103,7 +104,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			ResetRenderState();
 			m_dTickStartX = double.NaN;
 			m_dLastMarkX = double.NaN;
-			m_currentKind = gtasm.emjkc;
+			m_currentKind = RectType.emjkc;
 			m_dLastBitX = double.NaN;
 			m_iLastSegmentIndex = -1;
 			m_iLastValueIndex = -1;
@@ -924,7 +925,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 				int arrayCount = this.naubk.GetLength(0);
 				if ((m_segmentKinds == null) || (m_segmentKinds.Length != arrayCount))
 				{
-					m_segmentKinds = new gtasm[arrayCount];
+					m_segmentKinds = new RectType[arrayCount];
 				}
 			}
 			int arrayFinalIndex = this.naubk.GetLength(0) - 1;
@@ -984,7 +985,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 						this.m_dTickStartX = double.NaN;
 						this.m_dLastMarkX = double.NaN;
 						this.m_bTickStarted = false;
-						this.m_currentKind = gtasm.emjjz;
+						this.m_currentKind = RectType.emjjz;
 						this.m_dLastBitX = double.NaN;
 						this.naubm = false;
 						this.naubn = 0;
@@ -1083,15 +1084,15 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 							double testout = X + (1 / m_dSamplingFrequency);
 							if (prevValue)
 							{
-								this.m_currentKind = gtasm.emjkb;
+								this.m_currentKind = RectType.High;
 								this.inhwg(ref arrayIndex, X, testout, naubq, X, m_dDigitalHigh, testout, m_dDigitalHigh, true);
-								this.m_segmentKinds[naubn] = gtasm.emjkb;
+								this.m_segmentKinds[naubn] = RectType.High;
 							}
 							else
 							{
-								this.m_currentKind = gtasm.emjka;
+								this.m_currentKind = RectType.Low;
 								this.inhwg(ref arrayIndex, X, testout, naubq, X, m_dDigitalLow, testout, m_dDigitalLow, true);
-								this.m_segmentKinds[naubn] = gtasm.emjka;
+								this.m_segmentKinds[naubn] = RectType.Low;
 							}
 						}
 
@@ -1223,19 +1224,19 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 				if (pointGain < this.m_dLastBitX - this.m_dLastMarkX)
 				{
 					m_bTickStarted = false; //let's say it's only "part"
-					if (this.m_currentKind == gtasm.emjkc)
+					if (this.m_currentKind == RectType.emjkc)
 					{
 						if (value)
 						{
-							this.m_currentKind = gtasm.emjkb;
+							this.m_currentKind = RectType.High;
 							this.inhwg(ref arrayIndex, m_dLastMarkX, m_dLastBitX, naubq, m_dLastMarkX, m_dDigitalHigh, m_dLastBitX, m_dDigitalHigh, true);
-							this.m_segmentKinds[this.naubn] = gtasm.emjkb;
+							this.m_segmentKinds[this.naubn] = RectType.High;
 						}
 						else
 						{
-							this.m_currentKind = gtasm.emjka;
+							this.m_currentKind = RectType.Low;
 							this.inhwg(ref arrayIndex, m_dLastMarkX, m_dLastBitX, naubq, m_dLastMarkX, m_dDigitalLow, m_dLastBitX, m_dDigitalLow, true);
-							this.m_segmentKinds[this.naubn] = gtasm.emjka;
+							this.m_segmentKinds[this.naubn] = RectType.Low;
 						}
 					}
 					else
@@ -1255,37 +1256,37 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 					//start new tick
 					this.m_bTickStarted = true;
 					this.m_dTickStartX = x;
-					this.m_currentKind = gtasm.emjkc;
+					this.m_currentKind = RectType.emjkc;
 					// A vertical transition from High to Low at x, followed by the horizontal run
 					// of the new level.
 					this.inhwg(ref arrayIndex, x, x, naubq, x, this.m_dDigitalHigh, x, this.m_dDigitalLow, true);
-					this.m_segmentKinds[this.naubn] = gtasm.emjkc;
+					this.m_segmentKinds[this.naubn] = RectType.emjkc;
 					this.m_dLastMarkX = this.m_dLastBitX;
 
 					if (value)
 					{
-						this.m_currentKind = gtasm.emjkb;
+						this.m_currentKind = RectType.High;
 						this.inhwg(ref arrayIndex, x, m_dLastBitX, naubq, x, m_dDigitalHigh, m_dLastBitX, m_dDigitalHigh, true);
-						this.m_segmentKinds[this.naubn] = gtasm.emjkb;
+						this.m_segmentKinds[this.naubn] = RectType.High;
 					}
 					else
 					{
-						this.m_currentKind = gtasm.emjka;
+						this.m_currentKind = RectType.Low;
 						this.inhwg(ref arrayIndex, x, m_dLastBitX, naubq, x, m_dDigitalLow, m_dLastBitX, m_dDigitalLow, true);
-						this.m_segmentKinds[this.naubn] = gtasm.emjka;
+						this.m_segmentKinds[this.naubn] = RectType.Low;
 					}
 				}
-				else if (this.m_currentKind == gtasm.emjka || this.m_currentKind == gtasm.emjkb)
+				else if (this.m_currentKind == RectType.Low || this.m_currentKind == RectType.High)
 				{
 					//if same y value so far and up / down lines have a gap, raise center line
 					if (this.naubk[naubn, 2] - this.naubk[naubn, 0] < pointGain)
 					{
-						this.m_currentKind = gtasm.emjkc;
+						this.m_currentKind = RectType.emjkc;
 
 						this.naubk[naubn, 1] = this.m_dDigitalHigh;
 						this.naubk[naubn, 3] = this.m_dDigitalLow;
 						this.naubk[naubn, 2] = x;
-						this.m_segmentKinds[this.naubn] = gtasm.emjkc;
+						this.m_segmentKinds[this.naubn] = RectType.emjkc;
 					}
 					else
 					{

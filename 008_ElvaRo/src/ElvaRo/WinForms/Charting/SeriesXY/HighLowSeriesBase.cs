@@ -36,13 +36,13 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         internal object D2DVertexBuffer_lowPoints;
         internal Fill m_fillLegendIcon;
         [NonSerialized]
-        internal gtanv D2DPath_lowLineSegm_AlignedForLegend;
+        internal DrawData D2DPath_lowLineSegm_AlignedForLegend;
         [NonSerialized]
-        internal gtanv D2DBitmap_lowend;
+        internal DrawData D2DBitmap_lowend;
         [NonSerialized]
-        internal gtanv D2DBitmap_lowend_reverse;
+        internal DrawData D2DBitmap_lowend_reverse;
         [NonSerialized]
-        internal gtanv D2DBitmap_highend_reverse;
+        internal DrawData D2DBitmap_highend_reverse;
         internal PointShapeStyle m_pointStyleHigh;
         internal PointShapeStyle m_pointStyleLow;
         internal bool m_bPointsVisibleLow;
@@ -84,27 +84,27 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         [NonSerialized]
         internal List<SegmentPathGroup> m_lowLineSegments = new List<SegmentPathGroup>();
         [NonSerialized]
-        internal List<gtanv> m_lowLineSegmentsClipped = new List<gtanv>();
+        internal List<DrawData> m_lowLineSegmentsClipped = new List<DrawData>();
         [NonSerialized]
         internal List<SegmentPathGroup> m_highLineSegments = new List<SegmentPathGroup>();
         [NonSerialized]
-        internal List<gtanv> m_highLineSegmentsClipped = new List<gtanv>();
+        internal List<DrawData> m_highLineSegmentsClipped = new List<DrawData>();
         [NonSerialized]
         internal List<SegmentPathGroup> m_fillSegments = new List<SegmentPathGroup>();
         [NonSerialized]
-        internal List<gtanv> m_fillSegmentsClipped = new List<gtanv>();
+        internal List<DrawData> m_fillSegmentsClipped = new List<DrawData>();
         [NonSerialized]
         internal List<SegmentPathGroup> m_fillReverseSegments = new List<SegmentPathGroup>();
         [NonSerialized]
-        internal List<gtanv> m_fillReverseSegmentsClipped = new List<gtanv>();
+        internal List<DrawData> m_fillReverseSegmentsClipped = new List<DrawData>();
         [NonSerialized]
         internal List<SegmentPathGroup> m_lowPointSegments = new List<SegmentPathGroup>();
         [NonSerialized]
-        internal List<gtanv> m_lowPointSegmentsClipped = new List<gtanv>();
+        internal List<DrawData> m_lowPointSegmentsClipped = new List<DrawData>();
         [NonSerialized]
         internal List<SegmentPathGroup> m_highPointSegments = new List<SegmentPathGroup>();
         [NonSerialized]
-        internal List<gtanv> m_highPointSegmentsClipped = new List<gtanv>();
+        internal List<DrawData> m_highPointSegmentsClipped = new List<DrawData>();
         internal bool m_bLineVisibleLow = true;
         [NonSerialized]
         internal bool m_bAntialiasUsed = true;
@@ -460,13 +460,13 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 m_fillLegendIcon.FreeDrawData();
             }
 
-            gtanv.cfdum(ref D2DPath_highLineSegm_AlignedForLegend);
-            gtanv.cfdum(ref D2DPath_lowLineSegm_AlignedForLegend);
-            gtanv.cfdum(ref D2DBitmap_highend);
-            gtanv.cfdum(ref D2DBitmap_lowend);
-            gtanv.cfduk(m_legendFillPath);
-            gtanv.cfduk(D2DBitmap_highend_reverse);
-            gtanv.cfduk(D2DBitmap_lowend_reverse);
+            DrawData.cfdum(ref D2DPath_highLineSegm_AlignedForLegend);
+            DrawData.cfdum(ref D2DPath_lowLineSegm_AlignedForLegend);
+            DrawData.cfdum(ref D2DBitmap_highend);
+            DrawData.cfdum(ref D2DBitmap_lowend);
+            DrawData.Dispose(m_legendFillPath);
+            DrawData.Dispose(D2DBitmap_highend_reverse);
+            DrawData.Dispose(D2DBitmap_lowend_reverse);
 
             // Renderer-owned vertex buffers can only be released while the graphics object is
             // alive. Paths still held without a live renderer are reported instead.
@@ -588,8 +588,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         internal override void ReleaseD2dObjectMembersSpecificToThisClass()
         {
             base.ReleaseD2dObjectMembersSpecificToThisClass();
-            gtanv.cfdum(ref D2DPath_lowLineSegm_AlignedForLegend);
-            gtanv.cfdum(ref D2DBitmap_lowend);
+            DrawData.cfdum(ref D2DPath_lowLineSegm_AlignedForLegend);
+            DrawData.cfdum(ref D2DBitmap_lowend);
         }
 
         public override bool GetXMinMax(out double xMin, out double xMax)
@@ -927,7 +927,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             float minCoord = float.MaxValue;
             float maxCoord = float.MinValue;
             float coord;
-            List<gtanv> paths = new List<gtanv>();
+            List<DrawData> paths = new List<DrawData>();
 
             if (m_fillSegments != null && m_fillSegments.Count > 0 && m_fillSegments[0].Paths != null)
                 paths.AddRange(m_fillSegments[0].Paths);
@@ -964,7 +964,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
             for (int i = 0; i < paths.Count; i++)
             {
-                gtanv path = paths[i];
+                DrawData path = paths[i];
                 if (m_ptrRefToOldOrOwnerGraphics.m_rd.xwzef(path, out coord))
                 {
                     if (seekMinimum && coord < minCoord)
@@ -1118,7 +1118,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 for (int i = 0; i < m_fillSegments.Count; i++)
                     for (int j = 0; j < m_fillSegments[i].Paths.Count; j++)
                     {
-                        gtanv path = m_fillSegments[i].Paths[j];
+                        DrawData path = m_fillSegments[i].Paths[j];
                         if (axisx.m_bReversed) rd.xwzcg(path, graphVert); else rd.xwzch(path, graphVert);
                     }
             }
@@ -1126,7 +1126,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             {
                 for (int i = 0; i < m_fillSegmentsClipped.Count; i++)
                 {
-                    gtanv path = m_fillSegmentsClipped[i];
+                    DrawData path = m_fillSegmentsClipped[i];
                     if (axisx.m_bReversed) rd.xwzcg(path, graphVert); else rd.xwzch(path, graphVert);
                 }
             }
@@ -1135,7 +1135,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 for (int i = 0; i < m_fillReverseSegments.Count; i++)
                     for (int j = 0; j < m_fillReverseSegments[i].Paths.Count; j++)
                     {
-                        gtanv path = m_fillReverseSegments[i].Paths[j];
+                        DrawData path = m_fillReverseSegments[i].Paths[j];
                         if (axisx.m_bReversed) rd.xwzcg(path, graphVert); else rd.xwzch(path, graphVert);
                     }
             }
@@ -1143,7 +1143,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             {
                 for (int i = 0; i < m_fillReverseSegmentsClipped.Count; i++)
                 {
-                    gtanv path = m_fillReverseSegmentsClipped[i];
+                    DrawData path = m_fillReverseSegmentsClipped[i];
                     if (axisx.m_bReversed) rd.xwzcg(path, graphVert); else rd.xwzch(path, graphVert);
                 }
             }
@@ -1152,7 +1152,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 for (int i = 0; i < m_lowLineSegments.Count; i++)
                     for (int j = 0; j < m_lowLineSegments[i].Paths.Count; j++)
                     {
-                        gtanv path = m_lowLineSegments[i].Paths[j];
+                        DrawData path = m_lowLineSegments[i].Paths[j];
                         if (axisx.m_bReversed) rd.xwzcg(path, graphVert); else rd.xwzch(path, graphVert);
                     }
             }
@@ -1160,7 +1160,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             {
                 for (int i = 0; i < m_lowLineSegmentsClipped.Count; i++)
                 {
-                    gtanv path = m_lowLineSegmentsClipped[i];
+                    DrawData path = m_lowLineSegmentsClipped[i];
                     if (axisx.m_bReversed) rd.xwzcg(path, graphVert); else rd.xwzch(path, graphVert);
                 }
             }
@@ -1169,7 +1169,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 for (int i = 0; i < m_highLineSegments.Count; i++)
                     for (int j = 0; j < m_highLineSegments[i].Paths.Count; j++)
                     {
-                        gtanv path = m_highLineSegments[i].Paths[j];
+                        DrawData path = m_highLineSegments[i].Paths[j];
                         if (axisx.m_bReversed) rd.xwzcg(path, graphVert); else rd.xwzch(path, graphVert);
                     }
             }
@@ -1177,7 +1177,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             {
                 for (int i = 0; i < m_highLineSegmentsClipped.Count; i++)
                 {
-                    gtanv path = m_highLineSegmentsClipped[i];
+                    DrawData path = m_highLineSegmentsClipped[i];
                     if (axisx.m_bReversed) rd.xwzcg(path, graphVert); else rd.xwzch(path, graphVert);
                 }
             }
@@ -1186,7 +1186,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 for (int i = 0; i < m_highPointSegments.Count; i++)
                     for (int j = 0; j < m_highPointSegments[i].Paths.Count; j++)
                     {
-                        gtanv path = m_highPointSegments[i].Paths[j];
+                        DrawData path = m_highPointSegments[i].Paths[j];
                         if (axisx.m_bReversed) rd.xwzcg(path, graphVert); else rd.xwzch(path, graphVert);
                     }
             }
@@ -1194,7 +1194,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             {
                 for (int i = 0; i < m_highPointSegmentsClipped.Count; i++)
                 {
-                    gtanv path = m_highPointSegmentsClipped[i];
+                    DrawData path = m_highPointSegmentsClipped[i];
                     if (axisx.m_bReversed) rd.xwzcg(path, graphVert); else rd.xwzch(path, graphVert);
                 }
             }
@@ -1203,7 +1203,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 for (int i = 0; i < m_lowPointSegments.Count; i++)
                     for (int j = 0; j < m_lowPointSegments[i].Paths.Count; j++)
                     {
-                        gtanv path = m_lowPointSegments[i].Paths[j];
+                        DrawData path = m_lowPointSegments[i].Paths[j];
                         if (axisx.m_bReversed) rd.xwzcg(path, graphVert); else rd.xwzch(path, graphVert);
                     }
             }
@@ -1211,7 +1211,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             {
                 for (int i = 0; i < m_lowPointSegmentsClipped.Count; i++)
                 {
-                    gtanv path = m_lowPointSegmentsClipped[i];
+                    DrawData path = m_lowPointSegmentsClipped[i];
                     if (axisx.m_bReversed) rd.xwzcg(path, graphVert); else rd.xwzch(path, graphVert);
                 }
             }
@@ -1220,7 +1220,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 for (int i = 0; i < m_auxSegments1.Count; i++)
                     for (int j = 0; j < m_auxSegments1[i].Paths.Count; j++)
                     {
-                        gtanv path = m_auxSegments1[i].Paths[j];
+                        DrawData path = m_auxSegments1[i].Paths[j];
                         if (axisx.m_bReversed) rd.xwzcg(path, graphVert); else rd.xwzch(path, graphVert);
                     }
             }
@@ -1228,7 +1228,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             {
                 for (int i = 0; i < m_auxSegments1Clipped.Count; i++)
                 {
-                    gtanv path = m_auxSegments1Clipped[i];
+                    DrawData path = m_auxSegments1Clipped[i];
                     if (axisx.m_bReversed) rd.xwzcg(path, graphVert); else rd.xwzch(path, graphVert);
                 }
             }
@@ -1237,7 +1237,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 for (int i = 0; i < m_auxSegments2.Count; i++)
                     for (int j = 0; j < m_auxSegments2[i].Paths.Count; j++)
                     {
-                        gtanv path = m_auxSegments2[i].Paths[j];
+                        DrawData path = m_auxSegments2[i].Paths[j];
                         if (axisx.m_bReversed) rd.xwzcg(path, graphVert); else rd.xwzch(path, graphVert);
                     }
             }
@@ -1245,7 +1245,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             {
                 for (int i = 0; i < m_auxSegments2Clipped.Count; i++)
                 {
-                    gtanv path = m_auxSegments2Clipped[i];
+                    DrawData path = m_auxSegments2Clipped[i];
                     if (axisx.m_bReversed) rd.xwzcg(path, graphVert); else rd.xwzch(path, graphVert);
                 }
             }
@@ -1665,21 +1665,21 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			// Fields marked NonSerialized come back as null after deserialization, so every draw
 			// list is recreated. The UI colors are then turned back into render colors.
 			m_fillSegments = new List<SegmentPathGroup>();
-			m_fillSegmentsClipped = new List<gtanv>();
+			m_fillSegmentsClipped = new List<DrawData>();
 			m_fillReverseSegments = new List<SegmentPathGroup>();
-			m_fillReverseSegmentsClipped = new List<gtanv>();
+			m_fillReverseSegmentsClipped = new List<DrawData>();
 			m_auxSegments1 = new List<SegmentPathGroup>();
-			m_auxSegments1Clipped = new List<gtanv>();
+			m_auxSegments1Clipped = new List<DrawData>();
 			m_highLineSegments = new List<SegmentPathGroup>();
-			m_highLineSegmentsClipped = new List<gtanv>();
+			m_highLineSegmentsClipped = new List<DrawData>();
 			m_lowLineSegments = new List<SegmentPathGroup>();
-			m_lowLineSegmentsClipped = new List<gtanv>();
+			m_lowLineSegmentsClipped = new List<DrawData>();
 			m_auxSegments2 = new List<SegmentPathGroup>();
-			m_auxSegments2Clipped = new List<gtanv>();
+			m_auxSegments2Clipped = new List<DrawData>();
 			m_highPointSegments = new List<SegmentPathGroup>();
-			m_highPointSegmentsClipped = new List<gtanv>();
+			m_highPointSegmentsClipped = new List<DrawData>();
 			m_lowPointSegments = new List<SegmentPathGroup>();
-			m_lowPointSegmentsClipped = new List<gtanv>();
+			m_lowPointSegmentsClipped = new List<DrawData>();
 			m_Drawarr_coordNearestValue = new List<CoordinateBlock<CoordinateEntry>>();
 			m_Drawarr2_coordNearestValue = new List<CoordinateBlock<CoordinateEntry>>();
 			m_bAntialiasUsed = true;
@@ -2334,7 +2334,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             return ret;
         }
 
-        void ILegendBoxItem.Legend_Draw(int left, int top, int width,
+        void ILegendBoxItem.whdex(int left, int top, int width,
 			int height, bool bAllowUpdateDrawData, IRenderingEngine rd, LegendBoxBase ownerLegendBox)
 		{
 			if (!(m_ptrRefToOldOrOwnerIView is ElvaRo.WinForms.Charting.Views.ViewXY.ViewXY))
@@ -2357,7 +2357,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			if (LightningChart.IsSeriesLegendVisible(ownerLegendBox, ref legendRect, false))
 			{
 				RectangleRD clipRectOriginal = rd.xwzea();
-				rd.xwzic(legendRect);
+				rd.SetClipRect(legendRect);
 
 				PointFloat[] drawPoints = GenerateMarkerTriangle(left, top, width, height);
 
@@ -2375,12 +2375,12 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 				// The renderer's antialias and clip states are changed for the icon and restored
 				// at the end.
 				bool oldAntialias = rd.qodet();
-				rd.xwzdr(true);
+				rd.EnableAntiAlias(true);
 
-				gtanv fillPath = null;
+				DrawData fillPath = null;
 				rd.xwzhj(ref fillPath, drawPoints, colors, false); 
-				rd.xwzdk(fillPath);
-				gtanv.cfduk(fillPath);
+				rd.DrawWithDrawData(fillPath);
+				DrawData.Dispose(fillPath);
 
 				if (m_bLineVisibleLow && this is HighLowSeries)
 				{
@@ -2398,8 +2398,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 						if (widthBackup > 2)
 							m_lineStyleLow.m_dWidth = 2;
 
-						gtanv.cfduk(D2DPath_lowLineSegm_AlignedForLegend);
-						D2DPath_lowLineSegm_AlignedForLegend = rd.xwzge(new PointFloat[]
+						DrawData.Dispose(D2DPath_lowLineSegm_AlignedForLegend);
+						D2DPath_lowLineSegm_AlignedForLegend = rd.MakeLineDrawData(new PointFloat[]
 						{
 							new PointFloat(x1, yBottom),
 							new PointFloat(x2, yLower),
@@ -2408,8 +2408,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 							(float)m_lineStyleLow.m_dWidth,
 							ChartRenderHelper.ToRenderPattern(m_lineStyleLow.m_enumPattern),
 							m_lineStyleLow.m_iPatternScale,
-							(gtasa)m_lineStyleLow.m_enumAntiAliasing,
-							m_lineStyleLow.m_colorRD.ivhfw(),
+							(LineAntialias)m_lineStyleLow.m_enumAntiAliasing,
+							m_lineStyleLow.m_colorRD.ToArgb(),
 							m_lineStyleLow.m_renderShape,
 							true,
 							false,
@@ -2418,7 +2418,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 						m_lineStyleLow.m_renderShape = shapeBackup;
 						m_lineStyleLow.m_dWidth = widthBackup;
 					}
-					rd.xwzdk(D2DPath_lowLineSegm_AlignedForLegend);
+					rd.DrawWithDrawData(D2DPath_lowLineSegm_AlignedForLegend);
 				}
 
 				if (m_bLineVisible)
@@ -2431,8 +2431,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 							m_lineStyle.m_dWidth = 2;
 						m_lineStyle.m_renderShape = gtasd.nkutr;
 
-						gtanv.cfduk(D2DPath_highLineSegm_AlignedForLegend);
-						D2DPath_highLineSegm_AlignedForLegend = rd.xwzge(new PointFloat[]
+						DrawData.Dispose(D2DPath_highLineSegm_AlignedForLegend);
+						D2DPath_highLineSegm_AlignedForLegend = rd.MakeLineDrawData(new PointFloat[]
 						{
 							new PointFloat(x1, yUpper),
 							new PointFloat(x2, yTop),
@@ -2441,8 +2441,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 						(float)m_lineStyle.m_dWidth,
 						ChartRenderHelper.ToRenderPattern(m_lineStyle.m_enumPattern),
 						m_lineStyle.m_iPatternScale,
-						(gtasa)m_lineStyle.m_enumAntiAliasing,
-						m_lineStyle.m_colorRD.ivhfw(),
+						(LineAntialias)m_lineStyle.m_enumAntiAliasing,
+						m_lineStyle.m_colorRD.ToArgb(),
 						m_lineStyle.m_renderShape,
 						true,
 						false,
@@ -2451,7 +2451,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 						m_lineStyle.m_renderShape = shapeBackup;
 						m_lineStyle.m_dWidth = widthBackup;
 					}
-					rd.xwzdk(D2DPath_highLineSegm_AlignedForLegend);
+					rd.DrawWithDrawData(D2DPath_highLineSegm_AlignedForLegend);
 				}
 
 				float pointAreaSize = width / 2f;
@@ -2463,7 +2463,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 						// The bitmap resource is loaded again when it is missing or when the
 						// renderer reports the handle.
 						if ((m_pointStyleLow.ResourceHandle < 0) || rd.xwzfe(m_pointStyleLow.ResourceHandle))
-							m_pointStyleLow.ResourceHandle = rd.xwzbp(m_pointStyleLow.targetBitmapFile, m_pointStyleLow.m_iBitmapAlphaLevel);
+							m_pointStyleLow.ResourceHandle = rd.CreateTexture(m_pointStyleLow.targetBitmapFile, m_pointStyleLow.m_iBitmapAlphaLevel);
 					}
 
 					if (D2DBitmap_lowend == null || bAllowUpdateDrawData)
@@ -2512,10 +2512,10 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 						if (this.m_pointStyleLow.m_enumShape == Shape.Bitmap
 							&& m_pointStyleLow.ResourceHandle < 0)
 						{
-							m_pointStyleLow.ResourceHandle = rd.xwzbp(m_pointStyleLow.targetBitmapFile, m_pointStyleLow.m_iBitmapAlphaLevel);
+							m_pointStyleLow.ResourceHandle = rd.CreateTexture(m_pointStyleLow.targetBitmapFile, m_pointStyleLow.m_iBitmapAlphaLevel);
 						}
 						
-						rd.xwzhc(ref D2DBitmap_lowend, new PointFloat[] {
+						rd.MakeShapeListDrawData(ref D2DBitmap_lowend, new PointFloat[] {
 							new PointFloat(pointX + width / 2, pointY + height / 2) },
 							ChartRenderHelper.ToPointDrawStyle(m_pointStyleLow),
 							true,
@@ -2530,7 +2530,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 						m_pointStyle.m_dBorderWidth = borderWidthBackup;
 					}
 
-					rd.xwzdk(D2DBitmap_lowend);
+					rd.DrawWithDrawData(D2DBitmap_lowend);
 				}
 
 				if (m_bPointsVisibleHigh)
@@ -2538,7 +2538,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 					if (m_pointStyleHigh.m_enumShape == Shape.Bitmap)
 					{
 						if ((m_pointStyleHigh.ResourceHandle < 0) || rd.xwzfe(m_pointStyleHigh.ResourceHandle))
-							m_pointStyleHigh.ResourceHandle = rd.xwzbp(m_pointStyleHigh.targetBitmapFile, this.m_pointStyleHigh.m_iBitmapAlphaLevel);
+							m_pointStyleHigh.ResourceHandle = rd.CreateTexture(m_pointStyleHigh.targetBitmapFile, this.m_pointStyleHigh.m_iBitmapAlphaLevel);
 					}
 
 					if (D2DBitmap_highend == null || bAllowUpdateDrawData)
@@ -2582,10 +2582,10 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 						if (this.m_pointStyleHigh.m_enumShape == Shape.Bitmap
 							&& m_pointStyleHigh.ResourceHandle < 0)
 						{
-							m_pointStyleHigh.ResourceHandle = rd.xwzbp(m_pointStyleHigh.targetBitmapFile, this.m_pointStyleHigh.m_iBitmapAlphaLevel);
+							m_pointStyleHigh.ResourceHandle = rd.CreateTexture(m_pointStyleHigh.targetBitmapFile, this.m_pointStyleHigh.m_iBitmapAlphaLevel);
 						}
 
-						rd.xwzhc(ref D2DBitmap_highend, new PointFloat[] {
+						rd.MakeShapeListDrawData(ref D2DBitmap_highend, new PointFloat[] {
 							new PointFloat(pointX + width / 2, pointY - height / 2) },
 							ChartRenderHelper.ToPointDrawStyle(m_pointStyleHigh),
 							true, 
@@ -2600,16 +2600,16 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 						m_pointStyleHigh.m_dBorderWidth = borderWidthBackup;
 					}
 
-					rd.xwzdk(D2DBitmap_highend);
+					rd.DrawWithDrawData(D2DBitmap_highend);
 				}
 
-				rd.xwzdr(oldAntialias);
-				rd.xwzic(clipRectOriginal);
+				rd.EnableAntiAlias(oldAntialias);
+				rd.SetClipRect(clipRectOriginal);
 			}
 		}
 
-		void ILegendBoxItem.Legend_ShadeArea(int left, int top,
-			int width, int height, LegendPathExporter exporter,
+		void ILegendBoxItem.whdey(int left, int top,
+			int width, int height, gtawf exporter,
 			LegendBoxBase ownerLegendBox)
 		{
             var chartView = m_ptrRefToOldOrOwnerIView as ElvaRo.WinForms.Charting.Views.ViewXY.ViewXY;

@@ -765,7 +765,7 @@ public class LiteLineSeries : BlockSeriesBase<double[,]>, ILevelTriggable, ISing
 		return startIndex != index;
 	}
 
-	internal override void uwnvs(double minX, double maxX, int first, int last, ref ColorRD[] colors, ref float[][] floatValues, ref double[][,] pointArrays, ref float[][][] floatBlocks, ref float[][][,] floatPointBlocks, ref double[][][,] pointBlocks, int count, bool optionA, global::gtatg renderData, bool optionB, int seriesIndex, bool optionC)
+	internal override void uwnvs(double minX, double maxX, int first, int last, ref ColorRD[] colors, ref float[][] floatValues, ref double[][,] pointArrays, ref float[][][] floatBlocks, ref float[][][,] floatPointBlocks, ref double[][][,] pointBlocks, int count, bool optionA, MultiSeriesCommonProperties renderData, bool optionB, int seriesIndex, bool optionC)
 	{
 		base.uwnvs(minX, maxX, first, last, ref colors, ref floatValues, ref pointArrays, ref floatBlocks, ref floatPointBlocks, ref pointBlocks, count, optionA, renderData, optionB, seriesIndex, optionC);
 		// With nauch set, the renderer takes its data from the base series arrays. Otherwise the
@@ -783,7 +783,7 @@ public class LiteLineSeries : BlockSeriesBase<double[,]>, ILevelTriggable, ISing
 			floatPointBlocks[seriesIndex] = null;
 			pointBlocks[seriesIndex] = naucu;
 		}
-		renderData.npyvy[seriesIndex, 0] = nauce;
+		renderData.AxisFactor[seriesIndex, 0] = nauce;
 	}
 
 	public override bool GetXMinMax(out double xMin, out double xMax)

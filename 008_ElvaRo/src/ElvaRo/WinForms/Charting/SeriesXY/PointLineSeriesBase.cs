@@ -337,7 +337,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		/// legend's temporary sample area, and the previous render area and alignment are restored
 		/// afterwards.
 		/// </summary>
-		void ILegendBoxItem.Draw(int nLeft, int nTop, int nWidth, int nHeight, bool bFirstTimeOrResized, IRenderingEngine renderingEngine, LegendBoxBase legendBox)
+		void ILegendBoxItem.whdex(int nLeft, int nTop, int nWidth, int nHeight, bool bFirstTimeOrResized, IRenderingEngine renderingEngine, LegendBoxBase legendBox)
 		{
 			if (!(this.m_owner is ViewXY))
 				return;
@@ -445,7 +445,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		/// Metafile version of the legend sample. The same sizing rules apply, but paths are built
 		/// every call and not cached.
 		/// </summary>
-		void ILegendBoxItem.Draw(int nLeft, int nTop, int nWidth, int nHeight, GraphicsMetafile graphicsMetafile, LegendBoxBase legendBox)
+		void ILegendBoxItem.whdey(int nLeft, int nTop, int nWidth, int nHeight, gtawf graphicsMetafile, LegendBoxBase legendBox)
 		{
 			if (!(this.m_owner is ViewXY))
 				return;

@@ -7,6 +7,7 @@ using System.Runtime.Serialization;
 using System.IO;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WinForms.Charting.Titles;
+using ElvaRo.RenderingEngine;
 
 #pragma warning disable CS0618 // Type or member is obsolete
 #pragma warning disable CS4014
@@ -57,24 +58,24 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		[NonSerialized]
 		internal ColorRD naudu = ColorRD.FromArgb(128, ColorRD.White);
 		[NonSerialized]
-		internal global::gtanv naudc = null;
+		internal DrawData naudc = null;
 		[NonSerialized]
 		internal PointDouble2D[] naujq;
 		/// <summary>
 		/// triangles converted from polygon
 		/// </summary>
 		[NonSerialized]
-		internal global::gtanv naujs = null;
+		internal DrawData naujs = null;
 		/// <summary>
 		/// border
 		/// </summary>
 		[NonSerialized]
-		internal global::gtanv nauju = null;
+		internal DrawData nauju = null;
 		[NonSerialized]
-		internal global::gtanv naujw = null;
+		internal DrawData naujw = null;
 
 		[NonSerialized]
-		internal global::gtanv nauhk;
+		internal DrawData nauhk;
 
 		[NonSerialized]
 		internal List<global::gtayy> naujr = new List<global::gtayy>();
@@ -589,7 +590,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
 				if (m_bBorderVisible)
 				{
-					int borderARGB = m_lineStyle.natja.ivhfw();
+					int borderARGB = m_lineStyle.natja.ToArgb();
 
 					// The highlighted border color is a 50 percent blend of the normal color
 					// toward the highlight color.
@@ -597,17 +598,17 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 					{
 						// change color on highlight
 						if (m_mouseHighlight == Highlight.Simple)
-						{ borderARGB = m_lineStyle.natja.ivhfx(global::gtawl.cwndp(DefaultColors.SimpleHighlightGradient), 50.0).ivhfw(); }
+						{ borderARGB = m_lineStyle.natja.ivhfx(global::gtawl.cwndp(DefaultColors.SimpleHighlightGradient), 50.0).ToArgb(); }
 						else
-						{ natiy.lmtcq++; borderARGB = m_lineStyle.natja.ivhfx(natiy.lmtby, 50.0).ivhfw(); }
+						{ natiy.lmtcq++; borderARGB = m_lineStyle.natja.ivhfx(natiy.lmtby, 50.0).ToArgb(); }
 					}
 					if (nPanelIndex == 0)
 					{
-						global::gtanv borderLine = natiy.m_rd.xwzge(naukc, false,
+						global::DrawData borderLine = natiy.m_rd.MakeLineDrawData(naukc, false,
 							(float)m_lineStyle.m_dWidth,
 							global::gtawl.cwndv(m_lineStyle.m_enumPattern),
 							m_lineStyle.m_iPatternScale,
-							(gtasa)m_lineStyle.m_enumAntiAliasing,
+							(LineAntialias)m_lineStyle.m_enumAntiAliasing,
 							borderARGB,
 							m_lineStyle.natjn,
 							true,
@@ -617,11 +618,11 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 						
 						// A second one-pixel solid copy of the border is kept next to the styled
 						// one in its own list.
-						borderLine = natiy.m_rd.xwzge(naukc, false,
+						borderLine = natiy.m_rd.MakeLineDrawData(naukc, false,
 							1f,
-							gtarz.wsovu,
+							LinePattern.Solid,
 							m_lineStyle.m_iPatternScale,
-							(gtasa)m_lineStyle.m_enumAntiAliasing,
+							(LineAntialias)m_lineStyle.m_enumAntiAliasing,
 							borderARGB, 
 							m_lineStyle.natjn,
 							true,
@@ -630,17 +631,17 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 					}
 					else
 					{
-						nauju = natiy.m_rd.xwzge(naukc, false,
+						nauju = natiy.m_rd.MakeLineDrawData(naukc, false,
 							(float)m_lineStyle.m_dWidth,
 							global::gtawl.cwndv(m_lineStyle.m_enumPattern),
 							m_lineStyle.m_iPatternScale,
-							(gtasa)m_lineStyle.m_enumAntiAliasing, borderARGB, m_lineStyle.natjn, true, false, false);
+							(LineAntialias)m_lineStyle.m_enumAntiAliasing, borderARGB, m_lineStyle.natjn, true, false, false);
 
-						naujw = natiy.m_rd.xwzge(naukc, false,
+						naujw = natiy.m_rd.MakeLineDrawData(naukc, false,
 							1f,
-							gtarz.wsovu,
+							LinePattern.Solid,
 							m_lineStyle.m_iPatternScale,
-							(gtasa)m_lineStyle.m_enumAntiAliasing,
+							(LineAntialias)m_lineStyle.m_enumAntiAliasing,
 							borderARGB, m_lineStyle.natjn,
 							true, false, false);
 					}
@@ -695,7 +696,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 					}
 					if (nPanelIndex == 0)
 					{
-						gtanv tempJ = null;
+						DrawData tempJ = null;
 						// Triangle winding is flipped when exactly one axis is reversed, which is
 						// why the XOR is used.
 						natiy.m_rd.xwzhj(ref tempJ, naukb, ColorRD.White, (natkq.m_bReversed ^ natkp.m_bReversed));
@@ -721,11 +722,11 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 					else
 					{
 						if (naujs != null)
-						{ global::gtanv.cfdum(ref naujs); }
+						{ global::DrawData.cfdum(ref naujs); }
 						if (nauju != null)
-						{ global::gtanv.cfdum(ref nauju); }
+						{ global::DrawData.cfdum(ref nauju); }
 						if (naujw != null)
-						{ global::gtanv.cfdum(ref naujw); }
+						{ global::DrawData.cfdum(ref naujw); }
 					}
 				}
 
@@ -815,9 +816,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			}
 			else
 			{
-				global::gtanv.cfdum(ref nauju);
-				global::gtanv.cfdum(ref naujw);
-				global::gtanv.cfdum(ref naujs);
+				global::DrawData.cfdum(ref nauju);
+				global::DrawData.cfdum(ref naujw);
+				global::DrawData.cfdum(ref naujs);
 				naujy = RectangleRD.Empty;
 			}
 
@@ -840,7 +841,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		}
 
 		internal override void whdfa()
-		{ base.whdfa(); global::gtanv.cfdum(ref naudc); global::gtanv.cfdum(ref nauhk); }
+		{ base.whdfa(); global::DrawData.cfdum(ref naudc); global::DrawData.cfdum(ref nauhk); }
 
 		/// <summary>
 		/// Generate new render item for bitmap style fill pattern.
@@ -1227,7 +1228,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 						while (onn != null)
 						{
 							PointFloat inc;
-							if (MathRoutines.npnye(omp.Value, omc.Value, onc.Value, onn.Value, out inc))
+							if (MathRoutines.LineIntersection(omp.Value, omc.Value, onc.Value, onn.Value, out inc))
 							{
 								// if intersection n is somewhere within(not an end) the two lines, arrange it to lists
 								if (!omp.Value.euoct(inc) && !omc.Value.euoct(inc))
@@ -1697,7 +1698,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			if (LightningChart.ibiqq(lbbParent, ref rcArea, false))
 			{
 				RectangleRD pb = rd.xwzea();
-				rd.xwzic(rcArea);
+				rd.SetClipRect(rcArea);
 
 				// render filling
 				PointFloat[] pts = GetLegendFillTriangles(x, y, w, h);
@@ -1714,11 +1715,11 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
 				// fill
 				bool zprv2 = rd.qodet();
-				rd.xwzdr(true);
-				global::gtanv bb = null;
+				rd.EnableAntiAlias(true);
+				global::DrawData bb = null;
 				rd.xwzhj(ref bb, pts, c, false);
-				rd.xwzdk(bb);
-				global::gtanv.cfduk(bb);
+				rd.DrawWithDrawData(bb);
+				global::DrawData.Dispose(bb);
 
 				if (m_bBorderVisible)
 				{
@@ -1726,7 +1727,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 					// box asks for it.
 					if (nauhk == null || lbbParent.natko)
 					{
-						global::gtanv.cfduk(nauhk);
+						global::DrawData.Dispose(nauhk);
 						gtasd zod3 = m_lineStyle.natjn;
 						m_lineStyle.natjn = gtasd.nkutr;
 						float lineS = (float)m_lineStyle.m_dWidth;
@@ -1734,12 +1735,12 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 						// restored after the cached item is built.
 						if (lineS > 2f)
 						{ m_lineStyle.m_dWidth = 2.0; }
-						nauhk = rd.xwzge(GetLegendBorderPoints(x, y, w, h), false,
+						nauhk = rd.MakeLineDrawData(GetLegendBorderPoints(x, y, w, h), false,
 							(float)m_lineStyle.m_dWidth,
 							global::gtawl.cwndv(m_lineStyle.m_enumPattern),
 							m_lineStyle.m_iPatternScale,
-							(gtasa)m_lineStyle.m_enumAntiAliasing,
-							m_lineStyle.natja.ivhfw(),
+							(LineAntialias)m_lineStyle.m_enumAntiAliasing,
+							m_lineStyle.natja.ToArgb(),
 							m_lineStyle.natjn,
 							true,
 							false, true);
@@ -1748,16 +1749,16 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 					}
 					if (m_lineStyle.m_enumAntiAliasing == LineAntialias.None)
 					{
-						rd.xwzdk(nauhk);
+						rd.DrawWithDrawData(nauhk);
 					}
 					else
 					{
-						rd.xwzdr(true);
-						rd.xwzdk(nauhk);
+						rd.EnableAntiAlias(true);
+						rd.DrawWithDrawData(nauhk);
 					}
 				}
-				rd.xwzdr(zprv2);
-				rd.xwzic(pb);
+				rd.EnableAntiAlias(zprv2);
+				rd.SetClipRect(pb);
 			}
 		}
 
@@ -1780,7 +1781,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 					float lineS = (float)m_lineStyle.m_dWidth;
 					if (lineS > 2f)
 					{ m_lineStyle.m_dWidth = 2.0; }
-					global::gtawc borderP = ece.dyckn(GetLegendBorderPoints(x, y, w, h), false, m_lineStyle, false);
+					global::DrawDataGdi borderP = ece.dyckn(GetLegendBorderPoints(x, y, w, h), false, m_lineStyle, false);
 					m_lineStyle.natjn = zod3;
 					m_lineStyle.m_dWidth = lineS;
 					ece.dyckj(borderP, true);

@@ -10,7 +10,6 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
     using System.Runtime.Serialization;
 
     using ElvaRo.RenderingDefinitions;
-    using ElvaRo.RenderingDefinitions.Helper;
     using ElvaRo.RenderingEngine;
     using ElvaRo.WinForms.Charting.Axes;
     using ElvaRo.WinForms.Charting.Titles;
@@ -590,7 +589,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             get { return false; }
         }
 
-        void ILegendBoxItem.SetImageRect(RectangleRD rect)
+        void ILegendBoxItem.whdew(RectangleRD rect)
         {
             if (m_legendObject != null)
             {
@@ -598,7 +597,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             }
         }
 
-        void ILegendBoxItem.SetTextRect(RectangleRD rect)
+        void ILegendBoxItem.whdeu(RectangleRD rect)
         {
             if (m_legendObject != null)
             {
@@ -606,7 +605,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             }
         }
 
-        void ILegendBoxItem.SetItemRect(RectangleRD rect)
+        void ILegendBoxItem.whdev(RectangleRD rect)
         {
             if (m_legendObject != null)
             {

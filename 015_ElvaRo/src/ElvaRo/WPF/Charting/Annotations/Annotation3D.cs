@@ -127,7 +127,7 @@ namespace ElvaRo.WPF.Charting.Annotations
         /// the annotation is active. The sender is cast to Annotation3D, so any other child type
         /// throws an exception here.
         /// </summary>
-        internal override void HandlePropertyChangedFromChild(ChartNode sender)
+        internal override void rbriy(ChartNode sender)
         {
 
             // Automatically remove from owner?
@@ -480,14 +480,14 @@ namespace ElvaRo.WPF.Charting.Annotations
         /// A change to the crosshair style drops the cached polyline so that it is rebuilt with the
         /// new style. The change is always forwarded with this annotation as the sender.
         /// </summary>
-        internal override void HandlePropertyChanged(object sender, object nestedChild, uint flagsProperty, string nameOfProperty)
+        internal override void OnPropertyChanged(object sender, object nestedChild, uint flagsProperty, string nameOfProperty)
         {
             if (sender == this.m_lineStyleTargetCrosshair)
             {
                 WpfUtility.DisposeAndNull(ref m_lineLinkDataReal);
             }
 
-            base.HandlePropertyChanged(this, nestedChild, flagsProperty, nameOfProperty);
+            base.OnPropertyChanged(this, nestedChild, flagsProperty, nameOfProperty);
         }
 
         /// <summary>

@@ -220,7 +220,7 @@ namespace ElvaRo.WPF.Charting.Annotations
             }
         }
 
-        internal override void RemoveFromOwner(ChartNode owner)
+        internal override void rbriy(ChartNode owner)
         {
             if (m_isAdded && Owner != null && Owner.Chart != null)
             {

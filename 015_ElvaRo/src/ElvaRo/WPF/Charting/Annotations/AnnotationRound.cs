@@ -246,9 +246,9 @@ namespace ElvaRo.WPF.Charting.Annotations
             InvalidateNode(this, this, vMask);
         }
 
-        internal override bool Verify(IChartNodeInt Sender)
+        internal override bool SetNewParent(IChartNodeInt Sender)
         {
-            return base.Verify(Sender);
+            return base.SetNewParent(Sender);
         }
     }
 }

@@ -2672,7 +2672,7 @@ namespace ElvaRo.WPF.Charting.Axes
         /// Any custom tick change marks the sorted lists stale. Tick style changes also add flag
         /// 2u. The change is passed up with this axis as the relayer.
         /// </summary>
-        internal override void ChildPropertyChanged(object relayer, object source, uint flags, string param)
+        internal override void OnPropertyChanged(object relayer, object source, uint flags, string param)
         {
             if (relayer is AxisTickStyle)
             {
@@ -2689,7 +2689,7 @@ namespace ElvaRo.WPF.Charting.Axes
                 this.FreeDrawData();
             }
 
-            base.ChildPropertyChanged(this, source, flags, param);
+            base.OnPropertyChanged(this, source, flags, param);
         }
 
         #endregion

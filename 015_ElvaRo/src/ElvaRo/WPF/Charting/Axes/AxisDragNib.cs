@@ -168,9 +168,9 @@ namespace ElvaRo.WPF.Charting.Axes
 #endregion
 
 #region --- Functions ---
-        internal override bool RemoveLayoutDependancies(IChartNodeInt parent)
+        internal override bool SetNewParent(IChartNodeInt parent)
         {
-            bool result = base.RemoveLayoutDependancies(parent);
+            bool result = base.SetNewParent(parent);
             // Size can be null after disposal. A true from either the base or the size is
             // reported.
             if (m_size != null)
@@ -187,10 +187,10 @@ namespace ElvaRo.WPF.Charting.Axes
             return "";
         }
 
-        internal override void OnPropertyChangedManagedPrivate(object sender, object oldValue, uint changeFlags, string name)
+        internal override void OnPropertyChanged(object sender, object oldValue, uint changeFlags, string name)
         {
             // This object is passed as the sender, whatever sender was received.
-            base.OnPropertyChangedManagedPrivate(this, oldValue, changeFlags, name);
+            base.OnPropertyChanged(this, oldValue, changeFlags, name);
         }
 #endregion
 

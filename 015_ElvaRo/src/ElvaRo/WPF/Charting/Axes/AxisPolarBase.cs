@@ -324,14 +324,14 @@ namespace ElvaRo.WPF.Charting.Axes
       return true;
     }
 
-    internal override void SetAxisPropertiesChanged(
+    internal override void OnPropertyChanged(
       object sender, object source, uint pintAxisChangeType, string pstrChangedPropertyName)
     {
       if (sender == m_majorGrid || sender == m_minorGrid || sender == m_majorTickStyle)
       {
         m_fDrawDataGridChanged = true;
       }
-      base.SetAxisPropertiesChanged(this, source, pintAxisChangeType, pstrChangedPropertyName);
+      base.OnPropertyChanged(this, source, pintAxisChangeType, pstrChangedPropertyName);
     }
 
     /// <summary>
@@ -595,7 +595,7 @@ namespace ElvaRo.WPF.Charting.Axes
     /// </summary>
     /// <param name="pobjNewOwn">Object to associate this object with.</param>
     /// <returns>Set to true if association changed on any property by this call, otherwise set to false.</returns>
-    internal override bool SetBase(IChartNodeInt pobjNewOwn)
+    internal override bool SetNewParent(IChartNodeInt pobjNewOwn)
     {
       bool retval = false;
 
@@ -608,7 +608,7 @@ namespace ElvaRo.WPF.Charting.Axes
         m_View = pobjNewOwn as ElvaRo.WPF.Charting.Views.ViewPolar.ViewPolarBase;
       }
 
-      retval = base.SetBase(pobjNewOwn);
+      retval = base.SetNewParent(pobjNewOwn);
 
       // pass on the call to all owned objects that derive from IChartNode
       if (m_majorTickStyle != null) { retval |= m_majorTickStyle.SetBase(this); }

@@ -346,7 +346,7 @@ namespace ElvaRo.WPF.Charting.Axes
         }
 
 
-        internal override void angla(object sender, object changedObject, uint changeFlags, string propertyName)
+        internal override void OnPropertyChanged(object sender, object changedObject, uint changeFlags, string propertyName)
         {
             // A change in the angular tick style drops the cached anfdn so that the ticks are
             // rebuilt.
@@ -357,7 +357,7 @@ namespace ElvaRo.WPF.Charting.Axes
                 anfdn = null; 
             } 
             if (sender == m_scaleNib) { anfdj = true; }
-            base.angla(this, changedObject, changeFlags, propertyName);
+            base.OnPropertyChanged(this, changedObject, changeFlags, propertyName);
             return;
         }
         
@@ -968,7 +968,7 @@ namespace ElvaRo.WPF.Charting.Axes
         }
 
 
-        internal override int angpo()
+        internal override int GetOuterLabelsExtraSpace()
         {
             return m_AngularTickStyle != null ? m_AngularTickStyle.m_iLineLength : 0;
         }

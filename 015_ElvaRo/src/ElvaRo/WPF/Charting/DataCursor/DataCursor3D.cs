@@ -562,7 +562,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 		/// table and draws the cursor parts. It returns the screen point of the match, or NaN when
 		/// nothing was hit.
 		/// </summary>
-		internal override PointFloat rbrlg(IRenderingEngine engine, PointFloat point, bool isAutoTracking)
+		internal override PointFloat FindTrackedPoint(IRenderingEngine engine, PointFloat point, bool isAutoTracking)
 		{
 			// These fields are NonSerialized and may be missing after deserialization or a free,
 			// so they are recreated lazily here.

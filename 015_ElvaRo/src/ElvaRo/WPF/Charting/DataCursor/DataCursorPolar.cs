@@ -351,7 +351,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
             }, true, (float)m_Configure.m_AngleLineStyle.m_dWidth, tawak.rbhvb(m_Configure.m_AngleLineStyle.m_enumPattern), m_Configure.m_AngleLineStyle.m_iPatternScale, (tavwa)m_Configure.m_AngleLineStyle.m_enumAntiAliasing, m_Configure.m_AngleLineStyle.rbkpf, tavwd.rbgtu, false, false, true);
         }
 
-        internal override PointFloat rbrlg(IRenderingEngine engine, PointFloat mousePosition, bool refresh)
+        internal override PointFloat FindTrackedPoint(IRenderingEngine engine, PointFloat mousePosition, bool refresh)
         {
             if (m_DrawData == null)
             {

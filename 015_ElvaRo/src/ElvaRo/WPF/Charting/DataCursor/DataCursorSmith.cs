@@ -121,9 +121,9 @@ namespace ElvaRo.WPF.Charting.DataCursor
         /// Restoration is reported when any child reports it. The ORs keep every child being
         /// visited, with no early exit.
         /// </summary>
-        internal override bool GetContentRestored_PropagateDown(IChartNodeInt asOwner)
+        internal override bool SetNewParent(IChartNodeInt asOwner)
         {
-            bool result = base.GetContentRestored_PropagateDown(asOwner);
+            bool result = base.SetNewParent(asOwner);
             if (m_results != null)
             {
                 result |= m_results.GetContentRestored_PropagateDown(this);
@@ -377,7 +377,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
         /// table. It then draws the tracking point, the arrows and the axis indicator. Returns the
         /// screen point of the hit, or (NaN, NaN) when no series yields a point.
         /// </summary>
-        internal override PointFloat UpdateResult(IRenderingEngine renderingEngine, PointFloat mousePoint, bool includeIndex)
+        internal override PointFloat FindTrackedPoint(IRenderingEngine renderingEngine, PointFloat mousePoint, bool includeIndex)
         {
             if (this.m_lastNearestDataPoint == null)
             {

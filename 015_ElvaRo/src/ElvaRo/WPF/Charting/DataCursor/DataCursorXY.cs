@@ -102,9 +102,9 @@ namespace ElvaRo.WPF.Charting.DataCursor
             dataCursor.InvalidateView(0u, null);
         }
 
-        internal override bool CreateView(IChartNodeInt view)
+        internal override bool SetNewParent(IChartNodeInt view)
         {
-            bool changed = base.CreateView(view);
+            bool changed = base.SetNewParent(view);
 
             m_viewXY = view as ViewXY;
             if (m_results != null) {
@@ -226,7 +226,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
     /// Finds the closest tracking point over all series that allow cursor tracking, fills the
     /// result tables and draws the cursor. Returns NaN coordinates when nothing matched.
     /// </summary>
-    internal override PointFloat TrackPoint(IRenderingEngine engine, PointFloat cursorPoint, bool mouseMove)
+    internal override PointFloat FindTrackedPoint(IRenderingEngine engine, PointFloat cursorPoint, bool mouseMove)
     {
         // pdb may have been released by FreeFrameMemory, so it is recreated on demand.
         if (pdb == null) {

@@ -197,7 +197,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
 			}
 		}
 
-		internal override Shape GetShape()
+		internal override Shape rbrms()
 		{
 			switch (m_symbol.m_enumShape)
 			{

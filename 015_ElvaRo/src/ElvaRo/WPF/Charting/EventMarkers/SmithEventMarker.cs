@@ -70,12 +70,12 @@ namespace ElvaRo.WPF.Charting.EventMarkers
         #endregion
 
         #region IStorable
-        internal override bool Set(IChartNodeInt node)
+        internal override bool SetNewParent(IChartNodeInt node)
         {
             // A discarded marker takes no settings and does not rebind to an axis, so it reports
             // false.
             if (m_bDiscarded) return false; /* no actions if this marker was discarded  */
-            bool set = base.Set(node);
+            bool set = base.SetNewParent(node);
 
             // If the chart's Smith view now has a different axis, the marker moves to that axis
             // and its pixel position is recomputed from the unchanged real and imaginary values.

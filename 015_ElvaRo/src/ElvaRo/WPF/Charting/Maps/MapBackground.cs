@@ -82,7 +82,7 @@ namespace ElvaRo.WPF.Charting.Maps
         {
             return "";
         }
-        internal override void _NotifyPropertyChanged(object sender, object senderParent, uint eventId, string propName)
+        internal override void OnPropertyChanged(object sender, object senderParent, uint eventId, string propName)
         {
             if (this.m_owner != null)
             {
@@ -90,12 +90,12 @@ namespace ElvaRo.WPF.Charting.Maps
                 // set after construction.
                 this.m_map = this.m_owner as Map;
                 this.m_map._NotifyVisualPropertyChanged(false);
-                base._NotifyPropertyChanged(this, senderParent, eventId, propName);
+                base.OnPropertyChanged(this, senderParent, eventId, propName);
             }
         }
-        internal override bool _SetOwner(IChartNodeInt owner)
+        internal override bool SetNewParent(IChartNodeInt owner)
         {
-            bool bSet = base._SetOwner(owner);
+            bool bSet = base.SetNewParent(owner);
 
             // An existing map reference is kept; it is only filled from the owner when still
             // empty, and that counts as a successful set.

@@ -2169,7 +2169,7 @@ namespace ElvaRo.WPF.Charting.Maps
         /// A re-entrancy guard makes nested change notifications from the same layer return at
         /// once. The guard is cleared on every path, including the disposing return.
         /// </summary>
-        internal override void OnChartPropertyChanged(object sender, object source, uint changeFlags, string propertyName)
+        internal override void OnPropertyChanged(object sender, object source, uint changeFlags, string propertyName)
         {
             lock (m_oIsInCPC)
             {
@@ -2227,9 +2227,9 @@ namespace ElvaRo.WPF.Charting.Maps
             }
         }
 
-        internal override bool UpdateOwner(IChartNodeInt parent)
+        internal override bool SetNewParent(IChartNodeInt parent)
         {
-            bool hasChanged = base.UpdateOwner(parent);
+            bool hasChanged = base.SetNewParent(parent);
             if (parent != this && this.m_map == null)
             {
                 hasChanged = true;

@@ -1016,7 +1016,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 		/// Get number of point values in the series.
 		/// </summary>
 		/// <returns></returns>
-		internal override int GetPointValueCount()
+		internal override int GetPointCount()
 		{
 			return m_iActualPointCount;
 		}
@@ -1134,13 +1134,13 @@ namespace ElvaRo.WPF.Charting.Series3D
 		/// <param name="anyResource">Used internally.</param>
 		/// <param name="flags">Used internally.</param>
 		/// <param name="description">Used internally.</param>
-		internal override void Invalidate(object caller, object anyResource, uint flags, string description)
+		internal override void OnPropertyChanged(object caller, object anyResource, uint flags, string description)
 		{
 			// Draw data and shared buffers are freed first so the next draw rebuilds from the
 			// changed state.
 			FreeDrawData();
 			FreeSharedBuffers();
-			base.Invalidate(this, anyResource, flags, description);
+			base.OnPropertyChanged(this, anyResource, flags, description);
 		}
 
 		#endregion
@@ -1150,9 +1150,9 @@ namespace ElvaRo.WPF.Charting.Series3D
 		/// </summary>
 		/// <param name="anyResource">Parent node.</param>
 		/// <returns>Combined result of the base and the material.</returns>
-		internal override bool SetParent(IChartNodeInt anyResource)
+		internal override bool SetNewParent(IChartNodeInt anyResource)
 		{
-			bool firstValue = base.SetParent(anyResource);
+			bool firstValue = base.SetNewParent(anyResource);
 
 			if (m_aValues != null)
 			{

@@ -1751,7 +1751,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 			return m_pointCount;
 		}
 
-		internal override PointDouble3D GetPointByIndex(int index)
+		internal override PointDouble3D GetPoint(int index)
 		{
 			// Out-of-range indexes and a null active array yield an all-NaN point rather than
 			// throwing.
@@ -2345,7 +2345,7 @@ namespace ElvaRo.WPF.Charting.Series3D
         #endregion
 		//	===========================================================================================================================================================================================
         #region inherited from NotifageddObject
-        internal override void NotifyParentOfPropertyChange(object pObject, object pProperty, uint dwFlags, string strChangedPropName)
+        internal override void OnPropertyChanged(object pObject, object pProperty, uint dwFlags, string strChangedPropName)
         {
 			if (m_pointStyle != null )
 				m_recalc |= pObject == m_pointStyle && m_pointStyle.m_shapeType == ShapeType.Shape2D;
@@ -2367,14 +2367,14 @@ namespace ElvaRo.WPF.Charting.Series3D
                 FreeDrawData();
 			}
 
-			base.NotifyParentOfPropertyChange( this ,pProperty, dwFlags, strChangedPropName );
+			base.OnPropertyChanged( this ,pProperty, dwFlags, strChangedPropName );
 		}
 		
-        internal override bool Prepare( IChartNodeInt parentNode)
+        internal override bool SetNewParent( IChartNodeInt parentNode)
         {
 			// Child objects are created if missing, otherwise re-prepared. The return value is
 			// true if any child reported a change.
-			bool ret = base.Prepare( parentNode );
+			bool ret = base.SetNewParent( parentNode );
 			if(m_pointStyle == null )
 				initPointStyle();
 			else

@@ -150,7 +150,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 		/// Rebuilds draw data only when an axis and grid exist, the axis is at least one unit
 		/// across, and the rebuild flag is set. The flag is cleared before rebuilding.
 		/// </summary>
-		internal override void rbmkd(double value)
+		internal override void UpdateValue(double value)
 		{
 			if (rbkqg == null || rbemg == null)
 			{
@@ -183,7 +183,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 			// Setting the flag makes the next render pass rebuild the draw data from m_data.
 			rbmdm = true;
 		}
-		internal override bool rbrjy(out string title)
+		internal override bool TryGetMessage(out string title)
 		{
 			title = ((m_title != null) ? m_title.m_strTitleText : "");
 			return m_title != null && m_bShowInLegendBox;

@@ -67,7 +67,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 		/// Returns null when there are no points or no subscriber, meaning no per-point colors.
 		/// Otherwise it returns the color array as left by the handlers.
 		/// </summary>
-		internal override int[] rbnvj(ref PointFloat[] points, bool canModifyCoords, bool canModifyColors, ref int[] dataPointIndices)
+		internal override int[] MakeCustomLinePointColorAndShaping(ref PointFloat[] points, bool canModifyCoords, bool canModifyColors, ref int[] dataPointIndices)
 		{
 			if (points == null || points.Length == 0)
 			{

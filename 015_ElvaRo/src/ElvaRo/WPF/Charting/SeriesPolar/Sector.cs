@@ -114,9 +114,9 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 		/// recreates any title, fill or border that is missing, for example after deserialisation.
 		/// A true result means something changed.
 		/// </summary>
-		internal override bool ParentChanged(IChartNodeInt owner)
+		internal override bool SetNewParent(IChartNodeInt owner)
 		{
-			bool bRet = base.ParentChanged(owner);
+			bool bRet = base.SetNewParent(owner);
 
 			if (m_iAssignPolarAxisIndex >= 0 && m_axisPolar == null)
 			{
@@ -338,7 +338,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 
 			m_fill.m_enumGradientFillType = GradientFill.Solid;
 		}
-		internal override void ChangeDetected(object node, object source, uint eventmask, string strdescription)
+		internal override void OnPropertyChanged(object node, object source, uint eventmask, string strdescription)
 		{
 			if (m_view != null)
 			{
@@ -350,7 +350,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 					eventmask |= 64u;
 				}
 			}
-			base.ChangeDetected(this, source, eventmask, strdescription);
+			base.OnPropertyChanged(this, source, eventmask, strdescription);
 		}
 
 		#endregion

@@ -93,7 +93,7 @@ namespace ElvaRo.WPF.Charting.SeriesSmith
             return changed;
         }
 
-        internal override void rbmkd(double value)
+        internal override void UpdateValue(double value)
         {
             _ = m_View.rbmds;
             // Nothing is drawn until the axis and all styles exist; the earlier draw data is kept

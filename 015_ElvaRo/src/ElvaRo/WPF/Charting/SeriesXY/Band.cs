@@ -224,7 +224,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			return new ColorRD();
 		}
 
-		internal override SeriesTitle GetTitle()
+		internal override SeriesTitle GetLegendBoxText()
 		{
 			return m_title;
 		}

@@ -475,7 +475,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             Construct();
         }
 
-		internal override void RemoveFromOwnerViewerList(ChartNode obj)
+		internal override void rbriy(ChartNode obj)
 		{
 			if (m_bAttachedToViewer && m_ownerView != null && m_ownerView.Chart != null && m_ownerView.Chart.m_viewXY.m_listBarSeries != null)
 			{

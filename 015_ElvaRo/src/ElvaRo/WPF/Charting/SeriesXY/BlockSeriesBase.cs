@@ -675,7 +675,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         }
         internal double m_dOffset;
 
-        internal override bool ycqvj(out string titleText)
+        internal override bool GetXAxisUnitScaleExtension(out string titleText)
         {
             if (m_title == null)
             {
@@ -688,11 +688,11 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             }
             return m_bShowInLegendBox;
         }
-        internal override SeriesTitle tionz()
+        internal override SeriesTitle GetLegendBoxText()
         {
             return m_title;
         }
-        internal override int whdff()
+        internal override int GetPointCount()
         {
             return natwq;
         }
@@ -709,14 +709,14 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             }
             return n;
         }
-        internal override PointDouble2D uqrxl(int index)
+        internal override PointDouble2D GetDataPoint(int index)
         {
             PointDouble2D pt;
             if (0 <= index && index < whdff() && uwnvk(index, out pt))
             {
                 return pt;
             }
-            return base.uqrxl(index);
+            return base.GetDataPoint(index);
         }
 
         internal bool inhwe(int index, out double yValue)

@@ -837,7 +837,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         /// Gets series title used in legend.
         /// </summary>
         /// <returns>Series title.</returns>
-        internal override SeriesTitle GetLegendSeriesTitle()
+        internal override SeriesTitle GetLegendBoxText()
         {
             return m_title;
         }

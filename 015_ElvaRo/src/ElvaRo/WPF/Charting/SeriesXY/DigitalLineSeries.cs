@@ -288,7 +288,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         }
 
 		/// <summary>Don't use</summary>
-		override internal double rbrlj(
+		override internal double uwnvv(
             double xMin,
             double xMax,
             float graphWidth
@@ -369,7 +369,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 		/// <summary>Don't use</summary>
 		[MethodImpl(MethodImplOptions.AggressiveInlining)]
-		override internal double GetYValue(int blockIndex, int wordIndex)
+		override internal double uwnvm(int blockIndex, int wordIndex)
         {
             return rbnff[blockIndex][wordIndex];
         }
@@ -428,13 +428,13 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         }
 
 		/// <summary>Don't use</summary>
-		override internal void rbrlc(
+		override internal void uwnvq(
             double xMin,   // Current minimum value of the horizontal axis
             double xMax,   // Current maximum value of the horizontal axis
             int segmentIndex    // Segment index
             )
         {
-            base.rbrlc(xMin, xMax, segmentIndex);
+            base.uwnvq(xMin, xMax, segmentIndex);
 
             _ = m_color;
             if (IsHighlighted())
@@ -570,7 +570,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         #endregion
 
         /// <summary>Don't use</summary>
-		override internal float rbrky(
+		override internal float uwnvn(
             float angleWidth,
             double valueRange,
             float graphWidth
@@ -582,7 +582,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         }
 
 		/// <summary>Don't use</summary>
-		override internal float rbrkz(
+		override internal float uwnvo(
             float transStep,
             float angleWidth,
             float graphWidth,
@@ -1485,7 +1485,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         /// <param name="dataArrayIndex"></param>
         /// <param name="sampleArrayIndex"></param>
         /// <returns></returns>
-		internal override PointDouble2D rbnsi(int dataArrayIndex, int sampleArrayIndex)
+		internal override PointDouble2D uwnvp(int dataArrayIndex, int sampleArrayIndex)
         {
             var time = m_dFirstSampleTimeStamp + rbnei[dataArrayIndex] * 32L / m_dSamplingFrequency;
             var val = rbnff[dataArrayIndex][sampleArrayIndex];
@@ -1511,7 +1511,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         #region Get Number of samples
 
         /// <remarks>Don't use</remarks>
-        internal override long rbrll()
+        internal override long opkac()
         {
             return m_nMMCount;
         }

@@ -2040,7 +2040,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		/// pass for the same pass index ended, so only new points are converted. Returns null when
 		/// there are fewer than 2 points or an axis or chart link is missing.
 		/// </summary>
-		internal override List<PointFloat[]> muejo(double xRangeMin, double xRangeMax, int width, int graphXRegionMin, int graphXRegionMax, int passIndex, double minY, int height, double xOffset, out int[] triggerInfo, bool bHasToExportData, out List<int[]> dataPoints, bool bOptimizePointLinesBetweenValueLimits = true)
+		internal override List<PointFloat[]> GetLineCoordinates(double xRangeMin, double xRangeMax, int width, int graphXRegionMin, int graphXRegionMax, int passIndex, double minY, int height, double xOffset, out int[] triggerInfo, bool bHasToExportData, out List<int[]> dataPoints, bool bOptimizePointLinesBetweenValueLimits = true)
 		{
 			triggerInfo = new int[0]; dataPoints = null;
 			if (mtwmw == null || mtwmv == null || mtqcj == null || mtrbu < 2)
@@ -2473,7 +2473,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		/// colors. Points equal to the breaking value are skipped when line breaking is active.
 		/// Returns null when the series is empty or there is nothing new to convert.
 		/// </summary>
-		internal override PointFloat[] mtzzr(double xRangeMin, double xRangeMax, int width, int graphXRegionMin, int graphXRegionMax, int passIndex, double minY, int height, double xOffset, out int[] pointColors)
+		internal override PointFloat[] GetPointCoordinates(double xRangeMin, double xRangeMax, int width, int graphXRegionMin, int graphXRegionMax, int passIndex, double minY, int height, double xOffset, out int[] pointColors)
 		{
 			pointColors = new int[0];
 			if (mtwmw == null || mtwmv == null || mtqcj == null || mtrbu == 0)
@@ -2978,7 +2978,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			return error;
 		}
 
-		internal override PointDouble2D muein(int param1)
+		internal override PointDouble2D GetDataPoint(int param1)
 		{
 			if (m_pointsType == PointsType.Points)
 			{
@@ -2994,7 +2994,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					return new PointDouble2D(m_aPointsWithErrors[param1].X, m_aPointsWithErrors[param1].Y, m_aPointsWithErrors[param1].Tag);
 				}
 			}
-			return base.muein(param1);
+			return base.GetDataPoint(param1);
 		}
 
 		internal override int mtzzm(ref float xCoord, bool fRoundedCoord, LineSeriesCoordinateSolveResult iResult, DigitalLineSeriesCoordinateSolveResult iResultDigital, bool bCalledForDataCursor, double firstPtX, double ptLimRight, global::jjkut yArea = null)

@@ -205,7 +205,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             return m_title.m_color;
         }
 
-        internal override ElvaRo.WPF.Charting.Titles.SeriesTitle ILegend_SuggestTitle()
+        internal override ElvaRo.WPF.Charting.Titles.SeriesTitle GetLegendBoxText()
         {
             return m_title;
         }

@@ -165,13 +165,13 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 		#endregion
 
-		internal override double GetLineHighestY(double from, double to, float thickNess)
+		internal override double uwnvv(double from, double to, float thickNess)
 		{
 			//Get first point
 			int fromIndex = SeriesBaseXY.__FindPointIndex(this, from, m_nTotalPointCount);
 			int toIndex = SeriesBaseXY.__FindPointIndex(this, to, m_nTotalPointCount);
 
-			if (toIndex == fromIndex) return base.GetLineHighestY(from, to, thickNess);
+			if (toIndex == fromIndex) return base.uwnvv(from, to, thickNess);
 
 			if (0 < fromIndex) 
 			{
@@ -242,7 +242,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		}
 
 		[MethodImpl(MethodImplOptions.AggressiveInlining)]
-		internal override int __GetTotalSamplesInBlock(int block)
+		internal override int uwnvl(int block)
 		{
 			if (m_points[block] != null)
 				return m_points[block].GetLength(0);
@@ -250,13 +250,13 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		}
 
 		[MethodImpl(MethodImplOptions.AggressiveInlining)]
-		internal override double GetYValue(int block, int index)
+		internal override double uwnvm(int block, int index)
 		{
 			return m_points[block][index, 1];
 		}
 
 		[MethodImpl(MethodImplOptions.AggressiveInlining)]
-		internal override PointDouble2D __GetBlockPoint(int block, int indexInBlock)
+		internal override PointDouble2D uwnvp(int block, int indexInBlock)
 		{
 			return new PointDouble2D(m_points[block][indexInBlock, 0], m_points[block][indexInBlock, 1]);
 		}
@@ -282,9 +282,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			return __GetPoint(index).X;
 		}
 
-		internal override void __OnAppearanceOrColorChanged(double newFrom, double newTo, int newSeries)
+		internal override void uwnvq(double newFrom, double newTo, int newSeries)
 		{
-			base.__OnAppearanceOrColorChanged(newFrom, newTo, newSeries);
+			base.uwnvq(newFrom, newTo, newSeries);
 		}
 
 		internal int GetRightMostPointIndex(int p, double x)
@@ -323,7 +323,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			return nLow;
 		}
 
-		internal override int GetPointIndex(double x, out int globalBlockIndex, out int localBlockIndex)
+		internal override int uwnvu(double x, out int globalBlockIndex, out int localBlockIndex)
 		{
 			localBlockIndex = 0;
 			// With no first block, or x at or before the first X, the result is global index 0 in
@@ -420,12 +420,12 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			return m_nTotalPointCount;
 		}
 
-		internal override float XSolveRatio(float sizeX, double rangeX, float offset)
+		internal override float uwnvn(float sizeX, double rangeX, float offset)
 		{
 			return 2 / offset;
 		}
 
-		internal override float YSolveRatio(float x, float sizeX, float offset, double rangeY, double axisYMin, double sizeY, float yMin)
+		internal override float uwnvo(float x, float sizeX, float offset, double rangeY, double axisYMin, double sizeY, float yMin)
 		{
 			return -1f + (float)(2d * ((offset / x) + ((rangeY - axisYMin) / sizeY * sizeX)));
 		}
@@ -488,7 +488,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 		#region Rolling overrides
 
-		internal override bool TryGetPointFromBlock(int index, ref int block, ref int indexInBlock, out PointDouble2D pnt)
+		internal override bool uwnvk(int index, ref int block, ref int indexInBlock, out PointDouble2D pnt)
 		{
 			pnt = new PointDouble2D(double.NaN, double.NaN);
 			if (m_nTotalPointCount <= index) return false;
@@ -527,7 +527,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		}
 
 		[MethodImpl(MethodImplOptions.AggressiveInlining)]
-		internal override bool GenerateRenderingSamples(double visibleMaxX, ref int segStartSampleIndex, ref int renderPointIndex, ref bool needDragReset, int nLastPoint, int nMaxPoint, ref double renderingMaxY, ref double renderingMinY, ref int renderMaxSegmentIndex, ref int renderMinSegmentIndex)
+		internal override bool uwnvr(double visibleMaxX, ref int segStartSampleIndex, ref int renderPointIndex, ref bool needDragReset, int nLastPoint, int nMaxPoint, ref double renderingMaxY, ref double renderingMinY, ref int renderMaxSegmentIndex, ref int renderMinSegmentIndex)
 		{
 			double[] axisXminMax;
 			m_axisX.CoordsToValues(new int[] { (int)m_axisX.m_ownerView.m_graphArea.Left, (int)m_axisX.m_ownerView.m_graphArea.Right }, out axisXminMax, false);

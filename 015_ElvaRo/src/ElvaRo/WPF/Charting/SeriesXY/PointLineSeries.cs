@@ -539,7 +539,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             SetNewParent(owner);
             Construct();
         }
-        internal override void RemoveFromOwner(ChartNode prop)
+        internal override void rbriy(ChartNode prop)
         {
             if (OwnerAlive
                 && m_owner.Chart != null
@@ -2150,7 +2150,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             }
             return m_pointsWithErrors[index].Y;
         }
-        internal override PointDouble2D GetDataPointValue(int index)
+        internal override PointDouble2D GetDataPoint(int index)
         {
             bool bBreakingEnabled = m_dataBreaking != null && m_dataBreaking.m_bEnabled;
             // With data breaking on, a point that is a break value is returned as NaN, NaN. A NaN
@@ -2192,7 +2192,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 }
                 return new PointDouble2D(m_pointsWithErrors[index].X, m_pointsWithErrors[index].Y);
             }
-            return base.GetDataPointValue(index);
+            return base.GetDataPoint(index);
         }
         #endregion
 
@@ -3069,7 +3069,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             return aResult;
         }
 
-        internal override PointDouble2D SolveNearestDataPointForCursor(int clientX, int clientY, out PointFloat coordinates)
+        internal override PointDouble2D GetNearestDataPoint(int clientX, int clientY, out PointFloat coordinates)
         {
             double dX;
             double dY;
@@ -3080,7 +3080,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 coordinates.Y = m_axisY.ValueToCoord(dY);
                 return new PointDouble2D(dX, dY);
             }
-            return base.SolveNearestDataPointForCursor(clientX, clientY, out coordinates);
+            return base.GetNearestDataPoint(clientX, clientY, out coordinates);
         }
         #endregion
 

@@ -576,7 +576,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		}
 
 		///<inheritdoc/>
-		internal override SeriesTitle GetTitle()
+		internal override SeriesTitle GetLegendBoxText()
 		{
 			return m_title;
 		}
@@ -1078,12 +1078,12 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		/// A change that comes from the data-breaking options makes the cached draw data invalid,
 		/// so it is freed before the change is passed on.
 		/// </summary>
-		internal override void Modified(object sender, object member, uint modifyFlags, string strMember = "")
+		internal override void OnPropertyChanged(object sender, object member, uint modifyFlags, string strMember = "")
 		{
 			if (member == m_dataBreaking)
 				FreeDrawData(false);
 
-			base.Modified(sender, member, modifyFlags, strMember);
+			base.OnPropertyChanged(sender, member, modifyFlags, strMember);
 		}
 
 		internal override bool Prepare(IChartNodeInt sender)

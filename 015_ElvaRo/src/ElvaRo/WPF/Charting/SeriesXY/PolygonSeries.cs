@@ -338,7 +338,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 	/// </summary>
 	/// <param name="out_title"></param>
 	/// <returns>True if series has to appear in legend box</returns>
-	internal override bool rbrjy(out string out_title)
+	internal override bool GetXAxisUnitScaleExtension(out string out_title)
 	{
 		out_title = m_title.m_strTitleText;
 		return m_bShowInLegendBox;
@@ -1480,7 +1480,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 	/// Get series title text
 	/// </summary>
 	/// <returns>Title text</returns>
-	internal override string rbrkr()
+	internal override string GetTitleTextParameters()
 	{
 		if (m_title == null)
 		{

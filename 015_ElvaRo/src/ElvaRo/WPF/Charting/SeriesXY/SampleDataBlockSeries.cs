@@ -295,7 +295,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        internal override int GetPointCountInBlock(int blockIndex)
+        internal override int uwnvl(int blockIndex)
         {
             // Precondition: the block slot must be filled; an empty slot throws a
             // NullReferenceException here.
@@ -303,13 +303,13 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        internal override double GetYValue(int blockIndex, int subindex)
+        internal override double uwnvm(int blockIndex, int subindex)
         {
             return m_aaSamples[blockIndex][subindex];
         }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        internal override PointDouble2D GetSeriesDataPointFromBlock(int blockIndex, int subIndex)
+        internal override PointDouble2D uwnvp(int blockIndex, int subIndex)
         {
             // Block start index plus offset gives the global sample index, which the sampling rate
             // converts to x.
@@ -341,7 +341,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             return m_dFirstSampleTimeStamp + ((double)index) / m_dSamplingFrequency;
         }
 
-        internal override void UpdateGDIDrawDataAtEngine(double axisMin, double axisMax, int renderBlockLastIndex)
+        internal override void uwnvq(double axisMin, double axisMax, int renderBlockLastIndex)
         {
             if (IsHighlighted())
             {
@@ -365,7 +365,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         /// sample at or below. x before the first sample returns 0, and x past the end is clamped
         /// to the last index.
         /// </summary>
-        internal override int GetIndexBelowOrAtX(double x, out int blockIndex, out int indexAtBlock)
+        internal override int uwnvu(double x, out int blockIndex, out int indexAtBlock)
         {
             blockIndex = m_iStartBlockIndexForAllData;
             indexAtBlock = 0;
@@ -392,7 +392,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             return -1;
         }
 
-        internal override bool GetPointAtIndex(int index, ref int startBlockIndex, ref int indexToBlockStart, out PointDouble2D value)
+        internal override bool uwnvk(int index, ref int startBlockIndex, ref int indexToBlockStart, out PointDouble2D value)
         {
             // When the index is out of range the point is NaN,NaN and false is returned, so
             // callers can tell a miss from a real zero.
@@ -434,7 +434,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         /// Builds the normalised-device scale for unpacked drawing, mapping y values into the -1..1
         /// range of the client height.
         /// </summary>
-        internal override void CalculateYFactorAndOffset(out float yOffset, out float yFactor)
+        internal override void mjlqa(out float yOffset, out float yFactor)
         {
             if (!m_bRenderingDataPacked)
             {
@@ -467,18 +467,18 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             }
             else
             {
-                base.CalculateYFactorAndOffset(out yOffset, out yFactor);
+                base.mjlqa(out yOffset, out yFactor);
             }
         }
 
-        internal override float CalculateXFactorNonPacked(float relativeWidth, double axisRange, float clientWidth)
+        internal override float uwnvn(float relativeWidth, double axisRange, float clientWidth)
         {
             // Each sample step is 1/rate in axis units. Dividing by the rate turns a per-unit
             // factor into a per-sample factor.
             return 2 * (float)((relativeWidth / axisRange) / m_dSamplingFrequency);
         }
 
-        internal override float CalculateXOffsetNonPacked(float clientWidth, float relativeWidth, float xEdge, double axisValue, 
+        internal override float uwnvo(float clientWidth, float relativeWidth, float xEdge, double axisValue, 
             double axisMin, double axisRange, float xFactor)
         {
             // The axis distance to the first drawn value is turned into samples by multiplying by
@@ -504,7 +504,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         /// Returns the real, fractional samples per pixel. The integer part drives binning.
         /// Example: range 10 s, 1000 Hz, 500 px gives 20.
         /// </summary>
-        internal override double UpdatePointsPerPixel(double xAxisMin, double xAxisMax, float fAvailWidth)
+        internal override double uwnvv(double xAxisMin, double xAxisMax, float fAvailWidth)
         {
             double dXRange = xAxisMax - xAxisMin;
             double dRealPointsPerPixel = dXRange * this.m_dSamplingFrequency / fAvailWidth;
@@ -804,9 +804,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         /// </summary>
         /// <param name="newAllDataStartBlock">-</param>
         /// <param name="reducedSampleCount">-</param>
-        internal override void UpdatePropertiesAfterDeletingBeforeX(int newAllDataStartBlock, int reducedSampleCount)
+        internal override void OnDataRemoved(int newAllDataStartBlock, int reducedSampleCount)
         {
-            base.UpdatePropertiesAfterDeletingBeforeX(newAllDataStartBlock, reducedSampleCount);
+            base.OnDataRemoved(newAllDataStartBlock, reducedSampleCount);
             // The time stamp advances by exactly the dropped samples, keeping x of the remaining
             // samples unchanged. Example: 50 dropped at 25 Hz adds 2.0.
             m_dFirstSampleTimeStamp += reducedSampleCount / m_dSamplingFrequency;
@@ -836,7 +836,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         /// constant time.
         /// </summary>
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        internal override bool GetYValueAtIndex(int index, ref int startBlockIndex, ref int indexToBlockStart, out double value)
+        internal override bool mjlpl(int index, ref int startBlockIndex, ref int indexToBlockStart, out double value)
         {
             if (m_iActualPointCount <= index)
             {
@@ -876,7 +876,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         /// was consumed.
         /// </summary>
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        internal override bool ResampleToBins(double axisMax, ref int srcIndex, ref int dstBinPointIndex, ref bool allSamplesRead,
+        internal override bool uwnvr(double axisMax, ref int srcIndex, ref int dstBinPointIndex, ref bool allSamplesRead,
                                       int sourceIndexForUpdatedData,
                                       int maxBinPointIndex, ref double highY, ref double lowY, 
                                       ref int indexOfHigh, ref int indexOfLow)

@@ -1120,9 +1120,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		/// After an owner change, a missing axis is resolved from the stored index. An existing
 		/// axis is re-attached, and its index is refreshed.
 		/// </summary>
-		internal override bool CreateGDIOjectFromNewOwner( IChartNodeInt newOwner )
+		internal override bool SetNewParent( IChartNodeInt newOwner )
 		{
-			bool	changed = base.CreateGDIOjectFromNewOwner( newOwner );
+			bool	changed = base.SetNewParent( newOwner );
 
 			if ( m_axisX == null )
 			{

@@ -161,9 +161,9 @@ namespace ElvaRo.WPF.Charting.Titles
         }
 
         //Query changes
-        internal override bool ProcessChanges(IChartNodeInt sender)
+        internal override bool SetNewParent(IChartNodeInt sender)
         {
-            bool b = base.ProcessChanges(sender);
+            bool b = base.SetNewParent(sender);
 
             // A null m_fontUI triggers a full rebuild, including a new m_titleInternal, and forces
             // a change.

@@ -274,9 +274,9 @@ namespace ElvaRo.WPF.Charting.Titles
         /// <summary>
         /// Adjusts title color, font.
         /// </summary>
-        internal override bool ysrit(IChartNodeInt node)
+        internal override bool SetNewParent(IChartNodeInt node)
         {
-            bool modified = base.ysrit(node);
+            bool modified = base.SetNewParent(node);
             // Without a shadow the object is rebuilt in full and reported as modified. When the
             // shadow's mtcbd flag is set, false is returned even if the base reported a change.
             if (m_shadow == null)

@@ -327,9 +327,9 @@ namespace ElvaRo.WPF.Charting.Views
 		/// Set subnode owners.
 		/// </summary>
 		[Description("Set subnode owners.")]
-		internal override bool SetOwners(IChartNodeInt _owner)
+		internal override bool SetNewParent(IChartNodeInt _owner)
 		{
-			bool result = base.SetOwners(_owner);
+			bool result = base.SetNewParent(_owner);
 
 			// Check if running as a service
 			if (result)

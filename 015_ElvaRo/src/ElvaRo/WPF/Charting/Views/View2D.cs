@@ -181,9 +181,9 @@ namespace ElvaRo.WPF.Charting.Views
 			m_bResizing = true;
 		}
 
-		internal override bool SetOwners(IChartNodeInt _owner)
+		internal override bool SetNewParent(IChartNodeInt _owner)
 		{
-			bool result = base.SetOwners(_owner);
+			bool result = base.SetNewParent(_owner);
 
 			if (m_fillGraph != null)
 				result |= m_fillGraph.SetOwners(this);

@@ -487,7 +487,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
             m_lineStyleEdgeZoomIn = lineStyle;
             if (m_lineStyleEdgeZoomIn != null)
             {
-                m_lineStyleEdgeZoomIn.muegn(this);
+                m_lineStyleEdgeZoomIn.SetSubNodeOwners(this);
                 return true;
             }
             // A null style leaves nothing to draw, so no reallocation is requested even though the
@@ -509,7 +509,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
             m_lineStyleEdgeZoomOut = lineStyle;
             if (m_lineStyleEdgeZoomOut != null)
             {
-                m_lineStyleEdgeZoomOut.muegn(this);
+                m_lineStyleEdgeZoomOut.SetSubNodeOwners(this);
                 return true;
             }
             return false;
@@ -523,7 +523,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
         {
             m_rectangleZoomingThreshold = threshold;
             if (m_rectangleZoomingThreshold != null)
-                m_rectangleZoomingThreshold.muegn(this);
+                m_rectangleZoomingThreshold.SetSubNodeOwners(this);
             else
                 SetDefaultRectangleZoomingThreshold();
         }

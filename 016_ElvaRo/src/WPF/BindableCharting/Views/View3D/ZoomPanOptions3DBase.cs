@@ -46,11 +46,11 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
         /// Register.
         /// </summary>
         /// <param name="node"></param>
-        internal override bool muegn(IChartNodeInt node)
+        internal override bool SetSubNodeOwners(IChartNodeInt node)
         {
             // The base result is returned unchanged; only the cached owner is refreshed, and it
             // becomes null when the new node is not a View3DBase.
-            bool wasRegistrationChange = base.muegn(node);
+            bool wasRegistrationChange = base.SetSubNodeOwners(node);
             ownerView = node as View3DBase;
             return wasRegistrationChange;
         }

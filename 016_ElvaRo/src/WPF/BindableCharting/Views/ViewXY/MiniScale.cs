@@ -104,7 +104,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
 
             // If new value given, store it.
             if (this.m_preferredSize != null)
-                this.m_preferredSize.SetOwner(this);
+                this.m_preferredSize.SetSubNodeOwners(this);
             // Create new object by default.
             else
                 this.NewPreferredSize();
@@ -257,7 +257,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
 
             // If new value given, store it.
             if (this.m_offset != null)
-                this.m_offset.SetOwner(this);
+                this.m_offset.SetSubNodeOwners(this);
             // Create new object by default.
             else
                 this.NewOffset();
@@ -280,7 +280,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
             // A null label is stored as null here, with no default object created. It stays null
             // until SetOwner runs, which then calls NewLabelX.
             if (this.m_labelX != null)
-                this.m_labelX.SetOwner(this);
+                this.m_labelX.SetSubNodeOwners(this);
         }
 
         /// <summary>
@@ -300,7 +300,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
             // As with LabelX, null is stored as is. SetOwner later replaces it with a new default
             // label.
             if (this.m_labelY != null)
-                this.m_labelY.SetOwner(this);
+                this.m_labelY.SetSubNodeOwners(this);
         }
 
         #endregion
@@ -336,7 +336,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
             node.m_bVisible = value;
 
             // Update.
-            node.Update();
+            node.ChildPropertyChanged();
         }
 
         /// <summary>
@@ -387,7 +387,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
             ChartTools.SetColor(ref node.m_colorUI, value, ref node.m_rdColor);
 
             // Update.
-            node.Update();
+            node.ChildPropertyChanged();
         }
 
         /// <summary>
@@ -434,7 +434,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
             node.m_enumDirection = value;
 
             // Update.
-            node.Update();
+            node.ChildPropertyChanged();
         }
 
         /// <summary>
@@ -481,7 +481,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
             node.m_bShowX = value;
 
             // Update.
-            node.Update();
+            node.ChildPropertyChanged();
         }
 
         /// <summary>
@@ -528,7 +528,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
             node.m_bShowY = value;
 
             // Update.
-            node.Update();
+            node.ChildPropertyChanged();
         }
 
         /// <summary>
@@ -580,7 +580,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
             node.SetPreferredSize(value);
 
             // Update.
-            node.Update();
+            node.ChildPropertyChanged();
         }
 
         /// <summary>
@@ -642,7 +642,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
             node.m_iThickness = value;
 
             // Update.
-            node.Update();
+            node.ChildPropertyChanged();
         }
 
         /// <summary>
@@ -689,7 +689,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
             node.m_enumVertAlign = value;
 
             // Update.
-            node.Update();
+            node.ChildPropertyChanged();
         }
 
         /// <summary>
@@ -736,7 +736,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
             node.m_enumHorizAlign = value;
 
             // Update.
-            node.Update();
+            node.ChildPropertyChanged();
         }
 
         /// <summary>
@@ -785,7 +785,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
             node.SetOffset(value);
 
             // Update.
-            node.Update();
+            node.ChildPropertyChanged();
         }
 
         /// <summary>
@@ -834,7 +834,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
             node.SetLabelX(value);
 
             // Update.
-            node.Update();
+            node.ChildPropertyChanged();
         }
 
         /// <summary>
@@ -881,7 +881,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
             node.SetLabelY(value);
 
             // Update.
-            node.Update();
+            node.ChildPropertyChanged();
         }
 
         /// <summary>
@@ -994,23 +994,23 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
         /// <param name="owner">Object that is set as the owner.</param>
         /// <returns>Value whether or not owner changed.</returns>
         [Description("Set subnode owners.")]
-        internal override bool SetOwner(IChartNodeInt owner)
+        internal override bool SetSubNodeOwners(IChartNodeInt owner)
         {
             // Set base class owner.
-            bool bReturn = base.SetOwner(owner);
+            bool bReturn = base.SetSubNodeOwners(owner);
 
             // A missing label or offset is recreated with defaults here, so after SetOwner these
             // three are never null.
             if (this.m_labelX != null)
-                bReturn |= this.m_labelX.SetOwner(this);
+                bReturn |= this.m_labelX.SetSubNodeOwners(this);
             else
                 this.NewLabelX();
             if (this.m_labelY != null)
-                bReturn |= this.m_labelY.SetOwner(this);
+                bReturn |= this.m_labelY.SetSubNodeOwners(this);
             else
                 this.NewLabelY();
             if (this.m_offset != null)
-                bReturn |= this.m_offset.SetOwner(this);
+                bReturn |= this.m_offset.SetSubNodeOwners(this);
             else
                 this.NewOffset();
 

@@ -9,7 +9,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 	/// </summary>
 	public abstract partial class AnnotationBase : DraggableObject, IDDContainer
 	{
-        internal void mudpp(SharpDX.Matrix transform, PointFloat center, PointFloat target, SizeFloat size, ref jjksk fillContainer, ref jjksk borderContainer, ref jjksk spareContainer)
+        internal void mudpp(SharpDX.Matrix transform, PointFloat center, PointFloat target, SizeFloat size, ref global::ElvaRo.RenderingEngine.DrawData fillContainer, ref global::ElvaRo.RenderingEngine.DrawData borderContainer, ref global::ElvaRo.RenderingEngine.DrawData spareContainer)
         {
             float radius = m_iCornerRoundRadius;
             if (size.Width < 2 * radius)
@@ -930,7 +930,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                         shadowPoints[k].Y = borderPoints[k].Y + offsetY;
                     }
                 }
-                jjksk shadowContainer = null;
+                global::ElvaRo.RenderingEngine.DrawData shadowContainer = null;
                 mtqcj.mtuzw.mtteb(ref shadowContainer, shadowPoints, ColorRD.FromArgb(mudnv), false);
                 mudme = shadowContainer as jjkqy;               
             }

@@ -154,7 +154,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 fillPoints[index].X = tipEnd.X;
                 fillPoints[index++].Y = tipEnd.Y;
             }
-            global::jjksk fill = null;
+            global::ElvaRo.RenderingEngine.DrawData fill = null;
             this.mtqcj.mtuzw.mtteb(ref fill, fillPoints, ColorRD.FromArgb(mudnv), false);
             fillElement = fill as global::jjkqy;
             if (this.m_bBorderVisible == true)
@@ -665,7 +665,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 Array.Resize(ref fillPoints, index);
             }
             //
-            global::jjksk fill = null;
+            global::ElvaRo.RenderingEngine.DrawData fill = null;
             this.mtqcj.mtuzw.mtteb(ref fill, fillPoints, ColorRD.FromArgb(mudnv), false);
             fillElement = fill as global::jjkqy;
             // 
@@ -866,7 +866,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 Array.Resize(ref fillPoints, index);
             }
             //
-            global::jjksk fill = null;
+            global::ElvaRo.RenderingEngine.DrawData fill = null;
             this.mtqcj.mtuzw.mtteb(ref fill, fillPoints, ColorRD.FromArgb(mudnv), false);
             fillElement = fill as global::jjkqy;
             // 
@@ -914,7 +914,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             fillPoints[1].Y = trianglePoints[1].Y;
             fillPoints[2].X = trianglePoints[2].X;
             fillPoints[2].Y = trianglePoints[2].Y;
-            global::jjksk fill = null;
+            global::ElvaRo.RenderingEngine.DrawData fill = null;
             this.mtqcj.mtuzw.mtteb(ref fill, fillPoints, ColorRD.FromArgb(mudnv), false);
             fillElement = fill as global::jjkqy;
             //

@@ -21,7 +21,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 
         //-----------------------------------------------------------------------------------------------------
 
-        internal void mudpw(SharpDX.Vector2[] corners, ElvaRo.RenderingDefinitions.PointFloat anchorPoint, ElvaRo.RenderingDefinitions.PointFloat targetPoint, out global::jjksk[] resizeNibs, out global::jjksk rotateNib, out global::jjksk anchorNib, out global::jjksk targetNib)
+        internal void mudpw(SharpDX.Vector2[] corners, ElvaRo.RenderingDefinitions.PointFloat anchorPoint, ElvaRo.RenderingDefinitions.PointFloat targetPoint, out global::ElvaRo.RenderingEngine.DrawData[] resizeNibs, out global::ElvaRo.RenderingEngine.DrawData rotateNib, out global::ElvaRo.RenderingEngine.DrawData anchorNib, out global::ElvaRo.RenderingEngine.DrawData targetNib)
         {
             // Builds the resize, rotate, anchor and target nibs from the four corners. Every
             // output starts null and stays null when there is no rendering engine or when the
@@ -67,7 +67,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 // Slot layout is fixed: 0 to 3 hold nibs at corners[0..3], 4 the top-edge
                 // midpoint, 5 right, 6 bottom and 7 left. The resize switch in muegv reads the
                 // same indices, so the two must be kept in step.
-                resizeNibs = new global::jjksk[8];
+                resizeNibs = new global::ElvaRo.RenderingEngine.DrawData[8];
 
                 global::ElvaRo.RenderingDefinitions.PointFloat[] cornerPoints = new global::ElvaRo.RenderingDefinitions.PointFloat[4];
                 for (int i = 0; i < 4; i++)
@@ -937,10 +937,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             // nibs; every other page uses the first set.
             if (sweepPageIndex == -1) return;
 
-            global::jjksk anchorNib = mudlv;
-            global::jjksk[] resizeNibs = mudlr;
-            global::jjksk rotateNib = mudlt;
-            global::jjksk targetNib = mudlx;
+            global::ElvaRo.RenderingEngine.DrawData anchorNib = mudlv;
+            global::ElvaRo.RenderingEngine.DrawData[] resizeNibs = mudlr;
+            global::ElvaRo.RenderingEngine.DrawData rotateNib = mudlt;
+            global::ElvaRo.RenderingEngine.DrawData targetNib = mudlx;
 
             if (sweepPageIndex == 1)
             {
@@ -1127,7 +1127,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 
             // The hovered part was just set to the body, so a hit below returns with that value. A
             // miss resets it at the end.
-            global::jjksk[] elements = null;
+            global::ElvaRo.RenderingEngine.DrawData[] elements = null;
             PointFloat firstPosition, secondPosition;
             if (sweepPageIndex == 0)
             {
@@ -1136,14 +1136,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 if (muamf != null || muamh != null || mudlh != null || mudlj != null ||
                     mudll != null)
                 {
-                    elements = new global::jjksk[5]
+                    elements = new global::ElvaRo.RenderingEngine.DrawData[5]
                     {
                         muamf, muamh, mudlh, mudlj, mudll
                     };
                 }
                 else
                 {
-                    elements = new global::jjksk[5]
+                    elements = new global::ElvaRo.RenderingEngine.DrawData[5]
                     {
                         muamg, muami, mudli, mudlk, mudlm
                     };
@@ -1154,7 +1154,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             }
             else
             {
-                elements = new global::jjksk[5]
+                elements = new global::ElvaRo.RenderingEngine.DrawData[5]
                 {
                     muamg, muami, mudli, mudlk, mudlm
                 };

@@ -41,8 +41,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             if (axisLength < 1)
                 return;
             if (this.m_majorGrid != null && this.m_majorGrid.m_bVisible) {
-                this.mtxdh = new List<jjksk>();
-                this.mtxdg = new List<jjksk>();
+                this.mtxdh = new List<global::ElvaRo.RenderingEngine.DrawData>();
+                this.mtxdg = new List<global::ElvaRo.RenderingEngine.DrawData>();
                 // Radial spacing of the major circles across the band outside the inner circle.
                 // Example: diameter 200 with 20 percent inner gives (200 - 40) / 5 = 32 per
                 // division for 5 divisions.
@@ -50,7 +50,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                 for (int divIndex = 0; divIndex < this.m_iGridDivCount; divIndex++) {
                     PointFloat[] p_tempPnts = null;
                     RectangleRD rect = default(RectangleRD);
-                    jjksk handle = null;
+                    global::ElvaRo.RenderingEngine.DrawData handle = null;
                     // The radius passed is half of the remaining diameter, so mucyh is treated as
                     // a diameter here.
                     mtqcj.m_rd.mudxw(this.mucym, 0d, Math.PI * 2.0, 0d, 0d, ((mucyh - (double)divIndex * radiusProtion) / 2d), this.m_majorGrid.mtsnw, this.m_majorGrid.mtsnw, this.m_majorGrid.m_dLineWidth, false, this.m_majorGrid.Pattern.mttjf(), this.m_majorGrid.m_iPatternScale, ref p_tempPnts, ref rect, ref handle);
@@ -65,7 +65,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                             if (0 < tempRadius) {
                                 PointFloat[] p_tempPnts2 = null;
                                 RectangleRD rect2 = default(RectangleRD);
-                                jjksk handle2 = null;
+                                global::ElvaRo.RenderingEngine.DrawData handle2 = null;
                                 mtqcj.m_rd.mudxw(this.mucym, 0d, Math.PI * 2.0, 0d, 0d, ((double)(tempRadius) / 2d), this.m_minorGrid.mtsnw, this.m_minorGrid.mtsnw, this.m_minorGrid.m_dLineWidth, false, this.m_minorGrid.Pattern.mttjf(), this.m_minorGrid.m_iPatternScale, ref p_tempPnts2, ref rect2, ref handle2);
                                 this.mtxdg.Add(handle2);
                             }
@@ -88,9 +88,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
         /// after an early return.
         /// </summary>
         internal virtual void muela() {
-            jjksk.mttrk(ref this.mucyg);
-            jjksk.mttrk(ref this.mucwr);
-            jjksk.mttrk(ref this.mucwq);
+            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref this.mucyg);
+            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref this.mucwr);
+            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref this.mucwq);
             if (CheckIfInvalidRefAndComplain(mtqcj) || CheckIfInvalidRefAndComplain(m_View))
                 return;
             this.mtsnr = mtqcj.mtuvd(_prj._0x5294262f2d815d68, this.m_labelsFont);

@@ -25,16 +25,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		internal bool mudct;
 
 		[NonSerialized]
-		internal global::jjksk mudcj;
+		internal global::ElvaRo.RenderingEngine.DrawData mudcj;
 
 		[NonSerialized]
-		internal global::jjksk mudck;
+		internal global::ElvaRo.RenderingEngine.DrawData mudck;
 
 		[NonSerialized]
-		internal global::jjksk mudcl;
+		internal global::ElvaRo.RenderingEngine.DrawData mudcl;
 
 		[NonSerialized]
-		internal global::jjksk mudcm;
+		internal global::ElvaRo.RenderingEngine.DrawData mudcm;
 
 		[NonSerialized]
 		internal global::jjkuc mudcn;
@@ -55,16 +55,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		internal int mudcs = -1;
 
 		[NonSerialized]
-		internal List<global::jjksk> mudcf = new List<global::jjksk>();
+		internal List<global::ElvaRo.RenderingEngine.DrawData> mudcf = new List<global::ElvaRo.RenderingEngine.DrawData>();
 
 		[NonSerialized]
-		internal List<global::jjksk> mudcg = new List<global::jjksk>();
+		internal List<global::ElvaRo.RenderingEngine.DrawData> mudcg = new List<global::ElvaRo.RenderingEngine.DrawData>();
 
 		[NonSerialized]
-		internal List<global::jjksk> mudch = new List<global::jjksk>();
+		internal List<global::ElvaRo.RenderingEngine.DrawData> mudch = new List<global::ElvaRo.RenderingEngine.DrawData>();
 
 		[NonSerialized]
-		internal List<global::jjksk> mudci = new List<global::jjksk>();
+		internal List<global::ElvaRo.RenderingEngine.DrawData> mudci = new List<global::ElvaRo.RenderingEngine.DrawData>();
 
 		[NonSerialized]
 		internal global::jjkur mudcu = new global::jjkur();
@@ -289,10 +289,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		{
 			// Non-serialized caches are rebuilt after deserialization, with -1 meaning "not
 			// measured yet".
-			mudcf = new List<global::jjksk>();
-			mudcg = new List<global::jjksk>();
-			mudch = new List<global::jjksk>();
-			mudci = new List<global::jjksk>();
+			mudcf = new List<global::ElvaRo.RenderingEngine.DrawData>();
+			mudcg = new List<global::ElvaRo.RenderingEngine.DrawData>();
+			mudch = new List<global::ElvaRo.RenderingEngine.DrawData>();
+			mudci = new List<global::ElvaRo.RenderingEngine.DrawData>();
 			mudde = new List<float>();
 			mudcu = new global::jjkur();
 			mudcv = new List<RectangleRD>();
@@ -573,14 +573,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		internal override void FreeDrawData()
 		{
 			base.FreeDrawData();
-			global::jjksk.mtsbk(mudcg);
-			global::jjksk.mtsbk(mudci);
+			global::ElvaRo.RenderingEngine.DrawData.Dispose(mudcg);
+			global::ElvaRo.RenderingEngine.DrawData.Dispose(mudci);
 			jjkrh.mttkg(mudck);
 			jjkrh.mttkg(mudcm);
 			jjkrh.mttkg(mudcj);
 			jjkrh.mttkg(mudcl);
-			global::jjksk.mtsbk(mudcf);
-			global::jjksk.mtsbk(mudch);
+			global::ElvaRo.RenderingEngine.DrawData.Dispose(mudcf);
+			global::ElvaRo.RenderingEngine.DrawData.Dispose(mudch);
 			if (m_title != null)
 			{
 				m_title.FreeDrawData();
@@ -596,10 +596,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				m_units.FreeDrawData();
 			}
 
-			global::jjksk.mtsbk(mudck);
-			global::jjksk.mtsbk(mudcm);
-			global::jjksk.mtsbk(mudcj);
-			global::jjksk.mtsbk(mudcl);
+			global::ElvaRo.RenderingEngine.DrawData.Dispose(mudck);
+			global::ElvaRo.RenderingEngine.DrawData.Dispose(mudcm);
+			global::ElvaRo.RenderingEngine.DrawData.Dispose(mudcj);
+			global::ElvaRo.RenderingEngine.DrawData.Dispose(mudcl);
 			m_aMajorGrid = null;
 			mudck = null;
 			mudcm = null;

@@ -44,13 +44,13 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         #region Serializeable
 
         [field: NonSerialized()]
-        private jjksk m_angleLabelPointer;
+        private global::ElvaRo.RenderingEngine.DrawData m_angleLabelPointer;
         [field: NonSerialized()]
-        private jjksk m_amplitudeLabelPointer;
+        private global::ElvaRo.RenderingEngine.DrawData m_amplitudeLabelPointer;
         [field: NonSerialized()]
-        private jjksk m_angleLine;
+        private global::ElvaRo.RenderingEngine.DrawData m_angleLine;
         [field: NonSerialized()]
-        private jjksk m_amplitudeCircle;
+        private global::ElvaRo.RenderingEngine.DrawData m_amplitudeCircle;
 
         [field: NonSerialized()]
         internal jjkoa mucjh;

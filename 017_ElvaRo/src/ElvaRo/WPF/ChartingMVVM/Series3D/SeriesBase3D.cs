@@ -50,7 +50,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         internal Axis3DBase m_axisZ;
 
         [NonSerialized]
-        internal jjksk m_renderCache;
+        internal global::ElvaRo.RenderingEngine.DrawData m_renderCache;
 
         internal Material3D m_material;
         internal Axis3DBinding m_xAxisBinding;
@@ -610,7 +610,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             }
             // The render cache is passed by reference so the helper can replace or clear the field
             // itself.
-            jjksk.mttrk(ref m_renderCache);
+            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_renderCache);
         }
         #endregion //internal virtual void ResetLayoutCache()
 

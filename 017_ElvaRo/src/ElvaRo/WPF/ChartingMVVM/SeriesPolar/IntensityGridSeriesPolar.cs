@@ -105,7 +105,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 		internal double[,] m_aData;
 
 		[global::System.NonSerialized]
-		internal global::jjksk m_renderData;
+		internal global::ElvaRo.RenderingEngine.DrawData m_renderData;
 
 		[global::System.NonSerialized]
 		internal float m_fRenderBeginAngle;

@@ -113,14 +113,14 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
         internal Fill m_fill;
         internal LineStyle m_lineStyleBorder;
         [NonSerialized]
-        internal jjksk mtypq;
+        internal global::ElvaRo.RenderingEngine.DrawData mtypq;
         [NonSerialized]
-        internal jjksk muarq;
+        internal global::ElvaRo.RenderingEngine.DrawData muarq;
         internal Fill m_fillLegendIcon;
         [NonSerialized]
-        internal jjksk muatb;
+        internal global::ElvaRo.RenderingEngine.DrawData muatb;
         [NonSerialized]
-        internal jjksk muatc;
+        internal global::ElvaRo.RenderingEngine.DrawData muatc;
         [NonSerialized]
         internal LegendBoxObject mtyio;
         /// <summary>
@@ -308,8 +308,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
         /// </summary>
         internal void mtuov()
         {
-            jjksk.mttrk(ref muatb);
-            jjksk.mttrk(ref muatc);
+            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref muatb);
+            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref muatc);
 
             if (m_fill != null)
                 m_fill.mtuov();
@@ -321,8 +321,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
         /// </summary>
         internal void muatd()
         {
-            jjksk.mtsbk(mtypq);
-            jjksk.mtsbk(muarq);
+            global::ElvaRo.RenderingEngine.DrawData.Dispose(mtypq);
+            global::ElvaRo.RenderingEngine.DrawData.Dispose(muarq);
 
             if (m_fillLegendIcon != null)
                 m_fillLegendIcon.Dispose();
@@ -1296,7 +1296,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
             }
             // The previous border draw data is released first. Every path below either assigns
             // muatc or sets it to null.
-            jjksk.mttrk(ref muatc);
+            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref muatc);
 
             double rad1;
             double rad2;

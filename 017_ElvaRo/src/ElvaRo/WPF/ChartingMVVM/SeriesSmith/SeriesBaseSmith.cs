@@ -171,9 +171,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesSmith
                 highlightOffset = 2;
             }
 
-            global::jjksk.mttrk(ref muarn);
-            global::jjksk.mttrk(ref muaro);
-            global::jjksk.mttrk(ref muarp);
+            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref muarn);
+            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref muaro);
+            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref muarp);
 
             // The count is read once, and the loop indexes m_aPoints up to it, so both must agree
             // with the last Points assignment.

@@ -59,10 +59,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         internal double m_dBaseLevel = 0.0d;
 
         [NonSerialized]
-        internal jjksk mtzpe;
+        internal global::ElvaRo.RenderingEngine.DrawData mtzpe;
         
         [NonSerialized]
-        internal jjksk mtypq;
+        internal global::ElvaRo.RenderingEngine.DrawData mtypq;
         
         [NonSerialized]
         internal jjkuu mtzpf;
@@ -232,7 +232,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             if (disposing)
             {
                 if (null != mtzpe)
-                    jjksk.mttrk(ref mtzpe);
+                    global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref mtzpe);
 
                 if (null != mtzpf)
                     mtzpf.Dispose();
@@ -447,8 +447,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             if (null != m_listHitRects)
                 m_listHitRects.Clear();
             
-            jjksk.mttrk(ref mtzpe);
-            jjksk.mttrk(ref mtypq);
+            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref mtzpe);
+            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref mtypq);
             
             if (null != m_fill)
                 m_fill.mtuov();
@@ -458,7 +458,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         {
             base.muatd();
 
-            jjksk.mttrk(ref mtypq);
+            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref mtypq);
             
             if (null != m_fillLegendIcon)
                 m_fillLegendIcon.Dispose();

@@ -423,13 +423,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 m_fillLegendIcon.mtuov();
             }
 
-            jjksk.mttrk(ref mtzrq);
-            jjksk.mttrk(ref mtzyq);
-            jjksk.mttrk(ref muakd);
-            jjksk.mttrk(ref mtzyr);
-            jjksk.mtsbk(muajz);
-            jjksk.mtsbk(mtzyx);
-            jjksk.mtsbk(mtzyw);
+            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref mtzrq);
+            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref mtzyq);
+            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref muakd);
+            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref mtzyr);
+            global::ElvaRo.RenderingEngine.DrawData.Dispose(muajz);
+            global::ElvaRo.RenderingEngine.DrawData.Dispose(mtzyx);
+            global::ElvaRo.RenderingEngine.DrawData.Dispose(mtzyw);
             // Device objects are released through the renderer only while mtqcj is usable.
             // Otherwise, anything still held goes to LightningChart.mtvjh.
             if (jjkrh.mttkf(mtqcj, false) && mtqcj.m_rd != null)
@@ -573,8 +573,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         internal override void muatd()
         {
             base.muatd();
-            jjksk.mttrk(ref mtzyq);
-            jjksk.mttrk(ref mtzyr);
+            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref mtzyq);
+            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref mtzyr);
         }
 
         /// <summary>
@@ -1018,7 +1018,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             float max = float.MinValue;
             float value;
 
-            List<jjksk> items = new List<jjksk>();
+            List<global::ElvaRo.RenderingEngine.DrawData> items = new List<global::ElvaRo.RenderingEngine.DrawData>();
             if (mtzyk != null && 0 < mtzyk.Count && mtzyk[0].mtwzb != null)
             {
                 items.AddRange(mtzyk[0].mtwzb);
@@ -1101,7 +1101,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
             for (int i = 0; i < items.Count; i++)
             {
-                jjksk item = items[i];
+                global::ElvaRo.RenderingEngine.DrawData item = items[i];
                 if (mtqcj.m_rd.muebc(item, out value))
                 {
                     if (seekMin && value < min)
@@ -1270,7 +1270,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 {
                     for (int j = 0; j < mtzyk[i].mtwzb.Count; j++)
                     {
-                        jjksk item = mtzyk[i].mtwzb[j];
+                        global::ElvaRo.RenderingEngine.DrawData item = mtzyk[i].mtwzb[j];
                         if (axisX.m_bReversed)
                         {
                             mtqcj.m_rd.mueap(item, coord);
@@ -1287,7 +1287,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 for (int i = 0; i < mtzyl.Count; i++)
                 {
-                    jjksk item = mtzyl[i];
+                    global::ElvaRo.RenderingEngine.DrawData item = mtzyl[i];
                     if (axisX.m_bReversed)
                     {
                         mtqcj.m_rd.mueap(item, coord);
@@ -1305,7 +1305,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 {
                     for (int j = 0; j < mtzym[i].mtwzb.Count; j++)
                     {
-                        jjksk item = mtzym[i].mtwzb[j];
+                        global::ElvaRo.RenderingEngine.DrawData item = mtzym[i].mtwzb[j];
                         if (axisX.m_bReversed)
                         {
                             mtqcj.m_rd.mueap(item, coord);
@@ -1322,7 +1322,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 for (int i = 0; i < mtzyn.Count; i++)
                 {
-                    jjksk item = mtzyn[i];
+                    global::ElvaRo.RenderingEngine.DrawData item = mtzyn[i];
                     if (axisX.m_bReversed)
                     {
                         mtqcj.m_rd.mueap(item, coord);
@@ -1340,7 +1340,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 {
                     for (int j = 0; j < mtzyg[i].mtwzb.Count; j++)
                     {
-                        jjksk item = mtzyg[i].mtwzb[j];
+                        global::ElvaRo.RenderingEngine.DrawData item = mtzyg[i].mtwzb[j];
                         if (axisX.m_bReversed)
                         {
                             mtqcj.m_rd.mueap(item, coord);
@@ -1357,7 +1357,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 for (int i = 0; i < mtzyh.Count; i++)
                 {
-                    jjksk item = mtzyh[i];
+                    global::ElvaRo.RenderingEngine.DrawData item = mtzyh[i];
                     if (axisX.m_bReversed)
                     {
                         mtqcj.m_rd.mueap(item, coord);
@@ -1375,7 +1375,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 {
                     for (int j = 0; j < mtzyi[i].mtwzb.Count; j++)
                     {
-                        jjksk item = mtzyi[i].mtwzb[j];
+                        global::ElvaRo.RenderingEngine.DrawData item = mtzyi[i].mtwzb[j];
                         if (axisX.m_bReversed)
                         {
                             mtqcj.m_rd.mueap(item, coord);
@@ -1392,7 +1392,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 for (int i = 0; i < mtzyj.Count; i++)
                 {
-                    jjksk item = mtzyj[i];
+                    global::ElvaRo.RenderingEngine.DrawData item = mtzyj[i];
                     if (axisX.m_bReversed)
                     {
                         mtqcj.m_rd.mueap(item, coord);
@@ -1410,7 +1410,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 {
                     for (int j = 0; j < mtzyu[i].mtwzb.Count; j++)
                     {
-                        jjksk item = mtzyu[i].mtwzb[j];
+                        global::ElvaRo.RenderingEngine.DrawData item = mtzyu[i].mtwzb[j];
                         if (axisX.m_bReversed)
                         {
                             mtqcj.m_rd.mueap(item, coord);
@@ -1427,7 +1427,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 for (int i = 0; i < mtzyv.Count; i++)
                 {
-                    jjksk item = mtzyv[i];
+                    global::ElvaRo.RenderingEngine.DrawData item = mtzyv[i];
                     if (axisX.m_bReversed)
                     {
                         mtqcj.m_rd.mueap(item, coord);
@@ -1445,7 +1445,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 {
                     for (int j = 0; j < mtzys[i].mtwzb.Count; j++)
                     {
-                        jjksk item = mtzys[i].mtwzb[j];
+                        global::ElvaRo.RenderingEngine.DrawData item = mtzys[i].mtwzb[j];
                         if (axisX.m_bReversed)
                         {
                             mtqcj.m_rd.mueap(item, coord);
@@ -1462,7 +1462,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 for (int i = 0; i < mtzyt.Count; i++)
                 {
-                    jjksk item = mtzyt[i];
+                    global::ElvaRo.RenderingEngine.DrawData item = mtzyt[i];
                     if (axisX.m_bReversed)
                     {
                         mtqcj.m_rd.mueap(item, coord);
@@ -1480,7 +1480,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 {
                     for (int j = 0; j < muajx[i].mtwzb.Count; j++)
                     {
-                        jjksk item = muajx[i].mtwzb[j];
+                        global::ElvaRo.RenderingEngine.DrawData item = muajx[i].mtwzb[j];
                         if (axisX.m_bReversed)
                         {
                             mtqcj.m_rd.mueap(item, coord);
@@ -1497,7 +1497,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 for (int i = 0; i < muajy.Count; i++)
                 {
-                    jjksk item = muajy[i];
+                    global::ElvaRo.RenderingEngine.DrawData item = muajy[i];
                     if (axisX.m_bReversed)
                     {
                         mtqcj.m_rd.mueap(item, coord);
@@ -1515,7 +1515,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 {
                     for (int j = 0; j < muakb[i].mtwzb.Count; j++)
                     {
-                        jjksk item = muakb[i].mtwzb[j];
+                        global::ElvaRo.RenderingEngine.DrawData item = muakb[i].mtwzb[j];
                         if (axisX.m_bReversed)
                         {
                             mtqcj.m_rd.mueap(item, coord);
@@ -1532,7 +1532,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 for (int i = 0; i < muakc.Count; i++)
                 {
-                    jjksk item = muakc[i];
+                    global::ElvaRo.RenderingEngine.DrawData item = muakc[i];
                     if (axisX.m_bReversed)
                     {
                         mtqcj.m_rd.mueap(item, coord);
@@ -2041,21 +2041,21 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             // during formatter deserialization, so they are rebuilt here. The render colours come
             // from the serialized UI colours.
             mtzyk = new List<jjkuv>();
-            mtzyl = new List<jjksk>();
+            mtzyl = new List<global::ElvaRo.RenderingEngine.DrawData>();
             mtzym = new List<jjkuv>();
-            mtzyn = new List<jjksk>();
+            mtzyn = new List<global::ElvaRo.RenderingEngine.DrawData>();
             muajx = new List<jjkuv>();
-            muajy = new List<jjksk>();
+            muajy = new List<global::ElvaRo.RenderingEngine.DrawData>();
             mtzyi = new List<jjkuv>();
-            mtzyj = new List<jjksk>();
+            mtzyj = new List<global::ElvaRo.RenderingEngine.DrawData>();
             mtzyg = new List<jjkuv>();
-            mtzyh = new List<jjksk>();
+            mtzyh = new List<global::ElvaRo.RenderingEngine.DrawData>();
             muakb = new List<jjkuv>();
-            muakc = new List<jjksk>();
+            muakc = new List<global::ElvaRo.RenderingEngine.DrawData>();
             mtzyu = new List<jjkuv>();
-            mtzyv = new List<jjksk>();
+            mtzyv = new List<global::ElvaRo.RenderingEngine.DrawData>();
             mtzys = new List<jjkuv>();
-            mtzyt = new List<jjksk>();
+            mtzyt = new List<global::ElvaRo.RenderingEngine.DrawData>();
             mtzye = new List<jjkua<jjkob>>();
             mtzyf = new List<jjkua<jjkob>>();
             mtzze = true;
@@ -2189,7 +2189,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
             for (int i = 0; i < mtzyl.Count; i++)
             {
-                jjksk item = mtzyl[i];
+                global::ElvaRo.RenderingEngine.DrawData item = mtzyl[i];
                 if (mtqcj.m_rd.mueam(item, x, y, 1f, out hitIndex))
                 {
                     return true;
@@ -2198,7 +2198,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
             for (int i = 0; i < mtzyn.Count; i++)
             {
-                jjksk item = mtzyn[i];
+                global::ElvaRo.RenderingEngine.DrawData item = mtzyn[i];
                 if (mtqcj.m_rd.mueam(item, x, y, 1f, out hitIndex))
                 {
                     return true;
@@ -2215,7 +2215,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
             for (int i = 0; i < mtzyj.Count; i++)
             {
-                jjksk item = mtzyj[i];
+                global::ElvaRo.RenderingEngine.DrawData item = mtzyj[i];
                 if (mtqcj.m_rd.mueay(item, x, y))
                 {
                     return true;
@@ -2232,7 +2232,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
             for (int i = 0; i < mtzyh.Count; i++)
             {
-                jjksk item = mtzyh[i];
+                global::ElvaRo.RenderingEngine.DrawData item = mtzyh[i];
                 if (mtqcj.m_rd.mueay(item, x, y))
                 {
                     return true;
@@ -2257,7 +2257,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
             for (int i = 0; i < mtzyt.Count; i++)
             {
-                jjksk item = mtzyt[i];
+                global::ElvaRo.RenderingEngine.DrawData item = mtzyt[i];
                 if (mtqcj.m_rd.mueam(item, x, y, 1f, out hitIndex))
                 {
                     return true;
@@ -2266,7 +2266,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
             for (int i = 0; i < mtzyv.Count; i++)
             {
-                jjksk item = mtzyv[i];
+                global::ElvaRo.RenderingEngine.DrawData item = mtzyv[i];
                 if (mtqcj.m_rd.mueam(item, x, y, 1f, out hitIndex))
                 {
                     return true;
@@ -3193,13 +3193,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         internal object mtzyp;
         internal Fill m_fillLegendIcon;
         [NonSerialized]
-        internal jjksk mtzyq;
+        internal global::ElvaRo.RenderingEngine.DrawData mtzyq;
         [NonSerialized]
-        internal jjksk mtzyr;
+        internal global::ElvaRo.RenderingEngine.DrawData mtzyr;
         [NonSerialized]
-        internal jjksk mtzyw;
+        internal global::ElvaRo.RenderingEngine.DrawData mtzyw;
         [NonSerialized]
-        internal jjksk mtzyx;
+        internal global::ElvaRo.RenderingEngine.DrawData mtzyx;
         internal PointShapeStyle m_pointStyleHigh;
         internal PointShapeStyle m_pointStyleLow;
         internal bool m_bPointsVisibleLow;
@@ -3242,27 +3242,27 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         [NonSerialized]
         internal List<jjkuv> mtzyg = new List<jjkuv>();
         [NonSerialized]
-        internal List<jjksk> mtzyh = new List<jjksk>();
+        internal List<global::ElvaRo.RenderingEngine.DrawData> mtzyh = new List<global::ElvaRo.RenderingEngine.DrawData>();
         [NonSerialized]
         internal List<jjkuv> mtzyi = new List<jjkuv>();
         [NonSerialized]
-        internal List<jjksk> mtzyj = new List<jjksk>();
+        internal List<global::ElvaRo.RenderingEngine.DrawData> mtzyj = new List<global::ElvaRo.RenderingEngine.DrawData>();
         [NonSerialized]
         internal List<jjkuv> mtzyk = new List<jjkuv>();
         [NonSerialized]
-        internal List<jjksk> mtzyl = new List<jjksk>();
+        internal List<global::ElvaRo.RenderingEngine.DrawData> mtzyl = new List<global::ElvaRo.RenderingEngine.DrawData>();
         [NonSerialized]
         internal List<jjkuv> mtzym = new List<jjkuv>();
         [NonSerialized]
-        internal List<jjksk> mtzyn = new List<jjksk>();
+        internal List<global::ElvaRo.RenderingEngine.DrawData> mtzyn = new List<global::ElvaRo.RenderingEngine.DrawData>();
         [NonSerialized]
         internal List<jjkuv> mtzys = new List<jjkuv>();
         [NonSerialized]
-        internal List<jjksk> mtzyt = new List<jjksk>();
+        internal List<global::ElvaRo.RenderingEngine.DrawData> mtzyt = new List<global::ElvaRo.RenderingEngine.DrawData>();
         [NonSerialized]
         internal List<jjkuv> mtzyu = new List<jjkuv>();
         [NonSerialized]
-        internal List<jjksk> mtzyv = new List<jjksk>();
+        internal List<global::ElvaRo.RenderingEngine.DrawData> mtzyv = new List<global::ElvaRo.RenderingEngine.DrawData>();
         internal bool m_bLineVisibleLow = true;
         [NonSerialized]
         internal bool mtzze = true;

@@ -16,7 +16,7 @@ using ElvaRo.RenderingDefinitions;
 using System.IO;
 using System.Threading.Tasks;
 
-using VariableBuffer = global::jjksk;
+using VariableBuffer = global::ElvaRo.RenderingEngine.DrawData;
 using VariableBufferGroup = global::jjkuv;
 using SegmentMarkerCollection = global::jjkqy;
 using RenderHelper = global::jjkrh;

@@ -2183,7 +2183,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                     borderWidthOffset = (float)m_verticalScrollBar.m_border.m_dWidth;
                 }
 
-                global::jjksk.mtsbk(m_verticalScrollBar.mtwqd);
+                global::ElvaRo.RenderingEngine.DrawData.Dispose(m_verticalScrollBar.mtwqd);
 
                 m_verticalScrollBar.mtwqd = engine.muefp(new RectangleRD(xpos - centerCorrectionX, ypos - centerCorrectionX, (float)(dWidth + 2d * borderWidthOffset + m_verticalScrollBar.m_lineStyle.m_dWidth), (float)(dY + 2d * borderWidthOffset + m_verticalScrollBar.m_lineStyle.m_dWidth)), true, (float)m_verticalScrollBar.m_lineStyle.m_dWidth, jjkrh.mttmf(m_verticalScrollBar.m_lineStyle.m_enumPattern), m_verticalScrollBar.m_lineStyle.m_iPatternScale, (global::jjkmx)m_verticalScrollBar.m_lineStyle.m_enumAntiAliasing, m_verticalScrollBar.m_lineStyle.mtsnw.mtssf(), m_verticalScrollBar.m_lineStyle.mtwja);
             }

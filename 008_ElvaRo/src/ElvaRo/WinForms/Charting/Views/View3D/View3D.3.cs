@@ -267,7 +267,7 @@ using SCG = System.Collections.Generic;
       b.tibxi = this.m_camera.natuo;
       // Every per-point input is copied into b before the loop starts. Each iteration writes only
       // its own index of tibwq, so iterations do not share writable state.
-      Parallel.For(0, pointCount, global::gtami.bsasj, b.kheak);
+      Parallel.For(0, pointCount, global::SM.DefaultParallelOptions, b.kheak);
 
       return b.tibwq;
     }
@@ -341,7 +341,7 @@ using SCG = System.Collections.Generic;
       c.fkfpr = b3dModelRectangle.Left;
       c.fkfpu = b3dModelRectangle.Top;
       c.fkfpp = this.m_camera.natuo;
-      Parallel.For(0, coordsCount, global::gtami.bsasj, c.cdfic);
+      Parallel.For(0, coordsCount, global::SM.DefaultParallelOptions, c.cdfic);
 
       return c.fkfps;
     }
@@ -370,7 +370,7 @@ using SCG = System.Collections.Generic;
       b.hyyum = b3dModelRectangle.Left;
       b.hyyup = b3dModelRectangle.Top;
       b.hyyuk = this.m_camera.natuo;
-      Parallel.For(0, pointCount, global::gtami.bsasj,
+      Parallel.For(0, pointCount, global::SM.DefaultParallelOptions,
       b.imqoz);
       return b.hyyun;
     }
@@ -427,11 +427,11 @@ using SCG = System.Collections.Generic;
       // mebto over dimension 1.
       if(b.xywlw <= b.xywlv)
       {
-            Parallel.For(0, b.xywlw, global::gtami.bsasj, b.mebtn);
+            Parallel.For(0, b.xywlw, global::SM.DefaultParallelOptions, b.mebtn);
       }
       else
       {
-            Parallel.For(0, b.xywlv, global::gtami.bsasj, b.mebto);
+            Parallel.For(0, b.xywlv, global::SM.DefaultParallelOptions, b.mebto);
       }
 
       return b.xywlo;
@@ -517,11 +517,11 @@ using SCG = System.Collections.Generic;
       // result has one array per dimension-0 index.
       if (b.alhxv & b.alhxx & b.alhxz)
       {
-        Parallel.For(0, xTicks, global::gtami.bsasj, b.kcljf);
+        Parallel.For(0, xTicks, global::SM.DefaultParallelOptions, b.kcljf);
       }
       else
       {
-        Parallel.For(0, xTicks, global::gtami.bsasj, b.kcljg);
+        Parallel.For(0, xTicks, global::SM.DefaultParallelOptions, b.kcljg);
       }
 
       return b.alhxu;

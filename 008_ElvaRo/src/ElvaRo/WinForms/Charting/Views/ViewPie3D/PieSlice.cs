@@ -5,7 +5,6 @@ using System.Drawing;
 using System.Runtime.Serialization;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
-using ElvaRo.RenderingDefinitions.Conv;
 using ElvaRo.WinForms.Charting.Titles;
 using System.ComponentModel;
 
@@ -879,7 +878,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
         /// <summary>
         /// Data pointer to title.
         /// </summary>
-        void ILegendBoxItem.SetLegendBoxTitlePointer(ElvaRo.RenderingDefinitions.RectangleRD rd)
+        void ILegendBoxItem.whdeu(ElvaRo.RenderingDefinitions.RectangleRD rd)
         {
             if (m_legendBoxObject != null)
                 m_legendBoxObject.ItemTitleRect = rd;
@@ -888,7 +887,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
         /// <summary>
         /// Data pointer to unit label.
         /// </summary>
-        void ILegendBoxItem.SetLegendBoxUnitLabelPointer(ElvaRo.RenderingDefinitions.RectangleRD rd)
+        void ILegendBoxItem.whdev(ElvaRo.RenderingDefinitions.RectangleRD rd)
         {
             if (m_legendBoxObject != null)
                 m_legendBoxObject.ItemUnitLabelRect = rd;
@@ -897,7 +896,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
         /// <summary>
         /// Data pointer to units.
         /// </summary>
-        void ILegendBoxItem.SetLegendBoxUnitPointer(ElvaRo.RenderingDefinitions.RectangleRD rd)
+        void ILegendBoxItem.whdew(ElvaRo.RenderingDefinitions.RectangleRD rd)
         {
             if (m_legendBoxObject != null)
                 m_legendBoxObject.ItemUnitRect = rd;
@@ -906,7 +905,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
         /// <summary>
         /// Draw symbol to legend box.
         /// </summary>
-        void ILegendBoxItem.DrawLegendBoxSymbol(int LogoLeftX, int LogoTopY, int LogoWidthX, int iLogoWidthY, bool bUpdate, RenderingEngine.IRenderingEngine rendeng, LegendBoxBase lb)
+        void ILegendBoxItem.whdex(int LogoLeftX, int LogoTopY, int LogoWidthX, int iLogoWidthY, bool bUpdate, RenderingEngine.IRenderingEngine rendeng, LegendBoxBase lb)
         {
             // Normal colored rectangle
             if (this.__bitmap == null || bUpdate)
@@ -930,7 +929,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
                 rendeng.DrawBitmapToRendererRD(this.__bitmap);
         }
 
-        void ILegendBoxItem.DrawLegendBoxScaledSymbol(int pictureAreaX, int pictureAreaY, int pictureAreaWidthX, int pictureAreaWidthY, ScaledSymbolParameters symbolParameters, LegendBoxBase lb)
+        void ILegendBoxItem.whdey(int pictureAreaX, int pictureAreaY, int pictureAreaWidthX, int pictureAreaWidthY, gtawf symbolParameters, LegendBoxBase lb)
         {
             throw new NotImplementedException();
         }

@@ -410,7 +410,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
 				throw new NotImplementedException();
 			}
 		}
-		void ILegendBoxItem.SetTitleRect(RectangleRD T0)
+		void ILegendBoxItem.whdeu(RectangleRD T0)
 		{
 			// The legend entry can be null after Dispose, so layout rectangles are simply dropped
 			// in that case.
@@ -419,14 +419,14 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
 				m_legendBoxObject.m_rectTitle = T0;
 			}
 		}
-		void ILegendBoxItem.SetIconRect(RectangleRD T0)
+		void ILegendBoxItem.whdew(RectangleRD T0)
 		{
 			if(m_legendBoxObject != null)
 			{
 				m_legendBoxObject.m_rectIcon = T0;
 			}
 		}
-		void ILegendBoxItem.SetUnitsRect(RectangleRD T0)
+		void ILegendBoxItem.whdev(RectangleRD T0)
 		{
 			if(m_legendBoxObject != null)
 			{
@@ -434,11 +434,11 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
 			}
 		}
 
-		void ILegendBoxItem.RenderLegendBoxPart(int T0, int T1, int T2, int T3, bool T4, IRenderingEngine T5, LegendBoxBase T6)
+		void ILegendBoxItem.whdex(int T0, int T1, int T2, int T3, bool T4, IRenderingEngine T5, LegendBoxBase T6)
 		{
 			throw new NotImplementedException();
 		}
-		void ILegendBoxItem.UpdateLegendPositionData(int x0, int y0, int x, int y, CoordTransformer ctrans, LegendBoxBase legend)
+		void ILegendBoxItem.whdey(int x0, int y0, int x, int y, gtawf ctrans, LegendBoxBase legend)
 		{
 			throw new NotImplementedException();
 		}

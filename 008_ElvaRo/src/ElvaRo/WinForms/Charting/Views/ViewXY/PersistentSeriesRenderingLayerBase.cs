@@ -294,13 +294,13 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         LinePattern ILegendBoxItem.WireframeLinePattern
         { get { throw new NotImplementedException(); } }
 
-        void ILegendBoxItem.PaintLegendBox(RectangleRD rc) { }
-        void ILegendBoxItem.PaintLegendBoxText(RectangleRD rc) { }
-        void ILegendBoxItem.PaintLegendBoxPalette(RectangleRD rc) { }
+        void ILegendBoxItem.whdev(RectangleRD rc) { }
+        void ILegendBoxItem.whdeu(RectangleRD rc) { }
+        void ILegendBoxItem.whdew(RectangleRD rc) { }
 
-        void ILegendBoxItem.AppendLegendBoxItemText(int columns, int column, int row, int rows, bool legendBoxScaleStyleOn, IRenderingEngine re, LegendBoxBase legendBox) { }
+        void ILegendBoxItem.whdex(int columns, int column, int row, int rows, bool legendBoxScaleStyleOn, IRenderingEngine re, LegendBoxBase legendBox) { }
 
-        void ILegendBoxItem.AppendLegendBoxItemPalette(int columns, int column, int row, int rows, Font2 font, LegendBoxBase legendBox)
+        void ILegendBoxItem.whdey(int columns, int column, int row, int rows, gtawf font, LegendBoxBase legendBox)
         {
             throw new NotImplementedException();
         }

@@ -26,17 +26,17 @@ public partial class ViewXY : View2D
     // colors are off and the fixed color is enabled. If neither flag is set, the existing color is
     // left unchanged.
     if (nncto.mdjnp)
-     nncto.mdjnd[index][i].dkplu = nncto.mdjnq.m_data[index, i].Color.ToArgb();
+     nncto.mdjnd[index][i].Color = nncto.mdjnq.m_data[index, i].Color.ToArgb();
     else if (nncto.mdjnr)
-     nncto.mdjnd[index][i].dkplu = nncto.mdjns;
+     nncto.mdjnd[index][i].Color = nncto.mdjns;
     // Maps the Y value through the axis transform, subtracts the range start and scales it into
     // the segment, offset by the segment origin. With a range start of 10, a scale of 200 and a
     // divisor of 100, a value of 60 lands 100 units past the origin.
-    nncto.mdjnd[index][i].dkpls = nncto.mdjnj + (float)((nncto.mdjnu.nnmeo(value) - nnctl) * nnctm / nnctn);
+    nncto.mdjnd[index][i].Y = nncto.mdjnj + (float)((nncto.mdjnu.nnmeo(value) - nnctl) * nnctm / nnctn);
     // Only one end point of the row gets the extra offset: the first point normally, the last
     // point when the order is reversed.
     if ((!nncto.mdjno && i == 0) || (nncto.mdjno && i == nncto.mdjne - 1))
-     nncto.mdjnd[index][i].dkpls += LightningChart.lmtgd;
+     nncto.mdjnd[index][i].Y += LightningChart.lmtgd;
    }
   }
  }

@@ -1373,7 +1373,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         /// <param name="caller">Object which's data has changed.</param>
         /// <param name="invalidates">Invalidation flags.</param>
         /// <param name="invokerCallerNotes">Custom notes, why event is fired.</param>
-        internal override void EmitEvent(object invoker, object caller, uint invalidates, string invokerCallerNotes)
+        internal override void OnPropertyChanged(object invoker, object caller, uint invalidates, string invokerCallerNotes)
         {
             // Handling target point:
             if (caller == this.m_target)
@@ -1386,7 +1386,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             // passed as the invoker.
             invalidates |= ApplicationDataChanged;
             // Pass on the event:
-            base.EmitEvent(this, caller, invalidates, invokerCallerNotes);
+            base.OnPropertyChanged(this, caller, invalidates, invokerCallerNotes);
         }
         #region Public functions
         /// <summary>
@@ -1394,11 +1394,11 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         /// </summary>
         /// <param name="obj">Owner node.</param>
         /// <returns>Result of the initialization.</returns>
-        internal override bool Init(IChartNodeInt obj)
+        internal override bool SetNewParent(IChartNodeInt obj)
         {
             // The target is re-initialized with this camera as its owner. Either result being true
             // makes the return true.
-            bool retVal = base.Init(obj);
+            bool retVal = base.SetNewParent(obj);
             if (m_target != null)
             {
                 retVal |= m_target.Init(this);
@@ -1431,7 +1431,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			Init_projMatrix();
 			// This calls the base directly, so this override does not add ApplicationDataChanged
 			// here.
-			base.EmitEvent(this, this, 0, null);
+			base.OnPropertyChanged(this, this, 0, null);
 		}
 
         /// <summary>
@@ -1456,7 +1456,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 		{
 			this.m_fFarClipDist = farClipDist;
 			this.Init_projMatrix();
-			base.EmitEvent(this, this, 0, null);
+			base.OnPropertyChanged(this, this, 0, null);
 		}
 
         /// <summary>

@@ -426,12 +426,12 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         /// <summary>
         /// Provides ChartNode update from parent nodes.
         /// </summary>        
-        internal override bool CopyDataFromParentChartNode(IChartNodeInt parentNode)
+        internal override bool SetNewParent(IChartNodeInt parentNode)
         {
             // Uses |= rather than || so both child points are always updated, even after an
             // earlier step has reported a change. The result is true if the base or either point
             // changed.
-            bool updated = base.CopyDataFromParentChartNode(parentNode);
+            bool updated = base.SetNewParent(parentNode);
             if (m_target != null)
                 updated |= m_target.CopyDataFromParentChartNode(this);
             if (m_location != null)

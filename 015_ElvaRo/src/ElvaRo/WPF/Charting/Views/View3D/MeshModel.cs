@@ -1738,10 +1738,10 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         /// Draw data is rebuilt before notifying the base, so listeners see the updated transform
         /// and mesh. This model is passed on as relayer.
         /// </summary>
-        internal override void ChildPropertyChanged(object relayer, object source, uint flags, string param)
+        internal override void OnPropertyChanged(object relayer, object source, uint flags, string param)
         {
             this.RebuildDrawData();
-            base.ChildPropertyChanged(this, source, flags, param);
+            base.OnPropertyChanged(this, source, flags, param);
         }
 
         internal override bool SetNewParent(IChartNodeInt ownerNode)

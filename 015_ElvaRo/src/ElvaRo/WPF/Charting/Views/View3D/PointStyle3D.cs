@@ -258,7 +258,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         /// stay equal: setting Width to 8 also sets Depth to 8. For Sphere, all three take the
         /// edited value: setting Height to 6 on 10 x 10 x 10 gives 6 x 6 x 6.
         /// </summary>
-        internal override void InvokeAnyNodeChanged(object sender, object node, uint nodeFullPathId, string propertyName)
+        internal override void OnPropertyChanged(object sender, object node, uint nodeFullPathId, string propertyName)
         {
             if (node == m_size)
             {
@@ -302,7 +302,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 }
             }
             // Forwards the change with this node as sender.
-            base.InvokeAnyNodeChanged(this, node, nodeFullPathId, propertyName);
+            base.OnPropertyChanged(this, node, nodeFullPathId, propertyName);
         }
 
         #endregion SetSize
@@ -312,9 +312,9 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         /// <summary>
         /// Returns true if the base or any child reported connecting or changing something.
         /// </summary>
-        internal override bool ConnectObservers(IChartNodeInt owner)
+        internal override bool SetNewParent(IChartNodeInt owner)
         {
-            bool ret = base.ConnectObservers(owner);
+            bool ret = base.SetNewParent(owner);
             if (m_size != null)
             {
                 ret |= m_size.ConnectObservers(this);

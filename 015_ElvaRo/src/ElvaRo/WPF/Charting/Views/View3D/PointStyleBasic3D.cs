@@ -178,7 +178,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         /// depth. Sphere copies the changed axis to all three, so setting height to 5 gives 5 × 5 ×
         /// 5. Any other property name falls back to width.
         /// </summary>
-        internal override void InternalHostPropertyChanged(object sender, object obj, uint nFlags, string strPropName)
+        internal override void OnPropertyChanged(object sender, object obj, uint nFlags, string strPropName)
         {
             if (obj == this.m_size)
             {
@@ -222,16 +222,16 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             }
             // This always passes itself as the sender, so the owner sees the change as coming from
             // this style rather than from the child.
-            base.InternalHostPropertyChanged(this, obj, nFlags, strPropName);
+            base.OnPropertyChanged(this, obj, nFlags, strPropName);
         }
 
         /// <summary>
         /// Re-points the size, rotation and material at this node so their changes reach
         /// InternalHostPropertyChanged. The result is true if any of them reports a change.
         /// </summary>
-        internal override bool InternalSetHost(IChartNodeInt ihost)
+        internal override bool SetNewParent(IChartNodeInt ihost)
         {
-            bool bModified = base.InternalSetHost(ihost);
+            bool bModified = base.SetNewParent(ihost);
             if (m_size != null)
             {
                 bModified |= m_size.InternalSetHost(this);

@@ -920,18 +920,18 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			m_ownerEngine.m_rd.UpdateObjectBounds(m_drawableObjID, ref m_matrixFinalSeries, ref m_XBoundsMax, ref m_XBoundsMin);
 		}
 
-		internal override void UpdateChainAfterPropertyChange(object sender, object source, uint updateFlags, string propertyName)
+		internal override void OnPropertyChanged(object sender, object source, uint updateFlags, string propertyName)
 		{
 			if (sender is Material3D)
 			{
 				InvalidateDrawableObject();
 			}
-			base.UpdateChainAfterPropertyChange(this, source, updateFlags, propertyName);
+			base.OnPropertyChanged(this, source, updateFlags, propertyName);
 		}
 
-		internal override bool InternalSetOwner(IChartNodeInt owner)
+		internal override bool SetNewParent(IChartNodeInt owner)
 		{
-			bool bChanged = base.InternalSetOwner(owner);
+			bool bChanged = base.SetNewParent(owner);
 			if (m_rotation != null)
 			{
 				// The rotation is re-parented to this polygon, and any owner change forces the

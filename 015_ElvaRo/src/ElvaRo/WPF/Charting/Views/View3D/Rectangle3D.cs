@@ -390,7 +390,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			m_chart3D.m_rd.RectangleGet3DBbox(m_pointLineSeriesID, ref worldMatrix, ref bboxMinimum, ref bboxMaximum);
 		}
 		
-		internal override void BaseObject_PropertyChanged(object sender, object value, uint type, string errorInfo)
+		internal override void OnPropertyChanged(object sender, object value, uint type, string errorInfo)
 		{
 			// Only a size change requires new geometry; other property changes keep the existing
 			// render data.
@@ -398,7 +398,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			{
 				shouldUpdate = true;
 			}
-			base.BaseObject_PropertyChanged(sender, value, type, errorInfo);
+			base.OnPropertyChanged(sender, value, type, errorInfo);
 		}
 		
 		internal override Boolean NotifyOwner(IChartNodeInt owner)

@@ -150,14 +150,14 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			return "";
 		}
 		
-		internal override void BaseObject_PropertyChanged(object sender, object value, uint type, string errorInfo)
+		internal override void OnPropertyChanged(object sender, object value, uint type, string errorInfo)
 		{
 			// The pending rebuild flag is passed up to the owning rectangle, then cleared. Without
 			// an owner both the change and the flag are held back.
 			if (null != owner)
 			{
 				(owner as Rectangle3D).shouldUpdate |= shouldUpdate;
-				base.BaseObject_PropertyChanged(this, value, type, errorInfo);
+				base.OnPropertyChanged(this, value, type, errorInfo);
 				shouldUpdate = false;
 			}
 		}

@@ -231,7 +231,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             return lst;
         }
 
-        internal override ZoomPanOptions3DBase GetZoomPanOptions3D()
+        internal override ZoomPanOptions3DBase GetZoomPanOptions()
         {
             return m_zoomPanOptions;
         }
@@ -506,7 +506,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             }
         }
 
-        internal override List<SeriesBase3D> GetAllSeriesSorted()
+        internal override List<SeriesBase3D> GetAllSeries()
         {
             List<SeriesBase3D> privateListXYsorted = new List<SeriesBase3D>(10);
 

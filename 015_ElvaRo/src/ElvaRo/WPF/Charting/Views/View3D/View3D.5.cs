@@ -404,9 +404,9 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         /// the stored values they already had. Pan also stores X and Z, although rbrkm moves the
         /// camera for it.
         /// </summary>
-        internal override void rbrkl( int x, int y, UserInteractiveDeviceButtonAction3D action )
+        internal override void StartPanZoom( int x, int y, UserInteractiveDeviceButtonAction3D action )
         {
-            base.rbrkl( x, y, action );
+            base.StartPanZoom( x, y, action );
 
             switch( rbmxn )
             {
@@ -436,7 +436,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             
         }
 
-        internal override void rbrkm( Vector3 delta, int x, int y )
+        internal override void PanCamera( Vector3 delta, int x, int y )
         {
             rbmrn = global::tavwl.rbfla;
 

@@ -84,7 +84,7 @@ Vector3 _mouseDownPointWorld = new Vector3();
             }
         }
 
-		internal override Charting.DataCursor.DataCursor rbrjs()
+		internal override Charting.DataCursor.DataCursor GetActiveDataCursor()
 		{
 			return m_dataCursor;
 		}

@@ -1667,11 +1667,11 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         {
         }
 
-        internal override bool SetParent(IChartNodeInt parent)
+        internal override bool SetNewParent(IChartNodeInt parent)
         {
             // All owned lights, dimensions and camera are reparented. The result is true if any of
             // them changed parent.
-            bool bChanged = base.SetParent(parent);
+            bool bChanged = base.SetNewParent(parent);
             if (m_listLights != null)
             {
                 foreach (Light3D light in m_listLights)
@@ -1684,10 +1684,10 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             return bChanged;
         }
 
-        internal override void ChildPropertyChanged(object sender, object source, uint flags, string propertyName)
+        internal override void OnPropertyChanged(object sender, object source, uint flags, string propertyName)
         {
             // Children report upward with this view as the sender.
-            base.ChildPropertyChanged(this, source, flags, propertyName);
+            base.OnPropertyChanged(this, source, flags, propertyName);
             // Camera or dimension changes invalidate the depth-sorting cache, because draw order
             // depends on the view.
             if (sender is Camera3D)

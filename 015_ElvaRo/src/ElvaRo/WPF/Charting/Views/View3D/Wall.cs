@@ -36,7 +36,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         /// XY wall. It also builds the custom-tick index arrays and updates the cached major-line
         /// pixel lengths. view must be a View3D; the cast result is used without a null check.
         /// </summary>
-        internal override void CalculateWallGrids(out int[] vertexMainIndices, out int[] vertexIndicesCustomTicksX, out Vector3[] mainLinesX, out Vector3[] mainLinesXSecondary, out Vector3[] mainLinesY, out Vector3[] mainLinesYSecondary)
+        internal override void GenerateGridLines(out int[] vertexMainIndices, out int[] vertexIndicesCustomTicksX, out Vector3[] mainLinesX, out Vector3[] mainLinesXSecondary, out Vector3[] mainLinesY, out Vector3[] mainLinesYSecondary)
         {
             vertexMainIndices = null;
             vertexIndicesCustomTicksX = null;
@@ -411,7 +411,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         /// and Z lines run along width. The Z custom-tick indices are returned in
         /// vertexIndicesCustomTicksX.
         /// </summary>
-        internal override void CalculateWallGrids(out int[] vertexMainIndices, out int[] vertexIndicesCustomTicksX, out Vector3[] mainLinesX, out Vector3[] mainLinesXSecondary, out Vector3[] mainLinesZ, out Vector3[] mainLinesZSecondary)
+        internal override void GenerateGridLines(out int[] vertexMainIndices, out int[] vertexIndicesCustomTicksX, out Vector3[] mainLinesX, out Vector3[] mainLinesXSecondary, out Vector3[] mainLinesZ, out Vector3[] mainLinesZSecondary)
         {
             vertexMainIndices = null;
             vertexIndicesCustomTicksX = null;
@@ -730,7 +730,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         }
 
         [Description("Calculate wall grids.")]
-        internal override void CalculateWallGrids(out int[] vertexMainIndices, out int[] vertexIndicesCustomTicksY, out Vector3[] mainLinesY, out Vector3[] mainLinesYSecondary, out Vector3[] mainLinesZ, out Vector3[] mainLinesZSecondary)
+        internal override void GenerateGridLines(out int[] vertexMainIndices, out int[] vertexIndicesCustomTicksY, out Vector3[] mainLinesY, out Vector3[] mainLinesYSecondary, out Vector3[] mainLinesZ, out Vector3[] mainLinesZSecondary)
         {
             vertexMainIndices = null;
             vertexIndicesCustomTicksY = null;

@@ -1827,23 +1827,23 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 		/// Occurs when the world has been invalidated, and must 
 		/// now update its child instances and later self.
 		/// </summary>
-		internal override void OnRelayInvalidate( object sender, object child, uint type, string description )
+		internal override void OnPropertyChanged( object sender, object child, uint type, string description )
 		{
 
 			// A change to the material alters the wall colour baked into the vertices, so the mesh
 			// has to be rebuilt.
 			if ( child == this.m_material )
 				m_bRebuildMeshNeeded = true;
-			base.OnRelayInvalidate( this, child, type, description );
+			base.OnPropertyChanged( this, child, type, description );
 		}
 
 
 		/// <summary>
 		/// Validate the resource base.
 		/// </summary>
-		internal override bool PrepareForRendering( IChartNodeInt sender )
+		internal override bool SetNewParent( IChartNodeInt sender )
 		{
-			bool bInvalidate = base.PrepareForRendering( sender );
+			bool bInvalidate = base.SetNewParent( sender );
 			// Any invalidation reported by the base forces a mesh rebuild before the next draw.
 			m_bRebuildMeshNeeded |= bInvalidate;
 

@@ -49,11 +49,11 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			m_owner = null;
 			base.Dispose(disposing);
 		}
-		internal override bool mfIntSetOwner(IChartNodeInt aValue)
+		internal override bool SetNewParent(IChartNodeInt aValue)
 		{
 			// Keeps m_owner in step with the parent node, set to null when the new owner is not a
 			// View3DBase.
-			var ret = base.mfIntSetOwner(aValue);
+			var ret = base.SetNewParent(aValue);
 			m_owner = aValue as View3DBase;
 			return ret;
 		}

@@ -426,11 +426,11 @@ public class PieSlice : HighlightingItemBase, ILegendBoxObjectContainer
     /// </summary>
     /// <exclude/>
     [Description("Set subnode owners.")]
-    internal override bool SetResourceSubnodes(IChartNodeInt internalOwner)
+    internal override bool SetNewParent(IChartNodeInt internalOwner)
     {
         bool bChanged = false;
 
-        bChanged = base.SetResourceSubnodes(internalOwner);
+        bChanged = base.SetNewParent(internalOwner);
 
         if (m_drawData == null) m_drawData = new PieSliceDrawData(this);
 

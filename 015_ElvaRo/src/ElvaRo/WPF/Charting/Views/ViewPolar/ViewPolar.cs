@@ -133,7 +133,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
       base.HandleViewDataChanged(sender, eventArguments, iEnumFlagsChangedProperties, strData);
     }
 
-    internal override DataCursor.DataCursor GetDataCursor()
+    internal override DataCursor.DataCursor GetActiveDataCursor()
     {
       return m_dataCursor;
     }

@@ -413,7 +413,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
             return ps;
         }
 
-        internal override List<RoundItemBase> rbrke()
+        internal override List<RoundItemBase> mueht()
         {
             return new List<RoundItemBase>(GetRoundItems().ToArray());
         }
@@ -605,7 +605,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
         /// <summary>
         /// Enumerates line, area, sector and intensity-grid items in that list order.
         /// </summary>
-        internal override IEnumerator rbrkc()
+        internal override IEnumerator muehr()
         {
             return new ALStaticFrontToBackEnumerator(new IList[] { m_listPolarLineSeries, m_listAreaSeriesPolar, m_listSectors, m_listIntensityGridSeries }, false);
         }
@@ -662,7 +662,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
 
 
         #endregion
-        internal override ZoomPanOptionsRound rbrkg()
+        internal override ZoomPanOptionsRound muehv()
         {
             return m_zoomPanOptions;
         }

@@ -912,7 +912,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 		/// of the annotations and series bound to that axis. The call always ends by forwarding to
 		/// the base with this view as the sender.
 		/// </summary>
-		internal override void muegl(object sender, object item, uint flags, string propertyName)
+		internal override void OnPropertyChanged(object sender, object item, uint flags, string propertyName)
 		{
 			if (item==this.m_pucZoomCenter)
 			{
@@ -999,7 +999,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			{
 				this.muehf();
 			}
-			base.muegl(this, item, flags, propertyName);
+			base.OnPropertyChanged(this, item, flags, propertyName);
 		}
 
 		/// <summary>
@@ -1024,11 +1024,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 		/// Item and view draw data are freed before the base resizes, so nothing is drawn with
 		/// buffers built for the old size.
 		/// </summary>
-		internal override void mtwrs(int width, int height)
+		internal override void SetViewSize(int width, int height)
 		{
 			this.mtvef();
 			this.mtveg(false);
-			base.mtwrs(width, height);
+			base.SetViewSize(width, height);
 		}
 
 		/// <summary>

@@ -335,11 +335,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         /// Set subnode owners.
         /// </summary>
         [DescriptionAttribute("Set subnode owners.")]
-        internal override bool SetSuperiorNode(IChartNodeInt superiorParentOwner)
+        internal override bool SetNewParent(IChartNodeInt superiorParentOwner)
         {
             // The result is true if the base or any child style reports a change, because the
             // flags are combined with OR.
-            bool flag = base.SetSuperiorNode(superiorParentOwner);
+            bool flag = base.SetNewParent(superiorParentOwner);
 
             if (m_pointStyle != null)
             {

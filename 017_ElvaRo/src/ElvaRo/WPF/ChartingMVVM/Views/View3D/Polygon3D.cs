@@ -49,9 +49,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         [NonSerialized]
         internal Axis3DBase mtyxa = null;
         [NonSerialized]
-        internal jjksk mtqyh = null;
+        internal global::ElvaRo.RenderingEngine.DrawData mtqyh = null;
         [NonSerialized]
-        internal jjksk mtyzm = null;
+        internal global::ElvaRo.RenderingEngine.DrawData mtyzm = null;
         [NonSerialized]
         internal Matrix mtqck = Matrix.Identity;
         [NonSerialized]
@@ -346,8 +346,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         }
         internal void mtuov()
         {
-            jjksk.mttrk(ref mtqyh);
-            jjksk.mttrk(ref mtyzm);
+            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref mtqyh);
+            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref mtyzm);
             mtyin = true;
             mtyzo = null;
         }
@@ -366,7 +366,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 UpdateAxes();
             }
 
-            jjksk.mttrk(ref mtqyh);
+            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref mtqyh);
             // Fewer than three points cannot form a cap. The check comes after the mtqyh call so
             // that call happens even when no new mesh is built; mtyin is not cleared in that case.
             if (m_aPoints == null || m_aPoints.Length < 3)

@@ -58,7 +58,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
         #region Methods (internal)
 
-        internal global::jjksk mtzel(global::jjknw box, int argb)
+        internal global::ElvaRo.RenderingEngine.DrawData mtzel(global::jjknw box, int argb)
         {
             ElvaRo.RenderingDefinitions.ColorRD XAppearance_color = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(argb);
 

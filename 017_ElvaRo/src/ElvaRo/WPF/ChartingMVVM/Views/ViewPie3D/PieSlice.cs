@@ -145,7 +145,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
         internal LegendBoxObject m_objLegendBoxObject;
 
         [NonSerialized]
-        internal jjksk m_mesh;
+        internal global::ElvaRo.RenderingEngine.DrawData m_mesh;
         [NonSerialized]
         internal double m_dAngleFrom;
         [NonSerialized]
@@ -236,7 +236,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
                     m_title.Dispose();
                 }
 
-                jjksk.mttrk(ref m_mesh);
+                global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_mesh);
                 m_vp.mtuov();
             }
 
@@ -304,7 +304,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
             // The flag is cleared and the old mesh released before the new geometry is built.
             // Value changes, owner changes and deserialization set the flag again.
             m_mustUpdateMesh = false;
-            jjksk.mttrk(ref m_mesh);
+            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_mesh);
 
             // m_viewPie is dereferenced here without a check, so the slice must already be
             // attached to a view.
@@ -381,7 +381,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
             }
 
             // The previous vertex buffer is released before either branch below replaces it.
-            jjksk.mttrk(ref m_vp.m_vertBuffCommon);
+            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_vp.m_vertBuffCommon);
 
             switch (m_viewPie.m_enumPieStyle)
             {

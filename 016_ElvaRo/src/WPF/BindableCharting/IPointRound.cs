@@ -1,0 +1,12 @@
+// IPointRound: declared nowhere in the repository. It is the common marker of the round views'
+// points (IPointPolar, IPointSmith, IPointUnitCircle, PointRound); the axes' ValueToCoord(IPointRound)
+// cast it to the concrete point kind, so it carries no members of its own.
+namespace ElvaRo.WPF.BindableCharting
+{
+    /// <summary>
+    /// Point of a round (polar or Smith) view.
+    /// </summary>
+    public interface IPointRound
+    {
+    }
+}
