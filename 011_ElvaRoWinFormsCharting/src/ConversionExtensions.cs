@@ -1040,17 +1040,17 @@ internal static class ConversionExtensions
 	/// The two flags are copied separately because the constructor does not take them.
 	/// </summary>
 	[DebuggerStepThrough]
-	internal static tcwut CloneFontInfo(this tcwut font)
+	internal static SharedFont CloneFontInfo(this SharedFont font)
 	{
-		return new tcwut(font.Family, font.Size, font.Style, font.hhwhu, font.hhwhx)
+		return new SharedFont(font.Family, font.Size, font.Style, font.Weight, font.Height)
 		{
-			hhwhw = font.hhwhw,
-			hhwhv = font.hhwhv
+			Strikeout = font.Strikeout,
+			Underline = font.Underline
 		};
 	}
 
 	[DebuggerStepThrough]
-	internal static bool MatchesFontInfo(this tcwut font, tcwut other)
+	internal static bool MatchesFontInfo(this SharedFont font, SharedFont other)
 	{
 		if (font == null && other == null)
 		{
@@ -1064,7 +1064,7 @@ internal static class ConversionExtensions
 		{
 			return true;
 		}
-		return string.Equals(font.Family, other.Family) && font.hhwhx == other.hhwhx && font.Size == other.Size && font.hhwhw == other.hhwhw && other.Style == font.Style && other.hhwhv == font.hhwhv && other.hhwhu == font.hhwhu;
+		return string.Equals(font.Family, other.Family) && font.Height == other.Height && font.Size == other.Size && font.Strikeout == other.Strikeout && other.Style == font.Style && other.Underline == font.Underline && other.Weight == font.Weight;
 	}
 
 	[DebuggerStepThrough]
@@ -1635,37 +1635,37 @@ internal static class ConversionExtensions
 	/// height is stored alongside its size.
 	/// </summary>
 	[DebuggerStepThrough]
-	internal static tcwut ToFontInfo(this Font font)
+	internal static SharedFont ToFontInfo(this Font font)
 	{
 		if (font == null)
 		{
 			return null;
 		}
-		return new tcwut(font.FontFamily.Name, font.Size, font.Italic ? gtatp.ywjxn : gtatp.ywjxl, font.Bold ? gtatq.ctnuk : gtatq.ctnuj, font.Height);
+		return new SharedFont(font.FontFamily.Name, font.Size, font.Italic ? SharedFontStyle.ywjxn : SharedFontStyle.ywjxl, font.Bold ? SharedFontWeight.ctnuk : SharedFontWeight.ctnuj, font.Height);
 	}
 
 	/// <summary>
 	/// Both italic-like values map to Italic. Underline and strikeout flags are then added on top.
 	/// </summary>
 	[DebuggerStepThrough]
-	internal static FontStyle ToFontStyle(this tcwut font)
+	internal static FontStyle ToFontStyle(this SharedFont font)
 	{
 		FontStyle fontStyle = font.Style switch
 		{
-			gtatp.ywjxn => FontStyle.Italic, 
-			gtatp.ywjxl => FontStyle.Regular, 
-			gtatp.ywjxm => FontStyle.Italic, 
+			SharedFontStyle.ywjxn => FontStyle.Italic, 
+			SharedFontStyle.ywjxl => FontStyle.Regular, 
+			SharedFontStyle.ywjxm => FontStyle.Italic, 
 			_ => FontStyle.Regular, 
 		};
-		if (font.hhwhw)
+		if (font.Strikeout)
 		{
 			fontStyle |= FontStyle.Underline;
 		}
-		if (font.hhwhv)
+		if (font.Underline)
 		{
 			fontStyle |= FontStyle.Strikeout;
 		}
-		if (font.hhwhu == gtatq.ctnun || font.hhwhu == gtatq.ioqlh || font.hhwhu == gtatq.ioqlh)
+		if (font.Weight == SharedFontWeight.ctnun || font.Weight == SharedFontWeight.ioqlh || font.Weight == SharedFontWeight.ioqlh)
 		{
 			fontStyle |= FontStyle.Bold;
 		}
@@ -1676,7 +1676,7 @@ internal static class ConversionExtensions
 	/// The stored size is treated as points. The owner parameter is not used.
 	/// </summary>
 	[DebuggerStepThrough]
-	internal static Font ToFont(this tcwut font, IChartNodeInt owner = null)
+	internal static Font ToFont(this SharedFont font, IChartNodeInt owner = null)
 	{
 		if (font == null)
 		{
@@ -1686,7 +1686,7 @@ internal static class ConversionExtensions
 	}
 
 	[DebuggerStepThrough]
-	internal static Font ToDrawingFont(this tcwut font)
+	internal static Font ToDrawingFont(this SharedFont font)
 	{
 		if (font == null)
 		{

@@ -282,10 +282,10 @@ internal class LegendBoxXYLayout
 		PointInt titlePosition = default(PointInt);
 		PointInt scalePosition = default(PointInt);
 		PointInt unitsPosition = default(PointInt);
-		tcwut itemFont = legendBox.nvjip;
-		tcwut categoryFont = legendBox.nvjkb;
-		tcwut unitsFont = legendBox.nvjir;
-		tcwut valueFont = legendBox.nvjiq;
+		SharedFont itemFont = legendBox.nvjip;
+		SharedFont categoryFont = legendBox.nvjkb;
+		SharedFont unitsFont = legendBox.nvjir;
+		SharedFont valueFont = legendBox.nvjiq;
 		int itemTextHeight = tcwzt.yfelm(itemFont, measureText);
 		int categoryTextHeight = tcwzt.yfelm(categoryFont, measureText);
 		// Row height is the tallest of item text, category text (unless categorization is
@@ -567,8 +567,8 @@ internal class LegendBoxXYLayout
 			return;
 		}
 		IList<SeriesBaseXY> seriesList = m_view.rovmq(legendBoxIndex);
-		tcwut itemFont = legendBox.nvjip;
-		tcwut categoryFont = legendBox.nvjkb;
+		SharedFont itemFont = legendBox.nvjip;
+		SharedFont categoryFont = legendBox.nvjkb;
 		if (m_view.nvjmb == null)
 		{
 			m_view.nvjmb = new List<PersistentSeriesRenderingLayerBase>();
@@ -768,7 +768,7 @@ internal class LegendBoxXYLayout
 	/// Counts Y axes that have at least one series for this box and widens maxTitleWidth to the
 	/// widest of their titles. Axes with no matching series add nothing.
 	/// </summary>
-	private static int CountYAxisTitles(ViewXY view, LightningChart.kerwn measureText, tcwut font, int legendBoxIndex, ref int maxTitleWidth)
+	private static int CountYAxisTitles(ViewXY view, LightningChart.kerwn measureText, SharedFont font, int legendBoxIndex, ref int maxTitleWidth)
 	{
 		int count = 0;
 		int yAxisIndex = -1;
@@ -797,14 +797,14 @@ internal class LegendBoxXYLayout
 	/// and lay them in one row unless spanning. Vertical layouts sum row heights and split into
 	/// columns only when spanning.
 	/// </summary>
-	private static void MeasureItems(LegendBoxXY legendBox, ViewXY view, int width, int height, IList<SeriesBaseXY> seriesList, LightningChart.kerwn measureText, int scaleItemWidth, tcwut itemFont, tcwut categoryFont, int rowHeight, List<object> intensityItems, int layerCount, int legendBoxIndex, ref int columns, ref int rows, ref int columnWidth)
+	private static void MeasureItems(LegendBoxXY legendBox, ViewXY view, int width, int height, IList<SeriesBaseXY> seriesList, LightningChart.kerwn measureText, int scaleItemWidth, SharedFont itemFont, SharedFont categoryFont, int rowHeight, List<object> intensityItems, int layerCount, int legendBoxIndex, ref int columns, ref int rows, ref int columnWidth)
 	{
 		// Starts at int.MinValue so the first measured item always wins. The Math.Max with the
 		// initial width of 1 below keeps the result at least 1.
 		float maxItemWidth = int.MinValue;
 		int maxTitleWidth = int.MinValue;
 		string text = "";
-		tcwut valueFont = legendBox.nvjiq;
+		SharedFont valueFont = legendBox.nvjiq;
 		bool noOtherSeries = true;
 		foreach (SeriesBaseXY series in seriesList)
 		{
@@ -1232,7 +1232,7 @@ internal class LegendBoxXYLayout
 	/// sets the item width and height. The ref values carry across items, so each call can only
 	/// grow them.
 	/// </summary>
-	internal static void MeasureIntensityScale(LegendBoxBase legendBox, LegendBoxSurfaces scale, bool noOtherSeries, LegendBoxLayout layout, int spacing, tcwut titleFont, tcwut unitsFont, tcwut valueFont, int scaleBorder, object series, ValueRangePalette palette, BorderedFilledTitle title, string unitsText, LightningChart.kerwn measureText, ref int titleWidth, ref int titleHeight, ref int unitsWidth, ref int unitsHeight, ref int maxMinLabelWidth, ref int labelHeight, ref int minLabelWidth, ref int maxLastLabelWidth, ref int minLabelHeight, ref int lastLabelWidth, ref float itemWidth, ref int itemHeight, ref int titleLineCount)
+	internal static void MeasureIntensityScale(LegendBoxBase legendBox, LegendBoxSurfaces scale, bool noOtherSeries, LegendBoxLayout layout, int spacing, SharedFont titleFont, SharedFont unitsFont, SharedFont valueFont, int scaleBorder, object series, ValueRangePalette palette, BorderedFilledTitle title, string unitsText, LightningChart.kerwn measureText, ref int titleWidth, ref int titleHeight, ref int unitsWidth, ref int unitsHeight, ref int maxMinLabelWidth, ref int labelHeight, ref int minLabelWidth, ref int maxLastLabelWidth, ref int minLabelHeight, ref int lastLabelWidth, ref float itemWidth, ref int itemHeight, ref int titleLineCount)
 	{
 		string[] titleLines = title.m_strTitleText.Split(new char[]
 		{
@@ -1510,7 +1510,7 @@ internal class LegendBoxXYLayout
 	/// Places the title, colour bar and units inside one item, relative to the box's top-left
 	/// corner. All three are shifted by the border width at the end.
 	/// </summary>
-	internal static void LayoutIntensityScale(LegendBoxBase legendBox, LegendBoxSurfaces scale, int titleWidth, int titleHeight, int unitsWidth, int unitsHeight, int maxMinLabelWidth, int labelHeight, int minLabelWidth, int maxLastLabelWidth, int minLabelHeight, int lastLabelWidth, float itemWidth, int itemHeight, bool hasLabels, tcwut unitsFont, int scaleBorder, LightningChart.kerwn measureText, ref PointInt titlePosition, ref PointInt scalePosition, ref PointInt unitsPosition)
+	internal static void LayoutIntensityScale(LegendBoxBase legendBox, LegendBoxSurfaces scale, int titleWidth, int titleHeight, int unitsWidth, int unitsHeight, int maxMinLabelWidth, int labelHeight, int minLabelWidth, int maxLastLabelWidth, int minLabelHeight, int lastLabelWidth, float itemWidth, int itemHeight, bool hasLabels, SharedFont unitsFont, int scaleBorder, LightningChart.kerwn measureText, ref PointInt titlePosition, ref PointInt scalePosition, ref PointInt unitsPosition)
 	{
 		LegendBoxLayout layout = legendBox.m_layout;
 		int scaleHeight = 0;
@@ -1907,8 +1907,8 @@ internal class LegendBoxXYLayout
 		// Width is the sum of gaps, check box, title extent, scale, labels, units and icon,
 		// whichever apply. It only ever raises maxWidth.
 		int width = spacing;
-		tcwut valueFont = legendBox.nvjiq;
-		tcwut unitsFont = legendBox.nvjir;
+		SharedFont valueFont = legendBox.nvjiq;
+		SharedFont unitsFont = legendBox.nvjir;
 		int scaleLength = 0;
 		bool horizontal = legendBox.m_layout == LegendBoxLayout.Horizontal || legendBox.m_layout == LegendBoxLayout.HorizontalRowSpan;
 		if (scale != null && scale.m_bVisible)
@@ -2093,7 +2093,7 @@ internal class LegendBoxXYLayout
 	/// label shows. The ref values are written only when labels exist and there is at least one
 	/// step.
 	/// </summary>
-	internal static bool MeasurePaletteLabels(LightningChart.kerwn measureText, object series, ValueRangePalette palette, tcwut font, ref int minLabelWidth, ref int lastLabelWidth, ref int widestLabel)
+	internal static bool MeasurePaletteLabels(LightningChart.kerwn measureText, object series, ValueRangePalette palette, SharedFont font, ref int minLabelWidth, ref int lastLabelWidth, ref int widestLabel)
 	{
 		bool hasLabels = HasPaletteLabels(palette);
 		if (hasLabels && palette != null && 0 < palette.natme.Count)

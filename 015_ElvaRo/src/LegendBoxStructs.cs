@@ -36,13 +36,13 @@ internal class LegendBoxLayout
 	public int CategoryTitleHeight;
 	public int ScrollOffset;
 	[NonSerialized]
-	public tavxo CategoryFont;
+	public global::ElvaRo.RenderingDefinitions.SharedFont CategoryFont;
 	[NonSerialized]
-	public tavxo TitleFont;
+	public global::ElvaRo.RenderingDefinitions.SharedFont TitleFont;
 	[NonSerialized]
-	public tavxo ValueFont;
+	public global::ElvaRo.RenderingDefinitions.SharedFont ValueFont;
 	[NonSerialized]
-	public tavxo UnitsFont;
+	public global::ElvaRo.RenderingDefinitions.SharedFont UnitsFont;
 	public ElvaRo.WPF.Charting.PointInt Origin;
 	public ElvaRo.WPF.Charting.PointInt ContentOrigin;
 	public ElvaRo.WPF.Charting.PointInt ItemOrigin;
@@ -87,7 +87,7 @@ internal class LegendBoxLayout
 	/// <summary>
 	/// The cast truncates the measured height, so 15.9 becomes 15.
 	/// </summary>
-	internal static int MeasureTextHeight( tavxo font , ElvaRo.WPF.Charting.LightningChart.dkalr measureText )
+	internal static int MeasureTextHeight( global::ElvaRo.RenderingDefinitions.SharedFont font , ElvaRo.WPF.Charting.LightningChart.dkalr measureText )
 	{
 		return (int)( measureText( tawgm.rbqwg( 17915 ) , font ).Height );
 	}

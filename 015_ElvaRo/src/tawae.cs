@@ -1318,7 +1318,7 @@ internal class tawae : IDisposable
         }
     }
 
-    internal void rbhmq(RectangleRD rect, double angle, ColorRD color1, ColorRD color2, ref tawbn primitive)
+    internal void rbhmq(RectangleRD rect, double angle, ColorRD color1, ColorRD color2, ref global::ElvaRo.RenderingEngine.DrawData primitive)
     {
         primitive = rbhmq(rect, angle, color1, color2, 0.0);
     }
@@ -1438,13 +1438,13 @@ internal class tawae : IDisposable
     /// Draws each text item. The measured bounds are passed by reference, so later calls can reuse
     /// them and skip measuring again.
     /// </summary>
-    internal void rbhmr(IEnumerable<tavxd> texts)
+    internal void rbhmr(IEnumerable<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> texts)
     {
         if (texts == null)
         {
             return;
         }
-        foreach (tavxd text in texts)
+        foreach (global::ElvaRo.RenderingDefinitions.BatchTextDrawItem text in texts)
         {
             rbhms(text.rbgwy, text.rbgxd, text.rbgxj, text.rbgxe, text.rbgxf, text.rbgjr, text.m_color, text.m_dAngle, ref text.rbgxg);
         }
@@ -1455,10 +1455,10 @@ internal class tawae : IDisposable
     /// passed in and empty are measured here first.
     /// </summary>
     internal void rbhms(string text, ElvaRo.RenderingDefinitions.PointFloat position, ElvaRo.RenderingDefinitions.PointFloat unusedAnchor,
-        tavvt horizontalAlignment, tavvt verticalAlignment, tavxo font, ColorRD color, double angle, ref RectangleRD textBounds)
+        global::ElvaRo.RenderingDefinitions.Alignment horizontalAlignment, global::ElvaRo.RenderingDefinitions.Alignment verticalAlignment, global::ElvaRo.RenderingDefinitions.SharedFont font, ColorRD color, double angle, ref RectangleRD textBounds)
     {
         Brush textBrush = new SolidBrush(tawak.rbhux(color));
-        tavxo drawingFont = tawak.rbhtx(font);
+        global::ElvaRo.RenderingDefinitions.SharedFont drawingFont = tawak.rbhtx(font);
         RectangleRD bounds = textBounds;
         if (bounds.IsEmpty)
         {
@@ -1503,19 +1503,19 @@ internal class tawae : IDisposable
         float offsetY = 0f;
         // rbgfn shifts by −max and rbgfo by −min. Any other alignment value keeps the text centred
         // on the position.
-        if (horizontalAlignment == tavvt.rbgfn)
+        if (horizontalAlignment == global::ElvaRo.RenderingDefinitions.Alignment.rbgfn)
         {
             offsetX = -maxX;
         }
-        else if (horizontalAlignment == tavvt.rbgfo)
+        else if (horizontalAlignment == global::ElvaRo.RenderingDefinitions.Alignment.rbgfo)
         {
             offsetX = -minX;
         }
-        if (verticalAlignment == tavvt.rbgfn)
+        if (verticalAlignment == global::ElvaRo.RenderingDefinitions.Alignment.rbgfn)
         {
             offsetY = -maxY;
         }
-        else if (verticalAlignment == tavvt.rbgfo)
+        else if (verticalAlignment == global::ElvaRo.RenderingDefinitions.Alignment.rbgfo)
         {
             offsetY = -minY;
         }
@@ -1595,7 +1595,7 @@ internal class tawae : IDisposable
     /// −12).
     /// </summary>
     internal void rbhmt(string text, ElvaRo.RenderingDefinitions.PointFloat position, ElvaRo.RenderingDefinitions.PointFloat anchor,
-        tavxo font, ColorRD color, double angle, ref RectangleRD textBounds)
+        global::ElvaRo.RenderingDefinitions.SharedFont font, ColorRD color, double angle, ref RectangleRD textBounds)
     {
         RectangleRD bounds = rbhne(text, font);
         float x = position.X;
@@ -1605,7 +1605,7 @@ internal class tawae : IDisposable
         PointF point = new PointF(ElvaRo.WPF.Charting.MathRoutines.RoundToInt(-anchor.X * width),
             ElvaRo.WPF.Charting.MathRoutines.RoundToInt(-anchor.Y * height));
         Brush textBrush = new SolidBrush(tawak.rbhux(color));
-        tavxo drawingFont = tawak.rbhtx(font);
+        global::ElvaRo.RenderingDefinitions.SharedFont drawingFont = tawak.rbhtx(font);
         if (rbhkf == tawau.rbhwf)
         {
             Matrix savedMatrix = rbhlk.rbhdj;
@@ -2806,7 +2806,7 @@ internal class tawae : IDisposable
     /// <summary>
     /// Builds a triangle-list primitive filled with one colour and no pen.
     /// </summary>
-    internal void rbhnb(ref tawbn primitive, ElvaRo.RenderingDefinitions.PointFloat[] points, ColorRD color, bool unusedFlag)
+    internal void rbhnb(ref global::ElvaRo.RenderingEngine.DrawData primitive, ElvaRo.RenderingDefinitions.PointFloat[] points, ColorRD color, bool unusedFlag)
     {
         tawab triangles = new tawab(tawab.hsgym.rbgus);
         triangles.rbhkm = new SolidBrush(tawak.rbhux(color));
@@ -2817,7 +2817,7 @@ internal class tawae : IDisposable
 
     internal tawab rbhnb(ElvaRo.RenderingDefinitions.PointFloat[] points, ColorRD color, bool unusedFlag)
     {
-        tawbn primitive = null;
+        global::ElvaRo.RenderingEngine.DrawData primitive = null;
         rbhnb(ref primitive, points, color, unusedFlag);
         return primitive as tawab;
     }
@@ -2964,7 +2964,7 @@ internal class tawae : IDisposable
     /// Asks another rendering engine on the chart to measure the text. The measurement is scaled by
     /// the chart's rbjaj factor, and 7 pixels of padding are added except in export.
     /// </summary>
-    internal RectangleRD rbhnd(string text, tavxo font, out bool measured)
+    internal RectangleRD rbhnd(string text, global::ElvaRo.RenderingDefinitions.SharedFont font, out bool measured)
     {
         if (rbemg != null && rbemg.m_rd != null && !rbemg.m_rd.GetType().FullName.Contains("RenderingEngineGdi"))
         {
@@ -2981,7 +2981,7 @@ internal class tawae : IDisposable
     /// Measures text in pixels. Empty or null text gives an empty rectangle. Export mode asks
     /// another engine first and falls back to font metrics.
     /// </summary>
-    internal RectangleRD rbhne(string text, tavxo font)
+    internal RectangleRD rbhne(string text, global::ElvaRo.RenderingDefinitions.SharedFont font)
     {
         RectangleRD result = default(RectangleRD);
         if (text == null || text.Length <= 0)
@@ -3767,7 +3767,7 @@ internal class tawae : IDisposable
     {
     }
 
-    internal void rbhnq(tawbn primitive)
+    internal void rbhnq(global::ElvaRo.RenderingEngine.DrawData primitive)
     {
         if (primitive == null)
         {
@@ -3785,7 +3785,7 @@ internal class tawae : IDisposable
     /// either after or before the rectangle is applied, depending on clipBeforeExclusion. A
     /// non-negative onlyIndex draws that one series.
     /// </summary>
-    internal void rbhns(tawbn primitive, tavxg seriesInfo, bool clipBeforeExclusion, int onlyIndex)
+    internal void rbhns(global::ElvaRo.RenderingEngine.DrawData primitive, tavxg seriesInfo, bool clipBeforeExclusion, int onlyIndex)
     {
         tawac container = primitive as tawac;
         if (container == null)
@@ -3828,7 +3828,7 @@ internal class tawae : IDisposable
     /// and Y, then the start index, bar count and thickness.
     /// </summary>
     internal void rbhnt(List<double[,]> barData, List<ColorRD> colors, List<double[]> transforms, List<tavwm[]> barKinds, List<RectangleRD> clipRects,
-                        List<tawbn> exclusionClips, ColorRD color, tawbn inclusionClip, ref tawbn primitive, bool clipBeforeExclusion, int onlyIndex)
+                        List<global::ElvaRo.RenderingEngine.DrawData> exclusionClips, ColorRD color, global::ElvaRo.RenderingEngine.DrawData inclusionClip, ref global::ElvaRo.RenderingEngine.DrawData primitive, bool clipBeforeExclusion, int onlyIndex)
     {
         if (barData == null || barData.Count < 1)
         {
@@ -3975,7 +3975,7 @@ internal class tawae : IDisposable
     /// Builds or refreshes the container's line primitives for each series from samples, point
     /// arrays or block-stored points. An existing container is updated, not replaced.
     /// </summary>
-    internal void rbhnu(ref tawbn primitive, double[][,] pointData, float[][][] sampleBlocks, double[][][,] pointBlocks, tavxg seriesInfo, taweb segmentInfo)
+    internal void rbhnu(ref global::ElvaRo.RenderingEngine.DrawData primitive, double[][,] pointData, float[][][] sampleBlocks, double[][][,] pointBlocks, tavxg seriesInfo, taweb segmentInfo)
     {
         tawac container = primitive as tawac;
         if (container == null)

@@ -70,7 +70,7 @@ internal class taweo
 
         public ElvaRo.WPF.Charting.LightningChart.dkalr MeasureText;
 
-        public tavxo CategoryFont;
+        public global::ElvaRo.RenderingDefinitions.SharedFont CategoryFont;
 
         public int ItemCount;
 
@@ -298,7 +298,7 @@ internal class taweo
         {
             return false;
         }
-        tavxo itemFont = legendBoxXY.rbljq;
+        global::ElvaRo.RenderingDefinitions.SharedFont itemFont = legendBoxXY.rbljq;
         int textHeight = tawdo.rbkxr(itemFont, measureText);
         // A fresh measurement record is made even for hidden boxes. The margin pass reads its size
         // fields, and hidden boxes are returned before those fields are set, so their sizes come
@@ -317,9 +317,9 @@ internal class taweo
         ElvaRo.WPF.Charting.PointInt titleLocation = default(ElvaRo.WPF.Charting.PointInt);
         ElvaRo.WPF.Charting.PointInt scaleLocation = default(ElvaRo.WPF.Charting.PointInt);
         ElvaRo.WPF.Charting.PointInt unitsLocation = default(ElvaRo.WPF.Charting.PointInt);
-        tavxo categoryFont = legendBoxXY.rblru;
-        tavxo unitsFont = legendBoxXY.rbljs;
-        tavxo valueFont = legendBoxXY.rbljr;
+        global::ElvaRo.RenderingDefinitions.SharedFont categoryFont = legendBoxXY.rblru;
+        global::ElvaRo.RenderingDefinitions.SharedFont unitsFont = legendBoxXY.rbljs;
+        global::ElvaRo.RenderingDefinitions.SharedFont valueFont = legendBoxXY.rbljr;
         // The base 4 px gap is scaled by the DPI factor. At scale 1.5 it is 6 px.
         int spacing = (int)(4f * scale);
         int itemHeight = textHeight + spacing;
@@ -607,8 +607,8 @@ internal class taweo
         // The lists are read without changing any draw order.
         view.m_bApplyZIndex = false;
         System.Collections.Generic.IList<ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY> seriesList = view.rblvy(index);
-        tavxo itemFont = legendBoxXY.rbljq;
-        tavxo categoryFont = legendBoxXY.rblru;
+        global::ElvaRo.RenderingDefinitions.SharedFont itemFont = legendBoxXY.rbljq;
+        global::ElvaRo.RenderingDefinitions.SharedFont categoryFont = legendBoxXY.rblru;
         _ = legendBoxXY.rbljs;
         _ = legendBoxXY.rbljr;
         if (((object)view.rblur) == null)
@@ -744,7 +744,7 @@ internal class taweo
     /// put one item per column. Vertical layouts stack items and category headers in pixel height,
     /// then divide into rows.
     /// </summary>
-    private static void MeasureItems(ElvaRo.WPF.Charting.Views.ViewXY.LegendBoxXY legendBox, ElvaRo.WPF.Charting.Views.ViewXY.ViewXY viewXY, int availableWidth, int availableHeight, System.Collections.Generic.IList<ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY> seriesList, ElvaRo.WPF.Charting.LightningChart.dkalr measureText, int minItemWidth, tavxo itemFont, tavxo categoryFont, int itemHeight, System.Collections.Generic.List<object> scaleItems, int layerCount, int legendBoxIndex, ref int columnCount, ref int rowCount, ref int columnWidth)
+    private static void MeasureItems(ElvaRo.WPF.Charting.Views.ViewXY.LegendBoxXY legendBox, ElvaRo.WPF.Charting.Views.ViewXY.ViewXY viewXY, int availableWidth, int availableHeight, System.Collections.Generic.IList<ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY> seriesList, ElvaRo.WPF.Charting.LightningChart.dkalr measureText, int minItemWidth, global::ElvaRo.RenderingDefinitions.SharedFont itemFont, global::ElvaRo.RenderingDefinitions.SharedFont categoryFont, int itemHeight, System.Collections.Generic.List<object> scaleItems, int layerCount, int legendBoxIndex, ref int columnCount, ref int rowCount, ref int columnWidth)
     {
         MeasureState state = default(MeasureState);
         state.LegendBoxIndex = legendBoxIndex;
@@ -756,7 +756,7 @@ internal class taweo
         float maxWidth = -2.14748365E+09f;
         state.MaxCategoryWidth = int.MinValue;
         string itemText = "";
-        tavxo valueFont = legendBox.rbljr;
+        global::ElvaRo.RenderingDefinitions.SharedFont valueFont = legendBox.rbljr;
         bool onlyIntensitySeries = true;
         foreach (ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY series in seriesList)
         {
@@ -1283,7 +1283,7 @@ internal class taweo
     /// span several lines split on '\n'. Line height comes from the first line, so all lines are
     /// taken as equal in height.
     /// </summary>
-    internal static void rbllu(ElvaRo.WPF.Charting.Views.LegendBoxBase legendBox, ElvaRo.WPF.Charting.Views.LegendBoxSurfaces scaleSettings, bool onlyIntensitySeries, ElvaRo.WPF.Charting.LegendBoxLayout layout, int spacing, tavxo titleFont, tavxo unitsFont, tavxo valueFont, int scaleBorder, object scaleItem, ElvaRo.WPF.Charting.ValueRangePalette palette, ElvaRo.WPF.Charting.Titles.BorderedFilledTitle title, string unitsText, ElvaRo.WPF.Charting.LightningChart.dkalr measureText, ref int titleWidth, ref int titleHeight, ref int unitsWidth, ref int unitsHeight, ref int minLabelWidth, ref int labelHeight, ref int firstLabelWidth, ref int lastLabelMaxWidth, ref int firstLabelHeight, ref int lastLabelWidth, ref float maxItemWidth, ref int scaleItemHeight, ref int titleLineCount)
+    internal static void rbllu(ElvaRo.WPF.Charting.Views.LegendBoxBase legendBox, ElvaRo.WPF.Charting.Views.LegendBoxSurfaces scaleSettings, bool onlyIntensitySeries, ElvaRo.WPF.Charting.LegendBoxLayout layout, int spacing, global::ElvaRo.RenderingDefinitions.SharedFont titleFont, global::ElvaRo.RenderingDefinitions.SharedFont unitsFont, global::ElvaRo.RenderingDefinitions.SharedFont valueFont, int scaleBorder, object scaleItem, ElvaRo.WPF.Charting.ValueRangePalette palette, ElvaRo.WPF.Charting.Titles.BorderedFilledTitle title, string unitsText, ElvaRo.WPF.Charting.LightningChart.dkalr measureText, ref int titleWidth, ref int titleHeight, ref int unitsWidth, ref int unitsHeight, ref int minLabelWidth, ref int labelHeight, ref int firstLabelWidth, ref int lastLabelMaxWidth, ref int firstLabelHeight, ref int lastLabelWidth, ref float maxItemWidth, ref int scaleItemHeight, ref int titleLineCount)
     {
         int size = 0;
         string[] titleLines = title.m_strTitleText.Split('\n');
@@ -1563,7 +1563,7 @@ internal class taweo
     /// Places the title, scale and units of a colour-scale entry relative to the box's inner
     /// top-left corner. The border width is added to all three at the end.
     /// </summary>
-    internal static void rbllv(ElvaRo.WPF.Charting.Views.LegendBoxBase legendBox, ElvaRo.WPF.Charting.Views.LegendBoxSurfaces scaleSettings, int titleWidth, int titleHeight, int unitsWidth, int unitsHeight, int minLabelWidth, int labelHeight, int firstLabelWidth, int lastLabelMaxWidth, int firstLabelHeight, int lastLabelWidth, float maxItemWidth, int scaleItemHeight, bool hasLabels, tavxo unitsFont, int scaleBorder, ElvaRo.WPF.Charting.LightningChart.dkalr measureText, ref ElvaRo.WPF.Charting.PointInt titleLocation, ref ElvaRo.WPF.Charting.PointInt scaleLocation, ref ElvaRo.WPF.Charting.PointInt unitsLocation)
+    internal static void rbllv(ElvaRo.WPF.Charting.Views.LegendBoxBase legendBox, ElvaRo.WPF.Charting.Views.LegendBoxSurfaces scaleSettings, int titleWidth, int titleHeight, int unitsWidth, int unitsHeight, int minLabelWidth, int labelHeight, int firstLabelWidth, int lastLabelMaxWidth, int firstLabelHeight, int lastLabelWidth, float maxItemWidth, int scaleItemHeight, bool hasLabels, global::ElvaRo.RenderingDefinitions.SharedFont unitsFont, int scaleBorder, ElvaRo.WPF.Charting.LightningChart.dkalr measureText, ref ElvaRo.WPF.Charting.PointInt titleLocation, ref ElvaRo.WPF.Charting.PointInt scaleLocation, ref ElvaRo.WPF.Charting.PointInt unitsLocation)
     {
         ElvaRo.WPF.Charting.LegendBoxLayout layout = legendBox.m_layout;
         _ = labelHeight / 2;
@@ -1981,8 +1981,8 @@ internal class taweo
     internal static void rbllx(ElvaRo.WPF.Charting.Views.LegendBoxBase legendBox, ElvaRo.WPF.Charting.Views.LegendBoxSurfaces scaleSettings, bool onlyIntensitySeries, int spacing, ElvaRo.WPF.Charting.LightningChart.dkalr measureText, ref float maxItemWidth, object scaleItem, ElvaRo.WPF.Charting.ValueRangePalette palette, string unitsText, ref ElvaRo.RenderingDefinitions.RectangleRD titleSize)
     {
         int itemWidth = spacing;
-        tavxo valueFont = legendBox.rbljr;
-        tavxo unitsFont = legendBox.rbljs;
+        global::ElvaRo.RenderingDefinitions.SharedFont valueFont = legendBox.rbljr;
+        global::ElvaRo.RenderingDefinitions.SharedFont unitsFont = legendBox.rbljs;
         int scaleSize = 0;
         bool horizontal = legendBox.m_layout == ElvaRo.WPF.Charting.LegendBoxLayout.Horizontal || legendBox.m_layout == ElvaRo.WPF.Charting.LegendBoxLayout.HorizontalRowSpan;
         if (((object)scaleSettings) != null && scaleSettings.m_bVisible)
@@ -2119,7 +2119,7 @@ internal class taweo
     /// whether the palette shows any label. widestLabel is only ever raised, so callers can carry
     /// it across palettes.
     /// </summary>
-    internal static bool rblly(ElvaRo.WPF.Charting.LightningChart.dkalr measureText, object scaleItem, ElvaRo.WPF.Charting.ValueRangePalette palette, tavxo font, ref int minLabelWidth, ref int maxLabelWidth, ref int widestLabel)
+    internal static bool rblly(ElvaRo.WPF.Charting.LightningChart.dkalr measureText, object scaleItem, ElvaRo.WPF.Charting.ValueRangePalette palette, global::ElvaRo.RenderingDefinitions.SharedFont font, ref int minLabelWidth, ref int maxLabelWidth, ref int widestLabel)
     {
         bool hasLabels = rbllz(palette);
         if (hasLabels && ((object)palette) != null && 0 < palette.rblhg.Count)

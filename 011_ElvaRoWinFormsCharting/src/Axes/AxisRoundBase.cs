@@ -169,7 +169,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 		[NonSerialized]
 		private GridVisibilityOrder m_gridVisibilityOrder = s_gridVisibilityOrderDefault;
 		[NonSerialized]
-		internal tcwut m_labelsFont;
+		internal SharedFont m_labelsFont;
 	    internal Font m_labelsFontRef;
 
         #endregion
@@ -1263,14 +1263,14 @@ namespace ElvaRo.WinForms.Charting.Axes
 			float centerX = (float)(((m_ViewBase != null ? m_ViewBase.nvjmw : 0) - m_dAxisDiameter) / 2);
 			double circumference = 1;
 
-			tcwut labelsFont = m_labelsFont;
+			SharedFont labelsFont = m_labelsFont;
 			RectangleRD textRect = nvjeq.oapfv(tcxcn.ljpln(50063), labelsFont);
 			m_rectLabelMeasure = textRect;
 
 			if (m_tickMarkLocation == RoundGridTickmarkLocation.Inside)
 			{
 				m_iDrawRadiusOuterDragArea = (int)sizeR;
-				m_iDrawRadiusInnerDragArea = (int)(sizeR - m_iAxisThickness - thicknessInt - m_labelsFont.hhwhx);
+				m_iDrawRadiusInnerDragArea = (int)(sizeR - m_iAxisThickness - thicknessInt - m_labelsFont.Height);
 				circumference = m_iDrawRadiusInnerDragArea * 2f * Math.PI / textRect.Width;
 			}
 			else if (m_tickMarkLocation == RoundGridTickmarkLocation.Outside)
@@ -1280,7 +1280,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 					sizeR += m_iAxisThickness;
 				}
 				m_iDrawRadiusInnerDragArea = (int)sizeR;
-				m_iDrawRadiusOuterDragArea = (int)(sizeR + m_iAxisThickness + thicknessInt + m_labelsFont.hhwhx);
+				m_iDrawRadiusOuterDragArea = (int)(sizeR + m_iAxisThickness + thicknessInt + m_labelsFont.Height);
 				circumference = m_iDrawRadiusOuterDragArea * 2f * Math.PI / textRect.Width;
 			}
 
@@ -1416,7 +1416,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 
 			// Labels are centred half a font height plus the label gap beyond the tick end, on
 			// whichever side the ticks are drawn.
-			double dDiam3X = dDiam2X + (m_labelsFont.hhwhx / 2f + m_dLabelTickGap) * dInOutOffset;
+			double dDiam3X = dDiam2X + (m_labelsFont.Height / 2f + m_dLabelTickGap) * dInOutOffset;
 
 			double dDotlen = (sizeX * render.GridLengthFactor);
 

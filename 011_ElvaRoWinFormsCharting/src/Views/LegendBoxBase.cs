@@ -98,13 +98,13 @@ namespace ElvaRo.WinForms.Charting.Views
         [NonSerialized]
         internal bool nvjii = false;
         [NonSerialized]
-        internal global::tcwut nvjip;
+        internal SharedFont nvjip;
         internal System.Drawing.Font m_fontSeriesTitleRef;
         [NonSerialized]
-        internal global::tcwut nvjiq;
+        internal SharedFont nvjiq;
         internal System.Drawing.Font m_fontValueTextRef;
         [NonSerialized]
-        internal global::tcwut nvjir;
+        internal SharedFont nvjir;
         internal System.Drawing.Font m_fontUnitsTextRef;
         #endregion --- Internal Variables ---
 
@@ -532,7 +532,7 @@ namespace ElvaRo.WinForms.Charting.Views
         /// as is.
         /// </summary>
         internal void clpml(System.Drawing.Font font, ref System.Drawing.Font fontRef, ref
-        global::tcwut fontDefinition)
+        SharedFont fontDefinition)
         {
             if (fontRef != null && fontRef != font)
             {

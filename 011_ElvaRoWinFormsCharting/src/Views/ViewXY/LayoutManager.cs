@@ -37,16 +37,16 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
     public int CategoryIndent;
 
     [NonSerialized]
-    public tcwut CategoryFont;
+    public SharedFont CategoryFont;
 
     [NonSerialized]
-    public tcwut TitleFont;
+    public SharedFont TitleFont;
 
     [NonSerialized]
-    public tcwut SeriesTitleFont;
+    public SharedFont SeriesTitleFont;
 
     [NonSerialized]
-    public tcwut ValueFont;
+    public SharedFont ValueFont;
 
     public PointInt Offset;
 
@@ -91,14 +91,14 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
       Margin = legendBox.m_iBorderWidth + 5;
     }
 
-    internal static int GetFontHeight(tcwut font, LightningChart.kerwn measurer)
+    internal static int GetFontHeight(SharedFont font, LightningChart.kerwn measurer)
     {
       // Measures the fixed sample "M_g" so the height covers both capitals and descenders,
       // whatever the actual text.
       return (int)measurer.Invoke("M_g", font).Height;
     }
 
-    internal static int GetTextHeight(tcwut font, LightningChart.kerwn measurer, string text)
+    internal static int GetTextHeight(SharedFont font, LightningChart.kerwn measurer, string text)
     {
       // Null or empty text is measured with the sample "Qx", so an empty label still gets a
       // non-zero height.

@@ -1,4 +1,6 @@
 // Joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/Fill.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+// Fill: joined from 016_ElvaRo/src/WPF/BindableCharting/Fill.cs (the 016_ElvaRo flavour's copy); 015 and 023 hold none.
+// Joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/Fill.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
 // Fill: joined from 008_ElvaRo/src/ElvaRo/WinForms/Charting/Fill.cs (the 008_ElvaRo flavour's copy); 015 and 023 hold none.
 using System;
 using System.Drawing;
@@ -153,7 +155,7 @@ namespace ElvaRo.WPF.BindableCharting
             this.m_bitmapFill = value;
 			if (this.m_bitmapFill != null) 
 			{
-				this.m_bitmapFill.SetSubNodeOwners(this);	
+				this.m_bitmapFill.InvokeChangedNodeEvent(this);	
 			}
 			else 
 			{
@@ -179,9 +181,9 @@ namespace ElvaRo.WPF.BindableCharting
 		
 
 		#region InternalIndexed
-		internal override bool SetSubNodeOwners(IChartNodeInt owner)
+		internal override bool SetNewParent(IChartNodeInt owner)
 		{
-			bool returnValue = base.SetSubNodeOwners(owner);
+			bool returnValue = base.SetNewParent(owner);
 			// Restores a missing bitmap fill, so later code can rely on it not being null.
 			if (null == m_bitmapFill) 
 			{
@@ -189,7 +191,7 @@ namespace ElvaRo.WPF.BindableCharting
 			} 
 			else 
 			{
-				returnValue |= m_bitmapFill.SetSubNodeOwners(this);
+				returnValue |= m_bitmapFill.InvokeChangedNodeEvent(this);
 			}
 			return returnValue;
 		}

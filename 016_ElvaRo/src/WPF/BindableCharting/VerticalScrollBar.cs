@@ -84,7 +84,7 @@ namespace ElvaRo.WPF.BindableCharting {
 			get { return m_alignment; }
 			set { m_alignment = value;
 				// Alignment uses change flag 512 rather than 0, unlike the other setters here.
-				ChildPropertyChanged(this, this, 512, "");}
+				OnPropertyChanged(this, this, 512, "");}
 		}
 		#endregion
 	}

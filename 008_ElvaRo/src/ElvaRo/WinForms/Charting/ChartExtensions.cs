@@ -937,19 +937,19 @@ namespace ElvaRo.WinForms.Charting
             return new Vector2(point.X, point.Y);
             }
 
-        internal static gtato CloneFont(this gtato font)
+        internal static SharedFont CloneFont(this SharedFont font)
             {
             // Constructor arguments carry five properties; the two flags set afterwards are copied
             // separately, so a new property must be added in one of these two places to survive a
             // clone.
-            return new gtato(font.Family, font.Size, font.Style, font.hhwhu, font.hhwhx)
+            return new SharedFont(font.Family, font.Size, font.Style, font.Weight, font.Height)
                 {
-                hhwhw = font.hhwhw,
-                hhwhv = font.hhwhv
+                Strikeout = font.Strikeout,
+                Underline = font.Underline
                 };
             }
 
-        internal static bool FontEquals(this gtato font, gtato other)
+        internal static bool FontEquals(this SharedFont font, SharedFont other)
             {
             // Two null fonts are equal, and a null font never equals a non-null one. Only after
             // these checks are both fonts dereferenced.
@@ -960,12 +960,12 @@ namespace ElvaRo.WinForms.Charting
             // The family name is compared with ordinal, case-sensitive string equality.
             return
                 string.Equals(font.Family, other.Family) &&
-                font.hhwhx == other.hhwhx &&
+                font.Height == other.Height &&
                 font.Size == other.Size &&
-                font.hhwhw == other.hhwhw &&
+                font.Strikeout == other.Strikeout &&
                 other.Style == font.Style &&
-                font.hhwhv == other.hhwhv &&
-                font.hhwhu == other.hhwhu;
+                font.Underline == other.Underline &&
+                font.Weight == other.Weight;
             }
 
         internal static PointIntXY FloatXYToIntXY(this PointFloatXY point)
@@ -1427,35 +1427,35 @@ namespace ElvaRo.WinForms.Charting
             return BitmapDataWinForms.ujcmr(image);
             }
 
-        internal static gtato ToFontInfo(this System.Drawing.Font font)
+        internal static SharedFont ToFontInfo(this System.Drawing.Font font)
             {
             if(font == null) { return null; }
             // A null font passes through as null. Italic and bold are reduced to two states each,
             // and font.Height (in pixels) is passed as the last argument.
-            return new gtato(font.FontFamily.Name, font.Size, font.Italic ? gtatp.cvccs : gtatp.cvccr, font.Bold ? gtatq.ioqlj : gtatq.ioqli, font.Height);
+            return new SharedFont(font.FontFamily.Name, font.Size, font.Italic ? SharedFontStyle.Oblique : SharedFontStyle.Normal, font.Bold ? SharedFontWeight.Bold : SharedFontWeight.Normal, font.Height);
             }
 
-        internal static System.Drawing.FontStyle ToFontStyle(this gtato font)
+        internal static System.Drawing.FontStyle ToFontStyle(this SharedFont font)
             {
             System.Drawing.FontStyle style;
             // Both cvcct and cvccs map to Italic. Unlisted values fall back to Regular.
             switch(font.Style)
                 {
-                case gtatp.cvcct: style = System.Drawing.FontStyle.Italic; break;
-                case gtatp.cvccr: style = System.Drawing.FontStyle.Regular; break;
-                case gtatp.cvccs: style = System.Drawing.FontStyle.Italic; break;
+                case SharedFontStyle.Italic: style = System.Drawing.FontStyle.Italic; break;
+                case SharedFontStyle.Normal: style = System.Drawing.FontStyle.Regular; break;
+                case SharedFontStyle.Oblique: style = System.Drawing.FontStyle.Italic; break;
                 default: style = System.Drawing.FontStyle.Regular; break;
                 }
             // Strikeout and underline are added on top of the slant style, so they combine with
             // it.
-            if(font.hhwhw) { style |= System.Drawing.FontStyle.Strikeout; }
-            if(font.hhwhv) { style |= System.Drawing.FontStyle.Underline; }
-            if(font.hhwhu == gtatq.ioqlj || font.hhwhu == gtatq.ioqlh || font.hhwhu == gtatq.ioqlh) { style |= System.Drawing.FontStyle.Bold; }
+            if(font.Strikeout) { style |= System.Drawing.FontStyle.Strikeout; }
+            if(font.Underline) { style |= System.Drawing.FontStyle.Underline; }
+            if(font.Weight == SharedFontWeight.Bold || font.Weight == SharedFontWeight.ioqlh || font.Weight == SharedFontWeight.ioqlh) { style |= System.Drawing.FontStyle.Bold; }
 
             return style;
             }
 
-        internal static System.Drawing.Font ToFont(this gtato font, IChartNodeInt owner = null)
+        internal static System.Drawing.Font ToFont(this SharedFont font, IChartNodeInt owner = null)
             {
             if(font == null) { return null; }
 
@@ -1464,7 +1464,7 @@ namespace ElvaRo.WinForms.Charting
             return new System.Drawing.Font(font.Family, font.Size, font.ToFontStyle(), System.Drawing.GraphicsUnit.Point);
             }
 
-        internal static System.Drawing.Font ToScaledFont(this gtato font, float scale = 1f)
+        internal static System.Drawing.Font ToScaledFont(this SharedFont font, float scale = 1f)
             {
             if(font == null) { return null; }
 

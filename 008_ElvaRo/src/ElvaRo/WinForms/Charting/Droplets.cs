@@ -746,7 +746,7 @@ internal class LegendBoxLayout
 	/// <summary>
 	/// The int cast truncates a fractional measured height, so 14.8 becomes 14.
 	/// </summary>
-	internal static int MeasureTextHeight(gtato font, ElvaRo.WinForms.Charting.LightningChart.dgjsu measureText)
+	internal static int MeasureTextHeight(SharedFont font, ElvaRo.WinForms.Charting.LightningChart.dgjsu measureText)
 	{
 		return (int)measureText(gtbbp.ljpln(31776), font).Height;
 	}

@@ -45,7 +45,7 @@ namespace ElvaRo.WinForms.Charting
             float fltLocX = ptiInnerSurfaceOffset.X;
             float fltLocY = ptiInnerSurfaceOffset.Y;
             ColorRD clrLegendFrame = legendBox.natmk;
-            gtato flLegendTextLabelFont = legendBox.natns;
+            SharedFont flLegendTextLabelFont = legendBox.natns;
             SizeDoubleXY szGrid = csurf.m_sizeGrid;
 
             float fltLocalX = (float)x + fltLocX;
@@ -491,7 +491,7 @@ namespace ElvaRo.WinForms.Charting
 
         }
 
-        void CalculateItemLayout(ElvaRo.WinForms.Charting.Views.LegendBoxBase legendBox, gtato font, int left, int top, int spacing, int offsetX, int offsetY, int column, int row, int columnWidth, int rowHeight, int toneHeight, bool alignToTone, string text, out int textX, out int textY, out int checkboxX, out int checkboxY, out int iconX, out int iconY, out int cellX, out int cellY)
+        void CalculateItemLayout(ElvaRo.WinForms.Charting.Views.LegendBoxBase legendBox, SharedFont font, int left, int top, int spacing, int offsetX, int offsetY, int column, int row, int columnWidth, int rowHeight, int toneHeight, bool alignToTone, string text, out int textX, out int textY, out int checkboxX, out int checkboxY, out int iconX, out int iconY, out int cellX, out int cellY)
         {
             // The scroll offsets shift the whole grid, so every position below is in visible
             // coordinates.
@@ -635,7 +635,7 @@ namespace ElvaRo.WinForms.Charting
             if (string.IsNullOrEmpty(text))
                 return;
 
-            gtato gflTextFont = legendBox.natmm;
+            SharedFont gflTextFont = legendBox.natmm;
             ColorRD clrText = legendBox.natnl;
             int cBoxSize = legendBox.natnj;
 
@@ -762,7 +762,7 @@ namespace ElvaRo.WinForms.Charting
             if (!string.IsNullOrEmpty(item.UnitsText))
             {
                 PointInt ptiInnerSurfaceOffset = legendBox.natnk.cyjlo;
-                gtato inkTextFont = legendBox.natnt;
+                SharedFont inkTextFont = legendBox.natnt;
                 ElvaRo.WinForms.Charting.Views.LegendBoxSurfaces csurf = legendBox.xycih();
 
                 // Unit lines are laid out bottom-up: the last line sits at the offset, and each

@@ -208,7 +208,7 @@ namespace ElvaRo.WinForms.Charting {
                         bool labelFlag;
                         string strBeyondMaxValues = yAxis.nnmez(yAxis.m_dMaximum, timeFormat, yAxis.m_strLabelsNumberFormat, out labelFlag);
                         string strBehindMinValues = yAxis.nnmez(yAxis.m_dMinimum, timeFormat, yAxis.m_strLabelsNumberFormat, out labelFlag);
-                        global::gtato labelFont = yAxis.nauzl;
+                        SharedFont labelFont = yAxis.nauzl;
                         if (yAxis.m_bReversed) {
                             labelsTop = Math.Max(labelsTop, ElvaRo.WinForms.Charting.Axes.AxisBase.nnmff(strBehindMinValues, labelFont, yAxis.m_dLabelsAngle, lmtgt).Height);
                             labelsBottom = Math.Max(labelsBottom, ElvaRo.WinForms.Charting.Axes.AxisBase.nnmff(strBeyondMaxValues, labelFont, yAxis.m_dLabelsAngle, lmtgt).Height);

@@ -51,7 +51,7 @@ namespace ElvaRo.WinForms.Charting
                     this.lmtdw = this.ibivx(view, this.lmtgt, false);
                 }
                 List<BatchTextDrawItem> list = new List<BatchTextDrawItem>();
-                gtato     font = this.m_title.natjb;
+                SharedFont     font = this.m_title.natjb;
                 // The measured title size is cached in natzp and only measured when it is still
                 // empty.
                 if (m_title.natzp == RectangleRD.Empty)
@@ -238,7 +238,7 @@ namespace ElvaRo.WinForms.Charting
                         }
                     }
                     RectangleRD rectangleRD6 = default(RectangleRD);
-                    gtato font = label.m_textStyle.natjb;
+                    SharedFont font = label.m_textStyle.natjb;
                     // The text origin adds the text-style offset. A drop shadow also adds its own
                     // offset on top of that.
                     if (label.m_textStyle.m_shadow.m_style == TextShadowStyle.DropShadow)
@@ -384,7 +384,7 @@ namespace ElvaRo.WinForms.Charting
                 num3 = (float) viewPolar.m_iMarginRight;
             }
             float y = 0f;
-            gtato font = m_title.natjb;
+            SharedFont font = m_title.natjb;
             // A zero height counts as not measured, so the title is measured again.
             if (m_title.natzp == RectangleRD.Empty || m_title.natzp.Height == 0f)
             {

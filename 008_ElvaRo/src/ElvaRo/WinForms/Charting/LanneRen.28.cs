@@ -169,7 +169,7 @@ namespace ElvaRo.WinForms.Charting
 			this.m_rd.SetClipRect(oldClip);
 		}
 
-		private int GetXLabelsStep(AxisX axis, double rangeStart, double rangeEnd, string valueFormat, string formatString, double[] values, int valueCount, gtato font, dgjsu measureText, ref int maxLabelLength, ref int maxLabelWidth)
+		private int GetXLabelsStep(AxisX axis, double rangeStart, double rangeEnd, string valueFormat, string formatString, double[] values, int valueCount, SharedFont font, dgjsu measureText, ref int maxLabelLength, ref int maxLabelWidth)
 		{
 			int step = 1;
 			// End-point labels seed the maxima. When they are hidden or empty, the caller's

@@ -533,7 +533,7 @@ namespace ElvaRo.WinForms.Charting
 							if (null != serie.m_aValues[ivalues_iter].Text && 0 < serie.m_aValues[ivalues_iter].Text.Length)
 							{
 
-								gtato MeasureFont = serie.m_labelStyle.natjb;
+								SharedFont MeasureFont = serie.m_labelStyle.natjb;
 								// The measured label size is cached on the value and measured
 								// again only when the cache is empty or the font key has changed.
 								if (serie.m_aValues[ivalues_iter].uuoqx == RectangleRD.Empty

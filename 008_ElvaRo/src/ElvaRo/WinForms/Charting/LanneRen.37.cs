@@ -814,7 +814,7 @@ namespace ElvaRo.WinForms.Charting
 
 				labels.Add(labelRender);
 
-				var measureFont = new gtato(marker.m_label.natjb, marker.m_label.natjb.Size * 0.9f);
+				var measureFont = new SharedFont(marker.m_label.natjb, marker.m_label.natjb.Size * 0.9f);
 				marker.m_label.natzp = this.lmtgt(marker.m_label.m_strTitleText, measureFont);
 
 				var labelCenter = ibimb(labelRender, this.lmtgt);

@@ -561,7 +561,7 @@ namespace ElvaRo.WinForms.Charting
                         List<BatchTextDrawItem> textItems = new List<BatchTextDrawItem>();
                         // The label font is natjb with hhwhs scaled by 0.9. For example, 10
                         // becomes 9.
-                        gtato labelFont = new gtato(series.m_labelStyle.natjb, series.m_labelStyle.natjb.Size * 0.9f);
+                        SharedFont labelFont = new SharedFont(series.m_labelStyle.natjb, series.m_labelStyle.natjb.Size * 0.9f);
                         // natzp is replaced by the measured text size for the bounds computation.
                         // It is put back after the label is queued or drawn.
                         RectangleRD savedBoundingRect = series.m_labelStyle.natzp;

@@ -275,9 +275,9 @@ namespace ElvaRo.WinForms.Charting
 				return false;
 			}
 
-			gtato font = legendBox.natnr;
+			SharedFont font = legendBox.natnr;
 			float fontHeight = measureText.Invoke(gtatr.leyis, font).Height;
-			gtato categoryFont = legendBox.natmm;
+			SharedFont categoryFont = legendBox.natmm;
 			// The row height starts from the text height of the item font. It then grows to fit
 			// the category font, the checkbox and the icon, so every row in the grid has the same
 			// height.
@@ -355,8 +355,8 @@ namespace ElvaRo.WinForms.Charting
 				float lastLabelWidth = 0f;
 				float titleHeight = 0f;
 				float unitsHeight = 0f;
-				gtato unitsFont = legendBox.natnt;
-				gtato labelFont = legendBox.natns;
+				SharedFont unitsFont = legendBox.natnt;
+				SharedFont labelFont = legendBox.natns;
 				// The border is counted twice, once for each side of the scale bar. Negative
 				// values are clamped to 0.
 				int borderSize = Math.Max(0, surfaces.ledml(dpiFactor) * 2);
@@ -531,7 +531,7 @@ namespace ElvaRo.WinForms.Charting
 		/// Horizontal layouts put all items in a single row unless RowSpan wraps them. Vertical
 		/// layouts use one column unless ColumnSpan splits them.
 		/// </summary>
-		private void CalculateColumnsAndRows(LegendBoxBase legendBox, ViewBase view, int maxWidth, int maxHeight, List<gtayq> groups, LightningChart.dgjsu measureText, float itemWidth, gtato font, gtato categoryFont, float rowHeight, int viewIndex, int gap, ref int columns, ref int rows, ref float columnWidth)
+		private void CalculateColumnsAndRows(LegendBoxBase legendBox, ViewBase view, int maxWidth, int maxHeight, List<gtayq> groups, LightningChart.dgjsu measureText, float itemWidth, SharedFont font, SharedFont categoryFont, float rowHeight, int viewIndex, int gap, ref int columns, ref int rows, ref float columnWidth)
 		{
 			int itemCount = 0;
 			float totalHeight = 0f;
@@ -608,7 +608,7 @@ namespace ElvaRo.WinForms.Charting
 		/// units, labels, item width and height. Those values combine across all scale items, so
 		/// the order of the calls does not change the result.
 		/// </summary>
-		private void MeasureScaleItem(LegendBoxBase legendBox, int gap, gtato titleFont, gtato unitsFont, gtato labelFont, int borderSize, ILegendBoxItem item, LightningChart.dgjsu measureText, ref float titleWidth, ref float titleHeight, ref float unitsWidth, ref float unitsHeight, ref float firstLabelWidth, ref float labelHeight, ref float lastLabelWidth, ref float itemWidth, ref float itemHeight)
+		private void MeasureScaleItem(LegendBoxBase legendBox, int gap, SharedFont titleFont, SharedFont unitsFont, SharedFont labelFont, int borderSize, ILegendBoxItem item, LightningChart.dgjsu measureText, ref float titleWidth, ref float titleHeight, ref float unitsWidth, ref float unitsHeight, ref float firstLabelWidth, ref float labelHeight, ref float lastLabelWidth, ref float itemWidth, ref float itemHeight)
 		{
 			LegendBoxSurfaces surfaces = legendBox.xycih();
 			BorderedFilledTitle title = item.Title;
@@ -1101,8 +1101,8 @@ namespace ElvaRo.WinForms.Charting
 		{
 			LegendBoxSurfaces surfaces = legendBox.xycih();
 			ValueRangePalette palette = item.Palette;
-			gtato labelFont = legendBox.natns;
-			gtato unitsFont = legendBox.natnt;
+			SharedFont labelFont = legendBox.natns;
+			SharedFont unitsFont = legendBox.natnt;
 			float dpiFactor = legendBox.bmtbz() ? DpiHelper.DpiXFactor : 1f;
 			bool horizontal = legendBox.m_layout == LegendBoxLayout.Horizontal || legendBox.m_layout == LegendBoxLayout.HorizontalRowSpan;
 			int border = Math.Max(0, surfaces.ledml(dpiFactor));
@@ -1197,7 +1197,7 @@ namespace ElvaRo.WinForms.Charting
 		/// labels overhang the bar, and every shown label feeds the maximum width. The last step is
 		/// measured apart from the loop and does not count toward maxLabelHeight.
 		/// </summary>
-		private bool MeasurePaletteLabels(LightningChart.dgjsu measureText, ILegendBoxItem item, ValueRangePalette palette, gtato labelFont, ref float firstLabelWidth, ref float lastLabelWidth, ref float maxLabelWidth, ref float maxLabelHeight)
+		private bool MeasurePaletteLabels(LightningChart.dgjsu measureText, ILegendBoxItem item, ValueRangePalette palette, SharedFont labelFont, ref float firstLabelWidth, ref float lastLabelWidth, ref float maxLabelWidth, ref float maxLabelHeight)
 		{
 			bool hasLabels = HasPaletteLabels(palette);
 			if (hasLabels && palette != null && 0 < palette.natme.Count)

@@ -616,7 +616,7 @@ namespace ElvaRo.WinForms.Charting
 
                 for ( int rawlineIndex = 0; rawlineIndex < countRawLineMapPoints; rawlineIndex++ )
                 {
-                    gtato textStyle;
+                    SharedFont textStyle;
                     ColorRD textColor;
                     MapItemTitle formatting;
                     bool titleVisible;

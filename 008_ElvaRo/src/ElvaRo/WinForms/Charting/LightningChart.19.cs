@@ -717,7 +717,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 		}
 
-		private void TruncateTextToFit(ref string text, global::gtato font, LightningChart.dgjsu measureText, ref ElvaRo.RenderingDefinitions.RectangleRD area, int margin)
+		private void TruncateTextToFit(ref string text, SharedFont font, LightningChart.dgjsu measureText, ref ElvaRo.RenderingDefinitions.RectangleRD area, int margin)
 		{
 			if (text != null)
 			{

@@ -338,7 +338,7 @@ namespace ElvaRo.WinForms.Charting
 								}
 							}
 						}
-						gtato font = axis.m_miniScale.m_labelY.natjb;
+						SharedFont font = axis.m_miniScale.m_labelY.natjb;
 						BatchTextDrawItem item = new BatchTextDrawItem(axis.m_miniScale.m_labelY, null, text, new ElvaRo.RenderingDefinitions.PointFloat((float)labelX, labelY), font, axis.m_miniScale.m_labelY.natja, (gtart)horizontalAlignment, (gtart)verticalAlignment, axis.m_miniScale.m_labelY.m_dAngle, ref axis.m_miniScale.m_labelY.natzp, false);
 						textItems.AddRange((IEnumerable<BatchTextDrawItem>)axis.m_miniScale.m_labelY.m_shadow.pchmz(item));
 						textItems.Add(item);
@@ -422,7 +422,7 @@ namespace ElvaRo.WinForms.Charting
 								}
 							}
 						}
-						gtato font = axis.m_miniScale.m_labelX.natjb;
+						SharedFont font = axis.m_miniScale.m_labelX.natjb;
 						BatchTextDrawItem item = new BatchTextDrawItem(axis.m_miniScale.m_labelX, null, text, new ElvaRo.RenderingDefinitions.PointFloat((float)labelX, labelY), font, axis.m_miniScale.m_labelX.natja, (gtart)horizontalAlignment, (gtart)verticalAlignment, axis.m_miniScale.m_labelX.m_dAngle, ref axis.m_miniScale.m_labelX.natzp, false);
 						textItems.AddRange((IEnumerable<BatchTextDrawItem>)axis.m_miniScale.m_labelX.m_shadow.pchmz(item));
 						textItems.Add(item);

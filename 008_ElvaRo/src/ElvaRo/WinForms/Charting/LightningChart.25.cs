@@ -86,7 +86,7 @@ namespace ElvaRo.WinForms.Charting
         /// <summary>
         /// Returns the bounds of the given text when drawn with the given format.
         /// </summary>
-        internal delegate RectangleRD dgjsu(string text, gtato textFormat);
+        internal delegate RectangleRD dgjsu(string text, SharedFont textFormat);
 
         /// <summary>
         /// bmjhe and bmjhb share the value 0, so they compare equal and a value of 0 may print as
@@ -292,7 +292,7 @@ namespace ElvaRo.WinForms.Charting
             public string fgvrb;
             public PointFloat fgvrc;
             public int fgvrd;
-            public gtato fgvre;
+            public SharedFont fgvre;
             public RectangleRD fgvrf;
             public int fgvrg;
 
@@ -342,7 +342,7 @@ namespace ElvaRo.WinForms.Charting
                         {
                             alignment = (gtart) this.fgvra.m_majorTickStyle.m_enumAlignment;
                         }
-                        gtato textFormat = this.fgvre;
+                        SharedFont textFormat = this.fgvre;
                         // fgvrc is reused for every label, so both coordinates are set fresh each
                         // time.
                         this.fgvrc.X = (float) this.fgvrd;
@@ -390,7 +390,7 @@ namespace ElvaRo.WinForms.Charting
             public int txyvw;
             public int txyvx;
             public PointFloat txyvy;
-            public gtato txyvz;
+            public SharedFont txyvz;
             public ColorRD txywa;
             public RectangleRD txywb;
 

@@ -1354,7 +1354,7 @@ namespace ElvaRo.WinForms.Charting
 
                 bool lbScaleTypeLogarithmic = axis.m_scaleType == ScaleType.Logarithmic;
 
-                global::gtato lfntLabelsFont = axis.nauzl;
+                SharedFont lfntLabelsFont = axis.nauzl;
 
                 int[] lintDivPositionsColors = null;
 

@@ -74,7 +74,7 @@ namespace ElvaRo.WinForms.Charting
         /// </summary>
         private void ibiqs(LegendBoxBase legendBox, ILegendBoxItem item, string text, ColorRD color, int itemIndex, int checkBoxX, int checkBoxY, int iconX, int iconY, int textX, int textY, ref List<BatchTextDrawItem> texts, bool export = false)
         {
-            gtato font = legendBox.natnr;
+            SharedFont font = legendBox.natnr;
             int iconWidth = legendBox.natms;
             // The icon is one unit shorter than the stored icon height.
             int iconHeight = legendBox.natmt - 1;
@@ -236,7 +236,7 @@ namespace ElvaRo.WinForms.Charting
             LegendBoxSurfaces surfaces = legendBox.xycih();
             PointInt offset = legendBox.natnk.cyjln;
             ColorRD textColor = legendBox.natmk;
-            gtato labelFont = gtawl.cwnbx(legendBox.natns);
+            SharedFont labelFont = gtawl.cwnbx(legendBox.natns);
             SizeDoubleXY gridSize = surfaces.m_sizeGrid;
             float dpiFactor = legendBox.bmtbz() ? DpiHelper.DpiXFactor : 1.0f;
             // The contour width is rounded to a whole number. For example, 1.4 becomes 1 and 1.5

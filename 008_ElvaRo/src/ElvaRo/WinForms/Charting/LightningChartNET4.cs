@@ -129,7 +129,7 @@ namespace ElvaRo.WinForms.Charting {
             return null;
         }
         private void ibiyj(AnnotationBase annotation, PointFloat location, PointFloat anchor) {
-            gtato textFormat = annotation.m_textStyle.natjb;
+            SharedFont textFormat = annotation.m_textStyle.natjb;
 
             PointFloat origin = new PointFloat((int)location.X, (int)location.Y);
             // This null check sits after annotation has already been dereferenced above, so a null
@@ -463,7 +463,7 @@ namespace ElvaRo.WinForms.Charting {
             titleX += m_title.m_offset.m_iX;
             titleY += m_title.m_offset.m_iY;
             PointFloat point = new PointFloat(titleX, titleY);
-            gtato textStyle = m_title.natjb;
+            SharedFont textStyle = m_title.natjb;
             // The text size is measured only once, then cached; an empty rect means it still has
             // to be measured.
             if (m_title.natzp == RectangleRD.Empty) {

@@ -1732,10 +1732,10 @@ namespace ElvaRo.WinForms.Charting
 			}
 		}
 
-		internal void dyckw(string text, PointFloatRD position, PointFloatRD dxsxy, gtart horizontalAlignment, gtart verticalAlignment, gtato font, ColorRD color, double angle, ref RectangleRD bounds)
+		internal void dyckw(string text, PointFloatRD position, PointFloatRD dxsxy, gtart horizontalAlignment, gtart verticalAlignment, SharedFont font, ColorRD color, double angle, ref RectangleRD bounds)
 		{
 			Brush brush = new SolidBrush(gtawl.cwndr(color));
-			gtato fontCopy = gtawl.cwnbx(font);
+			SharedFont fontCopy = gtawl.cwnbx(font);
 			RectangleRD textBounds = bounds;
 			if (textBounds.IsEmpty)
 			{
@@ -1895,7 +1895,7 @@ namespace ElvaRo.WinForms.Charting
 			brush.Dispose();
 		}
 
-		internal void dyckx(string text, PointFloatRD position, PointFloatRD anchor, gtato font, ColorRD color, double angle, ref RectangleRD bounds)
+		internal void dyckx(string text, PointFloatRD position, PointFloatRD anchor, SharedFont font, ColorRD color, double angle, ref RectangleRD bounds)
 		{
 			RectangleRD textBounds = this.dyclq(text, font);
 			float x = position.X;
@@ -1904,7 +1904,7 @@ namespace ElvaRo.WinForms.Charting
 			float height = textBounds.Height;
 			PointF location = new PointF((float)MathRoutines.RoundToInt(-anchor.X * width), (float)MathRoutines.RoundToInt(-anchor.Y * height));
 			Brush brush = new SolidBrush(gtawl.cwndr(color));
-			gtato fontCopy = gtawl.cwnbx(font);
+			SharedFont fontCopy = gtawl.cwnbx(font);
 			if (this.m_target == gtawv.amoyb)
 			{
 				Matrix transform = this.hjsza.Transform;
@@ -3327,7 +3327,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 		}
 
-		internal RectangleRD dyclp(string text, gtato font, out bool measured)
+		internal RectangleRD dyclp(string text, SharedFont font, out bool measured)
 		{
 			// An external measurer is used unless its type name contains the given marker; its
 			// result is divided by the DPI factor and trimmed by 4 pixels of height.
@@ -3343,7 +3343,7 @@ namespace ElvaRo.WinForms.Charting
 			return RectangleRD.Empty;
 		}
 
-		internal RectangleRD dyclq(string text, gtato font)
+		internal RectangleRD dyclq(string text, SharedFont font)
 		{
 			RectangleRD bounds = default(RectangleRD);
 			if (text == null || text.Length <= 0)
@@ -4530,7 +4530,7 @@ namespace ElvaRo.WinForms.Charting
 			segments.m_aDD[seriesIndex] = line;
 		}
 
-		internal void dycmk(gtato font)
+		internal void dycmk(SharedFont font)
 		{
 			if (font != null)
 			{

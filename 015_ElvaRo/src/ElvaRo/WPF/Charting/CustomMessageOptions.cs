@@ -18,7 +18,7 @@ namespace ElvaRo.WPF.Charting
 		/// Neither non-serialized field is restored on deserialization, and field initializers
 		/// don't run then, so m_defaultFontKind is not rbitq afterwards.
 		/// </summary>
-		[NonSerialized] internal global::tavxo m_fontData;
+		[NonSerialized] internal global::ElvaRo.RenderingDefinitions.SharedFont m_fontData;
 		internal const double DefaultSize = 10;
 		[NonSerialized] internal global::tawcm m_defaultFontKind = global::tawcm.rbitq;
 		internal bool _SetChartMessageAsCustomMessage;

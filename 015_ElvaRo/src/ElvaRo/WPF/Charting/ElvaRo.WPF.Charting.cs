@@ -55,7 +55,7 @@ namespace ElvaRo.WPF.Charting
 				}
 				// Item texts are gathered here and drawn in one batch after all items, so they can
 				// share a single clip rectangle.
-				List<tavxd> texts = new List<tavxd>();
+				List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> texts = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 				PointInt position = default(PointInt);
 				// Horizontal layouts fill each pass of the outer loop (over rbkws) across rbkwu
 				// slots. When the slices run out, the inner loop breaks and every later outer pass
@@ -148,7 +148,7 @@ namespace ElvaRo.WPF.Charting
 		/// and text rectangles on slice.rbmdn, or Empty when they are clipped away, so no stale
 		/// rectangle from an earlier frame stays behind.
 		/// </summary>
-		private void RenderPieSliceLegendItem(global::ElvaRo.WPF.Charting.Views.ViewPie3D.PieSlice slice, int iconX, int iconY, int iconWidth, int iconHeight, int checkBoxX, int checkBoxY, int checkBoxSize, tavxo font, int textX, int textY, global::ElvaRo.RenderingDefinitions.ColorRD color, ref List<tavxd> texts)
+		private void RenderPieSliceLegendItem(global::ElvaRo.WPF.Charting.Views.ViewPie3D.PieSlice slice, int iconX, int iconY, int iconWidth, int iconHeight, int checkBoxX, int checkBoxY, int checkBoxSize, global::ElvaRo.RenderingDefinitions.SharedFont font, int textX, int textY, global::ElvaRo.RenderingDefinitions.ColorRD color, ref List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> texts)
 		{
 			if (m_viewPie3D.m_legendBox3DPie.m_bShowCheckboxes)
 			{
@@ -203,7 +203,7 @@ namespace ElvaRo.WPF.Charting
 				{
 					rbjzb(ref text, font, rbjbe, ref textRect, textX);
 				}
-				texts.Add(new tavxd(slice.m_title, slice.m_title, text, new global::ElvaRo.RenderingDefinitions.PointFloat(textX, textY + textSize.Y / 2f), font, color, tavvt.rbgfo, tavvt.rbgsk, 0.0, ref textBounds));
+				texts.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(slice.m_title, slice.m_title, text, new global::ElvaRo.RenderingDefinitions.PointFloat(textX, textY + textSize.Y / 2f), font, color, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, 0.0, ref textBounds));
 				slice.rbmdn.rblml = textRect;
 				// The text is anchored at its vertical centre, so the stored rectangle moves up by
 				// half its height. For example, textY 40 and height 16 give top 32.
@@ -351,16 +351,16 @@ namespace ElvaRo.WPF.Charting
 				}
 				if (axisPolar.rblgw != null)
 				{
-					tawbn[] shapes = axisPolar.rblgw;
-					foreach (tawbn shape in shapes)
+					global::ElvaRo.RenderingEngine.DrawData[] shapes = axisPolar.rblgw;
+					foreach (global::ElvaRo.RenderingEngine.DrawData shape in shapes)
 					{
 						m_rd.rbhme(shape);
 					}
 				}
 				if (axisPolar.rblgv != null)
 				{
-					tawbn[] shapes = axisPolar.rblgv;
-					foreach (tawbn shape in shapes)
+					global::ElvaRo.RenderingEngine.DrawData[] shapes = axisPolar.rblgv;
+					foreach (global::ElvaRo.RenderingEngine.DrawData shape in shapes)
 					{
 						m_rd.rbhme(shape);
 					}
@@ -401,7 +401,7 @@ namespace ElvaRo.WPF.Charting
 				{
 					axis.SetNewParent(view);
 				}
-				List<tavxd> texts = new List<tavxd>();
+				List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> texts = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 				double dAmplitudeAxisRenderedAngleRad = axis.m_dAmplitudeAxisRenderedAngleRad;
 				double dAngularAxisRenderedAngleRad = axis.m_dAngularAxisRenderedAngleRad;
 				if (axis.m_title != null && axis.m_title.m_bVisible)
@@ -412,7 +412,7 @@ namespace ElvaRo.WPF.Charting
 					{
 						axis.m_title.rbgwz = rbjbe(axis.m_title.m_strTitleText, axis.m_title.rbgjr);
 					}
-					tavxd titleText = rbjsv(view, axis, axis.m_title, center, axis.rbqfe, dAmplitudeAxisRenderedAngleRad, axis.m_innerCircleRadiusPercentage, ref texts);
+					global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleText = rbjsv(view, axis, axis.m_title, center, axis.rbqfe, dAmplitudeAxisRenderedAngleRad, axis.m_innerCircleRadiusPercentage, ref texts);
 					view.rbmed.AddRange(texts);
 					global::ElvaRo.RenderingDefinitions.PointFloat titleCenter = rbjol(titleText, rbjbe);
 					// The box is centred on the text's anchor point. rbnbe keeps it with each edge
@@ -437,7 +437,7 @@ namespace ElvaRo.WPF.Charting
 					}
 					// The units are placed with the angular axis angle, while the title uses the
 					// amplitude axis angle.
-					tavxd unitsText = rbjsv(view, axis, axis.m_units, center, axis.rbqfe, dAngularAxisRenderedAngleRad, axis.m_innerCircleRadiusPercentage, ref texts);
+					global::ElvaRo.RenderingDefinitions.BatchTextDrawItem unitsText = rbjsv(view, axis, axis.m_units, center, axis.rbqfe, dAngularAxisRenderedAngleRad, axis.m_innerCircleRadiusPercentage, ref texts);
 					view.rbmed.AddRange(texts);
 					global::ElvaRo.RenderingDefinitions.PointFloat unitsCenter = rbjol(unitsText, rbjbe);
 					global::ElvaRo.RenderingDefinitions.RectangleRD unitsRect = new global::ElvaRo.RenderingDefinitions.RectangleRD(unitsCenter.X - axis.m_units.rbgwz.Width / 2f, unitsCenter.Y - axis.m_units.rbgwz.Height / 2f, axis.m_units.rbgwz.Width, axis.m_units.rbgwz.Height);

@@ -70,6 +70,6 @@ namespace ElvaRo.WPF.Charting
 		SurfaceWireframeType3D WireframeType3D { get; }
 		ElvaRo.WPF.Charting.Titles.BorderedFilledTitle YAxisUnits { get; }
 		void whdex(int x, int y, int width, int height, bool forceRecalculate, IRenderingEngine renderingEngine, LegendBoxBase legendBox);
-		void whdey(int x, int y, int width, int height, gtawf graphics, Views.LegendBoxBase legendBox);
+		void whdey(int x, int y, int width, int height, ElvaRo.RenderingEngines.Gdi.RenderDeviceGDIPlus graphics, Views.LegendBoxBase legendBox);
 	}
 }

@@ -29,7 +29,7 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 		/// <summary>
 		/// Renders the icon, caption and check box of a 3D series legend box item.
 		/// </summary>
-		private void LegendBoxItemIcon(Views.LegendBoxBase legendBox, object target, string sText, ColorRD color, tavxo font, int iCheckBoxIconX, int iCheckBoxIconY, int iCheckBoxIconSize, int iIconX, int iIconY, int iIconWidth, int iIconHeight, int iX, int iY, bool bCaptionIconEnable, ref List<tavxd> vecTextCache)
+		private void LegendBoxItemIcon(Views.LegendBoxBase legendBox, object target, string sText, ColorRD color, global::ElvaRo.RenderingDefinitions.SharedFont font, int iCheckBoxIconX, int iCheckBoxIconY, int iCheckBoxIconSize, int iIconX, int iIconY, int iIconWidth, int iIconHeight, int iX, int iY, bool bCaptionIconEnable, ref List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> vecTextCache)
 		{
 			//Icon rectangle
 			if (legendBox.m_bShowIcons)
@@ -77,7 +77,7 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 						{
 							if (targetCast.m_nseriesPointIcon == null || legendBox.m_bNSeriesModified || bScrollbarVisible)
 							{
-								tawbn.rbgkz(targetCast.m_nseriesPointIcon);
+								global::ElvaRo.RenderingEngine.DrawData.rbgkz(targetCast.m_nseriesPointIcon);
 								targetCast.m_nseriesPointIcon = m_rd.rbrim(new PointFloat(iIconX + iIconWidth / 2, iIconY), iIconWidth, iIconHeight,
 									(tavvq)targetCast.m_pointStyle.m_shape, targetCast.m_material.m_fill.m_color);
 							}
@@ -99,7 +99,7 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 						{
 							if (targetCast.m_nseriesLineIcon == null || legendBox.m_bNSeriesModified || bScrollbarVisible)
 							{
-								tawbn.rbiae(ref targetCast.m_nseriesLineIcon);
+								global::ElvaRo.RenderingEngine.DrawData.rbiae(ref targetCast.m_nseriesLineIcon);
 								targetCast.m_nseriesLineIcon = m_rd.rbhnl(
 									iIconWidth, new PointFloat[] { new PointFloat(iIconX, iIconY), new PointFloat(iIconX + iIconWidth, iIconY) },
 									false, (float)targetCast.m_lineStyle.m_dWidth, tawak.rbhvb(targetCast.m_lineStyle.m_enumPattern),
@@ -155,8 +155,8 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 				{
 					TruncTextIfRequired(ref sText, font, rbjbe, ref rcTextRectangle, iX);
 				}
-				vecTextCache.Add(new tavxd(legendBox, null, sText, new PointFloat(iX, iY + rcFontExtent.Y / 2), font, color,
-					tavvt.rbgfo, tavvt.rbgsk, 0, ref captionChange));
+				vecTextCache.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendBox, null, sText, new PointFloat(iX, iY + rcFontExtent.Y / 2), font, color,
+					global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, 0, ref captionChange));
 				src.rbmdn.m_captionRectangle = new RectangleRD((int)rcTextRectangle.X, (int)rcTextRectangle.Y - rcFontExtent.Height / 2, (int)rcTextRectangle.Width, (int)rcTextRectangle.Height);
 			}
 			else
@@ -553,10 +553,10 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 		/// <summary>
 		/// Renders series in the 3D space, essentially a real paint procedure occurs in this function.
 		/// </summary>
-		private void RenderSeries(out List<tavxd> lvct, int iDynamicBgOffsetX, int iDynamicBgOffsetY, int iDrawBufferHeight)
+		private void RenderSeries(out List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> lvct, int iDynamicBgOffsetX, int iDynamicBgOffsetY, int iDrawBufferHeight)
 		{
 			List<ElvaRo.WPF.Charting.Series3D.SeriesBase3D> m_seriesList = m_view3D.GetAll3DSeries();
-			lvct = new List<tavxd>();
+			lvct = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 
 			RDLight3DList l = RDLight3DList(m_view3D);
 			m_rd.rbhnr(tavuz.rbglh, tavvj.rbgqx);
@@ -581,7 +581,7 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 					m_rd.rbhnr(tavuz.rbglh, tavvj.rbgqx);
 					rbjqi(false);
 
-					List<tavxd> thisSeriesLegendBoxItems = new List<tavxd>();
+					List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> thisSeriesLegendBoxItems = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 					rbjrm(a as ElvaRo.WPF.Charting.Series3D.PointLineSeries3D, out thisSeriesLegendBoxItems, iDynamicBgOffsetX, iDynamicBgOffsetY, iDrawBufferHeight);
 					lvct.AddRange(thisSeriesLegendBoxItems);
 					if (rbjdq)
@@ -610,7 +610,7 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 						}
 					}
 
-					List<tavxd> thisSeriesLegendBoxItems = new List<tavxd>();
+					List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> thisSeriesLegendBoxItems = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 					m_rd.rbhnr(tavuz.rbglp, tavvb.rbfla);
 					// Without shader support an information message is raised and plain lighting
 					// and camera matrices are set instead.

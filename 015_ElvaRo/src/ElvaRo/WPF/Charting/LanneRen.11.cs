@@ -26,11 +26,11 @@ namespace ElvaRo.WPF.Charting
 		/// Draws one 3D surface series: rebuild if needed, highlight, lighting, fill, wireframe,
 		/// contours, then title labels. Nothing is drawn when the series is hidden.
 		/// </summary>
-		private void rbjrl(ElvaRo.WPF.Charting.Series3D.SurfaceSeries3DBase series, out System.Collections.Generic.List<global::tavxd> titleLabels)
+		private void rbjrl(ElvaRo.WPF.Charting.Series3D.SurfaceSeries3DBase series, out System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> titleLabels)
 		{
 			// Created before the visibility check, so callers always get a list, empty for a
 			// hidden series.
-			titleLabels = new System.Collections.Generic.List<global::tavxd>();
+			titleLabels = new System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 			bool shadersEnabled = m_rd.rbrdr();
 			if (series.m_bVisible)
 			{
@@ -123,7 +123,7 @@ namespace ElvaRo.WPF.Charting
 				m_rd.rbhnr(tavuz.rbglw, true);
 				bool vInSeries = false;
 				// rbjpx sets vInSeries; rbjpy and rbreh below depend on it.
-				rbjpx(series, ref vInSeries, new tawbn[1] { series.rbofg }, false);
+				rbjpx(series, ref vInSeries, new global::ElvaRo.RenderingEngine.DrawData[1] { series.rbofg }, false);
 				// The None branch below is therefore reached only when contours are drawn.
 				if (drawContours || series.m_fillStyle != SurfaceFillStyle.None)
 				{
@@ -737,7 +737,7 @@ namespace ElvaRo.WPF.Charting
 					rbjrk(series);
 					for (int i = 0; i < series.rbofi.Length; i++)
 					{
-						tawbn deviceBundle = series.rbofi[i];
+						global::ElvaRo.RenderingEngine.DrawData deviceBundle = series.rbofi[i];
 						m_rd.rbrap(deviceBundle);
 					}
 					object contourMesh = series.rbofj;
@@ -803,7 +803,7 @@ namespace ElvaRo.WPF.Charting
 					{
 						series.m_title.rbgwz = rbjbe(series.m_title.m_strTitleText, series.m_title.rbgjr);
 					}
-					tavxd titleLabel = new tavxd(series.m_title, series.m_title, series.m_title.m_strTitleText, new ElvaRo.RenderingDefinitions.PointFloat(titlePoint.X, titlePoint.Y), series.m_title.rbgjr, series.m_title.m_color, tavvt.rbgsk, tavvt.rbgsk, series.m_title.m_dAngle, ref series.m_title.rbgwz);
+					global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleLabel = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series.m_title, series.m_title, series.m_title.m_strTitleText, new ElvaRo.RenderingDefinitions.PointFloat(titlePoint.X, titlePoint.Y), series.m_title.rbgjr, series.m_title.m_color, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, series.m_title.m_dAngle, ref series.m_title.rbgwz);
 					// Shadow labels go into the list ahead of the title label.
 					titleLabels.AddRange(series.m_title.m_shadow.rblgf(titleLabel));
 					titleLabels.Add(titleLabel);

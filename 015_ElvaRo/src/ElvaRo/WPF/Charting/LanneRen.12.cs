@@ -19,9 +19,9 @@ namespace ElvaRo.WPF.Charting {
         /// <summary>
         /// Renders a 3D point line series.
         /// </summary >
-        private void rbjrm(ElvaRo.WPF.Charting.Series3D.PointLineSeries3D series, out List<global::tavxd> titleDrawInfos, int shaderVariant, int directionalLightCount, int pointLightCount) {
+        private void rbjrm(ElvaRo.WPF.Charting.Series3D.PointLineSeries3D series, out List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> titleDrawInfos, int shaderVariant, int directionalLightCount, int pointLightCount) {
             // The list is always assigned, so an invisible series gives the caller an empty list.
-            titleDrawInfos = new List<global::tavxd>();
+            titleDrawInfos = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
             if (series.m_bVisible) {
                 // A flagged series is rebuilt before any drawing, so the buffers, joint matrices
                 // and title size used below belong to the current data.
@@ -153,7 +153,7 @@ namespace ElvaRo.WPF.Charting {
                     bool hastranspcolor = false;
                     // rbjpx and rbjpy must bracket the draw and receive the same hastranspcolor
                     // flag.
-                    this.rbjpx(series, ref hastranspcolor, new global::tawbn[] { series.rbodf }, true);
+                    this.rbjpx(series, ref hastranspcolor, new global::ElvaRo.RenderingEngine.DrawData[] { series.rbodf }, true);
                     m_rd.rbrap(series.rbodf);
                     if (isPointSprite) {
                         // After the sprite pass, a color constant is left at transparent black.
@@ -221,7 +221,7 @@ namespace ElvaRo.WPF.Charting {
                     m_rd.rbmko(m_view3D.rbmxs);
 
                     bool hastranspcolor = false;
-                    rbjpx(series, ref hastranspcolor, new global::tawbn[] { series.rbnfn }, true);
+                    rbjpx(series, ref hastranspcolor, new global::ElvaRo.RenderingEngine.DrawData[] { series.rbnfn }, true);
 
                     m_rd.rbrap(series.rbnfn);
 
@@ -306,9 +306,9 @@ namespace ElvaRo.WPF.Charting {
                         series.m_title.rbgwz = this.rbjbe(series.m_title.m_strTitleText, series.m_title.rbgjr);
                     }
 
-                    global::tavxd drawinfo = new global::tavxd(series.m_title, series.m_title, series.m_title.m_strTitleText,
+                    global::ElvaRo.RenderingDefinitions.BatchTextDrawItem drawinfo = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series.m_title, series.m_title, series.m_title.m_strTitleText,
                         new PointFloat(screenpos.X, screenpos.Y), series.m_title.rbgjr, series.m_title.m_color,
-                        global::tavvt.rbgsk, global::tavvt.rbgsk, series.m_title.m_dAngle,
+                        global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, series.m_title.m_dAngle,
                         ref series.m_title.rbgwz);
 
                     // first, all drop shadow, then the actual object
@@ -461,7 +461,7 @@ namespace ElvaRo.WPF.Charting {
                     m_rd.rbhnr(global::tavuz.rbglw, true);
 
                     bool hastranspcolor = false;
-                    rbjpx(series, ref hastranspcolor, new global::tawbn[] { bar.rbmjj }, true);
+                    rbjpx(series, ref hastranspcolor, new global::ElvaRo.RenderingEngine.DrawData[] { bar.rbmjj }, true);
 
                     if (bar.rbmjj != null) {
                         m_rd.rbrap(bar.rbmjj);
@@ -663,7 +663,7 @@ namespace ElvaRo.WPF.Charting {
                     bool hasTransparentColor = false;
                     // The transparency check covers both fill and wireframe data, passing null for
                     // whichever is absent.
-                    this.rbjpx(model, ref hasTransparentColor, new global::tawbn[] { model.rbmox != null ? model.rbmox.rbgjc : null, model.rbmoy != null ? model.rbmoy.rbgjc : null }, true);
+                    this.rbjpx(model, ref hasTransparentColor, new global::ElvaRo.RenderingEngine.DrawData[] { model.rbmox != null ? model.rbmox.rbgjc : null, model.rbmoy != null ? model.rbmoy.rbgjc : null }, true);
 
                     // fill
                     if (model.rbmox != null) {

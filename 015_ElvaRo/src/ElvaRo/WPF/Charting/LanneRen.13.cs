@@ -148,7 +148,7 @@ namespace ElvaRo.WPF.Charting
                     // bar exists.
                     int scrollX = (polar.m_horizontalScrollBar != null) ? ((int)polar.m_horizontalScrollBar.Value) : 0;
                     int scrollY = (polar.m_verticalScrollBar != null) ? ((int)polar.m_verticalScrollBar.Value) : 0;
-                    List<global::tavxd> texts = new List<global::tavxd>();
+                    List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> texts = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
                     for (int row = 0; row < layoutInfo.rbkws; row++)
                     {
                         for (int column = 0; column < layoutInfo.rbkwu; column++)
@@ -247,7 +247,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     int scrollX = (polar.m_horizontalScrollBar != null) ? ((int)polar.m_horizontalScrollBar.Value) : 0;
                     int scrollY = (polar.m_verticalScrollBar != null) ? ((int)polar.m_verticalScrollBar.Value) : 0;
-                    List<global::tavxd> texts = new List<global::tavxd>();
+                    List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> texts = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
                     for (int column = 0; column < layoutInfo.rbkwu; column++)
                     {
                         for (int row = 0; row < layoutInfo.rbkws; row++)
@@ -396,10 +396,10 @@ namespace ElvaRo.WPF.Charting
         /// when it would read upside down; the text and its shadow copies are added to texts,
         /// shadows first so they are drawn beneath.
         /// </summary>
-        private global::tavxd CreateRoundAxisTitle(ElvaRo.WPF.Charting.Views.ViewRound.ViewRoundBase view, ElvaRo.WPF.Charting.Axes.AxisRoundBase axis, ElvaRo.WPF.Charting.Titles.RoundAxisTitle title, PointFloat center, double diameter, double angle, double innerRadiusPercent, ref List<global::tavxd> texts)
+        private global::ElvaRo.RenderingDefinitions.BatchTextDrawItem CreateRoundAxisTitle(ElvaRo.WPF.Charting.Views.ViewRound.ViewRoundBase view, ElvaRo.WPF.Charting.Axes.AxisRoundBase axis, ElvaRo.WPF.Charting.Titles.RoundAxisTitle title, PointFloat center, double diameter, double angle, double innerRadiusPercent, ref List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> texts)
         {
-            global::tavvt alignFirst = global::tavvt.rbgsk;
-            global::tavvt alignSecond = global::tavvt.rbgsk;
+            global::ElvaRo.RenderingDefinitions.Alignment alignFirst = global::ElvaRo.RenderingDefinitions.Alignment.rbgsk;
+            global::ElvaRo.RenderingDefinitions.Alignment alignSecond = global::ElvaRo.RenderingDefinitions.Alignment.rbgsk;
             float x = center.X;
             float y = center.Y;
             int offset = 0;
@@ -457,7 +457,7 @@ namespace ElvaRo.WPF.Charting
             {
                 location = axis.rbrnh(title);
             }
-            global::tavxd text = new global::tavxd(title, title, title.m_strTitleText, location, title.rbgjr, title.m_color, alignSecond, alignFirst, angleDeg, ref title.rbgwz);
+            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem text = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(title, title, title.m_strTitleText, location, title.rbgjr, title.m_color, alignSecond, alignFirst, angleDeg, ref title.rbgwz);
             // Highlight color applies only while this title is the object under the mouse and has
             // a highlight effect.
             if (view.rblol.rbgkq == (object)title && title.m_mouseHighlight != MouseOverEffect.NoEffect)

@@ -27,7 +27,7 @@ namespace ElvaRo.WPF.Charting
 	public sealed partial class LightningChart : System.Windows.Controls.ContentControl,IWeakEventListener,IChartNode,IChartNodeInt, IDisposable
 	{
         #region Private methods of render
-        private void DrawLegendBoxItem(LegendBoxBase legendBox, Object series, String itemName, ElvaRo.RenderingDefinitions.ColorRD color, global::tavxo font, Int32 checkBoxX, Int32 checkBoxY, Int32 checkBoxSize, Int32 iconX, Int32 iconY, Int32 iconWidth, Int32 iconHeight, Int32 textX, Int32 textY, Boolean drawCheckBox, ref List<global::tavxd> allElements)
+        private void DrawLegendBoxItem(LegendBoxBase legendBox, Object series, String itemName, ElvaRo.RenderingDefinitions.ColorRD color, global::ElvaRo.RenderingDefinitions.SharedFont font, Int32 checkBoxX, Int32 checkBoxY, Int32 checkBoxSize, Int32 iconX, Int32 iconY, Int32 iconWidth, Int32 iconHeight, Int32 textX, Int32 textY, Boolean drawCheckBox, ref List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> allElements)
         {
         	ViewRoundBase viewRound = null;
         	// Legend items here belong only to round views; for any other view nothing is drawn.
@@ -82,7 +82,7 @@ namespace ElvaRo.WPF.Charting
                         {
         		            // The old line object is released before a new one is assigned to the
         		            // same field, so the cached line is replaced rather than stacked.
-        		            global::tawbn.rbiae(ref roundSeries.rbnek);
+        		            global::ElvaRo.RenderingEngine.DrawData.rbiae(ref roundSeries.rbnek);
         		            roundSeries.rbnek = m_rd.rbhnl(iconWidth, new ElvaRo.RenderingDefinitions.PointFloat[]{new ElvaRo.RenderingDefinitions.PointFloat(iconX, iconY), new ElvaRo.RenderingDefinitions.PointFloat(iconX + iconWidth, iconY)}, false, (float)roundSeries.m_lineStyle.m_dWidth, global::tawak.rbhvb(roundSeries.m_lineStyle.m_enumPattern), (global::tavwa)roundSeries.m_lineStyle.m_enumAntiAliasing, roundSeries.m_lineStyle.m_color.rbhbh(), global::tavwd.rbgtu, true, false);
         		        }
         		        ElvaRo.RenderingDefinitions.RectangleRD lineRect = new ElvaRo.RenderingDefinitions.RectangleRD(iconX, iconY - iconHeight / 2, iconWidth, iconHeight);
@@ -199,7 +199,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     (series as Sector).rbmdn.rblml = new ElvaRo.RenderingDefinitions.RectangleRD((int)textRect.X, (int)textRect.Y - textSize.Height / 2f, (int)textRect.Width, (int)textRect.Height);
                 }
-                allElements.Add(new global::tavxd(legendBox, null, itemName, new ElvaRo.RenderingDefinitions.PointFloat(textX, textY + textSize.Y / 2f), font, color, global::tavvt.rbgfo, global::tavvt.rbgsk, 0d, ref textRect));
+                allElements.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendBox, null, itemName, new ElvaRo.RenderingDefinitions.PointFloat(textX, textY + textSize.Y / 2f), font, color, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, 0d, ref textRect));
         	}
         	else if (series is SeriesBaseRound)
             {
@@ -244,7 +244,7 @@ namespace ElvaRo.WPF.Charting
         	}
         	RoundSeriesTitle roundSeriesTitle = item.m_title;
         	ViewRoundBase view = axis.m_ViewBase;
-        	List<global::tavxd> seriesTitleElements = new List<global::tavxd>();
+        	List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> seriesTitleElements = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
         	// Text size is measured once and cached; an empty rectangle marks it as not yet
         	// measured.
         	if (roundSeriesTitle.rbgwz == ElvaRo.RenderingDefinitions.RectangleRD.Empty)
@@ -252,15 +252,15 @@ namespace ElvaRo.WPF.Charting
         	    roundSeriesTitle.rbgwz = rbjbe.Invoke(roundSeriesTitle.m_strTitleText, roundSeriesTitle.rbgjr);
         	}
         	ElvaRo.RenderingDefinitions.PointFloat position = new ElvaRo.RenderingDefinitions.PointFloat(point.X + roundSeriesTitle.m_pointOffset.m_iX, point.Y + roundSeriesTitle.m_pointOffset.m_iY);
-        	global::tavvt alignHorizontal = global::tavvt.rbgsk;
-        	global::tavvt alignVertical = global::tavvt.rbgsk;
+        	global::ElvaRo.RenderingDefinitions.Alignment alignHorizontal = global::ElvaRo.RenderingDefinitions.Alignment.rbgsk;
+        	global::ElvaRo.RenderingDefinitions.Alignment alignVertical = global::ElvaRo.RenderingDefinitions.Alignment.rbgsk;
         	// When the flag is set the axis supplies the title position and the item anchor plus
         	// offset is ignored.
         	if (roundSeriesTitle.rbkqd)
             {
         	    position = axis.rbrnh(roundSeriesTitle);
         	}
-        	global::tavxd titleElement = new global::tavxd(roundSeriesTitle, roundSeriesTitle, roundSeriesTitle.m_strTitleText, position, roundSeriesTitle.rbgjr, roundSeriesTitle.m_color, alignHorizontal, alignVertical, roundSeriesTitle.m_dAngle, ref roundSeriesTitle.rbgwz);
+        	global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleElement = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(roundSeriesTitle, roundSeriesTitle, roundSeriesTitle.m_strTitleText, position, roundSeriesTitle.rbgjr, roundSeriesTitle.m_color, alignHorizontal, alignVertical, roundSeriesTitle.m_dAngle, ref roundSeriesTitle.rbgwz);
         	if (view.rblol.rbgkq == roundSeriesTitle && roundSeriesTitle.m_mouseHighlight != 0)
             {
         	    titleElement.m_color = rbjwa(roundSeriesTitle);
@@ -278,7 +278,7 @@ namespace ElvaRo.WPF.Charting
         	m_rd.rbhmr(seriesTitleElements, false);
         }
 
-        private void DrawAnnotation(AnnotationBase annotation, ref List<global::tavxd> allElements)
+        private void DrawAnnotation(AnnotationBase annotation, ref List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> allElements)
         {
         	if (!annotation.m_bVisible)
         	{
@@ -385,7 +385,7 @@ namespace ElvaRo.WPF.Charting
         	DrawGuideLine(new ElvaRo.RenderingDefinitions.PointFloat(area.Right, area.Top), new ElvaRo.RenderingDefinitions.PointFloat(area.Right, area.Bottom), ElvaRo.RenderingDefinitions.ColorRD.Red);
         	if (ViewSmith.rbmea != null)
             {
-        	    foreach (global::tawbn element in ViewSmith.rbmea)
+        	    foreach (global::ElvaRo.RenderingEngine.DrawData element in ViewSmith.rbmea)
         	    {
         	        m_rd.rbhme(element);
         	    }
@@ -420,14 +420,14 @@ namespace ElvaRo.WPF.Charting
         	m_rd.rbhnn(axisSmith.m_bAntialiasing);
         	if (axisSmith.rbqhg != null)
             {
-        	    foreach (global::tawbn gridElement in axisSmith.rbqhg)
+        	    foreach (global::ElvaRo.RenderingEngine.DrawData gridElement in axisSmith.rbqhg)
         	    {
         	        m_rd.rbhme(gridElement);
         	    }
         	}
         	if (axisSmith.rbqhh != null)
             {
-        	    foreach (global::tawbn gridElement in axisSmith.rbqhh)
+        	    foreach (global::ElvaRo.RenderingEngine.DrawData gridElement in axisSmith.rbqhh)
                 {
         	        m_rd.rbhme(gridElement);
                 }
@@ -457,7 +457,7 @@ namespace ElvaRo.WPF.Charting
             ElvaRo.RenderingDefinitions.PointFloat[] points = new ElvaRo.RenderingDefinitions.PointFloat[]{from, to};
             // The line object is created, drawn and disposed at once, so no guide line is kept
             // between frames.
-            global::tawbn line = m_rd.rbqyq(points, false, 5f, global::tavvz.rbgsl, 1, global::tavwa.rbejn, color.rbhbh(), global::tavwd.rbgtu, false, false, true);
+            global::ElvaRo.RenderingEngine.DrawData line = m_rd.rbqyq(points, false, 5f, global::tavvz.rbgsl, 1, global::tavwa.rbejn, color.rbhbh(), global::tavwd.rbgtu, false, false, true);
             m_rd.rbhme(line);
             line.Dispose();
         }
@@ -488,7 +488,7 @@ namespace ElvaRo.WPF.Charting
                 axis.SetNewParent(view);
             }
             view.rbmed.Clear();
-            List<global::tavxd> titleElements = new List<global::tavxd>();
+            List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> titleElements = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
             Double angle = startAngle + rotation;
             if (axis.m_title != null && axis.m_title.m_bVisible)
             {
@@ -496,7 +496,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     axis.m_title.rbgwz = rbjbe.Invoke(axis.m_title.m_strTitleText, axis.m_title.rbgjr);
                 }
-                global::tavxd titleElement = rbjsv(view, axis, axis.m_title, center, radius, angle, 0d, ref titleElements);
+                global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleElement = rbjsv(view, axis, axis.m_title, center, radius, angle, 0d, ref titleElements);
                 view.rbmed.AddRange(titleElements);
                 ElvaRo.RenderingDefinitions.PointFloat titlePosition = rbjol(titleElement, rbjbe);
                 ElvaRo.RenderingDefinitions.RectangleRD titleRect = new ElvaRo.RenderingDefinitions.RectangleRD(titlePosition.X - axis.m_title.rbgwz.Width / 2f, titlePosition.Y - axis.m_title.rbgwz.Height / 2f, axis.m_title.rbgwz.Width, axis.m_title.rbgwz.Height);
@@ -514,7 +514,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     axis.m_units.rbgwz = rbjbe.Invoke(axis.m_units.m_strTitleText, axis.m_units.rbgjr);
                 }
-                global::tavxd unitsElement = rbjsv(view, axis, axis.m_units, center, radius, angle, 0d, ref titleElements);
+                global::ElvaRo.RenderingDefinitions.BatchTextDrawItem unitsElement = rbjsv(view, axis, axis.m_units, center, radius, angle, 0d, ref titleElements);
                 // The same list already holds the title elements when the title is visible, so
                 // they are added to the view a second time here.
                 view.rbmed.AddRange(titleElements);

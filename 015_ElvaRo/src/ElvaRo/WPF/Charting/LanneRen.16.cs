@@ -154,7 +154,7 @@ namespace ElvaRo.WPF.Charting
         this.rbjuz(xAxis, tawaq.rbhvn, yMinView, yMaxView, dir, renderRect, axisFlag);
         // Each layer in the view's layer list is drawn in list order, clipped to the render
         // rectangle.
-        foreach (tavxd layer in this.m_viewXY.rbluf)
+        foreach (global::ElvaRo.RenderingDefinitions.BatchTextDrawItem layer in this.m_viewXY.rbluf)
         {
           this.rbjva(renderRect, layer);
         }
@@ -210,7 +210,7 @@ namespace ElvaRo.WPF.Charting
     /// indexed by position in the list, serially or in parallel, then uploaded and drawn series by
     /// series or in one batch, depending on the render flag returned by the view.
     /// </summary>
-    private void rbjtz(List<BlockSeriesBase> seriesList, ref tawbn geometry, AxisX xAxis, double yMinView, double yMaxView, int dir, int phase)
+    private void rbjtz(List<BlockSeriesBase> seriesList, ref global::ElvaRo.RenderingEngine.DrawData geometry, AxisX xAxis, double yMinView, double yMaxView, int dir, int phase)
     {
       #region ClosureFields
       var aa_List = seriesList;
@@ -374,7 +374,7 @@ namespace ElvaRo.WPF.Charting
                         #endregion CalculateStencilMask
 
                         #region CalculateClipAreaGeometry
-                        tawbn pg_Geo = null;
+                        global::ElvaRo.RenderingEngine.DrawData pg_Geo = null;
                         // Clip-area geometry is applied through a stencil. In immediate mode it is
                         // released right after use; in batch mode it is kept in the batch buffer.
                         if (a_Series.m_aClipAreas != null)
@@ -385,7 +385,7 @@ namespace ElvaRo.WPF.Charting
                             m_rd.rbhmh(rbjad, 0);
                             m_rd.rbhmg(rbjem);
                             m_rd.rbhnq(pg_Geo);
-                            tawbn.rbiae(ref pg_Geo);
+                            global::ElvaRo.RenderingEngine.DrawData.rbiae(ref pg_Geo);
                           }
                         }
                         else
@@ -592,7 +592,7 @@ namespace ElvaRo.WPF.Charting
       List<double[]> a_parameters = new List<double[]>(bb_Count);
       List<tavwm[]> segmentInfos = new List<tavwm[]>(bb_Count);
       List<RectangleRD> xRenderingRects = new List<RectangleRD>(bb_Count);
-      List<tawbn> pg_Geos = new List<tawbn>(bb_Count);
+      List<global::ElvaRo.RenderingEngine.DrawData> pg_Geos = new List<global::ElvaRo.RenderingEngine.DrawData>(bb_Count);
       // Rasterizing applies only to selection, when the selection renderer's mode is not the given
       // one; it decides whether the clip is set before or after the clip-area step.
       bool rasterize = aa_IsSelection && (rbjfw.rbhkf != tawau.rbhwf);
@@ -655,7 +655,7 @@ namespace ElvaRo.WPF.Charting
                       }
 
                       #region CalculateClipAreaGeometry
-                      tawbn pg_Geo = null;
+                      global::ElvaRo.RenderingEngine.DrawData pg_Geo = null;
                       if (aa_Series.m_aClipAreas != null)
                       {
                         if (aa_IsSelection)
@@ -681,9 +681,9 @@ namespace ElvaRo.WPF.Charting
                             rbjfx.rbhmj(clipGeometry);
                             rbjfx.rbhmi();
                             object geometryObject = pg_Geo;
-                            tawbn.rbiae(ref geometryObject);
+                            global::ElvaRo.RenderingEngine.DrawData.rbiae(ref geometryObject);
                           }
-                          tawbn.rbiae(ref pg_Geo);
+                          global::ElvaRo.RenderingEngine.DrawData.rbiae(ref pg_Geo);
                         }
                         else
                           pg_Geos.Add(pg_Geo);

@@ -29,15 +29,15 @@ namespace ElvaRo.WPF.Charting
             Alignment alignVertical = Alignment.Center;
             Alignment alignHorizontal = Alignment.Center;
             PointFloat titlePosition = new PointFloat(0, 0);
-            List<tavxd> outsideTitles = new List<tavxd>();
-            List<tavxd> insideMarginTitles = new List<tavxd>();
-            List<tavxd> stackSegmentTitles = new List<tavxd>();
+            List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> outsideTitles = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
+            List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> insideMarginTitles = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
+            List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> stackSegmentTitles = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 
             // This is the destination list for the current title. It is declared outside the loops
             // and only reassigned for the titled series types and ConstantLine. Area titles
             // (PolygonSeries, Band) never add to it, so keeping the previous value is harmless for
             // them.
-            List<tavxd> targetTitles = outsideTitles;
+            List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> targetTitles = outsideTitles;
 
             // This clears the titles registered by the previous pass before the list is rebuilt.
             // Without it, titles would accumulate on every redraw.
@@ -455,7 +455,7 @@ namespace ElvaRo.WPF.Charting
                                         // edge still shows.
                                         if (constantLine.m_bLimitYToStackSegment)
                                         {
-                                            tavxo constantLineFont = constantLineTitle.rbgjr;
+                                            global::ElvaRo.RenderingDefinitions.SharedFont constantLineFont = constantLineTitle.rbgjr;
 
                                             // The text size is measured once and cached in rbgwz.
                                             // The Empty check is what triggers measurement, and
@@ -549,7 +549,7 @@ namespace ElvaRo.WPF.Charting
                                         }
                                     }
 
-                                    tavxo titleFont = title.rbgjr;
+                                    global::ElvaRo.RenderingDefinitions.SharedFont titleFont = title.rbgjr;
 
                                     if (title.rbgwz == RectangleRD.Empty)
                                     {
@@ -584,7 +584,7 @@ namespace ElvaRo.WPF.Charting
                                     }
 
                                     //Create drawing object for series title
-                                    tavxd titleObject = new tavxd(series, title, title.m_strTitleText, titlePosition, titleFont, title.m_color, (tavvt)alignHorizontal, (tavvt)alignVertical, title.m_dAngle, ref title.rbgwz);
+                                    global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleObject = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series, title, title.m_strTitleText, titlePosition, titleFont, title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)alignHorizontal, (global::ElvaRo.RenderingDefinitions.Alignment)alignVertical, title.m_dAngle, ref title.rbgwz);
                                     // The rectangle is built around the computed centre rather
                                     // than the anchor, so alignment and angle are already taken
                                     // into account.
@@ -688,7 +688,7 @@ namespace ElvaRo.WPF.Charting
                                             {
                                                 // titleBounds is passed by `ref`, so the new item
                                                 // works from this pass's measured rectangle.
-                                                seriesTitle.rbnay = new tawew(new tavxd(series, seriesTitle, seriesTitle.m_strTitleText, new PointFloat(), titleFont, seriesTitle.m_color, tavvt.rbgsk, tavvt.rbgsk, seriesTitle.m_dAngle, ref titleBounds));
+                                                seriesTitle.rbnay = new tawew(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series, seriesTitle, seriesTitle.m_strTitleText, new PointFloat(), titleFont, seriesTitle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, seriesTitle.m_dAngle, ref titleBounds));
                                             }
                                             else
                                             {
@@ -724,7 +724,7 @@ namespace ElvaRo.WPF.Charting
                                         {
                                             if (constantLineTitle.rbnay == null)
                                             {
-                                                constantLineTitle.rbnay = new tawew(new tavxd(series, constantLineTitle, constantLineTitle.m_strTitleText, new PointFloat(), titleFont, constantLineTitle.m_color, tavvt.rbgsk, tavvt.rbgsk, constantLineTitle.m_dAngle, ref titleBounds));
+                                                constantLineTitle.rbnay = new tawew(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series, constantLineTitle, constantLineTitle.m_strTitleText, new PointFloat(), titleFont, constantLineTitle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, constantLineTitle.m_dAngle, ref titleBounds));
                                             }
                                             else
                                             {
@@ -829,7 +829,7 @@ namespace ElvaRo.WPF.Charting
                 // The value saved here is passed back to rbhmv at line 720. This way the
                 // per-segment clips set in the loop do not leak into the drawing that follows.
                 RectangleRD previousClip = m_rd.rbhmu();
-                foreach (tavxd renderObject in stackSegmentTitles)
+                foreach (global::ElvaRo.RenderingDefinitions.BatchTextDrawItem renderObject in stackSegmentTitles)
                 {
                     // The series is recovered from the title object's owner. If it is not a
                     // SeriesBaseXY, the title is not drawn at all, but it is still disposed below.

@@ -76,7 +76,7 @@ namespace ElvaRo.WPF.Charting {
             // The highlight state is captured before drawing so that the draw pass and later mouse
             // handling see the same value.
             series.rbivr = series.IsHighlighted();
-            global::tawbn upGeometry, downGeometry, bodyGeometry;
+            global::ElvaRo.RenderingEngine.DrawData upGeometry, downGeometry, bodyGeometry;
             ElvaRo.RenderingDefinitions.StockSeriesPointCoordinates[] coordinates;
             // A full rebuild also clears the viewport's rebuild flag and records the end value the
             // geometry was built for, so the next call can detect whether data has moved ahead of
@@ -343,7 +343,7 @@ namespace ElvaRo.WPF.Charting {
                                 // The cached line geometry is discarded whenever the highlight
                                 // state or highlight mode differs from before, so it is rebuilt
                                 // with the right colour and width.
-                                if (line.rbkpi != Highlight.None && line.m_mouseHighlight != Highlight.None || line.rbkpi != line.rbkpj || line.IsHighlighted()) global::tawbn.rbiae(ref line.rbnfn);
+                                if (line.rbkpi != Highlight.None && line.m_mouseHighlight != Highlight.None || line.rbkpi != line.rbkpj || line.IsHighlighted()) global::ElvaRo.RenderingEngine.DrawData.rbiae(ref line.rbnfn);
                                 m_rd.rbhnn(line.m_lineStyle.m_enumAntiAliasing == LineAntialias.Normal);
                                 float gap = -1;
                                 bool reversed = xAxis.m_bReversed;
@@ -356,7 +356,7 @@ namespace ElvaRo.WPF.Charting {
                                 // frame while the axis scrolls, because the horizontal clip limits
                                 // change during scrolling.
                                 if (line.rbnfn == null | scrolling) {
-                                    if (line.rbnfn != null) global::tawbn.rbiae(ref line.rbnfn);
+                                    if (line.rbnfn != null) global::ElvaRo.RenderingEngine.DrawData.rbiae(ref line.rbnfn);
                                     y = (float)MathRoutines.rblfn(yAxis.rbqes(line.m_dValue, segmentTop, segmentHeight));
                                     if (xAxis.rbqiv != null) {
                                         if (scrolling) {
@@ -427,15 +427,15 @@ namespace ElvaRo.WPF.Charting {
                                 if (line.m_aClipAreas != null) {
                                     m_rd.rbhmh(rbjad, 0);
                                     m_rd.rbhmg(rbjem);
-                                    global::tawbn clipGeometry = rbjue(line, xAxis.m_dMinimum, xAxis.m_dMaximum, segmentTop, segmentHeight);
+                                    global::ElvaRo.RenderingEngine.DrawData clipGeometry = rbjue(line, xAxis.m_dMinimum, xAxis.m_dMaximum, segmentTop, segmentHeight);
                                     m_rd.rbhnq(clipGeometry);
-                                    global::tawbn.rbgkz(clipGeometry);
+                                    global::ElvaRo.RenderingEngine.DrawData.rbgkz(clipGeometry);
                                 } else line.rbnxj = null;
                                 m_rd.rbhme(line.rbnfn);
                                 if (line.m_aClipAreas != null) m_rd.rbhmk();
                                 // The geometry is dropped after drawing while scrolling, because
                                 // the next frame needs different horizontal limits.
-                                if (scrolling) global::tawbn.rbiae(ref line.rbnfn);
+                                if (scrolling) global::ElvaRo.RenderingEngine.DrawData.rbiae(ref line.rbnfn);
                             }
                         }
                     }

@@ -5,7 +5,7 @@ namespace ElvaRo.WPF.Charting {
         /// textClipRect for sweep passes. Returns null when no mask rectangle was collected, so
         /// callers must handle a null mask.
         /// </summary>
-        private global::tawbn CreateAnnotationClipMask(int passIndex, int passCount, ElvaRo.WPF.Charting.Annotations.AnnotationXY annotation, global::tawdw segment, bool clipOutsideSegment, ref ElvaRo.RenderingDefinitions.RectangleRD clipRect, ref ElvaRo.RenderingDefinitions.RectangleRD textClipRect, bool useRenderDevice) {
+        private global::ElvaRo.RenderingEngine.DrawData CreateAnnotationClipMask(int passIndex, int passCount, ElvaRo.WPF.Charting.Annotations.AnnotationXY annotation, global::tawdw segment, bool clipOutsideSegment, ref ElvaRo.RenderingDefinitions.RectangleRD clipRect, ref ElvaRo.RenderingDefinitions.RectangleRD textClipRect, bool useRenderDevice) {
             // Collects every rectangle to be masked out. The capacity of 10 covers the four
             // margins plus the sweep or segment rectangles, though the list can grow past it.
             System.Collections.Generic.List<ElvaRo.RenderingDefinitions.RectangleRD> masks = new System.Collections.Generic.List<ElvaRo.RenderingDefinitions.RectangleRD>(10);
@@ -112,11 +112,11 @@ namespace ElvaRo.WPF.Charting {
         /// pass, so the main text drawn in the second pass sits on top of every shadow.
         /// </summary>
         private void RenderAnnotationText(ElvaRo.WPF.Charting.Annotations.AnnotationBase annotation, ElvaRo.RenderingDefinitions.PointFloat location, ElvaRo.RenderingDefinitions.PointFloat anchor) {
-            global::tavxo font = annotation.m_textStyle.rbgjr;
+            global::ElvaRo.RenderingDefinitions.SharedFont font = annotation.m_textStyle.rbgjr;
             // The origin is truncated to whole pixels, and rotation pivots on it.
             ElvaRo.RenderingDefinitions.PointFloat origin = new ElvaRo.RenderingDefinitions.PointFloat((int)location.X, (int)location.Y);
             ElvaRo.RenderingDefinitions.PointFloat rowPosition;
-            global::tavxd textItem;
+            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem textItem;
             ElvaRo.WPF.Charting.Annotations.AnnotationBase target = annotation;
             if (target == null) {
                 throw new System.ArgumentException(global::tawgm.rbqwg(79386));
@@ -180,7 +180,7 @@ namespace ElvaRo.WPF.Charting {
                                         // In layer grouping the queued shadow item carries the
                                         // text colour, while direct drawing uses the shadow
                                         // colour.
-                                        textItem = new global::tavxd(annotation, null, rowText, shadowPosition, font, annotation.m_textStyle.m_color, global::tavvt.rbgsk, global::tavvt.rbgsk, annotation.m_dAngle, ref shadowRect);
+                                        textItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, rowText, shadowPosition, font, annotation.m_textStyle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, annotation.m_dAngle, ref shadowRect);
                                         textItem.rbgxj = center;
                                         annotation.rbqsb.Add(textItem);
                                     } else {
@@ -199,7 +199,7 @@ namespace ElvaRo.WPF.Charting {
                                             // In layer grouping the outline items carry the text
                                             // colour, while direct drawing uses the shadow's rblgd
                                             // colour.
-                                            textItem = new global::tavxd(annotation, null, rowText, contrastPosition, font, annotation.m_textStyle.m_color, global::tavvt.rbgsk, global::tavvt.rbgsk, annotation.m_dAngle, ref contrastRect);
+                                            textItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, rowText, contrastPosition, font, annotation.m_textStyle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, annotation.m_dAngle, ref contrastRect);
                                             textItem.rbgxj = center;
                                             annotation.rbqsb.Add(textItem);
                                         } else {
@@ -236,7 +236,7 @@ namespace ElvaRo.WPF.Charting {
                             ElvaRo.WPF.Charting.Axes.AxisRoundBase.rbqfm(origin, ref rowPosition, (double)angleRadians);
                         }
                         if (annotation.m_bLayerGrouping) {
-                            textItem = new global::tavxd(annotation, null, rowText, rowPosition, font, annotation.m_textStyle.m_color, global::tavvt.rbgsk, global::tavvt.rbgsk, annotation.m_dAngle, ref rowRect);
+                            textItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, rowText, rowPosition, font, annotation.m_textStyle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, annotation.m_dAngle, ref rowRect);
                             textItem.rbgxj = center;
                             annotation.rbqsb.Add(textItem);
                         } else {
@@ -292,9 +292,9 @@ namespace ElvaRo.WPF.Charting {
             // Insets the title from the band edge by the band's border width. An outer title
             // border adds its own width on top.
             double borderOffset = band.m_dBorderWidth + (title.m_border.m_style == BorderType.Outer ? title.m_border.m_dWidth : 0d);
-            global::tavxo font;
-            System.Collections.Generic.List<global::tavxd> items;
-            global::tavxd textItem;
+            global::ElvaRo.RenderingDefinitions.SharedFont font;
+            System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> items;
+            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem textItem;
             ElvaRo.RenderingDefinitions.PointFloat textCenter;
             ElvaRo.RenderingDefinitions.RectangleRD titleRect;
             int axisCount;
@@ -459,8 +459,8 @@ namespace ElvaRo.WPF.Charting {
                 position.X = manualPosition.X;
                 position.Y = manualPosition.Y;
             }
-            items = new System.Collections.Generic.List<global::tavxd>();
-            textItem = new global::tavxd(band, title, title.m_strTitleText, position, font, title.m_color, (global::tavvt)horizAlign, (global::tavvt)vertAlign, title.m_dAngle, ref title.rbgwz);
+            items = new System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
+            textItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(band, title, title.m_strTitleText, position, font, title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)horizAlign, (global::ElvaRo.RenderingDefinitions.Alignment)vertAlign, title.m_dAngle, ref title.rbgwz);
             // Only the title currently highlighted by the mouse gets the highlight colour.
             if (title == m_viewXY.rblol.rbgkq && title.m_mouseHighlight != MouseOverHighlight.None) {
                 textItem.m_color = rbjwa(title);
@@ -527,7 +527,7 @@ namespace ElvaRo.WPF.Charting {
                 }
                 // The text items are disposed after drawing, although the same items were also
                 // added to rblui.
-                ExtensionsClass.DisposeAllAndClear<global::tavxd>(items);
+                ExtensionsClass.DisposeAllAndClear<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>(items);
             }
         }
         /// <summary>

@@ -137,7 +137,7 @@ namespace ElvaRo.WPF.Charting
 				foreach (var barSeries in m_viewXY.m_bApplyZIndex ? listBarSeriesInAxisPair.OrderBy(x => x.m_iZIndexXY).ToList() : listBarSeriesInAxisPair)
 				{
 					barSeries.rbncl(rectGraphBounds);
-					global::tawbn barSeriesRg = null;
+					global::ElvaRo.RenderingEngine.DrawData barSeriesRg = null;
 					Boolean bClippingEnabled = barSeries.m_aClipAreas != null;
 					if (bClippingEnabled)
 					{
@@ -188,7 +188,7 @@ namespace ElvaRo.WPF.Charting
 						}
 
 						// Gradient fill is not used for shadows.
-						global::tawbn.rbgkz(barSeries.rbncc);
+						global::ElvaRo.RenderingEngine.DrawData.rbgkz(barSeries.rbncc);
 						barSeries.rbncc = m_rd.rbrac(
 							sr,
 							barSeries.m_shadow.m_color,
@@ -209,10 +209,10 @@ namespace ElvaRo.WPF.Charting
 
 								if (bClippingEnabled)
 								{
-									global::tawbn rgStackSegM = m_rd.rbrac(new RectangleRD[] { rSeriesClipping }, ColorRD.White, ColorRD.White, global::tavvs.rbfla, 0, ColorRD.White);
+									global::ElvaRo.RenderingEngine.DrawData rgStackSegM = m_rd.rbrac(new RectangleRD[] { rSeriesClipping }, ColorRD.White, ColorRD.White, global::tavvs.rbfla, 0, ColorRD.White);
 									m_rd.rbhmg(rgStackSegM);
 									m_rd.rbhnq(barSeriesRg);
-									global::tawbn.rbgkz(rgStackSegM);
+									global::ElvaRo.RenderingEngine.DrawData.rbgkz(rgStackSegM);
 								}
 							}
 							else
@@ -220,10 +220,10 @@ namespace ElvaRo.WPF.Charting
 								m_rd.rbhmv(rectGraphBounds);
 								if(bClippingEnabled)
 								{
-									global::tawbn rgStackSegM = m_rd.rbrac(new RectangleRD[] { rectGraphBounds }, ColorRD.White, ColorRD.White, global::tavvs.rbfla, 0, ColorRD.White);
+									global::ElvaRo.RenderingEngine.DrawData rgStackSegM = m_rd.rbrac(new RectangleRD[] { rectGraphBounds }, ColorRD.White, ColorRD.White, global::tavvs.rbfla, 0, ColorRD.White);
 									m_rd.rbhmg(rgStackSegM);
 									m_rd.rbhnq(barSeriesRg);
-									global::tawbn.rbgkz(rgStackSegM);
+									global::ElvaRo.RenderingEngine.DrawData.rbgkz(rgStackSegM);
 								}
 							}
 						} // barSeries.m_bLimitYToStackSegment
@@ -232,10 +232,10 @@ namespace ElvaRo.WPF.Charting
 							m_rd.rbhmv(rectGraphBounds);
 							if(bClippingEnabled)
 							{
-								global::tawbn rgStackSegM = m_rd.rbrac(new RectangleRD[] { rectGraphBounds }, ColorRD.White, ColorRD.White, global::tavvs.rbfla, 0, ColorRD.White);
+								global::ElvaRo.RenderingEngine.DrawData rgStackSegM = m_rd.rbrac(new RectangleRD[] { rectGraphBounds }, ColorRD.White, ColorRD.White, global::tavvs.rbfla, 0, ColorRD.White);
 								m_rd.rbhmg(rgStackSegM);
 								m_rd.rbhnq(barSeriesRg);
-								global::tawbn.rbgkz(rgStackSegM);
+								global::ElvaRo.RenderingEngine.DrawData.rbgkz(rgStackSegM);
 							}
 						}
 
@@ -244,7 +244,7 @@ namespace ElvaRo.WPF.Charting
 					}
 					else
 					{
-						global::tawbn.rbgkz(barSeries.rbncc);
+						global::ElvaRo.RenderingEngine.DrawData.rbgkz(barSeries.rbncc);
 						barSeries.rbncc = null;
 					}
 
@@ -252,11 +252,11 @@ namespace ElvaRo.WPF.Charting
 					// that case.
 					if(bClippingEnabled)
 						m_rd.rbhmk();
-					global::tawbn.rbgkz(barSeriesRg);
+					global::ElvaRo.RenderingEngine.DrawData.rbgkz(barSeriesRg);
 				}
 
 				// Render bar series' filled rectangles
-				var listRenderDataMap = new List<List<global::tavxd>>();
+				var listRenderDataMap = new List<List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>>();
 				var listBarSeriesForLabels = new List<BarSeries>();
 				var listRectanglesOfBarSeriesForLabels = new List<RectangleRD>();
 				var listRectanglesClippingOfBarSeriesForLabels = new List<RectangleRD>();
@@ -264,7 +264,7 @@ namespace ElvaRo.WPF.Charting
 
 				foreach (var barSeries in m_viewXY.m_bApplyZIndex ? listBarSeriesInAxisPair.OrderBy(x => x.m_iZIndexXY).ToList() : listBarSeriesInAxisPair)
 				{
-					global::tawbn barSeriesRg = null;
+					global::ElvaRo.RenderingEngine.DrawData barSeriesRg = null;
 					Boolean bClippingEnabled = barSeries.m_aClipAreas != null;
 					if (bClippingEnabled)
 					{
@@ -387,7 +387,7 @@ namespace ElvaRo.WPF.Charting
 								if (bClippingEnabled)
 								{
 									m_rd.rbhmh(rbjad, 0);
-									global::tawbn rg = m_rd.rbrac(
+									global::ElvaRo.RenderingEngine.DrawData rg = m_rd.rbrac(
 									barSeries.rbncd.m_rectangles.ToArray(),
 									ColorRD.White, // Not used when fill is disabled
 									ColorRD.White,
@@ -396,7 +396,7 @@ namespace ElvaRo.WPF.Charting
 									ColorRD.White);
 									m_rd.rbhmg(rg);
 									m_rd.rbhnq(barSeriesRg);
-									global::tawbn.rbgkz(rg);
+									global::ElvaRo.RenderingEngine.DrawData.rbgkz(rg);
 								}
 							}
 							else
@@ -405,7 +405,7 @@ namespace ElvaRo.WPF.Charting
 								if (bClippingEnabled)
 								{
 									m_rd.rbhmh(rbjad, 0);
-									global::tawbn rg = m_rd.rbrac(
+									global::ElvaRo.RenderingEngine.DrawData rg = m_rd.rbrac(
 									barSeries.rbncd.m_rectangles.ToArray(),
 									ColorRD.White, // Not used when fill is disabled
 									ColorRD.White,
@@ -414,7 +414,7 @@ namespace ElvaRo.WPF.Charting
 									ColorRD.White);
 									m_rd.rbhmg(rg);
 									m_rd.rbhnq(barSeriesRg);
-									global::tawbn.rbgkz(rg);
+									global::ElvaRo.RenderingEngine.DrawData.rbgkz(rg);
 								}
 							}
 						}// barSeries.m_bLimitYToStackSegment
@@ -424,7 +424,7 @@ namespace ElvaRo.WPF.Charting
 							if(bClippingEnabled)
 							{
 								m_rd.rbhmh(rbjad, 0);
-								global::tawbn rg = m_rd.rbrac(
+								global::ElvaRo.RenderingEngine.DrawData rg = m_rd.rbrac(
 								barSeries.rbncd.m_rectangles.ToArray(),
 								ColorRD.White,
 								ColorRD.White,
@@ -433,7 +433,7 @@ namespace ElvaRo.WPF.Charting
 								ColorRD.White);
 								m_rd.rbhmg(rg);
 								m_rd.rbhnq(barSeriesRg);
-								global::tawbn.rbgkz(rg);
+								global::ElvaRo.RenderingEngine.DrawData.rbgkz(rg);
 							}
 						}
 
@@ -468,7 +468,7 @@ namespace ElvaRo.WPF.Charting
 						}
 					}
 
-					global::tawbn.rbgkz(barSeriesRg);
+					global::ElvaRo.RenderingEngine.DrawData.rbgkz(barSeriesRg);
 
 
 					m_rd.rbhmv(RectangleRD.Empty);
@@ -485,7 +485,7 @@ namespace ElvaRo.WPF.Charting
 
 						if (barSeries.m_labelStyle.m_bVisible && barSeries.m_aValues[iValueIndex].Text != null && barSeries.m_aValues[iValueIndex].Text.Length > 0)
 						{
-							global::tavxo barSeriesLblInfo = barSeries.m_labelStyle.rbgjr;
+							global::ElvaRo.RenderingDefinitions.SharedFont barSeriesLblInfo = barSeries.m_labelStyle.rbgjr;
 							// 1. Lets check cache holds value for given text and style;
 							// 2. If not calculate value with MeasureString(...)
 							// 3. Cache calculated value for future usage;
@@ -696,17 +696,17 @@ namespace ElvaRo.WPF.Charting
 								m_rd.rbhmv(rectGraphBounds);
 
 							// Render label.
-							List<global::tavxd> listRenderDataMap1 = new List<global::tavxd>();
+							List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> listRenderDataMap1 = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 							RectangleRD rectValueRenderInput = barSeries.m_aValues[iValueIndex].rbkue;
-							global::tavxd renderDataValueLabel = new global::tavxd(
+							global::ElvaRo.RenderingDefinitions.BatchTextDrawItem renderDataValueLabel = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(
 								barSeries,
 								null,
 								barSeries.m_aValues[iValueIndex].Text,
 								new PointFloat(iLabelsGraphLeft, (Single)iLabelsGraphBottom),
 								barSeries.m_labelStyle.rbgjr,
 								barSeries.m_labelStyle.m_color,
-								(global::tavvt)enumLabelsAlignH,
-								(global::tavvt)enumLabelsAlignV,
+								(global::ElvaRo.RenderingDefinitions.Alignment)enumLabelsAlignH,
+								(global::ElvaRo.RenderingDefinitions.Alignment)enumLabelsAlignV,
 								barSeries.m_labelStyle.m_dAngle,
 								ref rectValueRenderInput);
 
@@ -729,8 +729,8 @@ namespace ElvaRo.WPF.Charting
 								// uses that centre.
 								renderDataValueLabel.rbgxd.X = valueLabelRect.X + valueLabelRect.Width / 2;
 								renderDataValueLabel.rbgxd.Y = valueLabelRect.Y + valueLabelRect.Height / 2;
-								renderDataValueLabel.rbgxe = global::tavvt.rbgsk;
-								renderDataValueLabel.rbgxf = global::tavvt.rbgsk;
+								renderDataValueLabel.rbgxe = global::ElvaRo.RenderingDefinitions.Alignment.rbgsk;
+								renderDataValueLabel.rbgxf = global::ElvaRo.RenderingDefinitions.Alignment.rbgsk;
 
 								if (stackingTest)
 								{
@@ -818,14 +818,14 @@ namespace ElvaRo.WPF.Charting
 					{
 						BarSeries barSeriesForLabels = listBarSeriesForLabels[iLabelIndex];
 						RectangleRD valueLabelRect = listRectanglesOfBarSeriesForLabels[iLabelIndex];
-						List<global::tavxd> listRenderDataMap2 = listRenderDataMap[iLabelIndex];
+						List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> listRenderDataMap2 = listRenderDataMap[iLabelIndex];
 						Boolean l0 = listRectanglesSegmentedForLabels[iLabelIndex];
 
 						// For labels that are not aligned to a stack segment this holds
 						// RectangleRD.Empty, because prevClip0 is only read from m_rd when
 						// bStacking0 is set.
 						RectangleRD rectInternal = listRectanglesClippingOfBarSeriesForLabels[iLabelIndex];
-						global::tawbn rg = null;
+						global::ElvaRo.RenderingEngine.DrawData rg = null;
 						Boolean bClippingEnabled = barSeriesForLabels.m_aClipAreas != null;
 						if (bClippingEnabled)
 						{
@@ -855,7 +855,7 @@ namespace ElvaRo.WPF.Charting
 							m_rd.rbhmv(rectInternal);
 						}
 						// rg is released after being passed to rbhnq, before the label is drawn.
-						global::tawbn.rbgkz(rg);
+						global::ElvaRo.RenderingEngine.DrawData.rbgkz(rg);
 
 						rbjvw(
 							valueLabelRect,

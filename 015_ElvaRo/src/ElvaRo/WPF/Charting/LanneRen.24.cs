@@ -17,7 +17,7 @@ namespace ElvaRo.WPF.Charting
         /// and checkbox hit rectangles are written back to the series, and are reset to empty when
         /// the clipped area leaves nothing to show.
         /// </summary>
-        private void rbjzf(Views.LegendBoxBase legendBox, SeriesBaseXY series, string title, ColorRD color, global::tavxo titleFont, int checkBoxX, int checkBoxY, int checkBoxSize, int iconX, int iconY, int iconWidth, int iconHeight, int titleX, int titleY, int reserved, bool showCheckBox, ref List<global::tavxd> items)
+        private void rbjzf(Views.LegendBoxBase legendBox, SeriesBaseXY series, string title, ColorRD color, global::ElvaRo.RenderingDefinitions.SharedFont titleFont, int checkBoxX, int checkBoxY, int checkBoxSize, int iconX, int iconY, int iconWidth, int iconHeight, int titleX, int titleY, int reserved, bool showCheckBox, ref List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> items)
         {
             if (legendBox.m_bShowIcons)
             {
@@ -40,7 +40,7 @@ namespace ElvaRo.WPF.Charting
                         {
                             // The previous geometry is released before it is replaced so that it
                             // is not leaked.
-                            global::tawbn.rbiae(ref pointLineSeries.rbnek);
+                            global::ElvaRo.RenderingEngine.DrawData.rbiae(ref pointLineSeries.rbnek);
 
                             pointLineSeries.rbnek = m_rd.rbhnl((int)iconWidth, new PointFloat[] { new PointFloat((float)iconX, (float)iconY), new PointFloat((float)(iconX + iconWidth), (float)iconY) },
                                 false, (float)pointLineSeries.m_lineStyle.m_dWidth, global::tawak.rbhvb(pointLineSeries.m_lineStyle.m_enumPattern), (global::tavwa)pointLineSeries.m_lineStyle.m_enumAntiAliasing,
@@ -155,7 +155,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         if (blockSeries.rbnek == null || legendBox.rbkqd || recreate)
                         {
-                            global::tawbn.rbiae(ref blockSeries.rbnek);
+                            global::ElvaRo.RenderingEngine.DrawData.rbiae(ref blockSeries.rbnek);
 
                             blockSeries.rbnek = m_rd.rbhnl((int)iconWidth, new PointFloat[] { new PointFloat((float)iconX, (float)iconY), new PointFloat((float)(iconX + iconWidth), (float)iconY) },
                                 false, (float)blockSeries.m_dLineWidth, global::tavvz.rbgsl, global::tavwa.rbejn, blockSeries.m_color.rbhbh(), global::tavwd.rbgtu, 
@@ -181,7 +181,7 @@ namespace ElvaRo.WPF.Charting
                         // own direction.
                         global::tavwd savedDirection = lineCollection.m_lineStyle.rbkpg;
                         lineCollection.m_lineStyle.rbkpg = global::tavwd.rbgtu;                        
-                        global::tawbn.rbgkz(lineCollection.rbnga);
+                        global::ElvaRo.RenderingEngine.DrawData.rbgkz(lineCollection.rbnga);
 
                         lineCollection.rbnga = m_rd.rbhnl((int)iconWidth, new PointFloat[] { new PointFloat((float)iconX, (float)iconY), new PointFloat((float)(iconX + iconWidth), (float)iconY) },
                             false, (float)lineCollection.m_lineStyle.m_dWidth, global::tawak.rbhvb(lineCollection.m_lineStyle.m_enumPattern), (global::tavwa)lineCollection.m_lineStyle.m_enumAntiAliasing,
@@ -210,7 +210,7 @@ namespace ElvaRo.WPF.Charting
                         // after the build.
                         constantLine.m_lineStyle.m_dWidth = iconHeight / 4;
                         constantLine.m_lineStyle.rbkpg = global::tavwd.rbgtu;                        
-                        global::tawbn.rbiae(ref constantLine.rbnek);
+                        global::ElvaRo.RenderingEngine.DrawData.rbiae(ref constantLine.rbnek);
 
                         constantLine.rbnek = m_rd.rbhnl(iconWidth, new PointFloat[] { new PointFloat((float)iconX, (float)iconY), new PointFloat((float)(iconX + iconWidth), (float)iconY) },
                             false, (float)constantLine.m_lineStyle.m_dWidth, global::tawak.rbhvb(constantLine.m_lineStyle.m_enumPattern), (global::tavwa)constantLine.m_lineStyle.m_enumAntiAliasing,
@@ -357,13 +357,13 @@ namespace ElvaRo.WPF.Charting
                             {
                                 m_rd.rbhmw(stickRect, stockSeries.rbnyq);
                             }
-                            global::tawbn ticks = m_rd.rbqyq(new PointFloat[] { new PointFloat(stickX - 3, checkBoxY + iconHeight - 6), new PointFloat(stickX, checkBoxY + iconHeight - 6),
+                            global::ElvaRo.RenderingEngine.DrawData ticks = m_rd.rbqyq(new PointFloat[] { new PointFloat(stickX - 3, checkBoxY + iconHeight - 6), new PointFloat(stickX, checkBoxY + iconHeight - 6),
                                 new PointFloat(stickX+1, checkBoxY +  9), new PointFloat(stickX + 5, checkBoxY + 9)}, true, 2, global::tavvz.rbgsl, 1, global::tavwa.rbfla,
                                 stockSeries.rbnyq.rbhbh(), global::tavwd.rbgtt, false, false, true);
                             RectangleRD previousClip = m_rd.rbhmu();
                             m_rd.rbhmv(iconRect);
                             m_rd.rbhme(ticks);
-                            global::tawbn.rbgkz(ticks);
+                            global::ElvaRo.RenderingEngine.DrawData.rbgkz(ticks);
                             m_rd.rbhmv(previousClip);
 
                             stickX = iconX + iconWidth - iconWidth / 4 - 2;
@@ -378,7 +378,7 @@ namespace ElvaRo.WPF.Charting
                             previousClip = m_rd.rbhmu();
                             m_rd.rbhmv(iconRect);
                             m_rd.rbhme(ticks);
-                            global::tawbn.rbgkz(ticks);
+                            global::ElvaRo.RenderingEngine.DrawData.rbgkz(ticks);
                             m_rd.rbhmv(previousClip);
                         }
                     }
@@ -432,11 +432,11 @@ namespace ElvaRo.WPF.Charting
                         bool previousAntiAliasing = m_rd.rbhnm();
                         m_rd.rbhnn(true);
 
-                        global::tawbn area = null;
+                        global::ElvaRo.RenderingEngine.DrawData area = null;
 
                         m_rd.rbhnb(ref area, areaPoints, areaColors, false);
                         m_rd.rbhme(area);
-                        global::tawbn.rbgkz(area);
+                        global::ElvaRo.RenderingEngine.DrawData.rbgkz(area);
 
                         // The low line is drawn only for HighLowSeries, and both line widths are
                         // capped at 2 pixels while the icon is built.
@@ -451,7 +451,7 @@ namespace ElvaRo.WPF.Charting
                                 {
                                     highLowSeries.m_lineStyleLow.m_dWidth = 2;
                                 }
-                                global::tawbn.rbgkz(highLowSeries.rbnki);
+                                global::ElvaRo.RenderingEngine.DrawData.rbgkz(highLowSeries.rbnki);
                                 highLowSeries.rbnki = m_rd.rbqyq(new PointFloat[] { new PointFloat(left, bottom), new PointFloat(centerX, lowerQuarter), new PointFloat(right, lowerQuarter) }, false, (float)highLowSeries.m_lineStyleLow.m_dWidth,
                                     global::tawak.rbhvb(highLowSeries.m_lineStyleLow.m_enumPattern), highLowSeries.m_lineStyleLow.m_iPatternScale, (global::tavwa)highLowSeries.m_lineStyleLow.m_enumAntiAliasing,
                                     highLowSeries.m_lineStyleLow.m_color.rbhbh(), highLowSeries.m_lineStyleLow.rbkpg, true, false, true);                                    
@@ -471,7 +471,7 @@ namespace ElvaRo.WPF.Charting
                                     highLowSeries.m_lineStyle.m_dWidth = 2;
                                 }
                                 highLowSeries.m_lineStyle.rbkpg = global::tavwd.rbgtu;
-                                global::tawbn.rbgkz(highLowSeries.rbnek);
+                                global::ElvaRo.RenderingEngine.DrawData.rbgkz(highLowSeries.rbnek);
                                 highLowSeries.rbnek = m_rd.rbqyq(new PointFloat[] { new PointFloat(left, upperQuarter), new PointFloat(centerX, top), new PointFloat(right, centerY) }, false, (float)highLowSeries.m_lineStyle.m_dWidth,
                                     global::tawak.rbhvb(highLowSeries.m_lineStyle.m_enumPattern), highLowSeries.m_lineStyle.m_iPatternScale, (global::tavwa)highLowSeries.m_lineStyle.m_enumAntiAliasing,
                                     highLowSeries.m_lineStyle.m_color.rbhbh(), highLowSeries.m_lineStyle.rbkpg, true, false, true);                                    
@@ -640,11 +640,11 @@ namespace ElvaRo.WPF.Charting
                         bool previousAntiAliasing = m_rd.rbhnm();
                         m_rd.rbhnn(true);
 
-                        global::tawbn area = null;
+                        global::ElvaRo.RenderingEngine.DrawData area = null;
 
                         m_rd.rbhnb(ref area, areaPoints, areaColors, false);
                         m_rd.rbhme(area);
-                        global::tawbn.rbgkz(area);
+                        global::ElvaRo.RenderingEngine.DrawData.rbgkz(area);
 
                         if (polygonSeries.m_bBorderVisible)
                         {
@@ -653,7 +653,7 @@ namespace ElvaRo.WPF.Charting
                             // returning to its first point.
                             if (polygonSeries.rbnqw == null || legendBox.rbkqd)
                             {
-                                global::tawbn.rbgkz(polygonSeries.rbnqw);
+                                global::ElvaRo.RenderingEngine.DrawData.rbgkz(polygonSeries.rbnqw);
                                 {
                                     global::tavwd savedDirection = polygonSeries.m_lineStyle.rbkpg;
                                     polygonSeries.m_lineStyle.rbkpg = global::tavwd.rbgtu;
@@ -733,8 +733,8 @@ namespace ElvaRo.WPF.Charting
                 {
                     rbjzb(ref title, titleFont, rbjbe, ref titleRect, titleX);
                 }
-                items.Add(new global::tavxd(legendBox, null, title, new PointFloat(titleX, titleY + titleSize.Y / 2), titleFont, color, global::tavvt.rbgfo,
-                    global::tavvt.rbgsk, 0, ref itemBounds));
+                items.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendBox, null, title, new PointFloat(titleX, titleY + titleSize.Y / 2), titleFont, color, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo,
+                    global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, 0, ref itemBounds));
 
                 // The stored hit rectangle is shifted up by half the title height because the
                 // title is anchored at its vertical centre.

@@ -450,15 +450,15 @@ namespace ElvaRo.WPF.Charting
 				// accepted labels and shadows are drawn again.
 				if (this.rbjed)
 				{
-					map.rbosq = new List<global::tavxd>(labelCount);
+					map.rbosq = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>(labelCount);
 					// Capacity reserves up to eight shadow items per label.
-					map.rbosr = new List<global::tavxd>(labelCount * 8);
+					map.rbosr = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>(labelCount * 8);
 					List<RectangleRD> list = new List<RectangleRD>(labelCount);
 					List<double> list2 = new List<double>(labelCount);
 					int index = 0;
 					for (int j = 0; j < labelCount; j++)
 					{
-						global::tavxd item = this.rbjee[j];
+						global::ElvaRo.RenderingDefinitions.BatchTextDrawItem item = this.rbjee[j];
 						RectangleRD item2 = this.rbjef[j];
 						double item3 = this.rbjeg[j];
 						bool flag = false;
@@ -501,11 +501,11 @@ namespace ElvaRo.WPF.Charting
 			}
 			else
 			{
-				List<global::tavxd> shadowLabels =
-					new List<global::tavxd>(labelCount * 8);
+				List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> shadowLabels =
+					new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>(labelCount * 8);
 				for (int i = 0; i < labelCount; i = i + 1)
 				{
-					global::tavxd label =
+					global::ElvaRo.RenderingDefinitions.BatchTextDrawItem label =
 						this.rbjee[i];
 					shadowLabels.AddRange(this.rbjeh[i].rblgf(label));
 				}
@@ -736,13 +736,13 @@ namespace ElvaRo.WPF.Charting
 			}
 			rbjfx.rbhmv(this.rbjgb);
 			this.rbiyg = this.rbkcy(view);
-			List<global::tavxd> list = new List<global::tavxd>();
+			List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> list = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 			// The title rectangle is replaced by the measured text size while drawing and restored
 			// at the end, so the stored value is unchanged after the call.
 			RectangleRD top = this.m_title.rbgwz;
 			this.m_title.rbgwz = this.rbjbe(this.m_title.m_strTitleText, this.m_title.rbgjr);
-			global::tavxd titleText = new global::tavxd
-				(this.m_title, this.m_title, this.m_title.m_strTitleText, this.rbiyg.rbhvx, this.m_title.rbgjr, this.m_title.m_color, (global::tavvt)this.rbiyg.rbkvr, (global::tavvt)this.rbiyg.rbkvq, this.m_title.m_dAngle, ref this.m_title.rbgwz);
+			global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem
+				(this.m_title, this.m_title, this.m_title.m_strTitleText, this.rbiyg.rbhvx, this.m_title.rbgjr, this.m_title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)this.rbiyg.rbkvr, (global::ElvaRo.RenderingDefinitions.Alignment)this.rbiyg.rbkvq, this.m_title.m_dAngle, ref this.m_title.rbgwz);
 			titleText.rbgxg = this.m_title.rbgwz;
 			PointFloat top2 = this.rbjol(titleText, this.rbjbe);
 			// The background box is centered on the computed title position.

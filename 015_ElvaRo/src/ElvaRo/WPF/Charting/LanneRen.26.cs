@@ -22,13 +22,13 @@ namespace ElvaRo.WPF.Charting
 			Alignment horizAlignment = Alignment.Center;
 			new PointFloat(0f, 0f);
 			PointFloat pointFloat = new PointFloat(0f, 0f);
-			List<tavxd> titleRects = new List<tavxd>();
-			List<tavxd> marginClippedRects = new List<tavxd>();
-			List<tavxd> segmentClippedRects = new List<tavxd>();
+			List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> titleRects = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
+			List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> marginClippedRects = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
+			List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> segmentClippedRects = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 			// targetRects carries over from the previous series unless a branch resets it. Series
 			// types that never set it (polygon, band) are skipped for text by skipRendering, so
 			// the leftover value is never used for them.
-			List<tavxd> targetRects = titleRects;
+			List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> targetRects = titleRects;
 			if (this.m_viewXY.m_listYAxes != null)
 			{
 				foreach (Axes.AxisY axisY in this.m_viewXY.m_listYAxes)
@@ -377,7 +377,7 @@ namespace ElvaRo.WPF.Charting
 									{
 										// Measures the text only once, on first use, then caches
 										// the extent in rbgwz.
-										tavxo font = borderedFilledTitle.rbgjr;
+										global::ElvaRo.RenderingDefinitions.SharedFont font = borderedFilledTitle.rbgjr;
 										if (borderedFilledTitle.rbgwz == RectangleRD.Empty)
 										{
 											borderedFilledTitle.rbgwz = this.rbjbe(borderedFilledTitle.m_strTitleText, font);
@@ -461,7 +461,7 @@ namespace ElvaRo.WPF.Charting
 								// Titles are drawn at 90% of their font size. The measured extent
 								// for the scaled font replaces rbgwz only while drawing; it is put
 								// back from savedExtent afterwards.
-								tavxo titleFont = new tavxo(borderedFilledTitle.rbgjr, borderedFilledTitle.rbgjr.rbegt * 0.9f);
+								global::ElvaRo.RenderingDefinitions.SharedFont titleFont = new global::ElvaRo.RenderingDefinitions.SharedFont(borderedFilledTitle.rbgjr, borderedFilledTitle.rbgjr.rbegt * 0.9f);
 								RectangleRD savedExtent = borderedFilledTitle.rbgwz;
 								borderedFilledTitle.rbgwz = this.rbjbe(borderedFilledTitle.m_strTitleText, titleFont);
 								if (placement == tawat.rbhvw)
@@ -479,7 +479,7 @@ namespace ElvaRo.WPF.Charting
 									horizAlignment = Alignment.Center;
 									vertAlignment = Alignment.Center;
 								}
-								tavxd titleRect = new tavxd(seriesBaseXY, borderedFilledTitle, borderedFilledTitle.m_strTitleText, pointFloat, titleFont, borderedFilledTitle.m_color, (tavvt)horizAlignment, (tavvt)vertAlignment, borderedFilledTitle.m_dAngle, ref borderedFilledTitle.rbgwz);
+								global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleRect = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(seriesBaseXY, borderedFilledTitle, borderedFilledTitle.m_strTitleText, pointFloat, titleFont, borderedFilledTitle.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)horizAlignment, (global::ElvaRo.RenderingDefinitions.Alignment)vertAlignment, borderedFilledTitle.m_dAngle, ref borderedFilledTitle.rbgwz);
 								titleRect.rbgxg = this.rbjbe(borderedFilledTitle.m_strTitleText, titleFont);
 								PointFloat alignmentPoint = rbjol(titleRect, this.rbjbe);
 								// rbjol gives the rectangle centre. The bounds are laid out around
@@ -561,7 +561,7 @@ namespace ElvaRo.WPF.Charting
 									{
 										if (autoTitle.rbnay == null)
 										{
-											autoTitle.rbnay = new tawew(new tavxd(seriesBaseXY, autoTitle, autoTitle.m_strTitleText, new PointFloat(), titleFont, autoTitle.m_color, tavvt.rbgsk, tavvt.rbgsk, autoTitle.m_dAngle, ref boundsRect));
+											autoTitle.rbnay = new tawew(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(seriesBaseXY, autoTitle, autoTitle.m_strTitleText, new PointFloat(), titleFont, autoTitle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, autoTitle.m_dAngle, ref boundsRect));
 										}
 										else
 										{
@@ -591,7 +591,7 @@ namespace ElvaRo.WPF.Charting
 									{
 										if (constantLineTitle.rbnay == null)
 										{
-											constantLineTitle.rbnay = new tawew(new tavxd(seriesBaseXY, constantLineTitle, constantLineTitle.m_strTitleText, new PointFloat(), titleFont, constantLineTitle.m_color, tavvt.rbgsk, tavvt.rbgsk, constantLineTitle.m_dAngle, ref boundsRect));
+											constantLineTitle.rbnay = new tawew(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(seriesBaseXY, constantLineTitle, constantLineTitle.m_strTitleText, new PointFloat(), titleFont, constantLineTitle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, constantLineTitle.m_dAngle, ref boundsRect));
 										}
 										else
 										{
@@ -685,7 +685,7 @@ namespace ElvaRo.WPF.Charting
 				// graph width. When the series has no Y axis, the area between the top and bottom
 				// margins is used instead.
 				RectangleRD savedSegmentClip = this.rbjfx.rbhmu();
-				foreach (tavxd segmentRect in segmentClippedRects)
+				foreach (global::ElvaRo.RenderingDefinitions.BatchTextDrawItem segmentRect in segmentClippedRects)
 				{
 					SeriesXY.SeriesBaseXY rectSeries = segmentRect.rbgxh as SeriesXY.SeriesBaseXY;
 					if (rectSeries != null)

@@ -287,8 +287,8 @@ namespace ElvaRo.WPF.Charting
             {
                 this.rbjpp(series, minX, maxX, passIndex, ref clipTopOffset, ref left, ref right, out axisX, ref graphicsYShowAreaMinGraphically, ref graphicsYShowAreaMaxGraphically, out zGraphicsValue);
             }
-            List<tavxd> unclippedMarkers = new List<tavxd>();
-            List<tavxd> clippedMarkers = new List<tavxd>();
+            List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> unclippedMarkers = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
+            List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> clippedMarkers = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
             for (int j = 0; j < markers.Count; j++)
             {
                 // canReverse is set by rbpiq; when it is true the marker is added a second time at

@@ -270,7 +270,7 @@ namespace ElvaRo.WPF.Charting
                         rbjfx.rbhmk();
                     }
                 }
-                List<List<tavxd>> listsLabels = new List<List<tavxd>>();
+                List<List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>> listsLabels = new List<List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>>();
                 List<ElvaRo.WPF.Charting.SeriesXY.BarSeries> listDrawLabelsAfterRect = new List<ElvaRo.WPF.Charting.SeriesXY.BarSeries>();
                 List<RectangleRD> listDrawLabelsAfterRect_rect = new List<RectangleRD>();
                 List<RectangleRD> listDrawLabelsAfterRect_clippingRect = new List<RectangleRD>();
@@ -506,7 +506,7 @@ namespace ElvaRo.WPF.Charting
                         if (seriesBar.m_labelStyle.m_bVisible && seriesBar.m_aValues[rectIndex].Text != null
                             && 0 < seriesBar.m_aValues[rectIndex].Text.Length)
                         {
-                            tavxo style = seriesBar.m_labelStyle.rbgjr;
+                            global::ElvaRo.RenderingDefinitions.SharedFont style = seriesBar.m_labelStyle.rbgjr;
                             // The measured text size is cached on the value. It is measured again
                             // only when the cache is empty or the style's rbegt differs from the
                             // stored rbkuf.
@@ -744,8 +744,8 @@ namespace ElvaRo.WPF.Charting
                             {
                                 rbjfx.rbhmv(rectGraph);
                             }
-                            List<tavxd> listDrawColoredInterpolatedText =
-                                new List<tavxd>();
+                            List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> listDrawColoredInterpolatedText =
+                                new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
                             // The cached size and the style's rbgwz are saved before rbgwz is
                             // measured again for this text. rbgwz is put back once the label is
                             // processed.
@@ -753,13 +753,13 @@ namespace ElvaRo.WPF.Charting
                             var measureSizeBackup = seriesBar.m_labelStyle.rbgwz;
                             seriesBar.m_labelStyle.rbgwz = rbjbe(
                                 seriesBar.m_aValues[valueIndex].Text, style);
-                            tavxd cachedDrawNormal =
-                                new tavxd(
+                            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem cachedDrawNormal =
+                                new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(
                                 seriesBar, null,
                                 seriesBar.m_aValues[valueIndex].Text,
                                 new PointFloat(labelX, labelY), style,
                                 seriesBar.m_labelStyle.m_color,
-                                (tavvt)alignHorizontal, (tavvt)alignVertical,
+                                (global::ElvaRo.RenderingDefinitions.Alignment)alignHorizontal, (global::ElvaRo.RenderingDefinitions.Alignment)alignVertical,
                                 seriesBar.m_labelStyle.m_dAngle,
                                 ref seriesBar.m_labelStyle.rbgwz);
                             cachedDrawNormal.rbgxg =
@@ -889,7 +889,7 @@ namespace ElvaRo.WPF.Charting
                         ElvaRo.WPF.Charting.SeriesXY.BarSeries seriesDeferred = listDrawLabelsAfterRect[labelIndex];
                         RectangleRD ore1Positional =
                             listDrawLabelsAfterRect_rect[labelIndex];
-                        List<tavxd> labelTexts =
+                        List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> labelTexts =
                             listsLabels[labelIndex];
                         bool inSegment =
                             listDrawLabelsAfterRect_b[labelIndex];
@@ -931,7 +931,7 @@ namespace ElvaRo.WPF.Charting
                         {
                             rbjfx.rbhmv(ore1Positional);
                         }
-                        global::tawbn.rbgkz(clipGeometry);
+                        global::ElvaRo.RenderingEngine.DrawData.rbgkz(clipGeometry);
                         rbkbs(ore1Positional,
                             new PointFloat(0.5f, 0.5f),
                             seriesDeferred.m_labelStyle.m_fill,

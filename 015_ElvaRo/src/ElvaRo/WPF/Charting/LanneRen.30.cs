@@ -186,7 +186,7 @@ namespace ElvaRo.WPF.Charting
                     // toward zero.
                     int scrollX = legendBox.m_horizontalScrollBar != null ? (int)legendBox.m_horizontalScrollBar.Value : 0;
                     int scrollY = legendBox.m_verticalScrollBar != null ? (int)legendBox.m_verticalScrollBar.Value : 0;
-                    List<tavxd> textItems = new List<tavxd>();
+                    List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> textItems = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
                     for (int row = 0; row < legendBox.rblrr.rbkws; row++)
                     {
                         for (int column = 0; column < legendBox.rblrr.rbkwu; column++)
@@ -272,14 +272,14 @@ namespace ElvaRo.WPF.Charting
                         rbjfx.rbhmv(previousClip);
                     }
                     // Text items are disposed on every pass, so none can be reused across frames.
-                    ExtensionsClass.DisposeAllAndClear<tavxd>(textItems);
+                    ExtensionsClass.DisposeAllAndClear<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>(textItems);
                 }
                 // Horizontal alignment
                 else
                 {
                     int scrollX = legendBox.m_horizontalScrollBar != null ? (int)legendBox.m_horizontalScrollBar.Value : 0;
                     int scrollY = legendBox.m_verticalScrollBar != null ? (int)legendBox.m_verticalScrollBar.Value : 0;
-                    List<tavxd> textItems = new List<tavxd>();
+                    List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> textItems = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
                     for (int column = 0; column < legendBox.rblrr.rbkwu; column++)
                     {
                         for (int row = 0; row < legendBox.rblrr.rbkws; row++)
@@ -313,7 +313,7 @@ namespace ElvaRo.WPF.Charting
                                 {
                                     if (titleRect.Width < textSize.Width)
                                         rbjzb(ref titleText, legendBox.rblrr.rbkxi, rbjbe, ref titleRect, titleX);
-                                    tavxd titleItem = new tavxd(legendBox, null, titleText, new PointFloat(titleX, titleY), legendBox.rblrr.rbkxi, legendBox.rblrq, tavvt.rbgfo, tavvt.rbgfo, 0.0, ref texts[textIndex].rbgwz);
+                                    global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendBox, null, titleText, new PointFloat(titleX, titleY), legendBox.rblrr.rbkxi, legendBox.rblrq, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, 0.0, ref texts[textIndex].rbgwz);
                                     // The measured size is stored on the item even when the text
                                     // was shortened.
                                     titleItem.rbgxg = textSize;
@@ -378,7 +378,7 @@ namespace ElvaRo.WPF.Charting
                             rbjfx.rbhmr(textItems);
                             rbjfx.rbhmv(previousClip);
                         }
-                        ExtensionsClass.DisposeAllAndClear<tavxd>(textItems);
+                        ExtensionsClass.DisposeAllAndClear<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>(textItems);
                     }
                 }
             }

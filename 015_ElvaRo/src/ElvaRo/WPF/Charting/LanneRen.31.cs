@@ -20,9 +20,9 @@ namespace ElvaRo.WPF.Charting
         /// Lays out one series' entry in the surface legend for a horizontal scale: wrapped title,
         /// colour scale with labels, optional units text and checkboxes. Does nothing when the
         /// entry is not visible. Text goes into textItems and textEntries, which are filled
-        /// together so each tavxd can hold a ref to the matching tawda's rbgwz.
+        /// together so each global::ElvaRo.RenderingDefinitions.BatchTextDrawItem can hold a ref to the matching tawda's rbgwz.
         /// </summary>
-        private void rbkck(int left, int top, object item, tavxo titleFont, int requiredScaleWidth, bool scaleOption, int checkboxX, int checkboxY, bool unusedFlag, bool visible, double contourLineWidth, ColorRD fillColor, SurfaceFillStyle fillStyle, BorderedFilledTitle title, ValueRangePalette palette, string unitsText, int labelSpacing, int titleRows, ref PointInt titleOffset, ref PointInt scaleOffset, ref PointInt unitsOffset, List<tawda> textItems, List<tavxd> textEntries, LegendBoxBase legendBox)
+        private void rbkck(int left, int top, object item, global::ElvaRo.RenderingDefinitions.SharedFont titleFont, int requiredScaleWidth, bool scaleOption, int checkboxX, int checkboxY, bool unusedFlag, bool visible, double contourLineWidth, ColorRD fillColor, SurfaceFillStyle fillStyle, BorderedFilledTitle title, ValueRangePalette palette, string unitsText, int labelSpacing, int titleRows, ref PointInt titleOffset, ref PointInt scaleOffset, ref PointInt unitsOffset, List<tawda> textItems, List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> textEntries, LegendBoxBase legendBox)
         {
             if (!visible)
             {
@@ -32,7 +32,7 @@ namespace ElvaRo.WPF.Charting
             // Lines are split on LF only. Split always returns at least one element, so
             // titleLines[0] exists even for an empty title.
             string[] titleLines = title.m_strTitleText.Split(new char[1] { Convert.ToChar(10) });
-            tavxo unitsFont = legendBox.rbljs;
+            global::ElvaRo.RenderingDefinitions.SharedFont unitsFont = legendBox.rbljs;
             int scaleLabelHeight = (int)rbjbe(tawgm.rbqwg(68511), legendBox.rbljr).Height;
             RectangleRD lineBounds = rbjbe(titleLines[0], titleFont);
             int lineHeight = (int)lineBounds.Height;
@@ -88,10 +88,10 @@ namespace ElvaRo.WPF.Charting
                             rbjzb(ref line, titleFont, rbjbe, ref lineRect, boundsX);
                         }
                         textItems.Add(new tawda(line, RectangleRD.Empty, false));
-                        textEntries.Add(new tavxd(surfaces, null, line,
+                        textEntries.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaces, null, line,
                             new PointFloat(left + titleOffset.X,
                             top + (lineIndex + firstRow) * lineHeight + titleOffset.Y),
-                            titleFont, titleColor, tavvt.rbgfo, tavvt.rbgfo, 0.0,
+                            titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, 0.0,
                             ref textItems[lineIndex].rbgwz));
                         boundsHeight += lineHeight;
                         lineBounds = rbjbe(line, titleFont);
@@ -119,9 +119,9 @@ namespace ElvaRo.WPF.Charting
                 {
                     string line = titleLines[lineIndex];
                     textItems.Add(new tawda(line, RectangleRD.Empty, false));
-                    textEntries.Add(new tavxd(surfaces, null, line,
+                    textEntries.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaces, null, line,
                         new PointFloat(left + (lineIndex + firstRow) * lineHeight + titleOffset.X - lineHeight / 2, top + titleOffset.Y),
-                        titleFont, titleColor, tavvt.rbgfo, tavvt.rbgfn, 90.0,
+                        titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, global::ElvaRo.RenderingDefinitions.Alignment.rbgfn, 90.0,
                         ref textItems[lineIndex].rbgwz));
                     RectangleRD lineSize = rbjbe(line, titleFont);
                     boundsWidth += (int)lineSize.Height;
@@ -173,9 +173,9 @@ namespace ElvaRo.WPF.Charting
                     {
                         string unitsLine = unitsLines[unitsIndex];
                         textItems.Add(new tawda(unitsLine, RectangleRD.Empty, false));
-                        tavxd entry = new tavxd(surfaces, null, unitsLine,
+                        global::ElvaRo.RenderingDefinitions.BatchTextDrawItem entry = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaces, null, unitsLine,
                                     new PointFloat(left + unitsX, top + unitsY),
-                                    unitsFont, legendBox.rbliw, tavvt.rbgfo, tavvt.rbgfo, 0.0,
+                                    unitsFont, legendBox.rbliw, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, 0.0,
                                     ref textItems[textItems.Count - 1].rbgwz);
                         entry.rbgxg = rbjbe(unitsLine, unitsFont);
                         textEntries.Add(entry);
@@ -194,7 +194,7 @@ namespace ElvaRo.WPF.Charting
         /// colour on hover or highlight, and units lines stack upward. Checkboxes are always added
         /// here, without checking m_bShowCheckboxes.
         /// </summary>
-        private void rbkcl(int left, int top, int checkboxX, int checkboxY, object item, tavxo titleFont, bool unusedFlag, bool visible, double contourLineWidth, ColorRD fillColor, SurfaceFillStyle fillStyle, BorderedFilledTitle title, ValueRangePalette palette, string unitsText, int labelSpacing, int titleRows, ref PointInt titleOffset, ref PointInt scaleOffset, ref PointInt unitsOffset, List<tawda> textItems, List<tavxd> textEntries, LegendBoxBase legendBox)
+        private void rbkcl(int left, int top, int checkboxX, int checkboxY, object item, global::ElvaRo.RenderingDefinitions.SharedFont titleFont, bool unusedFlag, bool visible, double contourLineWidth, ColorRD fillColor, SurfaceFillStyle fillStyle, BorderedFilledTitle title, ValueRangePalette palette, string unitsText, int labelSpacing, int titleRows, ref PointInt titleOffset, ref PointInt scaleOffset, ref PointInt unitsOffset, List<tawda> textItems, List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> textEntries, LegendBoxBase legendBox)
         {
             if (!visible)
             {
@@ -202,7 +202,7 @@ namespace ElvaRo.WPF.Charting
             }
             LegendBoxSurfaces surfaces = rbjjn(legendBox);
             string[] titleLines = title.m_strTitleText.Split(new char[1] { Convert.ToChar(10) });
-            tavxo unitsFont = legendBox.rbljs;
+            global::ElvaRo.RenderingDefinitions.SharedFont unitsFont = legendBox.rbljs;
             int lineHeight = (int)rbjbe(titleLines[0], title.rbgjr).Height;
             int firstRow = titleRows - titleLines.Length;
             ColorRD titleColor = legendBox.m_bUseSeriesTitlesColors ? rbjke(item, legendBox.rbliu) : legendBox.rbliu;
@@ -259,12 +259,12 @@ namespace ElvaRo.WPF.Charting
                         // Here the width comes from the rectangle after clipping. rbkck measures
                         // the shortened text instead.
                         int lineWidth = (int)lineRect.Width;
-                        textEntries.Add(new tavxd(surfaces, null, line,
+                        textEntries.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaces, null, line,
                             new PointFloat(left + titleOffset.X,
                             top + (lineIndex + firstRow) * lineHeight + titleOffset.Y),
                             titleFont, titleColor,
-                            tavvt.rbgfo,
-                            tavvt.rbgfo, 0.0,
+                            global::ElvaRo.RenderingDefinitions.Alignment.rbgfo,
+                            global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, 0.0,
                             ref textItems[lineIndex].rbgwz));
                         boundsHeight += lineHeight;
                         if (boundsWidth < lineWidth)
@@ -282,12 +282,12 @@ namespace ElvaRo.WPF.Charting
                 {
                     string line = titleLines[lineIndex];
                     textItems.Add(new tawda(line, RectangleRD.Empty, false));
-                    textEntries.Add(new tavxd(surfaces, null, line,
+                    textEntries.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaces, null, line,
                         new PointFloat(left + (lineIndex + firstRow) * lineHeight + titleOffset.X,
                         top + titleOffset.Y),
                         titleFont, titleColor,
-                        tavvt.rbgfo,
-                        tavvt.rbgfn, 90.0, ref textItems[lineIndex].rbgwz));
+                        global::ElvaRo.RenderingDefinitions.Alignment.rbgfo,
+                        global::ElvaRo.RenderingDefinitions.Alignment.rbgfn, 90.0, ref textItems[lineIndex].rbgwz));
                     RectangleRD lineSize = rbjbe(line, titleFont);
                     boundsWidth += (int)lineSize.Height;
                     int lineWidth = (int)lineSize.Width;
@@ -315,9 +315,9 @@ namespace ElvaRo.WPF.Charting
                         // to bottom in their original order above the anchor.
                         string unitsLine = unitsLines[unitsLines.Length - unitsIndex - 1];
                         textItems.Add(new tawda(unitsLine, RectangleRD.Empty, false));
-                        tavxd entry = new tavxd(surfaces, null, unitsLine,
+                        global::ElvaRo.RenderingDefinitions.BatchTextDrawItem entry = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaces, null, unitsLine,
                                     new PointFloat(left + unitsX, top + unitsY), unitsFont,
-                                    legendBox.rbliw, tavvt.rbgfo, tavvt.rbgfo, 0.0,
+                                    legendBox.rbliw, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, 0.0,
                                     ref textItems[textItems.Count - 1].rbgwz);
                         entry.rbgxg = rbjbe(unitsLine, unitsFont);
                         textEntries.Add(entry);
@@ -333,7 +333,7 @@ namespace ElvaRo.WPF.Charting
         /// separators, grid, border and value labels. Band widths are whole pixels and the
         /// fractional remainder is carried forward, so the bands add up to the full scale length.
         /// </summary>
-        private void rbkcm(int left, int top, int labelSpacing, object item, double contourLineWidth, ColorRD fillColor, SurfaceFillStyle fillStyle, ValueRangePalette palette, LegendBoxBase legendBox, PointInt scaleOffset, List<tawda> textItems, List<tavxd> textEntries)
+        private void rbkcm(int left, int top, int labelSpacing, object item, double contourLineWidth, ColorRD fillColor, SurfaceFillStyle fillStyle, ValueRangePalette palette, LegendBoxBase legendBox, PointInt scaleOffset, List<tawda> textItems, List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> textEntries)
         {
             LegendBoxSurfaces surfaces = rbjjn(legendBox);
             float contourWidth = (float)contourLineWidth;
@@ -343,7 +343,7 @@ namespace ElvaRo.WPF.Charting
             float offsetX = scaleOffset.X;
             float offsetY = scaleOffset.Y;
             ColorRD labelColor = legendBox.rbliv;
-            tavxo labelFont = legendBox.rbljr;
+            global::ElvaRo.RenderingDefinitions.SharedFont labelFont = legendBox.rbljr;
             SizeDoubleXY gridSize = surfaces.m_sizeGrid;
             float scaleX = left + offsetX;
             float scaleY = top + offsetY;
@@ -473,9 +473,9 @@ namespace ElvaRo.WPF.Charting
             if (palette.m_bShowMinValueLegendLabel)
             {
                 textItems.Add(new tawda(labelText, labelRect, false));
-                tavxd entry = new tavxd(surfaces, null, labelText, new PointFloat(labelX, labelY),
+                global::ElvaRo.RenderingDefinitions.BatchTextDrawItem entry = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaces, null, labelText, new PointFloat(labelX, labelY),
                     labelFont, labelColor,
-                    tavvt.rbgfo, tavvt.rbgfo, 0.0, ref textItems[textItems.Count - 1].rbgwz);
+                    global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, 0.0, ref textItems[textItems.Count - 1].rbgwz);
                 entry.rbgxg = rbjbe(labelText, labelFont);
                 textEntries.Add(entry);
             }
@@ -584,10 +584,10 @@ namespace ElvaRo.WPF.Charting
                     if (steps[stepIndex - 1].m_bShowLegendLabel)
                     {
                         textItems.Add(new tawda(labelText, labelRect, false));
-                        tavxd entry = new tavxd(surfaces, null, labelText,
+                        global::ElvaRo.RenderingDefinitions.BatchTextDrawItem entry = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaces, null, labelText,
                             new PointFloat(labelX, labelY),
                             labelFont, labelColor,
-                            tavvt.rbgfo, tavvt.rbgfo,
+                            global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo,
                             0.0, ref textItems[textItems.Count - 1].rbgwz);
                         entry.rbgxg = rbjbe(labelText, labelFont);
                         textEntries.Add(entry);
@@ -606,9 +606,9 @@ namespace ElvaRo.WPF.Charting
                             }, lastRect))
                         {
                             textItems.Add(new tawda(labelText, labelRect, false));
-                            tavxd entry = new tavxd(surfaces, null, labelText,
+                            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem entry = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaces, null, labelText,
                                 new PointFloat(labelX, labelY), labelFont, labelColor,
-                                tavvt.rbgfo, tavvt.rbgfo, 0.0,
+                                global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, 0.0,
                                 ref textItems[textItems.Count - 1].rbgwz);
                             entry.rbgxg = rbjbe(labelText, labelFont);
                             textEntries.Add(entry);
@@ -625,11 +625,11 @@ namespace ElvaRo.WPF.Charting
                 labelText = taweo.rblma(item, palette, stepCount - 1);
                 labelRect = rbjbe(labelText, labelFont);
                 textItems.Add(new tawda(labelText, RectangleRD.Empty, false));
-                tavxd lastEntry = new tavxd(surfaces, null, labelText,
+                global::ElvaRo.RenderingDefinitions.BatchTextDrawItem lastEntry = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaces, null, labelText,
                     new PointFloat(segmentX - labelRect.Width / 2, top +
                     offsetY + labelSpacing + scaleThickness + doubleBorder),
                     labelFont, labelColor,
-                    tavvt.rbgfo, tavvt.rbgfo, 0.0, ref textItems[textItems.Count - 1].rbgwz);
+                    global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, 0.0, ref textItems[textItems.Count - 1].rbgwz);
                 lastEntry.rbgxg = rbjbe(labelText, labelFont);
                 textEntries.Add(lastEntry);
             }

@@ -24,7 +24,7 @@ namespace ElvaRo.WPF.Charting
         /// </summary>
         private void RenderLegendItem(ElvaRo.WPF.Charting.Views.LegendBoxBase lgnBox,
             SeriesBaseXY series, string legendItemText, Color color,
-            tavxo font,
+            global::ElvaRo.RenderingDefinitions.SharedFont font,
             int iCheckBoxX, int iItemY, int iItemHeight,
             int iIconX, int iIconY, int iIconWidth, int iIconHeight,
             int iTextX, int iTextY, int iTextWidth,

@@ -14,7 +14,7 @@ using ColorRD = ElvaRo.RenderingDefinitions.ColorRD;
 using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
 using RectangleRd = ElvaRo.RenderingDefinitions.RectangleRD;
 using SeriesLabel = global::tawda;
-using RectLabelLinear = global::tavxd;
+using RectLabelLinear = global::ElvaRo.RenderingDefinitions.BatchTextDrawItem;
 
 namespace ElvaRo.WPF.Charting
 {
@@ -207,7 +207,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     labels.Add(new SeriesLabel(input, textRect, false));
                     labelItems.Add(new RectLabelLinear(scale, null, input, new PointFloat(num14, num15), labelFont,
-                            labelColor, tavvt.rbgfo, tavvt.rbgsk, 0.0,
+                            labelColor, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, 0.0,
                             ref labels[labels.Count - 1].rbgwz));
                 }
             }
@@ -299,7 +299,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         labels.Add(new SeriesLabel(input, textRect, false));
                         labelItems.Add(new RectLabelLinear(scale, null, input, new PointFloat(num14, num15), labelFont,
-                                labelColor, tavvt.rbgfo, tavvt.rbgsk, 0.0,
+                                labelColor, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, 0.0,
                                 ref labels[labels.Count - 1].rbgwz));
                     }
                 }
@@ -315,7 +315,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         labels.Add(new SeriesLabel(input, textRect, false));
                         labelItems.Add(new RectLabelLinear(scale, null, input, new PointFloat(num14, num15), labelFont,
-                                labelColor, tavvt.rbgfo, tavvt.rbgsk, 0.0,
+                                labelColor, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, 0.0,
                                 ref labels[labels.Count - 1].rbgwz));
                     }
                 }
@@ -370,7 +370,7 @@ namespace ElvaRo.WPF.Charting
                 // in the overlap tests of labels placed after it.
                 labels.Add(new SeriesLabel(input, RectangleRd.Empty, false));
                 labelItems.Add(new RectLabelLinear(scale, null, input, new PointFloat(num14, num15), labelFont,
-                        labelColor, tavvt.rbgfo, tavvt.rbgsk, 0.0,
+                        labelColor, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, 0.0,
                         ref labels[labels.Count - 1].rbgwz));
             }
 
@@ -401,7 +401,7 @@ namespace ElvaRo.WPF.Charting
                 }, true, iBorderWidth, tavvz.rbgsl, 1,
                 tavwa.rbfla, scale.rblms.rbhbh(), tavwd.rbgtu, true, false, true);
             m_rd.rbhme(figParam);
-            tawbn.rbgkz(figParam);
+            global::ElvaRo.RenderingEngine.DrawData.rbgkz(figParam);
             m_rd.rbhmv(rectangleRd5);
         }
 

@@ -457,7 +457,7 @@ namespace ElvaRo.WPF.Charting
                                 {
                                     this.m_rd.rbhnn(lineSeriesCursor.m_pointStyle.m_bAntialiasing);
                                 }
-                                global::tawbn pointMesh = null;
+                                global::ElvaRo.RenderingEngine.DrawData pointMesh = null;
                                 global::tavxn pointSettings = global::tawak.rbhub(lineSeriesCursor.m_pointStyle);
                                 foreach (ElvaRo.RenderingDefinitions.PointInt trackPoint in trackPoints)
                                 {
@@ -471,7 +471,7 @@ namespace ElvaRo.WPF.Charting
                                     pointSettings.rbhax.X = (double)trackPoint.X;
                                     pointSettings.rbhax.Y = (double)trackPoint.Y;
                                 }
-                                global::tawbn.rbgkz(pointMesh);
+                                global::ElvaRo.RenderingEngine.DrawData.rbgkz(pointMesh);
                                 if (antialiasing != lineSeriesCursor.m_pointStyle.m_bAntialiasing)
                                 {
                                     this.m_rd.rbhnn(antialiasing);
@@ -502,7 +502,7 @@ namespace ElvaRo.WPF.Charting
                                 {
                                     this.m_rd.rbhnn(lineSeriesCursor.m_pointStyle.m_bAntialiasing);
                                 }
-                                global::tawbn pointMesh = null;
+                                global::ElvaRo.RenderingEngine.DrawData pointMesh = null;
                                 global::tavxn pointSettings = global::tawak.rbhub(lineSeriesCursor.m_pointStyle);
                                 foreach (ElvaRo.RenderingDefinitions.PointInt trackPoint in trackPoints)
                                 {
@@ -512,7 +512,7 @@ namespace ElvaRo.WPF.Charting
                                     pointSettings.rbhax.X = (double)trackPoint.X;
                                     pointSettings.rbhax.Y = (double)trackPoint.Y;
                                 }
-                                global::tawbn.rbgkz(pointMesh);
+                                global::ElvaRo.RenderingEngine.DrawData.rbgkz(pointMesh);
                                 if (antialiasing != lineSeriesCursor.m_pointStyle.m_bAntialiasing)
                                 {
                                     this.m_rd.rbhnn(antialiasing);

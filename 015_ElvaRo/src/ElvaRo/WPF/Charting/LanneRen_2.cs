@@ -225,7 +225,7 @@ namespace ElvaRo.WPF.Charting
                         posX += title.m_offset.m_iX;
                         posY += title.m_offset.m_iY;
                         position = new ElvaRo.RenderingDefinitions.PointFloat(posX, posY);
-                        global::tavxo font = title.rbgjr;
+                        global::ElvaRo.RenderingDefinitions.SharedFont font = title.rbgjr;
                         // The size is measured only when it is empty. rbkbk resets it to empty
                         // after drawing, so each frame measures again.
                         if (title.rbgwz == ElvaRo.RenderingDefinitions.RectangleRD.Empty)
@@ -238,10 +238,10 @@ namespace ElvaRo.WPF.Charting
                         }
                         // The title is drawn at 90% of the font size. For example, a 10 pt font
                         // gives 9 pt, and the size is measured again with that font.
-                        global::tavxo scaledFont = new global::tavxo(font, font.rbegt * 0.9f);
+                        global::ElvaRo.RenderingDefinitions.SharedFont scaledFont = new global::ElvaRo.RenderingDefinitions.SharedFont(font, font.rbegt * 0.9f);
                         title.rbnax = scaledFont;
                         title.rbgwz = rbjbe(title.m_strTitleText, scaledFont);
-                        global::tavxd titleText = new global::tavxd(series, title, title.m_strTitleText, position, scaledFont, title.m_color, (global::tavvt)horizAlign, (global::tavvt)verticalAlign, title.m_dAngle, ref title.rbgwz);
+                        global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series, title, title.m_strTitleText, position, scaledFont, title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)horizAlign, (global::ElvaRo.RenderingDefinitions.Alignment)verticalAlign, title.m_dAngle, ref title.rbgwz);
                         titleText.rbgxg = rbjbe(title.m_strTitleText, scaledFont);
                         ElvaRo.RenderingDefinitions.PointFloat center = rbjol(titleText, rbjbe);
                         // The title rectangle is centred on the computed text centre.
@@ -415,19 +415,19 @@ namespace ElvaRo.WPF.Charting
             return outputFeedbackMode;
         }
 
-        private void rbkbk(ElvaRo.RenderingDefinitions.RectangleRD graphArea, global::tavxd titleText)
+        private void rbkbk(ElvaRo.RenderingDefinitions.RectangleRD graphArea, global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleText)
         {
             // The capacity is 9: up to eight outline copies plus the title itself.
-            System.Collections.Generic.List<global::tavxd> texts = new System.Collections.Generic.List<global::tavxd>(9);
+            System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> texts = new System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>(9);
             ElvaRo.WPF.Charting.SeriesXY.PolygonSeries series = titleText.rbgxh as ElvaRo.WPF.Charting.SeriesXY.PolygonSeries;
             ElvaRo.RenderingDefinitions.PointFloat position = titleText.rbgxd;
             ElvaRo.WPF.Charting.Titles.PolygonSeriesTitle title = series.m_title;
-            global::tavvt vertAlign = titleText.rbgxf;
-            global::tavvt horizAlign = titleText.rbgxe;
+            global::ElvaRo.RenderingDefinitions.Alignment vertAlign = titleText.rbgxf;
+            global::ElvaRo.RenderingDefinitions.Alignment horizAlign = titleText.rbgxe;
             ElvaRo.RenderingDefinitions.RectangleRD titleRect = title.rbnbe;
             float posX = position.X;
             float posY = position.Y;
-            global::tavxo font = title.rbnax;
+            global::ElvaRo.RenderingDefinitions.SharedFont font = title.rbnax;
             // The title background and border are drawn first, so the texts lie on top.
             rbkbs(titleRect, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), title.m_fill, false, graphArea, title.m_dAngle, title.m_border.m_style, (float)title.m_border.m_dWidth, title.m_border.m_color1, title.m_border.m_color2);
             if (title.m_shadow.m_style == TextShadowStyle.DropShadow)
@@ -440,7 +440,7 @@ namespace ElvaRo.WPF.Charting
                     shadowPos = new ElvaRo.RenderingDefinitions.PointFloat(position.X + title.m_shadow.m_offset.m_iX, position.Y + title.m_shadow.m_offset.m_iY);
                 }
                 ElvaRo.RenderingDefinitions.RectangleRD shadowRect = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
-                global::tavxd shadowText = new global::tavxd(series, title, title.m_strTitleText, shadowPos, font, title.m_color, horizAlign, vertAlign, title.m_dAngle, ref shadowRect);
+                global::ElvaRo.RenderingDefinitions.BatchTextDrawItem shadowText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series, title, title.m_strTitleText, shadowPos, font, title.m_color, horizAlign, vertAlign, title.m_dAngle, ref shadowRect);
                 shadowText.rbgxg = rbjbe(title.m_strTitleText, font);
                 texts.Add(shadowText);
             }
@@ -460,7 +460,7 @@ namespace ElvaRo.WPF.Charting
                 for (int i = 0; i < 8; i++)
                 {
                     ElvaRo.RenderingDefinitions.PointFloat outlinePos = new ElvaRo.RenderingDefinitions.PointFloat(posX + x[i], posY + y[i]);
-                    global::tavxd outlineText = new global::tavxd(series, title, title.m_strTitleText, outlinePos, font, title.m_shadow.rblgd, horizAlign, vertAlign, title.m_dAngle, ref outlineRect);
+                    global::ElvaRo.RenderingDefinitions.BatchTextDrawItem outlineText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series, title, title.m_strTitleText, outlinePos, font, title.m_shadow.rblgd, horizAlign, vertAlign, title.m_dAngle, ref outlineRect);
                     outlineText.rbgxg = rbjbe(title.m_strTitleText, font);
                     texts.Add(outlineText);
                 }
@@ -820,7 +820,7 @@ namespace ElvaRo.WPF.Charting
             return result.ToArray();
         }
 
-        private global::tavxd rbkbo(ElvaRo.WPF.Charting.Axes.AxisY axisY, ElvaRo.WPF.Charting.Titles.AxisYTitle title, int axisPosX, float top, float bottom, ref System.Collections.Generic.List<global::tavxd> texts)
+        private global::ElvaRo.RenderingDefinitions.BatchTextDrawItem rbkbo(ElvaRo.WPF.Charting.Axes.AxisY axisY, ElvaRo.WPF.Charting.Titles.AxisYTitle title, int axisPosX, float top, float bottom, ref System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> texts)
         {
             float posY;
             int posX;
@@ -882,7 +882,7 @@ namespace ElvaRo.WPF.Charting
                 title.rbgwz = rbjbe(title.m_strTitleText, title.rbgjr);
                 position = rbkbp(title, ref vertAlign, ref horizAlign);
             }
-            global::tavxd titleText = new global::tavxd(axisY, title, title.m_strTitleText, position, title.rbgjr, title.m_color, (global::tavvt)horizAlign, (global::tavvt)vertAlign, title.m_dAngle, ref title.rbgwz);
+            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(axisY, title, title.m_strTitleText, position, title.rbgjr, title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)horizAlign, (global::ElvaRo.RenderingDefinitions.Alignment)vertAlign, title.m_dAngle, ref title.rbgwz);
             titleText.rbgxg = rbjbe(title.m_strTitleText, title.rbgjr);
             // The shadow texts are added before the title, so the title is drawn on top.
             texts.AddRange(title.m_shadow.rblgf(titleText));

@@ -195,7 +195,7 @@ namespace ElvaRo.WPF.Charting
 							bool flag4 = freeAll;
 							if (flag4)
 							{
-								global::tawbn.rbiae(ref chartEventMarker.rbfid);
+								global::ElvaRo.RenderingEngine.DrawData.rbiae(ref chartEventMarker.rbfid);
 							}
 							else
 							{
@@ -240,24 +240,24 @@ namespace ElvaRo.WPF.Charting
 				bool flag11 = this.rbjem != null;
 				if (flag11)
 				{
-					global::tawbn.rbiae(ref this.rbjem);
+					global::ElvaRo.RenderingEngine.DrawData.rbiae(ref this.rbjem);
 				}
 				bool flag12 = this.rbjen != null;
 				if (flag12)
 				{
-					global::tawbn.rbiae(ref this.rbjen);
+					global::ElvaRo.RenderingEngine.DrawData.rbiae(ref this.rbjen);
 				}
 			}
 			bool flag13 = this.m_fillBackground != null;
 			if (flag13)
 			{
-				global::tawbn.rbiae(ref this.m_fillBackground.rbivd);
-				global::tawbn.rbiae(ref this.m_fillBackground.rbivf);
+				global::ElvaRo.RenderingEngine.DrawData.rbiae(ref this.m_fillBackground.rbivd);
+				global::ElvaRo.RenderingEngine.DrawData.rbiae(ref this.m_fillBackground.rbivf);
 			}
 			bool flag14 = this.rbjdx != null;
 			if (flag14)
 			{
-				global::tawbn.rbiae(ref this.rbjdx);
+				global::ElvaRo.RenderingEngine.DrawData.rbiae(ref this.rbjdx);
 			}
 		}
 
@@ -623,7 +623,7 @@ namespace ElvaRo.WPF.Charting
 						{
 							point = new ElvaRo.RenderingDefinitions.PointFloat((float)this.rbiyh.rbokn.m_pnLocation.m_dX, (float)(this.rbiyh.rbokn.m_pnLocation.m_dY + this.rbiyh.rbokn.Size.Height / 2.0));
 						}
-						this.m_rd.rbraw(this.rbizj, point, this.rbizk, this.rbizl, global::tavvt.rbgsk, global::tavvt.rbgfo);
+						this.m_rd.rbraw(this.rbizj, point, this.rbizk, this.rbizl, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo);
 					}
 				}
 			}
@@ -749,7 +749,7 @@ namespace ElvaRo.WPF.Charting
 				// alpha 220.
 				ElvaRo.RenderingDefinitions.PointFloat point = new ElvaRo.RenderingDefinitions.PointFloat(2f, 0f);
 				ElvaRo.RenderingDefinitions.ColorRD fontColourRD = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(220, ElvaRo.RenderingDefinitions.ColorRD.LightGreen);
-				this.m_rd.rbraw(text, point, this.rbizi, fontColourRD, global::tavvt.rbgfo, global::tavvt.rbgfo);
+				this.m_rd.rbraw(text, point, this.rbizi, fontColourRD, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo);
 			}
 		}
 
@@ -840,17 +840,17 @@ namespace ElvaRo.WPF.Charting
 		/// layer paints over the earlier ones. Labels from annotations with layer grouping are
 		/// added to groupedLabels for the caller.
 		/// </summary>
-		private void DrawAnnotation(AnnotationBase annotation, List<global::tavxd> groupedLabels)
+		private void DrawAnnotation(AnnotationBase annotation, List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> groupedLabels)
 		{
-			global::tawbn annotationImage = annotation.rbqps;
-			global::tawbn tailImage = annotation.rbqpu;
-			global::tawbn texture = annotation.rbnwk;
-			global::tawbn outerLinesImage = annotation.rbqpw;
-			global::tawbn rect = annotation.rbnwi;
-			global::tawbn handleStart = annotation.rbqqg;
-			global::tawbn handleEnd = annotation.rbqqc;
-			global::tawbn handleRotation = annotation.rbqqe;
-			global::tawbn[] array = annotation.rbqqa;
+			global::ElvaRo.RenderingEngine.DrawData annotationImage = annotation.rbqps;
+			global::ElvaRo.RenderingEngine.DrawData tailImage = annotation.rbqpu;
+			global::ElvaRo.RenderingEngine.DrawData texture = annotation.rbnwk;
+			global::ElvaRo.RenderingEngine.DrawData outerLinesImage = annotation.rbqpw;
+			global::ElvaRo.RenderingEngine.DrawData rect = annotation.rbnwi;
+			global::ElvaRo.RenderingEngine.DrawData handleStart = annotation.rbqqg;
+			global::ElvaRo.RenderingEngine.DrawData handleEnd = annotation.rbqqc;
+			global::ElvaRo.RenderingEngine.DrawData handleRotation = annotation.rbqqe;
+			global::ElvaRo.RenderingEngine.DrawData[] array = annotation.rbqqa;
 			ElvaRo.RenderingDefinitions.PointFloat point = annotation.rbqrq;
 			ElvaRo.RenderingDefinitions.SizeFloat size = annotation.rbqrs;
 			ElvaRo.RenderingDefinitions.PointFloat point2 = annotation.rbqrf;
@@ -859,7 +859,7 @@ namespace ElvaRo.WPF.Charting
 			// get the border image or the shadow.
 			bool flag = texture != null && annotation.m_bBorderVisible && annotation.m_style != AnnotationStyle.Arrow;
 			bool flag2 = rect != null && annotation.rbqtu();
-			global::tawbn texture2 = annotation.rbqpy;
+			global::ElvaRo.RenderingEngine.DrawData texture2 = annotation.rbqpy;
 			bool m_bVisible = annotation.m_shadow.m_bVisible;
 			if (m_bVisible)
 			{
@@ -887,7 +887,7 @@ namespace ElvaRo.WPF.Charting
 					fill.Dispose();
 				}
 			}
-			global::tawbn texture3 = annotation.rbqpq;
+			global::ElvaRo.RenderingEngine.DrawData texture3 = annotation.rbqpq;
 			bool flag5 = texture3 != null && annotation.rbqtt();
 			if (flag5)
 			{
@@ -1047,7 +1047,7 @@ namespace ElvaRo.WPF.Charting
 		/// the border colour inside the image block. This writes the border colour into
 		/// m_fillBorder.
 		/// </summary>
-		private void DrawAnnotationBorder(int rectIndex, AnnotationBase annotation, global::tawbn image, global::tawbn clip = null)
+		private void DrawAnnotationBorder(int rectIndex, AnnotationBase annotation, global::ElvaRo.RenderingEngine.DrawData image, global::ElvaRo.RenderingEngine.DrawData clip = null)
 		{
 			bool flag = annotation.m_lineStyleBorder.m_color.A == 255;
 			if (flag)
@@ -1095,12 +1095,12 @@ namespace ElvaRo.WPF.Charting
 		/// the plain handle is drawn and the caller's reference is set to null. Only the end handle
 		/// is nulled; the images in handles are left as they are.
 		/// </summary>
-		private void DrawAnnotationEndHandles(AnnotationBase annotation, ref global::tawbn endHandle, global::tawbn[] handles, double highlightAmount)
+		private void DrawAnnotationEndHandles(AnnotationBase annotation, ref global::ElvaRo.RenderingEngine.DrawData endHandle, global::ElvaRo.RenderingEngine.DrawData[] handles, double highlightAmount)
 		{
 			bool flag = endHandle != null;
 			if (flag)
 			{
-				global::tawbn highlighted = null;
+				global::ElvaRo.RenderingEngine.DrawData highlighted = null;
 				bool flag2 = annotation.rbqqq == AnnotationBase.rgdbd.rbqup || annotation.rbqqu == AnnotationBase.rgdbe.rbquu;
 				if (flag2)
 				{
@@ -1123,7 +1123,7 @@ namespace ElvaRo.WPF.Charting
 				if (flag5)
 				{
 					this.m_rd.rbhme(highlighted);
-					global::tawbn.rbgkz(highlighted);
+					global::ElvaRo.RenderingEngine.DrawData.rbgkz(highlighted);
 				}
 				else
 				{
@@ -1135,9 +1135,9 @@ namespace ElvaRo.WPF.Charting
 			if (flag6)
 			{
 				int num = 0;
-				foreach (global::tawbn handleImage in handles)
+				foreach (global::ElvaRo.RenderingEngine.DrawData handleImage in handles)
 				{
-					global::tawbn highlighted2 = null;
+					global::ElvaRo.RenderingEngine.DrawData highlighted2 = null;
 					// A handle in the list is highlighted when all of them are selected (rbquo),
 					// or when its position matches rbqqs while rbqqu is rbqut.
 					bool flag7 = annotation.rbqqq == AnnotationBase.rgdbd.rbquo || (annotation.rbqqs == num && annotation.rbqqu == AnnotationBase.rgdbe.rbqut);

@@ -80,7 +80,7 @@ namespace ElvaRo.WPF.Charting
                     // release stay paired.
                     if (smithLineSeries.ClipInsideGraph)
                     {
-                        tawbn clipArea = this.ViewSmith.rbmev(axis, true, false);
+                        global::ElvaRo.RenderingEngine.DrawData clipArea = this.ViewSmith.rbmev(axis, true, false);
                         this.m_rd.rbhmh(this.rbjad, 0);
                         this.m_rd.rbhmg(clipArea);
                     }
@@ -125,7 +125,7 @@ namespace ElvaRo.WPF.Charting
 
         private void rbjth()
         {
-            List<tavxd> allShapes = new List<tavxd>();
+            List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> allShapes = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
             PointFloat center = new PointFloat(0.5f, 0.5f);
             if (this.m_viewSmith.rbmfc)
                 this.m_viewSmith.rbrjz();
@@ -135,10 +135,10 @@ namespace ElvaRo.WPF.Charting
                     eventMarker.SetNewParent(this.m_viewSmith);
                 if (eventMarker.m_bVisible)
                 {
-                    List<tavxd> markerShapes = new List<tavxd>();
+                    List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> markerShapes = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
                     // A marker that is not a Smith event marker is passed on as null.
                     this.rbjti(eventMarker as SmithEventMarker, markerShapes, center);
-                    allShapes.AddRange((IEnumerable<tavxd>) markerShapes);
+                    allShapes.AddRange((IEnumerable<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>) markerShapes);
                 }
             }
             // The renderer is not called at all when no marker produced shapes.
@@ -149,7 +149,7 @@ namespace ElvaRo.WPF.Charting
 
         private void rbjti(
           SmithEventMarker marker,
-          List<tavxd> shapes,
+          List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> shapes,
           PointFloat center)
         {
             if (marker.rbfhb)
@@ -171,7 +171,7 @@ namespace ElvaRo.WPF.Charting
         {
             if (this.m_viewSmith.m_listAnnotations == null)
                 return;
-            List<tavxd> shapes = new List<tavxd>();
+            List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> shapes = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
             foreach (AnnotationBase listAnnotation in this.m_viewSmith.m_listAnnotations)
             {
                 if (listAnnotation != null)
@@ -219,7 +219,7 @@ namespace ElvaRo.WPF.Charting
                     // zero.
                     int scrollX = legendBox.m_horizontalScrollBar != null ? (int) legendBox.m_horizontalScrollBar.Value : 0;
                     int scrollY = legendBox.m_verticalScrollBar != null ? (int) legendBox.m_verticalScrollBar.Value : 0;
-                    List<tavxd> shapes = new List<tavxd>();
+                    List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> shapes = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
                     // The horizontal layouts fill cells row by row. For example, with 2 rows, 3
                     // columns and 5 items, row 0 takes items 0–2, row 1 takes items 3–4, and the
                     // sixth cell is left empty.
@@ -279,7 +279,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     int scrollX = legendBox.m_horizontalScrollBar != null ? (int) legendBox.m_horizontalScrollBar.Value : 0;
                     int scrollY = legendBox.m_verticalScrollBar != null ? (int) legendBox.m_verticalScrollBar.Value : 0;
-                    List<tavxd> shapes = new List<tavxd>();
+                    List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> shapes = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
                     // The vertical layouts fill cells column by column. For example, with 2 rows,
                     // 3 columns and 5 items, column 0 takes items 0–1, column 1 takes items 2–3,
                     // and column 2 takes item 4.

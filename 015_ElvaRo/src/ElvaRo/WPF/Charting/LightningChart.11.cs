@@ -23,7 +23,7 @@ namespace ElvaRo.WPF.Charting
 {
 	public sealed partial class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
 	{
-		private tawbn CreateClipAreaData(SeriesBaseXY series, double dXMin, double dXMax,
+		private global::ElvaRo.RenderingEngine.DrawData CreateClipAreaData(SeriesBaseXY series, double dXMin, double dXMax,
 		  float fYStart, float fYEnd)
 		{
 			series.rbnxu();
@@ -208,7 +208,7 @@ namespace ElvaRo.WPF.Charting
 
 			if (areaPnts.Length > 0)
 			{
-				tawbn tempRDAreaUnclipped = null;
+				global::ElvaRo.RenderingEngine.DrawData tempRDAreaUnclipped = null;
 				m_rd.rbhnb(ref tempRDAreaUnclipped, areaPnts, -1,
 				  true);
 				return tempRDAreaUnclipped;
@@ -800,7 +800,7 @@ namespace ElvaRo.WPF.Charting
 						  yAxis.m_strLabelsNumberFormat, out bDummy);
 
 						// Candidate box heights...
-						tavxo xAppearance = yAxis.rbqch;
+						global::ElvaRo.RenderingDefinitions.SharedFont xAppearance = yAxis.rbqch;
 
 						float fTestBoxHeight1, fTestBoxHeight2;
 

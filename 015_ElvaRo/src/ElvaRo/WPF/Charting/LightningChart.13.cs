@@ -128,7 +128,7 @@ namespace ElvaRo.WPF.Charting
 										int index = series.rbnlp();
 										this.m_rd.rbhmh(this.rbjad, 0f);
 										bool highlighted = series.IsHighlighted();
-										global::tawbn clipGeometry;
+										global::ElvaRo.RenderingEngine.DrawData clipGeometry;
 										if (series.m_aClipAreas != null)
 										{
 											clipGeometry = this.rbjue(series, minX, maxX, offset, size);
@@ -181,11 +181,11 @@ namespace ElvaRo.WPF.Charting
 										// The clip geometry is released through rbiae with the
 										// variable passed by ref, after both fill paths have used
 										// it.
-										global::tawbn.rbiae(ref clipGeometry);
+										global::ElvaRo.RenderingEngine.DrawData.rbiae(ref clipGeometry);
 										// rbivr is set again here from the highlight state read
 										// before the fill.
 										series.rbivr = highlighted;
-										global::tawbn lineGeometry = null;
+										global::ElvaRo.RenderingEngine.DrawData lineGeometry = null;
 										if (mode == 0 && series.rbnwk != null && series.rbnwk.Count > 0 && series.rbnwk[index].rblaf.Count > 0)
 										{
 											lineGeometry = series.rbnwk[index].rblaf[0];
@@ -216,7 +216,7 @@ namespace ElvaRo.WPF.Charting
 											// 2.
 											bool drawAsBorder = title.m_border.m_style == global::ElvaRo.WPF.Charting.BorderType.Outer;
 											float rdWidth = (float)title.m_border.m_dWidth;
-											global::tavxo font = title.rbgjr;
+											global::ElvaRo.RenderingDefinitions.SharedFont font = title.rbgjr;
 											// The measured text rectangle is cached in rbgwz and
 											// measured only while it is still Empty, so later
 											// frames reuse that size.
@@ -331,7 +331,7 @@ namespace ElvaRo.WPF.Charting
 												// position and may change both alignments.
 												titlePosition = this.rbjwx(title, ref horizAlign, ref vertAlign);
 											}
-											global::tavxd label = new global::tavxd(series, title, title.m_strTitleText, new global::ElvaRo.RenderingDefinitions.PointFloat(titlePosition.X, titlePosition.Y), font, title.m_color, (global::tavvt)vertAlign, (global::tavvt)horizAlign, title.m_dAngle, ref title.rbgwz);
+											global::ElvaRo.RenderingDefinitions.BatchTextDrawItem label = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series, title, title.m_strTitleText, new global::ElvaRo.RenderingDefinitions.PointFloat(titlePosition.X, titlePosition.Y), font, title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)vertAlign, (global::ElvaRo.RenderingDefinitions.Alignment)horizAlign, title.m_dAngle, ref title.rbgwz);
 											global::ElvaRo.RenderingDefinitions.PointFloat position = this.rbjol(label, this.rbjbe);
 											global::ElvaRo.RenderingDefinitions.RectangleRD titleRect = new global::ElvaRo.RenderingDefinitions.RectangleRD(position.X - title.rbgwz.Width / 2f, position.Y - title.rbgwz.Height / 2f, title.rbgwz.Width, title.rbgwz.Height);
 											// The stored title rectangle is truncated to whole
@@ -373,21 +373,21 @@ namespace ElvaRo.WPF.Charting
 		/// Draws one polygon title: the background and border, then any shadow copies, then the
 		/// text. The shadows are added to the list first so the text is drawn over them.
 		/// </summary>
-		private void rbjva(global::ElvaRo.RenderingDefinitions.RectangleRD graphArea, global::tavxd label)
+		private void rbjva(global::ElvaRo.RenderingDefinitions.RectangleRD graphArea, global::ElvaRo.RenderingDefinitions.BatchTextDrawItem label)
 		{
-			System.Collections.Generic.List<global::tavxd> list = new System.Collections.Generic.List<global::tavxd>(9);
+			System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> list = new System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>(9);
 			// The label's owner is cast with "as", so the label must belong to a PolygonSeries.
 			// Otherwise series is null and reading m_title throws.
 			global::ElvaRo.WPF.Charting.SeriesXY.PolygonSeries series = label.rbgxh as global::ElvaRo.WPF.Charting.SeriesXY.PolygonSeries;
 			global::ElvaRo.RenderingDefinitions.PointFloat position = label.rbgxd;
 			global::ElvaRo.WPF.Charting.Titles.PolygonSeriesTitle title = series.m_title;
-			global::tavvt horizAlign = label.rbgxf;
-			global::tavvt vertAlign = label.rbgxe;
+			global::ElvaRo.RenderingDefinitions.Alignment horizAlign = label.rbgxf;
+			global::ElvaRo.RenderingDefinitions.Alignment vertAlign = label.rbgxe;
 			global::ElvaRo.RenderingDefinitions.RectangleRD titleRect = title.rbnbe;
 			float x = position.X;
 			float y = position.Y;
 			global::ElvaRo.RenderingDefinitions.RectangleRD previousClip = this.m_rd.rbhmu();
-			global::tavxo font = title.rbgjr;
+			global::ElvaRo.RenderingDefinitions.SharedFont font = title.rbgjr;
 			if (series.m_bLimitYToStackSegment)
 			{
 				global::ElvaRo.RenderingDefinitions.RectangleRD segmentRect = default(global::ElvaRo.RenderingDefinitions.RectangleRD);
@@ -415,7 +415,7 @@ namespace ElvaRo.WPF.Charting
 			{
 				global::ElvaRo.RenderingDefinitions.PointFloat shadowPosition = new global::ElvaRo.RenderingDefinitions.PointFloat(x + (float)title.m_shadow.m_offset.m_iX, y + (float)title.m_shadow.m_offset.m_iY);
 				global::ElvaRo.RenderingDefinitions.RectangleRD shadowSize = default(global::ElvaRo.RenderingDefinitions.RectangleRD);
-				list.Add(new global::tavxd(series, title, title.m_strTitleText, shadowPosition, font, title.m_shadow.m_color, vertAlign, horizAlign, title.m_dAngle, ref shadowSize));
+				list.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series, title, title.m_strTitleText, shadowPosition, font, title.m_shadow.m_color, vertAlign, horizAlign, title.m_dAngle, ref shadowSize));
 			}
 			else if (title.m_shadow.m_style == global::ElvaRo.WPF.Charting.TextShadowStyle.HighContrast)
 			{
@@ -448,7 +448,7 @@ namespace ElvaRo.WPF.Charting
 				for (int i = 0; i < 8; i++)
 				{
 					global::ElvaRo.RenderingDefinitions.PointFloat shadowPosition = new global::ElvaRo.RenderingDefinitions.PointFloat(x + (float)offsetsX[i], y + (float)offsetsY[i]);
-					list.Add(new global::tavxd(series, title, title.m_strTitleText, shadowPosition, font, title.m_shadow.rblgd, vertAlign, horizAlign, title.m_dAngle, ref shadowSize));
+					list.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series, title, title.m_strTitleText, shadowPosition, font, title.m_shadow.rblgd, vertAlign, horizAlign, title.m_dAngle, ref shadowSize));
 				}
 			}
 			// The highlight colour is used only when the mouse is over this title and the title
@@ -564,7 +564,7 @@ namespace ElvaRo.WPF.Charting
 								}
 								if (!outOfView)
 								{
-									global::tawbn lines = null;
+									global::ElvaRo.RenderingEngine.DrawData lines = null;
 									if (mode == 0 && collection.rbnqr != null)
 									{
 										foreach (global::tawdy segment in collection.rbnqr)
@@ -590,12 +590,12 @@ namespace ElvaRo.WPF.Charting
 										{
 											this.m_rd.rbhmh(this.rbjad, 0f);
 											this.m_rd.rbhmg(this.rbjem);
-											global::tawbn clipGeometry = this.rbjue(collection, minX, maxX, offset, size);
+											global::ElvaRo.RenderingEngine.DrawData clipGeometry = this.rbjue(collection, minX, maxX, offset, size);
 											this.m_rd.rbhnq(clipGeometry);
 											// The clip geometry is released right after it is
 											// applied with rbhnq and before the lines are drawn
 											// with rbhme.
-											global::tawbn.rbgkz(clipGeometry);
+											global::ElvaRo.RenderingEngine.DrawData.rbgkz(clipGeometry);
 										}
 										else
 										{

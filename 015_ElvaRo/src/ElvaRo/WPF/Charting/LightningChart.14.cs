@@ -50,12 +50,12 @@ namespace ElvaRo.WPF.Charting
 
             // Label, shadow and shape lists are parallel: every label adds one entry to each, so
             // they are cleared together and must stay the same length.
-            ExtensionsClass.DisposeAllAndClear<tavxd>(rbjee);
+            ExtensionsClass.DisposeAllAndClear<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>(rbjee);
             rbjef.Clear();
             rbjeg.Clear();
             ExtensionsClass.DisposeAllAndClear<TextShadow>(rbjeh);
             rbjei.Clear();
-            ExtensionsClass.DisposeAllAndClear<tawbn>(rbjej);
+            ExtensionsClass.DisposeAllAndClear<global::ElvaRo.RenderingEngine.DrawData>(rbjej);
             rbjek.Clear();
 
             int iXAxesCount = (m_viewXY.m_listXAxes != null) ? m_viewXY.m_listXAxes.Count : 0;
@@ -205,8 +205,8 @@ namespace ElvaRo.WPF.Charting
                             if (!(num3 < m_viewXY.rblup.Left) && !(m_viewXY.rblup.Right < num3) &&
                                 !(num4 < m_viewXY.rblup.Top) && !(m_viewXY.rblup.Bottom < num4))
                             {
-                                tavxo shadow = mapItemTitle.rbgjr;
-                                tavxd viewNodeText = new tavxd(city2, mapItemTitle, city2.m_strName, new PointFloat(num3, num4), shadow, mapItemTitle.m_color, tavvt.rbgsk, tavvt.rbgsk, mapItemTitle.m_dAngle, ref city2.rbkue);
+                                global::ElvaRo.RenderingDefinitions.SharedFont shadow = mapItemTitle.rbgjr;
+                                global::ElvaRo.RenderingDefinitions.BatchTextDrawItem viewNodeText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(city2, mapItemTitle, city2.m_strName, new PointFloat(num3, num4), shadow, mapItemTitle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, mapItemTitle.m_dAngle, ref city2.rbkue);
                                 // The label size is measured once per city and cached; the shadow
                                 // widens it by the offset for a drop shadow or by 2 pixels for
                                 // high contrast.
@@ -258,7 +258,7 @@ namespace ElvaRo.WPF.Charting
                     PointShapeStyle style = m_viewXY.m_map.m_cityOptions.m_listPopulationCategories[i].m_pointStyle;
                     if (0 < lists_points[i].Count)
                     {
-                        tawbn shapeCity = null;
+                        global::ElvaRo.RenderingEngine.DrawData shapeCity = null;
                         m_rd.rbhmy(ref shapeCity, lists_points[i].ToArray(),
                             tawak.rbhub(style),
                             !m_viewXY.m_map.m_bMouseInteraction, false, null, PointColoringTarget.Off);
@@ -362,7 +362,7 @@ namespace ElvaRo.WPF.Charting
                             continue;
                         }
                     }
-                    tavxo itemText = null;
+                    global::ElvaRo.RenderingDefinitions.SharedFont itemText = null;
                     ColorRD black = ColorRD.Black;
                     title = null;
                     switch (layer.m_layerType)
@@ -413,7 +413,7 @@ namespace ElvaRo.WPF.Charting
                             }
                         }
 
-                        tavxd viewNodeText = new tavxd(line, null, line.m_strName, nodeAbsPosition, itemText, black, tavvt.rbgsk, tavvt.rbgsk, labelAngle, ref line.rbkue);
+                        global::ElvaRo.RenderingDefinitions.BatchTextDrawItem viewNodeText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(line, null, line.m_strName, nodeAbsPosition, itemText, black, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, labelAngle, ref line.rbkue);
                         // Once any line in the layer needs a new label measurement, valid stays
                         // true and every later label in the layer is remeasured too.
                         valid |= line.rboll;
@@ -440,7 +440,7 @@ namespace ElvaRo.WPF.Charting
                 line.rbowj = outsideArea;
                 if (mayDraw && 0 < list.Count)
                 {
-                    line.rbmjj = new tawbn[list.Count];
+                    line.rbmjj = new global::ElvaRo.RenderingEngine.DrawData[list.Count];
                     LineStyle style = null;
                     switch (layer.m_layerType)
                     {

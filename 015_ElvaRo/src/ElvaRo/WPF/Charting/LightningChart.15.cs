@@ -19,7 +19,7 @@ namespace ElvaRo.WPF.Charting
         /// <param name="region">Region to be handled.</param>
         private void rbjvf(int iLayerIndex, global::ElvaRo.WPF.Charting.Maps.Map map, global::ElvaRo.WPF.Charting.Axes.AxisY axisY, global::System.Single renderDimensionX, global::System.Single renderDimensionY, global::System.Double dX1, global::System.Double dX2, global::System.Double dY1, global::System.Double dY2, global::System.Collections.Generic.List<global::ElvaRo.WPF.Charting.Maps.Region> drawnRegions, ref global::System.Boolean bTitlesChanged, global::ElvaRo.WPF.Charting.Maps.Region region)
         {
-            global::System.Collections.Generic.List<global::tawbn> lineRenderables = new global::System.Collections.Generic.List<global::tawbn>(200);
+            global::System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData> lineRenderables = new global::System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData>(200);
             global::System.Single minX = global::System.Single.MaxValue;
             global::System.Single minY = global::System.Single.MaxValue;
             global::System.Single maxX = global::System.Single.MinValue;
@@ -42,15 +42,15 @@ namespace ElvaRo.WPF.Charting
                 // Cached renderables are disposed before the references are cleared so their
                 // resources are released. The cached bounds are dropped too, which forces the fill
                 // to be rebuilt later.
-                global::tawbn.rbgkz(region.rboxp);
-                global::tawbn.rbgkz(region.rboxr);
-                global::tawbn.rbgkz(region.rboxo);
+                global::ElvaRo.RenderingEngine.DrawData.rbgkz(region.rboxp);
+                global::ElvaRo.RenderingEngine.DrawData.rbgkz(region.rboxr);
+                global::ElvaRo.RenderingEngine.DrawData.rbgkz(region.rboxo);
                 region.rboxp = null;
                 region.rboxr = null;
                 region.rboxo = null;
                 region.rboxt = null;
             }
-            global::tavxo titleFont = null;
+            global::ElvaRo.RenderingDefinitions.SharedFont titleFont = null;
             global::ElvaRo.RenderingDefinitions.ColorRD titleColor = global::ElvaRo.RenderingDefinitions.ColorRD.Black;
             global::System.Double titleAngle = 0.0f;
             global::ElvaRo.WPF.Charting.Maps.MapItemTitle titleStyle = null;
@@ -94,7 +94,7 @@ namespace ElvaRo.WPF.Charting
             {
                 global::ElvaRo.RenderingDefinitions.PointFloat[] centerPoints = new global::ElvaRo.RenderingDefinitions.PointFloat[1] { global::tawak.rbfms(region.rbobi) };
                 global::ElvaRo.RenderingDefinitions.PointFloat titlePosition = m_viewXY.rblxy(centerPoints, renderDimensionX, renderDimensionY, dX1, dX2, map.rbmou, axisY)[0];
-                global::tavxd titleItem = new global::tavxd(region, null, region.m_strName, titlePosition, titleFont, titleColor, global::tavvt.rbgsk, global::tavvt.rbgsk, titleAngle, ref region.rbkue);
+                global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(region, null, region.m_strName, titlePosition, titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, titleAngle, ref region.rbkue);
                 // A title flagged by its region forces a new measurement even when the caller
                 // passed false. The flag is passed back through the ref parameter, so later
                 // regions are measured again as well.
@@ -210,7 +210,7 @@ namespace ElvaRo.WPF.Charting
             // is never null. The array may be empty, and an empty array still counts as cached.
             if ((region.rboxo == null && lineRenderables != null) || (bUpdateRegion && lineRenderables != null))
             {
-                global::tawbn.rbgkz(region.rboxo);
+                global::ElvaRo.RenderingEngine.DrawData.rbgkz(region.rboxo);
                 region.rboxo = lineRenderables.ToArray();
             }
             else
@@ -240,7 +240,7 @@ namespace ElvaRo.WPF.Charting
                 region.DrawMinY = int.MaxValue;
                 region.DrawMaxX = int.MinValue;
                 region.DrawMaxY = int.MinValue;
-                global::System.Collections.Generic.List<global::tawbn> fillRenderables = new global::System.Collections.Generic.List<global::tawbn>(polygonCount);
+                global::System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData> fillRenderables = new global::System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData>(polygonCount);
                 global::System.Collections.Generic.List<global::System.Boolean> holeFlags = new global::System.Collections.Generic.List<global::System.Boolean>(polygonCount);
                 global::System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.RectangleRD> bounds = new global::System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.RectangleRD>(polygonCount);
                 global::System.Boolean bPartlyHidden = false;
@@ -336,7 +336,7 @@ namespace ElvaRo.WPF.Charting
                             {
                                 region.DrawMinY = (int)minY;
                             }
-                            global::tawbn fillRenderable = null;
+                            global::ElvaRo.RenderingEngine.DrawData fillRenderable = null;
                             // When exactly one of the two axes is reversed, the winding order is
                             // flipped. With two reversed axes the flips cancel out.
                             m_rd.rbhnb(ref fillRenderable, screenPolygon, global::ElvaRo.RenderingDefinitions.ColorRD.Beige, axisX.m_bReversed ^ axisY.m_bReversed);
@@ -376,7 +376,7 @@ namespace ElvaRo.WPF.Charting
                 // the same offset. The combined fill is rebuilt from the moved fills, and the
                 // region is always reported as drawn.
                 rbjvg(region.rboxp, (global::System.Single)map.rbosu, (global::System.Single)map.rbosv);
-                global::System.Collections.Generic.List<global::tawbn> fillList = new global::System.Collections.Generic.List<global::tawbn>(region.rboxp);
+                global::System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData> fillList = new global::System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData>(region.rboxp);
                 region.rboxr = m_rd.rbers(fillList, false, false);
                 fillList.Clear();
                 if (region.rboxt != null)
@@ -401,7 +401,7 @@ namespace ElvaRo.WPF.Charting
         /// <param name="renderables">The rendering entities to edit.</param>
         /// <param name="dX">Amount of horizontal movement.</param>
         /// <param name="dY">Amount of vertical movement.</param>
-        private void rbjvg(global::tawbn[] renderables, global::System.Single dX, global::System.Single dY)
+        private void rbjvg(global::ElvaRo.RenderingEngine.DrawData[] renderables, global::System.Single dX, global::System.Single dY)
         {
             if (renderables == null)
             {
@@ -421,7 +421,7 @@ namespace ElvaRo.WPF.Charting
         /// <param name="renderable">The rendering entity to edit.</param>
         /// <param name="dX">Amount of horizontal movement.</param>
         /// <param name="dY">Amount of vertical movement.</param>
-        private void rbjvg(global::tawbn renderable, global::System.Single dX, global::System.Single dY)
+        private void rbjvg(global::ElvaRo.RenderingEngine.DrawData renderable, global::System.Single dX, global::System.Single dY)
         {
             if (renderable == null || m_rd == null)
             {

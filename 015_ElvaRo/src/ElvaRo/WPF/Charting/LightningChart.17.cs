@@ -52,9 +52,9 @@ namespace ElvaRo.WPF.Charting
             bool settingC = true;
             // Rebuilt on every call, so labels from an earlier draw never build up.
             m_viewXY.rbluh.Clear();
-            var commonLabels = new List<tavxd>();
-            var primaryLabels = new List<tavxd>();
-            var secondaryLabels = new List<tavxd>();
+            var commonLabels = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
+            var primaryLabels = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
+            var secondaryLabels = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
             // Each of these indexes steps through its own alignment list. Only axes that have a
             // title, units or tick style take an entry, so an entry does not always belong to the
             // axis at the same position.
@@ -89,7 +89,7 @@ namespace ElvaRo.WPF.Charting
                     }
                     if (passCount == 1)
                     {
-                        var drawItems = new List<tavxd>();
+                        var drawItems = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
                         if (useRenderingEngine)
                         {
                             m_rd.rbhmv(RectangleRD.Empty);
@@ -150,7 +150,7 @@ namespace ElvaRo.WPF.Charting
                         {
                             axisX.rbqim.Y = 0f;
                             axisX.rbqim.Height = (float)rbixc;
-                            var firstPassItems = new List<tavxd>();
+                            var firstPassItems = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
                             if (useRenderingEngine)
                             {
                                 m_rd.rbhmv(axisX.rbqim);
@@ -247,7 +247,7 @@ namespace ElvaRo.WPF.Charting
                         }
                         if (axisX.rbqin.Width > 0f)
                         {
-                            var secondPassItems = new List<tavxd>();
+                            var secondPassItems = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
                             axisX.rbqin.Y = 0f;
                             axisX.rbqin.Height = (float)rbixc;
                             // The second pass starts its own index count from zero.
@@ -316,7 +316,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     // Non-sweeping axes use the view's whole axis clip.
                     axisX.rbqim = m_viewXY.rblup;
-                    var items = new List<tavxd>();
+                    var items = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
                     if (useRenderingEngine)
                     {
                         m_rd.rbhmv(RectangleRD.Empty);
@@ -455,7 +455,7 @@ namespace ElvaRo.WPF.Charting
         /// Adds one end-point label for the tick at index Length / divisor. It is added only while
         /// fewer than three labels exist and only if it overlaps none of them.
         /// </summary>
-        private void rbjwq(string valueFormat, PointFloat position, tavxo font, ColorRD color, RectangleRD bounds, int divisor, PointFloat[] points, PointFloat[] tickPoints, double[] tickValues, List<tavxd> labels, AxisBase axis, AxisTitle title, tavvt firstStyle, tavvt secondStyle)
+        private void rbjwq(string valueFormat, PointFloat position, global::ElvaRo.RenderingDefinitions.SharedFont font, ColorRD color, RectangleRD bounds, int divisor, PointFloat[] points, PointFloat[] tickPoints, double[] tickValues, List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> labels, AxisBase axis, AxisTitle title, global::ElvaRo.RenderingDefinitions.Alignment firstStyle, global::ElvaRo.RenderingDefinitions.Alignment secondStyle)
         {
             if (labels != null && labels.Count < 3 && axis.m_bEndPointLabelsVisible && tickPoints != null && tickPoints.Length != 0 && tickValues != null && tickValues.Length != 0)
             {
@@ -474,7 +474,7 @@ namespace ElvaRo.WPF.Charting
                 double value = tickValues[valueIndex];
                 string text = axis.rbqdr(value);
                 string formatted = axis.FormatAxisValue(value, valueFormat, text);
-                var label = new tavxd(axis.m_majorTickStyle, title, formatted, position, font, color, firstStyle, secondStyle, axis.m_dLabelsAngle, ref bounds);
+                var label = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(axis.m_majorTickStyle, title, formatted, position, font, color, firstStyle, secondStyle, axis.m_dLabelsAngle, ref bounds);
                 var labelRect = label.rbgxg;
                 // When the label has no measured rectangle, the text is measured with the font so
                 // the overlap test has a real size.

@@ -234,7 +234,7 @@ namespace ElvaRo.WPF.Charting
                                                 lineStyle2.m_color = series.m_lineStyleLow.m_color.rbhbi(DefaultColors.rbipu.ToColorRD(), 50.0);
                                             }
                                         }
-                                        List<global::tawbn> list2 = null;
+                                        List<global::ElvaRo.RenderingEngine.DrawData> list2 = null;
                                         if (lineStyle2 != null)
                                         {
                                             list2 = this.m_rd.rbqyq(samples, m_bLineVisibleLow, m_bLineVisible, flag7, (float)lineStyle2.m_dWidth, tawak.rbhvb(lineStyle2.m_enumPattern), lineStyle2.m_iPatternScale, (global::tavwa)lineStyle2.m_enumAntiAliasing, lineStyle2.rbkpg, lineStyle2.m_color.rbhbh(), (float)lineStyle.m_dWidth, tawak.rbhvb(lineStyle.m_enumPattern), lineStyle.m_iPatternScale, (global::tavwa)lineStyle.m_enumAntiAliasing, lineStyle.rbkpg, lineStyle.m_color.rbhbh(), flag8);
@@ -285,7 +285,7 @@ namespace ElvaRo.WPF.Charting
                                     else
                                     {
                                         series.rbivr = false;
-                                        List<global::tawbn> list3 = null;
+                                        List<global::ElvaRo.RenderingEngine.DrawData> list3 = null;
                                         if (series.m_lineStyleLow != null)
                                         {
                                             list3 = this.m_rd.rbqyq(samples, m_bLineVisibleLow, m_bLineVisible, flag7, (float)series.m_lineStyleLow.m_dWidth, tawak.rbhvb(series.m_lineStyleLow.m_enumPattern), series.m_lineStyleLow.m_iPatternScale, (global::tavwa)series.m_lineStyleLow.m_enumAntiAliasing, series.m_lineStyleLow.rbkpg, series.m_lineStyleLow.m_color.rbhbh(), (float)series.m_lineStyle.m_dWidth, tawak.rbhvb(series.m_lineStyle.m_enumPattern), series.m_lineStyle.m_iPatternScale, (global::tavwa)series.m_lineStyle.m_enumAntiAliasing, series.m_lineStyle.rbkpg, series.m_lineStyle.m_color.rbhbh(), flag8);
@@ -484,13 +484,13 @@ namespace ElvaRo.WPF.Charting
                                     {
                                         if (pointShapeStyle4 != null)
                                         {
-                                            global::tawbn value = null;
+                                            global::ElvaRo.RenderingEngine.DrawData value = null;
                                             this.m_rd.rbhmy(ref value, array6, tawak.rbhub(pointShapeStyle4), !series.m_bUserInteraction, false, highlightColors.rbkmk, pointColoringTarget);
                                             series.rbnkk[segment].rblad(value);
                                         }
                                         if (pointShapeStyle3 != null)
                                         {
-                                            global::tawbn value2 = null;
+                                            global::ElvaRo.RenderingEngine.DrawData value2 = null;
                                             this.m_rd.rbhmy(ref value2, array, tawak.rbhub(pointShapeStyle3), !series.m_bUserInteraction, false, highlightColors.rbkml, pointColoringTarget);
                                             series.rbnkm[segment].rblad(value2);
                                         }
@@ -499,13 +499,13 @@ namespace ElvaRo.WPF.Charting
                                     {
                                         if (pointShapeStyle4 != null)
                                         {
-                                            global::tawbn value3 = null;
+                                            global::ElvaRo.RenderingEngine.DrawData value3 = null;
                                             this.m_rd.rbhmy(ref value3, array6, tawak.rbhub(pointShapeStyle4), !series.m_bUserInteraction, false, highlightColors.rbkmk, pointColoringTarget);
                                             series.rbnkl.Add(value3);
                                         }
                                         if (pointShapeStyle3 != null)
                                         {
-                                            global::tawbn value4 = null;
+                                            global::ElvaRo.RenderingEngine.DrawData value4 = null;
                                             this.m_rd.rbhmy(ref value4, array, tawak.rbhub(pointShapeStyle3), !series.m_bUserInteraction, false, highlightColors.rbkml, pointColoringTarget);
                                             series.rbnkn.Add(value4);
                                         }
@@ -530,13 +530,13 @@ namespace ElvaRo.WPF.Charting
                                     {
                                         if (pointShapeStyle != null)
                                         {
-                                            global::tawbn value5 = null;
+                                            global::ElvaRo.RenderingEngine.DrawData value5 = null;
                                             this.m_rd.rbhmy(ref value5, array6, tawak.rbhub(pointShapeStyle), !series.m_bUserInteraction, false, array8, pointColoringTarget);
                                             series.rbnkk[segment].rblad(value5);
                                         }
                                         if (pointShapeStyle2 != null)
                                         {
-                                            global::tawbn value6 = null;
+                                            global::ElvaRo.RenderingEngine.DrawData value6 = null;
                                             this.m_rd.rbhmy(ref value6, array, tawak.rbhub(pointShapeStyle2), !series.m_bUserInteraction, false, array8, pointColoringTarget);
                                             series.rbnkm[segment].rblad(value6);
                                         }
@@ -545,13 +545,13 @@ namespace ElvaRo.WPF.Charting
                                     {
                                         if (pointShapeStyle != null)
                                         {
-                                            global::tawbn value7 = null;
+                                            global::ElvaRo.RenderingEngine.DrawData value7 = null;
                                             this.m_rd.rbhmy(ref value7, array6, tawak.rbhub(pointShapeStyle), !series.m_bUserInteraction, false, array8, pointColoringTarget);
                                             series.rbnkl.Add(value7);
                                         }
                                         if (pointShapeStyle2 != null)
                                         {
-                                            global::tawbn value8 = null;
+                                            global::ElvaRo.RenderingEngine.DrawData value8 = null;
                                             this.m_rd.rbhmy(ref value8, array, tawak.rbhub(pointShapeStyle2), !series.m_bUserInteraction, false, array8, pointColoringTarget);
                                             series.rbnkn.Add(value8);
                                         }

@@ -131,7 +131,7 @@ namespace ElvaRo.WPF.Charting
                     }
                     int rectCount = series2.rbncd.m_rectangles.Count;
                     series2.rbkqf.GetGraphSegmentTopAndHeight(out segmentTop, out height);
-                    tawbn clipMask = null;
+                    global::ElvaRo.RenderingEngine.DrawData clipMask = null;
                     // A clip mask is built only when m_aClipAreas is set, from the visible range
                     // axisMin..axisMax. Otherwise rbnxj is cleared so no old value stays on the
                     // series.
@@ -171,9 +171,9 @@ namespace ElvaRo.WPF.Charting
                                 shadowRects[index].Width = 0;
                             }
                         }
-                        // The previous rbncc is passed to tawbn.rbgkz before it is replaced, the
+                        // The previous rbncc is passed to global::ElvaRo.RenderingEngine.DrawData.rbgkz before it is replaced, the
                         // same call used on the clip masks once they are drawn.
-                        tawbn.rbgkz(series2.rbncc);
+                        global::ElvaRo.RenderingEngine.DrawData.rbgkz(series2.rbncc);
                         series2.rbncc = m_rd.rbrac(shadowRects, series2.m_shadow.m_color, series2.m_shadow.m_color, tavvs.rbfla, 0f, series2.m_shadow.m_color);
                         // When a series is limited to its stack segment, the scissor covers the
                         // full graph width over the segment's vertical span, adjusted by rbgwu
@@ -188,10 +188,10 @@ namespace ElvaRo.WPF.Charting
                                 // With clip areas, a white rectangle over the allowed area goes to
                                 // rbhmg and the clip mask to rbhnq before the shadow is drawn. The
                                 // matching rbhmk runs after drawing.
-                                tawbn camera = m_rd.rbrac(new RectangleRD[1] { rectangle }, ColorRD.White, ColorRD.White, tavvs.rbfla, 0f, ColorRD.White);
+                                global::ElvaRo.RenderingEngine.DrawData camera = m_rd.rbrac(new RectangleRD[1] { rectangle }, ColorRD.White, ColorRD.White, tavvs.rbfla, 0f, ColorRD.White);
                                 m_rd.rbhmg(camera);
                                 m_rd.rbhnq(clipMask);
-                                tawbn.rbgkz(camera);
+                                global::ElvaRo.RenderingEngine.DrawData.rbgkz(camera);
                             }
                         }
                         else
@@ -199,10 +199,10 @@ namespace ElvaRo.WPF.Charting
                             m_rd.rbhmv(graphRect);
                             if (useClipRectangles)
                             {
-                                tawbn camera2 = m_rd.rbrac(new RectangleRD[1] { graphRect }, ColorRD.White, ColorRD.White, tavvs.rbfla, 0f, ColorRD.White);
+                                global::ElvaRo.RenderingEngine.DrawData camera2 = m_rd.rbrac(new RectangleRD[1] { graphRect }, ColorRD.White, ColorRD.White, tavvs.rbfla, 0f, ColorRD.White);
                                 m_rd.rbhmg(camera2);
                                 m_rd.rbhnq(clipMask);
-                                tawbn.rbgkz(camera2);
+                                global::ElvaRo.RenderingEngine.DrawData.rbgkz(camera2);
                             }
                         }
                         m_rd.rbhme(series2.rbncc);
@@ -219,10 +219,10 @@ namespace ElvaRo.WPF.Charting
                     {
                         m_rd.rbhmk();
                     }
-                    tawbn.rbgkz(clipMask);
+                    global::ElvaRo.RenderingEngine.DrawData.rbgkz(clipMask);
                 }
 
-                List<List<tavxd>> deferredLabels = new List<List<tavxd>>();
+                List<List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>> deferredLabels = new List<List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>>();
                 List<BarSeries> deferredSeries = new List<BarSeries>();
                 List<RectangleRD> deferredRects = new List<RectangleRD>();
                 List<RectangleRD> deferredClips = new List<RectangleRD>();
@@ -230,7 +230,7 @@ namespace ElvaRo.WPF.Charting
                 foreach (BarSeries series3 in m_viewXY.m_bApplyZIndex ? System.Linq.Enumerable.ToList(series.OrderBy(p => p.m_iZIndex)) : series)
                 {
                     series3.rbkqf.GetGraphSegmentTopAndHeight(out float seriesTop, out height);
-                    tawbn clipMask2 = null;
+                    global::ElvaRo.RenderingEngine.DrawData clipMask2 = null;
                     bool useClipRectangles = series3.m_aClipAreas != null;
                     if (useClipRectangles)
                     {
@@ -330,10 +330,10 @@ namespace ElvaRo.WPF.Charting
                                 // Here the mask outline is built from the bar rectangles
                                 // themselves, with the series border width, rather than from the
                                 // whole drawing area.
-                                tawbn camera3 = m_rd.rbrac(series3.rbncd.m_rectangles.ToArray(), ColorRD.White, ColorRD.White, tavvs.rbfla, (float)series3.m_dBorderWidth, ColorRD.White);
+                                global::ElvaRo.RenderingEngine.DrawData camera3 = m_rd.rbrac(series3.rbncd.m_rectangles.ToArray(), ColorRD.White, ColorRD.White, tavvs.rbfla, (float)series3.m_dBorderWidth, ColorRD.White);
                                 m_rd.rbhmg(camera3);
                                 m_rd.rbhnq(clipMask2);
-                                tawbn.rbgkz(camera3);
+                                global::ElvaRo.RenderingEngine.DrawData.rbgkz(camera3);
                             }
                         }
                         else
@@ -342,10 +342,10 @@ namespace ElvaRo.WPF.Charting
                             if (useClipRectangles)
                             {
                                 m_rd.rbhmh(rbjad, 0);
-                                tawbn camera4 = m_rd.rbrac(series3.rbncd.m_rectangles.ToArray(), ColorRD.White, ColorRD.White, tavvs.rbfla, (float)series3.m_dBorderWidth, ColorRD.White);
+                                global::ElvaRo.RenderingEngine.DrawData camera4 = m_rd.rbrac(series3.rbncd.m_rectangles.ToArray(), ColorRD.White, ColorRD.White, tavvs.rbfla, (float)series3.m_dBorderWidth, ColorRD.White);
                                 m_rd.rbhmg(camera4);
                                 m_rd.rbhnq(clipMask2);
-                                tawbn.rbgkz(camera4);
+                                global::ElvaRo.RenderingEngine.DrawData.rbgkz(camera4);
                             }
                         }
                         rbjyo(series3.rbncd.m_rectangles, series3.rbncd.rbkzy, 0, (float)series3.m_dBorderWidth, series3.rbkqy, useClipRectangles);
@@ -370,7 +370,7 @@ namespace ElvaRo.WPF.Charting
                     }
                     // The mask is handed off before the labels, so labels are not limited by the
                     // clip areas.
-                    tawbn.rbgkz(clipMask2);
+                    global::ElvaRo.RenderingEngine.DrawData.rbgkz(clipMask2);
                     for (int rectIndex = 0; rectIndex < rectCount; rectIndex++)
                     {
                         RectangleRD barRect = series3.rbncd.m_rectangles[rectIndex];
@@ -590,8 +590,8 @@ namespace ElvaRo.WPF.Charting
                         {
                             m_rd.rbhmv(graphRect);
                         }
-                        List<tavxd> labelTexts = new List<tavxd>();
-                        tavxo labelFont = series3.m_labelStyle.rbgjr;
+                        List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> labelTexts = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
+                        global::ElvaRo.RenderingDefinitions.SharedFont labelFont = series3.m_labelStyle.rbgjr;
                         // The measured text rectangle is cached on the value together with the
                         // font's rbegt. It is measured again only when the cache is empty or the
                         // font key differs.
@@ -601,7 +601,7 @@ namespace ElvaRo.WPF.Charting
                             series3.m_aValues[valueIndex].rbkuf = labelFont.rbegt;
                         }
                         RectangleRD textRect = series3.m_aValues[valueIndex].rbkue;
-                        tavxd labelText = new tavxd(series3, null, series3.m_aValues[valueIndex].Text, new PointFloat(labelX, bottom), labelFont, series3.m_labelStyle.m_color, (tavvt)horizAlignment, (tavvt)vertAlignment, series3.m_labelStyle.m_dAngle, ref textRect);
+                        global::ElvaRo.RenderingDefinitions.BatchTextDrawItem labelText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series3, null, series3.m_aValues[valueIndex].Text, new PointFloat(labelX, bottom), labelFont, series3.m_labelStyle.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)horizAlignment, (global::ElvaRo.RenderingDefinitions.Alignment)vertAlignment, series3.m_labelStyle.m_dAngle, ref textRect);
                         PointFloat labelCenter = rbjol(labelText, rbjbe);
                         // The label rectangle has the cached text size and is centered on the
                         // point rbjol returns for the text, so culling uses the placed label and
@@ -689,7 +689,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         BarSeries barSeries = deferredSeries[deferredIndex];
                         RectangleRD deferredRect = deferredRects[deferredIndex];
-                        List<tavxd> labels = deferredLabels[deferredIndex];
+                        List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> labels = deferredLabels[deferredIndex];
                         bool restoreClip = deferredRestoreFlags[deferredIndex];
                         RectangleRD leftOutRect2 = deferredClips[deferredIndex];
                         // In the deferred pass, the background is scissored to its own label

@@ -15,9 +15,9 @@ namespace ElvaRo.WPF.Charting
 			float markerX;
 			float markerY;
 			double scrollPosition = xAxis.m_dScrollPos;
-			List<tavxd> unclippedTexts = new List<tavxd>();
-			List<tavxd> graphClippedTexts = new List<tavxd>();
-			List<tavxd> rangeClippedTexts = new List<tavxd>(9);
+			List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> unclippedTexts = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
+			List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> graphClippedTexts = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
+			List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> rangeClippedTexts = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>(9);
 			ElvaRo.RenderingDefinitions.RectangleRD originalClip = m_rd.rbhmu();
 			ElvaRo.RenderingDefinitions.RectangleRD graphClip = ElvaRo.RenderingDefinitions.RectangleRD.rbgwu(m_viewXY.rblup, originalClip);
 			if (m_viewXY.m_listChartEventMarkers != null) {
@@ -136,7 +136,7 @@ namespace ElvaRo.WPF.Charting
 				m_rd.rbhmv(originalClip);
 				// Label texts are disposed right after drawing because the lists are rebuilt on
 				// every call.
-				foreach (tavxd item in unclippedTexts) {
+				foreach (global::ElvaRo.RenderingDefinitions.BatchTextDrawItem item in unclippedTexts) {
 					item.Dispose();
 				}
 			}
@@ -145,7 +145,7 @@ namespace ElvaRo.WPF.Charting
 			if (0 < rangeClippedTexts.Count) {
 				m_rd.rbhmv(originalClip);
 				m_rd.rbhmr(rangeClippedTexts, false);
-				foreach (tavxd item in rangeClippedTexts) {
+				foreach (global::ElvaRo.RenderingDefinitions.BatchTextDrawItem item in rangeClippedTexts) {
 					item.Dispose();
 				}
 			}
@@ -153,7 +153,7 @@ namespace ElvaRo.WPF.Charting
 				m_rd.rbhmv(graphClip);
 				m_rd.rbhmr(graphClippedTexts, false);
 				m_rd.rbhmv(originalClip);
-				foreach (tavxd item in graphClippedTexts) {
+				foreach (global::ElvaRo.RenderingDefinitions.BatchTextDrawItem item in graphClippedTexts) {
 					item.Dispose();
 				}
 			}
@@ -174,8 +174,8 @@ namespace ElvaRo.WPF.Charting
 			series.rbkqf.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
 			bool invalidResolverData = false;
 			bool notTrackable = false;
-			List<tavxd> unclippedTexts = new List<tavxd>();
-			List<tavxd> clippedTexts = new List<tavxd>();
+			List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> unclippedTexts = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
+			List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> clippedTexts = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 			System.Collections.Generic.IList<ElvaRo.WPF.Charting.EventMarkers.SeriesEventMarker> markers = new List<ElvaRo.WPF.Charting.EventMarkers.SeriesEventMarker>();
 			dkame resolver = null;
 			bool seriesFlag = false;
@@ -260,14 +260,14 @@ namespace ElvaRo.WPF.Charting
 				if (0 < unclippedTexts.Count) {
 					m_rd.rbhmv(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
 					m_rd.rbhmr(unclippedTexts, false);
-					foreach (tavxd item in unclippedTexts) {
+					foreach (global::ElvaRo.RenderingDefinitions.BatchTextDrawItem item in unclippedTexts) {
 						item.Dispose();
 					}
 				}
 				if (0 < clippedTexts.Count) {
 					m_rd.rbhmv(originalClip);
 					m_rd.rbhmr(clippedTexts, false);
-					foreach (tavxd item in clippedTexts) {
+					foreach (global::ElvaRo.RenderingDefinitions.BatchTextDrawItem item in clippedTexts) {
 						item.Dispose();
 					}
 				}
@@ -284,7 +284,7 @@ namespace ElvaRo.WPF.Charting
 		/// text itself, so the caller can draw all labels later in one batch. Coordinates that fail
 		/// the rbimf check skip everything, including the hit-test bounds.
 		/// </summary>
-		private void RenderEventMarker<TStyle>(float x, float y, ElvaRo.WPF.Charting.EventMarkers.EventMarkerCommonBase<TStyle> marker, int renderPass, ref List<tavxd> labelTexts, bool clipHorizontally, bool labelOption, tawdw clipArea = null) where TStyle : ChartNode {
+		private void RenderEventMarker<TStyle>(float x, float y, ElvaRo.WPF.Charting.EventMarkers.EventMarkerCommonBase<TStyle> marker, int renderPass, ref List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> labelTexts, bool clipHorizontally, bool labelOption, tawdw clipArea = null) where TStyle : ChartNode {
 			if (ChartTools.rbimf(x) || ChartTools.rbimf(y)) { return; }
 			tawdz style = marker.rbrpa;
 			float lineWidth = (float) style.rblau;
@@ -444,7 +444,7 @@ namespace ElvaRo.WPF.Charting
 					labelY += flagOffsetY;
 					labelX += flagOffsetX;
 				}
-				tavxd labelText = new tavxd(marker, null, marker.m_label.m_strTitleText, new ElvaRo.RenderingDefinitions.PointFloat(labelX, labelY), marker.m_label.rbgjr, marker.m_label.m_color, (tavvt) horizAlignment, (tavvt) vertAlignment, marker.m_label.m_dAngle, ref marker.m_label.rbgwz);
+				global::ElvaRo.RenderingDefinitions.BatchTextDrawItem labelText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(marker, null, marker.m_label.m_strTitleText, new ElvaRo.RenderingDefinitions.PointFloat(labelX, labelY), marker.m_label.rbgjr, marker.m_label.m_color, (global::ElvaRo.RenderingDefinitions.Alignment) horizAlignment, (global::ElvaRo.RenderingDefinitions.Alignment) vertAlignment, marker.m_label.m_dAngle, ref marker.m_label.rbgwz);
 				if (marker.m_label.m_shadow != null) {
 					labelTexts.AddRange(marker.m_label.m_shadow.rblgf(labelText));
 				}

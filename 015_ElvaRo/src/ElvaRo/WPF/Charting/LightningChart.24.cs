@@ -171,7 +171,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     int scrollX = (legendBoxXY.m_horizontalScrollBar != null) ? ((int)legendBoxXY.m_horizontalScrollBar.Value) : 0;
                     int scrollY = (legendBoxXY.m_verticalScrollBar != null) ? ((int)legendBoxXY.m_verticalScrollBar.Value) : 0;
-                    List<global::tavxd> drawItems = new List<global::tavxd>();
+                    List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> drawItems = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
                     for (int k = 0; k < legendBoxXY.rblrr.rbkws; k++)
                     {
                         for (int l = 0; l < legendBoxXY.rblrr.rbkwu; l++)
@@ -246,7 +246,7 @@ namespace ElvaRo.WPF.Charting
                         this.m_rd.rbhmv(savedClip);
                     }
                     // Draw items are disposed whether or not they were drawn.
-                    foreach (global::tavxd drawItem in drawItems)
+                    foreach (global::ElvaRo.RenderingDefinitions.BatchTextDrawItem drawItem in drawItems)
                     {
                         drawItem.Dispose();
                     }
@@ -256,7 +256,7 @@ namespace ElvaRo.WPF.Charting
                 // loop order and its own position and scale helpers.
                 int verticalScrollX = (legendBoxXY.m_horizontalScrollBar != null) ? ((int)legendBoxXY.m_horizontalScrollBar.Value) : 0;
                 int verticalScrollY = (legendBoxXY.m_verticalScrollBar != null) ? ((int)legendBoxXY.m_verticalScrollBar.Value) : 0;
-                List<global::tavxd> verticalDrawItems = new List<global::tavxd>();
+                List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> verticalDrawItems = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
                 for (int l = 0; l < legendBoxXY.rblrr.rbkwu; l++)
                 {
                     for (int k = 0; k < legendBoxXY.rblrr.rbkws; k++)
@@ -315,7 +315,7 @@ namespace ElvaRo.WPF.Charting
                     this.m_rd.rbhmr(verticalDrawItems, false);
                     this.m_rd.rbhmv(verticalSavedClip);
                 }
-                foreach (global::tavxd drawItem in verticalDrawItems)
+                foreach (global::ElvaRo.RenderingDefinitions.BatchTextDrawItem drawItem in verticalDrawItems)
                 {
                     drawItem.Dispose();
                 }
@@ -325,7 +325,7 @@ namespace ElvaRo.WPF.Charting
         /// <summary>
         /// Clip text if necessary
         /// </summary>
-        private void rbjzb(ref string text, global::tavxo textFormat, LightningChart.dkalr measureText, ref ElvaRo.RenderingDefinitions.RectangleRD bounds, int margin)
+        private void rbjzb(ref string text, global::ElvaRo.RenderingDefinitions.SharedFont textFormat, LightningChart.dkalr measureText, ref ElvaRo.RenderingDefinitions.RectangleRD bounds, int margin)
         {
             if (text != null)
             {

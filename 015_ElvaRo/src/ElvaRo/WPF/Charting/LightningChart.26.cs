@@ -701,7 +701,7 @@ namespace ElvaRo.WPF.Charting
         /// <param name="segment">Active segment.</param>
         private void rbjzs(ElvaRo.WPF.Charting.Axes.AxisX axis, double min, double max, int part, int partCount, ElvaRo.RenderingDefinitions.RectangleRD area, bool behindAxes, bool behind, global::tawdw segment = null)
 		{
-			var listBackAndFore = new System.Collections.Generic.List<global::tavxd>();
+			var listBackAndFore = new System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 			var listAnnotations = this.m_viewXY.m_listAnnotations;
 			
 			foreach (ElvaRo.WPF.Charting.Annotations.AnnotationXY annotation in listAnnotations)

@@ -487,9 +487,9 @@ namespace ElvaRo.WPF.Charting
 			{
 				return;
 			}
-			List<global::tavxd> unclippedLabels = new List<global::tavxd>();
-			List<global::tavxd> rangeClippedLabels = new List<global::tavxd>(9);
-			List<global::tavxd> graphClippedLabels = new List<global::tavxd>();
+			List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> unclippedLabels = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
+			List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> rangeClippedLabels = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>(9);
+			List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> graphClippedLabels = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 			ElvaRo.RenderingDefinitions.RectangleRD previousClip = this.rbjfx.rbhmu();
 			// The graph clip combines the graph area with the current clip.
 			ElvaRo.RenderingDefinitions.RectangleRD graphClip = ElvaRo.RenderingDefinitions.RectangleRD.rbgwu(this.m_viewXY.rblup, previousClip);
@@ -635,7 +635,7 @@ namespace ElvaRo.WPF.Charting
 		/// marker's label, and the label's shadow ahead of it, into the given list. A non-finite X
 		/// or Y returns before anything is stored.
 		/// </summary>
-		private void rbkam<TStyle>(float x, float y, ElvaRo.WPF.Charting.EventMarkers.EventMarkerCommonBase<TStyle> marker, int pass, ref List<global::tavxd> labels, bool clipToRange) where TStyle : ChartNode
+		private void rbkam<TStyle>(float x, float y, ElvaRo.WPF.Charting.EventMarkers.EventMarkerCommonBase<TStyle> marker, int pass, ref List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> labels, bool clipToRange) where TStyle : ChartNode
 		{
 			if (ChartTools.rbimf(x) || ChartTools.rbimf(y))
 			{
@@ -770,7 +770,7 @@ namespace ElvaRo.WPF.Charting
 					labelY += (float)flagOffsetY;
 					labelX += (float)flagOffsetX;
 				}
-				global::tavxd labelItem = new global::tavxd(marker, null, marker.m_label.m_strTitleText, new ElvaRo.RenderingDefinitions.PointFloat(labelX, labelY), marker.m_label.rbgjr, marker.m_label.m_color, (global::tavvt)enumHorizontalAlignment, (global::tavvt)enumVerticalAlignment, marker.m_label.m_dAngle, ref marker.m_label.rbgwz);
+				global::ElvaRo.RenderingDefinitions.BatchTextDrawItem labelItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(marker, null, marker.m_label.m_strTitleText, new ElvaRo.RenderingDefinitions.PointFloat(labelX, labelY), marker.m_label.rbgjr, marker.m_label.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)enumHorizontalAlignment, (global::ElvaRo.RenderingDefinitions.Alignment)enumVerticalAlignment, marker.m_label.m_dAngle, ref marker.m_label.rbgwz);
 				labelItem.rbgxg = this.rbjbe(marker.m_label.m_strTitleText, marker.m_label.rbgjr);
 				if (marker.m_label.m_shadow != null)
 				{
@@ -779,7 +779,7 @@ namespace ElvaRo.WPF.Charting
 				labels.Add(labelItem);
 				// The size stored on the label is measured with a font scaled to 90%. That size
 				// then sets the background rectangle centred on the label's anchor.
-				global::tavxo labelFont = new global::tavxo(marker.m_label.rbgjr, marker.m_label.rbgjr.rbegt * 0.9f);
+				global::ElvaRo.RenderingDefinitions.SharedFont labelFont = new global::ElvaRo.RenderingDefinitions.SharedFont(marker.m_label.rbgjr, marker.m_label.rbgjr.rbegt * 0.9f);
 				marker.m_label.rbgwz = this.rbjbe(marker.m_label.m_strTitleText, labelFont);
 				ElvaRo.RenderingDefinitions.PointFloat labelCenter = this.rbjol(labelItem, this.rbjbe);
 				ElvaRo.RenderingDefinitions.RectangleRD labelRect = new ElvaRo.RenderingDefinitions.RectangleRD((float)((double)labelCenter.X - (double)marker.m_label.rbgwz.Width / 2.0), (float)((double)labelCenter.Y - (double)marker.m_label.rbgwz.Height / 2.0), marker.m_label.rbgwz.Width, marker.m_label.rbgwz.Height);

@@ -11,11 +11,11 @@ namespace ElvaRo.WPF.Charting
 {
     public sealed partial class LightningChart
     {
-        private void rbkcd(int offsetX, int offsetY, int spacing, object series, bool drawDownwards, double defaultSeparatorHeight, ColorRD baseColor, SurfaceFillStyle fillStyle, ValueRangePalette palette, LegendBoxBase legendBox, PointInt position, List<tawda> labelRects, List<tavxd> labels)
+        private void rbkcd(int offsetX, int offsetY, int spacing, object series, bool drawDownwards, double defaultSeparatorHeight, ColorRD baseColor, SurfaceFillStyle fillStyle, ValueRangePalette palette, LegendBoxBase legendBox, PointInt position, List<tawda> labelRects, List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> labels)
         {
             LegendBoxSurfaces surfaces = rbjjn(legendBox);
             ColorRD labelColor = legendBox.rbliv;
-            tavxo labelFont = legendBox.rbljr;
+            global::ElvaRo.RenderingDefinitions.SharedFont labelFont = legendBox.rbljr;
             int scaleBorderWidth = surfaces.m_iScaleBorderWidth;
             SizeDoubleXY gridSize = surfaces.m_sizeGrid;
             float top = (float)(position.Y + spacing);
@@ -191,7 +191,7 @@ namespace ElvaRo.WPF.Charting
                 // The label is passed a reference into the rectangle list entry, so it shares that
                 // entry's state. The entry must be added first, and the list must not be reordered
                 // afterwards.
-                labels.Add(new tavxd(surfaces, null, label, new PointFloat(labelX, labelY), labelFont, labelColor, tavvt.rbgfo, tavvt.rbgsk, 0.0, ref labelRects[labelRects.Count - 1].rbgwz));
+                labels.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaces, null, label, new PointFloat(labelX, labelY), labelFont, labelColor, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, 0.0, ref labelRects[labelRects.Count - 1].rbgwz));
             }
             for (int i = 1; i < stepCount; i++)
             {
@@ -291,7 +291,7 @@ namespace ElvaRo.WPF.Charting
                     if (steps[i - 1].m_bShowLegendLabel)
                     {
                         labelRects.Add(new tawda(label, labelBounds, false));
-                        tavxd stepLabel = new tavxd(surfaces, null, label, new PointFloat(labelX, labelY), labelFont, labelColor, tavvt.rbgfo, tavvt.rbgsk, 0.0, ref labelRects[labelRects.Count - 1].rbgwz);
+                        global::ElvaRo.RenderingDefinitions.BatchTextDrawItem stepLabel = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaces, null, label, new PointFloat(labelX, labelY), labelFont, labelColor, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, 0.0, ref labelRects[labelRects.Count - 1].rbgwz);
                         stepLabel.rbgxg = rbjbe(label, labelFont);
                         labels.Add(stepLabel);
                     }
@@ -316,7 +316,7 @@ namespace ElvaRo.WPF.Charting
                     }, lastLabelBounds))
                     {
                         labelRects.Add(new tawda(label, labelBounds, false));
-                        tavxd stepLabel = new tavxd(surfaces, null, label, new PointFloat(labelX, labelY), labelFont, labelColor, tavvt.rbgfo, tavvt.rbgsk, 0.0, ref labelRects[labelRects.Count - 1].rbgwz);
+                        global::ElvaRo.RenderingDefinitions.BatchTextDrawItem stepLabel = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaces, null, label, new PointFloat(labelX, labelY), labelFont, labelColor, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, 0.0, ref labelRects[labelRects.Count - 1].rbgwz);
                         stepLabel.rbgxg = rbjbe(label, labelFont);
                         labels.Add(stepLabel);
                     }
@@ -346,7 +346,7 @@ namespace ElvaRo.WPF.Charting
                 // The maximum label is always added, with an empty rectangle, so it never blocks
                 // the overlap test.
                 labelRects.Add(new tawda(label, RectangleRD.Empty, false));
-                tavxd maxLabel = new tavxd(surfaces, null, label, new PointFloat(labelX, labelY), labelFont, labelColor, tavvt.rbgfo, tavvt.rbgsk, 0.0, ref labelRects[labelRects.Count - 1].rbgwz);
+                global::ElvaRo.RenderingDefinitions.BatchTextDrawItem maxLabel = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaces, null, label, new PointFloat(labelX, labelY), labelFont, labelColor, global::ElvaRo.RenderingDefinitions.Alignment.rbgfo, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, 0.0, ref labelRects[labelRects.Count - 1].rbgwz);
                 maxLabel.rbgxg = rbjbe(label, labelFont);
                 labels.Add(maxLabel);
             }

@@ -20,7 +20,7 @@ namespace ElvaRo.WPF.Charting
 
 		private delegate void RenderDelegate();
 
-		internal delegate RectangleRD MeasureTextHandler(string text, global::tavxo font);
+		internal delegate RectangleRD MeasureTextHandler(string text, global::ElvaRo.RenderingDefinitions.SharedFont font);
 
 		/// <summary>
 		/// A pointIndex of -1 is what callers get when they pass no point index.

@@ -68,7 +68,7 @@ namespace ElvaRo.WPF.Charting
         internal PointFloat
         GetStringLocation
         (
-               tavxd
+               global::ElvaRo.RenderingDefinitions.BatchTextDrawItem
             circularString,
                dkalr
             measureString
@@ -87,20 +87,20 @@ namespace ElvaRo.WPF.Charting
                 );
                 // rbgfn shifts back by half the size and rbgfo forward by half. Any other value
                 // leaves that coordinate at rbgxd.
-                if (circularString.rbgxe == tavvt.rbgfn)
+                if (circularString.rbgxe == global::ElvaRo.RenderingDefinitions.Alignment.rbgfn)
                 {
                     subtractlocationPF.X -= circularString.rbgxg.Width / 2;
                 }
-                else if (circularString.rbgxe == tavvt.rbgfo)
+                else if (circularString.rbgxe == global::ElvaRo.RenderingDefinitions.Alignment.rbgfo)
                 {
                     subtractlocationPF.X += circularString.rbgxg.Width / 2;
                 }
 
-                if (circularString.rbgxf == tavvt.rbgfn)
+                if (circularString.rbgxf == global::ElvaRo.RenderingDefinitions.Alignment.rbgfn)
                 {
                     subtractlocationPF.Y -= circularString.rbgxg.Height / 2;
                 }
-                else if (circularString.rbgxf == tavvt.rbgfo)
+                else if (circularString.rbgxf == global::ElvaRo.RenderingDefinitions.Alignment.rbgfo)
                 {
                     subtractlocationPF.Y += circularString.rbgxg.Height / 2;
                 }
@@ -167,20 +167,20 @@ namespace ElvaRo.WPF.Charting
                 // minimum edge does. Example: a 40x10 box at 90 degrees rotates to corners at x ±5
                 // and y ±20, so rbgfn on both axes gives an offset of (-5, -20). At angle 0 this
                 // gives the same result as the unrotated branch.
-                if (circularString.rbgxe == tavvt.rbgfn)
+                if (circularString.rbgxe == global::ElvaRo.RenderingDefinitions.Alignment.rbgfn)
                 {
                     x = -maxX;
                 }
-                else if (circularString.rbgxe == tavvt.rbgfo)
+                else if (circularString.rbgxe == global::ElvaRo.RenderingDefinitions.Alignment.rbgfo)
                 {
                     x = -minX;
                 }
 
-                if (circularString.rbgxf == tavvt.rbgfn)
+                if (circularString.rbgxf == global::ElvaRo.RenderingDefinitions.Alignment.rbgfn)
                 {
                     y = -maxY;
                 }
-                else if (circularString.rbgxf == tavvt.rbgfo)
+                else if (circularString.rbgxf == global::ElvaRo.RenderingDefinitions.Alignment.rbgfo)
                 {
                     y = -minY;
                 }

@@ -114,7 +114,7 @@ namespace ElvaRo.WPF.Charting
                             // For InnerCircle clipping the whole area is set as the clip first and
                             // the inner geometry is then removed from it; with ClipInsideGraph the
                             // geometry itself becomes the clip.
-                            global::tawbn clipGeometry = ViewPolar.rbmev(axis, item.ClipInsideGraph, item.m_centerClipping == CenterClipping.InnerCircle);
+                            global::ElvaRo.RenderingEngine.DrawData clipGeometry = ViewPolar.rbmev(axis, item.ClipInsideGraph, item.m_centerClipping == CenterClipping.InnerCircle);
                             this.m_rd.rbhmh(this.rbjad, 0);
                             if (item.ClipInsideGraph)
                                 this.m_rd.rbhmg(clipGeometry);
@@ -382,7 +382,7 @@ namespace ElvaRo.WPF.Charting
                                 if (clip)
                                 {
                                     this.m_viewPolar.rbmet();
-                                    global::tawbn clipGeometry = ViewPolar.rbmev(axis, true, false);
+                                    global::ElvaRo.RenderingEngine.DrawData clipGeometry = ViewPolar.rbmev(axis, true, false);
                                     this.m_rd.rbhmh(rbjad, 0);
                                     this.m_rd.rbhmg(clipGeometry);
                                 }
@@ -415,9 +415,9 @@ namespace ElvaRo.WPF.Charting
 
                             if (title.m_bVisible && inRange)
                             {
-                                List<global::tavxd> saTextForRender = this.m_viewPolar.rbmee;
+                                List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> saTextForRender = this.m_viewPolar.rbmee;
 
-                                tavxo font = title.rbgjr;
+                                global::ElvaRo.RenderingDefinitions.SharedFont font = title.rbgjr;
 
 
                                 // Title text size is measured once and cached until rbgwz is reset
@@ -429,7 +429,7 @@ namespace ElvaRo.WPF.Charting
                                     sector.rbobr = axis.rbrnh(title);
 
 
-                                global::tavxd titleText = new global::tavxd(sector, title, title.m_strTitleText, sector.rbobr, font, title.m_color, tavvt.rbgsk, tavvt.rbgsk, title.m_dAngle, ref title.rbgwz);
+                                global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(sector, title, title.m_strTitleText, sector.rbobr, font, title.m_color, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, title.m_dAngle, ref title.rbgwz);
 
                                 if (this.m_viewPolar.rblol.rbgkq == title && title.m_mouseHighlight != Highlight.None)
                                     titleText.m_color = rbjwa(title);
@@ -472,7 +472,7 @@ namespace ElvaRo.WPF.Charting
 
             // Texts of all markers on all axes are collected and drawn in one batch, then
             // disposed, since they are created per frame.
-            List<global::tavxd> texts = new List<global::tavxd>();
+            List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> texts = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
             for (int axisIndex = 0; axisIndex < this.m_viewPolar.m_listAxesPolar.Count; axisIndex++)
             {
                 AxisPolar axis = this.m_viewPolar.m_listAxesPolar[axisIndex];
@@ -483,7 +483,7 @@ namespace ElvaRo.WPF.Charting
                         marker.SetNewParent(this.m_viewPolar);
                     if (marker.rbkqg == axis && marker.m_bVisible)
                     {
-                        List<global::tavxd> markerTexts = new List<global::tavxd>();
+                        List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> markerTexts = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
                         this.rbjsq(marker, markerTexts);
                         texts.AddRange(markerTexts);
                     }
@@ -491,11 +491,11 @@ namespace ElvaRo.WPF.Charting
             }
             if (texts.Count > 0)
                 this.m_rd.rbhmr(texts, false);
-            foreach (global::tavxd text in texts)
+            foreach (global::ElvaRo.RenderingDefinitions.BatchTextDrawItem text in texts)
                 text.Dispose();
         }
 
-        private void rbjsq(ElvaRo.WPF.Charting.EventMarkers.PolarEventMarker marker, List<global::tavxd> texts)
+        private void rbjsq(ElvaRo.WPF.Charting.EventMarkers.PolarEventMarker marker, List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> texts)
         {
             AxisPolar axis = marker.rbkqg;
             if (axis != null)
@@ -536,7 +536,7 @@ namespace ElvaRo.WPF.Charting
             if (this.m_viewPolar.m_listAnnotations == null)
                 return;
 
-            List<global::tavxd> texts = new List<global::tavxd>();
+            List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> texts = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
             foreach (AnnotationBase annotation in this.m_viewPolar.m_listAnnotations)
             {
                 if (annotation != null)

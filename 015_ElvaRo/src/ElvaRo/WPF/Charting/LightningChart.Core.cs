@@ -246,11 +246,11 @@ namespace ElvaRo.WPF.Charting
                             // Existing error-bar pieces are merged into one geometry, moved by the
                             // shift, before new bars are added, so the cache stays a single entry
                             // plus the new data.
-                            global::tawbn mergedErrorBars = m_rd.rbrao(new global::System.Collections.Generic.List<global::tawbn>(pointLineSeries.rbnib), errorShift);
+                            global::ElvaRo.RenderingEngine.DrawData mergedErrorBars = m_rd.rbrao(new global::System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData>(pointLineSeries.rbnib), errorShift);
                             pointLineSeries.rbnib.Clear();
                             pointLineSeries.rbnib.Add(mergedErrorBars);
 
-                            global::tawbn mergedErrorCaps = m_rd.rbrao(new global::System.Collections.Generic.List<global::tawbn>(pointLineSeries.rbnid), errorShift);
+                            global::ElvaRo.RenderingEngine.DrawData mergedErrorCaps = m_rd.rbrao(new global::System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData>(pointLineSeries.rbnid), errorShift);
                             pointLineSeries.rbnid.Clear();
                             pointLineSeries.rbnid.Add(mergedErrorCaps);
                         }
@@ -258,11 +258,11 @@ namespace ElvaRo.WPF.Charting
                         {
                             // Freeform error bars are merged but not moved.
                             float noShift = 0;
-                            global::tawbn mergedFreeformBars = m_rd.rbrao(new global::System.Collections.Generic.List<global::tawbn>(freeformSeries.rbnib), noShift);
+                            global::ElvaRo.RenderingEngine.DrawData mergedFreeformBars = m_rd.rbrao(new global::System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData>(freeformSeries.rbnib), noShift);
                             freeformSeries.rbnib.Clear();
                             freeformSeries.rbnib.Add(mergedFreeformBars);
 
-                            global::tawbn mergedFreeformCaps = m_rd.rbrao(new global::System.Collections.Generic.List<global::tawbn>(freeformSeries.rbnid), noShift);
+                            global::ElvaRo.RenderingEngine.DrawData mergedFreeformCaps = m_rd.rbrao(new global::System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData>(freeformSeries.rbnid), noShift);
                             freeformSeries.rbnid.Clear();
                             freeformSeries.rbnid.Add(mergedFreeformCaps);
                         }
@@ -291,21 +291,21 @@ namespace ElvaRo.WPF.Charting
                     {
                         if (pointLineSeries != null)
                         {
-                            global::tawbn shiftedErrorBars = m_rd.rbrao(new global::System.Collections.Generic.List<global::tawbn>(pointLineSeries.rbnib), shiftDelta);
+                            global::ElvaRo.RenderingEngine.DrawData shiftedErrorBars = m_rd.rbrao(new global::System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData>(pointLineSeries.rbnib), shiftDelta);
                             pointLineSeries.rbnib.Clear();
                             pointLineSeries.rbnib.Add(shiftedErrorBars);
 
-                            global::tawbn shiftedErrorCaps = m_rd.rbrao(new global::System.Collections.Generic.List<global::tawbn>(pointLineSeries.rbnid), shiftDelta);
+                            global::ElvaRo.RenderingEngine.DrawData shiftedErrorCaps = m_rd.rbrao(new global::System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData>(pointLineSeries.rbnid), shiftDelta);
                             pointLineSeries.rbnid.Clear();
                             pointLineSeries.rbnid.Add(shiftedErrorCaps);
                         }
                         else if (freeformSeries != null)
                         {
-                            global::tawbn shiftedFreeformBars = m_rd.rbrao(new global::System.Collections.Generic.List<global::tawbn>(freeformSeries.rbnib), shiftDelta);
+                            global::ElvaRo.RenderingEngine.DrawData shiftedFreeformBars = m_rd.rbrao(new global::System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData>(freeformSeries.rbnib), shiftDelta);
                             freeformSeries.rbnib.Clear();
                             freeformSeries.rbnib.Add(shiftedFreeformBars);
 
-                            global::tawbn shiftedFreeformCaps = m_rd.rbrao(new global::System.Collections.Generic.List<global::tawbn>(freeformSeries.rbnid), shiftDelta);
+                            global::ElvaRo.RenderingEngine.DrawData shiftedFreeformCaps = m_rd.rbrao(new global::System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData>(freeformSeries.rbnid), shiftDelta);
                             freeformSeries.rbnid.Clear();
                             freeformSeries.rbnid.Add(shiftedFreeformCaps);
                         }
@@ -323,7 +323,7 @@ namespace ElvaRo.WPF.Charting
             pixelOffset = series.rbnuq;
             if (series.m_bLineVisible)
             {
-                global::tawbn.rbiae(ref series.rbnui);
+                global::ElvaRo.RenderingEngine.DrawData.rbiae(ref series.rbnui);
 
                 bool shiftOnly = false;
 
@@ -399,13 +399,13 @@ namespace ElvaRo.WPF.Charting
                                         0 < series.rbnug.Count &&
                                         0 < series.rbnug[layerIndex].rblaf.Count)
                                     {
-                                        global::tawbn.rbiae(ref series.rbnui);
+                                        global::ElvaRo.RenderingEngine.DrawData.rbiae(ref series.rbnui);
                                     }
                                 }
                                 else if (series.rbnuh != null &&
                                     0 < series.rbnuh.Count)
                                 {
-                                    global::tawbn.rbiae(ref series.rbnui);
+                                    global::ElvaRo.RenderingEngine.DrawData.rbiae(ref series.rbnui);
                                 }
                                 if (points != null && 1 < points.Length)
                                 {
@@ -637,7 +637,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     if (segment == 0)
                     {
-                        global::tawbn merged = null;
+                        global::ElvaRo.RenderingEngine.DrawData merged = null;
 
                         if (xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling)
                         {
@@ -675,7 +675,7 @@ namespace ElvaRo.WPF.Charting
                             bool useCache = series.m_lineStyle.m_enumPattern == LinePattern.Solid &&
                                 (xAxis.m_enumScrollMode == XAxisScrollMode.Sweeping && pageCount > 1);
 
-                            global::tawbn firstGeometry = null;
+                            global::ElvaRo.RenderingEngine.DrawData firstGeometry = null;
                             // Several pieces are first merged into one, so the sweep cache copies
                             // a single geometry.
                             if (series.rbnug[layerIndex].rblaf.Count > 1)
@@ -712,7 +712,7 @@ namespace ElvaRo.WPF.Charting
                     }
                     else
                     {
-                        global::tawbn mergedSecondary = null;
+                        global::ElvaRo.RenderingEngine.DrawData mergedSecondary = null;
                         if (xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling)
                         {
                             mergedSecondary = m_rd.rbers(series.rbnuh, shift, true);
@@ -809,7 +809,7 @@ namespace ElvaRo.WPF.Charting
                                 series.m_pointStyle.rbfbk = m_rd.rbesd(series.m_pointStyle.rbikd, series.m_pointStyle.m_iBitmapAlphaLevel);
                             }
 
-                            global::tawbn.rbiae(ref series.rbnuj);
+                            global::ElvaRo.RenderingEngine.DrawData.rbiae(ref series.rbnuj);
 
                             // Pixel drawing is used for Pixels, and for LotsOfPixels when the X
                             // axis does not use the default scroll mode. With the default mode,
@@ -947,7 +947,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     if (segment == 0)
                     {
-                        global::tawbn mergedPoints = null;
+                        global::ElvaRo.RenderingEngine.DrawData mergedPoints = null;
                         if (series.rbnuj != null)
                         {
                             series.rbnuk[layerIndex].rblad(series.rbnuj);
@@ -978,7 +978,7 @@ namespace ElvaRo.WPF.Charting
                         {
                             series.rbnul.Add(series.rbnuj);
                         }
-                        global::tawbn mergedSecondaryPoints = null;
+                        global::ElvaRo.RenderingEngine.DrawData mergedSecondaryPoints = null;
                         if (xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling)
                         {
                             mergedSecondaryPoints = m_rd.rbers(series.rbnul, shift, true);

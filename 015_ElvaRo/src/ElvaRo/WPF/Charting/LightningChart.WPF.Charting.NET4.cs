@@ -194,7 +194,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                                 tawab clipPath = this.rbkbj(constantLine, axisX.m_dMinimum, axisX.m_dMaximum, segmentTop, segmentHeight);
                                 this.rbjfx.rbhmj(clipPath);
                                 this.rbjfx.rbhmi();
-                                tawbn.rbgkz(clipPath);
+                                global::ElvaRo.RenderingEngine.DrawData.rbgkz(clipPath);
                             }
 
                             this.rbjfx.rbhmv(drawRect);
@@ -206,7 +206,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                             // be disposed here.
                             linePath.Dispose();
 
-                            tawbn.rbiae(ref constantLine.rbnfn);
+                            global::ElvaRo.RenderingEngine.DrawData.rbiae(ref constantLine.rbnfn);
                         }
                     }
                 }
@@ -284,7 +284,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
             ElvaRo.RenderingDefinitions.RectangleRD textArea = new ElvaRo.RenderingDefinitions.RectangleRD(0, 0, this.rbixd, this.rbixc);
             // By default, the text area is the whole render area
             ElvaRo.RenderingDefinitions.RectangleRD backgroundArea = textArea;
-            tawbn clipRegion = null;
+            global::ElvaRo.RenderingEngine.DrawData clipRegion = null;
             bool limitedToAxis = false;
             if (axisX != null) {
                 // Limit the text area inside the current axis' margins
@@ -440,7 +440,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
     /// <summary>
     ///      Renders the border of an annotation.
     /// </summary>
-    private void RenderAnnotationBorder(int pass, ElvaRo.WPF.Charting.Annotations.AnnotationXY annotation, tawab borderPath, tawbn clipRegion) {
+    private void RenderAnnotationBorder(int pass, ElvaRo.WPF.Charting.Annotations.AnnotationXY annotation, tawab borderPath, global::ElvaRo.RenderingEngine.DrawData clipRegion) {
         // An opaque border is drawn as a stroked path. A translucent one is filled as a rectangle
         // masked by the border path, which avoids darker spots where stroke segments overlap.
         if (annotation.m_lineStyleBorder.m_color.A == 255) {
@@ -480,7 +480,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
     /// <summary>
     ///      Releases the clipping set for the annotation, if any was set.
     /// </summary>
-    private void ReleaseAnnotationClip(tawbn fillRegion, tawbn clipRegion) {
+    private void ReleaseAnnotationClip(global::ElvaRo.RenderingEngine.DrawData fillRegion, global::ElvaRo.RenderingEngine.DrawData clipRegion) {
         if (fillRegion != null || clipRegion != null) {
             this.rbjfx.rbhmk();
         }
@@ -489,7 +489,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
     /// <summary>
     ///     Sets the clipping for the annotation; returns true when a clipping was set.
     /// </summary>
-    private bool ApplyAnnotationClip(ElvaRo.WPF.Charting.Annotations.AnnotationXY annotation, tawbn clipRegion) {
+    private bool ApplyAnnotationClip(ElvaRo.WPF.Charting.Annotations.AnnotationXY annotation, global::ElvaRo.RenderingEngine.DrawData clipRegion) {
         if (clipRegion != null) {
             this.rbjfx.rbhmh(this.rbjad);
             if (annotation.m_bLimitInsideGraphMargins) {
@@ -511,10 +511,10 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
     private void RenderAnnotationText(ElvaRo.WPF.Charting.Annotations.AnnotationXY annotation, ElvaRo.RenderingDefinitions.PointFloat textLocation, ElvaRo.RenderingDefinitions.PointFloat textAnchor) {
         // Position is truncated to whole pixels so text lands on pixel boundaries.
         ElvaRo.RenderingDefinitions.PointFloat location = new ElvaRo.RenderingDefinitions.PointFloat((int)textLocation.X, (int)textLocation.Y);
-        tavxo font = annotation.m_textStyle.rbgjr;
+        global::ElvaRo.RenderingDefinitions.SharedFont font = annotation.m_textStyle.rbgjr;
         annotation.rbqtp(true);
         ElvaRo.RenderingDefinitions.PointFloat rowPosition;
-        tavxd textItem;
+        global::ElvaRo.RenderingDefinitions.BatchTextDrawItem textItem;
         ElvaRo.RenderingDefinitions.RectangleRD bounds = annotation.rbgwz;
         // Shifts the anchor point to the centre of the text block. Example: width 100, anchor X 0
         // gives offset 50, so the block centre sits 50 pixels right of the location.
@@ -564,14 +564,14 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                         ElvaRo.RenderingDefinitions.PointFloat shadowPosition = new ElvaRo.RenderingDefinitions.PointFloat(rowPosition.X + textShadow.m_offset.m_iX, rowPosition.Y + textShadow.m_offset.m_iY);
                         ElvaRo.RenderingDefinitions.RectangleRD shadowRect = new ElvaRo.RenderingDefinitions.RectangleRD(rowRect.Location, rowRect.Size);
                         if (annotation.m_bLayerGrouping) {
-                            textItem = new tavxd(annotation, null, rowText, shadowPosition, 
-                            font, annotation.m_textStyle.m_color, tavvt.rbgsk, tavvt.rbgsk, annotation.m_dAngle, ref shadowRect);
+                            textItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, rowText, shadowPosition, 
+                            font, annotation.m_textStyle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, annotation.m_dAngle, ref shadowRect);
                             textItem.rbgxj = textZoomCenter;
                             annotation.rbqsb.Add(textItem);
                         }
                         else {
                             this.rbjfx.rbhms(rowText, shadowPosition, textZoomCenter, 
-                            tavvt.rbgsk, tavvt.rbgsk, font, annotation.m_textStyle.m_shadow.m_color, annotation.m_dAngle, ref shadowRect);
+                            global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, font, annotation.m_textStyle.m_shadow.m_color, annotation.m_dAngle, ref shadowRect);
                         }
                     }
                     else if (annotation.m_textStyle.m_shadow.m_style == TextShadowStyle.HighContrast) {
@@ -585,14 +585,14 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                             if (annotation.m_bLayerGrouping) {
                                 // In grouped mode, the contrast copies are queued with the text
                                 // colour rather than the contrast colour.
-                                textItem = new tavxd(annotation, null, rowText, contrastPosition, 
-                                font, annotation.m_textStyle.m_color, tavvt.rbgsk, tavvt.rbgsk, annotation.m_dAngle, ref contrastRect);
+                                textItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, rowText, contrastPosition, 
+                                font, annotation.m_textStyle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, annotation.m_dAngle, ref contrastRect);
                                 textItem.rbgxj = textZoomCenter;
                                 annotation.rbqsb.Add(textItem);
                             }
                             else {
                                 this.rbjfx.rbhms(rowText, contrastPosition, textZoomCenter, 
-                                tavvt.rbgsk, tavvt.rbgsk, font, annotation.m_textStyle.m_shadow.rblgd, annotation.m_dAngle, ref contrastRect);
+                                global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, font, annotation.m_textStyle.m_shadow.rblgd, annotation.m_dAngle, ref contrastRect);
                             }
                         }
                     }
@@ -624,13 +624,13 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                         ElvaRo.WPF.Charting.Axes.AxisRoundBase.rbqfm(location, ref rowPosition, angle);
                     }
                     if (annotation.m_bLayerGrouping) {
-                        textItem = new tavxd(annotation, null, rowText, rowPosition, font, 
-                        annotation.m_textStyle.m_color, tavvt.rbgsk, tavvt.rbgsk, annotation.m_dAngle, ref rowRect);
+                        textItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, rowText, rowPosition, font, 
+                        annotation.m_textStyle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, annotation.m_dAngle, ref rowRect);
                         textItem.rbgxj = textZoomCenter;
                         annotation.rbqsb.Add(textItem);
                     }
                     else {
-                        this.rbjfx.rbhms(rowText, rowPosition, textZoomCenter, tavvt.rbgsk, tavvt.rbgsk, font, annotation.m_textStyle.m_color, annotation.m_dAngle, ref rowRect);
+                        this.rbjfx.rbhms(rowText, rowPosition, textZoomCenter, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, font, annotation.m_textStyle.m_color, annotation.m_dAngle, ref rowRect);
                     }
                 }
             }
@@ -644,9 +644,9 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
         if (axisX.m_majorGrid == null || !axisX.m_majorGrid.m_bVisible) {
             return;
         }
-        List<tavxd> labels = new List<tavxd>();
-        List<tavxd> minorLabels = new List<tavxd>();
-        List<tavxd> titleLabels = new List<tavxd>();
+        List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> labels = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
+        List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> minorLabels = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
+        List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> titleLabels = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
         // Only the major grid flag is set, so only grid lines are drawn and the label lists stay
         // unused.
         this.rbjwr(axisX, pass, stage, this.m_viewXY.m_iMarginTop, m_viewXY.rbluo.Height, 0, minimum, maximum, false, false, false, true, false, ref labels, ref minorLabels, ref titleLabels, false, segment);

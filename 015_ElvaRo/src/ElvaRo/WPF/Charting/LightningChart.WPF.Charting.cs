@@ -209,7 +209,7 @@ namespace ElvaRo.WPF.Charting
 
 			this.rbjqm();
 
-			List<tavxd> listTempPointLineLegendsGLOES;
+			List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> listTempPointLineLegendsGLOES;
 			this.rbjqp(out listTempPointLineLegendsGLOES);
 
 			this.m_rd.rbhnr(global::tavuz.rbgln, global::tavvf.rbgeg);
@@ -325,7 +325,7 @@ namespace ElvaRo.WPF.Charting
 				this.m_rd.rbhnr(global::tavuz.rbgne, 0);
 			}
 
-			List<tavxd> listTempPointLineLabels_MMOES = null;
+			List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> listTempPointLineLabels_MMOES = null;
 			this.m_rd.rbhnr(global::tavuz.rbgmu, true);
 			this.rbjrj();
 			// Feature slot 10 gates mesh models, series rendering and point-line draw modes
@@ -336,7 +336,7 @@ namespace ElvaRo.WPF.Charting
 				// and AfterSeries order follows the enum.
 				this.rbjrq(MeshModelRenderingOrder.BeforeSeries);
 				// Needs separate list for labels in order to allow point-line series labels always to be rendered over graphics layer.
-				listTempPointLineLabels_MMOES = new List<tavxd>();
+				listTempPointLineLabels_MMOES = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 				this.rbjri(out listTempPointLineLabels_MMOES, iPalettedRenderablesCount, iDirectionalLightCount, iPointLightCount);
 
 				this.rbjrq(MeshModelRenderingOrder.AfterSeries);
@@ -444,7 +444,7 @@ namespace ElvaRo.WPF.Charting
 		/// Perform transparency pass check, and re-sort if required
 		/// </summary>
 		/// <param name="transRender">transparency object that is being rendered</param>
-		private void CheckTransparencyPass(global::ElvaRo.WPF.Charting.Views.View3D.TransparencyRenderItem transRender, ref bool performTransparencyAdapter, global::tawbn[] pudds, bool bProceedWithRender = true)
+		private void CheckTransparencyPass(global::ElvaRo.WPF.Charting.Views.View3D.TransparencyRenderItem transRender, ref bool performTransparencyAdapter, global::ElvaRo.RenderingEngine.DrawData[] pudds, bool bProceedWithRender = true)
 		{
 			switch (transRender.m_transparencyRenderMode)
 			{
@@ -459,7 +459,7 @@ namespace ElvaRo.WPF.Charting
 					// until the item is flagged again.
 					if (transRender.rbmqz == true)
 					{
-						foreach (global::tawbn pPudds in pudds)
+						foreach (global::ElvaRo.RenderingEngine.DrawData pPudds in pudds)
 						{
 							if (pPudds != null)
 								this.m_rd.rbreb(pPudds, this.m_view3D.m_camera.rbmlk);
@@ -560,7 +560,7 @@ namespace ElvaRo.WPF.Charting
 			#endregion
 
 			#region Render
-			global::tawbn arrowX, arrowY, arrowZ; global::tawbn headX, headY, headZ;
+			global::ElvaRo.RenderingEngine.DrawData arrowX, arrowY, arrowZ; global::ElvaRo.RenderingEngine.DrawData headX, headY, headZ;
 			#region Cones
 			Vector3[] dvXCone = new Vector3[2] { tip, tip + new Vector3(arrowLength, 0, 0) };
 			Vector3[] dvYCone = new Vector3[2] { tip, tip + new Vector3(0, arrowLength, 0) };
@@ -593,13 +593,13 @@ namespace ElvaRo.WPF.Charting
 			this.m_rd.rbrap(headZ);
 
 			// The renderables are released only after all six draw calls.
-			global::tawbn.rbiae(ref arrowX);
-			global::tawbn.rbiae(ref arrowY);
-			global::tawbn.rbiae(ref arrowZ);
+			global::ElvaRo.RenderingEngine.DrawData.rbiae(ref arrowX);
+			global::ElvaRo.RenderingEngine.DrawData.rbiae(ref arrowY);
+			global::ElvaRo.RenderingEngine.DrawData.rbiae(ref arrowZ);
 
-			global::tawbn.rbiae(ref headX);
-			global::tawbn.rbiae(ref headY);
-			global::tawbn.rbiae(ref headZ);
+			global::ElvaRo.RenderingEngine.DrawData.rbiae(ref headX);
+			global::ElvaRo.RenderingEngine.DrawData.rbiae(ref headY);
+			global::ElvaRo.RenderingEngine.DrawData.rbiae(ref headZ);
 
 			this.m_rd.rbrbs();
 			#endregion
@@ -672,10 +672,10 @@ namespace ElvaRo.WPF.Charting
 			vertices[4] = new Vector3(0F, 0F, 0F);
 			vertices[5] = (Vector3)(direction * fLength);
 
-			global::tawbn lineRenderable = m_rd.rbqyx(vertices, true, 1.0f, global::tavwb.rbfjx, global::tavvz.rbgsl, 1, global::tavwa.rbfla, color, tavwd.rbgtu);
+			global::ElvaRo.RenderingEngine.DrawData lineRenderable = m_rd.rbqyx(vertices, true, 1.0f, global::tavwb.rbfjx, global::tavvz.rbgsl, 1, global::tavwa.rbfla, color, tavwd.rbgtu);
 
 			this.m_rd.rbhme(lineRenderable);
-			global::tawbn.rbgkz(lineRenderable);
+			global::ElvaRo.RenderingEngine.DrawData.rbgkz(lineRenderable);
 		}
 		#endregion 3D Render
 	}

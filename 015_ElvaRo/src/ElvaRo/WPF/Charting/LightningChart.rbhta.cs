@@ -360,9 +360,9 @@ namespace ElvaRo.WPF.Charting
      {
       this.m_rd.rbhmh(this.rbjad, 0);
       this.m_rd.rbhmg(this.rbjem);
-      global::tawbn clipGeometry = rbjue(pls, y0, y1, yGraphSegment_Top, yGraphSegment_Height);
+      global::ElvaRo.RenderingEngine.DrawData clipGeometry = rbjue(pls, y0, y1, yGraphSegment_Top, yGraphSegment_Height);
       this.m_rd.rbhnq(clipGeometry);
-      global::tawbn.rbiae(ref clipGeometry);
+      global::ElvaRo.RenderingEngine.DrawData.rbiae(ref clipGeometry);
      }
      else
       pls.rbnxj = null;
@@ -392,7 +392,7 @@ namespace ElvaRo.WPF.Charting
        }
        else
        {
-        global::tawbn lineBuffer = null;
+        global::ElvaRo.RenderingEngine.DrawData lineBuffer = null;
         if (pls.rbnug[si].rblaf.Count > 0)
         {
          lineBuffer = pls.rbnug[si].rblaf[0];

@@ -212,11 +212,11 @@ namespace ElvaRo.WPF.Charting
                     var titleClip = m_rd.rbrac(tmpRects, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White,
                                                 tavvs.rbfla, 0f, ElvaRo.RenderingDefinitions.ColorRD.White);
                     m_rd.rbhmg(titleClip);
-                    tawbn.rbgkz(titleClip);
+                    global::ElvaRo.RenderingEngine.DrawData.rbgkz(titleClip);
 
                     var seriesClip = rbjue(band, minimum, maximum, segTop, segHeight);
                     m_rd.rbhnq(seriesClip);
-                    tawbn.rbgkz(seriesClip);
+                    global::ElvaRo.RenderingEngine.DrawData.rbgkz(seriesClip);
                 }
                 else
                 {
@@ -227,7 +227,7 @@ namespace ElvaRo.WPF.Charting
                     rbjfx.rbhmf(rbjfz);
                     rbjfx.rbhmj(tmpClip);
                     rbjfx.rbhmi();
-                    tawbn.rbgkz(tmpClip);
+                    global::ElvaRo.RenderingEngine.DrawData.rbgkz(tmpClip);
                 }
             }
             else
@@ -429,7 +429,7 @@ namespace ElvaRo.WPF.Charting
                     var titleClip = m_rd.rbrac(tmpRects, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White,
                                                 tavvs.rbfla, 0f, ElvaRo.RenderingDefinitions.ColorRD.White);
                     m_rd.rbhmg(titleClip);
-                    tawbn.rbgkz(titleClip);
+                    global::ElvaRo.RenderingEngine.DrawData.rbgkz(titleClip);
 
                     // Inside the clip-area path, rbkdy runs whether or not the band is limited to
                     // its stack segment. The clip is therefore built from the segment-narrowed
@@ -438,7 +438,7 @@ namespace ElvaRo.WPF.Charting
 
                     var seriesClip = rbjue(band, minimum, maximum, seg_top, seg_height);
                     m_rd.rbhnq(seriesClip);
-                    tawbn.rbgkz(seriesClip);
+                    global::ElvaRo.RenderingEngine.DrawData.rbgkz(seriesClip);
                 }
                 else
                 {
@@ -449,7 +449,7 @@ namespace ElvaRo.WPF.Charting
                     rbjfx.rbhmf(rbjfz);
                     rbjfx.rbhmj(tmpClip);
                     rbjfx.rbhmi();
-                    tawbn.rbgkz(tmpClip);
+                    global::ElvaRo.RenderingEngine.DrawData.rbgkz(tmpClip);
                 }
             }
             else
@@ -510,7 +510,7 @@ namespace ElvaRo.WPF.Charting
         /// otherwise rbjen, then the given clip. It returns true only when it opened one, and then
         /// the caller must close it with rbhmk.
         /// </summary>
-        bool rbjyj(ElvaRo.WPF.Charting.Annotations.AnnotationXY annotation, tawbn clip)
+        bool rbjyj(ElvaRo.WPF.Charting.Annotations.AnnotationXY annotation, global::ElvaRo.RenderingEngine.DrawData clip)
         {
             if (clip != null)
             {
@@ -531,7 +531,7 @@ namespace ElvaRo.WPF.Charting
         /// <summary>
         /// Closes the state once if either area or clip is non-null.
         /// </summary>
-        void rbjyk(tawbn area, tawbn clip)
+        void rbjyk(global::ElvaRo.RenderingEngine.DrawData area, global::ElvaRo.RenderingEngine.DrawData clip)
         {
             if (area != null || clip != null)
             {
@@ -627,7 +627,7 @@ namespace ElvaRo.WPF.Charting
             drawArea = new ElvaRo.RenderingDefinitions.RectangleRD(0, 0, rbixd, rbixc);
             arrowArea = drawArea;
 
-            tawbn fillClip = null;
+            global::ElvaRo.RenderingEngine.DrawData fillClip = null;
             // Only None or Scrolling mode, without break clipping and with the margin limit, uses
             // rbqim directly with no extra clip. Every other case builds fillClip with rbjym,
             // which may also replace both areas. fillClip is disposed at the end.
@@ -652,17 +652,17 @@ namespace ElvaRo.WPF.Charting
             ElvaRo.RenderingDefinitions.SizeFloat size;
             ElvaRo.RenderingDefinitions.PointFloat textPoint1;
             ElvaRo.RenderingDefinitions.PointFloat textPoint2;
-            tawbn shadowArea = null;
-            tawbn arrowLine = null;
-            tawbn arrowHead1 = null;
-            tawbn arrowHead2 = null;
-            tawbn fillArea = null;
-            tawbn borderLine = null;
-            tawbn roundedArea = null;
-            tawbn firstHandle = null;
-            tawbn edgeHandle = null;
-            tawbn[] edgeHandles = null;
-            tawbn lastHandle = null;
+            global::ElvaRo.RenderingEngine.DrawData shadowArea = null;
+            global::ElvaRo.RenderingEngine.DrawData arrowLine = null;
+            global::ElvaRo.RenderingEngine.DrawData arrowHead1 = null;
+            global::ElvaRo.RenderingEngine.DrawData arrowHead2 = null;
+            global::ElvaRo.RenderingEngine.DrawData fillArea = null;
+            global::ElvaRo.RenderingEngine.DrawData borderLine = null;
+            global::ElvaRo.RenderingEngine.DrawData roundedArea = null;
+            global::ElvaRo.RenderingEngine.DrawData firstHandle = null;
+            global::ElvaRo.RenderingEngine.DrawData edgeHandle = null;
+            global::ElvaRo.RenderingEngine.DrawData[] edgeHandles = null;
+            global::ElvaRo.RenderingEngine.DrawData lastHandle = null;
 
             // Each part keeps its own cached geometry and shapes, so part 0 and part 1 are never
             // mixed.

@@ -15,7 +15,7 @@ namespace ElvaRo.WPF.Charting
         /// and in hardware mode also to renderedTitles. An invisible axis returns before anything
         /// is changed.
         /// </summary>
-        private void RenderAxisX(AxisX axis, int layer, int segmentIndex, float graphTop, float graphHeight, int axisIndex, double minimum, double maximum, bool highlightEnabled, bool drawScaleNibs, bool drawAxis, bool drawGrid, bool drawTitles, ref List<global::tavxd> labels, ref List<global::tavxd> titleLabels, ref List<global::tavxd> renderedTitles, bool hardware = true, global::tawdw segment = null)
+        private void RenderAxisX(AxisX axis, int layer, int segmentIndex, float graphTop, float graphHeight, int axisIndex, double minimum, double maximum, bool highlightEnabled, bool drawScaleNibs, bool drawAxis, bool drawGrid, bool drawTitles, ref List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> labels, ref List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> titleLabels, ref List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> renderedTitles, bool hardware = true, global::tawdw segment = null)
         {
             // These values live in the state struct because labelState.rbkly receives it by ref at
             // 360 and 366.
@@ -403,7 +403,7 @@ namespace ElvaRo.WPF.Charting
                                     labelState.rbkls.Y = MathRoutines.RoundToInt(state.rbklm);
                                     if (axis.m_bLabelsVisible)
                                     {
-                                        labels.Add(new global::tavxd(axis.m_majorTickStyle, axis.m_title, state.rbklj, labelState.rbkls, labelState.rbklt, labelState.rbklu, global::tavvt.rbgsk, (global::tavvt)axis.m_enumLabelsPos, axis.m_dLabelsAngle, ref labelState.rbklv));
+                                        labels.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(axis.m_majorTickStyle, axis.m_title, state.rbklj, labelState.rbkls, labelState.rbklt, labelState.rbklu, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, (global::ElvaRo.RenderingDefinitions.Alignment)axis.m_enumLabelsPos, axis.m_dLabelsAngle, ref labelState.rbklv));
                                     }
                                 }
                             }
@@ -424,14 +424,14 @@ namespace ElvaRo.WPF.Charting
                     if (labelCount == 0 || state.rbkld < tickValues[0])
                     {
                         int firstIndex = labels.Count > 0 ? 0 : -1;
-                        global::tavxd firstLabel = firstIndex >= 0 ? labels[firstIndex] : null;
+                        global::ElvaRo.RenderingDefinitions.BatchTextDrawItem firstLabel = firstIndex >= 0 ? labels[firstIndex] : null;
                         labelState.rbkly(state.rbkld, firstLabel, firstIndex, new Func<double, double, double, double, bool>(labelState.rbklw), ref labels, ref state);
                     }
                     // tickCount is at least 1 in this block, so the last element exists.
                     if (labelCount == 0 || state.rbkle > tickValues[tickValues.Length - 1])
                     {
                         int lastIndex = labels.Count - 1;
-                        global::tavxd lastLabel = lastIndex >= 0 ? labels[lastIndex] : null;
+                        global::ElvaRo.RenderingDefinitions.BatchTextDrawItem lastLabel = lastIndex >= 0 ? labels[lastIndex] : null;
                         labelState.rbkly(state.rbkle, lastLabel, lastIndex, new Func<double, double, double, double, bool>(labelState.rbklx), ref labels, ref state);
                     }
                 }
@@ -456,7 +456,7 @@ namespace ElvaRo.WPF.Charting
                 if (state.rbkli & isLogarithmic && minorTickPoints != null && minorTickPoints.Length != 0 && labels.Count <= axis.m_iEndPointMajorTickThreshold && axis.m_bEndPointLabelsVisible)
                 {
                     labelState.rbkls.Y = state.rbklm;
-                    rbjwq(state.rbklk, labelState.rbkls, labelState.rbklt, labelState.rbklu, labelState.rbklv, 2, majorTickPoints, minorTickPoints, logMinorValues, labels, axis, axis.m_title, global::tavvt.rbgsk, (global::tavvt)axis.m_enumLabelsPos);
+                    rbjwq(state.rbklk, labelState.rbkls, labelState.rbklt, labelState.rbklu, labelState.rbklv, 2, majorTickPoints, minorTickPoints, logMinorValues, labels, axis, axis.m_title, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, (global::ElvaRo.RenderingDefinitions.Alignment)axis.m_enumLabelsPos);
                 }
 
                 int majorPointCount = majorTickPoints.Length;
@@ -599,10 +599,10 @@ namespace ElvaRo.WPF.Charting
                                 {
                                     m_rd.rbhmv(new RectangleRD((float)rbjex, (float)rbjey, (float)state.rbklf, (float)(rbixc - rbjey - rbjfa)));
                                 }
-                                global::tawbn strips = m_rd.rbrac(rbjeo.ToArray(), axis.rbqlw, axis.rbqlw, global::tavvs.rbfla, 0f, axis.rbqlw);
+                                global::ElvaRo.RenderingEngine.DrawData strips = m_rd.rbrac(rbjeo.ToArray(), axis.rbqlw, axis.rbqlw, global::tavvs.rbfla, 0f, axis.rbqlw);
                                 m_rd.rbhme(strips);
                                 m_rd.rbhmv(previousClip);
-                                global::tawbn.rbgkz(strips);
+                                global::ElvaRo.RenderingEngine.DrawData.rbgkz(strips);
                             }
                             else
                             {
@@ -618,7 +618,7 @@ namespace ElvaRo.WPF.Charting
                                 global::tawab strips = rbjfx.rbhmz(rbjeo.ToArray(), axis.rbqlw, axis.rbqlw, global::tavvs.rbfla, 0f, axis.rbqlw);
                                 rbjfx.rbhme(strips, true);
                                 rbjfx.rbhmv(previousClip);
-                                global::tawbn.rbgkz(strips);
+                                global::ElvaRo.RenderingEngine.DrawData.rbgkz(strips);
                             }
                         }
                     }
@@ -636,7 +636,7 @@ namespace ElvaRo.WPF.Charting
                             // in rbqii.
                             if (axis.rbqjp(layer))
                             {
-                                global::tawbn.rbiae(ref axis.rbqig);
+                                global::ElvaRo.RenderingEngine.DrawData.rbiae(ref axis.rbqig);
                             }
                             if (hardware)
                             {
@@ -648,9 +648,9 @@ namespace ElvaRo.WPF.Charting
                                 // popped at 580-590.
                                 if (segment != null)
                                 {
-                                    global::tawbn clip = m_rd.rbrah(segment.rbkzt, 0d, ColorRD.White);
+                                    global::ElvaRo.RenderingEngine.DrawData clip = m_rd.rbrah(segment.rbkzt, 0d, ColorRD.White);
                                     m_rd.rbhmg(clip);
-                                    global::tawbn.rbiae(ref clip);
+                                    global::ElvaRo.RenderingEngine.DrawData.rbiae(ref clip);
                                 }
                                 m_rd.rbhme(axis.rbqig);
                             }
@@ -730,9 +730,9 @@ namespace ElvaRo.WPF.Charting
                                 }
                                 if (segment != null)
                                 {
-                                    global::tawbn clip = m_rd.rbrah(segment.rbkzt, 0d, ColorRD.White);
+                                    global::ElvaRo.RenderingEngine.DrawData clip = m_rd.rbrah(segment.rbkzt, 0d, ColorRD.White);
                                     m_rd.rbhmg(clip);
-                                    global::tawbn.rbiae(ref clip);
+                                    global::ElvaRo.RenderingEngine.DrawData.rbiae(ref clip);
                                 }
                                 m_rd.rbhme(axis.rbqih);
                                 if (segment != null)
@@ -786,9 +786,9 @@ namespace ElvaRo.WPF.Charting
                                 }
                                 if (segment != null)
                                 {
-                                    global::tawbn clip = m_rd.rbrah(segment.rbkzt, 0d, ColorRD.White);
+                                    global::ElvaRo.RenderingEngine.DrawData clip = m_rd.rbrah(segment.rbkzt, 0d, ColorRD.White);
                                     m_rd.rbhmg(clip);
-                                    global::tawbn.rbiae(ref clip);
+                                    global::ElvaRo.RenderingEngine.DrawData.rbiae(ref clip);
                                 }
                                 m_rd.rbhme(axis.rbqij);
                                 if (segment != null)
@@ -838,9 +838,9 @@ namespace ElvaRo.WPF.Charting
                     clipRect.Height = rbixc;
                     if (hardware)
                     {
-                        global::tawbn clip = m_rd.rbrah(clipRect, 0d, ColorRD.White);
+                        global::ElvaRo.RenderingEngine.DrawData clip = m_rd.rbrah(clipRect, 0d, ColorRD.White);
                         m_rd.rbhmg(clip);
-                        global::tawbn.rbiae(ref clip);
+                        global::ElvaRo.RenderingEngine.DrawData.rbiae(ref clip);
                     }
                     else
                     {
@@ -893,7 +893,7 @@ namespace ElvaRo.WPF.Charting
                         // Tick geometry is cached per layer and per axisIndex. The list is padded
                         // with nulls so the index exists. With a segment it is rebuilt on every
                         // call, and the old entry is released first.
-                        List<global::tawbn> minorTickCache = layer == 0 ? axis.rbqic : axis.rbqie;
+                        List<global::ElvaRo.RenderingEngine.DrawData> minorTickCache = layer == 0 ? axis.rbqic : axis.rbqie;
                         while (minorTickCache.Count - 1 < axisIndex)
                         {
                             minorTickCache.Add(null);
@@ -903,7 +903,7 @@ namespace ElvaRo.WPF.Charting
                             PointFloat[] minorPoints = rbjwj(minorTickPoints, state.rbklg, state.rbklh);
                             if (minorTickCache[axisIndex] != null)
                             {
-                                global::tawbn.rbgkz(minorTickCache[axisIndex]);
+                                global::ElvaRo.RenderingEngine.DrawData.rbgkz(minorTickCache[axisIndex]);
                             }
                             minorTickCache[axisIndex] = m_rd.rbqyq(minorPoints, true, 1f, global::tavvz.rbgsl, 1, global::tavwa.rbfla, axis.m_minorTickStyle.m_color.rbhbh(), global::tavwd.rbgtt, true, false, true);
                         }
@@ -922,8 +922,8 @@ namespace ElvaRo.WPF.Charting
                 {
                     if (hardware)
                     {
-                        global::tawbn customMajorTicks = null;
-                        List<global::tawbn> majorTickCache = layer == 0 ? axis.rbqid : axis.rbqif;
+                        global::ElvaRo.RenderingEngine.DrawData customMajorTicks = null;
+                        List<global::ElvaRo.RenderingEngine.DrawData> majorTickCache = layer == 0 ? axis.rbqid : axis.rbqif;
                         while (majorTickCache.Count - 1 < axisIndex)
                         {
                             majorTickCache.Add(null);
@@ -950,7 +950,7 @@ namespace ElvaRo.WPF.Charting
                         else
                         {
                             m_rd.rbhme(majorTickCache[axisIndex]);
-                            global::tawbn.rbgkz(majorTickCache);
+                            global::ElvaRo.RenderingEngine.DrawData.rbgkz(majorTickCache);
                         }
                     }
                     else
@@ -1166,7 +1166,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         axis.m_title.rbgwz = rbjbe(axis.m_title.m_strTitleText, axis.m_title.rbgjr);
                     }
-                    global::tavxd titleLabel = rbjwv(axis, axis.m_title, titleY, ref titleLabels, hardware, false);
+                    global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleLabel = rbjwv(axis, axis.m_title, titleY, ref titleLabels, hardware, false);
                     if (hardware)
                     {
                         renderedTitles.Add(titleLabel);
@@ -1218,7 +1218,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         axis.m_units.rbgwz = rbjbe(axis.m_units.m_strTitleText, axis.m_units.rbgjr);
                     }
-                    global::tavxd unitsLabel = rbjwv(axis, axis.m_units, titleY, ref titleLabels, hardware, true);
+                    global::ElvaRo.RenderingDefinitions.BatchTextDrawItem unitsLabel = rbjwv(axis, axis.m_units, titleY, ref titleLabels, hardware, true);
                     if (hardware)
                     {
                         renderedTitles.Add(unitsLabel);

@@ -822,17 +822,17 @@ namespace ElvaRo.WPF.Charting
         [NonSerialized]
         internal ChangedByUser m_changedByUser;
         [NonSerialized]
-        internal jjksk m_upButtonGeometry;
+        internal global::ElvaRo.RenderingEngine.DrawData m_upButtonGeometry;
         [NonSerialized]
-        internal jjksk m_downButtonGeometry;
+        internal global::ElvaRo.RenderingEngine.DrawData m_downButtonGeometry;
         [NonSerialized]
-        internal jjksk m_upArrowGeometry;
+        internal global::ElvaRo.RenderingEngine.DrawData m_upArrowGeometry;
         [NonSerialized]
-        internal jjksk m_downArrowGeometry;
+        internal global::ElvaRo.RenderingEngine.DrawData m_downArrowGeometry;
         [NonSerialized]
-        internal jjksk m_thumbGeometry;
+        internal global::ElvaRo.RenderingEngine.DrawData m_thumbGeometry;
         [NonSerialized]
-        internal jjksk m_focusGeometry;
+        internal global::ElvaRo.RenderingEngine.DrawData m_focusGeometry;
         /// <summary>
         /// Outer rectangle of the bar, used for the track hit test and the track length.
         /// </summary>
@@ -1214,12 +1214,12 @@ namespace ElvaRo.WPF.Charting
         /// </summary>
         internal void ReleaseRenderResources()
         {
-            jjksk.mttrk(ref m_upButtonGeometry);
-            jjksk.mttrk(ref m_downButtonGeometry);
-            jjksk.mttrk(ref m_upArrowGeometry);
-            jjksk.mttrk(ref m_downArrowGeometry);
-            jjksk.mttrk(ref m_thumbGeometry);
-            jjksk.mttrk(ref m_focusGeometry);
+            global::ElvaRo.RenderingEngine.DrawData.mttrk(ref m_upButtonGeometry);
+            global::ElvaRo.RenderingEngine.DrawData.mttrk(ref m_downButtonGeometry);
+            global::ElvaRo.RenderingEngine.DrawData.mttrk(ref m_upArrowGeometry);
+            global::ElvaRo.RenderingEngine.DrawData.mttrk(ref m_downArrowGeometry);
+            global::ElvaRo.RenderingEngine.DrawData.mttrk(ref m_thumbGeometry);
+            global::ElvaRo.RenderingEngine.DrawData.mttrk(ref m_focusGeometry);
             if (m_backgroundFill != null)
                 m_backgroundFill.mtuov();
         }

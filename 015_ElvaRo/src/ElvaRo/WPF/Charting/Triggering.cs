@@ -34,10 +34,10 @@ namespace ElvaRo.WPF.Charting {
 		internal AxisX rblgu;
 
 		[NonSerialized]
-		internal tawbn rblgv;
+		internal global::ElvaRo.RenderingEngine.DrawData rblgv;
 
 		[NonSerialized]
-		internal tawbn rblgw;
+		internal global::ElvaRo.RenderingEngine.DrawData rblgw;
 
 		[NonSerialized]
 		internal ILevelTriggable rblgx;

@@ -123,7 +123,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             // attached to this break. Null is accepted and leaves no line style.
             if (m_lineStyle != null) m_lineStyle.Dispose();
             m_lineStyle = lineStyle;
-            if (m_lineStyle != null) m_lineStyle.SetSubNodeOwners(this);
+            if (m_lineStyle != null) m_lineStyle.anglb(this);
         }
 
         private void SetFill(Fill fill)
@@ -132,7 +132,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             // this break. Null is accepted and leaves no fill.
             if (m_fill != null) m_fill.Dispose();
             m_fill = fill;
-            if (m_fill != null) m_fill.SetSubNodeOwners(this);
+            if (m_fill != null) m_fill.anglb(this);
         }
 
         /// <summary>
@@ -162,7 +162,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             copy.m_style = m_style;
             copy.m_iIndex = m_iIndex;
             // The copy is attached to the same parent as this break.
-            copy.SetSubNodeOwners(((IChartNodeInt)this).Parent);
+            copy.anglb(((IChartNodeInt)this).Parent);
             return copy;
         }
 

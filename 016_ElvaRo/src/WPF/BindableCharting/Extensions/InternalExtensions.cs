@@ -1,4 +1,5 @@
-// Joined from 015_ElvaRo/src/ElvaRo/Common/InternalExtensions/InternalExtensions.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+// Joined from 015_ElvaRo/src/ElvaRo/Common/InternalExtensions/InternalExtensions.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting:
+// its aliases point at this flavour's types, and the members that do not fit this flavour are left out.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -26,15 +27,15 @@ using PointInt = ElvaRo.WPF.BindableCharting.PointInt;
 using Alignment = ElvaRo.WPF.BindableCharting.Alignment;
 using SurfaceWireframeType3D = ElvaRo.WPF.BindableCharting.SurfaceWireframeType3D;
 using RendererDeviceType = ElvaRo.WPF.BindableCharting.RendererDeviceType;
-using LanneRen = ElvaRo.WPF.BindableCharting.LightningChart;
+using LightningChart = ElvaRo.WPF.BindableCharting.LightningChart;
+using IDDContainer = ElvaRo.WPF.BindableCharting.IDDContainer;
+using PointDouble3D = ElvaRo.WPF.BindableCharting.PointDouble3D;
 using RDSize = ElvaRo.RenderingDefinitions.SizeFloat;
 using SizeFloat = ElvaRo.WPF.BindableCharting.SizeFloat;
 
 using PointDouble2D = ElvaRo.WPF.BindableCharting.SeriesXY.PointDouble2D;
 using RDPoint3D = ElvaRo.RenderingDefinitions.PointFloat3D;
-using PointDouble3D = ElvaRo.WPF.BindableCharting.PointDouble3D;
 using PointFloat3D = ElvaRo.RenderingDefinitions.PointFloat3D;
-
 using RDLinePattern = ElvaRo.RenderingDefinitions.LinePattern;
 using LinePattern = ElvaRo.WPF.BindableCharting.LinePattern;
 using RDShadeMode = ElvaRo.RenderingDefinitions.ShadeMode;
@@ -263,13 +264,49 @@ namespace ElvaRo.Common.InternalExtensions
 
         #region ChartingDimensionConversion
 
+        static internal RDPointDouble2D LTD(this RectangleRDD src)
+        {
+            return new RDPointDouble2D(src.X, src.Y);
+        }
 
+        static internal RDPointDouble2D RBD(this RectangleRDD src)
+        {
+            return new RDPointDouble2D(src.Right, src.Bottom);
+        }
 
+        static internal RDPointDouble2D LTD(this RectangleXYF src)
+        {
+            return new RDPointDouble2D(src.X, src.Y);
+        }
 
+        static internal RDPointDouble2D RBD(this RectangleXYF src)
+        {
+            return new RDPointDouble2D(src.X + src.Width, src.Y + src.Height);
+        }
 
+        static internal RDPointDouble2D SizeToPD(this RectangleRDD src)
+        {
+            return new RDPointDouble2D(src.Width, src.Height);
+        }
 
+        static internal RDPointDouble2D SizeToPD(this RectangleXYF src)
+        {
+            return new RDPointDouble2D(src.Width, src.Height);
+        }
 
+        /// <summary>
+        /// This is a size-relative centre, with no Left/Top added. Use CenterWithOffsetD for the
+        /// absolute position.
+        /// </summary>
+        static internal RDPointDouble2D CenterD(this RectangleRDD src)
+        {
+            return new RDPointDouble2D(src.Width / 2.0, src.Height / 2.0);
+        }
 
+        static internal RDPointDouble2D CenterWithOffsetD(this RectangleRDD src)
+        {
+            return new RDPointDouble2D(src.Width / 2.0 + src.Left, src.Height / 2.0 + src.Top);
+        }
 
         static internal RectangleRD Positive(this RectangleRD src)
         {
@@ -301,18 +338,101 @@ namespace ElvaRo.Common.InternalExtensions
             return new RDPoint(src.Width / 2.0f + src.Left, src.Height / 2.0f + src.Top);
         }
 
+        static internal double DistanceSquareTo
+        (this RDPointDouble2D from, RDPointDouble2D dest)
+        {
+            return
+                (dest.X - from.X) * (dest.X - from.X) +
+                (dest.Y - from.Y) * (dest.Y - from.Y);
+        }
+
+        /// <summary>
+        /// Computes new rectangle that is centered in the original
+        /// and input points are now on one of it's corners.
+        /// Use if points represent marker centres.
+        /// </summary>
+        static internal RectangleRDD ReducedBySizeD(this RectangleRDD src, double Length)
+        {
+            // This is the double-precision twin of ReducedBySize. With a non-negative width the
+            // inset equals Length on each side, so W=10 with Length=2 gives W=6.
+            double ReductionAxisX = Math.Max(Length, Length - src.Width / 2.0);
+            double ReductionAxisY = Math.Max(Length, Length - src.Height / 2.0);
+            return new RectangleRDD(src.X + ReductionAxisX,
+                                                 src.Y + ReductionAxisY,
+                                                 src.Width - 2 * ReductionAxisX,
+                                                 src.Height - 2 * ReductionAxisY);
+        }
+
+        static internal RectangleRDD ReducedBySizeD(this RectangleRDD src, RDPointDouble2D pf)
+        {
+            double ReductionAxisX = Math.Max(pf.X, pf.X - src.Width / 2.0);
+            double ReductionAxisY = Math.Max(pf.Y, pf.Y - src.Height / 2.0);
+            return new RectangleRDD(src.X + ReductionAxisX,
+                                                 src.Y + ReductionAxisY,
+                                                 src.Width - 2 * ReductionAxisX,
+                                                 src.Height - 2 * ReductionAxisY);
+        }
+
+        static internal RectangleRDD CenteredD(this RectangleRDD src, RDPointDouble2D Center)
+        {
+            RDPointDouble2D LeftTop = Center - SizeToPD(src) / 2.0;
+            src.X = LeftTop.X;
+            src.Y = LeftTop.Y;
+            return src;
+        }
+
+        static internal PointDouble2D ToChart(this RDPointDouble2D pf)
+        {
+            return new PointDouble2D(pf.X, pf.Y);
+        }
+
+        static internal RDPointDouble2D ToRD(this PointDouble2D pf)
+        {
+            return new RDPointDouble2D(pf.m_X, pf.m_Y);
+        }
+
+        static internal PointDouble2D RDConv(this RDPointDouble2D pf)
+        {
+            return ToChart(pf);
+        }
+
+        static internal RDPointDouble2D RDConv(this PointDouble2D pf)
+        {
+            return ToRD(pf);
+        }
+
+        static internal List<BlockSeriesBase> ToBlockSeriesList(this List<SampleDataBlockSeries> source)
+        {
+            List<BlockSeriesBase> lbsb = new List<BlockSeriesBase>(source.Count);
+            foreach (SampleDataBlockSeries sdbs in source) lbsb.Add(sdbs);
+
+            return lbsb;
+        }
+
+        static internal List<BlockSeriesBase> ToBlockSeriesList(this List<LiteLineSeries> source)
+        {
+            var lbsb = new List<BlockSeriesBase>(source.Count);
+            foreach (LiteLineSeries lls in source) lbsb.Add(lls);
+
+            return lbsb;
+        }
+
+        static internal List<BlockSeriesBase> ToBlockSeriesList(this List<LiteFreeformLineSeries> source)
+        {
+            var lbsb = new List<BlockSeriesBase>(source.Count);
+            foreach (LiteFreeformLineSeries lls in source) lbsb.Add(lls);
+
+            return lbsb;
+        }
 
 
+        static internal List<BlockSeriesBase> ToBlockSeriesList(this List<DigitalLineSeries> source)
+        {
+            var lbsb = new List<BlockSeriesBase>(source.Count);
+            foreach (DigitalLineSeries lls in source) lbsb.Add(lls);
 
-
-
-
-
-
-
-
-
-
+            return lbsb;
+        }
 
         static internal void DisposeAllAndClear<T>(this List<T> list)
             where T : IDisposable
@@ -458,7 +578,7 @@ namespace ElvaRo.Common.InternalExtensions
 
         #endregion VectorRoutines
 
-        static internal bool IsValidRef(this LanneRen chart, bool IgnoreProblems = false)
+        static internal bool IsValidRef(this LightningChart chart, bool IgnoreProblems = false)
         {
             return chart != null;
         }
@@ -521,13 +641,13 @@ namespace ElvaRo.Common.InternalExtensions
         /// Each call increments a nesting counter on the chart. It has to be paired with
         /// EndUpdateInternal, and a null chart is ignored.
         /// </summary>
-        static internal void BeginUpdateInternal(this LanneRen chart)
+        static internal void BeginUpdateInternal(this LightningChart chart)
         {
             if (chart != null)
                 chart.m_iBeginEndUpdateCount++;
         }
 
-        static internal void EndUpdateInternal(this LanneRen chart)
+        static internal void EndUpdateInternal(this LightningChart chart)
         {
             if (chart != null)
             {
@@ -563,7 +683,7 @@ namespace ElvaRo.Common.InternalExtensions
         #endregion Array Extensions
 
         #region RDExt
-        static internal void DisposeTexture(this LanneRen chart, ref int texture)
+        static internal void DisposeTexture(this LightningChart chart, ref int texture)
         {
             // Texture handles are non-negative, and -1 means "none". The reference is always reset
             // to -1, even when the chart or renderer is gone, so a second call never disposes the
@@ -575,6 +695,20 @@ namespace ElvaRo.Common.InternalExtensions
         #endregion RDExt
 
         #region PrimitiveTypesExt
+        static internal bool CheckDublicates<T>(this List<T> list)
+        {
+            // This is an O(n²) pairwise Equals scan, meant for short lists. It returns true on the
+            // first duplicate found, and a null element throws when it is compared.
+            for (int i= 0; i < list.Count-1; i++)
+            {
+                for (int j = i+1; j < list.Count; j++)
+                {
+                    if (list[i].Equals(list[j]))
+                        return true;
+                }
+            }
+            return false;
+        }
         #endregion PrimitiveTypesExt
 
         #region ViewWPF Ext
@@ -948,8 +1082,33 @@ namespace ElvaRo.Common.InternalExtensions
             return new Vector2(point.X, point.Y);
         }
 
+        internal static Double2 ToDouble2(this PointInt point)
+        {
+            return new Double2(point.X, point.Y);
+        }
 
+        /// <summary>
+        /// Only Closest and Direct are supported, and any other rounding type throws.
+        /// </summary>
+        internal static PointInt ToPointInt(this Double2 src, RoundingType roundType)
+        {
+            switch (roundType)
+            {
+                case RoundingType.Closest:
+                    // Math.Round uses banker's rounding by default, so 2.5 becomes 2 and 3.5
+                    // becomes 4. Direct truncates toward zero instead.
+                    return new PointInt((int)Math.Round(src.X), (int)Math.Round(src.Y));
+                case RoundingType.Direct:
+                    return new PointInt((int)src.X, (int)src.Y);
+                default:
+                    throw new NotImplementedException("Double2.ToPointInt Does not support requested RoundingType.");
+            }  
+        }
 
+        internal static Vector2 ToVector2(this Double2 src)
+        {
+            return new Vector2((float)src.X, (float)src.Y);
+        }
         #endregion
 
         #region PLATFORM to RDIMPL
@@ -1070,6 +1229,10 @@ namespace ElvaRo.Common.InternalExtensions
 
         #region Direct X
 
+        internal static Vector3 ToVector3(this PointFloat3D point)
+        {
+            return new Vector3(point.X, point.Y, point.Z);
+        }
         #endregion
 
         #region SizeRD

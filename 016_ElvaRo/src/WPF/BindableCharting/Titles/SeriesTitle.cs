@@ -135,7 +135,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
             if (m_offset != null)
             {
                 // The new offset is attached to this title as its parent.
-                m_offset.SetSubNodeOwners(this);
+                m_offset.anglb(this);
             }
             else
             {
@@ -248,18 +248,18 @@ namespace ElvaRo.WPF.BindableCharting.Titles
                 throw new Exception("Type of m_owner is not SeriesBaseXY: " + amynb.ToString());
             }
         }
-        internal override bool SetSubNodeOwners(IChartNodeInt parent)
+        internal override bool anglb(IChartNodeInt parent)
         {
             // The non-short-circuiting |= makes sure every child is re-parented even after an
             // earlier one has reported a change.
-            bool bVisibilityChanged = base.SetSubNodeOwners(parent);
+            bool bVisibilityChanged = base.anglb(parent);
             if (m_offset != null)
             {
-                bVisibilityChanged |= m_offset.SetSubNodeOwners(this);
+                bVisibilityChanged |= m_offset.anglb(this);
             }
             if (m_fontRef != null)
             {
-                bVisibilityChanged |= m_fontRef.SetSubNodeOwners(this);
+                bVisibilityChanged |= m_fontRef.anglb(this);
             }
             return bVisibilityChanged;
         }
@@ -544,7 +544,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
             m_worldOffset = value;
             if (m_worldOffset != null)
             {
-                m_worldOffset.SetSubNodeOwners(this);
+                m_worldOffset.anglb(this);
             }
             else
             {
@@ -553,9 +553,9 @@ namespace ElvaRo.WPF.BindableCharting.Titles
                 CreateWorldOffset();
             }
         }
-        internal override bool SetSubNodeOwners(IChartNodeInt parent)
+        internal override bool anglb(IChartNodeInt parent)
         {
-            bool bVisibilityChanged = base.SetSubNodeOwners(parent);
+            bool bVisibilityChanged = base.anglb(parent);
             // A missing world offset is recreated at the origin and reported as a change. Unlike
             // CreateWorldOffset, this does not write the new point into WorldOffsetProperty.
             if (m_worldOffset == null)
@@ -567,7 +567,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
             {
                 // An existing world offset is re-parented to this title, and any change it reports
                 // is merged in.
-                bVisibilityChanged |= m_worldOffset.SetSubNodeOwners(this);
+                bVisibilityChanged |= m_worldOffset.anglb(this);
             }
             return bVisibilityChanged;
         }
@@ -684,7 +684,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
             m_worldOffset = value;
             if (m_worldOffset != null)
             {
-                m_worldOffset.SetSubNodeOwners(this);
+                m_worldOffset.anglb(this);
             }
             else
             {
@@ -692,9 +692,9 @@ namespace ElvaRo.WPF.BindableCharting.Titles
                 CreateWorldOffset();
             }
         }
-        internal override bool SetSubNodeOwners(IChartNodeInt parent)
+        internal override bool anglb(IChartNodeInt parent)
         {
-            bool bVisibilityChanged = base.SetSubNodeOwners(parent);
+            bool bVisibilityChanged = base.anglb(parent);
             // A missing world offset is recreated at the origin and reported as a change. This
             // does not write the new point into WorldOffsetProperty.
             if (m_worldOffset == null)
@@ -704,7 +704,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
             }
             else
             {
-                bVisibilityChanged |= m_worldOffset.SetSubNodeOwners(this);
+                bVisibilityChanged |= m_worldOffset.anglb(this);
             }
             return bVisibilityChanged;
         }

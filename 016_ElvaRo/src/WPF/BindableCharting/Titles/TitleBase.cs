@@ -1,4 +1,6 @@
 // Joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/Titles/TitleBase.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+// TitleBase: joined from 016_ElvaRo/src/WPF/BindableCharting/Titles/TitleBase.cs (the 016_ElvaRo flavour's copy); 015 and 023 hold none.
+// Joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/Titles/TitleBase.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
 // TitleBase: joined from 011_ElvaRoWinFormsCharting/src/Titles/TitleBase.cs (the 011_ElvaRoWinFormsCharting flavour's copy); 015 and 023 hold none.
 using System;
 using System.Drawing;
@@ -194,7 +196,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
             m_shadow = newShadow;
             if (m_shadow != null)
             {
-                m_shadow.SetSubNodeOwners(this);
+                m_shadow.ysrit(this);
             }
             else
             {
@@ -273,9 +275,9 @@ namespace ElvaRo.WPF.BindableCharting.Titles
         /// <summary>
         /// Adjusts title color, font.
         /// </summary>
-        internal override bool SetSubNodeOwners(IChartNodeInt node)
+        internal override bool SetNewParent(IChartNodeInt node)
         {
-            bool modified = base.SetSubNodeOwners(node);
+            bool modified = base.SetNewParent(node);
             // Without a shadow the object is rebuilt in full and reported as modified. When the
             // shadow's mtcbd flag is set, false is returned even if the base reported a change.
             if (m_shadow == null)
@@ -289,7 +291,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
             }
             else
             {
-                modified |= m_shadow.SetSubNodeOwners(this);
+                modified |= m_shadow.ysrit(this);
             }
             return modified;
         }

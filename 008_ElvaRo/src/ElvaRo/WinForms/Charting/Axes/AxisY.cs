@@ -312,7 +312,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             lastMaxMajorYHeight = -1;
             lastGapGridStrPosition = -1f;
             lastGapGridFont = -1;
-            lastGapTextStyle = global::gtatp.cvccr;
+            lastGapTextStyle = SharedFontStyle.Normal;
             lastGapAxisValueType = AxisValueType.DateTime;
             lastGapMajorAxisAngle = double.MaxValue;
 
@@ -564,7 +564,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             // value type and label angle all match the last measurement, and a width has already
             // been computed. Any one change forces a remeasure.
             if (lastGapTextRendererHash == nauzl.Family &&
-                lastGapGridFont == (int)nauzl.hhwhx &&
+                lastGapGridFont == (int)nauzl.Height &&
                 lastGapGridStrPosition == nauzl.Size &&
                 lastGapTextStyle == nauzl.Style &&
                 lastGapAxisValueType == m_valueType &&
@@ -671,7 +671,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             lastGapTextRendererHash = nauzl.Family;
             lastGapTextStyle = nauzl.Style;
             lastGapGridStrPosition = nauzl.Size;
-            lastGapGridFont = (int)nauzl.hhwhx;
+            lastGapGridFont = (int)nauzl.Height;
             lastGapAxisValueType = m_valueType;
             lastGapMajorAxisAngle = m_dLabelsAngle;
             return (lastMaxXWidth, lastMaxMajorYHeight);
@@ -2217,7 +2217,7 @@ namespace ElvaRo.WinForms.Charting.Axes
         /// <summary> This method calculates the major label values and the widest label. </summary>
         private double[] CalculateMajorLabels(ref float maxLabelWidth, float height, global::LightningChart.dgjsu measureString)
         {
-            global::gtato textInfo = nauzl;
+            SharedFont textInfo = nauzl;
             string numberFormat = m_strLabelsNumberFormat;
             string timeFormat = m_strLabelsTimeFormat;
             string autoFormat = strSelectedAutoFormat;
@@ -2686,7 +2686,7 @@ namespace ElvaRo.WinForms.Charting.Axes
         [NonSerialized()]
         private int lastGapGridFont = -1;
         [NonSerialized()]
-        private global::gtatp lastGapTextStyle;
+        private SharedFontStyle lastGapTextStyle;
         [NonSerialized()]
         private AxisValueType lastGapAxisValueType = AxisValueType.DateTime;
         [NonSerialized()]

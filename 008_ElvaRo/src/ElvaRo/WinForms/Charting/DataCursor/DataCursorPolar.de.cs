@@ -63,9 +63,9 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 
         internal ElvaRo.WinForms.Charting.DataCursor.ConfigurePolar m_Configure;
 
-        internal gtato GetLabelTextStyle()
+        internal SharedFont GetLabelTextStyle()
         {
-            return new gtato(nautw.Family, nautw.Size, m_labelFont.Bold, m_labelFont.Italic);
+            return new SharedFont(nautw.Family, nautw.Size, m_labelFont.Bold, m_labelFont.Italic);
         }
 
         /// <summary> 

@@ -75,17 +75,17 @@ namespace ElvaRo.WPF.Charting.Axes
 
                 if (this.m_drawDataBackgroundMajors != null)
                 {
-                    ExtensionsClass.DisposeAllAndClear<tavxd>(m_drawDataBackgroundMajors);
+                    ExtensionsClass.DisposeAllAndClear<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>(m_drawDataBackgroundMajors);
                 }
 
                 if (this.m_drawDataBackgroundMinors != null)
                 {
-                    ExtensionsClass.DisposeAllAndClear<tavxd>(m_drawDataBackgroundMinors);
+                    ExtensionsClass.DisposeAllAndClear<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>(m_drawDataBackgroundMinors);
                 }
 
                 if (this.m_drawDataGridMinors != null)
                 {
-                    ExtensionsClass.DisposeAllAndClear<tavxd>(m_drawDataGridMinors);
+                    ExtensionsClass.DisposeAllAndClear<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>(m_drawDataGridMinors);
                 }
                 if (this.m_material != null)
                 {
@@ -141,7 +141,7 @@ namespace ElvaRo.WPF.Charting.Axes
             Construct_Units();
             CreateDragNib();
 
-            m_drawDataBackgroundMajors = new List<tavxd>();
+            m_drawDataBackgroundMajors = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
         }
 
         void Construct_Material()
@@ -253,8 +253,8 @@ namespace ElvaRo.WPF.Charting.Axes
             tawak.rbhtc(this.m_drawDataBackgroundReverse);
             tawak.rbhtc(this.m_drawDataBackground2);
             tawak.rbhtc(this.m_drawDataBackground3);
-            tawbn.rbiae(ref this.m_drawDataReversePath);
-            tawbn.rbiae(ref this.m_drawDataPath);
+            global::ElvaRo.RenderingEngine.DrawData.rbiae(ref this.m_drawDataReversePath);
+            global::ElvaRo.RenderingEngine.DrawData.rbiae(ref this.m_drawDataPath);
 
             this.m_drawDataBackgroundReverse = null;
             this.m_drawDataBackground2 = null;
@@ -283,7 +283,7 @@ namespace ElvaRo.WPF.Charting.Axes
             this.m_eInteractionModeX2 = AxisDragMode.None;
 			this.m_recreateGraphicsDeviceIndepentDrawData = true;
 			this.m_boundToViewRecieved = true;
-			this.m_drawDataBackgroundMajors = new List<tavxd>();
+			this.m_drawDataBackgroundMajors = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
         }
 
         #endregion
@@ -297,7 +297,7 @@ namespace ElvaRo.WPF.Charting.Axes
             //External resources
             if (m_drawDataBackgroundMajors == null)
             {
-                m_drawDataBackgroundMajors = new List<tavxd>();
+                m_drawDataBackgroundMajors = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
             }
 
             if (this.m_material != null)
@@ -340,31 +340,31 @@ namespace ElvaRo.WPF.Charting.Axes
         #region Member variables
 
         [NonSerialized] 
-        internal tawbn m_drawDataBackgroundReverse;
+        internal global::ElvaRo.RenderingEngine.DrawData m_drawDataBackgroundReverse;
         [NonSerialized] 
-        internal tawbn m_drawDataBackground2;
+        internal global::ElvaRo.RenderingEngine.DrawData m_drawDataBackground2;
         [NonSerialized] 
-        internal tawbn m_drawDataBackground3;
+        internal global::ElvaRo.RenderingEngine.DrawData m_drawDataBackground3;
 
         [NonSerialized] 
-        internal tawbn m_drawDataReversePath;
+        internal global::ElvaRo.RenderingEngine.DrawData m_drawDataReversePath;
         [NonSerialized] 
-        internal tawbn m_drawDataPath;
+        internal global::ElvaRo.RenderingEngine.DrawData m_drawDataPath;
         [NonSerialized]
-        internal List<tavxd> m_drawDataBackgroundMajors;
+        internal List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> m_drawDataBackgroundMajors;
 
         internal AxisDimension3D m_dimension;
   
         [NonSerialized] 
         internal double[] m_drawDataBackgroundD;
         [NonSerialized] 
-        internal tavxd m_drawDataX1;
+        internal global::ElvaRo.RenderingDefinitions.BatchTextDrawItem m_drawDataX1;
         [NonSerialized] 
-        internal tavxd m_drawDataX2;
+        internal global::ElvaRo.RenderingDefinitions.BatchTextDrawItem m_drawDataX2;
         [NonSerialized] 
-        internal List<tavxd> m_drawDataBackgroundMinors;
+        internal List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> m_drawDataBackgroundMinors;
         [NonSerialized] 
-        internal List<tavxd> m_drawDataGridMinors;
+        internal List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> m_drawDataGridMinors;
         [NonSerialized]
         internal bool m_bDrawDataFlag;
         [NonSerialized]

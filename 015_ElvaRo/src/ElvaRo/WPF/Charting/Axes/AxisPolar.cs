@@ -67,8 +67,8 @@ namespace ElvaRo.WPF.Charting.Axes
 
             if (m_majorGrid != null && m_majorGrid.m_bVisible)
             {
-                rblgw = new List<tawbn>();
-                rblgv = new List<tawbn>();
+                rblgw = new List<global::ElvaRo.RenderingEngine.DrawData>();
+                rblgv = new List<global::ElvaRo.RenderingEngine.DrawData>();
                 // The spacing counts only the ring outside the inner circle, split into
                 // m_iGridDivCount steps. The circles run from the full diameter inward; radius is
                 // half the diameter value.
@@ -78,7 +78,7 @@ namespace ElvaRo.WPF.Charting.Axes
                 {
                     PointFloat[] points = null;
                     RectangleRD bounds = new RectangleRD();
-                    tawbn circle = null;
+                    global::ElvaRo.RenderingEngine.DrawData circle = null;
 
                     rbemg.m_rd.rbraj(rbqfj, 0, 2 * Math.PI, 0, 0, ((rbqfe - n * level) / 2),
                         m_majorGrid.m_color, m_majorGrid.m_color, m_majorGrid.m_dLineWidth, false, tawak.rbhsc(m_majorGrid.Pattern), m_majorGrid.m_iPatternScale,
@@ -99,7 +99,7 @@ namespace ElvaRo.WPF.Charting.Axes
                             {
                                 PointFloat[] minorPoints = null;
                                 RectangleRD minorBounds = new RectangleRD();
-                                tawbn minorCircle = null;
+                                global::ElvaRo.RenderingEngine.DrawData minorCircle = null;
 
                                 rbemg.m_rd.rbraj(rbqfj, 0, 2 * Math.PI, 0, 0, r / 2,
                                     m_minorGrid.m_color, m_minorGrid.m_color, m_minorGrid.m_dLineWidth, false, tawak.rbhsc(m_minorGrid.Pattern), m_minorGrid.m_iPatternScale,
@@ -130,9 +130,9 @@ namespace ElvaRo.WPF.Charting.Axes
         {
             // The buffered shapes of earlier builds are released first. This holds even on the
             // early returns below, so a hidden or too small axis draws nothing stale.
-            tawbn.rbiae(ref rbqfd);
-            tawbn.rbiae(ref rbqed);
-            tawbn.rbiae(ref rbqec);
+            global::ElvaRo.RenderingEngine.DrawData.rbiae(ref rbqfd);
+            global::ElvaRo.RenderingEngine.DrawData.rbiae(ref rbqed);
+            global::ElvaRo.RenderingEngine.DrawData.rbiae(ref rbqec);
 
             if (CheckIfInvalidRefAndComplain(rbemg) || CheckIfInvalidRefAndComplain(m_View))
                 return;
@@ -323,7 +323,7 @@ namespace ElvaRo.WPF.Charting.Axes
 
                         RectangleRD labelBounds;
 
-                        tavxo labelFont = rbqch;
+                        global::ElvaRo.RenderingDefinitions.SharedFont labelFont = rbqch;
                         labelBounds = rbemg.rbjbe(str, labelFont);
 
                         // dir is -1 unless major ticks are Near-aligned. That puts the label on
@@ -360,7 +360,7 @@ namespace ElvaRo.WPF.Charting.Axes
                         // Labels take their color from the major grid, so m_majorGrid must be
                         // non-null whenever labels are visible.
                         ColorRD labelColor = this.m_majorGrid.rbivk;
-                        var axLab = new tavxd(m_majorTickStyle, null, str, labelPoint, tawak.rbhtx(labelFont), labelColor, tavvt.rbgsk, tavvt.rbgsk, angle, ref labelBounds);
+                        var axLab = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(m_majorTickStyle, null, str, labelPoint, tawak.rbhtx(labelFont), labelColor, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, angle, ref labelBounds);
                         rbqee.Add(axLab);
                     }
                 }

@@ -189,12 +189,12 @@ namespace ElvaRo.WPF.Charting.Axes
 
         internal virtual void FreeDrawData()
         {
-            global::tawbn.rbiae(ref m_scaleNibGraphics);
-            global::tawbn.rbiae(ref m_angularGridGraphics);
+            global::ElvaRo.RenderingEngine.DrawData.rbiae(ref m_scaleNibGraphics);
+            global::ElvaRo.RenderingEngine.DrawData.rbiae(ref m_angularGridGraphics);
             // rbhtc is passed the ticks graphics without ref, so the field is nulled explicitly
             // below.
             global::tawak.rbhtc(m_angularTicksGraphics);
-            global::tawbn.rbiae(ref m_amplitudeAxisGraphics);
+            global::ElvaRo.RenderingEngine.DrawData.rbiae(ref m_amplitudeAxisGraphics);
 
             this.m_bUpdateMeshedGrid = true;
             this.m_bUpdateGraphicsData = true;
@@ -1125,7 +1125,7 @@ namespace ElvaRo.WPF.Charting.Axes
         internal WpfFont m_labelsFontRef;
 
         [NonSerialized]
-        internal global::tavxo m_labelsFont;
+        internal global::ElvaRo.RenderingDefinitions.SharedFont m_labelsFont;
 
         [NonSerialized]
         internal RectangleRD m_axisLabelTitleRect;
@@ -1137,24 +1137,24 @@ namespace ElvaRo.WPF.Charting.Axes
         #region Angular
 
         [NonSerialized]
-        internal global::tawbn m_angularGridGraphics; // angular grid graphics object
+        internal global::ElvaRo.RenderingEngine.DrawData m_angularGridGraphics; // angular grid graphics object
 
         [NonSerialized]
-        internal global::tawbn m_angularTicksGraphics; // angular ticks graphics object
+        internal global::ElvaRo.RenderingEngine.DrawData m_angularTicksGraphics; // angular ticks graphics object
 
         [NonSerialized]
-        internal global::tawbn m_amplitudeAxisGraphics; // amplitude axis circle
+        internal global::ElvaRo.RenderingEngine.DrawData m_amplitudeAxisGraphics; // amplitude axis circle
 
         [NonSerialized]
         internal double m_dLabelsDiameter;
 
         [NonSerialized]
-        internal List<tavxd> m_angularLabels = null; // angular labels
+        internal List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> m_angularLabels = null; // angular labels
 
         internal double m_dAngleScaleNib; //Angle to rotate axis scale nib.
 
         [NonSerialized]
-        internal global::tawbn m_scaleNibGraphics;
+        internal global::ElvaRo.RenderingEngine.DrawData m_scaleNibGraphics;
 
         #endregion Angular
 
@@ -1427,7 +1427,7 @@ namespace ElvaRo.WPF.Charting.Axes
             if (m_angularLabels != null)
                 m_angularLabels.DisposeAllAndClear();
 
-            m_angularLabels = new List<tavxd>();
+            m_angularLabels = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
             double gfkm = 0;
             
             switch (testStruct.TickAlignment)
@@ -1603,7 +1603,7 @@ namespace ElvaRo.WPF.Charting.Axes
 
                         if (drawLabel == true)
                         {
-                            tavxd tempLabel = new tavxd(this, null, strNewLabel, curPoint, global::tawak.rbhtx(font), lineColor, tavvt.rbgsk, tavvt.rbgsk, angle, ref textsize);
+                            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem tempLabel = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(this, null, strNewLabel, curPoint, global::tawak.rbhtx(font), lineColor, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, angle, ref textsize);
                             m_angularLabels.Add(tempLabel);
                         }
                     }

@@ -24,13 +24,13 @@ namespace ElvaRo.WPF.Charting.Axes
         /// serialized and are released together in FreeDrawData.
         /// </summary>
         [NonSerialized()]
-        internal global::tawbn m_drawData1;
+        internal global::ElvaRo.RenderingEngine.DrawData m_drawData1;
         [NonSerialized()]
-        internal global::tawbn m_drawData2;
+        internal global::ElvaRo.RenderingEngine.DrawData m_drawData2;
         [NonSerialized()]
-        internal global::tawbn m_drawData3;
+        internal global::ElvaRo.RenderingEngine.DrawData m_drawData3;
         [NonSerialized()]
-        internal global::tawbn m_drawData4;
+        internal global::ElvaRo.RenderingEngine.DrawData m_drawData4;
         [NonSerialized()]
         internal global::tawdf m_barGroupLeft;
         [NonSerialized()]
@@ -90,13 +90,13 @@ namespace ElvaRo.WPF.Charting.Axes
         double[] m_aMajorGrid;
 
         [NonSerialized()]
-        internal List<global::tawbn> m_listDrawData1 = new List<global::tawbn>();
+        internal List<global::ElvaRo.RenderingEngine.DrawData> m_listDrawData1 = new List<global::ElvaRo.RenderingEngine.DrawData>();
         [NonSerialized()]
-        internal List<global::tawbn> m_listDrawData2 = new List<global::tawbn>();
+        internal List<global::ElvaRo.RenderingEngine.DrawData> m_listDrawData2 = new List<global::ElvaRo.RenderingEngine.DrawData>();
         [NonSerialized()]
-        internal List<global::tawbn> m_listDrawData3 = new List<global::tawbn>();
+        internal List<global::ElvaRo.RenderingEngine.DrawData> m_listDrawData3 = new List<global::ElvaRo.RenderingEngine.DrawData>();
         [NonSerialized()]
-        internal List<global::tawbn> m_listDrawData4 = new List<global::tawbn>();
+        internal List<global::ElvaRo.RenderingEngine.DrawData> m_listDrawData4 = new List<global::ElvaRo.RenderingEngine.DrawData>();
 
         /// <summary>
         /// -1 means no valid layout: either LayoutSegments has not run or the range was not
@@ -326,10 +326,10 @@ namespace ElvaRo.WPF.Charting.Axes
         [OnDeserialized()]
         protected void OnDeserialized(StreamingContext context)
         {
-            m_listDrawData1 = new List<global::tawbn>();
-            m_listDrawData2 = new List<global::tawbn>();
-            m_listDrawData3 = new List<global::tawbn>();
-            m_listDrawData4 = new List<global::tawbn>();
+            m_listDrawData1 = new List<global::ElvaRo.RenderingEngine.DrawData>();
+            m_listDrawData2 = new List<global::ElvaRo.RenderingEngine.DrawData>();
+            m_listDrawData3 = new List<global::ElvaRo.RenderingEngine.DrawData>();
+            m_listDrawData4 = new List<global::ElvaRo.RenderingEngine.DrawData>();
             m_listLabelWidths = new List<float>();
             m_segments = new global::tawdu();
             m_listSegmentRects = new List<RectangleRD>();
@@ -641,14 +641,14 @@ namespace ElvaRo.WPF.Charting.Axes
         {
             base.FreeDrawData();
 
-            global::tawbn.rbgkz(m_listDrawData2);
-            global::tawbn.rbgkz(m_listDrawData4);
+            global::ElvaRo.RenderingEngine.DrawData.rbgkz(m_listDrawData2);
+            global::ElvaRo.RenderingEngine.DrawData.rbgkz(m_listDrawData4);
             global::tawak.rbhtc(m_drawData2);
             global::tawak.rbhtc(m_drawData4);
             global::tawak.rbhtc(m_drawData1);
             global::tawak.rbhtc(m_drawData3);
-            global::tawbn.rbgkz(m_listDrawData1);
-            global::tawbn.rbgkz(m_listDrawData3);
+            global::ElvaRo.RenderingEngine.DrawData.rbgkz(m_listDrawData1);
+            global::ElvaRo.RenderingEngine.DrawData.rbgkz(m_listDrawData3);
 
             if (m_title != null)
             {
@@ -665,10 +665,10 @@ namespace ElvaRo.WPF.Charting.Axes
                 m_units.FreeDrawData();
             }
 
-            global::tawbn.rbgkz(m_drawData2);
-            global::tawbn.rbgkz(m_drawData4);
-            global::tawbn.rbgkz(m_drawData1);
-            global::tawbn.rbgkz(m_drawData3);
+            global::ElvaRo.RenderingEngine.DrawData.rbgkz(m_drawData2);
+            global::ElvaRo.RenderingEngine.DrawData.rbgkz(m_drawData4);
+            global::ElvaRo.RenderingEngine.DrawData.rbgkz(m_drawData1);
+            global::ElvaRo.RenderingEngine.DrawData.rbgkz(m_drawData3);
 
             m_aMajorGrid = null;
 
@@ -2422,7 +2422,7 @@ namespace ElvaRo.WPF.Charting.Axes
             {
                 m_labelsFontRef.SetNewParent(this);
             }
-            global::tavxo labelsFont = rbqch;
+            global::ElvaRo.RenderingDefinitions.SharedFont labelsFont = rbqch;
             float labelsHeight = 0f;
             if (m_bLabelsVisible)
             {

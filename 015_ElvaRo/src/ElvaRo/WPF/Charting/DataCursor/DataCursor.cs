@@ -34,9 +34,9 @@ namespace ElvaRo.WPF.Charting.DataCursor
 		internal bool m_bVisible;
 		internal bool m_bRealtimeTracking;
 		internal double m_dPixelToleranceForTracking = 20;
-		[NonSerialized] internal tavxo m_labelFontRD;
-		[NonSerialized] internal tawbn m_drawData;
-		[NonSerialized] internal tawbn m_trackingPointDrawData;
+		[NonSerialized] internal global::ElvaRo.RenderingDefinitions.SharedFont m_labelFontRD;
+		[NonSerialized] internal global::ElvaRo.RenderingEngine.DrawData m_drawData;
+		[NonSerialized] internal global::ElvaRo.RenderingEngine.DrawData m_trackingPointDrawData;
 		[NonSerialized] ElvaRo.RenderingDefinitions.RectangleRD m_resultTableRect;
 		[NonSerialized] internal bool m_bHasTrackedPoint;
 		ElvaRo.RenderingDefinitions.PointFloat[][] m_aRotatingCornerCandidates;
@@ -569,11 +569,11 @@ namespace ElvaRo.WPF.Charting.DataCursor
 									Axes.AxisRoundBase.rbqfm(offset, ref pos, combinedAngleRad);
 									pos += resultPos;
 									ElvaRo.RenderingDefinitions.RectangleRD rcBB = new ElvaRo.RenderingDefinitions.RectangleRD();
-                                    using (var dd = new tavxd(this, null, rb, pos,
+                                    using (var dd = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(this, null, rb, pos,
 										m_results.rbpmt,
 										fontColor,
-										tavvt.rbgsk,
-                                        tavvt.rbgsk,
+										global::ElvaRo.RenderingDefinitions.Alignment.rbgsk,
+                                        global::ElvaRo.RenderingDefinitions.Alignment.rbgsk,
                                         combinedAngle,
 										ref rcBB))
                                     {
@@ -621,7 +621,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 					float titleHeight = colLoc.Height;
 					// The title bounding box is cleared after creation. The height is restored
 					// afterwards so the next row starts below the title's measured height.
-					var textData = new tavxd(this, null, column.rbhgm, pos, m_results.rbpms, columnFontColor, tavvt.rbgsk, tavvt.rbgsk, combinedAngle, ref colLoc);
+					var textData = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(this, null, column.rbhgm, pos, m_results.rbpms, columnFontColor, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, combinedAngle, ref colLoc);
 					textData.rbgxg = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
 					engine.rbhmt(textData);
 					colLoc.Height = titleHeight;
@@ -643,7 +643,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 							pos = start + new ElvaRo.RenderingDefinitions.PointFloat(size.Width / 2, size.Height / 2);
 							Axes.AxisRoundBase.rbqfm(offset, ref pos, combinedAngleRad);
 							pos += resultPos;
-							textData = new tavxd(this, null, record.rbope, pos, m_results.rbpmt, columnFontColor, tavvt.rbgsk, tavvt.rbgsk, combinedAngle, ref size);
+							textData = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(this, null, record.rbope, pos, m_results.rbpmt, columnFontColor, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, combinedAngle, ref size);
 							engine.rbhmt(textData);
 							// Values start after the widest label in the column plus
 							// ResultTable.ValueOffset and 4 px, so values line up across rows.
@@ -655,7 +655,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 								pos = start + new ElvaRo.RenderingDefinitions.PointFloat(size.Width / 2, size.Height / 2);
 								Axes.AxisRoundBase.rbqfm(offset, ref pos, combinedAngleRad);
 								pos += resultPos;
-								textData = new tavxd(this, null, record.Values[valueIndex], pos, m_results.rbpmt, columnFontColor, tavvt.rbgsk, tavvt.rbgsk, combinedAngle, ref size);
+								textData = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(this, null, record.Values[valueIndex], pos, m_results.rbpmt, columnFontColor, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, combinedAngle, ref size);
 								engine.rbhmt(textData);
 							}
 							start.Y += record.rbpnd;

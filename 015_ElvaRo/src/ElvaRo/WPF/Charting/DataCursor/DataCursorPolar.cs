@@ -74,18 +74,18 @@ namespace ElvaRo.WPF.Charting.DataCursor
 		#region DataCursor internal methods
 
 		[NonSerialized]
-		private tawbn? m_angleLabelArrow;
+		private global::ElvaRo.RenderingEngine.DrawData? m_angleLabelArrow;
 		[NonSerialized]
-		private tawbn? m_indicatorShape;
+		private global::ElvaRo.RenderingEngine.DrawData? m_indicatorShape;
 		[NonSerialized]
-		private tawbn? m_angleLine;
+		private global::ElvaRo.RenderingEngine.DrawData? m_angleLine;
 		[NonSerialized]
-		private tawbn? m_amplitudeCircle;
+		private global::ElvaRo.RenderingEngine.DrawData? m_amplitudeCircle;
 
 		[NonSerialized]
-		internal tavxd? m_AngleText;
+		internal global::ElvaRo.RenderingDefinitions.BatchTextDrawItem? m_AngleText;
 		[NonSerialized]
-		internal tavxd? m_AmplitudeText;
+		internal global::ElvaRo.RenderingDefinitions.BatchTextDrawItem? m_AmplitudeText;
 
 		[NonSerialized]
 		private PointFloat m_amplitudeLabelPosition;
@@ -123,9 +123,9 @@ namespace ElvaRo.WPF.Charting.DataCursor
 
         #endregion Public methods
 
-		internal tavxo CreateLabelFont()
+		internal global::ElvaRo.RenderingDefinitions.SharedFont CreateLabelFont()
         {
-            return new tavxo(rbpix.rbhbr, rbpix.rbegt, this.m_labelFont.Bold, this.m_labelFont.Italic);
+            return new global::ElvaRo.RenderingDefinitions.SharedFont(rbpix.rbhbr, rbpix.rbegt, this.m_labelFont.Bold, this.m_labelFont.Italic);
         }
         /// <summary>
 		/// Create an instance of class DataCursorPolar.
@@ -302,7 +302,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 
             // Between 90 and 270 degrees the text is turned by 180 so it does not read upside
             // down. For example, 120 becomes -60. The label box keeps the unflipped rotation.
-            m_AngleText = new tavxd(this, null, angleText, m_angleLabelPosition, CreateLabelFont(), m_Configure.m_bAngleLabelUseSeriesColor ? m_seriesColor : m_Configure.m_AngleLabelForeground, tavvt.rbgsk, tavvt.rbgsk, (m_angleLabelRotation <= 270.0 && m_angleLabelRotation % 360.0 >= 90.0) ? (m_angleLabelRotation - 180.0) : m_angleLabelRotation, ref angleTextBounds);
+            m_AngleText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(this, null, angleText, m_angleLabelPosition, CreateLabelFont(), m_Configure.m_bAngleLabelUseSeriesColor ? m_seriesColor : m_Configure.m_AngleLabelForeground, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, (m_angleLabelRotation <= 270.0 && m_angleLabelRotation % 360.0 >= 90.0) ? (m_angleLabelRotation - 180.0) : m_angleLabelRotation, ref angleTextBounds);
             // Padding is added after the text object is built, so the text uses the bare measured
             // size and only the background box grows. It grows 10 px in width and 4 px in height.
             m_angleLabelSize.Width += 10f;
@@ -319,7 +319,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
             // -45 becomes 315, which flips the amplitude text by 180.
             double amplitudeAxisAngle = (axis.AmplitudeAxisRenderedAngle < 0.0) ? (axis.AmplitudeAxisRenderedAngle + 360.0) : axis.AmplitudeAxisRenderedAngle;
 
-            m_AmplitudeText = new tavxd(this, null, amplitudeText, m_amplitudeLabelPosition, CreateLabelFont(), m_Configure.m_bAmplitudeLabelUseSeriesColor ? m_seriesColor : m_Configure.m_AmplitudeLabelForeground, tavvt.rbgsk, tavvt.rbgsk, (amplitudeAxisAngle <= 360.0 && amplitudeAxisAngle >= 180.0) ? (m_amplitudeLabelRotation - 180.0) : m_amplitudeLabelRotation, ref amplitudeTextBounds);
+            m_AmplitudeText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(this, null, amplitudeText, m_amplitudeLabelPosition, CreateLabelFont(), m_Configure.m_bAmplitudeLabelUseSeriesColor ? m_seriesColor : m_Configure.m_AmplitudeLabelForeground, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, global::ElvaRo.RenderingDefinitions.Alignment.rbgsk, (amplitudeAxisAngle <= 360.0 && amplitudeAxisAngle >= 180.0) ? (m_amplitudeLabelRotation - 180.0) : m_amplitudeLabelRotation, ref amplitudeTextBounds);
             m_amplitudeLabelSize.Width += 10f;
             m_amplitudeLabelSize.Height += 4f;
 

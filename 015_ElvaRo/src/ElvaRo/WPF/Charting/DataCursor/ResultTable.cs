@@ -55,9 +55,9 @@ namespace ElvaRo.WPF.Charting.DataCursor
 
         internal WpfFont m_dataRowFont;
         [NonSerialized]
-        internal global::tavxo m_titleRenderFont;
+        internal global::ElvaRo.RenderingDefinitions.SharedFont m_titleRenderFont;
         [NonSerialized]
-        internal global::tavxo m_dataRowRenderFont;
+        internal global::ElvaRo.RenderingDefinitions.SharedFont m_dataRowRenderFont;
         [NonSerialized]
         internal List<Tuple<ChartNode, string>> m_textRows;
         [NonSerialized]
@@ -158,7 +158,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
         /// Assigning a font also rebuilds its render font, because drawing and measuring use the
         /// render font and not the WpfFont.
         /// </summary>
-        internal void SetFont(WpfFont value, ref WpfFont font, ref global::tavxo renderFont)
+        internal void SetFont(WpfFont value, ref WpfFont font, ref global::ElvaRo.RenderingDefinitions.SharedFont renderFont)
         {
             if (!ReferenceEquals(font, null) && !ReferenceEquals(font, value))
             {

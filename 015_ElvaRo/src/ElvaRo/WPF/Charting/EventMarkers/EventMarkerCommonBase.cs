@@ -78,7 +78,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
         /// The automatic binding data.
         /// </summary>
         [NonSerialized]
-        internal tawbn rbfid;
+        internal global::ElvaRo.RenderingEngine.DrawData rbfid;
 
         [NonSerialized]
         internal tavxn rbphz;
@@ -216,7 +216,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
 			rbphv = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
 			rbphw = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
 			if (disposing)
-				tawbn.rbiae(ref rbfid);
+				global::ElvaRo.RenderingEngine.DrawData.rbiae(ref rbfid);
 			else
 				if (rbfid != null)
 				rbfid.rbrfh();

@@ -239,7 +239,7 @@ namespace ElvaRo.WPF.Charting.Maps
             ClearPopulationCategories();
             m_listPopulationCategories = new PopulationCategoryList();
 
-            tavxo[] arFontSettings = new tavxo[iCount];
+            global::ElvaRo.RenderingDefinitions.SharedFont[] arFontSettings = new global::ElvaRo.RenderingDefinitions.SharedFont[iCount];
             arFontSettings[0] = tawcn.rbibu(tawcm.rbitw);
             arFontSettings[1] = tawcn.rbibu(tawcm.rbitx);
             arFontSettings[2] = tawcn.rbibu(tawcm.rbity);
@@ -322,13 +322,13 @@ namespace ElvaRo.WPF.Charting.Maps
         {
             PopulationCategoryList list = new PopulationCategoryList();
             int iCount = 6;
-            tavxo[] arFontSettings = new tavxo[iCount];
-            arFontSettings[0] = new tavxo(tawgm.rbqwg(58102), 8, true, false);
-            arFontSettings[1] = new tavxo(tawgm.rbqwg(58102), 8, true, false);
-            arFontSettings[2] = new tavxo(tawgm.rbqwg(58102), 9, true, false);
-            arFontSettings[3] = new tavxo(tawgm.rbqwg(58102), 10, true, false);
-            arFontSettings[4] = new tavxo(tawgm.rbqwg(58102), 11, true, false);
-            arFontSettings[5] = new tavxo(tawgm.rbqwg(58102), 12, true, false);
+            global::ElvaRo.RenderingDefinitions.SharedFont[] arFontSettings = new global::ElvaRo.RenderingDefinitions.SharedFont[iCount];
+            arFontSettings[0] = new global::ElvaRo.RenderingDefinitions.SharedFont(tawgm.rbqwg(58102), 8, true, false);
+            arFontSettings[1] = new global::ElvaRo.RenderingDefinitions.SharedFont(tawgm.rbqwg(58102), 8, true, false);
+            arFontSettings[2] = new global::ElvaRo.RenderingDefinitions.SharedFont(tawgm.rbqwg(58102), 9, true, false);
+            arFontSettings[3] = new global::ElvaRo.RenderingDefinitions.SharedFont(tawgm.rbqwg(58102), 10, true, false);
+            arFontSettings[4] = new global::ElvaRo.RenderingDefinitions.SharedFont(tawgm.rbqwg(58102), 11, true, false);
+            arFontSettings[5] = new global::ElvaRo.RenderingDefinitions.SharedFont(tawgm.rbqwg(58102), 12, true, false);
 
             Color color1 = System.Windows.Media.Colors.White;
             Color color2 = System.Windows.Media.Colors.Cyan;
@@ -479,7 +479,7 @@ internal class TitleTextItem : tawfg
     {
         // Create Title.
         string s = tawgm.rbqwg(58213);
-        tavxo fontSettings = tawcn.rbibu(tawcm.rbisf);
+        global::ElvaRo.RenderingDefinitions.SharedFont fontSettings = tawcn.rbibu(tawcm.rbisf);
         // The text is measured with the same font it is drawn with, so the stored size fits the
         // rendered title.
         PointInt size = chart.MeasureText(s, tawak.rbfbc(fontSettings, null));
@@ -521,7 +521,7 @@ internal class IndicatorTextItem : tawfg
     {
         string strIndicator = indicator;
 
-        tavxo fontSettings = tawcn.rbibu(tawcm.rbisf);
+        global::ElvaRo.RenderingDefinitions.SharedFont fontSettings = tawcn.rbibu(tawcm.rbisf);
         if (rbokn.m_size != null)
         {
             rbokn.m_size.Dispose();

@@ -99,7 +99,7 @@ namespace ElvaRo.WPF.Charting.Maps
 		[System.NonSerialized]
 		internal ElvaRo.RenderingDefinitions.RectangleRD rbkue;
 		[System.NonSerialized]
-		internal global::tawbn[] rbmjj;
+		internal global::ElvaRo.RenderingEngine.DrawData[] rbmjj;
 
 		[System.NonSerialized]
 		internal bool rboll = true;

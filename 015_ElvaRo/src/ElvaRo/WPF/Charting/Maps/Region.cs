@@ -27,10 +27,10 @@ namespace ElvaRo.WPF.Charting.Maps
         [NonSerialized, Description("Max X draw coordinate..")] public int DrawMaxX;
         [NonSerialized, Description("Min Y draw coordinate..")] public int DrawMinY;
         [NonSerialized, Description("Max Y draw coordinate..")] public int DrawMaxY;
-        [NonSerialized] internal tawbn[] rboxo;
-        [NonSerialized] internal tawbn[] rboxp;
+        [NonSerialized] internal global::ElvaRo.RenderingEngine.DrawData[] rboxo;
+        [NonSerialized] internal global::ElvaRo.RenderingEngine.DrawData[] rboxp;
         [NonSerialized] internal bool[] rboxq;
-        [NonSerialized] internal tawbn rboxr;
+        [NonSerialized] internal global::ElvaRo.RenderingEngine.DrawData rboxr;
         [NonSerialized] internal RectangleRD[] rboxt;
         [NonSerialized] internal RectangleRD rbkue;
         #endregion
@@ -174,7 +174,7 @@ namespace ElvaRo.WPF.Charting.Maps
             rboxo = null;
             tavxs.rbeju(rboxp);
             rboxp = null;
-            tawbn.rbiae(ref rboxr);
+            global::ElvaRo.RenderingEngine.DrawData.rbiae(ref rboxr);
             if (m_fillArea != null)
                 m_fillArea.rbivg();
         }

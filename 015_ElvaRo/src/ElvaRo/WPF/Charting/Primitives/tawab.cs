@@ -11,7 +11,7 @@ namespace ElvaRo.WPF.Charting.Primitives
     /// Drawable shape with a point list, an optional second point list, per-point colours, a pen, a
     /// brush and an optional image.
     /// </summary>
-    internal class tawab : tawbn
+    internal class tawab : global::ElvaRo.RenderingEngine.DrawData
     {
         public tawab(hsgym kind)
         {
@@ -34,7 +34,7 @@ namespace ElvaRo.WPF.Charting.Primitives
         /// Point and colour lists are copied into fresh lists, and the pen, brush and image are
         /// cloned, so disposing the clone leaves this shape's GDI+ objects untouched.
         /// </summary>
-        public override tawbn rbfnn()
+        public override global::ElvaRo.RenderingEngine.DrawData rbfnn()
         {
             var cloneShape = new tawab(this.rbhkk);
             cloneShape.rbhkh.AddRange(this.rbhkh);

@@ -29,7 +29,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 		[NonSerialized]
 		internal double[,] m_data;
 		[NonSerialized]
-		internal tawbn m_drawData;
+		internal global::ElvaRo.RenderingEngine.DrawData m_drawData;
 		[NonSerialized]
 		internal float m_fStartAngleRad;
 		[NonSerialized]

@@ -45,22 +45,22 @@ namespace ElvaRo.WPF.Charting.SeriesRound
 
         ///<summary>For drawing</summary>
         [NonSerialized]
-        internal tawbn rboar;
+        internal global::ElvaRo.RenderingEngine.DrawData rboar;
         ///<summary>For drawing</summary>
         [NonSerialized]
-        internal tawbn rboas;
+        internal global::ElvaRo.RenderingEngine.DrawData rboas;
         ///<summary>For drawing</summary>
         [NonSerialized]
-        internal tawbn rboat;
+        internal global::ElvaRo.RenderingEngine.DrawData rboat;
         ///<summary>For drawing</summary>
         [NonSerialized]
-        internal tawbn rbnek;
+        internal global::ElvaRo.RenderingEngine.DrawData rbnek;
         ///<summary>For drawing</summary>
         [NonSerialized]
-        internal tawbn rbnum;
+        internal global::ElvaRo.RenderingEngine.DrawData rbnum;
         ///<summary>For drawing</summary>
         [NonSerialized]
-        internal tawbn rboau;
+        internal global::ElvaRo.RenderingEngine.DrawData rboau;
         /// <summary>
         /// Not serialized; these are state for drawing and cursor tracking only.
         /// </summary>
@@ -324,9 +324,9 @@ namespace ElvaRo.WPF.Charting.SeriesRound
 
             // Sets rbmdm so the next draw builds everything again.
             rbmdm = true;
-            tawbn.rbiae(ref rboar);
-            tawbn.rbiae(ref rboas);
-            tawbn.rbiae(ref rboat);
+            global::ElvaRo.RenderingEngine.DrawData.rbiae(ref rboar);
+            global::ElvaRo.RenderingEngine.DrawData.rbiae(ref rboas);
+            global::ElvaRo.RenderingEngine.DrawData.rbiae(ref rboat);
             rbobv();
         }
 

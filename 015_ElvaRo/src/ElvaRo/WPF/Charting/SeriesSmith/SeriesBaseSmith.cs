@@ -107,9 +107,9 @@ namespace ElvaRo.WPF.Charting.SeriesSmith
                 fGridWidth = 2f;
 
             // The previous line and point draw data is released before new data is built.
-            tawbn.rbiae(ref rboar);
-            tawbn.rbiae(ref rboas);
-            tawbn.rbiae(ref rboat);
+            global::ElvaRo.RenderingEngine.DrawData.rbiae(ref rboar);
+            global::ElvaRo.RenderingEngine.DrawData.rbiae(ref rboas);
+            global::ElvaRo.RenderingEngine.DrawData.rbiae(ref rboat);
 
             int iCount = rbflq;
 

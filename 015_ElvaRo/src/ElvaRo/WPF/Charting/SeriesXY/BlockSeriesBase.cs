@@ -2057,7 +2057,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             }
         }
         void ILegendBoxItem.whdey(int x, int y, int width, int height,
-            gtawf graphics, Views.LegendBoxBase legendBox)
+            ElvaRo.RenderingEngines.Gdi.RenderDeviceGDIPlus graphics, Views.LegendBoxBase legendBox)
         {
             if (!(natiw is ViewXY)) return;
             if (m_bVisible)
@@ -2068,7 +2068,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 lineStyle.Color = (System.Drawing.Color)natja;
                 lineStyle.AntiAliasing = LineAntialias.Normal;
                 lineStyle.natjn = gtasd.nkutr;
-                gtawc line = graphics.dyclx(width, new PointFloat[2]
+                ElvaRo.RenderingEngines.Gdi.DrawDataGdi line = graphics.MakeLegendIconLineDrawData(width, new PointFloat[2]
                 {
                     new PointFloat(x, y),
                     new PointFloat(x + width, y)
@@ -2076,10 +2076,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 RectangleRD clientRD = LightningChart.ibiqr(legendBox, true);
                 if (0 < clientRD.Width && 0 < clientRD.Height)
                 {
-                    RectangleRD previousClip = graphics.dyckz();
-                    graphics.dycla(clientRD);
-                    graphics.dyckj(line, true);
-                    graphics.dycla(previousClip);
+                    RectangleRD previousClip = graphics.GetClipRect();
+                    graphics.SetClipRect(clientRD);
+                    graphics.DrawWithDrawData(line, true);
+                    graphics.SetClipRect(previousClip);
                 }
                 lineStyle.Dispose();
                 line.Dispose();

@@ -21,9 +21,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         [NonSerialized]
         internal bool rbnlt;
         [NonSerialized]
-        internal tawbn rbnlu;
+        internal global::ElvaRo.RenderingEngine.DrawData rbnlu;
         [NonSerialized]
-        internal tawbn rbnlv;
+        internal global::ElvaRo.RenderingEngine.DrawData rbnlv;
         [NonSerialized]
         internal tawab rbnlw;
         [NonSerialized]
@@ -70,8 +70,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             // texture.
             if (freeAll)
             {
-                tawbn.rbiae(ref rbnlu);
-                tawbn.rbiae(ref rbnlv);
+                global::ElvaRo.RenderingEngine.DrawData.rbiae(ref rbnlu);
+                global::ElvaRo.RenderingEngine.DrawData.rbiae(ref rbnlv);
                 if (rbnlw != null)
                     rbnlw.Dispose();
                 if (rbnlw != null)
@@ -168,9 +168,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 // when rbnlt was set by the PixelRendering setter.
                 rbnpa = -1;
                 if (drawIndex == 0)
-                    tawbn.rbiae(ref rbnlu);
+                    global::ElvaRo.RenderingEngine.DrawData.rbiae(ref rbnlu);
                 else
-                    tawbn.rbiae(ref rbnlv);
+                    global::ElvaRo.RenderingEngine.DrawData.rbiae(ref rbnlv);
                 if (rbnlt)
                     rbnmf();
                 base.rbmkd(positionX, positionY, drawIndex, offsetX, offsetY);
@@ -186,8 +186,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             // paths, and rbnpa is reset so any texture id is treated as gone.
             if (disposing)
             {
-                tawbn.rbiae(ref rbnlu);
-                tawbn.rbiae(ref rbnlv);
+                global::ElvaRo.RenderingEngine.DrawData.rbiae(ref rbnlu);
+                global::ElvaRo.RenderingEngine.DrawData.rbiae(ref rbnlv);
             }
             rbnlu = null;
             rbnlv = null;

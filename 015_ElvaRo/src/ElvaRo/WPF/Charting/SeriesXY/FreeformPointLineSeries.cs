@@ -168,17 +168,17 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 		[NonSerialized] internal int m_iReservedDrawIndex0;
 		[NonSerialized] internal int m_iReservedDrawIndex1;
-		[NonSerialized] internal List<global::jjksk>
-			m_errorDrawDataMain = new List<global::jjksk>();
+		[NonSerialized] internal List<global::ElvaRo.RenderingEngine.DrawData>
+			m_errorDrawDataMain = new List<global::ElvaRo.RenderingEngine.DrawData>();
 
-		[NonSerialized] internal List<global::jjksk>
-			m_errorDrawDataOther = new List<global::jjksk>();
+		[NonSerialized] internal List<global::ElvaRo.RenderingEngine.DrawData>
+			m_errorDrawDataOther = new List<global::ElvaRo.RenderingEngine.DrawData>();
 
-		[NonSerialized] internal List<global::jjksk>
-			m_errorLineDataMain = new List<global::jjksk>();
+		[NonSerialized] internal List<global::ElvaRo.RenderingEngine.DrawData>
+			m_errorLineDataMain = new List<global::ElvaRo.RenderingEngine.DrawData>();
 
-		[NonSerialized] internal List<global::jjksk>
-			m_errorLineDataOther = new List<global::jjksk>();
+		[NonSerialized] internal List<global::ElvaRo.RenderingEngine.DrawData>
+			m_errorLineDataOther = new List<global::ElvaRo.RenderingEngine.DrawData>();
 		[NonSerialized] internal int m_iLineStartIndexMain;
 		[NonSerialized] internal int m_iLineStartIndexOther;
 		[NonSerialized] internal int m_iPointStartIndexMain;
@@ -2105,7 +2105,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					foreach (global::jjkuv drawInfo in muajx)
 						drawInfo.mtqts();
 				else
-					global::jjksk.mtsbk(muajy);
+					global::ElvaRo.RenderingEngine.DrawData.mtsbk(muajy);
 				m_stat.XMax = double.MinValue;
 				m_stat.XMin = double.MaxValue;
 				m_stat.VisibleYMin = double.MaxValue;
@@ -2526,7 +2526,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					if (passIndex == 0)
 						ExtensionsClass.DisposeAllAndClear<global::jjkuv>(muakb);
 					else
-						global::jjksk.mtsbk(muakc);
+						global::ElvaRo.RenderingEngine.DrawData.mtsbk(muakc);
 					if (m_bLineVisible == false)
 					{
 						m_stat.XMax = double.MinValue;
@@ -2807,13 +2807,13 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 				if (passIndex == 0)
 				{
-					ExtensionsClass.DisposeAllAndClear<global::jjksk>(m_errorDrawDataMain);
-					ExtensionsClass.DisposeAllAndClear<global::jjksk>(m_errorLineDataMain);
+					ExtensionsClass.DisposeAllAndClear<global::ElvaRo.RenderingEngine.DrawData>(m_errorDrawDataMain);
+					ExtensionsClass.DisposeAllAndClear<global::ElvaRo.RenderingEngine.DrawData>(m_errorLineDataMain);
 				}
 				else
 				{
-					ExtensionsClass.DisposeAllAndClear<global::jjksk>(m_errorDrawDataOther);
-					ExtensionsClass.DisposeAllAndClear<global::jjksk>(m_errorLineDataOther);
+					ExtensionsClass.DisposeAllAndClear<global::ElvaRo.RenderingEngine.DrawData>(m_errorDrawDataOther);
+					ExtensionsClass.DisposeAllAndClear<global::ElvaRo.RenderingEngine.DrawData>(m_errorLineDataOther);
 				}
 				if (m_bLineVisible == false)
 				{
@@ -3096,7 +3096,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			m_iErrorStartIndexMain = 0; m_iErrorStartIndexOther = 0;
 			m_iPointStartIndexMain = 0; m_iPointStartIndexOther = 0;
 			m_iReservedDrawIndex0 = 0; m_iReservedDrawIndex1 = 0;
-			global::jjksk.mtsbk(m_errorDrawDataMain); global::jjksk.mtsbk(m_errorDrawDataOther); global::jjksk.mtsbk(m_errorLineDataMain); global::jjksk.mtsbk(m_errorLineDataOther);
+			global::ElvaRo.RenderingEngine.DrawData.mtsbk(m_errorDrawDataMain); global::ElvaRo.RenderingEngine.DrawData.mtsbk(m_errorDrawDataOther); global::ElvaRo.RenderingEngine.DrawData.mtsbk(m_errorLineDataMain); global::ElvaRo.RenderingEngine.DrawData.mtsbk(m_errorLineDataOther);
 
 			base.FreeDrawData(fFinal);
 		}
@@ -3229,10 +3229,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		[OnDeserialized]
 		protected void OnDeserialized(StreamingContext context)
 		{
-			m_errorDrawDataMain = new List<global::jjksk>();
-			m_errorDrawDataOther = new List<global::jjksk>();
-			m_errorLineDataMain = new List<global::jjksk>();
-			m_errorLineDataOther = new List<global::jjksk>();
+			m_errorDrawDataMain = new List<global::ElvaRo.RenderingEngine.DrawData>();
+			m_errorDrawDataOther = new List<global::ElvaRo.RenderingEngine.DrawData>();
+			m_errorLineDataMain = new List<global::ElvaRo.RenderingEngine.DrawData>();
+			m_errorLineDataOther = new List<global::ElvaRo.RenderingEngine.DrawData>();
 		}
 
 		public override bool GetMinMaxFromXRange(out double yMin, out double yMax, double xRangeMin, double xRangeMax, bool ignoreZeros)

@@ -44,37 +44,37 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		internal List<tawdy> rbnjy = new List<tawdy>();
 
 		[NonSerialized]
-		internal List<tawbn> rbnjz = new List<tawbn>();
+		internal List<global::ElvaRo.RenderingEngine.DrawData> rbnjz = new List<global::ElvaRo.RenderingEngine.DrawData>();
 
 		[NonSerialized]
 		internal List<tawdy> rbnka = new List<tawdy>();
 
 		[NonSerialized]
-		internal List<tawbn> rbnkb = new List<tawbn>();
+		internal List<global::ElvaRo.RenderingEngine.DrawData> rbnkb = new List<global::ElvaRo.RenderingEngine.DrawData>();
 
 		[NonSerialized]
 		internal List<tawdy> rbnkc = new List<tawdy>();
 
 		[NonSerialized]
-		internal List<tawbn> rbnkd = new List<tawbn>();
+		internal List<global::ElvaRo.RenderingEngine.DrawData> rbnkd = new List<global::ElvaRo.RenderingEngine.DrawData>();
 
 		[NonSerialized]
 		internal List<tawdy> rbnke = new List<tawdy>();
 
 		[NonSerialized]
-		internal List<tawbn> rbnkf = new List<tawbn>();
+		internal List<global::ElvaRo.RenderingEngine.DrawData> rbnkf = new List<global::ElvaRo.RenderingEngine.DrawData>();
 
 		[NonSerialized]
 		internal List<tawdy> rbnkk = new List<tawdy>();
 
 		[NonSerialized]
-		internal List<tawbn> rbnkl = new List<tawbn>();
+		internal List<global::ElvaRo.RenderingEngine.DrawData> rbnkl = new List<global::ElvaRo.RenderingEngine.DrawData>();
 
 		[NonSerialized]
 		internal List<tawdy> rbnkm = new List<tawdy>();
 
 		[NonSerialized]
-		internal List<tawbn> rbnkn = new List<tawbn>();
+		internal List<global::ElvaRo.RenderingEngine.DrawData> rbnkn = new List<global::ElvaRo.RenderingEngine.DrawData>();
 
 		internal Fill m_fill;
 
@@ -89,16 +89,16 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		internal Fill m_fillLegendIcon;
 
 		[NonSerialized]
-		internal tawbn rbnki;
+		internal global::ElvaRo.RenderingEngine.DrawData rbnki;
 
 		[NonSerialized]
-		internal tawbn rbnkj;
+		internal global::ElvaRo.RenderingEngine.DrawData rbnkj;
 
 		[NonSerialized]
-		internal tawbn rbnko;
+		internal global::ElvaRo.RenderingEngine.DrawData rbnko;
 
 		[NonSerialized]
-		internal tawbn rbnkp;
+		internal global::ElvaRo.RenderingEngine.DrawData rbnkp;
 
 		internal bool m_bUseLimits;
 
@@ -719,20 +719,20 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		{
 			ExtensionsClass.DisposeAllAndClear<tawdy>(rbnkc);
 			ExtensionsClass.DisposeAllAndClear<tawdy>(rbnke);
-			ExtensionsClass.DisposeAllAndClear<tawbn>(rbnkd);
-			ExtensionsClass.DisposeAllAndClear<tawbn>(rbnkf);
+			ExtensionsClass.DisposeAllAndClear<global::ElvaRo.RenderingEngine.DrawData>(rbnkd);
+			ExtensionsClass.DisposeAllAndClear<global::ElvaRo.RenderingEngine.DrawData>(rbnkf);
 			ExtensionsClass.DisposeAllAndClear<tawdy>(rbnug);
-			ExtensionsClass.DisposeAllAndClear<tawbn>(rbnuh);
+			ExtensionsClass.DisposeAllAndClear<global::ElvaRo.RenderingEngine.DrawData>(rbnuh);
 			ExtensionsClass.DisposeAllAndClear<tawdy>(rbnka);
-			ExtensionsClass.DisposeAllAndClear<tawbn>(rbnkb);
+			ExtensionsClass.DisposeAllAndClear<global::ElvaRo.RenderingEngine.DrawData>(rbnkb);
 			ExtensionsClass.DisposeAllAndClear<tawdy>(rbnjy);
-			ExtensionsClass.DisposeAllAndClear<tawbn>(rbnjz);
+			ExtensionsClass.DisposeAllAndClear<global::ElvaRo.RenderingEngine.DrawData>(rbnjz);
 			ExtensionsClass.DisposeAllAndClear<tawdy>(rbnuk);
-			ExtensionsClass.DisposeAllAndClear<tawbn>(rbnul);
+			ExtensionsClass.DisposeAllAndClear<global::ElvaRo.RenderingEngine.DrawData>(rbnul);
 			ExtensionsClass.DisposeAllAndClear<tawdy>(rbnkm);
-			ExtensionsClass.DisposeAllAndClear<tawbn>(rbnkn);
+			ExtensionsClass.DisposeAllAndClear<global::ElvaRo.RenderingEngine.DrawData>(rbnkn);
 			ExtensionsClass.DisposeAllAndClear<tawdy>(rbnkk);
-			ExtensionsClass.DisposeAllAndClear<tawbn>(rbnkl);
+			ExtensionsClass.DisposeAllAndClear<global::ElvaRo.RenderingEngine.DrawData>(rbnkl);
 			if (rbnjw != null)
 			{
 				rbnjw.Clear();
@@ -753,13 +753,13 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			{
 				m_fillLegendIcon.rbivg();
 			}
-			tawbn.rbiae(ref rbnek);
-			tawbn.rbiae(ref rbnki);
-			tawbn.rbiae(ref rbnum);
-			tawbn.rbiae(ref rbnkj);
-			tawbn.rbgkz(rbnui);
-			tawbn.rbgkz(rbnkp);
-			tawbn.rbgkz(rbnko);
+			global::ElvaRo.RenderingEngine.DrawData.rbiae(ref rbnek);
+			global::ElvaRo.RenderingEngine.DrawData.rbiae(ref rbnki);
+			global::ElvaRo.RenderingEngine.DrawData.rbiae(ref rbnum);
+			global::ElvaRo.RenderingEngine.DrawData.rbiae(ref rbnkj);
+			global::ElvaRo.RenderingEngine.DrawData.rbgkz(rbnui);
+			global::ElvaRo.RenderingEngine.DrawData.rbgkz(rbnkp);
+			global::ElvaRo.RenderingEngine.DrawData.rbgkz(rbnko);
 			// Renderer-held objects are released only while the chart and renderer exist.
 			// Otherwise any resource still held is reported.
 			if (tawak.rbhtb(rbemg, false) && rbemg.m_rd != null)
@@ -857,8 +857,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		internal override void rbobv()
 		{
 			base.rbobv();
-			tawbn.rbiae(ref rbnki);
-			tawbn.rbiae(ref rbnkj);
+			global::ElvaRo.RenderingEngine.DrawData.rbiae(ref rbnki);
+			global::ElvaRo.RenderingEngine.DrawData.rbiae(ref rbnkj);
 		}
 
 		/// <summary>
@@ -1224,7 +1224,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			float min = float.MaxValue;
 			float max = float.MinValue;
 			float value;
-			List<tawbn> list = new List<tawbn>();
+			List<global::ElvaRo.RenderingEngine.DrawData> list = new List<global::ElvaRo.RenderingEngine.DrawData>();
 			if (rbnkc != null && 0 < rbnkc.Count && rbnkc[0].rblaf != null)
 			{
 				list.AddRange(rbnkc[0].rblaf);
@@ -2114,21 +2114,21 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		private void OnDeserializedRestore(StreamingContext context)
 		{
 			rbnkc = new List<tawdy>();
-			rbnkd = new List<tawbn>();
+			rbnkd = new List<global::ElvaRo.RenderingEngine.DrawData>();
 			rbnke = new List<tawdy>();
-			rbnkf = new List<tawbn>();
+			rbnkf = new List<global::ElvaRo.RenderingEngine.DrawData>();
 			rbnug = new List<tawdy>();
-			rbnuh = new List<tawbn>();
+			rbnuh = new List<global::ElvaRo.RenderingEngine.DrawData>();
 			rbnka = new List<tawdy>();
-			rbnkb = new List<tawbn>();
+			rbnkb = new List<global::ElvaRo.RenderingEngine.DrawData>();
 			rbnjy = new List<tawdy>();
-			rbnjz = new List<tawbn>();
+			rbnjz = new List<global::ElvaRo.RenderingEngine.DrawData>();
 			rbnuk = new List<tawdy>();
-			rbnul = new List<tawbn>();
+			rbnul = new List<global::ElvaRo.RenderingEngine.DrawData>();
 			rbnkm = new List<tawdy>();
-			rbnkn = new List<tawbn>();
+			rbnkn = new List<global::ElvaRo.RenderingEngine.DrawData>();
 			rbnkk = new List<tawdy>();
-			rbnkl = new List<tawbn>();
+			rbnkl = new List<global::ElvaRo.RenderingEngine.DrawData>();
 			rbnjw = new List<tawdd<tavxe>>();
 			rbnjx = new List<tawdd<tavxe>>();
 			rbnkw = true;

@@ -109,19 +109,19 @@ namespace ElvaRo.WPF.Charting.SeriesXY
     internal List<RectangleRD> rbnwo = new List<RectangleRD>();
 
     [NonSerialized]
-    internal tawbn rbnwj;
+    internal global::ElvaRo.RenderingEngine.DrawData rbnwj;
 
     [NonSerialized]
-    internal tawbn rbnwl;
+    internal global::ElvaRo.RenderingEngine.DrawData rbnwl;
 
     [NonSerialized]
-    internal tawbn rbnwn;
+    internal global::ElvaRo.RenderingEngine.DrawData rbnwn;
 
     [NonSerialized]
-    internal tawbn rbnga;
+    internal global::ElvaRo.RenderingEngine.DrawData rbnga;
 
     [NonSerialized]
-    internal tawbn rbnqw;
+    internal global::ElvaRo.RenderingEngine.DrawData rbnqw;
 
     [NonSerialized]
     internal RectangleRD rbnwp;
@@ -555,7 +555,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				if (iGraphSegmentIndex == 0)	// main graph
 				{
 					#region
-					tawbn strip = rbemg.m_rd.rbqyq(this.rbnwt, false,
+					global::ElvaRo.RenderingEngine.DrawData strip = rbemg.m_rd.rbqyq(this.rbnwt, false,
 						(float)this.m_lineStyle.m_dWidth,
 						tawak.rbhvb(this.m_lineStyle.m_enumPattern),
 						this.m_lineStyle.m_iPatternScale,
@@ -660,7 +660,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			if (iGraphSegmentIndex == 0)	// main graph
 			{
 				#region
-				tawbn fillShape = null;
+				global::ElvaRo.RenderingEngine.DrawData fillShape = null;
 				// The fill winding depends on whether exactly one axis is reversed. XOR is used
 				// because reversing both axes keeps the original orientation.
 				rbemg.m_rd.rbhnb(ref fillShape, this.rbnws,
@@ -750,9 +750,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		}
 		else
 		{
-			tawbn.rbiae(ref this.rbnwl);
-			tawbn.rbiae(ref this.rbnwn);
-			tawbn.rbiae(ref this.rbnwj);
+			global::ElvaRo.RenderingEngine.DrawData.rbiae(ref this.rbnwl);
+			global::ElvaRo.RenderingEngine.DrawData.rbiae(ref this.rbnwn);
+			global::ElvaRo.RenderingEngine.DrawData.rbiae(ref this.rbnwj);
 			this.rbnwp = RectangleRD.Empty;
 		}
 		if (this.m_fill != null)
@@ -765,8 +765,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 	{
 		base.rbobv();
 
-		tawbn.rbiae(ref this.rbnga);
-		tawbn.rbiae(ref this.rbnqw);
+		global::ElvaRo.RenderingEngine.DrawData.rbiae(ref this.rbnga);
+		global::ElvaRo.RenderingEngine.DrawData.rbiae(ref this.rbnqw);
 	}
 
 	/// <summary>

@@ -241,11 +241,11 @@ public class LegendBoxBase : DraggableObject
   [NonSerialized] internal bool m_bContentChanged;
   [NonSerialized] private CheckBoxStateChangedHandler m_checkBoxStateChanged;
 
-  [NonSerialized] internal global::tavxo m_fontSeriesTitle;
+  [NonSerialized] internal global::ElvaRo.RenderingDefinitions.SharedFont m_fontSeriesTitle;
   internal WpfFont m_fontSeriesTitleRef;
-  [NonSerialized] internal global::tavxo m_fontValueText;
+  [NonSerialized] internal global::ElvaRo.RenderingDefinitions.SharedFont m_fontValueText;
   internal WpfFont m_fontValueTextRef;
-  [NonSerialized] internal global::tavxo m_fontUnitsText;
+  [NonSerialized] internal global::ElvaRo.RenderingDefinitions.SharedFont m_fontUnitsText;
   internal WpfFont m_fontUnitsTextRef;
   #endregion
 
@@ -1082,7 +1082,7 @@ public class LegendBoxBase : DraggableObject
 
   #region SetFont
 
-  internal void SetFont(WpfFont font, ref WpfFont fontRef, ref global::tavxo fontData)
+  internal void SetFont(WpfFont font, ref WpfFont fontRef, ref global::ElvaRo.RenderingDefinitions.SharedFont fontData)
     {
     // The previous font is disposed only when a different instance replaces it, so assigning the
     // same font again keeps it alive.
@@ -2173,7 +2173,7 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
           borderOffset  = (float)m_verticalScrollBar.m_border.m_dWidth;
       }
 
-      global::tawbn.rbgkz(m_verticalScrollBar.rbksi);
+      global::ElvaRo.RenderingEngine.DrawData.rbgkz(m_verticalScrollBar.rbksi);
 
       m_verticalScrollBar.rbksi = renderEngine.rbrid(
         new RectangleRD(x - outerOffset, y - outerOffset, (float)(width + 2 * borderOffset + m_verticalScrollBar.m_lineStyle.m_dWidth), (float)(height + 2 * borderOffset + m_verticalScrollBar.m_lineStyle.m_dWidth)),

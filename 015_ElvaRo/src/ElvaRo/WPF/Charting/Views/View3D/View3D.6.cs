@@ -194,7 +194,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         /// two: four front edges from corners 0-3, four back edges from corners 4-7, then four
         /// edges joining corner i to corner i + 4.
         /// </summary>
-        internal tawbn CreateFrameBoxLineMesh(tavwz frame, int color)
+        internal global::ElvaRo.RenderingEngine.DrawData CreateFrameBoxLineMesh(tavwz frame, int color)
         {
             ColorRD borderColor = ColorRD.FromArgb(color);
             PointFloat3D[] corners = frame.Corners;

@@ -902,9 +902,9 @@ Vector3 _mouseDownPointWorld = new Vector3();
         /// Runtime conversion state, not persisted with the view.
         /// </summary>
         [NonSerialized]
-        internal tawbn m_matrix;
+        internal global::ElvaRo.RenderingEngine.DrawData m_matrix;
         [NonSerialized]
-        internal tawbn m_invertedMatrix;
+        internal global::ElvaRo.RenderingEngine.DrawData m_invertedMatrix;
         [NonSerialized]
         internal tavwl m_viewPortConversion = null;
 

@@ -15,7 +15,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
         /// fresh default set.
         /// </summary>
         internal LegendBoxSurfaces m_scale;
-        [NonSerialized()] internal tavxo rblru;
+        [NonSerialized()] internal global::ElvaRo.RenderingDefinitions.SharedFont rblru;
         internal WpfFont m_fontCategoryRef;
         [NonSerialized()] internal string rbmiq = tawgm.rbqwg(44399);
         [NonSerialized()] internal string rbmir = tawgm.rbqwg(44292);

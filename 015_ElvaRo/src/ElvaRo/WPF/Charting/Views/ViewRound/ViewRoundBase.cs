@@ -100,9 +100,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 		[NonSerialized]
 		internal List<jjkoa> mtyjh;
 		[NonSerialized]
-		private jjksk m_contentMask;
+		private global::ElvaRo.RenderingEngine.DrawData m_contentMask;
 		[NonSerialized]
-		internal List<jjksk> mtyjd=new List<jjksk>();
+		internal List<global::ElvaRo.RenderingEngine.DrawData> mtyjd=new List<global::ElvaRo.RenderingEngine.DrawData>();
 		[NonSerialized]
 		private bool m_bAxesDirty=true;
 		[NonSerialized]
@@ -288,7 +288,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 				{
 					this.m_pucZoomCenter.Dispose();
 				}
-				this.mtyjd.DisposeAllAndClear<jjksk>();
+				this.mtyjd.DisposeAllAndClear<global::ElvaRo.RenderingEngine.DrawData>();
 			}
 			this.m_tbMarginBorder=null;
 			this.mtyjh=null;
@@ -326,7 +326,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			}
 			jjkrh.mttkg(this.m_contentMask);
 			this.m_contentMask=null;
-			this.mtyjd.DisposeAllAndClear<jjksk>();
+			this.mtyjd.DisposeAllAndClear<global::ElvaRo.RenderingEngine.DrawData>();
 			base.FreeDrawData();
 		}
 		public virtual void FreeMarkersDrawData(bool creatingDeviceOrDisposing=false)
@@ -485,7 +485,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			this.m_ptZoomStart=new PointInt();
 			this.m_ptZoomEnd=new PointInt();
 			this.m_zoomStack=new Stack<ZoomState>(10);
-			this.mtyjd=new List<jjksk>();
+			this.mtyjd=new List<global::ElvaRo.RenderingEngine.DrawData>();
 			this.m_iItemCount=0;
 			this.m_bAxesDirty=true;
 			this.m_bViewDirty=true;
@@ -1874,7 +1874,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 				}
 				else
 				{
-					jjksk.mtsbk(this.mtxmm);
+					global::ElvaRo.RenderingEngine.DrawData.mtsbk(this.mtxmm);
 					this.mtxmk=new RD_DX::RectangleRD(left, top, right - left, bottom - top);
 					this.mtxml=RD_DX::RectangleRD.Empty;
 					this.mtxmm=this.mtqcj.m_rd.muefp(this.mtxmk, false, (float)zoomPanOptions.m_zoomRectLine.m_dWidth, jjkrh.mttmf(zoomPanOptions.m_zoomRectLine.m_enumPattern), zoomPanOptions.m_zoomRectLine.m_iPatternScale, (jjkmx)zoomPanOptions.m_zoomRectLine.m_enumAntiAliasing, zoomPanOptions.m_zoomRectLine.mtsnw.mtssf(), zoomPanOptions.m_zoomRectLine.mtwja);
@@ -2113,7 +2113,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 		/// of mucyh divided by 200 (percent times half), and the mask can be either that inner disc
 		/// or the ring outside it.
 		/// </summary>
-		internal jjksk mtyjy(AxisRoundBase axis, bool outerOnly, bool innerCircle)
+		internal global::ElvaRo.RenderingEngine.DrawData mtyjy(AxisRoundBase axis, bool outerOnly, bool innerCircle)
 		{
 			if (!this.m_bContentMaskDirty && this.m_contentMask!=null)
 			{
@@ -2123,7 +2123,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			RD_DX::RectangleRD rectangleRD=new RD_DX::RectangleRD();
 			double outerRadius;
 			double innerRadius;
-			jjksk mask=this.m_contentMask;
+			global::ElvaRo.RenderingEngine.DrawData mask=this.m_contentMask;
 			if (!(axis is AxisPolar))
 			{
 				outerRadius=this.mtyiv / 2;

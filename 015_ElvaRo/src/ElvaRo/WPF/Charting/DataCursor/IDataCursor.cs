@@ -1,0 +1,28 @@
+// IDataCursor: joined from 018_ElvaRoWPFChartingMVVM/src/DataCursor/IDataCursor.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
+using System;
+using System.ComponentModel;
+using System.Linq;
+using ElvaRo.RenderingDefinitions;
+using ElvaRo.WPF.Charting.Annotations;
+using ElvaRo.WPF.Charting.SeriesXY;
+
+namespace ElvaRo.WPF.Charting.DataCursor
+{
+    /// <summary>
+    /// Interface for reading data for DataCursor from series.
+    /// </summary>
+    /// <typeparam name="POINTTYPE">Type of the source point; must be struct with Y component.</typeparam>
+    [Description("Interface for reading data for DataCursor from series.")]
+    interface IDataCursor<POINTTYPE>
+    {
+        /// <summary>
+        /// Find nearest source point to the <paramref name="pointPos"/> position.
+        /// </summary>
+        /// <param name="pointPos">Position right most cursor point for source point search needs to be close to.</param>
+        /// <param name="cursor">Parent items to optionally use data for.</param>
+        /// <param name="foundPosition">If a candidate source point was found in the parameter.
+        /// If not, parameter's coordinates are intact</param>
+        POINTTYPE findNearestSourcePoint(PointFloat pointPos, DataCursor cursor, out PointFloat foundPosition,
+            out float score);
+    }
+}
