@@ -1295,27 +1295,27 @@ internal static class ConversionExtensions
 	/// same value as Png. Unknown formats fall back to the Bmp value.
 	/// </summary>
 	[DebuggerStepThrough]
-	internal static tcwtv ToRenderImageFormat(this TargetImageFormat format)
+	internal static gtasq ToRenderImageFormat(this TargetImageFormat format)
 	{
 		return format switch
 		{
-			TargetImageFormat.Bmp => tcwtv.owlsx, 
-			TargetImageFormat.Gif => tcwtv.owlsy, 
-			TargetImageFormat.Jpg => tcwtv.owlsz, 
-			TargetImageFormat.Png => tcwtv.owlta, 
-			TargetImageFormat.Tif => tcwtv.owltb, 
-			TargetImageFormat.Emf => ((Func<tcwtv>)delegate
+			TargetImageFormat.Bmp => gtasq.owlsx, 
+			TargetImageFormat.Gif => gtasq.owlsy, 
+			TargetImageFormat.Jpg => gtasq.owlsz, 
+			TargetImageFormat.Png => gtasq.owlta, 
+			TargetImageFormat.Tif => gtasq.owltb, 
+			TargetImageFormat.Emf => ((Func<gtasq>)delegate
 			{
 				Debugger.Break();
-				return tcwtv.owltc;
+				return gtasq.owltc;
 			})(), 
-			TargetImageFormat.Svg => ((Func<tcwtv>)delegate
+			TargetImageFormat.Svg => ((Func<gtasq>)delegate
 			{
 				Debugger.Break();
-				return tcwtv.owlta;
+				return gtasq.owlta;
 			})(), 
-			TargetImageFormat.Wmf => tcwtv.owltc, 
-			_ => tcwtv.owlsx, 
+			TargetImageFormat.Wmf => gtasq.owltc, 
+			_ => gtasq.owlsx, 
 		};
 	}
 
@@ -1417,16 +1417,16 @@ internal static class ConversionExtensions
 	/// Unknown values fall back to OK.
 	/// </summary>
 	[DebuggerStepThrough]
-	internal static MessageBoxButtons ToMessageBoxButtons(this tcwyf buttons)
+	internal static MessageBoxButtons ToMessageBoxButtons(this gtaxc buttons)
 	{
 		return buttons switch
 		{
-			tcwyf.esfbo => MessageBoxButtons.OK, 
-			tcwyf.esfbp => MessageBoxButtons.OKCancel, 
-			tcwyf.esfbq => MessageBoxButtons.AbortRetryIgnore, 
-			tcwyf.esfbr => MessageBoxButtons.YesNoCancel, 
-			tcwyf.esfbs => MessageBoxButtons.YesNo, 
-			tcwyf.esfbt => MessageBoxButtons.RetryCancel, 
+			gtaxc.esfbo => MessageBoxButtons.OK, 
+			gtaxc.esfbp => MessageBoxButtons.OKCancel, 
+			gtaxc.esfbq => MessageBoxButtons.AbortRetryIgnore, 
+			gtaxc.esfbr => MessageBoxButtons.YesNoCancel, 
+			gtaxc.esfbs => MessageBoxButtons.YesNo, 
+			gtaxc.esfbt => MessageBoxButtons.RetryCancel, 
 			_ => MessageBoxButtons.OK, 
 		};
 	}
@@ -1435,15 +1435,15 @@ internal static class ConversionExtensions
 	/// Unknown values fall back to None.
 	/// </summary>
 	[DebuggerStepThrough]
-	internal static MessageBoxIcon ToMessageBoxIcon(this tcwyg icon)
+	internal static MessageBoxIcon ToMessageBoxIcon(this gtaxd icon)
 	{
 		return icon switch
 		{
-			tcwyg.wamzb => MessageBoxIcon.Asterisk, 
-			tcwyg.wamyv => MessageBoxIcon.Hand, 
-			tcwyg.wamyz => MessageBoxIcon.Exclamation, 
-			tcwyg.wamyu => MessageBoxIcon.None, 
-			tcwyg.wamyy => MessageBoxIcon.Question, 
+			gtaxd.wamzb => MessageBoxIcon.Asterisk, 
+			gtaxd.wamyv => MessageBoxIcon.Hand, 
+			gtaxd.wamyz => MessageBoxIcon.Exclamation, 
+			gtaxd.wamyu => MessageBoxIcon.None, 
+			gtaxd.wamyy => MessageBoxIcon.Question, 
 			_ => MessageBoxIcon.None, 
 		};
 	}
@@ -1452,19 +1452,19 @@ internal static class ConversionExtensions
 	/// Unknown results map to the same value as None.
 	/// </summary>
 	[DebuggerStepThrough]
-	internal static tcwyh ToDialogAnswer(this DialogResult result)
+	internal static gtaxe ToDialogAnswer(this DialogResult result)
 	{
 		return result switch
 		{
-			DialogResult.Abort => tcwyh.rfamz, 
-			DialogResult.Cancel => tcwyh.rfamy, 
-			DialogResult.Ignore => tcwyh.rfanb, 
-			DialogResult.No => tcwyh.rfand, 
-			DialogResult.None => tcwyh.rfamw, 
-			DialogResult.OK => tcwyh.rfamx, 
-			DialogResult.Retry => tcwyh.rfana, 
-			DialogResult.Yes => tcwyh.rfanc, 
-			_ => tcwyh.rfamw, 
+			DialogResult.Abort => gtaxe.rfamz, 
+			DialogResult.Cancel => gtaxe.rfamy, 
+			DialogResult.Ignore => gtaxe.rfanb, 
+			DialogResult.No => gtaxe.rfand, 
+			DialogResult.None => gtaxe.rfamw, 
+			DialogResult.OK => gtaxe.rfamx, 
+			DialogResult.Retry => gtaxe.rfana, 
+			DialogResult.Yes => gtaxe.rfanc, 
+			_ => gtaxe.rfamw, 
 		};
 	}
 
@@ -1570,7 +1570,7 @@ internal static class ConversionExtensions
 	/// cast.
 	/// </summary>
 	[DebuggerStepThrough]
-	internal static tcwtx ToRenderImage(this Image image)
+	internal static gtass ToRenderImage(this Image image)
 	{
 		return new tcwow((Bitmap)image);
 	}
@@ -1625,7 +1625,7 @@ internal static class ConversionExtensions
 	}
 
 	[DebuggerStepThrough]
-	internal static Bitmap ToBitmap(this tcwtx image)
+	internal static Bitmap ToBitmap(this gtass image)
 	{
 		return tcwow.ahnxt(image);
 	}

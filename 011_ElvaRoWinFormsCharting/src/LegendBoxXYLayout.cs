@@ -2416,7 +2416,7 @@ internal class LegendBoxXYLayout
 		// next comparison.
 		if (width != legendBox.natnb || height != legendBox.natnc)
 		{
-			legendBox.clpmm();
+			legendBox.xychl();
 			legendBox.natnb = width;
 			legendBox.natnc = height;
 		}

@@ -196,7 +196,7 @@ internal class Tools2D
     /// <param name="triangles">Array with records of triangle definitions.</param>
     /// <param name="point">Point for testing.</param>
     /// <returns>Index as zero based, else -1.</returns>
-    internal static int FindTriangleIndex(tcwzc[] triangles, Vector3 point)
+    internal static int FindTriangleIndex(gtaxz[] triangles, Vector3 point)
     {
         if (triangles == null)
         {
@@ -270,7 +270,7 @@ internal class Tools2D
         Vector3.TransformCoordinate(ref p3, ref trans, out p3);
         Vector3.TransformCoordinate(ref p4, ref trans, out p4);
         // Build triangles.
-        tcwzc[] triangles = new tcwzc[2];
+        gtaxz[] triangles = new gtaxz[2];
         // The box is split along the p2-p3 diagonal into two triangles that share it.
         triangles[0].cabek = p1.X;
         triangles[0].cabel = p1.Y;
@@ -321,7 +321,7 @@ internal class Tools2D
         }
         return ret;
     }
-    internal static PointDouble2D[] ToPointDouble2D(tcwyo[] points)
+    internal static PointDouble2D[] ToPointDouble2D(gtaxl[] points)
     {
         if (points == null)
         {
@@ -335,7 +335,7 @@ internal class Tools2D
         }
         return ret;
     }
-    internal static ElvaRo.RenderingDefinitions.PointDouble2D[] ToRenderingPointDouble2D(tcwyo[] points)
+    internal static ElvaRo.RenderingDefinitions.PointDouble2D[] ToRenderingPointDouble2D(gtaxl[] points)
     {
         if (points == null)
         {

@@ -1,7 +1,7 @@
 using System.ComponentModel;
 
     [EditorBrowsable(EditorBrowsableState.Never)]	
-    internal struct tcwua {
+    internal struct gtasv {
         public long bgcvf;
         public long bgcvg;
         public long bgcvh;
@@ -10,7 +10,7 @@ using System.ComponentModel;
         public long bgcvk;
         public object bgcvl;
 
-        public static tcwua vengq() {
-            tcwua result = new tcwua();  result.bgcvf = 0; result.bgcvg = 0; result.bgcvk = 0; result.bgcvh = 0; result.bgcvi = 0; result.bgcvj = 0; result.bgcvl = null; return result;
+        public static gtasv vengq() {
+            gtasv result = new gtasv();  result.bgcvf = 0; result.bgcvg = 0; result.bgcvk = 0; result.bgcvh = 0; result.bgcvi = 0; result.bgcvj = 0; result.bgcvl = null; return result;
         } 
     }

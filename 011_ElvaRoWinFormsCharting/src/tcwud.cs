@@ -1,12 +1,12 @@
 using System.ComponentModel;
 
     /// <summary> Point2D which has float data type. </summary>
-    internal struct tcwud {
+    internal struct gtasy {
         #region --- public ---
         /// <summary> 2D-point. </summary>
-        public tcwud(float x, float y, int color) { this.ecusn = x; this.ecuso = y; this.ecusp = color; this.ecusq = null; }
+        public gtasy(float x, float y, int color) { this.ecusn = x; this.ecuso = y; this.ecusp = color; this.ecusq = null; }
         /// <summary> 2D-point. </summary>
-        public tcwud(float x, float y, int color, object tag) { this.ecusn = x; this.ecuso = y; this.ecusp = color; this.ecusq = tag; }
+        public gtasy(float x, float y, int color, object tag) { this.ecusn = x; this.ecuso = y; this.ecusp = color; this.ecusq = tag; }
         /// <summary> Formats the value of the current instance using the specified format. </summary>
         public override string ToString() { return ""; }
         #endregion

@@ -54,7 +54,7 @@ internal class LegendBoxLayout
 	/// <summary>
 	/// The fonts are assigned first because the measuring branch below reads TitleFont.
 	/// </summary>
-	public LegendBoxLayout( ElvaRo.WPF.Charting.Views.LegendBoxBase legendBox , ElvaRo.WPF.Charting.LightningChart.dkalr measureText , float scale , int textHeight )
+	public LegendBoxLayout( ElvaRo.WPF.Charting.Views.LegendBoxBase legendBox , global::ElvaRo.WPF.Charting.LightningChart.MeasureTextHandler measureText , float scale , int textHeight )
 	{
 		TitleFont = legendBox.rbljq;
 		ValueFont = legendBox.rbljs;
@@ -87,7 +87,7 @@ internal class LegendBoxLayout
 	/// <summary>
 	/// The cast truncates the measured height, so 15.9 becomes 15.
 	/// </summary>
-	internal static int MeasureTextHeight( global::ElvaRo.RenderingDefinitions.SharedFont font , ElvaRo.WPF.Charting.LightningChart.dkalr measureText )
+	internal static int MeasureTextHeight( global::ElvaRo.RenderingDefinitions.SharedFont font , global::ElvaRo.WPF.Charting.LightningChart.MeasureTextHandler measureText )
 	{
 		return (int)( measureText( tawgm.rbqwg( 17915 ) , font ).Height );
 	}
@@ -120,7 +120,7 @@ internal class LegendBoxXYLayout : LegendBoxLayout
 	/// The base constructor runs first, so RowHeight already covers the text and any checkbox; the
 	/// category title can only make it larger.
 	/// </summary>
-	public LegendBoxXYLayout( ElvaRo.WPF.Charting.Views.ViewXY.LegendBoxXY legendBox , ElvaRo.WPF.Charting.LightningChart.dkalr measureText , float scale , int textHeight ) : base( (ElvaRo.WPF.Charting.Views.LegendBoxBase)legendBox , measureText , scale , textHeight )
+	public LegendBoxXYLayout( ElvaRo.WPF.Charting.Views.ViewXY.LegendBoxXY legendBox , global::ElvaRo.WPF.Charting.LightningChart.MeasureTextHandler measureText , float scale , int textHeight ) : base( (ElvaRo.WPF.Charting.Views.LegendBoxBase)legendBox , measureText , scale , textHeight )
 	{
 		CategoryFont = legendBox.rblru;
 		// With Categorization.None, CategoryTitleHeight stays 0 and RowHeight is left unchanged.
@@ -140,7 +140,7 @@ internal class LegendBox3DLayout : LegendBoxLayout
 	public bool HasWaterfallSeries;
 	public bool HasPolygons;
 	public bool HasSeriesTitles;
-	public LegendBox3DLayout( ElvaRo.WPF.Charting.Views.View3D.LegendBox3D legendBox , ElvaRo.WPF.Charting.LightningChart.dkalr measureText , float scale , int textHeight ) : base( (ElvaRo.WPF.Charting.Views.LegendBoxBase)legendBox , measureText , scale , textHeight )
+	public LegendBox3DLayout( ElvaRo.WPF.Charting.Views.View3D.LegendBox3D legendBox , global::ElvaRo.WPF.Charting.LightningChart.MeasureTextHandler measureText , float scale , int textHeight ) : base( (ElvaRo.WPF.Charting.Views.LegendBoxBase)legendBox , measureText , scale , textHeight )
 	{
 		CategoryFont = legendBox.rblru;
 		if( legendBox.m_enumCategorization != ElvaRo.WPF.Charting.Categorization.None )
@@ -155,7 +155,7 @@ internal class LegendBox3DLayout : LegendBoxLayout
 }
 internal class LegendBoxPie3DLayout : LegendBoxLayout
 {
-	public LegendBoxPie3DLayout( ElvaRo.WPF.Charting.Views.ViewPie3D.LegendBoxPie3D legendBox , ElvaRo.WPF.Charting.LightningChart.dkalr measureText , float scale , int textHeight ) : base( (ElvaRo.WPF.Charting.Views.LegendBoxBase)legendBox , measureText , scale , textHeight )
+	public LegendBoxPie3DLayout( ElvaRo.WPF.Charting.Views.ViewPie3D.LegendBoxPie3D legendBox , global::ElvaRo.WPF.Charting.LightningChart.MeasureTextHandler measureText , float scale , int textHeight ) : base( (ElvaRo.WPF.Charting.Views.LegendBoxBase)legendBox , measureText , scale , textHeight )
 	{
 		// The pie legend uses one row, one column and one group. CategoryFont is never assigned
 		// here, so it stays null.
@@ -175,7 +175,7 @@ internal class LegendBoxPolarLayout : LegendBoxLayout
 	/// </summary>
 	public bool ShowSeriesTitles = true;
 	public bool HasAxes;
-	public LegendBoxPolarLayout( ElvaRo.WPF.Charting.Views.ViewPolar.LegendBoxPolar legendBox , ElvaRo.WPF.Charting.LightningChart.dkalr measureText , float scale , int textHeight ) : base( (ElvaRo.WPF.Charting.Views.LegendBoxBase)legendBox , measureText , scale , textHeight )
+	public LegendBoxPolarLayout( ElvaRo.WPF.Charting.Views.ViewPolar.LegendBoxPolar legendBox , global::ElvaRo.WPF.Charting.LightningChart.MeasureTextHandler measureText , float scale , int textHeight ) : base( (ElvaRo.WPF.Charting.Views.LegendBoxBase)legendBox , measureText , scale , textHeight )
 	{
 		CategoryFont = legendBox.rblru;
 		if( legendBox.m_enumCategorization != ElvaRo.WPF.Charting.Categorization.None )

@@ -10,7 +10,7 @@ internal class TextLabel : IDisposable {
     [NonSerialized]
     public ElvaRo.RenderingDefinitions.PointFloat Position;
     [NonSerialized]
-    public oevve Font;
+    public global::ElvaRo.RenderingDefinitions.SharedFont Font;
     [NonSerialized]
     public ElvaRo.RenderingDefinitions.ColorRD Color;
     [NonSerialized]
@@ -28,7 +28,7 @@ internal class TextLabel : IDisposable {
     /// <summary>
     /// The bounds are passed by ref but only copied. The caller's rectangle is not written back.
     /// </summary>
-    public TextLabel(object owner, object tag, string text, ElvaRo.RenderingDefinitions.PointFloat position, oevve font, ElvaRo.RenderingDefinitions.ColorRD color, oevtj horizontalAlignment, oevtj verticalAlignment, double angle, ref ElvaRo.RenderingDefinitions.RectangleRD bounds) {
+    public TextLabel(object owner, object tag, string text, ElvaRo.RenderingDefinitions.PointFloat position, global::ElvaRo.RenderingDefinitions.SharedFont font, ElvaRo.RenderingDefinitions.ColorRD color, oevtj horizontalAlignment, oevtj verticalAlignment, double angle, ref ElvaRo.RenderingDefinitions.RectangleRD bounds) {
         Owner = owner;
         Tag = tag;
         Text = text;

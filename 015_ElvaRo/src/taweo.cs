@@ -68,7 +68,7 @@ internal class taweo
     {
         public int LegendBoxIndex;
 
-        public ElvaRo.WPF.Charting.LightningChart.dkalr MeasureText;
+        public global::ElvaRo.WPF.Charting.LightningChart.MeasureTextHandler MeasureText;
 
         public global::ElvaRo.RenderingDefinitions.SharedFont CategoryFont;
 
@@ -93,7 +93,7 @@ internal class taweo
     {
     }
 
-    public void rbllo(ElvaRo.WPF.Charting.Views.ViewXY.ViewXY viewXY, ElvaRo.WPF.Charting.LightningChart.dkalr measureText, double width, double height, int padding, float scale)
+    public void rbllo(ElvaRo.WPF.Charting.Views.ViewXY.ViewXY viewXY, global::ElvaRo.WPF.Charting.LightningChart.MeasureTextHandler measureText, double width, double height, int padding, float scale)
     {
         view = viewXY;
         if (view.m_listLegendBoxes == null && view.m_listLegendBoxes.Count < 1)
@@ -289,7 +289,7 @@ internal class taweo
         return 0;
     }
 
-    private bool MeasureLegendBox(int index, ElvaRo.WPF.Charting.LightningChart.dkalr measureText, double width, double height, int padding, float scale)
+    private bool MeasureLegendBox(int index, global::ElvaRo.WPF.Charting.LightningChart.MeasureTextHandler measureText, double width, double height, int padding, float scale)
     {
         chartWidth = (int)width;
         chartHeight = (int)height;
@@ -593,7 +593,7 @@ internal class taweo
         return true;
     }
 
-    private void PositionLegendBox(int index, ElvaRo.WPF.Charting.LightningChart.dkalr measureText, double width, double height, int padding)
+    private void PositionLegendBox(int index, global::ElvaRo.WPF.Charting.LightningChart.MeasureTextHandler measureText, double width, double height, int padding)
     {
         chartWidth = (int)width;
         chartHeight = (int)height;
@@ -744,7 +744,7 @@ internal class taweo
     /// put one item per column. Vertical layouts stack items and category headers in pixel height,
     /// then divide into rows.
     /// </summary>
-    private static void MeasureItems(ElvaRo.WPF.Charting.Views.ViewXY.LegendBoxXY legendBox, ElvaRo.WPF.Charting.Views.ViewXY.ViewXY viewXY, int availableWidth, int availableHeight, System.Collections.Generic.IList<ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY> seriesList, ElvaRo.WPF.Charting.LightningChart.dkalr measureText, int minItemWidth, global::ElvaRo.RenderingDefinitions.SharedFont itemFont, global::ElvaRo.RenderingDefinitions.SharedFont categoryFont, int itemHeight, System.Collections.Generic.List<object> scaleItems, int layerCount, int legendBoxIndex, ref int columnCount, ref int rowCount, ref int columnWidth)
+    private static void MeasureItems(ElvaRo.WPF.Charting.Views.ViewXY.LegendBoxXY legendBox, ElvaRo.WPF.Charting.Views.ViewXY.ViewXY viewXY, int availableWidth, int availableHeight, System.Collections.Generic.IList<ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY> seriesList, global::ElvaRo.WPF.Charting.LightningChart.MeasureTextHandler measureText, int minItemWidth, global::ElvaRo.RenderingDefinitions.SharedFont itemFont, global::ElvaRo.RenderingDefinitions.SharedFont categoryFont, int itemHeight, System.Collections.Generic.List<object> scaleItems, int layerCount, int legendBoxIndex, ref int columnCount, ref int rowCount, ref int columnWidth)
     {
         MeasureState state = default(MeasureState);
         state.LegendBoxIndex = legendBoxIndex;
@@ -1283,7 +1283,7 @@ internal class taweo
     /// span several lines split on '\n'. Line height comes from the first line, so all lines are
     /// taken as equal in height.
     /// </summary>
-    internal static void rbllu(ElvaRo.WPF.Charting.Views.LegendBoxBase legendBox, ElvaRo.WPF.Charting.Views.LegendBoxSurfaces scaleSettings, bool onlyIntensitySeries, ElvaRo.WPF.Charting.LegendBoxLayout layout, int spacing, global::ElvaRo.RenderingDefinitions.SharedFont titleFont, global::ElvaRo.RenderingDefinitions.SharedFont unitsFont, global::ElvaRo.RenderingDefinitions.SharedFont valueFont, int scaleBorder, object scaleItem, ElvaRo.WPF.Charting.ValueRangePalette palette, ElvaRo.WPF.Charting.Titles.BorderedFilledTitle title, string unitsText, ElvaRo.WPF.Charting.LightningChart.dkalr measureText, ref int titleWidth, ref int titleHeight, ref int unitsWidth, ref int unitsHeight, ref int minLabelWidth, ref int labelHeight, ref int firstLabelWidth, ref int lastLabelMaxWidth, ref int firstLabelHeight, ref int lastLabelWidth, ref float maxItemWidth, ref int scaleItemHeight, ref int titleLineCount)
+    internal static void rbllu(ElvaRo.WPF.Charting.Views.LegendBoxBase legendBox, ElvaRo.WPF.Charting.Views.LegendBoxSurfaces scaleSettings, bool onlyIntensitySeries, ElvaRo.WPF.Charting.LegendBoxLayout layout, int spacing, global::ElvaRo.RenderingDefinitions.SharedFont titleFont, global::ElvaRo.RenderingDefinitions.SharedFont unitsFont, global::ElvaRo.RenderingDefinitions.SharedFont valueFont, int scaleBorder, object scaleItem, ElvaRo.WPF.Charting.ValueRangePalette palette, ElvaRo.WPF.Charting.Titles.BorderedFilledTitle title, string unitsText, global::ElvaRo.WPF.Charting.LightningChart.MeasureTextHandler measureText, ref int titleWidth, ref int titleHeight, ref int unitsWidth, ref int unitsHeight, ref int minLabelWidth, ref int labelHeight, ref int firstLabelWidth, ref int lastLabelMaxWidth, ref int firstLabelHeight, ref int lastLabelWidth, ref float maxItemWidth, ref int scaleItemHeight, ref int titleLineCount)
     {
         int size = 0;
         string[] titleLines = title.m_strTitleText.Split('\n');
@@ -1563,7 +1563,7 @@ internal class taweo
     /// Places the title, scale and units of a colour-scale entry relative to the box's inner
     /// top-left corner. The border width is added to all three at the end.
     /// </summary>
-    internal static void rbllv(ElvaRo.WPF.Charting.Views.LegendBoxBase legendBox, ElvaRo.WPF.Charting.Views.LegendBoxSurfaces scaleSettings, int titleWidth, int titleHeight, int unitsWidth, int unitsHeight, int minLabelWidth, int labelHeight, int firstLabelWidth, int lastLabelMaxWidth, int firstLabelHeight, int lastLabelWidth, float maxItemWidth, int scaleItemHeight, bool hasLabels, global::ElvaRo.RenderingDefinitions.SharedFont unitsFont, int scaleBorder, ElvaRo.WPF.Charting.LightningChart.dkalr measureText, ref ElvaRo.WPF.Charting.PointInt titleLocation, ref ElvaRo.WPF.Charting.PointInt scaleLocation, ref ElvaRo.WPF.Charting.PointInt unitsLocation)
+    internal static void rbllv(ElvaRo.WPF.Charting.Views.LegendBoxBase legendBox, ElvaRo.WPF.Charting.Views.LegendBoxSurfaces scaleSettings, int titleWidth, int titleHeight, int unitsWidth, int unitsHeight, int minLabelWidth, int labelHeight, int firstLabelWidth, int lastLabelMaxWidth, int firstLabelHeight, int lastLabelWidth, float maxItemWidth, int scaleItemHeight, bool hasLabels, global::ElvaRo.RenderingDefinitions.SharedFont unitsFont, int scaleBorder, global::ElvaRo.WPF.Charting.LightningChart.MeasureTextHandler measureText, ref ElvaRo.WPF.Charting.PointInt titleLocation, ref ElvaRo.WPF.Charting.PointInt scaleLocation, ref ElvaRo.WPF.Charting.PointInt unitsLocation)
     {
         ElvaRo.WPF.Charting.LegendBoxLayout layout = legendBox.m_layout;
         _ = labelHeight / 2;
@@ -1978,7 +1978,7 @@ internal class taweo
     /// Widens maxItemWidth to fit one colour-scale entry laid out in the current direction. The
     /// scale length is Dim1 across horizontal layouts and Dim2 across vertical ones.
     /// </summary>
-    internal static void rbllx(ElvaRo.WPF.Charting.Views.LegendBoxBase legendBox, ElvaRo.WPF.Charting.Views.LegendBoxSurfaces scaleSettings, bool onlyIntensitySeries, int spacing, ElvaRo.WPF.Charting.LightningChart.dkalr measureText, ref float maxItemWidth, object scaleItem, ElvaRo.WPF.Charting.ValueRangePalette palette, string unitsText, ref ElvaRo.RenderingDefinitions.RectangleRD titleSize)
+    internal static void rbllx(ElvaRo.WPF.Charting.Views.LegendBoxBase legendBox, ElvaRo.WPF.Charting.Views.LegendBoxSurfaces scaleSettings, bool onlyIntensitySeries, int spacing, global::ElvaRo.WPF.Charting.LightningChart.MeasureTextHandler measureText, ref float maxItemWidth, object scaleItem, ElvaRo.WPF.Charting.ValueRangePalette palette, string unitsText, ref ElvaRo.RenderingDefinitions.RectangleRD titleSize)
     {
         int itemWidth = spacing;
         global::ElvaRo.RenderingDefinitions.SharedFont valueFont = legendBox.rbljr;
@@ -2119,7 +2119,7 @@ internal class taweo
     /// whether the palette shows any label. widestLabel is only ever raised, so callers can carry
     /// it across palettes.
     /// </summary>
-    internal static bool rblly(ElvaRo.WPF.Charting.LightningChart.dkalr measureText, object scaleItem, ElvaRo.WPF.Charting.ValueRangePalette palette, global::ElvaRo.RenderingDefinitions.SharedFont font, ref int minLabelWidth, ref int maxLabelWidth, ref int widestLabel)
+    internal static bool rblly(global::ElvaRo.WPF.Charting.LightningChart.MeasureTextHandler measureText, object scaleItem, ElvaRo.WPF.Charting.ValueRangePalette palette, global::ElvaRo.RenderingDefinitions.SharedFont font, ref int minLabelWidth, ref int maxLabelWidth, ref int widestLabel)
     {
         bool hasLabels = rbllz(palette);
         if (hasLabels && ((object)palette) != null && 0 < palette.rblhg.Count)

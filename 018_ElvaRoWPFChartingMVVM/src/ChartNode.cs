@@ -42,13 +42,33 @@ namespace ElvaRo.WPF.ChartingMVVM
             Dispose(true);
         }
 
+        /// <summary>
+        /// Set by Dispose(true): the node was disposed by its owner's code, not by the finalizer
+        /// (after 023_ElvaRoWPFCharting's ChartNode).
+        /// </summary>
+        [NonSerialized]
+        internal bool m_bIsDisposedByOwner;
+
         protected virtual void Dispose(bool disposing)
         {
             m_bIsDisposed = true;
             if (this is IDDContainer)
                 (this as IDDContainer).FreeDrawData();
+            if (disposing)
+            {
+                m_bIsDisposedByOwner = true;
+                muegk(this);
+            }
             m_owner = null;
             m_chart = null;
+        }
+
+        /// <summary>
+        /// Removes the disposed node from its owner's list; the nodes that an owner keeps in a list
+        /// override it. It runs from Dispose(true) while the owner and chart links still stand.
+        /// </summary>
+        internal virtual void muegk(ChartNode node)
+        {
         }
 
         internal bool IsDisposed
@@ -70,13 +90,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 
         void IChartNodeInt.OnChartObjectPropertyChanged(object sender, object e, uint eventNumber, string ownerMessageInfo)
         {
-            OnChartObjectPropertyChanged(sender, e, eventNumber, ownerMessageInfo);
+            angla(sender, e, eventNumber, ownerMessageInfo);
         }
 
         /// <summary>
         /// Passes a change up to the owner; a node without an owner ends the relay.
         /// </summary>
-        internal virtual void OnChartObjectPropertyChanged(object sender, object e, uint eventNumber, string ownerMessageInfo)
+        internal virtual void angla(object sender, object e, uint eventNumber, string ownerMessageInfo)
         {
             if (m_bIsDisposed)
                 throw new ObjectDisposedException(ToString(), "Trying to change property on disposed item.");

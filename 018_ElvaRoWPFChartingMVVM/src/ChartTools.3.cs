@@ -4,7 +4,6 @@ using System.IO;
 using System.Windows.Media.Imaging;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
-using ElvaRo.Utility;
 using ElvaRo.WPF.ChartingMVVM.Axes;
 using Color = System.Windows.Media.Color;
 

@@ -39,7 +39,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// deserialization completes.
         /// </summary>
         [NonSerialized()]
-        internal taskh m_fontSource;
+        internal global::ElvaRo.RenderingDefinitions.SharedFont m_fontSource;
         internal WpfFont m_fontRef;
         internal string m_strLabelsNumberFormat = "0.0";
         [NonSerialized()]

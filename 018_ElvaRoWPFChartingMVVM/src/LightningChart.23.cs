@@ -17,7 +17,6 @@ using System.Xml.Serialization;
 
 using ElvaRo.WPF.ChartingMVVM.EventMarkers;
 using ElvaRo.WPF.ChartingMVVM.Annotations;
-using System.Reflection.Metadata;
 using ElvaRo.WPF.ChartingMVVM.Axes;
 
 using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;

@@ -241,7 +241,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 				// A redraw is requested only when the resolved series instance actually changed.
 				if (m_oTriggerLineSeries != oldSeries)
-					ChartRequestChange(this, this, 0, "");
+					angla(this, this, 0, "");
 			}
 			// The index is stored even when no view exists, so it can be resolved later.
 			this.m_iTriggerLineSeriesIndex = newValue;
@@ -259,7 +259,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			{
 				// The supplied grid is adopted as a child so that its changes reach
 				// ChartRequestChange.
-				m_staticXGridMajorOptions.RegisterParent(this);
+				m_staticXGridMajorOptions.anglb(this);
 			}
 			else
 			{
@@ -276,7 +276,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			m_staticXGridMinorOptions = options;
 			if (m_staticXGridMinorOptions != null)
 			{
-				m_staticXGridMinorOptions.RegisterParent(this);
+				m_staticXGridMinorOptions.anglb(this);
 			}
 			else
 			{
@@ -377,8 +377,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 		}
 		#endregion
 
-		#region ChartRequestChange(object sender, object senderParent, uint eventID, string doWhat)
-		internal override void ChartRequestChange(object sender, object senderParent, uint eventID, string doWhat)
+		#region angla(object sender, object senderParent, uint eventID, string doWhat)
+		internal override void angla(object sender, object senderParent, uint eventID, string doWhat)
 		{
 			// A change to the major grid discards both cached bitmaps. A change to the minor grid
 			// drops only the minor bitmap reference.
@@ -398,14 +398,14 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
 			// Every change is passed up to the axis so that the chart redraws.
 			if (m_oAxisX != null)
-				m_oAxisX.ChartRequestChange(this, senderParent, eventID, doWhat);
+				m_oAxisX.angla(this, senderParent, eventID, doWhat);
 		}
 		#endregion
 		
-		#region RegisterParent(IChartNodeInt newParent)
-		internal override bool RegisterParent(IChartNodeInt newParent)
+		#region anglb(IChartNodeInt newParent)
+		internal override bool anglb(IChartNodeInt newParent)
 		{
-			bool fill = base.RegisterParent(newParent);
+			bool fill = base.anglb(newParent);
 			// The first parent other than this node is taken as the owning axis. A parent that is
 			// not an AxisX makes the cast throw.
 			if (newParent != this && m_oAxisX == null)
@@ -415,9 +415,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
 			// register child grid nodes
 			if (this.m_staticXGridMajorOptions != null)
-				fill |= this.m_staticXGridMajorOptions.RegisterParent(this);
+				fill |= this.m_staticXGridMajorOptions.anglb(this);
 			if (this.m_staticXGridMinorOptions != null)
-				fill |= this.m_staticXGridMinorOptions.RegisterParent(this);
+				fill |= this.m_staticXGridMinorOptions.anglb(this);
 			return fill;
 		}
 		#endregion
@@ -568,7 +568,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             triggering.m_bTriggeringActive = newValue;
             // Switching triggering on only requests a redraw. The seek itself happens when the
             // axis is refreshed.
-            triggering.ChartRequestChange(triggering, triggering, 0, null);
+            triggering.angla(triggering, triggering, 0, null);
         }
 		#endregion
 		#endregion
@@ -606,7 +606,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 return;
 
             triggering.m_enumEdge = newValue;
-            triggering.ChartRequestChange(triggering, triggering, 0, null);
+            triggering.angla(triggering, triggering, 0, null);
         }
 		#endregion
 		#endregion
@@ -649,7 +649,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // The view is re-aligned before the redraw request, so the redraw uses the new axis
             // range.
             triggering.AdjustTriggering();
-            triggering.ChartRequestChange(triggering, triggering, 0, null);
+            triggering.angla(triggering, triggering, 0, null);
         }
 
         /// <summary>
@@ -704,7 +704,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // A new level can move the crossing point, so the view is searched again before the
             // redraw.
             triggering.AdjustTriggering();
-            triggering.ChartRequestChange(triggering, triggering, 0, null);
+            triggering.angla(triggering, triggering, 0, null);
         }
 		#endregion
 		#endregion
@@ -743,7 +743,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 return;
 
             triggering.SetStaticMajorXGridOptions(newValue);
-            triggering.ChartRequestChange(triggering, triggering, 0, null);
+            triggering.angla(triggering, triggering, 0, null);
         }
 		#endregion
 		#endregion
@@ -780,7 +780,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 return;
 
             triggering.SetStaticMinorXGridOptions((StaticXGrid)dpea.NewValue);
-            triggering.ChartRequestChange(triggering, triggering, 0, null);
+            triggering.angla(triggering, triggering, 0, null);
         }
 		#endregion
 		#endregion

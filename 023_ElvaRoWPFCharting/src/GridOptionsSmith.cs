@@ -102,12 +102,12 @@ namespace ElvaRo.WPF.Charting
         /// <param name="prop"></param>
         /// <param name="flags"></param>
         /// <param name="propertyName"></param>
-        internal override void NotifyPropertyChange(object sender, object prop, uint flags, string propertyName)
+        internal override void OnPropertyChanged(object sender, object prop, uint flags, string propertyName)
         {
             // Any change routed through here, including from an extra line, forces the gridlines
             // to be regenerated; the sender is replaced by this object when passed on.
             m_bIsGridlineSettingsDirty = true;
-            base.NotifyPropertyChange(this, prop, flags, propertyName);
+            base.OnPropertyChanged(this, prop, flags, propertyName);
         }
 
         /// <summary>

@@ -23,7 +23,7 @@ using ElvaRo.WPF.Charting.Views.ViewXY;
 using ElvaRo.WPF.Charting.Axes;
 using System.Windows.Input.StylusPlugIns;
 using System.Windows.Media.Effects;
-using ElvaRo.WPF.Charting.Views.View2D;
+using static ElvaRo.WPF.Charting.Views.View2D;
 using ElvaRo.WPF.Charting.Titles;
 using ElvaRo.WPF.Charting.EventMarkers;
 using ElvaRo.WPF.Charting.Views.ViewPolar;

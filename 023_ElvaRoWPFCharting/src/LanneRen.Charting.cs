@@ -482,8 +482,8 @@ namespace ElvaRo.WPF.Charting {
       /// </summary>
       private void rjqcx(
             ref string title,
-            global::xtovt font,
-            LanneRen.cgyyb measureText,
+            global::ElvaRo.RenderingDefinitions.SharedFont font,
+            global::ElvaRo.WPF.Charting.LightningChart.MeasureTextHandler measureText,
             ref ElvaRo.RenderingDefinitions.RectangleRD bounds,
             int margin) {
          if (title is null)

@@ -20,7 +20,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
         [NonSerialized]
         internal AxisY3D natwb;
         [NonSerialized]
-        internal AxisZ3D nvjqn;
+        internal AxisZ3D natwc;
         [NonSerialized]
         private SharpDX.Vector3 m_dragDirection;
         [NonSerialized]
@@ -131,11 +131,11 @@ namespace ElvaRo.WinForms.Charting.Annotations
             }
             if (m_zAxisBinding == Axis3DBinding.Primary)
             {
-                nvjqn = view3D.m_ZAxisPrimary3D;
+                natwc = view3D.m_ZAxisPrimary3D;
             }
             else
             {
-                nvjqn = view3D.m_ZAxisSecondary3D;
+                natwc = view3D.m_ZAxisSecondary3D;
             }
         }
 
@@ -165,7 +165,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
 
                 var targetX = natwa.udaui(m_pnTargetAxisValues.m_dX, view3D.m_dimensions.m_dWidth);
                 var targetY = natwb.udaui(m_pnTargetAxisValues.m_dY, view3D.m_dimensions.m_dHeight);
-                var targetZ = nvjqn.udaui(m_pnTargetAxisValues.m_dZ, view3D.m_dimensions.m_dDepth);
+                var targetZ = natwc.udaui(m_pnTargetAxisValues.m_dZ, view3D.m_dimensions.m_dDepth);
                 var targetPoint = new SharpDX.Vector3(targetX, targetY, targetZ);
                 view3D.ysdal();
                 var ray = view3D.kisow(new SharpDX.Vector2(x, y));
@@ -189,7 +189,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                     // through each bound axis and its view dimension.
                     m_pnTargetAxisValues.m_dX = natwa.udaug(intersection.X, view3D.m_dimensions.m_dWidth);
                     m_pnTargetAxisValues.m_dY = natwb.udaug(intersection.Y, view3D.m_dimensions.m_dHeight);
-                    m_pnTargetAxisValues.m_dZ = nvjqn.udaug(intersection.Z, view3D.m_dimensions.m_dDepth);
+                    m_pnTargetAxisValues.m_dZ = natwc.udaug(intersection.Z, view3D.m_dimensions.m_dDepth);
                 }
             }
             else
@@ -208,9 +208,9 @@ namespace ElvaRo.WinForms.Charting.Annotations
             // starts.
             if (m_locationCoordSystem == CoordinateSystem.AxisValues)
             {
-                nvkwo.m_dX = m_locationAxisValues.m_dX;
-                nvkwo.m_dY = m_locationAxisValues.m_dY;
-                nvkwo.m_dZ = m_locationAxisValues.m_dZ;
+                naveg.m_dX = m_locationAxisValues.m_dX;
+                naveg.m_dY = m_locationAxisValues.m_dY;
+                naveg.m_dZ = m_locationAxisValues.m_dZ;
             }
         }
 
@@ -243,7 +243,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
 
             var targetX = natwa.udaui(m_pnTargetAxisValues.m_dX, view3D.m_dimensions.m_dWidth);
             var targetY = natwb.udaui(m_pnTargetAxisValues.m_dY, view3D.m_dimensions.m_dHeight);
-            var targetZ = nvjqn.udaui(m_pnTargetAxisValues.m_dZ, view3D.m_dimensions.m_dDepth);
+            var targetZ = natwc.udaui(m_pnTargetAxisValues.m_dZ, view3D.m_dimensions.m_dDepth);
 
             // The direction is recomputed from the mouse position on every wheel step, so the
             // direction and length left by a previous drag have no effect here.
@@ -257,7 +257,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
 
             m_pnTargetAxisValues.m_dX = natwa.udaug((targetX + stepX), view3D.m_dimensions.m_dWidth);
             m_pnTargetAxisValues.m_dY = natwb.udaug((targetY + stepY), view3D.m_dimensions.m_dHeight);
-            m_pnTargetAxisValues.m_dZ = nvjqn.udaug((targetZ + stepZ), view3D.m_dimensions.m_dDepth);
+            m_pnTargetAxisValues.m_dZ = natwc.udaug((targetZ + stepZ), view3D.m_dimensions.m_dDepth);
 
             // Raises a change notification after the target has moved.
             ysris(this, this, 0, "");
@@ -285,13 +285,13 @@ namespace ElvaRo.WinForms.Charting.Annotations
 
             var targetX = natwa.udaui(m_pnTargetAxisValues.m_dX, view3D.m_dimensions.m_dWidth);
             var targetY = natwb.udaui(m_pnTargetAxisValues.m_dY, view3D.m_dimensions.m_dHeight);
-            var targetZ = nvjqn.udaui(m_pnTargetAxisValues.m_dZ, view3D.m_dimensions.m_dDepth);
+            var targetZ = natwc.udaui(m_pnTargetAxisValues.m_dZ, view3D.m_dimensions.m_dDepth);
             var minX = natwa.udaui(natwa.m_dMinimum, view3D.m_dimensions.m_dWidth);
             var maxX = natwa.udaui(natwa.m_dMaximum, view3D.m_dimensions.m_dWidth);
             var minY = natwb.udaui(natwb.m_dMinimum, view3D.m_dimensions.m_dHeight);
             var maxY = natwb.udaui(natwb.m_dMaximum, view3D.m_dimensions.m_dHeight);
-            var minZ = nvjqn.udaui(nvjqn.m_dMinimum, view3D.m_dimensions.m_dDepth);
-            var maxZ = nvjqn.udaui(nvjqn.m_dMaximum, view3D.m_dimensions.m_dDepth);
+            var minZ = natwc.udaui(natwc.m_dMinimum, view3D.m_dimensions.m_dDepth);
+            var maxZ = natwc.udaui(natwc.m_dMaximum, view3D.m_dimensions.m_dDepth);
 
             SharpDX.Vector3[] crosshairPoints = new SharpDX.Vector3[6]
             {
@@ -310,14 +310,14 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 global::tcwpc.fdmrr(ref navef);
             }
 
-            navef = view3D.nvjeq.m_rd.mcrmi(crosshairPoints, true, (float)m_lineStyleTargetCrosshair.m_dWidth, tcwtg.oxkbg, (LinePattern)m_lineStyleTargetCrosshair.m_enumPattern, m_lineStyleTargetCrosshair.m_iPatternScale, (tcwtf)m_lineStyleTargetCrosshair.m_enumAntiAliasing, m_lineStyleTargetCrosshair.natja, m_lineStyleTargetCrosshair.natjn);
+            navef = view3D.nvjeq.m_rd.xwzgk(crosshairPoints, true, (float)m_lineStyleTargetCrosshair.m_dWidth, gtasb.oxkbg, (LinePattern)m_lineStyleTargetCrosshair.m_enumPattern, m_lineStyleTargetCrosshair.m_iPatternScale, (tcwtf)m_lineStyleTargetCrosshair.m_enumAntiAliasing, m_lineStyleTargetCrosshair.natja, m_lineStyleTargetCrosshair.natjn);
         }
 
         /// <summary>
         /// In axis-value mode with no owner this returns (0, 0). Otherwise a screen-coordinate
         /// target is returned as stored, cast to float.
         /// </summary>
-        internal override PointFloat xqmdb(double vooav, double vooaw, int vooax = 0)
+        internal override PointFloat ywnjv(double vooav, double vooaw, int vooax = 0)
         {
             if (m_targetCoordSystem == AnnotationTargetCoordinates.AxisValues)
             {
@@ -328,7 +328,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 View3D view3D = nvjep as View3D;
                 var targetX = natwa.udaui(m_pnTargetAxisValues.m_dX, view3D.m_dimensions.m_dWidth);
                 var targetY = natwb.udaui(m_pnTargetAxisValues.m_dY, view3D.m_dimensions.m_dHeight);
-                var targetZ = nvjqn.udaui(m_pnTargetAxisValues.m_dZ, view3D.m_dimensions.m_dDepth);
+                var targetZ = natwc.udaui(m_pnTargetAxisValues.m_dZ, view3D.m_dimensions.m_dDepth);
                 SharpDX.Vector2 screenPoint = view3D.ysdat(new SharpDX.Vector3(targetX, targetY, targetZ), false);
                 return (new PointFloat(screenPoint.X, screenPoint.Y));
             }
@@ -359,7 +359,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                     View3DBase view3DBase = nvjep as View3DBase;
                     var x = natwa.udaui(m_locationAxisValues.X, view3DBase.m_dimensions.m_dWidth);
                     var y = natwb.udaui(m_locationAxisValues.Y, view3DBase.m_dimensions.m_dHeight);
-                    var z = nvjqn.udaui(m_locationAxisValues.Z, view3DBase.m_dimensions.m_dDepth);
+                    var z = natwc.udaui(m_locationAxisValues.Z, view3DBase.m_dimensions.m_dDepth);
                     SharpDX.Vector2 screenPoint = view3DBase.ysdat(new SharpDX.Vector3(x, y, z), false);
                     m_pnLocationScreenCoords.m_dX = screenPoint.X;
                     m_pnLocationScreenCoords.m_dY = screenPoint.Y;
@@ -373,7 +373,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             }
             else if (m_locationCoordSystem == CoordinateSystem.RelativeCoordinatesToTarget)
             {
-                result = xqmdb(-1, -1);
+                result = ywnjv(-1, -1);
                 result.X += (float)m_pnLocationRelativeOffset.X;
                 result.Y += (float)m_pnLocationRelativeOffset.Y;
             }
@@ -549,11 +549,11 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 {
                     if (m_zAxisBinding == Axis3DBinding.Primary)
                     {
-                        nvjqn = view3D.m_ZAxisPrimary3D;
+                        natwc = view3D.m_ZAxisPrimary3D;
                     }
                     else
                     {
-                        nvjqn = view3D.m_ZAxisSecondary3D;
+                        natwc = view3D.m_ZAxisSecondary3D;
                     }
                 }
 

@@ -281,7 +281,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			m_units.natja = tcwxo.cwndp(m_units.m_colorUI);
 			m_title.natja = tcwxo.cwndp(m_title.m_colorUI);
 			m_gridVisibilityOrder = s_gridVisibilityOrderDefault;
-			m_labelsFont=tcwxo.hqdsr(m_labelsFontRef);
+			m_labelsFont=tcwxo.cwndj(m_labelsFontRef);
 		}
 		/// <summary>
 		/// Disposes this axis.
@@ -1215,7 +1215,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 					m_labelsFontRef.Dispose();
 				}
 				m_labelsFontRef = value;
-                m_labelsFont = tcwxo.hqdsr(m_labelsFontRef);
+                m_labelsFont = tcwxo.cwndj(m_labelsFontRef);
 				// If the new font cannot be converted, for example when it is null, the derived
 				// class recreates its default labels font.
 				if (m_labelsFont == null)

@@ -1077,7 +1077,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                     pixelsPerValue = m_measureInfo.vumtb.wpasf;
                     interval = scaleBreakAxisValueLcal.oqoit.Width;
 
-                    return (float)ValueToCoordConversion(scaleBreakAxisValueLcal.oqoio, scaleBreakAxisValueLcal.esqol, scaleBreakAxisValueLcal.esqom, xValue, pixelsPerValue, interval, scaleBreakAxisValueLcal.oqoit.Left, scaleBreakAxisValueLcal.oqoit.Right);
+                    return (float)ValueToCoordConversion(scaleBreakAxisValueLcal.oqoio, scaleBreakAxisValueLcal.oqoiq, scaleBreakAxisValueLcal.oqoir, xValue, pixelsPerValue, interval, scaleBreakAxisValueLcal.oqoit.Left, scaleBreakAxisValueLcal.oqoit.Right);
                 }
                 foreach (Lcal lcal in m_measureInfo.vumsz)
                 {
@@ -1085,7 +1085,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                     {
                         pixelsPerValue = m_measureInfo.vumtb.wpasf;
                         interval = lcal.oqoit.Width;
-                        return (float)ValueToCoordConversion(lcal.oqoio, lcal.esqol, lcal.esqom, xValue, pixelsPerValue, interval, lcal.oqoit.Left, lcal.oqoit.Right);
+                        return (float)ValueToCoordConversion(lcal.oqoio, lcal.oqoiq, lcal.oqoir, xValue, pixelsPerValue, interval, lcal.oqoit.Left, lcal.oqoit.Right);
                     }
                 }
 
@@ -1151,7 +1151,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                 {
                     pixelsPerValue = m_measureInfo.vumtb.wpasf;
                     interval = scaleBreakAxisValueLcal.oqoit.Width;
-                    return (float)ValueToCoordConversion(scaleBreakAxisValueLcal.oqoio, scaleBreakAxisValueLcal.esqol, scaleBreakAxisValueLcal.esqom, xValue, pixelsPerValue, interval, scaleBreakAxisValueLcal.oqoit.Left, scaleBreakAxisValueLcal.oqoit.Right);
+                    return (float)ValueToCoordConversion(scaleBreakAxisValueLcal.oqoio, scaleBreakAxisValueLcal.oqoiq, scaleBreakAxisValueLcal.oqoir, xValue, pixelsPerValue, interval, scaleBreakAxisValueLcal.oqoit.Left, scaleBreakAxisValueLcal.oqoit.Right);
                 }
                 double range = m_dMaximum - m_dMinimum;
                 // A zero range gives a zero scale, so every value maps to the left edge instead of
@@ -1281,7 +1281,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                             if (lcal2.oqoio <= value && value <= lcal2.oqoip)
                             {
                                 double interval = lcal2.oqoit.Width;
-                                coords[i] = (float)ValueToCoordConversion(lcal2.oqoio, lcal2.esqol, lcal2.esqom, value, pixelsPerValue, interval, lcal2.oqoit.Left, lcal2.oqoit.Right);
+                                coords[i] = (float)ValueToCoordConversion(lcal2.oqoio, lcal2.oqoiq, lcal2.oqoir, value, pixelsPerValue, interval, lcal2.oqoit.Left, lcal2.oqoit.Right);
                                 if (!UseDIP)
                                 {
                                     break;
@@ -1337,7 +1337,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                             if (lcal2.oqoio <= value && value <= lcal2.oqoip)
                             {
                                 double interval = lcal2.oqoit.Width;
-                                coords[k] = (float)ValueToCoordConversion(lcal2.oqoio, lcal2.esqol, lcal2.esqom, value, pixelsPerValue, interval, lcal2.oqoit.Left, lcal2.oqoit.Right);
+                                coords[k] = (float)ValueToCoordConversion(lcal2.oqoio, lcal2.oqoiq, lcal2.oqoir, value, pixelsPerValue, interval, lcal2.oqoit.Left, lcal2.oqoit.Right);
                                 if (!UseDIP)
                                 {
                                     break;
@@ -2458,7 +2458,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             double[] result = null;
             // The label font height is refreshed first because the automatic spacing is based on
             // it.
-            nvkqz = CalculateLabelFontHeightPlusMargins(nvjeq.oaphk);
+            nvkqz = CalculateLabelFontHeightPlusMargins(nvjeq.lmtik);
             TextMeasureInfo.MeasGroupFormatInfo measGroupFormatInfo = null;
             if (groupIndex == 0)
             {
@@ -2926,8 +2926,8 @@ namespace ElvaRo.WinForms.Charting.Axes
                 area.oqoio = m_dMinimum;
                 area.oqoip = m_dMaximum;
                 area.oqoit = new RectangleRD(marginLeft, marginTop, width - marginLeft - marginRight, height - marginTop - marginBottom);
-                area.esqol = nnmeo(area.oqoio);
-                area.esqom = nnmeo(area.oqoip);
+                area.oqoiq = nnmeo(area.oqoio);
+                area.oqoir = nnmeo(area.oqoip);
                 m_measureInfo.vumsz.Add(area);
                 m_listAreaRects.Add(area.oqoit);
                 m_measureInfo.vumtb.wpasc = m_strLabelsNumberFormat;
@@ -2943,8 +2943,8 @@ namespace ElvaRo.WinForms.Charting.Axes
                     splitArea.oqoio = m_dMinimum + range;
                     splitArea.oqoip = m_dMaximum + range;
                     splitArea.oqoit = area.oqoit;
-                    splitArea.esqol = nnmeo(splitArea.oqoio);
-                    splitArea.esqom = nnmeo(splitArea.oqoip);
+                    splitArea.oqoiq = nnmeo(splitArea.oqoio);
+                    splitArea.oqoir = nnmeo(splitArea.oqoip);
                     splitArea.esqop = true;
                     m_measureInfo.vumta.Add(splitArea);
                     m_listAreaRects.Add(area.oqoit);
@@ -3075,8 +3075,8 @@ namespace ElvaRo.WinForms.Charting.Axes
                 Lcal singleArea = new Lcal();
                 singleArea.oqoio = m_dMinimum;
                 singleArea.oqoip = m_dMaximum;
-                singleArea.esqol = nnmeo(singleArea.oqoio);
-                singleArea.esqom = nnmeo(singleArea.oqoip);
+                singleArea.oqoiq = nnmeo(singleArea.oqoio);
+                singleArea.oqoir = nnmeo(singleArea.oqoip);
                 // Fallback when no breaks apply: one area, offset by one pixel inside the margins.
                 singleArea.oqoit = new RectangleRD(marginLeft + 1, marginTop + 1, width - marginRight - marginLeft, height - marginTop - marginBottom);
                 m_listAreaRects.Add(singleArea.oqoit);
@@ -3255,8 +3255,8 @@ namespace ElvaRo.WinForms.Charting.Axes
                 Lcal item = new Lcal();
                 item.oqoio = axisMinX;
                 item.oqoip = axisMaxX;
-                item.esqol = nnmeo(item.oqoio);
-                item.esqom = nnmeo(item.oqoip);
+                item.oqoiq = nnmeo(item.oqoio);
+                item.oqoir = nnmeo(item.oqoip);
                 item.esqop = true;
                 list.Add(item);
                 return list;
@@ -3273,8 +3273,8 @@ namespace ElvaRo.WinForms.Charting.Axes
                     item2.oqois = scaleBreak.nvkwh;
                     item2.oqoio = value;
                     item2.oqoip = dBegin;
-                    item2.esqol = nnmeo(item2.oqoio);
-                    item2.esqom = nnmeo(item2.oqoip);
+                    item2.oqoiq = nnmeo(item2.oqoio);
+                    item2.oqoir = nnmeo(item2.oqoip);
                     lineOfSight = lineOfSight + (dBegin - value);
                     if (scaleBreak.m_dEnd < axisMaxX)
                     {
@@ -3301,18 +3301,18 @@ namespace ElvaRo.WinForms.Charting.Axes
                     item2 = new Lcal();
                     item2.oqois = scaleBreak.nvkwh;
                     item2.oqoio = value;
-                    item2.esqol = nnmeo(item2.oqoio);
+                    item2.oqoiq = nnmeo(item2.oqoio);
                     if (dEnd <= axisMaxX)
                     {
                         item2.oqoip = dBegin;
-                        item2.esqom = nnmeo(item2.oqoip);
+                        item2.oqoir = nnmeo(item2.oqoip);
                         lineOfSight = lineOfSight + (dBegin - value);
                         divisionGap = divisionGap + m_listScaleBreaks[scaleBreak.nvkwh].m_dGap;
                     }
                     else
                     {
                         item2.oqoip = dBegin;
-                        item2.esqom = nnmeo(item2.oqoip);
+                        item2.oqoir = nnmeo(item2.oqoip);
                         lineOfSight = lineOfSight + (dBegin - value);
                         divisionGap = divisionGap + (axisMaxX - dBegin) / (dEnd - dBegin) * scaleBreak.m_dGap;
                         list.Add(item2);
@@ -3327,8 +3327,8 @@ namespace ElvaRo.WinForms.Charting.Axes
                     item2 = new Lcal();
                     item2.oqoio = value;
                     item2.oqoip = axisMaxX;
-                    item2.esqol = nnmeo(item2.oqoio);
-                    item2.esqom = nnmeo(item2.oqoip);
+                    item2.oqoiq = nnmeo(item2.oqoio);
+                    item2.oqoir = nnmeo(item2.oqoip);
                     lineOfSight = lineOfSight + (axisMaxX - value);
                     list.Add(item2);
                 }
@@ -3339,8 +3339,8 @@ namespace ElvaRo.WinForms.Charting.Axes
                 Lcal item3 = new Lcal();
                 item3.oqoio = axisMinX;
                 item3.oqoip = axisMaxX;
-                item3.esqol = nnmeo(item3.oqoio);
-                item3.esqom = nnmeo(item3.oqoip);
+                item3.oqoiq = nnmeo(item3.oqoio);
+                item3.oqoir = nnmeo(item3.oqoip);
                 list.Add(item3);
             }
             if (list != null && 0 < list.Count)

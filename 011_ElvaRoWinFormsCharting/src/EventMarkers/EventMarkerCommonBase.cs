@@ -230,7 +230,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
             m_label = eventMarker;
             if (m_label != null)
             {
-                m_label.ChainChildren(this);
+                m_label.ChangeParentChartNode(this);
             }
             else { CreateLabel(); }
         }
@@ -245,7 +245,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
             m_symbol = symbol;
             if (m_symbol != null)
             {
-                m_symbol.ChainChildren(this);
+                m_symbol.ChangeParentChartNode(this);
             }
             else { CreateSymbol(); }
         }
@@ -260,7 +260,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
             m_offset = offset;
             if (m_offset != null)
             {
-                m_offset.ChainChildren(this);
+                m_offset.ChangeParentChartNode(this);
             }
             else { CreateOffset(); }
         }
@@ -369,15 +369,15 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
         #region --ChildrenToChain
         internal override bool ChangeParentChartNode(IChartNodeInt parent)
         {
-            bool result = base.ChainChildren(parent);
+            bool result = base.ChangeParentChartNode(parent);
             if (m_label != null)
-                result |= m_label.ChainChildren(this);
+                result |= m_label.ChangeParentChartNode(this);
             if (m_symbol != null)
-                result |= m_symbol.ChainChildren(this);
+                result |= m_symbol.ChangeParentChartNode(this);
             else
                 CreateSymbol();
             if (m_offset != null)
-                result |= m_offset.ChainChildren(this);
+                result |= m_offset.ChangeParentChartNode(this);
             return result;
         }
         #endregion
@@ -500,7 +500,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
             m_bitmapFill = f;
             if (m_bitmapFill != null)
             {
-                m_bitmapFill.ChainChildren(this);
+                m_bitmapFill.ChangeParentChartNode(this);
             }
             else { CreateBitmapFill(); }
         }
@@ -518,8 +518,8 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
 
         internal override bool ChangeParentChartNode(IChartNodeInt parent)
         {
-            bool result = base.ChainChildren(parent);
-            if (m_bitmapFill != null) { result |= m_bitmapFill.ChainChildren(this); }
+            bool result = base.ChangeParentChartNode(parent);
+            if (m_bitmapFill != null) { result |= m_bitmapFill.ChangeParentChartNode(this); }
             return result;
         }
         /// <summary>

@@ -84,9 +84,9 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
 
         #region --Methods
 
-        internal override bool ChainChildren(IChartNodeInt parent)
+        internal override bool ChangeParentChartNode(IChartNodeInt parent)
         {
-            bool result = base.ChainChildren(parent);
+            bool result = base.ChangeParentChartNode(parent);
 
             if (tcwxo.ErrorOccuredCheckSkipMany(nvjeq, false))
             {

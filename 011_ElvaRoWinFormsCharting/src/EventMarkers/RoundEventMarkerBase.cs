@@ -38,7 +38,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
             {
                 // Created lazily once, then refreshed from the symbol on every read.
                 if (m_uniformData == null) { m_uniformData = new tcxae(); }
-                tcwxo.hqdsb(m_symbol, ref m_uniformData);
+                tcwxo.cwnct(m_symbol, ref m_uniformData);
                 return m_uniformData;
             }
         }
@@ -87,7 +87,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
 
         internal override bool ChangeParentChartNode(IChartNodeInt parent)
         {
-            return base.ChainChildren(parent);
+            return base.ChangeParentChartNode(parent);
         }
 
         private void ValSetSnapAmpToBeUsed(MarkerSnapToType markerSnapMode)

@@ -35,17 +35,17 @@ namespace ElvaRo.WinForms.Charting.Maps
 		{
 			this.natwb = axisY;
 			this.natwa = axisX;
-			this.nvjkt = this.nvjep as ViewXY;
-			if (this.nvjkt != null
-				&& this.nvjkt.m_zoomPanOptions != null
+			this.natpu = this.nvjep as ViewXY;
+			if (this.natpu != null
+				&& this.natpu.m_zoomPanOptions != null
 				&& this.m_mapType != MapType.Off
 				&& this.natwb != null
 				&& this.natwa != null)
 			{
 				// With the view's aspect ratio locked, mouse scaling of the axes is turned off, so
 				// the user cannot distort the map.
-				this.natwa.m_bAllowMouseScaling = (this.nvjkt.m_zoomPanOptions.m_aspectRatio.m_aspectRatio == ViewAspectRatio.Off);
-				this.natwb.m_bAllowMouseScaling = (this.nvjkt.m_zoomPanOptions.m_aspectRatio.m_aspectRatio == ViewAspectRatio.Off);
+				this.natwa.m_bAllowMouseScaling = (this.natpu.m_zoomPanOptions.m_aspectRatio.m_aspectRatio == ViewAspectRatio.Off);
+				this.natwb.m_bAllowMouseScaling = (this.natpu.m_zoomPanOptions.m_aspectRatio.m_aspectRatio == ViewAspectRatio.Off);
 			}
 			// Initialize runs after the axes are stored. The axes are set again later through
 			// ysrit.
@@ -53,7 +53,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 		}
 		private void Initialize()
 		{
-			this.nvkiu = new MapHeader();
+			this.naupn = new MapHeader();
 			this.m_listBackground = new List<MapBackground>();
 			this.CreateDefaultCityOptions();
 			this.CreateDefaultLandOptions();
@@ -67,7 +67,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 			this.m_strPath = str + @"\LightningChart\" + Maps.Version + @"\" + ConfigurationMethods.Suffix + @"Map Files\";
 			// Headers are read only for a map type other than Off. In a new instance the type is
 			// still Off, so this gives null.
-			this.nvkiw = this.ReadMapHeaders();
+			this.naupp = this.ReadMapHeaders();
 			this.nvkjk = new List<TileLayer>();
 		}
 
@@ -227,27 +227,27 @@ namespace ElvaRo.WinForms.Charting.Maps
 			this.m_mapType = mapType;
 
 			// Bounds reset to the full longitude and latitude range before the new file is read.
-			this.nvkjf = +90;
-			this.nvkje = -90;
-			this.nvkjc = -180;
-			this.nvkjd = +180;
+			this.naupy = +90;
+			this.naupx = -90;
+			this.naupv = -180;
+			this.naupw = +180;
 
-			this.nvkja = -90;
-			this.nvkjb = +90;
-			this.nvkiy = -180;
-			this.nvkiz = +180;
+			this.naupt = -90;
+			this.naupu = +90;
+			this.naupr = -180;
+			this.naups = +180;
 
 			this.m_strFileName = this.m_mapType.ToString();
 
-			this.nvjkt = this.nvjep as ViewXY;
-			if (this.nvjkt != null
-				&& this.nvjkt.m_zoomPanOptions != null
+			this.natpu = this.nvjep as ViewXY;
+			if (this.natpu != null
+				&& this.natpu.m_zoomPanOptions != null
 				&& this.m_mapType != MapType.Off
 				&& this.natwb != null
 				&& this.natwa != null)
 			{
-				this.natwa.m_bAllowMouseScaling = (this.nvjkt.m_zoomPanOptions.m_aspectRatio.m_aspectRatio == ViewAspectRatio.Off);
-				this.natwb.m_bAllowMouseScaling = (this.nvjkt.m_zoomPanOptions.m_aspectRatio.m_aspectRatio == ViewAspectRatio.Off);
+				this.natwa.m_bAllowMouseScaling = (this.natpu.m_zoomPanOptions.m_aspectRatio.m_aspectRatio == ViewAspectRatio.Off);
+				this.natwb.m_bAllowMouseScaling = (this.natpu.m_zoomPanOptions.m_aspectRatio.m_aspectRatio == ViewAspectRatio.Off);
 
 				// Content is loaded only when the owner is a ViewXY with zoom options and both
 				// axes are set. Otherwise only the type and name change.
@@ -381,25 +381,25 @@ namespace ElvaRo.WinForms.Charting.Maps
 
 			// The content bounds and the visible area reset to the whole world. Reading the file
 			// later replaces the content bounds.
-			this.nvkjf = +90;
-			this.nvkje = -90;
-			this.nvkjc = -180;
-			this.nvkjd = +180;
+			this.naupy = +90;
+			this.naupx = -90;
+			this.naupv = -180;
+			this.naupw = +180;
 
-			this.nvkja = -90;
-			this.nvkjb = +90;
-			this.nvkiy = -180;
-			this.nvkiz = +180;
+			this.naupt = -90;
+			this.naupu = +90;
+			this.naupr = -180;
+			this.naups = +180;
 
-			this.nvjkt = this.nvjep as ViewXY;
-			if (this.nvjkt != null
-				&& this.nvjkt.m_zoomPanOptions != null
+			this.natpu = this.nvjep as ViewXY;
+			if (this.natpu != null
+				&& this.natpu.m_zoomPanOptions != null
 				&& this.m_mapType != MapType.Off
 				&& this.natwb != null
 				&& this.natwa != null)
 			{
-				this.natwa.m_bAllowMouseScaling = (this.nvjkt.m_zoomPanOptions.m_aspectRatio.m_aspectRatio == ViewAspectRatio.Off);
-				this.natwb.m_bAllowMouseScaling = (this.nvjkt.m_zoomPanOptions.m_aspectRatio.m_aspectRatio == ViewAspectRatio.Off);
+				this.natwa.m_bAllowMouseScaling = (this.natpu.m_zoomPanOptions.m_aspectRatio.m_aspectRatio == ViewAspectRatio.Off);
+				this.natwb.m_bAllowMouseScaling = (this.natpu.m_zoomPanOptions.m_aspectRatio.m_aspectRatio == ViewAspectRatio.Off);
 
 				this.sqrze(true);
 			}
@@ -566,10 +566,10 @@ namespace ElvaRo.WinForms.Charting.Maps
 		/// </summary>
 		private void SetYAxisIndex(int index)
 		{
-			this.nvjkt = this.nvjep as ViewXY;
-			if (this.nvjkt != null && this.nvjkt.m_listYAxes != null && this.nvjkt.m_listYAxes.Count > 0)
+			this.natpu = this.nvjep as ViewXY;
+			if (this.natpu != null && this.natpu.m_listYAxes != null && this.natpu.m_listYAxes.Count > 0)
 			{
-				if (index >= 0 && index < this.nvjkt.m_listYAxes.Count)
+				if (index >= 0 && index < this.natpu.m_listYAxes.Count)
 				{
 					this.m_iYAxisIndex = index;
 				}
@@ -577,7 +577,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 				{
 					this.m_iYAxisIndex = 0;
 				}
-				this.natwb = this.nvjkt.m_listYAxes[this.m_iYAxisIndex];
+				this.natwb = this.natpu.m_listYAxes[this.m_iYAxisIndex];
 			}
 			this.naupz = true;
 		}
@@ -590,10 +590,10 @@ namespace ElvaRo.WinForms.Charting.Maps
 		/// </summary>
 		private void SetXAxisIndex(int index)
 		{
-			this.nvjkt = this.nvjep as ViewXY;
-			if (this.nvjkt != null && this.nvjkt.m_listXAxes != null && this.nvjkt.m_listXAxes.Count > 0)
+			this.natpu = this.nvjep as ViewXY;
+			if (this.natpu != null && this.natpu.m_listXAxes != null && this.natpu.m_listXAxes.Count > 0)
 			{
-				if (index >= 0 && index < this.nvjkt.m_listXAxes.Count)
+				if (index >= 0 && index < this.natpu.m_listXAxes.Count)
 				{
 					this.m_iXAxisIndex = index;
 				}
@@ -601,14 +601,14 @@ namespace ElvaRo.WinForms.Charting.Maps
 				{
 					this.m_iXAxisIndex = 0;
 				}
-				this.natwa = this.nvjkt.m_listXAxes[this.m_iXAxisIndex];
+				this.natwa = this.natpu.m_listXAxes[this.m_iXAxisIndex];
 			}
 			this.naupz = true;
 		}
 		#endregion
 
 		[NonSerialized]
-		internal int nvkiv = -1;
+		internal int naupo = -1;
 
 		#region Variables
 		internal RenderingOptimization m_drawOptimization = RenderingOptimization.CombinedLayers;
@@ -840,23 +840,23 @@ namespace ElvaRo.WinForms.Charting.Maps
 
 		// Visible area of the map.
 		[NonSerialized]
-		internal double nvkiy = -180;
+		internal double naupr = -180;
 		[NonSerialized]
-		internal double nvkiz = +180;
+		internal double naups = +180;
 		[NonSerialized]
-		internal double nvkja = -90;
+		internal double naupt = -90;
 		[NonSerialized]
-		internal double nvkjb = +90;
+		internal double naupu = +90;
 
 		// Bounding box of the map content.
 		[NonSerialized]
-		internal double nvkjc = -180;
+		internal double naupv = -180;
 		[NonSerialized]
-		internal double nvkjd = +180;
+		internal double naupw = +180;
 		[NonSerialized]
-		internal double nvkje = -90;
+		internal double naupx = -90;
 		[NonSerialized]
-		internal double nvkjf = +90;
+		internal double naupy = +90;
 
 		/// <summary>
 		/// Map backgrounds.
@@ -867,9 +867,9 @@ namespace ElvaRo.WinForms.Charting.Maps
 		[NonSerialized]
 		private List<Map.PendingImport> m_listPendingImports;
 		[NonSerialized]
-		internal ViewXY nvjkt;
+		internal ViewXY natpu;
 		[NonSerialized]
-		internal List<MapHeader> nvkiw;
+		internal List<MapHeader> naupp;
 		[NonSerialized]
 		internal AxisY natwb;
 		[NonSerialized]
@@ -887,7 +887,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 		{
 			get
 			{
-				return this.nvkiw;
+				return this.naupp;
 			}
 		}
 
@@ -1027,7 +1027,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 		}
 
 		[NonSerialized]
-		internal MapHeader nvkiu;
+		internal MapHeader naupn;
 		/// <summary>
 		/// Map description.
 		/// </summary>
@@ -1036,7 +1036,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 		{
 			get
 			{
-				return this.nvkiu.m_strDescription;
+				return this.naupn.m_strDescription;
 			}
 		}
 
@@ -1157,7 +1157,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 			{
 				return;
 			}
-			this.Fit(mapItem.nvkjc, mapItem.nvkje, mapItem.nvkjd, mapItem.nvkjf);
+			this.Fit(mapItem.naupv, mapItem.naupx, mapItem.naupw, mapItem.naupy);
 		}
 
 		/// <summary>
@@ -1165,10 +1165,10 @@ namespace ElvaRo.WinForms.Charting.Maps
 		/// </summary>
 		public void Fit()
 		{
-			this.nvjkt = this.nvjep as ViewXY;
-			if (this.nvjkt != null)
+			this.natpu = this.nvjep as ViewXY;
+			if (this.natpu != null)
             {
-                this.nvjkt.ZoomToFit();
+                this.natpu.ZoomToFit();
             }
         }
 
@@ -1177,10 +1177,10 @@ namespace ElvaRo.WinForms.Charting.Maps
 		/// </summary>
 		public void Fit(double xMin, double yMin, double xMax, double yMax)
 		{
-			this.nvjkt = this.nvjep as ViewXY;
+			this.natpu = this.nvjep as ViewXY;
 			// Fitting needs a ViewXY owner with zoom options and a chart at least 2 pixels wide.
 			// Otherwise the call is only marked with m_bChartHasFaultySize and nothing changes.
-			if (this.nvjkt == null || this.nvjeq == null || this.nvjkt.m_zoomPanOptions == null || this.nvjeq.lmtct < 2)
+			if (this.natpu == null || this.nvjeq == null || this.natpu.m_zoomPanOptions == null || this.nvjeq.lmtct < 2)
 			{
 				this.m_bChartHasFaultySize = true;
 				return;
@@ -1194,7 +1194,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 			this.m_bChartHasFaultySize = false;
 
 			// first adjust view to preserve aspect ratio
-			ViewAspectRatio aspectRatio = this.nvjkt.m_zoomPanOptions.m_aspectRatio.m_aspectRatio;
+			ViewAspectRatio aspectRatio = this.natpu.m_zoomPanOptions.m_aspectRatio.m_aspectRatio;
 			if (aspectRatio != ViewAspectRatio.Off)
 			{
 				double width = xMax - xMin;
@@ -1205,8 +1205,8 @@ namespace ElvaRo.WinForms.Charting.Maps
 
 				// The plot area is the chart size minus the view margins. A zero plot height makes
 				// the ratio infinite, which the size check above does not rule out.
-				double viewWidth = this.nvjeq.lmtct - this.nvjkt.m_iMarginLeft - this.nvjkt.m_iMarginRight;
-				double viewHeight = this.nvjeq.lmtcs - this.nvjkt.m_iMarginTop - this.nvjkt.m_iMarginBottom;
+				double viewWidth = this.nvjeq.lmtct - this.natpu.m_iMarginLeft - this.natpu.m_iMarginRight;
+				double viewHeight = this.nvjeq.lmtcs - this.natpu.m_iMarginTop - this.natpu.m_iMarginBottom;
 
 				double viewAspectRatio = viewWidth / viewHeight;
 
@@ -1214,7 +1214,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 				{
 					// Manual mode scales the pixel ratio by the user's width-to-height factor.
 					// With factor 2, a 600 x 400 area is treated as ratio 3.
-					viewAspectRatio *= this.nvjkt.m_zoomPanOptions.m_aspectRatio.m_dManualAspectRatioWH;
+					viewAspectRatio *= this.natpu.m_zoomPanOptions.m_aspectRatio.m_dManualAspectRatioWH;
 				}
 				else if (aspectRatio == ViewAspectRatio.AutoLatitude)
 				{
@@ -1296,8 +1296,8 @@ namespace ElvaRo.WinForms.Charting.Maps
         public void Center(MapItem mapItem)
         {
             // Centers on the middle of the item's bounding box. A null item throws.
-            double deltaX = (this.natwa.m_dMaximum + this.natwa.m_dMinimum) / 2 - (mapItem.nvkjd + mapItem.nvkjc) / 2;
-            double deltaY = (this.natwb.m_dMaximum + this.natwb.m_dMinimum) / 2 - (mapItem.nvkjf + mapItem.nvkje) / 2;
+            double deltaX = (this.natwa.m_dMaximum + this.natwa.m_dMinimum) / 2 - (mapItem.naupw + mapItem.naupv) / 2;
+            double deltaY = (this.natwb.m_dMaximum + this.natwb.m_dMinimum) / 2 - (mapItem.naupy + mapItem.naupx) / 2;
             this.natwa.m_dMaximum -= deltaX;
             this.natwa.m_dMinimum -= deltaX;
             this.natwb.m_dMaximum -= deltaY;
@@ -1351,7 +1351,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 		/// </summary>
 		public void RefreshMapList()
 		{
-			this.nvkiw = this.ReadMapHeaders();
+			this.naupp = this.ReadMapHeaders();
 		}
 
 		/// <summary>
@@ -1598,9 +1598,9 @@ namespace ElvaRo.WinForms.Charting.Maps
         internal void sqrzw()
         {
             bool bDispose = this.nvkjm;
-            if (0 <= this.nvkiv)
+            if (0 <= this.naupo)
             {
-                global::tcwxo.hqdqd(this.nvjeq, ref this.nvkiv);
+                global::tcwxo.hqdqd(this.nvjeq, ref this.naupo);
             }
             global::tcwxo.hqdqq(this.naupq);
             global::tcwxo.hqdqq(this.m_listTileLayers);
@@ -1722,9 +1722,9 @@ namespace ElvaRo.WinForms.Charting.Maps
             }
             else if (mapItem is Line)
             {
-                (mapItem as Line).nvkip = null;
-                (mapItem as Line).nvkiq = null;
-                (mapItem as Line).nvkir = null;
+                (mapItem as Line).naupi = null;
+                (mapItem as Line).naupj = null;
+                (mapItem as Line).naupk = null;
                 Line line = mapItem as Line;
                 global::tcwpc.fdmrp(line.naupl);
                 line.naupl = null;
@@ -1747,7 +1747,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             {
                 for (int i = this.nvkjj.Length, j = 0; j < i; j++)
                 {
-                    this.nvkjj[j].nvkio = true;
+                    this.nvkjj[j].nauph = true;
                 }
             }
         }
@@ -1757,20 +1757,20 @@ namespace ElvaRo.WinForms.Charting.Maps
         [OnDeserialized]
 		public void OnDeserialized(StreamingContext context)
 		{
-			this.nvkiu = new MapHeader();
-			this.nvkiv = -1;
-			this.nvkiy = -180;
-			this.nvkiz = +180;
-			this.nvkja = -90;
-			this.nvkjb = +90;
+			this.naupn = new MapHeader();
+			this.naupo = -1;
+			this.naupr = -180;
+			this.naups = +180;
+			this.naupt = -90;
+			this.naupu = +90;
 
-			this.nvkjc = -180;
-			this.nvkjd = +180;
-			this.nvkjf = +90;
-			this.nvkje = -90;
+			this.naupv = -180;
+			this.naupw = +180;
+			this.naupy = +90;
+			this.naupx = -90;
 
 			this.nvkjk = new List<TileLayer>();
-			this.nvkiw = this.ReadMapHeaders();
+			this.naupp = this.ReadMapHeaders();
 		}
 
 		/// <summary>
@@ -1783,9 +1783,9 @@ namespace ElvaRo.WinForms.Charting.Maps
 			{
 				this.ClearMapData();
 
-				if (this.nvkiw != null)
+				if (this.naupp != null)
 				{
-					this.nvkiw.Clear();
+					this.naupp.Clear();
 				}
 
 				if (this.nvkji != null)
@@ -1868,26 +1868,26 @@ namespace ElvaRo.WinForms.Charting.Maps
 
 				// The render resource handle is released only when one was taken (index 0 or more)
 				// and an owner exists.
-				if (this.nvkiv >= 0 && this.nvjeq != null)
+				if (this.naupo >= 0 && this.nvjeq != null)
 				{
-					global::tcwxo.hqdqd(this.nvjeq, ref this.nvkiv);
+					global::tcwxo.hqdqd(this.nvjeq, ref this.naupo);
 				}
 			}
 			#region Nullify
 			this.m_lakeOptions = null;
 			this.m_landOptions = null;
 
-			this.nvkiu = null;
+			this.naupn = null;
 
 			this.nvkjo = null;
 			this.nvkjn = null;
 
 			this.m_otherOptions = null;
 
-			this.nvjkt = null;
+			this.natpu = null;
 			this.m_riverOptions = null;
 			this.m_roadOptions = null;
-			this.nvkiv = -1;
+			this.naupo = -1;
 			this.natwa = null;
 			this.natwb = null;
 			#endregion
@@ -2242,7 +2242,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             {
                 this.m_landOptions.m_itemNameTextStyle.m_fontRef.Dispose();
             }
-            this.m_landOptions.m_itemNameTextStyle.nvjet = global::tcwys.bnqlm(global::tcwyr.hjsxt);
+            this.m_landOptions.m_itemNameTextStyle.nvjet = global::gtaxp.bnqlm(global::tcwyr.hjsxt);
             this.m_landOptions.m_itemNameTextStyle.m_fontRef = global::tcwxo.cwndl(this.m_landOptions.m_itemNameTextStyle.nvjet, this.m_landOptions.m_itemNameTextStyle);
             ChartTools.whyok(ref this.m_landOptions.m_lineStyle.natja, Map.ColorBorder, ref this.m_landOptions.m_lineStyle.m_colorUI);
             this.m_landOptions.m_lineStyle.m_enumAntiAliasing = LineAntialias.Normal;
@@ -2264,7 +2264,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             {
                 this.m_lakeOptions.m_itemNameTextStyle.m_fontRef.Dispose();
             }
-            this.m_lakeOptions.m_itemNameTextStyle.nvjet = global::tcwys.bnqlm(global::tcwyr.hjsxu);
+            this.m_lakeOptions.m_itemNameTextStyle.nvjet = global::gtaxp.bnqlm(global::tcwyr.hjsxu);
             this.m_lakeOptions.m_itemNameTextStyle.m_fontRef = global::tcwxo.cwndl(this.m_lakeOptions.m_itemNameTextStyle.nvjet, this.m_lakeOptions.m_itemNameTextStyle);
             this.m_lakeOptions.m_bShowLine = false;
             ChartTools.whyok(ref this.m_lakeOptions.m_lineStyle.natja, Map.ColorLakeFill2, ref this.m_lakeOptions.m_lineStyle.m_colorUI);
@@ -2286,7 +2286,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             {
                 this.m_riverOptions.m_itemNameTextStyle.m_fontRef.Dispose();
             }
-            this.m_riverOptions.m_itemNameTextStyle.nvjet = global::tcwys.bnqlm(global::tcwyr.hjsxv);
+            this.m_riverOptions.m_itemNameTextStyle.nvjet = global::gtaxp.bnqlm(global::tcwyr.hjsxv);
             this.m_riverOptions.m_itemNameTextStyle.m_fontRef = global::tcwxo.cwndl(this.m_riverOptions.m_itemNameTextStyle.nvjet, this.m_riverOptions.m_itemNameTextStyle);
         }
 
@@ -2305,7 +2305,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             {
                 this.m_roadOptions.m_itemNameTextStyle.m_fontRef.Dispose();
             }
-            this.m_roadOptions.m_itemNameTextStyle.nvjet = global::tcwys.bnqlm(global::tcwyr.hjsxw);
+            this.m_roadOptions.m_itemNameTextStyle.nvjet = global::gtaxp.bnqlm(global::tcwyr.hjsxw);
             this.m_roadOptions.m_itemNameTextStyle.m_fontRef = global::tcwxo.cwndl(this.m_roadOptions.m_itemNameTextStyle.nvjet, this.m_roadOptions.m_itemNameTextStyle);
             // The shadow colors are semi-transparent white (alpha 60 and 200) so road labels stay
             // readable over dark lines.
@@ -2330,7 +2330,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             {
                 this.m_otherOptions.m_itemNameTextStyle.m_fontRef.Dispose();
             }
-            this.m_otherOptions.m_itemNameTextStyle.nvjet = global::tcwys.bnqlm(global::tcwyr.hjsxx);
+            this.m_otherOptions.m_itemNameTextStyle.nvjet = global::gtaxp.bnqlm(global::tcwyr.hjsxx);
             this.m_otherOptions.m_itemNameTextStyle.m_fontRef = global::tcwxo.cwndl(this.m_otherOptions.m_itemNameTextStyle.nvjet, this.m_otherOptions.m_itemNameTextStyle);
             this.m_otherOptions.m_fill.m_enumGradientFillType = GradientFill.Radial;
             ChartTools.whyok(ref this.m_otherOptions.m_fill.natja, Map.ColorOthersRegion1, ref this.m_otherOptions.m_fill.m_colorUI);
@@ -2346,7 +2346,7 @@ namespace ElvaRo.WinForms.Charting.Maps
         /// </summary>
         internal void sqryz(MapItem mapItem, int layer)
         {
-            this.nvjkt = this.nvjep as ViewXY;
+            this.natpu = this.nvjep as ViewXY;
             if (this.m_handlerOverOnMapItem != null && global::tcwxo.ErrorOccuredCheckSkipMany(this.nvjeq, false))
             {
                 MapItemActionEventArgs a = new MapItemActionEventArgs();
@@ -2358,7 +2358,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 
         internal void sqrza(MapItem mapItem, int layer)
         {
-            this.nvjkt = this.nvjep as ViewXY;
+            this.natpu = this.nvjep as ViewXY;
             if (this.m_handlerOverOffMapItem != null && global::tcwxo.ErrorOccuredCheckSkipMany(this.nvjeq, false))
             {
                 MapItemActionEventArgs a = new MapItemActionEventArgs();
@@ -2370,7 +2370,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 
         internal void sqrzb(MapItem mapItem, int layer)
         {
-            this.nvjkt = this.nvjep as ViewXY;
+            this.natpu = this.nvjep as ViewXY;
             if (this.m_handlerButtonDownOnMapItem != null && global::tcwxo.ErrorOccuredCheckSkipMany(this.nvjeq, false))
             {
                 MapItemActionEventArgs a = new MapItemActionEventArgs();
@@ -2695,7 +2695,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             }
 
             // Reading the imported header overwrites the map's current description.
-            this.nvkiu.igstw(fileInPreview); // Read descriptions.
+            this.naupn.igstw(fileInPreview); // Read descriptions.
             using (MemoryStream steam = new MemoryStream(this.Decompress(fileInPreview, true)))
             {
                 Dictionary<MapLayer.LayerType, float> dictRoadRiverWidth = new Dictionary<MapLayer.LayerType, float>();
@@ -2710,21 +2710,21 @@ namespace ElvaRo.WinForms.Charting.Maps
 
                     // The content bounds only grow, so after an import they enclose both the old
                     // map and the new layer.
-                    if (Xleft < this.nvkjc)
+                    if (Xleft < this.naupv)
                     {
-                        this.nvkjc = Xleft;
+                        this.naupv = Xleft;
                     }
-                    if (Ytop < this.nvkje)
+                    if (Ytop < this.naupx)
                     {
-                        this.nvkje = Ytop;
+                        this.naupx = Ytop;
                     }
-                    if (this.nvkjd < Xright)
+                    if (this.naupw < Xright)
                     {
-                        this.nvkjd = Xright;
+                        this.naupw = Xright;
                     }
-                    if (this.nvkjf < Ybottom)
+                    if (this.naupy < Ybottom)
                     {
-                        this.nvkjf = Ybottom;
+                        this.naupy = Ybottom;
                     }
 
                     int i = fileIn.ReadInt32();
@@ -2811,7 +2811,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                 return MapConverter.ConversionResult.FileVersionNotSupported;
             }
 
-            this.nvkiu.igstw(fileInPreview); // Read descriptions.
+            this.naupn.igstw(fileInPreview); // Read descriptions.
             using (MemoryStream steam = new MemoryStream(this.Decompress(fileInPreview, true)))
             {
 
@@ -2824,21 +2824,21 @@ namespace ElvaRo.WinForms.Charting.Maps
                     double Ytop = fileIn.ReadSingle();
                     double Xright = fileIn.ReadSingle();
                     double Ybottom = fileIn.ReadSingle();
-                    if (Xleft < this.nvkjc)
+                    if (Xleft < this.naupv)
                     {
-                        this.nvkjc = Xleft;
+                        this.naupv = Xleft;
                     }
-                    if (Ytop < this.nvkje)
+                    if (Ytop < this.naupx)
                     {
-                        this.nvkje = Ytop;
+                        this.naupx = Ytop;
                     }
-                    if (this.nvkjd < Xright)
+                    if (this.naupw < Xright)
                     {
-                        this.nvkjd = Xright;
+                        this.naupw = Xright;
                     }
-                    if (this.nvkjf < Ybottom)
+                    if (this.naupy < Ybottom)
                     {
-                        this.nvkjf = Ybottom;
+                        this.naupy = Ybottom;
                     }
 
                     int nLayers = fileIn.ReadInt32();      // Number of area
@@ -2891,7 +2891,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                 return;
             }
 
-            this.nvkiu.igstw(a);
+            this.naupn.igstw(a);
             // A header-only read stops here, leaving nvkix null.
             if (!loadContent)
             {
@@ -3008,10 +3008,10 @@ namespace ElvaRo.WinForms.Charting.Maps
 				if (st != null)
 				{
 					#region Header
-					this.nvkjc = st.ReadSingle();
-					this.nvkje = st.ReadSingle();
-					this.nvkjd = st.ReadSingle();
-					this.nvkjf = st.ReadSingle();
+					this.naupv = st.ReadSingle();
+					this.naupx = st.ReadSingle();
+					this.naupw = st.ReadSingle();
+					this.naupy = st.ReadSingle();
 
 					int layers = st.ReadInt32();
 					layersRead = new MapLayer[layers];
@@ -3191,10 +3191,10 @@ namespace ElvaRo.WinForms.Charting.Maps
 		{
 			bool tVisible = mapItem.nvkki;
 			mapItem.nvkki =
-				!(mapItem.nvkjd < this.nvkiy ||
-				mapItem.nvkjf < this.nvkja ||
-				this.nvkiz < mapItem.nvkjc ||
-				this.nvkjb < mapItem.nvkje);
+				!(mapItem.naupw < this.naupr ||
+				mapItem.naupy < this.naupt ||
+				this.naups < mapItem.naupv ||
+				this.naupu < mapItem.naupx);
 			// The "became visible" flag stays set once an item turns from hidden to visible. It is
 			// not cleared here, and it marks the map as needing rebuild.
 			mapItem.nvkkj |= mapItem.nvkki && !tVisible;
@@ -3207,10 +3207,10 @@ namespace ElvaRo.WinForms.Charting.Maps
 		/// </summary>
 		internal bool sqrzq(City city)
 		{
-			if (this.nvkiy <= city.m_pointLocation.X &&
-				city.m_pointLocation.X <= this.nvkiz &&
-				this.nvkja <= city.m_pointLocation.Y &&
-				city.m_pointLocation.Y <= this.nvkjb)
+			if (this.naupr <= city.m_pointLocation.X &&
+				city.m_pointLocation.X <= this.naups &&
+				this.naupt <= city.m_pointLocation.Y &&
+				city.m_pointLocation.Y <= this.naupu)
 			{
 				return true;
 			}
@@ -3336,7 +3336,7 @@ namespace ElvaRo.WinForms.Charting.Maps
         /// </summary>
         internal bool sqsab(int width, int height)
         {
-            if (this.nvjkt == null)
+            if (this.natpu == null)
             {
                 return false;
             }
@@ -3345,21 +3345,21 @@ namespace ElvaRo.WinForms.Charting.Maps
                 AxisX axisX = this.natwa;
                 AxisY axisY = this.natwb;
                 // Missing axes are resolved from the stored indexes when they are in range.
-                if (axisX == null && this.nvjkt.m_listXAxes != null && 0 <= this.m_iXAxisIndex && this.m_iXAxisIndex < this.nvjkt.m_listXAxes.Count)
+                if (axisX == null && this.natpu.m_listXAxes != null && 0 <= this.m_iXAxisIndex && this.m_iXAxisIndex < this.natpu.m_listXAxes.Count)
                 {
-                    axisX = this.natwa = this.nvjkt.m_listXAxes[this.m_iXAxisIndex];
+                    axisX = this.natwa = this.natpu.m_listXAxes[this.m_iXAxisIndex];
                 }
 
-                if (axisY == null && this.nvjkt.m_listYAxes != null && 0 <= this.m_iYAxisIndex && this.m_iYAxisIndex < this.nvjkt.m_listYAxes.Count)
+                if (axisY == null && this.natpu.m_listYAxes != null && 0 <= this.m_iYAxisIndex && this.m_iYAxisIndex < this.natpu.m_listYAxes.Count)
                 {
-                    axisY = this.natwb = this.nvjkt.m_listYAxes[this.m_iYAxisIndex];
+                    axisY = this.natwb = this.natpu.m_listYAxes[this.m_iYAxisIndex];
                 }
                 if (axisX != null && axisY != null)
                 {
                     // The plot size excludes the margins. A 800 x 600 chart with margins 50 on
                     // each side gives 700 x 500 pixels.
-                    int pixelX = width - this.nvjkt.m_iMarginLeft - this.nvjkt.m_iMarginRight;
-                    int pixelY = height - this.nvjkt.m_iMarginTop - this.nvjkt.m_iMarginBottom;
+                    int pixelX = width - this.natpu.m_iMarginLeft - this.natpu.m_iMarginRight;
+                    int pixelY = height - this.natpu.m_iMarginTop - this.natpu.m_iMarginBottom;
 
                     double dX = axisX.m_dMaximum - axisX.m_dMinimum;
                     double dY = axisY.m_dMaximum - axisY.m_dMinimum;
@@ -3552,23 +3552,23 @@ namespace ElvaRo.WinForms.Charting.Maps
             bool changed = base.ysrit(owner);
             if (changed)
             {
-                this.nvjkt = this.nvjep as ViewXY;
+                this.natpu = this.nvjep as ViewXY;
                 // The owner is assumed to be a ViewXY. With any other owner, this line throws.
-                if (this.nvjkt.m_listYAxes != null && this.nvjkt.m_listYAxes.Count > 0)
+                if (this.natpu.m_listYAxes != null && this.natpu.m_listYAxes.Count > 0)
                 {
-                    if (this.nvjkt.m_listYAxes.Count <= this.m_iYAxisIndex)
+                    if (this.natpu.m_listYAxes.Count <= this.m_iYAxisIndex)
                     {
                         this.m_iYAxisIndex = 0;
                     }
-                    this.natwb = this.nvjkt.m_listYAxes[this.m_iYAxisIndex];
+                    this.natwb = this.natpu.m_listYAxes[this.m_iYAxisIndex];
                 }
-                if (this.nvjkt.m_listXAxes != null && this.nvjkt.m_listXAxes.Count > 0)
+                if (this.natpu.m_listXAxes != null && this.natpu.m_listXAxes.Count > 0)
                 {
-                    if (this.nvjkt.m_listXAxes.Count <= this.m_iXAxisIndex)
+                    if (this.natpu.m_listXAxes.Count <= this.m_iXAxisIndex)
                     {
                         this.m_iXAxisIndex = 0;
                     }
-                    this.natwa = this.nvjkt.m_listXAxes[this.m_iXAxisIndex];
+                    this.natwa = this.natpu.m_listXAxes[this.m_iXAxisIndex];
                 }
             }
 

@@ -243,7 +243,7 @@ namespace ElvaRo.WinForms.Charting.SeriesSmith
             return false;
         }
 
-        PointDouble3D IDataCursor<PointDouble3D>.GetCursorTrackingValue(PointFloat mousePosition, DataCursor.DataCursor dataCursor, out PointFloat nearestCoord, out Single segmentPosition)
+        PointDouble3D IDataCursor<PointDouble3D>.ycqvk(PointFloat mousePosition, DataCursor.DataCursor dataCursor, out PointFloat nearestCoord, out Single segmentPosition)
         {
             nearestCoord = new PointFloat(float.NaN, float.NaN);
             segmentPosition = 0;

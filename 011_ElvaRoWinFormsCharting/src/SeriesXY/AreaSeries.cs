@@ -245,7 +245,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         public override bool LoadFromCSV(string file, SeparatorCSV separator)
         {
             char cFirst, cRest;
-            bool ret = ChartTools.cyjem(file);
+            bool ret = ChartTools.whynq(file);
             if (!ret)
             {
                 return false;
@@ -256,7 +256,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             ChartTools.cyjdr(separator, out cFirst, out cRest);
             try
             {
-                bool success = ChartTools.cyjep(file, separator, (s) =>
+                bool success = ChartTools.whynt(file, separator, (s) =>
                 {
                     // Each line must split into exactly two fields on the separator; any other
                     // count makes the read fail.

@@ -119,7 +119,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 	    {
 		    // Both rendering forms are rebuilt from the serialized System.Drawing color and font.
 		    SetColor(m_colorUI);
-		    nvjet = ChartTools.hqdsr(m_fontRef);
+		    nvjet = ChartTools.cwndj(m_fontRef);
 	    }
 
 		/// <summary>
@@ -138,7 +138,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 					m_fontRef.Dispose();
 				}
 				m_fontRef = value;
-				nvjet = ChartTools.hqdsr(m_fontRef);
+				nvjet = ChartTools.cwndj(m_fontRef);
 				// If the font cannot be converted, it falls back to the default legend font.
 				if(nvjet == null)
 				{

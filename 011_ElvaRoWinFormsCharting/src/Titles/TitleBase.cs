@@ -211,7 +211,7 @@ namespace ElvaRo.WinForms.Charting.Titles
             m_fCachedSize = -1.0f;
             m_rectPlacement = ChartTools.cyjfi(m_rectDrawUI);
             m_rectText = RectangleRD.Empty;
-            m_font = m_fontRef.hqdsr();
+            m_font = m_fontRef.cwndj();
             m_rectDraw = ChartTools.cyjfi(m_rectDrawUI);
             // Passing the stored color back restores m_color, which is not serialized.
             m_ioSetColor(m_colorUI);
@@ -344,7 +344,7 @@ namespace ElvaRo.WinForms.Charting.Titles
                 }
                 else
                 {
-                    m_font = m_fontRef.hqdsr();
+                    m_font = m_fontRef.cwndj();
                 }
                 // Force re-layout of title and adjustments if needed
                 m_rectText = RectangleRD.Empty;

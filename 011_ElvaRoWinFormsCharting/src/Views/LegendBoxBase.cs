@@ -442,7 +442,7 @@ namespace ElvaRo.WinForms.Charting.Views
         /// Re-applies border colour and fill gradient colour to bars that already exist, without
         /// building them again. A null bar is skipped.
         /// </summary>
-        internal void clpmi()
+        internal void xychh()
         {
             if (m_horizontalScrollBar != null)
             {
@@ -531,7 +531,7 @@ namespace ElvaRo.WinForms.Charting.Views
         /// assigning the same font again does not dispose the font in use. A null value is stored
         /// as is.
         /// </summary>
-        internal void clpml(System.Drawing.Font font, ref System.Drawing.Font fontRef, ref
+        internal void xychk(System.Drawing.Font font, ref System.Drawing.Font fontRef, ref
         SharedFont fontDefinition)
         {
             if (fontRef != null && fontRef != font)
@@ -539,7 +539,7 @@ namespace ElvaRo.WinForms.Charting.Views
                 fontRef.Dispose();
             }
             fontRef = font;
-            fontDefinition = global::tcwxo.hqdsr(fontRef);
+            fontDefinition = global::tcwxo.cwndj(fontRef);
         }
 
         internal virtual bool wkqjl()
@@ -594,7 +594,7 @@ namespace ElvaRo.WinForms.Charting.Views
 
         #endregion --- Dispose ---
 
-        internal void clpmm()
+        internal void xychl()
         {
             if (nvjep is ViewBase)
             {
@@ -831,13 +831,13 @@ namespace ElvaRo.WinForms.Charting.Views
             }
             set
             {
-                clpml(value, ref m_fontSeriesTitleRef, ref nvjip);
+                xychk(value, ref m_fontSeriesTitleRef, ref nvjip);
                 ysris(this, this, 16, "");
             }
         }
         private void CreateSeriesTitleFont()
         {
-            nvjip = global::tcwys.bnqlm(global::tcwyr.hjsxh);
+            nvjip = global::gtaxp.bnqlm(global::tcwyr.hjsxh);
             m_fontSeriesTitleRef = global::tcwxo.cwndl(nvjip, this);
         }
         [Description("Series title color."), DefaultValue(typeof(System.Drawing.Color), "White")]
@@ -862,13 +862,13 @@ namespace ElvaRo.WinForms.Charting.Views
             }
             set
             {
-                clpml(value, ref m_fontValueTextRef, ref nvjiq);
+                xychk(value, ref m_fontValueTextRef, ref nvjiq);
                 ysris(this, this, 16, "");
             }
         }
         private void CreateUnitsFont()
         {
-            nvjir = global::tcwys.bnqlm(global::tcwyr.hjsxi);
+            nvjir = global::gtaxp.bnqlm(global::tcwyr.hjsxi);
             m_fontUnitsTextRef = global::tcwxo.cwndl(nvjir, this);
         }
         [Description("Series value label color."), DefaultValue(typeof(System.Drawing.Color), "White")]
@@ -893,13 +893,13 @@ namespace ElvaRo.WinForms.Charting.Views
             }
             set
             {
-                clpml(value, ref m_fontUnitsTextRef, ref nvjir);
+                xychk(value, ref m_fontUnitsTextRef, ref nvjir);
                 ysris(this, this, 16, "");
             }
         }
         private void CreateValueLabelFont()
         {
-            nvjiq = global::tcwys.bnqlm(global::tcwyr.hjsxj);
+            nvjiq = global::gtaxp.bnqlm(global::tcwyr.hjsxj);
             m_fontValueTextRef = global::tcwxo.cwndl(nvjiq, this);
         }
         [Description("Units text color."), DefaultValue(typeof(System.Drawing.Color), "White")]
@@ -1162,7 +1162,7 @@ namespace ElvaRo.WinForms.Charting.Views
         /// Raises CheckBoxStateChanged for the item in nvjhw. IsChecked is its visibility, except
         /// for pie slices where it is the explode state. An unknown type reports false.
         /// </summary>
-        internal bool clpmq()
+        internal bool xychp()
         {
             bool isChecked = false;
             if (nvjhw is SeriesBaseXY)
@@ -1194,7 +1194,7 @@ namespace ElvaRo.WinForms.Charting.Views
             return nvjeq.RuntimeInvoke(m_checkBoxStateChanged, new object[] { this, args });
         }
 
-        internal bool clpmr(UserInteractiveDeviceEventType eventType)
+        internal bool xychq(UserInteractiveDeviceEventType eventType)
         {
             // Wheel and move events never raise series title events.
             if (eventType == UserInteractiveDeviceEventType.WheelScrolled || eventType ==
@@ -1339,9 +1339,9 @@ namespace ElvaRo.WinForms.Charting.Views
         {
             // Font definitions and render colours are not serialized, so they are rebuilt here
             // from the serialized Font and Color fields.
-            nvjip = global::tcwxo.hqdsr(m_fontSeriesTitleRef);
-            nvjir = global::tcwxo.hqdsr(m_fontUnitsTextRef);
-            nvjiq = global::tcwxo.hqdsr(m_fontValueTextRef);
+            nvjip = global::tcwxo.cwndj(m_fontSeriesTitleRef);
+            nvjir = global::tcwxo.cwndj(m_fontUnitsTextRef);
+            nvjiq = global::tcwxo.cwndj(m_fontValueTextRef);
             nvjif = pegdv.None;
             nvjhu = 20;
             nvjhv = 20;
@@ -1387,7 +1387,7 @@ namespace ElvaRo.WinForms.Charting.Views
                     m_horizontalScrollBar.m_buttonOptions.m_symbol.natir || natku
                     != m_horizontalScrollBar.m_border.natir)
                     {
-                        clpmi();
+                        xychh();
                     }
                 }
                 // After a drag has set a position, the stored position is reset from Offset each
@@ -1442,7 +1442,7 @@ namespace ElvaRo.WinForms.Charting.Views
             return "";
         }
 
-        internal bool clpmu(int x, int y)
+        internal bool xycht(int x, int y)
         {
             // True when (x, y) falls in the horizontal scroll bar strip along the bottom, inside
             // the border. The strip width is the bar width stored at the end of the last
@@ -1620,7 +1620,7 @@ namespace ElvaRo.WinForms.Charting.Views
                 m_iResizeLastX = mouseX;
                 m_iResizeLastY = mouseY;
                 changed = true;
-                clpmm();
+                xychl();
             }
             else
             {

@@ -1,6 +1,3 @@
-using ElvaRo.WPF.ChartingMVVM.Annotations.StyleData;
-using ElvaRo.WPF.ChartingMVVM.Charting.Animation;
-using ElvaRo.WPF.ChartingMVVM.DB;
 using ElvaRo.WPF.ChartingMVVM.TypeConverters;
 using SharpDX;
 using System;
@@ -162,7 +159,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 fillPoints[fillIndex].X = calloutEnd.X;
                 fillPoints[fillIndex++].Y = calloutEnd.Y;
             }
-            global::tasog primitive = null;
+            global::ElvaRo.RenderingEngine.DrawData primitive = null;
             amtbt.amxhg.amwcb(ref primitive, fillPoints, LRD.ColorRD.FromArgb(anfsy), false);
             fill = primitive as global::tasmu;
 
@@ -712,7 +709,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             // The array is trimmed to the points actually written, so the fill call only sees
             // triangles that were filled in.
             if (fillIndex != fillPointCount) System.Array.Resize(ref fillPoints, fillIndex);
-            global::tasog primitive = null;
+            global::ElvaRo.RenderingEngine.DrawData primitive = null;
             amtbt.amxhg.amwcb(ref primitive, fillPoints, LRD.ColorRD.FromArgb(anfsy), false);
             fill = primitive as global::tasmu;
 
@@ -909,7 +906,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 }
             }
             if (fillIndex != fillPointCount) System.Array.Resize(ref fillPoints, fillIndex);
-            global::tasog primitive = null;
+            global::ElvaRo.RenderingEngine.DrawData primitive = null;
             amtbt.amxhg.amwcb(ref primitive, fillPoints, ElvaRo.RenderingDefinitions.ColorRD.FromArgb(anfsy), false);
             fill = primitive as global::tasmu;
 
@@ -958,7 +955,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             fillPoints[2].X = triangle[2].X;
             fillPoints[2].Y = triangle[2].Y;
 
-            global::tasog primitive = null;
+            global::ElvaRo.RenderingEngine.DrawData primitive = null;
             amtbt.amxhg.amwcb(ref primitive, fillPoints, ElvaRo.RenderingDefinitions.ColorRD.FromArgb(anfsy), false);
             fill = primitive as global::tasmu;
 

@@ -277,9 +277,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             NotifyChange(this, this, iChange, "");
         }
 
-        internal override bool UpdateOwner(IChartNodeInt owner)
+        internal override bool anglb(IChartNodeInt owner)
         {
-            return base.UpdateOwner(owner);
+            return base.anglb(owner);
         }
 
         internal static void OnChange_Sizing(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs e)

@@ -102,7 +102,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 
         #region offset
                 
-        internal override bool LinkParent(IChartNodeInt sender)
+        internal override bool anglb(IChartNodeInt sender)
         {
             if (m_isBatchUpdating)
             {
@@ -111,7 +111,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 return false;//ignore parental events of Batching.
             }
 
-            bool changed = base.LinkParent(sender);
+            bool changed = base.anglb(sender);
 
             // Resolves the axis lazily for annotations created without one, so the coordinate
             // conversions have something to use.
@@ -123,7 +123,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             // Non-short-circuit OR, so the target point is always re-linked even when the base
             // call already reported a change.
             return (changed 
-                |m_pnTargetAxisValues.LinkParent(this)
+                |m_pnTargetAxisValues.anglb(this)
                 );
         }
 
@@ -220,7 +220,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 
             if (m_locationAxisValues != null)
             {
-                m_locationAxisValues.LinkParent(this);//Override parental event linkage for more spot control management
+                m_locationAxisValues.anglb(this);//Override parental event linkage for more spot control management
             }
             else
             {
@@ -243,7 +243,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 
             if (m_pnTargetAxisValues != null)
             {
-                m_pnTargetAxisValues.LinkParent(this);//Override parental event linkage for more spot control management
+                m_pnTargetAxisValues.anglb(this);//Override parental event linkage for more spot control management
             }
             else
             {

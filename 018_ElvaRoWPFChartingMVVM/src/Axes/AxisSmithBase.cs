@@ -178,17 +178,17 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
         // LOCALS:  
         [NonSerialized]
-        internal tasog anfgc = null;
+        internal global::ElvaRo.RenderingEngine.DrawData anfgc = null;
         [NonSerialized]
-        internal tasog anfgd = null;
+        internal global::ElvaRo.RenderingEngine.DrawData anfgd = null;
         [NonSerialized]
-        internal List<tasog> anfge = null;
+        internal List<global::ElvaRo.RenderingEngine.DrawData> anfge = null;
         [NonSerialized]
-        internal List<tasog> anfgf = null;
+        internal List<global::ElvaRo.RenderingEngine.DrawData> anfgf = null;
         [NonSerialized]
-        internal List<tasjw> anfgg = null;
+        internal List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> anfgg = null;
         [NonSerialized]
-        internal List<tasjw> anfgh = null;
+        internal List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> anfgh = null;
         internal GridOptionsSmith m_GridOptionsReal = null;
         internal GridOptionsSmith m_GridOptionsImg = null;
 
@@ -334,12 +334,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             anfgc = null;    
             tasnc.amwho(anfgd);
             anfgd = null;
-            tasog.amuzh(anfge);
-            tasog.amuzh(anfgf);
+            global::ElvaRo.RenderingEngine.DrawData.Dispose(anfge);
+            global::ElvaRo.RenderingEngine.DrawData.Dispose(anfgf);
             anfge = null;
             anfgf = null;
-            tasog.amwon(ref anfdm);
-            tasog.amwon(ref anfdp);
+            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref anfdm);
+            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref anfdp);
             base.FreeDrawData();
             return;
         }

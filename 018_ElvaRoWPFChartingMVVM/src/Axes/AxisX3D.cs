@@ -2,28 +2,15 @@ using System;
 using System.Windows;
 
 using System.Diagnostics.CodeAnalysis;
-using ElvaRo.WPF.ChartingMVVM.Activation;
 using ElvaRo.WPF.ChartingMVVM.TypeConverters;
 using System.ComponentModel;
-using ElvaRo.WPF.ChartingMVVM.Shapes._Abstract;
 
-using ElvaRo.DirectX.Tessellation;
-using ElvaRo.DirectX.Scene3D;
 
 using System.Windows.Media.Animation;
 
-using ElvaRo.WPF.ChartingMVVM.Collections;
-using ElvaRo.WPF.ChartingMVVM.Series;
 
-using ElvaRo.WPF.ChartingMVVM.Axes.Markers;
-using ElvaRo.DirectX.Common;
-using ElvaRo.WPF.ChartingMVVM.Charts;
-using ElvaRo.WPF.ChartingMVVM.Series._Base;
 using ElvaRo.WPF.ChartingMVVM.Views.View3D;
-using ElvaRo.WPF.ChartingMVVM.Views.View3D._Base;
 using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
-using ElvaRo.DirectX.CentralGUI;
-using ElvaRo.WPF.ChartingMVVM.Cameras;
 
 namespace ElvaRo.WPF.ChartingMVVM.Axes
 {

@@ -2,7 +2,6 @@ using System.Diagnostics.CodeAnalysis;
 using System.Collections.Specialized;
 using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
 
-using ElvaRo.WPF.ChartingMVVM.Charts;
 
 namespace ElvaRo.WPF.ChartingMVVM.Axes
 {

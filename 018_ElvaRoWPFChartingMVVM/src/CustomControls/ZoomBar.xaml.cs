@@ -12,16 +12,12 @@ using System.Reflection;
 using System.Drawing.Imaging;
 using System.IO;
 using ElvaRo.WPF.ChartingMVVM.Series3D;
-using ElvaRo.WPF.ChartingMVVM.Series3D.TriangulatedSeries;
 using ElvaRo.WPF.ChartingMVVM.EventMarkers;
 using ElvaRo.WPF.ChartingMVVM.SeriesXY;
 using ElvaRo.WPF.ChartingMVVM.Axes;
-using ElvaRo.WPF.ChartingMVVM.EventMarkers.Titles;
 using ElvaRo.WPF.ChartingMVVM.Titles;
-using ElvaRo.WPF.ChartingMVVM.Hints;
 using ElvaRo.WPF.ChartingMVVM.Annotations;
 using ElvaRo.WPF.ChartingMVVM.Views.View3D;
-using ElvaRo.WPF.ChartingMVVM.Views.ViewXY.Zoombar;
 using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
 using ElvaRo.WPF.ChartingMVVM;
 #pragma warning disable 472

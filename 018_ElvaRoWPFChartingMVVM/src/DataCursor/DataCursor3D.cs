@@ -669,7 +669,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             PointFloat result = PointFloat.NaN;
             // Cleared before the search so a stale node is not used when no candidate qualifies.
             m_cursorData.amzqw = null;
-            PointDouble3D nearestValue = PointDouble3D.amzje;
+            PointDouble3D nearestValue = PointDouble3D.NaN;
             List<IDataCursor<PointDouble3D>> equalMatches = new List<IDataCursor<PointDouble3D>>(10);
             float nearestCameraDistance = float.MaxValue;
             SharpDX.Vector3 cameraPosition = m_view.m_camera.anbdn;

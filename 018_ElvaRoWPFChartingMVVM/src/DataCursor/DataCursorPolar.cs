@@ -6,9 +6,7 @@ using System.Drawing.Design;
 using System.Windows;
 using ElvaRo.RenderingEngine;
 using SharpDX;
-using ElvaRo.Windows;
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.SDI;
 using ElvaRo.WPF.ChartingMVVM.SeriesPolar;
 using ElvaRo.WPF.ChartingMVVM.TypeConverters;
 using System.Windows.Media;
@@ -120,22 +118,22 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         /// Verifies the base and each owned child; the result is true when any of them reports
         /// true.
         /// </summary>
-        internal override bool VerifyXML(IChartNodeInt info)
+        internal override bool anglb(IChartNodeInt info)
         {
 
-            bool xmlOK = base.VerifyXML(info);
+            bool xmlOK = base.anglb(info);
 
             if (this.m_results != null)
             {
-                xmlOK |= m_results.VerifyXML(this);
+                xmlOK |= m_results.anglb(this);
             }
             if (this.m_Configure != null)
             {
-                xmlOK |= m_Configure.VerifyXML(this);
+                xmlOK |= m_Configure.anglb(this);
             }
             if (this.m_trackingPointStyle != null)
             {
-                xmlOK |= m_trackingPointStyle.VerifyXML(this);
+                xmlOK |= m_trackingPointStyle.anglb(this);
             }
             return xmlOK;
         }

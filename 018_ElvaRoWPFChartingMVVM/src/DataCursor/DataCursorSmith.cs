@@ -101,25 +101,25 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
 		
 
 		#region change flags
-		internal override bool HasAnyChanged(IChartNodeInt owner)
+		internal override bool anglb(IChartNodeInt owner)
 		{
-			var hasChanged = base.HasAnyChanged(owner);
+			var hasChanged = base.anglb(owner);
 			
 			
 			if(m_results!=null)
 			{
 				// The results, configuration and tracking-point style are checked too, so a change
 				// in any of them triggers a redraw.
-				hasChanged |= m_results.HasAnyChanged(this);
+				hasChanged |= m_results.anglb(this);
 			}
 			if(m_Configure!=null)
 			{
-				hasChanged |= m_Configure.HasAnyChanged(this);
+				hasChanged |= m_Configure.anglb(this);
 			}
 
 			if(this.m_trackingPointStyle!=null)
 			{
-				hasChanged |= this.m_trackingPointStyle.HasAnyChanged(this);
+				hasChanged |= this.m_trackingPointStyle.anglb(this);
 			}
 
 

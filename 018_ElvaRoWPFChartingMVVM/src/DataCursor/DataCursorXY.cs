@@ -101,13 +101,13 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             dataCursor.InvalidateView(0u, null);
         }
 
-        internal override bool CreateView(IChartNodeInt view)
+        internal override bool anglb(IChartNodeInt view)
         {
-            bool changed = base.CreateView(view);
+            bool changed = base.anglb(view);
 
             m_viewXY = view as ViewXY;
             if (m_results != null) {
-                changed |= m_results.CreateView(this);
+                changed |= m_results.anglb(this);
             }
             return changed;
         }

@@ -170,7 +170,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
 		[NonSerialized]
 		internal int aneks;
 		[NonSerialized]
-		internal tasog amtxb;
+		internal global::ElvaRo.RenderingEngine.DrawData amtxb;
 		 [NonSerialized]
 		internal taskg anekt;
 		[NonSerialized]
@@ -308,7 +308,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
 			anekq = RectangleRD.Empty;
 			if (releaseAll)
 			{
-				global::tasog.amwon(ref amtxb);
+				global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref amtxb);
 			}
 			else if (amtxb != null)
 			{

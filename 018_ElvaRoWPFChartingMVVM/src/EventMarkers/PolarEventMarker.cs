@@ -8,12 +8,9 @@ using ElvaRo.WPF.ChartingMVVM.Views.ViewPolar;
 
 using ElvaRo.WPF.ChartingMVVM;
 using ElvaRo.WPF.ChartingMVVM.Titles;
-using ElvaRo.WPF.ChartingMVVM.DataModels;
 
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.WPF.ChartingMVVM.Themes;
 
-using fastJSON;
 using Axis = ElvaRo.WPF.ChartingMVVM.Axes.AxisPolar;
 
 namespace ElvaRo.WPF.ChartingMVVM.EventMarkers

@@ -4,20 +4,14 @@ using System.Windows;
 using System.Windows.Media;
 
 using ElvaRo.WPF.ChartingMVVM.Views.ViewRound;
-using ElvaRo.WPF.ChartingMVVM.LightningGauges;
 using ElvaRo.WPF.ChartingMVVM.SeriesRound;
 
 using ElvaRo.WPF.ChartingMVVM;
 using ElvaRo.WPF.ChartingMVVM.Titles;
-using ElvaRo.WPF.ChartingMVVM.DataModels;
 
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.WPF.ChartingMVVM.Transformation;
-using ElvaRo.WPF.ChartingMVVM.Themes;
 using ElvaRo.WPF.ChartingMVVM.SeriesXY;
 
-using ElvaRo.WPF.ChartingMVVM.Data.BindingSchemes;
-using fastJSON;
 using Axis = ElvaRo.WPF.ChartingMVVM.Axes.AxisPolar;
 namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
 {
@@ -151,9 +145,9 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
         {
             return (float)m_symbol.m_dHeight;
         }
-        internal override bool OnDeserialized(IChartNodeInt owner)
+        internal override bool anglb(IChartNodeInt owner)
         {
-            return base.OnDeserialized(owner);
+            return base.anglb(owner);
         }
 
         /// <summary>

@@ -1,7 +1,4 @@
 using ElvaRo.WPF.ChartingMVVM.Axes;
-using ElvaRo.WPF.ChartingMVVM.Fonts;
-using ElvaRo.WPF.ChartingMVVM.Legends.Interactivity;
-using ElvaRo.WPF.ChartingMVVM.Primitives;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.ChartingMVVM.SeriesXY;
 using ElvaRo.WPF.ChartingMVVM.TypeConverters;
@@ -427,9 +424,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
             return "";
         }
 
-        internal override bool SetOwner(IChartNodeInt owner)
+        internal override bool anglb(IChartNodeInt owner)
         {
-            bool result = base.SetOwner(owner);
+            bool result = base.anglb(owner);
             m_intensityStencil = owner as IntensitySeriesStencil;
             return result;
         }

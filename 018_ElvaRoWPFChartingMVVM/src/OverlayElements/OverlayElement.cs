@@ -114,7 +114,7 @@ namespace ElvaRo.WPF.ChartingMVVM.OverlayElements
       set
       {
         m_dAngle = value;
-        OnDataChanged(this, this, 0, "");
+        angla(this, this, 0, "");
       }
     }
 
@@ -129,7 +129,7 @@ namespace ElvaRo.WPF.ChartingMVVM.OverlayElements
         // again keeps it alive.
         if (m_pnAnchor != null && m_pnAnchor != value)
           m_pnAnchor.Dispose();
-        m_pnAnchor = value; OnDataChanged(this, this, 0, "");
+        m_pnAnchor = value; angla(this, this, 0, "");
       }
     }
 
@@ -142,7 +142,7 @@ namespace ElvaRo.WPF.ChartingMVVM.OverlayElements
       {
         if (m_pnLocation != null && m_pnLocation != value)
           m_pnLocation.Dispose();
-        m_pnLocation = value; OnDataChanged(this, this, 0, "");
+        m_pnLocation = value; angla(this, this, 0, "");
       }
     }
     /// <summary>
@@ -157,7 +157,7 @@ namespace ElvaRo.WPF.ChartingMVVM.OverlayElements
         if (m_size != null && m_size != value)
           m_size.Dispose();
         m_size = value;
-        OnDataChanged(this, this, 0, "");
+        angla(this, this, 0, "");
       }
     }
 
@@ -167,7 +167,7 @@ namespace ElvaRo.WPF.ChartingMVVM.OverlayElements
     public bool LimitInsideGraphMargins
     {
       get { return m_bLimitInsideGraphMargins; }
-      set { m_bLimitInsideGraphMargins = value; OnDataChanged(this, this, 0, ""); }
+      set { m_bLimitInsideGraphMargins = value; angla(this, this, 0, ""); }
     }
 
     /// <see cref="Visible"/>
@@ -176,7 +176,7 @@ namespace ElvaRo.WPF.ChartingMVVM.OverlayElements
     public bool Visible
     {
       get {  return m_bVisible; }
-      set { m_bVisible = value; OnDataChanged(this, this, 0, ""); }
+      set { m_bVisible = value; angla(this, this, 0, ""); }
     }
 
     /// <see cref="Shadow"/>
@@ -189,7 +189,7 @@ namespace ElvaRo.WPF.ChartingMVVM.OverlayElements
         if (m_shadow != null && m_shadow != value)
           m_shadow.Dispose();
         m_shadow = value;
-        OnDataChanged(this, this, 0, "");
+        angla(this, this, 0, "");
       }
     }
 
@@ -201,7 +201,7 @@ namespace ElvaRo.WPF.ChartingMVVM.OverlayElements
       set { if (m_border != null && m_border != value)
           m_border.Dispose();
         m_border = value;
-                OnDataChanged(this, this, 0, "");
+                angla(this, this, 0, "");
       }
     }
 
@@ -219,37 +219,37 @@ namespace ElvaRo.WPF.ChartingMVVM.OverlayElements
           if (m_fill != null)
             m_fill.Dispose();
           m_fill = value;
-          m_fill.SetHash(this);
+          m_fill.anglb(this);
         }
-        OnDataChanged(this, this, 0, "");
+        angla(this, this, 0, "");
       }
     }
 
     /// <see cref="ChartNode.OnDataChanged"/>
-    internal override void OnDataChanged(object sender, object data, uint info, string e)
+    internal override void angla(object sender, object data, uint info, string e)
     {
-      base.OnDataChanged(sender, data, info, e);
+      base.angla(sender, data, info, e);
     }
 
     /// <summary>
     /// Inform chart background fill to update
     /// </summary>
     /// <returns></returns>
-    internal override bool SetHash(IChartNodeInt chart)
+    internal override bool anglb(IChartNodeInt chart)
     {
-      bool bRet = base.SetHash(chart);
+      bool bRet = base.anglb(chart);
       if (m_shadow != null)
-        bRet |= m_shadow.SetHash(this);
+        bRet |= m_shadow.anglb(this);
       if (m_fill != null)
-        bRet |= m_fill.SetHash(this);
+        bRet |= m_fill.anglb(this);
       if (m_border != null)
-        bRet |= m_border.SetHash(this);
+        bRet |= m_border.anglb(this);
       if (m_pnLocation != null)
-        bRet |= m_pnLocation.SetHash(this);
+        bRet |= m_pnLocation.anglb(this);
       if (m_size != null)
-        bRet |= m_size.SetHash(this);
+        bRet |= m_size.anglb(this);
       if (m_pnAnchor != null)
-        bRet |= m_pnAnchor.SetHash(this);
+        bRet |= m_pnAnchor.anglb(this);
       return bRet;
     }
 

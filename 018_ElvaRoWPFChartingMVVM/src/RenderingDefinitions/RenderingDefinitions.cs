@@ -1,6 +1,6 @@
 using System.ComponentModel;
 
-namespace ElvaRo.WPF.ChartingMVVM.RenderingDefinitions {
+namespace ElvaRo.RenderingDefinitions {
     /// <summary>
     /// Line style draw data info.
     /// </summary>

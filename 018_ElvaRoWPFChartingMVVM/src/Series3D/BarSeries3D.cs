@@ -1273,7 +1273,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             m_cursorValueIndex = -1;
             if (!m_bVisible || !m_bEnableCursorTracking)
             {
-                return PointDouble3D.amzje;
+                return PointDouble3D.NaN;
             }
             SharpDX.Ray ray = amtbt.amwxz.anbty(new SharpDX.Vector2(location.X, location.Y));
             // Hit testing is forced on for the cursor search even when user interaction is off,
@@ -1303,7 +1303,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                 return new PointDouble3D(x, baseY + y, z);
             }
             m_bUserInteraction = userInteraction;
-            return PointDouble3D.amzje;
+            return PointDouble3D.NaN;
         }
 
         /// <summary>

@@ -241,7 +241,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesRound
 		{
 			this.m_lineStyle = value;
 			if (this.m_lineStyle != null)
-				this.m_lineStyle.setOwner(this);
+				this.m_lineStyle.anglb(this);
 			else
 				this.constructLineStyle();
 		}
@@ -267,7 +267,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesRound
 		{
 			this.m_pointStyle = value;
 			if (this.m_pointStyle != null)
-				this.m_pointStyle.setOwner(this);
+				this.m_pointStyle.anglb(this);
 			else
 				this.constructPointStyles();
 		}
@@ -280,7 +280,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesRound
 		{
 			this.m_title = value;
 			if (this.m_title != null)
-				this.m_title.setOwner(this);
+				this.m_title.anglb(this);
 			else
 				this.constructTitle();
 		}
@@ -307,7 +307,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesRound
 		public virtual void InvalidateData()
 		{
 			this.invalidateDrawData();
-			this.onInvalidated(this, this, 32u, "");
+			this.angla(this, this, 32u, "");
 		}
 
 
@@ -435,7 +435,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesRound
 		/// unchanged. The base always receives this series as the sender, whichever child raised
 		/// the event.
 		/// </summary>
-		internal override void onInvalidated(object sender, object subSender, uint invalidateFlags, string strDescription)
+		internal override void angla(object sender, object subSender, uint invalidateFlags, string strDescription)
 		{
 			if (this.m_ownerView != null)
 			{
@@ -466,7 +466,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesRound
 					invalidateFlags |= 2u;
 				}
 			}
-			base.onInvalidated(this, subSender, invalidateFlags, strDescription);
+			base.angla(this, subSender, invalidateFlags, strDescription);
 		}
 
 
@@ -476,16 +476,16 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesRound
 		/// Ownership is passed on to the line style, point style and title. Any change among them,
 		/// or in the base class, flags the legend for update.
 		/// </summary>
-		internal override bool setOwner(IChartNodeInt value)
+		internal override bool anglb(IChartNodeInt value)
 		{
-			bool bChanged = base.setOwner(value);
+			bool bChanged = base.anglb(value);
 
 			if (this.m_lineStyle != null)
-				bChanged |= this.m_lineStyle.setOwner(this);
+				bChanged |= this.m_lineStyle.anglb(this);
 			if (this.m_pointStyle != null)
-				bChanged |= this.m_pointStyle.setOwner(this);
+				bChanged |= this.m_pointStyle.anglb(this);
 			if (this.m_title != null)
-				bChanged |= this.m_title.setOwner(this);
+				bChanged |= this.m_title.anglb(this);
 
 			this.m_bLegendBoxUpdateNeeded |= bChanged;
 
@@ -535,7 +535,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesRound
 			if (this.m_bIncludeInAutoFit != value)
 			{
 				this.m_bIncludeInAutoFit = value;
-				this.onInvalidated(this, this, 32u, "");
+				this.angla(this, this, 32u, "");
 				return true;
 			}
 			return false;
@@ -908,7 +908,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesRound
 			// the children. Any other value only sends a plain notification.
 			if ((s.m_ownerView == value) && (value != null))
 			{
-				s.setOwner(value);
+				s.anglb(value);
 			}
 			else
 			{

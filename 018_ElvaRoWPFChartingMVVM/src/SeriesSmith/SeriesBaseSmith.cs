@@ -9,7 +9,6 @@ using ns2 = ElvaRo.WPF.ChartingMVVM.Views.ViewRound;
 using ElvaRo.WPF.ChartingMVVM.Views;
 using ElvaRo.WPF.ChartingMVVM.SeriesRound;
 using System.ComponentModel;
-using ElvaRo.Util;
 
 namespace ElvaRo.WPF.ChartingMVVM.SeriesSmith
 {
@@ -29,12 +28,12 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesSmith
         {
             m_axisSmith = axisSmith;
         }
-        internal override bool Events(IChartNodeInt owner)
+        internal override bool anglb(IChartNodeInt owner)
         {
             IChartNodeInt old = m_ownerObject;
             // The old owner is saved before base.Events runs because that call may replace
             // m_ownerObject, and the comparison below detects that change.
-            bool bEvents = base.Events(owner);
+            bool bEvents = base.anglb(owner);
             // The view and axis are taken again when the owner changes or when no axis is known
             // yet, as happens after the parameterless constructor.
             if (old != m_ownerObject || m_axisSmith == null)

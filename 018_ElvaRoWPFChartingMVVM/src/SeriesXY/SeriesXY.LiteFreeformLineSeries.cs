@@ -2,8 +2,6 @@ using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.ChartingMVVM;
 using ElvaRo.WPF.ChartingMVVM.Axes;
 using ElvaRo.WPF.ChartingMVVM.DataCursor;
-using ElvaRo.WPF.ChartingMVVM.Ranges;
-using ElvaRo.WPF.ChartingMVVM.Util;
 using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
 using ElvaRo;
 using System;

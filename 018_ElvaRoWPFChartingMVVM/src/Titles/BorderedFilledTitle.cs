@@ -244,9 +244,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
         }
 
         //Query changes
-        internal override bool ProcessChanges(IChartNodeInt sender)
+        internal override bool anglb(IChartNodeInt sender)
         {
-            bool b = base.ProcessChanges(sender);
+            bool b = base.anglb(sender);
 
             // A null border marks an element whose parts were cleared, as Dispose does. Both parts
             // are rebuilt and a change is reported.
@@ -259,9 +259,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
             {
                 // |= does not short-circuit, so every child is still processed after an earlier
                 // one reports a change.
-                b |= m_border.ProcessChanges(this);
+                b |= m_border.anglb(this);
                 if (m_fill != null)
-                    b |= m_fill.ProcessChanges(this);
+                    b |= m_fill.anglb(this);
             }
             return b;
         }

@@ -281,7 +281,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 		[field:NonSerialized]
 		internal int m_iOverwriteAlphaUpdateID= -1;
 		[field:NonSerialized]
-		internal tcwtx m_colorTexture;
+		internal gtass m_colorTexture;
 		#endregion
 
 		#region Constructors

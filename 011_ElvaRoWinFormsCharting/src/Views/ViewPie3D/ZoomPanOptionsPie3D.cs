@@ -44,7 +44,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 		[Description("Constructor.")]
 		public ZoomPanOptionsPie3D(ViewPie3D owner) : base(owner)
 		{
-			nvjkt = owner;
+			natpu = owner;
 			Initialize();
 		}
         #endregion
@@ -55,7 +55,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 		protected override void Dispose(bool disposing)
 		{
 			// The owner reference is dropped before the base dispose runs.
-			nvjkt = null;
+			natpu = null;
 
 			base.Dispose(disposing);
 		}
@@ -92,7 +92,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 
 			// Series are collected from the owner view. Rebinding it to null through Dispose makes
 			// this call fail, so the method is only usable before disposal.
-			List<Series3D.SeriesBase3D> seriesList = nvjkt.urszy();
+			List<Series3D.SeriesBase3D> seriesList = natpu.urszy();
 			// With no series both outputs stay at their default values and the call reports that
 			// no range was found.
 			if (seriesList.Count == 0)

@@ -462,7 +462,7 @@ namespace ElvaRo.WPF.BindableCharting
                 // Nibs are drawn last and with anti-aliasing so they appear on top of everything.
                 // They are drawn while the annotation is selected or while the mouse hovers over a
                 // handle.
-                if (annotation.m_bSelected || annotation.m_eMouseOverState != DraggingFeedBack.None)
+                if (annotation.m_bSelected || annotation.m_eMouseOverState != AnnotationBase.MouseOverState.None)
                 {
                     m_rd.EnableAntiAlias(true);
                     bool bStencilEnabled = ApplyStencilOnAnnotation(annotation, ddClip);

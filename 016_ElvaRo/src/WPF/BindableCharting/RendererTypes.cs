@@ -1,4 +1,5 @@
 // Joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/RendererTypes.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+using ElvaRo.RenderingDefinitions;
 using System;
 using System.ComponentModel;
 

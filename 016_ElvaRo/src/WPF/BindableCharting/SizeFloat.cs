@@ -14,14 +14,6 @@ namespace ElvaRo.WPF.BindableCharting
 			Width = width;
 			Height = height;
 		}
-		/// <summary>
-		/// Copies m_fWidth and m_fHeight from the SizeFloatXY as they are.
-		/// </summary>
-		public SizeFloat( global::ElvaRo.WPF.BindableCharting.SizeFloatXY size )
-		{
-			Width = size.m_fWidth;
-			Height = size.m_fHeight;
-		}
 		public override string ToString( )
 		{
 			return "";

@@ -5,7 +5,6 @@ using System.ComponentModel;
 using System.Runtime.Serialization;
 using System.Windows;
 using System.Windows.Media;
-using ElvaRo.WPF.ChartingMVVM.LCUtils;
 using ChartControl = ElvaRo.WPF.ChartingMVVM.Controls.ChartControl;
 using ElvaRo.WPF.ChartingMVVM.Views.View3D;
 using ElvaRo.WPF.ChartingMVVM;
@@ -401,7 +400,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
             if (m_target != null)
             {
-                m_target.CopyDataFromParentChartNode(this);
+                m_target.anglb(this);
             }
             else InitTarget();
         }
@@ -416,7 +415,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             m_location = newValue;
             if (m_location != null)
             {
-                m_location.CopyDataFromParentChartNode(this);
+                m_location.anglb(this);
             }
             else InitLocation();
         }
@@ -425,16 +424,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         /// <summary>
         /// Provides ChartNode update from parent nodes.
         /// </summary>        
-        internal override bool CopyDataFromParentChartNode(IChartNodeInt parentNode)
+        internal override bool anglb(IChartNodeInt parentNode)
         {
             // Uses |= rather than || so both child points are always updated, even after an
             // earlier step has reported a change. The result is true if the base or either point
             // changed.
-            bool updated = base.CopyDataFromParentChartNode(parentNode);
+            bool updated = base.anglb(parentNode);
             if (m_target != null)
-                updated |= m_target.CopyDataFromParentChartNode(this);
+                updated |= m_target.anglb(this);
             if (m_location != null)
-                updated |= m_location.CopyDataFromParentChartNode(this);
+                updated |= m_location.anglb(this);
             return updated;
         }
 

@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Runtime.Serialization;
 using System.Windows;
 using System.Windows.Media;
-using ElvaRo.WPF.ChartingMVVM.LCUtils;
 using TextSource = ElvaRo.WPF.ChartingMVVM.Views.ViewBarChart.TextSource;
 using ElvaRo.RenderingEngine;
 using ElvaRo.RenderingDefinitions;

@@ -3,16 +3,11 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Media.Media3D;
 using ElvaRo.WPF.ChartingMVVM.Axes;
-using ElvaRo.WPF.ChartingMVVM.Interfaces;
-using ElvaRo.Auxilliaries;
 using ElvaRo.RenderingDefinitions;
 using SharpDX;
 using SizeF = System.Drawing.SizeF;
 using ElvaRo.WPF.ChartingMVVM.TypeConverters;
-using ElvaRo.WPF.ChartingMVVM.RenderingEngine;
-using ElvaRo.WPF.ChartingMVVM.Series2D;
 using ElvaRo.WPF.ChartingMVVM.Series3D;
-using ElvaRo.WPF.ChartingMVVM.SeriesDefault;
 
 namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 {

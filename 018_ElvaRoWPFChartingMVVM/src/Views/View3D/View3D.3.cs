@@ -11,8 +11,6 @@ using System.Windows.Markup;
 using ElvaRo.WPF.ChartingMVVM.TypeConverters;
 using System.ComponentModel;
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.WPF.ChartingMVVM.Series;
-using ElvaRo.WPF.ChartingMVVM.ExtraDataClasses;
 using SharpDX;
 
 namespace ElvaRo.WPF.ChartingMVVM.Views.View3D

@@ -7,7 +7,6 @@ using System.Windows.Media.Media3D;
 using ElvaRo.WPF.ChartingMVVM;
 using ElvaRo.WPF.ChartingMVVM.Series3D;
 using System.Drawing.Design;
-using ElvaRo.WPF.ChartingMVVM.SeriesCursors;
 using ElvaRo.WPF.ChartingMVVM.Views.View3D;
 using ElvaRo.WPF.ChartingMVVM.TypeConverters;
 using System.Threading.Tasks;

@@ -6,10 +6,7 @@ using System.Windows;
 using System.Windows.Documents;
 using System.Windows.Media;
 using System.Windows.Media.Media3D;
-using ElvaRo.WPF.ChartingMVVM.Material3D;
-using ElvaRo.WPF.ChartingMVVM.Data3D;
 
-using ElvaRo.DirectX.Render;
 using SharpDX;
 using Int32Std = System.Int32;
 using Int32Cl = System.Int32;
@@ -18,21 +15,9 @@ using UInt16 = System.UInt32;
 using Color = System.Windows.Media.Color;
 using ElvaRo.WPF.ChartingMVVM.Series3D;
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.WPF.ChartingMVVM.Material3D.ExtendMaterial;
-using ElvaRo.DirectX._3D.RenderObject;
-using ElvaRo.WPF.ChartingMVVM.Markers3D;
-using ElvaRo.DirectXInitNET;
 using ElvaRo.WPF.ChartingMVVM.Axes;
-using ElvaRo.WPF.ChartingMVVM.Axes.ExtendAxis;
 using Point = System.Windows.Point;
 using Size = System.Windows.Size;
-using ElvaRo.WPF.ChartingMVVM.Series3D.ExtendSeries;
-using ElvaRo.WPF.ChartingMVVM.Series.ExtendSeries;
-using ElvaRo.WPF.ChartingMVVM.Series;
-using ElvaRo.WPF.ChartingMVVM.PointsOfInterest.ExtendPOI;
-using ElvaRo.WPF.ChartingMVVM.Annotations.ExtendAnnotations;
-using ElvaRo.WPF.ChartingMVVM.Data.ExtendData;
-using ElvaRo.WPF.ChartingMVVM.CustomTick.ExtendCustomTick;
 using ElvaRo.WPF.ChartingMVVM.Titles;
 
 
@@ -196,7 +181,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         //
         // OnChildPropertyChanged
         //
-        internal override void OnChildPropertyChanged(object sender, object childSender, uint propertyFlags, string propertyName)
+        internal override void angla(object sender, object childSender, uint propertyFlags, string propertyName)
         {
             // Axis, camera and size changes set this flag. Point-line shape models are then marked
             // for repositioning once, at the end.
@@ -331,7 +316,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
             // The view itself is passed as sender, so the base handler sees this view rather than
             // the child that raised the change.
-            base.OnChildPropertyChanged(this, childSender, propertyFlags, propertyName);
+            base.angla(this, childSender, propertyFlags, propertyName);
         }
 
         //
@@ -741,7 +726,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                             // With zero flags and the view as both senders, none of the
                             // type-specific branches in OnChildPropertyChanged match. The call
                             // only reaches the legend check and the base handler.
-                            OnChildPropertyChanged(this, this, 0, "");
+                            angla(this, this, 0, "");
                         }
                     }
                     #endregion

@@ -10,16 +10,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
     using SharpDX.Direct3D9;
     using ElvaRo.WPF.ChartingMVVM.Titles;
     using ElvaRo.WPF.ChartingMVVM.Annotations;
-    using ElvaRo.COMInterop;
-    using ElvaRo.COMInterop.TransformInfoHolder;
     using ElvaRo.RenderingDefinitions;
     using ElvaRo.WPF.ChartingMVVM.TypeConverters;
-    using ElvaRo.WPF.ChartingMVVM.AreaFills;
-    using ElvaRo.WPF.ChartingMVVM.HatchStyles;
-    using ElvaRo.WPF.ChartingMVVM.Patterns;
-    using ElvaRo.WPF.ChartingMVVM.Palettes;
-    using ElvaRo.WPF.ChartingMVVM.Coloring;
-    using ElvaRo.WPF.ChartingMVVM.Grid;
     using ElvaRo.WPF.ChartingMVVM.Axes;
     using ElvaRo.WPF.ChartingMVVM.Series3D;
 
@@ -808,12 +800,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             anblv.Add(m_wallRight);
             anblv.Add(m_wallBack);
             anblv.Add(m_wallFront);
-            m_wallBottom.Initialize(this);
-            m_wallTop.Initialize(this);
-            m_wallLeft.Initialize(this);
-            m_wallRight.Initialize(this);
-            m_wallFront.Initialize(this);
-            m_wallBack.Initialize(this);
+            m_wallBottom.anglb(this);
+            m_wallTop.anglb(this);
+            m_wallLeft.anglb(this);
+            m_wallRight.anglb(this);
+            m_wallFront.anglb(this);
+            m_wallBack.anglb(this);
         }
 
         #endregion Serialization
@@ -823,72 +815,72 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         /// <summary>
         /// Initializes the 3D view. This method register objects to charting control or creates new objects for further initialization.  
         /// </summary>
-        internal override bool Initialize(IChartNodeInt parentNode)
+        internal override bool anglb(IChartNodeInt parentNode)
         {
             // Each result is combined with |=, which does not short-circuit, so every child's
             // Initialize always runs even after an earlier one reported a change.
-            bool isDefaultChanged = base.Initialize(parentNode);
+            bool isDefaultChanged = base.anglb(parentNode);
             if (m_zoomPanOptions != null)
             {
-                isDefaultChanged |= m_zoomPanOptions.Initialize(this);
+                isDefaultChanged |= m_zoomPanOptions.anglb(this);
             }
             if (m_XAxisPrimary3D != null)
             {
-                isDefaultChanged |= m_XAxisPrimary3D.Initialize(this);
+                isDefaultChanged |= m_XAxisPrimary3D.anglb(this);
             }
             if (m_XAxisSecondary3D != null)
             {
-                isDefaultChanged |= m_XAxisSecondary3D.Initialize(this);
+                isDefaultChanged |= m_XAxisSecondary3D.anglb(this);
             }
             if (m_YAxisPrimary3D != null)
             {
-                isDefaultChanged |= m_YAxisPrimary3D.Initialize(this);
+                isDefaultChanged |= m_YAxisPrimary3D.anglb(this);
             }
             if (m_YAxisSecondary3D != null)
             {
-                isDefaultChanged |= m_YAxisSecondary3D.Initialize(this);
+                isDefaultChanged |= m_YAxisSecondary3D.anglb(this);
             }
             if (m_ZAxisPrimary3D != null)
             {
-                isDefaultChanged |= m_ZAxisPrimary3D.Initialize(this);
+                isDefaultChanged |= m_ZAxisPrimary3D.anglb(this);
             }
             if (m_ZAxisSecondary3D != null)
             {
-                isDefaultChanged |= m_ZAxisSecondary3D.Initialize(this);
+                isDefaultChanged |= m_ZAxisSecondary3D.anglb(this);
             }
             if (m_wallBottom != null)
             {
-                isDefaultChanged |= m_wallBottom.Initialize(this);
+                isDefaultChanged |= m_wallBottom.anglb(this);
             }
             if (m_wallTop != null)
             {
-                isDefaultChanged |= m_wallTop.Initialize(this);
+                isDefaultChanged |= m_wallTop.anglb(this);
             }
             if (m_wallLeft != null)
             {
-                isDefaultChanged |= m_wallLeft.Initialize(this);
+                isDefaultChanged |= m_wallLeft.anglb(this);
             }
             if (m_wallRight != null)
             {
-                isDefaultChanged |= m_wallRight.Initialize(this);
+                isDefaultChanged |= m_wallRight.anglb(this);
             }
             if (m_wallFront != null)
             {
-                isDefaultChanged |= m_wallFront.Initialize(this);
+                isDefaultChanged |= m_wallFront.anglb(this);
             }
             if (m_wallBack != null)
             {
-                isDefaultChanged |= m_wallBack.Initialize(this);
+                isDefaultChanged |= m_wallBack.anglb(this);
             }
             if (anbms != null)
             {
-                isDefaultChanged |= anbms.Initialize(this);
+                isDefaultChanged |= anbms.anglb(this);
             }
             // The series list gathered here is reused for the count comparison below.
             List<SeriesBase3D> series3DList = GetAll3DSeries();
             foreach (SeriesBase3D series3D in series3DList)
             {
-                isDefaultChanged |= series3D.Initialize(this);
+                isDefaultChanged |= series3D.anglb(this);
             }
             int modelCount = (m_listMeshModels != null ? m_listMeshModels.Count : 0);
             // The cached model counts are shared with Initialize3DTypeSeriesCounts. Whichever of
@@ -905,7 +897,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 {
                     if (model != null)
                     {
-                        isDefaultChanged |= model.Initialize(this);
+                        isDefaultChanged |= model.anglb(this);
                     }
                 }
             }
@@ -923,7 +915,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 {
                     if (model != null)
                     {
-                        isDefaultChanged |= model.Initialize(this);
+                        isDefaultChanged |= model.anglb(this);
                     }
                 }
             }
@@ -939,7 +931,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 {
                     if (model != null)
                     {
-                        isDefaultChanged |= model.Initialize(this);
+                        isDefaultChanged |= model.anglb(this);
                     }
                 }
             }
@@ -949,7 +941,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 {
                     if (annotation3D != null)
                     {
-                        isDefaultChanged |= annotation3D.Initialize(this);
+                        isDefaultChanged |= annotation3D.anglb(this);
                     }
                 }
             }
@@ -959,7 +951,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 {
                     if (p != null)
                     {
-                        isDefaultChanged |= p.Initialize(this);
+                        isDefaultChanged |= p.anglb(this);
                     }
                 }
             }
@@ -967,7 +959,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             // state.
             if (m_legendBox3D != null)
             {
-                isDefaultChanged |= m_legendBox3D.Initialize(this);
+                isDefaultChanged |= m_legendBox3D.anglb(this);
             }
 
             // The stored count is updated only after the legend has been refreshed, so a change is

@@ -3,15 +3,12 @@ using System.Collections.Generic;
 using System.Windows;
 using ElvaRo.WPF.ChartingMVVM.Axes;
 using ElvaRo.WPF.ChartingMVVM.Series3D;
-using ElvaRo.WPF.ChartingMVVM.Enumerators;
 using ElvaRo.WPF.ChartingMVVM.TypeConverters;
 using ElvaRo.WPF.ChartingMVVM.DataCursor;
-using ElvaRo.WPF.ChartingMVVM.AxesLayout;
 using ElvaRo.WPF.ChartingMVVM.Annotations;
 using ElvaRo.RenderingDefinitions;
 using System.Linq;
 using ElvaRo.WPF.ChartingMVVM.Titles;
-using ElvaRo.WPF.ChartingMVVM.Styles;
 
 namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 {

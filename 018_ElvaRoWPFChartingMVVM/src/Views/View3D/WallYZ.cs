@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Media;
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.WPF.ChartingMVVM.Events;
 using ElvaRo.WPF.ChartingMVVM.TypeConverters;
 using SharpDX;
 using ElvaRo.WPF.ChartingMVVM.Axes;

@@ -1,11 +1,6 @@
 using System.Windows;
-using ElvaRo.WPF.ChartingMVVM.Legends;
 using ElvaRo.WPF.ChartingMVVM.EventMarkers;
 using ElvaRo.WPF.ChartingMVVM.Annotations;
-using ElvaRo.WPF.ChartingMVVM.IgnoredGapMarkers;
-using ElvaRo.WPF.ChartingMVVM.Axis;
-using ElvaRo.WPF.ChartingMVVM.SeriesBase;
-using ElvaRo.WPF.ChartingMVVM.SeriesBase.Views;
 using ElvaRo.WPF.ChartingMVVM.SeriesRound;
 using ElvaRo.WPF.ChartingMVVM.SeriesPolar;
 namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar

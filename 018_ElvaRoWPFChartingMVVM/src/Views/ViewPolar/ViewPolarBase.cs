@@ -288,9 +288,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
         /// </summary>
         /// <param name="chartNode">Interface to changing object</param>
         /// <returns>Whether chart need for redraw</returns>
-        internal override bool OnChanged(IChartNodeInt chartNode)
+        internal override bool anglb(IChartNodeInt chartNode)
         {
-            bool bRedrawNeeded = base.OnChanged(chartNode);
+            bool bRedrawNeeded = base.anglb(chartNode);
 
             // Notify all inner properties of changes ////////////////////////////////////////////////////////////////////////////
 
@@ -298,7 +298,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
             {
                 // The flags are ORed together so that a redraw is requested if any child reports
                 // one. Nothing short-circuits, so every child's OnChanged always runs.
-                bRedrawNeeded |= m_zoomPanOptions.OnChanged(this);
+                bRedrawNeeded |= m_zoomPanOptions.anglb(this);
             }
 
             #region Series polar
@@ -307,7 +307,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
             {
                 if (areaSeries != null)
                 {
-                    bRedrawNeeded |= areaSeries.OnChanged(this);
+                    bRedrawNeeded |= areaSeries.anglb(this);
                 }
             }
 
@@ -315,7 +315,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
             {
                 if (lineSeries != null)
                 {
-                    bRedrawNeeded |= lineSeries.OnChanged(this);
+                    bRedrawNeeded |= lineSeries.anglb(this);
                 }
             }
 
@@ -330,7 +330,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                 {
                     if (sector != null)
                     {
-                        bRedrawNeeded |= sector.OnChanged(this);
+                        bRedrawNeeded |= sector.anglb(this);
                     }
                 }
             }
@@ -356,7 +356,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                 {
                     if (eventMarker != null)
                     {
-                        bRedrawNeeded |= eventMarker.OnChanged(this);
+                        bRedrawNeeded |= eventMarker.anglb(this);
                     }
                 }
             }
@@ -484,7 +484,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                 m_zoomPanOptions = value;
                 if (m_zoomPanOptions != null)
                 {
-                    m_zoomPanOptions.OnChanged(this);
+                    m_zoomPanOptions.anglb(this);
                 }
             }
         }
@@ -496,7 +496,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
         /// <param name="arg1">Value that action used</param>
         /// <param name="inAction">Action code</param>
         /// <param name="sActionName">Action Name</param>
-        internal override void OnChartAction(object arg0, object arg1, uint inAction, string sActionName)
+        internal override void angla(object arg0, object arg1, uint inAction, string sActionName)
         {
             // Axes scaling divisions changed -> refresh sector amplitude labels
             if ((arg0 is AxisRoundBase) && ((inAction & (int) OnChartActionEnum.AxisDivisionChanged) ==
@@ -531,7 +531,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                 sector.ClearRadialAmplitudeLabelMedium();
             }
 
-            base.OnChartAction(arg0, arg1, inAction, sActionName);
+            base.angla(arg0, arg1, inAction, sActionName);
         }
 
         protected override bool HandleDeviceButtonDownAction(UserInteractiveDeviceEventArgs eventArguments,
@@ -1210,10 +1210,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                     newValue.TakeOverCollection();
                     foreach (var change in newValue)
                     {
-                        change.OnChanged(view);
+                        change.anglb(view);
                     }
                 }
-                view.OnChartAction((uint)OnChartActionEnum.AnyPropertyChanged, null);
+                view.angla((uint)OnChartActionEnum.AnyPropertyChanged, null);
             }
         }
 
@@ -1243,7 +1243,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                 type.TakeOverCollection();
                 foreach (var area in view.m_listPolarLineSeries)
                 {
-                    area.OnChanged(view);
+                    area.anglb(view);
                 }
             }
             else
@@ -1253,7 +1253,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
 
             // A line-series change refreshes the sector text labels rather than raising a general
             // property change.
-            view.OnChartAction((uint)OnChartActionEnum.SectorRecalculateTextBricks, null);
+            view.angla((uint)OnChartActionEnum.SectorRecalculateTextBricks, null);
         }
 
         internal static void OnSeriesAreaPolarChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -1280,7 +1280,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                 view.m_listAreaSeriesPolar.TakeOverCollection();
                 foreach (var area in view.m_listAreaSeriesPolar)
                 {
-                    area.OnChanged(view);
+                    area.anglb(view);
                 }
             }
             else
@@ -1288,7 +1288,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                 view.m_listAreaSeriesPolar = new AreaSeriesPolarCollection();
             }
             view.MakeDataRangeDirtyCore(false);
-            view.OnChartAction((uint)OnChartActionEnum.AnyPropertyChanged, null);
+            view.angla((uint)OnChartActionEnum.AnyPropertyChanged, null);
         }
 
         internal static void OnMarkersPolarChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -1317,11 +1317,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                     newValue.TakeOverCollection();
                     foreach (PolarEventMarker eventMarker in newValue)
                     {
-                        eventMarker.OnChanged(view);
+                        eventMarker.anglb(view);
                     }
                 }
                 view.MakeDataRangeDirtyCore(false);
-                view.OnChartAction((uint)OnChartActionEnum.AnyPropertyChanged, null);
+                view.angla((uint)OnChartActionEnum.AnyPropertyChanged, null);
             }
         }
 
@@ -1353,7 +1353,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                 view.m_listAnnotations.TakeOverCollection();
                 foreach (var annotation in view.m_listAnnotations)
                 {
-                    annotation.OnChanged(view);
+                    annotation.anglb(view);
                 }
             }
             else
@@ -1361,7 +1361,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                 view.m_listAnnotations = new AnnotationPolarCollection();
             }
 
-            view.OnChartAction((uint)OnChartActionEnum.AnyPropertyChanged, null);
+            view.angla((uint)OnChartActionEnum.AnyPropertyChanged, null);
         }
 
         internal static void OnZoomPanOptionsChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)

@@ -132,28 +132,28 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 			}
 		}
 
-		internal override bool SetAllDefaults(IChartNodeInt parent)
+		internal override bool anglb(IChartNodeInt parent)
 		{
 			LanneRen oldParentChart = ParentChart;
-			bool bRetVal = base.SetAllDefaults(parent);
+			bool bRetVal = base.anglb(parent);
 			// True only when this call changed the parent chart; the view geometry is then
 			// recomputed once the axis and zoom center have their defaults.
 			bool bInstanceAttached = !ReferenceEquals(oldParentChart, ParentChart);
 			if (m_Axis != null)
 			{
-				bRetVal |= m_Axis.SetAllDefaults(this);
+				bRetVal |= m_Axis.anglb(this);
 			}
 
 			if (startingZoomCenterSmith != null)
 			{
-				bRetVal |= startingZoomCenterSmith.SetAllDefaults(this);
+				bRetVal |= startingZoomCenterSmith.anglb(this);
 			}
 
 			if (bInstanceAttached) HandleViewChanged();
 			return bRetVal;
 		}
 
-		internal override void xNotifyPropChange(object sender, object source, uint changeFlags, string info)
+		internal override void angla(object sender, object source, uint changeFlags, string info)
 		{
 
 			if (sender == m_Axis)
@@ -182,7 +182,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 				}
 			}
 
-			base.xNotifyPropChange(sender, source, changeFlags, info);
+			base.angla(sender, source, changeFlags, info);
 		}
 
 		protected override double CalcRadius(double zoomFactor)
@@ -317,7 +317,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 				{
 					SetZoomCenterStarting(newCenter);
 				}
-				newCenter.SetAllDefaults(this);
+				newCenter.anglb(this);
 				startingZoomCenterSmith = newCenter;
 			}
 		}
@@ -562,7 +562,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 			m_dataCursor = dataCursor;
 			if (m_dataCursor != null)
 			{
-				m_dataCursor.SetAllDefaults(this);
+				m_dataCursor.anglb(this);
 			}
 		}
 
@@ -632,7 +632,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 			if (!ReferenceEquals(e.NewValue, e.OldValue))
 			{
 				view.m_dataCursor = (DataCursorSmith)e.NewValue;
-				view.xNotifyPropChange(view, view, (uint)ChangeType.GRAPHBOUNDS, null);
+				view.angla(view, view, (uint)ChangeType.GRAPHBOUNDS, null);
 			}
 		}
 
@@ -651,7 +651,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 			{ view.m_Axis.Dispose(); }
 
 			if(newValue != null)
-			{ newValue.SetAllDefaults(view); }
+			{ newValue.anglb(view); }
 			else { newValue = new AxisSmith(view); }
 
 			view.m_Axis = newValue;

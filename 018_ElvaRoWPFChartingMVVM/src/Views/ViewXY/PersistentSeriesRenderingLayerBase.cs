@@ -267,16 +267,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             m_renderTextureHandleCreatedByDriver = null;
         }
 
-        internal override bool HandleAssignment(IChartNodeInt newOwner)
+        internal override bool anglb(IChartNodeInt newOwner)
         {
-            base.HandleAssignment(newOwner);
+            base.anglb(newOwner);
             return false;
         }
 
         /// <summary>
         /// Property changes are not forwarded at this level. Derived layers override this.
         /// </summary>
-        internal override void OnPropertyChanged(object source, object e, uint flags, string position)
+        internal override void angla(object source, object e, uint flags, string position)
         {
                 
         }

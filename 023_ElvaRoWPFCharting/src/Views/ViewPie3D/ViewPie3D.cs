@@ -1645,7 +1645,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 			m_syncRoot = new Object();
 		}
 
-		internal override void rjxjx(object sender, object data, uint flags, string propertyName)
+		internal override void OnPropertyChanged(object sender, object data, uint flags, string propertyName)
 		{
 			// Camera changes keep the cached pie geometry, since only the view moves. Every other
 			// change drops it before the base class handles the change.
@@ -1653,7 +1653,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 			{
 				FreePieDrawData();
 			}
-			base.rjxjx(this, data, flags, propertyName);
+			base.OnPropertyChanged(this, data, flags, propertyName);
 		}
 
 		internal override bool SetNewParent(IChartNodeInt owner)

@@ -167,7 +167,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 		}
 
 		// Legend box object of the item.
-		LegendBoxObject ILegendBoxObjectContainer.GetLegendBoxObject()
+		LegendBoxObject ILegendBoxObjectContainer.getLegendBoxObject()
 		{
 			return this.m_legendBoxObject;
 		}

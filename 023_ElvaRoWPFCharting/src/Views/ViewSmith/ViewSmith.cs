@@ -207,7 +207,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewSmith
         /// <param name="dest">Who receives the sync event.</param>
         /// <param name="objectState">Owner's state-bits.</param>
         /// <param name="propertyNameThatWasChanged">Property name, if state includes property changed.</param> 
-        internal override void SyncProperties(object src, object dest, UInt32 objectState, string propertyNameThatWasChanged)
+        internal override void OnPropertyChanged(object src, object dest, UInt32 objectState, string propertyNameThatWasChanged)
         {
             if (src == m_Axis)
             {
@@ -231,7 +231,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewSmith
                 ChartRef.CursorOn(true);
             }
 
-            base.SyncProperties(src, dest, objectState, propertyNameThatWasChanged);
+            base.OnPropertyChanged(src, dest, objectState, propertyNameThatWasChanged);
         }
         #endregion
 

@@ -298,7 +298,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             return false;
         }
 
-        internal override void NotifyChange(object sender, object source, uint type, string propertyName)
+        internal override void OnPropertyChanged(object sender, object source, uint type, string propertyName)
         {
             // Flag 4096 signals a palette value change, so the range is recomputed before the view
             // is told about it.

@@ -693,7 +693,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         /// Re-measures every visible X axis and sums their sizes into rjrwl. Hidden axes add
         /// nothing and keep their previous measurements.
         /// </summary>
-        internal void MeasureXAxes(int length, LightningChart.cgyyb device)
+        internal void MeasureXAxes(int length, global::ElvaRo.WPF.Charting.LightningChart.MeasureTextHandler device)
         {
             //AxesX
             this.rjrwl = 0f;
@@ -712,7 +712,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             }
         }
 
-        internal void MeasureYAxes(int length, LightningChart.cgyyb device)
+        internal void MeasureYAxes(int length, global::ElvaRo.WPF.Charting.LightningChart.MeasureTextHandler device)
         {
             //AxesY
             if (this.m_listYAxes != null && 0 < this.m_listYAxes.Count)

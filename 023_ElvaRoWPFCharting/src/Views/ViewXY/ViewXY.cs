@@ -23,53 +23,6 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
     {
         #region Public properties
 
-        public BarViewOptions BarViewOptions { get; set; }
-
-        /// <summary>
-        /// Gets ZoomPanOptions.
-        /// </summary>
-        public ZoomPanOptions ZoomPanOptions { get; set; }
-
-        /// <summary>
-        /// Gets AxisLayout.
-        /// </summary>
-        public AxisLayout AxisLayout { get; set; }
-
-        /// <summary>
-        /// Gets PointLineSeries.
-        /// </summary>
-        public PointLineSeriesList PointLineSeries { get; set; }
-
-        /// <summary>
-        /// Gets FreeformPointLineSeries.
-        /// </summary>
-        public FreeformPointLineSeriesList FreeformPointLineSeries { get; set; }
-
-        /// <summary>
-        /// Gets SampleDataSeries.
-        /// </summary>
-        public SampleDataSeriesList SampleDataSeries { get; set; }
-
-        /// <summary>
-        /// Gets LineCollections.
-        /// </summary>
-        public LineCollectionList LineCollections { get; set; }
-
-        /// <summary>
-        /// Gets HighLowSeries.
-        /// </summary>
-        public HighLowSeriesList HighLowSeries { get; set; } // Holds HighLowSeries objects
-
-        /// <summary>
-        /// Gets AreaSeries.
-        /// </summary>
-        public AreaSeriesList AreaSeries { get; set; }   // Holds AreaSeries objects
-
-        /// <summary>
-        /// Gets Maps.
-        /// </summary>
-        public ElvaRo.WPF.Charting.Maps.Map Maps { get; set; }
-
         #endregion Public properties
 
         #region Private properties

@@ -8,7 +8,6 @@ using ElvaRo.WPF.Charting.Axes;
 using ElvaRo.WPF.Charting.SeriesXY;
 using System.Collections.Concurrent;
 using System.Xml.Linq;
-using System.Reflection.PortableExecutable;
 using System.Windows.Media.TextFormatting;
 
 namespace ElvaRo.WPF.Charting.Views.ViewXY

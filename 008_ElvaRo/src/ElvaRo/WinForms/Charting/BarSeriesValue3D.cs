@@ -62,7 +62,7 @@ namespace ElvaRo.WinForms.Charting
 		/// Status flags of barSeriesValue3D.
 		/// </summary>
 		[NonSerialized]
-		internal jjkud m_status;
+		internal gtayi m_status;
 		/// <summary>
 		/// Series this value belongs to.
 		/// </summary>

@@ -186,11 +186,11 @@ namespace ElvaRo.WinForms.Charting
         /// Unlike the legend-box setter, this raises no event; the caller is left to compare state
         /// and notify.
         /// </summary>
-        void IHighlightingItemInt.SetMouseHighlightedBool(bool bMouseHighlightedBool)
+        void IHighlightingItemInt.iuxwk(bool bMouseHighlightedBool)
         {
             m_mouseOverHighlightBool = bMouseHighlightedBool;
         }
-        void IHighlightingItemInt.SetLegendBoxHighlightBool(bool bLegendBoxHighlightBool)
+        void IHighlightingItemInt.SetHighlighted(bool bLegendBoxHighlightBool)
         {
             // The early return for an unchanged value avoids extra comparisons and events.
             if (m_legendBoxHighlightBool == bLegendBoxHighlightBool) return;

@@ -1,6 +1,5 @@
-// IHighlightingItemInt: joined from 018_ElvaRoWPFChartingMVVM/src/IHighlightingItem.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
-using System.ComponentModel;
-
+// IHighlightingItemInt: 018's interface of that name has other members; written from the callers
+// (UserInteractiveObject, UserInteractiveObjectInt, ViewBase) and the implementer HighlightingItemBase.
 namespace ElvaRo.WinForms.Charting
 {
     /// <summary>
@@ -15,14 +14,13 @@ namespace ElvaRo.WinForms.Charting
         bool InvokeHighlightedStateChangedEvent(HighlightStateSource reason);
 
         /// <summary>
-        /// forceUnhighlight asks for the highlight to be cleared unconditionally rather than left
-        /// to the normal reset rules.
+        /// The mouse is over the item (true) or has left it (false).
         /// </summary>
-        void ResetHighlight(bool forceUnhighlight);
+        void iuxwk(bool mouseHighlighted);
+
         /// <summary>
-        /// Turns highlighting permission on or off for the item, which is separate from its
-        /// Highlight style and from its current highlighted state.
+        /// The item's legend box entry is highlighted (true) or not (false).
         /// </summary>
-        void SetHighlightingAllowed(bool allowHighlighting);
+        void SetHighlighted(bool legendBoxHighlighted);
     }
 }

@@ -271,7 +271,7 @@ namespace ElvaRo.WinForms.Charting
 						}
 
 						double sampleX = digitalSolveResult.MinIndex / digitalSeries.m_dSamplingFrequency + digitalSeries.m_dFirstSampleTimeStamp;
-						double sampleY = digitalSeries.uqrxl(digitalSolveResult.MinIndex).m_Y;
+						double sampleY = digitalSeries.GetPoint(digitalSolveResult.MinIndex).m_Y;
 						digitalSolveResult.CoordTop = digitalSolveResult.CoordBottom = digitalSeries.natkq.ValueToCoord(sampleY + digitalSeries.m_dOffset, false);
 						digitalSolveResult.PointCount = 1;
 						double sampleDistance = Math.Abs(cursorX - sampleX);

@@ -672,7 +672,7 @@ namespace ElvaRo.WinForms.Charting
         {
             // Only gtaqm devices produce results; every other device, or none, yields an empty
             // array.
-            if (m_rd is gtaqm device)
+            if (m_rd is RenderingEngine11 device)
             {
                 return gtawl.cwnbl<object>(device.ceihr());
             }
@@ -1081,7 +1081,7 @@ namespace ElvaRo.WinForms.Charting
 			isHardwareAvailableByAdapterInfo = DeviceTypeFlags.None;
 			// DX11 and DX9 are probed independently, so both flags can be set. The result is true
 			// when either is present.
-			if (gtaqm.ceihu(false))
+			if (RenderingEngine11.ceihu(false))
             {
                 isHardwareAvailableByAdapterInfo |= DeviceTypeFlags.DX11;
 			}

@@ -90,7 +90,7 @@ namespace ElvaRo.WinForms.Charting
 			// that int form. Because this is a struct, setting PointColor on a copy, such as an
 			// element read from a List, leaves the stored element unchanged.
 			get { return ElvaRo.RenderingDefinitions.ColorRD.FromArgb( m_iColor ).mttmc();  }
-			set { m_iColor = value.mtssf(); }
+			set { m_iColor = value.ToArgb(); }
 		}
 		/// <summary>
 		/// Hands out the stored int as it is, without the conversion PointColor applies on read.
@@ -131,7 +131,7 @@ namespace ElvaRo.WinForms.Charting
 			m_Amplitude = amplitude;
 			m_Value = value;
 			Tag = null;
-			m_iColor = color.mtssf();
+			m_iColor = color.ToArgb();
 		}
 		/// <summary>
 		/// Constructor.
@@ -153,7 +153,7 @@ namespace ElvaRo.WinForms.Charting
 			m_Amplitude = amplitude;
 			m_Value = value;
 			Tag = tag;
-			m_iColor = color.mtssf();
+			m_iColor = color.ToArgb();
 		}
 
 		/// <summary>
@@ -184,7 +184,7 @@ namespace ElvaRo.WinForms.Charting
 			m_Amplitude = amplitude;
 			m_Value = (float)amplitude;
 			Tag = null;
-			m_iColor = color.mtssf();
+			m_iColor = color.ToArgb();
 		}
 		/// <summary>
 		/// Constructor. Constructor uses amplitude as value.
@@ -206,7 +206,7 @@ namespace ElvaRo.WinForms.Charting
 			m_Amplitude = amplitude;
 			m_Value = (float)amplitude;
 			Tag = tag;
-			m_iColor = color.mtssf();
+			m_iColor = color.ToArgb();
 		}
 
 		#endregion Constructors

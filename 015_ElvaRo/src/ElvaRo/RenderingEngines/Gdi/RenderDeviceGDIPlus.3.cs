@@ -5,7 +5,6 @@ using ElvaRo.RenderingDefinitions;
 using Font = System.Drawing.Font;
 using ElvaRo.WPF.Charting;
 using ElvaRo.Common.InternalEnums;
-using ElvaRo.SvgNet.SvgGdi;
 using ElvaRo.Common.InternalExtensions;
 using PointF = System.Drawing.PointF;
 using RectangleF = System.Drawing.RectangleF;

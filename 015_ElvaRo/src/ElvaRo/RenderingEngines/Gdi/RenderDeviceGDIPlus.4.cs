@@ -6,8 +6,6 @@ using SharpDX;
 using ElvaRo.WPF.Charting;
 using ElvaRo.WPF.Charting.Axes;
 using System.Threading.Tasks;
-using ElvaRo.WPF.Charting.Views.Charting3D._3dPipeline;
-using ElvaRo.WPF.Charting.TextStyle;
 using ElvaRo.Common.InternalExtensions;
 using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
 using ChartPointFloat = ElvaRo.WPF.Charting.PointFloat;

@@ -6,10 +6,8 @@ using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
 using System.Windows.Media;
 using ElvaRo.WPF.Charting;
-using ElvaRo.WPF.Charting.Routines;
 using ElvaRo.Licensing;
 using System.Drawing.Text;
-using ElvaRo.SvgNet.SvgGdi;
 using ElvaRo.Common.InternalExtensions;
 
 namespace ElvaRo.RenderingEngines.Gdi

@@ -5,10 +5,8 @@ using System.Drawing.Drawing2D;
 using ElvaRo.Common;
 using ElvaRo.Common.InternalEnums;
 using ElvaRo.Common.InternalExtensions;
-using ElvaRo.Internal.Common;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
-using ElvaRo.SvgNet.SvgGdi;
 using ElvaRo.WPF.Charting;
 using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
 

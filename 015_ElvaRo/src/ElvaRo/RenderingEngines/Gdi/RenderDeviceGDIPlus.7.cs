@@ -14,7 +14,6 @@ using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
 using System.Windows.Controls;
 using System.Windows.Media.Media3D;
 using ElvaRo.Common.InternalExtensions;
-using ElvaRo.Common.Texts;
 using ElvaRo.WPF.Charting;
 
 namespace ElvaRo.RenderingEngines.Gdi

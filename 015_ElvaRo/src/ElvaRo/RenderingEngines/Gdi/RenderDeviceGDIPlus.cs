@@ -4,7 +4,6 @@ using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
 using System.Runtime.InteropServices;
 using System.Collections.Generic;
-using ElvaRo.SvgNet.SvgGdi;
 using ElvaRo.Common.InternalEnums;
 using ElvaRo.Common.InternalExtensions;
 using RD = ElvaRo.RenderingDefinitions;

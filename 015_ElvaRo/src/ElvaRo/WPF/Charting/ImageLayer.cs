@@ -3,9 +3,6 @@ using System.Collections.Generic;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.Charting.Axes;
 using ElvaRo.WPF.Charting.SeriesXY;
-using ElvaRo.WPF.Charting.Utilities;
-using ElvaRo.WPF.Charting.Geometries;
-using ElvaRo.WPF.Charting.Shapes;
 using System.ComponentModel.Design;
 
 

@@ -183,7 +183,7 @@ namespace ElvaRo.WPF.Charting
         /// available width; maxLabelLength and maxStringWidth are only raised by labels measured
         /// here, never lowered.
         /// </summary>
-        private int CalcLabelInterval(AxisX axis, double axisMin, double axisMax, string tickLabelFormat, string tickLabelDateTimeFormat, double[] axisTickValues, int axisTickValuesCount, RenderFont tickLabelFont, MeasureStringDelegate measureString, ref int maxLabelLength, ref int maxStringWidth)
+        private int CalcLabelInterval(AxisX axis, double axisMin, double axisMax, string tickLabelFormat, string tickLabelDateTimeFormat, double[] axisTickValues, int axisTickValuesCount, global::ElvaRo.RenderingDefinitions.SharedFont tickLabelFont, MeasureStringDelegate measureString, ref int maxLabelLength, ref int maxStringWidth)
         {
             int interval = 1;
             double axisTickValue;
@@ -248,7 +248,7 @@ namespace ElvaRo.WPF.Charting
         /// Places an X axis title relative to the axis line and margins, then adds its shadow fills
         /// and itself to shadowStore, in that order, so the shadow is drawn below.
         /// </summary>
-        private TitleRenderObject CreateTitleAxisXIfNeeded(AxisX axis, AxisXTitle obj, float axisYPos, ref List<TitleRenderObject> shadowStore, bool calculatePropagated, bool isEdgeAxis = false)
+        private global::ElvaRo.RenderingDefinitions.BatchTextDrawItem CreateTitleAxisXIfNeeded(AxisX axis, AxisXTitle obj, float axisYPos, ref List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> shadowStore, bool calculatePropagated, bool isEdgeAxis = false)
         {
             float yPos;
             int xPos;
@@ -351,7 +351,7 @@ namespace ElvaRo.WPF.Charting
                 obj.m_sampleValue = new PointDouble2D(spX, spY);
             }
 
-            var objCreated = new TitleRenderObject(obj, obj, obj.m_strTitleText, renderPos, obj.m_labelsFont, obj.m_color, (TitleTextAlignment)textAlignHoriz, (TitleTextAlignment)textAlignVert, obj.m_dAngle, ref obj.m_resultDim);
+            var objCreated = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(obj, obj, obj.m_strTitleText, renderPos, obj.m_labelsFont, obj.m_color, (TitleTextAlignment)textAlignHoriz, (TitleTextAlignment)textAlignVert, obj.m_dAngle, ref obj.m_resultDim);
 
             if (object.ReferenceEquals(obj, m_viewXY.m_mouseState.m_highlightedObject) && obj.m_mouseHighlight != MouseOverHighlight.None)
             {
@@ -367,7 +367,7 @@ namespace ElvaRo.WPF.Charting
         /// Y axis counterpart of CreateTitleAxisXIfNeeded. Inner propagated titles also go to
         /// shadowStoreTitles; outer titles get their measured size for the margin layout.
         /// </summary>
-        private TitleRenderObject CreateTitleAxisYIfNeeded(AxisY axis, AxisYTitle obj, int axisXPos, float axisYTopPos, float axisYBottomPos, ref List<TitleRenderObject> shadowStoreFills, ref List<TitleRenderObject> shadowStoreTitles, bool calculatePropagated)
+        private global::ElvaRo.RenderingDefinitions.BatchTextDrawItem CreateTitleAxisYIfNeeded(AxisY axis, AxisYTitle obj, int axisXPos, float axisYTopPos, float axisYBottomPos, ref List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> shadowStoreFills, ref List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> shadowStoreTitles, bool calculatePropagated)
         {
             float yPos;
             Alignment textAlignVert;
@@ -450,7 +450,7 @@ namespace ElvaRo.WPF.Charting
                 obj.m_sampleValue = new PointDouble2D(spX, spY);
             }
 
-            var objCreated = new TitleRenderObject(axis, obj, obj.m_strTitleText, renderPos, obj.m_labelsFont, obj.m_color, (TitleTextAlignment)textAlignHoriz, (TitleTextAlignment)textAlignVert, obj.m_dAngle, ref obj.m_resultDim);
+            var objCreated = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(axis, obj, obj.m_strTitleText, renderPos, obj.m_labelsFont, obj.m_color, (TitleTextAlignment)textAlignHoriz, (TitleTextAlignment)textAlignVert, obj.m_dAngle, ref obj.m_resultDim);
 
             if (calculatePropagated)   // inner axisY title
             {

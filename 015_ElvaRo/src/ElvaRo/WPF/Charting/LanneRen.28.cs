@@ -772,25 +772,5 @@ namespace ElvaRo.WPF.Charting
             this.rbjfx.rbhmf(primitive);
         }
 
-        /// <summary>
-        /// Does nothing when there are no bar series. Horizontal bars go to rbkax and vertical bars
-        /// to rbkay; any other orientation draws nothing.
-        /// </summary>
-        private void DrawBarSeries(AxisX axisX, RectangleRD graphArea, tawdw scaleBreakSegment = null)
-        {
-            if (this.m_viewXY.m_listBarSeries == null || this.m_viewXY.m_listBarSeries.Count < 1)
-            {
-                return;
-            }
-            if (this.m_viewXY.BarViewOptions.m_orientation == BarsOrientation.Horizontal)
-            {
-                this.rbkax(axisX, graphArea, scaleBreakSegment);
-                return;
-            }
-            if (this.m_viewXY.BarViewOptions.m_orientation == BarsOrientation.Vertical)
-            {
-                this.rbkay(axisX, graphArea, scaleBreakSegment);
-            }
-        }
     }
 }

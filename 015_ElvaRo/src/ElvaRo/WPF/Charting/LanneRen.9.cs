@@ -11,7 +11,6 @@ namespace ElvaRo.WPF.Charting
 	using SharpDX.Direct3D9;
 	using SharpDX.Direct3D11;
 	using SharpDX.DXGI;
-	using SharpDX.Windows;
 using ElvaRo.RenderingDefinitions;
 	using ItemInfo = ElvaRo.WPF.Charting.Drawing.ItemInfo;
 

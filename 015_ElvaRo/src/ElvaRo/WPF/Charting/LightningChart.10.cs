@@ -11,7 +11,7 @@ using ElvaRo.WPF.Charting.EventMarkers;
 using ElvaRo.WPF.Charting.SeriesRound;
 using ElvaRo.WPF.Charting.SeriesSmith;
 using ElvaRo.WPF.Charting.SeriesXY;
-using ElvaRo.WPF.Charting.Views.View2D;
+using static ElvaRo.WPF.Charting.Views.View2D;
 using ElvaRo.WPF.Charting.Views.ViewRound;
 using ElvaRo.WPF.Charting.Views.ViewXY;
 

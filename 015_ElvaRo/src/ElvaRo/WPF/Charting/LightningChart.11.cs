@@ -12,7 +12,7 @@ using ElvaRo.RenderingEngine;
 using ElvaRo.WPF.Charting.Annotations;
 using ElvaRo.WPF.Charting.Axes;
 using ElvaRo.WPF.Charting.SeriesXY;
-using ElvaRo.WPF.Charting.SeriesXY.PointLineSeries;
+using static ElvaRo.WPF.Charting.SeriesXY.PointLineSeries;
 using ElvaRo.WPF.Charting.Titles;
 using ElvaRo.WPF.Charting.Tools;
 using ElvaRo.WPF.Charting.Views;

@@ -13,9 +13,7 @@ namespace ElvaRo.WPF.Charting
     /// <summary>
     /// Chart control.
     /// </summary>
-    [Description("Chart control.")]
-    [DefaultProperty("ChartBackground")]
-    public sealed class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
+    public sealed partial class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
     {
         // Rendering
         internal IRenderingEngine m_rd;

@@ -41,7 +41,7 @@ namespace ElvaRo.WPF.Charting
             , LegendBoxBase legend
             , PointInt ptScaleOffset
             , List<global::LegendLabelEntry> labelEntries
-            , List<global::LegendTextLabel> textLabels
+            , List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> textLabels
             , bool useRenderer
             )
         {
@@ -56,7 +56,7 @@ namespace ElvaRo.WPF.Charting
             float startPos_x = ptScaleOffset.X + border;
             float startPos_y = ptScaleOffset.Y + border;
             ElvaRo.RenderingDefinitions.ColorRD colTxt = legend.m_legendTextColor;
-            global::FontRD font = legend.m_textFont;
+            global::ElvaRo.RenderingDefinitions.SharedFont font = legend.m_textFont;
             SizeDoubleXY size = legendSurf.m_sizeGrid;
 
             float pos_x = offsetX + startPos_x;
@@ -259,7 +259,7 @@ namespace ElvaRo.WPF.Charting
                 if (palette.m_bShowMinValueLegendLabel)
                 {
                     labelEntries.Add(new global::LegendLabelEntry(szLabel, lblExt, false));
-                    textLabels.Add(new global::LegendTextLabel(legendSurf, null, szLabel, new ElvaRo.RenderingDefinitions.PointFloat(labelX, labelY), font, colTxt, global::TextColorMode.Normal, global::TextColorMode.Normal, 0.0, ref labelEntries[labelEntries.Count - 1].m_r));
+                    textLabels.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendSurf, null, szLabel, new ElvaRo.RenderingDefinitions.PointFloat(labelX, labelY), font, colTxt, global::TextColorMode.Normal, global::TextColorMode.Normal, 0.0, ref labelEntries[labelEntries.Count - 1].m_r));
                 }
             }
 
@@ -364,7 +364,7 @@ namespace ElvaRo.WPF.Charting
                     if (_steps[i - 1].m_bShowLegendLabel)
                     {
                         labelEntries.Add(new global::LegendLabelEntry(szLabel, lblExt, false));
-                        textLabels.Add(new global::LegendTextLabel(legendSurf, null, szLabel, new ElvaRo.RenderingDefinitions.PointFloat(labelX, labelY), font, colTxt, global::TextColorMode.Normal, global::TextColorMode.Normal, 0.0, ref labelEntries[labelEntries.Count - 1].m_r));
+                        textLabels.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendSurf, null, szLabel, new ElvaRo.RenderingDefinitions.PointFloat(labelX, labelY), font, colTxt, global::TextColorMode.Normal, global::TextColorMode.Normal, 0.0, ref labelEntries[labelEntries.Count - 1].m_r));
                     }
                 }
                 else if (i == cnt - 1)
@@ -379,7 +379,7 @@ namespace ElvaRo.WPF.Charting
                         if (!IntersectsAny(new List<global::LegendLabelEntry> { new global::LegendLabelEntry(szLabel, lblExt, false) }, lastLblExt))
                         {
                             labelEntries.Add(new global::LegendLabelEntry(szLabel, lblExt, false));
-                            textLabels.Add(new global::LegendTextLabel(legendSurf, null, szLabel, new ElvaRo.RenderingDefinitions.PointFloat(labelX, labelY), font, colTxt, global::TextColorMode.Normal, global::TextColorMode.Normal, 0.0, ref labelEntries[labelEntries.Count - 1].m_r));
+                            textLabels.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendSurf, null, szLabel, new ElvaRo.RenderingDefinitions.PointFloat(labelX, labelY), font, colTxt, global::TextColorMode.Normal, global::TextColorMode.Normal, 0.0, ref labelEntries[labelEntries.Count - 1].m_r));
 
                         }
                     }
@@ -444,7 +444,7 @@ namespace ElvaRo.WPF.Charting
                 labelEntries.Add(new global::LegendLabelEntry(szLabel, RectangleRD.Empty, false));
                 int ofsL = (int)(offsetX + startPos_x - lblExt.Width / 2.0f);
                 int ofsT = (int)(offsetY + ptScaleOffset.Y + labelOffsetY + sDim2 + labelSpacing);
-                textLabels.Add(new global::LegendTextLabel(legendSurf, null, szLabel, new ElvaRo.RenderingDefinitions.PointFloat(ofsL, ofsT), font, colTxt, global::TextColorMode.Normal, global::TextColorMode.Normal, 0.0, ref labelEntries[labelEntries.Count - 1].m_r));
+                textLabels.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendSurf, null, szLabel, new ElvaRo.RenderingDefinitions.PointFloat(ofsL, ofsT), font, colTxt, global::TextColorMode.Normal, global::TextColorMode.Normal, 0.0, ref labelEntries[labelEntries.Count - 1].m_r));
                 RectangleRD ext1 = lblExt;
                 ext1.X += ofsL;
                 ext1.Y += ofsT;
@@ -734,7 +734,7 @@ namespace ElvaRo.WPF.Charting
         /// offsets. When the legend area clips the text, the text is shortened to the visible
         /// width. A null or empty text leaves truncated false and adds no label.
         /// </summary>
-        private void AddLegendEntryLabel(LegendBoxBase legend, int x, int y, int column, int row, int columnWidth, int rowHeight, int offsetX, int offsetY, int margin, global::FontRD font, ElvaRo.RenderingDefinitions.ColorRD textColor, List<global::LegendLabelEntry> entries, int index, out bool truncated, List<global::LegendTextLabel> textLabels)
+        private void AddLegendEntryLabel(LegendBoxBase legend, int x, int y, int column, int row, int columnWidth, int rowHeight, int offsetX, int offsetY, int margin, global::ElvaRo.RenderingDefinitions.SharedFont font, ElvaRo.RenderingDefinitions.ColorRD textColor, List<global::LegendLabelEntry> entries, int index, out bool truncated, List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> textLabels)
         {
             truncated = false;
 
@@ -762,7 +762,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     TruncateLabelText(ref sText, font, rbjbe, ref newRect, labelX);
                 }
-                textLabels.Add(new global::LegendTextLabel(legend, null, sText, new ElvaRo.RenderingDefinitions.PointFloat(labelX, labelY), font, textColor, global::TextColorMode.Normal, global::TextColorMode.Normal, 0.0, ref entries[index].m_r));
+                textLabels.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legend, null, sText, new ElvaRo.RenderingDefinitions.PointFloat(labelX, labelY), font, textColor, global::TextColorMode.Normal, global::TextColorMode.Normal, 0.0, ref entries[index].m_r));
             }
         }
 

@@ -325,7 +325,7 @@ namespace ElvaRo.WPF.Charting
         /// <summary>
         /// Clip text if necessary
         /// </summary>
-        private void rbjzb(ref string text, global::ElvaRo.RenderingDefinitions.SharedFont textFormat, LightningChart.dkalr measureText, ref ElvaRo.RenderingDefinitions.RectangleRD bounds, int margin)
+        private void rbjzb(ref string text, global::ElvaRo.RenderingDefinitions.SharedFont textFormat, global::ElvaRo.WPF.Charting.LightningChart.MeasureTextHandler measureText, ref ElvaRo.RenderingDefinitions.RectangleRD bounds, int margin)
         {
             if (text != null)
             {

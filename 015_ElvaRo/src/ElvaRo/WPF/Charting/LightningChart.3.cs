@@ -34,7 +34,7 @@ namespace ElvaRo.WPF.Charting
 		/// <param name="i_kScale">depthwise scale (Z)</param>
 		/// <param name="i_lineStyle">line style </param>
 		/// <param name="surfaceWireframeType">Wireframe type</param>
-		private List<IRenderingEngineBasicElement> CreateWaterfallWireframe(float i_hStart, float i_kStart,
+		private List<global::ElvaRo.RenderingEngine.DrawData> CreateWaterfallWireframe(float i_hStart, float i_kStart,
 			float i_hLength, float i_kLength, float i_hScale, float i_kScale,
 			LineStyle i_lineStyle,
 			WaterfallWireframeType surfaceWireframeType,
@@ -56,7 +56,7 @@ namespace ElvaRo.WPF.Charting
 			{
 				ls.m_color = stepColors[paletteStep].m_color;
 			}
-			List<IRenderingEngineBasicElement>
+			List<global::ElvaRo.RenderingEngine.DrawData>
 			wireframeEntity = null;
 			// An enum value with no case here, such as None, leaves the result null, and callers
 			// must allow for that.
@@ -103,7 +103,7 @@ namespace ElvaRo.WPF.Charting
 		/// <param name="i_kScale">depthwise scale (Z)</param>
 		/// <param name="i_lineStyle">line style </param>
 		/// <param name="surfaceWireframeType">Wireframe type</param>
-		private List<IRenderingEngineBasicElement> CreateSurfaceWireframe(float i_hStart, float i_kStart,
+		private List<global::ElvaRo.RenderingEngine.DrawData> CreateSurfaceWireframe(float i_hStart, float i_kStart,
 			float i_hLength, float i_kLength, float i_hScale, float i_kScale,
 			LineStyle i_lineStyle,
 			SurfaceWireframeType3D surfaceWireframeType,
@@ -117,7 +117,7 @@ namespace ElvaRo.WPF.Charting
 			ls.m_enumPattern = i_lineStyle.m_enumPattern;
 			ls.rbkpg = Axes.tags.rbgtu;
 			ls.m_dWidth = i_lineStyle.m_dWidth;
-			List<IRenderingEngineBasicElement>
+			List<global::ElvaRo.RenderingEngine.DrawData>
 			wireframeEntity = null;
 			switch (surfaceWireframeType)
 			{
@@ -210,7 +210,7 @@ namespace ElvaRo.WPF.Charting
 		/// <param name="i_kScale">depthwise scale (Z)</param>
 		/// <param name="i_lineStyle">line style </param>
 		/// <param name="i_surfaceWireframeType">Wireframe type</param>
-		private List<IRenderingEngineBasicElement> CreateSurfaceWireframe(float i_hStart, float i_kStart,
+		private List<global::ElvaRo.RenderingEngine.DrawData> CreateSurfaceWireframe(float i_hStart, float i_kStart,
 			float i_hLength, float i_kLength, float i_hScale, float i_kScale,
 			LineStyle i_lineStyle,
 			WaterfallWireframeType i_surfaceWireframeType,
@@ -230,7 +230,7 @@ namespace ElvaRo.WPF.Charting
 			{
 				ls.m_color = stepColors[paletteStep].m_color;
 			}
-			List<IRenderingEngineBasicElement>
+			List<global::ElvaRo.RenderingEngine.DrawData>
 			wireframeEntity = null;
 			switch (i_surfaceWireframeType)
 			{
@@ -275,13 +275,13 @@ namespace ElvaRo.WPF.Charting
 		/// <param name="i_kScale">depthwise scale (Z)</param>
 		/// <param name="i_surfaceWireframeType">Wireframe type</param>
 		/// <param name="i_lineStyle">line style </param>
-		private List<IRenderingEngineBasicElement> CreateSpectrumWireframeAlongX(float i_hStart, float i_kStart,
+		private List<global::ElvaRo.RenderingEngine.DrawData> CreateSpectrumWireframeAlongX(float i_hStart, float i_kStart,
 			float i_hLength, float i_kLength, float i_hScale, float i_kScale,
 			SurfaceWireframeType3D i_surfaceWireframeType,
 			LineStyle i_lineStyle)
 		{
-			List<IRenderingEngineBasicElement> wireframeEntity =
-				new List<IRenderingEngineBasicElement>();
+			List<global::ElvaRo.RenderingEngine.DrawData> wireframeEntity =
+				new List<global::ElvaRo.RenderingEngine.DrawData>();
 
 			ColorRD color1 = ColorRD.Red;
 			ColorRD color2 = ColorRD.Violet;
@@ -375,13 +375,13 @@ namespace ElvaRo.WPF.Charting
 		/// <param name="i_kScale">depthwise scale (Z)</param>
 		/// <param name="i_surfaceWireframeType">Wireframe type</param>
 		/// <param name="i_lineStyle">line style </param>
-		private List<IRenderingEngineBasicElement> CreateSpectrumWireframeAlongZ(float i_hStart, float i_kStart,
+		private List<global::ElvaRo.RenderingEngine.DrawData> CreateSpectrumWireframeAlongZ(float i_hStart, float i_kStart,
 			float i_hLength, float i_kLength, float i_hScale, float i_kScale,
 			SurfaceWireframeType3D i_surfaceWireframeType,
 			LineStyle i_lineStyle)
 		{
-			List<IRenderingEngineBasicElement> wireframeEntity =
-				new List<IRenderingEngineBasicElement>();
+			List<global::ElvaRo.RenderingEngine.DrawData> wireframeEntity =
+				new List<global::ElvaRo.RenderingEngine.DrawData>();
 
 			ColorRD color1 = ColorRD.Red;
 			ColorRD color2 = ColorRD.Violet;
@@ -465,7 +465,7 @@ namespace ElvaRo.WPF.Charting
 		/// <param name="i_kLength">surface depth (Z)</param>
 		/// <param name="i_surfaceWireframeType">Wireframe type</param>
 		/// <param name="dotsColor">color of plain dots</param>
-		private List<IRenderingEngineBasicElement> CreatePalettedDots(
+		private List<global::ElvaRo.RenderingEngine.DrawData> CreatePalettedDots(
 			bool row_dots,
 			float i_hStart, float i_kStart,
 			float i_hScale, float i_kScale,
@@ -476,8 +476,8 @@ namespace ElvaRo.WPF.Charting
 			int currentStep, bool reversedPalette, bool
 			pointLineSpectralDrawMode)
 		{
-			List<IRenderingEngineBasicElement> dotsEntity =
-				new List<IRenderingEngineBasicElement>();
+			List<global::ElvaRo.RenderingEngine.DrawData> dotsEntity =
+				new List<global::ElvaRo.RenderingEngine.DrawData>();
 
 			// A step past the end of the palette falls back to opaque red. The next lower step is
 			// blended toward when one exists, otherwise the same colour is used, so the gradient
@@ -616,11 +616,11 @@ namespace ElvaRo.WPF.Charting
 		/// <param name="i_kLength">surface depth (Z)</param>
 		/// <param name="i_hScale">horizontal scale (X)</param>
 		/// <param name="i_kScale">depthwise scale (Z)</param>
-		private List<IRenderingEngineBasicElement> CreateSpectrumDots(bool row_dots, float i_hStart, float i_kStart,
+		private List<global::ElvaRo.RenderingEngine.DrawData> CreateSpectrumDots(bool row_dots, float i_hStart, float i_kStart,
 			float i_hLength, float i_kLength, float i_hScale, float i_kScale)
 		{
-			List<IRenderingEngineBasicElement> dotsEntity =
-				new List<IRenderingEngineBasicElement>();
+			List<global::ElvaRo.RenderingEngine.DrawData> dotsEntity =
+				new List<global::ElvaRo.RenderingEngine.DrawData>();
 
 			ColorRD color1 = ColorRD.Red;
 			ColorRD color2 = ColorRD.Violet;
@@ -728,15 +728,15 @@ namespace ElvaRo.WPF.Charting
 		/// <param name="i_surfaceWireframeType">wireframe type enumerator</param>
 		/// <param name="i_stepColors">palettepoints</param>
 		/// <param name="i_currentSurfaceStep">current "y"</param>
-		private List<IRenderingEngineBasicElement> CreateWaterfallPalettedWireframe(
+		private List<global::ElvaRo.RenderingEngine.DrawData> CreateWaterfallPalettedWireframe(
 			float i_hStart, float i_kStart, float i_hLength, float i_kLength,
 			float i_hScale, float i_kScale, SurfaceWireframeType3D i_surfaceWireframeType,
 			List<PaletteStep> i_stepColors, int i_currentSurfaceStep, LineStyle i_lineStyle,
 			bool i_reversedPalette, bool reversedLegend)
 		{
 			// frontline list
-			List<IRenderingEngineBasicElement>
-				frontLineEntity = new List<IRenderingEngineBasicElement>();
+			List<global::ElvaRo.RenderingEngine.DrawData>
+				frontLineEntity = new List<global::ElvaRo.RenderingEngine.DrawData>();
 
 			// A step past the palette falls back to red. The previous step is the blend partner,
 			// or the same colour at step 0.
@@ -891,15 +891,15 @@ namespace ElvaRo.WPF.Charting
 		/// <param name="i_surfaceWireframeType">wireframe type enumerator</param>
 		/// <param name="i_stepColors">palettepoints</param>
 		/// <param name="i_currentSurfaceStep">current "y"</param>
-		private List<IRenderingEngineBasicElement> CreatePalettedWireframe(float i_hStart, float i_kStart,
+		private List<global::ElvaRo.RenderingEngine.DrawData> CreatePalettedWireframe(float i_hStart, float i_kStart,
 		float i_hLength, float i_kLength, float i_hScale, float i_kScale,
 		SurfaceWireframeType3D i_surfaceWireframeType,
 		List<PaletteStep> i_stepColors, int i_currentSurfaceStep, LineStyle i_lineStyle,
 		bool i_reversedPalette)
 		{
 			// frontline list
-			List<IRenderingEngineBasicElement>
-				frontLineEntity = new List<IRenderingEngineBasicElement>();
+			List<global::ElvaRo.RenderingEngine.DrawData>
+				frontLineEntity = new List<global::ElvaRo.RenderingEngine.DrawData>();
 
 			ColorRD color1 =
 				(i_stepColors.Count <= i_currentSurfaceStep)

@@ -860,37 +860,6 @@ namespace ElvaRo.WPF.Charting
 		{
 		}
 
-		private void RenderView3D()
-		{
-			this.m_view3D.rblot(m_rd, false);
-			this.m_view3D.rblpu();
-			m_rd.rbhmv(rbjdr);
-			if (rbjdt != null)
-				this.m_rd.rbhmr(rbjdt, false);
-			this.m_rd.rbhmr(rbjdu, false);
-
-			// Dispose runs even when rbjdt is null, and in that case it throws.
-			rbjdt.DisposeAllAndClear();	
-
-			this.m_view3D.rblpu();
-
-			m_rd.rbhmv(RectangleRD.Empty);
-			rbjqo(rbjds);
-
-			this.m_view3D.rblpu();
-
-			// The rbjdv pass runs only when feature slot 10 has a positive count.
-			if (_featureNumbers[10] > 0)
-			{
-				rbjqu(rbjdv);
-			}
-
-			if (m_rd != null && m_rd.rbqxi() && this.m_view3D != null && rbjdj)
-			{
-				PointFloat p = new PointFloat((float)this.rbizo.X, (float)this.rbizo.Y);
-				UpdateDataCursor(this.m_view3D.m_dataCursor, p, false);
-			}
-		}
 		#endregion Rendering
 
 		#region Data cursor

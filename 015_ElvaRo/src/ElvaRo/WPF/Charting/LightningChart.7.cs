@@ -20,8 +20,8 @@ namespace ElvaRo.WPF.Charting
         /// <param name="titleText">Title text.</param>
         /// <param name="titleShadows">Title shadow texts.</param>
         private void GenerateAxisMesh3D(ElvaRo.WPF.Charting.Axes.Axis3DBase axis,
-           out List<TextOnRenderTarget> tickLabels, out TextOnRenderTarget unitsText,
-           out List<TextOnRenderTarget> unitsShadows, out TextOnRenderTarget titleText, out List<TextOnRenderTarget> titleShadows)
+           out List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> tickLabels, out global::ElvaRo.RenderingDefinitions.BatchTextDrawItem unitsText,
+           out List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> unitsShadows, out global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleText, out List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> titleShadows)
         {
             // C# requires every out parameter to be assigned before any return, so all five start
             // as null and the early exits below leave them that way.
@@ -1424,7 +1424,7 @@ namespace ElvaRo.WPF.Charting
                                 PointFloat modifiedPointRD = AdjustLabelPosition(labelPointRD, linePointFloat1, labelRectangle, angle);
 
                                 // r2 stays empty, so the label object measures or sizes itself.
-                                axis.m_tickLabels.Add(new TextOnRenderTarget(axis, null, text, modifiedPointRD, labelTextSettings, axis.m_labelColor,
+                                axis.m_tickLabels.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(axis, null, text, modifiedPointRD, labelTextSettings, axis.m_labelColor,
                                     RenderType.Normal, RenderType.Normal, axis.m_dLabelsAngle, ref r2));
                             }
                         }
@@ -1558,7 +1558,7 @@ namespace ElvaRo.WPF.Charting
                                 axis.m_title.m_sizes = m_measureText(axis.m_title.m_strTitleText, axis.m_title.m_2DTextSettings);
                             SharpDX.Vector2 titlePoint2D = m_scene3D.ProjectTo2D(title3D, false);
                             PointFloat pointRD = new PointFloat(titlePoint2D.X, titlePoint2D.Y);
-                            axis.m_title3D = new TextOnRenderTarget(axis.m_title, axis.m_title, axis.m_title.m_strTitleText, pointRD,
+                            axis.m_title3D = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(axis.m_title, axis.m_title, axis.m_title.m_strTitleText, pointRD,
     axis.m_title.m_2DTextSettings, axis.m_title.m_color, RenderType.Normal, RenderType.Normal, angle2, ref axis.m_title.m_sizes);
                             axis.m_title.m_dDisplayedAngle = angle2;
                             // The hit rectangle is centred on the projected anchor and truncated
@@ -1569,7 +1569,7 @@ namespace ElvaRo.WPF.Charting
                             axis.m_title.m_rect.Height = (int)(axis.m_title.m_sizes.Height);
                             // Shadow texts are created from the finished title text, so they take
                             // its position and angle.
-                            axis.m_title3DShadowGeometry = new List<TextOnRenderTarget>();
+                            axis.m_title3DShadowGeometry = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
                             axis.m_title3DShadowGeometry.AddRange(axis.m_title.m_shadow.CreateShadowTexts(axis.m_title3D));
                         }
                     }
@@ -1612,9 +1612,9 @@ namespace ElvaRo.WPF.Charting
                                 axis.m_units.m_sizes = m_measureText(axis.m_units.m_strTitleText, axis.m_units.m_2DTextSettings);
                             SharpDX.Vector2 unitsPoint2D = m_scene3D.ProjectTo2D(units3D, false);
                             PointFloat pointRD = new PointFloat(unitsPoint2D.X, unitsPoint2D.Y);
-                            axis.m_valueType3D = new TextOnRenderTarget(axis.m_units, axis.m_units, axis.m_units.m_strTitleText, pointRD,
+                            axis.m_valueType3D = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(axis.m_units, axis.m_units, axis.m_units.m_strTitleText, pointRD,
                                               axis.m_units.m_2DTextSettings, axis.m_units.m_color, RenderType.Normal, RenderType.Normal, angle3, ref axis.m_units.m_sizes);
-                            axis.m_valueTypeShadowGeometry = new List<TextOnRenderTarget>();
+                            axis.m_valueTypeShadowGeometry = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
                             axis.m_valueTypeShadowGeometry.AddRange(axis.m_units.m_shadow.CreateShadowTexts(axis.m_valueType3D));
                         }
                     }

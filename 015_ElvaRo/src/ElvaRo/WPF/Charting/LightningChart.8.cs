@@ -769,7 +769,7 @@ namespace ElvaRo.WPF.Charting
             ValueRangePalette palette,
             object objInLegend,
             MeasureTextDelegate measureTextMethod,
-            RenderFont font,
+            global::ElvaRo.RenderingDefinitions.SharedFont font,
             ref int unitsLabelWidth,
             ref int lastLabelWidth,
             ref int maxLabelWidth,

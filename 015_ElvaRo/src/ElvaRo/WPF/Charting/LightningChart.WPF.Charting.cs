@@ -9,7 +9,7 @@ using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
 using ElvaRo.WPF.Charting;
 using ElvaRo.WPF.Charting.Axes;
-using ElvaRo.WPF.Charting.Views.View2D;
+using static ElvaRo.WPF.Charting.Views.View2D;
 using ElvaRo.WPF.Charting.Views.View3D;
 using SharpDX;
 using PointDouble3D = ElvaRo.RenderingDefinitions.PointDouble3D;

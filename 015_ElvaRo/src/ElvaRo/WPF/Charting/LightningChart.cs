@@ -3,7 +3,7 @@ using ElvaRo.Licensing;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
 using ElvaRo.WPF.Charting.Views;
-using ElvaRo.WPF.Charting.Views.View2D;
+using static ElvaRo.WPF.Charting.Views.View2D;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using System;

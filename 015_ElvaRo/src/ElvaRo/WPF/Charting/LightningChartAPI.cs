@@ -19,7 +19,7 @@ namespace ElvaRo.WPF.Charting
 		#region Methods
 		#region Internal Methods
 
-		private TextDrawingObject CalculateYAxisTitleRect(bool calcSizeOnly, ref List<TextDrawingObject> listXAxes, ref List<TextDrawingObject> listYAxes, bool chartOutside, AxisY yAxis, AxisYTitle yAxisTitle, float iAxisOffsetStart, float iAxisOffsetEnd, int iAxisOffsetIndex)
+		private global::ElvaRo.RenderingDefinitions.BatchTextDrawItem CalculateYAxisTitleRect(bool calcSizeOnly, ref List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> listXAxes, ref List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> listYAxes, bool chartOutside, AxisY yAxis, AxisYTitle yAxisTitle, float iAxisOffsetStart, float iAxisOffsetEnd, int iAxisOffsetIndex)
 		{
 			if (yAxis.m_enumAlignment == AlignmentHorizontal.Right)
 			{
@@ -86,7 +86,7 @@ namespace ElvaRo.WPF.Charting
 				// the stored user value is unchanged.
 				yAxisTitle.m_iDistanceFromAxis = 0;
 			}
-            TextDrawingObject rect = GetNormalYAxisRect(yAxis, yAxisTitle, iAxisOffsetIndex, iAxisOffsetStart, iAxisOffsetStart + iAxisOffsetEnd, ref listXAxes, ref listYAxes, calcSizeOnly);
+            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem rect = GetNormalYAxisRect(yAxis, yAxisTitle, iAxisOffsetIndex, iAxisOffsetStart, iAxisOffsetStart + iAxisOffsetEnd, ref listXAxes, ref listYAxes, calcSizeOnly);
 			yAxisTitle.m_iDistanceFromAxis = length;
             // Title sizes (which are constant per title text/style configuration) are only set once for
             // performance reasons
@@ -324,7 +324,7 @@ namespace ElvaRo.WPF.Charting
 		/// <param name="offsetY"></param>
 		/// <param name="axesRects"></param>
 		private void DrawHorizAxisMiniScales(AxisY yAxis, float yAxisOffsetStart, float yAxisOffsetEnd, int yAxisOffsetX,
-			int offsetY, ref List<TextDrawingObject> axesRects)
+			int offsetY, ref List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> axesRects)
 		{
 			// if no horizontal axis exists then we cannot calculate the offsets
 			//   for they are settled based on the bottommost horizontal axis
@@ -461,7 +461,7 @@ namespace ElvaRo.WPF.Charting
                         }
 
                         TFontNET tmpFont = yAxis.m_miniScale.m_labelY.m_font;
-                        TextDrawingObject tt = new TextDrawingObject( yAxis.m_miniScale.m_labelY, null, label, new PointFloat(x,y), tmpFont, yAxis.m_miniScale.m_labelY.m_color, (TextDirection)rotationPoint, (TextDirection)textAlign, yAxis.m_miniScale.m_labelY.m_dAngle, ref yAxis.m_miniScale.m_labelY.m_textRect);
+                        global::ElvaRo.RenderingDefinitions.BatchTextDrawItem tt = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem( yAxis.m_miniScale.m_labelY, null, label, new PointFloat(x,y), tmpFont, yAxis.m_miniScale.m_labelY.m_color, (TextDirection)rotationPoint, (TextDirection)textAlign, yAxis.m_miniScale.m_labelY.m_dAngle, ref yAxis.m_miniScale.m_labelY.m_textRect);
 
                         axesRects.AddRange(yAxis.m_miniScale.m_labelY.m_shadow.CreateShadowTexts(tt));
                         axesRects.Add(tt);
@@ -557,7 +557,7 @@ namespace ElvaRo.WPF.Charting
 
 
                         TFontNET tmpFont = yAxis.m_miniScale.m_labelX.m_font;
-                        TextDrawingObject tt = new TextDrawingObject(yAxis.m_miniScale.m_labelX, null, label, new PointFloat(x, y), tmpFont, yAxis.m_miniScale.m_labelX.m_color, (TextDirection)rotationPoint, (TextDirection)textAlign, yAxis.m_miniScale.m_labelX.m_dAngle, ref yAxis.m_miniScale.m_labelX.m_textRect);
+                        global::ElvaRo.RenderingDefinitions.BatchTextDrawItem tt = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(yAxis.m_miniScale.m_labelX, null, label, new PointFloat(x, y), tmpFont, yAxis.m_miniScale.m_labelX.m_color, (TextDirection)rotationPoint, (TextDirection)textAlign, yAxis.m_miniScale.m_labelX.m_dAngle, ref yAxis.m_miniScale.m_labelX.m_textRect);
 
                         axesRects.AddRange(yAxis.m_miniScale.m_labelX.m_shadow.CreateShadowTexts(tt));
                         axesRects.Add(tt);
@@ -597,9 +597,9 @@ namespace ElvaRo.WPF.Charting
 			}
 			bool titleMuchTip = false;
 			bool titleMuchbSet = true;
-			List<TextDrawingObject> saveXGridLines = null;
-			List<TextDrawingObject> saveYGridLines = null;
-			List<TextDrawingObject> saveTextDrawingIdx = null;
+			List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> saveXGridLines = null;
+			List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> saveYGridLines = null;
+			List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> saveTextDrawingIdx = null;
 			// The render state is set to true and then false in this order before the grid lines
 			// are calculated.
 			m_rd.SetRenderState(true);

@@ -97,11 +97,11 @@ namespace ElvaRo.WPF.Charting
         /// Sets reference for parent object
         /// </summary>
         /// <param name="Reference"></param>
-        internal override bool SetOwner(IChartNodeInt Reference)
+        internal override bool SetNewParent(IChartNodeInt Reference)
         {
             // The non-short-circuit | lets both child SetOwner calls run even when an earlier call
             // already returned true.
-            bool hadOwner = base.SetOwner(Reference);
+            bool hadOwner = base.SetNewParent(Reference);
 
             if (m_max is ChartNode)
             {

@@ -5,7 +5,6 @@ using System.Runtime.Serialization;
 using System.Windows;
 using System.Windows.Input;
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.StringDefinitions;
 using ElvaRo.WPF.Charting.TypeConverters;
 
 namespace ElvaRo.WPF.Charting

@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Media;
 using System.Diagnostics;
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.Methods;
 
 namespace ElvaRo.WPF.Charting
 {

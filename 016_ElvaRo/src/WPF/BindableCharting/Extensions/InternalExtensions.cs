@@ -264,49 +264,13 @@ namespace ElvaRo.Common.InternalExtensions
 
         #region ChartingDimensionConversion
 
-        static internal RDPointDouble2D LTD(this RectangleRDD src)
-        {
-            return new RDPointDouble2D(src.X, src.Y);
-        }
 
-        static internal RDPointDouble2D RBD(this RectangleRDD src)
-        {
-            return new RDPointDouble2D(src.Right, src.Bottom);
-        }
 
-        static internal RDPointDouble2D LTD(this RectangleXYF src)
-        {
-            return new RDPointDouble2D(src.X, src.Y);
-        }
 
-        static internal RDPointDouble2D RBD(this RectangleXYF src)
-        {
-            return new RDPointDouble2D(src.X + src.Width, src.Y + src.Height);
-        }
 
-        static internal RDPointDouble2D SizeToPD(this RectangleRDD src)
-        {
-            return new RDPointDouble2D(src.Width, src.Height);
-        }
 
-        static internal RDPointDouble2D SizeToPD(this RectangleXYF src)
-        {
-            return new RDPointDouble2D(src.Width, src.Height);
-        }
 
-        /// <summary>
-        /// This is a size-relative centre, with no Left/Top added. Use CenterWithOffsetD for the
-        /// absolute position.
-        /// </summary>
-        static internal RDPointDouble2D CenterD(this RectangleRDD src)
-        {
-            return new RDPointDouble2D(src.Width / 2.0, src.Height / 2.0);
-        }
 
-        static internal RDPointDouble2D CenterWithOffsetD(this RectangleRDD src)
-        {
-            return new RDPointDouble2D(src.Width / 2.0 + src.Left, src.Height / 2.0 + src.Top);
-        }
 
         static internal RectangleRD Positive(this RectangleRD src)
         {
@@ -338,101 +302,18 @@ namespace ElvaRo.Common.InternalExtensions
             return new RDPoint(src.Width / 2.0f + src.Left, src.Height / 2.0f + src.Top);
         }
 
-        static internal double DistanceSquareTo
-        (this RDPointDouble2D from, RDPointDouble2D dest)
-        {
-            return
-                (dest.X - from.X) * (dest.X - from.X) +
-                (dest.Y - from.Y) * (dest.Y - from.Y);
-        }
-
-        /// <summary>
-        /// Computes new rectangle that is centered in the original
-        /// and input points are now on one of it's corners.
-        /// Use if points represent marker centres.
-        /// </summary>
-        static internal RectangleRDD ReducedBySizeD(this RectangleRDD src, double Length)
-        {
-            // This is the double-precision twin of ReducedBySize. With a non-negative width the
-            // inset equals Length on each side, so W=10 with Length=2 gives W=6.
-            double ReductionAxisX = Math.Max(Length, Length - src.Width / 2.0);
-            double ReductionAxisY = Math.Max(Length, Length - src.Height / 2.0);
-            return new RectangleRDD(src.X + ReductionAxisX,
-                                                 src.Y + ReductionAxisY,
-                                                 src.Width - 2 * ReductionAxisX,
-                                                 src.Height - 2 * ReductionAxisY);
-        }
-
-        static internal RectangleRDD ReducedBySizeD(this RectangleRDD src, RDPointDouble2D pf)
-        {
-            double ReductionAxisX = Math.Max(pf.X, pf.X - src.Width / 2.0);
-            double ReductionAxisY = Math.Max(pf.Y, pf.Y - src.Height / 2.0);
-            return new RectangleRDD(src.X + ReductionAxisX,
-                                                 src.Y + ReductionAxisY,
-                                                 src.Width - 2 * ReductionAxisX,
-                                                 src.Height - 2 * ReductionAxisY);
-        }
-
-        static internal RectangleRDD CenteredD(this RectangleRDD src, RDPointDouble2D Center)
-        {
-            RDPointDouble2D LeftTop = Center - SizeToPD(src) / 2.0;
-            src.X = LeftTop.X;
-            src.Y = LeftTop.Y;
-            return src;
-        }
-
-        static internal PointDouble2D ToChart(this RDPointDouble2D pf)
-        {
-            return new PointDouble2D(pf.X, pf.Y);
-        }
-
-        static internal RDPointDouble2D ToRD(this PointDouble2D pf)
-        {
-            return new RDPointDouble2D(pf.m_X, pf.m_Y);
-        }
-
-        static internal PointDouble2D RDConv(this RDPointDouble2D pf)
-        {
-            return ToChart(pf);
-        }
-
-        static internal RDPointDouble2D RDConv(this PointDouble2D pf)
-        {
-            return ToRD(pf);
-        }
-
-        static internal List<BlockSeriesBase> ToBlockSeriesList(this List<SampleDataBlockSeries> source)
-        {
-            List<BlockSeriesBase> lbsb = new List<BlockSeriesBase>(source.Count);
-            foreach (SampleDataBlockSeries sdbs in source) lbsb.Add(sdbs);
-
-            return lbsb;
-        }
-
-        static internal List<BlockSeriesBase> ToBlockSeriesList(this List<LiteLineSeries> source)
-        {
-            var lbsb = new List<BlockSeriesBase>(source.Count);
-            foreach (LiteLineSeries lls in source) lbsb.Add(lls);
-
-            return lbsb;
-        }
-
-        static internal List<BlockSeriesBase> ToBlockSeriesList(this List<LiteFreeformLineSeries> source)
-        {
-            var lbsb = new List<BlockSeriesBase>(source.Count);
-            foreach (LiteFreeformLineSeries lls in source) lbsb.Add(lls);
-
-            return lbsb;
-        }
 
 
-        static internal List<BlockSeriesBase> ToBlockSeriesList(this List<DigitalLineSeries> source)
-        {
-            var lbsb = new List<BlockSeriesBase>(source.Count);
-            foreach (DigitalLineSeries lls in source) lbsb.Add(lls);
 
-            return lbsb;
-        }
+
+
+
+
+
+
+
+
+
 
         static internal void DisposeAllAndClear<T>(this List<T> list)
             where T : IDisposable
@@ -1082,33 +963,8 @@ namespace ElvaRo.Common.InternalExtensions
             return new Vector2(point.X, point.Y);
         }
 
-        internal static Double2 ToDouble2(this PointInt point)
-        {
-            return new Double2(point.X, point.Y);
-        }
 
-        /// <summary>
-        /// Only Closest and Direct are supported, and any other rounding type throws.
-        /// </summary>
-        internal static PointInt ToPointInt(this Double2 src, RoundingType roundType)
-        {
-            switch (roundType)
-            {
-                case RoundingType.Closest:
-                    // Math.Round uses banker's rounding by default, so 2.5 becomes 2 and 3.5
-                    // becomes 4. Direct truncates toward zero instead.
-                    return new PointInt((int)Math.Round(src.X), (int)Math.Round(src.Y));
-                case RoundingType.Direct:
-                    return new PointInt((int)src.X, (int)src.Y);
-                default:
-                    throw new NotImplementedException("Double2.ToPointInt Does not support requested RoundingType.");
-            }  
-        }
 
-        internal static Vector2 ToVector2(this Double2 src)
-        {
-            return new Vector2((float)src.X, (float)src.Y);
-        }
         #endregion
 
         #region PLATFORM to RDIMPL
@@ -1229,10 +1085,6 @@ namespace ElvaRo.Common.InternalExtensions
 
         #region Direct X
 
-        internal static Vector3 ToVector3(this PointFloat3D point)
-        {
-            return new Vector3(point.X, point.Y, point.Z);
-        }
         #endregion
 
         #region SizeRD

@@ -143,10 +143,10 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             ChartOptions options = d as ChartOptions;
             options.m_bShowDebugData = (bool)e.NewValue;
-            // This reports the change through muegl with the options as both arguments and code
+            // This reports the change through angla with the options as both arguments and code
             // 0u. The same call follows the hints, interaction, event-timing and message-level
             // changes.
-            options.muegl(options, options, 0u, null);
+            options.angla(options, options, 0u, null);
         }
         public static readonly DependencyProperty ShowDebugDataProperty = DependencyProperty.Register(global::jjkxj.mudtt(19612), typeof(bool), typeof(ChartOptions),
     new PropertyMetadata(false, new PropertyChangedCallback(OnShowDebugDataChanged)));
@@ -178,7 +178,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // Chart is null while the options are not attached to a chart, so the refresh there is
             // skipped and only the change notification below is sent.
             if (((IChartNodeInt)options).Chart != null) ((IChartNodeInt)options).Chart.mtver();
-            options.muegl(options, options, 0u, null);
+            options.angla(options, options, 0u, null);
         }
         public static readonly DependencyProperty ShowHintsProperty = DependencyProperty.Register(global::jjkxj.mudtt(19690), typeof(HintsVisible), typeof(ChartOptions),
     new PropertyMetadata(HintsVisible.Always, new PropertyChangedCallback(OnShowHintsChanged)));
@@ -291,7 +291,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
                 }
             }
-            options.muegl(options, options, 0u, null);
+            options.angla(options, options, 0u, null);
         }
         public static readonly DependencyProperty AllowUserInteractionProperty = DependencyProperty.Register(global::jjkxj.mudtt(19657), typeof(bool), typeof(ChartOptions),
     new PropertyMetadata(true, new PropertyChangedCallback(OnAllowUserInteractionChanged)));
@@ -316,7 +316,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             ChartOptions options = (ChartOptions)d;
             bool b = (bool)e.NewValue;
             options.m_bRaiseEventsAfterDraw = b;
-            options.muegl(options, options, 0u, null);
+            options.angla(options, options, 0u, null);
         }
         public static readonly DependencyProperty RaiseEventsAfterDrawProperty = DependencyProperty.Register(global::jjkxj.mudtt(19678), typeof(bool), typeof(ChartOptions),
     new PropertyMetadata(false, new PropertyChangedCallback(OnRaiseEventsAfterDrawChanged)));
@@ -348,7 +348,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             ChartOptions options = (ChartOptions)d;
             MessageSeverity eCML = (MessageSeverity)e.NewValue;
             options.m_eChartMessageMinimumLevel = eCML;
-            options.muegl(options, options, 0u, null);
+            options.angla(options, options, 0u, null);
         }
         public static readonly DependencyProperty ChartMessageMinimumLevelProperty = DependencyProperty.Register(global::jjkxj.mudtt(20228), typeof(MessageSeverity), typeof(ChartOptions),
     new PropertyMetadata(MessageSeverity.Warning, new PropertyChangedCallback(OnChartMessageMinimumLevelChanged)));

@@ -64,12 +64,12 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// </summary>
         /// <param name="xData">Communication handle.</param>
         /// <returns>True if style is completely translated, false if not.</returns>
-        internal override bool IsCompletelyTranslated(IChartNodeInt xData)
+        internal override bool anglb(IChartNodeInt xData)
         {
             // The result is true when the settings were dirty or any custom line reports true. The
             // result is also stored back as the new dirty flag.
             bool bRetVal = m_bIsGridlineSettingsDirty;
-            m_bIsGridlineSettingsDirty |= base.IsCompletelyTranslated(xData);
+            m_bIsGridlineSettingsDirty |= base.anglb(xData);
 
             if (m_CustomGridVals != null)
             {

@@ -56,7 +56,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// Removes the node only while the bar is listed and the owner, chart and chart list all
         /// exist. Otherwise the call does nothing.
         /// </summary>
-        internal override void RemoveOwner(ChartNode node)
+        internal override void muegk(ChartNode node)
         {
             if (m_bInList && m_ownerNode != null &&  m_ownerNode.Chart != null &&  m_ownerNode.Chart.m_listHorizontalScrollBars != null)
                 m_ownerNode.Chart.m_listHorizontalScrollBars.Remove(node as HorizontalScrollBar);

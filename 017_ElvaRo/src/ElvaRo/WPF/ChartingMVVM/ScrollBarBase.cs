@@ -960,7 +960,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // A null argument is replaced by a new default, so the field is not left null after a
             // set. The same holds for the other Set methods below.
             if (m_size != null)
-                m_size.muegn(this);
+                m_size.anglb(this);
             else
                 CreateDefaultSize();
         }
@@ -1046,7 +1046,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 m_buttonOptions.Dispose();
             m_buttonOptions = options;
             if (m_buttonOptions != null)
-                m_buttonOptions.muegn(this);
+                m_buttonOptions.anglb(this);
             else
                 CreateDefaultButtonOptions();
         }
@@ -1057,7 +1057,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 m_scrollThumbOptions.Dispose();
             m_scrollThumbOptions = options;
             if (m_scrollThumbOptions != null)
-                m_scrollThumbOptions.muegn(this);
+                m_scrollThumbOptions.anglb(this);
             else
                 CreateDefaultScrollThumbOptions();
         }
@@ -1109,7 +1109,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 m_backgroundFill.Dispose();
             m_backgroundFill = fill;
             if (m_backgroundFill != null)
-                m_backgroundFill.muegn(this);
+                m_backgroundFill.anglb(this);
             else
                 CreateDefaultBackgroundFill();
         }
@@ -1120,7 +1120,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 m_lineStyle.Dispose();
             m_lineStyle = lineStyle;
             if (m_lineStyle != null)
-                m_lineStyle.muegn(this);
+                m_lineStyle.anglb(this);
             else
                 CreateDefaultKeyControlFocus();
         }
@@ -1131,7 +1131,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 m_offset.Dispose();
             m_offset = offset;
             if (m_offset != null)
-                m_offset.muegn(this);
+                m_offset.anglb(this);
             else
                 CreateDefaultOffset();
         }
@@ -1142,7 +1142,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 m_border.Dispose();
             m_border = border;
             if (m_border != null)
-                m_border.muegn(this);
+                m_border.anglb(this);
             else
                 CreateDefaultBorder();
         }
@@ -1790,7 +1790,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             muegv(args, UserInteractiveDeviceEventType.ButtonDown, global::jjkro.mttmw, true, false, false);
             // A change notification is sent only while a gesture is still running.
             if (m_changedByUser != ChangedByUser.none)
-                muegl(this, this, 512, "");
+                angla(this, this, 512, "");
             m_repeatTimer.Interval = new TimeSpan(0, 0, 0, 0, m_iRepeatIntervalMs);
         }
 
@@ -1909,7 +1909,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
             // A notification is sent only when a key was handled.
             if (handled)
-                muegl(this, this, 512, "");
+                angla(this, this, 512, "");
         }
 
         private void SetValueInternal(double value)
@@ -1935,27 +1935,27 @@ namespace ElvaRo.WPF.ChartingMVVM
 
         #region Internal methods
 
-        internal override bool muegn(IChartNodeInt parent)
+        internal override bool anglb(IChartNodeInt parent)
         {
             // |= evaluates every call, so each owned object is visited even after one has reported
             // a change.
-            bool changed = base.muegn(parent);
+            bool changed = base.anglb(parent);
             if (m_backgroundFill != null)
-                changed |= m_backgroundFill.muegn(this);
+                changed |= m_backgroundFill.anglb(this);
             if (m_border != null)
-                changed |= m_border.muegn(this);
+                changed |= m_border.anglb(this);
             if (m_lineStyle != null)
-                changed |= m_lineStyle.muegn(this);
+                changed |= m_lineStyle.anglb(this);
             if (m_offset != null)
-                changed |= m_offset.muegn(this);
+                changed |= m_offset.anglb(this);
             if (m_scrollThumbOptions != null)
-                changed |= m_scrollThumbOptions.muegn(this);
+                changed |= m_scrollThumbOptions.anglb(this);
             if (m_buttonOptions != null)
-                changed |= m_buttonOptions.muegn(this);
+                changed |= m_buttonOptions.anglb(this);
             return changed;
         }
 
-        internal override void muegl(object sender, object source, uint flags, string propertyName)
+        internal override void angla(object sender, object source, uint flags, string propertyName)
         {
             // Notifications from the border, button options, thumb options, focus line style and
             // offset get flag 512 added. All notifications go on with this bar as sender.
@@ -1965,7 +1965,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 sender == m_lineStyle ||
                 sender == m_offset)
                 flags |= 512;
-            base.muegl(this, source, flags, propertyName);
+            base.angla(this, source, flags, propertyName);
         }
 
         #endregion

@@ -254,7 +254,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			// CreateShadowTexts can read m_offset without a null check.
 			if (m_offset != null)
 			{
-				m_offset.muegn(this);
+				m_offset.anglb(this);
 			}
 			else
 			{
@@ -396,14 +396,14 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 		#region ChartNode methods
 
-		internal override bool muegn(IChartNodeInt pcnOwner)
+		internal override bool anglb(IChartNodeInt pcnOwner)
 		{
-			bool modified = base.muegn(pcnOwner);
+			bool modified = base.anglb(pcnOwner);
 
 			if (m_offset != null)
 			{
 				// The offset is re-owned by this shadow whenever this node gets a new owner.
-				modified |= m_offset.muegn(this);
+				modified |= m_offset.anglb(this);
 			}
 
 			return modified;

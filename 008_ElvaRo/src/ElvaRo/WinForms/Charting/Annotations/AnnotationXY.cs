@@ -322,7 +322,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
         }
         internal bool ancwt(int axisIndex)
         {
-            if (tasnc.amwhn(amtbt, false) == false)
+            if (gtawl.amwhn(amtbt, false) == false)
             {
                 amzcq = null;
                 m_iAssignYAxisIndex = axisIndex;
@@ -339,17 +339,17 @@ namespace ElvaRo.WinForms.Charting.Annotations
         }
         internal bool ancwu(int axisIndex)
         {
-            if (tasnc.amwhn(amtbt, false) == false)
+            if (gtawl.amwhn(amtbt, false) == false)
             {
                 m_iAssignXAxisIndex = axisIndex;
                 return false;
             }
-            AxisX prev = amzcp;
-            if (axisIndex == -1) amzcp = null;
-            else if (axisIndex >= 0 && axisIndex < (amtbt.m_viewXY.m_listXAxes != null ? amtbt.m_viewXY.m_listXAxes.Count : 0)) amzcp = amtbt.m_viewXY.m_listXAxes[axisIndex];
-            else amzcp = null;
+            AxisX prev = natkp;
+            if (axisIndex == -1) natkp = null;
+            else if (axisIndex >= 0 && axisIndex < (amtbt.m_viewXY.m_listXAxes != null ? amtbt.m_viewXY.m_listXAxes.Count : 0)) natkp = amtbt.m_viewXY.m_listXAxes[axisIndex];
+            else natkp = null;
             m_iAssignXAxisIndex = axisIndex;
-            if (amzcp != prev)
+            if (natkp != prev)
                 return true;
             return false;
         }
@@ -432,7 +432,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                     // The X axis takes an integer pixel and the Y axis a float one, so X is
                     // rounded here. Both write straight into the stored location fields, which
                     // bypasses the dependency property setter, so amymx is called afterwards.
-                    amzcp.anfjc(MathRoutines.RoundToInt(tmpX), out m_locationAxisValues.m_dX, true);
+                    natkp.anfjc(MathRoutines.RoundToInt(tmpX), out m_locationAxisValues.m_dX, true);
                     amzcq.CoordToValue((float)tmpY, out m_locationAxisValues.m_dY, false);
                     m_locationAxisValues.amymx();
                 }
@@ -462,10 +462,10 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 // A side is written back only when it was dragged and the pixel converted to a
                 // value; otherwise the stored value stays as it was, which avoids drift from the
                 // float round trip.
-                if (deltaLeft != 0 && amzcp.anfjc((int)tmpXMin, out b2, false))
+                if (deltaLeft != 0 && natkp.anfjc((int)tmpXMin, out b2, false))
                     m_boundsAxisValues.m_dXMin = b2;
                 double b3;
-                if (deltaRight != 0 && amzcp.anfjc((int)tmpXMax, out b3, false))
+                if (deltaRight != 0 && natkp.anfjc((int)tmpXMax, out b3, false))
                     m_boundsAxisValues.m_dXMax = b3;
                 double b1;
                 // Dragging the top edge changes YMax and dragging the bottom edge changes YMin,
@@ -494,7 +494,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                     e.Annotation = this;
                     e.CancelRendering = bCancelRendering;
                     e.NewSize = new SizeFloat(nSizeW, nSizeH);
-                    e.OldSize = tasnc.amwgf(oldSize);
+                    e.OldSize = gtawl.amwgf(oldSize);
                     e.RadiusValueMax = upper;
                     e.RadiusValueMin = lower;
                     m_resizedByUser(this, e);
@@ -514,14 +514,14 @@ namespace ElvaRo.WinForms.Charting.Annotations
         /// either axis or the X axis data is missing, so callers get a point instead of an
         /// exception.
         /// </summary>
-        internal override PointFloat angps(double minimum, double maximum, int sweepPageIndex = 0)
+        internal override PointFloat ywnjv(double minimum, double maximum, int sweepPageIndex = 0)
         {
             PointFloat tmp;
             tmp = new PointFloat();
 
             if (m_targetCoordSystem == AnnotationTargetCoordinates.AxisValues)
             {
-                if (amzcp == null || amzcq == null || amzcp.anfif == null)
+                if (natkp == null || amzcq == null || natkp.anfif == null)
                     return tmp;
                 tmp.X = ValueToBlockCoord(minimum, maximum, m_pnTargetAxisValues.m_dX, sweepPageIndex);
                 tmp.Y = amzcq.anapc(m_pnTargetAxisValues.m_dY);
@@ -545,7 +545,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
         /// Returns the centre location in screen pixels and sets anfxe to whether the annotation
         /// falls in the given X value range. minimum and maximum are that range, in X axis values.
         /// </summary>
-        internal override PointFloat angpt(double minimum, double maximum, int sweepPageIndex = 0)
+        internal override PointFloat ywnjw(double minimum, double maximum, int sweepPageIndex = 0)
         {
             PointFloat tmp;
             tmp.X = 0;
@@ -553,30 +553,30 @@ namespace ElvaRo.WinForms.Charting.Annotations
 
             // The centre bound is taken from the target in the RelativeCoordinatesToTarget branch,
             // so KeepVisible can later store the clamped position back as an offset from it.
-            PointFloat aCenterBound = tasnc.amubp(tmp);
+            PointFloat aCenterBound = gtawl.amubp(tmp);
             anfxe = false;
             if (m_sizing == AnnotationXYSizing.AxisValuesBoundaries)
             {
-                if (amzcp != null && amzcq != null)
+                if (natkp != null && amzcq != null)
                 {
-                    double d10 = amzcp.anfif.amznz;
+                    double d10 = natkp.anfif.vuomg;
                     double d1 = amtbt.amwza;
-                    double d2 = amtbt.amxgg;
-                    double d3 = amtbt.amwza - amtbt.amxgi;
-                    double d4 = amzcp.anexn;
-                    double d5 = amzcp.anexn;
+                    double d2 = amtbt.lmtkp;
+                    double d3 = amtbt.amwza - amtbt.lmtkr;
+                    double d4 = natkp.m_dLogMinimum;
+                    double d5 = natkp.m_dLogMinimum;
                     // When the X axis has a display block, its pixel span and value span replace
                     // the whole-graph width and axis limits used as defaults.
-                    if (amzcp.anfig != null)
+                    if (natkp.navbu != null)
                     {
-                        d1 = amzcp.anfig.amzod.Width;
-                        d2 = amzcp.anfig.amzod.Left;
-                        d3 = amzcp.anfig.amzod.Right;
-                        d4 = amzcp.anfig.amzoa;
-                        d5 = amzcp.anfig.amzob;
+                        d1 = natkp.navbu.oqoit.Width;
+                        d2 = natkp.navbu.oqoit.Left;
+                        d3 = natkp.navbu.oqoit.Right;
+                        d4 = natkp.navbu.amzoa;
+                        d5 = natkp.navbu.amzob;
                     }
-                    float c0 = (float)amzcp.anfjb(minimum, d4, d5, m_boundsAxisValues.m_dXMin, d10, d1, d2, d3);
-                    float c1 = (float)amzcp.anfjb(minimum, d4, d5, m_boundsAxisValues.m_dXMax, d10, d1, d2, d3);
+                    float c0 = (float)natkp.xqrnf(minimum, d4, d5, m_boundsAxisValues.m_dXMin, d10, d1, d2, d3);
+                    float c1 = (float)natkp.xqrnf(minimum, d4, d5, m_boundsAxisValues.m_dXMax, d10, d1, d2, d3);
                     float c2 = (float)amzcq.anapc(m_boundsAxisValues.m_dYMax);
                     float c3 = (float)amzcq.anapc(m_boundsAxisValues.m_dYMin);
 
@@ -607,7 +607,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             }
             else if (m_locationCoordSystem == CoordinateSystem.AxisValues)
             {
-                if (amzcp != null && amzcq != null && amzcp.anfif != null)
+                if (natkp != null && amzcq != null && natkp.anfif != null)
                 {
                     tmp.X = ValueToBlockCoord(minimum, maximum, m_locationAxisValues.m_dX, sweepPageIndex);
                     tmp.Y = amzcq.anapc(m_locationAxisValues.m_dY);
@@ -622,8 +622,8 @@ namespace ElvaRo.WinForms.Charting.Annotations
             }
             else if (m_locationCoordSystem == CoordinateSystem.RelativeCoordinatesToTarget)
             {
-                tmp = angps(minimum, maximum, sweepPageIndex);
-                aCenterBound = tasnc.amubp(tmp);
+                tmp = ywnjv(minimum, maximum, sweepPageIndex);
+                aCenterBound = gtawl.amubp(tmp);
                 tmp.Y += (float)m_pnLocationRelativeOffset.Y;
                 tmp.X += (float)m_pnLocationRelativeOffset.X;
                 anfxe = true;
@@ -631,7 +631,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
 
             // KeepVisible pushes the rotated bounding box back inside the graph margins, with a 1
             // pixel gap from each margin.
-            if (m_bKeepVisible && tasnc.amwhn(amtbt, false) && amtbt.m_viewXY != null)
+            if (m_bKeepVisible && gtawl.amwhn(amtbt, false) && amtbt.m_viewXY != null)
             {
                 SizeFloat size = svdgl(minimum, maximum, sweepPageIndex);
                 float x0 = -size.Width / 2, y0 = -size.Height / 2,
@@ -721,38 +721,38 @@ namespace ElvaRo.WinForms.Charting.Annotations
             tasqq eAtMin = null;
             tasqq eAtMax = null;
             int nDisplayBlockIndexLast = 0;
-            double range = amzcp.anfif.amznz;
-            if (sweepPageIndex <= 0) nDisplayBlockIndexLast = amzcp.anfic.amznn.Count - 1;
-            else nDisplayBlockIndexLast = amzcp.anfic.amzno.Count - 1;
+            double range = natkp.anfif.vuomg;
+            if (sweepPageIndex <= 0) nDisplayBlockIndexLast = natkp.navbq.yxkhn.Count - 1;
+            else nDisplayBlockIndexLast = natkp.navbq.amzno.Count - 1;
 
-            ScaleBreak atSB = amzcp.anfjt(value);
+            ScaleBreak atSB = natkp.anfjt(value);
 
-            bool visibleAtSB = atSB != null ? atSB.anfpg(amzcp.m_dMinimum, amzcp.m_dMaximum) : false;
+            bool visibleAtSB = atSB != null ? atSB.anfpg(natkp.m_dMinimum, natkp.m_dMaximum) : false;
 
             // One loop scans blocks from the start for the first block starting at or after the
             // value, and from the end for the last block ending at or before it.
             for (int i = 0; i <= nDisplayBlockIndexLast; i++)
             {
                 tasqq e
-                    = sweepPageIndex <= 0 ? amzcp.anfic.amznn[i] :
-                    amzcp.anfic.amzno[i];
+                    = sweepPageIndex <= 0 ? natkp.navbq.yxkhn[i] :
+                    natkp.navbq.amzno[i];
 
                 // A value inside a block maps directly, but only when it is not in a scale break.
-                if (atSB == null && e.amvfh <= value && value <= e.amvfi)
+                if (atSB == null && e.oqoio <= value && value <= e.oqoip)
                 {
-                    return (float)amzcp.anfjb(minimum, e.amzoa, e.amzob, value, range,
-                        e.amzod.Width, e.amzod.Left, e.amzod.Right);
+                    return (float)natkp.xqrnf(minimum, e.amzoa, e.amzob, value, range,
+                        e.oqoit.Width, e.oqoit.Left, e.oqoit.Right);
                 }
                 if (eAtMin == null)
                 {
-                    if (value <= e.amvfh)
+                    if (value <= e.oqoio)
                         eAtMin = e;
                 }
                 if (eAtMax == null)
                 {
-                    e = sweepPageIndex <= 0 ? amzcp.anfic.amznn[nDisplayBlockIndexLast - i] :
-                        amzcp.anfic.amzno[nDisplayBlockIndexLast - i];
-                    if (e.amvfi <= value)
+                    e = sweepPageIndex <= 0 ? natkp.navbq.yxkhn[nDisplayBlockIndexLast - i] :
+                        natkp.navbq.amzno[nDisplayBlockIndexLast - i];
+                    if (e.oqoip <= value)
                         eAtMax = e;
                 }
             }
@@ -762,15 +762,15 @@ namespace ElvaRo.WinForms.Charting.Annotations
             {
                 if (atSB == null)
                 {
-                    return (float)amzcp.anfjb(eAtMin.amvfh, eAtMin.amzoa, eAtMin.amzob,
-                        value, range, eAtMin.amzod.Width, eAtMin.amzod.Left, eAtMin.amzod.Right);
+                    return (float)natkp.xqrnf(eAtMin.oqoio, eAtMin.amzoa, eAtMin.amzob,
+                        value, range, eAtMin.oqoit.Width, eAtMin.oqoit.Left, eAtMin.oqoit.Right);
                 }
                 else if (visibleAtSB)
                 {
-                    if (amzcp.m_bReversed == false)
-                        return eAtMin.amzod.Left;
+                    if (natkp.m_bReversed == false)
+                        return eAtMin.oqoit.Left;
                     else
-                        return eAtMin.amzod.Right;
+                        return eAtMin.oqoit.Right;
                 }
 
             }
@@ -778,15 +778,15 @@ namespace ElvaRo.WinForms.Charting.Annotations
             {
                 if (atSB == null)
                 {
-                    return (float)amzcp.anfjb(eAtMax.amvfh, eAtMax.amzoa, eAtMax.amzob,
-                        value, range, eAtMax.amzod.Width, eAtMax.amzod.Left, eAtMax.amzod.Right);
+                    return (float)natkp.xqrnf(eAtMax.oqoio, eAtMax.amzoa, eAtMax.amzob,
+                        value, range, eAtMax.oqoit.Width, eAtMax.oqoit.Left, eAtMax.oqoit.Right);
                 }
                 else if (visibleAtSB)
                 {
-                    if (amzcp.m_bReversed == false)
-                        return eAtMax.amzod.Right;
+                    if (natkp.m_bReversed == false)
+                        return eAtMax.oqoit.Right;
                     else
-                        return eAtMax.amzod.Left;
+                        return eAtMax.oqoit.Left;
                 }
             }
             // NaN tells callers that the value lies in a hidden break or outside all blocks.
@@ -811,7 +811,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 case AnnotationXYSizing.AxisValuesBoundaries:
                     // Pixel differences can be negative on reversed axes, so their absolute value
                     // is used.
-                    size.Width = amzcp.anapc(m_boundsAxisValues.m_dXMax, minimum, maximum) - amzcp.anapc(m_boundsAxisValues.m_dXMin, minimum, maximum);
+                    size.Width = natkp.anapc(m_boundsAxisValues.m_dXMax, minimum, maximum) - natkp.anapc(m_boundsAxisValues.m_dXMin, minimum, maximum);
                     if (size.Width < 0)
                         size.Width = -size.Width;
                     size.Height = amzcq.anapc(m_boundsAxisValues.m_dYMax) - amzcq.anapc(m_boundsAxisValues.m_dYMin);
@@ -871,14 +871,14 @@ namespace ElvaRo.WinForms.Charting.Annotations
             }
             else if (m_sizing == AnnotationXYSizing.AxisValuesBoundaries)
             {
-                size.Width = amzcp.ValueToCoord(m_boundsAxisValues.m_dXMax, false) - amzcp.ValueToCoord(m_boundsAxisValues.m_dXMin, false);
+                size.Width = natkp.ValueToCoord(m_boundsAxisValues.m_dXMax, false) - natkp.ValueToCoord(m_boundsAxisValues.m_dXMin, false);
                 if (size.Width < 0) size.Width = -size.Width;
                 size.Height = amzcq.ValueToCoord(m_boundsAxisValues.m_dYMax, false) - amzcq.ValueToCoord(m_boundsAxisValues.m_dYMin, false);
                 if (size.Height < 0) size.Height = -size.Height;
             }
             else if (m_sizing == AnnotationXYSizing.Automatic)
             {
-                if (amvlr.IsEmpty && amtbt.amxhg != null)
+                if (amvlr.IsEmpty && amtbt.lmtlq != null)
                 {
                     anfuj(true);
                 }
@@ -917,7 +917,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 if (anakm == null)
                     anakm = amtbt.m_viewXY;
             }
-            if (amzcp == null)
+            if (natkp == null)
                 ChangeParentChartNode(amtbt.ViewXY);
             if (anakm == null)
                 return false;
@@ -925,23 +925,23 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 c = amtbt.amwza - anakm.m_iMarginRight, d = amtbt.amwyz - anakm.m_iMarginBottom;
             if (clipMode == 2)
             {
-                if (amzcp == null)
+                if (natkp == null)
                     return false;
                 if (sweepPageIndex == 0)
                 {
-                    a = amzcp.anfhx.Left; c = amzcp.anfhx.Right;
+                    a = natkp.anfhx.Left; c = natkp.anfhx.Right;
                 }
                 else
                 {
-                    a = amzcp.anfhy.Left; c = amzcp.anfhy.Right;
+                    a = natkp.navbm.Left; c = natkp.navbm.Right;
                 }
             }
             else if (block != null)
             {
-                a = block.amzod.Left;
-                b = block.amzod.Top;
-                c = block.amzod.Right;
-                d = block.amzod.Bottom;
+                a = block.oqoit.Left;
+                b = block.oqoit.Top;
+                c = block.oqoit.Right;
+                d = block.oqoit.Bottom;
             }
 
             // With ClipInsideGraph off the area grows to the whole chart. In sweep mode 2 the X
@@ -955,15 +955,15 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 b = 0; d = amtbt.amwyz;
             }
             // Without an X axis both limits are negative infinity.
-            double p = amzcp != null ? amzcp.m_dMinimum : double.NegativeInfinity,
-                q = amzcp != null ? amzcp.m_dMaximum : double.NegativeInfinity;
+            double p = natkp != null ? natkp.m_dMinimum : double.NegativeInfinity,
+                q = natkp != null ? natkp.m_dMaximum : double.NegativeInfinity;
             if (block != null)
             {
-                p = block.amvfh; q = block.amvfi;
+                p = block.oqoio; q = block.oqoip;
             }
             SharpDX.Vector2[] r = new SharpDX.Vector2[4];
             PointFloat[] abs = new PointFloat[4];
-            PointFloat apn = angpt(p, q, sweepPageIndex);
+            PointFloat apn = ywnjw(p, q, sweepPageIndex);
             SizeFloat octf = svdgl(p, q, sweepPageIndex);
             anful(apn, octf, r, abs, out SharpDX.Vector2 x0,
                 out SharpDX.Matrix x2, out SharpDX.Vector2 x3, out SharpDX.Vector2 x4,
@@ -988,7 +988,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             // crossing an area edge, then an area corner inside the box's bounds.
             for (int i = 0; i < abs.Length; i++)
             {
-                if (e.amvlj(abs[i]))
+                if (e.Contains(abs[i]))
                     return true;
             }
             // The index pairs 0-1, 1-3, 3-2 and 2-0 follow the box outline, so abs must hold the
@@ -1005,7 +1005,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 {
                     int k = j + 1;
                     if (k == avs.Length) k = 0;
-                    if (MathRoutines.amwsq(abs[y], abs[x], avs[j], avs[k], out PointFloat pn))
+                    if (MathRoutines.LineIntersection(abs[y], abs[x], avs[j], avs[k], out PointFloat pn))
                         return true;
                 }
             }
@@ -1013,7 +1013,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             t = MathRoutines.amzaz(abs);
             for (int i = 0; i < avs.Length; i++)
             {
-                if (t.amvlj(avs[i]))
+                if (t.Contains(avs[i]))
                     return true;
             }
             // With no arrow or callout to the target, a box that misses the area counts as
@@ -1021,20 +1021,20 @@ namespace ElvaRo.WinForms.Charting.Annotations
             if (anfui() == false)
                 return false;
             PointFloat apn2;
-            if (amzcp != null)
-                apn2 = angps(p, q, sweepPageIndex);
+            if (natkp != null)
+                apn2 = ywnjv(p, q, sweepPageIndex);
             else
-                apn2 = angps(0, 1, sweepPageIndex);
+                apn2 = ywnjv(0, 1, sweepPageIndex);
             if (m_bLimitInsideGraphMargins)
             {
-                if (e.amvlj(apn2))
+                if (e.Contains(apn2))
                     return true;
             }
             else
             {
                 e.X = 0; e.Y = 0; e.Width = amtbt.amwza;
                 e.Height = amtbt.amwyz;
-                if (e.amvlj(apn2))
+                if (e.Contains(apn2))
                     return true;
                 avs[0].X = e.X; avs[0].Y = e.Y;
                 avs[1].X = e.Width; avs[1].Y = e.Y;
@@ -1046,7 +1046,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 avs[7].X = avs[0].X; avs[7].Y = avs[0].Y;
             }
             // Last test: whether the line from the box to the target crosses the area edges.
-            return MathRoutines.amzag(apn, apn2, avs);
+            return MathRoutines.npnyu(apn, apn2, avs);
         }
 
         /// <summary>
@@ -1058,7 +1058,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             base.HandleUserOverResizeNib();
             if (m_sizing == AnnotationXYSizing.Automatic)
             {
-                SizeFloat sz = svdgl(amzcp.m_dMinimum, amzcp.m_dMaximum, 0);
+                SizeFloat sz = svdgl(natkp.m_dMinimum, natkp.m_dMaximum, 0);
                 m_sizeScreenCoords.m_dWidth = sz.Width;
                 m_sizeScreenCoords.m_dHeight = sz.Height;
                 m_sizing = AnnotationXYSizing.ScreenCoordinates;
@@ -1084,14 +1084,14 @@ namespace ElvaRo.WinForms.Charting.Annotations
         {
             // Dragging stops here when secondary dragging is off.
             if (m_bAllowSecondaryDragging == default) return;
-            if (amzcp != null)
+            if (natkp != null)
             {
                 // Which conversion is used is decided by the X axis through anfiz.
-                if (amzcp.anfiz())
-                    m_locationAxisValues.m_dX = amzcp.anfjw((int)
+                if (natkp.HasGraphSegment())
+                    m_locationAxisValues.m_dX = natkp.anfjw((int)
                         (pnRenderLocationCoordOnButtonDown.X + (x - anfrv.X)));
                 else
-                    amzcp.anfjc((int)
+                    natkp.anfjc((int)
                         (pnRenderLocationCoordOnButtonDown.X + (x - anfrv.X)), out m_locationAxisValues.m_dX, false);
             }
             if (amzcq != null)
@@ -1107,7 +1107,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             if (m_targetCoordSystem == AnnotationTargetCoordinates.AxisValues)
             {
                 double d;
-                if (amzcp != null && amzcp.anfjc((int)(x - vButtonDownFromTargetRenderCenter.X), out d, false))
+                if (natkp != null && natkp.anfjc((int)(x - vButtonDownFromTargetRenderCenter.X), out d, false))
                     m_pnTargetAxisValues.m_dX = d;
                 double e;
                 if (amzcq != null && amzcq.anfjc(y - vButtonDownFromTargetRenderCenter.Y, out e))
@@ -1133,7 +1133,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 delta = anfrr;
             else if (sweepPageIndex == 1)
                 delta = anfrs;
-            if (amzcp.anfjc(amzbz + (int)delta.X, out d, false) == true)
+            if (natkp.anfjc(amzbz + (int)delta.X, out d, false) == true)
                 m_locationAxisValues.m_dX = d;
             if (amzcq.anfjc(amzca + delta.Y, out d) == true)
                 m_locationAxisValues.m_dY = d;
@@ -1146,9 +1146,9 @@ namespace ElvaRo.WinForms.Charting.Annotations
         protected override int DetectPositionOverSweepPageIndex(int x)
         {
             int index = -1;
-            if (amzcp != null)
+            if (natkp != null)
             {
-                index = amzcp.anfiv(x);
+                index = natkp.anfiv(x);
                 if (index == -1 && m_bLimitInsideGraphMargins == false)
                     index = 0;
             }
@@ -1178,23 +1178,23 @@ namespace ElvaRo.WinForms.Charting.Annotations
             {
                 AssignYAxisIndex = m_iAssignYAxisIndex;
             }
-            else if (tasnc.amwhn(amtbt, false) && amtbt.m_viewXY != null
+            else if (gtawl.amwhn(amtbt, false) && amtbt.m_viewXY != null
                 && amtbt.m_viewXY.m_listYAxes != null
                 && amtbt.m_viewXY.m_listYAxes.IndexOf(amzcq) < 0)
                 AssignYAxisIndex = -1;
 
-            if (amzcp == null)
+            if (natkp == null)
             {
                 AssignXAxisIndex = m_iAssignXAxisIndex;
                 // The stored index is used without a range check, so it must be smaller than the
                 // number of X axes.
-                if (m_iAssignXAxisIndex >= 0 && amzcp == null && tasnc.amwhn(amtbt, false) && amtbt.m_viewXY != null)
+                if (m_iAssignXAxisIndex >= 0 && natkp == null && gtawl.amwhn(amtbt, false) && amtbt.m_viewXY != null)
                     if (amtbt.m_viewXY.m_listXAxes != null)
-                        amzcp = amtbt.m_viewXY.m_listXAxes[m_iAssignXAxisIndex];
+                        natkp = amtbt.m_viewXY.m_listXAxes[m_iAssignXAxisIndex];
             }
-            else if (tasnc.amwhn(amtbt, false) && amtbt.m_viewXY != null
+            else if (gtawl.amwhn(amtbt, false) && amtbt.m_viewXY != null
                 && amtbt.m_viewXY.m_listXAxes != null
-                && amtbt.m_viewXY.m_listXAxes.IndexOf(amzcp) < 0)
+                && amtbt.m_viewXY.m_listXAxes.IndexOf(natkp) < 0)
                 AssignXAxisIndex = -1;
 
             return visiBle;
@@ -1248,7 +1248,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 if (amtbt == null || amtbt.m_rd == null)
                     return;
             }
-            else if (amtbt == null || amtbt.amxhg == null)
+            else if (amtbt == null || amtbt.lmtlq == null)
                 return;
 
             float yTop = amzcq.anapc(m_boundsAxisValues.m_dYMin);
@@ -1262,11 +1262,11 @@ namespace ElvaRo.WinForms.Charting.Annotations
             anfxe = false;
             tasqq blockAtMin = null;
             tasqq blockAtMax = null;
-            ScaleBreak breakAtMin = amzcp.anfjt(m_boundsAxisValues.m_dXMin);
-            ScaleBreak breakAtMax = amzcp.anfjt(m_boundsAxisValues.m_dXMax);
-            bool breakAtMinVisible = breakAtMin != null ? breakAtMin.anfpg(amzcp.m_dMinimum, amzcp.m_dMaximum) : false;
-            bool breakAtMaxVisible = breakAtMax != null ? breakAtMax.anfpg(amzcp.m_dMinimum, amzcp.m_dMaximum) : false;
-            List<tasqq> blocks = sweepPageIndex == 0 ? amzcp.anfic.amznn : amzcp.anfic.amzno;
+            ScaleBreak breakAtMin = natkp.anfjt(m_boundsAxisValues.m_dXMin);
+            ScaleBreak breakAtMax = natkp.anfjt(m_boundsAxisValues.m_dXMax);
+            bool breakAtMinVisible = breakAtMin != null ? breakAtMin.anfpg(natkp.m_dMinimum, natkp.m_dMaximum) : false;
+            bool breakAtMaxVisible = breakAtMax != null ? breakAtMax.anfpg(natkp.m_dMinimum, natkp.m_dMaximum) : false;
+            List<tasqq> blocks = sweepPageIndex == 0 ? natkp.navbq.yxkhn : natkp.navbq.amzno;
 
             // Blocks are searched only for edges outside breaks. Max is searched from the end and
             // min from the start, so a value between blocks takes the closest block on its side.
@@ -1278,15 +1278,15 @@ namespace ElvaRo.WinForms.Charting.Annotations
                     if (breakAtMax == null)
                     {
                         tasqq fromEnd = blocks[last - i];
-                        if ((fromEnd.amvfh <= m_boundsAxisValues.m_dXMax && m_boundsAxisValues.m_dXMax <= fromEnd.amvfi)
-                            || (blockAtMax == null && fromEnd.amvfh < m_boundsAxisValues.m_dXMax))
+                        if ((fromEnd.oqoio <= m_boundsAxisValues.m_dXMax && m_boundsAxisValues.m_dXMax <= fromEnd.oqoip)
+                            || (blockAtMax == null && fromEnd.oqoio < m_boundsAxisValues.m_dXMax))
                             blockAtMax = fromEnd;
                     }
                     if (breakAtMin == null)
                     {
                         tasqq fromStart = blocks[i];
-                        if ((fromStart.amvfh <= m_boundsAxisValues.m_dXMin && m_boundsAxisValues.m_dXMin <= fromStart.amvfi)
-                            || (blockAtMin == null && m_boundsAxisValues.m_dXMin < fromStart.amvfi))
+                        if ((fromStart.oqoio <= m_boundsAxisValues.m_dXMin && m_boundsAxisValues.m_dXMin <= fromStart.oqoip)
+                            || (blockAtMin == null && m_boundsAxisValues.m_dXMin < fromStart.oqoip))
                             blockAtMin = fromStart;
                     }
                 }
@@ -1294,40 +1294,40 @@ namespace ElvaRo.WinForms.Charting.Annotations
 
             // An edge with no block of its own is worked out with a neighbouring block, or with
             // the given block when there is none, so the block must not be null.
-            double range = amzcp.anfif.amznz;
+            double range = natkp.anfif.vuomg;
             float xMin = 0;
             if (blockAtMin != null)
-                xMin = (float)amzcp.anfjb(blockAtMin.amvfh, blockAtMin.amzoa, blockAtMin.amzob, m_boundsAxisValues.m_dXMin, range,
-                    blockAtMin.amzod.Width, blockAtMin.amzod.Left, blockAtMin.amzod.Right);
+                xMin = (float)natkp.xqrnf(blockAtMin.oqoio, blockAtMin.amzoa, blockAtMin.amzob, m_boundsAxisValues.m_dXMin, range,
+                    blockAtMin.oqoit.Width, blockAtMin.oqoit.Left, blockAtMin.oqoit.Right);
             else if (breakAtMin == null)
             {
                 if (blockAtMax != null)
-                    xMin = (float)amzcp.anfjb(blockAtMax.amvfh, blockAtMax.amzoa, blockAtMax.amzob, m_boundsAxisValues.m_dXMin, range,
-                        blockAtMax.amzod.Width, blockAtMax.amzod.Left, blockAtMax.amzod.Right);
+                    xMin = (float)natkp.xqrnf(blockAtMax.oqoio, blockAtMax.amzoa, blockAtMax.amzob, m_boundsAxisValues.m_dXMin, range,
+                        blockAtMax.oqoit.Width, blockAtMax.oqoit.Left, blockAtMax.oqoit.Right);
                 else
-                    xMin = (float)amzcp.anfjb(block.amvfh, block.amzoa, block.amzob, m_boundsAxisValues.m_dXMin, range,
-                        block.amzod.Width, block.amzod.Left, block.amzod.Right);
+                    xMin = (float)natkp.xqrnf(block.oqoio, block.amzoa, block.amzob, m_boundsAxisValues.m_dXMin, range,
+                        block.oqoit.Width, block.oqoit.Left, block.oqoit.Right);
             }
             else
                 xMin = breakAtMinVisible ? GetNearestBlockEdgeCoord(m_boundsAxisValues.m_dXMin) : float.NaN;
 
             float xMax = 0;
             if (blockAtMax != null)
-                xMax = (float)amzcp.anfjb(blockAtMax.amvfh, blockAtMax.amzoa, blockAtMax.amzob, m_boundsAxisValues.m_dXMax, range,
-                    blockAtMax.amzod.Width, blockAtMax.amzod.Left, blockAtMax.amzod.Right);
+                xMax = (float)natkp.xqrnf(blockAtMax.oqoio, blockAtMax.amzoa, blockAtMax.amzob, m_boundsAxisValues.m_dXMax, range,
+                    blockAtMax.oqoit.Width, blockAtMax.oqoit.Left, blockAtMax.oqoit.Right);
             else if (breakAtMax == null)
             {
                 if (blockAtMin != null)
-                    xMax = (float)amzcp.anfjb(blockAtMin.amvfh, blockAtMin.amzoa, blockAtMin.amzob, m_boundsAxisValues.m_dXMax, range,
-                        blockAtMin.amzod.Width, blockAtMin.amzod.Left, blockAtMin.amzod.Right);
+                    xMax = (float)natkp.xqrnf(blockAtMin.oqoio, blockAtMin.amzoa, blockAtMin.amzob, m_boundsAxisValues.m_dXMax, range,
+                        blockAtMin.oqoit.Width, blockAtMin.oqoit.Left, blockAtMin.oqoit.Right);
                 else
-                    xMax = (float)amzcp.anfjb(block.amvfh, block.amzoa, block.amzob, m_boundsAxisValues.m_dXMax, range,
-                        block.amzod.Width, block.amzod.Left, block.amzod.Right);
+                    xMax = (float)natkp.xqrnf(block.oqoio, block.amzoa, block.amzob, m_boundsAxisValues.m_dXMax, range,
+                        block.oqoit.Width, block.oqoit.Left, block.oqoit.Right);
             }
             else
                 xMax = breakAtMaxVisible ? GetNearestBlockEdgeCoord(m_boundsAxisValues.m_dXMax) : float.NaN;
 
-            if (amzcp.m_bReversed)
+            if (natkp.m_bReversed)
             {
                 float swap = xMax;
                 xMax = xMin;
@@ -1336,9 +1336,9 @@ namespace ElvaRo.WinForms.Charting.Annotations
             // A NaN edge hides the box unless the target point is shown and lies inside this
             // block.
             anfxe = !float.IsNaN(xMin) && !float.IsNaN(xMax);
-            double minimum = block.amvfh;
-            double maximum = block.amvfi;
-            PointFloat target = angps(minimum, maximum, sweepPageIndex);
+            double minimum = block.oqoio;
+            double maximum = block.oqoip;
+            PointFloat target = ywnjv(minimum, maximum, sweepPageIndex);
             if (anfui() && IsPointInsideBlock(block, target))
                 anfxe = true;
             if (!anfxe)
@@ -1360,8 +1360,8 @@ namespace ElvaRo.WinForms.Charting.Annotations
 
         private bool IsPointInsideBlock(tasqq block, PointFloat point)
         {
-            return block.amzod.Left <= point.X && point.X <= block.amzod.Right
-                && block.amzod.Top <= point.Y && point.Y <= block.amzod.Bottom;
+            return block.oqoit.Left <= point.X && point.X <= block.oqoit.Right
+                && block.oqoit.Top <= point.Y && point.Y <= block.oqoit.Bottom;
         }
 
         /// <summary>
@@ -1372,21 +1372,21 @@ namespace ElvaRo.WinForms.Charting.Annotations
         {
             float coord = 0;
             double nearest = double.MaxValue;
-            for (int i = 0; i < amzcp.anfic.amznn.Count; i++)
+            for (int i = 0; i < natkp.navbq.yxkhn.Count; i++)
             {
                 double previous = nearest;
-                tasqq block = amzcp.anfic.amznn[i];
-                double distanceToMin = Math.Abs(block.amvfh - value);
+                tasqq block = natkp.navbq.yxkhn[i];
+                double distanceToMin = Math.Abs(block.oqoio - value);
                 if (distanceToMin <= nearest)
                 {
                     nearest = distanceToMin;
-                    coord = amzcp.m_bReversed ? block.amzod.Right : block.amzod.Left;
+                    coord = natkp.m_bReversed ? block.oqoit.Right : block.oqoit.Left;
                 }
-                double distanceToMax = Math.Abs(block.amvfi - value);
+                double distanceToMax = Math.Abs(block.oqoip - value);
                 if (distanceToMax <= nearest)
                 {
                     nearest = distanceToMax;
-                    coord = amzcp.m_bReversed ? block.amzod.Left : block.amzod.Right;
+                    coord = natkp.m_bReversed ? block.oqoit.Left : block.oqoit.Right;
                 }
                 if (previous < nearest)
                     break;
@@ -1401,25 +1401,25 @@ namespace ElvaRo.WinForms.Charting.Annotations
         /// </summary>
         internal override void pabmy(double minimum, double maximum, int sweepPageIndex, out PointFloat target, out PointFloat location, out SizeFloat size, out SizeFloat renderSize, bool restore = false)
         {
-            target = angps(minimum, maximum, sweepPageIndex);
-            location = angpt(minimum, maximum, sweepPageIndex);
+            target = ywnjv(minimum, maximum, sweepPageIndex);
+            location = ywnjw(minimum, maximum, sweepPageIndex);
             size = svdgl(minimum, maximum, sweepPageIndex);
             renderSize = size;
-            if (amzcp == null || amzcq == null)
+            if (natkp == null || amzcq == null)
                 return;
             if (!restore)
             {
                 double x, y;
                 if (m_locationCoordSystem == CoordinateSystem.Relative)
                 {
-                    amzcp.anfjc((int)location.X, out x, false);
+                    natkp.anfjc((int)location.X, out x, false);
                     amzcq.anfjc((float)location.Y, out y);
                     anftd.X = x;
                     anftd.Y = y;
                 }
                 if (m_targetCoordSystem == AnnotationTargetCoordinates.ScreenCoordinates)
                 {
-                    amzcp.anfjc((int)target.X, out x, false);
+                    natkp.anfjc((int)target.X, out x, false);
                     anfte.X = x;
                     amzcq.anfjc(target.Y, out y);
                     anfte.Y = y;
@@ -1429,13 +1429,13 @@ namespace ElvaRo.WinForms.Charting.Annotations
             {
                 if (m_locationCoordSystem == CoordinateSystem.Relative)
                 {
-                    location.X = amzcp.anapc(anftd.X, false, null);
+                    location.X = natkp.anapc(anftd.X, false, null);
                     location.Y = amzcq.anapc(anftd.Y);
                 }
                 else if (m_locationCoordSystem == CoordinateSystem.RelativeCoordinatesToTarget)
                 {
                     double x;
-                    amzcp.anfjc((int)target.X, out x, false);
+                    natkp.anfjc((int)target.X, out x, false);
                     anfte.X = x;
                     double y;
                     amzcq.anfjc(target.Y, out y);
@@ -1443,7 +1443,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 }
                 if (m_targetCoordSystem == AnnotationTargetCoordinates.ScreenCoordinates)
                 {
-                    target.X = amzcp.anapc(anfte.X, false, null);
+                    target.X = natkp.anapc(anfte.X, false, null);
                     target.Y = amzcq.anapc(anfte.Y);
                 }
             }
@@ -1587,7 +1587,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             amzcq = axisY;
             if (owner != null && owner.m_listYAxes != null)
                 SetValue(AssignYAxisIndexProperty, owner.m_listYAxes.IndexOf(axisY));
-            amzcp = axisX;
+            natkp = axisX;
             if (owner != null && owner.m_listXAxes != null)
                 SetValue(AssignXAxisIndexProperty, owner.m_listXAxes.IndexOf(axisX));
             CreateDefaultAxisValueObjects();
@@ -1733,7 +1733,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
         {
             AnnotationXY agf = (AnnotationXY)d;
             int whi = (int)value;
-            if (tasnc.amwhn(agf.amtbt, false) && agf.amtbt.m_viewXY != null && whi >= 0)
+            if (gtawl.amwhn(agf.amtbt, false) && agf.amtbt.m_viewXY != null && whi >= 0)
             {
                 int max = agf.amtbt.m_viewXY.m_listXAxes != null ? agf.amtbt.m_viewXY.m_listXAxes.Count - 1 : -1;
                 if (max < whi)

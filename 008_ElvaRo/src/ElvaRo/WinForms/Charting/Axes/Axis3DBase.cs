@@ -426,7 +426,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			m_title.m_strTitleText = "";
 			m_title.m_dAngle = 0.0;
 			ChartTools.mtufp(ref m_title.m_colorUI, DefaultColors.mtujr, ref m_title.mtsnw);
-			ColorRD colorRD = m_title.mtsnw.mtssg(new ColorRD(200, 0, 0, 0), 50.0);
+			ColorRD colorRD = m_title.mtsnw.ivhfx(new ColorRD(200, 0, 0, 0), 50.0);
             ChartTools.mtufp(ref m_title.m_shadow.m_colorUI, jjkrh.mttmc(colorRD), ref m_title.m_shadow.mtsnw);
 			m_title.m_shadow.m_style = TextShadowStyle.Off;
 			m_title.m_shadow.m_offset.m_iX = 1;
@@ -684,7 +684,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 		private double CoordToLogAxisValue(double coord, double size)
 		{
 			double logMinimum = muctq(m_dMinimum);
-			double logRange = mucrl - mucrm;
+			double logRange = m_dLogMaximum - m_dLogMinimum;
 			if (m_bReversed)
 			{
 				double reversedExponent = logMinimum + logRange * (size / 2.0 - coord) / size;
@@ -829,11 +829,11 @@ namespace ElvaRo.WinForms.Charting.Axes
             }
             if (m_bReversed)
             {
-                result = (float)(size / 2.0 - (muctq(value) - mucrm) * size / (mucrl - mucrm));
+                result = (float)(size / 2.0 - (muctq(value) - m_dLogMinimum) * size / (m_dLogMaximum - m_dLogMinimum));
             }
             else
             {
-                result = (float)(-size / 2.0 + (muctq(value) - mucrm) * size / (mucrl - mucrm));
+                result = (float)(-size / 2.0 + (muctq(value) - m_dLogMinimum) * size / (m_dLogMaximum - m_dLogMinimum));
             }
             return result;
         }
@@ -976,15 +976,15 @@ namespace ElvaRo.WinForms.Charting.Axes
             int count;
             double spacing;
             float axisLength = (start - end).Length();
-            if (mtqcj.mturb < axisLength)
+            if (mtqcj.lmtcs < axisLength)
             {
-                axisLength = mtqcj.mturb;
+                axisLength = mtqcj.lmtcs;
             }
-            if (mtqcj.mturc < axisLength)
+            if (mtqcj.lmtct < axisLength)
             {
-                axisLength = mtqcj.mturc;
+                axisLength = mtqcj.lmtct;
             }
-            float labelLength = jjkvf.mtxdd(labelRect, m_dLabelsAngle, start - end);
+            float labelLength = jjkvf.bukpc(labelRect, m_dLabelsAngle, start - end);
             if (labelLength < labelRect.Width)
             {
                 labelLength = labelRect.Width;
@@ -1063,8 +1063,8 @@ namespace ElvaRo.WinForms.Charting.Axes
                 m_iDragStartY = m_iMouseY;
                 m_dDragStartMinimum = m_dMinimum;
                 m_dDragStartMaximum = m_dMaximum;
-                m_dDragStartLogMinimum = mucrm;
-                m_dDragStartLogMaximum = mucrl;
+                m_dDragStartLogMinimum = m_dLogMinimum;
+                m_dDragStartLogMaximum = m_dLogMaximum;
                 return true;
             }
 
@@ -1176,8 +1176,8 @@ namespace ElvaRo.WinForms.Charting.Axes
                 m_iDragStartY = m_iMouseY;
                 m_dDragStartMinimum = m_dMinimum;
                 m_dDragStartMaximum = m_dMaximum;
-                m_dDragStartLogMinimum = mucrm;
-                m_dDragStartLogMaximum = mucrl;
+                m_dDragStartLogMinimum = m_dLogMinimum;
+                m_dDragStartLogMaximum = m_dLogMaximum;
                 return true;
             }
 
@@ -1326,12 +1326,12 @@ namespace ElvaRo.WinForms.Charting.Axes
             double size = 0.0;
             double savedMinimum = m_dMinimum;
             double savedMaximum = m_dMaximum;
-            double savedLogMaximum = mucrl;
-            double savedLogMinimum = mucrm;
+            double savedLogMaximum = m_dLogMaximum;
+            double savedLogMinimum = m_dLogMinimum;
             m_dMinimum = m_dDragStartMinimum;
             m_dMaximum = m_dDragStartMaximum;
-            mucrm = m_dDragStartLogMinimum;
-            mucrl = m_dDragStartLogMaximum;
+            m_dLogMinimum = m_dDragStartLogMinimum;
+            m_dLogMaximum = m_dDragStartLogMaximum;
             if (this is AxisX3D)
             {
                 float startCoordX = AxisValueToCoord(startValue, view.m_dimensions.m_dWidth);
@@ -1358,8 +1358,8 @@ namespace ElvaRo.WinForms.Charting.Axes
             double result = CoordToAxisValue(coord, size);
             m_dMinimum = savedMinimum;
             m_dMaximum = savedMaximum;
-            mucrm = savedLogMinimum;
-            mucrl = savedLogMaximum;
+            m_dLogMinimum = savedLogMinimum;
+            m_dLogMaximum = savedLogMaximum;
             return result;
         }
 
@@ -1375,7 +1375,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             currentValue = 0.0;
             // The start ray comes from mtwmb/mtwmc, not m_iDragStartX/Y. CalculateDragValues swaps
             // those fields for this reason.
-            SharpDX.Ray startRay = view.mtzip(new SharpDX.Vector2(mtwmb, mtwmc));
+            SharpDX.Ray startRay = view.mtzip(new SharpDX.Vector2(natjz, natka));
             SharpDX.Vector3 startPoint;
             startPoint = default(SharpDX.Vector3);
             SharpDX.Vector3 currentPoint;
@@ -1430,18 +1430,18 @@ namespace ElvaRo.WinForms.Charting.Axes
         /// </summary>
         internal void CalculateDragValues(int mouseX, int mouseY, double startMinimum, double startMaximum, out double startValue, out double currentValue)
         {
-            int savedDownX = mtwmb;
-            int savedDownY = mtwmc;
-            mtwmb = mtqcj.mtuqb.m_pnMouseDownCoord.X;
-            mtwmc = mtqcj.mtuqb.m_pnMouseDownCoord.Y;
+            int savedDownX = natjz;
+            int savedDownY = natka;
+            natjz = mtqcj.mtuqb.m_pnMouseDownCoord.X;
+            natka = mtqcj.mtuqb.m_pnMouseDownCoord.Y;
             m_iMouseX = mouseX;
             m_iMouseY = mouseY;
             m_dDragStartMinimum = startMinimum;
             m_dDragStartMaximum = startMaximum;
             SharpDX.Ray ray = mtqcj.mtuqb.mtzip(new SharpDX.Vector2(mouseX, mouseY));
             GetDragValues(ref ray, mtqcj.mtuqb, out startValue, out currentValue);
-            mtwmb = savedDownX;
-            mtwmc = savedDownY;
+            natjz = savedDownX;
+            natka = savedDownY;
         }
 
         public override void SetProperCursor()
@@ -1592,7 +1592,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                 array[m_iGridDivCount] = m_dMaximum;
                 return array;
             }
-            return mucto();
+            return nnmem();
         }
 
         internal double RayToAxisValue(SharpDX.Ray ray)
@@ -1823,7 +1823,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 		protected override void Construct()
 		{
 			base.Construct();
-            mucsd = jjkrh.mttis(DefaultColors.mtujm);
+            DiameterLineColor = jjkrh.cwndp(DefaultColors.mtujm);
 			m_dAxisThickness = 0.5;
 			m_alignment = AxisAlignment3D.Outside;
 			m_dMinimum = 0.0;
@@ -1833,7 +1833,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			CreateTitle();
 			CreateUnits();
 			CreateDragNib();
-            SetCurrentValue(AxisBase.AxisColorProperty, jjkrh.mttmc(mucsd));
+            SetCurrentValue(AxisBase.AxisColorProperty, jjkrh.mttmc(DiameterLineColor));
             SetCurrentValue(AxisBase.AxisThicknessProperty, m_dAxisThickness);
             SetCurrentValue(AxisBase.MinimumProperty, m_dMinimum);
             SetCurrentValue(AxisBase.MaximumProperty, m_dMaximum);

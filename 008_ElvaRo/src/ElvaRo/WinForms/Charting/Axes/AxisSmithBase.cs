@@ -187,9 +187,9 @@ namespace ElvaRo.WinForms.Charting.Axes
         [NonSerialized]
         internal List<tasog> anfgf = null;
         [NonSerialized]
-        internal List<tasjw> anfgg = null;
+        internal List<tasjw> m_fill = null;
         [NonSerialized]
-        internal List<tasjw> anfgh = null;
+        internal List<tasjw> m_fillLegendIcon = null;
         internal GridOptionsSmith m_GridOptionsReal = null;
         internal GridOptionsSmith m_GridOptionsImg = null;
 
@@ -245,14 +245,14 @@ namespace ElvaRo.WinForms.Charting.Axes
             // both cases so that nothing is used after disposal.
             if(disposing)
             {          
-                if (anfgg != null) { anfgg.DisposeAllAndClear(); }
-                if (anfgh != null) { anfgh.DisposeAllAndClear(); }
+                if (m_fill != null) { m_fill.DisposeAllAndClear(); }
+                if (m_fillLegendIcon != null) { m_fillLegendIcon.DisposeAllAndClear(); }
                 if (m_AngularTickStyle != null) { m_AngularTickStyle.Dispose(); }
                 if (m_GridOptionsReal != null) { m_GridOptionsReal.Dispose(); }
                 if (m_GridOptionsImg != null) { m_GridOptionsImg.Dispose(); }
             }
-            anfgg = null;
-            anfgh = null;
+            m_fill = null;
+            m_fillLegendIcon = null;
             m_GridOptionsReal = null;
             m_GridOptionsImg = null;
             m_cursorAxisDrag = null;
@@ -267,7 +267,7 @@ namespace ElvaRo.WinForms.Charting.Axes
         {
             m_labelsFont = taspg.amwqd(taspf.amyvi);
             if (m_labelsFontRef != null) { m_labelsFontRef.Dispose(); }
-            m_labelsFontRef = tasnc.amtqa(m_labelsFont, this);
+            m_labelsFontRef = gtawl.amtqa(m_labelsFont, this);
             SetCurrentValue(LabelsFontProperty, m_labelsFontRef);
         }
 
@@ -276,7 +276,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             if (m_AngularTickStyle != null) { m_AngularTickStyle.Dispose(); }
             m_AngularTickStyle = new AxisTickStyleRound(this);
             m_AngularTickStyle.m_iLineLength = 8;
-            ChartTools.amypp(ref m_AngularTickStyle.m_colorUI, DefaultColors.amyto, ref m_AngularTickStyle.amvlw);
+            ChartTools.amypp(ref m_AngularTickStyle.m_colorUI, DefaultColors.amyto, ref m_AngularTickStyle.natja);
             m_AngularTickStyle.m_enumAlignment = Alignment.Near;
             m_AngularTickStyle.SetCurrentValue(AxisTickStyle.LineLengthProperty, m_AngularTickStyle.m_iLineLength);
             m_AngularTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, m_AngularTickStyle.m_colorUI);
@@ -295,7 +295,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             m_GridOptionsReal = new GridOptionsSmith(this);
             // The real grid uses the default axis colour at one third of its alpha.
             ColorRD colorGrid = ColorRD.FromArgb(DefaultColors.amyto.A / 3, (int)DefaultColors.amyto.R, (int)DefaultColors.amyto.G, (int)DefaultColors.amyto.B);
-            ChartTools.amypq(ref m_GridOptionsReal.amvlw, colorGrid, ref m_GridOptionsReal.m_colorUI);
+            ChartTools.amypq(ref m_GridOptionsReal.natja, colorGrid, ref m_GridOptionsReal.m_colorUI);
         }
 
         protected virtual void CreateGridOptionsImg()
@@ -308,7 +308,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             m_GridOptionsImg = new GridOptionsSmith(this);
             // The imaginary grid copies its colour from the real grid, so CreateGridOptionsReal
             // must run before this method. m_GridOptionsReal must not be null here.
-            ChartTools.amypq(ref m_GridOptionsImg.amvlw, m_GridOptionsReal.amvlw, ref m_GridOptionsImg.m_colorUI);
+            ChartTools.amypq(ref m_GridOptionsImg.natja, m_GridOptionsReal.natja, ref m_GridOptionsImg.m_colorUI);
         }
         
 
@@ -319,7 +319,7 @@ namespace ElvaRo.WinForms.Charting.Axes
         {
             base.CreateGridOptionsAngular();
             // The angular grid uses a quarter of its own alpha and starts hidden.
-            ChartTools.amypq(ref m_gridOptionsAngular.amvlw, ElvaRo.RenderingDefinitions.ColorRD.FromArgb(m_gridOptionsAngular.amvlw.A / 4, m_gridOptionsAngular.amvlw), ref m_gridOptionsAngular.m_colorUI);
+            ChartTools.amypq(ref m_gridOptionsAngular.natja, ElvaRo.RenderingDefinitions.ColorRD.FromArgb(m_gridOptionsAngular.natja.A / 4, m_gridOptionsAngular.natja), ref m_gridOptionsAngular.m_colorUI);
             m_gridOptionsAngular.Visible = false;
         }
         
@@ -331,9 +331,9 @@ namespace ElvaRo.WinForms.Charting.Axes
 
             // Both grid geometry caches and the label caches are released, and anfdj and anfdk are
             // set so that everything is regenerated on the next draw.
-            tasnc.amwho(anfgc);
+            gtawl.DisposeImage(anfgc);
             anfgc = null;    
-            tasnc.amwho(anfgd);
+            gtawl.DisposeImage(anfgd);
             anfgd = null;
             tasog.amuzh(anfge);
             tasog.amuzh(anfgf);
@@ -353,7 +353,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             if (changedObject == m_AngularTickStyle) 
             { 
                 anfdj = true; 
-                tasnc.amwho(anfdn); 
+                gtawl.DisposeImage(anfdn); 
                 anfdn = null; 
             } 
             if (sender == m_scaleNib) { anfdj = true; }
@@ -568,7 +568,7 @@ namespace ElvaRo.WinForms.Charting.Axes
         /// <summary>
         /// MOUSE INTERACTION HANDLER
         /// </summary>
-        internal override bool anglq(UserInteractiveDeviceEventArgs e, UserInteractiveDeviceEventType enumEventType, tasnj mp, bool bLeftMouseButtonPressed, bool bOutside, bool bAxis)
+        internal override bool HandleEvent(UserInteractiveDeviceEventArgs e, UserInteractiveDeviceEventType enumEventType, TranslationState mp, bool bLeftMouseButtonPressed, bool bOutside, bool bAxis)
         {
             // A hidden axis ignores all mouse input and reports no change.
             if (m_bVisible == false)
@@ -576,7 +576,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                 return false;
             }
 
-            base.anglq(e, enumEventType, mp, true, bOutside, bAxis);
+            base.HandleEvent(e, enumEventType, mp, true, bOutside, bAxis);
 
             anfdh = m_mouseOverState;
             m_mouseOverState = mbjvf.amtxn;
@@ -654,7 +654,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                 // The distance is measured from amzbv, not from the previous move. Every drag step
                 // therefore recomputes the reference from m_dRefValueAtDragStart instead of
                 // compounding step by step.
-                double dMouseDiff = amzbv - m_iMouseX;
+                double dMouseDiff = natjz - m_iMouseX;
                 switch (anfdg)  
                 {
                     case mbjve.anffb:
@@ -950,7 +950,7 @@ namespace ElvaRo.WinForms.Charting.Axes
         internal override PointFloat angpm(BorderedFilledTitle title)
         {
             // The title position is treated as a Smith value and converted in pixels, not DIPs.
-            return tasnc.amwgn(ValueToCoord(new PointSmith(title.amzcn.X, title.amzcn.Y), false));
+            return gtawl.amwgn(ValueToCoord(new PointSmith(title.natkn.X, title.natkn.Y), false));
         }
         
         internal override mbjvg angpn()
@@ -959,7 +959,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             {
                 anffi = m_AngularTickStyle != null && m_AngularTickStyle.m_bVisible,
                 anffj = m_AngularTickStyle != null ? m_AngularTickStyle.TickMarkWidth : 1,
-                anffk = m_AngularTickStyle != null ? m_AngularTickStyle.amvlw.amvqd() : 0,
+                anffk = m_AngularTickStyle != null ? m_AngularTickStyle.natja.ToArgb() : 0,
                 anffl = m_AngularTickStyle != null ? m_AngularTickStyle.m_iLineLength : 5,
                 anffm = 0,
                 anffn = false,

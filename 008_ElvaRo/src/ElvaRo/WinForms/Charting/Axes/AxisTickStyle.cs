@@ -208,7 +208,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			// those calls raise then finds an equal field and returns without calling amxoy.
 			m_iLineLength = 5;
 			m_enumAlignment = Alignment.Near;
-			SetColor(tasnc.amwjl(ElvaRo.RenderingDefinitions.ColorRD.White));
+			SetColor(gtawl.amwjl(ElvaRo.RenderingDefinitions.ColorRD.White));
 			SetCurrentValue(LineLengthProperty, m_iLineLength);
 			SetCurrentValue(AlignmentProperty, m_enumAlignment);
 			SetCurrentValue(ColorProperty, m_colorUI);
@@ -231,7 +231,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 		private void SetColor(Color color)
 		{
 			m_colorUI = color;
-			m_colorRD = tasnc.amwga(m_colorUI);
+			m_colorRD = gtawl.cwndp(m_colorUI);
 		}
 		#endregion
 

@@ -156,9 +156,9 @@ namespace ElvaRo.WinForms.Charting.Axes
             // The new instance made its own Fill and LineStyle in its constructor; they are
             // disposed before being replaced so they are not leaked.
             if (copy.m_fill != null) copy.m_fill.Dispose();
-            copy.m_fill = Fill.amylz(m_fill, true);
+            copy.m_fill = Fill.ihjde(m_fill, true);
             if (copy.m_lineStyle != null) copy.m_lineStyle.Dispose();
-            copy.m_lineStyle = m_lineStyle.amylz();
+            copy.m_lineStyle = m_lineStyle.ihjde();
             copy.m_style = m_style;
             copy.m_iIndex = m_iIndex;
             // The copy is attached to the same parent as this break.

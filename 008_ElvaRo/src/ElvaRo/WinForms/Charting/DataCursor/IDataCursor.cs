@@ -1,4 +1,4 @@
-// IDataCursor: joined from 018_ElvaRoWPFChartingMVVM/src/DataCursor/IDataCursor.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
+// IDataCursor: joined from 018_ElvaRoWPFChartingMVVM/src/DataCursor/IDataCursor.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none. Members renamed to the names that 008 calls.
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WinForms.Charting.Annotations;
 using ElvaRo.WinForms.Charting.SeriesXY;
@@ -22,7 +22,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
         /// <param name="cursor">Parent items to optionally use data for.</param>
         /// <param name="foundPosition">If a candidate source point was found in the parameter.
         /// If not, parameter's coordinates are intact</param>
-        POINTTYPE findNearestSourcePoint(PointFloat pointPos, DataCursor cursor, out PointFloat foundPosition,
+        POINTTYPE ycqvk(PointFloat pointPos, DataCursor cursor, out PointFloat foundPosition,
             out float score);
     }
 }

@@ -172,7 +172,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
                 font.Dispose();
             }
             font = value;
-            renderFont = global::tasnc.amwjm(font);
+            renderFont = global::gtawl.amwjm(font);
         }
 
 
@@ -183,7 +183,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
         internal void SetTextColor(Color value)
         {
             m_textColorUI = value;
-            m_textColor = global::tasnc.amwga(m_textColorUI);
+            m_textColor = global::gtawl.cwndp(m_textColorUI);
         }
 
 
@@ -412,21 +412,21 @@ namespace ElvaRo.WinForms.Charting.DataCursor
         private void init()
         {
             m_backGround = new Fill(this);
-            ChartTools.amypq(ref m_backGround.amvlw, global::tasnc.amwga(DefaultColors.amyrz), ref m_backGround.m_colorUI);
+            ChartTools.amypq(ref m_backGround.natja, global::gtawl.cwndp(DefaultColors.amyrz), ref m_backGround.m_colorUI);
             m_backGround.m_enumStyle = RectFillStyle.ColorOnly;
             m_backGround.m_enumGradientFillType = GradientFill.Solid;
             m_border = new Border(this);
             m_border.m_dWidth = 2;
             m_border.m_style = BorderType.None;
-            ChartTools.amypq(ref m_border.amyme, global::tasnc.amwga(DefaultColors.amyrx), ref m_border.m_color1UI);
-            ChartTools.amypq(ref m_border.amymf, global::tasnc.amwga(DefaultColors.amyry), ref m_border.m_color2UI);
+            ChartTools.amypq(ref m_border.amyme, global::gtawl.cwndp(DefaultColors.amyrx), ref m_border.m_color1UI);
+            ChartTools.amypq(ref m_border.amymf, global::gtawl.cwndp(DefaultColors.amyry), ref m_border.m_color2UI);
             m_padding = new Thickness(2);
             m_titleFontRD = global::taspg.amwqd(global::taspf.amyxa);
-            m_titleFont = global::tasnc.amtqa(m_titleFontRD, this);
+            m_titleFont = global::gtawl.amtqa(m_titleFontRD, this);
             m_dataRowFontRD = global::taspg.amwqd(global::taspf.amyxb);
-            m_dataRowFont = global::tasnc.amtqa(m_dataRowFontRD, this);
+            m_dataRowFont = global::gtawl.amtqa(m_dataRowFontRD, this);
             m_entries = new List<SeriesEntry>();
-            ChartTools.amypq(ref m_textColor, global::tasnc.amwga(DefaultColors.amyse), ref m_textColorUI);
+            ChartTools.amypq(ref m_textColor, global::gtawl.cwndp(DefaultColors.amyse), ref m_textColorUI);
             // Done last, because the change callbacks compare against the fields set above and
             // return early when they already match, so nothing is disposed or rebuilt here.
             UpdateDependencyProperties();
@@ -502,8 +502,8 @@ namespace ElvaRo.WinForms.Charting.DataCursor
         private void OnDeserialized(System.Runtime.Serialization.StreamingContext context)
         {
             m_entries = new List<SeriesEntry>();
-            m_titleFontRD = global::tasnc.amwjm(m_titleFont);
-            m_dataRowFontRD = global::tasnc.amwjm(m_dataRowFont);
+            m_titleFontRD = global::gtawl.amwjm(m_titleFont);
+            m_dataRowFontRD = global::gtawl.amwjm(m_dataRowFont);
             m_textColor = (ElvaRo.RenderingDefinitions.ColorRD)this.m_textColorUI.ToCurrentPlat();
             UpdateDependencyProperties();
         }
@@ -772,7 +772,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             }
             // Passes the colour through the same conversion as the default colour before storing
             // it, so the UI copy and the rendering copy come from the same value.
-            resultTable.SetTextColor((Color)global::tasnc.amwga(newValue));
+            resultTable.SetTextColor((Color)global::gtawl.cwndp(newValue));
             resultTable.amxoy(0u, null);
         }
         #endregion 

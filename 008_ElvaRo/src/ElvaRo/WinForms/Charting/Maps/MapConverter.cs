@@ -1557,10 +1557,10 @@ namespace ElvaRo.WinForms.Charting.Maps
             {//we need complex approach now...
 
                 //lets find segment intersects
-                LinkedList<LinkedList<PointDouble2D>> hulls = new LinkedList<LinkedList<PointDouble2D>>();
+                LinkedList<LinkedList<PointDouble2D>> polygons = new LinkedList<LinkedList<PointDouble2D>>();
                 LinkedList<PointDouble2D> outline = new LinkedList<PointDouble2D>(polygon);
 
-                hulls.AddLast(outline);
+                polygons.AddLast(outline);
                 // The first point is appended to close the ring, so the segment back to the start
                 // is also tested for crossings.
                 outline.AddLast(outline.First.Value);
@@ -1614,11 +1614,11 @@ namespace ElvaRo.WinForms.Charting.Maps
                     innerHulls.AddLast(hull);
 
                     //try the first hull...
-                    LinkedListNode<PointDouble2D> node = hulls.First.Value.First;
+                    LinkedListNode<PointDouble2D> node = polygons.First.Value.First;
 
                     // Every loop found below is queued in hulls. The outer do loop runs until each
                     // queued loop has become its own hull.
-                    hulls.RemoveFirst();
+                    polygons.RemoveFirst();
 
                     while (node != null)
                     {
@@ -1635,7 +1635,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                             if (point.Equals(match.Value))
                             {
                                 LinkedList<PointDouble2D> loop = new LinkedList<PointDouble2D>();
-                                hulls.AddLast(loop);
+                                polygons.AddLast(loop);
 
                                 do
                                 {
@@ -1650,7 +1650,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                         hull.AddLast(node.Value);
                         node = node.Next;
                     }
-                } while (hulls.Count > 0);
+                } while (polygons.Count > 0);
 
                 //lets split areas and triangulate separately
                 bool result = true;

@@ -604,11 +604,11 @@ namespace ElvaRo.WinForms.Charting.Maps
 
 		#region IChartNodeInt Members
 
-		void IChartNodeInt.Expired(object sender, object message, uint ui32Tag, string sComments)
+		void IChartNodeInt.ExecPropertyChanged(object sender, object message, uint ui32Tag, string sComments)
 		{
 		}
 
-		bool IChartNodeInt.RemoveNode(IChartNodeInt node)
+		bool IChartNodeInt.ChangeParentChartNode(IChartNodeInt node)
 		{
 			return false;
 		}

@@ -33,7 +33,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
         internal BarShape3D m_shape;
 
         [NonSerialized]
-        internal object anbil;
+        internal object natwd;
 
         [NonSerialized]
         internal int andci;
@@ -434,7 +434,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 
         internal override ColorRD angmx()
         {
-            return m_title.amvlw;
+            return m_title.natja;
         }
 
         private void Initialize()
@@ -458,24 +458,24 @@ namespace ElvaRo.WinForms.Charting.Series3D
             m_valueLabelStyle.m_bVisible = false;
             m_valueLabelStyle.m_strTitleText = "";
             m_valueLabelStyle.m_dAngle = 0.0;
-            ChartTools.amypq(ref m_valueLabelStyle.amvlw, ColorRD.Black, ref m_valueLabelStyle.m_colorUI);
+            ChartTools.amypq(ref m_valueLabelStyle.natja, ColorRD.Black, ref m_valueLabelStyle.m_colorUI);
             m_valueLabelStyle.m_border.m_style = BorderType.Outer;
             m_valueLabelStyle.m_border.m_dWidth = 2.0;
             m_valueLabelStyle.m_fill.m_enumStyle = RectFillStyle.ColorOnly;
             m_valueLabelStyle.m_fill.m_enumGradientFillType = GradientFill.Radial;
-            ChartTools.amypq(ref m_valueLabelStyle.m_fill.amvlw, ColorRD.LightGray, ref m_valueLabelStyle.m_fill.m_colorUI);
-            ChartTools.amypq(ref m_valueLabelStyle.m_fill.amyxs, ColorRD.DarkGray, ref m_valueLabelStyle.m_fill.m_colorGradientUI);
+            ChartTools.amypq(ref m_valueLabelStyle.m_fill.natja, ColorRD.LightGray, ref m_valueLabelStyle.m_fill.m_colorUI);
+            ChartTools.amypq(ref m_valueLabelStyle.m_fill.natjg, ColorRD.DarkGray, ref m_valueLabelStyle.m_fill.m_colorGradientUI);
             m_valueLabelStyle.m_shadow.m_style = TextShadowStyle.Off;
             m_valueLabelStyle.SetCurrentValue(TitleBase.VisibleProperty, m_valueLabelStyle.m_bVisible);
             m_valueLabelStyle.SetCurrentValue(TitleBase.TextProperty, m_valueLabelStyle.m_strTitleText);
             m_valueLabelStyle.SetCurrentValue(TitleBase.AngleProperty, m_valueLabelStyle.m_dAngle);
-            m_valueLabelStyle.SetCurrentValue(TitleBase.ColorProperty, global::tasnc.amwjl(m_valueLabelStyle.amvlw));
+            m_valueLabelStyle.SetCurrentValue(TitleBase.ColorProperty, global::gtawl.amwjl(m_valueLabelStyle.natja));
             m_valueLabelStyle.m_border.SetCurrentValue(Border.StyleProperty, m_valueLabelStyle.m_border.m_style);
             m_valueLabelStyle.m_border.SetCurrentValue(Border.WidthProperty, m_valueLabelStyle.m_border.m_dWidth);
             m_valueLabelStyle.m_fill.SetCurrentValue(Fill.StyleProperty, m_valueLabelStyle.m_fill.m_enumStyle);
             m_valueLabelStyle.m_fill.SetCurrentValue(Fill.GradientFillProperty, m_valueLabelStyle.m_fill.m_enumGradientFillType);
-            m_valueLabelStyle.m_fill.SetCurrentValue(Fill.ColorProperty, global::tasnc.amwjl(m_valueLabelStyle.m_fill.amvlw));
-            m_valueLabelStyle.m_fill.SetCurrentValue(Fill.GradientColorProperty, global::tasnc.amwjl(m_valueLabelStyle.m_fill.amyxs));
+            m_valueLabelStyle.m_fill.SetCurrentValue(Fill.ColorProperty, global::gtawl.amwjl(m_valueLabelStyle.m_fill.natja));
+            m_valueLabelStyle.m_fill.SetCurrentValue(Fill.GradientColorProperty, global::gtawl.amwjl(m_valueLabelStyle.m_fill.natjg));
             m_valueLabelStyle.m_shadow.SetCurrentValue(TextShadow.StyleProperty, m_valueLabelStyle.m_shadow.m_style);
             SetCurrentValue(ValueLabelSettingsProperty, m_valueLabelStyle);
         }
@@ -488,16 +488,16 @@ namespace ElvaRo.WinForms.Charting.Series3D
             m_title = new SeriesTitle3DBar(this, global::taspf.amyvx);
             m_title.m_bVisible = false;
             m_title.m_dAngle = 0.0;
-            ChartTools.amypq(ref m_title.amvlw, ColorRD.Red, ref m_title.m_colorUI);
-            ChartTools.amypq(ref m_title.m_shadow.amvlw, ColorRD.FromArgb(200, ColorRD.Black), ref m_title.m_shadow.m_colorUI);
+            ChartTools.amypq(ref m_title.natja, ColorRD.Red, ref m_title.m_colorUI);
+            ChartTools.amypq(ref m_title.m_shadow.natja, ColorRD.FromArgb(200, ColorRD.Black), ref m_title.m_shadow.m_colorUI);
             m_title.m_shadow.m_offset.m_iX = 1;
             m_title.m_shadow.m_offset.m_iY = 1;
             m_title.m_shadow.m_style = TextShadowStyle.Off;
             m_title.m_strTitleText = "";
             m_title.SetCurrentValue(TitleBase.VisibleProperty, m_title.m_bVisible);
             m_title.SetCurrentValue(TitleBase.AngleProperty, m_title.m_dAngle);
-            m_title.SetCurrentValue(TitleBase.ColorProperty, global::tasnc.amwjl(m_title.amvlw));
-            m_title.m_shadow.SetCurrentValue(TextShadow.DropColorProperty, global::tasnc.amwjl(m_title.m_shadow.amvlw));
+            m_title.SetCurrentValue(TitleBase.ColorProperty, global::gtawl.amwjl(m_title.natja));
+            m_title.m_shadow.SetCurrentValue(TextShadow.DropColorProperty, global::gtawl.amwjl(m_title.m_shadow.natja));
             m_title.m_shadow.m_offset.SetCurrentValue(PointIntXY.XProperty, m_title.m_shadow.m_offset.m_iX);
             m_title.m_shadow.m_offset.SetCurrentValue(PointIntXY.YProperty, m_title.m_shadow.m_offset.m_iY);
             m_title.m_shadow.SetCurrentValue(TextShadow.StyleProperty, m_title.m_shadow.m_style);
@@ -569,7 +569,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
                         values[i].amziy = this;
                     }
                 }
-                anbiq = true;
+                natsc = true;
                 m_bMinMaxCalculated = false;
                 if (m_aValues == null)
                 {
@@ -600,7 +600,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
                         }
                         catch (OutOfMemoryException ex)
                         {
-                            if (global::tasnc.amwhn(amtbt, false))
+                            if (global::gtawl.amwhn(amtbt, false))
                             {
                                 amtbt.amxpa(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Not enough memory for problem resolving. Change: MaxDataPointsX value.", ex.StackTrace, false, ex);
                             }
@@ -705,7 +705,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             return "";
         }
 
-        internal override bool anbjh(UserInteractiveDeviceEventArgs args, UserInteractiveDeviceEventType eventType, SharpDX.Ray ray, global::tasnj state)
+        internal override bool anbjh(UserInteractiveDeviceEventArgs args, UserInteractiveDeviceEventType eventType, SharpDX.Ray ray, global::TranslationState state)
         {
             return base.anbjh(args, eventType, ray, state);
         }
@@ -883,11 +883,11 @@ namespace ElvaRo.WinForms.Charting.Series3D
             {
                 return;
             }
-            global::tasnc.amwho(anbil as IDisposable);
-            anbil = null;
+            global::gtawl.DisposeImage(natwd as IDisposable);
+            natwd = null;
             foreach (global::tasrn item2 in andcf)
             {
-                global::tasog.amuzh(item2.anbap);
+                global::tasog.amuzh(item2.naupl);
             }
             andcf.Clear();
             if (anbii == null || anbij == null || anbik == null)
@@ -904,7 +904,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             {
                 // For ellipsoids a shared unit sphere mesh is made at half the detail level per
                 // direction; each bar below also builds its own.
-                anbil = amtbt.m_rd.angcf(num / 2f, m_iDetailLevel / 2, m_iDetailLevel / 2);
+                natwd = amtbt.m_rd.angcf(num / 2f, m_iDetailLevel / 2, m_iDetailLevel / 2);
             }
             double num2 = anbii.m_dMaximum - anbii.m_dMinimum;
             float num4 = (float)m_dBarWidth;
@@ -989,49 +989,49 @@ namespace ElvaRo.WinForms.Charting.Series3D
                 switch (m_shape)
                 {
                     case BarShape3D.Simple:
-                        barDrawData3D.anbap = CreateSimpleBar(y, baseY, num4, num5);
+                        barDrawData3D.naupl = CreateSimpleBar(y, baseY, num4, num5);
                         break;
                     case BarShape3D.Cone:
-                        barDrawData3D.anbap = CreateConeBar(y, baseY, num4, num5, m_iDetailLevel);
+                        barDrawData3D.naupl = CreateConeBar(y, baseY, num4, num5, m_iDetailLevel);
                         break;
                     case BarShape3D.ReversedCone:
-                        barDrawData3D.anbap = CreateConeBar(y, baseY, num4, num5, m_iDetailLevel, reversed: true);
+                        barDrawData3D.naupl = CreateConeBar(y, baseY, num4, num5, m_iDetailLevel, reversed: true);
                         break;
                     case BarShape3D.Cylinder:
-                        barDrawData3D.anbap = CreateCylinderBar(y, baseY, num4, num5, m_iDetailLevel);
+                        barDrawData3D.naupl = CreateCylinderBar(y, baseY, num4, num5, m_iDetailLevel);
                         break;
                     case BarShape3D.Beveled:
-                        barDrawData3D.anbap = CreateBeveledBar(y, baseY, num4, num5);
+                        barDrawData3D.naupl = CreateBeveledBar(y, baseY, num4, num5);
                         break;
                     case BarShape3D.Pyramid:
-                        barDrawData3D.anbap = CreatePyramidBar(y, baseY, num4, num5);
+                        barDrawData3D.naupl = CreatePyramidBar(y, baseY, num4, num5);
                         break;
                     case BarShape3D.ReversedPyramid:
-                        barDrawData3D.anbap = CreatePyramidBar(y, baseY, num4, num5, reversed: true);
+                        barDrawData3D.naupl = CreatePyramidBar(y, baseY, num4, num5, reversed: true);
                         break;
                     case BarShape3D.RoundedCylinder:
-                        barDrawData3D.anbap = CreateRoundedCylinderBar(y, baseY, num4, num5, m_iDetailLevel, m_iDetailLevel / 4);
+                        barDrawData3D.naupl = CreateRoundedCylinderBar(y, baseY, num4, num5, m_iDetailLevel, m_iDetailLevel / 4);
                         break;
                     case BarShape3D.Ellipsoid:
                         {
                             // Ellipsoid height comes from the axis-mapped base and top; the unit
                             // sphere is scaled into width, that height and depth and then moved to
                             // the bar's centre.
-                            double num17 = anbij.anewg(baseY, view3D.m_dimensions.m_dHeight);
-                            double num16 = anbij.anewg(y + baseY, view3D.m_dimensions.m_dHeight);
+                            double num17 = anbij.cakwa(baseY, view3D.m_dimensions.m_dHeight);
+                            double num16 = anbij.cakwa(y + baseY, view3D.m_dimensions.m_dHeight);
                             float num14 = (float)(num17 + (num16 - num17) / 2.0);
-                            float x1 = anbii.anewg(x, view3D.m_dimensions.m_dWidth);
-                            float z1 = anbik.anewg(z, view3D.m_dimensions.m_dDepth);
+                            float x1 = anbii.cakwa(x, view3D.m_dimensions.m_dWidth);
+                            float z1 = anbik.cakwa(z, view3D.m_dimensions.m_dDepth);
                             SharpDX.Vector3 vector7 = new SharpDX.Vector3(x1, num14, z1);
                             barDrawData3D.anbcx.Minimum = view3D.anboq(x, baseY, z, this) - new SharpDX.Vector3(num4 / 2f, 0f, num5 / 2f);
                             barDrawData3D.anbcx.Maximum = view3D.anboq(x, y + baseY, z, this) + new SharpDX.Vector3(num4 / 2f, 0f, num5 / 2f);
-                            barDrawData3D.anbap = amtbt.m_rd.angcf(num / 2f, m_iDetailLevel / 2, m_iDetailLevel / 2);
-                            amtbt.m_rd.amthh(barDrawData3D.anbap, global::tasnc.amwga(m_material.DiffuseColor));
+                            barDrawData3D.naupl = amtbt.m_rd.angcf(num / 2f, m_iDetailLevel / 2, m_iDetailLevel / 2);
+                            amtbt.m_rd.xwzar(barDrawData3D.naupl, global::gtawl.cwndp(m_material.DiffuseColor));
                             // The scale is applied to the mesh itself, and the stored scale matrix
                             // is then reset to identity so it is not applied a second time.
                             float num15 = (float)Math.Abs(num17 - num16);
                             barDrawData3D.anbcw = SharpDX.Matrix.Scaling(num4, num15, num5);
-                            amtbt.m_rd.amwdo(barDrawData3D.anbap, ref barDrawData3D.anbcw);
+                            amtbt.m_rd.amwdo(barDrawData3D.naupl, ref barDrawData3D.anbcw);
                             barDrawData3D.anbcv = SharpDX.Matrix.Translation(vector7);
                             barDrawData3D.anbcw = SharpDX.Matrix.Identity;
                             break;
@@ -1045,10 +1045,10 @@ namespace ElvaRo.WinForms.Charting.Series3D
                     // Z; hit testing uses this box, not the mesh.
                     barDrawData3D.anbcx.Minimum = view3D.anboq(x, baseY, z, this) - new SharpDX.Vector3((float)num4 / 2f, 0f, (float)num5 / 2f);
                     barDrawData3D.anbcx.Maximum = view3D.anboq(x, y + baseY, z, this) + new SharpDX.Vector3((float)num4 / 2f, 0f, (float)num5 / 2f);
-                    double num18 = anbij.anewg(baseY, view3D.m_dimensions.m_dHeight);
-                    float num19 = (float)(num18 + (anbij.anewg(y + baseY, view3D.m_dimensions.m_dHeight) - num18) / 2.0);
-                    float x2 = anbii.anewg(x, view3D.m_dimensions.m_dWidth);
-                    float z2 = anbik.anewg(z, view3D.m_dimensions.m_dDepth);
+                    double num18 = anbij.cakwa(baseY, view3D.m_dimensions.m_dHeight);
+                    float num19 = (float)(num18 + (anbij.cakwa(y + baseY, view3D.m_dimensions.m_dHeight) - num18) / 2.0);
+                    float x2 = anbii.cakwa(x, view3D.m_dimensions.m_dWidth);
+                    float z2 = anbik.cakwa(z, view3D.m_dimensions.m_dDepth);
                     SharpDX.Vector3 vector8 = new SharpDX.Vector3(x2, (float)num19, z2);
                     barDrawData3D.anbcv = SharpDX.Matrix.Translation(vector8);
                     barDrawData3D.anbcw = SharpDX.Matrix.Identity;
@@ -1077,18 +1077,18 @@ namespace ElvaRo.WinForms.Charting.Series3D
                 andcf.Add(barDrawData3D2);
             }
             // Marks draw data as current; FreeDrawData, Clear and AddValues set it back.
-            anbiq = false;
+            natsc = false;
         }
 
         private global::tasog CreateSimpleBar(double yValue, double baseLevel, float width, float depth)
         {
             View3D view3D = amynb as View3D;
-            double num = anbij.anewg(baseLevel, view3D.m_dimensions.m_dHeight);
-            double num2 = anbij.anewg(yValue + baseLevel, view3D.m_dimensions.m_dHeight);
+            double num = anbij.cakwa(baseLevel, view3D.m_dimensions.m_dHeight);
+            double num2 = anbij.cakwa(yValue + baseLevel, view3D.m_dimensions.m_dHeight);
             // Mesh height is the distance between the axis-mapped base and top, so bars below the
             // base level get a positive height too.
             float num3 = (float)Math.Abs(num2 - num);
-            return amtbt.m_rd.angbp(width, num3, depth, new SharpDX.Vector3(0f, 0f, 0f), m_material.anbah.amvok);
+            return amtbt.m_rd.angbp(width, num3, depth, new SharpDX.Vector3(0f, 0f, 0f), m_material.natti.cwyhl);
         }
 
         private global::tasog CreateBeveledBar(double yValue, double baseLevel, float width, float depth)
@@ -1096,48 +1096,48 @@ namespace ElvaRo.WinForms.Charting.Series3D
             // Bevel size is CornerPercentage of the bar width: 25 percent of width 2 gives 0.5.
             float bevel = (float)m_dCornerPercentage * width / 100f;
             View3D view3D = amynb as View3D;
-            double num = anbij.anewg(baseLevel, view3D.m_dimensions.m_dHeight);
-            double num2 = anbij.anewg(yValue + baseLevel, view3D.m_dimensions.m_dHeight);
+            double num = anbij.cakwa(baseLevel, view3D.m_dimensions.m_dHeight);
+            double num2 = anbij.cakwa(yValue + baseLevel, view3D.m_dimensions.m_dHeight);
             float num3 = (float)Math.Abs(num2 - num);
-            return amtbt.m_rd.angbt(width, num3, depth, bevel, new SharpDX.Vector3(0f, 0f, 0f), m_material.anbah.amvok);
+            return amtbt.m_rd.angbt(width, num3, depth, bevel, new SharpDX.Vector3(0f, 0f, 0f), m_material.natti.cwyhl);
         }
 
         private global::tasog CreateCylinderBar(double yValue, double baseLevel, float width, float depth, int detailLevel)
         {
             View3D view3D = amynb as View3D;
-            double num = anbij.anewg(baseLevel, view3D.m_dimensions.m_dHeight);
-            double num2 = anbij.anewg(yValue + baseLevel, view3D.m_dimensions.m_dHeight);
+            double num = anbij.cakwa(baseLevel, view3D.m_dimensions.m_dHeight);
+            double num2 = anbij.cakwa(yValue + baseLevel, view3D.m_dimensions.m_dHeight);
             float num3 = (float)Math.Abs(num2 - num);
             // Round shapes use half the width as radius; the depth argument is not used for them.
-            return amtbt.m_rd.angbr(width / 2f, num3, detailLevel, new SharpDX.Vector3(0f, 0f, 0f), m_material.anbah.amvok);
+            return amtbt.m_rd.angbr(width / 2f, num3, detailLevel, new SharpDX.Vector3(0f, 0f, 0f), m_material.natti.cwyhl);
         }
 
         private global::tasog CreateConeBar(double yValue, double baseLevel, float width, float depth, int detailLevel, bool reversed = false)
         {
             View3D view3D = amynb as View3D;
-            double num = anbij.anewg(baseLevel, view3D.m_dimensions.m_dHeight);
-            double num2 = anbij.anewg(yValue + baseLevel, view3D.m_dimensions.m_dHeight);
+            double num = anbij.cakwa(baseLevel, view3D.m_dimensions.m_dHeight);
+            double num2 = anbij.cakwa(yValue + baseLevel, view3D.m_dimensions.m_dHeight);
             float num3 = (float)Math.Abs(num2 - num);
-            return amtbt.m_rd.angbs(width / 2f, num3, detailLevel, new SharpDX.Vector3(0f, 0f, 0f), m_material.anbah.amvok, reversed);
+            return amtbt.m_rd.angbs(width / 2f, num3, detailLevel, new SharpDX.Vector3(0f, 0f, 0f), m_material.natti.cwyhl, reversed);
         }
 
         private global::tasog CreateRoundedCylinderBar(double yValue, double baseLevel, float width, float depth, int detailLevel, int cornerDetailLevel)
         {
             View3D view3D = amynb as View3D;
             float num = (float)m_dCornerPercentage * width / 100f;
-            double num2 = anbij.anewg(baseLevel, view3D.m_dimensions.m_dHeight);
-            double num3 = anbij.anewg(yValue + baseLevel, view3D.m_dimensions.m_dHeight);
+            double num2 = anbij.cakwa(baseLevel, view3D.m_dimensions.m_dHeight);
+            double num3 = anbij.cakwa(yValue + baseLevel, view3D.m_dimensions.m_dHeight);
             float num4 = (float)Math.Abs(num3 - num2);
-            return amtbt.m_rd.angbq(width / 2f, num4, num, detailLevel, cornerDetailLevel, new SharpDX.Vector3(0f, 0f, 0f), m_material.anbah.amvok);
+            return amtbt.m_rd.angbq(width / 2f, num4, num, detailLevel, cornerDetailLevel, new SharpDX.Vector3(0f, 0f, 0f), m_material.natti.cwyhl);
         }
 
         private global::tasog CreatePyramidBar(double yValue, double baseLevel, float width, float depth, bool reversed = false)
         {
             View3D view3D = amynb as View3D;
-            double num = anbij.anewg(baseLevel, view3D.m_dimensions.m_dHeight);
-            double num2 = anbij.anewg(yValue + baseLevel, view3D.m_dimensions.m_dHeight);
+            double num = anbij.cakwa(baseLevel, view3D.m_dimensions.m_dHeight);
+            double num2 = anbij.cakwa(yValue + baseLevel, view3D.m_dimensions.m_dHeight);
             float num3 = (float)Math.Abs(num2 - num);
-            return amtbt.m_rd.angbu(width, num3, depth, new SharpDX.Vector3(0f, 0f, 0f), m_material.anbah.amvok, reversed);
+            return amtbt.m_rd.angbu(width, num3, depth, new SharpDX.Vector3(0f, 0f, 0f), m_material.natti.cwyhl, reversed);
         }
 
         /// <summary>
@@ -1160,7 +1160,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
         {
             lock (m_lock)
             {
-                anbiq = true;
+                natsc = true;
                 m_aValues = null;
                 m_iActualPointCount = 0;
                 andcj = 0.0;
@@ -1177,12 +1177,12 @@ namespace ElvaRo.WinForms.Charting.Series3D
         /// </summary>
         internal override void FreeDrawData()
         {
-            anbiq = true;
+            natsc = true;
             andcj = 0.0;
             m_bMinMaxCalculated = false;
             foreach (global::tasrn item in andcf)
             {
-                global::tasog.amwon(ref item.anbap);
+                global::tasog.amwon(ref item.naupl);
             }
             if (m_title != null)
             {
@@ -1192,8 +1192,8 @@ namespace ElvaRo.WinForms.Charting.Series3D
             {
                 m_valueLabelStyle.FreeDrawData();
             }
-            global::tasnc.amwho(anbil as IDisposable);
-            anbil = null;
+            global::gtawl.DisposeImage(natwd as IDisposable);
+            natwd = null;
         }
 
         internal override void andbq()
@@ -1208,10 +1208,10 @@ namespace ElvaRo.WinForms.Charting.Series3D
             {
                 foreach (global::tasrn item in andcf)
                 {
-                    global::tasog.amwon(ref item.anbap);
+                    global::tasog.amwon(ref item.naupl);
                 }
                 andcf.Clear();
-                global::tasnc.amwho(anbil as IDisposable);
+                global::gtawl.DisposeImage(natwd as IDisposable);
                 if (m_title != null)
                 {
                     m_title.Dispose();
@@ -1223,7 +1223,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             }
             m_title = null;
             m_valueLabelStyle = null;
-            anbil = null;
+            natwd = null;
             base.Dispose(disposing);
         }
 
@@ -1264,7 +1264,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             {
                 return ColorRD.Transparent;
             }
-            return global::tasnc.amwga(m_material.m_diffuseColorUI);
+            return global::gtawl.cwndp(m_material.m_diffuseColorUI);
         }
 
         PointDouble3D IDataCursor<PointDouble3D>.angmr(PointFloat location, DataCursor.DataCursor cursor, out PointFloat nearestLocation, out float distanceSquared)
@@ -1276,7 +1276,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             {
                 return PointDouble3D.amzje;
             }
-            SharpDX.Ray ray = amtbt.amwxz.anbty(new SharpDX.Vector2(location.X, location.Y));
+            SharpDX.Ray ray = amtbt.lmtbs.anbty(new SharpDX.Vector2(location.X, location.Y));
             // Hit testing is forced on for the cursor search even when user interaction is off,
             // and the old setting is restored on both paths.
             bool userInteraction = m_bUserInteraction;

@@ -184,7 +184,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 			return s.m_legendBoxObject;
 		}
 
-		LegendBoxObject ILegendBoxObjectContainer.GetLegendBoxObject()
+		LegendBoxObject ILegendBoxObjectContainer.whdez()
 		{
 			return this.m_legendBoxObject;
 		}
@@ -819,7 +819,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 		/// The base version has no points to find. It returns NaN with the largest possible
 		/// distance, so any real point found elsewhere is closer.
 		/// </summary>
-		PointDouble3D IDataCursor<PointDouble3D>.GetPointAt( RenderingDefinitions.PointFloat mousePosition, DataCursor.DataCursor dataCursor, out RenderingDefinitions.PointFloat closestPointLocation, out float pixelDistance )
+		PointDouble3D IDataCursor<PointDouble3D>.ycqvk( RenderingDefinitions.PointFloat mousePosition, DataCursor.DataCursor dataCursor, out RenderingDefinitions.PointFloat closestPointLocation, out float pixelDistance )
 		{
 			closestPointLocation = RenderingDefinitions.PointFloat.NaN;
 			pixelDistance = float.MaxValue;

@@ -233,7 +233,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 		/// values when tracking is off, the series is hidden or the point falls outside the data.
 		/// dist is 0 on a hit.
 		/// </summary>
-		PointDouble3D IDataCursor<PointDouble3D>.GetDataValueByCoord(PointFloat coord, DataCursor.DataCursor activCur, out PointFloat dataCoord, out float dist)
+		PointDouble3D IDataCursor<PointDouble3D>.ycqvk(PointFloat coord, DataCursor.DataCursor activCur, out PointFloat dataCoord, out float dist)
 		{
 			dataCoord = new PointFloat(float.NaN, float.NaN);
 			dist = float.MaxValue;

@@ -442,7 +442,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
         {
             return s.m_legendBoxObject;
         }
-        LegendBoxObject ILegendBoxObjectContainer.GetLegendBoxObject()
+        LegendBoxObject ILegendBoxObjectContainer.whdez()
         {
             return m_legendBoxObject;
         }

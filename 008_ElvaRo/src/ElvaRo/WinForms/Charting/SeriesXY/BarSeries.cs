@@ -1013,7 +1013,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
         #region IDataCursor<PointDouble2D> Members
 
-        PointDouble2D IDataCursor<PointDouble2D>.GetNearestValueCoordinates(PointFloat pt, ElvaRo.WinForms.Charting.DataCursor.DataCursor dataCursor,
+        PointDouble2D IDataCursor<PointDouble2D>.ycqvk(PointFloat pt, ElvaRo.WinForms.Charting.DataCursor.DataCursor dataCursor,
             out PointFloat graphXYCoord, out float distanceSquared)
         {
             // Setup default output as empty/max result

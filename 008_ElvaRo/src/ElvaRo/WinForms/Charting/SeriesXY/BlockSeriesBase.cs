@@ -347,7 +347,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     {
                         return false;
                     }
-                    if (uwnwb(natwq - 1) + dCompensate < dVal)
+                    if (GetPointY(natwq - 1) + dCompensate < dVal)
                     {
                         return false;
                     }
@@ -715,7 +715,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             {
                 return pt;
             }
-            return base.uqrxl(index);
+            return base.GetPoint(index);
         }
 
         internal bool inhwe(int index, out double yValue)
@@ -723,7 +723,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             yValue = double.NaN;
             if (index < natwq)
             {
-                PointDouble2D pt = uqrxl(index);
+                PointDouble2D pt = GetPoint(index);
                 yValue = pt.m_Y;
                 return true;
             }
@@ -825,11 +825,11 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         }
         internal virtual double mjlpm()
         {
-            return uwnwb(0);
+            return GetPointY(0);
         }
         internal virtual double inhxa()
         {
-            return uwnwb(natwq - 1);
+            return GetPointY(natwq - 1);
         }
         internal virtual bool uwnvk(int index, out PointDouble2D point)
         {
@@ -1036,7 +1036,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                         int firstIndex = uwnvu(minX, out var blockIndex, out var indexInBlock);
                         // If the first visible sample is older than the oldest bin, the bins no
                         // longer cover the view and must be rebuilt.
-                        if (uwnwb(firstIndex) < naubl[naubj, BIN_X0])
+                        if (GetPointY(firstIndex) < naubl[naubj, BIN_X0])
                         {
                             bForceRefresh = (refreshLevel == 0);
                         }
@@ -1047,7 +1047,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                             if (!natkp.navbp && !nauco && natkp.m_enumScrollMode != XAxisScrollMode.Sweeping)
                             {
                                 int lastIndex = uwnvu(maxX, out blockIndex, out indexInBlock);
-                                double dLastX = uwnwb(lastIndex);
+                                double dLastX = GetPointY(lastIndex);
                                 if (naubl[naubn, BIN_Y0] < dLastX)
                                 {
                                     bForceRefresh = (refreshLevel == 0);
@@ -1114,7 +1114,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                             naubu = natiy.lmtct - natiy.m_viewXY.m_iMarginRight;
                         }
                     }
-                    uwnwb(n);
+                    GetPointY(n);
                     int begin = n, end = n, length = naubk.GetLength(0) - 1, nComputed = naubn;
                     // Resuming: if every sample is already binned, nothing is added. If the last
                     // bin was complete, a new bin is opened at the next slot, wrapping to zero and
@@ -1744,7 +1744,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 }
                 if (0 < nauaz)
                 {
-                    double firstX = uwnwb(min);
+                    double firstX = GetPointY(min);
                     float yReference = natiy.lmtkp;
                     if (reversedY)
                     {
@@ -1824,7 +1824,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             int nLastCA = naucj[blockIndex];
             for (int i = startIndex + 1; i < natwq; i++)
             {
-                double dX = uwnwb(i);
+                double dX = GetPointY(i);
                 if (dX < minX)
                 {
                     continue;
@@ -2164,7 +2164,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 }
                 while (0 <= iBack)
                 {
-                    var pt = this.uqrxl(iBack);
+                    var pt = this.GetPoint(iBack);
                     pt.m_Y += m_dOffset;
                     var ptCoordDataPoint = viewXY.nihqp(pt.m_X, pt.m_Y, segmentTop, segmentHeight, this.natkp, this.natkq);
                     if (!area.cqfcy(ptCoordDataPoint))

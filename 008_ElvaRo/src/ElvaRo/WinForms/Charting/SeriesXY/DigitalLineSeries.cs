@@ -67,7 +67,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		{
 		}
 
-		internal override void ywnjt(ChartNode node)
+		internal override void ImplDispose(ChartNode node)
 		{
 			ElvaRo.WinForms.Charting.Views.ViewXY.ViewXY viewXY = this.natiw as ElvaRo.WinForms.Charting.Views.ViewXY.ViewXY;
 			if (this.dwjyf && viewXY != null && viewXY.m_listDigitalLineSeries != null)
@@ -321,7 +321,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		/// </summary>
 		/// <param name="segmentIndex">Data segment index.</param>
 		/// <returns>Time stamp of the last bit in the segment</returns>
-		internal override double uwnvw(int segmentIndex)
+		internal override double GetPointY(int segmentIndex)
 		{
 			// The segment start bit index is negative for an unused segment, which reports
 			// MaxValue so it never falls inside a time range.
@@ -335,7 +335,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		/// Length of one data segment.
 		/// </summary>
 		/// <returns>Length of one data segment</returns>
-		internal override int uwnvx()
+		internal override int GetPointCount()
 		{
 			return (this.naucu[this.nauar].Length);
 		}
@@ -440,7 +440,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		{
 			// The X of the last bit, looked up through the segment walk rather than computed from
 			// the count.
-			PointDouble2D lastPoint = this.uqrxl(this.m_lBitCount - 1);
+			PointDouble2D lastPoint = this.GetPoint(this.m_lBitCount - 1);
 
 			return lastPoint.m_X;
 		}
@@ -449,9 +449,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		/// </summary>
 		/// <param name="index">The index of the data point in the collection.</param>
 		/// <returns>The X value of a data point.</returns>
-		internal override double uwnwb(int index)
+		internal override double GetPointY(int index)
 		{
-			PointDouble2D point = uqrxl((long)index);
+			PointDouble2D point = GetPoint((long)index);
 
 			return point.m_X;
 		}
@@ -564,7 +564,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		/// </summary>
 		/// <param name="index">Zero based point index.</param>
 		/// <returns>Timestamp, or NaN if index is not valid.</returns>
-		double IDataReader.wckpd(int index)
+		double IDataReader.ycjiy(int index)
 		{
 			PointDouble2D result;
 
@@ -582,7 +582,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		/// </summary>
 		/// <param name="index">Zero based point index.</param>
 		/// <returns>Y value, or NaN if index is not valid.</returns>
-		double IDataReader.wckpe(int index)
+		double IDataReader.ycjiz(int index)
 		{
 			double result;
 			if (this.inhwe(index, out result))
@@ -598,7 +598,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		/// Point total count.
 		/// </summary>
 		/// <returns>Total number of points in series.</returns>
-		int IDataReader.wckpf()
+		int IDataReader.ycjja()
 		{
 			return this.natwq;
 		}
@@ -1332,7 +1332,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 				// then restored.
 				bool s = this.nauby;
 				this.nauby = false;
-				PointDouble2D ptLast = this.uqrxl(this.m_lBitCount - 1);
+				PointDouble2D ptLast = this.GetPoint(this.m_lBitCount - 1);
 				this.nauck.XMax = ptLast.m_X;
 				this.nauby = s;
 			}
@@ -1482,7 +1482,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			PointDouble2D temp = new PointDouble2D(X, Y);
 			return (temp);
 		}
-		internal override PointDouble2D uqrxl(long index)
+		internal override PointDouble2D GetPoint(long index)
 		{
 			int segmentIndex = this.nauar;
 			int valueOffset = this.naucj[segmentIndex];
@@ -1494,7 +1494,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			else
 			{
 				// Falls back to the base lookup when the bit is outside the series.
-				return (base.uqrxl(index));
+				return (base.GetPoint(index));
 			}
 		}
 		#endregion
@@ -1502,7 +1502,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		/// <summary>
 		/// Get the maximum amount of data points on this series.
 		/// </summary>
-		internal override long opkac()
+		internal override long GetPointCountLongComplementary()
 		{
 			return this.m_lBitCount;
 		}

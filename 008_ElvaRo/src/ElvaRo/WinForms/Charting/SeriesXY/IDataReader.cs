@@ -1,4 +1,4 @@
-// IDataReader: joined from 018_ElvaRoWPFChartingMVVM/src/SeriesXY/RenderingDefinitions.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
+// IDataReader: joined from 018_ElvaRoWPFChartingMVVM/src/SeriesXY/RenderingDefinitions.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none. Members renamed to the names that 008 calls.
 using ElvaRo.WinForms.Charting.Annotations;
 using ElvaRo.WinForms.Charting.SeriesXY;
 using ElvaRo.WinForms.Charting.Views;
@@ -13,8 +13,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         /// Index i is taken to run from 0 to getPointCount() - 1; getX and getY are read as a pair
         /// for the same i.
         /// </summary>
-        double getX(int i);
-        double getY(int i);
-        int getPointCount();
+        double ycjiy(int i);
+        double ycjiz(int i);
+        int ycjja();
     }
 }

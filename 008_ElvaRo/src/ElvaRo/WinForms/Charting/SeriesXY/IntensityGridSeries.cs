@@ -96,7 +96,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             : base(owner)
         {
             amzcq = axisY;
-            amzcp = axisX;
+            natkp = axisX;
             // --- attach to data point owner ---
             ancwr(owner);
 
@@ -513,12 +513,12 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 return;
             }
 
-            if ((amzcp == null) || (amzcq == null))
+            if ((natkp == null) || (amzcq == null))
                 return;
 
             // Calculate min and max X
-            PointFloat                  ptStart = amtbt.m_viewXY.anapc(m_dXMin, m_dYMin, fSizeX, fSizeY, amzcp, amzcq);
-            PointFloat                  ptEnd   = amtbt.m_viewXY.anapc(m_dXMax, m_dYMax, fSizeX, fSizeY, amzcp, amzcq);
+            PointFloat                  ptStart = amtbt.m_viewXY.anapc(m_dXMin, m_dYMin, fSizeX, fSizeY, natkp, amzcq);
+            PointFloat                  ptEnd   = amtbt.m_viewXY.anapc(m_dXMax, m_dYMax, fSizeX, fSizeY, natkp, amzcq);
             float minTempX = ptStart.X;
             if (ptEnd.X < minTempX) minTempX = ptEnd.X;
             float maxTempX = ptStart.X;
@@ -542,13 +542,13 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 // The primary-view rectangle list is indexed by the X axis value of anfhz; the
                 // list grows by one entry when that index is new, otherwise the slot is
                 // overwritten.
-                if (rcs.Count < amzcp.anfhz + 1)
+                if (rcs.Count < natkp.navbn + 1)
                 {
                     rcs.Add(rc);
                 }
                 else
                 {
-                    rcs[amzcp.anfhz] = rc;
+                    rcs[natkp.navbn] = rc;
                 }
             }
             else
@@ -633,8 +633,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 // The diagonal of the cell flips when exactly one axis is reversed, so the two
                 // triangle layouts are chosen by XOR of the reversal flags, not by either flag
                 // alone.
-                bool                    bColumnsRows = (amzcp.m_bReversed ^ amzcq.m_bReversed);
-                if (amzcp.m_bReversed)
+                bool                    bColumnsRows = (natkp.m_bReversed ^ amzcq.m_bReversed);
+                if (natkp.m_bReversed)
                 {
                     r0 = ancmg + 1;
                     r2 = ancmg;
@@ -730,7 +730,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
         #region --- IDataCursor Members ---
 
-        PointDouble2D IDataCursor<PointDouble2D>.angmr(PointFloat ptCursor, DataCursor.DataCursor dataCursor, out PointFloat ptScreen, out float distScreen)
+        PointDouble2D IDataCursor<PointDouble2D>.ycqvk(PointFloat ptCursor, DataCursor.DataCursor dataCursor, out PointFloat ptScreen, out float distScreen)
         {
             distScreen = float.MaxValue;
             PointFloat  ptScreenMark = new PointFloat(float.NaN, float.NaN);
@@ -753,7 +753,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
             // A negative view index means the cursor is outside every X view part, so no point is
             // reported and the result stays NaN.
-            int             iViewIndex = amzcp.anfiw(ptCursor.X);
+            int             iViewIndex = natkp.anfiw(ptCursor.X);
             if (iViewIndex < 0)
                 return ptResult;
 
@@ -765,11 +765,11 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             // screen comparisons.
             ancos(viewPart, ref ptCursor);
 
-            RectangleRD     rc = viewPart.amzod;
+            RectangleRD     rc = viewPart.oqoit;
 
             int         iSizeX = m_iSizeX;
             int         iSizeY = m_iSizeY;
-            bool            revX = amzcp.m_bReversed;
+            bool            revX = natkp.m_bReversed;
             bool            revY = amzcq.m_bReversed;
             // ancmk records whether the value is to be interpolated inside the cell rather than
             // taken at the grid point.
@@ -778,8 +778,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             if (m_bPixelRendering)
             {
                 // Find the data point
-                float                   left = amzcp.anapc(m_dXMin, false, viewPart);
-                float                   right = amzcp.anapc(m_dXMax, false, viewPart);
+                float                   left = natkp.anapc(m_dXMin, false, viewPart);
+                float                   right = natkp.anapc(m_dXMax, false, viewPart);
                 float                   bottom = amzcq.anapc(m_dYMin);
                 float                   top = amzcq.anapc(m_dYMax);
 
@@ -867,7 +867,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 {
                     double x;
 
-                    amzcp.anfjc((int)ptScreen.X,  out x, false);
+                    natkp.anfjc((int)ptScreen.X,  out x, false);
                     ptResult.X = x;
                     amzcq.anfjc(ptScreen.Y, out x);
                     ptResult.Y = x;
@@ -875,7 +875,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 else
                 {
                     double x;
-                    amzcp.anfjc((int)ptScreen.X, out x, false);
+                    natkp.anfjc((int)ptScreen.X, out x, false);
                     ptResult.X = x;
                     amzcq.anfjc(ptScreen.Y, out x);
                     ptResult.Y = x;
@@ -919,11 +919,11 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 double                  x, y;
                 if (revX)
                 {
-                    amzcp.anfjc((int)(right - ancmg * ancmi), out x, false);
+                    natkp.anfjc((int)(right - ancmg * ancmi), out x, false);
                 }
                 else
                 {
-                    amzcp.anfjc((int)(ancmg * ancmi + left), out x, false);
+                    natkp.anfjc((int)(ancmg * ancmi + left), out x, false);
                 }
                 if (revY)
                 {
@@ -934,12 +934,12 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     amzcq.anfjc(top - ancmh * ancmj, out y);
                 }
 
-                ptScreen.X = amzcp.anapc(x, false, null);
+                ptScreen.X = natkp.anapc(x, false, null);
                 ptScreen.Y = amzcq.anapc(y);
 
                 if(dataCursor.m_bSnapToNearestDataPoint)
                 {
-                    amzcp.anfjc((int)ptScreen.X,  out x, false);
+                    natkp.anfjc((int)ptScreen.X,  out x, false);
                     ptResult.X = x;
                     amzcq.anfjc(ptScreen.Y, out x);
                     ptResult.Y = x;
@@ -979,7 +979,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     ptScreen.X = xx;
                     ptScreen.Y = yy;
 
-                    amzcp.anfjc((int)ptScreen.X, out x, false);
+                    natkp.anfjc((int)ptScreen.X, out x, false);
                     ptResult.X = x;
                     amzcq.anfjc(ptScreen.Y, out x);
                     ptResult.Y = x;

@@ -172,7 +172,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         [NonSerialized]
         internal VariableBuffer muafv;
         [NonSerialized]
-        internal VariableBuffer muafw;
+        internal VariableBuffer m_bsMarkerData;
         [NonSerialized]
         internal SegmentMarkerCollection muafx;
         [NonSerialized]
@@ -311,7 +311,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 VariableBuffer.mttrk(ref muafz);
                 muafu.DisposeAllAndClear();
                 RenderHelper.mttkg(muafv);
-                VariableBuffer.mttrk(ref muafw);
+                VariableBuffer.mttrk(ref m_bsMarkerData);
                 if (muafx != null)
                 {
                     muafx.Dispose();
@@ -328,7 +328,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             muafz = null;
             muafu = null;
             muafv = null;
-            muafw = null;
+            m_bsMarkerData = null;
             muafx = null;
             muafy = null;
 
@@ -459,7 +459,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         /// the segments that cross either limit. If no segment falls inside, min stays
         /// double.MaxValue and max stays double.MinValue, but the method still returns true.
         /// </summary>
-        internal bool muagf(out double min, out double max, double startX, double endX, bool onlyVisible)
+        internal bool oswrr(out double min, out double max, double startX, double endX, bool onlyVisible)
         {
             // Start values chosen so that the first value compared replaces them.
             min = double.MaxValue;
@@ -731,7 +731,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             }
 
             // Detect if pointer is over marker (only center annotation point).
-            if (mtqcj.m_rd.mueay(muafw, x, y))
+            if (mtqcj.m_rd.PositionOverRect(m_bsMarkerData, x, y))
             {
                 return true;
             }
@@ -742,7 +742,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         /// <summary>
         /// Finds the data point nearest to the given position.
         /// </summary>
-        PointDouble2D IDataCursor<PointDouble2D>.muehy(PointFloat position, DataCursor.DataCursor cursor, out PointFloat nearestCoord, out float distance)
+        PointDouble2D IDataCursor<PointDouble2D>.ycqvk(PointFloat position, DataCursor.DataCursor cursor, out PointFloat nearestCoord, out float distance)
         {
             // Snaps either to the nearest end point in pixels or, through muaoj, to the nearest
             // point along a segment. Both results stay NaN when no segment qualifies.
@@ -967,7 +967,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             // draw line
             if (IsHighlighted())
             {
-                RenderHelper.mttis(DefaultColors.mtujj);
+                RenderHelper.cwndp(DefaultColors.SimpleHighlightGradient);
 
                 // Highlighted segments are drawn 2 units wider than the line style width.
                 float dx = 0;
@@ -977,7 +977,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 }
                 else
                 {
-                    RenderHelper.mttis(DefaultColors.mtujj);
+                    RenderHelper.cwndp(DefaultColors.SimpleHighlightGradient);
                     dx = 2;
                 }
 
@@ -997,9 +997,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                       (Pattern)m_lineStyle.m_enumPattern,
                       m_lineStyle.m_iPatternScale,
                       (AntiAliasing)m_lineStyle.m_enumAntiAliasing,
-                      m_lineStyle.mtsnw.mtssf());
+                      m_lineStyle.mtsnw.ToArgb());
 
-                    muafu[index].mtwyz(first);
+                    muafu[index].jdtsm(first);
                     if (index == 0)
                     {
                         muafv = first;
@@ -1007,16 +1007,16 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 }
                 else
                 {
-                    if (muafw != null && muafw.mttro)
+                    if (m_bsMarkerData != null && m_bsMarkerData.mttro)
                     {
-                        muafw = null;
+                        m_bsMarkerData = null;
                     }
-                    mtqcj.m_rd.mudwc(ref muafw, aPointsCoords, angele,
+                    mtqcj.m_rd.mudwc(ref m_bsMarkerData, aPointsCoords, angele,
                       (float)(m_lineStyle.m_dWidth + dx),
                       (Pattern)m_lineStyle.m_enumPattern,
                       m_lineStyle.m_iPatternScale,
                       (AntiAliasing)m_lineStyle.m_enumAntiAliasing,
-                      m_lineStyle.mtsnw.mtssf());
+                      m_lineStyle.mtsnw.ToArgb());
                 }
             }
             else
@@ -1033,9 +1033,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                       (Pattern)m_lineStyle.m_enumPattern,
                       m_lineStyle.m_iPatternScale,
                       (AntiAliasing)m_lineStyle.m_enumAntiAliasing,
-                      m_lineStyle.mtsnw.mtssf());
+                      m_lineStyle.mtsnw.ToArgb());
 
-                    muafu[index].mtwyz(first);
+                    muafu[index].jdtsm(first);
                     if (index == 0)
                     {
                         muafv = first;
@@ -1043,16 +1043,16 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 }
                 else
                 {
-                    if (muafw != null && muafw.mttro)
+                    if (m_bsMarkerData != null && m_bsMarkerData.mttro)
                     {
-                        muafw = null;
+                        m_bsMarkerData = null;
                     }
-                    mtqcj.m_rd.mudwc(ref muafw, aPointsCoords, angele,
+                    mtqcj.m_rd.mudwc(ref m_bsMarkerData, aPointsCoords, angele,
                       (float)m_lineStyle.m_dWidth,
                       (Pattern)m_lineStyle.m_enumPattern,
                       m_lineStyle.m_iPatternScale,
                       (AntiAliasing)m_lineStyle.m_enumAntiAliasing,
-                      m_lineStyle.mtsnw.mtssf());
+                      m_lineStyle.mtsnw.ToArgb());
                 }
             }
 
@@ -1146,7 +1146,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             }
             else
             {
-                Parallel.For(0, count, ParallelSettings.mtpwk, () =>
+                Parallel.For(0, count, ParallelSettings.Options, () =>
                 {
                     return (new List<int>());
                 }, (i, loop, hits) =>
@@ -1285,17 +1285,17 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             // Create segment marker collection.
             if (IsHighlighted())
             {
-                ColorRD c = RenderHelper.mttis(DefaultColors.mtujj);
+                ColorRD c = RenderHelper.cwndp(DefaultColors.SimpleHighlightGradient);
                 float extraThickness = 0;
 
                 if (m_mouseHighlight == Highlight.Blink)
                 {
-                    c = mtqcj.mtuqh;
+                    c = mtqcj.lmtby;
                     extraThickness = 2;
                 }
                 else if (m_mouseHighlight == Highlight.Simple)
                 {
-                    c = RenderHelper.mttis(DefaultColors.mtujj);
+                    c = RenderHelper.cwndp(DefaultColors.SimpleHighlightGradient);
                     extraThickness = 2;
                 }
                 else
@@ -1309,17 +1309,17 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 highlight.m_enumPattern = m_lineStyle.m_enumPattern;
                 highlight.m_iPatternScale = m_lineStyle.m_iPatternScale;
                 highlight.mtwja = m_lineStyle.mtwja;
-                highlight.mtsnw = m_lineStyle.mtsnw.mtssg(c, 50);
+                highlight.mtsnw = m_lineStyle.mtsnw.ivhfx(c, 50);
                 highlight.m_enumAntiAliasing = m_lineStyle.m_enumAntiAliasing;
 
                 if (yAxisIndex == 0)
                 {
-                    muafx = mtqcj.mtuzw.mttdo(
+                    muafx = mtqcj.lmtlq.mttdo(
                       aPointsCoords, true, highlight, true);
                 }
                 else
                 {
-                    muafy = mtqcj.mtuzw.mttdo(
+                    muafy = mtqcj.lmtlq.mttdo(
                       aPointsCoords, true, highlight, true);
                 }
                 // The temporary style is owned here and disposed once the markers are built.
@@ -1329,12 +1329,12 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             {
                 if (yAxisIndex == 0)
                 {
-                    muafx = mtqcj.mtuzw.mttdo(
+                    muafx = mtqcj.lmtlq.mttdo(
                       aPointsCoords, true, m_lineStyle, true);
                 }
                 else
                 {
-                    muafy = mtqcj.mtuzw.mttdo(
+                    muafy = mtqcj.lmtlq.mttdo(
                       aPointsCoords, true, m_lineStyle, true);
                 }
             }
@@ -1379,7 +1379,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 {
                     foreach (VariableBufferGroup buffers in muafu)
                     {
-                        foreach (object buffer in buffers.mtwzb)
+                        foreach (object buffer in buffers.paodn)
                         {
                             VariableBuffer vb = buffer as VariableBuffer;
                             if (vb != null && vb != muafv)
@@ -1396,7 +1396,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             {
                 if (userCleared)
                 {
-                    VariableBuffer.mttrk(ref muafw);
+                    VariableBuffer.mttrk(ref m_bsMarkerData);
                 }
                 muagb = true;
             }
@@ -1408,7 +1408,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             mtuov(1, disposing);
             if (m_title != null)
             {
-                m_title.mtznt = RectangleRD.Empty;
+                m_title.natzv = RectangleRD.Empty;
                 m_title.mtsnr = RectangleRD.Empty;
             }
         }

@@ -304,7 +304,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			SetValue(PointCountProperty, m_iTotalPointCount);
 		}
 
-		internal override double ComputeRenderStartX(double xMin, double xMax, float width)
+		internal override double uwnvv(double xMin, double xMax, float width)
 		{
 			// The start X is pinned one unit before the end X, whatever X range is passed in.
 			m_dRenderStartX = m_dRenderEndX - 1d;
@@ -312,7 +312,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		}
 
 		[MethodImpl(MethodImplOptions.AggressiveInlining)]
-		internal override int GetBlockLength(int block)
+		internal override int uwnvl(int block)
 		{
 			if (m_aBlocks[block] == null)
 			{
@@ -322,13 +322,13 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		}
 
 		[MethodImpl(MethodImplOptions.AggressiveInlining)]
-		internal override double GetBlockY(int block, int index)
+		internal override double uwnvm(int block, int index)
 		{
 			return m_aBlocks[block][index, 1];
 		}
 
 		[MethodImpl(MethodImplOptions.AggressiveInlining)]
-		internal override PointDouble2D GetBlockPoint(int block, int index)
+		internal override PointDouble2D uwnvp(int block, int index)
 		{
 			return new PointDouble2D(m_aBlocks[block][index, 0], m_aBlocks[block][index, 1]);
 		}
@@ -349,14 +349,14 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			m_aBlocks = new double[m_iBlockCapacity][,];
 		}
 
-		internal override double GetXAtIndex(int index)
+		internal override double GetPointY(int index)
 		{
 			return GetPointAt(index).X;
 		}
 
-		internal override void PrepareForRendering(double xMin, double xMax, int segment)
+		internal override void uwnvq(double xMin, double xMax, int segment)
 		{
-			base.PrepareForRendering(xMin, xMax, segment);
+			base.uwnvq(xMin, xMax, segment);
 			if (IsHighlighted())
 			{
 				if (m_mouseHighlight == Highlight.Blink)
@@ -367,14 +367,14 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			}
 		}
 
-		internal override int FindBlockForX(double x, out int block, out int index)
+		internal override int uwnvu(double x, out int block, out int index)
 		{
 			block = m_iFirstBlock;
 			index = 0;
 			return 0;
 		}
 
-		internal override float CalculateDeviceX(float totalWidth, float scale, float left, double firstX, double rangeMin, double rangeLength, float unused)
+		internal override float uwnvo(float totalWidth, float scale, float left, double firstX, double rangeMin, double rangeLength, float unused)
 		{
 			// Maps to device X in the range -1..1. For example, left=50, totalWidth=1000 and
 			// firstX equal to rangeMin give -1 + 2*0.05 = -0.9.
@@ -427,7 +427,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		/// blockStart so each call resumes where the last one stopped. The index must not be lower
 		/// than blockStart.
 		/// </summary>
-		internal override bool TryGetPoint(int index, ref int block, ref int blockStart, out PointDouble2D point)
+		internal override bool uwnvk(int index, ref int block, ref int blockStart, out PointDouble2D point)
 		{
 			point = new PointDouble2D(double.NaN, double.NaN);
 			// Indices at or past the total count fail at once, without walking the blocks.
@@ -444,7 +444,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 				if (index < blockStart + length)
 				{
 					block = currentBlock;
-					point = GetBlockPoint(currentBlock, index - blockStart);
+					point = uwnvp(currentBlock, index - blockStart);
 					return true;
 				}
 				blockStart += length;
@@ -476,7 +476,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			}
 			// The offset is anchored on the X of the first point in the first block, so that block
 			// must hold at least one point.
-			offset = CalculateDeviceX(m_graphArea.ViewportWidth, widthRatio, left, m_aBlocks[m_iFirstBlock][0, 0], xMin, xMax - xMin, 0f);
+			offset = uwnvo(m_graphArea.ViewportWidth, widthRatio, left, m_aBlocks[m_iFirstBlock][0, 0], xMin, xMax - xMin, 0f);
 			m_iRenderFirstIndex = 0;
 			// All points are always rendered, starting from index 0. No visible-range culling is
 			// done here.
@@ -644,12 +644,12 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 					return result;
 				}
 				// In this series, the lookup always yields index 0 in the first block.
-				int index = FindBlockForX(x, out int block, out int blockIndex);
+				int index = uwnvu(x, out int block, out int blockIndex);
 				if (index < 0)
 				{
 					return result;
 				}
-				PointDouble2D point = GetBlockPoint(block, blockIndex);
+				PointDouble2D point = uwnvp(block, blockIndex);
 				// An exact X match returns that point's Y without interpolating.
 				if (point.X == x)
 				{
@@ -837,7 +837,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			DropOldData(double.NaN, m_iTotalPointCount - m_iPointCountLimit, true);
 		}
 
-		PointDouble2D IDataCursor<PointDouble2D>.FindNearestPoint(PointFloat mousePosition, DataCursor cursor, out PointFloat nearestCoord, out float distance)
+		PointDouble2D IDataCursor<PointDouble2D>.ycqvk(PointFloat mousePosition, DataCursor cursor, out PointFloat nearestCoord, out float distance)
 		{
 			distance = float.MaxValue;
 			if (m_bEnableCursorTracking && m_bVisible && m_iTotalPointCount >= 1)

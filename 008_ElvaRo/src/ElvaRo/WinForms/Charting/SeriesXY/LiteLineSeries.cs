@@ -157,7 +157,7 @@ public class LiteLineSeries : BlockSeriesBase<double[,]>, ILevelTriggable, ISing
 		base.Construct();
 	}
 
-	internal override void ywnjt(ChartNode node)
+	internal override void ImplDispose(ChartNode node)
 	{
 		ViewXY viewXY = natiw as ViewXY;
 		if (dwjyf && viewXY != null && viewXY.m_listLiteLineSeries != null)
@@ -295,13 +295,13 @@ public class LiteLineSeries : BlockSeriesBase<double[,]>, ILevelTriggable, ISing
 		return pointsPerPixel;
 	}
 
-	internal override double uwnvw(int block)
+	internal override double GetPointY(int block)
 	{
 		double[,] data = naucu[block];
 		return data[data.GetLength(0) - 1, 0];
 	}
 
-	internal override int uwnvx()
+	internal override int GetPointCount()
 	{
 		// Removes the oldest block. When nauch is set, the cached indices naube and naubd are
 		// moved back by the removed count so they keep pointing at the same samples.
@@ -359,9 +359,9 @@ public class LiteLineSeries : BlockSeriesBase<double[,]>, ILevelTriggable, ISing
 		naucu = new double[nauaq][,];
 	}
 
-	internal override double uwnwb(int index)
+	internal override double GetPointY(int index)
 	{
-		return uqrxl(index).m_X;
+		return GetPoint(index).m_X;
 	}
 
 	internal override void uwnvq(double minX, double maxX, int index)
@@ -469,7 +469,7 @@ public class LiteLineSeries : BlockSeriesBase<double[,]>, ILevelTriggable, ISing
 		return uwnvu(x, out var _, out var _);
 	}
 
-	double IDataReader.wckpd(int index)
+	double IDataReader.ycjiy(int index)
 	{
 		if (uwnvk(index, out var point))
 		{
@@ -478,7 +478,7 @@ public class LiteLineSeries : BlockSeriesBase<double[,]>, ILevelTriggable, ISing
 		return double.NaN;
 	}
 
-	double IDataReader.wckpe(int index)
+	double IDataReader.ycjiz(int index)
 	{
 		if (inhwe(index, out var value))
 		{
@@ -487,7 +487,7 @@ public class LiteLineSeries : BlockSeriesBase<double[,]>, ILevelTriggable, ISing
 		return double.NaN;
 	}
 
-	int IDataReader.wckpf()
+	int IDataReader.ycjja()
 	{
 		return natwq;
 	}
@@ -648,7 +648,7 @@ public class LiteLineSeries : BlockSeriesBase<double[,]>, ILevelTriggable, ISing
 			{
 				// On the first call the bin is anchored at the X of the starting sample, and its
 				// end lies one pixel width later.
-				binX = uwnwb(index);
+				binX = GetPointY(index);
 				naubi = binX + xPerPixel;
 			}
 			else
@@ -661,7 +661,7 @@ public class LiteLineSeries : BlockSeriesBase<double[,]>, ILevelTriggable, ISing
 			}
 			else
 			{
-				yMinX = uwnwb(yMinIndex);
+				yMinX = GetPointY(yMinIndex);
 			}
 			if (yMaxIndex == index)
 			{
@@ -669,7 +669,7 @@ public class LiteLineSeries : BlockSeriesBase<double[,]>, ILevelTriggable, ISing
 			}
 			else
 			{
-				yMaxX = uwnwb(yMaxIndex);
+				yMaxX = GetPointY(yMaxIndex);
 			}
 			binStartX = binX;
 			binEndX = binX;
@@ -873,7 +873,7 @@ public class LiteLineSeries : BlockSeriesBase<double[,]>, ILevelTriggable, ISing
 			}
 			if (index + 1 < natwq)
 			{
-				PointDouble2D next = uqrxl(index + 1);
+				PointDouble2D next = GetPoint(index + 1);
 				// A NaN X in the following sample breaks the line there, so the left sample's Y is
 				// returned without interpolation.
 				if (double.IsNaN(next.m_X))

@@ -1394,17 +1394,17 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		/// <summary>
 		/// This base keeps no values of its own. Only the count is readable through IDataReader.
 		/// </summary>
-		double IDataReader.GetX(int nIndex)
+		double IDataReader.ycjiy(int nIndex)
 		{
 			throw new NotSupportedException();
 		}
 
-		double IDataReader.GetY(int nIndex)
+		double IDataReader.ycjiz(int nIndex)
 		{
 			throw new NotSupportedException();
 		}
 
-		int IDataReader.GetCount()
+		int IDataReader.ycjja()
 		{
 			return m_iPointCount;
 		}
@@ -1684,7 +1684,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		/// hidden or it has no points. Snapping is used when the cursor asks for it or when no line
 		/// is drawn to follow.
 		/// </summary>
-		PointDouble2D IDataCursor<PointDouble2D>.SolveCursorValue(PointFloat MouseLocation, DataCursor.DataCursor cursor, out PointFloat foundPoint, out float fDistance)
+		PointDouble2D IDataCursor<PointDouble2D>.ycqvk(PointFloat MouseLocation, DataCursor.DataCursor cursor, out PointFloat foundPoint, out float fDistance)
 		{
 			if (!this.m_bEnableCursorTracking || !this.m_bVisible || m_iPointCount < 1)
 			{

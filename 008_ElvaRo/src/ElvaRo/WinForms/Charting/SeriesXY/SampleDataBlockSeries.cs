@@ -295,7 +295,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        internal override int GetPointCountInBlock(int blockIndex)
+        internal override int uwnvl(int blockIndex)
         {
             // Precondition: the block slot must be filled; an empty slot throws a
             // NullReferenceException here.
@@ -303,17 +303,17 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        internal override double GetYValue(int blockIndex, int subindex)
+        internal override double uwnvm(int blockIndex, int subindex)
         {
             return m_aaSamples[blockIndex][subindex];
         }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        internal override PointDouble2D GetSeriesDataPointFromBlock(int blockIndex, int subIndex)
+        internal override PointDouble2D uwnvp(int blockIndex, int subIndex)
         {
             // Block start index plus offset gives the global sample index, which the sampling rate
             // converts to x.
-            return new PointDouble2D(GetSeriesXFromIndex(m_aSampleIndex[blockIndex] + subIndex), GetYValue(blockIndex, subIndex));
+            return new PointDouble2D(GetPointY(m_aSampleIndex[blockIndex] + subIndex), GetYValue(blockIndex, subIndex));
         }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
@@ -334,14 +334,14 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        internal override double GetSeriesXFromIndex(int index)
+        internal override double GetPointY(int index)
         {
             // x = first + index / rate. Example: first 0.5, rate 4 Hz, index 6 gives 2.0. The rate
             // must be non-zero.
             return m_dFirstSampleTimeStamp + ((double)index) / m_dSamplingFrequency;
         }
 
-        internal override void UpdateGDIDrawDataAtEngine(double axisMin, double axisMax, int renderBlockLastIndex)
+        internal override void uwnvq(double axisMin, double axisMax, int renderBlockLastIndex)
         {
             if (IsHighlighted())
             {
@@ -365,7 +365,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         /// sample at or below. x before the first sample returns 0, and x past the end is clamped
         /// to the last index.
         /// </summary>
-        internal override int GetIndexBelowOrAtX(double x, out int blockIndex, out int indexAtBlock)
+        internal override int uwnvu(double x, out int blockIndex, out int indexAtBlock)
         {
             blockIndex = m_iStartBlockIndexForAllData;
             indexAtBlock = 0;
@@ -392,13 +392,13 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             return -1;
         }
 
-        internal override bool GetPointAtIndex(int index, ref int startBlockIndex, ref int indexToBlockStart, out PointDouble2D value)
+        internal override bool uwnvk(int index, ref int startBlockIndex, ref int indexToBlockStart, out PointDouble2D value)
         {
             // When the index is out of range the point is NaN,NaN and false is returned, so
             // callers can tell a miss from a real zero.
-            if (GetYValueAtIndex(index, ref startBlockIndex, ref indexToBlockStart, out double yValue))
+            if (mjlpl(index, ref startBlockIndex, ref indexToBlockStart, out double yValue))
             {
-                value = new PointDouble2D(GetSeriesXFromIndex(index), yValue);
+                value = new PointDouble2D(GetPointY(index), yValue);
                 return true;
             }
             else
@@ -412,12 +412,12 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         /// Same formula as GetSeriesXFromIndex, kept separate for the interface. Both must change
         /// together.
         /// </summary>
-        double IDataReader.GetXAtIndex(int index)
+        double IDataReader.ycjiy(int index)
         {
             return m_dFirstSampleTimeStamp + ((double)index) / m_dSamplingFrequency;
         }
 
-        double IDataReader.GetYAtIndex(int index)
+        double IDataReader.ycjiz(int index)
         {
             // The success flag is ignored here, so a missing index reads as whatever
             // GetValueAtIndex outputs.
@@ -425,7 +425,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             return value;
         }
 
-        int IDataReader.ActualPointCount()
+        int IDataReader.ycjja()
         {
             return m_iActualPointCount;
         }
@@ -434,7 +434,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         /// Builds the normalised-device scale for unpacked drawing, mapping y values into the -1..1
         /// range of the client height.
         /// </summary>
-        internal override void CalculateYFactorAndOffset(out float yOffset, out float yFactor)
+        internal override void mjlqa(out float yOffset, out float yFactor)
         {
             if (!m_bRenderingDataPacked)
             {
@@ -467,18 +467,18 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             }
             else
             {
-                base.CalculateYFactorAndOffset(out yOffset, out yFactor);
+                base.mjlqa(out yOffset, out yFactor);
             }
         }
 
-        internal override float CalculateXFactorNonPacked(float relativeWidth, double axisRange, float clientWidth)
+        internal override float uwnvn(float relativeWidth, double axisRange, float clientWidth)
         {
             // Each sample step is 1/rate in axis units. Dividing by the rate turns a per-unit
             // factor into a per-sample factor.
             return 2 * (float)((relativeWidth / axisRange) / m_dSamplingFrequency);
         }
 
-        internal override float CalculateXOffsetNonPacked(float clientWidth, float relativeWidth, float xEdge, double axisValue, 
+        internal override float uwnvo(float clientWidth, float relativeWidth, float xEdge, double axisValue, 
             double axisMin, double axisRange, float xFactor)
         {
             // The axis distance to the first drawn value is turned into samples by multiplying by
@@ -504,7 +504,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         /// Returns the real, fractional samples per pixel. The integer part drives binning.
         /// Example: range 10 s, 1000 Hz, 500 px gives 20.
         /// </summary>
-        internal override double UpdatePointsPerPixel(double xAxisMin, double xAxisMax, float fAvailWidth)
+        internal override double uwnvv(double xAxisMin, double xAxisMax, float fAvailWidth)
         {
             double dXRange = xAxisMax - xAxisMin;
             double dRealPointsPerPixel = dXRange * this.m_dSamplingFrequency / fAvailWidth;
@@ -675,7 +675,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
             for (long i = startIndex; i <= endIndex; i++)
             {
-                if (GetYValueAtIndex((int)i, ref iBlockIndex, ref nIndexToBlockStart, out yvalue))
+                if (mjlpl((int)i, ref iBlockIndex, ref nIndexToBlockStart, out yvalue))
                 {
                     if (ignoreZeros && yvalue == 0)
                     {
@@ -734,7 +734,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
             for (long i = startIndex; i <= endIndex; i++)
             {
-                if (GetYValueAtIndex((int)i, ref iBlockIndex, ref nIndexToBlockStart, out yvalue))
+                if (mjlpl((int)i, ref iBlockIndex, ref nIndexToBlockStart, out yvalue))
                 {
                     if (yvalue == dIgnoreValue)
                     {
@@ -804,9 +804,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         /// </summary>
         /// <param name="newAllDataStartBlock">-</param>
         /// <param name="reducedSampleCount">-</param>
-        internal override void UpdatePropertiesAfterDeletingBeforeX(int newAllDataStartBlock, int reducedSampleCount)
+        internal override void RemoveAndShiftBlocks(int newAllDataStartBlock, int reducedSampleCount)
         {
-            base.UpdatePropertiesAfterDeletingBeforeX(newAllDataStartBlock, reducedSampleCount);
+            base.RemoveAndShiftBlocks(newAllDataStartBlock, reducedSampleCount);
             // The time stamp advances by exactly the dropped samples, keeping x of the remaining
             // samples unchanged. Example: 50 dropped at 25 Hz adds 2.0.
             m_dFirstSampleTimeStamp += reducedSampleCount / m_dSamplingFrequency;
@@ -836,7 +836,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         /// constant time.
         /// </summary>
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        internal override bool GetYValueAtIndex(int index, ref int startBlockIndex, ref int indexToBlockStart, out double value)
+        internal override bool mjlpl(int index, ref int startBlockIndex, ref int indexToBlockStart, out double value)
         {
             if (m_iActualPointCount <= index)
             {
@@ -876,12 +876,12 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         /// was consumed.
         /// </summary>
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        internal override bool ResampleToBins(double axisMax, ref int srcIndex, ref int dstBinPointIndex, ref bool allSamplesRead,
+        internal override bool uwnvr(double axisMax, ref int srcIndex, ref int dstBinPointIndex, ref bool allSamplesRead,
                                       int sourceIndexForUpdatedData,
                                       int maxBinPointIndex, ref double highY, ref double lowY, 
                                       ref int indexOfHigh, ref int indexOfLow)
         {
-            double xValue = GetSeriesXFromIndex(srcIndex);
+            double xValue = GetPointY(srcIndex);
             int remainingPointCountInBin = this.m_iRemainingPointCountInBin;
 
             // A bin with no remaining count starts fresh with the current points-per-pixel.
@@ -896,7 +896,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 for (int i = 0; i < remainingPointCountInBin; i++)
                 {
                     //read Y
-                    if (GetYValueAtIndex(srcIndex, ref this.m_iStartBlockIndexForReader, ref this.m_iIndexToBlockStartForReader, out double yValue))
+                    if (mjlpl(srcIndex, ref this.m_iStartBlockIndexForReader, ref this.m_iIndexToBlockStartForReader, out double yValue))
                     {
                         // Because of else-if, a sample that raises the high is never tested as a
                         // new low. This is exact only while high and low start from one shared
@@ -914,7 +914,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                         srcIndex++;
                         if (0 == --this.m_iRemainingPointCountInBin)
                         {//was the last point in pixel column, step to next index
-                            xFirst = GetSeriesXFromIndex(srcIndex - 1);
+                            xFirst = GetPointY(srcIndex - 1);
                             break;
                         }
                     }
@@ -935,17 +935,17 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 }
 
                 //get X definition points
-                double xFirstRaw = GetSeriesXFromIndex(indexOfHigh);
-                double xLastRaw = GetSeriesXFromIndex(indexOfLow);
+                double xFirstRaw = GetPointY(indexOfHigh);
+                double xLastRaw = GetPointY(indexOfLow);
 
                 UpdateBinPointsAndIncreaseIndex(ref dstBinPointIndex, (xValue), xFirst, maxBinPointIndex,
                                                                 xFirstRaw, highY, xLastRaw, lowY, false);
                 if (this.m_iRemainingPointCountInBin == 0)
                 {
-                    if (GetYValueAtIndex(srcIndex, ref this.m_iStartBlockIndexForReader, ref this.m_iIndexToBlockStartForReader, out double y))
+                    if (mjlpl(srcIndex, ref this.m_iStartBlockIndexForReader, ref this.m_iIndexToBlockStartForReader, out double y))
                     {
                         lowY = highY = y;
-                        xValue = GetSeriesXFromIndex(srcIndex);
+                        xValue = GetPointY(srcIndex);
                         indexOfLow = indexOfHigh = srcIndex;
                         remainingPointCountInBin = this.m_iRemainingPointCountInBin = this.m_iPointsPerPixel;
                         this.m_iBinIndexActive = dstBinPointIndex;
@@ -1070,8 +1070,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     {
                         int iBlockIndex = m_iStartBlockIndexForAllData;
                         int nIndexToBlockStart = m_aSampleIndex[iBlockIndex];
-                        GetYValueAtIndex(indexLocal, ref iBlockIndex, ref nIndexToBlockStart, out yVal1);
-                        GetYValueAtIndex(indexLocal2, ref iBlockIndex, ref nIndexToBlockStart, out double yVal2);
+                        mjlpl(indexLocal, ref iBlockIndex, ref nIndexToBlockStart, out yVal1);
+                        mjlpl(indexLocal2, ref iBlockIndex, ref nIndexToBlockStart, out double yVal2);
                         double deltaY = yVal2 - yVal1;
 
                         lsqr.NearestX = x;

@@ -511,7 +511,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             return s.m_legendObject;
         }
 
-        LegendBoxObject ILegendBoxObjectContainer.GetLegendBoxObject()
+        LegendBoxObject ILegendBoxObjectContainer.whdez()
         {
             return m_legendObject;
         }

@@ -115,7 +115,7 @@ namespace ElvaRo.WinForms.Charting.Views
 
 
 		[NonSerialized]
-		internal ElvaRo.RenderingDefinitions.ColorRD anaba = tasnc.amwga( DefaultColors.amytl );
+		internal ElvaRo.RenderingDefinitions.ColorRD anaba = gtawl.cwndp( DefaultColors.amytl );
 
 
 		public ThinBorder()
@@ -139,7 +139,7 @@ namespace ElvaRo.WinForms.Charting.Views
 		{
 			// Rebuilds the non-serialized render colour from the serialized UI colour, since anaba
 			// is skipped by serialization and would otherwise keep its field-initializer default.
-			anaba = tasnc.amwga( m_ColorUI );
+			anaba = gtawl.cwndp( m_ColorUI );
 		}
 
 		public override string ToString()

@@ -76,7 +76,7 @@ namespace ElvaRo.WinForms.Charting.Views
 			anabk,
 			anabl,
 			anabm,
-			anabn,
+			piket,
 			anabo,
 			anabp
 		}
@@ -111,10 +111,10 @@ namespace ElvaRo.WinForms.Charting.Views
 		internal bool m_bLastRenderGDI = false;
 
 		[NonSerialized]
-		internal ElvaRo.RenderingDefinitions.RectangleRD anabb;
+		internal ElvaRo.RenderingDefinitions.RectangleRD m_rctZoomRectangle;
 
 		[NonSerialized]
-		internal ElvaRo.RenderingDefinitions.RectangleRD anabc;
+		internal ElvaRo.RenderingDefinitions.RectangleRD m_rctCanvasSelectRect;
 
 		[NonSerialized]
 		internal tasog anabd;
@@ -147,8 +147,8 @@ namespace ElvaRo.WinForms.Charting.Views
 				m_fillGraph.Dispose();
 
 			m_fillGraph = new Fill( this );
-			ChartTools.amypp( ref m_fillGraph.m_colorUI, DefaultColors.amytm, ref m_fillGraph.amvlw );
-			ChartTools.amypp( ref m_fillGraph.m_colorGradientUI, DefaultColors.amytn, ref m_fillGraph.amyxs );
+			ChartTools.amypp( ref m_fillGraph.m_colorUI, DefaultColors.amytm, ref m_fillGraph.natja );
+			ChartTools.amypp( ref m_fillGraph.m_colorGradientUI, DefaultColors.amytn, ref m_fillGraph.natjg );
 			m_fillGraph.m_enumGradientFillType = GradientFill.Linear;
 			// Pushes the defaults into the fill's dependency properties with SetCurrentValue so
 			// that existing bindings are not overwritten.
@@ -209,15 +209,15 @@ namespace ElvaRo.WinForms.Charting.Views
 			{
 				// Without a usable amtbt only the origin is known, so the rectangle keeps zero
 				// size.
-				if ( tasnc.amwhn( amtbt, false ) )
+				if ( gtawl.amwhn( amtbt, false ) )
 				{
 					// Margins are divided by the scale factors for DIPs, e.g. a left margin of 60
 					// with factor 1.5 gives X = 40. Values are truncated to whole units.
 					rect.X = (int)( m_iMarginLeft / amtbt.amxbu );
-					rect.Y = (int)( m_iMarginTop / amtbt.amxbv );
+					rect.Y = (int)( m_iMarginTop / amtbt.dpi_y );
                     // Size is the client extent minus both margins, clamped at zero when the
                     // margins exceed it.
-                    rect.Height =  Math.Max( (int)((amtbt.amwzc - m_iMarginTop - m_iMarginBottom) / amtbt.amxbv), 0 );
+                    rect.Height =  Math.Max( (int)((amtbt.amwzc - m_iMarginTop - m_iMarginBottom) / amtbt.dpi_y), 0 );
 					rect.Width =  Math.Max( (int)((amtbt.amwzb - m_iMarginLeft - m_iMarginRight) / amtbt.amxbu), 0 );                    
 				}
 				else
@@ -230,7 +230,7 @@ namespace ElvaRo.WinForms.Charting.Views
 			{
 				rect.X = m_iMarginLeft;
 				rect.Y = m_iMarginTop;
-				if ( tasnc.amwhn( amtbt, false ) )
+				if ( gtawl.amwhn( amtbt, false ) )
 				{
                     rect.Height =  Math.Max( amtbt.amwzc - m_iMarginTop - m_iMarginBottom, 0 );
 					rect.Width =  Math.Max( amtbt.amwzb - m_iMarginLeft - m_iMarginRight, 0 );                    
@@ -248,7 +248,7 @@ namespace ElvaRo.WinForms.Charting.Views
 
 			rc.X = m_iMarginLeft;
 			rc.Y = m_iMarginTop;
-			if ( tasnc.amwhn( amtbt, false ) )
+			if ( gtawl.amwhn( amtbt, false ) )
 			{
                 rc.Height =  Math.Max( amtbt.amwzc - m_iMarginTop - m_iMarginBottom, 0 );
 				rc.Width =  Math.Max( amtbt.amwzb - m_iMarginLeft - m_iMarginRight, 0 );                
@@ -263,8 +263,8 @@ namespace ElvaRo.WinForms.Charting.Views
 				m_fillGraph.amyxu();
 
 			// The base class data is released last, after this view's own fill and zoom resources.
-			amxmd( false );
-			amxmc();
+			wsnvx( false );
+			FreeSegmentedYAxisSpaceAssignments();
 			FreeZoomDrawData();
 
 			base.FreeDrawData();
@@ -272,10 +272,10 @@ namespace ElvaRo.WinForms.Charting.Views
 
 		protected virtual void FreeZoomDrawData()
 		{
-			tasnc.amwho( anabd );
+			gtawl.DisposeImage( anabd );
 			anabd = null;
 
-			tasnc.amwho( anabe );
+			gtawl.DisposeImage( anabe );
 			anabe = null;
 		}
 
@@ -301,10 +301,10 @@ namespace ElvaRo.WinForms.Charting.Views
 			return b;
 		}
 
-		internal virtual void anbcg()
+		internal virtual void pjpjq()
 		{
 			if ( m_fillGraph != null && m_fillGraph.m_bitmapFill != null )
-				m_fillGraph.m_bitmapFill.amwhv();
+				m_fillGraph.m_bitmapFill.cwnas();
 		}
 	}
 }

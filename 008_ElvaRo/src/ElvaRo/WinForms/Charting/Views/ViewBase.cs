@@ -1504,7 +1504,7 @@ namespace ElvaRo.WinForms.Charting.Views
                             if (itemAsVisible != null)
                             {
                                 // A primary click on a check box flips the item's visibility.
-                                itemAsVisible.ToggleVisible(!itemAsVisible.IsVisible);
+                                itemAsVisible.SetVisible(!itemAsVisible.IsVisible);
                             }
                         }
                         bHandled = true;

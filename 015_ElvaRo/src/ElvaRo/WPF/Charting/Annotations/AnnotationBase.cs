@@ -1,7 +1,4 @@
 // AnnotationBase: joined from 018_ElvaRoWPFChartingMVVM/src/Annotations/AnnotationBase.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
-using ElvaRo.WPF.Charting.Annotations.StyleData;
-using ElvaRo.WPF.Charting.Charting.Animation;
-using ElvaRo.WPF.Charting.DB;
 using ElvaRo.WPF.Charting.TypeConverters;
 using SharpDX;
 using System;
@@ -20,7 +17,7 @@ namespace ElvaRo.WPF.Charting.Annotations
         /// anfsi on the side the centre to target line crosses. Both outputs stay null when amtbt
         /// or its amxhg is null.
         /// </summary>
-        private void anfuv(SharpDX.Matrix transform, ElvaRo.RenderingDefinitions.PointFloat center, SharpDX.Vector2[] corners, out global::tasmu fill, out global::tasmu border)
+        private void anfuv(SharpDX.Matrix transform, ElvaRo.RenderingDefinitions.PointFloat center, SharpDX.Vector2[] corners, out global::ElvaRo.RenderingEngine.DrawData fill, out global::ElvaRo.RenderingEngine.DrawData border)
         {
             fill = null;
             border = null;
@@ -164,9 +161,9 @@ namespace ElvaRo.WPF.Charting.Annotations
                 fillPoints[fillIndex].X = calloutEnd.X;
                 fillPoints[fillIndex++].Y = calloutEnd.Y;
             }
-            global::tasog primitive = null;
+            global::ElvaRo.RenderingEngine.DrawData primitive = null;
             amtbt.amxhg.amwcb(ref primitive, fillPoints, LRD.ColorRD.FromArgb(anfsy), false);
-            fill = primitive as global::tasmu;
+            fill = primitive as global::ElvaRo.RenderingEngine.DrawData;
 
             if (this.m_bBorderVisible)
             {
@@ -237,7 +234,7 @@ namespace ElvaRo.WPF.Charting.Annotations
         /// edge, or replaces a whole corner arc with one. Both outputs stay null when amtbt or its
         /// amxhg is null.
         /// </summary>
-        private void anfuw(SharpDX.Matrix transform, ElvaRo.RenderingDefinitions.PointFloat center, SharpDX.Vector2[] corners, out global::tasmu fill, out global::tasmu border)
+        private void anfuw(SharpDX.Matrix transform, ElvaRo.RenderingDefinitions.PointFloat center, SharpDX.Vector2[] corners, out global::ElvaRo.RenderingEngine.DrawData fill, out global::ElvaRo.RenderingEngine.DrawData border)
         {
             fill = null;
             border = null;
@@ -714,9 +711,9 @@ namespace ElvaRo.WPF.Charting.Annotations
             // The array is trimmed to the points actually written, so the fill call only sees
             // triangles that were filled in.
             if (fillIndex != fillPointCount) System.Array.Resize(ref fillPoints, fillIndex);
-            global::tasog primitive = null;
+            global::ElvaRo.RenderingEngine.DrawData primitive = null;
             amtbt.amxhg.amwcb(ref primitive, fillPoints, LRD.ColorRD.FromArgb(anfsy), false);
-            fill = primitive as global::tasmu;
+            fill = primitive as global::ElvaRo.RenderingEngine.DrawData;
 
             if (this.m_bBorderVisible)
             {
@@ -853,7 +850,7 @@ namespace ElvaRo.WPF.Charting.Annotations
         /// scaled to width and height, then moved so its centre sits at half size. The fan uses the
         /// center argument as its hub.
         /// </summary>
-        private void anfux(SharpDX.Matrix transform, ElvaRo.RenderingDefinitions.PointFloat center, SharpDX.Vector2[] corners, out global::tasmu fill, out global::tasmu border)
+        private void anfux(SharpDX.Matrix transform, ElvaRo.RenderingDefinitions.PointFloat center, SharpDX.Vector2[] corners, out global::ElvaRo.RenderingEngine.DrawData fill, out global::ElvaRo.RenderingEngine.DrawData border)
         {
             fill = null;
             border = null;
@@ -911,9 +908,9 @@ namespace ElvaRo.WPF.Charting.Annotations
                 }
             }
             if (fillIndex != fillPointCount) System.Array.Resize(ref fillPoints, fillIndex);
-            global::tasog primitive = null;
+            global::ElvaRo.RenderingEngine.DrawData primitive = null;
             amtbt.amxhg.amwcb(ref primitive, fillPoints, ElvaRo.RenderingDefinitions.ColorRD.FromArgb(anfsy), false);
-            fill = primitive as global::tasmu;
+            fill = primitive as global::ElvaRo.RenderingEngine.DrawData;
 
             if (this.m_bBorderVisible)
             {
@@ -935,7 +932,7 @@ namespace ElvaRo.WPF.Charting.Annotations
         /// Builds a triangle with its apex at corners 0 and 1 and a third point midway between
         /// corners 2 and 3. Both outputs stay null when amtbt or its amxhg is null.
         /// </summary>
-        private void anfuy(SharpDX.Matrix transform, ElvaRo.RenderingDefinitions.PointFloat center, SharpDX.Vector2[] corners, out global::tasmu fill, out global::tasmu border)
+        private void anfuy(SharpDX.Matrix transform, ElvaRo.RenderingDefinitions.PointFloat center, SharpDX.Vector2[] corners, out global::ElvaRo.RenderingEngine.DrawData fill, out global::ElvaRo.RenderingEngine.DrawData border)
         {
             fill = null;
             border = null;
@@ -960,9 +957,9 @@ namespace ElvaRo.WPF.Charting.Annotations
             fillPoints[2].X = triangle[2].X;
             fillPoints[2].Y = triangle[2].Y;
 
-            global::tasog primitive = null;
+            global::ElvaRo.RenderingEngine.DrawData primitive = null;
             amtbt.amxhg.amwcb(ref primitive, fillPoints, ElvaRo.RenderingDefinitions.ColorRD.FromArgb(anfsy), false);
-            fill = primitive as global::tasmu;
+            fill = primitive as global::ElvaRo.RenderingEngine.DrawData;
 
             if (this.m_bBorderVisible)
             {

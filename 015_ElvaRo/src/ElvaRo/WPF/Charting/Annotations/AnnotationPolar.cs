@@ -92,7 +92,7 @@ namespace ElvaRo.WPF.Charting.Annotations
         }
         #endregion
 
-        internal override void AnnotationRemove(ChartNode Sender)
+        internal override void rbriy(ChartNode Sender)
         {
             if ((m_bAddedToChart) && (m_Owner != null) && (m_Owner.Chart != null) && (m_Owner.Chart.m_viewPolar.m_listAnnotations != null))
                 m_Owner.Chart.m_viewPolar.m_listAnnotations.Remove((AnnotationPolar)Sender);
@@ -116,13 +116,13 @@ namespace ElvaRo.WPF.Charting.Annotations
             base.Dispose(disposing);
         }
 
-        internal override bool Verify(IChartNodeInt Sender)
+        internal override bool SetNewParent(IChartNodeInt Sender)
         {
             // Once the annotation is on the chart, checking again reports no change.
             if (m_bAddedToChart)
                 return false;
 
-            bool b = base.Verify(Sender);
+            bool b = base.SetNewParent(Sender);
             bool setIndex = false;
 
             if (m_Chart == null || m_Chart.m_viewPolar == null || m_Chart.m_viewPolar.m_listAxesPolar == null)

@@ -34,7 +34,7 @@ namespace ElvaRo.WPF.Charting.Annotations
             this.CreateTargetAxisValues();
         }
 
-        internal override void RemoveFromContainer(ChartNode node)
+        internal override void rbriy(ChartNode node)
         {
             if ((this.m_poolIndexValid && (this.m_owner != null)) && (this.m_owner.Chart != null) && (this.m_owner.Chart.m_viewSmith.m_listAnnotations != null))
             {

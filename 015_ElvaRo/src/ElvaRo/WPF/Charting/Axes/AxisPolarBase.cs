@@ -94,16 +94,16 @@ namespace ElvaRo.WPF.Charting.Axes
     internal List<ApproximationTransform> m_asApproxTransformsU = new List<ApproximationTransform>();
 
     [NonSerialized()]
-    internal BasicTransform m_minorDivRingApproxTransform;
+    internal global::ElvaRo.RenderingEngine.DrawData m_minorDivRingApproxTransform;
 
     [NonSerialized()]
-    internal BasicTransform m_majorDivRingApproxTransform;
+    internal global::ElvaRo.RenderingEngine.DrawData m_majorDivRingApproxTransform;
 
     [NonSerialized()]
-    internal List<BasicTransform> m_majorGriRingDa;
+    internal List<global::ElvaRo.RenderingEngine.DrawData> m_majorGriRingDa;
 
     [NonSerialized()]
-    internal List<BasicTransform> m_minorGriRingDa;
+    internal List<global::ElvaRo.RenderingEngine.DrawData> m_minorGriRingDa;
 
     /// <summary>
     /// The range changed event.
@@ -262,11 +262,11 @@ namespace ElvaRo.WPF.Charting.Axes
 
     internal override void FreeDrawData()
     {
-      BasicTransform.DisposeAndClearNull(ref m_minorDivRingApproxTransform);
-      BasicTransform.DisposeAndClearNull(ref m_minorDivRadiiApproxTransform);
-      BasicTransform.DisposeAndClearNull(ref m_majorDivRingApproxTransform);
-      BasicTransform.DisposeAndClearList(m_majorGriRingDa);
-      BasicTransform.DisposeAndClearList(m_minorGriRingDa);
+      global::ElvaRo.RenderingEngine.DrawData.DisposeAndClearNull(ref m_minorDivRingApproxTransform);
+      global::ElvaRo.RenderingEngine.DrawData.DisposeAndClearNull(ref m_minorDivRadiiApproxTransform);
+      global::ElvaRo.RenderingEngine.DrawData.DisposeAndClearNull(ref m_majorDivRingApproxTransform);
+      global::ElvaRo.RenderingEngine.DrawData.DisposeAndClearList(m_majorGriRingDa);
+      global::ElvaRo.RenderingEngine.DrawData.DisposeAndClearList(m_minorGriRingDa);
       mrenderedAngularAxisChanged = true;
       m_fDrawDataGridChanged = true;
       m_majorGriRingDa = null;
@@ -276,7 +276,7 @@ namespace ElvaRo.WPF.Charting.Axes
       // A fresh list replaces the cleared one so later drawing can add to it.
       m_asApproxTransformsU = new List<ApproximationTransform>();
 
-      BasicTransform.DisposeAndClearNull(ref m_renderedMouseOverFillerRect);
+      global::ElvaRo.RenderingEngine.DrawData.DisposeAndClearNull(ref m_renderedMouseOverFillerRect);
 
       base.FreeDrawData();
     }
@@ -429,7 +429,7 @@ namespace ElvaRo.WPF.Charting.Axes
         {
           m_majorGrid.Dispose();
         }
-        ExtensionsClass.DisposeAllAndClear<BasicTransform>(m_majorGriRingDa);
+        ExtensionsClass.DisposeAllAndClear<global::ElvaRo.RenderingEngine.DrawData>(m_majorGriRingDa);
         m_majorGriRingDa = null;
 
       }
@@ -441,7 +441,7 @@ namespace ElvaRo.WPF.Charting.Axes
       }
       else
       {
-        ExtensionsClass.DisposeAllAndClear<BasicTransform>(m_majorGriRingDa);
+        ExtensionsClass.DisposeAllAndClear<global::ElvaRo.RenderingEngine.DrawData>(m_majorGriRingDa);
         m_majorGriRingDa = null;
       }
     }
@@ -454,7 +454,7 @@ namespace ElvaRo.WPF.Charting.Axes
         {
           m_minorGrid.Dispose();
         }
-        ExtensionsClass.DisposeAllAndClear<BasicTransform>(m_minorGriRingDa);
+        ExtensionsClass.DisposeAllAndClear<global::ElvaRo.RenderingEngine.DrawData>(m_minorGriRingDa);
         m_minorGriRingDa = null;
 
       }
@@ -466,7 +466,7 @@ namespace ElvaRo.WPF.Charting.Axes
       }
       else
       {
-        ExtensionsClass.DisposeAllAndClear<BasicTransform>(m_minorGriRingDa);
+        ExtensionsClass.DisposeAllAndClear<global::ElvaRo.RenderingEngine.DrawData>(m_minorGriRingDa);
         m_minorGriRingDa = null;
       }
     }

@@ -247,7 +247,7 @@ namespace ElvaRo.WPF.Charting.Axes
                             gridLines.AddRange(calculator.CreateCustomGridLines(SmithLineType.Imaginary, bounds));
                     }
 
-                    var arcs = new List<LineRenderObject>();
+                    var arcs = new List<global::ElvaRo.RenderingEngine.DrawData>();
                     var labels = new List<TextLabel>();
                     GridOptionsSmith options = null;
 
@@ -357,12 +357,12 @@ namespace ElvaRo.WPF.Charting.Axes
         /// line's circle radius, and its absolute value is used because the product may be
         /// negative.
         /// </summary>
-        internal LineRenderObject CreateGridArc(SmithGridLine gridLine, LineStyle lineStyle)
+        internal global::ElvaRo.RenderingEngine.DrawData CreateGridArc(SmithGridLine gridLine, LineStyle lineStyle)
         {
             var center = Conversions.Convert(m_View.UCValueToCoord(Conversions.Convert(gridLine.Arc.Center), false));
             var arcRadius = gridLine.Arc.Radius * gridLine.Circle.Radius;
             PointFloatRD[] arcPoints = null; RectangleRD arcBounds = default(RectangleRD);
-            LineRenderObject arc = null;
+            global::ElvaRo.RenderingEngine.DrawData arc = null;
             Engine.m_rd.CreateArc(center, Extensions.Extensions.DegToRad(gridLine.Arc.StartAngle),
                 Extensions.Extensions.DegToRad(gridLine.Arc.EndAngle),
                 0, 0, Math.Abs(arcRadius), lineStyle.m_color, lineStyle.m_color,
@@ -376,11 +376,11 @@ namespace ElvaRo.WPF.Charting.Axes
         /// returns true even when the value is NaN, in which case no arc is made.
         /// </summary>
         internal bool CreateGridLineWithoutLabel(double Value, SmithScale scale, LineStyle lineStyle,
-            FontDefinition font, ColorRD labelColor, RectangleRD bounds, double radius,
-            out LineRenderObject arc, out TextLabel label, ref double lineRadius, out PointFloatRD lineCenter)
+            global::ElvaRo.RenderingDefinitions.SharedFont font, ColorRD labelColor, RectangleRD bounds, double radius,
+            out global::ElvaRo.RenderingEngine.DrawData arc, out TextLabel label, ref double lineRadius, out PointFloatRD lineCenter)
         {
             var createdRadius = 0D;
-            LineRenderObject createdArc;
+            global::ElvaRo.RenderingEngine.DrawData createdArc;
             TextLabel createdLabel;
             PointFloatRD createdCenter;
 
@@ -399,8 +399,8 @@ namespace ElvaRo.WPF.Charting.Axes
         /// Otherwise it always returns true, even if the arc or label could not be made.
         /// </summary>
         private bool CreateGridLine(double Value, SmithScale scale, LineStyle lineStyle,
-            FontDefinition font, ColorRD labelColor, RectangleRD bounds, double radius,
-            out LineRenderObject arc, out TextLabel label, ref double lineRadius, out PointFloatRD lineCenter)
+            global::ElvaRo.RenderingDefinitions.SharedFont font, ColorRD labelColor, RectangleRD bounds, double radius,
+            out global::ElvaRo.RenderingEngine.DrawData arc, out TextLabel label, ref double lineRadius, out PointFloatRD lineCenter)
         {
             label = null;
             arc = null;
@@ -548,8 +548,8 @@ namespace ElvaRo.WPF.Charting.Axes
         /// sized for both and indexed in that same order.
         /// </summary>
         private bool CreateGridLines(SmithScale scale, LineStyle lineStyle,
-            FontDefinition font, ColorRD labelColor, RectangleRD bounds, double radius,
-            out List<LineRenderObject> arcs, out List<TextLabel> labels, ref double[] radii, out PointFloatRD[] centers)
+            global::ElvaRo.RenderingDefinitions.SharedFont font, ColorRD labelColor, RectangleRD bounds, double radius,
+            out List<global::ElvaRo.RenderingEngine.DrawData> arcs, out List<TextLabel> labels, ref double[] radii, out PointFloatRD[] centers)
         {
             // A radius that is not finite throws before any output is assigned.
             if (double.IsInfinity(radius) || double.IsNaN(radius))
@@ -560,7 +560,7 @@ namespace ElvaRo.WPF.Charting.Axes
             // SmithScale.None yields empty outputs, returns false, and leaves radii unchanged.
             if (scale == SmithScale.None)
             {
-                arcs = new List<LineRenderObject>();
+                arcs = new List<global::ElvaRo.RenderingEngine.DrawData>();
                 labels = new List<TextLabel>();
                 centers = new PointFloatRD[] { };
                 return false;
@@ -573,14 +573,14 @@ namespace ElvaRo.WPF.Charting.Axes
             int customCount = options.m_GridSource.HasFlag(GridLineSource.Custom) && options.CustomGridLines != null ? options.CustomGridLines.Count : 0;
             int totalCount = normalCount + customCount;
 
-            arcs = new List<LineRenderObject>();
+            arcs = new List<global::ElvaRo.RenderingEngine.DrawData>();
             labels = new List<TextLabel>();
             radii = new double[totalCount];
             centers = new PointFloatRD[totalCount];
             for (int index = 0; index < totalCount; index++)
             {
                 bool created = false;
-                LineRenderObject arc;
+                global::ElvaRo.RenderingEngine.DrawData arc;
                 TextLabel label;
                 double val;
                 if (index < normalCount)
@@ -618,7 +618,7 @@ namespace ElvaRo.WPF.Charting.Axes
             return true;
         }
 
-        private TextLabel CreateGridLabel(SmithGridLine gridLine, FontDefinition font, ColorRD labelColor, RectangleRD bounds)
+        private TextLabel CreateGridLabel(SmithGridLine gridLine, global::ElvaRo.RenderingDefinitions.SharedFont font, ColorRD labelColor, RectangleRD bounds)
         {
             if (!gridLine.Visible) return null;
             // Labels whose circle radius is infinite or NaN are dropped, as are lines that are not

@@ -179,13 +179,13 @@ namespace ElvaRo.WPF.Charting.Axes
 
         // LOCALS:  
         [NonSerialized]
-        internal tasog anfgc = null;
+        internal global::ElvaRo.RenderingEngine.DrawData anfgc = null;
         [NonSerialized]
-        internal tasog anfgd = null;
+        internal global::ElvaRo.RenderingEngine.DrawData anfgd = null;
         [NonSerialized]
-        internal List<tasog> anfge = null;
+        internal List<global::ElvaRo.RenderingEngine.DrawData> anfge = null;
         [NonSerialized]
-        internal List<tasog> anfgf = null;
+        internal List<global::ElvaRo.RenderingEngine.DrawData> anfgf = null;
         [NonSerialized]
         internal List<tasjw> anfgg = null;
         [NonSerialized]
@@ -335,12 +335,12 @@ namespace ElvaRo.WPF.Charting.Axes
             anfgc = null;    
             tasnc.amwho(anfgd);
             anfgd = null;
-            tasog.amuzh(anfge);
-            tasog.amuzh(anfgf);
+            global::ElvaRo.RenderingEngine.DrawData.amuzh(anfge);
+            global::ElvaRo.RenderingEngine.DrawData.amuzh(anfgf);
             anfge = null;
             anfgf = null;
-            tasog.amwon(ref anfdm);
-            tasog.amwon(ref anfdp);
+            global::ElvaRo.RenderingEngine.DrawData.amwon(ref anfdm);
+            global::ElvaRo.RenderingEngine.DrawData.amwon(ref anfdp);
             base.FreeDrawData();
             return;
         }

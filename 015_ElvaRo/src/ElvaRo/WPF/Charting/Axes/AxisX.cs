@@ -2407,7 +2407,7 @@ namespace ElvaRo.WPF.Charting.Axes
         /// Returns the axis thickness in pixels: ticks, label gap, labels and title. The result is
         /// cached until m_fCachedAxisSize is reset to a negative value.
         /// </summary>
-        internal float MeasureAxisSize(ElvaRo.WPF.Charting.Views.ViewXY.AxisLayout axisLayout, int axisIndex, double minimum, double maximum, LightningChart.dkalr measureText, int graphWidth)
+        internal float MeasureAxisSize(ElvaRo.WPF.Charting.Views.ViewXY.AxisLayout axisLayout, int axisIndex, double minimum, double maximum, global::ElvaRo.WPF.Charting.LightningChart.MeasureTextHandler measureText, int graphWidth)
         {
             if (0f <= m_fCachedAxisSize)
             {

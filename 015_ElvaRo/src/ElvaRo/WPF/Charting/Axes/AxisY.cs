@@ -211,13 +211,13 @@ namespace ElvaRo.WPF.Charting.Axes
 		[global::System.NonSerialized]
 		internal global::ElvaRo.WPF.Charting.Views.ViewXY.YAxisSegment m_segment = null;
 		[global::System.NonSerialized]
-		internal global::tasog m_drawResource1;
+		internal global::ElvaRo.RenderingEngine.DrawData m_drawResource1;
 		[global::System.NonSerialized]
-		internal global::tasog m_drawResource2;
+		internal global::ElvaRo.RenderingEngine.DrawData m_drawResource2;
 		[global::System.NonSerialized]
-		internal global::tasog m_drawResource3;
+		internal global::ElvaRo.RenderingEngine.DrawData m_drawResource3;
 		[global::System.NonSerialized]
-		internal global::tasog m_drawResource4;
+		internal global::ElvaRo.RenderingEngine.DrawData m_drawResource4;
 		[global::System.NonSerialized]
 		internal global::taspz m_minEdgeBarGroup = null;
 		[global::System.NonSerialized]
@@ -568,7 +568,7 @@ namespace ElvaRo.WPF.Charting.Axes
 		/// <param name="measureTextRect">Delegate for axis configuration to substitute.</param>
 		/// <returns>Array of division values.</returns>
 		internal double[] GetAutoDivisionValues(
-			float labelsBreadth, out string divFormat, global::LanneRen.dcndu measureTextRect)
+			float labelsBreadth, out string divFormat, global::ElvaRo.WPF.Charting.LightningChart.MeasureTextHandler measureTextRect)
 		{
 			int DivCount = 1;
 			// Get div value and div count
@@ -743,7 +743,7 @@ namespace ElvaRo.WPF.Charting.Axes
 		/// <returns>Axis division value.</returns>
 		internal double GetDivisionValue(
 			float labelsBreadth, out int totalDivCount,
-			global::LanneRen.dcndu measureTextRect)
+			global::ElvaRo.WPF.Charting.LightningChart.MeasureTextHandler measureTextRect)
 		{
 			int divCount;
 			double divValue;
@@ -2119,7 +2119,7 @@ namespace ElvaRo.WPF.Charting.Axes
 		/// <param name="anchorRatio">Share of the required width that lies before the axis line.</param>
 		/// <returns>Required width of this control.</returns>
 		internal float CalculateRequiredWidth(
-			global::ElvaRo.WPF.Charting.Views.ViewXY.AxisLayout axisLayout, global::LanneRen.dcndu measureTextRect, out double anchorRatio)
+			global::ElvaRo.WPF.Charting.Views.ViewXY.AxisLayout axisLayout, global::ElvaRo.WPF.Charting.LightningChart.MeasureTextHandler measureTextRect, out double anchorRatio)
 		{
 			#region
 
@@ -2393,7 +2393,7 @@ namespace ElvaRo.WPF.Charting.Axes
 		/// <param name="ticksWidth">Resulting maximum label width.</param>
 		/// <param name="height">Height available for the axis.</param>
 		/// <param name="measureTextRect">Delegate for axis configuration to substitute.</param>
-		private void CalculateTickLabelsWidth(ref float ticksWidth, float height, LanneRen.dcndu measureTextRect)
+		private void CalculateTickLabelsWidth(ref float ticksWidth, float height, global::ElvaRo.WPF.Charting.LightningChart.MeasureTextHandler measureTextRect)
 		{
 			#region
 
@@ -2401,7 +2401,7 @@ namespace ElvaRo.WPF.Charting.Axes
 			{
 				m_labelsFontRef.SetNewParent(this);
 			}
-			global::taskh fontIncludingAppliedStyle = m_labelsFont;
+			global::ElvaRo.RenderingDefinitions.SharedFont fontIncludingAppliedStyle = m_labelsFont;
 
 			string strFormat = m_strLabelsNumberFormat;
 			string strTimeFormat = m_strLabelsTimeFormat;
@@ -2540,7 +2540,7 @@ namespace ElvaRo.WPF.Charting.Axes
 		/// <returns>Array of division values.</returns>
 		internal double[] GetTickValues(float labelsBreadth,
 			ref string strFormat, ref string strTimeFormat, ref string strCSharpFormat,
-			LanneRen.dcndu measureTextRect)
+			global::ElvaRo.WPF.Charting.LightningChart.MeasureTextHandler measureTextRect)
 		{
 			#region
 

@@ -22,7 +22,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
         /// <param name="cursor">Parent items to optionally use data for.</param>
         /// <param name="foundPosition">If a candidate source point was found in the parameter.
         /// If not, parameter's coordinates are intact</param>
-        POINTTYPE findNearestSourcePoint(PointFloat pointPos, DataCursor cursor, out PointFloat foundPosition,
+        POINTTYPE rbrkj(PointFloat pointPos, DataCursor cursor, out PointFloat foundPosition,
             out float score);
     }
 }

@@ -140,7 +140,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
 		/// <summary>
 		/// Removes the given marker from the marker list of the owner series.
 		/// </summary>
-		internal override void mapUserInteractiveDevice(ChartNode sender)
+		internal override void rbriy(ChartNode sender)
 		{
 			// Removal happens only for draggable markers whose owner is attached to a chart. Only
 			// point-line and block series keep marker lists.

@@ -89,7 +89,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
         #endregion
 
         #region Deletion
-        internal override void DiscardInternal(ChartNode node)
+        internal override void rbriy(ChartNode node)
         {
             // The marker is only removed from the Smith view's list after it has been flagged as
             // discarded, and only when the owner, the chart and the list all exist.

@@ -8,9 +8,6 @@ using System.Threading;
 using System.Globalization;
 using System.Windows.Forms;
 using System.ComponentModel;
-using ElvaRo.xGeom;
-using ElvaRo.xGeom.xGfx;
-using ElvaRo.xGeom.xGfxWp;
 using System.Xml;
 using System.IO.Compression;
  

@@ -1,7 +1,5 @@
 // StencilArea: joined from 018_ElvaRoWPFChartingMVVM/src/Maps/StencilArea.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
 using ElvaRo.WPF.Charting.Axes;
-using ElvaRo.WPF.Charting.Fonts;
-using ElvaRo.WPF.Charting.Legends.Interactivity;
 using ElvaRo.WPF.Charting.Primitives;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.Charting.SeriesXY;

@@ -1,7 +1,6 @@
 // Tile: joined from 018_ElvaRoWPFChartingMVVM/src/Maps/Tile.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
 using LanneRen = ElvaRo.WPF.Charting.LanneRen;
 using ElvaRo.WPF.Charting.Axes;
-using ElvaRo.WPF.Charting.Legends.Interactivity;
 using ElvaRo.RenderingDefinitions;
 using CoreDouble = System.Double;
 using CoreUInt16 = System.UInt16;
@@ -984,7 +983,7 @@ namespace ElvaRo.WPF.Charting.Maps
         //}}Non user end resources
 
         //{{IChartNodeInt
-        void IChartNodeInt.ChildChanged(object aOwner, object value, uint flags, CoreString aProperty)
+        void IChartNodeInt.OnPropertyChanged(object aOwner, object value, uint flags, CoreString aProperty)
         {
             if (m_tileOwner != null)
                 m_tileOwner.ChildChanged(aOwner, value, flags, aProperty);

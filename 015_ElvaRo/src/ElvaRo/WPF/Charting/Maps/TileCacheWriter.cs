@@ -605,11 +605,11 @@ namespace ElvaRo.WPF.Charting.Maps
 
 		#region IChartNodeInt Members
 
-		void IChartNodeInt.Expired(object sender, object message, uint ui32Tag, string sComments)
+		void IChartNodeInt.OnPropertyChanged(object sender, object message, uint ui32Tag, string sComments)
 		{
 		}
 
-		bool IChartNodeInt.RemoveNode(IChartNodeInt node)
+		bool IChartNodeInt.SetNewParent(IChartNodeInt node)
 		{
 			return false;
 		}

@@ -54,7 +54,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 		/// Called by parent graph/chart chart objects when chart is to be disposed of. Used internally.
 		/// </summary>
 		/// <param name="caller">Parent object.</param>
-		internal override void ParentDisposing(ChartNode caller)
+		internal override void rbriy(ChartNode caller)
 		{
 			if (IsParentsDisposing && m_owner != null && m_owner.Chart != null && m_owner.Chart.m_view3D.m_listBarSeries3D != null) 
 			{
@@ -1070,7 +1070,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 
 		#region IDataCursor implementation
 
-		PointDouble3D IDataCursor<PointDouble3D>.DataCursorEvent(PointFloat screenPosition, DataCursor.DataCursor owner, out PointFloat origo, out float asqDistance)
+		PointDouble3D IDataCursor<PointDouble3D>.rbrkj(PointFloat screenPosition, DataCursor.DataCursor owner, out PointFloat origo, out float asqDistance)
 		{
 			origo = PointFloat.NaN;
 			asqDistance = float.MaxValue;

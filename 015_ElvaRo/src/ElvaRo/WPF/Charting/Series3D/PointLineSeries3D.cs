@@ -1278,7 +1278,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 			FreeUnmanagedColorCbBuffers();
        	}
 
-        internal override void RemoveFromParent(ChartNode node)
+        internal override void rbriy(ChartNode node)
         {
             if (m_bAutoRemoveFromOwner && m_owner != null && m_owner.Chart != null && m_owner.Chart.m_view3D.m_listPointLineSeries3D != null)
             {
@@ -1894,7 +1894,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 			return m_pointStyle.m_shape2D.m_color1;
 		}
 
-		PointDouble3D IDataCursor<PointDouble3D>.SolveNearestPoint(PointFloat inputPoint, DataCursor.DataCursor cursor, out PointFloat screenCoord, out float distance)
+		PointDouble3D IDataCursor<PointDouble3D>.rbrkj(PointFloat inputPoint, DataCursor.DataCursor cursor, out PointFloat screenCoord, out float distance)
 		{
 			bool isOnLine = false;
 			screenCoord = PointFloat.NaN;

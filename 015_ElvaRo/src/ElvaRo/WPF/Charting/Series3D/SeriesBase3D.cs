@@ -333,7 +333,7 @@ namespace ElvaRo.WPF.Charting.Series3D
         {
             return s.m_legendBoxObject;
         }
-        LegendBoxObject ILegendBoxObjectContainer.rbrjk()
+        LegendBoxObject ILegendBoxObjectContainer.getLegendBoxObject()
         {
             return m_legendBoxObject;
         }

@@ -71,13 +71,13 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 		internal Fill m_fill;
 		internal LineStyle m_lineStyleBorder;
 
-		[NonSerialized] internal Primitive m_primitive;
+		[NonSerialized] internal global::ElvaRo.RenderingEngine.DrawData m_primitive;
 
-		[NonSerialized] internal Primitive m_primitiveLegendIcon;
+		[NonSerialized] internal global::ElvaRo.RenderingEngine.DrawData m_primitiveLegendIcon;
 		internal Fill m_fillLegendIcon;
 
-		[NonSerialized] internal Primitive m_primitiveBorder;
-		[NonSerialized] internal Primitive m_primitiveFill;
+		[NonSerialized] internal global::ElvaRo.RenderingEngine.DrawData m_primitiveBorder;
+		[NonSerialized] internal global::ElvaRo.RenderingEngine.DrawData m_primitiveFill;
 
 		[NonSerialized] internal LegendBoxObject m_legendBoxObject;
 
@@ -200,8 +200,8 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 		/// </summary>
 		internal void FreePrimitives()
 		{
-			Primitive.Free(ref m_primitiveBorder);
-			Primitive.Free(ref m_primitiveFill);
+			global::ElvaRo.RenderingEngine.DrawData.Free(ref m_primitiveBorder);
+			global::ElvaRo.RenderingEngine.DrawData.Free(ref m_primitiveFill);
 
 			if (m_fill != null)
 				m_fill.FreeDrawData();
@@ -211,8 +211,8 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 
 		internal void FreeDrawDataMembers()
 		{
-			Primitive.Release(m_primitive);
-			Primitive.Release(m_primitiveLegendIcon);
+			global::ElvaRo.RenderingEngine.DrawData.Release(m_primitive);
+			global::ElvaRo.RenderingEngine.DrawData.Release(m_primitiveLegendIcon);
 
 			if (m_fillLegendIcon != null) m_fillLegendIcon.Dispose();
 
@@ -231,7 +231,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 		/// Removes the sector from the view's sector list when its axis changes after construction
 		/// has finished.
 		/// </summary>
-		internal override void OnAxisChanged(ChartNode node)
+		internal override void rbriy(ChartNode node)
 		{
 			if (m_bIsConstructionComplete && m_view != null && m_view.Chart != null && m_view.Chart.m_viewPolar.m_listSectors != null)
 				m_view.Chart.m_viewPolar.m_listSectors.Remove((Sector)node);
@@ -361,7 +361,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 		}
 
 		#region ILegendBoxObjectContainer implementation
-		LegendBoxObject ILegendBoxObjectContainer.GetLegendBoxObject()
+		LegendBoxObject ILegendBoxObjectContainer.getLegendBoxObject()
 		{
 			return m_legendBoxObject;
 		}
@@ -688,7 +688,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 				}
 			}
 
-			Primitive.Free(ref m_primitiveBorder);
+			global::ElvaRo.RenderingEngine.DrawData.Free(ref m_primitiveBorder);
 
 			double dClippedRadiusMin, dClippedRadiusMax;
 			m_axisPolar.ClipRadiusRange(out dClippedRadiusMin, out dClippedRadiusMax, m_dOldRadiusMax, m_dOldRadiusMin, m_bClipInsideGraph);

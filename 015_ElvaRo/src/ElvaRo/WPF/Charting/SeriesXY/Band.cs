@@ -153,7 +153,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			Construct();
 		}
 
-		internal override void CleanReferencesToThis(ChartNode node)
+		internal override void rbriy(ChartNode node)
 		{
 			// This removes the band from the view's list only when it belongs to a ViewXY and the
 			// whole chain is present. Otherwise it does nothing.
@@ -344,9 +344,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 		#endregion deserialization
 
-		internal override bool ChangeOwner(IChartNodeInt value)
+		internal override bool SetNewParent(IChartNodeInt value)
 		{
-			bool change = base.ChangeOwner(value);
+			bool change = base.SetNewParent(value);
 			// A missing title or fill is recreated, not left null, so rendering after an owner
 			// change can rely on both.
 			if (m_title == null)

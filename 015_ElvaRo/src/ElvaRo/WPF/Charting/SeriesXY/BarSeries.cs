@@ -50,7 +50,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         /// <summary>
         /// DataCursor computation
         /// </summary>
-        PointDouble2D IDataCursor<PointDouble2D>.GetDataCursorValue(PointFloat point, DataCursor.DataCursor dataCursor, 
+        PointDouble2D IDataCursor<PointDouble2D>.rbrkj(PointFloat point, DataCursor.DataCursor dataCursor, 
 			out PointFloat highlightPoint, out float distSquared)
         {
             // Outputs start as "no hit": NaN highlight and the largest squared distance, so a
@@ -600,9 +600,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			return m_title;
         }
 
-        internal override bool AttachTo(IChartNodeInt owner)
+        internal override bool SetNewParent(IChartNodeInt owner)
         {
-            bool changed = base.AttachTo(owner);
+            bool changed = base.SetNewParent(owner);
             // A missing shadow is treated as a series that was never constructed, so all
             // sub-objects are built fresh instead of re-attached.
             if (m_shadow == null)

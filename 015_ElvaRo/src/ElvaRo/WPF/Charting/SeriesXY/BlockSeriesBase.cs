@@ -2095,7 +2095,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         /// horizontal gap squared exceeds the best squared distance. Otherwise it walks the line
         /// segments spanning the cursor X and intersects the one under it.
         /// </summary>
-        PointDouble2D ElvaRo.WPF.Charting.DataCursor.IDataCursor<PointDouble2D>.ycqvk(PointFloat cursorPoint, ElvaRo.WPF.Charting.DataCursor.DataCursor cursor, out PointFloat snappedPoint, out float distance)
+        PointDouble2D ElvaRo.WPF.Charting.DataCursor.IDataCursor<PointDouble2D>.rbrkj(PointFloat cursorPoint, ElvaRo.WPF.Charting.DataCursor.DataCursor cursor, out PointFloat snappedPoint, out float distance)
         {
             distance = float.MaxValue;
             if (!m_bEnableCursorTracking || !m_bVisible || natwq < 1)

@@ -4,11 +4,6 @@ using System.ComponentModel;
 using System.Diagnostics;
 using System.Windows;
 using ElvaRo.WPF.Charting.Axes;
-using ElvaRo.WPF.Charting.Collections;
-using ElvaRo.WPF.Charting.Exceptions;
-using ElvaRo.WPF.Charting.FreeformPointLine;
-using ElvaRo.WPF.Charting.Plugins;
-using ElvaRo.WPF.Charting.SeriesPoints;
 using ElvaRo.WPF.Charting.Titles;
 using ElvaRo.WPF.Charting.Views.ViewXY;
 using RD = ElvaRo.RenderingDefinitions;
@@ -859,9 +854,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         /// Attaches the series to a chart.
         /// </summary>
         /// <param name="owner">To which the series is attached to.</param>
-        internal override bool AttachToChart(IChartNodeInt owner)
+        internal override bool SetNewParent(IChartNodeInt owner)
         {
-            bool bChanged = base.AttachToChart(owner);
+            bool bChanged = base.SetNewParent(owner);
 
             if (m_lineStyle == null)
             {

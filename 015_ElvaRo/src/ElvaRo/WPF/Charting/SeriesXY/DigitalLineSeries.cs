@@ -336,7 +336,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         }
 
 		/// <summary>Don't use</summary>
-		override internal int rbrlp()
+		override internal int GetPointCount()
         {
             return rbnff[rbncq].Length;
         }
@@ -563,7 +563,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         }
 
         /// <remarks>For internal use. This is a member of IDataReader</remarks>
-        int IDataReader.rbrmb()
+        int IDataReader.getPointCount()
         {
             return rbflq;
         }

@@ -213,7 +213,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 		#region Construction and disposal
 
-		internal override void muegk(ChartNode node)
+		internal override void rbriy(ChartNode node)
 		{
 			// When mtqxf holds and the chart is reachable, this series is removed from the view's
 			// freeform series list. Every link in the chain is checked, because a detached node
@@ -3389,7 +3389,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			return minDistClosestPoint;
 		}
 
-		PointDouble2D IDataCursor<PointDouble2D>.muehy(PointFloat coord, ElvaRo.WPF.Charting.DataCursor.DataCursor owner, out PointFloat pxPositionNearestShape, out float distance)
+		PointDouble2D IDataCursor<PointDouble2D>.rbrkj(PointFloat coord, ElvaRo.WPF.Charting.DataCursor.DataCursor owner, out PointFloat pxPositionNearestShape, out float distance)
 		{
 			distance = float.MaxValue;
 			// Tracking disabled, a hidden series or an empty series gives NaN results and a

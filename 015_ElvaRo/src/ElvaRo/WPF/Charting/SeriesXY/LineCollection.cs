@@ -133,7 +133,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         #endregion
 
         #region Event handlers
-        internal override void ParentPossiblyNull(ChartNode node)
+        internal override void rbriy(ChartNode node)
         {
             // A disposed series removes itself from the owning view's list of line collections, so
             // the view no longer draws it.
@@ -1060,9 +1060,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         /// <summary>
         /// A missing style or title is recreated with defaults instead of being propagated.
         /// </summary>
-        internal override bool PropagateSettings(IChartNodeInt parent)
+        internal override bool SetNewParent(IChartNodeInt parent)
         {
-            bool bChanged = base.PropagateSettings(parent);
+            bool bChanged = base.SetNewParent(parent);
 
             if (m_lineStyle != null)
             {
@@ -1181,7 +1181,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
         #region IDataCursor<PointDouble2D> Members
 
-        PointDouble2D IDataCursor<PointDouble2D>.GetClosestPoint(RenderingDefinitions.PointFloat position, DataCursor.DataCursor cursor, out RenderingDefinitions.PointFloat snappedPosition, out float distance)
+        PointDouble2D IDataCursor<PointDouble2D>.rbrkj(PointFloat position, DataCursor.DataCursor cursor, out PointFloat snappedPosition, out float distance)
         {
             distance = float.MaxValue;
 

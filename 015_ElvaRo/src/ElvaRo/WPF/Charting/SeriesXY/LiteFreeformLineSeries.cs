@@ -48,7 +48,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
       return this.m_iPointCount;
     }
 
-    internal override void DisposeStoredAttributes(ChartNode chartNode)
+    internal override void rbriy(ChartNode chartNode)
     {
       if (this.m_bDisposed && this.m_owner != null && this.m_owner.Chart != null && this.m_owner.Chart.m_viewXY.m_listLiteFreeformLineSeries != null)
         this.m_owner.Chart.m_viewXY.m_listLiteFreeformLineSeries.Remove((LiteFreeformLineSeries) chartNode);
@@ -585,7 +585,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
       this.m_bolBlockRefill = true;
     }
 
-    PointDouble2D IDataCursor<PointDouble2D>.GetNearestDataPoint(PointFloat cursorPoint, ElvaRo.WPF.Charting.DataCursor.DataCursor cursor, out PointFloat nearestCoord, out float nearestDistance)
+    PointDouble2D IDataCursor<PointDouble2D>.rbrkj(PointFloat cursorPoint, ElvaRo.WPF.Charting.DataCursor.DataCursor cursor, out PointFloat nearestCoord, out float nearestDistance)
     {
       nearestDistance = float.MaxValue;
       if (!this.m_bEnableCursorTracking || !this.m_bVisible || this.m_iPointCount < 1)

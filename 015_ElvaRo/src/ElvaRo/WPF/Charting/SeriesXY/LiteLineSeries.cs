@@ -57,7 +57,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			base.Construct();
 		}
 
-		internal override void __DeleteFromChart(ChartNode node)
+		internal override void rbriy(ChartNode node)
 		{
 			// The series is only unregistered from the view's lite line list once it has been
 			// disposed.
@@ -389,7 +389,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			return GetPointIndex(x, out p, out localInBlock);
 		}
 
-		double IDataReader.GetXValueAt(int index)
+		double IDataReader.getX(int index)
 		{
 			PointDouble2D pnt;
 			if (__TryGetPoint(index, out pnt))
@@ -402,7 +402,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			}
 		}
 
-		double IDataReader.GetYValueAt(int index)
+		double IDataReader.getY(int index)
 		{
 			double y;
 			if (__TryGetYValue(index, out y))
@@ -415,7 +415,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			}
 		}
 
-		int IDataReader.GetPointCount()
+		int IDataReader.getPointCount()
 		{
 			return m_nTotalPointCount;
 		}

@@ -54,13 +54,13 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         [NonSerialized]
         internal double m_dDrawFromXMinSecondIndex = double.MinValue;
         [NonSerialized]
-        internal List<RenderPrimitive> m_aXMarkerPenGeometries = new List<RenderPrimitive>();
+        internal List<global::ElvaRo.RenderingEngine.DrawData> m_aXMarkerPenGeometries = new List<global::ElvaRo.RenderingEngine.DrawData>();
         [NonSerialized]
-        internal List<RenderPrimitive> m_aXMarkerFillGeometries = new List<RenderPrimitive>();
+        internal List<global::ElvaRo.RenderingEngine.DrawData> m_aXMarkerFillGeometries = new List<global::ElvaRo.RenderingEngine.DrawData>();
         [NonSerialized]
-        internal List<RenderPrimitive> m_aXMarkerPenGeometriesSecondIndex = new List<RenderPrimitive>();
+        internal List<global::ElvaRo.RenderingEngine.DrawData> m_aXMarkerPenGeometriesSecondIndex = new List<global::ElvaRo.RenderingEngine.DrawData>();
         [NonSerialized]
-        internal List<RenderPrimitive> m_aXMarkerFillGeometriesSecondIndex = new List<RenderPrimitive>();
+        internal List<global::ElvaRo.RenderingEngine.DrawData> m_aXMarkerFillGeometriesSecondIndex = new List<global::ElvaRo.RenderingEngine.DrawData>();
         /// <summary>
         /// Sets the coloring source for per point virtual colorizable series. The default is
         /// <see cref="PointColoringTarget">PointColoringTarget.Off</see>.
@@ -1195,7 +1195,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             ClipGeometries(m_aXMarkerFillGeometriesSecondIndex, axisX.m_bReversed, fCoord);
             ClipBaseGeometriesAtX(axisX, xValue);
         }
-        private void ClipGeometries(List<RenderPrimitive> geometries, bool bReversed, float fCoord)
+        private void ClipGeometries(List<global::ElvaRo.RenderingEngine.DrawData> geometries, bool bReversed, float fCoord)
         {
             if (geometries == null)
             {
@@ -1583,7 +1583,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             float fMin = float.MaxValue;
             float fMax = float.MinValue;
             float fY;
-            List<RenderPrimitive> geometries = new List<RenderPrimitive>();
+            List<global::ElvaRo.RenderingEngine.DrawData> geometries = new List<global::ElvaRo.RenderingEngine.DrawData>();
             if (m_aPenGeometries != null && m_aPenGeometries.Count > 0 && m_aPenGeometries[0].m_aGeometries != null) geometries.AddRange(m_aPenGeometries[0].m_aGeometries);
             if (m_aFillGeometries != null) geometries.AddRange(m_aFillGeometries);
             if (m_aPenGeometriesSecondIndex != null && m_aPenGeometriesSecondIndex.Count > 0 && m_aPenGeometriesSecondIndex[0].m_aGeometries != null) geometries.AddRange(m_aPenGeometriesSecondIndex[0].m_aGeometries);
@@ -1594,7 +1594,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             if (m_aXMarkerFillGeometriesSecondIndex != null) geometries.AddRange(m_aXMarkerFillGeometriesSecondIndex);
             for (int i = 0; i < geometries.Count; i++)
             {
-                RenderPrimitive geometry = geometries[i];
+                global::ElvaRo.RenderingEngine.DrawData geometry = geometries[i];
                 if (m_chart.m_rd.GetOldestAndNewestYPixel(geometry, out fY))
                 {
                     if (bNotReversed && fY < fMin)
@@ -1974,10 +1974,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             // values, and regression is recomputed on the next draw.
             m_iShowFromPointIndex = -1;
             m_dDrawFromXMinSecondIndex = double.MinValue;
-            m_aXMarkerPenGeometries = new List<RenderPrimitive>();
-            m_aXMarkerFillGeometries = new List<RenderPrimitive>();
-            m_aXMarkerPenGeometriesSecondIndex = new List<RenderPrimitive>();
-            m_aXMarkerFillGeometriesSecondIndex = new List<RenderPrimitive>();
+            m_aXMarkerPenGeometries = new List<global::ElvaRo.RenderingEngine.DrawData>();
+            m_aXMarkerFillGeometries = new List<global::ElvaRo.RenderingEngine.DrawData>();
+            m_aXMarkerPenGeometriesSecondIndex = new List<global::ElvaRo.RenderingEngine.DrawData>();
+            m_aXMarkerFillGeometriesSecondIndex = new List<global::ElvaRo.RenderingEngine.DrawData>();
             m_bRegressionDataMustBeCalculated = true;
         }
         #endregion

@@ -67,13 +67,13 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		internal bool m_bRebuildRequested;
 		internal bool m_bScrollModeShiftPixelRounding;
 		[NonSerialized]
-		internal DrawObject m_lineObject;
+		internal global::ElvaRo.RenderingEngine.DrawData m_lineObject;
 		[NonSerialized]
-		internal DrawObject m_highlightLineObject;
+		internal global::ElvaRo.RenderingEngine.DrawData m_highlightLineObject;
 		[NonSerialized]
-		internal DrawObject m_highlightPointObject;
+		internal global::ElvaRo.RenderingEngine.DrawData m_highlightPointObject;
 		[NonSerialized]
-		internal DrawObject m_pointsObject;
+		internal global::ElvaRo.RenderingEngine.DrawData m_pointsObject;
 		[NonSerialized]
 		internal float m_fPixelShift;
 		[NonSerialized]
@@ -146,11 +146,11 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		[NonSerialized]
 		internal List<HitTestArea> m_aLineAreas = new List<HitTestArea>();
 		[NonSerialized]
-		internal List<DrawObject> m_aLineAreaRects = new List<DrawObject>();
+		internal List<global::ElvaRo.RenderingEngine.DrawData> m_aLineAreaRects = new List<global::ElvaRo.RenderingEngine.DrawData>();
 		[NonSerialized]
 		internal List<HitTestArea> m_aPointAreas = new List<HitTestArea>();
 		[NonSerialized]
-		internal List<DrawObject> m_aPointAreaRects = new List<DrawObject>();
+		internal List<global::ElvaRo.RenderingEngine.DrawData> m_aPointAreaRects = new List<global::ElvaRo.RenderingEngine.DrawData>();
 		[NonSerialized]
 		internal int m_iRenderResourceId = -1;
 		[NonSerialized]
@@ -693,8 +693,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			m_aLineAreaRects.DisposeAllAndClear();
 			m_aPointAreas.DisposeAllAndClear();
 			m_aPointAreaRects.DisposeAllAndClear();
-			DrawObject.Release(ref m_highlightLineObject);
-			DrawObject.Release(ref m_highlightPointObject);
+			global::ElvaRo.RenderingEngine.DrawData.Release(ref m_highlightLineObject);
+			global::ElvaRo.RenderingEngine.DrawData.Release(ref m_highlightPointObject);
 
 			if (m_pointStyle != null)
 				m_pointStyle.ClearDrawCache();
@@ -801,8 +801,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		internal override void ReleaseRenderObjects()
 		{
 			base.ReleaseRenderObjects();
-			DrawObject.Release(ref m_lineObject);
-			DrawObject.Release(ref m_pointsObject);
+			global::ElvaRo.RenderingEngine.DrawData.Release(ref m_lineObject);
+			global::ElvaRo.RenderingEngine.DrawData.Release(ref m_pointsObject);
 		}
 
 		///<summary>
@@ -947,7 +947,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				}
 				for (int ai = 0; ai < m_aLineAreaRects.Count; ai++)
 				{
-					DrawObject tmpRect = m_aLineAreaRects[ai];
+					global::ElvaRo.RenderingEngine.DrawData tmpRect = m_aLineAreaRects[ai];
 					if (owner.m_rd.IsHit(tmpRect, x, y))
 						return true;
 				}
@@ -982,7 +982,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					}
 					for (int ai = 0; ai < m_aPointAreaRects.Count; ai++)
 					{
-						DrawObject tmpRect = m_aPointAreaRects[ai];
+						global::ElvaRo.RenderingEngine.DrawData tmpRect = m_aPointAreaRects[ai];
 						if (owner.m_rd.IsHit(tmpRect, x, y))
 							return true;
 					}
@@ -1060,9 +1060,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			m_listBlocksFirstSheet = new List<DrawBlock<DrawPoint>>();
 			m_listBlocksSecondSheet = new List<DrawBlock<DrawPoint>>();
 			m_aLineAreas = new List<HitTestArea>();
-			m_aLineAreaRects = new List<DrawObject>();
+			m_aLineAreaRects = new List<global::ElvaRo.RenderingEngine.DrawData>();
 			m_aPointAreas = new List<HitTestArea>();
-			m_aPointAreaRects = new List<DrawObject>();
+			m_aPointAreaRects = new List<global::ElvaRo.RenderingEngine.DrawData>();
 			m_iRenderResourceId = -1;
 			m_pointsHitMapOrigin = new PointFloat();
 			m_lockCursorResolverData = new object();
@@ -1086,9 +1086,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			base.OnPropertyChanged(sender, member, modifyFlags, strMember);
 		}
 
-		internal override bool Prepare(IChartNodeInt sender)
+		internal override bool SetNewParent(IChartNodeInt sender)
 		{
-			bool changed = base.Prepare(sender);
+			bool changed = base.SetNewParent(sender);
 
 			if (m_lineStyle == null)
 				CreateLineStyle();
@@ -1361,7 +1361,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			return newIndex;
 		}
 
-		int IDataReader.GetCount() { return m_iPointCount; }
+		int IDataReader.getPointCount() { return m_iPointCount; }
 
 		/// <summary>
 		/// Cached visible Y limits are passed on only while the statistics are valid. With no
@@ -1824,7 +1824,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			}
 		}
 		#endregion
-		PointDouble2D IDataCursor<PointDouble2D>.GetNearestDataPoint(PointFloat curPoint, DataCursor.DataCursor cursor, out PointFloat coord, out float bestY)
+		PointDouble2D IDataCursor<PointDouble2D>.rbrkj(PointFloat curPoint, DataCursor.DataCursor cursor, out PointFloat coord, out float bestY)
 		{
 			bestY = float.MaxValue;
 			coord = new PointFloat(float.NaN, float.NaN);

@@ -671,7 +671,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         /// <param name="result_y_axis">Solved point in pixels.</param>
         /// <param name="resultantDistance">Distance of the solved point.</param>
         /// <returns>Solved nearest valid point.</returns>
-        PointDouble2D IDataCursor<PointDouble2D>.SolveNearestDataPointTo(PointFloat mouse_in_pixels, DataCursor.DataCursor hittedCursor, out PointFloat result_y_axis, out float resultantDistance)
+        PointDouble2D IDataCursor<PointDouble2D>.rbrkj(PointFloat mouse_in_pixels, DataCursor.DataCursor hittedCursor, out PointFloat result_y_axis, out float resultantDistance)
         {
             // The distance is never set below MaxValue on any path here. m_iRealtimeMouseHitIndex
             // is cleared so that a failed hit leaves no index from an earlier hit.
@@ -766,7 +766,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
             // NaN in both coordinates signals that there was no hit.
             return new PointDouble2D(double.NaN, double.NaN);
-        }//End PointDouble2D IDataCursor<PointDouble2D>.SolveNearestDataPointTo(PointFloat mouse_in_pixels, DataCursor.DataCursor hittedCursor, out PointFloat result_y_axis, out float resultantDistance)
+        }//End PointDouble2D IDataCursor<PointDouble2D>.rbrkj(PointFloat mouse_in_pixels, DataCursor.DataCursor hittedCursor, out PointFloat result_y_axis, out float resultantDistance)
         #endregion
     }//End class ProgressiveSingleLineSeriesBase
 }//End ElvaRo.WPF.Charting.SeriesXY

@@ -416,7 +416,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			return s.m_legendBoxObject;
 		}
 
-		LegendBoxObject ILegendBoxObjectContainer.GetLegendBoxObject()
+		LegendBoxObject ILegendBoxObjectContainer.getLegendBoxObject()
 		{
 			return m_legendBoxObject;
 		}

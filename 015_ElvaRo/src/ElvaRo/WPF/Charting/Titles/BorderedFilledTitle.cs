@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Media;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.Charting.TypeConverters;
-using ElvaRo.WPF.Charting.Charting;
 
 namespace ElvaRo.WPF.Charting.Titles
 {
@@ -246,9 +245,9 @@ namespace ElvaRo.WPF.Charting.Titles
         }
 
         //Query changes
-        internal override bool ProcessChanges(IChartNodeInt sender)
+        internal override bool SetNewParent(IChartNodeInt sender)
         {
-            bool b = base.ProcessChanges(sender);
+            bool b = base.SetNewParent(sender);
 
             // A null border marks an element whose parts were cleared, as Dispose does. Both parts
             // are rebuilt and a change is reported.

@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Media;
 using ElvaRo.WPF.Charting.TypeConverters;
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.WPF.Charting.Charting;
 
 namespace ElvaRo.WPF.Charting.Titles
 {

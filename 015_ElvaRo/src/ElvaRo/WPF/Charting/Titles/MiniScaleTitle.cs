@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows;
 using ElvaRo.WPF.Charting.TypeConverters;
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.WPF.Charting.Charting;
 
 namespace ElvaRo.WPF.Charting.Titles
 {

@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Security;
 using ElvaRo.WPF.Charting;
 using ElvaRo.WPF.Charting.Axes;
-using ElvaRo.WPF.Charting.Borders;
 using ElvaRo.WPF.Charting.SeriesXY;
 using ElvaRo.WPF.Charting.TypeConverters;
 using ElvaRo.RenderingDefinitions;
@@ -84,7 +83,7 @@ namespace ElvaRo.WPF.Charting.Titles
         /// value.
         /// </summary>
         [NonSerialized]
-        internal taskh anbyu;
+        internal global::ElvaRo.RenderingDefinitions.SharedFont anbyu;
         #endregion --- [serialized algorithm variables] ---
 
         #region --- [internal MEMBER VARIABLES] ---

@@ -2,7 +2,6 @@
 using System.ComponentModel;
 using ElvaRo.WPF.Charting;
 using ElvaRo.WPF.Charting.Axes;
-using ElvaRo.WPF.Charting.Borders;
 using ElvaRo.WPF.Charting.SeriesXY;
 using ElvaRo.WPF.Charting.TypeConverters;
 using ElvaRo.RenderingDefinitions;

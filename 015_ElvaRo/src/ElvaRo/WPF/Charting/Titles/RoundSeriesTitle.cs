@@ -4,7 +4,6 @@ using System.Windows;
 using System;
 using ElvaRo.WPF.Charting;
 using ElvaRo.WPF.Charting.Axes;
-using ElvaRo.WPF.Charting.Borders;
 using ElvaRo.WPF.Charting.SeriesXY;
 using ElvaRo.WPF.Charting.TypeConverters;
 using ElvaRo.RenderingDefinitions;

@@ -62,7 +62,7 @@ namespace ElvaRo.WPF.Charting.Titles
         /// <summary>
         /// Font, from base ones.
         /// </summary>
-        [NonSerialized] internal FontRD m_font;
+        [NonSerialized] internal global::ElvaRo.RenderingDefinitions.SharedFont m_font;
         /// <summary>
         /// Not serialized; OnDeserialized rebuilds it from m_rectDrawUI.
         /// </summary>
@@ -134,7 +134,7 @@ namespace ElvaRo.WPF.Charting.Titles
         /// <summary>
         /// Initialize with specified font.
         /// </summary>
-        internal void m_ioCreateFont(FontRD newFont)
+        internal void m_ioCreateFont(global::ElvaRo.RenderingDefinitions.SharedFont newFont)
         {
             // The title owns the Font in m_fontRef; the old one is disposed before a new one is
             // derived from newFont.

@@ -290,7 +290,7 @@ namespace ElvaRo.WPF.Charting.Views
                     new PointFloat(left, bottom), new PointFloat(left, top), new PointFloat(innerLeft, innerTop)
                 };
                 h_oOwnerChart.m_renderingDevice.CreateTriangleList(ref triangles, trianglePoints, m_tbMarginBorder.m_Color.ToColorRD(), true);
-                h_oOwnerChart.m_renderingDevice.Render(triangles as RenderPrimitive, false);
+                h_oOwnerChart.m_renderingDevice.Render(triangles as global::ElvaRo.RenderingEngine.DrawData, false);
                 triangles.Dispose();
             }
         }
@@ -1517,7 +1517,7 @@ namespace ElvaRo.WPF.Charting.Views
         /// and 4, plus the text width and 4. With a 12px checkbox, margin 2, no icon and 50px text,
         /// that gives 4+20+54 = 78. The layout keeps the widest entry seen.
         /// </summary>
-        internal static RectangleRD MeasureLegendEntry(LightningChart.MeasureTextHandler measureText, LegendBoxBase legendBox, LegendLayoutInfo layout, string text)
+        internal static RectangleRD MeasureLegendEntry(global::ElvaRo.WPF.Charting.LightningChart.MeasureTextHandler measureText, LegendBoxBase legendBox, LegendLayoutInfo layout, string text)
         {
             RectangleRD textRect = measureText(text, layout.m_entryFont);
             int iWidth = 4;
@@ -1540,7 +1540,7 @@ namespace ElvaRo.WPF.Charting.Views
         /// <summary>
         /// Counts titles and tracks the widest title width, truncated to whole pixels.
         /// </summary>
-        internal static void MeasureLegendTitle(LightningChart.MeasureTextHandler measureText, string text, LegendLayoutInfo layout, ref bool bHasTitle, ref int iCount)
+        internal static void MeasureLegendTitle(global::ElvaRo.WPF.Charting.LightningChart.MeasureTextHandler measureText, string text, LegendLayoutInfo layout, ref bool bHasTitle, ref int iCount)
         {
             iCount++;
             RectangleRD textRect = measureText(text, layout.m_titleFont);

@@ -248,7 +248,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 			}
 		}
 
-		internal override void InitChartObjectRemoveVisuals(ChartNode vItem)
+		internal override void muegk(ChartNode vItem)
 		{
 			if (m_bInitiallyLinked)
 			{
@@ -300,9 +300,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 		}
 
 
-		internal override bool DrawData(IChartNodeInt vItem)
+		internal override bool anglb(IChartNodeInt vItem)
 		{
-			bool bState = base.DrawData(vItem);
+			bool bState = base.anglb(vItem);
 
 			if (bState)
 			{

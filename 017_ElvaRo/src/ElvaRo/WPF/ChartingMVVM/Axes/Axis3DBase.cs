@@ -560,7 +560,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			m_title = title;
 			if (m_title != null)
 			{
-				m_title.muegn(this);
+				m_title.anglb(this);
 			}
 		}
 
@@ -569,7 +569,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			m_units = units;
 			if (m_units != null)
 			{
-				m_units.muegn(this);
+				m_units.anglb(this);
 			}
 		}
 
@@ -582,7 +582,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			m_material = material;
 			if (m_material != null)
 			{
-				m_material.muegn(this);
+				m_material.anglb(this);
 				return;
 			}
 			CreateMaterial();
@@ -593,7 +593,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			m_axisDragNib = dragNib;
 			if (m_axisDragNib != null)
 			{
-				m_axisDragNib.muegn(this);
+				m_axisDragNib.anglb(this);
 				return;
 			}
 			CreateDragNib();
@@ -1651,29 +1651,29 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             return -1;
         }
 
-        internal override bool muegn(IChartNodeInt owner)
+        internal override bool anglb(IChartNodeInt owner)
         {
-            bool flag = base.muegn(owner);
+            bool flag = base.anglb(owner);
             if (m_drawItems == null)
             {
                 m_drawItems = new List<jjkoa>();
             }
             if (m_material != null)
             {
-                flag |= m_material.muegn(this);
+                flag |= m_material.anglb(this);
             }
 
             if (m_title != null)
             {
-                flag |= m_title.muegn(this);
+                flag |= m_title.anglb(this);
             }
             if (m_units != null)
             {
-                flag |= m_units.muegn(this);
+                flag |= m_units.anglb(this);
             }
             if (m_axisDragNib != null)
             {
-                flag |= m_axisDragNib.muegn(this);
+                flag |= m_axisDragNib.anglb(this);
             }
             return flag;
         }
@@ -1682,10 +1682,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		/// Any child property change frees the draw data before it is passed upward, so the next
 		/// render rebuilds it.
 		/// </summary>
-		internal override void muegl(object sender, object item, uint reason, string propertyName)
+		internal override void angla(object sender, object item, uint reason, string propertyName)
 		{
 			FreeDrawData();
-			base.muegl(this, item, reason, propertyName);
+			base.angla(this, item, reason, propertyName);
 		}
 
         static Axis3DBase()

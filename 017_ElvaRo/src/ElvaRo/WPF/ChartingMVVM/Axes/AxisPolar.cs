@@ -21,7 +21,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
         internal override void muegk(ChartNode node)
         {
-            if (mtqxf && this.mtucu != null && this.mtucu.Chart != null && this.mtucu.Chart.m_viewPolar.m_listAxesPolar != null)
+            if (m_bIsDisposedByOwner && this.mtucu != null && this.mtucu.Chart != null && this.mtucu.Chart.m_viewPolar.m_listAxesPolar != null)
                 this.mtucu.Chart.m_viewPolar.m_listAxesPolar.Remove((AxisPolar)node);
         }
 

@@ -169,7 +169,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 		internal override void muegk(ChartNode node)
 		{
-			if (mtqxf && mtucu != null && mtucu.Chart != null && mtucu.Chart.m_viewXY.m_listXAxes != null)
+			if (m_bIsDisposedByOwner && mtucu != null && mtucu.Chart != null && mtucu.Chart.m_viewXY.m_listXAxes != null)
 			{
 				mtucu.Chart.m_viewXY.m_listXAxes.Remove((AxisX)node);
 			}
@@ -316,7 +316,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			m_triggering = triggering;
 			if (m_triggering != null)
 			{
-				m_triggering.muegn(this);
+				m_triggering.anglb(this);
 			}
 			else
 			{
@@ -334,7 +334,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			m_title = title;
 			if (m_title != null)
 			{
-				m_title.muegn(this);
+				m_title.anglb(this);
 			}
 		}
 
@@ -348,7 +348,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			m_units = units;
 			if (m_units != null)
 			{
-				m_units.muegn(this);
+				m_units.anglb(this);
 			}
 		}
 
@@ -2307,7 +2307,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 			if (m_labelsFontRef.mtucu == null)
 			{
-				m_labelsFontRef.muegn(this);
+				m_labelsFontRef.anglb(this);
 			}
 
 			global::jjkol labelsFont = m_labelsFont;
@@ -2715,22 +2715,22 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			return "AxisX";
 		}
 
-		internal override bool muegn(IChartNodeInt owner)
+		internal override bool anglb(IChartNodeInt owner)
 		{
-			bool flag = base.muegn(owner);
+			bool flag = base.anglb(owner);
 			if (m_title != null)
 			{
-				flag |= m_title.muegn(this);
+				flag |= m_title.anglb(this);
 			}
 
 			if (m_units != null)
 			{
-				flag |= m_units.muegn(this);
+				flag |= m_units.anglb(this);
 			}
 
 			if (m_triggering != null)
 			{
-				flag |= m_triggering.muegn(this);
+				flag |= m_triggering.anglb(this);
 			}
 
 			if (muddg != null && muddg.Count > 0)
@@ -2739,7 +2739,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				{
 					if (scaleBreak != null)
 					{
-						flag |= scaleBreak.muegn(this);
+						flag |= scaleBreak.anglb(this);
 					}
 				}
 			}
@@ -2947,7 +2947,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			{
 				foreach (ScaleBreak scaleBreak in muddg)
 				{
-					scaleBreak?.muegn(this);
+					scaleBreak?.anglb(this);
 				}
 			}
 
@@ -3376,7 +3376,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					ScaleBreak obj = m_listScaleBreaksFromUser[i];
 					if (obj != null)
 					{
-						obj.muegn(this);
+						obj.anglb(this);
 					}
 
 					// A user break is used only when it is enabled, has Begin < End and a positive
@@ -4564,7 +4564,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			AxisXTitle axisXTitle = (AxisXTitle)e.NewValue;
 			if (axisX.m_title == axisXTitle && axisXTitle != null)
 			{
-				axisX.m_title.muegn(axisX.m_title);
+				axisX.m_title.anglb(axisX.m_title);
 				return;
 			}
 
@@ -4578,7 +4578,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			AxisXTitle axisXTitle = (AxisXTitle)e.NewValue;
 			if (axisX.m_units == axisXTitle && axisXTitle != null)
 			{
-				axisX.m_units.muegn(axisX.m_units);
+				axisX.m_units.anglb(axisX.m_units);
 				return;
 			}
 
@@ -4625,7 +4625,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				scaleBreaksCollection.muego();
 				foreach (ScaleBreak item in scaleBreaksCollection)
 				{
-					item.muegn(axisX);
+					item.anglb(axisX);
 				}
 			}
 

@@ -1514,7 +1514,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                 }
                 this.m_bRedrawing = true;
             }
-            this.OnChartPropertyChanged(this, this, 0, "");
+            this.angla(this, this, 0, "");
             this.m_bRedrawing = false;
         }
 
@@ -2065,7 +2065,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 
             if (force)
             {
-                OnChartPropertyChanged(this, this, 0, "");
+                angla(this, this, 0, "");
             }
             else
             {
@@ -2168,7 +2168,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
         /// A re-entrancy guard makes nested change notifications from the same layer return at
         /// once. The guard is cleared on every path, including the disposing return.
         /// </summary>
-        internal override void OnChartPropertyChanged(object sender, object source, uint changeFlags, string propertyName)
+        internal override void angla(object sender, object source, uint changeFlags, string propertyName)
         {
             lock (m_oIsInCPC)
             {
@@ -2210,13 +2210,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                     {
                         if (m_map != null)
                         {
-                            m_map.OnChartPropertyChanged(sender, source, changeFlags, propertyName);
+                            m_map.angla(sender, source, changeFlags, propertyName);
                         }
                     }));
                 }
                 else
                 {
-                    m_map.OnChartPropertyChanged(sender, source, changeFlags, propertyName);
+                    m_map.angla(sender, source, changeFlags, propertyName);
                 }
             }
 
@@ -2226,9 +2226,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
             }
         }
 
-        internal override bool UpdateOwner(IChartNodeInt parent)
+        internal override bool anglb(IChartNodeInt parent)
         {
-            bool hasChanged = base.UpdateOwner(parent);
+            bool hasChanged = base.anglb(parent);
             if (parent != this && this.m_map == null)
             {
                 hasChanged = true;
@@ -2243,7 +2243,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
             // NullReferenceException.
             if (m_bingOptions == null)
             {
-                hasChanged |= m_bingOptions.UpdateOwner(this);
+                hasChanged |= m_bingOptions.anglb(this);
             }
 
             hasChanged |= SetFetcherOwners();
@@ -2255,7 +2255,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                     IChartNodeInt node = (de.Value as IChartNodeInt);
                     if (node != null)
                     {
-                        hasChanged |= node.UpdateOwner(this);
+                        hasChanged |= node.anglb(this);
                     }
                 }
             }
@@ -2266,7 +2266,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                     IChartNodeInt node = (de.Value as IChartNodeInt);
                     if (node != null)
                     {
-                        hasChanged |= node.UpdateOwner(this);
+                        hasChanged |= node.anglb(this);
                     }
                 }
             }

@@ -793,7 +793,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
 
             // Notify renderer
             if (invalidateChart)
-                this.Update(this, this, 0, "");
+                this.angla(this, this, 0, "");
 
             return nPointCountInside;
         }
@@ -875,7 +875,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
 
             // Notify renderer
             if (invalidateChart)
-                this.Update(this, this, 0, "");
+                this.angla(this, this, 0, "");
 
             return nPointCountCompact;
         }
@@ -957,7 +957,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
 
             // Notify renderer
             if (invalidateChart)
-                this.Update(this, this, 0, "");
+                this.angla(this, this, 0, "");
 
             return nPointCountCompactColored;
         }
@@ -1008,7 +1008,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             }
 
             // Notify renderer
-            this.Update(this, this, 0, "");
+            this.angla(this, this, 0, "");
         }
 
         #endregion
@@ -1413,7 +1413,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         #endregion
 
         #region Free resources (from LC, before plotting disposal)
-        internal override void UnregisterSeriesFromView3D(ChartNode thisObj)
+        internal override void muegk(ChartNode thisObj)
         {
             if (m_boundResourcesDoneByOtherThread && m_owner != null && m_owner.Chart != null && m_owner.Chart.m_view3D.m_listPointLineSeries3D != null)
             {
@@ -2317,7 +2317,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
 
         #region Update, Render, Hit test
 
-        internal override void Update(object source, object sender, uint code, string cstring)
+        internal override void angla(object source, object sender, uint code, string cstring)
         {
             if (m_pointStyle != null)
             {
@@ -2342,23 +2342,23 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                 FreeDrawData();
             }
 
-            base.Update(this, sender, code, cstring);
+            base.angla(this, sender, code, cstring);
         }
 
         /// <summary>
         /// Registers the child objects to this series.
         /// </summary>
         /// <returns>True if any child object was changed.</returns>
-        internal override bool RegisterToPlotting(IChartNodeInt parent)
+        internal override bool anglb(IChartNodeInt parent)
         {
-            bool bRetVal = base.RegisterToPlotting(parent);
+            bool bRetVal = base.anglb(parent);
             // Child objects lost in serialization are recreated. Existing ones are re-registered,
             // and any change they report is returned.
-            if (m_pointStyle == null) _ConstructPointStyle(); else bRetVal |= m_pointStyle.RegisterToPlotting(this);
-            if (m_title == null) _ConstructTitle(); else bRetVal |= m_title.RegisterToPlotting(this);
-            if (m_lineStyle == null) _ConstructLineStyle(); else bRetVal |= m_lineStyle.RegisterToPlotting(this);
-            if (m_material != null) bRetVal |= m_material.RegisterToPlotting(this);
-            if (m_dataBreaking == null) _ConstructDataBreaking(); else bRetVal |= m_dataBreaking.RegisterToPlotting(this);
+            if (m_pointStyle == null) _ConstructPointStyle(); else bRetVal |= m_pointStyle.anglb(this);
+            if (m_title == null) _ConstructTitle(); else bRetVal |= m_title.anglb(this);
+            if (m_lineStyle == null) _ConstructLineStyle(); else bRetVal |= m_lineStyle.anglb(this);
+            if (m_material != null) bRetVal |= m_material.anglb(this);
+            if (m_dataBreaking == null) _ConstructDataBreaking(); else bRetVal |= m_dataBreaking.anglb(this);
 
             return bRetVal;
         }
@@ -2481,7 +2481,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             m_pointStyle = value;
 
             if (m_pointStyle != null)
-                m_pointStyle.RegisterToPlotting(this);
+                m_pointStyle.anglb(this);
             else
                 _ConstructPointStyle();
 
@@ -2502,7 +2502,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             m_lineStyle = value;
 
             if (m_lineStyle != null)
-                m_lineStyle.RegisterToPlotting(this);
+                m_lineStyle.anglb(this);
             else
                 _ConstructLineStyle();
         }
@@ -2513,7 +2513,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                 m_title.Dispose();
             m_title = value;
             if (m_title != null)
-                m_title.RegisterToPlotting(this);
+                m_title.anglb(this);
             else
                 _ConstructTitle();
         }
@@ -2524,7 +2524,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                 m_dataBreaking.Dispose();
             m_dataBreaking = value;
             if (m_dataBreaking != null)
-                m_dataBreaking.RegisterToPlotting(this);
+                m_dataBreaking.anglb(this);
             else
                 _ConstructDataBreaking();
         }

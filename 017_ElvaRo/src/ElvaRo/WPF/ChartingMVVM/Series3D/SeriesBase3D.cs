@@ -226,7 +226,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
 
         internal void UpdateAxis()
         {
-            // With no owner the axis fields are left as they are, possibly null; muegn calls this
+            // With no owner the axis fields are left as they are, possibly null; anglb calls this
             // again once the series has an owner and an axis is still missing.
             if (mtucu == null)
             {
@@ -343,7 +343,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
 
             if (m_material != null)
             {
-                m_material.muegn(this);
+                m_material.anglb(this);
             }
             else
                 this.CreateMaterial();
@@ -357,7 +357,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         private void SetXAxisBinding(Axis3DBinding value)
         {
             // The binding field is always updated. The axis reference changes only while the owner
-            // is a View3D; otherwise muegn or UpdateAxis resolves it later.
+            // is a View3D; otherwise anglb or UpdateAxis resolves it later.
             this.m_xAxisBinding = value;
             View3D view = this.mtucu as View3D;
             if (view != null)
@@ -684,7 +684,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             // Clearing the flag makes the next GetMinMaxValues call scan all points again.
             m_bMinMaxCalculated = false;
 
-            muegl(this, this, 32u, "");
+            angla(this, this, 32u, "");
         }
 
         #endregion //public virtual void InvalidateData()
@@ -885,7 +885,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             // float.MaxValue, so any real candidate is nearer.
             nearestPosition = PointFloat.NaN;
             distance = float.MaxValue;
-            return PointDouble3D.mtwtl;
+            return PointDouble3D.NaN;
         } //End PointDouble3D IDataCursor<PointDouble3D>.muehy(PointFloat position, DataCursor cursor, out PointFloat nearestPosition, out float distance)
         #endregion //PointDouble3D IDataCursor<PointDouble3D>.muehy(PointFloat position, DataCursor cursor, out PointFloat nearestPosition, out float distance)
 
@@ -922,22 +922,22 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         /// The sender is always replaced with this series before the call is passed on, whatever
         /// object was given.
         /// </summary>
-        internal override void muegl(object xhamp, object xhamq, uint xhamr, string xhams)
+        internal override void angla(object xhamp, object xhamq, uint xhamr, string xhams)
         {
-            base.muegl(this, xhamq, xhamr, xhams);
+            base.angla(this, xhamq, xhamr, xhams);
         }
 
 
         //////////////////////////////
 
-        #region internal override bool muegn(IChartNodeInt xhamp)
+        #region internal override bool anglb(IChartNodeInt xhamp)
 
-        internal override bool muegn(IChartNodeInt xhamp)
+        internal override bool anglb(IChartNodeInt xhamp)
         {
             // If any axis is still unbound after attaching, the axes are resolved again and draw
             // data and layout caches are dropped, because they were built against different or
             // missing axes.
-            bool num = base.muegn(xhamp);
+            bool num = base.anglb(xhamp);
             if (this.m_axisX == null || this.m_axisY == null || this.m_axisZ == null)
             {
                 UpdateAxis();
@@ -948,11 +948,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             {
                 // The result is true if either the base attach or the material attach reports
                 // true.
-                num |= this.m_material.muegn(this);
+                num |= this.m_material.anglb(this);
             }
             return num;
-        } //End internal override bool muegn(IChartNodeInt xhamp)
-        #endregion // internal override bool muegn(IChartNodeInt xhamp)
+        } //End internal override bool anglb(IChartNodeInt xhamp)
+        #endregion // internal override bool anglb(IChartNodeInt xhamp)
 
         //////////////////////////////
 

@@ -77,7 +77,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
         /// senderAxis must be an AreaSeriesPolar, or the cast throws. Removal happens only when the
         /// series is attached and the whole chain to the list is non-null.
         /// </summary>
-        internal override void SeriesDisposing(ChartNode senderAxis)
+        internal override void muegk(ChartNode senderAxis)
         {
             if (isAttached_ && OwnerView_ != null && OwnerView_.Chart != null && OwnerView_.Chart.m_viewPolar.m_listAreaSeriesPolar != null)
                 OwnerView_.Chart.m_viewPolar.m_listAreaSeriesPolar.Remove((AreaSeriesPolar)senderAxis);

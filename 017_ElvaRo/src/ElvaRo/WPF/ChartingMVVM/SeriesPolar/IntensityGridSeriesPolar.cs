@@ -97,7 +97,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 				// The renderer receives the original block plus the full matrix size, not the
 				// merged matrix.
 				this.mtqcj.m_rd.muebw(ref this.m_renderData, data, (uint)angleStart, (uint)amplitudeStart, angleCount, amplitudeCount);
-				this.muegl(this, this, 0u, "");
+				this.angla(this, this, 0u, "");
 			}
 		}
 
@@ -120,12 +120,12 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 		internal ElvaRo.RenderingDefinitions.PointFloat m_center = new ElvaRo.RenderingDefinitions.PointFloat(-1f, -1f);
 
 		/// <summary>
-		/// Removes this series from the polar view's intensity grid list when mtqxf is set. Each
+		/// Removes this series from the polar view's intensity grid list when m_bIsDisposedByOwner is set. Each
 		/// link of the owner chain is checked first, so a detached series is skipped.
 		/// </summary>
 		internal override void muegk(ChartNode node)
 		{
-			if (this.mtqxf && this.mtucu != null && this.mtucu.Chart != null && this.mtucu.Chart.m_viewPolar.m_listIntensityGridSeries != null)
+			if (this.m_bIsDisposedByOwner && this.mtucu != null && this.mtucu.Chart != null && this.mtucu.Chart.m_viewPolar.m_listIntensityGridSeries != null)
 			{
 				this.mtucu.Chart.m_viewPolar.m_listIntensityGridSeries.Remove((IntensityGridSeriesPolar)node);
 			}
@@ -253,14 +253,14 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 		/// Set subnode owners.
 		/// </summary>
 		[Description("Set subnode owners.")]
-		internal override bool muegn(IChartNodeInt owner)
+		internal override bool anglb(IChartNodeInt owner)
 		{
-			// Returns false without touching the axis when mtqxf is set.
-			if (this.mtqxf)
+			// Returns false without touching the axis when m_bIsDisposedByOwner is set.
+			if (this.m_bIsDisposedByOwner)
 			{
 				return false;
 			}
-			bool changed = base.muegn(owner);
+			bool changed = base.anglb(owner);
 			ElvaRo.WPF.ChartingMVVM.Views.ViewPolar.ViewPolar viewPolar = owner as ElvaRo.WPF.ChartingMVVM.Views.ViewPolar.ViewPolar;
 			// The axis is taken from the owner's list only once, while none is assigned, and only
 			// for a non-negative m_iAssignPolarAxisIndex, which must lie within m_listAxesPolar.

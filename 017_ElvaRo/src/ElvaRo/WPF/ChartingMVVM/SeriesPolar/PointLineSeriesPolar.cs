@@ -86,7 +86,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 
 		internal override void muegk(ChartNode node)
 		{
-			if (mtqxf && mtucu != null &&
+			if (m_bIsDisposedByOwner && mtucu != null &&
 				mtucu.Chart != null && mtucu.Chart.m_viewPolar.m_listPolarLineSeries != null)
 			{
 				mtucu.Chart.m_viewPolar.m_listPolarLineSeries.Remove((PointLineSeriesPolar)node);

@@ -190,9 +190,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
         /// index only when none is set yet, and the method returns false early when mtqcj is not
         /// available. A missing title, fill or border style is recreated and counts as a change.
         /// </summary>
-        internal override bool muegn(IChartNodeInt parent)
+        internal override bool anglb(IChartNodeInt parent)
         {
-            bool bChanged = base.muegn(parent);
+            bool bChanged = base.anglb(parent);
             if (0 <= m_iAssignPolarAxisIndex && mtwmx == null)
             {
                 if (mtqcj == null)
@@ -204,7 +204,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 
             if (m_title != null)
             {
-                bChanged |= m_title.muegn(this);
+                bChanged |= m_title.anglb(this);
             }
             else
             {
@@ -214,7 +214,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 
             if (m_fill != null)
             {
-                bChanged |= m_fill.muegn(this);
+                bChanged |= m_fill.anglb(this);
 
             }
             else
@@ -225,7 +225,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 
             if (m_lineStyleBorder != null)
             {
-                bChanged |= m_lineStyleBorder.muegn(this);
+                bChanged |= m_lineStyleBorder.anglb(this);
             }
             else
             {
@@ -337,12 +337,12 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
             }
         }
         /// <summary>
-        /// Removes the node from the owning view's sector list only when mtqxf is set and the view,
+        /// Removes the node from the owning view's sector list only when m_bIsDisposedByOwner is set and the view,
         /// chart and list all exist.
         /// </summary>
         internal override void muegk(ChartNode node)
         {
-            if (mtqxf && this.mtucu != null && this.mtucu.Chart != null && this.mtucu.Chart.m_viewPolar.m_listSectors != null)
+            if (m_bIsDisposedByOwner && this.mtucu != null && this.mtucu.Chart != null && this.mtucu.Chart.m_viewPolar.m_listSectors != null)
             {
                 this.mtucu.Chart.m_viewPolar.m_listSectors.Remove((Sector)(object)node);
             }
@@ -358,7 +358,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
                 m_title.Dispose();
             m_title = title;
             if (m_title != null)
-                m_title.muegn(this);
+                m_title.anglb(this);
         }
         /// <summary>
         /// Reassigning the current fill returns early, so the fill is never disposed while it is
@@ -372,7 +372,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
                 m_fill.Dispose();
             m_fill = fill;
             if (m_fill != null)
-                m_fill.muegn(this);
+                m_fill.anglb(this);
         }
         void SetBorderlineStyle(LineStyle lineStyle)
         {
@@ -380,7 +380,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
                 m_lineStyleBorder.Dispose();
             m_lineStyleBorder = lineStyle;
             if (m_lineStyleBorder != null)
-                m_lineStyleBorder.muegn(this);
+                m_lineStyleBorder.anglb(this);
         }
 
         /// <summary>
@@ -426,7 +426,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
                 m_title.Dispose();
             m_title = new Titles.PolarSectorTitle(this, jjktj.mtumn);
             // The shadow is attached to the title, not to the sector.
-            m_title.m_shadow.muegn(m_title);
+            m_title.m_shadow.anglb(m_title);
             m_title.m_bVisible = false;
             m_title.m_strTitleText = jjkxj.mudtt(59562);
             m_title.m_dAngle = 0;
@@ -464,7 +464,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
         /// While the sector is attached to a view, a change in a nested style object raises flags
         /// 32 and 64. This is the same pair that replacing the Fill raises.
         /// </summary>
-        internal override void muegl(object sender, Object changedObject, uint flags, string propertyName)
+        internal override void angla(object sender, Object changedObject, uint flags, string propertyName)
         {
             if (this.mtucu != null)
             {
@@ -474,7 +474,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
                     flags |= 64;
                 }
             }
-            base.muegl(this, changedObject, flags, propertyName);
+            base.angla(this, changedObject, flags, propertyName);
         }
 
         #region PropertyWrappers

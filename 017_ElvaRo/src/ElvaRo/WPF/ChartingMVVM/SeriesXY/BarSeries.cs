@@ -154,7 +154,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
         internal override void muegk(ChartNode node)
         {
-            if (mtqxf && null != mtucu)
+            if (m_bIsDisposedByOwner && null != mtucu)
                 if (null != mtucu.Chart)
                     if (null != mtucu.Chart.m_viewXY.m_listBarSeries)
                         mtucu.Chart.m_viewXY.m_listBarSeries.Remove((BarSeries)node);
@@ -304,21 +304,21 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// of them. Otherwise each existing child is re-attached, and the method reports whether
         /// any of the calls returned true.
         /// </summary>
-        internal override bool muegn(IChartNodeInt owner)
+        internal override bool anglb(IChartNodeInt owner)
         {
-            bool changed = base.muegn(owner);
+            bool changed = base.anglb(owner);
             if (null == m_shadow)
                 Construct();
             else
             {
                 if (null != m_shadow)
-                    changed |= m_shadow.muegn(this);
+                    changed |= m_shadow.anglb(this);
                 if (null != m_fill)
-                    changed |= m_fill.muegn(this);
+                    changed |= m_fill.anglb(this);
                 if (null != m_labelStyle)
-                    changed |= m_labelStyle.muegn(this);
+                    changed |= m_labelStyle.anglb(this);
                 if (null != m_title)
-                    changed |= m_title.muegn(this);
+                    changed |= m_title.anglb(this);
             }
 
             return changed;
@@ -344,7 +344,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             m_fill = fill;
             
             if (null != m_fill)
-                m_fill.muegn(this);
+                m_fill.anglb(this);
             else
                 CreateFill();
         }
@@ -361,7 +361,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             m_labelStyle = labelStyle;
             
             if (null != m_labelStyle)
-                m_labelStyle.muegn(this);
+                m_labelStyle.anglb(this);
             else
                 CreateLabelStyle();
         }
@@ -374,7 +374,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             m_shadow = shadow;
            
             if (null != m_shadow)
-                m_shadow.muegn(this);
+                m_shadow.anglb(this);
             else
                 CreateShadow();
         }
@@ -402,7 +402,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 m_aValues = new BarSeriesValue[0];
             }
-            muegl(this, this, 32u, "");
+            angla(this, this, 32u, "");
         }
 
         /// <summary>
@@ -679,7 +679,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
             if (invalidateChart)
             {
-                muegl(this, this, 32u, "");
+                angla(this, this, 32u, "");
             }
 
             return fOk;
@@ -962,7 +962,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
             if (invalidateChart)
             {
-                muegl(this, this, 32u, "");
+                angla(this, this, 32u, "");
             }
 
             // The returned index is read after the lock has been released.
@@ -1001,7 +1001,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
             if (invalidateChart)
             {
-                muegl(this, this, 32u, "");
+                angla(this, this, 32u, "");
             }
 
             return fOk;

@@ -96,7 +96,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         {
             // Only a series that is being disposed and is still attached to a chart removes itself
             // from the view's digital series list.
-            if (mtqxf == false || mtucu == null || mtucu.Chart == null || mtucu.Chart.m_viewXY.m_listDigitalLineSeries == null)
+            if (m_bIsDisposedByOwner == false || mtucu == null || mtucu.Chart == null || mtucu.Chart.m_viewXY.m_listDigitalLineSeries == null)
                 return;
             mtucu.Chart.m_viewXY.m_listDigitalLineSeries.Remove((DigitalLineSeries)node);
         }
@@ -237,7 +237,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// <returns>false if not found</returns>
         public bool SeekTriggerPos(out double trigPosX, double trigLevel, double seekStartX, double seekEndX, TriggeringEdge edge)
         {
-            if (mtqxf == true)
+            if (m_bIsDisposedByOwner == true)
                 throw new ObjectDisposedException(StringTable.mudtt(57042), StringTable.mudtt(49444));
 
             lock (muano)
@@ -625,7 +625,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// <returns>true on success</returns>
         public override bool GetMinMaxFromXRange(out double yMin, out double yMax, double xRangeMin, double xRangeMax, bool ignoreZeros)
         {
-            if (mtqxf == true)
+            if (m_bIsDisposedByOwner == true)
                 throw new ObjectDisposedException(StringTable.mudtt(49596), StringTable.mudtt(49550));
             if (muagt < 1)
             {
@@ -1397,7 +1397,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// <returns>true if the position is over the series</returns>
         public override bool IsPositionOver(int x, int y, bool useDIP = true)
         {
-            if (mtqxf == true)
+            if (m_bIsDisposedByOwner == true)
                 throw new ObjectDisposedException(StringTable.mudtt(49626), StringTable.mudtt(49917));
 
             if (useDIP)
@@ -1545,7 +1545,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// <returns>solve result</returns>
         internal DigitalLineSeriesCoordinateSolveResult muahw(float x, bool useDIP = false)
         {
-            if (mtqxf == true)
+            if (m_bIsDisposedByOwner == true)
                 throw new ObjectDisposedException(StringTable.mudtt(50472), StringTable.mudtt(50490));
 
             if (mtwmv == null || mtwmw == null)
@@ -1715,7 +1715,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// <param name="x">world-space x-value to solve.</param>
         public DigitalLineSeriesValueSolveResult SolveYValueAtXValue(double x)
         {
-            if (mtqxf == true)
+            if (m_bIsDisposedByOwner == true)
                 throw new ObjectDisposedException(StringTable.mudtt(50622), StringTable.mudtt(50576));
 
             DigitalLineSeriesValueSolveResult solveResult = new DigitalLineSeriesValueSolveResult();

@@ -214,10 +214,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
 		internal override void muegk(ChartNode node)
 		{
-			// When mtqxf holds and the chart is reachable, this series is removed from the view's
+			// When m_bIsDisposedByOwner holds and the chart is reachable, this series is removed from the view's
 			// freeform series list. Every link in the chain is checked, because a detached node
 			// may have no owner or chart.
-			if (mtqxf && mtucu != null && mtucu.Chart != null && mtucu.Chart.m_viewXY.m_listFreeformPointLineSeries != null)
+			if (m_bIsDisposedByOwner && mtucu != null && mtucu.Chart != null && mtucu.Chart.m_viewXY.m_listFreeformPointLineSeries != null)
 				mtucu.Chart.m_viewXY.m_listFreeformPointLineSeries.Remove((FreeformPointLineSeries)node);
 		}
 
@@ -315,7 +315,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			m_errorBarSettings = settings;
 			if (m_errorBarSettings != null)
 			{
-				m_errorBarSettings.muegn(this);
+				m_errorBarSettings.anglb(this);
 				return;
 			}
 			CreateErrorBarSettings();
@@ -961,7 +961,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			SetValue(PointsWithErrorsProperty, m_aPointsWithErrors);
 
             if (invalidateChart)
-                muegl(this, this, 0u, "");
+                angla(this, this, 0u, "");
 
             return mtrbu;
 		}
@@ -1089,7 +1089,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			SetValue(PointsProperty, m_aPoints);
 
             if (invalidateChart)
-                muegl(this, this, 0u, "");
+                angla(this, this, 0u, "");
 
             return mtrbu;
 		}
@@ -1263,7 +1263,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			// afterwards sets both bounds.
 			m_stat.XMax = double.MinValue;
 			m_stat.XMin = double.MaxValue;
-			muegl(this, this, 0u, "");
+			angla(this, this, 0u, "");
 		}
 		public bool SolveNearestDataPointByCoord(int xCoordinate, int yCoordinate, out double nearestPointXValue, out double nearestPointYValue, out int nearestIndex)
 		{

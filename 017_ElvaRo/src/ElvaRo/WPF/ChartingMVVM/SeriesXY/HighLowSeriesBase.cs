@@ -361,7 +361,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             m_fill = fill;
             if (m_fill != null)
             {
-                m_fill.muegn(this);
+                m_fill.anglb(this);
             }
             else
             {
@@ -2068,39 +2068,39 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         ///   Parent chart node.</param>
         /// <returns>
         ///   True if the chart has changed (redraw).</returns>
-        internal override bool muegn(IChartNodeInt parent)
+        internal override bool anglb(IChartNodeInt parent)
         {
-            // While mtqxf is set, no children are registered and no change is reported.
-            if (mtqxf)
+            // While m_bIsDisposedByOwner is set, no children are registered and no change is reported.
+            if (m_bIsDisposedByOwner)
             {
                 return false;
             }
 
-            bool changed = base.muegn(parent);
+            bool changed = base.anglb(parent);
 
             if (m_pointStyleHigh != null)
             {
-                changed |= m_pointStyleHigh.muegn(this);
+                changed |= m_pointStyleHigh.anglb(this);
             }
 
             if (m_pointStyleLow != null)
             {
-                changed |= m_pointStyleLow.muegn(this);
+                changed |= m_pointStyleLow.anglb(this);
             }
 
             if (m_title != null)
             {
-                changed |= m_title.muegn(this);
+                changed |= m_title.anglb(this);
             }
 
             if (m_fill != null)
             {
-                changed |= m_fill.muegn(this);
+                changed |= m_fill.anglb(this);
             }
 
             if (m_fillReverse != null)
             {
-                changed |= m_fillReverse.muegn(this);
+                changed |= m_fillReverse.anglb(this);
             }
 
             if (m_listSeriesEventMarkers != null)
@@ -2109,7 +2109,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 {
                     if (marker != null)
                     {
-                        changed |= marker.muegn(this);
+                        changed |= marker.anglb(this);
                     }
                 }
             }

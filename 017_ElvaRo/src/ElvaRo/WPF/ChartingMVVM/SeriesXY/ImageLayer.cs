@@ -622,7 +622,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
     /// Removes given node from the image layer list of the chart.
     /// </summary>
     /// <param name="node">Node to remove.</param>
-    internal override void LogUndoRedo(ChartNode node)
+    internal override void muegk(ChartNode node)
     {
       if (m_bInited && m_history != null && m_history.Chart != null && m_history.Chart.m_viewXY.m_listImageLayers != null)
       {

@@ -290,9 +290,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
         internal override void muegk(ChartNode source)
         {
-            // Removes the source from the view's line collection list only when mtqxf is set and
+            // Removes the source from the view's line collection list only when m_bIsDisposedByOwner is set and
             // the chain to that list exists.
-            if (mtqxf && mtucu != null && mtucu.Chart != null && mtucu.Chart.m_viewXY.m_listLineCollections != null)
+            if (m_bIsDisposedByOwner && mtucu != null && mtucu.Chart != null && mtucu.Chart.m_viewXY.m_listLineCollections != null)
             {
                 mtucu.Chart.m_viewXY.m_listLineCollections.Remove((LineCollection)source);
             }
@@ -374,7 +374,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 m_title.Dispose();
             }
             m_title = new SeriesTitle(this);
-            m_title.m_shadow.muegn(m_title);
+            m_title.m_shadow.anglb(m_title);
             m_title.m_bLimitInsideGraphMargins = true;
             SetCurrentValue(TitleProperty, m_title);
         }
@@ -634,7 +634,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             m_lineStyle = o;
             if (m_lineStyle != null)
             {
-                m_lineStyle.muegn(this);
+                m_lineStyle.anglb(this);
             }
             else
             {
@@ -1365,7 +1365,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             // null, such as GetSegmentsAtPoint and muagf, will throw.
             m_aLineSegments = null;
 
-            muegl(this, this, 0, "");
+            angla(this, this, 0, "");
         }
 
         /// <param name="axisIndex">Y-axis index [0,1].</param>
@@ -1508,15 +1508,15 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             SetCurrentValue(StatisticsProperty, m_stat);
         }
 
-        internal override bool muegn(IChartNodeInt chart)
+        internal override bool anglb(IChartNodeInt chart)
         {
             // Reattaches the style and title to this series, creating defaults for any that are
             // missing. It reports whether any attach changed something.
-            bool changed = base.muegn(chart);
+            bool changed = base.anglb(chart);
 
             if (m_lineStyle != null)
             {
-                changed |= m_lineStyle.muegn(this);
+                changed |= m_lineStyle.anglb(this);
             }
             else
             {
@@ -1525,7 +1525,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
             if (m_title != null)
             {
-                changed |= m_title.muegn(this);
+                changed |= m_title.anglb(this);
             }
             else
             {

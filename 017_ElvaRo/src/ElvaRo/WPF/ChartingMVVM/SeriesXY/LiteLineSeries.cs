@@ -178,7 +178,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
     /// <param name="edge">Trigger edge (rising or falling).</param>
     public Boolean SeekTriggerPos(out Double trigPosX, Double trigLevel, Double seekStartX, Double seekEndX, TriggeringEdge edge)
     {
-      if (this.mtqxf)
+      if (this.m_bIsDisposedByOwner)
       {
         throw new ObjectDisposedException(jjkxj.mudtt(50990), jjkxj.mudtt(51005));
       }
@@ -218,7 +218,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
     /// <returns>Y value.</returns>
     public override LineSeriesValueSolveResult SolveYValueAtXValue(Double x)
     {
-      if (this.mtqxf)
+      if (this.m_bIsDisposedByOwner)
       {
         throw new ObjectDisposedException(jjkxj.mudtt(51163), jjkxj.mudtt(50749));
       }
@@ -806,7 +806,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
     /// <param name="ignoreZeros">True: zero values are left out.</param>
     public override Boolean GetMinMaxFromXRange(out Double yMin, out Double yMax, Double xRangeMin, Double xRangeMax, Boolean ignoreZeros)
     {
-      if (this.mtqxf)
+      if (this.m_bIsDisposedByOwner)
       {
         throw new ObjectDisposedException(jjkxj.mudtt(51125), jjkxj.mudtt(51179));
       }
@@ -924,9 +924,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
     internal override void muegk(ChartNode node)
     {
-      // Unlinking from the view's list happens only once mtqxf is set and the owner chain is
+      // Unlinking from the view's list happens only once m_bIsDisposedByOwner is set and the owner chain is
       // present.
-      if (this.mtqxf && this.mtucu != null && this.mtucu.Chart != null && this.mtucu.Chart.m_viewXY.m_listLiteLineSeries != null)
+      if (this.m_bIsDisposedByOwner && this.mtucu != null && this.mtucu.Chart != null && this.mtucu.Chart.m_viewXY.m_listLiteLineSeries != null)
       {
         this.mtucu.Chart.m_viewXY.m_listLiteLineSeries.Remove((LiteLineSeries)node);
       }

@@ -538,7 +538,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             SetOwner(owner);
             Construct();
         }
-        internal override void RemoveFromOwner(ChartNode prop)
+        internal override void muegk(ChartNode prop)
         {
             if (OwnerAlive
                 && m_owner.Chart != null

@@ -198,7 +198,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         }
 
 
-        internal override void OnChartNodeRemoved(ChartNode objData)
+        internal override void muegk(ChartNode objData)
         {
             if (m_isSerieAddedToChart && m_ownerModel != null && m_ownerModel.Chart != null && m_ownerModel.Chart.m_viewXY.m_listPolygonSeries != null)
             {
@@ -305,7 +305,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             }
 
             m_title = new PolygonSeriesTitle(this);
-            m_title.m_shadow.SetOwners(m_title);
+            m_title.m_shadow.anglb(m_title);
 
             //- limit to graph segment
             m_title.m_bLimitInsideGraphMargins = true;
@@ -382,7 +382,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             m_title = title;
             if (null != m_title)
             {
-                m_title.SetOwners(this);
+                m_title.anglb(this);
             }
             else
             {
@@ -404,7 +404,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             this.m_fill = fill;
             if (null != this.m_fill)
             {
-                this.m_fill.SetOwners(this);
+                this.m_fill.anglb(this);
             }
             else
             {
@@ -427,7 +427,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             m_lineStyle = border;
             if (null != m_lineStyle)
             {
-                m_lineStyle.SetOwners(this);
+                m_lineStyle.anglb(this);
             }
             else
             {
@@ -914,7 +914,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// <param name="enumInvalidateReason">Reason of invalidation.</param>
         /// <param name="strPropertyName">Changed property name in chart properties.</param>
         [Description("Child object property has changed.")]
-        internal override void OnChartNodeChanged(object subnode, object objData, uint enumInvalidateReason, string strPropertyName)
+        internal override void angla(object subnode, object objData, uint enumInvalidateReason, string strPropertyName)
         {
             // A change in the border or the title is reported with flag 32, the same flag
             // InvalidateData uses.
@@ -926,7 +926,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 enumInvalidateReason |= 32u;
             }
-            base.OnChartNodeChanged(this, objData, enumInvalidateReason, strPropertyName);
+            base.angla(this, objData, enumInvalidateReason, strPropertyName);
         }
 
         /// <summary>
@@ -935,9 +935,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// <param name="subnode">Parent node.</param>
         /// <returns>True if succeeded.</returns>
         [Description("Set subnode owners.")]
-        internal override bool SetOwners(IChartNodeInt subnode)
+        internal override bool anglb(IChartNodeInt subnode)
         {
-            bool pass = base.SetOwners(subnode);
+            bool pass = base.anglb(subnode);
             // A missing title rebuilds all defaults: Construct disposes the present fill and
             // border, creates new ones and a title, and the call reports success.
             if (m_title == null)
@@ -950,17 +950,17 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             }
             else
             {
-                pass |= m_title.SetOwners(this);
+                pass |= m_title.anglb(this);
             }
 
             if (null != this.m_fill)
             {
-                pass |= this.m_fill.SetOwners(this);
+                pass |= this.m_fill.anglb(this);
             }
 
             if (null != this.m_lineStyle)
             {
-                pass |= this.m_lineStyle.SetOwners(this);
+                pass |= this.m_lineStyle.anglb(this);
             }
 
             return pass;
@@ -973,7 +973,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         {
             // The flag makes the next drawing pass triangulate again.
             m_bRecalculatePolygonPoints = true;
-            this.OnChartNodeChanged(this, this, 32u, "");
+            this.angla(this, this, 32u, "");
         }
 
         /// <summary>

@@ -168,7 +168,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			title = newTitle;
 			if (title != null)
 			{
-				title.muegn(this);
+				title.anglb(this);
 			}
 			else
 			{
@@ -876,7 +876,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		public void SetClipAreas(ClipAreaList clipAreas)
 		{
 			m_aClipAreas = clipAreas;
-			muegl(this, this, 0u, "");
+			angla(this, this, 0u, "");
 		}
 
 		/// <summary>
@@ -1226,9 +1226,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			return "";
 		}
 
-		internal override bool muegn(IChartNodeInt owner)
+		internal override bool anglb(IChartNodeInt owner)
 		{
-			bool bChanged = base.muegn(owner);
+			bool bChanged = base.anglb(owner);
 
 			// Without an axis object, the axis is resolved from the stored index. With one, the
 			// index is refreshed from the axis's current position in the view.
@@ -1278,7 +1278,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			return oldIdx != index;
 		}
 
-		internal override void muegl(object sender, object source, uint flags, string propertyName)
+		internal override void angla(object sender, object source, uint flags, string propertyName)
 		{
 			if (mtucu != null)
 			{
@@ -1347,7 +1347,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				}
 			}
 
-			base.muegl(this, source, flags, propertyName);
+			base.angla(this, source, flags, propertyName);
 		}
 
 		/// <summary>
@@ -2598,7 +2598,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		/// </summary>
 		public virtual void InvalidateData()
 		{
-			muegl(this, this, 65568u, "");
+			angla(this, this, 65568u, "");
 		}
 
 		/// <summary>

@@ -102,7 +102,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
         [Description("Occurs when a mouse button is clicked, pressed down, or released over a LegendBox series title or when the mouse is doubleclicked.")]
         public event RoutedEventHandler SeriesTitleMouseClick
         {
-            // Before a chart is attached, handlers are queued in m_pendingHandlers. muegn passes
+            // Before a chart is attached, handlers are queued in m_pendingHandlers. anglb passes
             // the queue the new chart when the owner changes.
             add
             {
@@ -897,8 +897,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             // the range, and the render step hides the thumb until a real range and LargeChange
             // are set.
             m_horizontalScrollBar.m_dLargeChange = m_horizontalScrollBar.m_dMaximum + 1;
-            // Parenting the bar to this box makes muegn and change notification reach it.
-            m_horizontalScrollBar.muegn(this);
+            // Parenting the bar to this box makes anglb and change notification reach it.
+            m_horizontalScrollBar.anglb(this);
 
             m_verticalScrollBar = new VerticalScrollBar();
             m_verticalScrollBar.m_size.Width = 8;
@@ -921,7 +921,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             m_verticalScrollBar.m_backgroundFill.m_enumGradientFillType = GradientFill.Solid;
             ChartTools.mtufq(ref m_verticalScrollBar.m_backgroundFill.mtsnw, ColorRD.Transparent, ref m_verticalScrollBar.m_backgroundFill.m_colorUI);
             m_verticalScrollBar.m_dLargeChange = m_verticalScrollBar.m_dMaximum + 1;
-            m_verticalScrollBar.muegn(this);
+            m_verticalScrollBar.anglb(this);
         }
 
         private void DisposeScrollBars()
@@ -1119,7 +1119,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             m_offset = offset;
             if (m_offset != null)
             {
-                m_offset.muegn(this);
+                m_offset.anglb(this);
             }
             else
             {
@@ -1145,7 +1145,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             m_fill = fill;
             if (m_fill != null)
             {
-                m_fill.muegn(this);
+                m_fill.anglb(this);
             }
             else
             {
@@ -1162,7 +1162,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             m_shadow = shadow;
             if (m_shadow != null)
             {
-                m_shadow.muegn(this);
+                m_shadow.anglb(this);
             }
             else
             {
@@ -1370,7 +1370,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
         {
             double dX = x;
             double dY = y;
-            // mtwmu marks the box as placed by dragging. muegl then copies the offset into the
+            // mtwmu marks the box as placed by dragging. angla then copies the offset into the
             // position fields, and mtxhi clears the flag when leaving Manual position.
             mtwmu = true;
 
@@ -1473,7 +1473,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
         /// With AutoSize off, mtxgr has created the bars, so they are read without a null check.
         /// They are recoloured only when the fill or border colour no longer matches them.
         /// </summary>
-        internal override void muegl(object source, object target, uint flags, string name)
+        internal override void angla(object source, object target, uint flags, string name)
         {
             if (mtucu != null)
             {
@@ -1491,17 +1491,17 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                     mtxge = m_offset.Y;
                 }
             }
-            base.muegl(this, target, flags, name);
+            base.angla(this, target, flags, name);
         }
 
         /// <summary>
         /// The previous chart is captured first so a change of chart can be detected after the base
         /// call.
         /// </summary>
-        internal override bool muegn(IChartNodeInt parent)
+        internal override bool anglb(IChartNodeInt parent)
         {
             LightningChart previousChart = mtqcj;
-            bool changed = base.muegn(parent);
+            bool changed = base.anglb(parent);
 
             // On a new chart, queued event handlers are handed over.
             if (previousChart != mtqcj && mtqcj != null)
@@ -1518,27 +1518,27 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             }
             else
             {
-                changed |= m_fill.muegn(this);
+                changed |= m_fill.anglb(this);
             }
 
             if (m_shadow != null)
             {
-                changed |= m_shadow.muegn(this);
+                changed |= m_shadow.anglb(this);
             }
 
             if (m_offset != null)
             {
-                changed |= m_offset.muegn(this);
+                changed |= m_offset.anglb(this);
             }
 
             if (m_horizontalScrollBar != null)
             {
-                changed |= m_horizontalScrollBar.muegn(this);
+                changed |= m_horizontalScrollBar.anglb(this);
             }
 
             if (m_verticalScrollBar != null)
             {
-                changed |= m_verticalScrollBar.muegn(this);
+                changed |= m_verticalScrollBar.anglb(this);
             }
 
             return changed;
@@ -2688,7 +2688,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             // The new font is parented to this box so its changes reach it.
             if (font != null)
             {
-                font.muegn(legendBox);
+                font.anglb(legendBox);
             }
 
             legendBox.mtvhe(16u, null);
@@ -2728,7 +2728,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 
             if (font != null)
             {
-                font.muegn(legendBox);
+                font.anglb(legendBox);
             }
 
             legendBox.mtvhe(16u, null);

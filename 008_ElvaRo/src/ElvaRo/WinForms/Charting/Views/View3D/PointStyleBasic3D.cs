@@ -229,9 +229,9 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         /// Re-points the size, rotation and material at this node so their changes reach
         /// InternalHostPropertyChanged. The result is true if any of them reports a change.
         /// </summary>
-        internal override bool ChangeParentChartNode(IChartNodeInt ihost)
+        internal override bool ChangeParentChartNode(IChartNodeInt refNode)
         {
-            bool bModified = base.ChangeParentChartNode(ihost);
+            bool bModified = base.ChangeParentChartNode(refNode);
             if (m_size != null)
             {
                 bModified |= m_size.ChangeParentChartNode(this);

@@ -34,7 +34,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         internal Axis3DBinding m_zAxisBinding;
         internal Material3D m_material = null;
         [NonSerialized]
-        internal Polygon3DPoint[] mtyzl;
+        internal Polygon3DPoint[] coords;
         /// <summary>
         /// These mirror the defaults of YMinProperty and YMaxProperty and must match them. Setting
         /// a property to the default it already has raises no change callback, so a differing field
@@ -54,17 +54,17 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         [NonSerialized]
         internal jjksk mtyzm = null;
         [NonSerialized]
-        internal Matrix mtqck = Matrix.Identity;
+        internal Matrix natwi = Matrix.Identity;
         [NonSerialized]
-        internal int mtrbu = 0;
+        internal int m_iPointCount = 0;
         [NonSerialized]
         internal bool mtyin = true;
         [NonSerialized]
-        internal Polygon3DPoint[] mtyzo;
+        internal Polygon3DPoint[] shapePoints;
         [NonSerialized]
-        internal List<PointDouble2D> mtyzn = new List<PointDouble2D>();
+        internal List<PointDouble2D> points = new List<PointDouble2D>();
         [NonSerialized]
-        internal PointFloatXYZ mtyzp = new PointFloatXYZ();
+        internal PointFloatXYZ printDocument = new PointFloatXYZ();
         [NonSerialized]
         private View3D m_ownerView = null;
         [NonSerialized]
@@ -148,16 +148,16 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 {
                     m_material.Dispose();
                 }
-                if (mtyzp != null)
+                if (printDocument != null)
                 {
-                    mtyzp.Dispose();
+                    printDocument.Dispose();
                 }
             }
             // The references are cleared whether or not disposing is true; only the disposing path
             // calls Dispose on them.
             m_rotation = null;
             m_material = null;
-            mtyzp = null;
+            printDocument = null;
             base.Dispose(disposing);
         }
         private void CreateMaterial()
@@ -285,11 +285,11 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                     // mtrbu holds the count after duplicate removal. The vertex builder,
                     // TriangulateCap and the cursor readout rely on it rather than on the length
                     // of the array that was passed in.
-                    mtrbu = m_aPoints.Length;
+                    m_iPointCount = m_aPoints.Length;
                 }
                 else
                 {
-                    mtrbu = 0;
+                    m_iPointCount = 0;
                 }
                 mtuov();
             }
@@ -350,7 +350,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             jjksk.mttrk(ref mtqyh);
             jjksk.mttrk(ref mtyzm);
             mtyin = true;
-            mtyzo = null;
+            shapePoints = null;
         }
         internal void mtyqa()
         {
@@ -382,56 +382,56 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             // holds 3 entries per triangle. Each outline edge becomes two wall triangles of 6
             // vertices, and there are at most mtrbu edges. An open square of 4 points with 2 cap
             // triangles needs 6 * 2 + 4 * 6 = 36 vertices.
-            ElvaRo.RenderingDefinitions.PointDouble3D[] vertices = new ElvaRo.RenderingDefinitions.PointDouble3D[mtyzo.Length * 2 + mtrbu * 6];
+            ElvaRo.RenderingDefinitions.PointDouble3D[] vertices = new ElvaRo.RenderingDefinitions.PointDouble3D[shapePoints.Length * 2 + m_iPointCount * 6];
             int vertexIndex = 0;
             // mtyzo holds three entries per triangle; the integer division drops any remainder.
-            int triangleCount = mtyzo.Length / 3;
-            float centerY = mtyzp.m_fY;
+            int triangleCount = shapePoints.Length / 3;
+            float centerY = printDocument.m_fY;
             // Heights are taken relative to the center Y in mtyzp because mtqck translates the
             // mesh by mtyzp, so vertices are local to the polygon center. If YMin maps to 0 and
             // YMax to 40, the center is 20, bottomY is -20 and topY is 20.
-            float bottomY = mtywz.mucqf(m_dYMin, view.m_dimensions.m_dHeight) - centerY;
-            float topY = mtywz.mucqf(m_dYMax, view.m_dimensions.m_dHeight) - centerY;
+            float bottomY = mtywz.GetPosition(m_dYMin, view.m_dimensions.m_dHeight) - centerY;
+            float topY = mtywz.GetPosition(m_dYMax, view.m_dimensions.m_dHeight) - centerY;
             for (int i = 0; i < triangleCount; i++)
             {
                 // The top cap takes each triangle in the order 0, 2, 1 and the bottom cap in the
                 // order 0, 1, 2, so the two caps wind opposite ways and face away from each other.
-                vertices[vertexIndex].X = mtyzo[i * 3].m_X;
+                vertices[vertexIndex].X = shapePoints[i * 3].m_X;
                 vertices[vertexIndex].Y = topY;
-                vertices[vertexIndex].Z = mtyzo[i * 3].m_Z;
+                vertices[vertexIndex].Z = shapePoints[i * 3].m_Z;
                 vertexIndex++;
 
-                vertices[vertexIndex].X = mtyzo[i * 3 + 2].m_X;
+                vertices[vertexIndex].X = shapePoints[i * 3 + 2].m_X;
                 vertices[vertexIndex].Y = topY;
-                vertices[vertexIndex].Z = mtyzo[i * 3 + 2].m_Z;
+                vertices[vertexIndex].Z = shapePoints[i * 3 + 2].m_Z;
                 vertexIndex++;
 
-                vertices[vertexIndex].X = mtyzo[i * 3 + 1].m_X;
+                vertices[vertexIndex].X = shapePoints[i * 3 + 1].m_X;
                 vertices[vertexIndex].Y = topY;
-                vertices[vertexIndex].Z = mtyzo[i * 3 + 1].m_Z;
+                vertices[vertexIndex].Z = shapePoints[i * 3 + 1].m_Z;
                 vertexIndex++;
 
-                vertices[vertexIndex].X = mtyzo[i * 3].m_X;
+                vertices[vertexIndex].X = shapePoints[i * 3].m_X;
                 vertices[vertexIndex].Y = bottomY;
-                vertices[vertexIndex].Z = mtyzo[i * 3].m_Z;
+                vertices[vertexIndex].Z = shapePoints[i * 3].m_Z;
                 vertexIndex++;
 
-                vertices[vertexIndex].X = mtyzo[i * 3 + 1].m_X;
+                vertices[vertexIndex].X = shapePoints[i * 3 + 1].m_X;
                 vertices[vertexIndex].Y = bottomY;
-                vertices[vertexIndex].Z = mtyzo[i * 3 + 1].m_Z;
+                vertices[vertexIndex].Z = shapePoints[i * 3 + 1].m_Z;
                 vertexIndex++;
 
-                vertices[vertexIndex].X = mtyzo[i * 3 + 2].m_X;
+                vertices[vertexIndex].X = shapePoints[i * 3 + 2].m_X;
                 vertices[vertexIndex].Y = bottomY;
-                vertices[vertexIndex].Z = mtyzo[i * 3 + 2].m_Z;
+                vertices[vertexIndex].Z = shapePoints[i * 3 + 2].m_Z;
                 vertexIndex++;
             }
 
-            for (int i = 0; i < mtrbu - 1; i++)
+            for (int i = 0; i < m_iPointCount - 1; i++)
             {
-                vertices[vertexIndex].X = mtyzl[i].m_X;
+                vertices[vertexIndex].X = coords[i].m_X;
                 vertices[vertexIndex].Y = bottomY;
-                vertices[vertexIndex].Z = mtyzl[i].m_Z;
+                vertices[vertexIndex].Z = coords[i].m_Z;
                 vertexIndex++;
 
                 // When TriangulateCap reports the outline as flipped, the second and third
@@ -439,56 +439,56 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 // way as the caps whatever direction the input runs.
                 if (triangulationIsFlipped)
                 {
-                    vertices[vertexIndex].X = mtyzl[i].m_X;
+                    vertices[vertexIndex].X = coords[i].m_X;
                     vertices[vertexIndex].Y = topY;
-                    vertices[vertexIndex].Z = mtyzl[i].m_Z;
+                    vertices[vertexIndex].Z = coords[i].m_Z;
                     vertexIndex++;
 
-                    vertices[vertexIndex].X = mtyzl[i + 1].m_X;
+                    vertices[vertexIndex].X = coords[i + 1].m_X;
                     vertices[vertexIndex].Y = bottomY;
-                    vertices[vertexIndex].Z = mtyzl[i + 1].m_Z;
+                    vertices[vertexIndex].Z = coords[i + 1].m_Z;
                     vertexIndex++;
                 }
                 else
                 {
-                    vertices[vertexIndex].X = mtyzl[i + 1].m_X;
+                    vertices[vertexIndex].X = coords[i + 1].m_X;
                     vertices[vertexIndex].Y = bottomY;
-                    vertices[vertexIndex].Z = mtyzl[i + 1].m_Z;
+                    vertices[vertexIndex].Z = coords[i + 1].m_Z;
                     vertexIndex++;
 
-                    vertices[vertexIndex].X = mtyzl[i].m_X;
+                    vertices[vertexIndex].X = coords[i].m_X;
                     vertices[vertexIndex].Y = topY;
-                    vertices[vertexIndex].Z = mtyzl[i].m_Z;
+                    vertices[vertexIndex].Z = coords[i].m_Z;
                     vertexIndex++;
                 }
 
-                vertices[vertexIndex].X = mtyzl[i].m_X;
+                vertices[vertexIndex].X = coords[i].m_X;
                 vertices[vertexIndex].Y = topY;
-                vertices[vertexIndex].Z = mtyzl[i].m_Z;
+                vertices[vertexIndex].Z = coords[i].m_Z;
                 vertexIndex++;
 
                 if (triangulationIsFlipped)
                 {
-                    vertices[vertexIndex].X = mtyzl[i + 1].m_X;
+                    vertices[vertexIndex].X = coords[i + 1].m_X;
                     vertices[vertexIndex].Y = topY;
-                    vertices[vertexIndex].Z = mtyzl[i + 1].m_Z;
+                    vertices[vertexIndex].Z = coords[i + 1].m_Z;
                     vertexIndex++;
 
-                    vertices[vertexIndex].X = mtyzl[i + 1].m_X;
+                    vertices[vertexIndex].X = coords[i + 1].m_X;
                     vertices[vertexIndex].Y = bottomY;
-                    vertices[vertexIndex].Z = mtyzl[i + 1].m_Z;
+                    vertices[vertexIndex].Z = coords[i + 1].m_Z;
                     vertexIndex++;
                 }
                 else
                 {
-                    vertices[vertexIndex].X = mtyzl[i + 1].m_X;
+                    vertices[vertexIndex].X = coords[i + 1].m_X;
                     vertices[vertexIndex].Y = bottomY;
-                    vertices[vertexIndex].Z = mtyzl[i + 1].m_Z;
+                    vertices[vertexIndex].Z = coords[i + 1].m_Z;
                     vertexIndex++;
 
-                    vertices[vertexIndex].X = mtyzl[i + 1].m_X;
+                    vertices[vertexIndex].X = coords[i + 1].m_X;
                     vertices[vertexIndex].Y = topY;
-                    vertices[vertexIndex].Z = mtyzl[i + 1].m_Z;
+                    vertices[vertexIndex].Z = coords[i + 1].m_Z;
                     vertexIndex++;
                 }
             }
@@ -496,66 +496,66 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             // The walls between consecutive points cover mtrbu - 1 edges. The edge from the last
             // point back to the first is added only when the outline is open; a closed outline
             // already ends on its starting point, so this edge would have zero length.
-            if (m_aPoints[0].m_X != m_aPoints[mtrbu - 1].m_X || m_aPoints[0].m_Z != m_aPoints[mtrbu - 1].m_Z)
+            if (m_aPoints[0].m_X != m_aPoints[m_iPointCount - 1].m_X || m_aPoints[0].m_Z != m_aPoints[m_iPointCount - 1].m_Z)
             {
-                int lastIndex = mtrbu - 1;
-                vertices[vertexIndex].X = mtyzl[lastIndex].m_X;
+                int lastIndex = m_iPointCount - 1;
+                vertices[vertexIndex].X = coords[lastIndex].m_X;
                 vertices[vertexIndex].Y = bottomY;
-                vertices[vertexIndex].Z = mtyzl[lastIndex].m_Z;
+                vertices[vertexIndex].Z = coords[lastIndex].m_Z;
                 vertexIndex++;
 
                 if (triangulationIsFlipped)
                 {
-                    vertices[vertexIndex].X = mtyzl[lastIndex].m_X;
+                    vertices[vertexIndex].X = coords[lastIndex].m_X;
                     vertices[vertexIndex].Y = topY;
-                    vertices[vertexIndex].Z = mtyzl[lastIndex].m_Z;
+                    vertices[vertexIndex].Z = coords[lastIndex].m_Z;
                     vertexIndex++;
 
-                    vertices[vertexIndex].X = mtyzl[0].m_X;
+                    vertices[vertexIndex].X = coords[0].m_X;
                     vertices[vertexIndex].Y = bottomY;
-                    vertices[vertexIndex].Z = mtyzl[0].m_Z;
+                    vertices[vertexIndex].Z = coords[0].m_Z;
                     vertexIndex++;
                 }
                 else
                 {
-                    vertices[vertexIndex].X = mtyzl[0].m_X;
+                    vertices[vertexIndex].X = coords[0].m_X;
                     vertices[vertexIndex].Y = bottomY;
-                    vertices[vertexIndex].Z = mtyzl[0].m_Z;
+                    vertices[vertexIndex].Z = coords[0].m_Z;
                     vertexIndex++;
 
-                    vertices[vertexIndex].X = mtyzl[lastIndex].m_X;
+                    vertices[vertexIndex].X = coords[lastIndex].m_X;
                     vertices[vertexIndex].Y = topY;
-                    vertices[vertexIndex].Z = mtyzl[lastIndex].m_Z;
+                    vertices[vertexIndex].Z = coords[lastIndex].m_Z;
                     vertexIndex++;
                 }
 
-                vertices[vertexIndex].X = mtyzl[lastIndex].m_X;
+                vertices[vertexIndex].X = coords[lastIndex].m_X;
                 vertices[vertexIndex].Y = topY;
-                vertices[vertexIndex].Z = mtyzl[lastIndex].m_Z;
+                vertices[vertexIndex].Z = coords[lastIndex].m_Z;
                 vertexIndex++;
 
                 if (triangulationIsFlipped)
                 {
-                    vertices[vertexIndex].X = mtyzl[0].m_X;
+                    vertices[vertexIndex].X = coords[0].m_X;
                     vertices[vertexIndex].Y = topY;
-                    vertices[vertexIndex].Z = mtyzl[0].m_Z;
+                    vertices[vertexIndex].Z = coords[0].m_Z;
                     vertexIndex++;
 
-                    vertices[vertexIndex].X = mtyzl[0].m_X;
+                    vertices[vertexIndex].X = coords[0].m_X;
                     vertices[vertexIndex].Y = bottomY;
-                    vertices[vertexIndex].Z = mtyzl[0].m_Z;
+                    vertices[vertexIndex].Z = coords[0].m_Z;
                     vertexIndex++;
                 }
                 else
                 {
-                    vertices[vertexIndex].X = mtyzl[0].m_X;
+                    vertices[vertexIndex].X = coords[0].m_X;
                     vertices[vertexIndex].Y = bottomY;
-                    vertices[vertexIndex].Z = mtyzl[0].m_Z;
+                    vertices[vertexIndex].Z = coords[0].m_Z;
                     vertexIndex++;
 
-                    vertices[vertexIndex].X = mtyzl[0].m_X;
+                    vertices[vertexIndex].X = coords[0].m_X;
                     vertices[vertexIndex].Y = topY;
-                    vertices[vertexIndex].Z = mtyzl[0].m_Z;
+                    vertices[vertexIndex].Z = coords[0].m_Z;
                     vertexIndex++;
                 }
             }
@@ -574,16 +574,16 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             if (m_ownerView != null && m_ownerView.m_camera != null)
             {
-                m_cameraVector = m_ownerView.m_camera.mtysd;
+                m_cameraVector = m_ownerView.m_camera.natug;
             }
 
-            int colorArgb = m_material.mtyoy.mtsql.mtssf();
+            int colorArgb = m_material.natti.cwyhl.ToArgb();
             RenderingEngineBase.xwbyz materialParams = new RenderingEngineBase.xwbyz();
-            materialParams.mtsqk = m_material.mtyoy.mtsqk;
-            materialParams.mtsql = m_material.mtyoy.mtsql;
-            materialParams.mttyy = m_material.mtyoy.mttyy;
-            materialParams.mtsqm = m_material.mtyoy.mtsqm;
-            materialParams.mttyz = (float)m_material.SpecularPower;
+            materialParams.mtsqk = m_material.natti.mtsqk;
+            materialParams.cwyhl = m_material.natti.cwyhl;
+            materialParams.cwyhm = m_material.natti.cwyhm;
+            materialParams.cwyho = m_material.natti.cwyho;
+            materialParams.cwyhn = (float)m_material.SpecularPower;
             mtqyh = mtqcj.m_rd.mudwx(vertices, colorArgb, materialParams, out mtyzm);
             mtzaj = m_transparencyRenderMode == TransparencyRenderMode.OrderingTriangles;
             mtyin = false;
@@ -632,22 +632,22 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             // 10 to 30 give centerX 20 and local X from -10 to 10.
             float centerX = (minX + maxX) / 2;
             float centerZ = (minZ + maxZ) / 2;
-            mtyzl = new Polygon3DPoint[pointCount];
+            coords = new Polygon3DPoint[pointCount];
             for (int i = 0; i < pointCount; i++)
             {
-                mtyzl[i].m_X = transformed[i].X - centerX;
-                mtyzl[i].m_Z = transformed[i].Z - centerZ;
+                coords[i].m_X = transformed[i].X - centerX;
+                coords[i].m_Z = transformed[i].Z - centerZ;
             }
 
-            float centerY = (mtywz.mucqf(m_dYMin, view.m_dimensions.m_dHeight) + mtywz.mucqf(m_dYMax, view.m_dimensions.m_dHeight)) / 2;
-            if (mtyzp != null)
+            float centerY = (mtywz.GetPosition(m_dYMin, view.m_dimensions.m_dHeight) + mtywz.GetPosition(m_dYMax, view.m_dimensions.m_dHeight)) / 2;
+            if (printDocument != null)
             {
-                mtyzp.Dispose();
+                printDocument.Dispose();
             }
 
             // A new mtyzp is made on each call and the old one is disposed above. It is the
             // translation used by mtyzx and the offset added back in mtyxy.
-            mtyzp = new PointFloatXYZ(this, centerX, centerY, centerZ);
+            printDocument = new PointFloatXYZ(this, centerX, centerY, centerZ);
         }
         internal void mtyxy<TList>(ref TList list) where TList : IList<Vector3>
         {
@@ -658,25 +658,25 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
 
             UpdateLocalPoints(owner);
-            if (mtyzl == null)
+            if (coords == null)
             {
                 return;
             }
 
-            float bottomY = mtywz.mucqf(m_dYMin, owner.m_dimensions.m_dHeight);
-            float topY = mtywz.mucqf(m_dYMax, owner.m_dimensions.m_dHeight);
-            for (int i = 0; i < mtyzl.Length; i++)
+            float bottomY = mtywz.GetPosition(m_dYMin, owner.m_dimensions.m_dHeight);
+            float topY = mtywz.GetPosition(m_dYMax, owner.m_dimensions.m_dHeight);
+            for (int i = 0; i < coords.Length; i++)
             {
                 // Unlike mtyqa, this adds the center back and uses absolute heights, so the list
                 // receives world positions of the unrotated outline: one top and one bottom vertex
                 // per point.
-                list.Add(new Vector3((float)(mtyzl[i].m_X + mtyzp.X), topY, (float)(mtyzl[i].m_Z + mtyzp.Z)));
-                list.Add(new Vector3((float)(mtyzl[i].m_X + mtyzp.X), bottomY, (float)(mtyzl[i].m_Z + mtyzp.Z)));
+                list.Add(new Vector3((float)(coords[i].m_X + printDocument.X), topY, (float)(coords[i].m_Z + printDocument.Z)));
+                list.Add(new Vector3((float)(coords[i].m_X + printDocument.X), bottomY, (float)(coords[i].m_Z + printDocument.Z)));
             }
         }
         internal void mtyzx(View3D view)
         {
-            if (mtyzp != null)
+            if (printDocument != null)
             {
                 // Rotation values are in degrees. Yaw comes from the Y component, pitch from X and
                 // roll from Z. A Y rotation of 90 becomes PI / 2 radians of yaw.
@@ -685,7 +685,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 // With SharpDX row-vector matrices this scales first, then rotates about the local
                 // origin, which is the polygon center, then translates to the center position.
                 // Swapping the order would rotate the polygon about the view origin instead.
-                mtqck = scaling * rotation * Matrix.Translation(mtyzp.m_fX, mtyzp.m_fY, mtyzp.m_fZ);
+                natwi = scaling * rotation * Matrix.Translation(printDocument.m_fX, printDocument.m_fY, printDocument.m_fZ);
             }
             // Runs after mtqck is rebuilt so mtyzz passes the current world matrix along with the
             // hit-test arrays.
@@ -693,27 +693,27 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         }
         private bool TriangulateCap()
         {
-            PointDouble2D[] points2D = new PointDouble2D[mtrbu];
-            for (int i = 0; i < mtrbu; i++)
+            PointDouble2D[] points2D = new PointDouble2D[m_iPointCount];
+            for (int i = 0; i < m_iPointCount; i++)
             {
-                points2D[i].m_X = mtyzl[i].m_X;
-                points2D[i].m_Y = mtyzl[i].m_Z;
+                points2D[i].m_X = coords[i].m_X;
+                points2D[i].m_Y = coords[i].m_Z;
             }
 
-            mtyzn.Clear();
+            points.Clear();
             bool flipped = false;
             MapConverter mapConverter = new MapConverter(true);
             // Z is passed as the 2D Y coordinate and copied back into m_Z, so triangulation works
             // in the X-Z plane. mtyzn is a reused buffer and is emptied both before and after.
-            mapConverter.muamv(points2D, mtyzn, out flipped);
-            int count = mtyzn.Count;
-            mtyzo = new Polygon3DPoint[count];
+            mapConverter.muamv(points2D, points, out flipped);
+            int count = points.Count;
+            shapePoints = new Polygon3DPoint[count];
             for (int i = 0; i < count; i++)
             {
-                mtyzo[i].m_X = mtyzn[i].m_X;
-                mtyzo[i].m_Z = mtyzn[i].m_Y;
+                shapePoints[i].m_X = points[i].m_X;
+                shapePoints[i].m_Z = points[i].m_Y;
             }
-            mtyzn.Clear();
+            points.Clear();
             return flipped;
         }
         private void UpdateAxes()
@@ -756,7 +756,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 return;
             }
 
-            mtqcj.m_rd.mttgz(mtqyh, ref mtqck, ref m_hitTestPositions, ref m_hitTestNormals);
+            mtqcj.m_rd.mttgz(mtqyh, ref natwi, ref m_hitTestPositions, ref m_hitTestNormals);
         }
         /// <summary>
         /// Material values are read into the render call when the mesh is built, so a change
@@ -842,13 +842,13 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             return false;
         }
-        PointDouble3D ElvaRo.WinForms.Charting.DataCursor.IDataCursor<PointDouble3D>.muehy(ElvaRo.RenderingDefinitions.PointFloat position, ElvaRo.WinForms.Charting.DataCursor.DataCursor cursor, out ElvaRo.RenderingDefinitions.PointFloat nearestPosition, out float distanceSquared)
+        PointDouble3D ElvaRo.WinForms.Charting.DataCursor.IDataCursor<PointDouble3D>.ycqvk(ElvaRo.RenderingDefinitions.PointFloat position, ElvaRo.WinForms.Charting.DataCursor.DataCursor cursor, out ElvaRo.RenderingDefinitions.PointFloat nearestPosition, out float distanceSquared)
         {
             nearestPosition = ElvaRo.RenderingDefinitions.PointFloat.NaN;
             distanceSquared = float.MaxValue;
             // A polygon with no points, a hidden one, or one with tracking off returns mtwtl. A
             // miss further down returns a NaN point instead.
-            if (mtrbu < 1 || !m_bVisible || !m_bEnableCursorTracking)
+            if (m_iPointCount < 1 || !m_bVisible || !m_bEnableCursorTracking)
             {
                 return PointDouble3D.mtwtl;
             }
@@ -868,7 +868,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
             return new PointDouble3D(double.NaN, double.NaN, double.NaN);
         }
-        internal virtual bool mtyxw(UserInteractiveDeviceEventArgs args, UserInteractiveDeviceEventType eventType, Ray ray, jjkro overState)
+        internal virtual bool HandleDeviceButtonUp(UserInteractiveDeviceEventArgs args, UserInteractiveDeviceEventType eventType, Ray ray, jjkro overState)
         {
             if (!m_bUserInteraction)
             {
@@ -907,7 +907,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             {
                 mtwmm = true;
             }
-            if (overState == jjkro.mttmv)
+            if (overState == jjkro.Empty)
             {
                 mtwmm = false;
             }

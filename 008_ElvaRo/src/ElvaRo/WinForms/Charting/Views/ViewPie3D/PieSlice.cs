@@ -334,7 +334,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
         /// Get corresponding legend box object.
         /// </summary>
         /// <returns>Corresponding LegendBoxObject object.</returns>
-        LegendBoxObject ILegendBoxObjectContainer.GetLegendBoxObject()
+        LegendBoxObject ILegendBoxObjectContainer.whdez()
 		{
 			return m_legendBoxObject;
 		}
@@ -667,7 +667,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
         /// <summary>
         /// Is visible.
         /// </summary>
-        void IVisible.SetIsVisible(bool bVis)
+        void IVisible.SetVisible(bool bVis)
         {
             if (bVis != this.m_bExplode)
                 this.m_bExplode = bVis;

@@ -86,7 +86,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
 		/// Gets LegendBoxObject associated with the item.
 		/// </summary>
 		/// <returns>LegendBoxObject</returns>
-		LegendBoxObject ILegendBoxObjectContainer.GetLegendBoxObject()
+		LegendBoxObject ILegendBoxObjectContainer.whdez()
 		{
 			return m_legendBoxObject;
 		}

@@ -2,7 +2,7 @@ using ElvaRo;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.Charting.Axes;
 using ElvaRo.WPF.Charting.Extensions;
-using ElvaRo.WPF.Charting.Views.View2D;
+using static ElvaRo.WPF.Charting.Views.View2D;
 using ElvaRo.WPF.Charting.Views.View3D;
 using SharpDX;
 using System;

@@ -26,7 +26,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         internal LegendBoxSurfaces m_legendBoxSurfaceScale;
 
         internal WpfFont m_fontCategoryRef;
-        internal FontRD m_fontCategory;
+        internal global::ElvaRo.RenderingDefinitions.SharedFont m_fontCategory;
 
         /// <summary>
         /// Not serialized. It is rebuilt from m_colorCategoryUI in onDeserialized.

@@ -6,7 +6,6 @@ using System.ComponentModel;
 using System.Runtime.Serialization;
 using System.Windows;
 using System.Windows.Media;
-using ElvaRo.WPF.Charting.LCUtils;
 using ChartControl = ElvaRo.WPF.Charting.Controls.ChartControl;
 using ElvaRo.WPF.Charting.Views.View3D;
 using ElvaRo.WPF.Charting;

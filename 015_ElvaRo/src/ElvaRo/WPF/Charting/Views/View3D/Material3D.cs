@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Runtime.Serialization;
 using System.Windows;
 using System.Windows.Media;
-using ElvaRo.WPF.Charting.LCUtils;
 using TextSource = ElvaRo.WPF.Charting.Views.ViewBarChart.TextSource;
 using ElvaRo.RenderingEngine;
 using ElvaRo.RenderingDefinitions;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using ElvaRo.WPF.Charting.Maps;
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.RenderingEngine.RenderingEngineBase;
+using static ElvaRo.RenderingEngine.RenderingEngineBase;
 using ElvaRo.WPF.Charting.Axes;
 using ElvaRo.WPF.Charting.DataCursor;
 using SharpDX;
@@ -289,7 +289,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			}
 		}
 
-		internal override void ResetTransformations(ChartNode objOwner)
+		internal override void rbriy(ChartNode objOwner)
 		{
 			if (m_bRegistered && (m_ownerAsChartNode != null) && m_ownerAsChartNode.Chart != null)
 			{
@@ -987,7 +987,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 					m_drawableObjID, x, y, ray, m_XBoundsMax, m_XBoundsMin, out pickDistanceSq, out worldPoint, false);
 		}
 
-		PointDouble3D IDataCursor<PointDouble3D>.GetMarkerXYValue(PointFloat point, DataCursor.DataCursor cursor, out PointFloat foundPoint, out float minSqDist)
+		PointDouble3D IDataCursor<PointDouble3D>.rbrkj(PointFloat point, DataCursor.DataCursor cursor, out PointFloat foundPoint, out float minSqDist)
 		{
 			foundPoint = PointFloat.NaN;
 			minSqDist = float.MaxValue;

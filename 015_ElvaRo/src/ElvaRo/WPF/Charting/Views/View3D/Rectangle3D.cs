@@ -167,7 +167,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			}
 		}
 		
-		internal override void NotifyOwnerDisposed(ChartNode sender)
+		internal override void rbriy(ChartNode sender)
 		{
 			// Removes the sender from the view's rectangle list only while the whole owner chain
 			// exists, so disposal during teardown needs no checks by the caller.

@@ -655,7 +655,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
 			return destination;
 		}
-		internal override void ChildPropertyChanged(object sender, object child, UInt32 UPDATEFLAGMASK, string UPDATEFLAGEXTRACTION)
+		internal override void OnPropertyChanged(object sender, object child, UInt32 UPDATEFLAGMASK, string UPDATEFLAGEXTRACTION)
 		{
 			bool drawingStructureChanged = false;
 
@@ -818,7 +818,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
 			// The view passes itself as the sender to the base class, not the original child
 			// sender.
-			base.ChildPropertyChanged(this, child, UPDATEFLAGMASK, UPDATEFLAGEXTRACTION);
+			base.OnPropertyChanged(this, child, UPDATEFLAGMASK, UPDATEFLAGEXTRACTION);
 		}
 		/// <summary>
 		/// The stored animation start is used by FreeDrawData below and by the data cursor, so it

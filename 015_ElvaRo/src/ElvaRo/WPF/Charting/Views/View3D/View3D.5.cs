@@ -5,7 +5,7 @@ using ElvaRo.WPF.Charting.Views.View3D;
 using ElvaRo.WPF.Charting.Series3D;
 using System.Windows;
 using System.Runtime.Serialization;
-using ElvaRo.WPF.Charting.Views.View2D;
+using static ElvaRo.WPF.Charting.Views.View2D;
 using ElvaRo.WPF.Charting.Annotations;
 using ElvaRo.WPF.Charting.Axes;
 

@@ -259,7 +259,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         /// Builds the legend box layout for the 3D series. Returns null when the owner is not a
         /// LightningChart chart. The percent and context values are passed through to the layout object.
         /// </summary>
-        internal tawdq CalculateLegendBoxLayout(float percent, LightningChart.dkalr context)
+        internal tawdq CalculateLegendBoxLayout(float percent, global::ElvaRo.WPF.Charting.LightningChart.MeasureTextHandler context)
         {
             LightningChart chart = rbiko as LightningChart;
 

@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Media.Media3D;
 using ElvaRo.DirectX;
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.WPF.Charting.Charts.Chart3D;
 
 namespace ElvaRo.WPF.Charting.Views.View3D
 {

@@ -9,8 +9,6 @@ using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
 using ElvaRo.WPF.Charting.Annotations;
 using ElvaRo.WPF.Charting.Axes;
-using ElvaRo.WPF.Charting.Models3D;
-using ElvaRo.WPF.Charting.Objects3D;
 using ElvaRo.WPF.Charting.Series3D;
 using SharpDX;
 

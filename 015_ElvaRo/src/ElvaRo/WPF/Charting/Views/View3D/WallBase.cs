@@ -29,15 +29,15 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 	{
 		#region Rendering index buffer
 		[NonSerialized]
-		internal RenderingData m_rdWallShape;
+		internal global::ElvaRo.RenderingEngine.DrawData m_rdWallShape;
 		[NonSerialized]
-		internal RenderingData m_rdWallGridDim1;
+		internal global::ElvaRo.RenderingEngine.DrawData m_rdWallGridDim1;
 		[NonSerialized]
-		internal RenderingData m_rdWallGridDim2;
+		internal global::ElvaRo.RenderingEngine.DrawData m_rdWallGridDim2;
 		[NonSerialized]
-		internal RenderingData m_rdWallGridDim1Second;
+		internal global::ElvaRo.RenderingEngine.DrawData m_rdWallGridDim1Second;
 		[NonSerialized]
-		internal RenderingData m_rdWallGridDim2Second;
+		internal global::ElvaRo.RenderingEngine.DrawData m_rdWallGridDim2Second;
 
 		[NonSerialized]
 		internal Vector3 m_vPositionWall;
@@ -720,7 +720,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 		/// <summary>
 		/// Constructs the render data for a wall.
 		/// </summary>
-		private RenderingData GenerateWallRenderingData( float fWidth, float fHeight, float fDepth, Vector3 vWorldWallCenter, ColorRD btMaterial, Vector3[] gridX, Vector3[] gridY )
+		private global::ElvaRo.RenderingEngine.DrawData GenerateWallRenderingData( float fWidth, float fHeight, float fDepth, Vector3 vWorldWallCenter, ColorRD btMaterial, Vector3[] gridX, Vector3[] gridY )
 		{
 			// Each flag marks the face of the box that is drawn as coloured grid strips instead of
 			// one flat rectangle. Note that Back maps to the front-face flag and Front to the

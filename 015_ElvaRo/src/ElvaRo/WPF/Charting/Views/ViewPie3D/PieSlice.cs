@@ -178,7 +178,7 @@ public class PieSlice : HighlightingItemBase, ILegendBoxObjectContainer
     }
 
     /// <exclude />
-    internal override void OnDetachedFromOwner(ChartNode node)
+    internal override void rbriy(ChartNode node)
     {
         // Removal from the view's slice list happens only once this slice is disposed.
         if (IsDisposed && Owner != null && Owner.Chart != null && Owner.Chart.m_viewPie3D.m_listPieItems != null)
@@ -210,7 +210,7 @@ public class PieSlice : HighlightingItemBase, ILegendBoxObjectContainer
     }
 
 
-    LegendBoxObject ILegendBoxObjectContainer.GetLegendBoxObject()
+    LegendBoxObject ILegendBoxObjectContainer.getLegendBoxObject()
     {
         return m_legendBoxObject;
     }

@@ -81,9 +81,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
       base.Dispose(disposing);
     }
 
-    internal override bool HandleViewLayoutChanged(IChartNodeInt sender)
+    internal override bool SetNewParent(IChartNodeInt sender)
     {
-      bool ret = base.HandleViewLayoutChanged(sender);
+      bool ret = base.SetNewParent(sender);
       if (m_listAxesPolar != null)
         foreach (AxisPolar axis in m_listAxesPolar)
           ret |= axis.HandleViewLayoutChanged(this);
@@ -128,9 +128,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
     /// <param name="eventArguments">The event arguments.</param>
     /// <param name="iEnumFlagsChangedProperties">The i enum flags changed properties.</param>
     /// <param name="strData">The string data.</param>
-    internal override void HandleViewDataChanged(object sender, object eventArguments, uint iEnumFlagsChangedProperties, string strData)
+    internal override void OnPropertyChanged(object sender, object eventArguments, uint iEnumFlagsChangedProperties, string strData)
     {
-      base.HandleViewDataChanged(sender, eventArguments, iEnumFlagsChangedProperties, strData);
+      base.OnPropertyChanged(sender, eventArguments, iEnumFlagsChangedProperties, strData);
     }
 
     internal override DataCursor.DataCursor GetActiveDataCursor()
@@ -866,7 +866,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
       base.HandleMarginsChanged();
     }
 
-    internal LegendBoxViewLayout CalcLegendBoxLayout(float legendBoxScaleSize, LightningChart.MeasureTextHandler graphics)
+    internal LegendBoxViewLayout CalcLegendBoxLayout(float legendBoxScaleSize, global::ElvaRo.WPF.Charting.LightningChart.MeasureTextHandler graphics)
     {
       LightningChart lc = m_owner as LightningChart;
       if (lc == null)

@@ -8,7 +8,7 @@ using ElvaRo.WPF.Charting.EventMarkers;
 using ElvaRo.WPF.Charting.SeriesPolar;
 using ElvaRo.WPF.Charting.Views;
 using ElvaRo.WPF.Charting.Views.ViewRound;
-using ElvaRo.WPF.Charting.Views.View2D;
+using static ElvaRo.WPF.Charting.Views.View2D;
 using System.ComponentModel;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.DirectX;

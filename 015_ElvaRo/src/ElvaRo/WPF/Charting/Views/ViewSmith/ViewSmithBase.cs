@@ -90,9 +90,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewSmith
 
     #region Initing
 
-    internal override bool Init(IChartNodeInt newParent)
+    internal override bool SetNewParent(IChartNodeInt newParent)
     {
-      bool bChanged = base.Init(newParent);
+      bool bChanged = base.SetNewParent(newParent);
 
       if (this.m_zoomPanOptions != null)
         bChanged |= this.m_zoomPanOptions.Init(this);

@@ -117,7 +117,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             {
                 m_iImageAlpha = value;
                 BitmapHolderTools.ReleaseHolder(m_chartOwner, ref m_nHolderID);
-                Invalidate(this, this, 0u, "");
+                angla(this, this, 0u, "");
             }
         }
 
@@ -126,7 +126,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             if (value != m_bMirrorHorizontal)
             {
                 m_bMirrorHorizontal = value;
-                Invalidate(this, this, 0u, "");
+                angla(this, this, 0u, "");
             }
         }
 
@@ -135,7 +135,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             if (value != m_bMirrorVertical)
             {
                 m_bMirrorVertical = value;
-                Invalidate(this, this, 0u, "");
+                angla(this, this, 0u, "");
             }
         }
 
@@ -169,13 +169,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
         #endregion Friend methods
 
-        internal override void Invalidate(object source, object changeObject, uint nLayerFlags, string strPropertyName)
+        internal override void angla(object source, object changeObject, uint nLayerFlags, string strPropertyName)
         {
             // Every invalidation from this fill adds flags 32 and 64 to the caller's flags. It
             // also names this fill as the source, whatever source was passed in.
             nLayerFlags |= 32u;
             nLayerFlags |= 64u;
-            base.Invalidate(this, changeObject, nLayerFlags, strPropertyName);
+            base.angla(this, changeObject, nLayerFlags, strPropertyName);
         }
 
         #region Public methods

@@ -79,7 +79,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         public Polygon3D()
         {
             // This constructor skips SetCurrentValue because the property defaults are already
-            // Primary. Without an owner, UpdateAxes returns at once, and muegn resolves the axes
+            // Primary. Without an owner, UpdateAxes returns at once, and anglb resolves the axes
             // when the polygon is attached.
             m_xAxisBinding = Axis3DBinding.Primary;
             m_yAxisBinding = Axis3DBinding.Primary;
@@ -183,7 +183,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             m_rotation = rotation;
             if (m_rotation != null)
             {
-                m_rotation.muegn(this);
+                m_rotation.anglb(this);
             }
             else
             {
@@ -231,7 +231,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         }
         internal override void muegk(ChartNode node)
         {
-            if (mtqxf && mtucu != null && mtucu.Chart != null && mtucu.Chart.m_view3D.m_listPolygons != null)
+            if (m_bIsDisposedByOwner && mtucu != null && mtucu.Chart != null && mtucu.Chart.m_view3D.m_listPolygons != null)
             {
                 mtucu.Chart.m_view3D.m_listPolygons.Remove(((Polygon3D)node));
             }
@@ -266,7 +266,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             m_material = material;
             if (m_material != null)
             {
-                m_material.muegn(this);
+                m_material.anglb(this);
             }
             else
             {
@@ -762,25 +762,25 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         /// reported by the material invalidates the mesh. The notification is then passed on with
         /// this polygon as sender.
         /// </summary>
-        internal override void muegl(object sender, object value, uint changeFlags, string propertyName)
+        internal override void angla(object sender, object value, uint changeFlags, string propertyName)
         {
             if (sender is Material3D)
             {
                 mtuov();
             }
-            base.muegl(this, value, changeFlags, propertyName);
+            base.angla(this, value, changeFlags, propertyName);
         }
 
         /// <param name="owner">New owner node.</param>
         /// <returns><b>True</b> if changes were made.</returns>
-        internal override bool muegn(IChartNodeInt owner)
+        internal override bool anglb(IChartNodeInt owner)
         {
             // A change of owner, or of the rotation's owner, marks the mesh for rebuild. Axes are
             // re-resolved every time because they are taken from the owning view.
-            bool retVal = base.muegn(owner);
+            bool retVal = base.anglb(owner);
             if (m_rotation != null)
             {
-                retVal |= m_rotation.muegn(this);
+                retVal |= m_rotation.anglb(this);
             }
             if (retVal)
             {
@@ -849,7 +849,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             // miss further down returns a NaN point instead.
             if (mtrbu < 1 || !m_bVisible || !m_bEnableCursorTracking)
             {
-                return PointDouble3D.mtwtl;
+                return PointDouble3D.NaN;
             }
 
             View3D owner = mtucu as View3D;

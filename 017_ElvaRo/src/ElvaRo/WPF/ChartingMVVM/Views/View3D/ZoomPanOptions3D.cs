@@ -486,7 +486,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             m_lineStyleEdgeZoomIn = lineStyle;
             if (m_lineStyleEdgeZoomIn != null)
             {
-                m_lineStyleEdgeZoomIn.muegn(this);
+                m_lineStyleEdgeZoomIn.anglb(this);
                 return true;
             }
             // A null style leaves nothing to draw, so no reallocation is requested even though the
@@ -508,7 +508,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             m_lineStyleEdgeZoomOut = lineStyle;
             if (m_lineStyleEdgeZoomOut != null)
             {
-                m_lineStyleEdgeZoomOut.muegn(this);
+                m_lineStyleEdgeZoomOut.anglb(this);
                 return true;
             }
             return false;
@@ -522,7 +522,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         {
             m_rectangleZoomingThreshold = threshold;
             if (m_rectangleZoomingThreshold != null)
-                m_rectangleZoomingThreshold.muegn(this);
+                m_rectangleZoomingThreshold.anglb(this);
             else
                 SetDefaultRectangleZoomingThreshold();
         }

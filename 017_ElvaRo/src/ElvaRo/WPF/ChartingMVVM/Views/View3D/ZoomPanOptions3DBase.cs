@@ -45,11 +45,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         /// Register.
         /// </summary>
         /// <param name="node"></param>
-        internal override bool muegn(IChartNodeInt node)
+        internal override bool anglb(IChartNodeInt node)
         {
             // The base result is returned unchanged; only the cached owner is refreshed, and it
             // becomes null when the new node is not a View3DBase.
-            bool wasRegistrationChange = base.muegn(node);
+            bool wasRegistrationChange = base.anglb(node);
             ownerView = node as View3DBase;
             return wasRegistrationChange;
         }

@@ -421,9 +421,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
         #region Tree logic.
 
         [Description("Set subnode owners.")]
-        internal override bool muegn(IChartNodeInt xNewOwner)
+        internal override bool anglb(IChartNodeInt xNewOwner)
         {
-            bool change = base.muegn(xNewOwner);
+            bool change = base.anglb(xNewOwner);
 
             // De-serialized instance etc., creates connections.
 
@@ -443,7 +443,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
             }
             if (m_title != null)
             {
-                change |= m_title.muegn(this);
+                change |= m_title.anglb(this);
             }
 
             // Any owner change marks the mesh for rebuilding.
@@ -519,7 +519,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
 
             if (m_title != null)
             {
-                m_title.muegn(this);
+                m_title.anglb(this);
             }
             else
             {

@@ -60,7 +60,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 		/// <summary>
 		/// This is the zoom center in unit-circle coordinates, and it is the only zoom center
 		/// object this view owns. SetZoomCenter copies values into it rather than replacing it, so
-		/// the property-change routing in muegl can recognise it by reference.
+		/// the property-change routing in angla can recognise it by reference.
 		/// </summary>
 		protected PointUnitCircle m_pucZoomCenter;
 		[NonSerialized]
@@ -205,7 +205,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			this.m_tbMarginBorder=border;
 			if (this.m_tbMarginBorder!=null)
 			{
-				this.m_tbMarginBorder.muegn(this);
+				this.m_tbMarginBorder.anglb(this);
 			}
 			else
 			{
@@ -394,7 +394,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 		/// so the view never stays subscribed to a previous chart. The changed flags from every
 		/// child are OR-ed into the result.
 		/// </summary>
-		internal override bool muegn(IChartNodeInt parent)
+		internal override bool anglb(IChartNodeInt parent)
 		{
 			// This is true only when moving from no chart to a chart. Only then are the size and
 			// zoom reset, so reparenting between charts keeps the current zoom.
@@ -403,7 +403,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			{
 				this.mtqcj.RenderingEngineChanged-=new LightningChart.RenderingEngineChangedHandler(this.OnRenderingEngineChanged);
 			}
-			bool changed=base.muegn(parent);
+			bool changed=base.anglb(parent);
 			if (jjkrh.mttkf(this.mtqcj, false))
 			{
 				this.mtqcj.RenderingEngineChanged+=new LightningChart.RenderingEngineChangedHandler(this.OnRenderingEngineChanged);
@@ -422,7 +422,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 					{
 						continue;
 					}
-					changed|=enumerator.Current.muegn(this);
+					changed|=enumerator.Current.anglb(this);
 				}
 			}
 			jjktp<ElvaRo.WPF.ChartingMVVM.Annotations.AnnotationRound> annotations=this.muehs(false);
@@ -434,12 +434,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 					{
 						continue;
 					}
-					changed|=annotationRound.muegn(this);
+					changed|=annotationRound.anglb(this);
 				}
 			}
 			if (this.m_legendBox!=null)
 			{
-				changed|=this.m_legendBox.muegn(this);
+				changed|=this.m_legendBox.anglb(this);
 			}
 			List<RoundItemBase> roundItemBases=this.mueht();
 			int count=roundItemBases.Count;
@@ -457,7 +457,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			}
 			foreach (RoundItemBase roundItemBase in roundItemBases)
 			{
-				changed|=roundItemBase.muegn(this);
+				changed|=roundItemBase.anglb(this);
 			}
 			return changed;
 		}
@@ -909,7 +909,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 		/// of the annotations and series bound to that axis. The call always ends by forwarding to
 		/// the base with this view as the sender.
 		/// </summary>
-		internal override void muegl(object sender, object item, uint flags, string propertyName)
+		internal override void angla(object sender, object item, uint flags, string propertyName)
 		{
 			if (item==this.m_pucZoomCenter)
 			{
@@ -996,7 +996,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			{
 				this.muehf();
 			}
-			base.muegl(this, item, flags, propertyName);
+			base.angla(this, item, flags, propertyName);
 		}
 
 		/// <summary>
@@ -1538,7 +1538,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 						}
 						if (deselected)
 						{
-							this.muegl(this, this, (uint)0, "");
+							this.angla(this, this, (uint)0, "");
 						}
 					}
 					return true;
@@ -1876,7 +1876,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 					this.mtxml=RD_DX::RectangleRD.Empty;
 					this.mtxmm=this.mtqcj.m_rd.muefp(this.mtxmk, false, (float)zoomPanOptions.m_zoomRectLine.m_dWidth, jjkrh.mttmf(zoomPanOptions.m_zoomRectLine.m_enumPattern), zoomPanOptions.m_zoomRectLine.m_iPatternScale, (jjkmx)zoomPanOptions.m_zoomRectLine.m_enumAntiAliasing, zoomPanOptions.m_zoomRectLine.mtsnw.mtssf(), zoomPanOptions.m_zoomRectLine.mtwja);
 				}
-				((IChartNodeInt)this.mtqcj).muegl(this, this, 0u, "");
+				((IChartNodeInt)this.mtqcj).angla(this, this, 0u, "");
 				return true;
 			}
 			// The pan starts only after the cursor has moved at least the pan threshold on either
@@ -1926,7 +1926,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			this.m_legendBox=value;
 			if (this.m_legendBox!=null)
 			{
-				this.m_legendBox.muegn(this);
+				this.m_legendBox.anglb(this);
 			}
 			this.muehf();
 		}
@@ -2543,7 +2543,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			ViewRoundBase viewRoundBase=(ViewRoundBase)d;
 			bool mNewValue=(bool)e.NewValue;
 			// A real change sends flag 1024, which rebuilds items, annotations and view data in
-			// muegl. An unchanged value still sends an empty notification.
+			// angla. An unchanged value still sends an empty notification.
 			uint changeFlags=(uint)0;
 			if (mNewValue!=viewRoundBase.m_bAutoSizeMargins)
 			{

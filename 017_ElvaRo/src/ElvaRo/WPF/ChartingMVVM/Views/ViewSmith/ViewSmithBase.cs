@@ -119,12 +119,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 		/// Set sub node owners.
 		/// </summary>
 		[Description("Set subnode owners.")]
-		internal override bool PropagateMutationEngine(IChartNodeInt element)
+		internal override bool anglb(IChartNodeInt element)
 		{
-			bool assigned = base.PropagateMutationEngine(element);
+			bool assigned = base.anglb(element);
 			// The options get this view as their owner, and any assignment from them is merged
 			// into the result.
-			if (m_zoomPanOptions != null) assigned |= m_zoomPanOptions.PropagateMutationEngine(this);
+			if (m_zoomPanOptions != null) assigned |= m_zoomPanOptions.anglb(this);
 			return assigned;
 		}
 
@@ -556,7 +556,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 				{
 					// Each series takes this view as its owner so that it can report changes to
 					// it.
-					item.PropagateMutationEngine(_this);
+					item.anglb(_this);
 				}
 			}
 			else
@@ -602,7 +602,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 			if (_this.m_listEventMarkers != null)
 				foreach (SmithEventMarker item in _this.m_listEventMarkers)
 				{
-					item.PropagateMutationEngine(_this);
+					item.anglb(_this);
 				}
 			else
 				_this.m_listEventMarkers = new SmithEventMarkerCollection();
@@ -648,7 +648,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 			if (_this.m_listAnnotations != null)
 				foreach (AnnotationSmith item in _this.m_listAnnotations)
 				{
-					item.PropagateMutationEngine(_this);
+					item.anglb(_this);
 				}
 			else
 				_this.m_listAnnotations = new AnnotationSmithCollection();

@@ -1,0 +1,59 @@
+// ScrollBarScrollType: joined from 016_ElvaRo/src/WPF/BindableCharting/ScrollBarScrollType.cs (the 016_ElvaRo flavour's copy); 015 and 023 hold none.
+// Joined from 018_ElvaRoWPFChartingMVVM/src/Enums.cs (this flavour holds no copy), adapted to ElvaRo.WPF.Charting.
+using System;
+using System.ComponentModel;
+using System.Collections.Generic;
+using System.Windows;
+using ElvaRo.RenderingDefinitions;
+
+namespace ElvaRo.WPF.Charting
+{
+    /// <summary>
+    /// Scroll bar scrolling type.
+    /// </summary>
+    [Description("Scroll bar scrolling type.")]
+    public enum ScrollBarScrollType
+    {
+        /// <summary>
+        /// Small decrement.
+        /// </summary>
+        [Description("Small decrement.")]
+        SmallDecrement,
+
+        /// <summary>
+        /// Small increment.
+        /// </summary>
+        [Description("Small increment.")]
+        SmallIncrement,
+
+        /// <summary>
+        /// Large decrement.
+        /// </summary>
+        [Description("Large decrement.")]
+        LargeDecrement,
+
+        /// <summary>
+        /// Large increment.
+        /// </summary>
+        [Description("Large increment.")]
+        LargeIncrement,
+
+        /// <summary>
+        /// Scroll box is dragged.
+        /// </summary>
+        [Description("Scroll box is dragged.")]
+        ScrollDrag,
+
+        /// <summary>
+        /// Device wheel has been scrolled down.
+        /// </summary>
+        [Description("Device wheel has been scrolled down.")]
+        WheelDecrement,
+
+        /// <summary>
+        /// Device wheel has been scrolled up.
+        /// </summary>
+        [Description("Device wheel has been scrolled up.")]
+        WheelIncrement
+    }
+}

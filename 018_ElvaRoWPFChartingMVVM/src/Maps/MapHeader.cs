@@ -1,0 +1,72 @@
+// MapHeader: joined from 016_ElvaRo/src/WPF/BindableCharting/Maps/MapHeader.cs (the 016_ElvaRo flavour's copy); 017 and 018 hold none.
+// Joined from 023_ElvaRoWPFCharting/src/Maps/MapHeader.cs (this flavour holds no copy), adapted to ElvaRo.WPF.ChartingMVVM.
+using System;
+using System.ComponentModel;
+using System.IO;
+using ElvaRo.WPF.ChartingMVVM.TypeConverters;
+
+namespace ElvaRo.WPF.ChartingMVVM.Maps
+{
+    #region Map header
+
+    /// <summary>
+    /// Map header.
+    /// </summary>
+    [ Serializable, TypeConverter( typeof( GeneralTypeConverter ) ),
+        Description( "Map header." )
+    ]
+    public class MapHeader
+    {
+        #region Public properties
+
+        /// <summary>
+        /// Map description.
+        /// </summary>
+        [ Description( "Map description." ),
+            DesignerSerializationVisibility( DesignerSerializationVisibility.Hidden )
+        ]
+        public String Description { get { return (m_strDescription); } }
+
+        /// <summary>
+        /// Map name.
+        /// </summary>
+        [ Description( "Map name." ),
+            DesignerSerializationVisibility( DesignerSerializationVisibility.Hidden )
+        ]
+        public String Name { get { return (m_strName); } }
+
+        /// <summary>
+        /// Map file name.
+        /// </summary>
+        [ Description( "Map file name." ),
+            DesignerSerializationVisibility( DesignerSerializationVisibility.Hidden )
+        ]
+        public String FileName { get { return (m_strFileName); } }
+
+        #endregion
+        #region Internal properties & methods
+
+        internal String m_strDescription = null;
+        internal String m_strName = null;
+        internal String m_strFileName = null;
+
+        /// <summary>
+        /// The first string in the stream is read and discarded so that the reader is positioned at
+        /// the description. Only the description is filled here, so Name and FileName stay null
+        /// unless set elsewhere.
+        /// </summary>
+        internal void readHeader( BinaryReader reader )
+        {
+            // Skipped on purpose; removing this read would shift the description onto the wrong
+            // string.
+            reader.ReadString( );
+
+            // Read header.
+            m_strDescription = reader.ReadString( );
+        }
+
+        #endregion
+    }
+
+    #endregion
+}

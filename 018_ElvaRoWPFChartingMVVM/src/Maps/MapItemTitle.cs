@@ -1,0 +1,71 @@
+// MapItemTitle: joined from 023_ElvaRoWPFCharting/src/Maps/MapItemTitle.cs (the 023_ElvaRoWPFCharting flavour's copy); 017 and 018 hold none.
+using System;
+using System.ComponentModel;
+using ElvaRo.WPF.ChartingMVVM.TypeConverters;
+using ElvaRo.WPF.ChartingMVVM.Titles;
+
+namespace ElvaRo.WPF.ChartingMVVM.Maps
+{
+    /// <summary>
+    /// City title.
+    /// </summary>
+    [ Serializable, TypeConverter( typeof( GeneralTypeConverter ) ),
+        Description( "City title." )
+    ]
+    public class MapItemTitle : TitleBase
+    {
+        #region Public Properties
+
+        /// <summary>
+        /// Title text.
+        /// </summary>
+        [ Description( "Title text." ),
+            Browsable( false )
+        ]
+        new public String Text
+        {
+            get { return (m_strTitleText); }
+            // The setter goes through base.Text while the getter reads m_strTitleText, so any
+            // handling in the base setter still applies.
+            set { base.Text = value; }
+        }
+
+        #endregion
+        #region Constructors
+
+        public MapItemTitle()
+            : this(null)
+        { }
+
+        /// <summary>
+        /// The default owner flags are NodeFlags.MA, the same flags PopulationCategory uses when it
+        /// creates its default title.
+        /// </summary>
+        public MapItemTitle( IChartNode owner )
+            : this( owner, sealed_namespace.NodeFlags.MA )
+        { }
+
+        internal MapItemTitle( IChartNode owner, sealed_namespace.NodeFlags flags )
+            : base( owner, flags )
+        {
+            initialise( );
+        }
+
+        #endregion
+        #region Methods
+
+        /// <summary>
+        /// Titles get a high-contrast shadow so that labels stay readable over map fills. The
+        /// colour is set through ChartTools so that the render colour and the UI colour stay in
+        /// step.
+        /// </summary>
+        private void initialise( )
+        {
+            m_shadow.m_style = TextShadowStyle.HighContrast;
+
+            ChartTools.SetColor( ref m_color, sealed_namespace.Library.ToColorRD( DefaultColors.MapItemTitle ), ref m_colorUI );
+        }
+
+        #endregion
+    }
+}

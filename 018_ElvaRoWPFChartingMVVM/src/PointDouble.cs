@@ -1,0 +1,34 @@
+// Joined from 016_ElvaRo/src/WPF/BindableCharting/PointDouble.cs (after 023_ElvaRoWPFCharting/src/Common.cs); this flavour holds no copy.
+using Colors = System.Windows.Media.Colors;
+using ElvaRo.RenderingDefinitions;
+using SharpDX.Direct3D;
+using SharpDX;
+using System.ComponentModel;
+using System.Drawing;
+using System.Globalization;
+using System.Linq;
+using System.Windows.Markup;
+using System.Windows.Media.Media3D;
+using System.Windows.Media;
+using System.Windows;
+using System;
+
+namespace ElvaRo.WPF.ChartingMVVM
+{
+    /// <summary>PointDouble (double x, double y) is used to store double coordinates.</summary>
+    public struct PointDouble
+    {
+        /// <summary>Double X coordinate</summary>
+        public double X;
+
+        /// <summary>Double Y coordinate</summary>
+        public double Y;
+
+        /// <summary>Initializes a new instance of the PointDouble structure.</summary>
+        public PointDouble(double x, double y)
+        {
+            X = x;
+            Y = y;
+        }
+    }
+}

@@ -1,0 +1,22 @@
+// Joined from 016_ElvaRo/src/WPF/BindableCharting/SizeFloat.cs (after 015_ElvaRo DataTypesXY.cs); this flavour holds no copy.
+using System;
+using System.ComponentModel;
+
+namespace ElvaRo.WPF.ChartingMVVM
+{
+	[Serializable]
+	[global::System.ComponentModel.Description( "Size, float format.")]public struct SizeFloat
+	{
+		[global::System.ComponentModel.Description( "Width.")]public float Width;
+		[global::System.ComponentModel.Description( "Height.")]public float Height;
+		public SizeFloat( float width , float height )
+		{
+			Width = width;
+			Height = height;
+		}
+		public override string ToString( )
+		{
+			return "";
+		}
+	}
+}
