@@ -1,0 +1,75 @@
+// The chart's views, its public view properties and BeginUpdate/EndUpdate: the programs, the custom
+// controls and the chart's own pieces call them, and no piece of 015 or 023 holds them.
+using ElvaRo.WPF.Charting.Views.View3D;
+using ElvaRo.WPF.Charting.Views.ViewPie3D;
+using ElvaRo.WPF.Charting.Views.ViewPolar;
+using ElvaRo.WPF.Charting.Views.ViewSmith;
+
+namespace ElvaRo.WPF.Charting
+{
+	public sealed partial class LightningChart
+	{
+		internal View3D m_view3D;
+		internal ViewPolar m_viewPolar;
+		internal ViewSmith m_viewSmith;
+		internal ViewPie3D m_viewPie3D;
+
+		// BeginUpdate/EndUpdate nesting; RequestInvalidate, the touch handlers and the views read it.
+		internal int m_iUpdateCount;
+		internal readonly object m_updateLock = new object();
+		internal bool m_bInvalidatePending;
+
+		/// <summary>
+		/// Creates the chart with its XY, 3D, polar, Smith and 3D pie views.
+		/// </summary>
+		public LightningChart()
+		{
+			m_viewXY = new Views.ViewXY.ViewXY(this);
+			m_view3D = new View3D(this);
+			m_viewPolar = new ViewPolar(this);
+			m_viewSmith = new ViewSmith(this);
+			m_viewPie3D = new ViewPie3D(this);
+		}
+
+		/// <summary>XY view.</summary>
+		public Views.ViewXY.ViewXY ViewXY { get { return m_viewXY; } }
+
+		/// <summary>3D view.</summary>
+		public View3D View3D { get { return m_view3D; } }
+
+		/// <summary>Polar view.</summary>
+		public ViewPolar ViewPolar { get { return m_viewPolar; } }
+
+		/// <summary>Smith view.</summary>
+		public ViewSmith ViewSmith { get { return m_viewSmith; } }
+
+		/// <summary>3D pie view.</summary>
+		public ViewPie3D ViewPie3D { get { return m_viewPie3D; } }
+
+		/// <summary>
+		/// Starts a batch of changes: the chart is not redrawn until the matching EndUpdate.
+		/// </summary>
+		public void BeginUpdate()
+		{
+			lock (m_updateLock)
+			{
+				this.BeginUpdateInternal();
+			}
+		}
+
+		/// <summary>
+		/// Ends a batch of changes; the outermost EndUpdate redraws the chart.
+		/// </summary>
+		public void EndUpdate()
+		{
+			lock (m_updateLock)
+			{
+				this.EndUpdateInternal();
+			}
+			if (m_iUpdateCount == 0)
+			{
+				RequestInvalidate();
+			}
+		}
+	}
+}
